@@ -81,6 +81,15 @@ public partial class AppContext2
 		global::AppHost.AppContext2.DrawLabel(gr, rect, rad, text, br, textColor, borderPen, false, null, null);
 	}
 
+	/// <summary>
+	/// A label plate: the rectangle with all corners rounded, filled with br, the text in textColor
+	/// over it (AppHost.AppContext2.DrawRoundedRectangle; drawTextOnBackground is the only mode).
+	/// </summary>
+	public static void DrawText(System.Drawing.Graphics gr, System.Drawing.Rectangle rect, int rad, string text, System.Drawing.Brush br, System.Drawing.Color textColor, System.Drawing.Pen borderPen, bool showOutLine, System.Drawing.StringFormat sf, System.Drawing.Font font, global::Charting.TextBackgroundMode mode, System.Drawing.Point textCoords, int yDelta, int xDelta)
+	{
+		global::AppHost.AppContext2.DrawRoundedRectangle(gr, rect, rad, text, br, textColor, borderPen, showOutLine, sf, font, global::AppHost.TextAnchor.All, textCoords, yDelta, xDelta);
+	}
+
 	/// <summary>The rectangle of the given size centred in the area.</summary>
 	public static System.Drawing.Rectangle PlacementForCenter(System.Drawing.Rectangle area, System.Drawing.Size size)
 	{

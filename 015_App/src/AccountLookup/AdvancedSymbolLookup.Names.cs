@@ -44,6 +44,15 @@ namespace AccountLookup
             ResetLookup(symbol, selectAll);
         }
 
+        /// <summary>
+        /// Text typed into the lookup is still waiting for its search (the timer runs it shortly): an edit the
+        /// instrument details panel cancels before it selects an instrument of its own.
+        /// </summary>
+        public bool IsEditing
+        {
+            get { return hasPendingSearch; }
+        }
+
         /// <summary>SetInstrumentTypeFilter under the instrument details panel's name: the kinds of instruments listed.</summary>
         public void SetAvailableTypes(SymbolOptions.SymbolOptions2 lookupInstrumentTypes)
         {

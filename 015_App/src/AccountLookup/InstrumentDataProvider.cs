@@ -25,6 +25,12 @@ namespace AccountLookup
         private bool isBusy;
         private CancellationTokenSource searchCancellation;
 
+        /// <summary>A provider whose selection is the given instruments (a symbol dialog opened with them picked).</summary>
+        public static InstrumentDataProvider ForSelection(List<IInstrument> instruments)
+        {
+            return new InstrumentDataProvider { SelectedInstruments = instruments != null ? new List<IInstrument>(instruments) : null };
+        }
+
         public event Action SelectionChanged;
 
         public event Action StateChanged;

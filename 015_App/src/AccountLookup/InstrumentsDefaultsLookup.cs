@@ -467,7 +467,7 @@ namespace AccountLookup
         {
             // The dialog allows a single pick limited to the allowed types; an empty list means
             // nothing was chosen.
-            List<InstrumentDescription> descriptions = AdvancedSymbolLookupDropDownForm.SelectInstruments(InstrumentDataProvider.afab(SelectedInstruments), null, true, allowedInstrumentTypes, false, true, SelectionMode.Single);
+            List<InstrumentDescription> descriptions = AdvancedSymbolLookupDropDownForm.SelectInstruments(InstrumentDataProvider.ForSelection(SelectedInstruments), null, true, allowedInstrumentTypes, false, true, SelectionMode.Single);
             if (descriptions.Count == 0)
                 return;
             else LoadInstrumentsAsync(descriptions);

@@ -12,6 +12,9 @@ namespace AccountMenu {
         private int accountTypeWidth;
         private int preferredWidth;
 
+        /// <summary>The account the item stands for.</summary>
+        public Account Account => itemAccount;
+
         /// <summary>
         /// The item starts with empty text because DrawText paints the account name itself.
         /// </summary>

@@ -188,6 +188,8 @@ namespace AccountPerformanceUi
     {
         private string id;
         private PerformanceSummaryStrip summaryStrip;
+        /// <summary>The summary strip under the name a derived data view reads it by.</summary>
+        protected PerformanceSummaryStrip header { get { return summaryStrip; } }
         protected QuickTable table;
         private AccountPerformanceCellStyle cellStyle;
         private StatisticsProvider statistics;

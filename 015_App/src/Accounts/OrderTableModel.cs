@@ -178,9 +178,9 @@ namespace Accounts
                     // Columns 2 and 3 hold the same converted creation time. getColumnLabel shows
                     // only the date part for 2 and only the time part for 3, and both sort as
                     // DateTime.
-                    return ((currentOrder != null) ? Calculations.ConvertTime(currentOrder.GetCreationTime(), currentOrder.GetDataCache()) : Utils.GetEmptyDate());
+                    return ((currentOrder != null) ? Calculations.ConvertTime(currentOrder.GetCreationTime(), currentOrder.GetDataCache()) : DateTime.MinValue);
                 case 3:
-                    return ((currentOrder != null) ? Calculations.ConvertTime(currentOrder.GetCreationTime(), currentOrder.GetDataCache()) : Utils.GetEmptyDate());
+                    return ((currentOrder != null) ? Calculations.ConvertTime(currentOrder.GetCreationTime(), currentOrder.GetDataCache()) : DateTime.MinValue);
                 case 4:
                     {
                         if (currentOrder == null)

@@ -19,7 +19,7 @@ namespace Accounts
 
 		private static QuickTableComparingType[] dataTypes;
 
-		private static ColumnParams[] columns;
+		internal static ColumnParams[] columns;
 
 		private static List<string> headerKeys;
 

@@ -329,7 +329,7 @@ namespace Accounts
 					{
 						return "";
 					}
-					return position.GetSideText(false,true,sessionSettings);
+					return position.GetSideText(false,true,sessionSettings?.Client);
 				}
 				case 8:
 				{

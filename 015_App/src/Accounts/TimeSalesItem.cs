@@ -344,7 +344,7 @@ namespace Accounts
 				// go through FormatVolume after a cast to long, so 1500.0 prints as volume 1500.
 				if (this.Size - (double)((int)this.Size) > 0.0 && this.instrument != null && ((CachedInstrument)this.instrument).DataCache != null)
 				{
-					return PriceFormatter.FormatVolume(this.instrument, this.Size, Calculations.GetSizeDisplayMode(), Utils.DefaultProductType);
+					return PriceFormatter.FormatVolume(this.instrument, this.Size, Calculations.IsQuantityInLots, Utils.DefaultProductType);
 				}
 				return Utils.NumberFormatter.FormatVolume((long)this.Size);
 			}

@@ -73,14 +73,14 @@ namespace Accounts
         /// </summary>
         private static readonly List<string> sortedMenu;
 
-        private Instruments2.ITrade trade;
+        private Trading.Orders.TradeExecution trade;
         private Asset baseAsset;
         private Asset assetTerm;
         private bool useRawPrice;
         private Asset totalAsset;
         private List<IItemListener> itemListeners;
 
-        public Instruments2.ITrade Trade
+        public Trading.Orders.TradeExecution Trade
         {
             get
             {
@@ -110,7 +110,7 @@ namespace Accounts
             set => totalAsset = value;
         }
 
-        public TradeRow(SessionSettings sessionSettings, Instruments2.ITrade trade) : base(sessionSettings)
+        public TradeRow(SessionSettings sessionSettings, Trading.Orders.TradeExecution trade) : base(sessionSettings)
         {
             // Defaults to the stored CrossPriceToUsd rather than a live cross price from the
             // session.
@@ -190,7 +190,7 @@ namespace Accounts
             // side is used. Otherwise the trade's stored CrossPriceToUsd is used. The display text
             // in getColumnLabel always uses the stored rate.
             double crossPrice = instrument != null && ((CachedInstrument)instrument).DataCache != null && !useRawPrice ?
-                ((CachedInstrument)instrument).DataCache.Session.GetCrossPrice(instrument, trade.Side) :
+                ((CachedInstrument)instrument).DataCache.Session.GetCrossPrice(instrument, trade.Operation) :
                 (double)trade.CrossPriceToUsd;
             switch (column)
             {
@@ -221,20 +221,20 @@ namespace Accounts
                     return account?.AccountLogin ?? string.Empty;
                 case COL_OPERATION:
                     {
-                        if (trade.Side == SIDE_BUY)
+                        if (trade.Operation == SIDE_BUY)
                         {
                             return Resources.Localizer.GetString("panel.watchlist.Buy");
                         }
-                        if (trade.Side == SIDE_SELL)
+                        if (trade.Operation == SIDE_SELL)
                         {
                             return Resources.Localizer.GetString("panel.watchlist.Sell");
                         }
-                        return Charting.ActiveTradeManager.GetOperationName(trade.Side);
+                        return Charting.ActiveTradeManager.GetOperationName(trade.Operation);
                     }
                 case COL_AMOUNT:
                     // Sells are negative. For example, a sell of 2 lots with lot size 100 gives
                     // -200 when amounts are shown in units, and -2 when they are shown in lots.
-                    int signFactor = trade.Side == SIDE_BUY ? 1 : -1;
+                    int signFactor = trade.Operation == SIDE_BUY ? 1 : -1;
                     return (Calculations.IsAmountInLots || trade.TradeInstrument == null ?
                               trade.TradeAmount :
                               trade.TradeAmount * trade.TradeInstrument.LotSize) * signFactor;
@@ -299,7 +299,7 @@ namespace Accounts
                         // The bought column passes true for a buy, and the sold column passes the
                         // inverse, so each trade fills exactly one of the two sides. Without an
                         // instrument, the trade's own bought/sold amounts are used, or 0.
-                        return Totals.TradeSums.GetSideAmount(trade.Side == SIDE_BUY, trade.TradeAmount, trade.TradePrice, trade.TradeInstrument);
+                        return Totals.TradeSums.GetSideAmount(trade.Operation == SIDE_BUY, trade.TradeAmount, trade.TradePrice, trade.TradeInstrument);
                     }
                     if (trade != null && trade.GetBoughtAmount().HasValue)
                     {
@@ -309,7 +309,7 @@ namespace Accounts
                 case COL_SOLD:
                     if (instrument != null)
                     {
-                        return Totals.TradeSums.GetSideAmount(!(trade.Side == SIDE_BUY), trade.TradeAmount, trade.TradePrice, trade.TradeInstrument);
+                        return Totals.TradeSums.GetSideAmount(!(trade.Operation == SIDE_BUY), trade.TradeAmount, trade.TradePrice, trade.TradeInstrument);
                     }
                     if (trade != null && trade.GetSoldAmount().HasValue)
                     {
@@ -383,7 +383,7 @@ namespace Accounts
         /// <summary>
         /// Realized P/L minus commission, for example 100 - 5 = 95. A null trade gives 0.
         /// </summary>
-        private static decimal GetNetProfit(Instruments2.ITrade trade)
+        private static decimal GetNetProfit(Trading.Orders.TradeExecution trade)
         {
             return trade != null ? trade.RealizedProfitLoss - trade.TradeCommission : 0;
         }
@@ -541,7 +541,7 @@ namespace Accounts
                 case COL_BOUGHT:
                     if (trade != null && trade.TradeInstrument != null)
                     {
-                        return Totals.TradeSums.FormatSideAmount((double)value, trade.Side == SIDE_BUY, trade.TradeInstrument, baseAsset, assetTerm);
+                        return Totals.TradeSums.FormatSideAmount((double)value, trade.Operation == SIDE_BUY, trade.TradeInstrument, baseAsset, assetTerm);
                     }
                     if (trade != null && !string.IsNullOrEmpty(trade.GetBoughtText()))
                     {
@@ -552,7 +552,7 @@ namespace Accounts
                 case COL_SOLD:
                     if (trade != null && trade.TradeInstrument != null)
                     {
-                        return Totals.TradeSums.FormatSideAmount((double)value, !(trade.Side == SIDE_BUY), trade.TradeInstrument, baseAsset, assetTerm);
+                        return Totals.TradeSums.FormatSideAmount((double)value, !(trade.Operation == SIDE_BUY), trade.TradeInstrument, baseAsset, assetTerm);
                     }
                     if (trade != null && !string.IsNullOrEmpty(trade.GetSoldText()))
                     {
@@ -632,7 +632,7 @@ namespace Accounts
                         {
                             if (trade.TradeInstrument != null)
                             {
-                                return trade.TradeAccount.GetAssetBalanceByName(CommissionPlan.GetTargetCurrency(account, trade.TradeInstrument, trade.Side == SIDE_BUY)).Asset;
+                                return trade.TradeAccount.GetAssetBalanceByName(CommissionPlan.GetTargetCurrency(account, trade.TradeInstrument, trade.Operation == SIDE_BUY)).Asset;
                             }
                         }
                     }

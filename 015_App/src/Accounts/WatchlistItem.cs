@@ -233,7 +233,7 @@ namespace Accounts
 				// time. DateTime.MinValue means no message yet.
 				case ColumnKind.Panel_Watchlist_Date:
 				case ColumnKind.Panel_Watchlist_Time:
-					return Instrument == null || Instrument.Level1.getLastMessageTime == DateTime.MinValue ? DateTime.MinValue : Calculations.ToExchangeTime(Instrument.Level1.getLastMessageTime, ((CachedInstrument)Instrument).DataCache);
+					return Instrument == null || Instrument.Level1.getLastMessageTime == DateTime.MinValue ? DateTime.MinValue : Calculations.ToLocalTime(Instrument.Level1.getLastMessageTime, ((CachedInstrument)Instrument).DataCache);
 				case ColumnKind.field_bid:
 					return Instrument == null ? 0.0 : Utils.Round(Instrument.Level1.getBid(MyAccount), 0.0);
 				case ColumnKind.field_bid_size:
@@ -255,11 +255,11 @@ namespace Accounts
 				case ColumnKind.Panel_Watchlist_PrevClose:
 					return Instrument == null ? 0.0 : Utils.Round(Instrument.InstrumentDayInfo.GetPrevClose(MyAccount), 0.0);
 				case ColumnKind.Panel_Watchlist_LotSize:
-					return Instrument == null ? 0 : (Instrument.QuotingType == QuotingType.QUANTITY_PRICE ? Instrument.LotSize : 0);
+					return Instrument == null ? 0 : (Instrument.QuotingType == QuotingType.PriceBased ? Instrument.LotSize : 0);
 				case ColumnKind.Panel_Watchlist_ExpDate:
 					{
 						if (Instrument != null)
-							return Instrument.ExpDateReal.Year > 2000 && Instrument.ExpDateReal.Month > 0 && Instrument.ExpDateReal.Day > 0 ? Calculations.ToExchangeTime(Instrument.ExpDateReal, ((CachedInstrument)Instrument).DataCache) : DateTime.MinValue;
+							return Instrument.ExpDateReal.Year > 2000 && Instrument.ExpDateReal.Month > 0 && Instrument.ExpDateReal.Day > 0 ? Calculations.ToLocalTime(Instrument.ExpDateReal, ((CachedInstrument)Instrument).DataCache) : DateTime.MinValue;
 						// Without an instrument, the contract fields from the last resolve are
 						// used. A day of 0 gives the 1st of the contract month, and a missing
 						// month or year gives DateTime.MinValue.
@@ -286,7 +286,7 @@ namespace Accounts
 				case ColumnKind.Panel_Watchlist_CurrentSession:
 					return Instrument == null ? Localizer.GetString("general.N_A") : Instrument.ExchangeSessionName;
 				case ColumnKind.Panel_Watchlist_TradingStatus:
-					return InstrumentFormatter.GetTradingStatus(Instrument, Calculations);
+					return InstrumentFormatter.GetInstrumentStatusText(Instrument, Calculations);
 				case ColumnKind.Panel_Watchlist_Ticks:
 					return Instrument == null ? 0.0 : Utils.Round((double)Instrument.InstrumentDayInfo.GetTicks(), 0.0);
 				case ColumnKind.field_open_interest:
@@ -514,13 +514,13 @@ namespace Accounts
 						// N/A is shown before any quote time is known and when the time is
 						// DateTime.MinValue.
 						if (!hasQuoteTime || date == DateTime.MinValue) return Localizer.GetString("general.N_A");
-						return Instrument == null ? date.ToShortDateString() : Calculations.ToExchangeTime(Instrument.Level1.getLastMessageTime, ((CachedInstrument)Instrument).DataCache).ToShortDateString();
+						return Instrument == null ? date.ToShortDateString() : Calculations.ToLocalTime(Instrument.Level1.getLastMessageTime, ((CachedInstrument)Instrument).DataCache).ToShortDateString();
 					}
 				case ColumnKind.Panel_Watchlist_Time:
 					{
 						DateTime date = (DateTime)value;
 						if (!hasQuoteTime || date == DateTime.MinValue) return Localizer.GetString("general.N_A");
-						return Instrument == null ? date.ToLongTimeString() : Calculations.ToExchangeTime(Instrument.Level1.getLastMessageTime, ((CachedInstrument)Instrument).DataCache).ToLongTimeString();
+						return Instrument == null ? date.ToLongTimeString() : Calculations.ToLocalTime(Instrument.Level1.getLastMessageTime, ((CachedInstrument)Instrument).DataCache).ToLongTimeString();
 					}
 				case ColumnKind.field_bid:
 					return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : Instrument.Level1.strBid(MyAccount, out double bidValue);
@@ -549,7 +549,7 @@ namespace Accounts
 						if (Instrument.InstrType == InstrumentTypeEnum.FOREX)
 							return string.Empty;
 
-						if (Instrument.QuotingType != QuotingType.QUANTITY_PRICE)
+						if (Instrument.QuotingType != QuotingType.PriceBased)
 							return (Instrument.Level1.GetLotSize() ?? string.Empty);
 
 						// A lot size of -1 on a synthetic instrument means none is available.
@@ -658,7 +658,7 @@ namespace Accounts
 					if (Instrument != null)
 						return Instrument is SyntheticInstrument ? Localizer.GetString("panel.watchlist.NA") : Utils.FormatDate((DateTime)value);
 					else
-						return (contractYear >= Utils.Now().Year) ? InstrumentFormatter.FormatExpiryDate(Instrument, contractDay, contractMonth, contractYear) : Localizer.GetString("panel.watchlist.No expiry date");
+						return (contractYear >= Utils.Now().Year) ? InstrumentFormatter.FormatExpirationDate(Instrument, contractDay, contractMonth, contractYear) : Localizer.GetString("panel.watchlist.No expiry date");
 				case ColumnKind.Panel_Watchlist_Comment:
 					// Line breaks become spaces so a multi-line comment fits on one cell line. For
 					// example "a\nb" shows as "a b".
@@ -714,7 +714,7 @@ namespace Accounts
 					}
 				case ColumnKind.Panel_Watchlist_CBAuctionStart:
 					{
-						return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : Instrument.Level1.strCbAuctionStart(Calculations);
+						return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : Instrument.Level1.strCbAuctionStart(Calculations.Client);
 					}
 				case ColumnKind.field_auction_end_time:
 					{

@@ -9,6 +9,7 @@ using System.Linq;
 using AppPaths;
 using BrokerModels;
 using TalnoNor.Workspaces;
+using PatternComparer = AccountLookup.InstrumentComparer;
 
 namespace Actions
 {

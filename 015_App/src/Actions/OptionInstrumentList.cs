@@ -14,6 +14,7 @@ using LorbeVik.Cache.Instruments;
 using TradeLogicUserCore;
 using BrokerModels;
 using AppPaths;
+using PatternComparer = AccountLookup.InstrumentComparer;
 
 namespace Actions
 {

@@ -16,5 +16,14 @@ namespace AppPaths
 				return global::Charting.SettingsXmlStore.Document;
 			}
 		}
+
+		/// <summary>The settings document new settings elements are created in (the same document).</summary>
+		public static System.Xml.XmlDocument ActiveDocument
+		{
+			get
+			{
+				return global::Charting.SettingsXmlStore.Document;
+			}
+		}
 	}
 }

@@ -32,6 +32,22 @@ namespace Bindings2
             get { return MainControl; }
         }
 
+        /// <summary>UiThreadControl under the names the panels invoke on it by.</summary>
+        public static Control SyncControl
+        {
+            get { return UiThreadControl; }
+        }
+
+        public static Control InvokeTarget
+        {
+            get { return UiThreadControl; }
+        }
+
+        public static Control MainForm
+        {
+            get { return UiThreadControl; }
+        }
+
         /// <summary>The control to invoke on while there is no UI thread control yet: the form that owns the dialogs.</summary>
         public static Control DefaultControl
         {

@@ -38,8 +38,12 @@ namespace BuilderPanels
             {
                 BuilderManager.Instance.Solution.ModuleChanged += OnBuildStarted;
                 BuilderManager.Instance.Solution.ModuleMessage += OnBuildFinished;
-                ScriptEvents.AddMessageHandler(OnScriptMessage);
-                ScriptEvents.AddErrorHandler(OnScriptError);
+                // The program's script output events (Indicators.VendorScriptProxy, raised only
+                // for senders running in the builder's debug mode): StrategyMessage carries the
+                // strategy's own messages (initialized, parameters, terminated, completed),
+                // GlobalMessage the messages routed from the script (RouteMessage).
+                Indicators.VendorScriptProxy.StrategyMessage += OnScriptMessage;
+                Indicators.VendorScriptProxy.GlobalMessage += OnScriptError;
             }
             SymbolLinkEnabled = (false);
             AccountLinkEnabled = (false);
@@ -121,8 +125,8 @@ namespace BuilderPanels
             {
                 BuilderManager.Instance.Solution.ModuleChanged -= OnBuildStarted;
                 BuilderManager.Instance.Solution.ModuleMessage -= OnBuildFinished;
-                ScriptEvents.RemoveMessageHandler(OnScriptMessage);
-                ScriptEvents.RemoveErrorHandler(OnScriptError);
+                Indicators.VendorScriptProxy.StrategyMessage -= OnScriptMessage;
+                Indicators.VendorScriptProxy.GlobalMessage -= OnScriptError;
             }
             if (toolBar != null)
             {
@@ -312,19 +316,19 @@ namespace BuilderPanels
             }
         }
 
-        private void OnScriptError(Core2.AppContext app, PropertyHelper sender, string message)
+        private void OnScriptError(TradeHistory.TradeApplication app, PropertyHelper sender, string message)
         {
-            // Only script output from builder-mode hosts reaches this log; messages with a null
-            // sender are dropped.
-            if (sender != null && ((IExecutionHost)sender).Mode == ExecutionMode.Builder)
+            // Only script output from builder-mode hosts (the builder's debug runs,
+            // WatchKind.Debug) reaches this log; messages with a null sender are dropped.
+            if (sender != null && sender.CurrentMode == ProjectModel.WatchKind.Debug)
             {
                 WriteOutput(message);
             }
         }
 
-        private void OnScriptMessage(Core2.AppContext app, PropertyHelper sender, string message)
+        private void OnScriptMessage(TradeHistory.TradeApplication app, PropertyHelper sender, string message)
         {
-            if (sender != null && ((IExecutionHost)sender).Mode == ExecutionMode.Builder)
+            if (sender != null && sender.CurrentMode == ProjectModel.WatchKind.Debug)
             {
                 WriteOutput(message);
             }

@@ -148,7 +148,7 @@ namespace BuilderPanels
 
                 for (Int32 i = 0; i < table.Rows.Count; i++)
                 {
-                    AccountPerformanceRow row = table.Rows[i].Fabric as AccountPerformanceRow;
+                    AccountPerformanceRow row = table.Rows[i].Item as AccountPerformanceRow;
                     if (row != null)
                     {
                         switch (row.DataType)

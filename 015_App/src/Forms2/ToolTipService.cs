@@ -55,6 +55,11 @@ namespace Forms2
             SetToolTip(control, text, showImmediate, forceShow);
         }
 
+        public void SetControlTooltip(Control control, string text, bool showImmediate, bool forceShow)
+        {
+            SetToolTip(control, text, showImmediate, forceShow);
+        }
+
         public void registerControl(Control control, string text, bool showImmediate, bool forceShow)
         {
             SetToolTip(control, text, showImmediate, forceShow);

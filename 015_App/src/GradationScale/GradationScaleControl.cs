@@ -12,9 +12,13 @@ using Core2;
 using Controls2;
 using Resources;
 using App.Shared;
+using GdiNative = Interop.GdiNative;
 
 namespace GradationScale
 {
+    // The back buffer's registry and copy helpers, as in the instrument trees (the bare name is also a namespace).
+    using JalleTor = Core2.ChartHostRegistry;
+
     [ScreenName("GradationScaleControl")]
     class GradationScaleControl : Control, Loadable, Guidable, CellBase, ICommandHandler<HeatMapGradationScaleExecutorCommand>, IChartQuantityHost
     {

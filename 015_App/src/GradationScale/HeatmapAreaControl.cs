@@ -51,9 +51,9 @@ namespace GradationScale
             hostSurface = new Core2.ChartPanelHost(this);
             // Both handlers are attached before the host is registered, so the registry never
             // holds a host without them.
-            hostSurface.__n33ca29e76d669177e9a4aefd = new Resources.PaintHandler(DrawArea);
-            hostSurface.__n5d2acd35484847a545fd2edd = new Resources.RefreshHandler(UploadOGL);
-            Core2.ChartHostRegistry.__n03960020febcb9a1ac761a4d(hostSurface);
+            hostSurface.PaintCallback = new Core2.PaintHandler(DrawArea);
+            hostSurface.RefreshCallback = new AdvancedControls.RefreshHandler(UploadOGL);
+            Core2.ChartHostRegistry.Register(hostSurface);
             InitializeComponent();
         }
         #endregion
@@ -69,8 +69,8 @@ namespace GradationScale
                 height = Height;
                 if (width > 0 && height > 0)
                 {
-                    hostSurface.__nabb707aa5f0863ac11605217(width, height);
-                    hostSurface.__n9cc689f90e662860e9d20bd6 = true;
+                    hostSurface.SetSize(width, height);
+                    hostSurface.NeedsRedraw = true;
                 }
                 base.OnResize(e);
             }
@@ -90,10 +90,10 @@ namespace GradationScale
                 // The device context taken here is released at the end of the try block. The copy
                 // covers the cached width by height from the origin.
                 IntPtr dc = gr.GetHdc();
-                IntPtr baseAddr = Core2.ChartHostRegistry.__n26b4560431731c92d7d1d908(dc);
-                __nfdfecb5f156bc7d2d006942e.GdiNative.__nb9ae89bb1ae26ebf17c54000(baseAddr, hostSurface.__n4e87de748b1720f7b336c4b8);
-                Core2.ChartHostRegistry.__nf150b91e8901d368895080ec(dc, 0, 0, width, height, baseAddr, 0, 0, Core2.ChartHostRegistry.__n26ce2835bf2769de43f55b82.SRCCOPY);
-                Core2.ChartHostRegistry.__n62843453984e73448a68f7a4(baseAddr);
+                IntPtr baseAddr = Core2.ChartHostRegistry.CreateCompatibleDC(dc);
+                Interop.GdiNative.SetClientArea(baseAddr, hostSurface.BitmapHandle);
+                Core2.ChartHostRegistry.BitBlt(dc, 0, 0, width, height, baseAddr, 0, 0, Core2.ChartHostRegistry.TernaryRasterOperations.SRCCOPY);
+                Core2.ChartHostRegistry.DeleteDC(baseAddr);
                 gr.ReleaseHdc(dc);
             }
             catch
@@ -104,7 +104,7 @@ namespace GradationScale
         {
             base.OnMouseMove(e);
             cursorLocation = e.Location;
-            hostSurface.__n9cc689f90e662860e9d20bd6 = true;
+            hostSurface.NeedsRedraw = true;
         }
 
         protected override void OnMouseLeave(EventArgs e)
@@ -132,7 +132,7 @@ namespace GradationScale
             }
             // The state is set before the map is laid out against the current client rectangle.
             mapContainer.__n94eb6d196da4ecda5a677e24(ClientRectangle);
-            hostSurface.__n9cc689f90e662860e9d20bd6 = true;
+            hostSurface.NeedsRedraw = true;
         }
 
         public void ApplyFilter(__n51fc75d751b1dd0d75256dcb.FilterContainer filterContainer)
@@ -163,9 +163,9 @@ namespace GradationScale
         public void ThemeChanged()
         {
             overlay.ThemeChanged();
-            hostSurface.__n5f98e050ae4a068c5eb0bc86();
+            hostSurface.ThemeChanged();
             UpdateLocations();
-            hostSurface.__n9cc689f90e662860e9d20bd6 = true;
+            hostSurface.NeedsRedraw = true;
         }
         /// <summary>
         /// The host is removed from the registry before it is disposed. Any exception here is
@@ -176,7 +176,7 @@ namespace GradationScale
             try
             {
                 mapContainer.Dispose();
-                Core2.ChartHostRegistry.__n9fbb502cda7ba1062ebd2667(hostSurface);
+                Core2.ChartHostRegistry.Unregister(hostSurface);
                 hostSurface?.Dispose();
             }
             catch
@@ -254,7 +254,7 @@ namespace GradationScale
             }
             if (InvokeRequired)
             {
-                BeginInvoke(new Resources.RefreshHandler(UploadOGL));
+                BeginInvoke(new AdvancedControls.RefreshHandler(UploadOGL));
                 return;
             }
             Refresh();
@@ -334,7 +334,7 @@ namespace GradationScale
         public void SetInfoState(__ndc05f121ce697de37cab6fb7.EmptyStateKind infoState)
         {
             overlay.EmptyState = infoState;
-            hostSurface.__n9cc689f90e662860e9d20bd6 = true;
+            hostSurface.NeedsRedraw = true;
         }
 
         /// <summary>
@@ -347,10 +347,10 @@ namespace GradationScale
             {
                 mapContainer.__n18969925962584527886ccc3();
                 UpdateLocations();
-                hostSurface.__n5f98e050ae4a068c5eb0bc86();
+                hostSurface.ThemeChanged();
                 InitializeVisualElements();
                 InitializeSources();
-                hostSurface.__n9cc689f90e662860e9d20bd6 = true;
+                hostSurface.NeedsRedraw = true;
                 return true;
             }
             return false;

@@ -19,6 +19,9 @@ using com.TalnoNor.Trading.util;
 using CellPaintEventArgs = QuickTableControls.CellPaintEventArgs;
 using GridRow = QuickTableControls.TableRow;
 using IconKind = App.Runtime.ScaleMode;
+using ToolTipParams = Charting.ToolTipParams;
+using TooltipDirection = AdvancedControls.TooltipPlacement;
+using BrushCache = ChartStyles.BrushCache;
 using ColumnCell = QuickTableControls.QuickTableCell;
 
 

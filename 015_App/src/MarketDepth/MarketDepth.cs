@@ -834,7 +834,7 @@ namespace Accounts
 			case 4:
 				return ImportedPosition.ayie;
 			case 5:
-				return AppTitles.__n49f9b55b13f8b10258ed3e51(ImportedPosition.ayif);
+				return global::Charting.ActiveTradeManager.GetOperationName(ImportedPosition.ayif);
 			case 6:
 				return ImportedPosition.ayig;
 			case 7:

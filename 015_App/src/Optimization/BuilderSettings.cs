@@ -14,7 +14,6 @@ using ProjectWizard;
 using Resources;
 using Runtime.Shared;
 using ScriptCompilerServices.NET;
-using ScriptHost;
 using ScriptPlatform;
 using TableItems;
 
@@ -53,10 +52,11 @@ namespace Optimization
 
             outputDirectories[ProjectType.Indicator] = ProjectPaths.Indicators();
             outputDirectories[ProjectType.Strategy] = ProjectPaths.Experts();
-            outputDirectories[ProjectType.PPT_Script] = ProjectPaths.Scripts();
-            outputDirectories[ProjectType.PPT_Panel] = ProjectPaths.Panels();
-            outputDirectories[ProjectType.PPT_Filter] = ProjectPaths.Filters();
-            outputDirectories[ProjectType.PPT_TrailStop] = ProjectPaths.TrailStops();
+            // The program's other project types (macros, packages, custom columns) build into
+            // their own folders under My scripts (ProjectPaths.GetProjectFolder).
+            outputDirectories[ProjectType.Macros] = ProjectPaths.GetProjectFolder(ProjectType.Macros);
+            outputDirectories[ProjectType.Package] = ProjectPaths.GetProjectFolder(ProjectType.Package);
+            outputDirectories[ProjectType.CustomColumn] = ProjectPaths.GetProjectFolder(ProjectType.CustomColumn);
 
             instanceId = ProjectPaths.GetInstanceId();
             maxRecentItems = 10;
@@ -375,20 +375,22 @@ namespace Optimization
                 prop = new PropertyItem("property.builder.UseFolding", useFolding, 4, "property.hidden");
                 propList.Add(prop);
 
-                // The debugging options are only offered when Utils.UseIoats is set; callBack
+                // The debugging options are only offered in debug mode (Utils.IsDebug); callBack
                 // still accepts them whenever they are present.
-                if (Utils.UseIoats)
+                if (Utils.IsDebug)
                 {
                     prop = new PropertyItem("builder.AddScriptDataToWatch", addScriptDataToWatch, 4, cat);
-                    prop.Group = 101;
+                    prop.SortIndex = 101;
                     propList.Add(prop);
 
                     prop = new PropertyItem("builder.StopOnException", stopOnException, 4, cat);
-                    prop.Group = 102;
+                    prop.SortIndex = 102;
                     propList.Add(prop);
 
-                    prop = new PropertyItem("property.builder.ViewLog", IAccountPerformItems.CopyMessagesToLog, 4, cat);
-                    prop.Group = 106;
+                    // View log: whether the strategies write their trade actions to their journals
+                    // (the program's strategy flag, Indicators.CustomColumnFactory.IsLogEnabled).
+                    prop = new PropertyItem("property.builder.ViewLog", Indicators.CustomColumnFactory.IsLogEnabled, 4, cat);
+                    prop.SortIndex = 106;
                     propList.Add(prop);
                 }
 
@@ -460,7 +462,7 @@ namespace Optimization
                         break;
 
                     case "property.builder.ViewLog":
-                        IAccountPerformItems.CopyMessagesToLog = (bool)p.GetValue();
+                        Indicators.CustomColumnFactory.IsLogEnabled = (bool)p.GetValue();
                         break;
                 }
             }
@@ -500,9 +502,10 @@ namespace Optimization
             pp.Add(prop);
             PropertyBag pe = new PropertyBag(pp);
 
-            // Values are copied back only when the editor is confirmed; on cancel setInfo is left
-            // untouched and false is returned.
-            if (DialogService.ShowEditor(new ObjectEditRequest(pp, pe, EditMode.Normal)))
+            // The program's settings dialog (PropertiesForm, modal; Normal: the changes are applied
+            // on OK). Values are copied back only when the editor is confirmed; on cancel setInfo
+            // is left untouched and false is returned.
+            if (App.Binding.PropertiesForm.ShowModal(new ControlLayout.ButtonBarInfo(pp, pe, ControlLayout.FormMode.Normal)))
             {
                 foreach (PropertyItem v in pe.Properties)
                 {
@@ -580,7 +583,9 @@ namespace Optimization
 
         public IPlatformSpecific GetPlatformClass()
         {
-            return new InformerPlatformSpecific();
+            // The program's platform functions for scripts (account, orders, quotes): a fresh
+            // proxy with no running script, read by the builder for its function catalog.
+            return new Indicators.VendorScriptProxy();
         }
 
         public Font Font

@@ -2,7 +2,7 @@ using System.Collections;
 using Resources;
 
 namespace Optimization {
-	internal partial class PropertyBag : IPropertyProvider {
+	internal partial class PropertyBag : AppPaths.ISettingsGroup {
 		internal PropertyBag(ArrayList al) {
 			properties = al;
 		}

@@ -138,7 +138,7 @@ namespace OptionTrading
 				double crossPrice = ((CachedInstrument)gaib).DataCache?.CrossRateProvider.GetCrossPrice(gaib.Exp2, this.optionTrader.GetAccount().assetBalanceDefault.Asset.Name, PriceSource2.Account, RateMode.All, null, null) ?? 1.0;
 				// Stock-quoted instruments use the lot size as the multiplier. For example, last
 				// 1.5 × lot 100 × cross 0.9 gives 135.
-				double num2 = (gaib.QuotingType == QuotingType.Stock) ? gaib.LotSize : IPosition.__n14be19f5d5cc290a8c7f3ff5(gaib);
+				double num2 = (gaib.QuotingType == QuotingType.Stock) ? gaib.LotSize : IPosition.GetContractFactor(gaib);
 				return lastPrice * num2 * crossPrice;
 			}
 		}

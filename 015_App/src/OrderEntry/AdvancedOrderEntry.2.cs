@@ -334,7 +334,7 @@ namespace OrderEntry
             // left empty when no route is found or the route lists no counterparties.
             if (!(instr == null) && instr.InstrType != InstrumentTypeEnum.EVENT)
             {
-                Route route = ((CachedInstrument)instr).DataCache?.GetRoutes()?.FindById(instr.RouteId);
+                Route route = ((CachedInstrument)instr).DataCache?.GetRoutes()?.FindRouteById(instr.RouteId);
                 if (route != null)
                 {
                     if (route.Counterparties.Count != 0)
@@ -356,7 +356,7 @@ namespace OrderEntry
             // The "None" entry carries the value "-1" and is always at index 0. The combo is
             // enabled only when at least one real power of attorney follows it.
             powerOfAttorneyCombobox.Items.Add(new Utils.ComboItem(Localizer.GetString("panel.newOrderEntry.PowerOfAttorney.None"), "-1"));
-            foreach (KeyValuePair<string, string> keyValuePair in FeatureFlags.GetPowerOfAttorneys(account))
+            foreach (KeyValuePair<string, string> keyValuePair in global::OrderTypes.PowerOfAttorneyService.GetPoaUserMap(account))
             {
                 powerOfAttorneyCombobox.Items.Add(new Utils.ComboItem(keyValuePair.Key, keyValuePair.Value));
             }

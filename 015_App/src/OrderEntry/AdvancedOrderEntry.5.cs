@@ -22,6 +22,8 @@ using OrderParams = OrderTypes.OrderTypeBase;
 
 namespace OrderEntry
 {
+    using InstrumentDefaults = global::InstrumentDefaults.InstrumentTypeDefaults;
+
     /// <summary> Order entry form</summary>
     [ScreenName("AdvancedOE")]
     public partial class AdvancedOrderEntry : UserControl, IQuoteListener, UpdatablePanel, IInstrumentSettable, IAccountSettable, ICommandHandler<AdvancedComboBoxCommand>, IChartQuantityHost, IPropertyProvider, CellBase, ChartSymbol
@@ -53,7 +55,7 @@ namespace OrderEntry
             }
             if (Instrument != null)
             {
-                InstrumentDefaults instrumentLimits = Core2.AppContext.AppSession().GetServices().GetInstrumentDefaultsProvider().GetDefaults(Instrument);
+                InstrumentDefaults instrumentLimits = Core2.AppContext.AppSession().GetSession().AlertSettings.GetInstrumentSettings(Instrument);
                 Account account = cacheAccessor.GetCache().getAccount(Account);
 
                 // The cast truncates any fractional lot size.
@@ -62,7 +64,7 @@ namespace OrderEntry
                 // instrument's precision.
                 int precision = OrderType != 10070 ? Instrument.getPrecision() : InstrumentFormatter.DefaultPrecision;
                 decimal decimalInc = (decimal)Instrument.MinDelta;
-                decimal priceInc = instrumentLimits == null ? Instrument.getInstrumentTypeSettings().PriceIncKoef : (decimal)instrumentLimits.GetPriceInc();
+                decimal priceInc = instrumentLimits == null ? Instrument.getInstrumentTypeSettings().PriceIncKoef : (decimal)instrumentLimits.PriceIncrementTicks;
                 // For order type 10034, precision and the price step are overwritten with
                 // market-price decimals, replacing the values computed above.
                 if (OrderType == 10034)
@@ -107,7 +109,7 @@ namespace OrderEntry
                     // Picks the smallest enabled limit elevation that is not below the minimum
                     // amount; with no such limit the minimum amount itself is used. For example,
                     // min 100 and enabled elevations 50, 150 and 300 give 150.
-                    price = instrumentLimits.GetLimits().Where(l => l.IsEnabled() && l.getElevationValue() >= (double)min).Select(l => l.getElevationValue()).DefaultIfEmpty((double)min).Min();
+                    price = instrumentLimits.DefaultLots.Where(l => l.Selected && l.Lots >= (double)min).Select(l => l.Lots).DefaultIfEmpty((double)min).Min();
                 }
 
                 decimal qtyInc = PriceFormatter.GetQuantityIncrement(SelectedAccount, Instrument, productType);
@@ -115,7 +117,7 @@ namespace OrderEntry
                 // account/product increment from the line above. Without them, that value is
                 // replaced by the constant increment times the type settings' QtyInc, or times 1
                 // when the type settings are null.
-                qtyInc = instrumentLimits == null ? (decimal)PriceFormatter.getQuantityConstIncrement(Instrument, productType, SelectedAccount) * (Instrument.getInstrumentTypeSettings() != null ? Instrument.getInstrumentTypeSettings().QtyInc : 1) : (decimal)instrumentLimits.GetQtyInc() * qtyInc;
+                qtyInc = instrumentLimits == null ? (decimal)PriceFormatter.getQuantityConstIncrement(Instrument, productType, SelectedAccount) * (Instrument.getInstrumentTypeSettings() != null ? Instrument.getInstrumentTypeSettings().QtyInc : 1) : (decimal)instrumentLimits.UserQuantityCoef * qtyInc;
 
                 // Rounding to the quantity increment can land below the minimum, so the result is
                 // clamped back to min right after.

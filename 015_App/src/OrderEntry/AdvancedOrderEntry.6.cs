@@ -89,7 +89,7 @@ namespace OrderEntry
                 accountLabel.Visible = (AccountList.AdvancedVisible = false);
             }
 
-            if (FeatureFlags.IsPowerOfAttorneyEnabled())
+            if (global::OrderTypes.PowerOfAttorneyService.IsPowerOfAttorneyEnabled())
             {
                 powerOfAttorneyLabel.Bounds = new Rectangle(x, yPos, num, 21);
                 powerOfAttorneyCombobox.Bounds = new Rectangle(num5, yPos, num4, 21);

@@ -90,11 +90,11 @@ namespace OrderEntry
 				symbolInfoPanel.Symbol = SelectedSymbol;
 				if (SelectedSymbol != null)
 				{
-					this.SymbolChanged?.Invoke(SelectedSymbol.InstrumentDescription);
+					this.SymbolSelected?.Invoke(SelectedSymbol.InstrumentDescription);
 				}
 				else
 				{
-					this.SymbolChanged?.Invoke(null);
+					this.SymbolSelected?.Invoke(null);
 				}
 				RefreshOrderTypes();
 				// previousSymbol is updated only after the comparison above, so the next call

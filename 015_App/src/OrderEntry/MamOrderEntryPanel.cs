@@ -37,12 +37,12 @@ namespace OrderEntry
             set
             {
                 if (selectedMamGroup != null)
-                    selectedMamGroup.RemoveChangedHandler(OnMamGroupChanged);
+                    selectedMamGroup.Changed -= OnMamGroupChanged;
 
                 selectedMamGroup = value;
 
                 if (selectedMamGroup != null)
-                    selectedMamGroup.AddChangedHandler(OnMamGroupChanged);
+                    selectedMamGroup.Changed += OnMamGroupChanged;
 
                 this.RefreshProductTypes();
             }
@@ -425,14 +425,14 @@ namespace OrderEntry
             // Product types are intersected across every member: start from the first account's
             // list, then drop any type another member lacks. With members allowing {A,B,C}, {A,C}
             // and {C,A}, the result is {A,C}.
-            List<ProductType> productTypes = RiskPlan.GetAvailableProductTypes(selectedMamGroup.GetItems()[0].GetAccount(), OrderEntryState.GetInstrumentType());
+            List<ProductType> productTypes = RiskPlan.GetAvailableProductTypes(selectedMamGroup.GetItems()[0].GetAccount(), OrderEntryState.GetInstrument());
 
             if (selectedMamGroup.GetItems().Count == 1)
                 return productTypes;
 
             for (int i = 1; i < selectedMamGroup.GetItems().Count; i++)
             {
-                List<ProductType> productTypesOther = RiskPlan.GetAvailableProductTypes(selectedMamGroup.GetItems()[i].GetAccount(), OrderEntryState.GetInstrumentType());
+                List<ProductType> productTypesOther = RiskPlan.GetAvailableProductTypes(selectedMamGroup.GetItems()[i].GetAccount(), OrderEntryState.GetInstrument());
 
                 for (int j = 0; j < productTypes.Count; j++)
                 {
@@ -482,7 +482,7 @@ namespace OrderEntry
             // The handler is detached so the group does not keep a reference to a disposed panel.
             if (selectedMamGroup != null)
             {
-                selectedMamGroup.RemoveChangedHandler(OnMamGroupChanged);
+                selectedMamGroup.Changed -= OnMamGroupChanged;
             }
 
             base.Dispose(disposing);

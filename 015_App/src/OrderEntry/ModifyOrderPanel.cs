@@ -546,7 +546,7 @@ namespace OrderEntry
 				modifyProductTypeControl.Visible = false;
 			}
 			
-			if (FeatureFlags.IsPowerOfAttorneyEnabled() && this is ModifyOrderPanel3)
+			if (global::OrderTypes.PowerOfAttorneyService.IsPowerOfAttorneyEnabled() && this is ModifyOrderPanel3)
 			{
 				powerOfAttorneyPanel.Bounds = new Rectangle(0, top, Width, yStep);
 				powerOfAttorneyPanel.Visible = true;

@@ -444,7 +444,7 @@ namespace OrderEntry
                 }
             }
 
-            if (FeatureFlags.IsPowerOfAttorneyEnabled())
+            if (global::OrderTypes.PowerOfAttorneyService.IsPowerOfAttorneyEnabled())
             {
                 mainPanel.Controls.Add(powerOfAttorneyLabel);
                 mainPanel.Controls.Add(powerOfAttorneyComboBox);

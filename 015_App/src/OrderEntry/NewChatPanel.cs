@@ -312,7 +312,7 @@ namespace OrderEntry
             chatButton.Size = new Size(98, 21);
             chatButton.TextAlign = ContentAlignment.MiddleCenter;
             chatButton.Text = "Chat";
-            chatButton.AdvancedButtonStyle = AdvancedButtonStyle.Default;
+            chatButton.AdvancedButtonStyle = AdvancedButtonStyle.Standard;
             chatButton.Click += OnChatButtonClick;
 
             mailButton = new AdvancedButton();
@@ -320,7 +320,7 @@ namespace OrderEntry
             mailButton.Size = new Size(98, 21);
             mailButton.TextAlign = ContentAlignment.MiddleCenter;
             mailButton.Text = "Mail";
-            mailButton.AdvancedButtonStyle = AdvancedButtonStyle.Default;
+            mailButton.AdvancedButtonStyle = AdvancedButtonStyle.Standard;
             mailButton.Click += OnMailButtonClick;
 
             // Grouping the two mode buttons ties their checked states together. SetMode still sets
@@ -342,7 +342,7 @@ namespace OrderEntry
             addUserButton.ImageAlign = ContentAlignment.MiddleCenter;
             addUserButton.Click += OnAddUserClick;
             addUserButton.Visible = false;
-            addUserButton.AdvancedButtonStyle = AdvancedButtonStyle.Default;
+            addUserButton.AdvancedButtonStyle = AdvancedButtonStyle.Standard;
 
             panelControlsTable.Controls.Add(addUserButton);
 

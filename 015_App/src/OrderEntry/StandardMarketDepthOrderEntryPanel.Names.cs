@@ -11,5 +11,10 @@ namespace OrderEntry
 		private OrderEntry2.SlTpControl stopLossTakeProfitPanel => _slTpPanel;
 		private AdvancedComboBox orderTypeSelector => orderTypeComboBox;
 		private AdvancedComboBox timeInForceSelector => tiffButtonList;
+
+		// The market depth panel's names: the order the form describes (null when it does not
+		// validate) and the orders attached to it.
+		public Instruments2.OrderParameters GetOrderParameters() => BuildOrderFromForm();
+		public System.Collections.ArrayList GetAttachedOrders() => GetOrdersList();
 	}
 }

@@ -56,7 +56,7 @@ namespace OrderEntry
             cancelAllButton = new AdvancedButton() { IsTradingButton = true };
             cancelAllButton.Text = Localizer.GetString("Panels.MarketDepth.CancelAll");
             cancelAllButton.Name = "MD_OE_AVDVANCED_CANCELL_ALL_BUTTON_NAME";
-            cancelAllButton.Style = AdvancedButtonStyle.Cancel;
+            cancelAllButton.Style = AdvancedButtonStyle.CancelButton;
             cancelAllButton.Click += CancelAllButtonClick;
             this.Controls.Add(cancelAllButton);
             InformationTooltip.GetInstance().SetToolTip(cancelAllButton, Localizer.GetString("panel.Level2.oe.tooltip.clxButton"), false, false);

@@ -322,7 +322,7 @@ namespace OrderEntry
             this.addStrategyButton.NotAllowedReasonMainButtons = null;
             this.addStrategyButton.Size = new System.Drawing.Size(25, 19);
             this.addStrategyButton.TabIndex = 0;
-            this.addStrategyButton.AdvancedButtonStyle = AdvancedButtonStyle.Default;
+            this.addStrategyButton.AdvancedButtonStyle = AdvancedButtonStyle.Standard;
             this.addStrategyButton.GroupLocation = AdvancedButtonGroupLocation.None;
             this.addStrategyButton.ToolStripItemGroupIndex = -1;
             this.addStrategyButton.ToolStripItemText = "";

@@ -192,7 +192,8 @@ namespace OrderEntry2 {
             panel.ActiveTable.GiveFeedback += OnGiveFeedback;
             // The same renderer instance serves as both the table's layout state provider and the
             // widget's text measurer, so both display values the same way.
-            renderer = panel.ActiveTable.LayoutStateProvider = new AccountDetailsRenderer(panel);
+            renderer = new AccountDetailsRenderer(panel);
+            panel.ActiveTable.LayoutStateProvider = renderer;
         }
 
         private void CreateMenu() {

@@ -37,5 +37,17 @@ namespace OrderEntry2
 			get { return ColorName; }
 			set { ColorName = value; }
 		}
+
+		/// <summary>
+		/// The first button of a row of colour buttons set side by side (the chart's colour selectors:
+		/// the later ones share its inner border). Kept as set, like ShowBorder.
+		/// </summary>
+		public bool IsFirstInGroup { get; set; } = true;
+
+		/// <summary>
+		/// The colour picker offers the transparent colour (the chart's selectors start at
+		/// Color.Transparent). Kept as set for the picker.
+		/// </summary>
+		public bool AllowTransparent { get; set; }
 	}
 }

@@ -856,19 +856,19 @@ namespace OrderEntry2
 						},
 						{
 							"panel.detail.close",
-							instrument.InstrumentDayInfo.strClose(account)
+							instrument.InstrumentDayInfo.StrClose(account)
 						},
 						{
 							"panel.detail.high",
-							instrument.InstrumentDayInfo.strHigh(account)
+							instrument.InstrumentDayInfo.StrHigh(account)
 						},
 						{
 							"panel.detail.low",
-							instrument.InstrumentDayInfo.strLow(account)
+							instrument.InstrumentDayInfo.StrLow(account)
 						},
 						{
 							"panel.detail.open",
-							instrument.InstrumentDayInfo.strOpen(account)
+							instrument.InstrumentDayInfo.StrOpen(account)
 						},
 						{
 							"panel.detail.volume",
@@ -880,11 +880,11 @@ namespace OrderEntry2
 						},
 						{
 							"panel.detail.FiftyTwoWeekHighPrice",
-							instrument.InstrumentDayInfo.strFiftyTwoWeekHigh()
+							instrument.InstrumentDayInfo.FiftyTwoWeekHighText
 						},
 						{
 							"panel.detail.FiftyTwoWeekLowPrice",
-							instrument.InstrumentDayInfo.strFiftyTwoWeekLow()
+							instrument.InstrumentDayInfo.FiftyTwoWeekLowText
 						},
 						{
 							"panel.detail.HighLowLimit",
@@ -892,7 +892,7 @@ namespace OrderEntry2
 						},
 						{
 							"panel.detail.ReferencePrice",
-							instrument.InstrumentDayInfo.strReferencePrice()
+							instrument.InstrumentDayInfo.StrReferencePrice()
 						},
 						{
 							"panel.detail.TradedValue",
@@ -912,11 +912,11 @@ namespace OrderEntry2
 						},
 						{
 							"panel.detail.Limit.High",
-							instrument.Limits.strHigh()
+							instrument.Limits.FormatUpperLimit()
 						},
 						{
 							"panel.detail.Limit.Low",
-							instrument.Limits.strLow()
+							instrument.Limits.FormatLowerLimit()
 						},
 						{
 							"panel.detail.CurrentSession",
@@ -968,15 +968,15 @@ namespace OrderEntry2
 						},
 						{
 							"panel.detail.AskSource",
-							instrument.InstrumentDayInfo.strAskSource()
+							instrument.InstrumentDayInfo.GetAskSource()
 						},
 						{
 							"panel.detail.BidSource",
-							instrument.InstrumentDayInfo.strBidSource()
+							instrument.InstrumentDayInfo.GetBidSource()
 						},
 						{
 							"panel.detail.LastSource",
-							instrument.InstrumentDayInfo.strLastSource()
+							instrument.InstrumentDayInfo.GetLastSource()
 						},
 						{
 							"panel.detail.LPPHighLow",
@@ -1250,7 +1250,7 @@ namespace OrderEntry2
 			{
 				return "N/A";
 			}
-			return instrument.Limits.strHighLow();
+			return instrument.Limits.FormatRange();
 		}
 
 		public void UpdateTimeFields()

@@ -51,12 +51,12 @@ namespace OrderEntry2
                 i++;
             }
 
-            Resources.MailRequest ms = new Resources.MailRequest();
-            ms.recipients = to;
-            ms.subject = subjectTextBox.Text;
-            ms.html = richTextBox.Text;
-            ms.callback = new Resources.MailResultHandler(OnSuccessResultHandler);
-            Resources.MailService.Current2().SendMail(ms);
+            global::Charting.EmailMessage ms = new global::Charting.EmailMessage();
+            ms.Addresses = to;
+            ms.Subject = subjectTextBox.Text;
+            ms.Body = richTextBox.Text;
+            ms.Callback = new global::Charting.MailSenderCallback(OnSuccessResultHandler);
+            global::Charting.SmtpMailer.Current2().SendMail(ms);
         }
 
         /// <summary>
@@ -80,12 +80,12 @@ namespace OrderEntry2
             // The mail service may call back on another thread; the call is re-posted to the UI
             // thread before any control is touched.
             if (InvokeRequired)
-                BeginInvoke(new Resources.MailResultHandler(OnSuccessResultHandler), new object[] { table });
+                BeginInvoke(new global::Charting.MailSenderCallback(OnSuccessResultHandler), new object[] { table });
             else
             {
                 // This re-enables the panels that were disabled when sending started.
                 SetBlockSendingEmail(true);
-                RssManagement.MessageDisplay.ShowResult(table,
+                RssManagement.MessageDisplay.ShowSendResult(table,
                 Resources.Localizer.GetString("screen.email.success"),
                 Resources.Localizer.GetString("screen.email.info"));
             }
@@ -383,7 +383,7 @@ namespace OrderEntry2
             cancelButton.Name = "cancelButton";
             cancelButton.Size = new Size(98, 25);
             cancelButton.TabIndex = 0;
-            cancelButton.Style = AdvancedButtonStyle.Cancel;
+            cancelButton.Style = AdvancedButtonStyle.CancelButton;
             cancelButton.Text = "Cancel";
             cancelButton.Tooltip = null;
             cancelButton.TooltipSubButton = null;

@@ -42,7 +42,7 @@ namespace OrderEntry2
 				// was swapped out can no longer mark this panel for a refresh.
 				if(accountGroup != null)
 				{
-					accountGroup.RemoveChangedHandler(new Action(ToUpdateAccounts));
+					accountGroup.Changed -= new Action(ToUpdateAccounts);
 				}
 				accountGroup = value;
 				// The rows are rebuilt before the new handler is attached, so a change raised
@@ -50,7 +50,7 @@ namespace OrderEntry2
 				RefreshAccounts();
 				if(accountGroup != null)
 				{
-					accountGroup.AddChangedHandler(new Action(ToUpdateAccounts));
+					accountGroup.Changed += new Action(ToUpdateAccounts);
 				}
 			}
 		}
@@ -464,19 +464,19 @@ namespace OrderEntry2
 										decimal ask = accountGroup.GetInstrument().LastQuote != null ? (decimal)Utils.Round(accountGroup.GetInstrument().LastQuote.AskSpread(account, accountGroup.GetInstrument(), true), 0d) : 0;
 										decimal bid = accountGroup.GetInstrument().LastQuote != null ? (decimal)Utils.Round(accountGroup.GetInstrument().LastQuote.BidSpread(account, accountGroup.GetInstrument(), true), 0d) : 0;
 
-										double cost = (double)Utils.CalculateNominalCost(null, accountGroup.GetPriceType(), accountGroup.GetSide() == 10000, bid, ask, (decimal)accountGroup.GetVolume(), (decimal)accountGroup.GetPrice());
+										double cost = (double)Utils.CalculateNominalCost(null, accountGroup.GetPriceType(), accountGroup.OperationType == 10000, bid, ask, (decimal)accountGroup.GetVolume(), (decimal)accountGroup.GetPrice());
 										MarginParameters l = new MarginParameters();
 										l.SetAccount(account);
 										l.SetInstrument(accountGroup.GetInstrument());
 										l.SetQuantity(accountMember.AccountItem.GetQuantity());
-										l.SetSide(accountGroup.GetSide());
+										l.SetSide(accountGroup.OperationType);
 										l.SetLastPrice(cost);
 										l.SetPriceType(accountGroup.GetPriceType());
 										l.SetDealPrice((double?)accountGroup.GetPrice());
 										l.SetTradeState(accountGroup.TradeState);
 										Core2.MarginResult calc = account.DataCache?.CalculateMargin(new List<MarginParameters>() { l }, Core2.MarginCalcMode.ServerCalc);
-										Core2.MarginItem del = calc.GetMarginItem(accountGroup.GetSide());
-										double finInst = calc.GetFundsAfterTrade(accountGroup.GetSide());
+										Core2.MarginItem del = calc.GetMarginItem(accountGroup.OperationType);
+										double finInst = calc.GetFundsAfterTrade(accountGroup.OperationType);
 										// diff is the available funds minus the funds after the
 										// trade. For example, 1000 available and 700 after the
 										// trade gives 300.

@@ -29,6 +29,7 @@ namespace OrderEntry2
     using System.Windows.Forms;
     using LorbeVik.Cache.Instruments;
     using TableRow = QuickTableControls.TableRow;
+    using GridItem = ITableItem2.ITableItem;
     public class MamManagerControl : UserControl, IThemeAware, IPropertyProvider
     {
         public bool HeadersVisible
@@ -114,7 +115,7 @@ namespace OrderEntry2
             this.accountTable.SelectionChanged += new EventHandler(this.OnAccountSelectionChanged);
             ChartActionToolStrip toolStrip = parentPanel.PopupMenu;
             ((ToolStripDropDown)toolStrip).Opening += new CancelEventHandler(this.OnMenuOpening);
-            ((ToolStrip)toolStrip).Renderer = (ToolStripRenderer)Core2.ThemeMenuRenderer.Current2();
+            ((ToolStrip)toolStrip).Renderer = (ToolStripRenderer)global::App.Runtime.ThemedMenuRenderer.Instance;
             this.createGroupMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.MamManagerCtrl.menu.CreateGroup"));
             ToolStripMenuItem createGroupItem = this.createGroupMenuItem;
             createGroupItem.Click += new EventHandler(this.OnCreateGroup);
@@ -482,7 +483,7 @@ namespace OrderEntry2
                 Bitmap @default = theme.GetBitmap("p_visual_trading.chart_trading_button_default.png", false);
                 Bitmap hover = theme.GetBitmap("p_visual_trading.chart_trading_button_hover.png", false);
                 Bitmap bitmap = theme.GetBitmap("p_visual_trading.chart_trading_button_checked.png", false);
-                ButtonStyle2 buttonStyle = ButtonStyle2.GetChartTradingButtonStyle(AdvancedButtonStyle.Default);
+                ButtonStyle2 buttonStyle = ButtonStyle2.GetChartTradingButtonStyle(AdvancedButtonStyle.Standard);
                 buttonStyle.SetStateImages(@default, hover, @default, @default);
                 buttonStyle.SetCheckedStateImages(bitmap, bitmap, bitmap, bitmap);
                 this.oeButton.ApplyStyles(buttonStyle);
@@ -692,8 +693,8 @@ namespace OrderEntry2
                 }
                 if (this.selectedGroup != null)
                 {
-                    this.selectedGroup.SetOperation(this.orderEntry.Operation);
-                    this.selectedGroup.SetOrderType(this.orderEntry.OrderEntryState.GetOrderType());
+                    this.selectedGroup.OperationType = this.orderEntry.Operation;
+                    this.selectedGroup.OrderType = this.orderEntry.OrderEntryState.GetOrderType();
                     this.selectedGroup.SetReceivedQuantity((double)this.orderEntry.ReceivedQuantity.GetValueOrDefault());
                     this.selectedGroup.SetReceivedPrice((double)this.orderEntry.ReceivedPrice.GetValueOrDefault());
                     this.selectedGroup.TimeInForce = this.orderEntry.OrderEntryState.GetTimeInForce();
@@ -768,9 +769,9 @@ namespace OrderEntry2
                         {
                             // The changed flag is computed before SetQuantity overwrites the old
                             // value. Comparing afterwards would always yield false.
-                            bool changed = group.GetQuantity() != this.quantity;
-                            group.SetQuantity(this.quantity);
-                            group.SetChanged(changed);
+                            bool changed = group.Quantity != this.quantity;
+                            group.Quantity = this.quantity;
+                            if (changed) group.NotifyChanged();
                             tableRow.NeedsRefresh = true;
                         }
                     }
@@ -990,10 +991,10 @@ namespace OrderEntry2
                                 // value is a display string, so it can only be mapped back to an
                                 // AllocationType through this matching text.
                                 List<Utils.ComboItem> list = new List<Utils.ComboItem>();
-                                list.Add(new Utils.ComboItem(Localizer.GetString("panel.MamAccountMrg.AllocationType." + AllocationType.FixedLots.ToString()), AllocationType.FixedLots));
-                                list.Add(new Utils.ComboItem(Localizer.GetString("panel.MamAccountMrg.AllocationType." + AllocationType.Percentage.ToString()), AllocationType.Percentage));
-                                list.Add(new Utils.ComboItem(Localizer.GetString("panel.MamAccountMrg.AllocationType." + AllocationType.ProportionalBalance.ToString()), AllocationType.ProportionalBalance));
-                                list.Add(new Utils.ComboItem(Localizer.GetString("panel.MamAccountMrg.AllocationType." + AllocationType.ProportionalEquity.ToString()), AllocationType.ProportionalEquity));
+                                list.Add(new Utils.ComboItem(Localizer.GetString("panel.MamAccountMrg.AllocationType.FixedLots"), AllocationType.Fixed));
+                                list.Add(new Utils.ComboItem(Localizer.GetString("panel.MamAccountMrg.AllocationType.Percentage"), AllocationType.Persentage));
+                                list.Add(new Utils.ComboItem(Localizer.GetString("panel.MamAccountMrg.AllocationType.ProportionalBalance"), AllocationType.ProportionalByBalance));
+                                list.Add(new Utils.ComboItem(Localizer.GetString("panel.MamAccountMrg.AllocationType.ProportionalEquity"), AllocationType.ProportionalByEquity));
                                 if (value != null && value is string)
                                 {
                                     for (int j = 0; j < list.Count; j++)
@@ -1015,7 +1016,7 @@ namespace OrderEntry2
                                     }
                                 }
                                 this.UpdateAllocationColumns();
-                                this.selectedGroup.SetChanged(true);
+                                this.selectedGroup.NotifyChanged();
                             }
                         }
                         catch (Exception ex)
@@ -1047,7 +1048,7 @@ namespace OrderEntry2
         {
             if (this.SelectedGroup != null && this.accountTable != null)
             {
-                if (this.SelectedGroup.AllocationType == AllocationType.FixedLots || this.SelectedGroup.AllocationType == AllocationType.Percentage)
+                if (this.SelectedGroup.AllocationType == AllocationType.Fixed || this.SelectedGroup.AllocationType == AllocationType.Persentage)
                 {
                     this.accountTable.tableColumns[5].Hidden = false;
                 }
@@ -1230,7 +1231,7 @@ namespace OrderEntry2
         {
             try
             {
-                AllocationType allocationType = AllocationType.FixedLots;
+                AllocationType allocationType = AllocationType.Fixed;
                 Core2.AppContext.AppSession().AccountData.GetGroupManager().CreateGroup(allocationType);
             }
             catch (Exception ex)
@@ -1397,7 +1398,7 @@ namespace OrderEntry2
                 Core2.AppContext.AppSession().AccountData.GetGroupManager().AddAccounts(group, accLogins);
                 this.isUpdatingAccounts = false;
                 this.SelectedGroup = group;
-                this.selectedGroup.SetChanged(true);
+                this.selectedGroup.NotifyChanged();
             }
             catch (Exception ex)
             {
@@ -1450,7 +1451,7 @@ namespace OrderEntry2
                 }
                 this.isUpdatingAccounts = false;
                 this.SelectedGroup = group;
-                this.selectedGroup.SetChanged(true);
+                this.selectedGroup.NotifyChanged();
             }
             catch (Exception ex)
             {
@@ -1493,10 +1494,10 @@ namespace OrderEntry2
                             cellStyle = new CellStyle();
                             cellStyle.CellType = 27;
                             cellStyle.ComboItems = new List<string>();
-                            cellStyle.ComboItems.Add(Localizer.GetString("panel.MamAccountMrg.AllocationType." + AllocationType.FixedLots.ToString()));
-                            cellStyle.ComboItems.Add(Localizer.GetString("panel.MamAccountMrg.AllocationType." + AllocationType.Percentage.ToString()));
-                            cellStyle.ComboItems.Add(Localizer.GetString("panel.MamAccountMrg.AllocationType." + AllocationType.ProportionalBalance.ToString()));
-                            cellStyle.ComboItems.Add(Localizer.GetString("panel.MamAccountMrg.AllocationType." + AllocationType.ProportionalEquity.ToString()));
+                            cellStyle.ComboItems.Add(Localizer.GetString("panel.MamAccountMrg.AllocationType.FixedLots"));
+                            cellStyle.ComboItems.Add(Localizer.GetString("panel.MamAccountMrg.AllocationType.Percentage"));
+                            cellStyle.ComboItems.Add(Localizer.GetString("panel.MamAccountMrg.AllocationType.ProportionalBalance"));
+                            cellStyle.ComboItems.Add(Localizer.GetString("panel.MamAccountMrg.AllocationType.ProportionalEquity"));
                             break;
                         case 6:
                             cellStyle = new CellStyle();
@@ -1530,7 +1531,7 @@ namespace OrderEntry2
             if (this.SelectedGroup != null)
             {
                 this.SelectedGroup.RefreshMargin();
-                this.selectedGroup.SetChanged(true);
+                this.selectedGroup.NotifyChanged();
             }
         }
 

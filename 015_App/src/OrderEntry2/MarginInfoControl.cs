@@ -193,7 +193,7 @@ namespace OrderEntry2
 				this.upBrush = BrushFactory.ToColor(themeColors.TableValueUpForeColor);
 				this.downBrush = BrushFactory.ToColor(themeColors.TableValueDownForeColor);
 			}
-			this.noDataPictureBoxWithText.Image = AppContext2.Current2().ThemeColors.GetBitmap("i_messagebox.32x32_icon_info.png", BitmapKind.Default);
+			this.noDataPictureBoxWithText.Image = AppContext2.Current2().ThemeColors.GetBitmap("i_messagebox.32x32_icon_info.png", false);
 			this.noDataPictureBoxWithText.ForeColor = themeColors.LabelForeColor;
 			InfoBlockCellRenderer infoBlockCellRenderer = this.cellRenderer;
 			if (infoBlockCellRenderer == null)
@@ -862,7 +862,7 @@ namespace OrderEntry2
 			Brush brush;
 			if ((text2.StartsWith("0") && Utils.ParseDouble(text2) == 0.0) || text2 == "---")
 			{
-				brush = ev.CellForeBrush;
+				brush = ev.Brush;
 			}
 			else if (text2.StartsWith("-"))
 			{
@@ -872,10 +872,10 @@ namespace OrderEntry2
 			{
 				brush = this.upBrush;
 			}
-			gr.DrawString(text, ev.CellForeFont, brush, ev.CellRect, ev.CellStringFormat);
+			gr.DrawString(text, ev.Font, brush, ev.Bounds, ev.Format);
 			// The text is drawn here, so the table's own text paint is skipped to avoid drawing it
 			// twice.
-			ev.SkipPaintText = true;
+			ev.Handled = true;
 		}
 
 		private string GetGroupTitle(string groupValue)

@@ -17,5 +17,23 @@ namespace OrderEntry2
 		/// balance panel fills and reads it by.
 		/// </summary>
 		public AdvancedComboBox ajss => periodComboBox;
+
+		// The panels' names: the period combo (their range types / period selector), the date picker,
+		// hosting in a panel's toolbar, the captions after a language change, and the saved settings.
+		public AdvancedComboBox PeriodSelector => periodComboBox;
+		public AdvancedComboBox rangeTypes => periodComboBox;
+		public AdvancedDateTimePicker StartPicker => RangePicker;
+
+		public void AttachHost(System.Windows.Forms.Control control)
+		{
+			AttachToHost(control);
+		}
+
+		public void RefreshLocalization()
+		{
+			RefreshCaptions();
+		}
+
+		public System.Collections.ArrayList BuildPropertyList() => GetProperties();
 	}
 }

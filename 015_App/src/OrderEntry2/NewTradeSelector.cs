@@ -82,7 +82,7 @@ namespace OrderEntry2
             periodComboBox.Font = (RangePicker.Font = AppContext2.Current2().GetFontSettings().GetDefaultFont());
             periodComboBox.SelectedIndexChanged += OnPeriodChanged;
             RangePicker.Format = DateTimePickerFormat.Custom;
-            RangePicker.CustomFormat = Utils.GetDateFormat(DateFormatKey.DateAndTime);
+            RangePicker.CustomFormat = Utils.getDateTimeFormat();
             // The picker defaults to the start of the current UTC day, converted to terminal time,
             // for both ends.
             RangePicker.Value = AppContext.AppSession().GetTimeConverter().ToTerminalTime(Utils.GetUtcNow().Date, AppContext.AppSession().AccountData.DCache);

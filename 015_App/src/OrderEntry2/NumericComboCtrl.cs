@@ -18,6 +18,8 @@ using AppContext = Core2.AppContext;
 
 namespace OrderEntry2
 {
+	using InstrumentDefaults = global::InstrumentDefaults.InstrumentTypeDefaults;
+
 	public partial class NumericComboCtrl : UserControl, ISupportThemeChange
 	{
 		public bool UseCustomLots
@@ -333,7 +335,7 @@ namespace OrderEntry2
 			aiso.StateChanged += Numeric_StateChanged;
 			aisq.AutoExpandOnClick = true;
 			aisq.ShowSubItems = true;
-			aisq.MainButtonGroupLocation = AdvancedButtonGroupLocation.RIGHT;
+			aisq.MainButtonGroupLocation = AdvancedButtonGroupLocation.Right;
 			((Control)aisq).Width = 25;
 			((Control)aisq).MouseEnter += Numeric_StateChanged;
 			((Control)aisq).MouseLeave += Numeric_StateChanged;
@@ -348,8 +350,7 @@ namespace OrderEntry2
 			{
 				// In design mode no session exists, so the defaults refresh handler is not hooked
 				// up.
-				AppContext.AppSession().KernelService().InstrumentDefaultsCache()
-					.AddRefreshHandler(new RefreshHandler(OnInstrumentDefaultsRefreshed));
+				AppContext.AppSession().GetSession().AlertSettings.SettingsChanged += OnInstrumentDefaultsRefreshed;
 			}
 			ThemeChanged();
 		}
@@ -397,7 +398,7 @@ namespace OrderEntry2
 		static NumericComboCtrl()
 		{
 			LoadBrushes();
-			AppContext2.Current2().AddThemeHandler(LoadBrushes, true);
+			AppContext2.Current2().AddThemeChangedHandler(new Action(LoadBrushes), true);
 		}
 
 		/// <summary>
@@ -454,7 +455,7 @@ namespace OrderEntry2
 				}
 				// Recent values are stored in lots, so an amount entered in units is divided by
 				// the lot size before it is recorded.
-				if (!AppContext.AppSession().KernelService().AmountsInLots())
+				if (!AppContext.AppSession().GetSettings().IsQuantityInLots)
 				{
 					val /= (decimal)aisd.LotSize;
 				}
@@ -580,8 +581,7 @@ namespace OrderEntry2
 					}
 				}
 				aisq.ClearDropDownItems();
-				InstrumentDefaults instrumentDefaults = AppContext.AppSession().KernelService().InstrumentDefaultsCache()
-					.GetDefaults(aisd);
+				InstrumentDefaults instrumentDefaults = AppContext.AppSession().GetSession().AlertSettings.GetInstrumentSettings(aisd);
 				if (instrumentDefaults == null)
 				{
 					return;
@@ -599,7 +599,7 @@ namespace OrderEntry2
 					// Default lot sizes are held in lots; when the session shows amounts in units
 					// they are multiplied by the instrument's lot size for both the label and the
 					// tag.
-					if (!AppContext.AppSession().KernelService().AmountsInLots() && aisd != null)
+					if (!AppContext.AppSession().GetSettings().IsQuantityInLots && aisd != null)
 					{
 						num2 *= aisd.LotSize;
 					}
@@ -631,7 +631,7 @@ namespace OrderEntry2
 					foreach (decimal item2 in value)
 					{
 						decimal tag = item2;
-						if (!AppContext.AppSession().KernelService().AmountsInLots() && aisd != null)
+						if (!AppContext.AppSession().GetSettings().IsQuantityInLots && aisd != null)
 						{
 							tag *= (decimal)aisd.LotSize;
 						}
@@ -670,12 +670,13 @@ namespace OrderEntry2
 			{
 				return;
 			}
-			foreach (IRowSource item in instrumentDefaults.GetLotRows())
+			// The lots checked in the types manager are the defaults the menu offers.
+			foreach (global::InstrumentDefaults.DefaultLot item in instrumentDefaults.DefaultLots)
 			{
-				if (item.IsDefault() && !lotValues.Contains(item.GetSize()))
+				if (item.Selected && !lotValues.Contains(item.Lots))
 				{
-					lotValues.Add(item.GetSize());
-					sortedLots.Add(item.GetSize());
+					lotValues.Add(item.Lots);
+					sortedLots.Add(item.Lots);
 				}
 			}
 			sortedLots.Sort();
@@ -736,10 +737,9 @@ namespace OrderEntry2
 			}
 			// Each link in the chain is checked because the session or cache may already be gone
 			// at shutdown.
-			if (AppContext.AppSession() != null && AppContext.AppSession().KernelService() != null && AppContext.AppSession().KernelService().InstrumentDefaultsCache() != null)
+			if (AppContext.AppSession() != null && AppContext.AppSession().GetSession() != null && AppContext.AppSession().GetSession().AlertSettings != null)
 			{
-				AppContext.AppSession().KernelService().InstrumentDefaultsCache()
-					.RemoveRefreshHandler(new RefreshHandler(OnInstrumentDefaultsRefreshed));
+				AppContext.AppSession().GetSession().AlertSettings.SettingsChanged -= OnInstrumentDefaultsRefreshed;
 			}
 			base.Dispose(disposing);
 		}

@@ -105,7 +105,7 @@ namespace OrderEntry2
 
 			InitializeComponent();
 
-			instrumentsMenu.Renderer = portfoliosMenu.Renderer = App.Runtime.ThemedMenuRenderer.Current2();
+			instrumentsMenu.Renderer = portfoliosMenu.Renderer = App.Runtime.ThemedMenuRenderer.Instance;
 
 			portfoliosTable = new QuickTable();
 			portfoliosTable.Name = "lqt";
@@ -119,7 +119,7 @@ namespace OrderEntry2
 			portfoliosTable.SelectionChanged += OnPortfolioSelectionChanged;
 			portfoliosTable.Dock = System.Windows.Forms.DockStyle.Fill;
 			portfoliosTable.FullRowSelect = true;
-			portfoliosTable.ShowGroupHeader = false;
+			portfoliosTable.ShowGroupHeaders = false;
 			portfoliosTable.AllowSorting = false;
 			portfoliosTable.DisplayMode = TableSelectionMode.allTogether;
 
@@ -188,7 +188,7 @@ namespace OrderEntry2
 			instrumentsTable.AfterButtonItem += OnInstrumentButtonItem;
 
 			instrumentsTable.tableColumns[4].Width = 25;
-			instrumentsTable.tableColumns[4].Resizable = false;
+			instrumentsTable.tableColumns[4].IsFixedWidth = true;
 
 			// Each side of the splitter keeps at least 150 pixels, and the left list starts 150
 			// pixels wide.
@@ -198,7 +198,7 @@ namespace OrderEntry2
             verticalSplitter.SplitPosition = 150;
 
 			listButton = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton();
-			listButton.MainButtonGroupLocation = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonGroupLocation.onRight;
+			listButton.MainButtonGroupLocation = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonGroupLocation.Right;
 
             listButton.Bounds = new System.Drawing.Rectangle(0, 0, 25, 25);
 			listButton.AutoExpandOnClick = true;
@@ -799,7 +799,7 @@ namespace OrderEntry2
 		}
 		private void SetupPortfolioColumns()
 		{
-			portfoliosTable.tableColumns[2].Resizable = false;
+			portfoliosTable.tableColumns[2].IsFixedWidth = true;
 			portfoliosTable.tableColumns[2].DisplayIndex = 5;
 		}
 		protected virtual void SetEditingInfo(QuickTableControls.TableRow row)
@@ -905,7 +905,7 @@ namespace OrderEntry2
 			var addImg = theme.GetBitmap("common_icons.16x16_icon_add.png", false);
 			var addOverImg = theme.GetBitmap("common_icons.16x16_icon_add_hovered.png", false);
 			var addDisabledImg = theme.GetBitmap("common_icons.16x16_icon_add_disabled.png", false);
-			ButtonStyle2 buttonStyle = ButtonStyle2.Get(com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Default);
+			ButtonStyle2 buttonStyle = ButtonStyle2.Get(com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Standard);
 			// The hover image is also used for the pressed state.
 			buttonStyle.SetImages(addImg, addOverImg, addOverImg, addDisabledImg);
 			createButton.ApplyStyles(buttonStyle);
@@ -1002,7 +1002,7 @@ namespace OrderEntry2
 			createButton.Size = new System.Drawing.Size(25, 25);
 			createButton.TabIndex = 0;
 			createButton.TabStop = true;
-			createButton.MainButtonGroupLocation = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonGroupLocation.onRight;
+			createButton.MainButtonGroupLocation = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonGroupLocation.Right;
 			createButton.Click += newGroupBI_Click;
 			createButton.TooltipDirection = TooltipDirection2.down;
 			// 

@@ -45,6 +45,9 @@ namespace OrderEntry2
 		public com.TalnoNor.Trading.cache.ProductType ProductType { get { return ProductKind; } set { ProductKind = value; } }
 
 		public QuantityEnums.QuantityMode QuantityStyle { get { return QuantityMode; } set { QuantityMode = value; } }
+		public QuantityEnums.QuantityMode Mode { get { return QuantityMode; } set { QuantityMode = value; } }
+		public decimal Minimum { get { return MinAllowed; } set { MinAllowed = value; } }
+		public decimal Maximum { get { return MaxAllowed; } set { MaxAllowed = value; } }
 		public bool IsCashMode => QuantityMode == QuantityEnums.QuantityMode.CashQuantity;
 	}
 }

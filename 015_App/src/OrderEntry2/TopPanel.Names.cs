@@ -49,5 +49,19 @@ namespace OrderEntry2
 		{
 			set { AccountLogin = value; }
 		}
+
+		/// <summary>The market depth's name for HeaderVisible: the header row with the lookups and buttons.</summary>
+		public bool ToolBarVisible
+		{
+			get { return HeaderVisible; }
+			set { HeaderVisible = value; }
+		}
+
+		/// <summary>The market depth's name for IsExpanded: the quote grid shown (and subscribed).</summary>
+		public bool QuotesVisible
+		{
+			get { return IsExpanded; }
+			set { IsExpanded = value; }
+		}
 	}
 }

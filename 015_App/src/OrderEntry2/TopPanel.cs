@@ -467,7 +467,7 @@ namespace OrderEntry2
             {
                 Bitmap normal = theme.GetBitmap("common_icons.icon_info_default.png", false);
                 Bitmap over = theme.GetBitmap("common_icons.icon_info_hover.png", false);
-                ButtonStyle2 colorStates = ButtonStyle2.Create(AdvancedButtonStyle.Default);
+                ButtonStyle2 colorStates = ButtonStyle2.Create(AdvancedButtonStyle.Standard);
                 colorStates.SetImages(normal, over, normal, normal);
                 colorStates.SetCheckedImages(normal, normal, normal, normal);
                 optionInfoButton.ApplyStyles(colorStates);
@@ -477,7 +477,7 @@ namespace OrderEntry2
             {
                 Bitmap normal = theme.GetBitmap("common_icons.icon_settings_default.png", false);
                 Bitmap over = theme.GetBitmap("common_icons.icon_settings_hover.png", false);
-                ButtonStyle2 colorStates = ButtonStyle2.Create(AdvancedButtonStyle.Default);
+                ButtonStyle2 colorStates = ButtonStyle2.Create(AdvancedButtonStyle.Standard);
                 colorStates.SetImages(normal, over, normal, normal);
                 colorStates.SetCheckedImages(normal, normal, normal, normal);
                 optionSettingsButton.ApplyStyles(colorStates);
@@ -491,7 +491,7 @@ namespace OrderEntry2
                 Bitmap checkednormal = theme.GetBitmap("p_visual_trading.mouse_trading_button_checked.png", false);
                 Bitmap disablednormal = theme.GetBitmap("p_visual_trading.mouse_trading_button_disabled.png", false);
                 Bitmap checkeddisablednormal = theme.GetBitmap("p_visual_trading.mouse_trading_button_checked_disabled.png", false);
-                ButtonStyle2 colorStates = ButtonStyle2.Create(AdvancedButtonStyle.Default);
+                ButtonStyle2 colorStates = ButtonStyle2.Create(AdvancedButtonStyle.Standard);
                 colorStates.SetImages(normal, over, normal, disablednormal);
                 colorStates.SetCheckedImages(checkednormal, checkednormal, checkednormal, checkeddisablednormal);
                 mouseTradingButton.ApplyStyles(colorStates);
@@ -503,7 +503,7 @@ namespace OrderEntry2
                 Bitmap normal = theme.GetBitmap("p_visual_trading.chart_trading_button_default.png", false);
                 Bitmap over = theme.GetBitmap("p_visual_trading.chart_trading_button_hover.png", false);
                 Bitmap checkednormal = theme.GetBitmap("p_visual_trading.chart_trading_button_checked.png", false);
-                ButtonStyle2 colorStates = ButtonStyle2.Create(AdvancedButtonStyle.Default);
+                ButtonStyle2 colorStates = ButtonStyle2.Create(AdvancedButtonStyle.Standard);
 
                 colorStates.SetImages(normal, over, normal, normal);
                 colorStates.SetCheckedImages(checkednormal, checkednormal, checkednormal, checkednormal);

@@ -66,11 +66,11 @@ namespace PositionPanels
 			switch (column)
 			{
 				case 51:
-					// The double is passed through the parse helper with a default of 0, so a
+					// A NaN weight (missing) is replaced by the default 0 (ValueOrDefault), so a
 					// missing weight shows as N/A but sorts as 0.
-					return Utils.DoubleParseOrDefault(GetActualWeight(), 0d);
+					return Utils.ValueOrDefault(GetActualWeight(), 0d);
 				case 52:
-					return Utils.DoubleParseOrDefault(GetTargetWeight(), 0d);
+					return Utils.ValueOrDefault(GetTargetWeight(), 0d);
 				default:
 					return base.getValue(column);
 			}

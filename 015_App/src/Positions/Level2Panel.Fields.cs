@@ -8,6 +8,7 @@ using PositionInfo;
 using QuickTable = QuickTableControls.QuickTable;
 using BookView = Parties.AggregationMethod;
 using DepthSide = Positions.DepthSource;
+using ScrollBarAdapter = Core2.ScrollBarAdapter;
 
 namespace Positions
 {

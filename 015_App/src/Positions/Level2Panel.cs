@@ -728,15 +728,16 @@ namespace Positions
                 ThemeChanged();
 
                 // These account events are removed again in Dispose, one for one. Any new
-                // subscription here needs a matching unsubscribe there.
+                // subscription here needs a matching unsubscribe there. They are the order book's
+                // (GetDataCache().GetOrders()) and the data cache's RemovePositionEvent, as the scalper's.
                 scrollBar.SubscribeForParentContainerMouseEvents(null);
-                Core2.AppContext.AppSession().AccountData.GetEvents().SubscribeOrderAdded(OnTradingDataChanged);
-                Core2.AppContext.AppSession().AccountData.GetEvents().SubscribePositionAdded(OnTradingDataChanged);
-                Core2.AppContext.AppSession().AccountData.GetEvents().SubscribePositionChanged(OnTradingDataChanged);
-                Core2.AppContext.AppSession().AccountData.GetEvents().SubscribeOrdersUpdated(OnTradingDataChanged);
-                Core2.AppContext.AppSession().AccountData.GetEvents().SubscribePositionRemoved(OnTradingDataChanged);
-                Core2.AppContext.AppSession().AccountData.GetEvents().SubscribePositionClosed(OnTradingDataChanged);
-                Core2.AppContext.AppSession().AccountData.GetEvents().SubscribeOrderRemoved(OnTradingDataChanged);
+                Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().OrderOpened += OnTradingDataChanged;
+                Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().PositionOpened += OnTradingDataChanged;
+                Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().PositionModified += OnTradingDataChanged;
+                Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().OrderChanged += OnTradingDataChanged;
+                Core2.AppContext.AppSession().AccountData.GetDataCache().RemovePositionEvent += OnTradingDataChanged;
+                Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().PositionClosed += OnTradingDataChanged;
+                Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().OrderRemoved += OnTradingDataChanged;
 
                 refreshTimer = new System.Threading.Timer(OnRefreshTimer);
                 refreshTimer.Change(100, 200);
@@ -2401,13 +2402,13 @@ namespace Positions
                         refreshTimer.Dispose();
                     }
 
-                    Core2.AppContext.AppSession().AccountData.GetEvents().UnsubscribeOrderAdded(OnTradingDataChanged);
-                    Core2.AppContext.AppSession().AccountData.GetEvents().UnsubscribePositionAdded(OnTradingDataChanged);
-                    Core2.AppContext.AppSession().AccountData.GetEvents().UnsubscribePositionChanged(OnTradingDataChanged);
-                    Core2.AppContext.AppSession().AccountData.GetEvents().UnsubscribeOrdersUpdated(OnTradingDataChanged);
-                    Core2.AppContext.AppSession().AccountData.GetEvents().UnsubscribePositionRemoved(OnTradingDataChanged);
-                    Core2.AppContext.AppSession().AccountData.GetEvents().UnsubscribePositionClosed(OnTradingDataChanged);
-                    Core2.AppContext.AppSession().AccountData.GetEvents().UnsubscribeOrderRemoved(OnTradingDataChanged);
+                    Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().OrderOpened -= OnTradingDataChanged;
+                    Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().PositionOpened -= OnTradingDataChanged;
+                    Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().PositionModified -= OnTradingDataChanged;
+                    Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().OrderChanged -= OnTradingDataChanged;
+                    Core2.AppContext.AppSession().AccountData.GetDataCache().RemovePositionEvent -= OnTradingDataChanged;
+                    Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().PositionClosed -= OnTradingDataChanged;
+                    Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().OrderRemoved -= OnTradingDataChanged;
 
                     UnsubscribeOnInsturmentEvents(instrument);
 

@@ -28,6 +28,7 @@ namespace Positions;
 using AccountFilter = TradeHistory.AccountFilter;
 
 using InstrumentCache = App.DataSource.InstrumentCache;
+using EditorKind = ChartStyles.PropertyEditorKind;
 
 [Controls2.ScreenName("MarketDepthPanel")]
 public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapContracts.IVwapConsumer, IDisposable
@@ -541,7 +542,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
         {
             // The hotkey does nothing when order type 10030 has no handler. It then selects that
             // type and focuses the Price control.
-            if (Core2.AppContext.AppSession().AccountData.OrderTypes.GetById(10030).
+            if (Core2.AppContext.AppSession().AccountData.OrderTypes.FindOrderType(10030).
                     GetHandler() == null)
             {
                 return;
@@ -549,13 +550,13 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
 
             level2Panel.OrderEntryPanel.SelectOrderType(10030);
             TabOrdering.TabOrderItem item = new TabOrdering.TabOrderItem();
-            item.SetName("Price");
+            item.setPropID("Price"); // the control name the tab item matches
             TabOrdering.TabOrderManager<MarketDepthPanel>.FocusFirstControl(this, item);
         }
         catch (Exception exception)
         {
             Utils.Log("MarketDepthPanel", "MarketDepthPanel::PrepareLimitOrder::" + exception.Message, 
-                Instruments2.EventKind.Error);
+                EventKind.Error);
         }
     }
 
@@ -847,7 +848,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             lstAccs.Add(selectedAccount);
         }
         accountFilterResult = AccountFilterEvaluator.Evaluate(
-            new Core2.AccountFilter(
+            new AccountFilter(
                 lstAccs,
                 instrument,
                 level2Panel.OrderEntryPanel.OrderEntryState.GetOrderType(),
@@ -2090,7 +2091,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
         // passes. With minimum 0.00000001 any value with at most 8 decimals passes.
         if (dp.GetMinimum() != 0 && (decimal)dv % new decimal(dp.GetMinimum()) != decimal.Zero)
         {
-            err = (Core2.AppContext2.Current2().GetString("UserControl.AdvancedNumeric.ValueNotMultiple") + dp.GetMinimum().ToString(numFormat));
+            err = (Localizer.GetString("UserControl.AdvancedNumeric.ValueNotMultiple") + dp.GetMinimum().ToString(numFormat));
             return false;
         }
         err = "";

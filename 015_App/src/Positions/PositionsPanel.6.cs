@@ -91,7 +91,7 @@ namespace Positions
 			{
 				return new AccountCheckResult
 				{
-					IsAllowed = true
+					IsBlocked = false // IsAllowed
 				};
 			}
 			return result;

@@ -34,7 +34,7 @@ namespace Positions
 		private ToolStripMenuItem removeInstrumentMenuButton;
 		private ToolStripMenuItem viewInstrumentReportMI;
 		private static ITChartAdvancedExternalLink externalLink;
-		private int lastwlclick;
+		private long lastwlclick; // the server time in ticks of a pending selection change, -1 when none
 		private ProgressOverlay progressLitener;
 		private OrderEntry2.SymbolBasketOrderList _watchlistListCtrl;
 		private bool supportsLinking;

@@ -502,7 +502,7 @@ namespace Positions
 
         #endregion
 
-        public static void SubmitOrderAction(int mode, Instrument instrument, Account account, List<string> posIDs, List<Order> visibleInTableOrders, CloseCallback callBack, PlacedFrom PlacedFrom = PlacedFrom.TableContextMenu)
+        public static void SubmitOrderAction(int mode, Instrument instrument, Account account, List<string> posIDs, List<Order> visibleInTableOrders, CloseCallback callBack, PlacedFrom PlacedFrom = PlacedFrom.ORDERS_PANEL_CONTEXT_MENU)
         {
             try
             {

@@ -149,9 +149,14 @@ namespace ProjectWizard
 
         public string ModuleTypeName { get; private set; }
 
-        public string Comments
+        // Comments, Author, Company and Copyright are the remembered defaults for the next new
+        // project: static, so BuilderSettings saves and restores them with the builder settings
+        // (builder.LastComment / LastAuthor / LastCompany / LastCopyright). They start empty.
+        public static string Comments { get; set; } = "";
+
+        string IProjectInfo.Comments
         {
-            get { return ""; }
+            get { return Comments; }
         }
 
         public string Version
@@ -159,19 +164,25 @@ namespace ProjectWizard
             get { return ""; }
         }
 
-        public string Author
+        public static string Author { get; set; } = "";
+
+        string IProjectInfo.Author
         {
-            get { return ""; }
+            get { return Author; }
         }
 
-        public string Company
+        public static string Company { get; set; } = "";
+
+        string IProjectInfo.Company
         {
-            get { return ""; }
+            get { return Company; }
         }
 
-        public string Copyright
+        public static string Copyright { get; set; } = "";
+
+        string IProjectInfo.Copyright
         {
-            get { return ""; }
+            get { return Copyright; }
         }
 
         public DateTime DateOfCreation

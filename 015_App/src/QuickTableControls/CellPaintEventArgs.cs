@@ -109,7 +109,7 @@ namespace QuickTableControls
             get { return Font; }
         }
 
-        public SolidBrush CellBrush
+        public Brush CellBrush
         {
             get { return Brush; }
         }

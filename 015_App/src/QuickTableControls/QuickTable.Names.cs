@@ -320,6 +320,13 @@ namespace QuickTableControls
             set { selectionMode = value ? selectionMode | TableSelectionMode.Row : selectionMode & ~TableSelectionMode.Row; }
         }
 
+        /// <summary>FullRowSelect under the name the performance table sets.</summary>
+        public bool useFullRow
+        {
+            get { return FullRowSelect; }
+            set { FullRowSelect = value; }
+        }
+
         /// <summary>Several rows can be selected (Ctrl/Shift clicks).</summary>
         public bool AllowMultiSelect
         {
@@ -434,6 +441,30 @@ namespace QuickTableControls
         {
             get { return IsSelectable; }
             set { IsSelectable = value; }
+        }
+
+        /// <summary>The group rows show their plus/minus expander.</summary>
+        public bool PlusMinusIcon
+        {
+            get { return showGroupExpanders; }
+            set { showGroupExpanders = value; }
+        }
+
+        public bool EnableSelection
+        {
+            get { return IsSelectable; }
+            set { IsSelectable = value; }
+        }
+
+        /// <summary>Lines are drawn between the rows: the horizontal part of the drawn grid style (GridShow).</summary>
+        public bool ShowRowBorders
+        {
+            get { return borderStyle == CellBorderStyle2.HGrid || borderStyle == CellBorderStyle2.Both; }
+            set
+            {
+                bool vertical = borderStyle == CellBorderStyle2.VGrid || borderStyle == CellBorderStyle2.Both;
+                borderStyle = value ? (vertical ? CellBorderStyle2.Both : CellBorderStyle2.HGrid) : (vertical ? CellBorderStyle2.VGrid : CellBorderStyle2.None);
+            }
         }
 
         /// <summary>The first column (the check-box column of the check lists) shows a check box in its header.</summary>

@@ -111,6 +111,25 @@ namespace QuickTableControls
         /// <summary>A click on the cell also selects its row (the default; false: the click goes to the cell only, e.g. its check box, and the row selection stays).</summary>
         public bool IsSelectable { get; set; } = true;
 
+        /// <summary>The cell's formatted text (FormattedText) and its group key (GroupValue: the rows' group weight) under the grid's names.</summary>
+        public string FormattedValue
+        {
+            get { return FormattedText; }
+            set { FormattedText = value; }
+        }
+
+        public string GroupWeight
+        {
+            get { return GroupValue; }
+            set { GroupValue = value; }
+        }
+
+        /// <summary>The brush the cell's value is drawn with when it has a colour of its own (ForeBrush; null: the row's or the table's).</summary>
+        public System.Drawing.SolidBrush colorValue
+        {
+            get { return ForeBrush; }
+        }
+
         public CellStyle Styles
         {
             get { return Style; }

@@ -239,8 +239,10 @@ namespace Scalper
                     OffsetModeView f = (OffsetModeView)i;
                     // TICKS applies only to forex. For other instruments it is replaced with
                     // POINTS, so TICKS is never stored for them. For example, a saved TICKS on a
-                    // non-forex instrument becomes POINTS.
-                    this.StopLossMode = this.TakeProfitMode = (!PriceCalculator.IsForex() && f == OffsetModeView.Ticks) ? OffsetModeView.Points : f;
+                    // non-forex instrument becomes POINTS. (Forex: the scalper's instrument is of the
+                    // FOREX type.)
+                    bool isForex = this.Instrument != null && this.Instrument.InstrType == InstrumentTypeEnum.FOREX;
+                    this.StopLossMode = this.TakeProfitMode = (!isForex && f == OffsetModeView.Ticks) ? OffsetModeView.Points : f;
                 }
             }
 

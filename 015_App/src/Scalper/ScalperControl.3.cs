@@ -170,7 +170,8 @@ namespace Scalper
 			// Order and position adds, changes, closes and removals all go through the same
 			// handlers. A repeated event for one item reaches the handler again. The events are the
 			// order book's (GetOrders()): OrderOpened, PositionOpened, PositionModified, OrderChanged
-			// (an order updated), PositionClosed, PositionUpdated, OrderRemoved.
+			// (an order updated), PositionClosed, PositionUpdated, OrderRemoved; a position's removal is
+			// the data cache's RemovePositionEvent (the book's PositionClosed2).
 			Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().OrderOpened += new Action<DataCache, Order>(HandleBaseOrderChanged);
 			Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().PositionOpened += new TradeHistory.OrderUpdateHandler(HandleBaseOrderChanged);
 			Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().PositionModified += new Action<DataCache, IPosition>(HandleBaseOrderChanged);
@@ -178,7 +179,7 @@ namespace Scalper
 			Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().PositionClosed += new TradeHistory.OrderUpdateHandler(HandleBaseOrderChanged);
 			Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().PositionUpdated += new Action<DataCache, IPosition>(HandleBaseOrderChanged);
 			Core2.AppContext.AppSession().AccountData.GetDataCache().GetOrders().OrderRemoved += new TradeHistory.OrderEventHandler(HandleBaseOrderChanged);
-			Core2.AppContext.AppSession().AccountData.GetDataCache().SubscribePositionRemoved(new Core2.PositionChangedHandler(HandleOrderRemoved));
+			Core2.AppContext.AppSession().AccountData.GetDataCache().RemovePositionEvent += new TradeHistory.OrderUpdateHandler(HandleOrderRemoved);
 			PrimarySwitcher = PopUpType.None;
 			SecondarySwitcher = PopUpType.None;
 			productType = com.TalnoNor.Trading.controls.element.Scalper.ScalperProductType.GeneralDefaults;

@@ -130,7 +130,7 @@ namespace Scalper
             dataCache.GetOrders().PositionOpened -= new TradeHistory.OrderUpdateHandler(HandleBaseOrderChanged);
             dataCache.GetOrders().PositionClosed -= new TradeHistory.OrderUpdateHandler(HandleBaseOrderChanged);
             dataCache.GetOrders().OrderChanged -= new TradeHistory.OrderEventHandler(HandleOrderUpdated);
-            dataCache.RemovePositionRemovedHandler(new Core2.PositionChangedHandler(HandleOrderRemoved));
+            dataCache.RemovePositionEvent -= new TradeHistory.OrderUpdateHandler(HandleOrderRemoved);
             dataCache.GetOrders().PositionUpdated -= new Action<DataCache, IPosition>(HandleBaseOrderChanged);
             dataCache.GetOrders().PositionModified -= new Action<DataCache, IPosition>(HandleBaseOrderChanged);
             dataCache.GetOrders().OrderRemoved -= new TradeHistory.OrderEventHandler(HandleBaseOrderChanged);

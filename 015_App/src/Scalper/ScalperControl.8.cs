@@ -470,7 +470,7 @@ namespace Scalper
                 }
 
                 // Verifying position status
-                if (!AccountFilterEvaluator.Evaluate(position, false, false).IsAllowed)
+                if (!AccountFilterEvaluator.CheckPositionClose(position, false, false).IsAllowed)
                 {
                     return;
                 }

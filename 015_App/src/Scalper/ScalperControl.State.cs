@@ -46,7 +46,7 @@ namespace Scalper
 		private double limitPosition;
 		// The position limit the order check reads is the stored "property.LimitPosition".
 		private double positionLimit => limitPosition;
-		private int highlightedPrice;
+		private double highlightedPrice; // the hovered price the ladder highlights, -1 when none
 		private Queue<double> centerQueue = new Queue<double>();
 
 		// Order settings

@@ -258,7 +258,7 @@ namespace Scalper
 				orderPanel.Instrument = instrument;
 				SubscribeQuotes();
 				UpdatePrices(instrument);
-				isDerivative = instrument != null && (instrument.TradingPositionType == TradingPositionType.Future || instrument.TradingPositionType == TradingPositionType.Option);
+				isDerivative = instrument != null && (instrument.InstrType == LorbeVik.Cache.Instruments.InstrumentTypeEnum.FUTURES || instrument.InstrType == LorbeVik.Cache.Instruments.InstrumentTypeEnum.OPTIONS);
 				// Markers, cooldown orders and selected levels belong to the old instrument and
 				// are cleared so none carry over.
 				orderMarkers.Clear();

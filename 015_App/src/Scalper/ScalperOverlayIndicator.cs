@@ -150,7 +150,8 @@ namespace Scalper
             linePen = new Pen(OverlayColor, LineWidth);
             linePen = com.TalnoNor.Trading.util.Utils.ApplyDashStyle(linePen, LineDash);
             labelBackBrush = new SolidBrush(OverlayColor);
-            labelTextBrush = new SolidBrush(com.TalnoNor.Trading.util.Utils.GetContrastColor(OverlayColor, true));
+            // The label text: black or white, whichever reads better on the overlay colour.
+            labelTextBrush = new SolidBrush(ChartStyles.ColorHelper.GetContrastColor(OverlayColor));
         }
 
         /// <summary>

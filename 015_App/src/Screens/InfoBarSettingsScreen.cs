@@ -20,6 +20,7 @@ using Instruments2;
 using Resources;
 using TableItems;
 using LorbeVik.Cache.Instruments;
+using BitmapColorMode = App.Runtime.ScaleMode;
 
 namespace Screens
 {

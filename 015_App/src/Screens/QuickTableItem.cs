@@ -63,6 +63,12 @@ namespace Screens
             set { _checked = value; }
         }
 
+        public bool IsChecked
+        {
+            get { return _checked; }
+            set { _checked = value; }
+        }
+
         #endregion
 
         #region IDisposable Members

@@ -18,6 +18,7 @@ using Instruments2;
 using OrderEntry2;
 using Resources;
 using Transfers;
+using AccountIDComp = Trading.Orders.AccountIdComparer;
 
 namespace Screens
 {

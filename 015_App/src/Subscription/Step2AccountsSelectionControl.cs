@@ -46,7 +46,7 @@ namespace Subscription
             this.account = account;
             panelAmountSelectors.SetScrollColor(Color.Transparent);
             
-            userSelector.SetDataCache(AppContext2.AppContext.CurrentUser().DataCache);
+            userSelector.SetDataCache(AppContext2.AppContext.CurrentUser().DataCache.DCache);
             userSelector.Settings.AllowRemove = true;
 
             userSelector.PopulateUsers(Utils.CurrentAccountLogin, true);
@@ -85,7 +85,7 @@ namespace Subscription
         {
             // Accounts already copying the strategy take priority; only when there are none does
             // the page fall back to the passed account, else the current login.
-            var copyingAccounts = strategy.GetAccounts().Select(s => s.AccountLogin).ToArray();
+            var copyingAccounts = strategy.Accounts.Select(s => s.AccountLogin).ToArray();
             var usersSetAccount = copyingAccounts.Length > 0 ? copyingAccounts : new[] { account == null ? Utils.CurrentAccountLogin : account.AccountLogin };
             UpdateAmounts(usersSetAccount);
             // Selection uses only copying accounts, so in the fallback case the editor shows one
@@ -106,7 +106,7 @@ namespace Subscription
             amountProperties = new ArrayList();
             foreach (var accountName in accountNames)
             {
-                var account = AppContext2.AppContext.CurrentUser().DataCache.AccountManager().GetByName(accountName);
+                var account = AppContext2.AppContext.CurrentUser().DataCache.AccountManager.GetByAccountLogin(accountName);
                 // A missing entry leaves existingInformation null and the default of 2 is used.
                 strategy.SubscriptionInformation.TryGetValue(account, out AccountSubscription existingInformation);
 
@@ -114,7 +114,7 @@ namespace Subscription
                 double value = 2;
                 // Only active subscriptions prefill; a cancelled or pending one falls back to 2,
                 // e.g. a saved 5.5 on an inactive subscription shows 2.
-                if (existingInformation != null && existingInformation.Status == TradingStrategySubscriptionStatus.SubcriptionActive)
+                if (existingInformation != null && existingInformation.Status == TradingStrategySubscriptionStatus.Subscribed)
                 {
                     value = existingInformation.Amount;
                 }
@@ -172,7 +172,7 @@ namespace Subscription
             // skipped, so the result can be shorter than the editor list.
             foreach (DynProperty property in amountProperties)
             {
-                var account = AppContext2.AppContext.CurrentUser().DataCache.AccountManager().GetByName(property.Name);
+                var account = AppContext2.AppContext.CurrentUser().DataCache.AccountManager.GetByAccountLogin(property.Name);
                 if (account != null && property.Value is double)
                 {
                     var subscription = new AccountAmount(account, (double) property.Value);

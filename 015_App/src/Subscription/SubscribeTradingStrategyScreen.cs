@@ -189,8 +189,8 @@ public partial class SubscribeTradingStrategyScreen : AdvancedForm, IThemeChange
 		lblStep.CustomForeColor = ThemeManager.Current2().ThemePalette.TradingIdeas_CurrentStep;
 		lblStep.CustomShadowColor = ThemeManager.Current2().ThemePalette.LabelShadowColor;
 		lblStep.Font = ThemeManager.Current2().ThemePalette.Font_13px_regular;
-		pbSignal.Image = ThemeManager.Current2().ThemePalette.GetBitmap("v_trading_ideas.signals_posted.png", throwOnError: false);
-		pbSubscriber.Image = ThemeManager.Current2().ThemePalette.GetBitmap("v_trading_ideas.subscribers.png", throwOnError: false);
+		pbSignal.Image = ThemeManager.Current2().ThemePalette.GetBitmap("v_trading_ideas.signals_posted.png");
+		pbSubscriber.Image = ThemeManager.Current2().ThemePalette.GetBitmap("v_trading_ideas.subscribers.png");
 		IEnumerable<IThemeChangeable> enumerable = steps.OfType<IThemeChangeable>();
 		foreach (IThemeChangeable item in enumerable)
 		{
@@ -273,8 +273,8 @@ public partial class SubscribeTradingStrategyScreen : AdvancedForm, IThemeChange
 	private void InitializeSteps()
 	{
 		lblStrategyName.Text = strategy.Name;
-		lblSignals.Text = strategy.SignalsCount.ToString();
-		lblSubscribers.Text = strategy.SubscribersCount.ToString();
+		lblSignals.Text = strategy.SignalCount.ToString();
+		lblSubscribers.Text = strategy.SubscriberCount.ToString();
 		steps = new List<UserControl>();
 		// Modify mode has only the accounts step; subscribing walks details, accounts and risk
 		// disclosure in that order, and Subscribe relies on an accounts step being present.

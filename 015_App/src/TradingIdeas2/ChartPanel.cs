@@ -12,7 +12,7 @@ namespace TradingIdeas2
     internal class ChartPanel : App.Panels.AdvancedChartPanel2
     {
         public ChartPanel()
-            : base(Core2.AppContext.AppSession(), false, App.Panels.ChartOrientation.Horizontal)
+            : base(Core2.AppContext.AppSession(), false, App.Panels.PanelKind.stocks)
         {
             this.ShowHeader = false;
             this.ShowToolBar = false;

@@ -48,7 +48,7 @@ namespace TradingIdeas2
             disclosureLabel.TextAlign = ContentAlignment.MiddleCenter;
             panel.GetContentControls().Add(disclosureLabel);
             agreeButton = new AdvancedButton();
-            agreeButton.Style = AdvancedButtonStyle.Style3;
+            agreeButton.Style = AdvancedButtonStyle.Blue;
             agreeButton.Width = 280;
             agreeButton.Click += OnAgreeClick;
             panel.GetContentControls().Add(agreeButton);

@@ -109,6 +109,18 @@ namespace AdvancedControls
 
 		public AdvancedNumeric InnerNumericUpDown => InnerNumeric;
 
+		/// <summary>The inner numeric as the option analyzer hands it to AdvancedNumeric.SetNumericValue (InnerNumeric).</summary>
+		public AdvancedNumeric NumericUpDown => InnerNumeric;
+
+		/// <summary>The order entry's and alert screen's names of the bounds and the large step (Minimum, Maximum, LargeIncrement).</summary>
+		public void SetMinValue(decimal minimum) => Minimum = minimum;
+
+		public void SetMaxValue(decimal maximum) => Maximum = maximum;
+
+		public decimal GetLowerBound() => Minimum;
+
+		public void SetLargeStep(decimal step) => LargeIncrement = step;
+
 		/// <summary>Whether the value is correct (CorrectValue: in range, no error set).</summary>
 		public bool IsValid() => CorrectValue;
 
@@ -178,6 +190,16 @@ namespace AdvancedControls
 		public void SetLargeIncrement(decimal increment) => LargeIncrement = increment;
 
 		public void SetBorderColor(Color color) => CustomBorderColor = color;
+
+		// The chart's inline order editor: its input box, the trading look (the error state shows while
+		// the value is not valid), a theme refresh and the value it starts with.
+		public AdvancedNumeric EditOrderPriceTextBox => InnerNumeric;
+
+		public void ChangeColorByTradingFlag(bool tradingNumeric) => TradingNumeric = tradingNumeric;
+
+		public void ChangeTheme() => ThemeChanged();
+
+		public void SetQuantity(decimal quantity) => Value = quantity;
 
 		public void SetAltInc(decimal increment) => AltIncrement = increment;
 

@@ -431,6 +431,12 @@ namespace AdvancedControls
                 tooltipBounds.X = tooltipArea.Left + tooltipArea.Width / 2 - Width / 2;
                 break;
 
+            // Centred on the area both ways; UpdateRegion gives it no arrow (its default branch).
+            case TooltipPlacement.Center:
+                tooltipBounds.X = tooltipArea.Left + tooltipArea.Width / 2 - Width / 2;
+                tooltipBounds.Y = tooltipArea.Top + tooltipArea.Height / 2 - Height / 2;
+                break;
+
             default:
                 tooltipBounds.Location = AdvancedComboBox.CorrectPopupLocation( currentControl, Bounds, true );
                 break;

@@ -15,6 +15,10 @@ namespace AdvancedControls
 
         Auto,
 
+        // Over the middle of the target area, as a plain box without an arrow (the grid's symbol
+        // cell tooltips: the delayed-data and instrument texts centred over the cell).
+        Center,
+
         // The names ToolTipForm uses for the same sides.
         up = Top,
         down = Bottom,

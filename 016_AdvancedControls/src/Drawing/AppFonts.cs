@@ -353,6 +353,16 @@ namespace Drawing
 		/// <summary>The idea comment's text: the smaller regular size, as LifeTimeFont and AttachmentFont.</summary>
 		public Font GetRegularFontS2() => Font11;
 
+		/// <summary>
+		/// The size ladder the alert screen fits its quote labels with, largest first: Large (16),
+		/// Medium (14), then GetRegularFont (12) and GetSmallFont (11), and Smallest (10).
+		/// </summary>
+		public Font GetLargeFont() => Font16;
+
+		public Font GetMediumFont() => Font14;
+
+		public Font GetSmallestFont() => Font10;
+
 		public FontFamily GetFontFamily() => DrawingFontFamily;
 
 		public Font FormFont

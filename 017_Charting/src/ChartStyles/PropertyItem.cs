@@ -142,12 +142,25 @@ namespace ChartStyles
         public void setDescription(string text) { Description = text; }
         public void Fill(string text) { Description = text; }
 
+        /// <summary>The list editor lets several items be picked (the value then holds their comma-separated ids).</summary>
+        public bool AllowMultiple { get; set; }
+
         public void SetTooltip(string text) { Tooltip = text; }
         public string ToolTip { get { return Tooltip; } set { Tooltip = value; } }
         public string tooltip { get { return Tooltip; } set { Tooltip = value; } }
         public string __neced13011273044fe187d281 { get { return Tooltip; } set { Tooltip = value; } }
 
         public XmlNode ToXml() { return ToXmlNode(); }
+        /// <summary>The item's XML (an element; null for an item that is not serialized).</summary>
+        public XmlElement ToXmlElement() { return ToXmlNode() as XmlElement; }
+        /// <summary>The heatmap settings' name of the item's key.</summary>
+        public string getID() { return Name; }
+        /// <summary>The group key the item is shown under ("property.hidden": not shown).</summary>
+        public string GetTitleKey() { return Group; }
+        /// <summary>The editor type code given at construction (4: a check box).</summary>
+        public int GetPropertyType() { return TypeCode; }
+        /// <summary>Takes the named item out of the list (= RemoveProperty).</summary>
+        public static void ClearProperty(ArrayList properties, string name) { RemoveProperty(properties, name); }
         public XmlNode __nc47095a09e6208dafdcc3601() { return ToXmlNode(); }
 
         #endregion
@@ -328,6 +341,19 @@ namespace ChartStyles
         public object[] possibleValues { get { return Items; } set { Items = value; } }
         public object[] variableValuesList { get { return Items; } set { Items = value; } }
         public object[] __n7f6eac47f3bdfcfe6f3a0c8a { get { return Items; } set { Items = value; } }
+
+        /// <summary>The combo items (Items) under the list panels' and the heatmap settings' names.</summary>
+        public object[] ListName { get { return Items; } set { Items = value; } }
+        public object[] Enum { get { return Items; } set { Items = value; } }
+        /// <summary>The item's place in its category (= SortIndex).</summary>
+        public int CategoryOrder { get { return SortIndex; } set { SortIndex = value; } }
+        public double Minimum { get { return MinValue; } set { MinValue = value; } }
+        /// <summary>
+        /// For the settings change log (Screens/TypesManagerScreen): the arguments the item's
+        /// localized caption is formatted with, and whether the item is written to the log.
+        /// </summary>
+        public object[] FormatArgs { get; set; }
+        public bool IsTracked { get; set; }
 
         public void SetMinimum(double value) { MinValue = value; }
         public void SetMin(double value) { MinValue = value; }

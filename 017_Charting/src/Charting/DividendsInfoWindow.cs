@@ -209,8 +209,8 @@ namespace Charting
             // The shared dictionary is cleared before fetching. Dividends are grouped by the ticks
             // of their date, and that key is matched against bar times.
             bkb.Clear();
-            DateTime from = new DateTime(Series.GetTimeExact(0));
-            DateTime to = new DateTime(Series.GetTimeExact(Series.Count - 1));
+            DateTime from = new DateTime(Series.GetTimeExact(0, 0));
+            DateTime to = new DateTime(Series.GetTimeExact(Series.Count - 1, 0));
             __n63a4027e11aeab4498d90b82.__n968048ab5b5407c09f73e1b9 data = await Task.Run(() => bjy.DCache.__n232d3d27bf2b5dd0193fc207().__n980c2904c6c48fff8b18c47f(from, to, long.Parse(bjz.CurrentInstrument.TradableId)));
             // Results are discarded if cancelled or if the response does not report success. The
             // returned list is always empty, because the data lives in the dictionary.

@@ -398,7 +398,7 @@ namespace Charting
 					// rows stay empty until the strategy has started.
 					if (this.Strategy.GetStartTime().Year > 1)
 					{
-						startTime = AppHost.AppContext.CurrentContext().TimeSettings().ToLocalTime(this.Strategy.GetStartTime(), null).ToString();
+						startTime = AppHost.AppContext.CurrentContext().TimeSettings.ToLocalTime(this.Strategy.GetStartTime(), null).ToString();
 						value = this.Strategy.GetWorkTime();
 						workTime = this.Strategy.GetWorkTimeText();
 					}

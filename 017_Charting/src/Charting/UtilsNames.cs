@@ -27,6 +27,20 @@ namespace Charting
             /// <summary>
             /// A bar's time (UTC ticks) in the chart's time zone.
             /// </summary>
+            /// <summary>
+            /// A time (UTC ticks) in the user's time zone; without daylight saving the zone's base
+            /// offset is applied (the volume dots' tooltip).
+            /// </summary>
+            public static DateTime minLocal(long utcTicks, DataCache2 dataCache, TimeZoneInfo timeZone, bool daylightSaving)
+            {
+                DateTime utc = new DateTime(Math.Max(0L, utcTicks), DateTimeKind.Utc);
+                if (timeZone == null)
+                    return utc;
+                if (!daylightSaving)
+                    return new DateTime(utc.Ticks + timeZone.BaseUtcOffset.Ticks, DateTimeKind.Unspecified);
+                return TimeZoneInfo.ConvertTimeFromUtc(utc, timeZone);
+            }
+
             public static DateTime ToDisplayTime(long utcTicks, DataCache2 dataCache, string timeZoneName, TimeZoneInfo timeZone)
             {
                 DateTime utc = new DateTime(Math.Max(0L, utcTicks), DateTimeKind.Utc);

@@ -60,5 +60,7 @@ namespace Accounts2
         List<Account> GetAccountList(bool addMAM, bool addLinked, bool addSpread);
         int GetAccountCount();
         bool HasMultipleAccounts();
+        /// <summary>The account operations' lookup of an operation's (counter) account by its id (FindAccountById).</summary>
+        Account GetLoadAccount(string accountId);
     }
 }

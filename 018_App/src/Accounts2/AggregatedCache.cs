@@ -335,6 +335,7 @@ namespace Accounts2
         public List<Account> GetAccountList(bool addMAM, bool addLinked, bool addSpread) => GetAccounts(addMAM, addLinked, addSpread);
         public int GetAccountCount() => AccountCount;
         public bool HasMultipleAccounts() => AccountCount > 1;
+        public Account GetLoadAccount(string accountId) => FindAccountById(accountId);
 
         public List<Account> GetFilteredAccounts(bool addMAM = true, bool addLinked = true, bool addSpread = false)
         {

@@ -225,6 +225,11 @@ namespace Charting
 		public global::Session.SessionSettings GetRegionalSettings() { return this.GetSettings(); }
 		public global::Session.SessionSettings GetAccountSettings() { return this.GetSettings(); }
 		public global::Session.SessionSettings getSettings() { return this.GetSettings(); }
+		/// <summary>The settings the table rows (Accounts.TableItemBase) are built with, under the chart tables' names.</summary>
+		public global::Session.SessionSettings GetTextHandler() { return this.GetSettings(); }
+		public global::Session.SessionSettings GetTableSettings() { return this.GetSettings(); }
+		/// <summary>The user's session settings (lots mode, time zone ...) under the order entries' name.</summary>
+		public global::Session.SessionSettings GetUserSettings() { return this.GetSettings(); }
 		public global::Session.SessionSettings TradingSettings { get { return this.GetSettings(); } }
 		public global::Session.SessionSettings TimeConverter() { return this.GetSettings(); }
 

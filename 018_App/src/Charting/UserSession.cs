@@ -280,6 +280,8 @@ namespace Charting
 		public Accounts2.IAccountRepository GetAccountManager() { return this.GetAccountCache(); }
 		public Accounts2.IAccountRepository GetAccountsDataCache() { return this.GetAccountCache(); }
 		public Accounts2.IAccountRepository AccountManager { get { return this.GetAccountCache(); } }
+		/// <summary>The main window's name of the account store (its account of the saved login: FindByLogin).</summary>
+		public Accounts2.IAccountRepository GetAccountProvider() { return this.GetAccountCache(); }
 
 		public User GetUserByLogin(string login) { return this.DCache?.AccountCache?.FindUserByLogin(login); }
 
@@ -303,6 +305,7 @@ namespace Charting
 
 		public global::OrderTypes.OrderTypeCollection OrderTypes { get { return this.Manager?.sessionCalendar; } }
 		public global::OrderTypes.OrderTypeCollection OrderTypeRegistry { get { return this.OrderTypes; } }
+		public global::OrderTypes.OrderTypeCollection OrderTypesAll { get { return this.OrderTypes; } }
 
 		public global::OrderTypes.AccountGroupManager AccountGroups { get { return this.Manager?.AccountGroups; } }
 		public global::OrderTypes.AccountGroupManager GetGroupManager() { return this.AccountGroups; }

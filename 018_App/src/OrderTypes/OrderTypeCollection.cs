@@ -53,6 +53,11 @@ namespace OrderTypes
 			return FindOrderType(id);
 		}
 
+		public OrderTypeBase GetOrderTypeById(int id)
+		{
+			return FindOrderType(id);
+		}
+
 		public bool HasConditionalTypes
 		{
 			get

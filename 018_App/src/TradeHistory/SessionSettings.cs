@@ -160,6 +160,10 @@ namespace TradeHistory
 		public DateTime ConvertToZone(DateTime utc, DataCache2 dc) { return this.ToLocalTime(utc, dc); }
 		public DateTime ToDisplayTime(DateTime utc, DataCache2 dc) { return this.ToLocalTime(utc, dc); }
 		public DateTime ToTerminalTime(DateTime utc, DataCache2 dc) { return this.ToLocalTime(utc, dc); }
+		/// <summary>A server (UTC) time as the user sees it, under the account operations', report tooltip's and trading central's names (ToLocalTime).</summary>
+		public DateTime ToSessionTime(DateTime utc, DataCache2 dc) { return this.ToLocalTime(utc, dc); }
+		public DateTime FormatTime(DateTime utc, DataCache2 dc) { return this.ToLocalTime(utc, dc); }
+		public DateTime ConvertFromServer(DateTime utc, DataCache2 dc) { return this.ToLocalTime(utc, dc); }
 		// Hashed names the 015 panels call these by (the lots switch; a user time to UTC with the flag).
 		public bool __n2e956e9cfed586ad4f1a10a1() { return this.IsQuantityInLots; }
 		public DateTime __n7cad954dcbc1751a5356b189(DateTime time, DataCache2 dc, bool checkTimeForDayHighLight) { return this.ToServerTime(time, dc, checkTimeForDayHighLight); }

@@ -704,7 +704,7 @@ namespace App.Binding
 				valueControl.SetAccount(account, accountValue.SelectedValue);
 				if (account != null)
 				{
-					valueControl.Accounts = account.ToList<Account>();
+					valueControl.Accounts = account.ToList();
 				}
 				valueControl.ValueChanged += new Action<ValueControl>(HandleValueControlChanged);
 				control = valueControl;

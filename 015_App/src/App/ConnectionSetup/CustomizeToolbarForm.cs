@@ -9,6 +9,7 @@ using ToolbarControls;
 using com.TalnoNor.Trading.util;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using Forms2;
+using ListOrderComparer = AccountLookup.ActionGroupOrderComparer;
 
 
 namespace App.ConnectionSetup

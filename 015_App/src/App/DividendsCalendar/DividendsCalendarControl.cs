@@ -32,6 +32,7 @@ using LorbeVik.Cache.Instruments;
 using TableRow = QuickTableControls.TableRow;
 using WeekDayEntry = IpoCalendar.IPOItem;
 using CalendarSelectionType = IpoCalendar.CalendarViewMode;
+using InstrumentsCache = App.DataSource.InstrumentCache;
 
 namespace App.DividendsCalendar
 {

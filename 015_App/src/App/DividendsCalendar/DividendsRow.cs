@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using nAoB;
+using InstrumentsCache = App.DataSource.InstrumentCache;
 
 namespace App.DividendsCalendar
 {

@@ -32,6 +32,8 @@ using AppContext = Core2.AppContext;
 using IValueProvider = OrderEntry2.AccountDetailsProvider;
 using ComboBoxHelper = Bindings2.ComboBoxHelper;
 using ThemeImageScale = App.Runtime.ScaleMode;
+using PropertySerializer = Charting.JsonFallbackParser;
+using AccountAdditionalInfoItem = OrderTypes.ValueInfoItem;
 
 namespace App.Panels {
     using AccountGroup = OrderTypes.AccountGroup;

@@ -150,6 +150,34 @@ namespace App.Panels
             set { AllowPrintMenuPoint = value; }
         }
 
+        /// <summary>The header shows the settings button (the Settings flag of HeaderButtons).</summary>
+        public bool ShowSettingsButton
+        {
+            get { return (headerButtons & HeaderButtonFlags.Settings) != 0; }
+            set { headerButtons = value ? headerButtons | HeaderButtonFlags.Settings : headerButtons & ~HeaderButtonFlags.Settings; }
+        }
+
+        /// <summary>The header shows its menu button (an embedded chart cell's header has none).</summary>
+        public bool m_showHdrMenu
+        {
+            get { return isMenuButtonVisible; }
+            set { isMenuButtonVisible = value; }
+        }
+
+        /// <summary>ShowToolBar under the name the embedded portfolio panels set.</summary>
+        public bool ToolbarIsVisible
+        {
+            get { return ShowToolBar; }
+            set { ShowToolBar = value; }
+        }
+
+        /// <summary>The form paints through a double buffer (DoubleBuffered).</summary>
+        public bool UseDoubleBuffering
+        {
+            get { return DoubleBuffered; }
+            set { DoubleBuffered = value; }
+        }
+
         /// <summary>The panel is closing (set once a close starts, even if it is then cancelled).</summary>
         protected bool IsClosing
         {

@@ -40,6 +40,7 @@ namespace App.Panels
 {
     using InstrumentCache = App.DataSource.InstrumentCache;
     using OrderSide = App.Alerts.OffsetType;
+    using OrderEntryPanelKind = OrderEntry.OrderEntryPanelKind;
     /// <summary>
     /// Basket-order panel: a table of BasketOrderItem rows, one per BasketOrder2, with a list bar
     /// on top (_searchBar) and a totals/placement bar at the bottom (_submitPanel). Placement
@@ -512,7 +513,7 @@ namespace App.Panels
                 }
 
                 if (Utils.IsBasketConfirmationRequired() &&
-                    AdvancedMessageBox.ShowWithFocus(Localizer.GetString("panel.BasketOrder.submitall"), AppTitles.GetAppTitle(),
+                    AdvancedMessageBox.ShowWithFocus(Localizer.GetString("panel.BasketOrder.submitall"), AppTitles.GetTitle(),
                                                      MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Question, true, null, null, true, "",
                                                      OrderEntry2.MessageBoxOptions.None) != DialogResult.Yes)
                 {
@@ -520,7 +521,7 @@ namespace App.Panels
                 }
 
                 if (_submitThread != null &&
-                    AdvancedMessageBox.ShowWithFocus("Previous request did not finished yet. Cancel it?", AppTitles.GetAppTitle(),
+                    AdvancedMessageBox.ShowWithFocus("Previous request did not finished yet. Cancel it?", AppTitles.GetTitle(),
                                                      MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Question, true, null, null, true, "",
                                                      OrderEntry2.MessageBoxOptions.None) == DialogResult.Yes)
                 {
@@ -600,7 +601,7 @@ namespace App.Panels
                 }
                 else
                 {
-                    AdvancedMessageBox.ShowErrorDialog(Localizer.GetString("panel.BasketOrder.NoSelected"), AppTitles.GetAppTitle());
+                    AdvancedMessageBox.ShowErrorDialog(Localizer.GetString("panel.BasketOrder.NoSelected"), AppTitles.GetTitle());
                 }
             }
             catch (Exception exc)
@@ -1988,8 +1989,8 @@ namespace App.Panels
                             style = new CellStyle {Format = 27};
                             strItems = new[]
                                        {
-                                           Localizer.GetString("general.trading." + AppTitles.SideToString(10000)),
-                                           Localizer.GetString("general.trading." + AppTitles.SideToString(10001))
+                                           Localizer.GetString("general.trading." + global::Charting.ActiveTradeManager.GetOperationName(10000)),
+                                           Localizer.GetString("general.trading." + global::Charting.ActiveTradeManager.GetOperationName(10001))
                                        };
                             style.Items = new List<string>(strItems);
                             break;
@@ -2133,7 +2134,7 @@ namespace App.Panels
                                 var names = new string[tifs.Count];
                                 for (var k = 0; k < tifs.Count; k++)
                                 {
-                                    names[k] = Localizer.GetString("property." + AppTitles.TifToString(tifs[k]));
+                                    names[k] = Localizer.GetString("property." + global::Charting.ActiveTradeManager.GetTifName(tifs[k]));
                                     if (currentTif == tifs[k])
                                     {
                                         tifFound = true;
@@ -2789,9 +2790,9 @@ namespace App.Panels
                         // UpdateGridViewRow offers only the first two.
                         var sides = new List<Utils.ComboItem>
                                     {
-                                        new Utils.ComboItem(Localizer.GetString("general.trading." + AppTitles.SideToString(10000)), 10000),
-                                        new Utils.ComboItem(Localizer.GetString("general.trading." + AppTitles.SideToString(10001)), 10001),
-                                        new Utils.ComboItem(Localizer.GetString("general.trading." + AppTitles.SideToString(10002)), 10002)
+                                        new Utils.ComboItem(Localizer.GetString("general.trading." + global::Charting.ActiveTradeManager.GetOperationName(10000)), 10000),
+                                        new Utils.ComboItem(Localizer.GetString("general.trading." + global::Charting.ActiveTradeManager.GetOperationName(10001)), 10001),
+                                        new Utils.ComboItem(Localizer.GetString("general.trading." + global::Charting.ActiveTradeManager.GetOperationName(10002)), 10002)
                                     };
                         if (value != null && value is string)
                         {
@@ -2887,10 +2888,10 @@ namespace App.Panels
                         if (basketItem.Row.Cells[11, true].Style.Editable)
                         {
                             var tifItems = new List<Utils.ComboItem>();
-                            for (var i = 0; i < AppTitles.AllTifs.Length; i++)
+                            for (var i = 0; i < global::Charting.ActiveTradeManager.TifValues.Length; i++)
                             {
-                                tifItems.Add(new Utils.ComboItem(Localizer.GetString("property." + AppTitles.TifToString(AppTitles.AllTifs[i])),
-                                                                 AppTitles.AllTifs[i]));
+                                tifItems.Add(new Utils.ComboItem(Localizer.GetString("property." + global::Charting.ActiveTradeManager.GetTifName(global::Charting.ActiveTradeManager.TifValues[i])),
+                                                                 global::Charting.ActiveTradeManager.TifValues[i]));
                             }
 
                             for (var i = 0; i < tifItems.Count; i++)
@@ -2934,7 +2935,7 @@ namespace App.Panels
                                     s = " " + order.GetExpireTime();
                                 }
 
-                                strItems[k] = Localizer.GetString("property." + AppTitles.TifToString(tifs[k])) + s;
+                                strItems[k] = Localizer.GetString("property." + global::Charting.ActiveTradeManager.GetTifName(tifs[k])) + s;
                             }
 
                             basketItem.Row.Cells[11, true].Style.Items = new List<string>(strItems);

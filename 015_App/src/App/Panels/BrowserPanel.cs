@@ -17,6 +17,8 @@ using Controls2;
 using Instruments2;
 using Resources;
 using UiHelpers;
+using BrowserHost = WebView2Extensions.WebView2Extensions2;
+using BrowserEvents = WebView2Extensions.WebView2ErrorHandler;
 
 namespace App.Panels
 {

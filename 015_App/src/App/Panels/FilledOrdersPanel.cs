@@ -555,8 +555,9 @@ namespace App.Panels
         /// </summary>
         protected override void OnDisconnectFromCore()
         {
+            // A new fill is the data cache's trade source event TradeAdded (TradeCache).
             Core2.AppContext.AppSession().FeatureFlags
-                .GetTradeCache().RemoveNewTradeHandler(MultiDataCache_AddNewTradeEvent);
+                .DCache.TradeCache.TradeAdded -= MultiDataCache_AddNewTradeEvent;
             Core2.AppContext.AppSession().FeatureFlags
                 .GetTradeCache().RemoveTradeRemovedHandler(RemoveTradesByOrderId);
             Core2.AppContext.AppSession().FeatureFlags
@@ -568,7 +569,7 @@ namespace App.Panels
         protected override void OnConnectToCore()
         {
             Core2.AppContext.AppSession().FeatureFlags
-                .GetTradeCache().AddNewTradeHandler(MultiDataCache_AddNewTradeEvent);
+                .DCache.TradeCache.TradeAdded += MultiDataCache_AddNewTradeEvent;
             Core2.AppContext.AppSession().FeatureFlags
                 .GetTradeCache().AddTradeRemovedHandler(RemoveTradesByOrderId);
             Core2.AppContext.AppSession().FeatureFlags

@@ -18,6 +18,8 @@ using com.TalnoNor.Trading;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using Task = System.Threading.Tasks.Task;
+// The child's PopulateWaitFinish(Action done), invoked on the UI thread.
+using PopulateCallback = System.Action<System.Action>;
 
 namespace App.Panels
 {

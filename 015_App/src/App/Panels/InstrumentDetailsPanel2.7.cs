@@ -20,6 +20,7 @@ using com.TalnoNor.Trading.controls.cache;
 using com.TalnoNor.Trading.message;
 using com.TalnoNor.Trading.util;
 using AccountChangedHandler = Accounts2.AccountEventHandler;
+using PropertySerializer = Charting.JsonFallbackParser;
 
 #endregion
 

@@ -193,7 +193,7 @@ namespace App.Panels
                     // The price is rounded to a whole number before it is multiplied into the
                     // notional, e.g. 12.6 -> 13.
                     total += OptionTraderPanel.SignedNotional(
-                        Utils.Roundd(price, 0),
+                        Utils.Round(price, 0),
                         (double)tableTrades.Rows[i].cellsSource[5, true].Value,
                         ((TradeItem)rowOrder.CurrentOrder).mTransferMode);
 

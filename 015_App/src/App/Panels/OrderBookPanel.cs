@@ -164,8 +164,9 @@ namespace App.Panels
             }
 
             // Without smart loading every cached order is copied regardless of the chosen dates;
-            // the cast assumes the store holds only OrderHistory items.
-            ArrayList list = FeatureToggles.FeatureFlags.OrderHistoryStore().GetOrders();
+            // the cast assumes the store holds only OrderHistory items. The store is the data cache's
+            // order-history cache (ClosePositionCache; OrderHistories is a fresh copy).
+            ArrayList list = FeatureToggles.FeatureFlags.DCache.ClosePositionCache.OrderHistories;
             var historyList = new List<OrderHistory>();
             for (int i = 0; i < list.Count; i++)
             {
@@ -493,16 +494,16 @@ namespace App.Panels
 
         protected override void OnConnectToCore()
         {
-            Core2.AppContext.AppSession().FeatureFlags.OrderHistoryStore().SubscribeOrderHistoryAdded(BaseDataCache_AddOrderHistoryEvent);
-            Core2.AppContext.AppSession().FeatureFlags.OrderHistoryStore().SubscribeOrderNumberRemoved(OnOrderNumberRemoved);
+            Core2.AppContext.AppSession().FeatureFlags.DCache.ClosePositionCache.OnUpdateOrderHistory += BaseDataCache_AddOrderHistoryEvent;
+            Core2.AppContext.AppSession().FeatureFlags.DCache.ClosePositionCache.OnHistoryRemoved += OnOrderNumberRemoved;
 
             base.OnConnectToCore();
         }
 
         protected override void OnDisconnectFromCore()
         {
-            Core2.AppContext.AppSession().FeatureFlags.OrderHistoryStore().UnsubscribeOrderHistoryAdded(BaseDataCache_AddOrderHistoryEvent);
-            Core2.AppContext.AppSession().FeatureFlags.OrderHistoryStore().UnsubscribeOrderNumberRemoved(OnOrderNumberRemoved);
+            Core2.AppContext.AppSession().FeatureFlags.DCache.ClosePositionCache.OnUpdateOrderHistory -= BaseDataCache_AddOrderHistoryEvent;
+            Core2.AppContext.AppSession().FeatureFlags.DCache.ClosePositionCache.OnHistoryRemoved -= OnOrderNumberRemoved;
 
             base.OnDisconnectFromCore();
         }

@@ -69,7 +69,7 @@ namespace App.Panels
 		static ScalperPanel()
 		{
 			LoadIcons3();
-			AppContext2.Current2().RegisterThemeChanged( LoadIcons3, true );
+			AppContext2.Current2().RegisterPalette(new Action(LoadIcons3), true); // reloads the icons on a theme switch, before the other handlers
 		}
 
         protected override Rectangle CorrectDefaultDetachSize(Rectangle r)

@@ -10,6 +10,7 @@ using Resources;
 using Entitlements;
 using Browsing;
 using dq;
+using BrowserEvents = WebView2Extensions.WebView2ErrorHandler;
 
 namespace App.Panels
 {

@@ -20,5 +20,24 @@ namespace App.Trees
         public int NewIndex { get; set; }
 
         public bool Cancel { get; set; }
+
+        /// <summary>The dragged node, the node under it and the list it enters under the names the info-bar settings tree reads.</summary>
+        public FunctionNode Source
+        {
+            get { return DraggedNode; }
+            set { DraggedNode = value; }
+        }
+
+        public FunctionNode Target
+        {
+            get { return TargetNode; }
+            set { TargetNode = value; }
+        }
+
+        public List<FunctionNode> Nodes
+        {
+            get { return NewParent; }
+            set { NewParent = value; }
+        }
     }
 }

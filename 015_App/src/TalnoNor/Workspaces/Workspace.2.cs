@@ -127,9 +127,14 @@ namespace TalnoNor.Workspaces
         }
 
         /// <summary>
-        /// AddPanel under the name the panel factory calls it by.
+        /// AddPanel under the names the panel factory and the quick tree view form call it by.
         /// </summary>
         public void addControl(TradePanel panel, bool show, bool blotterPartPanel)
+        {
+            AddPanel(panel, show, blotterPartPanel);
+        }
+
+        public void ShowPanel(TradePanel panel, bool show, bool blotterPartPanel)
         {
             AddPanel(panel, show, blotterPartPanel);
         }

@@ -29,5 +29,12 @@ namespace TalnoNor.Workspaces
             get { return IsLayoutSuspended; }
             set { IsLayoutSuspended = value; }
         }
+
+        /// <summary>The same hold under the grid panel's name (held while it builds its child panels).</summary>
+        public bool IsCreatingPanels
+        {
+            get { return IsLayoutSuspended; }
+            set { IsLayoutSuspended = value; }
+        }
     }
 }

@@ -102,6 +102,8 @@ namespace Trading.Orders
         public void SetPrice(double price) { Price = price; }
         public double GetPrice() => Price;
         public void SetStopPrice(double price) { StopPrice = price; }
+        /// <summary>The stop (trigger) price under the import's name; NaN when there is none.</summary>
+        public void SetTriggerPrice(double price) { StopPrice = price; }
 
         /// <summary>A trailing stop's distance: such an order holds its offset in the price.</summary>
         public double GetTrailingDistance() => Price;

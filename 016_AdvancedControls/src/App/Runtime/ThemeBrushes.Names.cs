@@ -47,6 +47,34 @@ namespace App.Runtime {
         public Pen GetErrorPen() { return InputBorderErrorPen; }
         public Pen GetErrorBorderPen() { return InputBorderErrorPen; }
 
+        /// <summary>
+        /// A text box's background and border by its state, as the labelled inputs draw their label
+        /// box (the same pairs AdvancedDateTimePicker uses): normal, disabled, editing (= active),
+        /// hovered, and the error border.
+        /// </summary>
+        public SolidBrush GetBrush() { return TextBoxBackgroundBrush; }
+        public Pen GetPen() { return InputBorderPen; }
+        public SolidBrush GetDisabledBackgroundBrush() { return TextBoxBackgroundDisabledBrush; }
+        public Pen GetDisabledBackgroundPen() { return InputBorderDisabledPen; }
+        public SolidBrush GetEditingStateBrush() { return TextBoxBackgroundActiveBrush; }
+        public Pen GetEditingStatePen() { return InputBorderActivePen; }
+        public SolidBrush GetStaticButtonsSmallerCellsHoverBrush() { return TextBoxBackgroundHoverBrush; }
+        public Pen GetStaticButtonsSmallerCellsHoverPen() { return InputBorderHoverPen; }
+        public Pen GetErrorStatePen() { return InputBorderErrorPen; }
+
+        /// <summary>
+        /// A message window's texts and confirm area (AdvancedInfoPlusMessageForm): the label text and
+        /// its shadow, the alternative (value) label text and shadow, the etched divider above the
+        /// confirm area (the confirm separator's top and bottom lines) and the confirm area's background.
+        /// </summary>
+        public SolidBrush TextBrush() { return LabelForeBrush; }
+        public SolidBrush TextShadowBrush() { return LabelShadowBrush; }
+        public SolidBrush ValueTextBrush() { return LabelForeAltBrush; }
+        public SolidBrush ValueTextShadowBrush() { return LabelShadowAltBrush; }
+        public Pen DividerDarkPen() { return WindowSeparatorConfirmTopPen; }
+        public Pen DividerLightPen() { return WindowSeparatorConfirmBottomPen; }
+        public SolidBrush ConfirmAreaBrush() { return WindowConfirmAreaBackgroundBrush; }
+
         /// <summary>The 1-px border of a popup window.</summary>
         public Pen BorderPen() { return WindowBorderDefaultPen; }
 

@@ -528,6 +528,26 @@ namespace App.DataSource
 
 	public List<IInstrument> GetNonFixedInstrumentListByAssetName(string assetName) => GetInstrumentsByAsset(assetName);
 
+	/// <summary>
+	/// The instruments of each tradable id (GetNonFixedInstrumentsByTradableID), keyed by the id, looked
+	/// up on a worker task that stops when the token is cancelled.
+	/// </summary>
+	public Task<Dictionary<string, List<IInstrument>>> GetNonFixedInstrumentsByTradableIDsAsync(List<string> tradableIds, CancellationToken token)
+	{
+		return Task.Run(() =>
+		{
+			var result = new Dictionary<string, List<IInstrument>>();
+			foreach (string tradableId in tradableIds)
+			{
+				token.ThrowIfCancellationRequested();
+				if (tradableId == null || result.ContainsKey(tradableId))
+					continue;
+				result[tradableId] = GetNonFixedInstrumentsByTradableID(tradableId);
+			}
+			return result;
+		}, token);
+	}
+
 	public IInstrument FindInstrumentForUnderlier(string instrumentID, int routeID, string underlierTradableID)
 		{
 			List<IInstrument> instrList = GetInstrumentsByIdRoute(instrumentID, routeID);

@@ -16,7 +16,7 @@ namespace com.TalnoNor.Trading.cache
 	/// Class that represents a risk plan.
 	/// </summary>
 	[Serializable]
-	public class RiskPlan
+	public partial class RiskPlan
 	{
 
 		/// <summary>

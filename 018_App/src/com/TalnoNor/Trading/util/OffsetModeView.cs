@@ -16,6 +16,15 @@ namespace com.TalnoNor.Trading.util
         // The scalper's names of the tick and point modes.
         UsingTicks = Ticks,
         Point = Points,
-        Percent = 3
+        Percent = 3,
+        // The depth basket's, saved-orders' and main window's names of the same modes (read from their
+        // uses: Tick offsets are multiplied by the point size, Price/DefaultPoints ones divided by it, and
+        // FractionInTick/DefaultAbs give the 0.1 step on fractional forex instruments).
+        Tick = Ticks,
+        Price = Points,
+        DefaultPoints = Points,
+        FractionInTick = TicksFractionalForForex,
+        DefaultAbs = TicksFractionalForForex,
+        PiPs = Pips
     }
 }

@@ -267,5 +267,52 @@ namespace com.TalnoNor.Trading.util
         {
             return long.Parse(text.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture);
         }
+
+        /// <summary>The offset view mode under the saved-orders and basket panels' names (OffsetMode).</summary>
+        public static OffsetModeView OffsetModeValue { get { return Utils.OffsetMode; } set { Utils.OffsetMode = value; } }
+
+        public static OffsetModeView __n1e9ce03797eeb0744132558c { get { return Utils.OffsetMode; } set { Utils.OffsetMode = value; } }
+
+        /// <summary>The offset view mode the depth basket rows read their prices by (OffsetMode: in Tick mode a
+        /// stored offset is in ticks and is shown times the point size).</summary>
+        public static OffsetModeView PriceFormat { get { return Utils.OffsetMode; } set { Utils.OffsetMode = value; } }
+
+        /// <summary>Whether stop loss and take profit are entered as offsets (GetSltpOffsetMode).</summary>
+        public static bool IsOffsetStopMode() { return Utils.GetSltpOffsetMode(); }
+
+        public static bool __nfadb1f71c9f78ee457c5964c() { return Utils.GetSltpOffsetMode(); }
+
+        public static bool IsOffsetModeEnabled() { return Utils.GetSltpOffsetMode(); }
+
+        /// <summary>The view of SL/TP offsets the orders panel checks for percent (OffsetMode).</summary>
+        public static OffsetModeView OffsetInSLTP { get { return Utils.OffsetMode; } set { Utils.OffsetMode = value; } }
+
+        private static TradeHistory.NumberFormatter wholeNumberFormatter;
+
+        /// <summary>
+        /// The order tables' formatter of whole numbers (quantities, counts): Format(long) gives the
+        /// number with the user's group separators and no decimals (NumberFormatter.FormatLong). One
+        /// instance of its own, so no panel's SetPrefix/SetDecimals reaches it through GetNumberFormatter.
+        /// </summary>
+        public static TradeHistory.NumberFormatter QuantityFormat
+        {
+            get { return wholeNumberFormatter ?? (wholeNumberFormatter = new TradeHistory.NumberFormatter()); }
+        }
+
+        public static TradeHistory.NumberFormatter QuantityFormatter { get { return Utils.QuantityFormat; } }
+
+        public static TradeHistory.NumberFormatter IntegerFormat { get { return Utils.QuantityFormat; } }
+
+        public static TradeHistory.NumberFormatter IntegerFormatter { get { return Utils.QuantityFormat; } }
+
+        /// <summary>The "no date yet" value of the tables and the high/low list (DateTime.MinValue).</summary>
+        public static readonly DateTime MinDate = DateTime.MinValue;
+
+        public static DateTime GetEmptyDate() { return DateTime.MinValue; }
+
+        /// <summary>The status bar's and connection screen's names of the compact view and debug switches (IsCompactView, IsDebug).</summary>
+        public static bool IsCompactMode { get { return Utils.IsCompactView; } set { Utils.IsCompactView = value; } }
+
+        public static bool IsDebugMode { get { return Utils.IsDebug; } set { Utils.IsDebug = value; } }
     }
 }

@@ -224,6 +224,8 @@ namespace com.TalnoNor.Trading.util
 
         public static void StartAsyncAnonymousMethodAndLogExceptions(global::Charting.WorkItem job) { QueueJob(job); }
 
+        public static void AddTask(global::Charting.WorkItem job) { QueueJob(job); }
+
         /// <summary>
         /// The number format the server sets (rule DOUBLE_FORMAT) when it gives one, else the default.
         /// </summary>

@@ -626,6 +626,9 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
         public bool SelectAlways = true;
         public ArrayListCustom autoCompleteItems = new ArrayListCustom();
         public int ContentWidthOffset;
+
+        /// <summary>The left inset of an item's content: 8 px, where the combo's text box and the drop-down's texts start.</summary>
+        public int LeftOffset => 8;
         private static Image arrowImage;
         private static Image arrowDisableImage;
         protected Brush normalStateBrush;

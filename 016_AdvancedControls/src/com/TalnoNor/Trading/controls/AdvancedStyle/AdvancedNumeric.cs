@@ -1260,6 +1260,20 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
         /// This returns true when the value had to be clamped to Minimum or Maximum, and false when
         /// it was set as given.
         /// </summary>
+        /// <summary>
+        /// A whole number (a setting stored as int or long): the same as the decimal overload. Without
+        /// these an int argument is ambiguous between the double and decimal overloads.
+        /// </summary>
+        public static bool SetNumericValue(NumericUpDown numeric, int value)
+        {
+            return SetNumericValue(numeric, (decimal)value);
+        }
+
+        public static bool SetNumericValue(NumericUpDown numeric, long value)
+        {
+            return SetNumericValue(numeric, (decimal)value);
+        }
+
         public static bool SetNumericValue(NumericUpDown numeric, decimal value)
         {
             if (value > numeric.Maximum)

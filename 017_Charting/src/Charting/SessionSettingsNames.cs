@@ -1,0 +1,18 @@
+namespace Charting
+{
+    /// <summary>
+    /// The user's time settings as the chart's renderers ask for them: whether the chosen time zone
+    /// keeps daylight saving time.
+    /// </summary>
+    public static class SessionSettingsNames
+    {
+        extension(TradeHistory.SessionSettings settings)
+        {
+            public bool GetDaylightSaving()
+            {
+                System.TimeZoneInfo zone = settings.GetTimeZone();
+                return zone != null && zone.SupportsDaylightSavingTime;
+            }
+        }
+    }
+}
