@@ -49,6 +49,9 @@ public partial class AppContext2
 	public Drawing.AppFonts Fonts { get { return this.GetFonts(); } }
 	public Drawing.AppFonts FontSettings { get { return this.GetFonts(); } }
 	public Drawing.AppFonts FontsScheme { get { return this.GetFonts(); } }
+	public Drawing.AppFonts GetFontProvider() { return this.GetFonts(); }
+	public Drawing.AppFonts GetFontDialog() { return this.GetFonts(); }
+	public Drawing.AppFonts CurrentFont { get { return this.GetFonts(); } }
 	public Drawing.AppFonts GetSkin() { return this.GetFonts(); }
 	public Drawing.AppFonts GetStyle() { return this.GetFonts(); }
 	public Drawing.AppFonts GetLiveStreamFonts() { return this.GetFonts(); }
@@ -150,6 +153,12 @@ public partial class AppContext2
 	public static System.Drawing.Rectangle CenterRectangle(System.Drawing.Rectangle area, System.Drawing.Size size)
 	{
 		return global::AppHost.AppContext2.CenterRectangle(area, size);
+	}
+
+	/// <summary>The same, under the alert screen's name (a window centred over the main form).</summary>
+	public static System.Drawing.Rectangle CenterInBounds(System.Drawing.Rectangle bounds, System.Drawing.Size size)
+	{
+		return CenterRectangle(bounds, size);
 	}
 
 	/// <summary>The outline of the rectangle with the given corners rounded (the caller disposes it).</summary>

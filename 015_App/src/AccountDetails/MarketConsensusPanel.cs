@@ -17,6 +17,7 @@ using MarketConsensus;
 using com.TalnoNor.Trading;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.commons.cache.Algorithm;
+using AppContext = Session.AppContext;
 
 namespace AccountDetails
 {

@@ -15,6 +15,7 @@ namespace AccountPerformance
     using Strategy;
     using __nace610bb5dc23c8bbc321a66;
     using __n0a9e1d419ab53b55c7fd7cf2;
+    using ApplicationContext = __nace610bb5dc23c8bbc321a66.ApplicationContext;
 
     public class AccountPerformancePanel : DataSeriesBase
     {

@@ -371,7 +371,7 @@ namespace Accounts
                 if (orderHistory == null) {
                     return o.ToString();
                 } else if (orderHistory.Instrument != null && orderHistory.Instrument.IsHideRouteMode) {
-                    return InstrumentFormatter.GetHiddenInstrumentName(o.ToString());
+                    return InstrumentFormatter.RemoveRoute(o.ToString());
                 } else {
                     return o.ToString();
                 }

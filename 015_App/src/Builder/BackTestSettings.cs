@@ -898,10 +898,12 @@ namespace Builder
 				list.Add(prop);
 				//Вираховуємо різницю в часі між серверним і локальним
 				DateTime t = Utils.GetNow();
-				// The stored cancel time is held in local terms and shown in server terms.
-				// ApplyProperties converts the edited value back with ConvertToLocal, so both
-				// conversions must use the same clock and cache or the time drifts on each edit.
-				DateTime localTime = Core2.AppContext.AppSession().GetClock().ConvertToServer(new DateTime(t.Year, t.Month, t.Day, cancelDayOrdersTime.Hours, cancelDayOrdersTime.Minutes, cancelDayOrdersTime.Seconds), Core2.AppContext.AppSession().AccountData.DCache);
+				// The stored cancel time is held in server terms (from the server's today,
+				// Utils.GetNow) and shown as the user's time (SessionSettings.ToLocalTime; the written
+				// clock's ConvertToServer, whose result the code names localTime). ApplyProperties
+				// converts the edited value back with ToServerTime, so both conversions must use the
+				// same session settings and cache or the time drifts on each edit.
+				DateTime localTime = Core2.AppContext.AppSession().CurrentSessionSettings.ToLocalTime(new DateTime(t.Year, t.Month, t.Day, cancelDayOrdersTime.Hours, cancelDayOrdersTime.Minutes, cancelDayOrdersTime.Seconds), Core2.AppContext.AppSession().AccountData.DCache);
 				// The value is passed as a double holding ticks. ApplyProperties rebuilds it with
 				// new TimeSpan((long)(double)value), so the type must stay a double.
 				prop = new PropertyItem("CancelDayOrdersTime", (double)new TimeSpan(localTime.Hour, localTime.Minute, localTime.Second).Ticks, 8, "property.General");
@@ -1099,7 +1101,10 @@ namespace Builder
 
 				if (projModule is ScriptProject)
 				{
-					prop = new PropertyItem("Type", ((ScriptProject)projModule).IsExpert() ? ProjectType.Expert.ToString() : projModule.ModuleType.ToString(), 3, "property.General");
+					// The type the module is built as: a macro module shows Macros whatever its project
+					// type (the program's type override, as ProjectModule.GetOutputDirectoryPath uses
+					// it; the written IsExpert()/Expert is a type the program does not have).
+					prop = new PropertyItem("Type", ((ScriptProject)projModule).IsMacro ? ProjectType.Macros.ToString() : projModule.ModuleType.ToString(), 3, "property.General");
 					prop.SetDisplayName(Localizer.GetString("builder.panel.properties.Type"));
 					prop.SetCategory("1.Tech info");
 					prop.PropertyOrder = 40;
@@ -1123,10 +1128,9 @@ namespace Builder
 				prop = new PropertyItem("LastJalvarexMode", (int)lastMode, 0, "property.hidden");
 				list.Add(prop);
 
-				// Signal packs show only the info and input properties, with no model or optimizer
-				// settings.
-				if (projModule.ModuleType == ProjectType.SignalPack)
-					return list;
+				// (The written code returned here for signal packs, which show only the info and
+				// input properties; the program has no signal-pack project type, so every module
+				// goes on to the model and optimizer settings.)
 
 				list.AddRange(GetModelProperties(projModule.ModuleType));
 				list.AddRange(GetOptimizationProperties(projModule.ModuleType));
@@ -1406,7 +1410,9 @@ namespace Builder
 					// form written by GetModelProperties.
 					TimeSpan localT = (prop.GetValue() is TimeSpan ? (TimeSpan)prop.GetValue() : new TimeSpan((long)(double)prop.GetValue()));
 					DateTime tmpDT = Utils.GetLocalNow();
-					DateTime serverTime = Core2.AppContext.AppSession().GetClock().ConvertToLocal(new DateTime(tmpDT.Year, tmpDT.Month, tmpDT.Day, localT.Hours, localT.Minutes, localT.Seconds), Core2.AppContext.AppSession().AccountData.DCache, false);
+					// The user's time back to server terms (SessionSettings.ToServerTime, with the
+					// written clock's ConvertToLocal(..., false) flag as its third argument).
+					DateTime serverTime = Core2.AppContext.AppSession().CurrentSessionSettings.ToServerTime(new DateTime(tmpDT.Year, tmpDT.Month, tmpDT.Day, localT.Hours, localT.Minutes, localT.Seconds), Core2.AppContext.AppSession().AccountData.DCache, false);
 					// Only the hour, minute and second are kept. The date that was used only to
 					// carry the conversion is dropped.
 					cancelDayOrdersTime = new TimeSpan(serverTime.Hour, serverTime.Minute, serverTime.Second);

@@ -272,7 +272,10 @@ namespace BuilderPanels
                 // every mouse move over the same row.
                 if (ToolTipManager.GetInstance().Text(grid) != text)
                 {
-                    ToolTipManager.GetInstance().Show(grid, new ToolTipData(text, 40000, 400, false, TooltipDirection2.BottomLeft, default(Rectangle)), true);
+                    // Shown at once below the grid (the program's tooltip; the written ToolTipData's
+                    // 40 s duration, 400 px width and bottom-left direction have no counterpart
+                    // there, so the tooltip keeps its own timing and width and opens below).
+                    ToolTipManager.GetInstance().SetTooltip(grid, text, AdvancedControls.TooltipPlacement.Bottom, default(Rectangle), true);
                 }
             }
             else

@@ -27,6 +27,8 @@ namespace BuilderPanels
         private bool autoRefresh;
         private QuickTree2 treeView;
         private Dictionary<string, bool> extensions;
+        /// <summary>The remembered expanded folders by full path (AppContext.ExplorerExpandedFolders, shared).</summary>
+        private Dictionary<string, bool> expandedStates;
         private ToolStripMenuItem cutMenuItem;
         private ToolStripMenuItem copyMenuItem;
         private ToolStripMenuItem pasteMenuItem;

@@ -39,7 +39,8 @@ namespace BuilderPanels
 			treeView = new QuickTree2();
 			treeView.Dock = DockStyle.Fill;
 			treeView.BackColor = SystemColors.Window;
-			treeView.ShowLines = true;
+			// (The written tree also drew its connecting lines, ShowLines = true; the program's
+			// QuickTree2 has no lines to switch on.)
 			treeView.AllowDrop = false;
 			treeView.KeyDown += OnTreeKeyDown;
 			treeView.MouseMove += OnTreeMouseMove;
@@ -48,9 +49,11 @@ namespace BuilderPanels
 			treeView.RenameNode += OnNodeRenamed;
 			treeView.SelectionChangedEvent += OnSelectionChanged;
 			// Expand state is remembered per full path in a shared set, so it outlives rebuilds
-			// and other panels.
-			treeView.ExpandMemory = ExpandMemoryMode.FullPath;
-			treeView.ExpandedStates = RssManagement.AppContext.Current.ExplorerExpandedFolders;
+			// and other panels. The written tree kept it itself (ExpandMemory = FullPath,
+			// ExpandedStates); the program's QuickTree2 does not take an outside set, so the panel
+			// holds the set and records each change in OnNodeCollapseChanged (an expanded folder
+			// is stored as true, a collapsed one removed: the tree's ExpandedOnly rule).
+			expandedStates = RssManagement.AppContext.Current.ExplorerExpandedFolders;
 			base.Controls.Add(treeView);
 			SetSizeLimited(340, 440);
 			PositionOnOwner();
@@ -154,6 +157,14 @@ namespace BuilderPanels
 
 		private void OnNodeCollapseChanged(object sender, NodeEventArgs ev)
 		{
+			FunctionNode node = ev != null ? ev.Node : null;
+			if (node != null && !string.IsNullOrEmpty(node.FullPath) && expandedStates != null)
+			{
+				if (!node.IsCollapsed)
+					expandedStates[node.FullPath] = true;
+				else
+					expandedStates.Remove(node.FullPath);
+			}
 			populate();
 		}
 
@@ -199,7 +210,7 @@ namespace BuilderPanels
 				// A folder with no remembered state keeps value at true only if TryGetValue leaves
 				// it untouched; per the dictionary contract a miss resets it to false, so an
 				// unknown root starts collapsed.
-				treeView.ExpandedStates.TryGetValue(WorkingDirectory, out value);
+				expandedStates.TryGetValue(WorkingDirectory, out value);
 				item.IsCollapsed = !value;
 				SetFolderImage(item, value);
 				FunctionNode item2 = null;
@@ -207,7 +218,7 @@ namespace BuilderPanels
 				{
 					value = true;
 					item2 = BuildDirectoryNode(ProjectPaths.GetLibraryDirectory());
-					treeView.ExpandedStates.TryGetValue(ProjectPaths.GetLibraryDirectory(), out value);
+					expandedStates.TryGetValue(ProjectPaths.GetLibraryDirectory(), out value);
 					item2.IsCollapsed = !value;
 					SetFolderImage(item2, value);
 				}
@@ -283,7 +294,7 @@ namespace BuilderPanels
 				{
 					string fullName = array[i].FullName;
 					bool expanded = false;
-					treeView.ExpandedStates.TryGetValue(fullName, out expanded);
+					expandedStates.TryGetValue(fullName, out expanded);
 					FunctionNode item;
 					// Recursion stops at the first collapsed folder; for a/b/c with only a
 					// expanded, c is never listed.

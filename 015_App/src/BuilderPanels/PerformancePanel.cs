@@ -58,7 +58,7 @@ namespace BuilderPanels
         #region Common Properties
         protected override void InitializeAccountPerfomanceControl()
         {
-            performanceControl = new PerformanceContainer(FeatureToggles, FeatureToggles?.CurrentSessionSettings);
+            performanceControl = new PerformanceContainer(this.Application, this.Application?.GetSettings());
             performanceControl.Dock = DockStyle.Fill;
             contentPanel.GetControls().Add(performanceControl);
         }

@@ -58,9 +58,10 @@ namespace Core2
             return QueueUserWorkItem(callback, state);
         }
 
-        public static bool __n4743aa14774120655797f80f(WaitCallback callback, object state = null)
+        /// <summary>Runs the work on a background thread of its own and returns it (the callers keep it to name or abort it).</summary>
+        public static Thread __n4743aa14774120655797f80f(WaitCallback callback, object state = null)
         {
-            return QueueUserWorkItem(callback, state);
+            return StartThread(callback, state);
         }
 
         /// <summary>Runs the work on a background thread of its own.</summary>

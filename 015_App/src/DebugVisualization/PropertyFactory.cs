@@ -17,24 +17,27 @@ namespace DebugVisualization
         {
             ConnectionField p = null;
             string k = key.ToString();
+            // The written FPType kinds are the program's property type codes, as the builder's own
+            // settings use them (BackTestSettings, BuilderSettings): bool 4, int with bounds 0,
+            // double with bounds 1, string 3, a choice of strings 27, an int chosen from a combo 185.
 
             if (val is Boolean)
             {
-                p = new ConnectionField(k, val, FPType.Boolean, "property.General");
+                p = new ConnectionField(k, val, 4, "property.General");
             }
             else if (val is Int32)
             {
-                p = new ConnectionField(k, val, FPType.Integer, "property.General");
+                p = new ConnectionField(k, val, 0, "property.General");
             }
             else if (val is Double || val is Decimal)
             {
-                p = new ConnectionField(k, val, FPType.Double, "property.General");
+                p = new ConnectionField(k, val, 1, "property.General");
                 p.SetStep(0.01);
                 p.SetPrecision(2);
             }
             else if (val is string)
             {
-                p = new ConnectionField(k, val, FPType.String, "property.General");
+                p = new ConnectionField(k, val, 3, "property.General");
             }
             else
             {
@@ -42,16 +45,17 @@ namespace DebugVisualization
                 // yields null so the caller can tell it was skipped.
                 return null;
             }
-            if (p != null)
-            {
-                p.SetValuesSource(p.GetValuesSource());
-            }
+            // (The written code re-set each item's values source to itself here,
+            // p.SetValuesSource(p.GetValuesSource()); the program's property items have no values
+            // source.)
             switch (k)
             {
-                // This key replaces the item built above with an optimization-type field, so the
-                // values source set just before is not carried over.
+                // This key replaces the item built above with an optimization-type field.
                 case "Optimize":
-                    p = new ConnectionField(k, val, FPType.Optimization, "property.General");
+                    // The optimize direction, an int the settings then offer as a choice (Maximize /
+                    // Minimize ComboItems set by BackTestSettings): the program's int-combo type 185,
+                    // as BackTestSettings' other int choices (Range, OrderTriggerMode, OptAlgoType).
+                    p = new ConnectionField(k, val, 185, "property.General");
                     break;
                 // Probabilities are bounded to the closed range 0 to 1.
                 case "Mutation probability":
@@ -109,9 +113,8 @@ namespace DebugVisualization
                             mainsign.Add(o.ToString());
                         }
 
-                        spec = new ConnectionField(key.ToString(), val.ToString(), FPType.StringList,
+                        spec = new ConnectionField(key.ToString(), val.ToString(), 27,
                             "property.General", (string[]) mainsign.ToArray(typeof(string)));
-                        spec.SetValuesSource(spec.GetValuesSource());
                     }
                     else
                     {
@@ -122,7 +125,7 @@ namespace DebugVisualization
                     // there and the catch ends the whole loop early.
                     if (!string.IsNullOrEmpty(parentGroup))
                     {
-                        spec.SetParentGroup(parentGroup);
+                        spec.SetParentCategory(parentGroup);
                     }
 
                     // Hashtable key order is not defined, so item order may differ between runs.

@@ -33,9 +33,12 @@ namespace DocumentationRendering
         /// survived. A namespace is kept only if it has at least one type. With a null or empty
         /// filter, everything is kept except empty namespaces.
         /// </summary>
-        public DocNodeList<ConnectionNode> FilterTree(string filterString)
+        /// <remarks>The nodes are the program's tree nodes (ConnectionNode = App.Trees.FunctionNode): the
+        /// written label (Overload) is the node's Text, its XML element (XmlNode) the node's Tag and
+        /// its icon (ImageSource) the node's Image; the list is a plain List.</remarks>
+        public System.Collections.Generic.List<ConnectionNode> FilterTree(string filterString)
         {
-            DocNodeList<ConnectionNode> list = new DocNodeList<ConnectionNode>();
+            System.Collections.Generic.List<ConnectionNode> list = new System.Collections.Generic.List<ConnectionNode>();
 
             // With no document, an empty list is returned rather than throwing.
             if (xml == null)
@@ -62,11 +65,11 @@ namespace DocumentationRendering
 
                         ConnectionNode memberItem = CreateMemberItem(childNode);
                         // If filter is null or empty then we did not filter items
-                        if (string.IsNullOrEmpty(filterString) || memberItem.Overload.IndexOf(filterString, StringComparison.OrdinalIgnoreCase) >= 0)
+                        if (string.IsNullOrEmpty(filterString) || memberItem.Text.IndexOf(filterString, StringComparison.OrdinalIgnoreCase) >= 0)
                             classItem.ChildEntries.Add(memberItem);
                     }
                     // add every class with his members
-                    if (string.IsNullOrEmpty(filterString) || classItem.Overload.IndexOf(filterString, StringComparison.OrdinalIgnoreCase) >= 0 || classItem.ChildEntries.Count > 0)
+                    if (string.IsNullOrEmpty(filterString) || classItem.Text.IndexOf(filterString, StringComparison.OrdinalIgnoreCase) >= 0 || classItem.ChildEntries.Count > 0)
                         nsItem.ChildEntries.Add(classItem);
                 }
                 // Add only Namespaces with Items
@@ -81,8 +84,8 @@ namespace DocumentationRendering
         {
             return new ConnectionNode(node.Attributes["name"].Value)
             {
-                XmlNode = node,
-                ImageSource = ThemeManager.GetCurrent().ThemeBrushes.GetBitmap("j_evocode.intellisence.Icons.16x16.NameSpace.png", false)
+                Tag = node,
+                Image = ThemeManager.GetCurrent().ThemeBrushes.GetBitmap("j_evocode.intellisence.Icons.16x16.NameSpace.png", false)
             };
         }
 
@@ -90,8 +93,8 @@ namespace DocumentationRendering
         {
             return new ConnectionNode(node.Attributes["name"].Value)
             {
-                XmlNode = node,
-                ImageSource = ThemeManager.GetCurrent().ThemeBrushes.GetBitmap(GetTypeIconKey(node.Name), false)
+                Tag = node,
+                Image = ThemeManager.GetCurrent().ThemeBrushes.GetBitmap(GetTypeIconKey(node.Name), false)
             };
         }
 
@@ -107,8 +110,8 @@ namespace DocumentationRendering
 
             return new ConnectionNode(name)
             {
-                XmlNode = node,
-                ImageSource = ThemeManager.GetCurrent().ThemeBrushes.GetBitmap(GetMemberIconKey(node.Name), false),
+                Tag = node,
+                Image = ThemeManager.GetCurrent().ThemeBrushes.GetBitmap(GetMemberIconKey(node.Name), false),
             };
         }
 

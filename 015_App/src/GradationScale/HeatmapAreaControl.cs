@@ -24,14 +24,14 @@ namespace GradationScale
         private int width;
         private int height;
         private Point cursorLocation;
-        private __ndc05f121ce697de37cab6fb7.__n5b70f534abab1aa2bca21f58 filterMode;
+        private AreaFilterMode filterMode;
         private System.ComponentModel.IContainer components;
         #endregion
 
         #region Propertis
         public string Guid { get { return identifier; } }
         public __nb55de7d91e5a9861e34f6897.MapRenderer MapContainer { get { return mapContainer; } }
-        public __ndc05f121ce697de37cab6fb7.__n5b70f534abab1aa2bca21f58 FilterMode { get => filterMode; set => filterMode = value; }
+        public AreaFilterMode FilterMode { get => filterMode; set => filterMode = value; }
         #endregion
         #region Constructors
         public HeatmapAreaControl(__nb55de7d91e5a9861e34f6897.MapRenderer mapContainer, __ndbedf393a7d59a472c390fdf.__naed5d9bc41cf4a3710becc1e settings)
@@ -124,11 +124,11 @@ namespace GradationScale
             // the check. An empty sector list gives None.
             if (mapContainer.__n97a6b1d9c2544dfdc41aedcc().Count > 0 && mapContainer.__n97a6b1d9c2544dfdc41aedcc().All(sm => !sm.__na6fd15b10f33a7047d6079c5()))
             {
-                SetInfoState(__ndc05f121ce697de37cab6fb7.EmptyStateKind.FilteredOut);
+                SetInfoState(EmptyStateKind.FilteredOut);
             }
             else
             {
-                SetInfoState(__ndc05f121ce697de37cab6fb7.EmptyStateKind.None);
+                SetInfoState(EmptyStateKind.None);
             }
             // The state is set before the map is laid out against the current client rectangle.
             mapContainer.__n94eb6d196da4ecda5a677e24(ClientRectangle);
@@ -193,7 +193,7 @@ namespace GradationScale
                 // && binds tighter than ||, so the overlay is drawn when an empty state is set, or
                 // when the mode is Sectors and no sector area was built. Any other mode with empty
                 // lists still takes the normal path and draws only the background.
-                bool hasInfo = overlay.EmptyState != __ndc05f121ce697de37cab6fb7.EmptyStateKind.None || FilterMode == __ndc05f121ce697de37cab6fb7.__n5b70f534abab1aa2bca21f58.Sectors 
+                bool hasInfo = overlay.EmptyState != EmptyStateKind.None || FilterMode == AreaFilterMode.Sectors 
                     && sectorAreas.Count == 0;
                 if (hasInfo)
                 {
@@ -271,7 +271,7 @@ namespace GradationScale
             {
                 if (sector.__na6fd15b10f33a7047d6079c5())
                 {
-                    if (FilterMode == __ndc05f121ce697de37cab6fb7.__n5b70f534abab1aa2bca21f58.Sectors)
+                    if (FilterMode == AreaFilterMode.Sectors)
                     {
                         sectorAreas.Add(new HeatmapMessages.awn(sector, settings.ViewSettings));
                     }
@@ -286,7 +286,7 @@ namespace GradationScale
             {
                 if (industry.__na6fd15b10f33a7047d6079c5())
                 {
-                    if (FilterMode != __ndc05f121ce697de37cab6fb7.__n5b70f534abab1aa2bca21f58.Industries)
+                    if (FilterMode != AreaFilterMode.Industries)
                     {
                         subsectorAreas.Add(new HeatmapMessages.awl(industry, settings.ViewSettings));
                     }
@@ -331,7 +331,7 @@ namespace GradationScale
             return company;
         }
 
-        public void SetInfoState(__ndc05f121ce697de37cab6fb7.EmptyStateKind infoState)
+        public void SetInfoState(EmptyStateKind infoState)
         {
             overlay.EmptyState = infoState;
             hostSurface.NeedsRedraw = true;

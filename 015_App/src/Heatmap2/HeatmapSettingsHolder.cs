@@ -3,6 +3,8 @@ using System.Collections;
 using System.Xml;
 using Charts;
 using Resources;
+// The settings model the heatmap's settings derive from.
+using ChartSettings = Charting.ChartSettings;
 
 namespace Heatmap2
 {

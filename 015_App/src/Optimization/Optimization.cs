@@ -29,7 +29,11 @@ namespace Optimization
 		bool TestingPause { get; set; }
 	}
 
-	internal delegate void OptimizationEventHandler(OptimizerSource sender, ModuleMessageEventArgs eea);
+	/// <summary>
+	/// The sender is the back tester that raises it (BackTester.ExceptionOccurred passes itself; the
+	/// written sender type OptimizerSource is not in the program).
+	/// </summary>
+	internal delegate void OptimizationEventHandler(BackTester sender, ModuleMessageEventArgs eea);
 
 	internal delegate void OptimizerPassHandler(OptimizationRunner optimizer, OptimizationProgressEventArgs e);
 

@@ -158,7 +158,7 @@ namespace OrderEntry
 			((System.Windows.Forms.Control)(object)cancelButton).Name = "cancelButton";
 			((System.Windows.Forms.Control)(object)cancelButton).Size = new System.Drawing.Size(102, 26);
 			((System.Windows.Forms.Control)(object)cancelButton).TabIndex = 100;
-			cancelButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Red;
+			cancelButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.CancelButton;
 			((System.Windows.Forms.Control)(object)cancelButton).Text = "Cancel";
 			cancelButton.Tooltip = null;
 			cancelButton.TooltipSubButton = null;

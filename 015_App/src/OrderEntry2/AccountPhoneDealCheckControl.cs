@@ -349,7 +349,7 @@ namespace OrderEntry2
             this.butCheck.StandartContextMenuBehaviour = true;
             this.butCheck.TabIndex = 1;
             this.butCheck.TabStop = true;
-            this.butCheck.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Button;
+            this.butCheck.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Standard;
             this.butCheck.Text = "Check";
             this.butCheck.Click += new System.EventHandler(this.butCheck_Click);
             // 

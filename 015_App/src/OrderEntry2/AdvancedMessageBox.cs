@@ -188,7 +188,7 @@ namespace OrderEntry2
             if (buttons == MessageBoxButtons.OK)
             {
                 _okButton.Visible = false;
-                _cancelButton.Style = AdvancedButtonStyle.ButtonOK;
+                _cancelButton.Style = AdvancedButtonStyle.Standard;
                 _cancelButton.DialogResult = DialogResult.OK;
                 _cancelButton.Text = Localizer.GetString("general.messageBox.ok");
                 Icon = AdvancedMessageBoxIcon.Information;
@@ -1073,7 +1073,7 @@ namespace OrderEntry2
             _okButton.Name = "okButton";
             _okButton.Size = new Size(88, 25);
             _okButton.TabIndex = 0;
-			_okButton.Style = AdvancedButtonStyle.ButtonOK;
+			_okButton.Style = AdvancedButtonStyle.Standard;
 			_okButton.Click += okButton_Click;
 
             _cancelButton.DialogResult = DialogResult.Cancel;
@@ -1081,7 +1081,7 @@ namespace OrderEntry2
             _cancelButton.Name = "cancelButton";
             _cancelButton.Size = new Size(88, 25);
             _cancelButton.TabIndex = 1;
-			_cancelButton.Style = AdvancedButtonStyle.ButtonCancel;
+			_cancelButton.Style = AdvancedButtonStyle.CancelButton;
 			_cancelButton.Click += cancelButton_Click;
             
             _thirdButton.DialogResult = DialogResult.OK;
@@ -1089,7 +1089,7 @@ namespace OrderEntry2
             _thirdButton.Name = "thirdButton";
             _thirdButton.Size = new Size(88, 25);
             _thirdButton.TabIndex = 30;
-			_thirdButton.Style = AdvancedButtonStyle.ButtonOK;
+			_thirdButton.Style = AdvancedButtonStyle.Standard;
             _thirdButton.Visible = false;
 			_thirdButton.Click += thirdButton_Click;
             // 

@@ -104,7 +104,7 @@ namespace OrderEntry2
 		static ConnectionStatusBox()
 		{
 			LoadImages();
-			Core2.AppContext2.Current2().AddThemeReloadHandler(LoadImages);
+			Core2.AppContext2.Current2().AddThemeChangedHandler(new Action(LoadImages));
 		}
 
 		private static void LoadImages()
@@ -276,10 +276,10 @@ namespace OrderEntry2
 				connection.Connected -= UpdateState;
 				connection.Disconnected -= UpdateState;
 			}
-			Core2.AppContext2 obj = Core2.AppContext2.Current2();
+			var obj = Core2.AppContext2.Current2();
 			// This removes the static LoadImages handler that the static constructor registered
 			// once, so disposing any one instance removes it for all instances.
-			obj.RemoveThemeReloadHandler(LoadImages);
+			obj.RemoveThemeChangedHandler(new Action(LoadImages));
 			base.Dispose(disposing);
 		}
 

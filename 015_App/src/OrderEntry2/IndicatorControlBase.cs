@@ -210,7 +210,7 @@ namespace OrderEntry2
             }).ToList();
             // Preference columns are laid out only when at least one account has a defined
             // instrument type.
-            bool checkPreferences = accounts.Any(((Account acc) => acc.PrefferedInstrumentType != InstrumentType.Undefined));
+            bool checkPreferences = accounts.Any(((Account acc) => acc.PrefferedInstrumentType != global::LorbeVik.Cache.Instruments.InstrumentTypeEnum.UNKNOWN));
             int maxDealerWidth = AccountTypeMenuItem.GetMaxAccountTypeWidth(accounts);
             // Adds 28 pixels to the widest account text. For example, a widest text of 200 gives
             // 228, and a widest text of 150 gives 178, which is raised to 198.

@@ -361,7 +361,7 @@ namespace OrderEntry2
             sendButton.Name = "sendButton";
             sendButton.Size = new Size(98, 25);
             sendButton.TabIndex = 1;
-            sendButton.Style = AdvancedButtonStyle.Accept;
+            sendButton.Style = AdvancedButtonStyle.Standard;
             sendButton.Text = "Send";
             sendButton.Tooltip = null;
             sendButton.TooltipSubButton = null;

@@ -394,7 +394,7 @@ namespace OrderEntry2
                         value = accountItem.ManagementFee;
                         // Non-fixed fee types show as a percentage; a fixed fee shows with its fee
                         // currency.
-                        if (accountItem.ManagementFeeType != EMamManagementFeeType.FIXED)
+                        if (accountItem.ManagementFeeType != EMamManagementFeeType.FLAT_FEE)
                             return $"{value} %";
                         return $"{value} {accountItem.ManagementFeeCurrency}";
                     }

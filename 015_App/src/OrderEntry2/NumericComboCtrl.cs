@@ -364,7 +364,7 @@ namespace OrderEntry2
 		{
 			// Order sets priority: a pressed button wins over disabled, then error, focus and
 			// hover.
-			if (button.MainButtonState == AdvancedButtonState.MouseClick)
+			if (button.MainButtonState == AdvancedButtonState.Pressed)
 			{
 				button.CustomBorderPen = HoverBorderPen;
 			}

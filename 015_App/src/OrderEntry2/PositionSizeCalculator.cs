@@ -23,7 +23,7 @@ namespace OrderEntry2
 		{
 			get
 			{
-				return Rules.isAllowedRule("FUNCTION_POSITION_SIZING", null);
+				return global::TradeHistory.TradeApplication.Instance.TradeManager.IsFunctionAllowed("FUNCTION_POSITION_SIZING", null);
 			}
 		}
 		
@@ -184,7 +184,7 @@ namespace OrderEntry2
 				string link = Resources.Localizer.GetString("panel.OrderEntry.PositionSizeCalculator.Info.Link");
 				string text = Resources.Localizer.GetString("panel.OrderEntry.PositionSizeCalculator.Info.LinkText");
 				string message = Resources.Localizer.GetString("panel.OrderEntry.PositionSizeCalculator.Info");
-				AdvancedMessageBox.ShowLink(new MessageLink(link, text, string.Format(message, text)), Resources.Localizer.GetString("panel.OrderEntry.PositionSizeCalculator"), MessageBoxButtons.OK, ref positionSizeInfoShown, AdvancedMessageBoxIcon.Info, FindForm(), false);
+				AdvancedMessageBox.ShowLink(new MessageLink(link, text, string.Format(message, text)), Resources.Localizer.GetString("panel.OrderEntry.PositionSizeCalculator"), MessageBoxButtons.OK, ref positionSizeInfoShown, AdvancedMessageBoxIcon.Information, FindForm(), false);
 			}
 			this.PositionSizeModeCheckedChanged?.Invoke(sender, e);
 			// Manual editing stays disabled for as long as calculator mode is checked, and is

@@ -1264,7 +1264,7 @@ namespace Positions
         private void RemoveBrokerBars(int brokerId)
         {
             this.kel.SuspendLayout();
-            foreach (OrderEntry2.ValueBar bar in this.kht(brokerId))
+            foreach (OrderEntry2.ValueBar bar in this.GetBrokerBars(brokerId))
             {
                 this.kel.Controls.Remove(bar);
             }
@@ -1283,7 +1283,7 @@ namespace Positions
         {
             string brokerName;
             global::System.Collections.Generic.List<Accounts.AggressoBalanceItem> items = this.GetBrokerItems(brokerId, out brokerName);
-            global::System.Collections.Generic.List<OrderEntry2.ValueBar> bars = this.kht(brokerId);
+            global::System.Collections.Generic.List<OrderEntry2.ValueBar> bars = this.GetBrokerBars(brokerId);
             if (items.Count == 0 || bars.Count == 0)
             {
                 return;
@@ -1403,6 +1403,25 @@ namespace Positions
                 bar.ThemeChanged();
                 bar.aguo = new global::System.Drawing.SolidBrush(this.kfp.kjq(bar.aguo.Color));
             }
+        }
+
+        /// <summary>
+        /// The broker's four bars in the bar table, in the order AddBrokerBars added them (Buy, Sell,
+        /// Balance, Total): the value bars whose AggressorKey tag names that broker. Empty when the
+        /// broker has no bars.
+        /// </summary>
+        private global::System.Collections.Generic.List<OrderEntry2.ValueBar> GetBrokerBars(int brokerId)
+        {
+            global::System.Collections.Generic.List<OrderEntry2.ValueBar> list = new global::System.Collections.Generic.List<OrderEntry2.ValueBar>();
+            for (int i = 0; i < this.kel.Controls.Count; i++)
+            {
+                OrderEntry2.ValueBar bar = this.kel.Controls[i] as OrderEntry2.ValueBar;
+                if (bar != null && bar.Tag is OrderTypes.AggressorKey key && key.BrokerId == brokerId)
+                {
+                    list.Add(bar);
+                }
+            }
+            return list;
         }
 
         private global::System.Collections.Generic.List<OrderEntry2.ValueBar> GetBarsInColumn(int column)

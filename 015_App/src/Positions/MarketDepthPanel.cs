@@ -2173,7 +2173,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                 if (prop != null)
                 {
                     RoundLots = ((RoundingSetting)prop.GetValue()).IsRounded;
-                    LotsPrecision = (int)((RoundingSetting)prop.GetValue()).Precision;
+                    LotsPrecision = (int)((RoundingSetting)prop.GetValue()).NumericValue; // the precision value of "property.RoundedLotsPrecision"
                 }
 
                 PropertyItem fontProp = null;

@@ -80,7 +80,7 @@ namespace Positions
                 // Disallowed rows are collected first and removed afterwards, because removing
                 // while indexing forward would shift the list and skip rows.
                 ArrayList arrayList = new ArrayList();
-                List<IOrder> nList;
+                List<BaseOrderPosition> nList; // the orders whose SL/TP the quick change confirms (ConfirmSltpChange takes BaseOrderPosition)
                 for (int j = 0; j < selectedRows.Count; j++)
                 {
                     if (!AccountFilter.ConfirmForeignAccount(((OrderTableModel)selectedRows[j]).GetCurrentAccount()))
@@ -117,7 +117,7 @@ namespace Positions
                     }
                 }
 
-                nList = new List<IOrder>();
+                nList = new List<BaseOrderPosition>();
                 foreach (OrderTableModel row in selectedRows)
                 {
                     nList.Add(row.CurrentOrder);

@@ -728,6 +728,16 @@ namespace QuickTableControls
             return GetOrCreateRow(item);
         }
 
+        /// <summary>
+        /// Scrolls so that the row at that index (among the table's rows) is the first one shown: the
+        /// offset GetBorderWidth gives back, which the list panels save before a rebuild and restore after it.
+        /// </summary>
+        public void ScrollToPosition(int position)
+        {
+            scrollOffset = Math.Max(0, Math.Min(position, Math.Max(0, rows.Count - 1)));
+            RequestRepaint();
+        }
+
         /// <summary>The table is drawn again (RequestRepaint).</summary>
         public void Redraw()
         {

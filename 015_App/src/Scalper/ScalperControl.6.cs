@@ -280,14 +280,14 @@ namespace Scalper
 
 			UpdateCursor();
 
-			if ((m_positionInfoControl != null) && (!m_panel.ContainsPoint(e.X, e.Y)))
+			if ((m_positionInfoControl != null) && (!m_panel.HitTestArrow(e.X, e.Y)))
 			{
 				PositionInfoControl.PositionInfoTypeEnum typeEnum = m_positionInfoControl.GetInfoType(e);
 
 				if (typeEnum == PositionInfoControl.PositionInfoTypeEnum.None)
 				{
 					ToolTipManager.GetInstance().HideTooltip(this);
-					ToolTipManager.GetInstance().ResetToolTip();
+					ToolTipManager.GetInstance().ClearPending(); // drops a tooltip still waiting to appear
 				}
 				else
 				{

@@ -707,7 +707,7 @@ namespace Scalper
                 }
                 // In limited mode the account must support type 10031, otherwise type 10030. The
                 // check uses the default product type, not the one selected in the panel.
-                int securityCode = (settings.ScalperTradingModelType == ScalperTradingModelType.Limited) ? 10031 : 10030;
+                int securityCode = (settings.ScalperTradingModelType == ScalperTradingModelType.Limit) ? 10031 : 10030;
                 return AccountFilterEvaluator.Evaluate(new AccountFilter(new List<Account>
             {
                 account

@@ -683,9 +683,9 @@ namespace Scalper
             orderBuilder.SetPlacedFrom(PlacedFrom.SCALPER);
             orderBuilder.SetOrderTag(Utils.GetOrderTag(account, tradedInstrument));
 
-            // The order is sent with placedFrom 10030 at scalperLevelPrice, with default validity
+            // The order is sent with placedFrom 10030 at scalperLevelPrice, with the default validity of a market order (GetDefaultTif)
             // and no expiration time.
-            PlaceOrder(orderBuilder, tradedInstrument, account, 10030, scalperLevelPrice, 10001, amount, Utils.DefaultValidity, SelectedProductType, 0, false, false, 0, OrderSide.Limit, null, false, 0, OrderSide.Limit, null, false, 0, 0, true);
+            PlaceOrder(orderBuilder, tradedInstrument, account, 10030, scalperLevelPrice, 10001, amount, Utils.GetDefaultTif(10030, tradedInstrument), SelectedProductType, 0, false, false, 0, OrderSide.Limit, null, false, 0, OrderSide.Limit, null, false, 0, 0, true);
         }
 
     }

@@ -46,7 +46,7 @@ namespace Scalper
 
 			lastOrderInstrument.ModifyEntryOrderLot(Utils.GetProperAmount(account, instrument));
 
-			PlaceOrder(lastOrderInstrument, instrument, account, 10030, orderPrice, 10000, quantity, Utils.DefaultDuration, SelectedProductType
+			PlaceOrder(lastOrderInstrument, instrument, account, 10030, orderPrice, 10000, quantity, Utils.GetDefaultTif(10030, instrument), SelectedProductType
 				, 0d, false, false, 0d, OrderSide.Ticks, default(double?), false, 0d, OrderSide.Ticks, default(DateTime?), false, 0d, 0, true);
 		}
 

@@ -268,6 +268,8 @@ namespace Scalper
 		// The order-event piece (.6) marks the renderer's order brushes stale through this name.
 		private ScalperRenderer m_chartRenderer => scalperRenderer;
 		private VolumeBarPainter cumulativeVolumeRenderer => volumeBarPainter;
+		// The panel's "show cumulative" menu item reads and toggles the cumulative-volume bars as Cumulative.Enabled.
+		public VolumeBarPainter Cumulative => volumeBarPainter;
 		private VolumeBarPainter volumeIndicator => volumeBarPainter;
 		private TickRenderer quoteMode => tickRenderer;
 		private TimeSalesRenderer timeSalesSettings => timeSalesRenderer;

@@ -215,7 +215,7 @@ namespace Scalper
 							{
 								// The trigger price type decides the side of the quote; otherwise
 								// a position checks against the close side, bid for side 10000.
-								marketPrice = order.TriggerPriceType.Value == TriggerPrice.BID
+								marketPrice = order.TriggerPriceType.Value == TriggerPrice.Bid
 									? current.Symbol.LastQuote.BidSpread(current.GetAccount(), current.Symbol, true)
 									: current.Symbol.LastQuote.AskSpread(current.GetAccount(), current.Symbol, true);
 							}

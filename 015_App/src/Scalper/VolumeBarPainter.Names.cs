@@ -11,6 +11,8 @@ namespace Scalper
     public partial class VolumeBarPainter
     {
         public bool Visible { get { return visible; } set { visible = value; } }
+        // The scalper panel's menu switches the bars on and off under this name (= Visible).
+        public bool Enabled { get { return visible; } set { visible = value; } }
         public int WidthPercent { get { return barWidthPercent; } set { barWidthPercent = value; } }
         // The scalper hands the ladder's font to the bars (ScalperControl.3, on each theme/settings change); the sums are drawn in it.
         public Font TextFont { get { return valueFont; } set { valueFont = value; } }

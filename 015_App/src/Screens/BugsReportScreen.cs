@@ -281,7 +281,7 @@ namespace Screens
 
             // Marked not selectable so that clicking the remove cell acts as a button and does not
             // select the row.
-            row.Cells[1, true].Selectable = false;
+            row.Cells[1, true].IsSelectable = false;
         }
 
         private void AddScreenshot(System.Drawing.Image im, string text)
@@ -331,7 +331,7 @@ namespace Screens
             form.BringToFront();
         }
 
-        public static void ShowEventsReport(F.List<Instruments2.AlertMessage> events)
+        public static void ShowEventsReport(F.List<OrderTypes.LogEntry> events)
         {
             // A null list opens no window. An empty list opens the form with an empty comment.
             if (events == null)
@@ -349,10 +349,10 @@ namespace Screens
                     // Each event block starts with a marker line and shows the time converted to
                     // UTC, followed by type, action and the formatted comment. A blank line
                     // separates the blocks.
-                    stringBuilder.AppendLine("Time (UTC): " + events[i].Time.ToUniversalTime().ToString());
-                    stringBuilder.AppendLine("Type: " + events[i].GetTypeName());
-                    stringBuilder.AppendLine("Action: " + events[i].Action);
-                    stringBuilder.AppendLine("Comment: " + events[i].FormatComment(Core2.AppContext.AppSession().GetInstruments(), Core2.AppContext.AppSession().AccountData.DCache));
+                    stringBuilder.AppendLine("Time (UTC): " + events[i].dateTime.ToUniversalTime().ToString());
+                    stringBuilder.AppendLine("Type: " + events[i].GetEventTypeName());
+                    stringBuilder.AppendLine("Action: " + events[i].action);
+                    stringBuilder.AppendLine("Comment: " + events[i].ToDisplayString(TradeHistory.TradeApplication.Instance?.Session, Core2.AppContext.AppSession().AccountData.DCache));
                     stringBuilder.AppendLine("");
                 }
                 form.commentText.Text = stringBuilder.ToString();

@@ -151,7 +151,7 @@ namespace Screens
         public override void HideForm(object parameter = null)
         {
             // Returns early when already hidden, so callbacks cannot run twice.
-            if (!base.IsVisibleScreen()) return;
+            if (!base.IsShown) return;
             base.HideForm(parameter);
             // The cancel callback runs only when hiding with true and an instrument is selected;
             // callers of HideForm(false) or HideForm(null) skip it.

@@ -26,10 +26,21 @@ namespace Screens
         private string _itemId;
         private readonly List<AccountSelection.IItemListener> _listeners = new List<AccountSelection.IItemListener>();
 
-        public QuickTableItem(string text) : base(text)
+        /// <summary>
+        /// A row of a property table belongs to no session, so the row base gets no session settings; the text
+        /// and the state image the row used to hand its list-item base are kept on the row itself.
+        /// </summary>
+        public QuickTableItem(string text) : base((Session.SessionSettings)null)
         {
+            this.Text = text;
             this.StateImageIndex = _defaultStateImageIndex;
         }
+
+        /// <summary>The text the row was created with.</summary>
+        public string Text { get; set; }
+
+        /// <summary>The state image shown with the row (the shared default, 0, unless changed).</summary>
+        public int StateImageIndex { get; set; }
 
         #region Properties
 
@@ -192,7 +203,7 @@ namespace Screens
             item.Tag = Tag;
             item._checked = Checked;
             quickTable.GetOrCreateRow(item);
-            item.Row.Cells[1, true].IsReadOnly = false;
+            item.Row.Cells[1, true].ReadOnly = false;
             item.Row.Cells[1, true].Style = new QuickTableControls.CellStyle();
             item.Row.Cells[1, true].Style.EditorType = 4;
             return item;

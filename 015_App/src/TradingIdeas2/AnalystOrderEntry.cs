@@ -24,6 +24,9 @@ using DateTimePicker = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedDateT
 using DateTimePickerType = com.TalnoNor.Trading.controls.AdvancedStyle.DateTimePickerType;
 using Label = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel;
 using TextBox = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedTextBox;
+using TradingSignal = global::TradingIdeas.TradingSignal;
+using TradingSignalRequest = global::TradingIdeas.ReportRequest;
+using TradingStrategy = global::TradingIdeas.TradingIdea;
 
 namespace TradingIdeas2
 {
@@ -36,9 +39,15 @@ namespace TradingIdeas2
         private const int SkipValidationMode = 10031;
         private const int GoodTillDateDuration = 11003;
 
+        // The session the base order entry was built on (it keeps it as app) and that session's
+        // settings (the base's SessionSettings, the analyst's clock conversions), under the names the
+        // analyst's code reads them by.
+        private Charting.UserSession accountData => app;
+        private global::Session.SessionSettings timeZoneHelper => Core2.AppContext.AppSession().GetSettings();
+
         protected override int LeftControlWidth => 216;
 
-        public AnalystOrderEntry() : base(AppContext.AppSession().AccountData, AppContext.AppSession().TimeZoneHelper())
+        public AnalystOrderEntry() : base(AppContext.AppSession().AccountData, AppContext.AppSession().GetSettings())
         {
             IsTrailingStopEnabled = false;
             IsAdvancedQuantityVisible = false;
@@ -63,7 +72,7 @@ namespace TradingIdeas2
             expireDateEditbox.CustomFormat = "dd.MM.yyyy hh:mm";
             // The earliest expiry is now in the account's time zone. The latest is 31.12 23:59 of
             // the following year. Example: now in year Y gives a max of 31.12.(Y+1) 23:59.
-            var minDateTime = AppContext.AppSession().TimeZoneHelper().ToLocalTime(Utils.CurrentTime(), AppContext.AppSession().AccountData.DCache);
+            var minDateTime = AppContext.AppSession().GetSettings().ToLocalTime(Utils.GetServerTimeUtc(), AppContext.AppSession().AccountData.DCache);
             expireDateEditbox.MinDate = minDateTime;
             expireDateEditbox.MaxDate = new DateTime(minDateTime.Year + 1, 12, 31, 23, 59, 0);
             // The default expiry is 23:59 today by this machine's clock.
@@ -354,7 +363,7 @@ namespace TradingIdeas2
             if (!ValidateInput(false, false, OrderEntryState.GetOrderMode() != SkipValidationMode, true))
                 return;
 
-            var now = Utils.CurrentTime();
+            var now = Utils.GetServerTimeUtc();
             // The expiry is converted to server time and compared with the server clock cut down
             // to the whole minute, so both sides are on the same clock. Example: expiry 23:59, now
             // 14:30:45 → 14:30 → left is 9h29m.
@@ -406,7 +415,7 @@ namespace TradingIdeas2
             Image screenshot, byte[] attachedFile = null, string attachedFileExt = null)
         {
             // A null id means the request was not accepted, and nothing is polled.
-            var signalId = accountData.DCache.TradingIdeas.SendTradingIdea(new TradingSignalRequest(OrderEntryState, title, description, lifeTime, screenshot, attachedFile, attachedFileExt));
+            var signalId = accountData.DCache.TradingIdeas.PlaceTradeSignal(new TradingSignalRequest(OrderEntryState, title, description, lifeTime, screenshot, attachedFile, attachedFileExt));
             if (signalId == null)
                 return null;
 
@@ -415,7 +424,7 @@ namespace TradingIdeas2
             // poll leaves signal null, and the caller treats that as not sent.
             ThreadPool2.WaitUntil(10, 10, () =>
             {
-                signal = accountData.DCache.TradingIdeas.GetTradingIdeaInfo(signalId.Value);
+                signal = accountData.DCache.TradingIdeas.GetSignal(signalId.Value);
                 return signal != null;
             });
 
@@ -439,7 +448,7 @@ namespace TradingIdeas2
             if (result.IsValid && Duration == GoodTillDateDuration)
             {
                 var lifeTime = expireDateEditbox.Value - new DateTime(3000, 1, 1, 0, 0, 0, 0);
-                if (ExpireTime < Utils.ServerTime().AddMinutes((int)lifeTime.TotalMinutes))
+                if (ExpireTime < Utils.ServerTime.AddMinutes((int)lifeTime.TotalMinutes))
                     result = ValidationResult.Error(Localizer.GetString("panel.tradingIdeasV2.AnalystOE.Errors.LifetimeTif"));
             }
 
@@ -451,9 +460,9 @@ namespace TradingIdeas2
             // no current account, no strategy matches.
             var hasStrategy = false;
             var account = AppContext.AppSession().AccountData.GetAccountCache().GetCurrentAccount();
-            foreach (TradingStrategy strategy in accountData.DCache.TradingIdeas.GetStrategies())
+            foreach (TradingStrategy strategy in accountData.DCache.TradingIdeas.Strategies)
             {
-                if (strategy != null && account != null && strategy.GetAnalystLogin() == account.UserLogin)
+                if (strategy != null && account != null && strategy.Title == account.UserLogin)
                 {
                     hasStrategy = true;
                     break;
@@ -466,8 +475,8 @@ namespace TradingIdeas2
             // The check runs in local time, the same clock as the picker. The error hint on the
             // picker follows only this check. It is hidden whenever this branch is not taken, even
             // when an earlier rule has already failed.
-            if (result.IsValid && AppContext.AppSession().TimeZoneHelper() != null
-                && AppContext.AppSession().TimeZoneHelper().ToLocalTime(Utils.CurrentTime(), AppContext.AppSession().AccountData.DCache) > expireDateEditbox.ToValue)
+            if (result.IsValid && AppContext.AppSession().GetSettings() != null
+                && AppContext.AppSession().GetSettings().ToLocalTime(Utils.GetServerTimeUtc(), AppContext.AppSession().AccountData.DCache) > expireDateEditbox.ToValue)
             {
                 result = ValidationResult.Error(Localizer.GetString("panel.tradingIdeasV2.AnalystOE.Errors.ExpirationDateLesscurrentTime"));
                 ErrorHintManager.ShowError(expireDateEditbox, AppContext2.Current2().GetString("screen.error.title"), result.GetMessage(), ErrorHintKind.Default, true);
@@ -528,7 +537,7 @@ namespace TradingIdeas2
         public override void ThemeChanged()
         {
             if (sendIdeaButton != null)
-                sendIdeaButton.Font = AppContext2.Current2().Fonts().ButtonFont();
+                sendIdeaButton.Font = AppContext2.Current2().Fonts.GetButtonFont();
 
             base.ThemeChanged();
 
@@ -539,8 +548,8 @@ namespace TradingIdeas2
             if (titleLabel == null)
                 return;
 
-            titleLabel.Font = AppContext2.Current2().Fonts().RegularFont();
-            titleTextBox.Font = AppContext2.Current2().Fonts().RegularFont();
+            titleLabel.Font = AppContext2.Current2().Fonts.RegularFont();
+            titleTextBox.Font = AppContext2.Current2().Fonts.RegularFont();
 
             var btn1Image = AppContext2.Current2().ThemeColors.GetBitmap("v_trading_ideas.chart_default.png", false);
             var btn1Hover = AppContext2.Current2().ThemeColors.GetBitmap("v_trading_ideas.chart_hover.png", false);
@@ -769,7 +778,7 @@ namespace TradingIdeas2
         {
             // The instrument changes only when the lookup finds it and its type is supported.
             // Otherwise the panel keeps its current one.
-            var symbol = await ((InstrumentCache)accountData.GetInstrumentCache()).GetForLookupByDescriptionAsync(newInstrDescr);
+            var symbol = await ((App.DataSource.InstrumentCache)accountData.GetInstrumentCache()).GetForLookupByDescriptionAsync(newInstrDescr);
             if (symbol != null && InstrumentTypeHelper.IsSupported(symbol.InstrType))
                 ChangeInstrumentAsync(newInstrDescr);
         }

@@ -28,6 +28,12 @@ namespace TradingIdeas2
     [ScreenName("TradingIdeaAdvancedOE")]
     public partial class TradingIdeaAdvancedOrderEntry : AdvancedOrderEntry
     {
+        /// <summary>The order entry of a trading-idea card, on the session's data and settings.</summary>
+        public TradingIdeaAdvancedOrderEntry(Core2.AppContext app) : base(app.AccountData, app.GetSettings())
+        {
+            InitializeComponent();
+        }
+
         public TradingIdeaData TradingIdea { get { return tradingIdea; } set { tradingIdea = value; Populate(); } }
         public bool ValidateIdeaRemoval { get { return ideaWasRemoved; } set { ideaWasRemoved = value; } }
         /// <summary>

@@ -787,7 +787,7 @@ namespace TradingIdeas2
       this.BackColor = GetBackgroundColor();
       labelLifeTime.BackgroundBrush = AppContext2.Current2().ThemeColors.Brushes.LifeTimeBackgroundBrush();
       labelLifeTime.ProgressBrush = AppContext2.Current2().ThemeColors.Brushes.LifeTimeProgressBrush();
-      labelLifeTime.ForegroundBrush = AppContext2.Current2().ThemeColors.Brushes.LifeTimeForegroundBrush();
+      labelLifeTime.ForegroundBrush = AppContext2.Current2().ThemeColors.Brushes.TradingIdeaLifeTimeForeBrush;
       chartControl?.ThemeChanged();
       commentControl?.ThemeChanged();
       orderEntry?.ThemeChanged();

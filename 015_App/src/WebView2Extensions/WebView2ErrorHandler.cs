@@ -4,6 +4,7 @@ using App.Trading.Ui;
 using com.TalnoNor.Trading.controls.element;
 using com.TalnoNor.Trading.language;
 using com.TalnoNor.Trading.util;
+using Link = OrderEntry2.MessageLink;
 
 namespace WebView2Extensions
 {
@@ -32,7 +33,7 @@ namespace WebView2Extensions
                 
                 // The link lets the user open the download page from the dialog; the dontShowAgain
                 // result is not used afterwards.
-                MessageBoxHelper.Show(new Link(runtimeDownloadUrl, runtimeDownloadUrl, $"{TEXT}"), title,
+                MessageBoxHelper.ShowLink(new Link(runtimeDownloadUrl, runtimeDownloadUrl, $"{TEXT}"), title,
                     MessageBoxButtons.OK, ref dontShowAgain,
                     AdvancedMessageBoxIcon.Error, parentForm, false);
             }

@@ -121,6 +121,13 @@ namespace AdvancedControls
 
 		public void SetLargeStep(decimal step) => LargeIncrement = step;
 
+		/// <summary>Method names of CustomBorderColor, DecimalPlaces and RoundToValue.</summary>
+		public void SetCustomBorderColor(Color color) => CustomBorderColor = color;
+
+		public int GetDecimalPlaces() => DecimalPlaces;
+
+		public void SetRoundToValue(decimal value) => RoundToValue = value;
+
 		/// <summary>Whether the value is correct (CorrectValue: in range, no error set).</summary>
 		public bool IsValid() => CorrectValue;
 

@@ -363,6 +363,12 @@ namespace Drawing
 
 		public Font GetSmallestFont() => Font10;
 
+		public Font LargeFont => GetLargeFont();
+
+		public Font MediumFont => GetMediumFont();
+
+		public Font GetCaptionFont() => CaptionFont;
+
 		public FontFamily GetFontFamily() => DrawingFontFamily;
 
 		public Font FormFont

@@ -28,6 +28,19 @@ namespace Resources
         public static int FormatDate(int year, int month, int day) { return new System.DateTime(year, month, day).Day; }
 
         /// <summary>
+        /// The times in force (ActiveTradeManager's tables): the codes in the order the order
+        /// entries list them, their names at the same positions, and the name of one code.
+        /// </summary>
+        public static int[] TifOrder => global::Charting.ActiveTradeManager.TifCodes;
+        public static int[] TifTypes => global::Charting.ActiveTradeManager.TifCodes;
+        public static string[] TifNames => global::Charting.ActiveTradeManager.TifNames;
+        public static string[] TifTypeNames => global::Charting.ActiveTradeManager.TifNames;
+        public static string GetTifName(int tif) { return global::Charting.ActiveTradeManager.GetTifName(tif); }
+
+        /// <summary>The open-file filter of the table import (CSV files).</summary>
+        public static string TextOpenFileFilter => global::Charting.ActiveTradeManager.CsvFileFilter;
+
+        /// <summary>
         /// The kinds of client program a user logs in with (the int code of User.ClientType).
         /// </summary>
         public enum ClientKind

@@ -68,6 +68,28 @@ namespace Resources
             return MyScriptsStrategiesFolder;
         }
 
+        /// <summary>The script explorer's roots: the user's data folder, the program's folder, and the user's strategies.</summary>
+        public static string GetUserDataDir()
+        {
+            return AppDataAppFolder;
+        }
+
+        public static string GetInstallDir()
+        {
+            return ApplicationFolder;
+        }
+
+        public static string GetStrategiesFolder()
+        {
+            return MyScriptsStrategiesFolder;
+        }
+
+        /// <summary>A system folder (Environment.GetFolderPath).</summary>
+        public static string GetFolderPath(System.Environment.SpecialFolder folder)
+        {
+            return System.Environment.GetFolderPath(folder);
+        }
+
         #endregion
 
         #region The chart's folders

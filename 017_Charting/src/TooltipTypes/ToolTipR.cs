@@ -181,6 +181,33 @@ namespace TooltipTypes
             ClearPending();
         }
 
+        /// <summary>The panels' names of SetToolTip: the control's tooltip text from now on.</summary>
+        public void RegisterToolTip(Control control, string text, bool showImmediate, bool forceShow)
+        {
+            SetToolTip(control, text, showImmediate, forceShow);
+        }
+
+        public void AddTooltip(Control control, string text)
+        {
+            SetToolTip(control, text, false, false);
+        }
+
+        /// <summary>The text the control's tooltip shows (empty: none).</summary>
+        public string GetToolTip(Control control)
+        {
+            return ToolTipForm.Instance.GetTipText(control);
+        }
+
+        public string Text(Control control)
+        {
+            return GetToolTip(control);
+        }
+
+        public void ResetToolTip()
+        {
+            ClearPending();
+        }
+
         #endregion
     }
 }

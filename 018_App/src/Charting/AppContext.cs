@@ -228,6 +228,10 @@ namespace Charting
 		/// <summary>The settings the table rows (Accounts.TableItemBase) are built with, under the chart tables' names.</summary>
 		public global::Session.SessionSettings GetTextHandler() { return this.GetSettings(); }
 		public global::Session.SessionSettings GetTableSettings() { return this.GetSettings(); }
+		/// <summary>GetController, GetTableContext, GetInstanceId: more names the table rows (TableItemBase, whose only constructors take the session settings) are built with.</summary>
+		public global::Session.SessionSettings GetController() { return this.GetSettings(); }
+		public global::Session.SessionSettings GetTableContext() { return this.GetSettings(); }
+		public global::Session.SessionSettings GetInstanceId() { return this.GetSettings(); }
 		/// <summary>The user's session settings (lots mode, time zone ...) under the order entries' name.</summary>
 		public global::Session.SessionSettings GetUserSettings() { return this.GetSettings(); }
 		public global::Session.SessionSettings TradingSettings { get { return this.GetSettings(); } }

@@ -228,6 +228,7 @@ namespace Charting
 
 		public App.DataSource.InstrumentCache GetInstrumentCache() { return this.DCache?.Instruments; }
 		public App.DataSource.InstrumentCache GetInstrumentsCache() { return this.GetInstrumentCache(); }
+		public App.DataSource.InstrumentCache InstrumentsCache() { return this.GetInstrumentCache(); }
 		public App.DataSource.InstrumentCache GetInstruments() { return this.GetInstrumentCache(); }
 		public App.DataSource.InstrumentCache Instruments { get { return this.GetInstrumentCache(); } }
 		public App.DataSource.InstrumentCache InstrumentCache { get { return this.GetInstrumentCache(); } }

@@ -26,6 +26,9 @@ namespace Connections {
     /// Properties list, and callBack reads that list back. Clone goes through the same round trip.
     /// </summary>
     public class VendorConnection : ConnectionBase, IDisposable, ActionBase, ICloneable {
+        /// <summary>The connection's name (Name), as the status box shows it.</summary>
+        public string GetName() { return Name; }
+
         // -----------------------------------------------------------------
         // key constants
         // -----------------------------------------------------------------

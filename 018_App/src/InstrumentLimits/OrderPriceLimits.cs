@@ -13,6 +13,10 @@ namespace InstrumentLimits {
   /// raw limit becomes a price.
   /// </summary>
   public class OrderPriceLimits {
+    // The watchlist row's names of HighLimit / LowLimit.
+    public double getHighLimit() { return HighLimit; }
+    public double getLowLimit() { return LowLimit; }
+
     private readonly GAIB instrument;
     private double upperLimit = double.NaN;
     private double lowerLimit = double.NaN;

@@ -31,5 +31,9 @@ namespace OrderTypes
         public double Balance { get { return TotalBalance; } }
         public double Equity { get { return TotalEquity; } }
         public double AvailableMargin { get { return TotalFreeMargin; } }
+
+        /// <summary>The group's quantity (in lots) under the MAM confirm form's method names (Quantity).</summary>
+        public double GetQuantity() { return Quantity; }
+        public void SetQuantity(double quantity) { Quantity = quantity; }
     }
 }

@@ -8,6 +8,9 @@ namespace OrderTypes
 	/// </summary>
 	public class Condition : ICloneable
 	{
+		/// <summary>The condition's value (Value), as the alert editors read it.</summary>
+		public ConditionValue GetValue() { return Value; }
+
 		public ComparisonOperator OperatorType;
 
 		/// <summary>The comparison (the alert condition editor's name for OperatorType).</summary>

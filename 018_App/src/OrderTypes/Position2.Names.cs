@@ -24,5 +24,7 @@ namespace OrderTypes
 
 		/// <summary>The position's open profit or loss (GetProfit), in the account's currency when asked.</summary>
 		public double GetProfitLoss(bool useAccountCurr) => GetProfit(useAccountCurr);
+
+		public com.TalnoNor.Trading.cache.Positions.OptionExerciseStatus? GetExerciseStatus() => ExerciseStatus;
 	}
 }

@@ -145,6 +145,7 @@ namespace OrderTypes
 
 		/// <summary>The order's or position's id as the modify screens read it (PositionId).</summary>
 		public string GetOrderID() => this.PositionId;
+		public string GetOrderId() => GetOrderID();
 
 		/// <summary>A buy (long) order or position.</summary>
 		public bool IsLong() => this.Operation == 10000;

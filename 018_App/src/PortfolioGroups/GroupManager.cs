@@ -14,6 +14,8 @@ namespace PortfolioGroups
 {
     public class GroupManager
     {
+        public void removeGroup(AccountGroup group) { RemoveGroup(group); }
+
         /// <summary>
         /// Raised after every Load, including one with empty data or no change.
         /// </summary>

@@ -244,6 +244,7 @@ namespace ProjectModel
         }
 
         public ProjectType Type => ProjectType;
+        public ProjectType GetProjectType() { return ProjectType; }
 
         public string Author => author;
 

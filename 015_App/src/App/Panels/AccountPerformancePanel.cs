@@ -60,7 +60,10 @@ namespace App.Panels
         private int TimeSecond;
         private System.ComponentModel.IContainer components;
         /// <summary>The application context the panel was made with (the ctor sets it; the account data is read through it).</summary>
-        private Core2.AppContext Application { get; set; }
+        protected Core2.AppContext Application { get; set; }
+
+        /// <summary>The panel's content area (the control panel the performance view is added to); derived panels put their own view there.</summary>
+        protected AdvancedControlPanel contentPanel => mainPanel;
 
         public override bool ShowToolBar
         {

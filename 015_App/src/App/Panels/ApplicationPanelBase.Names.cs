@@ -164,6 +164,19 @@ namespace App.Panels
             set { isMenuButtonVisible = value; }
         }
 
+        /// <summary>SaveAsDefaultVisible and IsSaveable under the names the portfolio drawdown panels set.</summary>
+        public bool ShowSaveDefault
+        {
+            get { return SaveAsDefaultVisible; }
+            set { SaveAsDefaultVisible = value; }
+        }
+
+        public bool CanBeSaved
+        {
+            get { return IsSaveable; }
+            set { IsSaveable = value; }
+        }
+
         /// <summary>ShowToolBar under the name the embedded portfolio panels set.</summary>
         public bool ToolbarIsVisible
         {

@@ -33,6 +33,8 @@ namespace App.Panels
         private System.Threading.Timer _updateTimer;
         private object _updateLock;
         private bool _isUpdating;
+        /// <summary>The account selector bar is allowed (a multi-account user): only then does ShowToolBar toggle it.</summary>
+        private bool showHideMenu;
         private object _lock;
         private IContainer components;
 

@@ -62,6 +62,12 @@ namespace App.Runtime {
         public Pen GetStaticButtonsSmallerCellsHoverPen() { return InputBorderHoverPen; }
         public Pen GetErrorStatePen() { return InputBorderErrorPen; }
 
+        /// <summary>An input's border pens by state, as the numeric combo loads them (beside GetErrorBorderPen).</summary>
+        public Pen GetDefaultBorderPen() { return InputBorderPen; }
+        public Pen GetHoverBorderPen() { return InputBorderHoverPen; }
+        public Pen GetFocusedBorderPen() { return InputBorderActivePen; }
+        public Pen GetDisabledBorderPen() { return InputBorderDisabledPen; }
+
         /// <summary>
         /// A message window's texts and confirm area (AdvancedInfoPlusMessageForm): the label text and
         /// its shadow, the alternative (value) label text and shadow, the etched divider above the

@@ -986,6 +986,9 @@ namespace Trading.Orders
         public static string Format(double value, int decimals) { return FormatPriceText(value, decimals); }
         public static string FormatDecimal(double value, int decimals) { return FormatPriceText(value, decimals); }
 
+        /// <summary>The name shown for the instrument (DisplayName: its alias, else short or full name).</summary>
+        public string GetDisplayName() { return DisplayName; }
+
         /// <summary>
         /// Counts the ticks from openPrice to lastPrice, signed by signOper. It returns 0 for a
         /// zero or NaN input. Rounding depends on the type: 1 decimal for odd-precision fractional

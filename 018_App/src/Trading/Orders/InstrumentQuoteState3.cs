@@ -186,6 +186,18 @@ public class InstrumentQuoteState3
 	public string GetLastSource() { return GetLastVenue(); }
 	public string GetBidSource() { return GetBidVenue(); }
 	public string GetAskSource() { return GetAskVenue(); }
+	// The watchlist row's lower-case names of the same values.
+	public long getOpenInterest() { return OpenInterest; }
+	public double? getHigh52() { return GetHigh52(); }
+	public double? getLow52() { return GetLow52(); }
+	public double getOpen(Account account) { return GetOpen(account); }
+	public double getPrevClose(Account account) { return GetPrevClose(account); }
+	public double getPrevSettlementPrice() { return PrevSettlementPrice; }
+	public double getReferencePrice() { return ReferencePrice; }
+	public string strOpen(Account account) { return StrOpen(account); }
+	public string strPrevClose(Account account) { return StrPrevClose(account); }
+	public string strReferencePrice() { return StrReferencePrice(); }
+	public string strOpenInterest() { return FormatOpenInterest(); }
 	private bool? isHalted;
 	public bool? IsHalted
 	{

@@ -231,6 +231,8 @@ namespace Trading.Orders
 			}
 		}
 
+		public string GetCareComment() { return CareComment; }
+
 		public string CareComment
 		{
 			get

@@ -61,5 +61,8 @@ namespace Trading.Orders
         public string GetExternalOrderId() => ExternalOrderId;
 
         public InstrumentTypeEnum GetInstrumentType() => InstrumentType;
+
+        /// <summary>The builder trades panel's name of TradableId.</summary>
+        public string TradableID => TradableId;
     }
 }

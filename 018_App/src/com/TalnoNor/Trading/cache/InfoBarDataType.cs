@@ -5,6 +5,10 @@ namespace com.TalnoNor.Trading.cache
     {
         Account,
         Symbol,
-        Clock
+        Clock,
+
+        // The info-bar settings screen's name of the symbol item (the same value: saved settings that
+        // parse either name read the same item).
+        Symbols = Symbol
     }
 }

@@ -53,6 +53,8 @@ namespace com.TalnoNor.Trading.util
 
         public static int GetPrecision(double value, int min, int max) { return Utils.GetDecimalPlaces(value, min, max); }
 
+        public static int getPrecision(double value, int min, int max) { return Utils.GetDecimalPlaces(value, min, max); }
+
         public static int Roundd(double value, int min, int max) { return Utils.GetDecimalPlaces(value, min, max); }
 
         public static int __n5d9c1d2cf46aaad8fd238749(double value, int min, int max) { return Utils.GetDecimalPlaces(value, min, max); }
@@ -74,6 +76,8 @@ namespace com.TalnoNor.Trading.util
 
         /// <summary>A date in the user's date format.</summary>
         public static string FormatDate(DateTime value) { return value.ToString(Utils.getDateFormat()); }
+
+        public static string formatDate(DateTime value) { return Utils.FormatDate(value); }
 
         /// <summary>The server's time in UTC (ServerUtcTime).</summary>
         public static DateTime GetUTCdatetime() { return Utils.ServerUtcTime; }

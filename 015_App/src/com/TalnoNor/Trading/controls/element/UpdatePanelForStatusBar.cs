@@ -52,7 +52,12 @@ namespace com.TalnoNor.Trading.controls.element
         public UpdatePanelForStatusBar(StatusBar newStatusBar) : base(newStatusBar)
         {
             shiftSize = 10;
-            _sf = (StringFormat)StringFormats.NoWrapLeftCenterNoClip.Clone();
+            // One line, left, vertically centred, not clipped (no shared layout of that kind exists in this program).
+            _sf = new StringFormat(StringFormatFlags.NoWrap | StringFormatFlags.NoClip)
+            {
+                Alignment = StringAlignment.Near,
+                LineAlignment = StringAlignment.Center
+            };
 
             ApplyTheme();
             RefreshLocalization();
@@ -183,7 +188,8 @@ namespace com.TalnoNor.Trading.controls.element
 
         public override void RefreshLocalization()
         {
-            _font = ThemeManager.GetInstance().GetFonts().GetStatusBarFont();
+            // The status bar's own font (12px regular), the one the other status-bar panels draw with.
+            _font = _parent.Font;
             _notificationText = Localizer.GetString("NewStatusBar.Update");
             // The width depends on the localized text and font, so it is measured again after they
             // change.
