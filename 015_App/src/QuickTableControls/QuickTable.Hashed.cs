@@ -89,6 +89,19 @@ namespace QuickTableControls
             set { AllowSorting = value; }
         }
 
+        /// <summary>The time-zone list's and the orders grid's name for the same switch (= AllowSorting).</summary>
+        public bool AllowColumnSorting
+        {
+            get { return AllowSorting; }
+            set { AllowSorting = value; }
+        }
+
+        /// <summary>The portfolio positions panel's name for UpdateAllItems (the rows take their items' new values).</summary>
+        public void UpdateRows(bool fullUpdate)
+        {
+            UpdateAllItems(fullUpdate);
+        }
+
         public bool EnableColumnResize
         {
             get { return AllowColumnResize; }

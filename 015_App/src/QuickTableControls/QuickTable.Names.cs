@@ -35,6 +35,12 @@ namespace QuickTableControls
             set { allowContextMenu = value; }
         }
 
+        public bool ShowPopupMenu
+        {
+            get { return allowContextMenu; }
+            set { allowContextMenu = value; }
+        }
+
         /// <summary>A right click on the header opens the column menu (columns manager, hiding ...).</summary>
         public bool ShowColumnMenu
         {
@@ -102,6 +108,19 @@ namespace QuickTableControls
         {
             get { return allowColumnMove; }
             set { allowColumnMove = value; }
+        }
+
+        /// <summary>A header dragged sideways moves its column (= AllowColumnMove).</summary>
+        public bool AllowHeaderDrag
+        {
+            get { return allowColumnMove; }
+            set { allowColumnMove = value; }
+        }
+
+        public bool AllowSort
+        {
+            get { return AllowSorting; }
+            set { AllowSorting = value; }
         }
 
         public bool IsColumnMovable
@@ -295,6 +314,12 @@ namespace QuickTableControls
         }
 
         public bool VerticalScrollBar
+        {
+            get { return showVerticalScroll; }
+            set { showVerticalScroll = value; }
+        }
+
+        public bool VerticalScrollVisible
         {
             get { return showVerticalScroll; }
             set { showVerticalScroll = value; }

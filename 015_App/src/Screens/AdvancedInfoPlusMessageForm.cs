@@ -43,8 +43,8 @@ namespace Screens
             Height = 45 + fields.Count * 20 + _messageHeight + 82;
             // The check box is shown only while the message is still enabled, so it appears
             // checked whenever it is visible.
-            showNextTimeCheckBox.Checked = com.TalnoNor.Trading.util.Utils.ShowInfoPlusMessage;
-            showNextTimeCheckBox.Visible = com.TalnoNor.Trading.util.Utils.ShowInfoPlusMessage;
+            showNextTimeCheckBox.Checked = com.TalnoNor.Trading.util.Utils.RunOverNightMarginNotificationMessageHandler;
+            showNextTimeCheckBox.Visible = com.TalnoNor.Trading.util.Utils.RunOverNightMarginNotificationMessageHandler;
             ThemeChanged();
             LocalizeTexts();
         }
@@ -64,7 +64,7 @@ namespace Screens
         private void OkButtonClick(object sender, EventArgs e)
         {
             // Unchecking before OK saves the choice, so the message stops showing later.
-            com.TalnoNor.Trading.util.Utils.ShowInfoPlusMessage = showNextTimeCheckBox.Checked;
+            com.TalnoNor.Trading.util.Utils.RunOverNightMarginNotificationMessageHandler = showNextTimeCheckBox.Checked;
             Close();
         }
 

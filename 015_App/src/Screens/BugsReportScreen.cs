@@ -45,10 +45,10 @@ namespace Screens
             // Building it still consumes one value from the shared item id counter.
             attachmentsTable.BindTable(new AttachmentItem(null, null), null);
             attachmentsTable.Dock = System.Windows.Forms.DockStyle.Fill;
-            attachmentsTable.CellBorders = QuickTableControls.CellBorderStyle2.None;
+            attachmentsTable.CellBorderStyle = QuickTableControls.CellBorderStyle2.None;
             attachmentsTable.DisplayMode = QuickTableControls.TableSelectionMode.None;
             attachmentsTable.HeaderVisible = false;
-            attachmentsTable.ShowRowLines = false;
+            attachmentsTable.ShowRowBorders = false;
             // Fires when a row's button cell is clicked. The handler removes the row by its ItemId
             // and then resizes the panel.
             attachmentsTable.AfterButtonItem += new QuickTableControls.QuickTable.AfterButtonHandler(OnRemoveButtonClick);

@@ -70,11 +70,11 @@ namespace TradingIdeas2
                 return;
 
             // Skips the relayout when the same idea comes in again with unchanged disclosure text.
-            if (strategy == stragegy && stragegy.getRiskDisclosure() == disclosureLabel.Text)
+            if (strategy == stragegy && stragegy.Note == disclosureLabel.Text)
                 return;
 
             strategy = stragegy;
-            disclosureLabel.Text = stragegy.getRiskDisclosure();
+            disclosureLabel.Text = stragegy.Note;
 
             ArrangeControls();
         }

@@ -1520,9 +1520,18 @@ namespace OrderTypes
 
         public double GetStopLossPrice() => this.StopLossPrice;
 
+        /// <summary>The stop-loss value as set (NaN: none; its kind is SlPriceType), = GetStopLossPrice.</summary>
+        public double GetStopLoss() => this.StopLossPrice;
+
+        /// <summary>The take-profit value as set (NaN: none; its kind is TpPriceType), = GetTakeProfitPrice.</summary>
+        public double GetTakeProfit() => this.TakeProfitPrice;
+
         public double GetTakeProfitPrice() => this.TakeProfitPrice;
 
         public double GetStopLossLimitPrice() => this.StopLossLimitPrice;
+
+        /// <summary>The stop-loss limit value as set (NaN: none), = GetStopLossLimitPrice.</summary>
+        public double GetStopLossLimit() => this.StopLossLimitPrice;
 
         public double GetStopLossOffset() => this.StopLossTicks;
 

@@ -114,7 +114,7 @@ namespace com.TalnoNor.Trading.controls.element
                 ? target
                 : new Rectangle(target.Location.X + ELEMENTS_PADDING, target.Location.Y, _icon.Size.Width, target.Height);
 
-            ThemeManager.DrawBorderRectWithPressedBtn(gr, backgroundBrush, _pen, target, null, AdvancedButtonGroupLocation.None, true, 7);
+            ThemeManager.DrawButtonFrame(gr, backgroundBrush, _pen, target, null, AdvancedButtonGroupLocation.None, true, 7);
             gr.DrawImageUnscaledAndClipped(_icon, ThemeManager.GetImageRect(rightRec, _icon.Size));
 
             if (!_hideText && !string.IsNullOrEmpty(_notificationText))
