@@ -58,6 +58,8 @@ public partial class AppContext2
 	public Drawing.AppFonts GetFontSchema() { return this.GetFonts(); }
 	public Drawing.AppFonts GetButtonFont() { return this.GetFonts(); }
 	public Drawing.AppFonts GetPanelHeadersFont() { return this.GetFonts(); }
+	/// <summary>The chart's font set (its label font: GetThemeSettings().GetLabelFont()).</summary>
+	public global::AppHost.FontSet GetThemeSettings() { return global::AppHost.AppContext2.GetInstance().GetFontSet(); }
 
 	/// <summary>
 	/// The handler (any parameterless delegate) runs each time the theme changes.
@@ -71,6 +73,8 @@ public partial class AppContext2
 	public void AddThemeChangedHandler(RefreshCallback handler) { this.AddThemeChangedHandler((System.Delegate)handler); }
 	public void RemoveThemeChangedHandler(RefreshCallback handler) { this.RemoveThemeChangedHandler((System.Delegate)handler); }
 	/// <summary>The handler (re)loads the caller's theme images when the theme changes; a base handler runs before the others.</summary>
+	/// <summary>Restyles a control and its children for the current theme (each theme listener in the tree, parents first).</summary>
+	public static void ApplyTheme(System.Windows.Forms.Control control) { global::App.Runtime.ThemeManager.ApplyThemeRecursive(control); }
 	public void RegisterPalette(System.Delegate handler, bool baseType = false) { global::App.Runtime.ThemeManager.Instance.AddThemeChangedHandler(handler, baseType); }
 	public void AddThemeChangedHandler(System.Delegate handler, bool baseType) { this.RegisterPalette(handler, baseType); }
 

@@ -464,6 +464,12 @@ namespace AccountImport
             return instruments;
         }
 
+        /// <summary>The import of one row of the import dialog (the positions panel's name): its position sent.</summary>
+        public bool ImportPositionFromRows(ImportPositionItem item)
+        {
+            return TrySubmitPosition(item.ImportedPosition);
+        }
+
         /// <summary>
         /// Returns false, never throws, when the account or instrument is missing, the quantity is
         /// below the minimum, or validation fails. Exceptions are logged and also give false.

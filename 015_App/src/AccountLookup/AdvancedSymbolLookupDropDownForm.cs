@@ -649,7 +649,7 @@ namespace AccountLookup
 				{
 					InstrumentTypeEnum[] instrumentTypes = new InstrumentTypeEnum[]
 					{
-						InstrumentTypeEnum.CFDs,
+						InstrumentTypeEnum.CFD,
 						InstrumentTypeEnum.FUTURES,
 						InstrumentTypeEnum.FOREX,
 						InstrumentTypeEnum.EQUITIES,
@@ -794,7 +794,7 @@ namespace AccountLookup
 				// provider. Only a provider with HideOptions set, combined with a visible label,
 				// gives false.
 				return this.provider == null || !this.provider.HideOptions || Localizer.IsHidden("panel.AdvancedSymbolLookupDropDownForm.Options");
-			case InstrumentTypeEnum.CFDs:
+			case InstrumentTypeEnum.CFD:
 				return Localizer.IsHidden("panel.AdvancedSymbolLookupDropDownForm.CFDs");
 			case InstrumentTypeEnum.Bundle:
 				return Localizer.IsHidden("panel.AdvancedSymbolLookupDropDownForm.CFDs");
@@ -987,7 +987,7 @@ namespace AccountLookup
 							{
 								// An instrument flagged CFD is grouped and counted as CFDs,
 								// whatever its own type.
-								InstrumentTypeEnum currentType = (tempInstrument.IsCfd ? InstrumentTypeEnum.CFDs : tempInstrument.InstrType);
+								InstrumentTypeEnum currentType = (tempInstrument.IsCfd ? InstrumentTypeEnum.CFD : tempInstrument.InstrType);
 								if (!this.IsInstrumentTypeAllowed(currentType))
 								{
 									if (!dicCounts.ContainsKey(currentType))
@@ -1747,9 +1747,9 @@ namespace AccountLookup
 							{
 								// CFDs are always requested together with Bundle, so bundled
 								// instruments appear under the CFD filter.
-								if (currInstrType == InstrumentTypeEnum.CFDs)
+								if (currInstrType == InstrumentTypeEnum.CFD)
 								{
-									instrumentTypes.Add(InstrumentTypeEnum.CFDs);
+									instrumentTypes.Add(InstrumentTypeEnum.CFD);
 									instrumentTypes.Add(InstrumentTypeEnum.Bundle);
 								}
 								else

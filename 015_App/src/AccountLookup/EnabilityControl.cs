@@ -61,6 +61,12 @@ namespace AccountLookup
 
         public Control TargetControl { get { return LinkedControl; } set { LinkedControl = value; } }
 
+        /// <summary>The hosted input under the order entry's name.</summary>
+        public Control Editor { get { return LinkedControl; } set { LinkedControl = value; } }
+
+        /// <summary>The value can be switched off (the check button is shown), as the order entry asks it.</summary>
+        public bool IsOptional => IsEnabilityVisible;
+
         /// <summary>Whether the linked control is enabled only while the button is checked.</summary>
         public bool AutoEnable
         {

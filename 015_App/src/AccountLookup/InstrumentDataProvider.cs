@@ -147,6 +147,9 @@ namespace AccountLookup
         /// <summary>At most this many instruments are listed (null: no limit).</summary>
         public byte? LookupLimit { get; set; }
 
+        /// <summary>Instruments for which this gives true are not offered (null: none excluded).</summary>
+        public Func<IInstrument, bool> ExcludeFilter { get; set; }
+
         /// <summary>Drops the last search's result and selects the given instrument, if any.</summary>
         public Task ResetAsync(IInstrument lastInstrument)
         {
@@ -291,6 +294,11 @@ namespace AccountLookup
             if (exchanges != null && exchanges.Count > 0)
             {
                 result = result.Where(x => exchanges.Contains(x.TradingExchange));
+            }
+            if (ExcludeFilter != null)
+            {
+                Func<IInstrument, bool> exclude = ExcludeFilter;
+                result = result.Where(x => !exclude(x));
             }
             if (LookupLimit.HasValue)
             {

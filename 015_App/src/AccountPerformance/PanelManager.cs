@@ -60,6 +60,12 @@ using AddOnChart = OrderEntry.AdvancedOrderEntry;
 using OrderParamTable = Instruments2.OrderParameters;
 using ChartPanel = App.Panels.AdvancedChartPanel2;
 using PanelKind = App.Panels.PanelKind;
+using LazyNewsStories = App.Panels.NewsPanel;
+using OmnibusAccountManagementPanel = App.Panels.OmnibusAccountsManagementPanel;
+using PortfolioAccountsPanel = PortfolioPanels.PortfolioAccountsPanel;
+using MarketConsensusPanel = AccountDetails.MarketConsensusPanel;
+using UsersPanel = Positions.AssetBalancesPanel;
+using TerPanelLadder = App.Panels.LadderViewPanel;
 
 namespace AccountPerformance
 {
@@ -1453,7 +1459,7 @@ typeof(TradeItem)
 
 		public virtual TradePanel CreateLadderPanel(bool populate, bool show)
 		{
-			TradePanel p = new TerPanelLadder();
+			TradePanel p = new TerPanelLadder(app);
 			p.isLimitedToAccount_security = true;
 			WorkspaceManager.Instance.ActiveWorkspace.addControl(p, show, false);
 			p.SetPanelMode(null);

@@ -102,7 +102,7 @@ namespace AccountPerformance
                 }catch(Exception e)
                 {
 
-                    com.TalnoNor.Trading.util.Utils.aqf(e);
+                    com.TalnoNor.Trading.util.Utils.LogException(e);
                 }
             }
             Action(result);

@@ -29,6 +29,18 @@ namespace AccountSelection
             return GetID();
         }
 
+        // The hotkey tables' names of the id and of the bound key string.
+        public int GetActionId()
+        {
+            return GetID();
+        }
+
+        public string KeyString
+        {
+            get { return HotKey; }
+            set { HotKey = value; }
+        }
+
         public abstract string GetName();
 
         public virtual string GetDescription()

@@ -163,5 +163,11 @@ namespace AccountSelection
         public bool Fixed { get { return Frozen; } set { Frozen = value; } }
         public int menuIndex { get { return MenuIndex; } set { MenuIndex = value; } }
         public int ColumnMenuIindex { get { return MenuIndex; } set { MenuIndex = value; } }
+
+        /// <summary>A copy of the column's settings (a table that shows the same row type keeps its own Hidden flags).</summary>
+        public object Clone()
+        {
+            return MemberwiseClone();
+        }
     }
 }

@@ -121,7 +121,7 @@ namespace AccountSelection
 
         protected override void Dispose(bool disposing)
         {
-			Core2.AppContext2.Current2().RemoveThemeListener(new Core2.ThemeChangedHandler(ThemeChanged));
+			Core2.AppContext2.Current2().RemoveThemeChangedHandler(new ThemeChangedHandler(ThemeChanged));
 
 			if( disposing && components != null )
 			{

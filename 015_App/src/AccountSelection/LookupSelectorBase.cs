@@ -7,7 +7,7 @@ using System.Drawing;
 using System.Xml.Serialization;
 using com.TalnoNor.Trading;
 using com.TalnoNor.Trading.cache;
-using ApplicationHost = Charting.UserSession;
+using ApplicationHost = TradeHistory.DataCache2;
 
 namespace AccountSelection
 
@@ -48,7 +48,7 @@ namespace AccountSelection
             this.paramType = paramType;
             // May yield null for an unknown vendor; derived constructors must cope with that
             // before using cache.
-            cache = Core2.AppContext.AppSession().AccountData.GetVendorByTradingVendor(vendorName);
+            cache = Core2.AppContext.AppSession().AccountData.GetDataCache(vendorName);
         }
 
         protected void InitializeGroupControls()

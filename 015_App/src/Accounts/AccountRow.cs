@@ -14,6 +14,7 @@ using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.util;
 using LorbeVik.Cache.Instruments;
 using InstrumentItem = Trading.Orders.IInstrument;
+using ApplicationHost = Charting.UserSession;
 namespace Accounts
 {
     public partial class AccountRow : TableItemBase, ITableItem2.ITableItem, System.IDisposable, IItemFormatter
@@ -1206,7 +1207,7 @@ namespace Accounts
             User currentUser = host.DCache.GetUsers().GetCurrentUser();
             // Columns about other users' personal data are shown only to users who hold the
             // user-admin right.
-            bool isUsersAdmin = host.HasPermission("FUNCTION_USERSADMIN", currentUser);
+            bool isUsersAdmin = host.IsAllowedForUser("FUNCTION_USERSADMIN", currentUser);
             if (!isUsersAdmin)
             {
                 if (valueId == AccountValueId.Status || valueId == AccountValueId.LockedBy || valueId == AccountValueId.Role || valueId == AccountValueId.ClientType || valueId == AccountValueId.UserGroup)
@@ -1236,7 +1237,7 @@ namespace Accounts
                 {
                     // The locked-by column is hidden for slave-right users and for master
                     // accounts. It is hidden again unconditionally further down.
-                    columnParam.Hidden = host.HasPermission("FUNCTION_SLAVE", currentUser) || account.IsMasterAccount;
+                    columnParam.Hidden = host.IsAllowedForUser("FUNCTION_SLAVE", currentUser) || account.IsMasterAccount;
                 }
                 else
                 {
@@ -1254,7 +1255,7 @@ namespace Accounts
                 {
                     columnParam.Hidden = true;
                 }
-                else if (valueId == AccountValueId.LockedBy && host.HasPermission("FUNCTION_SLAVE", currentUser))
+                else if (valueId == AccountValueId.LockedBy && host.IsAllowedForUser("FUNCTION_SLAVE", currentUser))
                 {
                     columnParam.Hidden = true;
                 }
@@ -1349,7 +1350,7 @@ namespace Accounts
                 columnParam.Hidden = account != null && account.AccountType == AccountType.MultiAsset;
             }
             // Users with the external-risk right see only these four columns.
-            if (valueId != AccountValueId.BeginBalance && valueId != AccountValueId.Owner && valueId != AccountValueId.UserLogin && valueId != AccountValueId.AccountMode && host.HasPermission("FUNCTION_EXT_RISK", currentUser))
+            if (valueId != AccountValueId.BeginBalance && valueId != AccountValueId.Owner && valueId != AccountValueId.UserLogin && valueId != AccountValueId.AccountMode && host.IsAllowedForUser("FUNCTION_EXT_RISK", currentUser))
             {
                 columnParam.Hidden = true;
             }

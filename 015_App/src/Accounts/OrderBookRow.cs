@@ -11,6 +11,8 @@ using System.Collections;
 using System.Collections.Generic;
 using OrderExecutionHelper = OrderTypes.OrderStatusMapper;
 using InstrumentInfo = Trading.Orders.IInstrument;
+using ApplicationHost = Charting.UserSession;
+using InstrumentExpiration = com.TalnoNor.Trading.cache.Asset;
 
 namespace Accounts
 {
@@ -21,7 +23,7 @@ namespace Accounts
         /// cache lookup per paint. Each lookup yields null when the order, its instrument or the
         /// session cache is absent.
         /// </summary>
-        public OrderBookRow(Core2.ApplicationHost dataCache, OrderHistory ordHist, SessionSettings sessionSettings)
+        public OrderBookRow(ApplicationHost dataCache, OrderHistory ordHist, SessionSettings sessionSettings)
                 : base(sessionSettings)
         {
             itemKey = "";
@@ -32,8 +34,8 @@ namespace Accounts
             // process; the counter is static and not synchronised across threads.
             itemKey = "" + ++instanceCounter;
             this.dataCache = dataCache;
-            InstrumentExpiration instrumentExpiration1 = orderHistory != null && orderHistory.Instrument != null && Core2.AppContext.AppSession().AccountData.DCache != null ? Core2.AppContext.AppSession().AccountData.DCache.GetExpirationById(orderHistory.Instrument.Exp1) : null;
-            InstrumentExpiration cacheExpiration = orderHistory != null && orderHistory.Instrument != null && Core2.AppContext.AppSession().AccountData.DCache != null ? Core2.AppContext.AppSession().AccountData.DCache.GetExpirationById(orderHistory.Instrument.Exp2) : null;
+            InstrumentExpiration instrumentExpiration1 = orderHistory != null && orderHistory.Instrument != null && Core2.AppContext.AppSession().AccountData.DCache != null ? Core2.AppContext.AppSession().AccountData.DCache.GetAssetByName(orderHistory.Instrument.Exp1) : null;
+            InstrumentExpiration cacheExpiration = orderHistory != null && orderHistory.Instrument != null && Core2.AppContext.AppSession().AccountData.DCache != null ? Core2.AppContext.AppSession().AccountData.DCache.GetAssetByName(orderHistory.Instrument.Exp2) : null;
             this.expiryOne = instrumentExpiration1;
             this.expiryTwo = cacheExpiration;
         }
@@ -191,7 +193,7 @@ namespace Accounts
                 }
                 // A stored route name wins; otherwise the id is resolved through the route cache,
                 // and an unknown id is shown as its number.
-                Route route = Core2.AppContext.AppSession().AccountData.GetRouteCache().FindRouteById(orderHistory.RouteId);
+                Route route = Core2.AppContext.AppSession().AccountData.GetRoutes().FindRouteById(orderHistory.RouteId);
                 if (route == null) {
                     return orderHistory.RouteId.ToString();
                 } else {
@@ -237,11 +239,11 @@ namespace Accounts
                 {
                     if (orderHistory.Instrument != null && ((DataCacheBusinessObject) orderHistory).DataCache != null)
                     {
-                        return Utils.GetTranslatedInstrType(orderHistory.Instrument);
+                        return Utils.GetInstrumentTypeName(orderHistory.Instrument);
                     }
                     else
                     {
-                        return Utils.GetTranslatedInstrType(orderHistory.InstrumentType, false);
+                        return Utils.GetInstrumentTypeName(orderHistory.InstrumentType, false);
                     }
                 }
                 return "";
@@ -616,7 +618,7 @@ namespace Accounts
             return str;
         }
 
-        private Core2.ApplicationHost dataCache { get; }
+        private ApplicationHost dataCache { get; }
         
         private DataCache fallbackDataCache
         {

@@ -978,7 +978,7 @@ namespace Accounts
             // The current user and the users-admin flag are looked up for every column, although
             // only column 30 uses them.
             User currentUser = Core2.AppContext.AppSession().AccountData.DCache.GetUsers().GetCurrentUser();
-            bool flag = Core2.AppContext.AppSession().AccountData.IsFunctionAllowedForUser("FUNCTION_USERSADMIN", currentUser);
+            bool flag = Core2.AppContext.AppSession().AccountData.IsAllowedForUser("FUNCTION_USERSADMIN", currentUser);
             if (i == 30 && accountData != null)
             {
                 result.Hidden = !flag;

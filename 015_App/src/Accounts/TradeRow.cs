@@ -217,7 +217,7 @@ namespace Accounts
                 case COL_ACCOUNT:
                     // Resolved through the trade's own data cache. The cell is empty when there is
                     // no cache or no matching account.
-                    var account = ((DataCacheBusinessObject)trade).DataCache?.GetAccountStorage().GetAccountById(trade.TradeAccountId.ToString());
+                    var account = ((DataCacheBusinessObject)trade).DataCache?.GetAccountData().GetAccountById(trade.TradeAccountId.ToString());
                     return account?.AccountLogin ?? string.Empty;
                 case COL_OPERATION:
                     {
@@ -268,7 +268,7 @@ namespace Accounts
                     return string.Empty;
                 case COL_ROUTE:
                     // Falls back to the numeric route id when the route is not found.
-                    var route = Core2.AppContext.AppSession().AccountData.GetRouteStorage().GetRouteById(trade.RouteId);
+                    var route = Core2.AppContext.AppSession().AccountData.GetRoutes().GetRouteById(trade.RouteId);
                     if (route != null)
                         return route.Name;
                     return trade.RouteId.ToString();
@@ -685,7 +685,7 @@ namespace Accounts
 
             if (i == COL_EXT_ID)
             {
-                User user = Core2.AppContext.AppSession().AccountData.DCache.GetUserStorage().GetCurrentUser();
+                User user = Core2.AppContext.AppSession().AccountData.DCache.GetUsers().GetCurrentUser();
                 bool v = Core2.AppContext.AppSession().AccountData.HasUserGrant("FUNCTION_USERSADMIN", user);
                 columnParam.IsHideByDefault = !v;
             }

@@ -88,7 +88,7 @@ namespace Accounts
 			{
 				// Read on every call, so prices and day values follow the account that is current
 				// at the time, not the one at resolve.
-				return Core2.AppContext.AppSession().AccountData.GetTradingData().GetCurrentAccount();
+				return Core2.AppContext.AppSession().AccountData.GetActionGate().GetCurrentAccount();
 			}
 		}
 

@@ -12,6 +12,15 @@ namespace AppPaths
 		{
 		}
 
+		/// <summary>
+		/// The broker's default settings (branddef\program.ini beside the program) the settings form
+		/// resets to; null when the broker ships none.
+		/// </summary>
+		public static string GetDefaultPropertiesPath()
+		{
+			return AppConfig.BrandDefProgramIniPath;
+		}
+
 		public static string GetWorkspaceFolder()
 		{
 			return AppConfig.CurrentWorkspaceFolder;

@@ -104,6 +104,13 @@ namespace AppPaths
 			RemoveProperty(properties, name);
 		}
 
+		/// <summary>The field's layout flags (the item's Flags bits) as the settings form reads them.</summary>
+		public new PropertyFlags Flags
+		{
+			get { return (PropertyFlags)base.Flags; }
+			set { base.Flags = (int)value; }
+		}
+
 		/// <summary>The names of the fields that follow this one (the form enables or shows them by its value).</summary>
 		public System.Collections.Generic.List<string> DependentFields
 		{

@@ -11,6 +11,12 @@ namespace BuilderPanels
             get { return Chart; }
         }
 
+        /// <summary>The script runner the panel tests with (its back tester).</summary>
+        internal Optimization.ScriptRunner Tester
+        {
+            get { return backTester; }
+        }
+
         /// <summary>The settings under test (the test item): its main and other instruments fill the instrument combo.</summary>
         internal Builder.BackTestSettings AppState
         {

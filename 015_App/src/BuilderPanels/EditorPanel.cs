@@ -44,6 +44,9 @@ namespace BuilderPanels
     using ProfilingStatement = ScriptSupport.StatementProfile;
     using ProgModule = App.Scripting.ScriptModule2;
     using ProgramModule = App.Scripting.ProjectModule;
+    using ParseResultEventArgs = App.Scripting.CompilerResult;
+    using ParseError = BuildTools.CompilerError;
+    using ProgLoadCompletedHandler = App.Scripting.ItemEventHandler;
     [ScreenName("Editor")]
     public class EditorPanel : Panel, IModuleRenderer, IDisposable, ILocalizable, IThemeable, CellBase
     {
@@ -71,7 +74,7 @@ namespace BuilderPanels
                 {
                     textEditor.ActiveDocument = currentModule as ProgModule;
 
-                    DocumentText = (currentModule as ProgModule).GetSourceText();
+                    DocumentText = (currentModule as ProgModule).Source;
 
                     var vSyntax = SyntaxRegistry.Current().GetSyntaxInfo(currentModule.ModuleLanguage);
 
@@ -88,8 +91,8 @@ namespace BuilderPanels
                     SetChanged(false);
 
                     // подписываемся на события
-                    (currentModule as ProgModule).OnProgLoadCompleted += OnModuleLoadCompleted;
-                    (currentModule as ProgModule).OnSaved += OnModuleSaved;
+                    (currentModule as ProgModule).ModuleStatusChanged += OnModuleLoadCompleted;
+                    (currentModule as ProgModule).ProjectChanged += OnModuleSaved;
                 }
             }
         }
@@ -389,7 +392,7 @@ namespace BuilderPanels
 
         /// <summary>
         /// Returns false without compiling while the app is closing, with no builder, or when the
-        /// module is not a ProgModule. PrepareForCompile runs before the compile.
+        /// module is not a ProgModule. RefreshSource (the editor's text into the module) runs before the compile.
         /// </summary>
         internal async Task<bool> PrepareModuleAsync()
         {
@@ -399,7 +402,7 @@ namespace BuilderPanels
             if (BuilderManager.Instance == null || SourceModule == null || !(SourceModule is ProgModule))
                 return false;
 
-            ((ProgModule)SourceModule).PrepareForCompile();
+            ((ProgModule)SourceModule).RefreshSource();
 
             return await BuilderManager.Instance.CompileModuleAsync(SourceModule as ProgModule);
         }
@@ -822,22 +825,22 @@ namespace BuilderPanels
 
             // On success, parse errors can still be present. Warnings are shown in green, errors
             // in red.
-            if (cea.Succeeded())
+            if (cea.IsAcceptable)
             {
                 // success - точно коретно спарсили
 
-                List<ParseError> vErrs = cea.Errors;
+                List<ParseError> vErrs = cea.errors;
                 for (int i = 0; i < vErrs.Count; i++)
                 {
                     var vErr = vErrs[i];
-                    System.Windows.Media.Color vColor = vErr.IsWarning() ? System.Windows.Media.Colors.Green : System.Windows.Media.Colors.Red;
+                    System.Windows.Media.Color vColor = vErr.IsWarning ? System.Windows.Media.Colors.Green : System.Windows.Media.Colors.Red;
 
                     // Entries with a non-positive line or column get no marker, since they map to
                     // no document position.
-                    if (vErr.GetLine() > 0 && vErr.GetColumn() > 0)
-                        AddErrorMarker(vErr.GetLine(), vErr.GetColumn(),
+                    if (vErr.Line > 0 && vErr.Column > 0)
+                        AddErrorMarker(vErr.Line, vErr.Column,
                             vColor,
-                            vErr.GetMessage());
+                            vErr.Message);
                 }
             }
             else if (!cea.IsCancelled())
@@ -846,7 +849,7 @@ namespace BuilderPanels
                 // offset.
                 string vText = ErrorsControl.BuildErrorMessage(cea);
 
-                AddMarker(cea.ErrorOffset, cea.ErrorLength,
+                AddMarker(cea.startChar, cea.charsCount,
                                                 System.Windows.Media.Colors.Red,
                                                 vText);
             }
@@ -856,6 +859,7 @@ namespace BuilderPanels
         #endregion
 
         #region POINTERS
+        // Subscribed to the module's ProjectChanged, which a compile raises as it saves the module.
         private void OnModuleSaved(object sender, EventArgs e)
         {
             if (!textEditor.Dispatcher.CheckAccess())
@@ -1307,10 +1311,10 @@ namespace BuilderPanels
             if (currentModule != null && currentModule is ProgModule)
             {
                 var vPP = currentModule as ProgModule;
-                vPP.OnSaved -= OnModuleSaved;
-                vPP.OnProgLoadCompleted -= OnModuleLoadCompleted;
+                vPP.ProjectChanged -= OnModuleSaved;
+                vPP.ModuleStatusChanged -= OnModuleLoadCompleted;
 
-                vPP.Renderer = null;
+                vPP.TextSource = null;
             }
 
             // отписываемся от события
@@ -2024,10 +2028,11 @@ namespace BuilderPanels
 
                 // The tooltip is set only when the text differs from the last mouse move, because
                 // this handler runs on every move. When not debugging, hoverText is empty, so
-                // leaving a variable sets the tooltip to empty once.
+                // leaving a variable sets the tooltip to empty once. The program's tooltip has no
+                // display time or width of its own.
                 if (previousHoverText != hoverText)
                 {                    
-                    TooltipManager.Current().SetTooltip(this, new TooltipInfo(hoverText, 40000, 400, false, TooltipDirection2.Bottom, default(Rectangle)), true);
+                    TooltipManager.Current().SetTooltip(this, hoverText, TooltipDirection2.Bottom, default(Rectangle), true);
                 }
             }
             catch (Exception) { }

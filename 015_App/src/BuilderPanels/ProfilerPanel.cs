@@ -84,7 +84,7 @@ namespace BuilderPanels
         private void onRowDoubleClick(QuickTable table, TableRow row)
         {
             ProfilingStatement statement = ((ProfilerStatementRow)row.Item).profilingStatement;
-            RssManagement.AppContext.Current.Editor.textEditorControl.GoToPosition(statement.StartLine, statement.StartColumn);
+            RssManagement.AppContext.Current.Editor.GoToLine(statement.StartLine, statement.StartColumn);
         }
 
 		#region ToolPanel overriding
@@ -187,7 +187,8 @@ namespace BuilderPanels
                     if(editor != null)
                         this.Invoke(new Action(delegate()
                         {
-                            statement = editor.textEditorControl.getStatement(ps.StartLine, ps.StartColumn, ps.EndColumn);
+                            // The statement's text: its end column is inclusive, GetLineText's end is not.
+                            statement = editor.GetLineText(ps.StartLine, ps.StartColumn, ps.EndColumn + 1);
                         }));
                     PositionStore.GetOrCreateRow(new ProfilerStatementRow(ps, Core2.AppContext.AppSession().GetSessionSettings(), (double)ps.WorkingTime / (double)totalTime * 100.0, statement));
                 }
@@ -201,7 +202,7 @@ namespace BuilderPanels
                 {
                     // Invoked even when editor is null; the resulting exception is swallowed, so
                     // shading is simply skipped.
-                    editor.textEditorControl.shadeStatements(profilingStatements, totalTime);
+                    editor.ShowProfilingHotspots(profilingStatements, totalTime);
                 }));
             }
             catch

@@ -93,6 +93,8 @@ namespace Execution
         public OrderSide StopLossMode { get { return slType; } set { slType = value; } }
         public OrderSide TakeProfitMode { get { return tpType; } set { tpType = value; } }
         public OrderSide TpMode { get { return tpType; } set { tpType = value; } }
+        public OrderSide StopLossSide { get { return slType; } set { slType = value; } }
+        public OrderSide TakeProfitSide { get { return tpType; } set { tpType = value; } }
         public double SL { get { return slValue; } set { slValue = value; } }
         public double StopLoss { get { return slValue; } set { slValue = value; } }
         public double StopLimit { get { return slLimitValue; } set { slLimitValue = value; } }

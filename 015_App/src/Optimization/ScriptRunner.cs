@@ -46,6 +46,8 @@ namespace Optimization
         /// <summary>Raised with StateChanged, for the panels that follow the trading state of the run.</summary>
         internal event EventHandler ApplicationStateChanged;
         internal event EventHandler DebugStateChanged;
+        /// <summary>Raised with StateChanged: the run reported an update (the back tester panel marks its window changed).</summary>
+        internal event Action Updated;
         internal event RunnerPausedHandler Paused;
         internal event ModuleLocationHandler CurrentLineChanged;
         internal event LineEventHandler LineReported;
@@ -238,6 +240,8 @@ namespace Optimization
                 StateChanged(this, EventArgs.Empty);
             if (ApplicationStateChanged != null)
                 ApplicationStateChanged(this, EventArgs.Empty);
+            if (Updated != null)
+                Updated();
         }
     }
 }

@@ -130,7 +130,7 @@ namespace OrderEntry
             this.lotsInput.TabIndex = 6;
             base.Controls.Add(this.lotsInput);
             this.InitializeSLTPControl(this.SLTPMode);
-            this.placeButton.Style = AdvancedButtonStyle.orderAddBtnBuy;
+            this.placeButton.Style = AdvancedButtonStyle.Buy;
             this.OrderEntryState.SetCancelRequest(new CancelRequest());
             this.CancelRequestObject.SetCompletedHandler(this.RefreshControlsSafely);
             base.Height = 600;
@@ -602,11 +602,11 @@ namespace OrderEntry
             // but still refreshes the button.
             if (side == 10000)
             {
-                this.placeButton.Style = AdvancedButtonStyle.orderAddBtnBuy;
+                this.placeButton.Style = AdvancedButtonStyle.Buy;
             }
             else if (side == 10001)
             {
-                this.placeButton.Style = AdvancedButtonStyle.orderAddBtnSell;
+                this.placeButton.Style = AdvancedButtonStyle.Sell;
             }
             this.placeButton.Refresh();
         }

@@ -21,6 +21,8 @@ namespace OrderEntry
         private Action<OrderParameters> OnPlaceOrder => PlaceOrderRequested;
         private ThreadStart OnSubmitOrderSuccess => SubmitOrderSucceeded;
         private Action<Size> HeightChanged => ControlSizeChanged;
+        // The account piece tells listeners of the newly chosen account (the first of the list).
+        private Action<Account> AccountChanged => AccountSelected;
 
         // Controls and state the pieces name differently: the product-type combo, the
         // power-of-attorney combo, the place-order button, the care comment box, the account

@@ -297,5 +297,15 @@ namespace OrderEntry
 		{
 			get { return sessionSettings; }
 		}
+
+		/// <summary>
+		/// The login of the account the next PopulateAccounts selects (the order entry panel hands
+		/// it the first linked account before populating).
+		/// </summary>
+		public string abxi
+		{
+			get { return selectedAccountLogin; }
+			set { selectedAccountLogin = value; }
+		}
 	}
 }

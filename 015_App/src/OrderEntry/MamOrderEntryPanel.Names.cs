@@ -15,6 +15,12 @@ namespace OrderEntry
 		private AdvancedComboBox timeInForceComboBox => tiffButtonList;
 		private AdvancedLabel timeInForceLabel => tifLabel;
 
+		// The row under the account row, disabled unless IsAdvancedDurationVisible: the base's layout
+		// (AdvancedOrderEntry.UpdateControls) puts the instrument label and lookup there, under the
+		// same switch; this rendering calls them the duration row.
+		private AdvancedLabel durationLabel => instrumentLabel;
+		private AccountLookup.AdvancedSymbolLookup durationComboBox => instrumentLookup;
+
 		// The session the entry was created with (its constructor's app), whose group manager
 		// holds the MAM groups.
 		private Charting.UserSession application => app;

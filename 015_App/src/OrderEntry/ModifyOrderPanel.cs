@@ -140,7 +140,7 @@ namespace OrderEntry
 			data.CancelRequest = CancelRequestObject;
 			// Expiry is kept in local time on the panel and converted to UTC only here; the empty
 			// date and DateTime.MinValue mean no expiry and are passed through unconverted.
-			data.SetExpireTime(ExpireTime != Utils.EmptyDate && ExpireTime != DateTime.MinValue ? Core2.AppContext.AppSession().GetSettings().ConvertLocalToUtc(ExpireTime, Core2.AppContext.AppSession().AccountData.DCache, false) : ExpireTime);
+			data.SetExpireTime(ExpireTime != Utils.GetEmptyDate() && ExpireTime != DateTime.MinValue ? Core2.AppContext.AppSession().GetSettings().ConvertLocalToUtc(ExpireTime, Core2.AppContext.AppSession().AccountData.DCache, false) : ExpireTime);
 			data.AdvancedParams = advancedParamList;
 			// With no power-of-attorney combo or an empty list, "-1" is sent in place of a
 			// selected value.
@@ -217,7 +217,7 @@ namespace OrderEntry
 				// The order stores expiry in UTC; it is shown in local time, and the empty or
 				// minimum date becomes DateTime.MinValue so that SendModifyOrderAsync passes it
 				// back untouched.
-				expireTime = order.GetExpireTime() != Utils.EmptyDate && order.GetExpireTime() != DateTime.MinValue ? Core2.AppContext.AppSession().GetSettings().ConvertUtcToLocal(order.GetExpireTime(), Core2.AppContext.AppSession().AccountData.DCache) : DateTime.MinValue;
+				expireTime = order.GetExpireTime() != Utils.GetEmptyDate() && order.GetExpireTime() != DateTime.MinValue ? Core2.AppContext.AppSession().GetSettings().ConvertUtcToLocal(order.GetExpireTime(), Core2.AppContext.AppSession().AccountData.DCache) : DateTime.MinValue;
 			}
 			
 			instrumentLabel.Text = InstrumentFormatter.FormatName(orderPosition.InstrumentRoute.DisplayName);
@@ -650,7 +650,7 @@ namespace OrderEntry
 					UpdateDisclosedValidation();
 				}
 			}
-			bool result = lotsInput != null && lotsInput.IsValid && (checkBoxDisplayQuantity.IsChecked() || !flag);
+			bool result = lotsInput != null && lotsInput.IsValid && (checkBoxDisplayQuantity.Checked || !flag);
 
 			IPosition position = orderPosition as IPosition;
 			if (position != null && ProductTypeAllowed && AccountFilterEvaluator.GetProductTypeModifyState(position).IsAllowed)

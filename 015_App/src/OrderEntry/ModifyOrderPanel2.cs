@@ -391,7 +391,7 @@ namespace OrderEntry
             setMarketPriceButton.TabIndex = 11;
             setMarketPriceButton.Tooltip = null;
             setMarketPriceButton.TooltipSubButton = null;
-            setMarketPriceButton.Style = AdvancedButtonStyle.BUY;
+            setMarketPriceButton.Style = AdvancedButtonStyle.Buy;
             setMarketPriceButton.Click += SetMarketPriceButton_Click;
 
             lotsInput.ValueChanged += LotsInput_ValueChanged;
@@ -592,7 +592,7 @@ namespace OrderEntry
                                      TIFValue == TifGoodTillCancel &&
                                      _modifyOrder.GetInstrument().InstrType != InstrumentTypeEnum.DEAL &&
                                      _modifyOrder.GetInstrument().InstrType != InstrumentTypeEnum.FX &&
-                                     !_modifyOrder.GetInstrument().CFD;
+                                     !_modifyOrder.GetInstrument().IsCfd;
             // The layout is redone because disclosed quantity visibility depends on the Enabled
             // flag just set.
             UpdateControls();

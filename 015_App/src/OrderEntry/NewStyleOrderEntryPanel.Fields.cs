@@ -12,9 +12,9 @@ namespace OrderEntry
 	/// </summary>
 	public partial class NewStyleOrderEntryPanel
 	{
-		private Panel orderModePanel;
-		private AdvancedButton singleOrderButton;
-		private AdvancedButton ocoOrderButton;
+		protected Panel orderModePanel;
+		protected AdvancedButton singleOrderButton;
+		protected AdvancedButton ocoOrderButton;
 		protected AdvancedButton sellMarketButton;
 		protected AdvancedButton buyMarketButton;
 		protected AdvancedButton sellBidButton;
@@ -30,10 +30,10 @@ namespace OrderEntry
 
 		private bool isTifVisible;
 		private bool populatingTifs;
-		private bool isOcoAllowed;
+		protected bool isOcoAllowed;
 		private bool isOcoDisabled;
-		private bool isMarketAllowed;
-		private bool isLimitAllowed;
+		protected bool isMarketAllowed;
+		protected bool isLimitAllowed;
 		private bool isStopAllowed;
 		private bool isStopLimitAllowed;
 		private bool canCancelSellOrders;
@@ -44,7 +44,7 @@ namespace OrderEntry
 
 		// The order entry's time-in-force combo, SL/TP control and overnight switch (the designer
 		// piece's tiffButtonList, _slTpPanel, overnightExecutionControl).
-		private AdvancedComboBox tifCombo => tiffButtonList;
+		protected AdvancedComboBox tifCombo => tiffButtonList;
 		private OrderEntry2.SlTpControl sltpControl => _slTpPanel;
 		private OvernightExecutionControl overnightButton => overnightExecutionCheckBox;
 	}

@@ -1093,7 +1093,7 @@ namespace OrderEntry
                IsTradingButton = true,
             };
          sellMarketButton.Name = "AdvancedCharOE.sellMarketButton";
-         sellMarketButton.Style = AdvancedButtonStyle.VisualTradingSOC;
+         sellMarketButton.Style = AdvancedButtonStyle.Sell;
 
          sellMarketButton.TooltipDirection = TooltipDirection2.Left;
          sellMarketButton.Click += new EventHandler(this.OnSellMarketClick);
@@ -1106,7 +1106,7 @@ namespace OrderEntry
                IsTradingButton = true,
             };
          buyMarketButton.Name = "AdvancedCharOE.buyMarketButton";
-         buyMarketButton.Style = AdvancedButtonStyle.VisualTradingSOG;
+         buyMarketButton.Style = AdvancedButtonStyle.Buy;
          buyMarketButton.TooltipDirection = TooltipDirection2.Left;
          buyMarketButton.Click += new EventHandler(this.OnBuyMarketClick);
          buyMarketButton.Text = Localizer.GetString("panel.newOrderEntry.BuyMarketButton");
@@ -1118,7 +1118,7 @@ namespace OrderEntry
                IsTradingButton = true,
             };
          sellBidButton.Name = "AdvancedCharOE.sellBidButton";
-         sellBidButton.Style = AdvancedButtonStyle.VisualTradingSOC;
+         sellBidButton.Style = AdvancedButtonStyle.Sell;
 
          sellBidButton.TooltipDirection = TooltipDirection2.Left;
          sellBidButton.Click += new EventHandler(this.OnSellBidClick);
@@ -1131,7 +1131,7 @@ namespace OrderEntry
                IsTradingButton = true,
             };
          buyAskButton.Name = "AdvancedCharOE.buyAskButton";
-         buyAskButton.Style = AdvancedButtonStyle.VisualTradingSOG;
+         buyAskButton.Style = AdvancedButtonStyle.Buy;
 
          buyAskButton.TooltipDirection = TooltipDirection2.Left;
          buyAskButton.Click += new EventHandler(this.OnBuyAskClick);
@@ -1145,7 +1145,7 @@ namespace OrderEntry
                IsTradingButton = true,
             };
          addAskButton.Name = "AdvancedCharOE.addAskButton";
-         addAskButton.Style = AdvancedButtonStyle.VisualTradingSOC;
+         addAskButton.Style = AdvancedButtonStyle.Sell;
 
          addAskButton.TooltipDirection = TooltipDirection2.Left;
          addAskButton.Click += new System.EventHandler(this.OnAddAskClick);
@@ -1159,7 +1159,7 @@ namespace OrderEntry
                IsTradingButton = true,
             };
          addBidButton.Name = "AdvancedCharOE.addBidButton";
-         addBidButton.Style = AdvancedButtonStyle.VisualTradingSOG;
+         addBidButton.Style = AdvancedButtonStyle.Buy;
 
          addBidButton.TooltipDirection = TooltipDirection2.Left;
          addBidButton.Click += new EventHandler(this.OnAddBidClick);
@@ -1174,7 +1174,7 @@ namespace OrderEntry
       {
          singleOrderButton = new AdvancedButton();
          singleOrderButton.Text = Localizer.GetString("panel.newOrderEntry.singleOrderRadio");
-         singleOrderButton.Style = AdvancedButtonStyle.SmallTwoButtons;
+         singleOrderButton.Style = AdvancedButtonStyle.GroupButton;
          singleOrderButton.MainButtonGroupLocation = AdvancedButtonGroupLocation.ButtonLeft;
          // Each half is 49 by 21 pixels. The OCO half is placed right after the single half's
          // width.
@@ -1186,7 +1186,7 @@ namespace OrderEntry
          
          ocoOrderButton = new AdvancedButton();
          ocoOrderButton.Text = "OCO";
-         ocoOrderButton.Style = AdvancedButtonStyle.SmallTwoButtons;
+         ocoOrderButton.Style = AdvancedButtonStyle.GroupButton;
          ocoOrderButton.MainButtonGroupLocation = AdvancedButtonGroupLocation.ButtonRight;
          ocoOrderButton.Size = new System.Drawing.Size(49, 21);
          ocoOrderButton.Click += Checked_Changed;
@@ -1221,7 +1221,7 @@ namespace OrderEntry
             {
                IsTradingButton = true,
             };
-         closePositionsButton.Style = AdvancedButtonStyle.SmallVisualStyleBlue;
+         closePositionsButton.Style = AdvancedButtonStyle.Blue;
          closePositionsButton.Click += new EventHandler(this.OnClosePositionsClick);
          closePositionsButton.Text = Localizer.GetString("panel.newOrderEntry.closePosButton");
          closePositionsButton.Tooltip = Localizer.GetString("panel.newOrderEntry.closePosButton.tooltip");
@@ -1233,7 +1233,7 @@ namespace OrderEntry
             {
                IsTradingButton = true,
             };
-         reversePositionsButton.Style = AdvancedButtonStyle.SmallVisualStyleBlue;
+         reversePositionsButton.Style = AdvancedButtonStyle.Blue;
          reversePositionsButton.Click += new EventHandler(this.OnReversePositionsClick);
          reversePositionsButton.Text = Localizer.GetString("panel.newOrderEntry.reversePosButton");
          reversePositionsButton.Tooltip = Localizer.GetString("panel.newOrderEntry.reversePosButton.tooltip");
@@ -1246,7 +1246,7 @@ namespace OrderEntry
             {
                IsTradingButton = true,
             };
-         cancelAllButton.Style = AdvancedButtonStyle.SmallVisualStyleBlue;
+         cancelAllButton.Style = AdvancedButtonStyle.Blue;
          cancelAllButton.Click += new EventHandler(this.OnCancelOrdersClick);
          cancelAllButton.Text = Localizer.GetString("panel.newOrderEntry.cancelAllButton");
          cancelAllButton.Tooltip = Localizer.GetString("panel.newOrderEntry.cancelAllButton.tooltip");
@@ -1257,7 +1257,7 @@ namespace OrderEntry
             {
                IsTradingButton = true,
             };
-         cancelAsksButton.Style = AdvancedButtonStyle.SmallVisualStyleBlue;
+         cancelAsksButton.Style = AdvancedButtonStyle.Blue;
          cancelAsksButton.Click += new System.EventHandler(this.OnCancelOrdersClick);
          cancelAsksButton.Text = Localizer.GetString("panel.newOrderEntry.cancelAsksButton");
          cancelAsksButton.Tooltip = Localizer.GetString("panel.newOrderEntry.cancelAsksButton.tooltip");
@@ -1269,7 +1269,7 @@ namespace OrderEntry
             {
                IsTradingButton = true,
             };
-         cancelBidsButton.Style = AdvancedButtonStyle.SmallVisualStyleBlue;
+         cancelBidsButton.Style = AdvancedButtonStyle.Blue;
          cancelBidsButton.Click += new EventHandler(this.OnCancelOrdersClick);
          cancelBidsButton.Text = Localizer.GetString("panel.newOrderEntry.cancelBidsButton");
          cancelBidsButton.Tooltip = Localizer.GetString("panel.newOrderEntry.cancelBidsButton.tooltip");

@@ -1,3 +1,4 @@
+using System.Windows.Forms;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 
 namespace OrderEntry
@@ -53,5 +54,21 @@ namespace OrderEntry
         protected bool tpsl => showCancelBidsButton;
         protected bool optsMsg => showCancelAsksButton;
         protected bool cBtnActions => showCancelAllButton;
+
+        // The top of the compact layout, row for row the base's UpdateControls: the single/OCO mode
+        // pair in its panel (shown while OCO is allowed; the first button half the width, the second
+        // the rest), the product-type row (caption and combo, under the same HasPendingOrders test as
+        // the base's), the time-in-force row (caption and combo, always shown here), and the two
+        // switches that force the quick buttons visible (market; limit and add).
+        protected bool compoundingApplies => isOcoAllowed;
+        protected Panel pnlCompound => orderModePanel;
+        protected AdvancedButton rdlcCompoundChange => singleOrderButton;
+        protected AdvancedButton rblCompoundPref => ocoOrderButton;
+        protected AdvancedLabel lblPendingOrdersCaption => productTypeLabel;
+        protected AdvancedComboBox lblPendingOrders => productTypeCombo;
+        protected AdvancedLabel lblSelectedAccount => tifLabel;
+        protected AdvancedComboBox lblSymbolName => tifCombo;
+        protected bool renderMain => isMarketAllowed;
+        protected bool renderOptional => isLimitAllowed;
     }
 }

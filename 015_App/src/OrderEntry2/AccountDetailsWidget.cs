@@ -360,7 +360,7 @@ namespace OrderEntry2 {
                 var arrowWidth = arrowIcon.Width;
                 // The instrument badge icon, when there is one, replaces the arrow width in the
                 // badge column so the same space is reserved that DrawAccountType uses.
-                var prefIcon = Core2.InstrumentImageProvider.GetIcon(SelectedAccount.PrefferedInstrumentType, false, com.TalnoNor.Trading.cache.InstrumentType.Default);
+                var prefIcon = Core2.InstrumentImageProvider.GetIconSmallAsImage(SelectedAccount.PrefferedInstrumentType, false, Core2.StretchStyle.width16);
                 if (prefIcon != null) { arrowWidth = prefIcon.Width; }
 
                 accountTypeBounds = new Rectangle(Padding.Left, itemsTop, itemLeft + AccountMenu.AccountTypeMenuItem.MeasureAccountTypeWidth(AccountMenu.AccountTypeMenuItem.GetAccountTypeText(SelectedAccount), badgeFont) + 2 + arrowWidth + itemLeft, itemsHeight);
@@ -793,7 +793,7 @@ namespace OrderEntry2 {
             gr.DrawImageUnscaledAndClipped(accIcon, linkIconBounds);
 
             Image prefIcon = arrowIcon;
-            if (SelectedAccount.PrefferedInstrumentType != com.TalnoNor.Trading.cache.InstrumentType.None) {
+            if (SelectedAccount.PrefferedInstrumentType != global::LorbeVik.Cache.Instruments.InstrumentTypeEnum.UNKNOWN) {
                 var instrumentBadgeBackRect = new Rectangle(accTypeRect.Right + 2, accTypeRect.Y + 1, 28, 13);
                 Rectangle instrumentRect = new Rectangle(instrumentBadgeBackRect.X + instrumentBadgeBackRect.Width / 2 - prefIcon.Width / 2, linkIconBounds.Y + linkIconBounds.Height / 2 - prefIcon.Height / 2, prefIcon.Width, prefIcon.Height);
                 Core2.InstrumentImageProvider.DrawBadge(gr, instrumentBadgeBackRect, SelectedAccount.PrefferedInstrumentType, null, null);

@@ -43,15 +43,15 @@ namespace OrderEntry2
             descriptionLabel.FontFamily = new System.Windows.Media.FontFamily(CurrentFont.FontFamily.Name);
             descriptionLabel.FontWeight = CurrentFont.Bold ? FontWeights.Bold : FontWeights.Regular;
 
-            var descriptionWindowBackroundColor = BrushFactory.ConvertToColor(AppContext2.Current2().ThemeColors.Colors.AccountDetailsWidgetDragWindow_BackgroundColor);
+            var descriptionWindowBackroundColor = global::Drawing.ColorExtensions.ToMediaColor(AppContext2.Current2().ThemeColors.Colors.AccountDetailsWidgetDragWindow_BackgroundColor);
 
-            var descriptionWindowBorderColor = BrushFactory.ConvertToColor(AppContext2.Current2().ThemeColors.Colors.AccountDetailsWidgetDragWindow_BorderColor);
+            var descriptionWindowBorderColor = global::Drawing.ColorExtensions.ToMediaColor(AppContext2.Current2().ThemeColors.Colors.AccountDetailsWidgetDragWindow_BorderColor);
             this.Background = new SolidColorBrush(descriptionWindowBackroundColor);
             frameBorder.BorderBrush = new SolidColorBrush(descriptionWindowBorderColor);
 
             // This mutates the shared brush created in the constructor, so the label's Foreground
             // reference stays the same.
-            foregroundBrush.Color = BrushFactory.ConvertToColor(AppContext2.Current2().ThemeColors.Colors.TextBox_ForeGround_Color);
+            foregroundBrush.Color = global::Drawing.ColorExtensions.ToMediaColor(AppContext2.Current2().ThemeColors.Colors.TextBox_ForeGround_Color);
         }
 
 

@@ -143,16 +143,16 @@ namespace OrderEntry2
 		{
 			var theme = Core2.AppContext2.Current2().ThemeColors;
 			var imgSet1 = ButtonStyle2.__n529e2c5dd45c448939959769(AdvancedButtonStyle.NumericButton);
-			var img1 = theme.GetBitmap("components.select.numericbutton_standard_default.png", Core2.__na784ca3e867c226eb2dcad0c.Default);
-			var img2 = theme.GetBitmap("components.select.numericbutton_standard_disabled.png", Core2.__na784ca3e867c226eb2dcad0c.Default);
-			var img3 = theme.GetBitmap("components.select.splitbutton_standard_checked.png", Core2.__na784ca3e867c226eb2dcad0c.Default);
-			imgSet1.__na393976fe7593935516d9d55(img1, img3, img3, img2);
+			var img1 = theme.GetBitmap("components.select.numericbutton_standard_default.png", global::App.Runtime.ScaleMode.Default);
+			var img2 = theme.GetBitmap("components.select.numericbutton_standard_disabled.png", global::App.Runtime.ScaleMode.Default);
+			var img3 = theme.GetBitmap("components.select.splitbutton_standard_checked.png", global::App.Runtime.ScaleMode.Default);
+			imgSet1.SetImages(img1, img3, img3, img2);
 			comboList.ApplyStyles(imgSet1);
 			var imgSet2 = ButtonStyle2.__n529e2c5dd45c448939959769(AdvancedButtonStyle.ListButton);
-			var img4 = theme.GetBitmap("common_icons.16x16_icon_add.png", Core2.__na784ca3e867c226eb2dcad0c.Default);
-			var img5 = theme.GetBitmap("common_icons.16x16_icon_add_disabled.png", Core2.__na784ca3e867c226eb2dcad0c.Default);
-			var img6 = theme.GetBitmap("common_icons.16x16_icon_add_hovered.png", Core2.__na784ca3e867c226eb2dcad0c.Default);
-			imgSet2.__n90961f441115d6ac4baa37a0(img4, img6, img6, img5);
+			var img4 = theme.GetBitmap("common_icons.16x16_icon_add.png", global::App.Runtime.ScaleMode.Default);
+			var img5 = theme.GetBitmap("common_icons.16x16_icon_add_disabled.png", global::App.Runtime.ScaleMode.Default);
+			var img6 = theme.GetBitmap("common_icons.16x16_icon_add_hovered.png", global::App.Runtime.ScaleMode.Default);
+			imgSet2.SetImages(img4, img6, img6, img5);
 			butAddOrder.ApplyStyles(imgSet2);
 			var imgSet3 = ButtonStyle2.__n529e2c5dd45c448939959769(AdvancedButtonStyle.TradingButton);
 			placeAllActiveOrdersButton.ApplyStyles(imgSet3);
@@ -173,8 +173,8 @@ namespace OrderEntry2
 			{
 				if (comboList.DropDownItems[i] is ChartActionMenuItem item)
 				{
-					item.__n501b86aaa93516f00fbcb97f = Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.Rename");
-					item.__n13393fb0280a2abfc17913d7 = Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.Remove");
+					item.ChangeNameToolTip = Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.Rename");
+					item.DeleteNameToolTip = Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.Remove");
 				}
 			}
 			addNewItem.Text = Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.Add new..");
@@ -231,14 +231,14 @@ namespace OrderEntry2
 						// The width is set to 1000 here; the drop-down's 200 minimum width applies
 						// only to the "Add new" item.
 						item.Width = 1000;
-						item.__n501b86aaa93516f00fbcb97f = Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.Rename");
-						item.__n13393fb0280a2abfc17913d7 = Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.Remove");
+						item.ChangeNameToolTip = Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.Rename");
+						item.DeleteNameToolTip = Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.Remove");
 						// Rebuilding keeps the check mark on the list that was selected before the
 						// clear.
 						item.Checked = item.Text == restoreName;
 						item.Click += OnListItemClick;
-						item.__n2384fb874e5a202065a2a65d(new EventHandler(OnRenameClick));
-						item.__n7810d048c34cb64f5df026f1(new EventHandler(OnRemoveClick));
+						item.RightIconClick(new EventHandler(OnRenameClick));
+						item.IconRectClick(new EventHandler(OnRemoveClick));
 						comboList.DropDownItems.Add(item);
 					}
 					comboList.DropDownItems.Add(addNewSeparator);

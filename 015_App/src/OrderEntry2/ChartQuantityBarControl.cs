@@ -258,7 +258,7 @@ namespace OrderEntry2
                 // The expiry is reset only when none is set yet or a futures symbol's last trade
                 // date falls before the stored expiry; otherwise the caller's expiry survives a
                 // reload of the list.
-                setExpireTime = (setExpireTime && (this.ExpireDate == DateTime.MinValue || (this.chart.GetSymbol().isFutureSymbol() && this.chart.GetSymbol().LastTradeDate < this.ExpireDate)));
+                setExpireTime = (setExpireTime && (this.ExpireDate == DateTime.MinValue || (this.chart.Instrument.isFutureSymbol() && this.chart.Instrument.LastTradeDate < this.ExpireDate)));
 
                 // Only the two TIF values compared below take the default expiry date; other TIF
                 // types keep whatever expiry is stored.

@@ -49,5 +49,22 @@ namespace OrderEntry2
 		/// Color.Transparent). Kept as set for the picker.
 		/// </summary>
 		public bool AllowTransparent { get; set; }
+
+		/// <summary>
+		/// The small arrow beside the swatch that says a picker opens (the chart's overlay screen).
+		/// Kept as set, like ShowBorder.
+		/// </summary>
+		public bool ShowDropDownArrow { get; set; }
+
+		/// <summary>
+		/// The colour's name written beside the swatch (the chart's overlay screen). Kept as set.
+		/// </summary>
+		public bool ShowColorName { get; set; }
+
+		/// <summary>
+		/// The button's caption (Label) shown beside the swatch (the chart's gradient selector).
+		/// Kept as set: the button draws its caption whenever one is given.
+		/// </summary>
+		public bool ShowLabel { get; set; }
 	}
 }

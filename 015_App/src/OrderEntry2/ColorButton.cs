@@ -163,10 +163,10 @@ namespace OrderEntry2
             // Location is in the parent's coordinates, so Parent must be set. The popup opens at
             // the panel's bottom-right corner in screen coordinates.
             Point location = Parent.PointToScreen(new Point(Location.X + colorPanel.Width, Location.Y + colorPanel.Height));
-            ((PopupFormBase)Controls2.ColorPickerPopup.Current2()).ShowForm(location, new Controls2.ColorPickerArgs
+            ((PopupFormBase)global::AdvancedControls.PickerHost.Instance).ShowForm(location, new global::AdvancedControls.ColorEntry
             {
-                InitialColor = color,
-                ColorSelected = new Controls2.ColorSelectedHandler(SetColor)
+                SampledColor = color,
+                Owner = new global::AdvancedControls.ColorChangedHandler(SetColor)
             });
         }
 

@@ -151,7 +151,7 @@ namespace OrderEntry2
             topButton.RefreshFromProcessor(actionProcessor);
             // A button whose action is a separator becomes a ToolStripSeparator and gets no mouse
             // handlers. Action must be set, as it is read without a null check.
-            if (topButton.Action.Type == ChartActionType.Separator)
+            if (topButton.Action.ActionType == ChartActionType.Separator)
             {
                 var button = new ToolStripSeparator();
                 Items.Add(button);
@@ -395,7 +395,7 @@ namespace OrderEntry2
                     if (toolbarButton != null && toolbarButton.Group != DataCacheToolGroup.None)
                     {
                         var p = new PropertyItem("DrawingToolbarDefaults." + toolbarButton.Group,
-                            ((object) toolbarButton.Action.Parameter).ToString(),
+                            ((object) toolbarButton.Action.Param).ToString(),
                             3, "property.hidden");
                         arrayList.Add(p);
                     }
@@ -429,7 +429,7 @@ namespace OrderEntry2
                                     // ignored.
                                     if (Enum.TryParse(((object) property.GetValue()).ToString(), out toolType))
                                     {
-                                        var toolButton = toolbarButton.Items.Any(db => db.Action.Parameter as DataCacheToolToolType? == toolType);
+                                        var toolButton = toolbarButton.Items.Any(db => db.Action.Param as DataCacheToolToolType? == toolType);
                                         if (toolButton)
                                         {
                                             toolbarButton.SetAction(ChartAction.Create(

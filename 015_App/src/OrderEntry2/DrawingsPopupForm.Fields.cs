@@ -12,7 +12,7 @@ namespace OrderEntry2
         private static Lazy<DrawingsPopupForm> instance;
 
         /// <summary>The toolbar button the popup is open for; its Tag is the group button whose Items it lists.</summary>
-        private ToolStripButton OwnerButton;
+        internal ToolStripButton OwnerButton;
         private ChartActionProcessor chartProcessor;
         private DockStyle currentDock;
         private int maxTextWidth;

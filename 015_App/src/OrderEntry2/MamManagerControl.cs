@@ -2,6 +2,8 @@ using AccountGroup = OrderTypes.AccountGroup;
 using AccountGroupHandler = OrderTypes.AccountGroupHandler;
 using GroupAccountHandler = OrderTypes.AccountHandler;
 using SymbolInfo = Trading.Orders.IInstrument;
+using ApplicationHost = Charting.UserSession;
+using AccountGroupManager = OrderTypes.AccountGroupManager;
 namespace OrderEntry2
 {
     using InstrumentCache = App.DataSource.InstrumentCache;
@@ -167,7 +169,7 @@ namespace OrderEntry2
             this.groupTable.BringToFront();
             // The properties holder and left panel are built before listeners are registered,
             // because the handlers use orderEntry and propertiesHolder.
-            Core2.ApplicationHost host = Core2.AppContext.AppSession().AccountData;
+            ApplicationHost host = Core2.AppContext.AppSession().AccountData;
             this.propertiesHolder = new MamPropertiesHolder(host);
             this.BuildLeftPanel();
             host.AddGroupAddedListener(new AccountGroupHandler(this.OnGroupAdded));
@@ -1159,7 +1161,7 @@ namespace OrderEntry2
                 this.groupTable.ResetRows();
                 this.accountManager.RemoveUnknownAccounts();
                 this.propertiesHolder.Reload();
-                List<AccountGroup> list = Core2.AppContext.AppSession().AccountData.GetGroupManager().GetGroups();
+                List<AccountGroup> list = Core2.AppContext.AppSession().AccountData.GetGroupManager().GetAvailableGroups();
                 for (int i = 0; i < list.Count; i++)
                 {
                     AllocationRow item = new AllocationRow(list[i], Core2.AppContext.AppSession().GetSettings());

@@ -711,7 +711,7 @@ namespace OrderEntry2
 		{
 			aiso.ThemeChanged();
 			ThemeColors colors = AppContext2.Current2().ThemeColors.Colors;
-			ButtonStyle2 obj = ButtonStyle2.FromStyle(AdvancedButtonStyle.SELECT);
+			ButtonStyle2 obj = ButtonStyle2.FromStyle(AdvancedButtonStyle.NumericButton);
 			obj.SetBackgroundColor(colors.Button_NumericButton_BackgroundDefaultColor, colors.Button_NumericComboCtrl_BackgroundHoverColor, colors.Button_NumericButton_BackgroundPressedColor, colors.Button_NumericButton_BackgroundDisabledColor);
 			Bitmap defaultState = AppContext2.Current2().ThemeColors.GetBitmap("components.select.numericbutton_standard_default.png");
 			Bitmap disabled = AppContext2.Current2().ThemeColors.GetBitmap("components.select.numericbutton_standard_disabled.png");
@@ -760,7 +760,7 @@ namespace OrderEntry2
 			((Control)aisq).Name = "NumericComboCtrl_Button";
 			((Control)aisq).Size = new Size(25, 25);
 			((Control)aisq).TabIndex = 3;
-			aisq.Style = AdvancedButtonStyle.SELECT;
+			aisq.Style = AdvancedButtonStyle.NumericButton;
 			aiso.AltInc = new decimal(new int[4]
 			{
 				1,

@@ -95,7 +95,7 @@ namespace OrderEntry2
 				Bitmap bmp = currentTheme.GetBitmap("components.numeric.position_size_calculator.png", false);
 				Bitmap bitmap = currentTheme.GetBitmap("components.numeric.position_size_calculator_hovered.png", false);
 				Bitmap bitmap2 = currentTheme.GetBitmap("components.numeric.position_size_calculator_disabled.png", false);
-				ButtonStyle2 advancedButtonStyle = ButtonStyle2.Get(AdvancedButtonStyle.NUMERIC_POSITION_SIZE_CALCULATOR);
+				ButtonStyle2 advancedButtonStyle = ButtonStyle2.Get(AdvancedButtonStyle.NumericButton);
 				advancedButtonStyle.SetCheckedImages(bmp, bitmap, bitmap, bitmap2);
 				advancedButtonStyle.SetUncheckedImages(bmp, bmp, bmp, bitmap2);
 				ThemeColors colors = currentTheme.Colors;
@@ -122,7 +122,7 @@ namespace OrderEntry2
 			positionSizeCalculatorButton.Name = "positionSizeCalculatorButton";
 			positionSizeCalculatorButton.Size = new Size(0, 0);
 			positionSizeCalculatorButton.TabIndex = 0;
-			positionSizeCalculatorButton.MainButtonGroupLocation = AdvancedButtonGroupLocation.RIGHT_CENTER;
+			positionSizeCalculatorButton.MainButtonGroupLocation = AdvancedButtonGroupLocation.Right;
 			positionSizeCalculatorButton.Visible = false;
 			// Clicking toggles Checked, which drives CheckedChanged.
 			positionSizeCalculatorButton.AutoCheckOnClick = true;

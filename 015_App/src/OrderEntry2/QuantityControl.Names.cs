@@ -49,5 +49,27 @@ namespace OrderEntry2
 		public decimal Minimum { get { return MinAllowed; } set { MinAllowed = value; } }
 		public decimal Maximum { get { return MaxAllowed; } set { MaxAllowed = value; } }
 		public bool IsCashMode => QuantityMode == QuantityEnums.QuantityMode.CashQuantity;
+
+		/// <summary>The amount entered is a correct value for the input (its inner numeric's CorrectValue).</summary>
+		public bool IsValid => GetNumeric().CorrectValue;
+		public bool IsValueValid => GetNumeric().CorrectValue;
+
+		/// <summary>Focuses the named part ("Quantity": the amount input).</summary>
+		public void FocusElement(string controlName) { FocusControl(controlName); }
+
+		/// <summary>
+		/// Lays the box out on the entry's rows (shown, left margin, caption width, input left,
+		/// input width, row height, gap), as LayoutControls does.
+		/// </summary>
+		public void ArrangeControls(bool isAllowAmountNumeric, int leftBorder, int leftControlWidth, int rightControlX, int rightControlWidth, int controlHeight, int hSeparator)
+		{
+			LayoutControls(isAllowAmountNumeric, leftBorder, leftControlWidth, rightControlX, rightControlWidth, controlHeight, hSeparator);
+		}
+
+		/// <summary>The position size calculator is on (the entry then shows its risk rows).</summary>
+		public bool IsCalculatorVisible => IsCalculatorEnabled;
+
+		/// <summary>Binds the instrument and starts the amount at the given value.</summary>
+		public void SetDefaultValue(Instrument instrument, decimal value) { InitializeAmount(instrument, value); }
 	}
 }

@@ -33,5 +33,15 @@ namespace OrderEntry2
 		{
 			SlTpState = holder;
 		}
+
+		/// <summary>
+		/// The balance the legs' risk is computed on (the order entry hands it the operation's asset
+		/// balance; the risk texts read it).
+		/// </summary>
+		public com.TalnoNor.Trading.cache.AssetBalance AssetBalance
+		{
+			get { return assetBalance; }
+			set { assetBalance = value; }
+		}
 	}
 }

@@ -51,7 +51,7 @@ namespace OrderEntry2
             Dock = DockStyle.Top;
             // Subscribes to store refreshes and renames; Dispose removes both handlers, so a
             // disposed control is not kept alive or called by the store.
-            Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__nb2b7d9a110d28d44ff1b8f2c(new RefreshHandler(Repopulate));
+            Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().Client.AddChangedHandler(new Charting.SettingsChangedHandler(Repopulate));
             Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().Client.AddRenamedHandler(OnListRenamed);
         }
 
@@ -113,7 +113,7 @@ namespace OrderEntry2
         {
             // Unsubscribes with a new delegate to the same method; delegate equality matches on
             // target and method, so the original subscription is removed.
-            Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__na0dccb3e32c543e0ac3e22ba(new RefreshHandler(Repopulate));
+            Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().Client.RemoveChangedHandler(new Charting.SettingsChangedHandler(Repopulate));
             Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().Client.RemoveRenamedHandler(OnListRenamed);
             base.Dispose(disposing);
         }
@@ -211,7 +211,7 @@ namespace OrderEntry2
                 text = Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().Client.CreateUniqueListName();
             }
             SelectedListName = text;
-            Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__nf0ef202b712971b124c8432c(text, listBasketItems);
+            Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().Client.AddFavoritesList(text, listBasketItems);
         }
 
         protected override void RemoveList(string listName)
@@ -228,7 +228,7 @@ namespace OrderEntry2
             {
                 return;
             }
-            Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__n0977f1a6e11de2a09bf30cc7(text, savedSymbols);
+            Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().Client.AppendFavoritesList(text, savedSymbols);
         }
 
         public static void PopulateFavoritesMenu(ToolStripMenuItem item, EventHandler onClick)

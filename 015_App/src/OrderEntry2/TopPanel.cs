@@ -320,14 +320,14 @@ namespace OrderEntry2
 
             if (mSearchInstrumentDescription != null)
             {
-                symb = await ((Resources.InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache()).GetForLookupByDescriptionAsync(mSearchInstrumentDescription);
+                symb = await ((global::App.DataSource.InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache()).GetForLookupByDescriptionAsync(mSearchInstrumentDescription);
                 mSearchInstrumentDescription = null;
             }
             if (symbolLookup != null)
             {
-                Data2.InstrumentSortType settings = Data2.InstrumentSortType.All;
+                global::SymbolOptions.SymbolOptions2 settings = global::SymbolOptions.SymbolOptions2.All;
                 if (IsOptionsMode)
-                    settings &= ~Data2.InstrumentSortType.Option;
+                    settings &= ~global::SymbolOptions.SymbolOptions2.Options;
 
                 symbolLookup.SetInstrumentTypeFilter(settings);
                 symbolLookup.ResetLookup(symb, false);
@@ -347,7 +347,7 @@ namespace OrderEntry2
                     { mSearchInstrumentDescription = symbol; return; }
                     if (IsOptionsMode == true)
                     {
-                        Instrument folder = await ((Resources.InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache()).GetOptionInstrumentAsync(symbol);
+                        Instrument folder = await ((global::App.DataSource.InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache()).GetOptionInstrumentAsync(symbol);
                         // Comparing with the current selection avoids reselecting the same
                         // instrument, which would unsubscribe and resubscribe quotes through
                         // ChangeSymbol.
@@ -358,7 +358,7 @@ namespace OrderEntry2
                     }
                     else
                     {
-                        Instrument ti = await ((Resources.InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache()).GetForLookupByDescriptionAsync(symbol);
+                        Instrument ti = await ((global::App.DataSource.InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache()).GetForLookupByDescriptionAsync(symbol);
                         if (ti != null && symbolLookup.SelectedInstrument != ti)
                         {
                             symbolLookup.SelectInstrumentInternalAsync(ti, false);
@@ -572,7 +572,7 @@ namespace OrderEntry2
                 {
                     mAllowed &= mAccount.FDataCache?.GetPermissions().IsAllowed("FUNCTION_TRADING", mAccount) ?? false;
                 }
-                if (mAllowed && ((Resources.InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache()).GetByDescription(forcedSymbolID) is NonTradableInstrument)
+                if (mAllowed && ((global::App.DataSource.InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache()).GetByDescription(forcedSymbolID) is NonTradableInstrument)
                 {
                     mAllowed = false;
                 }

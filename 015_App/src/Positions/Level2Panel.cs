@@ -547,7 +547,7 @@ namespace Positions
                         instrument = value;
                         // The expiration data is looked up again for each instrument and passes to
                         // every level row.
-                        expirationData = instrument != null ? Core2.AppContext.AppSession().AccountData.DCache.FindByExpiration(instrument.Exp2) : null;
+                        expirationData = instrument != null ? Core2.AppContext.AppSession().AccountData.DCache.GetAssetByName(instrument.Exp2) : null;
 
                         footerPanel.Instrument = instrument;
 

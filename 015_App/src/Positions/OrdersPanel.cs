@@ -11,6 +11,7 @@ using OrderEntry2;
 using QuickTableControls;
 using RssManagement;
 using TableRow = QuickTableControls.TableRow;
+using ApplicationHost = Charting.UserSession;
 
 namespace Positions
 {
@@ -431,7 +432,7 @@ namespace Positions
             ShowToolBar = false;
         }
 
-        public virtual OrderTableModel CreateOrderItem(Core2.ApplicationHost multiCache, Order order, SessionSettings sessionSettings)
+        public virtual OrderTableModel CreateOrderItem(ApplicationHost multiCache, Order order, SessionSettings sessionSettings)
         {
             return new OrderTableModel(multiCache, order, sessionSettings);
         }

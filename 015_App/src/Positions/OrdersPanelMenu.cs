@@ -148,7 +148,7 @@ namespace Positions
                             {
                                 // When the position's instrument is blocked for its account, the
                                 // order's own modify screen opens instead of the position action.
-                                if (!AccountFilterEvaluator.IsInstrumentBlocked(m.InstrumentSpec, m.GetAccount()))
+                                if (!AccountFilterEvaluator.IsInstrumentBlocked(m.Instrument, m.GetAccount()))
                                 {
                                     ActionDispatcher.Dispatch(new PositionActionArgs
                                     {
@@ -435,7 +435,7 @@ namespace Positions
                 foreach (Order execution in (ArrayList)args[0])
                 {
                     OrderModifyRequest execCloseReq = new OrderModifyRequest(execution, placed_from);
-                    Quote1Message lastQuote = execution.FindQuote().GetLastValidQuote(10031);
+                    Quote1Message lastQuote = execution.GetInstrument().GetLastValidQuote(10031);
                     // Without a valid quote no limit price is set and the request still goes out.
                     // Side 10000 takes the ask, and any other side takes the bid.
                     if (lastQuote != null)
@@ -532,8 +532,8 @@ namespace Positions
                         Order order = orders[0];
                         var rsp = CancelRequestFactory.Create(null, null, null, PlacedFrom.ORDERS_PANEL_HOT_BTN);
                         rsp.SetBusinessEntity(order.GetGroupId().ToString());
-                        rsp.SetInstrument(order.FindQuote());
-                        rsp.SetInstrumentDescription(order.FindQuote().InstrumentDescription);
+                        rsp.SetInstrument(order.GetInstrument());
+                        rsp.SetInstrumentDescription(order.GetInstrument().InstrumentDescription);
                         string response = order.DataCache.GetRequestCache().Send(rsp).Message;
                         // Success means the response text contains "accepted". A null or other
                         // response suppresses the success notice, and no error is shown here.
@@ -569,9 +569,9 @@ namespace Positions
                 var p = AccessControl.Instance.AddSectionAsTab(true, true, true, null, null, false);
                 // Symbol linking is skipped when the order has no instrument spec, but account
                 // linking always runs.
-                if (order_In.InstrumentSpec != null)
-                    p.SymbolLinking_In(order_In.InstrumentSpec?.InstrumentDescription, null);
-                p.AccountLinking_In(order_In.GetCurrentAccount().ToList(), null);
+                if (order_In.Instrument != null)
+                    p.SymbolLinking_In(order_In.Instrument?.InstrumentDescription, null);
+                p.AccountLinking_In(order_In.GetAccount().ToList(), null);
             }
             else
             {
@@ -615,7 +615,7 @@ namespace Positions
             // The first selected item decides the linked instrument. With no quote, null is passed
             // on.
             OrderTableModel selectedRow = (OrderTableModel)orderGrid.SelectedItems[0];
-            SymbolLinking_Out(selectedRow.CurrentOrder.FindQuote()?.InstrumentDescription);
+            SymbolLinking_Out(selectedRow.CurrentOrder.GetInstrument()?.InstrumentDescription);
         }
 
         public override void UpdateSettings(bool showLots)

@@ -95,7 +95,7 @@ namespace Positions
                                     }
                                     // Every cached position on the same tradable and account is
                                     // closed, not only the selected row.
-                                    foreach (var oPz in AppContext.AppSession().AccountData.GetCache().GetPositions(
+                                    foreach (var oPz in AppContext.AppSession().AccountData.GetCache().OpenOrdersCache.GetPositions(
                                         pItPosition.Tradable, pItPosition.GetAccount()))
                                     {
                                         var container = ((PositionMessageCache)
@@ -143,7 +143,7 @@ namespace Positions
                                         positionIds.Add(t.GetId());
                                     else
                                     {
-                                        var pos = AppContext.AppSession().AccountData.DCache.GetCache().GetPosition(t.GetId());
+                                        var pos = AppContext.AppSession().AccountData.DCache.GetCache().FindPositionById(t.GetId());
                                         // Ids whose position is no longer cached are skipped.
                                         if (pos != null)
                                         {
@@ -203,7 +203,7 @@ namespace Positions
                 {
                     if (mode == PositionCloseAction.CLOSE_ALL || mode == PositionCloseAction.CLOSE_SELECTED)
                     {
-                        var orders = AppContext.AppSession().AccountData.GetCache().GetOrders();
+                        var orders = AppContext.AppSession().AccountData.GetCache().OpenOrdersCache.GetOrders();
                         var orderIds = new List<string>();
 
                         var externalOrderList = new List<Order>();
@@ -229,7 +229,7 @@ namespace Positions
                                 // instrument and account match a pair collected during selection.
                                 var points = instruments.Find(delegate (string[] sss)
                                 {
-                                    return sss[0] == order.Tradable.FullName &&
+                                    return sss[0] == order.Instrument.FullName &&
                                            sss[1] == order.GetAccount().AccountLogin;
                                 });
                                 if (points != null && order.GetInstrument().FullName == points[0] && order.GetAccount().AccountLogin == points[1])
@@ -295,7 +295,7 @@ namespace Positions
 
                 for (var i = 0; i < ids.Count; i++)
                 {
-                    var pos = dc.GetCache().GetPosition(ids[i]);
+                    var pos = dc.GetCache().FindPosition(ids[i]);
                     // Ids not found in the cache are dropped and so are removed from the caller's
                     // list below.
                     if (pos != null)
@@ -348,7 +348,7 @@ namespace Positions
 
                 foreach (var k in hashGroupPosition.Keys)
                 {
-                    var listGroup = dc.GetCache().GetGroupPositions(k);
+                    var listGroup = dc.GetCache().OpenOrdersCache.GetGroupPositions(k);
 
                     // A group is closed as a group only when every one of its positions is in the
                     // request; a partial pick of a group stays in the list and is closed position

@@ -1,5 +1,6 @@
 using AccountFilter = Trading.Orders2.OrderFilter;
 using AccountCheckResult = TradeHistory.TradeAccessResultSet;
+using ApplicationHost = Charting.UserSession;
 namespace Positions
 {
     using System.Collections.Generic;

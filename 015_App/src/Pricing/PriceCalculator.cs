@@ -284,6 +284,9 @@ namespace Pricing
         public static double GetOffsetValue(IInstrument instrument, double basePrice, double value, OrderSide kind)
             => CalculatePriceDistance(instrument, basePrice, value, kind);
 
+        public static double GetDistance(IInstrument instrument, double basePrice, double value, OrderSide kind)
+            => CalculatePriceDistance(instrument, basePrice, value, kind);
+
         /// <summary>The price distance from <paramref name="basePrice"/> to a leg given as a distance of kind <paramref name="kind"/>.</summary>
         public static double GetOffsetDistance(IInstrument instrument, bool isBuy, bool isSl, double basePrice, double value, OrderSide kind)
             => Math.Abs(CalculatePositionSlTp(instrument, isBuy, isSl, basePrice, value, kind) - basePrice);

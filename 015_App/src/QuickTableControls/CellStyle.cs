@@ -301,6 +301,82 @@ namespace QuickTableControls
         }
     
         /// <summary>Draws the cell itself when set (e.Handled then skips the default text).</summary>
+        // The settings under the names the older panels' cell formats give them (Panels/SavedOrdersPanel,
+        // App/Trading/Ui/FibonacciManager, ChartControls/PointsManagerControl ...): cellType the kind,
+        // cellIncrement/step the step, cellMin/MaxValue the range, decimals the digits, descriptionData the
+        // list entries, cellImage1/NormalImage the button image and cellImage2 its hover image.
+        public int cellType
+        {
+            get { return Kind; }
+            set { Kind = value; }
+        }
+
+        public int StateType
+        {
+            get { return Kind; }
+            set { Kind = value; }
+        }
+
+        public decimal cellIncrement
+        {
+            get { return Increment; }
+            set { Increment = value; }
+        }
+
+        public decimal step
+        {
+            get { return Increment; }
+            set { Increment = value; }
+        }
+
+        public decimal cellMinValue
+        {
+            get { return Minimum; }
+            set { Minimum = value; }
+        }
+
+        public decimal cellMaxValue
+        {
+            get { return Maximum; }
+            set { Maximum = value; }
+        }
+
+        public int decimals
+        {
+            get { return DecimalPlaces; }
+            set { DecimalPlaces = value; }
+        }
+
+        public int Decimals
+        {
+            get { return DecimalPlaces; }
+            set { DecimalPlaces = value; }
+        }
+
+        public List<string> descriptionData
+        {
+            get { return Items; }
+            set { Items = value; }
+        }
+
+        public Image cellImage1
+        {
+            get { return Image; }
+            set { Image = value; }
+        }
+
+        public Image NormalImage
+        {
+            get { return Image; }
+            set { Image = value; }
+        }
+
+        public Image cellImage2
+        {
+            get { return HoverImage; }
+            set { HoverImage = value; }
+        }
+
         public Action<Graphics, CellPaintEventArgs> Painter { get; set; }
 
         /// <summary>A renderer column's own drawing; the default runs Painter, if any.</summary>

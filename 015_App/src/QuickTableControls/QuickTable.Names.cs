@@ -475,6 +475,41 @@ namespace QuickTableControls
             set { showGroupExpanders = value; }
         }
 
+        /// <summary>The groups can be collapsed and expanded (= their plus/minus expander shown).</summary>
+        public bool CollapsibleGroups
+        {
+            get { return showGroupExpanders; }
+            set { showGroupExpanders = value; }
+        }
+
+        /// <summary>How a column is picked (= ColumnSelectMode).</summary>
+        public ColumnSelectMode SelectMode
+        {
+            get { return ColumnSelectMode; }
+            set { ColumnSelectMode = value; }
+        }
+
+        /// <summary>The table sorts itself on a header click (= AllowSorting).</summary>
+        public bool HandleSorting
+        {
+            get { return AllowSorting; }
+            set { AllowSorting = value; }
+        }
+
+        /// <summary>The first column's header shows its check box (= ShowCheckBoxInHeader).</summary>
+        public bool ShowHeaderCheckBox
+        {
+            get { return ShowCheckBoxInHeader; }
+            set { ShowCheckBoxInHeader = value; }
+        }
+
+        /// <summary>Things may be dropped on the table (= the control's AllowDrop; its DragEnter/DragDrop follow).</summary>
+        public bool DropEnabled
+        {
+            get { return AllowDrop; }
+            set { AllowDrop = value; }
+        }
+
         public bool EnableSelection
         {
             get { return IsSelectable; }
@@ -595,6 +630,20 @@ namespace QuickTableControls
         }
 
         public ContextMenuStrip ToolBar
+        {
+            get { return PopupMenu; }
+            set { PopupMenu = value; }
+        }
+
+        /// <summary>The table's context menu (= PopupMenu).</summary>
+        public ContextMenuStrip popup
+        {
+            get { return PopupMenu; }
+            set { PopupMenu = value; }
+        }
+
+        /// <summary>The panel's menu strip the table shows as its own (= ToolBar).</summary>
+        public ContextMenuStrip HostToolBar
         {
             get { return PopupMenu; }
             set { PopupMenu = value; }

@@ -166,5 +166,31 @@ namespace QuickTableControls
         {
             get { return Bounds; }
         }
+
+        // The older panels' names (Panels/SavedOrdersPanel, AssetAllocation/AllocationView ...): cellFormat the
+        // cell's style, textColor/TextColor its value colour, backBrush its fill (null = none).
+        public CellStyle cellFormat
+        {
+            get { return Style; }
+            set { Style = value; }
+        }
+
+        public System.Drawing.Color textColor
+        {
+            get { return ForeColor; }
+            set { ForeColor = value; }
+        }
+
+        public System.Drawing.Color TextColor
+        {
+            get { return ForeColor; }
+            set { ForeColor = value; }
+        }
+
+        public System.Drawing.SolidBrush backBrush
+        {
+            get { return BackBrush; }
+            set { BackColor = value != null ? value.Color : System.Drawing.Color.Empty; }
+        }
     }
 }

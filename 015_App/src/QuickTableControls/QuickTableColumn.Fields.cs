@@ -144,6 +144,19 @@ namespace QuickTableControls
 
         public bool IsFixedWidth { get; set; }
 
+        /// <summary>The user may resize the column (= not IsFixedWidth).</summary>
+        public bool AllowResizing
+        {
+            get { return !IsFixedWidth; }
+            set { IsFixedWidth = !value; }
+        }
+
+        public bool Resizable
+        {
+            get { return !IsFixedWidth; }
+            set { IsFixedWidth = !value; }
+        }
+
         /// <summary>The text alignment of the cells.</summary>
         public ColumnAlignment Alignment { get; set; }
 

@@ -94,6 +94,11 @@ namespace QuickTableControls
             get { return _item; }
         }
 
+        public object tag
+        {
+            get { return _item; }
+        }
+
         public object SourceItem
         {
             get { return _item; }
@@ -121,6 +126,11 @@ namespace QuickTableControls
         }
 
         public CellCollection cells
+        {
+            get { return _cells; }
+        }
+
+        public CellCollection tableCells
         {
             get { return _cells; }
         }

@@ -19,6 +19,7 @@ namespace RssManagement
 		private Builder.BackTestSettings activeItem;
 		private readonly List<EditorsPanel> editors = new List<EditorsPanel>();
 		private readonly Dictionary<string, bool> explorerExpandedFolders = new Dictionary<string, bool>();
+		private bool breakPointsEnabled = true;
 
 		#region the IDE's mode
 
@@ -344,6 +345,15 @@ namespace RssManagement
 		public Dictionary<string, bool> ExplorerExpandedFolders
 		{
 			get { return explorerExpandedFolders; }
+		}
+
+		/// <summary>
+		/// The IDE-wide breakpoint switch: while it is off, a breakpoint set in an editor starts disabled. It is on
+		/// unless switched off (nothing in the program switches it off yet).
+		/// </summary>
+		public bool AreBreakPointsEnabled()
+		{
+			return breakPointsEnabled;
 		}
 
 		/// <summary>

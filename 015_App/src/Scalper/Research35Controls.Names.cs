@@ -21,6 +21,9 @@ namespace Scalper
         public Color tickBidColor { get { return BidColor; } set { BidColor = value; } }
         public int BidTickWidth { get { return BidLineWidth; } set { BidLineWidth = value; } }
         public int tickBidWidth { get { return BidLineWidth; } set { BidLineWidth = value; } }
+
+        // The scalper's paint piece draws the strip as Draw(gr, side panel, quotes, ladder height).
+        public void Draw(Graphics gr, Rectangle rect, QuoteSnapshot[] items, int height) { DrawTicks(gr, rect, items, height); }
     }
 
     /// <summary>

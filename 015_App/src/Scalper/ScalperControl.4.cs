@@ -648,7 +648,7 @@ namespace Scalper
 
             List<IPosition> positions = null;
             if (isBookerMode && account != null)
-                positions = ((com.TalnoNor.Trading.cache.DataCacheBusinessObject)account).FDataCache?.GetAccountData().GetDataCache().GetPositions(instrument, account) ?? new List<IPosition>();
+                positions = ((com.TalnoNor.Trading.cache.DataCacheBusinessObject)account).FDataCache?.GetPositions().GetPositions(instrument, account) ?? new List<IPosition>();
             ladderRenderer.Draw(gr, ladderRect, instrument, account, topPrice, bottomPrice, dataCopy.ToArray(), showPosition ? currentPosition : null, hoverInfo, ordersByPrice, isMouseOver, IsOrderingEnabled, ShowLots ? highlightedPrice : -1, draggedOrders, headerRect, positions);
 
             historyRenderer.Draw(gr, sidePanelRect, historyItems.ToArray(), topPrice, bottomPrice, instrument, ladderRenderer.MainFont, ladderRenderer.BuyBrush, ladderRenderer.SellBrush, ladderRect.Height);

@@ -71,9 +71,9 @@ namespace Scalper
             // Note that the type is read from the session's selected instrument and not from
             // currentInstrument.
             int step = Core2.AppContext.AppSession().GetSelectedInstrument().IsShares() ? 1 : this.currentInstrument.LotSize;
-            double bestbid = PriceFormatter.GetBestBid(this.Instrument, this.TradingAccount, this.SelectedProductType);
-            double bestask = PriceFormatter.GetBestAsk(this.Instrument, this.TradingAccount, this.SelectedProductType);
-            decimal tickSize = PriceFormatter.GetTickSize(this.TradingAccount, this.Instrument, this.SelectedProductType);
+            double bestbid = PriceFormatter.GetMinLot(this.Instrument, this.TradingAccount, this.SelectedProductType);
+            double bestask = PriceFormatter.GetMaxLot(this.Instrument, this.TradingAccount, this.SelectedProductType);
+            decimal tickSize = PriceFormatter.GetQuantityStep(this.TradingAccount, this.Instrument, this.SelectedProductType);
 
             ThemeManager.DrawShadowedText(this.quantities[0].GetDisplayText(step), this.cellFont, gr, bidPen, countPen, this.quantityRect1, RenderResources.DefaultFormat, ImageAlignment.Default);
             // The caption is drawn inside a 3-pixel inset so it does not touch the border. The
@@ -245,13 +245,13 @@ namespace Scalper
             if (!sellRect.IsEmpty)
             {
                 sellRect.Offset(offset, 0);
-                AppContext2.DrawRoundedRect(gr, sellHintBrush, Pens.Black, sellRect, null, AdvancedStyle.AdvancedButtonGroupLocation.First, true, 7);
+                AppHost.AppContext2.DrawRoundRectangle(gr, sellHintBrush, Pens.Black, sellRect, null, AdvancedStyle.AdvancedButtonGroupLocation.First, true, 7);
                 gr.DrawString(sellText, hintFont, Brushes.White, sellRect, RenderResources.DefaultFormat);
             }
             if (!buyRect.IsEmpty)
             {
                 buyRect.Offset(offset, 0);
-                AppContext2.DrawRoundedRect(gr, buyHintBrush, Pens.Black, buyRect, null, AdvancedStyle.AdvancedButtonGroupLocation.First, true, 7);
+                AppHost.AppContext2.DrawRoundRectangle(gr, buyHintBrush, Pens.Black, buyRect, null, AdvancedStyle.AdvancedButtonGroupLocation.First, true, 7);
                 gr.DrawString(buyText, hintFont, Brushes.White, buyRect, RenderResources.DefaultFormat);
             }
         }

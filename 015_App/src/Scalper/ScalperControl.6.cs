@@ -90,7 +90,7 @@ namespace Scalper
 					((OrderBase)position).GetAccount(),
 					((OrderBase)position.GetStopLossOrder()).GetSide(),
 					null,
-					((OrderBase)position.GetStopLossOrder()).GetExpireTime(),
+					position.GetStopLossOrder().GetExpireTime(),
 					true,
 					ModifyFromScreen, position.GetStopLossOrder().GetTrailingDistance(), null, null, null, null, position.GetStopLossOrder().GetReduceOnly());
 
@@ -110,7 +110,7 @@ namespace Scalper
 				((OrderBase)position).GetAccount(),
 				((OrderBase)position.GetTakeProfitOrder()).GetSide(),
 				null,
-				((OrderBase)position.GetTakeProfitOrder()).GetExpireTime(),
+				position.GetTakeProfitOrder().GetExpireTime(),
 				true,
 				ModifyFromScreen, position.GetTakeProfitOrder().GetTrailingDistance(), null, null, null, null, position.GetTakeProfitOrder().GetReduceOnly());
 

@@ -278,6 +278,11 @@ namespace Scalper
 		private ScalperOverlayIndicator[] overlays => overlayIndicators;
 		private ImpulseIndicator[] barsIndicators => impulseIndicators;
 		private ImpulseIndicator[] indicatorBars => impulseIndicators;
+		// The paint piece (.4) draws the three DOM overlay indicators as priceMarkers, and the tick strip (the bid/ask
+		// lines of the quotes the quote piece (.5) keeps in quoteHistory) as tradesStrip over recentTrades.
+		private ScalperOverlayIndicator[] priceMarkers => overlayIndicators;
+		private TickRenderer tradesStrip => tickRenderer;
+		private System.Collections.Generic.List<QuoteSnapshot> recentTrades => quoteHistory;
 		// The orders of the instrument grouped by price: the constructor piece (.3) creates the list, the paint piece (.4)
 		// refills it as ordersByPrice, the mouse piece (.6) looks a price up in it as m_priceLevels.
 		private List<PriceLevelInfo> priceLevels;

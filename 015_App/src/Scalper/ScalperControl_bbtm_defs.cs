@@ -211,11 +211,11 @@ namespace Scalper
 						if (order.IsSLOrder || order.IsTPOrder)
 						{
 							double marketPrice = current.GetPrice();
-							if (order.TriggerPriceType.HasValue)
+							if (order.TriggerType.HasValue)
 							{
 								// The trigger price type decides the side of the quote; otherwise
 								// a position checks against the close side, bid for side 10000.
-								marketPrice = order.TriggerPriceType.Value == TriggerPrice.Bid
+								marketPrice = order.TriggerType.Value == TriggerPrice.Bid
 									? current.Symbol.LastQuote.BidSpread(current.GetAccount(), current.Symbol, true)
 									: current.Symbol.LastQuote.AskSpread(current.GetAccount(), current.Symbol, true);
 							}

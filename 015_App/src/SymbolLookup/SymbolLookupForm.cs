@@ -150,11 +150,11 @@ namespace SymbolLookup
                         // through FilterText.
                         if (!customFilter(string.Empty, populateList[i]))
                             continue;
-                        // CFD instruments are classified as CFD_with_LMT regardless of their own
+                        // CFD instruments are classified as CFD regardless of their own
                         // InstrType, and every later type check uses this value.
                         LorbeVik.Cache.Instruments.InstrumentTypeEnum typeEnum =
                             populateList[i].IsCfd ?
-                            LorbeVik.Cache.Instruments.InstrumentTypeEnum.CFD_with_LMT :
+                            LorbeVik.Cache.Instruments.InstrumentTypeEnum.CFD :
                             populateList[i].InstrType;
                         // The loop skips the instrument when IsInstrumentTypeAllowed returns true,
                         // so whatever that method reports is what gets excluded from the list.

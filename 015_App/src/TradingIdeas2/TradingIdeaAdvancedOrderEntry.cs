@@ -25,6 +25,8 @@ using OrderSide = App.Alerts.OffsetType;
 namespace TradingIdeas2
 {
     using TradingIdeaData = global::TradingIdeas.TradingSignal;
+    // The order request; the bare name is also 018's namespace OrderParameters.
+    using OrderParameters = Instruments2.OrderParameters;
     [ScreenName("TradingIdeaAdvancedOE")]
     public partial class TradingIdeaAdvancedOrderEntry : AdvancedOrderEntry
     {
@@ -165,8 +167,8 @@ namespace TradingIdeas2
             string localizedTitle = Localizer.GetString(title);
             // The confirmation text is built before this point, so it still shows unchecked legs.
             // Only the request sent on has them cleared to NaN.
-            if (!slTpControl.IsStopLossChecked) { slTp.SlPrice = slTp.SlLimitPrice = double.NaN; }
-            if (!slTpControl.IsTakeProfitChecked) { slTp.TpPrice = double.NaN; }
+            if (!slTpControl.IsSlEnabled) { slTp.SlPrice = slTp.SlLimitPrice = double.NaN; }
+            if (!slTpControl.IsTpEnabled) { slTp.TpPrice = double.NaN; }
             OrderRequest request = new OrderRequest();
             request.SetInstrument(SelectedSymbol);
             request.SetAccount(SelectedAccount);
@@ -232,7 +234,7 @@ namespace TradingIdeas2
             int side = TradingIdea.Side;
             decimal price = (decimal)TradingIdea.Price;
             decimal stopPrice = (decimal)TradingIdea.StopPrice;
-            ProductType productType = TradingIdea.SelectedProductType ?? OrderEntryState.GetSelectedProductType();
+            ProductType productType = TradingIdea.ProductTypeOverride ?? OrderEntryState.GetSelectedProductType();
             decimal quantity = lotsInput.Quantity;
             double slValue = slPrice;
             if (!double.IsNaN(slLimitPrice))
@@ -246,7 +248,7 @@ namespace TradingIdeas2
             string tpRiskText;
             // The quantity passed on is in units. When settings are in lots it is multiplied by
             // LotSize, for example 2 lots × 100000 = 200000.
-            Utils.CalculateSlTpRisks(true, true, orderType, side == 10000, offsetView || trailingStop, offsetView, (decimal)slValue, (decimal)tpPrice, instrument, account, GetAssetBalanceForOperation(account, instrument, side), price, stopPrice, Core2.AppContext.AppSession().GetSettings().IsInLots() ? quantity * (decimal)instrument.LotSize : quantity, productType, out slRiskText, out tpRiskText, -1m, true, null, -1.0, true, null, default(double?), default(TriggerPrice?), default(TriggerPrice?));
+            Utils.CalculateSlTpRisks(true, true, orderType, side == 10000, offsetView || trailingStop, offsetView, (decimal)slValue, (decimal)tpPrice, instrument, account, GetAssetBalanceForOperation(account, instrument, side), price, stopPrice, Core2.AppContext.AppSession().GetSettings().IsInLots ? quantity * (decimal)instrument.LotSize : quantity, productType, out slRiskText, out tpRiskText, -1m, true, null, -1.0, true, null, default(double?), default(TriggerPrice?), default(TriggerPrice?));
             string text = (slOffsetType == OrderSide.PRICE) ? instrument.formatPrice(slPrice, true) : instrument.formatOffset(instrument.CaclulateTicks((double)price, (decimal)slPrice, true), true, false);
             if (!double.IsNaN(slLimitPrice))
             {

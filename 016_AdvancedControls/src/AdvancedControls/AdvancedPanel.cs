@@ -32,6 +32,12 @@ namespace AdvancedControls {
 		/// </summary>
 		public BorderSide RightBorder = new BorderSide();
 
+		// The side borders under the hashed names the tab host's frame uses (left, right and the
+		// two-line bottom, as its padding 1, 1, 2 leaves room for).
+		public BorderSide __n91073d4409508e3e4acf2cdb => LeftBorder;
+		public BorderSide __nfaa4e15618e18234eb41faca => RightBorder;
+		public BorderSide __n73a40bd78e7b45396b8345d4 => BottomBorder;
+
 		/// <summary>
 		/// Color.Empty skips that line, and Visible set to false skips both lines of the side.
 		/// </summary>
@@ -50,6 +56,11 @@ namespace AdvancedControls {
 
 			public void SetColor(Color color) {
 				OuterColor = color;
+			}
+			public void __ne920fc0a287860943a4ed6ca(Color color) => SetColor(color);
+			public Color __n3b7eb9cddb6b61865073c360 {
+				get => InnerColor;
+				set => InnerColor = value;
 			}
 			private Color outerColor = Color.Empty;
 			public bool Visible = true;

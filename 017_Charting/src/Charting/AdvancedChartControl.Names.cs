@@ -171,6 +171,42 @@ namespace Charting
 
         #endregion
 
+        #region the chart panel's and the back tester's names
+
+        /// <summary>The actions a panel overrides (the back tester's name of DisabledActions): a null value switches the action off.</summary>
+        public Dictionary<ChartActionType, object> ActionOverrides => this.DisabledActions;
+        /// <summary>The chart area the panel adds its elements to and sets their default range with (the main window, as the chart's own SetDeafaultRange calls pass).</summary>
+        public ChartWindow Area => this.MainWindow2;
+        public ChartWindow MainArea => this.MainWindow2;
+        /// <summary>The main series' renderer (the panel inserts its time-and-sales element before it).</summary>
+        public AdvancedChartRenderer MainSeriesElement => this.CurrentSeriesRenderer;
+        public ChartSeries2 GetMainSeries() { return this.MainSeries; }
+        /// <summary>The action processor, where the panel's toolbars and its analysis menu send their actions and read their states.</summary>
+        public ChartActionProcessor SourceComboBoxes => this.ActionProcessor;
+        public ChartActionProcessor ActivePositionChartModel => this.ActionProcessor;
+
+        /// <summary>The studies the panel hides when their feature is not allowed.</summary>
+        public VwapRenderer VwapIndicator => this.CrosshairRenderer;
+        public VolumeDotsRenderer VolumeDotsIndicator => this.MarkerRenderer;
+        public SeasonalityRenderer SeasonalityIndicator => this.ChangeSymbolRenderer;
+        public App.CumulativeCharts.BarPatternRenderer BarPatternIndicator => this.DragRenderer;
+        public VolumeProfileIndicator VolumeProfileIndicator => this.FillVolumeProfile;
+        public VolumeProfileRenderer SessionVolumeProfileIndicator => this.LeftVolumeProfile;
+        public VolumeProfileRenderer VisibleRangeVolumeProfileIndicator => this.RightVolumeProfile;
+        public BarStatisticsIndicator GetBarStatisticIndicator() { return this.JumpRenderer; }
+
+        public void HandleModifierKey(System.Windows.Forms.Keys keysPressed, bool keyDown) { this.OnControlKeyState(keysPressed, keyDown); }
+        public bool IsSnap2Candle() { return this.SnapModeEnabled; }
+        public void SetSnapToCandle(bool snap) { this.SnapModeEnabled = snap; }
+        public void GetTimeRange(out System.DateTime begin, out System.DateTime end) { this.GetVisibleTimeRange(out begin, out end); }
+        public void RedrawCanvas() { this.RequestRedraw(); }
+
+        /// <summary>A handler called once the chart has finished loading (all its series).</summary>
+        public void AddRefreshHandler(ChartStyles.UpdateCallback handler) { this.AllLoadingFinished += handler; }
+        public void RemoveRefreshHandler(ChartStyles.UpdateCallback handler) { this.AllLoadingFinished -= handler; }
+
+        #endregion
+
         #region disposal
 
         private bool chartDisposing;

@@ -14,5 +14,20 @@ namespace Charting
                 return;
             gr.DrawRectangle(pen, rect.X + dx - 1, rect.Y + dy, rect.Width + dw, rect.Height - dh);
         }
+
+        /// <summary>
+        /// Holds the control's layout while several of its children change, so they show in one
+        /// repaint (ResumeDrawing lays it out once and repaints it with its children).
+        /// </summary>
+        public static void SuspendDrawing(System.Windows.Forms.Control control)
+        {
+            control.SuspendLayout();
+        }
+
+        public static void ResumeDrawing(System.Windows.Forms.Control control)
+        {
+            control.ResumeLayout(true);
+            control.Invalidate(true);
+        }
     }
 }

@@ -4,6 +4,8 @@ using com.TalnoNor.Trading.cache.Tools;
 using Statistics;
 // The filled drawings: the tools with a fill colour.
 using FilledPlot = ChartTools2.ColoredDrawingTool;
+// The price projection zone (the drawing this item always shows), whose zone colour it edits.
+using TradeLevelLine = ChartTools2.PriceProjectionZoneTool;
 
 namespace Charting
 {

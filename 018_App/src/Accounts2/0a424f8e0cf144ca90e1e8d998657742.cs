@@ -62,5 +62,19 @@ namespace Accounts2
         bool HasMultipleAccounts();
         /// <summary>The account operations' lookup of an operation's (counter) account by its id (FindAccountById).</summary>
         Account GetLoadAccount(string accountId);
+        /// <summary>
+        /// The account panels' names: every looked-up account, the account of a login (also the login a saved
+        /// layout names), whether there is more than one account, the session's current account (the linked
+        /// panels' primary account, else the selected one) and the handlers of its change.
+        /// </summary>
+        List<Account> LookupAccounts();
+        Account LookupAccount(string login);
+        Account GetAccountFromLoad(string login);
+        bool IsMultiAccount();
+        Account GetCurrentAccount();
+        void AddCurrentAccountChangedHandler(AccountEventHandler handler);
+        void RemoveCurrentAccountChangedHandler(AccountEventHandler handler);
+        void AddSwitchCurrentAccountHandler(AccountEventHandler handler);
+        void RemoveSwitchCurrentAccountHandler(AccountEventHandler handler);
     }
 }

@@ -521,6 +521,16 @@ namespace Accounts2
         public int GetAccountCount() => AccountCount;
         public bool HasMultipleAccounts() => AccountCount > 1;
         public Account GetLoadAccount(string accountId) => FindAccountById(accountId);
+        public List<Account> LookupAccounts() => GetAccounts();
+        public Account LookupAccount(string login) => FindByLogin(login);
+        public Account GetAccountFromLoad(string login) => FindByLogin(login);
+        public bool IsMultiAccount() => HasMultipleAccounts();
+        public Account GetCurrentAccount() => global::Charting.UserSession.Current?.GetAccountSelection().GetCurrentAccount();
+        // The current account changes in one place (the session's account linking); both names subscribe to it.
+        public void AddCurrentAccountChangedHandler(AccountEventHandler handler) { var linking = global::Charting.UserSession.Current?.GetAccountSelection(); if (linking != null) linking.CurrentAccountChanged += handler; }
+        public void RemoveCurrentAccountChangedHandler(AccountEventHandler handler) { var linking = global::Charting.UserSession.Current?.GetAccountSelection(); if (linking != null) linking.CurrentAccountChanged -= handler; }
+        public void AddSwitchCurrentAccountHandler(AccountEventHandler handler) => AddCurrentAccountChangedHandler(handler);
+        public void RemoveSwitchCurrentAccountHandler(AccountEventHandler handler) => RemoveCurrentAccountChangedHandler(handler);
 
         public List<Account> GetFilteredAccounts(bool addMAM = true, bool addLinked = true, bool addSpread = false)
         {

@@ -33,9 +33,17 @@ namespace Charting
 			return this.linkedAccounts;
 		}
 
+		/// <summary>Raised when the primary account changes to another account (sender: that account's data cache).</summary>
+		public event Accounts2.AccountEventHandler CurrentAccountChanged;
+
 		public void SetPrimaryAccount(Account account)
 		{
+			bool changed = !ReferenceEquals(this.primaryAccount, account);
 			this.primaryAccount = account;
+			if (changed)
+			{
+				this.CurrentAccountChanged?.Invoke(account?.DataCache, account);
+			}
 		}
 
 		/// <summary>

@@ -16,7 +16,12 @@ namespace EntitlementSubscriptions {
         [System.ComponentModel.Description("panel.Products.Request.Status.Rejected")]
         Rejected = 2,
         [System.ComponentModel.Description("panel.Products.Request.Status.Canceled")]
-        Canceled = 3
+        Canceled = 3,
+        // The requests panel's names for the same two states (same keys, whichever name a value reads as).
+        [System.ComponentModel.Description("panel.Products.Request.Status.Processing")]
+        Pending = Processing,
+        [System.ComponentModel.Description("panel.Products.Request.Status.Canceled")]
+        Cancelled = Canceled
     }
 
     /// <summary>

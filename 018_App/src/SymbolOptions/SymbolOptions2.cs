@@ -20,6 +20,9 @@ namespace SymbolOptions
         Other = Fast,
         Options = Deferred,
         Forwards = Verbose,
-        Portfolio = 8
+        Portfolio = 8,
+        // Spot FX instruments: a kind of its own outside All (like Portfolio); the symbol lookup
+        // clears it while analytics run.
+        SpotFx = 16
     }
 }

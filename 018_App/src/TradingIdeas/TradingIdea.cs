@@ -75,6 +75,14 @@ namespace TradingIdeas
 
         public IEnumerable<Account> Accounts => Subscriptions.Keys;
 
+        /// <summary>The idea card's names: the analyst (Summary holds the wire's Name), his company (Symbol holds
+        /// TradingSystemCompanyName) and his logo (Chart, decoded from the message's raw bytes).</summary>
+        public string GetAuthorName() { return Summary; }
+
+        public string GetCompanyName() { return Symbol; }
+
+        public Image GetLogo() { return Chart; }
+
         public override string ToString()
         {
             // Uses Name, which Update never sets, so it may print empty until assigned elsewhere.

@@ -23,10 +23,24 @@ namespace TradingIdeas
 
         public double TakeProfit => TakeProfitPrice;
 
-        public double StopLoss => StopLossPrice;
+        // The wire's stop-loss price is StopPrice (SlPrice); StopLossPrice holds its limit (SlLimitPrice, NaN when absent).
+        public double StopLoss => StopPrice;
+
+        public double StopLossLimit => StopLossPrice;
 
         /// <summary>How the stop loss is given (price, offset ...).</summary>
         public PriceType StopLossOffsetType => StopLossKind;
+
+        /// <summary>How the take profit is given (StopPriceKind holds the wire's TpPriceType).</summary>
+        public PriceType TakeProfitOffsetType => StopPriceKind;
+
+        /// <summary>The signal's title (Remarks holds the wire's TradingSignalTitle).</summary>
+        public string GetTitle() { return Remarks; }
+
+        /// <summary>The address of the attached file (StrategyDescription) and of the screenshot (Path).</summary>
+        public string AttachmentUrl => StrategyDescription;
+
+        public string ScreenUrl => Path;
 
         public ProductType ProductType => Product;
 
@@ -44,8 +58,8 @@ namespace TradingIdeas
 
         public void MarkSeen() { SetSeen(true); }
 
-        /// <summary>The idea's text: its remarks, else its description.</summary>
-        public string GetComment() { return !string.IsNullOrEmpty(Remarks) ? Remarks : Description; }
+        /// <summary>The idea's comment (Description holds the wire's Comment; Remarks is its title).</summary>
+        public string GetComment() { return Description; }
 
         public DateTime SignalDate => SignalTime;
 

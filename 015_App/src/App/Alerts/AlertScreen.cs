@@ -326,7 +326,7 @@ namespace App.Alerts
 
             alert.MessageText = messageTextBox.Text.Trim();
 
-            if (alert.Action != AlertAction.PlaceOrder)
+            if (alert.Action != AlertAction.PlaceOrderAndNotify)
             {
                 alert.BasketOrder = null;
             }
@@ -797,7 +797,7 @@ namespace App.Alerts
 
             // For PlaceOrder, an order row is inserted under the action. Its info icon shows the
             // prepared order's description, or is disabled when there is none yet.
-            if (alert.Action == AlertAction.PlaceOrder)
+            if (alert.Action == AlertAction.PlaceOrderAndNotify)
             {
                 orderParamsLabel.Visible = orderEntryButton.Visible = orderEntryInfoControl.Visible = true;
                 orderParamsLabel.Location = new Point(12, actionLabel.Bottom + 18);
@@ -831,7 +831,7 @@ namespace App.Alerts
 
             // Notification moves down below the order row or the action row, or takes the next
             // free row when neither is shown.
-            if (alert.Action == AlertAction.PlaceOrder)
+            if (alert.Action == AlertAction.PlaceOrderAndNotify)
             {
                 alertTypePositionY = orderParamsLabel.Bottom + 18;
                 notificationPositionY = orderEntryButton.Bottom + 8;
@@ -962,7 +962,7 @@ namespace App.Alerts
             bool isValid = true;
             string applyAlertTooltip = Localizer.GetString("screen.Alerts.AddAlert.Tooltip");
 
-            if (alert.Action == AlertAction.PlaceOrder && alert.BasketOrder == null)
+            if (alert.Action == AlertAction.PlaceOrderAndNotify && alert.BasketOrder == null)
             {
                 isValid = false;
                 applyAlertTooltip = Localizer.GetString("screen.Alerts.AddAlert.PlaceOrderError.Tooltip");

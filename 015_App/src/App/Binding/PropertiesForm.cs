@@ -26,6 +26,7 @@ namespace App.Binding
     using GridRow = QuickTableControls.TableRow;
     using QuickTable = QuickTableControls.QuickTable;
     using TextResources = global::Localization.Localizer;
+    using AppPaths = global::AppPaths.AppPaths;
     public partial class PropertiesForm : AdvancedForm
     {
         private IChangeApplier changeApplier;

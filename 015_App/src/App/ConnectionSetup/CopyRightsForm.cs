@@ -8,6 +8,7 @@ using AppPaths;
 using Language = AppPaths.Localizer;
 using Theming;
 using Forms2;
+using SeparatorScreen = AdvancedControls.AdvancedScrollablePanel;
 
 namespace App.ConnectionSetup
 {

@@ -34,6 +34,7 @@ using ComboBoxHelper = Bindings2.ComboBoxHelper;
 using ThemeImageScale = App.Runtime.ScaleMode;
 using PropertySerializer = Charting.JsonFallbackParser;
 using AccountAdditionalInfoItem = OrderTypes.ValueInfoItem;
+using AccountsGroupItem = OrderTypes.MamAccountSettings;
 
 namespace App.Panels {
     using AccountGroup = OrderTypes.AccountGroup;
@@ -567,7 +568,7 @@ namespace App.Panels {
                 // that was passed in.
                 if (com.TalnoNor.Trading.cache.Account.IsAllLookupAccount(selectedAccs))
                 {
-                    var accList = multiCache.Accounts().LookupAccounts();
+                    var accList = multiCache.Accounts.LookupAccounts();
                     for (int i = 0; i < accList.Count; i++)
                     {
                         var acc = accList[i];
@@ -598,7 +599,7 @@ namespace App.Panels {
             }
             else
             {
-                var accList = multiCache.Accounts().LookupAccounts();
+                var accList = multiCache.Accounts.LookupAccounts();
                 if (accList != null && accList.Count > 0 && accList[0] != null)
                 {
                     var acc = accList[0];
@@ -627,7 +628,7 @@ namespace App.Panels {
                 return;
             // Only a multi-account session without a selector depends on the core's current
             // account. With a selector, the user's choice stays.
-            if (AppContext.AppSession().FeatureFlags.Accounts().IsMultiAccount() && selectAccount == null)
+            if (AppContext.AppSession().FeatureFlags.Accounts.IsMultiAccount() && selectAccount == null)
             {
                 needUpdateValues = true;
             }
@@ -657,7 +658,7 @@ namespace App.Panels {
         {
             if (accItem != null && selectAccount != null)
             {
-                var acc = AppContext.AppSession().FeatureFlags.Accounts().LookupAccount(accItem);
+                var acc = AppContext.AppSession().FeatureFlags.Accounts.LookupAccount(accItem);
                 // If the login is not among the selectable accounts, the first selectable account
                 // is chosen instead, so the panel never keeps a stale selection.
                 if (acc != null && selectAccount.AccountLookup.Items.Contains(acc))
@@ -677,7 +678,7 @@ namespace App.Panels {
             var overalInfo = new List<AccountRow>();
             // Assumes currentGroupAcc is not null. Members without a default asset balance are
             // skipped.
-            foreach (AccountsGroupItem currentGroupAccount in currentGroupAcc.Accounts())
+            foreach (AccountsGroupItem currentGroupAccount in currentGroupAcc.Accounts)
             {
                 if (currentGroupAccount.GetAccount() != null && currentGroupAccount.GetAccount().assetBalanceDefault != null)
                 {
@@ -873,7 +874,7 @@ namespace App.Panels {
             mAccount = account;
             // With linking on, the shown account is registered with the linkable-account service.
             if (IsAccountLinking) {
-                AppContext.AppSession().FeatureFlags.Accounts().SubscribeToLinkableAccountService(mAccount);
+                AppContext.AppSession().FeatureFlags.Accounts.SubscribeToLinkableAccountService(mAccount);
             }
             if (mAccount != null) {
                 mAccount.OnReinitializeAssetBalance += OnAssetBalanceReinitialized;
@@ -1847,8 +1848,8 @@ namespace App.Panels {
         {
             if (FeatureToggles != null)
             {
-                FeatureToggles.FeatureFlags.Accounts().AddSwitchCurrentAccountHandler(OnCurrentAccountChanged);
-                FeatureToggles.FeatureFlags.Accounts().AddCurrentAccountChangedHandler(OnCurrentAccountChanged);
+                FeatureToggles.FeatureFlags.Accounts.AddSwitchCurrentAccountHandler(OnCurrentAccountChanged);
+                FeatureToggles.FeatureFlags.Accounts.AddCurrentAccountChangedHandler(OnCurrentAccountChanged);
                 FeatureToggles.FeatureFlags.AddFeaturesChangedHandler(UpdateAvailableFeatures);
                 FeatureToggles.FeatureFlags.DCache.AddCashReinitializedHandler(OnCashReinitialized);
                 FeatureToggles.FeatureFlags.DCache.AddRiskPlanChangedHandler(OnRiskPlanChanged);
@@ -1861,8 +1862,8 @@ namespace App.Panels {
         {
             if (FeatureToggles != null)
             {
-                FeatureToggles.FeatureFlags.Accounts().RemoveSwitchCurrentAccountHandler(OnCurrentAccountChanged);
-                FeatureToggles.FeatureFlags.Accounts().RemoveCurrentAccountChangedHandler(OnCurrentAccountChanged);
+                FeatureToggles.FeatureFlags.Accounts.RemoveSwitchCurrentAccountHandler(OnCurrentAccountChanged);
+                FeatureToggles.FeatureFlags.Accounts.RemoveCurrentAccountChangedHandler(OnCurrentAccountChanged);
                 FeatureToggles.FeatureFlags.RemoveFeaturesChangedHandler(UpdateAvailableFeatures);
                 FeatureToggles.FeatureFlags.DCache.RemoveCashReinitializedHandler(OnCashReinitialized);
                 FeatureToggles.FeatureFlags.DCache.RemoveRiskPlanChangedHandler(OnRiskPlanChanged);
@@ -1900,7 +1901,7 @@ namespace App.Panels {
                 accountInfoBar.SendToBack();
             }
 
-            if (FeatureToggles != null && FeatureToggles.FeatureFlags.Accounts().IsMultiAccount())
+            if (FeatureToggles != null && FeatureToggles.FeatureFlags.Accounts.IsMultiAccount())
             {
                 // The selector is created once, the first time the session is multi-account. It is
                 // single-select, and all-accounts is off.
@@ -2200,7 +2201,7 @@ namespace App.Panels {
             // Both are cleared after use, so they are applied only once.
             if (string.IsNullOrEmpty(mAccountLoginSelected))
             {
-                link = AppContext.AppSession().FeatureFlags.Accounts().GetAccountFromLoad(PendingAccountLogin)?.AccountLogin ?? PendingAccountLogin;
+                link = AppContext.AppSession().FeatureFlags.Accounts.GetAccountFromLoad(PendingAccountLogin)?.AccountLogin ?? PendingAccountLogin;
             }
             else
             {
@@ -2218,7 +2219,7 @@ namespace App.Panels {
             {
                 if (FeatureToggles?.FeatureFlags.DCache?.GetUserManager().GetCurrentUser() != null)
                 {
-                    var acc = AppContext.AppSession().FeatureFlags.Accounts().GetCurrentAccount();
+                    var acc = AppContext.AppSession().FeatureFlags.Accounts.GetCurrentAccount();
                     if (acc.assetBalanceDefault != null)
                     {
                         var accountDetailCur = new AccountRow(acc, FeatureToggles.CurrentSessionSettings, acc.assetBalanceDefault, acc.assetBalanceDefault.Asset);

@@ -65,7 +65,7 @@ namespace App.Panels
             IsHiddenByUser = false;
             IsFloating = true;
             zfg = false;
-            DockContainer = (Controls2.__n3d14c234ba92440f89fc3df7)2;
+            DockContainer = (PanelDockMode)2;
 
             UpdatePanelName();
 
@@ -114,7 +114,7 @@ namespace App.Panels
             {
                 panel.IsFullscreen = false;
             }
-            AdvancedOrderEntryPanel newPanel = PanelManager.PanelFactory.aacw("NAME_ADVANCED_ORDER_ENTRY_PANEL", true, true, true) as AdvancedOrderEntryPanel;
+            AdvancedOrderEntryPanel newPanel = PanelManager.PanelFactory.CreatePanel("NAME_ADVANCED_ORDER_ENTRY_PANEL", true, true, true) as AdvancedOrderEntryPanel;
             // The copy receives this panel's combined properties, so it starts with the same panel
             // and order entry settings.
             newPanel.callBack(Properties);
@@ -178,13 +178,13 @@ namespace App.Panels
                 {
                     if (Controls[i] is AdvancedControlPanel contextMenu)
                     {
-                        contextMenu.__ncace8050053b9673b3a7369b().Remove(oldHistLookup);
+                        contextMenu.GetContentControls().Remove(oldHistLookup);
                         break;
                     }
                 }
             }
 
-            controlPanel.__ncace8050053b9673b3a7369b().Add(advancedOE);
+            controlPanel.GetContentControls().Add(advancedOE);
             advancedOE.BringToFront();
             // Dispose the old control only after the new one is in place and brought to front, so
             // there is always a live control on screen.
@@ -216,7 +216,7 @@ namespace App.Panels
 
         private void advancedOE_MouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
         {
-            controlPanel.__n208becf08d022ed6fdfd0bb0();
+            controlPanel.FocusContent();
         }
 
         /// <summary>
@@ -546,7 +546,7 @@ namespace App.Panels
             {
                 if (PanelManager.PanelFactory != null)
                 {
-                    PanelManager.PanelFactory.aaco(parentCompositePanel, droppedItems);
+                    PanelManager.PanelFactory.HandleDroppedItems(parentCompositePanel, droppedItems);
                 }
             }
             else
@@ -589,7 +589,7 @@ namespace App.Panels
 
             if (PanelManager.PanelFactory != null)
             {
-                PanelManager.PanelFactory.aacp(this, e);
+                PanelManager.PanelFactory.HandleDragEnter(this, e);
             }
         }
 
@@ -657,7 +657,7 @@ namespace App.Panels
                 // receive 344 x 700. The height passes through unchanged.
                 HeightChanged(new System.Drawing.Size(s.Width + 2, s.Height));
             }
-            controlPanel.__n3857a42b7224edb96f8c5769();
+            controlPanel.UpdateScrollBars();
         }
 
         /// <summary>

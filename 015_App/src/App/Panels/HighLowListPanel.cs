@@ -27,6 +27,7 @@ using System.Windows.Forms;
 using System.Xml;
 using LorbeVik.Cache.Instruments;
 
+using InstrumentDesc = Trading.Orders.IInstrument;
 namespace App.Panels
 {
     using InstrumentCache = App.DataSource.InstrumentCache;

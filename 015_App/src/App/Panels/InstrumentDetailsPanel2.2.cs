@@ -8,6 +8,8 @@ using System;
 using System.Collections.Generic;
 using static com.TalnoNor.Trading.cache.Comissions.CommissionItem;
 
+using TabItem = Charting.ILocalizable;
+using INotificationReceiver = Resources.IThemeable;
 namespace App.Panels {
 	[ScreenName("InstrumentDetailsPanel")]
 	public partial class InstrumentDetailsPanel2 : VerticalApplicationPanel, TabItem, INotificationReceiver, IQuoteListener, IDetailsPanelProvider {

@@ -6,6 +6,8 @@ using com.TalnoNor.Trading.controls.cache;
 using com.TalnoNor.Trading.util;
 using System.Collections.Generic;
 
+using IPanelSettingsProvider = Charting.ILocalizable;
+using IPanelStateProvider = Resources.IThemeable;
 namespace App.Panels
 {
 	[ScreenNameAttribute("InstrumentDetailsPanel")]

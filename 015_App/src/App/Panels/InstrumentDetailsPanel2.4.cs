@@ -14,6 +14,8 @@ using com.TalnoNor.Trading.controls.panels;
 
 using SessionDirection = OrderTypes.ChartKind;
 
+using ILocalizableControl = Charting.ILocalizable;
+using IThemeableControl = Resources.IThemeable;
 namespace App.Panels
 {
     [ScreenName("InstrumentDetailsPanel")]

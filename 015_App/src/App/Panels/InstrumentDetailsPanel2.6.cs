@@ -14,6 +14,8 @@ using LorbeVik.Cache.Instruments;
 using ugsB;
 using InstrumentList = Trading.CustomLists.CustomList;
 
+using IHideHiddenItemsTable = Charting.ILocalizable;
+using IResetItemsTable = Resources.IThemeable;
 namespace App.Panels
 {
     [ScreenName("InstrumentDetailsPanel")]

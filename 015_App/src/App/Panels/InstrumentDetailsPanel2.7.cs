@@ -24,6 +24,8 @@ using PropertySerializer = Charting.JsonFallbackParser;
 
 #endregion
 
+using ISymbolLinking = Charting.ILocalizable;
+using IAccountLinking = Resources.IThemeable;
 namespace App.Panels
 {
     using InstrumentCache = App.DataSource.InstrumentCache;

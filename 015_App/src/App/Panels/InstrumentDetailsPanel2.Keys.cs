@@ -5,7 +5,9 @@ namespace App.Panels
         // The row keys under the names GetDetailValue reads; each is the key of the same row in
         // the key list of InstrumentDetailsPanel2.cs, or a key of its own where that list has
         // no such row (read through properties: the static fields of the pieces initialise in no
-        // fixed order).
+        // fixed order). The four session rows (session info, exchange session, trading status, trading
+        // session name) sit where the older rendering (Panels/InstrumentDetailsPanel.cs) has its trading
+        // status, current session, session status and exchange trade session rows, in the same order.
         private static string KeySymbol => _SYMBOL;
         private static string KeyDescription => _DESCRIPTION;
         private static string KeyIssuer => _ISSUER;
@@ -45,8 +47,8 @@ namespace App.Panels
         private static string KeyAllowedOrderTypes => _ALLOWED_ORDER_TYPES;
         private static string KeyTradingType => _PRODUCT_TYPE;
         private static string KeyDeliveryStatus => _DELIVERY_STATUS;
-        private static string KeyExchangeSession => _EXCHANGE_TRADE_SESSION;
-        private static string KeyTradingStatus => _TRADING_STATUS;
+        private static string KeyExchangeSession => _CURRENT_SESSION;
+        private static string KeyTradingStatus => _SESSION_STATUS;
         private static string KeyTradingHalted => _TRADINGD_BLOCKED_ON_SESSION;
         private static string KeyNextHoliday => _NEXT_HOLIDAY;
         private static string KeyQuoteCurrency => _QUOTIONG_CURRENCY;
@@ -62,7 +64,7 @@ namespace App.Panels
         private static string KeyLowLimit => _LOW_LIMIT;
         private static string KeyNormalMarketSize => _NORMAL_MARKET_SIZE;
         private static string KeyAllowOvernight => _ALLOW_OVERNIGHT_TRADING;
-        private static string KeyTradingSessionName => _CURRENT_SESSION;
+        private static string KeyTradingSessionName => _EXCHANGE_TRADE_SESSION;
         private static string KeyEtb => _ETB;
         private static string KeyTradingUnit => _TRADING_UNIT;
         private static string KeyPriceQuoteUnit => _PRICE_QUOTE_UNIT;
@@ -81,7 +83,7 @@ namespace App.Panels
         private static string KeyCustodialPlan => _CUSTODIAL_FEE;
         private static string KeyShortPositionInterest => _SHORT_POSITION_INTEREST;
         private const string KeySourceSymbol = "InstrumentDetailsPanel.SourceSymbol";
-        private const string KeySessionInfo = "InstrumentDetailsPanel.SessionInfo";
+        private static string KeySessionInfo => _TRADING_STATUS;
         private const string KeyMaxPositionQty = "InstrumentDetailsPanel.MaxPositionQty";
         private const string KeyQtyPerOrder = "InstrumentDetailsPanel.QtyPerOrder";
         private const string KeyPriceChangeUp = "InstrumentDetailsPanel.PriceChangeUp";

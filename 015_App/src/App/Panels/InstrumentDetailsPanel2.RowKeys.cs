@@ -115,10 +115,15 @@ namespace App.Panels
         private static string MaxPositionValueKey => _MAX_POSITION_VALUE_PER_SYMBOL;
         private static string FeesGroupKey => SYMBOL_CATEGORY_FEES;
         private const string MarginAvailableKey = "InstrumentDetailsPanel.MarginAvailable";
-        private const string MarginTypeKey = "InstrumentDetailsPanel.MarginType";
+        // The margin row: hidden for a flat-rate margin, per product as key + "." + suffix (= _MARGIN_CFD ...).
+        private static string MarginTypeKey => _MARGIN;
         private const string ChangeMarginModesKey = "InstrumentDetailsPanel.ChangeMarginModes";
         private const string SkipStopAndProfitKey = "InstrumentDetailsPanel.SkipStopAndProfit";
         private const string SkipEntryRateKey = "InstrumentDetailsPanel.SkipEntryRate";
+
+        /// <summary>The margin and leverage row keys with their CFD and total-return variants (a three-part key
+        /// names its product type last) that the margin section of BuildPanelItems (.4) walks: the .cs list.</summary>
+        private static string[] instrumentTypesList => _MARGIN_IN_ACCOUNT_CURRENCY_LIST;
 
         /// <summary>The keys whose rows repeat per price band of a variable tick size.</summary>
         private static string[] VariableTickProperties => new[] { TickCost, PointSize };

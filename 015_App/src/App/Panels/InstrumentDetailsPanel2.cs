@@ -32,11 +32,13 @@ using Utils = com.TalnoNor.Trading.util.Utils;
 using VerticalPanelDataProviderItem = com.TalnoNor.Trading.controls.cache.VerticalPanelDataProviderItem;
 using CouponCycle = Trading.Orders.CouponCycleKind;
 
+using ILocalizableControl = Charting.ILocalizable;
+using ISkinnableControl = Resources.IThemeable;
 namespace App.Panels
 {
     [ScreenName("InstrumentDetailsPanel")]
     public partial class InstrumentDetailsPanel2 : VerticalApplicationPanel, 
-        Resources.ILocalizableControl, Resources.ISkinnableControl, IQuoteListener, IDetailsPanelProvider
+        ILocalizableControl, ISkinnableControl, IQuoteListener, IDetailsPanelProvider
     {
         #region Properties
 

@@ -368,7 +368,7 @@ namespace App.Panels
         Account account = null;
         try
         {
-          if (!FeatureToggles.FeatureFlags.GetAccountSettings().HasMultipleAccounts())
+          if (FeatureToggles.FeatureFlags.IsSingleAccount)
           {
             account = position.GetAccount();
           }
@@ -500,7 +500,7 @@ namespace App.Panels
     /// The account selector is shown only with multiple accounts and outside restricted mode; this
     /// flag also decides HasAccountFilter.
     /// </summary>
-    private bool IsAccountSelectorEnabled => FeatureToggles != null && FeatureToggles.FeatureFlags.GetAccountSettings().HasMultipleAccounts() && !Core2.FeatureToggles.IsRestrictedMode();
+    private bool IsAccountSelectorEnabled => FeatureToggles != null && !FeatureToggles.FeatureFlags.IsSingleAccount && !Core2.FeatureToggles.IsRestrictedMode();
 
     public override void RecalculateTotal()
     {

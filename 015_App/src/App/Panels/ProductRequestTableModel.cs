@@ -8,6 +8,7 @@ using EnumHelper;
 using Entitlements;
 using Resources;
 
+using EntitlementProductRequestStatus = EntitlementSubscriptions.ProductRequestStatus;
 namespace App.Panels
 {
 	/// <summary>

@@ -13,6 +13,7 @@ using QuickTableControls;
 using Resources;
 using EntitlementCache = EntitlementSubscriptions.ProductManager;
 
+using RequestStatus = EntitlementSubscriptions.ProductRequestStatus;
 namespace App.Panels;
 
 internal partial class ProductRequestsPanel : ApplicationPanelBase

@@ -80,9 +80,29 @@ namespace App.Runtime {
         public Pen DividerDarkPen() { return WindowSeparatorConfirmTopPen; }
         public Pen DividerLightPen() { return WindowSeparatorConfirmBottomPen; }
         public SolidBrush ConfirmAreaBrush() { return WindowConfirmAreaBackgroundBrush; }
+        // The red headline above the message (the older confirmation window draws it with the table's down colour).
+        public SolidBrush WarningTextBrush() { return TableValueDownForeBrush; }
+
+        /// <summary>The text of a label drawn inside an input box (the label host's caption and colon): the text boxes' text colour.</summary>
+        public SolidBrush GetBlackBrush() { return TextBoxForegroundBrush; }
+
+        /// <summary>
+        /// The step strip of the sign-documents wizard under the names it reads, over the theme's own progress-bar
+        /// slots: the line of the steps done (the filled colour), the ring round a step done (the same colour,
+        /// fully transparent), a step reached (the disabled-text grey) and the current step's ring and the steps
+        /// after it (the unselected border colour).
+        /// </summary>
+        public Pen LineColorGreen400Normal => EntitlementProgressBarFilledPen;
+        public Pen TransparentBrushGreen0 => new Pen(Color.FromArgb(0, EntitlementProgressBarFilledPen.Color));
+        public Pen TextColorGrey4 => new Pen(TextBoxForegroundDisabledBrush.Color);
+        public Pen PointColorGrey6 => EntitlementProgressBarUnselectedBorderPen;
 
         /// <summary>The 1-px border of a popup window.</summary>
         public Pen BorderPen() { return WindowBorderDefaultPen; }
+
+        /// <summary>A notice window's background and the hover fill behind its close image (as the older notice draws them).</summary>
+        public SolidBrush GetBackgroundBrush() { return WindowBackgroundBrush; }
+        public SolidBrush GetHoverBackgroundBrush() { return WindowHeaderCloseButtonHoverBackBrush; }
 
         /// <summary>The trading-idea carousel's marks: the selected one (as hovered) and the others.</summary>
         public Pen TradingIdeasCarouselActiveBrush() { return TradingIdeasCarouselHoveredForePen; }

@@ -66,6 +66,14 @@ namespace App.Scripting
         }
 
         /// <summary>
+        /// Whether the compile was stopped before it finished: never, as the program's compile runs to its end.
+        /// </summary>
+        public bool IsCancelled()
+        {
+            return false;
+        }
+
+        /// <summary>
         /// Lists the expected tokens after a colon, or returns an empty string when there are none.
         /// For expected {"(", ";"} the result is `: "(", ";"`, with the trailing ", " removed.
         /// </summary>

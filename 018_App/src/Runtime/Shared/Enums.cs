@@ -20,7 +20,9 @@ namespace Runtime.Shared
 		/// <summary>Not known yet: a module's info before its file is read.</summary>
 		Unknown = -1,
 		/// <summary>Any language: a module info that holds for every language.</summary>
-		All = -2
+		All = -2,
+		/// <summary>No script language: a file the editor shows with plain-text colouring (never stored).</summary>
+		PlainText = -3
 	}
 
     /// <summary>

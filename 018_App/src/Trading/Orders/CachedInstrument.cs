@@ -49,6 +49,15 @@ namespace Trading.Orders
         public const string OffExchange = "Off-exchange";
         public const string FakeNonFixedInstrumentName = "fakeNonFixedInstrument";
 
+        // Trading-session texts registered by instrument name (the symbol lookup registers an
+        // empty one for its "All" entry of non-fixed instruments).
+        private static readonly System.Collections.Concurrent.ConcurrentDictionary<string, string> tradingSessionMessages = new System.Collections.Concurrent.ConcurrentDictionary<string, string>();
+
+        public static void AddTradingSessionMessage(string name, string text)
+        {
+            tradingSessionMessages[name] = text ?? string.Empty;
+        }
+
         /// <summary>
         /// Upper bound for the loop in formatPricePrecision, which stops widening the digit count
         /// at this many places.

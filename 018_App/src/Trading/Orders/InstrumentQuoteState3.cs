@@ -165,6 +165,8 @@ public class InstrumentQuoteState3
 	}
 	// The quote delays of the instrument's day (DayStats).
 	public QuoteDelaySettings GetDayInfo() { return DayStats; }
+	// The snapshot's name for the same delays: a kind of quotes is delayed when its delay is above 0.
+	public QuoteDelaySettings GetExtraFieldsUsage() { return DayStats; }
 	public double? GetHigh52() { return FiftyTwoWeekHighPrice; }
 	public double? GetLow52() { return FiftyTwoWeekLowPrice; }
 	// The day's prices, counts and sources under the watchlist's names.

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Charting;
+using ChartData;
 using com.TalnoNor.Trading.util;
 using Core2;
 using Resources;

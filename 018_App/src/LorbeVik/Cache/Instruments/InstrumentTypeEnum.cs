@@ -14,6 +14,10 @@ namespace LorbeVik.Cache.Instruments
         // filter and counts (Null), and the type of the lookup's "All" entry of non-fixed instruments.
         Null = -2,
         NON_FIXED = -3,
+        // The lookup's group of instruments flagged CFD (IsCfd; the server's CFD types arrive as their base
+        // type plus the flag), and the bundle kind its type filter sends with it: local keys, never stored.
+        CFD = -4,
+        Bundle = -5,
         UNKNOWN = -1,
         GENERAL = 0,
         FOREX = 1,

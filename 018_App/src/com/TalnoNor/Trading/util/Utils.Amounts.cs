@@ -9,6 +9,17 @@ namespace com.TalnoNor.Trading.util
     /// </summary>
     public partial class Utils
     {
+        /// <summary>
+        /// An amount as the quantity boxes show it: in lots or in units as the session settings say
+        /// (the callers have already turned lots into units when the session shows units), with the
+        /// instrument's quantity decimals (LotLimits.FormatVolume).
+        /// </summary>
+        public static string FormatAmount(double amount, global::Trading.Orders.IInstrument instrument)
+        {
+            bool inLots = global::Charting.AppContext.Instance.GetSettings().IsQuantityInLots;
+            return global::Trading.Orders.LotLimits.FormatVolume(instrument, amount, inLots);
+        }
+
         /// <summary>Five seconds in DateTime ticks (compared with a difference of Ticks).</summary>
         public const long FIVE_SECONDS = 5 * TimeSpan.TicksPerSecond;
 
