@@ -60,6 +60,8 @@ public partial class AppContext2
 	public Drawing.AppFonts GetPanelHeadersFont() { return this.GetFonts(); }
 	/// <summary>The chart's font set (its label font: GetThemeSettings().GetLabelFont()).</summary>
 	public global::AppHost.FontSet GetThemeSettings() { return global::AppHost.AppContext2.GetInstance().GetFontSet(); }
+	/// <summary>The chart font set under its hashed name (as AppHost.AppContext2 has it).</summary>
+	public global::AppHost.FontSet __nfaa755ef422f60b294179d41() { return global::AppHost.AppContext2.GetInstance().GetFontSet(); }
 
 	/// <summary>
 	/// The handler (any parameterless delegate) runs each time the theme changes.

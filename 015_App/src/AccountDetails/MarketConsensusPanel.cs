@@ -18,9 +18,19 @@ using com.TalnoNor.Trading;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.commons.cache.Algorithm;
 using AppContext = Session.AppContext;
+using AppStyle = App.Runtime.ThemeManager;
 
 namespace AccountDetails
 {
+    using Localization = global::Localization.Localizer;
+    // The consensus algorithm's model under the names this panel uses (018 Algorithms: the cache's algorithm
+    // and its subscriber, the consensus message's buyer and seller routes).
+    using IAlgorithmSubscriber = Algorithms.IMessageHandler;
+    using IMessage = App.Alerts.AlgorithmBaseMessage;
+    using MarketConsensusAlgorithm = Algorithms.AlgorithmInfo;
+    using MarketConsensusMessage = App.Alerts.AlgorithmMarketConsensusMessage;
+    using MarketConsensusEntry = Algorithms.InstrumentRoute;
+
     [PanelName("MarketConsensusPanel")]
     public partial class MarketConsensusPanel : ChartPanelBase, IAlgorithmSubscriber
     {

@@ -23,7 +23,7 @@ namespace AccountLookup
     using AccountGroup = OrderTypes.AccountGroup;
     using ILookupEntity = Instruments2.IInstrumentItem;
     using IToolStripItemProvider = AdvancedControls.IToolStripItemHost;
-    using GroupItem = OffsetMode.GroupItem;
+    using GroupItem = App.Alerts.GroupMessage;
     [ScreenName("AdvancedAccountLookup")]
     public partial class AccountLookupComboBox<T> : AdvancedLookup<T>, IToolStripItemProvider where T : class, ILookupEntity
     {

@@ -1,5 +1,5 @@
 using Controls2;
-using GroupItem = OffsetMode.GroupItem;
+using GroupItem = App.Alerts.GroupMessage;
 
 namespace AccountLookup
 {

@@ -8,6 +8,7 @@ using System.Xml.Serialization;
 using com.TalnoNor.Trading;
 using com.TalnoNor.Trading.cache;
 using ApplicationHost = TradeHistory.DataCache2;
+using GroupItem = App.Alerts.GroupMessage;
 
 namespace AccountSelection
 
@@ -59,7 +60,7 @@ namespace AccountSelection
             comboBox.Width = 120;
             comboBox.Height = 25;
 
-            List<OffsetMode.GroupItem> allGroups = Core2.AppContext.AppSession().AccountData.GetUserGroupsList();
+            List<GroupItem> allGroups = Core2.AppContext.AppSession().AccountData.GetUserGroupsList();
 
             comboBox.Items.Clear();
             for (int i = 0; i < allGroups.Count; i++)
@@ -138,11 +139,11 @@ namespace AccountSelection
             }
         }
 
-        public OffsetMode.GroupItem SelectedGroup
+        public GroupItem SelectedGroup
         {
             get
             {
-                return comboBox.SelectedItem as OffsetMode.GroupItem;
+                return comboBox.SelectedItem as GroupItem;
             }
             set
             {

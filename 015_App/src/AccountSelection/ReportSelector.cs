@@ -21,10 +21,15 @@ using Resources;
 using Overlays;
 using ApplicationHost = Charting.UserSession;
 using Utility = com.TalnoNor.Trading.util.Utils;
-using GroupItem = OffsetMode.GroupItem;
+using GroupItem = App.Alerts.GroupMessage;
 
 namespace AccountSelection
 {
+	// The server report request and its answer (018's names; App.Panels.ReportRequest is the panels' print request).
+	using ReportRequest = App.Messages.ReportDefinition;
+	using ReportResponse = Trading.Orders.QuickTableSet;
+	using DateRange = App.Messages.DateRange;
+
 	/// <summary>
 	/// Panel that builds one input control per supported report parameter and sends the request on
 	/// a background thread. Group filter, summary flag and selected group are held in static
@@ -571,9 +576,9 @@ namespace AccountSelection
 						if (allowedReport.ExternalType)
 						{
 							ReportResponseHandler d = OnReportResponse;
-							if (dataCache != null && dataCache.GetConnection() != null && dataCache.GetConnection().GetReportService() != null)
+							if (dataCache != null && dataCache.GetConnection() != null)
 							{
-								ReportResponse responce = dataCache.GetConnection().GetReportService().GetReport(pTable2);
+								ReportResponse responce = dataCache.GetConnection().GetReport(pTable2);
 								d?.Invoke(pTable2, responce);
 							}
 							else
@@ -968,7 +973,7 @@ namespace AccountSelection
 					UseAllItem = true,
 					ForceShow = true
 				};
-				List<Account> accountList = Core2.AppContext.AppSession().AccountData.GetAccounts().GetAllAccounts().ToAccountList();
+				List<Account> accountList = Core2.AppContext.AppSession().AccountData.GetAccounts().Values.ToList();
 				myControl.AddItems(accountList, true, null, true);
 				myControl.SelectedItems = AccountLookup2.AllAccountItem.ToList();
 				rv = myControl;

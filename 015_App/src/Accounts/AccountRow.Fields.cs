@@ -17,7 +17,7 @@ namespace Accounts
 
 		private static QuickTableComparingType[] columnTypes;
 
-		private static ColumnParams[] columns;
+		protected static ColumnParams[] columns;
 
 		private static HashSet<AccountValueId> currentStateColumns;
 

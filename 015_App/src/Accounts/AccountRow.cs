@@ -68,7 +68,7 @@ namespace Accounts
             // unassigned, and the UserGroup column then shows an empty string.
             if (this.account != null && this.account.User != null && this.account.DataCache != null)
             {
-                var group = this.account.DataCache.GetGroups().GetGroup(this.account.User.GroupId);
+                var group = this.account.DataCache.GetUserGroupCache().GetUserGroup(this.account.User.GroupId);
                 if (group != null)
                 {
                     currencyName = group.GetName();

@@ -61,7 +61,7 @@ namespace Accounts
         {
             if (currentOrder != null && currentOrder.GetAccount() != null && currentOrder.GetAccount().User != null && currentOrder.GetAccount().DataCache != null)
             {
-                OffsetMode.GroupItem groupItem = currentOrder.GetAccount().DataCache.GetGroups().FindGroup(currentOrder.GetAccount().User.GroupId);
+                App.Alerts.GroupMessage groupItem = currentOrder.GetAccount().DataCache.GetUserGroupCache().FindGroup(currentOrder.GetAccount().User.GroupId);
                 if (groupItem != null)
                 {
                     userGroupName = groupItem.GetName();

@@ -11,6 +11,7 @@ using Resources;
 using AccountSelection;
 using ITableItem2;
 using AppContext = Core2.AppContext;
+using GroupItem = App.Alerts.GroupMessage;
 
 namespace Accounts
 {
@@ -54,7 +55,7 @@ namespace Accounts
 			// It is reset to empty only when the account, user or cache is missing.
 			if(position!=null&&position.GetAccount()!=null&&position.GetAccount().User!=null&&position.GetAccount().DataCache!=null)
 			{
-				GroupItem FClientGroup=position.GetAccount().DataCache.GetGroups().GetGroup(position.GetAccount().User.GroupId);
+				GroupItem FClientGroup=position.GetAccount().DataCache.GetUserGroupCache().GetUserGroup(position.GetAccount().User.GroupId);
 				if(FClientGroup!=null)
 				{
 					groupName=FClientGroup.GetName();

@@ -399,7 +399,7 @@ namespace Accounts
             var instrument = trade.TradeInstrument;
             if (instrument != null)
             {
-                return (double)(decimal)(trade.TradePrice * trade.TradeAmount * instrument.LotSize * IPosition.GetContractMultiplier(instrument))
+                return (double)(decimal)(trade.TradePrice * trade.TradeAmount * instrument.LotSize * IPosition.GetContractFactor(instrument))
                     * instrument.FaceValueMultiplier * crossPrice;
             }
             if (trade.PurchaseValue > 0d)

@@ -10,6 +10,14 @@ namespace BlotterRenderers
     using System.Drawing.Text;
     using System.Collections.Generic;
     using DragState = global::Charting.DragState;
+    // The info bar's settings under the names this strip gives them (018 Trading.Orders): the groups'
+    // collection, the account / symbols / clock groups, a symbols group's entry, and a group.
+    using InfoBarSettings = global::Trading.Orders.InfoBarSettingsCollection;
+    using AccountInfoBarItem = global::Trading.Orders.AccountInfoBarGroup;
+    using SymbolsInfoBarItem = global::Trading.Orders.SymbolInfoBarGroup;
+    using jQEB = global::Trading.Orders.ClockInfoBarGroup;
+    using SymbolEntry = global::Trading.Orders.SymbolInfoBarItem;
+    using InfoBarItem = global::Trading.Orders.InfoBarGroup;
 
     public class InfoBarStrip : ToolStrip, Resources.IThemeable, global::Charting.ILocalizable, Resources.IPropertyProvider, AccountLookup.HeaderControl
     {
@@ -22,10 +30,10 @@ namespace BlotterRenderers
             dragState = DragState.None;
             lastMouseLocation = Point.Empty;
             renderers = new RendererList();
-            DataCollection = new Instruments2.InfoBarSettings();
-            DataCollection.__n62ea3aae0d2d4fd07c266ed7(new Instruments2.AccountInfoBarItem(0));
-            DataCollection.__n62ea3aae0d2d4fd07c266ed7(new Instruments2.SymbolsInfoBarItem(1, new List<int> { 3, 13 }));
-            DataCollection.__n62ea3aae0d2d4fd07c266ed7(new Instruments2.jQEB(2, Instruments2.jQEB.kgEB().ToArray()));
+            DataCollection = new InfoBarSettings();
+            DataCollection.AddSettings(new AccountInfoBarItem(0));
+            DataCollection.AddSettings(new SymbolsInfoBarItem(1, new List<int> { 3, 13 }));
+            DataCollection.AddSettings(new jQEB(2, jQEB.DefaultTimeZones.ToArray()));
             tickCounter = 0;
             contentWidth = 0;
             contextMenu = new ChartActionToolStrip();
@@ -35,7 +43,7 @@ namespace BlotterRenderers
             {
                 Name = "tapeRolling",
                 Text = Resources.Localizer.GetString("InfoBar.contextMenu.tapeRolling"),
-                Checked = DataCollection.gQEB()
+                Checked = DataCollection.TapeRolling
             };
             tapeRollingItem.Click += OnTapeRollingClick;
             contextMenu.Items.Add(tapeRollingItem);
@@ -67,7 +75,7 @@ namespace BlotterRenderers
             }
         }
 
-        public Instruments2.InfoBarSettings DataCollection
+        public InfoBarSettings DataCollection
         {
             get => settings;
             // Assigning a settings object that passes its own check also rebuilds the renderers; a
@@ -77,7 +85,7 @@ namespace BlotterRenderers
                 settings = value;
                 if (settings.hAEB())
                 {
-                    settings.__n44a19e1c86576e7e0e2d8074();
+                    settings.SortItems();
                     ApplySettings();
                 }
             }
@@ -91,35 +99,35 @@ namespace BlotterRenderers
 
         public void RefreshData()
         {
-            if (!Core2.AppContext.AppSession().AccountData.__nc5ef53ce921c47719b9780a4() || DataCollection?.__nd5c86dd62025526d7412c49e() == null)
+            if (!Core2.AppContext.AppSession().AccountData.__nc5ef53ce921c47719b9780a4() || DataCollection?.Items == null)
             {
                 return;
             }
-            if (DataCollection.__nf77f9a998f32cec01ce7cf18(com.TalnoNor.Trading.cache.InfoBarDataType.IndexCurrency) is Instruments2.SymbolsInfoBarItem symbolsItem)
+            if (DataCollection[com.TalnoNor.Trading.cache.InfoBarDataType.Symbol] is SymbolsInfoBarItem symbolsItem)
             {
-                for (var i = 0; i < symbolsItem.__nbcf2a6d715234d0c13a40bb6().Count; i++)
+                for (var i = 0; i < symbolsItem.Items.Count; i++)
                 {
                     // Keeps symbol entries with no description or whose description the instrument
                     // cache still resolves; any other entry is removed.
-                    if (!(symbolsItem.__nbcf2a6d715234d0c13a40bb6()[i] is Instruments2.SymbolEntry symbolEntry) ||
-                        symbolEntry.__nd485a058185b1647a7b1be2b == null ||
+                    if (!(symbolsItem.Items[i] is SymbolEntry symbolEntry) ||
+                        symbolEntry.Instrument == null ||
                         ((Resources.InstrumentCache)Core2.AppContext.AppSession().AccountData.__nd46f66c1183f27a705a3e7aa())
-                        .GetByDescription(symbolEntry.__nd485a058185b1647a7b1be2b) != null) continue;
-                    DataCollection.__n1e8c4b35da50bc79892b0062(symbolEntry);
+                        .GetByDescription(symbolEntry.Instrument) != null) continue;
+                    DataCollection.RemoveItem(symbolEntry);
                     // The removal shifts the later entries down one slot, so the index steps back
                     // to visit the entry that now sits at i.
                     i--;
                 }
             }
-            if (DataCollection.__nf77f9a998f32cec01ce7cf18(com.TalnoNor.Trading.cache.InfoBarDataType.Account) is Instruments2.AccountInfoBarItem accountItem)
+            if (DataCollection[com.TalnoNor.Trading.cache.InfoBarDataType.Account] is AccountInfoBarItem accountItem)
             {
-                accountItem.__nb9ced519db9f258a166977c2(Core2.AppContext.AppSession().AccountData.__n9d581b699a5ab479f645985c("FUNCTION_ACCOUNTS"));
-                if (accountItem.__na6fd15b10f33a7047d6079c5())
+                accountItem.Visible = Core2.AppContext.AppSession().AccountData.__n9d581b699a5ab479f645985c("FUNCTION_ACCOUNTS");
+                if (accountItem.Visible)
                 {
-                    for (var i = 0; i < accountItem.__nbcf2a6d715234d0c13a40bb6().Count; i++)
+                    for (var i = 0; i < accountItem.Items.Count; i++)
                     {
                         var list = new List<com.TalnoNor.Trading.cache.Account>();
-                        foreach (var text in accountItem.__n0b99000dc1daeae97c2eac74())
+                        foreach (var text in accountItem.Accounts)
                         {
                             var account = Core2.AppContext.AppSession().AccountData
                                 .__n0b99000dc1daeae97c2eac74().lQwB(text);
@@ -129,7 +137,7 @@ namespace BlotterRenderers
                         // With no accounts collected, the item is given a one-element list holding
                         // a default value so it is never left empty.
                         if (list.Count == 0)
-                            accountItem.__n302b9dade608f06241e22c65(new List<string> { com.TalnoNor.Trading.util.Utils.__nee5b038547bf41933753ef8c });
+                            accountItem.Accounts = new List<string> { com.TalnoNor.Trading.util.Utils.__nee5b038547bf41933753ef8c };
                     }
                 }
             }
@@ -149,9 +157,9 @@ namespace BlotterRenderers
                 return;
             }
             DataCollection.hQEB(false);
-            tapeRollingItem.Checked = DataCollection.gQEB();
+            tapeRollingItem.Checked = DataCollection.TapeRolling;
             renderers.ClearRenderers();
-            foreach (var infoBarItem in DataCollection.__nd5c86dd62025526d7412c49e())
+            foreach (var infoBarItem in DataCollection.Items)
             {
                 infoBarItem.Update();
                 renderers.AddRenderer(infoBarItem);
@@ -171,7 +179,7 @@ namespace BlotterRenderers
             // items refresh once per 11 ticks.
             if (tickCounter++ == 10 && DataCollection != null)
             {
-                DataCollection.__nd5c86dd62025526d7412c49e().ForEach(delegate (Instruments2.InfoBarItem s)
+                DataCollection.Items.ForEach(delegate (InfoBarItem s)
                 {
                     s.Update();
                 });
@@ -345,8 +353,8 @@ namespace BlotterRenderers
             {
                 return;
             }
-            DataCollection.ggEB(!DataCollection.gQEB());
-            toolStripMenuItem.Checked = DataCollection.gQEB();
+            DataCollection.TapeRolling = !DataCollection.TapeRolling;
+            toolStripMenuItem.Checked = DataCollection.TapeRolling;
         }
 
         private void OnCustomizeClick(object sender, EventArgs e)
@@ -392,7 +400,7 @@ namespace BlotterRenderers
         private int GetAutoScrollDelta()
         {
             // Auto-scroll pauses while the pointer is over the strip or a drag is in progress.
-            if (DataCollection.gQEB() && !isHovered && dragState != DragState.Dragging)
+            if (DataCollection.TapeRolling && !isHovered && dragState != DragState.Dragging)
             {
                 return -1;
             }
@@ -506,7 +514,7 @@ namespace BlotterRenderers
                 return;
             }
             DataCollection.callBack(properties);
-            DataCollection.__n44a19e1c86576e7e0e2d8074();
+            DataCollection.SortItems();
             RefreshData();
         }
 
@@ -550,7 +558,7 @@ namespace BlotterRenderers
 
         private RendererList renderers;
 
-        private Instruments2.InfoBarSettings settings;
+        private InfoBarSettings settings;
 
         private Rectangle contentRect;
 

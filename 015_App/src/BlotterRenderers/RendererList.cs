@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Linq;
 using Instruments2;
 using Resources;
+using InfoBarItem = Trading.Orders.InfoBarGroup;
 
 namespace BlotterRenderers
 {

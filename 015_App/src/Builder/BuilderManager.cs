@@ -55,6 +55,9 @@ namespace Builder
 	using IProjectInfo = App.Scripting.IModuleInfo;
 	using DebugOutputEventArgs = App.Scripting.ProgressEventArgs;
 	using CompileMessageEventArgs = App.Scripting.MessageEventArgs;
+	using NotificationPopup = AdvancedControls.NotificationWindow;
+	using ProcessMessenger = AdvancedControls.WindowMessenger;
+	using IProjectHeader = App.Scripting.IProjectInfo;
 	/// <summary> 
 	/// Used to build C# modules and launch and test trading systems
 	/// </summary>
@@ -759,9 +762,9 @@ namespace Builder
 			if (result)
 			{
 				if (RssManagement.AppContext.Instance != null)
-					NotificationPopup.Show("Compile succeeded",
+					NotificationPopup.ShowNotification("Compile succeeded",
 						Core2.AppContext2.Current2().ThemeColors.GetBitmap("o_notification.48x48_icon_succeeded.png", false),
-						RssManagement.AppContext.Instance);
+						RssManagement.AppContext.MainWindow);
 				SetStatusText("Compiling finished sucessfully.");
 			}
 			else
@@ -772,9 +775,9 @@ namespace Builder
 					"Compile failed!" : failCount.ToString() +
 					" script(s) were not compiled!";
 				if (RssManagement.AppContext.Instance != null)
-					NotificationPopup.Show(message,
+					NotificationPopup.ShowNotification(message,
 						Core2.AppContext2.Current2().ThemeColors.GetBitmap("o_notification.48x48_icon_failed.png", false),
-						RssManagement.AppContext.Instance);
+						RssManagement.AppContext.MainWindow);
 			}
 		}
 

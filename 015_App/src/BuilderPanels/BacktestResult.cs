@@ -1,5 +1,8 @@
 namespace BuilderPanels;
 using PropertyHelper = Indicators.ScriptIndicator;
+// The performance items the results are made from (the global alias's type, named here so that a type of the same
+// name in an imported namespace does not take its place).
+using IAccountPerformItems = global::Performance.IAccountPerformItems;
 using ExecutionMode = ProjectModel.WatchKind;
 using TradeLogicOneExtended = Indicators.ScriptMessage;
 using OrderBookMessageEventHandler = Indicators.OrderBookEventHandler;

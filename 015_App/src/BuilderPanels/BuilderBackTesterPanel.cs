@@ -697,7 +697,7 @@ namespace BuilderPanels
             // Quotes from other test items are ignored, so one panel shows only its own item's
             // replay.
             if (testItem == item && quote != null)
-                Chart.ProcessQuote(quote);
+                Chart.newQuote(quote);
         }
         public void RestartBacktest()
         {

@@ -92,7 +92,7 @@ namespace BuilderPanels
 
                     // подписываемся на события
                     (currentModule as ProgModule).ModuleStatusChanged += OnModuleLoadCompleted;
-                    (currentModule as ProgModule).ProjectChanged += OnModuleSaved;
+                    (currentModule as ProgModule).Saved += OnModuleSaved;
                 }
             }
         }
@@ -859,7 +859,6 @@ namespace BuilderPanels
         #endregion
 
         #region POINTERS
-        // Subscribed to the module's ProjectChanged, which a compile raises as it saves the module.
         private void OnModuleSaved(object sender, EventArgs e)
         {
             if (!textEditor.Dispatcher.CheckAccess())
@@ -1311,7 +1310,7 @@ namespace BuilderPanels
             if (currentModule != null && currentModule is ProgModule)
             {
                 var vPP = currentModule as ProgModule;
-                vPP.ProjectChanged -= OnModuleSaved;
+                vPP.Saved -= OnModuleSaved;
                 vPP.ModuleStatusChanged -= OnModuleLoadCompleted;
 
                 vPP.TextSource = null;

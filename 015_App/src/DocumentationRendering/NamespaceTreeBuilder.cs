@@ -34,11 +34,12 @@ namespace DocumentationRendering
         /// filter, everything is kept except empty namespaces.
         /// </summary>
         /// <remarks>The nodes are the program's tree nodes (ConnectionNode = App.Trees.FunctionNode): the
-        /// written label (Overload) is the node's Text, its XML element (XmlNode) the node's Tag and
-        /// its icon (ImageSource) the node's Image; the list is a plain List.</remarks>
-        public System.Collections.Generic.List<ConnectionNode> FilterTree(string filterString)
+        /// written label (Overload) is the node's Text, its XML element (XmlNode) the object the node
+        /// stands for (Data, which the function lookup panel renders) and its icon (ImageSource) the
+        /// node's Image; the list is the tree's node list (App.Trees.NodeCollection).</remarks>
+        public App.Trees.NodeCollection<ConnectionNode> FilterTree(string filterString)
         {
-            System.Collections.Generic.List<ConnectionNode> list = new System.Collections.Generic.List<ConnectionNode>();
+            App.Trees.NodeCollection<ConnectionNode> list = new App.Trees.NodeCollection<ConnectionNode>();
 
             // With no document, an empty list is returned rather than throwing.
             if (xml == null)
@@ -84,7 +85,7 @@ namespace DocumentationRendering
         {
             return new ConnectionNode(node.Attributes["name"].Value)
             {
-                Tag = node,
+                Data = node,
                 Image = ThemeManager.GetCurrent().ThemeBrushes.GetBitmap("j_evocode.intellisence.Icons.16x16.NameSpace.png", false)
             };
         }
@@ -93,7 +94,7 @@ namespace DocumentationRendering
         {
             return new ConnectionNode(node.Attributes["name"].Value)
             {
-                Tag = node,
+                Data = node,
                 Image = ThemeManager.GetCurrent().ThemeBrushes.GetBitmap(GetTypeIconKey(node.Name), false)
             };
         }
@@ -110,7 +111,7 @@ namespace DocumentationRendering
 
             return new ConnectionNode(name)
             {
-                Tag = node,
+                Data = node,
                 Image = ThemeManager.GetCurrent().ThemeBrushes.GetBitmap(GetMemberIconKey(node.Name), false),
             };
         }

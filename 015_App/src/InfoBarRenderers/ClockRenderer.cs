@@ -1,5 +1,6 @@
 using System.Drawing;
 using Calendar;
+using InfoBarToggle = Trading.Orders.ClockInfoBarItem;
 
 namespace InfoBarRenderers
 {
@@ -22,11 +23,11 @@ namespace InfoBarRenderers
 
             var gR = Bounds.X;
             gR += 5;
-            gr.DrawString(data.__nac6ef720efcc6c0c9d62fcce(), regularFont11, labelBrush, gR, 12f, stringFormat);
+            gr.DrawString(data.TimeZoneName, regularFont11, labelBrush, gR, 12f, stringFormat);
             // Needs UpdateSize to have run first; otherwise itemWidths is empty and this throws.
             gR += itemWidths[0];
             gR += 10;
-            gr.DrawString(data.__nc4e6b435509eded14e67e242().ToString("HH:mm"), boldFont12, valueBrush, gR, 11f, stringFormat);
+            gr.DrawString(data.LocalTime.ToString("HH:mm"), boldFont12, valueBrush, gR, 11f, stringFormat);
         }
 
         public override void ThemeChanged()
@@ -40,8 +41,8 @@ namespace InfoBarRenderers
         public override void UpdateSize(Graphics gr)
         {
             base.UpdateSize(gr);
-            itemWidths.Add((int)gr.MeasureString(data.__nac6ef720efcc6c0c9d62fcce(), regularFont11, maxSize, stringFormat).Width);
-            itemWidths.Add((int)gr.MeasureString(data.__nc4e6b435509eded14e67e242().ToString("HH:mm"), boldFont12, maxSize, stringFormat)
+            itemWidths.Add((int)gr.MeasureString(data.TimeZoneName, regularFont11, maxSize, stringFormat).Width);
+            itemWidths.Add((int)gr.MeasureString(data.LocalTime.ToString("HH:mm"), boldFont12, maxSize, stringFormat)
                 .Width);
             // Label 40 and time 35 give 5 + 40 + 10 + 35 + 5 = 95.
             var num = 5 + itemWidths[0] + 10 + itemWidths[1] + 5;

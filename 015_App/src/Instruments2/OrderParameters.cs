@@ -98,6 +98,8 @@ namespace Instruments2
         public void SetSlTpHolder(SlTpHolder value) { slTp = value; }
         public SlTpHolder GetSlTp() => slTp;
         public SlTpHolder GetSlTpHolder() => slTp;
+        /// <summary>The SL/TP attached to the order, as the order entry applies it to its SL/TP control.</summary>
+        public SlTpHolder GetAdditionalProperties() => slTp;
 
         /// <summary>Where the order is placed from (reported with it).</summary>
         public void SetPlacedFrom(PlacedFrom value) { placedFrom = value; }

@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using TableRow = QuickTableControls.TableRow;
+using __n26802bb78aabe429af9aea37 = Charting.JsonFallbackParser;
 
 namespace MarketDepth
 {

@@ -808,7 +808,7 @@ namespace Accounts
 				{
 					return string.Empty;
 				}
-				return InstrumentFormatter.__n517f90cf668437fd0e2ffde0((double)ImportedPosition.ayip, InstrumentFormatter.IQIB);
+				return InstrumentFormatter.__n517f90cf668437fd0e2ffde0((double)ImportedPosition.ayip, InstrumentFormatter.MaxDecimalPlaces);
 			}
 			// Case 15 returns empty when the value is null, but the earlier null check already
 			// covers that.

@@ -4,6 +4,13 @@ using System.IO;
 
 namespace Optimization
 {
+	// The console compile goes through the program's script solution: the module factory is the solution (the same
+	// (settings, module information, bool) constructor; CreateModule is its AddModule, which opens a file as a
+	// module), the code module is its source module.
+	using ModuleFactory = App.Scripting.Solution;
+	using CodeModule = App.Scripting.ScriptModule2;
+	using ScriptModule = App.Scripting.ScriptModule;
+
 	public static partial class ModuleBuilder
 	{
 		/// <summary>
@@ -20,7 +27,7 @@ namespace Optimization
 				try
 				{
 					ModuleFactory factory = new ModuleFactory(new ImportsResolver(imports), new ModuleNameResolver(Path.GetFileNameWithoutExtension(filepath)), false);
-					CodeModule module = factory.CreateModule(filepath, false) as CodeModule;
+					CodeModule module = factory.AddModule(filepath, false) as CodeModule;
 					if (module == null)
 					{
 						Console.WriteLine("build failed, cannot create module from file: '" + filepath + "'");

@@ -318,11 +318,11 @@ namespace OrderEntry
         internal static void PopulateComboItems(AdvancedComboBox receivedByCombobox)
         {
             receivedByCombobox.Items.Clear();
-            foreach (Utils.ComboItem item in ReceivedByList.GetItems())
+            foreach (Utils.ComboItem item in global::Trading.Orders.ReceivedByOptions.GetReceivedByItems())
             {
                 receivedByCombobox.Items.Add(item);
             }
-            // Setting SelectedIndex to 0 assumes ReceivedByList returns at least one item. With an
+            // Setting SelectedIndex to 0 assumes the received-by list has at least one item. With an
             // empty list the assignment throws.
             receivedByCombobox.SelectedIndex = 0;
         }

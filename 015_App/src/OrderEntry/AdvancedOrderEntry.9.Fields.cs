@@ -11,11 +11,11 @@ namespace OrderEntry
         private Controls2.ImagePanel imageRiskDetailsPanel;
         protected com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton placeOrderButton;
         protected com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel accountLabel;
-        private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton cancelButton;
+        protected com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton cancelButton;
         private Controls2.CustomPanel separatorPanelSymbol;
-        private Controls2.CustomPanel cancelPanel;
-        private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel labCancelInfo;
-        private System.Windows.Forms.Panel buttonsPanel;
+        protected Controls2.CustomPanel cancelPanel;
+        protected com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel labCancelInfo;
+        protected System.Windows.Forms.Panel buttonsPanel;
         protected com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel sideLabel;
     }
 }

@@ -23,6 +23,10 @@ namespace OrderEntry
         private Action<Size> HeightChanged => ControlSizeChanged;
         // The account piece tells listeners of the newly chosen account (the first of the list).
         private Action<Account> AccountChanged => AccountSelected;
+        // The order-type piece tells listeners the chosen order type changed.
+        private Action OnOrderTypeChanged => OrderTypeChanged;
+        // Listeners of the order parameters are told of a change (RaiseUpdateOrderParams).
+        private Action OnUpdateOrderParams => UpdateOrderParams;
 
         // Controls and state the pieces name differently: the product-type combo, the
         // power-of-attorney combo, the place-order button, the care comment box, the account

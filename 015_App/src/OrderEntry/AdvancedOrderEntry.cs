@@ -16,6 +16,8 @@ using LorbeVik.Cache.Instruments;
 using UiCommands;
 using App.Shared;
 using OrderSymbol = Trading.Orders.IInstrument;
+// The received-by choice of an order (the received-by combo holds MessengerType values).
+using ReceivedByKind = Trading.Orders.MessengerType;
 
 namespace OrderEntry
 {

@@ -21,6 +21,14 @@ namespace OrderEntry
 		private AdvancedLabel durationLabel => instrumentLabel;
 		private AccountLookup.AdvancedSymbolLookup durationComboBox => instrumentLookup;
 
+		// The submit row and the cancel-request strip under this rendering's names: the row
+		// (buttonsPanel), the cancel button beside the submit button, the strip over the row before
+		// the entry is ready (cancelPanel) and its caption.
+		private System.Windows.Forms.Panel submitButtonPanel => buttonsPanel;
+		private new AdvancedButton cancelRequestButton => cancelButton;
+		private Controls2.CustomPanel cancelRequestPanel => cancelPanel;
+		private AdvancedLabel cancelRequestLabel => labCancelInfo;
+
 		// The session the entry was created with (its constructor's app), whose group manager
 		// holds the MAM groups.
 		private Charting.UserSession application => app;

@@ -1,8 +1,8 @@
 namespace OrderEntry
 {
 	/// <summary>
-	/// What the modify screen reads and sets on its panel: the order or position being changed
-	/// and whether it is changed for its whole group.
+	/// What the modify screen reads and sets on its panel: the order or position being changed,
+	/// whether it is changed for its whole group, and where the change was started from.
 	/// </summary>
 	public partial class ModifyOrderPanel
 	{
@@ -13,5 +13,11 @@ namespace OrderEntry
 		}
 
 		public BaseOrderPosition Position => orderPosition;
+
+		/// <summary>
+		/// Where the change was started from (the modify screen hands it over; the modify request is
+		/// sent with it). OTHER until set, as for a group change.
+		/// </summary>
+		public com.TalnoNor.Trading.util.PlacedFrom PlacedFrom { get; set; } = com.TalnoNor.Trading.util.PlacedFrom.OTHER;
 	}
 }

@@ -21,6 +21,7 @@ using OrderSide = App.Alerts.OffsetType;
 using Resources;
 using Screens;
 using DataEventHandler = TradeHistory.OrderEventHandler;
+using QuoteMessageHandler = App.Alerts.QuoteMessageHandler;
 // The SL/TP of an order or position (PositionBase.SlTpHolder), read off the order model.
 using static Charting.OrderNames;
 

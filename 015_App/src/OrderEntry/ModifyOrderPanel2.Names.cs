@@ -31,5 +31,8 @@ namespace OrderEntry
         // entry's order-type combo.
         private AdvancedLabel quantityValueLabel => orderAmountValue;
         private AdvancedComboBox orderTypePanel => orderTypeComboBox;
+
+        // The origin the modify request is sent with (the modify screen's PlacedFrom).
+        private com.TalnoNor.Trading.util.PlacedFrom ModifyContext => PlacedFrom;
     }
 }

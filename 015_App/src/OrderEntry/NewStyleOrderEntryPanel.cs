@@ -29,6 +29,9 @@ using AccountFilter = TradeHistory.AccountFilter;
 using ITradeItem = OrderTypes.PositionBase;
 using OrderParams = OrderTypes.OrderTypeBase;
 using ApplicationHost = Charting.UserSession;
+// The chart's trading-line requests and their values (the chart panel hands them to VisualTrading).
+using VisualTradingAction = ChartStyles.VisualTradingAction;
+using VisualTradingArgs = ChartStyles.TradingContext;
 // The SL/TP of an order or position (PositionBase.SlTpHolder), read off the order model.
 using static Charting.OrderNames;
 

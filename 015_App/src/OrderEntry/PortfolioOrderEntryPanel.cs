@@ -27,9 +27,9 @@ namespace OrderEntry
         {
             // Keeps the visual tag when it is already set, so only a non-visual origin is
             // overwritten.
-            if (OrderEntryState.hwgB() != PlacedFrom.MARKET_ORDER_ENTRY_U_VISUAL)
+            if (OrderEntryState.GetPlacedFrom() != PlacedFrom.MARKET_ORDER_ENTRY_U_VISUAL)
             {
-                OrderEntryState.iAgB(PlacedFrom.MARKET_ORDER_ENTRY_U);
+                OrderEntryState.SetPlacedFrom(PlacedFrom.MARKET_ORDER_ENTRY_U);
             }
         }
     }

@@ -1,4 +1,5 @@
 using System.Windows.Forms;
+using com.TalnoNor.Trading.controls.element;
 
 namespace OrderEntry2
 {
@@ -16,6 +17,18 @@ namespace OrderEntry2
         public static DialogResult ShowErrorMarshaled(string message, string caption = null)
         {
             return ShowErrorOnUiThread(message, caption);
+        }
+
+        /// <summary>
+        /// The modal box on top (no show-next-time check box) under the name the dialogs and panels
+        /// written for the older message box call it by: ShowWithFocus with no warnings and no
+        /// button focused.
+        /// </summary>
+        public static DialogResult ShowWithOptions(string message, string caption, MessageBoxButtons buttons = MessageBoxButtons.OK,
+            AdvancedMessageBoxIcon icon = AdvancedMessageBoxIcon.None, bool playSound = true, IWin32Window parentForm = null,
+            string additionalErrorStrings = null, bool allowClosebutton = true)
+        {
+            return ShowWithFocus(message, caption, buttons, icon, playSound, parentForm, additionalErrorStrings, allowClosebutton);
         }
     }
 }

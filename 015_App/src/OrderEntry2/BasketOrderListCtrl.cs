@@ -167,7 +167,7 @@ namespace OrderEntry2
 		{
 			// Toolstrip Properties
 			comboList.Tooltip = Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.Combo.tooltip");
-			Controls2.__n442dd2228e549e6ffad8b10a.__n1726a305706235c2965a0b20().__na406a6469ac23c2f3b6c4fc1(butAddOrder, Resources.Localizer.GetString(addButtonTooltipKey), false, false);
+			Forms2.ToolTipService.Instance().SetToolTip(butAddOrder, Resources.Localizer.GetString(addButtonTooltipKey), false, false);
 
 			for (var i = 0; i < comboList.DropDownItems.Count; i++)
 			{

@@ -172,7 +172,7 @@ namespace OrderEntry2
             Dock = DockStyle.None;
 
             this.chart = advancedChart;
-            this.chart.AddDataClearedHandler(this.OnChartDataCleared);
+            this.chart.LoadHistoryNewStarted += this.OnChartDataCleared;
             this.chart.AddDataLoadedHandler(this.OnChartDataLoaded);
             this.chart.AddLayoutChangedHandler(this.OnChartLayoutChanged);
             this.InitializeControls();
@@ -540,7 +540,7 @@ namespace OrderEntry2
 
             if (this.chart != null)
             {
-                this.chart.RemoveDataClearedHandler(this.OnChartDataCleared);
+                this.chart.LoadHistoryNewStarted -= this.OnChartDataCleared;
                 this.chart.RemoveDataLoadedHandler(this.OnChartDataLoaded);
                 this.chart.RemoveLayoutChangedHandler(this.OnChartLayoutChanged);
             }

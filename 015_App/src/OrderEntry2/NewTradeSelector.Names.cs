@@ -35,5 +35,13 @@ namespace OrderEntry2
 		}
 
 		public System.Collections.ArrayList BuildPropertyList() => GetProperties();
+
+		// The range picker's panel, shown only while a range entry is chosen: the aggressor balance
+		// panel shows it itself for its Range entry (ajst), and the statement panel places its refresh
+		// button after the period combo (StartEndSetupControl) and, while that panel is shown
+		// (_SeriesControl), after the range picker too.
+		public System.Windows.Forms.Panel ajst => rangePanel;
+		public System.Windows.Forms.Panel _SeriesControl => rangePanel;
+		public AdvancedComboBox StartEndSetupControl => periodComboBox;
 	}
 }

@@ -43,5 +43,48 @@ namespace OrderEntry2
 			get { return assetBalance; }
 			set { assetBalance = value; }
 		}
+
+		/// <summary>
+		/// The order or position whose SL/TP the control edits (the modify panel hands it its
+		/// order): the item the market price side and the stop-limit default are read from.
+		/// </summary>
+		public OrderTypes.PositionBase OrderPosition
+		{
+			get { return tradeItem; }
+			set { tradeItem = value; }
+		}
+
+		/// <summary>
+		/// What the host runs when the control's layout changed (RaiseLayoutChanged calls it): the
+		/// modify panel's name (LayoutChanged) and the protective orders panel's (UpdateLayoutAction).
+		/// </summary>
+		public System.Action LayoutChanged
+		{
+			get { return layoutChanged; }
+			set { layoutChanged = value; }
+		}
+
+		public System.Action UpdateLayoutAction
+		{
+			get { return layoutChanged; }
+			set { layoutChanged = value; }
+		}
+
+		/// <summary>
+		/// The order's own price and its stop (trigger) price, which the legs are measured from: the
+		/// control holds them as SlValue and TpValue (the base price is SlValue, or TpValue for a stop
+		/// order); the order entry hands them over as Price and StopPrice.
+		/// </summary>
+		public decimal Price
+		{
+			get { return SlValue; }
+			set { SlValue = value; }
+		}
+
+		public decimal StopPrice
+		{
+			get { return TpValue; }
+			set { TpValue = value; }
+		}
 	}
 }

@@ -333,16 +333,16 @@ namespace OrderEntry2
 
                 for (int i = 0; i < timeFrames.Count; i++)
                 {
-                    var iVal = timeFrames[i].GetInterval().ToString();
-                    var iDataType = ((int)timeFrames[i].GetDataType()).ToString();
-                    var iText = timeFrames[i].GetParameters();
+                    var iVal = timeFrames[i].Period.ToString();
+                    var iDataType = ((int)timeFrames[i].ChartDataType).ToString();
+                    var iText = timeFrames[i].AdditionalKey;
                     var iDesc = iVal + "_" + iDataType + "_" + iText;
 
-                    // The two option flags are written only for Time entries with interval 0. This
+                    // The two option flags are written only for time (Default) entries with interval 0. This
                     // gives the five-part form that LoadTimeFrames expects.
-                    if (timeFrames[i].ChartData.ChartDataType == com.TalnoNor.Trading.cash.ChartDataType.Time)
+                    if (timeFrames[i].ChartDataType == com.TalnoNor.Trading.cash.ChartDataType.Default)
                     {
-                        if (timeFrames[i].GetInterval() == 0) //User frame info
+                        if (timeFrames[i].Period == 0) //User frame info
                             iDesc += string.Format("_{0}_{1}", timeFrames[i].FirstUserOption, timeFrames[i].SecondUserOption);
                     }
 

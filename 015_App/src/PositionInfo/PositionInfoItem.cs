@@ -599,8 +599,8 @@ namespace PositionInfo
         {
             // Fonts and colours are read from the current theme at call time. Call this again
             // after a theme change. Each call creates new brushes.
-            labelFont = Core2.AppContext2.Current2().GetTheme().GetTitleFont();
-            valueFont = Core2.AppContext2.Current2().GetTheme().GetFormFont();
+            labelFont = Core2.AppContext2.Current2().GetFonts().GetTitleFont();
+            valueFont = Core2.AppContext2.Current2().GetFonts().FormFont;
 
             buyBackBrush = new SolidBrush(Core2.AppContext2.Current2().ThemeColors.Colors.Scalper_PositionInfo_Buy_BackGrountColor);
             buyTextBrush = new SolidBrush(Core2.AppContext2.Current2().ThemeColors.Colors.Scalper_PositionInfo_Buy_TextColor);

@@ -1101,7 +1101,7 @@ namespace Positions
         /// </summary>
         private void OnSelectedTabChanged(TabChangedEventArgs ev)
         {
-            this.PositionStore = (ev.__nc8d1243a55dd167cd8b08d55.AttachedControl as QuickTableControls.QuickTable);
+            this.PositionStore = (ev.NewSelectedTabItem.AttachedControl as QuickTableControls.QuickTable);
             if (this.zep != null)
             {
                 base.SetUpSearchControl(this.PositionStore, this.kez, false);
@@ -1997,11 +1997,11 @@ namespace Positions
                 {
                     if (state)
                     {
-                        row.rjl[1, true].avxh = color;
+                        row.rjl[1, true].ForeColor = color;
                     }
                     else
                     {
-                        row.rjl[1, true].avxh = global::System.Drawing.Color.Empty;
+                        row.rjl[1, true].ForeColor = global::System.Drawing.Color.Empty;
                     }
                     Accounts.AggressoBalanceItem item = row.rjr as Accounts.AggressoBalanceItem;
                     if (item.aofu.IsChecked != state)

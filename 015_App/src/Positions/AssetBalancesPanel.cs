@@ -24,6 +24,7 @@ namespace Positions
   using Controls2;
   using Core2;
   using FeatureToggles = global::FeatureToggles;
+  using GroupItem = App.Alerts.GroupMessage;
   using dAwB;
   using EnumHelper;
   using FormActivation;

@@ -198,7 +198,7 @@ namespace Positions
 		}
 
 		/// <summary>
-		/// IsConstructed is set before populate and ThemeChanged, and jbInit has to run before them
+		/// IsInitialized is set before populate and ThemeChanged, and jbInit has to run before them
 		/// because they use the selector, the table and eventColoring.
 		/// </summary>
 		public EventLogPanel(Core2.AppContext app) : base(app)
@@ -211,7 +211,7 @@ namespace Positions
 			VisName = Resources.Localizer.GetString("panel.EventLog.NamePanel");
 			jbInit();
 			UpdatePanelName();
-			IsConstructed = true;
+			IsInitialized = true;
 			populate();
 			ThemeChanged();
 			Localize();

@@ -38,7 +38,7 @@ namespace Positions {
 			this.showTitleBar = false;
 			ShowInTaskbar = false;
 			this.initializing = false;
-			Core2.AppContext2.Current2().SubscribeThemeChanged(new Core2.ThemeChangedHandler(ThemeChanged));
+			Core2.AppContext2.Current2().SubscribeThemeChanged(new ThemeChangedHandler(ThemeChanged));
 		}
 
 		public static void ShowAt(System.Drawing.Point location, System.Windows.Forms.Form owner) {
@@ -114,11 +114,11 @@ namespace Positions {
 				var screenPoint = this.PointToClient(new System.Drawing.Point(m.LParam.ToInt32()));
 
 				switch (HitTestBorder(screenPoint)) {
-					case Controls2.Layout.HitTestArea.BottomLeft:
-					case Controls2.Layout.HitTestArea.Bottom:
-					case Controls2.Layout.HitTestArea.BottomRight:
-					case Controls2.Layout.HitTestArea.Right:
-					case Controls2.Layout.HitTestArea.TopRight:
+					case Interop.NativeMethods.MouseAction.BottomLeft:
+					case Interop.NativeMethods.MouseAction.Bottom:
+					case Interop.NativeMethods.MouseAction.BottomRight:
+					case Interop.NativeMethods.MouseAction.Right:
+					case Interop.NativeMethods.MouseAction.TopRight:
 						//signal that user isn't trying to resize form
 						return;
 				}

@@ -9,6 +9,7 @@ using QuickTable = QuickTableControls.QuickTable;
 using BookView = Parties.AggregationMethod;
 using DepthSide = Positions.DepthSource;
 using ScrollBarAdapter = Core2.ScrollBarAdapter;
+using MarketDepth2 = Charting3.SpreadBook;
 
 namespace Positions
 {

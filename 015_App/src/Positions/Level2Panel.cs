@@ -5,6 +5,7 @@ using OrderSide = App.Alerts.OffsetType;
 using ITradeItem = OrderTypes.PositionBase;
 
 using AccountFilter = TradeHistory.AccountFilter;
+using MarketDepth2 = Charting3.SpreadBook;
 namespace Positions
 {
         using System;
@@ -1438,8 +1439,8 @@ namespace Positions
 
                 if (level2collect != null)
                 {
-                    bids = level2collect.Bids;
-                    asks = level2collect.Asks;
+                    bids = level2collect.GetBidBook(SelectedAccount);
+                    asks = level2collect.GetAskBook(SelectedAccount);
 
                     return true;
                 }

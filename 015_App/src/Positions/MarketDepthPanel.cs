@@ -884,7 +884,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
     public override void populate()
     {
         base.populate();
-        if (State != FormActivation.PanelState.Loaded)
+        if (CurrentState != FormActivation.PanelState.Loaded)
         {
             return;
         }

@@ -192,12 +192,12 @@ namespace Positions
                 for (int i = 0; i < allSelectedOrders.Count; i++)
                 {
                     Accounts.OrderTableModel selectedOrder = allSelectedOrders[i] as Accounts.OrderTableModel;
-                    if (selectedOrder.CurrentOrder != null && (selectedOrder.CurrentOrder as TradeOrder).IsGroupOrder()
+                    if (selectedOrder.CurrentOrder != null && (selectedOrder.CurrentOrder as TradeOrder).HasGroupId()
                         && !orderGroups.Contains((selectedOrder.CurrentOrder as TradeOrder).GetGroupId()))
                     {
                         orderGroups.Add((selectedOrder.CurrentOrder as TradeOrder).GetGroupId());
                     }
-                    else if (selectedOrder.CurrentOrder != null && !(selectedOrder.CurrentOrder as TradeOrder).IsGroupOrder())
+                    else if (selectedOrder.CurrentOrder != null && !(selectedOrder.CurrentOrder as TradeOrder).HasGroupId())
                     {
                         isBracketsSelected = true;
                     }
@@ -325,7 +325,7 @@ namespace Positions
                     // selected order.
                     ValidationResult group0res = AccountFilterEvaluator.CheckFilter(
                         new Core2.AccountFilter(new List<Account>() { (orderClicked as TradeOrder).GetAccount() }, (orderClicked as TradeOrder).GetInstrument(), 
-                            orderClicked.GetSide(), (orderClicked as TradeOrder).Route));
+                            orderClicked.GetSide(), (orderClicked as TradeOrder).GetRoute()));
                     if (orderClicked != null && FeatureToggles.FeatureFlags.IsEnabled("FUNCTION_MAM", null) && group0res.IsAllowed)
                     {
                         // Group cancel items are shown when positions are tracked by instrument,

@@ -277,7 +277,7 @@ namespace Positions
             fdc[11].Visible = true;
             fdc[0].List = new ColumnFilter(false);
             fdc[10].List = new ColumnEditor();
-            fdc[45].Editable = fdc[58].Editable = false;
+            fdc[45].IsEditable = fdc[58].IsEditable = false;
             fdc[45].Hideable = fdc[58].Hideable = true;
 
             // SetSizeLimited is called with 794 by 350, and it runs before the table is docked and

@@ -193,7 +193,7 @@ namespace Positions
                     // positions are filtered out before the trading check.
                     if (reverseAllStripMenuItem.Checked && reverseAllStripMenuItem.Available)
                     {
-                        IPosition[] positions = GetPendingClosePositions().Where(pos => !pos.isGroup()).ToArray();
+                        IPosition[] positions = GetPendingClosePositions().Where(pos => !pos.HasGroup()).ToArray();
                         reverseAllToolStripButton.Enabled = positions.Length > 0 && AccountFilterEvaluator
                                                                                           .IsInstrumentForTrading(positions, false).isActive;
                     }

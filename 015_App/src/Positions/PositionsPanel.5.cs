@@ -345,7 +345,7 @@ namespace Positions
                         {
                             // A repeated id overwrites the same key, so each group is closed only
                             // once.
-                            groupsPositions[groupNumber] = Core2.AppContext.AppSession().AccountData.GetPositionsCache().GetPositions(groupNumber);
+                            groupsPositions[groupNumber] = Core2.AppContext.AppSession().AccountData.GetCache().OpenOrdersCache.GetGroupPositions(groupNumber);
                         }
                     }
 
@@ -419,7 +419,7 @@ namespace Positions
             {
                 if (host != null)
                 {
-                    List<IPosition> positions = host.GetPositionsCache().GetPositions(groupId);
+                    List<IPosition> positions = host.GetCache().OpenOrdersCache.GetGroupPositions(groupId);
                     if (positions.Count > 0)
                     {
                         ThreadPool2.QueueUserWorkItem(CloseGroupPositionsCallback, new object[] { positions, placedFrom });

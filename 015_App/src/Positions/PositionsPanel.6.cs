@@ -336,9 +336,9 @@ namespace Positions
 				Dictionary<long, PositionRow> dictionary = new Dictionary<long, PositionRow>();
 				foreach (PositionRow row in selectedRows)
 				{
-					if (row.Position != null && ((TradePosition)row.Position).IsGrouped())
+					if (row.Position != null && ((TradePosition)row.Position).HasGroupId())
 					{
-						dictionary[((TradePosition)row.Position).GetPositionId()] = row;
+						dictionary[((TradePosition)row.Position).GetGroupId()] = row;
 					}
 				}
 				// After clearing, the order follows the dictionary's key enumeration, not the

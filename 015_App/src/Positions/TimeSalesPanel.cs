@@ -1934,12 +1934,12 @@ namespace Positions
                 case PriceDirection.Up:
                     // Column 7 shows the ask and column 6 the bid. Their tick colours come from
                     // column 0's up and down settings.
-                    tsq.rjl[7, true].avxh = PositionStore.tableColumns[0].qxo;
-                    tsq.rjl[7, true].avxg = PositionStore.tableColumns[0].ValueUpBackColor;
+                    tsq.rjl[7, true].ForeColor = PositionStore.tableColumns[0].ValueUpForeColor;
+                    tsq.rjl[7, true].BackColor = PositionStore.tableColumns[0].ValueUpBackColor;
                     break;
                 case PriceDirection.Down:
-                    tsq.rjl[7, true].avxh = PositionStore.tableColumns[0].qxq;
-                    tsq.rjl[7, true].avxg = PositionStore.tableColumns[0].ValueDownBackColor;
+                    tsq.rjl[7, true].ForeColor = PositionStore.tableColumns[0].ValueDownForeColor;
+                    tsq.rjl[7, true].BackColor = PositionStore.tableColumns[0].ValueDownBackColor;
                     break;
                 default:
                     break;
@@ -1948,12 +1948,12 @@ namespace Positions
             switch (item.aoxv)
             {
                 case PriceDirection.Up:
-                    tsq.rjl[6, true].avxh = PositionStore.tableColumns[0].qxo;
-                    tsq.rjl[6, true].avxg = PositionStore.tableColumns[0].ValueUpBackColor;
+                    tsq.rjl[6, true].ForeColor = PositionStore.tableColumns[0].ValueUpForeColor;
+                    tsq.rjl[6, true].BackColor = PositionStore.tableColumns[0].ValueUpBackColor;
                     break;
                 case PriceDirection.Down:
-                    tsq.rjl[6, true].avxh = PositionStore.tableColumns[0].qxq;
-                    tsq.rjl[6, true].avxg = PositionStore.tableColumns[0].ValueDownBackColor;
+                    tsq.rjl[6, true].ForeColor = PositionStore.tableColumns[0].ValueDownForeColor;
+                    tsq.rjl[6, true].BackColor = PositionStore.tableColumns[0].ValueDownBackColor;
                     break;
                 default:
                     break;

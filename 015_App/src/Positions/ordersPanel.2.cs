@@ -286,7 +286,7 @@ namespace Positions
             this.orderGrid.tableColumns[35].DisplayIndex = nOffset++;
             
             // Column 35 is hidden when its own index name is marked hidden in the localizer.
-            this.orderGrid.tableColumns[35].Hidden = Localizer.IsHidden(this.orderGrid.tableColumns[35].ClmIndName);
+            this.orderGrid.tableColumns[35].Hidden = Localizer.IsHidden(this.orderGrid.tableColumns[35].Key);
         }
         protected void UpdateHiddenColumns()
         {

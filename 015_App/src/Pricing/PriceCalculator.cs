@@ -207,6 +207,14 @@ namespace Pricing
 
         public static string FormatOffset(double value, IInstrument instrument, OffsetModeView mode) => FormatValue(value, instrument, mode);
 
+        /// <summary>
+        /// A held value's text as shown in <paramref name="mode"/> (the basket grid's offset and price
+        /// cells): expanded as ExpandValue, written as FormatValue; no mode writes it as a price.
+        /// </summary>
+        public static string PriceToString(double value, IInstrument instrument, OffsetModeView? mode) => FormatValue(ExpandValue(value, instrument, mode), instrument, mode);
+
+        public static string ToDecimal(double value, IInstrument instrument, OffsetModeView? mode) => PriceToString(value, instrument, mode);
+
         public static string GetOffsetName(OffsetModeView? mode) => GetOffsetModeSuffix(mode);
 
         /// <summary>The unit written after a value shown in <paramref name="mode"/> (none for a price).</summary>

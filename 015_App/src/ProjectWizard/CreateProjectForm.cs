@@ -125,7 +125,7 @@ namespace ProjectWizard
             // The hints are attached to the info icons rather than the radio buttons, so the
             // description appears when hovering the icon.
             AppHints.Current2().SetTooltip(this.indicatorPictureBox, this.ProjectTypeHint(ProjectType.Indicator), TooltipDirection2.Default, Rectangle.Empty, false, false);
-            AppHints.Current2().SetTooltip(tradingSystemPictureBox, this.ProjectTypeHint(ProjectType.TradingSystem), TooltipDirection2.Default, Rectangle.Empty, false, false);
+            AppHints.Current2().SetTooltip(tradingSystemPictureBox, this.ProjectTypeHint(ProjectType.Strategy), TooltipDirection2.Default, Rectangle.Empty, false, false);
             AppHints.Current2().SetTooltip(this.customColumnPictureBox, this.ProjectTypeHint(ProjectType.CustomColumn), TooltipDirection2.Default, Rectangle.Empty, false, false);
         }
 
@@ -230,7 +230,8 @@ namespace ProjectWizard
                     return Localizer.GetString("builder.createprojectform.Package.Descr");
                 case ProjectType.Indicator:
                     return Localizer.GetString("builder.createprojectform.Indicator.Descr");
-                case ProjectType.TradingSystem:
+                // The trading system ("Advisor") is the program's strategy type.
+                case ProjectType.Strategy:
                     return Localizer.GetString("builder.createprojectform.TradingSystem.Descr");
                 case ProjectType.Autobroker:
                     return Localizer.GetString("builder.createprojectform.Autobroker.Descr");
@@ -610,7 +611,7 @@ namespace ProjectWizard
             this.rbTradingSystem.Name = "rbTradingSystem";
             this.rbTradingSystem.Size = new System.Drawing.Size(68, 22);
             this.rbTradingSystem.TabIndex = 64;
-            this.rbTradingSystem.Tag = Runtime.Shared.ProjectType.TradingSystem;
+            this.rbTradingSystem.Tag = Runtime.Shared.ProjectType.Strategy;
             this.rbTradingSystem.Text = "Advisor";
             this.rbTradingSystem.TooltipDirection = TooltipDirection2.Left;
             this.rbTradingSystem.UseVisualStyleBackColor = false;

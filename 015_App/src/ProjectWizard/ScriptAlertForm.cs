@@ -51,8 +51,8 @@ namespace ProjectWizard
             // A null sender applies the saved show/hide state without toggling it, so the layout
             // matches the state the window last had.
             __helpLink_LinkClicked(null, null);
-            Font = AppContext2.Current2().GetCoreTextResource().GetSelfFont();
-            okButton.Font = AppContext2.Current2().GetCoreTextResource().GetScreenCaptionFont();
+            Font = AppContext2.Current2().GetFonts().GetDefaultFont();
+            okButton.Font = AppContext2.Current2().GetFonts().GetCaptionFont();
         }
 
         protected override bool ShowWithoutActivation

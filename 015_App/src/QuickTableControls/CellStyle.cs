@@ -311,6 +311,76 @@ namespace QuickTableControls
             set { Kind = value; }
         }
 
+        // The same settings under their hashed names (the portfolio order preview's number cells set kind,
+        // range, step, digits and the remove button's images in this order, as the saved orders panel sets
+        // cellType, cellMin/MaxValue, cellIncrement, decimals, cellImage1/2).
+        public int rgp
+        {
+            get { return Kind; }
+            set { Kind = value; }
+        }
+
+        public decimal rgt
+        {
+            get { return Minimum; }
+            set { Minimum = value; }
+        }
+
+        public decimal rgu
+        {
+            get { return Maximum; }
+            set { Maximum = value; }
+        }
+
+        public decimal rgv
+        {
+            get { return Increment; }
+            set { Increment = value; }
+        }
+
+        public int rgw
+        {
+            get { return DecimalPlaces; }
+            set { DecimalPlaces = value; }
+        }
+
+        public Image rhi
+        {
+            get { return Image; }
+            set { Image = value; }
+        }
+
+        public Image rhj
+        {
+            get { return HoverImage; }
+            set { HoverImage = value; }
+        }
+
+        // The portfolio groups panel's names: the kind, and the remove button's image and hover image.
+        public int type
+        {
+            get { return Kind; }
+            set { Kind = value; }
+        }
+
+        public int Type
+        {
+            get { return Kind; }
+            set { Kind = value; }
+        }
+
+        public Image standartBmp
+        {
+            get { return Image; }
+            set { Image = value; }
+        }
+
+        public Image hoverBmp
+        {
+            get { return HoverImage; }
+            set { HoverImage = value; }
+        }
+
         public int StateType
         {
             get { return Kind; }

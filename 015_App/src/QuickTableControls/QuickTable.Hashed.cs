@@ -38,6 +38,16 @@ namespace QuickTableControls
             set { IsUpdating = value; }
         }
 
+        /// <summary>
+        /// The table is drawn again with its items' current values, after the panel recalculated them
+        /// (the vertical panel's RecalculateTotal; its older rendering calls the table's Redraw(false) there).
+        /// </summary>
+        public void qtm(bool fullUpdate)
+        {
+            UpdateAllItems(fullUpdate);
+            RequestRepaint();
+        }
+
         /// <summary>Drops all rows before a refill (= ResetRows).</summary>
         public void qox()
         {
@@ -144,19 +154,52 @@ namespace QuickTableControls
 
         // Switches the panels set right after creating a table and that nothing of the table is known
         // to read under another name; kept as set.
-        public bool qdn { get; set; }
         public bool qdt { get; set; }
         public bool qdv { get; set; }
         public bool qdz { get; set; }
-        public bool qeb { get; set; }
-        public bool qec { get; set; }
         public bool qhw { get; set; }
-        public bool qil { get; set; }
         public int qiq { get; set; }
-        public bool qir { get; set; }
         public bool qjs { get; set; }
         public bool qjw { get; set; }
-        public bool qkm { get; set; }
         public bool qkx { get; set; }
+
+        // Switches whose readable names the older rendering of the aggressor balance panel
+        // (AccountsUi/AggressorBalancePanel.cs) gives, statement for statement: qil AutoSizeColumns,
+        // qeb AllowSort, qec AllowColumnMove, qdn SortDescending, qir ShowFilterRow, qkm AcceptsDrop.
+        public bool qil
+        {
+            get { return AutoSizeColumns; }
+            set { AutoSizeColumns = value; }
+        }
+
+        public bool qeb
+        {
+            get { return AllowSorting; }
+            set { AllowSorting = value; }
+        }
+
+        public bool qec
+        {
+            get { return AllowColumnMove; }
+            set { AllowColumnMove = value; }
+        }
+
+        public bool qdn
+        {
+            get { return sortDescending; }
+            set { sortDescending = value; }
+        }
+
+        public bool qir
+        {
+            get { return ShowFilterRow; }
+            set { ShowFilterRow = value; }
+        }
+
+        public bool qkm
+        {
+            get { return AllowDrop; }
+            set { AllowDrop = value; }
+        }
     }
 }

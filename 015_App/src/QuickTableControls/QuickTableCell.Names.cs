@@ -167,6 +167,34 @@ namespace QuickTableControls
             get { return Bounds; }
         }
 
+        /// <summary>The cell's own background colour under its hashed name (= BackColor; the option chain's strike cells,
+        /// the time and sales rows' up/down back colours).</summary>
+        public System.Drawing.Color avxg
+        {
+            get { return BackColor; }
+            set { BackColor = value; }
+        }
+
+        /// <summary>The cell's own text colour under its hashed name (= ForeColor).</summary>
+        public System.Drawing.Color avxh
+        {
+            get { return ForeColor; }
+            set { ForeColor = value; }
+        }
+
+        // The portfolio groups panel's names for the cell's style and its read-only flag.
+        public CellStyle QuickCol
+        {
+            get { return Style; }
+            set { Style = value; }
+        }
+
+        public bool readOnly
+        {
+            get { return ReadOnly; }
+            set { ReadOnly = value; }
+        }
+
         // The older panels' names (Panels/SavedOrdersPanel, AssetAllocation/AllocationView ...): cellFormat the
         // cell's style, textColor/TextColor its value colour, backBrush its fill (null = none).
         public CellStyle cellFormat

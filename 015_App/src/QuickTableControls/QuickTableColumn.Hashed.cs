@@ -51,5 +51,42 @@ namespace QuickTableControls
             get { return ForeColor; }
             set { ForeColor = value; }
         }
+
+        /// <summary>The values are right-aligned (the older aggressor balance panel's RightAligned: Alignment Right).</summary>
+        public bool qzx
+        {
+            get { return Alignment == AccountSelection.ColumnAlignment.Right; }
+            set { Alignment = value ? AccountSelection.ColumnAlignment.Right : AccountSelection.ColumnAlignment.Left; }
+        }
+
+        /// <summary>The column is the check box column (the older rendering's CheckBoxColumn = IsCheckBox).</summary>
+        public bool qzb
+        {
+            get { return IsCheckBox; }
+            set { IsCheckBox = value; }
+        }
+
+        /// <summary>The alignment of the column's values (= CellAlignment; the option chain centres its strikes).</summary>
+        public System.Windows.Forms.DataGridViewContentAlignment avxx
+        {
+            get { return CellAlignment; }
+            set { CellAlignment = value; }
+        }
+
+        /// <summary>
+        /// The text colours of a value that went up / down (= ValueUpForeColor / ValueDownForeColor): the
+        /// time and sales rows give them to a cell beside the matching ValueUp/DownBackColor.
+        /// </summary>
+        public Color qxo
+        {
+            get { return ValueUpForeColor; }
+            set { ValueUpForeColor = value; }
+        }
+
+        public Color qxq
+        {
+            get { return ValueDownForeColor; }
+            set { ValueDownForeColor = value; }
+        }
     }
 }

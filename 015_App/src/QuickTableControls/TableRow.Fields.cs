@@ -135,6 +135,17 @@ namespace QuickTableControls
             get { return _cells; }
         }
 
+        // The portfolio groups panel's names for the row's cells and its item.
+        public CellCollection entrys
+        {
+            get { return _cells; }
+        }
+
+        public GridItem entry
+        {
+            get { return _item; }
+        }
+
         public QuickTable Table
         {
             get { return _table; }
@@ -221,6 +232,20 @@ namespace QuickTableControls
         {
             get { return _valuesChanged; }
             set { _valuesChanged = value; }
+        }
+
+        // The older aggressor balance panel marks a row whose item got new data as row.Changed and
+        // row.NeedsRedraw, then lets the table process its updates: = NeedsAlertCheck and IsDirty.
+        public bool rjm
+        {
+            get { return _valuesChanged; }
+            set { _valuesChanged = value; }
+        }
+
+        public bool rjn
+        {
+            get { return _isDirty; }
+            set { _isDirty = value; }
         }
 
         /// <summary>Some child of this (group) row has an alert.</summary>

@@ -13,5 +13,23 @@ namespace RssManagement
 		{
 			return TradeHistory.TradeApplication.Instance.ConfigFileName;
 		}
+
+		/// <summary>
+		/// The converter of server times into the user's time zone (the session settings: ToLocalTime), as the
+		/// settings form's date editors ask for it.
+		/// </summary>
+		public global::Session.SessionSettings GetTimeService()
+		{
+			return GetSettings();
+		}
+
+		/// <summary>
+		/// The logged-in user's session (its data cache, rights and settings), one more of the names the context
+		/// gives it (AccountData, Session ...).
+		/// </summary>
+		public global::Charting.UserSession Settings
+		{
+			get { return global::Charting.UserSession.Current; }
+		}
 	}
 }

@@ -132,7 +132,7 @@ namespace Scalper
 			// RefreshOnUiThread. It is registered globally before the renderers that it will later
 			// draw are built.
 			panelHost = new Core2.ChartPanelHost(this);
-			panelHost.PaintCallback = new Resources.PaintHandler(PaintContent);
+			panelHost.PaintCallback = new Core2.PaintHandler(PaintContent);
 			panelHost.RefreshCallback = new RefreshHandler(RefreshOnUiThread);
 			Core2.ChartHostRegistry.Register(panelHost);
 			scalperRenderer = new ScalperRenderer(scaleSettings);
@@ -200,7 +200,7 @@ namespace Scalper
 			groupActionCursor = System.Windows.Forms.Cursors.SizeNESW;
 			ocoCursor = System.Windows.Forms.Cursors.UpArrow;
 			LoadCursorsAndBrushes();
-			Core2.AppContext2.Current2().AddThemeChangedHandler(new Core2.ThemeChangedHandler(LoadCursorsAndBrushes));
+			Core2.AppContext2.Current2().AddThemeChangedHandler(new ThemeChangedHandler(LoadCursorsAndBrushes));
 		}
 		
 		/// <summary>

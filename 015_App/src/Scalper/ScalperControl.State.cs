@@ -415,6 +415,9 @@ namespace Scalper
 		private List<DraggingOrder> m_movementOrders = new List<DraggingOrder>();
 		private List<DraggingOrder> draggedOrders => m_movementOrders;
 		private List<DraggingOrder> modifyingOrders = new List<DraggingOrder>();
+		// The mouse-up piece (.4) adds each dropped order whose move it sends as pendingModifications; RemovePendingOrder
+		// (.7) takes it out of modifyingOrders when the answer comes: one list.
+		private List<DraggingOrder> pendingModifications => modifyingOrders;
 		private List<LadderItem> ladderItems;
 		private HashSet<string> openedOrderIds = new HashSet<string>();
 		// The ids of the orders the scalper opened and waits on are only added under openedOrderIds (from the

@@ -68,7 +68,7 @@ namespace Screens
                 tree.NodeDropped        += TreeNodeDropped;
                 tree.ContextMenuStrip = new ChartActionToolStrip();
                 {
-                    tree.ContextMenuStrip.Renderer  = Core2.RendererContext.Current2();
+                    tree.ContextMenuStrip.Renderer  = Core2.MenuRenderer.Current2();
                     tree.ContextMenuStrip.Opening   += ContextMenuOpening;
                 }
             }

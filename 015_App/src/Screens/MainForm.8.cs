@@ -24,6 +24,7 @@ using Telemetry;
 using LorbeVik.Cache.Instruments;
 using RoundingSetting = Charting.CheckedValue;
 using ExpiryValue = Charting.OrderExpiry;
+using MouseWheelAction = ChartStyles.WheelZoomMode;
 
 namespace Screens
 {

@@ -10,6 +10,8 @@ using OrderEntry;
 using OrderEntry2;
 using Resources;
 using LorbeVik.Cache.Orders;
+using CloseRequest = Connections.OrderResult;
+using CloseCallback = Connections.ResultCallback;
 
 namespace Screens
 {
@@ -306,9 +308,9 @@ namespace Screens
                     OrderActions.ShowCancelConfirmation(sltpOrder, ModifyFromScreen, false, null, "");
                     return;
                 }
-                cancelOrderParams = OrderRequests.RequestFactory.CreateCancelParams(sltpOrder, (Connection.CloseCallback)null, (CancelRequest)null, ModifyFromScreen);
+                cancelOrderParams = OrderRequests.RequestFactory.CreateCancelParams(sltpOrder, (CloseCallback)null, (CancelRequest)null, ModifyFromScreen);
                 // The cancel is sent off the UI thread, and its result is not awaited.
-                Task.Run<Connection.CloseRequest>(() => ((BaseOrderPosition)sltpOrder).GetDataSource().GetTradeConnection().CancelOrder(cancelOrderParams));
+                Task.Run<CloseRequest>(() => ((BaseOrderPosition)sltpOrder).GetDataSource().GetTradeConnection().CancelOrder(cancelOrderParams));
             }
         }
 

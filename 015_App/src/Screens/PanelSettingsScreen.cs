@@ -580,7 +580,7 @@ namespace Screens
 			SetCategoryVisible(PropertyCategory.Separator, panel is IPanelLinking);
 			// Log panels always get the Filters page, whatever the grid check above decided. The
 			// ScalperPanel branch can still hide it again.
-			if (panel is FullLogsPanel || panel is LogPanels.EventLogPanel)
+			if (panel is FullLogsPanel || panel is EventLogPanel)
 			{
 				SetCategoryVisible(PropertyCategory.Filters, true);
 			}

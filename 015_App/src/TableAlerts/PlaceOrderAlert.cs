@@ -221,7 +221,7 @@ public partial class PlaceOrderAlert : AlertAction2, IQuoteListener
 		if (OrderParams != null)
 		{
 			InstrumentCache descriptionController = (InstrumentCache)AppContext.AppSession().AccountData.__nd46f66c1183f27a705a3e7aa();
-			Instruments2.GAIB instrument = await descriptionController.GetForLookupByDescriptionAsync(OrderParams.__nea6f4dc31c6d1a920c1336f5());
+			GAIB instrument = await descriptionController.GetForLookupByDescriptionAsync(OrderParams.__nea6f4dc31c6d1a920c1336f5());
 			// Nothing happens when the instrument is not found or has no DataCache, for subscribe
 			// and unsubscribe alike.
 			if (instrument != null && ((CachedInstrument)instrument).DataCache != null)

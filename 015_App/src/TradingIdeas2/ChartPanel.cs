@@ -11,6 +11,9 @@ namespace TradingIdeas2
     /// </summary>
     internal class ChartPanel : App.Panels.AdvancedChartPanel2
     {
+        /// <summary>The panel's chart control (the panel's Chart) under the name the idea card uses.</summary>
+        internal Charting.AdvancedChartControl ChartView => this.Chart;
+
         public ChartPanel()
             : base(Core2.AppContext.AppSession(), false, App.Panels.PanelKind.stocks)
         {
@@ -65,7 +68,7 @@ namespace TradingIdeas2
         {
             // The time frame is sent as a chart command rather than set directly, so it goes
             // through the chart's command processing.
-            this.ChartView.CommandProcessor.ExecuteCommand(new Charting.ChartCommand(Charting.ChartCommandKind.TimeFrame), tfInfo);
+            this.ChartView.Commands.ExecuteCommand(new Charting.ChartItemCommand(Charting.ChartPropertyKey.Selection), tfInfo);
         }
 
         public override void ThemeChanged()

@@ -43,8 +43,8 @@ namespace TradingIdeas2
             this.chart.Instrument = this.signal?.GetLatestVersion()?.InstrumentDescription;
             this.chart.populate();
             // After repopulating, the line drawing tool is selected by default.
-            this.chart.ChartView.CommandProcessor
-            .ExecuteCommand(new Charting.ChartCommand(Charting.ChartCommandKind.DrawingType),
+            this.chart.ChartView.Commands
+            .ExecuteCommand(new Charting.ChartItemCommand(Charting.ChartPropertyKey.DrawingType),
             com.TalnoNor.Trading.AdvancedChartNamespace.AdvancedChartDrawingType.Line);
         }
 

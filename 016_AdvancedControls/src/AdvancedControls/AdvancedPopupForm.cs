@@ -53,6 +53,18 @@ namespace AdvancedControls
 
 		public bool IsMouseOver => mouseInside;
 
+		/// <summary>
+		/// The names the pop-up's users call: a handler of the pop-up's hiding (the date pop-up is done
+		/// when its calendar hides), whether it is shown, and whether the mouse is over it.
+		/// </summary>
+		public void AddPanelDisplayedHandler(EventHandler handler) { Hiding += handler; }
+
+		public void RemovePanelDisplayedHandler(EventHandler handler) { Hiding -= handler; }
+
+		public bool IsOpened() { return IsShown; }
+
+		public bool mouseOverChart() { return IsMouseOver; }
+
 		protected override void OnDeactivate(EventArgs e)
 		{
 			base.OnDeactivate(e);

@@ -290,6 +290,12 @@ namespace AdvancedControls
         /// Both calendars and, if enabled, both time selectors write back; the callback runs once
         /// and is then cleared, so a later apply without a new ShowAt does not repeat it.
         /// </summary>
+        /// <summary>The GTD pop-up's name for ShowAt: the picker's calendar shown at that place.</summary>
+        public void ShowPanels(Point location, AdvancedDateTimePicker dateTimePicker, Action applyCallback, Form owner, bool showTimePicker)
+        {
+            ShowAt(location, dateTimePicker, applyCallback, owner, showTimePicker);
+        }
+
         public void OnApplyClick(object sender, EventArgs e)
         {
             FromCalendar.ApplySelectionToPicker(true);

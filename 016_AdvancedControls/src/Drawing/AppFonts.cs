@@ -369,6 +369,12 @@ namespace Drawing
 
 		public Font GetCaptionFont() => CaptionFont;
 
+		/// <summary>A window's own big title label (the updater's): the caption font.</summary>
+		public Font GetTitleFont() => CaptionFont;
+
+		/// <summary>The font of an error label under an input (the login screen's error label is in the default font).</summary>
+		public Font GetErrorFont() => DefaultFont;
+
 		public FontFamily GetFontFamily() => DrawingFontFamily;
 
 		public Font FormFont

@@ -491,6 +491,36 @@ namespace Interop
 		[DllImport("user32.dll", CharSet = CharSet.Auto)]
 		public static extern bool PostMessage(IntPtr hWnd, Int32 Msg, IntPtr wParam, IntPtr lParam);
 
+		[DllImport("user32.dll", CharSet = CharSet.Auto, EntryPoint = "SendMessage")]
+		private static extern IntPtr SendTextMessageNative(IntPtr hWnd, Int32 Msg, UInt32 wParam, string lParam);
+
+		[DllImport("user32.dll", CharSet = CharSet.Auto, EntryPoint = "SetWindowText")]
+		private static extern bool SetWindowTextNative(IntPtr hWnd, string text);
+
+		[DllImport("user32.dll", CharSet = CharSet.Auto, EntryPoint = "FindWindowEx")]
+		private static extern IntPtr FindWindowExNative(IntPtr hwndParent, IntPtr hwndChildAfter, string className, string windowName);
+
+		/// <summary>
+		/// A message whose lParam is a text (e.g. WM_SETTEXT to another program's window); without Win32
+		/// there is no such window (0).
+		/// </summary>
+		public static int SendMessage(IntPtr hWnd, Int32 Msg, UInt32 wParam, string lParam)
+		{
+			return IsWin32 ? unchecked((int)SendTextMessageNative(hWnd, Msg, wParam, lParam).ToInt64()) : 0;
+		}
+
+		/// <summary>The title of another program's window; without Win32 nothing is set (false).</summary>
+		public static bool SetWindowText(IntPtr hWnd, string text)
+		{
+			return IsWin32 && SetWindowTextNative(hWnd, text);
+		}
+
+		/// <summary>A child window of another program's window by class and title; without Win32 none (IntPtr.Zero).</summary>
+		public static IntPtr FindWindowEx(IntPtr hwndParent, IntPtr hwndChildAfter, string className, string windowName)
+		{
+			return IsWin32 ? FindWindowExNative(hwndParent, hwndChildAfter, className, windowName) : IntPtr.Zero;
+		}
+
 		/// <summary>
 		/// The high word of a message parameter, e.g. the wheel delta of WM_MOUSEWHEEL.
 		/// </summary>

@@ -55,5 +55,7 @@ namespace AppHost
         public Font __n96d125b3837960c7ec6897b7() { return GetValueFont(); }
         public Font __na32a24f50efae18f22a83863() { return GetLabelFont(); }
         public Font __n6832f73a7ee28651a2aa7c1e() { return GetSmallFont(); }
+        // the column header font (the ladder's header row)
+        public Font __nc403a8e966852e95e9cf9045() { return HeaderFont(); }
     }
 }

@@ -18,6 +18,17 @@ namespace ChartStyles
         {
         }
 
+        /// <summary>
+        /// The editor kinds the scalper's renderers name (the type codes the editor reads: 2 a colour, 4 a check box,
+        /// 185 a combo of values).
+        /// </summary>
+        public static class PropertyType
+        {
+            public const int ColorType = 2;
+            public const int CheckBoxType = 4;
+            public const int ComboType = 185;
+        }
+
         public PropertyItem(string name, object value, int type, string group, string parentGroup) : base(name, value, type, group, parentGroup)
         {
         }
@@ -68,6 +79,17 @@ namespace ChartStyles
         public static PropertyItem GetFirstRecordByName(ArrayList properties, string name) { return Find(properties, name); }
         public static PropertyItem RetrieveWith(ArrayList properties, string name) { return Find(properties, name); }
         public static PropertyItem __n15cc978ea4aca51199574e49(ArrayList properties, string name) { return Find(properties, name); }
+        public static PropertyItem PropByName(ArrayList properties, string name) { return Find(properties, name); }
+
+        /// <summary>
+        /// The value of the setting of the given name in a list of settings, or the given default when the list has
+        /// no such setting (the ladder panel reads its button switches back so).
+        /// </summary>
+        public static object PropVal(ArrayList properties, string name, object defaultValue)
+        {
+            PropertyItem item = Find(properties, name);
+            return item != null ? item.GetValue() : defaultValue;
+        }
         public static new PropertyItem FindPropertyByName(ArrayList properties, string name) { return Find(properties, name); }
 
         /// <summary>
@@ -395,6 +417,9 @@ namespace ChartStyles
         // GroupId the "#1#title" group; and they find a setting by its name with getElementByKey.
         public int ObjectId { get { return SortIndex; } set { SortIndex = value; } }
         public string GroupId { get { return ParentGroup; } set { ParentGroup = value; } }
+        // The ladder panel's names: GroupID the "#2#title" separator group, SetResKey the caption it is shown with.
+        public string GroupID { get { return ParentGroup; } set { ParentGroup = value; } }
+        public void SetResKey(string text) { Caption = text; }
         public static PropertyItem getElementByKey(ArrayList properties, string name) { return Find(properties, name); }
         public bool _dependence { get { return Enabled; } set { Enabled = value; } }
         public object defValue { get { return CompareValue; } set { CompareValue = value; } }

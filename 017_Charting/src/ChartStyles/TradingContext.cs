@@ -13,7 +13,22 @@ namespace ChartStyles
         public double point { get => NewPrice; set => NewPrice = value; }
 
         public Charting.QuickOrderTicket QuickTradeConfig { get; set; }
-        public Charting.QuickOrderTicket OrderParams { get => QuickTradeConfig; set => QuickTradeConfig = value; }
+
+        /// <summary>The order the panel's order entry places or fills in (a prepared bracket order, a quick trade).</summary>
+        public Instruments2.OrderParameters Order { get; set; }
+        public Instruments2.OrderParameters OrderParams { get => Order; set => Order = value; }
+
+        /// <summary>The order entry's name of the price (NewPrice).</summary>
+        public double Value { get => NewPrice; set => NewPrice = value; }
+
+        /// <summary>The orders or positions a group request acts on (close these positions, cancel these orders).</summary>
+        public System.Collections.IEnumerable Items { get; set; }
+
+        /// <summary>The stop loss being set is a trailing stop.</summary>
+        public bool IsTrailingStop { get; set; }
+
+        /// <summary>Trading outside the session for the order: null leaves the order's own setting.</summary>
+        public bool? AllowOtherTrading { get; set; }
 
         public bool SquareUp { get; set; }
         public bool AllowOvernightTrading { get; set; }
@@ -25,5 +40,21 @@ namespace ChartStyles
         public UpdateCallback OnCancel { get; set; }
         public UpdateCallback CancelCallback { get => OnCancel; set => OnCancel = value; }
         public UpdateCallback OnFailure { get => OnCancel; set => OnCancel = value; }
+
+        /// <summary>
+        /// The order entry's names of the two callbacks: ActionFinished when the request has been handled (the chart
+        /// ends its drag), SetInErrorFlag when the reply holds an error.
+        /// </summary>
+        public System.Action ActionFinished
+        {
+            get => OnComplete == null ? null : new System.Action(OnComplete);
+            set => OnComplete = value == null ? null : new UpdateCallback(value);
+        }
+
+        public System.Action SetInErrorFlag
+        {
+            get => OnCancel == null ? null : new System.Action(OnCancel);
+            set => OnCancel = value == null ? null : new UpdateCallback(value);
+        }
     }
 }

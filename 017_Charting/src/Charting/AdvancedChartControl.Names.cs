@@ -200,10 +200,37 @@ namespace Charting
         public void SetSnapToCandle(bool snap) { this.SnapModeEnabled = snap; }
         public void GetTimeRange(out System.DateTime begin, out System.DateTime end) { this.GetVisibleTimeRange(out begin, out end); }
         public void RedrawCanvas() { this.RequestRedraw(); }
+        /// <summary>The kind of chart the current time frame draws (the panel writes it after the instrument in its header).</summary>
+        public Charting3.ChartMode GetChartMode() { return this.CurrentTimeFrame?.Mode; }
+        /// <summary>The drawing type of the main series (candles, bars, line ...), as the panel's style combo shows it.</summary>
+        public com.TalnoNor.Trading.AdvancedChartNamespace.AdvancedChartDrawingType GetDrawingType() { return this.ChartModel.DrawingType; }
+        /// <summary>The history type as a number (as the scripts read it: ChartHistoryType; SetHistoryType sets it).</summary>
+        public int GetHistoryType() { return (int)this.HistoryType; }
 
         /// <summary>A handler called once the chart has finished loading (all its series).</summary>
         public void AddRefreshHandler(ChartStyles.UpdateCallback handler) { this.AllLoadingFinished += handler; }
         public void RemoveRefreshHandler(ChartStyles.UpdateCallback handler) { this.AllLoadingFinished -= handler; }
+
+        /// <summary>A handler called when an indicator or an overlay is added to or removed from the chart (the object manager's lists).</summary>
+        public void AddIndicatorsChanged(System.Action handler) { this.IndicatorsOverlaysChanged += handler; }
+        public void RemoveIndicatorsChanged(System.Action handler) { this.IndicatorsOverlaysChanged -= handler; }
+
+        /// <summary>No bars are loaded (the order entry's quantity bar stays hidden until there are).</summary>
+        public bool IsDataEmpty => this.CurrentSeries == null || this.CurrentSeries.Count == 0;
+
+        /// <summary>A handler called whenever the chart's windows are laid out again (the windows container's WindowsResized).</summary>
+        public void AddLayoutChangedHandler(System.Action handler) { this.WindowsContainer.WindowsResized += AsUpdateCallback(handler); }
+        public void RemoveLayoutChangedHandler(System.Action handler) { this.WindowsContainer.WindowsResized -= AsUpdateCallback(handler); }
+
+        /// <summary>The same method as an UpdateCallback, equal for equal handlers, so removing one finds what was added.</summary>
+        private static ChartStyles.UpdateCallback AsUpdateCallback(System.Action handler)
+        {
+            if (handler == null)
+                return null;
+            return handler.Target == null
+                ? (ChartStyles.UpdateCallback)System.Delegate.CreateDelegate(typeof(ChartStyles.UpdateCallback), handler.Method)
+                : (ChartStyles.UpdateCallback)System.Delegate.CreateDelegate(typeof(ChartStyles.UpdateCallback), handler.Target, handler.Method);
+        }
 
         #endregion
 

@@ -155,7 +155,7 @@ namespace Charting
             if (cashItem != null)
             {
                 AppHost.QuoteSubscriptionService source = cashItem.Source;
-                AppHost.DataCache data = source == null ? null : source.GetDataCache();
+                DataCache data = source == null ? null : source.GetDataCache();
                 if (data != null)
                 {
                     if (data.GetCollection() != null)
@@ -681,7 +681,7 @@ namespace Charting
         {
             if (cashItem == null || cashItem.Source == null) return null;
 
-            AppHost.DataCache data = cashItem.Source.GetDataCache();
+            DataCache data = cashItem.Source.GetDataCache();
             if (data == null || data.GetCollection() == null) return null;
 
 

@@ -63,6 +63,7 @@ namespace Charting
         /// Warning the details (Payload: a warning key such as "chart.VolumeProfile.OutOfChartRange"), TextArgument the text's arguments (ItemKeys).
         /// </summary>
         public bool Visible { get { return IsVisible; } set { IsVisible = value; } }
+        public bool isVisible { get { return IsVisible; } set { IsVisible = value; } }
         public bool Checked { get { return IsChecked; } set { IsChecked = value; } }
         public string Name => MenuKey;
         public string TextKey => MenuKey;

@@ -22,6 +22,8 @@ namespace Charting
             public int GetPeriodMinutes() { return t.Period; }
             public int GetTimeFrame() { return t.Period; }
             public int GetMinutes() { return t.Period; }
+            /// <summary>The period code (the chart panel tests it for ticks, &lt;= 0, and for second bars, a multiple of 10093).</summary>
+            public int Group_SubGrp() { return t.Period; }
             public int GetPeriodSeconds() { return t.Period * 60; }
             public TimePeriods GetIntervalType() { return t.GetTimePeriod(); }
             public TimeFrameInfo WithTimeFrame(int period) { return t.CopyWith(period); }

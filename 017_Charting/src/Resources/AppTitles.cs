@@ -36,6 +36,10 @@ namespace Resources
         public static string[] TifNames => global::Charting.ActiveTradeManager.TifNames;
         public static string[] TifTypeNames => global::Charting.ActiveTradeManager.TifNames;
         public static string GetTifName(int tif) { return global::Charting.ActiveTradeManager.GetTifName(tif); }
+        /// <summary>The TIF's name, which "property." + name makes the TIF's text key (as ActiveTradeManager reads them back).</summary>
+        public static string GetTimeInForceKey(int tif) { return global::Charting.ActiveTradeManager.GetTifName(tif); }
+        /// <summary>The broker's withdrawal page (its branding rule; empty when the broker has none).</summary>
+        public static string WithdrawalUrl() { return global::Charting.ActiveTradeManager.WithdrawUrl; }
 
         /// <summary>The open-file filter of the table import (CSV files).</summary>
         public static string TextOpenFileFilter => global::Charting.ActiveTradeManager.CsvFileFilter;

@@ -210,6 +210,15 @@ namespace Charting
 			return AppContext.settings;
 		}
 
+		/// <summary>
+		/// Makes changed settings count before a flag is read. The session holds no copy of the server's
+		/// rules and properties: UserSession.GetBoolProperty and IsFunctionAllowed ask the data manager's
+		/// current rules on every call, so there is nothing to re-read here.
+		/// </summary>
+		public void RefreshSettings()
+		{
+		}
+
 		public global::Session.SessionSettings GetSessionSettings() { return this.GetSettings(); }
 		public global::Session.SessionSettings getSessionSettings() { return this.GetSettings(); }
 		public global::Session.SessionSettings __ne4c9b87fb64783130bfcac02() { return this.GetSettings(); }

@@ -37,6 +37,14 @@ namespace Charting
 			}
 		}
 
+		/// <summary>The data manager (Manager), and the user groups of all connections, parents first (its MessageList).</summary>
+		public TradingDataManager GetCacheManager() { return this.Manager; }
+
+		/// <summary>The reports of all connections (the manager's report service).</summary>
+		public Reports.MultiReportCache GetReportCache() { return this.Manager?.PositionsStore as Reports.MultiReportCache; }
+
+		public List<App.Alerts.GroupMessage> GetUserGroupsList() { return this.Manager?.MessageList ?? new List<App.Alerts.GroupMessage>(); }
+
 		#region the active connection's data cache
 
 		public DataCache2 DCache

@@ -9,7 +9,7 @@ namespace OrderTypes
     /// <summary>
     /// Groups keyed by GroupId. Registering an existing id replaces the entry.
     /// </summary>
-    internal class GroupRegistry
+    public class GroupRegistry
     {
         private DataCache2 dataCache;
         private ConcurrentDictionary<long, GroupMessage> groups = new ConcurrentDictionary<long, GroupMessage>();
@@ -75,6 +75,11 @@ namespace OrderTypes
         {
             this.groups.Clear();
         }
+
+        /// <summary>The account lookups' names: a group by its id (FindGroup), and all groups, parents first (SortedGroups).</summary>
+        public GroupMessage GetUserGroup(long id) => this.FindGroup(id);
+
+        public List<GroupMessage> GetUserGroups() => this.SortedGroups;
 
         private int FindParentIndex(List<GroupMessage> list, GroupMessage uGrMsg)
         {

@@ -17,6 +17,9 @@ namespace OrderTypes
 		/// <summary>The instrument, as the quantity formatter takes it.</summary>
 		public IInstrument Descriptor => Instrument;
 
+		/// <summary>The instrument (the mutual close form reads its LotSize).</summary>
+		public IInstrument SymbolInfo => Instrument;
+
 		/// <summary>The product type, which picks the lot step a quantity is formatted with.</summary>
 		public ProductType QuantityFormat => ProductType;
 

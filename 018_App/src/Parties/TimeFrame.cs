@@ -32,6 +32,14 @@ namespace Parties
 		}
 
 		/// <summary>
+		/// The two option flags of the user's own time frame (the Default entry with period 0), which the
+		/// time-frame menu saves and restores with it.
+		/// </summary>
+		public bool FirstUserOption { get; set; }
+
+		public bool SecondUserOption { get; set; }
+
+		/// <summary>
 		/// The period value of a number of time units: minutes for intraday units (one hour is
 		/// 60), the day-based codes for days and longer (GetPeriodMinutes).
 		/// </summary>

@@ -83,6 +83,11 @@ namespace Reports
         /// <summary>
         /// Sorted within each cache only; the caches keep their own order.
         /// </summary>
+        /// <summary>The report selector's names: each connection's allowed reports (GetReports) and all of them sorted (SortedReports).</summary>
+        public Hashtable GetReportTable() => GetReports();
+
+        public ArrayList GetAllowedReports() => SortedReports;
+
         public ArrayList SortedReports
         {
             get

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Charting;
 
 namespace TradeHistory
@@ -33,6 +34,12 @@ namespace TradeHistory
 		/// </summary>
 		public TimeZoneInfo GetTerminalTimeZone() { return ActiveTimeZone; }
 
+		/// <summary>The zones the status-bar clock offers (TimeZoneIds, which the main window refills from the saved list).</summary>
+		public List<string> SelectedTimeZoneIds => TimeZoneIds;
+
+		/// <summary>The ten zones offered by default (a copy: ServerTimeZoneIds holds the same ten TimeZoneIds starts with).</summary>
+		public List<string> DefaultTimeZoneIds => new List<string>(ServerTimeZoneIds);
+
 		#endregion
 
 		#region favorites lists
@@ -43,6 +50,19 @@ namespace TradeHistory
 		public void RemoveRenamedHandler(Action<string, string> handler) { ListRenamed -= handler; }
 		public void Rename(string oldName, string newName) { RenameFavoritesList(oldName, newName); }
 		public string GetNewListName() { return CreateUniqueListName(); }
+
+		/// <summary>The favourite symbol lists (Favorites), and the favourite users and scripts the settings keep as the
+		/// texts they were saved as (property.general.favoriteUsers / favoriteScripts).</summary>
+		public LorbeVik.Cache.Instruments.FavoritesList GetFavoriteSymbols() { return Favorites; }
+		public void SetFavoriteSymbols(LorbeVik.Cache.Instruments.FavoritesList list) { Favorites = list; }
+
+		private string favoriteUsers = string.Empty;
+		private string favoriteScripts = string.Empty;
+
+		public string GetFavoriteUsers() { return favoriteUsers; }
+		public void SetFavoriteUsers(string value) { favoriteUsers = value ?? string.Empty; }
+		public string GetFavoriteScripts() { return favoriteScripts; }
+		public void SetFavoriteScripts(string value) { favoriteScripts = value ?? string.Empty; }
 
 		#endregion
 	}

@@ -62,6 +62,10 @@ namespace TradeHistory
 		/// </summary>
 		public CrossRatesCache CrossRateProvider { get { return CrossRates; } }
 
+		/// <summary>The connection's user groups (the registry the server's group messages fill).</summary>
+		public OrderTypes.GroupRegistry UserGroups() { return OrderCache; }
+		public OrderTypes.GroupRegistry GetUserGroupCache() { return OrderCache; }
+
 		/// <summary>The connection's trading ideas (strategies and their signals).</summary>
 		public TradingIdeas.TradingIdeaCache IdeasCache { get { return quoteCache; } }
 		public TradingIdeas.TradingIdeaCache TradingIdeas { get { return quoteCache; } }

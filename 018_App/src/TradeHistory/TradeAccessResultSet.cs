@@ -3,12 +3,15 @@ namespace TradeHistory
     using System.Collections.Generic;
 
     /// <summary>
-    /// Combined outcome of several checks: the blocked flag plus every denial collected.
+    /// Combined outcome of several checks: whether the action is allowed plus every result collected.
+    /// The flag is stored in IsBlocked, which every check of TradeAllowance sets to "allowed" (at least
+    /// one item, or every item, passed) and the panels build as `IsBlocked = false // IsAllowed`.
     /// </summary>
     public class TradeAccessResultSet
     {
         public bool IsBlocked;
-        public bool IsAllowed => !IsBlocked;
+        public bool IsAllowed => IsBlocked;
+        public bool TradingAllowed => IsAllowed;
         public List<TradeAccessResult> Reasons = new List<TradeAccessResult>();
     }
 }

@@ -23,5 +23,35 @@ namespace TradeHistory
         {
             return OrderTypes.OrderTicket.IsTifAllowed(instrument, timeInForce, orderType);
         }
+
+        /// <summary>The new-order check of the request without the current session's order-type limits (the order may be placed in any session).</summary>
+        public static TradeAccessResult CheckTradePermissionAllSessions(AccountFilter filter)
+        {
+            return CheckNewOrder(filter.Accounts, filter.Instrument, filter.OrderType, filter.ProductType, CheckSession: false);
+        }
+
+        /// <summary>The side of a price-level order button: a buy is placed at the ask, a sell at the bid.</summary>
+        public enum TradeOperation
+        {
+            BuyItem,
+            SellItem
+        }
+
+        /// <summary>Whether the instrument has the last quote the side's order is priced from (a buy the ask, a sell the bid).</summary>
+        public static TradeAccessResult CheckInstrumentTrading(Trading.Orders.IInstrument instrument, TradeOperation operation)
+        {
+            return CheckLastQuoteSide(instrument, operation == TradeOperation.BuyItem ? QuoteSide.Ask : QuoteSide.Bid);
+        }
+
+        /// <summary>The order entry's close and cancel checks: closing at market (else the advanced close, as the positions panel chooses), and cancelling.</summary>
+        public static TradeAccessResultSet CanClosePositions(OrderTypes.Position2[] positions, bool atMarket = true)
+        {
+            return atMarket ? CheckPositionsClose(positions) : CheckPositionsCloseAdvanced(positions);
+        }
+
+        public static TradeAccessResultSet CanCancelOrders(OrderTypes.ProtectiveOrder[] orders)
+        {
+            return CheckOrdersCancel(orders);
+        }
     }
 }

@@ -4,6 +4,12 @@ namespace TradeHistory
 {
     public partial class TradingDataManager
     {
+        /// <summary>Whether any connection has user groups (MessageList: all caches' groups).</summary>
+        public bool HaveGroups()
+        {
+            return this.MessageList.Count > 0;
+        }
+
         /// <summary>
         /// Totals are shown in each account's own currency rather than in the server's currency
         /// (converted by the accounts' cross prices) when the server allows it.

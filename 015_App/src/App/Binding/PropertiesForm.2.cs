@@ -104,8 +104,8 @@ namespace App.Binding
 					AdvancedDateTimePicker obj = (AdvancedDateTimePicker)control;
 					// The saved value holds the tick count as a double and is cast back to ticks.
 					DateTime dateTime = new DateTime((long)(double)prop.GetValue());
-					var timeService = global::ApplicationContext.TerminalContext().GetTimeService();
-					obj.Value = timeService.ConvertTime(dateTime, global::ApplicationContext.TerminalContext().Settings.DCache);
+					var timeService = global::TerminalCore.ApplicationContext.TerminalContext().GetTimeService();
+					obj.Value = timeService.ConvertTime(dateTime, global::TerminalCore.ApplicationContext.TerminalContext().Settings.DCache);
 				}
 				catch (Exception ex4)
 				{

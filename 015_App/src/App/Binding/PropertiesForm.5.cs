@@ -582,8 +582,8 @@ namespace App.Binding {
             applyButton.Text = AppPaths.LocalizedStrings.Localize("screen.properties.apply");
             setDefaultButton.Text = AppPaths.LocalizedStrings.Localize("screen.properties.butLayoutSetDef");
             loadDefaultButton.Text = AppPaths.LocalizedStrings.Localize("screen.properties.butLayoutLoadDef");
-            resetToMyMenuItem.Text = AppPaths.LocalizedStrings.Localize("screen.properties.butResetToMy");
-            resetToFactoryMenuItem.Text = AppPaths.LocalizedStrings.Localize("screen.properties.butResetToFactory");
+            resetToMyItem.Text = AppPaths.LocalizedStrings.Localize("screen.properties.butResetToMy");
+            resetToFactoryItem.Text = AppPaths.LocalizedStrings.Localize("screen.properties.butResetToFactory");
         }
 
         private void OnOkClicked(object sender, EventArgs e) {

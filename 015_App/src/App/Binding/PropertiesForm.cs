@@ -141,7 +141,7 @@ namespace App.Binding
             this.groupTable.DrawCellBorder += this.DrawGroupSeparator;
             this.groupTable.Dock = DockStyle.Fill;
             this.categoriesPanel.Controls.Add(this.groupTable);
-            MenuRenderer renderer = MenuRenderer.Instance();
+            ToolStripRenderer renderer = MenuRenderer.Instance();
             this.menuStrip.Renderer = renderer;
             this.contentPanel.BringToFront();
             this.extraButton.Image = null;

@@ -202,10 +202,10 @@ namespace App.DividendsCalendar
             // type.
             var date = dividendsDayType switch
             {
-                DividendsDayType.ANNOUNCEMENT_DATE => item.__nf9d0f5b03364a5f75a27b062(),
-                DividendsDayType.DECLARATION_DATE => item.__nc5b6b7a9f9a74978bdffd434(),
-                DividendsDayType.EX_DATE => item.__n5f556f9fee67faeb610a0649(),
-                DividendsDayType.PAYMENT_DATE => item.__n0fbf2836ecdf66f18f58d1b5(),
+                DividendsDayType.Announcement => item.__nf9d0f5b03364a5f75a27b062(),
+                DividendsDayType.Declaration => item.__nc5b6b7a9f9a74978bdffd434(),
+                DividendsDayType.Ex => item.__n5f556f9fee67faeb610a0649(),
+                DividendsDayType.Payment => item.__n0fbf2836ecdf66f18f58d1b5(),
                 _ => default
             };
             // For an unmatched type the date is DateTime's default (a Monday), so only a Monday

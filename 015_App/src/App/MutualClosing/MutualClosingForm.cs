@@ -14,6 +14,8 @@ using Instruments2;
 using Messages;
 using Position = OrderTypes.Position2;
 using MutualClosingRow = App.MutualClosing.PositionRow;
+using CloseRequest = Connections.OrderResult;
+using CloseCallback = Connections.ResultCallback;
 
 
 namespace App.MutualClosing
@@ -52,7 +54,7 @@ namespace App.MutualClosing
 
 				int yAdd = 0;
 				
-				bool hasPowerOfAttorney = Instruments2.FeatureFlags.IsEnabled();
+				bool hasPowerOfAttorney = global::OrderTypes.PowerOfAttorneyService.IsPowerOfAttorneyEnabled();
 				
 				if (hasPowerOfAttorney)
 				{
@@ -327,11 +329,11 @@ namespace App.MutualClosing
 			/// This callback can arrive on a thread other than the UI thread, so it re-posts itself
 			/// through BeginInvoke before it touches any controls.
 			/// </summary>
-			private void OnPositionsClosed(Connection.CloseRequest parameter)
+			private void OnPositionsClosed(CloseRequest parameter)
 			{
 				if (InvokeRequired)
 				{
-					BeginInvoke(new Connection.CloseCallback(OnPositionsClosed), new object[] { parameter });
+					BeginInvoke(new CloseCallback(OnPositionsClosed), new object[] { parameter });
 					return;
 				}
 
@@ -359,7 +361,7 @@ namespace App.MutualClosing
 					receivedBy = (int)((Utils.ComboItem)receivedByList.SelectedItem).value;
 				}
 				
-				SubmitClose(new ArrayList(positions), new Connection.CloseCallback(OnPositionsClosed), powerOfAttorney, receivedBy);
+				SubmitClose(new ArrayList(positions), new CloseCallback(OnPositionsClosed), powerOfAttorney, receivedBy);
 			}
 
 			/// <summary>
@@ -367,7 +369,7 @@ namespace App.MutualClosing
 			/// its instrument, price, account, product type and comment from the position that was
 			/// opened earliest.
 			/// </summary>
-			public static void SubmitClose(ArrayList positions, Connection.CloseCallback closePositionsCallback,
+			public static void SubmitClose(ArrayList positions, CloseCallback closePositionsCallback,
 				string powerOfAttorney = "-1", int? receivedBy = null)
 			{
 				ClosePositionMessage closeRequest = new ClosePositionMessage();

@@ -99,7 +99,7 @@ namespace App.Panels
             return Account?.ToList();
         }
 
-        public override Instruments2.Instrument GetLinkingSymbol()
+        public override Instrument GetLinkingSymbol()
         {
             return Instrument;
         }
@@ -146,7 +146,7 @@ namespace App.Panels
 
                         if (FeatureToggles != null && FeatureToggles.FeatureFlags != null)
                         {
-                            Instruments2.Instrument instrument = await ((InstrumentCache)FeatureToggles.FeatureFlags.GetLookupsClient()).GetForLookupByDescriptionAsync(symbol);
+                            Instrument instrument = await ((InstrumentCache)FeatureToggles.FeatureFlags.GetLookupsClient()).GetForLookupByDescriptionAsync(symbol);
 
                             if (instrument != null)
                             {
@@ -164,7 +164,7 @@ namespace App.Panels
             }
         }
 
-        public override Instruments2.Instrument getInstrument()
+        public override Instrument getInstrument()
         {
             return Instrument;
         }

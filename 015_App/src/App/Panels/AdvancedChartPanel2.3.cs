@@ -20,6 +20,8 @@ namespace App.Panels
     using com.TalnoNor.Trading.cache.Tools;
     using com.TalnoNor.Trading.controls;
     using com.TalnoNor.Trading.util;
+    // The time frame a selector hands over is the chart's time frame with its info (Parties), not Charting's enum of the same name.
+    using TimeFrame = Parties.TimeFrame;
 
     [ScreenName("AdvancedChartPanel")]
     internal partial class AdvancedChartPanel2 : ApplicationPanelBase, ILinkablePanel, VisualTradingController, IPanelLinking, ICommandReceiver<ChartCommandType>, ICommandHandler<ChartsExecutorTarget>, IChartQuantityHost
@@ -100,7 +102,7 @@ namespace App.Panels
                 var date1 = Utils.GetCurrentTime();
                 date = date1;
                 chart.SelectedTimeFrameInfo.setLastDate(date.Value);
-                chart.SelectedTimeFrameInfo.SetInterval(WatchListUtils.FromMinutesToInterval(chart.CurrentTimeFrame().Group_SubGrp()));
+                chart.SelectedTimeFrameInfo.SetInterval(WatchListUtils.FromMinutesToInterval(chart.CurrentTimeFrame.Group_SubGrp()));
                 _timeframeComboBox.Text = Localizer.GetString("chart.timeframeselector.Last");
                 chart.SelectedTimeFrameInfo.Mode = TimeFrameMode.LastCandles;
             }
@@ -109,7 +111,7 @@ namespace App.Panels
                 // The picker includes a time part only when the timeframe's Group_SubGrp() is zero
                 // or negative, or is a whole multiple of 10093; every other timeframe picks a
                 // whole day.
-                var datepicker = chart.CurrentTimeFrame() != null && (((chart.CurrentTimeFrame().Group_SubGrp() <= 0) || (chart.CurrentTimeFrame().Group_SubGrp() % 10093 == 0)));
+                var datepicker = chart.CurrentTimeFrame != null && (((chart.CurrentTimeFrame.Group_SubGrp() <= 0) || (chart.CurrentTimeFrame.Group_SubGrp() % 10093 == 0)));
                 // A DateTime can come in as the sender when the date is set from code. In that
                 // case it is used unchanged: it is not trimmed and no display-to-data conversion
                 // is done.
@@ -151,9 +153,9 @@ namespace App.Panels
             if (date != null)
             {
                 // The interval is set again here so that every branch leaves it matching the
-                // current timeframe before the range reset. If CurrentTimeFrame() is null at this
+                // current timeframe before the range reset. If CurrentTimeFrame is null at this
                 // point, this line throws.
-                chart.SelectedTimeFrameInfo.SetInterval(WatchListUtils.FromMinutesToInterval(chart.CurrentTimeFrame().Group_SubGrp()));
+                chart.SelectedTimeFrameInfo.SetInterval(WatchListUtils.FromMinutesToInterval(chart.CurrentTimeFrame.Group_SubGrp()));
                 ((ICommandExecutor<ChartCommandType>)chart.CommandProcessor).ExecuteCommand(new ChartCommand(ChartCommandType.RequestResetCalendarRange), date.Value);
             }
         }
@@ -163,7 +165,7 @@ namespace App.Panels
             {
                 // This uses the same time-part rule as lastDateSelector_SelectedIndexChanged, so
                 // the label shows HH:mm only for the timeframes whose picker includes a time.
-                var datepicker = chart.CurrentTimeFrame() != null && ((chart.CurrentTimeFrame().Group_SubGrp() <= 0) || (chart.CurrentTimeFrame().Group_SubGrp() % 10093 == 0));
+                var datepicker = chart.CurrentTimeFrame != null && ((chart.CurrentTimeFrame.Group_SubGrp() <= 0) || (chart.CurrentTimeFrame.Group_SubGrp() % 10093 == 0));
                 _timeframeComboBox.Text = chart.SelectedTimeFrameInfo.GetDate().ToShortDateString() + (datepicker ? (" " + chart.SelectedTimeFrameInfo.GetDate().ToString("HH:mm")) : "");
 
             }
@@ -285,7 +287,7 @@ namespace App.Panels
                 {
                     // This line runs even when chart is null and then throws; the checks above do
                     // not guard it.
-                    timeFrameToolStripMenu.SelectedTimeFrame = chart.CurrentTimeFrame();
+                    timeFrameToolStripMenu.SelectedTimeFrame = chart.CurrentTimeFrame;
                 }
                 UpdatePanelName();
                 UpdateToolbarVisibility();

@@ -36,7 +36,7 @@ namespace App.Panels{
 				if(_dragSymbol!=null){_dragSymbol.BeginDrag-=OnToolbarBeginDrag;_dragSymbol.EndDrag-=OnToolbarEndDrag;_dragSymbol.Dispose();_dragSymbol=null;
 				}
 				if(_orderEntryPanel!=null){
-					_orderEntryPanel.RefreshRequested-=OnOrderEntryRefresh;_orderEntryPanel.AccountSelected-=OnAccountSelected;_orderEntryPanel.SymbolSelected-=OnSymbolSelected;_orderEntryPanel.Dispose();_orderEntryPanel=null;
+					_orderEntryPanel.UpdateOrderParams-=OnOrderEntryRefresh;_orderEntryPanel.AccountSelected-=OnAccountSelected;_orderEntryPanel.SymbolSelected-=OnSymbolSelected;_orderEntryPanel.Dispose();_orderEntryPanel=null;
 				}
 				if(_accountSelector!=null){
 					((System.ComponentModel.Component)_accountSelector).Dispose();_accountSelector=null;

@@ -5,12 +5,19 @@ using System.Windows.Forms;
 using System.Xml;
 using System.Drawing.Imaging;
 using System.Threading.Tasks;
+// The chart's requests as the panel receives them (ChartStyles.ChartPanelContext): an order or
+// position line's request with its price and order parameters (the position: BaseOrderPosition, a global alias of
+// OrderTypes.PositionBase), an alert line's request with the dragged price.
+using VisualTradingAction = ChartStyles.VisualTradingAction;
+using VisualTradingArgs = ChartStyles.TradingContext;
+using ChartAlertsOperation = ChartStyles.AlertAction;
+using ChartAlertsOperationValues = ChartStyles.AlertMoveArgs;
 
 namespace App.Panels
 {
 	[Controls2.ScreenName("AdvancedChartPanel")]
 	partial class AdvancedChartPanel2 : ApplicationPanelBase, Resources.IChartAlertsController, Resources.VisualTradingController, IPanelLinking,
-				DataFeeds.IDataConsumer<Charting.ChartBar>, Commands.ICommandHandler<com.TalnoNor.Trading.controls.ChartsExecutorTarget>, Commands.IChartQuantityHost
+				DataFeeds.IDataConsumer<Charting.ChartBar>, App.Shared.ICommandHandler<com.TalnoNor.Trading.controls.ChartsExecutorTarget>, IChartQuantityHost
 	{
 		public override XmlElement XmlSettings
 		{
@@ -138,13 +145,13 @@ namespace App.Panels
 		}
 
 		public void VisualTrading(
-			Instruments2.BaseOrderPosition parentBaseOrderPosition,
-			Resources.VisualTradingAction AdvancedChartTradingOperation,
-			Resources.VisualTradingArgs AdvancedChartTradingOperationValues = null)
+			BaseOrderPosition parentBaseOrderPosition,
+			VisualTradingAction AdvancedChartTradingOperation,
+			VisualTradingArgs AdvancedChartTradingOperationValues = null)
 		{
 			switch(AdvancedChartTradingOperation) 
 			{
-				case Resources.VisualTradingAction.PrepareBo:
+				case VisualTradingAction.PrepareBo:
 					{
 						var placeOrderParams = (AdvancedChartTradingOperationValues == null) ? null : AdvancedChartTradingOperationValues.OrderParams;
 						if (placeOrderParams == null)
@@ -207,7 +214,7 @@ namespace App.Panels
 							orderEntryPanel.ApplyParams(AdvancedChartTradingOperationValues.OrderParams);
 						return;
 					}
-				case Resources.VisualTradingAction.SetRightScale:
+				case VisualTradingAction.SetRightScale:
 					{
 						double min = chart.PriceScale.MinValue;
 						double max = chart.PriceScale.MaxValue;
@@ -235,14 +242,14 @@ namespace App.Panels
 		}
 
 		public void ChartAlerts(com.TalnoNor.Trading.Alerts.InstrumentAlert instrumentAlert,
-			Resources.ChartAlertsOperation alertOperation,
-			Resources.ChartAlertsOperationValues advancedChartAlertsOperationValues = null)
+			ChartAlertsOperation alertOperation,
+			ChartAlertsOperationValues advancedChartAlertsOperationValues = null)
 		{
 			switch(alertOperation) {
-				case Resources.ChartAlertsOperation.PrepareCreateAlert:
+				case ChartAlertsOperation.PrepareCreateAlert:
 					App.Alerts.AlertScreen.ShowAlert(true, true, instrumentAlert, this);
 					break;
-				case Resources.ChartAlertsOperation.RemoveAlert:
+				case ChartAlertsOperation.RemoveAlert:
 					// With ConfirmActions off, the alert is deleted without asking.
 					if (!com.TalnoNor.Trading.util.Utils.ConfirmActions ||
 						DialogResult.OK == OrderEntry2.AdvancedMessageBox.ShowOnUiThread(Resources.Localizer.GetString("screen.Alerts.RemoveAlertMessage"), 
@@ -254,7 +261,7 @@ namespace App.Panels
 							com.TalnoNor.Trading.Alerts.AlertCommand.Delete);
 					}
 					break;
-				case Resources.ChartAlertsOperation.ModifyAlert:
+				case ChartAlertsOperation.ModifyAlert:
 					{
 						if (advancedChartAlertsOperationValues != null)
 						{
@@ -327,10 +334,10 @@ namespace App.Panels
 
 					var newCommand = new Execution.SlTpHolder();
 					newCommand.CopyFrom(parentOrder);
-					// The sides are reset to None because the copied values are absolute prices
+					// The sides are set to Price because the copied values are absolute prices
 					// now, not offsets.
-					newCommand.StopLossSide = OffsetMode.OrderSide.None;
-					newCommand.TakeProfitSide = OffsetMode.OrderSide.None;
+					newCommand.StopLossSide = global::App.Alerts.OffsetType.Price;
+					newCommand.TakeProfitSide = global::App.Alerts.OffsetType.Price;
 
 					if (!parentOrder.IsStopLossEmpty())
 					{

@@ -13,7 +13,7 @@ namespace App.Panels
     using Charting = global::Charting;
 
     [Controls2.ScreenName("AdvancedChartPanel")]
-    internal partial class AdvancedChartPanel2 : ApplicationPanelBase, Resources.IHotkeyReceiver, Resources.VisualTradingController, IPanelLinking, Events.IEventListener<Charting.ChartEvent>, Commands.ICommandHandler<com.TalnoNor.Trading.controls.ChartsExecutorTarget>, Commands.IChartQuantityHost
+    internal partial class AdvancedChartPanel2 : ApplicationPanelBase, Resources.IHotkeyReceiver, Resources.VisualTradingController, IPanelLinking, Events.IEventListener<Charting.ChartEvent>, App.Shared.ICommandHandler<com.TalnoNor.Trading.controls.ChartsExecutorTarget>, IChartQuantityHost
     {
         #region Region #7.10 OTHER
 

@@ -55,6 +55,14 @@ namespace App.Panels
 
         /// <summary>A symbol that arrived while the chart was initializing; applied once it is ready.</summary>
         private LorbeVik.Cache.Instruments.InstrumentDescription _wastakenInstrumentId;
+        /// <summary>The parked symbol under the other pieces' names (read from the saved settings, or arrived while the symbol
+        /// lookup was busy).</summary>
+        private LorbeVik.Cache.Instruments.InstrumentDescription pendingInstrumentDescription { get { return _wastakenInstrumentId; } set { _wastakenInstrumentId = value; } }
+        private LorbeVik.Cache.Instruments.InstrumentDescription _pendingSymbol { get { return _wastakenInstrumentId; } set { _wastakenInstrumentId = value; } }
+
+        /// <summary>The account login read from the saved settings, applied once the account lookup is filled.</summary>
+        private string pendingAccountLogin;
+        private string _pendingAccountLogin { get { return pendingAccountLogin; } set { pendingAccountLogin = value; } }
 
         private int splitterPosition;
         private Size minimumChartSize;
@@ -82,6 +90,11 @@ namespace App.Panels
         private global::Controls2.AdvancedSplitter allPriceSplitter;
         private global::Controls2.AdvancedSplitter timeSalesSplitter;
         private global::OrderEntry2.DrawingToolbar chartToolBar;
+        /// <summary>The drawing tools' strip (.3 builds it as chartToolBar) under the other pieces' names: the settings piece saves
+        /// and moves its dock side, the layout piece lays it out, ToolBarPanel hands it out.</summary>
+        private global::OrderEntry2.DrawingToolbar _toolsToolStrip { get { return chartToolBar; } set { chartToolBar = value; } }
+        private global::OrderEntry2.DrawingToolbar drawingToolbar { get { return chartToolBar; } set { chartToolBar = value; } }
+        private global::OrderEntry2.DrawingToolbar drawingToolBar { get { return chartToolBar; } set { chartToolBar = value; } }
         private global::OrderEntry2.TimeFrameSelector styleControl;
         private AnalyseToolsMenu toolboxPanel;
         private global::AccountLookup.AdvancedSymbolLookup symbolLookup;
@@ -122,7 +135,14 @@ namespace App.Panels
         private AdvancedComboBox periodComboBox;
         private AdvancedComboBox drawingTypeComboBox;
 
-        private ToolStripContainer _toolStripContainer;
+        /// <summary>The container .3 builds around the chart (the chart in its content panel, the drawing strip docked at a
+        /// side) under the other pieces' names: the settings piece re-docks the strip in it, the quantity bar and the inline
+        /// quantity editor go into its content panel.</summary>
+        private ToolStripContainer _toolStripContainer { get { return customToolStripContainer1; } set { customToolStripContainer1 = value; } }
+        private ToolStripContainer toolStripContainer { get { return customToolStripContainer1; } set { customToolStripContainer1 = value; } }
+
+        /// <summary>What PopulateWaitFinish was handed: run once, after the chart has been populated.</summary>
+        private System.Action populateCallback;
         private Panel pnlToolbar;
         private Panel refreshPanel;
         private Panel sidePanelHost;

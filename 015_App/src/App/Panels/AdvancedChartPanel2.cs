@@ -1,7 +1,7 @@
 namespace App.Panels
 {
     [Controls2.ScreenNameAttribute("AdvancedChartPanel")]
-    internal partial class AdvancedChartPanel2 : ApplicationPanelBase, Resources.ISymbolPanel, Resources.VisualTradingController, IPanelLinking, Commanding.ICommandTarget<Charting.ChartCommandType>, UiCore.ICommandHandler<com.TalnoNor.Trading.controls.ChartsExecutorTarget>, UiCore.IChartQuantityHost
+    internal partial class AdvancedChartPanel2 : ApplicationPanelBase, Resources.ISymbolPanel, Resources.VisualTradingController, IPanelLinking, Commanding.ICommandTarget<Charting.ChartCommandType>, App.Shared.ICommandHandler<com.TalnoNor.Trading.controls.ChartsExecutorTarget>, IChartQuantityHost
     {
         internal static System.Drawing.Bitmap BarNormalIcon;
 
@@ -140,7 +140,7 @@ namespace App.Panels
             }
         }
 
-        public virtual Instruments2.TradableInstrument Instrument
+        public virtual TradableInstrument Instrument
         {
             get
             {
@@ -363,7 +363,7 @@ namespace App.Panels
                 return;
             }
 
-            Instruments2.TradableInstrument a = null;
+            TradableInstrument a = null;
             if (pendingInstrumentDescription != null)
             {
                 a = await Core2.AppContext.AppSession().Services.GetInstrumentCache().GetForLookupByDescriptionAsync(pendingInstrumentDescription);

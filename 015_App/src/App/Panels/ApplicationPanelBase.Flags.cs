@@ -87,6 +87,12 @@ namespace App.Panels
         // the instrument details and order entry panels); no readable flag of the base is known to be one of them.
         protected bool zby, zbx, zcg, zch, zcu, zdk, zdp, zdq, zff, zfg, zfh, zfi, zhr, agkr;
 
+        /// <summary>Switches panels set on themselves in their constructors that nothing of the base reads
+        /// (the script IDE's editors and function lookup set them off).</summary>
+        public bool IsInSelectionMode { get; set; }
+        public bool Total_Text { get; set; }
+        public bool RefreshOnSelect { get; set; }
+
         /// <summary>The control that gets the focus when the panel is activated.</summary>
         public virtual Control DefaultFocusControl { get; set; }
 

@@ -1152,7 +1152,7 @@ namespace App.Panels
         {
             base.populate();
             _populated = false;
-            if (State != PanelState.Loaded)
+            if (CurrentState != PanelState.Loaded)
             {
                 return;
             }

@@ -25,6 +25,7 @@ using Reporting;
 using Resources;
 using AppContext = Core2.AppContext;
 using ExportType = AccountSelection.ReportExportFormat;
+using ExportInfo = App.Panels.TableDescription;
 
 namespace App.Panels
 {

@@ -4,6 +4,7 @@ using Accounts;
 using Instruments2;
 using ITableItem2;
 using com.TalnoNor.Trading.util;
+using ResultRow = Trading.Orders.QuickTableRow;
 
 namespace App.Panels
 {

@@ -40,7 +40,7 @@ namespace App.PortfolioManagement
             }
             else if (i == 2)
             {
-                original.Alignment = ColumnAlignment2.Right;
+                original.Alignment = ColumnAlignment.Right;
             }
             else
             {

@@ -75,6 +75,20 @@ namespace App.Trees
         private ExpandMemoryMode expandMemoryMode;
         private string emptyText;
 
+        /// <summary>The user may drag nodes to another place in the tree (the internal drag and drop).</summary>
+        public bool AllowNodeReorder
+        {
+            get { return allowInternalDrag; }
+            set { allowInternalDrag = value; }
+        }
+
+        /// <summary>The text the tree draws when it shows no node (e.g. "Nothing found" after a search).</summary>
+        public string Message
+        {
+            get { return emptyText; }
+            set { emptyText = value; Invalidate(); }
+        }
+
         /// <summary>Runs once after the next drawing (scrolling to a node that was just expanded).</summary>
         private Action afterDrawAction;
         private TNode pendingScrollNode;

@@ -69,7 +69,7 @@ namespace App.Trees
     /// Setting this raises OnScroll. Internal scroll changes that write scrollPos directly do not
     /// raise it.
     /// </summary>
-    int ScrollPosition
+    public int ScrollPosition
     {
       get => scrollPos;
       set

@@ -9,6 +9,8 @@ namespace App.Trees
         Single,
         Multiple,
         SelectionFromFutRootToAllContracts,
-        SelectionMulty = Multiple
+        SelectionMulty = Multiple,
+        /// <summary>A click selects the node's whole row, one node at a time (= Single).</summary>
+        FullRow = Single
     }
 }

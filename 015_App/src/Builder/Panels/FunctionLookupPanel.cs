@@ -15,6 +15,8 @@ using Controls2;
 using Core2;
 using Highlight.Configuration;
 using Resources;
+using FunctionSearcher = DocumentationRendering.NamespaceTreeBuilder;
+using DescriptionRenderer = DocumentationRendering.DocBlockBase;
 
 namespace Builder.Panels
 {
@@ -68,7 +70,7 @@ namespace Builder.Panels
 					xmlDocument = doc;
 				}
 				FunctionSearcher searcher = new FunctionSearcher(xmlDocument);
-				source = searcher.Search(filterString);
+				source = searcher.FilterTree(filterString);
 				functionsTree.Nodes.Clear();
 				functionsTree.Nodes.AddRange(source);
 				functionsTree.ScrollPosition = 0;
@@ -85,7 +87,7 @@ namespace Builder.Panels
 			}
 			catch (Exception ex)
 			{
-				Utils.ALERT("Error: " + ex.Message);
+				Utils.ShowError("Error: " + ex.Message);
 			}
 		}
 
@@ -110,9 +112,9 @@ namespace Builder.Panels
 				descriptionLabel.Text = DescriptionRenderer.Render(xmlNode, highlightConfig);
 				if (scrollToStart)
 				{
-					descriptionPanel.GetVerticalScroll().Value = 0;
+					descriptionPanel.GetVerticalScrollBar().Value = 0;
 				}
-				descriptionPanel.RefreshLayout();
+				descriptionPanel.UpdateScrollBars();
 			}
 			catch (Exception ex)
 			{
@@ -240,7 +242,7 @@ namespace Builder.Panels
 
 		private void functionDescriptionPanelClick(object sender, EventArgs eventArgs)
 		{
-			descriptionPanel.FocusPanel();
+			descriptionPanel.FocusContent();
 		}
 
 		public override void jbInit()

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Xml;
 using Account = com.TalnoNor.Trading.cache.Account;
+using OmnibusPanels = App.Omnibus.Panels;
 
 namespace Omnibus.Blotter
 {

@@ -97,6 +97,17 @@ namespace App.Runtime {
         public Pen TextColorGrey4 => new Pen(TextBoxForegroundDisabledBrush.Color);
         public Pen PointColorGrey6 => EntitlementProgressBarUnselectedBorderPen;
 
+        /// <summary>The trading idea's lifetime bar: a progress bar (its background and fill).</summary>
+        public System.Drawing.Brush LifeTimeBackgroundBrush() { return ProgressBarBackgroundBrush; }
+        public System.Drawing.Brush LifeTimeProgressBrush() { return ProgressBarFillBrush; }
+
+        /// <summary>The scalper's column header: its background and text (the older depth panel's table header pair).</summary>
+        public SolidBrush __n2e4dda3d7428292e2ed1e884() { return TableHeaderBackBrush; }
+        public SolidBrush __n45acd3da8c3630800fa6b77f() { return TableHeaderForeBrush; }
+
+        /// <summary>The more-actions button's resting background (the older button: the application window's background).</summary>
+        public SolidBrush MoreActionBackground() { return AppWindowBackgroundBrush; }
+
         /// <summary>The 1-px border of a popup window.</summary>
         public Pen BorderPen() { return WindowBorderDefaultPen; }
 

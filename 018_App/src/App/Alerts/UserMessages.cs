@@ -36,7 +36,7 @@ namespace App.Alerts
         }
     }
 
-    public class GroupMessage : Message
+    public partial class GroupMessage : Message
     {
         private DataCache2 dataCache;
         private long superGroupId;

@@ -7,7 +7,7 @@ namespace App.Messages
     /// <summary>
     /// Report settings with page size, period and options.
     /// </summary>
-    public class ReportDefinition
+    public partial class ReportDefinition
     {
         /// <summary>
         /// Fixed limits and codes for reports; the timeout is in the same unit callers use, 600000

@@ -5,7 +5,7 @@ namespace App.Messages
     /// <summary>
     /// Display and date options for a report; every field is optional and starts null.
     /// </summary>
-    public class ReportOptions
+    public partial class ReportOptions
     {
         private DateTime? startDate;
         public DateTime? StartDate

@@ -231,7 +231,9 @@ namespace App.Scripting
                 var bytes = File.ReadAllBytes(fileName);
                 Encoding encoding = DetectEncoding(bytes, GetDefaultEncoding());
 
-                SourceCode = encoding.GetString(bytes);
+                // A byte order mark is not part of the text: kept, every save (with its own mark) would
+                // put one more in front of the source.
+                SourceCode = encoding.GetString(bytes).TrimStart('\uFEFF');
                 IsChanged = false;
 
                 if (solution != null)

@@ -515,8 +515,18 @@ namespace App.Scripting
 
 		public override bool Save()
 		{
-			return this.Save(label);
+			bool saved = this.Save(label);
+			if (saved && this.Saved != null)
+			{
+				this.Saved(this, EventArgs.Empty);
+			}
+			return saved;
 		}
+
+		/// <summary>
+		/// Raised after the module was written to its file (Save); the editor drops its error markers then.
+		/// </summary>
+		public event EventHandler Saved;
 
 		protected string ResolveModulePath(string refName)
 		{

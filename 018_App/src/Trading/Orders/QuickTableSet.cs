@@ -11,6 +11,9 @@ namespace Trading.Orders
     {
         public List<QuickTable> Tables;
 
+        /// <summary>The report panel's name for Tables.</summary>
+        public List<QuickTable> m_Tables => Tables;
+
         public QuickTableSet()
         {
             Tables = new List<QuickTable>();
@@ -450,6 +453,9 @@ namespace Trading.Orders
         public string ColumnName;
         public QuickTableComparingType ComparingType;
 
+        /// <summary>The column's shown name (ColumnName; "#hidden#" marks a column the report panel leaves out).</summary>
+        public string Caption => ColumnName;
+
         public QuickTableColumn() { }
 
         public QuickTableColumn(string name, QuickTableComparingType type)
@@ -493,6 +499,11 @@ namespace Trading.Orders
         {
             Cells.Add(new QuickTableCell { Text = value != null ? value.ToString() : string.Empty, Value = value });
         }
+
+        /// <summary>An object attached to the row by whoever builds it (none for a row of a report).</summary>
+        public object Tag;
+
+        public object GetTag() => Tag;
     }
 
     public class QuickTableCell
@@ -504,5 +515,8 @@ namespace Trading.Orders
         public const string TypeNumber = "NUMBER";
         public const string TypeFloat = "FLOAT";
         public const string TypeDate = "DATE";
+
+        /// <summary>The cell's date (DateTime.MinValue when the cell holds none).</summary>
+        public DateTime DateTimeValue => Value is DateTime date ? date : DateTime.MinValue;
     }
 }

@@ -11,5 +11,12 @@ namespace LorbeVik.Cache.Instruments
     {
         public string Name;
         public List<InstrumentItem> Instruments = new List<InstrumentItem>();
+
+        /// <summary>The list's kind (a plain list is None; the waves search and issues selection make their own kinds).</summary>
+        public ugsB.wwsB ListType;
+
+        /// <summary>The names of the list in the user's languages (an InstrumentTypeLanguageAliases; null: the Name is shown). Not saved.</summary>
+        [Newtonsoft.Json.JsonIgnore]
+        public object LanguageAliases;
     }
 }

@@ -20,6 +20,25 @@ namespace com.TalnoNor.Trading.util
         public static bool UseInstrumentPrecision;
 
         /// <summary>
+        /// The order tables' price columns (ResolveOrderPrice by the order type): the order's price (NaN
+        /// for a stop-type order, which has no limit price) and its stop price.
+        /// </summary>
+        public static double GetOrderPrice(int orderType, double price, double stopPrice)
+        {
+            return ResolveOrderPrice(price, stopPrice, OrderPriceKind.LIMIT, orderType, true);
+        }
+
+        public static double GetStopPrice(int orderType, double price, double stopPrice)
+        {
+            return ResolveOrderPrice(price, stopPrice, OrderPriceKind.STOP, orderType, true);
+        }
+
+        public static double GetOrderStopPrice(int orderType, double price, double stopPrice)
+        {
+            return GetStopPrice(orderType, price, stopPrice);
+        }
+
+        /// <summary>
         /// When set, an instrument on the tester route matches the same tradable instrument on any
         /// other route (CachedInstrument's instrument comparison).
         /// </summary>

@@ -77,6 +77,15 @@ namespace com.TalnoNor.Trading.util
         /// <summary>A date in the user's date format.</summary>
         public static string FormatDate(DateTime value) { return value.ToString(Utils.getDateFormat()); }
 
+        /// <summary>
+        /// A date picker's upper bound kept within what a picker accepts (DateTimePicker.MaximumDateTime;
+        /// a later MaxDate throws).
+        /// </summary>
+        public static DateTime NormalizeMaxDate(DateTime maxDate)
+        {
+            return maxDate > System.Windows.Forms.DateTimePicker.MaximumDateTime ? System.Windows.Forms.DateTimePicker.MaximumDateTime : maxDate;
+        }
+
         public static string formatDate(DateTime value) { return Utils.FormatDate(value); }
 
         /// <summary>The server's time in UTC (ServerUtcTime).</summary>

@@ -44,7 +44,7 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
     private System.Drawing.Image closePanelDefaultButtonImage;
     private System.Drawing.Image closePanelHoverButtonImage;
     protected System.Drawing.Pen captionSeparatorPen;
-    private System.Drawing.Brush backgroundBrush;
+    protected System.Drawing.Brush backgroundBrush;
     protected System.Drawing.Brush closeButtonBackgroundHoverBrush;
 
     // shell hook to make flashing work properly

@@ -1,0 +1,13 @@
+namespace Controls2
+{
+    /// <summary>
+    /// The program's tooltips (Forms2.ToolTipService) under the name the order entry's controls use.
+    /// </summary>
+    public static class ToolTipHelper
+    {
+        public static Forms2.ToolTipService Current2()
+        {
+            return Forms2.ToolTipService.Instance();
+        }
+    }
+}

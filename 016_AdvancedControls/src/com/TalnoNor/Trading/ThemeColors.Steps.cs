@@ -1,0 +1,17 @@
+using System.Drawing;
+
+namespace com.TalnoNor.Trading;
+
+/// <summary>
+/// Slots of the wizard steps (two-factor set-up, password recovery) that no theme sets: until a theme sets
+/// one, the error label under the code box is the unlock screen's error label colour and the hint under the
+/// verification-code box is the text boxes' watermark colour.
+/// </summary>
+public partial class ThemeColors
+{
+    private Color? _step_GoogleAuth_Enter_ErrorLabel_ForeColor;
+    public Color Step_GoogleAuth_Enter_ErrorLabel_ForeColor { get => _step_GoogleAuth_Enter_ErrorLabel_ForeColor ?? UnlockTradingScreen_ErrorLabel_ForeColor; set => _step_GoogleAuth_Enter_ErrorLabel_ForeColor = value; }
+
+    private Color? _step_RecoveryPass_EnterVerificationCode_Hint_ForeColor;
+    public Color Step_RecoveryPass_EnterVerificationCode_Hint_ForeColor { get => _step_RecoveryPass_EnterVerificationCode_Hint_ForeColor ?? TextBox_Foreground_WaterMark_Color; set => _step_RecoveryPass_EnterVerificationCode_Hint_ForeColor = value; }
+}

@@ -1,0 +1,22 @@
+using System;
+
+namespace App.Alerts
+{
+    /// <summary>
+    /// A user group of a vendor's back office as the account lookups list it (an entry of the lookup combo
+    /// boxes, like Account, User and AccountGroup): its id, the id of the group it belongs to, its name and
+    /// the vendor whose cache registered it (the cache's RouteName is its vendor name).
+    /// </summary>
+    public partial class GroupMessage : Instruments2.IInstrumentItem
+    {
+        public long GetId() { return GroupId; }
+
+        public long GetParentId() { return SuperGroupId; }
+
+        public string GetDisplayName() { return GroupName; }
+
+        public string GetName() { return GroupName; }
+
+        public string VendorName => GroupTree?.RouteName;
+    }
+}
