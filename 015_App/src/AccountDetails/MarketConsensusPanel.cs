@@ -30,6 +30,11 @@ namespace AccountDetails
     using MarketConsensusAlgorithm = Algorithms.AlgorithmInfo;
     using MarketConsensusMessage = App.Alerts.AlgorithmMarketConsensusMessage;
     using MarketConsensusEntry = Algorithms.InstrumentRoute;
+    // A menu action's permission check and the helper that enables a menu item by it.
+    using ActionResult = TradeHistory.TradeAccessResult;
+    using MenuItemHelper = Core2.MenuHelper;
+    // The visibility rules of routes, instrument groups and instruments for an account (018's trade allowance).
+    using OrderValidator = TradeHistory.TradeAllowance;
 
     [PanelName("MarketConsensusPanel")]
     public partial class MarketConsensusPanel : ChartPanelBase, IAlgorithmSubscriber
@@ -357,7 +362,7 @@ namespace AccountDetails
             PanelContextMenu dataGridView_CheckTemplateContextMenu = ((table != LongTable) ? ShortContextMenu : LongContextMenu);
             // Menu actions are enabled only while a row with data is selected in the clicked
             // table.
-            ActionResult result = ((table.SelectedGridRows.FirstOrDefault()?.TemplateDataItem != null) ? ActionResult.Allowed() : ActionResult.NotAllowed(IsAllowedResponceReason.NoInstrumentSelected));
+            ActionResult result = ((table.SelectedGridRows.FirstOrDefault()?.TemplateDataItem != null) ? ActionResult.Allowed() : ActionResult.NotAllowed(IsAllowedResponceReason.NotAllowedNoInstrumentSelected));
             MenuItemHelper.ApplyActionResult(NewOrderMenuItem, result);
             MenuItemHelper.ApplyActionResult(AdvancedChartMenuItem, result);
             dataGridView_CheckTemplateContextMenu.Items.AddRange(new ToolStripItem[2]
@@ -441,7 +446,7 @@ namespace AccountDetails
         {
             if (sender is ToolStripMenuItem toolStripMenuItem)
             {
-                ManualControlDispatcher.OpenInstrumentInfoPanel(GetFirstInstrument(toolStripMenuItem.GetCurrentParent() == LongContextMenu ? LongTable : ShortTable)?.InstrumentDescription, this, null);
+                App.Panels.InstrumentDetailsPanel.OpenInstrumentDetailsPanel(GetFirstInstrument(toolStripMenuItem.GetCurrentParent() == LongContextMenu ? LongTable : ShortTable)?.InstrumentDescription, this, null);
             }
         }
 

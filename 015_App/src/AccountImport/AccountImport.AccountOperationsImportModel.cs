@@ -12,7 +12,7 @@ namespace AccountImport {
 	/// Holds the import column layout and checks each imported cell before it is stored on the item
 	/// data.
 	/// </summary>
-	public class AccountOperationsImportModel {
+	public class AccountOperationsImportModel : ItemImporter<ImportAccountOperationItem> {
 		private readonly List<int> allowedImportColumns;
 		private readonly List<string> defaultHeaders;
 		private readonly ImportAccountOperationItem importItem;

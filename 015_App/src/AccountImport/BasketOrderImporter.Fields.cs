@@ -3,7 +3,7 @@ using Accounts;
 
 namespace AccountImport
 {
-    partial class BasketOrderImporter
+    partial class BasketOrderImporter : ItemImporter<BasketOrderItem>
     {
         private readonly List<int> allowedImportColumns;
         private readonly List<string> defaultHeaders;

@@ -24,7 +24,7 @@ namespace AccountImport
     /// Checks imported position rows column by column and submits each valid row through a single
     /// shared OrderBuilder.
     /// </summary>
-    internal class ImportPositionsScreen : IDisposable
+    internal class ImportPositionsScreen : IDisposable, ItemImporter<ImportPositionItem>
     {
         private readonly List<int> allowedImportColumns;
         private readonly List<string> defaultHeaders;

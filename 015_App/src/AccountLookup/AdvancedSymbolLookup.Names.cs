@@ -58,5 +58,11 @@ namespace AccountLookup
         {
             SetInstrumentTypeFilter(lookupInstrumentTypes);
         }
+
+        /// <summary>The selected instrument, as the option trader's panel reads the lookup's selection.</summary>
+        public TradableInstrument SelectedItem
+        {
+            get { return SelectedInstrument; }
+        }
     }
 }

@@ -41,6 +41,12 @@ namespace AccountSelection
             set { HotKey = value; }
         }
 
+        public string Key
+        {
+            get { return HotKey; }
+            set { HotKey = value; }
+        }
+
         public abstract string GetName();
 
         public virtual string GetDescription()

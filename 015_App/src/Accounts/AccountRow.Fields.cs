@@ -32,6 +32,9 @@ namespace Accounts
 		// The row's account and asset balance as the account details panel reads them.
 		public Account currentAccount { get { return account; } }
 		public AssetBalance currentAssetBalance { get { return assetBalance; } }
+		// The asset balances panel reads the same two as Account and AssetBalance.
+		public Account Account { get { return account; } }
+		public AssetBalance AssetBalance { get { return assetBalance; } }
 
 		private Asset estimatedCurrency;
 

@@ -8,5 +8,26 @@ namespace Core2
 		protected AppContext()
 		{
 		}
+
+		/// <summary>
+		/// The logged-in user's session (its data cache, current account and trading manager) under the name
+		/// the market consensus panel reads it by.
+		/// </summary>
+		public global::Charting.UserSession LogicManager
+		{
+			get { return global::Charting.UserSession.Current; }
+		}
+
+		/// <summary>The same session under the name the portfolio controls and hot-key orders use.</summary>
+		public global::Charting.UserSession CacheManager
+		{
+			get { return global::Charting.UserSession.Current; }
+		}
+
+		/// <summary>The same session, as the status bar's clock reaches its data cache.</summary>
+		public global::Charting.UserSession IceConnection
+		{
+			get { return global::Charting.UserSession.Current; }
+		}
 	}
 }

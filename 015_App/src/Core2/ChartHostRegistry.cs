@@ -36,6 +36,15 @@ namespace Core2
             ChartPanelHost.Unregister(host);
         }
 
+        /// <summary>
+        /// The string format that places a text in its rectangle as a grid cell alignment says
+        /// (Assets.NativeGdi.GetStringFormat); the ladder builds its text format with it.
+        /// </summary>
+        public static System.Drawing.StringFormat __nbab18994a7f5f9a359ab4d21(System.Windows.Forms.DataGridViewContentAlignment alignment)
+        {
+            return Assets.NativeGdi.GetStringFormat(alignment);
+        }
+
         /// <summary>Lets go of every registered control at exit, so no repaint is queued on a closing window.</summary>
         public static void ReleaseAll()
         {

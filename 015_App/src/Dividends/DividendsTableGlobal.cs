@@ -329,6 +329,8 @@ namespace MostTraded
 }
 namespace MarketConsensus
 {
+	using MarketConsensusAlgorithm = Algorithms.AlgorithmInfo;
+	using MarketConsensusData = Algorithms.InstrumentRoute;
 	public sealed class MarketConsensusFilter : BasicListViewItemVC<MarketConsensusAlgorithm>, IComparable<BasicListViewItemVC<MarketConsensusAlgorithm>>, IEquatable<BasicListViewItemVC<MarketConsensusAlgorithm>>, IViewComponentDataConstructor<MarketConsensusAlgorithm>
 	{
 		private static Brush defaultBrush;

@@ -395,8 +395,9 @@ namespace ExternalComponentPanels
         {
             base.populate();
 
-            //init trade component
-            if (_TradeComponent != null && _TradeComponent.PlatformEngine != null) { _TradeComponent.PlatformEngine.InitModules(false); }
+            //init trade component (the engine's InitModules(resetVariables) is its ICSharpScript member, as
+            // the script host calls it)
+            if (_TradeComponent != null && _TradeComponent.PlatformEngine != null) { ((global::Runtime.Script.ICSharpScript)_TradeComponent.PlatformEngine).InitModules(false); }
             // The trade engine modules are set up before the component populates, so the component
             // can rely on them.
             if (wrappedComponent != null) { wrappedComponent.Populate(); }
@@ -474,8 +475,9 @@ namespace ExternalComponentPanels
         /// <param name="s"></param>
         private void onAccountLinkingOut(string s)
         {
-            // Account links are dropped while the application is closing.
-            if (Instruments2.ActionGate.IsClosing())
+            // Account links are dropped while the application is closing (the main window shuts
+            // the program down, as the workspace manager reports it).
+            if (TalnoNor.Workspaces.WorkspaceManager.IsShuttingDown)
                 return;
 
             //get account from account list

@@ -16,6 +16,8 @@ using GdiNative = Interop.GdiNative;
 
 namespace GradationScale
 {
+    // The view settings (the heatmap's colours, fonts and labels): the heatmap's own settings, as its settings holder hands them out.
+    using ChartSettings = Heatmap2.HeatmapSettings;
     // The back buffer's registry and copy helpers, as in the instrument trees (the bare name is also a namespace).
     using JalleTor = Core2.ChartHostRegistry;
 

@@ -3,6 +3,8 @@ using Maps;
 
 namespace GradationScale
 {
+    // The heatmap's settings holder (see HeatMapControl.cs).
+    using HeatMapSettings = Heatmap2.HeatmapSettingsHolder;
     partial class HeatMapControl
     {
         private string _guid;

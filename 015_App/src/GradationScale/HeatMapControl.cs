@@ -12,6 +12,8 @@ using ScreenSettings;
 
 namespace GradationScale
 {
+    // The heatmap's settings: the holder the panel makes (its ViewSettings are the map's colours and labels).
+    using HeatMapSettings = Heatmap2.HeatmapSettingsHolder;
     [ScreenName("HeatMapControl")]
     internal partial class HeatMapControl : Control, ILocalizable, IThemeAware, CellBase
     {

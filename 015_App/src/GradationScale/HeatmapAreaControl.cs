@@ -20,7 +20,7 @@ namespace GradationScale
         private List<HeatmapMessages.awl> subsectorAreas;
         private List<HeatmapMessages.awo> industryAreas;
         private HeatmapMessages.HeatmapMessageRenderer overlay;
-        private __ndbedf393a7d59a472c390fdf.__naed5d9bc41cf4a3710becc1e settings;
+        private Heatmap2.HeatmapSettingsHolder settings;
         private int width;
         private int height;
         private Point cursorLocation;
@@ -34,7 +34,7 @@ namespace GradationScale
         public AreaFilterMode FilterMode { get => filterMode; set => filterMode = value; }
         #endregion
         #region Constructors
-        public HeatmapAreaControl(__nb55de7d91e5a9861e34f6897.MapRenderer mapContainer, __ndbedf393a7d59a472c390fdf.__naed5d9bc41cf4a3710becc1e settings)
+        public HeatmapAreaControl(__nb55de7d91e5a9861e34f6897.MapRenderer mapContainer, Heatmap2.HeatmapSettingsHolder settings)
         {
             identifier = GuidFactory.__nd271244bfa04d6a51a496c79();
             sectorAreas = new List<HeatmapMessages.awn>();

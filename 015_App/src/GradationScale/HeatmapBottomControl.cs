@@ -14,6 +14,8 @@ using ContainerPanel = System.Windows.Forms.Panel;
 
 namespace GradationScale
 {
+    // The view settings (the heatmap's colours, fonts and labels): the heatmap's own settings, as its settings holder hands them out.
+    using ChartSettings = Heatmap2.HeatmapSettings;
 
     [ScreenName("HeatMapBottomControl")]
     internal class HeatmapBottomControl : Control, IThemeable, ILocalizable, CellBase

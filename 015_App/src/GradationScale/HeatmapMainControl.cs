@@ -18,6 +18,8 @@ using InstrumentList = Trading.CustomLists.CustomList;
 
 namespace GradationScale
 {
+    // The heatmap's settings as the panel hands them over: the holder (its ViewSettings are the map's colours and labels).
+    using HeatmapSettings = Heatmap2.HeatmapSettingsHolder;
     [ScreenName("HeatmapMainControl")]
     internal class HeatmapMainControl : Control, IThemeable, ILocalizable, CellBase
     {

@@ -15,6 +15,8 @@ using Ui;
 
 namespace Heatmap
 {
+    // The view settings (the heatmap's colours, fonts and labels): the heatmap's own settings, as its settings holder hands them out.
+    using ChartSettings = Heatmap2.HeatmapSettings;
     /// <summary>
     /// Header strip for a heatmap: logo, symbol, a description that scrolls when too long, and
     /// last, change, change percent and market cap values.

@@ -3,8 +3,9 @@ using System.Collections;
 using System.Xml;
 using Charts;
 using Resources;
-// The settings model the heatmap's settings derive from.
-using ChartSettings = Charting.ChartSettings;
+// The view settings the heatmap's controls read (colours, fonts, labels): the heatmap's own settings, which this
+// holder owns.
+using ChartSettings = Heatmap2.HeatmapSettings;
 
 namespace Heatmap2
 {

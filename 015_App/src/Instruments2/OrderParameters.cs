@@ -40,6 +40,7 @@ namespace Instruments2
         private int? executionType;
         private short? leverage;
         private bool? loaChecked;
+        private OrderExtension extension;
 
         public void SetAccount(Account value) { account = value; }
         public Account GetAccount() => account;
@@ -121,11 +122,19 @@ namespace Instruments2
         /// <summary>Whether the order is placed under a letter of authority.</summary>
         public bool? GetLoaChecked() => loaChecked;
 
-        /// <summary>A copy whose SL/TP can be changed without changing this one's.</summary>
+        /// <summary>
+        /// The order's second leg (a limit with a linked stop, or a stop-limit placed as a stop),
+        /// as the order builder carries it; null for a one-leg order.
+        /// </summary>
+        public void SetExtension(OrderExtension value) { extension = value; }
+        public OrderExtension GetExtension() => extension;
+
+        /// <summary>A copy whose SL/TP and second leg can be changed without changing this one's.</summary>
         public object Clone()
         {
             var copy = (OrderParameters)MemberwiseClone();
             copy.slTp = slTp?.Clone();
+            copy.extension = (OrderExtension)extension?.Clone();
             return copy;
         }
     }

@@ -382,16 +382,16 @@ namespace OrderEntry
                         bool flag3 = num == 11003 || num == 11005;
                         if (flag3)
                         {
-                            List<int> list = new List<int>(AppTitles.AllValues);
+                            List<int> list = new List<int>(AppTitles.TifTypes);
                             // The label is rebuilt only when the value appears in
-                            // AppTitles.AllValues. It relies on AllTranslations sharing the same
-                            // index order as AllValues.
+                            // the TIF codes (AppTitles.TifTypes); its name sits at the same index of
+                            // AppTitles.TifNames, and "property." + name is its text key.
                             int num2 = list.IndexOf(num);
                             bool flag4 = num2 != -1;
                             if (flag4)
                             {
                                 string arg = (num == 11003) ? dateTime.ToShortDateString() : dateTime.ToString();
-                                comboItem.Text = string.Concat(Localizer.GetString(AppTitles.AllTranslations[num2]), " ", arg);
+                                comboItem.Text = string.Concat(Localizer.GetString("property." + AppTitles.TifNames[num2]), " ", arg);
                             }
                         }
                     }
@@ -414,12 +414,12 @@ namespace OrderEntry
                     // The chosen date is written back through the ref parameter before the label
                     // is refreshed, so the caller sees the new expiry even if no label is found.
                     expireTime = dateTime;
-                    List<int> list = new List<int>(AppTitles.AllValues);
+                    List<int> list = new List<int>(AppTitles.TifTypes);
                     int num2 = list.IndexOf(num);
                     bool flag = num2 != -1;
                     if (flag)
                     {
-                        comboItem.Text = string.Concat(Localizer.GetString(AppTitles.AllTranslations[num2]), " ", arg);
+                        comboItem.Text = string.Concat(Localizer.GetString("property." + AppTitles.TifNames[num2]), " ", arg);
                     }
                     tifsCombo.Refresh();
                 }
@@ -549,9 +549,9 @@ namespace OrderEntry
         public static bool IsTrailingStopAllowed(TradingInstrument instrument, Account account, ProductType productType)
         {
             bool hasRelatedOrders = false;
-            for (int i = 0; i < AppTitles.AllValues.Length; i++)
+            for (int i = 0; i < AppTitles.TifTypes.Length; i++)
             {
-                bool flag = AccountFilterEvaluator.IsOrderTypeAllowed(AppTitles.AllValues[i], instrument, 10034);
+                bool flag = AccountFilterEvaluator.IsOrderTypeAllowed(AppTitles.TifTypes[i], instrument, 10034);
                 if (flag)
                 {
                     hasRelatedOrders = true;

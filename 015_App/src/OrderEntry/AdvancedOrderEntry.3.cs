@@ -248,7 +248,7 @@ namespace OrderEntry
             string stopOsTooltip = null;
 
             OrderExtension stopLimitInsteadStopParams = null;
-            if (Utils.IsStopLimitInsteadOfStop())
+            if (Utils.useStopLimitInsteadStop)
             {
                 switch (advancedOrderType.GetOrderType())
                 {

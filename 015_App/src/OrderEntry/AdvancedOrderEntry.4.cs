@@ -25,7 +25,7 @@ namespace OrderEntry
     /// Базовый класс для заявочных форм
     /// </summary>
     [ScreenName("AdvancedOE")]
-    public partial class AdvancedOrderEntry : UserControl, IQuoteListener, IOrderEntryView, ILayoutPersistable, ISelectionSource, ICommandHandler<AdvancedComboBoxCommand>, IChartQuantityHost, IPropertyProvider, CellBase, ChartSymbol
+    public partial class AdvancedOrderEntry : UserControl, IQuoteListener, Views.IOrderEntryView, ILayoutPersistable, ISelectionSource, ICommandHandler<AdvancedComboBoxCommand>, IChartQuantityHost, IPropertyProvider, CellBase, ChartSymbol
     {
         private const int TifGoodTillDate = 11003;
         private const int TifEndOfWeek = 11005;

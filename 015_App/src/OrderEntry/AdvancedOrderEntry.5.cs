@@ -370,6 +370,7 @@ namespace OrderEntry
 
         protected void SetLoadingState(bool isLoading)
         {
+            this.isLoading = isLoading;
             if (loadingController != null)
             {
                 if (isLoading)

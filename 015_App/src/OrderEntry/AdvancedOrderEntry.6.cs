@@ -547,11 +547,13 @@ namespace OrderEntry
                     // earlier attempt does not affect this one.
                     CancelRequestObject.SetPending(false);
                     CancelRequestObject.IsCancelled = false;
+                    // A refused order is checked against the instrument's pre-trade price limits
+                    // (only limit orders, type 10030, as PretradeRiskGuard does).
                     if (OrderEntryState.PlaceOrder(null, true, GetParentForm()))
                     {
                         OnSubmitOrderSuccess?.Invoke();
                     }
-                    else if (OrderEntryState.GetLastResponse() != null && OrderEntryState.GetLastResponse().PretradeRiskInfos.Count > 0 && OrderExecutionHelper.IsPretradeRiskCheckRequired(OrderEntryState.GetOrderTypeId()) && !string.IsNullOrEmpty(PretradeRiskInfo.GetErrorByPretradeRisk(OrderEntryState.GetLastResponse(), SelectedAccount, Operation, OrderEntryState.GetOrderKind())))
+                    else if (OrderEntryState.GetInstrument() != null && OrderEntryState.GetInstrument().PretradeRiskInfos.Count > 0 && OrderEntryState.GetOrderTypeId() == 10030 && !string.IsNullOrEmpty(PretradeRiskInfo.GetErrorByPretradeRisk(OrderEntryState.GetInstrument(), SelectedAccount, Operation, OrderEntryState.GetPrice())))
                     {
                         PretradeRiskNotifier.SetAcknowledged(false);
                         HandleControlChanged("Price");

@@ -616,9 +616,10 @@ namespace OrderEntry
 		{
 			SymbolInfo    instrument = SelectedSymbol;
 			com.TalnoNor.Trading.cache.Account account = SelectedAccount;
-			// Only positions on the currently selected symbol and account are counted; references
-			// are compared, so an equal but distinct instrument object does not match.
-			var    ls = Core2.AppContext.AppSession().AccountData.GetPositionCache().GetAll().OfType<IPosition>().Where(pos => ((PositionInfo)pos).GetSymbol() == instrument && ((PositionInfo)pos).GetAccount() == account).ToList();
+			// Only positions on the currently selected symbol and account are counted (all of the
+			// position book's positions are filtered); references are compared, so an equal but
+			// distinct instrument object does not match.
+			var    ls = Core2.AppContext.AppSession().AccountData.GetPositionCache().Positions.OfType<IPosition>().Where(pos => ((PositionInfo)pos).GetSymbol() == instrument && ((PositionInfo)pos).GetAccount() == account).ToList();
 
 			double result = 0;
 			// With no matching position the result stays 0, and ApplyPositionQuantity then leaves
@@ -710,7 +711,7 @@ namespace OrderEntry
 
 			if (selectedAccount == null && chNet == false)
 			{
-				selectedAccount = accountSource.GetAccountManager().FindAccount(Utils.SelectedAccountLogin);
+				selectedAccount = accountSource.GetAccountManager().FindAccount(Utils.DefaultAccountLogin);
 			}
 
 			AccountList.AddItems(accounts, true, selectedAccount, !chNet);

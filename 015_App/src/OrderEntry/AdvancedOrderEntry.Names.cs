@@ -308,6 +308,16 @@ namespace OrderEntry
 		protected AdvancedLabel negativeRequestLabel => labCancelInfo;
 		protected Controls2.CustomPanel progressBarPanel => cancelPanel;
 
+		// The SL/TP control under the layout piece's name: laid out at the SL/TP row with the same
+		// ten-argument UpdateControls call as in the chart and compact entries, its activating button
+		// switched with the position-size calculator, themed and localized with the entry.
+		protected OrderEntry2.SlTpControl stopLossPanel => _slTpPanel;
+
+		// The product-type combo under the name of the test that shows its row: every layout (this
+		// class's, the chart entry's, the compact, MAM and depth entries') shows the product-type
+		// caption and combo only "if (HasPendingOrders)", which reads this combo's item count.
+		protected AdvancedComboBox listBoxPendingOrders => productTypeComboBox;
+
 		/// <summary>
 		/// The order is being sent: the builder's busy state (its BusyChanged, which SetControlsBlocked
 		/// follows), under the name the modify screen reads before enabling its Modify button.

@@ -29,6 +29,9 @@ namespace OrderEntry
 		// controls are blocked while an order is being sent (SetControlsBlocked).
 		private string instanceId;
 		private bool controlsBlocked;
+		// The entry is loading (SetLoadingState: set by the constructor, cleared once the account data
+		// has loaded); the layouts hide the submit row meanwhile.
+		protected bool isLoading;
 
 		// The last level-1 quote of the symbol, the latest quote kept for the next tick, and when
 		// a fresh quote was asked for (a reply within a second refreshes the advanced controls).

@@ -24,6 +24,10 @@ namespace OrderEntry
 		// The submit row and the cancel-request strip under this rendering's names: the row
 		// (buttonsPanel), the cancel button beside the submit button, the strip over the row before
 		// the entry is ready (cancelPanel) and its caption.
+		// The product-type row (shown under HasPendingOrders, as in the base layout).
+		private AdvancedLabel pendingOrdersLabel => labelProductType;
+		private AdvancedComboBox pendingOrdersComboBox => productTypeComboBox;
+
 		private System.Windows.Forms.Panel submitButtonPanel => buttonsPanel;
 		private new AdvancedButton cancelRequestButton => cancelButton;
 		private Controls2.CustomPanel cancelRequestPanel => cancelPanel;

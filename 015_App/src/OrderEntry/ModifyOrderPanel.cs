@@ -141,7 +141,7 @@ namespace OrderEntry
 			data.CancelRequest = CancelRequestObject;
 			// Expiry is kept in local time on the panel and converted to UTC only here; the empty
 			// date and DateTime.MinValue mean no expiry and are passed through unconverted.
-			data.SetExpireTime(ExpireTime != Utils.GetEmptyDate() && ExpireTime != DateTime.MinValue ? Core2.AppContext.AppSession().GetSettings().ConvertLocalToUtc(ExpireTime, Core2.AppContext.AppSession().AccountData.DCache, false) : ExpireTime);
+			data.SetExpireTime(ExpireTime != Utils.GetEmptyDate() && ExpireTime != DateTime.MinValue ? Core2.AppContext.AppSession().GetSettings().ToServerTime(ExpireTime, Core2.AppContext.AppSession().AccountData.DCache, false) : ExpireTime);
 			data.AdvancedParams = advancedParamList;
 			// With no power-of-attorney combo or an empty list, "-1" is sent in place of a
 			// selected value.
@@ -291,8 +291,8 @@ namespace OrderEntry
 			StopLossValue = (decimal)(Core2.AppContext.AppSession().GetSettings().IsQuantityInLots ? orderQuantity : orderQuantity * productMult);
 			StopLossValue = (decimal)(Core2.AppContext.AppSession().GetSettings().IsQuantityInLots ? visibleQuantity : visibleQuantity * productMult);
 			PopulateAdvancedControls();
-			isSlAllowed = Utils.IsSlAllowed(orderPosition.InstrumentRoute, orderPosition.GetAccount());
-			isTpAllowed = Utils.IsTpAllowed(orderPosition.InstrumentRoute, orderPosition.GetAccount());
+			isSlAllowed = Utils.IsStopLossAllowed(orderPosition.InstrumentRoute, orderPosition.GetAccount());
+			isTpAllowed = Utils.IsTakeProfitAllowed(orderPosition.InstrumentRoute, orderPosition.GetAccount());
 			IsCareModeEnabled = Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_SLTP", (object)orderPosition != null && orderPosition.GetAccount() != null ? orderPosition.GetAccount() : null);
 			
 			if (sltpControl != null)
@@ -893,7 +893,9 @@ namespace OrderEntry
 				rowTops.Add(OrderPanelRow.DisclosedQuantity, 0);
 			}
 			
-			if (orderPosition.ProductType != ProductType.PT_Default)
+			// The product type row is shown only for a product type other than the default
+			// (General, the enum's zero value).
+			if (orderPosition.ProductType != ProductType.General)
 			{
 				mainGroupBox.Controls.Add(productTypeLabelLbl);
 				mainGroupBox.Controls.Add(productTypeLabel);
@@ -1054,7 +1056,7 @@ namespace OrderEntry
 					return;
 				}
 				
-				if (order.GetStatus() == OrderStatus.CANCELED)
+				if (order.GetStatus() == OrderStatus.STATUS_CANCELED)
 				{
 					AdvancedMessageBox.ShowErrorDialog(Localizer.GetString("screen.modifyOrder.orderWasCanceledMessage"), Localizer.GetString("screen.modifyOrder.modifyingOrder"));
 				}

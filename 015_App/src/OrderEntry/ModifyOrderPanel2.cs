@@ -86,9 +86,10 @@ namespace OrderEntry
                 // inputs.
                 decimal orderQty = StopLossValue;
                 // The disclosed quantity sent is the smaller of two values: the entered quantity
-                // minus the order's available quantity, and the disclosed field. For example,
-                // entered 10 with 4 available gives 6; with a disclosed field of 8, 6 is sent.
-                decimal newQty = orderQty - (decimal)_modifyOrder.GetAvailableQuantity();
+                // minus the order's filled quantity (what is left to work), and the disclosed
+                // field. For example, entered 10 with 4 filled gives 6; with a disclosed field of
+                // 8, 6 is sent.
+                decimal newQty = orderQty - (decimal)_modifyOrder.GetFilledQuantity();
                 decimal minQty = newQty < TakeProfitValue ? newQty : TakeProfitValue;
                 int lotSize = PriceFormatter.GetLotSize(_modifyOrder.Symbol);
                 if(!Core2.AppContext.AppSession().GetSessionSettings().IsQuantityInLots)
@@ -226,9 +227,9 @@ namespace OrderEntry
             int digits = PriceFormatter.GetQuantityDigits(_modifyOrder.Symbol, offsetMode.IsQuantityInLots, _modifyOrder.Product, _modifyOrder.GetAccount());
             decimal compAmount = PriceFormatter.GetCompAmount(_modifyOrder.Symbol, _modifyOrder.Product, _modifyOrder.GetAccount());
 
-            // The minimum quantity is never below the quantity already available on the order. For
-            // example, with a minimum lot of 1 and 3 available, the minimum is 3.
-            minAmount = Math.Max((decimal)_modifyOrder.GetAvailableQuantity(), minAmount);
+            // The minimum quantity is never below the quantity already filled on the order. For
+            // example, with a minimum lot of 1 and 3 filled, the minimum is 3.
+            minAmount = Math.Max((decimal)_modifyOrder.GetFilledQuantity(), minAmount);
 
             if (!offsetMode.IsQuantityInLots)
             {
@@ -591,7 +592,7 @@ namespace OrderEntry
                                       OrderExecutionHelper.IsConditionalLimit(_modifyOrder.GetOrderType())) &&
                                      TIFValue == TifGoodTillCancel &&
                                      _modifyOrder.GetInstrument().InstrType != InstrumentTypeEnum.DEAL &&
-                                     _modifyOrder.GetInstrument().InstrType != InstrumentTypeEnum.FX &&
+                                     _modifyOrder.GetInstrument().InstrType != InstrumentTypeEnum.FOREX &&
                                      !_modifyOrder.GetInstrument().IsCfd;
             // The layout is redone because disclosed quantity visibility depends on the Enabled
             // flag just set.
@@ -605,15 +606,15 @@ namespace OrderEntry
             // price, otherwise below the order number.
             int drawTo = (OrderItem.GetTriggerPrice().HasValue ? stopPriceValueLabel.Bottom : orderNumberValueLabel.Bottom) + 7;
             int drawFrom = Width;
-            g.FillRectangle(AppContext2.Current2().ThemeColors.Brushes.GetInfoAreaBrush(), 0, 0, drawFrom, drawTo);
+            g.FillRectangle(AppContext2.Current2().ThemeColors.Brushes.WindowInfoAreaBrush, 0, 0, drawFrom, drawTo);
         }
 
         private void LotsInput_ValueChanged(object sender, EventArgs e)
         {
             StopLossValue = lotsInput.Value;
-            decimal quantityCondition = IsAccountTradable ? (decimal)_modifyOrder.GetAvailableQuantity() : (decimal)_modifyOrder.GetAvailableQuantity() * (decimal)_modifyOrder.GetInstrument().LotSize;
-            // The disclosed quantity follows the entered quantity minus the available quantity,
-            // converted to units for non-tradable accounts. For example, 2 available with a lot
+            decimal quantityCondition = IsAccountTradable ? (decimal)_modifyOrder.GetFilledQuantity() : (decimal)_modifyOrder.GetFilledQuantity() * (decimal)_modifyOrder.GetInstrument().LotSize;
+            // The disclosed quantity follows the entered quantity minus the filled quantity,
+            // converted to units for non-tradable accounts. For example, 2 filled with a lot
             // size of 100 and 500 entered gives 300.
             AdvancedNumeric.SetNumericValue(disclosedQtyInput.Numeric, StopLossValue - quantityCondition);
             // The form field manager is optional and is updated only when present.

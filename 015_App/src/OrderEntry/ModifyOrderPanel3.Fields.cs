@@ -16,6 +16,10 @@ namespace OrderEntry
 		private AdvancedLabel noLabel => orderNumberLabel;
 		private bool isPammGroup => isByGroup;
 		private bool isGroupModify => isByGroup;
+		// The power-of-attorney row: the base panel lays out powerOfAttorneyPanel (full width, like
+		// the product-type control) for this panel only, with its caption powerOfAttorneyLbl.
+		private GroupPanel scrollableMainPanel => powerOfAttorneyPanel;
+		private AdvancedLabel valueLabel => powerOfAttorneyLbl;
 
 		// Held while the product-type confirmation runs; the position-removed handler waits on it,
 		// so a removal notice cannot close the panel in the middle of the dialog.

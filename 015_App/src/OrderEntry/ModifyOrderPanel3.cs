@@ -346,9 +346,10 @@ namespace OrderEntry
 
             this.panelEditable.Controls.Add(this.valuePanel);
 
-            // The power-of-attorney selector is shown only when that feature is enabled. When it
-            // is off, ModifyOrder sends "-1".
-            if (FeatureFlags.AllowTsFunctionality())
+            // The power-of-attorney selector is shown only when that feature is enabled (the same
+            // PowerOfAttorneyService check the base layout uses for this panel). When it is off,
+            // ModifyOrder sends "-1".
+            if (global::OrderTypes.PowerOfAttorneyService.IsPowerOfAttorneyEnabled())
             {
                 this.scrollableMainPanel.Controls.Add(this.valueLabel);
                 this.scrollableMainPanel.Controls.Add(this.powerOfAttorneyComboBox);

@@ -1178,7 +1178,7 @@ namespace OrderEntry
          singleOrderButton = new AdvancedButton();
          singleOrderButton.Text = Localizer.GetString("panel.newOrderEntry.singleOrderRadio");
          singleOrderButton.Style = AdvancedButtonStyle.GroupButton;
-         singleOrderButton.MainButtonGroupLocation = AdvancedButtonGroupLocation.ButtonLeft;
+         singleOrderButton.MainButtonGroupLocation = AdvancedButtonGroupLocation.Left;
          // Each half is 49 by 21 pixels. The OCO half is placed right after the single half's
          // width.
          singleOrderButton.Size = new System.Drawing.Size(49, 21);
@@ -1190,7 +1190,7 @@ namespace OrderEntry
          ocoOrderButton = new AdvancedButton();
          ocoOrderButton.Text = "OCO";
          ocoOrderButton.Style = AdvancedButtonStyle.GroupButton;
-         ocoOrderButton.MainButtonGroupLocation = AdvancedButtonGroupLocation.ButtonRight;
+         ocoOrderButton.MainButtonGroupLocation = AdvancedButtonGroupLocation.Right;
          ocoOrderButton.Size = new System.Drawing.Size(49, 21);
          ocoOrderButton.Click += Checked_Changed;
          ocoOrderButton.TabStop = true;

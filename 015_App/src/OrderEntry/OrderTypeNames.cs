@@ -28,6 +28,8 @@ namespace OrderEntry
 
         public static OrderTypeBase GetOrderTypeById(this OrderTypeCollection orderTypes, int id) => orderTypes.FindOrderType(id);
 
+        public static OrderTypeBase GetByType(this OrderTypeCollection orderTypes, int id) => orderTypes.FindOrderType(id);
+
         public static System.Collections.Generic.Dictionary<string, OrderTypeBase> GetOrderTypes(this OrderTypeCollection orderTypes) => orderTypes.GetAll();
 
         // Whether the order type may run for the context's instrument (its route allows the type;

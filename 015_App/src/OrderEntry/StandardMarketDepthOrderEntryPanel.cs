@@ -469,7 +469,7 @@ namespace OrderEntry
             Instrument instrument = SelectedSymbol;
             if (instrument != null)
             {
-                decimal minimalQuantity = (decimal) Utils.ToDouble(
+                decimal minimalQuantity = (decimal) Utils.ToValidDouble(
                     PriceFormatter.GetMinimalQuantity(instrument, SelectedAccount,
                         OrderEntryState.GetProductType()), 0);
                 // A minimal quantity of zero or less, including one that could not be parsed,

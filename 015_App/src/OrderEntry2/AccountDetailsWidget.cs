@@ -848,7 +848,7 @@ namespace OrderEntry2 {
             var icon = isHovered ? dropHoverIcon : dropIcon;
             Rectangle rect = new Rectangle(rectangle.X, rectangle.Y, rectangle.Width - (Int32)penColor.Width, rectangle.Height - (Int32)penColor.Width);
             gr.DrawRectangle(penColor, rect);
-            gr.DrawImage(icon, Core2.AppContext2.CenterIn(rect, icon.Size));
+            gr.DrawImage(icon, Core2.AppContext2.CenterInBounds(rect, icon.Size));
         }
 
         private void DrawSeparator(Graphics gr, Int32 x) {

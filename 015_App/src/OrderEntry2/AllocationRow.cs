@@ -262,8 +262,8 @@ namespace OrderEntry2
 			entitlementProductTitleBrush = new SolidBrush(AppContext2.Current2().ThemeColors.Colors.StatusBar_EntitlementProduct_DealTicket_NormalTitleBrush);
 			// Viewer mode uses a shorter bar with less padding: 21 px high with padding 1, instead
 			// of 32 and 10.
-			panelHeight = Utils.IsViewerMode ? 21 : 32;
-			panelPadding = Utils.IsViewerMode ? 1 : 10;
+			panelHeight = Utils.IsLiteMode ? 21 : 32;
+			panelPadding = Utils.IsLiteMode ? 1 : 10;
 		}
 
 		public string Guid { get => guid; private set => guid = value; }
@@ -371,7 +371,7 @@ namespace OrderEntry2
 			timePanel = timeStatusBarPanel;
 			timePanelBounds = timeStatusBarPanel.Bounds;
 
-			if (Utils.IsViewerMode == false)
+			if (Utils.IsLiteMode == false)
 			{
 				lockTradingPanel = new LockTradingPanelForStatusBar(this);
 				refreshablePanels.Add(lockTradingPanel);

@@ -325,14 +325,15 @@ namespace OrderEntry2
             this.settingsButton.Name = "ChartQuantityBar.settingsButton";
             this.settingsButton.Size = new Size(30, 30);
             this.settingsButton.ImageAlign = ContentAlignment.MiddleCenter;
-            this.settingsButton.MainButtonGroupLocation = AdvancedButtonGroupLocation.LeftSingle;
+            // A button on its own, not part of a group (Single).
+            this.settingsButton.MainButtonGroupLocation = AdvancedButtonGroupLocation.Single;
             this.settingsButton.Click += SettingsButton_Click;
 
             this.overnightButton = new AdvancedButton();
             this.overnightButton.Name = "ChartQuantityBar.overnightButton";
             this.overnightButton.Size = new Size(25, 25);
             this.overnightButton.ImageAlign = ContentAlignment.MiddleCenter;
-            this.overnightButton.MainButtonGroupLocation = AdvancedButtonGroupLocation.LeftSingle;
+            this.overnightButton.MainButtonGroupLocation = AdvancedButtonGroupLocation.Single;
             this.overnightButton.AutoCheckOnClick = true;
             // The initial state follows whether the night session is active.
             this.overnightButton.Checked = Utils.isInNightSession;

@@ -726,7 +726,7 @@ namespace OrderEntry2
                         // account, when it has no accounts at all, or when the instrument is
                         // crypto. Reading InstrType here requires a selected instrument once the
                         // first two tests fail.
-                        this.orderEntry.MamEnabled = (this.selectedGroup.ValidAccountsCount > 0 || this.selectedGroup.AccountsCount == 0 || this.selectedInstrument.InstrType == InstrumentTypeEnum.ITCrypto);
+                        this.orderEntry.MamEnabled = (this.selectedGroup.ValidAccountsCount > 0 || this.selectedGroup.AccountsCount == 0 || this.selectedInstrument.InstrType == InstrumentTypeEnum.CRYPTO_CCY);
                     }
                     else
                     {

@@ -242,8 +242,8 @@ namespace OrderEntry2
 		private static bool IsServerCalculated(string key)
 		{
 			CommissionTypes commissionTypes = default(CommissionTypes);
-			InstantDeliveryToolType deliveryToolType = default(InstantDeliveryToolType);
-			return key == "OrderEntry.InfoBlock.Impact on portfolio" || key == "OrderEntry.InfoBlock.Impact on margin" || key == "OrderEntry.InfoBlock.After trade funds" || key == "OrderEntry.InfoBlock.After trade margin" || key == "OrderEntry.InfoBlock.SwapBuy" || key == "OrderEntry.InfoBlock.SwapSell" || key == "OrderEntry.InfoBlock.SwapInfo" || key == "OrderEntry.InfoBlock.AfterTradeCash" || key == "OrderEntry.InfoBlock.FreeCommission" || CommissionItem.TryGetComissionTypeByKey(key, ref commissionTypes) || CommissionItem.TryGetInstantDeliveryToolType(key, ref deliveryToolType);
+			global::Trading.CommissionSettings.InstantDeliveryTool deliveryToolType = default(global::Trading.CommissionSettings.InstantDeliveryTool);
+			return key == "OrderEntry.InfoBlock.Impact on portfolio" || key == "OrderEntry.InfoBlock.Impact on margin" || key == "OrderEntry.InfoBlock.After trade funds" || key == "OrderEntry.InfoBlock.After trade margin" || key == "OrderEntry.InfoBlock.SwapBuy" || key == "OrderEntry.InfoBlock.SwapSell" || key == "OrderEntry.InfoBlock.SwapInfo" || key == "OrderEntry.InfoBlock.AfterTradeCash" || key == "OrderEntry.InfoBlock.FreeCommission" || CommissionItem.TryGetComissionTypeByKey(key, out commissionTypes) || CommissionItem.TryGetInstantDeliveryToolType(key, out deliveryToolType);
 		}
 
 		public void SetServerMargin(MarginParameters marginParameters, MXCPresentAccountCurrencyCommissionFields serverMargin, AssetBalance assBal, AssetBalance feeAssBal)
@@ -273,7 +273,7 @@ namespace OrderEntry2
 			// field of each server pair.
 			bool flag = orderProcessor.Side == 10000;
 			CommissionTypes commissionType = default(CommissionTypes);
-			InstantDeliveryToolType deliveryToolType = default(InstantDeliveryToolType);
+			global::Trading.CommissionSettings.InstantDeliveryTool deliveryToolType = default(global::Trading.CommissionSettings.InstantDeliveryTool);
 			switch (key)
 			{
 				case "OrderEntry.InfoBlock.Balance":
@@ -457,7 +457,7 @@ namespace OrderEntry2
 				}
 				default:
 				{
-					if (CommissionItem.TryGetComissionTypeByKey(key, ref commissionType))
+					if (CommissionItem.TryGetComissionTypeByKey(key, out commissionType))
 					{
 						double? comission = CommissionPlan.GetComission(commissionType, serverMargin, orderProcessor.Side == 10000);
 						if (comission == null)
@@ -468,7 +468,7 @@ namespace OrderEntry2
 						// charged in another currency than the risk balance.
 						return MarginInfoControl.FormatWithoutCurrency(comission.Value, feeAssetBalance, account);
 					}
-					if (CommissionItem.TryGetInstantDeliveryToolType(key, ref deliveryToolType))
+					if (CommissionItem.TryGetInstantDeliveryToolType(key, out deliveryToolType))
 					{
 						double? comissionForInstantDelivery = CommissionPlan.GetComissionForInstantDelivery(deliveryToolType, orderProcessor, amount, priceValue, stopPriceValue, account, instrument, serverMargin);
 						if (comissionForInstantDelivery == null)
@@ -582,7 +582,7 @@ namespace OrderEntry2
 			this.ShowNoData(flag);
 		}
 
-		private List<QuickTableRow> CreateRows(Instrument instrument, Account account, bool isBuySide, SessionSettings sessionSettings, ProductType productType = ProductType.UNKNOWN)
+		private List<QuickTableRow> CreateRows(Instrument instrument, Account account, bool isBuySide, SessionSettings sessionSettings, ProductType productType)
 		{
 			if (instrument == null)
 			{
@@ -647,6 +647,8 @@ namespace OrderEntry2
 			// TradingBalance 254 switches from impact, spread and tick-cost rows to pay/receive
 			// rows.
 			bool flag = instrument.TradingBalance == 254;
+			// The margin rows (impact on margin, after-trade funds/margin) are left out when the
+			// instrument has no margin calculation (MARGIN_NONE, which the details panel shows as "-").
 			MarginTypes calculateMarginType = RiskPlan.GetCalculateMarginType(account, instrument, productType);
 			List<string> list = new List<string>();
 			list.Add("OrderEntry.InfoBlock.Balance");
@@ -658,7 +660,7 @@ namespace OrderEntry2
 			}
 			list.Add("OrderEntry.InfoBlock.Incoming funds");
 			list.Add("OrderEntry.InfoBlock.Margin availible");
-			if (!flag && calculateMarginType != MarginTypes.NOTS)
+			if (!flag && calculateMarginType != MarginTypes.MARGIN_NONE)
 			{
 				list.Add("OrderEntry.InfoBlock.Impact on portfolio");
 				list.Add("OrderEntry.InfoBlock.Impact on margin");
@@ -667,7 +669,7 @@ namespace OrderEntry2
 			{
 				list.AddRange(this.GetPayReceiveKeys(instrument, account, isBuySide));
 			}
-			if (calculateMarginType != MarginTypes.NOTS)
+			if (calculateMarginType != MarginTypes.MARGIN_NONE)
 			{
 				list.Add("OrderEntry.InfoBlock.After trade funds");
 				list.Add("OrderEntry.InfoBlock.After trade margin");

@@ -86,5 +86,14 @@ namespace OrderEntry2
 			get { return TpValue; }
 			set { TpValue = value; }
 		}
+
+		/// <summary>
+		/// A new quote arrived (the order entry tells the control on each quote): the spreads and
+		/// risk texts are redone from the instrument's last quote on the next Tick (MarkDirty).
+		/// </summary>
+		public void RefreshQuote()
+		{
+			MarkDirty();
+		}
 	}
 }

@@ -2107,7 +2107,7 @@ namespace OrderEntry2
                                                           0,
                                                           0,
                                                           0});
-            this.tpNumeric.EvenOddMode = EvenOddMode.Even;
+            this.tpNumeric.EvenOddMode = EvenOddMode.EvenMode;
             this.tpNumeric.Increment = new decimal(new int[] {
                                                             1,
                                                             0,

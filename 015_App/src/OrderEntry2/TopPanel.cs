@@ -17,6 +17,8 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using System.Xml;
 using ApplicationHost = Charting.UserSession;
+// The session's account data (AppSession().AccountData), which the panel keeps for its account list.
+using AccountData = Charting.UserSession;
 
 namespace OrderEntry2
 {
@@ -29,7 +31,7 @@ namespace OrderEntry2
                                 UserControl,
                                 IQuoteListener,
                                 Resources.IThemeable,
-                                Resources.IStatusListener,
+                                Charting.IStatusChangeable,
                                 App.Panels.ChartSymbol
     {
         private IContainer components = null;
@@ -567,7 +569,7 @@ namespace OrderEntry2
             try
             {
                 mQuoteDesign?.RequestLimitRefresh();
-                bool mAllowed = !Utils.IsViewOnlyMode();
+                bool mAllowed = !Utils.IsViewOnly();
                 if (mAccount != null)
                 {
                     mAllowed &= mAccount.FDataCache?.GetPermissions().IsAllowed("FUNCTION_TRADING", mAccount) ?? false;
@@ -832,14 +834,14 @@ namespace OrderEntry2
         /// Calls made before the handle exists are dropped. Calls from other threads are sent to
         /// the UI thread. A null status or empty text hides the label.
         /// </summary>
-        public void ChangeStatus(Resources.Status status)
+        public void ChangeStatus(Charting.TextContainer status)
         {
             if (!Created)
                 return;
 
             if (Bindings2.ComboBoxHelper.UiThreadControl.InvokeRequired)
             {
-                Bindings2.ComboBoxHelper.UiThreadControl.BeginInvoke(new Action<Resources.Status>(ChangeStatus), status);
+                Bindings2.ComboBoxHelper.UiThreadControl.BeginInvoke(new Action<Charting.TextContainer>(ChangeStatus), status);
                 return;
             }
 

@@ -205,6 +205,8 @@ namespace OrderEntry2
 			additionalInfoPanel.BackColor = _hoverColor;
 			Invalidate(true);
 		}
+		// Market order type id (10031); limit kinds are Limit (10030) and Care (10077).
+		private const int OrderTypeMarket = 10031;
 		private void UpdateVwapPrices()
 		{
 			string priceBidDisplay;
@@ -212,7 +214,7 @@ namespace OrderEntry2
 			string spread;
 			// VWAP figures are only shown for market and limit kinds; any other kind, or a
 			// disabled entry mode, puts "-" in all three VWAP labels and reads no book.
-			if (_orderProcessor.GetOrderKind() != OrderKind.Market && !OrderTypes.OrderExecutionHelper.IsLimitKind(_orderProcessor.GetOrderKind()) || _lastDisplayData.Mode == OrderEntryMode.Disabled)
+			if (_orderProcessor.GetOrderTypeId() != OrderTypeMarket && !OrderTypes.OrderStatusMapper.IsLimitOrderType(_orderProcessor.GetOrderTypeId()) || _lastDisplayData.Mode == OrderEntryMode.Disabled)
 			{
 				vwapSellValue.Text = (vwapBuyValue.Text = (wvapSpread.Text = "-"));
 				return;
@@ -250,12 +252,12 @@ namespace OrderEntry2
 							// For limit kinds each side is priced from the opposite book side,
 							// capped at the limit price, with a flag per side; market kinds walk
 							// their own side with no cap.
-							var calculatedAsk = (OrderTypes.OrderExecutionHelper.IsLimitKind(_orderProcessor.GetOrderKind())) ? sellCostResult.GetVwapPrice(totalQuantity, _lastDisplayData.LimitPrice, true) : buyCostResult.GetVwapPrice(totalQuantity, null, null);
-							var calculatedBid = (OrderTypes.OrderExecutionHelper.IsLimitKind(_orderProcessor.GetOrderKind())) ? buyCostResult.GetVwapPrice(totalQuantity, _lastDisplayData.LimitPrice, false) : sellCostResult.GetVwapPrice(totalQuantity, null, null);
+							var calculatedAsk = (OrderTypes.OrderStatusMapper.IsLimitOrderType(_orderProcessor.GetOrderTypeId())) ? sellCostResult.GetVwapPrice(totalQuantity, _lastDisplayData.LimitPrice, true) : buyCostResult.GetVwapPrice(totalQuantity, null, null);
+							var calculatedBid = (OrderTypes.OrderStatusMapper.IsLimitOrderType(_orderProcessor.GetOrderTypeId())) ? buyCostResult.GetVwapPrice(totalQuantity, _lastDisplayData.LimitPrice, false) : sellCostResult.GetVwapPrice(totalQuantity, null, null);
 							// The limit branch above computed each value from the opposite side,
 							// so the two are swapped back here to line them up with the ask and
 							// bid labels.
-							if (OrderTypes.OrderExecutionHelper.IsLimitKind(_orderProcessor.GetOrderKind()))
+							if (OrderTypes.OrderStatusMapper.IsLimitOrderType(_orderProcessor.GetOrderTypeId()))
 							{
 								var temp = calculatedAsk;
 								calculatedAsk = calculatedBid;
@@ -347,7 +349,7 @@ namespace OrderEntry2
 				{
 					return false;
 				}
-				return instrument.InstrumentDayInfo.IsSnapshotEnabled().GetValueOrDefault();
+				return instrument.InstrumentDayInfo.IsSnapshot.GetValueOrDefault();
 			}
 		}
 		public void ArrangeLayout(int x, ref int y, int controlW, bool showVWAP)
@@ -566,7 +568,7 @@ namespace OrderEntry2
 		{
 			if (IsCompact)
 			{
-				sellPanel.Font = (buyPanel.Font = Core2.AppContext2.Current2().GetFontSettings().LargeFont());
+				sellPanel.Font = (buyPanel.Font = Core2.AppContext2.Current2().GetFontSettings().GetLargeFont());
 				spreadLabel.Font = Core2.AppContext2.Current2().GetFontSettings().SmallFont();
 				return;
 			}
@@ -576,8 +578,9 @@ namespace OrderEntry2
 				spreadLabel.Font = Core2.AppContext2.Current2().GetFontSettings().SmallFont();
 				return;
 			}
-			sellPanel.Font = (buyPanel.Font = Core2.AppContext2.Current2().GetFontSettings().MediumBoldFont());
-			spreadLabel.Font = Core2.AppContext2.Current2().GetFontSettings().MediumFont();
+			// Medium size (14, as AppFonts.GetMediumFont) in bold for the prices.
+			sellPanel.Font = (buyPanel.Font = Core2.AppContext2.Current2().GetFontSettings().Font14Bold);
+			spreadLabel.Font = Core2.AppContext2.Current2().GetFontSettings().GetMediumFont();
 		}
 		private void InitializeComponent()
 		{

@@ -356,6 +356,44 @@ namespace QuickTableControls
             set { HoverImage = value; }
         }
 
+        // The points table's hashed names (ChartControls/PointsManagerControl.cs sets ViewMask, Minimum, Maximum,
+        // Decimals and Step in that order): tdc the kind, tdg/tdh the range, tdj the digits, tdi the step.
+        public int ViewMask
+        {
+            get { return Kind; }
+            set { Kind = value; }
+        }
+
+        public int tdc
+        {
+            get { return Kind; }
+            set { Kind = value; }
+        }
+
+        public decimal tdg
+        {
+            get { return Minimum; }
+            set { Minimum = value; }
+        }
+
+        public decimal tdh
+        {
+            get { return Maximum; }
+            set { Maximum = value; }
+        }
+
+        public int tdj
+        {
+            get { return DecimalPlaces; }
+            set { DecimalPlaces = value; }
+        }
+
+        public decimal tdi
+        {
+            get { return Increment; }
+            set { Increment = value; }
+        }
+
         // The portfolio groups panel's names: the kind, and the remove button's image and hover image.
         public int type
         {

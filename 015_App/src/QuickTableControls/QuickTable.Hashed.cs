@@ -163,6 +163,92 @@ namespace QuickTableControls
         public bool qjw { get; set; }
         public bool qkx { get; set; }
 
+        // The points table of the drawing's properties (App/Trading/Ui/TimeFrameTableItem.cs, PointsManagerControl)
+        // under the hashed names; ChartControls/PointsManagerControl.cs is the same control with the readable
+        // names, statement for statement: smq BindTable, shf SortEnabled, scs VerticalScrollbarEnabled,
+        // scp MovableColumns, smz ResetRows, snh GetOrCreateRow, srw SortRowsAsync, skx RequestRepaint,
+        // apsf RowHeight (0x12 = 18), apsj IsLiveUpdating.
+        public void smq(GridItem item, App.Panels.ApplicationPanelBase app)
+        {
+            BindTable(item, app);
+        }
+
+        public bool shf
+        {
+            get { return AllowSorting; }
+            set { AllowSorting = value; }
+        }
+
+        public bool scs
+        {
+            get { return VerticalScrollBar; }
+            set { VerticalScrollBar = value; }
+        }
+
+        public bool scp
+        {
+            get { return AllowColumnMove; }
+            set { AllowColumnMove = value; }
+        }
+
+        public void smz()
+        {
+            ResetRows();
+        }
+
+        public TableRow snh(GridItem item)
+        {
+            return GetOrCreateRow(item);
+        }
+
+        public void srw(object state)
+        {
+            SortRowsAsync(state);
+        }
+
+        public void skx()
+        {
+            RequestRepaint();
+        }
+
+        public int apsf
+        {
+            get { return RowHeight; }
+            set { RowHeight = value; }
+        }
+
+        public bool apsj
+        {
+            get { return IsLiveUpdating; }
+            set { IsLiveUpdating = value; }
+        }
+
+        // The same switches under the readable names ChartControls/PointsManagerControl.cs gives them.
+        public bool SortEnabled
+        {
+            get { return AllowSorting; }
+            set { AllowSorting = value; }
+        }
+
+        public bool VerticalScrollbarEnabled
+        {
+            get { return VerticalScrollBar; }
+            set { VerticalScrollBar = value; }
+        }
+
+        public bool MovableColumns
+        {
+            get { return AllowColumnMove; }
+            set { AllowColumnMove = value; }
+        }
+
+        /// <summary>A cell edit was applied (= AfterEditItem, under the older panels' name).</summary>
+        public event AfterEditHandler AfterEdit
+        {
+            add { AfterEditItem += value; }
+            remove { AfterEditItem -= value; }
+        }
+
         // Switches whose readable names the older rendering of the aggressor balance panel
         // (AccountsUi/AggressorBalancePanel.cs) gives, statement for statement: qil AutoSizeColumns,
         // qeb AllowSort, qec AllowColumnMove, qdn SortDescending, qir ShowFilterRow, qkm AcceptsDrop.

@@ -635,6 +635,15 @@ namespace QuickTableControls
             set { PopupMenu = value; }
         }
 
+        /// <summary>
+        /// The items of the rows the context menu was opened on: the selection (a right click opens the menu over
+        /// the selected rows without changing them) = SelectedRows.
+        /// </summary>
+        public System.Collections.ArrayList contextClickedRows
+        {
+            get { return SelectedRows; }
+        }
+
         /// <summary>The table's context menu (= PopupMenu).</summary>
         public ContextMenuStrip popup
         {

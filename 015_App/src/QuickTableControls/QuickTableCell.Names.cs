@@ -182,6 +182,28 @@ namespace QuickTableControls
             set { ForeColor = value; }
         }
 
+        /// <summary>The cell's own editor settings (a CellStyle: kind, digits, step) under the name the account
+        /// operations grid gives them (= Style).</summary>
+        public CellStyle Editor
+        {
+            get { return Style; }
+            set { Style = value; }
+        }
+
+        // The points table's hashed names for the cell's editor settings and its editable flag (sve CellEditor,
+        // apuu Editable in ChartControls/PointsManagerControl.cs).
+        public CellStyle sve
+        {
+            get { return Style; }
+            set { Style = value; }
+        }
+
+        public bool apuu
+        {
+            get { return Editable; }
+            set { Editable = value; }
+        }
+
         // The portfolio groups panel's names for the cell's style and its read-only flag.
         public CellStyle QuickCol
         {

@@ -135,6 +135,13 @@ namespace QuickTableControls
             get { return _cells; }
         }
 
+        /// <summary>The row's cells under their hashed name (the points table's rows: ChartControls/PointsManagerControl
+        /// writes cells there).</summary>
+        public CellCollection tfs
+        {
+            get { return _cells; }
+        }
+
         // The portfolio groups panel's names for the row's cells and its item.
         public CellCollection entrys
         {

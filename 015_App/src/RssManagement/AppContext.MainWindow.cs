@@ -19,6 +19,12 @@ namespace RssManagement
 			get { return MainWindow; }
 		}
 
+		/// <summary>The main window, as the status bar's notices ask the context for it.</summary>
+		public Screens.MainForm GetMainForm()
+		{
+			return MainWindow;
+		}
+
 		/// <summary>
 		/// The window the script IDE's panels are docked in: the main window's workspaces hold them.
 		/// </summary>

@@ -23,6 +23,18 @@ namespace RssManagement
 			return GetSettings();
 		}
 
+		/// <summary>The same session settings as the time service, under the name the report notices use.</summary>
+		public global::Session.SessionSettings GetTimeSessionService()
+		{
+			return GetSettings();
+		}
+
+		/// <summary>The same session settings (the user's time zone and times in it), as the status bar's clock reads them.</summary>
+		public global::Session.SessionSettings GetTimeSettings()
+		{
+			return GetSettings();
+		}
+
 		/// <summary>
 		/// The logged-in user's session (its data cache, rights and settings), one more of the names the context
 		/// gives it (AccountData, Session ...).

@@ -13,5 +13,8 @@ namespace Scalper
         internal List<BaseTradingTool> renderedOrders;
 
         protected List<BaseTradingTool> childTools => linkedTools;
+
+        // The order cells moved back with it when a move is declined (renderedOrders).
+        internal List<BaseTradingTool> assignedTools => renderedOrders;
     }
 }

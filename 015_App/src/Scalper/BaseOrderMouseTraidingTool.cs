@@ -273,7 +273,7 @@ namespace Scalper
             return this;
         }
 
-        public static BaseTradingTool CreateTool(Instruments2.IBaseOrderPosition baseOrderPosition, Instruments2.IBaseOrderPosition parent, ScalperRenderers.MouseTradingRenderer traidingRenderer)
+        public static BaseTradingTool CreateTool(BaseOrderPosition baseOrderPosition, BaseOrderPosition parent, ScalperRenderers.MouseTradingRenderer traidingRenderer)
         {
             BaseTradingTool visualTradingTool = null;
 
@@ -581,7 +581,7 @@ namespace Scalper
     }
     internal abstract partial class OrderLevelTool : IconTool
     {
-        protected virtual Instruments2.IBaseOrderPosition ParentBaseOrderPosition
+        protected virtual BaseOrderPosition ParentBaseOrderPosition
         {
             get
             {
@@ -600,14 +600,14 @@ namespace Scalper
         {
             get
             {
-                return AccountFilterEvaluator.CanSetStopLoss(this.ParentBaseOrderPosition).Allowed;
+                return AccountFilterEvaluator.CheckOrderSl(this.ParentBaseOrderPosition).IsAllowed;
             }
         }
         public virtual bool AllowTP
         {
             get
             {
-                return AccountFilterEvaluator.CanSetTakeProfit(this.ParentBaseOrderPosition).Allowed;
+                return AccountFilterEvaluator.CheckOrderTp(this.ParentBaseOrderPosition).IsAllowed;
             }
         }
         public OrderLevelTool(ScalperRenderers.MouseTradingRenderer traidingRenderer) : base(traidingRenderer)
@@ -958,7 +958,7 @@ namespace Scalper
             {
                 if (this.AllowClose)
                 {
-                    var positions = tools.Select(x => (Instruments2.IBaseOrderPosition)x.position).ToList();
+                    var positions = tools.Select(x => (BaseOrderPosition)x.position).ToList();
                     // Positions are ordered with the renderer's comparer before they are sent as a
                     // single close-all request.
                     positions.Sort(renderer.GetPositionComparer());

@@ -14,6 +14,18 @@ namespace Scalper
 		private const int TimeInForceGtt = 11005;
 
 		protected Order Order;
+		// The pending-order tools and the tool group read the order as orderItem.
+		internal Order orderItem => Order;
+		// The base's ParentBaseOrderPosition reads it as order.
+		internal Order order => Order;
+		// Set while the price change it requested awaits the answer; a decline clears it.
+		protected bool IsDragging { get; set; }
+		// Its own names of the icon tool's back brushes (the same colours PositionTool and ToolCollection set on
+		// inactiveBrush/activeBrush), of the text brush and format.
+		protected System.Drawing.SolidBrush OrderBackBrush { get { return inactiveBrush; } set { inactiveBrush = value; } }
+		protected System.Drawing.SolidBrush AskBackBrush { get { return activeBrush; } set { activeBrush = value; } }
+		protected System.Drawing.SolidBrush AskForeBrush => textBrush;
+		protected System.Drawing.StringFormat ForeStringFormat => textFormat;
 		private bool isAbbreviate;
 
 		/// <summary>
@@ -35,7 +47,7 @@ namespace Scalper
 		{
 			get
 			{
-				return ((Instruments2.OrderInfo)this.Order).GetId();
+				return ((BaseOrderPosition)this.Order).GetId();
 			}
 		}
 		/// <summary>
@@ -46,9 +58,9 @@ namespace Scalper
 			get
 			{
 				if (!Core2.AppContext.AppSession().GetSettings().ShowQuantityInLots)
-					return ((Instruments2.OrderInfo)this.Order).GetQuantity() * ((Instruments2.OrderInfo)this.Order).GetInstrument().LotSize;
+					return ((BaseOrderPosition)this.Order).GetQuantity() * ((BaseOrderPosition)this.Order).GetInstrument().LotSize;
 				else
-					return ((Instruments2.OrderInfo)this.Order)?.GetQuantity() ?? 0;
+					return ((BaseOrderPosition)this.Order)?.GetQuantity() ?? 0;
 			}
 		}
 		protected override int IconWidth
@@ -74,16 +86,16 @@ namespace Scalper
 		{
 			get
 			{
-				com.TalnoNor.Trading.cache.Route route = ((Instruments2.OrderInfo)Order).GetAccount().GetRoutes().FindRoute(((Instruments2.OrderInfo)Order).GetRouteId());
-				bool allowed = ((Instruments2.OrderInfo)Order).GetAccount().GetPermissions().IsAllowed("FUNCTION_MODIFY_PRICE") && (route == null || route.AllowPriceModify);
-				return AccountFilterEvaluator.CanModify(Order).Allowed && allowed;
+				com.TalnoNor.Trading.cache.Route route = ((BaseOrderPosition)Order).GetAccount().GetRoutes().FindRoute(((BaseOrderPosition)Order).GetRouteId());
+				bool allowed = ((BaseOrderPosition)Order).GetAccount().GetPermissions().IsAllowed("FUNCTION_MODIFY_PRICE") && (route == null || route.AllowPriceModify);
+				return AccountFilterEvaluator.CheckOrderModify(Order).IsAllowed && allowed;
 			}
 		}
 		public override bool AllowClose
 		{
 			get
 			{
-				return AccountFilterEvaluator.CanCancel(Order, false, false, false).Allowed;
+				return AccountFilterEvaluator.CheckOrderCancel(Order, false, false, false).IsAllowed;
 			}
 		}
 		public override bool AllowSL
@@ -193,8 +205,8 @@ namespace Scalper
                 {
                     double price = this.Order.GetOrderType() == StopLimitOrderType
                         ? this.Order.GetActivationPrice()
-                        : ((Instruments2.OrderInfo) this.Order).GetPrice();
-                    price = ((Instruments2.OrderInfo) this.Order).Instrument.RoundPriceToNearestPointSize(price); // округляем до точности инструмента
+                        : ((BaseOrderPosition) this.Order).GetPrice();
+                    price = ((BaseOrderPosition) this.Order).Instrument.RoundPriceToNearestPointSize(price); // округляем до точности инструмента
                     this.TradingRenderer.PlaceTool(price, this);
                 }
 
@@ -264,19 +276,19 @@ namespace Scalper
 			// информация об объеме и сроке действия заявки
 			if (Order == null)
 				return string.Empty;
-			string quantityInfo = PriceFormatter.FormatVolume(((Instruments2.OrderInfo)this.Order).Instrument, OrderQty,
+			string quantityInfo = PriceFormatter.FormatVolume(((BaseOrderPosition)this.Order).Instrument, OrderQty,
 				Core2.AppContext.AppSession().GetSettings().ShowQuantityInLots,
-				((Instruments2.OrderInfo)Order).QuantityFormat);
+				((BaseOrderPosition)Order).QuantityFormat);
 			if (isAbbreviate)
 			{
-				quantityInfo = com.TalnoNor.Trading.util.Utils.AbbreviateQuantity(OrderQty, quantityInfo, true);
+				quantityInfo = com.TalnoNor.Trading.util.Utils.truncateNumbers(OrderQty, quantityInfo, true);
 			}
 
 			string validityInfo = Resources.Localizer.GetString("property." + Resources.AppTitles.GetTimeInForceKey(Order.GetTimeInForce()));
 			if (Order.GetTimeInForce() == TimeInForceGtd ||
 			    Order.GetTimeInForce() == TimeInForceGtt)
 			{
-				DateTime expDatetime = Core2.AppContext.AppSession().GetSettings().ConvertToAccountTime(Order.GetExpirationTime(), ((Instruments2.OrderInfo) Order).GetAccount());
+				DateTime expDatetime = Core2.AppContext.AppSession().GetSettings().ConvertToAccountTime(Order.GetExpirationTime(), ((BaseOrderPosition) Order).GetAccount());
 				// GTT expiry always shows the time. GTD shows the time only when the account has
 				// the matching function, and otherwise shows just the date.
 				string expDatetimeString = Core2.AppContext.AppSession().AccountData.HasFunction("FUNCTION_SHOW_TIME_FOR_GTD") || Order.GetTimeInForce() == TimeInForceGtt

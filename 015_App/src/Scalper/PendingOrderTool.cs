@@ -22,7 +22,7 @@ namespace Scalper
         /// A marker that has no order yet can be closed whenever its parent order or position can
         /// be modified.
         /// </summary>
-        public override bool AllowClose => AccountFilterEvaluator.IsAtLeastOneOrderCanBe(base.orderItem, false, false, false).IsAllowed || (base.orderItem == null && CanModifyParent());
+        public override bool AllowClose => AccountFilterEvaluator.CheckOrderCancel(base.orderItem, false, false, false).IsAllowed || (base.orderItem == null && CanModifyParent());
 
         private bool CanModifyParent()
         {
@@ -31,9 +31,9 @@ namespace Scalper
             Order obj = parentOrder as Order;
             if (obj != null)
             {
-                return AccountFilterEvaluator.CanModifyOrder(obj).IsAllowed;
+                return AccountFilterEvaluator.CheckOrderModify(obj).IsAllowed;
             }
-            return AccountFilterEvaluator.CanModifyPosition((IPosition)parentOrder).IsAllowed;
+            return AccountFilterEvaluator.CheckPositionModify((IPosition)parentOrder).IsAllowed;
         }
 
         public override bool AllowDrag
@@ -44,7 +44,7 @@ namespace Scalper
                 {
                     return true;
                 }
-                if (base.orderItem != null && AccountFilterEvaluator.CanModifyOrder(base.orderItem).IsAllowed)
+                if (base.orderItem != null && AccountFilterEvaluator.CheckOrderModify(base.orderItem).IsAllowed)
                 {
                     return true;
                 }

@@ -21,6 +21,15 @@ namespace Scalper
     /// </summary>
     internal class StopLossOrderCell : PendingOrderTool
     {
+        // The cell at a stop-limit's limit price; the mouse-trading renderer marks it as IsTeilOrder.
+        private bool isStopLimit;
+
+        public bool IsTeilOrder
+        {
+            get { return isStopLimit; }
+            set { isStopLimit = value; }
+        }
+
         protected override string OrderTypeString
         {
             get
@@ -389,7 +398,7 @@ namespace Scalper
         {
             get
             {
-                return AccountFilterEvaluator.CanCancel((Order) this.parentPosition, false, false, false).IsAllowed;
+                return AccountFilterEvaluator.CheckOrderCancel((Order) this.parentPosition, false, false, false).IsAllowed;
             }
         }
 
@@ -428,7 +437,7 @@ namespace Scalper
         {
             get
             {
-                return AccountFilterEvaluator.CanAddStopLoss(this.ParentOrder).IsAllowed;
+                return AccountFilterEvaluator.CheckOrderSl(this.ParentOrder).IsAllowed;
             }
         }
 
@@ -436,7 +445,7 @@ namespace Scalper
         {
             get
             {
-                return AccountFilterEvaluator.CanAddTakeProfit(this.ParentOrder).IsAllowed;
+                return AccountFilterEvaluator.CheckOrderTp(this.ParentOrder).IsAllowed;
             }
         }
 

@@ -24,9 +24,12 @@ namespace Scalper
         {
             get
             {
-                return AccountFilterEvaluator.CanCloseOrders(tools.Select((OrderTool x) => x.orderItem).ToArray()).IsAllowed;
+                return AccountFilterEvaluator.CanCancelOrders(tools.Select((OrderTool x) => x.orderItem).ToArray()).IsAllowed;
             }
         }
+
+        // Set on each draw: the full quantity text does not fit the tool, so the info text is abbreviated.
+        private bool isNarrow;
 
         protected override string ToolInfoText => FormatQuantity(isNarrow);
 
@@ -194,7 +197,7 @@ namespace Scalper
             {
                 return text;
             }
-            return Utils.AbbreviateQuantity(item, text, true);
+            return Utils.truncateNumbers(item, text, true);
         }
     }
 }

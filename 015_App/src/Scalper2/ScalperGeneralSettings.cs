@@ -82,6 +82,7 @@ namespace Scalper2
             HighFontColor = colors.ScalperGeneralSettingHighFontColor;
             LowFontColor = colors.ScalperGeneralSettingLowFontColor;
             spreadSpaceBrush = new SolidBrush(colors.ScalperGeneralSettingSpreadSpaceColor);
+            BidAskThemeChanged();
         }
 
         /// <summary>

@@ -36,7 +36,7 @@ namespace Scalper2
         private bool copyDepthEntries;
         private Dictionary<int, double> rowPrices = new Dictionary<int, double>();
         private Dictionary<double, int> priceRows = new Dictionary<double, int>();
-        private int rowHeight;
+        internal int rowHeight;
         private int viewportHeight;
         private int visibleRows;
 

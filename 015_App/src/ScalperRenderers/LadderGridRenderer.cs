@@ -64,16 +64,16 @@ namespace ScalperRenderers
 				// The key strings here must match those looked up in callBack, or edits are
 				// silently dropped.
 				PropertyItem p = new PropertyItem ("property.Scalper.LadderViewGridRenderer.GridColor", this.GridColor.ToArgb (), PropertyItem.PropertyType.ColorType, "property.colors_param");
-				p.autosLayoutCount = 8;
-				p.group = "#1#" + Resources.Localizer.GetString ("property.SeparatorGroup.TableColors");
+				p.Order = 8;
+				p.Group = "#1#" + Resources.Localizer.GetString ("property.SeparatorGroup.TableColors");
 				arr.Add(p);
 				p = new PropertyItem ("property.Scalper.LadderViewGridRenderer.GridType", (int)this.gridType, PropertyItem.PropertyType.ComboType, "property.appearance");
-				p.callbackIndex = 0;
+				p.ComboStyle = 0;
 				// Combo values are the enum's int values; callBack casts them straight back to
 				// GridDrawType.
-				p.itemsValue = new object[]{new ComboItem (Resources.Localizer.GetString("property.Scalper.LadderViewGridRenderer.GridType.comboPopTypeItem.VerticalHorizontal"), (int)GridDrawType.VerticalHorizontal), new ComboItem (Resources.Localizer.GetString("property.Scalper.LadderViewGridRenderer.GridType.comboPopTypeItem.Horizontal"), (int)GridDrawType.Horizontal), new ComboItem (Resources.Localizer.GetString("property.Scalper.LadderViewGridRenderer.GridType.comboPopTypeItem.Vertical"), (int)GridDrawType.Vertical), new ComboItem (Resources.Localizer.GetString("property.Scalper.LadderViewGridRenderer.GridType.comboPopTypeItem.None"), (int)GridDrawType.None)};
-				p.autosLayoutCount = 10;
-				p.group = "#1#" + Resources.Localizer.GetString ("property.SeparatorGroup.BaseSettings");
+				p.ComboItems = new object[]{new ComboItem (Resources.Localizer.GetString("property.Scalper.LadderViewGridRenderer.GridType.comboPopTypeItem.VerticalHorizontal"), (int)GridDrawType.VerticalHorizontal), new ComboItem (Resources.Localizer.GetString("property.Scalper.LadderViewGridRenderer.GridType.comboPopTypeItem.Horizontal"), (int)GridDrawType.Horizontal), new ComboItem (Resources.Localizer.GetString("property.Scalper.LadderViewGridRenderer.GridType.comboPopTypeItem.Vertical"), (int)GridDrawType.Vertical), new ComboItem (Resources.Localizer.GetString("property.Scalper.LadderViewGridRenderer.GridType.comboPopTypeItem.None"), (int)GridDrawType.None)};
+				p.Order = 10;
+				p.Group = "#1#" + Resources.Localizer.GetString ("property.SeparatorGroup.BaseSettings");
 				arr.Add(p);
 
 				return arr;

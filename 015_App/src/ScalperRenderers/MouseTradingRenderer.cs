@@ -14,10 +14,11 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
+using AutoscrollMode = Scalper2.AutoScrollMode;
 
 namespace ScalperRenderers
 {
-    internal class MouseTradingRenderer : ColumnRenderer
+    internal partial class MouseTradingRenderer : ColumnRenderer
     {
         private const Int32 LimitOrderCode = 10030;
         private const Int32 StopOrderCode = 10073;
@@ -181,10 +182,10 @@ namespace ScalperRenderers
         {
             BaseTradingTool oldTool;
             Double price;
-            String takeProfitId = String.Concat( baseOrderPosition.GetExchangeOrderNo(), "-TP" );
-            String stopLossId = String.Concat( baseOrderPosition.GetExchangeOrderNo(), "-SL" );
-            String stopLossLimitId = String.Concat( baseOrderPosition.GetExchangeOrderNo(), "-SLL" );
-            String activatedLimitId = String.Format( "{0}-{1}", baseOrderPosition.GetExchangeOrderNo(), "STL" );
+            String takeProfitId = String.Concat( baseOrderPosition.GetId(), "-TP" );
+            String stopLossId = String.Concat( baseOrderPosition.GetId(), "-SL" );
+            String stopLossLimitId = String.Concat( baseOrderPosition.GetId(), "-SLL" );
+            String activatedLimitId = String.Format( "{0}-{1}", baseOrderPosition.GetId(), "STL" );
 
             // Each cell is removed only if it is still mapped to a row. Cells that are already
             // gone are skipped.
@@ -205,7 +206,7 @@ namespace ScalperRenderers
                 // A drag is abandoned if the removed order or any of its
                 // TP/SL/stop-limit/activated-limit cells is the tool being dragged. The partner
                 // renderer's held cells are then dropped without re-placing them (false).
-                if( draggingTool.Id == baseOrderPosition.GetExchangeOrderNo() || draggingTool.Id == takeProfitId || draggingTool.Id == stopLossId ||
+                if( draggingTool.Id == baseOrderPosition.GetId() || draggingTool.Id == takeProfitId || draggingTool.Id == stopLossId ||
                     draggingTool.Id == stopLossLimitId || draggingTool.Id == activatedLimitId )
                 {
                     draggingTool = null;
@@ -233,7 +234,7 @@ namespace ScalperRenderers
             // parent tool is looked up in the partner renderer.
             if( !MatchesRendererSide( order ) )
             {
-                String id = order.IsActivatedLimit ? String.Concat( order.GetExchangeOrderNo(), "-STL" ) : order.GetExchangeOrderNo();
+                String id = order.IsActivatedLimit ? String.Concat( order.GetId(), "-STL" ) : order.GetId();
                 BaseTradingTool baseTool;
                 if( !scalperRenderer.toolIdToToolCollection.TryGetValue( id, out baseTool ) )
                     return;
@@ -250,7 +251,7 @@ namespace ScalperRenderers
                 {
                     BaseTradingTool takeBaseTool;
                     Double price;
-                    if( toolIdToToolCollection.TryGetValue( String.Concat( order.GetExchangeOrderNo(), "-TP" ), out takeBaseTool ) &&
+                    if( toolIdToToolCollection.TryGetValue( String.Concat( order.GetId(), "-TP" ), out takeBaseTool ) &&
                         !String.IsNullOrEmpty( takeBaseTool.Id ) && toolIdToPriceCollection.TryGetValue( takeBaseTool.Id, out price ) )
                     {
                         // A cell is moved only when its price changed. Otherwise the existing cell
@@ -284,7 +285,7 @@ namespace ScalperRenderers
                 {
                     BaseTradingTool takeBaseTool;
                     Double price;
-                    if( toolIdToToolCollection.TryGetValue( String.Concat( order.GetExchangeOrderNo(), "-TP" ), out takeBaseTool ) &&
+                    if( toolIdToToolCollection.TryGetValue( String.Concat( order.GetId(), "-TP" ), out takeBaseTool ) &&
                         !String.IsNullOrEmpty( takeBaseTool.Id ) && toolIdToPriceCollection.TryGetValue( takeBaseTool.Id, out price ) )
                     {
                         TryRemoveToolAt( price, takeBaseTool );
@@ -297,7 +298,7 @@ namespace ScalperRenderers
                 {
                     BaseTradingTool stopBaseTool, stopLimitBaseTool;
                     Double price;
-                    if( toolIdToToolCollection.TryGetValue( String.Concat( order.GetExchangeOrderNo(), "-SL" ), out stopBaseTool ) &&
+                    if( toolIdToToolCollection.TryGetValue( String.Concat( order.GetId(), "-SL" ), out stopBaseTool ) &&
                         !String.IsNullOrEmpty( stopBaseTool.Id ) && toolIdToPriceCollection.TryGetValue( stopBaseTool.Id, out price ) )
                     {
                         if( price != order.StopLossPrice )
@@ -327,7 +328,7 @@ namespace ScalperRenderers
                     // so dragging either one carries it along.
                     if( order.HasStopLossLimit )
                     {
-                        if( toolIdToToolCollection.TryGetValue( String.Concat( order.GetExchangeOrderNo(), "-SLL" ), out stopLimitBaseTool ) &&
+                        if( toolIdToToolCollection.TryGetValue( String.Concat( order.GetId(), "-SLL" ), out stopLimitBaseTool ) &&
                             !String.IsNullOrEmpty( stopLimitBaseTool.Id ) && toolIdToPriceCollection.TryGetValue( stopLimitBaseTool.Id, out price ) )
                         {
                             if( price != order.StopLimitPrice() )
@@ -363,7 +364,7 @@ namespace ScalperRenderers
                             stopBaseTool.renderedOrders.Add( stopLimitBaseTool );
                         }
                     }
-                    else if( toolIdToToolCollection.TryGetValue( String.Concat( order.GetExchangeOrderNo(), "-SLL" ), out stopLimitBaseTool ) &&
+                    else if( toolIdToToolCollection.TryGetValue( String.Concat( order.GetId(), "-SLL" ), out stopLimitBaseTool ) &&
                         !String.IsNullOrEmpty( stopLimitBaseTool.Id ) && toolIdToPriceCollection.TryGetValue( stopLimitBaseTool.Id, out price ) )
                     {
                         TryRemoveToolAt( price, stopLimitBaseTool );
@@ -378,12 +379,12 @@ namespace ScalperRenderers
                 {
                     BaseTradingTool stopBaseTool;
                     Double stopStackPrice;
-                    if( toolIdToToolCollection.TryGetValue( String.Concat( order.GetExchangeOrderNo(), "-SL" ), out stopBaseTool ) &&
+                    if( toolIdToToolCollection.TryGetValue( String.Concat( order.GetId(), "-SL" ), out stopBaseTool ) &&
                         !String.IsNullOrEmpty( stopBaseTool.Id ) && toolIdToPriceCollection.TryGetValue( stopBaseTool.Id, out stopStackPrice ) )
                     {
                         BaseTradingTool stopLimitBaseTool;
                         Double stopLimitPrice;
-                        if( toolIdToToolCollection.TryGetValue( String.Concat( order.GetExchangeOrderNo(), "-SLL" ), out stopLimitBaseTool ) &&
+                        if( toolIdToToolCollection.TryGetValue( String.Concat( order.GetId(), "-SLL" ), out stopLimitBaseTool ) &&
                             !String.IsNullOrEmpty( stopLimitBaseTool.Id ) && toolIdToPriceCollection.TryGetValue( stopLimitBaseTool.Id, out stopLimitPrice ) )
                         {
                             TryRemoveToolAt( stopLimitPrice, stopLimitBaseTool );
@@ -418,12 +419,12 @@ namespace ScalperRenderers
             BaseTradingTool baseTool;
             // A TP is attached only when the position's main cell exists in the partner renderer.
             // Without it, there is no parent to link to.
-            if( !scalperRenderer.toolIdToToolCollection.TryGetValue( positionOrder.GetExchangeOrderNo(), out baseTool ) )
+            if( !scalperRenderer.toolIdToToolCollection.TryGetValue( positionOrder.GetId(), out baseTool ) )
                 return;
 
             BaseTradingTool takeProfitOldTool;
             Double price;
-            if( toolIdToToolCollection.TryGetValue( String.Concat( positionOrder.GetExchangeOrderNo(), "-TP" ), out takeProfitOldTool ) &&
+            if( toolIdToToolCollection.TryGetValue( String.Concat( positionOrder.GetId(), "-TP" ), out takeProfitOldTool ) &&
                 !String.IsNullOrEmpty( takeProfitOldTool.Id ) && toolIdToPriceCollection.TryGetValue( takeProfitOldTool.Id, out price ) )
             {
                 TryRemoveToolAt( price, takeProfitOldTool );
@@ -445,7 +446,7 @@ namespace ScalperRenderers
         private void OnTakeProfitRemoved( DataCache sender, IPosition position )
         {
             RemoveOrderTool( position.GetTakeOrder() );
-            if( draggingTool != null && draggingTool.Id == position.GetTakeOrder().GetExchangeOrderNo() )
+            if( draggingTool != null && draggingTool.Id == position.GetTakeOrder().GetId() )
             {
                 draggingTool = null;
                 hoverTool = null;
@@ -456,12 +457,12 @@ namespace ScalperRenderers
         {
             BaseOrderPosition positionOrder = (BaseOrderPosition)position;
             BaseTradingTool baseTool;
-            if( !scalperRenderer.toolIdToToolCollection.TryGetValue( positionOrder.GetExchangeOrderNo(), out baseTool ) )
+            if( !scalperRenderer.toolIdToToolCollection.TryGetValue( positionOrder.GetId(), out baseTool ) )
                 return;
 
             BaseTradingTool stopOldTool;
             Double price;
-            if( toolIdToToolCollection.TryGetValue( String.Concat( positionOrder.GetExchangeOrderNo(), "-SL" ), out stopOldTool )
+            if( toolIdToToolCollection.TryGetValue( String.Concat( positionOrder.GetId(), "-SL" ), out stopOldTool )
                 && !String.IsNullOrEmpty( stopOldTool.Id ) && toolIdToPriceCollection.TryGetValue( stopOldTool.Id, out price ) )
             {
                 TryRemoveToolAt( price, stopOldTool );
@@ -471,7 +472,7 @@ namespace ScalperRenderers
 
             // For an activated-limit position, the stop-limit cell is keyed by the stop order's
             // number rather than the position's.
-            String id = positionOrder.IsActivatedLimit ? String.Concat( position.GetStopOrder().GetExchangeOrderNo(), "-SLL" ) : String.Concat( positionOrder.GetExchangeOrderNo(), "-SLL" );
+            String id = positionOrder.IsActivatedLimit ? String.Concat( position.GetStopOrder().GetId(), "-SLL" ) : String.Concat( positionOrder.GetId(), "-SLL" );
             if( toolIdToToolCollection.TryGetValue( id, out stopOldTool )
                 && !String.IsNullOrEmpty( stopOldTool.Id ) && toolIdToPriceCollection.TryGetValue( stopOldTool.Id, out price ) )
             {
@@ -498,14 +499,14 @@ namespace ScalperRenderers
         {
             RemoveOrderTool( position.GetStopOrder() );
 
-            if( draggingTool != null && draggingTool.Id == position.GetStopOrder().GetExchangeOrderNo() )
+            if( draggingTool != null && draggingTool.Id == position.GetStopOrder().GetId() )
             {
                 draggingTool = null;
                 hoverTool = null;
             }
 
             BaseTradingTool stopLimitBaseTool;
-            if( ( (BaseOrderPosition)position ).HasStopLossLimit && toolIdToToolCollection.TryGetValue( String.Concat( position.GetStopOrder().GetExchangeOrderNo(), "-SLL" ), out stopLimitBaseTool ) )
+            if( ( (BaseOrderPosition)position ).HasStopLossLimit && toolIdToToolCollection.TryGetValue( String.Concat( position.GetStopOrder().GetId(), "-SLL" ), out stopLimitBaseTool ) )
             {
                 // The stop-limit cell is removed at the stop order's price. If that row no longer
                 // holds it, TryRemoveToolAt falls back to the price recorded for its Id.
@@ -690,7 +691,7 @@ namespace ScalperRenderers
             foreach( Order order in Core2.AppContext.AppSession().AccountData.GetTradingCache().GetOrders( model.Instrument, model.Account, null, false, OrderQueryMode.Active ) )
             {
                 BaseTradingTool orderBaseTool;
-                if( AppTitles.ActiveOrderStatuses.Contains( order.GetStatus() ) && scalperRenderer.toolIdToToolCollection.TryGetValue( order.GetExchangeOrderNo(), out orderBaseTool ) )
+                if( AppTitles.ActiveOrderStatuses.Contains( order.GetStatus() ) && scalperRenderer.toolIdToToolCollection.TryGetValue( order.GetId(), out orderBaseTool ) )
                 {
                     // For a pending order, children go on its limit cell, which is its first
                     // child.
@@ -738,7 +739,7 @@ namespace ScalperRenderers
             foreach( IPosition position in Core2.AppContext.AppSession().AccountData.GetTradingCache().GetPositions( model.Instrument, model.Account ) )
             {
                 BaseTradingTool positionBaseTool;
-                if( scalperRenderer.toolIdToToolCollection.TryGetValue( ( (BaseOrderPosition)position ).GetExchangeOrderNo(), out positionBaseTool ) )
+                if( scalperRenderer.toolIdToToolCollection.TryGetValue( ( (BaseOrderPosition)position ).GetId(), out positionBaseTool ) )
                 {
                     if( position.GetTakeOrder() != null )
                     {
@@ -786,8 +787,8 @@ namespace ScalperRenderers
 
             // An order is looked up under its plain number first, then under the "-STL" suffix
             // that an activated limit order is registered with.
-            if( !toolIdToToolCollection.TryGetValue( baseOrderPosition.GetExchangeOrderNo(), out tool ) &&
-                    !toolIdToToolCollection.TryGetValue( String.Concat( baseOrderPosition.GetExchangeOrderNo(), "-STL" ), out tool ) )
+            if( !toolIdToToolCollection.TryGetValue( baseOrderPosition.GetId(), out tool ) &&
+                    !toolIdToToolCollection.TryGetValue( String.Concat( baseOrderPosition.GetId(), "-STL" ), out tool ) )
             {
                 Order order = baseOrderPosition as Order;
                 // A pending order gets a second cell at its limit price: a StopLossOrderCell
@@ -946,7 +947,7 @@ namespace ScalperRenderers
 
         private void RemoveOrderTool( BaseOrderPosition baseOrderPosition )
         {
-            if( !toolIdToToolCollection.TryRemove( baseOrderPosition.GetExchangeOrderNo(), out BaseTradingTool toolToRemvoe ) )
+            if( !toolIdToToolCollection.TryRemove( baseOrderPosition.GetId(), out BaseTradingTool toolToRemvoe ) )
                 return;
 
             // The row is recomputed from the item. A pending order sits at its limit price,

@@ -26,7 +26,7 @@ namespace ScalperRenderers
             ((IInstrumentView)placeOrderRenderer).Localize();
         }
 
-        public bool ContainsPoint(int x, int y) => this.placeOrderRenderer.IsInPlaceOrderButtonsArea(x, y);
+        public bool ContainsPoint(int x, int y) => this.placeOrderRenderer.HitTestArrow(x, y);
 
         public override void Draw(Graphics gr)
         {
@@ -34,7 +34,7 @@ namespace ScalperRenderers
             Rectangle screenRect = RenderArea;
             var sendOrderButtonsRectangle = new Rectangle(0, screenRect.Height - buttonsHeight, buttonsWidth, buttonsHeight);
             var myOrderPositionButtonRectangle = new Rectangle(0, screenRect.Height - myOrderPositionButtonHeight, myOrderPositionButtonWidth, myOrderPositionButtonHeight);
-            this.placeOrderRenderer.SetRectangle(sendOrderButtonsRectangle, myOrderPositionButtonRectangle);
+            this.placeOrderRenderer.SetRectangles(sendOrderButtonsRectangle, myOrderPositionButtonRectangle);
             ((IInstrumentView)this.placeOrderRenderer).Draw(gr);
         }
 
@@ -55,16 +55,16 @@ namespace ScalperRenderers
         /// base.
         /// </summary>
         public override bool ProcessMouseClick(MouseEventArgs e) =>
-            this.placeOrderRenderer.IsInPlaceOrderButtonsArea(e.X, e.Y) && e.Button == MouseButtons.Left || base.ProcessMouseClick(e);
+            this.placeOrderRenderer.HitTestArrow(e.X, e.Y) && e.Button == MouseButtons.Left || base.ProcessMouseClick(e);
 
         public override bool ProcessMouseDown(MouseEventArgs e)
         {
-            if (!placeOrderRenderer.IsInPlaceOrderButtonsArea(e.X, e.Y) || e.Button != MouseButtons.Left)
+            if (!placeOrderRenderer.HitTestArrow(e.X, e.Y) || e.Button != MouseButtons.Left)
             {
                 return base.ProcessMouseDown(e);
             }
 
-            placeOrderRenderer.ProcessMouseDown(true);
+            placeOrderRenderer.TryToggle(true);
             return true;
         }
 
@@ -75,12 +75,12 @@ namespace ScalperRenderers
         public override bool ProcessMouseMove(MouseEventArgs e)
         {
             ((IInstrumentView)this.placeOrderRenderer).MouseMove(e.X, e.Y);
-            return this.placeOrderRenderer.IsInPlaceOrderButtonsArea(e.X, e.Y);
+            return this.placeOrderRenderer.HitTestArrow(e.X, e.Y);
         }
 
         public override bool ProcessMouseUp(MouseEventArgs e)
         {
-            return this.placeOrderRenderer.IsInPlaceOrderButtonsArea(e.X, e.Y);
+            return this.placeOrderRenderer.HitTestArrow(e.X, e.Y);
         }
 
         public override void Dispose()

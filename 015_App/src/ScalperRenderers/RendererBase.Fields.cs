@@ -4,11 +4,11 @@ namespace ScalperRenderers
 {
 	/// <summary>
 	/// The state every renderer of the ladder has: the area it draws in (set by the control's layout; the
-	/// renderers call it RenderArea and Bounds), its background, whether it is shown, and the column title.
+	/// renderers call it RenderArea, Bounds and controlRectangle), its background, whether it is shown, and the column title.
 	/// </summary>
 	internal abstract partial class RendererBase
 	{
-		private Rectangle bounds;
+		protected Rectangle bounds;
 		private Color backgroundColor;
 		private SolidBrush backgroundBrush;
 		private bool visible;
@@ -25,6 +25,22 @@ namespace ScalperRenderers
 			set { bounds = value; }
 		}
 
+		// The mouse-trading renderer's name of the same area.
+		protected Rectangle controlRectangle => bounds;
+
 		public string Title { get; set; }
+
+		// Whether it is shown (starts true); the high-low row reads it as Visible, the control as IsVisible.
+		public bool Visible
+		{
+			get { return visible; }
+			set { visible = value; }
+		}
+
+		public bool IsVisible
+		{
+			get { return visible; }
+			set { visible = value; }
+		}
 	}
 }

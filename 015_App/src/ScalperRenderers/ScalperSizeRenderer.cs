@@ -6,6 +6,7 @@ using MarketDepth;
 using Positions;
 using Resources;
 using Scalper2;
+using EditorKind = ChartStyles.PropertyEditorKind;
 
 namespace ScalperRenderers
 {
@@ -206,7 +207,7 @@ namespace ScalperRenderers
 				{
 					DefaultIndex = 0,
 					SortIndex = 1,
-					Editor = default(EditorKind),
+					EditorKind = default(EditorKind),
 					DependentProperties = new List<string>
 					{
 						"property.Scalper.ScalperSizeRenderer.CustomMaxVolumeSize"
@@ -222,7 +223,7 @@ namespace ScalperRenderers
 				item = new PropertyItem("property.Scalper.ScalperSizeRenderer.CustomMaxVolumeSize", (int)customMaxVolume, 0, "property.colors_param")
 				{
 					SortIndex = 2,
-					EnablingValues = new int[1] { 2 },
+					DependsOnValue = new int[1] { 2 },
 					Enabled = (sizeBarType == SizeBarType.VolumeUsingMaxVolumeSize),
 					Group = text
 				};

@@ -6,6 +6,7 @@ using com.TalnoNor.Trading.controls.AdvancedStyle;
 using Core2;
 using Resources;
 using Scalper;
+using ToolState = Scalper.ToolState;
 namespace ScalperRenderers
 {
     /// <summary>
@@ -29,6 +30,7 @@ namespace ScalperRenderers
         private Brush panelBackground;
         private Font messageFont;
         private string invalidPriceText;
+        private bool isActive;
 
         public VisualTradingOverlay()
         {

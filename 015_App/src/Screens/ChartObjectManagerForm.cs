@@ -15,6 +15,9 @@ using Accounts;
 using Charting;
 using Core2;
 using TableRow = QuickTableControls.TableRow;
+// The chart's elements (indicators, overlays) and the chart as the scripts' chart host, as the chart panel's pieces name them.
+using ChartElement = Charting.ChartIndicatorBase;
+using ChartHost = Charting.IChartHost;
 
 namespace Screens {
 	/// <summary>

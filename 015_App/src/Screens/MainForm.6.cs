@@ -25,6 +25,7 @@ using BrokerMessageInfo = OrderTypes.IpoEntry;
 using ExternalComponentManager = Trading.Plugins.ExternalComponentLoader;
 using PanelGroup = App.Panels.GridPanel;
 using MessageKind = App.ConnectionSetup.MessageFormType;
+using CrashReporter = ErrorHandling.ErrorReporter;
 namespace Screens
 {
   [ScreenName("NewNetTrader")]

@@ -12,6 +12,7 @@ using Resources;
 using LorbeVik.Cache.Orders;
 using CloseRequest = Connections.OrderResult;
 using CloseCallback = Connections.ResultCallback;
+using ErrorCode = Trading.Orders.MessengerType;
 
 namespace Screens
 {

@@ -358,8 +358,9 @@ namespace Screens
                     {
                         case Resources.TooltipKind.TableField:
                             // TableField entries are cast to ReportMessageTooltip, so that kind
-                            // must always be queued as that type.
-                            App.Panels.AccessControl.Instance.OpenFieldLink(((ReportMessageTooltip)t.Tooltip).FieldDefinition, Core2.AppContext.AppSession().GetDataContext(), Core2.AppContext.AppSession().AccountData.DCache);                                        
+                            // must always be queued as that type. The click opens the message's details
+                            // pop-up, as the main window does for a clicked deal ticket (MainForm.11).
+                            App.Panels.AccessControl.Instance.ShowEventDialog(((ReportMessageTooltip)t.Tooltip).ReportMessage, Core2.AppContext.AppSession().GetSettings(), Core2.AppContext.AppSession().AccountData.DCache);                                        
                             break;
                         case Resources.TooltipKind.AlertNotification:
                         case Resources.TooltipKind.AlertNotification_HelpMe:

@@ -18,6 +18,8 @@ using Instruments2;
 using OrderEntry2;
 using Resources;
 using AppContext = Core2.AppContext;
+using AdvancedToolTip = Controls2.ToolTipHelper;
+using AccountUpdateEventHandler = TradeHistory.AccountsEventHandler;
 
 namespace Screens
 {

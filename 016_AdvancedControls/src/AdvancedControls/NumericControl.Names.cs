@@ -195,6 +195,8 @@ namespace AdvancedControls
 		public void SetCtrlInc(decimal increment) => CtrlIncrement = increment;
 
 		public void SetLargeIncrement(decimal increment) => LargeIncrement = increment;
+		// The quantity box's large step under the name the product-type control sets it by.
+		public void SetMultiplier(decimal step) => LargeIncrement = step;
 
 		public void SetBorderColor(Color color) => CustomBorderColor = color;
 

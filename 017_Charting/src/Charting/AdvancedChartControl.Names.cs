@@ -173,6 +173,15 @@ namespace Charting
 
         #region the chart panel's and the back tester's names
 
+        /// <summary>
+        /// The chart as the chart panel makes it: with the panel's feature switches, whose answers (the functions the
+        /// server allows) are the program's context's; the chart takes that context (the one instance).
+        /// </summary>
+        public AdvancedChartControl(ChartStyles.ChartPanelContext context, global::FeatureToggles toggles)
+            : this(context, (AppHost.AppContext)AppHost.AppContext.CurrentContext())
+        {
+        }
+
         /// <summary>The actions a panel overrides (the back tester's name of DisabledActions): a null value switches the action off.</summary>
         public Dictionary<ChartActionType, object> ActionOverrides => this.DisabledActions;
         /// <summary>The chart area the panel adds its elements to and sets their default range with (the main window, as the chart's own SetDeafaultRange calls pass).</summary>
@@ -200,6 +209,13 @@ namespace Charting
         public void SetSnapToCandle(bool snap) { this.SnapModeEnabled = snap; }
         public void GetTimeRange(out System.DateTime begin, out System.DateTime end) { this.GetVisibleTimeRange(out begin, out end); }
         public void RedrawCanvas() { this.RequestRedraw(); }
+        public void RefreshView() { this.RequestRedraw(); }
+        /// <summary>Scrolling the chart on and off (the navigator's scroll switch: DisableScrollLock / EnableScrollLock).</summary>
+        public void EnableNavigation() { this.DisableScrollLock(); }
+        public void DisableNavigation() { this.EnableScrollLock(); }
+        public void SetLoadingIndicator(bool loading) { this.SetLoading(loading); }
+        /// <summary>The chart's teardown before its control is disposed (its id released for another chart; DisposeChart).</summary>
+        public void destroy() { this.DisposeChart(); }
         /// <summary>The kind of chart the current time frame draws (the panel writes it after the instrument in its header).</summary>
         public Charting3.ChartMode GetChartMode() { return this.CurrentTimeFrame?.Mode; }
         /// <summary>The drawing type of the main series (candles, bars, line ...), as the panel's style combo shows it.</summary>

@@ -155,7 +155,7 @@ namespace Charting
             if (cashItem != null)
             {
                 AppHost.QuoteSubscriptionService source = cashItem.Source;
-                DataCache data = source == null ? null : source.GetDataCache();
+                AppHost.DataCache data = source == null ? null : source.GetDataCache();
                 if (data != null)
                 {
                     if (data.GetCollection() != null)
@@ -681,7 +681,7 @@ namespace Charting
         {
             if (cashItem == null || cashItem.Source == null) return null;
 
-            DataCache data = cashItem.Source.GetDataCache();
+            AppHost.DataCache data = cashItem.Source.GetDataCache();
             if (data == null || data.GetCollection() == null) return null;
 
 

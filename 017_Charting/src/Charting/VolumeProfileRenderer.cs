@@ -964,7 +964,7 @@ namespace Charting
 			{
 				return null;
 			}
-			DataCache dataCache = dataSource.Subscription.GetDataCache();
+			AppHost.DataCache dataCache = dataSource.Subscription.GetDataCache();
 			if (dataCache == null || dataCache.GetHistory() == null)
 			{
 				return null;

@@ -24,6 +24,11 @@ namespace Algorithms
 
         public List<int> ExcludedIds = new List<int>();
 
+        /// <summary>The algorithm's id under the names the subscribers pass to AlgorithmCache.Subscribe/Unsubscribe.</summary>
+        public long GetId() => Id;
+
+        public long Key => Id;
+
         public AlgorithmInfo(long AlgorithmId, AlgorithmType AlgorithmType, string AlgorithmName, AlgorithmStatus AlgorithmStatus)
         {
             Id = AlgorithmId;

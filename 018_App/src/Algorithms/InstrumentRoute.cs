@@ -22,6 +22,18 @@ namespace Algorithms
 
         public IInstrument InstrumentRef;
 
+        /// <summary>The consensus panel's names: the bar length (Percent), the market the instrument belongs to
+        /// (InstrumentGroupId, checked against the account) and the instrument (InstrumentRef).</summary>
+        public double Value => Percent;
+
+        public int MarketId => InstrumentGroupId;
+
+        public IInstrument Instrument
+        {
+            get { return InstrumentRef; }
+            set { InstrumentRef = value; }
+        }
+
         public InstrumentRoute(string tradableId, int routeId, string instrumentName, double percent, bool isExpertChoice, int instrumentGroupId)
         {
             TradableId = tradableId;

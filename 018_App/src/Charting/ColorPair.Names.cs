@@ -26,5 +26,12 @@ namespace Charting
 
         /// <summary>The bar statistics' name for SetSingleColor: a mode without positive/negative values edits one colour.</summary>
         public void SetHasNegative(bool value) { SetSingleColor(value); }
+
+        bool foregroundOnly;
+        /// <summary>
+        /// The pair carries its first (text) colour only, the second staying empty: the mirror of
+        /// SetSingleColor, as the ladder's size-column text settings set it.
+        /// </summary>
+        public void SetForegroundOnly(bool value) { foregroundOnly = value; }
     }
 }

@@ -40,6 +40,11 @@ namespace Charting
 		/// <summary>The data manager (Manager), and the user groups of all connections, parents first (its MessageList).</summary>
 		public TradingDataManager GetCacheManager() { return this.Manager; }
 
+		/// <summary>Handlers of the active connection's account updates (DCache.AccountsUpdated): the withdrawal form refreshes its list.</summary>
+		public void SubscribeAccountUpdated(AccountsEventHandler handler) { var cache = this.DCache; if (cache != null) cache.AccountsUpdated += handler; }
+
+		public void UnsubscribeAccountUpdated(AccountsEventHandler handler) { var cache = this.DCache; if (cache != null) cache.AccountsUpdated -= handler; }
+
 		/// <summary>The reports of all connections (the manager's report service).</summary>
 		public Reports.MultiReportCache GetReportCache() { return this.Manager?.PositionsStore as Reports.MultiReportCache; }
 

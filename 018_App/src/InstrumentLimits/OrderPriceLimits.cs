@@ -16,6 +16,9 @@ namespace InstrumentLimits {
     // The watchlist row's names of HighLimit / LowLimit.
     public double getHighLimit() { return HighLimit; }
     public double getLowLimit() { return LowLimit; }
+    // The instrument details' high/low limit rows (FormatUpperLimit / FormatLowerLimit).
+    public string GetHighLimitText() { return FormatUpperLimit(); }
+    public string GetLowLimitText() { return FormatLowerLimit(); }
 
     private readonly GAIB instrument;
     private double upperLimit = double.NaN;

@@ -16,6 +16,21 @@ namespace OrderTypes
 			set { ConditionGroups = value; }
 		}
 
+		/// <summary>The alert's kind flags as the grid settings read them: a filter rule (FilterAlert), a row-colouring rule (ColoringAlert).</summary>
+		[Browsable(false)]
+		public bool IsFilter
+		{
+			get { return FilterAlert; }
+			set { FilterAlert = value; }
+		}
+
+		[Browsable(false)]
+		public bool IsColoring
+		{
+			get { return ColoringAlert; }
+			set { ColoringAlert = value; }
+		}
+
 		/// <summary>The "all" check box of the condition editor, kept with the alert.</summary>
 		public bool CheckAll { get; set; }
 

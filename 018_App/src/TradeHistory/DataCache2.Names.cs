@@ -62,6 +62,9 @@ namespace TradeHistory
 		/// </summary>
 		public CrossRatesCache CrossRateProvider { get { return CrossRates; } }
 
+		/// <summary>The connection's algorithm store (market consensus, heatmap, high/low lists).</summary>
+		public Algorithms.AlgorithmCache AlgorithmCache { get { return marketDepthCache; } }
+
 		/// <summary>The connection's user groups (the registry the server's group messages fill).</summary>
 		public OrderTypes.GroupRegistry UserGroups() { return OrderCache; }
 		public OrderTypes.GroupRegistry GetUserGroupCache() { return OrderCache; }

@@ -126,6 +126,25 @@ namespace TradeHistory
 
 		public TimeZoneInfo getTimeZoneInfo() { return this.GetTimeZone(); }
 
+		/// <summary>
+		/// The status-bar clock's names: the time in the user's zone (ToLocalTime), the zone it shows ("local",
+		/// "server" or a zone id: the client settings' TimeZoneId) and the zones its list offers.
+		/// </summary>
+		public DateTime GetTime(DateTime utc, DataCache2 dc) { return this.ToLocalTime(utc, dc); }
+
+		public void SetTimeZone(string timeZoneId)
+		{
+			ClientSettings client = this.Client;
+			if (client != null)
+			{
+				client.TimeZoneId = timeZoneId;
+			}
+		}
+
+		public string GetTimeZoneId() { return this.Client?.TimeZoneId; }
+
+		public System.Collections.Generic.List<string> TimeZonesIds { get { return this.Client?.TimeZoneIds; } }
+
 		public string GetTimeZoneName()
 		{
 			return this.GetTimeZone().DisplayName;

@@ -10,6 +10,7 @@ using Drawing = System.Drawing;
 
 namespace App.Chat
 {
+    using Drawing = System.Drawing;
     public class ChatMessagePanel : Control, Localization.IThemeChangeHandler, ILocalizable
     {
         private const int WrongConnectionImageWidth = 42;

@@ -266,7 +266,7 @@ namespace App.ConnectionSetup
             this.tabStrip.TabIndex = 0;
             this.tabStrip.AdvancedTabStripStyle = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedTabStripStyle.Default;
             this.tabStrip.Text = "advancedTabStrip1";
-            this.tabStrip.TooltipDirection = Forms2.TooltipDirection.Right;
+            this.tabStrip.TooltipDirection = AdvancedControls.TooltipPlacement.Right;
             // 
             // buttonsPanel
             // 
@@ -298,7 +298,7 @@ namespace App.ConnectionSetup
             this.cancelButton.ToolStripItemGroupIndex = -1;
             this.cancelButton.ToolStripItemText = "cancelButton";
             this.cancelButton.Tooltip = null;
-            this.cancelButton.TooltipDirection = Forms2.TooltipDirection.Right;
+            this.cancelButton.TooltipDirection = AdvancedControls.TooltipPlacement.Right;
             this.cancelButton.Click += new System.EventHandler(this.cancelButton_Click);
             // 
             // applyButton
@@ -321,7 +321,7 @@ namespace App.ConnectionSetup
             this.applyButton.ToolStripItemGroupIndex = -1;
             this.applyButton.ToolStripItemText = "applyButton";
             this.applyButton.Tooltip = null;
-            this.applyButton.TooltipDirection = Forms2.TooltipDirection.Right;
+            this.applyButton.TooltipDirection = AdvancedControls.TooltipPlacement.Right;
             this.applyButton.Click += new System.EventHandler(this.applyButton_Click);
             // 
             // StrategyPropertiesScreen

@@ -463,7 +463,7 @@ namespace App.ConnectionSetup
             this.applyButton.ToolStripItemGroupIndex = -1;
             this.applyButton.ToolStripItemText = "advancedButton2";
             this.applyButton.Tooltip = null;
-            this.applyButton.TooltipDirection = Forms2.TooltipDirection.Below;
+            this.applyButton.TooltipDirection = AdvancedControls.TooltipPlacement.Below;
             this.applyButton.TooltipSubButton = null;
             this.applyButton.Click += this.ApplyButton_Click;
 
@@ -486,7 +486,7 @@ namespace App.ConnectionSetup
             this.addToFavoritesButton.ToolStripItemGroupIndex = -1;
             this.addToFavoritesButton.ToolStripItemText = "advancedButton1";
             this.addToFavoritesButton.Tooltip = null;
-            this.addToFavoritesButton.TooltipDirection = Forms2.TooltipDirection.Below;
+            this.addToFavoritesButton.TooltipDirection = AdvancedControls.TooltipPlacement.Below;
             this.addToFavoritesButton.TooltipSubButton = null;
             this.addToFavoritesButton.Click += this.AddToFavoritesButton_Click;
 
@@ -538,7 +538,7 @@ namespace App.ConnectionSetup
             this.editModeButton.ToolStripItemGroupIndex = -1;
             this.editModeButton.ToolStripItemText = "editModeButton";
             this.editModeButton.Tooltip = null;
-            this.editModeButton.TooltipDirection = Forms2.TooltipDirection.Below;
+            this.editModeButton.TooltipDirection = AdvancedControls.TooltipPlacement.Below;
             this.editModeButton.TooltipSubButton = null;
             this.editModeButton.Click += this.EditModeButton_Click;
 

@@ -19,6 +19,8 @@ using OrderEntry2;
 using Resources;
 using App.Shared;
 using NewStyleOrderEntryPanel = OrderEntry.NewStyleOrderEntryPanel;
+// The chart as the scripts' chart host (what the analysis elements are made for).
+using ChartHost = Charting.IChartHost;
 
 namespace App.Panels
 {

@@ -16,6 +16,8 @@ using Resources;
 using Mvc;
 using Commands;
 using ChartElement = Charting.ChartIndicatorBase;
+// The chart as the scripts' chart host (what the analysis elements are made for).
+using ChartHost = Charting.IChartHost;
 
 namespace App.Panels{
     using App.Shared;

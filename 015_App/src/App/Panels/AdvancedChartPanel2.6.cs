@@ -29,6 +29,8 @@ using ChartsExecutorTarget = com.TalnoNor.Trading.controls.ChartsExecutorTarget;
 using DialogResult = System.Windows.Forms.DialogResult;
 using IScreenHost = ChartStyles.ChartPanelContext;
 using ChartElement = Charting.ChartIndicatorBase;
+// The chart as the scripts' chart host (what the analysis elements are made for).
+using ChartHost = Charting.IChartHost;
 
 #endregion
 

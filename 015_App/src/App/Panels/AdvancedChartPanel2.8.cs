@@ -21,6 +21,8 @@ using com.TalnoNor.Trading.controls;
 using com.TalnoNor.Trading.util;
 using LorbeVik.Cache.Instruments;
 using ChartElement = Charting.ChartIndicatorBase;
+// The chart as the scripts' chart host (what the analysis elements are made for).
+using ChartHost = Charting.IChartHost;
 
 namespace App.Panels
 {

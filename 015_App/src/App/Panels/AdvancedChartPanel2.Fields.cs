@@ -66,6 +66,8 @@ namespace App.Panels
 
         private int splitterPosition;
         private Size minimumChartSize;
+        /// <summary>The smallest size at which the chart is shown (the layout piece's name).</summary>
+        private Size minChartSize { get { return minimumChartSize; } set { minimumChartSize = value; } }
         private bool chartVisible;
         private bool autoLoadSymbols;
         private bool toolBarEnabled;
@@ -73,10 +75,22 @@ namespace App.Panels
         private bool analyseToolsVisible;
         private System.Xml.XmlElement panelXmlSettings;
         private System.Xml.XmlElement secondaryXmlSettings;
+        /// <summary>The all-price and time-and-sales panels' settings read from the saved layout before those panels
+        /// exist (applied when they are made), under both pieces' names; and the settings handed to them as a whole.</summary>
+        private System.Xml.XmlElement pendingAllPriceSettings;
+        private System.Xml.XmlElement pendingTimeSalesSettings;
+        private System.Xml.XmlElement allPricePendingSettings { get { return pendingAllPriceSettings; } set { pendingAllPriceSettings = value; } }
+        private System.Xml.XmlElement timeSalesPendingSettings { get { return pendingTimeSalesSettings; } set { pendingTimeSalesSettings = value; } }
+        private System.Xml.XmlElement allPriceXmlSettings;
+        private System.Xml.XmlElement timeSalesXmlSettings;
 
         /// <summary>The tool strip over the chart (the symbol and account lookups, the style and tool buttons).</summary>
         private global::Positions.ButtonPanel toolStrip;
         private Panel panel1;
+        /// <summary>The panel that fills the chart panel (jbInit makes it as panel1; the layout piece puts the tool strip container in it).</summary>
+        private Panel panel { get { return panel1; } set { panel1 = value; } }
+        /// <summary>Set while populate() refills the combo boxes (marks the changes as made by code; no piece reads it yet).</summary>
+        private bool m_populatingComboBoxs;
         private Panel mainChartPanelFiller;
         private ToolStripContainer customToolStripContainer1;
 
@@ -84,6 +98,7 @@ namespace App.Panels
         /// <summary>The chart's order entry under the names the other pieces use.</summary>
         private global::OrderEntry.NewStyleOrderEntryPanel orderEntryPanel { get { return _orderEntry; } set { _orderEntry = value; } }
         private global::OrderEntry.NewStyleOrderEntryPanel _orderEntryPanel { get { return _orderEntry; } set { _orderEntry = value; } }
+        private global::OrderEntry.NewStyleOrderEntryPanel orderEntry { get { return _orderEntry; } set { _orderEntry = value; } }
         private AdvancedOrderEntryPanel orderEntryForm;
         private AllPricePanel allPricePanel;
         private global::Positions.TimeSalesPanel timeSalesPanel;

@@ -208,5 +208,25 @@ namespace App.Panels
         {
             SetPanelPadding(padding);
         }
+
+        /// <summary>The panel takes the new theme (the main window calls it on each docked panel: = ThemeChanged).</summary>
+        public void UpdateTheme()
+        {
+            ThemeChanged();
+        }
+
+        /// <summary>
+        /// The control the panel's table and search bar sit in: the panel itself, whose Padding frames them
+        /// (the panels zero it right after placing the search bar).
+        /// </summary>
+        protected System.Windows.Forms.Control contentPanel
+        {
+            get { return this; }
+        }
+
+        protected System.Windows.Forms.Control ContentPanel
+        {
+            get { return this; }
+        }
     }
 }

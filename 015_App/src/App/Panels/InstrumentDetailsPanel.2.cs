@@ -33,7 +33,7 @@ namespace App.Panels
         /// flattens them into field key to display value. Duplicate keys keep the last row's value.
         /// The account must not be null because its default asset balance is read straight away.
         /// </summary>
-        public static Dictionary<string, string> CreateDetailsDictionary(Instruments2.Instrument instrument, Account account)
+        public static Dictionary<string, string> CreateDetailsDictionary(Instrument instrument, Account account)
         {
             Core2.SessionSettings sett = Core2.AppContext.AppSession().GetSessionSettings();
             VerticalPanelDataProvider2 VerticalPanelDataProvider = new VerticalPanelDataProvider2(sett);

@@ -13,6 +13,7 @@ using OrderEntry;
 using OrderEntry2;
 using Resources;
 using ScalperElements;
+using ButtonPanel = Positions.ButtonPanel;
 
 namespace App.Panels
 {
@@ -20,7 +21,7 @@ namespace App.Panels
     /// Панель вида биржевого стакана.
     /// </summary>
     [ScreenName("LadderViewPanel")]
-    internal class LadderViewPanel : ScalperPanelBase
+    internal partial class LadderViewPanel : ScalperPanelBase
     {
         #region Private members
 

@@ -22,7 +22,7 @@ namespace App.Panels
             // Account choices in the top control narrow the accounts table, and choosing an
             // account in the table narrows the blotter.
             xeh.AccountSelectionChanged += omnibusTopControl_OmnibusAccountsChanged;
-            xei.aahc += omnibusAccountsControl_SelectionChanged;
+            xei.OmnibusSelectedItemChanged += omnibusAccountsControl_SelectionChanged;
 
             ThemeChanged();
         }
@@ -242,7 +242,7 @@ namespace App.Panels
 
             if (xei != null)
             {
-                xei.aahc -= omnibusAccountsControl_SelectionChanged;
+                xei.OmnibusSelectedItemChanged -= omnibusAccountsControl_SelectionChanged;
                 xei.Dispose();
             }
 

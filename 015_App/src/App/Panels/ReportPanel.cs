@@ -1117,7 +1117,7 @@ namespace App.Panels
 
 			// Loading goes through the dock manager before the panel is populated, so the report
 			// types load into a docked control.
-			RssManagement.Application2.DockManager.Instance.LoadPanelIfNotExists(rep, true, false);
+			Application2.DockManager.Instance.LoadPanelIfNotExists(rep, true, false);
 			if (rep != null)
 			{
 				rep.SetPanelMode();

@@ -24,6 +24,7 @@ using Controls2;
 
 using OrderEntry2;
 using ApplicationHost = Charting.UserSession;
+using ButtonPanel = Positions.ButtonPanel;
 
 namespace App.Panels
 {
@@ -109,27 +110,27 @@ namespace App.Panels
 			// Keeps the existing left and top padding and sets a 2-pixel right gap. The bottom
 			// padding takes the old right value, not the old bottom value.
 			this.xfr.Padding = new Padding(this.xfr.Padding.Left, this.xfr.Padding.Top, 2, this.xfr.Padding.Right);
-			this.xfr.agjm = 1;
+			this.xfr.Rows = 1;
 			this.xfr.Height = 26;
 			// The symbol picker must exist before GetTopPanelButtons runs, because the buttons are
 			// added to the toolbar after both pickers.
 			this.xfs = new AccountLookup.AdvancedSymbolLookup(null, (ChartPane)33, this);
 			this.xfs.SetInstrumentTypeFilter(this.xfs.DataProvider.aeyg);
 			this.xfs.Size = new Size(200, 25);
-			ButtonPanel.agki(this.xfs, AutoHideToolstripPanelAlignment.Left);
+			ButtonPanel.SetToolbarPanelAlignment(this.xfs, AutoHideToolstripPanelAlignment.Left);
 			this.xfs.SymbolChanged += this.OnSymbolChanged;
-			this.xfr.axix.Add(this.xfs);
+			this.xfr.Buttons.Add(this.xfs);
 			this.xft = new AccountLookup.AccountLookup2();
 			this.xft.Size = new Size(200, 25);
-			ButtonPanel.agki(this.xft, AutoHideToolstripPanelAlignment.Left);
+			ButtonPanel.SetToolbarPanelAlignment(this.xft, AutoHideToolstripPanelAlignment.Left);
 			this.xft.SelectedItemsChanged += this.OnAccountsChanged;
 			// Starts disabled. PopulateAccounts enables it only once more than one account is
 			// listed.
 			this.xft.ShowEnabled = false;
-			this.xfr.axix.Add(this.xft);
+			this.xfr.Buttons.Add(this.xft);
 			foreach (Control value in this.GetTopPanelButtons())
 			{
-				this.xfr.axix.Add(value);
+				this.xfr.Buttons.Add(value);
 			}
 			base.Controls.Add(this.xfr);
 			// Sending the toolbar to the back lets it dock first, so the other docked content
@@ -233,7 +234,7 @@ namespace App.Panels
 		public override void OnModifierKeyPressed(Keys key, bool isKeyDown)
 		{
 			base.OnModifierKeyPressed(key, isKeyDown);
-			this.xfq?.alag(key, isKeyDown);
+			this.xfq?.OnModifierKeyChanged(key, isKeyDown);
 		}
 
 		public override void preparePopup()
@@ -428,7 +429,7 @@ namespace App.Panels
 			this.xfw.MainButtonGroupLocation = AdvancedButtonGroupLocation.Right;
 			this.xfw.ImageAlign = ContentAlignment.MiddleCenter;
 			this.xfw.Click += this.OnAutoCenterClicked;
-			ButtonPanel.agki(this.xfw, AutoHideToolstripPanelAlignment.Right);
+			ButtonPanel.SetToolbarPanelAlignment(this.xfw, AutoHideToolstripPanelAlignment.Right);
 			list.Add(this.xfw);
 			this.xfx = new AdvancedButton();
 			this.xfx.Style = AdvancedButtonStyle.One;
@@ -436,7 +437,7 @@ namespace App.Panels
 			this.xfx.MainButtonGroupLocation = AdvancedButtonGroupLocation.Right;
 			this.xfx.ImageAlign = ContentAlignment.MiddleCenter;
 			this.xfx.Click += this.OnMouseTradingClicked;
-			ButtonPanel.agki(this.xfx, AutoHideToolstripPanelAlignment.Right);
+			ButtonPanel.SetToolbarPanelAlignment(this.xfx, AutoHideToolstripPanelAlignment.Right);
 			list.Add(this.xfx);
 			return list;
 		}

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using AccountSelection;
 using Core2;
 using PortfolioGroups;
+using PmGroup = PortfolioGroups.AccountGroup;
 
 namespace App.PortfolioManagement
 {
@@ -14,6 +15,9 @@ namespace App.PortfolioManagement
         private readonly List<IItemListener> itemListeners;
 
         private PmGroup group;
+
+        /// <summary>The group this row shows (the groups panel hands it on when the row is selected, and deletes it from the row).</summary>
+        public PmGroup Model => group;
 
         /// <summary>
         /// Leaves group null, so ItemId and the value getters would throw if they were used on this
@@ -30,7 +34,7 @@ namespace App.PortfolioManagement
             this.group = group;
         }
         
-        public string ItemId => group.GetId().ToString();
+        public string ItemId => group.Id.ToString();
 
         /// <summary>
         /// Duplicate listeners are ignored.
@@ -58,7 +62,7 @@ namespace App.PortfolioManagement
                 case 0:
                     return string.Empty;
                 case 1:
-                    return group.GetName();
+                    return group.Name;
                 case 2:
                     return group.GetModelName();
                 case 3:
@@ -78,10 +82,10 @@ namespace App.PortfolioManagement
             switch (column)
             {
                 case 0:
-                    return group.IsActive();
+                    return group.IsActive;
                 case 2:
                     // Column 2 displays the model name as its text, but its value is the model id.
-                    return group.GetModelId();
+                    return group.ModelId;
                 default:
                     return string.Empty;
             }

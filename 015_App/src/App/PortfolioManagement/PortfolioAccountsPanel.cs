@@ -14,6 +14,8 @@ using PortfolioGroups;
 using Positions;
 using QuickTableControls;
 using Resources;
+using TablePanel = App.Panels.ApplicationPanelBase;
+using PmGroup = PortfolioGroups.AccountGroup;
 
 namespace App.PortfolioManagement
 {
@@ -28,6 +30,9 @@ namespace App.PortfolioManagement
         private AdvancedButton addButton;
 
         private PmGroup currentGroup;
+
+        /// <summary>The panel's application context (= the base's application): its AccountData and session settings.</summary>
+        private Core2.AppContext session => application;
 
         public event Action ActiveAccountsChanged;
 
@@ -186,8 +191,8 @@ namespace App.PortfolioManagement
 
             // Only the PmAccounts returned by AddAccounts are appended to the table. Rows already
             // shown are left as they are.
-            var selectedPmAccounts = currentGroup.AddAccounts(selectedAccounts.Select(x => x.AccountId).ToList(), false);
-            currentGroup.Save();
+            var selectedPmAccounts = currentGroup.CreateAccounts(selectedAccounts.Select(x => x.AccountId).ToList(), false);
+            currentGroup.NotifyChanged();
             PopulateAccounts(selectedPmAccounts);
         }
 
@@ -376,14 +381,14 @@ namespace App.PortfolioManagement
         /// </summary>
         private void OnAccountAssigned(int modelId, string accountId)
         {
-            if (currentGroup != null && currentGroup.GetModelId() == modelId)
+            if (currentGroup != null && currentGroup.ModelId == modelId)
             {
                 // Nothing is saved when AddAccounts creates no accounts. PopulateAccounts still
                 // runs and raises ActiveAccountsChanged.
-                var createdPmAccounts = currentGroup.AddAccounts(new List<string> { accountId }, true);
+                var createdPmAccounts = currentGroup.CreateAccounts(new List<string> { accountId }, true);
                 if (createdPmAccounts.Count > 0)
                 {
-                    currentGroup.Save();
+                    currentGroup.NotifyChanged();
                 }
 
                 PopulateAccounts(createdPmAccounts);

@@ -6,6 +6,7 @@ using System.Drawing;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.PortfolioManagement.Groups;
 using PortfolioGroups;
+using PmGroup = PortfolioGroups.AccountGroup;
 
 namespace App.PortfolioManagement
 {

@@ -18,6 +18,7 @@ using QuickTableControls;
 using TableRow = QuickTableControls.TableRow;
 using TooltipController = Controls2.TooltipController;
 using ComboItem = com.TalnoNor.Trading.util.Utils.ComboItem;
+using PmGroup = PortfolioGroups.AccountGroup;
 
 namespace App.PortfolioManagement
 {
@@ -246,13 +247,13 @@ namespace App.PortfolioManagement
                 // by whether a model is assigned (-1 means none), and then resets the cell's style
                 // and row colour.
                 case 0:
-                    if (row.Model.getModelId() == -1) AdvancedMessageBox.ShowWithFocus(Localizer.GetString("panel.PortfolioManagement.GroupsPanel.Confiramtion.Rebalancing.NoModelAssignment"), null, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
+                    if (row.Model.ModelId == -1) AdvancedMessageBox.ShowWithFocus(Localizer.GetString("panel.PortfolioManagement.GroupsPanel.Confiramtion.Rebalancing.NoModelAssignment"), null, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
                     else AdvancedMessageBox.ShowWithFocus(Localizer.GetString("panel.PortfolioManagement.GroupsPanel.Confiramtion.Rebalancing.RequiredChangeModel"), null, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
                     
                     RevertGroupData();
                     return;
                 case 3:
-                    if (AdvancedMessageBox.ShowWithFocus($"{Localizer.GetString("panel.PortfolioManagement.GroupsPanel.Confiramtion.DeleteGroup.Text")} ({row.Model.getName()})", Localizer.GetString("panel.PortfolioManagement.GroupsPanel.Confiramtion.DeleteGroup.Header"), MessageBoxButtons.OKCancel, AdvancedMessageBoxIcon.Question, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None) ==
+                    if (AdvancedMessageBox.ShowWithFocus($"{Localizer.GetString("panel.PortfolioManagement.GroupsPanel.Confiramtion.DeleteGroup.Text")} ({row.Model.Name})", Localizer.GetString("panel.PortfolioManagement.GroupsPanel.Confiramtion.DeleteGroup.Header"), MessageBoxButtons.OKCancel, AdvancedMessageBoxIcon.Question, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None) ==
                         DialogResult.OK)
                     {
                         var manager = GroupManager;
@@ -264,7 +265,7 @@ namespace App.PortfolioManagement
                             row.Model.close();
                             manager.removeGroup(row.Model);
                             
-                            PositionStore.RemoveRow(row.Model.getId().ToString());
+                            PositionStore.RemoveRow(row.Model.Id.ToString());
                             return;
                         }
                         // Shown only when the user confirmed the delete but no manager could be
@@ -376,9 +377,9 @@ namespace App.PortfolioManagement
                         col.dataSet.Add(new ComboItem(Localizer.GetString("AdditionalProperty.None"), -1));
                         // The model list is read again on every call, so restyling rows after a
                         // model event picks up new or renamed models.
-                        foreach (var model in PmGroup.GetModelsList())
+                        foreach (var model in PmGroup.GetAllModels())
                         {
-                            col.dataSet.Add(new ComboItem(model.getName(), model.getId()));
+                            col.dataSet.Add(new ComboItem(model.Name, model.PortfolioId));
                         }
                         break;
                     case 3:
@@ -569,7 +570,7 @@ namespace App.PortfolioManagement
                 InitTableRow(row);
                 // A group whose model changed has its selection reset to -1 ("None"). The -1
                 // differs from any real id, so the early return for "same model" does not apply.
-                if ((row.entry as GroupTableItem).Model.getModelId() == model.getId()) SearchControlOnOnTotalChanged(null, row.entry, 2, -1, -1);
+                if ((row.entry as GroupTableItem).Model.ModelId == model.getId()) SearchControlOnOnTotalChanged(null, row.entry, 2, -1, -1);
             }
         }
 
@@ -581,7 +582,7 @@ namespace App.PortfolioManagement
                 // Every row is restyled, so the model combo lists stay in step with the current
                 // models. Only rows that use the updated model are refreshed.
                 InitTableRow(row);
-                if ((row.entry as GroupTableItem)?.Model != null && (row.entry as GroupTableItem).Model.getModelId() == model.getId())
+                if ((row.entry as GroupTableItem)?.Model != null && (row.entry as GroupTableItem).Model.ModelId == model.getId())
                 {
                     row.RefreshColumns(row.entry);
                     needRefresh = true;

@@ -29,6 +29,12 @@ namespace TalnoNor.Workspaces
             get { return lkc; }
         }
 
+        /// <summary>The window of the workspace, under the name the side bar uses for its bounds.</summary>
+        public WorkspaceForm Form
+        {
+            get { return lkc; }
+        }
+
         /// <summary>
         /// The form that owns the workspace's dialogs and floating windows.
         /// </summary>

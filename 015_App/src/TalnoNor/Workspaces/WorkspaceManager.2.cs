@@ -106,6 +106,12 @@ namespace TalnoNor.Workspaces
             get { return ActiveWorkspace; }
         }
 
+        /// <summary>The main window's workspace the side bar places its panels over (the active one).</summary>
+        public Workspace MainWorkspace
+        {
+            get { return ActiveWorkspace; }
+        }
+
         public Workspace Layout
         {
             get { return ActiveWorkspace; }

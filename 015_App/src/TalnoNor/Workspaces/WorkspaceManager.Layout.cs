@@ -30,6 +30,13 @@ namespace TalnoNor.Workspaces
             set { IsLayoutSuspended = value; }
         }
 
+        /// <summary>The same hold under the events toolbar's name (held while it makes its pop-up outside the workspaces).</summary>
+        public bool isInternalEvent
+        {
+            get { return IsLayoutSuspended; }
+            set { IsLayoutSuspended = value; }
+        }
+
         /// <summary>The same hold under the grid panel's name (held while it builds its child panels).</summary>
         public bool IsCreatingPanels
         {

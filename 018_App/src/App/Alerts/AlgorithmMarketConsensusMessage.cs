@@ -25,6 +25,11 @@ namespace App.Alerts
 			set => this.sellers = value;
 		}
 
+		/// <summary>The consensus panel's "top long" and "top short" tables (Buyers / Sellers).</summary>
+		public List<InstrumentRoute> GetLongEntries() => Buyers;
+
+		public List<InstrumentRoute> GetShortEntries() => Sellers;
+
 		public AlgorithmMarketConsensusMessage()
 		{
 			this.Code = CODE_SELVIFEN_ALGORITHM_MARKET_CONSENSUNS_MESSAGE;

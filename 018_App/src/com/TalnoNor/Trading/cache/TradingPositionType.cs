@@ -18,6 +18,12 @@ namespace com.TalnoNor.Trading.cache
         /// kept per side (gross, long and short apart).</summary>
         Net = OnePosition,
         Hedge = MultyPosition,
-        Gross = MultyPositionPerSide
+        Gross = MultyPositionPerSide,
+
+        /// <summary>The position strip's exchange and FIFO kinds, whose server codes are not known here: negative,
+        /// so no byte the server sends is taken for one of them.</summary>
+        Exchange = -1,
+        Fifo = -2,
+        FIFO = Fifo
     }
 }

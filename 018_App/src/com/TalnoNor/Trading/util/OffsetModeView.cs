@@ -25,6 +25,9 @@ namespace com.TalnoNor.Trading.util
         DefaultPoints = Points,
         FractionInTick = TicksFractionalForForex,
         DefaultAbs = TicksFractionalForForex,
-        PiPs = Pips
+        PiPs = Pips,
+        // The offset view of option instruments (their P/L in ticks is shown as a price, in points); a view of
+        // its own, which the user's offset setting is compared with.
+        View_For_Optionts = 4
     }
 }

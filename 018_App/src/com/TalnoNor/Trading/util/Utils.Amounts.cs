@@ -20,6 +20,29 @@ namespace com.TalnoNor.Trading.util
             return global::Trading.Orders.LotLimits.FormatVolume(instrument, amount, inLots);
         }
 
+        /// <summary>The position strip's text for a count that is not set (the "---" it shows for an empty side).</summary>
+        public const string unsetCntString = "---";
+
+        /// <summary>The position strip's expanded layout, in which its numbers are always shortened (off unless set).</summary>
+        public static bool isExpandedLayout;
+
+        /// <summary>
+        /// A number's text as it is, or, when it must be shortened, its short form (1.5K, 2.3M: AbbreviateVolume
+        /// with one decimal); a value under a thousand keeps its text.
+        /// </summary>
+        public static string truncateNumbers(double value, string text, bool shorten)
+        {
+            if (shorten)
+            {
+                (bool abbreviated, string shortText) = AbbreviateVolume(value, 1);
+                if (abbreviated)
+                {
+                    return shortText;
+                }
+            }
+            return text;
+        }
+
         /// <summary>Five seconds in DateTime ticks (compared with a difference of Ticks).</summary>
         public const long FIVE_SECONDS = 5 * TimeSpan.TicksPerSecond;
 

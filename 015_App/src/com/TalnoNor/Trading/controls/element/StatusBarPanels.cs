@@ -162,7 +162,7 @@ namespace com.TalnoNor.Trading.controls.element
 
 			foreach (var info in tzInfo)
 			{
-				var id = AppPaths.Localization.GetText("screen.TimeZoneSelector.ZoneId." + info.Id, new string[] { Utils.GetTimeZoneLabel(info) }, null);
+				var id = AppPaths.Localization.GetText("screen.TimeZoneSelector.ZoneId." + info.Id, new string[] { GetTimeZoneLabel(info) }, null);
 				// When the lookup returns the key itself, there is no localized name, so the
 				// system display name is used instead.
 				id = id == ("screen.TimeZoneSelector.ZoneId." + info.Id) ? info.DisplayName : id;

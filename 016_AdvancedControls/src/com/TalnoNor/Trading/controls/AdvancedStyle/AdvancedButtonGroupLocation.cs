@@ -18,6 +18,8 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle {
 		Single = None,
 		Default = None,
 		NONE = None,
+		// An element on its own, framed on both sides.
+		Both = None,
 		// Above the control (where a numeric box shows its next allowed value).
 		AtTop = 4
 	}

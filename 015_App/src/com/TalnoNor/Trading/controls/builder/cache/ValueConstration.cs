@@ -7,6 +7,12 @@ using System.Web;
 using System.Xml;
 using FontStyle = System.Drawing.FontStyle;
 using StringAlignment = System.Drawing.StringAlignment;
+// The optimizer scores each backtest with its constraints: FinanceOptimizer.ProcessResult calls
+// constraint.Calculate(result, this) with the finished BacktestResult and itself, whose
+// GetTargetValue(BacktestResult, Target) reads the target; the strategy is its IAccountPerformItems.
+using BacktestResultFile = BuilderPanels.BacktestResult;
+using OptimizationTask = Optimization.FinanceOptimizer;
+using Strategy = Performance.IAccountPerformItems;
 
 namespace com.TalnoNor.Trading.controls.builder.cache
 {

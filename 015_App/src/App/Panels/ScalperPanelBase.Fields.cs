@@ -1,0 +1,39 @@
+using System.Windows.Forms;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+using LorbeVik.Cache.Instruments;
+
+namespace App.Panels
+{
+	/// <summary>
+	/// The scalper panels' shared parts: the top strip (xfr) with the symbol and account lookups and the right-hand
+	/// autocenter and mouse-trading buttons, the scalper control the derived panel puts below it, the autocenter menu
+	/// item, the account login and the instrument a saved layout asks for until they are applied, and the flag set
+	/// while the panel populates. The ladder view names the scalper control ViewPanelContent, the autocenter item
+	/// autoCenterPopup and the strip advancedToolStripPanel.
+	/// </summary>
+	internal abstract partial class ScalperPanelBase
+	{
+		private Positions.ButtonPanel xfr;
+		protected Positions.ButtonPanel advancedToolStripPanel => xfr;
+
+		private AccountLookup.AdvancedSymbolLookup xfs;
+		private AccountLookup.AccountLookup2 xft;
+
+		protected Scalper.ScalperControlBase ViewPanelContent;
+		private Scalper.ScalperControlBase xfq
+		{
+			get { return ViewPanelContent; }
+			set { ViewPanelContent = value; }
+		}
+
+		private AdvancedButton xfw;
+		private AdvancedButton xfx;
+
+		protected ToolStripMenuItem autoCenterPopup;
+		private ToolStripMenuItem xfp => autoCenterPopup;
+
+		private string xfu;
+		private InstrumentDescription xfv;
+		private bool zcb;
+	}
+}

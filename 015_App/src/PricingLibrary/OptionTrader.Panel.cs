@@ -1,0 +1,17 @@
+namespace PricingLibrary
+{
+	public partial class OptionTrader
+	{
+		/// <summary>The panel's lots setting reaches the trader's views (= ShowLots).</summary>
+		public void UpdateSettings(bool showLots)
+		{
+			ShowLots = showLots;
+		}
+
+		/// <summary>The panel is being filled: the trader starts its updates and loads the chain (= StartUpdates).</summary>
+		public void Populate()
+		{
+			StartUpdates();
+		}
+	}
+}

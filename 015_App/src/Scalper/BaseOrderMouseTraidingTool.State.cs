@@ -1,0 +1,56 @@
+using System.Collections.Generic;
+using System.Drawing;
+
+namespace Scalper
+{
+	/// <summary>
+	/// The state of the mouse-trading tools (declared nowhere, set and read in BaseOrderMouseTraidingTool.cs): the
+	/// renderer a tool belongs to (given to its constructor), its state, the text format and brush ThemeChanged makes,
+	/// the icon button's area and left edge, the active/inactive back brushes, the SL/TP badge brushes, a collection's
+	/// tools, a split tool's order and position groups and a position tool's position.
+	/// </summary>
+	internal abstract partial class BaseTradingTool
+	{
+		protected ScalperRenderers.MouseTradingRenderer renderer;
+		internal ScalperRenderers.MouseTradingRenderer TradingRenderer => renderer;
+		// The theme's images of the tools, loaded by LoadImages.
+		protected static Image positionImage;
+		protected static Image orderImage;
+		protected static Image closeImage;
+		protected static Image arrowImage;
+		private ToolState state;
+		protected StringFormat textFormat;
+		protected SolidBrush textBrush;
+	}
+
+	internal abstract partial class IconTool
+	{
+		protected Rectangle buttonRect;
+		protected int iconLeft;
+		protected SolidBrush activeBrush;
+		protected SolidBrush inactiveBrush;
+	}
+
+	internal abstract partial class OrderLevelTool
+	{
+		protected SolidBrush slTpBrush;
+		protected SolidBrush slTpTextBrush;
+	}
+
+	internal abstract partial class ToolCollection<VisualTradingToolType>
+	{
+		protected List<VisualTradingToolType> tools = new List<VisualTradingToolType>();
+	}
+
+	internal partial class SplitTool
+	{
+		private ToolGroup orderTools;
+		private PositionGroupTool positionTools;
+	}
+
+	internal partial class PositionTool
+	{
+		// Read by the base's ParentBaseOrderPosition and by a position group's close.
+		internal IPosition position;
+	}
+}

@@ -1,0 +1,53 @@
+using System.Drawing;
+
+namespace Scalper2
+{
+    /// <summary>
+    /// The settings under the names the ladder's renderers read them by: the main text font (PriceFont, Font),
+    /// the high/low price cell and font brushes, and the bid/ask brushes of the high-low bar's labels and ends,
+    /// which take the ladder's best bid/ask cell and font colours of the current theme.
+    /// </summary>
+    internal partial class ScalperGeneralSettings
+    {
+        private SolidBrush bidBackBrush;
+        private SolidBrush bidForeBrush;
+        private SolidBrush askBackBrush;
+        private SolidBrush askForeBrush;
+
+        public Font PriceFont => textFont;
+
+        public Font Font => textFont;
+
+        public SolidBrush HighPriceCellBrush => highBrush;
+
+        public SolidBrush HighPriceFontBrush => highFontBrush;
+
+        public SolidBrush LowPriceCellBrush => lowBrush;
+
+        public SolidBrush LowPriceFontBrush => lowFontBrush;
+
+        public SolidBrush BidBackBrush => bidBackBrush;
+
+        public SolidBrush BidForeBrush => bidForeBrush;
+
+        public SolidBrush AskBackBrush => askBackBrush;
+
+        public SolidBrush AskForeBrush => askForeBrush;
+
+        // The fill of a row of kind Animate. The ladder's rebuild marks no row Animate, so nothing draws with it and
+        // it is given no colour.
+        private SolidBrush animationBrush;
+
+        public SolidBrush AnimationBrush => animationBrush;
+
+        /// <summary>Rebuilds the bid/ask brushes from the theme; ThemeChanged calls it.</summary>
+        private void BidAskThemeChanged()
+        {
+            var colors = Core2.AppContext2.Current2().ThemeColors.Colors;
+            bidBackBrush = new SolidBrush(colors.ScalperPriceRendererBestBidCellColor);
+            bidForeBrush = new SolidBrush(colors.ScalperPriceRendererBestBidFontColor);
+            askBackBrush = new SolidBrush(colors.ScalperPriceRendererBestAskCellColor);
+            askForeBrush = new SolidBrush(colors.ScalperPriceRendererBestAskFontColor);
+        }
+    }
+}

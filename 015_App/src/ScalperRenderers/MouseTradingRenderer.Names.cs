@@ -1,0 +1,40 @@
+using System.Collections.Concurrent;
+using System.Drawing;
+
+namespace ScalperRenderers
+{
+    /// <summary>
+    /// The column's one text font (the theme's default font, set again by the control from the saved main text font)
+    /// under the names the control sets it by (TextFont) and the tools draw with it (ToolFont, Font).
+    /// </summary>
+    internal partial class MouseTradingRenderer
+    {
+        public Font TextFont
+        {
+            get { return font; }
+            set { font = value; }
+        }
+
+        public Font ToolFont => font;
+
+        public Font Font => font;
+
+        // The renderer of the opposite side (scalperRenderer): the control sets it as TotalVolumeRenderer, the tools
+        // place and remove their twin tools on it as LinkedRenderer, PairedRenderer and CompanionRenderer.
+        public MouseTradingRenderer TotalVolumeRenderer
+        {
+            get { return scalperRenderer; }
+            set { scalperRenderer = value; }
+        }
+
+        public MouseTradingRenderer LinkedRenderer => scalperRenderer;
+
+        public MouseTradingRenderer PairedRenderer => scalperRenderer;
+
+        public MouseTradingRenderer CompanionRenderer => scalperRenderer;
+
+        // The prices the tools were placed at before a drag, by tool id (toolIdToPriceCollection), which the order
+        // tools read to put their cells back.
+        public ConcurrentDictionary<string, double> InitialPrices => toolIdToPriceCollection;
+    }
+}
