@@ -19,9 +19,10 @@ namespace AccountDetails
     using MarketConsensusMessage = App.Alerts.AlgorithmMarketConsensusMessage;
 
     /// <summary>
-    /// The consensus panel's parts (made in its constructor and CreateMenuItems) and its state: the
-    /// algorithm chosen in the filter strip, which of the two tables (top long, top short) had the
-    /// selection last and its instrument, and the newest consensus message waiting to be drawn.
+    /// The consensus panel's parts (made in its constructor and CreateMenuItems; the Symbol Info item
+    /// is the panel base's) and its state: the algorithm chosen in the filter strip, which of the two
+    /// tables (top long, top short) had the selection last and its instrument, and the newest
+    /// consensus message waiting to be drawn.
     /// </summary>
     public partial class MarketConsensusPanel
     {
@@ -36,8 +37,6 @@ namespace AccountDetails
         private PanelContextMenu ShortContextMenu;
         private ToolStripMenuItem NewOrderMenuItem;
         private ToolStripMenuItem AdvancedChartMenuItem;
-        /// <summary>Shown in the tables' menus when set; the panel itself makes no such item.</summary>
-        private ToolStripMenuItem SymbolInfoMenuItem;
 
         private MarketConsensusAlgorithm selectedInstrument;
         private bool isLongSelected;

@@ -362,7 +362,7 @@ namespace AccountDetails
             PanelContextMenu dataGridView_CheckTemplateContextMenu = ((table != LongTable) ? ShortContextMenu : LongContextMenu);
             // Menu actions are enabled only while a row with data is selected in the clicked
             // table.
-            ActionResult result = ((table.SelectedGridRows.FirstOrDefault()?.TemplateDataItem != null) ? ActionResult.Allowed() : ActionResult.NotAllowed(IsAllowedResponceReason.NotAllowedNoInstrumentSelected));
+            ActionResult result = ((table.SelectedGridRows.FirstOrDefault()?.TemplateDataItem != null) ? ActionResult.CreateAllowed() : ActionResult.NotAllowed(IsAllowedResponceReason.NotAllowedNoInstrumentSelected));
             MenuItemHelper.ApplyActionResult(NewOrderMenuItem, result);
             MenuItemHelper.ApplyActionResult(AdvancedChartMenuItem, result);
             dataGridView_CheckTemplateContextMenu.Items.AddRange(new ToolStripItem[2]

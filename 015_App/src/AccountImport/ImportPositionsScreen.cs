@@ -228,7 +228,7 @@ namespace AccountImport
                         var poaAcc = AppContext.AppSession().AccountData.GetUsers().FindUser(value);
                         // A user who is not found is stored as "-1" rather than left empty. An
                         // empty cell leaves the earlier value unchanged.
-                        importedPosition.PowerOfAttorney = poaAcc != null ? FeatureFlags.GetPowerOfAttorney(poaAcc.Pin, importedPosition.TradingAccount) : "-1";
+                        importedPosition.PowerOfAttorney = poaAcc != null ? OrderTypes.PowerOfAttorneyService.ResolveUserId(poaAcc.Pin, importedPosition.TradingAccount) : "-1";
                     }
                     return new ItemUpdateResult(true, string.Empty);
                 case 4://OpenTime

@@ -141,6 +141,12 @@ namespace AccountLookup
         /// <summary>The kinds of instruments offered (options, forwards, portfolio instruments ...).</summary>
         public SymbolOptions2 InstrumentTypeMask { get; set; } = SymbolOptions2.All | SymbolOptions2.Portfolio;
 
+        /// <summary>InstrumentTypeMask under its hashed name (the scalper panel hands it back to SetInstrumentTypeFilter).</summary>
+        public SymbolOptions2 aeyg
+        {
+            get { return InstrumentTypeMask; }
+        }
+
         /// <summary>The instrument types offered (null: all).</summary>
         public HashSet<InstrumentTypeEnum> InstrumentTypes { get; set; }
 

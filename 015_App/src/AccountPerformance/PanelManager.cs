@@ -742,7 +742,7 @@ typeof(TradeItem)
 				// Having at least one account counts as the right to open news. With no accounts,
 				// NEWSPANEL falls through to the later branches and ends with a null result or an
 				// external component.
-				bool hasRightForAccessModules = app.security.DCache.AccountList.GetSortedValues().Count > 0;
+				bool hasRightForAccessModules = app.security.DCache.AccountCache.GetAccounts().Count > 0; // (the cache's account list)
 
 				if (name == "NAME_TERCERACHART_PANEL" || name == "CHARTPANEL")
 				{

@@ -9,6 +9,10 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using FlatPanel = TradingIdeas2.FlatPanel;
+// The selector's one member of its kind is ThemeChanged: the theme mark.
+using ITranslatable = Resources.IThemeable;
+// The preview strip's outline (a rectangle with square corners).
+using DrawHelperController = Assets.GraphicsUtils;
 
 namespace ChartControls
 {

@@ -289,7 +289,7 @@ namespace ControlLayout
                 var message = AppPaths.Localizer.GetString("property.general.DisableInactivityPeriod.confirmation.message");
                 var caption = AppPaths.Localizer.GetString("property.general.DisableInactivityPeriod.confirmation.caption");
 
-                var result = MessageBoxHelper.Show(message, caption, MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.None, true, null, null, true, "", DialogFlags.None) == DialogResult.Yes;
+                var result = MessageBoxHelper.ShowWithFocus(message, caption, MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.None, true, null, null, true, "", DialogFlags.None) == DialogResult.Yes; // (the message box's ten-argument form)
 
                 mainProperty.SetValue(result);
             }

@@ -46,6 +46,12 @@ namespace Core2
             ApplyValidation(item, result, null);
         }
 
+        /// <summary>The same (enable by the result, its reason as the tooltip) under the market consensus panel's name.</summary>
+        public static void ApplyActionResult(ToolStripItem item, TradeAccessResult result)
+        {
+            ApplyCheck(item, result);
+        }
+
         /// <summary>The combined result of several checks: a blocked set disables the item and shows its first reason.</summary>
         public static void ApplyCheck(ToolStripItem item, TradeAccessResultSet result)
         {

@@ -14,6 +14,7 @@ using Grid;
 using ListViews;
 using Orders2;
 using TradeSelectors;
+using QuickTableRowBase = global::Accounts.TableItemBase;
 
 namespace Dividends
 {
@@ -331,6 +332,7 @@ namespace MarketConsensus
 {
 	using MarketConsensusAlgorithm = Algorithms.AlgorithmInfo;
 	using MarketConsensusData = Algorithms.InstrumentRoute;
+	using GridRow = QuickTableControls.TableRow;
 	public sealed class MarketConsensusFilter : BasicListViewItemVC<MarketConsensusAlgorithm>, IComparable<BasicListViewItemVC<MarketConsensusAlgorithm>>, IEquatable<BasicListViewItemVC<MarketConsensusAlgorithm>>, IViewComponentDataConstructor<MarketConsensusAlgorithm>
 	{
 		private static Brush defaultBrush;

@@ -11,6 +11,8 @@ using System.Windows.Forms;
 using System.Xml;
 using LorbeVik.Cache.Instruments;
 using ILocalizableComponent = com.TalnoNor.Trading.commons.external.ILocalizableComponent;
+// A component that follows the theme: the program's IThemeable (its ThemeChanged() is what the panel calls).
+using ThemeAwareComponent = Resources.IThemeable;
 
 namespace ExternalComponentPanels
 {
@@ -265,7 +267,8 @@ namespace ExternalComponentPanels
             {
                 // Start from the current properties and overwrite by name, so properties missing
                 // from the incoming XML keep their current values.
-                Hashtable htProperties = PropertyItem.GenerateHTFromProperties(Properties);
+                // (DynProperty.ToHashtable: the properties by name, the later of a name winning.)
+                Hashtable htProperties = PropertyItem.ToHashtable(Properties);
 
                 for (int i = 0; i < value.ChildNodes.Count; i++)
                 {
@@ -456,8 +459,9 @@ namespace ExternalComponentPanels
         /// <param name="dispMode"></param>
         public override void SetPanelMode(FormActivation.PanelState? dispMode = null)
         {
-            // The requested mode is ignored; this panel is always set to NORMAL.
-            this.dispMode = FormActivation.PanelState.NORMAL;
+            // The requested mode is ignored; this panel is always set to NORMAL (the base's mode
+            // field, statusKind, which its SetPanelMode sets from dispMode).
+            this.statusKind = FormActivation.PanelState.NORMAL;
         }
 
         /// <summary>

@@ -42,7 +42,7 @@ namespace HeatMap
             set { tabStrip.TabItemsBackgroundColor = value; }
         }
 
-        public Forms2.TooltipDirection TooltipDirection
+        public AdvancedControls.TooltipPlacement TooltipDirection
         {
             get { return tabStrip.TooltipDirection; }
             set { tabStrip.TooltipDirection = value; }
@@ -107,7 +107,7 @@ namespace HeatMap
             tabStrip.TabIndex = 0;
             tabStrip.TabItemsBackgroundColor = Color.Empty;
             tabStrip.Text = "_toolbarTabStrip";
-            tabStrip.TooltipDirection = Forms2.TooltipDirection.Auto;
+            tabStrip.TooltipDirection = AdvancedControls.TooltipPlacement.Auto;
             tabStrip.addButton.Visible = false;
             tabStrip.WidthStyle = AdvancedTabWidthStyle.FillStripWidth;
             // Selection changes made inside the strip itself, such as a click on a tab, also reach

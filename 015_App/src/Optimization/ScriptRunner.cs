@@ -52,6 +52,8 @@ namespace Optimization
         internal event ModuleLocationHandler CurrentLineChanged;
         internal event LineEventHandler LineReported;
         internal event EventHandler Finished;
+        /// <summary>A text message of the run (the back tester panel listens for it).</summary>
+        internal event Resources.MessageHandler MessageReceived;
         internal event EventHandler ProgramFinished;
 
         /// <summary>True from the start of a run until it is stopped or finishes.</summary>

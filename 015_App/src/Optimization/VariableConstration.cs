@@ -5,6 +5,8 @@ using System.Xml;
 using StringAlignment = System.Drawing.StringAlignment;
 
 using com.TalnoNor.Trading.controls.builder.cache;
+using BacktestResultFile = BuilderPanels.BacktestResult;
+using OptimizationTask = Optimization.FinanceOptimizer;
 
 namespace Optimization
 {

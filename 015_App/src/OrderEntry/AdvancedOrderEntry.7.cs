@@ -619,7 +619,7 @@ namespace OrderEntry
 			// Only positions on the currently selected symbol and account are counted (all of the
 			// position book's positions are filtered); references are compared, so an equal but
 			// distinct instrument object does not match.
-			var    ls = Core2.AppContext.AppSession().AccountData.GetPositionCache().Positions.OfType<IPosition>().Where(pos => ((PositionInfo)pos).GetSymbol() == instrument && ((PositionInfo)pos).GetAccount() == account).ToList();
+			var    ls = Core2.AppContext.AppSession().AccountData.GetPositionCache().Positions.OfType<IPosition>().Where(pos => ((PositionInfo)pos).GetInstrument() == instrument && ((PositionInfo)pos).GetAccount() == account).ToList();
 
 			double result = 0;
 			// With no matching position the result stays 0, and ApplyPositionQuantity then leaves

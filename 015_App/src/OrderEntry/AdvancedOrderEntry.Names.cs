@@ -333,5 +333,17 @@ namespace OrderEntry
 			get { return selectedAccountLogin; }
 			set { selectedAccountLogin = value; }
 		}
+
+		/// <summary>
+		/// Fills the entry from an order's parameters (= ApplyParams), as the chart panel calls it
+		/// for its embedded order entry after a visual trading action.
+		/// </summary>
+		public void UpdateParams(Instruments2.OrderParameters param) { ApplyParams(param); }
+
+		/// <summary>
+		/// Asks for the margin/risk figures to be worked out again (= RequestRecalculation: only
+		/// flags the request), as the chart panel does on each of its recalculations.
+		/// </summary>
+		public void Recalculate() { RequestRecalculation(); }
 	}
 }

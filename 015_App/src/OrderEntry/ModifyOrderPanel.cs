@@ -720,8 +720,9 @@ namespace OrderEntry
 			IPosition position = orderPosition as IPosition;
 			if (position != null)
 			{
-				// A position with no current price, or a NaN one, shows N/A in place of a number.
-				if (position.HasCurrentPrice && !double.IsNaN(((BaseOrderPosition)position).GetCurrentPrice()))
+				// A position with no current price (HasQuote: none applied from a quote yet), or a NaN
+				// one, shows N/A in place of a number.
+				if (position.HasQuote && !double.IsNaN(((BaseOrderPosition)position).GetCurrentPrice()))
 				{
 					marketPriceValue.Text = ((BaseOrderPosition)position).GetInstrument().formatPrice(((BaseOrderPosition)position).GetCurrentPrice(), true);
 				}

@@ -41,7 +41,7 @@ namespace OrderEntry
         public ModifyOrderPanel2(Order order, CancelRequest cancelRequestObject, bool isByGroup) : base(order, cancelRequestObject, isByGroup)
         {
             // This subscribes to order changes. Dispose removes the handler.
-            Core2.AppContext.AppSession().AccountData.GetOrders().AddOrderChangedHandler(new DataEventHandler(OnOrderChanged));
+            Core2.AppContext.AppSession().AccountData.GetOrders().OrderChanged += new DataEventHandler(OnOrderChanged);
             // The quantity input is locked out of percent mode.
             lotsInput.LockPercent = QuantityMode.Locked;
             lotsInput.UpdateMaxQuantity();
@@ -171,7 +171,7 @@ namespace OrderEntry
                 // appears once. Empty group ids are skipped below.
                 var existingLinkedOrderIds = new HashSet<string>();
 
-                foreach (Order order in _modifyOrder.GetConnection().GetOrders().GetAll())
+                foreach (Order order in _modifyOrder.GetConnection().GetOrders().GetOrders())
                 {
                     if (order.GetAccount() == _modifyOrder.GetAccount())
                     {
@@ -416,8 +416,8 @@ namespace OrderEntry
             rowPositions.Add(OrderPanelRow.Duration, 0);
 
             // The bind row is added only when binding is permitted for the account, the order is
-            // not a group order and the localizer has no "bind_to" key.
-            if(_modifyOrder.GetConnection().GetPermissions().IsAllowed("FUNCTION_BINDEDORDERS", _modifyOrder.GetAccount()) && !_modifyOrder.IsGroupOrder() && !Localizer.ContainsKey("screen.modifyOrder.bind_to"))
+            // not a group order (HasGroup: it carries a group id) and the localizer has no "bind_to" key.
+            if(_modifyOrder.GetConnection().GetPermissions().IsAllowed("FUNCTION_BINDEDORDERS", _modifyOrder.GetAccount()) && !_modifyOrder.HasGroup() && !Localizer.ContainsKey("screen.modifyOrder.bind_to"))
             {
                 mainPanel.Controls.Add(bindToLabel);
                 mainPanel.Controls.Add(bindToComboBox);
@@ -577,7 +577,7 @@ namespace OrderEntry
         {
             base.Dispose(disposing);
             // The handler is removed after the base class has been disposed.
-            Core2.AppContext.AppSession().AccountData.GetOrders().RemoveOrderChangedHandler(new DataEventHandler(OnOrderChanged));
+            Core2.AppContext.AppSession().AccountData.GetOrders().OrderChanged -= new DataEventHandler(OnOrderChanged);
         }
 
         protected override void tiffButtonList_SelectedIndexChanged(object sender, EventArgs e)

@@ -41,9 +41,10 @@ namespace OrderEntry
         public ModifyOrderPanel3(IPosition position, CancelRequest cancelRequestObject) : base(position, cancelRequestObject, false)
         {
             this.position = position;
-            // Subscribes to position removal so the panel can close when this position disappears.
-            // Dispose removes the handler again, so the two must stay paired.
-            Core2.AppContext.AppSession().AccountData.GetPositionCache().AddPositionRemovedHandler(new PositionChangedHandler(this.OnPositionRemoved));
+            // Subscribes to position removal (the position book's PositionClosed) so the panel can
+            // close when this position disappears. Dispose removes the handler again, so the two must
+            // stay paired.
+            Core2.AppContext.AppSession().AccountData.GetPositionCache().PositionClosed += new TradeHistory.OrderUpdateHandler(this.OnPositionRemoved);
             UpdateIsAllowTS();
             // The account comes from the position being modified, so it cannot be changed here.
             accountComboBox.Enabled = false;
@@ -367,7 +368,7 @@ namespace OrderEntry
             base.Dispose(disposing);
             // The handler is removed with a fresh delegate for the same method, which .NET matches
             // by target and method, so it is the same subscription.
-            Core2.AppContext.AppSession().AccountData.GetPositionCache().RemovePositionRemovedHandler(new PositionChangedHandler(this.OnPositionRemoved));
+            Core2.AppContext.AppSession().AccountData.GetPositionCache().PositionClosed -= new TradeHistory.OrderUpdateHandler(this.OnPositionRemoved);
         }
 
         /// <summary>

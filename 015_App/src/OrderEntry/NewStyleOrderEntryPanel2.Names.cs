@@ -70,5 +70,13 @@ namespace OrderEntry
         protected AdvancedComboBox lblSymbolName => tifCombo;
         protected bool renderMain => isMarketAllowed;
         protected bool renderOptional => isLimitAllowed;
+
+        // The cancel-request strip, laid out as in the base entry's other layout
+        // (AdvancedOEPanel.Methods): its caption (labCancelInfo, the CanCancelRequest text), the
+        // cancel button beside it, and the strip itself (cancelPanel) laid over the buttons' rows
+        // until the entry is initialized.
+        protected AdvancedLabel lblCanCancel => labCancelInfo;
+        protected AdvancedButton btnCancelCancelTrade => cancelButton;
+        protected Controls2.CustomPanel btnCancel => cancelPanel;
     }
 }

@@ -189,7 +189,7 @@ namespace OrderEntry
             buyButton.SetEnabilityByIsAllowed(result.IsAllowed, result.GetReason());
             sellButton.SetEnabilityByIsAllowed(result.IsAllowed, result.GetReason());
 
-            bool hasClientActiveOrders = Core2.AppContext.AppSession().AccountData.GetOrders().HasActiveOrders(SelectedSymbol, SelectedAccount, null);
+            bool hasClientActiveOrders = Core2.AppContext.AppSession().AccountData.GetOrders().HasOrders(SelectedSymbol, SelectedAccount, null);
             ValidationResult cancelAllResult;
             // Cancel all is enabled only when a symbol is selected, it has active orders, and the
             // cancel operation is allowed, in that order of checks.

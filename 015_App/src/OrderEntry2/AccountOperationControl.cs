@@ -14,6 +14,7 @@ using System.Drawing;
 using System.Threading;
 using System.Windows.Forms;
 using TableRow = QuickTableControls.TableRow;
+using Condition2 = OrderTypes.Condition;
 
 namespace OrderEntry2
 {

@@ -832,7 +832,7 @@ namespace OrderEntry2
             {
                 if (_textLabel.Created)
                 {
-                    _textLabel.BeginInvoke(new setText(SetLabelText), result);
+                    _textLabel.BeginInvoke(new System.Action<string>(SetLabelText), result);
                 }
                 return;
             }

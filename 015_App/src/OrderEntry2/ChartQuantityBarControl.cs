@@ -173,7 +173,8 @@ namespace OrderEntry2
 
             this.chart = advancedChart;
             this.chart.LoadHistoryNewStarted += this.OnChartDataCleared;
-            this.chart.AddDataLoadedHandler(this.OnChartDataLoaded);
+            // Shown again once the chart has finished loading its data (AllLoadingFinished).
+            this.chart.AddRefreshHandler(this.OnChartDataLoaded);
             this.chart.AddLayoutChangedHandler(this.OnChartLayoutChanged);
             this.InitializeControls();
             this.LayoutControls();
@@ -190,18 +191,18 @@ namespace OrderEntry2
             this.Invalidate();
         }
 
-        private void OnChartDataLoaded(Parties.ChartDataCollection obj)
+        private void OnChartDataLoaded()
         {
             // Chart events can arrive off the UI thread, so the call is marshalled before touching
             // Visible.
             if (InvokeRequired)
             {
-                Invoke(new Action<Parties.ChartDataCollection>(this.OnChartDataLoaded), obj);
+                Invoke(new Action(this.OnChartDataLoaded));
                 return;
             }
 
-            // An empty or null collection leaves visibility unchanged.
-            if (obj != null && obj.Count > 0)
+            // A chart that loaded no bars leaves visibility unchanged.
+            if (this.chart != null && !this.chart.IsDataEmpty)
                 Visible = this.controlVisible;
         }
 
@@ -542,7 +543,7 @@ namespace OrderEntry2
             if (this.chart != null)
             {
                 this.chart.LoadHistoryNewStarted -= this.OnChartDataCleared;
-                this.chart.RemoveDataLoadedHandler(this.OnChartDataLoaded);
+                this.chart.RemoveRefreshHandler(this.OnChartDataLoaded);
                 this.chart.RemoveLayoutChangedHandler(this.OnChartLayoutChanged);
             }
 

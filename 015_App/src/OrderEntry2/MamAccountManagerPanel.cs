@@ -16,6 +16,7 @@ using QuickTableControls;
 using TableRow = QuickTableControls.TableRow;
 
 using AccountGroup = OrderTypes.AccountGroup;
+using Condition2 = OrderTypes.Condition;
 namespace OrderEntry2
 {
 	public class MamAccountManagerPanel : UserControl, IThemeChanged

@@ -71,5 +71,15 @@ namespace OrderEntry2
 
 		/// <summary>Binds the instrument and starts the amount at the given value.</summary>
 		public void SetDefaultValue(Instrument instrument, decimal value) { InitializeAmount(instrument, value); }
+
+		/// <summary>
+		/// Raised when the quantity type changes (quantity, lots or cash; the type combo or
+		/// QuantityMode), = TypeChanged.
+		/// </summary>
+		public event System.Action QuantityTypeChanged
+		{
+			add { TypeChanged += value; }
+			remove { TypeChanged -= value; }
+		}
 	}
 }

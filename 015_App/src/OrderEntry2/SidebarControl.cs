@@ -250,7 +250,7 @@ namespace OrderEntry2 {
       tradingIdeasButton.Visible = !com.TalnoNor.Trading.util.Utils.IsRestrictedMode && FormActivation.DisplayModeResolver.Resolve("TRADING_IDEAS_PANEL_V2", null) == FormActivation.PanelState.Enabled && !App.Panels.LayoutSettings.IsCompact;
       alertsButton.Visible = Alerts.AlertsSettings.Current2().IsAlertsEnabled();
       liveStreamsButton.Visible = App.LiveStreams.LiveStreamsPanel.IsVideoFunctionEnabled;
-      notificationsButton.Visible = App.Panels.NotificationsPanel.IsEnabled;
+      notificationsButton.Visible = App.Panels.NotificationsPanel.IsNotificationsAllowed;
     }
 
     public void ThemeChanged() {

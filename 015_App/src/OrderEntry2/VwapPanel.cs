@@ -246,7 +246,7 @@ namespace OrderEntry2
 							// Compact mode, an account already set on the order builder, or no
 							// local account all fall back to the primary account; the same rule is
 							// used in UpdateQuotePrices so both rows price against one account.
-							var targetAccount = (_isCompact || !string.IsNullOrEmpty(_orderProcessor.GetAccountId()) || _account == null) ? Core2.AppContext.AppSession().AccountData.GetAccounts().PrimaryAccount : _account;
+							var targetAccount = (_isCompact || !string.IsNullOrEmpty(_orderProcessor.GetAccountId()) || _account == null) ? Core2.AppContext.AppSession().AccountData.GetCurrentUser()?.PrimaryAccount : _account;
 							var buyCostResult = level2Data.GetAskSide(targetAccount);
 							var sellCostResult = level2Data.GetBidSide(targetAccount);
 							// For limit kinds each side is priced from the opposite book side,
@@ -457,7 +457,7 @@ namespace OrderEntry2
 				return;
 			}
 			var a = _orderAccessor;
-			var account = _isCompact || !string.IsNullOrEmpty(_orderProcessor.GetAccountId()) || _account == null ? Core2.AppContext.AppSession().AccountData.GetAccounts().PrimaryAccount : _account;
+			var account = _isCompact || !string.IsNullOrEmpty(_orderProcessor.GetAccountId()) || _account == null ? Core2.AppContext.AppSession().AccountData.GetCurrentUser()?.PrimaryAccount : _account;
 			var text = N_AText;
 			var text2 = N_AText;
 			var text3 = System.String.Empty;

@@ -1,6 +1,8 @@
 namespace Positions
 {
   using System;
+  using ApplicationHost = Charting.UserSession;
+  using Condition2 = OrderTypes.Condition;
   using System.Collections;
   using System.Collections.Concurrent;
   using System.Collections.Generic;
@@ -461,7 +463,7 @@ namespace Positions
       }
 
       ApplicationHost multiDataCache = Core2.AppContext.AppSession().FeatureFlags;
-      if (!multiDataCache.IsInitialized())
+      if (!multiDataCache.IsInitializationCompleted())
       {
         return;
       }

@@ -208,7 +208,7 @@ namespace Positions
 
             // Orders whose state flags the action gate blocks are never added, but an existing row
             // for such an order is neither updated nor removed here.
-            if (actionGate != null && actionGate.IsBlocked(((Instruments2.IOrderData)order).GetStateFlags(), false))
+            if (actionGate != null && actionGate.IsBlocked(((BaseOrderPosition)order).GetStateFlags(), false))
                 return;
 
             TableRow rw = orderGrid.FindRow(OrderTableModel.GetOrderId(order));
@@ -279,7 +279,7 @@ namespace Positions
                             if (item.CurrentOrder.IsStopOrder())
                                 row.Cells[i, true].ReadOnlyCondition = () => true;
                             else
-                                row.Cells[i, true].ReadOnlyCondition = () => ((Instruments2.IOrderData)item.CurrentOrder).IsActivatedLimit;
+                                row.Cells[i, true].ReadOnlyCondition = () => ((BaseOrderPosition)item.CurrentOrder).IsActivatedLimit;
                             break;
                         case 6:
                             cp = new CellStyle { Justify = 174, Wrap = false };
@@ -293,7 +293,7 @@ namespace Positions
                             // This test runs once per PopulateRow, so an order that becomes an
                             // activated limit later only turns read-only after the next add or
                             // update event repopulates the row.
-                            if (OrderTypes.OrderExecutionHelper.IsReadOnlyStopOrder(item.CurrentOrder.OrderType) || item.CurrentOrder.OrderType == 10031 || ((Instruments2.IOrderData)item.CurrentOrder).IsActivatedLimit)
+                            if (OrderTypes.OrderExecutionHelper.IsReadOnlyStopOrder(item.CurrentOrder.OrderType) || item.CurrentOrder.OrderType == 10031 || ((BaseOrderPosition)item.CurrentOrder).IsActivatedLimit)
                                 row.Cells[i, true].ReadOnlyCondition = () => true;
                             else
                                 row.Cells[i, true].ReadOnlyCondition = () => !CanEditOrder(item, true);
@@ -353,7 +353,7 @@ namespace Positions
 
         private bool CanEditOrder(OrderTableModel item, bool checkSl)
         {
-            if (AccountFilterEvaluator.HasSetPriceFlag(((Instruments2.IOrderData)item.CurrentOrder).GetActionFlags(), ((Instruments2.IOrderData)item.CurrentOrder).GetStateFlags()))
+            if (AccountFilterEvaluator.HasSetPriceFlag(((BaseOrderPosition)item.CurrentOrder).GetActionFlags(), ((BaseOrderPosition)item.CurrentOrder).GetStateFlags()))
             {
                 if (item.CurrentOrder.NewLimitPrice() != null)
                     return false;
@@ -363,8 +363,8 @@ namespace Positions
                 if (item.CurrentOrder.IsStopOrder())
                     return false;
 
-                if (checkSl ? !Utils.HasSetSlFlag(((Instruments2.IOrderData)item.CurrentOrder).GetActionFlags(), ((Instruments2.IOrderData)item.CurrentOrder).GetStateFlags()) :
-                              !Utils.HasSetTpFlag(((Instruments2.IOrderData)item.CurrentOrder).GetActionFlags(), ((Instruments2.IOrderData)item.CurrentOrder).GetStateFlags()))
+                if (checkSl ? !Utils.HasSetSlFlag(((BaseOrderPosition)item.CurrentOrder).GetActionFlags(), ((BaseOrderPosition)item.CurrentOrder).GetStateFlags()) :
+                              !Utils.HasSetTpFlag(((BaseOrderPosition)item.CurrentOrder).GetActionFlags(), ((BaseOrderPosition)item.CurrentOrder).GetStateFlags()))
                     return false;
             }
             return IsOrderEnabled(item);

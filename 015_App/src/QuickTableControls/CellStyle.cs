@@ -145,6 +145,19 @@ namespace QuickTableControls
             set { Image = value; }
         }
 
+        /// <summary>A button cell's image and hover image under the watchlist's names (its order-entry, market-order and chart buttons).</summary>
+        public Image CellDecoratorImageDefault
+        {
+            get { return Image; }
+            set { Image = value; }
+        }
+
+        public Image CellDecoratorImageHover
+        {
+            get { return HoverImage; }
+            set { HoverImage = value; }
+        }
+
         /// <summary>The button cell's image and its hover image under the orders panel's names.</summary>
         public Image BackgroundImage
         {
@@ -203,6 +216,20 @@ namespace QuickTableControls
         /// <summary>The choices of a list cell.</summary>
         public List<string> Items { get; set; }
 
+        /// <summary>
+        /// The choices of a list cell as objects: text / value pairs (Utils.ComboItem) that the list
+        /// shows by their text. The edit reports the chosen pair's value (a product type, a leverage,
+        /// a model id), not the pair.
+        /// </summary>
+        public List<object> ItemObjects { get; set; }
+
+        /// <summary>The same object choices under the portfolio groups panel's name.</summary>
+        public List<object> dataSet
+        {
+            get { return ItemObjects; }
+            set { ItemObjects = value; }
+        }
+
         public List<string> ListValues
         {
             get { return Items; }
@@ -245,6 +272,17 @@ namespace QuickTableControls
         {
             object value = style.EditingCell == null ? null : style.EditingCell.Value;
             string text = style.EditingCell == null ? "" : style.EditingCell.Text;
+            if (style.ItemObjects != null)
+            {
+                ComboBox objects = new ComboBox();
+                objects.DropDownStyle = ComboBoxStyle.DropDownList;
+                objects.Items.AddRange(style.ItemObjects.ToArray());
+                // The cell holds the chosen value (or shows the chosen text): either finds the entry.
+                int selected = style.ItemObjects.FindIndex(x =>
+                    (x is com.TalnoNor.Trading.util.Utils.ComboItem ci && Equals(ci.value, value)) || (x != null && x.ToString() == text));
+                objects.SelectedIndex = selected;
+                return objects;
+            }
             if (style.Items != null)
             {
                 ComboBox combo = new ComboBox();
@@ -287,7 +325,8 @@ namespace QuickTableControls
             if (combo != null)
             {
                 selIndex = combo.SelectedIndex;
-                return combo.SelectedItem;
+                com.TalnoNor.Trading.util.Utils.ComboItem chosen = combo.SelectedItem as com.TalnoNor.Trading.util.Utils.ComboItem;
+                return chosen != null ? chosen.value : combo.SelectedItem;
             }
             NumericUpDown number = editor as NumericUpDown;
             if (number != null)
@@ -309,6 +348,23 @@ namespace QuickTableControls
         {
             get { return Kind; }
             set { Kind = value; }
+        }
+
+        /// <summary>
+        /// The cell is a link (kind 51: a click reports its value; the news and RSS panels' story links
+        /// set it with that kind). Setting it true makes the style a link; false leaves the kind alone.
+        /// </summary>
+        public bool IsLink
+        {
+            get { return Kind == 51; }
+            set { if (value) Kind = 51; }
+        }
+
+        /// <summary>IsLink under the RSS panel's hashed name.</summary>
+        public bool rgy
+        {
+            get { return IsLink; }
+            set { IsLink = value; }
         }
 
         // The same settings under their hashed names (the portfolio order preview's number cells set kind,

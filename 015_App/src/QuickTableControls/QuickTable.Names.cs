@@ -110,6 +110,20 @@ namespace QuickTableControls
             set { allowColumnMove = value; }
         }
 
+        /// <summary>The same switch under the omnibus accounts grid's name.</summary>
+        public bool AllowColumnsReorder
+        {
+            get { return allowColumnMove; }
+            set { allowColumnMove = value; }
+        }
+
+        /// <summary>The total row is shown (= AllowTotal; the omnibus accounts grid switches it off).</summary>
+        public bool ShowTotalRow
+        {
+            get { return AllowTotal; }
+            set { AllowTotal = value; }
+        }
+
         /// <summary>A header dragged sideways moves its column (= AllowColumnMove).</summary>
         public bool AllowHeaderDrag
         {

@@ -59,6 +59,13 @@ namespace QuickTableControls
             set { IsEnabled = value; }
         }
 
+        /// <summary>The same flag under the news panel's name (its link cells clear it after taking their style; the RSS panel's twin clears avxf).</summary>
+        public bool AutoFormat
+        {
+            get { return IsEnabled; }
+            set { IsEnabled = value; }
+        }
+
         public bool UseSelectionColor
         {
             get { return IsEnabled; }
@@ -72,6 +79,13 @@ namespace QuickTableControls
         }
 
         public bool UseTableStyle
+        {
+            get { return IsEnabled; }
+            set { IsEnabled = value; }
+        }
+
+        /// <summary>The same flag under the assets panel's name (cleared as the cell gets its own editor style).</summary>
+        public bool UseRowStyle
         {
             get { return IsEnabled; }
             set { IsEnabled = value; }

@@ -29,6 +29,8 @@ namespace Scalper
 		protected int iconLeft;
 		protected SolidBrush activeBrush;
 		protected SolidBrush inactiveBrush;
+		// Draws the tool's back in grey (off unless set).
+		protected bool isGrayed;
 	}
 
 	internal abstract partial class OrderLevelTool
@@ -40,6 +42,8 @@ namespace Scalper
 	internal abstract partial class ToolCollection<VisualTradingToolType>
 	{
 		protected List<VisualTradingToolType> tools = new List<VisualTradingToolType>();
+		// Raised when the group falls to one tool or none and stands no more as a group.
+		internal event System.Action OnCollapse;
 	}
 
 	internal partial class SplitTool

@@ -226,7 +226,7 @@ namespace Scalper
         static BaseTradingTool()
         {
             LoadImages();
-            Core2.AppContext2.Current2().AddThemeChangedHandler(new Core2.ThemeChangedHandler(LoadImages));
+            Core2.AppContext2.Current2().AddThemeChangedHandler(new ThemeChangedHandler(LoadImages));
         }
 
         public BaseTradingTool(ScalperRenderers.MouseTradingRenderer traidingRenderer)
@@ -938,7 +938,7 @@ namespace Scalper
         {
             get
             {
-                return AccountFilterEvaluator.CanClosePositions(this.tools.Select((x) => x.position).ToArray(), true).Allowed;
+                return AccountFilterEvaluator.CanClosePositions(this.tools.Select((x) => x.position).ToArray(), true).IsAllowed;
             }
         }
 

@@ -86,7 +86,7 @@ namespace Scalper
 		{
 			get
 			{
-				com.TalnoNor.Trading.cache.Route route = ((BaseOrderPosition)Order).GetAccount().GetRoutes().FindRoute(((BaseOrderPosition)Order).GetRouteId());
+				com.TalnoNor.Trading.cache.Route route = ((BaseOrderPosition)Order).GetAccount().GetRoutes().FindRoute(((BaseOrderPosition)Order).RouteId);
 				bool allowed = ((BaseOrderPosition)Order).GetAccount().GetPermissions().IsAllowed("FUNCTION_MODIFY_PRICE") && (route == null || route.AllowPriceModify);
 				return AccountFilterEvaluator.CheckOrderModify(Order).IsAllowed && allowed;
 			}
@@ -196,7 +196,7 @@ namespace Scalper
 		}
 		public override void ProcessMoveFinish(Resources.VisualTradingController visualTradingController, double newPrice)
 		{
-			RefreshHandler acceptMoveHandler = () =>
+			ChartStyles.UpdateCallback acceptMoveHandler = () =>
 			{
                 // The marker moves back to the order's confirmed price only after the modification
                 // is accepted. For a stop-limit that is the activation price, rounded to the
@@ -204,7 +204,7 @@ namespace Scalper
                 if (this.TradingRenderer.TryRemoveToolAt(newPrice, this))
                 {
                     double price = this.Order.GetOrderType() == StopLimitOrderType
-                        ? this.Order.GetActivationPrice()
+                        ? this.Order.GetStopPrice()
                         : ((BaseOrderPosition) this.Order).GetPrice();
                     price = ((BaseOrderPosition) this.Order).Instrument.RoundPriceToNearestPointSize(price); // округляем до точности инструмента
                     this.TradingRenderer.PlaceTool(price, this);
@@ -212,7 +212,7 @@ namespace Scalper
 
                 ResetAssignedTools(this.assignedTools);
 			};
-			RefreshHandler declineMoveHandler = () =>
+			ChartStyles.UpdateCallback declineMoveHandler = () =>
 			{
 				// When the modification is declined, the drag flag is cleared and the marker is
 				// not moved.
@@ -220,7 +220,7 @@ namespace Scalper
 			};
 			IsDragging = true;
 			visualTradingController.VisualTrading(Order, ChartStyles.VisualTradingAction.ModifyPrice,
-				new Resources.VisualTradingArgs {Price = newPrice, OnAccept = acceptMoveHandler, OnDecline = declineMoveHandler});
+				new Resources.VisualTradingArgs {Price = newPrice, OnSuccess = acceptMoveHandler, OnCancel = declineMoveHandler});
 		}
 		/// <summary>
 		/// Возвращает вложенные отложенные заявки на их исходные цены
@@ -288,7 +288,7 @@ namespace Scalper
 			if (Order.GetTimeInForce() == TimeInForceGtd ||
 			    Order.GetTimeInForce() == TimeInForceGtt)
 			{
-				DateTime expDatetime = Core2.AppContext.AppSession().GetSettings().ConvertToAccountTime(Order.GetExpirationTime(), ((BaseOrderPosition) Order).GetAccount());
+				DateTime expDatetime = Core2.AppContext.AppSession().GetSettings().ConvertToAccountTime(Order.GetExpireTime(), ((BaseOrderPosition) Order).GetAccount());
 				// GTT expiry always shows the time. GTD shows the time only when the account has
 				// the matching function, and otherwise shows just the date.
 				string expDatetimeString = Core2.AppContext.AppSession().AccountData.HasFunction("FUNCTION_SHOW_TIME_FOR_GTD") || Order.GetTimeInForce() == TimeInForceGtt

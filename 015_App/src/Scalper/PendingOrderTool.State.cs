@@ -3,8 +3,8 @@ namespace Scalper
 	/// <summary>
 	/// The state of a pending (SL, TP, stop-limit) order tool, declared nowhere and set in PendingOrderTool.cs and its
 	/// subclasses: the order or position it belongs to (the parent its constructor takes), the price it is being
-	/// dragged to (NaN while no drag is on), whether it may be dragged past the modify checks and whether its modify request is on its way. The stop cells name the
-	/// parent parentPosition and their own order (OrderTool's Order) stopOrder.
+	/// dragged to (NaN while no drag is on), its drag switches and whether its modify request is on its way. The stop
+	/// cells name the parent parentPosition and their own order (OrderTool's Order) stopOrder.
 	/// </summary>
 	internal abstract partial class PendingOrderTool
 	{
@@ -13,8 +13,12 @@ namespace Scalper
 		internal bool isBusy;
 		// Lets the tool be dragged whatever the modify checks say (off unless set).
 		internal bool isDraggableOverride;
-		// The price the tool was last put back at (set when a declined drag returns it to its valid price).
+		// A drag of it skips the new-price check and always moves with the stop-loss tool (off unless set).
+		internal bool alwaysDragWithStopLossTool;
+		// The price the tool was last put back at (its valid price, after the order it hangs on has moved).
 		internal double OriginalPrice { get; set; }
+		// Marks a tool made for an SL/TP level that does not exist yet.
+		internal bool IsNew { get; set; }
 
 		// The mouse-trading renderer sets the drag price as DragPrice.
 		internal double DragPrice

@@ -576,7 +576,7 @@ namespace Scalper
 				// The colour is stored as an ARGB int; callBack reads it back only when the value
 				// is still an int.
 				sp = new PropertyItem("property.Scalper.Control.BackColor", ScalperBackColor.ToArgb(), 2, "property.colors_param");
-				sp.GroupOrder = 8;
+				sp.Order = 8;
 				sp.GroupName = "#1#" + Resources.Localizer.GetString("property.SeparatorGroup.TableColors");
 				r.Add(sp);
 				return r;
@@ -620,7 +620,7 @@ namespace Scalper
 			// Auto-centre steps are queued only when no earlier steps are still pending and the
 			// mouse allowed it since the last tick. IsMouseOn is then cleared, so each permission
 			// covers one tick.
-			if (ScalperParam.ScrollState == Scalper2.ScrollMode.AutoCenter && IsMouseOn && ScalperParam.PriceQueue.Count == 0)
+			if (ScalperParam.ScrollState == Scalper2.AutoScrollMode.AutoCenter && IsMouseOn && ScalperParam.PriceQueue.Count == 0)
 				ScalperParam.EnqueueScrollSteps();
 			IsMouseOn = false;
 			if (IsNeedCalculateInterestLevel)
@@ -631,12 +631,12 @@ namespace Scalper
 			}
 
 			// Обрабатываем плавные прокрутки
-			if (ScalperParam.ScrollState == Scalper2.ScrollMode.Down)
+			if (ScalperParam.ScrollState == Scalper2.AutoScrollMode.Down)
 			{
 				// A held scroll moves one row per tick.
 				ScalperParam.ScrollDown(1);
 			}
-			else if (ScalperParam.ScrollState == Scalper2.ScrollMode.Up)
+			else if (ScalperParam.ScrollState == Scalper2.AutoScrollMode.Up)
 			{
 				ScalperParam.ScrollUp(1);
 			}

@@ -1,5 +1,6 @@
 using Pricing;
 using AccountFilter = TradeHistory.AccountFilter;
+using VisualTradingAction = ChartStyles.VisualTradingAction;
 namespace Scalper
 {
     using System;
@@ -23,6 +24,10 @@ namespace Scalper
     {
         // The cell at a stop-limit's limit price; the mouse-trading renderer marks it as IsTeilOrder.
         private bool isStopLimit;
+        // The trailing button's image and the trailing back colours of a buy / sell parent (set by ThemeChanged).
+        private Image trailingImage;
+        private SolidBrush trailingBuyBrush;
+        private SolidBrush trailingSellBrush;
 
         public bool IsTeilOrder
         {
@@ -187,7 +192,7 @@ namespace Scalper
 
         public override void ProcessMoveFinish(VisualTradingController visualTradingController, double newPrice)
         {
-            RefreshHandler @object = delegate
+            ChartStyles.UpdateCallback @object = delegate
             {
                 this.isBusy = false;
                 this.pendingPrice = double.NaN;
@@ -205,7 +210,7 @@ namespace Scalper
             // paired renderer's copy of the child tool at the new price is removed.
             if (this.ParentBaseOrderPosition.SlTpHolder.IsFixedPrice())
             {
-                RefreshHandler handler = delegate
+                ChartStyles.UpdateCallback handler = delegate
                 {
                     if (this.childTools != null)
                     {
@@ -227,7 +232,7 @@ namespace Scalper
             }
             // On success the cell is moved from the dropped price to the price the server now
             // reports, which may differ from newPrice.
-            RefreshHandler handler2 = delegate
+            ChartStyles.UpdateCallback handler2 = delegate
             {
                 if (base.renderer.TryRemoveToolAt(newPrice, this))
                 {
@@ -271,11 +276,11 @@ namespace Scalper
             }
             if (this.GetTrailingButtonRect(cellRect).Contains(location))
             {
-                RefreshHandler @object = delegate
+                ChartStyles.UpdateCallback @object = delegate
                 {
                     this.isBusy = false;
                 };
-                RefreshHandler object2 = delegate
+                ChartStyles.UpdateCallback object2 = delegate
                 {
                     this.isBusy = false;
                 };
@@ -478,7 +483,7 @@ namespace Scalper
         {
             // On success the cell moves to the order's reported price and assigned child tools are
             // reset; busy clears on completion regardless of success.
-            RefreshHandler @object = delegate
+            ChartStyles.UpdateCallback @object = delegate
             {
                 if (this.renderer.TryRemoveToolAt(newPrice, this))
                 {
@@ -486,7 +491,7 @@ namespace Scalper
                 }
                 OrderTool.ResetAssignedTools(this.childTools);
             };
-            RefreshHandler object2 = delegate
+            ChartStyles.UpdateCallback object2 = delegate
             {
                 this.isBusy = false;
             };

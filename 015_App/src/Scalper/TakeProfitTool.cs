@@ -10,6 +10,9 @@ namespace Scalper
 {
     internal partial class TakeProfitTool : PendingOrderTool
     {
+        // Set while the new take profit it placed awaits the answer; a reset clears it.
+        private bool isPending;
+
         public override bool AllowDrag
         {
             get
@@ -74,7 +77,7 @@ namespace Scalper
                     SlTpHolder slTpHolder = parentBaseOrderPosition.SlTpHolder;
                     if (!slTpHolder.HasTakeProfit())
                     {
-                        price = PriceCalculator.CalculateTpPrice(instrument, parentBaseOrderPosition.GetSideCode() == 10000, false, openPrice, slTpHolder.TpOffset, slTpHolder.TpOffsetType);
+                        price = PriceCalculator.CalculateTpPrice(instrument, parentBaseOrderPosition.GetSide() == 10000, false, openPrice, slTpHolder.TpOffset, slTpHolder.TpOffsetType);
                     }
                     else if (!double.IsNaN(ValidPrice))
                     {
@@ -105,7 +108,7 @@ namespace Scalper
         {
             // On reset, both this marker's and its linked marker's pending prices are cleared, so
             // the drag previews disappear.
-            RefreshHandler lst = delegate
+            ChartStyles.UpdateCallback lst = delegate
             {
                 isPending = false;
                 pendingPrice = double.NaN;
@@ -119,7 +122,7 @@ namespace Scalper
             // price is removed.
             if (position.SlTpHolder.HasTakeProfit())
             {
-                RefreshHandler item = delegate
+                ChartStyles.UpdateCallback item = delegate
                 {
                     if (linkedTools != null && linkedTools.Count > 0)
                     {
@@ -131,13 +134,13 @@ namespace Scalper
                 {
                     Price = newPrice,
                     OnSuccess = item,
-                    OnReset = lst
+                    OnCancel = lst
                 });
                 return;
             }
             // A new take profit is placed. On success, this marker is moved from the drop price
             // back to its ValidPrice, so it is drawn where the real order is.
-            RefreshHandler lst2 = delegate
+            ChartStyles.UpdateCallback lst2 = delegate
             {
                 if (renderer.TryRemoveToolAt(newPrice, this))
                 {
@@ -151,7 +154,7 @@ namespace Scalper
             {
                 Price = newPrice,
                 OnSuccess = lst2,
-                OnReset = lst
+                OnCancel = lst
             });
         }
 
@@ -178,14 +181,14 @@ namespace Scalper
             // 49 is rejected.
             if (parentOrder is IPosition)
             {
-                flag = parentOrder.GetSideCode() == 10000 ? (newPrice < parentOrder.GetAveragePrice()) : (newPrice > parentOrder.GetAveragePrice());
+                flag = parentOrder.GetSide() == 10000 ? (newPrice < parentOrder.AveragePrice) : (newPrice > parentOrder.AveragePrice);
             }
             else
             {
                 // For an order, the new price is rounded to the point size and compared with the
                 // order price. A price equal to the entry price is rejected.
                 double num = parentOrder.GetPrice();
-                flag = ((parentOrder.GetSideCode() != 10000) ? ((double)parentOrder.GetInstrument().RoundPriceToNearestPointSize(newPrice) >= num) : ((double)parentOrder.GetInstrument().RoundPriceToNearestPointSize(newPrice) <= num));
+                flag = ((parentOrder.GetSide() != 10000) ? ((double)parentOrder.GetInstrument().RoundPriceToNearestPointSize(newPrice) >= num) : ((double)parentOrder.GetInstrument().RoundPriceToNearestPointSize(newPrice) <= num));
             }
             return !flag;
         }

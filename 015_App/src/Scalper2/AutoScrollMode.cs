@@ -11,6 +11,8 @@ namespace Scalper2
         None,
         Up,
         Down,
-        MouseHovering
+        MouseHovering,
+        // The control's name of Auto (the ladder centres itself on the price).
+        AutoCenter = Auto
     }
 }

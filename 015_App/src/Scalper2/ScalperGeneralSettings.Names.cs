@@ -4,7 +4,7 @@ namespace Scalper2
 {
     /// <summary>
     /// The settings under the names the ladder's renderers read them by: the main text font (PriceFont, Font),
-    /// the high/low price cell and font brushes, and the bid/ask brushes of the high-low bar's labels and ends,
+    /// the high/low price cell and font brushes, the new-order pen, and the bid/ask brushes of the high-low bar's labels and ends,
     /// which take the ladder's best bid/ask cell and font colours of the current theme.
     /// </summary>
     internal partial class ScalperGeneralSettings
@@ -33,6 +33,9 @@ namespace Scalper2
         public SolidBrush AskBackBrush => askBackBrush;
 
         public SolidBrush AskForeBrush => askForeBrush;
+
+        // The mouse-trading column outlines the row a click would place a new order at with the new-order pen.
+        public Pen scalperSelectedToolPen => newOrderPen;
 
         // The fill of a row of kind Animate. The ladder's rebuild marks no row Animate, so nothing draws with it and
         // it is given no colour.

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 namespace Scalper2
 {
     /// <summary>
-    /// The ladder's instrument and account (amhn, amho) and its row height under the names the scalper control and
-    /// the renderers read and set them by.
+    /// The ladder's state (its instrument and account amhn / amho, row height, rows, scroll queue and switches) under the
+    /// names the scalper control and the renderers read and set it by.
     /// </summary>
     internal partial class ScalperLadder
     {
@@ -25,6 +25,47 @@ namespace Scalper2
             get { return rowHeight; }
         }
 
+        // The control's names: whether depth entries are copied before filtering (CopyLevel2Items), the queue of
+        // scroll steps it plays one per frame (PriceQueue), the compressed spread (ShowOrders: the ladder panel pushes
+        // its compress-spread button's state there) and the autocenter type.
+        public bool CopyLevel2Items
+        {
+            get { return copyDepthEntries; }
+            set { copyDepthEntries = value; }
+        }
+
+        public System.Collections.Concurrent.ConcurrentQueue<double> PriceQueue => scrollQueue;
+
+        public bool ShowOrders
+        {
+            get { return collapseSpread; }
+            set { collapseSpread = value; }
+        }
+
+        // Whether it centres itself on the price (the "Autocenter" setting): the control lets a mouse move over an active
+        // ladder queue the next auto-centre steps.
+        public bool IsActive
+        {
+            get { return autocenter; }
+            set { autocenter = value; }
+        }
+
+        public Scalper.AutocenterType Autocenter
+        {
+            get { return autocenterType; }
+            set { autocenterType = value; }
+        }
+
+        // The control draws under the lock the ladder swaps its rebuilt rows under (levels), so a frame never sees
+        // half a rebuild; it applies one queued scroll step per frame as the new top price (CurrentPrice).
+        public object SyncRoot => levels;
+
+        public double CurrentPrice
+        {
+            get { return topPrice; }
+            set { topPrice = value; }
+        }
+
         // The control's screen rectangle (the control sets it on layout); a column resize clips the cursor to it.
         public System.Drawing.Rectangle BilletRectangle { get; set; }
 
@@ -34,9 +75,21 @@ namespace Scalper2
             get { return levels; }
         }
 
+        // The mouse-trading renderer's names of the rows and of the top row's price (the highest price shown).
+        internal List<Level2Item> dataCollection => levels;
+
+        internal double maxVisiblePrice => topPrice;
+
         public int LevelHeight
         {
             get { return rowHeight; }
+        }
+
+        // The control reads the autoscroll mode as ScrollState (it queues auto-centre steps or scrolls a row per tick).
+        public AutoScrollMode ScrollState
+        {
+            get { return autoScrollMode; }
+            set { autoScrollMode = value; }
         }
 
         // The mouse-trading renderer sets and reads the autoscroll mode as autoscrollMode.

@@ -10,6 +10,8 @@ namespace ScalperElements
     using com.TalnoNor.Trading.controls.element;
     using com.TalnoNor.Trading.controls.element.Scalper.Renderers;
     using Controls2;
+    using ViewMode = ScalperRenderers.CellFillMode;
+    using PositionInfoControl = com.TalnoNor.Trading.controls.element.PositionInfoControl;
     using Core2;
     using Instruments2;
     using PositionInfo;
@@ -370,7 +372,7 @@ namespace ScalperElements
                 if (type != PositionInfoControl.PositionInfoTypeEnum.None)
                 {
                     isMouseTraidingRendererHovered = true;
-                    ToolTipManager.Current2().Show(this, Localizer.GetString("PositionInfo." + type + "ToolTip"), true, false);
+                    ToolTipManager.Current2().ShowText(this, Localizer.GetString("PositionInfo." + type + "ToolTip"), true, false);
                 }
                 else
                 {

@@ -4,11 +4,15 @@ using System.Drawing;
 namespace ScalperRenderers
 {
     /// <summary>
-    /// The column's one text font (the theme's default font, set again by the control from the saved main text font)
-    /// under the names the control sets it by (TextFont) and the tools draw with it (ToolFont, Font).
+    /// The column's state under the names the control and the tools use: its one text font (the theme's default font,
+    /// set again by the control from the saved main text font), the opposite side's column and the tools' prices
+    /// before a drag.
     /// </summary>
     internal partial class MouseTradingRenderer
     {
+        // The side's caption ("Buy" / "Sell"), set on Localize beside the stop and limit captions.
+        private string tag;
+
         public Font TextFont
         {
             get { return font; }

@@ -15,6 +15,7 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using AutoscrollMode = Scalper2.AutoScrollMode;
+using VisualTradingAction = ChartStyles.VisualTradingAction;
 
 namespace ScalperRenderers
 {

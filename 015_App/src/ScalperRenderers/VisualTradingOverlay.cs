@@ -13,7 +13,7 @@ namespace ScalperRenderers
     /// Popup panel that lists the inner tools of one icon tool group; it consumes mouse input only
     /// while isActive is set by AttachTool.
     /// </summary>
-    internal class VisualTradingOverlay : RendererBase
+    internal partial class VisualTradingOverlay : RendererBase
     {
         private MouseTradingRenderer toolsRenderer;
         private Rectangle toolRect;

@@ -771,7 +771,9 @@ namespace Screens
         {
             bool flag;
             // With no session or settings, the size is shown in units, not lots.
-            bool? nullable = Core2.AppContext.AppSession()?.UserSettings()?.IsVolumeInLots();
+            // (The session settings' IsVolumeInLots; volumes are formatted as the General product type, the
+            // level-1 formatter's default.)
+            bool? nullable = Core2.AppContext.AppSession()?.GetSettings()?.IsVolumeInLots;
             flag = nullable.GetValueOrDefault();
             if (double.IsNaN(volume))
             {
@@ -779,7 +781,7 @@ namespace Screens
             }
             // In lots mode the size is divided by LotSize. For example, 300 with a lot size of 100
             // shows as 3.
-            return this.instrument.Level1.getFormatVolume(flag ? volume / this.instrument.LotSize : volume, flag, Utils.DefaultVolumeFormat);
+            return this.instrument.Level1.getFormatVolume(flag ? volume / this.instrument.LotSize : volume, flag, com.TalnoNor.Trading.cache.ProductType.General);
         }
 
         private string FormatVolume(double volume)
@@ -788,7 +790,7 @@ namespace Screens
             {
                 return this.notAvailableText;
             }
-            return this.instrument.Level1.getFormatVolume(volume, false, Utils.DefaultVolumeFormat);
+            return this.instrument.Level1.getFormatVolume(volume, false, com.TalnoNor.Trading.cache.ProductType.General);
         }
 
         /// <summary>
@@ -810,7 +812,7 @@ namespace Screens
                 {
                     return;
                 }
-                DateTime dateTime = Core2.AppContext.AppSession().UserSettings().ConvertToUserTime(this.snapshotTime, Core2.AppContext.AppSession().AccountData.DCache);
+                DateTime dateTime = Core2.AppContext.AppSession().GetSettings().ToLocalTime(this.snapshotTime, Core2.AppContext.AppSession().AccountData.DCache);
                 string str = dateTime.ToLongTimeString();
                 Graphics graphic = e.Graphics;
                 Rectangle clientRectangle = base.ClientRectangle;

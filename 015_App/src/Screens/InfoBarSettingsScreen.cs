@@ -21,6 +21,9 @@ using Resources;
 using TableItems;
 using LorbeVik.Cache.Instruments;
 using BitmapColorMode = App.Runtime.ScaleMode;
+// The info bar's settings (its groups, tape rolling, collapsed state), as the info bar strip holds them: a group by
+// its data type is the collection's indexer, all groups its Items, the tape rolling flag its TapeRolling.
+using InfoBarSettings = global::Trading.Orders.InfoBarSettingsCollection;
 
 namespace Screens
 {
@@ -145,7 +148,7 @@ namespace Screens
 
             // Setting Checked raises CheckedChanged, which writes the same value back into the
             // settings.
-            tapeRollingCheckBox.Checked = infoBarSettings.IsTapeRollingEnabled();
+            tapeRollingCheckBox.Checked = infoBarSettings.TapeRolling;
             InitializeListViewItems();
         }
 
@@ -154,7 +157,7 @@ namespace Screens
             if (infoBarSettings == null)
                 return;
 
-            InfoBarItem accountsItem = infoBarSettings.GetItem(InfoBarDataType.Account);
+            InfoBarItem accountsItem = infoBarSettings[InfoBarDataType.Account];
             ToolStripMenuItem accountsMenuItem = new ToolStripMenuItem();
             accountsMenuItem.Text = accountsItem.Text;
             accountsMenuItem.Tag = accountsItem;
@@ -163,7 +166,7 @@ namespace Screens
             accountsMenuItem.Click += AddMenuItemClick;
             addButton.DropDownItems.Add(accountsMenuItem);
 
-            InfoBarItem symbolsItem = infoBarSettings.GetItem(InfoBarDataType.Symbols);
+            InfoBarItem symbolsItem = infoBarSettings[InfoBarDataType.Symbols];
             ToolStripMenuItem symbolItem = new ToolStripMenuItem();
             symbolItem.Text = symbolsItem.Text;
             symbolItem.Tag = symbolsItem;
@@ -171,7 +174,7 @@ namespace Screens
             symbolItem.Click += AddMenuItemClick;
             addButton.DropDownItems.Add(symbolItem);
 
-            InfoBarItem symbolInformationInstrumentFeatures = infoBarSettings.GetItem(InfoBarDataType.InstrumentFeatures);
+            InfoBarItem symbolInformationInstrumentFeatures = infoBarSettings[InfoBarDataType.InstrumentFeatures];
             instrumentFeaturesMenuItem = new ToolStripMenuItem();
             instrumentFeaturesMenuItem.Text = symbolInformationInstrumentFeatures.Text;
             instrumentFeaturesMenuItem.Tag = symbolInformationInstrumentFeatures;
@@ -199,7 +202,7 @@ namespace Screens
 
             instrumentFeaturesMenuItem.DropDownItems.Clear();
 
-            InfoBarItem infoBarFeatureSymbol = infoBarSettings.GetItem(InfoBarDataType.InstrumentFeatures);
+            InfoBarItem infoBarFeatureSymbol = infoBarSettings[InfoBarDataType.InstrumentFeatures];
 
             foreach (InfoBarOption option in infoBarFeatureSymbol.GetEntries().OfType<InfoBarOption>())
             {
@@ -234,7 +237,7 @@ namespace Screens
             // only move inside its own parent and items only move among the top-level nodes.
             int k = 1;
 
-            foreach (InfoBarItem ig in infoBarSettings.GetItems())
+            foreach (InfoBarItem ig in infoBarSettings.Items)
             {
                 if (ig.IsPossible())
                 {
@@ -303,7 +306,7 @@ namespace Screens
         private void TapeRollingCheckBoxCheckedChanged(object sender, EventArgs e)
         {
             if (infoBarSettings != null)
-                infoBarSettings.SetTapeRollingEnabled(tapeRollingCheckBox.Checked);
+                infoBarSettings.TapeRolling = tapeRollingCheckBox.Checked;
         }
 
         private void TreeNodeDropped(object sender, NodeEventArgs2 e)
@@ -523,7 +526,7 @@ namespace Screens
 
         private System.Collections.ArrayList GetProperties(InfoBarDataType infoBarDataType)
         {
-            InfoBarItem currentInfoBar = infoBarSettings.GetItem(infoBarDataType);
+            InfoBarItem currentInfoBar = infoBarSettings[infoBarDataType];
             System.Collections.ArrayList properties = new System.Collections.ArrayList();
 
             // This hidden property only carries the item type through the editor to callBack. It
@@ -644,7 +647,7 @@ namespace Screens
             switch (infoBarDataType)
             {
                 case InfoBarDataType.Symbols:
-                    SymbolsInfoBarItem symbolsItem = (SymbolsInfoBarItem)infoBarSettings.GetItem(InfoBarDataType.Symbols);
+                    SymbolsInfoBarItem symbolsItem = (SymbolsInfoBarItem)infoBarSettings[InfoBarDataType.Symbols];
                     List<InstrumentDescription> symbolTitleList = new List<InstrumentDescription>();
 
                     List<int> columns = new List<int>();
@@ -667,7 +670,7 @@ namespace Screens
                     symbolsItem.SetColumns(columns);
                     break;
                 case InfoBarDataType.Account:
-                    AccountInfoBarItem accountsItem = (AccountInfoBarItem)infoBarSettings.GetItem(InfoBarDataType.Account);
+                    AccountInfoBarItem accountsItem = (AccountInfoBarItem)infoBarSettings[InfoBarDataType.Account];
 
                     if (accountsItem.IsPossible())
                     {

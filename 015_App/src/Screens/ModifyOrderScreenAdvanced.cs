@@ -95,7 +95,7 @@ namespace Screens
             Localize();
         }
 
-        public static void OpenModifyScreen(Order order, double offset, bool slSelected, bool tpSelected, bool isByGroup, bool isQuickSLTP, string focusedControl = null, PlacedFrom placedFrom = PlacedFrom.UNDEFINED)
+        public static void OpenModifyScreen(Order order, double offset, bool slSelected, bool tpSelected, bool isByGroup, bool isQuickSLTP, string focusedControl = null, PlacedFrom placedFrom = PlacedFrom.OTHER /* not given: the enum's default, as the modify panel's own */)
         {
             // A null order leaves the id empty, which ActivateExisting compares against each open
             // screen's order id.
@@ -110,7 +110,7 @@ namespace Screens
             {
                 return;
             }
-            if (Core2.AppContext.AppSession().GetConnection().IsDisconnected())
+            if (!Core2.AppContext.AppSession().GetConnection().IsConnected) // the connection is not up
             {
                 AdvancedMessageBox.ShowErrorDialog(Localizer.GetString("general.messageBox.Function is not allowed in disconnected mode!"), null);
                 return;
@@ -296,7 +296,7 @@ namespace Screens
         /// A type of 2 selects the stop-loss order; any other value selects the take-profit order.
         /// Nothing happens when that order does not exist.
         /// </summary>
-        public static void CancelSltpOrder(IPosition pos, int type, PlacedFrom ModifyFromScreen = PlacedFrom.UNDEFINED)
+        public static void CancelSltpOrder(IPosition pos, int type, PlacedFrom ModifyFromScreen = PlacedFrom.OTHER)
         {
             RequestParams.CancelOrderParams cancelOrderParams;
             Order sltpOrder = type == 2 ? pos.GetStopLossOrder() : pos.GetTakeProfitOrder();

@@ -9,6 +9,13 @@ namespace Screens
     {
         Indicators,
         DrawObjects,
-        Overlays
+        Overlays,
+
+        /// <summary>
+        /// No preset tab: the manager opens on its default one (ChartObjectManagerForm.ShowForPanel turns any value
+        /// that is not one of the three tabs into DrawObjects). The chart menu's "all objects" entry is the same.
+        /// </summary>
+        None = -1,
+        All = None
     }
 }

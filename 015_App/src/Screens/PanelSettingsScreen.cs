@@ -1190,7 +1190,7 @@ namespace Screens
 					props = selectedColoringAlert.Actions[0].Properties;
 				}
 				// The "enable" property is left out of the editor list.
-				PropertyItem.ExcludeByName(props, "enable");
+				PropertyItem.RemoveProperty(props, "enable"); // (DynProperty's: drops the property of that name)
 				coloringProperties = props;
 				AdvancedLayoutHelper.BuildProperties(coloringScrollablePanel, props, null, OnPropertyChanged, true, false, true, -1, null, 8, 15);
 			}

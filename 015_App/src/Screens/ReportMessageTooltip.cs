@@ -254,7 +254,7 @@ namespace Screens
                 if (!Core2.AppContext.AppSession().GetTimeSessionService().IsDCQ() && !bRTTradeNotificationBodyCase 
                     && reportMessage.Instrument != null)
                 {
-                    amount = PriceFormatter.RoundAmount(reportMessage.Instrument, Utils.ToDouble(amount) * reportMessage.Instrument.LotSize, false, productType);
+                    amount = PriceFormatter.FormatAmount(reportMessage.Instrument, Utils.ParseDouble(amount) * reportMessage.Instrument.LotSize, false, productType); // (the quantity text in units; the amount is the notice's number text)
                 }
 
                 // A plain stop order shows its stop price after "@", while a stop-limit order
@@ -395,7 +395,7 @@ namespace Screens
             // long shows the current UTC time rather than failing.
             if (long.TryParse(date.TrimEnd(';'), out _fDate))
             {
-                fDate = new DateTime(Utils.UnixTimeStampToDateTime(_fDate), DateTimeKind.Utc);
+                fDate = new DateTime(Utils.FromUnixTimeMs(_fDate), DateTimeKind.Utc); // (wire milliseconds -> ticks)
             }
             else
             {

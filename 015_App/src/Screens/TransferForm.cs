@@ -360,7 +360,7 @@ namespace Screens
                 this.OperationTextLabel.Text = Localizer.GetString("screen.transfer.unavailableUnknownAccount");
                 this.operationAllowed = false;
             }
-            else if (Core2.AppContext.AppSession().GetCacheManager().IsDisconnected())
+            else if (!Core2.AppContext.AppSession().AccountData.IsConnected /* the session's cache is not logged in */)
             {
                 this.OperationTextLabel.Text = Localizer.GetString("screen.transfer.disconnected");
                 this.operationAllowed = false;
@@ -700,7 +700,7 @@ namespace Screens
         {
             // The disconnected check only blocks opening a new window. An already open instance is
             // still refreshed and activated while disconnected.
-            if (Core2.AppContext.AppSession().GetCacheManager().IsDisconnected() && activeInstance == null)
+            if (!Core2.AppContext.AppSession().AccountData.IsConnected /* the session's cache is not logged in */ && activeInstance == null)
             {
                 AdvancedMessageBox.ShowErrorDialog(Localizer.GetString("screen.transfer.disconnected"), null);
                 return;

@@ -1,6 +1,19 @@
 namespace Screens {
     using InstrumentCache = App.DataSource.InstrumentCache;
     using IRowSource = global::InstrumentDefaults.DefaultLot;
+    // The table's row item (its AfterEditHandler's GridItem, the project-wide alias), not WinForms' GridItem.
+    using GridItem = ITableItem2.ITableItem;
+    // The two plain panels (the lookup on the left, the buttons at the bottom) and the theme contract (its
+    // public ThemeChanged()), by the project's names.
+    using BasicPanel = Controls2.ThemedPanel;
+    using ITradeControlThemable = Resources.IThemeable;
+    // The defaults of one instrument type (an entry) and their store, as 018 names them (the store keys
+    // "instrument_type" + the type name; accounts' InstrumentsDefaultsLookup uses the same two).
+    using InstrumentDefaults = global::InstrumentDefaults.InstrumentTypeDefaults;
+    using InstrumentDefaultsSettings = global::InstrumentDefaults.InstrumentDefaultsRegistry;
+    // The session keeps the store in its client settings' instrument-defaults manager (ClientSettings.AlertSettings,
+    // an InstrumentDefaults.SettingsManager, as the order types read it): GetSettings() hands a copy to edit,
+    // ApplySettings(store) takes the edited one back and tells its listeners.
     using System;
     using System.Collections.Generic;
     using System.ComponentModel;
@@ -87,7 +100,7 @@ namespace Screens {
             this.numSLPercent.Maximum = this.numTPPercent.Maximum = decimal.MaxValue;
 
             this.tableDefaultLots.BindTable(new QuickTableRow(new IRowSource()), null);
-            this.tableDefaultLots.ShowHeader = false;
+            this.tableDefaultLots.ShowHeaders = false;
             this.tableDefaultLots.AllowSorting = false;
             this.tableDefaultLots.ColoringRowsEnabled = false;
             this.tableDefaultLots.ShowContextMenu = false;
@@ -170,7 +183,7 @@ namespace Screens {
                 instance.Show();
                 // The selected node is set after Show so the lookup is already created and visible
                 // when it fills.
-                instance.instrumentsLookup.SelectedNode = Core2.AppContext.AppSession().GetSettings().GetInstrumentsSettings().GetInstrumentsDefaults();
+                instance.instrumentsLookup.SelectedNode = Core2.AppContext.AppSession().GetSettings().Client.AlertSettings.GetSettings();
             }
 
             // Also applies to an already open dialog, adding the instrument to the existing one.
@@ -229,7 +242,7 @@ namespace Screens {
         public static List<PropertyItem> BuildAddedSettingItems() {
             var listeners = new List<PropertyItem>();
 
-            foreach (var item in Core2.AppContext.AppSession().GetSettings().GetInstrumentsSettings().GetInstrumentsDefaults().GetItems()) {
+            foreach (var item in Core2.AppContext.AppSession().GetSettings().Client.AlertSettings.GetSettings().GetItems()) {
                 listeners.AddRange(BuildSettingItems(item.Key, "added", item.Value, SettingChangeFlags.All));
             }
 
@@ -302,8 +315,10 @@ namespace Screens {
                 // empty string.
                 var str = string.Empty;
 
-                foreach (var defLot in item.GetDefaultLots()) {
-                    str += $"{defLot.GetIndex()}|{defLot.GetLotValue()}; ";
+                // (The index is the lot's place in the entry's list; DefaultLot keeps no index of its own.)
+                var defLots = item.GetDefaultLots();
+                for (int lotIndex = 0; lotIndex < defLots.Count; lotIndex++) {
+                    str += $"{lotIndex}|{defLots[lotIndex].GetLot()}; ";
                 }
 
                 listeners.Add(new PropertyItem("TypesManagerScreen.DefaultLotsSetup", str, 3, "Types manager") { FormatArgs = @params, IsTracked = true });
@@ -571,7 +586,8 @@ namespace Screens {
             checkWidget.EditorType = 4;
             row.Cells[0, true].Style = checkWidget;
 
-            row.Cells[0, true].IsReadOnly = false;
+            // (The cell's ReadOnly: cleared after its editor is set, so the table edits it.)
+            row.Cells[0, true].ReadOnly = false;
 
             var decWidget = new CellStyle();
             decWidget.EditorType = 1;
@@ -582,7 +598,7 @@ namespace Screens {
             decWidget.Maximum = 9999999.0m;
             row.Cells[1, true].Style = decWidget;
 
-            row.Cells[1, true].IsReadOnly = false;
+            row.Cells[1, true].ReadOnly = false;
         }
 
         /// <summary>
@@ -612,8 +628,8 @@ namespace Screens {
         private void OnOkClick(object sender, EventArgs e) {
             // The audit diff must run before SetInstrumentsDefaults, because afterwards the stored
             // defaults already equal the selection and no change would be found.
-            ApplySettingsChanges(Core2.AppContext.AppSession().GetSettings().GetInstrumentsSettings().GetInstrumentsDefaults(), this.instrumentsLookup.SelectedNode);
-            Core2.AppContext.AppSession().GetSettings().GetInstrumentsSettings().SetInstrumentsDefaults(this.instrumentsLookup.SelectedNode);
+            ApplySettingsChanges(Core2.AppContext.AppSession().GetSettings().Client.AlertSettings.GetSettings(), this.instrumentsLookup.SelectedNode);
+            Core2.AppContext.AppSession().GetSettings().Client.AlertSettings.ApplySettings(this.instrumentsLookup.SelectedNode);
             this.Close();
         }
 

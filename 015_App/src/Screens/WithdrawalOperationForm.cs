@@ -256,8 +256,8 @@ namespace Screens
 
         private void AccountChanged()
         {
-            // The asset section applies only to multicurrency accounts.
-            bool assetSectionVisible = account != null && account.AccountType == AccountType.Multicurrent;
+            // The asset section applies only to multicurrency accounts (AccountType.MultiAsset; SingleCCY is the one-currency kind).
+            bool assetSectionVisible = account != null && account.AccountType == AccountType.MultiAsset;
             // If the "en" value of this key names a known asset, that asset is fixed and the asset
             // combo is hidden.
             var assetStr = assetSectionVisible && Localizer.HasValue("screen.withdrawal.SelectedAsset") ? Localizer.GetString("screen.withdrawal.SelectedAsset", "en") : null;
@@ -452,7 +452,7 @@ namespace Screens
 
                 // Both inputs share one upper bound: the withdrawable balance truncated to the
                 // asset precision. Neither can exceed what can be withdrawn.
-                avaliableNumeric.MaximumValue = withdrawalNumeric.MaximumValue = (decimal)(Utils.Truncate(cacheAssetBalance.GetWithdrawalAvailable(), cacheAssetBalance.Asset.Point));
+                avaliableNumeric.Maximum = withdrawalNumeric.Maximum = (decimal)(Utils.Truncate(cacheAssetBalance.GetWithdrawalAvailable(), cacheAssetBalance.Asset.Point));
 
                 marginLabel.Text = cacheAssetBalance.formatTruncatePrice(cacheAssetBalance.GetWithdrawalAvailable());
 
@@ -701,7 +701,7 @@ namespace Screens
                       + " " + Localizer.GetString("screen.withdrawal.from", "en") + " " + account;
                     // An asset id is attached only for multicurrency accounts. Other accounts
                     // withdraw from their default balance.
-                    if (selectedAsset != null && account.AccountType == AccountType.Multicurrent)
+                    if (selectedAsset != null && account.AccountType == AccountType.MultiAsset)
                         withdroperation.AssetID = selectedAsset.Id;
                     try
                     {

@@ -10,6 +10,8 @@ using Resources;
 using __n703841a823fdae69c88b983d;
 using __n0908984526987eec96e00687;
 using Alert = OrderTypes.Alert;
+// The order or position the action acts on: their common base (id, instrument, its account's cache).
+using ITradingEntity = OrderTypes.PositionBase;
 
 namespace TableAlerts {
 	/// <summary>
@@ -68,7 +70,7 @@ namespace TableAlerts {
 
                 // with callback
                 try {
-                    CancelOrderParams cancelOrderParams = CancelOrderBuilder.Create(order, this.OnCancelOrderResponse, null, PlacedFrom.MANUAL_ALERT_CONDITION);
+                    CancelOrderParams cancelOrderParams = CancelOrderBuilder.Create(order, this.OnCancelOrderResponse, null, PlacedFrom.TABLE_ALERT);
                     // The cancel call runs off the UI thread. The result arrives later through
                     // OnCancelOrderResponse, not through this await.
                     await Task.Run(() => ((ITradingEntity)order).Owner.GetConnection().CancelOrder(cancelOrderParams));

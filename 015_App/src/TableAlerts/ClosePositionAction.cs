@@ -11,6 +11,8 @@ using Resources;
 using __n703841a823fdae69c88b983d;
 using __n91b1ae632f1d7cfa6b0f5729;
 using Alert = OrderTypes.Alert;
+// The order or position the action acts on: their common base (id, instrument, its account's cache).
+using ITradingEntity = OrderTypes.PositionBase;
 
 namespace TableAlerts {
 	/// <summary>
@@ -81,7 +83,7 @@ namespace TableAlerts {
                         // there is reported and the loop moves on to the next ID.
                         await Task.Run(() =>
                         {
-                            ClosePositionMessage netCloseParam = pos.CreateCloseMessage(PlacedFrom.MANUAL_ALERT_CONDITION);
+                            ClosePositionMessage netCloseParam = pos.CreateCloseMessage(PlacedFrom.TABLE_ALERT);
                             ((IClosePositionFields)netCloseParam).Callback = this.OnClosePositionResponse;
                             ((ITradingEntity)pos).Owner.GetConnection().ClosePosition(netCloseParam);
                         });

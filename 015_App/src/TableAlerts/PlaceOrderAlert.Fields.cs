@@ -5,13 +5,14 @@ using System.Threading.Tasks;
 using System.Xml;
 using Alert = OrderTypes.Alert;
 using AppContext = Core2.AppContext;
-using InstrumentCache = Resources.InstrumentCache;
-using OrderParameters = Instruments2.OrderParameters;
 using PlacedFrom = com.TalnoNor.Trading.util.PlacedFrom;
 using ProductType = com.TalnoNor.Trading.cache.ProductType;
 
 namespace TableAlerts
 {
+    // The order request; the bare name is also 018's namespace OrderParameters.
+    using OrderParameters = Instruments2.OrderParameters;
+
     partial class PlaceOrderAlert
     {
         private OrderParameters OrderParams;

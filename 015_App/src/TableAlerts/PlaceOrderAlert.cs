@@ -67,7 +67,7 @@ public partial class PlaceOrderAlert : AlertAction2, IQuoteListener
 			// alert.
 			if (OrderPlacer.rAgB(session.__nd5c86dd62025526d7412c49e(), true))
 			{
-				OrderPlacer.iAgB(PlacedFrom.Alert);
+				OrderPlacer.iAgB(PlacedFrom.TABLE_ALERT);
 				OrderPlacer.__naea551a864b0cb0f66d3b42f(null, false, null);
 			}
 		}

@@ -512,7 +512,7 @@ namespace TradingIdeas2
                 // flag.
                 top += 16;
                 lotsInput.Bounds = new Rectangle(0, top, Width, 0);
-                lotsInput.ArrangeRow(true, left + 2, inputWidth, inputLeft, inputWidth, 25, 0);
+                lotsInput.ArrangeControls(true, left + 2, inputWidth, inputLeft, inputWidth, 25, 0);
                 top += lotsInput.Height + 8;
             }
             else { lotsInput.Visible = false; }

@@ -231,6 +231,14 @@ namespace Charting
         public void AddIndicatorsChanged(System.Action handler) { this.IndicatorsOverlaysChanged += handler; }
         public void RemoveIndicatorsChanged(System.Action handler) { this.IndicatorsOverlaysChanged -= handler; }
 
+        /// <summary>
+        /// Whether the order entry beside the chart is shown. The chart only keeps the choice; the panel shows or
+        /// hides its order entry from it after its own trading checks.
+        /// </summary>
+        private bool orderEntryVisible;
+        public bool IsOrderEntryVisible() { return this.orderEntryVisible; }
+        public void SetOrderEntryVisible(bool visible) { this.orderEntryVisible = visible; }
+
         /// <summary>No bars are loaded (the order entry's quantity bar stays hidden until there are).</summary>
         public bool IsDataEmpty => this.CurrentSeries == null || this.CurrentSeries.Count == 0;
 

@@ -220,6 +220,8 @@ namespace Charting
 		}
 
 		public global::Session.SessionSettings GetSessionSettings() { return this.GetSettings(); }
+		/// <summary>The session settings under the alert screen's name (its server-time conversions).</summary>
+		public global::Session.SessionSettings GetServerInfo() { return this.GetSettings(); }
 		public global::Session.SessionSettings getSessionSettings() { return this.GetSettings(); }
 		public global::Session.SessionSettings __ne4c9b87fb64783130bfcac02() { return this.GetSettings(); }
 		public global::Session.SessionSettings __nd5c86dd62025526d7412c49e() { return this.GetSettings(); }

@@ -30,6 +30,12 @@ namespace InstrumentDefaults
             }
         }
 
+        /// <summary>The entries by key (the types manager compares the old and the new settings key by key).</summary>
+        public IDictionary<string, InstrumentTypeDefaults> GetItems()
+        {
+            return items;
+        }
+
         public InstrumentDefaultsRegistry()
         {
             items = new Dictionary<string, InstrumentTypeDefaults>();
@@ -342,6 +348,29 @@ namespace InstrumentDefaults
             {
                 this.sltpTriggerParameters = value;
             }
+        }
+
+        /// <summary>
+        /// The types manager's names for the entry's settings: SL/TP default offsets in ticks, the user's
+        /// quantity coefficient, the price increment in ticks, the default lots, the SL/TP triggers and the
+        /// instrument the entry is for (InstrumentDescription; null for a per-type entry).
+        /// </summary>
+        public decimal GetSLOffset() { return SlDefaultOffsetTicks; }
+        public void SetSLOffset(decimal value) { SlDefaultOffsetTicks = value; }
+        public decimal GetTPOffset() { return TpDefaultOffsetTicks; }
+        public void SetTPOffset(decimal value) { TpDefaultOffsetTicks = value; }
+        public int GetQuantityCoefficient() { return UserQuantityCoef; }
+        public void SetQuantityCoefficient(int value) { UserQuantityCoef = value; }
+        public int GetPriceIncrement() { return PriceIncrementTicks; }
+        public void SetPriceIncrement(int value) { PriceIncrementTicks = value; }
+        public List<DefaultLot> GetDefaultLots() { return DefaultLots; }
+        public com.TalnoNor.Trading.commons.SLTPTriggerParameters GetTriggers() { return SltpTriggerParameters; }
+
+        [Newtonsoft.Json.JsonIgnore]
+        public InstrumentDescription Instrument
+        {
+            get { return InstrumentDescription; }
+            set { InstrumentDescription = value; }
         }
 
         /// <summary>

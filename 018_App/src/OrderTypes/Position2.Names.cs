@@ -20,9 +20,6 @@ namespace OrderTypes
 		/// <summary>The instrument (the mutual close form reads its LotSize).</summary>
 		public IInstrument SymbolInfo => Instrument;
 
-		/// <summary>The product type, which picks the lot step a quantity is formatted with.</summary>
-		public ProductType QuantityFormat => ProductType;
-
 		public ProductType GetProductType() => ProductType;
 
 		/// <summary>The position's open profit or loss (GetProfit), in the account's currency when asked.</summary>

@@ -181,6 +181,8 @@ namespace TradeHistory
 		public DateTime ToTerminalTime(DateTime utc, DataCache2 dc) { return this.ToLocalTime(utc, dc); }
 		/// <summary>A server (UTC) time as the user sees it, under the account operations', report tooltip's and trading central's names (ToLocalTime).</summary>
 		public DateTime ToSessionTime(DateTime utc, DataCache2 dc) { return this.ToLocalTime(utc, dc); }
+		/// <summary>A server (UTC) time as the user sees it for that account's connection (an order's expiry in the ladder).</summary>
+		public DateTime ConvertToAccountTime(DateTime utc, Account account) { return this.ToLocalTime(utc, account?.DataCache); }
 		public DateTime FormatTime(DateTime utc, DataCache2 dc) { return this.ToLocalTime(utc, dc); }
 		public DateTime ConvertFromServer(DateTime utc, DataCache2 dc) { return this.ToLocalTime(utc, dc); }
 		// Hashed names the 015 panels call these by (the lots switch; a user time to UTC with the flag).

@@ -19,6 +19,7 @@ namespace TradeHistory
         public static TradeAccessResult Error(string reason) => Create(reason);
         public static TradeAccessResult Deny(string reason) => Create(reason);
         public static TradeAccessResult NotAllowed(string reason) => Create(reason);
+        public static TradeAccessResult NotAllowed(IsAllowedResponceReason reason) => Create(reason);
         public static TradeAccessResult PlainMessage(string reason) => Create(reason);
         public static TradeAccessResult CreateIsAllowedResponse(string reason) => Create(reason);
         public static TradeAccessResult Denied(IsAllowedResponceReason reason) => Create(reason);

@@ -49,6 +49,13 @@ namespace TradeHistory
             return atMarket ? CheckPositionsClose(positions) : CheckPositionsCloseAdvanced(positions);
         }
 
+        /// <summary>The market consensus table's names for the visibility checks: the route, the market (instrument group) and the instrument for the account.</summary>
+        public static bool IsRouteAllowed(int routeId, com.TalnoNor.Trading.cache.Account account) { return IsRouteVisibleToAccount(routeId, account); }
+
+        public static bool IsMarketAllowed(int marketId, com.TalnoNor.Trading.cache.Account account) { return IsInstrumentGroupVisibleToAccount(marketId, account); }
+
+        public static bool IsInstrumentAllowed(com.TalnoNor.Trading.cache.Account account, Trading.Orders.IInstrument instrument) { return IsAccountInstrumentVisible(account, instrument); }
+
         public static TradeAccessResultSet CanCancelOrders(OrderTypes.ProtectiveOrder[] orders)
         {
             return CheckOrdersCancel(orders);

@@ -539,8 +539,8 @@ namespace App.Binding
 				break;
 			case 60:
 				control = new ColorTextBox();
-				((ColorTextBox)control).OnText = Localization.Get(prop.GetParams()[0]);
-				((ColorTextBox)control).OffText = Localization.Get(prop.GetParams()[1]);
+				((ColorTextBox)control).OnText = Localization.Get((string)prop.GetParams()[0]);
+				((ColorTextBox)control).OffText = Localization.Get((string)prop.GetParams()[1]);
 				((ColorTextBox)control).Checked = (bool)prop.GetValue();
 				((ColorTextBox)control).CheckedChanged += new EventHandler(HandleOpValueChanged);
 				control.Margin = new Padding(0, 3, 3, 3);
@@ -679,7 +679,7 @@ namespace App.Binding
 				};
 				Account account = null;
 				string accountId = prop.GetValue() as string;
-				DataCache cache = __nace610bb5dc23c8bbc321a66.ApplicationContext.GetCurrent().Cache;
+				DataCache cache = __nace610bb5dc23c8bbc321a66.ApplicationContext.GetCurrent().Cache.DCache; // (the session's data cache, as :374 reads it)
 				if (!string.IsNullOrEmpty(accountId))
 				{
 					account = cache.GetAccounts().FindAccount(prop.GetValue().ToString());
@@ -773,9 +773,9 @@ namespace App.Binding
 				quickTable.ShowRowHeaders = false;
 				quickTable.AllowEdit = false;
 				quickTable.columns[1].IsCheckBox = true;
-				quickTable.columns[1].FixedWidth = true;
-				quickTable.columns[1].Width = 32.0;
-				quickTable.columns[2].Alignment = DataGridViewContentAlignment.MiddleLeft;
+				quickTable.columns[1].IsFixedWidth = true;
+				quickTable.columns[1].Width = 32;
+				quickTable.columns[2].Alignment = AccountSelection.ColumnAlignment.Left; // (the table's own alignment kinds)
 				quickTable.ShowFocus = false;
 				quickTable.AutoSizeColumns = true;
 				quickTable.ColumnAlignment = GridAlignment.Fill;

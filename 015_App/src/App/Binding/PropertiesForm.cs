@@ -522,7 +522,7 @@ namespace App.Binding
                 // field, unless restricted or disabled.
                 arrayList.Add(new ConnectionField("Hotkeys", HotkeyTable.Instance(), 29, "property.Hotkeys"));
             }
-            ConnectionField field = ConnectionField.Find(arrayList, "property.encrypted-smtpassword");
+            ChartStyles.PropertyItem field = ConnectionField.Find(arrayList, "property.encrypted-smtpassword"); // (Find gives the base item)
             if (field != null)
             {
                 // The SMTP password field is given the value from the connections provider, not

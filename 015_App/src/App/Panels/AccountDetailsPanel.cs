@@ -2217,7 +2217,7 @@ namespace App.Panels {
             // logged in.
             if (selectAccount == null)
             {
-                if (FeatureToggles?.FeatureFlags.DCache?.GetUserManager().GetCurrentUser() != null)
+                if (global::FeatureToggles.FeatureFlags?.DCache?.GetUserManager().GetCurrentUser() != null)
                 {
                     var acc = AppContext.AppSession().FeatureFlags.Accounts.GetCurrentAccount();
                     if (acc.assetBalanceDefault != null)

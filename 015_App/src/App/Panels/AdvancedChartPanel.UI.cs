@@ -19,8 +19,8 @@ using OrderEntry2;
 using Resources;
 using App.Shared;
 using NewStyleOrderEntryPanel = OrderEntry.NewStyleOrderEntryPanel;
-// The chart as the scripts' chart host (what the analysis elements are made for).
-using ChartHost = Charting.IChartHost;
+// The chart control itself (the casts call its HasCorrectData, RefreshChart, CancelAction).
+using ChartHost = Charting.AdvancedChartControl;
 
 namespace App.Panels
 {

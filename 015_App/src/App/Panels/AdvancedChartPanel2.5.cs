@@ -173,7 +173,7 @@ namespace App.Panels
 							// The conversion happens only when the account filter allows type
 							// 10033 for the selected account, instrument and product type;
 							// otherwise the order keeps its plain stop type.
-							var checkResult = Core2.AccountFilterEvaluator.Evaluate(new Core2.AccountFilter(
+							var checkResult = AccountFilterEvaluator.Evaluate(new TradeHistory.AccountFilter(
 								new List<com.TalnoNor.Trading.cache.Account>(){orderEntryPanel.SelectedAccount},
 								Instrument, 10033, orderEntryPanel.ProductType));
 							if(checkResult.IsAllowed)
@@ -311,7 +311,7 @@ namespace App.Panels
 					var defQty = tradingSettings.DefaultQuantity;
 					// Default quantity is kept in units; when quantities are not shown in lots it
 					// is divided by LotSize. For example, 1000 with a lot size of 100 gives 10.
-					if ((!Core2.AppContext.AppSession().GetSettings().IsQuantityInLots()) && (Instrument!=null))
+					if ((!Core2.AppContext.AppSession().GetSettings().IsQuantityInLots) && (Instrument!=null))
 						defQty = tradingSettings.DefaultQuantity / (decimal)Instrument.LotSize;
 					placeOrderParams.SetQuantity((double)defQty);
 				}
@@ -341,17 +341,17 @@ namespace App.Panels
 
 					if (!parentOrder.IsStopLossEmpty())
 					{
-						newCommand.StopLoss = Pricing.PriceCalculator.CalculateOffsetPrice(Instrument,belongByOco,
+						newCommand.StopLoss = global::Pricing.PriceCalculator.CalculatePositionSlTp(Instrument,belongByOco,
 							true, price, parentOrder.StopLoss, parentOrder.StopLossSide);
 					}
 					if (!parentOrder.IsStopLimitEmpty())
 					{
-						newCommand.StopLimit = Pricing.PriceCalculator.CalculateStopLimitPrice(Instrument,belongByOco,
+						newCommand.StopLimit = global::Pricing.PriceCalculator.CalculateStopLimitPrice(Instrument,belongByOco,
 							price, parentOrder.StopLoss, parentOrder.StopLimit, parentOrder.StopLossSide);
 					}
 					if (!parentOrder.IsTakeProfitEmpty())
 					{
-						newCommand.TakeProfit = Pricing.PriceCalculator.CalculateOffsetPrice(Instrument, belongByOco,
+						newCommand.TakeProfit = global::Pricing.PriceCalculator.CalculatePositionSlTp(Instrument, belongByOco,
 							false, price, parentOrder.TakeProfit, parentOrder.TakeProfitSide);
 					}
 					placeOrderParams.SetSlTp(newCommand);
@@ -373,7 +373,7 @@ namespace App.Panels
 					orderEntryForm.CanDock=orderEntryForm.CanFloat=orderEntryForm.IsInitialized=false;
 					orderEntryForm.IsTicket = true;
 					orderEntryForm.Owner = this;
-					RssManagement.Application2.DockManager.Instance.ShowForm(orderEntryForm, true, true);
+					Application2.DockManager.Instance.ShowForm(orderEntryForm, true, true);
 				}
 				else
 					orderEntryForm.OrderEntry.ApplyParams(placeOrderParams);

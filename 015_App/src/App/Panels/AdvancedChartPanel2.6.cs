@@ -29,8 +29,8 @@ using ChartsExecutorTarget = com.TalnoNor.Trading.controls.ChartsExecutorTarget;
 using DialogResult = System.Windows.Forms.DialogResult;
 using IScreenHost = ChartStyles.ChartPanelContext;
 using ChartElement = Charting.ChartIndicatorBase;
-// The chart as the scripts' chart host (what the analysis elements are made for).
-using ChartHost = Charting.IChartHost;
+// The chart control itself (the casts call its HasCorrectData, RefreshChart, CancelAction).
+using ChartHost = Charting.AdvancedChartControl;
 
 #endregion
 
@@ -269,7 +269,7 @@ namespace App.Panels
 						// mode the raw quantity is used as it is; otherwise it is multiplied by
 						// the instrument lot size. Example: a quantity of 2 with a lot size of 100
 						// shows as 200.
-						var lotSize = Core2.AppContext.AppSession().GetSettings().ShowInLots() ? ((InstrumentOrderBase)order).GetQuantity() : ((InstrumentOrderBase)order).GetQuantity() * ((InstrumentOrderBase)order).GetInstrument().LotSize;
+						var lotSize = Core2.AppContext.AppSession().GetSettings().ShowInLots ? ((InstrumentOrderBase)order).GetQuantity() : ((InstrumentOrderBase)order).GetQuantity() * ((InstrumentOrderBase)order).GetInstrument().LotSize;
 						editFastOrderBarPanel.SetQuantity((decimal)lotSize);
 
 						// Adding the editor again each time is harmless: a control that is already
@@ -281,7 +281,7 @@ namespace App.Panels
 					}
 					break;
 				case ScreenAction.ShowCancelAllFastOrdersHandler:
-					var propertyBindings = parameters["orderParameters"] as OrderParameters;
+					var propertyBindings = parameters["orderParameters"] as Instruments2.OrderParameters;
 					if (propertyBindings != null)
 					{
 						TradeViaOe(propertyBindings);

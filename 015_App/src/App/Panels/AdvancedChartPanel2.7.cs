@@ -196,10 +196,10 @@ namespace App.Panels
                     this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.OBJECT_MANAGER, Resources.ObjectManagerType.ALL, true), false);
                     break;
                 case 171:
-                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.OBJECT_MANAGER, Resources.ObjectManagerType.DRAWINGS, true), false);
+                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.OBJECT_MANAGER, global::Screens.ObjectManagerType.DrawObjects, true), false);
                     break;
                 case 172:
-                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.OBJECT_MANAGER, Resources.ObjectManagerType.INDICATORS, true), false);
+                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.OBJECT_MANAGER, global::Screens.ObjectManagerType.Indicators, true), false);
                     break;
                 case 173:
                     this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.ACTIVE_TOOL, DataCacheToolToolType.VERTICAL_RAY, true), false);

@@ -21,8 +21,8 @@ using com.TalnoNor.Trading.controls;
 using com.TalnoNor.Trading.util;
 using LorbeVik.Cache.Instruments;
 using ChartElement = Charting.ChartIndicatorBase;
-// The chart as the scripts' chart host (what the analysis elements are made for).
-using ChartHost = Charting.IChartHost;
+// The chart control itself (the casts call its HasCorrectData, RefreshChart, CancelAction).
+using ChartHost = Charting.AdvancedChartControl;
 
 namespace App.Panels
 {
@@ -400,7 +400,7 @@ namespace App.Panels
 				decimal quantity = inlineQuantityEditor.GetEnteredQuantity();
 				// When quantities are not entered in lots, units are turned into lots. For
 				// example, 500 entered with a LotSize of 100 gives 5.
-				quantity = (Core2.AppContext.AppSession().GetUserSettings().IsQuantityInLots() ? quantity : (quantity / (decimal)((OrderBase)order).GetInstrument().LotSize));
+				quantity = (Core2.AppContext.AppSession().GetUserSettings().IsQuantityInLots ? quantity : (quantity / (decimal)((OrderBase)order).GetInstrument().LotSize));
 				request.SetQuantity((double)quantity);
 				// Both the quantity and the initial quantity are set to the new value.
 				request.SetInitialQuantity((double)quantity);

@@ -115,6 +115,13 @@ namespace App.Panels
             set { popupMenu = value; }
         }
 
+        /// <summary>The same popup menu under the fixed income panel's name (it adds its items after BuildPopupMenu and gives it to its table's rows).</summary>
+        protected ChartActionToolStrip PopupMenu
+        {
+            get { return popupMenu; }
+            set { popupMenu = value; }
+        }
+
         /// <summary>The panel's symbol link colour (a grid sets its children's).</summary>
         public ButtonState m_linking
         {
@@ -160,6 +167,12 @@ namespace App.Panels
         private ToolStripMenuItem alertsMenuItem;
         private bool isFloating;
         private ToolStripMenuItem symbolInfoMenuItem;
+
+        /// <summary>The Symbol Info item AddSymbolInfoMenu puts in the panel's menu (null before; the consensus panel moves it between its two table menus).</summary>
+        protected ToolStripMenuItem SymbolInfoMenuItem
+        {
+            get { return symbolInfoMenuItem; }
+        }
         public ApplicationPanelBase PanelWindow { get { return this; } }
 
         /// <summary>The workspace manager that docks the panel (its Layout is the active workspace).</summary>

@@ -52,6 +52,7 @@ namespace App.Panels
         public virtual bool CanAutoHide { get; set; } = true;
         public virtual bool IsUndockable { get; set; } = true;
         public virtual bool CanDock { get { return AllowDock; } set { AllowDock = value; } }
+        public virtual bool AllowDocking { get { return AllowDock; } set { AllowDock = value; } }
         public virtual bool CanFloat { get { return AllowFloat; } set { AllowFloat = value; } }
         public virtual bool CanUndock { get { return IsUndockable; } set { IsUndockable = value; } }
         /// <summary>The panel's content may be scrolled / the panel moved (the script IDE's fixed panels switch them off).</summary>

@@ -157,6 +157,20 @@ namespace App.Panels
             set { headerButtons = value ? headerButtons | HeaderButtonFlags.Settings : headerButtons & ~HeaderButtonFlags.Settings; }
         }
 
+        /// <summary>The header shows the symbol link button (the Linking flag of HeaderButtons; the omnibus blotter's embedded panels have none).</summary>
+        public bool ShowLinkButton
+        {
+            get { return (headerButtons & HeaderButtonFlags.Linking) != 0; }
+            set { headerButtons = value ? headerButtons | HeaderButtonFlags.Linking : headerButtons & ~HeaderButtonFlags.Linking; }
+        }
+
+        /// <summary>The panel offers its settings (= ShowSettingsButton, the header's settings button; the omnibus blotter switches it off for its embedded panels).</summary>
+        public bool AllowSettings
+        {
+            get { return ShowSettingsButton; }
+            set { ShowSettingsButton = value; }
+        }
+
         /// <summary>The header shows its menu button (an embedded chart cell's header has none).</summary>
         public bool m_showHdrMenu
         {

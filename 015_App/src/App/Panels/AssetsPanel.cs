@@ -276,7 +276,7 @@ namespace App.Panels
             }
         }
 
-        private void OnTradeUpdated(DataCache sender, Instruments2.ITrade trade)
+        private void OnTradeUpdated(DataCache sender, global::Trading.Orders.TradeExecution trade)
         {
             PositionStore?.UpdateAllItems(true);
         }
@@ -479,7 +479,7 @@ namespace App.Panels
             if (CurrentState != LoadState.Loaded)
                 return false;
 
-            if (!Core2.AppContext.AppSession().FeatureFlags.IsConnected())
+            if (!Core2.AppContext.AppSession().FeatureFlags.IsConnected)
                 return false;
 
             return true;
@@ -790,7 +790,7 @@ namespace App.Panels
                     {
                         moreMsg = "IsAllowedResponceReason.LockTradingByPassword";
                     }
-                    else if (Utils.IsTradingLocked)
+                    else if (Utils.IsTradingLocked())
                     {
                         moreMsg = "IsAllowedResponceReason.LockTrading";
                     }

@@ -621,7 +621,7 @@ namespace App.Panels
                 // null, so their current values stay unchanged.
                 if (!Localizer.HideControlBooleanValue("panel.newOrderEntry.closePosButton"))
                 {
-                    p = new PropertyItem("OE_ClosePos", (object)advancedOrderEntryPanel.OE_ClosePos, BooleanPropertyType, "property.appearance");
+                    p = new PropertyItem("OE_ClosePos", (object)advancedOrderEntryPanel.ClosePos, BooleanPropertyType, "property.appearance");
                     p.SetResKey(Localizer.GetString("panel.newOrderEntry.closePosButton"));
                     p.Order = 0;
                     p.GroupID = sep;
@@ -630,7 +630,7 @@ namespace App.Panels
 
                 if (!Localizer.HideControlBooleanValue("panel.newOrderEntry.reversePosButton"))
                 {
-                    p = new PropertyItem("OE_ReversePos", (object)advancedOrderEntryPanel.OE_ReversePos, BooleanPropertyType, "property.appearance");
+                    p = new PropertyItem("OE_ReversePos", (object)advancedOrderEntryPanel.ReversePos, BooleanPropertyType, "property.appearance");
                     p.SetResKey(Localizer.GetString("panel.newOrderEntry.reversePosButton"));
                     p.Order = 1;
                     p.GroupID = sep;
@@ -639,7 +639,7 @@ namespace App.Panels
 
                 if (!Localizer.HideControlBooleanValue("panel.newOrderEntry.cancelBidsButton"))
                 {
-                    p = new PropertyItem("OE_CancelBids", (object)advancedOrderEntryPanel.OE_CancelBids, BooleanPropertyType, "property.appearance");
+                    p = new PropertyItem("OE_CancelBids", (object)advancedOrderEntryPanel.CancelBids, BooleanPropertyType, "property.appearance");
                     p.SetResKey(Localizer.GetString("panel.newOrderEntry.cancelBidsButton"));
                     p.Order = 2;
                     p.GroupID = sep;
@@ -647,7 +647,7 @@ namespace App.Panels
                 }
                 if (!Localizer.HideControlBooleanValue("panel.newOrderEntry.cancelAsksButton"))
                 {
-                    p = new PropertyItem("OE_CancelAsks", (object)advancedOrderEntryPanel.OE_CancelAsks, BooleanPropertyType, "property.appearance");
+                    p = new PropertyItem("OE_CancelAsks", (object)advancedOrderEntryPanel.CancelAsks, BooleanPropertyType, "property.appearance");
                     p.SetResKey(Localizer.GetString("panel.newOrderEntry.cancelAsksButton"));
                     p.Order = 3;
                     p.GroupID = sep;
@@ -655,7 +655,7 @@ namespace App.Panels
                 }
                 if (!Localizer.HideControlBooleanValue("panel.newOrderEntry.cancelAllButton"))
                 {
-                    p = new PropertyItem("OE_CancelAll", (object)advancedOrderEntryPanel.OE_CancelAll, BooleanPropertyType, "property.appearance");
+                    p = new PropertyItem("OE_CancelAll", (object)advancedOrderEntryPanel.CancelAll, BooleanPropertyType, "property.appearance");
                     p.SetResKey(Localizer.GetString("panel.newOrderEntry.cancelAllButton"));
                     p.Order = 4;
                     p.GroupID = sep;
@@ -686,19 +686,19 @@ namespace App.Panels
             PropertyItem p = PropertyItem.PropByName(properties, "OE_ClosePos");
             // A missing property or a null value leaves the flag unchanged.
             if (p != null && p.GetValue() != null)
-                advancedOrderEntryPanel.OE_ClosePos = (bool)p.GetValue();
+                advancedOrderEntryPanel.ClosePos = (bool)p.GetValue();
             p = PropertyItem.PropByName(properties, "OE_ReversePos");
             if (p != null && p.GetValue() != null)
-                advancedOrderEntryPanel.OE_ReversePos = (bool)p.GetValue();
+                advancedOrderEntryPanel.ReversePos = (bool)p.GetValue();
             p = PropertyItem.PropByName(properties, "OE_CancelBids");
             if (p != null && p.GetValue() != null)
-                advancedOrderEntryPanel.OE_CancelBids = (bool)p.GetValue();
+                advancedOrderEntryPanel.CancelBids = (bool)p.GetValue();
             p = PropertyItem.PropByName(properties, "OE_CancelAsks");
             if (p != null && p.GetValue() != null)
-                advancedOrderEntryPanel.OE_CancelAsks = (bool)p.GetValue();
+                advancedOrderEntryPanel.CancelAsks = (bool)p.GetValue();
             p = PropertyItem.PropByName(properties, "OE_CancelAll");
             if (p != null && p.GetValue() != null)
-                advancedOrderEntryPanel.OE_CancelAll = (bool)p.GetValue();
+                advancedOrderEntryPanel.CancelAll = (bool)p.GetValue();
 
             p = PropertyItem.PropByName(properties, "ShowOe");
             if (p != null)

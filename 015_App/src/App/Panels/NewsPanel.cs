@@ -290,7 +290,7 @@ namespace App.Panels
 				// sent to the linked panel.
 				if (index == 5 && !string.IsNullOrEmpty(newsRow.Source.GetSymbol()))
 				{
-					List<Instrument> instruments = Core2.AppContext.AppSession().AccountData.InstrumentCache().GetInstrumentsByDisplayName(newsRow.Source.GetSymbol());
+					List<Instrument> instruments = Core2.AppContext.AppSession().AccountData.InstrumentCache.GetInstrumentsByDisplayName(newsRow.Source.GetSymbol());
 
 					if (instruments != null && instruments.Count > 0)
 					{
@@ -305,7 +305,7 @@ namespace App.Panels
 							{
 								int routeId = instrument.RoutesSupported[0];
 								Route route = instrument.DataCache?.GetRoutesCache().GetRoute(routeId);
-								Instrument foundInstrument = Core2.AppContext.AppSession().AccountData.InstrumentCache().GetInstrumentByTradableIdRouteId(instrument.TradableId, route.RouteId);
+								Instrument foundInstrument = Core2.AppContext.AppSession().AccountData.InstrumentCache.GetInstrumentByTradableIdRouteId(instrument.TradableId, route.RouteId);
 
 								if (foundInstrument != null)
 								{
@@ -487,7 +487,7 @@ namespace App.Panels
 				return;
 			}
 
-			if (!Core2.AppContext.AppSession().AccountData.IsConnected())
+			if (!Core2.AppContext.AppSession().AccountData.IsConnected)
 			{
 				return;
 			}

@@ -1144,7 +1144,7 @@ namespace App.Panels
 					return;
 				// Only the first instrument is used to find the data cache, so every instrument in
 				// the list is reported through that one connection.
-				DataCache dCache = ((CachedInstrument)AppContext.AppSession().AccountData.InstrumentService().GetInstrumentByTradableIdRouteId(ins[0].TradableId, ins[0].RouteId)).DataCache;
+				DataCache dCache = ((CachedInstrument)AppContext.AppSession().AccountData.InstrumentService.GetInstrumentByTradableIdRouteId(ins[0].TradableId, ins[0].RouteId)).DataCache;
 				// A null cache or a missing report title ends the call quietly; the lookup is by
 				// the exact title string.
 				AllowedReport rep = dCache?.Reports().GetFromTitle("_REPORTKEY_Contract Specification Report");

@@ -175,7 +175,7 @@ namespace App.PortfolioManagement
             }
         }
 
-        private GroupManager GroupManager => FeatureToggles?.FeatureFlags.DCache?.getMainCP()?.getPmMgr()?.getGroupManager();
+        private GroupManager GroupManager => global::FeatureToggles.FeatureFlags?.DCache?.getMainCP()?.getPmMgr()?.getGroupManager();
         
         public override void populate()
         {
@@ -291,16 +291,16 @@ namespace App.PortfolioManagement
                     model.setAutoRebalance((bool)value);
                     break;
                 case 1: 
-                    model.setName((string)value);
+                    model.Rename((string)value);
                     break;
                 case 2:
                     if (value is int modelId)
                     {
                         // Choosing the model that is already assigned returns early, so the
                         // attention marker and the repaint are skipped.
-                        if (modelId == model.getModelId()) return;
+                        if (modelId == model.ModelId) return;
                         
-                        model.setModelId(modelId);
+                        model.SetModel(modelId);
                         // ModelHasBeenChanged styles the first selected row, not necessarily the
                         // edited one, and then clears the selection.
                         ModelHasBeenChanged();

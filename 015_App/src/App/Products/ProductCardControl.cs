@@ -74,8 +74,8 @@ namespace App.Products
         /// </summary>
         public void Localize()
         {
-            nameLabel.Font = AppContext2.Current2().Fonts().ProductNameFont();
-            priceLabel.Font = AppContext2.Current2().Fonts().ProductPriceFont();
+            nameLabel.Font = AppContext2.Current2().Fonts.ProductNameFont();
+            priceLabel.Font = AppContext2.Current2().Fonts.ProductPriceFont();
             subscribeLabel = Localizer.GetString("AdditionalProperty.Subscribe");
             subscribedLabel = Localizer.GetString("AdditionalProperty.Subscribed");
             unsubscribeLabel = Localizer.GetString("AdditionalProperty.Unsubscribe");

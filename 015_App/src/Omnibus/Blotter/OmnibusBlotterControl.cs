@@ -64,7 +64,7 @@ namespace Omnibus.Blotter
             assetsPanel.IsEmbedded = true;
             assetsPanel.FormBorderStyle = System.Windows.Forms.FormBorderStyle.None;
             assetsPanel.TopLevel = false;
-            assetsPanel.ShowHeader = assetsPanel.ShowToolbar = false;
+            assetsPanel.ShowHeader = assetsPanel.ShowToolBar = false;
             assetsPanel.AllowClose = false;
             assetsPanel.AllowDocking = false;
             assetsPanel.AllowFloating = false;
@@ -85,7 +85,7 @@ namespace Omnibus.Blotter
             assetBalancesPanel.IsEmbedded = true;
             assetBalancesPanel.FormBorderStyle = System.Windows.Forms.FormBorderStyle.None;
             assetBalancesPanel.TopLevel = false;
-            assetBalancesPanel.ShowHeader = assetBalancesPanel.ShowToolbar = false;
+            assetBalancesPanel.ShowHeader = assetBalancesPanel.ShowToolBar = false;
             assetBalancesPanel.AllowClose = false;
             assetBalancesPanel.AllowDocking = false;
             assetBalancesPanel.AllowFloating = false;
@@ -156,12 +156,12 @@ string account)
 
             // All six panels get the same list, so their rows always describe the same account
             // set.
-            positionsPanel.SetAccounts(accounts);
-            ordersPanel.SetAccounts(accounts);
-            orderBookPanel.SetAccounts(accounts);
-            filledOrdersPanel.SetAccounts(accounts);
-            assetsPanel.SetAccounts(accounts);
-            assetBalancesPanel.SetAccounts(accounts);
+            positionsPanel.SetPositionsAccounts(accounts);
+            ordersPanel.SetOrdersAccounts(accounts);
+            orderBookPanel.SetOrderBookAccounts(accounts);
+            filledOrdersPanel.SetFilledOrdersAccounts(accounts);
+            assetsPanel.SetAssetsAccounts(accounts);
+            assetBalancesPanel.SetAssetBalancesAccounts(accounts);
         }
 
         /// <summary>

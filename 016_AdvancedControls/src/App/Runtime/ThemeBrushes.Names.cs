@@ -108,6 +108,10 @@ namespace App.Runtime {
         /// <summary>The more-actions button's resting background (the older button: the application window's background).</summary>
         public SolidBrush MoreActionBackground() { return AppWindowBackgroundBrush; }
 
+        /// <summary>The ladder's trailing stop cell on a buy / a sell parent: the visual-trading trailing backs (its image is p_visual_trading's too).</summary>
+        public SolidBrush GetTrailingBuyBrush() { return ChartVisualTradingTrailingBuyBackBrush; }
+        public SolidBrush GetTrailingSellBrush() { return ChartVisualTradingTrailingSellBackBrush; }
+
         /// <summary>The 1-px border of a popup window.</summary>
         public Pen BorderPen() { return WindowBorderDefaultPen; }
 

@@ -10,7 +10,7 @@ namespace App.Omnibus.Panels
     /// starts with an empty list, so no rows appear until that call.
     /// </summary>
     [ControlName("OmnibusAssetBalancesPanel")]
-    class OmnibusAssetBalancesPanel : AccountsUi.AssetBalancesPanel
+    class OmnibusAssetBalancesPanel : global::Positions.AssetBalancesPanel
     {
         /// <summary>
         /// Membership is tested with List.Contains, so an account matches only if it is equal to an
@@ -18,7 +18,7 @@ namespace App.Omnibus.Panels
         /// </summary>
         private List<com.TalnoNor.Trading.cache.Account> accountsList = new List<com.TalnoNor.Trading.cache.Account>();
 
-        public OmnibusAssetBalancesPanel(AppContext2.AppContext application) : base(application)
+        public OmnibusAssetBalancesPanel(Core2.AppContext application) : base(application)
         {
             TopLevel = false;
             this.Dock = DockStyle.Bottom;
@@ -45,21 +45,21 @@ namespace App.Omnibus.Panels
             int[] indivis = { 1, 2, 6, 43, 61, 20, 3, 36, 84, 24,
                 74, 34, 92, 5, 4, 11, 10, 29, 31 };
 
-            for (int i = 0; i < childGridInfo.tableColumns.Count; i++)
+            for (int i = 0; i < PositionStore.tableColumns.Count; i++)
                 if (indivis.Contains(i))
-                    childGridInfo.tableColumns[i].DisplayIndex = Array.FindIndex(indivis, w => w == i);
+                    PositionStore.tableColumns[i].DisplayIndex = Array.FindIndex(indivis, w => w == i);
                 else
-                    childGridInfo.tableColumns[i].Hidden = true;
+                    PositionStore.tableColumns[i].Hidden = true;
 
             // Columns shown initially. Every index here also appears in the array above, so none
             // of them is hidden.
             int[] visColIndex = { 1, 2, 20, 3, 36, 5, 11, 10 };
 
-            for (int i = 0; i < childGridInfo.tableColumns.Count; i++)
-                childGridInfo.tableColumns[i].Visible = visColIndex.Contains(i);
+            for (int i = 0; i < PositionStore.tableColumns.Count; i++)
+                PositionStore.tableColumns[i].Visible = visColIndex.Contains(i);
 
-            childGridInfo.ToggleInsColumn();
-            childGridInfo.ToggleSumColumn();
+            PositionStore.ToggleInsColumn();
+            PositionStore.ToggleSumColumn();
 
             #endregion
         }
@@ -78,12 +78,12 @@ namespace App.Omnibus.Panels
 
         public void RefreshAssetBalancesGrid()
         {
-            childGridInfo.SetFilterStrings();
+            PositionStore.SetFilterStrings();
         }
         /// <summary>
         /// Accounts added to the cache are ignored unless they are in the chosen list.
         /// </summary>
-        protected override void MultiDataCache_OnAddAccountEvent(DataCache sender, com.TalnoNor.Trading.cache.Account acc)
+        protected override void MultiDataCache_OnAddAccountEvent(global::TradeHistory.DataCache2 sender, com.TalnoNor.Trading.cache.Account acc)
         {
             if (accountsList.Contains(acc))
                 base.MultiDataCache_OnAddAccountEvent(sender, acc);
@@ -110,11 +110,11 @@ namespace App.Omnibus.Panels
     /// its own.
     /// </summary>
     [ControlName("OmnibusAssetsPanel")]
-    class OmnibusAssetsPanel : global::Panels.AssetsPanel
+    class OmnibusAssetsPanel : global::App.Panels.AssetsPanel
     {
         private List<com.TalnoNor.Trading.cache.Account> accountsList = new List<com.TalnoNor.Trading.cache.Account>();
 
-        public OmnibusAssetsPanel(AppContext2.AppContext application) : base(application)
+        public OmnibusAssetsPanel(Core2.AppContext application) : base(application)
         {
             TopLevel = false;
             this.Dock = DockStyle.Bottom;
@@ -145,7 +145,7 @@ namespace App.Omnibus.Panels
 
         public void RefreshAssetsGrid()
         {
-            childGridInfo.SetFilterStrings();
+            PositionStore.SetFilterStrings();
         }
 
         /// <summary>
@@ -158,11 +158,11 @@ namespace App.Omnibus.Panels
         }
 
         /// <summary>
-        /// Reports the logins of every chosen account, whether or not the cache holds data for it.
+        /// Reports every chosen account, whether or not the cache holds data for it.
         /// </summary>
-        public override IEnumerable<string> SelectedAccounts()
+        public override List<com.TalnoNor.Trading.cache.Account> SelectedAccounts()
         {
-            return accountsList.Select(a => a.AccountLogin);
+            return new List<com.TalnoNor.Trading.cache.Account>(accountsList);
         }
     }
 
@@ -170,11 +170,11 @@ namespace App.Omnibus.Panels
     /// Filled orders panel that shows trades only for the chosen accounts.
     /// </summary>
     [ControlName("OmnibusFilledOrdersPanel")]
-    class OmnibusFilledOrdersPanel : global::Panels.FilledOrdersPanel
+    class OmnibusFilledOrdersPanel : global::App.Panels.FilledOrdersPanel
     {
         private List<com.TalnoNor.Trading.cache.Account> accountsList = new List<com.TalnoNor.Trading.cache.Account>();
 
-        public OmnibusFilledOrdersPanel(AppContext2.AppContext application) : base(application)
+        public OmnibusFilledOrdersPanel(Core2.AppContext application) : base(application)
         {
             TopLevel = false;
             this.Dock = DockStyle.Bottom;
@@ -203,14 +203,14 @@ namespace App.Omnibus.Panels
 
         public void RefreshFilledOrdersGrid()
         {
-            childGridInfo.SetFilterStrings();
+            PositionStore.SetFilterStrings();
         }
 
         /// <summary>
         /// A trade whose account is not in the chosen list is dropped before the base handler sees
         /// it.
         /// </summary>
-        protected override void MultiDataCache_AddNewTradeEvent(DataCache sender, Calendar.TradeRecord trade)
+        protected override void MultiDataCache_AddNewTradeEvent(global::TradeHistory.DataCache2 sender, global::Trading.Orders.TradeExecution trade)
         {
             if (accountsList.Contains(trade.Account))
                 base.MultiDataCache_AddNewTradeEvent(sender, trade);
@@ -221,11 +221,11 @@ namespace App.Omnibus.Panels
     /// Order history panel restricted to the chosen accounts.
     /// </summary>
     [ControlName("OmnibusOrderBookPanel")]
-    class OmnibusOrderBookPanel : global::Panels.OrderHistoryPanel
+    class OmnibusOrderBookPanel : global::App.Panels.OrderBookPanel
     {
         private List<com.TalnoNor.Trading.cache.Account> accountsList = new List<com.TalnoNor.Trading.cache.Account>();
 
-        public OmnibusOrderBookPanel(AppContext2.AppContext application) : base(application)
+        public OmnibusOrderBookPanel(Core2.AppContext application) : base(application)
         {
             TopLevel = false;
             this.Dock = DockStyle.Bottom;
@@ -246,7 +246,7 @@ namespace App.Omnibus.Panels
         /// <summary>
         /// Only history entries for chosen accounts reach the base handler.
         /// </summary>
-        protected override void BaseDataCache_AddOrderHistoryEvent(DataCache sender, com.TalnoNor.Trading.cache.OrderHistory orderHistory)
+        protected override void BaseDataCache_AddOrderHistoryEvent(global::TradeHistory.DataCache2 sender, com.TalnoNor.Trading.cache.OrderHistory orderHistory)
         {
             if (accountsList.Contains(orderHistory.Account))
                 base.BaseDataCache_AddOrderHistoryEvent(sender, orderHistory);
@@ -269,7 +269,7 @@ namespace App.Omnibus.Panels
 
         public void RefreshOrderBookGrid()
         {
-            childGridInfo.SetFilterStrings();
+            PositionStore.SetFilterStrings();
         }
     }
 
@@ -277,11 +277,11 @@ namespace App.Omnibus.Panels
     /// Open orders panel restricted to the chosen accounts.
     /// </summary>
     [ControlName("OmnibusOrdersPanel")]
-    class OmnibusOrdersPanel : AccountsUi.OrdersPanel
+    class OmnibusOrdersPanel : global::Positions.OrdersPanel
     {
         private List<com.TalnoNor.Trading.cache.Account> accountsList = new List<com.TalnoNor.Trading.cache.Account>();
 
-        public OmnibusOrdersPanel(AppContext2.AppContext application) : base(application)
+        public OmnibusOrdersPanel(Core2.AppContext application) : base(application)
         {
             TopLevel = false;
             this.Dock = DockStyle.Bottom;
@@ -310,15 +310,15 @@ namespace App.Omnibus.Panels
 
         public void RefreshOrdersGrid()
         {
-            childGridInfo.SetFilterStrings();
+            PositionStore.SetFilterStrings();
         }
 
         /// <summary>
         /// The activeOnly flag is passed through unchanged. Only the account filter is added here.
         /// </summary>
-        protected override List<Calendar.Order> GetOrdersList(bool activeOnly)
+        protected override List<global::OrderTypes.ProtectiveOrder> GetOrdersList(bool activeOnly)
         {
-            var list = new List<Calendar.Order>();
+            var list = new List<global::OrderTypes.ProtectiveOrder>();
             foreach (var order in base.GetOrdersList(activeOnly))
                 if (accountsList.Contains(order.GetAccount()))
                     list.Add(order);
@@ -329,13 +329,13 @@ namespace App.Omnibus.Panels
         /// Add and remove events are filtered by the same rule. An order's add and remove are both
         /// ignored, or both handled, as long as the list does not change in between.
         /// </summary>
-        protected override void BaseDataCache_AddOrderEvent(DataCache sender, Calendar.Order order)
+        protected override void BaseDataCache_AddOrderEvent(global::TradeHistory.DataCache2 sender, global::OrderTypes.ProtectiveOrder order)
         {
             if (accountsList.Contains(order.GetAccount()))
                 base.BaseDataCache_AddOrderEvent(sender, order);
         }
 
-        protected override void BaseDataCache_RemoveOrderEvent(DataCache sender, Calendar.Order order)
+        protected override void BaseDataCache_RemoveOrderEvent(global::TradeHistory.DataCache2 sender, global::OrderTypes.ProtectiveOrder order)
         {
             if (accountsList.Contains(order.GetAccount()))
                 base.BaseDataCache_RemoveOrderEvent(sender, order);
@@ -346,11 +346,11 @@ namespace App.Omnibus.Panels
     /// Positions panel restricted to the chosen accounts. It passes true to the base constructor.
     /// </summary>
     [ControlName("OmnibusPositionsPanel")]
-    class OmnibusPositionsPanel : AccountsUi.PositionsPanel
+    class OmnibusPositionsPanel : global::Positions.PositionsPanel
     {
         private List<com.TalnoNor.Trading.cache.Account> accountsList = new List<com.TalnoNor.Trading.cache.Account>();
 
-        public OmnibusPositionsPanel(AppContext2.AppContext application) : base(application, true)
+        public OmnibusPositionsPanel(Core2.AppContext application) : base(application, true)
         {
             TopLevel = false;
             this.Dock = DockStyle.Bottom;
@@ -380,35 +380,34 @@ namespace App.Omnibus.Panels
 
         public void RefreshPositionsGrid()
         {
-            childGridInfo.SetFilterStrings();
+            PositionStore.SetFilterStrings();
         }
 
         /// <summary>
-        /// Every position is cast to Calendar.Order to read its account. A position of any other
-        /// type makes the cast throw InvalidCastException.
+        /// Keeps the positions whose account is one of the chosen ones (a position's own account).
         /// </summary>
-        protected override List<Calendar.IPosition> GetPositionList()
+        protected override List<global::OrderTypes.Position2> GetPositionList()
         {
-            var list = new List<Calendar.IPosition>();
+            var list = new List<global::OrderTypes.Position2>();
             foreach (var pos in base.GetPositionList())
-                if (accountsList.Contains(((Calendar.Order)pos).GetAccount()))
+                if (accountsList.Contains(pos.GetAccount()))
                     list.Add(pos);
             return list;
         }
 
         /// <summary>
-        /// Uses the same cast and account test as GetPositionList, so live updates match the
+        /// Uses the same account test as GetPositionList, so live updates match the
         /// initial fill.
         /// </summary>
-        protected override void BaseDataCache_AddPositionEvent(DataCache sender, Calendar.IPosition position)
+        protected override void BaseDataCache_AddPositionEvent(global::TradeHistory.DataCache2 sender, global::OrderTypes.Position2 position)
         {
-            if (accountsList.Contains(((Calendar.Order)position).GetAccount()))
+            if (accountsList.Contains(position.GetAccount()))
                 base.BaseDataCache_AddPositionEvent(sender, position);
         }
 
-        protected override void BaseDataCache_RemovePositionEvent(DataCache sender, Calendar.IPosition position)
+        protected override void BaseDataCache_RemovePositionEvent(global::TradeHistory.DataCache2 sender, global::OrderTypes.Position2 position)
         {
-            if (accountsList.Contains(((Calendar.Order)position).GetAccount()))
+            if (accountsList.Contains(position.GetAccount()))
                 base.BaseDataCache_RemovePositionEvent(sender, position);
         }
     }

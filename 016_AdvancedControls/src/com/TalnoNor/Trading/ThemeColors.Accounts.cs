@@ -55,4 +55,12 @@ public partial class ThemeColors
 
     private Color? _accountDetailsWidget_AccountTypeForegroundColor;
     public Color AccountDetailsWidget_AccountTypeForegroundColor { get => _accountDetailsWidget_AccountTypeForegroundColor ?? AccountDetailsWidget_ItemForegroundColor; set => _accountDetailsWidget_AccountTypeForegroundColor = value; }
+
+    // The market consensus tables' selected row, which no theme sets: its text in the table header's text colour
+    // and its back colour the tables' selection colour.
+    private Color? _marketConsensusPanel_Table_HeaderTextColor;
+    public Color MarketConsensusPanel_Table_HeaderTextColor { get => _marketConsensusPanel_Table_HeaderTextColor ?? TableHeaderForeColor; set => _marketConsensusPanel_Table_HeaderTextColor = value; }
+
+    private Color? _marketConsensusPanel_Table_SelectedBackColor;
+    public Color MarketConsensusPanel_Table_SelectedBackColor { get => _marketConsensusPanel_Table_SelectedBackColor ?? TableSelectionBackColor; set => _marketConsensusPanel_Table_SelectedBackColor = value; }
 }

@@ -240,8 +240,8 @@ namespace com.TalnoNor.Trading.controls.element
                 Rectangle target2 = new Rectangle(padding, 15, ItemWidth - padding, _parentItem.Font.Height);
 
                 // A fixed 11-pixel size for the second line, in the theme's message font family.
-                // The font is disposed after drawing.
-                using (Font newFont = new Font(ThemeManager.GetInstance().GetFonts().GetMessageFont().FontFamily, 11, GraphicsUnit.Pixel))
+                // The font is disposed after drawing. (The theme's family: AppFonts.DrawingFontFamily.)
+                using (Font newFont = new Font(ThemeManager.GetInstance().GetFonts().DrawingFontFamily, 11, GraphicsUnit.Pixel))
                 {
                     // The message text takes the active colour only when the panel is hovered and
                     // not scrolling, which matches GetIcon and GetTextBrush.
@@ -253,8 +253,9 @@ namespace com.TalnoNor.Trading.controls.element
                     {
                         messageStr = messageStr.Substring(0, 700);
                     }
-                    ThemeManager.DrawText(ticket.GetHeader(), _parentItem.Font, gr, titleBrush, null, target1, _pieceSf, TextEffect.Shadow);
-                    ThemeManager.DrawText(messageStr, newFont, gr, messageColor, null, target2, _pieceSf, TextEffect.Shadow);
+                    // The theme's text drawing; with no shadow brush only the text is drawn.
+                    ThemeManager.DrawShadowedText(ticket.GetHeader(), _parentItem.Font, gr, titleBrush, null, target1, _pieceSf);
+                    ThemeManager.DrawShadowedText(messageStr, newFont, gr, messageColor, null, target2, _pieceSf);
                 }
                 gr.Flush();
             }

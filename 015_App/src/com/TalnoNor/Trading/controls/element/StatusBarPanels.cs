@@ -59,7 +59,7 @@ namespace com.TalnoNor.Trading.controls.element
 		{
 			// The date tooltip is refreshed on every mouse move over the bar, not just over this
 			// panel, so the date stays current between redraws.
-			var serverTime = ApplicationContext.getInstance().GetTimeSettings().GetTime(Utils.GetLiquidityTime(), ApplicationContext.getInstance().IceConnection.DCache);
+			var serverTime = ApplicationContext.getInstance().GetTimeSettings().GetTime(Utils.ServerUtcTime /* now, in UTC, which GetTime converts */, ApplicationContext.getInstance().IceConnection.DCache);
 			SetTooltip(serverTime);
 		}
 
@@ -88,7 +88,7 @@ namespace com.TalnoNor.Trading.controls.element
 
 		public override bool DrawPanel(Graphics gr, int leftBorder, bool shouldUpdateLocations)
 		{
-			var serverTime = ApplicationContext.getInstance().GetTimeSettings().GetTime(Utils.GetLiquidityTime(), ApplicationContext.getInstance().IceConnection.DCache);
+			var serverTime = ApplicationContext.getInstance().GetTimeSettings().GetTime(Utils.ServerUtcTime /* now, in UTC, which GetTime converts */, ApplicationContext.getInstance().IceConnection.DCache);
 			SetTooltip(serverTime);
 			// The label is the time plus the zone prefix, for example "14:05:09 (UTC+01:00)".
 			var time = String.Concat(serverTime.ToString("HH:mm:ss"), GetTimeZoneLabel(ApplicationContext.getInstance().GetTimeSettings().GetTimeZone()));
@@ -104,7 +104,8 @@ namespace com.TalnoNor.Trading.controls.element
 			}
 
 			var brush = _parent._selectedPanel == this ? StatusBar.HoverTextBrush : StatusBar.TextBrush;
-			ThemeManager.PrintText(time, _parent.Font, gr, brush, null, leftBorder - _width + leftOffset, StatusBar.TextTopPadding, null, SizeType.Fixed);
+			// The theme's text drawing at a point with no shadow brush: the text alone, at (x, y).
+			ThemeManager.DrawShadowedTextAt(time, _parent.Font, gr, brush, null, leftBorder - _width + leftOffset, StatusBar.TextTopPadding, null);
 			return true;
 		}
 
@@ -468,7 +469,7 @@ namespace com.TalnoNor.Trading.controls.element
 					gr.FillRectangle(_hoverBrush, _panelRect);
 				}
 
-				gr.DrawImageUnscaledAndClipped(image, new Rectangle(ThemeManager.GetImageRect(_panelRect, image.Size), image.Size));
+				gr.DrawImageUnscaledAndClipped(image, ThemeManager.GetImageRect(_panelRect, image.Size)); // (already the centred image-sized rectangle)
 			}
 
 			return true;

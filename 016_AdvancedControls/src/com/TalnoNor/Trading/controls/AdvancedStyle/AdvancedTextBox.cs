@@ -66,7 +66,7 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
         }
         protected WatermarkTextBox textBox;
 
-        protected String ErrorStateLabel;
+        public String ErrorStateLabel;
         protected String Cached_ToolTipText;
 
         protected System.Drawing.Pen BorderPen;
