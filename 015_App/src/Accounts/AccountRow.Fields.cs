@@ -25,6 +25,12 @@ namespace Accounts
 
 		/// <summary>The asset whose precision money totals are truncated to; null formats them plainly.</summary>
 		private Asset totalFormatter;
+		// The asset balances panel sets it on its totals row as Asset (the rows' common asset).
+		public Asset Asset
+		{
+			get { return totalFormatter; }
+			set { totalFormatter = value; }
+		}
 
 		private Account account;
 

@@ -70,6 +70,12 @@ namespace AppPaths
 			get { return DependentNames; }
 		}
 
+		/// <summary>The same names as the settings form reads them before it applies the dependencies (ApplyDependencies walks them).</summary>
+		public System.Collections.Generic.List<string> Dependencies
+		{
+			get { return DependentNames; }
+		}
+
 		/// <summary>
 		/// Updates the fields of the list that depend on the field (ApplyDependencies); false when
 		/// it has none, so nothing needs to be shown again.

@@ -79,7 +79,7 @@ namespace Builder
 				{
 					OptimizedParameter ssiV = Parameters[i];
 					object val = proc.Variables[i];
-					ssiV.SetValue(ssiV.TryParse(val));
+					ssiV.SetValue(ssiV.TryParse(val.ToString()));
 				}
 			}
 

@@ -1305,7 +1305,7 @@ namespace BuilderPanels
                     if (optimizerItem != null)
                     {
                         column.HeaderText = optimizerItem.Parameter.DisplayName;
-                        column.ToolTipText = optimizerItem.Parameter.DisplayName;
+                        column.HeaderHint = optimizerItem.Parameter.DisplayName;
                         // Spaces are removed from the key, so "Fast Period" gets the key
                         // "FastPeriod".
                         column.Key = optimizerItem.Parameter.DisplayName.Replace(" ", "");

@@ -35,7 +35,7 @@ namespace ControlLayout
                     }
                     else
                     {
-                        dynProp.SetDefaultValue(new AppPaths.PropertyValue(enabled));
+                        dynProp.DefaultValue = enabled; // (the field's default, DynProperty.DefaultValue)
                     }
                     properties.Add(dynProp);
                 }

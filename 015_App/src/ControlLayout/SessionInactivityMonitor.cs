@@ -110,7 +110,7 @@ namespace ControlLayout
                     isFirstChange = true;
                     var enabledProperty = new PropertyItem("property.general.DisableInactivityPeriod", isDisabled, 4, "property.Options");
                     enabledProperty.Order = 53;
-                    enabledProperty.SetDefaultValue(new AppPaths.PropertyValue(isDisabled));
+                    enabledProperty.DefaultValue = isDisabled; // (the property's default, DynProperty.DefaultValue)
                     // The hidden value field depends on the visible checkbox, so changes to the
                     // checkbox reach OnDisablePropertyChanging through that field.
                     enabledProperty.DependentProperties.Add("property.general.DisableInactivityPeriodValue");

@@ -360,9 +360,9 @@ namespace ExternalComponentPanels
             try
             {
                 ILinkableComponent linkableComponent = _LinkableComponent;
-                // The panel itself is passed as null, so the component cannot tell which panel
-                // sent the symbol.
-                if (linkableComponent != null) { linkableComponent.SymbolLinking_In(symbol, null); }
+                // The plug-in contract takes the symbol as text (its name, "" when none), and not the
+                // panel, so the component cannot tell which panel sent it.
+                if (linkableComponent != null) { linkableComponent.SymbolLinking_In(symbol != null ? symbol.InstrumentName : string.Empty); }
             }
             catch (Exception e) { com.TalnoNor.Trading.util.Utils.Log("Unable to change symbol with external component. Error {0}.", e.Message); }            
         }
@@ -448,7 +448,9 @@ namespace ExternalComponentPanels
             try
             {
                 ILinkableComponent linkableComponent = _LinkableComponent;
-                if (linkableComponent != null) { linkableComponent.AccountLinking_In(accounts, null); }
+                // The plug-in contract takes one account as text: the first linked account's id ("" when none), the
+                // same key its AccountLinkingOut hands back (looked up by FindAccount below).
+                if (linkableComponent != null) { linkableComponent.AccountLinking_In(accounts != null && accounts.Count > 0 && accounts[0] != null ? accounts[0].AccountId : string.Empty); }
             }
             catch (Exception e) { com.TalnoNor.Trading.util.Utils.Log("Unable to change account with external component. Error {0}.", e.Message); }
         }
@@ -485,7 +487,7 @@ namespace ExternalComponentPanels
                 return;
 
             //get account from account list
-            Account account = FeatureToggles.FeatureFlags.GetAccountList().getAccountByKey(s);
+            Account account = FeatureToggles.FeatureFlags.GetAccountList().FindAccount(s); // (the repository's lookup by the account's id)
             if (account != null)
             {
                 // An unknown account key is ignored, so no empty link is sent out.

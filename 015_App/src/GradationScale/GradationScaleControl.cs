@@ -37,7 +37,7 @@ namespace GradationScale
             buffer.Draw = RedrawGraphics;
             buffer.InvalidateControl = RefreshDoubleBufferInternal;
 
-            JalleTor.Attach(buffer);
+            JalleTor.Register(buffer);
 
             InitializeComponents();
 
@@ -139,12 +139,12 @@ namespace GradationScale
             {
                 var g = e.Graphics;
                 var gr = g.GetHdc();
-                var hBitmap = JalleTor.GetHBitmap(gr);
+                var hBitmap = JalleTor.CreateCompatibleDC(gr);
                 // The back buffer's canvas is blitted straight to the screen. All drawing happens
                 // in RedrawGraphics, driven by buffer.Invalidate, and never here.
                 GdiNative.SelectObject(hBitmap, buffer.canvas);
                 JalleTor.BitBlt(gr, 0, 0, currentWidth, currentHeight, hBitmap, 0, 0, JalleTor.TernaryRasterOperations.SRCCOPY);
-                JalleTor.DeleteObject(hBitmap);
+                JalleTor.DeleteDC(hBitmap);
                 g.ReleaseHdc(gr);
             }
             catch { }
@@ -204,7 +204,7 @@ namespace GradationScale
                 currentHeight = Height;
                 if (currentWidth > 0 && currentHeight > 0)
                 {
-                    buffer.UpdateBufferedGraphics(currentWidth, currentHeight);
+                    buffer.RecreateBackBuffer(currentWidth, currentHeight);
                     buffer.Invalidate = true;
                 }
                 LayoutIntervals();
@@ -260,7 +260,7 @@ namespace GradationScale
         {
             try
             {
-                JalleTor.Detach(buffer);
+                JalleTor.Unregister(buffer);
                 if (buffer != null)
                     buffer.Dispose();
             }

@@ -134,7 +134,7 @@ namespace Heatmap
             lastValueLabel.Text = heatmapData.getLastIndexValueFormated();
             changeValueLabel.Text = heatmapData.getChangeValueFormated();
             changePercentValueLabel.Text = heatmapData.getChangePercentFormated();
-            marketCapValueLabel.Text = Utils.FormatLargeNumber((double)heatmapData.getMarketCap(), 2).Item2;
+            marketCapValueLabel.Text = Utils.AbbreviateVolume((double)heatmapData.getMarketCap(), 2).Item2;
 
             // For the same index only the numbers change, which avoids re-measuring text and
             // resetting the scroll on every update.

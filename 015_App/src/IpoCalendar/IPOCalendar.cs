@@ -17,7 +17,7 @@ internal class IpoListedItemRow : Accounts.TableItemBase, ITableItem2.ITableItem
 
     private readonly string itemId;
     private bool disposed;
-    private Accounts.AssetBalance assetBalance;
+    private com.TalnoNor.Trading.cache.AssetBalance assetBalance;
 
     public string ItemId => itemId;
     private GAIB instrument;
@@ -93,7 +93,7 @@ internal class IpoListedItemRow : Accounts.TableItemBase, ITableItem2.ITableItem
 
     public override void fireUpdate() {
         // Rows that are already destroyed send no further updates.
-        if (isDestroyed) return;
+        if (disposed) return;
         IItemListener listener = null;
         try {
             for (var i = 0; i < listeners.Count; i++) {
@@ -252,7 +252,7 @@ internal class IpoUpcomingItemRow : Accounts.TableItemBase, ITableItem2.ITableIt
     private static readonly ColumnParams[] columns;
     private readonly string itemId;
     private bool disposed;
-    private Accounts.AssetBalance assetBalance;
+    private com.TalnoNor.Trading.cache.AssetBalance assetBalance;
 
     public string ItemId => itemId;
     private Exchange2.IpoInfoItem ipoInfo;

@@ -1,6 +1,7 @@
 namespace MarketDepth
 {
 	using System;
+	using NAMB = global::Trading.Orders.PortfolioInstrument;
 	using System.Collections.Generic;
 	using System.Runtime.CompilerServices;
 	using ITableItem2;

@@ -31,6 +31,7 @@ namespace OrderEntry
         private bool allowOtherTrading;
         private bool slAllowOtherTrading;
         private bool tpAllowOtherTrading;
+        private double? disclosedQuantity;
 
         public OrderModifyRequest(PositionBase position, PlacedFrom placedFrom)
             : base(position, (ActiveTradeManager.PlacedFrom)(int)placedFrom)
@@ -108,6 +109,12 @@ namespace OrderEntry
         public void SetTriggerPrice(TriggerPrice? value) { Trigger = value; }
 
         /// <summary>
+        /// The quantity shown to the market (ModifyOrderMessage.DisclosedQuantity, which the
+        /// modification data has no field for); left unset, the message carries none.
+        /// </summary>
+        public void SetDisclosedQuantity(double quantity) { disclosedQuantity = quantity; }
+
+        /// <summary>
         /// Sends the change (ModifyOrderMessage through the account's order executor) and gives the
         /// server's answer text; an empty text when the position has no account to send through.
         /// </summary>
@@ -121,7 +128,10 @@ namespace OrderEntry
             BlockHandler?.Invoke(true);
             try
             {
-                OrderResult result = connection.ReplaceOrder(new ModifyOrderMessage(this));
+                var message = new ModifyOrderMessage(this);
+                if (disclosedQuantity.HasValue)
+                    message.DisclosedQuantity = disclosedQuantity;
+                OrderResult result = connection.ReplaceOrder(message);
                 Callback?.Invoke(result);
                 return Task.FromResult(result?.Message ?? string.Empty);
             }

@@ -75,8 +75,8 @@ namespace OrderEntry2
             if (text != null && color != Color.Transparent && color != Color.Empty && color.A != 0)
             {
                 // Text is centered horizontally, 5 pixels from the top, in a color that contrasts
-                // with the fill.
-                gr.DrawString(text, textFont, new SolidBrush(Utils.GetContrastColor(color, false)), displayRect.Left + displayRect.Width / 2 - gr.MeasureString(text, textFont).Width / 2, displayRect.Top + 5);
+                // with the fill (black or white by the fill's luminance).
+                gr.DrawString(text, textFont, new SolidBrush(ChartStyles.ColorHelper.GetContrastColor(color)), displayRect.Left + displayRect.Width / 2 - gr.MeasureString(text, textFont).Width / 2, displayRect.Top + 5);
             }
         }
 

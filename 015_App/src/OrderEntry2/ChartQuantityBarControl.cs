@@ -759,7 +759,7 @@ namespace OrderEntry2
                         // and overwriting the date just set.
                         isUpdatingTif = true;
                         Bindings2.ComboBoxHelper.SelectByValue(this.tifComboBox, 11003);
-                        (this.tifComboBox.SelectedItem as Utils.ComboItem).Text = Resources.Localizer.GetString(Resources.AppTitles.GetExpireTypeString(11003)) + " " + this.ExpireDate.ToShortDateString();
+                        (this.tifComboBox.SelectedItem as Utils.ComboItem).Text = Resources.Localizer.GetString("property." + Resources.AppTitles.GetTifName(11003)) + " " + this.ExpireDate.ToShortDateString();
                         this.tifComboBox.Refresh();
                     }
                     finally

@@ -116,7 +116,7 @@ namespace OrderEntry2
                 Name = "accountLinkButton",
                 Size = new Size(25, 25),
                 ImageAlign = ContentAlignment.MiddleCenter,
-                MainButtonGroupLocation = AdvancedButtonGroupLocation.All,
+                MainButtonGroupLocation = AdvancedButtonGroupLocation.Single, // a button on its own, framed on all sides
                 AutoCheckOnClick = true,
                 TabStop = false
             };

@@ -134,7 +134,7 @@ namespace OrderEntry2
 			this.table.HeaderVisible = false;
 			this.table.AllowTotal = false;
 			this.table.DetailGrouped = false;
-			this.table.RowHeadersVisible = false;
+			this.table.ShowRowHeaders = false;
 			this.table.ColoringRowsEnabled = false;
 			this.table.AllowGrouping = true;
 			this.table.GroupsDefaultCollapsed = false;

@@ -40,7 +40,7 @@ namespace PortfolioViews
             IsInitialized = false;
             showMaximizeButton = false;
             Visible = true;
-            isDockable = true;
+            IsDockable = true;
             FormBorderStyle = FormBorderStyle.None;
             CanBeHidden = true;
             CanBeSelected = false;

@@ -131,19 +131,19 @@ namespace Positions
       this.StartPosition = FormStartPosition.Manual;
       this.jbInit();
       this.UpdatePanelName();
-      this.IsPanelReady = true;
+      this.IsInitialized = true;
       this.Localize();
       this.SetSizeLimited(794, 350);
       this.PositionOnOwner();
       bool tradingReportingPlugin = Core2.FeatureToggles.IsReportingPlugin();
       this.IsFilterDisabled = tradingReportingPlugin;
       this.IsEmbedded = tradingReportingPlugin;
-      this.IsClosable = !tradingReportingPlugin;
-      this.IsDetachable = !tradingReportingPlugin;
+      this.AllowClose = !tradingReportingPlugin;
+      this.AllowFloat = !tradingReportingPlugin;
     }
 
     /// <summary>
-    /// In the reporting plugin closing is always cancelled, matching IsClosable being false.
+    /// In the reporting plugin closing is always cancelled, matching AllowClose being false.
     /// </summary>
     protected override void OnClosing(CancelEventArgs e)
     {
@@ -1244,7 +1244,7 @@ namespace Positions
 
       // The toolbar is shown only in the reporting plugin; the account buttons stay disabled until
       // one row is selected.
-      this.IsToolBarVisible = this.toolBarPanel.Visible = Core2.FeatureToggles.IsReportingPlugin();
+      this.ToolbarVisible = this.toolBarPanel.Visible = Core2.FeatureToggles.IsReportingPlugin();
 
       this.SetAccountButtonsEnabled(false);
     }

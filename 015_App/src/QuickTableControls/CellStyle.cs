@@ -145,6 +145,19 @@ namespace QuickTableControls
             set { Image = value; }
         }
 
+        /// <summary>The same two images under the market maker accounts table's names (its remove buttons).</summary>
+        public Image Icon
+        {
+            get { return Image; }
+            set { Image = value; }
+        }
+
+        public Image HoverIcon
+        {
+            get { return HoverImage; }
+            set { HoverImage = value; }
+        }
+
         /// <summary>A button cell's image and hover image under the watchlist's names (its order-entry, market-order and chart buttons).</summary>
         public Image CellDecoratorImageDefault
         {

@@ -231,6 +231,13 @@ namespace QuickTableControls
             set { ReadOnly = value; }
         }
 
+        /// <summary>The same flag under the watchlist's name.</summary>
+        public bool cellReadonly
+        {
+            get { return ReadOnly; }
+            set { ReadOnly = value; }
+        }
+
         // The older panels' names (Panels/SavedOrdersPanel, AssetAllocation/AllocationView ...): cellFormat the
         // cell's style, textColor/TextColor its value colour, backBrush its fill (null = none).
         public CellStyle cellFormat

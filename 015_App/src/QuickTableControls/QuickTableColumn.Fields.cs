@@ -96,6 +96,13 @@ namespace QuickTableControls
             set { key = value; }
         }
 
+        /// <summary>Key under the name the basket panel reads (the header's localization key).</summary>
+        public string LocalizationKey
+        {
+            get { return Key; }
+            set { Key = value; }
+        }
+
         public string Header
         {
             get { return HeaderText; }

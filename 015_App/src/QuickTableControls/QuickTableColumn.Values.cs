@@ -42,6 +42,13 @@ namespace QuickTableControls
 
         public string Description { get; set; }
 
+        /// <summary>The column's description under the high/low list's name (it sets the localized ".descr" text).</summary>
+        public string TitleDescription
+        {
+            get { return Description; }
+            set { Description = value; }
+        }
+
         public bool HeaderChanged { get; set; }
 
         public com.TalnoNor.Trading.gui.element.ColouringModes Colouring
@@ -89,6 +96,13 @@ namespace QuickTableControls
         public bool HasAlert { get; set; }
 
         public bool IsEditable { get; set; }
+
+        /// <summary>The column's cells may be edited (= IsEditable; the watchlist sets it on its display name column).</summary>
+        public bool AllowEdit
+        {
+            get { return IsEditable; }
+            set { IsEditable = value; }
+        }
 
         public bool IsActive
         {

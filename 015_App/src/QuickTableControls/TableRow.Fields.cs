@@ -135,6 +135,12 @@ namespace QuickTableControls
             get { return _cells; }
         }
 
+        /// <summary>The row's cells under the option panels' name (they read their trade rows' values there).</summary>
+        public CellCollection cellsSource
+        {
+            get { return _cells; }
+        }
+
         /// <summary>The row's cells under their hashed name (the points table's rows: ChartControls/PointsManagerControl
         /// writes cells there).</summary>
         public CellCollection tfs

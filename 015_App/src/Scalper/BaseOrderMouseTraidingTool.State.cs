@@ -26,11 +26,22 @@ namespace Scalper
 	internal abstract partial class IconTool
 	{
 		protected Rectangle buttonRect;
+		// The overlay that lists a group's tools opens under the group's button (buttonRect, set when the tool is drawn).
+		internal Rectangle ToolLocationOnScreen => buttonRect;
 		protected int iconLeft;
 		protected SolidBrush activeBrush;
 		protected SolidBrush inactiveBrush;
 		// Draws the tool's back in grey (off unless set).
 		protected bool isGrayed;
+		// Called when a group falls to one tool or none and stands no more as a group (a tool collection raises it); the
+		// overlay that lists a group's tools subscribes to it as OnComplete to close itself then.
+		protected System.Action OnCollapse;
+
+		internal event System.Action OnComplete
+		{
+			add { OnCollapse += value; }
+			remove { OnCollapse -= value; }
+		}
 	}
 
 	internal abstract partial class OrderLevelTool
@@ -42,8 +53,6 @@ namespace Scalper
 	internal abstract partial class ToolCollection<VisualTradingToolType>
 	{
 		protected List<VisualTradingToolType> tools = new List<VisualTradingToolType>();
-		// Raised when the group falls to one tool or none and stands no more as a group.
-		internal event System.Action OnCollapse;
 	}
 
 	internal partial class SplitTool

@@ -14,6 +14,10 @@ namespace Scalper2
             set { amhn = value; }
         }
 
+        // The control asks the ladder's instrument (as TechAgent) whether it takes new limit orders before it turns
+        // mouse trading on.
+        public Trading.Orders.IInstrument TechAgent => amhn;
+
         public com.TalnoNor.Trading.cache.Account Account
         {
             get { return amho; }

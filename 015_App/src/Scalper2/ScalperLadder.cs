@@ -9,6 +9,7 @@ using System.Collections;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using static com.TalnoNor.Trading.util.Utils;
+using NAMB = Trading.Orders.PortfolioInstrument;
 
 namespace Scalper2
 {
@@ -129,8 +130,8 @@ namespace Scalper2
                 this.bestAsk = (double)amhn.RoundPriceToNearestPointSize(amhn.LastQuote.Ask);
             else
                 this.bestAsk = 0d;
-            this.dayHigh = amhn.InstrumentDayInfo.__n542bf3df60f65f8f10400e7a(amho);
-            this.dayLow = amhn.InstrumentDayInfo.__n99296c031d46d4b2cad5b8a9(amho);
+            this.dayHigh = amhn.InstrumentDayInfo.GetHigh(amho);
+            this.dayLow = amhn.InstrumentDayInfo.GetLow(amho);
             this.lastPrice = amhn.Level1.getLastPrice(amho, true);
             // A locked or crossed-equal book would put bid and ask on the same row, so the ask is
             // pushed one tick up.
@@ -201,9 +202,9 @@ namespace Scalper2
                     level.amgw |= LevelFlags.BestAsk;
                 if (level.amgt == this.lastPrice)
                     level.amgw |= LevelFlags.LastPrice;
-                if (level.amgt == amhn.InstrumentDayInfo.__n4ca20e412372588f04a21fa4())
+                if (level.amgt == amhn.InstrumentDayInfo.GetOpen(null))
                     level.amgw |= LevelFlags.Open;
-                if (level.amgt == amhn.InstrumentDayInfo.__n5be592d03a3ee429f2932c52())
+                if (level.amgt == amhn.InstrumentDayInfo.GetClose(null))
                     level.amgw |= LevelFlags.Close;
                 result.Add(level);
             }
@@ -220,15 +221,15 @@ namespace Scalper2
                 {
                     price = (double)(decimal)price;
                     Level2Item level = new Level2Item() { amgv = LevelKind.Spread, amgt = price };
-                    if (level.amgt == amhn.InstrumentDayInfo.__n542bf3df60f65f8f10400e7a(amho))
+                    if (level.amgt == amhn.InstrumentDayInfo.GetHigh(amho))
                         level.amgw |= LevelFlags.DayHigh;
-                    if (level.amgt == amhn.InstrumentDayInfo.__n99296c031d46d4b2cad5b8a9(amho))
+                    if (level.amgt == amhn.InstrumentDayInfo.GetLow(amho))
                         level.amgw |= LevelFlags.DayLow;
                     if (level.amgt == amhn.Level1.getLastPrice(amho, true))
                         level.amgw |= LevelFlags.LastPrice;
-                    if (level.amgt == amhn.InstrumentDayInfo.__n4ca20e412372588f04a21fa4())
+                    if (level.amgt == amhn.InstrumentDayInfo.GetOpen(null))
                         level.amgw |= LevelFlags.Open;
-                    if (level.amgt == amhn.InstrumentDayInfo.__n5be592d03a3ee429f2932c52())
+                    if (level.amgt == amhn.InstrumentDayInfo.GetClose(null))
                         level.amgw |= LevelFlags.Close;
                     result.Add(level);
                     spreadCount++;
@@ -296,9 +297,9 @@ namespace Scalper2
                     level.amgw |= LevelFlags.BestBid;
                 if (level.amgt == this.lastPrice)
                     level.amgw |= LevelFlags.LastPrice;
-                if (level.amgt == amhn.InstrumentDayInfo.__n4ca20e412372588f04a21fa4())
+                if (level.amgt == amhn.InstrumentDayInfo.GetOpen(null))
                     level.amgw |= LevelFlags.Open;
-                if (level.amgt == amhn.InstrumentDayInfo.__n5be592d03a3ee429f2932c52())
+                if (level.amgt == amhn.InstrumentDayInfo.GetClose(null))
                     level.amgw |= LevelFlags.Close;
                 result.Add(level);
                 firstBid = false;
@@ -330,14 +331,14 @@ namespace Scalper2
             if (!(this.amhn is InstrumentFormatter formatter))
                 return this.amhn == null || this.amhn.PointSize == 0.0 ? 0.1 : this.amhn.PointSize;
             decimal rounded = formatter.RoundPriceToNearestPointSize(price);
-            VariableTick variableTick = formatter.uwIB((double)rounded);
+            VariableTick variableTick = formatter.FindTick((double)rounded);
             // A price sitting exactly on a variable-tick band border uses the neighbouring band's
             // tick in the direction of movement. Otherwise a step up from a border would use the
             // smaller tick of the lower band.
             if (moveType == PriceDirection.Up && variableTick.RightBorder == (double)rounded)
-                variableTick = formatter.wAIB(variableTick);
+                variableTick = formatter.GetNextTick(variableTick);
             if (moveType == PriceDirection.Down && variableTick.LeftBorder == (double)rounded)
-                variableTick = formatter.wQIB(variableTick);
+                variableTick = formatter.GetPreviousTick(variableTick);
             return variableTick.PointSize;
         }
 

@@ -4,52 +4,52 @@ using System.Collections.Generic;
 namespace ScalperRenderers
 {
 	/// <summary>
-	/// Orders levels by GetKey, highest first; a null on either side compares equal, so nulls stay
-	/// where the sort leaves them.
+	/// Orders the orders or positions of a price by their price, highest first; a null on either side compares
+	/// equal, so nulls stay where the sort leaves them.
 	/// </summary>
-	class DescendingKeyComparer : global::System.Collections.Generic.IComparer<Instruments2.PriceLevel>
+	class DescendingKeyComparer : global::System.Collections.Generic.IComparer<BaseOrderPosition>
 	{
-		public int Compare (Instruments2.PriceLevel x, Instruments2.PriceLevel y)
+		public int Compare (BaseOrderPosition x, BaseOrderPosition y)
 		{
 			if (x == null || y == null)
 			{
 				return 0;
 			}
 
-			return y.GetKey().CompareTo(x.GetKey());
+			return y.GetPrice().CompareTo(x.GetPrice());
 		}
 	}
 
 	/// <summary>
-	/// Same as the descending key order with operands swapped, lowest key first; null still
+	/// Same as the descending price order with operands swapped, lowest price first; null still
 	/// compares equal.
 	/// </summary>
-	class AscendingKeyComparer : global::System.Collections.Generic.IComparer<Instruments2.PriceLevel>
+	class AscendingKeyComparer : global::System.Collections.Generic.IComparer<BaseOrderPosition>
 	{
-		public virtual int Compare (Instruments2.PriceLevel x, Instruments2.PriceLevel y)
+		public virtual int Compare (BaseOrderPosition x, BaseOrderPosition y)
 		{
 			if (x == null || y == null)
 			{
 				return 0;
 			}
 
-			return x.GetKey().CompareTo(y.GetKey());
+			return x.GetPrice().CompareTo(y.GetPrice());
 		}
 	}
 
 	/// <summary>
-	/// Orders levels by GetTotal, largest first; null compares equal.
+	/// Orders them by amount, largest first; null compares equal.
 	/// </summary>
-	class DescendingTotalComparer : global::System.Collections.Generic.IComparer<Instruments2.PriceLevel>
+	class DescendingTotalComparer : global::System.Collections.Generic.IComparer<BaseOrderPosition>
 	{
-		public int Compare (Instruments2.PriceLevel x, Instruments2.PriceLevel y)
+		public int Compare (BaseOrderPosition x, BaseOrderPosition y)
 		{
 			if (x == null || y == null)
 			{
 				return 0;
 			}
 
-			return y.GetTotal().CompareTo(x.GetTotal());
+			return y.GetAmount().CompareTo(x.GetAmount());
 		}
 	}
 }

@@ -37,6 +37,10 @@ namespace ScalperRenderers
 
         public MouseTradingRenderer CompanionRenderer => scalperRenderer;
 
+        // The overlay reads the column's visual trading controller under this name and hands it to the tools' button
+        // clicks, where the column passes its visualTradingController.
+        public Resources.VisualTradingController IsDarkTheme => visualTradingController;
+
         // The prices the tools were placed at before a drag, by tool id (toolIdToPriceCollection), which the order
         // tools read to put their cells back.
         public ConcurrentDictionary<string, double> InitialPrices => toolIdToPriceCollection;

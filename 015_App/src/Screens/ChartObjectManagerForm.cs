@@ -679,7 +679,7 @@ namespace Screens {
 			this.tabStrip.ShowTooltips = false;
 			this.tabStrip.Size = new System.Drawing.Size(572, 25);
 			this.tabStrip.TabIndex = 0;
-			this.tabStrip.AdvancedTabStripStyle = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedTabStripStyle.Default;
+			this.tabStrip.AdvancedTabStripStyle = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedTabStripStyle.Standard;
 			this.tabStrip.Text = "advancedTabStrip";
 			// 
 			// advancedPanelAll

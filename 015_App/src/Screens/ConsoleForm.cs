@@ -35,7 +35,7 @@ namespace Screens
 			((NumericUpDown)this.errorSendingDelayNumeric).ValueChanged += new EventHandler(this.OnErrorSendingDelayChanged);
 			// Subscribes so the status panel repaints whenever a status changes. This is undone in
 			// Dispose.
-			AccountFilterEvaluator.SubscribeStatusChanged(new EventHandler(this.OnStatusChanged));
+			AccountFilterEvaluator.LogChanged += new EventHandler(this.OnStatusChanged); // (the trade checks' denial log: ReasonLog, LogChanged)
 			((Control)this.notAllowedPanel).Paint += new PaintEventHandler(this.OnNotAllowedPanelPaint);
 			((NumericUpDown)this.instrumentTimeoutNumeric).Value = (decimal)Utils.InstrumentTimeout;
 			((NumericUpDown)this.updateIntervalNumeric).Value = (decimal)RssManagement.UpdateChecker.CheckInterval;
@@ -106,7 +106,7 @@ namespace Screens
 			{
 				// The status dictionary is copied before drawing so the loop enumerates a snapshot
 				// rather than the shared collection.
-				Dictionary<string, string> dictionary = new Dictionary<string, string>(AccountFilterEvaluator.LastStatuses);
+				Dictionary<string, string> dictionary = new Dictionary<string, string>(AccountFilterEvaluator.ReasonLog);
 				foreach (KeyValuePair<string, string> current in dictionary)
 				{
 					graphics.DrawString(current.Value, new Font(Core2.AppContext2.Current2().GetFontSettings().GetDefaultFont(), FontStyle.Regular), Brushes.Red, new Point(5, num));
@@ -235,12 +235,12 @@ namespace Screens
 				this.components.Dispose();
 			}
 			((Control)this.notAllowedPanel).Paint -= new PaintEventHandler(this.OnNotAllowedPanelPaint);
-			AccountFilterEvaluator.UnsubscribeStatusChanged(new EventHandler(this.OnStatusChanged));
+			AccountFilterEvaluator.LogChanged -= new EventHandler(this.OnStatusChanged);
 			base.Dispose(disposing);
 		}
 		private void OnClearStatusClick(object sender, EventArgs e)
 		{
-			AccountFilterEvaluator.LastStatuses.Clear();
+			AccountFilterEvaluator.ReasonLog.Clear();
 			((Control)this.notAllowedPanel).Invalidate();
 		}
 		private void OnSaveIniClick(object sender, EventArgs e)

@@ -465,7 +465,7 @@ namespace Screens
 				Utils.customProperties.Clear();
 				foreach (PropertyItem item in properties)
 				{
-					if (item.GetKind() == 29)
+					if (item.TypeCode == 29) // (the item's type code, the kind its constructor is given)
 					{
 						Utils.customProperties.Add(new NamedValue(item.GetName(), item.GetValue()?.ToString() ?? ""));
 					}

@@ -186,7 +186,7 @@ namespace Screens
             }
             // Columns 1 and 2 hold the call and put values, and OnDrawCell draws a themed box
             // behind them.
-            resultsTable.DrawCell += new QuickTable.DrawCellHandler(OnDrawCell);
+            resultsTable.DrawCell += new QuickTableControls.DrawCellHandler(OnDrawCell); // (the table's delegate is namespace-level)
         }
 
         public override void ThemeChanged()

@@ -1288,7 +1288,7 @@ namespace Screens
 					foreach (KeyValuePair<string, bool> row in disp_by_area)
 					{
 						cur_prop = PropertyItem.FindByName(comp_props, row.Key);
-						if (cur_prop == null || cur_prop.GetEditorKind() == 3)
+						if (cur_prop == null || cur_prop.TypeCode == 3 /* the type code that picks its editor */)
 						{
 							remove_list[row.Key] = true;
 						}

@@ -1056,7 +1056,7 @@ namespace Screens
             // 
             withdrawalNumeric.Increment = new decimal(new int[] { 1, 0, 0, 0 });
             withdrawalNumeric.ThousandsSeparator = true;
-            withdrawalNumeric.Multiplier = new decimal(new int[] { 1, 0, 0, 0 });
+            withdrawalNumeric.LargeIncrement = new decimal(new int[] { 1, 0, 0, 0 }); // (the multiplier step: NumericControl.SetMultiplier sets LargeIncrement)
             withdrawalNumeric.CustomBackColor = Color.Empty;
             withdrawalNumeric.Location = new Point(121, 33);
             withdrawalNumeric.Name = "withdrawalNumeric";
@@ -1068,7 +1068,7 @@ namespace Screens
             // 
             avaliableNumeric.Increment = new decimal(new int[] { 1, 0, 0, 0 });
             avaliableNumeric.ThousandsSeparator = true;
-            avaliableNumeric.Multiplier = new decimal(new int[] { 1, 0, 0, 0 });
+            avaliableNumeric.LargeIncrement = new decimal(new int[] { 1, 0, 0, 0 }); // (the multiplier step: NumericControl.SetMultiplier sets LargeIncrement)
             avaliableNumeric.CustomBackColor = Color.Empty;
             avaliableNumeric.Location = new Point(121, 66);
             avaliableNumeric.Name = "avaliableNumeric";

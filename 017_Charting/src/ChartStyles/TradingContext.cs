@@ -39,19 +39,27 @@ namespace ChartStyles
 
         public UpdateCallback OnComplete { get; set; }
         public UpdateCallback CompleteCallback { get => OnComplete; set => OnComplete = value; }
-        public UpdateCallback OnSuccess { get => OnComplete; set => OnComplete = value; }
+        /// <summary>
+        /// The step to take once the request has gone through (move the line or cell to its new price), kept apart
+        /// from OnComplete, which ends the drag whatever the answer: a caller may set both.
+        /// </summary>
+        public UpdateCallback OnSuccess { get; set; }
 
         public UpdateCallback OnCancel { get; set; }
         public UpdateCallback CancelCallback { get => OnCancel; set => OnCancel = value; }
         public UpdateCallback OnFailure { get => OnCancel; set => OnCancel = value; }
 
         /// <summary>
-        /// The order entry's names of the two callbacks: ActionFinished when the request has been handled (the chart
-        /// ends its drag), SetInErrorFlag when the reply holds an error.
+        /// The order entry's names of the two callbacks: ActionFinished when the request has been handled (OnSuccess,
+        /// then OnComplete: the chart updates and ends its drag), SetInErrorFlag when the reply holds an error.
         /// </summary>
         public System.Action ActionFinished
         {
-            get => OnComplete == null ? null : new System.Action(OnComplete);
+            get
+            {
+                UpdateCallback finished = OnSuccess + OnComplete;
+                return finished == null ? null : new System.Action(finished);
+            }
             set => OnComplete = value == null ? null : new UpdateCallback(value);
         }
 

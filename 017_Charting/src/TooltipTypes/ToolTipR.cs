@@ -114,6 +114,12 @@ namespace TooltipTypes
             SetTooltip(control, text, placement, screenArea, showImmediate, forceShow);
         }
 
+        /// <summary>The order entry's name of SetTooltip with the side the tip opens on.</summary>
+        public void SetToolTip(Control control, string text, TooltipPlacement placement, Rectangle screenArea, bool showImmediate, bool forceShow)
+        {
+            SetTooltip(control, text, placement, screenArea, showImmediate, forceShow);
+        }
+
         /// <summary>
         /// The text shows as the control's tooltip only while the control's own text does not fit in it: checked
         /// each time the mouse enters the control.
@@ -158,6 +164,12 @@ namespace TooltipTypes
         public void HideTooltip(Control control)
         {
             ToolTipForm.Instance.HideTip();
+        }
+
+        /// <summary>The ladder's name of HideTooltip: the tip shown for the control stops showing.</summary>
+        public void StopShowToolTip(Control control)
+        {
+            HideTooltip(control);
         }
 
         /// <summary>Drops a tooltip waiting to appear (and the one shown).</summary>

@@ -762,7 +762,7 @@ namespace App.Binding
 				quickTable.Initialize(new GridCell(null), null);
 				quickTable.AllowSorting = false;
 				quickTable.AllowColumnReorder = false;
-				quickTable.AllowResize = false;
+				quickTable.AllowColumnResize = false; // (the table's column resizing)
 				quickTable.AllowDrop = false;
 				quickTable.ShowGridLines = false;
 				quickTable.ShowToolTips = false;
@@ -779,7 +779,8 @@ namespace App.Binding
 				quickTable.ShowFocus = false;
 				quickTable.AutoSizeColumns = true;
 				quickTable.ColumnAlignment = GridAlignment.Fill;
-				quickTable.CellValueChanged += new QuickTable.RowCheckChangedHandler(HandleCellValueChanged);
+				// (The table's edit handler shape, AfterEditHandler, is also its RowCheckChanged event's.)
+				quickTable.CellValueChanged += new QuickTable.AfterEditHandler(HandleCellValueChanged);
 				quickTable.ColumnChanged += new QuickTable.ColumnChangedHandler(HandleColumnChanged);
 				quickTable.AlternateRowBackColor = ThemeManager.GetInstance().ThemeBrushes.Colors.TableAlternativeBackgroundColor;
 				quickTable.Height = 170;
@@ -880,7 +881,7 @@ namespace App.Binding
 				GridControl gridControl = new GridControl(prop.GetValue() as GridModel);
 				gridControl.ItemActivated += new Action<object, GridItem>(HandleItemActivated);
 				gridControl.ItemIndexChanged += new Action<object, GridItem, int>(HandleItemIndexChanged);
-				gridControl.ItemValueEdited += new QuickTable.RowCheckChangedHandler(HandleItemValueEdited);
+				gridControl.ItemValueEdited += new QuickTable.AfterEditHandler(HandleItemValueEdited);
 				control = gridControl;
 				break;
 			}

@@ -64,10 +64,10 @@ namespace App.Panels
                     break;
                 case 55:
                     // Buy and sell differ only in the order side passed to a new order request.
-                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.PLACE_ORDER, new Charting.OrderRequest(Charting.OrderSide.BUY), true), false);
+                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.PLACE_ORDER, new Charting.OrderRequest(Charting.OrderSide.Buy), true), false);
                     break;
                 case 56:
-                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.PLACE_ORDER, new Charting.OrderRequest(Charting.OrderSide.SELL), true), false);
+                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.PLACE_ORDER, new Charting.OrderRequest(Charting.OrderSide.Sell), true), false);
                     break;
                 case 57:
                     SyncLinkedInstruments();
@@ -193,7 +193,7 @@ namespace App.Panels
                     this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.ACTIVE_TOOL, DataCacheToolToolType.PITCHFORK, true), false);
                     break;
                 case 170:
-                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.OBJECT_MANAGER, Resources.ObjectManagerType.ALL, true), false);
+                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.OBJECT_MANAGER, global::Screens.ObjectManagerType.All, true), false);
                     break;
                 case 171:
                     this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.OBJECT_MANAGER, global::Screens.ObjectManagerType.DrawObjects, true), false);

@@ -24,10 +24,10 @@ namespace App.Panels
         private bool toolBarVisible;
         private List<double> selectedPrices;
         private ToolStripMenuItem addLineMenuItem;
-        /// <summary>The running history load (null: none) and the empty-table text. The panel's settings
-        /// (AllPrice_Model) and instrument series (ChartDataCollection) name types declared nowhere, so they
-        /// have no field here yet.</summary>
-        private object loadingTask;
+        /// <summary>The running history load (null: none; its thread, which a new load or StopLoading aborts) and
+        /// the empty-table text. The panel's settings (AllPrice_Model) and instrument series (ChartDataCollection)
+        /// name types declared nowhere, so they have no field here yet.</summary>
+        private System.Threading.Thread loadingTask;
         private string noDataText;
     }
 }

@@ -67,6 +67,13 @@ namespace App.Panels
             get { return destroyed; }
         }
 
+        /// <summary>The panel may be resized (isResizable: the header's help and linking items need it); the market maker panel sets it.</summary>
+        public bool IsResizable
+        {
+            get { return isResizable; }
+            set { isResizable = value; }
+        }
+
         /// <summary>The panel's header is shown (HasHeader) under the name the embedded panels set.</summary>
         public bool ShowHeader
         {

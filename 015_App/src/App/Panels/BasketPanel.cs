@@ -30,6 +30,7 @@ using Pricing;
 using QuickTableControls;
 using Resources;
 using RssManagement;
+using AccountFilter = TradeHistory.AccountFilter;
 using Screens;
 
 #endregion

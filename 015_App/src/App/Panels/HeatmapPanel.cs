@@ -271,7 +271,7 @@ namespace App.Panels
         {
             // When FeatureToggles is null, dc becomes null and an empty list is returned.
             // AccountData itself is read without a null check.
-            DataCache dc = FeatureToggles?.AccountData.DCache;
+            DataCache dc = FeatureToggles == null ? null : global::FeatureToggles.AccountData.DCache;
             if (dc?.Instruments is UserDataLists udl)
                 return udl.GetLists().GetHeatmapLists();
             else
@@ -286,7 +286,7 @@ namespace App.Panels
         {
             _toolbarTabStrip.ClearTabItems();
 
-            DataCache dataCache = FeatureToggles?.AccountData.DCache;
+            DataCache dataCache = FeatureToggles == null ? null : global::FeatureToggles.AccountData.DCache;
             // Отбор списков
             var listsArray = GetInstrumentLists();
             _toolbarPanel.Visible = listsArray.Count > 1;
@@ -425,7 +425,7 @@ namespace App.Panels
         {
             if (_toolbarTabStrip == null) return;
 
-            DataCache dataCache = FeatureToggles?.AccountData.DCache;
+            DataCache dataCache = FeatureToggles == null ? null : global::FeatureToggles.AccountData.DCache;
             foreach (var tab in _toolbarTabStrip.TabItems)
             {
                 var userInstrumentList = tab.Tag as InstrumentList;

@@ -304,7 +304,7 @@ namespace App.Panels
                 {
                     // Falls back to a best-match lookup by tradable and route id when the item was
                     // built without an instrument.
-                    instrument = ((InstrumentCache)Core.AccountData.GetCache()).GetBestMatchNonFixedInstrumentByTradableId(highLowData.Data.GetTradableId(), highLowData.Data.GetQuoteRouteId());
+                    instrument = Core.AccountData.GetInstrumentCache().GetBestMatchNonFixedInstrumentByTradableId(highLowData.Data.GetTradableId(), highLowData.Data.GetQuoteRouteId());
                 }
                 if (instrument == null)
                 {
@@ -733,7 +733,7 @@ namespace App.Panels
                         // An instrument is resolved from the cache only when the event carries no
                         // instrument id; otherwise null is passed. Table_EventRowClicked looks it
                         // up later if it is still missing.
-                        InstrumentDesc instrumentDesc = string.IsNullOrEmpty(highLowData.GetInstrumentId()) ? ((InstrumentCache)Core.AccountData.GetCache()).GetNonFixedInstrumentByTradableIdRouteId(highLowData.GetTradableId(), highLowData.GetQuoteRouteId()) : null;
+                        InstrumentDesc instrumentDesc = string.IsNullOrEmpty(highLowData.GetInstrumentId()) ? Core.AccountData.GetInstrumentCache().GetNonFixedInstrumentByTradableIdRouteId(highLowData.GetTradableId(), highLowData.GetQuoteRouteId()) : null;
                         HighLowItem item = new HighLowItem(highLowData, instrumentDesc, Core.GetInstrumentCache());
                         // Event types other than the four listed are dropped without adding a row.
                         switch (highLowData.GetEventType())

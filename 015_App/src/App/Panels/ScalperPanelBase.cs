@@ -25,6 +25,7 @@ using Controls2;
 using OrderEntry2;
 using ApplicationHost = Charting.UserSession;
 using ButtonPanel = Positions.ButtonPanel;
+using NAMB = Trading.Orders.PortfolioInstrument;
 
 namespace App.Panels
 {

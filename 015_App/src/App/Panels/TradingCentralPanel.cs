@@ -185,7 +185,7 @@ namespace App.Panels
                             new Utils.ComboItem(Localizer.GetString("panel.tradingCentral.Term.All"), Term.All),
                             new Utils.ComboItem(Localizer.GetString("panel.tradingCentral.Term.Intraday"), Term.Intraday),
                             new Utils.ComboItem(Localizer.GetString("panel.tradingCentral.Term.ST"), Term.ShortTerm),
-                            new Utils.ComboItem(Localizer.GetString("panel.tradingCentral.Term.MT"), Term.MediumTerm)
+                            new Utils.ComboItem(Localizer.GetString("panel.tradingCentral.Term.MT"), Term.MiddleTerm)
                         }
                     });
 
@@ -566,7 +566,7 @@ namespace App.Panels
                     newSettings.SetPeriod(1440);
                     newFrequency = new HistoryRange(1, 525960);
                     break;
-                case Term.MediumTerm:
+                case Term.MiddleTerm:
                     newSettings.SetPeriod(10080);
                     newFrequency = new HistoryRange(3, 525960);
                     break;

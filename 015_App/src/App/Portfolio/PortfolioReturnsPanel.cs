@@ -62,7 +62,7 @@ namespace App.Portfolio {
             // it fills its host.
             TopLevel = false;
             Dock = DockStyle.Fill;
-            allowFloating = allowMaximize = false;
+            AllowFloating = AllowMaximize = false;
             manageableParameters = false;
             IsInitialized = false;
             Visible = true;

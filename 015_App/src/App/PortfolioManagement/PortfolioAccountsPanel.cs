@@ -41,18 +41,18 @@ namespace App.PortfolioManagement
         {
             TopLevel = false;
             base.Dock = DockStyle.Fill;
-            showAccountSelector = (showSymbolSelector = false);
+            ShowAccountSelector = (ShowSymbolSelector = false);
             showSummary = false;
             IsDetachable = false;
             Visible = true;
             showAccountBalance = true;
-            showStatusBar = false;
+            ShowStatusBar = false;
             IsEmbedded = true;
             FormBorderStyle = FormBorderStyle.None;
-            hideTitleBar = true;
+            ShowHeader = false;
             allowDetach = false;
-            showLinkButton = false;
-            showSettingsButton = false;
+            ShowLinkButton = false;
+            ShowSettingsButton = false;
             showExportButton = false;
             Width = 300;
             table.BindTable(new AccountRow(), this);

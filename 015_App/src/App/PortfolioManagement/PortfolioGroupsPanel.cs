@@ -19,6 +19,7 @@ using TableRow = QuickTableControls.TableRow;
 using TooltipController = Controls2.TooltipController;
 using ComboItem = com.TalnoNor.Trading.util.Utils.ComboItem;
 using PmGroup = PortfolioGroups.AccountGroup;
+using GroupAccount = global::App.Portfolio.PortfolioSnapshot;
 
 namespace App.PortfolioManagement
 {
@@ -57,7 +58,7 @@ namespace App.PortfolioManagement
             hasWatchButtons = false;
             HasHeader = true;
             FormBorderStyle = FormBorderStyle.None;
-            allowDocking = true;
+            AllowDocking = true;
             hasPosTable = false;
             hasMenuButtons = false;
             hasAddButtons = false;
@@ -175,7 +176,7 @@ namespace App.PortfolioManagement
             }
         }
 
-        private GroupManager GroupManager => global::FeatureToggles.FeatureFlags?.DCache?.getMainCP()?.getPmMgr()?.getGroupManager();
+        private GroupManager GroupManager => global::FeatureToggles.FeatureFlags?.DCache?.DepthCache?.CurrentGroup?.EventSource;
         
         public override void populate()
         {
@@ -201,8 +202,8 @@ namespace App.PortfolioManagement
             PositionStore.IsLiveUpdating = true;
             foreach (var model in manager.GetGroups())
             {
-                var temp = new GroupTableItem(model, FeatureToggles?.getGuiThreadProxy());
-                var row = PositionStore.GetOrCreateRow(new GroupTableItem(model, FeatureToggles?.getGuiThreadProxy()));
+                var temp = new GroupTableItem(model, global::FeatureToggles.CurrentSessionSettings);
+                var row = PositionStore.GetOrCreateRow(new GroupTableItem(model, global::FeatureToggles.CurrentSessionSettings));
                 InitTableRow(row);
                 row.RefreshColumns(temp);
             }
@@ -337,7 +338,7 @@ namespace App.PortfolioManagement
             
             // addGroup creates the group in the manager first, and the new row is then styled like
             // the rows that populate builds.
-            InitTableRow(PositionStore.GetOrCreateRow(new GroupTableItem(groupManager.addGroup(), FeatureToggles?.getGuiThreadProxy())));
+            InitTableRow(PositionStore.GetOrCreateRow(new GroupTableItem(groupManager.AddNumberedGroup(), global::FeatureToggles.CurrentSessionSettings)));
         }
 
         /// <summary>
@@ -570,7 +571,7 @@ namespace App.PortfolioManagement
                 InitTableRow(row);
                 // A group whose model changed has its selection reset to -1 ("None"). The -1
                 // differs from any real id, so the early return for "same model" does not apply.
-                if ((row.entry as GroupTableItem).Model.ModelId == model.getId()) SearchControlOnOnTotalChanged(null, row.entry, 2, -1, -1);
+                if ((row.entry as GroupTableItem).Model.ModelId == model.PortfolioId) SearchControlOnOnTotalChanged(null, row.entry, 2, -1, -1);
             }
         }
 
@@ -582,7 +583,7 @@ namespace App.PortfolioManagement
                 // Every row is restyled, so the model combo lists stay in step with the current
                 // models. Only rows that use the updated model are refreshed.
                 InitTableRow(row);
-                if ((row.entry as GroupTableItem)?.Model != null && (row.entry as GroupTableItem).Model.ModelId == model.getId())
+                if ((row.entry as GroupTableItem)?.Model != null && (row.entry as GroupTableItem).Model.ModelId == model.PortfolioId)
                 {
                     row.RefreshColumns(row.entry);
                     needRefresh = true;

@@ -7,6 +7,11 @@ namespace com.TalnoNor.Trading.controls {
 	/// </summary>
 	[Obfuscation(ApplyToMembers = true, Exclude = true)]
 	public enum AdvancedComboBoxCommand {
-		Select
+		Select,
+		// The GTD combo's command that hands its handler the chosen expiry ({ tif id, expiry }), under the
+		// handlers' three names.
+		FILL_TIF,
+		SetExpireTime = FILL_TIF,
+		AddGTDTime = FILL_TIF
 	}
 }

@@ -15,6 +15,8 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
 		DynProperty,
 		Products,
 		/// <summary>A tab strip inside a panel: the standard strip.</summary>
-		Panel = Standard
+		Panel = Standard,
+		/// <summary>The optimizer's strip over its results and charts: the standard strip.</summary>
+		Chart = Standard
 	}
 }
