@@ -59,6 +59,12 @@ namespace AppPaths
 
 		public com.TalnoNor.Trading.util.FileTypesClassifier GetFileType() { return FileType; }
 
+		/// <summary>How the field's file editor picks its path (open a file, save a file or a folder: SelectorType).</summary>
+		public com.TalnoNor.Trading.util.FileFolderSelectorType FileDialogMode
+		{
+			get { return SelectorType; }
+		}
+
 		/// <summary>The names of the fields whose state follows this one (DependentNames).</summary>
 		public System.Collections.Generic.List<string> RelatedFields
 		{

@@ -26,9 +26,13 @@ namespace Core2
             return QueueUserWorkItem(callback, state);
         }
 
-        public static bool QueueTask(WaitCallback callback, object state = null)
+        /// <summary>
+        /// A load its caller may have to stop: the work runs on a thread of its own, which is returned (the
+        /// all-prices panel keeps it and aborts it before the next load), as Start/CallMethodInBackground.
+        /// </summary>
+        public static Thread QueueTask(WaitCallback callback, object state = null)
         {
-            return QueueUserWorkItem(callback, state);
+            return StartThread(callback, state);
         }
 
         public static bool Enqueue(WaitCallback callback, object state = null)

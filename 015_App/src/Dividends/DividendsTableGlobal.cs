@@ -421,6 +421,9 @@ namespace MarketConsensus
 
 		internal MarketConsensusData marketConsensusData;
 
+		/// <summary>The consensus route the row was made from (the consensus panel reads its instrument and ids).</summary>
+		public MarketConsensusData Entry => marketConsensusData;
+
 		public string ItemId { get; private set; }
 
 		public MarketConsensusTableItem(bool isLong, MarketConsensusData marketConsensusData)

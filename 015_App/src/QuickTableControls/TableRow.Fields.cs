@@ -141,6 +141,12 @@ namespace QuickTableControls
             get { return _cells; }
         }
 
+        /// <summary>The row's cells under the orders panel's name (it sets their formatted text there).</summary>
+        public CellCollection SubItems
+        {
+            get { return _cells; }
+        }
+
         /// <summary>The row's cells under their hashed name (the points table's rows: ChartControls/PointsManagerControl
         /// writes cells there).</summary>
         public CellCollection tfs

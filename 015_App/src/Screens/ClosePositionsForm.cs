@@ -104,7 +104,7 @@ namespace Screens
         /// </summary>
         public static void ShowCloseAllPositions(bool orders, List<IPositionsBase_Position> selectedOrders, List<InstrumentDescription> allIns, List<Account> accounts)
         {
-            if (Core2.AppContext.AppSession().GetConnectionModeManager().CheckBrokerDownMode())
+            if (!Core2.AppContext.AppSession().AccountData.IsConnected) // "disconnected mode": the session's cache is not logged in
             {
                 AdvancedMessageBox.ShowErrorDialog(Localizer.GetString("general.messageBox.Function is not allowed in disconnected mode!"), null);
                 return;

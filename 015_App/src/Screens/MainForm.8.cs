@@ -289,7 +289,7 @@ namespace Screens
 						ApplyLanguage(i.GetValue().ToString());
 					}
 					i = PropertyItem.Find(properties, "property.general.favoriteInstruments");
-					session.TradingSystem().SetFavoriteInstruments((i?.GetValue() != null) ? FavoritesList.Deserialize(i.GetValue().ToString()) : session.TradingSystem().GetFavoriteInstruments());
+					session.TradingSystem().Favorites = (i?.GetValue() != null) ? FavoritesList.Deserialize(i.GetValue().ToString()) : session.TradingSystem().Favorites; // (the client settings' favourites list)
 					i = PropertyItem.Find(properties, "ribbon.enviroment.showToolbar");
 					if (i != null && i.GetValue() is bool)
 					{

@@ -372,6 +372,11 @@ namespace Drawing
 		/// <summary>A window's own big title label (the updater's): the caption font.</summary>
 		public Font GetTitleFont() => CaptionFont;
 
+		/// <summary>An info panel's value labels (the regular font) and their caption labels (the small font).</summary>
+		public Font MainFont() => GetRegularFont();
+
+		public Font DetailsLabelFont() => GetSmallFont();
+
 		/// <summary>The font of an error label under an input (the login screen's error label is in the default font).</summary>
 		public Font GetErrorFont() => DefaultFont;
 

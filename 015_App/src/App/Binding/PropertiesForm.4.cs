@@ -701,7 +701,7 @@ namespace App.Binding
             }
             else
             {
-                ((BindingRelation)control.Tag).Field.SetValue((Double)ApplicationContext.TerminalContext().GetTimeConverter().ConvertTime(control.Value, ApplicationContext.TerminalContext().TimeZones.DCache, false).Ticks);
+                ((BindingRelation)control.Tag).Field.SetValue((Double)ApplicationContext.TerminalContext().GetTimeConverter().ToServerTime(control.Value, ApplicationContext.TerminalContext().Settings.DCache /* the session's cache; the picker's time back to UTC, the reverse of PropertiesForm.2's ConvertTime */, false).Ticks);
             }
 
             RaiseRelation(((BindingRelation)control.Tag));

@@ -33,6 +33,7 @@ using TableRow = QuickTableControls.TableRow;
 using WeekDayEntry = IpoCalendar.IPOItem;
 using CalendarSelectionType = IpoCalendar.CalendarViewMode;
 using InstrumentsCache = App.DataSource.InstrumentCache;
+using ThemeRenderer = Core2.MenuRenderer;
 
 namespace App.DividendsCalendar
 {

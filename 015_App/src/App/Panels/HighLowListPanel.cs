@@ -28,6 +28,8 @@ using System.Xml;
 using LorbeVik.Cache.Instruments;
 
 using InstrumentDesc = Trading.Orders.IInstrument;
+using ThemeRenderer = Core2.MenuRenderer;
+
 namespace App.Panels
 {
     using InstrumentCache = App.DataSource.InstrumentCache;

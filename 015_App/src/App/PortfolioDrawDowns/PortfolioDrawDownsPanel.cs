@@ -73,7 +73,7 @@ namespace App.PortfolioDrawDowns
 			ShowTitle      = false;
 			IsInitialized  = false;
 			Visible        = true;
-			CanClose       = true;
+			AllowClose     = true;
 			Floating       = false;
 			HasHeader      = false;
 

@@ -22,6 +22,9 @@ namespace com.TalnoNor.Trading.controls.element.Scalper.Renderers
 	enum MouseTraidingRendererType
 	{
 		Buy,
-		Sell
+		Sell,
+
+		/// <summary>The mouse trading tools' name of the Buy column (blue group colours, TP tab above the line).</summary>
+		Classic = Buy
 	}
 }

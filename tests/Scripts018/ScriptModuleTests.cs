@@ -1,0 +1,44 @@
+using System;
+using System.IO;
+using App.Scripting;
+using Optimization;
+using Xunit;
+
+namespace Tests.Scripts018
+{
+    /// <summary>
+    /// The script compiler job as the program runs it (RREB.exe /compile, Optimization.ModuleBuilder): a script file is
+    /// opened as a module of a script solution and built by ScriptModule.Compile with the program's own compiler,
+    /// against TradeApi.dll and TradeLogic.dll in RREB's bin folder.
+    /// </summary>
+    public class ScriptModuleTests
+    {
+        private static string Root => Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", ".."));
+
+        private static bool Build(string source, string output)
+        {
+            string programBin = Path.Combine(Root, "019_RREB", "bin", "Debug");
+            var solution = new Solution(new ImportsResolver(programBin), new ModuleNameResolver(Path.GetFileNameWithoutExtension(source)), false);
+            var module = solution.AddModule(source, false) as ScriptModule2;
+            Assert.NotNull(module);
+            module.OutputDirectory = output;
+            return solution.BuildAsync(module).GetAwaiter().GetResult();
+        }
+
+        [Fact]
+        public void ScriptModuleCompilesAScriptAndRejectsABrokenOne()
+        {
+            string work = Path.Combine(Path.GetTempPath(), "scripts018-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(work);
+            string good = Path.Combine(work, "ATRBands.cs");
+            File.Copy(Path.Combine(Root, "001_ATRBands", "src", "ATRBands.cs"), good);
+            string broken = Path.Combine(work, "Broken.cs");
+            File.WriteAllText(broken, "using System;\nclass Broken { void F() { int x = ; } }\n");
+
+            Assert.True(Build(good, work));
+            Assert.True(File.Exists(Path.Combine(work, "ATRBands.dll")));
+            Assert.False(Build(broken, work));
+            Assert.False(File.Exists(Path.Combine(work, "Broken.dll")));
+        }
+    }
+}
