@@ -23,6 +23,9 @@ namespace OrderEntry2
     /// </summary>
     public class OrderBasketList : BasketOrderListCtrl
     {
+        /// <summary>Supplies the orders to store when a list is saved; null when there is nothing to save.</summary>
+        public Func<List<OrderTypes.BasketOrder>> GetBasketOrders;
+
         public OrderBasketList() : base("panels.BasketOrder.BasketOrderListCtrl.AddOrder.tooltip")
         {
             Core2.AppContext.AppSession().AccountData.Manager.AddChangedHandler(OnListsChanged);
@@ -142,7 +145,7 @@ namespace OrderEntry2
             foreach (string item2 in Core2.AppContext.AppSession().AccountData.Manager.GetListNames())
             {
                 ChartActionMenuItem menuItem = new ChartActionMenuItem(item2, "common_icons.16x16_icon_remove_default.png", "common_icons.16x16_icon_remove_hover.png", "common_icons.16x16_icon_rename_default.png", "common_icons.16x16_icon_rename_hover.png");
-                menuItem.__n03541253c4ccc1536f2a260d = true;
+                menuItem.KeepCloseButtonVisibility = true;
 
                 list.Add(menuItem);
             }
@@ -177,7 +180,7 @@ namespace OrderEntry2
                 }
                 // The name is checked before the items are fetched, so a refused name never calls
                 // the items provider.
-                var basketItems = aibe?.Invoke();
+                var basketItems = GetBasketOrders?.Invoke();
                 if (basketItems == null)
                 {
                     return;

@@ -39,7 +39,7 @@ namespace OrderEntry2
             {
                 // Takes the selected drop-down item's tag; if no item is selected, or the tag is
                 // not an api, the next line throws a NullReferenceException.
-                App.Panels.api api = ahzp.DropDownItems.FirstOrDefault((ToolStripItem it) => it.Selected).Tag as App.Panels.api;
+                App.Panels.api api = DropDownItems.FirstOrDefault((ToolStripItem it) => it.Selected).Tag as App.Panels.api;
                 return api.awmg;
             }
         }
@@ -186,7 +186,7 @@ namespace OrderEntry2
                 // stored name otherwise.
                 ChartActionMenuItem _ = new ChartActionMenuItem(instrumentTypeLanguageAliases?.GetCurrentAlias() ?? api2.awmg, "common_icons.16x16_icon_remove_default.png", "common_icons.16x16_icon_remove_hover.png", "common_icons.16x16_icon_rename_default.png", "common_icons.16x16_icon_rename_hover.png")
                 {
-                    __n03541253c4ccc1536f2a260d = true,
+                    KeepCloseButtonVisibility = true,
                     Tag = tag
                 };
                 res.Add(_);

@@ -17,5 +17,6 @@ namespace PortfolioViews
         private FlowLayoutPanel cardsPanel;
         private AdvancedButton addButton;
         private Panel bottomPanel;
+        private System.ComponentModel.IContainer components;
     }
 }

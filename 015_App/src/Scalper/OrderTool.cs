@@ -206,7 +206,7 @@ namespace Scalper
                     double price = this.Order.GetOrderType() == StopLimitOrderType
                         ? this.Order.GetStopPrice()
                         : ((BaseOrderPosition) this.Order).GetPrice();
-                    price = ((BaseOrderPosition) this.Order).Instrument.RoundPriceToNearestPointSize(price); // округляем до точности инструмента
+                    price = (double)((BaseOrderPosition) this.Order).Instrument.RoundPriceToNearestPointSize(price); // округляем до точности инструмента
                     this.TradingRenderer.PlaceTool(price, this);
                 }
 

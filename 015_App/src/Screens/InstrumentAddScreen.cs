@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using com.TalnoNor.Trading.cache;
@@ -134,7 +135,7 @@ namespace Screens
             if (parameter is InstrumentAddScreenParameter == false) return;
             InstrumentAddScreenParameter instrumentAddScreenParameter = parameter as InstrumentAddScreenParameter;
 
-            symbolsLookup.SetInstrumentTypeFilter(Data2.InstrumentSortType.All);
+            symbolsLookup.SetInstrumentTypeFilter(SymbolOptions.SymbolOptions2.All);
             await symbolsLookup.ReloadInstrumentsAsync();
             onHideCallback = instrumentAddScreenParameter.CancelCallback;
             onSelectCallback = instrumentAddScreenParameter.SymbolAddAction;
@@ -172,7 +173,7 @@ namespace Screens
         /// </summary>
         public static bool TryShowForKeyPress(char pressedSymbol, InstrumentAddScreenParameter instrumentAddScreenParameter)
         {
-            if (!Char.IsLetterOrDigit(pressedSymbol) && !Utils.getSymbolCharacters().Contains(pressedSymbol))
+            if (!Char.IsLetterOrDigit(pressedSymbol) && !Utils.GetLookupChars().Contains(pressedSymbol))
                 return false;
 
             var instruments = ((App.DataSource.InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentsCache()).getSortedInstruments(Data2.InstrumentSortType.Default);

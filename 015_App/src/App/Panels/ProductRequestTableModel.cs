@@ -139,7 +139,7 @@ namespace App.Panels
 					// available, otherwise the stored value as is.
 					if (SessionSettings != null)
 					{
-						return SessionSettings.getLocalTimeForCurrentBank(entitlementHistory.GetCreationDate(), Core2.AppContext.AppSession().AccountData.DCache).ToString();
+						return SessionSettings.ToLocalTime(entitlementHistory.GetCreationDate(), Core2.AppContext.AppSession().AccountData.DCache).ToString();
 					}
 					return entitlementHistory.GetCreationDate().ToString();
 				}

@@ -125,7 +125,7 @@ namespace App.PortfolioDrawDowns
 					if(Calculations == null)
 						return percentDayResult.Date.ToShortDateString();
 					
-					return Calculations.GetDateByDateTimeType(percentDayResult.Date, dataCache).ToShortDateString();
+					return Calculations.ToLocalTime(percentDayResult.Date, dataCache).ToShortDateString();
 					
 				case 1:
 					// Two decimals followed by a percent sign, so a value of -3.456 is shown as
