@@ -48,7 +48,7 @@ public partial class AppContext2
 	public Drawing.AppFonts GetFontSet() { return this.GetFonts(); }
 	public Drawing.AppFonts Fonts { get { return this.GetFonts(); } }
 	public Drawing.AppFonts FontSettings { get { return this.GetFonts(); } }
-	public Drawing.AppFonts FontsScheme { get { return this.GetFonts(); } }
+	public Drawing.AppFonts FontsScheme() { return this.GetFonts(); }
 	public Drawing.AppFonts GetFontProvider() { return this.GetFonts(); }
 	public Drawing.AppFonts GetFontDialog() { return this.GetFonts(); }
 	public Drawing.AppFonts CurrentFont { get { return this.GetFonts(); } }

@@ -17,6 +17,7 @@ namespace AccountDetails
 {
     using MarketConsensusAlgorithm = Algorithms.AlgorithmInfo;
     using MarketConsensusMessage = App.Alerts.AlgorithmMarketConsensusMessage;
+    using PanelContextMenu = System.Windows.Forms.ContextMenuStrip;
 
     /// <summary>
     /// The consensus panel's parts (made in its constructor and CreateMenuItems; the Symbol Info item

@@ -3,7 +3,7 @@ using System.Collections;
 namespace AccountDetails
 {
     /// <summary>
-    /// The panel base's menu steps under the names the consensus panel calls them by.
+    /// The panel base's menu steps and header switch under the names the consensus panel calls them by.
     /// </summary>
     public partial class MarketConsensusPanel
     {
@@ -14,6 +14,13 @@ namespace AccountDetails
         private void ConfigureMenuItems(IList items)
         {
             AddSymbolInfoMenu(items);
+        }
+
+        /// <summary>The panel's header is shown (the panel base's HasHeader).</summary>
+        private bool ShowHeaders
+        {
+            get { return HasHeader; }
+            set { HasHeader = value; }
         }
     }
 }

@@ -35,6 +35,11 @@ namespace AccountDetails
     using MenuItemHelper = Core2.MenuHelper;
     // The visibility rules of routes, instrument groups and instruments for an account (018's trade allowance).
     using OrderValidator = TradeHistory.TradeAllowance;
+    // The tables' rows and selection mode are the program's table's (QuickTableControls), as the consensus
+    // row renderer's; each table's menu is a plain context menu.
+    using GridRow = QuickTableControls.TableRow;
+    using GridDisplayMode = QuickTableControls.TableSelectionMode;
+    using PanelContextMenu = System.Windows.Forms.ContextMenuStrip;
 
     [PanelName("MarketConsensusPanel")]
     public partial class MarketConsensusPanel : ChartPanelBase, IAlgorithmSubscriber
@@ -501,7 +506,7 @@ namespace AccountDetails
         /// </summary>
         private void FillTable(MarketConsensusMessage lastMessage, GridControl table)
         {
-            Account account = AppContext.GetInstance().LogicManager.GetCurrentAccount().GetAccount();
+            Account account = AppContext.GetInstance().LogicManager.GetAccountSelection().GetCurrentAccount();
             bool isTopLong = table == LongTable;
             // The maximum is taken over all entries, including ones filtered out below, so visible
             // bars may never reach full width.
@@ -516,7 +521,7 @@ namespace AccountDetails
                 // only if an instrument was already set on it.
                 if (long.TryParse(item.TradableId, out var result))
                 {
-                    item.Instrument = ((ILogicManagerDesktop)AppContext.GetInstance().LogicManager.GetManager()).GetNonFixedInstrumentByTradableIdRouteId(result, item.RouteId);
+                    item.Instrument = AppContext.GetInstance().LogicManager.NonFixedInstruments.GetInstrumentByTradableId(result, item.RouteId);
                 }
                 if (item.Instrument != null && OrderValidator.IsInstrumentAllowed(account, item.Instrument))
                 {

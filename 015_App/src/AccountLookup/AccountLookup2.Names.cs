@@ -39,5 +39,12 @@ namespace AccountLookup
             add { SelectedItemsChanged += value; }
             remove { SelectedItemsChanged -= value; }
         }
+
+        /// <summary>AccountsChanged under the ladder view's name.</summary>
+        public event Action<List<com.TalnoNor.Trading.cache.Account>> AccountsChangedEvent
+        {
+            add { SelectedItemsChanged += value; }
+            remove { SelectedItemsChanged -= value; }
+        }
     }
 }

@@ -14,6 +14,19 @@ namespace AccountLookup
             remove { SymbolChanged -= value; }
         }
 
+        /// <summary>SymbolChanged under the ladder view's name.</summary>
+        public event ScreenEventHandler SymbolChangedEvent
+        {
+            add { SymbolChanged += value; }
+            remove { SymbolChanged -= value; }
+        }
+
+        /// <summary>The lookup's instrument (SelectedInstrument), as the ladder view hands it to its order entry.</summary>
+        public TradableInstrument Symbol
+        {
+            get { return SelectedInstrument; }
+        }
+
         /// <summary>ResetLookup: clears the typed text and shows the given instrument (or all).</summary>
         public void ResetInstrument(TradableInstrument lastSymbol, bool selectAll)
         {

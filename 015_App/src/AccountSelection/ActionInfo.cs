@@ -35,6 +35,12 @@ namespace AccountSelection
             return GetID();
         }
 
+        /// <summary>The action's code under the name the ladder panels switch on (their key-up handling).</summary>
+        public int GetActionType()
+        {
+            return GetID();
+        }
+
         public string KeyString
         {
             get { return HotKey; }

@@ -12,6 +12,12 @@ namespace Actions
         /// Public field, defaults to false until set.
         /// </summary>
         public bool IsActive;
+
+        /// <summary>
+        /// The instruments a symbol lookup found (InstrumentSelector's find and search results); null when the
+        /// lookup was cancelled or failed.
+        /// </summary>
+        public System.Collections.Generic.List<Instrument> LookupedInstruments;
         public Toggle()
         {
         }

@@ -128,5 +128,20 @@ namespace AppPaths
 		{
 			get { return ActiveDependencies; }
 		}
+
+		/// <summary>
+		/// Whether the field's numeric editor takes a minus sign: only when the field's range reaches below zero
+		/// (a field with no minimum of its own keeps the unbounded default, which does).
+		/// </summary>
+		public bool AllowMinus
+		{
+			get { return MinValue < 0; }
+		}
+
+		/// <summary>
+		/// The object the field stands for (e.g. the product of a product notification switch), kept with it so
+		/// the field's change can be applied to that object.
+		/// </summary>
+		public object RelatedObject { get; set; }
 	}
 }

@@ -31,7 +31,7 @@ using System.Xml;
 using RssManagement;
 using com.TalnoNor.Trading.util;
 
-public class BacktestResult : IPerformItems
+public partial class BacktestResult : IPerformItems
 {
     private static bool resultsLoaded;
 
@@ -355,7 +355,7 @@ public class BacktestResult : IPerformItems
         this.tableData[0] = rowIndex;
         this.tableData[1] = this.createdTime.Ticks;
         this.tableData[2] = this.target;
-        this.tableData[3] = FReport.Strategy.BarsProcessed;
+        this.tableData[3] = ((Indicators.IScriptRuntime)FReport.Strategy).BarsProcessed;
         this.tableData[4] = FReport.InitialBalance;
         // Final balance is initial balance plus net profit, e.g. 10000 + 250.5 = 10250.5.
         this.tableData[5] = FReport.InitialBalance + FReport.NetProfit.Total;
@@ -395,7 +395,8 @@ public class BacktestResult : IPerformItems
         this.tableData[36] = 0L;
         this.tableData[37] = 0;
         this.tableData[38] = FReport.WinLossRatio[StatisticRowType.Total];
-        this.tableData[39] = Utils.CalcDinamicaDate(FReport.AverageTimeInMarket[StatisticRowType.Total], DateIntervalType.dit_ss);
+        // The report keeps one average time in the market (a TimeSpan); the slot holds it in whole seconds (an INT column).
+        this.tableData[39] = (int)FReport.AverageTimeInMarket.TotalSeconds;
         this.tableData[40] = FReport.ExpectedPayoff[StatisticRowType.Total];
     }
 
@@ -403,7 +404,7 @@ public class BacktestResult : IPerformItems
     {
         string directory = BacktestResult.GetDirectoryForMode(mode);
         ProjectPaths.EnsureDirectory(directory);
-        string name = Path.GetFileNameWithoutExtension(((IStrategyModule)strat).GetModuleFileName());
+        string name = Path.GetFileNameWithoutExtension(strat.GetScriptPath());
         // Dots replace colons in the time because colons are not allowed in Windows file names,
         // e.g. "12.03.24 14.05.09 3" followed by the counter.
         string time = Utils.Now().ToString("dd.MM.yy HH.mm.ss f");

@@ -224,7 +224,7 @@ namespace BuilderPanels
                 s += Localizer.GetString(ce.details);
             }
 
-            if (ce.errorCode == GeneratorReturnCodes.WXLX)
+            if (ce.errorCode == GeneratorReturnCodes.SyntaxError)
             {
                 s += ". Expected" + ce.FormatExpected();
             }

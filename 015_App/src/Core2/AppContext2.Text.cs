@@ -8,6 +8,18 @@ namespace Core2
 	/// </summary>
 	public partial class AppContext2
 	{
+		/// <summary>
+		/// A text in a rectangle, vertically centred and cut with an ellipsis, in its own font (the control's font
+		/// when none is given), with the theme's shadow when a shadow brush is given.
+		/// </summary>
+		public static void DrawText(string text, Font controlFont, Graphics gr, Brush textBrush, Brush shadowBrush, Rectangle rect, Font font, TextAlign align)
+		{
+			using (StringFormat format = new StringFormat { Alignment = StringAlignment.Near, LineAlignment = StringAlignment.Center, Trimming = StringTrimming.EllipsisCharacter, FormatFlags = StringFormatFlags.NoWrap })
+			{
+				App.Runtime.ThemeManager.DrawShadowedText(text, font ?? controlFont, gr, textBrush, shadowBrush, rect, format);
+			}
+		}
+
 		public static void DrawString(string text, Font font, Graphics gr, Brush textBrush, Brush shadowBrush, Rectangle rect, StringFormat sf, TextDrawOptions options)
 		{
 			App.Runtime.ThemeManager.DrawShadowedText(text, font, gr, textBrush, shadowBrush, rect, sf);

@@ -351,7 +351,7 @@ namespace MarketConsensus
 
 		public int SelectedLineThickness => 2;
 
-		public string Text => Type.GetName();
+		public string Text => Type.Name;
 
 		public MarketConsensusFilter(MarketConsensusAlgorithm algorithm)
 		{
@@ -498,7 +498,7 @@ namespace MarketConsensus
 			{
 				// When no data is attached, the value is NaN rather than null, so sorting as
 				// DECIMAL and ToString in getColumnLabel still get a value.
-				return marketConsensusData?.Percentage ?? double.NaN;
+				return marketConsensusData?.Percent ?? double.NaN;
 			}
 			return string.Empty;
 		}
@@ -627,7 +627,7 @@ namespace MarketConsensus
 				// Bar length is relative to the largest percentage in the table, not to 100. For
 				// example, Percentage 30 with MaximumValue 60 gives num = 50, so the bar fills
 				// half the usable width.
-				double num = marketConsensusData.Percentage / MaximumValue * 100.0;
+				double num = marketConsensusData.Percent / MaximumValue * 100.0;
 				// Sixteen pixels of the cell width are kept out of the bar. With a 216 px cell and
 				// num 50 the bar is (216 - 16) / 100 * 50 = 100 px wide.
 				int width = (int)((double)(cellBounds.Width - 16) / 100.0 * num);
@@ -645,7 +645,7 @@ namespace MarketConsensus
 				{
 					gr.FillPath(brush, graphicsPath);
 				}
-				double percentage = marketConsensusTableItem.marketConsensusData.Percentage;
+				double percentage = marketConsensusTableItem.marketConsensusData.Percent;
 				// Percentage holds whole percent, so it is divided by 100 before the "P" format
 				// multiplies it back. The number of decimals comes from GetPriceScale of the same
 				// value. This formatting must stay the same as in GetToolTipPrams and
@@ -659,7 +659,7 @@ namespace MarketConsensus
 				// The name area is shortened by the width of the percentage text so the two
 				// strings do not overlap.
 				rectangle.Width -= rectangle3.Width;
-				if (marketConsensusData.Selected)
+				if (marketConsensusData.IsExpertChoice)
 				{
 					// The icon rectangle is taken from the grid row rather than from cellBounds.
 					// This way the drawn icon and the mouse hit test in IsMouseInExpertChoice use
@@ -732,7 +732,7 @@ namespace MarketConsensus
 			// The percentage hit area is inset horizontally by the table's cell padding and is as
 			// wide as the measured text plus one pixel, anchored to the right edge.
 			bounds.Inflate(-row.Table.CellPadding, 0);
-			double percentage = ((MarketConsensusTableItem)row.Item).marketConsensusData.Percentage;
+			double percentage = ((MarketConsensusTableItem)row.Item).marketConsensusData.Percent;
 			int width = System.Windows.Forms.TextRenderer.MeasureText((percentage / 100.0).ToString(string.Format("P{0}", com.TalnoNor.Trading.util.Utils.GetPriceScale((decimal)percentage))), row.Table.Font).Width + 1;
 			return new Rectangle(bounds.Right - width, bounds.Top, width, bounds.Height);
 		}
@@ -741,7 +741,7 @@ namespace MarketConsensus
 		{
 			// Only rows whose data is marked Selected show the icon, so only they can report a
 			// hover over it.
-			if (row.Item is MarketConsensusTableItem marketConsensusTableItem && marketConsensusTableItem.marketConsensusData.Selected)
+			if (row.Item is MarketConsensusTableItem marketConsensusTableItem && marketConsensusTableItem.marketConsensusData.IsExpertChoice)
 			{
 				return GetExpertChoiceBounds(row).Contains(mouseLocation);
 			}

@@ -20,6 +20,7 @@ using Screens;
 
 namespace ExchangeControls
 {
+    using WebView2 = Microsoft.Web.WebView2.WinForms.WebView2;
     public class NotificationControl : UserControl, IThemeable, ILocalizable
     {
         private BrokerMessageInfo currentMessage;

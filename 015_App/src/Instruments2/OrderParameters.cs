@@ -41,6 +41,8 @@ namespace Instruments2
         private short? leverage;
         private bool? loaChecked;
         private OrderExtension extension;
+        private string boundOrder;
+        private string confirmMessage;
 
         public void SetAccount(Account value) { account = value; }
         public Account GetAccount() => account;
@@ -128,6 +130,14 @@ namespace Instruments2
         /// </summary>
         public void SetExtension(OrderExtension value) { extension = value; }
         public OrderExtension GetExtension() => extension;
+
+        /// <summary>The order this one is bound to, as a table alert's order keeps it (its "BoundOrder" setting).</summary>
+        public void SetBoundOrder(string value) { boundOrder = value; }
+        public string GetBoundOrder() => boundOrder;
+
+        /// <summary>The text asked for confirmation before the order is placed (a table alert's "ConfirmMessage"; empty: none).</summary>
+        public void SetConfirmMessage(string value) { confirmMessage = value; }
+        public string GetConfirmMessage() => confirmMessage;
 
         /// <summary>A copy whose SL/TP and second leg can be changed without changing this one's.</summary>
         public object Clone()

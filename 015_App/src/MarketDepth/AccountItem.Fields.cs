@@ -4,6 +4,7 @@ using Resources;
 using System.Collections.Generic;
 using System;
 using com.TalnoNor.Trading.util;
+using OmnibusAccountData = OrderTypes.AccountSummary;
 
 namespace MarketDepth
 {
@@ -15,9 +16,9 @@ namespace MarketDepth
 	{
 		private OmnibusAccountData anwm;
 		private List<IItemListener> anwn;
-		private string anwo;
-		private ColumnParams anwr;
+		private string[] anwo;
+		private static ColumnParams[] anwr;
 		private bool anwp;
-		private QuickTableComparingType anwq;
+		private static QuickTableComparingType[] anwq;
 	}
 }

@@ -6,6 +6,8 @@ using ITableItem2;
 using com.TalnoNor.Trading.util;
 using Accounts;
 using AccountSelection;
+using OmnibusAccountData = OrderTypes.AccountSummary;
+using AccountColumn = OrderTypes.ChartStyle;
 
 namespace MarketDepth
 {
@@ -53,7 +55,7 @@ namespace MarketDepth
 		/// Both the row id and column 0 are the same account value, so the row identity follows
 		/// that value.
 		/// </summary>
-		public string ItemId => anwm.TQQB;
+		public string ItemId => anwm.AccountNumber;
 
 		public int ColumnCount()
 		{
@@ -93,29 +95,29 @@ namespace MarketDepth
 				switch (column)
 				{
 				case 0:
-					return anwm.TQQB;
+					return anwm.AccountNumber;
 				case 1:
-					return anwm.__n70aa2e203575343b5743e44d;
+					return anwm.Measure1;
 				case 2:
-					return anwm.__n8f8349d3ea247d059039fc00;
+					return anwm.Measure2;
 				case 3:
-					return anwm.TgQB;
+					return anwm.Measure3;
 				case 4:
-					return anwm.TwQB;
+					return anwm.Measure4;
 				case 5:
-					return anwm.__n038bdcece0698e7e91ae1a23;
+					return anwm.Measure5;
 				case 6:
-					return anwm.__ndc0128db5b53bdb27b007acf;
+					return anwm.Measure6;
 				case 7:
-					return anwm.__nda2c1b1b1d957d4b178460f7;
+					return anwm.Measure7;
 				case 8:
-					return anwm.UAQB;
+					return anwm.Measure8;
 				case 9:
-					return anwm.UQQB;
+					return anwm.Measure9;
 				case 10:
-					return anwm.UgQB;
+					return anwm.PendingOrderCount;
 				case 11:
-					return anwm.UwQB;
+					return anwm.ActiveOrderCount;
 				default:
 					return "";
 				}
@@ -141,18 +143,18 @@ namespace MarketDepth
 			// the raw value returned in o.
 			return column switch
 			{
-				0 => anwm.XgQB(AccountColumn.Login),
-				1 => anwm.XgQB(AccountColumn.Balance),
-				2 => anwm.XgQB(AccountColumn.UnsettledCash),
-				3 => anwm.XgQB(AccountColumn.UnsettledLoss),
-				4 => anwm.XgQB(AccountColumn.UnsettledProfit),
-				5 => anwm.XgQB(AccountColumn.AvailableMargin),
-				6 => anwm.XgQB(AccountColumn.LockedBalance),
-				7 => anwm.XgQB(AccountColumn.CashBalance),
-				8 => anwm.XgQB(AccountColumn.OpenGrossPL),
-				9 => anwm.XgQB(AccountColumn.TodaysRealizedPL),
-				10 => anwm.XgQB(AccountColumn.Positions),
-				11 => anwm.XgQB(AccountColumn.Orders),
+				0 => anwm.GetField(AccountColumn.AccountNumber),
+				1 => anwm.GetField(AccountColumn.Measure1),
+				2 => anwm.GetField(AccountColumn.Measure2),
+				3 => anwm.GetField(AccountColumn.Measure3),
+				4 => anwm.GetField(AccountColumn.Measure4),
+				5 => anwm.GetField(AccountColumn.Measure5),
+				6 => anwm.GetField(AccountColumn.Measure6),
+				7 => anwm.GetField(AccountColumn.Measure7),
+				8 => anwm.GetField(AccountColumn.Measure8),
+				9 => anwm.GetField(AccountColumn.Measure9),
+				10 => anwm.GetField(AccountColumn.PendingOrders),
+				11 => anwm.GetField(AccountColumn.ActiveOrders),
 				_ => "",
 			};
 		}

@@ -277,6 +277,12 @@ namespace Optimization
             set { lastFolder = value; }
         }
 
+        /// <summary>
+        /// The folder whose numbered copies of scripts (name.cs.1, ...) the script explorer lists as backups. The builder
+        /// writes no backups itself and sets none, so by default no folder is one.
+        /// </summary>
+        internal string BackupDirectory { get; set; }
+
         internal string LastProject
         {
             get { return lastProject; }

@@ -27,6 +27,12 @@ namespace Optimization
             this.position = weight;
         }
 
+        /// <summary>The default target: net profit, used, weight 1 (the first entry of BackTestSettings' default list).</summary>
+        public static OptTarget Profit
+        {
+            get { return new OptTarget(Target.Profit, true, 1); }
+        }
+
         public Target TargetType
         {
             get { return target; }

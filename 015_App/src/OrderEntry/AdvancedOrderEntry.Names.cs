@@ -345,5 +345,19 @@ namespace OrderEntry
 		/// flags the request), as the chart panel does on each of its recalculations.
 		/// </summary>
 		public void Recalculate() { RequestRecalculation(); }
+
+		/// <summary>
+		/// Shows the symbol a linked panel sends: its instrument is looked up in the session's
+		/// instrument cache (loaded when not held yet) and set in the symbol box (SetSymbol); a
+		/// symbol that is not found leaves the entry as it is.
+		/// </summary>
+		public async System.Threading.Tasks.Task ChangeInstrumentAsync(LorbeVik.Cache.Instruments.InstrumentDescription symbol)
+		{
+			var instrument = await Core2.AppContext.AppSession().AccountData.GetInstruments().GetInstrumentAsync(symbol);
+			if (instrument != null)
+			{
+				SetSymbol(instrument);
+			}
+		}
 	}
 }

@@ -88,7 +88,7 @@ namespace OrderEntry2 {
 
         private Boolean HasMultipleOwners {
             get {
-                return Core2.AppContext.AppSession().AccountData.GetAccountRegistry().OwnerCount() > 1;
+                return Core2.AppContext.AppSession().AccountData.GetAccountsRegister().GetUsers().Count > 1;
             }
         }
 
@@ -444,9 +444,9 @@ namespace OrderEntry2 {
         private void OnMenuOpening(Object sender, CancelEventArgs e) {
             RemoveAccountItems();
             if (!HasMultipleOwners) {
-                var accounts = Core2.AppContext.AppSession().AccountData.GetAccountRegistry().GetAccounts(true, true);
+                var accounts = Core2.AppContext.AppSession().AccountData.GetAccountsRegister().GetFilteredAccounts(true, true);
                 if (accounts.Count > 1) {
-                    var showLeverageString = accounts.Exists(acc => acc.PrefferedInstrumentType != Core2.InstrumentType.None);
+                    var showLeverageString = accounts.Exists(acc => acc.PrefferedInstrumentType != global::LorbeVik.Cache.Instruments.InstrumentTypeEnum.UNKNOWN);
                     var maxIconWidth = AccountMenu.AccountTypeMenuItem.GetMaxAccountTypeWidth(accounts);
                     for (int i = 0; i < accounts.Count; i++) {
                         var accountInfo = new AccountMenu.AccountTypeMenuItem(accounts[i], showLeverageString, maxIconWidth) {

@@ -56,7 +56,7 @@ namespace OrderEntry2
         {
             // Inset by 2 pixels on each side. For example, a 53x25 area gives a 49x21 inner area.
             Rectangle displayRectNoBorder = new Rectangle(displayRect.X + 2, displayRect.Y + 2, displayRect.Width - 4, displayRect.Height - 4);
-            gr.FillRectangle(Core2.AppContext2.Current2().ThemeColors.Brushes.GetColorPanelBrush(), displayRect);
+            gr.FillRectangle(Core2.AppContext2.Current2().ThemeColors.Brushes.ContentBackgroundBrush, displayRect);
 
             // Any color with alpha 0 shows the no-color image instead of a fill, and draws no
             // text.

@@ -17,6 +17,8 @@ using Controls2;
 using Core2;
 using Instruments2;
 using Resources;
+// The bitmap's calling-thread option of ThemeColors.GetBitmap (None: the UI thread's own bitmap).
+using BitmapOption = App.Runtime.ScaleMode;
 
 namespace OrderEntry2
 {

@@ -7,6 +7,9 @@ using com.TalnoNor.Trading.util;
 
 namespace OrderEntry2
 {
+	// The ping request is 018's, in namespace Connections (named Connection below).
+	using Connection = Connections;
+
 	public class ConnectionStatusBox : Control, Resources.ICustomLanguageText, IPasswordEntry, Controls2.IToolTipHost
 	{
 		public enum ConnectionState
@@ -167,7 +170,7 @@ namespace OrderEntry2
 				Connection.PingRequest obj = new Connection.PingRequest();
 				if (Core2.AppContext.AppSession().AccountData.DCache != null && Core2.AppContext.AppSession().AccountData.DCache.GetVendor() != null)
 				{
-					((Connection.VendorConnection)Core2.AppContext.AppSession().AccountData.DCache.GetVendor()).SendMessageToVendor(obj);
+					Core2.AppContext.AppSession().AccountData.DCache.GetVendor().SendMessageToVendor(obj);
 					// The ping is measured by sending a request to the vendor on every paint; with
 					// no data cache or vendor, the last value is reused instead.
 					return obj.GetPingTime();
@@ -373,7 +376,7 @@ namespace OrderEntry2
 			{
 				if (connection != null)
 				{
-					text = connection.GetName() + " - " + connection.GetServerAddress();
+					text = connection.GetName() + " - " + connection.HostName;
 				}
 				tooltipArea = statusArea;
 			}

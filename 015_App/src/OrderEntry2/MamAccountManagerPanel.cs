@@ -172,7 +172,7 @@ namespace OrderEntry2
 			// a 92x24 header at y = 376.
 			Rectangle rw = new Rectangle( 0, height - ( 100 - 6 ) - _toolTipOffset, 300, 100 - 6 );
 			Rectangle rh = new Rectangle( 0, height - 24 - _toolTipOffset, 92, 24 );
-			infoPresenter.UpdateBounds( rw, rh );
+			infoPresenter.SetBounds( rh, rw );
 			((IInstrumentView)infoPresenter).Draw( g );
 		}
 

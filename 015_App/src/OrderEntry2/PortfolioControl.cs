@@ -43,7 +43,7 @@ namespace OrderEntry2
 					// A limit of -1 means no row limit. When the portfolio has more instruments
 					// than the limit, none of its rows are shown and an error is raised instead;
 					// the list is never cut short.
-					int count = Application2.GetRowLimit("PORTFOLIOINSTRUMENTPANEL", com.TalnoNor.Trading.util.Utils.ThrottleTarget.Rows);
+					int count = Application2.GetThrottleLimit("PORTFOLIOINSTRUMENTPANEL", com.TalnoNor.Trading.util.Utils.ThrottlingControlType.ROWS);
 					if ((count == -1) || (value.Instruments.Count <= count))
 					{
 						for (int i = 0; i < value.Instruments.Count; i++)
@@ -64,7 +64,7 @@ namespace OrderEntry2
 					}
 					else
 					{
-						AdvancedMessageBox.ShowErrorOnUiThread(Localizer.GetString("error.Throtling.Rows", new string[] { com.TalnoNor.Trading.util.Utils.GetPanelDisplayName("PORTFOLIOINSTRUMENTPANEL") }), "Info");
+						AdvancedMessageBox.ShowErrorOnUiThread(Localizer.GetString("error.Throtling.Rows", new string[] { Application2.PanelDisplayName("PORTFOLIOINSTRUMENTPANEL") }), "Info");
 					}
 
 				}
@@ -314,13 +314,13 @@ namespace OrderEntry2
 				int notAdded = 0, hasInvalidDescription = 0;
 				Trading.Orders.PortfolioInstrument mlt = (portfoliosTable.SelectedTableRows[0].Item as PortfolioTableItem).Portfolio;
 
-				int count = Application2.GetRowLimit("PORTFOLIOINSTRUMENTPANEL", com.TalnoNor.Trading.util.Utils.ThrottleTarget.Rows);
+				int count = Application2.GetThrottleLimit("PORTFOLIOINSTRUMENTPANEL", com.TalnoNor.Trading.util.Utils.ThrottlingControlType.ROWS);
 				// The limit is checked against the full incoming list plus the rows already shown,
 				// before duplicates are filtered out. For example, with a limit of 10, 6 rows
 				// shown and 5 incoming, the whole batch is refused even if some are duplicates.
 				if (count != -1 && (list.Count + InstrumentTable.RowCount) > count)
 				{
-					AdvancedMessageBox.ShowErrorOnUiThread(Localizer.GetString("error.Throtling.Rows", new string[] { com.TalnoNor.Trading.util.Utils.GetPanelDisplayName("PORTFOLIOINSTRUMENTPANEL") }), "Info");
+					AdvancedMessageBox.ShowErrorOnUiThread(Localizer.GetString("error.Throtling.Rows", new string[] { Application2.PanelDisplayName("PORTFOLIOINSTRUMENTPANEL") }), "Info");
 					return;
 				}
 

@@ -73,6 +73,16 @@ namespace OrderEntry2
 		public void SetDefaultValue(Instrument instrument, decimal value) { InitializeAmount(instrument, value); }
 
 		/// <summary>
+		/// Puts the box on a background of the host's colour (a card that is not the window colour):
+		/// the box and its amount part, which ThemeChanged paints in the window colour.
+		/// </summary>
+		public void SetBackColor(System.Drawing.Color color)
+		{
+			BackColor = color;
+			amountNumeric.BackColor = color;
+		}
+
+		/// <summary>
 		/// Raised when the quantity type changes (quantity, lots or cash; the type combo or
 		/// QuantityMode), = TypeChanged.
 		/// </summary>

@@ -609,7 +609,7 @@ namespace Positions
             }
             if (this.kew != null)
             {
-                Controls2.__n442dd2228e549e6ffad8b10a.__n1726a305706235c2965a0b20().__na406a6469ac23c2f3b6c4fc1(this.kew, Resources.Localizer.GetString("panel.aggressorBalancePanel.symbolsLookup.ToolTip"), false, false);
+                Controls2.ToolTipHelper.Current2().SetToolTip(this.kew, Resources.Localizer.GetString("panel.aggressorBalancePanel.symbolsLookup.ToolTip"), false, false);
             }
             if (this.kfh != null)
             {

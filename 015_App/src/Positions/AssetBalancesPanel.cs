@@ -27,6 +27,8 @@ namespace Positions
   using Core2;
   using FeatureToggles = global::FeatureToggles;
   using GroupItem = App.Alerts.GroupMessage;
+  using AccountEventHandler = Accounts2.AccountEventHandler;
+  using SessionSettings = Session.SessionSettings;
   using dAwB;
   using EnumHelper;
   using FormActivation;

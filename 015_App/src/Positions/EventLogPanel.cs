@@ -125,8 +125,8 @@ namespace Positions
 							// because the themed bitmaps change along with the theme.
 							if (text != null && text.Length != 0)
 							{
-								item.Row.Cells[3, true].Style.Image = Core2.AppContext2.Current2().ThemeColors.GetBitmap("components.advanced_symbol_lookup.info_icon_default.png", Core2.ImageVariant.Themed);
-								item.Row.Cells[3, true].Style.HoverImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("components.advanced_symbol_lookup.info_icon_hover.png", Core2.ImageVariant.Themed);
+								item.Row.Cells[3, true].Style.Image = Core2.AppContext2.Current2().ThemeColors.GetBitmap("components.advanced_symbol_lookup.info_icon_default.png", App.Runtime.ScaleMode.Default);
+								item.Row.Cells[3, true].Style.HoverImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("components.advanced_symbol_lookup.info_icon_hover.png", App.Runtime.ScaleMode.Default);
 							}
 						}
 					}
@@ -361,8 +361,8 @@ namespace Positions
 								{
 									style = new CellStyle();
 									style.Flags = 174;
-									style.Image = Core2.AppContext2.Current2().ThemeColors.GetBitmap("components.advanced_symbol_lookup.info_icon_default.png", Core2.ImageVariant.Themed);
-									style.HoverImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("components.advanced_symbol_lookup.info_icon_hover.png", Core2.ImageVariant.Themed);
+									style.Image = Core2.AppContext2.Current2().ThemeColors.GetBitmap("components.advanced_symbol_lookup.info_icon_default.png", App.Runtime.ScaleMode.Default);
+									style.HoverImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("components.advanced_symbol_lookup.info_icon_hover.png", App.Runtime.ScaleMode.Default);
 									flag = true;
 								}
 							}

@@ -783,7 +783,7 @@ namespace Positions
             if (symbolsLookup != null)
             {
                 symbolsLookup.Localize();
-                __n442dd2228e549e6ffad8b10a.__n1726a305706235c2965a0b20().__na406a6469ac23c2f3b6c4fc1(symbolsLookup, Localizer.GetString("symbolsLookup.Tooltip.Text"), false, false);
+                Controls2.ToolTipHelper.Current2().SetToolTip(symbolsLookup, Localizer.GetString("symbolsLookup.Tooltip.Text"), false, false);
             }
             
             if (chartIntegrated)
@@ -1700,8 +1700,8 @@ namespace Positions
         {
             return new List<SettingItem>()
             {
-                new Bindings.ji("settings", XmlSettings.OuterXml, "property.appearance", 0),
-                new Bindings.ji("props", xmlProperties.OuterXml, "property.appearance", 0)
+                new HiddenSettings.HiddenSettingItem("settings", XmlSettings.OuterXml, "property.appearance", 0),
+                new HiddenSettings.HiddenSettingItem("props", xmlProperties.OuterXml, "property.appearance", 0)
             };
         }
 

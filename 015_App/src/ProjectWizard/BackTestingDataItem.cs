@@ -14,6 +14,12 @@ namespace ProjectWizard
             get { return itemId; }
         }
 
+        /// <summary>
+        /// The row's script data (a struct): returned by reference, so the data edit form's `Data.instrument = ...`
+        /// changes the row's own copy, and a blank row's data starts empty.
+        /// </summary>
+        public ref ScripItemBackTestingData Data => ref data;
+
         public BackTestingDataItem() : base(null)
         {
             // The static counter gives each item a distinct id within the process; it is not
@@ -83,7 +89,7 @@ namespace ProjectWizard
 
         private static int counter;
         private readonly string itemId;
-        private readonly ScripItemBackTestingData data;
+        private ScripItemBackTestingData data;
         private static readonly ColumnParams[] columns;
 
         #endregion

@@ -92,7 +92,7 @@ namespace ProjectWizard
             panel2.Separator.Color2 = AppContext2.Current2().ThemeColors.Colors.Window_SeparatorConfirmBottomColor;
 
             advancedLink1.LinkColor = AppContext2.Current2().ThemeColors.Colors.LinkColor;
-            advancedLink1.__ApplyLinkColors();
+            advancedLink1.ResetActiveLinkColor();
         }
 
         public void Localize()

@@ -13,7 +13,7 @@ namespace QuickTableControls
     /// or a step is given, else a text box. The rows name Kind also EditorType, CellType,
     /// IconIndex, Flags ...
     /// </summary>
-    public class CellStyle
+    public partial class CellStyle
     {
         public CellStyle()
         {

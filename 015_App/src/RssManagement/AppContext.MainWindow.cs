@@ -34,6 +34,30 @@ namespace RssManagement
 		}
 
 		/// <summary>
+		/// The GUI timer's tick of the window the context's panels are docked in (the main window's GuiTick1);
+		/// a handler added before the main window exists is not kept.
+		/// </summary>
+		public event AdvancedControls.RefreshHandler GuiTick1
+		{
+			add
+			{
+				Screens.MainForm window = MainWindow;
+				if (window != null)
+				{
+					window.GuiTick1 += value;
+				}
+			}
+			remove
+			{
+				Screens.MainForm window = MainWindow;
+				if (window != null)
+				{
+					window.GuiTick1 -= value;
+				}
+			}
+		}
+
+		/// <summary>
 		/// The script IDE's program (EvoCode.exe beside the terminal) the main window starts; empty
 		/// when it is not installed there.
 		/// </summary>

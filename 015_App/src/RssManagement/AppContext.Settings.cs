@@ -36,6 +36,15 @@ namespace RssManagement
 		}
 
 		/// <summary>
+		/// The same session settings, as the watch list and the info bar settings read the user's lists and the
+		/// rows' settings from them.
+		/// </summary>
+		public global::Session.SessionSettings GetCache()
+		{
+			return GetSettings();
+		}
+
+		/// <summary>
 		/// The logged-in user's session (its data cache, rights and settings), one more of the names the context
 		/// gives it (AccountData, Session ...).
 		/// </summary>

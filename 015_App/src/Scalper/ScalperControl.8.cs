@@ -339,15 +339,15 @@ namespace Scalper
                 {
                     placedFrom = 10030;
 
-                    // This writes into the shared closeTradingModel, so the order type chosen here
+                    // This writes into the shared closeTradingModel, so the side slot chosen here
                     // remains for later uses of that model.
                     if (bidask == 10000)
                     {
-                        model.ScalperOrderType = ScalperOrderType.Limit;
+                        model.ScalperOrderType = ScalperOrderType.Buy;
                     }
                     else
                     {
-                        model.ScalperOrderType = ScalperOrderType.Stop;
+                        model.ScalperOrderType = ScalperOrderType.Sell;
                     }
 
                     // The offset sign depends on the side. Example: for side 10000 with
@@ -404,15 +404,15 @@ namespace Scalper
                 {
                     placedFrom = 10030;
 
-                    // Like the close path, this writes the order type into the shared
+                    // Like the close path, this writes the side slot into the shared
                     // reverseTradingModel.
                     if (bidask == 10000)
                     {
-                        model.ScalperOrderType = ScalperOrderType.Limit;
+                        model.ScalperOrderType = ScalperOrderType.Buy;
                     }
                     else
                     {
-                        model.ScalperOrderType = ScalperOrderType.Stop;
+                        model.ScalperOrderType = ScalperOrderType.Sell;
                     }
 
                     placedFrom = 10030;

@@ -161,7 +161,7 @@ namespace Scalper
         {
             if (this.stopOrder != null)
             {
-                this.stopOrder.AddChangedHandler(new RefreshHandler(this.OnStopOrderChanged));
+                this.stopOrder.AddChangedHandler(new EventHandler(this.OnStopOrderChanged));
             }
             this.ThemeChanged();
         }
@@ -170,7 +170,7 @@ namespace Scalper
         /// A trailing stop moves by itself, so on every change the cell is removed and placed again
         /// at the stop's current rounded price.
         /// </summary>
-        private void OnStopOrderChanged()
+        private void OnStopOrderChanged(object sender, EventArgs e)
         {
             if (this.IsTrailing)
             {
@@ -186,7 +186,7 @@ namespace Scalper
             {
                 // Passes a fresh delegate; removal relies on delegate equality by target and
                 // method, matching the one added in the constructor.
-                this.stopOrder.RemoveChangedHandler(new RefreshHandler(this.OnStopOrderChanged));
+                this.stopOrder.RemoveChangedHandler(new EventHandler(this.OnStopOrderChanged));
             }
         }
 
@@ -243,7 +243,7 @@ namespace Scalper
             visualTradingController.VisualTrading(this.parentPosition, this.isStopLimit ? VisualTradingAction.ModifyStopLossLimit : VisualTradingAction.ModifyStopLoss, new VisualTradingArgs
             {
                 Price = newPrice,
-                SlMode = this.IsTrailing,
+                IsTrailingStop = this.IsTrailing,
                 OnSuccess = handler2,
                 OnComplete = @object
             });
@@ -291,7 +291,7 @@ namespace Scalper
                 visualTradingController.VisualTrading(this.parentPosition, VisualTradingAction.ModifyStopLoss, new VisualTradingArgs
                 {
                     Price = price,
-                    SlMode = slMode,
+                    IsTrailingStop = slMode,
                     OnSuccess = @object,
                     OnComplete = object2
                 });

@@ -10,6 +10,11 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using static com.TalnoNor.Trading.util.Utils;
 using NAMB = Trading.Orders.PortfolioInstrument;
+using MarketDepth2 = Charting3.SpreadBook;
+using DepthSide = Charting3.QuoteCacheBase;
+using BookEntry = Charting3.QuoteItem;
+using __neabdf29b1cfec3eb5e282ea8 = Charting3.GridFlags;
+using __n0ef60236d84b60e2c2ceaad3 = Charting3.AxisSide;
 
 namespace Scalper2
 {
@@ -70,7 +75,7 @@ namespace Scalper2
             if (double.IsNaN(this.topPrice))
                 return;
             List<Level2Item> result = new List<Level2Item>();
-            MarketDepth2 depth = DepthProvider.hwMB(amhn, amho);
+            MarketDepth2 depth = DepthProvider.GetMarketDepth(amhn, amho);
             if (depth == null || amhn == null)
                 return;
             double top = this.topPrice;
@@ -79,53 +84,53 @@ namespace Scalper2
 
             // With copyDepthEntries set, each entry is cloned before filtering, so the filter
             // works on copies instead of the depth side's own objects.
-            DepthSide askSide = depth.kQMB;
+            DepthSide askSide = depth.GetAskBook(amho);
             List<BookEntry> asks;
             if (this.copyDepthEntries)
             {
                 asks = new List<BookEntry>();
-                foreach (BookEntry entry in askSide.__n2f9a903606db20aa9f13701b(default(__neabdf29b1cfec3eb5e282ea8)))
-                    asks.Add(entry.__nebd1f7af185f2c0b0d02bf15());
+                foreach (BookEntry entry in askSide.GetSortedItems(default(__neabdf29b1cfec3eb5e282ea8)))
+                    asks.Add(entry.Clone());
             }
             else
-                asks = askSide.__n2f9a903606db20aa9f13701b(default(__neabdf29b1cfec3eb5e282ea8));
-            asks = DepthSide.__n10f3440d4a46e110ff692c9f(asks, default(__n0ef60236d84b60e2c2ceaad3), this.copyDepthEntries, amhn, -1d, -1);
+                asks = askSide.GetSortedItems(default(__neabdf29b1cfec3eb5e282ea8));
+            asks = DepthSide.Aggregate(asks, default(__n0ef60236d84b60e2c2ceaad3), this.copyDepthEntries, amhn, -1d, -1);
             foreach (BookEntry entry in asks)
             {
                 // This pass takes the largest size over every filtered entry, including entries
                 // outside the visible range. The row loops can raise it further with summed
                 // duplicate sizes.
-                if (this.maxLevelSize < entry.__n026b98d520f2ef77de3f63de.Size)
-                    this.maxLevelSize = entry.__n026b98d520f2ef77de3f63de.Size;
+                if (this.maxLevelSize < entry.QuoteMessage.Size)
+                    this.maxLevelSize = entry.QuoteMessage.Size;
             }
 
-            DepthSide bidSide = depth.kgMB;
+            DepthSide bidSide = depth.GetBidBook(amho);
             List<BookEntry> bids;
             if (this.copyDepthEntries)
             {
                 bids = new List<BookEntry>();
-                foreach (BookEntry entry in bidSide.__n2f9a903606db20aa9f13701b(default(__neabdf29b1cfec3eb5e282ea8)))
-                    bids.Add(entry.__nebd1f7af185f2c0b0d02bf15());
+                foreach (BookEntry entry in bidSide.GetSortedItems(default(__neabdf29b1cfec3eb5e282ea8)))
+                    bids.Add(entry.Clone());
             }
             else
-                bids = bidSide.__n2f9a903606db20aa9f13701b(default(__neabdf29b1cfec3eb5e282ea8));
-            bids = DepthSide.__n10f3440d4a46e110ff692c9f(bids, default(__n0ef60236d84b60e2c2ceaad3), this.copyDepthEntries, amhn, -1d, -1);
+                bids = bidSide.GetSortedItems(default(__neabdf29b1cfec3eb5e282ea8));
+            bids = DepthSide.Aggregate(bids, default(__n0ef60236d84b60e2c2ceaad3), this.copyDepthEntries, amhn, -1d, -1);
             foreach (BookEntry entry in bids)
             {
-                if (this.maxLevelSize < entry.__n026b98d520f2ef77de3f63de.Size)
-                    this.maxLevelSize = entry.__n026b98d520f2ef77de3f63de.Size;
+                if (this.maxLevelSize < entry.QuoteMessage.Size)
+                    this.maxLevelSize = entry.QuoteMessage.Size;
             }
 
             // The best bid comes from the top of the depth book, then the last Level 1 quote, and
             // 0 when neither exists. A value of 0 means no price anywhere below.
-            if (bidSide.__n24b1a91fe3d81b95e078b169() > 0)
-                this.bestBid = (double)amhn.RoundPriceToNearestPointSize(bidSide.__nf77f9a998f32cec01ce7cf18(0).__n026b98d520f2ef77de3f63de.Price);
+            if (bidSide.Count > 0)
+                this.bestBid = (double)amhn.RoundPriceToNearestPointSize(bidSide[0].QuoteMessage.Price);
             else if (amhn.LastQuote != null)
                 this.bestBid = (double)amhn.RoundPriceToNearestPointSize(amhn.LastQuote.Bid);
             else
                 this.bestBid = 0d;
-            if (askSide.__n24b1a91fe3d81b95e078b169() > 0)
-                this.bestAsk = (double)amhn.RoundPriceToNearestPointSize(askSide.__nf77f9a998f32cec01ce7cf18(0).__n026b98d520f2ef77de3f63de.Price);
+            if (askSide.Count > 0)
+                this.bestAsk = (double)amhn.RoundPriceToNearestPointSize(askSide[0].QuoteMessage.Price);
             else if (amhn.LastQuote != null)
                 this.bestAsk = (double)amhn.RoundPriceToNearestPointSize(amhn.LastQuote.Ask);
             else
@@ -156,7 +161,7 @@ namespace Scalper2
                 // at the last entry because it reads index + 1 ahead.
                 while (index < count - 1 && entry != null)
                 {
-                    if (entry.__n026b98d520f2ef77de3f63de.Price < price)
+                    if (entry.QuoteMessage.Price < price)
                     {
                         index++;
                         entry = asks[index];
@@ -164,29 +169,29 @@ namespace Scalper2
                     else
                     {
                         if (size == 0d)
-                            size = entry.__n026b98d520f2ef77de3f63de.Size;
+                            size = entry.QuoteMessage.Size;
                         BookEntry next = asks[index + 1];
-                        if (entry.__n026b98d520f2ef77de3f63de.Price == next.__n026b98d520f2ef77de3f63de.Price)
+                        if (entry.QuoteMessage.Price == next.QuoteMessage.Price)
                         {
                             index++;
                             entry = asks[index];
-                            size += entry.__n026b98d520f2ef77de3f63de.Size;
+                            size += entry.QuoteMessage.Size;
                         }
-                        else if (next.__n026b98d520f2ef77de3f63de.Price > price)
+                        else if (next.QuoteMessage.Price > price)
                             break;
                     }
                 }
                 // The lookahead loop never runs on the final entry, so its size has to be picked
                 // up here.
                 if (index == count - 1 && size == 0d)
-                    size = entry.__n026b98d520f2ef77de3f63de.Size;
+                    size = entry.QuoteMessage.Size;
                 Level2Item level;
                 // Only an entry whose price exactly matches the row consumes that entry. Other
                 // rows are added as empty levels with size 0.
-                if (entry != null && entry.__n026b98d520f2ef77de3f63de.Price == price)
+                if (entry != null && entry.QuoteMessage.Price == price)
                 {
                     index++;
-                    level = new Level2Item() { amgv = LevelKind.Ask, amgt = entry.__n026b98d520f2ef77de3f63de.Price, amgu = size };
+                    level = new Level2Item() { amgv = LevelKind.Ask, amgt = entry.QuoteMessage.Price, amgu = size };
                     if (this.maxLevelSize < level.amgu)
                         this.maxLevelSize = level.amgu;
                 }
@@ -257,7 +262,7 @@ namespace Scalper2
                 // above the row price and sums equal-price duplicates.
                 while (index < count - 1 && entry != null)
                 {
-                    if (entry.__n026b98d520f2ef77de3f63de.Price > price)
+                    if (entry.QuoteMessage.Price > price)
                     {
                         index++;
                         entry = bids[index];
@@ -265,25 +270,25 @@ namespace Scalper2
                     else
                     {
                         if (size == 0d)
-                            size = entry.__n026b98d520f2ef77de3f63de.Size;
+                            size = entry.QuoteMessage.Size;
                         BookEntry next = bids[index + 1];
-                        if (entry.__n026b98d520f2ef77de3f63de.Price == next.__n026b98d520f2ef77de3f63de.Price)
+                        if (entry.QuoteMessage.Price == next.QuoteMessage.Price)
                         {
                             index++;
                             entry = bids[index];
-                            size += entry.__n026b98d520f2ef77de3f63de.Size;
+                            size += entry.QuoteMessage.Size;
                         }
-                        else if (next.__n026b98d520f2ef77de3f63de.Price < price)
+                        else if (next.QuoteMessage.Price < price)
                             break;
                     }
                 }
                 if (index == count - 1 && size == 0d)
-                    size = entry.__n026b98d520f2ef77de3f63de.Size;
+                    size = entry.QuoteMessage.Size;
                 Level2Item level;
-                if (entry != null && entry.__n026b98d520f2ef77de3f63de.Price == price)
+                if (entry != null && entry.QuoteMessage.Price == price)
                 {
                     index++;
-                    level = new Level2Item() { amgv = LevelKind.Bid, amgt = entry.__n026b98d520f2ef77de3f63de.Price, amgu = size };
+                    level = new Level2Item() { amgv = LevelKind.Bid, amgt = entry.QuoteMessage.Price, amgu = size };
                     if (this.maxLevelSize < level.amgu)
                         this.maxLevelSize = level.amgu;
                 }

@@ -223,7 +223,7 @@ namespace ScalperRenderers
         {
             // Only orders in an active status are shown. Updates to filled or cancelled orders are
             // ignored here, and removal arrives through OnOrderRemoved.
-            if( !AppTitles.ActiveOrderStatuses.Contains( order.GetStatus() ) )
+            if( !AppTitles.ActiveOrderStatuses.Contains( order.GetOrderType() ) )
                 return;
 
             // Both renderers are given the order. PlaceOrderTool ignores it on the renderer whose
@@ -240,9 +240,9 @@ namespace ScalperRenderers
                 if( !scalperRenderer.toolIdToToolCollection.TryGetValue( id, out baseTool ) )
                     return;
 
-                // For a pending order that is not an activated limit, the children are attached to
+                // For a stop-limit order that is not an activated limit, the children are attached to
                 // its first child (the limit cell) rather than to the trigger cell.
-                if( order.GetStatus() == PendingStatus && !order.IsActivatedLimit && baseTool.renderedOrders != null && baseTool.renderedOrders.Count > 0 )
+                if( order.GetOrderType() == PendingStatus && !order.IsActivatedLimit && baseTool.renderedOrders != null && baseTool.renderedOrders.Count > 0 )
                 {
                     baseTool = baseTool.renderedOrders[0];
                 }
@@ -677,7 +677,7 @@ namespace ScalperRenderers
             FlushPendingTools( true );
             foreach( Order order in Core2.AppContext.AppSession().AccountData.GetTradingCache().GetOrders( model.Instrument, model.Account, null, false, OrderQueryMode.Active ) )
             {
-                if( AppTitles.ActiveOrderStatuses.Contains( order.GetStatus() ) )
+                if( AppTitles.ActiveOrderStatuses.Contains( order.GetOrderType() ) )
                     PlaceOrderTool( order, null );
             }
 
@@ -692,11 +692,11 @@ namespace ScalperRenderers
             foreach( Order order in Core2.AppContext.AppSession().AccountData.GetTradingCache().GetOrders( model.Instrument, model.Account, null, false, OrderQueryMode.Active ) )
             {
                 BaseTradingTool orderBaseTool;
-                if( AppTitles.ActiveOrderStatuses.Contains( order.GetStatus() ) && scalperRenderer.toolIdToToolCollection.TryGetValue( order.GetId(), out orderBaseTool ) )
+                if( AppTitles.ActiveOrderStatuses.Contains( order.GetOrderType() ) && scalperRenderer.toolIdToToolCollection.TryGetValue( order.GetId(), out orderBaseTool ) )
                 {
                     // For a pending order, children go on its limit cell, which is its first
                     // child.
-                    if( order.GetStatus() == PendingStatus && orderBaseTool.renderedOrders != null && orderBaseTool.renderedOrders.Count > 0 )
+                    if( order.GetOrderType() == PendingStatus && orderBaseTool.renderedOrders != null && orderBaseTool.renderedOrders.Count > 0 )
                         orderBaseTool = orderBaseTool.renderedOrders[0];
 
                     if( !MatchesRendererSide( order ) )
@@ -792,10 +792,10 @@ namespace ScalperRenderers
                     !toolIdToToolCollection.TryGetValue( String.Concat( baseOrderPosition.GetId(), "-STL" ), out tool ) )
             {
                 Order order = baseOrderPosition as Order;
-                // A pending order gets a second cell at its limit price: a StopLossOrderCell
+                // A stop-limit order gets a second cell at its limit price: a StopLossOrderCell
                 // marked IsTeilOrder for SL orders, otherwise a StopLimitOrderCell. The main tool
                 // is then created for the trigger price.
-                if( order != null && order.GetStatus() == PendingStatus )
+                if( order != null && order.GetOrderType() == PendingStatus )
                 {
                     if( order.IsSLOrder )
                     {
@@ -862,10 +862,10 @@ namespace ScalperRenderers
             }
 
             Order orderTmp = baseOrderPosition as Order;
-            // For a pending order, the main tool is drawn at the limit price with the limit cell
+            // For a stop-limit order, the main tool is drawn at the limit price with the limit cell
             // as its only child, and the limit cell is drawn at the order price. An activated
             // limit skips the main tool and places only the limit cell.
-            if( orderTmp != null && orderTmp.GetStatus() == PendingStatus && limitPriceOrder != null )
+            if( orderTmp != null && orderTmp.GetOrderType() == PendingStatus && limitPriceOrder != null )
             {
                 Boolean isActivatedLimit = baseOrderPosition.IsActivatedLimit;
                 // Prices are snapped to the point size because rows are looked up by exact Double
@@ -962,7 +962,7 @@ namespace ScalperRenderers
             else
             {
                 Order order = (Order)baseOrderPosition;
-                price = order.GetStatus() != PendingStatus ? order.GetOrderPrice() : order.LimitPrice();
+                price = order.GetOrderType() != PendingStatus ? order.GetOrderPrice() : order.LimitPrice();
             }
 
             price = (Double)model.Instrument.RoundPriceToNearestPointSize( price );

@@ -19,5 +19,11 @@ namespace ScalperRenderers
             get { return isPriceValid; }
             set { isPriceValid = value; }
         }
+
+        /// <summary>
+        /// True while the overlay lists a group's tools (isActive): the column then neither resizes nor takes
+        /// the mouse, as the other rendering's "resize temporarily disabled while the menu is shown".
+        /// </summary>
+        public bool IsTextBlockResizing => isActive;
     }
 }

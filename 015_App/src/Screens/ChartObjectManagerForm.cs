@@ -18,6 +18,11 @@ using TableRow = QuickTableControls.TableRow;
 // The chart's elements (indicators, overlays) and the chart as the scripts' chart host, as the chart panel's pieces name them.
 using ChartElement = Charting.ChartIndicatorBase;
 using ChartHost = Charting.IChartHost;
+// The manager's items are the chart's own objects: a drawing on the chart, an indicator renderer,
+// an overlay (017 Charting/ObjectManagerNames.cs holds the names it reads on them).
+using DrawingItem = Charting.ChartDrawing;
+using IndicatorItem = Charting.AdvancedChartBaseIndicatorRenderer;
+using OverlayItem = Charting.InstrumentChartController;
 
 namespace Screens {
 	/// <summary>

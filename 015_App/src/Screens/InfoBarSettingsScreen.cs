@@ -24,6 +24,16 @@ using BitmapColorMode = App.Runtime.ScaleMode;
 // The info bar's settings (its groups, tape rolling, collapsed state), as the info bar strip holds them: a group by
 // its data type is the collection's indexer, all groups its Items, the tape rolling flag its TapeRolling.
 using InfoBarSettings = global::Trading.Orders.InfoBarSettingsCollection;
+// The screen's names for the collection's groups and their entries: a group (InfoBarGroup) with the account and
+// symbol groups, an entry of a group (InfoBarItem), an account field entry (its header key) and a symbol entry.
+using InfoBarItem = global::Trading.Orders.InfoBarGroup;
+using AccountInfoBarItem = global::Trading.Orders.AccountInfoBarGroup;
+using SymbolsInfoBarItem = global::Trading.Orders.SymbolInfoBarGroup;
+using InfoBarEntry = global::Trading.Orders.InfoBarItem;
+using InfoBarValue = global::Trading.Orders.AccountInfoBarItem;
+using SymbolEntry = global::Trading.Orders.SymbolInfoBarItem;
+// The symbol group's extra columns are the watch list row's column numbers.
+using ColumnKind = Screens.InfoBarColumnKind;
 
 namespace Screens
 {

@@ -1,3 +1,7 @@
+using System.Collections.Generic;
+using com.TalnoNor.Trading.cache.instruments;
+using LorbeVik.Cache.Instruments;
+
 namespace Session
 {
 	/// <summary>
@@ -7,6 +11,43 @@ namespace Session
 	{
 		protected SessionSettings()
 		{
+		}
+
+		/// <summary>A server (UTC) time as the user sees it (ToLocalTime), as the report panel prints the reports' times.</summary>
+		public System.DateTime Format(System.DateTime utc, TradeHistory.DataCache2 dc)
+		{
+			return ToLocalTime(utc, dc);
+		}
+
+		/// <summary>A time as the user sees it (in the user's time zone), in UTC as the data keeps it (ToServerTime).</summary>
+		public System.DateTime FromDisplayToData(System.DateTime time, TradeHistory.DataCache2 dc, bool checkTimeForDayHighLight)
+		{
+			return ToServerTime(time, dc, checkTimeForDayHighLight);
+		}
+
+		/// <summary>
+		/// Stores a favourites list (the basket and symbol lists) of the given kind under its name, with the names
+		/// of the list in the user's languages, and with refresh raises the store's change so the list controls
+		/// show it. A list of that name already there takes the new instruments.
+		/// </summary>
+		public void __nf48ae6c9365a6d67f784fa08(string name, List<InstrumentItem> instruments, ugsB.wwsB listType, object languageAliases, bool refresh)
+		{
+			TradeHistory.ClientSettings client = this.Client;
+			if (client == null)
+			{
+				return;
+			}
+			client.Favorites.AddList(name, instruments);
+			Favorite favorite = client.Favorites[name];
+			if (favorite != null)
+			{
+				favorite.ListType = listType;
+				favorite.LanguageAliases = languageAliases;
+			}
+			if (refresh)
+			{
+				client.AppendFavoritesList(name, instruments);
+			}
 		}
 	}
 }

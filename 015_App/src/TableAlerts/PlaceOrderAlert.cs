@@ -5,11 +5,14 @@ using System.Threading.Tasks;
 using System.Xml;
 using Alert = OrderTypes.Alert;
 using AppContext = Core2.AppContext;
-using InstrumentCache = Resources.InstrumentCache;
-using OrderParameters = Instruments2.OrderParameters;
 using PlacedFrom = com.TalnoNor.Trading.util.PlacedFrom;
 using ProductType = com.TalnoNor.Trading.cache.ProductType;
 namespace TableAlerts;
+
+// Inside the namespace: the bare names are also 018's namespaces InstrumentCache and OrderParameters. The
+// instrument cache is the session's (UserSession.GetInstrumentCache(), the hashed __nd46f... the file casts).
+using InstrumentCache = App.DataSource.InstrumentCache;
+using OrderParameters = Instruments2.OrderParameters;
 
 public partial class PlaceOrderAlert : AlertAction2, IQuoteListener
 {
@@ -41,34 +44,34 @@ public partial class PlaceOrderAlert : AlertAction2, IQuoteListener
 			AppContext session = AppContext.AppSession();
 			// Several fields are read with .Value, so missing values throw and are reported by the
 			// catch below instead of placing a partial order.
-			OrderPlacer.__nc48a0959d796bc8f62933157(OrderParams.__n02d17ee507ca301f3b7244d9().Value);
-			OrderPlacer.__naaa77e672da3a0088aa69710(((InstrumentCache)session.AccountData.__nd46f66c1183f27a705a3e7aa()).GetByDescription(OrderParams.__nea6f4dc31c6d1a920c1336f5()));
-			OrderPlacer.__n221f2c154021e8ca767a1df4(OrderParams.__nb38883ae72b76fad18e0034c().Value);
-			OrderPlacer.YggB(OrderParams.YQgB().Value);
-			OrderPlacer.__necbbbf5ca352ca99681162e2(OrderParams.__n6f52a8b3e53f75240b006b37().Value);
+			OrderPlacer.SetOperation(OrderParams.GetOperation().Value);
+			OrderPlacer.SetInstrument(((InstrumentCache)session.AccountData.__nd46f66c1183f27a705a3e7aa()).GetByDescription(OrderParams.GetInstrument()));
+			OrderPlacer.SetOrderType(OrderParams.GetOrderType().Value);
+			OrderPlacer.SetDuration(OrderParams.GetTif().Value);
+			OrderPlacer.SetPrice(OrderParams.GetPrice().Value);
 			// A missing stop price is passed as 0.0 rather than leaving the builder's previous
 			// value.
-			if (OrderParams.__n318823b9d8453f3acb8288b9().HasValue)
+			if (OrderParams.GetStopPrice().HasValue)
 			{
-				OrderPlacer.__nbb8346c2da6175820a2743d8(OrderParams.__n318823b9d8453f3acb8288b9().Value);
+				OrderPlacer.SetStopPrice(OrderParams.GetStopPrice().Value);
 			}
 			else
 			{
-				OrderPlacer.__nbb8346c2da6175820a2743d8(0.0);
+				OrderPlacer.SetStopPrice(0.0);
 			}
-			OrderPlacer.__n3eb066afe9d5d71eb3ed1667(OrderParams.__n658a64658c17640dc4d8facf()?.AccountLogin);
+			OrderPlacer.SetAccount(OrderParams.GetAccount()?.AccountLogin);
 			OrderPlacer.ZQgB(OrderParams.ZAgB());
-			OrderPlacer.__n485dc24b4104377be1267676(OrderParams.__n2f8dacb0ce92d9fac07219d6().Value);
-			if (OrderParams.__n867c9f4f202553861135ad0a().HasValue)
+			OrderPlacer.SetQuantity(OrderParams.GetQuantity().Value);
+			if (OrderParams.GetProductType().HasValue)
 			{
-				OrderPlacer.__na00e0a675e2a453a6c985608(OrderParams.__n867c9f4f202553861135ad0a().Value);
+				OrderPlacer.SetProductType(OrderParams.GetProductType().Value);
 			}
 			// The order is sent only when this check passes; it is then marked as placed from an
 			// alert.
-			if (OrderPlacer.rAgB(session.__nd5c86dd62025526d7412c49e(), true))
+			if (OrderPlacer.Validate(session.__nd5c86dd62025526d7412c49e(), true))
 			{
-				OrderPlacer.iAgB(PlacedFrom.TABLE_ALERT);
-				OrderPlacer.__naea551a864b0cb0f66d3b42f(null, false, null);
+				OrderPlacer.SetPlacedFrom(PlacedFrom.TABLE_ALERT);
+				OrderPlacer.Send(null, false, null);
 			}
 		}
 		catch (Exception)
@@ -115,25 +118,25 @@ public partial class PlaceOrderAlert : AlertAction2, IQuoteListener
 			xmlSettings.SetAttribute("ActionCode", GetActionCode().ToString());
 			if (OrderParams != null)
 			{
-				xmlSettings.SetAttribute("Account", OrderParams.__n658a64658c17640dc4d8facf().ToString());
-				xmlSettings.SetAttribute("Symbol", OrderParams.__nea6f4dc31c6d1a920c1336f5().Serialize());
-				xmlSettings.SetAttribute("Operation", OrderParams.__n02d17ee507ca301f3b7244d9().Value.ToString());
-				xmlSettings.SetAttribute("Duration", OrderParams.YQgB().ToString());
-				xmlSettings.SetAttribute("OrderType", OrderParams.__nb38883ae72b76fad18e0034c().Value.ToString());
-				xmlSettings.SetAttribute("Amount", OrderParams.__n2f8dacb0ce92d9fac07219d6().ToString());
-				xmlSettings.SetAttribute("Price", OrderParams.__n6f52a8b3e53f75240b006b37().ToString());
+				xmlSettings.SetAttribute("Account", OrderParams.GetAccount().ToString());
+				xmlSettings.SetAttribute("Symbol", OrderParams.GetInstrument().Serialize());
+				xmlSettings.SetAttribute("Operation", OrderParams.GetOperation().Value.ToString());
+				xmlSettings.SetAttribute("Duration", OrderParams.GetTif().ToString());
+				xmlSettings.SetAttribute("OrderType", OrderParams.GetOrderType().Value.ToString());
+				xmlSettings.SetAttribute("Amount", OrderParams.GetQuantity().ToString());
+				xmlSettings.SetAttribute("Price", OrderParams.GetPrice().ToString());
 				xmlSettings.SetAttribute("BoundOrder", OrderParams.ZAgB());
-				if (OrderParams.__n318823b9d8453f3acb8288b9().HasValue)
+				if (OrderParams.GetStopPrice().HasValue)
 				{
-					xmlSettings.SetAttribute("StopPrice", OrderParams.__n318823b9d8453f3acb8288b9().Value.ToString());
+					xmlSettings.SetAttribute("StopPrice", OrderParams.GetStopPrice().Value.ToString());
 				}
 				if (!string.IsNullOrEmpty(OrderParams.cAgB()))
 				{
 					xmlSettings.SetAttribute("ConfirmMessage", OrderParams.cAgB());
 				}
-				if (OrderParams.__n867c9f4f202553861135ad0a().HasValue)
+				if (OrderParams.GetProductType().HasValue)
 				{
-					xmlSettings.SetAttribute("productType", OrderParams.__n867c9f4f202553861135ad0a().Value.ToString());
+					xmlSettings.SetAttribute("productType", OrderParams.GetProductType().Value.ToString());
 				}
 			}
 			return xmlSettings;
@@ -151,19 +154,19 @@ public partial class PlaceOrderAlert : AlertAction2, IQuoteListener
 				return;
 			}
 			OrderParams = new OrderParameters();
-			OrderParams.__n3eb066afe9d5d71eb3ed1667(AppContext.AppSession().AccountData.__n0b99000dc1daeae97c2eac74().lQwB(value.Attributes["Account"].Value));
-			OrderParams.__n102e61449da7aaa84f9515f4(InstrumentFormatter.__n238dd3e5997a3a145657895e(value.Attributes["Symbol"].Value));
+			OrderParams.SetAccount(AppContext.AppSession().AccountData.__n0b99000dc1daeae97c2eac74().lQwB(value.Attributes["Account"].Value));
+			OrderParams.SetInstrument(InstrumentFormatter.__n238dd3e5997a3a145657895e(value.Attributes["Symbol"].Value));
 			// Operation, Duration, OrderType, Amount and Price are parsed without fallback, so a
 			// missing or malformed value throws out of the setter.
-			OrderParams.__nc48a0959d796bc8f62933157(int.Parse(value.Attributes["Operation"].Value));
-			OrderParams.YggB(int.Parse(value.Attributes["Duration"].Value));
-			OrderParams.__n221f2c154021e8ca767a1df4(int.Parse(value.Attributes["OrderType"].Value));
-			OrderParams.__n485dc24b4104377be1267676(double.Parse(value.Attributes["Amount"].Value));
-			OrderParams.__necbbbf5ca352ca99681162e2(double.Parse(value.Attributes["Price"].Value));
+			OrderParams.SetOperation(int.Parse(value.Attributes["Operation"].Value));
+			OrderParams.SetDuration(int.Parse(value.Attributes["Duration"].Value));
+			OrderParams.SetOrderType(int.Parse(value.Attributes["OrderType"].Value));
+			OrderParams.SetAmount(double.Parse(value.Attributes["Amount"].Value));
+			OrderParams.SetPrice(double.Parse(value.Attributes["Price"].Value));
 			OrderParams.ZQgB(value.Attributes["BoundOrder"].Value);
 			if (value.HasAttribute("StopPrice"))
 			{
-				OrderParams.__nbb8346c2da6175820a2743d8(double.Parse(value.Attributes["StopPrice"].Value));
+				OrderParams.SetStopPrice(double.Parse(value.Attributes["StopPrice"].Value));
 			}
 			if (value.HasAttribute("ConfirmMessage"))
 			{
@@ -171,7 +174,7 @@ public partial class PlaceOrderAlert : AlertAction2, IQuoteListener
 			}
 			if (value.HasAttribute("productType"))
 			{
-				OrderParams.__na00e0a675e2a453a6c985608((ProductType)Enum.Parse(typeof(ProductType), value.Attributes["productType"].Value));
+				OrderParams.SetProductType((ProductType)Enum.Parse(typeof(ProductType), value.Attributes["productType"].Value));
 			}
 			// Subscribing keeps quotes flowing for the loaded instrument.
 			SetSubscriptionAsync();
@@ -221,7 +224,7 @@ public partial class PlaceOrderAlert : AlertAction2, IQuoteListener
 		if (OrderParams != null)
 		{
 			InstrumentCache descriptionController = (InstrumentCache)AppContext.AppSession().AccountData.__nd46f66c1183f27a705a3e7aa();
-			GAIB instrument = await descriptionController.GetForLookupByDescriptionAsync(OrderParams.__nea6f4dc31c6d1a920c1336f5());
+			GAIB instrument = await descriptionController.GetForLookupByDescriptionAsync(OrderParams.GetInstrument());
 			// Nothing happens when the instrument is not found or has no DataCache, for subscribe
 			// and unsubscribe alike.
 			if (instrument != null && ((CachedInstrument)instrument).DataCache != null)

@@ -8,6 +8,9 @@ using com.TalnoNor.Trading.controls.element.Browsers;
 
 namespace WebView2Extensions
 {
+    // Inside the namespace: the global namespace WebView2 (of WebView2.DevTools.Dom) would hide the control's name.
+    using WebView2 = Microsoft.Web.WebView2.WinForms.WebView2;
+
     /// <summary>
     /// Tracks the inputs of the page in a WebView2 and raises ValidationChanged with whether all of
     /// them are filled or chosen.

@@ -37,6 +37,11 @@ namespace AdvancedControls {
 		public BorderSide __n91073d4409508e3e4acf2cdb => LeftBorder;
 		public BorderSide __nfaa4e15618e18234eb41faca => RightBorder;
 		public BorderSide __n73a40bd78e7b45396b8345d4 => BottomBorder;
+		// The top side is the separator line between a panel and the one above it (as AccountSelection's
+		// bordered panel draws it); the bottom side the one below.
+		public BorderSide Separator => TopBorder;
+		public BorderSide TopSeparator => TopBorder;
+		public BorderSide BottomSeparator => BottomBorder;
 
 		/// <summary>
 		/// Color.Empty skips that line, and Visible set to false skips both lines of the side.
@@ -64,6 +69,14 @@ namespace AdvancedControls {
 			}
 			private Color outerColor = Color.Empty;
 			public bool Visible = true;
+
+			// A side as a two-tone separator line: the first (top) colour is the outer line, the second
+			// (bottom) colour the inner one, under the names the forms set them by.
+			public void SetColor1(Color color) => OuterColor = color;
+			public void SetTopColor(Color color) => OuterColor = color;
+			public Color Color2 { get => InnerColor; set => InnerColor = value; }
+			public Color BottomColor { get => InnerColor; set => InnerColor = value; }
+			public Color BorderColor { get => OuterColor; set => OuterColor = value; }
 		}
 
 		protected StringFormat textFormat;
@@ -72,6 +85,9 @@ namespace AdvancedControls {
 		/// Указывает, нужно ли рисовать текст
 		/// </summary>
 		public bool TextShadow = false;
+
+		// The same switch under the name the function lookup's description panel sets it by.
+		public void ShowColoredShadow(bool show) { TextShadow = show; Invalidate(); }
 
 		private readonly string guid;
 

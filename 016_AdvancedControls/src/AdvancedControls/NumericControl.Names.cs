@@ -128,6 +128,15 @@ namespace AdvancedControls
 
 		public void SetRoundToValue(decimal value) => RoundToValue = value;
 
+		// The step values are rounded to (the protective panel's risk and quantity inputs: the asset's minimal change).
+		public void SetRoundingStep(decimal step) => RoundToValue = step;
+
+		// The base step of the arrows (= Increment, as SetStep).
+		public void SetBaseStep(decimal step) => Increment = step;
+
+		// The unit shown with the value (the inner box's hint).
+		public void SetValueDescription(string text) => InnerNumeric.ValueDescription = text;
+
 		/// <summary>Whether the value is correct (CorrectValue: in range, no error set).</summary>
 		public bool IsValid() => CorrectValue;
 

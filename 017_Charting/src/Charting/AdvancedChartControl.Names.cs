@@ -208,6 +208,25 @@ namespace Charting
         public bool IsSnap2Candle() { return this.SnapModeEnabled; }
         public void SetSnapToCandle(bool snap) { this.SnapModeEnabled = snap; }
         public void GetTimeRange(out System.DateTime begin, out System.DateTime end) { this.GetVisibleTimeRange(out begin, out end); }
+        /// <summary>
+        /// The visible time range as ticks (Min = its start, Max = its end), as the object manager
+        /// compares a drawing's points (times in ticks) against it.
+        /// </summary>
+        /// <summary>
+        /// Scrolls the chart to show the time (the object manager's "show on chart"): the default
+        /// alignment centres it, as EnsureTimeVisible's centre mode.
+        /// </summary>
+        public void ScrollToTime(System.DateTime time, ChartNavigation.ScrollAlignment alignment)
+        {
+            this.EnsureTimeVisible(time, EnsureVisibleMode.Center);
+        }
+
+        public ChartStyles.ValueRange<double> GetVisibleTimeRange()
+        {
+            System.DateTime begin, end;
+            this.GetVisibleTimeRange(out begin, out end);
+            return new ChartStyles.ValueRange<double>(begin.Ticks, end.Ticks);
+        }
         public void RedrawCanvas() { this.RequestRedraw(); }
         public void RefreshView() { this.RequestRedraw(); }
         /// <summary>Scrolling the chart on and off (the navigator's scroll switch: DisableScrollLock / EnableScrollLock).</summary>

@@ -2,7 +2,7 @@ namespace Charting
 {
     public partial class BrokerInfoWindow
     {
-        // The broker selection the box shows (Data).
-        private TimeIntervalUtils.__n1669c9fe2c168cbe9a72ca14 biv;
+        // The broker selection the box shows (Data): the history's broker filter.
+        private Charting3.CashFilter biv;
     }
 }

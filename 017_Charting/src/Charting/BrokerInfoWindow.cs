@@ -17,7 +17,7 @@ namespace Charting
         /// Setting the data rebuilds the item list and then reapplies localization, so the box
         /// always reflects the latest broker selection.
         /// </summary>
-        public TimeIntervalUtils.__n1669c9fe2c168cbe9a72ca14 Data
+        public Charting3.CashFilter Data
         {
             get
             {
@@ -64,7 +64,7 @@ namespace Charting
         {
             // Nothing is drawn while the data is missing or its check fails, so an empty selection
             // leaves no box on the chart.
-            if (biv == null || !biv.__n84c696fe716b75ce7f804ef9())
+            if (biv == null || !biv.IsEnabled)
             {
                 return;
             }
@@ -120,7 +120,7 @@ namespace Charting
         protected override Dictionary<InfoWindowItemType, DataBoxWindow.InfoWindowItem> InitItems()
         {
             Dictionary<InfoWindowItemType, DataBoxWindow.InfoWindowItem> items = new Dictionary<InfoWindowItemType, DataBoxWindow.InfoWindowItem>();
-            if (biv == null || biv.__n24b1a91fe3d81b95e078b169() == 0)
+            if (biv == null || biv.BrokerCount == 0)
             {
                 return items;
             }
@@ -142,7 +142,7 @@ namespace Charting
             };
             Color itemColor = Color.FromArgb(228, 226, 226);
             string bullet = "●";
-            foreach (string item in biv.__n7b60ea34767ebfd309c84602(Instrument))
+            foreach (string item in biv.GetBrokerNames(Instrument))
             {
                 string line = bullet + " " + item;
                 items[(InfoWindowItemType)item.GetHashCode()] = new DataBoxWindow.InfoWindowItem

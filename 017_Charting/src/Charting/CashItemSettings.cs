@@ -174,6 +174,13 @@ namespace Charting
         public InverseLogConverter InverseLog => InverseLogScale;
         public PercentConverter ParaScale => RelativeScale;
         public CashItemSettings Scaling => this;
+        /// <summary>
+        /// The scale kind and its converters as the tool builder reads them (percent: relative,
+        /// logarithmic: log).
+        /// </summary>
+        public DataMode Kind { get => ScaleType; set => ScaleType = value; }
+        public PercentConverter Ticks => RelativeScale;
+        public LogConverter Bars => LogScale;
 
         /// <summary>
         /// The chart's performance mode (fewer buttons and labels on the trading lines): off unless

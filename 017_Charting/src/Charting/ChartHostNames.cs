@@ -95,6 +95,12 @@ namespace Charting
             /// </summary>
             public Account GetAccount() { return null; }
 
+            /// <summary>
+            /// The brokers the bars are filtered by (the broker info box): the broker filter of a
+            /// cluster time frame, else null (no filter, the box shows nothing).
+            /// </summary>
+            public CashFilter GetBrokerInfo() { return (c.TimeFrame?.Mode as ClusterAnalysis)?.Broker; }
+
             #endregion
 
             #region events

@@ -2518,6 +2518,7 @@ namespace Charting
         protected internal BarInfoList ProfileData;
         public BarInfoList Bars => ProfileData;
         public BarInfoList BarInfos => ProfileData;
+        public BarInfoList ecb => ProfileData;
         protected internal List<ChartBar> Profiles;
         protected internal List<int> barsIndices;
         /// <summary>The source index of each bar of the series (a negative value marks a filled gap bar).</summary>

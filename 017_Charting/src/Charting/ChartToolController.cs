@@ -130,8 +130,8 @@ namespace Charting
         {
             EnsurePointCapacity(offset);
             var scaleType = window == chart.MainWindow
-                ? (ExportFormat)chart.SeriesSettings.Kind
-                : ExportFormat.Normal;
+                ? chart.SeriesSettings.Kind
+                : DataMode.Normal;
 
             for (int i = offset; i < tool.PointsCount; i++)
             {
@@ -143,10 +143,10 @@ namespace Charting
 
                 switch (scaleType)
                 {
-                    case ExportFormat.Percentage:
+                    case DataMode.Percentage:
                         priceScreen = chart.SeriesSettings.Ticks.FromScale(priceScreen);
                         break;
-                    case ExportFormat.Logarithmic:
+                    case DataMode.Logarithmic:
                         priceScreen = chart.SeriesSettings.Bars.FromScale(priceScreen);
                         break;
                 }

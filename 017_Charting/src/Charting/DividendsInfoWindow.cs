@@ -11,6 +11,8 @@ using System.Drawing.Drawing2D;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+// The dividend entries of the instrument (what the data cache's dividends query returns).
+using DividendsItem = App.Calendar.DividendCalendarEntry;
 
 namespace Charting
 {
@@ -57,14 +59,14 @@ namespace Charting
         /// The constructor sets Visible to false, so no load starts until the window is shown and
         /// given a series.
         /// </summary>
-        public DividendsInfoWindow(AdvancedChartControl advancedChart, AppHost.__n2e9dfd72c0448d36dd52540b multiDataCache)
+        public DividendsInfoWindow(AdvancedChartControl advancedChart, UserSession multiDataCache)
         {
-            bkb = new ConcurrentDictionary<long, List<__n162bae62d219b375fa2ecb22.__n8d93afeb88e2740b4a4a5a85>>();
+            bkb = new ConcurrentDictionary<long, List<DividendsItem>>();
             bkd = new CancellationTokenSource();
             bjz = advancedChart;
             bjy = multiDataCache;
-            bjm = (__nea952cebd9d84b68f296905b.__ne2ee6395ca9542a2d0ddc712.__n13eb390ebb577cfc2eaa6c36.Clone() as StringFormat);
-            bjn = (__nea952cebd9d84b68f296905b.__ne2ee6395ca9542a2d0ddc712.__na62ff7c38adc395bc4375382.Clone() as StringFormat);
+            bjm = (Localization.TextFormats.CenterCenter.Clone() as StringFormat);
+            bjn = (Localization.TextFormats.LeftCenter.Clone() as StringFormat);
             bjn.FormatFlags = StringFormatFlags.NoWrap;
             bjn.Trimming = StringTrimming.EllipsisCharacter;
             // This setter also calls StartLoading, but it exits early because Visible is false.
@@ -94,7 +96,7 @@ namespace Charting
             ChartSeries2 series = (ChartSeries2)(object)Series;
             Rectangle clientRectangle = window.ClientRectangle;
             bool noneSelected = true;
-            foreach (KeyValuePair<long, List<__n162bae62d219b375fa2ecb22.__n8d93afeb88e2740b4a4a5a85>> entry in bkb)
+            foreach (KeyValuePair<long, List<DividendsItem>> entry in bkb)
             {
                 int barIndex = series.FindIndexAt(entry.Key);
                 if (barIndex == -1)
@@ -204,25 +206,25 @@ namespace Charting
             }
         }
 
-        private async Task<List<__n162bae62d219b375fa2ecb22.__n8d93afeb88e2740b4a4a5a85>> LoadDividendsAsync(CancellationToken cancellationToken)
+        private async Task<List<DividendsItem>> LoadDividendsAsync(CancellationToken cancellationToken)
         {
             // The shared dictionary is cleared before fetching. Dividends are grouped by the ticks
             // of their date, and that key is matched against bar times.
             bkb.Clear();
             DateTime from = new DateTime(Series.GetTimeExact(0, 0));
             DateTime to = new DateTime(Series.GetTimeExact(Series.Count - 1, 0));
-            __n63a4027e11aeab4498d90b82.__n968048ab5b5407c09f73e1b9 data = await Task.Run(() => bjy.DCache.__n232d3d27bf2b5dd0193fc207().__n980c2904c6c48fff8b18c47f(from, to, long.Parse(bjz.CurrentInstrument.TradableId)));
+            App.Requests.DividendsResult data = await Task.Run(() => bjy.DCache.NotificationCache.GetDividends(from, to, long.Parse(bjz.CurrentInstrument.TradableId)));
             // Results are discarded if cancelled or if the response does not report success. The
             // returned list is always empty, because the data lives in the dictionary.
-            if (!cancellationToken.IsCancellationRequested && data.__n4522cb7f9084aae71883e73a)
+            if (!cancellationToken.IsCancellationRequested && data.Success)
             {
-                foreach (__n162bae62d219b375fa2ecb22.__n8d93afeb88e2740b4a4a5a85 current in data.__n0dc1303b8aeabeb5ee69b61c)
+                foreach (DividendsItem current in data.Records)
                 {
-                    bkb.GetOrAdd(current.__n5f556f9fee67faeb610a0649().Ticks, new List<__n162bae62d219b375fa2ecb22.__n8d93afeb88e2740b4a4a5a85>()).Add(current);
+                    bkb.GetOrAdd(current.ExDate.Ticks, new List<DividendsItem>()).Add(current);
                 }
-                return await Task.FromResult(new List<__n162bae62d219b375fa2ecb22.__n8d93afeb88e2740b4a4a5a85>());
+                return await Task.FromResult(new List<DividendsItem>());
             }
-            return await Task.FromResult(new List<__n162bae62d219b375fa2ecb22.__n8d93afeb88e2740b4a4a5a85>());
+            return await Task.FromResult(new List<DividendsItem>());
         }
 
         private void DrawIcon(Graphics gr, Rectangle iconRectangle, Rectangle clientRectangle, bool isHovered)
@@ -245,7 +247,7 @@ namespace Charting
             gr.DrawLine(bjv, lineX, clientRectangle.Top, lineX, iconRectangle.Top);
         }
 
-        private void DrawInfoWindow(Graphics gr, Rectangle infoWindowClientRectangle, List<__n162bae62d219b375fa2ecb22.__n8d93afeb88e2740b4a4a5a85> dividendsItems)
+        private void DrawInfoWindow(Graphics gr, Rectangle infoWindowClientRectangle, List<DividendsItem> dividendsItems)
         {
             if (dividendsItems.Count == 0)
             {
@@ -304,7 +306,7 @@ namespace Charting
             gr.DrawString(bji, font, bjo, headerRectangle, bjn);
         }
 
-        private void DrawDividendsItem(Graphics gr, Rectangle dividendsItemItemRectangle, __n162bae62d219b375fa2ecb22.__n8d93afeb88e2740b4a4a5a85 dividendsItem)
+        private void DrawDividendsItem(Graphics gr, Rectangle dividendsItemItemRectangle, DividendsItem dividendsItem)
         {
             Font font = AppHost.AppContext2.__n1726a305706235c2965a0b20().__nfaa755ef422f60b294179d41().__n6832f73a7ee28651a2aa7c1e();
             // Each cell holds three 12 px lines: labels in the left half, values in the right
@@ -318,17 +320,17 @@ namespace Charting
             Rectangle layoutRectangle = new Rectangle(labelX, lineY, width, lineHeight);
             Rectangle layoutRectangle2 = new Rectangle(valueX, lineY, width, lineHeight);
             gr.DrawString(bjj, font, bjp, layoutRectangle, bjn);
-            gr.DrawString(dividendsItem.__n5f556f9fee67faeb610a0649().ToShortDateString(), font, bjp, layoutRectangle2, bjn);
+            gr.DrawString(dividendsItem.ExDate.ToShortDateString(), font, bjp, layoutRectangle2, bjn);
             lineY += lineHeight;
             Rectangle layoutRectangle3 = new Rectangle(labelX, lineY, width, lineHeight);
             Rectangle layoutRectangle4 = new Rectangle(valueX, lineY, width, lineHeight);
             gr.DrawString(bjk, font, bjp, layoutRectangle3, bjn);
-            gr.DrawString(__n162bae62d219b375fa2ecb22.__n8d93afeb88e2740b4a4a5a85.__nd21a10d62a71a052bf160d64(dividendsItem.__n2f8dacb0ce92d9fac07219d6(), dividendsItem.__n99d8b076ac532a489fea21ac()), font, bjq, layoutRectangle4, bjn);
+            gr.DrawString(DividendsItem.FormatAmount(dividendsItem.Amount, dividendsItem.Currency), font, bjq, layoutRectangle4, bjn);
             lineY += lineHeight;
             Rectangle layoutRectangle5 = new Rectangle(labelX, lineY, width, lineHeight);
             Rectangle layoutRectangle6 = new Rectangle(valueX, lineY, width, lineHeight);
             gr.DrawString(bjl, font, bjp, layoutRectangle5, bjn);
-            gr.DrawString(dividendsItem.__n0fbf2836ecdf66f18f58d1b5().ToShortDateString(), font, bjp, layoutRectangle6, bjn);
+            gr.DrawString(dividendsItem.PaymentDate.ToShortDateString(), font, bjp, layoutRectangle6, bjn);
         }
 
         private void DrawInfoWindowBackground(Graphics gr, Rectangle infoWindowRectangle)
@@ -362,7 +364,7 @@ namespace Charting
         protected internal Point bjx;
         protected internal AdvancedChartControl bjz;
         protected internal long bka;
-        protected internal Task<List<__n162bae62d219b375fa2ecb22.__n8d93afeb88e2740b4a4a5a85>> bkc;
+        protected internal Task<List<DividendsItem>> bkc;
         protected internal CancellationTokenSource bkd;
 
         #endregion

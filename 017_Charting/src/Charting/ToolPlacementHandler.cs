@@ -16,7 +16,7 @@ namespace Charting
     /// Shows the tool being placed and passes mouse clicks and moves to the ToolsRenderer while a
     /// tool is selected.
     /// </summary>
-    public class ToolPlacementHandler : ChartIndicatorBase, IToolsOwner
+    public partial class ToolPlacementHandler : ChartIndicatorBase, IToolsOwner
     {
         #region Constructor
         internal ToolPlacementHandler(ToolsRenderer strategy)

@@ -92,6 +92,58 @@ namespace Resources
 
         #endregion
 
+        #region The panels' dialogs and the report's files
+
+        // The folder the file dialogs last opened in, and the folder reports were last exported to
+        // (null: not chosen yet in this run).
+        private static string dialogLocation;
+        private static string lastReportExportDir;
+
+        /// <summary>
+        /// The id of this installation's builder settings: the program's folder of the user's data
+        /// (read again whenever the settings are applied, so it follows the current paths).
+        /// </summary>
+        public static string GetInstanceId()
+        {
+            return AppDataAppFolder;
+        }
+
+        /// <summary>The folder the open and save dialogs start in (the program's documents folder until one is set).</summary>
+        public static string GetDialogLocation()
+        {
+            return dialogLocation ?? DocumentsAppFolder;
+        }
+
+        public static void SetDefaultDialogLocation(string folder)
+        {
+            dialogLocation = folder;
+        }
+
+        /// <summary>The folder reports are exported to (the export folder until one is remembered).</summary>
+        public static string GetLastReportExportDir()
+        {
+            return lastReportExportDir ?? ExportFolder;
+        }
+
+        /// <summary>Remembers the folder of the report export for the next export.</summary>
+        public static void RememberDir(string folder)
+        {
+            lastReportExportDir = folder;
+        }
+
+        /// <summary>Where the report header's broker image is written (the images folder) and its file.</summary>
+        public static string GetBrokerInfoImageDirectory()
+        {
+            return ImagesFolder;
+        }
+
+        public static string GetBrokerinfoImageFilePath()
+        {
+            return System.IO.Path.Combine(GetBrokerInfoImageDirectory(), "brokerinfo.png");
+        }
+
+        #endregion
+
         #region The chart's folders
 
         /// <summary>The program's folder (saved indicator paths hold it as "[%PROGRAM%]").</summary>

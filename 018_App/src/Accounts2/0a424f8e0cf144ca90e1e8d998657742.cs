@@ -72,6 +72,22 @@ namespace Accounts2
         Account GetAccountFromLoad(string login);
         bool IsMultiAccount();
         Account GetCurrentAccount();
+        /// <summary>The account of an order's account name (an account's name is its login) and the session's
+        /// current account, under the names the basket and the account rows use.</summary>
+        Account GetByName(string name);
+        Account GetSelectedAccount();
+        /// <summary>The session's default account (the selected one, else the first of the connection), the
+        /// accounts of a user's e-mail or login, and the account added/removed subscriptions, as the asset
+        /// balances panel and the alert screen call them.</summary>
+        Account GetDefaultAccount();
+        List<Account> GetAccountsByEmail(string email);
+        List<Account> GetAccountsByUserLogin(string login);
+        /// <summary>The accounts whose user belongs to a user group (User.GroupId).</summary>
+        List<Account> GetAccountsByGroup(long groupId);
+        void AddAccountAddedHandler(AccountEventHandler handler);
+        void RemoveAccountAddedHandler(AccountEventHandler handler);
+        void AddAccountRemovedHandler(AccountEventHandler handler);
+        void RemoveAccountRemovedHandler(AccountEventHandler handler);
         void AddCurrentAccountChangedHandler(AccountEventHandler handler);
         void RemoveCurrentAccountChangedHandler(AccountEventHandler handler);
         void AddSwitchCurrentAccountHandler(AccountEventHandler handler);

@@ -341,6 +341,16 @@ namespace Accounts2
         public Account GetAccountFromLoad(string login) => FindByLogin(login);
         public bool IsMultiAccount() => HasMultipleAccounts();
         public Account GetCurrentAccount() => global::Charting.UserSession.Current?.GetAccountSelection().GetCurrentAccount();
+        public Account GetByName(string name) => GetByAccountLogin(name);
+        public Account GetSelectedAccount() => GetCurrentAccount();
+        public Account GetDefaultAccount() => Account.GetDefaultAccout();
+        public List<Account> GetAccountsByEmail(string email) => GetAccounts().FindAll(a => string.Equals(a.Email, email, System.StringComparison.OrdinalIgnoreCase));
+        public List<Account> GetAccountsByUserLogin(string login) => GetAccounts().FindAll(a => a.UserLogin == login);
+        public List<Account> GetAccountsByGroup(long groupId) => GetAccounts().FindAll(a => a.User != null && a.User.GroupId == groupId);
+        public void AddAccountAddedHandler(AccountEventHandler handler) { ((IAccountRepository)this).AccountAdded += handler; }
+        public void RemoveAccountAddedHandler(AccountEventHandler handler) { ((IAccountRepository)this).AccountAdded -= handler; }
+        public void AddAccountRemovedHandler(AccountEventHandler handler) { ((IAccountRepository)this).AccountRemoved += handler; }
+        public void RemoveAccountRemovedHandler(AccountEventHandler handler) { ((IAccountRepository)this).AccountRemoved -= handler; }
         // The current account changes in one place (the session's account linking); both names subscribe to it.
         public void AddCurrentAccountChangedHandler(AccountEventHandler handler) { var linking = global::Charting.UserSession.Current?.GetAccountSelection(); if (linking != null) linking.CurrentAccountChanged += handler; }
         public void RemoveCurrentAccountChangedHandler(AccountEventHandler handler) { var linking = global::Charting.UserSession.Current?.GetAccountSelection(); if (linking != null) linking.CurrentAccountChanged -= handler; }

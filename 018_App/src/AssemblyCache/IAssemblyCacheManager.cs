@@ -1,5 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
+// The cache item the manager creates is the interface of that Guid, 9E3AAEB4-D1CD-11D2-BAB9-00C04F8ECEAE.
+using IAssemblyCacheItem = AssemblyCache.IAssemblyStreamCache;
 
 namespace AssemblyCache
 {

@@ -118,6 +118,7 @@ namespace Charting
 		public bool HasFunction(string name, Account account) { return this.IsFunctionAllowed(name, account); }
 		public bool IsAllowed(string name) { return this.IsFunctionAllowed(name); }
 		public bool IsAllowed(string name, Account account) { return this.IsFunctionAllowed(name, account); }
+		public bool IsFunctionAllowedForAccount(string name, Account account) { return this.IsFunctionAllowed(name, account); }
 		// A switch the server's rules give the user (a function or a flag such as TERMINAL_HTML).
 		public bool GetSetting(string name) { return this.IsFunctionAllowed(name); }
 		public bool GetBoolProperty(string name) { return this.IsFunctionAllowed(name); }

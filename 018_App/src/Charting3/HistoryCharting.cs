@@ -76,6 +76,10 @@ namespace Charting3
 		Actual = Cumulative,
 		FromQuotes = Snapshot,
 		TickCount = Snapshot,
+		// The time-and-sales panel's names: trades carry their real size (Tick3), or trades are
+		// built from the quotes (Tick2) with the side from a tick test.
+		RealVolumeWSingleTick = Actual,
+		RealVolumeMultiplyByPrice = FromQuotes,
 	}
 
 	public enum SeriesType

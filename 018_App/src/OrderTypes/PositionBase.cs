@@ -130,6 +130,11 @@ namespace OrderTypes
 
 		public Account GetAccount() => this.Account;
 
+		// The instrument and the account under the names the scalper's take-profit marker checks them by.
+		public IInstrument InstrumentKey => this.instrument;
+
+		public Account GetAccountKey() => this.Account;
+
 		public double GetQuantity() => this.Amount;
 
 		public double GetAmount() => this.Amount;

@@ -1215,6 +1215,18 @@ namespace OrderTypes
                 return this.IsSLOrder || this.IsTPOrder;
             }
         }
+
+        /// <summary>A stop-loss or take-profit order of a parent (= IsProtective), as the scalper's tools ask it.</summary>
+        public bool IsStopOrTakeOrder() => this.IsProtective;
+
+        /// <summary>A stop-type order: stop, trailing stop or stop limit (the types whose price is a trigger).</summary>
+        public bool IsStopOrder() => this.OrderType == 10073 || this.OrderType == 10034 || this.OrderType == 10072;
+
+        /// <summary>The id of the order or position this one is bound to (= BoundOrderId).</summary>
+        public string GetBoundPositionId() => this.BoundOrderId;
+
+        /// <summary>The order's own stop-loss order (its bound SL child), null when it has none.</summary>
+        public ProtectiveOrder GetStopLossOrder() => this.GetLinkedOrders().FirstOrDefault(o => o.IsSLOrder);
         /// <summary>
         /// Protective orders return an empty list; other orders collect every order whose
         /// BoundOrderId equals their PositionId.
@@ -1527,6 +1539,9 @@ namespace OrderTypes
         public double GetTakeProfit() => this.TakeProfitPrice;
 
         public double GetTakeProfitPrice() => this.TakeProfitPrice;
+
+        /// <summary>The take-profit's price (NaN when the order has none), as the scalper's take-profit marker reads it.</summary>
+        public double GetTpPrice() => this.HasTP ? this.TakeProfit : double.NaN;
 
         public double GetStopLossLimitPrice() => this.StopLossLimitPrice;
 

@@ -74,7 +74,7 @@ namespace App.Alerts
             get
             {
                 Account account = GetAccount();
-                return account != null && account.IsAllowOTHTrading(CurrentInstrument);
+                return account != null && account.IsAllowOTHTrading;
             }
         }
 

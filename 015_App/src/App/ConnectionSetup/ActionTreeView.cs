@@ -8,7 +8,7 @@ namespace App.ConnectionSetup
     /// boxes on checkable nodes) and the one question the screen asks that the tree has no member
     /// for: whether a node is the first row, above which no row can take the selection.
     /// </summary>
-    internal class ActionTreeView : QuickTree2
+    internal partial class ActionTreeView : QuickTree2
     {
         /// <summary>Connections are renamed in place: F2 and the screen's double click open the editor.</summary>
         public ActionTreeView()

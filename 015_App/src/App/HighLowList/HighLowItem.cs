@@ -28,6 +28,11 @@ namespace App.HighLowList
             fallbackInstrument = instrument;
         }
 
+        /// <summary>The high/low entry the row shows, and the instrument it was built with (may be null).</summary>
+        public __n182422cf9a34eaacb62a5bc5.HighLowData Data => highLow;
+
+        public GAIB Instrument => fallbackInstrument;
+
         /// <summary>
         /// Column 0 prefers the data's own name, then the fallback instrument's display name, then
         /// N/A.

@@ -93,6 +93,13 @@ namespace App.Panels
         public bool IsInSelectionMode { get; set; }
         public bool Total_Text { get; set; }
         public bool RefreshOnSelect { get; set; }
+        /// <summary>(The builder's result panels set these off.)</summary>
+        public bool CanDelete { get; set; }
+        public bool CanError { get; set; }
+        public bool AllowPresortFiltering { get; set; }
+        public bool ShowSortGlyphes { get; set; }
+        /// <summary>The panel is the light (trailing-stop) rendering of its kind: its ToString names it so.</summary>
+        public bool IsTsLight { get; set; }
 
         /// <summary>The control that gets the focus when the panel is activated.</summary>
         public virtual Control DefaultFocusControl { get; set; }

@@ -143,6 +143,27 @@ namespace App.Panels
             get { return statusKind; }
         }
 
+        protected FormActivation.PanelState Status
+        {
+            get { return statusKind; }
+        }
+
+        protected FormActivation.PanelState LoadingState
+        {
+            get { return statusKind; }
+        }
+
+        protected FormActivation.PanelState marketState
+        {
+            get { return statusKind; }
+        }
+
+        /// <summary>The application context the panel was made with (the embedded panels are made with the same one).</summary>
+        protected Core2.AppContext TradingApplication
+        {
+            get { return application; }
+        }
+
         /// <summary>The panel menu's "copy panel" command is offered (the flag that command's availability reads).</summary>
         public bool AllowCopy
         {

@@ -22,6 +22,7 @@ using BrowserEvents = WebView2Extensions.WebView2ErrorHandler;
 
 namespace App.Panels
 {
+    using WebView2 = Microsoft.Web.WebView2.WinForms.WebView2;
     [ScreenName("BrowserPanel")]
     public partial class BrowserPanel : ApplicationPanelBase
     {

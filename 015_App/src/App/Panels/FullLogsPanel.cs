@@ -592,7 +592,7 @@ namespace App.Panels
 			this.resetSymbolLookup();
 			foreach (var item in Core2.AppContext.AppSession().AccountData.GetRoutes().GetRouteNames())
 			{
-				this.routeComboBox.Items.Add(new ComboItem(item, Core2.AppContext.AppSession().AccountData.GetRoutes().GetRouteByName(item).RouteId));
+				this.routeComboBox.Items.Add(new ComboItem(item, Core2.AppContext.AppSession().AccountData.GetRoutes().FindRouteByName(item).RouteId));
 			}
 			this.useFilterAsExcludeCheck.Checked = this.useFilterAsExclude;
 		}

@@ -759,15 +759,15 @@ namespace App.Panels
             if (property != null && property.Value is ColorPair)
             {
                 ColorPair colorOption = (ColorPair)property.Value;
-                tableControlGainers.tableColumns[0].BackColor = colorOption.Background;
-                tableControlGainers.tableColumns[0].FontColor = colorOption.Font;
+                tableControlGainers.tableColumns[0].BackColor = colorOption.GetBackground();
+                tableControlGainers.tableColumns[0].FontColor = colorOption.GetForeground();
             }
             property = PropertyItem.FindByName(properties, "Externalpanels.GainersLosersList.Property.LosersColor");
             if (property != null && property.Value is ColorPair)
             {
                 ColorPair colorOption = (ColorPair)property.Value;
-                tableControlLosers.tableColumns[0].BackColor = colorOption.Background;
-                tableControlLosers.tableColumns[0].FontColor = colorOption.Font;
+                tableControlLosers.tableColumns[0].BackColor = colorOption.GetBackground();
+                tableControlLosers.tableColumns[0].FontColor = colorOption.GetForeground();
             }
         }
 

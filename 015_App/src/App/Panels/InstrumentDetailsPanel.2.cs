@@ -436,7 +436,7 @@ namespace App.Panels
         /// </summary>
         public void OpenLongEntry()
         {
-            Positions.OrdersPanel.CancelMostRecent(matrixPanel.SelectedInstrument, matrixPanel.SelectedAccount, PlacedFrom.Matrix);
+            Positions.OrdersPanel.CancelMostRecent(matrixPanel.SelectedInstrument, matrixPanel.SelectedAccount, PlacedFrom.MATRIX);
         }
 
         /// <summary>
@@ -445,7 +445,7 @@ namespace App.Panels
         /// </summary>
         public void OpenShortEntry()
         {
-            Positions.OrdersPanel.CancelAllForInstrument(matrixPanel.SelectedInstrument, matrixPanel.SelectedAccount, PlacedFrom.Matrix);
+            Positions.OrdersPanel.CancelAllForInstrument(matrixPanel.SelectedInstrument, matrixPanel.SelectedAccount, PlacedFrom.MATRIX);
         }
 
         public override void destroy()

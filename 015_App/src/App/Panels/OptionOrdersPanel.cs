@@ -25,7 +25,7 @@ namespace App.Panels
     /// attached to positions.
     /// </summary>
     [ScreenName("OrdersPanel")]
-    public class OptionOrdersPanel : OrdersPanel
+    public class OptionOrdersPanel : Positions.OrdersPanel
     {
         private OptionTrader _optionTrader;
 

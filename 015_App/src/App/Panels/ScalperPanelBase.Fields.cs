@@ -9,7 +9,7 @@ namespace App.Panels
 	/// autocenter and mouse-trading buttons, the scalper control the derived panel puts below it, the autocenter menu
 	/// item, the account login and the instrument a saved layout asks for until they are applied, and the flag set
 	/// while the panel populates. The ladder view names the scalper control ViewPanelContent, the autocenter item
-	/// autoCenterPopup and the strip advancedToolStripPanel.
+	/// autoCenterPopup, the strip advancedToolStripPanel and its lookups symbolSelector / accountSelector.
 	/// </summary>
 	internal abstract partial class ScalperPanelBase
 	{
@@ -18,6 +18,9 @@ namespace App.Panels
 
 		private AccountLookup.AdvancedSymbolLookup xfs;
 		private AccountLookup.AccountLookup2 xft;
+		// The ladder view hooks its order entry to the strip's lookups under these names.
+		protected AccountLookup.AdvancedSymbolLookup symbolSelector => xfs;
+		protected AccountLookup.AccountLookup2 accountSelector => xft;
 
 		protected Scalper.ScalperControlBase ViewPanelContent;
 		private Scalper.ScalperControlBase xfq

@@ -91,7 +91,7 @@ namespace App.Panels
 		/// </summary>
 		static ScalperPanelBase()
 		{
-			AppContext2.Current2().__n4c12a0aeaf298c198a002a0f(new __n3641184fedf08ab9ef04ae51(ApplicationPanelBase.LoadThemeResources), true);
+			AppContext2.Current2().RegisterPalette(new AppHost.__n3641184fedf08ab9ef04ae51(ApplicationPanelBase.LoadThemeResources), true);
 		}
 
 		/// <summary>
@@ -179,8 +179,8 @@ namespace App.Panels
 				Bitmap bitmap2 = theme.GetBitmap("p_visual_trading.scalper_autoscale_default_16x16.png", false);
 				Bitmap bitmap3 = theme.GetBitmap("p_visual_trading.scalper_autoscale_hover_16x16.png", false);
 				Bitmap bitmap4 = theme.GetBitmap("p_visual_trading.scalper_autoscale_disabled_16x16.png", false);
-				autoCenterStyle.__n90961f441115d6ac4baa37a0(bitmap2, bitmap3, bitmap2, bitmap4);
-				autoCenterStyle.__n5bda381517ec0540ed97d6e9(bitmap, bitmap, bitmap, bitmap4);
+				autoCenterStyle.SetRegularImages(bitmap2, bitmap3, bitmap2, bitmap4);
+				autoCenterStyle.SetCheckedImages(bitmap, bitmap, bitmap, bitmap4);
 				advancedButton.ApplyStyles(autoCenterStyle);
 				this.xfw.SetToolStripItemImages(theme.GetBitmap("b_toolbar.toolStripMenuIcons.autocenter_regular.png", false), theme.GetBitmap("b_toolbar.toolStripMenuIcons.autocenter_hover.png", false));
 			}
@@ -192,8 +192,8 @@ namespace App.Panels
 				Bitmap bitmap8 = theme.GetBitmap("p_visual_trading.mouse_trading_button_disabled.png", false);
 				Bitmap bitmap9 = theme.GetBitmap("p_visual_trading.mouse_trading_button_checked_disabled.png", false);
 				ButtonStyle2 mouseTradingStyle = ButtonStyle2.__n529e2c5dd45c448939959769(AdvancedButtonStyle.One);
-				mouseTradingStyle.__n90961f441115d6ac4baa37a0(bitmap5, bitmap7, bitmap5, bitmap8);
-				mouseTradingStyle.__n5bda381517ec0540ed97d6e9(bitmap6, bitmap6, bitmap6, bitmap9);
+				mouseTradingStyle.SetRegularImages(bitmap5, bitmap7, bitmap5, bitmap8);
+				mouseTradingStyle.SetCheckedImages(bitmap6, bitmap6, bitmap6, bitmap9);
 				this.xfx.ApplyStyles(mouseTradingStyle);
 				this.xfx.SetToolStripItemImages(theme.GetBitmap("b_toolbar.toolStripMenuIcons.mouse_trading_regular.png", false), theme.GetBitmap("b_toolbar.toolStripMenuIcons.mouse_trading_hover.png", false));
 			}
@@ -207,9 +207,9 @@ namespace App.Panels
 			base.Localize();
 			// xfw and xfx are only assigned by GetTopPanelButtons. An override that skips them
 			// passes null here.
-			__n442dd2228e549e6ffad8b10a.__n1726a305706235c2965a0b20().__na406a6469ac23c2f3b6c4fc1(this.xft, Localizer.GetString("Scalper.usersLookup.tooltip"), false, false);
-			__n442dd2228e549e6ffad8b10a.__n1726a305706235c2965a0b20().__na406a6469ac23c2f3b6c4fc1(this.xfw, Localizer.GetString("Scalper.autoCenterButton.tooltip"), false, false);
-			__n442dd2228e549e6ffad8b10a.__n1726a305706235c2965a0b20().__na406a6469ac23c2f3b6c4fc1(this.xfx, Localizer.GetString("Scalper.mouseTradingButton.tooltip"), false, false);
+			Controls2.ToolTipHelper.Current2().SetToolTip(this.xft, Localizer.GetString("Scalper.usersLookup.tooltip"), false, false);
+			Controls2.ToolTipHelper.Current2().SetToolTip(this.xfw, Localizer.GetString("Scalper.autoCenterButton.tooltip"), false, false);
+			Controls2.ToolTipHelper.Current2().SetToolTip(this.xfx, Localizer.GetString("Scalper.mouseTradingButton.tooltip"), false, false);
 			AccountLookup.AdvancedSymbolLookup symbolLookup = this.xfs;
 			if (symbolLookup != null)
 			{

@@ -24,11 +24,17 @@ using Resources;
 using TableItems;
 using LorbeVik.Cache.Instruments;
 using TradingCentralClient;
+// The report client's classes under the panel's names: the data provider is the panel's service,
+// the technical analysis request (the one with a term) is the daily report's request, and a daily
+// report keeps its chart (image, term, levels).
+using TradingCentralService = TradingCentralClient.TradingCentralDataProvider;
+using TermReportRequest = TradingCentralClient.TechnicalAnalysisRequest;
+using DailyReportData = TradingCentralClient.ChartInfo;
 
 namespace App.Panels
 {
     [ScreenName("TradingCentralControl")]
-    public class TradingCentralPanel : UserControl, IThemeable, ILocalizable, IPropertyProvider, CellBase
+    public partial class TradingCentralPanel : UserControl, IThemeable, ILocalizable, IPropertyProvider, CellBase
     {
         private readonly Dictionary<DateTime, DailyReportData> dailyData = new Dictionary<DateTime, DailyReportData>();
         private readonly ConcurrentDictionary<DataType, ReportCollection> reportsCache = new ConcurrentDictionary<DataType, ReportCollection>();
@@ -43,7 +49,7 @@ namespace App.Panels
         private TradingCentralInfoControl dailyInfoControl;
         private TradingCentralInfoControl alertsInfoControl;
         private TradingCentralInfoControl candlestickInfoControl;
-        private ReportRequest currentRequest;
+        private TradingCentralRequest currentRequest;
         private TradingCentralService service;
         private String noDataText;
 
@@ -361,7 +367,7 @@ namespace App.Panels
             return dailyReportTask.Result || technicalReportTask.Result || candlestickPatternsReportTask.Result;
         }
 
-        private void ReloadData(ReportRequest callbackRequest)
+        private void ReloadData(TradingCentralRequest callbackRequest)
         {
             DataType dataType;
 

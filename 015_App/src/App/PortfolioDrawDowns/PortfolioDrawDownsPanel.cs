@@ -224,7 +224,7 @@ namespace App.PortfolioDrawDowns
 			}
 			
 			SetChartNoDataState(PanelNoDataState.LOADING);
-			var message = new GetLastStatisticsMessage(account.AccountId, PortfolioStatisticsType.DrawDowns, startTime, endTime);
+			var message = new GetLastStatisticsMessage(account.AccountId, PortfolioStatisticsType.Drawdowns, startTime, endTime);
 			
 			// The cache request runs on a thread-pool thread so the UI stays responsive, and
 			// execution then resumes on the UI context.

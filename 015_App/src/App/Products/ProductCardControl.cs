@@ -198,7 +198,7 @@ namespace App.Products
         private void UpdateShadowImages()
         {
             List<Image> _shadowImages;
-            if (AppContext2.Current2().GetThemeCode() != ThemeCode.DARK || !vectorImagedSuccessfully)
+            if (AppContext2.Current2().GetThemeCode() != ThemeCode.Dark || !vectorImagedSuccessfully)
             {
                 _shadowImages = null;
             }

@@ -524,6 +524,28 @@ namespace App.DataSource
 
 	public List<IInstrument> GetNonFixedInstrumentsByTradableID(string tradableID) => GetInstrumentsByTradableId(tradableID);
 
+	/// <summary>
+	/// The instrument of a tradable id on a route; else one of that id whose quotes come from the route, else
+	/// any of that id.
+	/// </summary>
+	public IInstrument GetBestMatchNonFixedInstrumentByTradableId(long tradableID, int routeID)
+	{
+		IInstrument instrument = GetInstrumentByIds(tradableID, routeID);
+		if (instrument != null)
+			return instrument;
+		List<IInstrument> instruments = GetNonFixedInstrumentsByTradableID(tradableID.ToString());
+		return instruments.FirstOrDefault(i => i.QuoteRouteId == routeID) ?? instruments.FirstOrDefault();
+	}
+
+	/// <summary>The cached instruments whose display name contains the text (case-insensitive); none for an empty text.</summary>
+	public List<IInstrument> GetInstrumentsByDisplayName(string pattern)
+	{
+		if (string.IsNullOrEmpty(pattern))
+			return new List<IInstrument>();
+		string upper = pattern.ToUpper();
+		return GetAllInstruments().Where(i => i.DisplayName != null && i.DisplayName.ToUpper().Contains(upper)).ToList();
+	}
+
 	public List<IInstrument> GetInstrumentsByInstrumentId(string instrumentID) => GetInstrumentsById(instrumentID);
 
 	public List<IInstrument> GetNonFixedInstrumentListByAssetName(string assetName) => GetInstrumentsByAsset(assetName);

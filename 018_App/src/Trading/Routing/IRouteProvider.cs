@@ -17,6 +17,8 @@ namespace Trading.Routing
 
         Route FindRoute(string name);
 
+        Route FindRoute(int routeId);
+
         Route GetRoute(string name);
 
         Route GetRoute(int routeId);

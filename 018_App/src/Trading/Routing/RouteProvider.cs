@@ -146,6 +146,8 @@ namespace Trading.Routing
 
         public Route FindRoute(string name) => FindRouteByName(name);
 
+        public Route FindRoute(int routeId) => FindRouteById(routeId);
+
         /// <summary>
         /// True when the route is known and takes orders.
         /// </summary>

@@ -20,6 +20,14 @@ namespace com.TalnoNor.Trading.util
             return global::Trading.Orders.LotLimits.FormatVolume(instrument, amount, inLots);
         }
 
+        /// <summary>An amount divided by a price; 0 when the price is 0 or NaN (so a missing price does not throw).</summary>
+        public static decimal SafeDivide(decimal amount, double divisor)
+        {
+            if (divisor == 0d || double.IsNaN(divisor))
+                return 0m;
+            return amount / (decimal)divisor;
+        }
+
         /// <summary>The position strip's text for a count that is not set (the "---" it shows for an empty side).</summary>
         public const string unsetCntString = "---";
 

@@ -20,6 +20,14 @@ namespace com.TalnoNor.Trading.util
         public static bool UseInstrumentPrecision;
 
         /// <summary>
+        /// Whether stop-loss / take-profit orders are allowed for the instrument and account, under the names
+        /// the modify-order form and the scalper's markers ask (IsStopLossAllowed / IsTakeProfitAllowed).
+        /// </summary>
+        public static bool IsSlAllowed(IInstrument symbol, Account account) => IsStopLossAllowed(symbol, account);
+
+        public static bool IsTpAllowed(IInstrument symbol, Account account) => IsTakeProfitAllowed(symbol, account);
+
+        /// <summary>
         /// The order tables' price columns (ResolveOrderPrice by the order type): the order's price (NaN
         /// for a stop-type order, which has no limit price) and its stop price.
         /// </summary>

@@ -18,7 +18,7 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
 {
     [ComponentName("AdvancedNumeric")]
     [Obfuscation(ApplyToMembers = true, Exclude = true)]
-    public class AdvancedNumeric : NumericUpDown, IThemeListener, ILabeledButton, IStateImageProvider, IIdentifiedItem
+    public partial class AdvancedNumeric : NumericUpDown, IThemeListener, ILabeledButton, IStateImageProvider, IIdentifiedItem
     {
         private TimerMode timerMode = TimerMode.None;
         private UpDownRectangle activeRect = UpDownRectangle.None;

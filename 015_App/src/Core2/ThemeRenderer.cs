@@ -1,0 +1,13 @@
+namespace Core2
+{
+    /// <summary>
+    /// The themed menu renderer (MenuRenderer: Current2 is ThemedMenuRenderer.Instance) under the name the
+    /// panels' context menus take it by.
+    /// </summary>
+    public class ThemeRenderer : MenuRenderer
+    {
+        protected ThemeRenderer()
+        {
+        }
+    }
+}

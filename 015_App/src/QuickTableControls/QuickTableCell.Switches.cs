@@ -1,0 +1,13 @@
+namespace QuickTableControls
+{
+    public partial class QuickTableCell
+    {
+        /// <summary>The cell shows an expander (a row's icon cell sets it off).</summary>
+        public bool Expandable { get; set; }
+
+        // Set off once by the dividends and IPO calendars on a row's first cell; nothing of the table reads them.
+        public bool EnableButton { get; set; }
+        public bool isHighlighted { get; set; }
+        public bool IsSelected { get; set; }
+    }
+}

@@ -1,0 +1,103 @@
+using System.Collections.Generic;
+using LorbeVik.Cache.Instruments;
+using InfoBarSettings = global::Trading.Orders.InfoBarSettingsCollection;
+using InfoBarGroup = global::Trading.Orders.InfoBarGroup;
+using InfoBarEntry = global::Trading.Orders.InfoBarItem;
+using AccountInfoBarGroup = global::Trading.Orders.AccountInfoBarGroup;
+using AccountFieldEntry = global::Trading.Orders.AccountInfoBarItem;
+using SymbolInfoBarGroup = global::Trading.Orders.SymbolInfoBarGroup;
+
+namespace Screens
+{
+	/// <summary>
+	/// The info bar settings screen's names for what the info bar's settings hold (Trading.Orders): a group's
+	/// visibility and entries, an entry's title, the account group's accounts and field entries, the symbol
+	/// group's symbols and extra columns.
+	/// </summary>
+	internal static class InfoBarSettingsNames
+	{
+		/// <summary>Every group of the bar is made visible (or hidden) at once.</summary>
+		public static void ResetVisibility(this InfoBarSettings settings, bool visible)
+		{
+			if (settings?.Items == null)
+			{
+				return;
+			}
+			foreach (InfoBarGroup group in settings.Items)
+			{
+				group.Visible = visible;
+			}
+		}
+
+		public static bool GetIsVisible(this InfoBarGroup group)
+		{
+			return group.Visible;
+		}
+
+		public static void SetIsVisible(this InfoBarGroup group, bool visible)
+		{
+			group.Visible = visible;
+		}
+
+		/// <summary>
+		/// Whether the group can be shown in this session: the account group only when the user's rights include
+		/// the accounts (FUNCTION_ACCOUNTS, as the info bar itself shows it), the others always.
+		/// </summary>
+		public static bool IsPossible(this InfoBarGroup group)
+		{
+			if (group is AccountInfoBarGroup)
+			{
+				return Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_ACCOUNTS");
+			}
+			return true;
+		}
+
+		/// <summary>The group's entries (its Items), in their order.</summary>
+		public static List<InfoBarEntry> GetEntries(this InfoBarGroup group)
+		{
+			return group.Items;
+		}
+
+		public static void AddEntry(this InfoBarGroup group, InfoBarEntry entry)
+		{
+			group.AddItem(entry);
+		}
+
+		public static string GetTitle(this InfoBarEntry entry)
+		{
+			return entry.DisplayText;
+		}
+
+		/// <summary>The key of the account field an account entry shows (its header key).</summary>
+		public static string GetKey(this AccountFieldEntry entry)
+		{
+			return entry.HeaderKey;
+		}
+
+		public static List<string> GetAccounts(this AccountInfoBarGroup group)
+		{
+			return group.Accounts;
+		}
+
+		public static void SetAccounts(this AccountInfoBarGroup group, List<string> accounts)
+		{
+			group.Accounts = accounts;
+		}
+
+		/// <summary>The extra columns (the watch list's column numbers) shown beside each symbol.</summary>
+		public static List<int> GetColumns(this SymbolInfoBarGroup group)
+		{
+			return group.AdditionalParams;
+		}
+
+		public static void SetColumns(this SymbolInfoBarGroup group, List<int> columns)
+		{
+			group.SetAdditionalParams(columns);
+		}
+
+		public static void SetSymbols(this SymbolInfoBarGroup group, List<InstrumentDescription> symbols)
+		{
+			group.SetInstruments(symbols);
+		}
+	}
+}

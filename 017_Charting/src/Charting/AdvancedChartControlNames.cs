@@ -1,0 +1,22 @@
+namespace Charting
+{
+    /// <summary>
+    /// Names the chart's renderers read on AdvancedChartControl that would hide a type of the same
+    /// name inside the class (DrawingTool is also ChartTools' tool type), so they are extension
+    /// members rather than members of the class.
+    /// </summary>
+    public static class AdvancedChartControlNames
+    {
+        extension(AdvancedChartControl chart)
+        {
+            /// <summary>The main window's tool placement handler (the drawing being placed).</summary>
+            public ToolPlacementHandler DrawingTool => chart.MainWindow2?.FindRendererOfType<ToolPlacementHandler>();
+        }
+
+        extension(global::ChartControl chart)
+        {
+            /// <summary>The price scale settings of the chart (the tool builder converts clicked points with them).</summary>
+            public CashItemSettings SeriesSettings => (chart as AdvancedChartControl)?.ScaleSettings;
+        }
+    }
+}
