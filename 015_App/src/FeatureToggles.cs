@@ -54,6 +54,8 @@ public class FeatureToggles : global::FeatureFlags
 	public static bool IsCompactMode() { return false; }
 	public static bool ShowOnlyOneChart() { return false; }
 	public static bool MultiToolsGUI() { return false; }
+	/// <summary>The account widget's asset-balance entries are shown (a plain trading terminal hides nothing).</summary>
+	public static bool HideAssetBalances() { return false; }
 
 	#endregion
 

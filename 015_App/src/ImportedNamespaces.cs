@@ -592,3 +592,5 @@ namespace App.ModelCards { }
 namespace App.PortfolioManagement.Orders { }
 namespace Modules { }
 namespace Microsoft.Extensions.Logging { }
+namespace trading.pkg.com.TalnoNor.TalnoNorTrading { }
+namespace WPFControls { }

@@ -41,6 +41,9 @@ public partial class AppContext2
 	/// </summary>
 	public com.TalnoNor.Trading.ThemeCode GetTheme() { return global::App.Runtime.ThemeManager.Instance.ThemeCode; }
 	public com.TalnoNor.Trading.ThemeCode GetThemeCode() { return this.GetTheme(); }
+	/// <summary>The theme code and the theme listener registration under their hashed names (as AppHost.AppContext2 has them).</summary>
+	public com.TalnoNor.Trading.ThemeCode __nc0c339170ebaa2456c605a1a() { return this.GetTheme(); }
+	public void __n4c12a0aeaf298c198a002a0f(System.Delegate handler, bool baseType = false) { this.RegisterPalette(handler, baseType); }
 	public void SetTheme(com.TalnoNor.Trading.ThemeCode code, bool resetLayouts) { global::App.Runtime.ThemeManager.Instance.ApplyTheme(code, resetLayouts); }
 
 	public Drawing.AppFonts GetFonts() { return global::App.Runtime.ThemeManager.Instance.ThemeState; }
@@ -71,6 +74,7 @@ public partial class AppContext2
 	public void AddThemeHandler(System.Delegate handler) { this.AddThemeChangedHandler(handler); }
 	public void AddThemeListener(System.Delegate handler) { this.AddThemeChangedHandler(handler); }
 	public void AddThemeChangedListener(System.Delegate handler) { this.AddThemeChangedHandler(handler); }
+	public void AddThemeChangedListener(System.Delegate handler, bool baseType) { this.RegisterPalette(handler, baseType); }
 	public void SubscribeThemeChanged(System.Delegate handler) { this.AddThemeChangedHandler(handler); }
 	public void AddThemeChangedHandler(RefreshCallback handler) { this.AddThemeChangedHandler((System.Delegate)handler); }
 	public void RemoveThemeChangedHandler(RefreshCallback handler) { this.RemoveThemeChangedHandler((System.Delegate)handler); }

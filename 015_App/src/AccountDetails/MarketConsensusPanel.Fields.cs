@@ -17,6 +17,7 @@ namespace AccountDetails
 {
     using MarketConsensusAlgorithm = Algorithms.AlgorithmInfo;
     using MarketConsensusMessage = App.Alerts.AlgorithmMarketConsensusMessage;
+    using GridControl = QuickTableControls.QuickTable;
     using PanelContextMenu = System.Windows.Forms.ContextMenuStrip;
 
     /// <summary>

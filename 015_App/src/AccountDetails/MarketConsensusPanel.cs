@@ -35,9 +35,12 @@ namespace AccountDetails
     using MenuItemHelper = Core2.MenuHelper;
     // The visibility rules of routes, instrument groups and instruments for an account (018's trade allowance).
     using OrderValidator = TradeHistory.TradeAllowance;
-    // The tables' rows and selection mode are the program's table's (QuickTableControls), as the consensus
-    // row renderer's; each table's menu is a plain context menu.
+    // The two tables are the program's table (QuickTableControls: its rows and selection mode, as the consensus
+    // row renderer's); each table's menu is a plain context menu.
+    using GridControl = QuickTableControls.QuickTable;
     using GridRow = QuickTableControls.TableRow;
+    // The renderer of the tables' first column: the consensus bar renderer (MarketConsensus, beside the rows).
+    using GridCellRenderer = MarketConsensus.MarketConsensusItemRenderer;
     using GridDisplayMode = QuickTableControls.TableSelectionMode;
     using PanelContextMenu = System.Windows.Forms.ContextMenuStrip;
 
@@ -481,7 +484,7 @@ namespace AccountDetails
             if (sender is ToolStripMenuItem toolStripMenuItem)
             {
                 isLongSelected = toolStripMenuItem.GetCurrentParent() == LongContextMenu;
-                WindowFactory.OpenAdvancedChart(toolStripMenuItem.Tag.ToString(), this);
+                PanelManager.RouteOpenPanel(toolStripMenuItem.Tag.ToString(), this, EventArgs.Empty);
             }
         }
 

@@ -20,6 +20,8 @@ using TalnoNor.Workspaces;
 using Trading.Plugins;
 using TradePanel = App.Panels.ApplicationPanelBase;
 using ExternalComponentPanel = ExternalComponentPanels.ExternalComponentPanel;
+// The loader of the plug-in panels (Trading.Plugins), as the factory asks it for panels it does not make itself.
+using ExternalComponentsManager = Trading.Plugins.ExternalComponentLoader;
 using AssetsPanel = App.Panels.AssetsPanel;
 using BasketPanel = App.Panels.BasketPanel;
 using BrowserPanel = App.Panels.BrowserPanel;

@@ -124,7 +124,7 @@ namespace Accounts
             return trade?.TradeAccount;
         }
 
-        public override Instruments2.IExtendedInstrument GetCurrentInstrument()
+        public override Trading.Orders.IInstrument GetCurrentInstrument()
         {
             return trade?.TradeInstrument;
         }
@@ -463,7 +463,7 @@ namespace Accounts
                         return string.Empty;
                     }
 
-                    Instruments2.IExtendedInstrument extInstr = trade.TradeInstrument;
+                    Trading.Orders.IInstrument extInstr = trade.TradeInstrument;
 
                     if (extInstr != null)
                     {
@@ -499,7 +499,7 @@ namespace Accounts
                         {
                             return "";
                         }
-                        Instruments2.IExtendedInstrument priceInstrument = trade.TradeInstrument;
+                        Trading.Orders.IInstrument priceInstrument = trade.TradeInstrument;
                         if (priceInstrument != null)
                         {
                             return priceInstrument.formatPrice(externalPrice, true);

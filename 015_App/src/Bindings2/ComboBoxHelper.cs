@@ -54,6 +54,12 @@ namespace Bindings2
             get { return OwnerForm; }
         }
 
+        /// <summary>The window the user works in now (Form.ActiveForm), as a message box takes it for its parent; null when the program has none.</summary>
+        public static Control ActiveWindow
+        {
+            get { return Form.ActiveForm; }
+        }
+
         #region Combo boxes
 
         private static IList ItemsOf(object combo)
@@ -216,6 +222,12 @@ namespace Bindings2
                 SelectValue(combo, item);
         }
 
+        /// <summary>The combo has an item that stands for this value.</summary>
+        public static bool IsValueInCombo(object combo, object value)
+        {
+            return IndexOfValue(combo, value) >= 0;
+        }
+
         /// <summary>The selected item stands for this value.</summary>
         public static bool IsSelected(object combo, object value)
         {
@@ -250,6 +262,23 @@ namespace Bindings2
             items.Clear();
             foreach (T value in Enum.GetValues(typeof(T)))
                 items.Add(new Utils.ComboItem(text != null ? text(value) : value.ToString(), value));
+        }
+
+        // The same three under the hashed names the product catalogue's filter and the option chain's series box call:
+        // the selected value, filling with an enum's values, selecting an item (or the item with this value).
+        public static T gfq<T>(object combo)
+        {
+            return GetSelectedValue<T>(combo);
+        }
+
+        public static void gfr<T>(object combo)
+        {
+            FillEnum<T>(combo, null);
+        }
+
+        public static void gfp(object combo, object item)
+        {
+            SelectItem(combo, item);
         }
 
         #endregion

@@ -37,6 +37,8 @@ using TableItems;
 using Runtime.Script;
 using Runtime.Shared;
 using TableRow = QuickTableControls.TableRow;
+// The script languages' registry (LanguageConfig.LanguageRegistry) under the namespace name CreateStrategyPanel gives it.
+using Languages = LanguageConfig;
 
 namespace Builder
 {

@@ -828,7 +828,7 @@ namespace BuilderPanels
                 }
 
                 optimizationRow.PerformItems.IsApplying = false;
-                scriptItem.LoadParameters(optimizationRow.PerformItems);
+                scriptItem.ApplyParameterValues(optimizationRow.PerformItems);
                 scriptItem.OptimizedParameters = new List<OptimizedParameter>(scriptItem.Parameters);
                 context.Mode = BuildMode.Backtest;
                 BuilderBackTesterPanel backTesterPanel = context.BackTesterPanel;

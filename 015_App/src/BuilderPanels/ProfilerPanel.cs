@@ -18,6 +18,10 @@ using TableRow = QuickTableControls.TableRow;
 namespace BuilderPanels
 {
 	using ProfilingStatement = ScriptSupport.StatementProfile;
+	// The script process a back test hands its inputs to, and its host holding the compiled script instance (ScriptHost
+	// derives from ErrorReporter and carries the instance as IScript).
+	using IParamsReceiver = ProjectModel.ErrorReporter;
+	using IJavaCodeContainer = ScriptHosting.ScriptHost;
 	/// <summary>
 	/// Lists per-statement call counts and times for the script of the current backtest;
 	/// double-clicking a row moves the editor caret to the statement.

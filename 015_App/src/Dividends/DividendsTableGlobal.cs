@@ -190,16 +190,16 @@ namespace Dividends
 			DateTime dateTime;
 			switch (dividendsDayType)
 			{
-			case DividendsDayType.AnnouncementDate:
+			case DividendsDayType.Announcement:
 				dateTime = dividendsItem.GetAnnouncementDate();
 				break;
-			case DividendsDayType.DeclarationDate:
+			case DividendsDayType.Declaration:
 				dateTime = dividendsItem.GetDeclarationDate();
 				break;
-			case DividendsDayType.ExecutionDate:
+			case DividendsDayType.Ex:
 				dateTime = dividendsItem.GetExecutionDate();
 				break;
-			case DividendsDayType.PaymentDate:
+			case DividendsDayType.Payment:
 				dateTime = dividendsItem.GetPaymentDate();
 				break;
 			// Day types not listed here, such as a record-date type if present, compare against

@@ -4,8 +4,8 @@ using Charting;
 namespace Instruments2
 {
     /// <summary>
-    /// The rules of the account link between panels: which account a link may carry and whether a panel may link
-    /// several accounts at once.
+    /// The rules of the account link between panels: which account a link may carry, whether a panel may link
+    /// several accounts at once, and whether the terminal-wide account filter holds the accounts instead.
     /// </summary>
     public static class ActionGate
     {
@@ -25,5 +25,26 @@ namespace Instruments2
             UserSession session = UserSession.Current;
             return session != null && !session.IsSingleAccount;
         }
+
+        /// <summary>
+        /// The terminal-wide account filter (per trader or by user group; none by default), as 018's account
+        /// filter provider keeps it. While it is on, the accounts the panels show come from that filter: a
+        /// panel does not push its own account choice out to linked panels.
+        /// </summary>
+        public static Trading.Orders.TerminalMode DefaultSelectionMode { get; set; }
+
+        /// <summary>The terminal-wide account filter is on (DefaultSelectionMode is not None).</summary>
+        public static bool IsEnabled()
+        {
+            return DefaultSelectionMode != Trading.Orders.TerminalMode.None;
+        }
+
+        // The same state under the names the panels ask it by before they link accounts out or take linked ones in.
+        public static bool IsActive() { return IsEnabled(); }
+        public static bool IsBlocked() { return IsEnabled(); }
+        public static bool IsLocked() { return IsEnabled(); }
+        public static bool IsSuppressed() { return IsEnabled(); }
+        public static bool IsLinkingSuppressed() { return IsEnabled(); }
+        public static bool SAEB() { return IsEnabled(); }
     }
 }

@@ -262,11 +262,11 @@ namespace OrderEntry
                     case 10076:
                         stopLimitInsteadStopParams = new OrderExtension
                         {
-                            StopOrderType = Operation,
+                            SideCode = Operation,
                             StopLimitOrderType = OrderTypeStop,
                             ConvertType = Utils.DefaultConversionMode,
                             StopLimitDuration = Duration,
-                            TIF = 10030
+                            MainOrderType = 10030
                         };
                         break;
                 }

@@ -538,6 +538,7 @@ namespace OrderEntry
 			{
 				CancelRequestObject.IsCancelled = true;
 			}
+			CancelRequested?.Invoke();
 			CloseParentDialog(DialogResult.Cancel);
 		}
       private void CommitAndHideEditor()

@@ -237,6 +237,8 @@ namespace OrderEntry
 		protected OrderEntry2.SlTpControl slTpControl
 		{
 			get { return _slTpPanel; }
+			// A derived entry puts its own SL/TP box in (InitializeSLTPControl).
+			set { _slTpPanel = value; }
 		}
 
 		protected Controls2.AdvancedNumericGroup riskNumericGroup
@@ -345,6 +347,22 @@ namespace OrderEntry
 		/// flags the request), as the chart panel does on each of its recalculations.
 		/// </summary>
 		public void Recalculate() { RequestRecalculation(); }
+
+		/// <summary>
+		/// Raised when the entry's Cancel button is pressed (before its dialog closes), so a host that
+		/// shows the entry in a form of its own (the chart's order ticket) closes it.
+		/// </summary>
+		public event System.Action CancelRequested;
+
+		/// <summary>
+		/// The limit and market quick buttons may be shown at all (the static flag the visibility
+		/// setting panel.newOrderEntry.LimitOrderButtons.Visibility gives, which IsLimitButtonVisible
+		/// and IsMarketButtonVisible AND with): the settings screens of the chart, the ladder and the
+		/// scalper offer those two buttons' settings only then.
+		/// </summary>
+		public static bool OneClickTradingEnabled => limitOrderButtonsVisible;
+		public static bool DefaultClickMode => limitOrderButtonsVisible;
+		public static bool CanChangeCloseReverseOrder => limitOrderButtonsVisible;
 
 		/// <summary>
 		/// Shows the symbol a linked panel sends: its instrument is looked up in the session's

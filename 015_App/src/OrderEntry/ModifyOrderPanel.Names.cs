@@ -19,5 +19,15 @@ namespace OrderEntry
 		/// sent with it). OTHER until set, as for a group change.
 		/// </summary>
 		public com.TalnoNor.Trading.util.PlacedFrom PlacedFrom { get; set; } = com.TalnoNor.Trading.util.PlacedFrom.OTHER;
+
+		/// <summary>
+		/// The quick SL/TP selection the modify screen opens the panel with; it is the panel's request
+		/// state, which the change's request marks sent.
+		/// </summary>
+		public QuickSlTpParams SltpSelection
+		{
+			get { return requestState; }
+			set { requestState = value; }
+		}
 	}
 }

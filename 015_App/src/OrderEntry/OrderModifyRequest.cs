@@ -32,6 +32,7 @@ namespace OrderEntry
         private bool slAllowOtherTrading;
         private bool tpAllowOtherTrading;
         private double? disclosedQuantity;
+        private QuickSlTpParams quickSlTpParams;
 
         public OrderModifyRequest(PositionBase position, PlacedFrom placedFrom)
             : base(position, (ActiveTradeManager.PlacedFrom)(int)placedFrom)
@@ -114,6 +115,9 @@ namespace OrderEntry
         /// </summary>
         public void SetDisclosedQuantity(double quantity) { disclosedQuantity = quantity; }
 
+        /// <summary>The modify panel's quick SL/TP selection, marked sent when this change goes out.</summary>
+        public void SetQuickSlTpParams(QuickSlTpParams value) { quickSlTpParams = value; }
+
         /// <summary>
         /// Sends the change (ModifyOrderMessage through the account's order executor) and gives the
         /// server's answer text; an empty text when the position has no account to send through.
@@ -126,6 +130,7 @@ namespace OrderEntry
             if (slTp != null)
                 ExecutionStyle = slTp.ToTriggerState();
             BlockHandler?.Invoke(true);
+            quickSlTpParams?.MarkSent();
             try
             {
                 var message = new ModifyOrderMessage(this);

@@ -79,5 +79,12 @@ namespace OrderEntry
         public void SetOrderEntryPanelType(OrderEntryPanelKind value) { panelKind = value; }
         public void SetPanelType(OrderEntryPanelKind value) { panelKind = value; }
         public void SetPanelKind(OrderEntryPanelKind value) { panelKind = value; }
+
+        /// <summary>
+        /// The order type's parameters hold the received-by choice (panel.newOrderEntry.ReceivedBy),
+        /// which the entries then read and send with the order or its modification.
+        /// </summary>
+        public bool IsReceivedByAvailable() => PropertyItem.Find(Legs, "panel.newOrderEntry.ReceivedBy") != null;
+        public bool IsReceivedByRequired() => IsReceivedByAvailable();
     }
 }

@@ -1135,7 +1135,7 @@ namespace OrderEntry2 {
         #region Commands
 
         public void ProcessCommand(ChangeStateCommand command, params object[] parameters) {
-            if (command == ChangeStateCommand.Activate) {
+            if (command == ChangeStateCommand.Account) {
                 CurrentHover = HoverArea.AccountName;
                 return;
             }
@@ -1144,10 +1144,10 @@ namespace OrderEntry2 {
         public void ProcessCommand(AccountsMenuCommand command, params object[] parameters) {
             try {
                 switch (command) {
-                    case AccountsMenuCommand.Show:
+                    case AccountsMenuCommand.Fill:
                         OnMenuOpening(this, new CancelEventArgs());
                         break;
-                    case AccountsMenuCommand.Hide:
+                    case AccountsMenuCommand.Clear:
                         RemoveAccountItems();
                         break;
                 }

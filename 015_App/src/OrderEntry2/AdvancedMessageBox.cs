@@ -125,7 +125,7 @@ namespace OrderEntry2
                 if (!string.IsNullOrEmpty(_link?.Title))
                 {
                     _linkLabel.Text = !string.IsNullOrEmpty(_link.AlternativeText) ? _link.AlternativeText : _link.Text;
-                    _linkLabel.setLinkInfo(_link.Title, _link.GetLinkEvent());
+                    _linkLabel.AddLink(_link.Title, (0, _linkLabel.Text.Length));
                 }
 
                 Resize();
@@ -370,7 +370,7 @@ namespace OrderEntry2
             _linkLabel.LinkColor = AppContext2.Current2().ThemeColors.Colors.LinkColor;
 
             _linkLabel.Font = AppContext2.Current2().GetFonts().GetContentFont();
-            _linkLabel.ThemeChanged();
+            _linkLabel.ResetActiveLinkColor();
         }
 
         private void _linkLabel_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)

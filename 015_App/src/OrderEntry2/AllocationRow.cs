@@ -695,7 +695,7 @@ namespace OrderEntry2
 
 		public void ProcessCommand(NewStatusBarCommand command, params object[] parameters)
 		{
-			if (command == NewStatusBarCommand.EventLog)
+			if (command == NewStatusBarCommand.EventLogAction)
 			{
 				eventLogPanel?.OnLeftClick(null);
 			}

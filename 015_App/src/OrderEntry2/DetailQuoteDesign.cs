@@ -789,7 +789,7 @@ namespace OrderEntry2
 					com.TalnoNor.Trading.cache.Account account = PrimaryAccount;
 					if (account == null)
 					{
-						account = Core2.AppContext.AppSession().AccountData.GetAccounts().GetDefaultAccount();
+						account = Core2.AppContext.AppSession().AccountData.GetAccountsRegister().GetDefaultAccount();
 					}
 					SessionSettings settings = Core2.AppContext.AppSession().GetSessionSettings();
 					bool isBank = settings.IsBank();
@@ -1460,7 +1460,7 @@ namespace OrderEntry2
 			Graphics graphics = e.Graphics;
 			IntPtr hdc = graphics.GetHdc();
 			IntPtr hdcSrc = Core2.ChartHostRegistry.CreateCompatibleDC(hdc);
-			GdiNative.SelectBitmap(hdcSrc, renderer.BackBuffer);
+			Interop.GdiNative.SelectObject(hdcSrc, renderer.BackBuffer);
 			Core2.ChartHostRegistry.BitBlt(hdc, 0, 0, controlWidth, controlHeight, hdcSrc, 0, 0, Core2.ChartHostRegistry.TernaryRasterOperations.SRCCOPY);
 			Core2.ChartHostRegistry.DeleteDC(hdcSrc);
 			graphics.ReleaseHdc(hdc);

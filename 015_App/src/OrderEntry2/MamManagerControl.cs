@@ -4,6 +4,8 @@ using GroupAccountHandler = OrderTypes.AccountHandler;
 using SymbolInfo = Trading.Orders.IInstrument;
 using ApplicationHost = Charting.UserSession;
 using AccountGroupManager = OrderTypes.AccountGroupManager;
+// The message box's first-focused button (Default: the box's own choice).
+using FocusedButton = OrderEntry2.MessageBoxOptions;
 namespace OrderEntry2
 {
     using InstrumentCache = App.DataSource.InstrumentCache;
@@ -958,7 +960,7 @@ namespace OrderEntry2
                             // account logins from colliding wherever the two are listed together.
                             if (!string.IsNullOrEmpty(text) && !groupManager.GroupExists(text))
                             {
-                                List<Account> accCollection = Core2.AppContext.AppSession().AccountData.GetAccounts().GetAccountList(true, true, false);
+                                List<Account> accCollection = Core2.AppContext.AppSession().AccountData.GetAccountsRegister().GetFilteredAccounts(true, true, false);
                                 bool flag = true;
                                 for (int i = 0; i < accCollection.Count; i++)
                                 {

@@ -17,6 +17,8 @@ using System.Drawing;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
+// The "no data" picture with its caption (016's control: its ImageRelation / LineAlignment).
+using PictureBoxWithText = AdvancedControls.PictureBoxWithText;
 
 namespace OrderEntry2
 {
@@ -724,7 +726,7 @@ namespace OrderEntry2
 			{
 				return;
 			}
-			this.refreshButton.BarValue = this.tickCounter / 10f;
+			this.refreshButton.Elapsed = this.tickCounter / 10f;
 			// Every 300 ticks a refresh is requested from outside. If the tick lands after a
 			// RefreshGrid, the counter was reset and the cycle starts again.
 			if (this.tickCounter % 300 == 0)
@@ -972,8 +974,8 @@ namespace OrderEntry2
 			this.borderedPanel.TabIndex = 0;
 			this.noDataPictureBoxWithText.Dock = DockStyle.Fill;
 			this.noDataPictureBoxWithText.Name = "_noDataPictureBoxWithText";
-			this.noDataPictureBoxWithText.TextImageRelation = TextImageRelation.ImageAboveText;
-			this.noDataPictureBoxWithText.TextAlignment = StringAlignment.Near;
+			this.noDataPictureBoxWithText.ImageRelation = TextImageRelation.ImageAboveText;
+			this.noDataPictureBoxWithText.LineAlignment = StringAlignment.Near;
 			this.noDataPanel.Dock = DockStyle.Fill;
 			this.noDataPanel.BackColor = Color.Transparent;
 			this.noDataPanel.Visible = false;

@@ -12,6 +12,8 @@ namespace OrderEntry2
         ThirdButton,
         Button2 = Cancel,
         Default = None,
-        ConfimeationRegularSizeOne = None
+        ConfimeationRegularSizeOne = None,
+        // A box its caller shows modally (ShowDialog), with no button picked to focus first.
+        Modal = None
     }
 }

@@ -55,7 +55,7 @@ namespace OrderEntry2
 			// With no overflowed items only the background is filled, so the button stays blank.
 			if (HasOverflowItems && backgroundImg != null)
 			{
-				e.Graphics.DrawImage(backgroundImg, Core2.AppContext2.GetCenteredRectangle(this.ClientRectangle, backgroundImg.Size));
+				e.Graphics.DrawImage(backgroundImg, Core2.AppContext2.PlacementForCenter(this.ClientRectangle, backgroundImg.Size));
 			}
 		}
 

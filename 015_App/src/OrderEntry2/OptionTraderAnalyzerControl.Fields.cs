@@ -18,6 +18,8 @@ namespace OrderEntry2
 {
     // The option trader's model; the bare name is also the namespace OptionTrader (OptionTrader/Ui).
     using OptionTrader = PricingLibrary.OptionTrader;
+    // The spacer labels between the analyzer's groups: the program's themed label.
+    using ThemedLabel = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel;
 
 	/// <summary>
 	/// The fields of OptionTraderAnalyzerControl that its designer part declared: its controls (those that no code creates

@@ -10,7 +10,7 @@ namespace OrderEntry2
     /// Draws the elapsed part of a refresh interval as a pie that fills clockwise inside a circle.
     /// </summary>
     [Controls2.ScreenName("TimerRefreshControl")]
-    public class ProgressRefreshButton : UserControl, Controls2.IToolTipHost
+    public partial class ProgressRefreshButton : UserControl, Controls2.IToolTipHost
     {
         private System.ComponentModel.Container components = null;
 

@@ -247,7 +247,7 @@ namespace OrderEntry2 {
     /// restricted mode off, the panel state Enabled and a layout that is not compact.
     /// </summary>
     internal void UpdateVisibility() {
-      tradingIdeasButton.Visible = !com.TalnoNor.Trading.util.Utils.IsRestrictedMode && FormActivation.DisplayModeResolver.Resolve("TRADING_IDEAS_PANEL_V2", null) == FormActivation.PanelState.Enabled && !App.Panels.LayoutSettings.IsCompact;
+      tradingIdeasButton.Visible = !Core2.FeatureToggles.IsRestrictedMode() && FormActivation.DisplayModeResolver.Resolve("TRADING_IDEAS_PANEL_V2", null) == FormActivation.PanelState.Enabled && !Core2.FeatureToggles.IsCompactMode();
       alertsButton.Visible = Alerts.AlertsSettings.Current2().IsAlertsEnabled();
       liveStreamsButton.Visible = App.LiveStreams.LiveStreamsPanel.IsVideoFunctionEnabled;
       notificationsButton.Visible = App.Panels.NotificationsPanel.IsNotificationsAllowed;

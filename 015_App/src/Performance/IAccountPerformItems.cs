@@ -38,5 +38,14 @@ namespace Performance
 
         /// <summary>The id of the order the item was made for (0 when none).</summary>
         long GetOrderId();
+
+        /// <summary>Raised for each order the strategy places while it runs (the builder's orders panel adds its row).</summary>
+        event Indicators.OpenOrderEventHandler AddOrderEvent;
+
+        /// <summary>Whether the order of that key passes the strategy's currency filter (the orders the panel lists).</summary>
+        bool FilterByCurrency(string orderKey);
+
+        /// <summary>Raised for each position message of the strategy's run (the builder's positions panel follows them).</summary>
+        event Indicators.PositionEventHandler PositionClosed;
     }
 }

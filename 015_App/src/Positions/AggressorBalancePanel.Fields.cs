@@ -63,7 +63,7 @@ namespace Positions
         private System.Threading.Thread kfm;
         private int kfu;
         private int kfv;
-        private string kga;
+        private LorbeVik.Cache.Instruments.InstrumentDescription kga;
         // The loading layer shown over the panel while the history loads (the history panels' WaitingController).
         private WaitingController kek;
         private Bitmap kfl;

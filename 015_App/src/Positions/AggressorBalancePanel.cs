@@ -553,7 +553,7 @@ namespace Positions
             if (symbol != null && this.kew != null)
             {
                 // Linking ignores symbols that cannot be resolved in the instrument cache.
-                GAIB instrument = ((Resources.InstrumentCache)Core2.AppContext.AppSession().AccountData.__nd46f66c1183f27a705a3e7aa()).GetByDescription(symbol);
+                GAIB instrument = ((App.DataSource.InstrumentCache)Core2.AppContext.AppSession().AccountData.__nd46f66c1183f27a705a3e7aa()).GetByDescription(symbol);
                 if (instrument == null)
                 {
                     return;
@@ -2026,7 +2026,7 @@ namespace Positions
             GAIB instrument = null;
             if (this.kga != null)
             {
-                instrument = await ((Resources.InstrumentCache)Core2.AppContext.AppSession().AccountData.__nd46f66c1183f27a705a3e7aa()).GetForLookupByDescriptionAsync(this.kga);
+                instrument = await ((App.DataSource.InstrumentCache)Core2.AppContext.AppSession().AccountData.__nd46f66c1183f27a705a3e7aa()).GetForLookupByDescriptionAsync(this.kga);
                 this.kga = null;
             }
             this.kew.ResetLookup(instrument, false);

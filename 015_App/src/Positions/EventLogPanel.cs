@@ -620,7 +620,7 @@ namespace Positions
 			}
 			EventMessage message = new EventMessage
 			{
-				Title = Resources.Localizer.TranslateMessage(ev.Message)
+				Title = Resources.Localizer.TranslateMessage(ev.action)
 			};
 			Instrument instrument = null;
 			// Without an account cache the instrument stays null, and the message is still built

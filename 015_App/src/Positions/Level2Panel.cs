@@ -833,8 +833,8 @@ namespace Positions
 
                 try
                 {
-                    Parties.DepthSide bidsRO;
-                    Parties.DepthSide asksRO;
+                    Charting3.QuoteCacheBase bidsRO;
+                    Charting3.QuoteCacheBase asksRO;
 
                     if (GetDepthSides(out bidsRO, out asksRO))
                     {
@@ -868,7 +868,7 @@ namespace Positions
                 return -1;
             }
 
-            private List<BaseLevelItem> BuildLevelItems(Parties.DepthSide lev2Collect, List<PriceLevelInfo> currentOrdersInfo, bool isBid)
+            private List<BaseLevelItem> BuildLevelItems(Charting3.QuoteCacheBase lev2Collect, List<PriceLevelInfo> currentOrdersInfo, bool isBid)
             {
                 DepthSide bkd = isBid ? DepthSide.Bid : DepthSide.Ask;
 
@@ -880,7 +880,7 @@ namespace Positions
                 {
                     // Every view except Detailed is aggregated into price levels before the orders
                     // are merged in.
-                    copyDictionary = Parties.DepthSide.Aggregate(copyDictionary, ZeroPriceLevel, false, null, -1.0, -1);
+                    copyDictionary = Charting3.QuoteCacheBase.Aggregate(copyDictionary, ZeroPriceLevel, false, null, -1.0, -1);
                 }
 
                 double maxVolume = 0;
@@ -1422,7 +1422,7 @@ namespace Positions
                 }
             }
 
-            private bool GetDepthSides(out Parties.DepthSide bids, out Parties.DepthSide asks)
+            private bool GetDepthSides(out Charting3.QuoteCacheBase bids, out Charting3.QuoteCacheBase asks)
             {
                 bids = asks = null;
 
@@ -1476,9 +1476,9 @@ namespace Positions
 
                         // The target price comes from the row under the cursor, from its quote, or
                         // else from its order level. A price of 0 means no move.
-                        if (hitInfo.Row != -1)
+                        if (hitInfo.RowIndex != -1)
                         {
-                            var draggedLevel2Cell = (Level2QuoteItem)tableLayout.Rows[hitInfo.Row].Item;
+                            var draggedLevel2Cell = (Level2QuoteItem)tableLayout.Rows[hitInfo.RowIndex].Item;
 
                             double orderPrice = 0;
 
@@ -2058,8 +2058,8 @@ namespace Positions
                     return marketMakers.GetNames();
                 }
 
-                Parties.DepthSide bidsRO;
-                Parties.DepthSide asksRO;
+                Charting3.QuoteCacheBase bidsRO;
+                Charting3.QuoteCacheBase asksRO;
 
                 if (GetDepthSides(out bidsRO, out asksRO))
                 {

@@ -1247,11 +1247,11 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
         }
     }
 
-    private void ExportData(App.MutualClosing.ExportType ExportType)
+    private void ExportData(App.MutualClosing.ExportStructureType ExportType)
     {
         try
         {
-            App.MutualClosing.Exporter.Export(ExportType, level2Panel.BidsTable, VisName, this, null, false);
+            App.MutualClosing.ExportHelper.ShowExportDialog(ExportType, level2Panel.BidsTable, VisName, this, null, false);
         }
         catch
         {
@@ -2966,7 +2966,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
 
     protected override void ShowExportScreen(object sender, EventArgs e)
     {
-        ExportData(App.MutualClosing.ExportType.Excel);
+        ExportData(App.MutualClosing.ExportStructureType.csv);
     }
 
     #region Coloring method support

@@ -665,7 +665,7 @@ namespace Positions
 					}
 					if (list.Count > 0)
 					{
-						ClosePositionsForm.ShowCloseAllPositions(true, list, null, null);
+						ClosePositionsForm.ShowCloseAllPositions(true, list.ConvertAll<OrderTypes.PositionBase>(o => o), null, null);
 						return;
 					}
 				}

@@ -571,7 +571,7 @@ namespace Positions
             // one by one.
             if (Utils.IsConfirmMultiCloseMarketPosition || OrderEligibility.ReadyToMultipleClose(instruments[0] as IPosition) || Utils.GetIsNetting(instruments[0].Instrument, instruments[0].GetAccount()))
             {
-                ClosePositionsForm.ShowCloseAllPositions(false, instruments, null, null);
+                ClosePositionsForm.ShowCloseAllPositions(false, instruments.Cast<OrderTypes.PositionBase>().ToList(), null, null);
             }
             else
             {

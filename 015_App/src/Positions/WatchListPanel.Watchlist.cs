@@ -1004,7 +1004,7 @@ namespace Positions
                     }
                 }
                 else
-                    if (hit.result == HitArea.NEW_ROW)
+                    if (hit.Area == HitArea.NEW_ROW)
                     AddInstrumentsButtonClick();
             }
             catch (Exception ex)

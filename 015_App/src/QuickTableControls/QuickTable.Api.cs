@@ -229,7 +229,7 @@ namespace QuickTableControls
         }
 
         /// <summary>Takes the table colours of the current theme.</summary>
-        public void ThemeChanged()
+        public virtual void ThemeChanged()
         {
             com.TalnoNor.Trading.ThemeColors colors = App.Runtime.ThemeManager.Instance.ActiveTheme.Colors;
             backgroundColor = colors.TableRowBackColor;

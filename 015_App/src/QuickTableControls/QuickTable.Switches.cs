@@ -118,6 +118,147 @@ namespace QuickTableControls
         public bool HasDisabledCells { get; set; }
         public bool IsShowChildAccount { get; set; }
         public bool ShowToolTips { get; set; }
-        public bool SuppressRefreshOnForm { get; set; }
+            /// <summary>The table's settings under other names the screens set them by.</summary>
+        public bool DrawBorders
+        {
+            get { return drawBorder; }
+            set { drawBorder = value; }
+        }
+
+        public bool KeepSelection
+        {
+            get { return selectionMode.HasFlag(TableSelectionMode.KeepSelection); }
+            set { selectionMode = value ? selectionMode | TableSelectionMode.KeepSelection : selectionMode & ~TableSelectionMode.KeepSelection; }
+        }
+
+        public bool SelectWholeRow
+        {
+            get { return selectionMode.HasFlag(TableSelectionMode.Row); }
+            set { selectionMode = value ? selectionMode | TableSelectionMode.Row : selectionMode & ~TableSelectionMode.Row; }
+        }
+
+        public bool IsMultiselect
+        {
+            get { return MultiSelect; }
+            set { MultiSelect = value; }
+        }
+
+        public bool IsShowHeader
+        {
+            get { return ShowHeaders; }
+            set { ShowHeaders = value; }
+        }
+
+        public bool IsShowTotal
+        {
+            get { return ShowTotalRow; }
+            set { ShowTotalRow = value; }
+        }
+
+        public bool IsColumnMoveEnable
+        {
+            get { return AllowColumnReorder; }
+            set { AllowColumnReorder = value; }
+        }
+
+        // More switches of the same kind (the margin info, options, script data, MAM manager, watchlist, alert and
+        // settings screens' tables); nothing of the table reads them.
+        public bool AllowCellEdit { get; set; }
+        public bool AllowColumnFilter { get; set; }
+        public bool AllowEdit { get; set; }
+        public bool AllowProperties { get; set; }
+        public bool AllowUserToAddRows { get; set; }
+        public bool AlwaysShowGroupPanel { get; set; }
+        public bool ArraySorted { get; set; }
+        public bool AutoItemAdding { get; set; }
+        public bool CalcMinRowWidth { get; set; }
+        public bool CheckOnClick { get; set; }
+        public bool ClickToColumn { get; set; }
+        public bool DetailGrouped { get; set; }
+        public bool EnableDragDrop { get; set; }
+        public bool EnableStatistics { get; set; }
+        public bool FillEmptySpace { get; set; }
+        public bool FixedLayout { get; set; }
+        public bool GroupAndMergeVisible { get; set; }
+        public bool GroupsDefaultCollapsed { get; set; }
+        public bool HasInsertedColumns { get; set; }
+        public bool HideSelection { get; set; }
+        public bool HighlightHoveredRow { get; set; }
+        public bool HighlightOnHover { get; set; }
+        public bool IgnoreEvents { get; set; }
+        public bool IsDragSource { get; set; }
+        public bool IsDynamicChanges { get; set; }
+        public bool IsEditable { get; set; }
+        public bool IsHScrollBar { get; set; }
+        public bool IsPositionMode { get; set; }
+        public bool IsPureSorting { get; set; }
+        public bool IsShowNewString { get; set; }
+        public bool LinkExpandingToRowCollapsingEnabled { get; set; }
+        public bool MergeAllEqualColumnsInRow { get; set; }
+        public bool MultiLink { get; set; }
+        public bool pprcIncludeBaseForwards { get; set; }
+        public bool pprcIncludeForward90Days { get; set; }
+        public bool pprcIncludeForwards { get; set; }
+        public bool RedrawList { get; set; }
+        public bool showDisplayAmounts { get; set; }
+        public bool ShowFocus { get; set; }
+        public bool ShowFocusRectangle { get; set; }
+        public bool ShowHorizontalGridLines { get; set; }
+        public bool ShowVerticalGridLines { get; set; }
+        public bool StretchLastColumn { get; set; }
+        public bool ShowHeaderFilter { get; set; }
+        public bool ShowRowHeaderColumn { get; set; }
+        public bool ShowRowNumbers { get; set; }
+        public bool showSymbolsColumn { get; set; }
+        public bool ShowToolbar { get; set; }
+        public bool showZeroRows { get; set; }
+        public bool StopMouseMove { get; set; }
+        public bool TouchScrolling { get; set; }
+        public bool UseFastRow { get; set; }
+            /// <summary>The batch flag (IsUpdating) under the script debugger's name: set while its rows are rebuilt.</summary>
+        public bool SuppressRefreshOnForm
+        {
+            get { return IsUpdating; }
+            set { IsUpdating = value; }
+        }
+
+        public bool HeaderResizeable
+        {
+            get { return AllowColumnResize; }
+            set { AllowColumnResize = value; }
+        }
+
+        public bool AutoColumnSize
+        {
+            get { return AutoSizeColumns; }
+            set { AutoSizeColumns = value; }
+        }
+
+        /// <summary>BindTable, RefreshItems and ResetRows under the script debugging forms' names.</summary>
+        public void AddColumn(GridItem item, App.Panels.ApplicationPanelBase panel)
+        {
+            BindTable(item, panel);
+        }
+
+        public void SetDefaultHeaders(GridItem item, App.Panels.ApplicationPanelBase panel)
+        {
+            BindTable(item, panel);
+        }
+
+        public void RefreshList()
+        {
+            RefreshItems();
+        }
+
+        public void RemoveAllRows()
+        {
+            ResetRows();
+        }
+            /// <summary>The table's autoScroll flag (the list follows its last row) under the script debugger's name.</summary>
+        public bool AutoScroll
+        {
+            get { return autoScroll; }
+            set { autoScroll = value; }
+        }
     }
 }

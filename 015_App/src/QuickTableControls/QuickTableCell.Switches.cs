@@ -9,5 +9,7 @@ namespace QuickTableControls
         public bool EnableButton { get; set; }
         public bool isHighlighted { get; set; }
         public bool IsSelected { get; set; }
+        public bool IgnoreMouseOverStyle { get; set; }
+        public bool IsTemporaryValue { get; set; }
     }
 }

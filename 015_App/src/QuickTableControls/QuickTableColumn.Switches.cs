@@ -18,5 +18,7 @@ namespace QuickTableControls
         public bool UserChange { get; set; }
         public bool AllwaysDrawGrid { get; set; }
         public bool RendereNumberChanged { get; set; }
+        public bool CalcBestColumnWidth { get; set; }
+        public bool ShowValue { get; set; }
     }
 }

@@ -348,7 +348,7 @@ namespace Scalper
             AccountFilter accountFilter = new AccountFilter(accs, instrument, 10030, SelectedProductType);
             AccountFilter accountFilter2 = new AccountFilter(accs, instrument, 10031, SelectedProductType);
             AccountFilter accountFilter3 = new AccountFilter(accs, instrument, 10073, SelectedProductType);
-            return AccountFilterEvaluator.Evaluate(accountFilter).IsAllSupported || AccountFilterEvaluator.Evaluate(accountFilter2).IsAllSupported || AccountFilterEvaluator.Evaluate(accountFilter3).IsAllSupported;
+            return AccountFilterEvaluator.Evaluate(accountFilter).IsAllowed || AccountFilterEvaluator.Evaluate(accountFilter2).IsAllowed || AccountFilterEvaluator.Evaluate(accountFilter3).IsAllowed;
         }
 
         /// <summary>
@@ -711,7 +711,7 @@ namespace Scalper
                 return AccountFilterEvaluator.Evaluate(new AccountFilter(new List<Account>
             {
                 account
-            }, Instrument, securityCode, Utils.DefaultProductType)).IsAllSupported;
+            }, Instrument, securityCode, Utils.DefaultProductType)).IsAllowed;
             }
         }
 

@@ -358,7 +358,7 @@ namespace Scalper
 						?? new List<IPosition>()
 					)
 					{
-						if (InstrumentFormatter.Matches(task.InstrumentKey, instrument) &&
+						if (InstrumentFormatter.AreSameInstrument(task.InstrumentKey, instrument) &&
 						task.GetAccount() == account &&
 						task.ProductType == SelectedProductType) {
 							fallbackTask = task;

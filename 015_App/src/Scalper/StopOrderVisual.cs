@@ -88,7 +88,7 @@ namespace Scalper
                 // Stop-limit shows the limit price; plain stop shows the stop price, or the
                 // activation price when the stop order type is 10033. Without a stop order, the
                 // parent order's price is used, and NaN when the parent is not an Order.
-                return this.isStopLimit ? ((this.stopOrder == null) ? (this.parentPosition as Order)?.GetLimitPrice() ?? double.NaN : this.stopOrder.GetPrice()) : ((this.stopOrder != null) ? ((this.stopOrder.GetOrderType() == 10033) ? this.stopOrder.GetActivationPrice() : this.stopOrder.GetPrice()) : (this.parentPosition as Order)?.GetStopPrice() ?? double.NaN);
+                return this.isStopLimit ? ((this.stopOrder == null) ? (this.parentPosition as Order)?.GetStopLossLimitPrice() ?? double.NaN : this.stopOrder.GetPrice()) : ((this.stopOrder != null) ? ((this.stopOrder.GetOrderType() == 10033) ? this.stopOrder.GetStopPrice() : this.stopOrder.GetPrice()) : (this.parentPosition as Order)?.GetStopPrice() ?? double.NaN);
             }
         }
 

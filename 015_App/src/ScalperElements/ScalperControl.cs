@@ -378,7 +378,6 @@ namespace ScalperElements
                 {
                     isMouseTraidingRendererHovered = false;
                     ToolTipManager.Current2().StopShowToolTip(this);
-                    ToolTipManager.Current2().CheckForRestoreToolTip();
                 }
             }
             // Auto scroll is effectively disabled over the trading columns and runs with delay 5

@@ -16,9 +16,15 @@ using System.Linq;
 using System.Windows.Forms;
 using AutoscrollMode = Scalper2.AutoScrollMode;
 using VisualTradingAction = ChartStyles.VisualTradingAction;
+using AccountChangedHandler = TradeHistory.PositionEventHandler;
+using PositionChangedHandler = TradeHistory.OrderUpdateHandler;
+using DataEventHandler = TradeHistory.OrderEventHandler;
+using AccountFilter = TradeHistory.AccountFilter;
 
 namespace ScalperRenderers
 {
+    // The order request; the bare name is also 018's namespace OrderParameters.
+    using OrderParameters = Instruments2.OrderParameters;
     internal partial class MouseTradingRenderer : ColumnRenderer
     {
         private const Int32 LimitOrderCode = 10030;
@@ -129,7 +135,7 @@ namespace ScalperRenderers
                     new List<Account>() { Account },
                     model.Instrument,
                     LimitOrderCode,
-                    Utils.DefaultCheckOptions ) ).IsAllOk;
+                    Utils.DefaultProductType ) ).IsAllowed;
             }
         }
 
@@ -141,7 +147,7 @@ namespace ScalperRenderers
                     new List<Account>() { Account },
                     model.Instrument,
                     StopOrderCode,
-                    Utils.DefaultCheckOptions ) ).IsAllOk;
+                    Utils.DefaultProductType ) ).IsAllowed;
             }
         }
 
@@ -332,10 +338,10 @@ namespace ScalperRenderers
                         if( toolIdToToolCollection.TryGetValue( String.Concat( order.GetId(), "-SLL" ), out stopLimitBaseTool ) &&
                             !String.IsNullOrEmpty( stopLimitBaseTool.Id ) && toolIdToPriceCollection.TryGetValue( stopLimitBaseTool.Id, out price ) )
                         {
-                            if( price != order.StopLimitPrice() )
+                            if( price != order.GetStopLossLimitPrice() )
                             {
                                 TryRemoveToolAt( price, stopLimitBaseTool );
-                                PlaceTool( order.StopLimitPrice(), stopLimitBaseTool );
+                                PlaceTool( order.GetStopLossLimitPrice(), stopLimitBaseTool );
                             }
 
                             if( baseTool.renderedOrders == null )
@@ -354,7 +360,7 @@ namespace ScalperRenderers
                             {
                                 IsTeilOrder = true
                             };
-                            PlaceTool( order.StopLimitPrice(), stopLimitBaseTool );
+                            PlaceTool( order.GetStopLossLimitPrice(), stopLimitBaseTool );
 
                             if( baseTool.renderedOrders == null )
                                 baseTool.renderedOrders = new List<BaseTradingTool>();
@@ -601,7 +607,7 @@ namespace ScalperRenderers
                 // The label sits 10 px right of the cursor on the Sell column and ends at the
                 // cursor on the Buy column, so it stays toward the inside of the ladder.
                 messageRectangle.Location = new Point( location.X + ( RendererType == MouseTraidingRendererType.Sell ? 10 : ( -messageRectangle.Width ) ), location.Y + 15 );
-                AppContext2.DrawRoundedRectangle( gr, visualTradingMessageBrush, Pens.Black, messageRectangle, null, AdvancedButtonGroupLocation.None, true, 7 );
+                AppHost.AppContext2.DrawRoundedRectangle( gr, visualTradingMessageBrush, Pens.Black, messageRectangle, null, AdvancedButtonGroupLocation.None, true, 7 );
                 gr.DrawString( message, font, Brushes.White, messageRectangle, stringFormatWithEllipsis );
             }
         }
@@ -725,7 +731,7 @@ namespace ScalperRenderers
                                 {
                                     IsTeilOrder = true
                                 };
-                                PlaceTool( order.StopLimitPrice(), stopLimitBaseTool );
+                                PlaceTool( order.GetStopLossLimitPrice(), stopLimitBaseTool );
                                 orderBaseTool.renderedOrders.Add( stopLimitBaseTool );
 
                                 if( stopBaseTool.renderedOrders == null )
@@ -770,7 +776,7 @@ namespace ScalperRenderers
             if( model.Account != baseOrderPosition.GetAccount() )
                 return null;
 
-            if( !InstrumentFormatter.IsSameInstrument( model.Instrument, baseOrderPosition.Instrument ) )
+            if( !InstrumentFormatter.AreSameInstrument( model.Instrument, baseOrderPosition.Instrument ) )
                 return null;
 
             // When a position is on the other side, its stale tool is removed, because a position

@@ -12,6 +12,8 @@ using Dispatching;
 using Resources;
 using WPFControls;
 using WpfThemes;
+// The window is told of theme changes through ThemeChanged, as every theme listener.
+using ITerminalThemeAware = Drawing.IThemeListener;
 
 namespace Screens
 {

@@ -12,6 +12,8 @@ using OrderEntry2;
 using Resources;
 using SecurityUtils;
 using VendorConnection = Connections.TradeSession;
+// The window's texts follow the language (its Localize, which the main window calls on open forms).
+using ITranslatableWindow = Charting.ILocalizable;
 
 namespace Screens
 {

@@ -13,6 +13,8 @@ using Instruments2;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.cache;
 using LorbeVik.Cache.Instruments;
+// The selected orders and positions the close / cancel dialog gets (the panels hand PositionBase lists).
+using IPositionsBase_Position = OrderTypes.PositionBase;
 
 
 namespace Screens

@@ -12,6 +12,8 @@ using System.Xml;
 using com.TalnoNor.Trading.controls;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.util;
+// The console's theme manager is the themes' export / import window.
+using ThemeManagerForm = Screens.ExportImportThemesForm;
 
 namespace Screens
 {

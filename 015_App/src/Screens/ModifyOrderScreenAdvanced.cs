@@ -13,6 +13,7 @@ using LorbeVik.Cache.Orders;
 using CloseRequest = Connections.OrderResult;
 using CloseCallback = Connections.ResultCallback;
 using ErrorCode = Trading.Orders.MessengerType;
+using QuickSltpHolder = OrderEntry.QuickSlTpParams;
 
 namespace Screens
 {

@@ -11,6 +11,22 @@ namespace Screens
     /// </summary>
     public class TimeZoneTable : Accounts.TableItemBase, ITableItem2.ITableItem, IDisposable
     {
+        /// <summary>A row of no zone (the table takes its columns from it).</summary>
+        public TimeZoneTable() : base((Core2.SessionSettings)null)
+        {
+        }
+
+        public TimeZoneTable(TimeZoneInfo zone) : this()
+        {
+            timeZone = zone;
+            itemId = zone != null ? zone.Id : itemId;
+        }
+
+        public TimeZoneInfo TimeZone
+        {
+            get { return timeZone; }
+        }
+
         public override QuickTableComparingType GetDataType(int columnIndex)
         {
             // Holds 6 entries while only two columns exist; an index past 5 throws.
@@ -82,10 +98,9 @@ namespace Screens
         }
 
         /// <summary>
-        /// Static, so every row shares one time zone; setting it for one row changes what all rows
-        /// show.
+        /// The zone this row offers (each row its own).
         /// </summary>
-        private static TimeZoneInfo timeZone;
+        private TimeZoneInfo timeZone;
 
         private string itemId = "timeZoneTable";
 

@@ -19,6 +19,7 @@ using OrderEntry2;
 using Resources;
 using Transfers;
 using AccountIDComp = Trading.Orders.AccountIdComparer;
+using com.TalnoNor.Trading.cache.Comissions;
 
 namespace Screens
 {

@@ -20,6 +20,7 @@ using Resources;
 using AppContext = Core2.AppContext;
 using AdvancedToolTip = Controls2.ToolTipHelper;
 using AccountUpdateEventHandler = TradeHistory.AccountsEventHandler;
+using com.TalnoNor.Trading.cache.Comissions;
 
 namespace Screens
 {

@@ -13,6 +13,8 @@ namespace Scripting
     {
         internal static void Compile(List<string> files, string outDir)
         {
+            // The program now runs as the console compiler (the builder then opens files without its UI checks).
+            com.TalnoNor.Trading.util.Utils.isRunFromConsole = true;
             Optimization.ModuleBuilder.CompileModules(files, outDir);
         }
     }

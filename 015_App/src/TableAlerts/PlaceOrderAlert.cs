@@ -60,7 +60,7 @@ public partial class PlaceOrderAlert : AlertAction2, IQuoteListener
 				OrderPlacer.SetStopPrice(0.0);
 			}
 			OrderPlacer.SetAccount(OrderParams.GetAccount()?.AccountLogin);
-			OrderPlacer.ZQgB(OrderParams.ZAgB());
+			OrderPlacer.ZQgB(OrderParams.GetBoundOrder());
 			OrderPlacer.SetQuantity(OrderParams.GetQuantity().Value);
 			if (OrderParams.GetProductType().HasValue)
 			{
@@ -125,14 +125,14 @@ public partial class PlaceOrderAlert : AlertAction2, IQuoteListener
 				xmlSettings.SetAttribute("OrderType", OrderParams.GetOrderType().Value.ToString());
 				xmlSettings.SetAttribute("Amount", OrderParams.GetQuantity().ToString());
 				xmlSettings.SetAttribute("Price", OrderParams.GetPrice().ToString());
-				xmlSettings.SetAttribute("BoundOrder", OrderParams.ZAgB());
+				xmlSettings.SetAttribute("BoundOrder", OrderParams.GetBoundOrder());
 				if (OrderParams.GetStopPrice().HasValue)
 				{
 					xmlSettings.SetAttribute("StopPrice", OrderParams.GetStopPrice().Value.ToString());
 				}
-				if (!string.IsNullOrEmpty(OrderParams.cAgB()))
+				if (!string.IsNullOrEmpty(OrderParams.GetConfirmMessage()))
 				{
-					xmlSettings.SetAttribute("ConfirmMessage", OrderParams.cAgB());
+					xmlSettings.SetAttribute("ConfirmMessage", OrderParams.GetConfirmMessage());
 				}
 				if (OrderParams.GetProductType().HasValue)
 				{
@@ -163,14 +163,14 @@ public partial class PlaceOrderAlert : AlertAction2, IQuoteListener
 			OrderParams.SetOrderType(int.Parse(value.Attributes["OrderType"].Value));
 			OrderParams.SetAmount(double.Parse(value.Attributes["Amount"].Value));
 			OrderParams.SetPrice(double.Parse(value.Attributes["Price"].Value));
-			OrderParams.ZQgB(value.Attributes["BoundOrder"].Value);
+			OrderParams.SetBoundOrder(value.Attributes["BoundOrder"].Value);
 			if (value.HasAttribute("StopPrice"))
 			{
 				OrderParams.SetStopPrice(double.Parse(value.Attributes["StopPrice"].Value));
 			}
 			if (value.HasAttribute("ConfirmMessage"))
 			{
-				OrderParams.cQgB(value.Attributes["ConfirmMessage"].Value);
+				OrderParams.SetConfirmMessage(value.Attributes["ConfirmMessage"].Value);
 			}
 			if (value.HasAttribute("productType"))
 			{

@@ -14,6 +14,39 @@ namespace TradingIdeas2
         /// <summary>The panel's chart control (the panel's Chart) under the name the idea card uses.</summary>
         internal Charting.AdvancedChartControl ChartView => this.Chart;
 
+        /// <summary>The panel may be undocked (the panel base's IsUndockable); the card's chart stays in the card.</summary>
+        private bool AllowUndock
+        {
+            get { return IsUndockable; }
+            set { IsUndockable = value; }
+        }
+
+        /// <summary>The chart's legend (the plate toolbars of its windows) is shown.</summary>
+        private bool ShowLegend
+        {
+            get { return ChartView != null && ChartView.IsLegendVisible(); }
+            set
+            {
+                if (ChartView?.WindowsContainer != null)
+                {
+                    ChartView.SetLegendVisible(value);
+                }
+            }
+        }
+
+        /// <summary>The chart's navigator (the scroll strip under the bars) is shown.</summary>
+        private bool ShowNavigator
+        {
+            get { return ChartView?.Navigator?.Visible ?? false; }
+            set
+            {
+                if (ChartView?.Navigator != null)
+                {
+                    ChartView.Navigator.Visible = value;
+                }
+            }
+        }
+
         public ChartPanel()
             : base(Core2.AppContext.AppSession(), false, App.Panels.PanelKind.stocks)
         {
@@ -61,7 +94,7 @@ namespace TradingIdeas2
                 }
             }
 
-            this.ChartView.CursorLayer.Crosshair.Visible = false;
+            this.ChartView.Crosshair.Visible = false;
         }
 
         public void SetTimeFrame(Parties.TimeFrame tfInfo)

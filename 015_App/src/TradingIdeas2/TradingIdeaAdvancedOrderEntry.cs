@@ -144,7 +144,7 @@ namespace TradingIdeas2
             // Quantity is always stored on the idea in lots, whatever unit the input shows.
             double value = (double)GetQuantityInLots();
             tradingIdea.SetAccount(SelectedAccount);
-            tradingIdea.Quantity = new double?(value);
+            tradingIdea.Quantity = value;
             tradingIdea.TrailingPercent = TrailingPercent;
             tradingIdea.SelectedProductType = OrderEntryState.GetSelectedProductType();
             if (leverageControl != null && HasLeverages)
@@ -177,7 +177,7 @@ namespace TradingIdeas2
             request.SetIsIdeaOrder(true);
             request.SetSlTp(slTp);
             request.SetIsModify(false);
-            request.SetQuantity(tradingIdea.Quantity.Value);
+            request.SetQuantity(tradingIdea.Quantity);
             request.SetPrice(tradingIdea.Price);
             request.SetStopPrice(tradingIdea.StopPrice);
             string warnings = request.GetWarnings(false, null, null, null);

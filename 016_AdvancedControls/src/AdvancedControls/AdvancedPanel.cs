@@ -123,6 +123,7 @@ namespace AdvancedControls {
 
 		public void SetBorders(Color outer, Color inner) => SetBorderColors(outer, inner);
 		public void SetAdaptiveProperty(Color outer, Color inner) => SetBorderColors(outer, inner);
+		public void SetProperty(Color outer, Color inner) => SetBorderColors(outer, inner);
 
 		/// <summary>The outer colour of every side (the inner lines are kept).</summary>
 		public Color BorderColor {

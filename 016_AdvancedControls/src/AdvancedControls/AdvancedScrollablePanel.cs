@@ -50,6 +50,7 @@ namespace AdvancedControls
 		public Boolean IsScrollable { get { return ContentAutoScroll; } set { ContentAutoScroll = value; } }
 		public void EnableScrollBars(bool enabled) { HideVerticalBar = !enabled; HideHorizontalBar = !enabled; UpdateScrollBars(); }
 		public void EnableScrollDoubleBuffered(bool enabled) { DoubleBuffered = enabled; }
+		public void SetDoubleBuffered(bool enabled) { EnableScrollDoubleBuffered(enabled); }
 		public System.Drawing.Color ContentBackColor { get { return contentPanel.BackColor; } set { contentPanel.BackColor = value; } }
 		public System.Drawing.Point ContentScrollPosition { get { return ((contentPanel == null) ? AutoScrollPosition : contentPanel.AutoScrollPosition); } }
 

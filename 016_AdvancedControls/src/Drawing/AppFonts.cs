@@ -377,6 +377,11 @@ namespace Drawing
 
 		public Font DetailsLabelFont() => GetSmallFont();
 
+		// The side bar's badge counts: one digit in the 9 px bold font, two or more in the 7 px bold one
+		// (as the account widget's counter badge draws them).
+		public Font Strip_SensorText_2 => Font9Bold;
+		public Font Strip_SensorText_3 => Font7;
+
 		/// <summary>The font of an error label under an input (the login screen's error label is in the default font).</summary>
 		public Font GetErrorFont() => DefaultFont;
 

@@ -207,6 +207,15 @@ namespace Charting
         public void HandleModifierKey(System.Windows.Forms.Keys keysPressed, bool keyDown) { this.OnControlKeyState(keysPressed, keyDown); }
         public bool IsSnap2Candle() { return this.SnapModeEnabled; }
         public void SetSnapToCandle(bool snap) { this.SnapModeEnabled = snap; }
+        /// <summary>
+        /// What a volume profile is built with (the area profile passes them to the profile's
+        /// constructor in the order the chart passes its left and right profiles theirs): the
+        /// scale settings, the main window, the action processor.
+        /// </summary>
+        internal CashItemSettings RendererUpdater => this.ScaleSettings;
+        internal ChartWindow GraphicsUtil => this.MainWindow2;
+        internal ChartActionProcessor Themes => this.ActionProcessorField;
+
         public void GetTimeRange(out System.DateTime begin, out System.DateTime end) { this.GetVisibleTimeRange(out begin, out end); }
         /// <summary>
         /// The visible time range as ticks (Min = its start, Max = its end), as the object manager
@@ -219,6 +228,27 @@ namespace Charting
         public void ScrollToTime(System.DateTime time, ChartNavigation.ScrollAlignment alignment)
         {
             this.EnsureTimeVisible(time, EnsureVisibleMode.Center);
+        }
+
+        /// <summary>
+        /// Scrolls so that the bar of the time is the first bar of the main window (the back
+        /// tester's "view trade on chart"); a time before the first bar leaves the view as it is,
+        /// as EnsureTimeVisible does.
+        /// </summary>
+        public void JumpToTime(System.DateTime time, ChartNavigation.BarPosition position)
+        {
+            if (this.CurrentSeries == null)
+                return;
+            int bar = (int)this.MainWindow2.Converter.TimeToBar((decimal)time.Ticks);
+            if (bar > 0)
+                this.CheckAndSeti1((double)(bar + this.MainWindow2.VisibleBarCount - 1), false, null, null, false, false);
+        }
+
+        /// <summary>Recomputes the scales and repaints (after the back tester moved the view).</summary>
+        public void RecalcView()
+        {
+            this.RecalculateScales();
+            this.RefreshView();
         }
 
         public ChartStyles.ValueRange<double> GetVisibleTimeRange()

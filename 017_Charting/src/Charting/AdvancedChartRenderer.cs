@@ -967,13 +967,13 @@ namespace Charting
 
         private void DrawTicTac(Graphics gr, ChartWindow window, int scX, double curX, int leftBorder, int barW, ChartSeries2 cashItemSeries)
         {
-            if (!(cashItemSeries.CashItem is TimeIntervalUtils.TicTacItem historySource))
+            if (!(cashItemSeries.CashItem is Charting3.PointAndFigureSeries2 historySource))
             {
                 return;
             }
             var priceData = cashItemSeries.Bars;
 
-            double step = (double)historySource.GetBoxSize();
+            double step = (double)historySource.BoxSize;
 
             curX += leftBorder;
             for (int i = priceData.Count - 1; i >= 0; i--)

@@ -448,8 +448,9 @@ namespace Charting
             }
 
             // A bar is marked removed by storing an interval item for it in editedDates under its
-            // index, so an index already present is overwritten.
-            Charting3.BaseInterval candle = new TimeIntervalUtils.IntervalBarItem(series.CashItem.GetInterval(index));
+            // index (the bar's borders without prices: an empty bar), so an index already present
+            // is overwritten.
+            Charting3.BaseInterval candle = new Charting3.BaseInterval(series.CashItem.GetInterval(index));
             series.editedDates[index] = candle;
             this.index = -1;
             this.advancedChart.RequestRedraw();

@@ -181,6 +181,9 @@ namespace Charting
         public DataMode Kind { get => ScaleType; set => ScaleType = value; }
         public PercentConverter Ticks => RelativeScale;
         public LogConverter Bars => LogScale;
+        /// <summary>The log and percent scales under the level drawings' names.</summary>
+        public LogConverter TickScale => LogScale;
+        public PercentConverter CustomScale => RelativeScale;
 
         /// <summary>
         /// The chart's performance mode (fewer buttons and labels on the trading lines): off unless

@@ -2514,6 +2514,7 @@ namespace Charting
         public CashItemSettings drawData => Settings;
         public CashItemSettings settings => Settings;
         public CashItemSettings Scale => Settings;
+        public CashItemSettings PriceScale => Settings;
         public CashItemSettings Transforms => Settings;
         protected internal BarInfoList ProfileData;
         public BarInfoList Bars => ProfileData;

@@ -87,6 +87,12 @@ namespace Charting
         /// <summary>The window's first renderer of the type (FindRendererOfType).</summary>
         public T FindIndicator<T>() where T : ChartIndicatorBase { return FindRendererOfType<T>(); }
         public T FindElement<T>() where T : ChartIndicatorBase { return FindRendererOfType<T>(); }
+        /// <summary>
+        /// The level drawings' names (Fibonacci fans and expansion): whether the window's chart has
+        /// a main series whose price scale the levels follow, and the chart itself.
+        /// </summary>
+        public bool ChartActiveObjectsStrict => HasMainSeries;
+        public AdvancedChartControl ChartData => Chart;
 
         public class AutoscaleChoice
         {

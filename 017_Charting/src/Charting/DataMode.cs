@@ -42,7 +42,7 @@ namespace Charting
         Absolute = Regular,
         LogLinear = Logarithmic,
         LogLog = InverseLogarithmic,
-        Normal = 29,
+        Normal = Regular,
         Open = 30,
         High = 31,
         Low = 32,
@@ -62,9 +62,11 @@ namespace Charting
         candle = Regular,
         charLine = Logarithmic,
         lineBar = Relative,
-        irfDefault = 49,
-        irfTick = 50,
-        irfScale = 51,
+        // The level drawings' names of the price scale modes: plain, logarithmic, percent
+        // (relative), the modes CashItemSettings converts with.
+        irfDefault = Regular,
+        irfTick = Logarithmic,
+        irfScale = Relative,
         ckx = 52,
         gre = 53,
         absolute = 54,

@@ -16,5 +16,13 @@ namespace Charting
 
         /// <summary>The chart the toolbar stands on.</summary>
         public AdvancedChartControl m_advancedChart => _chart;
+
+        /// <summary>
+        /// The chart's tool manager asks the toolbar, as the chart's mouse processor, whether a
+        /// press belongs to it (it is dragged or under the mouse: no tool is selected then) and
+        /// whether it holds the mouse (while it is dragged no tool is hovered).
+        /// </summary>
+        public bool ContainsPoint(Point p) { return IsInteracting(p); }
+        public bool locked => _isDraggerCatched;
     }
 }

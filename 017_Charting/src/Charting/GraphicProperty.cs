@@ -294,7 +294,7 @@ namespace Charting
                 properties.Add( prop );
                 for ( int i = 0; i < dateRangeSticks.Count; i++ )
                 {
-                    prop = new ChartStyles.PropertyItem( namePrefix + ".dateRangeStick_" + i, ( __nc3ca25a93c7434f8a9ab41bd.Serializer.__n6a96c914c131c9342113c71d( dateRangeSticks[i] ) ), 3, "property.hidden" );
+                    prop = new ChartStyles.PropertyItem( namePrefix + ".dateRangeStick_" + i, ( SettingsSerializer.Serialize( dateRangeSticks[i] ) ), 3, "property.hidden" );
                     properties.Add( prop );
                 }
                 return properties;
@@ -316,7 +316,7 @@ namespace Charting
                 prop = ChartStyles.PropertyItem.__n15cc978ea4aca51199574e49( properties, namePrefix + ".dateRangeStick_" + i );
                 if ( prop != null )
                 {
-                    DateRangeStick value = __nc3ca25a93c7434f8a9ab41bd.Serializer.__nd764f84be93c8b7a75fc7d42<DateRangeStick>( prop.__n52a838dbc41e7db394fb808d().ToString() );
+                    DateRangeStick value = SettingsSerializer.Deserialize<DateRangeStick>( prop.__n52a838dbc41e7db394fb808d().ToString() );
                     // Missing or undeserializable entries are skipped, so a first load may leave
                     // fewer than two sticks and TryGetRange then fails.
                     if ( value != null )

@@ -933,27 +933,27 @@ namespace Charting {
                 // templates folder. Load reads the same path.
                 string fileName =
                     System.IO.Path.Combine(
-                        ChartStyles.__n683e5bee92d118d7adf2108c.__nf974201579455b5f7c7708e3(),
+                        Charting.AppConfig.ChartTemplatesFolder,
                         "default." + System.IO.Path.GetFileNameWithoutExtension(indicatorModule.Name) +
-                        "." + ChartStyles.__n94bdddab7c72a99f8a2f5ccd.__n16ccdc871a827267ce16722b);
-                if (ChartStyles.__n683e5bee92d118d7adf2108c.__ne094c0314587e84cd1cc62e5
+                        "." + ChartTools.DrawingSchemes.SchemeExtension);
+                if (Charting.AppConfig.SaveSettingsNode
                                                 (XmlSettingsTemplate,
                                                  fileName) == false) {
-                    __n6d2962fbb52b06bc1e11cf67.__n904b6423d57eb75ee28ab448.__n4dce790768c4e0d20435614d(
+                    Dialogs.MessageBoxes.ShowMessage(
                         ChartStyles.Localizer.__n26c95e9aacd01c8c413fba40("workspace.errorSavingFile"),
                         "Error",
-                        __n6d2962fbb52b06bc1e11cf67.__n64755e25ae5eee38f50c9df0.OK1,
-                        __n6d2962fbb52b06bc1e11cf67.__n2ed30b6f42ada15dfb1b8692.None,
+                        Dialogs.PromptButtons.OK,
+                        Dialogs.PromptIcon.None,
                         true, null, null, true);
                 }
                 else {
 
-                    __n6d2962fbb52b06bc1e11cf67.__n904b6423d57eb75ee28ab448.__n4dce790768c4e0d20435614d(
+                    Dialogs.MessageBoxes.ShowMessage(
                         ChartStyles.Localizer.__n26c95e9aacd01c8c413fba40("panel.settings.saveDefault"),
                         ChartStyles.Localizer.__n26c95e9aacd01c8c413fba40(
                             "panel.settings.Information"),
-                        __n6d2962fbb52b06bc1e11cf67.__n64755e25ae5eee38f50c9df0.OK1,
-                        __n6d2962fbb52b06bc1e11cf67.__n2ed30b6f42ada15dfb1b8692.None,
+                        Dialogs.PromptButtons.OK,
+                        Dialogs.PromptIcon.None,
                         true, null, null, true);
                 }
             }
@@ -967,15 +967,15 @@ namespace Charting {
             try {
                 string fileName =
                     System.IO.Path.Combine(
-                        ChartStyles.__n683e5bee92d118d7adf2108c.__nf974201579455b5f7c7708e3(),
+                        Charting.AppConfig.ChartTemplatesFolder,
                         "default." + System.IO.Path.GetFileNameWithoutExtension(indicatorModule.Name) +
-                        "." + ChartStyles.__n94bdddab7c72a99f8a2f5ccd.__n16ccdc871a827267ce16722b);
+                        "." + ChartTools.DrawingSchemes.SchemeExtension);
                 // Without a saved default nothing is changed and no message is shown.
                 if (!System.IO.File.Exists(fileName)) {
                     return;
                 }
                 System.Xml.XmlElement q =
-                    (System.Xml.XmlElement) ChartStyles.__n683e5bee92d118d7adf2108c.__n0a1f53dec358926f2496731a(
+                    (System.Xml.XmlElement) Charting.AppConfig.LoadSettingsNode(
                         "tool", fileName);
                 if (q != null) {
                     XmlSettingsTemplate = q;

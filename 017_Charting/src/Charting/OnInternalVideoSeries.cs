@@ -91,7 +91,7 @@ namespace Charting
 		}
     }
 
-	public class ExtraDataSeries : ChartSeries2
+	public partial class ExtraDataSeries : ChartSeries2
 	{
 		public ExtraDataSeries(CashItem newCashItem, DateTime from, DateTime to, CashItemSettings settings, RangeKind customRange) : base(newCashItem, from, to, settings, customRange, true, null, false)
 		{

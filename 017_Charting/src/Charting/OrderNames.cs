@@ -139,6 +139,10 @@ namespace Charting
         public bool isSlTradeEmpty() => IsNoStopLoss();
         public bool isTpTradeEmpty() => IsNoTakeProfit();
         public bool IsNoTrailingStop() => owner == null || !owner.HasSlTrailingStop;
+        /// <summary>The scalper tools' reads: a take profit is set, the stop loss trails, the stop loss is kept as a price.</summary>
+        public bool HasTakeProfit() => !IsNoTakeProfit();
+        public bool IsTrailing() => !IsNoTrailingStop();
+        public bool IsFixedPrice() => isSlCalcByPriceDistance();
 
         /// <summary>The stop-loss sits at the open price.</summary>
         public bool IsSlBreakeven() => owner != null && owner.HasSL && owner.StopLoss == BasePrice;

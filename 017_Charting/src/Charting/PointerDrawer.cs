@@ -54,6 +54,8 @@ namespace Charting
             return Rectangle.FromLTRB(Math.Min(r.Left, r.Right), Math.Min(r.Top, r.Bottom), Math.Max(r.Left, r.Right), Math.Max(r.Top, r.Bottom));
         }
 
+        public static Rectangle NormalizeRect(Rectangle r) { return Normalize(r); }
+
         /// <summary>
         /// A cluster cell's colour: green where buyers dominate, red where sellers do, its
         /// opacity growing with the cell's share of the largest volume from minAlpha to opaque;

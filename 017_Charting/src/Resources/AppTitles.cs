@@ -41,6 +41,12 @@ namespace Resources
         /// <summary>The broker's withdrawal page (its branding rule; empty when the broker has none).</summary>
         public static string WithdrawalUrl() { return global::Charting.ActiveTradeManager.WithdrawUrl; }
 
+        /// <summary>
+        /// The XML namespace the back-test result files are written under: a fixed name of the
+        /// program's own (readers find the header element by its name).
+        /// </summary>
+        public static string GetReportNamespace() { return "urn:backtest-report"; }
+
         /// <summary>The open-file filter of the table import (CSV files).</summary>
         public static string TextOpenFileFilter => global::Charting.ActiveTradeManager.CsvFileFilter;
 

@@ -88,6 +88,17 @@ namespace TooltipTypes
 
         #region The same under the names the panels and screens use
 
+        /// <summary>
+        /// The tip of the control as the main window's status box shows it: the tip window has one
+        /// (the default) background; with copyToClipboard the text is also put on the clipboard.
+        /// </summary>
+        public void ShowTooltip(Control control, string text, bool defaultBackgroundStyle, bool copyToClipboard)
+        {
+            if (copyToClipboard && !string.IsNullOrEmpty(text))
+                Clipboard.SetText(text);
+            SetToolTip(control, text, false, false);
+        }
+
         public void SetTooltip(Control control, string text, bool showImmediate, bool forceShow)
         {
             SetToolTip(control, text, showImmediate, forceShow);

@@ -60,5 +60,11 @@ namespace AlgorithmSettings
         /// Algorithm data range for context mode
         /// </summary>
         public AlgorithmDataRange? DataRange { get => dataRange; set => dataRange = value; }
+
+        // The gainers/losers panel's names, as the decoder maps the record: its Comment is the exchange
+        // (Market), its Description the currency (Category), its Rank the behaviour.
+        public string Exchange => Market;
+        public Behavior Behavior => GainersLosersMode;
+        public string Currency => Category;
     }
 }

@@ -210,5 +210,14 @@ namespace Algorithms
 
             return value;
         }
+
+        // The names the algorithm panels (gainers/losers) use for the lookups and the subscription above.
+        public List<AlgorithmInfo> GetAllAlgorithmObjects(AlgorithmType algorithmType) => GetAlgorithmsByType(algorithmType);
+
+        public AlgorithmInfo GetAlgorithmObject(long algorithmId) => GetAlgorithm(algorithmId);
+
+        public void AttachAlgorithmMessageProcessor(IMessageHandler subscriber, long algorithmId) => Subscribe(subscriber, algorithmId);
+
+        public void DetachAlgorithmMessageProcessor(IMessageHandler subscriber, long algorithmId) => Unsubscribe(subscriber, algorithmId);
     }
 }

@@ -29,6 +29,15 @@ namespace Algorithms
 
         public long Key => Id;
 
+        // The gainers/losers panel's names.
+        public long InstanceId => Id;
+
+        public string GetAlgorithmName() => Name;
+
+        public AlgorithmType GetAlgorithmType() => Type;
+
+        public List<AlgorithmDataRange> GetDataRanges() => DataRanges;
+
         public AlgorithmInfo(long AlgorithmId, AlgorithmType AlgorithmType, string AlgorithmName, AlgorithmStatus AlgorithmStatus)
         {
             Id = AlgorithmId;

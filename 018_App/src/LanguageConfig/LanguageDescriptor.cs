@@ -23,6 +23,9 @@ namespace LanguageConfig
 			// Language codes of 100 and above are treated as custom languages.
 			return ((int)(lang) >= 100); // checking if the lang is a e-language
 		}
+		// A language the program compiles from source (the custom languages, C# among them): the builder makes a
+		// ScriptModule for it, as Solution.AddModule does.
+		public static bool IsScriptLanguage(ProgramLanguage lang) => IsCustomLanguage(lang);
 		public static bool IsMikaelNov(ProgramLanguage lang)
 		{
 			return lang == ProgramLanguage.MIKAEL_NOV; // checking if the processed lang is MikaelNov

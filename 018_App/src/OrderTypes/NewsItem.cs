@@ -10,7 +10,7 @@ namespace OrderTypes
 	/// One news entry of a connection, as the server sends it (NewsMessage). The route is the one
 	/// named by the message's source; news of a route reach the listeners subscribed to it.
 	/// </summary>
-	public class NewsItem : DataCacheBusinessObject
+	public partial class NewsItem : DataCacheBusinessObject
 	{
 		public int NewsId;
 		public int Impact = -1;

@@ -23,6 +23,9 @@ namespace TradeHistory
 		public com.TalnoNor.Trading.cache.Rules GetFunctionControl() { return Rules; }
 		public com.TalnoNor.Trading.cache.Rules RulesProvider() { return Rules; }
 
+		/// <summary>The server's number format (its DOUBLE_FORMAT rule, the one Utils.ResolveDoubleFormat applies); null when unset.</summary>
+		public string GetNumberFormat() { return Rules?.GetRuleValue("DOUBLE_FORMAT", null); }
+
 		/// <summary>The connection's base currency under the names the panels read it by (BaseCurrency).</summary>
 		public string DefaultCurrency { get { return BaseCurrency; } }
 		public string MAIN_CURRENCY { get { return BaseCurrency; } }
@@ -36,6 +39,7 @@ namespace TradeHistory
 		public Asset AssetByName(string name) { return FindAssetByName(name); }
 		public Asset GetAsset(string name) { return FindAssetByName(name); }
 		public Asset GetAssetById(int id) { return FindAsset(id); }
+		public Asset GetAsset(int id) { return FindAsset(id); }
 		public Asset GetRegisteredAsset(int id) { return FindAsset(id); }
 
 		/// <summary>
@@ -64,6 +68,23 @@ namespace TradeHistory
 
 		/// <summary>The connection's algorithm store (market consensus, heatmap, high/low lists).</summary>
 		public Algorithms.AlgorithmCache AlgorithmCache { get { return marketDepthCache; } }
+		public Algorithms.AlgorithmCache AlgorithmsCache { get { return marketDepthCache; } }
+
+		/// <summary>The connection's news feeds (subscriptions, feed names, history).</summary>
+		public NewsSubscriptions News { get { return tradeSessionManager; } }
+
+		// The orders panel's subscriptions, on the connection's book: a position's take-profit / stop-loss
+		// order added or removed, and an order's state changed.
+		public void AddTakeOrderAddedHandler(System.Action<DataCache2, OrderTypes.Position2> handler) { OpenOrdersCache?.AddTakeProfitAddedHandler(handler); }
+		public void RemoveTakeOrderAddedHandler(System.Action<DataCache2, OrderTypes.Position2> handler) { OpenOrdersCache?.RemoveTakeProfitAddedHandler(handler); }
+		public void AddTakeOrderRemovedHandler(System.Action<DataCache2, OrderTypes.Position2> handler) { OpenOrdersCache?.AddTakeProfitRemovedHandler(handler); }
+		public void RemoveTakeOrderRemovedHandler(System.Action<DataCache2, OrderTypes.Position2> handler) { OpenOrdersCache?.RemoveTakeProfitRemovedHandler(handler); }
+		public void AddStopOrderAddedHandler(System.Action<DataCache2, OrderTypes.Position2> handler) { OpenOrdersCache?.AddStopLossAddedHandler(handler); }
+		public void RemoveStopOrderAddedHandler(System.Action<DataCache2, OrderTypes.Position2> handler) { OpenOrdersCache?.RemoveStopLossAddedHandler(handler); }
+		public void AddStopOrderRemovedHandler(System.Action<DataCache2, OrderTypes.Position2> handler) { OpenOrdersCache?.AddStopLossRemovedHandler(handler); }
+		public void RemoveStopOrderRemovedHandler(System.Action<DataCache2, OrderTypes.Position2> handler) { OpenOrdersCache?.RemoveStopLossRemovedHandler(handler); }
+		public void AddOrderChangedHandler(System.Action<DataCache2, OrderTypes.ProtectiveOrder> handler) { positionOrderCache?.AddOrderChangedHandler(handler); }
+		public void RemoveOrderChangedHandler(System.Action<DataCache2, OrderTypes.ProtectiveOrder> handler) { positionOrderCache?.RemoveOrderChangedHandler(handler); }
 
 		/// <summary>The connection's user groups (the registry the server's group messages fill).</summary>
 		public OrderTypes.GroupRegistry UserGroups() { return OrderCache; }
@@ -77,11 +98,14 @@ namespace TradeHistory
 		public App.Alerts.QuoteController QuoteSource { get { return quoteController; } }
 
 		public DataCache2 GetUsers() { return this; }
+		public DataCache2 GetUserManager() { return this; }
 		public User GetCurrentUser() { return LoginInfo?.CurrentUser; }
+		public User CurrentUser() { return GetCurrentUser(); }
 
 		/// <summary>The connection's login session (who is logged in).</summary>
 		public OrderTypes.LoginSession GetCurrentSession() { return LoginInfo; }
 		public OrderTypes.LoginSession GetLoginInfo() { return LoginInfo; }
+		public OrderTypes.LoginSession GetAccountInfo() { return LoginInfo; }
 
 		public IAccountRepository GetAccounts() { return AccountCache; }
 		public IAccountRepository Accounts() { return AccountCache; }
@@ -94,6 +118,12 @@ namespace TradeHistory
 
 		public IRouteProvider GetRoutes() { return RouteCache; }
 		public IRouteProvider GetRouteCache() { return RouteCache; }
+		public IRouteProvider Routes() { return RouteCache; }
+		public IRouteProvider GetRoutesCache() { return RouteCache; }
+
+		/// <summary>The user logged in on this connection (= GetCurrentUser) and an account of the connection by its id.</summary>
+		public User GetActiveUser() { return GetCurrentUser(); }
+		public com.TalnoNor.Trading.cache.Account FindAccount(string id) { return AccountCache?.FindAccount(id); }
 
 		/// <summary>
 		/// The connection (session) the data cache talks to the server through; null while not

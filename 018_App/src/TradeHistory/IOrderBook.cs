@@ -77,5 +77,27 @@ namespace TradeHistory
 		/// </summary>
 		void Refresh();
 		bool IsSlOrTpOrder(ProtectiveOrder order);
+
+		// The events above under the subscription names of the scalper's mouse-trading column (see
+		// OrderBookHandlers): orders placed or changed, orders removed, positions opened, updated and
+		// closed, and a position's take-profit / stop-loss order added or removed.
+		void AddOrderUpdatedHandler(Action<DataCache2, ProtectiveOrder> handler);
+		void RemoveOrderUpdatedHandler(Action<DataCache2, ProtectiveOrder> handler);
+		void AddOrderRemovedHandler(OrderEventHandler handler);
+		void RemoveOrderRemovedHandler(OrderEventHandler handler);
+		void AddPositionAddedHandler(PositionEventHandler handler);
+		void RemovePositionAddedHandler(PositionEventHandler handler);
+		void AddPositionUpdatedHandler(PositionEventHandler handler);
+		void RemovePositionUpdatedHandler(PositionEventHandler handler);
+		void AddPositionRemovedHandler(OrderUpdateHandler handler);
+		void RemovePositionRemovedHandler(OrderUpdateHandler handler);
+		void AddTakeProfitAddedHandler(Action<DataCache2, Position2> handler);
+		void RemoveTakeProfitAddedHandler(Action<DataCache2, Position2> handler);
+		void AddTakeProfitRemovedHandler(Action<DataCache2, Position2> handler);
+		void RemoveTakeProfitRemovedHandler(Action<DataCache2, Position2> handler);
+		void AddStopLossAddedHandler(Action<DataCache2, Position2> handler);
+		void RemoveStopLossAddedHandler(Action<DataCache2, Position2> handler);
+		void AddStopLossRemovedHandler(Action<DataCache2, Position2> handler);
+		void RemoveStopLossRemovedHandler(Action<DataCache2, Position2> handler);
 	}
 }

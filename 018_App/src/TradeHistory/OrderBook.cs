@@ -10,7 +10,7 @@ namespace TradeHistory
 	/// each connection's order cache in turn, lists are joined, and the events of every connection
 	/// attached to it are passed on.
 	/// </summary>
-	public class OrderBook : IOrderBook
+	public partial class OrderBook : IOrderBook
 	{
 		private readonly TradingDataManager manager;
 

@@ -32,7 +32,7 @@ using LorbeVik.Cache.Routes;
 
 namespace TradeHistory
 {
-  public class PositionOrderCache : IOrderBook
+  public partial class PositionOrderCache : IOrderBook
   {
     private const double Epsilon = 1E-09;
     private readonly DataCache2 dataCache;

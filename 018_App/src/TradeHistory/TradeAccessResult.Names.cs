@@ -9,6 +9,9 @@ namespace TradeHistory
     /// </summary>
     public partial class TradeAccessResult
     {
+        /// <summary>Reads the reasons' texts again (LoadReasonMessages), as the main window does after the language changes.</summary>
+        public static void ResetCache() => LoadReasonMessages();
+
         public static TradeAccessResult Success() => CreateAllowed();
         public static TradeAccessResult Successfully() => CreateAllowed();
         public static TradeAccessResult DefaultTrue() => CreateAllowed();

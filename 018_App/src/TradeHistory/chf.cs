@@ -173,7 +173,7 @@ namespace TradeHistory
 		}
 	}
 
-	public class NewsSubscriptions : IDisposable
+	public partial class NewsSubscriptions : IDisposable
 	{
 		public const int AllRoutes = -1;
 

@@ -967,7 +967,7 @@ namespace App.Alerts
                 isValid = false;
                 applyAlertTooltip = Localizer.GetString("screen.Alerts.AddAlert.PlaceOrderError.Tooltip");
             }
-            else if (alert.Settings.GetAlertType() == AlertType.Volume && alert.Instrument.InstrType == InstrumentTypeEnum.ccy)
+            else if (alert.Settings.GetAlertType() == AlertType.Volume && alert.Instrument.InstrType == InstrumentTypeEnum.FOREX)
             {
                 isValid = false;
                 applyAlertTooltip = Localizer.GetString("screen.Alerts.AddAlert.InstrumentTypeError.Tooltip");
@@ -982,7 +982,7 @@ namespace App.Alerts
                 isValid = false;
                 applyAlertTooltip = Localizer.GetString("screen.Alerts.AddAlert.ExpirationError.Tooltip");
             }
-            else if (alert.Instrument.InstrType == InstrumentTypeEnum.baskettrading)
+            else if (alert.Instrument.InstrType == InstrumentTypeEnum.PORTFOLIO)
             {
                 isValid = false;
                 applyAlertTooltip = Localizer.GetString("screen.Alerts.AddAlert.SyntheticInstrumentError.Tooltip");

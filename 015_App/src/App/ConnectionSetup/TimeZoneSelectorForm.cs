@@ -4,6 +4,8 @@ using System.ComponentModel;
 
 using System.Windows.Forms;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
+// A row of the selector's grid offering one time zone.
+using TimeZoneItem = Screens.TimeZoneTable;
 
 namespace App.ConnectionSetup {
     public partial class TimeZoneSelectorForm : AdvancedForm {

@@ -25,6 +25,21 @@ namespace App.DividendsCalendar
         private static int nextId;
         private readonly string itemId;
         public string ItemId { get => itemId; }
+
+        /// <summary>
+        /// The row passes the calendar's exchange / day filter: kept as the item's filter state and put
+        /// on its table row at once.
+        /// </summary>
+        public bool Visible
+        {
+            get { return FilterVisible; }
+            set
+            {
+                FilterVisible = value;
+                if (Row != null)
+                    Row.Visible = value;
+            }
+        }
         public DividendsRow(InstrumentsCache instrumentsCache, __n162bae62d219b375fa2ecb22.DividendsItem dividendsItem, Core2.SessionSettings sessionSettings) : base(sessionSettings)
         {
             // Ids count up from zero per process run and are never reused, even after a row is

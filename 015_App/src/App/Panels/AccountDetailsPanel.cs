@@ -35,6 +35,7 @@ using ThemeImageScale = App.Runtime.ScaleMode;
 using PropertySerializer = Charting.JsonFallbackParser;
 using AccountAdditionalInfoItem = OrderTypes.ValueInfoItem;
 using AccountsGroupItem = OrderTypes.MamAccountSettings;
+using DockPanel = TalnoNor.Workspaces.Workspace;
 
 namespace App.Panels {
     using AccountGroup = OrderTypes.AccountGroup;

@@ -116,7 +116,7 @@ namespace App.Panels
         }
 
         /// <summary>The same popup menu under the fixed income panel's name (it adds its items after BuildPopupMenu and gives it to its table's rows).</summary>
-        protected ChartActionToolStrip PopupMenu
+        protected internal ChartActionToolStrip PopupMenu
         {
             get { return popupMenu; }
             set { popupMenu = value; }

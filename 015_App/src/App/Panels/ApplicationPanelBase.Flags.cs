@@ -72,6 +72,8 @@ namespace App.Panels
         // The same two under the names the popup panels use (TotalPanel's constructor takes the same steps).
         protected bool IsLoading { get { return IsInitializing; } set { IsInitializing = value; } }
         protected bool HasDefaultSettings { get { return HasSavedSettings; } }
+        /// <summary>The same flag under the name the account details widget sets around its popup's first populate.</summary>
+        public bool IsLoadingSettings { get { return IsInitializing; } set { IsInitializing = value; } }
 
         /// <summary>The header's buttons under the names the popup panels use (= the Allow flags the header reads).</summary>
         public virtual bool MaximizeButtonVisible { get { return AllowMaximize; } set { AllowMaximize = value; } }

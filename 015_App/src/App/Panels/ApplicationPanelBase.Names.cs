@@ -270,5 +270,11 @@ namespace App.Panels
         {
             get { return this; }
         }
+
+        /// <summary>The same content host under its hashed name (the time and sales and aggressor balance panels zero its Padding).</summary>
+        protected internal System.Windows.Forms.Control zep
+        {
+            get { return this; }
+        }
     }
 }

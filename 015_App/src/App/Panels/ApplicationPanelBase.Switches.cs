@@ -96,5 +96,38 @@ namespace App.Panels
         public bool ToolBarAllowMoving { get; set; }
         public bool topToolStrip { get; set; }
         public bool useFilterBox { get; set; }
+            // Under other owners' panels' names: the link, settings-button and header switches this base has.
+        public bool AccountLinkingEnabled { get { return AccountLinkEnabled; } set { AccountLinkEnabled = value; } }
+        public bool SymbolLinkingEnabled { get { return SymbolLinkEnabled; } set { SymbolLinkEnabled = value; } }
+        public bool SupportsSymbolLinking { get { return AllowSymbolLinking; } set { AllowSymbolLinking = value; } }
+        public bool ShowLinking { get { return ShowLinkButton; } set { ShowLinkButton = value; } }
+        public bool HasSettingsButton { get { return ShowSettingsButton; } set { ShowSettingsButton = value; } }
+        public bool ShowInstrumentInName { get { return ShowInstrumentInHeader; } set { ShowInstrumentInHeader = value; } }
+        public bool IsBorderless { get { return !ShowBorder; } set { ShowBorder = !value; } }
+
+        // The same kind of set-once switches on the chart, ladder, market depth, positions, orders, trading
+        // central and builder panels; nothing of the base reads them.
+        public bool Activable { get; set; }
+        public bool AllowsFilter { get; set; }
+        public bool AllowSymbolChange { get; set; }
+        public bool AllowTemplates { get; set; }
+        public bool InitializeInBackground { get; set; }
+        public bool IsContextMenuHidden { get; set; }
+        public bool IsItModal { get; set; }
+        public bool IsMenuStripItemLastState { get; set; }
+        public bool IsUsingSlpTPColumnColors { get; set; }
+        public bool m_mouseZoomEnabled { get; set; }
+        public bool m_panelLockable { get; set; }
+        public bool m_showIcons { get; set; }
+        public bool m_showTradePanel { get; set; }
+        public bool OrderFindOnMarket { get; set; }
+        public bool RenderToBitmap { get; set; }
+        public bool RestoreLayoutOnLoad { get; set; }
+        public bool ShowOrderPanel { get; set; }
+        public bool ShowPanelIcon { get; set; }
+        public bool ShowSymbolLookup { get; set; }
+        public bool ShowTradeButtons { get; set; }
+        public bool SupportResizeNoData { get; set; }
+        public bool SupportsTemplates { get; set; }
     }
 }

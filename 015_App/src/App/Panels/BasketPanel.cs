@@ -163,10 +163,10 @@ namespace App.Panels
                 {
                     // Columns 13 and 25 are the Place and Remove button columns; their icons are
                     // themed bitmaps and must be fetched again after a theme switch.
-                    row.Cells[13, true].Style.Image = theme.GetBitmap("common_icons.16x16_icon_place_default.png", BitmapKind.Themed);
-                    row.Cells[13, true].Style.HoverImage = theme.GetBitmap("common_icons.16x16_icon_place_hover.png", BitmapKind.Themed);
-                    row.Cells[25, true].Style.Image = theme.GetBitmap("common_icons.16x16_icon_remove_default.png", BitmapKind.Themed);
-                    row.Cells[25, true].Style.HoverImage = theme.GetBitmap("common_icons.16x16_icon_remove_hover.png", BitmapKind.Themed);
+                    row.Cells[13, true].Style.Image = theme.GetBitmap("common_icons.16x16_icon_place_default.png", App.Runtime.ScaleMode.Default);
+                    row.Cells[13, true].Style.HoverImage = theme.GetBitmap("common_icons.16x16_icon_place_hover.png", App.Runtime.ScaleMode.Default);
+                    row.Cells[25, true].Style.Image = theme.GetBitmap("common_icons.16x16_icon_remove_default.png", App.Runtime.ScaleMode.Default);
+                    row.Cells[25, true].Style.HoverImage = theme.GetBitmap("common_icons.16x16_icon_remove_hover.png", App.Runtime.ScaleMode.Default);
                     UpdateSideColor(row);
                 }
 
@@ -2161,8 +2161,8 @@ namespace App.Panels
                             style = new CellStyle
                                     {
                                         Format = 174,
-                                        Image = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_place_default.png", BitmapKind.Themed),
-                                        HoverImage = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_place_hover.png", BitmapKind.Themed)
+                                        Image = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_place_default.png", App.Runtime.ScaleMode.Default),
+                                        HoverImage = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_place_hover.png", App.Runtime.ScaleMode.Default)
                                     };
                             var orderAllowed = false;
                             account = _app.FeatureFlags.Accounts.GetByName(order.GetAccountName());
@@ -2589,9 +2589,9 @@ namespace App.Panels
 
                 var account = _app.FeatureFlags.Accounts.GetByName(item.Order.GetAccountName());
                 if (account != null && ((DataCacheBusinessObject) account).DataCache != null &&
-                    ((DataCacheBusinessObject) account).DataCache.ClientPermissions() != null)
+                    ((DataCacheBusinessObject) account).DataCache.GetPermissions() != null)
                 {
-                    var isAllowedStops = ((DataCacheBusinessObject) account).DataCache.ClientPermissions().IsAllowed("FUNCTION_SLTP", account);
+                    var isAllowedStops = ((DataCacheBusinessObject) account).DataCache.GetPermissions().IsAllowed("FUNCTION_SLTP", account);
                     stopLossAllowed = Utils.IsStopLossAllowed(item.GetCurrentInstrument(), account) && isAllowedStops;
                     takeProfitAllowed = Utils.IsTakeProfitAllowed(item.GetCurrentInstrument(), account) && isAllowedStops;
                 }
@@ -2645,9 +2645,9 @@ namespace App.Panels
                 bool trailingAllowed;
                 var account = session.FeatureFlags.Accounts.GetByName(item.Order.GetAccountName());
                 if (account != null && ((DataCacheBusinessObject) account).DataCache != null &&
-                    ((DataCacheBusinessObject) account).DataCache.ClientPermissions() != null)
+                    ((DataCacheBusinessObject) account).DataCache.GetPermissions() != null)
                 {
-                    trailingAllowed = ((DataCacheBusinessObject) account).DataCache.ClientPermissions().IsAllowed("FUNCTION_TRAILING_STOP", account);
+                    trailingAllowed = ((DataCacheBusinessObject) account).DataCache.GetPermissions().IsAllowed("FUNCTION_TRAILING_STOP", account);
                 }
                 else
                 {

@@ -434,7 +434,7 @@ namespace App.Panels
 				fo.FilterLists.Add(new ConditionGroup());
 				// Rows whose column 5 equals the Outcome direction get a yellow background on
 				// column 2, which makes outgoing messages stand out from incoming ones.
-				fo.FilterLists[0].Conditions.Add(new ColumnCondition(5, ConditionOperator.Equal, FulLogMessageDirection.Outcome.ToString()));
+				fo.FilterLists[0].Conditions.Add(new ColumnCondition(5, ConditionOperator.Equal, FulLogMessageDirection.Output.ToString()));
 				var comp = new ColoringAlert(fo);
 				comp.BackColor = Color.FromArgb(255, 255, 170);
 				comp.ColumnIndexes.Add(2);
@@ -685,7 +685,7 @@ namespace App.Panels
 					// entry with count 1 and its size, and later ones add to it. For example,
 					// three incoming messages of 100, 40 and 60 bytes give a count of 3 and a
 					// total of 200.
-					if (this.statisticsEnabled && msg.Direction == FulLogMessageDirection.Income)
+					if (this.statisticsEnabled && msg.Direction == FulLogMessageDirection.Input)
 					{
 						MessageStatistics entry = null;
 						// The lookup and the insert are two separate steps, and the counters are

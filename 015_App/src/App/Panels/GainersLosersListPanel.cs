@@ -2,6 +2,11 @@ namespace App.Panels
 {
     using InstrumentCache = App.DataSource.InstrumentCache;
     using GroupRow = QuickTableControls.GroupRow;
+    using IAlgorithmPanel = Algorithms.IMessageHandler;
+    using AlgorithmMessage = App.Alerts.AlgorithmBaseMessage;
+    using AlgorithmDataMessage = App.Alerts.AlgorithmListMessage;
+    using GainersLosersData = AlgorithmSettings.GainersLosersParameters;
+    using Algorithm2 = Algorithms.AlgorithmInfo;
     using Accounts;
     using AccountLookup;
     using AccountSelection;

@@ -25,6 +25,9 @@ using SymbolMaps;
 using LorbeVik.Cache.Instruments;
 using AppContext = Core2.AppContext;
 using InstrumentList = Trading.CustomLists.CustomList;
+// The algorithm panels' message interface (as GainersLosersListPanel names it) and its message.
+using IAlgorithmPanel = Algorithms.IMessageHandler;
+using AlgorithmMessage = App.Alerts.AlgorithmBaseMessage;
 
 namespace App.Panels
 {
@@ -107,7 +110,7 @@ namespace App.Panels
         }
 
 
-        public void ProcessMessage(OffsetMode.Message message)
+        public void ProcessMessage(AlgorithmMessage message)
         {
         }
 

@@ -29,6 +29,10 @@ using LorbeVik.Cache.Instruments;
 
 using InstrumentDesc = Trading.Orders.IInstrument;
 using ThemeRenderer = Core2.MenuRenderer;
+using IAlgorithmPanel = Algorithms.IMessageHandler;
+using EventNotification = App.Alerts.AlgorithmBaseMessage;
+using BusinessEventNotification = App.Alerts.AlgorithmHighLowMessage;
+using Algorithm2 = Algorithms.AlgorithmInfo;
 
 namespace App.Panels
 {

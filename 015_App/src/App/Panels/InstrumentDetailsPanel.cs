@@ -8,6 +8,7 @@ using RssManagement;
 using LorbeVik.Cache.Instruments;
 
 using AppContext = Core2.AppContext;
+using InstrumentSortType = SymbolOptions.SymbolOptions2;
 
 namespace App.Panels
 {

@@ -31,6 +31,7 @@ using TradingMode = com.TalnoNor.Trading.cache.TradingMode;
 using Utils = com.TalnoNor.Trading.util.Utils;
 using VerticalPanelDataProviderItem = com.TalnoNor.Trading.controls.cache.VerticalPanelDataProviderItem;
 using CouponCycle = Trading.Orders.CouponCycleKind;
+using InstrumentSortType = SymbolOptions.SymbolOptions2;
 
 using ILocalizableControl = Charting.ILocalizable;
 using ISkinnableControl = Resources.IThemeable;

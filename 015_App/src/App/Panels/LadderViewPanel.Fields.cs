@@ -22,5 +22,8 @@ namespace App.Panels
 		private ToolStripMenuItem prevSettlementPricePopup;
 		private ToolStripMenuItem settlementPricePopup;
 		private ToolStripMenuItem dayHighLowPopup;
+
+		// The panel's hotkey actions (GetActions), as the orders and positions panels keep theirs.
+		private System.Collections.Generic.List<AccountSelection.ActionInfo> actions;
 	}
 }

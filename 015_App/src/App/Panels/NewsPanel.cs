@@ -21,11 +21,12 @@ using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.util;
 using GridRow = QuickTableControls.TableRow;
+using NewsRecord = OrderTypes.NewsItem;
 
 namespace App.Panels
 {
 	[ScreenName("NewsPanel")]
-	public partial class NewsPanel : ApplicationPanelBase, NamedPanel, Core2.INewsListener
+	public partial class NewsPanel : ApplicationPanelBase, NamedPanel, TradeHistory.INewsListener
 	{
 		private void InitializeComponent()
 		{

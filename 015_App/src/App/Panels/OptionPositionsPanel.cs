@@ -25,7 +25,7 @@ namespace App.Panels
     /// cache, not from the shared session positions.
     /// </summary>
     [ScreenName("OptionPositionsPanel")]
-    public class OptionPositionsPanel : PositionsPanel
+    public class OptionPositionsPanel : Positions.PositionsPanel
     {
         private OptionTrader _optionTrader;
 

@@ -239,7 +239,7 @@ namespace App.Panels
 
 		private void OpenSettings(object sender, EventArgs e)
 		{
-			ActionRegistry.ActionDispatcher.aetm("ENVIROMENT_SETTINGS", "property.Rss");
+			ActionRegistry.ActionDispatcher.Execute("ENVIROMENT_SETTINGS", "property.Rss");
 		}
 
 		/// <summary>

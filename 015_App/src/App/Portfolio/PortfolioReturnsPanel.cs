@@ -11,6 +11,7 @@ namespace App.Portfolio {
     using Core2;
     using EnumHelper;
     using PortfolioCharting;
+    using ChartDataState = PortfolioCharts.NoDataState;
     using QuickTableControls;
     using Resources;
     using System;

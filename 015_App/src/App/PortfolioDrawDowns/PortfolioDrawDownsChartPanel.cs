@@ -39,7 +39,7 @@ namespace App.PortfolioDrawDowns
 			ShowTitle      = false;
 			IsInitialized  = false;
 			Visible        = true;
-			CanClose       = true;
+			AllowClose     = true;
 			ShowLotsInAmounts = true;
 			Floating       = false;
 			HasHeader      = false;

@@ -52,6 +52,11 @@ namespace Trading.Orders
         // ---- account ----
 
         /// <summary>The account (or, for a group order, the group's accounts) the order goes to, by login.</summary>
+        /// <summary>
+        /// The id of the order or position the new order is bound to (the ticket's ExternalId, which the order
+        /// request carries in that place; "-1" is sent when it is empty), as the alert's order keeps it.
+        /// </summary>
+        public void ZQgB(string boundOrderId) { ExternalId = boundOrderId; }
         public void SetAccountLogin(string login) { AccountName = login; }
         public void SetAccount(string login) { AccountName = login; }
         public string GetAccountLogin() => AccountName;

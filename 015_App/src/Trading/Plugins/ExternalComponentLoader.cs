@@ -332,6 +332,27 @@ namespace Trading.Plugins
             return GetComponentInstance(component.Constructor);
         }
 
+        /// <summary>A plug-in panel of that name is loaded (the panel factory asks before its own panels run out).</summary>
+        internal bool IsExternalPanel(string name)
+        {
+            return !string.IsNullOrEmpty(name) && FindExternalComponent(name) != null;
+        }
+
+        /// <summary>
+        /// A new panel of the plug-in component of that name (the panel factory's CreateExternalPanel over a fresh
+        /// instance of the component). The factory passes an empty string as the last argument; nothing is taken
+        /// from it.
+        /// </summary>
+        internal ExternalComponentPanel CreateExternalPanel(string name, bool populate, bool show, string unused)
+        {
+            IExternalComponent component = GetComponent(name);
+            if (component == null || PanelManager.Instance == null)
+            {
+                return null;
+            }
+            return PanelManager.Instance.CreateExternalPanel(component, populate, show);
+        }
+
         internal Dictionary<ToolStripMenuItem, bool> BuildMainMenuItems()
         {
             Dictionary<ToolStripMenuItem, bool> dictionary = new Dictionary<ToolStripMenuItem, bool>();

@@ -40,6 +40,8 @@ namespace App.Runtime {
         public SolidBrush GetConnectedBrush() { return ConnectionStatusConnectedBrush; }
         public SolidBrush GetDisconnectedBrush() { return ConnectionStatusDisconnectedBrush; }
         public SolidBrush GetReconnectingBrush() { return ConnectionStatusReconnectingBrush; }
+        // The ping figure beside the connection state, in the text colour the older status panel draws it with.
+        public SolidBrush GetPingBrush() { return TextBoxForegroundBrush; }
 
         /// <summary>An input's border while focused (active), and while its value is in error.</summary>
         public Pen GetFocusPen() { return InputBorderActivePen; }

@@ -1,6 +1,9 @@
 using System.Windows.Forms;
 using System.Drawing;
 using Charting;
+// The rubber band's rectangle is normalized by the chart's drawing helper (PointerDrawer.Normalize, the same
+// rectangle with a positive width and height).
+using ChartDrawingUtils = Charting.PointerDrawer;
 
 namespace App.CumulativeCharts
 {

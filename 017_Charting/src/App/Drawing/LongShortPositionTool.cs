@@ -8,6 +8,8 @@ using App.CumulativeCharts;
 using Charting;
 using ChartTools;
 using PositionCalculator = ChartTools2.PositionCalculator;
+// The instrument with its data cache (its assets), as the chart settings name it.
+using CacheInstrument = Trading.Orders.CachedInstrument;
 namespace App.Drawing
 {
     // The shared text layouts, and the chart's drawing helpers (017 Assets, not App.Assets).

@@ -492,5 +492,10 @@ namespace App.Alerts
         /// </summary>
         public System.Nullable<int> SortOrder;
         public System.Collections.Generic.List<AlgorithmSettings.GainersLosersParameters> Legs { get => legs; set => legs = value; }
+
+        // The gainers/losers panel's names: the list's items (Legs) and how many of each side it shows (SortOrder,
+        // the decoder's FieldAlgorithmTop).
+        public System.Collections.Generic.List<AlgorithmSettings.GainersLosersParameters> DataItems => Legs;
+        public System.Nullable<int> TopCount => SortOrder;
     }
 }

@@ -9,7 +9,7 @@ namespace CommonLib.ExternalLinks
     /// address and kind, as the external-link message sends them. The link cache keeps them by id.
     /// </summary>
     [Obfuscation(ApplyToMembers = true, Exclude = true)]
-    public class ExternalLinkBase
+    public partial class ExternalLinkBase
     {
         [JsonProperty("id")]
         public long Id { get; protected set; }

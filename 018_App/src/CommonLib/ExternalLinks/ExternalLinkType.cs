@@ -14,6 +14,8 @@ namespace CommonLib.ExternalLinks
 		TradingCentral,
 		AutochartistRP,
 		AutochartistIframe,
-		ITChartAdvanced
+		ITChartAdvanced,
+		// The browser panel's name of the link opened by a POST with the user's token and language.
+		POST = LinkTokenLang
 	}
 }

@@ -22,7 +22,9 @@ namespace Runtime.Shared
 		/// <summary>Any language: a module info that holds for every language.</summary>
 		All = -2,
 		/// <summary>No script language: a file the editor shows with plain-text colouring (never stored).</summary>
-		PlainText = -3
+		PlainText = -3,
+		/// <summary>The editor's name of EasyLanguage (EL).</summary>
+		BasicEL = EasyLanguage
 	}
 
     /// <summary>

@@ -209,6 +209,12 @@ namespace com.TalnoNor.Trading.util
             get { return IsAnalyticsEnabled; }
         }
 
+        // The same switch under the browser panel's name (the analytics of the pages it opens).
+        public static bool GAEnabled
+        {
+            get { return IsAnalyticsEnabled; }
+        }
+
         public static string GetAppVersion() { return ApplicationVersion ?? GetVersionLabel(); }
 
         /// <summary>

@@ -4,7 +4,8 @@ using Charting;
 namespace com.TalnoNor.Trading.util
 {
     /// <summary>
-    /// Time texts of the script windows: a run time written in full, and the current time of a row.
+    /// The script tools' helpers: a run time written in full, a new project's date, the console-compiler switch,
+    /// and the current time of an alert row.
     /// </summary>
     public partial class Utils
     {
@@ -21,6 +22,15 @@ namespace com.TalnoNor.Trading.util
             string fraction = FormatTimeSpan(belowSecond, TimePeriodsStringFormat.ONE_PERIOD_SMALL_LIMITED);
             return units.Length > 0 ? units + " " + fraction : fraction;
         }
+
+        /// <summary>The date a new script project records as its creation (the current time).</summary>
+        public static DateTime getDateTimeForVersion()
+        {
+            return Now();
+        }
+
+        /// <summary>Set while the program runs as the console compiler (RREB.exe /compile): files open without the conversion checks.</summary>
+        public static bool isRunFromConsole;
 
         /// <summary>The current time as the program shows a date with its long time.</summary>
         public static string GetCurrentTimeStr()

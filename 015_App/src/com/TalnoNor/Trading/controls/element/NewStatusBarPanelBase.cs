@@ -244,5 +244,15 @@ namespace com.TalnoNor.Trading.controls.element
         public virtual void AfterLastClientDetached()
         {
         }
+
+        /// <summary>The bar has just invalidated the panel's area (it is about to be drawn again).</summary>
+        public virtual void OnInvalidated()
+        {
+        }
+
+        /// <summary>The panel takes its shown value again (the bar's refresh of its panels' values).</summary>
+        public virtual void RefreshValue()
+        {
+        }
     }
 }

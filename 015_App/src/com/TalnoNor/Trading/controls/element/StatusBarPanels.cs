@@ -430,6 +430,12 @@ namespace com.TalnoNor.Trading.controls.element
 			LoadImages();
 		}
 
+		/// <summary>The panel's images and brushes are taken from the new theme (the bar's theme change).</summary>
+		public void ApplyTheme()
+		{
+			LoadImages();
+		}
+
 		public void LoadImages()
 		{
 			_normalImage = ThemeManager.GetInstance().CurrentTheme.GetBitmap("f_statusbar.event_log.png", false);

@@ -15,5 +15,18 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle {
             get => MainButtonGroupLocation;
             set => MainButtonGroupLocation = value;
         }
+
+        /// <summary>Where the text sits across the button (the text format's alignment; centred by default).</summary>
+        public System.Drawing.StringAlignment TextAlignment {
+            get => sf.Alignment;
+            set { sf.Alignment = value; Invalidate(); }
+        }
+
+        /// <summary>Pixels the text keeps from the button's left edge (e.g. 8 for left-aligned drop-down text).</summary>
+        private int textLeftOffset;
+        public int TextLeftOffset {
+            get => textLeftOffset;
+            set { textLeftOffset = value; Invalidate(); }
+        }
     }
 }

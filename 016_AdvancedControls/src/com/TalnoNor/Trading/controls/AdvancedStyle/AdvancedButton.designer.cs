@@ -401,6 +401,8 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle {
                     clientRectangleNotIncludeSplitButton.Width -= 15;
                 }
 
+                clientRectangleNotIncludeSplitButton.X += TextLeftOffset;
+                clientRectangleNotIncludeSplitButton.Width -= TextLeftOffset;
                 e.Graphics.DrawString(Text, Font, buttonTextColor,
                     clientRectangleNotIncludeSplitButton, sf);
             } else if (IsCustomButtonStyles) {

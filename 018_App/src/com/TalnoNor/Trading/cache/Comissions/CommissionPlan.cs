@@ -13,7 +13,7 @@ namespace com.TalnoNor.Trading.cache.Comissions
 	/// GetCommissionItem picks the most specific group, as SpreadPlan.GetItem does: the instrument's
 	/// own entries, then its group and each parent group, then the default entries.
 	/// </summary>
-	public class CommissionPlan
+	public partial class CommissionPlan
 	{
 		private DataCache2 dataCache;
 		private Dictionary<string, CommissionItem> itemsByInstrumentId = new Dictionary<string, CommissionItem>();
@@ -43,6 +43,7 @@ namespace com.TalnoNor.Trading.cache.Comissions
 			Id = message.planId;
 			Name = message.planName;
 			PlanType = message.planType;
+			InitTransferFees(message);
 			var byInstrument = new Dictionary<string, CommissionItem>();
 			var byType = new Dictionary<int, CommissionItem>();
 			CommissionItem byDefault = null;

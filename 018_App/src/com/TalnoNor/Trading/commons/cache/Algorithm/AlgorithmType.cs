@@ -12,6 +12,13 @@ namespace com.TalnoNor.Trading.commons.cache.Algorithm
         MarketConsensus,
         HistoricalGainersLosersTop = 4,
         MostTraded,
-        Heatmap
+        Heatmap,
+        // The panels' names of the same kinds: the gainers/losers list, the historical (multi-range) tops, the
+        // heatmap's lists, the high/low list and the most traded instruments.
+        Gainers = GainersLosers,
+        GainersMultiRange = HistoricalGainersLosersTop,
+        HeatMapListId = Heatmap,
+        HighLowbyLogic = HighLow,
+        SystemMostTradingInstruments = MostTraded
     }
 }

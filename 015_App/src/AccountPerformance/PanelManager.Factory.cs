@@ -1,0 +1,48 @@
+using System.Windows.Forms;
+using TalnoNor.Workspaces;
+using TradePanel = App.Panels.ApplicationPanelBase;
+using BrowserPanel = App.Panels.BrowserPanel;
+
+namespace AccountPerformance
+{
+    /// <summary>
+    /// The factory's calls under the names the panels use: a drag entering a panel, a new empty browser panel,
+    /// and a panel of which one is enough (the open one of that name, else a new one).
+    /// </summary>
+    partial class PanelManager
+    {
+        /// <summary>A drag enters the panel: the drop is offered only for the kinds of item it takes (HandleDragEnter).</summary>
+        public void DoDragDrop(TradePanel sender, DragEventArgs e)
+        {
+            HandleDragEnter(sender, e);
+        }
+
+        public BrowserPanel AddEmptyBrowserPanel(bool populate, bool show)
+        {
+            return CreateBrowserPanel(populate, show);
+        }
+
+        /// <summary>
+        /// The open panel of that name (its ToString, the name it is saved under) in any workspace; when there
+        /// is none, a new one (CreatePanel, with the panel count check when asked).
+        /// </summary>
+        public TradePanel GetSingleInstancePanel(string name, bool populate, bool show, bool needRecountOfPanels)
+        {
+            WorkspaceManager manager = WorkspaceManager.DockManager;
+            if (manager != null)
+            {
+                foreach (Workspace workspace in manager.Workspaces)
+                {
+                    foreach (TradePanel panel in workspace.Panels)
+                    {
+                        if (panel != null && !panel.IsDisposed && panel.ToString() == name)
+                        {
+                            return panel;
+                        }
+                    }
+                }
+            }
+            return CreatePanel(name, populate, show, needRecountOfPanels);
+        }
+    }
+}

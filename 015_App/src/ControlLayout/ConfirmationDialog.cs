@@ -1,0 +1,46 @@
+using System.Windows.Forms;
+
+namespace ControlLayout
+{
+    /// <summary>
+    /// The session timeout's question (OrderEntry2.AdvancedMessageBoxWithCounter: a message box that counts the
+    /// given seconds down in its text and closes with OK when they run out) under the names the inactivity
+    /// monitor uses: its icon, its "show next time" box, the buttons' tooltips and texts, and showing it.
+    /// </summary>
+    public class ConfirmationDialog : OrderEntry2.AdvancedMessageBoxWithCounter
+    {
+        public ConfirmationDialog(string message, string caption, MessageBoxButtons buttons, int seconds, OrderEntry2.MessageBoxOptions focus)
+            : base(message, caption, buttons, seconds, focus)
+        {
+        }
+
+        /// <summary>The box's icon (set only, as the base's Icon).</summary>
+        public com.TalnoNor.Trading.controls.element.AdvancedMessageBoxIcon MessageBoxIcon
+        {
+            set { Icon = value; }
+        }
+
+        public bool ShowCheckbox
+        {
+            get { return _showNextTimeCheckBox.Visible; }
+            set { _showNextTimeCheckBox.Visible = value; }
+        }
+
+        /// <summary>The buttons' tooltips (OK, Cancel, the third button; an empty one is left as it is).</summary>
+        public void SetOkButtonDescriptors(string okDescription, string cancelDescription, string thirdDescription)
+        {
+            SetButtonTooltips(okDescription, cancelDescription, thirdDescription);
+        }
+
+        public void SetButtonLabelText(string okText, string cancelText, string thirdText)
+        {
+            SetButtonTexts(okText, cancelText, thirdText);
+        }
+
+        /// <summary>Shows the box (modal or not, over the owner) and starts its count (ShowCounterDialog).</summary>
+        public DialogResult ShowMessageBox(bool modal, Form owner)
+        {
+            return ShowCounterDialog(modal, owner);
+        }
+    }
+}

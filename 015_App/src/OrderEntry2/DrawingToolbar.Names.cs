@@ -1,0 +1,14 @@
+namespace OrderEntry2
+{
+	public partial class DrawingToolbar
+	{
+		/// <summary>
+		/// Lays the tool buttons out again (the tool strip's own layout), as the chart panel asks when
+		/// it refreshes its toolbars.
+		/// </summary>
+		public void UpdateLayout()
+		{
+			PerformLayout();
+		}
+	}
+}

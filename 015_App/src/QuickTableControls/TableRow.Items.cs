@@ -1,0 +1,17 @@
+namespace QuickTableControls
+{
+    public partial class TableRow
+    {
+        /// <summary>The item the row shows under the name the market consensus panel reads it by (= Item).</summary>
+        public GridItem TemplateDataItem
+        {
+            get { return _item; }
+        }
+
+        /// <summary>The row takes the item's values again (the watchlist item asks its row after its instrument changed).</summary>
+        public void RefreshItem(GridItem item)
+        {
+            RefreshColumns(item);
+        }
+    }
+}

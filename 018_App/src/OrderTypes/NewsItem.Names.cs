@@ -1,0 +1,26 @@
+using System;
+
+namespace OrderTypes
+{
+    /// <summary>
+    /// The news entry read by the getters the news panel uses: its id, route (-1 when the route is not known,
+    /// which the panel's "all feeds" filter lets through), time, address, headline and text (the body; the
+    /// panel stores the summary it asks the vendor for there when the body is empty).
+    /// </summary>
+    public partial class NewsItem
+    {
+        public int GetNewsId() => NewsId;
+
+        public int GetRouteId() => RouteId ?? -1;
+
+        public DateTime GetDate() => Time;
+
+        public string GetUrl() => Url;
+
+        public string GetHeadline() => Title;
+
+        public string GetText() => Body;
+
+        public void SetText(string text) => Body = text;
+    }
+}
