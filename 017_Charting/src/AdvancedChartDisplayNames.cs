@@ -1,9 +1,11 @@
 using Charting;
 
 /// <summary>
-/// The chart's display switches as the chart panel's hot keys toggle them (grid, cross-hair,
-/// legend). In the global namespace, so that the panel's pieces (which name the Charting
-/// namespace only through an alias) reach these extension members.
+/// Names other parts reach on the chart from outside the Charting namespace: the display
+/// switches the chart panel's hot keys toggle (grid, cross-hair, legend), and what the main
+/// window asks of each chart on its forms (instrument, data key, action processor). In the
+/// global namespace, so that files which name the Charting namespace only through an alias, or
+/// not at all, reach these extension members.
 /// </summary>
 public static class AdvancedChartDisplayNames
 {
@@ -43,5 +45,26 @@ public static class AdvancedChartDisplayNames
             }
             chart.RequestRedraw();
         }
+    }
+
+    extension(ChartControl chart)
+    {
+        /// <summary>The chart's instrument (the main window finds the charts showing an instrument by it).</summary>
+        public Trading.Orders.IInstrument GetChartInstrument() { return (chart as AdvancedChartControl)?.CurrentInstrument; }
+
+        /// <summary>
+        /// The key of the chart's bars: charts with the same instrument and time frame share one bar
+        /// store (the quote cache's key), so a refresh is sent to one of them.
+        /// </summary>
+        public string GetChartUniqueKey()
+        {
+            AdvancedChartControl advancedChart = chart as AdvancedChartControl;
+            if (advancedChart == null || advancedChart.CurrentInstrument == null)
+                return string.Empty;
+            return TradeHistory.QuoteCache.BuildCacheKey(advancedChart.CurrentInstrument.InstrumentDescription, advancedChart.CurrentTimeFrame, true);
+        }
+
+        /// <summary>The chart's action processor (its menu commands).</summary>
+        public ChartActionProcessor mMenu => (chart as AdvancedChartControl)?.ActionProcessor;
     }
 }

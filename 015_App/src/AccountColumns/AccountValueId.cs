@@ -230,6 +230,10 @@ namespace AccountColumns
 		EquityWidget,
 		GrossPnL,
 		GrossPnLPercent,
+		// Two more of the widget's values its renderer colours by: the side value (1 or less up, above down) and the
+		// volume-limit value (zero and below down).
+		Side,
+		VolumeLimitWidget,
 
 		// The names the account details panel (App.Panels.AccountDetailsPanel) gives the same columns.
 		AccountSpreads = Spreads,

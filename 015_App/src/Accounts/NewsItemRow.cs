@@ -21,7 +21,7 @@ namespace Accounts
         /// The row listens to the record's updates from here on, so Dispose must be called to
         /// unhook it.
         /// </summary>
-        public NewsItemRow(Instruments2.NewsRecord news, SessionSettings sessionSettings)
+        public NewsItemRow(OrderTypes.NewsItem news, SessionSettings sessionSettings)
             : base(sessionSettings)
         {
             isRead = false;
@@ -67,7 +67,7 @@ namespace Accounts
         #endregion
         #region 共用函式和事件
 
-        public Instruments2.NewsRecord Source
+        public OrderTypes.NewsItem Source
         {
             get { return news; }
         }
@@ -366,7 +366,7 @@ namespace Accounts
         #endregion
 
         #region instance-field declarations
-        protected Instruments2.NewsRecord news;
+        protected OrderTypes.NewsItem news;
         protected bool isRead = false;
         protected string itemId = string.Empty;
         protected string[] headerKeys;

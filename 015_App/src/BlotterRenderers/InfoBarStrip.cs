@@ -111,7 +111,7 @@ namespace BlotterRenderers
                     // cache still resolves; any other entry is removed.
                     if (!(symbolsItem.Items[i] is SymbolEntry symbolEntry) ||
                         symbolEntry.Instrument == null ||
-                        ((Resources.InstrumentCache)Core2.AppContext.AppSession().AccountData.__nd46f66c1183f27a705a3e7aa())
+                        ((global::App.DataSource.InstrumentCache)Core2.AppContext.AppSession().AccountData.__nd46f66c1183f27a705a3e7aa())
                         .GetByDescription(symbolEntry.Instrument) != null) continue;
                     DataCollection.RemoveItem(symbolEntry);
                     // The removal shifts the later entries down one slot, so the index steps back
@@ -469,7 +469,7 @@ namespace BlotterRenderers
         {
             if (InvokeRequired)
             {
-                BeginInvoke(new Resources.RefreshHandler(RefreshSafe));
+                BeginInvoke(new AdvancedControls.RefreshHandler(RefreshSafe));
                 return;
             }
             Refresh();

@@ -159,8 +159,8 @@ namespace BuilderPanels
                     nwPanelMenu.Visible = false;
             }
 
-            App.Trading.Ui.AutoHideToolstripPanel.SetAlignment(ExtraToolStrip, TcTr.controls.element.AutoHideToolstripPanelAlignment.Left);
-            App.Trading.Ui.AutoHideToolstripPanel.SetAlignment(MainToolStrip, TcTr.controls.element.AutoHideToolstripPanelAlignment.Left);
+            Positions.ButtonPanel.SetToolbarPanelAlignment(ExtraToolStrip, TcTr.controls.element.AutoHideToolstripPanelAlignment.Left);
+            Positions.ButtonPanel.SetToolbarPanelAlignment(MainToolStrip, TcTr.controls.element.AutoHideToolstripPanelAlignment.Left);
             UpdatePanelName();
             InitVisualizeDelayControl();
             Localize();
@@ -371,7 +371,7 @@ namespace BuilderPanels
             symbolComboBox = new TcTr.controls.AdvancedStyle.AdvancedComboBox();
             symbolComboBox.Bounds = new Rectangle(500, 0, 200, 25);
             symbolComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
-            App.Trading.Ui.AutoHideToolstripPanel.SetAlignment(symbolComboBox, TcTr.controls.element.AutoHideToolstripPanelAlignment.Left);
+            Positions.ButtonPanel.SetToolbarPanelAlignment(symbolComboBox, TcTr.controls.element.AutoHideToolstripPanelAlignment.Left);
             symbolComboBox.Visible = false;
             symbolComboBox.SelectedIndexChanged += new EventHandler(OnInstrumentSelected);
             HeaderBar.CustomControls.Add(symbolComboBox);

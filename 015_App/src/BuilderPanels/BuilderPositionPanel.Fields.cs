@@ -5,7 +5,8 @@ namespace BuilderPanels
 {
     partial class BuilderPositionPanel
     {
-        private IPerformItems performItems;
+        /// <summary>The run's performance items the panel shows (CurrentPerformItems stores only a strategy run's).</summary>
+        private Performance.IAccountPerformItems performItems;
         private Optimization.ScriptRunner runner;
     }
 }

@@ -20,6 +20,8 @@ using com.TalnoNor.Trading.AdvancedChartNamespace;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.util;
 using static com.TalnoNor.Trading.util.Utils;
+// The chart's overlay (what AdvancedChartControl.AddOverlay returns and keeps in its Overlays).
+using AdvancedChartOverlay = Charting.InstrumentChartController;
 
 namespace ChartOverlays
 {
@@ -285,7 +287,7 @@ namespace ChartOverlays
         internal void LoadOverlay(AdvancedChartOverlay over)
         {
             if (over.Instrument != null)
-                symbolLookup.SelectInstrumentInternalAsync(over.Instrument, false);
+                symbolLookup.SelectInstrumentInternalAsync(over.Symbol, false);
             ComboBoxHelper.SelectValue(sourceTypeCombo, over.HistoryType);
             ComboBoxHelper.SelectValue(styleCombo, over.GetDrawingType());
             barsBodyColor.Value = (new ColorPair(over.Appearance.GetUpBodyBrush().Color, over.Appearance.GetDownBodyBrush().Color));

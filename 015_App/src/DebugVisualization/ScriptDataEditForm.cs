@@ -15,6 +15,10 @@ namespace DebugVisualization
 	using QuickTable = QuickTableControls.QuickTable;
 	using Localization = global::Localization.Localizer;
 	using BackTestingRow = ProjectWizard.BackTestingDataItem;
+	// The instrument cache the form resolves a chosen description with (GetInstrument).
+	using IInstrumentCache = App.DataSource.InstrumentCache;
+	// The kinds of instrument the instrument cell's lookup lists.
+	using InstrumentTypeFlags = Actions.InstrumentTypeFlags;
 	public partial class ScriptDataEditForm : AdvancedForm
 	{
 		/// <summary>

@@ -15,6 +15,7 @@ using ListViews;
 using Orders2;
 using TradeSelectors;
 using QuickTableRowBase = global::Accounts.TableItemBase;
+using LocaleProvider = Localization.Localizer;
 
 namespace Dividends
 {

@@ -437,7 +437,7 @@ namespace IpoCalendar
                 _isWeekTableClearingNow = false;
                 _weekWorkingData.ApplyFilter(_filteredExchanges);
                 // One week row is created per entry index in the filtered week data.
-                for (var i = _weekWorkingData.GetDataCount(), j = 0; j < i; j++)
+                for (int i = _weekWorkingData.GetDataCount(), j = 0; j < i; j++)
                 {
                     _weekQuickTable.GetOrCreateRow(new IpoWeekRow(j, _weekWorkingData, _sessionSettings));
                 }

@@ -165,7 +165,7 @@ namespace OrderEntry2 {
             panel.IsLoadingSettings = true;
             panel.SetPanelMode();
             panel.populate();
-            if (!panel.HasSettings) {
+            if (!panel.HasSavedSettings) {
                 panel.SaveDeafaultSettings(true);
             }
             panel.IsLoadingSettings = false;
@@ -750,7 +750,7 @@ namespace OrderEntry2 {
                 panel.Location = pos;
                 panel.Width = 336;
                 panel.Height = panel.ShowToolBar ? 546 : 505;
-                panel.ShowPanel();
+                panel.Show();
             }
         }
 
@@ -1035,7 +1035,7 @@ namespace OrderEntry2 {
                 AddAttribute("centerWidgetRowKey", centerItem?.DescriptionKey, widgetIds);
                 AddAttribute("rightWidgetRowKey", rightItem?.DescriptionKey, widgetIds);
                 AddAttribute("account", SelectedAccount?.AccountId, widgetIds);
-                var tableColumns = panel?.Table?.tableColumns;
+                var tableColumns = panel?.ActiveTable?.tableColumns;
                 var nameCol = tableColumns?[0];
                 var valueCol = tableColumns?[1];
                 AddAttribute("nameColumnWidth", nameCol?.Width.ToString(), widgetIds);

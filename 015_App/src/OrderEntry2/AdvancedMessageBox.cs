@@ -19,6 +19,8 @@ using Instruments2;
 using Resources;
 // The bitmap's calling-thread option of ThemeColors.GetBitmap (None: the UI thread's own bitmap).
 using BitmapOption = App.Runtime.ScaleMode;
+// The kind of browser window a link opens in (core's Utils.OpenBrowser).
+using EventKind = com.TalnoNor.Trading.util.BrowserKind;
 
 namespace OrderEntry2
 {

@@ -717,7 +717,9 @@ namespace OrderEntry2
             var newButtonUnchechedImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("components.buttons.chart_quantity_bar_overnight_button_default.png", false);
             var newButtonChechedImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("components.buttons.chart_quantity_bar_overnight_button_checked.png", false);
 
-            var newButtonStyle = ButtonStyle2.Create(AdvancedButtonStyle.NoneBlue);
+            // The style table (016 ButtonStyleMap) has no "none blue" style: the toolbar's image button
+            // style, whose images are replaced below.
+            var newButtonStyle = ButtonStyle2.Create(AdvancedButtonStyle.ToolBar);
             newButtonStyle.SetUncheckedImages(newButtonUnchechedImage, newButtonUnchechedImage, newButtonUnchechedImage, newButtonUnchechedImage);
             newButtonStyle.SetCheckedImages(newButtonChechedImage, newButtonChechedImage, newButtonChechedImage, newButtonChechedImage);
             this.overnightButton.ApplyStyles(newButtonStyle);

@@ -29,6 +29,32 @@ namespace OrderEntry2
 			get { return _focusedButton; }
 			set { _focusedButton = value; }
 		}
+
+		/// <summary>
+		/// The dialog's caption, which the form (AdvancedForm) paints itself on its own background.
+		/// </summary>
+		private CaptionColors captionPanel => new CaptionColors(this);
+
+		/// <summary>
+		/// The caption's colours: its text colour is the form's custom caption brush (an Empty colour
+		/// gives the theme's own); the caption has no background of its own (it is drawn on the
+		/// form's), so the second colour has nothing to colour.
+		/// </summary>
+		private sealed class CaptionColors
+		{
+			private readonly ConfirmationDialog<T> owner;
+
+			public CaptionColors(ConfirmationDialog<T> owner)
+			{
+				this.owner = owner;
+			}
+
+			public void SetColors(System.Drawing.Color textColor, System.Drawing.Color backColor)
+			{
+				owner.CustomForgroundBrush = textColor.IsEmpty ? null : new System.Drawing.SolidBrush(textColor);
+				owner.Invalidate();
+			}
+		}
 	}
 
 	/// <summary>

@@ -398,7 +398,8 @@ namespace OrderEntry2
             ((Control)mainButton).AllowDrop = true;
             mainButton.AutoExpandOnClick = true;
             mainButton.ShowSubItems = true;
-            mainButton.Style = AdvancedButtonStyle.Orange;
+            // The style table (016 ButtonStyleMap) has no orange style; the plain one stands in.
+            mainButton.Style = AdvancedButtonStyle.Standard;
             Controls.Add((Control)mainButton);
             ((Control)mainButton).Click += OnMainButtonClick;
             mainButton.MainButtonGroupLocation = AdvancedButtonGroupLocation.Both;
@@ -469,7 +470,7 @@ namespace OrderEntry2
         public override int GetCount()
         {
             // The badge count is read from the shared AlertsManager on every call.
-            return AlertsManager.Current2().GetAlertsCount();
+            return AlertManagement.AlertManager.Instance.AlertCount;
         }
 
         public override void ThemeChanged()

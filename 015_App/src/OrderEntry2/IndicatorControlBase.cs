@@ -150,7 +150,8 @@ namespace OrderEntry2
 
             // Checked pressed and disabled states reuse the plain checked image. Only hover has
             // its own checked image.
-            ButtonStyle2 avancedButtonStyle = ButtonStyle2.Create(AdvancedButtonStyle.Custom);
+            // The style table has no "custom" style: the toolbar one, whose images are replaced below.
+            ButtonStyle2 avancedButtonStyle = ButtonStyle2.Create(AdvancedButtonStyle.ToolBar);
             avancedButtonStyle.SetImages(theme.GetBitmap("components.window_header.account_default.png"),
                 theme.GetBitmap("components.window_header.account_hover.png"),
                 theme.GetBitmap("components.window_header.account_pressed.png"),
@@ -368,8 +369,9 @@ namespace OrderEntry2
                 {
                     imageName = value;
                     // Applied only when the name actually changes. The constructor sets the field
-                    // directly, so the empty initial name is never applied.
-                    ThemeImageManager.Current2().ApplyImage(this, imageName, false, false);
+                    // directly, so the empty initial name is never applied. The derived buttons
+                    // set it to their localized tooltip text, which the tooltip service shows.
+                    TooltipManager.Current2().SetToolTip(this, imageName, false, false);
                 }
             }
         }

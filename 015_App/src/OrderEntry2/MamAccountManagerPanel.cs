@@ -130,7 +130,7 @@ namespace OrderEntry2
 			this.tableView.MouseClick += tableView_MouseClick;
 			this.tableView.FilterUpdated += ToDoAfterTableUpdated;
 
-			Core2.AppContext.AppSession().AccountData.DCache.AddAccountChangedHandler(TradeCacheObject_OnAccountChanged);
+			Core2.AppContext.AppSession().AccountData.DCache.AccountOperation += TradeCacheObject_OnAccountChanged;
 			infoPresenter = new InfoPresenter(this);
 
 			ThemeChanged();
@@ -217,7 +217,7 @@ namespace OrderEntry2
 		public void DetachHandlers()
 		{
 			((IInstrumentView)infoPresenter).Dispose();
-			Core2.AppContext.AppSession().AccountData.DCache.RemoveAccountChangedHandler(TradeCacheObject_OnAccountChanged);
+			Core2.AppContext.AppSession().AccountData.DCache.AccountOperation -= TradeCacheObject_OnAccountChanged;
 			// Only viewLink and nextLink are checked here. The handlers exist only after
 			// BindWarningControls, which sets all four buttons together.
 			if(viewLink != null && nextLink != null)

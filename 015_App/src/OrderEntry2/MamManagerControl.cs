@@ -1614,7 +1614,8 @@ namespace OrderEntry2
             this.butAddAccounts.NotAllowedReasonMainButtons = null;
             this.butAddAccounts.Size = new Size(108, 21);
             this.butAddAccounts.TabIndex = 52;
-            this.butAddAccounts.Style = AdvancedButtonStyle.ButtonStyleGreen;
+            // The style table has no green style: the standard one.
+            this.butAddAccounts.Style = AdvancedButtonStyle.Standard;
             this.butAddAccounts.TooltipDirection = TooltipDirection2.Left;
             this.butAddAccounts.Click += new EventHandler(this.OnAddAccounts);
             this.accountsLabel.CustomBackColor = Color.Empty;
@@ -1653,7 +1654,7 @@ namespace OrderEntry2
             this.butCreateGroup.NotAllowedReasonMainButtons = null;
             this.butCreateGroup.Size = new Size(108, 21);
             this.butCreateGroup.TabIndex = 0;
-            this.butCreateGroup.Style = AdvancedButtonStyle.ButtonStyleGreen;
+            this.butCreateGroup.Style = AdvancedButtonStyle.Standard;
             this.butCreateGroup.TooltipDirection = TooltipDirection2.Left;
             this.butCreateGroup.Click += new EventHandler(this.OnCreateGroup);
             this.groupsLabel.CustomBackColor = Color.Empty;

@@ -203,7 +203,7 @@ namespace OrderEntry2
 
         public void UpdateRowState(ExpDateSerieInfo expDate, string version, decimal strike, RowState state = RowState.None)
         {
-            string key = OptionTrader.MakeStrikeKey(expDate.ExpirationDate, version, strike);
+            string key = OptionTrader.MakeStrikeKey(expDate.Date, version, strike);
             TableRow row = gridChain.FindRow(key);
             if (row == null)
             {
@@ -216,7 +216,7 @@ namespace OrderEntry2
             {
                 // Expiry is counted in whole days plus one. The cell stays editable only while
                 // that count is at least zero and the strike is enabled.
-                ApplyQuantityStyle(row, m.Enabled && !((int)(_expDateSerieInfo.ExpirationDate - Utils.Today()).TotalDays + 1 < 0));
+                ApplyQuantityStyle(row, m.Enabled && !((int)(_expDateSerieInfo.Date - Utils.Today()).TotalDays + 1 < 0));
             }
 
             row.updateItem(row.Item);
@@ -416,13 +416,13 @@ namespace OrderEntry2
                     panel = AccessControl.Instance.OpenOrderEntry(false, true, false, Screen.FromControl(this), null, false);
                     break;
                 case "panel.chart":
-                    panel = AccessControl.Instance.OpenPanel("CHARTPANEL", false, true, true);
+                    panel = PanelManager.Instance.CreatePanel("CHARTPANEL", false, true, true);
                     break;
                 case "panel.LadderViewPanel":
-                    panel = AccessControl.Instance.OpenPanel("LADDER_VIEW", false, true, true);
+                    panel = PanelManager.Instance.CreatePanel("LADDER_VIEW", false, true, true);
                     break;
                 case "panel.level2":
-                    panel = AccessControl.Instance.OpenPanel("LEVEL2PANEL", false, true, true);
+                    panel = PanelManager.Instance.CreatePanel("LEVEL2PANEL", false, true, true);
                     break;
             }
             if (panel == null)

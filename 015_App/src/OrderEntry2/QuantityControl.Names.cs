@@ -69,6 +69,15 @@ namespace OrderEntry2
 		/// <summary>The position size calculator is on (the entry then shows its risk rows).</summary>
 		public bool IsCalculatorVisible => IsCalculatorEnabled;
 
+		/// <summary>
+		/// The position size calculator is on: the advanced entry then works the quantity out from
+		/// the risk on each tick and checks the size it gave before an order goes out.
+		/// </summary>
+		public bool IsActive => IsCalculatorEnabled;
+
+		/// <summary>The box is shown (the entry repaints it after marking an input in error).</summary>
+		public bool IsShown => Visible;
+
 		/// <summary>Binds the instrument and starts the amount at the given value.</summary>
 		public void SetDefaultValue(Instrument instrument, decimal value) { InitializeAmount(instrument, value); }
 

@@ -248,7 +248,7 @@ namespace OrderEntry2 {
     /// </summary>
     internal void UpdateVisibility() {
       tradingIdeasButton.Visible = !Core2.FeatureToggles.IsRestrictedMode() && FormActivation.DisplayModeResolver.Resolve("TRADING_IDEAS_PANEL_V2", null) == FormActivation.PanelState.Enabled && !Core2.FeatureToggles.IsCompactMode();
-      alertsButton.Visible = Alerts.AlertsSettings.Current2().IsAlertsEnabled();
+      alertsButton.Visible = AlertManagement.AlertManager.Instance.IsEnabled;
       liveStreamsButton.Visible = App.LiveStreams.LiveStreamsPanel.IsVideoFunctionEnabled;
       notificationsButton.Visible = App.Panels.NotificationsPanel.IsNotificationsAllowed;
     }

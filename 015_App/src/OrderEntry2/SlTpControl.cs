@@ -26,6 +26,10 @@ using static Charting.OrderNames;
 
 namespace OrderEntry2
 {
+    // An instrument's SL/TP defaults (018's InstrumentTypeDefaults, which the defaults manager finds
+    // for an instrument); the bare name is also that namespace.
+    using InstrumentDefaults = global::InstrumentDefaults.InstrumentTypeDefaults;
+
     /// <summary>
     /// Stop loss and take profit parameters panel.
     /// </summary>
@@ -1364,8 +1368,8 @@ namespace OrderEntry2
             }
             else
             {
-                ComboBoxHelper.InitPriceIntervals(slNumeric.GetNumeric(), instrument);
-                ComboBoxHelper.InitPriceIntervals(slLimitNumeric.Numeric, instrument);
+                ControlLayout.UiHelper.ApplyNumericIntervals(slNumeric.GetNumeric(), instrument);
+                ControlLayout.UiHelper.ApplyNumericIntervals(slLimitNumeric.Numeric, instrument);
                 slRange = PriceCalculator.GetPriceRange(inst);
             }
 
@@ -1377,7 +1381,7 @@ namespace OrderEntry2
             }
             else
             {
-                ComboBoxHelper.InitPriceIntervals(tpNumeric, instrument);
+                ControlLayout.UiHelper.ApplyNumericIntervals(tpNumeric, instrument);
                 tpRange = PriceCalculator.GetPriceRange(inst);
             }
 
@@ -1707,7 +1711,9 @@ namespace OrderEntry2
             // The disabled trailing icon is the default image drawn at 48% opacity.
             var iconDisabled = Utils.SetImageOpacity(defaultSLTicksImage, 0.48f);
             var bracketDirectionButtonStyle =
-                ButtonStyle2.Create(AdvancedButtonStyle.ImageAndText);
+                // No "image and text" style in the style table: the toolbar one, whose colours this
+                // button takes (Button_Toolbar_*) and whose images are replaced below.
+                ButtonStyle2.Create(AdvancedButtonStyle.ToolBar);
             bracketDirectionButtonStyle.SetImages(defaultSLTicksImage, enabledSLTicksImage, defaultSLTicksImage, iconDisabled);
             bracketDirectionButtonStyle.SetCheckedImages(defaultSLTicksImage, defaultSLTicksImage, defaultSLTicksImage, iconDisabled);
             this.slNumeric.GetButton().ApplyStyles(bracketDirectionButtonStyle);

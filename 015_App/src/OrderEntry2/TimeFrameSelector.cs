@@ -502,7 +502,9 @@ namespace OrderEntry2
             this.timeFrameButton.Size = new System.Drawing.Size(200, 25);
             this.timeFrameButton.TabIndex = 0;
             this.timeFrameButton.TabStop = true;
-            this.timeFrameButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.BoldWithoutBottomLine;
+            // No "bold without bottom line" style in the style table: the group button one (it sits in the
+            // centre of its toolbar group).
+            this.timeFrameButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.GroupButton;
             this.timeFrameButton.MainButtonGroupLocation = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonGroupLocation.Center;
             this.timeFrameButton.Text = "TFSelected";
             this.timeFrameButton.Tooltip = null;

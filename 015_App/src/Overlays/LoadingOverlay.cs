@@ -60,6 +60,18 @@ namespace Overlays
             });
         }
 
+        /// <summary>After a theme change: the layer takes the host's colours again.</summary>
+        public void ApplyTheme()
+        {
+            RunOnHost(() =>
+            {
+                if (layer == null)
+                    return;
+                layer.BackColor = host.BackColor;
+                layer.ForeColor = host.ForeColor;
+            });
+        }
+
         public void BlockText(Func<string> textProvider)
         {
             ShowLoading(textProvider);

@@ -45,6 +45,15 @@ namespace Performance
         /// <summary>Whether the order of that key passes the strategy's currency filter (the orders the panel lists).</summary>
         bool FilterByCurrency(string orderKey);
 
+        /// <summary>The account's data-cache object holding the strategy's positions (BusinessObject, typed as the position panel reads it).</summary>
+        com.TalnoNor.Trading.cache.DataCacheBusinessObject HoldingsBox { get; }
+
+        /// <summary>Whether the position of that id is one of the strategy's (the positions the panel lists).</summary>
+        bool FlatIDs(string positionId);
+
+        /// <summary>The strategy's settings (what its console version saves).</summary>
+        System.Collections.ArrayList Properties { get; }
+
         /// <summary>Raised for each position message of the strategy's run (the builder's positions panel follows them).</summary>
         event Indicators.PositionEventHandler PositionClosed;
     }

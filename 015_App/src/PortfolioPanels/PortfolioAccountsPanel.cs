@@ -28,7 +28,7 @@ namespace PortfolioPanels
 			// Both handlers are detached again in destroy; keep the two lists of subscriptions in
 			// step.
 			groupsAndAccountsPanel.SelectedAccountChanged += new System.Action<com.TalnoNor.Trading.cache.Account>(OnSelectedAccountChanged);
-			groupsAndAccountsPanel.SelectedGroupChanged += new System.Action<PortfolioData.PmGroup>(OnSelectedGroupChanged);
+			groupsAndAccountsPanel.SelectedGroupChanged += new System.Action<PortfolioGroups.AccountGroup>(OnSelectedGroupChanged);
 			positionsPanel = new PositionPanels.PositionsPanel(app, satelite);
 			performanceBlotter = new PortfolioBlotter.PortfolioPerformanceBlotter(app);
 
@@ -83,7 +83,7 @@ namespace PortfolioPanels
 			ThemeChanged();
 		}
 
-		private void OnSelectedGroupChanged(PortfolioData.PmGroup group)
+		private void OnSelectedGroupChanged(PortfolioGroups.AccountGroup group)
 		{
 			positionsPanel.SetSelectedGroup(group);
 		}
@@ -206,7 +206,7 @@ namespace PortfolioPanels
 			if (groupsAndAccountsPanel != null)
 			{
 				groupsAndAccountsPanel.SelectedAccountChanged -= new System.Action<com.TalnoNor.Trading.cache.Account>(OnSelectedAccountChanged);
-				groupsAndAccountsPanel.SelectedGroupChanged -= new System.Action<PortfolioData.PmGroup>(OnSelectedGroupChanged);
+				groupsAndAccountsPanel.SelectedGroupChanged -= new System.Action<PortfolioGroups.AccountGroup>(OnSelectedGroupChanged);
 			}
 			base.destroy();
 		}

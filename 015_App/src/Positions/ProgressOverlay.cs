@@ -6,15 +6,16 @@ namespace Positions
 {
     /// <summary>
     /// The "loading" layer a panel lays over itself while it requests its data (the watchlist while it
-    /// loads its instruments): Show puts it on top of the panel for as long as the given condition holds,
-    /// Hide takes it away.
+    /// loads its instruments): Show puts it on top of the panel with the text the given function returns
+    /// (read again while it is shown, so a panel that re-localizes its text changes the layer's), Hide takes
+    /// it away.
     /// </summary>
     public class ProgressOverlay : IDisposable
     {
         private readonly Control owner;
         private readonly Label layer;
         private readonly Timer watchTimer;
-        private Func<bool> condition;
+        private Func<string> textProvider;
 
         public ProgressOverlay(Control owner)
         {
@@ -31,31 +32,30 @@ namespace Positions
             watchTimer.Tick += OnWatchTick;
         }
 
-        /// <summary>Shows the layer while <paramref name="whileTrue"/> returns true (until Hide, if it is null).</summary>
-        public void Show(Func<bool> whileTrue)
+        /// <summary>Shows the layer until Hide, with the text <paramref name="text"/> returns ("Loading..." when it is null).</summary>
+        public void Show(Func<string> text)
         {
-            condition = whileTrue;
-            if (condition != null && !condition())
-                return;
+            textProvider = text;
+            layer.Text = textProvider?.Invoke() ?? "Loading...";
             layer.BackColor = owner.BackColor;
             layer.ForeColor = owner.ForeColor;
             layer.Visible = true;
             layer.BringToFront();
-            if (condition != null)
+            if (textProvider != null)
                 watchTimer.Start();
         }
 
         public void Hide()
         {
             watchTimer.Stop();
-            condition = null;
+            textProvider = null;
             layer.Visible = false;
         }
 
         private void OnWatchTick(object sender, EventArgs e)
         {
-            if (condition == null || !condition())
-                Hide();
+            if (textProvider != null)
+                layer.Text = textProvider() ?? layer.Text;
         }
 
         public void Dispose()

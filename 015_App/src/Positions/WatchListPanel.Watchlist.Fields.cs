@@ -49,7 +49,7 @@ namespace Positions
 		private ToolStripMenuItem showOrderEntryPanel;
 		private CancellationTokenSource requestResultInstruments;
 		private bool accountLinkIn;
-		private CellStyle state;
+		private FormActivation.PanelState state;
 		private int waitTime;
 	}
 }

@@ -437,7 +437,7 @@ namespace Positions
                         // to take-profit on the next line.
                         bool disableOpenSl = slAllowed && (index == 41 || index == 43 || !sltpholder.HasStopLoss());
                         bool disableOpenTp = tpAllowed && (index == 42 || index == 44 || !sltpholder.HasTakeProfit());
-                        // Maps a column index to the field name passed to changeValue. Column 7
+                        // Maps a column index to the field name passed to populate. Column 7
                         // edits Price for order type 10034 and StopPrice for every other type.
                         var cc = new Dictionary<int, string>() { { 6, "Price" }, { 7, portfItem.CurrentOrder.GetOrderType() == 10034 ? "Price" : "StopPrice" },{5,"Quantity"},
                         {41,"SL"},{42,"TP"},{43,"SL"},{44,"TP"},{49,"SLL"},{50,"SLL"} };
@@ -456,7 +456,7 @@ namespace Positions
 
                         // An index missing from the map, such as 21 or 22, passes an empty field
                         // name.
-                        changeValue(disableOpenSl, disableOpenTp, false, false, PlacedFrom.OTHER, cc.ContainsKey(index) ? cc[index] : string.Empty);
+                        populate(disableOpenSl, disableOpenTp, false, false, PlacedFrom.OTHER, cc.ContainsKey(index) ? cc[index] : string.Empty);
                     }
                 }
                 else if (index == 46)

@@ -75,7 +75,7 @@ namespace ProjectWizard
             }
             set
             {
-              ComboBoxHelper.setComboText(this.cbPanelType, value);
+              ComboBoxHelper.setComboBox(this.cbPanelType, value);
             }
         }
 

@@ -791,10 +791,11 @@ namespace QuickTableControls
             get { return Rows; }
         }
 
-        /// <summary>The rows in the order they were added (by item id).</summary>
-        public IEnumerable<TableRow> UnorderedRows
+        /// <summary>The rows in the order they were added (by item id), as a list taken when read (the positions
+        /// panel counts and indexes it).</summary>
+        public List<TableRow> UnorderedRows
         {
-            get { return rowsByItemId.Values; }
+            get { return new List<TableRow>(rowsByItemId.Values); }
         }
 
         /// <summary>The rows of the table's items (not the group rows).</summary>

@@ -260,5 +260,78 @@ namespace QuickTableControls
             get { return autoScroll; }
             set { autoScroll = value; }
         }
+            /// <summary>The panel's tool strip shown with the table (the returns and groups panels hand it over); held.</summary>
+        public System.Windows.Forms.ToolStrip LinkedToolBar { get; set; }
+
+        public System.Windows.Forms.ToolStrip headertxt { get; set; }
+            /// <summary>The rows' menu under the profiler's name (= PopupMenu).</summary>
+        public System.Windows.Forms.ContextMenuStrip currentPopup
+        {
+            get { return PopupMenu; }
+        }
+
+        /// <summary>Applies the account filter conditions (= ApplyFilter: a null list clears the user or the system set).</summary>
+        public void ApplyAccountFilters(System.Collections.Generic.List<OrderTypes.Condition> conditions, bool and, bool system)
+        {
+            ApplyFilter(conditions, and, system);
+        }
+
+        /// <summary>The table repaints (the script data editor asks after colouring a cell).</summary>
+        public void UpdateView()
+        {
+            RequestRepaint();
+        }
+
+        /// <summary>A refresh the omnibus accounts grid marks and applies later; held.</summary>
+        public bool RefreshPending { get; set; }
+
+        /// <summary>The watchlist's populate anchor (saved, cleared to -1 while rows are added, put back); held.</summary>
+        public int currentPopulatedTableRow { get; set; }
+        /// <summary>The columns whose values the rows' hover tooltip shows (the IPO calendar's listed table lists them).</summary>
+        public System.Collections.Generic.List<int> ShowedColumnsIndex { get; } = new System.Collections.Generic.List<int>();
+        /// <summary>The table's filter set (its condition groups) and its rules model (the alerts that colour or hide rows),
+        /// under the full logs panel's names: it sets its symbol / account / route conditions on the first and adds its
+        /// direction colouring rule to the second.</summary>
+        public TableAlerts.TableAlert HeaderMenu_DefaultFo
+        {
+            get { return filterGroups; }
+        }
+
+        public AlertModel HeaderMenu_RuleFo
+        {
+            get { return filterModel; }
+        }
+
+        /// <summary>The settings screen offers auto-sizing the columns, under the gainers / losers panel's name (= AutoSizeAvailable).</summary>
+        public bool VisibleAutoColumnsSize
+        {
+            get { return AutoSizeAvailable; }
+            set { AutoSizeAvailable = value; }
+        }
+
+        /// <summary>A text for the table's hover tooltip in place of the cells' own (the instrument details panel sets
+        /// it while a synthetic instrument is shown, null otherwise); held.</summary>
+        public string CustomToolTip { get; set; }
+
+        /// <summary>The panel's menu strip the log grid is given (held).</summary>
+        public System.Windows.Forms.ToolStrip MenuToolStrip { get; set; }
+
+        /// <summary>
+        /// While a tooltip is up, shows the hovered cell's tooltip text again in the same place (a news row
+        /// calls it after its read state changed its text). Nothing happens when no tooltip is shown or the
+        /// mouse is not over a cell of a plain row.
+        /// </summary>
+        public void UpdateToolTip()
+        {
+            if (shownTooltip == null || hitInfo == null || hitInfo.Area != HitArea.Cell)
+                return;
+            if (hitInfo.RowIndex < 0 || hitInfo.RowIndex >= rows.Count || hitInfo.ColumnIndex < 0)
+                return;
+            if (rows[hitInfo.RowIndex] is GroupRow)
+                return;
+            var cell = rows[hitInfo.RowIndex].Cells[hitInfo.ColumnIndex, true];
+            if (cell != null)
+                ShowTooltip(cell.ToolTip, shownTooltipArea);
+        }
     }
 }

@@ -8,6 +8,17 @@ namespace QuickTableControls
             get { return _item; }
         }
 
+        /// <summary>The item the row shows under the names the positions and orders panels read it by (= Item).</summary>
+        public GridItem _Row
+        {
+            get { return _item; }
+        }
+
+        public GridItem TaggedObject
+        {
+            get { return _item; }
+        }
+
         /// <summary>The row takes the item's values again (the watchlist item asks its row after its instrument changed).</summary>
         public void RefreshItem(GridItem item)
         {

@@ -364,6 +364,24 @@ namespace RssManagement
 			get { return LanguageConfig.LanguageRegistry.Instance.AllExtensions; }
 		}
 
+		/// <summary>
+		/// The session settings the script data edit form builds its rows with (ProjectWizard.BackTestingDataItem takes
+		/// them, like every table row), under the name that form calls.
+		/// </summary>
+		public global::Session.SessionSettings GetIsOriginalScriptDataProvider()
+		{
+			return GetSettings();
+		}
+
+		/// <summary>
+		/// The session's reference data (its instrument cache among it) under the name the script data edit form
+		/// looks instruments up by: the session's AccountData.
+		/// </summary>
+		public Charting.UserSession Directories
+		{
+			get { return AccountData; }
+		}
+
 		#endregion
 	}
 }

@@ -191,12 +191,12 @@ namespace Scalper
                                     // Strategy mode passes the panel's stop-loss and take-profit
                                     // settings. Workspace mode below places the two-price order
                                     // without them.
-                                    PlaceOrder(orderBuilder, instrument, account, orderType, limitPrice, side, quantity, Utils.GetDefaultTif(orderType, instrument), SelectedProductType, stopPrice, IsStopLossEnabled, stopLossTrailing, slValue, slType, stopLossLimitOffset, IsTakeProfitEnabled, tpValue, tpType, new DateTime?(Utils.GetExpireTime(orderType, Utils.DefaultTifMode, Utils.DefaultExpireDate, Utils.DefaultExpireTime, instrument)), Utils.UseStopLimit(), Utils.StopLimitOffset, Utils.StopTif, true); 
+                                    PlaceOrder(orderBuilder, instrument, account, orderType, limitPrice, side, quantity, Utils.GetDefaultTif(orderType, instrument), SelectedProductType, stopPrice, IsStopLossEnabled, stopLossTrailing, slValue, slType, stopLossLimitOffset, IsTakeProfitEnabled, tpValue, tpType, new DateTime?(Utils.GetExpireTime(orderType, Utils.DefaultTifMode, Utils.DefaultExpireDate, Utils.DefaultExpireTime, instrument)), Utils.UseStopLimit(), Utils.StopLimitOffset, Utils.tif_Stop, true); 
                                     return;
                                 }
                                 orderBuilder.SetPlacedFrom(PlacedFrom.SCALPER);
                                 orderBuilder.SetLeverage(Utils.GetLeverage(account, instrument));
-                                PlaceOrder(orderBuilder, instrument, account, orderType, limitPrice, side, quantity, Utils.GetDefaultTif(orderType, instrument), SelectedProductType, stopPrice, false, false, 0.0, OrderSide.Default, null, false, 0.0, OrderSide.Default, new DateTime?(Utils.GetExpireTime(orderType, Utils.DefaultTifMode, Utils.DefaultExpireDate, Utils.DefaultExpireTime, instrument)), Utils.UseStopLimit(), Utils.StopLimitOffset, Utils.StopTif, true);
+                                PlaceOrder(orderBuilder, instrument, account, orderType, limitPrice, side, quantity, Utils.GetDefaultTif(orderType, instrument), SelectedProductType, stopPrice, false, false, 0.0, OrderSide.Default, null, false, 0.0, OrderSide.Default, new DateTime?(Utils.GetExpireTime(orderType, Utils.DefaultTifMode, Utils.DefaultExpireDate, Utils.DefaultExpireTime, instrument)), Utils.UseStopLimit(), Utils.StopLimitOffset, Utils.tif_Stop, true);
                                 return;
                             }
                             else if (ShowPositionLine)

@@ -57,7 +57,7 @@ namespace Scalper
         {
             get
             {
-                return base.AllowDrag && Utils.CanTrade(this.parentPosition.Symbol, this.parentPosition.GetAccount());
+                return base.AllowDrag && Utils.IsSlAllowed(this.parentPosition.Symbol, this.parentPosition.GetAccount());
             }
         }
 
@@ -66,8 +66,8 @@ namespace Scalper
             get
             {
                 // Adding a stop-loss from this cell is offered only for orders, never for an open
-                // position, and only when trading the symbol is allowed for the account.
-                return !(this.parentPosition is IPosition) && Utils.CanTrade(this.parentPosition.Symbol, this.parentPosition.GetAccount());
+                // position, and only when stop-losses are allowed for the symbol and account.
+                return !(this.parentPosition is IPosition) && Utils.IsSlAllowed(this.parentPosition.Symbol, this.parentPosition.GetAccount());
             }
         }
 
@@ -153,7 +153,7 @@ namespace Scalper
             {
                 // Toggling trailing needs the same activation rule as closing for stop-limit, plus
                 // an account filter check for action 10034 on this account and instrument.
-                return (!this.isStopLimit || this.stopOrder != null && ((BaseOrderPosition) this.stopOrder).IsActivatedLimit) && this.parentPosition != null && AccountFilterEvaluator.Evaluate(new AccountFilter(new List<Account> { this.parentPosition.GetAccount() }, this.parentPosition.GetInstrument(), 10034, this.parentPosition.Exchange)).IsAllowed;
+                return (!this.isStopLimit || this.stopOrder != null && ((BaseOrderPosition) this.stopOrder).IsActivatedLimit) && this.parentPosition != null && AccountFilterEvaluator.Evaluate(new AccountFilter(new List<Account> { this.parentPosition.GetAccount() }, this.parentPosition.GetInstrument(), 10034, this.parentPosition.ProductType)).IsAllowed;
             }
         }
 
@@ -415,7 +415,7 @@ namespace Scalper
                 {
                     return String.Empty;
                 }
-                String str = PriceFormatter.FormatVolume(this.ParentOrder.Symbol, this.OrderQty, Core2.AppContext.AppSession().GetSettings().GetQuantityFormat(), this.ParentOrder.Exchange);
+                String str = PriceFormatter.FormatVolume(this.ParentOrder.Symbol, this.OrderQty, Core2.AppContext.AppSession().GetSettings().IsQuantityInLots, this.ParentOrder.ProductType);
                 string key = "property." + AppTitles.GetTimeInForceKey(this.ParentOrder.GetTimeInForce());
                 string str2 = Localizer.GetString(key);
                 // For TIF codes 11003 and 11005 the expiry is appended. Code 11005 always shows

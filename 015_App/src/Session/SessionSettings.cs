@@ -13,6 +13,15 @@ namespace Session
 		{
 		}
 
+		/// <summary>
+		/// The defaults of the instrument types (SL/TP offsets, quantities: the settings' AlertSettings manager), as the
+		/// order entry panels look up an instrument's defaults.
+		/// </summary>
+		public global::InstrumentDefaults.SettingsManager GetInstrumentDefaults()
+		{
+			return this.Client?.AlertSettings;
+		}
+
 		/// <summary>A server (UTC) time as the user sees it (ToLocalTime), as the report panel prints the reports' times.</summary>
 		public System.DateTime Format(System.DateTime utc, TradeHistory.DataCache2 dc)
 		{

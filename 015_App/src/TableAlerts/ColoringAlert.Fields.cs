@@ -18,5 +18,12 @@ namespace TableAlerts
             get { return cyt; }
             set { cyt = value; }
         }
+
+        /// <summary>The headers of the table's columns the action may colour (the settings screen hands them in).</summary>
+        public List<string> ColumnHeaders
+        {
+            get { return cys; }
+            set { cys = value; }
+        }
     }
 }

@@ -26,5 +26,13 @@ namespace TableAlerts
         {
             get { return Enabled2; }
         }
+
+        /// <summary>
+        /// The rule under the full-log panel's names: its condition groups, whether it is used (the
+        /// filter is on, as IsActive) and its name.
+        /// </summary>
+        public System.Collections.Generic.List<OrderTypes.ConditionGroup> FilterLists { get { return ConditionGroups; } set { ConditionGroups = value; } }
+        public bool UseFilter { get { return Enabled2; } set { Enabled2 = value; } }
+        public string Description { get { return Name; } set { Name = value; } }
     }
 }

@@ -123,6 +123,22 @@ namespace AdvancedControls {
 
 		public void SetBorders(Color outer, Color inner) => SetBorderColors(outer, inner);
 		public void SetAdaptiveProperty(Color outer, Color inner) => SetBorderColors(outer, inner);
+
+		/// <summary>The panel's whole frame as one: SetColor gives the four sides' outer line one colour (= BorderColor).</summary>
+		public PanelFrame Border => new PanelFrame(this);
+
+		public sealed class PanelFrame {
+			private readonly AdvancedPanel owner;
+
+			internal PanelFrame(AdvancedPanel owner) {
+				this.owner = owner;
+			}
+
+			public void SetColor(Color color) {
+				owner.BorderColor = color;
+				owner.Invalidate();
+			}
+		}
 		public void SetProperty(Color outer, Color inner) => SetBorderColors(outer, inner);
 
 		/// <summary>The outer colour of every side (the inner lines are kept).</summary>

@@ -361,6 +361,22 @@ namespace AdvancedControls
         public void SetBackgroundColor(Color @default, Color hover, Color pressed, Color disabled) => SetBaseBrushes(@default, hover, pressed, disabled);
         public void SetDefaultImages(Image @default, Image hover, Image pressed, Image disabled) => SetBaseImages(@default, hover, pressed, disabled);
         public void SetCheckedBackgroundColors(Color @default, Color hover, Color pressed, Color disabled) => SetCheckedBrushes(@default, hover, pressed, disabled);
+        public void SetBackColor(Color @default, Color hover, Color pressed, Color disabled) => SetBaseBrushes(@default, hover, pressed, disabled);
+        public void SetCheckBackColor(Color @default, Color hover, Color pressed, Color disabled) => SetCheckedBrushes(@default, hover, pressed, disabled);
+        public void SetCheckImages(Image @checked, Image checkedHover, Image checkedPressed, Image checkedDisabled) => SetCheckedImages(@checked, checkedHover, checkedPressed, checkedDisabled);
+        public void SetStateImages(Image @default, Image hover, Image pressed, Image disabled) => SetBaseImages(@default, hover, pressed, disabled);
+        public static ButtonStyleMap GetChartTradingButtonStyle(AdvancedButtonStyle buttonStyle) => CreateFromStyle(buttonStyle);
+        // The copy-trading rows' names: the four unchecked states' background and border colours, and their
+        // text colours (the foreground brush of each state).
+        public void __n78a84f61e7a1740b1bcf7492(Color @default, Color hover, Color pressed, Color disabled) => SetBaseBrushes(@default, hover, pressed, disabled);
+        public void __n7930085f39e1a2ead3764dd1(Color @default, Color hover, Color pressed, Color disabled) => SetBorderColors(@default, hover, pressed, disabled);
+        public void __ne9e22c972dc6eeb6ce82e236(Color @default, Color hover, Color pressed, Color disabled)
+        {
+            this[AdvancedButtonState.Normal].ForegroundBrush = @default.ToSolidBrush();
+            this[AdvancedButtonState.Hover].ForegroundBrush = hover.ToSolidBrush();
+            this[AdvancedButtonState.Pressed].ForegroundBrush = pressed.ToSolidBrush();
+            this[AdvancedButtonState.Disabled].ForegroundBrush = disabled.ToSolidBrush();
+        }
         public void SetButtonIcon(Image @default, Image hover, Image pressed, Image disabled) => SetBaseImages(@default, hover, pressed, disabled);
         public void SetPopupButtonIcon(Image @checked, Image checkedHover, Image checkedPressed, Image checkedDisabled) => SetCheckedImages(@checked, checkedHover, checkedPressed, checkedDisabled);
 

@@ -137,6 +137,9 @@ namespace AdvancedControls
 		// The unit shown with the value (the inner box's hint).
 		public void SetValueDescription(string text) => InnerNumeric.ValueDescription = text;
 
+		// The user is typing in the box (it has the focus), so a repaint would disturb the input.
+		public bool IsEditing() => InnerNumeric != null && InnerNumeric.ContainsFocus;
+
 		/// <summary>Whether the value is correct (CorrectValue: in range, no error set).</summary>
 		public bool IsValid() => CorrectValue;
 

@@ -322,6 +322,8 @@ namespace Drawing
 		public Font RegularFont() => GetRegularFont();
 
 		public Font GetTableFont() => GetRegularFont();
+		// The lists' (tables') font in bold.
+		public Font GetListsBoldFont() => GetBoldFont();
 
 		public Font GetSemiboldFont() => RegularBoldText();
 

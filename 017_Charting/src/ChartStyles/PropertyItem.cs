@@ -80,6 +80,12 @@ namespace ChartStyles
         public static PropertyItem RetrieveWith(ArrayList properties, string name) { return Find(properties, name); }
         public static PropertyItem __n15cc978ea4aca51199574e49(ArrayList properties, string name) { return Find(properties, name); }
         public static PropertyItem PropByName(ArrayList properties, string name) { return Find(properties, name); }
+        /// <summary>The setting of that name under the portfolio and IPO panels' names, and its value (the orders panel's).</summary>
+        public static PropertyItem getPropertyFromList(ArrayList properties, string name) { return Find(properties, name); }
+        public static PropertyItem GetChildItem(ArrayList properties, string name) { return Find(properties, name); }
+        public static object GetBoxValue(ArrayList properties, string name) { return GetValue(properties, name); }
+        /// <summary>The setting must be filled in (DynProperty.IsRequired), under the order entry's name.</summary>
+        public bool isMandatory { get { return IsRequired; } set { IsRequired = value; } }
 
         /// <summary>
         /// The value of the setting of the given name in a list of settings, or the given default when the list has

@@ -20,6 +20,15 @@ namespace Charting
         {
             /// <summary>The price scale settings of the chart (the tool builder converts clicked points with them).</summary>
             public CashItemSettings SeriesSettings => (chart as AdvancedChartControl)?.ScaleSettings;
+
+            /// <summary>
+            /// Ends the chart's current action (the tool builder calls it once a tool is complete and
+            /// drawing mode is not kept): the chart's plain cancel, as its keyboard cancel does.
+            /// </summary>
+            public void CancelAction(SnapMode context) { (chart as AdvancedChartControl)?.CancelAction(ChartAction.Default); }
+
+            /// <summary>Flips the cross-hair's cursor tracking (the cross-hair's middle click), as the chart's own TrackCursorInvert.</summary>
+            public void TrackCursorInvert() { (chart as AdvancedChartControl)?.TrackCursorInvert(); }
         }
     }
 }

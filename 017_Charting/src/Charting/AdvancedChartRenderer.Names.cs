@@ -21,5 +21,26 @@ namespace Charting
 
         /// <summary>The renderer's bars are still being loaded (the chart sets it while an overlay loads).</summary>
         public bool IsLoading { get; set; }
+
+        /// <summary>
+        /// The renderer's colours under the overlay settings dialog's names (the same pens and
+        /// brushes its own "bodyColor", "borderColor", "wickColor", "Doji", "HistogramLineColor"
+        /// and "solidPriceColor" settings set): the bodies, the bar pens (which follow the
+        /// bodies), the borders, the wicks, the doji, the histogram line and fill, the solid price.
+        /// </summary>
+        public System.Drawing.SolidBrush GetUpBodyBrush() { return UpBrush; }
+        public void SetUpBodyBrush(System.Drawing.SolidBrush brush) { UpBrush = brush; }
+        public System.Drawing.SolidBrush GetDownBodyBrush() { return DownBrush; }
+        public System.Drawing.Pen UpBarPen => dotUpPen;
+        public System.Drawing.Pen DownBarPen => dotDownPen;
+        public System.Drawing.Pen UpBorderPen => upBorderPen;
+        public System.Drawing.Pen DownBorderPen => downBorderPen;
+        public System.Drawing.Pen UpWickPen => wickUpPen;
+        public System.Drawing.Pen DownWickPen => wickDownPen;
+        public System.Drawing.Pen DojiPen => dojiPen;
+        public System.Drawing.Pen HistogramPen => histogramLinePen;
+        public System.Drawing.Drawing2D.ColorBlend HistogramFill => forestBlend;
+        public System.Drawing.Color GetSolidPriceColor() { return GradientColor; }
+        public void SetSolidPriceColor(System.Drawing.Color color) { GradientColor = color; }
     }
 }

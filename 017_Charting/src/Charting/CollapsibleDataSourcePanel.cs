@@ -287,6 +287,12 @@ namespace Charting
                 NeedUpdate?.Invoke();
         }
 
+        /// <summary>Whether the point lies in the box as it is drawn now (collapsed or expanded).</summary>
+        public bool Contains(int x, int y)
+        {
+            return (IsCollapsed ? collapsedBounds : expandedBounds).Contains(x, y);
+        }
+
         /// <summary>
         /// Установка состояния наведения для пользовательского источника данных в false
         /// </summary>

@@ -361,7 +361,7 @@ namespace Charting
 
                 if (chart.SelectedOverlay != null && chart.SelectedOverlay.LegendArea != null && !chart.SelectedOverlay.LegendArea.Bounds.Contains(_clientMousePoint))
                 {
-                    string overlayValue = FormatPrice(chart.SelectedOverlay.Window, drawParams, chart.SelectedOverlay.Instrument, chart.SelectedOverlay.Window.Scaler.ScreenToWorldY(chart.MouseLocation.Y), (ChartSeries2)chart.SelectedOverlay.SeriesItem.Series);
+                    string overlayValue = FormatPrice(chart.SelectedOverlay.Window, drawParams, chart.SelectedOverlay.Symbol, chart.SelectedOverlay.Window.Scaler.ScreenToWorldY(chart.MouseLocation.Y), (ChartSeries2)chart.SelectedOverlay.SeriesItem.Series);
                     // The overlay label sits at X 0 on the left side, at the same height as the
                     // main price label.
                     Rectangle overlayPriceRect = new Rectangle(0,

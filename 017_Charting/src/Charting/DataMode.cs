@@ -42,6 +42,8 @@ namespace Charting
         Absolute = Regular,
         LogLinear = Logarithmic,
         LogLog = InverseLogarithmic,
+        // The scale switches' name of the plain scale (LevelsTool, VerticalLinesTool, PriceRangeMeasure,
+        // VisualTradingChartTool test the scale's mode against it): the mode the scale reports.
         Normal = Regular,
         Open = 30,
         High = 31,

@@ -293,6 +293,18 @@ namespace Charting
         }
 
         /// <summary>
+        /// Shows (true) or takes away (false) the delayed-data tooltip as a hover over the icon
+        /// would (a click in the cell shows it without moving the mouse over the icon).
+        /// </summary>
+        public void SetToolTipVisible(bool visible)
+        {
+            if (!IsAllowDataSource)
+                return;
+            isHovered = visible;
+            UpdateTooltip();
+        }
+
+        /// <summary>
         /// Отображение tooltip для кнопки отложенного источника данных
         /// </summary>
         public virtual void UpdateTooltip()

@@ -144,6 +144,20 @@ namespace Resources
 
         #endregion
 
+        #region The workspace
+
+        /// <summary>
+        /// Writes the settings collected in SettingsXml to the settings file (the main window's
+        /// Save); with show the user is asked first (Cancel: false, nothing written). It is
+        /// AppConfig.SaveSettingsOnExit.
+        /// </summary>
+        public static bool SaveWorkspace(bool show)
+        {
+            return SaveSettingsOnExit(show);
+        }
+
+        #endregion
+
         #region The chart's folders
 
         /// <summary>The program's folder (saved indicator paths hold it as "[%PROGRAM%]").</summary>

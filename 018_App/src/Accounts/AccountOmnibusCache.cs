@@ -140,6 +140,11 @@ namespace Accounts
 
         public List<AccountInfo> GetOmnibusAccounts() => GetAccountInfos();
 
+        // The omnibus blotter's names of the change notification.
+        public void AddUpdateListener(System.Action listener) { DataChanged += listener; }
+
+        public void RemoveUpdateListener(System.Action listener) { DataChanged -= listener; }
+
         public event System.Action AccountsChanged
         {
             add { DataChanged += value; }

@@ -75,6 +75,10 @@ namespace Accounts2
         /// <summary>The account of an order's account name (an account's name is its login) and the session's
         /// current account, under the names the basket and the account rows use.</summary>
         Account GetByName(string name);
+        /// <summary>The account of a login and the account list, under the hashed names the panels call
+        /// (an account is saved by its ToString, its login).</summary>
+        Account lQwB(string login);
+        List<Account> oAwB(bool addMAM, bool addLinked, bool addSpread);
         Account GetSelectedAccount();
         /// <summary>The session's default account (the selected one, else the first of the connection), the
         /// accounts of a user's e-mail or login, and the account added/removed subscriptions, as the asset

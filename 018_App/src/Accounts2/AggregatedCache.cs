@@ -342,6 +342,8 @@ namespace Accounts2
         public bool IsMultiAccount() => HasMultipleAccounts();
         public Account GetCurrentAccount() => global::Charting.UserSession.Current?.GetAccountSelection().GetCurrentAccount();
         public Account GetByName(string name) => GetByAccountLogin(name);
+        public Account lQwB(string login) => GetByAccountLogin(login);
+        public List<Account> oAwB(bool addMAM, bool addLinked, bool addSpread) => GetAccounts(addMAM, addLinked, addSpread);
         public Account GetSelectedAccount() => GetCurrentAccount();
         public Account GetDefaultAccount() => Account.GetDefaultAccout();
         public List<Account> GetAccountsByEmail(string email) => GetAccounts().FindAll(a => string.Equals(a.Email, email, System.StringComparison.OrdinalIgnoreCase));

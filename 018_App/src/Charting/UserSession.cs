@@ -208,6 +208,8 @@ namespace Charting
 			return manager != null ? manager.GetRuleDoubleForAccount(name, account) : 0d;
 		}
 
+		public double GetValue(string name, Account account) { return this.GetRuleValue(name, account); }
+
 		/// <summary>
 		/// A right of the user for the account (State("FUNCTION_TRADING", account)).
 		/// </summary>
@@ -284,6 +286,7 @@ namespace Charting
 
 		public Accounts2.IAccountRepository GetAccountCache() { return this.DCache?.AccountCache; }
 		public Accounts2.IAccountRepository GetAccountsCache() { return this.GetAccountCache(); }
+		public Accounts2.IAccountRepository __n0b99000dc1daeae97c2eac74() { return this.GetAccountCache(); }
 		public Accounts2.IAccountRepository GetAccountsRegister() { return this.GetAccountCache(); }
 		public Accounts2.IAccountRepository GetAccountStore() { return this.GetAccountCache(); }
 		public Accounts2.IAccountRepository GetUsers() { return this.GetAccountCache(); }

@@ -116,6 +116,13 @@ namespace Indicators
 
         void Complete();
 
+        /// <summary>
+        /// false says the computed values no longer match the settings (for example after the
+        /// settings screen changed them), so the next Refresh starts from Init again. true leaves
+        /// the item as it is.
+        /// </summary>
+        void SetCalculated(bool calculated);
+
         Charting.IChartHost MainChart { get; set; }
 
         Charting3.TimeFrameInfo TimeFrameInfo { get; set; }

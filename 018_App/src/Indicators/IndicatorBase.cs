@@ -407,6 +407,13 @@ namespace Indicators
 		public void Complete()
 		{ }
 
+		/// <summary>
+		/// Refresh always replays every bar from the offset, so there is no computed state to
+		/// forget and neither value changes anything.
+		/// </summary>
+		public virtual void SetCalculated(bool calculated)
+		{ }
+
 		public Charting3.TimeFrameInfo TimeFrameInfo
 		{
 			get { return timeFrameInfo; }

@@ -793,6 +793,16 @@ namespace Indicators
         }
 
         /// <summary>
+        /// false forgets that Init ran (see ResetState), so the next Refresh re-initializes the
+        /// script with the current settings. true changes nothing.
+        /// </summary>
+        public virtual void SetCalculated(bool calculated)
+        {
+            if (!calculated)
+                ResetState();
+        }
+
+        /// <summary>
         /// Forgets that Init ran.
         /// </summary>
         protected void ResetState()

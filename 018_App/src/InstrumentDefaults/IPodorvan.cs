@@ -295,6 +295,16 @@ namespace InstrumentDefaults
             }
         }
 
+        /// <summary>
+        /// The SL / TP default offsets in percent of the price, which the types screen edits beside the tick
+        /// offsets and the SL/TP control takes in its percent mode.
+        /// </summary>
+        [Newtonsoft.Json.JsonProperty("SLDefaultOffsetPercentDecimal")]
+        public decimal SlDefaultOffsetPercent { get; set; }
+
+        [Newtonsoft.Json.JsonProperty("TPDefaultOffsetPercentDecimal")]
+        public decimal TpDefaultOffsetPercent { get; set; }
+
         [Newtonsoft.Json.JsonProperty("UserQuantityCoef")]
         public int UserQuantityCoef
         {
@@ -365,6 +375,16 @@ namespace InstrumentDefaults
         public void SetPriceIncrement(int value) { PriceIncrementTicks = value; }
         public List<DefaultLot> GetDefaultLots() { return DefaultLots; }
         public com.TalnoNor.Trading.commons.SLTPTriggerParameters GetTriggers() { return SltpTriggerParameters; }
+        public decimal GetSLPercent() { return SlDefaultOffsetPercent; }
+        public void SetSLPercent(decimal value) { SlDefaultOffsetPercent = value; }
+        public decimal GetTPPercent() { return TpDefaultOffsetPercent; }
+        public void SetTPPercent(decimal value) { TpDefaultOffsetPercent = value; }
+        // The SL/TP control's names of the same values.
+        public decimal GetSlPercent() { return SlDefaultOffsetPercent; }
+        public decimal GetTpPercent() { return TpDefaultOffsetPercent; }
+        public decimal GetSlTicks() { return SlDefaultOffsetTicks; }
+        public decimal GetTpTicks() { return TpDefaultOffsetTicks; }
+        public com.TalnoNor.Trading.commons.SLTPTriggerParameters GetTriggerParameters() { return SltpTriggerParameters; }
 
         [Newtonsoft.Json.JsonIgnore]
         public InstrumentDescription Instrument
@@ -383,6 +403,8 @@ namespace InstrumentDefaults
 
             SlDefaultOffsetTicks = 1;
             TpDefaultOffsetTicks = 1;
+            SlDefaultOffsetPercent = 1;
+            TpDefaultOffsetPercent = 1;
             UserQuantityCoef = 1;
             PriceIncrementTicks = 1;
 
@@ -406,6 +428,8 @@ namespace InstrumentDefaults
             InstrumentTypeDefaults newInstrumentDefinition = new InstrumentTypeDefaults();
             newInstrumentDefinition.SlDefaultOffsetTicks = this.SlDefaultOffsetTicks;
             newInstrumentDefinition.TpDefaultOffsetTicks = this.TpDefaultOffsetTicks;
+            newInstrumentDefinition.SlDefaultOffsetPercent = this.SlDefaultOffsetPercent;
+            newInstrumentDefinition.TpDefaultOffsetPercent = this.TpDefaultOffsetPercent;
             newInstrumentDefinition.UserQuantityCoef = this.UserQuantityCoef;
             newInstrumentDefinition.PriceIncrementTicks = this.PriceIncrementTicks;
 

@@ -92,7 +92,9 @@ namespace LorbeVik.Cache.Orders
 		[Description("controls.SpreadControl.SpreadValue")]
 		SpreadValue,
 		[Description("screen.modifyOrder.MAMgroup")]
-		MAMGroup
+		MAMGroup,
+		// The confirmation's warnings: the dialog appends them to its warnings line instead of a row.
+		Warnings
 	}
 	/// <summary>
 	/// Implicit values continue from the last explicit one: PENDING_NEW through

@@ -22,5 +22,31 @@ namespace OrderTypes
         public string GetText() => Body;
 
         public void SetText(string text) => Body = text;
+
+        // The news table row's names: the row id, the columns (received, source, subject, text, category,
+        // priority, link; the message carries no symbol) and the repaint when the entry changes (Apply).
+        public event EventHandler Updated;
+
+        public string GetId() => Id;
+
+        public DateTime GetReceivedTime() => Time;
+
+        public string GetSource() => Source;
+
+        public string GetTitle() => Title;
+
+        public string GetContent() => Body;
+
+        public string GetCategory() => Category;
+
+        public int GetLevel() => Impact;
+
+        public string GetLink() => Url;
+
+        public string GetSymbol() => null;
+
+        public void AddUpdateHandler(EventHandler handler) => Updated += handler;
+
+        public void RemoveUpdateHandler(EventHandler handler) => Updated -= handler;
     }
 }

@@ -52,6 +52,7 @@ namespace OrderTypes
 			Language = message.language;
 			Author = message.author;
 			Rank = message.rank;
+			Updated?.Invoke(this, EventArgs.Empty);
 		}
 	}
 }

@@ -234,6 +234,8 @@ namespace OrderTypes
             this.refreshThread = null;
         }
         public string AccountNumber;
+        /// <summary>The row's account login (= AccountNumber), as the omnibus blotter reads it.</summary>
+        public string Login => AccountNumber;
         public double Measure1;
         public double Measure2;
         public double Measure3;

@@ -24,6 +24,9 @@ namespace TradeHistory
 
 		#endregion
 
+		/// <summary>The instrument-type defaults of the settings (their manager), as the main window loads them.</summary>
+		public global::InstrumentDefaults.SettingsManager InstrumentDefaults() { return AlertSettings; }
+
 		#region time zone
 
 		public string GetTimeZoneId() { return TimeZoneId; }

@@ -73,6 +73,9 @@ namespace TradeHistory
 		/// <summary>The connection's news feeds (subscriptions, feed names, history).</summary>
 		public NewsSubscriptions News { get { return tradeSessionManager; } }
 
+		/// <summary>The connection's omnibus accounts (the account cache's omnibus store) and its change notification.</summary>
+		public Accounts.AccountOmnibusCache GetOmnibusCache() { return accountCache?.Omnibus as Accounts.AccountOmnibusCache; }
+
 		// The orders panel's subscriptions, on the connection's book: a position's take-profit / stop-loss
 		// order added or removed, and an order's state changed.
 		public void AddTakeOrderAddedHandler(System.Action<DataCache2, OrderTypes.Position2> handler) { OpenOrdersCache?.AddTakeProfitAddedHandler(handler); }

@@ -159,6 +159,12 @@ namespace TradeHistory
 			return client != null ? client.ToLocalTime(utc, dc) : utc.ToLocalTime();
 		}
 
+		/// <summary>A UTC time as the user sees it, as text (the date with the long time, as the tables write times).</summary>
+		public string GetConvertedTimeString(DateTime utc, DataCache2 dc)
+		{
+			return this.ToLocalTime(utc, dc).ToString(com.TalnoNor.Trading.util.Utils.GetDateTimeFormat(PropertyKindB.DATE_TIME_LONG));
+		}
+
 		/// <summary>
 		/// A time the user entered, in UTC as the server keeps it.
 		/// </summary>

@@ -36,6 +36,7 @@ using PropertySerializer = Charting.JsonFallbackParser;
 using AccountAdditionalInfoItem = OrderTypes.ValueInfoItem;
 using AccountsGroupItem = OrderTypes.MamAccountSettings;
 using DockPanel = TalnoNor.Workspaces.Workspace;
+using StyledPanel = AdvancedControls.AdvancedPanel;
 
 namespace App.Panels {
     using AccountGroup = OrderTypes.AccountGroup;

@@ -44,6 +44,8 @@ namespace App.Panels
 
         /// <summary>The panel's chart, as the object manager, the back-tester panel and the client API reach it.</summary>
         public AdvancedChart Chart { get { return ichartVM; } }
+        /// <summary>The chart's model (its settings: instrument, selection, the actions it allows), as the panel settings screen reads it.</summary>
+        public global::Charting.ChartSettings ChartSettings { get { return ichartVM?.ViewSettings; } }
 
         /// <summary>The chart under the Trading Central chart panel's name for it (that panel derives from this one).</summary>
         internal AdvancedChart ac { get { return ichartVM; } }
@@ -155,6 +157,15 @@ namespace App.Panels
         /// quantity editor go into its content panel.</summary>
         private ToolStripContainer _toolStripContainer { get { return customToolStripContainer1; } set { customToolStripContainer1 = value; } }
         private ToolStripContainer toolStripContainer { get { return customToolStripContainer1; } set { customToolStripContainer1 = value; } }
+
+        /// <summary>
+        /// The tool bar's symbol and account lookups (.2 makes them) under the other pieces' names: the
+        /// teardown, theme and texts piece and the account/symbol linking code (.4, .UI) reach them so.
+        /// </summary>
+        private global::AccountLookup.AdvancedSymbolLookup _instrLookup { get { return symbolLookup; } set { symbolLookup = value; } }
+        private global::AccountLookup.AdvancedSymbolLookup _symbolSelector { get { return symbolLookup; } set { symbolLookup = value; } }
+        private global::AccountLookup.AccountLookup2 _accLookup { get { return accountLookup; } set { accountLookup = value; } }
+        private global::AccountLookup.AccountLookup2 _accountSelector { get { return accountLookup; } set { accountLookup = value; } }
 
         /// <summary>What PopulateWaitFinish was handed: run once, after the chart has been populated.</summary>
         private System.Action populateCallback;

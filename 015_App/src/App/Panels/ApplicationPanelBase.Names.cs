@@ -30,6 +30,23 @@ namespace App.Panels
             set { application = value; }
         }
 
+        /// <summary>Key presses in the panel go on to the hotkeys (= isHotkeyTarget, which OnKeyDown / OnKeyUp read; the time and
+        /// sales panel sets it from its sendKeyDownToHotkey argument under this hashed name).</summary>
+        protected bool zjc { get { return isHotkeyTarget; } set { isHotkeyTarget = value; } }
+
+        /// <summary>The panel's symbol link colour under the name the gainers / losers panel reads (= linkColor; None: not linked).</summary>
+        protected ButtonState linkGroup
+        {
+            get { return linkColor; }
+            set { linkColor = value; }
+        }
+
+        /// <summary>The panel's settings-screen properties under the name the gainers / losers panel adds its table items to (= legacyItems).</summary>
+        protected System.Collections.ArrayList tableProperties
+        {
+            get { return legacyItems; }
+        }
+
         /// <summary>The panel's search box under the name the list panels use (= findTarget).</summary>
         protected SearchControl _searchControl
         {

@@ -200,7 +200,7 @@ namespace App.Panels
                 // id and route, and that result replaces the one picked above. The lookup may
                 // return null, which then ends the sale below.
                 if (long.TryParse(instument.TradableId, out long tradableId))
-                    instument = ((Resources.InstrumentCache)Core2.AppContext.AppSession().FeatureFlags.GetInstrumentCache()).GetNonFixedInstrumentByTradableIdRouteId(tradableId, instument.RouteId);
+                    instument = ((global::App.DataSource.InstrumentCache)Core2.AppContext.AppSession().FeatureFlags.GetInstrumentCache()).GetNonFixedInstrumentByTradableIdRouteId(tradableId, instument.RouteId);
             }
 
             if (instument == null)

@@ -35,6 +35,9 @@ namespace App.Panels
         /// <summary>Shows the buttons also when the item is not hovered.</summary>
         public bool KeepCloseButtonVisibility { get; set; }
 
+        /// <summary>The item's image is a warning the portfolio returns panel sets and clears with it; nothing of the item reads it.</summary>
+        public bool ImageCorrectionNecessary { get; set; }
+
         public string SettingsIconToolTip { get { return toolTips[0]; } set { toolTips[0] = value; } }
 
         public string RightIconToolTip { get { return toolTips[1]; } set { toolTips[1] = value; } }

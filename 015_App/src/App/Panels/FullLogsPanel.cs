@@ -25,6 +25,8 @@ using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.util;
 using com.TalnoNor.Trading.Util.FullLogs;
 using ComboItem = com.TalnoNor.Trading.util.Utils.ComboItem;
+using ConditionOperator = OrderTypes.ComparisonOperator;
+using ConditionGroup = OrderTypes.ConditionGroup;
 
 namespace App.Panels
 {

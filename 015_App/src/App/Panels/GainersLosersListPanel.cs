@@ -7,6 +7,8 @@ namespace App.Panels
     using AlgorithmDataMessage = App.Alerts.AlgorithmListMessage;
     using GainersLosersData = AlgorithmSettings.GainersLosersParameters;
     using Algorithm2 = Algorithms.AlgorithmInfo;
+    using TableCell = AdvancedControls.AdvancedPanel;
+    using SymbolLinkGroup = App.Panels.ApplicationPanelBase.ButtonState;
     using Accounts;
     using AccountLookup;
     using AccountSelection;

@@ -26,6 +26,7 @@ using PropertySerializer = Charting.JsonFallbackParser;
 
 using ISymbolLinking = Charting.ILocalizable;
 using IAccountLinking = Resources.IThemeable;
+using SyntheticInstrument = Trading.Orders.SyntheticBasket;
 namespace App.Panels
 {
     using InstrumentCache = App.DataSource.InstrumentCache;

@@ -6,5 +6,19 @@ namespace App.Panels
     {
         /// <summary>The account the details are shown for (GetAccount: the linked one, else the current one, else the user's first).</summary>
         private Account CurrentAccount => GetAccount();
+
+        /// <summary>
+        /// The session settings the panel was made with (the base keeps them): what the data provider is built
+        /// with, as the account details panel builds its provider with the same settings.
+        /// </summary>
+        private Session.SessionSettings DefInstrument => anyk;
+
+        /// <summary>The strip over the table that holds the instrument lookup (shown as ShowToolBar says, as jbInit sets it).</summary>
+        private Controls2.HeaderPanel toolStrip => headerPanel;
+
+        /// <summary>The lookup and the strip it sits in under the hashed names the watchlist's details panel hides them by
+        /// (its instrument comes from the watchlist): = instrumentsLookup, headerPanel.</summary>
+        protected AccountLookup.AdvancedSymbolLookup yan => instrumentsLookup;
+        protected Controls2.HeaderPanel yao => headerPanel;
     }
 }

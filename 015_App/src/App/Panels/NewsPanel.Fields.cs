@@ -2,6 +2,7 @@ using System;
 using System.Threading;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using OrderEntry2;
+using UIGPanelWithButtons = AdvancedControls.AdvancedPanel;
 
 namespace App.Panels
 {

@@ -22,6 +22,8 @@ using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.util;
 using GridRow = QuickTableControls.TableRow;
 using NewsRecord = OrderTypes.NewsItem;
+using UIGPanelWithButtons = AdvancedControls.AdvancedPanel;
+using NamedPanel = Charting.INamed;
 
 namespace App.Panels
 {

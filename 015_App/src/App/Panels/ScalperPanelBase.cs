@@ -514,7 +514,7 @@ namespace App.Panels
 				ArrayList properties = base.Properties;
 				foreach (PropertyItem item in properties)
 				{
-					if (item.__n945390382e282d9bd428a7b9() == "property.appearance")
+					if (item.GetGroup() == "property.appearance")
 					{
 						// The "#1#" prefix is kept in front of the localized group name, and the
 						// base-settings label is swapped in.

@@ -348,6 +348,11 @@ namespace App.Portfolio
 
         #endregion
 
+        /// <summary>The row's date and its return (the percent column), as the returns panel reads the selected rows.</summary>
+        public DateTime Date => _date;
+
+        public double ReturnValue => _percent;
+
         public int ColumnCount()
         {
             return _columnsDescriptors.Length;

@@ -55,7 +55,7 @@ application.AccountData);
         /// Handles new data from the read model.
         /// </summary>
         /// <param name="omnibusAccountsData">Omnibus account rows from the read model.</param>
-        void OnDataReceived(List<Instruments2.OmnibusAccountData> omnibusAccountsData) {
+        void OnDataReceived(List<OrderTypes.AccountSummary> omnibusAccountsData) {
             // All rows are dropped before the new set is added, so each update replaces the grid's
             // contents; an empty list leaves it empty.
             accountsDataGridPanel

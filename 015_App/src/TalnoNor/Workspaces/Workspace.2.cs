@@ -65,6 +65,14 @@ namespace TalnoNor.Workspaces
         }
 
         /// <summary>
+        /// The panels docked in the workspace, as the account details panel walks them (Panels).
+        /// </summary>
+        public List<TradePanel> Forms
+        {
+            get { return Panels; }
+        }
+
+        /// <summary>
         /// The panel that takes the keys when no panel of the workspace is active.
         /// </summary>
         public TradePanel DefaultPanel

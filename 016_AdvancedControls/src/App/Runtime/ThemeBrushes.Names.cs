@@ -43,6 +43,29 @@ namespace App.Runtime {
         // The ping figure beside the connection state, in the text colour the older status panel draws it with.
         public SolidBrush GetPingBrush() { return TextBoxForegroundBrush; }
 
+        // The trading ideas' instrument-type carousel: each kind's chip, normal and hovered (the TradingIdeaCarousel slots;
+        // Currency is the forex kind, Spread the spread bets).
+        public System.Drawing.Brush CfdBrush() { return TradingIdeaCarouselCfdDefaultBrush; }
+        public System.Drawing.Brush CfdHoverBrush() { return TradingIdeaCarouselCfdHoveredBrush; }
+        public System.Drawing.Brush StockBrush() { return TradingIdeaCarouselEquitiesDefaultBrush; }
+        public System.Drawing.Brush StockHoverBrush() { return TradingIdeaCarouselEquitiesHoveredBrush; }
+        public System.Drawing.Brush CryptoBrush() { return TradingIdeaCarouselCryDefaultBrush; }
+        public System.Drawing.Brush CryptoHoverBrush() { return TradingIdeaCarouselCryHoveredBrush; }
+        public System.Drawing.Brush IndexBrush() { return TradingIdeaCarouselIndicesDefaultBrush; }
+        public System.Drawing.Brush IndexHoverBrush() { return TradingIdeaCarouselIndicesHoveredBrush; }
+        public System.Drawing.Brush OptionBrush() { return TradingIdeaCarouselOptionsDefaultBrush; }
+        public System.Drawing.Brush OptionHoverBrush() { return TradingIdeaCarouselOptionsHoveredBrush; }
+        public System.Drawing.Brush BondBrush() { return TradingIdeaCarouselBondDefaultBrush; }
+        public System.Drawing.Brush BondHoverBrush() { return TradingIdeaCarouselBondHoveredBrush; }
+        public System.Drawing.Brush ForwardBrush() { return TradingIdeaCarouselForwardDefaultBrush; }
+        public System.Drawing.Brush ForwardHoverBrush() { return TradingIdeaCarouselForwardHoveredBrush; }
+        public System.Drawing.Brush FutureBrush() { return TradingIdeaCarouselFuturesDefaultBrush; }
+        public System.Drawing.Brush FutureHoverBrush() { return TradingIdeaCarouselFuturesHoveredBrush; }
+        public System.Drawing.Brush CurrencyBrush() { return TradingIdeaCarouselForexDefaultBrush; }
+        public System.Drawing.Brush CurrencyHoverBrush() { return TradingIdeaCarouselForexHoveredBrush; }
+        public System.Drawing.Brush SpreadBrush() { return TradingIdeaCarouselSbDefaultBrush; }
+        public System.Drawing.Brush SpreadHoverBrush() { return TradingIdeaCarouselSbHoveredBrush; }
+
         /// <summary>An input's border while focused (active), and while its value is in error.</summary>
         public Pen GetFocusPen() { return InputBorderActivePen; }
         public Pen GetFocusBorderPen() { return InputBorderActivePen; }

@@ -9,6 +9,8 @@ using System.Windows.Forms;
 using Charting;
 // The chart's selection kinds (Charting.SelectionKind), reached through this name.
 using TimeIntervalUtils = global::Charting;
+// The shared text layouts (TextFormats.CenterFormat) are Localization's.
+using GraphicsTools = global::Localization;
 using ChartTools;
 using ChartTools2;
 using Backtesting;

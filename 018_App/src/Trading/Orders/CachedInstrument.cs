@@ -3497,6 +3497,12 @@ namespace Trading.Orders
             return result;
         }
 
+        // The instrument details panel's names: the operations its session allows, and whether only closing
+        // orders may be traded (the decrease-only position rule above).
+        public static SessionOpeartions GetOperations(IInstrument instrument) => GetSessionOperations(instrument);
+
+        public static bool CanTradeOnlyCloseOrders(IInstrument instrument) => IsDecreaseOnlyPosition(instrument);
+
         static SessionPeriod GetEffectiveSessionPeriod(IInstrument currentInstrument)
         {
             SessionPeriod result = currentInstrument.Session.CurrentSessionPeriod;

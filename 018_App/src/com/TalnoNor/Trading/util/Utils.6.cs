@@ -334,6 +334,8 @@ namespace com.TalnoNor.Trading.util
             Utils.ShowException(e);
         }
 
+        public static void ShowErrorMessageBox(Exception e) { Utils.ShowException(e); }
+
         public static void ShowError(Exception e, string comment)
         {
             Utils.ShowException(e, comment);

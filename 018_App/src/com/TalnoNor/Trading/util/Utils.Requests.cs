@@ -195,6 +195,8 @@ namespace com.TalnoNor.Trading.util
         public static bool IsHelpOnline;
         public static bool ArrangmentLoadMode;
         public static bool IsRssManagementMode;
+        // The drawing toolbar's name of it: the RSS management context drives the GUI ticks.
+        public static bool UseRssContext => IsRssManagementMode;
         public static bool IsSafeMode;
         public static bool RunOverNightMarginNotificationMessageHandler = true;
         public static Action PropertiesChanged;
