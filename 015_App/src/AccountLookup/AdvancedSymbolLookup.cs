@@ -516,7 +516,9 @@ namespace AccountLookup
         {
             // In option master mode the forward base instrument's name is shown instead of the
             // option's. A null instrument gives an empty string.
-            return (IsOptionMasterMode ? instrument?.ForwardBaseInstrument : instrument)?.DisplayName ?? string.Empty;
+            // With no instrument yet, the name of the description the owner forced on the model is shown.
+            return (IsOptionMasterMode ? instrument?.ForwardBaseInstrument : instrument)?.DisplayName
+                ?? (instrument == null ? DataProvider?.ForcedDescription?.InstrumentName : null) ?? string.Empty;
         }
 
         public async Task SelectInstrumentAsync(InstrumentDescription instDescr)

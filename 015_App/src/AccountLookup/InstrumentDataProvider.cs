@@ -129,6 +129,12 @@ namespace AccountLookup
         /// <summary>The lookup selects an option's underlier (the option master) rather than one option.</summary>
         public bool IsOptionMasterLookupMode { get; set; }
 
+        /// <summary>
+        /// The instrument the lookup is to show before it has been loaded (its description, set by an owner that
+        /// resolves it later); the lookup shows its name while no instrument is selected. Null: none.
+        /// </summary>
+        public InstrumentDescription ForcedDescription { get; set; }
+
         /// <summary>What a search offers (all instruments or the lookup's list only).</summary>
         public LookupInstrumentType InputMode { get; set; }
 

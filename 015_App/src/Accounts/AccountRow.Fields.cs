@@ -15,6 +15,10 @@ namespace Accounts
 	{
 		private static HashSet<AccountValueId> summaryColumns;
 
+		// User.Status of a user who is not signed in (any other value reads as online, as the other
+		// account-table renderings test it against 0).
+		private const int UserStatusOffline = 0;
+
 		private static QuickTableComparingType[] columnTypes;
 
 		protected static ColumnParams[] columns;
@@ -37,7 +41,26 @@ namespace Accounts
 		private AssetBalance assetBalance;
 		// The row's account and asset balance as the account details panel reads them.
 		public Account currentAccount { get { return account; } }
-		public AssetBalance currentAssetBalance { get { return assetBalance; } }
+		// The account details panel points a row at the balance of the asset the user picked.
+		public AssetBalance currentAssetBalance
+		{
+			get { return assetBalance; }
+			set { assetBalance = value; }
+		}
+		// The row's asset is the asset of its balance; setting another asset switches the row to the
+		// account's balance in that asset (kept as it is when the account has none).
+		public Asset currentAsset
+		{
+			get { return assetBalance?.Asset; }
+			set
+			{
+				if (value == null || account == null || (assetBalance != null && assetBalance.Asset == value))
+					return;
+				AssetBalance balance = account.GetAssetBalanceByName(value.Name);
+				if (balance != null)
+					assetBalance = balance;
+			}
+		}
 		// The asset balances panel reads the same two as Account and AssetBalance.
 		public Account Account { get { return account; } }
 		public AssetBalance AssetBalance { get { return assetBalance; } }

@@ -37,8 +37,9 @@ namespace Accounts
                 // The factor is 1 when account currency is shown or when there is no data cache to
                 // quote from. Otherwise it converts the asset's currency into the session's base
                 // currency at the mid price. For example, a balance of 100 at a cross price of 1.1
-                // shows as 110.
-                return UseAccountCurrency || assetBalance?.FDataCache == null ? 1d : assetBalance.FDataCache.CrossRates.GetCrossPrice(assetBalance.Asset.Name, Core2.AppContext.AppSession().AccountData.DCache.BaseCurrency, PriceSource2.Mid, RateMode.Direct, null, null);
+                // shows as 110. The mid rate is the cache's default rate kind (AlertLevel.Default, the
+                // last/mid rate), read for the direct pair asset/base currency.
+                return UseAccountCurrency || assetBalance?.FDataCache == null ? 1d : assetBalance.FDataCache.CrossRates.GetCrossPrice(assetBalance.Asset.Name, Core2.AppContext.AppSession().AccountData.DCache.BaseCurrency, AlertLevel.Default);
             }
         }
         public AccountRow(com.TalnoNor.Trading.cache.Account account, SessionSettings sessionSettings, com.TalnoNor.Trading.cache.AssetBalance assetBalance, com.TalnoNor.Trading.cache.Asset EstimatedCurrency) : base(sessionSettings)
@@ -226,7 +227,7 @@ namespace Accounts
             {
                 case AccountValueId.Status:
                     // Any status other than Offline counts as online.
-                    if (account.User.Status != UserInfo.UserStatus.Offline)
+                    if (account.User.Status != UserStatusOffline)
                         return "Online";
                     else
                         return "Offline";
@@ -252,7 +253,7 @@ namespace Accounts
                     {
                         // A client type is shown only while the user is online, and an offline
                         // user gets an empty string.
-                        if (account.User.Status == UserInfo.UserStatus.Offline)
+                        if (account.User.Status == UserStatusOffline)
                         {
                             return "";
                         }
@@ -390,7 +391,7 @@ namespace Accounts
                     }
 
                 case AccountValueId.CurrentStatus:
-                    return AccountStateFormatter.GetCurrentStatus(account);
+                    return OrderTypes.AccountStatusText.GetTradeStatusText(account);
                 case AccountValueId.AllowTradingPrePost:
                     {
                         if (account.AllowTradingOnPrepostMarket)
@@ -787,7 +788,7 @@ namespace Accounts
                     }
 
                 case AccountValueId.CurrentStatus:
-                    return AccountStateFormatter.GetCurrentStatus(account);
+                    return OrderTypes.AccountStatusText.GetTradeStatusText(account);
                 case AccountValueId.AllowTradingPrePost:
                     {
                         if (account.AllowTradingOnPrepostMarket)

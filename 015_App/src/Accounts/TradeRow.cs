@@ -208,9 +208,9 @@ namespace Accounts
                         {
                             return trade.TradeInstrument.DisplayName;
                         }
-                        if (!string.IsNullOrEmpty(trade.ProductType))
+                        if (!string.IsNullOrEmpty(trade.InstrumentName))
                         {
-                            return trade.ProductType;
+                            return trade.InstrumentName;
                         }
                         return trade.SecurityId;
                     }

@@ -89,6 +89,13 @@ namespace AlertActions
         /// Each menu item stores its action kind in Tag, and OnAddActionClick reads it back as an
         /// int.
         /// </summary>
+        /// <summary>The headers of the table's columns the colouring actions may colour.</summary>
+        public List<string> ColumnHeaders
+        {
+            get { return columnHeaders; }
+            set { columnHeaders = value ?? new List<string>(); }
+        }
+
         public void AddActionMenuItems(int[] actions)
         {
             for (int i = 0; i < actions.Length; i++)
@@ -141,9 +148,11 @@ namespace AlertActions
                 ActionBase action = ((ActionRow)item).actionInstance;
                 if (action is ColoringAlert)
                 {
-                    ((ColoringAlert)action).SettingsText = settingsText;
+                    ((ColoringAlert)action).ColumnHeaders = columnHeaders;
                 }
-                DialogService.ShowEditor(new ObjectEditRequest(action.Properties, action, EditMode.Edit), null);
+                // The property editor (OK / Cancel) applies the edited values to the action
+                // through its callBack.
+                App.Binding.PropertiesForm.ShowModal(new ControlLayout.ButtonBarInfo(action.Properties, new ActionSettings(action), ControlLayout.FormMode.OkCancel));
             }
             else if (index == 5)
             {
@@ -329,10 +338,30 @@ namespace AlertActions
 		  }
 		#endregion
 
+		/// <summary>An action as the property editor's settings group: its properties and its callBack.</summary>
+		private class ActionSettings : AppPaths.ISettingsGroup
+		{
+			private readonly ActionBase action;
+
+			public ActionSettings(ActionBase action)
+			{
+				this.action = action;
+			}
+
+			public System.Collections.ArrayList Properties => action.Properties;
+
+			public void callBack(System.Collections.ArrayList properties)
+			{
+				action.callBack(properties);
+			}
+		}
+
 		#region table members
 		private QuickTable actionGrid;
 		private Alert alert;
-		private string settingsText;
+		// The headers of the table's columns (the settings screen hands them in); a colouring
+		// action gets them before it is edited, to offer the columns it may colour.
+		private List<string> columnHeaders = new List<string>();
 		private System.ComponentModel.IContainer components = null;
 		private AdvancedButton addButton;
 		private AdvancedLabel actionsLabel;

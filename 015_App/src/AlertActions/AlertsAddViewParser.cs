@@ -119,9 +119,9 @@ namespace AlertActions
 					1 => (conditionGroup.Conditions.Count > 0 && conditionGroup.Conditions[0] == condition) ? "" : "AND",
 					2 => (!(condition is ColumnCondition)) ? (-1) : (condition as ColumnCondition).ColumnIndex,
 					3 => condition.Operator,
-					4 => condition.getValue2().ToString(),
+					4 => condition.Value.ToString(),
 					5 => "",
-					6 => conditionGroup.GroupId,
+					6 => conditionGroup.Id,
 					_ => "",
 				};
 			}
@@ -330,7 +330,7 @@ namespace QuickTableControls
 			HeaderVisible = false;
 			StretchLastColumn = true;
 			tableColumns[1].IsCheckBox = true;
-			tableColumns[1].FixedWidth = 21.0;
+			tableColumns[1].FixedWidth = 21;
 			tableColumns[2].CellAlignment = System.Windows.Forms.DataGridViewContentAlignment.MiddleLeft;
 			AllowRowDrag = true;
 			CellBorderStyle = CellBorderStyle2.Horizontal;

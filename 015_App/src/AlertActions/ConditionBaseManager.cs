@@ -228,7 +228,9 @@ namespace AlertActions
             conditionsTable.ExpandAllGroups();
 
             //Alert summary
-            if (alert is TableAlert && alert.PresetGroups.Count > 0)
+            // The preset (system) condition groups a table alert carries beside the user's, e.g.
+            // a scanner preset's quick filters; they are shown as labels, not edited as rows.
+            if (alert is TableAlert && alert.SystemConditionGroups.Count > 0)
             {
                 try
                 {
@@ -237,11 +239,11 @@ namespace AlertActions
                     // row then moves down 31 (21 high plus a 10 gap) and 20 is added at the end.
                     // Two conditions give 28 + 2 * 31 + 20 = 110 pixels of panel height.
                     var posY = 28;
-                    var presetScanner = ((TableAlert)alert).PresetGroups;
+                    var presetScanner = ((TableAlert)alert).SystemConditionGroups;
                     for (int i = 0; i < presetScanner[0].Conditions.Count; i++)
                     {
                         var label = new AdvancedLabel();
-                        label.Text = Localizer.GetString(presetScanner[0].Conditions[i].Name);
+                        label.Text = Localizer.GetString(presetScanner[0].Conditions[i].Label);
                         label.Location = new Point(0, posY);
                         label.Size = new Size(200, 21);
                         label.Name = "name" + i;
@@ -315,8 +317,8 @@ namespace AlertActions
             if (index == 4)
             {
                 var fil = (ConditionRow)item;
-                fil.Condition.GetValue().StringValue = value != null ? value.ToString() : String.Empty;
-                fil.Condition.GetValue().ApplyStringValue();
+                fil.Condition.GetValue().Text = value != null ? value.ToString() : String.Empty;
+                fil.Condition.GetValue().Parse();
                 fil.Row.RefreshColumns(fil);
                 conditionsTable.RequestRepaint();
             }

@@ -73,9 +73,11 @@ namespace ChartOverlays
                 new ComboItem(Localizer.GetString("chart.tool." + AdvancedChartDrawingType.Bar.ToString().ToLower()), AdvancedChartDrawingType.Bar),
                 new ComboItem(Localizer.GetString("chart.tool." + AdvancedChartDrawingType.HiLow.ToString().ToLower()), AdvancedChartDrawingType.HiLow),
                 new ComboItem(Localizer.GetString("chart.tool." + AdvancedChartDrawingType.Line.ToString().ToLower()), AdvancedChartDrawingType.Line),
-                new ComboItem(Localizer.GetString("chart.tool." + AdvancedChartDrawingType.Area.ToString().ToLower()), AdvancedChartDrawingType.Area),
+                // The area style is the chart's solid (filled) line, the histogram its forest bars
+                // (the overlay's solid-price and forest colours above).
+                new ComboItem(Localizer.GetString("chart.tool." + AdvancedChartDrawingType.Solid.ToString().ToLower()), AdvancedChartDrawingType.Solid),
                 new ComboItem(Localizer.GetString("chart.tool." + AdvancedChartDrawingType.Dot.ToString().ToLower()), AdvancedChartDrawingType.Dot),
-                new ComboItem(Localizer.GetString("chart.tool." + AdvancedChartDrawingType.Histogram.ToString().ToLower()), AdvancedChartDrawingType.Histogram)});
+                new ComboItem(Localizer.GetString("chart.tool." + AdvancedChartDrawingType.Forest.ToString().ToLower()), AdvancedChartDrawingType.Forest)});
             styleCombo.SelectedIndex = 0;
 
             priceScalingCombo.Items.Clear();

@@ -148,7 +148,7 @@ namespace CopyTrading
     }
 
     [ScreenName("CopyTradingRowControl")]
-    public class CopyTradingRowControl : UserControl, __nedcd7f000dc37cd1a53d757a, __n6c66def9cbe5f7eceb8dffaf, CellBase
+    public class CopyTradingRowControl : UserControl, IThemeable, ILocalizable, CellBase
     {
         private __n48e929c225af4d946b5ae6b7 followerService;
         private List<int> lastFollowerIds;
@@ -536,7 +536,7 @@ namespace CopyTrading
     }
 
     [ScreenName("CopyTradingTable")]
-    public class CopyTradingTable : UserControl, __nedcd7f000dc37cd1a53d757a, __n6c66def9cbe5f7eceb8dffaf, CellBase
+    public class CopyTradingTable : UserControl, IThemeable, ILocalizable, CellBase
     {
         private __n48e929c225af4d946b5ae6b7 followerService;
         private bool isDirty;
@@ -624,7 +624,7 @@ namespace CopyTrading
             foreach (Control child in parent.Controls)
             {
                 // Walks the whole tree, so rows nested in itemsListPanel are themed as well.
-                if(child is __nedcd7f000dc37cd1a53d757a controlToThemed)
+                if(child is IThemeable controlToThemed)
                     controlToThemed.ThemeChanged();
                 if (child.HasChildren)
                     applyThemeToChildren(child);

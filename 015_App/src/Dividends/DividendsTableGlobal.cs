@@ -20,6 +20,7 @@ using LocaleProvider = Localization.Localizer;
 namespace Dividends
 {
 	using GridRow = QuickTableControls.TableRow;
+	using InstrumentsCache = global::App.DataSource.InstrumentCache;
 	internal class DividendsTableItem : QuickTableRowBase, IQuickTableItem, IDisposable
 	{
 		/// <summary>
@@ -294,7 +295,7 @@ namespace MostTraded
 			{
 				return null;
 			}
-			return ((Globals.InstrumentCache)Session.AppContext.GetInstance().Caches.GetInstrumentCache()).GetNonFixedInstrumentByTradableIdRouteId(mostTradedData.GetTradableId(), mostTradedData.GetRouteId());
+			return ((global::App.DataSource.InstrumentCache)Session.AppContext.GetInstance().Caches.GetInstrumentCache()).GetNonFixedInstrumentByTradableIdRouteId(mostTradedData.GetTradableId(), mostTradedData.GetRouteId());
 		}
 
 		public object getValue(int column)
@@ -488,7 +489,7 @@ namespace MarketConsensus
 			// non-fixed instruments. Ids that do not parse as long skip this step and return null.
 			if (instrumentByTradableIdRouteId == null && long.TryParse(tradableId, out var result))
 			{
-				instrumentByTradableIdRouteId = ((Globals.InstrumentCache)Session.AppContext.GetInstance().Caches.GetInstrumentCache()).GetNonFixedInstrumentByTradableIdRouteId(result, marketConsensusData.RouteId);
+				instrumentByTradableIdRouteId = ((global::App.DataSource.InstrumentCache)Session.AppContext.GetInstance().Caches.GetInstrumentCache()).GetNonFixedInstrumentByTradableIdRouteId(result, marketConsensusData.RouteId);
 			}
 			return instrumentByTradableIdRouteId;
 		}

@@ -277,7 +277,8 @@ namespace GradationScale
 
         public void Localize()
         {
-            ThemeManagerFacade.Instance().LocalizeToolTip(multiplierCombobox, Localizer.GetString("panel.Heatmap.GradationScale.Multiplier.Tooltip"), force: false, setAccessibleProperties: false);
+            // The combo's tooltip text in the current language (the program's tooltips).
+            TooltipTypes.ToolTipR.GetInstance().AddTooltip(multiplierCombobox, Localizer.GetString("panel.Heatmap.GradationScale.Multiplier.Tooltip"));
         }
 
         public void ThemeChanged()

@@ -13,6 +13,7 @@ using Utils = com.TalnoNor.Trading.util.Utils;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using TimeFrameInfo = Charting3.TimeFrameInfo;
 using DateTimeFormatKind = Charting.PropertyKindB;
+using ResourceHelper = Localization.Localizer;
 
 namespace GridCellEditors
 {

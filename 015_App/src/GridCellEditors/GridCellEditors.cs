@@ -23,6 +23,7 @@ using ToolTipParams = Charting.ToolTipParams;
 using TooltipDirection = AdvancedControls.TooltipPlacement;
 using BrushCache = ChartStyles.BrushCache;
 using ColumnCell = QuickTableControls.QuickTableCell;
+using PositionRow = Accounts.PositionRow;
 
 
 namespace GridCellEditors

@@ -312,7 +312,7 @@ namespace OrderEntry
 
         protected static void ShowParameterMessage(Connection.CloseRequest parameter)
         {
-            Utils.ShowMessage(parameter.Message);
+            global::Dialogs.MessageBoxes.ShowMessage(parameter.Message); // the logic's common message box (ConfirmationParameters hands it the program's)
         }
 
         internal static void PopulateComboItems(AdvancedComboBox receivedByCombobox)

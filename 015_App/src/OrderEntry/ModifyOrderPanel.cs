@@ -709,7 +709,7 @@ namespace OrderEntry
 			
 			double bidSpread = 0, askSpread = 0;
 			
-			if (message.Code == MessageKind.QUOTE1)
+			if (message is Quote1Message) // a level-1 quote (the QUOTE1 message code)
 			{
 				Quote1Message quoteMessage = (Quote1Message)message;
 				

@@ -1279,7 +1279,7 @@ namespace OrderEntry
          cancelBidsButton.TabStop = false;
          this.Controls.Add(cancelBidsButton);
 
-         closePositionsButton.Font = reversePositionsButton.Font = cancelAllButton.Font = cancelAsksButton.Font = cancelBidsButton.Font = AppContext2.Current2().GetFontProvider().GetNormalFont();
+         closePositionsButton.Font = reversePositionsButton.Font = cancelAllButton.Font = cancelAsksButton.Font = cancelBidsButton.Font = AppContext2.Current2().GetFontProvider().GetRegularFont();
       }
       
       public override void Reinitilize()

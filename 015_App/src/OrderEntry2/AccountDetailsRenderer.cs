@@ -308,7 +308,7 @@ namespace OrderEntry2
                 return neutralBrush;
             }
 
-            if (valueId == ((int)NotifMetricField_Fields.Side).ToString())
+            if (valueId == ((int)AccountValueId.Side).ToString())
             {
                 string strValue = detailsProvider.GetFormattedValue(valueId);
                 double doubleValue;
@@ -328,7 +328,7 @@ namespace OrderEntry2
                 return neutralBrush;
             }
 
-            if (valueId == ((int)AccountField_Fields.VolumeLimitWidget).ToString())
+            if (valueId == ((int)AccountValueId.VolumeLimitWidget).ToString())
             {
                 // For the volume limit widget, zero counts as down rather than neutral.
                 return number <= 0 ? down : up;

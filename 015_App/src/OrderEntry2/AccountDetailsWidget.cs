@@ -462,7 +462,7 @@ namespace OrderEntry2 {
             } else {
                 linkControl.SetSelectedAccount(SelectedAccount);
                 linkControl.LinkButtonChecked = panel.IsLinkChecked;
-                linkControl.ButtonVisible = !LinkRestrictions.Current.IsLinkingLocked();
+                linkControl.ButtonVisible = !Instruments2.ActionGate.IsLinkingSuppressed();
                 linkControl.Size = new Size(AccountsMenu.DisplayRectangle.Width, 38);
                 var accountsListHost = new ToolStripControlHost(linkControl);
                 AccountsMenu.Items.Insert(0, accountsListHost);
@@ -637,7 +637,7 @@ namespace OrderEntry2 {
         protected override void OnMouseMove(MouseEventArgs e) {
             base.OnMouseMove(e);
 
-            if (linkIconBounds.Contains(e.Location) && !HasMultipleOwners && !LinkRestrictions.Current.IsLinkingLocked()) {
+            if (linkIconBounds.Contains(e.Location) && !HasMultipleOwners && !Instruments2.ActionGate.IsLinkingSuppressed()) {
                 CurrentHover = HoverArea.LinkIcon;
             } else if (accountTypeBounds.Contains(e.Location)) {
                 CurrentHover = HoverArea.AccountType;
@@ -673,7 +673,7 @@ namespace OrderEntry2 {
             base.OnMouseClick(e);
 
             if (CurrentHover == HoverArea.LinkIcon) {
-                if (!LinkRestrictions.Current.IsLinkingLocked()) {
+                if (!Instruments2.ActionGate.IsLinkingSuppressed()) {
                     panel.IsLinkChecked = !panel.IsLinkChecked;
                 }
             }
@@ -734,7 +734,7 @@ namespace OrderEntry2 {
 
             if (CurrentHover == HoverArea.AccountType) {
                 AccountsMenu.Show(this, new Point(accountTypeBounds.X, Bottom - 2));
-                Application2.DockManager?.Host?.MainWindow?.Activate();
+                RssManagement.AppContext.MainWindow?.Activate();
             }
         }
 
@@ -784,7 +784,7 @@ namespace OrderEntry2 {
             gr.DrawString(accType, badgeFont, accountTypeTextBrush, accTypeTextRect, badgeFormat);
 
             var accIcon = App.Panels.AccountDetailsPanel.IsAccountLinking ? linkedAccountIcon : accountIcon;
-            if (!HasMultipleOwners && CurrentHover == HoverArea.LinkIcon && !LinkRestrictions.Current.IsLinkingLocked()) {
+            if (!HasMultipleOwners && CurrentHover == HoverArea.LinkIcon && !Instruments2.ActionGate.IsLinkingSuppressed()) {
                 accIcon = App.Panels.AccountDetailsPanel.IsAccountLinking ? linkActiveHoverIcon : linkInactiveHoverIcon;
             }
             // The link icon hit area is recomputed on every paint, so OnMouseMove tests against

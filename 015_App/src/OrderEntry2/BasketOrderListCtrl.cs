@@ -10,7 +10,7 @@ using ChartActionMenuItem = App.Panels.ChartActionMenuItem;
 
 namespace OrderEntry2
 {
-	public abstract partial class BasketOrderListCtrl : UserControl, Resources.__nedcd7f000dc37cd1a53d757a
+	public abstract partial class BasketOrderListCtrl : UserControl, Resources.IThemeable
 	{
 		private bool isSavingList;
 		private ToolStripSeparator addNewSeparator;

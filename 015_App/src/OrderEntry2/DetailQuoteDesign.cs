@@ -792,7 +792,7 @@ namespace OrderEntry2
 						account = Core2.AppContext.AppSession().AccountData.GetAccountsRegister().GetDefaultAccount();
 					}
 					SessionSettings settings = Core2.AppContext.AppSession().GetSessionSettings();
-					bool isBank = settings.IsBank();
+					bool isBank = settings.ShowLots; // the sizes' showLots flag (strLastSize/strBidSize/strAskSize): sizes in lots
 					// The last-message time shows "N/A" until a message has arrived (the
 					// DateTime.MinValue case).
 					string result = (instrument.Level1.getLastMessageTime != DateTime.MinValue) ? settings.ConvertToLocalTime(instrument.Level1.getLastMessageTime, ((CachedInstrument)instrument).DataCache).ToLongTimeString() : "N/A";
@@ -924,7 +924,7 @@ namespace OrderEntry2
 						},
 						{
 							"panel.detail.TradingStatus",
-							InstrumentFormatter.GetTradingStatus(instrument, settings)
+							InstrumentFormatter.GetInstrumentStatusText(instrument, settings)
 						},
 						{
 							"panel.detail.CBAuctionStart",

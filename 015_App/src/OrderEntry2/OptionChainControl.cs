@@ -148,7 +148,7 @@ namespace OrderEntry2
 
         private void Grid_MouseDoubleClick(object sender, MouseEventArgs e)
         {
-            if (gridChain.SelectedTableRows.Count > 0 && AppContext.AppSession().AccountData.DCache.GetUser().isAllowedForMyUser("FUNCTION_TRADING"))
+            if (gridChain.SelectedTableRows.Count > 0 && AppContext.AppSession().AccountData.DCache.Rules.isAllowedForMyUser("FUNCTION_TRADING"))
             {
                 OptionExpDateItem item = gridChain.SelectedTableRows[0].Item as OptionExpDateItem;
                 HitTestInfo2 hitInfo = gridChain.HitTest(e.Location);
@@ -251,11 +251,11 @@ namespace OrderEntry2
                 if (model != null && model.Instrument != null)
                 {
                     TradeInstrument inst = model.Instrument;
-                    style.DecimalPlaces = PriceFormatter.GetRoundedLotAmount(inst, AppContext.AppSession().GetSettings().ShowLots, Utils.DefaultRoute, null);
+                    style.DecimalPlaces = PriceFormatter.GetRoundedLotAmount(inst, AppContext.AppSession().GetSettings().ShowLots, Utils.DefaultProductType, null);
                     // When quantities are shown in units, the spin step is the instrument's
                     // quantity step times LotSize. Example: step 1 and LotSize 100 give an
                     // increment of 100.
-                    style.Increment = (decimal)PriceFormatter.GetQuantityStep(inst, Utils.DefaultRoute, null) * (decimal)(!AppContext.AppSession().GetSettings().ShowLots ? inst.LotSize : 1);
+                    style.Increment = (decimal)PriceFormatter.GetQuantityStep(inst, Utils.DefaultProductType, null) * (decimal)(!AppContext.AppSession().GetSettings().ShowLots ? inst.LotSize : 1);
                 }
                 else
                 {

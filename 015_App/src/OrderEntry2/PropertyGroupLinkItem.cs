@@ -9,7 +9,7 @@ using __nea952cebd9d84b68f296905b;
 
 namespace OrderEntry2 {
     [ScreenName("PropertyGroupItem")]
-    public partial class PropertyGroupLinkItem : UserControl, Resources.__nedcd7f000dc37cd1a53d757a, CellBase
+    public partial class PropertyGroupLinkItem : UserControl, Resources.IThemeable, CellBase
     {
 
         #region CellBase members

@@ -14,6 +14,7 @@ using Pricing;
 using OrderSide = App.Alerts.OffsetType;
 using ITradeItem = OrderTypes.PositionBase;
 using Resources;
+using RiskCalculation;
 using TradingDefaults;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.message;
@@ -620,7 +621,7 @@ namespace OrderEntry2
 
             // стоп в абсолютных/процентах/тиках
             this.slNumeric.GetNumeric().TradingNumeric = true;
-            this.slNumeric.GetNumeric().LocationStyle = AdvancedButtonGroupLocation.MainCenterLeft;
+            this.slNumeric.GetNumeric().LocationStyle = AdvancedButtonGroupLocation.Left; // the form's MainCenterLeft: the left part of its joined row
             this.slNumeric.GetNumeric().ValueChanged += new EventHandler(this.slNumeric_ValueChanged);
             this.slNumeric.GetNumeric().CorrectValueStateChanged += new EventHandler(this.slNumeric_CorrectValueStateChanged);
 
@@ -637,7 +638,7 @@ namespace OrderEntry2
             // Тейк-Профит
             this.tpNumeric.Maximum = new Decimal(9999999999);
             this.tpNumeric.TradingNumeric = true;
-            this.tpNumeric.LocationStyle = AdvancedButtonGroupLocation.MainBottomLeft;
+            this.tpNumeric.LocationStyle = AdvancedButtonGroupLocation.Left; // the form's MainBottomLeft: the left part of its joined row
             this.tpNumeric.ValueChanged += new EventHandler(this.tpNumeric_ValueChanged);
             this.tpNumeric.GotFocus += new System.EventHandler(this.tpNumeric_GotFocus);
             this.tpNumeric.LostFocus += new System.EventHandler(this.tpNumeric_LostFocus);
@@ -850,7 +851,7 @@ namespace OrderEntry2
             if (!IsSlEnabled)
                 breakevenButton.Checked = false;
 
-            var checkTicks = Utils.CanCalculateBreakeven(data, operation, breakevenPrice, account, instrument);
+            var checkTicks = CanCalculateBreakeven(data, operation, breakevenPrice, account, instrument);
             // The non-short-circuit & evaluates both sides. checkTicks has already been computed,
             // so the result is the same as with &&.
             bool breakevenEnabled = IsSlEnabled & checkTicks;
@@ -877,7 +878,7 @@ namespace OrderEntry2
             var d = instrument.LastQuote;
             if (d == null)
                 return;
-            if (SlMode.HasValue && IsBreakevenChecked && Utils.CanCalculateBreakeven(d, operation, breakevenPrice, account, instrument))
+            if (SlMode.HasValue && IsBreakevenChecked && CanCalculateBreakeven(d, operation, breakevenPrice, account, instrument))
                 AdvancedNumeric.SetNumericValue(slNumeric.GetNumeric(), CalculateTicksForPrice(d));
         }
 
@@ -1000,7 +1001,7 @@ namespace OrderEntry2
             if (position != null)
                 cross_price = position.OpenCrossPrice;
             else if (pl_in_quote)
-                cross_price = Core2.AppContext.AppSession().AccountData.DCache.CrossPriceCache.GetCrossPriceForPositionType(CurrentOrder, assetBalance.Asset.Name, Operation, Account);
+                cross_price = Core2.AppContext.AppSession().AccountData.DCache.CrossRates.GetCrossPriceForPositionType(CurrentOrder, assetBalance.Asset.Name, Operation, Account);
             else
                 cross_price = 1d;
 
@@ -1492,8 +1493,10 @@ namespace OrderEntry2
                 InstrumentTypeSettings instTypeSettings = g.getInstrumentTypeSettings();
                 if (instTypeSettings != null)
                 {
-                    slDefault = SlMode == OffsetModeView.Percent ? (decimal)instTypeSettings.DefaultSLPercent : (decimal)instTypeSettings.DefaultSLTicks;
-                    tpDefault = TpMode == OffsetModeView.Percent ? (decimal)instTypeSettings.DefaultTPPercent : (decimal)instTypeSettings.DefaultTPTicks;
+                    // The instrument type's settings keep one default per leg (DefaultValueSL/TP), read
+                    // in the mode the leg is shown in (percent or ticks).
+                    slDefault = (decimal)instTypeSettings.DefaultValueSL;
+                    tpDefault = (decimal)instTypeSettings.DefaultValueTP;
                     if (IsTriggerAllowed)
                         ApplyTriggerParameters(instTypeSettings.SLTPTriggerParameters);
                 }
@@ -2006,7 +2009,7 @@ namespace OrderEntry2
             var bid = (Decimal)Utils.ValueOrDefault(instrument.LastQuote?.BidSpread(Account, instrument, true), 0d);
             var ask = (Decimal)Utils.ValueOrDefault(instrument.LastQuote?.AskSpread(Account, instrument, true), 0d);
             double delta = instrument.LastQuote != null
-                            ? (double)Utils.GetBasePrice(null, PriceType, operation == OperationBuy, bid, ask, slValue, tpValue)
+                            ? (double)Utils.CalculatePriceForSlTpUsingRiskAmount(false, PriceType, operation == OperationBuy, bid, ask, slValue, tpValue)
                             : instrument.MinDelta;
             return (decimal)PriceCalculator.ExpandValue((double)instrument.CaclulateTicks(delta, spread, false), inst, SlMode);
         }
@@ -2073,7 +2076,7 @@ namespace OrderEntry2
             // 
             // breakevenButton
             // 
-            this.breakevenButton.MainButtonGroupLocation = AdvancedButtonGroupLocation.MainCenterLeft;
+            this.breakevenButton.MainButtonGroupLocation = AdvancedButtonGroupLocation.Left; // the form's MainCenterLeft: the left part of its joined row
             // 
             // slEnabilityControl
             // 
@@ -2120,7 +2123,7 @@ namespace OrderEntry2
                                                             0,
                                                             0});
             this.tpNumeric.Location = new System.Drawing.Point(93, 124);
-            this.tpNumeric.LocationStyle = AdvancedButtonGroupLocation.FirstBottomLeft;
+            this.tpNumeric.LocationStyle = AdvancedButtonGroupLocation.Left; // the form's FirstBottomLeft: the left part of its joined row
             this.tpNumeric.Maximum = new decimal(new int[] {
                                                           100,
                                                           0,

@@ -574,7 +574,7 @@ namespace OrderEntry2
                 {
                     mAllowed &= mAccount.FDataCache?.GetPermissions().IsAllowed("FUNCTION_TRADING", mAccount) ?? false;
                 }
-                if (mAllowed && ((global::App.DataSource.InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache()).GetByDescription(forcedSymbolID) is NonTradableInstrument)
+                if (mAllowed && ((global::App.DataSource.InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache()).GetByDescription(forcedSymbolID) is Instrument nonTradable && !nonTradable.RouteIsTradable) // an instrument on no trading route (an index feed) cannot be traded
                 {
                     mAllowed = false;
                 }

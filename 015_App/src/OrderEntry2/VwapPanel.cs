@@ -399,7 +399,7 @@ namespace OrderEntry2
 				y += additionalInfoPanel.Height + num2;
 				// With inverted side colours the VWAP buy and sell labels swap columns, to stay
 				// under the matching bid/ask colours set in ThemeChanged.
-				if (Utils.InvertedSideColors)
+				if (Resources.Localizer.IsRightToLeft())
 				{
 					vwapBuyValue.Bounds = new System.Drawing.Rectangle(spreadLabel.Right, 2, sellPanel.Width, 20);
 					vwapSellValue.Bounds = new System.Drawing.Rectangle(buyPanel.Left, 2, buyPanel.Width, 20);
@@ -546,9 +546,9 @@ namespace OrderEntry2
 			_vwapPanelDefaultBorderColor = colors.OeMarketDataControl_ShowVwapPanel_BorderDefaultColor;
 			_vwapPanelHoverBorderColor = colors.OeMarketDataControl_ShowVwapPanel_BorderHoverColor;
 			_mouseCursor = theme.GetCursor(theme.Chart_BilletHoverCursor);
-			buyPanel.CustomForeColor =Utils.InvertedSideColors ? colors.SellColor : colors.BuyColor;
+			buyPanel.CustomForeColor =Resources.Localizer.IsRightToLeft() ? colors.SellColor : colors.BuyColor;
 			spreadLabel.CustomForeColor = colors.OeMarketDataControl_ShowVwapPanel_SpreadLabelForegroundColor;
-			sellPanel.CustomForeColor = (Utils.InvertedSideColors ? colors.BuyColor : colors.SellColor);
+			sellPanel.CustomForeColor = (Resources.Localizer.IsRightToLeft() ? colors.BuyColor : colors.SellColor);
 			_collapseIconDefault = theme.GetBitmap("components.order_entry.icon_collapse_vwap_default.png", false);
 			_collapseIconHover = theme.GetBitmap("components.order_entry.icon_collapse_vwap_hover.png", false);
 			_expandIconDefault = theme.GetBitmap("components.order_entry.icon_expand_vwap_default.png", false);
@@ -564,6 +564,11 @@ namespace OrderEntry2
 			N_AText = Resources.Localizer.GetString("general.N_A");
 			snapshotControl?.Localize();
 		}
+		// Windows 8 and 8.1 (NT 6.2 and 6.3), where the side prices take the smaller bold font.
+		private static bool IsWindows8 =>
+			System.Environment.OSVersion.Platform == System.PlatformID.Win32NT
+			&& System.Environment.OSVersion.Version.Major == 6 && System.Environment.OSVersion.Version.Minor >= 2;
+
 		public void ApplyFonts()
 		{
 			if (IsCompact)
@@ -572,7 +577,7 @@ namespace OrderEntry2
 				spreadLabel.Font = Core2.AppContext2.Current2().GetFontSettings().SmallFont();
 				return;
 			}
-			if (Utils.OsVersionName?.Contains("8") ?? false)
+			if (IsWindows8) // Windows 8 and 8.1 (NT 6.2, 6.3)
 			{
 				sellPanel.Font = (buyPanel.Font = Core2.AppContext2.Current2().GetFontSettings().MiniBoldFont());
 				spreadLabel.Font = Core2.AppContext2.Current2().GetFontSettings().SmallFont();

@@ -12,6 +12,7 @@ using Controls2;
 using Resources;
 using Screens;
 using ImageState = PortfolioViews.NoDataStates;
+using ChartHost = Charting.AdvancedChartControl;
 
 namespace PortfolioViews
 {

@@ -335,7 +335,7 @@ namespace Positions
 		private void ConfigureButton(AdvancedButton button)
 		{
 			button.Size = new Size(120, 22);
-			button.Style = AdvancedButtonStyle.DropDownOrigin;
+			button.Style = AdvancedButtonStyle.ToolbarHotButtons;
 			button.MaximumSize = new Size(360, 22);
 			button.MinimumSize = new Size(98, 22);
 			button.Visible = false;

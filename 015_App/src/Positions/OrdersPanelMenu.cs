@@ -134,14 +134,15 @@ namespace Positions
                 {
                     if (AccountFilterEvaluator.CheckOrderModify(row.CurrentOrder).IsAllowed)
                     {
-                        // A status of "-1" means the lookup falls back to GetOrderStatus(). The
-                        // same "-1" test decides the type 10031 skip below.
-                        String Status = row.CurrentOrder.GetStatus() == "-1" ? row.CurrentOrder.GetOrderStatus() : row.CurrentOrder.GetStatus();
+                        // The id the order is bound to ("-1" = bound to none) keys the lookups
+                        // below; an unbound order falls back to its position's id. The same "-1"
+                        // test decides the type 10031 skip below.
+                        String Status = row.CurrentOrder.GetBindToId() == "-1" ? row.CurrentOrder.GetPositionId() : row.CurrentOrder.GetBindToId();
                         // Orders in a master group are sent to their position, or to their master
                         // order when no position matches. The continue below keeps them from also
                         // opening the plain modify screen. Quick SL/TP skips this branch and
                         // modifies the order itself.
-                        if (row.CurrentOrder.DataCache.GetOrderCache().IsInMasterGroup(row.CurrentOrder) && !isQuickSLTP)
+                        if (row.CurrentOrder.DataCache.GetOrderCache().IsSlOrTpOrder(row.CurrentOrder) && !isQuickSLTP)
                         {
                             IPosition m = row.CurrentOrder.DataCache.GetOrderCache().FindPosition(Status);
                             if (m != null)
@@ -171,7 +172,7 @@ namespace Positions
                             else
                             {
 
-                                Order cmd = row.CurrentOrder.DataCache.GetOrderCache().FindMasterOrder(Status);
+                                Order cmd = row.CurrentOrder.DataCache.GetOrderCache().FindOrder(Status);
                                 if (cmd != null)
                                 {
                                     // The master order always opens with zero offset and quick
@@ -215,7 +216,7 @@ namespace Positions
                         int id = -1;
                         if (int.TryParse(ids[i], out id))
                         {
-                            var possibleOrders = Core2.AppContext.AppSession().AccountData.GetOrderCache().FindOrders(id);
+                            var possibleOrders = Core2.AppContext.AppSession().AccountData.GetOrderCache().GetGroupOrders(id);
                             if (possibleOrders.Count > 0 && possibleOrders[0] != null)
                             {
                                 execs[id] = possibleOrders[0];
@@ -257,7 +258,7 @@ namespace Positions
                     {
                         var orderRequest = execs[id];
                         // One cancel is issued per resolved order, keyed by that order's group id.
-                        CancelGroupOrders(orderRequest.DataCache.GetHost(), orderRequest.GetGroupId());
+                        CancelGroupOrders(orderRequest.DataCache, orderRequest.GetGroupId());
                     }
                 }
             }
@@ -344,7 +345,7 @@ namespace Positions
                 // That is caught below, and nothing is executed.
                 foreach (string id in ((ToolStripMenuItem)sender).Tag.ToString().Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
                 {
-                    List<Order> possibleOrders = Core2.AppContext.AppSession().AccountData.GetOrderCache().FindOrders(Convert.ToInt32(id));
+                    List<Order> possibleOrders = Core2.AppContext.AppSession().AccountData.GetOrderCache().GetGroupOrders(Convert.ToInt32(id));
                     if (possibleOrders.Count > 0)
                     {
                         // Only the first order found for each id is executed.
@@ -495,13 +496,13 @@ namespace Positions
             }
         }
 
-        public static void CancelGroupOrders(ApplicationHost mdc, long groupId)
+        public static void CancelGroupOrders(DataCache2 mdc, long groupId)
         {
             try
             {
                 if (mdc != null)
                 {
-                    List<Order> execs = mdc.GetOrderCache().FindOrders(groupId);
+                    List<Order> execs = mdc.GetOrderCache().GetGroupOrders(groupId);
                     if (execs.Count > 0)
                     {
                         // The request waits for a response, so it runs off the UI thread. Nothing
@@ -560,7 +561,7 @@ namespace Positions
             if (orderGrid != null && orderGrid.SelectedRows != null && orderGrid.SelectedRows.Count > 0)
             {
                 // Only the first selected row is used to open and link the new tab.
-                selectedRow = (OrderTableModel)orderGrid.SelectedRows[0].TaggedObject;
+                selectedRow = (OrderTableModel)orderGrid.SelectedTableRows[0].TaggedObject;
             }
 
             if (selectedRow != null)

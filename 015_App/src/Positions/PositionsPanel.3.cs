@@ -177,8 +177,9 @@ namespace Positions
                     // is not a PositionRow, poss stays empty.
                     if (PositionStore.sortedPos.Count > 0)
                     {
-                        ArrayList list = PositionStore.sortedPos;
-                        if (PositionStore.sortedPos[0] is PositionRow)
+                        // sortedPos holds the sorted TableRows; their items are the position rows.
+                        ArrayList list = new ArrayList(PositionStore.sortedPos.ConvertAll(r => r.Item));
+                        if (list[0] is PositionRow)
                         {
                             IPosition pos = (list[0] as PositionRow).Position;
                             poss.Add(pos);
@@ -315,7 +316,7 @@ namespace Positions
             button.Size = new System.Drawing.Size(120, 22);
             button.MaximumSize = new System.Drawing.Size(360, 22);
             button.MinimumSize = new System.Drawing.Size(98, 22);
-            button.Style = AdvancedButtonStyle.Style3;
+            button.Style = AdvancedButtonStyle.ToolbarHotButtons;
             button.Visible = false;
             vertScrollbar.Controls.Add(button);
         }
@@ -584,7 +585,7 @@ namespace Positions
             // request.
             if (PositionStore != null)
             {
-                ArrayList list = PositionStore.sortedPos;
+                ArrayList list = new ArrayList(PositionStore.sortedPos.ConvertAll(r => r.Item));
                 if (list.Count > 0)
                 {
                     List<string> positionIds = new List<string>();
@@ -592,7 +593,7 @@ namespace Positions
                     {
                         positionIds.Add((list[i] as PositionRow).Position.GetPositionId());
                     }
-                    ClosePositionsByMode(PositionCloseAction.CLOSE_BY_IDS, null, positionIds, false, GetSelectedPositions(), GetPendingClosePositions(), PlacedFrom.POSITIONS_PANEL_HOT_BTN, FeatureToggles);
+                    ClosePositionsByMode(PositionCloseAction.CLOSE_BY_IDS, null, positionIds, false, GetSelectedPositions(), GetPendingClosePositions(), PlacedFrom.POSITIONS_PANEL_HOT_BTN, application);
                 }
             }
         }
@@ -621,7 +622,7 @@ namespace Positions
         {
             if (PositionStore != null)
             {
-                ArrayList list = PositionStore.sortedPos;
+                ArrayList list = new ArrayList(PositionStore.sortedPos.ConvertAll(r => r.Item));
                 if (list.Count > 0 && list[0] is PositionRow)
                 {
                     ClosePositionsByMode(PositionCloseAction.CLOSE_SELECTED, (list[0] as PositionRow).Position.GetInstrument(), null, needCancelOrders, GetSelectedPositions(), GetPendingClosePositions(), PlacedFrom.POSITIONS_PANEL_HOT_BTN, null);

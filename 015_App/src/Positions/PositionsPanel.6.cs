@@ -351,7 +351,7 @@ namespace Positions
 			}
 			List<TradePosition> list2 = (from PositionRow row in selectedRows
 			select (TradePosition)row.Position).ToList<TradePosition>();
-			if (isQuickSLTP && !ModifyOrderScreen.ConfirmSltpChange(list2, isSLselected, isTPselected, offset))
+			if (isQuickSLTP && !ModifyOrderScreen.ConfirmSltpChange(list2.ConvertAll<OrderTypes.PositionBase>(p => p), isSLselected, isTPselected, offset))
 			{
 				return;
 			}
@@ -397,7 +397,7 @@ namespace Positions
 		{
 			if (PositionStore != null)
 			{
-				PositionStore.Refresh(false);
+				PositionStore.UpdateAllItems(false);
 			}
 			base.UpdateSettings(showLots);
 		}

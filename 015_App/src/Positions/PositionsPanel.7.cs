@@ -283,7 +283,7 @@ namespace Positions
                     {
                         IPosition pos = ((PositionRow)row.DataItem).Position;
 
-                        if (row.Visible && ((PositionRow)row.DataItem).groupRow.Expand)
+                        if (row.Visible && row.IsParentExpanded)
                         {
                             if (!((Position)pos).IsMasterSubGroupPart() && !pos.IsBlocked())
                                 gridRows.Add(pos);

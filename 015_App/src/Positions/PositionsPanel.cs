@@ -453,7 +453,7 @@ namespace Positions
 		{
 			// Only panels that are open in the dock manager reload; the table is cleared first so
 			// populate starts from empty rows.
-			bool flag = !Application2.DockManager.Instance.OpenPanels.Contains(this);
+			bool flag = !Application2.DockManager.Panels.Contains(this);
 			if (!flag)
 			{
 				this.Table?.Clear();

@@ -593,7 +593,7 @@ namespace Positions
                     if (session.__n5e2dbd11b5ccaff9211211ba().__n16b03ac4866e3987d0098359.Count > 0)
                         data.__n86282f08260ddd04ceb626e7(false);
 
-                    Core2.AppContext context = FeatureToggles ?? session;
+                    Core2.AppContext context = application ?? session;
                     tradeData = ChartDataCollection.__n5ceb3f6c79f75f0a6079f158(newInstrument != null ? newInstrument.InstrumentDescription : null, data, context.AccountData, true);
 
                     // The collection loads asynchronously. Polling every 100 ms blocks only this

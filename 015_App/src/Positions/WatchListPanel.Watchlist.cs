@@ -679,7 +679,7 @@ namespace Positions
                     var ivh = (WatchlistItem)PositionStore.Rows[i].Tag;
                     if (ivh.Description.InstrumentType == InstrumentTypeEnum.TRADABLEINSTRUMENT && ivh.Description.InstrumentName == s.InstrumentName)
                     {
-                        toDelete.Add(PositionStore.Rows[i].Tag);
+                        toDelete.Add(PositionStore.Rows[i].Item);
                     }
                 }
 

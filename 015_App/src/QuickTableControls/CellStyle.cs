@@ -110,6 +110,13 @@ namespace QuickTableControls
             set { IsReadOnly = !value; }
         }
 
+        /// <summary>The cell's button can be pressed (= Editable; the watchlist sets it on its order and chart button columns).</summary>
+        public bool enabled
+        {
+            get { return !IsReadOnly; }
+            set { IsReadOnly = !value; }
+        }
+
         /// <summary>The cell's renderer draws it (the table draws no image).</summary>
         public bool IsCustomPainted { get; set; }
 

@@ -326,7 +326,7 @@ namespace QuickTableControls
             }
         }
 
-        public void UpdateAllItems(bool fullUpdate = false)
+        public void UpdateAllItems(bool fullUpdate = false, bool resetColumnWidth = false)
         {
             try
             {
@@ -342,6 +342,12 @@ namespace QuickTableControls
                             rows[i].RefreshColumns(rows[i].RowItem);
                         }
                     }
+                }
+                // resetColumnWidth: the columns are measured again for the new values (the product
+                // requests panel after its lots setting changed).
+                if (resetColumnWidth)
+                {
+                    RecalculateColumnWidths();
                 }
                 tableView.HasToUpdateSize = true;
             }

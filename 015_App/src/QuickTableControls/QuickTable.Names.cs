@@ -743,6 +743,9 @@ namespace QuickTableControls
         /// <summary>Raised when a row is double clicked.</summary>
         public event GridRowEventHandler RowDoubleClicked;
 
+        /// <summary>Raised with the double-clicked row's item and the clicked column (-1: none).</summary>
+        public event AfterButtonHandler ItemDoubleClick;
+
         protected override void OnMouseDoubleClick(MouseEventArgs e)
         {
             base.OnMouseDoubleClick(e);
@@ -750,6 +753,7 @@ namespace QuickTableControls
             if (hit != null && hit.Area == HitArea.Body && hit.RowIndex >= 0 && hit.RowIndex < rows.Count)
             {
                 RowDoubleClicked?.Invoke(this, rows[hit.RowIndex]);
+                ItemDoubleClick?.Invoke(rows[hit.RowIndex].Item, hit.ColumnIndex);
                 TableDoubleClick?.Invoke(this, EventArgs.Empty);
             }
         }

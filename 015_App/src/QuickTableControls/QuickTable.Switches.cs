@@ -245,6 +245,12 @@ namespace QuickTableControls
             BindTable(item, panel);
         }
 
+        /// <summary>The columns are set from the item (= BindTable; the time zone selector binds so, with no panel).</summary>
+        public void InitializeColumns(GridItem item, App.Panels.ApplicationPanelBase panel)
+        {
+            BindTable(item, panel);
+        }
+
         public void RefreshList()
         {
             RefreshItems();
@@ -254,7 +260,7 @@ namespace QuickTableControls
         {
             ResetRows();
         }
-            /// <summary>The table's autoScroll flag (the list follows its last row) under the script debugger's name.</summary>
+        /// <summary>The table's autoScroll flag (the list follows its last row) under the script debugger's name.</summary>
         public bool AutoScroll
         {
             get { return autoScroll; }
@@ -285,8 +291,15 @@ namespace QuickTableControls
         /// <summary>A refresh the omnibus accounts grid marks and applies later; held.</summary>
         public bool RefreshPending { get; set; }
 
-        /// <summary>The watchlist's populate anchor (saved, cleared to -1 while rows are added, put back); held.</summary>
-        public int currentPopulatedTableRow { get; set; }
+        /// <summary>The watchlist's populate anchor (saved, cleared to -1 while rows are added, put back; -1: none).</summary>
+        public int currentPopulatedTableRow { get; set; } = -1;
+
+        /// <summary>The same anchor under the name the watchlist tests it by (-1: none).</summary>
+        public int PopulateAnchorRow
+        {
+            get { return currentPopulatedTableRow; }
+            set { currentPopulatedTableRow = value; }
+        }
         /// <summary>The columns whose values the rows' hover tooltip shows (the IPO calendar's listed table lists them).</summary>
         public System.Collections.Generic.List<int> ShowedColumnsIndex { get; } = new System.Collections.Generic.List<int>();
         /// <summary>The table's filter set (its condition groups) and its rules model (the alerts that colour or hide rows),
@@ -313,23 +326,131 @@ namespace QuickTableControls
         /// it while a synthetic instrument is shown, null otherwise); held.</summary>
         public string CustomToolTip { get; set; }
 
+        /// <summary>The item of the first selected row, or null (= CurrentItem; the MAM account manager reads it).</summary>
+        public GridItem SelectedItem
+        {
+            get { return CurrentItem; }
+        }
+
+        /// <summary>The cells' hover tooltips are shown (= ShowToolTips; the option analyzer's line table turns them off).</summary>
+        public bool ShowCellToolTips
+        {
+            get { return ShowToolTips; }
+            set { ShowToolTips = value; }
+        }
+
+        /// <summary>The rows take their items' current values again (= RefreshItems; the positions panel after applying settings).</summary>
+        public void RefreshData()
+        {
+            RefreshItems();
+        }
+
+        /// <summary>The selected row changed (= SelectionChanged; the properties form's group list).</summary>
+        public event System.EventHandler SelectedRowChanged
+        {
+            add { SelectionChanged += value; }
+            remove { SelectionChanged -= value; }
+        }
+
+        /// <summary>The provider of a column's total (= TotalFormatter, same signature; the option positions and orders
+        /// panels total their footer columns through it).</summary>
+        public ColumnTotalHandler FooterValueCallback
+        {
+            get { return TotalFormatter; }
+            set { TotalFormatter = value; }
+        }
+
+        /// <summary>The table's rows under the name the script debugger's tree grid reads them by (= Rows).</summary>
+        public System.Collections.Generic.List<TableRow> InternalTreeGridRows
+        {
+            get { return Rows; }
+        }
+
+        /// <summary>The count label handler under the portfolio groups panel's name (= AmountText; the panels hand it
+        /// their SetAmountText).</summary>
+        public AmountTextHandler OnSetAmount
+        {
+            get { return AmountText; }
+            set { AmountText = value; }
+        }
+
+        /// <summary>The row of the item, added when the table has none for it yet (= GetOrCreateRow; the positions panel adds its rows so).</summary>
+        public TableRow AddValue(GridItem item)
+        {
+            return GetOrCreateRow(item);
+        }
+
+        /// <summary>The table's rows under the positions panel's name (= Rows).</summary>
+        public System.Collections.Generic.List<TableRow> rowsCollection
+        {
+            get { return Rows; }
+        }
+
+        /// <summary>The rows by item id under the positions panel's name (it asks whether any position row exists).</summary>
+        public System.Collections.Generic.Dictionary<string, TableRow> positionsMap
+        {
+            get { return rowsByItemId; }
+        }
+
+        /// <summary>How the table limits its rows under the order book's name (= Mode).</summary>
+        public QuickTableMode RowLimitMode
+        {
+            get { return Mode; }
+            set { Mode = value; }
+        }
+
+        /// <summary>The selected row's background under the properties form's name (= SelectedRowBackColor).</summary>
+        public System.Drawing.Color SelectedRowColor
+        {
+            get { return SelectedRowBackColor; }
+            set { SelectedRowBackColor = value; }
+        }
+
+        /// <summary>The menu the table shows on a right click under the basket panel's name (= PopupMenu; the panel hands
+        /// the table its own popup menu).</summary>
+        public System.Windows.Forms.ContextMenuStrip PanelMenu
+        {
+            get { return PopupMenu; }
+            set { PopupMenu = value; }
+        }
+
+        /// <summary>
+        /// The columns' display indexes and visibility, set one by one by the caller, take effect: the update columns,
+        /// the display order and the column menu are rebuilt and the table repaints (what RefreshColumns does after
+        /// its reset to the binding order; the portfolio positions panel lays its columns out so).
+        /// </summary>
+        public void ApplyColumnLayout()
+        {
+            CollectUpdateColumns();
+            SortColumns();
+            RebuildColumnMenu();
+            RequestRepaint();
+        }
+
+        /// <summary>The header (with the table) is drawn again (= RequestRepaint).</summary>
+        public void RefreshHeader()
+        {
+            RequestRepaint();
+        }
+
         /// <summary>The panel's menu strip the log grid is given (held).</summary>
         public System.Windows.Forms.ToolStrip MenuToolStrip { get; set; }
 
         /// <summary>
-        /// While a tooltip is up, shows the hovered cell's tooltip text again in the same place (a news row
-        /// calls it after its read state changed its text). Nothing happens when no tooltip is shown or the
-        /// mouse is not over a cell of a plain row.
+        /// While a tooltip is up, shows the tooltip text of the cell under the mouse again in the same place
+        /// (a news row calls it after its read state changed its text). Nothing happens when no tooltip is
+        /// shown or the mouse is not over a cell of a plain row.
         /// </summary>
         public void UpdateToolTip()
         {
-            if (shownTooltip == null || hitInfo == null || hitInfo.Area != HitArea.Cell)
+            if (shownTooltip == null)
                 return;
-            if (hitInfo.RowIndex < 0 || hitInfo.RowIndex >= rows.Count || hitInfo.ColumnIndex < 0)
+            HitTestInfo2 hit = HitTest(PointToClient(MousePosition));
+            if (hit == null || hit.RowIndex < 0 || hit.RowIndex >= rows.Count || hit.ColumnIndex < 0)
                 return;
-            if (rows[hitInfo.RowIndex] is GroupRow)
+            if (rows[hit.RowIndex] is GroupRow)
                 return;
-            var cell = rows[hitInfo.RowIndex].Cells[hitInfo.ColumnIndex, true];
+            var cell = rows[hit.RowIndex].Cells[hit.ColumnIndex, true];
             if (cell != null)
                 ShowTooltip(cell.ToolTip, shownTooltipArea);
         }

@@ -410,14 +410,13 @@ namespace Screens {
 				}
 			}
 			else if(type==ObjectManagerType.DrawObjects){
-				foreach(WindowsContainer win in ((ChartHost)this.chartPanel.Chart).Windows){
-					for (int i = 0; i < win.Tools.Count; i++){
-						foreach (DrawingItem obj in win.Tools[i].Manager.GetItems()){
-							// The tool layer index i is stored as the window number, and column 1
-							// shows it as "main window" for 0 and "sub window i" otherwise.
-							TableRow row = this.objectTable.GetOrCreateRow(new ObjectManagerItem(obj, type, i));
-							this.SetupRow(row);
-						}
+				foreach(KeyValuePair<ChartToolManager,int> tools in this.ToolManagers()){
+					foreach (DrawingItem obj in tools.Key.Tools){
+						// The window's index in its container is stored as the window number (as
+						// the manager's ToolAdded gives it), and column 1 shows it as "main
+						// window" for 0 and "sub window i" otherwise.
+						TableRow row = this.objectTable.GetOrCreateRow(new ObjectManagerItem(obj, type, tools.Value));
+						this.SetupRow(row);
 					}
 				}
 			}
@@ -446,37 +445,44 @@ namespace Screens {
 				return;
 			this.indicatorsCount=this.chartPanel.Chart.GetIndicators().Count;
 			this.toolsCount=0;
-			foreach(WindowsContainer win in ((ChartHost)this.chartPanel.Chart).Windows){
-						for (int i = 0; i < win.Tools.Count; i++){
-							this.toolsCount += win.Tools[i].Manager.GetItems().Where(t=> t.DrawObject.IsGlobal() || (t.DrawObject.GetChartId().HasValue && t.DrawObject.GetChartId().Value==this.chartPanel.Chart.ChartID)).Count();
-					}
+			foreach(KeyValuePair<ChartToolManager,int> tools in this.ToolManagers()){
+				this.toolsCount += tools.Key.Tools.Where(t=> t.DrawObject.IsGlobal() || (t.DrawObject.GetChartId().HasValue && t.DrawObject.GetChartId().Value==this.chartPanel.Chart.ChartID)).Count();
 			}
 			this.overlaysCount=this.chartPanel.Chart.Overlays.Count;
 			this.UpdateTabTitles();
 		}
 		
+		/// <summary>
+		/// The tool managers of the chart's windows (one per window, among its renderers), each
+		/// with the window's index in its container.
+		/// </summary>
+		private List<KeyValuePair<ChartToolManager,int>> ToolManagers(){
+			List<KeyValuePair<ChartToolManager,int>> list = new List<KeyValuePair<ChartToolManager,int>>();
+			if(this.chartPanel == null || this.chartPanel.Chart == null)
+				return list;
+			foreach(ChartWindowManager container in this.chartPanel.Chart.Containers){
+				for (int i = 0; i < container.Windows2.Count; i++){
+					foreach(ChartToolManager tools in container.Windows2[i].AllRenderers.OfType<ChartToolManager>()){
+						list.Add(new KeyValuePair<ChartToolManager,int>(tools, i));
+					}
+				}
+			}
+			return list;
+		}
+
 		private void SubscribeToolEvents(){
-			foreach(WindowsContainer win in ((ChartHost)this.chartPanel.Chart).Windows){
-							for (int i = 0; i < win.Tools.Count; i++){
-								ToolLayer t = win.Tools[i];
-								t.Manager.AddItemAddedHandler(new System.Action<DrawingItem,int>(this.OnToolAdded));
-								t.Manager.AddItemRemovedHandler(new System.Action<DrawingItem>(this.OnToolRemoved));
-								t.Manager.AddChangedHandler(new System.Action(this.OnToolsChanged));
-							}
+			foreach(KeyValuePair<ChartToolManager,int> tools in this.ToolManagers()){
+				tools.Key.ToolAdded += this.OnToolAdded;
+				tools.Key.ToolRemoved += this.OnToolRemoved;
+				tools.Key.Repopulated += this.OnToolsChanged;
 			}
 		}
 
 		private void UnsubscribeToolEvents(){
-			foreach(WindowsContainer win in ((ChartHost)this.chartPanel.Chart).Windows){
-							for (int i = 0; i < win.Tools.Count; i++){
-								ToolLayer t = win.Tools[i];
-								// Each removal passes a new delegate. This relies on delegate
-								// equality, where the same target and method match the handler
-								// added in SubscribeToolEvents.
-								t.Manager.RemoveItemAddedHandler(new System.Action<DrawingItem,int>(this.OnToolAdded));
-								t.Manager.RemoveItemRemovedHandler(new System.Action<DrawingItem>(this.OnToolRemoved));
-								t.Manager.RemoveChangedHandler(new System.Action(this.OnToolsChanged));
-							}
+			foreach(KeyValuePair<ChartToolManager,int> tools in this.ToolManagers()){
+				tools.Key.ToolAdded -= this.OnToolAdded;
+				tools.Key.ToolRemoved -= this.OnToolRemoved;
+				tools.Key.Repopulated -= this.OnToolsChanged;
 			}
 		}
 		

@@ -171,11 +171,12 @@ namespace TableAlerts {
 
                 List<Utils.ComboItem> listItems = new List<Utils.ComboItem>();
 
-                // Positions are gathered from every account. This differs from the cancel action,
-                // which lists orders from the session's main trading state only.
-                foreach (DataCache account in Core2.AppContext.AppSession().AccountData.GetAccounts())
+                // Positions are gathered from every connection's trading state (each holds its
+                // accounts' positions). This differs from the cancel action, which lists orders
+                // from the session's main trading state only.
+                foreach (TradeHistory.DataCache2 tradingState in Core2.AppContext.AppSession().AccountData.GetDataCaches())
                 {
-                    foreach (IPosition sv in account.GetTradingState().GetPositions())
+                    foreach (IPosition sv in tradingState.GetPositions().Positions)
                     {
                         listItems.Add(new Utils.ComboItem(((ITradingEntity)sv).GetId() + " " + ((ITradingEntity)sv).GetInstrument().DisplayName, ((ITradingEntity)sv).GetId()));
                     }

@@ -45,6 +45,13 @@ namespace AdvancedControls
 			set => AltIncrement = value;
 		}
 
+		/// <summary>Steps taken with Ctrl held move by CtrlIncrement, with Alt or Shift by AltIncrement.</summary>
+		public bool CustomIncrements
+		{
+			get => InnerNumeric.CustomIncrements;
+			set => InnerNumeric.CustomIncrements = value;
+		}
+
 		/// <summary>The step of the arrow keys as the forms set it.</summary>
 		public decimal ArrowIncrement { get; set; } = 1M;
 

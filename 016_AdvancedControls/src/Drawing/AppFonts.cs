@@ -384,6 +384,20 @@ namespace Drawing
 		public Font Strip_SensorText_2 => Font9Bold;
 		public Font Strip_SensorText_3 => Font7;
 
+		/// <summary>The account widget's counter badge (the 9 px bold font, as Strip_SensorText_2).</summary>
+		public Font GetBadgeFont() => Font9Bold;
+
+		/// <summary>A tile value that does not fit in the default font is drawn in the small one.</summary>
+		public Font GetCompactFont() => GetSmallFont();
+
+		/// <summary>Price value labels (bid/ask, VWAP buy/sell values): the numeric font.</summary>
+		public Font GetValueFont() => GetNumericFont();
+
+		public Font VwapFont() => GetNumericFont();
+
+		/// <summary>The smallest bold font (10 px), as the VWAP panel's side captions use it.</summary>
+		public Font MiniBoldFont() => Font10Bold;
+
 		/// <summary>The font of an error label under an input (the login screen's error label is in the default font).</summary>
 		public Font GetErrorFont() => DefaultFont;
 

@@ -71,8 +71,10 @@ namespace Charting
                         if ((x + text_width / 2f > rectangle.Right) || (x > rectangle.Right - 24 - text_width))
                             num1 = (int)(rectangle.Right - 24 - text_width);
 
-                        // The two-line time scale moves the text down by 5 px.
-                        int num2 = window.Settings.TimeScale.IsTwoLine ? (int)(rectangle.Bottom - (double)sizeF.Height) + 5 : (int)(rectangle.Bottom - (double)sizeF.Height);
+                        // The text sits on the window's bottom edge. (A two-line time scale would
+                        // move it down by 5 px; this chart's time scale draws its labels on one
+                        // line, TimeScaleRenderer.GetLabelHeight.)
+                        int num2 = (int)(rectangle.Bottom - (double)sizeF.Height);
                         // When the data box is docked at the bottom and reaches the text's left
                         // edge, the text is lifted by the box's height so it is not covered.
                         if (window.Host.Panels.DataBox.Docked == DockMode.Bottom && window.Host.Panels.DataBox.Bounds.Right >= num1)

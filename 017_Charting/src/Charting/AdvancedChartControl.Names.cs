@@ -19,6 +19,12 @@ namespace Charting
         /// <summary>The indicator windows, each with its own price scale.</summary>
         public List<SubWindow> YAxisWindows => this.WindowsContainer == null ? new List<SubWindow>() : System.Linq.Enumerable.ToList(System.Linq.Enumerable.OfType<SubWindow>(this.WindowsContainer.Windows));
 
+        /// <summary>
+        /// The program runs in view-only (read-only) mode: the chart's trading actions are off then
+        /// (the settings screen hides the chart order entry page).
+        /// </summary>
+        public static bool IsViewOnly => com.TalnoNor.Trading.util.Utils.IsViewOnly();
+
         /// <summary>A drawing tool stays armed after a drawing is finished.</summary>
         public bool StayInDrawingMode { get; set; }
 

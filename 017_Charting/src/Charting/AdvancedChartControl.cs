@@ -1943,9 +1943,9 @@ namespace Charting
                     Account account = this.DataCache?.GetUser()?.PrimaryAccount;
                     request.AccountId = (account != null) ? account.AccountId : "";
                     request.SetAccount(this.ChartModel.Account);
-                    // Each overlay uses the chart's period, session and aggregation with its own
-                    // history type.
-                    request.SetSelection(new ChartSelection(timeFrame.GetPeriod(), overlay.HistoryType, timeFrame.GetSessionType(), timeFrame.GetAggregation(), this.ChartModel.Account?.SpreadPlan));
+                    // Each overlay uses the chart's period, session and aggregation (the time
+                    // frame's mode: data type, cluster / profile study) with its own history type.
+                    request.SetSelection(new ChartSelection(timeFrame.GetPeriod(), overlay.HistoryType, timeFrame.Mode, this.ChartModel.Account?.SpreadPlan, timeFrame.GetSessionType()));
                     request.FromTicks = this.ChartModel.RangeStart.Ticks;
                     request.ToTicks = this.ChartModel.HistoryStartDate.Ticks;
                     request.SetInstrument(overlay.InstrumentItem);

@@ -202,14 +202,20 @@ namespace Charting
         public void UpdateDrawContext(ChartWindow window, DrawParams param)
         {
             // Point.Empty is taken to mean the mouse is not over the chart.
-            hasMousePoint = param.Mouse.Location != Point.Empty;
-            if (param.Mouse.HoveredObject != null && param.Mouse.HoveredObject.IsShownIn(param.Window))
+            hasMousePoint = param.MouseLocation != Point.Empty;
+            // The mouse is over a drawing of this window when the window's tool manager has a
+            // hovered drawing (each window's tool manager tracks the drawings shown in it).
+            isOverObject = false;
+            if (window != null)
             {
-                isOverObject = true;
-            }
-            else
-            {
-                isOverObject = false;
+                foreach (ChartToolManager tools in System.Linq.Enumerable.OfType<ChartToolManager>(window.AllRenderers))
+                {
+                    if (tools.HoveredTool != null)
+                    {
+                        isOverObject = true;
+                        break;
+                    }
+                }
             }
 
             if (window != null && window.Host != null && window.Host.Crosshair != null)

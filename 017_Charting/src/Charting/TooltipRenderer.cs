@@ -25,7 +25,8 @@ namespace Charting
 
         public ChartModel2 Chart { get { return renderer.ToolsRenderer; } }
 
-        public IDrawingStyle ChartSettings { get { return (renderer as ChartWindowRenderer)?.Scaling; } }
+        /// <summary>The style (line, colour, lock) of the drawing the toolbar edits, when the drawing has one.</summary>
+        public IDrawingStyle ChartSettings { get { return Chart as IDrawingStyle; } }
 
         public virtual bool IsVisible { get; } = true;
 

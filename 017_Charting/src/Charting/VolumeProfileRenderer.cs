@@ -411,8 +411,8 @@ namespace Charting
 				}
 				// Bar times are converted to server time to compare them with StartDate and
 				// EndDate.
-				DateTime firstTime = AppHost.AppContext.CurrentContext().GetRegionalSettings().ToServerTime(bars.First().Time, AppHost.AppContext.CurrentContext().DateCache.DCache, false);
-				DateTime lastTime = AppHost.AppContext.CurrentContext().GetRegionalSettings().ToServerTime(bars.Last().Time, AppHost.AppContext.CurrentContext().DateCache.DCache, false);
+				DateTime firstTime = AppHost.AppContext.CurrentContext().GetRegionalSettings().ToServerTime(new DateTime(bars.First().Time), AppHost.AppContext.CurrentContext().DateCache.DCache, false);
+				DateTime lastTime = AppHost.AppContext.CurrentContext().GetRegionalSettings().ToServerTime(new DateTime(bars.Last().Time), AppHost.AppContext.CurrentContext().DateCache.DCache, false);
 				return StartDate > lastTime || EndDate < firstTime;
 			}
 		}
@@ -748,7 +748,7 @@ namespace Charting
 				// Inset the text 5 px from each side of the bar.
 				barRect.X += (float)5;
 				barRect.Width -= (float)10;
-				StringFormat format = (labelVisibility == LabelVisibilityMode.Left) ? TextFormats.Default.LeftAligned : TextFormats.Default.RightAligned;
+				StringFormat format = (labelVisibility == LabelVisibilityMode.Left) ? global::Localization.TextFormats.LeftCenter : global::Localization.TextFormats.RightCenter;
 				gr.DrawString(text, font, fontBrush, barRect, format);
 			}
 			closestToBottomPanelCoordY = ((barRect.Bottom > (float)closestToBottomPanelCoordY) ? ((int)barRect.Bottom) : closestToBottomPanelCoordY);

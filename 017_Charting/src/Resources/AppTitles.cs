@@ -42,6 +42,12 @@ namespace Resources
         public static string WithdrawalUrl() { return global::Charting.ActiveTradeManager.WithdrawUrl; }
 
         /// <summary>
+        /// The localization key's last part for a side (10000 buy, 10001 sell): "Buy" or "Sell",
+        /// after "general.trading." or "general.trading.position.".
+        /// </summary>
+        public static string GetSideKey(int side) { return side == 10001 ? "Sell" : "Buy"; }
+
+        /// <summary>
         /// The XML namespace the back-test result files are written under: a fixed name of the
         /// program's own (readers find the header element by its name).
         /// </summary>

@@ -125,6 +125,12 @@ namespace Resources
             return lastReportExportDir ?? ExportFolder;
         }
 
+        /// <summary>Where a report's save dialog starts (the account performance panel's HTML export): the report export folder.</summary>
+        public static string GetReportsDirectory()
+        {
+            return GetLastReportExportDir();
+        }
+
         /// <summary>Remembers the folder of the report export for the next export.</summary>
         public static void RememberDir(string folder)
         {

@@ -38,7 +38,8 @@ namespace Charting3
         /// </summary>
         public SpreadPlan SpreadPlan => Plan;
 
-        public int PriceType => HistoryType;
+        // Writable like HistoryType itself (the chart forces 1 for cluster selections); the cached hash does not include it.
+        public int PriceType { get => HistoryType; set => HistoryType = value; }
 
 
         public int Period {

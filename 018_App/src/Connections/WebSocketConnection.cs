@@ -6,9 +6,10 @@ using System.Threading.Tasks;
 namespace Connections
 {
     /// <summary>
-    /// Wrapper for websocket which wrap it's native method for easier usage
+    /// Wrapper for websocket which wrap it's native method for easier usage: the ClientWebSocket
+    /// implementation of the message connection's channel (IWebSocketChannel).
     /// </summary>
-    public class WebSocketConnection : ConnectionBase
+    public class WebSocketConnection : IWebSocketChannel
     {
         /// <summary>
         /// One native socket for the whole life of this wrapper. A ClientWebSocket cannot connect
@@ -29,5 +30,12 @@ namespace Connections
         /// </summary>
         public Task<WebSocketReceiveResult> ReceiveMessageAsync(ArraySegment<byte> buffer, CancellationToken cancellationToken) => webSocket.ReceiveAsync(buffer, cancellationToken);
         public Task SendMessageAsync(ArraySegment<byte> buffer, WebSocketMessageType messageType, bool endOfMessage, CancellationToken cancellationToken) => webSocket.SendAsync(buffer, messageType, endOfMessage, cancellationToken);
+
+        // IWebSocketChannel under its own names.
+        WebSocketState IWebSocketChannel.State => ConnectionState;
+        Task IWebSocketChannel.SendAsync(ArraySegment<byte> buffer, WebSocketMessageType messageType, bool endOfMessage, CancellationToken cancellationToken) => SendMessageAsync(buffer, messageType, endOfMessage, cancellationToken);
+        Task IWebSocketChannel.ConnectAsync(Uri uri, CancellationToken cancellationToken) => ConnectSocketAsync(uri, cancellationToken);
+        Task<WebSocketReceiveResult> IWebSocketChannel.ReceiveAsync(ArraySegment<byte> buffer, CancellationToken cancellationToken) => ReceiveMessageAsync(buffer, cancellationToken);
+        Task IWebSocketChannel.CloseAsync(WebSocketCloseStatus closeStatus, string statusDescription, CancellationToken cancellationToken) => CloseSocketAsync(closeStatus, statusDescription, cancellationToken);
     }
 }

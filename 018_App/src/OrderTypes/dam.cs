@@ -317,6 +317,25 @@ namespace com.TalnoNor.Trading.cache
 			}
 			return 1.0;
 		}
+		/// <summary>
+		/// The rate from the instrument's quote currency (Exp2) to the asset's currency for a
+		/// position of that side: a long position (side 10000) closes by selling, so it is valued at
+		/// the bid table's rate, a short one at the ask table's (each falls back to the mid table
+		/// while empty, and a missing pair gives 1.0 as in GetCrossPrice). A null instrument gives
+		/// 1.0. The account is not needed for the rate itself.
+		/// </summary>
+		public double GetCrossPriceForPositionType(global::Trading.Orders.IInstrument instrument, string assetName, int side, com.TalnoNor.Trading.cache.Account account)
+		{
+			if (instrument == null || string.IsNullOrEmpty(assetName))
+			{
+				return 1.0;
+			}
+			if (instrument.Exp2 == assetName)
+			{
+				return 1.0;
+			}
+			return GetCrossPrice(instrument.Exp2, assetName, side == 10000 ? AlertLevel.Bid : AlertLevel.Ask);
+		}
 		private Dictionary<string, double> GetCrossRatesStorage(AlertLevel crosstype)
 		{
 			switch (crosstype)

@@ -53,6 +53,7 @@ namespace TradeHistory
 		public IOrderBook GetPositions() { return OpenOrdersCache; }
 		public IOrderBook GetTradeHistory() { return OpenOrdersCache; }
 		public IOrderBook GetCache() { return OpenOrdersCache; }
+		public IOrderBook GetOrderCache() { return OpenOrdersCache; }
 
 		/// <summary>The connection's open position of that id (null when there is none).</summary>
 		public OrderTypes.Position2 FindPosition(string positionId) { return OpenOrdersCache?.FindPositionById(positionId); }
@@ -65,6 +66,7 @@ namespace TradeHistory
 		/// user logged in on this connection.
 		/// </summary>
 		public CrossRatesCache CrossRateProvider { get { return CrossRates; } }
+		public CrossRatesCache CrossPriceCache { get { return CrossRates; } }
 
 		/// <summary>The connection's algorithm store (market consensus, heatmap, high/low lists).</summary>
 		public Algorithms.AlgorithmCache AlgorithmCache { get { return marketDepthCache; } }

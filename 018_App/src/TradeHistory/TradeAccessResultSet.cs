@@ -12,6 +12,7 @@ namespace TradeHistory
         public bool IsBlocked;
         public bool IsAllowed => IsBlocked;
         public bool TradingAllowed => IsAllowed;
+        public bool Value => IsAllowed;
         public List<TradeAccessResult> Reasons = new List<TradeAccessResult>();
     }
 }

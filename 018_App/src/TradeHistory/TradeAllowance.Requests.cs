@@ -60,5 +60,17 @@ namespace TradeHistory
         {
             return CheckOrdersCancel(orders);
         }
+
+        /// <summary>The orders panel's "cancel by instrument" buttons: shown enabled when at least one of the orders may be cancelled.</summary>
+        public static TradeAccessResultSet DisplayCancelByInstrumentButton(OrderTypes.ProtectiveOrder[] orders)
+        {
+            return CheckOrdersCancel(orders);
+        }
+
+        /// <summary>The orders panel's "to market" button: every one of the orders may be executed at market (none for an empty list).</summary>
+        public static TradeAccessResultSet CanConvertToMarket(OrderTypes.ProtectiveOrder[] orders)
+        {
+            return CheckOrdersExecuteAtMarket(orders);
+        }
     }
 }

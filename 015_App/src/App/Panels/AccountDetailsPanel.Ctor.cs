@@ -16,6 +16,17 @@ namespace App.Panels
             jbInit();
         }
 
+        /// <summary>
+        /// The same panel with the settings the caller gives (the main window's account widget passes the session's
+        /// GetSettings()) in place of app.GetSessionSettings().
+        /// </summary>
+        public AccountDetailsPanel(Core2.AppContext app, global::Session.SessionSettings settings)
+            : base(app, settings)
+        {
+            InitializeComponent();
+            jbInit();
+        }
+
         /// <summary>The settings the rows are formatted with: the ones given to the base constructor.</summary>
         private SessionSettings mQuoteSettings => anyk;
     }

@@ -271,7 +271,7 @@ namespace App.Panels{
 			var instrument=Instrument;
 			// Mouse trading starts as allowed only outside view-only mode, and never for option
 			// instruments. A null instrument does not block it.
-			bool enable=!Utils.IsViewOnly() && (instrument==null || instrument.InstrType!=InstrumentTypeEnum.InsType_OPTION);
+			bool enable=!Utils.IsViewOnly() && (instrument==null || instrument.InstrType!=InstrumentTypeEnum.OPTIONS);
 			// Visibility of the mouse-trading button depends only on the PROTECTIVE_ORDERS feature
 			// flag. The order-entry button also needs _orderEntryAllowed.
 			bool trading_activity=!_dataContext.FeatureFlags.IsHidden("PROTECTIVE_ORDERS");

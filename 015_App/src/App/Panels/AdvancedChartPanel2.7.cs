@@ -224,10 +224,10 @@ namespace App.Panels
                 case 206:
                     // Both cancel hotkeys call the same method and differ only in the numeric
                     // argument, 10000 or 10001.
-                    OrderEntry.AdvancedOrderEntry.CancelNearestPricedOrders(this.Instrument, this.Account, 10000, PlacedFrom.ADVANCED_CHART);
+                    OrderEntry.AdvancedOrderEntry.CancelNearestPricedOrders(this.Instrument, this.Account, 10000, PlacedFrom.CHART_OE);
                     break;
                 case 207:
-                    OrderEntry.AdvancedOrderEntry.CancelNearestPricedOrders(this.Instrument, this.Account, 10001, PlacedFrom.ADVANCED_CHART);
+                    OrderEntry.AdvancedOrderEntry.CancelNearestPricedOrders(this.Instrument, this.Account, 10001, PlacedFrom.CHART_OE);
                     break;
 
                 case 231:
@@ -244,7 +244,7 @@ namespace App.Panels
                     this.chartControl.Display.SetLegendVisible(!this.chartControl.Display.IsLegendVisible());
                     break;
                 case 234:
-                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.ACTIVE_TOOL, DataCacheToolToolType.VOLUME_PROFILE, true), false);
+                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.ACTIVE_TOOL, DataCacheToolToolType.CustomVolumeProfile, true), false);
                     break;
             }
         }
@@ -253,14 +253,14 @@ namespace App.Panels
         {
             // Acts on this panel's instrument and account, and tags the request as placed from the
             // advanced chart.
-            Positions.OrdersPanel.CancelMostRecent(this.Instrument, this.Account, PlacedFrom.ADVANCED_CHART);
+            Positions.OrdersPanel.CancelMostRecent(this.Instrument, this.Account, PlacedFrom.CHART_OE);
         }
 
         public void OpenSellTicket()
         {
             // Uses the same instrument, account and source tag as the method above, but calls
             // CancelAllForInstrument.
-            Positions.OrdersPanel.CancelAllForInstrument(this.Instrument, this.Account, PlacedFrom.ADVANCED_CHART);
+            Positions.OrdersPanel.CancelAllForInstrument(this.Instrument, this.Account, PlacedFrom.CHART_OE);
         }
 
         /// <summary>

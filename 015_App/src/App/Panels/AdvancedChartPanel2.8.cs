@@ -396,7 +396,7 @@ namespace App.Panels
 			// A request is sent only when an order is attached and the quantity actually changed.
 			if (order != null && ((OrderBase)order).GetQuantity() != (double)inlineQuantityEditor.GetEnteredQuantity())
 			{
-				OrderModifyRequest request = new OrderModifyRequest((OrderBase)order, PlacedFrom.AdvancedChart);
+				OrderModifyRequest request = new OrderModifyRequest((OrderBase)order, PlacedFrom.CHART_VISUAL);
 				decimal quantity = inlineQuantityEditor.GetEnteredQuantity();
 				// When quantities are not entered in lots, units are turned into lots. For
 				// example, 500 entered with a LotSize of 100 gives 5.

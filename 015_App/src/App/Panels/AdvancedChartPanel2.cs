@@ -33,7 +33,7 @@ namespace App.Panels
 
         public com.TalnoNor.Trading.util.PlacedFrom VisualPlacedFrom
         {
-            get { return com.TalnoNor.Trading.util.PlacedFrom.Chart; }
+            get { return com.TalnoNor.Trading.util.PlacedFrom.CHART_VISUAL; }
         }
 
         /// <summary>

@@ -34,6 +34,19 @@ namespace App.Panels
         /// sales panel sets it from its sendKeyDownToHotkey argument under this hashed name).</summary>
         protected bool zjc { get { return isHotkeyTarget; } set { isHotkeyTarget = value; } }
 
+        /// <summary>The panel's place in the layout is locked (= Locked, the dock lock CanClose reads; the settings
+        /// screen hides its save-layout button then).</summary>
+        public bool IsLayoutLocked
+        {
+            get { return Locked; }
+        }
+
+        /// <summary>The panel floats in its own window under the name the report panel reads in OnDetachedChanged (= IsDetached).</summary>
+        protected bool m_detached
+        {
+            get { return IsDetached; }
+        }
+
         /// <summary>The panel's symbol link colour under the name the gainers / losers panel reads (= linkColor; None: not linked).</summary>
         protected ButtonState linkGroup
         {

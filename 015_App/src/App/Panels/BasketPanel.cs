@@ -42,6 +42,7 @@ namespace App.Panels
     using InstrumentCache = App.DataSource.InstrumentCache;
     using OrderSide = App.Alerts.OffsetType;
     using OrderEntryPanelKind = OrderEntry.OrderEntryPanelKind;
+    using IOrderPosition = OrderTypes.PositionBase;
     /// <summary>
     /// Basket-order panel: a table of BasketOrderItem rows, one per BasketOrder2, with a list bar
     /// on top (_searchBar) and a totals/placement bar at the bottom (_submitPanel). Placement

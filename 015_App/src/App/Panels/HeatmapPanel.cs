@@ -74,7 +74,8 @@ namespace App.Panels
                 TooltipDirection = TooltipDirection2.Auto
             };
             _toolbarTabStrip.AddButton.Visible = false;
-            _toolbarTabStrip.WidthStyle = AdvancedTabWidthStyle.BasedOnText;
+            // The tabs are as wide as their texts (the strip's standard width).
+            _toolbarTabStrip.WidthStyle = AdvancedTabWidthStyle.Default;
             _toolbarTabStrip.TabSelectionChanged += 
                 toolbarTabStrip_SelectAnotherItemByClosed;
             #endregion

@@ -13,6 +13,7 @@ using QuickTableControls;
 using Resources;
 using Screens;
 using PositionRow = Accounts.PositionRow;
+using TradeItem = OrderTypes.PositionBase;
 
 namespace App.Panels
 {

@@ -108,7 +108,7 @@ namespace App.Panels
         {
             // The header follows the selected portfolio, which UpdatePanelName reads through
             // instrumentDescription.
-            instrumentDescription = portfolioInstrumentsControl.SelectedPortfolio;
+            instrumentDescription = portfolioInstrumentsControl.SelectedPortfolio?.InstrumentDescription;
             UpdatePanelName();
         }
         public override string PanelHeader

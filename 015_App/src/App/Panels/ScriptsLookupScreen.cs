@@ -736,7 +736,7 @@ namespace App.Panels
             {
                 groupNode = new FunctionNode(Localizer.GetString("panel.autobrokers"));
                 groupNode.Key = groupNode.Text;
-                LoadScriptsLib(ProjectType.AutoBroker, groupNode, filter, orSearch);
+                LoadScriptsLib(ProjectType.Autobroker, groupNode, filter, orSearch);
                 if (groupNode.Nodes.Count > 0)
                     treeView.Nodes.Add(groupNode);
             }
@@ -829,7 +829,7 @@ namespace App.Panels
                             }
                             if (script == null)
                             {
-                                script = AppContext.AppSession().AccountData.GetScriptManager().FindProject(fileName, ProjectType.AutoBroker);
+                                script = AppContext.AppSession().AccountData.GetScriptManager().FindProject(fileName, ProjectType.Autobroker);
                             }
                             if (script == null)
                             {
@@ -1209,7 +1209,7 @@ namespace App.Panels
                                 if (System.IO.Path.IsPathRooted(path))
                                     path = GetFilePath(script.GetFullName(), script.Category);
                             }
-                            else if (type == ProjectType.AutoBroker)
+                            else if (type == ProjectType.Autobroker)
                                 path = GetFilePath(script.GetFullName(), script.Category);
                             else if (type == ProjectType.Lab)
                                 path = GetFilePath(script.GetFullName(), script.Category);

@@ -266,9 +266,12 @@ namespace App.Panels
 
         private void OnColumnsManagerClick(object sender, EventArgs e)
         {
-            DialogService.ShowPropertiesDialog(new ObjectEditRequest(Properties, this, EditMode.Edit)
+            // The property editor (OK / Cancel) over the panel's form, titled with the selected
+            // tab; OK applies the values through callBack.
+            App.Binding.PropertiesForm.ShowOrActivate(new ControlLayout.ButtonBarInfo(Properties, this, ControlLayout.FormMode.OkCancel)
             {
-                Title = blotterControl.SelectedTabText
+                HeaderText = blotterControl.SelectedTabText,
+                ShowHeader = true
             }, ParentForm);
         }
 

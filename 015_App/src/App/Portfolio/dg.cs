@@ -20,6 +20,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Windows.Forms;
+using ChartHost = Charting.AdvancedChartControl;
 
 namespace App.Portfolio
 {

@@ -8,7 +8,7 @@ using Catalog;
 using Controls2;
 using Core2;
 using Resources;
-using Shared;
+using App.Shared;
 using com.TalnoNor.Trading;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using ButtonStyle = AdvancedControls.PaintStyle;

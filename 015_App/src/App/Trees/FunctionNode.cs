@@ -133,6 +133,27 @@ namespace App.Trees
 
         public NodeButton Button { get; set; }
 
+        private NodeImageSet buttonImages;
+
+        /// <summary>The node's button as images and a click action (null: no button): sets Button, as the instrument
+        /// tree's nodes do (the info bar settings tree gives each node its delete button so).</summary>
+        public NodeImageSet ImageSet
+        {
+            get { return buttonImages; }
+            set
+            {
+                buttonImages = value;
+                if (value == null)
+                {
+                    Button = null;
+                    return;
+                }
+                NodeButton button = new NodeButton(value.Image) { HoverImage = value.HoverImage };
+                button.Click += (sender, args) => value.Click?.Invoke(args);
+                Button = button;
+            }
+        }
+
         /// <summary>The node's hover action buttons as the tree drew them (none unless the tree gives the node some).</summary>
         public NodeGraphics BoundNodeGraphics { get; set; }
 

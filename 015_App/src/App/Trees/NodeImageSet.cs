@@ -16,6 +16,19 @@ namespace App.Trees
 
         public Action<object> Click { get; set; }
 
+        /// <summary>The image and the hover image under the names the info bar settings tree sets them by.</summary>
+        public Image Normal
+        {
+            get { return Image; }
+            set { Image = value; }
+        }
+
+        public Image Hover
+        {
+            get { return HoverImage; }
+            set { HoverImage = value; }
+        }
+
         public Image __n4387f171d0ef93f071ff12c6
         {
             get { return Image; }

@@ -769,6 +769,15 @@ namespace App.DataSource
 			}
 			return OptionLookup.GetInstrument(instrumentID, routeID);
 		}	
+	/// <summary>
+	/// The option lookup's instrument for the description (the option root the lookup builds from
+	/// the instrument message; see GetOptionInstrument), null when it has none. The option lookup is
+	/// filled as instruments load, so the task is complete at once.
+	/// </summary>
+	public Task<IInstrument> GetOptionInstrumentAsync(LorbeVik.Cache.Instruments.InstrumentDescription instrumentDescription)
+		{
+			return Task.FromResult(instrumentDescription == null ? null : GetOptionInstrument(instrumentDescription.InstrumentId, instrumentDescription.RouteId));
+		}	
 	public List<IInstrument> GetAllOptionInstruments()
 		{
 			return OptionLookup.GetAllVisible();

@@ -15,4 +15,13 @@ public partial class ThemeColors
     public Color HeatmapPanelSymbolMidColor { get => _heatmapPanelSymbolMidColor ?? HeatmapPanelIndustryLevelBackgroundColor; set => _heatmapPanelSymbolMidColor = value; }
 
     public Color HeatmapPanelSymbolMaxColor { get => HeatmapPanelSymbolIncreaseColor; set => HeatmapPanelSymbolIncreaseColor = value; }
+
+    // Until a theme sets them: the caption labels of the heatmap's info window (the IPO header's
+    // last/change/market-cap captions) use the labels' secondary font colour, and a gradation-scale
+    // interval switched off is filled like a disabled heatmap toolbar button.
+    private Color? _heatmapInfoWindowLabelForeColor;
+    public Color HeatmapInfoWindowLabelForeColor { get => _heatmapInfoWindowLabelForeColor ?? LabelForeColor; set => _heatmapInfoWindowLabelForeColor = value; }
+
+    private Color? _heatmapGradationScale_IntervalInactiveColor;
+    public Color HeatmapGradationScale_IntervalInactiveColor { get => _heatmapGradationScale_IntervalInactiveColor ?? Button_HeatmapToolbarButton_BackgroundDisabledColor; set => _heatmapGradationScale_IntervalInactiveColor = value; }
 }

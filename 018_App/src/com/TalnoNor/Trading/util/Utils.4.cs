@@ -957,6 +957,12 @@ namespace com.TalnoNor.Trading.util
             }
         }
 
+        /// <summary>The symbol cell's text of an order row: the instrument's display name, empty without an instrument.</summary>
+        public static string GetInstrumentText(IInstrument ins)
+        {
+            return ins?.DisplayName ?? string.Empty;
+        }
+
         public static string GetInstrumentTypeName(IInstrument ins)
         {
             if (ins == null)

@@ -336,6 +336,11 @@ namespace com.TalnoNor.Trading.util
 
         public static void ShowErrorMessageBox(Exception e) { Utils.ShowException(e); }
 
+        /// <summary>The orders panels' box for a server answer that reports an error (= ShowError; the caption is not shown apart).</summary>
+        public static void ShowMessageBox(string text) { Utils.ShowError(text); }
+
+        public static void ShowMessageBox(string text, string caption) { Utils.ShowError(text); }
+
         public static void ShowError(Exception e, string comment)
         {
             Utils.ShowException(e, comment);

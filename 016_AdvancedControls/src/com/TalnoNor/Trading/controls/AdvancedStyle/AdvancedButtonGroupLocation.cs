@@ -21,6 +21,11 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle {
 		// An element on its own, framed on both sides.
 		Both = None,
 		// Above the control (where a numeric box shows its next allowed value).
-		AtTop = 4
+		AtTop = 4,
+		// The SL/TP box's names for its inputs and breakeven button: each is the left part of its
+		// group, so only the left end is rounded (First).
+		MainCenterLeft = First,
+		MainBottomLeft = First,
+		FirstBottomLeft = First
 	}
 }

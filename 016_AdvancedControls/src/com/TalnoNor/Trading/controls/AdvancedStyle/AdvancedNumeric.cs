@@ -704,12 +704,31 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
         public decimal CtrlInc { get; set; }
         public decimal AltInc { get; set; }
 
+        /// <summary>
+        /// When set, a step taken with Ctrl held moves by CtrlInc and one with Alt or Shift held by
+        /// AltInc; otherwise (and with no modifier) every step is Increment.
+        /// </summary>
+        public bool CustomIncrements { get; set; }
+
+        private decimal StepIncrement()
+        {
+            if (CustomIncrements)
+            {
+                Keys modifiers = ModifierKeys;
+                if ((modifiers & Keys.Control) != 0)
+                    return CtrlInc;
+                if ((modifiers & (Keys.Alt | Keys.Shift)) != 0)
+                    return AltInc;
+            }
+            return Increment;
+        }
+
         public override void UpButton()
         {
             if (ReadOnly) return;
 
             currentMoveType = UpDownType.Up;
-            var increment = Increment;
+            var increment = StepIncrement();
 
             UpButton(increment);
 
@@ -756,7 +775,7 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
             if (ReadOnly) return;
 
             currentMoveType = UpDownType.Down;
-            var increment = Increment;
+            var increment = StepIncrement();
 
 
             DownButton(increment);

@@ -17,6 +17,8 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
 		/// <summary>A tab strip inside a panel: the standard strip.</summary>
 		Panel = Standard,
 		/// <summary>The optimizer's strip over its results and charts: the standard strip.</summary>
-		Chart = Standard
+		Chart = Standard,
+		/// <summary>The heatmap's auto-hide strip: full-height tabs on no tab background, the selected one underlined (the Products look).</summary>
+		OhioState = Products
 	}
 }

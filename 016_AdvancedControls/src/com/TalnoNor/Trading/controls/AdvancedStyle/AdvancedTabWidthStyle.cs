@@ -3,7 +3,8 @@ using System.Reflection;
 
 namespace com.TalnoNor.Trading.controls.AdvancedStyle {
 	/// <summary>
-	/// With Fit, the tab width follows its content; Default uses the standard width.
+	/// Default sizes each tab by its text (clamped to MinTabWidth..MAX_TAB_WIDTH); Fit shares the
+	/// strip's width evenly among the visible tabs (AdvancedTabStrip.GetTabItemWidth).
 	/// </summary>
 	[Obfuscation(ApplyToMembers = true, Exclude = true)]
 	public enum AdvancedTabWidthStyle {
@@ -12,7 +13,9 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle {
 
 		// AdvancedTabStrip's name for the standard, text-based width.
 		Fixed = Default,
-		// The width that follows the tab's content.
-		Auto = Fit
+		// The strip's width shared out among the tabs.
+		Auto = Fit,
+		// The heatmap's auto-hide strip: the visible tabs share the strip's width evenly.
+		AutoSizedEvenlyDistributed = Fit
 	}
 }
