@@ -43,6 +43,8 @@ using TradesPanel = Positions.TimeSalesPanel;
 using InformerPanel = Positions.WatchlistPanel;
 using EventsPanel = Positions.EventLogPanel;
 using NewTradesPanel = App.Panels.FilledOrdersPanel;
+// The economic calendar panel (its ControlName is "EconomicCalendarPanel").
+using EconomicCalendarPanel = Panels.EconomicCalendar;
 using NewTradePerformancePanel = App.Panels.AccountPerformancePanel;
 using RSSNews = App.Panels.RssPanel;
 using TradePanelFullLogs = App.Panels.FullLogsPanel;

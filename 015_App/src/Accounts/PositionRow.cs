@@ -133,8 +133,8 @@ namespace Accounts
 			// True only when a status is present and equals UNKNOWN. A missing status leaves the
 			// close column enabled.
 			FValue=(FOESt2.GetValueOrDefault()==FOESt1 && FOESt2.HasValue);
-			table.Columns[45,true].Disabled=FValue;
-			table.Columns[45,true].DisabledReason=(FValue ? ValidationResult.Create(IsAllowedResponceReason.NotAllowedPendingForExercise).Message : null);
+			Row.Cells[45,true].Disabled=FValue;
+			Row.Cells[45,true].DisabledReason=(FValue ? ValidationResult.Create(IsAllowedResponceReason.NotAllowedPendingForExercise).Message : null);
 			// This overwrites the table-wide flag with this row's result, so the last row
 			// evaluated decides it.
 			table.HasDisabledCells=FValue;

@@ -875,7 +875,7 @@ namespace Accounts
 			{
 				// Only the current-session quote is replayed. If there is none, the event produces
 				// no refresh.
-				Quote1Message quote = Instrument.GetLastQuote(QuoteValid.CURRENT_SESSION);
+				Quote1Message quote = Instrument.GetLastQuote(QuoteValid.Current);
 				if (quote != null)
 					newQuote(quote);
 			}
@@ -958,7 +958,7 @@ namespace Accounts
 				if (Instrument != null)
 				{
 					description = Instrument?.InstrumentDescription;
-					lastQuote = Instrument.GetLastQuote(QuoteValid.CURRENT_SESSION);
+					lastQuote = Instrument.GetLastQuote(QuoteValid.Current);
 					// If the instrument has no current-session quote, the data cache's last quote
 					// is used instead.
 					if (lastQuote == null && ((CachedInstrument)Instrument).DataCache?.ReturnQuoteCache() != null)

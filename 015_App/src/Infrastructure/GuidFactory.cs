@@ -32,6 +32,12 @@ namespace Infrastructure
             return NewGuid();
         }
 
+        /// <summary>The same new id, as the IPO calendar takes its own.</summary>
+        public static string GenerateTabGuid()
+        {
+            return NewGuid();
+        }
+
         public static string __nd271244bfa04d6a51a496c79()
         {
             return NewGuid();

@@ -424,7 +424,7 @@ namespace OrderEntry
                 // 0.01 if that is unknown.
                 riskNumericGroup.SetMinimum(minChange);
                 riskNumericGroup.SetMaximum(decimal.MaxValue);
-                riskNumericGroup.GetUnitLabel().Font = Core2.AppContext2.Current2().GetTheme().GetDefaultFont();
+                riskNumericGroup.GetUnitLabel().Font = Core2.AppContext2.Current2().GetFontProvider().GetDefaultFont();
                 riskNumericGroup.GetUnitLabel().Text = assetBalance?.ToString();
                 // The label names the other measure, which riskResultLabel shows as the derived
                 // value.

@@ -1006,7 +1006,7 @@ namespace OrderEntry2 {
                     gr.Clear(Color.Transparent);
                     Rectangle rect = new Rectangle(0, 0, width, height);
                     renderer.TryDrawFormattedText(gr, item.ItemId, dragPreview.CurrentFont, rect, previewFormat, true);
-                    dragPreview.SetDescription(Resources.Localizer.GetString(item.NameKey), WpfInterop.ThemeResources.ToImageSource(image));
+                    dragPreview.SetDescription(Resources.Localizer.GetString(item.NameKey), ToImageSource(image));
                     dragPreview.Show();
                 }
             }

@@ -62,7 +62,7 @@ namespace OrderEntry2
         /// 1 when the row is already in base currency or has no asset balance. For example a
         /// balance of 500 with a cross price of 1.1 shows as 550 in getValue.
         /// </summary>
-        private double ConversionRate { get { if (IsBaseCurrency || accountItem.AssetBalance == null) return 1; else return (double)accountItem.GetAccount().FDataCache.CrossRates.GetCrossPrice(accountItem.AssetBalance.Asset.Name, Core2.AppContext.AppSession().AccountData.DCache.BaseCurrency, PriceSource2.AVG_MID, RateMode.CLOSE, null, null); } }
+        private double ConversionRate { get { if (IsBaseCurrency || accountItem.AssetBalance == null) return 1; else return (double)accountItem.GetAccount().FDataCache.CrossRates.GetCrossPrice(accountItem.AssetBalance.Asset.Name, Core2.AppContext.AppSession().AccountData.DCache.BaseCurrency); /* the mid rate (AVG_MID): the cache's default table */ } }
         /// <summary>
         /// Parameterless form leaves accountItem null, so every getValue path that checks for null
         /// falls back to 0, false or an empty string.

@@ -18,6 +18,8 @@ namespace OrderEntry2
     // The option trader's model; the bare name is also the namespace OptionTrader (OptionTrader/Ui).
     using OptionTrader = PricingLibrary.OptionTrader;
     using Paper = Trading.Orders.PaperOrder;
+    // The analysed paper positions (the option trader's PositionCache.GetPapers() list).
+    using PaperPositionItem = Trading.Orders.PaperOrder;
     using PaperPositionHandler = Trading.Orders.PaperHandler;
     using PaperChangedHandler = Trading.Orders.PaperQuoteHandler;
     using DataEventHandler = TradeHistory.OrderEventHandler;

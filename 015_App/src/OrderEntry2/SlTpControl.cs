@@ -621,7 +621,7 @@ namespace OrderEntry2
 
             // стоп в абсолютных/процентах/тиках
             this.slNumeric.GetNumeric().TradingNumeric = true;
-            this.slNumeric.GetNumeric().LocationStyle = AdvancedButtonGroupLocation.Left; // the form's MainCenterLeft: the left part of its joined row
+            this.slNumeric.GetNumeric().LocationStyle = AdvancedButtonGroupLocation.MainCenterLeft;
             this.slNumeric.GetNumeric().ValueChanged += new EventHandler(this.slNumeric_ValueChanged);
             this.slNumeric.GetNumeric().CorrectValueStateChanged += new EventHandler(this.slNumeric_CorrectValueStateChanged);
 
@@ -638,7 +638,7 @@ namespace OrderEntry2
             // Тейк-Профит
             this.tpNumeric.Maximum = new Decimal(9999999999);
             this.tpNumeric.TradingNumeric = true;
-            this.tpNumeric.LocationStyle = AdvancedButtonGroupLocation.Left; // the form's MainBottomLeft: the left part of its joined row
+            this.tpNumeric.LocationStyle = AdvancedButtonGroupLocation.MainBottomLeft;
             this.tpNumeric.ValueChanged += new EventHandler(this.tpNumeric_ValueChanged);
             this.tpNumeric.GotFocus += new System.EventHandler(this.tpNumeric_GotFocus);
             this.tpNumeric.LostFocus += new System.EventHandler(this.tpNumeric_LostFocus);
@@ -851,7 +851,7 @@ namespace OrderEntry2
             if (!IsSlEnabled)
                 breakevenButton.Checked = false;
 
-            var checkTicks = CanCalculateBreakeven(data, operation, breakevenPrice, account, instrument);
+            var checkTicks = Utils.CanCalculateBreakeven(data, operation, breakevenPrice, account, instrument);
             // The non-short-circuit & evaluates both sides. checkTicks has already been computed,
             // so the result is the same as with &&.
             bool breakevenEnabled = IsSlEnabled & checkTicks;
@@ -878,7 +878,7 @@ namespace OrderEntry2
             var d = instrument.LastQuote;
             if (d == null)
                 return;
-            if (SlMode.HasValue && IsBreakevenChecked && CanCalculateBreakeven(d, operation, breakevenPrice, account, instrument))
+            if (SlMode.HasValue && IsBreakevenChecked && Utils.CanCalculateBreakeven(d, operation, breakevenPrice, account, instrument))
                 AdvancedNumeric.SetNumericValue(slNumeric.GetNumeric(), CalculateTicksForPrice(d));
         }
 
@@ -1001,7 +1001,7 @@ namespace OrderEntry2
             if (position != null)
                 cross_price = position.OpenCrossPrice;
             else if (pl_in_quote)
-                cross_price = Core2.AppContext.AppSession().AccountData.DCache.CrossRates.GetCrossPriceForPositionType(CurrentOrder, assetBalance.Asset.Name, Operation, Account);
+                cross_price = Core2.AppContext.AppSession().AccountData.DCache.CrossPriceCache.GetCrossPriceForPositionType(CurrentOrder, assetBalance.Asset.Name, Operation, Account);
             else
                 cross_price = 1d;
 
@@ -2076,7 +2076,7 @@ namespace OrderEntry2
             // 
             // breakevenButton
             // 
-            this.breakevenButton.MainButtonGroupLocation = AdvancedButtonGroupLocation.Left; // the form's MainCenterLeft: the left part of its joined row
+            this.breakevenButton.MainButtonGroupLocation = AdvancedButtonGroupLocation.MainCenterLeft;
             // 
             // slEnabilityControl
             // 
@@ -2123,7 +2123,7 @@ namespace OrderEntry2
                                                             0,
                                                             0});
             this.tpNumeric.Location = new System.Drawing.Point(93, 124);
-            this.tpNumeric.LocationStyle = AdvancedButtonGroupLocation.Left; // the form's FirstBottomLeft: the left part of its joined row
+            this.tpNumeric.LocationStyle = AdvancedButtonGroupLocation.FirstBottomLeft;
             this.tpNumeric.Maximum = new decimal(new int[] {
                                                           100,
                                                           0,

@@ -17,6 +17,8 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using System.Xml;
 using ApplicationHost = Charting.UserSession;
+// The plain instrument lookup (all instruments), under the name the header builds its market-depth lookup with.
+using InstrumentLookupDataProvider = AccountLookup.InstrumentDataProvider;
 // The session's account data (AppSession().AccountData), which the panel keeps for its account list.
 using AccountData = Charting.UserSession;
 

@@ -627,7 +627,8 @@ namespace Positions
 			// from the event text alone.
 			if (Core2.AppContext.AppSession().AccountData.DCache != null)
 			{
-				Core2.AppContext.AppSession().AccountData.DCache.Instruments.GetInstrumentFromData(ev.GetInstrumentName(), ref instrument);
+				// The event names its instrument in its data (the TradableId / RouteId pairs).
+				instrument = AlertMessage.FindInstrument(ev.ToPairs());
 			}
 			message.Instrument = instrument;
 			if (ev.Fields.Count == 1)

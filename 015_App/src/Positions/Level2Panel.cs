@@ -1930,7 +1930,7 @@ namespace Positions
                     topPanel.FlushPendingUpdates();
                 }
 
-                footerPanel?.UpdateStatus();
+                footerPanel?.UpdateValues();
             }
 
             public XmlElement SaveSettings(bool isCommon = true)

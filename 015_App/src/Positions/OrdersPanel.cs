@@ -241,7 +241,7 @@ namespace Positions
         {
             // Session events are ignored while the panel is not docked in the host, which avoids
             // rebuilding a grid nobody sees.
-            if (!Application2.DockManager.Host.Panels.Contains(this))
+            if (!Application2.DockManager.Panels.Contains(this))
                 return;
 
             // Rows are cleared before populate so orders from the previous session do not remain.

@@ -280,7 +280,7 @@ namespace Positions
             button.Size = new Size(120, 22);
             button.MaximumSize = new Size(360, 22);
             button.MinimumSize = new Size(98, 22);
-            button.Style = AdvancedButtonStyle.BorderlessButton;
+            button.Style = AdvancedButtonStyle.ToolbarHotButtons;
             button.Visible = false;
             panelToolbar.Children.Add(button);
         }

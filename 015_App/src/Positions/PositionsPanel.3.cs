@@ -152,7 +152,7 @@ namespace Positions
                         canClxAll = false;
                     }
                     else
-                    if (PositionStore.getPositionsCount(ColumnSearchMode.Selected) > 0)
+                    if (PositionStore.CountRowsOfKind(ColumnSearchMode.Selected) > 0)
                     {
                         canClxAll = true;
                     }

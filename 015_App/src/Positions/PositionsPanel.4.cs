@@ -576,8 +576,8 @@ namespace Positions
                     // Editing goes on when either the positions or the first position's stop-loss
                     // and take-profit orders may be modified.
                     if (selPos.Count >= 1 &&
-                        (AccountFilterEvaluator.CanModifyPositions(selPos.ToArray()).IsAllowed ||
-                        AccountFilterEvaluator.CanModifyOrders(new Order[] { selPos[0].GetStopLossOrder(), selPos[0].GetTakeProfitOrder() }).IsAllowed))
+                        (AccountFilterEvaluator.CheckPositionsSlTp(selPos.ToArray()).IsAllowed ||
+                        AccountFilterEvaluator.CheckOrdersModify(new Order[] { selPos[0].GetStopLossOrder(), selPos[0].GetTakeProfitOrder() }).IsAllowed))
                     {
                         bool isSL = false, isTP = false, isPTQty = false;
                         string hookname = string.Empty;

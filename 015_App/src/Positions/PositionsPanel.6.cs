@@ -249,7 +249,7 @@ namespace Positions
 				return false;
 			}
 			// The price check runs only when the caller asks for it.
-			if (checkPrice && !Utils.CanModifySlPrice(row.Position))
+			if (checkPrice && !Utils.IsPriceValidForOrder(row.Position))
 			{
 				message = Localizer.GetString("breakeven.slModificationPriceWarning");
 				return false;

@@ -20,6 +20,8 @@ using OrderEntry2;
 using Resources;
 using Screens;
 using PositionRow = Accounts.PositionRow;
+using IPositionBase = OrderTypes.PositionBase;
+using AccountFilter = TradeHistory.AccountFilter;
 
 namespace Positions
 {
@@ -35,13 +37,13 @@ namespace Positions
             {
                 if (item.Account != null)
                 {
-                    // The account filter is checked against this position's own account, security
-                    // and amount. A share only counts toward the share-based items when that check
-                    // passes.
+                    // The account filter is checked against this position's own account,
+                    // instrument and product type (a market order, 10031). A share only counts
+                    // toward the share-based items when that check passes.
                     ValidationResult validationResult = AccountFilterEvaluator.Evaluate(new AccountFilter(new List<Account>
                     {
                         item.Account
-                    }, item.Security(), 10031, item.Amount));
+                    }, item.Security(), 10031, item.ProductType));
                     // Security ids are kept distinct, so the count reflects distinct shares rather
                     // than rows. Rows without an account are skipped.
                     if (item.IsShare() && validationResult.Result && !shareSecurityIds.Contains(item.SecurityId()))
@@ -350,7 +352,7 @@ namespace Positions
             if (PositionStore != null)
             {
                 ApplyColumnVisibility();
-                PositionStore.ApplySettings();
+                PositionStore.ApplyColumnLayout();
                 PositionStore.RefreshData();
             }
         }

@@ -1195,7 +1195,7 @@ namespace Positions
                 }
 
                 // A limit of -1 means no row limit; the check below is skipped entirely.
-                int limit = Application2.GetNonFixedListLimit("INFORMERPANEL", Utils.ListLimitType.Default);
+                int limit = Application2.GetRowLimit("INFORMERPANEL", Utils.ThrottlingControlType.ROWS);
                 // Rows already in the table count toward the limit, and the check runs before each
                 // item is handled. For example, with a limit of 100 and 98 rows present, the first
                 // two resolved additions pass (98 and 99 are below 100). On the third item 2 + 98

@@ -322,6 +322,15 @@ namespace Pricing
         /// <summary>The distance between two prices in percent of the first.</summary>
         public static double GetPercentDistance(double basePrice, double price) => CalculatePercent(basePrice, Math.Abs(price - basePrice));
 
+        /// <summary>
+        /// Whether SL/TP distances may be given in percent: this calculator turns a percent of the base price into a
+        /// price and back for any instrument (MovePrice, CalculatePercent, the Percent range), and the order entries
+        /// take the percent mode from the user's offset setting as it is, so it is always available.
+        /// </summary>
+        public static bool IsPercentOffsetSupported() => true;
+
+        public static bool IsPercentOffsetAvailable() => IsPercentOffsetSupported();
+
         /// <summary>A price distance in percent of <paramref name="price"/>.</summary>
         public static double CalculatePercent(double price, double offset)
         {

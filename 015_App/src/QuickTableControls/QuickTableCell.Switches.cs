@@ -11,5 +11,9 @@ namespace QuickTableControls
         public bool IsSelected { get; set; }
         public bool IgnoreMouseOverStyle { get; set; }
         public bool IsTemporaryValue { get; set; }
+
+        /// <summary>Why the cell is disabled (the positions table sets it on a position's close cell while an exercise is
+        /// pending; null: no reason); held with the cell.</summary>
+        public string DisabledReason { get; set; }
     }
 }

@@ -243,9 +243,9 @@ namespace Scalper
 						movementInfo.TargetPrice = m_mouseInfo.Price;
 						// Stop-loss and take-profit orders are left out of the drag when the
 						// account may not modify them for this instrument.
-						if (movementInfo.Order.IsSLOrder && !Utils.CanModifyStopLoss(((OrderBase)movementInfo.Order).Instrument, ((OrderBase)movementInfo.Order).GetAccount()))
+						if (movementInfo.Order.IsSLOrder && !Utils.IsStopLossAllowed(((OrderBase)movementInfo.Order).Instrument, ((OrderBase)movementInfo.Order).GetAccount()))
 							continue;
-						if (movementInfo.Order.IsTPOrder && !Utils.CanModifyTakeProfit(((OrderBase)movementInfo.Order).Instrument, ((OrderBase)movementInfo.Order).GetAccount()))
+						if (movementInfo.Order.IsTPOrder && !Utils.IsTakeProfitAllowed(((OrderBase)movementInfo.Order).Instrument, ((OrderBase)movementInfo.Order).GetAccount()))
 							continue;
 
 						m_movementOrders.Add(movementInfo);

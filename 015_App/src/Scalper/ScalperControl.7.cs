@@ -403,7 +403,7 @@ namespace Scalper
                     // clicked price is ignored.
                     if (orderEntryBase.GetOrderType() == 10031)
                     {
-                        orderEntryBase.SetPrice(OrderBuilder.GetMarketPrice(orderEntryBase.GetInstrument(), orderEntryBase.GetSide(), account, QuoteValid.GoodForSession));
+                        orderEntryBase.SetPrice(OrderBuilder.GetMarketPrice(orderEntryBase.GetInstrument(), orderEntryBase.GetSide(), account, QuoteValid.ValidForMarket));
                         orderEntryBase.SetStopPrice(double.NaN);
                     }
                     else if (OrderExecutionHelper.IsLimitOrderType(orderType))

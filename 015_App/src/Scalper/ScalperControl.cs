@@ -389,12 +389,12 @@ namespace Scalper
 			if (isSL)
 			{
 				return
-				AccountFilterEvaluator.GetStopLossRule(task)
-				.IsEnabled;
+				AccountFilterEvaluator.CheckOrderSl(task)
+				.IsAllowed;
 			}
 			return
-			AccountFilterEvaluator.GetTakeProfitRule(task)
-			.IsEnabled;
+			AccountFilterEvaluator.CheckOrderTp(task)
+			.IsAllowed;
 		}
 	}
 }

@@ -84,7 +84,7 @@ namespace Scalper
 					bool isSl = current != null && ((ITrade)order).GetId().Contains("-SL");
 					bool isTp = current != null && ((ITrade)order).GetId().Contains("-TP");
 
-					if (!isSl && !isTp && !AccountFilterEvaluator.Evaluate(order).IsMatch)
+					if (!isSl && !isTp && !AccountFilterEvaluator.CheckOrderModify(order).IsAllowed)
 					{
 						onResponse?.Invoke(null);
 						continue;

@@ -517,7 +517,7 @@ namespace ScalperRenderers
             {
                 // The stop-limit cell is removed at the stop order's price. If that row no longer
                 // holds it, TryRemoveToolAt falls back to the price recorded for its Id.
-                TryRemoveToolAt( position.GetStopOrder().GetOrderPrice(), stopLimitBaseTool );
+                TryRemoveToolAt( position.GetStopOrder().Price, stopLimitBaseTool );
             }
         }
 
@@ -868,15 +868,15 @@ namespace ScalperRenderers
             }
 
             Order orderTmp = baseOrderPosition as Order;
-            // For a stop-limit order, the main tool is drawn at the limit price with the limit cell
-            // as its only child, and the limit cell is drawn at the order price. An activated
+            // For a stop-limit order, the main tool is drawn at the stop price with the limit cell
+            // as its only child, and the limit cell is drawn at the order's price. An activated
             // limit skips the main tool and places only the limit cell.
             if( orderTmp != null && orderTmp.GetOrderType() == PendingStatus && limitPriceOrder != null )
             {
                 Boolean isActivatedLimit = baseOrderPosition.IsActivatedLimit;
                 // Prices are snapped to the point size because rows are looked up by exact Double
                 // equality against ladder prices.
-                Double price = (Double)model.Instrument.RoundPriceToNearestPointSize( orderTmp.LimitPrice() );
+                Double price = (Double)model.Instrument.RoundPriceToNearestPointSize( orderTmp.GetStopPrice() );
 
                 if( !isActivatedLimit )
                 {
@@ -887,12 +887,12 @@ namespace ScalperRenderers
 
                 if( limitPriceOrder is StopLimitOrderCell stopLimitCell )
                     stopLimitCell.SetOrder( orderTmp );
-                price = (Double)model.Instrument.RoundPriceToNearestPointSize( baseOrderPosition.GetOrderPrice() );
+                price = (Double)model.Instrument.RoundPriceToNearestPointSize( baseOrderPosition.Price );
                 PlaceTool( price, limitPriceOrder );
             }
             else if( tool != null )
             {
-                Double price = (Double)model.Instrument.RoundPriceToNearestPointSize( baseOrderPosition.GetOrderPrice() );
+                Double price = (Double)model.Instrument.RoundPriceToNearestPointSize( baseOrderPosition.Price );
                 PlaceTool( price, tool );
             }
 
@@ -957,18 +957,18 @@ namespace ScalperRenderers
             if( !toolIdToToolCollection.TryRemove( baseOrderPosition.GetId(), out BaseTradingTool toolToRemvoe ) )
                 return;
 
-            // The row is recomputed from the item. A pending order sits at its limit price,
-            // everything else at its order price. TryRemoveToolAt falls back to the Id map if this
-            // row does not match.
+            // The row is recomputed from the item. A stop-limit order (10033) sits at its stop
+            // price, everything else at its price (a position at its open price). TryRemoveToolAt
+            // falls back to the Id map if this row does not match.
             Double price;
             if( baseOrderPosition is IPosition position )
             {
-                price = ( (BaseOrderPosition)position ).GetOrderPrice();
+                price = ( (BaseOrderPosition)position ).Price;
             }
             else
             {
                 Order order = (Order)baseOrderPosition;
-                price = order.GetOrderType() != PendingStatus ? order.GetOrderPrice() : order.LimitPrice();
+                price = order.GetOrderType() != PendingStatus ? order.Price : order.GetStopPrice();
             }
 
             price = (Double)model.Instrument.RoundPriceToNearestPointSize( price );

@@ -14,6 +14,8 @@ using SecurityUtils;
 using VendorConnection = Connections.TradeSession;
 // The window's texts follow the language (its Localize, which the main window calls on open forms).
 using ITranslatableWindow = Charting.ILocalizable;
+// The window follows the terminal's theme (its ThemeChanged), as every theme listener.
+using IGraphicsProvider = Drawing.IThemeListener;
 
 namespace Screens
 {

@@ -11,6 +11,7 @@ namespace Screens {
     // "instrument_type" + the type name; accounts' InstrumentsDefaultsLookup uses the same two).
     using InstrumentDefaults = global::InstrumentDefaults.InstrumentTypeDefaults;
     using InstrumentDefaultsSettings = global::InstrumentDefaults.InstrumentDefaultsRegistry;
+    using PriceCalculator = global::Pricing.PriceCalculator;
     // The session keeps the store in its client settings' instrument-defaults manager (ClientSettings.AlertSettings,
     // an InstrumentDefaults.SettingsManager, as the order types read it): GetSettings() hands a copy to edit,
     // ApplySettings(store) takes the edited one back and tells its listeners.

@@ -13,6 +13,7 @@ using __n91b1ae632f1d7cfa6b0f5729;
 using Alert = OrderTypes.Alert;
 // The order or position the action acts on: their common base (id, instrument, its account's cache).
 using ITradingEntity = OrderTypes.PositionBase;
+using ClosePositionMessage = com.TalnoNor.Trading.message.ClosePositionMessage;
 
 namespace TableAlerts {
 	/// <summary>

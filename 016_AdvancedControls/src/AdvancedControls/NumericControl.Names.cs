@@ -52,6 +52,13 @@ namespace AdvancedControls
 			set => InnerNumeric.CustomIncrements = value;
 		}
 
+		/// <summary>The + and - keys step the value by the increment instead of typing a sign.</summary>
+		public bool IsPlusMinusIncrementEnabled
+		{
+			get => InnerNumeric.IsPlusMinusIncrementEnabled;
+			set => InnerNumeric.IsPlusMinusIncrementEnabled = value;
+		}
+
 		/// <summary>The step of the arrow keys as the forms set it.</summary>
 		public decimal ArrowIncrement { get; set; } = 1M;
 

@@ -224,10 +224,6 @@ namespace Charting
 
         public void GetTimeRange(out System.DateTime begin, out System.DateTime end) { this.GetVisibleTimeRange(out begin, out end); }
         /// <summary>
-        /// The visible time range as ticks (Min = its start, Max = its end), as the object manager
-        /// compares a drawing's points (times in ticks) against it.
-        /// </summary>
-        /// <summary>
         /// Scrolls the chart to show the time (the object manager's "show on chart"): the default
         /// alignment centres it, as EnsureTimeVisible's centre mode.
         /// </summary>
@@ -250,6 +246,15 @@ namespace Charting
                 this.CheckAndSeti1((double)(bar + this.MainWindow2.VisibleBarCount - 1), false, null, null, false, false);
         }
 
+        /// <summary>
+        /// The synced charts' scroll (another chart panel passes its position on): the time (ticks)
+        /// is centred, as ScrollToTime; the price is not used, the price scale follows the bars.
+        /// </summary>
+        public void ScrollTo(long time, double price)
+        {
+            this.EnsureTimeVisible(new System.DateTime(time), EnsureVisibleMode.Center);
+        }
+
         /// <summary>Recomputes the scales and repaints (after the back tester moved the view).</summary>
         public void RecalcView()
         {
@@ -257,6 +262,10 @@ namespace Charting
             this.RefreshView();
         }
 
+        /// <summary>
+        /// The visible time range as ticks (Min = its start, Max = its end), as the object manager
+        /// compares a drawing's points (times in ticks) against it.
+        /// </summary>
         public ChartStyles.ValueRange<double> GetVisibleTimeRange()
         {
             System.DateTime begin, end;

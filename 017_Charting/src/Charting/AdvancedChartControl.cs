@@ -1779,10 +1779,12 @@ namespace Charting
             request.SetIncremental(false);
             // For cluster selections on instruments with Matched volume history, the request's
             // price type is forced to 1.
-            if (request.GetSelection().Settings.TradeAnalysisType == SelectionKind.Cluster)
+            // (The selection's kind: its mode's cluster study. Matched volume history = the actual
+            // traded volume, Charting3.VolumeHistoryMode.Actual.)
+            if (request.GetSelection().GetKind() == SelectionKind.Cluster)
             {
                 TradableInstrument instrument = this.CurrentInstrument;
-                bool matched = instrument != null && instrument.VolumeHistoryMode == VolumeMode2.Matched;
+                bool matched = instrument != null && instrument.VolumeHistoryMode == Charting3.VolumeHistoryMode.Actual;
                 if (matched)
                 {
                     request.GetSelection().PriceType = 1;

@@ -383,7 +383,7 @@ namespace Charting
             // The header column sits to the right of the chart area. panelRect is kept so that
             // GetContextMenu can hit-test it.
             panelWidthScreen = panelDrawParams.screenWidth.cashFieldWidth;
-            panelRect = new Rectangle(clientRect.Right, clientRect.Top, panelWidthScreen, clientRect.Height);
+            panelRect = new Rectangle(clientRect.Right, clientRect.Top, (int)panelWidthScreen, clientRect.Height);
 
             DrawHeader(gr, clientRect.Right, clientRect.Top, clientRect.Bottom, panelWidthScreen, rowHeight);
         }

@@ -500,7 +500,7 @@ namespace Charting {
                                                                             fgColor, null, false,
                                                                             new StringFormat(),
                                                                             font,
-                                                                            AppHost.TextAnchor.LeftBottom,
+                                                                            AppHost.TextAnchor.BottomLeft,
                                                                             Point.Empty,
                                                                             1, 0);
                             bgBrush.Dispose();
@@ -538,7 +538,7 @@ namespace Charting {
             if (indicatorModule.IndicatorsDigits < 0 || indicatorModule.IndicatorsDigits > 8) {
                 return base.FormatPlateText(value, advParamsObj, seriesDataType, scaleRenderer);
             } 
-            return __n207e792794091da86ed3932c.InstrumentComparer.__n517f90cf668437fd0e2ffde0(value, indicatorModule.IndicatorsDigits);
+            return global::Trading.Orders.CachedInstrument.FormatPriceText(value, indicatorModule.IndicatorsDigits);
             
         }
 
@@ -996,10 +996,8 @@ namespace Charting {
             return null;
         }
 
-        public bool TemplateMode {
-            get { return templateMode; }
-            set { templateMode = value; }
-        }
+        // Its backing field was declared nowhere; the value is only kept and read here.
+        public bool TemplateMode { get; set; }
 
         public override void Dispose() {
             // The module reference is dropped first, so a Draw after Dispose returns early.

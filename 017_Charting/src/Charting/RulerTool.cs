@@ -105,10 +105,12 @@ namespace Charting
 
                             GAIB symbol = drawParams.esq;
                             Account account = drawParams.esr;
+                            // The rate from the symbol's quote currency into the account's base
+                            // currency for a long position (the data cache's cross rates).
                             // With no account the cross price is 1.0; with an account but no data
                             // cache it also falls back to 1.0 through the null-conditional and
                             // null-coalescing operators.
-                            decimal crossPrice = account == null ? 1.0m : (decimal)(account.FDataCache?.__ne4dd4088cd2365a1cc4238ee.GetCrossPriceForPositionType(symbol, account, 10000) ?? 1.0);
+                            decimal crossPrice = account == null ? 1.0m : (decimal)(account.FDataCache?.CrossRates.GetCrossPriceForPositionType(symbol, account.BaseCurrency, 10000, account) ?? 1.0);
                             // Profit is computed for a fixed quantity of 10000 at volume 1.0,
                             // entering at the start price and exiting at the end price; only Item2
                             // of the result is used, and its sign is dropped below.
@@ -124,7 +126,7 @@ namespace Charting
 
                             ticksText = ticks.ToString();
                             barsText = Math.Abs(startIndex - endIndex).ToString();
-                            timeText = Utils.__n761b3cc03164e4736ca010c1(timeSpan, ChartStyles.__n72f852b5edd1e94ca02bd544.Default);
+                            timeText = Utils.FormatTimeSpan(timeSpan); // the default format: the non-zero days, hours, minutes, seconds
 
                             // Picks the longest label and the longest value by character count,
                             // not by measured width, to size the box; the "__" suffix adds a gap

@@ -70,9 +70,9 @@ namespace Charting
                 return true;
             }
 
-            // The right neighbour is tried only when it exists and the bar comes before
-            // FirstIndex.
-            if ((barIndex + 1 < cashItemsSeries.Count) && (barIndex < window.FirstIndex))
+            // The right neighbour is tried only when it exists and the bar comes before the
+            // bar at the plot's right edge (LastBar; this chart's FirstIndex is the left edge).
+            if ((barIndex + 1 < cashItemsSeries.Count) && (barIndex < window.LastBar))
             {
                 CalculateNeighbour(window, screenX, screenY, cashItemsSeries, pointsConverter, barIndex + 1, out dx, out dy, series);
                 if (Add(ref screenX, ref screenY, dx, dy))
@@ -83,7 +83,7 @@ namespace Charting
 
             // The left neighbour is tried only when it exists and lies within the visible bar
             // span.
-            if ((barIndex > 0) && (barIndex > window.FirstIndex - Math.Ceiling(window.BarsCount) + 1))
+            if ((barIndex > 0) && (barIndex > window.LastBar - Math.Ceiling(window.VisibleBarCount) + 1))
             {
                 CalculateNeighbour(window, screenX, screenY, cashItemsSeries, pointsConverter, barIndex - 1, out dx, out dy, series);
                 if (Add(ref screenX, ref screenY, dx, dy))

@@ -128,6 +128,8 @@ namespace Charting
 		public UserSession FunctionAccess { get { return UserSession.Current; } }
 		public UserSession FeatureFlags { get { return UserSession.Current; } }
 		public UserSession Business { get { return UserSession.Current; } }
+		/// <summary>The session whose connection the caller asks about (IsConnected / IsDisconnected()).</summary>
+		public UserSession GetConnectionStatus() { return UserSession.Current; }
 		public UserSession Services { get { return UserSession.Current; } }
 		public UserSession Context { get { return UserSession.Current; } }
 		public UserSession ugo { get { return UserSession.Current; } }

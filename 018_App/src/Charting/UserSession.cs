@@ -89,6 +89,12 @@ namespace Charting
 			}
 		}
 
+		/// <summary>The connection is down (no data cache or not logged in): !IsConnected.</summary>
+		public bool IsDisconnected() { return !this.IsConnected; }
+
+		/// <summary>The session itself, for callers that ask its connection state through it.</summary>
+		public UserSession GetConnectionStatus() { return this; }
+
 		public bool IsReady
 		{
 			get

@@ -227,7 +227,8 @@ namespace App.Alerts
 
             if (alert.BasketOrder != null)
             {
-                alert.BasketOrder.SetAccount(account);
+                // The order keeps the account by its id and resolves the account object itself.
+                alert.BasketOrder.Account = account.AccountId;
             }
 
             ResetMessage();

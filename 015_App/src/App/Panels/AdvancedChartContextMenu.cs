@@ -78,17 +78,22 @@ namespace App.Panels
             menuEntries.Add(drawingEntry);
 
             MenuEntry yAxisEntry = CreateEntry(ChartActionType.YAxis);
+            // The price scale's modes (the chart's DataMode: logarithmic, the percent scale
+            // relative to the first bar, the regular linear scale).
             AddChildren(yAxisEntry, ChartActionType.YAxisScale,
-                AxisScaleMode.Logarithmic,
-                AxisScaleMode.Percent,
-                AxisScaleMode.Linear);
+                global::Charting.DataMode.Logarithmic,
+                global::Charting.DataMode.Relative,
+                global::Charting.DataMode.Regular);
             menuEntries.Add(yAxisEntry);
 
             MenuEntry editBarsEntry = CreateEntry(ChartActionType.EditBars);
+            // The chart's bar editing actions (BarSelectionTool.ApplyEditAction): edit, remove,
+            // reset all changes, finish editing.
             AddChildren(editBarsEntry, ChartActionType.EditBars,
-                AdvancedChartEditBarsEnum.Delete,
-                AdvancedChartEditBarsEnum.Insert,
-                AdvancedChartEditBarsEnum.Restore);
+                AdvancedChartEditBarsEnum.EditBar,
+                AdvancedChartEditBarsEnum.RemoveBar,
+                AdvancedChartEditBarsEnum.ResetAllChanges,
+                AdvancedChartEditBarsEnum.FinishEditing);
             menuEntries.Add(editBarsEntry);
 
             MenuEntry clearEntry = CreateEntry(ChartActionType.ClearDrawings);

@@ -206,13 +206,13 @@ namespace App.Panels
 
                 for (int i = 0; i < BottomChartContainerCreator.GetInstance().Displayers.Count; i++)
                 {
-                    BottomContainer BottomContainer = BottomChartContainerCreator.GetInstance().Displayers[i];
+                    BottomContainer container = BottomChartContainerCreator.GetInstance().Displayers[i];
 
                     // Bottom containers belonging to this chart are cloned onto the copy's chart
                     // ID, so the copy gets the same lower panes.
-                    if (BottomContainer.GetParentDisplayerId() == _chart.ChartID)
+                    if (container.GetParentDisplayerId() == _chart.ChartID)
                     {
-                        BottomContainer bob = BottomContainer.CloneAs(chartPanel._chart.ChartID);
+                        BottomContainer bob = container.CloneAs(chartPanel._chart.ChartID);
                         list.Add(bob);
                     }
                 }

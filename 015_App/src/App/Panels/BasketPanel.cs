@@ -1033,7 +1033,7 @@ namespace App.Panels
                         }
 
                         var children = node.ChildNodes;
-                        var rowLimit = Application2.GetRowLimit(ToString(), Utils.ThrottleKind.Rows);
+                        var rowLimit = Application2.GetRowLimit(ToString(), Utils.ThrottlingControlType.ROWS);
                         // A limit of -1 means unlimited. A list over the row limit is not loaded
                         // at all, not even in part; only a message is shown.
                         if (rowLimit == -1 || children.Count <= rowLimit)
@@ -1446,7 +1446,7 @@ namespace App.Panels
 
         private void SetCellError(QuickTableControls.TableRow row, int columnIndex, string errorText)
         {
-            row.Cells[columnIndex, true].BackBrush = AppContext2.Current2().ThemeColors.Brushes.ErrorBackBrush();
+            row.Cells[columnIndex, true].backBrush = AppContext2.Current2().ThemeColors.Brushes.ErrorBackBrush();
             row.Cells[columnIndex, true].ToolTip = errorText;
         }
 
@@ -1458,7 +1458,7 @@ namespace App.Panels
         {
             foreach (var columnIndex in columnIndexes)
             {
-                row.Cells[columnIndex, true].BackBrush = null;
+                row.Cells[columnIndex, true].backBrush = null;
                 if (columnIndex != 2)
                 {
                     row.Cells[columnIndex, true].ToolTip = null;
@@ -1474,7 +1474,7 @@ namespace App.Panels
         public override void ReInitialize()
         {
             base.ReInitialize();
-            var rowLimit = Application2.GetRowLimit(ToString(), Utils.ThrottleKind.Rows);
+            var rowLimit = Application2.GetRowLimit(ToString(), Utils.ThrottlingControlType.ROWS);
             if (rowLimit == -1 || _tradeList2.RowCount <= rowLimit)
             {
                 foreach (QuickTableControls.TableRow row in _tradeList2.Rows)

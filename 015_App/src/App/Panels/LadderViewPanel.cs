@@ -304,7 +304,7 @@ namespace App.Panels
                 Bitmap hoverImage = theme.GetBitmap("p_visual_trading.scalper_spread_colapse_hover.png", false);
                 Bitmap disabledImage = theme.GetBitmap("p_visual_trading.scalper_spread_colapse_disabled.png", false);
 
-                ButtonStyle2 advancedButtonStyle = ButtonStyle2.Create(AdvancedButtonStyle.HighContrast);
+                ButtonStyle2 advancedButtonStyle = ButtonStyle2.Create(AdvancedButtonStyle.ToolBar);
                 advancedButtonStyle.SetRegularImages(defaultImage, hoverImage, defaultImage, disabledImage);
                 advancedButtonStyle.SetCheckedImages(checkedImage, checkedImage, checkedImage, disabledImage);
 
@@ -319,7 +319,7 @@ namespace App.Panels
                 Bitmap defaultImage = theme.GetBitmap("p_visual_trading.chart_trading_button_default.png", false);
                 Bitmap hoverImage = theme.GetBitmap("p_visual_trading.chart_trading_button_hover.png", false);
 
-                ButtonStyle2 advancedButtonStyle = ButtonStyle2.Create(AdvancedButtonStyle.HighContrast);
+                ButtonStyle2 advancedButtonStyle = ButtonStyle2.Create(AdvancedButtonStyle.ToolBar);
 
                 advancedButtonStyle.SetRegularImages(defaultImage, hoverImage, defaultImage, defaultImage);
                 advancedButtonStyle.SetCheckedImages(checkedImage, checkedImage, checkedImage, checkedImage);
@@ -366,9 +366,9 @@ namespace App.Panels
 
             compressSpreadButton = new AdvancedButton
             {
-                Style = AdvancedButtonStyle.HighContrast,
+                Style = AdvancedButtonStyle.ToolBar,
                 Size = new Size(25, 25),
-                MainButtonGroupLocation = AdvancedButtonGroupLocation.MainButtonRightOfToolStripItem,
+                MainButtonGroupLocation = AdvancedButtonGroupLocation.Right,
                 Location = new Point(0, 0),
                 ImageAlign = ContentAlignment.MiddleCenter,
                 AutoCheckOnClick = true
@@ -383,11 +383,11 @@ namespace App.Panels
 
             buttonOrderEntry = new AdvancedButton()
             {
-                Style = AdvancedButtonStyle.HighContrast,
+                Style = AdvancedButtonStyle.ToolBar,
                 ImageAlign = ContentAlignment.MiddleCenter,
                 Tag = "OrderEntry",
                 Size = new Size(25, 25),
-                MainButtonGroupLocation = AdvancedButtonGroupLocation.MainButtonRightOfToolStripItem,
+                MainButtonGroupLocation = AdvancedButtonGroupLocation.Right,
                 ToolStripItemGroupIndex = 0,
                 AutoCheckOnClick = true,
                 IsTradingButton = true

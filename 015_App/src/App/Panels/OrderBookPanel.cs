@@ -477,9 +477,9 @@ namespace App.Panels
         {
             if (orderBookItem != null)
             {
-                // Cell 1's header follows the row's current instrument, so it is refreshed on each
-                // add and each language change.
-                orderBookItem.Row.Cells[1, true].HeaderText = Utils.GetHeaderText(orderBookItem.GetCurrentInstrument());
+                // Cell 1's tooltip (the symbol cell) follows the row's current instrument, so it is
+                // refreshed on each add and each language change.
+                orderBookItem.Row.Cells[1, true].ToolTip = Utils.GetInstrumentToolTip(orderBookItem.GetCurrentInstrument());
             }
         }
 

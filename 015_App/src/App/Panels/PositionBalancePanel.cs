@@ -117,7 +117,7 @@ namespace App.Panels
     {
       // A double-click opens the close-positions dialog, and only when the account filter allows
       // it and FIFO positions are not enabled, matching the rule used for the popup menu item.
-      if (AccountFilterEvaluator.GetResult(true, true).Allowed &&
+      if (AccountFilterEvaluator.CheckGeneralTrading(true, true).IsAllowed &&
             !FeatureToggles.FeatureFlags.UserInfo("FUNCTION_FIFO_POSITIONS"))
       {
         CloseAllPositions(null, null);
@@ -127,7 +127,7 @@ namespace App.Panels
     private void OnSelectionChanged(object sender, EventArgs e)
     {
       var selectedRows = PositionStore.SelectedTableRows;
-      if (selectedRows.Count > 0 && LinkingGroup != LinkGroup.None && selectedRows[0].Item != null)
+      if (selectedRows.Count > 0 && linkColor != ButtonState.None && selectedRows[0].Item != null)
       {
         PositionBalanceRow balanceItem = (PositionBalanceRow)selectedRows[0].Item;
         if (balanceItem.Instrument != null)
@@ -160,7 +160,7 @@ namespace App.Panels
           // This visibility replaces the one set when the menu was built, and is checked again on
           // each popup opening.
           MI.Visible = !FeatureToggles.FeatureFlags.UserInfo("FUNCTION_FIFO_POSITIONS") &&
-                       AccountFilterEvaluator.GetResult(true, true).Allowed &&
+                       AccountFilterEvaluator.CheckGeneralTrading(true, true).IsAllowed &&
                        !Localizer.IsHidden("panel.PositionBalance.menu.CloseAllPositions");
         }
 
@@ -459,7 +459,7 @@ namespace App.Panels
       userSelector.Dock = DockStyle.Fill;
       if (IsAccountSelectorEnabled)
       {
-        userSelector.PopulateUsers(Utils.CurrentUserLogin, true);
+        userSelector.PopulateUsers(Utils.CurrentAccountLogin, true);
       }
       userSelector.SelectAllAccounts();
       userSelector.UserChanged += OnUserChanged;
@@ -741,7 +741,12 @@ namespace App.Panels
           userSelector.PopulateUsers(linkedAccountLogins == null || linkedAccountLogins.Count == 0 ? null : linkedAccountLogins[0], true);
           if (userSelector.AccountListBox.AllowMultySelect)
           {
-            userSelector.SetSelectedAccounts(Account.GetAccountsFromNames(linkedAccountLogins));
+            // The linked logins are looked up in the session's account cache (logins it does not
+            // know are left out).
+            var accountCache = Core2.AppContext.AppSession().AccountData.DCache?.AccountCache;
+            userSelector.SetSelectedAccounts(linkedAccountLogins == null || accountCache == null
+                ? new List<Account>()
+                : linkedAccountLogins.Select(login => accountCache.GetAccountByLogin(login)).Where(a => a != null).ToList());
             userSelector.ApplyDefaultSelection(true);
           }
         }

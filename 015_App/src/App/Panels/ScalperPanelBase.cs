@@ -174,7 +174,7 @@ namespace App.Panels
 			if (this.xfw != null)
 			{
 				AdvancedButton advancedButton = this.xfw;
-				ButtonStyle2 autoCenterStyle = ButtonStyle2.__n529e2c5dd45c448939959769(AdvancedButtonStyle.One);
+				ButtonStyle2 autoCenterStyle = ButtonStyle2.__n529e2c5dd45c448939959769(AdvancedButtonStyle.ToolBar);
 				Bitmap bitmap = theme.GetBitmap("p_visual_trading.scalper_autoscale_toggle_16x16.png", false);
 				Bitmap bitmap2 = theme.GetBitmap("p_visual_trading.scalper_autoscale_default_16x16.png", false);
 				Bitmap bitmap3 = theme.GetBitmap("p_visual_trading.scalper_autoscale_hover_16x16.png", false);
@@ -191,7 +191,7 @@ namespace App.Panels
 				Bitmap bitmap7 = theme.GetBitmap("p_visual_trading.mouse_trading_button_hover.png", false);
 				Bitmap bitmap8 = theme.GetBitmap("p_visual_trading.mouse_trading_button_disabled.png", false);
 				Bitmap bitmap9 = theme.GetBitmap("p_visual_trading.mouse_trading_button_checked_disabled.png", false);
-				ButtonStyle2 mouseTradingStyle = ButtonStyle2.__n529e2c5dd45c448939959769(AdvancedButtonStyle.One);
+				ButtonStyle2 mouseTradingStyle = ButtonStyle2.__n529e2c5dd45c448939959769(AdvancedButtonStyle.ToolBar);
 				mouseTradingStyle.SetRegularImages(bitmap5, bitmap7, bitmap5, bitmap8);
 				mouseTradingStyle.SetCheckedImages(bitmap6, bitmap6, bitmap6, bitmap9);
 				this.xfx.ApplyStyles(mouseTradingStyle);
@@ -425,7 +425,7 @@ namespace App.Panels
 		{
 			List<Control> list = new List<Control>();
 			this.xfw = new AdvancedButton();
-			this.xfw.Style = AdvancedButtonStyle.One;
+			this.xfw.Style = AdvancedButtonStyle.ToolBar;
 			this.xfw.Size = new Size(25, 25);
 			this.xfw.MainButtonGroupLocation = AdvancedButtonGroupLocation.Right;
 			this.xfw.ImageAlign = ContentAlignment.MiddleCenter;
@@ -433,7 +433,7 @@ namespace App.Panels
 			ButtonPanel.SetToolbarPanelAlignment(this.xfw, AutoHideToolstripPanelAlignment.Right);
 			list.Add(this.xfw);
 			this.xfx = new AdvancedButton();
-			this.xfx.Style = AdvancedButtonStyle.One;
+			this.xfx.Style = AdvancedButtonStyle.ToolBar;
 			this.xfx.Size = new Size(25, 25);
 			this.xfx.MainButtonGroupLocation = AdvancedButtonGroupLocation.Right;
 			this.xfx.ImageAlign = ContentAlignment.MiddleCenter;

@@ -707,7 +707,7 @@ namespace App.Panels
             treeView.IsDrawingSuspended = true;
 
             // clear current structure
-            treeView.Nodes.RemoveAll();
+            treeView.Nodes.Clear();
 
             // add script sections
             FunctionNode groupNode;

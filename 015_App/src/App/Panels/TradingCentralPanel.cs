@@ -34,7 +34,9 @@ using DailyReportData = TradingCentralClient.ChartInfo;
 namespace App.Panels
 {
     [ScreenName("TradingCentralControl")]
-    public partial class TradingCentralPanel : UserControl, IThemeable, ILocalizable, IPropertyProvider, CellBase
+    // AppPaths.ISettingsGroup: the panel is its own settings group for the property editor (its
+    // Properties and callBack), which the column manager button opens.
+    public partial class TradingCentralPanel : UserControl, IThemeable, ILocalizable, IPropertyProvider, AppPaths.ISettingsGroup, CellBase
     {
         private readonly Dictionary<DateTime, DailyReportData> dailyData = new Dictionary<DateTime, DailyReportData>();
         private readonly ConcurrentDictionary<DataType, ReportCollection> reportsCache = new ConcurrentDictionary<DataType, ReportCollection>();

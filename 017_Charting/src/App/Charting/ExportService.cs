@@ -160,7 +160,10 @@ namespace App.Charting
 
                             for (int j = 0; j < fieldsFilter.Count; j++)
                             {
-                                header += ExportDataSettings.ChartDataFieldsToString(fieldsFilter[j]);
+                                // The export's columns are numbered as the util's ChartDataFields
+                                // (0-2 date parts, 3-5 time parts, then the same price and volume
+                                // columns), whose names give the header text.
+                                header += ExportDataSettings.ChartDataFieldsToString((com.TalnoNor.Trading.util.ChartDataFields)fieldsFilter[j]);
 
                                 header += settings.Separator;
                             }

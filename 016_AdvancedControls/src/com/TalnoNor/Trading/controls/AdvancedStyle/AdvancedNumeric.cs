@@ -631,6 +631,24 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
 
         protected override void OnKeyDown(KeyEventArgs e)
         {
+            // With IsPlusMinusIncrementEnabled the plus and minus keys step the value (up and down
+            // by the increment) instead of being typed.
+            if (IsPlusMinusIncrementEnabled && e.Modifiers == Keys.None)
+            {
+                if (e.KeyCode == Keys.Add || e.KeyCode == Keys.Oemplus)
+                {
+                    UpButton();
+                    e.SuppressKeyPress = true;
+                    return;
+                }
+                if (e.KeyCode == Keys.Subtract || e.KeyCode == Keys.OemMinus)
+                {
+                    DownButton();
+                    e.SuppressKeyPress = true;
+                    return;
+                }
+            }
+
             // When negatives are not allowed, both minus keys are dropped before they reach the
             // text box.
             if (!AllowMinus)
@@ -709,6 +727,9 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
         /// AltInc; otherwise (and with no modifier) every step is Increment.
         /// </summary>
         public bool CustomIncrements { get; set; }
+
+        /// <summary>When set, the + and - keys (main keyboard or keypad) step the value instead of typing a sign.</summary>
+        public bool IsPlusMinusIncrementEnabled { get; set; }
 
         private decimal StepIncrement()
         {
