@@ -1636,7 +1636,7 @@ namespace Positions
           return;
         }
 
-        if (ConnectionState.IsConnected())
+        if (Core2.AppContext.AppSession().AccountData.IsConnected)
         {
           this.IsAccountLinked = true;
           AccountDetailsPanel.IsAccountLinking = true;

@@ -1396,7 +1396,7 @@ namespace Positions
                     return false;
                 }
 
-                Route route = ((CachedInstrument)Instrument2).DataCache?.GetRoutes().GetRouteByName(Instrument2.RouteName);
+                Route route = ((CachedInstrument)Instrument2).DataCache?.GetRoutes().FindRouteByName(Instrument2.RouteName);
                 return route != null && route.IsAllowableOrderType(OrderTypeMarket) && Instrument2.IsAllowOrderType(OrderTypeMarket);
             }
 

@@ -331,6 +331,9 @@ namespace Pricing
 
         public static bool IsPercentOffsetAvailable() => IsPercentOffsetSupported();
 
+        /// <summary>The same answer under the name the scalper's settings ask it by before they offer the Percent open offset.</summary>
+        public static bool CanGetCurrencyOffsetBySymbol() => IsPercentOffsetSupported();
+
         /// <summary>A price distance in percent of <paramref name="price"/>.</summary>
         public static double CalculatePercent(double price, double offset)
         {

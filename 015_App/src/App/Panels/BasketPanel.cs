@@ -285,7 +285,7 @@ namespace App.Panels
         /// </summary>
         private void OnOrderHistoryGet(DataCache sender, OrderHistory orderHistory)
         {
-            if (orderHistory.Event != LorbeVik.Cache.Orders.OrderExecutionType.REJECTED)
+            if (orderHistory.Event != LorbeVik.Cache.Orders.OrderExecutionType.REFUSED)
             {
                 return;
             }

@@ -182,8 +182,9 @@ namespace App.Panels
             this.loadingIndicator = new Positions.WaitingController(this.PositionStore);
 
             tradeSelector = new OrderEntry2.NewTradeSelector(false, true);
-            // AutoLoad is off so data loads only through ReloadRequested.
-            tradeSelector.AutoLoad = false;
+            // Data loads only through ReloadRequested: the selector never loads by itself (its
+            // every load goes out through ReloadRequested on a period / criteria change), so there is
+            // no auto-load switch to turn off.
             tradeSelector.Dock = DockStyle.Fill;
             tradeSelector.ReloadRequested += OnReloadRequested;
 

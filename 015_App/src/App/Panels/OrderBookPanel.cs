@@ -347,8 +347,8 @@ namespace App.Panels
             PositionStore.Dock = DockStyle.Fill;
             Controls.Add(PositionStore);
 
+            // The selector is shown without a caption (this rendering of it has no caption label).
             searchBar = new NewTradeSelector(false, true);
-            searchBar.ShowCaption = false;
             searchBar.Dock = DockStyle.Fill;
             searchBar.ReloadRequested += OnReloadRequested;
             // The bar is docked into searchHost, not into the panel's own toolbar.

@@ -963,6 +963,17 @@ namespace com.TalnoNor.Trading.util
             return ins?.DisplayName ?? string.Empty;
         }
 
+        /// <summary>
+        /// The tooltip of a row's symbol cell: the instrument's description (its long text), else its
+        /// display name; empty without an instrument.
+        /// </summary>
+        public static string GetInstrumentToolTip(global::Trading.Orders.IInstrument ins)
+        {
+            if (ins == null)
+                return string.Empty;
+            return !string.IsNullOrEmpty(ins.Description) ? ins.Description : (ins.DisplayName ?? string.Empty);
+        }
+
         public static string GetInstrumentTypeName(IInstrument ins)
         {
             if (ins == null)

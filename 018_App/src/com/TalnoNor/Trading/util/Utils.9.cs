@@ -118,6 +118,20 @@ namespace com.TalnoNor.Trading.util
         // The decimals a value carries (1.2345 -> 4, 2.50 -> 1), and that count kept within [min, max].
         public static int GetSignificantDigits(decimal value) { return Utils.CountDecimals(value, 28); }
         public static int GetSignificantDigits(double value, int min, int max) { return Utils.GetDecimalPlaces(value, min, max); }
+
+        /// <summary>
+        /// The decimals that show the value with that many significant digits, never fewer than
+        /// digits (0.000123 with 2 -> 5, 1.5 with 2 -> 2, 1e-12 with 2 -> 13; not capped). Zero and
+        /// non-finite values give digits.
+        /// </summary>
+        public static int GetSignificantDecimals(double value, int digits)
+        {
+            double abs = Math.Abs(value);
+            if (abs == 0 || double.IsNaN(abs) || double.IsInfinity(abs))
+                return digits;
+            int needed = digits - 1 - (int)Math.Floor(Math.Log10(abs));
+            return Math.Max(digits, needed);
+        }
         public static int GetDigitsAfterPoint(decimal value) { return Utils.CountDecimals(value, 28); }
 
         /// <summary>
