@@ -57,6 +57,17 @@ public class FeatureToggles : global::FeatureFlags
 	/// <summary>The account widget's asset-balance entries are shown (a plain trading terminal hides nothing).</summary>
 	public static bool HideAssetBalances() { return false; }
 
+	/// <summary>The dealer (back-office) and the portfolio-management terminal modes, as the layout files are chosen by them.</summary>
+	public static bool IsDealerMode() { return TerminalModeState.IsDealer; }
+	public static bool IsPortfolioMode() { return TerminalModeState.IsPortfolioManagement; }
+
+	/// <summary>The status bar's event log and the settings' hotkeys page are shown (nothing is hidden or disabled).</summary>
+	public static bool EventLogIsHidden() { return false; }
+	public static bool IsHotkeysDisabled() { return false; }
+
+	/// <summary>The terminal logs the user out after the idle time the settings give (the session timeout).</summary>
+	public static bool IsSessionTimeoutSupported() { return true; }
+
 	#endregion
 
 	#region parts of the terminal that are on

@@ -203,7 +203,7 @@ namespace AccountDetails
         /// Old rows are cleared and the previous algorithm unsubscribed before the new key is
         /// stored; reversing this would unsubscribe the new key and keep the old subscription.
         /// </summary>
-        private void OnAlgorithmSelectionChanged(SelectorItem<MarketConsensusAlgorithm> item)
+        private void OnAlgorithmSelectionChanged(global::Items.IListItem<MarketConsensusAlgorithm> item)
         {
             ClearTables();
             UnsubscribeFromAlgorithm();
@@ -270,7 +270,7 @@ namespace AccountDetails
             // vanished key.
             if (selectedInstrument != null)
             {
-                SelectorItem<MarketConsensusAlgorithm> algoFromGrid = InstrumentFilterTable.FindItem(selectedInstrument.GetId());
+                global::Items.IListItem<MarketConsensusAlgorithm> algoFromGrid = InstrumentFilterTable.FindItem(selectedInstrument.GetId());
                 if (algoFromGrid != null)
                 {
                     InstrumentFilterTable.SelectItem(algoFromGrid);

@@ -18,6 +18,7 @@ using AccountGroup = OrderTypes.AccountGroup;
 using ExecutionOptions = OrderTypes.OrderExecutionHelper;
 using InstrumentInfo = Trading.Orders.IInstrument;
 using ManualExecutionType = Trading.Orders.MessengerType;
+using OrderEntryChecks = OrderSupport.OrderDialogs;
 namespace AccountImport
 {
     /// <summary>

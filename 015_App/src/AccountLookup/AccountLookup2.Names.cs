@@ -40,6 +40,22 @@ namespace AccountLookup
             remove { SelectedItemsChanged -= value; }
         }
 
+        /// <summary>
+        /// UseAllItem (the lookup's "All accounts" entry) under its hashed name: the phone-deal check turns it off
+        /// together with AllowMultySelect, the two switches UserSelector turns on for this lookup.
+        /// </summary>
+        public bool axbm
+        {
+            get { return UseAllItem; }
+            set { UseAllItem = value; }
+        }
+
+        /// <summary>Localize under the chart panel's name: re-shows the lookup's texts in the current language.</summary>
+        public void UpdateTexts()
+        {
+            Localize();
+        }
+
         /// <summary>AccountsChanged under the ladder view's name.</summary>
         public event Action<List<com.TalnoNor.Trading.cache.Account>> AccountsChangedEvent
         {

@@ -7,6 +7,19 @@ namespace AccountLookup
     /// </summary>
     public partial class AdvancedSymbolLookup
     {
+        /// <summary>SymbolChanged under the name the chart panel unwires it by (it wires the same handler to SymbolChanged).</summary>
+        public event ScreenEventHandler SelectedItemsChange
+        {
+            add { SymbolChanged += value; }
+            remove { SymbolChanged -= value; }
+        }
+
+        /// <summary>A search of the lookup's data provider is running (the chart panel keeps only the latest linked symbol meanwhile).</summary>
+        public bool IsBusy
+        {
+            get { return DataProvider != null && DataProvider.IsBusy; }
+        }
+
         /// <summary>SymbolChanged: raised when the lookup's instrument changes.</summary>
         public event ScreenEventHandler SelectedInstrumentChanged
         {
@@ -25,6 +38,15 @@ namespace AccountLookup
         public TradableInstrument Symbol
         {
             get { return SelectedInstrument; }
+        }
+
+        /// <summary>
+        /// SelectInstrumentInternalAsync under the chart and instrument details panels' name: shows the instrument and
+        /// looks it up (skipSearchByName: without the search by its name), as the other panels call it with (instrument, false).
+        /// </summary>
+        public System.Threading.Tasks.Task SelectInstrument(TradableInstrument instrument, bool skipSearchByName)
+        {
+            return SelectInstrumentInternalAsync(instrument, skipSearchByName);
         }
 
         /// <summary>ResetLookup: clears the typed text and shows the given instrument (or all).</summary>

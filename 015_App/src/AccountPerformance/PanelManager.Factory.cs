@@ -22,6 +22,12 @@ namespace AccountPerformance
             return CreateBrowserPanel(populate, show);
         }
 
+        /// <summary>A new panel of that name in a document window of the workspace (CreatePanel).</summary>
+        public TradePanel DocumentWindow_Add(string name, bool populate, bool show, bool needRecountOfPanels)
+        {
+            return CreatePanel(name, populate, show, needRecountOfPanels);
+        }
+
         /// <summary>
         /// The open panel of that name (its ToString, the name it is saved under) in any workspace; when there
         /// is none, a new one (CreatePanel, with the panel count check when asked).

@@ -38,6 +38,8 @@ using AccountOperationPanel = App.Panels.AccountOperationPanel;
 using Lang = Localization.Localizer;
 using OrderHistoryPanel = App.Panels.OrderBookPanel;
 using ExpositionPanel = App.Panels.CurrencyExposurePanel;
+// A trade item (an order or a position) as the panels hand it on: the positions' base class.
+using TradeItem = OrderTypes.PositionBase;
 using AccountBalanceTraderPanel = App.Panels.PositionBalancePanel;
 using TradesPanel = Positions.TimeSalesPanel;
 using InformerPanel = Positions.WatchlistPanel;

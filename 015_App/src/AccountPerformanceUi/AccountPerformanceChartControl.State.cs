@@ -33,6 +33,10 @@ namespace AccountPerformanceUi
 
         private TradeFilterMode tradeFilterMode;
 
+        // What the cumulative chart shows: 0 the running balance (P/L), otherwise the return on the starting
+        // balance (shown as a percentage).
+        private int valueMode;
+
         // The cumulative chart counts trade results only (deposits and withdrawals left out).
         private bool showTradesLabel;
 

@@ -19,6 +19,7 @@ using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.util;
 using NumberFormats = ChartStyles.NumberFormats;
 using ChartPanel = ChartViews.ChartViewBase;
+using CONTRIBUTION_TYPE = com.TalnoNor.Trading.util.AccountPerformanceRowsType;
 
 namespace AccountPerformanceUi
 {

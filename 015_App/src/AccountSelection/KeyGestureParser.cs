@@ -35,6 +35,12 @@ namespace AccountSelection
             return instance;
         }
 
+        /// <summary>
+        /// Whether pressed keys run their actions at all (true by default): a screen turns the hotkeys off while it
+        /// shows a modal confirmation and on again after it, so a key pressed in the dialog runs no trading action.
+        /// </summary>
+        public static bool ShortcutsEnabled { get; set; } = true;
+
         /// <summary>The global actions (the ones not bound to a panel).</summary>
         public List<ActionInfo> Actions
         {
@@ -129,6 +135,8 @@ namespace AccountSelection
         /// </summary>
         public bool TryProcess(KeyEventArgs e, ApplicationPanelBase panel)
         {
+            if (!ShortcutsEnabled)
+                return false;
             string key = GetKeyString(e);
             if (string.IsNullOrEmpty(key))
                 return false;

@@ -143,5 +143,22 @@ namespace AppPaths
 		/// the field's change can be applied to that object.
 		/// </summary>
 		public object RelatedObject { get; set; }
+
+		/// <summary>
+		/// The step the field's numeric editor rounds its value to, and the factor it shows the value with; 0 when
+		/// the field has none of its own (the editor keeps its defaults).
+		/// </summary>
+		public double RoundTo { get; set; }
+		public double Coefficient { get; set; }
+		public double GetRoundTo() { return RoundTo; }
+		public double GetCoefficient() { return Coefficient; }
+
+		/// <summary>The name the field's editor is given instead of the field's name (null: the field's name).</summary>
+		public string ControlName { get; set; }
+		public string GetControlName() { return ControlName; }
+
+		/// <summary>Whether the field's account choice offers all accounts at once, and may be left empty.</summary>
+		public bool AllowAll { get; set; }
+		public bool AllowNone { get; set; }
 	}
 }

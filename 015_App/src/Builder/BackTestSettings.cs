@@ -35,6 +35,8 @@ namespace Builder
 	using InstrumentCache = App.DataSource.InstrumentCache;
 	using PropertyItem = ChartStyles.PropertyItem;
 	using ObjectSerializer = Charting.JsonFallbackParser;
+	// The script process whose inputs are read (GetInputParameter(index), InputCount), as the optimizer's strategy is.
+	using IProcedureDescription = ProjectModel.ErrorReporter;
 	public partial class BackTestSettings : IPropertyProvider
 	{
 		#region Fields and props
@@ -56,7 +58,7 @@ namespace Builder
 				return;
 
 			Parameters.Clear();
-			for (int i = 0; i < proc.GetInputParameterCount(); i++)
+			for (int i = 0; i < proc.InputCount; i++)
 			{
 				Parameters.Add(proc.GetInputParameter(i));
 			}

@@ -835,9 +835,9 @@ public partial class BacktestResult : IPerformItems
             try
             {
                 Account account = null;
-                // The account is looked up in the backtesting route's cache; when not found,
-                // Accounts keeps its earlier value.
-                DataCache routeDataCache = Core2.AppContext.Current.AccountData.GetRouteDataCache(RouteNames.Backtesting.ToString());
+                // The account is looked up in the backtesting route's cache (the tester's connection,
+                // registered under RouteNames.TESTER); when not found, Accounts keeps its earlier value.
+                DataCache routeDataCache = Core2.AppContext.Current.AccountData.GetDataCache(RouteNames.TESTER.ToString());
                 if (routeDataCache != null)
                 {
                     account = routeDataCache.GetAccounts().GetAccountById(this.AccountName);

@@ -12,6 +12,10 @@ using TrCCI = LorbeVik.Cache.Instruments;
 
 namespace BuilderPanels
 {
+    // The script indicator the back tester casts its modules to is the program's one (Indicators.ScriptIndicator: the
+    // chart's script processor, the runner's CurrentModule); the other rendering kept it in a namespace Scripting.
+    using Scripting = Indicators;
+
     [Controls2.ScreenName("BuilderBackTesterPanel")]
     internal partial class BuilderBackTesterPanel : App.Panels.AdvancedChartPanel2, AccountSelection.IKeyPanel, RssManagement.IPanel
     {
@@ -970,8 +974,9 @@ namespace BuilderPanels
 
                 XmlNodeList allIndicators = IndicatorsInfo.GetElementsByTagName("indicator");
 
-                List<Indicators.IIndicator> inds =
-                    new List<Indicators.IIndicator>();
+                // Built-in and script indicators alike: both are the program's Indicators.IScriptItem.
+                List<Indicators.IScriptItem> inds =
+                    new List<Indicators.IScriptItem>();
                 // For each <indicator> element, a known module is configured through callBack with
                 // raw PropertyItems. Otherwise a built-in indicator is created from the child
                 // values. Any parse error stops the whole load silently.
@@ -990,7 +995,7 @@ namespace BuilderPanels
                     act = FindIndicatorModule(nam, FeatureToggles.FeatureFlags);
                     if (act == null)
                     {
-                        Indicators.IIndicator ind = null;
+                        Indicators.IScriptItem ind = null;
                         if (parms != null)
                         {
                             object[] argums = new object[parms.Count];
@@ -1020,7 +1025,7 @@ namespace BuilderPanels
                         }
 
                         act.callBack(argums);
-                        inds.Add(act as Indicators.IIndicator);
+                        inds.Add(act as Indicators.IScriptItem);
 
                         Chart.AddIndicator(act, false, true, true, false);
                     }

@@ -504,7 +504,7 @@ namespace ChartOverlays
             this.okButton.StandartContextMenuBehaviour = true;
             this.okButton.TabIndex = 113;
             this.okButton.TabStop = true;
-            this.okButton.Style = AdvancedButtonStyle.SaveChanges;
+            this.okButton.Style = AdvancedButtonStyle.Blue;
             this.okButton.Text = "OK";
             this.okButton.Click += new System.EventHandler(this.OnOkClick);
             // 

@@ -5,7 +5,6 @@ using System.Drawing.Drawing2D;
 using System.Linq;
 using System.Windows.Forms;
 using BasketInterfaces;
-using BasketPanel;
 using com.TalnoNor.Trading;
 using com.TalnoNor.Trading.DividendsCalendar;
 using com.TalnoNor.Trading.util;

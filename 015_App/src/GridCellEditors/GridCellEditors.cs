@@ -24,6 +24,7 @@ using TooltipDirection = AdvancedControls.TooltipPlacement;
 using BrushCache = ChartStyles.BrushCache;
 using ColumnCell = QuickTableControls.QuickTableCell;
 using PositionRow = Accounts.PositionRow;
+using AlertRowBase = Accounts.TableItemBase;
 
 
 namespace GridCellEditors

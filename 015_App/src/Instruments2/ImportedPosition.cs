@@ -74,6 +74,26 @@ namespace Instruments2
         }
 
         /// <summary>
+        /// The manual order's properties the row sends with its order (the advanced parameters of the manual
+        /// order type, as its order entry sends them): the execution algorithm and the user the position is
+        /// booked on behalf of (the pair the execution control builds), the commission plan and, when given,
+        /// the open cross rate.
+        /// </summary>
+        public System.Collections.ArrayList ExtraParameters
+        {
+            get
+            {
+                System.Collections.ArrayList parameters = OrderTypes.OrderExecutionHelper.CreateOrderProperties(ManualAlgo, ManualUserId);
+                parameters.AddRange(OrderTypes.CommissionOptions.CreateManualCommissionArgs(ManualCommissionPlanType));
+                if (OpenCrossRatePrice.HasValue)
+                {
+                    parameters.Add(new Charting.DynProperty(OrderTypes.ManualOrderType.CrossRateKey, OpenCrossRatePrice.Value, 223, "property.Order Entry", ""));
+                }
+                return parameters;
+            }
+        }
+
+        /// <summary>
         /// The instrument the row names: the session's instruments of that symbol, narrowed to the route and
         /// the exchange where they are given; null when none is left.
         /// </summary>

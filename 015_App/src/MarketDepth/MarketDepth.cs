@@ -427,7 +427,7 @@ namespace MarketDepth
 					// method falls through to the column default.
 					if (aoah.LimitOrders.Count > 0)
 					{
-						return Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__nbadb628f5ede346e70c3451c(((__na7f8801c06be0fead0fb6cf4)aoah.LimitOrders[aoah.LimitOrders.Count - 1]).__n321c2eca255b4adead2bd19e(), ((CachedInstrument)aoai).DataCache);
+						return Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__nbadb628f5ede346e70c3451c(aoah.LimitOrders[aoah.LimitOrders.Count - 1].GetCreationTime(), ((CachedInstrument)aoai).DataCache);
 					}
 					break;
 				case 7:
@@ -697,6 +697,7 @@ namespace Accounts
 	using Resources;
 	using Import;
 	using Core2;
+	using ExecutionOptions = OrderTypes.OrderExecutionHelper;
 
 	public partial class ImportPositionItem : TableItemBase, ITableItem
 	{
@@ -789,7 +790,7 @@ namespace Accounts
 			case 9:
 				// The id is looked up in the execution options list. When nothing matches, the
 				// cell is empty.
-				return (from x in ExecutionOptions.IwEB()
+				return (from x in ExecutionOptions.GetOnBehalfOfUsers()
 				where x.id == ImportedPosition.ayin
 				select x).FirstOrDefault()?.login ?? string.Empty;
 			case 10:
@@ -797,7 +798,7 @@ namespace Accounts
 				{
 					return string.Empty;
 				}
-				return LAcB.__n7251df62591d121eb88dde36(ImportedPosition.ayii.Value);
+				return global::Core.Enums.EnumDescriptionExtensions.GetDescription(ImportedPosition.ayii.Value);
 			case 12:
 				return FormatSpread(ImportedPosition.ayij);
 			case 13:

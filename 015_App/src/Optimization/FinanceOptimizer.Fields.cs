@@ -46,5 +46,28 @@ namespace Optimization
 
         /// <summary>How many results have been scored (the result index; the progress counts it).</summary>
         private int evaluationCount;
+
+        /// <summary>The search problem's own state under the names this optimizer sets (OptimizationProblem): its name,
+        /// the count of optimized inputs (the chromosomes' genes), each input's lower and upper bound and its precision
+        /// (the decimals a gene is rounded to: the input's Precision), and the best values found.</summary>
+        private string algorithmName { get { return fileName; } set { fileName = value; } }
+
+        private int parameterCount { get { return variableCount; } set { variableCount = value; } }
+
+        private double[] minValues { get { return lowerBounds; } set { lowerBounds = value; } }
+
+        private double[] maxValues { get { return upperBounds; } set { upperBounds = value; } }
+
+        private int[] steps { get { return integerVariables; } set { integerVariables = value; } }
+
+        private double[] bestValues { get { return solution; } set { solution = value; } }
+
+        /// <summary>How many limits the results are checked against (SetConstraints), and whether there are any.</summary>
+        private int constraintCount;
+
+        private bool hasConstraints;
+
+        /// <summary>Set false at construction; nothing of this optimizer switches it on.</summary>
+        private bool optionEnabled;
     }
 }

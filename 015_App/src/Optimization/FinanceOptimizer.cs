@@ -11,6 +11,12 @@ using com.TalnoNor.Trading.controls.builder.cache;
 using Resources;
 using ParameterRange = Optimization.OptimizationParameter2;
 using OptimizedParameter = Bytecode.InputItem;
+// The genetic search this optimizer scores for is the program's own (018 Trading.Extras / Optimization.Representation:
+// SuitabilityFunction(chromosome) and WaitForEnditeration are its hooks); the strategy is the script process whose
+// inputs are read and set (ProjectModel.ErrorReporter: GetInputParameter(index), SetInputValue(name, value)).
+using CAlgorithm = Trading.Extras.OptimizationProblem;
+using CDNAChr = Optimization.Representation.Chromosome;
+using CStrategyProxy = ProjectModel.ErrorReporter;
 
 namespace Optimization {
 	internal partial class FinanceOptimizer : CAlgorithm, IDisposable {
@@ -80,7 +86,7 @@ namespace Optimization {
 					ParameterRange parameterRange = parameter[i];
 					maxValues[i] = parameterRange.Max;
 					minValues[i] = parameterRange.Min;
-					steps[i] = parameterRange.Steps;
+					steps[i] = parameterRange.Precision;
 					parameters.Add(parameterRange);
 				}
 			}
@@ -190,8 +196,8 @@ namespace Optimization {
 			}
 			// Rebuilds the full input list from the strategy's current values, then overwrites
 			// only the optimized slots with this chromosome's values.
-			var arrayList = new ArrayList(((CStrategyProxy)strategy).CountInputs());
-			for (int l = 0; l < ((CStrategyProxy)strategy).CountInputs(); l++) {
+			var arrayList = new ArrayList(((CStrategyProxy)strategy).InputCount);
+			for (int l = 0; l < ((CStrategyProxy)strategy).InputCount; l++) {
 				OptimizedParameter optimizedParameter = ((CStrategyProxy)strategy).GetInputParameter(l);
 				arrayList.Add(optimizedParameter.GetValue());
 			}
@@ -360,7 +366,7 @@ namespace Optimization {
 		internal static BacktestResult CreateResult(int id, IAccountPerformItems strategy, double resultValue, ArrayList parametersList, BacktestResult.StorageLocation mode, bool serialize) {
 			var sa = BuilderManager.Instance.Runner;
 			var ns = sa.Settings;
-			string text = ns != null && ns.Template != null ? ns.Template.Name : ((CStrategyProxy)strategy).GetName();
+			string text = ns != null && ns.Template != null ? ns.Template.Name : ((CStrategyProxy)strategy).Title;
 			var performance = new BacktestResult(strategy, text, resultValue, id, new TimeSpan(sa.GetElapsedTicks()), (ns != null) ? ns.SelectedResultIndex.ToString() : null, parametersList, sa.DeferResults, mode, serialize);
 			var optimizationRow = new OptimizationRow(performance, Core2.AppContext.AppSession().GetStatistics());
 			performance.OptimizationResult = optimizationRow;
@@ -424,7 +430,7 @@ namespace Optimization {
 					for (int k = 0; k < threadCount; k++) {
 						TestThread testThread2 = array[k];
 						if (testThread2 != null) {
-							var backTestingResultInfo = TesterBridge.GetResult(testThread2.TaskId, testThread2.SessionId);
+							var backTestingResultInfo = ControlLayout.AgentClient.Instance.fwh(testThread2.TaskId, testThread2.SessionId);
 							if (backTestingResultInfo != null && backTestingResultInfo.Finished) {
 								testThread2.Complete(backTestingResultInfo);
 								testThread2.Dispose();
@@ -452,7 +458,7 @@ namespace Optimization {
 			for (int i = 0; i < threadCount; i++) {
 				TestThread testThread = cache[i];
 				if (testThread != null) {
-					TesterBridge.Cancel(testThread.TaskId, testThread.SessionId);
+					ControlLayout.AgentClient.Instance.fwi(testThread.TaskId, testThread.SessionId);
 				}
 			}
 		}

@@ -154,6 +154,15 @@ namespace Optimization
             return clock.Elapsed.Ticks;
         }
 
+        /// <summary>
+        /// A scored result of an optimization run (the strategy optimizer's, FinanceOptimizer.ProcessResult): the optimizer
+        /// panel showing the runner's settings lists it (ResultAdded, with its OptimizationResult row).
+        /// </summary>
+        internal void AddResult(Indicators.IScriptRuntime result)
+        {
+            ResultAdded?.Invoke(Settings, result);
+        }
+
         /// <summary>A running script uses the module when it is the module under test or the one the debugger is in.</summary>
         internal bool IsModuleInUse(ScriptModule2 module)
         {

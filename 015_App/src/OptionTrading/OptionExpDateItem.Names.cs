@@ -3,6 +3,9 @@ namespace OptionTrading
 	// The chain row's fields under the readable names the option chain control reads them by.
 	public partial class OptionExpDateItem
 	{
+		/// <summary>The row's expiry series (the option chain control reads its expiration day).</summary>
+		public OrderTypes.ExpiryDate ExpDate => this.expDateSerieInfo;
+
 		/// <summary>The strike of the row's option.</summary>
 		public decimal StrikePrice => this.strike;
 

@@ -10,6 +10,7 @@ using OrderEntry2;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.message;
 using com.TalnoNor.Trading.util;
+using BAMB = OrderTypes.ExpiryDate;
 
 namespace OptionTrading
 {
@@ -186,7 +187,7 @@ namespace OptionTrading
 			this.rowState = RowState.WaitCellDefinition;
 			// The row id is built from the series date, version and strike, not from the tradable
 			// id.
-			this.itemId = OptionTrader.MakeStrikeKey(expDateSerieInfo.__nd1fcb9319a64b0369628672a, Version, Strike);
+			this.itemId = OptionTrader.MakeStrikeKey(expDateSerieInfo.Date, Version, Strike);
 			this.optionTrader = optionTrader;
 			this.version = Version;
 			this.strike = Strike;
@@ -281,7 +282,7 @@ namespace OptionTrading
 			// Days to expiry count the expiry day itself, so an option expiring today gets 1, not
 			// 0. Casting TotalDays to int truncates toward zero, so a partial day left adds
 			// nothing.
-			int num2 = (int)(this.expDateSerieInfo.__nd1fcb9319a64b0369628672a - Utils.Now()).TotalDays + 1;
+			int num2 = (int)(this.expDateSerieInfo.Date - Utils.Now()).TotalDays + 1;
 			double num3 = BlackScholes.ImpliedVolatility(this.putCall == 0, 0.0, underlyingPrice, num, num2, markPrice, this.OpenInterest);
 			// Volatility comes first because every Greek below takes it as input. When it cannot
 			// be solved, the remaining calls are skipped and all six values stay NaN.

@@ -18,6 +18,7 @@ using UiContracts;
 using App.Shared;
 using Control = System.Windows.Forms.Control;
 using Utils = com.TalnoNor.Trading.util.Utils;
+using QuoteActionHandler = App.Alerts.QuoteMessageHandler;
 
 namespace OrderEntry
 {

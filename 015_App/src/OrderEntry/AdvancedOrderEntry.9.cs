@@ -113,7 +113,7 @@ namespace OrderEntry
 			((System.Windows.Forms.Control)(object)placeOrderButton).Name = "placeOrderButton";
 			((System.Windows.Forms.Control)(object)placeOrderButton).Size = new System.Drawing.Size(163, 26);
 			((System.Windows.Forms.Control)(object)placeOrderButton).TabIndex = 100;
-			placeOrderButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.GreenBright;
+			placeOrderButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Buy;
 			((System.Windows.Forms.Control)(object)placeOrderButton).Text = "Place Order";
 			placeOrderButton.Tooltip = null;
 			placeOrderButton.TooltipSubButton = null;

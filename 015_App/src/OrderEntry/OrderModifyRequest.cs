@@ -76,6 +76,12 @@ namespace OrderEntry
         public void SetOrderType(int orderType) { Priority = orderType; }
         public int GetOrderType() => Priority;
 
+        /// <summary>
+        /// The order type under the orders panel's name for it (how the order is priced): its "execute at
+        /// market" sends the working order again as a market order (10031).
+        /// </summary>
+        public void SetPriceAdjustmentMethod(int orderType) { Priority = orderType; }
+
         public void SetQuantity(double quantity) { Price = quantity; }
         public void SetPrice(double price) { StopPrice = price; }
         public void SetOpenPrice(double price) { StopPrice = price; }

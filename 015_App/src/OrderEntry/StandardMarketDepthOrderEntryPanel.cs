@@ -18,6 +18,7 @@ using AccountFilter = TradeHistory.AccountFilter;
 using OrderParams = OrderTypes.OrderTypeBase;
 using ApplicationHost = Charting.UserSession;
 using InformationTooltip = TooltipTypes.ToolTipR;
+using QuoteActionHandler = App.Alerts.QuoteMessageHandler;
 
 namespace OrderEntry
 {

@@ -23,7 +23,7 @@ namespace OrderEntry2
     /// sends the operator's confirm or refuse decision. Column indexes used below follow the column
     /// order declared in AccountOperationRow.
     /// </summary>
-    public class AccountOperationControl : UserControl, IThemeable
+    public partial class AccountOperationControl : UserControl, IThemeable
     {
         private QuickTable table;
         private AccountOperationPanel accountPanel;

@@ -34,7 +34,7 @@ namespace OrderEntry2
     using LorbeVik.Cache.Instruments;
     using TableRow = QuickTableControls.TableRow;
     using GridItem = ITableItem2.ITableItem;
-    public class MamManagerControl : UserControl, IThemeAware, IPropertyProvider
+    public partial class MamManagerControl : UserControl, IThemeAware, IPropertyProvider
     {
         public bool HeadersVisible
         {

@@ -129,7 +129,7 @@ namespace OrderEntry2
                 }
                 // putCall 1 means puts; any other value takes the call side of each strike.
                 string id = putCall == 1 ? putId : callId;
-                OptionExpDateItem model = new OptionExpDateItem(optionTrader, AppContext.AppSession().GetSettings(), expDateSerieInfo, strike.StrikeVersion, strike.StrikePrice, putCall, id);
+                OptionExpDateItem model = new OptionExpDateItem(optionTrader, AppContext.AppSession().GetSettings(), expDateSerieInfo, strike.StrikeVersion, (decimal)strike.StrikePrice, putCall, id);
                 gridChain.GetOrCreateRow(model);
                 bool enabled = putCall == 1 ? strike.PutEnabled : strike.CallEnabled;
                 model.Enabled = enabled;

@@ -209,7 +209,7 @@ namespace OrderEntry2
             };
 
             refreshButton.Click += RefreshButton_Click;
-            refreshButton.Style = AdvancedButtonStyle.LightStyle;
+            refreshButton.Style = AdvancedButtonStyle.ToolBar;
             refreshButton.ImageAlign = ContentAlignment.MiddleCenter;
             rightPanel.Controls.Add(refreshButton);
             calculatorSpacerLabel = new ThemedLabel
@@ -226,7 +226,7 @@ namespace OrderEntry2
                 Location = new Point(5, calculatorSpacerLabel.Bottom),
                 Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right,
                 Text = "Calculator",
-                Style = AdvancedButtonStyle.LightStyleEmbedChecker,
+                Style = AdvancedButtonStyle.Standard,
                 Checked = true
             };
 
@@ -1418,7 +1418,7 @@ namespace OrderEntry2
             this.shevronButton.Name = "shevronButton";
             this.shevronButton.Size = new Size(20, 20);
             this.shevronButton.TabIndex = 1;
-            this.shevronButton.Style = AdvancedButtonStyle.FlatStyle;
+            this.shevronButton.Style = AdvancedButtonStyle.ToolBar;
             this.shevronButton.Tooltip = null;
             this.shevronButton.TooltipSubButton = null;
             // 

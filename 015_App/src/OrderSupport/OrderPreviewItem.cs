@@ -15,6 +15,7 @@ using BrokerModels;
 using ControlLayout;
 
 using AccountGroup = OrderTypes.AccountGroup;
+using BrokerAccount = OrderTypes.GroupOperation;
 namespace OrderSupport
 {
     /// <summary>
@@ -95,7 +96,7 @@ namespace OrderSupport
         private int _precision = 2;
     }
 
-    public static class OrderDialogs
+    public static partial class OrderDialogs
     {
         /// <summary>
         /// Returns true to go ahead with placement. Accounts with a hedge group cache skip the

@@ -75,7 +75,7 @@ namespace PortfolioViews
 
 			Metrics = portfolioMetric;
 
-			valueLabel.Text = PortfolioAnalytics.MetricDescriptions.GetDescription(portfolioMetric);			
+			valueLabel.Text = PortfolioText.PortfolioMetricsText.GetDescription(portfolioMetric);			
 
 			ThemeChanged();
 		}

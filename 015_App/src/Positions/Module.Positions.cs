@@ -127,7 +127,7 @@ namespace Positions
                 // by the per-position reverse evaluation.
                 reverseSelectedItem.Enabled = !Utils.IsTradingDisabled();
 
-                var closeCheck = AccountFilterEvaluator.CanClose(menuList.ToArray(), true);
+                var closeCheck = AccountFilterEvaluator.CanClosePositions(menuList.ToArray(), true);
                 if (closeSelectedItem != null)
                 {
                     closeSelectedItem.Text = BuildCloseMenuText(selectedRows.Count, fifoMode, point);

@@ -45,7 +45,7 @@ namespace Positions
         /// <summary>
         /// Источник котировок
         /// </summary>
-        private __n2959dba4728dcb5ede474769.__n8028d5701916a25b93c4a16a<QuoteMessage> tradesPanelProcessor;
+        private Utilities.EventQueue<QuoteMessage> tradesPanelProcessor;
 
         /// <summary>
         /// формат времени
@@ -362,7 +362,7 @@ namespace Positions
             }
 
             ExcludedTypes = singleTypes;
-            tradesPanelProcessor = new __n2959dba4728dcb5ede474769.__n8028d5701916a25b93c4a16a<QuoteMessage>("TimeSalesProcessor", true);
+            tradesPanelProcessor = new Utilities.EventQueue<QuoteMessage>("TimeSalesProcessor", true);
             tradesPanelProcessor.Process += TradesPanelProcessor_Process;
         }
 
@@ -1548,7 +1548,7 @@ namespace Positions
         /// </summary>
         private static Color PickColor(Color current, Color newColor)
         {
-            return __n1ed621bcd0c9ca6d9c6a8dae.__n886fd525d9c4fe725a866dd7(newColor) ? current : newColor;
+            return newColor.IsEmpty ? current : newColor;
         }
 
         /// <summary>

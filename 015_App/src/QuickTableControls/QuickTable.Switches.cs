@@ -288,6 +288,53 @@ namespace QuickTableControls
             RequestRepaint();
         }
 
+        /// <summary>The cells' colouring pass under the script data editor's name (= ColorColumns; once after its rows are loaded).</summary>
+        public void Colorize()
+        {
+            ColorColumns();
+        }
+
+        /// <summary>An image cell's click under the script data editor's name (= AfterButtonItem: the row's item and the cell's column).</summary>
+        public event AfterButtonHandler CellImageClick
+        {
+            add { AfterButtonItem += value; }
+            remove { AfterButtonItem -= value; }
+        }
+
+        /// <summary>The check run before the rows' menu opens, under the high/low list's name (= ContextMenuOpening:
+        /// its handler makes the table the one the menu's commands act on).</summary>
+        public System.ComponentModel.CancelEventHandler BeforeWriteXml
+        {
+            get { return ContextMenuOpening; }
+            set { ContextMenuOpening = value; }
+        }
+
+        /// <summary>The rows' menu as the program's popup (= PopupMenu); the opening check set before it moves to it.</summary>
+        public ChartTools.ChartActionToolStrip toolstrip
+        {
+            get { return PopupMenu as ChartTools.ChartActionToolStrip; }
+            set
+            {
+                System.ComponentModel.CancelEventHandler opening = ContextMenuOpening;
+                ContextMenuOpening = null;
+                PopupMenu = value;
+                ContextMenuOpening = opening;
+            }
+        }
+
+        /// <summary>The table's row filter under the high/low list's name (= RowFilter).</summary>
+        public TableAlerts.TableAlert dataGridViewFilter
+        {
+            get { return RowFilter; }
+        }
+
+        /// <summary>The provider of a group row's totals (the filled orders panel's; null: the rows' own sums).</summary>
+        public GroupTotalHandler GroupTotalCallback
+        {
+            get { return groupTotalProvider; }
+            set { groupTotalProvider = value; }
+        }
+
         /// <summary>A refresh the omnibus accounts grid marks and applies later; held.</summary>
         public bool RefreshPending { get; set; }
 

@@ -15,5 +15,8 @@ namespace QuickTableControls
         /// <summary>Why the cell is disabled (the positions table sets it on a position's close cell while an exercise is
         /// pending; null: no reason); held with the cell.</summary>
         public string DisabledReason { get; set; }
+
+        /// <summary>The cell's value before its last change (the grid row clears it with the formatted value); held.</summary>
+        public object PreviousValue { get; set; }
     }
 }

@@ -331,6 +331,27 @@ namespace QuickTableControls
             set { ForeColor = value; }
         }
 
+        /// <summary>The column's background colour, the pair of DefaultForeColor (the option chain's bid colours).</summary>
+        public Color DefaultBackgroundColor
+        {
+            get { return BackColor; }
+            set { BackColor = value; }
+        }
+
+        /// <summary>The colours a signed column gives its negative values (= DownBackColor / DownForeColor; the option
+        /// chain's ask colours beside its bid ones).</summary>
+        public Color DefaultSecondaryBackgroundColor
+        {
+            get { return DownBackColor; }
+            set { DownBackColor = value; }
+        }
+
+        public Color DefaultSecondaryForeColor
+        {
+            get { return DownForeColor; }
+            set { DownForeColor = value; }
+        }
+
         public Color TextColor
         {
             get { return ForeColor; }

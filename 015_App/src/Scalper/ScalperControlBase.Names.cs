@@ -18,5 +18,14 @@ namespace Scalper
             get { return HoverEnabled; }
             set { HoverEnabled = value; }
         }
+
+        /// <summary>
+        /// The scalper panel calls this once its toolbar buttons show the ladder's switches again (the left-out
+        /// rendering calls it RefreshState there): the ladder is drawn anew with them (MarkDirty).
+        /// </summary>
+        internal void alad()
+        {
+            MarkDirty();
+        }
     }
 }

@@ -73,6 +73,10 @@ namespace Scalper2
         // The control's screen rectangle (the control sets it on layout); a column resize clips the cursor to it.
         public System.Drawing.Rectangle BilletRectangle { get; set; }
 
+        // The height the column header takes above the first row (the header font's height + 8), which the control sets
+        // on every theme or settings change.
+        public int TopOffset { get; set; }
+
         // The renderers walk the rows the ladder rebuilt (levels) and place row i at i * LevelHeight.
         public List<Level2Item> Levels
         {

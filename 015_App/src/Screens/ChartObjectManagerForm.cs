@@ -645,7 +645,7 @@ namespace Screens {
 				this.Close();
 				return;
 			}
-			Screens.MainForm.ProcessHotkey(Screens.MainForm.Instance.Settings.Hotkeys,e,(ApplicationPanelBase)this.Owner);
+			Screens.MainForm.ProcessHotkey(Screens.MainForm.Instance.Docking.MainDock,e,(ApplicationPanelBase)this.Owner);
 		}
 		#endregion
 		#region Windows Form Designer generated code
@@ -757,7 +757,7 @@ namespace Screens {
 			this.closeButton.Name = "closeButton";
 			this.closeButton.Size = new System.Drawing.Size(98, 25);
 			this.closeButton.TabIndex = 2;
-			this.closeButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.DefaultOptionsButton;
+			this.closeButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Standard;
 			this.closeButton.Text = "Close";
 			this.closeButton.Click+=new System.EventHandler(this.OnCloseButtonClick);
 			this.closeButton.Tooltip = null;

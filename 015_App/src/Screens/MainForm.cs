@@ -444,7 +444,7 @@ namespace Screens
 		{
 			// In hidden-start mode any attempt to show the form is ignored until showing has been
 			// allowed.
-			if (!showAllowed && StartupMode.IsHiddenStart())
+			if (!formsShown && StartupMode.IsHiddenStart())
 			{
 				return;
 			}

@@ -56,11 +56,11 @@ public abstract partial class AlertAction2 : OrderTypes.AlertAction2
 
 	protected void ShowAlertMessage(string text)
 	{
-		// The message is posted only when a session, account data and its message sink exist and
-		// the action has an owning alert; otherwise nothing is shown.
-		if (Core2.AppContext.AppSession() != null && Core2.AppContext.AppSession().AccountData != null && Core2.AppContext.AppSession().AccountData.__nf9946c5c3d614da1d68e2e35() != null && this.OwnerAlert != null)
+		// The message goes to the event log (an alert entry, stamped with the server time) only when a
+		// session and account data exist and the action has an owning alert; otherwise nothing is shown.
+		if (Core2.AppContext.AppSession() != null && Core2.AppContext.AppSession().AccountData != null && OrderTypes.EventLogger.Instance != null && this.OwnerAlert != null)
 		{
-			Core2.AppContext.AppSession().AccountData.__nf9946c5c3d614da1d68e2e35().__n62ea3aae0d2d4fd07c266ed7(new OrderTypes.AlertMessage(com.TalnoNor.Trading.util.Utils.__ncc2d7961bc5e06ffccdd308b(), "Alert: " + this.OwnerAlert.Name, text, Instruments2.EventKind.Alert, false));
+			com.TalnoNor.Trading.util.Utils.Log("Alert: " + this.OwnerAlert.Name, text, OrderTypes.QuoteField2.Alert, default(Trading.Orders.QuoteField), false);
 		}
 	}
 

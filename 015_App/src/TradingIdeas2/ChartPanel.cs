@@ -73,14 +73,15 @@ namespace TradingIdeas2
             this.ShowNavigator = false;
 
             this.SetPanelPadding(new Padding(0));
-            // Clearing every action series holder removes per-action overlays from the chart.
+            // Every chart action is switched off (a null entry in the chart's action overrides hides
+            // every variant of the action), so the card's chart offers no menus or tools.
             foreach (Charting.ChartActionType aux in Enum.GetValues(typeof(Charting.ChartActionType)))
             {
-                this.ChartView.SeriesHolders[aux] = null;
+                this.ChartView.ActionOverrides[aux] = null;
             }
 
             this.ChartView.PriceLabel.Visible = false;
-            this.ChartView.VolumeWindow.Visible = false;
+            this.ChartView.VolumeBars.Visible = false;
             this.ChartView.SessionBreaksWindow.Visible = false;
             this.ChartView.GetChartInfoPanel().Visible = false;
 

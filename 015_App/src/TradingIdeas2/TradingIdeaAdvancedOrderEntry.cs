@@ -27,6 +27,9 @@ namespace TradingIdeas2
     using TradingIdeaData = global::TradingIdeas.TradingSignal;
     // The order request; the bare name is also 018's namespace OrderParameters.
     using OrderParameters = Instruments2.OrderParameters;
+    // The holder of the global hotkeys switch the card turns off around its modal confirmations (the other
+    // rendering calls it GlobalHotkeys.Enabled): the program's hotkey dispatcher.
+    using TotalPanel = AccountSelection.KeyGestureParser;
     [ScreenName("TradingIdeaAdvancedOE")]
     public partial class TradingIdeaAdvancedOrderEntry : AdvancedOrderEntry
     {

@@ -322,6 +322,8 @@ namespace Drawing
 		public Font RegularFont() => GetRegularFont();
 
 		public Font GetTableFont() => GetRegularFont();
+		// The account details' value table font (= GetTableFont).
+		public Font GetCommonFont() => GetTableFont();
 		// The lists' (tables') font in bold.
 		public Font GetListsBoldFont() => GetBoldFont();
 

@@ -24,6 +24,12 @@ namespace AppHost
             __n853d04a1d6443ea5afe2f326(gr, rect, rad, text, color1, color2, textColor, borderPen, false, null, null, false, false);
         }
 
+        /// <summary>A rounded label on a brush, its text placed by the anchor and offsets (the plates' text boxes).</summary>
+        public static void __n853d04a1d6443ea5afe2f326(Graphics gr, Rectangle rect, int rad, string text, Brush br, Color textColor, Pen borderPen, bool showOutLine, StringFormat sf, Font font, TextAnchor anchor, Point textCoords, int yDelta, int xDelta)
+        {
+            GradientRectWithText(gr, rect, rad, text, br, textColor, borderPen, showOutLine, sf, font, anchor, textCoords, yDelta, xDelta);
+        }
+
         /// <summary>The rectangle that centres an image of the size in the area.</summary>
         public static Rectangle CorrectImageForRectangle(Rectangle area, Size size) { return CenterRectangle(area, size); }
         public static void DrawRoundRectangle(Graphics gr, Brush background, Pen border, Rectangle rect, Image image, AdvancedButtonGroupLocation groupLocation, bool drawVerticalLines, int rad)

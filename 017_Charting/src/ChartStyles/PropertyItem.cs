@@ -257,6 +257,8 @@ namespace ChartStyles
         public int JsonIndex { get; set; }
         public int HelpIndex { get; set; }
         public int GroupIndex { get; set; }
+        /// <summary>The order of the item's group in the editor (the drawings' name for GroupIndex).</summary>
+        public int GroupOrder { get => GroupIndex; set => GroupIndex = value; }
         public int DefaultIndex { get; set; }
         public int SelectedIndex { get; set; }
         public int ListIndex { get; set; }

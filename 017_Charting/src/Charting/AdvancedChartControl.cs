@@ -49,6 +49,8 @@ namespace Charting
     using AppPaths = global::Resources.ProjectPaths;
     using LogLevel = global::OrderTypes.QuoteField2;
     using HistoryRequest = Charting3.HistoryRequest;
+    // The service the chart's bar stores are subscribed through: the session's quote cache.
+    using QuoteSubscriptionService = TradeHistory.QuoteCache;
     using HistoryLoadCallback = Charting3.LoadProgress;
     using StrategyProcessor = ScriptHosting.ScriptHost;
     using IndicatorContext = Indicators.ScriptContextKind;
@@ -5335,6 +5337,12 @@ namespace Charting
 
         // The names the chart panel and the client API give the same members.
         public AdvancedChartRenderer MainPriceRenderer => CurrentSeriesRenderer;
+        /// <summary>The renderer of the chart's price series (the alert button reads the series under the cursor from it).</summary>
+        public AdvancedChartRenderer priceItemSeries => CurrentSeriesRenderer;
+        /// <summary>The price series renderer under the overlays' name for it (they follow its series).</summary>
+        public AdvancedChartRenderer eiy => CurrentSeriesRenderer;
+        /// <summary>The empty bars kept right of the last bar (the mini chart's preview keeps the same).</summary>
+        public int downPos => BarsToRightBars;
         public List<AdvancedChartBaseIndicatorRenderer> GetIndicatorRenderers() { return IndicatorRenderers; }
         public CashItem GetCashItem() { return CurrentCashItem; }
         public static bool TradingDisabled => com.TalnoNor.Trading.util.Utils.IsTradingDisabled();

@@ -38,6 +38,13 @@ namespace Charting
         public System.Drawing.Pen UpWickPen => wickUpPen;
         public System.Drawing.Pen DownWickPen => wickDownPen;
         public System.Drawing.Pen DojiPen => dojiPen;
+        /// <summary>The candle pens under the script plate's names (it recolours a marked bar's candle):
+        /// up outline, up wick, down wick, down outline, doji.</summary>
+        public System.Drawing.Pen dhw { get { return upBorderPen; } set { upBorderPen = value; } }
+        public System.Drawing.Pen diu { get { return wickUpPen; } set { wickUpPen = value; } }
+        public System.Drawing.Pen dit { get { return wickDownPen; } set { wickDownPen = value; } }
+        public System.Drawing.Pen dhz { get { return downBorderPen; } set { downBorderPen = value; } }
+        public System.Drawing.Pen dhy { get { return dojiPen; } set { dojiPen = value; } }
         public System.Drawing.Pen HistogramPen => histogramLinePen;
         public System.Drawing.Drawing2D.ColorBlend HistogramFill => forestBlend;
         public System.Drawing.Color GetSolidPriceColor() { return GradientColor; }

@@ -13,6 +13,18 @@ namespace Charting
         extension(AppContext context)
         {
             public TradingServer GetTradingServer() { return new TradingServer(context.DateCache?.DCache); }
+
+            /// <summary>The user's time settings (the session settings), which turn server times into the times the user sees.</summary>
+            public global::Session.SessionSettings GetTradingCalendar() { return context.GetTimeConverter(); }
+        }
+
+        extension(global::Session.SessionSettings settings)
+        {
+            /// <summary>
+            /// A UTC time as the user sees it (ToSessionTime); the flag, passed as false by the
+            /// volume profile's period starts, asks for no day highlighting.
+            /// </summary>
+            public System.DateTime UTCToHomeTime(System.DateTime utc, DataCache2 dc, bool checkTimeForDayHighLight) { return settings.ToSessionTime(utc, dc); }
         }
 
         extension(DataCache2 cache)

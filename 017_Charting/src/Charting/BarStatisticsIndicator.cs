@@ -13,6 +13,8 @@ using MenuAction = global::Charting.ChartActionType;
 using ContextMenuFactory = global::Charting.ChartAction;
 using DataProcessor = global::Charting.ChartActionProcessor;
 using TextFormats = Localization.TextFormats;
+// The statistics read the volume format and sizes of the series' instrument (the field tableSettings).
+using TableSettings = Trading.Orders.IInstrument;
 
 namespace Charting
 {
@@ -154,8 +156,8 @@ namespace Charting
             TableSettings tableSettings = null;
             if (cashItem != null)
             {
-                AppHost.QuoteSubscriptionService source = cashItem.Source;
-                AppHost.DataCache data = source == null ? null : source.GetDataCache();
+                TradeHistory.QuoteCache source = cashItem.Source;
+                TradeHistory.DataCache2 data = source == null ? null : source.GetDataCache();
                 if (data != null)
                 {
                     if (data.GetCollection() != null)
@@ -681,7 +683,7 @@ namespace Charting
         {
             if (cashItem == null || cashItem.Source == null) return null;
 
-            AppHost.DataCache data = cashItem.Source.GetDataCache();
+            TradeHistory.DataCache2 data = cashItem.Source.GetDataCache();
             if (data == null || data.GetCollection() == null) return null;
 
 

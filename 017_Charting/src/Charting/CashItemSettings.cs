@@ -196,6 +196,10 @@ namespace Charting
         /// <summary>The log and percent scales under the level drawings' names.</summary>
         public LogConverter TickScale => LogScale;
         public PercentConverter CustomScale => RelativeScale;
+        /// <summary>The seasonality's names: the scale's mode and its logarithmic and percent converters.</summary>
+        public DataMode RightSeriesType => ScaleType;
+        public LogConverter MinHigh => LogScale;
+        public PercentConverter MinLow => RelativeScale;
 
         /// <summary>
         /// The chart's performance mode (fewer buttons and labels on the trading lines): off unless

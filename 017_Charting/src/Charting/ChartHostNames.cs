@@ -47,6 +47,10 @@ namespace Charting
 
             #region symbol
 
+            /// <summary>The quote cache the series is subscribed through (its owner, which feeds it quotes).</summary>
+            public TradeHistory.QuoteCache Source => c.QuoteCache;
+            public TradeHistory.QuoteCache Subscription => c.QuoteCache;
+
             public InstrumentDescription GetRoute() { return c.InstrumentDescription; }
             public InstrumentDescription GetInstrumentDescription() { return c.InstrumentDescription; }
             public InstrumentDescription GetDescription() { return c.InstrumentDescription; }
@@ -113,6 +117,40 @@ namespace Charting
             public void RemoveNewQuoteInLastBarCallback(Action<ChartHost, QuoteMessage> handler) { c.QuoteReceived -= handler; }
 
             #endregion
+        }
+
+        extension(ChartHost)
+        {
+            /// <summary>
+            /// The bar store the chart draws for an instrument and time frame: the quote cache's
+            /// own series of them when it keeps one, else a new one (ChartHost.GetOrCreate;
+            /// subscribe asks for live quotes). The quote cache keeps one series per instrument
+            /// and time frame, so the chart's account does not select another one.
+            /// </summary>
+            public static ChartHost Create(InstrumentDescription instrDescr, TimeFrameInfo timeFrame, TradeHistory.QuoteCache quotes, bool subscribe, bool loadHistory, bool onlyCached, Account account)
+            {
+                return ChartHost.GetOrCreate(instrDescr, timeFrame, quotes, subscribe, loadHistory, onlyCached);
+            }
+
+            /// <summary>
+            /// An overlay's bar store: the session's series of the instrument in the request's
+            /// time frame (live quotes when subscribe), its history loaded for the request.
+            /// </summary>
+            public static ChartHost Load(InstrumentDescription instrDescr, HistoryRequest request, global::Charting.UserSession session, bool subscribe)
+            {
+                ChartHost host = ChartHost.GetOrCreate(instrDescr, request.Options, session?.GetSubscriptionService(), subscribe, true, false);
+                host?.Reload(0, null, true, request);
+                return host;
+            }
+        }
+
+        extension(global::Charting.UserSession s)
+        {
+            /// <summary>
+            /// The session's quote cache: it subscribes the instruments the charts show and feeds
+            /// their bar stores (null without a connection or when the quotes come from elsewhere).
+            /// </summary>
+            public TradeHistory.QuoteCache GetSubscriptionService() { return s.DCache?.QuoteSource as TradeHistory.QuoteCache; }
         }
 
         extension(TradeHistory.QuoteCache q)

@@ -2515,6 +2515,7 @@ namespace Charting
         public CashItemSettings settings => Settings;
         public CashItemSettings Scale => Settings;
         public CashItemSettings PriceScale => Settings;
+        public CashItemSettings SeriesColors => Settings;
         public CashItemSettings Transforms => Settings;
         protected internal BarInfoList ProfileData;
         public BarInfoList Bars => ProfileData;

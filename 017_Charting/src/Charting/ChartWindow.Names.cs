@@ -35,6 +35,8 @@ namespace Charting
         public AutoscaleChoice ChartControl => AutoscaleOptions;
         /// <summary>The window shows values in the main series' scale presentation (the main window).</summary>
         public bool numbersPresentation => IsMainWindow;
+        /// <summary>The window whose values follow the series' price scale (its mode and converters): the main window.</summary>
+        public bool RightWindow => IsMainWindow;
         /// <summary>The window's renderers (hashed name; the layout adds to it, the data box looks through it).</summary>
         public List<ChartIndicatorBase> fhu => Renderers;
         /// <summary>The width of the price axis at the window's right edge (hashed name).</summary>

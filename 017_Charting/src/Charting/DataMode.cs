@@ -45,9 +45,11 @@ namespace Charting
         // The scale switches' name of the plain scale (LevelsTool, VerticalLinesTool, PriceRangeMeasure,
         // VisualTradingChartTool test the scale's mode against it): the mode the scale reports.
         Normal = Regular,
-        Open = 30,
-        High = 31,
-        Low = 32,
+        // The seasonality's names of the scale modes it converts its values with: plain,
+        // logarithmic, percent (the order of the three strgBarPriceType names).
+        Open = Regular,
+        High = Logarithmic,
+        Low = Relative,
         DEFAULT = 33,
         Spread = Relative,
         Yield = Logarithmic,

@@ -47,6 +47,8 @@ namespace Charting
         /// Series is the chart's main ChartSeries2, its Settings the series settings).
         /// </summary>
         public AdvancedChartRenderer ess => SeriesRenderer;
+        /// <summary>The series renderer the drawing is for (the indicators renderer points a copy at each overlay's).</summary>
+        public AdvancedChartRenderer Series { get { return SeriesRenderer; } set { SeriesRenderer = value; } }
         public AdvancedChartRenderer MainSeries => SeriesRenderer;
         public AdvancedChartRenderer mainItem => SeriesRenderer;
         public AdvancedChartRenderer mainSeries => SeriesRenderer;

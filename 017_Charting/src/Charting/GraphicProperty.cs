@@ -3,6 +3,10 @@ using System;
 using System.Drawing;
 using LorbeVik.Cache.Instruments;
 using SeriesPanel = Charting.IPeriodLimited;
+// The overlay's scale is a price scale of its own instrument; its series settings are the chart's
+// series settings (CashItemSettings) made from the chart's model.
+using DataSourceKind = Charting.WindowType;
+using CashSettings = Charting.CashItemSettings;
 
 /// <summary>
 /// Типовой класс инструмента на графике (самого графика) с его свойствами
@@ -23,6 +27,12 @@ namespace Charting
         public Brush LabelColor => LineBrush;
         public int PriceType => HistoryType;
         public IInstrument Symbol => instrumentCache;
+        /// <summary>
+        /// The overlay draws on a scale of its own (the chart saves it as SeparateScale): the
+        /// indicators renderer keeps its range apart from the main chart's and out of the main
+        /// autoscale, and puts its price label on its own axis.
+        /// </summary>
+        public bool IsToolTip => IsActive;
         public bool IsHovered { get; set; }
 
         /// <summary>
@@ -209,15 +219,18 @@ namespace Charting
         public bool IsVisible { get; set; }
         protected internal int scale;
         protected internal SubWindow seriesHost;
-        public CashItemSettings Settings { get; set; }
+        public CashItemSettings Settings { get { return settingsProxy; } set { settingsProxy = value; } }
         public bool ShowMarker { get; set; }
-        public ChartWindow Window { get; set; }
+        /// <summary>The overlay's own window (its sub-window, where its series and price scale live).</summary>
+        public SubWindow Window => seriesHost;
 
         #endregion
 
         #region Fields the code above uses
 
         protected internal Trading.Orders.IInstrument instrumentCache;
+        /// <summary>The overlay's series settings (scale mode and converters), made from the chart's model.</summary>
+        protected internal CashItemSettings settingsProxy;
 
         #endregion
     }

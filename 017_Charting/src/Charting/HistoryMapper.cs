@@ -4,15 +4,16 @@ namespace Charting
 {
     /// <summary>
     /// The chart's history mode (which prices its bars are built from) and the server's history
-    /// type of a request: 0 bid, 1 ask, 4 trades, 1000 the middle of bid and ask; the default and
-    /// automatic modes take the instrument's default.
+    /// type of a request, as the bars are built from them (Charting3.BaseInterval.ApplyMessage):
+    /// 1 bid, 1000 ask, 4 trades, 1001 the middle of bid and ask; the default and automatic modes
+    /// take the instrument's default.
     /// </summary>
     public static class HistoryMapper
     {
-        public const int Bid = 0;
-        public const int Ask = 1;
+        public const int Bid = 1;
+        public const int Ask = 1000;
         public const int Trades = 4;
-        public const int BidAskMiddle = 1000;
+        public const int BidAskMiddle = 1001;
 
         public static int GetHistoryType(ChartSeriesKind mode, IInstrument instrument)
         {
@@ -30,6 +31,15 @@ namespace Charting
                 default:
                     return instrument != null ? instrument.DefaultChartHistoryType : Bid;
             }
+        }
+
+        /// <summary>
+        /// The price a visual order or alert placed on the chart refers to: the chart's history
+        /// type (InstrumentAlert reads 1 as the bid, 1000 as the ask, any other as the last price).
+        /// </summary>
+        public static int GetVisualTradingType(ChartSeriesKind mode, IInstrument instrument)
+        {
+            return GetHistoryType(mode, instrument);
         }
 
         public static int ToDataType(ChartSeriesKind mode, IInstrument instrument)

@@ -68,20 +68,20 @@ namespace Charting {
             // The value converter applies only in the main window, where cnd is 0. Sub-windows
             // plot raw indicator values.
             ValueConverter converter = cnd == 0 ? mqWindowParams.Settings?.ActiveConverter : null;
-            if (indicatorModule.__n1699433869c15bf2b11ee40e.__n61255ee82a64515442a5b8f9()) {
+            if (indicatorModule.BarStamps.Graphics.HasElements) {
                 DrawCustomMarks(gr, window, cashItemSeries, converter, mqWindowParams);
             }
             // Each of these entries pairs two buffers, [0] and [1]. The band between them is
             // filled bar by bar, shifted by the entry's index delta and value offset.
             foreach (
-                __n0908984526987eec96e00687.__nc17d429b0f739e3857310529 shadow in indicatorModule.__n986a14532dd6f68be9ae1d99().Values) {
-                int indicatorDeltaIndex = shadow.__ne650944ef606514ef1b2fda0();
-                double shadowShift = shadow.__n0762b9d56d799d4109eeba3e();
-                int colorInt = shadow.__n3614387c41de3928f93c8ad0();
-                int colorBgInt = shadow.__n9324ee5b3a0c4ea18dff203c();
+                Indicators.TwoLineSeries shadow in indicatorModule.Clouds.Values) {
+                int indicatorDeltaIndex = shadow.Capacity;
+                double shadowShift = shadow.Weight;
+                int colorInt = shadow.FirstLineColor;
+                int colorBgInt = shadow.SecondLineColor;
                 Color colorShadow = Color.Transparent;
                 Color colorBgShadow = Color.Transparent;
-                int width = shadow.__ned5f8227c41acaa2c4be9214();
+                int width = shadow.GradientMethod;
                 // A band gets colors only when both color ints are non-zero. A zero in either
                 // leaves the band transparent, and bShowShadow skips it.
                 if (colorInt != 0 && colorBgInt != 0) {
@@ -138,7 +138,7 @@ namespace Charting {
                         if (bShowShadow) {
                             double topLeft = window.fie.__n79042287831d5148e29f7352(currentValBg2);
                             double topLeft2 = window.fie.__n79042287831d5148e29f7352(prevValBg2);
-                            ae.cl.ank(gr, rightSide, rightSide2, left, left2, topLeft, topLeft2, colorShadow,
+                            DrawGradientFill(gr, rightSide, rightSide2, left, left2, topLeft, topLeft2, colorShadow,
                                       colorBgShadow, width);
                         }
                     }
@@ -149,10 +149,10 @@ namespace Charting {
             // connected steps, and anything else as a curve.
             for (int i = 0; i < indicatorModule.LinesCount; i++) {
                 if (indicatorModule.ShowLines[i]) {
-                    AppHost.__n405a86561966ba089d79090c newsItemsArray = indicatorModule[i] as AppHost.__n405a86561966ba089d79090c;
+                    TradeHistory.VectorBase newsItemsArray = indicatorModule[i] as TradeHistory.VectorBase;
                     // Buffers of this type can be shifted by a number of bars. Bar positions are
                     // offset by this delta before they are looked up in the series.
-                    int baseItemsDeltaIndex = newsItemsArray != null ? newsItemsArray.__nc1b8f95fc0f1ca6acecb436c() : 0;
+                    int baseItemsDeltaIndex = newsItemsArray != null ? newsItemsArray.Offset : 0;
                     int startIndex = indicatorModule.BeginLineIndex[i];
                     int lineType = indicatorModule.LineStyles[i];
                     double emptyValue = indicatorModule.EmptyIndicatorValue[i];
@@ -168,8 +168,8 @@ namespace Charting {
                             int width = Math.Min(tickSize,
                                                  indicatorModule.LineWidths[i] + (cnf ? 1 : 0));
                             int penStyle = indicatorModule.__naf4717f091e39be7f6adf56c[i];
-                            __n0908984526987eec96e00687.__n44c256b6202cb26dab11edf6 barsColorGradientProc =
-                                indicatorModule.__n5813d01ed0165bd6ddbd2edc[i];
+                            CommonVectorStorage barsColorGradientProc =
+                                new LineMarkerColors(indicatorModule.Lines[i]);
                             int max = window.fhi;
                             int min = (int) (window.fhi - window.VisibleBarCount);
                             double xFirst = window.ClientRectangle.Right - window.fhk;
@@ -207,10 +207,10 @@ namespace Charting {
                                 // A per-bar gradient color is used when it exists for this index
                                 // and is not Empty. Otherwise the line color is used.
                                 Pen pen = new Pen((index >= 0 && barsColorGradientProc != null &&
-                                                   index < barsColorGradientProc.__n24b1a91fe3d81b95e078b169() &&
-                                                   barsColorGradientProc.__nf77f9a998f32cec01ce7cf18(index) !=
+                                                   index < barsColorGradientProc.GetCount() &&
+                                                   barsColorGradientProc.GetColor(index) !=
                                                    Color.Empty)
-                                                      ? barsColorGradientProc.__nf77f9a998f32cec01ce7cf18(index)
+                                                      ? barsColorGradientProc.GetColor(index)
                                                       : color, width);
                                 if (penStyle >= 0) {
                                     com.TalnoNor.Trading.util.Utils.__n66fb7215b9c86894b0b5526a(pen, penStyle);
@@ -240,8 +240,8 @@ namespace Charting {
                             int max = Math.Min(window.fhi, cashItemSeries.Count + baseItemsDeltaIndex - 1);
                             int min = (int) (window.fhi - window.VisibleBarCount);
                             double halfTickSize = window.fhk / 2;
-                            __n0908984526987eec96e00687.__n44c256b6202cb26dab11edf6 barsColorGradientProc =
-                                indicatorModule.__n5813d01ed0165bd6ddbd2edc[i];
+                            CommonVectorStorage barsColorGradientProc =
+                                new LineMarkerColors(indicatorModule.Lines[i]);
                             for (int i1 = max; i1 >= min; i1--) {
                                 int index = cashItemSeries.GetIndex(i1 - baseItemsDeltaIndex, CompareMode.Exact);
                                 if (index < startIndex || index == -1) {
@@ -258,7 +258,7 @@ namespace Charting {
                                 line.gcq[0][1] = y;
                                 // Here the gradient source is used without a null check, unlike
                                 // types 7 and default. This means type 8 needs one.
-                                Color gradienColor = barsColorGradientProc.__nf77f9a998f32cec01ce7cf18(index);
+                                Color gradienColor = barsColorGradientProc.GetColor(index);
                                 line.Color = (gradienColor != Color.Empty)
                                                  ? gradienColor
                                                  : Color.FromArgb(indicatorModule.LineColors[i]);
@@ -329,7 +329,7 @@ namespace Charting {
                             AdvancedChartBaseIndicatorRenderer.DrawCurve(gr, indicatorModule[i], cnf, window, cnd != 0, cashItemSeries, startIndex, emptyValue,
                                    indicatorModule.LineWidths[i],
                                    indicatorModule.LineColors[i], lineType, true,
-                                   indicatorModule.__nddd68959fe99edca475e453f[i], indicatorModule.__n5813d01ed0165bd6ddbd2edc[i],
+                                   indicatorModule.__nddd68959fe99edca475e453f[i], new LineMarkerColors(indicatorModule.Lines[i]),
                                    converter);
                             gr.SmoothingMode = oldSm; 
                             if (indicatorModule.__ncdedaf6b3e5e4e5865db343e[i]) {
@@ -346,8 +346,8 @@ namespace Charting {
 
         private void DrawCustomMarks(Graphics gr, ChartWindow window, ChartSeries2 cashItemSeries, ValueConverter converter,
                                   DrawParams drawParams) {
-            __n0908984526987eec96e00687.__nda7f33b882c198137d1d77a2 bLscData =
-                indicatorModule.__n1699433869c15bf2b11ee40e;
+            Indicators.ChartGraphics bLscData =
+                indicatorModule.BarStamps.Graphics;
             // These use the same right-to-left bar walk as Draw. Here xFirst is the bar's left
             // edge, moved back one bar width after each bar.
             int max = window.fhi;
@@ -358,18 +358,18 @@ namespace Charting {
                 // Every mark list is looked up by the series index of the bar. Marks set on bars
                 // missing from this timeframe are not found.
                 int index = cashItemSeries.GetIndex(i, CompareMode.Exact);
-                __n0908984526987eec96e00687.__nb12c55cb80f1a147a6c94318 bLscDescr =
-                    bLscData.__n6c71c98084cfeb6faf3ac203(index);
-                List<__n0908984526987eec96e00687.__n5e61a48a6bed8ab305b7e558> plateshItems =
-                    bLscData.__n55e75382af733add6e133a46(index);
-                List<__n0908984526987eec96e00687.__ndfc3fb8dd3f417c0f774c159> labelsItems =
-                    bLscData.__nc608ff06c038174673e881ac(index);
-                List<__n0908984526987eec96e00687.__n893178b28f9809d5c32051a6> imageItems =
-                    bLscData.__nb59e3935c37641a224fe7066(index);
-                List<__n0908984526987eec96e00687.__n214ca13bacfee53097348c79> txtPlateItems =
-                    bLscData.__n622a76ef401ce53782b5f8b3(index);
-                List<__n0908984526987eec96e00687.__n4b07c73f0a322b6a2b5c8fe1> lineItems =
-                    bLscData.__nc031626744ec60d006478e1e(index);
+                Indicators.BarColorPair bLscDescr =
+                    bLscData.GetBar(index);
+                List<Indicators.PrimitiveFigureMarker> plateshItems =
+                    bLscData.GetFigures(index);
+                List<Indicators.PathMarker> labelsItems =
+                    bLscData.GetPaths(index);
+                List<Indicators.ImageMarker> imageItems =
+                    bLscData.GetImages(index);
+                List<Indicators.TextMarker> txtPlateItems =
+                    bLscData.GetTexts(index);
+                List<Indicators.LineMarker> lineItems =
+                    bLscData.GetLines(index);
                 if (bLscDescr != null) {
                     Charting3.ChartHost cashItemPseudo = cashItemSeries.CashItem;
                     double open = cashItemPseudo[index, com.TalnoNor.Trading.cash.PriceType.Open];
@@ -378,14 +378,14 @@ namespace Charting {
                     double low = cashItemPseudo[index, com.TalnoNor.Trading.cash.PriceType.High];
                     // The candle pens and brushes are replaced per bar from the mark's colors. The
                     // renderer keeps the last ones assigned.
-                    ohlcRenderer.dhw = ohlcRenderer.diu = ohlcRenderer.dit = new Pen(bLscDescr.__nf199adc5fe5eae7a4fcadef0);
-                    ohlcRenderer.dhz = ohlcRenderer.dhy = new Pen(bLscDescr.__nf199adc5fe5eae7a4fcadef0);
-                    ohlcRenderer.UpBrush = ohlcRenderer.DownBrush = new SolidBrush(bLscDescr.__ne755cde8a9dc0eda1043dcaf);
+                    ohlcRenderer.dhw = ohlcRenderer.diu = ohlcRenderer.dit = new Pen(bLscDescr.WickColor);
+                    ohlcRenderer.dhz = ohlcRenderer.dhy = new Pen(bLscDescr.WickColor);
+                    ohlcRenderer.UpBrush = ohlcRenderer.DownBrush = new SolidBrush(bLscDescr.BarColor);
                     ohlcRenderer.UpdateDrawContext(window, drawParams);
                     ohlcRenderer.DrawCandle(gr, window, xFirst, open, high, low, close);
                 }
                 if (plateshItems != null) {
-                    foreach (__n0908984526987eec96e00687.__n5e61a48a6bed8ab305b7e558 plateshItem in plateshItems) {
+                    foreach (Indicators.PrimitiveFigureMarker plateshItem in plateshItems) {
                         // The font is created lazily once, kept in a field and disposed in
                         // Dispose.
                         if (titleFont == null) {
@@ -393,20 +393,20 @@ namespace Charting {
                         }
                         // One brush is cached and recreated only when a plate's color differs from
                         // it, so repeated colors reuse it.
-                        if (titleBrush != null && plateshItem.__n23678201ae93645cc0a9d6ca != titleBrush.Color) {
+                        if (titleBrush != null && plateshItem.FigureColor != titleBrush.Color) {
                             titleBrush.Dispose();
                             titleBrush = null;
                         }
                         if (titleBrush == null) {
-                            titleBrush = new SolidBrush(plateshItem.__n23678201ae93645cc0a9d6ca);
+                            titleBrush = new SolidBrush(plateshItem.FigureColor);
                         }
                         if (index != -1) {
-                            double value = plateshItem.__n94b2ba1017db750750e2cd7e;
+                            double value = plateshItem.Value;
                             if (index >= 0 && Math.Abs(value) < Int32.MaxValue) {
                                 if (converter != null) {
                                     value = converter.__n4cd32d07bbc7153f194c1531(value);
                                 }
-                                string txt = plateshItem.__n8c693d864d1910a41160ad0c();
+                                string txt = plateshItem.GetSymbol();
                                 SizeF sf = gr.MeasureString(txt, titleFont);
                                 // Centres the text on the bar horizontally and on the value
                                 // vertically.
@@ -422,15 +422,15 @@ namespace Charting {
                     System.Drawing.Drawing2D.SmoothingMode sm = gr.SmoothingMode;
                     gr.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
                     foreach (
-                        __n0908984526987eec96e00687.__ndfc3fb8dd3f417c0f774c159 labelItem in labelsItems) {
-                        Pen labPen = new Pen(labelItem.__n23678201ae93645cc0a9d6ca, 2);
+                        Indicators.PathMarker labelItem in labelsItems) {
+                        Pen labPen = new Pen(labelItem.PathColor, 2);
 
-                        System.Drawing.Drawing2D.GraphicsPath path = labelItem.__n069f9620296eb086b50e0ff7;
+                        System.Drawing.Drawing2D.GraphicsPath path = labelItem.Path;
                         if (path != null) {
                             // The label path points are offsets from the bar's left edge and the
                             // value's y. They are shifted into chart coordinates before drawing.
                             PointF[] points = path.PathPoints;
-                            double value = labelItem.__n94b2ba1017db750750e2cd7e; 
+                            double value = labelItem.Value; 
                             if (index >= 0) {
                                 if (converter != null) {
                                     value = converter.__n4cd32d07bbc7153f194c1531(value);
@@ -452,9 +452,9 @@ namespace Charting {
                     gr.SmoothingMode = sm;
                 }
                 if (imageItems != null) {
-                    foreach (__n0908984526987eec96e00687.__n893178b28f9809d5c32051a6 imageItem in imageItems) {
-                        if (imageItem.__n9b113fc09abaaf76b8e8b6a5 != null) {
-                            double value = imageItem.__n94b2ba1017db750750e2cd7e; 
+                    foreach (Indicators.ImageMarker imageItem in imageItems) {
+                        if (imageItem.Image != null) {
+                            double value = imageItem.Value; 
                             if (index >= 0 && Math.Abs(value) < Int32.MaxValue) {
                                 if (converter != null) {
                                     value = converter.__n4cd32d07bbc7153f194c1531(value);
@@ -463,9 +463,9 @@ namespace Charting {
                                 // Centres the image on the bar horizontally. Its top edge sits at
                                 // the value.
                                 float nx = (float) (xFirst + halfTickSize -
-                                                    Math.Round((Double) (imageItem.__n9b113fc09abaaf76b8e8b6a5.Width / 2)));
+                                                    Math.Round((Double) (imageItem.Image.Width / 2)));
                                 float ny = (float) (window.fie.__n79042287831d5148e29f7352(value));
-                                gr.DrawImage(imageItem.__n9b113fc09abaaf76b8e8b6a5, new PointF(nx, ny)); 
+                                gr.DrawImage(imageItem.Image, new PointF(nx, ny)); 
                             }
                         }
                     }
@@ -473,13 +473,13 @@ namespace Charting {
 
                 if (txtPlateItems != null) {
                     foreach (
-                        __n0908984526987eec96e00687.__n214ca13bacfee53097348c79 txtPlateItem in
+                        Indicators.TextMarker txtPlateItem in
                             txtPlateItems) {
-                        string text = txtPlateItem.__n7b5240a600ea3986044107b7;
-                        double value = txtPlateItem.__n94b2ba1017db750750e2cd7e; 
-                        Font font = txtPlateItem.__n5a8088ca479097c9e6424b31;
-                        Color fgColor = txtPlateItem.__nf6412a04f2f2624264fd4831;
-                        Color bgColor = txtPlateItem.__n8ee44b0dd5ed648cd51197a8;
+                        string text = txtPlateItem.Text;
+                        double value = txtPlateItem.Value; 
+                        Font font = txtPlateItem.Font;
+                        Color fgColor = txtPlateItem.ForeColor;
+                        Color bgColor = txtPlateItem.BackColor;
 
                         if (index >= 0) {
                             if (converter != null) {
@@ -509,13 +509,13 @@ namespace Charting {
                 }
 
                 if (lineItems != null) {
-                    foreach (__n0908984526987eec96e00687.__n4b07c73f0a322b6a2b5c8fe1 lineItem in lineItems) {
+                    foreach (Indicators.LineMarker lineItem in lineItems) {
                         if (index >= 0) {
-                            double value = lineItem.__n94b2ba1017db750750e2cd7e;
+                            double value = lineItem.Value;
                             // NaN marks "no level" for a line item. Other values draw a horizontal
                             // line from the bar centre to the window's right edge.
                             if (!double.IsNaN(value)) {
-                                Pen labPen = new Pen(lineItem.__n23678201ae93645cc0a9d6ca, 2);
+                                Pen labPen = new Pen(lineItem.LineColor, 2);
                                 if (converter != null) {
                                     value = converter.__n4cd32d07bbc7153f194c1531(value);
                                 }
@@ -568,8 +568,8 @@ namespace Charting {
                 }
                 double emptyValue = indicatorModule.EmptyIndicatorValue[i];
                 double startPos = indicatorModule.BeginLineIndex[i];
-                AppHost.__n405a86561966ba089d79090c newsItemsArray = indicatorModule[i] as AppHost.__n405a86561966ba089d79090c;
-                int baseItemsDeltaIndex = newsItemsArray != null ? newsItemsArray.__nc1b8f95fc0f1ca6acecb436c() : 0;
+                TradeHistory.VectorBase newsItemsArray = indicatorModule[i] as TradeHistory.VectorBase;
+                int baseItemsDeltaIndex = newsItemsArray != null ? newsItemsArray.Offset : 0;
                 for (int j = max1; j >= min1; j--) {
                     int index = cashItemSeries.GetIndex(j - baseItemsDeltaIndex, CompareMode.Exact);
                     if (index == -1) {

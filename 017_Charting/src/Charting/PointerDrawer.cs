@@ -99,6 +99,9 @@ namespace Charting
             return amount * instrument.LotSize;
         }
 
+        /// <summary>An amount in lots as units, under the all-prices table's name (= ConvertAmount).</summary>
+        public static double ToVolume(IInstrument instrument, double amount, bool inUnits) { return ConvertAmount(instrument, amount, inUnits); }
+
         public static double FindRealInstrument(IInstrument instrument, double amount, bool inUnits) { return ConvertAmount(instrument, amount, inUnits); }
         public static double GetValueBySymbol(IInstrument instrument, double amount, bool inUnits) { return ConvertAmount(instrument, amount, inUnits); }
 

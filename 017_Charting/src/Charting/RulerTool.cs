@@ -114,7 +114,7 @@ namespace Charting
                             // Profit is computed for a fixed quantity of 10000 at volume 1.0,
                             // entering at the start price and exiting at the end price; only Item2
                             // of the result is used, and its sign is dropped below.
-                            decimal profit = (__n207e792794091da86ed3932c.cAYB.dgYB(new __n207e792794091da86ed3932c.dwYB(symbol, account, 10000, 1.0m, (decimal)startPrice, crossPrice, (decimal)endPrice, null, null, com.TalnoNor.Trading.util.Utils.__n8ec8bb1b7a871e549e80d81c)).Item2);
+                            decimal profit = (RiskCalculation.RiskCalculator.CalculatePriceRisk(new RiskCalculation.PriceRiskParams(symbol, account, 10000, 1.0m, (decimal)startPrice, crossPrice, (decimal)endPrice, null, null, com.TalnoNor.Trading.util.Utils.__n8ec8bb1b7a871e549e80d81c)).Item2);
 
                             profitText = drawParams.esr != null ? drawParams.esr.formatTruncatePrice((double)Math.Abs(profit)) : Math.Abs(profit).ToString("f2");
 

@@ -10,6 +10,8 @@ using com.TalnoNor.Trading.cash;
 using com.TalnoNor.Trading.util;
 using com.TalnoNor.Trading.AdvancedChartNamespace;
 using ChartItems;
+// The time frame's series kinds (SelectionKind) are the chart's own.
+using TimeIntervalUtils = global::Charting;
 
 namespace Charting
 {
@@ -213,7 +215,7 @@ namespace Charting
                     {
                     }
                 }
-                if (m_Chart.CurrentTimeFrame.GetActualDataTypeInWindow() != ChartDataType.Candles ||
+                if (m_Chart.CurrentTimeFrame.GetActualDataTypeInWindow() != ChartDataType.Default ||
                     m_Chart.CurrentTimeFrame.GetActualBaseSeriesTypeInWindow() != TimeIntervalUtils.SelectionKind.Bar ||
                     m_Chart.CurrentTimeFrame.GetPeriodMinutes() == 2011 ||
                     m_Chart.CurrentTimeFrame.GetPeriodMinutes() <= 0)

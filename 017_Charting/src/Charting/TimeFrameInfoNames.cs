@@ -59,6 +59,19 @@ namespace Charting
 
             public SelectionKind GetSelectionKind() { return t.GetKind(); }
 
+            /// <summary>The kind of bars the window draws (ChartDataType: plain bars, Renko, Kagi ...).</summary>
+            public ChartDataType GetActualDataTypeInWindow() { return t.ChartDataType; }
+
+            /// <summary>
+            /// The kind of series the window's bars are built from: Bar for plain time bars (a
+            /// standard series), else the study or tick kind GetKind gives.
+            /// </summary>
+            public SelectionKind GetActualBaseSeriesTypeInWindow()
+            {
+                SelectionKind kind = t.GetKind();
+                return kind == SelectionKind.Standard ? SelectionKind.Bar : kind;
+            }
+
             /// <summary>
             /// What the bars are made of: ticks (period 0), range bars (the range study or the
             /// period 2011 that stands for it), bars of a custom period (a multiple of 2011),

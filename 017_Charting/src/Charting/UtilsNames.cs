@@ -183,6 +183,7 @@ namespace Charting
             public static ProductType DefaultQuantityMode => ProductType.General;
             public static ProductType EmptyArgs => ProductType.General;
             public static ProductType NumberFormat => ProductType.General;
+            public static ProductType VolumeFormat => ProductType.General;
             public static ProductType SimpleChart => ProductType.General;
             public static ProductType __n8ec8bb1b7a871e549e80d81c => ProductType.General;
 

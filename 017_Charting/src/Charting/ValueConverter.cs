@@ -44,6 +44,7 @@ namespace Charting
         public double Forward(double originalValue) { return ToScale(originalValue); }
         public double GetScaledValue(double originalValue) { return ToScale(originalValue); }
         public double ToDisplay(double originalValue) { return ToScale(originalValue); }
+        public double SeriesValue(double originalValue) { return ToScale(originalValue); }
         public double FromPrice(double originalValue) { return ToScale(originalValue); }
         public double __n4cd32d07bbc7153f194c1531(double originalValue) { return ToScale(originalValue); }
         public double Reverse(double value) { return FromScale(value); }

@@ -653,7 +653,7 @@ namespace Charting
 					// negative delta can fail a "greater than" filter.
 					double filteredValue = (volumeMode == VolumeMode.ticks) ? Math.Abs(value) : value;
 					int lotSize = (chart != null && chart.CurrentInstrument != null) ? chart.CurrentInstrument.LotSize : (-1);
-					if (!Utils.MatchesFilter(filteredValue, filterValue, filterOperator, lotSize))
+					if (!Utils.IsCorrectValue(filteredValue, filterValue, filterOperator, lotSize))
 					{
 						continue;
 					}
@@ -964,7 +964,7 @@ namespace Charting
 			{
 				return null;
 			}
-			AppHost.DataCache dataCache = dataSource.Subscription.GetDataCache();
+			TradeHistory.DataCache2 dataCache = dataSource.Subscription.GetDataCache();
 			if (dataCache == null || dataCache.GetHistory() == null)
 			{
 				return null;
@@ -1080,7 +1080,7 @@ namespace Charting
 			GAIB result = null;
 			if (DataSource != null)
 			{
-				AppHost.QuoteSubscriptionService subscription = DataSource.Subscription;
+				TradeHistory.QuoteCache subscription = DataSource.Subscription;
 				if (((subscription != null) ? subscription.GetDataCache() : null) != null)
 				{
 					result = ((CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetCatalog()).GetByDescription(DataSource.GetDescription());

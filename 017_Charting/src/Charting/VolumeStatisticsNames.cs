@@ -67,6 +67,14 @@ namespace Charting
             public double GetVolumePercent(VolumeStatistics level) { return s.PercentOfVolume(level); }
             public double GetDeltaPercentOfTotal(VolumeStatistics level) { return s.DeltaPercentOfSameSign(level); }
 
+            /// <summary>
+            /// The trades larger than a custom size: how many there are in all, among the buys and
+            /// among the sells (the counts the custom percents above divide by the trade counts).
+            /// </summary>
+            public double GetCustomVolume(double amount) { return CountAbove(s.VolumesByPrice, amount); }
+            public double GetCustomBuyVolume(double amount) { return CountAbove(s.BuyVolumesByPrice, amount); }
+            public double GetCustomSellVolume(double amount) { return CountAbove(s.SellVolumesByPrice, amount); }
+
             // The all-prices table's names: the buy and sell shares, the shares of the trades above a size ("big"
             // trades), the open interest summed over the trades.
             public double GetBuyVolumePercent() { return s.BuyPercent; }
@@ -124,6 +132,24 @@ namespace Charting
         {
             lock (sizes)
                 return sizes.Count == 0 ? 0 : sizes.Keys.Max();
+        }
+
+        /// <summary>
+        /// Counts the trades whose size is above the amount (the size tallies are keyed by size), as
+        /// VolumeStatistics' own percent-above figures count them.
+        /// </summary>
+        private static double CountAbove(Dictionary<double, int> sizes, double amount)
+        {
+            int count = 0;
+            lock (sizes)
+            {
+                foreach (var item in sizes)
+                {
+                    if (item.Key > amount)
+                        count += item.Value;
+                }
+            }
+            return count;
         }
 
         private static VolumeStatistics LevelAt(VolumeStatistics s, double price)

@@ -10,5 +10,7 @@ namespace Charting
         NetMonitorWindow = 2,
         Main = 3,
         Indicator = 4,
+        /// <summary>The price scale of an overlay's own instrument.</summary>
+        Instrument = 5,
     }
 }

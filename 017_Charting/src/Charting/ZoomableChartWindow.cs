@@ -291,6 +291,9 @@ namespace Charting
         protected internal double cUnitPerPixelY;
         protected internal double gcMaxFloatX;
         protected internal double gcMinFloatX;
+        /// <summary>The visible part of the x range (what SetXRange sets), as the sub charts read it to follow this window.</summary>
+        public double minX => gcMinFloatX;
+        public double maxX => gcMaxFloatX;
         protected internal bool updatingOnlyY;
         /// <summary>The Y range of all the data (ResetScales), which bounds how far Y can be zoomed in.</summary>
         protected internal double totalMaxFloatY;

@@ -48,7 +48,7 @@ namespace Charting
                 // Each sub-window gets a cloned DrawParams, so its own Instrument and Series do
                 // not leak into the next item or the caller.
                 DrawParams newParams = (DrawParams)par.Clone();
-                newParams.Instrument = AdvChartItems[i].MainItem.Instrument;
+                newParams.Instrument = AdvChartItems[i].MainItem.Symbol;
                 newParams.Series = AdvChartItems[i].MainItem.Series;
 
                 if (AdvChartItems[i].MainItem.ShowPriceLabel && newParams.Instrument != null)
@@ -351,10 +351,10 @@ namespace Charting
                 var info = InfoItem.Series as ChartSeries2;
                 // No preview is drawn for profile charts or before a window, parameters and series
                 // are available.
-                if (window == null || par == null || info == null || chartPlot.MainSeries.BaseChartType == AdvancedChartDrawingType.Profile)
+                if (window == null || par == null || info == null || chartPlot.MainPriceRenderer.DrawingType == AdvancedChartDrawingType.Profile)
                     return;
 
-                InfoItem.BaseChartType = chartPlot.MainSeries.BaseChartType;
+                InfoItem.DrawingType = chartPlot.MainPriceRenderer.DrawingType;
 
                 int xPos;
 

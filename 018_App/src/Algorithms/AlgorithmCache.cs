@@ -219,5 +219,12 @@ namespace Algorithms
         public void AttachAlgorithmMessageProcessor(IMessageHandler subscriber, long algorithmId) => Subscribe(subscriber, algorithmId);
 
         public void DetachAlgorithmMessageProcessor(IMessageHandler subscriber, long algorithmId) => Unsubscribe(subscriber, algorithmId);
+
+        // The high/low list's names of the same.
+        public List<AlgorithmInfo> GetItems(AlgorithmType algorithmType) => GetAlgorithmsByType(algorithmType);
+
+        public void AddPanel(IMessageHandler subscriber, long algorithmId) => Subscribe(subscriber, algorithmId);
+
+        public void RemovePanel(IMessageHandler subscriber, long algorithmId) => Unsubscribe(subscriber, algorithmId);
     }
 }

@@ -38,6 +38,11 @@ namespace Algorithms
 
         public List<AlgorithmDataRange> GetDataRanges() => DataRanges;
 
+        /// <summary>The high/low list's names: the algorithm's id (its subscription key) and its routes.</summary>
+        public long Algorithm => Id;
+
+        public List<int> Routes() => RouteIds;
+
         public AlgorithmInfo(long AlgorithmId, AlgorithmType AlgorithmType, string AlgorithmName, AlgorithmStatus AlgorithmStatus)
         {
             Id = AlgorithmId;

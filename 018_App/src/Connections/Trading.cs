@@ -43,7 +43,7 @@ namespace Connections
     /// Base of every request and reply sent between terminal and server. Each subclass fixes its
     /// Code, which picks the message kind, and the properties below are common to all of them.
     /// </summary>
-    public abstract class TerminalMessage
+    public abstract partial class TerminalMessage
     {
         /// <summary>
         /// Команда запроса

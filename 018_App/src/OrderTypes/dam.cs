@@ -336,6 +336,16 @@ namespace com.TalnoNor.Trading.cache
 			}
 			return GetCrossPrice(instrument.Exp2, assetName, side == 10000 ? AlertLevel.Bid : AlertLevel.Ask);
 		}
+		/// <summary>
+		/// The rate from a currency to the cache's base currency for a position of that side, as
+		/// GetCrossPriceForPositionType reads it (a long position, side 10000, at the bid table's rate, a
+		/// short one at the ask table's). The instrument's cross-rate mode and key are not used: the
+		/// tables hold one rate a currency pair and side.
+		/// </summary>
+		public double GetCrossPrice(string exp1, int side, global::Trading.Orders.CrossRateMode mode, CrossRateKey key)
+		{
+			return GetCrossPrice(exp1, dataCache.BaseCurrency, side == 10000 ? AlertLevel.Bid : AlertLevel.Ask);
+		}
 		private Dictionary<string, double> GetCrossRatesStorage(AlertLevel crosstype)
 		{
 			switch (crosstype)

@@ -846,6 +846,19 @@ namespace Reports
 
         Dictionary<string, OmnibusStatement> IReportService.GetAccountValues(List<string> omnibusAccounts) => GetOmnibusStatements(omnibusAccounts);
 
+        // The panels' names: a report by its id or key, the trades and the order book of a period.
+        public AllowedReport GetReport(int reportType) => FindReportById(reportType);
+
+        public AllowedReport GetReportByName(string reportType) => FindReportByKey(reportType);
+
+        public AllowedReport GetReportByKey(string reportType) => FindReportByKey(reportType);
+
+        public AllowedReport GetReportInfo(string reportType) => FindReportByKey(reportType);
+
+        public bool RequestTrades(DateTime startTime, DateTime endTime, WaitCallback callback) => GetNewTrades(startTime, endTime, callback);
+
+        public bool LoadOrderHistory(DateTime startTime, DateTime endTime, WaitCallback callback) => GetOrderBook(startTime, endTime, callback);
+
         #endregion
     }
 }

@@ -646,7 +646,7 @@ namespace TradeHistory
 				}
 				if (this.appliedRules.ContainsKey("BRANDING_VISIBLE_INSTRUMENT_LOGO"))
 				{
-					Utils.ConfirmOnModify = new bool?(this.appliedRules["BRANDING_VISIBLE_INSTRUMENT_LOGO"].ToString() == "1");
+					Utils.ShowInstrumentLogos = new bool?(this.appliedRules["BRANDING_VISIBLE_INSTRUMENT_LOGO"].ToString() == "1");
 				}
 			}
 			catch (Exception ex)

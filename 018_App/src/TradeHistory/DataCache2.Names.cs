@@ -130,6 +130,14 @@ namespace TradeHistory
 		public User GetActiveUser() { return GetCurrentUser(); }
 		public com.TalnoNor.Trading.cache.Account FindAccount(string id) { return AccountCache?.FindAccount(id); }
 
+		/// <summary>The connection's portfolio manager: its portfolio-management cache (= DepthCache).</summary>
+		public App.Portfolio.PortfolioCache GetPortfolioManager() { return DepthCache; }
+
+		/// <summary>The connection's report store (the reports the user may run, the trades and order-book reports) under the panels' names.</summary>
+		public Reports.ReportCache GetReportManager() { return reportService; }
+		public Reports.ReportCache Allowed() { return reportService; }
+		public Reports.ReportCache GetReportsCache() { return reportService; }
+
 		/// <summary>
 		/// The connection (session) the data cache talks to the server through; null while not
 		/// connected.

@@ -99,5 +99,10 @@ namespace TradeHistory
 		void RemoveStopLossAddedHandler(Action<DataCache2, Position2> handler);
 		void AddStopLossRemovedHandler(Action<DataCache2, Position2> handler);
 		void RemoveStopLossRemovedHandler(Action<DataCache2, Position2> handler);
+		/// <summary>
+		/// The working (active) orders of the instrument in the account of that id, as the "cancel last" / "cancel all"
+		/// commands of the trading panels cancel them.
+		/// </summary>
+		List<ProtectiveOrder> GetMarketPositions(IInstrument instrument, string accountId);
 	}
 }

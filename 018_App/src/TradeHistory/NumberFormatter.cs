@@ -6,7 +6,7 @@ namespace TradeHistory
 	/// <summary>
 	/// formats report values
 	/// </summary>
-	public class NumberFormatter
+	public partial class NumberFormatter
 	{
 		/// string format for double values
 		public static string format = "N";

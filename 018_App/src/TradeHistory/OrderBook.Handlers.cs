@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using OrderTypes;
 
 namespace TradeHistory
@@ -31,5 +33,8 @@ namespace TradeHistory
 		public void RemoveStopLossAddedHandler(Action<DataCache2, Position2> handler) => Handlers.RemoveStopLossAdded(handler);
 		public void AddStopLossRemovedHandler(Action<DataCache2, Position2> handler) => Handlers.AddStopLossRemoved(handler);
 		public void RemoveStopLossRemovedHandler(Action<DataCache2, Position2> handler) => Handlers.RemoveStopLossRemoved(handler);
+
+		/// <summary>The working orders of the instrument in the account of that id, from every connection's book.</summary>
+		public List<ProtectiveOrder> GetMarketPositions(IInstrument instrument, string accountId) => Books.SelectMany(b => b.GetMarketPositions(instrument, accountId)).ToList();
 	}
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using OrderTypes;
 
 namespace TradeHistory
@@ -32,5 +33,8 @@ namespace TradeHistory
 		public void RemoveStopLossAddedHandler(Action<DataCache2, Position2> handler) => Handlers.RemoveStopLossAdded(handler);
 		public void AddStopLossRemovedHandler(Action<DataCache2, Position2> handler) => Handlers.AddStopLossRemoved(handler);
 		public void RemoveStopLossRemovedHandler(Action<DataCache2, Position2> handler) => Handlers.RemoveStopLossRemoved(handler);
+
+		/// <summary>The working orders of the instrument in the account of that id (= GetOrdersFor(instrument, accountNumber)).</summary>
+		public List<ProtectiveOrder> GetMarketPositions(IInstrument instrument, string accountId) => GetOrdersFor(instrument, accountId);
 	}
 }

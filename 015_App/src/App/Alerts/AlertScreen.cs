@@ -1421,7 +1421,7 @@ namespace App.Alerts
             cancelButton.TooltipDirection = TooltipDirection2.Up;
             cancelButton.Click += OnCancelClick;
 
-            applyButton.Style = AdvancedButtonStyle.Green;
+            applyButton.Style = AdvancedButtonStyle.Buy;
             applyButton.Checked = false;
             applyButton.DialogResult = DialogResult.None;
             applyButton.Group = null;

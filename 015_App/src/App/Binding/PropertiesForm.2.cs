@@ -3,6 +3,7 @@ using com.TalnoNor.Trading.util;
 using System;
 using System.Linq;
 using System.Windows.Forms;
+using DecimalValue = Charting.PriceOffset;
 
 namespace App.Binding
 {
@@ -59,7 +60,7 @@ namespace App.Binding
 			case AppPaths.FieldType.DecimalNumeric:
 				try
 				{
-					AdvancedNumeric.SetNumericValue(((Forms2.NumericWrapper)control).Numeric, ((AppPaths.DecimalValue)prop.GetValue()).ToDecimal());
+					AdvancedNumeric.SetNumericValue(((Forms2.NumericWrapper)control).Numeric, ((DecimalValue)prop.GetValue()).ToDecimal());
 				}
 				catch (Exception ex2)
 				{

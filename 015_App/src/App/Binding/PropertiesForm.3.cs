@@ -29,6 +29,11 @@ using ColorEditor = OrderEntry2.ColorButton;
 using OqEditor = AccountSelection.FontSelector;
 using DateTimeFormatKind = Charting.PropertyKindB;
 using TimeFrameInfo = Charting3.TimeFrameInfo;
+using AtgoValue = Charting.ColorPair;
+using DecimalValue = Charting.PriceOffset;
+using ListEntry = Charting.NamedFlag;
+using ToggleHost = App.Actions.ToggleHost;
+using DoubleValue = BrokerModels.DoubleValue;
 using LoginTestEditor = OrderEntry.ConnectionTester;
 using LoginTestOptions = OrderEntry.TestConnectionHandler;
 

@@ -25,6 +25,8 @@ using TimeFrames;
 using ColorEditor = OrderEntry2.ColorButton;
 using OqEditor = AccountSelection.FontSelector;
 using TimeFrameInfo = Charting3.TimeFrameInfo;
+using DecimalValue = Charting.PriceOffset;
+using ListEntry = Charting.NamedFlag;
 
 namespace App.Binding
 {

@@ -30,5 +30,13 @@ namespace App.Binding
         private QuickTable groupTable;
         private AdvancedControls.AdvancedPanel categoriesPanel;
         private AdvancedControls.AdvancedPanel buttonsPanel;
+        /// <summary>The menu strip of the form's caption (drawn with the themed menu renderer).</summary>
+        private MenuStrip menuStrip;
+        /// <summary>The scrolling area the editors of the shown category are built in.</summary>
+        private Forms2.ScrollablePanel contentPanel;
+        /// <summary>The hotkeys page, while the hotkeys category has been shown.</summary>
+        private AccountSelection.HotkeyManager hotkeysPanel;
+        /// <summary>The category button whose settings are shown.</summary>
+        private CategoryButton selectedCategoryButton;
     }
 }

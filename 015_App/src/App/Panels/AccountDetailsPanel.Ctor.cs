@@ -29,5 +29,14 @@ namespace App.Panels
 
         /// <summary>The settings the rows are formatted with: the ones given to the base constructor.</summary>
         private SessionSettings mQuoteSettings => anyk;
+
+        /// <summary>
+        /// The account's asset balances were built anew (the account raises it with itself): the values are
+        /// refreshed as for a reinit of the selected asset's balance, or of any when the panel follows every asset.
+        /// </summary>
+        private void OnAssetBalanceReinitialized(com.TalnoNor.Trading.cache.Account account)
+        {
+            OnAssetBalanceReinitialized(SelectedAsset == null ? null : account.GetAssetBalanceByName(SelectedAsset.Name)?.Asset);
+        }
     }
 }

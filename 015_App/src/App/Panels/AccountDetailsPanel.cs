@@ -834,11 +834,11 @@ namespace App.Panels {
 
                     foreach (AccountRow assetBalanceItem in assetBalanceItems)
                     {
-                        // Only Invested accounts switch to another asset's balance. Other accounts
+                        // Only multi-asset accounts switch to another asset's balance. Other accounts
                         // keep their current balance.
-                        if (assetBalanceItem.currentAccount.AccountType == AccountType.Invested)
+                        if (assetBalanceItem.currentAccount.AccountType == AccountType.MultiAsset)
                         {
-                            AssetBalance assetBalance = asset != null && assetBalanceItem.currentAccount.AccountType == AccountType.Invested ? assetBalanceItem.currentAccount.GetAssetBalanceByName(asset.Name) : assetBalanceItem.currentAssetBalance;
+                            AssetBalance assetBalance = asset != null && assetBalanceItem.currentAccount.AccountType == AccountType.MultiAsset ? assetBalanceItem.currentAccount.GetAssetBalanceByName(asset.Name) : assetBalanceItem.currentAssetBalance;
                             assetBalanceItem.currentAssetBalance = assetBalance;
                             assetBalanceItem.currentAsset = assetBalance.Asset;
                         }
@@ -1632,7 +1632,7 @@ namespace App.Panels {
                             continue;
                         }
 
-                        if (ind == AccountValueId.MarginDeficiency && assetItem.currentAccount.AccountType != AccountType.Invested)
+                        if (ind == AccountValueId.MarginDeficiency && assetItem.currentAccount.AccountType != AccountType.MultiAsset)
                         {
                             continue;
                         }

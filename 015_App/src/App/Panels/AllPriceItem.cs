@@ -7,6 +7,8 @@ using ITableItem2;
 using Parties;
 using com.TalnoNor.Trading.util;
 using PriceLevelInfo = Charting3.VolumeStatistics;
+// The big-trade sizes are entered in lots and compared in units (the chart's amount conversion).
+using VolumeUnits = Charting.PointerDrawer;
 
 namespace App.Panels
 {

@@ -306,5 +306,22 @@ namespace App.Panels
         {
             get { return this; }
         }
+
+        /// <summary>
+        /// The workspace's layout changed (the panel showed or hid a strip of its own): = the dock manager's
+        /// LayoutChanged, so the workspace is marked modified and saved with it.
+        /// </summary>
+        protected bool LayoutChanged
+        {
+            get { return Application2.DockManager.LayoutChanged; }
+            set { Application2.DockManager.LayoutChanged = value; }
+        }
+
+        /// <summary>The smallest size the panel's window takes (= MinimumSize; the portfolio instruments panel sets it).</summary>
+        protected System.Drawing.Size minSize
+        {
+            get { return MinimumSize; }
+            set { MinimumSize = value; }
+        }
     }
 }

@@ -11,6 +11,7 @@ using com.TalnoNor.Trading;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.util;
 using LorbeVik.Cache.Instruments;
+using LoadState = FormActivation.PanelState;
 
 namespace App.Panels
 {

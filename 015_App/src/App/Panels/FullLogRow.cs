@@ -3,7 +3,7 @@ using AccountSelection;
 
 namespace App.Panels
 {
-	internal partial class FullLogRow : Accounts.TableItemBase, ITableItem2.ITableItem, __n0d83db6a3c145660abe44715.__n05c789610213d00b1127957a
+	internal partial class FullLogRow : Accounts.TableItemBase, ITableItem2.ITableItem, Serialization.IJsonExportable
 	{
 		public string ItemId
 		{
@@ -13,7 +13,7 @@ namespace App.Panels
 			}
 		}
 
-		public FullLogRow(__n652af8f58c2f05272c488746.__n1c375a3dfe13cb20712a996e info)
+		public FullLogRow(App.Content2.MessageRecord info)
 			: base(null)
 		{
 			// The counter is static and never reset, so ids stay unique across all rows made in
@@ -59,35 +59,35 @@ namespace App.Panels
 				switch (column)
 				{
 				case 0:
-					return wut.__n3732ce379967d0a80b4d41dd;
+					return wut.Timestamp;
 				case 1:
 					// Shows the name and then its numeric value in brackets, so a value with no
 					// name can still be read.
-					return OffsetMode.__nfe9fc4995f91eb13a6643f26.__n06f9115c15b9a2c92d4f888c(wut.__nc5b12e11772e5bc5ed500b88) + " (" + ((int)wut.__nc5b12e11772e5bc5ed500b88).ToString() + ")";
+					return GetMessageName(wut.Code) + " (" + ((int)wut.Code).ToString() + ")";
 				case 2:
-					return wut.__n2e6dceb6c0aa9e400234d3b5.ToString();
+					return wut.Payload.ToString();
 				case 3:
-					return wut.__nf219515f3f057f72e207af8e;
+					return wut.Address;
 				case 4:
-					return wut.__n23c1086b244d289abaedf203;
+					return wut.Session;
 				case 5:
-					return wut.__n8f0897eaf693325aec66f7df.ToString();
+					return wut.Side.ToString();
 				case 6:
-					return wut.__n2e6dceb6c0aa9e400234d3b5.ToStringView();
+					return wut.Payload.ToStringView();
 				case 7:
 					{
 						string text = "";
 						// Bit 1 is Quote, bit 2 Trade and bit 4 History; several can be set, so a
 						// value of 5 gives "Quote;History;".
-						if (((int)wut.__nc8b13d0b1ec282d3bfb9839a & 1) > 0)
+						if (((int)wut.Mode & 1) > 0)
 						{
 							text += "Quote;";
 						}
-						if (((int)wut.__nc8b13d0b1ec282d3bfb9839a & 2) > 0)
+						if (((int)wut.Mode & 2) > 0)
 						{
 							text += "Trade;";
 						}
-						if (((int)wut.__nc8b13d0b1ec282d3bfb9839a & 4) > 0)
+						if (((int)wut.Mode & 4) > 0)
 						{
 							text += "History;";
 						}
@@ -99,7 +99,7 @@ namespace App.Panels
 						return text;
 					}
 				case 8:
-					return wut.__nb4423d8dd23c9c5c8b2fce91();
+					return wut.Id;
 				default:
 					return "";
 				}
@@ -120,8 +120,8 @@ namespace App.Panels
 			{
 				// Column 0 shows the time converted through the account date cache first, then the
 				// raw stored time in brackets.
-				string text = __nd8ec69af05bf91849c8afed7.DateFormatter.__nbadb628f5ede346e70c3451c(wut.__n3732ce379967d0a80b4d41dd, Core2.AppContext.AppSession().AccountData.DCache).ToString("HH:mm:ss.fffffff");
-				string text2 = wut.__n3732ce379967d0a80b4d41dd.ToString("HH:mm:ss.fffffff");
+				string text = Core2.AppContext.AppSession().CurrentSessionSettings.ToLocalTime(wut.Timestamp, Core2.AppContext.AppSession().AccountData.DCache).ToString("HH:mm:ss.fffffff");
+				string text2 = wut.Timestamp.ToString("HH:mm:ss.fffffff");
 				return text + " (" + text2 + ")";
 			}
 			if (value == null)

@@ -24,6 +24,7 @@ using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.util;
 using com.TalnoNor.Trading.Util.FullLogs;
 using ComboItem = com.TalnoNor.Trading.util.Utils.ComboItem;
+using RawMessage = App.Content2.MessageRecord;
 
 namespace App.Panels
 {

@@ -27,6 +27,10 @@ using com.TalnoNor.Trading.Util.FullLogs;
 using ComboItem = com.TalnoNor.Trading.util.Utils.ComboItem;
 using ConditionOperator = OrderTypes.ComparisonOperator;
 using ConditionGroup = OrderTypes.ConditionGroup;
+using RawMessage = App.Content2.MessageRecord;
+using MessagesRepository = App.Content2.ContentRegistry;
+using MessageEventCache = App.Content2.CollectionSwitch;
+using JsonLogRecord = App.Content2.JsonMessage;
 
 namespace App.Panels
 {

@@ -3,6 +3,7 @@ using System.Threading;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using OrderEntry2;
 using UIGPanelWithButtons = AdvancedControls.AdvancedPanel;
+using FilterType = OrderEntry2.PeriodRangeMode;
 
 namespace App.Panels
 {

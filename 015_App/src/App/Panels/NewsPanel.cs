@@ -24,6 +24,7 @@ using GridRow = QuickTableControls.TableRow;
 using NewsRecord = OrderTypes.NewsItem;
 using UIGPanelWithButtons = AdvancedControls.AdvancedPanel;
 using NamedPanel = Charting.INamed;
+using FilterType = OrderEntry2.PeriodRangeMode;
 
 namespace App.Panels
 {
@@ -208,7 +209,7 @@ namespace App.Panels
 				return;
 			}
 
-			if (filterType == FilterType.DATE_RANGE)
+			if (filterType == FilterType.Custom)
 			{
 				// Both ends of the range are inclusive. The constructor sets MinValue and MaxValue
 				// so that nothing is excluded before a range is chosen.
@@ -218,7 +219,7 @@ namespace App.Panels
 				}
 			}
 
-			GridRow row = PositionStore.FindRow(news.GetNewsId());
+			GridRow row = PositionStore.FindRow(news.GetNewsId().ToString());
 			NewsItemRow item;
 
 			// A story already in the table is only refreshed, which keeps reloads and live pushes
@@ -804,7 +805,7 @@ namespace App.Panels
 			searchCancellation?.Cancel();
 
 			searchCancellation = new CancellationTokenSource();
-			filterType = prms.FilterType;
+			filterType = prms.Mode;
 			filterStartDate = prms.FilterStartDate;
 			filterEndDate = prms.FilterEndDate;
 
@@ -816,7 +817,7 @@ namespace App.Panels
 				PositionStore.ResetRows();
 				int currentRouteId = SelectedRouteId;
 				// A date range loads up to 1000 stories per feed, and any other filter loads 100.
-				int limit = filterType == FilterType.DATE_RANGE ? 1000 : 100;
+				int limit = filterType == FilterType.Custom ? 1000 : 100;
 				// Showing all feeds allows one limit per feed. The combo box holds an extra "all"
 				// entry, so three feeds at 100 each give 300 rows.
 				int displaylimit = currentRouteId == -1 ? (comboBoxRoute.Items.Count - 1) * limit : limit;

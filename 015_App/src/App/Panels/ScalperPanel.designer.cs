@@ -656,12 +656,12 @@ namespace App.Panels
 
 		public void PlaceBuyOrder()
 		{
-			OrdersPanel.CancelMostRecent(scalperControl.Instrument, scalperControl.TradingAccount, PlacedFrom.SCALPER);
+			Positions.OrdersPanel.CancelMostRecent(scalperControl.Instrument, scalperControl.TradingAccount, PlacedFrom.SCALPER);
 		}
 
 		public void PlaceSellOrder()
 		{
-			OrdersPanel.CancelAllForInstrument(scalperControl.Instrument, scalperControl.TradingAccount, PlacedFrom.SCALPER);
+			Positions.OrdersPanel.CancelAllForInstrument(scalperControl.Instrument, scalperControl.TradingAccount, PlacedFrom.SCALPER);
 		}
 
 		private void LoadLadder(List<Account> arAccounts)

@@ -137,7 +137,8 @@ namespace App.Panels
 			// Sending the toolbar to the back lets it dock first, so the other docked content
 			// fills the space below it.
 			this.xfr.SendToBack();
-			this.zfk = PanelMode.zfy;
+			// The header shows the panel's symbol and account, as the depth panel's does.
+			this.zfk = HeaderButtonFlags.SymbolAndAccount;
 			this.PopulateContextMenu();
 			this.DragEnter += new DragEventHandler(this.OnPanelDragEnter);
 			this.DragDrop += new DragEventHandler(this.OnPanelDragDrop);
@@ -357,9 +358,9 @@ namespace App.Panels
 				text2 = this.xfu;
 				this.xfu = null;
 			}
-			if (string.IsNullOrEmpty(text2) && !string.IsNullOrEmpty(Utils.__nee5b038547bf41933753ef8c))
+			if (string.IsNullOrEmpty(text2) && !string.IsNullOrEmpty(Utils.CurrentAccountLogin))
 			{
-				text2 = Utils.__nee5b038547bf41933753ef8c;
+				text2 = Utils.CurrentAccountLogin;
 			}
 			ApplicationHost host = Core2.AppContext.AppSession().AccountData;
 			List<Account> list = host.__n0b99000dc1daeae97c2eac74().oAwB(false, true, false);

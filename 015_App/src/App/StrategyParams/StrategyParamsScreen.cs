@@ -25,6 +25,7 @@ namespace App.StrategyParams
     using TimeFrame = Parties.TimeFrame;
     using PropertyHelper = Indicators.ScriptIndicator;
     using InstrumentCache = App.DataSource.InstrumentCache;
+    using TimeFrameHelper = Builder.TimeFrameHelper;
     public class StrategyParamsScreen : AdvancedForm, IColorsEntity, ChartSymbol
     {
         private IWin32Window ownerWindow;

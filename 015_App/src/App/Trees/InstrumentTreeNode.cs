@@ -230,6 +230,10 @@ namespace App.Trees
         /// <summary>The flag of the instrument's country, drawn with the node.</summary>
         public Image FlagImage { get; set; }
 
+        /// <summary>The small pictures of the instrument's categories by its country (the symbol lookup sets them beside
+        /// FlagImage); held with the node.</summary>
+        public System.Collections.Generic.List<Image> CategoryImages { get; set; }
+
         public Image Tag_Flag
         {
             get { return FlagImage; }

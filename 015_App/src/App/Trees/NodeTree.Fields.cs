@@ -148,5 +148,14 @@ namespace App.Trees
         private List<TNode> flatNodes;
         private Dictionary<string, bool> expandedStates;
         private Point offscreenPoint;
+
+        /// <summary>The nodes show their expand / collapse buttons (false hides them on every node, as a node's own
+        /// HideExpander does for that node; the function lookup's trees switch them off).</summary>
+        public bool ShowPlusMinus { get; set; } = true;
+
+        private bool IsExpanderHidden(TNode node)
+        {
+            return node.HideExpander || !ShowPlusMinus;
+        }
     }
 }

@@ -452,7 +452,7 @@ namespace App.Trees
         if (groupIcon != null)
           gr.DrawImageUnscaled(groupIcon, node.ExpanderBounds.X + node.ExpanderBounds.Width / 2 - groupIcon.Width / 2, node.ExpanderBounds.Y + node.ExpanderBounds.Height / 2 - groupIcon.Height / 2);
       }
-      else if (node.HideExpander)
+      else if (IsExpanderHidden(node))
         nodeIconX = 0;
 
       Font textFont = node.Font == null ? font : node.Font;
@@ -547,13 +547,13 @@ namespace App.Trees
       int checkSizeOffset = node.Checkable ? 6 : 0;
 
       int iLeft = 20;
-      int x = !node.HideExpander ? node.Level * levelIndent : levelIndent;
+      int x = !IsExpanderHidden(node) ? node.Level * levelIndent : levelIndent;
 
       int gapWidth = 5;
 
       x += gapWidth;
 
-      if (!node.HideExpander && ((node.Children.Count > 0 && node.HasVisibleChildren) || node.AlwaysShowExpander))
+      if (!IsExpanderHidden(node) && ((node.Children.Count > 0 && node.HasVisibleChildren) || node.AlwaysShowExpander))
       {
         node.ExpanderBounds.X = (node.Level * levelIndent) + gapWidth;
         node.ExpanderBounds.Y = curY;
@@ -563,7 +563,7 @@ namespace App.Trees
       else
       {
         node.ExpanderBounds = Rectangle.Empty;
-        if (node.HideExpander)
+        if (IsExpanderHidden(node))
           iLeft = 0;
       }
 

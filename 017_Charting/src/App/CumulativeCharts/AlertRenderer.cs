@@ -6,6 +6,8 @@ using Charting;
 using com.TalnoNor.Trading.Alerts;
 using com.TalnoNor.Trading.cache;
 using LorbeVik.Cache.Instruments;
+// The chart's history mapping (HistoryMapper) is the chart's own.
+using HistoryServices = global::Charting;
 
 namespace App.CumulativeCharts
 {
@@ -27,7 +29,7 @@ namespace App.CumulativeCharts
 					return false;
 				if (!AlertServices.AlertPanelService.GetInstance().IsVisualTradingVisible())
 					return false;
-				TradeInstruments.Instrument instrument = advancedChart.CurrentInstrument;
+				Instrument instrument = advancedChart.CurrentInstrument;
 				if (instrument != null && instrument.InstrType == InstrumentTypeEnum.FIXING)
 					return false;
 				return accessAccountCheck;
@@ -143,7 +145,7 @@ namespace App.CumulativeCharts
 			crossHistoryBrush = AppHost.AppContext2.GetInstance().AppTheme.Brushes.ChartAlertNormalBrush;
 			crossOverBrush = AppHost.AppContext2.GetInstance().AppTheme.Brushes.ChartAlertHoveredBrush;
 			crossROBrush = AppHost.AppContext2.GetInstance().AppTheme.Brushes.ChartAlertDisabledBrush;
-			addNewAlertIconBmp = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("h_chart.alerts.bell.png", AppHost.ImageSize.Default);
+			addNewAlertIconBmp = AppHost.AppContext2.GetInstance().AppTheme.GetBitmap("h_chart.alerts.bell.png", App.Runtime.ScaleMode.Default);
 			// Cleared so the next mouse move lays the button out again with the new theme.
 			addNewAlertRect = Rectangle.Empty;
 		}
@@ -179,7 +181,7 @@ namespace App.CumulativeCharts
 		/// <param name="hoverWindowYValue">значение под курсором на текущий момент</param>
 		/// <param name="cashItemSeries">series с текущего окна</param>
 		/// <returns>Округленная цена или NaN</returns>
-		private double GetExperementalCrosshairValue(ChartWindow window, TradeInstruments.Instrument instrument, double hoverWindowYValue, ChartSeries2 cashItemSeries)
+		private double GetExperementalCrosshairValue(ChartWindow window, Instrument instrument, double hoverWindowYValue, ChartSeries2 cashItemSeries)
 		{
 			if (cashItemSeries != null)
 			{
@@ -190,7 +192,7 @@ namespace App.CumulativeCharts
 					case DataMode.month:
 						// In linear mode the price is rounded to the nearest tick; in log and
 						// percent modes it is first mapped back to price.
-						return instrument.RoundPriceToNearestPointSize(hoverWindowYValue);
+						return (double)instrument.RoundPriceToNearestPointSize(hoverWindowYValue);
 					case DataMode.log:
 						return instrument.roundPrice(cashItemSeries.drawData.logarithmic.Value(hoverWindowYValue));
 					case DataMode.percent:
@@ -279,7 +281,10 @@ namespace App.CumulativeCharts
 
         #region Fields
 
-        public ChartWindow TargetWindow { get; set; }
+        /// <summary>The window the sub chart draws (it follows the x range of the window it is drawn in).</summary>
+        public ChartWindow TargetWindow { get { return chartWindow; } set { chartWindow = value; } }
+
+        protected internal ChartWindow chartWindow;
 
         #endregion
     }

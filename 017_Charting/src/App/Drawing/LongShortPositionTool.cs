@@ -8,6 +8,8 @@ using App.CumulativeCharts;
 using Charting;
 using ChartTools;
 using PositionCalculator = ChartTools2.PositionCalculator;
+// The account figures Utils.GetAccountValue computes (balance, equity ...).
+using AccountValueType = OrderTypes.HotKeyAction;
 // The instrument with its data cache (its assets), as the chart settings name it.
 using CacheInstrument = Trading.Orders.CachedInstrument;
 namespace App.Drawing
@@ -785,7 +787,7 @@ namespace App.Drawing
             }
             // A forex long position, or any futures or options instrument, uses the Exp2 balance.
             // A forex short position uses Exp1. Other account types use the base currency balance.
-            if (account.AccountType == AccountType.Forex)
+            if (account.AccountType == AccountType.MultiAsset)
             {
                 return account.GetAssetBalanceByName((isLong || instrument.isFutureOrOption()) ? instrument.Exp2 : instrument.Exp1);
             }

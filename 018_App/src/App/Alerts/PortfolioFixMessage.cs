@@ -301,7 +301,7 @@ namespace App.Alerts
 			Code = CODE_SELVIFEN_PORTFOLIO_REALTIME_STATISTICS;
 		}
 	}
-	public class PortfolioStatisticsItem
+	public partial class PortfolioStatisticsItem
 	{
 		private double amount;
 

@@ -7,7 +7,7 @@ namespace App.Portfolio
     /// <summary>
     /// One target weight for a tradable on a route within a model portfolio.
     /// </summary>
-    public sealed class Allocation : IEquatable<Allocation>
+    public sealed partial class Allocation : IEquatable<Allocation>
     {
         string tradableId;
         int? routeId;

@@ -20,7 +20,7 @@ namespace App.Portfolio
     /// Per-connection cache of portfolio-management records, keyed by system code. Server messages
     /// are routed in through HandleMessage, and consumers are notified through the events.
     /// </summary>
-    public class PortfolioCache : INotificationSource
+    public partial class PortfolioCache : INotificationSource
     {
         private const string AccountGroupsKey = "accountgroups";
 

@@ -32,10 +32,10 @@ namespace CommonLib.ExternalLinks
             return Task.Run(() =>
             {
                 TokenMessage ms = new TokenMessage(Id);
-                hv.AppContext.axjs.ugo.DCache?.axln?.SendMessageToVendor(ms);
+                hv.AppContext.axjs.ugo.DCache?.VendorStream?.SendMessageToVendor(ms);
                 if (!String.IsNullOrEmpty(ms.azpe))
                 {
-                    Dialogs.zak(ms.azpe, null);
+                    Dialogs.MessageBoxes.ShowMessage(ms.azpe, null);
                     return String.Empty;
                 }
 
@@ -55,8 +55,8 @@ namespace CommonLib.ExternalLinks
             }
             else
             {
-                var language = UserPreferences.ueg();
-                var theme = UserPreferences.ueh();
+                var language = Charting.Localization2.CurrentLocale;
+                var theme = global::App.Runtime.ThemeManager.GetInstance()?.ThemeCode.ToString().ToLowerInvariant();
                 return BuildPostBody(token, theme, language);
             }
         }

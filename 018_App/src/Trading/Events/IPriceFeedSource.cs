@@ -15,5 +15,15 @@ namespace Trading.Events
         Quote3Message GetLastTrade(InstrumentDescription instrument);
 
         event Action<DataCache2, TradeExecution> TradeAdded;
+
+        System.Collections.ArrayList GetLastTrades();
+
+        void AddTradeRemovedHandler(Action<DataCache2, string> handler);
+
+        void RemoveTradeRemovedHandler(Action<DataCache2, string> handler);
+
+        void AddTradeUpdatedHandler(Action<DataCache2, string> handler);
+
+        void RemoveTradeUpdatedHandler(Action<DataCache2, string> handler);
     }
 }

@@ -23,6 +23,12 @@ namespace Trading.Events
 
         public event Action<DataCache2, TradeExecution> TradeAdded;
 
+        /// <summary>The fills of an order were dropped (its history was removed): the order's id.</summary>
+        public event Action<DataCache2, string> TradeRemoved;
+
+        /// <summary>A fill came again under a trade id already held and replaced it: the trade's id.</summary>
+        public event Action<DataCache2, string> TradeUpdated;
+
         public PriceFeedSource(DataCache2 dataCache)
         {
             this.dataCache = dataCache;
@@ -39,15 +45,19 @@ namespace Trading.Events
         public List<TradeExecution> Trades => trades.Values.OrderBy(t => t.Time).ToList();
 
         /// <summary>
-        /// A fill is kept under its trade id; a repeated id replaces the earlier fill.
+        /// A fill is kept under its trade id; a repeated id replaces the earlier fill (told as
+        /// TradeAdded, then TradeUpdated).
         /// </summary>
         public void AddTrade(TradeMessage message)
         {
             if (message == null || message.TradeId == null)
                 return;
             TradeExecution trade = new TradeExecution(dataCache, message);
+            bool known = trades.ContainsKey(message.TradeId);
             trades[message.TradeId] = trade;
             TradeAdded?.Invoke(dataCache, trade);
+            if (known)
+                TradeUpdated?.Invoke(dataCache, message.TradeId);
         }
 
         /// <summary>
@@ -59,6 +69,7 @@ namespace Trading.Events
             {
                 trades.TryRemove(trade.TradeId, out _);
             }
+            TradeRemoved?.Invoke(dataCache, orderId);
         }
 
         /// <summary>
@@ -69,6 +80,8 @@ namespace Trading.Events
             if (connectionCache.TradeCache is PriceFeedSource source && source != this)
             {
                 source.TradeAdded += (dc, trade) => TradeAdded?.Invoke(dc, trade);
+                source.TradeRemoved += (dc, orderId) => TradeRemoved?.Invoke(dc, orderId);
+                source.TradeUpdated += (dc, tradeId) => TradeUpdated?.Invoke(dc, tradeId);
             }
         }
 
@@ -93,5 +106,17 @@ namespace Trading.Events
         {
             trades.Clear();
         }
+
+        /// <summary>The fills of this connection, oldest first, as the filled-orders panel loads them (= Trades).</summary>
+        public System.Collections.ArrayList GetLastTrades() => new System.Collections.ArrayList(Trades);
+
+        // The filled-orders panel's subscription names of TradeRemoved and TradeUpdated.
+        public void AddTradeRemovedHandler(Action<DataCache2, string> handler) { TradeRemoved += handler; }
+
+        public void RemoveTradeRemovedHandler(Action<DataCache2, string> handler) { TradeRemoved -= handler; }
+
+        public void AddTradeUpdatedHandler(Action<DataCache2, string> handler) { TradeUpdated += handler; }
+
+        public void RemoveTradeUpdatedHandler(Action<DataCache2, string> handler) { TradeUpdated -= handler; }
     }
 }

@@ -3705,6 +3705,28 @@ namespace Trading.Orders
             }
         }
 
+        /// <summary>
+        /// Splits a pair symbol at its "/" into the base and the quoted part ("EUR/USD" gives "EUR" and
+        /// "USD"), as Exp1 takes the part before "/" of a forex name; a symbol without "/" is all
+        /// base, with an empty quoted part. An empty symbol leaves both as they are.
+        /// </summary>
+        public static void SplitSymbol(string symbol, ref string baseName, ref string quotedName)
+        {
+            if (string.IsNullOrEmpty(symbol))
+                return;
+            int pos = symbol.IndexOf('/');
+            if (pos == -1)
+            {
+                baseName = symbol;
+                quotedName = "";
+            }
+            else
+            {
+                baseName = symbol.Substring(0, pos);
+                quotedName = symbol.Substring(pos + 1);
+            }
+        }
+
         public static string RemoveRoute(string symbol)
         {
             if (symbol == null)

@@ -11,6 +11,12 @@ namespace com.TalnoNor.Trading.message
     {
         None,
         Indicative,
-        WithoutPrice
+        WithoutPrice,
+        // The depth tables' names of the three kinds (the server's quote type codes 0, 1, 2): a market
+        // maker's priced quote, the auction quote shown at the indicative auction price, the session
+        // quote that carries no price.
+        MMMQUOTE = None,
+        AUCTIONQUOTE = Indicative,
+        SESSIONMMQUOTE = WithoutPrice
     }
 }

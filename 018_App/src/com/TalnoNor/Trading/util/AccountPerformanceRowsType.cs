@@ -11,6 +11,13 @@ namespace com.TalnoNor.Trading.util
         Closed,
         Total,
         Buy,
+        /// <summary>
+        /// A balance operation with its direction: a deposit (left out of the trades-only curve) and a
+        /// withdrawal (its commission, if any, counts as a fee). A producer that does not know the
+        /// direction files the operation as Total.
+        /// </summary>
+        CONTRIBUTION_IN,
+        CONTRIBUTION_OUT,
         /// <summary>The names the strategy runtime gives the two trade rows.</summary>
         Trading = Closed,
         Fee = Open

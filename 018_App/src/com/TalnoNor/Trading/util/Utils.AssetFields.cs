@@ -179,6 +179,9 @@ namespace com.TalnoNor.Trading.util
 			return numberFormatter ?? (numberFormatter = new TradeHistory.NumberFormatter());
 		}
 
+		/// <summary>The same formatter as the account details panel names it (its AmountFormat: amounts and percentages).</summary>
+		public static TradeHistory.NumberFormatter GetPriceFormatter() => GetNumberFormatter();
+
 		/// <summary>
 		/// The figures GetAccountValue already computes under its own name.
 		/// </summary>

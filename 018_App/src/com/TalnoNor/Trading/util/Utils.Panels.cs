@@ -186,6 +186,15 @@ namespace com.TalnoNor.Trading.util
         /// <summary>Ask before a trading idea is deleted (the dialog's "don't ask again" clears it).</summary>
         public static bool ConfirmIdeaDeletion = true;
 
+        /// <summary>Ask before the order of a trading idea is placed (the dialog's "don't show again" clears it).</summary>
+        public static bool ShowIdeaOrderConfirmation = true;
+
+        /// <summary>
+        /// How many back-tests the strategy optimizer runs side by side: one a processor, as the
+        /// script agents it runs them on are allowed one a processor.
+        /// </summary>
+        public static int GetThreadCount() { return Environment.ProcessorCount; }
+
         /// <summary>
         /// A copy of the image drawn with the given opacity (0 transparent .. 1 opaque), as the
         /// buttons draw their disabled images; null for no image.

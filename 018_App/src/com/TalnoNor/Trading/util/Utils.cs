@@ -153,7 +153,7 @@ namespace com.TalnoNor.Trading.util
         public static string StatusMessage;
         public static bool? ConfirmOnExit;
         public static bool? ConfirmOnCancel;
-        public static bool? ConfirmOnModify;
+        public static bool? ShowInstrumentLogos;
         public static bool IsAutoReconnect;
         public static bool IsMinimizedToTray;
         public const int StateZero = 0;

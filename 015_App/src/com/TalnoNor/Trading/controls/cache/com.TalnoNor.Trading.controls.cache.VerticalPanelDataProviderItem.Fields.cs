@@ -43,8 +43,8 @@ namespace com.TalnoNor.Trading.controls.cache
         /// <summary>The row's place in its group.</summary>
         public int SortIndex;
 
-        /// <summary>The group's place among the groups.</summary>
-        public int GroupWeight;
+        /// <summary>The group's place among the groups, as the account info item gives it (a text: its group key).</summary>
+        public string GroupWeight;
 
         /// <summary>The kind of control that shows the value (3: plain text).</summary>
         public int DynPropertyControltype;

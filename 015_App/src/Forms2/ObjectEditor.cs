@@ -1,0 +1,36 @@
+using System;
+
+namespace Forms2
+{
+	/// <summary>
+	/// The settings form's choice of several of a list of names (field type 128, kept as the chosen names
+	/// joined by ';', or the "all" entry): the chart settings' period selector (ChartControls.PeriodSelector,
+	/// a check box for each name and one for all of them), under the names the form uses.
+	/// </summary>
+	public class ObjectEditor : ChartControls.PeriodSelector
+	{
+		public void SetItems(object[] items)
+		{
+			SetVariants(items);
+		}
+
+		/// <summary>The chosen names as the setting keeps them.</summary>
+		public string SelectedText
+		{
+			get { return SelectedVariants; }
+			set { SelectedVariants = value; }
+		}
+
+		/// <summary>The value to store: the chosen names.</summary>
+		public object SelectedObject
+		{
+			get { return SelectedVariants; }
+		}
+
+		public event EventHandler ValueChanged
+		{
+			add { VariantsChanged += value; }
+			remove { VariantsChanged -= value; }
+		}
+	}
+}

@@ -1,0 +1,16 @@
+namespace OrderEntry2
+{
+    /// <summary>
+    /// The manager control's parts under the names its panel (App/Panels/InstrumentDetailsPanel.2, MamManagerPanel)
+    /// reads them by.
+    /// </summary>
+    public partial class MamManagerControl
+    {
+        /// <summary>
+        /// The control's symbol selector: its order entry, whose symbol lookup picks the instrument the groups are
+        /// traded in (SymbolSelected) and whose SelectedSymbol the panel links out; null once the control is torn
+        /// down.
+        /// </summary>
+        public global::OrderEntry.MamOrderEntryPanel SymbolSelector => orderEntry;
+    }
+}

@@ -1,0 +1,28 @@
+using System;
+using System.Collections.Generic;
+using com.TalnoNor.Trading.cache;
+using LorbeVik.Cache.Instruments;
+using AccountGroup = OrderTypes.AccountGroup;
+using BrokerAccount = OrderTypes.GroupOperation;
+
+namespace OrderSupport
+{
+    /// <summary>
+    /// The order prompts under the names the position import screen hands them to its order builder by
+    /// (AddAccountGroupValidator / AddOrderValidator): the group confirmation and the one-order dialog, as the
+    /// saved orders and the orders preview register them.
+    /// </summary>
+    public static partial class OrderDialogs
+    {
+        public static bool CheckAccountGroup(List<BrokerAccount> accounts, AccountGroup accGroup, string confirmMessage)
+        {
+            return ConfirmGroupOrder(accounts, accGroup, confirmMessage);
+        }
+
+        public static bool CheckOrder(List<BrokerAccount> accounts, BrokerAccount account, InstrumentDescription instDescr,
+            double amount, double origLotSize, int orderType, int duration, DateTime expireTime, double disclosedQty, ProductType productType)
+        {
+            return ShowOrderDialog(accounts, account, instDescr, amount, origLotSize, orderType, duration, expireTime, disclosedQty, productType);
+        }
+    }
+}
