@@ -988,7 +988,7 @@ namespace Accounts
             {
                 // Group id is shown to positions admins, or when the selected account's user is a
                 // managed user. A missing selected account passes a null user.
-                result.Hidden = !Core2.AppContext.AppSession().AccountData.HasFunction("FUNCTION_POSITIONSADMIN") && !AccountFilterEvaluator.IsManagedUser(Core2.AppContext.AppSession().AccountData.GetAccountsCache().GetSelectedAccount()
+                result.Hidden = !Core2.AppContext.AppSession().AccountData.HasFunction("FUNCTION_POSITIONSADMIN") && !AccountFilterEvaluator.IsMamUser(Core2.AppContext.AppSession().AccountData.GetAccountsCache().GetSelectedAccount()
                     ?.User);
             }
 

@@ -1203,7 +1203,7 @@ namespace Accounts
 			}
 			if(i==25)
 			{
-				item.Hidden=AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN")==false && AccountFilterEvaluator.IsManager(AppContext.AppSession().AccountData.GetAccountSelection().GetCurrentAccount()?.User)==false;
+				item.Hidden=AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN")==false && AccountFilterEvaluator.IsMamUser(AppContext.AppSession().AccountData.GetAccountSelection().GetCurrentAccount()?.User)==false;
 			}
 			if(i==5 || i==20 || i==13 || i==15 || i==24)
 			{

@@ -19,6 +19,7 @@ using ColumnKind = WatchlistColumns.ColumnKind;
 
 using AccountFilter = TradeHistory.AccountFilter;
 using SyntheticInstrument = Trading.Orders.SyntheticBasket;
+using InstrumentChangedHandler = Trading.Orders.CompletedHandler;
 using SearchInstrumentType = Positions.SearchInstrumentType;
 namespace Accounts
 {

@@ -16,13 +16,13 @@ namespace Actions
             : base("GROUP", key, "", "", null, null, null, -1)
         {
             // A new group starts with an empty child list.
-            pec = new List<ActionItem>();
+            Items = new List<ActionItem>();
         }
 
         public ActionGroup(string ID, string key)
             : base(ID, key, "", "", null, null, null, -1)
         {
-            pec = new List<ActionItem>();
+            Items = new List<ActionItem>();
         }
     }
 
@@ -37,28 +37,28 @@ namespace Actions
 
         public int Compare(ActionItem x, ActionItem y)
         {
-            if (x.ovp != y.ovp)
+            if (x.GroupID != y.GroupID)
             {
                 // Values not in _groupOrder score 0 and listed ones score index plus one, so
                 // unlisted values sort before every listed one. Two different unlisted values both
-                // score 0 and compare equal, without falling through to owk.
+                // score 0 and compare equal, without falling through to Rendering.
                 int num = 0;
-                if (_groupOrder.Contains(x.ovp))
+                if (_groupOrder.Contains(x.GroupID))
                 {
-                    num = _groupOrder.IndexOf(x.ovp) + 1;
+                    num = _groupOrder.IndexOf(x.GroupID) + 1;
                 }
 
                 int value = 0;
-                if (_groupOrder.Contains(y.ovp))
+                if (_groupOrder.Contains(y.GroupID))
                 {
-                    value = _groupOrder.IndexOf(y.ovp) + 1;
+                    value = _groupOrder.IndexOf(y.GroupID) + 1;
                 }
 
                 return num.CompareTo(value);
             }
 
-            // Equal ovp values are ordered by owk alone.
-            return x.owk.CompareTo(y.owk);
+            // Equal GroupID values are ordered by Rendering alone.
+            return x.Rendering.CompareTo(y.Rendering);
         }
     }
 
@@ -66,13 +66,13 @@ namespace Actions
     {
         public int Compare(ActionItem x, ActionItem y)
         {
-            if (x.ovp != y.ovp)
+            if (x.GroupID != y.GroupID)
             {
-                // ovp values are compared directly here, not through any user-chosen order.
-                return x.ovp.CompareTo(y.ovp);
+                // GroupID values are compared directly here, not through any user-chosen order.
+                return x.GroupID.CompareTo(y.GroupID);
             }
 
-            return x.owk.CompareTo(y.owk);
+            return x.Rendering.CompareTo(y.Rendering);
         }
     }
 }

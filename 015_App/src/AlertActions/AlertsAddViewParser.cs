@@ -12,6 +12,9 @@ using TableAlerts;
 using ConditionOperator = OrderTypes.ComparisonOperator;
 using Condition2 = OrderTypes.Condition;
 using ConditionGroup = OrderTypes.ConditionGroup;
+// The columns the check-box list shows and hides are the table's own columns (its formula columns
+// are tested as QuickTableColumn).
+using ColumnDescriptor = QuickTableControls.QuickTableColumn;
 
 namespace AlertActions
 {
@@ -149,11 +152,11 @@ namespace AlertActions
 				// Finds the combo item whose int value equals the condition's ColumnIndex and
 				// shows its text. With no row, style, items or match, the empty-condition text is
 				// shown.
-				if (condition is ColumnCondition && Row != null && Row.Cells[2, true].Style != null && Row.Cells[2, true].Style.Items != null)
+				if (condition is ColumnCondition && Row != null && Row.Cells[2, true].Style != null && Row.Cells[2, true].Style.ItemObjects != null)
 				{
-					for (int i = 0; i < Row.Cells[2, true].Style.Items.Count; i++)
+					for (int i = 0; i < Row.Cells[2, true].Style.ItemObjects.Count; i++)
 					{
-						if (Row.Cells[2, true].Style.Items[i] is com.TalnoNor.Trading.util.Utils.ComboItem comboItem && comboItem.value is int && (int)comboItem.value == (condition as ColumnCondition).ColumnIndex)
+						if (Row.Cells[2, true].Style.ItemObjects[i] is com.TalnoNor.Trading.util.Utils.ComboItem comboItem && comboItem.value is int && (int)comboItem.value == (condition as ColumnCondition).ColumnIndex)
 						{
 							return comboItem.Text;
 						}
@@ -192,6 +195,9 @@ namespace QuickTableControls
 	[ScreenName("QuickTableWithCheckBoxControl")]
 	public partial class QuickTableWithCheckBoxControl : QuickTable
 	{
+		/// <summary>Raised with the columns in their list order and visibility after an edit, a reorder or a selection change.</summary>
+		public event Action<object, List<ColumnDescriptor>> ColumnsChanged;
+
 		public QuickTableWithCheckBoxControl()
 		{
 			InitializeComponent();
@@ -217,7 +223,7 @@ namespace QuickTableControls
 					Screens.QuickTableItem item = new Screens.QuickTableItem(Localizer.GetString(tableColumn.GetText()));
 					item.Tag = tableColumn;
 					// The check box mirrors the column's current visibility.
-					item.IsChecked = tableColumn.IsVisible();
+					item.IsChecked = tableColumn.IsVisible;
 					GetOrCreateRow(item);
 					SetupRow(item.Row);
 				}
@@ -326,7 +332,7 @@ namespace QuickTableControls
 			ShowVerticalGridLines = false;
 			MultiSelect = false;
 			ShowContextMenu = false;
-			RowSelectionMode = TableSelectionMode.Single;
+			selectionMode = TableSelectionMode.Single;
 			HeaderVisible = false;
 			StretchLastColumn = true;
 			tableColumns[1].IsCheckBox = true;

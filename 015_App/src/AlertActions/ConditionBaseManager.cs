@@ -18,6 +18,8 @@ using ConditionOperator = OrderTypes.ComparisonOperator;
 using Condition2 = OrderTypes.Condition;
 using ConditionGroup = OrderTypes.ConditionGroup;
 using Alert = OrderTypes.Alert;
+// The group caption is the program's themed label.
+using ThemedLabel = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel;
 
 namespace AlertActions
 {
@@ -529,7 +531,7 @@ namespace AlertActions
                 row.Cells[2, true].Style = new CellStyle();
                 row.Cells[2, true].Style.DataType = ComboCellDataType;
                 row.Cells[2, true].UseTableStyle = false;
-                row.Cells[2, true].Style.ComboItems = propertyComboItems;
+                row.Cells[2, true].Style.ItemObjects = propertyComboItems;
                 row.RefreshColumns(row.Item);
                 conditionsTable.RequestRepaint();
             }
@@ -556,7 +558,7 @@ namespace AlertActions
                         isIgnoredProperty = true;
                     }
 
-                    row.Cells[3, true].Style.ComboItems = tp;
+                    row.Cells[3, true].Style.ItemObjects = tp;
 
                     //Wrong comparsion type check
                     if (isIgnoredProperty)

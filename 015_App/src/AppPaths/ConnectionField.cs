@@ -157,6 +157,12 @@ namespace AppPaths
 		public string ControlName { get; set; }
 		public string GetControlName() { return ControlName; }
 
+		/// <summary>Set by a field whose change alters the list of fields shown: the form builds its rows again.</summary>
+		public bool NeedsRefresh { get; set; }
+
+		/// <summary>The folder the field's file dialog opens in while the field has no path (null: the dialog's own).</summary>
+		public string FileFolder { get; set; }
+
 		/// <summary>Whether the field's account choice offers all accounts at once, and may be left empty.</summary>
 		public bool AllowAll { get; set; }
 		public bool AllowNone { get; set; }

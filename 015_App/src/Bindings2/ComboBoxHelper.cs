@@ -366,5 +366,65 @@ namespace Bindings2
         }
 
         #endregion
+
+        #region vector images
+
+        /// <summary>
+        /// An SVG picture of the theme's resources (or a file) drawn at that size, through the SVG loader the
+        /// program registers at start (Localization2.SvgBitmapLoader2); with a tint, every visible pixel takes
+        /// that colour (its transparency kept). Null while no loader is registered or the picture is missing.
+        /// </summary>
+        public static Image LoadSvgImage(string path, Size size, Color? tint)
+        {
+            Func<string, Size, Bitmap> loader = Charting.Localization2.SvgBitmapLoader2;
+            Bitmap bitmap = loader != null ? loader(path, size) : null;
+            if (bitmap != null && tint.HasValue)
+            {
+                Color color = tint.Value;
+                for (int y = 0; y < bitmap.Height; y++)
+                {
+                    for (int x = 0; x < bitmap.Width; x++)
+                    {
+                        Color pixel = bitmap.GetPixel(x, y);
+                        if (pixel.A != 0)
+                        {
+                            bitmap.SetPixel(x, y, Color.FromArgb(pixel.A, color.R, color.G, color.B));
+                        }
+                    }
+                }
+            }
+            return bitmap;
+        }
+
+        /// <summary>The products' name for LoadSvgImage without a tint.</summary>
+        public static Image LoadVectorImageFromResource(string path, Size size)
+        {
+            return LoadSvgImage(path, size, null);
+        }
+
+        /// <summary>
+        /// An SVG picture given as its bytes (e.g. a QR code from the server), drawn at that size; null (and a
+        /// line in the log) when the bytes are not a readable picture.
+        /// </summary>
+        public static Bitmap LoadSvgBitmap(byte[] svg, Size size)
+        {
+            if (svg == null || svg.Length == 0)
+                return null;
+            try
+            {
+                using (System.IO.MemoryStream stream = new System.IO.MemoryStream(svg))
+                {
+                    Svg.SvgDocument document = Svg.SvgDocument.Open<Svg.SvgDocument>(stream);
+                    return document.Draw(size.Width, size.Height);
+                }
+            }
+            catch (Exception)
+            {
+                Utils.Log("Failed to load image");
+                return null;
+            }
+        }
+
+        #endregion
     }
 }

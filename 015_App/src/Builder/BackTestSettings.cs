@@ -37,6 +37,7 @@ namespace Builder
 	using ObjectSerializer = Charting.JsonFallbackParser;
 	// The script process whose inputs are read (GetInputParameter(index), InputCount), as the optimizer's strategy is.
 	using IProcedureDescription = ProjectModel.ErrorReporter;
+	using EditorKind = ChartStyles.PropertyEditorKind;
 	public partial class BackTestSettings : IPropertyProvider
 	{
 		#region Fields and props

@@ -43,6 +43,12 @@ using Languages = LanguageConfig;
 namespace Builder
 {
 	using PropertyHelper = Indicators.ScriptIndicator;
+	// The back test's orders and positions as one (OnQuoteReceived): the base both of them have (Order = ProtectiveOrder,
+	// IPosition = Position2), with the tradable id, quote route and change notification it matches them by.
+	using TradingItem = OrderTypes.PositionBase;
+	// A chart's history depth (Count units of UnitMinutes) and the depths offered for a period: the chart's own.
+	using ChartRange = ChartStyles.ChartScale;
+	using ChartRanges = Charting.HistoryIntervals;
 	using TimeFrame = Parties.TimeFrame;
 	using OrdersPanel = BuilderPanels.OrdersPanel;
 	using OrderBookPanel = BuilderPanels.OrderBookPanel;

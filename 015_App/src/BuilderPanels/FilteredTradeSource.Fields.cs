@@ -9,9 +9,6 @@ namespace BuilderPanels
     {
         private IPerformItems perfItem;
 
-        /// <summary>The account whose trades, orders and positions the source lets through (null: no account filter).</summary>
-        public Account Account { get; set; }
-
         /// <summary>The performance items the source shows (PerfItem), as the auto-trading source that derives from it reads them.</summary>
         protected IPerformItems fPerfItem
         {

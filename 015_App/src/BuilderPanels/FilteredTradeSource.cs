@@ -9,7 +9,8 @@ using IOrderOrPosition = OrderTypes.PositionBase;
 namespace BuilderPanels
 {
 
-	public partial class FilteredTradeSource : Charting.TradeDataSource
+	// The source of the chart's trading lines is the chart's OrderEntryControl, owned by its visual trading tool.
+	public partial class FilteredTradeSource : Charting.OrderEntryControl
 	{
 		/// <summary>
 		/// Source of the trades, positions and orders returned below; while null every getter
@@ -26,7 +27,7 @@ namespace BuilderPanels
 			get { return true; }
 		}
 
-		public FilteredTradeSource(Core2.AppContext app, Charting.ClientStorage storage) : base(app, storage)
+		public FilteredTradeSource(Core2.AppContext app, Charting.VisualTradingChartTool storage) : base(app, storage)
 		{ }
 
 		/// <summary>

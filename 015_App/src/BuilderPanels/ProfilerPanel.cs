@@ -126,7 +126,8 @@ namespace BuilderPanels
 
         void myPopup_Opening(Object sender, CancelEventArgs ev)
         {
-            PositionStore.currentPopup.loadSkin();
+            // The menu takes the current theme's renderer each time it opens, as the panels' popup does.
+            PositionStore.currentPopup.Renderer = MenuRenderers.Current();
         }
 
         private bool FormatWorkingTimeTotal(QuickTableColumn col, out double totalValue, out string formatedTotalValue, int parTotalCount, double parTotalValue, double parAbsTotalValue)

@@ -1,4 +1,5 @@
 using System.Drawing;
+using System.Collections.Generic;
 using System.Drawing.Drawing2D;
 using LorbeVik.Cache.Instruments;
 
@@ -94,6 +95,15 @@ namespace Core2
         public static Image GetFlagImage(int countryId, StretchStyle style)
         {
             return BlankFlag;
+        }
+
+        /// <summary>
+        /// The pictures of the instrument categories of a country at that size: like the flags, no pictures by
+        /// country are known here, so none.
+        /// </summary>
+        public static List<Image> GetCategoryImageTypes(int countryId, InstrumentImageSize size)
+        {
+            return new List<Image>();
         }
 
         /// <summary>The flag of the instrument's country, 16 px wide.</summary>

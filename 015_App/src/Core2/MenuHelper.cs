@@ -52,6 +52,14 @@ namespace Core2
             ApplyCheck(item, result);
         }
 
+        /// <summary>The positions menu's name for ApplyCheck of a combined result; with no reason to show, the given tooltip.</summary>
+        public static void setEnableButton(ToolStripItem item, TradeAccessResultSet result, string tooltip = null)
+        {
+            ApplyCheck(item, result);
+            if (item != null && item.ToolTipText == null)
+                item.ToolTipText = tooltip;
+        }
+
         /// <summary>The combined result of several checks: a blocked set disables the item and shows its first reason.</summary>
         public static void ApplyCheck(ToolStripItem item, TradeAccessResultSet result)
         {

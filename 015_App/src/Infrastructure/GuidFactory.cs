@@ -32,6 +32,12 @@ namespace Infrastructure
             return NewGuid();
         }
 
+        /// <summary>The id of a new window (the WPF message box's Guid): a new Guid's string, as NewGuid.</summary>
+        public static string CreateGuid()
+        {
+            return NewGuid();
+        }
+
         /// <summary>The same new id, as the IPO calendar takes its own.</summary>
         public static string GenerateTabGuid()
         {

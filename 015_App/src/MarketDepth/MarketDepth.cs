@@ -146,14 +146,14 @@ namespace MarketDepth
 				switch (column)
 				{
 				case 1:
-					// Only the ask side shows a price in this column. Auction rows show the
-					// indicative auction price with a localized suffix, or "-" while that price is
-					// NaN. Bid rows show "-".
-					if (aoag.QuoteType == Leve2QuoteType.AskQuote)
+					// Only a market maker's priced quote shows its price in this column. Auction
+					// rows show the indicative auction price with a localized suffix, or "-" while
+					// that price is NaN. Priceless session quotes show "-".
+					if (aoag.QuoteType == Leve2QuoteType.MMMQUOTE)
 					{
 						return aoai.formatPrice(aoag.Price, true);
 					}
-					if (aoag.QuoteType == Leve2QuoteType.AuctionQuote)
+					if (aoag.QuoteType == Leve2QuoteType.AUCTIONQUOTE)
 					{
 						if (!double.IsNaN(Instrument.Level1.getIndicativeAuctionPrice))
 						{
@@ -164,7 +164,7 @@ namespace MarketDepth
 							return "-";
 						}
 					}
-					else if (aoag.QuoteType == Leve2QuoteType.BidQuote)
+					else if (aoag.QuoteType == Leve2QuoteType.SESSIONMMQUOTE)
 					{
 						return "-";
 					}
@@ -191,9 +191,9 @@ namespace MarketDepth
 					}
 					return aoai.formatPrice((int)aoag.DayTradeVolume);
 				case 9:
-					// The quote value column is filled only for asks; every other quote type shows
-					// "-".
-					if (aoag.QuoteType == Leve2QuoteType.AskQuote)
+					// The quote value column is filled only for a market maker's priced quote;
+					// every other quote type shows "-".
+					if (aoag.QuoteType == Leve2QuoteType.MMMQUOTE)
 					{
 						return aoat.formatPrice((double)value);
 					}

@@ -24,6 +24,7 @@ using AccountFilter = TradeHistory.AccountFilter;
 using OrderParams = OrderTypes.OrderTypeBase;
 using ApplicationHost = Charting.UserSession;
 using TradeOrder = OrderTypes.ProtectiveOrder;
+using OrderTypeFilter = OrderSupport.OrderDialogs;
 
 namespace OrderEntry
 {
@@ -64,7 +65,7 @@ namespace OrderEntry
             this.sessionSettings = sessionSettings;
             this.OrderEntryState = new OrderBuilder(this.app);
             this.OrderEntryState.SetConfirmationHandler(this.ConfirmOrderForAccounts);
-            this.OrderEntryState.SetOrderFilter(OrderTypeFilter.IsAllowed);
+            this.OrderEntryState.SetOrderFilter(OrderTypeFilter.CheckOrder);
             this.OrderEntryState.SetBlockHandler(this.SetControlsBlocked);
             // Session settings may be null, for example when the control is created through the
             // parameterless constructor path. In that case settings changes are not tracked.
@@ -286,9 +287,9 @@ namespace OrderEntry
             }
             else
             {
-                // For cash accounts, the balance is looked up by the instrument's Exp2 asset.
+                // For multi-asset (cash) accounts, the balance is looked up by the instrument's Exp2 asset.
                 // Every other account type uses its base currency.
-                result = ((account.AccountType == AccountType.Cash) ? account.GetAssetBalanceByName(instrument.Exp2) : account.GetAssetBalanceByName(account.BaseCurrency));
+                result = ((account.AccountType == AccountType.MultiAsset) ? account.GetAssetBalanceByName(instrument.Exp2) : account.GetAssetBalanceByName(account.BaseCurrency));
             }
             return result;
         }
@@ -303,9 +304,9 @@ namespace OrderEntry
             }
             else
             {
-                // For cash accounts, side 10000 or any future or option uses the Exp2 asset, and
+                // For multi-asset (cash) accounts, side 10000 or any future or option uses the Exp2 asset, and
                 // every other case uses Exp1. Non-cash accounts always use the base currency.
-                result = ((account.AccountType == AccountType.Cash) ? ((Operation == 10000 || instrument.isFutureOrOption()) ? account.GetAssetBalanceByName(instrument.Exp2) : account.GetAssetBalanceByName(instrument.Exp1)) : account.GetAssetBalanceByName(account.BaseCurrency));
+                result = ((account.AccountType == AccountType.MultiAsset) ? ((Operation == 10000 || instrument.isFutureOrOption()) ? account.GetAssetBalanceByName(instrument.Exp2) : account.GetAssetBalanceByName(instrument.Exp1)) : account.GetAssetBalanceByName(account.BaseCurrency));
             }
             return result;
         }

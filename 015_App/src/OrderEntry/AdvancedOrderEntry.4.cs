@@ -18,6 +18,7 @@ using Screens;
 using TableItems;
 using App.Shared;
 using OrderParams = OrderTypes.OrderTypeBase;
+using OrderTypeFilter = OrderSupport.OrderDialogs;
 
 namespace OrderEntry
 {

@@ -7,6 +7,8 @@ using System.Drawing;
 using System.Windows.Forms;
 using ComboItem = com.TalnoNor.Trading.util.Utils.ComboItem;
 using Utils = com.TalnoNor.Trading.util.Utils;
+// The order prompts the builder takes (the group and one-order confirmations), OrderSupport.OrderDialogs.
+using OrderTypeFilter = OrderSupport.OrderDialogs;
 
 #pragma warning disable 0183
 #pragma warning disable 1718

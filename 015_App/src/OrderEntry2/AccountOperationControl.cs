@@ -232,9 +232,9 @@ namespace OrderEntry2
                 AccountOperationInfo accOperInfo = ao.AccountOperation;
                 Account account = Core2.AppContext.AppSession().AccountData.GetAccountsRegister().GetLoadAccount(accOperInfo.CounterAccountId);
                 // Rounding precision comes from the counter account's default asset. If that
-                // account is missing, is a RepoRate account, or has no default balance, the
+                // account is missing, is a multi-asset account, or has no default balance, the
                 // registered asset of the operation is used instead.
-                Asset asset = account == null || account.AccountType == AccountType.RepoRate || account.assetBalanceDefault == null ? Core2.AppContext.AppSession().AccountData.DCache.GetRegisteredAsset(accOperInfo.AssetId) : account.assetBalanceDefault.Asset;
+                Asset asset = account == null || account.AccountType == AccountType.MultiAsset || account.assetBalanceDefault == null ? Core2.AppContext.AppSession().AccountData.DCache.GetRegisteredAsset(accOperInfo.AssetId) : account.assetBalanceDefault.Asset;
 
                 switch (index) {
                     case 6:
@@ -402,7 +402,7 @@ namespace OrderEntry2
                             cmb.Minimum = new decimal(1316134902, 2328, 0, true, 1);
                             Account account = Core2.AppContext.AppSession().AccountData.GetAccountsRegister().GetLoadAccount(ai.CounterAccountId);
                             Asset asset = Core2.AppContext.AppSession().AccountData.DCache != null ? Core2.AppContext.AppSession().AccountData.DCache.GetRegisteredAsset(ai.AssetId) : null;
-                            if (account != null && account.AccountType != AccountType.RepoRate)
+                            if (account != null && account.AccountType != AccountType.MultiAsset)
                                 asset = account.assetBalanceDefault.Asset;
                             // When no asset is available, the counter amount falls back to 2
                             // decimal places with a step of 0.01.

@@ -226,12 +226,12 @@ namespace OrderEntry2
                     }
 
                 // The amount is formatted using the default asset of the operation's account. For
-                // RepoRate accounts the registered asset of the operation is used instead.
+                // multi-asset accounts the registered asset of the operation is used instead.
                 case 5:
                     if (o is double) {
                         Account account = Core2.AppContext.AppSession().AccountData.GetAccountsRegister().GetLoadAccount(accountOperation.AccountId);
                         if ((account != null)) {
-                            if (account.AccountType != AccountType.RepoRate) {
+                            if (account.AccountType != AccountType.MultiAsset) {
                                 return account.assetBalanceDefault.formatTruncatePrice((double)o);
                             } else {
                                 return asset.formatTruncatePrice((double)o);
@@ -247,7 +247,7 @@ namespace OrderEntry2
                     if (o is double) {
                         Account account = Core2.AppContext.AppSession().AccountData.GetAccountsRegister().GetLoadAccount(accountOperation.CounterAccountId);
                         if ((account != null)) {
-                            if (account.AccountType != AccountType.RepoRate) {
+                            if (account.AccountType != AccountType.MultiAsset) {
                                 return account.assetBalanceDefault.formatTruncatePrice((double)o);
                             } else {
                                 return asset.formatTruncatePrice((double)o);
@@ -255,7 +255,7 @@ namespace OrderEntry2
                         }
                         account = Core2.AppContext.AppSession().AccountData.GetAccountsRegister().GetLoadAccount(accountOperation.AccountId);
                         if ((account != null)) {
-                            if (account.AccountType != AccountType.RepoRate) {
+                            if (account.AccountType != AccountType.MultiAsset) {
                                 return account.assetBalanceDefault.formatTruncatePrice((double)o);
                             } else {
                                 return asset.formatTruncatePrice((double)o);

@@ -100,5 +100,8 @@ namespace OrderEntry2
 			add { TypeChanged += value; }
 			remove { TypeChanged -= value; }
 		}
+
+		/// <summary>The amount is entered in lots (IsLotsMode), as the idea card's order entry asks before converting it.</summary>
+		public bool IsInLots() => IsLotsMode;
 	}
 }

@@ -5,8 +5,8 @@ namespace RiskCalculation
 {
     /// <summary>
     /// The money a stop loss or take profit puts at stake, as the SL/TP box shows it beside each leg.
-    /// Partial and not static: the protective orders' SL/TP box also makes one over its own inputs
-    /// (new RiskCalculator(IRiskCalculatorSource)); that part is not written here.
+    /// The protective orders' SL/TP box makes its risk calculator over its own inputs (new RiskCalculator(this)):
+    /// that one is 018's App.Risk.RiskCalculator over App.Risk.IOrderRequest, not this class.
     /// </summary>
     public partial class RiskCalculator
     {

@@ -70,6 +70,13 @@ namespace OrderEntry2
 			set { layoutChanged = value; }
 		}
 
+		/// <summary>The same hook under the order entry's name (AdvancedOrderEntry hands it its UpdateControls).</summary>
+		public System.Action RefreshControlsOnParentControl
+		{
+			get { return layoutChanged; }
+			set { layoutChanged = value; }
+		}
+
 		/// <summary>
 		/// The order's own price and its stop (trigger) price, which the legs are measured from: the
 		/// control holds them as SlValue and TpValue (the base price is SlValue, or TpValue for a stop
@@ -94,6 +101,15 @@ namespace OrderEntry2
 		public void RefreshQuote()
 		{
 			MarkDirty();
+		}
+
+		/// <summary>
+		/// Re-reads the SL/TP modes, ranges and defaults from the settings (RefreshAll), as the order entry asks
+		/// after the user's settings changed (its RefreshSlTp, run from the panels' UpdateSettings).
+		/// </summary>
+		public void ResetSLTPState()
+		{
+			RefreshAll();
 		}
 	}
 }

@@ -94,8 +94,8 @@ namespace OrderEntry2
         private AdvancedNumeric tpNumeric;
         private NumericInput tpNumericInput;
         private AdvancedLabel slLabel;
-        private AdvancedLabel slLimitLabel;
-        private AdvancedLabel tpLabel;
+        protected AdvancedLabel slLimitLabel;
+        protected AdvancedLabel tpLabel;
         private AdvancedLabel slPriceRiskLabel;
         private Panel slRiskPanel;
         private AdvancedLabel slPriceRiskPriceLabel;

@@ -8,9 +8,10 @@ using BrokerAccount = OrderTypes.GroupOperation;
 namespace OrderSupport
 {
     /// <summary>
-    /// The order prompts under the names the position import screen hands them to its order builder by
-    /// (AddAccountGroupValidator / AddOrderValidator): the group confirmation and the one-order dialog, as the
-    /// saved orders and the orders preview register them.
+    /// The order prompts under the names the position import screen (AddAccountGroupValidator / AddOrderValidator)
+    /// and the order entry (OrderTypeFilter, which registers and removes its one-order check as CheckOrder) hand
+    /// them to their order builder by: the group confirmation and the one-order dialog, as the saved orders and the
+    /// orders preview register them.
     /// </summary>
     public static partial class OrderDialogs
     {

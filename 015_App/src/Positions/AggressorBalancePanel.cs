@@ -1,3 +1,6 @@
+// The balance bars' layout table (the older rendering's BalanceBarsLayout): a plain table layout.
+using zh = System.Windows.Forms.TableLayoutPanel;
+
 namespace Positions
 {
     [Controls2.ScreenNameAttribute("AggressorBalancePanel")]
@@ -422,7 +425,7 @@ namespace Positions
                 }
                 // Trades that the selected trade-type filter excludes, or that carry no broker
                 // data or a broker value of 0 or -1, never reach the statistics.
-                if (!AggressorBalancePanel.IsIncludedTrade(this.kfs, quote3Message.LType) || !quote3Message.Brokers.HasValue || quote3Message.Brokers.Value.__n5bce2150a0298dbcc26dd494 == 0L || quote3Message.Brokers.Value.__n5bce2150a0298dbcc26dd494 == -1L)
+                if (!AggressorBalancePanel.IsIncludedTrade(this.kfs, quote3Message.LType) || !quote3Message.Brokers.HasValue || quote3Message.Brokers.Value.GetSourceId() == 0L || quote3Message.Brokers.Value.GetSourceId() == -1L)
                 {
                     return;
                 }

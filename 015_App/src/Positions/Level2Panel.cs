@@ -1039,7 +1039,7 @@ namespace Positions
                     var msg = levelItem.Quote;
                     // Only normal quotes with a price add to the cumulative volume and the
                     // average. Other rows keep the running totals of the rows above them.
-                    if (msg.QuoteType == Leve2QuoteType.Normal
+                    if (msg.QuoteType == Leve2QuoteType.MMMQUOTE
                         && !Double.IsNaN(msg.Price))
                     {
                         cumulativeVolume += msg.Size;
@@ -2087,7 +2087,7 @@ namespace Positions
                 return bidsTable;
             }
 
-            public void ApplyColumns(List<QuickTableControls.ColumnDefinition> columns)
+            public void ApplyColumns(List<QuickTableControls.QuickTableColumn> columns)
             {
                 bidsTable.ApplyColumns(columns);
                 asksTable.ApplyColumns(columns);

@@ -263,7 +263,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
         UpdateTotal();
         UpdateColumnsVisibility();
         // The default VWAP interval spans from 0 to one day.
-        vwapInterval = new Interval<TimeSpan>(TimeSpan.FromMilliseconds(0), TimeSpan.FromDays(1));
+        vwapInterval = new Charting.Interval<TimeSpan>(TimeSpan.FromMilliseconds(0), TimeSpan.FromDays(1));
         tabOrderManager = new MarketDepthTabOrder.MarketDepthTabOrderManager<MarketDepthPanel>(this);
         tabOrderManager.BuildControlList();
     }
@@ -564,7 +564,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
     {
         if (parameters != null)
         {
-            Utils.ShowOrderResult(parameters.Result);
+            PositionsPanel.ShowOrderResult(parameters);
         }
     }
     #endregion
@@ -2464,7 +2464,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             p2 = PropertyItem.Find(properties, "property.MD.VWAP.TimeInterval");
             if (p2 != null)
             {
-                vwapInterval = (Interval<TimeSpan>)p2.GetValue();
+                vwapInterval = (Charting.Interval<TimeSpan>)p2.GetValue();
             }
 
             var currentVWAPSettings = GetVWAPSettings();
@@ -2684,7 +2684,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
         return level2Panel.GetTable();
     }
 
-    public override void ApplyColumns(List<QuickTableControls.ColumnDefinition> columns)
+    public override void ApplyColumns(List<QuickTableControls.QuickTableColumn> columns)
     {
         level2Panel.ApplyColumns(columns);
     }
@@ -2697,7 +2697,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
     {
         get
         {
-            if (Utils.IsActionsDisabled())
+            if (Utils.IsTradingLocked())
                 return null;
             
             if (level2Panel != null && level2Panel.IsTradingEnabled)

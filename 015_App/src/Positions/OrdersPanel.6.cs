@@ -391,7 +391,7 @@ namespace Positions
 				});
 				return;
 			}
-			Utils.ShowWarningMesage(parameter.Message);
+			Utils.ShowMessageBox(parameter.Message);
 		}
 
 		/// <summary>

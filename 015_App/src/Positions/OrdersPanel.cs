@@ -21,7 +21,7 @@ namespace Positions
         public override List<ActionInfo> GetActions
         {
             // In the trading-state app the panel offers no actions.
-            get { return Utils.IsTradingStateApp() ? null : actionList; }
+            get { return Utils.IsTradingLocked() ? null : actionList; }
         }
 
         protected override void OnConnectToCore()

@@ -214,7 +214,7 @@ namespace Positions
                     closeForInstrumentToolStripButton.Enabled = PositionStore.sortedPos.Count > 0 && AccountFilterEvaluator.CheckInstrumentAccess(poss[0].GetInstrument(), null).IsAllowed;
                     reverseForInstrumentToolStripButton.Enabled = PositionStore.sortedPos.Count > 0 && AccountFilterEvaluator.IsPositionAllowed(poss[0], true, false).isActive;
                     reverseSelectedToolStripButton.Enabled = PositionStore.sortedPos.Count > 0 && AccountFilterEvaluator.IsInstrumentForTrading(poss.ToArray(), false).isActive;
-                    closeSelectedToolStripButton.Enabled = PositionStore.sortedPos.Count > 0 && AccountFilterEvaluator.IsPositionForTrading(poss.ToArray(), true).isActive;
+                    closeSelectedToolStripButton.Enabled = PositionStore.sortedPos.Count > 0 && AccountFilterEvaluator.CanClosePositions(poss.ToArray(), true).IsAllowed;
                     string message;
                     // The validation message is discarded. Only the boolean result drives the
                     // button.

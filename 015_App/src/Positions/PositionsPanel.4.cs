@@ -281,7 +281,7 @@ namespace Positions
 
         public static void ShowOrderResult(CloseRequest parameter)
         {
-            Utils.ShowResponse(parameter.Message);
+            Utils.ShowMessageBox(parameter.Message);
         }
 
         public static void ClosePositionsByIds(List<string> ids, PlacedFrom placedFrom = PlacedFrom.OTHER, AppContext app = null)
@@ -516,7 +516,7 @@ namespace Positions
             {
                 return;
             }
-            Utils.ShowResponse(response);
+            Utils.ShowMessageBox(response);
         }
 
         #endregion

@@ -540,6 +540,12 @@ namespace Positions
         }
 
         /// <summary>
+        /// The panel's table of prints, as the chart reads it when it shows the panel beside its
+        /// bars (the all-price panel gives its table the same name).
+        /// </summary>
+        public QuickTable DataStore => PositionStore;
+
+        /// <summary>
         /// Событие изменения состояния загрузки
         /// </summary>
         public event RefreshHandler LoadingStateChanged;

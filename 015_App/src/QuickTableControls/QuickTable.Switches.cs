@@ -322,6 +322,34 @@ namespace QuickTableControls
             }
         }
 
+        /// <summary>The rows' menu under the order book panel's name (= PopupMenu: the panel hands the table its own menu
+        /// right after binding it, as the sibling panels do with PopupMenu / ToolBarMenu).</summary>
+        public System.Windows.Forms.ContextMenuStrip EnabledDynamicFormatting
+        {
+            get { return PopupMenu; }
+            set { PopupMenu = value; }
+        }
+
+        /// <summary>The rows the table holds (= RowCount; the chart panel asks whether a side panel shows anything).</summary>
+        public int ItemCount
+        {
+            get { return RowCount; }
+        }
+
+        /// <summary>The selected rows under their hashed name (= SelectedTableRows; the account operations panel reads it).</summary>
+        public System.Collections.Generic.List<TableRow> avvk
+        {
+            get { return SelectedTableRows; }
+        }
+
+        /// <summary>Refreshes every column of the row with that item id (nothing when no row has it).</summary>
+        public void UpdateRowAllColumns(string itemId)
+        {
+            TableRow row = FindRow(itemId);
+            if (row != null)
+                UpdateRowAllColumns(row);
+        }
+
         /// <summary>The table's row filter under the high/low list's name (= RowFilter).</summary>
         public TableAlerts.TableAlert dataGridViewFilter
         {

@@ -133,6 +133,17 @@ namespace QuickTableControls
             get { return Visible; }
         }
 
+        /// <summary>The column's caption (= HeaderText) and its visibility (= Visible) as the alerts' column list calls them.</summary>
+        public string GetText()
+        {
+            return HeaderText;
+        }
+
+        public void SetVisible(bool visible)
+        {
+            Visible = visible;
+        }
+
         public bool IsEnabled
         {
             get { return Enabled; }

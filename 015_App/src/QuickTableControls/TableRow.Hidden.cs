@@ -8,5 +8,9 @@ namespace QuickTableControls
             get { return !Visible; }
             set { Visible = !value; }
         }
+
+        /// <summary>The row stands for something active (the chart object manager marks other charts' drawings
+        /// inactive); held with the row.</summary>
+        public bool Active { get; set; } = true;
     }
 }

@@ -138,8 +138,8 @@ namespace Scalper
             if (orderBuilder != null)
             {
                 orderBuilder.RemoveOpenedOrderHandler(ParseOpenedOrderId);
-                orderBuilder.RemoveGroupValidator(OrderEntry.OrderValidation.ValidateAccountGroup);
-                orderBuilder.RemoveOrderValidator(OrderEntry.OrderValidation.ValidateOrder);
+                orderBuilder.RemoveGroupValidator(OrderSupport.OrderDialogs.ConfirmGroupOrder);
+                orderBuilder.RemoveOrderValidator(OrderSupport.OrderDialogs.ShowOrderDialog);
             }
 
             if (orderSettingsPanel != null)

@@ -8,6 +8,8 @@ using Controls2;
 using Core2;
 using Resources;
 using Themes;
+// The theme's colours and pictures for the WPF windows.
+using ThemeResources = WpfThemes.ThemeResources;
 
 namespace Screens
 {

@@ -58,5 +58,11 @@ namespace Session
 				client.AppendFavoritesList(name, instruments);
 			}
 		}
+
+		/// <summary>Stores the instruments as the favourites list of that name (a list there takes them) and shows it in the list controls.</summary>
+		public void SaveFavorite(string name, List<InstrumentItem> instruments)
+		{
+			this.Client?.AppendFavoritesList(name, instruments);
+		}
 	}
 }

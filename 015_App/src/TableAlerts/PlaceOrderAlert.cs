@@ -23,10 +23,11 @@ public partial class PlaceOrderAlert : AlertAction2, IQuoteListener
 		// Each action owns an OrderBuilder and registers for account-data changes; Dispose removes
 		// both registrations.
 		OrderPlacer = new OrderBuilder(AppContext.AppSession().AccountData);
-		OrderPlacer.nwgB(OrderEntry.auz.abpk);
-		OrderPlacer.nAgB(OrderEntry.auz.abpj);
+		OrderPlacer.SetGroupCheck(OrderSupport.OrderDialogs.ConfirmGroupOrder);
+		OrderPlacer.SetAllocationCheck(OrderSupport.OrderDialogs.ShowOrderDialog);
 		OrderPlacer.jggB(false);
-		AppContext.AppSession().AccountData.__n213d024a6a191cef7e70e27b(OnAccountDataChanged);
+		// The session's one EventHandler-shaped account callback (the account list changed).
+		AppContext.AppSession().AccountData.AddAccountTypeChangedHandler(OnAccountDataChanged);
 	}
 
 	public override void Run(object obj)
@@ -253,9 +254,9 @@ public partial class PlaceOrderAlert : AlertAction2, IQuoteListener
 		Unsubscribe();
 		if (OrderPlacer != null)
 		{
-			OrderPlacer.oAgB(OrderEntry.auz.abpk);
-			OrderPlacer.nQgB(OrderEntry.auz.abpj);
+			OrderPlacer.RemoveGroupValidator(OrderSupport.OrderDialogs.ConfirmGroupOrder);
+			OrderPlacer.RemoveOrderValidator(OrderSupport.OrderDialogs.ShowOrderDialog);
 		}
-		AppContext.AppSession().AccountData.__n172477c23aa004b41e9b5925(OnAccountDataChanged);
+		AppContext.AppSession().AccountData.RemoveAccountTypeChangedHandler(OnAccountDataChanged);
 	}
 }

@@ -32,5 +32,36 @@ namespace WpfThemes
 			}
 			return dictionary;
 		}
+
+		/// <summary>The theme's colours as the message box merges them (GetCollectionColorFromTheme).</summary>
+		public static ResourceDictionary GetMergedDictionary(Theme theme)
+		{
+			return GetCollectionColorFromTheme(theme);
+		}
+
+		/// <summary>
+		/// A theme picture (a GDI+ bitmap) for a WPF image: its 32-bit ARGB pixels copied into a frozen
+		/// BitmapSource at 96 dpi, transparency kept; null for no picture.
+		/// </summary>
+		public static System.Windows.Media.Imaging.BitmapSource GetBitmapSource(System.Drawing.Bitmap image)
+		{
+			if (image == null)
+			{
+				return null;
+			}
+			System.Drawing.Rectangle rect = new System.Drawing.Rectangle(0, 0, image.Width, image.Height);
+			System.Drawing.Imaging.BitmapData data = image.LockBits(rect, System.Drawing.Imaging.ImageLockMode.ReadOnly, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+			try
+			{
+				System.Windows.Media.Imaging.BitmapSource source = System.Windows.Media.Imaging.BitmapSource.Create(image.Width, image.Height, 96, 96,
+					PixelFormats.Bgra32, null, data.Scan0, data.Stride * image.Height, data.Stride);
+				source.Freeze();
+				return source;
+			}
+			finally
+			{
+				image.UnlockBits(data);
+			}
+		}
 	}
 }

@@ -20,5 +20,7 @@ namespace ChartStyles
         FirstColumn = 10,
         /// <summary>The plain editor (no dependent settings).</summary>
         Default = None,
+        /// <summary>The back tester's name for the plain editor.</summary>
+        Standart = None,
     }
 }

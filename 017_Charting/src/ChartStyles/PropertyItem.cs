@@ -244,6 +244,20 @@ namespace ChartStyles
         public string FormattedCategory { get; set; }
 
         public PropertyEditorKind EditorKind { get; set; }
+        /// <summary>The back tester's name for EditorKind.</summary>
+        public PropertyEditorKind Editor { get { return EditorKind; } set { EditorKind = value; } }
+
+        /// <summary>
+        /// The back tester's name for the dependency callback (DynProperty.ApplyDependencies calls it
+        /// for each linked setting as (main, assigned)), taking the chart's setting type.
+        /// </summary>
+        public System.Func<PropertyItem, PropertyItem, bool> IsReadOnlyMethod
+        {
+            set
+            {
+                DependencyCallback = value == null ? null : new Charting.DynProperty.DependencyRule((m, a) => value((PropertyItem)m, (PropertyItem)a));
+            }
+        }
         public PropertyEditorKind RefreshMode { get; set; }
         public PropertyEditorKind DependencyKind { get; set; }
         public PropertyEditorKind indent { get; set; }

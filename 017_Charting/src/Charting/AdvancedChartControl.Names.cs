@@ -155,6 +155,8 @@ namespace Charting
         public SeasonalityRenderer Seasonality => this.ChangeSymbolRenderer;
         public App.CumulativeCharts.BarPatternRenderer BarPattern => this.DragRenderer;
         public VisualTradingChartTool TradingRenderer => this.OrdersRenderer;
+        /// <summary>The back tester's name for the trading-lines renderer.</summary>
+        public VisualTradingChartTool ToolsManager => this.OrdersRenderer;
         public VolumeIndicator VolumeBars => this.VolumeRenderer;
         public BarStatisticsIndicator BarStatistics => this.JumpRenderer;
         internal DividendsInfoWindow Dividends => this.TimeLabelRenderer;

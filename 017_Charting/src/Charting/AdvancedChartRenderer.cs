@@ -673,7 +673,9 @@ namespace Charting
                     mainPoints.Clear();
                     mainRects.Clear();
                 }
-                else if (!isLastBarVisible && priceData[i].Index == (cashItemSeries.TotalCount - cashItemSeries.ScrollOffset))
+                // The series' last bar (the newest bar of its store; Index is the bar's source
+                // index) is among the drawn bars: its dot is then drawn as the live one.
+                else if (!isLastBarVisible && cashItemSeries.CashItem != null && priceData[i].Index == cashItemSeries.CashItem.Count - 1)
                 {
                     isLastBarVisible = true;
                 }

@@ -59,6 +59,7 @@ namespace Charting
         /// The names other parts read the same values under.
         /// </summary>
         public int Index => SourceIndex;
+        public int ItemIndex => SourceIndex;
         public int Id => SourceIndex;
         public int efh => SourceIndex;
         public long eel => Time;

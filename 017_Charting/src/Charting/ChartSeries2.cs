@@ -2519,6 +2519,15 @@ namespace Charting
         public CashItemSettings Transforms => Settings;
         protected internal BarInfoList ProfileData;
         public BarInfoList Bars => ProfileData;
+        /// <summary>The bars the series shows (built for the visible span); the bar statistics shade their cells by them.</summary>
+        public BarInfoList IndicatorItems => ProfileData;
+        /// <summary>The series' bar store, with its bar interval (the custom volume profile builds its levels from the same bars).</summary>
+        public CashItem Period => CashItem;
+        /// <summary>
+        /// The empty (prefix) bars before the first real bar, which shift every bar index; a
+        /// reloaded series takes the old one's so the view keeps its place.
+        /// </summary>
+        public int Offset { get { return sessInfoOffsetInBars; } set { SetPrefixBars(value); } }
         public BarInfoList BarInfos => ProfileData;
         public BarInfoList ecb => ProfileData;
         protected internal List<ChartBar> Profiles;

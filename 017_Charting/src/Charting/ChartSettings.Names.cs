@@ -13,6 +13,23 @@ namespace Charting
         public void SetAccount(com.TalnoNor.Trading.cache.Account account) { this.Account = account; }
 
         /// <summary>
+        /// The back tester sets the chart's history depth, period and history type with these: the
+        /// depth is CurrentInterval; the period and the type rebuild the selection as the
+        /// HistoryMode setter does (nothing without a selection).
+        /// </summary>
+        public void SetRange(ChartStyles.ChartScale range) { this.CurrentInterval = range; }
+        public void SetTimeFrame(Parties.TimeFrame timeFrame)
+        {
+            if (this.selection != null && timeFrame != null)
+                this.CurrentSelection = this.selection.CloneWith(timeFrame.GetPeriod(), this.selection.HistoryType);
+        }
+        public void SetHistoryType(int historyType)
+        {
+            if (this.selection != null)
+                this.CurrentSelection = this.selection.CloneWith(this.selection.GetPeriod(), historyType);
+        }
+
+        /// <summary>
         /// Whether the chart allows its alerts and its volume dots (the panel settings screen shows
         /// their pages only then): the chart's allowed-actions check, as for its other actions.
         /// </summary>

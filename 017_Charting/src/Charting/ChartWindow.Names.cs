@@ -20,6 +20,8 @@ namespace Charting
         public ICoordinateMapper chartBlockSelected => Converter;
         /// <summary>The window's screen-to-data conversion (the volume profile drawing's name).</summary>
         public ICoordinateMapper CoordinatesConverter => Converter;
+        /// <summary>The window's time conversion under the custom volume profile's name (pixel x to time).</summary>
+        public ICoordinateMapper dateComparer => Converter;
         /// <summary>The height of the window's area, in pixels.</summary>
         public int Height => ClientRectangle.Height;
         /// <summary>The area the chart is drawn in.</summary>

@@ -82,6 +82,8 @@ namespace Charting
         #region x to time
 
         public static decimal XToTime(this ICoordinateMapper m, double x) { return m.PixelToTime(x); }
+        /// <summary>The time (ticks) at a pixel x; negative outside the time scale.</summary>
+        public static decimal GetCursorTick(this ICoordinateMapper m, double x) { return m.PixelToTime(x); }
         public static decimal XToValue(this ICoordinateMapper m, double x) { return m.PixelToTime(x); }
         public static decimal ScreenXToTimePoint(this ICoordinateMapper m, double x) { return m.PixelToTime(x); }
         public static decimal GetTimeByX(this ICoordinateMapper m, double x) { return m.PixelToTime(x); }

@@ -253,14 +253,18 @@ namespace Charting
         #region Fields
 
         protected internal Font _fontCache;
-        protected internal double[] _levelPrices;
-        protected internal double _levelStep;
-        protected internal double[] _levelVolumes;
-        protected internal double _maxValue;
-        protected internal double _minValue;
+        // The profile's data as the base renderer keeps it (its Draw builds and draws the same):
+        // the price levels and their values, the largest value, the price extremes, the levels
+        // by price, and whether the flat arrays must be rebuilt.
+        protected double[] _levelPrices => prices;
+        protected double _levelStep => maxValueCache;
+        protected double[] _levelVolumes => values;
+        protected double _maxValue => maxValue;
+        protected double _minValue => minValue;
+        protected System.Collections.Generic.Dictionary<double, BarStatisticsData> _cachedPoints => volumeData;
         protected internal int _protoBarWidth;
         protected internal bool _wheelEnabled;
-        protected internal bool needToCache;
+        protected bool needToCache { get { return dataDirty; } set { dataDirty = value; } }
 
         #endregion
     }

@@ -10,5 +10,12 @@ namespace Charting
             get { return keepRange; }
             set { keepRange = value; }
         }
+
+        /// <summary>The colour the range is drawn in (the volume profiles set theirs from the theme).</summary>
+        public System.Drawing.Color RangeColor
+        {
+            get { return Color; }
+            set { Color = value; }
+        }
     }
 }

@@ -74,6 +74,8 @@ namespace Charting
         /// The chart's instrument and account under other names.
         /// </summary>
         public Trading.Orders.IInstrument esq => Instrument;
+        /// <summary>The instrument under the custom volume profile's name (it builds and draws its levels with it, as the profile renderer does).</summary>
+        public Trading.Orders.IInstrument dateComparer => Instrument;
         public Trading.Orders.IInstrument instrument => Instrument;
         public Trading.Orders.IInstrument YAxisInstrument => Instrument;
         public Trading.Orders.IInstrument PanelCalculator => Instrument;

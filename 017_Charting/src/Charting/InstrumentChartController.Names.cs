@@ -17,6 +17,9 @@ namespace Charting
         /// <summary>The overlay's series renderer (the cross-hair formats the overlay's price with its series).</summary>
         public AdvancedChartRenderer SeriesItem => drawing;
 
+        /// <summary>The overlay's plate in the main window's title area (its legend entry); null while it has none.</summary>
+        public OverlayPlate LegendArea => chart?.MainWindow2?.TitleArea?.GetOverlayPlate(this, false);
+
         /// <summary>
         /// The overlay settings dialog's names: the overlay's look is its series renderer's (bodies,
         /// borders, wicks, doji, histogram, the solid price colour), the high-low colour is the

@@ -23,10 +23,25 @@ namespace Charting
             this.owner = owner;
         }
 
+        /// <summary>The back tester's trade source hands in the program's context (the lists need none).</summary>
+        public OrderEntryControl(App.Charting.AppContext app, VisualTradingChartTool owner)
+        {
+            this.owner = owner;
+        }
+
+        /// <summary>The back tester attaches its context after creating the source: nothing to keep.</summary>
+        public virtual void AttachContext(App.Charting.AppContext app)
+        {
+        }
+
+        /// <summary>Whether a fill / an order or position belongs on this chart (all do here; a subclass narrows it, e.g. to one account).</summary>
+        public virtual bool FilterTrade(Trading.Orders.TradeExecution trade) { return true; }
+        public virtual bool FilterTrade(OrderTypes.PositionBase orderOrPosition) { return true; }
+
         public IInstrument Instrument { get; set; }
         public Account Account { get; set; }
 
-        public bool IsReady => Instrument != null && Account != null && Account.DataCache != null;
+        public virtual bool IsReady => Instrument != null && Account != null && Account.DataCache != null;
 
         /// <summary>Nothing to set up: the lists are read from the cache on each call.</summary>
         public void ApplyDefaultSettings(AppHost.AppContext app)
@@ -36,16 +51,16 @@ namespace Charting
         private DataCache2 Cache => Account?.DataCache;
 
         /// <summary>The working orders of the instrument in the account (SL/TP orders of positions left out: the position lines draw them).</summary>
-        public ArrayList GetOrders()
+        public virtual ArrayList GetOrders()
         {
             var book = Cache?.OpenOrdersCache;
             if (!IsReady || book == null) return new ArrayList();
             var orders = book.GetOrdersFor(Instrument, Account, null, false);
-            return orders == null ? new ArrayList() : new ArrayList(orders.Where(o => o != null && !book.IsSlOrTpOrder(o)).ToList());
+            return orders == null ? new ArrayList() : new ArrayList(orders.Where(o => o != null && !book.IsSlOrTpOrder(o) && FilterTrade(o)).ToList());
         }
 
         /// <summary>The open positions of the instrument in the account.</summary>
-        public ArrayList GetPositions()
+        public virtual ArrayList GetPositions()
         {
             var book = Cache?.OpenOrdersCache;
             if (!IsReady || book == null) return new ArrayList();
@@ -54,7 +69,7 @@ namespace Charting
         }
 
         /// <summary>The fills (Trading.Orders.TradeExecution) of the instrument in the account, oldest first.</summary>
-        public ArrayList GetTrades()
+        public virtual ArrayList GetTrades()
         {
             if (!IsReady) return new ArrayList();
             var feed = Cache?.TradeCache as Trading.Events.PriceFeedSource;
@@ -62,10 +77,11 @@ namespace Charting
             var key = Instrument.InstrumentDescription;
             return new ArrayList(feed.Trades.Where(t => t != null
                 && t.AccountId == Account.AccountId
-                && (ReferenceEquals(t.Instrument, Instrument) || (t.Instrument != null && Equals(t.Instrument.InstrumentDescription, key)))).ToList());
+                && (ReferenceEquals(t.Instrument, Instrument) || (t.Instrument != null && Equals(t.Instrument.InstrumentDescription, key)))
+                && FilterTrade(t)).ToList());
         }
 
-        public void Dispose()
+        public virtual void Dispose()
         {
             Instrument = null;
             Account = null;

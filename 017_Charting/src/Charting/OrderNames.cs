@@ -105,6 +105,8 @@ namespace Charting
                 return Math.Round((decimal)price / step, MidpointRounding.AwayFromZero) * step;
             }
             public double roundPrice(double price) => (double)instr.RoundPriceToNearestPointSize(price);
+            /// <summary>The name an export file of the instrument's history starts with (its shown name; path characters are stripped after).</summary>
+            public string FileName => instr.DisplayName;
         }
     }
 

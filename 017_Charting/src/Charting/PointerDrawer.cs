@@ -83,7 +83,8 @@ namespace Charting
             decimals = AccountMetrics.Decimals(step);
         }
 
-        public static void GetPrecision(Account account, IInstrument instrument, out int decimals, out double step, ProductType productType) { GetVolumePrecision(account, instrument, out decimals, out step, productType); }
+        /// <summary>The volume precision the bar statistics show amounts with: that of the instrument, else of the series' instrument.</summary>
+        public static void GetPrecision(IInstrument seriesInstrument, IInstrument instrument, out int decimals, out double step, ProductType productType) { GetVolumePrecision(null, instrument ?? seriesInstrument, out decimals, out step, productType); }
         public static void GetAmountPrecision(Account account, IInstrument instrument, out int decimals, out double step, ProductType productType) { GetVolumePrecision(account, instrument, out decimals, out step, productType); }
         public static void FigureOutScaleAndStep(Account account, IInstrument instrument, out int decimals, out double step, ProductType productType) { GetVolumePrecision(account, instrument, out decimals, out step, productType); }
         public static void GetDecimalPlacesAndPipsSize(Account account, IInstrument instrument, out int decimals, out double step, ProductType productType) { GetVolumePrecision(account, instrument, out decimals, out step, productType); }

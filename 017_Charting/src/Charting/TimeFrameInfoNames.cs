@@ -31,6 +31,9 @@ namespace Charting
             #region price type and data
 
             public int PriceType => t.HistoryType;
+            /// <summary>The kind of chart (as ChartHost.GetChartType: 0 ticks, 1 bars) and the history type it is built from (4 trades).</summary>
+            public int GetChartType() { return t.Period == 0 ? 0 : 1; }
+            public int LayerType => t.HistoryType;
             public int BarType => t.HistoryType;
             public int SourceKind => t.HistoryType;
             public SpreadPlan SpreadPlan => t.Plan;
@@ -109,6 +112,25 @@ namespace Charting
             public static int ToMinutes(TimePeriods unit, int count) { return TimeFrameInfo.GetPeriodMinutes(unit, count); }
             public static int GetPeriodCode(TimePeriods unit, int count) { return TimeFrameInfo.GetPeriodMinutes(unit, count); }
             public static TimeFrameInfo Parse(string xml) { return TimeFrameInfo.FromXmlString(xml); }
+
+            /// <summary>
+            /// The length in seconds of count units of a time period (the volume profile compares
+            /// its period with the chart's bars by it); ticks have none.
+            /// </summary>
+            public static int GetFilterSeconds(TimePeriods unit, int count)
+            {
+                switch (unit)
+                {
+                    case TimePeriods.Second: return count;
+                    case TimePeriods.Minute: return count * 60;
+                    case TimePeriods.Hour: return count * 3600;
+                    case TimePeriods.Day: return count * 86400;
+                    case TimePeriods.Week: return count * 604800;
+                    case TimePeriods.Month: return count * 2592000;
+                    case TimePeriods.Year: return count * 31536000;
+                    default: return 0;
+                }
+            }
         }
 
         extension(ProfileAnalysis p)

@@ -4,7 +4,7 @@ using System.Drawing;
 
 namespace Charting
 {
-    internal partial class VolumeBreakdown
+    public partial class VolumeBreakdown
     {
         public double[] levels;
         public double[] values;
@@ -20,12 +20,14 @@ namespace Charting
         public double maxValue;
         public VolumeBreakdown()
         {
-            _historicalPnLCumulated = new Dictionary<double, ChartData.PriceLevelVolume>();
+            _historicalPnLCumulated = new Dictionary<double, BarStatisticsData>();
             levels = new double[] { };
             values = new double[] { };
 
             buyValues = new double[] { };
             sellValues = new double[] { };
+            // No price yet: the period profile skips a period until a trade sets its range.
+            minValue = maxValue = double.NaN;
         }
 
         /// <summary>
@@ -93,7 +95,7 @@ namespace Charting
 
         #region Fields
 
-        protected internal Dictionary<double, ChartData.PriceLevelVolume> _historicalPnLCumulated;
+        protected internal Dictionary<double, BarStatisticsData> _historicalPnLCumulated;
 
         #endregion
     }

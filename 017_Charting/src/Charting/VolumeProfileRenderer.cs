@@ -509,9 +509,9 @@ namespace Charting
 			// advParams must be a DrawParams here; any other object makes this cast throw.
 			DrawParams drawParams = (DrawParams)advParams;
 			DrawMode drawMode = DrawMode.None;
-			if (drawParams.Settings.ContainsKey(RenderKey.Coloring))
+			if (drawParams.RenderOptions.ContainsKey(RenderKey.Coloring))
 			{
-				drawMode = (DrawMode)drawParams.Settings[RenderKey.Coloring];
+				drawMode = (DrawMode)drawParams.RenderOptions[RenderKey.Coloring];
 			}
 			// In indicator colouring mode only the range selector is drawn, not the histogram.
 			if (drawMode == DrawMode.Volume_Profile_Indicator && dateRangeRenderer != null)

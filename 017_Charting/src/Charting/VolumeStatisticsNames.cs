@@ -120,6 +120,16 @@ namespace Charting
             public static Dictionary<double, VolumeStatistics> CollectPrices(IBarCollection data, System.DateTime fromTime, System.DateTime toTime, double step) { return VolumeStatistics.BuildProfile(data, fromTime, toTime, step); }
 
             /// <summary>
+            /// The profile of the bars of the time range by price level (rounded to the step), with
+            /// the highest and lowest traded price of the range (BuildProfileWithRange; NaN when
+            /// the range has no trade).
+            /// </summary>
+            public static Dictionary<double, VolumeStatistics> BuildProfile(IBarCollection data, System.DateTime fromTime, System.DateTime toTime, double step, ref double max, ref double min)
+            {
+                return VolumeStatistics.BuildProfileWithRange(data, fromTime, toTime, step, out min, out max);
+            }
+
+            /// <summary>
             /// Whether a bar store can carry volume statistics (what IsValidForAggregation tells).
             /// </summary>
             public static bool CanLoadVolumeData(ChartHost cashItem, bool allowOnOneTick) { return VolumeStatistics.IsValidForAggregation(cashItem, allowOnOneTick); }

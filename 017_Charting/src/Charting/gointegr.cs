@@ -13,6 +13,10 @@ using ChartStyles;
 using ConversionOptions = global::Charting.RenderSettings;
 using ChartSelection = Charting3.TimeFrameInfo;
 using DataProcessor = Charting.ChartActionProcessor;
+// A bar's cluster data (its price levels) is the chart's bar info's.
+using BarData = Charting.BarInfo;
+// A period of the period-by-period profile is the chart's volume breakdown of that period.
+using VolumeBin = Charting.VolumeBreakdown;
 
 namespace Charting
 {
@@ -732,7 +736,7 @@ namespace Charting
                                 volumeProfile.clusters = BarStatisticsData.Collect((ClusterHistory)DataSource, volumeProfile.Period, volumeProfile.PeriodEnd, Switched,
                                     ref volumeProfile.MinPrice, ref volumeProfile.MaxPrice);
 
-                                volumeProfile.Init(Chart.CurrentInstrument, actr, bcol);
+                                volumeProfile.Init(Chart.CurrentInstrument, volumeMode, customAmount);
 
                                 // Stops at the first bin whose selection still waits on a server
                                 // request. Bins after it keep no clusters until the next load.
@@ -786,7 +790,7 @@ namespace Charting
             // and otherwise the instrument's minimum pip size.
             double priceStepVal = (this.PriceStep == PriceStepMode.Custom || Chart == null || 
                 Chart.CurrentInstrument == null) ? TickSize : 
-                Chart.CurrentInstrument.MinimumPipsSize(false);
+                (double)Chart.CurrentInstrument.MinimumPipsSize(false);
            
             // The cluster key is the price rounded to the nearest grid step, while min and max
             // below keep the raw trade price.
@@ -818,14 +822,14 @@ namespace Charting
             
             cluster.AddOrSubstractMessage(q);
             
-            profile.Init(Chart.CurrentInstrument, actr, bcol);
+            profile.Init(Chart.CurrentInstrument, volumeMode, customAmount);
         }
 
         protected override void CacheData(GAIB instr)
         {
             foreach (VolumeBin vp in VolumeProfiles)
             {
-                vp.Init(instr, actr, bcol);
+                vp.Init(instr, volumeMode, customAmount);
             }
         }
 

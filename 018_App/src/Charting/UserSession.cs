@@ -288,6 +288,7 @@ namespace Charting
 		public IOrderBook GetTradingCache() { return this.DCache?.OpenOrdersCache; }
 		public IOrderBook GetOrderCache() { return this.GetTradingCache(); }
 		public IOrderBook GetPositionCache() { return this.GetTradingCache(); }
+		public IOrderBook GetPositionManager() { return this.GetTradingCache(); }
 		public IOrderBook GetTradeCache() { return this.GetTradingCache(); }
 
 		public Accounts2.IAccountRepository GetAccountCache() { return this.DCache?.AccountCache; }

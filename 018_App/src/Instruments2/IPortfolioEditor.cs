@@ -19,5 +19,10 @@ namespace Instruments2
 		void SetWeight(InstrumentDescription instrument, double weight);
 
 		void Create();
+
+		/// <summary>A handler called whenever the basket changes (its formula or its symbols), as a watchlist row re-reads it.</summary>
+		void AddUpdateHandler(global::Trading.Orders.CompletedHandler handler);
+
+		void RemoveUpdateHandler(global::Trading.Orders.CompletedHandler handler);
 	}
 }

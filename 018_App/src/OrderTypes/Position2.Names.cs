@@ -26,5 +26,11 @@ namespace OrderTypes
 		public double GetProfitLoss(bool useAccountCurr) => GetProfit(useAccountCurr);
 
 		public com.TalnoNor.Trading.cache.Positions.OptionExerciseStatus? GetExerciseStatus() => ExerciseStatus;
+
+		/// <summary>The back test's name of RefreshQuoteValues: re-prices the position from its instrument's quotes.</summary>
+		public double UpdateFromQuote() => RefreshQuoteValues();
+
+		/// <summary>The order that opened the position (OpenOrderId) while the book still holds it; null once it is gone.</summary>
+		public ProtectiveOrder GetOrder() => string.IsNullOrEmpty(OpenOrderId) ? null : DataCache?.OpenOrdersCache?.GetOrderById(OpenOrderId);
 	}
 }

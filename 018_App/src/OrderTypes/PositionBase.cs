@@ -158,6 +158,13 @@ namespace OrderTypes
 		/// <summary>The instrument's short name, as the menus show it.</summary>
 		public string GetSymbolName() => this.InstrumentShortName;
 
+		// The back test's names: the tradable id, the quote route (EffectiveRouteId) and the change notice (RaiseChanged).
+		public string GetTradableId() => this.TradableId;
+
+		public int GetQuoteRouteId() => this.EffectiveRouteId;
+
+		public void NotifyChanged() => this.RaiseChanged();
+
 		/// <summary>The number the modify panel shows for the order or position (its PositionId).</summary>
 		public string GetOrderNumber() => this.PositionId;
 
@@ -174,6 +181,9 @@ namespace OrderTypes
 
 		// The order number or position id.
 		public string GetId() => this.PositionId;
+
+		/// <summary>The key the builder's orders panel keeps an order's row under (= GetId).</summary>
+		public string GetKey() => GetId();
 
 		/// <summary>The key of the item's table row (its id).</summary>
 		public string GetItemId() => this.PositionId;

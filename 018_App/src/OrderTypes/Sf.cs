@@ -1125,6 +1125,9 @@ namespace OrderTypes
                 this.RaiseChanged();
             }
         }
+        /// <summary>The back test's name of RefreshFromLastQuote: re-prices the order from its instrument's last quote.</summary>
+        public double UpdateFromQuote() => RefreshFromLastQuote();
+
         /// <summary>
         /// Operation 10000 puts Ask into AveragePrice and Bid into ReferencePrice, which is the
         /// reverse of how newQuote maps the sides. The method returns 0.0 whether or not a quote

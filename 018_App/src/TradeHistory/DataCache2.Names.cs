@@ -49,6 +49,7 @@ namespace TradeHistory
 		public Asset GetBaseCurrency() { return GetBaseAsset(); }
 
 		public IOrderBook GetOrders() { return OpenOrdersCache; }
+		public IOrderBook RequestTable() { return OpenOrdersCache; }
 		public IOrderBook GetPositionCache() { return OpenOrdersCache; }
 		public IOrderBook GetPositions() { return OpenOrdersCache; }
 		public IOrderBook GetTradeHistory() { return OpenOrdersCache; }
@@ -101,6 +102,8 @@ namespace TradeHistory
 
 		/// <summary>The connection's quote source (its quote cache for an online connection).</summary>
 		public App.Alerts.QuoteController QuoteSource { get { return quoteController; } }
+		/// <summary>The connection's quote cache (the quote controller as a QuoteCache, as PortfolioInstrument reads it); null for another controller.</summary>
+		public QuoteCache ReturnQuoteCache() { return quoteController as QuoteCache; }
 
 		public DataCache2 GetUsers() { return this; }
 		public DataCache2 GetUserManager() { return this; }

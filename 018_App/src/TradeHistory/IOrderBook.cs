@@ -104,5 +104,31 @@ namespace TradeHistory
 		/// commands of the trading panels cancel them.
 		/// </summary>
 		List<ProtectiveOrder> GetMarketPositions(IInstrument instrument, string accountId);
+		/// <summary>The builder panels' names: an order by its id, the positions, a position by its id, and PositionClosed
+		/// under the names of the hedging and the netting close (the book raises one event for every closed position).</summary>
+		ProtectiveOrder GetOrderByTicket(string id);
+		List<ProtectiveOrder> OrdersList();
+		/// <summary>The balance panel's names: the open positions, the aggregated (net) positions (the book keeps none: empty),
+		/// the working orders, and the opened / updated / closed position events; the aggregated positions' listeners hear the
+		/// same three events.</summary>
+		List<Position2> GetAllPositions();
+		List<Position2> GetAggregatedPositions();
+		List<ProtectiveOrder> GetOpenOrders(bool addSLTP);
+		void AddAccountImbalanceEventHandler(PositionEventHandler handler);
+		void RemoveAccountImbalanceEventHandler(PositionEventHandler handler);
+		void AddAccountChangedHandler(PositionEventHandler handler);
+		void RemoveAccountChangedHandler(PositionEventHandler handler);
+		void AddPositionEventHandler(OrderUpdateHandler handler);
+		void RemovePositionEventHandler(OrderUpdateHandler handler);
+		void RegisterAccountImbalanceListener(PositionEventHandler handler);
+		void UnregisterAccountImbalanceListener(PositionEventHandler handler);
+		void RegisterAccountChangedListener(PositionEventHandler handler);
+		void UnregisterAccountChangedListener(PositionEventHandler handler);
+		void RegisterPositionUpdateListener(OrderUpdateHandler handler);
+		void UnregisterPositionUpdateListener(OrderUpdateHandler handler);
+		List<Position2> PositionBox();
+		Position2 PositionByID(string id);
+		event OrderUpdateHandler HedgePositionClosed;
+		event OrderUpdateHandler NetPositionClosed;
 	}
 }

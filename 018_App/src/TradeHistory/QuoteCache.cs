@@ -438,6 +438,12 @@ namespace TradeHistory
             return FindEntry(tradableId, routeId)?.LastQuote;
         }
 
+        /// <summary>The instrument's last quote (= GetLastQuote(instrument.InstrumentDescription)); null without an instrument.</summary>
+        public Quote1Message GetLastQuote(IInstrument instrument)
+        {
+            return instrument == null ? null : GetLastQuote(instrument.InstrumentDescription);
+        }
+
         public Quote3Message GetLastTrade(InstrumentDescription instrDescr)
         {
             return GetOrCreateEntry(instrDescr)?.LastTrade;

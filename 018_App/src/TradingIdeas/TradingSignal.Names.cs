@@ -77,5 +77,18 @@ namespace TradingIdeas
         public Account GetAccount() { return Account; }
 
         public void SetAccount(Account account) { Account = account; }
+
+        /// <summary>
+        /// The signal as the ideas cache holds it now: a signal has no versions apart from its updates, which
+        /// the cache applies to the signal it keeps under this id (the cache the signal resolves its
+        /// instrument with); this signal when the cache holds none.
+        /// </summary>
+        public TradingSignal GetLatestVersion()
+        {
+            return hv.AppContext.axjs.ugo.DCache?.IdeasCache?.GetSignal(Id) ?? this;
+        }
+
+        /// <summary>The signal's instrument as a description; null until the instrument is resolved.</summary>
+        public LorbeVik.Cache.Instruments.InstrumentDescription InstrumentDescription => Instrument?.InstrumentDescription;
     }
 }

@@ -32,6 +32,8 @@ using PropertyBag = AlertSettings.AlertSettingsBase;
 using AlertManager = AlertManagement.AlertManager;
 // The account details panel (its static IsAccountLinking), not the Utils constant of that name.
 using AccountDetailsPanel = App.Panels.AccountDetailsPanel;
+// The session's account store (UserSession.GetAccountsCache()).
+using AccountsCache = Accounts2.IAccountRepository;
 
 namespace App.Alerts
 {
@@ -682,7 +684,7 @@ namespace App.Alerts
             }
             else if (string.IsNullOrEmpty(Utils.LastSelectedAccountName) == false)
             {
-                alertAccount = accountsCache.GetAccountByName(Utils.LastSelectedAccountName);
+                alertAccount = accountsCache.GetByName(Utils.LastSelectedAccountName);
             }
 
             // With account linking on and an account found, only the linked group is offered.

@@ -34,6 +34,7 @@ using DecimalValue = Charting.PriceOffset;
 using ListEntry = Charting.NamedFlag;
 using ToggleHost = App.Actions.ToggleHost;
 using DoubleValue = BrokerModels.DoubleValue;
+using ButtonAction = Charting.ButtonItem;
 using LoginTestEditor = OrderEntry.ConnectionTester;
 using LoginTestOptions = OrderEntry.TestConnectionHandler;
 

@@ -20,6 +20,8 @@ using FormStartPosition = System.Windows.Forms.FormStartPosition;
 using Point = System.Drawing.Point;
 using Timer = System.Windows.Forms.Timer;
 using PropertyComparer = Controls2.ControlOrderComparer;
+// The form's applier of the changed settings (the .5 piece names it propertiesApplier).
+using IChangeApplier = bj.IPropertiesApplier;
 
 namespace App.Binding
 {

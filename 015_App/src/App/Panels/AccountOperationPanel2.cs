@@ -7,6 +7,7 @@ using System.Linq;
 using Controls2;
 using OrderEntry2;
 using AccountLookup;
+using LoadState = FormActivation.PanelState;
 
 namespace App.Panels
 {
@@ -70,9 +71,9 @@ namespace App.Panels
         public override void populate()
         {
             base.populate();
-            // Operations load only once the load state reaches t_dataTrans; earlier populate calls
+            // Operations load only once the load state reaches dataArrived; earlier populate calls
             // return after the base work.
-            if (zdd != LoadState.t_dataTrans)
+            if (zdd != LoadState.dataArrived)
                 return;
 
             if (xpa != null)

@@ -97,6 +97,9 @@ namespace App.Panels
         /// <summary>
         /// Event triggered when data loading is finished.
         /// </summary>
+        /// <summary>The panel's table of price levels (the chart panel asks whether it holds any).</summary>
+        public QuickTable DataStore => PositionStore;
+
         public event EventHandler DataLoadFinished;
 
         public bool IsLoading => loadingTask != null;

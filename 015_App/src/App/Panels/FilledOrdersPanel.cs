@@ -353,7 +353,7 @@ namespace App.Panels
             }
             else
             {
-                ArrayList lastTrades = FeatureToggles.FeatureFlags.GetTradeCache().GetLastTrades();
+                ArrayList lastTrades = FeatureToggles.FeatureFlags.DCache.TradeCache.GetLastTrades();
                 List<ITrade> items = new List<ITrade>();
                 for (int i = 0; i < lastTrades.Count; i++)
                 {
@@ -560,9 +560,9 @@ namespace App.Panels
             Core2.AppContext.AppSession().FeatureFlags
                 .DCache.TradeCache.TradeAdded -= MultiDataCache_AddNewTradeEvent;
             Core2.AppContext.AppSession().FeatureFlags
-                .GetTradeCache().RemoveTradeRemovedHandler(RemoveTradesByOrderId);
+                .DCache.TradeCache.RemoveTradeRemovedHandler(RemoveTradesByOrderId);
             Core2.AppContext.AppSession().FeatureFlags
-                .GetTradeCache().RemoveTradeUpdatedHandler(
+                .DCache.TradeCache.RemoveTradeUpdatedHandler(
                     MultiDataCache_UpdateNewTradeEvent);
             base.OnDisconnectFromCore();
         }
@@ -572,9 +572,9 @@ namespace App.Panels
             Core2.AppContext.AppSession().FeatureFlags
                 .DCache.TradeCache.TradeAdded += MultiDataCache_AddNewTradeEvent;
             Core2.AppContext.AppSession().FeatureFlags
-                .GetTradeCache().AddTradeRemovedHandler(RemoveTradesByOrderId);
+                .DCache.TradeCache.AddTradeRemovedHandler(RemoveTradesByOrderId);
             Core2.AppContext.AppSession().FeatureFlags
-                .GetTradeCache().AddTradeUpdatedHandler(
+                .DCache.TradeCache.AddTradeUpdatedHandler(
                     MultiDataCache_UpdateNewTradeEvent);
             base.OnConnectToCore();
         }

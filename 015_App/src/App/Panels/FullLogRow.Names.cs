@@ -13,12 +13,12 @@ namespace App.Panels
         }
 
         /// <summary>
-        /// A message code's name, as the vendor's message dictionary gives it (read once); the code's own text when the
-        /// dictionary does not know it, so the column always has a label.
+        /// A message code's name, as the vendor's message dictionary gives it (read again until the vendor has given
+        /// names); the code's own text when the dictionary does not know it, so the column always has a label.
         /// </summary>
         private static string GetMessageName(int code)
         {
-            if (messageNames == null)
+            if (messageNames == null || messageNames.Count == 0)
             {
                 messageNames = com.TalnoNor.Trading.VendorServices.GetMessagesDictionary("SelviFen") ?? new Dictionary<int, string>();
             }

@@ -33,6 +33,7 @@ using IAlgorithmPanel = Algorithms.IMessageHandler;
 using EventNotification = App.Alerts.AlgorithmBaseMessage;
 using BusinessEventNotification = App.Alerts.AlgorithmHighLowMessage;
 using Algorithm2 = Algorithms.AlgorithmInfo;
+using AlgorithmCacheCollection = Algorithms.AlgorithmCache;
 
 namespace App.Panels
 {

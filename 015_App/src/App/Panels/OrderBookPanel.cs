@@ -320,7 +320,7 @@ namespace App.Panels
             PositionStore.BindTable(CreateOrderBookItem(FeatureToggles.FeatureFlags, null, FeatureToggles.CurrentSessionSettings), this);
             PositionStore.IsBulkAdding = false;
             PositionStore.KeepSelection = true;
-            // The toolBar field is passed as the dynamic formatting flag.
+            // The table takes the panel's toolbar as its menu.
             PositionStore.EnabledDynamicFormatting = toolBar;
             PositionStore.AmountTextCallback = SetAmountText;
             PositionStore.SelectionChanged += OnTableSelectionChanged;

@@ -18,6 +18,7 @@ using AccountSelection;
 using Accounts;
 using QuickTableControls;
 using Screens;
+using TotalsCalculator = TradeHistory.IOrderBook;
 
 namespace App.Panels
 {

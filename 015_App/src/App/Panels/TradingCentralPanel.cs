@@ -768,7 +768,7 @@ namespace App.Panels
             splitter.Height = 5;
             splitter.TabStop = false;
 
-            blotterControl.TabWidthStyle = AdvancedTabWidthStyle.AutoSize;
+            blotterControl.TabWidthStyle = AdvancedTabWidthStyle.Default;
             blotterControl.TabLeftPadding = 8;
             blotterControl.TabOffset = 2;
             blotterControl.Dock = DockStyle.Fill;

@@ -171,6 +171,10 @@ namespace Trading.Orders
         /// <summary>The advanced order-type properties sent with the order.</summary>
         public void SetAdvancedParams(ArrayList properties) { Legs = properties; }
 
+        /// <summary>The positions import's names: the row's received-by column (SetReceivedBy) and its order-type properties (SetAdvancedParams).</summary>
+        public void SetExecutionAlgorithm(int? receivedBy) { SetReceivedBy(receivedBy); }
+        public void SetExtraParameters(ArrayList properties) { SetAdvancedParams(properties); }
+
         public void SetSilentMode(bool silent) { SilentGroupOrder = silent; }
 
         /// <summary>The open time (ticks) of an imported position (the message's activation time).</summary>

@@ -111,6 +111,11 @@ namespace App.Runtime {
         /// <summary>The text of a label drawn inside an input box (the label host's caption and colon): the text boxes' text colour.</summary>
         public SolidBrush GetBlackBrush() { return TextBoxForegroundBrush; }
 
+        // The market consensus panel's filter text box: the theme's ordinary text box.
+        public SolidBrush MarketConsensusPanel_FilterPanel_TextBoxBackground() { return TextBoxBackgroundBrush; }
+
+        public SolidBrush MarketConsensusPanel_FilterPanel_TextBoxForeground() { return TextBoxForegroundBrush; }
+
         /// <summary>
         /// The step strip of the sign-documents wizard under the names it reads, over the theme's own progress-bar
         /// slots: the line of the steps done (the filled colour), the ring round a step done (the same colour,

@@ -13,7 +13,7 @@ namespace App.Runtime
     /// <summary>
     /// Draws menus and tool strips with the colours and images of the active theme.
     /// </summary>
-    public class ThemedMenuRenderer : ToolStripProfessionalRenderer
+    public partial class ThemedMenuRenderer : ToolStripProfessionalRenderer
     {
         // Menu with Checkbox
 
@@ -169,15 +169,15 @@ namespace App.Runtime
             if (e.Item.Selected && e.Item.Enabled)
             {
                 // The arrow is placed 20 pixels from the right edge and centred vertically.
-                e.Graphics.DrawImage(arrowHoverImage, e.Item.Width - 20, (e.Item.Height - arrowHoverImage.Height) / 2, arrowHoverImage.Width, arrowHoverImage.Height);
+                DrawArrow(e, arrowHoverImage);
             }
             else if (!e.Item.Enabled)
             {
-                e.Graphics.DrawImage(arrowDisabledImage, e.Item.Width - 20, (e.Item.Height - arrowDisabledImage.Height) / 2, arrowDisabledImage.Width, arrowDisabledImage.Height);
+                DrawArrow(e, arrowDisabledImage);
             }
             else
             {
-                e.Graphics.DrawImage(arrowImage, e.Item.Width - 20, (e.Item.Height - arrowImage.Height) / 2, arrowImage.Width, arrowImage.Height);
+                DrawArrow(e, arrowImage);
             }
         }
 

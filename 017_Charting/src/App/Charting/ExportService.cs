@@ -6,6 +6,11 @@ using System.IO;
 using LorbeVik.Cache.Instruments;
 using Charting;
 using Indicator = Indicators.IScriptItem;
+// The series the export walks is the chart's bar store (its bars are BaseInterval), the request
+// the chart's history request.
+using BarSearch = Charting3.ChartHost;
+using BarInterval = Charting3.BaseInterval;
+using HistoryRequest = Charting3.HistoryRequest;
 
 namespace App.Charting
 {
@@ -96,7 +101,7 @@ namespace App.Charting
 
                         // A null settings object throws here, and the catch-all below reports that
                         // as a history-saving error.
-                        List<ExportField> fieldsFilter = settings.GetFieldsFilter(cashItem.GetPeriod(), cashItem.PriceType);
+                        List<ExportField> fieldsFilter = settings.GetFieldsFilter(cashItem.GetPeriod(), cashItem.PriceType).ConvertAll(f => (ExportField)f);
 
                         if (!Directory.Exists(settings.DirectoryName))
                         {
@@ -118,7 +123,7 @@ namespace App.Charting
 
                             string baseName = cashItem.GetInstrument().FileName;
                             baseName += "_" + periodName;
-                            baseName += "(" + Localization.GetText(sourceKey) + ")";
+                            baseName += "(" + ChartStyles.Localizer.GetString(sourceKey) + ")";
                             // Strips path separators and the drive colon so the localized source
                             // name cannot redirect the file into another folder.
                             baseName = baseName.Replace("/", "").Replace("\\", "").Replace(":", "_");
@@ -178,7 +183,7 @@ namespace App.Charting
 
                             bool exported = false;
 
-                            processInfo.Status = "Saving data(" + PeriodNames.GetName(cashItem.GetPeriod()) + ")";
+                            processInfo.Status = "Saving data(" + Charting4.ChartPeriods.DefaultPeriods.GetPeriodDisplayName(cashItem.GetPeriod()) + ")";
 
                             processInfo.Item = cashItem;
 
@@ -256,7 +261,7 @@ namespace App.Charting
 			{
 				// This runs on any other exception, including one where cashItem is null, in which
 				// case building this message throws again from inside the catch.
-				errorMessage = "Error of history saving: " + cashItem.GetInstrument() + "(" + ErrorFormatter.Instance.GetPeriodName(cashItem.GetPeriod()) + ")";
+				errorMessage = "Error of history saving: " + cashItem.GetInstrument() + "(" + Charting4.ChartPeriods.DefaultPeriods.GetPeriodDisplayName(cashItem.GetPeriod()) + ")";
 
                 result = false;
 			}
@@ -304,7 +309,7 @@ namespace App.Charting
 
                     // Uses the period-only field filter overload, unlike the bar path, which also
                     // passes PriceType.
-                    List<ExportField> fieldsFilter = settings.GetFieldsFilter(cfi.GetPeriod());
+                    List<ExportField> fieldsFilter = settings.GetFieldsFilter(cfi.GetPeriod()).ConvertAll(f => (ExportField)f);
 
                     int exportedCount = 0;
 
@@ -552,10 +557,10 @@ namespace App.Charting
 					{
 						processInfo = new ExportProcessInfo();
 					}
-					InstrumentDescription instrumentDescription = cashItem.GetInstrument();
+					InstrumentDescription instrumentDescription = cashItem.InstrumentDescription;
 					Instrument instrument = ((FormatterProvider)MarketContext.Current().Instruments.GetProvider()).FindInstrument(instrumentDescription);
 					ChartSettings chartSettings = cashItem.Chart.GetSettings();
-					List<ExportField> fieldsFilter = settings.GetFieldsFilter(cashItem.GetPeriod(), cashItem.PriceType);
+					List<ExportField> fieldsFilter = settings.GetFieldsFilter(cashItem.GetPeriod(), cashItem.PriceType).ConvertAll(f => (ExportField)f);
 					int exportedCount = 0;
 
 					int maxCount = historyParams.MaxCount;

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace App.Content2
 {
-    internal static class CollectionSwitch
+    internal static partial class CollectionSwitch
     {
         public static bool IsCollecting
         {

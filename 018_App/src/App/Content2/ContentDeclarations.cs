@@ -19,7 +19,7 @@ namespace App.Content2
 	/// Public static fields, not events: any assignment replaces the previous value, and calling
 	/// either one before it is set throws NullReferenceException.
 	/// </summary>
-	internal static class ContentRegistry
+	internal static partial class ContentRegistry
 	{
 		public static Func<string, long, IContentItem> ContentFactory;
 		public static Action<MessageRecord> ContentCreated;

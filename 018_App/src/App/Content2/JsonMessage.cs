@@ -11,7 +11,7 @@ namespace App.Content2
     /// JSON form of a MessageRecord for log export and import; property names are the wire keys, so
     /// renaming one breaks reading of logs already written.
     /// </summary>
-    class JsonMessage : IJsonExportable
+    partial class JsonMessage : IJsonExportable
     {
         [JsonProperty("id")]
         public long Id { get; set; }

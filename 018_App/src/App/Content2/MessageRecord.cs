@@ -6,7 +6,7 @@ namespace App.Content2
     /// <summary>
     /// One log message with its timestamp, direction, size and connection details.
     /// </summary>
-    class MessageRecord : IJsonExportable
+    partial class MessageRecord : IJsonExportable
     {
         /// <summary>
         /// Дата и время создания сообщения лога

@@ -6,7 +6,7 @@ using static com.TalnoNor.Trading.util.Utils;
 
 namespace App.Risk
 {
-    public class RiskCalculator
+    public partial class RiskCalculator
     {      
         private IOrderFormatter _RiskCalcInfo;
         private readonly IOrderRequest _OrderInfo;

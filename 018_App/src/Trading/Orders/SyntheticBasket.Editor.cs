@@ -23,5 +23,18 @@ namespace Trading.Orders
 		{
 			AddInstrument(instrument, weight);
 		}
+
+		/// <summary>The basket's changes (FormulaChanged and SymbolsChanged) under one subscription.</summary>
+		public void AddUpdateHandler(CompletedHandler handler)
+		{
+			FormulaChanged += handler;
+			SymbolsChanged += handler;
+		}
+
+		public void RemoveUpdateHandler(CompletedHandler handler)
+		{
+			FormulaChanged -= handler;
+			SymbolsChanged -= handler;
+		}
 	}
 }

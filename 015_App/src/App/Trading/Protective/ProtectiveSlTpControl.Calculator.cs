@@ -1,4 +1,5 @@
 using RiskCalculation;
+using RiskCalculator = App.Risk.RiskCalculator;
 
 namespace App.Trading.Protective
 {

@@ -15,6 +15,9 @@ using OrderEntry2;
 using Resources;
 using RiskCalculation;
 using ControlParams = OrderEntry.ControlParameter;
+using RiskCalculator = App.Risk.RiskCalculator;
+using IRiskCalculatorSource = App.Risk.IOrderRequest;
+using AccountInfo = App.Risk.AccountRiskInfo;
 
 namespace App.Trading.Protective
 {

@@ -5,7 +5,8 @@ namespace com.TalnoNor.Trading;
 /// <summary>
 /// Slots of the wizard steps (two-factor set-up, password recovery) that no theme sets: until a theme sets
 /// one, the error label under the code box is the unlock screen's error label colour and the hint under the
-/// verification-code box is the text boxes' watermark colour.
+/// verification-code box is the text boxes' watermark colour, and the box showing the authenticator's secret key has
+/// the text boxes' background.
 /// </summary>
 public partial class ThemeColors
 {
@@ -14,4 +15,7 @@ public partial class ThemeColors
 
     private Color? _step_RecoveryPass_EnterVerificationCode_Hint_ForeColor;
     public Color Step_RecoveryPass_EnterVerificationCode_Hint_ForeColor { get => _step_RecoveryPass_EnterVerificationCode_Hint_ForeColor ?? TextBox_Foreground_WaterMark_Color; set => _step_RecoveryPass_EnterVerificationCode_Hint_ForeColor = value; }
+
+    private Color? _step_GoogleAuth_Copy_Key_BackColor;
+    public Color Step_GoogleAuth_Copy_Key_BackColor { get => _step_GoogleAuth_Copy_Key_BackColor ?? TextBox_BackGround_Color; set => _step_GoogleAuth_Copy_Key_BackColor = value; }
 }

@@ -183,7 +183,8 @@ namespace com.TalnoNor.Trading.Alerts
 				State = State,
 				MessageText = MessageText,
 				BasketOrder = BasketOrder,
-				Expiration = Expiration
+				Expiration = Expiration,
+				IsAllowOTHTrading = IsAllowOTHTrading
 			};
 		    // Settings are copied through the property list round trip rather than by reference.
 		    clone.Settings.callBack(Settings.Properties);

@@ -37,5 +37,11 @@ namespace com.TalnoNor.Trading.util
         {
             return Now().ToString(GetDateTimeFormat(PropertyKindB.DATE_TIME_LONG), Culture);
         }
+
+        /// <summary>The current time as the full log shows a record's receive time (= GetCurrentTimeStr).</summary>
+        public static string GetStandartTime()
+        {
+            return GetCurrentTimeStr();
+        }
     }
 }

@@ -11,7 +11,7 @@ namespace com.TalnoNor.Trading.controls.panels
     /// after-trade highlights, and exposes them as editable properties.
     /// </summary>
     [System.Serializable]
-    public class RowWrapperClass : RowPropertyClass
+    public partial class RowWrapperClass : RowPropertyClass
     {
         /// <summary>
         /// Builds a new list on each read, so changing the returned entries never touches the

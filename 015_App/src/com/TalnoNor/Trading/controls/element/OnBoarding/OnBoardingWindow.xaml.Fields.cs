@@ -38,6 +38,8 @@ namespace com.TalnoNor.Trading.controls.element.OnBoarding
         private int _current;
         // Set once the tour has been shown; saved with the settings (Properties) so it shows once.
         public static bool IsShown;
+        // The name IsShown is saved under in the settings (the main window's settings read it back by it).
+        private const string OnBoardingIsShownProperty = "OnBoardingIsShown";
         // The elements OnBoardingWindow.xaml names (x:Name).
         private Canvas PictureCanvas;
         private Button CloseButton;

@@ -1,0 +1,58 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+
+namespace Charting
+{
+    /// <summary>
+    /// One period of the period-by-period volume profile (VolumeProfileIndicator, which names it
+    /// VolumeBin): its span, its statistics by price level, the price range it covers, where it is
+    /// drawn, and its drawing data for the volume mode (Compute).
+    /// </summary>
+    public partial class VolumeBreakdown
+    {
+        public DateTime Period { get { return from; } set { from = value; } }
+        public DateTime PeriodEnd { get { return to; } set { to = value; } }
+
+        public Dictionary<double, BarStatisticsData> clusters { get { return _historicalPnLCumulated; } set { _historicalPnLCumulated = value; } }
+
+        /// <summary>The lowest and highest traded price of the period (by reference: the loader fills them in place).</summary>
+        public ref double MinPrice => ref minValue;
+        public ref double MaxPrice => ref maxValue;
+
+        public Rectangle Bounds { get { return bounds; } set { bounds = value; } }
+
+        public double[] Levels => levels;
+        public double[] Volumes => values;
+        public double MaxValue => maxAbs;
+
+        /// <summary>The sums of the positive and of the negative values (a delta mode has both).</summary>
+        public double TotalPositive
+        {
+            get
+            {
+                double sum = 0.0;
+                foreach (double v in values)
+                    if (v > 0) sum += v;
+                return sum;
+            }
+        }
+
+        public double TotalNegative
+        {
+            get
+            {
+                double sum = 0.0;
+                foreach (double v in values)
+                    if (v < 0) sum += v;
+                return sum;
+            }
+        }
+
+        /// <summary>Rebuilds the drawing data from the statistics for the volume mode (Compute).</summary>
+        public void Init(Instrument instrument, com.TalnoNor.Trading.cash.VolumeMode volumeMode, double customAmount)
+        {
+            Compute(instrument, volumeMode, customAmount);
+        }
+    }
+}

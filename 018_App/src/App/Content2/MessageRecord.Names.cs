@@ -1,0 +1,26 @@
+using com.TalnoNor.Trading.Util.FullLogs;
+
+namespace App.Content2
+{
+    /// <summary>
+    /// The names the full log panel reads a record by.
+    /// </summary>
+    partial class MessageRecord
+    {
+        /// <summary>The message's code (= Code).</summary>
+        public int MessageTypeId => Code;
+
+        /// <summary>The record's id as text (= Id), by which the panel pairs an uncompressed message with the records after it.</summary>
+        public string ID => Id.ToString();
+
+        public FulLogMessageDirection Direction => Side;
+
+        public int MessageSizeInBytes => Length;
+
+        /// <summary>When the panel received the record, as it shows the time; set by the panel.</summary>
+        public string MessageReceiveTimeString;
+
+        /// <summary>The record itself, as the message viewer opens it.</summary>
+        public MessageRecord OriginalFullLogsMessage => this;
+    }
+}
