@@ -49,6 +49,30 @@ namespace AccountLookup
             return SelectInstrumentInternalAsync(instrument, skipSearchByName);
         }
 
+        /// <summary>
+        /// IsListModeEnabled under the add-instruments popup's name (the other rendering of this lookup calls the same
+        /// switch IsCompact): with several instruments selected the box shows their count and names instead of the text box.
+        /// </summary>
+        public bool CompactMode
+        {
+            get { return IsListModeEnabled; }
+            set { IsListModeEnabled = value; }
+        }
+
+        /// <summary>
+        /// Selects the entry at that position of the lookup's list (the option trader takes the first one); a position
+        /// outside the list leaves the selection as it is.
+        /// </summary>
+        public void SelectIndex(int index)
+        {
+            var instruments = DataProvider?.LookupInstruments;
+            if (instruments == null || index < 0 || index >= instruments.Count)
+            {
+                return;
+            }
+            SelectedInstrument = instruments[index];
+        }
+
         /// <summary>ResetLookup: clears the typed text and shows the given instrument (or all).</summary>
         public void ResetInstrument(TradableInstrument lastSymbol, bool selectAll)
         {

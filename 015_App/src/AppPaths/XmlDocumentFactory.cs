@@ -25,5 +25,14 @@ namespace AppPaths
 				return global::Charting.SettingsXmlStore.Document;
 			}
 		}
+
+		/// <summary>The same document under the hashed name the Ibovespa panel creates its settings elements in.</summary>
+		public static System.Xml.XmlDocument __n9fbd280614f7f4b16512b378
+		{
+			get
+			{
+				return global::Charting.SettingsXmlStore.Document;
+			}
+		}
 	}
 }

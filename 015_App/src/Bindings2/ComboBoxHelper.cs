@@ -48,6 +48,18 @@ namespace Bindings2
             get { return UiThreadControl; }
         }
 
+        /// <summary>The same UI thread control as the option trader's info control queues its repaint on (Owner) and
+        /// the full logs fall back to for BeginInvoke when a panel has no handle yet (MainBar).</summary>
+        public static Control Owner
+        {
+            get { return UiThreadControl; }
+        }
+
+        public static Control MainBar
+        {
+            get { return UiThreadControl; }
+        }
+
         /// <summary>The control to invoke on while there is no UI thread control yet: the form that owns the dialogs.</summary>
         public static Control DefaultControl
         {

@@ -106,7 +106,8 @@ namespace BuilderPanels
             InitTradingToolsRenderer(app);
 
             progressElement = new Charting.ProgressElement(Chart) { Visible = false };
-            Chart.Overlay.Elements.Add(progressElement);
+            // Drawn in the chart's main window, among the renderers the chart adds there itself.
+            Chart.MainArea.Renderers.Add(progressElement);
 
             // A null override switches the chart action off for this panel. Trading, drawing,
             // linking and export do not apply to a replay.

@@ -255,7 +255,9 @@ namespace ChartOverlays
             try
             {
                 DataCache cache = Core2.AppContext.AppSession().AccountData.DCache;
-                int settings = cw.GetChartData().GetHistoryMode();
+                // The chart's period (minutes; 0 for ticks): the data cache lists the history types
+                // it offers for that period.
+                int settings = cw.CurrentTimeFrame != null ? cw.CurrentTimeFrame.GetPeriod() : 0;
                 sourceTypeCombo.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
                 int[] hiast = cache.GetHistoryTypes(settings);
                 // The combo is rebuilt only when the number of types differs from the number of
@@ -273,7 +275,8 @@ namespace ChartOverlays
                             sourceTypeCombo.Items.Add(new ComboItem(Localizer.GetString("chart.view.source" + hiastar[i]?.ToString()), hiastar[i]));
                     // The preselected source is the one matching the chart's own candle dimension
                     // and filter.
-                    ComboBoxHelper.SelectValue(sourceTypeCombo, OverlayHelper.GetHistoryType(cw.GetCandleDimension(), cw.GetCandleFilter()));
+                    if (cw.CurrentTimeFrame != null)
+                        ComboBoxHelper.SelectValue(sourceTypeCombo, cw.CurrentTimeFrame.HistoryType);
                 }
             }
             catch (Exception e)

@@ -106,6 +106,15 @@ namespace Core2
             return new List<Image>();
         }
 
+        /// <summary>
+        /// The name of a country id; like the flags, no countries by id are known here, so null (the callers show
+        /// their "N/A" text or nothing for an unknown country).
+        /// </summary>
+        public static string GetCountryName(int countryId)
+        {
+            return null;
+        }
+
         /// <summary>The flag of the instrument's country, 16 px wide.</summary>
         public static Image GetFlagCountry(Trading.Orders.IInstrument instrument, bool isHovered, InstrumentImageSize size)
         {

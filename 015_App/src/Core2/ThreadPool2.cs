@@ -57,6 +57,12 @@ namespace Core2
             return StartThread(callback, state);
         }
 
+        /// <summary>Queues the work on the thread pool (the margin control's rebuild of its values).</summary>
+        public static bool Run(WaitCallback callback, object state = null)
+        {
+            return QueueUserWorkItem(callback, state);
+        }
+
         public static bool PerforExecuteWorkItem(WaitCallback callback, object state = null)
         {
             return QueueUserWorkItem(callback, state);

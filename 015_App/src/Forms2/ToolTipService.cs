@@ -103,5 +103,11 @@ namespace Forms2
         {
             SetToolTip(control, null, false, false);
         }
+
+        /// <summary>RemoveToolTip under the name the status bar releases its tooltip by.</summary>
+        public void Unregister(Control control)
+        {
+            RemoveToolTip(control);
+        }
     }
 }

@@ -22,7 +22,7 @@ namespace GradationScale
     using JalleTor = Core2.ChartHostRegistry;
 
     [ScreenName("GradationScaleControl")]
-    class GradationScaleControl : Control, Loadable, Guidable, CellBase, ICommandHandler<HeatMapGradationScaleExecutorCommand>, IChartQuantityHost
+    class GradationScaleControl : Control, ILocalizable, IThemeAware, CellBase, ICommandHandler<HeatMapGradationScaleExecutorCommand>, IChartQuantityHost
     {
         public event Action ScaleMinimumSizeChanged;
         public string Guid { get { return guid; } }
@@ -291,7 +291,9 @@ namespace GradationScale
 
         public void ProcessCommand(HeatMapGradationScaleExecutorCommand command, params object[] parameters)
         {
-            if (command == HeatMapGradationScaleExecutorCommand.Toggle)
+            // The executor's one command (ApplySelection): toggle the selection of the interval at
+            // the given index.
+            if (command == HeatMapGradationScaleExecutorCommand.ApplySelection)
             {
                 int intervalIndex;
                 // Toggle expects the interval index as an int in the first parameter. A missing

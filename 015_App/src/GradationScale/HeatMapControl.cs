@@ -40,7 +40,8 @@ namespace GradationScale
 
             // Queued to run after construction; no item is selected yet at this point, so the
             // scale gets null data.
-            UiDispatcher.BeginInvoke(() => _bottomControl.UpdateHeatmapData(_selectedItem?.GetHeatmapData()));
+            // Posted through the program's UI-thread control (the main form), as the other panels post.
+            Bindings2.ComboBoxHelper.UiThreadControl?.BeginInvoke(new Action(() => _bottomControl.UpdateHeatmapData(_selectedItem?.GetHeatmapData())));
             Controls.Add(_areaControl);
             Controls.Add(_bottomControl);
             

@@ -10,7 +10,7 @@ namespace GradationScale
     /// The screen name matches the Name assigned in the constructor.
     /// </summary>
     [Controls2.ScreenNameAttribute("HeatmapAreaControl")]
-    internal class HeatmapAreaControl : Control, Resources.__nedcd7f000dc37cd1a53d757a, Resources.__n6c66def9cbe5f7eceb8dffaf, CellBase
+    internal class HeatmapAreaControl : Control, ILocalizable, IThemeAware, CellBase
     {
         #region Fields
         private string identifier;

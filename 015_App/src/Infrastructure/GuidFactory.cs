@@ -38,6 +38,12 @@ namespace Infrastructure
             return NewGuid();
         }
 
+        /// <summary>The same new id, as the chart objects' time-in-force control takes its own once (PopGuid).</summary>
+        public static string PopGuid()
+        {
+            return NewGuid();
+        }
+
         /// <summary>The same new id, as the IPO calendar takes its own.</summary>
         public static string GenerateTabGuid()
         {

@@ -49,10 +49,10 @@ namespace OrderEntry
             // ReceivedQuantity carries the order price (see ApplyPropertyValue), not a size; a
             // missing price becomes 0.
             var raw_price = ReceivedQuantity ?? 0;
-            // For trailing-limit orders the entered value is an offset and is converted to an
-            // absolute price before the execution price is derived.
+            // For trailing-limit orders the entered value is an offset in ticks and is converted to
+            // its price distance from the current quote before the execution price is derived.
             var _price = OrderEntryState.GetOrderType() == OrderTypeTrailingLimit
-                ? Utils.ConvertTrailingPrice(symbol, account, Operation, raw_price, true, true)
+                ? Utils.TicksFromRoundedOffset(symbol, account, Operation, raw_price, true, true)
                 : raw_price;
 
             var adjusted_exec_price = (double)Utils.GetExecutionPrice(null, OrderEntryState.GetOrderType(), OrderEntryState.GetOperation() == OperationBuy, ask_gain, bid_gain, _price, ReceivedPrice ?? 0);

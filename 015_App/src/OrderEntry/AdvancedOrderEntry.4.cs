@@ -116,7 +116,7 @@ namespace OrderEntry
                   (int)((Utils.ComboItem)_tifCombo.SelectedItem).value == TifGoodTillDate ||
                   (int)((Utils.ComboItem)_tifCombo.SelectedItem).value == TifEndOfWeek))
                     {
-                        ExpireTime = Utils.GetDateTimeByTifSetting(orderType, Utils.CutExpireTimeAtHourEnd, Utils.CutExpireTimeAtEvening, Utils.CutExpireTimeAtMorning, instrument);
+                        ExpireTime = Utils.GetExpireTime(orderType, Utils.CutExpireTimeAtHourEnd, Utils.CutExpireTimeAtEvening, Utils.CutExpireTimeAtMorning, instrument);
                     }
                 }
             }
@@ -486,7 +486,7 @@ namespace OrderEntry
                 // previous order's offset cannot leak.
                 if (advancedOrderType.GetOrderType() == TrailingStopOrderType)
                 {
-                    OrderEntryState.SetTrailingOffset((double?)Utils.GetControlPointParamCurrentValue(instrument, SelectedAccount, Operation, (decimal)OrderEntryState.GetTrailingDistance(), true));
+                    OrderEntryState.SetTrailingOffset((double?)Utils.TicksFromRoundedOffset(instrument, SelectedAccount, Operation, (decimal)OrderEntryState.GetTrailingDistance(), true));
                 }
                 else
                     OrderEntryState.SetTrailingOffset(null);

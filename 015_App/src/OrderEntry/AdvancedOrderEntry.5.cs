@@ -69,7 +69,7 @@ namespace OrderEntry
                 // market-price decimals, replacing the values computed above.
                 if (OrderType == 10034)
                 {
-                    Utils.GetMarketPriceDecimals(Instrument, out precision, out decimalInc, OrderType == 10034, -1, -1, -1, -1, -1, -1, null);
+                    Utils.GetPrecisionAndIncrement(Instrument, out precision, out decimalInc, OrderType == 10034, -1, -1, -1, -1, -1, -1, null);
                 }
                 var instumtn = Instrument.getInstrumentTypeSettings();
 

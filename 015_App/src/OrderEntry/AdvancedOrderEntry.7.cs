@@ -554,8 +554,8 @@ namespace OrderEntry
 				List<PropertyItem> prcLs = new List<PropertyItem>();
 
 				// Which price fields are checked depends on the order type; types with no price
-				// field pass this step.
-				if (OrderExecutionHelper.IsPriceBased(advocType.GetOrderType()))
+				// field pass this step. Limit and Care orders (the limit types) check Price.
+				if (global::OrderTypes.OrderStatusMapper.IsLimitOrderType(advocType.GetOrderType()))
 					prcLs.Add(PropertyItem.GetParameter(advancedParamList, "Price"));
 				else if (advocType.GetOrderType() == 10073)
 					prcLs.Add(PropertyItem.GetParameter(advancedParamList, "StopPrice"));

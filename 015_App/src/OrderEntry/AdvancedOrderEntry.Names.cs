@@ -104,6 +104,13 @@ namespace OrderEntry
 			get { return placeOrderButton; }
 		}
 
+		// The button the allowed state is shown on (ApplyAllowedState), as the other rendering's ApplyIsAllowed
+		// names it submitButton: the place-order button.
+		protected AdvancedButton panelButtons
+		{
+			get { return placeOrderButton; }
+		}
+
 		// The product-type row, the time-in-force (validity) combo, the quantity caption and the
 		// comment row as the order entries derived from this one name them.
 		protected AdvancedComboBox productTypeCombo

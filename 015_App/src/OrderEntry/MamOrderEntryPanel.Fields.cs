@@ -25,5 +25,7 @@ namespace OrderEntry
     {
         private AccountGroup selectedMamGroup;
         private MamGroupLookup mamGroupLookup;
+        // The quantity box's decimal places, kept once the parameters table is applied, for the MAM lot-range message.
+        private int lotsInputMode;
     }
 }

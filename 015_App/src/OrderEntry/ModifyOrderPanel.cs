@@ -1105,7 +1105,7 @@ namespace OrderEntry
 					
 					// A trailing price is set when the holder had neither SL nor TP, or already
 					// had an SL under default tick offsets.
-					bool forceSL = (!currentSlTp.HasSl() && !currentSlTp.HasTp()) || (currentSlTp.HasSl() && Utils.IsDefaultTickOffset());
+					bool forceSL = (!currentSlTp.HasSl() && !currentSlTp.HasTp()) || (currentSlTp.HasSl() && Utils.IsOffsetModeDefault());
 					currentSlTp.SlOffsetKind = isPosition ? OrderSide.Price : slMode;
 					currentSlTp.SlPrice = sl;
 					

@@ -78,7 +78,7 @@ namespace OrderEntry
                 modifyParam.SetAdvancedValue(advancedOrderType?.GetValue(OrderTypeAdvancedParams) ?? 0d);
                 if(modifyParam.GetOrderType() == OrderTypeTrailingStop)
                 {
-                    modifyParam.SetTrailingOffset((double)Utils.ConvertTrailingDistance(SelectedSymbol, SelectedAccount, Operation, (decimal)modifyParam.GetTrailingDistance(), true));
+                    modifyParam.SetTrailingOffset((double)Utils.TicksFromRoundedOffset(SelectedSymbol, SelectedAccount, Operation, (decimal)modifyParam.GetTrailingDistance(), true));
                 }
                 modifyParam.SetStopPrice(global::OrderTypes.OrderTypeBase.GetPropertyValue(advancedParamList, "StopPrice"));
                 // StopLossValue and TakeProfitValue hold the quantity and disclosed quantity.

@@ -16,6 +16,8 @@ using Bindings2;
 using Connection;
 using Position = OrderTypes.Position2;
 using PositionChangedHandler = TradeHistory.PositionEventHandler;
+// The product-type change request of a position (Position2.CreateProductChangeRequest makes it; the order executor sends it).
+using PositionModifyRequest = Connections.ProductOrder;
 
 namespace OrderEntry
 {
@@ -161,7 +163,7 @@ namespace OrderEntry
             // out.
             return Task.Run(() =>
             {
-                PositionModifyRequest request = position.ModifyProductType(newProductType, amount);
+                PositionModifyRequest request = position.CreateProductChangeRequest(newProductType, amount);
                 ((Position)position).GetServer().GetConnection().Send(request);
             });
         }

@@ -715,7 +715,7 @@ namespace OrderEntry
          int tif = AppTitles.GetTifSessionInfo(Utils.MarketStatus).Item1;
 
          DateTime selectedDateTime =
-            Utils.GetCorrectTif(orderType, Utils.BaseCurrencyConvertToConvert,
+            Utils.GetExpireTime(orderType, Utils.BaseCurrencyConvertToConvert,
                Utils.QuoteCurrencyConvertToConvert, Utils.RateCurrencyConvertToConvert, instrument);
 
          // The precedence is the user's current combo choice, then the explicit currentTif, then
@@ -1428,9 +1428,9 @@ namespace OrderEntry
                break;
             case VisualTradingAction.CloseByMarket:
                {
-                  if (OrdersPanel.Confirm(Localizer.GetString("chart.menu.changeToMarket.confirmation.message"),
+                  if (OrdersPanel.ShowYesNoMessage(Localizer.GetString("chart.menu.changeToMarket.confirmation.message"),
                          Localizer.GetString("chart.menu.changeToMarket.confirmation.caption")) == DialogResult.Yes)
-                     OrdersPanel.ChangeToMarket(this, new ArrayList() { parentBaseOrderPosition }, this.VisualPlacedFrom, false);
+                     OrdersPanel.ExecuteAsMarket(this, new ArrayList() { parentBaseOrderPosition }, this.VisualPlacedFrom, false);
                   break;
                }
             case VisualTradingAction.TrailingStopOnOrder:

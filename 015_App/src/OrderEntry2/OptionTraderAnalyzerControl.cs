@@ -783,8 +783,8 @@ namespace OrderEntry2
                     int precision = instrument.getPrecision();
                     decimal step = default(decimal);
                     // The precision read from the instrument is replaced by the one
-                    // GetPricePrecision returns.
-                    Utils.GetPricePrecision(instrument, out precision, out step, false, -1d, -1, -1, -1, -1d, -1, default(OffsetModeView?));
+                    // GetPrecisionAndIncrement returns.
+                    Utils.GetPrecisionAndIncrement(instrument, out precision, out step, false, -1d, -1, -1, -1, -1d, -1, default(OffsetModeView?));
 
                     int chartPrecision = ((OptionChartController)((ChartHost)optionChart).Controller).Precision = precision;
                     optionChart.SetPricePrecision(chartPrecision);

@@ -103,5 +103,17 @@ namespace OrderEntry2
 
 		/// <summary>The amount is entered in lots (IsLotsMode), as the idea card's order entry asks before converting it.</summary>
 		public bool IsInLots() => IsLotsMode;
+
+		/// <summary>The decimal places the amount is shown with, under the MAM order entry's name (it keeps it for the lot-range check).</summary>
+		public int InputMode => DecimalPlaces;
+
+		/// <summary>
+		/// Checks the amount in lots against the MAM group's lot range and marks the box in error outside it
+		/// (ValidateMamLots), under the MAM order entry's name.
+		/// </summary>
+		public void SetLotRange(double selectedAmountLots, double minMamLots, double maxMamLots, int decimalPlaces)
+		{
+			ValidateMamLots(selectedAmountLots, minMamLots, maxMamLots, decimalPlaces);
+		}
 	}
 }

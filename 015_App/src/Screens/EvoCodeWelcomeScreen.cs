@@ -71,7 +71,7 @@ namespace Screens
             InitializeButtons();
             ThemeChanged();
             Localize();
-            BackgroundImages.Apply(this, "j_evocode.welcomeScreen.welcome_screen_bg.png", Point.Empty, false);
+            au.BackgroundHelper.ApplyBackground(this, "j_evocode.welcomeScreen.welcome_screen_bg.png", Point.Empty, false);
         }
 
         #region Инициализация
@@ -197,10 +197,10 @@ namespace Screens
 
         private void OnCreateIndicator(object sender, EventArgs e)
         {
-            // The indicator button creates a module of type СтратегияПоИндикатору; the name and
-            // folder come from that type.
-            var projectName = GetNextProjectName(ProjectType.СтратегияПоИндикатору);
-            BuilderManager.Instance.OpenModuleEditor(ModuleInfo.Create(ProjectType.СтратегияПоИндикатору, projectName.Item1, projectName.Item2));
+            // The indicator button creates a module of type Indicator; the name and folder come
+            // from that type.
+            var projectName = GetNextProjectName(ProjectType.Indicator);
+            BuilderManager.Instance.OpenModuleEditor(ModuleInfo.Create(ProjectType.Indicator, projectName.Item1, projectName.Item2));
 
             DialogResult = DialogResult.OK;
             Close();
@@ -208,8 +208,8 @@ namespace Screens
 
         private void OnCreateStrategyClick(object sender, EventArgs e)
         {
-            var projectName = GetNextProjectName(ProjectType.СтратегияТорговли);
-            BuilderManager.Instance.OpenModuleEditor(ModuleInfo.Create(ProjectType.СтратегияТорговли, projectName.Item1,
+            var projectName = GetNextProjectName(ProjectType.Strategy);
+            BuilderManager.Instance.OpenModuleEditor(ModuleInfo.Create(ProjectType.Strategy, projectName.Item1,
                 projectName.Item2));
 
             DialogResult = DialogResult.OK;
@@ -218,9 +218,9 @@ namespace Screens
 
         private void OnCreateCustomColumn(object sender, EventArgs e)
         {
-            // The custom column button creates a module of type ПользовательскийИндикатор.
-            var projectName = GetNextProjectName(ProjectType.ПользовательскийИндикатор);
-            BuilderManager.Instance.OpenModuleEditor(ModuleInfo.Create(ProjectType.ПользовательскийИндикатор, projectName.Item1,
+            // The custom column button creates a module of type CustomColumn.
+            var projectName = GetNextProjectName(ProjectType.CustomColumn);
+            BuilderManager.Instance.OpenModuleEditor(ModuleInfo.Create(ProjectType.CustomColumn, projectName.Item1,
                 projectName.Item2));
 
             DialogResult = DialogResult.OK;
@@ -234,7 +234,7 @@ namespace Screens
         /// </summary>
         private static Tuple<string, string> GetNextProjectName(ProjectType projectType)
         {
-            var projectsPath = ProjectPaths.GetProjectsFolder(projectType);
+            var projectsPath = ProjectPaths.GetProjectFolder(projectType);
             var projectName = projectType.ToString();
 
             var i = 1;

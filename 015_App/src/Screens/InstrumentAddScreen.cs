@@ -176,11 +176,14 @@ namespace Screens
             if (!Char.IsLetterOrDigit(pressedSymbol) && !Utils.GetLookupChars().Contains(pressedSymbol))
                 return false;
 
-            var instruments = ((App.DataSource.InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentsCache()).getSortedInstruments(Data2.InstrumentSortType.Default);
+            // The plain instruments of the cache: options and forwards (their flags unset) are left
+            // out of the pool.
+            var instrumentCache = (App.DataSource.InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentsCache();
+            var instruments = instrumentCache.GetInstrumentsByType(SymbolOptions.SymbolOptions2.None);
             // Portfolio instruments join the search pool only when the session has the portfolio
             // function.
             if (Core2.AppContext.AppSession().AccountData.IsFunctionExists("FUNCTION_INSTRUMENT_PORTFOLIO", (Account)null))
-                instruments.AddRange(Core2.AppContext.AppSession().AccountData.GetPortfoliosCache().GetPortfolioInstruments().ToArray());
+                instruments.AddRange(instrumentCache.PortfolioCache.Instruments.ToArray());
 
             instrumentAddScreenParameter.PoolSymbols = instruments;
             var mainScreen = instrumentAddScreenParameter.MainScreenLocation;

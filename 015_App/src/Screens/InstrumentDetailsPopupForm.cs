@@ -29,7 +29,7 @@ namespace Screens
             resultsTable.FullRowSelect = true;
             resultsTable.AllowTotal = false;
             resultsTable.AutoSizeColumns = true;
-            resultsTable.ActionToolStrip = new ChartActionToolStrip();
+            resultsTable.PopupMenu = new ChartActionToolStrip();
             this.Controls.Add(resultsTable);
         }
 

@@ -13,6 +13,7 @@ using Instruments2;
 using Resources;
 using LorbeVik.Cache.Instruments;
 using AppContext = Core2.AppContext;
+using InstrumentSortType = SymbolOptions.SymbolOptions2;
 
 namespace Screens
 {
@@ -69,7 +70,7 @@ namespace Screens
 				// description, the sorted list is built off the UI thread.
 				if (AppContext.AppSession().AccountData.DCache != null && !AppContext.AppSession().AccountData.DCache.Instruments.NonFixedList && (await AppContext.AppSession().AccountData.GetInstruments().GetForLookupByDescriptionAsync(InstrumentDescription.DefaultInstrumentDescription)) == null)
 				{
-					await Task.Run(() => AppContext.AppSession().AccountData.GetInstruments().getSortedInstruments(default(InstrumentSortType)));
+					await Task.Run(() => AppContext.AppSession().AccountData.GetInstruments().GetInstrumentsByType(default(InstrumentSortType)));
 				}
 
 				Reinitialize();

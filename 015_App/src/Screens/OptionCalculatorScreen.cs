@@ -150,7 +150,7 @@ namespace Screens
             resultsTable.HighlightHoveredRow = false;
             resultsTable.HideSelection = true;
             resultsTable.Dock = DockStyle.Fill;
-            resultsTable.ColumnSelection = ColumnSelectMode.Disabled;
+            resultsTable.AllowColumnSelection = false;
             resultsTable.DisplayMode = TableSelectionMode.None;
             resultsTable.CellBorder = CellBorderStyle2.Horizontal;
             resultsTable.ShowFilter = false;

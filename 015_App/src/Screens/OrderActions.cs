@@ -188,7 +188,7 @@ namespace Screens
             {
                 int num;
                 decimal num2;
-                Utils.__n0bb0c6472437db633f0adf31(((__na7f8801c06be0fead0fb6cf4)order).Instrument, out num, out num2, true, ((__na7f8801c06be0fead0fb6cf4)order).GetPrice(), ((__na7f8801c06be0fead0fb6cf4)order).__n6f4cc4c922e8884b9cc43a38(), ((__na7f8801c06be0fead0fb6cf4)order).__n4dcbd6f8c0011eb30815696b(), ((__na7f8801c06be0fead0fb6cf4)order).__nccfaa1b14471eda20a07ea53(), ((__na7f8801c06be0fead0fb6cf4)order).__n0767ba0cbd11495f9400e132(), ((__na7f8801c06be0fead0fb6cf4)order).__n62507d35b59cad21af91f41a, null);
+                Utils.GetPrecisionAndIncrement(((__na7f8801c06be0fead0fb6cf4)order).Instrument, out num, out num2, true, ((__na7f8801c06be0fead0fb6cf4)order).GetPrice(), ((__na7f8801c06be0fead0fb6cf4)order).ExpiryMonth, ((__na7f8801c06be0fead0fb6cf4)order).ExpiryYear, ((__na7f8801c06be0fead0fb6cf4)order).ExpiryDay, ((__na7f8801c06be0fead0fb6cf4)order).GetStrikePrice(), ((__na7f8801c06be0fead0fb6cf4)order).putCall, null);
                 // With no last quote, num3 stays 0, so the distance becomes the absolute value of
                 // the order's own price.
                 double num3 = 0.0;
@@ -206,7 +206,7 @@ namespace Screens
                 }
                 if (((__na7f8801c06be0fead0fb6cf4)order).GetInstrument().isOptionSymbol())
                 {
-                    Utils.__n7015ffd495ffe4d3ab1c1c18(((__na7f8801c06be0fead0fb6cf4)order).GetInstrument(), ((__na7f8801c06be0fead0fb6cf4)order).GetPrice(), ((__na7f8801c06be0fead0fb6cf4)order).GetInstrument().ExpDate.Month, ((__na7f8801c06be0fead0fb6cf4)order).GetInstrument().ExpDate.Year, ((__na7f8801c06be0fead0fb6cf4)order).GetInstrument().ExpDate.Day, (double)((__na7f8801c06be0fead0fb6cf4)order).__n0767ba0cbd11495f9400e132(), ((__na7f8801c06be0fead0fb6cf4)order).__n62507d35b59cad21af91f41a);
+                    Utils.GetMinimumTick(((__na7f8801c06be0fead0fb6cf4)order).GetInstrument(), ((__na7f8801c06be0fead0fb6cf4)order).GetPrice(), ((__na7f8801c06be0fead0fb6cf4)order).GetInstrument().ExpDate.Month, ((__na7f8801c06be0fead0fb6cf4)order).GetInstrument().ExpDate.Year, ((__na7f8801c06be0fead0fb6cf4)order).GetInstrument().ExpDate.Day, (double)((__na7f8801c06be0fead0fb6cf4)order).GetStrikePrice(), ((__na7f8801c06be0fead0fb6cf4)order).putCall);
                 }
                 decimal value = Utils.__nd74ec05836726f2594bb4a63(((__na7f8801c06be0fead0fb6cf4)order).Instrument, ((__na7f8801c06be0fead0fb6cf4)order).GetAccount(), ((__na7f8801c06be0fead0fb6cf4)order).GetSide(), (decimal)Math.Abs(num3 - ((__na7f8801c06be0fead0fb6cf4)order).GetPrice()), true);
                 // Rounded to the digit count from the call above, e.g. 0.00503 with num = 4 gives
@@ -224,7 +224,9 @@ namespace Screens
             return Utils.__n02f17d1735d8e6bace559bed(order.GetOrderType(), ((__na7f8801c06be0fead0fb6cf4)order).GetSide(), ((__na7f8801c06be0fead0fb6cf4)order).GetQuantity() * (Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__n2e956e9cfed586ad4f1a10a1() ? 1 : ((__na7f8801c06be0fead0fb6cf4)order).GetInstrument().LotSize), order.__n48c401d693ed44880c68e4fc(), chars, (order.GetOrderType() != 10073) ? ((__na7f8801c06be0fead0fb6cf4)order).GetInstrument().formatPrice(order.__ncd55bc2928ef6614e242b7d0(), true) : order.__nabe658e9c1994dc92172d4f1(), ((__na7f8801c06be0fead0fb6cf4)order).GetAccount().AccountLogin, ((__na7f8801c06be0fead0fb6cf4)order).GetInstrument(), ((__na7f8801c06be0fead0fb6cf4)order).__n94a81c7e9f8adf0c97a25d64, ((__na7f8801c06be0fead0fb6cf4)order).SlTpHolder, null, false, null, flag, null, ((__na7f8801c06be0fead0fb6cf4)order).__n50c0b9e3a622ecd0e471e551(), null, null, null, null, null, order.__n016f7fd394792cbbf002f2e4());
         }
 
-        public static void ShowCancelOrder(Order order, PlacedFrom Placed_from = PlacedFrom.CHART_SCREEN, Form owner = null)
+        // The default source is the chart's own trading (an order cancelled on the chart); the
+        // enum has no separate chart-screen value.
+        public static void ShowCancelOrder(Order order, PlacedFrom Placed_from = PlacedFrom.CHART_VISUAL, Form owner = null)
         {
             // A null order is ignored without any message.
             if (order == null)
@@ -255,7 +257,7 @@ namespace Screens
         public static DialogResult ShowCancelConfirmation(Order order, PlacedFrom Placed_from, bool autoPressButtonOk, IWin32Window owner = null, string warningMessage = "")
         {
             ConfirmationParams<OrderConfirmationParameter> confirmationParams = CreateConfirmationParameters(order).__n23eed16013deb7eda05db269();
-            confirmationParams.GetConfirmationParamsList()[OrderConfirmationParameter.CANCEL_ORDER] = ((__na7f8801c06be0fead0fb6cf4)order).GetId();
+            confirmationParams.GetConfirmationParamsList()[OrderConfirmationParameter.OrderId] = ((__na7f8801c06be0fead0fb6cf4)order).GetId();
             DialogResult dialogResult;
             // The using block disposes the dialog after ShowDialog returns; only the result is
             // kept.

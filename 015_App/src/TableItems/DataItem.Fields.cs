@@ -17,5 +17,8 @@ namespace TableItems
         private string _name;
         private string _group;
         private object _tag;
+
+        /// <summary>The row's name (its localization key; the panel settings screen finds a group's row by it).</summary>
+        public string Name => _name;
     }
 }

@@ -39,6 +39,18 @@ namespace WpfThemes
 			return GetCollectionColorFromTheme(theme);
 		}
 
+		/// <summary>A theme picture for a WPF image, under the broker information screen's name (GetBitmapSource).</summary>
+		public static System.Windows.Media.Imaging.BitmapSource ToImageSource(System.Drawing.Bitmap image)
+		{
+			return GetBitmapSource(image);
+		}
+
+		/// <summary>A theme colour as a WPF colour (the same ARGB).</summary>
+		public static Color ToWpfColor(System.Drawing.Color color)
+		{
+			return Color.FromArgb(color.A, color.R, color.G, color.B);
+		}
+
 		/// <summary>
 		/// A theme picture (a GDI+ bitmap) for a WPF image: its 32-bit ARGB pixels copied into a frozen
 		/// BitmapSource at 96 dpi, transparency kept; null for no picture.

@@ -171,6 +171,12 @@ namespace AdvancedControls
 
 		public void SetWheelIncrement(decimal increment) => WheelIncrement = increment;
 
+		/// <summary>Whether the mouse wheel steps the value (AdvancedNumeric.AllowWheel).</summary>
+		public void SetAllowWheel(bool allow) => InnerNumeric.AllowWheel = allow;
+
+		/// <summary>The plain step, below the Ctrl (large) step (= Increment).</summary>
+		public void SetSmallIncrement(decimal increment) => Increment = increment;
+
 		public void SetReadOnly(bool readOnly) => ReadOnly = readOnly;
 
 		public void SetKeyDownHandler(KeyEventHandler handler) => KeyDownHandler = handler;

@@ -392,7 +392,7 @@ namespace Charting
                 switch (advancedChartEditBarsEnum)
                 {
                     case AdvancedChartEditBarsEnum.EditBar:
-                        ae.EditBarForm form = new ae.EditBarForm(this.advancedChart, index, (double)low, (double)high);
+                        App.Charting.EditBarScreen form = new App.Charting.EditBarScreen(this.advancedChart, chart, index, (double)low, (double)high);
                         form.ShowDialog();
                         this.advancedChart.RequestRedraw();
                         break;

@@ -158,6 +158,8 @@ namespace Charting
 
         public bool IsMovable { get; set; }
         public bool IsSelectable { get; set; }
+        /// <summary>The inset of the text from the label's edges (GetTextLocation; none by default).</summary>
+        public Padding Padding { get; set; }
 
         #endregion
     }

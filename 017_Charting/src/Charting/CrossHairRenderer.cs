@@ -311,9 +311,10 @@ namespace Charting
             // later.
             if (!chart.HasCorrectData || !hasPriceSource || hoverX <= 0d || hoverX >= DateTime.MaxValue.Ticks)
                 return;
-            // Outside the chart the cross-hair is drawn only when global cursor tracking is on and
-            // there is a valid hover time.
-            if (!(chart.IsMouseInside || Utils.AlwaysTrackCursor && drawParams.HoverXValue > 0d) || IsDrawingInProgress(chart))
+            // Outside the chart the cross-hair is drawn only when global cursor tracking is on (the
+            // charts' synchronised cursor: another chart hands this one its hover time) and there
+            // is a valid hover time.
+            if (!(chart.IsMouseInside || Utils.SyncCursorEnabled && drawParams.HoverXValue > 0d) || IsDrawingInProgress(chart))
                 return;
 
             if (chart.Navigator.IsDragging && chart.Navigator.IsZooming)

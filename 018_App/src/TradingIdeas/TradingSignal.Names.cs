@@ -87,8 +87,5 @@ namespace TradingIdeas
         {
             return hv.AppContext.axjs.ugo.DCache?.IdeasCache?.GetSignal(Id) ?? this;
         }
-
-        /// <summary>The signal's instrument as a description; null until the instrument is resolved.</summary>
-        public LorbeVik.Cache.Instruments.InstrumentDescription InstrumentDescription => Instrument?.InstrumentDescription;
     }
 }

@@ -682,9 +682,9 @@ namespace App.Alerts
             {
                 alertAccount = ApplicationPanelBase.LinkedAccounts[0];
             }
-            else if (string.IsNullOrEmpty(Utils.LastSelectedAccountName) == false)
+            else if (string.IsNullOrEmpty(Utils.CurrentAccountLogin) == false)
             {
-                alertAccount = accountsCache.GetByName(Utils.LastSelectedAccountName);
+                alertAccount = accountsCache.GetByName(Utils.CurrentAccountLogin);
             }
 
             // With account linking on and an account found, only the linked group is offered.

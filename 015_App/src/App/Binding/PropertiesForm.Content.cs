@@ -28,6 +28,38 @@ namespace App.Binding
         }
 
         /// <summary>
+        /// The editors shown take their values from the given fields again (after a reset to the personal or the
+        /// factory values): each bound editor of the content area gets the field of its name through ApplyProperty.
+        /// Fields with no editor shown, and editors of fields not in the list, are left as they are.
+        /// </summary>
+        private void UpdateControls(ArrayList props)
+        {
+            if (props == null)
+            {
+                return;
+            }
+            System.Collections.Generic.Dictionary<string, ConnectionField> byName = new System.Collections.Generic.Dictionary<string, ConnectionField>();
+            foreach (object item in props)
+            {
+                ConnectionField field = item as ConnectionField;
+                if (field != null && field.GetName() != null)
+                {
+                    byName[field.GetName()] = field;
+                }
+            }
+            foreach (System.Windows.Forms.Control control in propertiesPanel.GetControls())
+            {
+                BindingRelation relation = control.Tag as BindingRelation;
+                ConnectionField field;
+                if (relation != null && relation.Property != null && relation.Property.GetName() != null
+                    && byName.TryGetValue(relation.Property.GetName(), out field))
+                {
+                    ApplyProperty(field, control);
+                }
+            }
+        }
+
+        /// <summary>
         /// Builds the editors of the fields whose category or section is the category shown; with no category
         /// chosen the area is emptied.
         /// </summary>

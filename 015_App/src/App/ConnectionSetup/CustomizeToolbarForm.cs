@@ -10,6 +10,8 @@ using com.TalnoNor.Trading.util;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using Forms2;
 using ListOrderComparer = AccountLookup.ActionGroupOrderComparer;
+// A node dropped on one of the action trees (their NodeDrop / NodeDragOver).
+using NodeDropEventArgs = App.ConnectionSetup.ActionNodeDropEventArgs;
 
 
 namespace App.ConnectionSetup

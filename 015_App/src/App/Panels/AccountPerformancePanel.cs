@@ -996,7 +996,7 @@ namespace App.Panels
                 button.Tooltip = Localizer.GetString("panel.AccountPerformance.ExportData.Tooltip");
             }
 
-            ToolTipManager.Default().SetToolTip(RefreshControl, Localizer.GetString("panel.AccountPerformance.RefreshControl.descr"), false, false);
+            ToolTipManager.Current2().SetToolTip(RefreshControl, Localizer.GetString("panel.AccountPerformance.RefreshControl.descr"), false, false);
         }
 
         public override void destroy()

@@ -172,7 +172,8 @@ namespace App.Panels
         }
         private void ExecuteTimeframeSelected(Control sender, TimeFrame tfInfo)
         {
-            ((ICommandExecutor<ChartCommandType>)chart.CommandProcessor).ExecuteCommand(new ChartCommand(ChartCommandType.RequestResetTimeFrame), tfInfo);
+            // The chosen time frame becomes the chart model's selection (the chart's reset-time-frame request).
+            chart.DataSource.CurrentSelection = tfInfo;
         }
         private void OnChartActionClicked(object sender, EventArgs e)
         {
@@ -202,7 +203,8 @@ namespace App.Panels
             var drawingType = imperialComboBox.SelectedItem as Utils.ComboItem;
             if (drawingType != null)
             {
-                ((ICommandExecutor<ChartCommandType>)chart.CommandProcessor).ExecuteCommand(new ChartCommand(ChartCommandType.RequestDrawingType), (AdvancedChartDrawingType)drawingType.value);
+                // The chart model's drawing style (the chart's drawing-type request).
+                chart.DataSource.DrawingType = (AdvancedChartDrawingType)drawingType.value;
             }
         }
         private void OnOptionOneToggled(object sender, EventArgs e)

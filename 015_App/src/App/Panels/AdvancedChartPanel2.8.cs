@@ -194,7 +194,7 @@ namespace App.Panels
 					if (drawingTypeComboBox != null)
 					{
 						((ArrayList)drawingTypeComboBox.Items).Clear();
-						List<AdvancedChartDrawingType> drawingTypes = advancedChart.Model.AvailableDrawingTypes;
+						List<AdvancedChartDrawingType> drawingTypes = advancedChart.DataSource.AvailableDrawingTypes;
 						foreach (AdvancedChartDrawingType drawingType in drawingTypes)
 						{
 							((ArrayList)drawingTypeComboBox.Items).Add((object)new Utils.ComboItem(Localizer.GetString("chart.tool." + drawingType.ToString().ToLower()), (object)drawingType));

@@ -157,7 +157,8 @@ namespace App.Panels
                 // are only notified of real instruments.
                 if (chart != null && value != null)
                 {
-                    chart.CommandExecutor.ExecuteCommand(new Charting.ChartCommand(Charting.ChartCommandType.SetInstrument), value);
+                    // The chart's model takes the instrument (the SetInstrument command of the chart).
+                    chart.DataSource.SetInstrument(value);
                     if (chartToolBar != null) chartToolBar.SetInstrument(value);
                     SymbolLinking_Out(value != null ? value.InstrumentDescription : null);
                     if (secondaryPanel != null && secondaryPanel.SymbolView != null) secondaryPanel.SymbolView.Reset();
@@ -185,7 +186,8 @@ namespace App.Panels
                     return;
                 }
 
-                chart.CommandExecutor.ExecuteCommand(new Charting.ChartCommand(Charting.ChartCommandType.SetAccount), value);
+                // The chart's model takes the account (the SetAccount command of the chart).
+                chart.DataSource.SetAccount(value);
                 if (chartToolBar != null) chartToolBar.SetAccount(value);
                 AccountLinking_Out(value.ToList());
             }
@@ -196,7 +198,7 @@ namespace App.Panels
             // Auto scaling reports as enabled only when the setting is on, restricted mode is off
             // and the global scale lock is off. The setter stores the raw setting, so reading back
             // right after setting true can still return false.
-            get { return chart.Settings.GetAutoScale() && !com.TalnoNor.Trading.util.Utils.IsRestrictedMode() && !AdvancedChart.ScaleLocked; }
+            get { return chart.Settings.GetAutoScale() && !global::FeatureToggles.IsRestrictedMode() && !AdvancedChart.ScaleLocked; }
             set
             {
                 chart.Settings.SetAutoScale(value);
@@ -207,7 +209,7 @@ namespace App.Panels
         public bool IsLogScaleEnabled
         {
             // The same gating as auto scale applies to log scale.
-            get { return chart.Settings.GetLogScale() && !com.TalnoNor.Trading.util.Utils.IsRestrictedMode() && !AdvancedChart.ScaleLocked; }
+            get { return chart.Settings.GetLogScale() && !global::FeatureToggles.IsRestrictedMode() && !AdvancedChart.ScaleLocked; }
             set
             {
                 chart.Settings.SetLogScale(value);

@@ -217,7 +217,7 @@ namespace App.Panels
                 Side = 10001,
                 Instrument = ResolveAllowedRoute(instument, assetsItem.Account),
                 ProductType = ProductType.CashAsset,
-                QuantityToIncrement = assetInfo.GetAvailableQuantity() / lotSize,
+                QuantityToIncrement = assetInfo.GetAvailableAmount() / lotSize,
                 IsAssetSale = true
             });
         }

@@ -63,7 +63,7 @@ namespace App.Panels
             };
             _toolbarTabStrip = new HeatmapAutoHideTabStrip()
             {
-                TabStripStyle = AdvancedTabStripStyle.ByWindows,
+                TabStripStyle = AdvancedTabStripStyle.OhioState,
                 Dock = DockStyle.Fill,
                 Padding = new Padding(0, 0, 0, 6),
                 ShowTooltips = false,

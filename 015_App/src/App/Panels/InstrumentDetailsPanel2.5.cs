@@ -67,9 +67,9 @@ namespace App.Panels
                 else if (key == KeyInstrumentType)
                     return Utils.GetInstrumentTypeName(instrument);
                 else if (key == KeyBondType)
-                    return InstrumentFormatter.FormatBondType(instrument.BondType);
+                    return InstrumentFormatter.GetBondTypeText(instrument.BondType);
                 else if (key == KeyBondSubType)//BondSubType
-                    return InstrumentFormatter.FormatBondType(instrument.BondSubType);
+                    return InstrumentFormatter.GetBondTypeText(instrument.BondSubType);
                 else if (key == KeyFractionalTypes)//FractionalTypes
                     return Localizer.GetString(EnumText.GetTextKey(instrument.FractionalTypes.GetValueOrDefault()));
                 else if (key == KeyBaseInstrument)//BaseInstrument

@@ -143,7 +143,7 @@ namespace App.Panels
             base.ThemeChanged();
             Theme theme = AppContext2.Current2().ThemeColors;
             ThemeColors cs = theme.Colors;
-            if (noDataPicture != null) noDataPicture.Image = Utils.ApplyOpacity((Image)theme.GetBitmap("common_icons.notification.png"), 0.38F);
+            if (noDataPicture != null) noDataPicture.Image = Utils.SetImageOpacity((Image)theme.GetBitmap("common_icons.notification.png"), 0.38F);
             BackColor = cs.AlertsManagerPanel_BackColor;
             SetBorderColor(cs.AppWindow_BackgroundColor);
             notificationList?.ThemeChanged();

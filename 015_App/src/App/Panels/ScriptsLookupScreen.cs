@@ -646,9 +646,9 @@ namespace App.Panels
             }
         }
 
-        protected virtual bool IsMatch(string text, Evaluator.OrSearchString orSearch)
+        protected virtual bool IsMatch(string text, TextSearch.Filters.SearchConstraints orSearch)
         {
-            return orSearch.Match(text);
+            return orSearch.Matches(text);
         }        
 
         /// <summary>
@@ -694,7 +694,7 @@ namespace App.Panels
         /// <param name="filter">Filter for a script names (if null then no filtering).</param>
         private void RefreshTree(QuickTree2 treeView, List<string> filter, string pattern, ScriptLookupMode modeFilter)
         {
-            Evaluator.OrSearchString orSearch = new Evaluator.OrSearchString(pattern);
+            TextSearch.Filters.SearchConstraints orSearch = new TextSearch.Filters.SearchConstraints(pattern);
 
             // The previous selection is captured before the nodes are removed. Once the tree is
             // cleared, SelectedNode no longer refers to a script that can be matched again.
@@ -1124,7 +1124,7 @@ namespace App.Panels
         /// <summary>
         /// Loads script lib.
         /// </summary>
-        private void LoadScriptsLib(ProjectType type, FunctionNode node, List<string> filter, Evaluator.OrSearchString orSearch)
+        private void LoadScriptsLib(ProjectType type, FunctionNode node, List<string> filter, TextSearch.Filters.SearchConstraints orSearch)
         {
             FunctionNode currentNode = node;
 

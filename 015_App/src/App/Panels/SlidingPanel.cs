@@ -260,7 +260,7 @@ namespace App.Panels
 
             if (noDataPictureBox != null)
             {
-                noDataPictureBox.Image = com.TalnoNor.Trading.util.Utils.__n7a3a1a2ee8ae9f33f198eab9(activeTheme.GetBitmap("common_icons.video.png"), placeholderOpacity);
+                noDataPictureBox.Image = com.TalnoNor.Trading.util.Utils.SetImageOpacity(activeTheme.GetBitmap("common_icons.video.png"), placeholderOpacity);
                 noDataPictureBox.ForeColor = themeColors.SlidingPanel_Placeholder_ForeColor;
             }
         }

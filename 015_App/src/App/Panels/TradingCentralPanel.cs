@@ -569,27 +569,31 @@ namespace App.Panels
             var chart = chartPanel.Chart;
             chart.NoDataText = null;
 
-            var newSettings = chart.Model.GetTimeFrame().Clone() as TimeFrame;
-            HistoryRange newFrequency;
+            // The term's period and history depth (count, unit minutes: 525960 years, 43200
+            // months), set on the chart's model: its selection rebuilt with the period, then its
+            // history interval.
+            Charting3.TimeFrameInfo current = chart.CurrentTimeFrame;
+            int newPeriod;
+            ChartStyles.ChartScale newFrequency;
             switch (term)
             {
                 case Term.ShortTerm:
-                    newSettings.SetPeriod(1440);
-                    newFrequency = new HistoryRange(1, 525960);
+                    newPeriod = 1440;
+                    newFrequency = new ChartStyles.ChartScale(1, 525960);
                     break;
                 case Term.MiddleTerm:
-                    newSettings.SetPeriod(10080);
-                    newFrequency = new HistoryRange(3, 525960);
+                    newPeriod = 10080;
+                    newFrequency = new ChartStyles.ChartScale(3, 525960);
                     break;
                 default:
-                    newSettings.SetPeriod(30);
-                    newFrequency = new HistoryRange(3, 43200);
+                    newPeriod = 30;
+                    newFrequency = new ChartStyles.ChartScale(3, 43200);
                     break;
             }
-            if (newSettings.GetPeriod() != chart.Model.GetTimeFrame().GetPeriod())
+            if (current != null && newPeriod != current.GetPeriod())
             {
-                chart.CommandHandler.ExecuteCommand(new ChartCommand(ChartCommandType.SetTimeFrame), newSettings);
-                chart.CommandHandler.ExecuteCommand(new ChartCommand(ChartCommandType.SetHistoryRange), newFrequency);
+                chart.DataSource.CurrentSelection = current.CloneWith(newPeriod, current.HistoryType);
+                chart.DataSource.SetRange(newFrequency);
             }
         }
 

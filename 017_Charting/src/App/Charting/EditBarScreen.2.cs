@@ -76,7 +76,7 @@ namespace App.Charting {
 			this.okButton.Name = "okButton";
 			this.okButton.Size = new Size(98, 25);
 			this.okButton.TabIndex = 1;
-			this.okButton.Style = AdvancedButtonStyle.OkButton;
+			this.okButton.Style = AdvancedButtonStyle.Blue;
 			this.okButton.Text = "OK";
 			this.okButton.Tooltip = null;
 			this.okButton.TooltipSubButton = null;
@@ -93,7 +93,7 @@ namespace App.Charting {
 			this.cancelButton.Name = "cancelButton";
 			this.cancelButton.Size = new Size(98, 25);
 			this.cancelButton.TabIndex = 2;
-			this.cancelButton.Style = AdvancedButtonStyle.CloseButton;
+			this.cancelButton.Style = AdvancedButtonStyle.CancelButton;
 			this.cancelButton.Text = "Cancel";
 			this.cancelButton.Tooltip = null;
 			this.cancelButton.TooltipSubButton = null;

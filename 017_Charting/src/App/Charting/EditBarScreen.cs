@@ -3,6 +3,11 @@ using com.TalnoNor.Trading.controls.AdvancedStyle;
 using System;
 using System.Drawing;
 using System.Windows.Forms;
+// The program's localizer (texts and icons by key).
+using AppResources = Localization.Localizer;
+// A bar's edit: the series keeps it by the bar's source index (ExtraDataSeries.editedDates), values
+// in the order open, high, low, close, as the series draws an edited bar.
+using EditedBar = Charting3.BaseInterval;
 
 namespace App.Charting {
 	
@@ -29,21 +34,21 @@ namespace App.Charting {
 		private double initialClose;
 
 		/// <summary>
-		/// Opens the editor on the bar at index, registering an EditedBar for it in
-		/// series.EditedBars if none exists yet. Because the dialog edits that stored instance in
+		/// Opens the editor on the bar at index (the bar's index in the series' bar store), registering
+		/// an EditedBar for it in the series' edited bars (editedDates) if none exists yet. Because the dialog edits that stored instance in
 		/// place, the chart previews every change and cancel has to write the old values back.
 		/// </summary>
-		internal EditBarScreen(ChartControl chart, int index, double leftTime, double rightTime) : base() {
+		internal EditBarScreen(AdvancedChartControl chart, ExtraDataSeries series, int index, double leftTime, double rightTime) : base() {
 			this.InitializeComponent();
-			this.separatorPanel.Border.BottomColor = ThemeProvider.GetInstance().CurrentTheme.Colors.Window_SeparatorBottomColor;
-			this.separatorPanel.Border.SetTopColor(ThemeProvider.GetInstance().CurrentTheme.Colors.Window_SeparatorTopColor);
+			this.separatorPanel.Separator.BottomColor = App.Runtime.ThemeManager.Current2().ThemePalette.Window_SeparatorBottomColor;
+			this.separatorPanel.Separator.SetTopColor(App.Runtime.ThemeManager.Current2().ThemePalette.Window_SeparatorTopColor);
 			chartControl = chart;
-			series = chart.Data.Series as PriceSeries;
+			this.series = series;
 			this.ApplyTranslations();
-			// Bar type 0 is treated as tick data: only the bid (openNumeric) and ask
+			// A tick chart (period 0) is treated as tick data: only the bid (openNumeric) and ask
 			// (closeNumeric) fields stay visible, and the lower controls and the form move up by
 			// 85 pixels to close the gap.
-			if (this.chartControl.Period.GetBarType() == 0) {
+			if (series.CashItem.GetPeriod() == 0) {
 				this.highLabel.Text = "";
 				this.closeLabel.Text = AppResources.GetText("chart.screen.editBar.Ask");
 				this.openLabel.Text = AppResources.GetText("chart.screen.editBar.Bid");
@@ -62,40 +67,40 @@ namespace App.Charting {
 				base.Height -= offset;
 			}
 			int nearestIndex = index;
-			bool isEdited = series.EditedBars.ContainsKey(index);
+			bool isEdited = series.editedDates.ContainsKey(index);
 			if (isEdited) {
-				editedBar = series.EditedBars[index];
+				editedBar = series.editedDates[index];
 			} else {
 				// A bar at index 0 is built from the leftTime and rightTime arguments instead of a
 				// stored interval, and the scans below start from the bar nearest leftTime.
 				bool hasInterval = index > 0;
 				if (hasInterval) {
-					editedBar = new EditedBar(series.Bars.GetInterval(index));
+					editedBar = new EditedBar(series.CashItem.GetInterval(index));
 				} else {
 					editedBar = new EditedBar {
-						StartTime = (long)leftTime,
-						EndTime = (long)rightTime
+						LeftTicks = (long)leftTime,
+						RightTicks = (long)rightTime
 					};
-					nearestIndex = BarSearch.FindNearest(series.Bars.GetIntervals(), (long)leftTime, 0, series.Bars.Count - 1, false);
+					nearestIndex = Charting3.ChartHost.IndexOf(series.CashItem.GetItems(), (long)leftTime, 0, series.CashItem.Count - 1, false);
 				}
 				bool useTickLayout = isTickData;
 				if (useTickLayout) {
 					// Edited values are ordered open, high, low, close, while raw bars are read as
 					// column 1 = open, 2 = close, 3 = high, 4 = low. For tick data, slot 1 and
 					// slot 3 both hold column 2, so the ask reads the same as high and close.
-					editedBar.Values[0] = series.Bars[index, 1];
-					editedBar.Values[1] = (editedBar.Values[3] = series.Bars[index, 2]);
+					editedBar.Values[0] = series.CashItem[index, 1];
+					editedBar.Values[1] = (editedBar.Values[3] = series.CashItem[index, 2]);
 				} else {
-					editedBar.Values[0] = series.Bars[index, 1];
-					editedBar.Values[1] = series.Bars[index, 3];
-					editedBar.Values[2] = series.Bars[index, 4];
-					editedBar.Values[3] = series.Bars[index, 2];
+					editedBar.Values[0] = series.CashItem[index, 1];
+					editedBar.Values[1] = series.CashItem[index, 3];
+					editedBar.Values[2] = series.CashItem[index, 4];
+					editedBar.Values[3] = series.CashItem[index, 2];
 				}
-				series.EditedBars[index] = editedBar;
+				series.editedDates[index] = editedBar;
 			}
 			barIndex = index;
 			this.infoLabel.Text = "";
-			this.dateTimeLabel.Text = ((AppResources.GetText("chart.screen.editBar.DateTime") + " ") + MarketContext.GetInstance().GetTimeZoneConverter().Convert(new DateTime(((long)leftTime)), MarketContext.GetInstance().Settings.DCache).ToString());
+			this.dateTimeLabel.Text = ((AppResources.GetText("chart.screen.editBar.DateTime") + " ") + AppHost.AppContext.CurrentContext().GetRegionalSettings().ToDisplayTime(new DateTime(((long)leftTime)), AppHost.AppContext.CurrentContext().DateCache.DCache).ToString());
 			this.Icon = AppResources.GetIcon("resources.Panels.misc.editBar.ico");
 			int precision = 0;
 			decimal increment = ((decimal)0);
@@ -175,24 +180,24 @@ namespace App.Charting {
 				// itself. The loop stops above 0, so bar 0 is never used as a source.
 				int i = ((nearestIndex != barIndex) ? nearestIndex : (barIndex - 1));
 				while(i > 0){
-					bool isEdited = series.EditedBars.ContainsKey(i);
+					bool isEdited = series.editedDates.ContainsKey(i);
 					if (isEdited) {
 						// An open or bid of 0 marks an empty bar; an empty edited bar is skipped
 						// without looking at its raw data.
-						bool isEmpty = series.EditedBars[i].Values[0] == 0.0;
+						bool isEmpty = series.editedDates[i].Values[0] == 0.0;
 						if (!isEmpty) {
 							bool tickPrevious = isTickData;
 							if (tickPrevious) {
 								previousValues = new double[] {
-									series.EditedBars[i].Values[0],
-									series.EditedBars[i].Values[1]
+									series.editedDates[i].Values[0],
+									series.editedDates[i].Values[1]
 								};
 							} else {
 								previousValues = new double[] {
-									series.EditedBars[i].Values[0],
-									series.EditedBars[i].Values[1],
-									series.EditedBars[i].Values[2],
-									series.EditedBars[i].Values[3]
+									series.editedDates[i].Values[0],
+									series.editedDates[i].Values[1],
+									series.editedDates[i].Values[2],
+									series.editedDates[i].Values[3]
 								};
 							}
 							break;
@@ -202,20 +207,20 @@ namespace App.Charting {
 						}
 					}
 					// An index with no edit is judged by its raw bar.
-					bool hasPrice = series.Bars[i, 1] != 0.0;
+					bool hasPrice = series.CashItem[i, 1] != 0.0;
 					if (hasPrice) {
 						bool tickPreviousRaw = isTickData;
 						if (tickPreviousRaw) {
 							previousValues = new double[] {
-								series.Bars[i, 1],
-								series.Bars[i, 2]
+								series.CashItem[i, 1],
+								series.CashItem[i, 2]
 							};
 						} else {
 							previousValues = new double[] {
-								series.Bars[i, 1],
-								series.Bars[i, 3],
-								series.Bars[i, 4],
-								series.Bars[i, 2]
+								series.CashItem[i, 1],
+								series.CashItem[i, 3],
+								series.CashItem[i, 4],
+								series.CashItem[i, 2]
 							};
 						}
 						break;
@@ -227,41 +232,41 @@ namespace App.Charting {
 			try {
 				// The forward scan always starts one past the bar it began from.
 				int k = ((nearestIndex != barIndex) ? (nearestIndex + 1) : (barIndex + 1));
-				while(k < series.Bars.Count){
+				while(k < series.CashItem.Count){
 					// Unlike the backward scan, an empty edited bar falls through to its raw bar,
 					// which is still accepted if nonzero.
-					bool isEditedNonEmpty = series.EditedBars.ContainsKey(k) && series.EditedBars[k].Values[0] != 0.0;
+					bool isEditedNonEmpty = series.editedDates.ContainsKey(k) && series.editedDates[k].Values[0] != 0.0;
 					if (isEditedNonEmpty) {
 						bool tickNext = isTickData;
 						if (tickNext) {
 							nextValues = new double[] {
-								series.EditedBars[k].Values[0],
-								series.EditedBars[k].Values[1]
+								series.editedDates[k].Values[0],
+								series.editedDates[k].Values[1]
 							};
 						} else {
 							nextValues = new double[] {
-								series.EditedBars[k].Values[0],
-								series.EditedBars[k].Values[1],
-								series.EditedBars[k].Values[2],
-								series.EditedBars[k].Values[3]
+								series.editedDates[k].Values[0],
+								series.editedDates[k].Values[1],
+								series.editedDates[k].Values[2],
+								series.editedDates[k].Values[3]
 							};
 						}
 						break;
 					}
-					bool hasNextPrice = series.Bars[k, 1] != 0.0;
+					bool hasNextPrice = series.CashItem[k, 1] != 0.0;
 					if (hasNextPrice) {
 						bool tickNextRaw = isTickData;
 						if (tickNextRaw) {
 							nextValues = new double[] {
-								series.Bars[k, 1],
-								series.Bars[k, 2]
+								series.CashItem[k, 1],
+								series.CashItem[k, 2]
 							};
 						} else {
 							nextValues = new double[] {
-								series.Bars[k, 1],
-								series.Bars[k, 3],
-								series.Bars[k, 4],
-								series.Bars[k, 2]
+								series.CashItem[k, 1],
+								series.CashItem[k, 3],
+								series.CashItem[k, 4],
+								series.CashItem[k, 2]
 							};
 						}
 						break;
@@ -320,7 +325,7 @@ namespace App.Charting {
 		}
 
 		private void UpdateChart() {
-			this.chartControl.RefreshChart();
+			this.chartControl.RequestRedraw();
 		}
 
 		private void okButton_Click(object sender, EventArgs e) {
@@ -361,7 +366,7 @@ namespace App.Charting {
 			bool hasWarnings = !string.IsNullOrEmpty(text);
 			if (hasWarnings) {
 				bool dontAskAgain = false;
-				bool confirmed = MessageDialog.Show(AppResources.GetText("screen.editbar.areYouShure"), this.Text, MessageBoxOptions.Question, ref dontAskAgain, null, null, null, text.Trim(), false, "") != DialogResultCode.No;
+				bool confirmed = Dialogs.MessageBoxes.ShowMessage(AppResources.GetText("screen.editbar.areYouShure"), this.Text, Dialogs.PromptButtons.YesNo, ref dontAskAgain, null, null, null, text.Trim(), false, "") != Dialogs.PromptResult.No;
 				bool cancelled = !confirmed;
 				if (cancelled) {
 					return;
@@ -374,7 +379,7 @@ namespace App.Charting {
 			bool tickData = isTickData;
 			if (tickData) {
 				// Writes the snapshot back into the shared EditedBar, since the previews already
-				// changed it in place. The entry added to series.EditedBars stays in the
+				// changed it in place. The entry added to series.editedDates stays in the
 				// dictionary.
 				editedBar.Values[0] = originalValues[0];
 				editedBar.Values[1] = originalValues[1];
@@ -428,8 +433,12 @@ namespace App.Charting {
 
         #region Fields
 
-        protected internal ChartControl chartControl;
-        protected internal Control separatorPanel;
+        protected internal AdvancedChartControl chartControl;
+        protected internal BorderedPanel separatorPanel;
+        /// <summary>The chart's main series (its bar store and edited bars).</summary>
+        private ExtraDataSeries series;
+        /// <summary>The edit of the bar being edited (stored in the series' edited bars).</summary>
+        private EditedBar editedBar;
 
         #endregion
     }

@@ -88,16 +88,9 @@ namespace App.Charting
                     {
                         string periodName = "";
 
-                        ChartSettings cultureInfoInstrument = cashItem.Chart.GetSettings();
-
-                        if (cultureInfoInstrument != null)
-                        {
-                            periodName = cultureInfoInstrument.GetPeriodFormatter().GetPeriodName(cashItem.GetPeriod());
-                        }
-                        else
-                        {
-                            periodName = cashItem.GetPeriod().ToString();
-                        }
+                        // The period's display name from the program's period list (the name the
+                        // chart's period selector shows).
+                        periodName = Charting4.ChartPeriods.DefaultPeriods.GetPeriodDisplayName(cashItem.GetPeriod());
 
                         // A null settings object throws here, and the catch-all below reports that
                         // as a history-saving error.
@@ -187,14 +180,16 @@ namespace App.Charting
 
                             processInfo.Item = cashItem;
 
-                            if (cashItem is TickHistory)
+                            // Tick data (the store of a tick chart, period 0) is written row by row
+                            // with the tick columns; bar stores go through their intervals.
+                            if (cashItem.GetPeriod() == 0)
                             {
                                 processInfo.IsTickData = true;
 
                                 // The tick path exports every row that passes its own range filter
                                 // and never reports "Not data", so an empty range still produces a
                                 // file with only the header.
-                                exported = ExportService.ExportTicks((TickHistory)cashItem, streamWriter, processInfo, historyParams, settings);
+                                exported = ExportService.ExportTicks(cashItem, streamWriter, processInfo, historyParams, settings);
                             }
                             else
                             {
@@ -286,7 +281,7 @@ namespace App.Charting
 		/// every row qualifies. Returns true on disable, on reaching the cap, or on completion, and
 		/// logs and returns false on any exception.
 		/// </summary>
-		public static bool ExportTicks(TickHistory cfi, StreamWriter bw, ExportProcessInfo processInfo, HistoryRequest historyParams, ExportDataSettings settings)
+		public static bool ExportTicks(BarSearch cfi, StreamWriter bw, ExportProcessInfo processInfo, HistoryRequest historyParams, ExportDataSettings settings)
 		{
             CultureInfo invariantCulture = CultureInfo.InvariantCulture;
 
@@ -304,8 +299,8 @@ namespace App.Charting
                         processInfo = new ExportProcessInfo();
                     }
 
-                    Instrument instrument = ((FormatterProvider)MarketContext.Current().Instruments.GetProvider()).FindInstrument(cfi.GetInstrument());
-                    ChartSettings chartSettings = cfi.Chart.GetSettings();
+                    // The session's instrument of the bar store's description (its formatting of prices).
+                    Instrument instrument = global::Charting.AppContext.CurrentContext().DateCache.GetInstruments().GetByDescription(cfi.InstrumentDescription);
 
                     // Uses the period-only field filter overload, unlike the bar path, which also
                     // passes PriceType.
@@ -354,7 +349,7 @@ namespace App.Charting
 
                                 // Times are written in the chart's display time zone rather than
                                 // as stored.
-                                dateTime = MarketContext.Current().GetTimeConverter().ConvertTime(dateTime, chartSettings);
+                                dateTime = AppHost.AppContext.CurrentContext().GetRegionalSettings().ToDisplayTime(dateTime, AppHost.AppContext.CurrentContext().DateCache.DCache);
 
                                 string dateText = dateTime.ToString(settings.DateFormat, invariantCulture);
                                 bool isTick = cfi.GetPeriod() == 0;
@@ -558,8 +553,7 @@ namespace App.Charting
 						processInfo = new ExportProcessInfo();
 					}
 					InstrumentDescription instrumentDescription = cashItem.InstrumentDescription;
-					Instrument instrument = ((FormatterProvider)MarketContext.Current().Instruments.GetProvider()).FindInstrument(instrumentDescription);
-					ChartSettings chartSettings = cashItem.Chart.GetSettings();
+					Instrument instrument = global::Charting.AppContext.CurrentContext().DateCache.GetInstruments().GetByDescription(instrumentDescription);
 					List<ExportField> fieldsFilter = settings.GetFieldsFilter(cashItem.GetPeriod(), cashItem.PriceType).ConvertAll(f => (ExportField)f);
 					int exportedCount = 0;
 
@@ -599,7 +593,7 @@ namespace App.Charting
 						{
 							// A bar's timestamp is its LeftTime, the start of the interval.
 							DateTime dateTime = interval.LeftTime;
-							dateTime = MarketContext.Current().GetTimeConverter().ConvertTime(dateTime, chartSettings);
+							dateTime = AppHost.AppContext.CurrentContext().GetRegionalSettings().ToDisplayTime(dateTime, AppHost.AppContext.CurrentContext().DateCache.DCache);
 							string dateText = dateTime.ToString(settings.DateFormat, CultureInfo.InvariantCulture);
 							bool isTick = cashItem.GetPeriod() == 0;
 							string timeText;

@@ -4,6 +4,8 @@ using System.Drawing;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using System;
 using com.TalnoNor.Trading.util;
+// The program's localizer (texts and icons by key).
+using AppResources = Localization.Localizer;
 
 namespace App.Charting
 {

@@ -144,13 +144,13 @@ namespace App.Trading.Protective
             {
                 Account account = Account;
                 Instrument instrument = CurrentOrder;
-                // With no data cache, a demo account or no instrument, no conversion is done and a
-                // rate of 1 is used.
-                if (account.DataCache == null || account.AccountType == AccountType.DEMO || instrument == null)
+                // With no data cache, a multi-asset account (it holds the quote currency) or no
+                // instrument, no conversion is done and a rate of 1 is used.
+                if (account.DataCache == null || account.AccountType == AccountType.MultiAsset || instrument == null)
                 {
                     return 1.0;
                 }
-                return account.DataCache.CrossRates.GetCrossPrice(instrument.Exp2, account.BaseCurrency, PriceSource2.Buy, RateMode.Ask, null, null);
+                return account.DataCache.CrossRates.GetCrossPrice(instrument.Exp2, account.BaseCurrency);
             }
         }
         public double MaxRiskByUser => (double)maxRiskByUser;
@@ -438,8 +438,8 @@ namespace App.Trading.Protective
             // unless settings show quantity in lots. Example: amount 12 345 with lot size 1000
             // gives 12.345 lots, 12.35 at precision 2, returned as 12 350 units.
             double num2 = num / CurrentOrder.LotSize;
-            int directParameter = PriceFormatter.GetLotPrecision(CurrentOrder, true, Product, Account);
-            double result = Utils.RoundToPrecision(num2, directParameter);
+            int directParameter = PriceFormatter.GetQuantityPrecision(CurrentOrder, true, Product, Account);
+            double result = Utils.Round(num2, directParameter);
             if (!Core2.AppContext.AppSession().GetSettings().IsQuantityInLots)
             {
                 return result * CurrentOrder.LotSize;

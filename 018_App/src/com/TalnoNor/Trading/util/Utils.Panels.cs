@@ -311,6 +311,8 @@ namespace com.TalnoNor.Trading.util
 
         public static bool IsOffsetModeEnabled() { return Utils.GetSltpOffsetMode(); }
 
+        public static bool UseOffsetByDefault() { return Utils.GetSltpOffsetMode(); }
+
         /// <summary>The view of SL/TP offsets the orders panel checks for percent (OffsetMode).</summary>
         public static OffsetModeView OffsetInSLTP { get { return Utils.OffsetMode; } set { Utils.OffsetMode = value; } }
 

@@ -254,5 +254,36 @@ namespace com.TalnoNor.Trading.controls.element
         public virtual void RefreshValue()
         {
         }
+
+        /// <summary>SavedState under the name the new status bar saves and restores its panels' layout by.</summary>
+        public XmlElement LayoutXml
+        {
+            get { return SavedState; }
+            set { SavedState = value; }
+        }
+
+        /// <summary>BlocksContextMenu under the new status bar's name.</summary>
+        public bool SuppressContextMenu
+        {
+            get { return BlocksContextMenu; }
+        }
+
+        /// <summary>CanDraw under the new status bar's name (it draws a panel that is shown and available).</summary>
+        public bool IsAvailable
+        {
+            get { return CanDraw; }
+        }
+
+        /// <summary>The bar the panel sits on (refreshed when the user switches the panel on or off).</summary>
+        public StatusBarControl Owner
+        {
+            get { return _parent; }
+        }
+
+        /// <summary>OnInvalidated under the new status bar's name (its tick invalidates every panel, then calls this).</summary>
+        public void UpdateState()
+        {
+            OnInvalidated();
+        }
     }
 }

@@ -7,5 +7,11 @@ namespace com.TalnoNor.Trading.controls.element
 		{
 			LoadIcons();
 		}
+
+		/// <summary>LoadIcons under the name the new status bar calls on a theme change.</summary>
+		public void LoadImages()
+		{
+			LoadIcons();
+		}
 	}
 }

@@ -9,7 +9,7 @@ using FormatStorage = ChartStyles.BrushCache;
 namespace com.TalnoNor.Trading.controls.element
 {
     [Obfuscation(Exclude = true, ApplyToMembers = false)]
-    public class UpdatePanelForStatusBar : NewStatusBarPanelBase
+    public partial class UpdatePanelForStatusBar : NewStatusBarPanelBase
     {
         #region --Const
 

@@ -13,5 +13,14 @@ namespace com.TalnoNor.Trading.controls.panels
         public Color ImpactDecrementColor;
         public Color AfterTradeIncrementColor;
         public Color AfterTradeDecrementColor;
+
+        /// <summary>
+        /// The row is left out of the rows offered in the settings (the margin panel builds its rows with false and
+        /// copies the flag); apart from visible, which says whether the panel shows the row.
+        /// </summary>
+        public bool Hidden;
+
+        /// <summary>The localization key of the row's tooltip (the margin panel gives each row its own id).</summary>
+        public string tooltipKey;
     }
 }

@@ -694,10 +694,10 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
             {
                 if (m.Msg == NativeMethods.WM_MOUSEWHEEL && Enabled)
                 {
-                    if (timerMode == TimerMode.None)
+                    if (timerMode == TimerMode.None && AllowWheel)
                     {
                         // The high word of wParam is the signed wheel delta. A positive delta
-                        // steps up. The wheel is ignored while a button or key repeat is active.
+                        // steps up. The wheel is ignored while a button or key repeat is active, or AllowWheel is off.
                         if ((short) NativeMethods.HighWord(m.WParam) > 0)
                             UpButton();
                         else

@@ -19,6 +19,8 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
 		/// <summary>The optimizer's strip over its results and charts: the standard strip.</summary>
 		Chart = Standard,
 		/// <summary>The heatmap's auto-hide strip: full-height tabs on no tab background, the selected one underlined (the Products look).</summary>
-		OhioState = Products
+		OhioState = Products,
+		/// <summary>The scalper's trading-mode tabs: the flat Products look (no tab background, the selected tab underlined).</summary>
+		Flat = Products
 	}
 }

@@ -1,0 +1,14 @@
+namespace AppPaths
+{
+    public static partial class PlacementInfo
+    {
+        /// <summary>
+        /// The caption of an error message box (the program's general error title, "general.MessageBox.error"),
+        /// as the back tester titles its error messages.
+        /// </summary>
+        public static string ErrorCaption()
+        {
+            return global::Localization.Localizer.GetString(global::App.Localization.LocalizationKeys.GeneralMessageBoxError);
+        }
+    }
+}
