@@ -53,6 +53,7 @@ public partial class AppContext2
 	public Drawing.AppFonts FontSettings { get { return this.GetFonts(); } }
 	public Drawing.AppFonts FontsScheme() { return this.GetFonts(); }
 	public Drawing.AppFonts GetFontProvider() { return this.GetFonts(); }
+	public Drawing.AppFonts GetFontManager() { return this.GetFonts(); }
 	public Drawing.AppFonts GetFontDialog() { return this.GetFonts(); }
 	public Drawing.AppFonts CurrentFont { get { return this.GetFonts(); } }
 	public Drawing.AppFonts GetSkin() { return this.GetFonts(); }

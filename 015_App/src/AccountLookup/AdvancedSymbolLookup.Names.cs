@@ -73,6 +73,17 @@ namespace AccountLookup
             SelectedInstrument = instruments[index];
         }
 
+        /// <summary>The lookup's model (DataProvider) and its replacement (SetLookupDataProvider), as the option trader checks and sets it.</summary>
+        public InstrumentDataProvider DataSource
+        {
+            get { return DataProvider; }
+        }
+
+        public void SetDataSource(InstrumentDataProvider dataSource)
+        {
+            SetLookupDataProvider(dataSource);
+        }
+
         /// <summary>ResetLookup: clears the typed text and shows the given instrument (or all).</summary>
         public void ResetInstrument(TradableInstrument lastSymbol, bool selectAll)
         {

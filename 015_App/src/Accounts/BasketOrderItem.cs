@@ -676,7 +676,7 @@ namespace Accounts
                     // The disclosed quantity is blanked when the order type, TIF and instrument do
                     // not allow it, whatever value is stored.
                     if (_basketOrder != null && _basketOrder.GetInstrument() != null && 
-                        (!AccountFilterEvaluator.IsDisclosedQuantityAllowed(_basketOrder.GetOrderType(), 
+                        (!AccountFilterEvaluator.IsDurationAllowed(_basketOrder.GetOrderType(), 
                             _basketOrder.GetTif(), _basketOrder.GetInstrument())))
                         return String.Empty;
                     if (value is double && _basketOrder != null && _basketOrder.GetInstrument() != null)

@@ -749,7 +749,7 @@ namespace Accounts
                 case 35:
                     // Disclosed quantity is blanked for order type, time-in-force or instrument
                     // combinations where it does not apply.
-                    if (currentOrder != null && !AccountFilterEvaluator.IsDisclosedQuantityVisible(currentOrder.GetOrderType(), currentOrder.GetTimeInForce(), currentOrder.GetInstrument()))
+                    if (currentOrder != null && !AccountFilterEvaluator.IsDurationAllowed(currentOrder.GetOrderType(), currentOrder.GetTimeInForce(), currentOrder.GetInstrument()))
                     {
                         return "";
                     }

@@ -16,7 +16,9 @@ namespace Heatmap2
   /// construction and on each theme change; user choices pass through Properties and callBack and
   /// are saved to and loaded from XML.
   /// </summary>
-  internal class HeatmapSettings : ChartSettings, IThemeCapability, IPropertyProvider, IDisposable
+  // Its first base is the settings-provider marker its left-out twin HeatmapSettings3 names in that place (the
+  // chart model Charting.ChartSettings, which the bare name resolved to, is not a heatmap setting).
+  internal class HeatmapSettings : QuickTableControls.ISettingsProvider, IThemeCapability, IPropertyProvider, IDisposable
   {
     private readonly SymbolFontResolver symbolFontResolver;
     private bool disposed;

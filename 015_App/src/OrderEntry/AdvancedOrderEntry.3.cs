@@ -55,7 +55,9 @@ namespace OrderEntry
                 ? Utils.TicksFromRoundedOffset(symbol, account, Operation, raw_price, true, true)
                 : raw_price;
 
-            var adjusted_exec_price = (double)Utils.GetExecutionPrice(null, OrderEntryState.GetOrderType(), OrderEntryState.GetOperation() == OperationBuy, ask_gain, bid_gain, _price, ReceivedPrice ?? 0);
+            // The expected fill price (018's SL/TP base price: the market side for market and trailing
+            // orders, the stop price for stop-limit, else the order price); its first flag is unused.
+            var adjusted_exec_price = (double)Utils.CalculatePriceForSlTpUsingRiskAmount(false, OrderEntryState.GetOrderType(), OrderEntryState.GetOperation() == OperationBuy, ask_gain, bid_gain, _price, ReceivedPrice ?? 0);
 
             var mp = new MarginParameters();
             mp.SetAccount(account);

@@ -50,7 +50,8 @@ namespace OrderEntry
                 // pegged to a price limit.
                 numericConfig["Price"].visible = AppTitles.IsPriceVisible(OrderType) || (OrderEntryState.GetOrderTypeId() == 10034 && AppTitles.IsPeggedToPriceLimit(OrderType));
                 numericConfig["StopPrice"].visible = AppTitles.IsStopPriceVisible(OrderType);
-                numericConfig["DisclosedQty"].visible = AccountFilterEvaluator.IsDisclosedVisibleByOrderType(OrderType, Duration, Instrument);
+                // Disclosed quantity: market or limit orders with a GTC duration (TradeAllowance.IsDurationAllowed).
+                numericConfig["DisclosedQty"].visible = AccountFilterEvaluator.IsDurationAllowed(OrderType, Duration, Instrument);
 
             }
             if (Instrument != null)

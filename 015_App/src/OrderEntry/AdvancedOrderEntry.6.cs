@@ -493,8 +493,8 @@ namespace OrderEntry
             SetPlacedFrom();
 
             // The offline check runs first, so no validation or order building happens while
-            // disconnected.
-            if (Core2.AppContext.AppSession().GetQuoteConnection().IsOffline())
+            // disconnected (the session's connection state, as the positions panel asks it).
+            if (Core2.AppContext.AppSession().GetConnectionStatus().IsDisconnected())
             {
                 string disconnected_text = Localizer.GetString("panel.watchlist.cell.disconnected");
                 AdvancedMessageBox.ShowErrorDialog(disconnected_text, null);

@@ -446,11 +446,11 @@ namespace OrderEntry
                 }
             }
 
-            // When the members share no product type at all, the full cached product type list is
-            // offered instead of an empty one.
+            // When the members share no product type at all, the full cached product type list (the
+            // types the risk plans switch on) is offered instead of an empty one.
             if (productTypes.Count == 0)
             {
-                return Core2.AppContext.AppSession().AccountData.DCache.GetAllProductTypes();
+                return Core2.AppContext.AppSession().AccountData.DCache.ProductTypes;
             }
 
             return productTypes;

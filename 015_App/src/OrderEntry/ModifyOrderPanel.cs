@@ -231,7 +231,8 @@ namespace OrderEntry
 			orderNumberValue.Text = orderer;
 			routeNameLabel.Text = orderPosition.InstrumentRoute.RouteName;
 			productTypeLabel.Text = InstrumentFormatter.FormatProductType(orderPosition.GetInstrument(), orderPosition.ProductType);
-			orderTypeLabel.Text = orderPosition.GetOrderTypeName(false, isPosition, null);
+			// The side word (Buy/Sell, or Long/Short for a position), coloured by side below.
+			orderTypeLabel.Text = orderPosition.GetDescription(false, isPosition, null);
 
 			if (orderPosition.GetSide() == 10000)
 			{

@@ -301,7 +301,9 @@ namespace OrderEntry
             TakeProfitValue = disclosedQtyInput.GetValue();
 
             lotsInput.Enabled = canModifyQuantity;
-            disclosedQtyInput.Enabled = canModifyQuantity && _modifyOrder != null && AccountFilterEvaluator.IsDisclosedQtySupported(_modifyOrder.GetOrderType(), Duration, _modifyOrder.GetInstrument());
+            // The disclosed-quantity rule (018's TradeAllowance.IsDurationAllowed): market or limit orders with a GTC
+            // duration, not on options, futures or CFDs outside MCX.
+            disclosedQtyInput.Enabled = canModifyQuantity && _modifyOrder != null && AccountFilterEvaluator.IsDurationAllowed(_modifyOrder.GetOrderType(), Duration, _modifyOrder.GetInstrument());
             commentTextBox.Text = _modifyOrder?.GetComment() ?? string.Empty;
         }
 
@@ -585,11 +587,11 @@ namespace OrderEntry
             base.tiffButtonList_SelectedIndexChanged(sender, e);
 
             int TIFValue = tifComboBox.SelectedItem != null ? (int)(tifComboBox.SelectedItem as Utils.ComboItem).value : _modifyOrder.GetTimeInForce();
-            // The disclosed quantity is editable only for limit or conditional limit orders with a
+            // The disclosed quantity is editable only for limit types (Limit, Care) with a
             // good-till-cancel duration, and not for DEAL, FX or CFD instruments.
             disclosedQtyInput.Enabled = canModifyQuantity && _modifyOrder != null &&
                                      (_modifyOrder.GetOrderType() == OrderTypeLimit ||
-                                      OrderExecutionHelper.IsConditionalLimit(_modifyOrder.GetOrderType())) &&
+                                      global::OrderTypes.OrderStatusMapper.IsLimitOrderType(_modifyOrder.GetOrderType())) &&
                                      TIFValue == TifGoodTillCancel &&
                                      _modifyOrder.GetInstrument().InstrType != InstrumentTypeEnum.DEAL &&
                                      _modifyOrder.GetInstrument().InstrType != InstrumentTypeEnum.FOREX &&

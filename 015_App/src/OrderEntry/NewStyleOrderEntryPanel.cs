@@ -167,13 +167,13 @@ namespace OrderEntry
          {
             ApplicationHost multiDataCache = AppContext.AppSession().AccountData;
             List<string> ids = new List<string>();
-            // Only positions with an exchange id are collected. Positions without one cannot be
-            // addressed by the close request.
+            // Only positions with an id (GetOrderId, as AdvancedChartOrderEntryPanel's close collects
+            // them) are collected. Positions without one cannot be addressed by the close request.
             foreach (IPosition position in multiDataCache.GetTradingCache().GetPositions(SelectedSymbol, SelectedAccount))
             {
-               if (!string.IsNullOrEmpty(((ITradeItem)position).ExchangeId()))
+               if (!string.IsNullOrEmpty(((ITradeItem)position).GetOrderId()))
                {
-                  ids.Add(((ITradeItem)position).ExchangeId());
+                  ids.Add(((ITradeItem)position).GetOrderId());
                }
             }
             // Closing is sent from a worker thread, so the UI thread is not held while the gateway
@@ -249,7 +249,7 @@ namespace OrderEntry
                // Null entries in the cached list are skipped.
                if (order != null)
                {
-                  orderIds.Add(((ITradeItem)order).ExchangeId());
+                  orderIds.Add(((ITradeItem)order).GetOrderId());
                }
             }
 

@@ -437,7 +437,7 @@ namespace OrderEntry2
 			var colors = AppContext2.Current2().ThemeColors.Colors;
 			defaultTextBrush = new SolidBrush(colors.StatusBar_DefaultTextColor);
 			defaultTextHoverBrush = new SolidBrush(colors.StatusBar_DefaultTextHoverColor);
-			backgroundBrush = AppContext2.Current2().ThemeColors.Brushes.GetStatusBarBackground();
+			backgroundBrush = colors.AppWindow_BackgroundColorBrush; // the window background, as the other status bar takes it
 			dealTicketTitleBrush = new SolidBrush(colors.StatusBar_DealTicket_NormalTitleColor);
 			dealTicketTitleHoverBrush = new SolidBrush(colors.StatusBar_DealTicket_NormalTitleHoverColor);
 			rejectTitleBrush = new SolidBrush(colors.StatusBar_DealTicket_RejectTitleColor);
@@ -689,8 +689,9 @@ namespace OrderEntry2
 		}
 		public void RefreshUpdatePanel()
 		{
-			// updatePanel exists only outside viewer mode.
-			updatePanel.RefreshUpdateState();
+			// updatePanel exists only outside viewer mode. ShowUpdate is the panel's one way to get content (it sets
+			// the notification flag HasContent reports and starts the slide-in).
+			updatePanel.ShowUpdate();
 		}
 
 		public void ProcessCommand(NewStatusBarCommand command, params object[] parameters)

@@ -20,6 +20,15 @@ namespace OrderSupport
             return ConfirmGroupOrder(accounts, accGroup, confirmMessage);
         }
 
+        /// <summary>
+        /// The order entry's other multi-account prompt (AdvancedOrderEntry's ConfirmOrderForAccounts: group orders
+        /// take ConfirmGroupOrder, all others this), the class's one other prompt with the same arguments.
+        /// </summary>
+        public static bool ConfirmOrder(List<BrokerAccount> accounts, AccountGroup accGroup, string confirmMessage)
+        {
+            return ShowOrderConfirmation(accounts, accGroup, confirmMessage);
+        }
+
         public static bool CheckOrder(List<BrokerAccount> accounts, BrokerAccount account, InstrumentDescription instDescr,
             double amount, double origLotSize, int orderType, int duration, DateTime expireTime, double disclosedQty, ProductType productType)
         {

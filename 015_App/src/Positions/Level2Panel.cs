@@ -1344,7 +1344,7 @@ namespace Positions
 
                         // The confirmation is skipped in one-click mode or when confirmations are
                         // turned off globally.
-                        bool showConfirmation = !Utils.IsOneClickMode() && !Dialogs.ConfirmationSettings.IsDisabled();
+                        bool showConfirmation = !Utils.IsOneClickTradingEnabled() && !Dialogs.ConfirmationSettings.IsDisabled();
 
                         ScalperControl.PlaceOrder
                         (

@@ -59,7 +59,7 @@ namespace Positions
                 {
                     return ValidationResult.PlainMessage("To modify group of orders, each one has to take SL/TP values in offset");
                 }
-                if (sltpHolder.HasTakeProfitPrice() && (sltpHolder.HasStopLossPrice() || sltpHolder.HasStopLoss()) && !Utils.IsQuotedSLTPInOffsetMode())
+                if (sltpHolder.HasTakeProfitPrice() && (sltpHolder.HasStopLossPrice() || sltpHolder.HasStopLoss()) && !Utils.GetSltpOffsetMode())
                 {
                     return ValidationResult.PlainMessage("To modify group of orders, the option Set SL/TP values in offset has to take value true");
                 }

@@ -598,7 +598,7 @@ namespace ScalperRenderers
 
                 String message;
                 if( IsAdvancedMode )
-                    message = Utils.IsStopLimitMode() ? tagStop_Limit : tagStop;
+                    message = Utils.UseStopLimit() ? tagStop_Limit : tagStop;
                 else
                     message = channelTag;
 

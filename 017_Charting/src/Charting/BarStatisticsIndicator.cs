@@ -244,8 +244,9 @@ namespace Charting
             items.Add(new Menus.MenuItem(ContextMenuFactory.Create(MenuAction.Reset, null, true)));
 
 
-            contextMenuStrip = new ChartContextMenu();
-            contextMenuStrip.AddHiddenItemsMenu = false;
+            // A plain strip, as the chart's plates build their menus (ChartPlates): it has no
+            // hidden-items submenu (the chart menu's AddHiddenItemsMenu = false).
+            contextMenuStrip = new ContextMenuStrip();
             DataProcessor.FillContextMenu(contextMenuStrip, items, (IChartHost)(AdvancedChartControl)(object)chart);
 
             // CheckOnClick lets each mode item toggle its own check mark when clicked.
@@ -258,7 +259,7 @@ namespace Charting
                 }
             }
 
-            contextMenuStrip.OnItemClicked(contextMenu_Click);
+            contextMenuStrip.ItemClicked += contextMenu_Click;
 
             return contextMenuStrip;
         }

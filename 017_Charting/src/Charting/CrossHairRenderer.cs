@@ -391,7 +391,8 @@ namespace Charting
                     double barIndex = window.Scaler.WorldToBarIndex((decimal)(long)hoverX);
                     DateTime dtm = new DateTime(chart.CurrentSeries.GetTimeExact((int)barIndex, 0), DateTimeKind.Utc);
                     // Year 1 means no time was found for the bar, and "-" is shown instead.
-                    string timeFormated = dtm.Year > 1 ? TimeIntervalUtils.TimeFormatter.FormatDateTime(dtm, chart.CurrentTimeFrame.ToTimeInterval(), AppHost.AppContext.CurrentContext().GetTimeZone(), instrument) : "-";
+                    // The bar's time as the chart captions a bar for its period (client time zone).
+                    string timeFormated = dtm.Year > 1 ? Charting3.PeriodHelper.FormatDateByPeriod(dtm, chart.CurrentTimeFrame.GetPeriod(), AppHost.AppContext.CurrentContext().GetSession(), AppHost.AppContext.CurrentContext().DateCache.DCache) : "-";
 
                     DrawTimeLabel(gr, clientRect, drawParams.MousePoint.X, timeFormated);
                 }

@@ -489,7 +489,8 @@ namespace Charting
                             // conversion and no time is shown.
                             if (IsTimeframeCommonChart(historyType))
                             {
-                                var barTime = __n8ce0b721cd7a7867d495e09e.__nf190dc147b79458dd5e865d4.__n3b4a4e6f43fe7830c37b310f(new DateTime(val), instrument, historyType.Value);
+                                // The bar's trading day (the same rule the series gives its bars' TradingDay).
+                                var barTime = TradingDayCalculator.GetTradingDay(new DateTime(val), instrument, historyType.Value);
                                 var strDateTime = barTime.ToShortDateString();
                                 drawItems[item].Value = strDateTime;
                                 break;

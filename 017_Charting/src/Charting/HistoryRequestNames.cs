@@ -27,6 +27,10 @@ namespace Charting
             public long To => r.ToTicks;
             public int MaxCount => r.Limit ?? int.MaxValue;
 
+            /// <summary>The range's bounds (ticks) under the seasonality's names (StartTicks / EndTicks).</summary>
+            public long DateFrom { get { return r.StartTicks; } set { r.StartTicks = value; } }
+            public long DateTo { get { return r.EndTicks; } set { r.EndTicks = value; } }
+
             /// <summary>The progress the loading of this request reports to the chart's history label.</summary>
             public void SetCallback(LoadProgress progress) { r.Progress = progress; }
         }

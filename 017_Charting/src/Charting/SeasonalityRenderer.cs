@@ -247,7 +247,7 @@ namespace Charting
                 m_HistoryParams = m_Chart.CreateHistoryParams();
                 m_HistoryParams.DateFrom = new DateTime(1972, 1, 1).Ticks;
                 m_HistoryParams.DateTo = new DateTime(Utils.AdjustedNow().Year - 1, 12, 31).Ticks;
-                Charting3.ChartHost item = AppHost.AppContext.CurrentContext().DateCache.GetCashItem(m_Chart.CashItem.Instrument?.InstrumentDescription, m_Chart.CashItem.TimeFrame.GetPeriodMinutes(), 0, null, false, m_HistoryParams);
+                Charting3.ChartHost item = AppHost.AppContext.CurrentContext().DateCache.GetCashItem(m_Chart.CashItem.Instrument, m_Chart.CashItem.TimeFrame.GetPeriodMinutes(), 0, null, false, m_HistoryParams);
                 SetNewCashItem(item);
             }
             catch { }
@@ -577,7 +577,7 @@ namespace Charting
                         mathStatPath.CloseFigure();
                         gr.FillPath(settings.BalloonBrush, mathStatPath);
                         gr.DrawPath(settings.Pen, mathStatPath);
-                        gr.DrawString(yearsText, yearsFont, Brushes.White, mgRec, BaseRenderer.GraphicFormats.CenterAllignedCenter);//draw string year ballon
+                        gr.DrawString(yearsText, yearsFont, Brushes.White, mgRec, Localization.TextFormats.CenterCenter);//draw string year ballon
                     }
                     gr.SmoothingMode = smoothingMode;
 
@@ -670,7 +670,8 @@ namespace Charting
 
         private Charting3.ChartHost m_NewCashItem;
 
-        private TimeIntervalUtils.HistoryParams m_HistoryParams;
+        // The history request of the seasonality's load (the chart builds it: CreateHistoryParams).
+        private Charting3.HistoryRequest m_HistoryParams;
 
         private Thread m_LoadThread;
 

@@ -416,7 +416,8 @@ namespace Charting
 
                 DateTime dateOfCurrentValue = new DateTime(par.Chart.CurrentSeries.GetTimeExact(tooltipContainer.EndPosition, 0), DateTimeKind.Utc);
                 // Year 1 means the time lookup gave no date, so a dash is shown instead.
-                string dateText = (dateOfCurrentValue.Year > 1) ? TimescaleUtil.GetTimelineTextForTimeMarker(dateOfCurrentValue, par.Chart.CurrentTimeFrame.GetPeriodSeconds(), AppHost.AppContext.CurrentContext().GetTradingCalendar(), par.Instrument) : "-";
+                // The bar's time as the chart captions a bar for its period (client time zone).
+                string dateText = (dateOfCurrentValue.Year > 1) ? Charting3.PeriodHelper.FormatDateByPeriod(dateOfCurrentValue, par.Chart.CurrentTimeFrame.GetPeriod(), AppHost.AppContext.CurrentContext().GetSession(), AppHost.AppContext.CurrentContext().DateCache.DCache) : "-";
                 gr.DrawString(dateText, timelineFont, tooltipTextBrush, infoItemBounds, formatStr);
             }
         }

@@ -839,7 +839,7 @@ namespace App.Binding
                 {
                     if (this.contentPanel.GetRows()[k].Tag is BindingRelation)
                     {
-                        this.RaiseRelation((BindingRelation)this.contentPanel.GetRows()[k].Tag);
+                        RaiseRelation((BindingRelation)this.contentPanel.GetRows()[k].Tag);
                     }
                 }
                 // Cleared after the merge, so merged values alone do not count as pending changes.

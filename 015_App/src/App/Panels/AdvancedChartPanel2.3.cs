@@ -119,13 +119,15 @@ namespace App.Panels
                     date = (DateTime?)sender;
                 else if (datepicker)
                 {
-                    date = CalendarDialog.GetCalendarDate(chart.SelectedTimeFrameInfo.GetDate(), false, Localizer.GetString("screen.DaySelector.SpecifyDate"), Localizer.GetString("screen.DaySelector.Date"), true);
+                    // The program's date dialog (null when cancelled), with the time of day.
+                    date = global::Trading.Orders2.GtdDateSelectorForm.ShowDateDialog(chart.SelectedTimeFrameInfo.GetDate(), false, Localizer.GetString("screen.DaySelector.SpecifyDate"), Localizer.GetString("screen.DaySelector.Date"), true, this, false);
                     if (date != null)
                         date = new DateTime(date.Value.Year, date.Value.Month, date.Value.Day, date.Value.Hour, date.Value.Minute, 59);
                 }
                 else
                 {
-                    date = CalendarDialog.GetCalendarDate(chart.SelectedTimeFrameInfo.GetDate(), false, Localizer.GetString("screen.DaySelector.SpecifyDate"), Localizer.GetString("screen.DaySelector.Date"), null);
+                    // The program's date dialog (null when cancelled), the date only.
+                    date = global::Trading.Orders2.GtdDateSelectorForm.ShowDateDialog(chart.SelectedTimeFrameInfo.GetDate(), false, Localizer.GetString("screen.DaySelector.SpecifyDate"), Localizer.GetString("screen.DaySelector.Date"), false, this, false);
                     if (date != null)
                         date = new DateTime(date.Value.Year, date.Value.Month, date.Value.Day, 23, 59, 59);
                 }

@@ -17,7 +17,7 @@ namespace App.Panels
 {
 	[Controls2.ScreenName("AdvancedChartPanel")]
 	partial class AdvancedChartPanel2 : ApplicationPanelBase, Resources.IChartAlertsController, Resources.VisualTradingController, IPanelLinking,
-				DataFeeds.IDataConsumer<Charting.ChartBar>, App.Shared.ICommandHandler<com.TalnoNor.Trading.controls.ChartsExecutorTarget>, IChartQuantityHost
+				DataFeeds.IDataConsumer<global::Charting.ChartBar>, App.Shared.ICommandHandler<com.TalnoNor.Trading.controls.ChartsExecutorTarget>, IChartQuantityHost
 	{
 		public override XmlElement XmlSettings
 		{
@@ -216,23 +216,28 @@ namespace App.Panels
 					}
 				case VisualTradingAction.SetRightScale:
 					{
-						double min = chart.PriceScale.MinValue;
-						double max = chart.PriceScale.MaxValue;
+						// The price scale's range and conversions are the chart's main window's (its
+						// visible minimum/maximum, its value <-> y mapping, its auto scale and
+						// SetMinMaxScale(max, min, converter, force)).
+						global::Charting.ChartWindow priceWindow = chart.MainWindow;
+						double min = priceWindow.Minimum;
+						double max = priceWindow.Maximum;
 						double scaleMaxValue = AdvancedChartTradingOperationValues.Price;
 						// The requested price is pushed 30 pixels toward the visible range, so the
 						// target level does not sit right on the scale edge.
+						// (The mapper's PriceToValue is value -> y, its PriceToPixel y -> value.)
 						if (scaleMaxValue < min)
-							scaleMaxValue = chart.PriceScale.Converter.PixelToValue(chart.PriceScale.Converter.ValueToPixel(scaleMaxValue) + 30);
+							scaleMaxValue = priceWindow.Scale.PriceToPixel(priceWindow.Scale.PriceToValue(scaleMaxValue) + 30);
 						else
-							scaleMaxValue = chart.PriceScale.Converter.PixelToValue(chart.PriceScale.Converter.ValueToPixel(scaleMaxValue) - 30);
+							scaleMaxValue = priceWindow.Scale.PriceToPixel(priceWindow.Scale.PriceToValue(scaleMaxValue) - 30);
 						// n shifts both bounds by the same amount, so the visible span stays the
 						// same and only moves to bring the target level in line with an edge.
 						double n = (scaleMaxValue > min) ? (scaleMaxValue - max) : (scaleMaxValue - min);
 						// Autoscale must be off, or the next autoscale pass would overwrite the
 						// manual bounds.
-						chart.PriceScale.AutoScale = false;
+						priceWindow.AutoScale = false;
 						// Arguments are passed as (max + n, min + n), in that order.
-						chart.PriceScale.SetMinMaxScale((max + n), (min + n), null, true);
+						priceWindow.SetMinMaxScale((max + n), (min + n), null, true);
 						return;
 					}
 				default:

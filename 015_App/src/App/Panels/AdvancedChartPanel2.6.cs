@@ -65,11 +65,12 @@ namespace App.Panels
 					IPropertyProvider caller = (IPropertyProvider)parameters["caller"];
 					RefreshHandler refreshHandler = (RefreshHandler)parameters["refreshHandler"];
 					bool allowResetToDefault = (bool)parameters["allowResetToDefault"];
-					DialogService.ShowEditor(new ObjectEditRequest(properties, caller, EditMode.Window)
-					{
-						RefreshHandler = refreshHandler,
-						AllowResetToDefault = allowResetToDefault
-					}, this);
+					// The program's property editor (PropertiesForm, as the alert actions and the
+					// Trading Central panel open theirs): OK hands the edited properties to the caller,
+					// then the refresh runs (the form's order: owner's callBack, then the applied
+					// callback). The editor has no reset-to-default button, so allowResetToDefault
+					// selects nothing.
+					App.Binding.PropertiesForm.ShowOrActivate(new ControlLayout.ButtonBarInfo(properties, new EditedSettings(properties, caller, refreshHandler), ControlLayout.FormMode.OkCancel), this);
 					break;
 				case ScreenAction.ShowChangeOptionsFormOnly:
 					ArrayList propertiesOnly = (ArrayList)parameters["Properties"];
@@ -77,7 +78,7 @@ namespace App.Panels
 					bool allowResetToDefaultOnly = (bool)parameters["allowResetToDefault"];
 					// The property dialog is modal, so the chart refresh below runs after it
 					// closes, whatever the dialog result.
-					bool result = DialogService.ShowEditorDialog(new ObjectEditRequest(propertiesOnly, callerOnly, EditMode.Dialog) { AllowResetToDefault = allowResetToDefaultOnly });
+					bool result = App.Binding.PropertiesForm.ShowModal(new ControlLayout.ButtonBarInfo(propertiesOnly, new EditedSettings(propertiesOnly, callerOnly, null), ControlLayout.FormMode.OkCancel));
 					((ChartHost)graphPanelControl).RefreshAdvancedChartPanel();
 					return result;
 				case ScreenAction.GetSubscribedSymbols:
@@ -429,7 +430,7 @@ namespace App.Panels
 				graphPanelControl.Area.Elements.Add(allPriceMarkers);
 			}
 
-			var series = graphPanelControl.GetData();
+			var series = graphPanelControl.CurrentSeries;
 			// The cash item goes to the panel on every call, not just when the panel is first
 			// created, so it follows the current chart data.
 			if (series != null && series.GetCashItem() != null)
@@ -502,7 +503,7 @@ namespace App.Panels
 			if (timeSalesIndicator == null)
 			{
 				timeSalesIndicator = new TimeSalesIndicator(timeSalesSettings.IndicatorSettings);
-				((ChartElement)timeSalesIndicator).Series = (BarSeries)graphPanelControl.GetData();
+				((ChartElement)timeSalesIndicator).Series = (BarSeries)graphPanelControl.CurrentSeries;
 				// Inserts the indicator just before the element preceding the main series element,
 				// so it draws behind the main series. If the main series element is not in the
 				// list, IndexOf returns -1 and the index becomes -2, which makes Insert throw.
@@ -689,5 +690,31 @@ namespace App.Panels
 		}
 
 		#endregion
+
+		/// <summary>
+		/// The settings the property editor edits for a caller of the chart's options screens: the
+		/// properties handed in, and on OK the caller's callBack followed by the refresh, if any.
+		/// </summary>
+		private sealed class EditedSettings : AppPaths.ISettingsGroup
+		{
+			private readonly ArrayList properties;
+			private readonly Resources.IPropertyProvider caller;
+			private readonly RefreshHandler refresh;
+
+			public EditedSettings(ArrayList properties, Resources.IPropertyProvider caller, RefreshHandler refresh)
+			{
+				this.properties = properties;
+				this.caller = caller;
+				this.refresh = refresh;
+			}
+
+			public ArrayList Properties => properties;
+
+			public void callBack(ArrayList edited)
+			{
+				caller?.callBack(edited);
+				refresh?.Invoke();
+			}
+		}
 	}
 }

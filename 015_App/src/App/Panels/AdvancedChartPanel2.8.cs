@@ -430,21 +430,23 @@ namespace App.Panels
 		public void ProcessCommand(ChartsExecutorTarget target, params object[] parameters)
 		{
 			ChartsAnalyseToolsExecutorCommand operation;
-			// parameters[0] holds an integer code: 0 for Select, 1 for Delete, 2 for DeleteAll.
-			// Any other value acts as Select. parameters[1] is passed on unchanged.
+			// parameters[0] holds an integer code for the analyse-tools menu's three commands, in
+			// their order: 0 a click on the tool, 1 on its settings icon, 2 on its additional
+			// button. Any other value acts as the click on the tool. parameters[1] is passed on
+			// unchanged.
 			switch ((int)parameters[0])
 			{
 			case 0:
-				operation = ChartsAnalyseToolsExecutorCommand.Select;
+				operation = ChartsAnalyseToolsExecutorCommand.ClickOnTool;
 				break;
 			case 1:
-				operation = ChartsAnalyseToolsExecutorCommand.Delete;
+				operation = ChartsAnalyseToolsExecutorCommand.ClickOnToolSettings;
 				break;
 			case 2:
-				operation = ChartsAnalyseToolsExecutorCommand.DeleteAll;
+				operation = ChartsAnalyseToolsExecutorCommand.ClickOnToolAdditionalButton;
 				break;
 			default:
-				operation = ChartsAnalyseToolsExecutorCommand.Select;
+				operation = ChartsAnalyseToolsExecutorCommand.ClickOnTool;
 				break;
 			}
 			analyseToolsPanel.ProcessCommand(operation, new object[1] { parameters[1] });

@@ -41,7 +41,8 @@ namespace App.Panels
                 var inst = await ((InstrumentCache)_appSession.AccountData.GetDataProvider()).GetForLookupByDescriptionAsync(symbol);
                 if (inst != null)
                 {
-                    _chart.ApplyInstrument(inst, false);
+                    // The chart model takes the instrument (as the panel's Instrument setter hands it over).
+                    _chart.DataSource.SetInstrument(inst);
                 }
             }
             catch { }

@@ -198,10 +198,12 @@ namespace App.Panels
             // Auto scaling reports as enabled only when the setting is on, restricted mode is off
             // and the global scale lock is off. The setter stores the raw setting, so reading back
             // right after setting true can still return false.
-            get { return chart.Settings.GetAutoScale() && !global::FeatureToggles.IsRestrictedMode() && !AdvancedChart.ScaleLocked; }
+            // Auto scale is the chart's main window's (ChartWindow.AutoScale), as the
+            // visual-trading scale step sets it.
+            get { return chart.MainWindow.AutoScale && !global::FeatureToggles.IsRestrictedMode() && !AdvancedChart.ScaleLocked; }
             set
             {
-                chart.Settings.SetAutoScale(value);
+                chart.MainWindow.AutoScale = value;
                 RefreshCursorState();
             }
         }

@@ -435,7 +435,8 @@ namespace App.Panels
                 var userInstrumentList = tab.Tag as InstrumentList;
                 // Captions are looked up again so a list renamed in the cache shows its new name
                 // after Localize.
-                tab.Text = InstrumentList.GetNameByIdOrEmpty(dataCache, userInstrumentList?.GetId());
+                // A tab without a list gets the empty text, as an unknown list does.
+                tab.Text = userInstrumentList != null ? InstrumentList.GetNameByIdOrEmpty(dataCache, userInstrumentList.GetId()) : string.Empty;
                 tab.Tooltip = tab.Text;
             }
             _toolbarTabStrip.Localize();

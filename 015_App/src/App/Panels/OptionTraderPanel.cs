@@ -21,6 +21,7 @@ using Resources;
 using Screens;
 using Charting;
 using PricingLibrary;
+using SymbolSource = AccountLookup.OptionLookupDataProvider;
 
 namespace App.Panels
 {

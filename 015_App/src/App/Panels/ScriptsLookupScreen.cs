@@ -523,8 +523,10 @@ namespace App.Panels
 
             this.InfoPanel.BackColor = cols.Window_BackgroundColor;
 
-            infoImageNormal = curTheme.GetBitmap("components.advanced_symbol_lookup.info_icon_default.png", GraphicsType.Toolbar24);
-            infoImageHover = curTheme.GetBitmap("components.advanced_symbol_lookup.info_icon_hover.png", GraphicsType.Toolbar24);
+            // The theme's info icons as drawn (the size kind `GraphicsType.Toolbar24` is declared
+            // nowhere; the theme loads them as the buttons' images above).
+            infoImageNormal = curTheme.GetBitmap("components.advanced_symbol_lookup.info_icon_default.png", false);
+            infoImageHover = curTheme.GetBitmap("components.advanced_symbol_lookup.info_icon_hover.png", false);
 
             // Tell to tree node that theme has been changed                
             treeView.ThemeChanged();

@@ -217,7 +217,10 @@ namespace App.Panels
 
             // The price-scale marker is added even when the line is off-screen, so the level's
             // price stays visible on the scale.
-            drawingAdvancedParams.AdditionalProbLinesDynamicList.Add(new DrawingItem(DrawingItemKind.left, lValue, brush, lValue.ToString(), null, null, null, -1));
+            // The price-scale plate of the level (ChartDrawItem: kind, price, background, text,
+            // foreground, border, font, height), exactly as the indicator renderer adds its values'
+            // plates (AdvancedChartBaseIndicatorRenderer: MarkerKind.LeftPlate, value, brush, text).
+            drawingAdvancedParams.Plates.Add(new ChartDrawItem(MarkerKind.LeftPlate, lValue, brush, lValue.ToString(), null, null, null, -1));
 
         }
         #endregion

@@ -34,9 +34,10 @@ namespace App.Charting {
 		private double initialClose;
 
 		/// <summary>
-		/// Opens the editor on the bar at index (the bar's index in the series' bar store), registering
-		/// an EditedBar for it in the series' edited bars (editedDates) if none exists yet. Because the dialog edits that stored instance in
-		/// place, the chart previews every change and cancel has to write the old values back.
+		/// Opens the editor on the bar at index (the bar's index in the series' bar store),
+		/// registering an EditedBar for it in the series' edited bars (editedDates) if none exists
+		/// yet. Because the dialog edits that stored instance in place, the chart previews every
+		/// change and cancel has to write the old values back.
 		/// </summary>
 		internal EditBarScreen(AdvancedChartControl chart, ExtraDataSeries series, int index, double leftTime, double rightTime) : base() {
 			this.InitializeComponent();

@@ -86,11 +86,9 @@ namespace App.Charting
                     }
                     else
                     {
-                        string periodName = "";
-
                         // The period's display name from the program's period list (the name the
                         // chart's period selector shows).
-                        periodName = Charting4.ChartPeriods.DefaultPeriods.GetPeriodDisplayName(cashItem.GetPeriod());
+                        string periodName = Charting4.ChartPeriods.DefaultPeriods.GetPeriodDisplayName(cashItem.GetPeriod());
 
                         // A null settings object throws here, and the catch-all below reports that
                         // as a history-saving error.

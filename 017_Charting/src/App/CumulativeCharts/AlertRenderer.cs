@@ -116,7 +116,7 @@ namespace App.CumulativeCharts
 			if (addAlertToolTipRect.Contains(e.Location))
 			{
 				visibleCross = true;
-				hoverPlotValue = GetExperementalCrosshairValue(e.Window, advancedChart.CurrentInstrument, advancedChart.goToValue, (ChartSeries2)advancedChart.priceItemSeries.Series);
+				hoverPlotValue = GetExperementalCrosshairValue(e.Window, advancedChart.CurrentInstrument, advancedChart.HoverValueY, (ChartSeries2)advancedChart.priceItemSeries.Series);
 				int xSign = (int)(rect.Right - rightOffset);
 				int ySign = (int)(e.Location.Y - (width / 2));
 				// The 17 by 17 button is centred on the cursor's y; the icon inside is inset by 3

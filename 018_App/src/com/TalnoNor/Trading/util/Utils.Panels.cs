@@ -313,6 +313,9 @@ namespace com.TalnoNor.Trading.util
 
         public static bool UseOffsetByDefault() { return Utils.GetSltpOffsetMode(); }
 
+        /// <summary>Whether trading is locked by the trading password (IsEnabled, the flag the trade checks refuse with LockTradingByPassword).</summary>
+        public static bool IsLockedByPassword() { return Utils.IsEnabled; }
+
         /// <summary>The view of SL/TP offsets the orders panel checks for percent (OffsetMode).</summary>
         public static OffsetModeView OffsetInSLTP { get { return Utils.OffsetMode; } set { Utils.OffsetMode = value; } }
 
