@@ -50,14 +50,15 @@ namespace OrderEntry
                 // pegged to a price limit.
                 numericConfig["Price"].visible = AppTitles.IsPriceVisible(OrderType) || (OrderEntryState.GetOrderTypeId() == 10034 && AppTitles.IsPeggedToPriceLimit(OrderType));
                 numericConfig["StopPrice"].visible = AppTitles.IsStopPriceVisible(OrderType);
-                // Disclosed quantity: market or limit orders with a GTC duration (TradeAllowance.IsDurationAllowed).
+                // Disclosed quantity: market or limit orders with a GTC duration, not options, futures or CFDs
+                // outside MCX (TradeAllowance.IsDurationAllowed).
                 numericConfig["DisclosedQty"].visible = AccountFilterEvaluator.IsDurationAllowed(OrderType, Duration, Instrument);
 
             }
             if (Instrument != null)
             {
                 InstrumentDefaults instrumentLimits = Core2.AppContext.AppSession().GetSession().AlertSettings.GetInstrumentSettings(Instrument);
-                Account account = cacheAccessor.GetCache().getAccount(Account);
+                Account account = cacheAccessor.GetCache().FindAccount(Account);
 
                 // The cast truncates any fractional lot size.
                 int lotsize = (int)Instrument.LotSize;
@@ -460,7 +461,8 @@ namespace OrderEntry
         /// </summary>
         protected void UpdateDisclosedValidation()
         {
-            decimal? minRatio = InstrumentFormatter.GetMinDisclosedRatio(SelectedSymbol);
+            // The instrument type's minimum disclosed-quantity coefficient (CachedInstrument.GetDisclosedQuantityMin).
+            decimal? minRatio = InstrumentFormatter.GetDisclosedQuantityMin(SelectedSymbol);
             string message = null;
             // Below the minimum ratio times the stop-loss value, the message shows that bound
             // rounded up to the box's increment. For example, ratio 0.1, value 1000 and increment

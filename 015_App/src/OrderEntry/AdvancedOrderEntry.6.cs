@@ -609,8 +609,9 @@ namespace OrderEntry
 				riskInfoPanel.ThemeChanged();
 			}
 			expiryInfoPanel.ThemeChanged();
-			// Parameter controls are themed only if they implement IThemeable.
-			foreach (IThemeable item in advancedControlsPanel.GetParamControls().OfType<IThemeable>())
+			// Parameter controls (the scrollable panel's content controls) are themed only if they
+			// implement IThemeable.
+			foreach (IThemeable item in advancedControlsPanel.GetContentControls().OfType<IThemeable>())
 			{
 				item.ThemeChanged();
 			}

@@ -459,7 +459,8 @@ namespace OrderEntry
         {
             get
             {
-                return advancedComboBoxSymbol.SelectedItem;
+                // The symbol lookup's current instrument (this panel's symbolsLookup).
+                return symbolsLookup.SelectedInstrument;
             }
         }
 

@@ -253,11 +253,11 @@ namespace OrderEntry
 			{
 				if (isPosition)
 				{
-					list.AddRange(Core2.AppContext.AppSession().AccountData.GetTradingStore().GetPositionsByGroup(orderPosition.GetGroupId()));
+					list.AddRange(Core2.AppContext.AppSession().AccountData.GetTradingCache().GetGroupPositions(orderPosition.GetGroupId()));
 				}
 				else
 				{
-					list.AddRange(Core2.AppContext.AppSession().AccountData.GetTradingStore().GetOrdersByGroup(orderPosition.GetGroupId()));
+					list.AddRange(Core2.AppContext.AppSession().AccountData.GetTradingCache().GetGroupOrders(orderPosition.GetGroupId()));
 				}
 			}
 

@@ -205,7 +205,7 @@ namespace OrderEntry
             }
             else
             {
-                cancelAllResult = AccountFilterEvaluator.CheckOperation(SelectedSymbol, SessionOpeartions.Cancel, SelectedAccount);
+                cancelAllResult = AccountFilterEvaluator.CheckSessionOperation(SelectedSymbol, SessionOpeartions.Cancel, SelectedAccount);
             }
             cancelAllButton.SetEnabilityByIsAllowed(cancelAllResult.IsAllowed, cancelAllResult.GetReason());
 

@@ -317,6 +317,30 @@ namespace App.Panels
             set { Application2.DockManager.LayoutChanged = value; }
         }
 
+        /// <summary>The older panels' names for the window's first size (= SetSizeLimited, as the newer renderings of the
+        /// same panels call it with the same sizes), its centring on the owner window, its icon image (= InactiveImage: the
+        /// plain icon, the inverse one being ActiveImage) and its display state (= statusKind).</summary>
+        protected void ResizePanel(int width, int height)
+        {
+            SetSizeLimited(width, height);
+        }
+
+        protected void CenterOnOwner()
+        {
+            CenterToParent();
+        }
+
+        protected System.Drawing.Bitmap PrimaryBitmap
+        {
+            get { return InactiveImage; }
+            set { InactiveImage = value; }
+        }
+
+        protected FormActivation.PanelState panelMode
+        {
+            get { return statusKind; }
+        }
+
         /// <summary>The smallest size the panel's window takes (= MinimumSize; the portfolio instruments panel sets it).</summary>
         protected System.Drawing.Size minSize
         {

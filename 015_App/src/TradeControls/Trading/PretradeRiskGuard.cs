@@ -40,7 +40,8 @@ namespace TradeControls.Trading
             if (MessageBoxHelper.ShowWithFocus(error, AppPaths.Lang.Translate("screen.PriceLimits.Title"), MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", DialogFlags.ConfimeationRegularSizeOne) != DialogResult.Yes)
                 return false;
 
-            Strategy.Logger.Info(error);
+            // The accepted warning goes to the program's log at INFO level (Utils.Log).
+            global::com.TalnoNor.Trading.util.Utils.Log(error);
 
             return true;
         }
