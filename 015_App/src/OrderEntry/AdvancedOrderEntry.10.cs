@@ -136,7 +136,7 @@ namespace OrderEntry
             this.disclosedQtyNumeric.Name = "disclosedQtyNumeric";
             this.disclosedQtyNumeric.ShowButtons = (bool)true;
             this.disclosedQtyNumeric.Increment = (decimal)1m;
-            this.disclosedQtyNumeric.BoundaryColor = Color.Empty;
+            this.disclosedQtyNumeric.CustomBorderColor = Color.Empty; // the border colour (no custom colour)
             this.disclosedQtyNumeric.EvenOdd = com.TalnoNor.Trading.controls.AdvancedStyle.EvenOddMode.None;
             this.disclosedQtyNumeric.DeltaArrowLayout = (decimal)1m;
             this.disclosedQtyNumeric.Location = new Point((int)73, (int)144);
