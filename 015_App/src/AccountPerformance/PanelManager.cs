@@ -44,6 +44,8 @@ using AccountBalanceTraderPanel = App.Panels.PositionBalancePanel;
 using TradesPanel = Positions.TimeSalesPanel;
 using InformerPanel = Positions.WatchlistPanel;
 using EventsPanel = Positions.EventLogPanel;
+// The portfolio models panel (its name, NAME_PORTFOLIO_MANAGEMENT_MODELS_PANEL, is what ModelsManagementPanel.ToString gives).
+using PortfolioModelsPanel = App.ModelCards.ModelsManagementPanel;
 using NewTradesPanel = App.Panels.FilledOrdersPanel;
 // The economic calendar panel (its ControlName is "EconomicCalendarPanel").
 using EconomicCalendarPanel = Panels.EconomicCalendar;

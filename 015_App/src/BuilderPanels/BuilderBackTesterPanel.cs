@@ -1045,7 +1045,7 @@ namespace BuilderPanels
 
             // The lookup tries the default type, then C#. A rooted path falls back to its file
             // name and finally loads that name as a Metastock module.
-            Scripting.ScriptIndicator module = quoteListenerController.GetIndicatorModule(nam);
+            ProjectModel.ErrorReporter module = quoteListenerController.GetIndicatorModule(nam); // the module the lookup returns; narrowed by the last line
 
             if (module == null)
                 module = quoteListenerController.GetIndicatorModule(nam, Runtime.Shared.ProjectType.CSharp);

@@ -11,6 +11,7 @@ using com.TalnoNor.Trading.util;
 using __n4d80dd8dc7a3ceea6b23e7e1;
 using Core2;
 using Bindings2;
+using PriceCalculator = Pricing.PriceCalculator;
 
 
 namespace OrderEntry2
@@ -143,7 +144,7 @@ namespace OrderEntry2
 			}
 			catch (Exception exc)
 			{
-				Utils.HandleExceptionStatic(exc, "SpreadControl::Properties");
+				Utils.HandleException(exc, "SpreadControl::Properties");
 			}
 		}
 
@@ -165,7 +166,7 @@ namespace OrderEntry2
 				}
 				catch (Exception exc)
 				{
-					Utils.HandleExceptionStatic(exc, "SpreadControl::Properties");
+					Utils.HandleException(exc, "SpreadControl::Properties");
 					return props;
 				}
 			}
@@ -199,14 +200,14 @@ namespace OrderEntry2
 
 		private void SetToolTips()
 		{
-			WidgetTooltipHelper.GetWidgetTooltipHelper().SetToolTip(spreadCombo, Localizer.GetString("controls.SpreadControl.SpreadValue.ToolTip"), false, false);
+			Controls2.ToolTipManager.Current2().SetToolTip(spreadCombo, Localizer.GetString("controls.SpreadControl.SpreadValue.ToolTip"), false, false);
 
 			SetSpreadMeasureText();
 		}
 
 		private void SetSpreadMeasureText()
 		{
-			WidgetTooltipHelper.GetWidgetTooltipHelper().SetToolTip(spreadNumeric.GetNumeric(), Localizer.GetString("controls.SpreadControl.SpreadMeasure." + spreadMeasure.ToString()), false, false);
+			Controls2.ToolTipManager.Current2().SetToolTip(spreadNumeric.GetNumeric(), Localizer.GetString("controls.SpreadControl.SpreadMeasure." + spreadMeasure.ToString()), false, false);
 			spreadNumeric.GetDropDownSplitButton().Tooltip = Localizer.GetString("controls.SpreadControl.SpreadMeasure." + spreadMeasure.ToString());
 		}
 

@@ -633,7 +633,7 @@ namespace OrderEntry2
                 // The bar is skipped once the handles touch.
                 if (scrollBar.Width > 1)
                 {
-                    DrawingUtils.FillRoundRectangle(e.Graphics, new Pen(contentColor), scrollBar.X - 1, 1, scrollBar.Width + 1, scrollBar.Height + 1, 2);
+                    global::App.Runtime.ThemedMenuRenderer.DrawRoundedRectangle(e.Graphics, new Pen(contentColor), scrollBar.X - 1, 1, scrollBar.Width + 1, scrollBar.Height + 1, 2);
 
                     e.Graphics.FillRectangle(new SolidBrush(Color.FromArgb(90, contentColor.R, contentColor.G, contentColor.B)), scrollBar);
                 }

@@ -76,7 +76,7 @@ namespace Scalper
             get
             {
                 return AccountFilterEvaluator
-                    .CanClosePosition(this.position, default(Core2.CheckContext), true).Allowed;
+                    .CanClosePositions(new[] { this.position }, true).IsAllowed;
             }
         }
         public PositionTool(IPosition position, ScalperRenderers.MouseTradingRenderer traidingRenderer) : base(traidingRenderer)

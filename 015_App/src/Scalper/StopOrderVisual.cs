@@ -1,6 +1,7 @@
 using Pricing;
 using AccountFilter = TradeHistory.AccountFilter;
 using VisualTradingAction = ChartStyles.VisualTradingAction;
+using CellState = Scalper.ToolState;
 namespace Scalper
 {
     using System;

@@ -96,14 +96,14 @@ namespace App.Panels
             panel.MinimumSize = new Size(0, workspaceFormBounds.Height);
             // 850 matches the CaptionWidth used outside the empty state.
             panel.MaximumSize = new Size(850, workspaceFormBounds.Height);
-            panel.ResizeWindow(0, workspaceFormBounds.Height);
+            panel.ResizePanel(0, workspaceFormBounds.Height);
 
             Application2.DockManager.IsLayoutSuspended = false;
             panel.LayoutDockedPanels();
 
             // Repeated after layout resumes, so the size still holds once the docked panels have
             // been laid out.
-            panel.ResizeWindow(0, workspaceFormBounds.Height);
+            panel.ResizePanel(0, workspaceFormBounds.Height);
             panel.Focus();
             openPanel = panel;
         }
