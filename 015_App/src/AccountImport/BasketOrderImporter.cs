@@ -11,6 +11,9 @@ using OrderSide = App.Alerts.OffsetType;
 
 namespace AccountImport
 {
+    // The order type's parameter items are 018's DynProperty (the global PropertyItem is the chart's subclass,
+    // which the order types' settings are not).
+    using PropertyItem = Charting.DynProperty;
 
     internal partial class BasketOrderImporter
     {

@@ -50,6 +50,16 @@ namespace AccountLookup
             set { UseAllItem = value; }
         }
 
+        /// <summary>
+        /// Whether an account can be typed into the combo (its text box shown: DropDown) or only picked from the
+        /// list (DropDownList); the order entry makes its account combo a pick list.
+        /// </summary>
+        public bool IsEditable
+        {
+            get { return DropDownStyle == System.Windows.Forms.ComboBoxStyle.DropDown; }
+            set { DropDownStyle = value ? System.Windows.Forms.ComboBoxStyle.DropDown : System.Windows.Forms.ComboBoxStyle.DropDownList; }
+        }
+
         /// <summary>Localize under the chart panel's name: re-shows the lookup's texts in the current language.</summary>
         public void UpdateTexts()
         {

@@ -15,6 +15,22 @@ namespace AccountLookup
         }
 
         /// <summary>
+        /// AllowMultySelect under the report selector's name: a lookup whose choice is applied with the drop-down's OK
+        /// (several entries checked, then OK), as the users report selector turns it on beside UseAllItem.
+        /// </summary>
+        public bool Appliable
+        {
+            get { return AllowMultySelect; }
+            set { AllowMultySelect = value; }
+        }
+
+        /// <summary>
+        /// Whether the drop-down offers its filter box to search the entries by typing (true by default; the asset
+        /// balances panel's lookups turn it off, and the drop-down then shows the entries without the box).
+        /// </summary>
+        public bool AllowSearch { get; set; } = true;
+
+        /// <summary>
         /// The selection the user applied (SelectedItemsChanged: a multi-selection is taken over with the
         /// drop-down's OK, a single one on the click).
         /// </summary>

@@ -1313,6 +1313,7 @@ namespace AccountLookup
                 sharedForm.filterString = null;
                 sharedForm.accountChosen = false;
                 sharedForm.multiSelectCheckBox.Visible = lookup.AllowMultySelect;
+                sharedForm.filterTextBox.Visible = lookup.AllowSearch;
                 // The popup size is reset on every open, so a resize done by the user lasts only
                 // for that session.
                 sharedForm.Size = new System.Drawing.Size(320, 350);
@@ -1332,6 +1333,7 @@ namespace AccountLookup
                 sharedForm.filterString = null;
                 sharedForm.accountChosen = false;
                 sharedForm.multiSelectCheckBox.Visible = allowMultiSelect;
+                sharedForm.filterTextBox.Visible = true;
                 sharedForm.Size = new System.Drawing.Size(400, 500);
                 sharedForm.ShowSelectionFooter = true;
                 sharedForm.multiSelectCheckBox.Checked = true;

@@ -393,6 +393,9 @@ namespace AccountLookup
         public Image TertiaryImage { get { return tertiaryImageValue; } set { tertiaryImageValue = value; } }
         public Image DefaultImage { get { return defaultImage; } set { defaultImage = value; } }
         public Image HoverImage { get { return hoverImage; } set { hoverImage = value; } }
+        /// <summary>The command's icon and its highlighted icon under the toolbar editor's names (its tree shows a command with them).</summary>
+        public Image Image { get { return defaultImage; } set { defaultImage = value; } }
+        public Image SelectedImage { get { return hoverImage; } set { hoverImage = value; } }
         public Image ActiveImage { get { return activeImage; } set { activeImage = value; } }
         public Image MenuDefaultImage { get { return menuDefaultImage; } set { menuDefaultImage = value; } }
         public Image MenuHoverImage { get { return menuHoverImage; } set { menuHoverImage = value; } }

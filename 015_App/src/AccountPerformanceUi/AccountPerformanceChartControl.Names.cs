@@ -9,5 +9,8 @@ namespace AccountPerformanceUi
         {
             get { return chartSelector; }
         }
+
+        /// <summary>The chart keeps resizing while it has no data (the builder's performance chart turns it on).</summary>
+        public bool SupportResizeNoData { get; set; }
     }
 }

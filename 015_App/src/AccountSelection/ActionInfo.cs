@@ -59,5 +59,26 @@ namespace AccountSelection
         {
             return GetName();
         }
+
+        /// <summary>The description under the hotkeys page's name (the tooltip of the action's hotkey cell).</summary>
+        public string Description
+        {
+            get { return GetDescription(); }
+        }
+
+        /// <summary>The name the hotkeys page shows for the action.</summary>
+        public virtual string GetDisplayName()
+        {
+            return GetName();
+        }
+
+        /// <summary>Whether the action has settings of its own the hotkeys page can edit (only the actions the user adds do).</summary>
+        public virtual bool IsEditable
+        {
+            get { return false; }
+        }
+
+        /// <summary>The action's place in the hotkey settings' list; the hotkeys page keeps the rows of a group in this order.</summary>
+        public int SortIndex { get; set; }
     }
 }

@@ -26,6 +26,9 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows.Forms;
 using TableRow = QuickTableControls.TableRow;
+using UserAction = AccountSelection.ActionInfo;
+using ModuleBase = ProjectModel.ErrorReporter;
+using PropertyHelper = Indicators.ScriptIndicator;
 
 namespace AccountSelection
 {
@@ -152,7 +155,7 @@ namespace AccountSelection
 			grid.ContextToolStrip = new ChartActionToolStrip();
 			grid.UseDefaultMenu = false;
 			grid.HiddenColumns.Add(6);
-			grid.tableColumns[2].Alignment = DataGridViewContentAlignment.MiddleCenter;
+			grid.tableColumns[2].CellAlignment = DataGridViewContentAlignment.MiddleCenter;
 			grid.AfterButtonItem += OnGridButtonClick;
 			grid.AfterEditItem += OnGridAfterEdit;
 		}
@@ -500,7 +503,7 @@ namespace AccountSelection
 			this.addButton.TabIndex = 21;
 			this.addButton.TabStop = true;
 			this.addButton.Tooltip = null;
-			this.addButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.ColorStepNew;
+			this.addButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Standard;
 			this.addButton.ShowSubItems = true;
 			this.addButton.AutoExpandOnClick = true;
 			this.addButton.AutoSize = false;
@@ -511,7 +514,7 @@ namespace AccountSelection
 			// 
 			this.resetButton.Location = new System.Drawing.Point(324, 0);
 			this.resetButton.TabIndex = 21;
-			this.resetButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.ColorStepNew;
+			this.resetButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Standard;
 			this.resetButton.AutoSize = false;
 			this.resetButton.Size = new System.Drawing.Size(98, 21);
 			this.resetButton.Text = "Reset to default";

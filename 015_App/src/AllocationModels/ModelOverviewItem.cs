@@ -5,6 +5,7 @@ using Accounts;
 using com.TalnoNor.Trading.util;
 using ITableItem2;
 using Resources;
+using GroupAccount = App.Portfolio.PortfolioSnapshot;
 
 namespace AllocationModels
 {

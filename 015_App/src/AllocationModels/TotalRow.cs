@@ -28,6 +28,7 @@ using ITableItem2;
 using LorbeVik.Cache.Instruments;
 using LorbeVik.Cache.Other;
 using InstrumentList = Trading.CustomLists.CustomList;
+using ModelAllocation = App.Portfolio.Allocation;
 
 namespace AllocationModels
 {

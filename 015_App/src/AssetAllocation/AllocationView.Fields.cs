@@ -1,6 +1,7 @@
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using PortfolioModels;
 using QuickTableControls;
+using GroupAccount = global::App.Portfolio.PortfolioSnapshot;
 
 namespace AssetAllocation
 {

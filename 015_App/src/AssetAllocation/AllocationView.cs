@@ -32,6 +32,8 @@ using TotalRow = AllocationModels.TotalRow;
 using AllocationRow = AllocationModels.AllocationRow;
 using InstrumentRules;
 using AppContext = Core2.AppContext;
+using GroupAccount = global::App.Portfolio.PortfolioSnapshot;
+using ModelAllocation = global::App.Portfolio.Allocation;
 
 namespace AssetAllocation
 {

@@ -325,7 +325,7 @@ namespace Builder
 				GAIB gaib = ((InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstruments()).GetByDescription(def);
 				if (gaib == null)
 				{
-					List<GAIB> list = ((InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstruments()).getSortedInstruments(InstrumentSortType.PortfolioSort);
+					List<GAIB> list = ((InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstruments()).GetAllInstruments(); // the cache's instruments in its sort order
 					if (list != null && list.Count > 0)
 					{
 						gaib = list[0];

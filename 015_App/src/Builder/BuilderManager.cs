@@ -49,6 +49,10 @@ namespace Builder
 	// A chart's history depth (Count units of UnitMinutes) and the depths offered for a period: the chart's own.
 	using ChartRange = ChartStyles.ChartScale;
 	using ChartRanges = Charting.HistoryIntervals;
+	// The history kind the back test's chart is set to: the builder's ChartHistoryType (Default: the instrument's own).
+	using ChartDataKind = Builder.ChartHistoryType;
+	// The interface a compiled C# script's class implements (the program's script base, Runtime.Script.CSharpScript, has it).
+	using ICSharpStrategy = Runtime.Script.ICSharpScript;
 	using TimeFrame = Parties.TimeFrame;
 	using OrdersPanel = BuilderPanels.OrdersPanel;
 	using OrderBookPanel = BuilderPanels.OrderBookPanel;

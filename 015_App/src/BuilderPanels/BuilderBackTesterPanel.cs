@@ -82,7 +82,7 @@ namespace BuilderPanels
         /// or progress updates from that runner.
         /// </summary>
         internal BuilderBackTesterPanel(Optimization.ScriptRunner tester, Core2.AppContext app, string symbol, bool isSatelite, bool hideMenuItems, bool UseInTSL)
-            : base(app, isSatelite, App.Panels.PanelMode.Builder)
+            : base(app, isSatelite, App.Panels.PanelKind.Builder) // the chart panel's kind: the builder's (an embedded, compact chart)
         {
             Padding padding = ToolbarPanel.Padding;
             padding.Left = 8;
@@ -260,7 +260,7 @@ namespace BuilderPanels
             }
 
             if (TcTr.util.Utils.IsLiteMode)
-                Chart.DataSource.SetAccount(Core2.AppContext.AppSession().AccountData.GetAccounts()?.PrimaryAccount);
+                Chart.DataSource.SetAccount(Core2.AppContext.AppSession().AccountData.GetCurrentUser()?.PrimaryAccount); // the logged-in user's primary account
 
             Chart.Options.UseSelectedInstrument = false;
 
@@ -617,7 +617,7 @@ namespace BuilderPanels
                 {
                     if (loadedIndicators[i].Name == sea.Module.Name)
                     {
-                        ((Scripting.ScriptIndicator)loadedIndicators[i]).RuntimeMode = Scripting.ExecutionMode.Disabled;
+                        ((Scripting.ScriptIndicator)loadedIndicators[i]).RuntimeMode = ProjectModel.WatchKind.Stopped; // the script process's run mode: a stopped module is not run
                         Chart.RemoveIndicator((Scripting.ScriptIndicator)loadedIndicators[i], true);
                         DetachIndicator(loadedIndicators[i]);
                         loadedIndicators.Remove(loadedIndicators[i]);

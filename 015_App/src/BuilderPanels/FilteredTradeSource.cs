@@ -87,7 +87,7 @@ namespace BuilderPanels
 				return new System.Collections.ArrayList();
 			}
 
-			List<IPosition> all = ((Core2.TradingCache)((DataCacheBusinessObject)perfItem.AccountValueProperty).DataCache.GetTradingCache()).GetAccountPositions((Performance.IAccountItem)(Performance.IAccountPerformItems)perfItem);
+			List<IPosition> all = ((Core2.TradingCache)((DataCacheBusinessObject)perfItem.AccountValueProperty).DataCache.GetTradingCache()).GetAccountPositions((Performance.IAccountPerformItems)perfItem);
 			int count = 0;
 			for (int i = all.Count - 1; i >= 0; i--)
 			{
@@ -114,7 +114,7 @@ namespace BuilderPanels
 				return new System.Collections.ArrayList();
 			}
 
-			List<Order> all = ((Core2.TradingCache)((DataCacheBusinessObject)perfItem.AccountValueProperty).DataCache.GetTradingCache()).GetAccountOrders((Performance.IAccountItem)(Performance.IAccountPerformItems)perfItem, false);
+			List<Order> all = ((Core2.TradingCache)((DataCacheBusinessObject)perfItem.AccountValueProperty).DataCache.GetTradingCache()).GetAccountOrders((Performance.IAccountPerformItems)perfItem, false);
 			int count = 0;
 			for (int i = all.Count - 1; i >= 0; i--)
 			{

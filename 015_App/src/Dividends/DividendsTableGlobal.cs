@@ -334,7 +334,7 @@ namespace MarketConsensus
 	using MarketConsensusAlgorithm = Algorithms.AlgorithmInfo;
 	using MarketConsensusData = Algorithms.InstrumentRoute;
 	using GridRow = QuickTableControls.TableRow;
-	public sealed class MarketConsensusFilter : BasicListViewItemVC<MarketConsensusAlgorithm>, IComparable<BasicListViewItemVC<MarketConsensusAlgorithm>>, IEquatable<BasicListViewItemVC<MarketConsensusAlgorithm>>, IViewComponentDataConstructor<MarketConsensusAlgorithm>
+	public sealed class MarketConsensusFilter : global::Items.IListItem<MarketConsensusAlgorithm>, IComparable<global::Items.IListItem<MarketConsensusAlgorithm>>, IEquatable<global::Items.IListItem<MarketConsensusAlgorithm>>
 	{
 		private static Brush defaultBrush;
 
@@ -370,7 +370,7 @@ namespace MarketConsensus
 		/// Ordering is by displayed name, while Equals compares algorithm ids. Two filters with the
 		/// same name but different ids sort as equal without being equal.
 		/// </summary>
-		public int CompareTo(BasicListViewItemVC<MarketConsensusAlgorithm> other)
+		public int CompareTo(global::Items.IListItem<MarketConsensusAlgorithm> other)
 		{
 			if (other is MarketConsensusFilter marketConsensusFilter)
 			{
@@ -380,7 +380,7 @@ namespace MarketConsensus
 			return 0;
 		}
 
-		public bool Equals(BasicListViewItemVC<MarketConsensusAlgorithm> other)
+		public bool Equals(global::Items.IListItem<MarketConsensusAlgorithm> other)
 		{
 			if (other is MarketConsensusFilter marketConsensusFilter)
 			{

@@ -89,6 +89,16 @@ namespace Execution
         /// <summary>The stop-loss holds a distance, not a price.</summary>
         public bool IsOffsetMode() => !IsSlPriceMode();
 
+        // The basket's names: the stop-loss in price mode, each leg held as an absolute price (the stop-limit's
+        // limit is a price when the stop-loss is, else a distance from the stop), and the stop-loss a stop-limit
+        // (its limit is set).
+        public bool IsPriceMode() => IsSlPriceMode();
+        public bool IsSlAbsolute() => IsSlPriceMode();
+        public bool IsSlLimitAbsolute() => IsSlPriceMode();
+        public bool IsTpAbsolute() => IsTpPriceMode();
+        public bool IsStopLimit() => !IsSlLimitEmpty();
+        public double StopLimitValue { get { return slLimitValue; } set { slLimitValue = value; } }
+
         // The scalper's, the orders panel's and the chart tools' names for the same parts.
         public OrderSide StopLossMode { get { return slType; } set { slType = value; } }
         public OrderSide TakeProfitMode { get { return tpType; } set { tpType = value; } }

@@ -111,6 +111,19 @@ namespace Instruments2
 
         public string GetComment() => comment;
 
+        /// <summary>
+        /// A text that describes the whole order in place of its parts (an action button's saved
+        /// order shows it instead of the summary ParamTableFormatter builds); null when none was given.
+        /// </summary>
+        private string description;
+        public string GetDescription() => description;
+
+        /// <summary>The quantity under the name the order summary reads it by.</summary>
+        public double? GetVolume() => quantity;
+
+        /// <summary>The side (10000 buy, 10001 sell) under the name the order summary reads it by.</summary>
+        public int? GetPlacement() => side;
+
         /// <summary>The position the order closes or belongs to.</summary>
         public long? GetPositionId() => positionId;
 

@@ -17,6 +17,8 @@ using OptimizedParameter = Bytecode.InputItem;
 using CAlgorithm = Trading.Extras.OptimizationProblem;
 using CDNAChr = Optimization.Representation.Chromosome;
 using CStrategyProxy = ProjectModel.ErrorReporter;
+// A script process's run mode (ProjectModel.WatchKind: Script = script code evaluated outside a project run).
+using ExecutionMode = ProjectModel.WatchKind;
 
 namespace Optimization {
 	internal partial class FinanceOptimizer : CAlgorithm, IDisposable {

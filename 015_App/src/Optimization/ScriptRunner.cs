@@ -13,7 +13,7 @@ namespace Optimization
     /// events. Stop ends a run, ContinueDebugging resumes a paused one, Reset clears everything before
     /// the back-test panels are rebuilt.
     /// </summary>
-    internal class ScriptRunner : IDisposable
+    internal partial class ScriptRunner : IDisposable
     {
         private readonly Builder.BuilderManager manager;
         private readonly DebugSession session;

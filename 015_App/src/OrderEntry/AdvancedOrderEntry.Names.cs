@@ -93,6 +93,33 @@ namespace OrderEntry
 			get { return advancedConditionsControl; }
 		}
 
+		// The disclosed-quantity input the designer piece creates as disclosedQtyNumeric: the handlers
+		// that name it lotAmountInput store its value as the order's lot amount and as TakeProfitValue,
+		// which the disclosed-quantity check compares with the quantity (AdvancedOrderEntry.5).
+		protected NumericInput lotAmountInput
+		{
+			get { return disclosedQtyNumeric; }
+		}
+
+		// The symbol and account of the previous pass (ApplySymbolChange / ApplyAccountChange update them
+		// after the order types are refreshed), under the names the parameter restore compares them by.
+		protected global::Trading.Orders.IInstrument LatestSymb
+		{
+			get { return previousSymbol; }
+		}
+
+		protected com.TalnoNor.Trading.cache.Account LatestAccount
+		{
+			get { return previousAccount; }
+		}
+
+		// The order-type parameters kept per order type (storedOrderTypeProperties), which a symbol
+		// switch clears.
+		protected System.Collections.Generic.Dictionary<int, System.Collections.ArrayList> orderTypeParamsCache
+		{
+			get { return storedOrderTypeProperties; }
+		}
+
 		// The place-order button the designer piece creates as placeOrderButton.
 		protected AdvancedButton submitButton
 		{

@@ -26,6 +26,7 @@ using ProductType = com.TalnoNor.Trading.cache.ProductType;
 using Quote1Message = com.TalnoNor.Trading.message.Quote1Message;
 using SLTPTriggerParameters = com.TalnoNor.Trading.commons.SLTPTriggerParameters;
 using AccountFilter = TradeHistory.AccountFilter;
+using OrderQueryMode = TradeHistory.OrderQueryMode;
 using ITradeItem = OrderTypes.PositionBase;
 using OrderParams = OrderTypes.OrderTypeBase;
 using ApplicationHost = Charting.UserSession;

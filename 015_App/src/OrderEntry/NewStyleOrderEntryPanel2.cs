@@ -14,7 +14,8 @@ using OrderParameters = Instruments2.OrderParameters;
 
 public partial class NewStyleOrderEntryPanel2 : NewStyleOrderEntryPanel
 {
-	public override PlacedFrom PlacedFrom => PlacedFrom.PseudoOrderEntry;
+	// The compact order entry places its orders as the order entry (OE).
+	public override PlacedFrom PlacedFrom => PlacedFrom.OE;
 
 	public override OrderEntryPanelKind OrderEntryPanelType => OrderEntryPanelKind.NewStyleCompact;
 
@@ -434,11 +435,11 @@ public partial class NewStyleOrderEntryPanel2 : NewStyleOrderEntryPanel
 
 	public override void SetPlacedFrom()
 	{
-		// An order already marked as placed from QuickApp keeps that origin, and every other
-		// origin is replaced.
-		if (OrderEntryState.GetPlacedFrom() != PlacedFrom.QuickApp)
+		// An order already marked as placed from the scalper (which embeds this entry as its trade
+		// details and tags its orders SCALPER) keeps that origin, and every other origin is replaced.
+		if (OrderEntryState.GetPlacedFrom() != PlacedFrom.SCALPER)
 		{
-			OrderEntryState.SetPlacedFrom(PlacedFrom.PseudoOrderEntry);
+			OrderEntryState.SetPlacedFrom(PlacedFrom.OE);
 		}
 	}
 

@@ -10,11 +10,12 @@ namespace OrderEntry
     public class PortfolioOrderEntryPanel : NewStyleOrderEntryPanel2
     {
         /// <summary>
-        /// Orders from this panel are tagged as placed from market order entry.
+        /// Orders from this panel (the ladder view's order entry) are tagged as placed from the ladder
+        /// view's order entry, its visual trading as placed from the ladder view.
         /// </summary>
-        public override PlacedFrom PlacedFrom => PlacedFrom.MARKET_ORDER_ENTRY_U;
+        public override PlacedFrom PlacedFrom => PlacedFrom.LADDER_VIEW_OE;
 
-        public override PlacedFrom VisualPlacedFrom => PlacedFrom.MARKET_ORDER_ENTRY_U_VISUAL;
+        public override PlacedFrom VisualPlacedFrom => PlacedFrom.LADDER_VIEW;
 
         public override OrderEntryPanelKind OrderEntryPanelType => OrderEntryPanelKind.Portfolio;
 
@@ -27,9 +28,9 @@ namespace OrderEntry
         {
             // Keeps the visual tag when it is already set, so only a non-visual origin is
             // overwritten.
-            if (OrderEntryState.GetPlacedFrom() != PlacedFrom.MARKET_ORDER_ENTRY_U_VISUAL)
+            if (OrderEntryState.GetPlacedFrom() != PlacedFrom.LADDER_VIEW)
             {
-                OrderEntryState.SetPlacedFrom(PlacedFrom.MARKET_ORDER_ENTRY_U);
+                OrderEntryState.SetPlacedFrom(PlacedFrom.LADDER_VIEW_OE);
             }
         }
     }

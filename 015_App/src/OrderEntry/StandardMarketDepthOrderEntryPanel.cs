@@ -20,6 +20,8 @@ using ApplicationHost = Charting.UserSession;
 using InformationTooltip = TooltipTypes.ToolTipR;
 using QuoteActionHandler = App.Alerts.QuoteMessageHandler;
 
+using OrderQueryMode = TradeHistory.OrderQueryMode;
+
 namespace OrderEntry
 {
     // The order request; the bare name is also 018's namespace OrderParameters.

@@ -15,6 +15,8 @@ using System.Threading;
 using System.Windows.Forms;
 using TableRow = QuickTableControls.TableRow;
 using Condition2 = OrderTypes.Condition;
+using AccountOperationInfo = OrderTypes.AccountOperationRecord;
+using AccountOperationHandler = OrderTypes.AccountOperationHandler;
 
 namespace OrderEntry2
 {
@@ -293,7 +295,7 @@ namespace OrderEntry2
                 } catch {
                     //'There is no thread Status = Running'
                 }
-                this.requestThread = ThreadPool2.QueueUserWorkItem(new WaitCallback(this.SendRequest), pReq);
+                this.requestThread = ThreadPool2.StartThread(new WaitCallback(this.SendRequest), pReq);
             }
         }
 

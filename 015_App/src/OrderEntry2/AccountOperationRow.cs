@@ -7,6 +7,7 @@ using Instruments2;
 using Resources;
 using System;
 using System.Collections;
+using AccountOperationInfo = OrderTypes.AccountOperationRecord;
 
 namespace OrderEntry2
 {

@@ -9,6 +9,7 @@ using Accounts;
 using Core2;
 using Instruments2;
 using System.Linq;
+using AccountsGroupItem = OrderTypes.MamAccountSettings;
 
 namespace OrderEntry2
 {

@@ -17,6 +17,7 @@ using TableRow = QuickTableControls.TableRow;
 
 using AccountGroup = OrderTypes.AccountGroup;
 using Condition2 = OrderTypes.Condition;
+using MarginParameters = Core2.MarginParameters;
 namespace OrderEntry2
 {
 	public class MamAccountManagerPanel : UserControl, IThemeChanged

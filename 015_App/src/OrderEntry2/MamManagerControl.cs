@@ -6,6 +6,7 @@ using ApplicationHost = Charting.UserSession;
 using AccountGroupManager = OrderTypes.AccountGroupManager;
 // The message box's first-focused button (Default: the box's own choice).
 using FocusedButton = OrderEntry2.MessageBoxOptions;
+using AccountsGroupItem = OrderTypes.MamAccountSettings;
 namespace OrderEntry2
 {
     using InstrumentCache = App.DataSource.InstrumentCache;

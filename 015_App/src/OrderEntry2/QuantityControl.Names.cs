@@ -104,6 +104,17 @@ namespace OrderEntry2
 		/// <summary>The amount is entered in lots (IsLotsMode), as the idea card's order entry asks before converting it.</summary>
 		public bool IsInLots() => IsLotsMode;
 
+		/// <summary>The lots switch (IsLotsMode) under the order entry's name for it.</summary>
+		public bool IsLotStyle => IsLotsMode;
+
+		/// <summary>The order's quantity (Quantity) as the order entry reads it back after a quantity change.</summary>
+		public decimal QuantityValue => Quantity;
+
+		public decimal LotValue => Quantity;
+
+		/// <summary>Whether an amount is entered (a quantity above zero).</summary>
+		public bool HasValue => Quantity > 0;
+
 		/// <summary>The decimal places the amount is shown with, under the MAM order entry's name (it keeps it for the lot-range check).</summary>
 		public int InputMode => DecimalPlaces;
 

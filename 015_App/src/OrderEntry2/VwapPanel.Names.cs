@@ -11,5 +11,34 @@ namespace OrderEntry2
 			get => ToggleVisible;
 			set => ToggleVisible = value;
 		}
+
+		/// <summary>
+		/// The state the strip prices by (the order price, real-time switch...), which the order entry
+		/// fills as the order changes.
+		/// </summary>
+		public OrderEntryState Settings => _lastDisplayData;
+
+		private System.Action updateRequested;
+
+		/// <summary>
+		/// The host's re-layout, called when the strip is expanded or collapsed (IsVwapExpandedChanged),
+		/// as the order entry hands it its UpdateControls.
+		/// </summary>
+		public System.Action UpdateRequested
+		{
+			get => updateRequested;
+			set
+			{
+				if (updateRequested != null)
+				{
+					IsVwapExpandedChanged -= updateRequested;
+				}
+				updateRequested = value;
+				if (value != null)
+				{
+					IsVwapExpandedChanged += value;
+				}
+			}
+		}
 	}
 }

@@ -1,9 +1,10 @@
 using System;
 using System.Runtime.CompilerServices;
+using OrderParamTable = Instruments2.OrderParameters;
 
 namespace OrderFormatting {
     internal static class ParamTableFormatter {
-        public static string DescribeParams(BrokerModels.OrderParamTable param) {
+        public static string DescribeParams(OrderParamTable param) {
             if (param == null) {
                 return AppPaths.Localization.GetText("property.actions.emptyOrderParams");
             }
@@ -29,7 +30,7 @@ namespace OrderFormatting {
             var obj = param.GetOrderType();
             var orderType = obj ?? 10031;
             if (param.GetOrderType().HasValue) {
-                a = string.Concat(a, BrokerModels.OrderCodeFormatter.Format(orderType, null), "; ");
+                a = string.Concat(a, OrderTypes.OrderTypeMapper.GetOrderTypeName(orderType, null), "; ");
             } else {
                 return "Illegal param table";
             }

@@ -642,7 +642,7 @@ namespace Positions
             {
                 this.kep.Text = Resources.Localizer.GetString("panel.aggressorBalancePanel.Total");
             }
-            Charting3.ChartHost chartHost = (Charting3.ChartHost)this.kex;
+            ChartViews.ChartHost chartHost = this.kex;
             if (chartHost != null)
             {
                 chartHost.Localize();
@@ -720,7 +720,7 @@ namespace Positions
                 colorPool.kjs(Core2.AppContext2.Current2().__nc0c339170ebaa2456c605a1a());
             }
             this.RefreshBarColors();
-            Charting3.ChartHost chartHost = (Charting3.ChartHost)this.kex;
+            ChartViews.ChartHost chartHost = this.kex;
             if (chartHost != null)
             {
                 chartHost.ThemeChanged();

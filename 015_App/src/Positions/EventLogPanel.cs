@@ -36,7 +36,7 @@ namespace Positions
 
 		private ToolStripMenuItem sendEventMenuItem;
 
-		private ToolStripMenuItem clearMenuItem;
+		protected ToolStripMenuItem clearMenuItem;
 
 		private Instruments2.EventColoring eventColoring;
 

@@ -17,5 +17,12 @@ namespace Positions
 		private bool priceCorrection;
 		private bool persistLayout;
 		private bool showTitleBar;
+
+		// The toolbar items the popup keeps (preparePopup hides the others): the event log's clear item; the
+		// filter, search and options items of the toolbar rendering, which this panel's toolbar does not create.
+		private System.Windows.Forms.ToolStripItem filterButton;
+		private System.Windows.Forms.ToolStripItem searchBox;
+		private System.Windows.Forms.ToolStripItem optionsButton;
+		private System.Windows.Forms.ToolStripItem clearButton => clearMenuItem;
 	}
 }

@@ -74,6 +74,7 @@ public partial class MarketDepthPanel
     private string vwapCalculatingText;
     private string vwapWaitingText;
     private Interval<TimeSpan> vwapInterval;
+    private Instruments2.VwapSubscription vwapSubscription;
 
     private List<double> workingQuantities;
 }

@@ -7,7 +7,7 @@ using com.TalnoNor.Trading.util;
 
 namespace ProjectWizard
 {
-    public class BackTestingDataItem : Accounts.TableItemBase, ITableItem2.ITableItem
+    public partial class BackTestingDataItem : Accounts.TableItemBase, ITableItem2.ITableItem
     {
         public string ItemId
         {

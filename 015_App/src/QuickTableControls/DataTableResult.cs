@@ -29,5 +29,8 @@ namespace QuickTableControls
         public Color SelectionBackColor { get; private set; }
 
         public List<string> SortList { get; private set; }
+
+        /// <summary>The table's title in a multi-table export (the report panel names each report table).</summary>
+        public string TableName { get; set; }
     }
 }

@@ -48,6 +48,40 @@ namespace QuickTableControls
             set { showColumnMenu = value; }
         }
 
+        /// <summary>Turns a group's key into its group row's text (= GroupTextProvider), under the hotkeys page's name.</summary>
+        public System.Func<string, string> GroupCaptionFormatter
+        {
+            get { return groupKeyFormatter; }
+            set { groupKeyFormatter = value; }
+        }
+
+        /// <summary>The groups can be collapsed and expanded (= CollapsibleGroups).</summary>
+        public bool GroupsExpandable
+        {
+            get { return showGroupExpanders; }
+            set { showGroupExpanders = value; }
+        }
+
+        /// <summary>The menu the table shows on a right click (= PopupMenu).</summary>
+        public ContextMenuStrip ContextToolStrip
+        {
+            get { return PopupMenu; }
+            set { PopupMenu = value; }
+        }
+
+        /// <summary>Lines between the rows (= ShowHorizontalGridLines).</summary>
+        public bool ShowRowLines
+        {
+            get { return ShowHorizontalGridLines; }
+            set { ShowHorizontalGridLines = value; }
+        }
+
+        public bool AllowColumnMenu
+        {
+            get { return showColumnMenu; }
+            set { showColumnMenu = value; }
+        }
+
         public bool AllowColumnsManager
         {
             get { return showColumnMenu; }

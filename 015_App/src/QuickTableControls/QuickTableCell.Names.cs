@@ -7,6 +7,13 @@ namespace QuickTableControls
     /// </summary>
     public partial class QuickTableCell
     {
+        /// <summary>The cell's background colour (BackColor), as the portfolio accounts grid sets its owner column.</summary>
+        public System.Drawing.Color backColor
+        {
+            get { return BackColor; }
+            set { BackColor = value; }
+        }
+
         // The cell's "no edit" flag is IsEnabled: the table starts an edit or a button/check-box
         // click only when it is false (a new cell has it true). The rows clear it under these
         // names right after giving the cell its style or editor (ReadOnly ... avxf,
@@ -199,6 +206,13 @@ namespace QuickTableControls
         /// <summary>The cell's own editor settings (a CellStyle: kind, digits, step) under the name the account
         /// operations grid gives them (= Style).</summary>
         public CellStyle Editor
+        {
+            get { return Style; }
+            set { Style = value; }
+        }
+
+        /// <summary>The cell's style (its image button) under the debug visualizer's name for it.</summary>
+        public CellStyle SubItemImage
         {
             get { return Style; }
             set { Style = value; }

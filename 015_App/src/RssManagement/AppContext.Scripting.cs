@@ -382,6 +382,15 @@ namespace RssManagement
 			get { return AccountData; }
 		}
 
+		/// <summary>
+		/// The most bars a chart shows, which a module opened in the IDE takes for its test chart: the bars a chart's
+		/// series holds at most (Charting3.ChartHost.MaxBarsCount).
+		/// </summary>
+		public int GetMaxVisibleBars()
+		{
+			return Charting3.ChartHost.MaxBarsCount;
+		}
+
 		#endregion
 	}
 }

@@ -5,6 +5,8 @@ namespace RssManagement
     {
         Information,
         Warning,
-        Error
+        Error,
+        // A trading action of the user (the scalper's "cancel all orders after close position").
+        Trading
     }
 }

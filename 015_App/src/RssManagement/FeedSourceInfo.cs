@@ -4,7 +4,7 @@ namespace RssManagement
 	/// One RSS source of the user's news settings (the settings' "rss_sources", kept serialized): whether it is
 	/// read, the name it is shown under and the address of its feed.
 	/// </summary>
-	public class FeedSourceInfo
+	public partial class FeedSourceInfo
 	{
 		public bool Active { get; set; }
 

@@ -48,6 +48,27 @@ namespace Scalper
 			get { return impulseIndicators; }
 		}
 
+		/// <summary>This control draws the price ladder, not the column layout (ScalperElements' control), so the
+		/// panel's menu button and ordering checks take their ladder branch.</summary>
+		public bool IsColumnsMode
+		{
+			get { return false; }
+		}
+
+		private static readonly ScalperView ladderOnlyView = new ScalperView(ScalperViewMode.Ladder);
+
+		/// <summary>The view shown: this control has only the ladder.</summary>
+		public ScalperView CurrentView
+		{
+			get { return ladderOnlyView; }
+		}
+
+		/// <summary>The size-change figures of the ladder, which the panel's menu switches.</summary>
+		public SizeChangesDisplay SizeChanges
+		{
+			get { return new SizeChangesDisplay(scalperRenderer); }
+		}
+
 		/// <summary>The settings' "property.AutocenterType": where autocentring keeps the market (centre, bid, ask).</summary>
 		public AutocenterType AutocenterType
 		{

@@ -134,5 +134,11 @@ namespace Scalper
         public bool POSITION_LINE_VISIBLE { get { return PositionLineVisible; } set { PositionLineVisible = value; } }
         public int POSITION_LINE_PEN_WEIGHT { get { return PositionLinePenWidth; } set { PositionLinePenWidth = value; } }
         public int POSITION_LINE_PEN_STYLE { get { return PositionLinePenStyle; } set { PositionLinePenStyle = value; } }
+            // The volume colours of the buy (bid) and sell (ask) sides, as the side panel's volume profile takes them.
+        public Color BuyVolumeColor { get { return MaxVolumeBidBackgroundColor; } }
+        public Color SellVolumeColor { get { return MaxVolumeAskBackgroundColor; } }
+
+        /// <summary>Whether a level shows the change of its size since the last book (the menu's "size changes").</summary>
+        public bool ShowVolumeDelta { get { return showVolumeDelta; } set { showVolumeDelta = value; } }
     }
 }

@@ -47,6 +47,20 @@ namespace Scalper2
 
         public SolidBrush AnimationBrush => animationBrush;
 
+        /// <summary>How the mouse-trading column lists the positions and the orders of a level in its popup
+        /// (None: as they come).</summary>
+        public Scalper.PopupSortType PositionsSortType { get; set; }
+
+        public Scalper.PopupSortType OrdersSortType { get; set; }
+
+        // The text of the column's tooltip (the info values' colour) and the fill of the last-price row, from the theme.
+        private Color additionalInfoForeColor;
+        private SolidBrush lastPriceBrush;
+
+        public Color scalperAdditionalInfoForeColor => additionalInfoForeColor;
+
+        public SolidBrush scalperLastPriceBrush => lastPriceBrush;
+
         /// <summary>Rebuilds the bid/ask brushes from the theme; ThemeChanged calls it.</summary>
         private void BidAskThemeChanged()
         {
@@ -55,6 +69,8 @@ namespace Scalper2
             bidForeBrush = new SolidBrush(colors.ScalperPriceRendererBestBidFontColor);
             askBackBrush = new SolidBrush(colors.ScalperPriceRendererBestAskCellColor);
             askForeBrush = new SolidBrush(colors.ScalperPriceRendererBestAskFontColor);
+            additionalInfoForeColor = colors.Scalper_Info_TextValueColor;
+            lastPriceBrush = new SolidBrush(colors.Scalper_PositionInfo_Buy_BackGrountColor);
         }
     }
 }

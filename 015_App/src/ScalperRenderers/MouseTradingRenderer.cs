@@ -18,6 +18,8 @@ using AutoscrollMode = Scalper2.AutoScrollMode;
 using VisualTradingAction = ChartStyles.VisualTradingAction;
 using AccountChangedHandler = TradeHistory.PositionEventHandler;
 using PositionChangedHandler = TradeHistory.OrderUpdateHandler;
+using PopUpType = Scalper.PopupSortType;
+using OrderQueryMode = TradeHistory.OrderQueryMode;
 using DataEventHandler = TradeHistory.OrderEventHandler;
 using AccountFilter = TradeHistory.AccountFilter;
 

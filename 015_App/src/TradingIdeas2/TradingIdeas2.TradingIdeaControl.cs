@@ -28,6 +28,7 @@ namespace TradingIdeas2
   using LorbeVik.Cache.Instruments;
   using TradingIdeaInfo = global::TradingIdeas.TradingSignal;
   using TradingStrategy = global::TradingIdeas.TradingIdea;
+  using EventKind = OrderTypes.QuoteField2;
   using Items;
   using ICollapsibleItem = Collapsible.ICollapsible;
   using IItemListControl = Collapsible.IHeightCoordinator;

@@ -76,6 +76,8 @@ namespace Charting
         public CashItemSettings Scaling => this.ScaleSettings;
         public CashItemSettings Transformation => this.ScaleSettings;
         public CashItemSettings Params => this.ScaleSettings;
+        /// <summary>The series' scale settings the overlays' windows follow (mode, tied axes).</summary>
+        public CashItemSettings AdvancedQuoteType => this.ScaleSettings;
         public CashItemSettings CashItemSeriesSettings => this.ScaleSettings;
         public CashItemSettings eki => this.ScaleSettings;
         public CashItemSettings drawData => this.ScaleSettings;
@@ -162,6 +164,35 @@ namespace Charting
         internal DividendsInfoWindow Dividends => this.TimeLabelRenderer;
         public HighLowOverlay DayRange => this.HighLowRenderer;
         public ChartWindowManager MainChart => this.WindowsContainer;
+        /// <summary>The chart's windows and their screen areas (the tool models place their points with them).</summary>
+        public ChartWindowManager ScreenSettings => this.WindowsContainer;
+        /// <summary>The chart's range controls and magnifier as the cross-hair asks them (ChartRangeTools.cs: none is shown in this program).</summary>
+        public ChartRangeTool PeriodRangeTool { get; } = new ChartRangeTool();
+        public ChartRangeTool CompareRangeTool { get; } = new ChartRangeTool();
+        public ChartRangeTool RangeToolbar { get; } = new ChartRangeTool();
+        public ChartMagnifier Magnifier { get; set; }
+
+        /// <summary>
+        /// The layout the bar statistics table's header column takes its width from: the price
+        /// scale layout of the chart, measured again for the table when it draws (the settings and
+        /// instrument handed in are the chart's main series', which the layout measures with).
+        /// </summary>
+        public LayoutInfo TableLayout { get; private set; }
+
+        /// <summary>
+        /// The main window's plates panel (the indicator panel the add-alert button keeps clear of);
+        /// an empty panel of its own while the window has none, so the button's checks find one.
+        /// </summary>
+        public PlateToolbar indicatorPanel => this.MainWindow2?.FindPrimaryRenderer<PlateToolbar>() ?? (emptyPlatePanel ?? (emptyPlatePanel = new PlateToolbar(this)));
+        private PlateToolbar emptyPlatePanel;
+
+        /// <summary>The last-price marker of the main window (the add-alert button shows while it does).</summary>
+        public LastPriceIndicator priceIndicatorParams => this.MainWindow2?.FindRendererOfType<LastPriceIndicator>();
+
+        public void UpdateChartStartDataInfo(CashItemSettings settings, System.Drawing.Graphics gr, Trading.Orders.IInstrument instrument)
+        {
+            TableLayout = this.GetAdvancedChartPriceScaleLayoutInfo(gr);
+        }
         public ChartWindowManager eir => this.WindowsContainer;
         /// <summary>The chart's own context menu (the panel's shared menu, or a chart's own), shown instead of the default one.</summary>
         public System.Windows.Forms.ContextMenuStrip ChartMenu { get { return this.ContextMenuOverride; } set { this.ContextMenuOverride = value; } }

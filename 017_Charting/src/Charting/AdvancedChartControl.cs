@@ -2203,7 +2203,7 @@ namespace Charting
                 // On period 0 trade data with a price type other than 4, the mid price is used.
                 // Otherwise price type 4 uses the last price, 1 uses the bid, and any other uses
                 // the ask.
-                if (cashItem.GetPeriod() == 0 && cashItem.DataType == com.TalnoNor.Trading.cash.ChartDataType.Trades && cashItem.PriceType != 4)
+                if (cashItem.GetPeriod() == 0 && cashItem.ChartDataType == com.TalnoNor.Trading.cash.ChartDataType.Trades && cashItem.PriceType != 4)
                 {
                     if (!double.IsNaN(ask) && !double.IsNaN(bid))
                     {

@@ -131,6 +131,14 @@ namespace Charting
         /// </summary>
         public LogConverter LogScale { get; set; }
         public PercentConverter RelativeScale { get; set; }
+        /// <summary>The label line's names: the converter of the relative scale and what the labels show in it (percent in the relative scale, else the price).</summary>
+        public PercentConverter valuesConverter => RelativeScale;
+        /// <summary>The base price the relative scales measure from (the relative scale's converter and its Reference).</summary>
+        public PercentConverter BasePrice => RelativeScale;
+        /// <summary>The converters of the multiplied and the divided display (ChartSettings.Mode): their Reference is the factor, 1 unless set.</summary>
+        public MultiplyConverter MultiplyConverter { get; set; } = new MultiplyConverter();
+        public DivideConverter DivideConverter { get; set; } = new DivideConverter();
+        public DataMode diffLinesSelected => ScaleType == DataMode.Relative ? DataMode.percent : DataMode.absolute;
         public InverseLogConverter InverseLogScale { get; set; }
         /// <summary>
         /// The converter of the current scale type (null for the plain price scale).
@@ -250,6 +258,15 @@ namespace Charting
         public bool ShowColoring { get; set; }
         public bool ShowProfile { get; set; }
         public bool ShowWeekSeparators { get; set; }
+
+        /// <summary>
+        /// The right-button ruler measures on this chart (the ruler draws only while it is set; on
+        /// unless turned off). fag is its hashed name.
+        /// </summary>
+        public bool RulerEnabled { get; set; } = true;
+        public bool fag => RulerEnabled;
+        /// <summary>The overlays' scales are tied to this series' scale (handed to the overlays' windows; off unless set).</summary>
+        public bool InterdependentAxisMode { get; set; }
 
         /// <summary>
         /// Bars without data are shown (the chart model's setting).

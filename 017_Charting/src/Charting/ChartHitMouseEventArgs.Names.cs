@@ -9,5 +9,8 @@ namespace Charting
         public ChartWindow HitWindow => CursorInObject;
         /// <summary>The hovered window under its hashed name (the data-source box and the draggable lines test and use it).</summary>
         public ChartWindow fas => CursorInObject;
+        /// <summary>What the event hit, as the volume profile's tooltip asks it: the event itself, a hit when it is over a window.</summary>
+        public ChartHitMouseEventArgs HitInfo => this;
+        public bool IsHit => CursorInObject != null;
     }
 }

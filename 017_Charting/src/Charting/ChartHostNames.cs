@@ -16,6 +16,10 @@ namespace Charting
     {
         extension(ChartHost c)
         {
+            /// <summary>The bar snap's names: the bars held, and the index of the bar at a time (FindIndex).</summary>
+            public int BarCount => c.Count;
+            public int GetBarIndexByTime(long ticks) { return c.FindIndex(ticks); }
+
             /// <summary>The kind of data the series holds (hashed name of ChartDataType).</summary>
             public com.TalnoNor.Trading.cash.ChartDataType __ned2e5bf826dc9c5bc8f9f9c4 => c.ChartDataType;
 

@@ -8,6 +8,13 @@ namespace Charting
         /// <summary>The chart's instrument.</summary>
         public Trading.Orders.IInstrument SymbolItem => this.Instrument;
 
+        /// <summary>
+        /// How the chart shows its series' values: as they are (Regular), or multiplied or
+        /// divided by the series' factor (DataMode.Multiply / Divide, the series settings'
+        /// converters). Regular unless a view sets it.
+        /// </summary>
+        public DataMode Mode { get; set; } = DataMode.Regular;
+
         /// <summary>The back tester points its chart at a test's instrument and account with these (the properties' setters).</summary>
         public void SetInstrument(Trading.Orders.IInstrument instrument) { this.Instrument = instrument; }
         public void SetAccount(com.TalnoNor.Trading.cache.Account account) { this.Account = account; }

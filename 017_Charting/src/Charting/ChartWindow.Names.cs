@@ -76,6 +76,13 @@ namespace Charting
         public List<ChartIndicatorBase> TopRenderers => PriceRenderers;
         /// <summary>The window shows an indicator with data (the chart sets it after a load).</summary>
         public bool HasIndicators { get; set; }
+        /// <summary>The window shows its elements' tooltips (on unless turned off).</summary>
+        public bool ShowTooltips { get; set; } = true;
+        /// <summary>The width of the window's border (0 while it shows none).</summary>
+        public int borderSize => showBorder && borderPen != null ? (int)System.Math.Ceiling(borderPen.Width) : 0;
+        /// <summary>The lowest and highest value the window shows (its vertical scale); the overlays' windows take them over.</summary>
+        public double MinVisibleQuoteType => minValue;
+        public double MaxVisibleQuoteType => maxValue;
         /// <summary>Pixels per unit of value on the y axis (the line renderers' name for YScale).</summary>
         public double ValueScale => YScale;
         /// <summary>The area the values are plotted in (PlotRectangle).</summary>
@@ -91,12 +98,27 @@ namespace Charting
         /// <summary>The window's first renderer of the type (FindRendererOfType).</summary>
         public T FindIndicator<T>() where T : ChartIndicatorBase { return FindRendererOfType<T>(); }
         public T FindElement<T>() where T : ChartIndicatorBase { return FindRendererOfType<T>(); }
+        /// <summary>The window's content of the type (its first element of that type, such as a tool control's content).</summary>
+        public T FindContent<T>() where T : ChartIndicatorBase { return FindRendererOfType<T>(); }
+        /// <summary>The window's renderer of the type (the bar snap asks it for the series renderer).</summary>
+        public T GetControler<T>() where T : ChartIndicatorBase { return FindRendererOfType<T>(); }
         /// <summary>
         /// The level drawings' names (Fibonacci fans and expansion): whether the window's chart has
         /// a main series whose price scale the levels follow, and the chart itself.
         /// </summary>
         public bool ChartActiveObjectsStrict => HasMainSeries;
         public AdvancedChartControl ChartData => Chart;
+
+        /// <summary>
+        /// The horizontal label line's names for the main window in the relative (percent) price
+        /// scale: its values are then a difference from the scale's reference price. The window
+        /// is its own selected main item and diff data, and the settings are the chart's series
+        /// settings (the relative converter, the label mode).
+        /// </summary>
+        public bool hasDifference => IsMainWindow && diffSettings != null && diffSettings.ScaleType == DataMode.Relative;
+        public ChartWindow mainItemDiffSelected => this;
+        public ChartWindow curMainItemForDiffPosDataSelected => this;
+        public CashItemSettings diffSettings => Chart?.ScaleSettings;
 
         public class AutoscaleChoice
         {

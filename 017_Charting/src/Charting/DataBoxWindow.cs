@@ -11,6 +11,8 @@ using __n96041a226a964465808f2859;
 using MenuAction = global::Charting.ChartActionType;
 using ContextMenuFactory = global::Charting.ChartAction;
 using DataProcessor = Charting.ChartActionProcessor;
+// A synthetic (several-instrument) instrument: it has no volume or ticks of its own.
+using NAMB = Trading.Orders.PortfolioInstrument;
 
 namespace Charting
 {

@@ -29,6 +29,8 @@ namespace Charting
         public Dictionary<RenderKey, DrawMode> Properties = new Dictionary<RenderKey, DrawMode>();
 
         public LayoutInfo Layout => LayoutInfo;
+        /// <summary>The bar statistics table's layout (the chart's table layout, else this paint's).</summary>
+        public LayoutInfo screenWidth => Chart?.TableLayout ?? LayoutInfo;
         public Font LabelFont => Font;
         public Dictionary<RenderKey, DrawMode> Options => Properties;
         public Dictionary<RenderKey, DrawMode> RenderOptions => Properties;
@@ -69,6 +71,8 @@ namespace Charting
         public AdvancedChartRenderer MainData => SeriesRenderer;
         public AdvancedChartRenderer Info => SeriesRenderer;
         public CashItemSettings Settings => SeriesRenderer?.Settings;
+        /// <summary>The main series' settings under the ruler's hashed name.</summary>
+        public CashItemSettings esx => Settings;
 
         /// <summary>
         /// The chart's instrument and account under other names.

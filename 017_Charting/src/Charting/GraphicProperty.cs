@@ -6,6 +6,7 @@ using SeriesPanel = Charting.IPeriodLimited;
 // The overlay's scale is a price scale of its own instrument; its series settings are the chart's
 // series settings (CashItemSettings) made from the chart's model.
 using DataSourceKind = Charting.WindowType;
+using DataSourceMode = Charting.WindowType;
 using CashSettings = Charting.CashItemSettings;
 
 /// <summary>

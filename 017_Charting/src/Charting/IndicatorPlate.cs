@@ -1016,7 +1016,7 @@ namespace Charting {
 
         public override void UpdateIndicatorProperties() {
             if (indicatorModule != null) {
-                ((__n8b294d955e647b670a5d8282.__n41b450f5d2b6f31e97120975)indicatorModule).__nce22325f07dda3f2320c1b4c();
+                indicatorModule.__nce22325f07dda3f2320c1b4c();
             }
         }
 

@@ -34,6 +34,8 @@ namespace Charting
         public int RightWidth { get { return PriceScaleWidth; } set { PriceScaleWidth = value; } }
         public int RightScaleWidth { get { return PriceScaleWidth; } set { PriceScaleWidth = value; } }
         public int ScaleWidth { get { return PriceScaleWidth; } set { PriceScaleWidth = value; } }
+        /// <summary>The bar statistics table's header column: as wide as the price scale it sits over.</summary>
+        public int cashFieldWidth => PriceScaleWidth;
         public int LeftPriceScaleWidth { get { return LeftAxisWidth; } set { LeftAxisWidth = value; } }
         public int LeftWidth { get { return LeftAxisWidth; } set { LeftAxisWidth = value; } }
         public int LeftScaleWidth { get { return LeftAxisWidth; } set { LeftAxisWidth = value; } }

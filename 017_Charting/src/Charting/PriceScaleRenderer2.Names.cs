@@ -2,6 +2,9 @@ namespace Charting
 {
     public partial class PriceScaleRenderer2
     {
+        /// <summary>The kind of window the scale belongs to (hashed name; an overlay sets its own).</summary>
+        public WindowType doe { get { return windowType; } set { windowType = value; } }
+
         /// <summary>The y of a price on this scale (its window's conversion).</summary>
         public double PriceToY(double price)
         {

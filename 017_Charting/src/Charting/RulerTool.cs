@@ -357,8 +357,8 @@ namespace Charting
             // czq is assigned twice, and the theme brush on the next line is the value that
             // remains.
             czq = czo = new SolidBrush(AppHost.AppContext2.__n1726a305706235c2965a0b20().AppTheme.Colors.Chart_InfoWindowForeColor);
-            czq = AppHost.AppContext2.__n1726a305706235c2965a0b20().AppTheme.Brushes.__n4dce84401e3a6e28a2a546c0();
-            czr = AppHost.AppContext2.__n1726a305706235c2965a0b20().AppTheme.Brushes.__ned664bd0be583d28a61e6162();
+            czq = AppHost.AppContext2.__n1726a305706235c2965a0b20().AppTheme.Brushes.ChartToolsDefaultBrush;
+            czr = AppHost.AppContext2.__n1726a305706235c2965a0b20().AppTheme.Brushes.ChartToolsDefaultPen;
         }
 
         #region Fields

@@ -8,6 +8,12 @@ namespace Charting
     {
         extension(TradeHistory.SessionSettings settings)
         {
+            /// <summary>The currency amounts are shown in: the current account's currency (null without an account).</summary>
+            public string GetCurrencyCode()
+            {
+                return settings.CurAccount?.BaseCurrency;
+            }
+
             public bool GetDaylightSaving()
             {
                 System.TimeZoneInfo zone = settings.GetTimeZone();

@@ -1,6 +1,9 @@
 using com.TalnoNor.Trading.AdvancedChartNamespace;
 using com.TalnoNor.Trading.cash;
 using System;
+// The snap works on the window's series: its renderer (the drawing type), the series and its bars.
+using CashItemSeries = Charting.ChartSeries2;
+using CashItemList = Charting3.ChartHost;
 
 namespace Charting
 {
@@ -21,7 +24,7 @@ namespace Charting
             {
                 return false;
             }
-            ChartDrawing drawing = window.GetControler<ChartDrawing>();
+            AdvancedChartRenderer drawing = window.GetControler<AdvancedChartRenderer>();
             if (drawing == null)
             {
                 return false;
@@ -44,7 +47,7 @@ namespace Charting
                 return false;
             }
 
-            ChartData.CashItemList cashItemsSeries = series.CashItemsSeries;
+            CashItemList cashItemsSeries = series.CashItemsSeries;
             ICoordinateMapper pointsConverter = window.PointsConverter;
             if (cashItemsSeries.BarCount == 0)
             {
@@ -116,7 +119,7 @@ namespace Charting
         /// the bar: its center column clamped into the high-low range, its open price, or its close
         /// price.
         /// </summary>
-        private void CalculateNeighbour(ChartWindow window, int screenX, int screenY, ChartData.CashItemList cashItem, ICoordinateMapper pointsConverter, int barIndex, out int dx, out int dy, CashItemSeries series = null)
+        private void CalculateNeighbour(ChartWindow window, int screenX, int screenY, CashItemList cashItem, ICoordinateMapper pointsConverter, int barIndex, out int dx, out int dy, CashItemSeries series = null)
         {
             long openTime = cashItem.GetOpenTime(barIndex);
             long closeTime = cashItem.GetCloseTime(barIndex);
@@ -127,7 +130,7 @@ namespace Charting
             int x3 = (int)pointsConverter.TimeToPixel(closeTime);
 
             // Without a series the main price format is used.
-            ExportFormat priceType = (ExportFormat)((series != null) ? (int)series.RealConFormat.PriceType : 0);
+            SeriesPriceFormat priceType = (SeriesPriceFormat)((series != null) ? (int)series.RealConFormat.PriceType : 0);
 
             int yHigh = 0;
             int yOpen = 0;
@@ -137,7 +140,7 @@ namespace Charting
             // Other formats leave all four Y values at 0.
             switch (priceType)
             {
-                case ExportFormat.Main:
+                case SeriesPriceFormat.Main:
                     yHigh = (int)pointsConverter.PriceToValue(cashItem[barIndex, PriceType.High]);
                     yOpen = (int)pointsConverter.PriceToValue(cashItem[barIndex, PriceType.Open]);
                     yClose = (int)pointsConverter.PriceToValue(cashItem[barIndex, PriceType.Close]);
@@ -146,7 +149,7 @@ namespace Charting
 
                 // Prices are converted through the series' format component before mapping, so
                 // snapping matches the drawn values.
-                case ExportFormat.Secondary:
+                case SeriesPriceFormat.Secondary:
                     if (series != null)
                     {
                         yHigh = (int)pointsConverter.PriceToValue(series.RealConFormat.SecondaryPriceComponent.GetConvertedCashValue(cashItem[barIndex, PriceType.High]));
@@ -156,7 +159,7 @@ namespace Charting
                     }
                     break;
 
-                case ExportFormat.ThreeLinesBreak:
+                case SeriesPriceFormat.ThreeLinesBreak:
                     if (series != null)
                     {
                         yHigh = (int)pointsConverter.PriceToValue(series.RealConFormat.ThreeLinesBreakComponent.GetConvertedCashValue(cashItem[barIndex, PriceType.High]));

@@ -18,5 +18,22 @@ namespace Charting
         public double fhm { get { return cMinFloatY; } set { cMinFloatY = value; } }
         /// <summary>The settings of the series the window's scale shows (the chart's series settings).</summary>
         public CashItemSettings CashItemSeriesSettings => Chart?.CashItemSeriesSettings;
+
+        /// <summary>
+        /// The scale mode of the overlay the window shows (its series settings' scale type) and
+        /// whether its scale is tied to the chart's (its settings' InterdependentAxisMode): the
+        /// indicators renderer hands the chart's over on each drawing. Nothing without an overlay.
+        /// </summary>
+        public DataMode DataMode
+        {
+            get { return fkb?.Settings != null ? fkb.Settings.ScaleType : DataMode.Regular; }
+            set { if (fkb?.Settings != null) fkb.Settings.ScaleType = value; }
+        }
+
+        public bool InterdependentAxisMode
+        {
+            get { return fkb?.Settings != null && fkb.Settings.InterdependentAxisMode; }
+            set { if (fkb?.Settings != null) fkb.Settings.InterdependentAxisMode = value; }
+        }
     }
 }

@@ -109,6 +109,12 @@ namespace Charting
 
         extension(TimeFrameInfo)
         {
+            /// <summary>
+            /// No time frame is set: neither the filter nor the fallback handed with it (the volume
+            /// profile passes null as the fallback).
+            /// </summary>
+            public static bool NotSetFilter(TimeFrameInfo filter, TimeFrameInfo fallback) { return filter == null && fallback == null; }
+
             public static int ToMinutes(TimePeriods unit, int count) { return TimeFrameInfo.GetPeriodMinutes(unit, count); }
             public static int GetPeriodCode(TimePeriods unit, int count) { return TimeFrameInfo.GetPeriodMinutes(unit, count); }
             public static TimeFrameInfo Parse(string xml) { return TimeFrameInfo.FromXmlString(xml); }
@@ -140,6 +146,27 @@ namespace Charting
             /// </summary>
             public TimePeriods Unit => p.BuildFromPeriod;
             public int Count => p.BuildFromPeriodValue;
+        }
+    
+        /// <summary>
+        /// The volume profile's names of the data kinds: minute bars and day bars are both plain
+        /// time bars (ChartDataType.Default; the period tells them apart).
+        /// </summary>
+        extension(ChartDataType)
+        {
+            public static ChartDataType MinutesData => ChartDataType.Default;
+            public static ChartDataType DAYS_DATA => ChartDataType.Default;
+            /// <summary>The chart's name of the plain (trade or quote) bars, as against Renko, Kagi ...</summary>
+            public static ChartDataType Trades => ChartDataType.Default;
+        }
+
+        /// <summary>
+        /// A time frame without a time unit (ticks: the first of the units), as the volume
+        /// profile tests GetIntervalType against it.
+        /// </summary>
+        extension(TimePeriods)
+        {
+            public static TimePeriods NONE => TimePeriods.Tick;
         }
     }
 }

@@ -17,6 +17,20 @@ namespace Charting
     {
         extension(Utils)
         {
+            #region pens
+
+            /// <summary>
+            /// The pen of a seasonality line: its colour and width, the width kept between 1 and the
+            /// renderer's line thickness (the third argument; the plainest reading of it).
+            /// </summary>
+            public static Pen GetThicknessForSeasonality(Color color, int width, int thickness)
+            {
+                int w = Math.Max(1, thickness > 0 ? Math.Min(width, thickness) : width);
+                return new Pen(color, w);
+            }
+
+            #endregion
+
             #region time
 
             public static long ticksPerSecond => TimeSpan.TicksPerSecond;

@@ -72,6 +72,8 @@ namespace Charting
             /// among the sells (the counts the custom percents above divide by the trade counts).
             /// </summary>
             public double GetCustomVolume(double amount) { return CountAbove(s.VolumesByPrice, amount); }
+            /// <summary>The custom-average volume mode's figure: the average size of the trades (it takes no custom amount).</summary>
+            public double CustomVolumeAverage => s.AverageSize;
             public double GetCustomBuyVolume(double amount) { return CountAbove(s.BuyVolumesByPrice, amount); }
             public double GetCustomSellVolume(double amount) { return CountAbove(s.SellVolumesByPrice, amount); }
 
@@ -125,6 +127,14 @@ namespace Charting
             /// the range has no trade).
             /// </summary>
             public static Dictionary<double, VolumeStatistics> BuildProfile(IBarCollection data, System.DateTime fromTime, System.DateTime toTime, double step, ref double max, ref double min)
+            {
+                return VolumeStatistics.BuildProfileWithRange(data, fromTime, toTime, step, out min, out max);
+            }
+
+            /// <summary>
+            /// The period-by-period profile's name of the same (lowest price first, then highest).
+            /// </summary>
+            public static Dictionary<double, VolumeStatistics> Collect(IBarCollection data, System.DateTime fromTime, System.DateTime toTime, double step, ref double min, ref double max)
             {
                 return VolumeStatistics.BuildProfileWithRange(data, fromTime, toTime, step, out min, out max);
             }

@@ -12,5 +12,7 @@ namespace Charting
         Indicator = 4,
         /// <summary>The price scale of an overlay's own instrument.</summary>
         Instrument = 5,
+        /// <summary>The same scale under the overlay's name for it (an overlay's own instrument).</summary>
+        Overlay = Instrument,
     }
 }

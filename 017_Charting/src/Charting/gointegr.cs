@@ -17,6 +17,10 @@ using DataProcessor = Charting.ChartActionProcessor;
 using BarData = Charting.BarInfo;
 // A period of the period-by-period profile is the chart's volume breakdown of that period.
 using VolumeBin = Charting.VolumeBreakdown;
+// The cluster history of the period-by-period profile is the data cache's history provider; the
+// bars it reads are the bar store's (IBarCollection).
+using ClusterProvider = Charting.HistoryProvider;
+using ClusterHistory = Charting3.IBarCollection;
 
 namespace Charting
 {
@@ -43,7 +47,7 @@ namespace Charting
                 // chart's visible range and data mode.
                 if (!AdvChartItems[i].MainItem.IsToolTip)
                 {
-                    AdvChartItems[i].SetMinMaxScale(chartWindow.MinVisibleQuoteType, chartWindow.MaxVisibleQuoteType, null, false);
+                    AdvChartItems[i].SetMinMaxScale(chartWindow.MaxVisibleQuoteType, chartWindow.MinVisibleQuoteType, null, false);
                     AdvChartItems[i].MainItem.Container.DataMode = chart.AdvancedQuoteType.DataMode;
                 }
 
@@ -586,7 +590,7 @@ namespace Charting
         {
             VolumeProfiles = new List<VolumeBin>();
             // Default settings: a day profile with a step of 1 period.
-            priceStep = 95;
+            priceStep = (PriceStepMode)95;
             calcPeriod = TimePeriods.Day;
             stepVal = 1;
             bytesestimator = new ConversionOptions(true);

@@ -14,7 +14,7 @@ namespace Charting
     /// code decides how the XML constructor parses the value and how ToXmlNode writes it back, so
     /// the two switches must be changed together.
     /// </summary>
-    public class DynProperty
+    public partial class DynProperty
     {
         private bool isValid = true;
         private string validationError = "";

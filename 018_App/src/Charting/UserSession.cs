@@ -173,6 +173,9 @@ namespace Charting
 		/// <summary>The rule (e.g. PROTECTIVE_ORDERS) is not on for the user.</summary>
 		public bool IsFeatureRestricted(string name) { return !this.IsFunctionAllowed(name); }
 		public bool IsRestricted(string name) { return !this.IsFunctionAllowed(name); }
+		public bool IsFunctionRestricted(string name) { return !this.IsFunctionAllowed(name); }
+		/// <summary>The rule for the account (for the user's rule when account is null).</summary>
+		public bool CheckAction(string name, Account account) { return this.IsFunctionAllowed(name, account); }
 		/// <summary>The user may trade (the FUNCTION_TRADING rule).</summary>
 		public bool IsTradingAllowed() { return this.IsFunctionAllowed("FUNCTION_TRADING"); }
 		/// <summary>A rule for another user: allowed when one of his accounts has it (Rules.isAllowedForUser).</summary>
@@ -290,6 +293,7 @@ namespace Charting
 		public IOrderBook GetPositionCache() { return this.GetTradingCache(); }
 		public IOrderBook GetPositionManager() { return this.GetTradingCache(); }
 		public IOrderBook GetTradeCache() { return this.GetTradingCache(); }
+		public IOrderBook GetPositions() { return this.GetTradingCache(); }
 
 		public Accounts2.IAccountRepository GetAccountCache() { return this.DCache?.AccountCache; }
 		public Accounts2.IAccountRepository GetAccountsCache() { return this.GetAccountCache(); }

@@ -25,7 +25,7 @@ namespace Connections {
     /// Holds one connection's login settings and its live session. Its persisted form is the
     /// Properties list, and callBack reads that list back. Clone goes through the same round trip.
     /// </summary>
-    public class VendorConnection : ConnectionBase, IDisposable, ActionBase, ICloneable {
+    public partial class VendorConnection : ConnectionBase, IDisposable, ActionBase, ICloneable {
         /// <summary>The connection's name (Name), as the status box shows it.</summary>
         public string GetName() { return Name; }
 

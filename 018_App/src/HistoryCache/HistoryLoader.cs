@@ -10,6 +10,7 @@ using com.TalnoNor.Trading.util;
 using TradeHistory;
 using Trading.History;
 
+using HistoryProvider = Trading.History.HistoryProvider;
 namespace HistoryCache
 {
     /// <summary>

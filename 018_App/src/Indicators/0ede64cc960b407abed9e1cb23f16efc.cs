@@ -46,7 +46,9 @@ namespace Indicators
     {
         Context0 = 0,
         Context1 = 1,
-        Context2 = 2
+        Context2 = 2,
+        // The back tester's own copies of a module (its tester chart).
+        Backtesting = 3
     }
 
     public enum CacheLinkKind : int

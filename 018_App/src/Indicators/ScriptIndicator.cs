@@ -19,7 +19,7 @@ namespace Indicators
     /// Live, the series calls NextBar(…, false) on a new bar and OnQuote on each quote; Complete
     /// runs when the indicator is removed.
     /// </summary>
-    public class ScriptIndicator : ScriptHost, IScriptItem, IVectorCollection
+    public partial class ScriptIndicator : ScriptHost, IScriptItem, IVectorCollection
     {
         private ObjectVector lines = new ObjectVector(0);
         private int linesCount;
@@ -457,6 +457,7 @@ namespace Indicators
         {
             if (callBound)
                 Invoke(UpdateFunctionName, new object[] { TickStatus.IsQuote });
+            RaiseUpdated();
         }
 
         public virtual void Refresh(bool newThread)

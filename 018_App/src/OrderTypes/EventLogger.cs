@@ -296,7 +296,7 @@ namespace OrderTypes
             try
             {
                 ProductType productType = ProductType.General;
-                if (Utils.IsLoggingEnabled)
+                if (Utils.ShowProductType)
                 {
                     foreach (string[] row in data)
                     {

@@ -7,7 +7,7 @@ namespace OrderTypes
     /// <summary>
     /// The state of one group operation for an account, tracked per instrument.
     /// </summary>
-    public class GroupOperation
+    public partial class GroupOperation
     {
         #region public vars
 

@@ -1,12 +1,104 @@
+using System;
+
 namespace OrderTypes
 {
     /// <summary>
-    /// The accessor forms the MAM panels use for the member's account.
+    /// The accessor forms the MAM panels use for the member's account, and the figures the MAM manager
+    /// works out per member for the order being allocated (quantity, margins, funds after the trade), which
+    /// its account rows show.
     /// </summary>
     public partial class MamAccountSettings
     {
+        private double quantity;
+
         public com.TalnoNor.Trading.cache.Account GetAccount() { return LinkedAccount; }
         public com.TalnoNor.Trading.cache.Account GetAccountInfo() { return LinkedAccount; }
         public string GetAccountLogin() { return AccountLogin; }
+
+        public string GetAccountName() => AccountLogin;
+
+        public IInstrument GetInstrument() => Instrument;
+
+        /// <summary>The member's allocation coefficient (= Ratio).</summary>
+        public double GetCoefficient() => Ratio;
+
+        /// <summary>The quantity allocated to the member, in lots.</summary>
+        public double GetQuantity() => quantity;
+
+        public void SetQuantity(double value) => quantity = value;
+
+        /// <summary>The most the member may take (= Limit).</summary>
+        public double MaxQuantity
+        {
+            get => Limit;
+            set => Limit = value;
+        }
+
+        /// <summary>The asset the management fee is charged in (= FeeAssetName).</summary>
+        public string ManagementFeeCurrency => FeeAssetName;
+
+        /// <summary>The performance fee, in percent.</summary>
+        public double PerformanceFee;
+
+        /// <summary>The initial margin the member's part of the order needs (= MarginRequirement).</summary>
+        public double InitialMargin
+        {
+            get => MarginRequirement;
+            set => MarginRequirement = value;
+        }
+
+        /// <summary>The maintenance margin of the member's part of the order.</summary>
+        public double MaintenanceMargin;
+
+        /// <summary>How much the trade changes the member's available funds.</summary>
+        public double ImpactOnPortfolio;
+
+        /// <summary>The member's available funds after the trade (the manager warns when below zero).</summary>
+        public double AfterTradeFunds;
+
+        /// <summary>The manager panel's names of the same figures: the margin the part needs (= InitialMargin), the
+        /// margin it releases, the funds after the trade (= AfterTradeFunds) and the change of funds (= ImpactOnPortfolio).</summary>
+        public double MarginRequired
+        {
+            get => InitialMargin;
+            set => InitialMargin = value;
+        }
+
+        public double MarginReleased;
+
+        public double FundsAfterTrade
+        {
+            get => AfterTradeFunds;
+            set => AfterTradeFunds = value;
+        }
+
+        public double FundsDifference
+        {
+            get => ImpactOnPortfolio;
+            set => ImpactOnPortfolio = value;
+        }
+
+        /// <summary>The member account's balance the checks read (= Balance).</summary>
+        public com.TalnoNor.Trading.cache.AssetBalance AccountState
+        {
+            get => Balance;
+            set => Balance = value;
+        }
+
+        /// <summary>The member takes part in the allocation (= IsActive).</summary>
+        public bool Enabled
+        {
+            get => IsActive;
+            set => IsActive = value;
+        }
+
+        /// <summary>The manager's check of the member failed; ErrorText says why (null when it passed).</summary>
+        public bool HasError;
+
+        public string ErrorText;
+
+        public void AddChangedListener(EventHandler listener) => Changed += listener;
+
+        public void RemoveChangedListener(EventHandler listener) => Changed -= listener;
     }
 }

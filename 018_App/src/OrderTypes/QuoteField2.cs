@@ -29,6 +29,8 @@ namespace OrderTypes
 		System = Field4,
 		Journal = Field4,
 		Disconnect = Field4,
+		// The terminal's own downloads (an idea's attachment).
+		FileDownload = Field4,
 		HIGH = Field5,
 		Alert = Field5,
 		Alerts = Field5,

@@ -83,7 +83,7 @@ namespace OrderTypes
     /// <summary>
     /// Информация о заявке на ликвидацюю
     /// </summary>
-    public class AccountOperationRecord
+    public partial class AccountOperationRecord
     {
         /// <summary>
         /// Идентификатор ликвидацию

@@ -855,6 +855,9 @@ namespace Reports
 
         public AllowedReport GetReportInfo(string reportType) => FindReportByKey(reportType);
 
+        /// <summary>The report panel's name: an allowed report by its key ("_REPORTKEY_" + the report's name).</summary>
+        public AllowedReport GetFromTitle(string reportKey) => FindReportByKey(reportKey);
+
         public bool RequestTrades(DateTime startTime, DateTime endTime, WaitCallback callback) => GetNewTrades(startTime, endTime, callback);
 
         public bool LoadOrderHistory(DateTime startTime, DateTime endTime, WaitCallback callback) => GetOrderBook(startTime, endTime, callback);

@@ -98,6 +98,8 @@ namespace TradeHistory
 
 		/// <summary>The connection's trading ideas (strategies and their signals).</summary>
 		public TradingIdeas.TradingIdeaCache IdeasCache { get { return quoteCache; } }
+		/// <summary>The ideas panel's name of the ideas cache (its strategy subscription requests).</summary>
+		public TradingIdeas.TradingIdeaCache HttpReq { get { return IdeasCache; } }
 		public TradingIdeas.TradingIdeaCache TradingIdeas { get { return quoteCache; } }
 
 		/// <summary>The connection's quote source (its quote cache for an online connection).</summary>
@@ -140,6 +142,11 @@ namespace TradeHistory
 		public Reports.ReportCache GetReportManager() { return reportService; }
 		public Reports.ReportCache Allowed() { return reportService; }
 		public Reports.ReportCache GetReportsCache() { return reportService; }
+		/// <summary>The report panel's names: the allowed reports (= GetReportsCache()), the connection (the cache is its
+		/// connection) and the session that serves reports (GetReport(ReportDefinition) returns the report's tables).</summary>
+		public Reports.ReportCache Reports() { return GetReportsCache(); }
+		public DataCache2 Connection() { return this; }
+		public TradeSession ReportsService() { return VendorStream; }
 
 		/// <summary>
 		/// The connection (session) the data cache talks to the server through; null while not

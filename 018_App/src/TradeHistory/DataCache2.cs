@@ -35,6 +35,7 @@ using SymbolLists;
 using Trading.CommissionSettings;
 using Trading.Events;
 using Trading.History;
+using HistoryProvider = Trading.History.HistoryProvider;
 using Trading.Routing;
 using LorbeVik.Cache.Instruments;
 using com.TalnoNor.Trading;
@@ -1339,7 +1340,7 @@ namespace TradeHistory
 				Utils.IsOffsetModeLocked = Rules.IsAllowed("FUNCTION_ALWAYS_ALLOW_EXTENDED_SESSIONS");
 				// The product-type list is read once up front and the result is discarded.
 				_ = ProductTypes.Count;
-				Utils.IsLoggingEnabled = RiskPlan.IsUseProductType(ProductTypes);
+				Utils.ShowProductType = RiskPlan.IsUseProductType(ProductTypes);
 				// Must run after the risk plans are loaded, because ProductTypes is built from the
 				// product types those plans reported.
 				EnsureActiveProductType();

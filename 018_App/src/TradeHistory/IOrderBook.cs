@@ -113,6 +113,12 @@ namespace TradeHistory
 		/// same three events.</summary>
 		List<Position2> GetAllPositions();
 		List<Position2> GetAggregatedPositions();
+		/// <summary>The positions panel's name: the open positions in the logged-in user's own accounts (Position2.IsMine).</summary>
+		List<Position2> GetListOpenMine();
+		/// <summary>The order panels' names of GetOrdersFor (by account): the working orders of the instrument in the
+		/// account, on that side (null: both), with or without their SL/TP orders; see OrderQueryMode.</summary>
+		List<ProtectiveOrder> GetOrders(IInstrument instrument, global::com.TalnoNor.Trading.cache.Account account, int? side, bool addSLTP, OrderQueryMode mode);
+		List<ProtectiveOrder> GetActiveOrders(IInstrument instrument, global::com.TalnoNor.Trading.cache.Account account, int? side, bool addSLTP, OrderQueryMode mode);
 		List<ProtectiveOrder> GetOpenOrders(bool addSLTP);
 		void AddAccountImbalanceEventHandler(PositionEventHandler handler);
 		void RemoveAccountImbalanceEventHandler(PositionEventHandler handler);

@@ -36,7 +36,7 @@ namespace TradingIdeas
 {
     using OrderEntry = OrderTypes.OrderTicket;
 
-    public class TradingIdeaCache
+    public partial class TradingIdeaCache
     {
         private readonly DataCache2 dataCache;
         private readonly ConcurrentDictionary<long, TradingIdea> strategies;

@@ -66,7 +66,9 @@ namespace App.Panels
             Default,
             Table,
             Grid,
-            Blotter
+            Blotter,
+            Font,
+            Internal
         }
 
         protected PanelViewMode viewMode;

@@ -448,7 +448,7 @@ namespace App.Panels
             try
             {
                 var list = (List<BasketOrder2>) obj;
-                if (!_basketService.SubmitOrders(list, true, PlacedFrom.Basket))
+                if (!_basketService.SubmitOrders(list, true, PlacedFrom.SAVED_ORDERS))
                 {
                     _submitPanel.UpdateProgress();
                 }
@@ -700,7 +700,7 @@ namespace App.Panels
                         }
                         else
                         {
-                            var step = (decimal) PriceFormatter.GetLotStep(item.Order.GetInstrument(), item.Order.ProductType, account);
+                            var step = (decimal) PriceFormatter.GetLotStepDouble(item.Order.GetInstrument(), item.Order.ProductType, account);
                             amountLot = AdvancedNumeric.RoundTo(amountLot, step);
                         }
 
@@ -744,7 +744,7 @@ namespace App.Panels
                     var account = Core2.AppContext.AppSession().FeatureFlags.Accounts.GetByName(item.Order.GetAccountName());
 
                     var lot = (decimal) PriceFormatter.GetLotMin(instrument, account, item.Order.ProductType);
-                    var step = (decimal) PriceFormatter.GetLotStep(instrument, item.Order.ProductType, account);
+                    var step = (decimal) PriceFormatter.GetLotStepDouble(instrument, item.Order.ProductType, account);
                     lot *= (decimal) instrument.LotSize;
                     step *= (decimal) instrument.LotSize;
 
@@ -2109,7 +2109,7 @@ namespace App.Panels
                                 {
                                     var calculateInSum = Core2.AppContext.AppSession().CurrentSessionSettings.IsQuantityInLots;
                                     style.DecimalPlaces = PriceFormatter.GetQuantityDecimals(order.GetInstrument(), calculateInSum, order.ProductType, account);
-                                    style.Step = (decimal) PriceFormatter.GetLotStep(order.GetInstrument(), order.ProductType, account);
+                                    style.Step = (decimal) PriceFormatter.GetLotStepDouble(order.GetInstrument(), order.ProductType, account);
                                     var orderAccount = Core2.AppContext.AppSession().FeatureFlags.Accounts.GetByName(order.GetAccountName());
                                     var instrumentLot = (decimal) PriceFormatter.GetLotMin(order.GetInstrument(), orderAccount, order.ProductType);
                                     var instrumentSize = (decimal) PriceFormatter.GetLotMax(order.GetInstrument(), orderAccount, order.ProductType);
@@ -2321,7 +2321,7 @@ namespace App.Panels
                             {
                                 var calculateInSum = Core2.AppContext.AppSession().CurrentSessionSettings.IsQuantityInLots;
                                 style.DecimalPlaces = PriceFormatter.GetQuantityDecimals(order.GetInstrument(), calculateInSum, order.ProductType, account);
-                                style.Step = (decimal) PriceFormatter.GetLotStep(order.GetInstrument(), order.ProductType, account);
+                                style.Step = (decimal) PriceFormatter.GetLotStepDouble(order.GetInstrument(), order.ProductType, account);
                                 // The max-quantity limits run from 10% of the quantity, rounded up
                                 // to the step, to the full quantity. For example, quantity 25 with
                                 // step 1 gives 3 to 25. A step of 0 would throw a divide-by-zero,
@@ -3322,7 +3322,7 @@ namespace App.Panels
             if (index == 13 && item is BasketOrderItem orderItem)
             {
                 _placingItem = orderItem;
-                _basketService.SubmitOrders(new List<BasketOrder2> {orderItem.Order}, null, PlacedFrom.Basket);
+                _basketService.SubmitOrders(new List<BasketOrder2> {orderItem.Order}, null, PlacedFrom.SAVED_ORDERS);
             }
             else if (index == 25)
             {

@@ -610,7 +610,7 @@ namespace App.Panels
 		public void PopulateAccounts()
 		{
 			this.populatingAccounts = true;
-			var val = Core2.AppContext.AppSession().AccountData.GetAccounts().GetInternalAccounts(true, true, false);
+			var val = Core2.AppContext.AppSession().AccountData.GetAccountCache().GetAccounts(true, true, false);
 			var vale = Account.GetFirstAccount(this.accountComboBox.SelectedItems);
 			if (vale == null)
 				vale = Account.GetDefaultAccout();
@@ -647,7 +647,7 @@ namespace App.Panels
 		{
 			try
 			{
-				var messageId = msg.MessageTypeId;
+				var messageId = (FulLogMessagesType)msg.MessageTypeId;
 
 				if (!showUncompressed)
 				{

@@ -12,5 +12,6 @@ namespace App.Panels
         Template,
         GridPanel,
         stocks,
+        Builder,
     }
 }

@@ -26,6 +26,12 @@ using Resources;
 using AppContext = Core2.AppContext;
 using ExportType = AccountSelection.ReportExportFormat;
 using ExportInfo = App.Panels.TableDescription;
+using Report = global::Trading.Orders.QuickTableSet;
+using ReportGenerationParams = global::App.Messages.ReportDefinition;
+using ReportTable = global::Trading.Orders.QuickTable;
+using ReportColumn = global::Trading.Orders.QuickTableColumn;
+using ReportRow = global::Trading.Orders.QuickTableRow;
+using AdditionalParams = global::App.Messages.AdditionalParams;
 
 namespace App.Panels
 {
@@ -308,7 +314,7 @@ namespace App.Panels
 
 				// The name is cut to 30 characters because it is also used as the worksheet name,
 				// e.g. a 42-character report name keeps its first 30.
-				String m_repName = !string.IsNullOrEmpty(m_RepParams.ReportName()) ? m_RepParams.ReportName() : "Report";
+				String m_repName = !string.IsNullOrEmpty(m_RepParams.ReportName) ? m_RepParams.ReportName : "Report";
 				if (m_repName.Length > 30)
 				{
 					m_repName = m_repName.Substring(0, 30);
@@ -482,7 +488,7 @@ namespace App.Panels
 		public static void BuildReportTitle(Report report, ReportGenerationParams repParams, out string repName, out int countRecords)
 		{
 			// set file name
-			repName = !string.IsNullOrEmpty(repParams.ReportName()) ? repParams.ReportName() : "";
+			repName = !string.IsNullOrEmpty(repParams.ReportName) ? repParams.ReportName : "";
 			repName = Localizer.Translate(repName);
 			countRecords = -1;
 			if (report.m_Tables.Count > 0)
@@ -803,7 +809,7 @@ namespace App.Panels
 						if (hiddenColumns.Contains(j))
 							continue;
 
-						string cellVal = tbl.Rows[i].Cells[j].Value;
+						string cellVal = tbl.Rows[i].Cells[j].Text;
 						// Already-escaped angle brackets are unwrapped first and then every
 						// bracket is escaped again, so the "<BR>" inserted for newlines ends up
 						// escaped as text as well.
@@ -946,7 +952,7 @@ namespace App.Panels
 				dlg.DefaultExt = "csv";
 				dlg.Filter = "CSV files(*.csv)|*.csv|All files(*.*)|*.*";
 
-				String m_repName = !String.IsNullOrEmpty(repParams.ReportName()) ? repParams.ReportName() : "Report";
+				String m_repName = !String.IsNullOrEmpty(repParams.ReportName) ? repParams.ReportName : "Report";
 				if (m_repName.Length > 30)
 				{
 					m_repName = m_repName.Substring(0, 30);
@@ -1092,8 +1098,8 @@ namespace App.Panels
 			}
 
 			// pTable is dereferenced here without a null check.
-			if (!string.IsNullOrEmpty(pTable.ReportName()))
-				Text = Localizer.GetString(pTable.ReportName());
+			if (!string.IsNullOrEmpty(pTable.ReportName))
+				Text = Localizer.GetString(pTable.ReportName);
 		}
 
 		public static void ShowReportForUser(com.TalnoNor.Trading.AllowedReport report, string user)

@@ -15,6 +15,7 @@ using System.ServiceModel.Syndication;
 using Instruments2;
 using __nc3ca25a93c7434f8a9ab41bd;
 using Controls2;
+using RssManagement;
 
 namespace App.Panels
 {

@@ -20,6 +20,7 @@ using com.TalnoNor.Trading.controls.element;
 using com.TalnoNor.Trading.util;
 using LorbeVik.Cache.Instruments;
 using ToolTipHelper = TooltipTypes.ToolTipR;
+using ChartMode = Scalper.ScalperViewMode;
 
 namespace App.Panels
 {

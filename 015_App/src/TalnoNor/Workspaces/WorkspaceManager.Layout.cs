@@ -43,5 +43,19 @@ namespace TalnoNor.Workspaces
             get { return IsLayoutSuspended; }
             set { IsLayoutSuspended = value; }
         }
+
+        /// <summary>The same hold under the option trader's name (held while it embeds its child panels).</summary>
+        public bool ForceSingleSkinLoad
+        {
+            get { return IsLayoutSuspended; }
+            set { IsLayoutSuspended = value; }
+        }
+
+        /// <summary>The same hold under the instrument details pop-up's name (held while it makes the panel).</summary>
+        public bool avjt
+        {
+            get { return IsLayoutSuspended; }
+            set { IsLayoutSuspended = value; }
+        }
     }
 }

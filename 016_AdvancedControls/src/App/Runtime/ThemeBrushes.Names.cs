@@ -65,6 +65,31 @@ namespace App.Runtime {
         public System.Drawing.Brush CurrencyHoverBrush() { return TradingIdeaCarouselForexHoveredBrush; }
         public System.Drawing.Brush SpreadBrush() { return TradingIdeaCarouselSbDefaultBrush; }
         public System.Drawing.Brush SpreadHoverBrush() { return TradingIdeaCarouselSbHoveredBrush; }
+        // The kinds the carousel groups that have no slot of their own take the nearest one: metals the spot colours,
+        // energy the futures colours, combinations the portfolio colours, mutual funds the ETF colours, and every other
+        // kind the corporate (plain security) colours. An unselected chip takes the carousel's own back colour.
+        public System.Drawing.Brush MetalBrush() { return TradingIdeaCarouselSpotDefaultBrush; }
+        public System.Drawing.Brush MetalHoverBrush() { return TradingIdeaCarouselSpotHoveredBrush; }
+        public System.Drawing.Brush EnergyBrush() { return TradingIdeaCarouselFuturesDefaultBrush; }
+        public System.Drawing.Brush EnergyHoverBrush() { return TradingIdeaCarouselFuturesHoveredBrush; }
+        public System.Drawing.Brush CombinationBrush() { return TradingIdeaCarouselPflDefaultBrush; }
+        public System.Drawing.Brush CombinationHoverBrush() { return TradingIdeaCarouselPflHoveredBrush; }
+        public System.Drawing.Brush MutualFundBrush() { return TradingIdeaCarouselEtfDefaultBrush; }
+        public System.Drawing.Brush MutualFundHoverBrush() { return TradingIdeaCarouselEtfHoveredBrush; }
+        public System.Drawing.Brush DefaultTypeBrush() { return TradingIdeaCarouselCorporateDefaultBrush; }
+        public System.Drawing.Brush DefaultTypeHoverBrush() { return TradingIdeaCarouselCorporateHoveredBrush; }
+        public System.Drawing.Brush ItemBrush() { return CarouselItemBrush(); }
+        public System.Drawing.Brush ItemHoverBrush() { return CarouselItemBrush(); }
+
+        private SolidBrush carouselItemBrush;
+
+        private SolidBrush CarouselItemBrush()
+        {
+            Color back = ThemeManager.GetCurrent()?.Palette?.TradingIdeasCarouselBackColor ?? Color.Empty;
+            if (carouselItemBrush == null || carouselItemBrush.Color != back)
+                carouselItemBrush = new SolidBrush(back);
+            return carouselItemBrush;
+        }
 
         /// <summary>An input's border while focused (active), and while its value is in error.</summary>
         public Pen GetFocusPen() { return InputBorderActivePen; }

@@ -230,6 +230,7 @@ namespace App.CumulativeCharts
 
         #region Fields
 
+        protected internal AlertServices.AlertSettings userProperties;
         protected internal bool accessAccountCheck;
         protected internal Bitmap addNewAlertIconBmp;
         protected internal Rectangle addNewAlertIconRect;

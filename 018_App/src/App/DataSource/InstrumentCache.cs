@@ -26,7 +26,7 @@ using System.Collections;
 namespace App.DataSource
 {
     using Session = com.TalnoNor.Trading.cache.Session;
-    public class InstrumentCache : InstrumentCacheBase, IInstrumentProvider
+    public partial class InstrumentCache : InstrumentCacheBase, IInstrumentProvider
     {
         private readonly ConcurrentDictionary<int, ConcurrentDictionary<string, IInstrument>> instrumentsByRoute =
             new ConcurrentDictionary<int, ConcurrentDictionary<string, IInstrument>>();
@@ -808,6 +808,7 @@ namespace App.DataSource
 		}	
 	internal void Reset()
 	    {
+		    RaiseInstrumentsDeleted(instrumentsByTradableId.Values.SelectMany(x => x.Values).ToList());
 		    OptionLookup.Clear();
 		    instrumentLookup.ClearCaches();
 

@@ -24,6 +24,11 @@ namespace App.Messages
         /// <summary>
         /// No check that start precedes end; reversed or equal values are kept as given.
         /// </summary>
+        /// <summary>The report header's names of the two ends.</summary>
+        public DateTime From() => Start;
+
+        public DateTime To() => End;
+
         public DateRange(DateTime from, DateTime to)
         {
             Start = from;

@@ -10,7 +10,7 @@ namespace App.Portfolio
     /// Model portfolio: target allocations, a cash balance and a rebalance threshold, with a
     /// portfolio id and revision.
     /// </summary>
-    public sealed class PortfolioSnapshot : IEquatable<PortfolioSnapshot>
+    public sealed partial class PortfolioSnapshot : IEquatable<PortfolioSnapshot>
     {
         /// <summary>
         /// A negative value marks that automatic refresh never happens.

@@ -15,7 +15,7 @@ namespace App.Scripting
     /// Это - общий класс для всех модулей - приложений, библиотек макросов и т.д.
     /// Он предоставляет всю функциональную общность для всех видов модулей
     /// </summary>
-    public class ProjectModule : SolutionComponent, IModuleInfo, IFormatProvider, IDisposable
+    public partial class ProjectModule : SolutionComponent, IModuleInfo, IFormatProvider, IDisposable
     {
         #region Declare variables
         // XmlDocument для хранения всего XML - содержимого файла

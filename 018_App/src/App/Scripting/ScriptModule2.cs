@@ -14,7 +14,7 @@ namespace App.Scripting
 	using System.Threading.Tasks;
 	using System.Xml;
 
-	public class ScriptModule2 : ProjectModule, IProjectInfo, IDisposable, IFunctionSettings
+	public partial class ScriptModule2 : ProjectModule, IProjectInfo, IDisposable, IFunctionSettings
 	{
 		protected string ExeFilePath;
 		private IndicatorSettings chartLayout;

@@ -292,7 +292,18 @@ namespace Runtime.Script
 	   EventLog,
 	   TimeSales,
 	   FilledOrders,
-	   Accounts
+	   Accounts,
+	   // The new-project wizard's panel kinds of a custom-column project (shown by the localized
+	   // "builder.createprojectform." + name; Basic preselected, Lower the fallback).
+	   Lower,
+	   Basic,
+	   None,
+	   Margin,
+	   Medium,
+	   Higher,
+	   Extended,
+	   NSystem,
+	   Detailed
 	}
 
     [Serializable, Obfuscation(ApplyToMembers=true, Exclude=true)]

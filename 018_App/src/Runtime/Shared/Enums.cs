@@ -45,7 +45,16 @@ namespace Runtime.Shared
         Plugin,
         TableIndicator,
         /// <summary>Not known yet: a module's info before its file is read.</summary>
-        Unknown = -1
+        Unknown = -1,
+        // The builder's further kinds, which no module of this program is given: a chart-formula module, a
+        // compiled C# module, a trading tool, an indicator source opened alone, a source-only project and a
+        // group of indicators.
+        Metastock = 100,
+        CSharp = 101,
+        NewRobot = 102,
+        IndicatorFile = 103,
+        Source = 104,
+        IndicatorGroup = 105
     }
 
 	/// <summary>

@@ -7,7 +7,7 @@ using com.TalnoNor.Trading.util;
 
 namespace Trading.Orders
 {
-    public class QuickTableSet
+    public partial class QuickTableSet
     {
         public List<QuickTable> Tables;
 
@@ -407,7 +407,7 @@ namespace Trading.Orders
         }
     }
 
-    public class QuickTable
+    public partial class QuickTable
     {
         public string Name;
         public string Description;
@@ -470,7 +470,7 @@ namespace Trading.Orders
         }
     }
 
-    public class QuickTableRow
+    public partial class QuickTableRow
     {
         public List<QuickTableCell> Cells;
         public const string TotalsLabel = "Totals:";

@@ -32,6 +32,9 @@ namespace Trading.Routing
 
         string[] GetRoutesShortNames();
 
+        /// <summary>The names of all routes (the full log's route filter lists them and takes each back by name).</summary>
+        IEnumerable<string> GetRouteNames();
+
         /// <summary>
         /// Ids of the trading routes whose quotes come from the quote route; a quote route no
         /// trading route names stands for itself.

@@ -169,6 +169,8 @@ namespace Trading.Routing
             return ((IRouteProvider)this).Routes.Select(r => r.Name).ToArray();
         }
 
+        public IEnumerable<string> GetRouteNames() => GetRoutesShortNames();
+
         public List<int> GetQuoteRouteIds(int quoteRouteId)
         {
             if (manager != null)

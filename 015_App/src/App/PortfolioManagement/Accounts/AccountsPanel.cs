@@ -6,6 +6,7 @@ using App.PortfolioManagement.AccountItems;
 using com.TalnoNor.Trading.cache;
 using QuickTableControls;
 using TableRow = QuickTableControls.TableRow;
+using GroupAccount = global::App.Portfolio.PortfolioSnapshot;
 
 namespace App.PortfolioManagement.Accounts
 {
@@ -16,6 +17,7 @@ namespace App.PortfolioManagement.Accounts
     {
         private Core2.AppContext app;
         private GroupAccount model;
+        private QuickTable accountsGrid;
         private System.ComponentModel.IContainer components;
 
         public AccountsPanel(Core2.AppContext app, GroupAccount model)

@@ -18,6 +18,11 @@ namespace LorbeVik.Cache.Instruments
         // type plus the flag), and the bundle kind its type filter sends with it: local keys, never stored.
         CFD = -4,
         Bundle = -5,
+        // The instrument-type carousel's groups with no kind of their own here (metals, energy, combinations of
+        // instruments): local keys like the ones above, never sent or stored.
+        Metal = -6,
+        Energy = -7,
+        Combination = -8,
         UNKNOWN = -1,
         GENERAL = 0,
         FOREX = 1,
@@ -38,5 +43,8 @@ namespace LorbeVik.Cache.Instruments
         CORPORATE = 16,
         FIXED_INCOME = 17,
         FUND = 18,
+        // The carousel's, the symbol lookup's and the chart's names of the forex and spread-bet kinds.
+        Currency = FOREX,
+        Spread = SPREADBET,
     }
 }

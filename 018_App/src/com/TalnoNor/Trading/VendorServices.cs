@@ -21,6 +21,7 @@ using Charting;
 using Charting2;
 using Connections;
 using Trading.History;
+using HistoryProvider = Trading.History.HistoryProvider;
 
 namespace com.TalnoNor.Trading
 {

@@ -16,6 +16,9 @@ namespace com.TalnoNor.Trading.AdvancedChartNamespace
         [Description("chart.tool.dotline")] DotLine = 4,
         [Description("chart.tool.forest")] Forest = 5,
         [Description("chart.tool.solid")] Solid = 6,
+        // A line-like type the bar snap leaves out with the dots and lines (no chart of this
+        // program draws it).
+        Spiral = 7,
 
         /// <summary>
         /// The numbering skips 7 and 8, so the explicit values must be kept as they are.

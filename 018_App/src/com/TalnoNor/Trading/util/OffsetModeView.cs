@@ -26,6 +26,8 @@ namespace com.TalnoNor.Trading.util
         FractionInTick = TicksFractionalForForex,
         DefaultAbs = TicksFractionalForForex,
         PiPs = Pips,
+        // The spread box's name of the fractional-tick mode (ticks entered to tenths).
+        Currency = TicksFractionalForForex,
         // The scalper trading-mode control's name of the tick mode (an offset in price steps).
         Step = Ticks,
         // The offset view of option instruments (their P/L in ticks is shown as a price, in points); a view of

@@ -93,6 +93,9 @@ namespace com.TalnoNor.Trading.util
 
         public static string formatDate(DateTime value) { return Utils.FormatDate(value); }
 
+        /// <summary>A date and time in the user's date-time format (the model overview's creation date column).</summary>
+        public static string FormatDateTimeFromMillis(DateTime value) { return value.ToString(Utils.getDateTimeFormat()); }
+
         /// <summary>The server's time in UTC (ServerUtcTime).</summary>
         public static DateTime GetUTCdatetime() { return Utils.ServerUtcTime; }
 

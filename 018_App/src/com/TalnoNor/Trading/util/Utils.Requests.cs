@@ -51,6 +51,8 @@ namespace com.TalnoNor.Trading.util
         public static int tif_Stop;
         public static DateTime months56_Stop;
         public static bool isMarginTrading;
+        /// <summary>The back tester's performance table's name of isMarginTrading.</summary>
+        public static bool EnableMargin => isMarginTrading;
         public static bool DefaultOvernightExecution;
         public static bool RoundAvgPrice;
         public static bool useStopLimitInsteadStop;

@@ -31,7 +31,11 @@ namespace com.TalnoNor.Trading.util
         public static Func<System.Drawing.Bitmap, System.Drawing.Bitmap> BitmapTransformer;
         public static Action<string> StringCallback;
         public static bool IsAutoSaveEnabled;
-        public static bool IsLoggingEnabled;
+        /// <summary>The risk plans offer product types other than General alone (set when the rules arrive): the
+        /// tables show their product type column and the confirmations read the product type.</summary>
+        public static bool ShowProductType;
+        /// <summary>The basket panel's name of ShowProductType.</summary>
+        public static bool ShowProductTypes => ShowProductType;
         public static InstrumentMode CurrentSession;
         public static int RetryCount;
         public static int RefreshIntervalSeconds;

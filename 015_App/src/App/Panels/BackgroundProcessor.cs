@@ -1,0 +1,30 @@
+using System;
+
+namespace App.Panels
+{
+	/// <summary>
+	/// Stand-in for the RSS panel's busy indicator: it keeps whether a forced feed load is under way (started
+	/// before the load, ended when the feeds have been shown); it draws nothing.
+	/// </summary>
+	public class BackgroundProcessor : IDisposable
+	{
+		private volatile bool busy;
+
+		/// <summary>A load has started.</summary>
+		public void __n854f4eb719cf08363f08bc6a()
+		{
+			busy = true;
+		}
+
+		/// <summary>The load has ended.</summary>
+		public void __n1d8fb5a5368068da009aa8bd()
+		{
+			busy = false;
+		}
+
+		public void Dispose()
+		{
+			busy = false;
+		}
+	}
+}

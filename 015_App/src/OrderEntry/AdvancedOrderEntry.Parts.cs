@@ -1,0 +1,39 @@
+namespace OrderEntry
+{
+	/// <summary>
+	/// The order entry's options, submit state and margin calculator, which its handlers update under
+	/// these names: the options hold the care flags and the skip switches; the submit state is shown
+	/// on the buy and sell side buttons; the margin calculator hands its recalculation to this
+	/// entry's own margin request (RequestRecalculation). The two are made on first use.
+	/// </summary>
+	public partial class AdvancedOrderEntry
+	{
+		private readonly OrderEntryOptions orderOptions = new OrderEntryOptions();
+
+		private OrderSubmitState submitState;
+
+		private OrderSubmitState submitPanel
+		{
+			get { return submitState ?? (submitState = new OrderSubmitState(() => buySideCheckBox, () => sellSideCheckBox)); }
+		}
+
+		// The entry's own state flags: the last quote gave no spread (noQuote); the parameters are being
+		// re-read for the account (IsProcessAccountProps) from a saved layout (customSaveLayoutLabel).
+		// checkTradingStatus (re-read the trading status when a quote has no prices), isAlgoOrder
+		// (an order handed out is an algo order) and forceFullUpdate (an order-type change rebuilds
+		// all defaults) are off: nothing in this entry switches them on.
+		private bool noQuote;
+		private bool IsProcessAccountProps;
+		private string customSaveLayoutLabel;
+		private bool checkTradingStatus;
+		private bool isAlgoOrder;
+		private bool forceFullUpdate;
+
+		private MarginRecalculation marginRecalculation;
+
+		private MarginRecalculation marginCalculator
+		{
+			get { return marginRecalculation ?? (marginRecalculation = new MarginRecalculation(() => RequestRecalculation(false))); }
+		}
+	}
+}

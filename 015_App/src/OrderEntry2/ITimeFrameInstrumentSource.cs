@@ -1,0 +1,11 @@
+namespace OrderEntry2
+{
+    /// <summary>
+    /// What a time-frame selector asks for the instrument whose time frames its popup offers (the
+    /// chart or panel it belongs to).
+    /// </summary>
+    public interface ITimeFrameInstrumentSource
+    {
+        Instrument GetInstrument();
+    }
+}

@@ -1,0 +1,20 @@
+namespace TalnoNor.Workspaces
+{
+    using TradePanel = App.Panels.ApplicationPanelBase;
+    using WorkspaceForm = RssManagement.WorkspaceForm;
+
+    public partial class Workspace
+    {
+        /// <summary>AddPanel under the hashed name the instrument details pop-up calls it by.</summary>
+        public void mmb(TradePanel panel, bool show, bool blotterPartPanel)
+        {
+            AddPanel(panel, show, blotterPartPanel);
+        }
+
+        /// <summary>The workspace's window (HostForm), the owner of the pop-up panels shown over it.</summary>
+        public WorkspaceForm mkr
+        {
+            get { return HostForm; }
+        }
+    }
+}

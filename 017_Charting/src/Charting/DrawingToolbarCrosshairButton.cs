@@ -1,0 +1,29 @@
+namespace Charting
+{
+    /// <summary>
+    /// Shows or hides the chart's cross-hair while a drawing is edited; checked while it is shown.
+    /// </summary>
+    class DrawingToolbarCrosshairButton : ToolbarButtonBase, IStateful
+    {
+        protected override string ImageKey { get { return "crosshair"; } }
+        protected override string TooltipKey { get { return "crosshair"; } }
+
+        public bool State
+        {
+            get
+            {
+                CrossHairRenderer crosshair = Toolbar?.m_advancedChart?.Crosshair;
+                return crosshair != null && crosshair.Visible;
+            }
+        }
+
+        public override void ProcessAction()
+        {
+            CrossHairRenderer crosshair = Toolbar?.m_advancedChart?.Crosshair;
+            if (crosshair == null)
+                return;
+            crosshair.Visible = !crosshair.Visible;
+            Toolbar.m_advancedChart.Invalidate();
+        }
+    }
+}

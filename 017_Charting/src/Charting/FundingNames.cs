@@ -1,0 +1,30 @@
+using com.TalnoNor.Trading.cache;
+
+namespace Charting
+{
+    /// <summary>
+    /// The funding figures the data box's Funding and Countdown rows show (dQEB.egEB is the
+    /// hashed name of the account's funding rate). The rate is the instrument's funding rate
+    /// marked up by the account's funding plan, in percent; in this program neither the level-1
+    /// data nor the accounts carry funding data (no message brings a rate, a plan or a settlement
+    /// time), so there is no rate (NaN) and no settlement text (null): both rows show "---".
+    /// </summary>
+    public static class dQEB
+    {
+        /// <summary>The account's funding rate for the instrument in percent, NaN when there is none.</summary>
+        public static double egEB(Account account, Trading.Orders.IInstrument instrument)
+        {
+            return double.NaN;
+        }
+    }
+
+    /// <summary>The level-1 data's next funding settlement as the data box reads it.</summary>
+    public static class Level1FundingNames
+    {
+        extension(Level1Calculator level1)
+        {
+            /// <summary>The text of the next funding settlement; null while the level-1 data has none.</summary>
+            public string StrNextFundingSettlement => null;
+        }
+    }
+}

@@ -1,0 +1,72 @@
+using System.Drawing;
+
+namespace Charting
+{
+    /// <summary>
+    /// Tells the watermark when its logo must be loaded again: when the instrument's logo address,
+    /// its description, the watermark's alpha or the window's size changed since the last
+    /// drawing. The logo is a square as high as the watermark's symbol text would be (a quarter of
+    /// the window's height, at most 141 px, and not wider than the window).
+    /// </summary>
+    public class LogoResolver
+    {
+        private string address;
+        private string description;
+        private int alpha = -1;
+        private Size windowSize;
+
+        /// <summary>The size the logo is loaded at.</summary>
+        public Size LogoSize { get; private set; }
+
+        /// <summary>Takes the current state; true when it differs from the last one (the logo is then loaded again).</summary>
+        public bool Update(string logoAddress, string instrumentDescription, int watermarkAlpha, Rectangle window)
+        {
+            if (logoAddress == address && instrumentDescription == description && watermarkAlpha == alpha && window.Size == windowSize)
+                return false;
+
+            address = logoAddress;
+            description = instrumentDescription;
+            alpha = watermarkAlpha;
+            windowSize = window.Size;
+            int side = System.Math.Min(System.Math.Min(141, window.Height / 4), window.Width);
+            LogoSize = side > 0 ? new Size(side, side) : Size.Empty;
+            return true;
+        }
+    }
+
+    /// <summary>
+    /// Loads an instrument's logo for the watermark: the logo file is downloaded from the
+    /// instrument's logo address into the logos folder when it is not there yet (as the
+    /// instrument image cache does) and drawn at the size asked through the program's image
+    /// loader (SVG or image file). Null when the instrument has no logo address, the size is
+    /// empty, or the file cannot be had.
+    /// </summary>
+    public static class LogoLoader
+    {
+        private static readonly LogoFiles.FileLogoProvider logosProvider = new LogoFiles.FileLogoProvider();
+
+        public static Image LoadLogo(Trading.Orders.IInstrument instrument, Size size)
+        {
+            if (instrument == null || string.IsNullOrEmpty(instrument.LogoAddress) || size.Width <= 0 || size.Height <= 0)
+                return null;
+
+            try
+            {
+                if (!LogoFiles.LogoFileHelper.HasLogo(logosProvider, instrument))
+                    LogoFiles.LogoFileHelper.RefreshLogo(logosProvider, instrument);
+
+                string path = LogoFiles.LogoFileHelper.GetLogoPath(logosProvider, instrument);
+                if (string.IsNullOrEmpty(path) || !System.IO.File.Exists(path))
+                    return null;
+
+                var loader = global::Charting.Localization2.ImageOrSvgLoader;
+                return loader != null ? loader(path, size) : null;
+            }
+            catch (System.Exception ex)
+            {
+                com.TalnoNor.Trading.util.Utils.LogError(ex);
+                return null;
+            }
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+
+namespace Indicators
+{
+    public partial class ScriptIndicator
+    {
+        /// <summary>The indicator has computed a step (its update on the current bar ran); the back tester resumes
+        /// its paused debugger on it.</summary>
+        public event EventHandler Updated;
+
+        public void AddUpdatedHandler(EventHandler handler) => Updated += handler;
+
+        public void RemoveUpdatedHandler(EventHandler handler) => Updated -= handler;
+
+        protected void RaiseUpdated() => Updated?.Invoke(this, EventArgs.Empty);
+    }
+}

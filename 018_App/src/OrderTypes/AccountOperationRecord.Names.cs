@@ -1,0 +1,68 @@
+using System;
+
+namespace OrderTypes
+{
+    /// <summary>
+    /// The names the operator's account-operation panel reads a pending operation by (a withdrawal, type 3, or a
+    /// transfer to another account, type 17): the request id, the account and the counter account, the asset of
+    /// the amount, the state (Status: 0 open, 1 in work, 2 done), the amount, and the cross price with the counter
+    /// amount it gives (LotMultiplier and Total, which the operator may edit before confirming).
+    /// </summary>
+    public partial class AccountOperationRecord
+    {
+        public string RequestId
+        {
+            get => Id;
+            set => Id = value;
+        }
+
+        public string AccountId
+        {
+            get => AccountCode;
+            set => AccountCode = value;
+        }
+
+        public string CounterAccountId
+        {
+            get => Text ?? "";
+            set => Text = value;
+        }
+
+        /// <summary>The asset of the amount (the record keeps it under InstrumentId).</summary>
+        public int AssetId
+        {
+            get => InstrumentId;
+            set => InstrumentId = value;
+        }
+
+        public int Mode
+        {
+            get => Status;
+            set => Status = value;
+        }
+
+        public double Amount
+        {
+            get => Quantity;
+            set => Quantity = value;
+        }
+
+        public double CrossPrice
+        {
+            get => LotMultiplier;
+            set => LotMultiplier = value;
+        }
+
+        public double CounterAmount
+        {
+            get => Total;
+            set => Total = value;
+        }
+
+        public DateTime OperationTime
+        {
+            get => Time;
+            set => Time = value;
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using com.TalnoNor.Trading.cache;
+using TradeHistory;
+
+namespace OrderTypes
+{
+    public partial class GroupOperation
+    {
+        /// <summary>
+        /// The linked (hedge) account of the member account this operation goes to, null when it has none: the
+        /// group order's confirmation is shown only for accounts without one.
+        /// </summary>
+        public Account hedgeAccGroupCache => TradeApplication.Instance.TradeManager.AccountsStore?.GetAccountByLogin(account)?.LinkedAccount;
+    }
+}
