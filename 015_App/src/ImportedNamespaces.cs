@@ -102,6 +102,7 @@ namespace FastTrading { }
 namespace FavoritesModel { }
 namespace Fees { }
 namespace Filtering { }
+namespace Filters { }
 namespace FixedIncomeLookups { }
 namespace FixedIncomeModel { }
 namespace FocusNavigation { }
@@ -281,6 +282,7 @@ namespace ScriptOutput { }
 namespace ScriptParameters { }
 namespace ScriptParams { }
 namespace ScriptPlatform { }
+namespace ScreenSettings { }
 namespace ScriptRuntime { }
 namespace Scripting { }
 namespace Scripts { }

@@ -173,6 +173,25 @@ public partial class AppContext2
 	}
 
 	/// <summary>The outline of the rectangle with the given corners rounded (the caller disposes it).</summary>
+	/// <summary>The rounded outline of a rectangle under the product cards' name for it (CreateRoundedPath).</summary>
+	public static System.Drawing.Drawing2D.GraphicsPath GetRoundedRectanglePath(System.Drawing.Rectangle rect, int radius, global::AppHost.TextAnchor corners, bool isFill) { return CreateRoundedPath(rect, radius, corners, isFill); }
+
+	/// <summary>A localized text of the program (its translation of the key).</summary>
+	public string GetString(string key) { return global::Charting.Localization2.Translate(key); }
+
+	/// <summary>
+	/// The application's one-second UI timer the status bars refresh on (one for all, started on
+	/// first use on the thread that asks for it).
+	/// </summary>
+	public System.Windows.Forms.Timer GetTimer()
+	{
+		if (uiTimer == null)
+			uiTimer = new System.Windows.Forms.Timer { Interval = 1000, Enabled = true };
+		return uiTimer;
+	}
+
+	private static System.Windows.Forms.Timer uiTimer;
+
 	public static System.Drawing.Drawing2D.GraphicsPath CreateRoundedPath(System.Drawing.Rectangle rect, int radius, global::AppHost.TextAnchor corners, bool isFill)
 	{
 		return global::AppHost.AppContext2.CreateRoundedPath(rect, radius, corners, isFill);

@@ -137,7 +137,7 @@ namespace AccountDetails
             quickTable.CurrentCellChanged += Table_CurrentCellChanged;
             quickTable.CellDoubleClick = 0;
             quickTable.CellSingleClick = false;
-            quickTable.dataSourceSortColumn = null;
+            quickTable.SortColumnIndex = -1;
         }
 
         public override void ThemeChanged()

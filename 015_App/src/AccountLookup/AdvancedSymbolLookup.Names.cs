@@ -7,6 +7,12 @@ namespace AccountLookup
     /// </summary>
     public partial class AdvancedSymbolLookup
     {
+        /// <summary>
+        /// Raised when the user opens the lookup's list (the drop-down strip is clicked), before the list shows, so
+        /// the owner can put the lookup's selection in step first (the option trader selects its current entry).
+        /// </summary>
+        public event ScreenEventHandler FilterRequested;
+
         /// <summary>SymbolChanged under the name the chart panel unwires it by (it wires the same handler to SymbolChanged).</summary>
         public event ScreenEventHandler SelectedItemsChange
         {

@@ -791,6 +791,7 @@ namespace AccountLookup
             // is 0 wide unless the control is hovered or focused.
             if (!DataProvider.IsReadOnly && e.X > Width - DropDownWidth)
             {
+                FilterRequested?.Invoke(this);
                 if (DropDownButtonClick != null)
                 {
                     DropDownButtonClick.Invoke();

@@ -396,6 +396,8 @@ namespace AccountLookup
         /// <summary>The command's icon and its highlighted icon under the toolbar editor's names (its tree shows a command with them).</summary>
         public Image Image { get { return defaultImage; } set { defaultImage = value; } }
         public Image SelectedImage { get { return hoverImage; } set { hoverImage = value; } }
+        /// <summary>The command has a picture to show beside its name in the toolbar editor (its icon is loaded).</summary>
+        public bool Preview { get { return Image != null; } }
         public Image ActiveImage { get { return activeImage; } set { activeImage = value; } }
         public Image MenuDefaultImage { get { return menuDefaultImage; } set { menuDefaultImage = value; } }
         public Image MenuHoverImage { get { return menuHoverImage; } set { menuHoverImage = value; } }

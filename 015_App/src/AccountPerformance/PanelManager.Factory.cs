@@ -17,6 +17,20 @@ namespace AccountPerformance
             HandleDragEnter(sender, e);
         }
 
+        /// <summary>
+        /// The chart's "copy to" commands: a level 2 panel (OnLevel2PanelRequested) or a time and sales panel
+        /// (OnNewTradesRequested) opened with the chart's symbol and account.
+        /// </summary>
+        public void CopyFromLevel2Panel(TradePanel sender)
+        {
+            OnLevel2PanelRequested(sender, System.EventArgs.Empty);
+        }
+
+        public void CopyFromTimesSalesPanel(TradePanel sender)
+        {
+            OnNewTradesRequested(sender, System.EventArgs.Empty);
+        }
+
         public BrowserPanel AddEmptyBrowserPanel(bool populate, bool show)
         {
             return CreateBrowserPanel(populate, show);

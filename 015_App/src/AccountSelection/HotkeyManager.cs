@@ -147,14 +147,14 @@ namespace AccountSelection
 			grid.AllowColumnResize = false;
 			// Column 6 holds SortIndex; it is hidden but used as the inner sort key so rows within
 			// a group keep the settings' order rather than alphabetical order.
-			grid.InnerSortColumnIndex = 6;
+			grid.SortColumnIndex = 6;
 			grid.AutoFitColumns = true;
 			grid.ShowRowLines = true;
 			grid.GroupCaptionFormatter = GetGroupCaption;
 			grid.GroupsExpandable = true;
 			grid.ContextToolStrip = new ChartActionToolStrip();
-			grid.UseDefaultMenu = false;
-			grid.HiddenColumns.Add(6);
+			grid.ShowColumnMenu = false;
+			grid.tableColumns[6].Hidden = true;
 			grid.tableColumns[2].CellAlignment = DataGridViewContentAlignment.MiddleCenter;
 			grid.AfterButtonItem += OnGridButtonClick;
 			grid.AfterEditItem += OnGridAfterEdit;
@@ -185,7 +185,7 @@ namespace AccountSelection
 				if (hotKeySettings.TryAssignHotKey(userActionItem.ActionPair.Action, value.ToString(), null))
 				{
 					userActionItem.ActionPair.Action.HotKey = value.ToString();
-					userActionItem.OwnerRow.Cells[3, true].Hidden = false;
+					userActionItem.OwnerRow.Cells[3, true].Disabled = false;
 				}
 			}
 			else
@@ -216,7 +216,7 @@ namespace AccountSelection
 						// Clearing does not raise SettingsChanged, unlike an edit through the
 						// hotkey cell.
 						userActionItem.ActionPair.Action.HotKey = null;
-						userActionItem.OwnerRow.Cells[3, true].Hidden = true;
+						userActionItem.OwnerRow.Cells[3, true].Disabled = true;
 						userActionItem.OwnerRow.RefreshColumns(userActionItem);
 					}
 					break;
@@ -256,10 +256,10 @@ namespace AccountSelection
 			// The tooltip needs the row item, its pair and its action; if any is missing, the
 			// hotkey cell gets a style with no tooltip.
 			if (row.Item != null && ((UserActionRow)row.Item).ActionPair != null && ((UserActionRow)row.Item).ActionPair.Action != null)
-				image.ToolTipText = ((UserActionRow)row.Item).ActionPair.Action.Description;
+				row.Cells[2, true].ToolTipText = ((UserActionRow)row.Item).ActionPair.Action.Description;
 
 			row.Cells[2, true].Style = image;
-			row.Cells[2, true].Hidden = false;
+			row.Cells[2, true].Disabled = false;
 			// Flags are set after the style is attached; this works only because the same
 			// CellStyle instance is shared with the cell.
 			image.Flags = 29;
@@ -314,22 +314,22 @@ namespace AccountSelection
 				grid.GetOrCreateRow(item);
 				InitRowImages(item.OwnerRow);
 
-				// The clear button is shown only when there is a hotkey to clear.
+				// The clear button works only when there is a hotkey to clear.
 				if (string.IsNullOrEmpty(item.ActionPair.Action.HotKey))
 				{
-					item.OwnerRow.Cells[3, true].Hidden = true;
+					item.OwnerRow.Cells[3, true].Disabled = true;
 				}
 				else
 				{
-					item.OwnerRow.Cells[3, true].Hidden = false;
+					item.OwnerRow.Cells[3, true].Disabled = false;
 				}
 
 				// Edit and remove buttons are set only for custom actions; built-in rows keep the
-				// hidden state their cells otherwise have.
+				// disabled state their cells otherwise have.
 				if (item.ActionPair.GroupKey == "#useraction#")
 				{
-					item.OwnerRow.Cells[4, true].Hidden = !item.ActionPair.Action.IsEditable;
-					item.OwnerRow.Cells[5, true].Hidden = false;
+					item.OwnerRow.Cells[4, true].Disabled = !item.ActionPair.Action.IsEditable;
+					item.OwnerRow.Cells[5, true].Disabled = false;
 				}
 			}
 
@@ -429,9 +429,9 @@ namespace AccountSelection
 			// its button icons until the next repaint.
 			InitRowImages(userActionItem.OwnerRow);
 
-			userActionItem.OwnerRow.Cells[2, true].Hidden = false;
-			userActionItem.OwnerRow.Cells[4, true].Hidden = !newUserAction.IsEditable;
-			userActionItem.OwnerRow.Cells[5, true].Hidden = false;
+			userActionItem.OwnerRow.Cells[2, true].Disabled = false;
+			userActionItem.OwnerRow.Cells[4, true].Disabled = !newUserAction.IsEditable;
+			userActionItem.OwnerRow.Cells[5, true].Disabled = false;
 
 			// The new row is scrolled to and made the only selection so the user sees where it was
 			// added.

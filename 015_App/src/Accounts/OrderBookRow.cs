@@ -13,6 +13,7 @@ using OrderExecutionHelper = OrderTypes.OrderStatusMapper;
 using InstrumentInfo = Trading.Orders.IInstrument;
 using ApplicationHost = Charting.UserSession;
 using InstrumentExpiration = com.TalnoNor.Trading.cache.Asset;
+using ProfitLossCalculator = Accounts.TradeSums;
 
 namespace Accounts
 {

@@ -5,6 +5,7 @@ using com.TalnoNor.Trading.cache.Comissions;
 using com.TalnoNor.Trading.util;
 using LorbeVik.Cache.Instruments;
 using AccountSelection;
+using Totals = Accounts;
 
 namespace Accounts
 {

@@ -313,8 +313,9 @@ namespace BuilderPanels
                     // The chart is removed from the runner's listener list so the runner no longer
                     // holds the disposed chart. Errors are ignored because PerformItems may not be
                     // a PropertyHelper.
-                    if (tbc != null && ((Indicators.ScriptIndicator)tbc).GetListeners().Contains(Chart))
-                        ((Indicators.ScriptIndicator)tbc).GetListeners().Remove(Chart);
+                    // (The script keeps the one chart it draws on, its MainChart.)
+                    if (tbc != null && ((Indicators.ScriptIndicator)tbc).MainChart == Chart)
+                        ((Indicators.ScriptIndicator)tbc).MainChart = null;
                 }
                 catch
                 {
@@ -642,7 +643,7 @@ namespace BuilderPanels
                 // UseCount rises with every add, so the next add of this module creates a copy.
                 sea.UseCount++;
 
-                ind.UsingContext = Indicators.UsageContext.Backtesting;
+                ind.UsingContext = Indicators.ScriptContextKind.Backtesting; // the script's context: the back tester's copy
                 loadedIndicators.Add(ind);
                 bool result = true;
 

@@ -11,7 +11,5 @@ namespace BuilderPanels
         private ToolStripMenuItem viewOnChartMenuItem;
         private object rowsLock;
         private bool isTslMode;
-        /// <summary>How the panel is shown (inside the builder: internal).</summary>
-        private App.Panels.ApplicationPanelBase.PanelViewMode CurVisible;
     }
 }

@@ -26,6 +26,12 @@ namespace ControlLayout
             set { _showNextTimeCheckBox.Visible = value; }
         }
 
+        /// <summary>
+        /// Where the "show next time" box goes; the timeout question sets false: the box stays at its place beside
+        /// the buttons, the one place the message box lays it out.
+        /// </summary>
+        public bool CheckboxPosition { get; set; }
+
         /// <summary>The buttons' tooltips (OK, Cancel, the third button; an empty one is left as it is).</summary>
         public void SetOkButtonDescriptors(string okDescription, string cancelDescription, string thirdDescription)
         {

@@ -28,6 +28,7 @@ namespace ControlLayout
     using Dispatching;
     using FastTrading;
     using Forms2;
+    using ClientSession = TerminalCore.ApplicationContext;
     using RenderingTools;
     using TerminalCore;
     using LorbeVik.Cache.Instruments;

@@ -117,20 +117,9 @@ namespace Core2
             set { quantity = (double)value; }
         }
 
-        public double? Commission => commission;
-
-        public double? TrailingPercent => trailingPercent;
-
-        public object OrderGroup => orderGroup;
-
-        public DateTime? ExpirationDate => expirationDate;
-
-        public double LastPrice => lastPrice;
-
         public int PriceType => priceType;
 
         public double? DealPrice => dealPrice;
 
-        public object TradeState => tradeState;
     }
 }

@@ -88,6 +88,32 @@ namespace Core2
             return StartThread(callback, state);
         }
 
+        /// <summary>A load its caller keeps and may abort: the work on a thread of its own (the account performance panel's reload).</summary>
+        public static Thread StartNew(WaitCallback callback, object state = null)
+        {
+            return StartThread(callback, state);
+        }
+
+        /// <summary>
+        /// WaitUntil under the hashed name the strategy runner waits by (at most tries checks, interval milliseconds
+        /// apart); with processMessages the window messages are handled between the checks (the runner passes false).
+        /// </summary>
+        public static bool __n4f1e5ba3df22d5bd943b58ca(int tries, int interval, bool processMessages, Func<bool> condition)
+        {
+            if (!processMessages)
+            {
+                return WaitUntil(tries, interval, condition);
+            }
+            for (int i = 0; i < tries; i++)
+            {
+                if (condition())
+                    return true;
+                System.Windows.Forms.Application.DoEvents();
+                Thread.Sleep(interval);
+            }
+            return condition();
+        }
+
         /// <summary>Checks the condition every interval milliseconds, at most tries times; true once it holds.</summary>
         public static bool WaitUntil(int tries, int interval, Func<bool> condition)
         {

@@ -24,6 +24,8 @@ namespace FormActivation
         AlwaysEdit,
         // More panels of a type are open than the server allows: the panel shows no data.
         Throttled,
+        // The option pricing's paper-trading panel showing its net view (the option table styled by its net column).
+        Net,
         // A panel the user may open shows its content (Ready); one he may not, the not-allowed
         // text (Disabled).
         Enabled = Ready,

@@ -20,6 +20,8 @@ namespace GradationScale
     using ChartSettings = Heatmap2.HeatmapSettings;
     // The back buffer's registry and copy helpers, as in the instrument trees (the bare name is also a namespace).
     using JalleTor = Core2.ChartHostRegistry;
+    // A cell of the colour scale.
+    using TimeInterval = GradationScale.ColorScaleInterval;
 
     [ScreenName("GradationScaleControl")]
     class GradationScaleControl : Control, ILocalizable, IThemeAware, CellBase, ICommandHandler<HeatMapGradationScaleExecutorCommand>, IChartQuantityHost

@@ -202,7 +202,7 @@ namespace OrderEntry
             // not on the group itself. That is why the ValueChanged handler is attached to
             // GetNumericField() rather than to positionSizingRiskNumeric.
             this.positionSizingRiskNumeric.GetNumericField().TradingNumeric = (bool)true;
-            this.positionSizingRiskNumeric.GetNumericField().LostFocusAction = Controls2.LostFocusAction.SMALLEST_INCREMENT;
+            this.positionSizingRiskNumeric.GetNumericField().LostFocusAction = AdvancedControls.HitArea.Correct; // on leaving: rounded to the increment
             this.positionSizingRiskNumeric.GetNumericField().ValueChanged += new EventHandler(this.OnRiskAmountChanged);
             // Clicks on the calculation-type part of the group go through the group's own
             // registration method, separate from the value-change hook above.

@@ -18,6 +18,7 @@ using com.TalnoNor.Trading.controls;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.util;
 using App.Shared;
+using MarginCalculationMode = Core2.MarginCalcMode;
 using OrderParams = OrderTypes.OrderTypeBase;
 
 namespace OrderEntry

@@ -19,6 +19,8 @@ using App.Shared;
 using Control = System.Windows.Forms.Control;
 using Utils = com.TalnoNor.Trading.util.Utils;
 using QuoteActionHandler = App.Alerts.QuoteMessageHandler;
+// The quote handler's symbol: the entry's selected instrument (SelectedSymbol).
+using TradableSymbol = Trading.Orders.IInstrument;
 
 namespace OrderEntry
 {

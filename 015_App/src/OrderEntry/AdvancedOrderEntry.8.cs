@@ -250,7 +250,7 @@ namespace OrderEntry
 			{
 				marginCalculator.Parameters.Lots = StopLossValue;
 			}
-			AdvancedNumeric.SetNumericValue(lotAmountInput.NumericControl, StopLossValue);
+			AdvancedNumeric.SetNumericValue(lotAmountInput.InnerNumeric, StopLossValue);
 			UpdateDependentParams(null);
 			if (SelectedSymbol != null)
 			{
@@ -269,7 +269,7 @@ namespace OrderEntry
 		}
       private void OnLotAmountChanged(object sender, EventArgs e)
 		{
-			double num = lotAmountInput.GetValue();
+			double num = (double)lotAmountInput.GetValue();
 			// When the account is not tradable, the input is divided by the instrument lot size
 			// before it is stored. For example, 500 with LotSize 100 stores 5. TakeProfitValue
 			// keeps the undivided 500.

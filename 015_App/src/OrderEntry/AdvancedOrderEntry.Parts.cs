@@ -29,6 +29,11 @@ namespace OrderEntry
 		private bool isAlgoOrder;
 		private bool forceFullUpdate;
 
+		// The two-tone separator strip the wider layouts draw under the disclosed-quantity row; this
+		// entry's layout keeps it hidden (UpdateControls) and themes it with the window's separator
+		// colours.
+		private readonly BorderedPanel separatingPanel = new BorderedPanel();
+
 		private MarginRecalculation marginRecalculation;
 
 		private MarginRecalculation marginCalculator

@@ -64,7 +64,7 @@ namespace OrderEntry
 
         /// <summary>True if the care order comment should be shown</summary>
         protected virtual bool IsCareCommentVisible =>
-            advancedOrderType != null && advancedOrderType.GetPlannedRisk() == 10077
+            advancedOrderType != null && advancedOrderType.OrderTypeId == 10077
                 && SelectedSymbol != null && SelectedSymbol.IsCommentEnabled;
         
         /// <summary>Left control panel width</summary>

@@ -13,7 +13,7 @@ using AccountsGroupItem = OrderTypes.MamAccountSettings;
 
 namespace OrderEntry2
 {
-    public class MamAccountItem : TableItemBase, ITableItem2.ITableItem, IDisposable, IItemFormatter
+    public partial class MamAccountItem : TableItemBase, ITableItem2.ITableItem, IDisposable, IItemFormatter
 
     {
         private const int ColumnActive = 0;

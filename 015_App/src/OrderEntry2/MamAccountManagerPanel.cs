@@ -18,6 +18,7 @@ using TableRow = QuickTableControls.TableRow;
 using AccountGroup = OrderTypes.AccountGroup;
 using Condition2 = OrderTypes.Condition;
 using MarginParameters = Core2.MarginParameters;
+using static Core2.MarginCalculations;
 namespace OrderEntry2
 {
 	public class MamAccountManagerPanel : UserControl, IThemeChanged

@@ -7,6 +7,8 @@ using AccountGroupManager = OrderTypes.AccountGroupManager;
 // The message box's first-focused button (Default: the box's own choice).
 using FocusedButton = OrderEntry2.MessageBoxOptions;
 using AccountsGroupItem = OrderTypes.MamAccountSettings;
+// The header strips of the manager's account table and order entry: the bordered panel of the controls.
+using AdvancedHeaderPanel = AdvancedControls.AdvancedPanel;
 namespace OrderEntry2
 {
     using InstrumentCache = App.DataSource.InstrumentCache;

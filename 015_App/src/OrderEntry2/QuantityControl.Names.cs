@@ -115,6 +115,45 @@ namespace OrderEntry2
 		/// <summary>Whether an amount is entered (a quantity above zero).</summary>
 		public bool HasValue => Quantity > 0;
 
+		/// <summary>The amount's values changed (the same notification as ValueChanged: the amount box's change).</summary>
+		public event EventHandler DataValuesChanged
+		{
+			add { InputValidated += value; }
+			remove { InputValidated -= value; }
+		}
+
+		/// <summary>The quantity type (lots, units, cash) changed (TypeChanged), under the order entry's name for it.</summary>
+		public event System.Action OrderTypeChanged
+		{
+			add { TypeChanged += value; }
+			remove { TypeChanged -= value; }
+		}
+
+		/// <summary>
+		/// The quantity is worked out by the position-size calculator from the risk (IsCalculatorEnabled), as the
+		/// order entry asks to tint the figures it came from and switches the risk sizing on or off.
+		/// </summary>
+		public bool IsCalculatedSize => IsCalculatorEnabled;
+
+		public bool IsRiskEnabled
+		{
+			get { return IsCalculatorEnabled; }
+			set { IsCalculatorEnabled = value; }
+		}
+
+		/// <summary>Whether the amount can be typed (the amount box is enabled), as the order entry switches it on.</summary>
+		public bool IsQuantityEnabled
+		{
+			get { return amountNumeric.Enabled; }
+			set { amountNumeric.Enabled = value; }
+		}
+
+		/// <summary>Lays the control's parts out again after the entry changed its quantity style.</summary>
+		public void RefreshLayout()
+		{
+			PerformLayout();
+		}
+
 		/// <summary>The decimal places the amount is shown with, under the MAM order entry's name (it keeps it for the lot-range check).</summary>
 		public int InputMode => DecimalPlaces;
 

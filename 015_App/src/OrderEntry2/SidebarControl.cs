@@ -175,7 +175,7 @@ namespace OrderEntry2 {
         }
 
         case SidebarButtonType.ALERTS: {
-          AlertCards.AlertsManagerPanel.ShowDocked(() => Uncheck(alertsButton), button, bounds, w);
+          global::App.Alerts.AlertsManagerScreen.ShowDocked(() => Uncheck(alertsButton), button, bounds, w);
           break;
         }
 

@@ -111,12 +111,12 @@ namespace OrderSupport
                 if (account.hedgeAccGroupCache == null)
                 {
                     DialogResult result;
-                    // The modal dialog is marshalled to the main UI thread when called from
-                    // another thread, since WinForms windows must be shown on the thread that owns
-                    // them.
-                    if (UiHelper.MainInvokeControl != null && UiHelper.MainInvokeControl.InvokeRequired)
+                    // The modal dialog is marshalled to the main UI thread (the control the main form
+                    // registers as the UI thread's) when called from another thread, since WinForms
+                    // windows must be shown on the thread that owns them.
+                    if (Bindings2.ComboBoxHelper.UiThreadControl != null && Bindings2.ComboBoxHelper.UiThreadControl.InvokeRequired)
                     {
-                        result = (DialogResult)UiHelper.MainInvokeControl.Invoke(new Func<DialogResult>(answerForm.ShowDialog));
+                        result = (DialogResult)Bindings2.ComboBoxHelper.UiThreadControl.Invoke(new Func<DialogResult>(answerForm.ShowDialog));
                     }
                     else
                     {

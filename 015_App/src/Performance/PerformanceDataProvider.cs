@@ -44,6 +44,15 @@ namespace Performance
             get { return performItems; }
         }
 
+        /// <summary>
+        /// The accounts' data the figures are taken over, which the statistics strip gets with the items: none for a
+        /// strategy's items (they carry their account); the back-test context's provider hands its accounts.
+        /// </summary>
+        public virtual object AccountDataProvider
+        {
+            get { return null; }
+        }
+
         public double[] DrawdownStats
         {
             get { return drawdowns; }

@@ -31,6 +31,11 @@ namespace Performance
         /// <summary>The accounts reported on (null: all accounts).</summary>
         public List<Account> Accounts { get; set; }
 
+        public override object AccountDataProvider
+        {
+            get { return Accounts; }
+        }
+
         /// <summary>The asset the figures are shown in (the panel's asset box).</summary>
         public Utils.ComboItem SelectedAsset { get; set; }
 

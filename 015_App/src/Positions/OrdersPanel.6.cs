@@ -28,6 +28,7 @@ using OrderExecutor = Indicators.OrderExecutor;
 using ActiveTradeManager = Charting.ActiveTradeManager;
 using Condition2 = OrderTypes.Condition;
 using OrderSide = App.Alerts.OffsetType;
+using Orderbook = Trading.Orders.IInstrument;
 namespace Positions
 {
 	[ScreenName("OrdersPanel")]

@@ -27,6 +27,7 @@ using CloseCallback = Connections.ResultCallback;
 using CloseRequest = Connections.OrderResult;
 using ApplicationHost = Charting.UserSession;
 using OrderComparer = TradeHistory.OrderComparer;
+using SltpSelection = OrderEntry.QuickSlTpParams;
 namespace Positions
 {
     [ScreenName("OrdersPanel")]

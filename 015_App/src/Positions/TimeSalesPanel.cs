@@ -31,6 +31,7 @@ using TableRow = QuickTableControls.TableRow;
 using AdvancedStyle = com.TalnoNor.Trading.controls.AdvancedStyle;
 using ColumnDefinition = QuickTableControls.QuickTableColumn;
 using VolumeProfileData = Charting3.CashFilter;
+using InstrumentSortType = SymbolOptions.SymbolOptions2;
 namespace Positions
 {
     using InstrumentCache = App.DataSource.InstrumentCache;

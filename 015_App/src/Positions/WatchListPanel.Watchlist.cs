@@ -35,6 +35,7 @@ using TableRow = QuickTableControls.TableRow;
 using GroupRow = QuickTableControls.GroupRow;
 
 using ColumnKind = WatchlistColumns.ColumnKind;
+using InstrumentSortType = SymbolOptions.SymbolOptions2;
 
 namespace Positions
 {

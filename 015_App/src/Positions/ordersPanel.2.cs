@@ -363,7 +363,7 @@ namespace Positions
             }
 			// A disabled menu has its items cleared, so stale quick SL/TP entries are never shown.
 			if (dropDownMenu.Enabled)
-            	OrderActionService.BuildQuickSlTpMenu(dropDownMenu, new OrderActionCallback(changeValue), PlacedFrom.ORDERS_PANEL_CONTEXT_MENU, visibleInTableOrders);
+            	OrderActionService.BuildQuickSlTpMenu(dropDownMenu, new OrderActionCallback(populate), PlacedFrom.ORDERS_PANEL_CONTEXT_MENU, visibleInTableOrders);
             else dropDownMenu.DropDownItems.Clear();
         }
         public override void ReInitialize()

@@ -104,10 +104,12 @@ namespace ProjectWizard
             // The images are assigned from right to left in one chain, so all three boxes share
             // the same Bitmap instance.
             this.customColumnPictureBox.Image = this.indicatorPictureBox.Image =  this.tradingSystemPictureBox.Image=this.infoIconDefault;
-            this.propertiesPanel.BorderColor.SetColor(Color.Black);
-            this.propertiesPanel.HeaderColor.SetColor(Color.Black);
-            this.propertiesPanel.FooterColor.SetColor(Color.Black);
-            this.propertiesPanel.BackgroundColor.SetColor(Color.Black);
+            // The panel's frame, header and footer lines and background (AdvancedPanel: Border's four sides, the top and
+            // bottom border lines, BackColor).
+            this.propertiesPanel.Border.SetColor(Color.Black);
+            this.propertiesPanel.TopBorder.SetColor(Color.Black);
+            this.propertiesPanel.BottomBorder.SetColor(Color.Black);
+            this.propertiesPanel.BackColor = Color.Black;
         }
 
         public void ApplyLocalizedTexts()

@@ -48,6 +48,18 @@ namespace QuickTableControls
             set { showColumnMenu = value; }
         }
 
+        /// <summary>
+        /// Makes the given row the hovered one (the table draws hover where the mouse location falls), or no row
+        /// when null - the consensus panel clears it after it has rebuilt its rows.
+        /// </summary>
+        public void SetHoveredRow(TableRow row)
+        {
+            mouseLocation = row != null
+                ? new System.Drawing.Point(row.Bounds.X + row.Bounds.Width / 2, row.Bounds.Y + row.Bounds.Height / 2)
+                : new System.Drawing.Point(-1, -1);
+            RequestRepaint();
+        }
+
         /// <summary>Turns a group's key into its group row's text (= GroupTextProvider), under the hotkeys page's name.</summary>
         public System.Func<string, string> GroupCaptionFormatter
         {
@@ -320,6 +332,13 @@ namespace QuickTableControls
         }
 
         public CellBorderStyle2 CellBorderStyle
+        {
+            get { return borderStyle; }
+            set { borderStyle = value; }
+        }
+
+        /// <summary>The lines drawn between the cells (= CellBorderStyle; the news table sets 0, none).</summary>
+        public CellBorderStyle2 BorderType
         {
             get { return borderStyle; }
             set { borderStyle = value; }

@@ -211,6 +211,13 @@ namespace QuickTableControls
             set { Style = value; }
         }
 
+        /// <summary>A check box cell's state: its value (a check box cell holds a bool, which a click inverts).</summary>
+        public bool Checked
+        {
+            get { return Value is bool isChecked && isChecked; }
+            set { Value = value; }
+        }
+
         /// <summary>The cell's style (its image button) under the debug visualizer's name for it.</summary>
         public CellStyle SubItemImage
         {

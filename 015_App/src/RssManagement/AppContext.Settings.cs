@@ -44,6 +44,12 @@ namespace RssManagement
 			return GetSettings();
 		}
 
+		/// <summary>The same session settings, as the heat map reads and stores the user's watch lists in them.</summary>
+		public global::Session.SessionSettings UserDataLists()
+		{
+			return GetSettings();
+		}
+
 		/// <summary>
 		/// The logged-in user's session (its data cache, rights and settings), one more of the names the context
 		/// gives it (AccountData, Session ...).

@@ -15,6 +15,10 @@ namespace Scalper
         private ScalperScale.PriceScale scale;
         private double anchorPrice;
         private Trading.Orders.IInstrument instrument;
+        // The account whose view of the instrument's day the line takes its last price from (null: the
+        // instrument's own), and the day information last read for it.
+        private com.TalnoNor.Trading.cache.Account sessionDay;
+        private Trading.Orders.InstrumentQuoteState3 dayInfo;
         private int priceSource;
         private int indicatorNumber;
         private List<PricePoint> pricePoints;

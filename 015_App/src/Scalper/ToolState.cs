@@ -14,6 +14,8 @@ namespace Scalper
 		Active_ButtonEnable,
 		Active_ButtonDisable,
 		Idle = Normal,
-		MouseOver = Hover
+		MouseOver = Hover,
+		// The SL / TP cells call the tool's active (clicked) state Selected.
+		Selected = Active
 	}
 }

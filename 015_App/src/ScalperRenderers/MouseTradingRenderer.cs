@@ -19,7 +19,6 @@ using VisualTradingAction = ChartStyles.VisualTradingAction;
 using AccountChangedHandler = TradeHistory.PositionEventHandler;
 using PositionChangedHandler = TradeHistory.OrderUpdateHandler;
 using PopUpType = Scalper.PopupSortType;
-using OrderQueryMode = TradeHistory.OrderQueryMode;
 using DataEventHandler = TradeHistory.OrderEventHandler;
 using AccountFilter = TradeHistory.AccountFilter;
 
@@ -683,7 +682,7 @@ namespace ScalperRenderers
             toolIdToToolCollection.Clear();
             toolIdToPriceCollection.Clear();
             FlushPendingTools( true );
-            foreach( Order order in Core2.AppContext.AppSession().AccountData.GetTradingCache().GetOrders( model.Instrument, model.Account, null, false, OrderQueryMode.Active ) )
+            foreach( Order order in Core2.AppContext.AppSession().AccountData.GetTradingCache().GetOrders( model.Instrument, model.Account, null, false, TradeHistory.OrderQueryMode.Active ) )
             {
                 if( AppTitles.ActiveOrderStatuses.Contains( order.GetOrderType() ) )
                     PlaceOrderTool( order, null );
@@ -697,7 +696,7 @@ namespace ScalperRenderers
 
         public void RebuildTools()
         {
-            foreach( Order order in Core2.AppContext.AppSession().AccountData.GetTradingCache().GetOrders( model.Instrument, model.Account, null, false, OrderQueryMode.Active ) )
+            foreach( Order order in Core2.AppContext.AppSession().AccountData.GetTradingCache().GetOrders( model.Instrument, model.Account, null, false, TradeHistory.OrderQueryMode.Active ) )
             {
                 BaseTradingTool orderBaseTool;
                 if( AppTitles.ActiveOrderStatuses.Contains( order.GetOrderType() ) && scalperRenderer.toolIdToToolCollection.TryGetValue( order.GetId(), out orderBaseTool ) )

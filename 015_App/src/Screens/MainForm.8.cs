@@ -25,6 +25,7 @@ using LorbeVik.Cache.Instruments;
 using RoundingSetting = Charting.CheckedValue;
 using ExpiryValue = Charting.OrderExpiry;
 using MouseWheelAction = ChartStyles.WheelZoomMode;
+using OrderActionService = Positions.OrderActionService;
 
 namespace Screens
 {

@@ -421,6 +421,15 @@ namespace Screens
             }
         }
 
+        /// <summary>
+        /// A character typed in a panel that sits in a window of its own (the panels forward it): it goes through
+        /// the same last-keys check as a key typed in the main window (the console opens on "*settings#").
+        /// </summary>
+        public void ProcessKeyPress(char keyChar)
+        {
+            OnKeyPress(new KeyPressEventArgs(keyChar));
+        }
+
         protected override bool NeedOneClickActivation()
         {
             if (captionPanel != null)

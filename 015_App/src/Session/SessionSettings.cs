@@ -13,6 +13,20 @@ namespace Session
 		{
 		}
 
+		/// <summary>
+		/// Quantities are shown in lots (IsQuantityInLots), under the names the deal ticket and the cancel
+		/// confirmation ask it by: when it is off, a quantity in lots is shown times the lot size (3 lots of 100: 300).
+		/// </summary>
+		public bool IsDCQ()
+		{
+			return IsQuantityInLots;
+		}
+
+		public bool __n2e956e9cfed586ad4f1a10a1()
+		{
+			return IsQuantityInLots;
+		}
+
 		/// <summary>The user's RSS sources, as the RSS panels read them.</summary>
 		public RssManagement.RssSourceList __nb114205cc8c35d47aedcd293()
 		{
@@ -69,6 +83,18 @@ namespace Session
 		public void SaveFavorite(string name, List<InstrumentItem> instruments)
 		{
 			this.Client?.AppendFavoritesList(name, instruments);
+		}
+
+		/// <summary>The user's favourites lists (GetFavorites), by name, as the heat map's "add to watch list" reads them.</summary>
+		public LorbeVik.Cache.Instruments.FavoritesList FavoriteLists()
+		{
+			return GetFavorites();
+		}
+
+		/// <summary>SaveFavorite under the heat map's name.</summary>
+		public void AddFavorite(string name, List<InstrumentItem> instruments)
+		{
+			SaveFavorite(name, instruments);
 		}
 	}
 }

@@ -6,6 +6,8 @@ namespace StepModels
     /// </summary>
     public class ProgressStep
     {
+        private string name;
+
         public int Index { get; private set; }
 
         public string NameKey { get; private set; }
@@ -19,7 +21,13 @@ namespace StepModels
         /// <summary>The step's name in the current language.</summary>
         public string GetStepName()
         {
-            return global::Localization.Localizer.GetString(NameKey);
+            return name ?? (name = global::Localization.Localizer.GetString(NameKey));
+        }
+
+        /// <summary>The language changed: the name is read again in the new one.</summary>
+        public void Localize()
+        {
+            name = global::Localization.Localizer.GetString(NameKey);
         }
     }
 }

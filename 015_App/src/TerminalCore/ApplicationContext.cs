@@ -13,5 +13,21 @@ namespace TerminalCore
 		{
 			return Charting.AppContext.Instance;
 		}
+
+		/// <summary>
+		/// The terminal is trading: the user's session is logged in and connected (the settings checks show the
+		/// configuration error otherwise).
+		/// </summary>
+		public static bool IsTrading()
+		{
+			global::Charting.UserSession session = global::Charting.UserSession.Current;
+			return session != null && session.IsConnected;
+		}
+
+		/// <summary>The same state under the name the session-configuration check asks it by (the client session runs).</summary>
+		public static bool IsRunning()
+		{
+			return IsTrading();
+		}
 	}
 }

@@ -166,7 +166,7 @@ namespace TradingIdeas2
         private void ConfirmAndPlaceOrder(string title, string action, ref bool showNext)
         {
             SlTpHolder slTp = CalculateSlTp();
-            string text = IdeaMessageBuilder.BuildConfirmation(TradingIdea, action, slTp, SelectedAccount);
+            string text = global::TradingIdeas.SignalUtils.BuildConfirmationText(TradingIdea, action, slTp.ToTriggerState(), SelectedAccount);
             string localizedTitle = Localizer.GetString(title);
             // The confirmation text is built before this point, so it still shows unchecked legs.
             // Only the request sent on has them cleared to NaN.

@@ -29,6 +29,9 @@ namespace TradingIdeas2
   using TradingIdeaInfo = global::TradingIdeas.TradingSignal;
   using TradingStrategy = global::TradingIdeas.TradingIdea;
   using EventKind = OrderTypes.QuoteField2;
+  // The workspace hold the card takes while it changes its layout (AllowRedraw: the background refresh of the panels'
+  // items waits meanwhile); the bare name is panels' unrelated totals form.
+  using TotalPanel = TalnoNor.Workspaces.WorkspaceManager;
   using Items;
   using ICollapsibleItem = Collapsible.ICollapsible;
   using IItemListControl = Collapsible.IHeightCoordinator;

@@ -95,6 +95,36 @@ namespace WebView2Extensions
             return context.GetContentAsync();
         }
 
+        // The sign-documents screen's names: the validation event, the page as the user left it (what it saves per
+        // document), and the text colour.
+        public event Action<bool> ValidationStateChanged
+        {
+            add { ValidationChanged += value; }
+            remove { ValidationChanged -= value; }
+        }
+
+        public Task<string> GetUserDataAsync()
+        {
+            return GetPageContentAsync();
+        }
+
+        public Color ForegroundColor
+        {
+            get => TextColor;
+            set => TextColor = value;
+        }
+
+        /// <summary>
+        /// Readies a page just navigated to: gives it the bridge's background and text colours and attaches the
+        /// validation to its inputs again (a new page has neither).
+        /// </summary>
+        public async Task SetThemeAsync()
+        {
+            await browser.ExecuteScriptAsync("document.body.style.backgroundColor=\"" + ColorTranslator.ToHtml(_backgroundColor) + "\"");
+            await browser.ExecuteScriptAsync("document.body.style.color=\"" + ColorTranslator.ToHtml(_foreColor) + "\"");
+            await ReattachAllAsync();
+        }
+
         public void Dispose()
         {
             Dispose(disposing: true);

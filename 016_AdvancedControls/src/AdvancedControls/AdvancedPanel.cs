@@ -41,6 +41,8 @@ namespace AdvancedControls {
 		// bordered panel draws it); the bottom side the one below.
 		public BorderSide Separator => TopBorder;
 		public BorderSide TopSeparator => TopBorder;
+		/// <summary>The MAM manager's name of the side facing its account table (the order-entry strip docked right of it).</summary>
+		public BorderSide BorderDescription => LeftBorder;
 		public BorderSide BottomSeparator => BottomBorder;
 
 		/// <summary>
@@ -77,6 +79,12 @@ namespace AdvancedControls {
 			public Color Color2 { get => InnerColor; set => InnerColor = value; }
 			public Color BottomColor { get => InnerColor; set => InnerColor = value; }
 			public Color BorderColor { get => OuterColor; set => OuterColor = value; }
+			// The option chain's, the product catalogue's and the MAM manager's names: the side shown, its (outer)
+			// colour set, and the colour as a property.
+			public bool __n08068ad98770b287471f0e69 { get => Visible; set => Visible = value; }
+			public void __n5af0f2a8e480de977ad8b5f6(Color color) => SetColor(color);
+			public Color __nfc1d8b21400e86e10f31e64b { get => OuterColor; set => OuterColor = value; }
+			public void SetOuterColor(Color color) => OuterColor = color;
 		}
 
 		protected StringFormat textFormat;

@@ -10,7 +10,7 @@ namespace AdvancedControls
 	/// scroll bars docked on the right and bottom.
 	/// </summary>
 	[ComponentName("AdvancedScrollablePanel")]
-	public class AdvancedScrollablePanel : AdvancedPanel
+	public partial class AdvancedScrollablePanel : AdvancedPanel
 	{
 		private TextBoxScrollBar verticalBar;
 		private AdvancedHorisontalScrollbar horizontalBar;

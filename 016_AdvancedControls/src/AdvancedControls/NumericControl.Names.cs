@@ -274,5 +274,47 @@ namespace AdvancedControls
 
 		/// <summary>Whether an invalid value shows the error tip (on unless cleared).</summary>
 		public void SetHasErrorTooltip(bool hasErrorTooltip) => InnerNumeric.HasErrorTooltip = hasErrorTooltip;
+
+		/// <summary>The order entries' names: the up/down buttons shown (= ShowControlButtons); the box reporting a value out
+		/// of its range or step (its error tip, = SetHasErrorTooltip); the quantity's point value the value is rounded to
+		/// (= RoundToValue) and its change step (= Increment); the arrows' step (= ArrowIncrement).</summary>
+		public void SetShowSpinButtons(bool show) => ShowControlButtons = show;
+
+		public void SetValidationEnabled(bool enabled) => SetHasErrorTooltip(enabled);
+
+		public void SetPointStep(decimal step) => RoundToValue = step;
+
+		public void SetChangeStep(decimal step) => Increment = step;
+
+		public decimal DeltaArrowLayout
+		{
+			get => ArrowIncrement;
+			set => ArrowIncrement = value;
+		}
+
+		private decimal defaultValue;
+		private bool resetOnDoubleClick;
+
+		/// <summary>The value a double-click on the box puts back (when SetResetOnDoubleClick is on).</summary>
+		public void SetDefaultValue(decimal value) => defaultValue = value;
+
+		public decimal GetDefaultValue() => defaultValue;
+
+		/// <summary>A double-click on the box resets its value to the default one (SetDefaultValue).</summary>
+		public void SetResetOnDoubleClick(bool reset)
+		{
+			if (reset == resetOnDoubleClick || InnerNumeric == null)
+				return;
+			resetOnDoubleClick = reset;
+			if (reset)
+				InnerNumeric.DoubleClick += ResetToDefaultValue;
+			else
+				InnerNumeric.DoubleClick -= ResetToDefaultValue;
+		}
+
+		private void ResetToDefaultValue(object sender, EventArgs e)
+		{
+			Value = Math.Min(Maximum, Math.Max(Minimum, defaultValue));
+		}
 	}
 }

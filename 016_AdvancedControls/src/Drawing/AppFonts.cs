@@ -302,6 +302,8 @@ namespace Drawing
 
 		// A message box's text and a numeric box's text: plain text and input controls.
 		public Font GetContentFont() => GetTextFont();
+		/// <summary>The tutorial and step screens' text font (the default font).</summary>
+		public Font GetTutorialFont() => DefaultFont;
 
 		public Font GetNumericFont() => GetControlFont();
 

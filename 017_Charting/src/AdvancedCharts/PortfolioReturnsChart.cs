@@ -16,6 +16,8 @@ using com.TalnoNor.Trading.util;
 using Instruments;
 using CashItem = Charting3.ChartHost;
 using BarItem = Charting3.BaseInterval;
+// The return of one asset at a date (what the asset returns renderer draws).
+using InstrumentInfo = Charting.AssetReturnPoint;
 
 namespace AdvancedCharts
 {

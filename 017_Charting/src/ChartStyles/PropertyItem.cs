@@ -54,6 +54,17 @@ namespace ChartStyles
         {
         }
 
+        /// <summary>
+        /// Adds a hidden setting of that name (no value) to the persisted list when it has none, so
+        /// the key is saved and restored with the others (the back tester adds "HistoryType").
+        /// </summary>
+        public static void AddKey(ArrayList properties, string key)
+        {
+            if (properties == null || string.IsNullOrEmpty(key) || Find(properties, key) != null)
+                return;
+            properties.Add(new PropertyItem(key, null, 0, "property.hidden"));
+        }
+
         #region Finding a setting in a list
 
         /// <summary>
@@ -223,6 +234,26 @@ namespace ChartStyles
         /// </summary>
         public int Order { get { return SortIndex; } set { SortIndex = value; } }
         public int SortOrder { get { return SortIndex; } set { SortIndex = value; } }
+
+        /// <summary>
+        /// What the order entries and panels keep with a setting: whether the user may configure it
+        /// (true unless a parameter is taken over from another order type), the order parameter's
+        /// descriptor they attach to it (also named SideData), whether it excludes the settings it
+        /// depends on when checked (the depth panel's colour-the-whole-row pairs), and whether the
+        /// settings form shows it to end users and lets them browse it.
+        /// </summary>
+        public bool IsConfigurable { get; set; } = true;
+        public object Descriptor { get; set; }
+        public object SideData { get { return Descriptor; } set { Descriptor = value; } }
+        public bool IsMutuallyExclusive { get; set; }
+        public bool ShowInEndUserMode { get; set; }
+        public bool ControlIsBrowsable { get; set; }
+        /// <summary>What an order entry keeps with a saved parameter besides its value (carried over when the saved parameters are restored).</summary>
+        public object CustomState { get; set; }
+        public object CustomData { get; set; }
+        /// <summary>The text the settings form shows for the value instead of the value itself (empty: nothing).</summary>
+        public string DisplayValue { get; set; }
+        public void SetDisplayValue(string text) { DisplayValue = text; }
         public int sort { get { return SortIndex; } set { SortIndex = value; } }
         public int sortKey { get { return SortIndex; } set { SortIndex = value; } }
         public int order { get { return SortIndex; } set { SortIndex = value; } }

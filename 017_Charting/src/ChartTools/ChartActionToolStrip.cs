@@ -16,6 +16,31 @@ namespace ChartTools
             ShowItemToolTips = true;
         }
 
+        /// <summary>
+        /// The tables' names: the menu is offered while IsShown (it does not open otherwise), its
+        /// owners add their items in Shown as it opens, and ResetItems drops the items so the next
+        /// opening fills it anew.
+        /// </summary>
+        public bool IsShown { get; set; } = true;
+
+        public event EventHandler Shown;
+
+        public void ResetItems()
+        {
+            Items.Clear();
+        }
+
+        protected override void OnOpening(System.ComponentModel.CancelEventArgs e)
+        {
+            if (!IsShown)
+            {
+                e.Cancel = true;
+                return;
+            }
+            Shown?.Invoke(this, EventArgs.Empty);
+            base.OnOpening(e);
+        }
+
         public void AddPrepareHandler(EventHandler handler)
         {
             prepare += handler;

@@ -177,6 +177,41 @@ namespace Charting
         /// scale layout of the chart, measured again for the table when it draws (the settings and
         /// instrument handed in are the chart's main series', which the layout measures with).
         /// </summary>
+        /// <summary>
+        /// The back tester's names: ClearData drops the bars of the main series (a restarted run),
+        /// Reset removes the indicators and/or the drawings before a run, Options holds whether
+        /// the chart follows the back tester's selected instrument, InteractionMode marks a chart
+        /// that only shows (a replay), TradeMarkers the trade the trades list selected.
+        /// </summary>
+        public void ClearData()
+        {
+            this.CurrentCashItem?.ResetData();
+            this.RequestRedraw();
+        }
+
+        public void Reset(bool removeIndicators, bool removeDrawings)
+        {
+            if (removeIndicators)
+                this.RemoveAllIndicators(true, false);
+            if (removeDrawings && this.Layout != null)
+                foreach (ChartWindow window in this.Layout.Windows)
+                    window.ToolManager?.RemoveAllTools();
+            this.RequestRedraw();
+        }
+
+        public ChartOptions Options { get; } = new ChartOptions();
+
+        public ChartInput.InteractionMode InteractionMode { get; set; } = ChartInput.InteractionMode.Normal;
+
+        public ChartTradeMarkers TradeMarkers { get; } = new ChartTradeMarkers();
+
+        /// <summary>
+        /// A read-only panel's switches (Trading Central's chart): the handler of the chart's
+        /// external requests (none when set null) and the chart's data store options.
+        /// </summary>
+        public object ExternalHandler { get; set; }
+        public ChartDataOptions DataManager { get; } = new ChartDataOptions();
+
         public LayoutInfo TableLayout { get; private set; }
 
         /// <summary>
@@ -188,6 +223,9 @@ namespace Charting
 
         /// <summary>The last-price marker of the main window (the add-alert button shows while it does).</summary>
         public LastPriceIndicator priceIndicatorParams => this.MainWindow2?.FindRendererOfType<LastPriceIndicator>();
+        /// <summary>The last-price label under the idea card's name for it, and the chart's info panel (its data box).</summary>
+        public LastPriceIndicator PriceLabel => this.priceIndicatorParams;
+        public DataBoxWindow GetChartInfoPanel() { return this.ChartSession; }
 
         public void UpdateChartStartDataInfo(CashItemSettings settings, System.Drawing.Graphics gr, Trading.Orders.IInstrument instrument)
         {

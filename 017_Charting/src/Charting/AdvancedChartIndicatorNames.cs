@@ -5,18 +5,6 @@ using LorbeVik.Cache.Instruments;
 namespace Charting
 {
     /// <summary>
-    /// Whether the chart takes an indicator: a script indicator that has run to its end (the
-    /// completed phase) does not run again, so it is not added; any other is.
-    /// </summary>
-    public static class IndicatorValidator
-    {
-        public static bool CanAdd(ScriptIndicator indicator)
-        {
-            return indicator != null && indicator.Phase != ScriptPhase.Completed;
-        }
-    }
-
-    /// <summary>
     /// The chart's indicator handling reads these of the script and vector indicators, the
     /// application context and the session:
     /// - ResolveDescription: the instrument's description as the context's instrument cache

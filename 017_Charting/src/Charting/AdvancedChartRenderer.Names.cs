@@ -16,6 +16,9 @@ namespace Charting
             set { drawingType = value; }
         }
 
+        /// <summary>The series the renderer draws, as the chart's main series (the asset returns renderer's name).</summary>
+        public ChartSeries2 MainSeries => Series as ChartSeries2;
+
         /// <summary>The font of the market-profile letters (the chart's zoom steps are measured with it).</summary>
         public Font LabelFont => profileFont;
 

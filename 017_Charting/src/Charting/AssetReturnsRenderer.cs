@@ -12,6 +12,8 @@ using com.TalnoNor.Trading.util;
 using ChartStyles;
 using AppHost;
 using Rendering;
+// The return of one asset at a date (the renderer's series: the asset and its return).
+using InstrumentInfo = Charting.AssetReturnPoint;
 
 namespace Charting
 {

@@ -128,6 +128,8 @@ namespace Charting
             /// The renderer's names for the level sets: the largest values, the imbalance levels
             /// where buyers or sellers are strong and the neutral ones, the largest on both sides.
             /// </summary>
+            /// <summary>The price levels of the study with their values (the bar selection reads the levels' range).</summary>
+            public Dictionary<double, double> Levels => Values;
             public HashSet<double> MaxPrices => MaxLevels;
             public HashSet<double> StrongBuyPrices => GreenLevels;
             public HashSet<double> StrongSellPrices => RedLevels;

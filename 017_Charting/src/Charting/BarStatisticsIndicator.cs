@@ -15,8 +15,8 @@ using DataProcessor = global::Charting.ChartActionProcessor;
 using TextFormats = Localization.TextFormats;
 // The statistics read the volume format and sizes of the series' instrument (the field tableSettings).
 using TableSettings = Trading.Orders.IInstrument;
-// The chart's history services (HistoryProvider, CashCalculator) are in the chart's namespace.
-using TimeIntervalUtils = global::Charting;
+// The chart's cluster history services (HistoryProvider, CashCalculator).
+using TimeIntervalUtils = global::Charting.ClusterHistoryServices;
 
 namespace Charting
 {

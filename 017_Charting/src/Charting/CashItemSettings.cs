@@ -267,6 +267,12 @@ namespace Charting
         public bool fag => RulerEnabled;
         /// <summary>The overlays' scales are tied to this series' scale (handed to the overlays' windows; off unless set).</summary>
         public bool InterdependentAxisMode { get; set; }
+        /// <summary>
+        /// The back tester sets it around its series of instrument / time frame / range changes so
+        /// the chart takes them as one; held with the settings (the chart reloads on the changes
+        /// themselves).
+        /// </summary>
+        public bool SuspendRefresh { get; set; }
 
         /// <summary>
         /// Bars without data are shown (the chart model's setting).
@@ -285,6 +291,10 @@ namespace Charting
         /// the imbalance filters. Null when the chart shows no clusters.
         /// </summary>
         public ClusterAnalysis VolumeOptions => Model?.CurrentSelection?.Mode as ClusterAnalysis;
+        /// <summary>The instrument's tick (point size) in price, 0 without an instrument.</summary>
+        public double TickSize => Instrument != null ? Instrument.PointSize : 0d;
+        /// <summary>The Renko box in price: the brick size (ticks) of the chart's Renko time frame times the tick; 0 for other charts.</summary>
+        public double BoxSize => (Model?.CurrentSelection?.Mode is Charting3.RenkoSettings renko) ? renko.BrickSize * TickSize : 0d;
         public ClusterAnalysis CurrentProfileSettings => VolumeOptions;
 
         public double PriceStep { get; set; }

@@ -50,6 +50,12 @@ namespace Charting
         /// </summary>
         public object Payload = null;
 
+        /// <summary>
+        /// The action's shortcut keys, shown beside its menu item (none unless the processor
+        /// gives the action one).
+        /// </summary>
+        public System.Windows.Forms.Keys Shortcut = System.Windows.Forms.Keys.None;
+
         #region Fields
 
         public bool Enabled { get { return IsEnabled; } set { IsEnabled = value; } }

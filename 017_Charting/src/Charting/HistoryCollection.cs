@@ -13,14 +13,14 @@ namespace Charting
         private static readonly ConditionalWeakTable<DataCache2, HistoryCollection> collections = new ConditionalWeakTable<DataCache2, HistoryCollection>();
 
         private readonly DataCache2 dataCache;
-        private readonly HistoryProvider provider;
-        private readonly CashCalculator calculator;
+        private readonly ClusterHistoryServices.HistoryProvider provider;
+        private readonly ClusterHistoryServices.CashCalculator calculator;
 
         private HistoryCollection(DataCache2 dataCache)
         {
             this.dataCache = dataCache;
-            provider = new HistoryProvider(dataCache);
-            calculator = new CashCalculator(provider);
+            provider = new ClusterHistoryServices.HistoryProvider(dataCache);
+            calculator = new ClusterHistoryServices.CashCalculator(provider);
         }
 
         public static HistoryCollection Of(DataCache2 dataCache)
@@ -30,17 +30,8 @@ namespace Charting
 
         public App.DataSource.InstrumentCache GetCatalog() { return dataCache.Instruments; }
 
-        public HistoryProvider GetProvider() { return provider; }
+        public ClusterHistoryServices.HistoryProvider GetProvider() { return provider; }
 
-        public CashCalculator GetCashCalculator() { return calculator; }
-    }
-
-    public static class DataCache2HistoryNames
-    {
-        extension(DataCache2 d)
-        {
-            public HistoryCollection GetHistory() { return HistoryCollection.Of(d); }
-            public HistoryCollection GetCollection() { return HistoryCollection.Of(d); }
-        }
+        public ClusterHistoryServices.CashCalculator GetCashCalculator() { return calculator; }
     }
 }

@@ -32,24 +32,4 @@ namespace Charting
         public ValueConverter SecondaryPriceComponent => ScaleConverter;
         public ValueConverter ThreeLinesBreakComponent => ScaleConverter;
     }
-
-    /// <summary>
-    /// The value formats of a series (SeriesValueFormat.PriceType; the bar snap's switch): the
-    /// prices as they are, through the scale's converter, the line-break chart's values.
-    /// </summary>
-    public enum SeriesPriceFormat
-    {
-        Main = 0,
-        Secondary = 1,
-        ThreeLinesBreak = 2,
-    }
-
-    public static class ValueConverterCashNames
-    {
-        /// <summary>A bar's price as the value the window maps (the converter's ToScale).</summary>
-        public static double GetConvertedCashValue(this ValueConverter converter, double price)
-        {
-            return converter.ToScale(price);
-        }
-    }
 }

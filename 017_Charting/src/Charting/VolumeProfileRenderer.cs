@@ -13,8 +13,8 @@ using com.TalnoNor.Trading.util;
 using DataProcessor = Charting.ChartActionProcessor;
 // The window's value/screen conversion the profile measures its bars with (window.Scale).
 using ChartScale = Charting.ICoordinateMapper;
-// The chart's history services (HistoryProvider, CashCalculator) are in the chart's namespace.
-using TimeIntervalUtils = global::Charting;
+// The chart's cluster history services (HistoryProvider, CashCalculator).
+using TimeIntervalUtils = global::Charting.ClusterHistoryServices;
 
 namespace Charting
 {

@@ -19,7 +19,7 @@ using BarData = Charting.BarInfo;
 using VolumeBin = Charting.VolumeBreakdown;
 // The cluster history of the period-by-period profile is the data cache's history provider; the
 // bars it reads are the bar store's (IBarCollection).
-using ClusterProvider = Charting.HistoryProvider;
+using ClusterProvider = Charting.ClusterHistoryServices.HistoryProvider;
 using ClusterHistory = Charting3.IBarCollection;
 
 namespace Charting

@@ -3,7 +3,7 @@ namespace Accounts
     /// <summary>
     /// One named balance line within an omnibus account.
     /// </summary>
-    public class AccountBalance
+    public partial class AccountBalance
     {
         public string Name;
         public string Login;

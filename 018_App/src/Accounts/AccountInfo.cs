@@ -3,7 +3,7 @@ using System.Linq;
 
 namespace Accounts
 {
-    public class AccountInfo
+    public partial class AccountInfo
     {
         public string Id;
         public string Name;

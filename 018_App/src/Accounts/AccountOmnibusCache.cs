@@ -140,6 +140,21 @@ namespace Accounts
 
         public List<AccountInfo> GetOmnibusAccounts() => GetAccountInfos();
 
+        /// <summary>
+        /// The omnibus account the blotter's selection names: by its name (the account the lookup shows), else by
+        /// its id (the "all" selection passes the ids); null when none is known.
+        /// </summary>
+        public AccountInfo FindOmnibusAccount(string nameOrId)
+        {
+            if (string.IsNullOrEmpty(nameOrId))
+                return null;
+            var byName = FindByName(nameOrId);
+            if (byName != null)
+                return byName;
+            accounts.TryGetValue(nameOrId, out var byId);
+            return byId;
+        }
+
         // The omnibus blotter's names of the change notification.
         public void AddUpdateListener(System.Action listener) { DataChanged += listener; }
 

@@ -28,6 +28,9 @@ namespace Algorithms
 
         public int MarketId => InstrumentGroupId;
 
+        /// <summary>The instrument, as the consensus rows draw its DisplayName (= Instrument).</summary>
+        public IInstrument Name => InstrumentRef;
+
         public IInstrument Instrument
         {
             get { return InstrumentRef; }

@@ -176,6 +176,7 @@ namespace Charting
 		public bool IsFunctionRestricted(string name) { return !this.IsFunctionAllowed(name); }
 		/// <summary>The rule for the account (for the user's rule when account is null).</summary>
 		public bool CheckAction(string name, Account account) { return this.IsFunctionAllowed(name, account); }
+		public bool IsAllowedAction(string name, Account account) { return this.IsFunctionAllowed(name, account); }
 		/// <summary>The user may trade (the FUNCTION_TRADING rule).</summary>
 		public bool IsTradingAllowed() { return this.IsFunctionAllowed("FUNCTION_TRADING"); }
 		/// <summary>A rule for another user: allowed when one of his accounts has it (Rules.isAllowedForUser).</summary>

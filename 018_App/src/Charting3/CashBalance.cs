@@ -735,7 +735,7 @@ namespace Charting3
         }
     }
 
-    public class SpreadBook : IQuoteListener
+    public partial class SpreadBook : IQuoteListener
     {
         private InstrumentDescription m_InstrumentDescription = null;
         private IInstrument m_instrument = null;

@@ -12,7 +12,7 @@ namespace Charting3
     /// sorted caches, their dirty flags and the price and fill calculations built on the sorted
     /// order.
     /// </summary>
-    public abstract class QuoteCacheBase
+    public abstract partial class QuoteCacheBase
     {
         protected QuoteItem lastRemovedItem;
         protected ScaleMode queueDirection;

@@ -46,7 +46,7 @@ namespace EntitlementSubscriptions
     /// <summary>
     /// The class to hold the information for the Entitlement Request
     /// </summary>
-    public class EntitlementRequest
+    public partial class EntitlementRequest
     {
         /// <summary>
         /// The accessor for the Entitlement Product ID

@@ -14,7 +14,7 @@ namespace OrderTypes
     /// created, renamed or removed. Group names are matched exactly, and the lookups strip
     /// surrounding brackets first.
     /// </summary>
-    public class AccountGroupManager
+    public partial class AccountGroupManager
     {
         readonly TradingDataManager dataManager;
         readonly List<AccountGroup> groups;

@@ -97,6 +97,34 @@ namespace OrderTypes
 
         public string ErrorText;
 
+        public string GetLogin() => AccountLogin;
+
+        /// <summary>The member's own warning the manager shows under its table: the error text while the check failed.</summary>
+        public string WarningText => HasError ? ErrorText : null;
+
+        /// <summary>Clears what the manager worked out for the member (quantity, margins, funds, check result) before the
+        /// group's settings are loaded again.</summary>
+        public void Reset()
+        {
+            quantity = 0;
+            MarginRequirement = 0;
+            MarginReleased = 0;
+            MaintenanceMargin = 0;
+            ImpactOnPortfolio = 0;
+            AfterTradeFunds = 0;
+            HasError = false;
+            ErrorText = null;
+        }
+
+        /// <summary>The member is left out of the group's orders (the MAM confirmation's "exclude" button).</summary>
+        public bool IsExcluded { get; set; }
+
+        public bool Excluded
+        {
+            get => IsExcluded;
+            set => IsExcluded = value;
+        }
+
         public void AddChangedListener(EventHandler listener) => Changed += listener;
 
         public void RemoveChangedListener(EventHandler listener) => Changed -= listener;

@@ -31,6 +31,8 @@ namespace OrderTypes
 		Disconnect = Field4,
 		// The terminal's own downloads (an idea's attachment).
 		FileDownload = Field4,
+		// The terminal's own browser panel.
+		BROWSER = Field4,
 		HIGH = Field5,
 		Alert = Field5,
 		Alerts = Field5,

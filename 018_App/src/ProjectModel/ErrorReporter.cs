@@ -22,7 +22,7 @@ namespace ProjectModel
     /// <summary>
     /// Исполняемый проект скрипта: данные, входные параметры, сегменты кода и интерпретатор байт-кода
     /// </summary>
-    public class ErrorReporter : MarshalByRefObject, IScriptContext, IDisposable, IScriptPropertyAccess, ICloneable
+    public partial class ErrorReporter : MarshalByRefObject, IScriptContext, IDisposable, IScriptPropertyAccess, ICloneable
     {
         #region Constants
 

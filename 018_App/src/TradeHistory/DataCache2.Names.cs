@@ -106,6 +106,11 @@ namespace TradeHistory
 		public App.Alerts.QuoteController QuoteSource { get { return quoteController; } }
 		/// <summary>The connection's quote cache (the quote controller as a QuoteCache, as PortfolioInstrument reads it); null for another controller.</summary>
 		public QuoteCache ReturnQuoteCache() { return quoteController as QuoteCache; }
+		/// <summary>The connection's level-2 books (its one book, the quote cache, id 0); null without a quote cache.</summary>
+		public BookSource GetBookSource() { QuoteCache book = ReturnQuoteCache(); return book == null ? null : new BookSource(book); }
+		public int GetSelectedBookId() { return 0; }
+		/// <summary>The dividends calendar's source: the connection's dividends query (NotificationCache).</summary>
+		public App.Requests.DividendsQuery GetCalendarCache() { return NotificationCache; }
 
 		public DataCache2 GetUsers() { return this; }
 		public DataCache2 GetUserManager() { return this; }

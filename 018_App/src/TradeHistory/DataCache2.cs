@@ -2495,6 +2495,7 @@ namespace TradeHistory
 			}
 			value.Update(this, message);
 			RiskPlanUpdated?.Invoke();
+			RiskPlanChanged?.Invoke(value);
 		}
 
 		private void ApplySwapPlan(SwapPlanMessage message)

@@ -7,5 +7,11 @@ namespace TradeHistory
 		{
 			return FormatNumber(f);
 		}
+
+		/// <summary>A volume as a whole number with group separators (= FormatLong).</summary>
+		public string FormatVolume(long volume) => FormatLong(volume);
+
+		/// <summary>A price as a plain number (no instrument to take the precision from): = FormatNumber.</summary>
+		public string FormatPrice(double price) => FormatNumber(price);
 	}
 }

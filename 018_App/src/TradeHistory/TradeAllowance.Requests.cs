@@ -72,5 +72,12 @@ namespace TradeHistory
         {
             return CheckOrdersExecuteAtMarket(orders);
         }
+
+        /// <summary>The orders panel's double-click / modify check of one order (= CheckOrderModify); the flags tell the
+        /// check's origin (several orders at once, the buy/sell buttons, a one-click trade) and change nothing in it.</summary>
+        public static TradeAccessResult ValidateOrderBook(OrderTypes.ProtectiveOrder order, bool isMultipleValidation, bool isValidationFromBuySell, bool isSimpleTrade)
+        {
+            return CheckOrderModify(order);
+        }
     }
 }

@@ -34,6 +34,9 @@ using WeekDayEntry = IpoCalendar.IPOItem;
 using CalendarSelectionType = IpoCalendar.CalendarViewMode;
 using InstrumentsCache = App.DataSource.InstrumentCache;
 using ThemeRenderer = Core2.MenuRenderer;
+using DividendsManagementCache = App.Requests.DividendsQuery;
+using DividendsResponse = App.Requests.DividendsResult;
+using DividendsItem = App.Calendar.DividendCalendarEntry;
 
 namespace App.DividendsCalendar
 {

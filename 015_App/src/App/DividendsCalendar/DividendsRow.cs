@@ -9,6 +9,7 @@ using System.Linq;
 using System.Text;
 using nAoB;
 using InstrumentsCache = App.DataSource.InstrumentCache;
+using DividendsItem = App.Calendar.DividendCalendarEntry;
 
 namespace App.DividendsCalendar
 {
@@ -40,7 +41,7 @@ namespace App.DividendsCalendar
                     Row.Visible = value;
             }
         }
-        public DividendsRow(InstrumentsCache instrumentsCache, __n162bae62d219b375fa2ecb22.DividendsItem dividendsItem, Core2.SessionSettings sessionSettings) : base(sessionSettings)
+        public DividendsRow(InstrumentsCache instrumentsCache, DividendsItem dividendsItem, Core2.SessionSettings sessionSettings) : base(sessionSettings)
         {
             // Ids count up from zero per process run and are never reused, even after a row is
             // disposed.
@@ -88,16 +89,16 @@ namespace App.DividendsCalendar
                 return null;
             // Several instruments can share a tradable id; only the one on the row's own exchange
             // is taken, or null if none matches.
-            return cache.GetInstrumentsByTradableId(item.__ned7deebb4254a3a96c71c510().ToString()).FirstOrDefault(instrument => { return instrument.TradingExchange == item.__n3aa31afa320c1cc17aba6b32(); });
+            return cache.GetInstrumentsByTradableId(item.Identifier.ToString()).FirstOrDefault(instrument => { return instrument.TradingExchange == item.Remarks; });
         }
 
         private InstrumentsCache cache;
-        private __n162bae62d219b375fa2ecb22.DividendsItem item;
+        private DividendsItem item;
         private bool disposed;
 
         private bool MatchesTradingExchange(GAIB instrument)
         {
-            return instrument.TradingExchange == item.__n3aa31afa320c1cc17aba6b32();
+            return instrument.TradingExchange == item.Remarks;
         }
         private static readonly ColumnParams[] columns = new ColumnParams[]
         {
@@ -146,16 +147,16 @@ namespace App.DividendsCalendar
                     {
                         // The label is built from two item values, while getValue returns only the
                         // first, which is what the numeric sort uses.
-                        return __n162bae62d219b375fa2ecb22.DividendsItem.__nd21a10d62a71a052bf160d64(
-                            item.__n2f8dacb0ce92d9fac07219d6(), item.__n99d8b076ac532a489fea21ac());
+                        return DividendsItem.FormatAmount(
+                            item.Amount, item.Currency);
                     }
 
                 case 9:
                     {
                         // Taxation is nullable; a missing value shows as N/A rather than an empty
                         // cell.
-                        if (item.__n77ad520d99d8c1c5acf6b5f6().HasValue)
-                            return item.__n77ad520d99d8c1c5acf6b5f6().Value.ToString();
+                        if (item.Rate.HasValue)
+                            return item.Rate.Value.ToString();
                         return Resources.Localizer.GetString("general.N_A");
                     }
 
@@ -172,34 +173,34 @@ namespace App.DividendsCalendar
             switch (column)
             {
                 case 0:
-                    return item.__nfe9b6ee940572e7d23660aec();
+                    return item.Symbol;
 
                 case 1:
-                    return item.__ne49ac7bbf00e27f96791468f();
+                    return item.CompanyName;
 
                 case 2:
-                    return item.__n3aa31afa320c1cc17aba6b32();
+                    return item.Remarks;
 
                 case 3:
-                    return item.__nf9d0f5b03364a5f75a27b062();
+                    return item.AnnouncementDate;
 
                 case 4:
-                    return item.__nc5b6b7a9f9a74978bdffd434();
+                    return item.DeclarationDate;
 
                 case 5:
-                    return item.__n5f556f9fee67faeb610a0649();
+                    return item.ExDate;
 
                 case 6:
-                    return item.__ncfe5c7595d6eeaface162502();
+                    return item.RecordDate;
 
                 case 7:
-                    return item.__n0fbf2836ecdf66f18f58d1b5();
+                    return item.PaymentDate;
 
                 case 8:
-                    return item.__n2f8dacb0ce92d9fac07219d6();
+                    return item.Amount;
 
                 case 9:
-                    return item.__n77ad520d99d8c1c5acf6b5f6();
+                    return item.Rate;
 
                 default:
                     return null;
@@ -212,15 +213,15 @@ namespace App.DividendsCalendar
         /// </summary>
         public bool MatchesFilter(List<string> allowedExchanges, DividendsDayType dividendsDayType, DayOfWeek? dayOfWeek)
         {
-            bool res = allowedExchanges.Contains(item.__n3aa31afa320c1cc17aba6b32());
+            bool res = allowedExchanges.Contains(item.Remarks);
             // Record date has no case here, so it falls to the default arm like any unmatched
             // type.
             var date = dividendsDayType switch
             {
-                DividendsDayType.Announcement => item.__nf9d0f5b03364a5f75a27b062(),
-                DividendsDayType.Declaration => item.__nc5b6b7a9f9a74978bdffd434(),
-                DividendsDayType.Ex => item.__n5f556f9fee67faeb610a0649(),
-                DividendsDayType.Payment => item.__n0fbf2836ecdf66f18f58d1b5(),
+                DividendsDayType.Announcement => item.AnnouncementDate,
+                DividendsDayType.Declaration => item.DeclarationDate,
+                DividendsDayType.Ex => item.ExDate,
+                DividendsDayType.Payment => item.PaymentDate,
                 _ => default
             };
             // For an unmatched type the date is DateTime's default (a Monday), so only a Monday

@@ -2331,7 +2331,7 @@ namespace App.Panels {
 
         protected override void ShowExportScreen(object sender, System.EventArgs e)      
         {
-            ExportHandler.ShowExport(ExportMode.Export, PositionStore, VisName, this, MainForm.Instance, !Localizer.IsEmpty("panel.menu.Print") && AllowPrintMenuPoint);
+            App.MutualClosing.ExportHelper.ShowExportDialog(App.MutualClosing.ExportStructureType.csv, PositionStore, VisName, this, MainForm.Instance, !Localizer.IsEmpty("panel.menu.Print") && AllowPrintMenuPoint);
         }
 
         public override bool CanClose()

@@ -11,6 +11,8 @@ namespace App.Panels
     using com.TalnoNor.Trading.util;
     using com.TalnoNor.Trading.cash;
     using Charting = global::Charting;
+    // The indicator the hotkeys and the panel add is the script indicator (as the builder's files name it).
+    using PropertyHelper = Indicators.ScriptIndicator;
 
     [Controls2.ScreenName("AdvancedChartPanel")]
     internal partial class AdvancedChartPanel2 : ApplicationPanelBase, Resources.IHotkeyReceiver, Resources.VisualTradingController, IPanelLinking, Events.IEventListener<Charting.ChartEvent>, App.Shared.ICommandHandler<com.TalnoNor.Trading.controls.ChartsExecutorTarget>, IChartQuantityHost

@@ -88,6 +88,14 @@ namespace App.Panels
 
         /// <summary>The tool strip over the chart (the symbol and account lookups, the style and tool buttons).</summary>
         private global::Positions.ButtonPanel toolStrip;
+        /// <summary>
+        /// The panel's tool strips and toolbar under the back tester's names (it aligns the strips
+        /// left and pads the toolbar): the panel has one strip, so the main and the extra strip
+        /// are the same; the toolbar is the base's.
+        /// </summary>
+        protected global::Positions.ButtonPanel MainToolStrip => toolStrip;
+        protected global::Positions.ButtonPanel ExtraToolStrip => toolStrip;
+        protected Control ToolbarPanel => toolBar;
         private Panel panel1;
         /// <summary>The panel that fills the chart panel (jbInit makes it as panel1; the layout piece puts the tool strip container in it).</summary>
         private Panel panel { get { return panel1; } set { panel1 = value; } }

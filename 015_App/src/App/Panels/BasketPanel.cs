@@ -628,7 +628,7 @@ namespace App.Panels
             // One-contract mode: each selected quantity becomes total × base quantity. For
             // example, a total of 3 and a base of 2 give 6. No lot limits or rounding are applied
             // in this branch.
-            if (panel != null && panel.Mode == MinimalAmount.OneContract)
+            if (panel != null && panel.Mode == RecalcMode.UnitArg)
             {
                 try
                 {

@@ -18,5 +18,11 @@ namespace App.Panels
         {
             ShowShortcutKeys = show;
         }
+
+        /// <summary>The item's shortcut keys (none clears them).</summary>
+        public void SetShortcut(Keys keys)
+        {
+            ShortcutKeys = keys;
+        }
     }
 }

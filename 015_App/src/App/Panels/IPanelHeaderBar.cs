@@ -6,5 +6,8 @@ namespace App.Panels
     public interface IPanelHeaderBar
     {
         Control LinkControl { get; }
+
+        /// <summary>The bar's own controls (a panel adds its extra header controls, e.g. a symbol box, to them).</summary>
+        Control.ControlCollection CustomControls { get; }
     }
 }

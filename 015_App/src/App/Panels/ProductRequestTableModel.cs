@@ -9,6 +9,7 @@ using Entitlements;
 using Resources;
 
 using EntitlementProductRequestStatus = EntitlementSubscriptions.ProductRequestStatus;
+using EntitlementProductRequestResponse = EntitlementSubscriptions.EntitlementRequest;
 namespace App.Panels
 {
 	/// <summary>

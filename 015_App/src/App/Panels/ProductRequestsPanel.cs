@@ -14,6 +14,8 @@ using Resources;
 using EntitlementCache = EntitlementSubscriptions.ProductManager;
 
 using RequestStatus = EntitlementSubscriptions.ProductRequestStatus;
+using ProductHistoryItem = EntitlementSubscriptions.EntitlementRequest;
+using EntitlementResponse = App.Alerts.EntitlementResponseMessage;
 namespace App.Panels;
 
 internal partial class ProductRequestsPanel : ApplicationPanelBase

@@ -14,6 +14,8 @@ using FormActivation;
 using OrderEntry2;
 using Resources;
 using EntitlementCache = EntitlementSubscriptions.ProductManager;
+using Entitlement = App.Panels.SignDocumentsItem;
+using EntitlementResponse = App.Alerts.EntitlementResponseMessage;
 
 namespace App.Panels;
 

@@ -11,6 +11,7 @@ using Entitlements;
 using Browsing;
 using dq;
 using BrowserEvents = WebView2Extensions.WebView2ErrorHandler;
+using SignDocumentsController = WebView2Extensions.ValidationBridge;
 
 namespace App.Panels
 {

@@ -30,6 +30,8 @@ using TradingCentralClient;
 using TradingCentralService = TradingCentralClient.TradingCentralDataProvider;
 using TermReportRequest = TradingCentralClient.TechnicalAnalysisRequest;
 using DailyReportData = TradingCentralClient.ChartInfo;
+// The panel's shared images (its report placeholder).
+using ChartHost = App.Panels.TradingCentralImages;
 
 namespace App.Panels
 {

@@ -114,6 +114,9 @@ namespace App.Trees
 
         public Image SelectedImage { get; set; }
 
+        /// <summary>The node is shown with its picture (the toolbar customizer sets it for commands that have one); held - the tree draws a node's Image whenever it has one.</summary>
+        public bool Preview { get; set; }
+
         public Image Icon
         {
             get { return Image; }

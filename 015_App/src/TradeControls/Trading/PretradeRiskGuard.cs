@@ -19,10 +19,11 @@ namespace TradeControls.Trading
         /// </summary>
         public static bool ValidatePretradeRisk(Instrument instrument, Account account, int orderType, int side, double price)
         {
-            // The confirmation dialog must run on the UI thread, so calls from other threads are
-            // marshalled there and block until the user answers.
-            if (UiHelper.MainInvokeControl != null && UiHelper.MainInvokeControl.InvokeRequired)
-                return (bool)UiHelper.MainInvokeControl.Invoke(new Func<Instrument, Account, int, int, double, bool>(ValidatePretradeRisk), instrument, account, orderType, side, price);
+            // The confirmation dialog must run on the UI thread (the control the main form registers
+            // as the UI thread's), so calls from other threads are marshalled there and block until
+            // the user answers.
+            if (Bindings2.ComboBoxHelper.UiThreadControl != null && Bindings2.ComboBoxHelper.UiThreadControl.InvokeRequired)
+                return (bool)Bindings2.ComboBoxHelper.UiThreadControl.Invoke(new Func<Instrument, Account, int, int, double, bool>(ValidatePretradeRisk), instrument, account, orderType, side, price);
             
             // A null instrument, or one with no price-limit data, is always allowed.
             if (instrument == null || instrument.PretradeRiskInfos.Count == 0)

@@ -43,6 +43,8 @@ namespace Trading.Orders
         private short? slTpOffset;
         private bool? notifyWhenTradable;
         private bool mamMode;
+        private int quantityIndex;
+        private double? commission;
 
         public OrderBuilder(UserSession session)
             : base(session?.Manager)
@@ -136,6 +138,16 @@ namespace Trading.Orders
         /// <summary>The quantity came from a quick-lot button.</summary>
         public void SetQuickLot(bool value) { quickLot = value; }
 
+        /// <summary>The scalper sets the lot of its entry order (the order's quantity) before placing it.</summary>
+        public void ModifyEntryOrderLot(double lot) { Quantity = lot; }
+
+        /// <summary>
+        /// The entry's selected quantity preset (the index of its quantity buttons), kept with the order; the
+        /// market depth saves it before a click-trade and restores it after, so the click leaves it as it was.
+        /// </summary>
+        public int GetQuantityIndex() => quantityIndex;
+        public void RestoreQuantityIndex(int index) { quantityIndex = index; }
+
         // ---- product type ----
 
         public void SetProductType(ProductType productType) { ProductType = productType; }
@@ -205,6 +217,9 @@ namespace Trading.Orders
         public void SetNotifyWhenTradable(bool? value) { notifyWhenTradable = value; }
         public void SetMamMode(bool value) { mamMode = value; }
 
+        /// <summary>The commission the order is booked with, kept with the order (the positions import books each position with none: 0).</summary>
+        public void SetCommission(double value) { commission = value; }
+
         public void SetCancelRequest(CancelRequest request) { cancelRequest = request; }
         public CancelRequest GetCancelRequest() => cancelRequest;
 
@@ -244,6 +259,13 @@ namespace Trading.Orders
         /// <summary>Told true while the order is being sent and false when done (the entry blocks its controls).</summary>
         public void SetBlockHandler(Action<bool> handler) { BusyChanged += handler; }
         public void RemoveBlockedHandler(Action<bool> handler) { BusyChanged -= handler; }
+
+        /// <summary>
+        /// The ticket's status texts (StatusChanged) under the scalper's names: after a submit the text names
+        /// the order that was opened ("... opened successfully"), which the scalper picks up.
+        /// </summary>
+        public void SetOrderOpenedCallback(Action<string> handler) { StatusChanged += handler; }
+        public void RemoveOpenedOrderHandler(Action<string> handler) { StatusChanged -= handler; }
 
         // ---- validation and sending ----
 

@@ -81,6 +81,17 @@ namespace App.Runtime {
         public System.Drawing.Brush ItemBrush() { return CarouselItemBrush(); }
         public System.Drawing.Brush ItemHoverBrush() { return CarouselItemBrush(); }
 
+        /// <summary>The toolbar buttons' default background, as a brush (the model card's buttons take it for their mouse states).</summary>
+        public System.Drawing.Brush GetDefaultBrush()
+        {
+            Color back = ThemeManager.GetCurrent()?.Palette?.Button_Toolbar_BackgroundDefaultColor ?? Color.Empty;
+            if (toolbarDefaultBrush == null || toolbarDefaultBrush.Color != back)
+                toolbarDefaultBrush = new SolidBrush(back);
+            return toolbarDefaultBrush;
+        }
+
+        private SolidBrush toolbarDefaultBrush;
+
         private SolidBrush carouselItemBrush;
 
         private SolidBrush CarouselItemBrush()

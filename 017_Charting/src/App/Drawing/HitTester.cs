@@ -50,17 +50,4 @@ namespace App.Drawing
             return !bounds.IsEmpty && bounds.Contains(point);
         }
     }
-
-    /// <summary>Position figures of an instrument as the position drawing reads them.</summary>
-    public static class PositionItem
-    {
-        /// <summary>
-        /// The currency a position's profit and loss is dealt in: the instrument's quoted
-        /// currency (Exp2), whose asset the drawing's calculator converts from.
-        /// </summary>
-        public static string GetCurrencyCodeForDealing(global::Trading.Orders.IInstrument instrument)
-        {
-            return instrument?.Exp2;
-        }
-    }
 }

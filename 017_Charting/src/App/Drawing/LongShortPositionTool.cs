@@ -12,6 +12,8 @@ using PositionCalculator = ChartTools2.PositionCalculator;
 using AccountValueType = OrderTypes.HotKeyAction;
 // The instrument with its data cache (its assets), as the chart settings name it.
 using CacheInstrument = Trading.Orders.CachedInstrument;
+// The currency a position's profit and loss is dealt in.
+using PositionItem = App.Drawing.PositionDealingCurrency;
 namespace App.Drawing
 {
     // The shared text layouts, and the chart's drawing helpers (017 Assets, not App.Assets).

@@ -13,7 +13,7 @@ namespace App.Alerts
 	/// <summary>
 	/// Reply to an entitlement request. ResponseEnd marks the last reply in a series.
 	/// </summary>
-	public class EntitlementResponseMessage : Message, IEntitlementRequest
+	public partial class EntitlementResponseMessage : Message, IEntitlementRequest
 	{
 		private int productId;
 		private string productCode;

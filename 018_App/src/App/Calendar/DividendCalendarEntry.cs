@@ -10,7 +10,7 @@ namespace App.Calendar
     /// setter checks anything, so any combination of values, including nulls and DateTime.MinValue,
     /// can be stored.
     /// </summary>
-    public class DividendCalendarEntry
+    public partial class DividendCalendarEntry
     {
         private DateTime announcementDate;
         private DateTime declarationDate;

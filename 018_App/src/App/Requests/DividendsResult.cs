@@ -6,7 +6,7 @@ namespace App.Requests
     /// <summary>
     /// Holds either a successful list of dividend records or an error code. Records is never null.
     /// </summary>
-    public class DividendsResult
+    public partial class DividendsResult
     {
         public readonly bool Success;
         public readonly int ErrorCode;

@@ -9,7 +9,7 @@ namespace Trading.Orders;
 /// Holds one instrument's day statistics for bid, ask and trade. All prices start as NaN until a
 /// quote or day bar supplies them.
 /// </summary>
-public class InstrumentQuoteState3
+public partial class InstrumentQuoteState3
 {
 	private readonly GAIB instrument;
 	private static string notAvailableText;

@@ -63,4 +63,32 @@ public partial class ThemeColors
 
     private Color? _marketConsensusPanel_Table_SelectedBackColor;
     public Color MarketConsensusPanel_Table_SelectedBackColor { get => _marketConsensusPanel_Table_SelectedBackColor ?? TableSelectionBackColor; set => _marketConsensusPanel_Table_SelectedBackColor = value; }
+
+    // The market consensus rows' percentage bars, which cycle through ten fill colours row by row, and the rows' name
+    // and percent text. No theme sets them: the bars take the trading ideas' ten instrument-type colours (a palette
+    // each theme already has), the texts the table's text colour.
+    private Color? _marketConsensusItem_FillPercentage_Color1;
+    public Color MarketConsensusItem_FillPercentage_Color1 { get => _marketConsensusItem_FillPercentage_Color1 ?? TradingIdeaCarouselForexDefaultColor; set => _marketConsensusItem_FillPercentage_Color1 = value; }
+    private Color? _marketConsensusItem_FillPercentage_Color2;
+    public Color MarketConsensusItem_FillPercentage_Color2 { get => _marketConsensusItem_FillPercentage_Color2 ?? TradingIdeaCarouselEquitiesDefaultColor; set => _marketConsensusItem_FillPercentage_Color2 = value; }
+    private Color? _marketConsensusItem_FillPercentage_Color3;
+    public Color MarketConsensusItem_FillPercentage_Color3 { get => _marketConsensusItem_FillPercentage_Color3 ?? TradingIdeaCarouselFuturesDefaultColor; set => _marketConsensusItem_FillPercentage_Color3 = value; }
+    private Color? _marketConsensusItem_FillPercentage_Color4;
+    public Color MarketConsensusItem_FillPercentage_Color4 { get => _marketConsensusItem_FillPercentage_Color4 ?? TradingIdeaCarouselOptionsDefaultColor; set => _marketConsensusItem_FillPercentage_Color4 = value; }
+    private Color? _marketConsensusItem_FillPercentage_Color5;
+    public Color MarketConsensusItem_FillPercentage_Color5 { get => _marketConsensusItem_FillPercentage_Color5 ?? TradingIdeaCarouselIndicesDefaultColor; set => _marketConsensusItem_FillPercentage_Color5 = value; }
+    private Color? _marketConsensusItem_FillPercentage_Color6;
+    public Color MarketConsensusItem_FillPercentage_Color6 { get => _marketConsensusItem_FillPercentage_Color6 ?? TradingIdeaCarouselBondDefaultColor; set => _marketConsensusItem_FillPercentage_Color6 = value; }
+    private Color? _marketConsensusItem_FillPercentage_Color7;
+    public Color MarketConsensusItem_FillPercentage_Color7 { get => _marketConsensusItem_FillPercentage_Color7 ?? TradingIdeaCarouselCRYDefaultColor; set => _marketConsensusItem_FillPercentage_Color7 = value; }
+    private Color? _marketConsensusItem_FillPercentage_Color8;
+    public Color MarketConsensusItem_FillPercentage_Color8 { get => _marketConsensusItem_FillPercentage_Color8 ?? TradingIdeaCarouselForwardDefaultColor; set => _marketConsensusItem_FillPercentage_Color8 = value; }
+    private Color? _marketConsensusItem_FillPercentage_Color9;
+    public Color MarketConsensusItem_FillPercentage_Color9 { get => _marketConsensusItem_FillPercentage_Color9 ?? TradingIdeaCarouselETFDefaultColor; set => _marketConsensusItem_FillPercentage_Color9 = value; }
+    private Color? _marketConsensusItem_FillPercentage_Color10;
+    public Color MarketConsensusItem_FillPercentage_Color10 { get => _marketConsensusItem_FillPercentage_Color10 ?? TradingIdeaCarouselPFLDefaultColor; set => _marketConsensusItem_FillPercentage_Color10 = value; }
+    private Color? _marketConsensusItem_NameForeColor;
+    public Color MarketConsensusItem_NameForeColor { get => _marketConsensusItem_NameForeColor ?? TableForeColor; set => _marketConsensusItem_NameForeColor = value; }
+    private Color? _marketConsensusItem_PercentForeColor;
+    public Color MarketConsensusItem_PercentForeColor { get => _marketConsensusItem_PercentForeColor ?? TableForeColor; set => _marketConsensusItem_PercentForeColor = value; }
 }

@@ -18,4 +18,12 @@ public partial class ThemeColors
 
     private Color? _step_GoogleAuth_Copy_Key_BackColor;
     public Color Step_GoogleAuth_Copy_Key_BackColor { get => _step_GoogleAuth_Copy_Key_BackColor ?? TextBox_BackGround_Color; set => _step_GoogleAuth_Copy_Key_BackColor = value; }
+
+    // The step row of the wizards: the steps done and the current one (marker, dashes, label) in the blue buttons'
+    // colour, the steps still to come in the text boxes' watermark grey.
+    private Color? _stepControl_PastStepColor;
+    public Color StepControl_PastStepColor { get => _stepControl_PastStepColor ?? Button_Blue_BackgroundDefaultColor; set => _stepControl_PastStepColor = value; }
+
+    private Color? _stepControl_FutureStepColor;
+    public Color StepControl_FutureStepColor { get => _stepControl_FutureStepColor ?? TextBox_Foreground_WaterMark_Color; set => _stepControl_FutureStepColor = value; }
 }

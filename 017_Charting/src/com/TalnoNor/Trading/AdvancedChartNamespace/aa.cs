@@ -28,7 +28,22 @@ namespace com.TalnoNor.Trading.AdvancedChartNamespace
         [Description("chart.tool.linesbreak")] LinesBreak = 11,
         [Description("chart.tool.renko")] Renko = 12,
         [Description("chart.tool.cluster")] Cluster = 13,
-        [Description("chart.tool.profile")] Profile = 14
+        [Description("chart.tool.profile")] Profile = 14,
+
+        // The chart panel's context menu offers its drawing modes under this type (after the
+        // chart types, so their numbers stay): the pointer, the cross-hair and the drawings.
+        Pointer = 15,
+        Crosshair = 16,
+        HorizontalLine = 17,
+        VerticalLine = 18,
+        Rectangle = 19,
+        Ellipse = 20,
+        Fibonacci = 21,
+        Text = 22,
+        Channel = 23,
+        Measure = 24,
+        Arrow = 25,
+        Eraser = 26
     }
 
     /// <summary>

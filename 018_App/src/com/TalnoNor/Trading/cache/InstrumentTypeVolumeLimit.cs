@@ -109,18 +109,18 @@ namespace com.TalnoNor.Trading.cache
         }
 
         /// <summary>
-        /// The account's limit for the type: Item1 the text the tables show, Item2 the value
-        /// (0 when none).
+        /// The account's limit for the type: Item1 the limit, Item2 the part of it used (0: the account model keeps only
+        /// the limit); both 0 when the account has none.
         /// </summary>
-        public static Tuple<string, double> GetLimitValues(Account account, AssetBalance assetBalance, InstrumentTypeEnum type)
+        public static Tuple<double, double> GetLimitValues(Account account, AssetBalance assetBalance, InstrumentTypeEnum type)
         {
             InstrumentTypeVolumeLimit limit = account?.InstrumentTypeVolumeLimit;
             if (limit == null)
             {
-                return Tuple.Create(string.Empty, 0.0);
+                return Tuple.Create(0.0, 0.0);
             }
 
-            return Tuple.Create(limit.GetLimitString(type), limit.GetLimit(type));
+            return Tuple.Create(limit.GetLimit(type), 0.0);
         }
 
         /// <summary>
@@ -129,7 +129,8 @@ namespace com.TalnoNor.Trading.cache
         /// </summary>
         public static Tuple<string, string> GetLimitValuesStr(Account account, AssetBalance assetBalance, InstrumentTypeEnum type)
         {
-            return Tuple.Create(GetLimitValues(account, assetBalance, type).Item1, string.Empty);
+            InstrumentTypeVolumeLimit limit = account?.InstrumentTypeVolumeLimit;
+            return Tuple.Create(limit == null ? string.Empty : limit.GetLimitString(type), string.Empty);
         }
 
         /// <summary>The limit and the used part as one text, "limit / used"; the limit alone when nothing is used.</summary>

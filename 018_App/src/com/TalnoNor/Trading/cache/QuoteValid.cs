@@ -17,6 +17,8 @@ namespace com.TalnoNor.Trading.cache
         // The panels' names: any (the last) quote, the current one, and the live price a market order takes.
         Any = Last,
         Current = Last,
+        // The option chain's name: the quote of the day, whatever its state.
+        Day = Last,
         LIVE = ValidForMarket
     }
 }

@@ -12,7 +12,7 @@ namespace com.TalnoNor.Trading.cache
     /// day can start at a time other than midnight.
     /// </summary>
     [Serializable]
-	public class Session
+	public partial class Session
 	{
 		public readonly int Id;
 

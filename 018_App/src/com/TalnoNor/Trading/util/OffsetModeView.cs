@@ -32,6 +32,8 @@ namespace com.TalnoNor.Trading.util
         Step = Ticks,
         // The offset view of option instruments (their P/L in ticks is shown as a price, in points); a view of
         // its own, which the user's offset setting is compared with.
-        View_For_Optionts = 4
+        View_For_Optionts = 4,
+        // Offsets shown against the spread (the idea card's order entry checks for it); no setting here picks it.
+        SPREAD = 5
     }
 }

@@ -10,6 +10,10 @@ namespace com.TalnoNor.Trading.util
     {
         Bid,
         Ask,
-        Last
+        Last,
+        // The scalper's trading models also name the unit of their offsets with this type: ticks from the
+        // level, or a percent.
+        Ticks,
+        Percent
     }
 }

@@ -182,6 +182,9 @@ namespace com.TalnoNor.Trading.util
 		/// <summary>The same formatter as the account details panel names it (its AmountFormat: amounts and percentages).</summary>
 		public static TradeHistory.NumberFormatter GetPriceFormatter() => GetNumberFormatter();
 
+		/// <summary>The shared number formatter (= GetNumberFormatter()), as the time and sales rows name it.</summary>
+		public static TradeHistory.NumberFormatter NumberFormatter => GetNumberFormatter();
+
 		/// <summary>
 		/// The figures GetAccountValue already computes under its own name.
 		/// </summary>

@@ -6,5 +6,7 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
     /// </summary>
     public class InfoCombobox : AdvancedComboBox
     {
+        /// <summary>The information text about the selected entry the screen keeps with the box (null: none).</summary>
+        public string InfoMessage { get; set; }
     }
 }

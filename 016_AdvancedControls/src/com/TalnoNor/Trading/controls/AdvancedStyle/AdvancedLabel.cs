@@ -29,7 +29,7 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
 
     [Obfuscation(ApplyToMembers = true, Exclude = true)]
 
-    public class AdvancedLabel : System.Windows.Forms.Label, IIdentifiedItem
+    public partial class AdvancedLabel : System.Windows.Forms.Label, IIdentifiedItem
 
     {
 

@@ -21,6 +21,10 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
 		/// <summary>The heatmap's auto-hide strip: full-height tabs on no tab background, the selected one underlined (the Products look).</summary>
 		OhioState = Products,
 		/// <summary>The scalper's trading-mode tabs: the flat Products look (no tab background, the selected tab underlined).</summary>
-		Flat = Products
+		Flat = Products,
+		/// <summary>The back tester's chart and blotter strips: the standard strip.</summary>
+		Simple = Standard,
+		/// <summary>The performance control's period tabs (one-letter captions): drawn as the standard strip.</summary>
+		singleLetter = Standard
 	}
 }

@@ -16,6 +16,8 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle {
 		// The strip's width shared out among the tabs.
 		Auto = Fit,
 		// The heatmap's auto-hide strip: the visible tabs share the strip's width evenly.
-		AutoSizedEvenlyDistributed = Fit
+		AutoSizedEvenlyDistributed = Fit,
+		// The performance control's period tabs: each tab sized by its caption (the standard width).
+		rectangle = Default
 	}
 }

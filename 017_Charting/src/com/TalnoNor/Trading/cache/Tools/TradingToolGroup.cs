@@ -15,7 +15,16 @@ namespace com.TalnoNor.Trading.cache.Tools
         Patterns,
         ElliottWaves,
         Misc,
-        None
+        None,
+        // The chart panel's context menu groups its studies by these (after None, so the drawing
+        // groups keep their numbers).
+        MovingAverages,
+        Oscillators,
+        Volatility,
+        Volume,
+        Levels,
+        Statistics,
+        Custom
     }
 
     /// <summary>
@@ -71,6 +80,16 @@ namespace com.TalnoNor.Trading.cache.Tools
         LongPosition,
         ShortPosition,
         // the value chart beside the volume profile (the data tool the analysis menu's profile entry toggles)
-        ValueChart
+        ValueChart,
+        // The studies the chart panel's context menu offers under its Tools groups (moving
+        // averages, oscillators, volatility, volume, trend, levels, statistics, custom).
+        Sma, Ema, Wma, Hma, Vwma, Smma,
+        Rsi, Macd, Stochastic, Cci, Momentum,
+        Atr, BollingerBands, KeltnerChannel, DonchianChannel, StandardDeviation, Envelopes, ParabolicSar, Adx, Aroon,
+        Obv, VolumeProfile, Vwap,
+        Ichimoku, SuperTrend, ZigZag, LinearRegression,
+        Pivots, FibonacciLevels, HighLow, OpenRange, SessionLevels,
+        Correlation, Spread, Ratio, Beta,
+        Script, Formula
     }
 }

@@ -44,6 +44,11 @@ namespace com.TalnoNor.Trading.controls.element.AccountPerfomanceControl
 
         DrawdownsMaximal,
         DrawdownsAbsolute,
-        DrawdownsAverage
+        DrawdownsAverage,
+
+        // The rows the performance panel shows with margin trading (the builder's back-test results).
+        GrossPL,
+        ProjectedBalance,
+        OpenPLFor100
     }
 }

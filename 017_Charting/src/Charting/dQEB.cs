@@ -17,14 +17,4 @@ namespace Charting
             return double.NaN;
         }
     }
-
-    /// <summary>The level-1 data's next funding settlement as the data box reads it.</summary>
-    public static class Level1FundingNames
-    {
-        extension(Level1Calculator level1)
-        {
-            /// <summary>The text of the next funding settlement; null while the level-1 data has none.</summary>
-            public string StrNextFundingSettlement => null;
-        }
-    }
 }

@@ -1,0 +1,29 @@
+namespace Positions
+{
+    using System.Collections.Generic;
+    using Accounts;
+    using QuickTableControls;
+
+    /// <summary>
+    /// The positions of the rows the table shows now (rows hidden by a filter or a collapsed group left out),
+    /// for the "reverse all for account" item, with their count.
+    /// </summary>
+    public partial class PositionsPanel
+    {
+        private List<IPosition> GetVisibleRows(ref int count)
+        {
+            var positions = new List<IPosition>();
+            if (PositionStore != null)
+            {
+                for (int i = 0; i < PositionStore.Rows.Count; i++)
+                {
+                    TableRow row = PositionStore.Rows[i];
+                    if (row != null && row.IsShown && row.Item is PositionRow item && item.Position != null)
+                        positions.Add(item.Position);
+                }
+            }
+            count = positions.Count;
+            return positions;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using System.Drawing;
+
+namespace Charting
+{
+    public class ChartRangeRenderer
+    {
+        public bool IsHovered { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace App.Alerts
+{
+    public partial class EntitlementResponseMessage
+    {
+        public int GetProductId() => ProductId;
+    }
+}
