@@ -820,7 +820,7 @@ namespace Accounts
                     qi.visible = !Core2.AppContext.AppSession().AccountData.IsForbidden("FUNCTION_SLTP", null);
                     break;
                 case 34:
-                    qi.visible = !Utils.HideProductType;
+                    qi.visible = Utils.ShowProductType;
                     break;
 
                 case 4:

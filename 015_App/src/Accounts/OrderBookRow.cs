@@ -575,8 +575,8 @@ namespace Accounts
                 par.IsHiddenByDefault = true;
             }
             if (i == 25) {
-                // Product type is shown by default only when advanced orders are enabled.
-                par.IsHiddenByDefault = !Utils.AdvancedOrderEnabled;
+                // Product type is shown by default only when product types are in use.
+                par.IsHiddenByDefault = !Utils.ShowProductType;
             }
             if (i == 11) {
                 par.IsHiddenByDefault = true;

@@ -2150,7 +2150,8 @@ namespace Builder
 				for (int i = 0; i < headers.Length; i++)
 					headers[i] = cols[i].HeaderText;
 			}
-			return new NamedTable(app.PanelHeader.Trim(), colParams, headers);
+			// The scripts read the rows as table models (PanelRowModel over each row item).
+			return new NamedTable(app.PanelHeader.Trim(), Array.ConvertAll(colParams, item => (App.Panels.ITableModel)new PanelRowModel(item)), headers);
 		}
 
 		System.Collections.Generic.List<NamedTable> ITableSource.GetAllTables()

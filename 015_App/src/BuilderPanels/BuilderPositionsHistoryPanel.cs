@@ -112,11 +112,11 @@ BuilderPositionsHistoryPanel : App.Panels.ApplicationPanelBase
         base.UpdateTotal();
         if (PositionStore != null)
         {
-            if (RssManagement.AppContext.Current.ActiveConnection?.Settings != null)
+            if (RssManagement.AppContext.Current != null) // (the other rendering asked its active connection's settings)
             {
                 // The empty hint shows only for a DEMO connection with no rows; other position
                 // types never show it.
-                ShowEmptyText = RssManagement.AppContext.Current.ActiveConnection.Settings.TradingPositionType == com.TalnoNor.Trading.cache.TradingPositionType.DEMO && PositionStore.Rows.Count == 0;
+                ShowEmptyText = com.TalnoNor.Trading.util.Utils.IsDemo() && PositionStore.Rows.Count == 0; // a demo connection: the program's demo mode
             }
         }
     }

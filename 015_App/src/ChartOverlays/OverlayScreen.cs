@@ -22,6 +22,7 @@ using com.TalnoNor.Trading.util;
 using static com.TalnoNor.Trading.util.Utils;
 // The chart's overlay (what AdvancedChartControl.AddOverlay returns and keeps in its Overlays).
 using AdvancedChartOverlay = Charting.InstrumentChartController;
+using InstrumentSortType = SymbolOptions.SymbolOptions2;
 
 namespace ChartOverlays
 {

@@ -1,3 +1,4 @@
+using System;
 using com.TalnoNor.Trading.cache;
 using TradeHistory;
 
@@ -37,6 +38,18 @@ namespace Core2
         {
             double available = account?.assetBalanceDefault?.AvailableFunds ?? 0.0;
             return available - (GetAmount(operation) ?? 0.0);
+        }
+
+        /// <summary>
+        /// The order's margin on that side as the MAM manager books it: what placing it takes
+        /// (CostForEnabling, the side's initial requirement when positive) and what it frees
+        /// (CostForDisabling, the requirement's size when the server gives a negative one - the
+        /// order reduces the account's position). Both are 0 when the server gave no requirement.
+        /// </summary>
+        public MarginItem GetMarginItem(int operation)
+        {
+            double amount = GetAmount(operation) ?? 0.0;
+            return new MarginItem(Math.Max(0.0, amount), Math.Max(0.0, -amount));
         }
     }
 }

@@ -28,5 +28,17 @@ namespace Dispatching
 		{
 			mainControl.BeginInvoke(method, args);
 		}
+
+		/// <summary>The caller is not on the main UI thread (a window must be made there).</summary>
+		public bool InvokeRequired()
+		{
+			return mainControl.IsHandleCreated && mainControl.InvokeRequired;
+		}
+
+		/// <summary>Runs the method on the main UI thread and waits for its result.</summary>
+		public object Invoke(Delegate method, params object[] args)
+		{
+			return mainControl.Invoke(method, args);
+		}
 	}
 }

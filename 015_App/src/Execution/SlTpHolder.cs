@@ -99,6 +99,13 @@ namespace Execution
         public bool IsStopLimit() => !IsSlLimitEmpty();
         public double StopLimitValue { get { return slLimitValue; } set { slLimitValue = value; } }
 
+        /// <summary>
+        /// The scalper's stop-loss tooltip reads: the smallest distance the stop keeps from the price (NaN: none),
+        /// and the stop-loss distance in ticks (its value when it is a tick offset; NaN otherwise).
+        /// </summary>
+        public double SLMinDelta { get; set; } = double.NaN;
+        public double SLSteps => slType == OrderSide.Ticks ? slValue : double.NaN;
+
         // The scalper's, the orders panel's and the chart tools' names for the same parts.
         public OrderSide StopLossMode { get { return slType; } set { slType = value; } }
         public OrderSide TakeProfitMode { get { return tpType; } set { tpType = value; } }

@@ -37,6 +37,30 @@ namespace GradationScale
             return result;
         }
 
+        /// <summary>
+        /// Drops the data cache's heatmap figures of the list calculations that run on none of the given lists (the
+        /// lists the heatmap shows now, the selected one first), so figures of lists no longer shown are not kept; the
+        /// figures of the shown lists stay. Stops when the heatmap starts a newer refresh (the token). Without toggles
+        /// (no session) there is nothing to clean.
+        /// </summary>
+        public static void CleanListAndCacheInformation(IEnumerable<Trading.CustomLists.CustomList> lists, global::FeatureToggles toggles, CancellationToken cancellation)
+        {
+            TradeHistory.DataCache2 dataCache = toggles == null ? null : global::FeatureToggles.AccountData?.DCache;
+            Algorithms.AlgorithmCache algorithms = dataCache?.AlgorithmCache;
+            if (algorithms == null)
+                return;
+            var shownListIds = new HashSet<int>();
+            foreach (Trading.CustomLists.CustomList list in lists)
+                shownListIds.Add(list.GetId());
+            foreach (Algorithms.AlgorithmInfo algorithm in algorithms.GetAlgorithmsByType(com.TalnoNor.Trading.commons.cache.Algorithm.AlgorithmType.HeatMapListId))
+            {
+                if (cancellation.IsCancellationRequested)
+                    return;
+                if (!algorithm.RouteIds.Exists(shownListIds.Contains))
+                    algorithms.Tracker.RemoveAlgorithm(algorithm.Id);
+            }
+        }
+
         /// <summary>The program's heatmap item behind the stock (its sector, industry, symbol, change and capitalization).</summary>
         internal Heatmap.HeatmapItem Item
         {

@@ -120,6 +120,29 @@ namespace OrderEntry
 			get { return storedOrderTypeProperties; }
 		}
 
+		// The designer piece (AdvancedOrderEntry.9) adds fifteen controls whose field names were lost
+		// (auxControl1..15). They are the controls InitializeComponents (AdvancedOrderEntry.10) creates and
+		// nothing else adds to the entry, in the order it creates them, leaving out those known by their
+		// own names (tiffButtonList - its handlers carry that name -, lotsInput and advancedControlsPanel,
+		// which are added under those names): the one control of them that is ISupportInitialize, the
+		// disclosed-quantity numeric, falls on auxControl8, which the designer begins and ends
+		// initializing; the care comment box, sixteenth, is left over.
+		protected AdvancedComboBox auxControl1 => productTypeComboBox;
+		protected AdvancedLabel auxControl2 => orderTypeLabel;
+		protected AdvancedLabel auxControl3 => powerOfAttorneyLabel;
+		protected AdvancedComboBox auxControl4 => orderTypeComboBox;
+		protected AdvancedLabel auxControl5 => tifLabel;
+		protected AdvancedLabel auxControl6 => labelProductType;
+		protected AdvancedLabel auxControl7 => amountLabel;
+		protected NumericInput auxControl8 => disclosedQtyNumeric;
+		protected AdvancedLabel auxControl9 => disclosedLabel;
+		protected AdvancedLabel auxControl10 => instrumentLabel;
+		protected AdvancedLabel auxControl11 => primaryPositionSizingRiskLabel;
+		protected AdvancedLabel auxControl12 => secondaryPositionSizingRiskLabel;
+		protected Controls2.AdvancedNumericGroup auxControl13 => positionSizingRiskNumeric;
+		protected AdvancedLabel auxControl14 => secondaryPositionSizingRiskResultLabel;
+		protected AdvancedLabel auxControl15 => careCommentLabel;
+
 		// The place-order button the designer piece creates as placeOrderButton.
 		protected AdvancedButton submitButton
 		{

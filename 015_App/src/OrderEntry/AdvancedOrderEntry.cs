@@ -43,25 +43,6 @@ namespace OrderEntry
         public event Action OrderTypeChanged;
         public event Action<int> BeforeSubmitOrder;
 
-        /// <summary>
-        /// False when no symbol is selected. Otherwise true only for symbols whose trading position
-        /// type is PROTECTION, even though the property name says standard.
-        /// </summary>
-        private bool IsSelectedSymbolStandard
-        {
-            get
-            {
-                var selectedSymbol = SelectedSymbol;
-                
-                if (selectedSymbol == null)
-                {
-                    return false;
-                }
-
-                return selectedSymbol.TradingPositionType == TradingPositionType.PROTECTION;
-            }
-        }
-
         /// <summary>True if the care order comment should be shown</summary>
         protected virtual bool IsCareCommentVisible =>
             advancedOrderType != null && advancedOrderType.OrderTypeId == 10077
@@ -126,9 +107,12 @@ namespace OrderEntry
             private set { isInitialized = value; }
         }
 
-        /// <summary>Returns if the container's back arrow is visible</summary>
+        /// <summary>
+        /// The entry sits in a scrollable host whose vertical scroll bar shows (the host panel has
+        /// no back arrow in this version; its scroll bar is what takes width from the layout).
+        /// </summary>
         protected bool IsHostedInVisibleTab => this.Parent != null && this.Parent.Parent != null
-            && this.Parent.Parent is AdvancedControlPanel && (this.Parent.Parent as AdvancedControlPanel).GetArrowBack().Visible;
+            && this.Parent.Parent is AdvancedControlPanel && (this.Parent.Parent as AdvancedControlPanel).VerticalBar?.Visible == true;
 
         /// <summary> usually means a deal ticket</summary>
         protected virtual bool IsProtectedOrdersMode => false;
@@ -285,9 +269,9 @@ namespace OrderEntry
         {
             get
             {
-                // Uses the panel's own account state when one is set. Otherwise it falls back to
-                // the account state of the session.
-                return tradingAccountState?.IsTradable() ?? Core2.AppContext.AppSession().GetAccountState().IsTradable();
+                // Uses the selected account's trading state when an account is chosen. Otherwise
+                // the terminal's own state decides (tradable unless in read-only mode).
+                return tradingAccountState?.IsTradable() ?? !com.TalnoNor.Trading.util.Utils.IsTradingLocked();
             }
         }
 
@@ -354,14 +338,14 @@ namespace OrderEntry
         }
 
         /// <summary>Returns a list of available leverages
-        /// for the selected account, symbol and lot</summary>
+        /// for the selected account, symbol and product type</summary>
         public List<short> AvailableLeverages
         {
             get
             {
                 // The list is fetched again on every read and depends on the builder's current
-                // lot. Keep the result in a local when it is used more than once.
-                return RiskPlan.GetLeverages(SelectedAccount, SelectedSymbol, OrderEntryState.GetLot(), true);
+                // product type. Keep the result in a local when it is used more than once.
+                return RiskPlan.GetLeverages(SelectedAccount, SelectedSymbol, OrderEntryState.GetProductType(), true);
             }
         }
 
@@ -472,7 +456,7 @@ namespace OrderEntry
                 // Null when the parameter is unavailable, the feature is off, the property is
                 // missing, or its value is not a boxed int. Any int is cast to the enum without
                 // checking it is a defined member.
-                if (OrderTypeAdvancedParams.IsReceivedByAvailable() && OrderFeatures.IsReceivedByEnabled())
+                if (OrderTypeAdvancedParams.IsReceivedByAvailable() && global::Trading.Orders.ReceivedByOptions.IsDealerAdmin())
                 {
                     var receivedBy = PropertyItem.Find(advancedParamList, "panel.newOrderEntry.ReceivedBy");
 

@@ -33,6 +33,15 @@ namespace OrderEntry
 		private Controls2.CustomPanel cancelRequestPanel => cancelPanel;
 		private AdvancedLabel cancelRequestLabel => labCancelInfo;
 
+		// The other MAM rendering's own rows that this entry hides: a caption over the entry (the
+		// group lookup names the group instead), the quantity-type selector and its caption (a
+		// group order is always in lots) and the disclosed-quantity hint. The entry lays the
+		// caption out but never shows any of them, so they are not added to its controls.
+		private readonly AdvancedLabel headerLabel = new AdvancedLabel { Visible = false };
+		private readonly System.Windows.Forms.Control quantityTypeControl = new System.Windows.Forms.Panel { Visible = false };
+		private readonly AdvancedLabel quantityTypeLabel = new AdvancedLabel { Visible = false };
+		private readonly AdvancedLabel disclosedHintLabel = new AdvancedLabel { Visible = false };
+
 		// The session the entry was created with (its constructor's app), whose group manager
 		// holds the MAM groups.
 		private Charting.UserSession application => app;

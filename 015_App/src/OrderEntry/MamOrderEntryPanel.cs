@@ -221,7 +221,7 @@ namespace OrderEntry
                 durationComboBox.Enabled = false;
             }
             sideLabel.Bounds = new Rectangle(BorderOffset, Top, InversedInputWidth, Height);
-            if (!Utils.IsReversedSideOrder)
+            if (!Utils.IsReversedButtonsOrder)
             {
                 sellButton.Bounds = new Rectangle(InputLeft - 3, Top, InputWidth / 2, Height);
                 buyButton.Bounds = new Rectangle(InputLeft + InputWidth / 2 - 5 , Top, InputWidth / 2, Height);
@@ -318,7 +318,10 @@ namespace OrderEntry
             if (stopLossTakeProfitControl != null)
             {
                 stopLossTakeProfitControl.Bounds = new Rectangle(0, Top, this.Width, 0);
-                stopLossTakeProfitControl.UpdateControls(stopLossSettings, IsCareModeEnabled, minStopLevel, maxStopLevel, BorderOffset, InversedInputWidth, InputLeft, InputWidth, Height, VerticalGap);
+                // The SL/TP rows are always laid out in the group entry; trailing stops as the account
+                // allows them (isAllowTS), SL and TP as switched on. The stop limits come from the
+                // order type's parameters (ApplyControlsParamsTable), not from the layout call.
+                stopLossTakeProfitControl.UpdateControls(isAllowTS, true, IsStopLossEnabled, IsTakeProfitEnabled, BorderOffset, InversedInputWidth, InputLeft, InputWidth, Height, VerticalGap);
 
                 Top += stopLossTakeProfitControl.Height;
             }
@@ -499,14 +502,12 @@ namespace OrderEntry
         }
 
         /// <summary>
-        /// The stop limits are worked out first, and the account is pushed to the size and stop
-        /// loss controls before the layout is rebuilt, so the new layout reflects the new account.
+        /// The account is pushed to the size and stop loss controls before the layout is rebuilt,
+        /// so the new layout reflects the new account (the stop limits come with the order type's
+        /// parameters).
         /// </summary>
         private void OnMamGroupChanged()
         {
-            minStopLevel = Utils.GetMinStopLevel(SelectedSymbol, SelectedAccount);
-            maxStopLevel = Utils.GetMaxStopLevel(SelectedSymbol, SelectedAccount);
-
             Account onOrderAccount = this.SelectedAccount; //onOrderAccount if a group is selected
 
             if (sizeControl != null)

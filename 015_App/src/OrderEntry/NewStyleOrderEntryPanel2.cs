@@ -448,7 +448,7 @@ public partial class NewStyleOrderEntryPanel2 : NewStyleOrderEntryPanel
 		base.GetDataFromForm();
 		// This runs after the base read so that the account key is built from the symbol the form
 		// has just stored.
-		OrderEntryState.SetAccountKey(Utils.GetAccountKey(SelectedAccount, OrderEntryState.GetSymbol()));
+		OrderEntryState.SetAccountKey(GetAccountKey(SelectedAccount, OrderEntryState.GetSymbol()));
 	}
 
 	public OrderParameters BuildOrderRequest()

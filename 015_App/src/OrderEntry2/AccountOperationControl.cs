@@ -72,9 +72,8 @@ namespace OrderEntry2
             this.accountPanel = parentPanel;
             this.table = new QuickTable();
             this.table.BindTable(new AccountOperationRow(), this.accountPanel);
-            if (this.accountPanel.TableStyle != null) {
-                this.table.TableStyle = this.accountPanel.TableStyle;
-            }
+            // The table takes its look from the theme and the row's column parameters: the panel
+            // hands it no style object of its own in this version.
             this.table.AllowSorting = true;
             this.table.AllowColumnFilter = true;
             this.table.HeaderVisible = true;

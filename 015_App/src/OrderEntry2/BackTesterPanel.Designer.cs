@@ -95,7 +95,7 @@ namespace OrderEntry2
 			this.addStrategyButton.NotAllowedReasonMainButtons = null;
 			this.addStrategyButton.Size = new System.Drawing.Size(25, 19);
 			this.addStrategyButton.TabIndex = 0;
-			this.addStrategyButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Normal;
+			this.addStrategyButton.Style = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonStyle.Standard;
 			this.addStrategyButton.MainButtonGroupLocation = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonGroupLocation.Right;
 			this.addStrategyButton.ToolStripItemGroupIndex = -1;
 			this.addStrategyButton.ToolStripItemText = "";

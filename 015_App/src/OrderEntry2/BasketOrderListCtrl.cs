@@ -227,7 +227,9 @@ namespace OrderEntry2
 				{
 					foreach (ChartActionMenuItem item in listNames)
 					{
-						item.__nef667ff4ef349d3d6907b3da(false);
+						// A name item shows no image of its own at the left, only its remove and
+						// rename buttons at the right.
+						item.ShowIcon = false;
 						item.AutoSize = false;
 						item.Height = 22;
 						// The width is set to 1000 here; the drop-down's 200 minimum width applies

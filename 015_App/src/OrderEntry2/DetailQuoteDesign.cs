@@ -146,7 +146,6 @@ namespace OrderEntry2
 			maxRows = 3;
 			cellPadding = 18;
 			checkBoxOffset = 2;
-			utilityId = Utils.NewUtilityId();
 			maxWidth = 800;
 			accounts = new List<com.TalnoNor.Trading.cache.Account>();
 			itemFont = (Font)Core2.AppContext2.Current2().GetFontSettings().GetQuoteFont().Clone();

@@ -439,26 +439,41 @@ namespace OrderEntry2
 
         }
 
+        private bool HasMamAccounts()
+        {
+            var groups = session?.AccountData?.GetGroupManager()?.GetAvailableGroups();
+            if (groups == null)
+            {
+                return false;
+            }
+            foreach (var group in groups)
+            {
+                if (group != null && group.AccountsCount > 0)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
         public override string FormatTotal(double result, int column)
         {
 
             // Base formatting is kept as the number part of the suffixed total.
             string r = base.FormatTotal(result, column);
             // Totals from the Balance column onward are money amounts, so they get a currency
-            // suffix, but only while at least one MAM account is loaded; the null-conditional
-            // chain makes a missing cache compare as false.
-            if (session.AccountData.DCache?.GetMamAccounts()?.GetCount() > 0 && column >= ColumnBalance)
+            // suffix, but only while at least one MAM account is loaded (a member of one of the
+            // session's MAM groups); a missing group manager compares as false.
+            if (HasMamAccounts() && column >= ColumnBalance)
             {
 
                 // A set priceFormatter takes over and its output carries no currency suffix.
                 if (priceFormatter != null)
                     return priceFormatter.formatTruncatePrice(result);
 
-                var currency = session.AccountData.GetPriceTypeInfo();
-                // The first configured price currency wins; with none, the base currency names the
-                // total.
-                string pps = (currency.HasCurrencies == true) ? currency.Currencies[0]: 
-                    Core2.AppContext.AppSession().AccountData.DCache.BaseCurrency;
+                // The connection's base currency names the total (this version configures no
+                // separate price currencies, which the other version put first).
+                string pps = Core2.AppContext.AppSession().AccountData.DCache.BaseCurrency;
 
                 return $"{r} {pps}";
             }

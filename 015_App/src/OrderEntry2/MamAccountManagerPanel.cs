@@ -97,12 +97,10 @@ namespace OrderEntry2
 
 		public MamAccountManagerPanel( MamManagerPanel parentPanel )
 		{
-			operationTypes = new HashSet<AccountOperationType>()
-			{
-				AccountOperationType.INSERT,
-				AccountOperationType.UPDATE,
-				AccountOperationType.COMMON
-			};
+			// Every kind of account operation (trading, deposit, withdrawal, brokerage ...) moves
+			// the account's funds, so each one makes the group's margins due for a recalculation
+			// (this version's operation kinds are the money operations, not record changes).
+			operationTypes = new HashSet<AccountOperationType>((AccountOperationType[])Enum.GetValues(typeof(AccountOperationType)));
 
 			InitializeComponent();
 			this.parentPanel				= parentPanel;
@@ -114,9 +112,7 @@ namespace OrderEntry2
 			// The table columns come from the MamAccountItem template, so the column indices used
 			// elsewhere in this class follow its column order.
 			this.tableView.BindTable(new MamAccountItem(), this.parentPanel);
-			if (this.parentPanel != null) {
-				this.tableView.Owner	= this.parentPanel.OwnerForm;
-			}
+			// The table finds its form through its parents (QuickTable keeps no owner form).
 			this.tableView.UseFastRow  = true;
 			ApplyColumnLayout();
 			this.tableView.AfterEditItem += new QuickTable.AfterEditHandler( OnCellValueChanged );
@@ -287,16 +283,14 @@ namespace OrderEntry2
 				AccountGroup Mgr = accountGroup;
 				Dictionary <string,Account> accs =  Core2.AppContext.AppSession().AccountData.GetAccounts();
 				this.tableView.ResetRows();
-				bool found = false;
-				// Forbidden modules are looked up by the main account's Pin. Without a main
-				// account the list is null, and every group member gets that null through
-				// AssignAccount.
-				DenyErrors[] lstAccr = (Core2.AppContext.AppSession().AccountData.DCache.GetUserInfo().GetMainAccount() == null ? null : (Core2.AppContext.AppSession().AccountData.DCache.GetForbidModule(Core2.AppContext.AppSession().AccountData.DCache.GetUserInfo().GetMainAccount().Pin,ref found)));
+				// Each member is linked to the session's account of its login; linking loads the
+				// member's fee terms from the user's own bindings (SetAccount), as this version
+				// keeps no fee allocations per main account to hand over.
 				for( int i = 0; i < Mgr.GetAccounts().Count; i++ )
 				{
 					// An account login that the session does not know is assigned a null account.
 					// RefreshRow then disables such a member and locks its checkbox.
-					Mgr.GetAccounts()[ i ].AssignAccount(accs.ContainsKey(Mgr.GetAccounts()[i].GetAccountLogin())?accs[Mgr.GetAccounts()[i].GetAccountLogin()]:null, lstAccr, found);
+					Mgr.GetAccounts()[ i ].SetAccount(accs.ContainsKey(Mgr.GetAccounts()[i].GetAccountLogin())?accs[Mgr.GetAccounts()[i].GetAccountLogin()]:null);
 					MamAccountItem item_acc_member = new MamAccountItem( Mgr.GetAccounts()[ i ], Core2.AppContext.AppSession().GetInstrumentNameResolver() );
 					RefreshRow(item_acc_member);
 				}
@@ -467,7 +461,7 @@ namespace OrderEntry2
 										decimal ask = accountGroup.GetInstrument().LastQuote != null ? (decimal)Utils.Round(accountGroup.GetInstrument().LastQuote.AskSpread(account, accountGroup.GetInstrument(), true), 0d) : 0;
 										decimal bid = accountGroup.GetInstrument().LastQuote != null ? (decimal)Utils.Round(accountGroup.GetInstrument().LastQuote.BidSpread(account, accountGroup.GetInstrument(), true), 0d) : 0;
 
-										double cost = (double)Utils.CalculateNominalCost(null, accountGroup.GetPriceType(), accountGroup.OperationType == 10000, bid, ask, (decimal)accountGroup.GetVolume(), (decimal)accountGroup.GetPrice());
+										double cost = (double)CalculateNominalCost(accountGroup.GetPriceType(), accountGroup.OperationType == 10000, bid, ask, (decimal)accountGroup.GetVolume(), (decimal)(accountGroup.GetPrice() ?? 0d));
 										MarginParameters l = new MarginParameters();
 										l.SetAccount(account);
 										l.SetInstrument(accountGroup.GetInstrument());
@@ -553,15 +547,17 @@ namespace OrderEntry2
 								if (account != null)
 								{
 									// Each account's type is compared with the type of the account
-									// in row 0. Any row whose MMVB status differs from row 0 is
-									// marked as a type mismatch.
+									// in row 0. Any row whose multi-asset status differs from row 0
+									// is marked as a type mismatch (the other version split the
+									// exchange (MMVB) accounts off here; this version's accounts
+									// split into multi-asset and single-currency ones).
 									if (i == 0)
 									{
-										wasActiveUsd = (account.AccountType == AccountType.MMVB);
+										wasActiveUsd = (account.AccountType == AccountType.MultiAsset);
 									}
 									else
 									{
-										bool currentActiveUsd = (account.AccountType == AccountType.MMVB);
+										bool currentActiveUsd = (account.AccountType == AccountType.MultiAsset);
 										if (wasActiveUsd != currentActiveUsd)
 										{
 											row.Cells[4, true].BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.TableValueRedBackColor;
@@ -1023,5 +1019,15 @@ namespace OrderEntry2
 
 		}
 		#endregion
+
+		/// <summary>
+		/// The order's nominal cost: volume times the price it deals at - the ask for a buy and
+		/// the bid for a sell at market (10031), else the order's own price.
+		/// </summary>
+		private static decimal CalculateNominalCost(int priceType, bool isBuy, decimal bid, decimal ask, decimal volume, decimal price)
+		{
+			decimal dealPrice = priceType == 10031 ? (isBuy ? ask : bid) : price;
+			return volume * dealPrice;
+		}
 	}
 }

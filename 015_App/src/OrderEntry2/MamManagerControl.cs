@@ -1389,8 +1389,10 @@ namespace OrderEntry2
                     return;
                 }
                 AccountGroup group = this.SelectedGroup;
-                string categoryPin = Core2.AppContext.AppSession().AccountData.DCache.GetCurrentUser().GetCategory()?.Pin;
-                List<Account> list = AccountLookupComboBox<Account>.ShowLookupDialog(Core2.AppContext.AppSession().AccountData.GetAccountsByCategory(categoryPin), this.FindForm(), false, true);
+                // The lookup offers the session's accounts (this version keeps no user categories
+                // to narrow them to the current user's category).
+                List<Account> offered = new List<Account>(Core2.AppContext.AppSession().AccountData.GetAccounts().Values);
+                List<Account> list = AccountLookupComboBox<Account>.ShowLookupDialog(offered, this.FindForm(), false, true);
                 // An empty pick from the lookup dialog means the user cancelled, and nothing
                 // changes.
                 if (list.Count == 0)

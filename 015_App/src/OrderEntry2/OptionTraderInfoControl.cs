@@ -24,6 +24,9 @@ namespace OrderEntry2
     using PaperChangedHandler = Trading.Orders.PaperQuoteHandler;
     using DataEventHandler = TradeHistory.OrderEventHandler;
     using IOrderPosition = OrderTypes.PositionBase;
+    // The papers' margin sums (OptionPaperAggregator.cs; OrderEntry.PositionAggregator is the
+    // positions panel's aggregator, another thing).
+    using PositionAggregator = OrderEntry2.OptionPaperAggregator;
 
     /// <summary>
     /// Information control for option trader control

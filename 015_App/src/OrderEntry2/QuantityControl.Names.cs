@@ -75,6 +75,13 @@ namespace OrderEntry2
 		/// </summary>
 		public bool IsActive => IsCalculatorEnabled;
 
+		/// <summary>
+		/// The position-size calculator's section is open (the calculator is on): the entry then
+		/// makes room for its risk row and hides the rows it replaces (order type, disclosed
+		/// quantity).
+		/// </summary>
+		public bool IsPositionOpen => IsCalculatorEnabled;
+
 		/// <summary>The box is shown (the entry repaints it after marking an input in error).</summary>
 		public bool IsShown => Visible;
 

@@ -250,6 +250,32 @@ namespace Pricing
         public static double CalculateSlTpPrice(IInstrument instrument, bool isBuy, bool isSl, double basePrice, double value, OrderSide kind)
             => CalculatePositionSlTp(instrument, isBuy, isSl, basePrice, value, kind);
 
+        /// <summary>
+        /// The price of a leg given as a percent of <paramref name="basePrice"/>, kept at least
+        /// <paramref name="minDelta"/> away from it (NaN or 0: no minimum).
+        /// </summary>
+        public static double GetPercentOffsetPrice(IInstrument instrument, bool isBuy, bool isSl, double basePrice, double percent, double minDelta)
+            => KeepMinDistance(instrument, isBuy, isSl, basePrice, CalculatePositionSlTp(instrument, isBuy, isSl, basePrice, percent, OrderSide.Percent), minDelta);
+
+        /// <summary>
+        /// The stop-loss price of a stop given as a distance in ticks (<paramref name="steps"/>; when that is NaN the
+        /// stop's own <paramref name="value"/> is the tick distance), kept at least <paramref name="minDelta"/> away
+        /// from <paramref name="basePrice"/>.
+        /// </summary>
+        public static double GetOffsetPrice(IInstrument instrument, bool isBuy, double basePrice, double value, double steps, double minDelta)
+        {
+            double ticks = double.IsNaN(steps) ? value : steps;
+            return KeepMinDistance(instrument, isBuy, true, basePrice, CalculatePositionSlTp(instrument, isBuy, true, basePrice, ticks, OrderSide.Ticks), minDelta);
+        }
+
+        private static double KeepMinDistance(IInstrument instrument, bool isBuy, bool isSl, double basePrice, double price, double minDelta)
+        {
+            if (double.IsNaN(price) || double.IsNaN(minDelta) || minDelta <= 0 || Math.Abs(price - basePrice) >= minDelta)
+                return price;
+            int sign = isBuy == isSl ? -1 : 1;
+            return Round(instrument, basePrice + sign * minDelta);
+        }
+
         public static double CalculateTpPrice(IInstrument instrument, bool isBuy, bool isSl, double basePrice, double value, OrderSide kind)
             => CalculatePositionSlTp(instrument, isBuy, isSl, basePrice, value, kind);
 

@@ -32,7 +32,7 @@ namespace ProjectWizard
             __table.AllowContextMenu = false;
             __table.AutoItemAdding = true;
             __table.MaxRowCount = 1000;
-            __table.HideFocus = QuickTableMode.YES;
+            __table.ShowFocus = false; // the table hides its focus frame (the other rendering's HideFocus = YES)
             __table.disableColoringMode_columnProperty = true;
             tablePanel.Controls.Add(__table);
 

@@ -44,6 +44,15 @@ namespace RssManagement
 			return GetSettings();
 		}
 
+		/// <summary>
+		/// The user's general trading settings (the client settings, TradingSystem()), as the group order
+		/// confirmation asks whether quantities are in lots.
+		/// </summary>
+		public TradeHistory.ClientSettings GetGeneralSettings()
+		{
+			return TradingSystem();
+		}
+
 		/// <summary>The same session settings, as the heat map reads and stores the user's watch lists in them.</summary>
 		public global::Session.SessionSettings UserDataLists()
 		{

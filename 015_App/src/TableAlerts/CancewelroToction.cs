@@ -13,6 +13,10 @@ using Alert = OrderTypes.Alert;
 // The order or position the action acts on: their common base (id, instrument, its account's cache).
 using ITradingEntity = OrderTypes.PositionBase;
 
+// The order requests' answer and its callback, as the positions panel names them.
+using CloseCallback = Connections.ResultCallback;
+using CloseRequest = Connections.OrderResult;
+using CancelOrderParams = App.Messages.GroupedOrderMessage;
 namespace TableAlerts {
 	/// <summary>
 	/// Alert action that cancels each order whose ID is listed in orderIds when the alert fires.

@@ -13,8 +13,13 @@ using __n91b1ae632f1d7cfa6b0f5729;
 using Alert = OrderTypes.Alert;
 // The order or position the action acts on: their common base (id, instrument, its account's cache).
 using ITradingEntity = OrderTypes.PositionBase;
-using ClosePositionMessage = com.TalnoNor.Trading.message.ClosePositionMessage;
+using ClosePositionMessage = App.Messages.OrderDetailsMessage;
+using IClosePositionFields = App.Messages.OrderDetailsMessage;
+using XmlParser = OrderTypes.MessageParser;
 
+// The order requests' answer and its callback, as the positions panel names them.
+using CloseCallback = Connections.ResultCallback;
+using CloseRequest = Connections.OrderResult;
 namespace TableAlerts {
 	/// <summary>
 	/// Alert action that closes each position whose ID is listed in positionIds when the alert
@@ -131,8 +136,8 @@ namespace TableAlerts {
             // confirmation setting is off or no symbol is present, the reply goes to the general
             // server-message handler instead.
             if(Utils.ShowCloseConfirmation && parameter.Response.IndexOf("symbol") > 0){
-                var symbol = XmlParser.GetValue(parameter.Response, "position-closed", "symbol");
-                var account = XmlParser.GetValue(parameter.Response, "position-closed", "account");
+                var symbol = XmlParser.GetAttribute(parameter.Response, "position-closed", "symbol");
+                var account = XmlParser.GetAttribute(parameter.Response, "position-closed", "account");
                 OrderEntry2.AdvancedMessageBox.ShowErrorDialog(Localizer.GetString("screen.closePosition.positionWasClose")+" "+symbol+" on "+account, Localizer.GetString("Confirmation"));
             }else{
                 Utils.HandleServerMessage(parameter.Response);

@@ -148,6 +148,8 @@ namespace __nb55de7d91e5a9861e34f6897
                         tiles[k].Bounds = tileRects[k];
                 }
             }
+            // Laid out again after the settings changed too (the scale's colours among them).
+            Recolor();
         }
 
         /// <summary>The tiles take the colour of their change's cell; a tile whose cell is switched off is greyed.</summary>

@@ -17,6 +17,10 @@ namespace AdvancedControls
         // AdvancedNumeric.LostFocusAction: round to the increment, rewrite the text.
         Correct = 4,
 
-        ResetText = 8
+        ResetText = 8,
+
+        // The forms' names of the lost-focus actions: apply (round to the increment) and custom (the form handles it).
+        Apply = Correct,
+        Custom = None
 	}
 }

@@ -292,6 +292,18 @@ namespace AdvancedControls
 			set => ArrowIncrement = value;
 		}
 
+		/// <summary>What the box does with its value when it loses the focus (= LostFocusAction).</summary>
+		public void SetLostFocusAction(HitArea action) => LostFocusAction = action;
+
+		/// <summary>Empties the box's text (the value is kept until a new one is typed).</summary>
+		public void ClearText() { if (InnerNumeric != null) InnerNumeric.Text = string.Empty; }
+
+		/// <summary>The lowest value the box takes (= Minimum).</summary>
+		public void SetLowerThreshold(decimal minimum) => Minimum = minimum;
+
+		/// <summary>The middle step, between the arrows' step and the Ctrl step (= ShiftIncrement).</summary>
+		public void SetMediumIncrement(decimal increment) => ShiftIncrement = increment;
+
 		private decimal defaultValue;
 		private bool resetOnDoubleClick;
 

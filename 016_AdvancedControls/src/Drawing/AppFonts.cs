@@ -281,6 +281,14 @@ namespace Drawing
 		public Font GetFont() => DefaultFont;
 
 		public Font GetRegularFont() => Font12;
+		/// <summary>The option trader's quote grid values (= the regular font; its entry names take GetMatrixFont).</summary>
+		public Font GetQuoteFont() => Font12;
+		/// <summary>A tab strip's captions (the default font), the chart panel's middle bold text (12 bold), and a product
+		/// card's name (14 bold) and price (12 bold).</summary>
+		public Font GetTabFont() => DefaultFont;
+		public Font GetBoldMiddle() => Font12Bold;
+		public Font ProductNameFont() => Font14Bold;
+		public Font ProductPriceFont() => Font12Bold;
 
 		public Font GetBoldFont() => Font12Bold;
 

@@ -287,6 +287,7 @@ namespace Charting
             switch (drawingType)
             {
                 case AdvancedChartDrawingType.Bar:
+                case AdvancedChartDrawingType.HiLow:
                 case AdvancedChartDrawingType.Candle:
                     DrawGrid(gr, window, clientRect, chartSeries);
                     DrawBars(gr, window, scrollPix, curX, leftBorder, barW, chartSeries);
@@ -459,6 +460,7 @@ namespace Charting
                 switch (drawingType)
                 {
                     case AdvancedChartDrawingType.Bar:
+                    case AdvancedChartDrawingType.HiLow:
                         {
                             int dY = window.IsPlotEnabled ? lowY - 1 : highY - 1;
                             barRect = new Rectangle(barMiddle - barW / 2, dY, barW, Math.Abs(lowY - highY + 2));
@@ -471,6 +473,9 @@ namespace Charting
                             }
 
                             gr.DrawLine(hasBars ? white_Down : borderPen, barMiddle, highY, barMiddle, lowY);
+                            // The high-low style draws the range line only, without the open and close ticks.
+                            if (drawingType == AdvancedChartDrawingType.HiLow)
+                                break;
                             gr.DrawLine(hasBars ? white_Down : borderPen, (int)curX + leftBorder, openY, barMiddle, openY);
 
                             int tail_X = (int)curX + leftBorder + barW;
@@ -525,6 +530,7 @@ namespace Charting
                 switch (drawingType)
                 {
                     case AdvancedChartDrawingType.Bar:
+                    case AdvancedChartDrawingType.HiLow:
                         {
                             int dY = window.IsPlotEnabled ? lowY - 1 : highY - 1;
                             barRect = new Rectangle(barMiddle - barW / 2, dY, barW, Math.Abs(lowY - highY + 2));
@@ -537,6 +543,9 @@ namespace Charting
                             }
 
                             gr.DrawLine(hasBars ? white_Up : borderPen, barMiddle, highY, barMiddle, lowY);
+                            // The high-low style draws the range line only, without the open and close ticks.
+                            if (drawingType == AdvancedChartDrawingType.HiLow)
+                                break;
                             gr.DrawLine(hasBars ? white_Up : borderPen, (int)curX + leftBorder, openY, barMiddle, openY);
 
                             int tail_X = (int)curX + leftBorder + barW;

@@ -48,8 +48,6 @@ namespace Charting
             /// <summary>018's orders and positions carry no leverage: null.</summary>
             public double? getLeverage() => null;
             public string TradingCurrency => p.GetInstrument()?.Exp2;
-            /// <summary>The SL/TP settings of the order or position.</summary>
-            public OrderSlTp SlTpHolder => new OrderSlTp(p);
             /// <summary>
             /// The price a closing trade would get now: the bid for a buy, the ask for a sell (the last
             /// quote; the open price when there is none).

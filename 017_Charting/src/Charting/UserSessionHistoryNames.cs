@@ -13,6 +13,15 @@ namespace Charting
     {
         extension(UserSession s)
         {
+            /// <summary>
+            /// The session's trade history and live trades for the volume tables (the cluster history
+            /// provider of its data cache; one over no cache, doing nothing, without a connection).
+            /// </summary>
+            public ClusterHistoryServices.HistoryProvider GetQuoteFeed()
+            {
+                return HistoryCollection.Of(s.DCache)?.GetProvider() ?? new ClusterHistoryServices.HistoryProvider(null);
+            }
+
             /// <summary>The user may get chart history (the chart function is allowed).</summary>
             public bool HasHistoryDataRights()
             {

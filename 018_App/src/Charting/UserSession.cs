@@ -295,6 +295,7 @@ namespace Charting
 		public IOrderBook GetPositionManager() { return this.GetTradingCache(); }
 		public IOrderBook GetTradeCache() { return this.GetTradingCache(); }
 		public IOrderBook GetPositions() { return this.GetTradingCache(); }
+		public IOrderBook GetPositionsCache() { return this.GetTradingCache(); }
 
 		public Accounts2.IAccountRepository GetAccountCache() { return this.DCache?.AccountCache; }
 		public Accounts2.IAccountRepository GetAccountsCache() { return this.GetAccountCache(); }

@@ -187,7 +187,7 @@ namespace Heatmap
                 List<HeatmapItem> items = new List<HeatmapItem>();
                 foreach (string value in heatmapList.Values)
                 {
-                    foreach (IInstrument listInstrument in manager.PortfolioStore.__n71d732f8431a629a74d65a4a(value.ToString()))
+                    foreach (IInstrument listInstrument in manager.PortfolioStore.FindInstrumentsByTradableId(value.ToString()))
                     {
                         if (listInstrument != null && listInstrument.MarketCap != 0d && !listInstrument.InvisibleByUpdateHideRouteMode)
                         {
@@ -217,10 +217,10 @@ namespace Heatmap
         /// </summary>
         private HeatmapCaching.PriceLevel GetPriceLevel()
         {
-            EntitlementSubscriptions.ProductManager dCache = TradeHistory.TradeApplication.Instance.TradeManager.DCache.axla;
+            EntitlementSubscriptions.ProductManager dCache = TradeHistory.TradeApplication.Instance.TradeManager.DCache.GetEntitlementCache();
             bool extendedAllowed = dCache.IsInstrumentAllowed(true, Instrument.InstrumentId, Instrument.getInstrumentGroupId(), Instrument.TradingExchange);
             bool regularAllowed = dCache.IsInstrumentAllowed(false, Instrument.InstrumentId, Instrument.getInstrumentGroupId(), Instrument.TradingExchange);
-            HeatmapCaching.HeatmapDataCache marketPricingContext = TradeHistory.TradeApplication.Instance.TradeManager.DCache.ust.aywg;
+            HeatmapCaching.HeatmapDataCache marketPricingContext = TradeHistory.TradeApplication.Instance.TradeManager.DCache.AlgorithmCache.Tracker;
             if (regularAllowed)
             {
                 return marketPricingContext.GetCachedData(heatmapCacheInfo, new HeatmapCaching.TradableKey(Instrument.TradableId, false));

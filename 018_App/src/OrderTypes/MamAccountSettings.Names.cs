@@ -99,6 +99,15 @@ namespace OrderTypes
 
         public string GetLogin() => AccountLogin;
 
+        /// <summary>The MAM confirmation's names: the member ticked in its list (= IsSelected) and the quantity allocated to it.</summary>
+        public bool Checked
+        {
+            get => IsSelected;
+            set => IsSelected = value;
+        }
+
+        public double GetAllocatedQuantity() => GetQuantity();
+
         /// <summary>The member's own warning the manager shows under its table: the error text while the check failed.</summary>
         public string WarningText => HasError ? ErrorText : null;
 

@@ -276,7 +276,7 @@ namespace OrderTypes
         public double Measure9;
         public string InstrumentId;
     }
-    public class ProtectiveOrder : PositionBase
+    public partial class ProtectiveOrder : PositionBase
     {
         public double StopLossPrice
         {

@@ -142,6 +142,9 @@ namespace TradeHistory
 
 		/// <summary>The connection's portfolio manager: its portfolio-management cache (= DepthCache).</summary>
 		public App.Portfolio.PortfolioCache GetPortfolioManager() { return DepthCache; }
+		/// <summary>The current portfolio group's accounts that no account group holds yet (one provider per connection).</summary>
+		public App.Portfolio.FreeAccounts GetFreeAccounts() { return freeAccounts ?? (freeAccounts = new App.Portfolio.FreeAccounts(DepthCache)); }
+		private App.Portfolio.FreeAccounts freeAccounts;
 
 		/// <summary>The connection's report store (the reports the user may run, the trades and order-book reports) under the panels' names.</summary>
 		public Reports.ReportCache GetReportManager() { return reportService; }

@@ -115,6 +115,11 @@ namespace TradeHistory
 		List<Position2> GetAggregatedPositions();
 		/// <summary>The positions panel's name: the open positions in the logged-in user's own accounts (Position2.IsMine).</summary>
 		List<Position2> GetListOpenMine();
+		/// <summary>The positions panel's three lists: the open positions, and those of trading competitions and of watchlist
+		/// paper trading, which the book does not keep (empty).</summary>
+		List<Position2> GetPositions();
+		List<Position2> GetCompetitionPositions();
+		List<Position2> GetWatchlistPositions();
 		/// <summary>The order panels' names of GetOrdersFor (by account): the working orders of the instrument in the
 		/// account, on that side (null: both), with or without their SL/TP orders; see OrderQueryMode.</summary>
 		List<ProtectiveOrder> GetOrders(IInstrument instrument, global::com.TalnoNor.Trading.cache.Account account, int? side, bool addSLTP, OrderQueryMode mode);

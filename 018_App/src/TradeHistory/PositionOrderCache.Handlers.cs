@@ -48,6 +48,12 @@ namespace TradeHistory
 
 		public List<Position2> GetListOpenMine() => Position2.OpenMine(ActivePositions);
 
+		public List<Position2> GetPositions() => ActivePositions;
+
+		public List<Position2> GetCompetitionPositions() => new List<Position2>();
+
+		public List<Position2> GetWatchlistPositions() => new List<Position2>();
+
 		public List<ProtectiveOrder> GetOrders(IInstrument instrument, com.TalnoNor.Trading.cache.Account account, int? side, bool addSLTP, OrderQueryMode mode) => GetOrdersFor(instrument, account, side, addSLTP, PositionSearchMode.ByAccount);
 
 		public List<ProtectiveOrder> GetActiveOrders(IInstrument instrument, com.TalnoNor.Trading.cache.Account account, int? side, bool addSLTP, OrderQueryMode mode) => GetOrders(instrument, account, side, addSLTP, mode);

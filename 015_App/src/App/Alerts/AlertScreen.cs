@@ -30,6 +30,8 @@ using static com.TalnoNor.Trading.util.Utils;
 using InfoLabel2 = InfoLabels.ValueLabel;
 using PropertyBag = AlertSettings.AlertSettingsBase;
 using AlertManager = AlertManagement.AlertManager;
+using LostFocusAction = AdvancedControls.HitArea;
+using AccountLinking = Charting.AccountLinking;
 // The account details panel (its static IsAccountLinking), not the Utils constant of that name.
 using AccountDetailsPanel = App.Panels.AccountDetailsPanel;
 // The session's account store (UserSession.GetAccountsCache()).

@@ -532,7 +532,7 @@ namespace App.ModelCards {
 
         private void OnModelAddedOrUpdated(__n935ad9ce1e4426bf3d7ce147.GroupAccount model)
         {
-            if (cardsListControl.FindModel(x => x is CardModel card && card.awqv.__n3e72e8acaacf59214beeaaaf() == model.__n3e72e8acaacf59214beeaaaf()) is CardModel cardFound)
+            if (cardsListControl.FindModel(x => x is CardModel card && card.awqv.GetModelId() == model.GetModelId()) is CardModel cardFound)
             {
                 cardFound.awqv = model;
                 return;
@@ -543,7 +543,7 @@ namespace App.ModelCards {
 
         private void OnModelRemoved(__n935ad9ce1e4426bf3d7ce147.GroupAccount model)
         {
-            if (!(cardsListControl.FindModel(x => x is CardModel card && card.awqv.__n3e72e8acaacf59214beeaaaf() == model.__n3e72e8acaacf59214beeaaaf()) is CardModel cardModel))
+            if (!(cardsListControl.FindModel(x => x is CardModel card && card.awqv.GetModelId() == model.GetModelId()) is CardModel cardModel))
                 return;
 
             cardsListControl.RemoveModel(cardModel);

@@ -1,3 +1,5 @@
+// The instrument series the panel names ChartDataCollection is the program's bar store.
+using ChartDataCollection = Charting3.ChartHost;
 using System;
 using System.Drawing;
 using System.Windows.Forms;

@@ -351,7 +351,7 @@ namespace App.Panels
         {
         }
 
-        private void HandleChartEvent(Parties.ChartDataCollection obj)
+        private void HandleChartEvent(Charting3.ChartHost obj)
         {
         }
 

@@ -7,6 +7,7 @@ using ITableItem2;
 using Parties;
 using com.TalnoNor.Trading.util;
 using PriceLevelInfo = Charting3.VolumeStatistics;
+using VolumeHistoryMode = Charting3.VolumeHistoryMode;
 // The big-trade sizes are entered in lots and compared in units (the chart's amount conversion).
 using VolumeUnits = Charting.PointerDrawer;
 

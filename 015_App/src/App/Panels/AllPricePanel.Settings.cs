@@ -1,3 +1,5 @@
+// The instrument series the panel names ChartDataCollection is the program's bar store.
+using ChartDataCollection = Charting3.ChartHost;
 using Parties;
 
 namespace App.Panels

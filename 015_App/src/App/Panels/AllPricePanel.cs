@@ -1,3 +1,7 @@
+// The instrument series the panel names ChartDataCollection is the program's bar store.
+using ChartDataCollection = Charting3.ChartHost;
+// The bars the prices are collected from.
+using HistoryData = Charting3.IBarCollection;
 using System;
 using System.Collections;
 using System.Collections.Generic;

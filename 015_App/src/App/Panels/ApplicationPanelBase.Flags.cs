@@ -11,6 +11,8 @@ namespace App.Panels
         /// <summary>The panel takes part in symbol and account linking (its header shows the link button).</summary>
         public virtual bool SupportsLinking { get; set; } = true;
         public virtual bool AllowLinking { get; set; } = true;
+        /// <summary>Whether the panel follows the linked symbol (None: it takes none).</summary>
+        public virtual SymbolLinkMode LinkingMode { get; set; } = SymbolLinkMode.LinkedControl;
         /// <summary>The panel follows the linked account (account linking is on for it).</summary>
         public virtual bool IsAccountLinked { get; set; }
         /// <summary>The panel lives inside another panel, not on its own in the workspace.</summary>

@@ -341,6 +341,16 @@ namespace App.Panels
             get { return statusKind; }
         }
 
+        /// <summary>The display state (= statusKind) under the name the grid panel sets on its embedded chart cells.</summary>
+        public FormActivation.PanelState m_panelMode
+        {
+            get { return statusKind; }
+            set { statusKind = value; }
+        }
+
+        /// <summary>The header's workspace-manager button; held (null: the grid's embedded cells show none).</summary>
+        public System.Windows.Forms.Control m_managerButton;
+
         /// <summary>The smallest size the panel's window takes (= MinimumSize; the portfolio instruments panel sets it).</summary>
         protected System.Drawing.Size minSize
         {

@@ -1981,7 +1981,7 @@ namespace App.Panels
                                         AutoSize = false,
                                         Items = new List<string>(strItems)
                                     };
-                            enabled = !TerminalRights.Current.IsReadOnlyMode();
+                            enabled = !Utils.IsTradingLocked();
                             break;
                         case 2:
                             style = new CellStyle {Format = 55};
@@ -2917,7 +2917,7 @@ namespace App.Panels
                                 var info = Localizer.GetString("screen.DaySelector.SpecifyDate");
                                 var caption = Localizer.GetString("screen.DaySelector.GTDDate");
                                 var isShowIcon = true;
-                                var date = DaySelector.Show(selectedDate, enabled, info, caption, null, isShowIcon, null, showTime);
+                                var date = global::Trading.Orders2.GtdDateSelectorForm.ShowDateDialog(selectedDate, enabled, info, caption, null, isShowIcon, null, showTime);
                                 order.SetExpireTime(date.Value);
                             }
 

@@ -19,6 +19,7 @@ using Resources;
 using UiHelpers;
 using BrowserHost = WebView2Extensions.WebView2Extensions2;
 using BrowserEvents = WebView2Extensions.WebView2ErrorHandler;
+using EventKind = OrderTypes.QuoteField2;
 
 namespace App.Panels
 {

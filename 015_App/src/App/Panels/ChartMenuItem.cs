@@ -19,6 +19,14 @@ namespace App.Panels
             ShowShortcutKeys = show;
         }
 
+        /// <summary>Whether a theme may show the item's image inverted (on unless an owner turns it off; held with the item).</summary>
+        public bool ImageInvertAllowed { get; private set; } = true;
+
+        public void AllowImageInvert(bool allow)
+        {
+            ImageInvertAllowed = allow;
+        }
+
         /// <summary>The item's shortcut keys (none clears them).</summary>
         public void SetShortcut(Keys keys)
         {

@@ -430,9 +430,9 @@ namespace App.Panels
 
             if (this.PositionStore != null)
             {
-                // Column 30 shows only in extended mode; the column menu is rebuilt so its entry
+                // Column 30 (product type) shows only when product types are in use; the column menu is rebuilt so its entry
                 // follows.
-                this.PositionStore.tableColumns[30].Hidden = !com.TalnoNor.Trading.util.Utils.IsExtendedModeEnabled;
+                this.PositionStore.tableColumns[30].Hidden = !com.TalnoNor.Trading.util.Utils.ShowProductType;
                 this.PositionStore.RebuildColumnMenu();
                 this.PositionStore.RequestRepaint();
             }

@@ -28,6 +28,8 @@ using InstrumentList = Trading.CustomLists.CustomList;
 // The algorithm panels' message interface (as GainersLosersListPanel names it) and its message.
 using IAlgorithmPanel = Algorithms.IMessageHandler;
 using AlgorithmMessage = App.Alerts.AlgorithmBaseMessage;
+using Algorithm2 = Algorithms.AlgorithmInfo;
+using UserDataLists = App.DataSource.InstrumentCache;
 
 namespace App.Panels
 {
@@ -551,7 +553,9 @@ namespace App.Panels
             switch (tag)
             {
                 case "panel.neworder":
-                    window = PanelManager.PanelFactory.DocumentWindow_Add(false, true, false, Screen.FromControl(this), null, false);
+                    // The order entry window on the heatmap's screen, without the symbol dialog (the instrument is
+                    // linked below) and without the panel count check (the creator does none).
+                    window = PanelManager.PanelFactory.CreateOrderEntryPanel(false, true, false, Screen.FromControl(this), null);
                     break;
                 case "panel.chart":
                     window = PanelManager.PanelFactory.DocumentWindow_Add("CHARTPANEL", false, true, true);

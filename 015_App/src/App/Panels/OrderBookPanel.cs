@@ -439,9 +439,9 @@ namespace App.Panels
 
             if (PositionStore != null)
             {
-                // Column 25 is shown only in extended mode; the column menu is rebuilt so it
+                // Column 25 (product type) is shown only when product types are in use; the column menu is rebuilt so it
                 // matches.
-                PositionStore.tableColumns[25].Hidden = !Utils.IsExtendedMode;
+                PositionStore.tableColumns[25].Hidden = !Utils.ShowProductType;
                 PositionStore.RebuildColumnMenu();
                 PositionStore.RequestRepaint();
             }

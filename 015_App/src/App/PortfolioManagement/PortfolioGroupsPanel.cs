@@ -92,7 +92,7 @@ namespace App.PortfolioManagement
             AddButton.ImageAlign = ContentAlignment.MiddleCenter;
             AddButton.Location = new Point(1, 0);
             AddButton.Size = new Size(25, 25);
-            AddButton.Style = AdvancedButtonStyle.None;
+            AddButton.Style = AdvancedButtonStyle.ToolBar;
             AddButton.Click += AddGroupButtonOnClick;
             ((System.ComponentModel.ISupportInitialize)(AddButton)).EndInit();
             mainHeaderPanel.Controls.Add(AddButton);
@@ -102,7 +102,7 @@ namespace App.PortfolioManagement
             GenerateOrdersButton.ImageAlign = ContentAlignment.MiddleCenter;
             GenerateOrdersButton.Location = new Point(40, 0);
             GenerateOrdersButton.Size = new Size(25, 25);
-            GenerateOrdersButton.Style = AdvancedButtonStyle.None;
+            GenerateOrdersButton.Style = AdvancedButtonStyle.ToolBar;
             GenerateOrdersButton.Click += GenerateOrdersButtonOnClick;
             ((System.ComponentModel.ISupportInitialize)(GenerateOrdersButton)).EndInit();
             mainHeaderPanel.Controls.Add(GenerateOrdersButton);
@@ -112,7 +112,7 @@ namespace App.PortfolioManagement
             RebalanceButton.ImageAlign = ContentAlignment.MiddleCenter;
             RebalanceButton.Location = new Point(64, 0);
             RebalanceButton.Size = new Size(25, 25);
-            RebalanceButton.Style = AdvancedButtonStyle.None;
+            RebalanceButton.Style = AdvancedButtonStyle.ToolBar;
             RebalanceButton.Click += RebalanceButtonOnClick;
             ((System.ComponentModel.ISupportInitialize)(RebalanceButton)).EndInit();
             mainHeaderPanel.Controls.Add(RebalanceButton);
@@ -122,7 +122,7 @@ namespace App.PortfolioManagement
             ReportButton.ImageAlign = ContentAlignment.MiddleCenter;
             ReportButton.Location = new Point(89, 0);
             ReportButton.Size = new Size(25, 25);
-            ReportButton.Style = AdvancedButtonStyle.None;
+            ReportButton.Style = AdvancedButtonStyle.ToolBar;
             ReportButton.Visible = false;
             ReportButton.Click += ReportButtonOnClick;
             ((System.ComponentModel.ISupportInitialize)(ReportButton)).EndInit();

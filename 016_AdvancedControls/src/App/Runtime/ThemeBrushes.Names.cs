@@ -92,6 +92,23 @@ namespace App.Runtime {
 
         private SolidBrush toolbarDefaultBrush;
 
+        /// <summary>A text area's background (the text boxes' one).</summary>
+        public System.Drawing.Brush txtBrush() { return TextBoxBackgroundBrush; }
+
+        /// <summary>The line under a property row (the table grid's pen).</summary>
+        public Pen GridCellBorderAfterRow() { return TableGridPen; }
+
+        /// <summary>The background of a table cell in error: the error tooltip's background colour.</summary>
+        public System.Drawing.Brush ErrorBackBrush()
+        {
+            Color back = ThemeManager.GetCurrent()?.Palette?.ScalperControl_TooltipError_BackColor ?? Color.Empty;
+            if (errorBackBrush == null || errorBackBrush.Color != back)
+                errorBackBrush = new SolidBrush(back);
+            return errorBackBrush;
+        }
+
+        private SolidBrush errorBackBrush;
+
         private SolidBrush carouselItemBrush;
 
         private SolidBrush CarouselItemBrush()
@@ -177,6 +194,8 @@ namespace App.Runtime {
         /// <summary>The ladder's trailing stop cell on a buy / a sell parent: the visual-trading trailing backs (its image is p_visual_trading's too).</summary>
         public SolidBrush GetTrailingBuyBrush() { return ChartVisualTradingTrailingBuyBackBrush; }
         public SolidBrush GetTrailingSellBrush() { return ChartVisualTradingTrailingSellBackBrush; }
+        /// <summary>The theme's ask (sell-side) colour (= SellBrush).</summary>
+        public SolidBrush GetAskColorBrush() { return SellBrush; }
 
         /// <summary>The 1-px border of a popup window.</summary>
         public Pen BorderPen() { return WindowBorderDefaultPen; }

@@ -75,5 +75,19 @@ namespace App.Portfolio
             ModelUpdated -= onModel;
             AccountsChanged -= handler;
         }
+    
+        // The portfolio groups panel's listeners: a model received or changed (ModelSnapshot), a model updated (ModelUpdated),
+        // and the groups' account sets reloaded (AccountsChanged).
+        public void addModelChangedListener(Action<PortfolioSnapshot> listener) => ModelSnapshot += listener;
+
+        public void removeModelChangedListener(Action<PortfolioSnapshot> listener) => ModelSnapshot -= listener;
+
+        public void addModelUpdatedListener(Action<PortfolioSnapshot> listener) => ModelUpdated += listener;
+
+        public void removeModelUpdatedListener(Action<PortfolioSnapshot> listener) => ModelUpdated -= listener;
+
+        public void addGroupsReloadedListener(Action listener) => AccountsChanged += listener;
+
+        public void removeGroupsReloadedListener(Action listener) => AccountsChanged -= listener;
     }
 }

@@ -3,7 +3,7 @@ namespace Trading.Core
 	/// <summary>
 	/// The application context (Charting.AppContext) under the name these files use.
 	/// </summary>
-	public class AppContext : AppHost.AppContext
+	public partial class AppContext : AppHost.AppContext
 	{
 		protected AppContext()
 		{

@@ -146,6 +146,13 @@ namespace Trading.Orders
             }
         }
 
+        /// <summary>The two-rendering form with a number formatter where the product type goes: the same text as the
+        /// plain form (the amount rounded to the instrument's lot decimals), the formatter adding nothing to it.</summary>
+        public static string FormatVolume(GAIB instr, double volume, bool showLots, TradeHistory.NumberFormatter format)
+        {
+            return FormatVolume(instr, volume, showLots);
+        }
+
         public static string FormatVolume(GAIB instr, double volume, bool showLots, ProductType productType = ProductType.General)
         {
             if (double.IsNaN(volume))

@@ -35,7 +35,7 @@ namespace Trading.Orders
     /// several helpers index without a null check, so they expect UpdateByMessage to have run
     /// first.
     /// </summary>
-    public class CachedInstrument : DataCacheBusinessObject, IDisposable, IInstrument, IQuoteListener, IQuoteSubscriber, IDataCacheOwner
+    public partial class CachedInstrument : DataCacheBusinessObject, IDisposable, IInstrument, IQuoteListener, IQuoteSubscriber, IDataCacheOwner
     {
         #region Fields
 

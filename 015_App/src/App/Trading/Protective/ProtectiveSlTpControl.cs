@@ -18,6 +18,7 @@ using ControlParams = OrderEntry.ControlParameter;
 using RiskCalculator = App.Risk.RiskCalculator;
 using IRiskCalculatorSource = App.Risk.IOrderRequest;
 using AccountInfo = App.Risk.AccountRiskInfo;
+using LostFocusAction = AdvancedControls.HitArea;
 
 namespace App.Trading.Protective
 {

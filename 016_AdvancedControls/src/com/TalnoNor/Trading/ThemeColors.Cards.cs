@@ -13,4 +13,8 @@ public partial class ThemeColors
 
     private Color? _modelCard_Button_Toolbar_BackgroundDisabledColor;
     public Color ModelCard_Button_Toolbar_BackgroundDisabledColor { get => _modelCard_Button_Toolbar_BackgroundDisabledColor ?? Button_Toolbar_BackgroundDisabledColor; set => _modelCard_Button_Toolbar_BackgroundDisabledColor = value; }
+
+    // The option trader's strike column separator, which no theme sets: the table grid colour until one does.
+    private Color? _optionTraderClassicControl_TableStrikes_TableBorderColor;
+    public Color OptionTraderClassicControl_TableStrikes_TableBorderColor { get => _optionTraderClassicControl_TableStrikes_TableBorderColor ?? TableGridColor; set => _optionTraderClassicControl_TableStrikes_TableBorderColor = value; }
 }

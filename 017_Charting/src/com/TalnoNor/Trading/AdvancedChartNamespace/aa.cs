@@ -43,7 +43,11 @@ namespace com.TalnoNor.Trading.AdvancedChartNamespace
         Channel = 23,
         Measure = 24,
         Arrow = 25,
-        Eraser = 26
+        Eraser = 26,
+
+        // The overlay's high-low bars: the bar's range line only, without the open and close
+        // ticks (after the drawing modes, so their numbers stay).
+        [Description("chart.tool.hilow")] HiLow = 27
     }
 
     /// <summary>

@@ -16,7 +16,7 @@ namespace com.TalnoNor.Trading.cache
     using InstrumentLimits = global::Trading.Orders.LotLimits;
 
     [Serializable]
-    public class Level1Calculator : IDisposable
+    public partial class Level1Calculator : IDisposable
     {
         private QuoteMessage lastQuote;
         private Quote1Message lastQuote1Message;

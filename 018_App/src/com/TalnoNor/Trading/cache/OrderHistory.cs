@@ -15,7 +15,7 @@ namespace com.TalnoNor.Trading.cache
     /// and TradableId keep their text form.
     /// </summary>
     [Serializable]
-    public class OrderHistory : DataCacheBusinessObject
+    public partial class OrderHistory : DataCacheBusinessObject
     {
         /// <summary>
         /// Shared counter across all records; each FromMessage call takes the next value, starting

@@ -6,6 +6,8 @@ namespace com.TalnoNor.Trading.cash
         /// <summary>
         /// Numbered by order; reordering changes stored values.
         /// </summary>
-        Default, Renco, HeikinAshi, Kagi, ThreeLinesBreak, TicTac, VolumeRange
+        Default, Renco, HeikinAshi, Kagi, ThreeLinesBreak, TicTac, VolumeRange,
+        // The time frame selector's dynamic bars (appended: the stored numbers stay); drawn as the default chart mode.
+        Dynamic
     }
 }

@@ -25,6 +25,13 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
 		/// <summary>The back tester's chart and blotter strips: the standard strip.</summary>
 		Simple = Standard,
 		/// <summary>The performance control's period tabs (one-letter captions): drawn as the standard strip.</summary>
-		singleLetter = Standard
+		singleLetter = Standard,
+		/// <summary>The option trader's strips, the aggressor panel's tabs joined to their container and the products
+		/// panel's strip: drawn as the standard strip.</summary>
+		WithoutRightBorderAndBottomBorder = Standard,
+		TabConnectedToContainer = Standard,
+		Windows11 = Standard,
+		/// <summary>The IPO calendar's type filter: the flat Products look (no tab background, the selected tab underlined).</summary>
+		InstrumentFilter = Products
 	}
 }

@@ -18,6 +18,9 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle {
 		// The heatmap's auto-hide strip: the visible tabs share the strip's width evenly.
 		AutoSizedEvenlyDistributed = Fit,
 		// The performance control's period tabs: each tab sized by its caption (the standard width).
-		rectangle = Default
+		rectangle = Default,
+		// The IPO calendar's strip filling its container (= Fit), and the products panel's caption-sized tabs (= Default).
+		FillContainer = Fit,
+		Text = Default
 	}
 }

@@ -7,6 +7,7 @@ using Core2;
 using Resources;
 using Theming;
 using UiThreading;
+using UiDispatch = Dispatching.UiDispatch;
 using WebCaVerification;
 using com.TalnoNor.Trading;
 using com.TalnoNor.Trading.util;

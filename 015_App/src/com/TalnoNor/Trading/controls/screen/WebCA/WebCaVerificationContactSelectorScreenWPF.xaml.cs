@@ -9,6 +9,7 @@ using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Input;
 using WPFControls;
+using UiDispatch = Dispatching.UiDispatch;
 
 namespace com.TalnoNor.Trading.controls.screen.WebCA
 {

@@ -1,0 +1,48 @@
+using System;
+
+namespace App.Alerts
+{
+    /// <summary>
+    /// The alert form's names for its expiration picker and its volume value: a date-and-time picker of
+    /// future moments, the earliest day an alert may expire, and whether volumes are shown in lots.
+    /// </summary>
+    internal static class AlertScreenNames
+    {
+        extension(com.TalnoNor.Trading.controls.AdvancedStyle.DateTimePickerType)
+        {
+            /// <summary>One moment, date and time (DateTime); the future bound is the picker's MinDate.</summary>
+            public static com.TalnoNor.Trading.controls.AdvancedStyle.DateTimePickerType DateTimeFuture => com.TalnoNor.Trading.controls.AdvancedStyle.DateTimePickerType.DateTime;
+        }
+
+        extension(com.TalnoNor.Trading.util.Utils)
+        {
+            /// <summary>The earliest day an alert may expire: today (an expiration in the past is not offered).</summary>
+            public static DateTime GetMinDate() => DateTime.Today;
+        }
+
+        extension(global::Charting.AccountLinking linking)
+        {
+            /// <summary>The panels' account linking is switched on (the account details panel's switch).</summary>
+            public static bool IsEnabled() => App.Panels.AccountDetailsPanel.IsAccountLinking;
+
+            /// <summary>The accounts the linked panels show.</summary>
+            public System.Collections.Generic.List<com.TalnoNor.Trading.cache.Account> Accounts => linking.GetLinkedAccounts();
+        }
+
+        extension(global::Charting.UserSession session)
+        {
+            /// <summary>The session's account linking (the linked accounts' group).</summary>
+            public global::Charting.AccountLinking GetLinkedAccountGroup() => session.GetAccountSelection();
+        }
+
+        extension(TradeHistory.SessionSettings settings)
+        {
+            /// <summary>
+            /// Volumes are entered and shown in lots (the session's quantity-in-lots setting): the form
+            /// multiplies a volume alert's value by the lot size and divides it back. Plainest reading of
+            /// the CFD name: nothing else in the session tells CFD trading apart.
+            /// </summary>
+            public bool IsCfdTrading() => settings.IsQuantityInLots;
+        }
+    }
+}

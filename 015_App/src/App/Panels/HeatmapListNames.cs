@@ -1,0 +1,23 @@
+using System.Collections.Generic;
+
+namespace App.Panels
+{
+    /// <summary>
+    /// The heatmap panel's names for the instrument cache's user lists: the custom lists the server sent
+    /// (CustomListCache) and, of them, the ones a heatmap shows (the industry lists).
+    /// </summary>
+    internal static class HeatmapListNames
+    {
+        extension(global::App.DataSource.InstrumentCache instruments)
+        {
+            /// <summary>The custom lists the server sent.</summary>
+            public global::Trading.CustomLists.CustomListCache GetLists() => instruments.StoredData;
+        }
+
+        extension(global::Trading.CustomLists.CustomListCache lists)
+        {
+            /// <summary>The lists a heatmap shows: the industry lists (CustomListCache.GetCustomListsOfKind).</summary>
+            public List<global::Trading.CustomLists.CustomList> GetHeatmapLists() => lists.GetCustomListsOfKind();
+        }
+    }
+}
