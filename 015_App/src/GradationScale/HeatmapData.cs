@@ -39,8 +39,8 @@ namespace GradationScale
 
         /// <summary>
         /// Drops the data cache's heatmap figures of the list calculations that run on none of the given lists (the
-        /// lists the heatmap shows now, the selected one first), so figures of lists no longer shown are not kept; the
-        /// figures of the shown lists stay. Stops when the heatmap starts a newer refresh (the token). Without toggles
+        /// user's heatmap lists a list calculation runs on, the selected one first), so figures of lists that are no
+        /// longer heatmap lists are not kept; the figures of those lists stay. Stops when the heatmap starts a newer refresh (the token). Without toggles
         /// (no session) there is nothing to clean.
         /// </summary>
         public static void CleanListAndCacheInformation(IEnumerable<Trading.CustomLists.CustomList> lists, global::FeatureToggles toggles, CancellationToken cancellation)

@@ -111,7 +111,8 @@ namespace OrderEntry
             this.dataSourceControl = new DataSourceControl(this.IsAdvancedExpiryVisible);
             this.dataSourceControl.Name = "dataSourceControl";
             this.dataSourceControl.Visible = false;
-            this.dataSourceControl.SourceChanged += new EventHandler(this.OnRefreshRequested);
+            // The data source's state change (source picked or switched off) asks for a refresh.
+            this.dataSourceControl.StateChanged += new EventHandler(this.OnRefreshRequested);
             base.Controls.Add(this.dataSourceControl);
             this.advancedConditionsControl = new LeverageListControl();
             this.advancedConditionsControl.Visible = false;
@@ -135,7 +136,8 @@ namespace OrderEntry
             this.OrderEntryState.SetCancelRequest(new CancelRequest());
             this.CancelRequestObject.SetCompletedHandler(this.RefreshControlsSafely);
             base.Height = 600;
-            this.marginInfoControl = new OrderEntryMarginInfoControl(this);
+            // The margin info block over the entry's own order (its builder) and session settings.
+            this.marginInfoControl = new MarginInfoControl(sessionSettings, this.OrderEntryState);
             this.marginInfoControl.IsExpanded = false;
             // The loading state is set before the margin controls are initialized and the controls
             // are first laid out.

@@ -320,8 +320,9 @@ namespace OrderEntry
             double quantityValue = (double)controlsParams["Quantity"].CurrentValue;
 
             // Если есть валидный текущий квик лот - записываем его в точку
-            if (lotsInput.IsLotStyle && lotsInput.Quantity.HasValue)
-                quantityValue = (double)lotsInput.Quantity.Value;
+            // (this version's box holds a plain amount: a quick lot is valid while it is above 0)
+            if (lotsInput.IsLotStyle && lotsInput.Quantity > 0)
+                quantityValue = (double)lotsInput.Quantity;
             // В точке хранится кол-во в лотах, получаем кол-во в единицах и записываем в точку.
             else if (lotsInput.QuantityPoint.HasValue)
             {

@@ -46,10 +46,12 @@ namespace OrderEntry
             {
                 numericConfig["Quantity"].visible = true;
 
-                // Price also shows when the current order type is 10034 and the order type is
-                // pegged to a price limit.
-                numericConfig["Price"].visible = AppTitles.IsPriceVisible(OrderType) || (OrderEntryState.GetOrderTypeId() == 10034 && AppTitles.IsPeggedToPriceLimit(OrderType));
-                numericConfig["StopPrice"].visible = AppTitles.IsStopPriceVisible(OrderType);
+                // The price shows for every type that carries one (018's rule: all but 10070,
+                // 10076 and the unset type); the stop price for the types flagged as stop orders.
+                // (The other version also showed the price of a 10034 order pegged to a price
+                // limit; no type is pegged so in this version.)
+                numericConfig["Price"].visible = global::Trading.Orders.LotLimits.IsPriceMustBeVisible(OrderType);
+                numericConfig["StopPrice"].visible = global::Charting.ActiveTradeManager.HasStopFlag(OrderType);
                 // Disclosed quantity: market or limit orders with a GTC duration, not options, futures or CFDs
                 // outside MCX (TradeAllowance.IsDurationAllowed).
                 numericConfig["DisclosedQty"].visible = AccountFilterEvaluator.IsDurationAllowed(OrderType, Duration, Instrument);
@@ -372,14 +374,9 @@ namespace OrderEntry
 
         protected void SetLoadingState(bool isLoading)
         {
+            // The layout reads the flag (the submit row waits while loading); this entry has no
+            // loading overlay of its own to show or hide.
             this.isLoading = isLoading;
-            if (loadingController != null)
-            {
-                if (isLoading)
-                    loadingController.ShowLoadingControl();
-                else
-                    loadingController.HideLoadingControl();
-            }
         }
 
         protected void RefreshAccountSymbolState()
@@ -509,7 +506,6 @@ namespace OrderEntry
             SetLoadingState(false);
             PopulateAccounts();
             PopulatePowerOfAttorneyCombo(powerOfAttorneyCombo, SelectedAccount);
-            infoPanel?.Populate();
         }
 
         public virtual void Reinitilize()
@@ -553,8 +549,8 @@ namespace OrderEntry
 
         public virtual void UpdateGraphics()
         {
-            if (infoPanel != null)
-                infoPanel.UpdateGraphics();
+            // Nothing of this entry repaints on a graphics change (the other rendering's
+            // instrument info strip, which did, is not part of it).
         }
 
         public virtual void UpdateLots(bool showLots)

@@ -79,7 +79,7 @@ namespace OrderEntry
             // The account row appears only with break-even enabled, more than one account and more
             // than one entry in the list. Otherwise no vertical space is used.
             if (IsBreakEvenEnabled 
-                && !AccountSettings.Current.IsSingleAccount() 
+                && !Charting.UserSession.Current.IsSingleAccount 
                 && AccountList.Items.Count > 1)
             {
                 accountLabel.Bounds = new Rectangle(x, yPos, num, 21);
@@ -526,7 +526,7 @@ namespace OrderEntry
             try
             {
                 // aChargsOrderEntrie is null when validation fails, and submission stops silently.
-                OrderParameters aChargsOrderEntrie = ((!OrderEntryState.Validate(pendingOrderInfo, false)) ? null : OrderEntryState.CreateOrderParameters());
+                OrderParameters aChargsOrderEntrie = ((!OrderEntryState.Validate(sessionSettings, false)) ? null : OrderEntryState.CreateOrderParameters());
                 if (aChargsOrderEntrie == null)
                 {
                     return;

@@ -10,6 +10,30 @@ namespace OrderEntry
 	{
 		private readonly OrderEntryOptions orderOptions = new OrderEntryOptions();
 
+		// The risk details strip under the name the constructor gives it (it shows it only when the
+		// strip has a localized label).
+		private Controls2.CustomPanel slideLimitRiskDetailsControl => riskDetailsPanel;
+
+		// The position-sizing row's caption (the account-risk row, the first of the two sizing
+		// rows), tinted with the other row's caption when the size is a calculated one.
+		private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel positionSizeLabel => primaryPositionSizingRiskLabel;
+
+		// The second sizing row, under the calculator's account-risk row: the other risk measure's
+		// caption and its derived value (riskTypeLabel / riskResultLabel in the entry's names).
+		private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel riskAmountLabel => secondaryPositionSizingRiskLabel;
+		private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel riskAmountInput => secondaryPositionSizingRiskResultLabel;
+
+		// The toolbar the other rendering docks at the entry's side (with its side panel): this
+		// entry builds none, so it stays null and the layout gives it no width.
+		private System.Windows.Forms.Control sideToolbar;
+
+		// The order-type list is hidden while it holds no type (none allowed): RefreshOrderTypes
+		// reads it before and after rebuilding the list to tell when the types come back.
+		private bool orderTypesHidden => orderTypeComboBox == null || orderTypeComboBox.Items.Count == 0;
+
+		// The entry modifies an existing order or position (the modify panels' kinds).
+		private bool isModifyMode => OrderEntryPanelType == OrderEntryPanelKind.MODIFY || OrderEntryPanelType == OrderEntryPanelKind.ModifyPosition;
+
 		private OrderSubmitState submitState;
 
 		private OrderSubmitState submitPanel

@@ -34,5 +34,10 @@ namespace OrderEntry
 
         // The origin the modify request is sent with (the modify screen's PlacedFrom).
         private com.TalnoNor.Trading.util.PlacedFrom ModifyContext => PlacedFrom;
+
+		// The order's quantity and disclosed quantity (in lots), which the quantity inputs start
+		// at when the panel opens.
+		private decimal _minAmount => (decimal)(_modifyOrder?.GetAmount() ?? 0.0);
+		private decimal _disclosedQty => (decimal)(_modifyOrder?.DisclosedQuantity ?? 0.0);
     }
 }

@@ -225,7 +225,6 @@ namespace OrderEntry
             decimal minAmountInLots = minAmount;
             decimal stepAmount = (decimal)PriceFormatter.GetLotStep(_modifyOrder.GetAccount(), _modifyOrder.Symbol, _modifyOrder.Product);
             int digits = PriceFormatter.GetQuantityDigits(_modifyOrder.Symbol, offsetMode.IsQuantityInLots, _modifyOrder.Product, _modifyOrder.GetAccount());
-            decimal compAmount = PriceFormatter.GetCompAmount(_modifyOrder.Symbol, _modifyOrder.Product, _modifyOrder.GetAccount());
 
             // The minimum quantity is never below the quantity already filled on the order. For
             // example, with a minimum lot of 1 and 3 filled, the minimum is 3.
@@ -238,7 +237,6 @@ namespace OrderEntry
                 minAmount *= lotSize;
                 maxAmount *= lotSize;
                 stepAmount *= lotSize;
-                compAmount *= lotSize;
             }
 
             lotsInput.Instrument = OrderItem?.GetInstrument();
@@ -246,8 +244,8 @@ namespace OrderEntry
             lotsInput.StepAmount = stepAmount;
             lotsInput.MaximumValue = maxAmount;
             lotsInput.MinimumValue = minAmount;
-            lotsInput.CompAmount = compAmount;
-            lotsInput.LimitsEnabled = true;
+            // The boxes check their range always and compare with no amount of their own (no
+            // compared-amount or limit switch in this version's numeric box).
 
             if (_modifyOrder != null && _modifyOrder.GetInstrument() != null)
             {
@@ -281,8 +279,6 @@ namespace OrderEntry
             disclosedQtyInput.SetStepAmount(stepAmount);
             disclosedQtyInput.SetMaximumValue(disclosedMaxAmount);
             disclosedQtyInput.SetMinimumValue(disclosedMinAmount);
-            disclosedQtyInput.SetCompAmount(compAmount);
-            disclosedQtyInput.SetLimitsEnabled(true);
 
             if (!offsetMode.IsQuantityInLots)
             {

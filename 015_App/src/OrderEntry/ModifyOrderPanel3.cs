@@ -18,6 +18,8 @@ using Position = OrderTypes.Position2;
 using PositionChangedHandler = TradeHistory.PositionEventHandler;
 // The product-type change request of a position (Position2.CreateProductChangeRequest makes it; the order executor sends it).
 using PositionModifyRequest = Connections.ProductOrder;
+// The SL/TP panels the advanced panel holds (re-themed with the panel): this version's SL/TP control.
+using ISLTPPanel = OrderEntry2.SlTpControl;
 
 namespace OrderEntry
 {

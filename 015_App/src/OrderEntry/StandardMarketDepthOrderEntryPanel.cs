@@ -232,7 +232,8 @@ namespace OrderEntry
                 advancedParamsView.Visible = false;
             }
 
-            bool isStopLossTakeProfitVisible = FeatureFlags.IsStopLossTakeProfitEnabled();
+            // SL/TP is offered where the session allows the SL/TP function.
+            bool isStopLossTakeProfitVisible = global::FeatureFlags.IsEnabled("FUNCTION_SLTP");
 
             int paddingDelta = 0;
             // Three columns share the width: e.g. Width 300 gives columnWidth 97 and column starts
@@ -657,7 +658,7 @@ namespace OrderEntry
         public OrderParameters BuildOrderFromForm()
         {
             GetDataFromForm();
-            if (!OrderEntryState.Validate(validationContext, false))
+            if (!OrderEntryState.Validate(currentSessionSettings, false))
             {
                 return null;
             }

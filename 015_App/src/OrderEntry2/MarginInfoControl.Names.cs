@@ -6,5 +6,12 @@ namespace OrderEntry2
 	public partial class MarginInfoControl
 	{
 		public bool IsVisible => IsShown;
+
+		/// <summary>The info block is expanded (shown): the entry starts it collapsed.</summary>
+		public bool IsExpanded
+		{
+			get { return IsShown; }
+			set { IsShown = value; }
+		}
 	}
 }

@@ -82,6 +82,15 @@ namespace OrderEntry2
 		/// </summary>
 		public bool IsPositionOpen => IsCalculatorEnabled;
 
+		/// <summary>
+		/// Puts the mode in force again after it was set: the listeners of TypeChanged (the entry,
+		/// which lays the box out for the mode) are told even when the mode did not change.
+		/// </summary>
+		public void ApplyMode()
+		{
+			TypeChanged?.Invoke();
+		}
+
 		/// <summary>The box is shown (the entry repaints it after marking an input in error).</summary>
 		public bool IsShown => Visible;
 

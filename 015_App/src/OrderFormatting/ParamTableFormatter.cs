@@ -43,7 +43,9 @@ namespace OrderFormatting {
             // needs no price. Any other type must carry a price or the whole table is illegal.
             if (orderType != 10031) {
                 if (param.GetPrice().HasValue) {
-                    a = string.Concat(a, param.GetPrice().Value.ToString(com.TalnoNor.Trading.util.Utils.PriceFormat), "; ");
+                    // The plain price, up to ten decimals and no grouping (Utils.PriceFormat is
+                    // the offset display mode in this version, not a number format).
+                    a = string.Concat(a, param.GetPrice().Value.ToString("0.##########"), "; ");
                 } else {
                     return "Illegal param table";
                 }

@@ -217,6 +217,8 @@ namespace ChartStyles
         public bool Actual { get { return IsVisible; } set { IsVisible = value; } }
         public bool visibleOnCondition { get { return IsVisible; } set { IsVisible = value; } }
         public bool __n866206a12f8f714adbf577d7 { get { return IsVisible; } set { IsVisible = value; } }
+        // The chart panel's name: the property is offered only where the server allows its function.
+        public bool AvailableQS { get { return IsVisible; } set { IsVisible = value; } }
 
         /// <summary>
         /// The editor lets the setting be changed.

@@ -25,6 +25,12 @@ namespace Charting
         /// </summary>
         public static bool IsViewOnly => com.TalnoNor.Trading.util.Utils.IsViewOnly();
 
+        /// <summary>
+        /// The window the chart panel's hot keys act on (its drawings, its time axis): the main price window - the
+        /// chart keeps no other notion of an active window.
+        /// </summary>
+        public ChartWindow ActiveWindow => this.mainWindow;
+
         /// <summary>A drawing tool stays armed after a drawing is finished.</summary>
         public bool StayInDrawingMode { get; set; }
 

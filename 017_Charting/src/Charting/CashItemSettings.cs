@@ -98,6 +98,9 @@ namespace Charting
             return copy;
         }
 
+        /// <summary>The chart is drawn in its compact mode (the embedded chart panels set it; off unless set).</summary>
+        public bool CompactMode { get; set; }
+
         #region price scale
 
         public DataMode ScaleType { get; set; }

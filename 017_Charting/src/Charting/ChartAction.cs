@@ -51,6 +51,7 @@ namespace Charting
         public static ChartAction CreateMenuItem(ChartProperty type, object details = null, bool usualClosing = true) { return Create(type, details, usualClosing); }
         public static ChartAction ezc(ChartProperty type, object details = null, bool usualClosing = true) { return Create(type, details, usualClosing); }
         public static ChartAction CreateInstance(ChartProperty type, object details = null, bool usualClosing = true) { return Create(type, details, usualClosing); }
+        public static ChartAction GetNumericCode(ChartProperty type, object details = null, bool usualClosing = true) { return Create(type, details, usualClosing); }
 
         #region Fields
 

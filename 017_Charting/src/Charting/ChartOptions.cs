@@ -7,5 +7,8 @@ namespace Charting
 
         /// <summary>The chart shows only its bars, as a read-only panel sets it (held with the options; off unless set).</summary>
         public bool SimpleMode { get; set; }
+
+        /// <summary>The chart's trading actions open the order ticket instead of placing the order at once (off unless set).</summary>
+        public bool UseOrderTicket { get; set; }
     }
 }

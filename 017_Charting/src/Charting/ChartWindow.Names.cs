@@ -87,6 +87,7 @@ namespace Charting
         public double ValueScale => YScale;
         /// <summary>The area the values are plotted in (PlotRectangle).</summary>
         public System.Drawing.Rectangle PlotArea => PlotRectangle;
+        public System.Drawing.Rectangle GetPlotBounds() { return PlotRectangle; }
         /// <summary>The renderers docked at the window's edges (scales, side panels).</summary>
         public List<ChartIndicatorBase> DockedElements => dockedElements;
         /// <summary>The renderers drawn in the window (Renderers), under the analysis charts' name.</summary>

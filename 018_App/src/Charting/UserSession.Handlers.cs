@@ -53,18 +53,6 @@ namespace Charting
 			}
 		}
 
-		/// <summary>The session's trading data changed (the account list of the trade manager): the order entry re-checks
-		/// whether trading is allowed and redraws.</summary>
-		public void AddDataChangedHandler(EventHandler<Core2.DataChangedEventArgs> handler)
-		{
-			this.AddAccountsHandler(handler, (sender, accounts) => handler(sender, new Core2.DataChangedEventArgs()));
-		}
-
-		public void RemoveDataChangedHandler(EventHandler<Core2.DataChangedEventArgs> handler)
-		{
-			this.RemoveAccountsHandler(handler);
-		}
-
 		private void AddAccountsHandler(Delegate handler, AccountsEventHandler wrapper)
 		{
 			TradingDataManager manager = this.Manager;

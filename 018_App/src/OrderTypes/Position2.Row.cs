@@ -26,12 +26,6 @@ namespace OrderTypes
 		/// currency when asked.</summary>
 		public double GetCostBase(bool inBaseCurrency) => GetRiskBase(inBaseCurrency);
 
-		/// <summary>The leverage the opening order set; null: the position message carries none.</summary>
-		public short? GetLeverage() => null;
-
-		/// <summary>The strategy id the opening order carried; empty: the position message carries none.</summary>
-		public string GetStrategyId() => string.Empty;
-
 		/// <summary>The interest accrued on the position (a bond's); null: the position message carries none.</summary>
 		public double? GetAccruedInterest() => null;
 

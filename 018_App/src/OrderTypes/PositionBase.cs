@@ -18,7 +18,7 @@ namespace OrderTypes
 	/// Base for positions and orders that follow live quotes, manage bound SL/TP orders and build
 	/// descriptions.
 	/// </summary>
-	public abstract class PositionBase : IDisposable, IQuoteListener
+	public abstract partial class PositionBase : IDisposable, IQuoteListener
 	{
 		public IInstrument instrument;
 

@@ -16,7 +16,7 @@ using AccountStatusMessage = Connections.AccountStatusMessage;
 
 namespace PortfolioGroups
 {
-    public class AccountGroup
+    public partial class AccountGroup
     {
         public const int NoId = -1;
 

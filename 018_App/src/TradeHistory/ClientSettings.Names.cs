@@ -67,8 +67,6 @@ namespace TradeHistory
 		public string GetFavoriteScripts() { return favoriteScripts; }
 		public void SetFavoriteScripts(string value) { favoriteScripts = value ?? string.Empty; }
 
-		/// <summary>The RSS sources the settings keep ("rss_sources"): the list the RSS manager edits.</summary>
-		public RssManagement.RssSourceList RssSources() { return RssManagement.RssSourceList.Current; }
 
 		#endregion
 	}

@@ -35,6 +35,39 @@ namespace App.Alerts
             public global::Charting.AccountLinking GetLinkedAccountGroup() => session.GetAccountSelection();
         }
 
+        extension(OrderTypes.BasketOrder order)
+        {
+            /// <summary>The alert's order follows another instrument (null: none; SetInstrument moves its quote subscription).</summary>
+            public void SetInstrumentDescription(LorbeVik.Cache.Instruments.InstrumentDescription description) => order.SetInstrument(description);
+
+            /// <summary>
+            /// The alert's order takes its instrument again from the cache (by its description) and its quotes from it, as
+            /// the form subscribes to the new instrument.
+            /// </summary>
+            public void RefreshInstrument()
+            {
+                order.SetInstrument(order.Description);
+                order.SubscribeToQuotes();
+            }
+        }
+
+        extension(Bindings2.ComboBoxHelper)
+        {
+            /// <summary>The value box takes the instrument's price steps (its variable tick intervals; UiHelper).</summary>
+            public static void ApplyInstrumentSettings(com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedNumeric numeric, global::Trading.Orders.IInstrument instrument)
+            {
+                ControlLayout.UiHelper.ApplyNumericIntervals(numeric, instrument);
+            }
+
+            /// <summary>The value box takes the instrument's quantity rules for the account (precision, step, range; UiHelper).</summary>
+            public static void ApplyQuantitySettings(com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedNumeric numeric, global::Trading.Orders.IInstrument instrument, TradeHistory.SessionSettings settings, com.TalnoNor.Trading.cache.Account account)
+            {
+                // UiHelper reads the terminal's session settings (a derived kind); another kind is passed as null,
+                // which UiHelper replaces by the terminal's current session settings.
+                ControlLayout.UiHelper.ApplyNumericSettings(numeric, instrument, settings as global::Session.SessionSettings, account);
+            }
+        }
+
         extension(TradeHistory.SessionSettings settings)
         {
             /// <summary>

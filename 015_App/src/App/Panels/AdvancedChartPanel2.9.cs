@@ -12,6 +12,8 @@ namespace App.Panels
 {
     using App.Shared;
     using InstrumentCache = App.DataSource.InstrumentCache;
+    // The lookup's answer (InstrumentCache.GetForLookupByDescriptionAsync) is the cache's instrument.
+    using InstrumentInfo = global::Trading.Orders.IInstrument;
     [ScreenName("AdvancedChartPanel")]
     internal partial class AdvancedChartPanel2 : ApplicationPanelBase, IChartView, VisualTradingController, IPanelLinking, IRequestTarget<Charting.ChartRequestResult>, ICommandHandler<ChartsExecutorTarget>, IChartQuantityHost
     {

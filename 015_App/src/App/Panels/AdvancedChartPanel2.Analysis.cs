@@ -13,5 +13,8 @@ namespace App.Panels
         private TimeSalesIndicator timeSalesIndicator;
         private PriceMarkersElement allPriceMarkers;
         private AllPrice_Model allPriceSettings;
+        private TimeSalesSideSettings timeSalesSettings = new TimeSalesSideSettings();
+        // The tool bar's all-prices button shows the side panel's state (shown or not).
+        private bool isAllPriceChecked => allPriceSettings != null && allPriceSettings.IsVisible;
     }
 }

@@ -20,6 +20,7 @@ using com.TalnoNor.Trading.controls.AdvancedStyle;
 using Task = System.Threading.Tasks.Task;
 // The child's PopulateWaitFinish(Action done), invoked on the UI thread.
 using PopulateCallback = System.Action<System.Action>;
+using PanelMode = FormActivation.PanelState;
 
 namespace App.Panels
 {

@@ -30,6 +30,7 @@ using IAlgorithmPanel = Algorithms.IMessageHandler;
 using AlgorithmMessage = App.Alerts.AlgorithmBaseMessage;
 using Algorithm2 = Algorithms.AlgorithmInfo;
 using UserDataLists = App.DataSource.InstrumentCache;
+using PanelMode = App.Panels.SymbolLinkMode;
 
 namespace App.Panels
 {

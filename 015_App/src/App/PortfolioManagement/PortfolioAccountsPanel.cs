@@ -166,7 +166,7 @@ namespace App.PortfolioManagement
             table.ResetRows();
             if (currentGroup != null)
             {
-                PopulateAccounts(currentGroup.GetAccounts());
+                PopulateAccounts(currentGroup.GetPmAccounts());
             }
             // Selection runs after the rows are populated. Before that, SelectRow would find
             // nothing to select.

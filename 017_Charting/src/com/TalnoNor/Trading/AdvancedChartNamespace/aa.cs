@@ -47,7 +47,17 @@ namespace com.TalnoNor.Trading.AdvancedChartNamespace
 
         // The overlay's high-low bars: the bar's range line only, without the open and close
         // ticks (after the drawing modes, so their numbers stay).
-        [Description("chart.tool.hilow")] HiLow = 27
+        [Description("chart.tool.hilow")] HiLow = 27,
+
+        // The chart panel's drawing layers its drawings list shows (after the overlay style, so the numbers stay):
+        // the horizontal lines at the close, high and low price, the best bid/offer lines, the trend line and
+        // the ray.
+        HorizontalClosePrice = 28,
+        HorizontalHighPrice = 29,
+        HorizontalLowPrice = 30,
+        BestBidOffer = 31,
+        TrendLine = 32,
+        Ray = 33
     }
 
     /// <summary>

@@ -24,7 +24,12 @@ namespace com.TalnoNor.Trading.cache.Tools
         Volume,
         Levels,
         Statistics,
-        Custom
+        Custom,
+        // The drawing tool bar's groups the list lacks: the price levels, the time lines and the measuring
+        // windows (after the studies' groups, so the numbers stay).
+        Price,
+        Time,
+        Measure
     }
 
     /// <summary>
@@ -90,6 +95,16 @@ namespace com.TalnoNor.Trading.cache.Tools
         Ichimoku, SuperTrend, ZigZag, LinearRegression,
         Pivots, FibonacciLevels, HighLow, OpenRange, SessionLevels,
         Correlation, Spread, Ratio, Beta,
-        Script, Formula
+        Script, Formula,
+        // The hot keys' tools the list above lacks: a horizontal and a vertical ray (a line from the clicked
+        // point to one side) and the free-hand pencil.
+        HorizontalRay, VerticalRay, Pencil,
+        // The drawing tool bar's tools the list lacks (spelled as the tool bar names them): the highlighter pen,
+        // a channel of two free lines, the expansion fans, speed lines, the Gann square (free and fixed range)
+        // and three-point angle, the equilibrium line and its trend channel, cyclic lines, a wave, and the
+        // calendar and price measuring windows.
+        Highlighter, DisjointedChannel, ExpansionFan, InverseExpansionFan, Speedlines,
+        GaneSquare, GaneSquareFixedRange, ThreePointGaneAngle, LineOfEquilibriumTrendChannel, LineOfEquilibrium,
+        Cyclic, Wave, CalendarWindow, PriceMeasureWindow
     }
 }
