@@ -61,7 +61,7 @@ namespace AssetAllocation
 			addAssetButton.ImageAlign = ContentAlignment.MiddleCenter;
 			addAssetButton.Location = new Point(1, 25);
 			addAssetButton.Size = new Size(25, 25);
-			addAssetButton.Style = AdvancedButtonStyle.SIMPLE;
+			addAssetButton.Style = AdvancedButtonStyle.ToolBar;
 			addAssetButton.Click += OnAddAssetClick;
 			value.Controls.Add(addAssetButton);
 			allocationTable = new QuickTable();

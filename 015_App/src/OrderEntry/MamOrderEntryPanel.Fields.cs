@@ -27,5 +27,19 @@ namespace OrderEntry
         private MamGroupLookup mamGroupLookup;
         // The quantity box's decimal places, kept once the parameters table is applied, for the MAM lot-range message.
         private int lotsInputMode;
+        // The size strip below the SL/TP rows (created and placed on the entry at its first use).
+        private PositionSizeControl sizeControlInstance;
+        private PositionSizeControl sizeControl
+        {
+            get
+            {
+                if (sizeControlInstance == null)
+                {
+                    sizeControlInstance = new PositionSizeControl();
+                    Controls.Add(sizeControlInstance);
+                }
+                return sizeControlInstance;
+            }
+        }
     }
 }

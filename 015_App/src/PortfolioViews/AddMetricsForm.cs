@@ -242,7 +242,7 @@ namespace PortfolioViews
             bottomPanel = new Panel();
             addButton = new AdvancedButton();
             scrollablePanel.SuspendLayout();
-            addButton.Style = AdvancedButtonStyle.Dropdown;
+            addButton.Style = AdvancedButtonStyle.Standard;
             addButton.TabIndex = 1;
             addButton.Location = new Point(0, 0);
             addButton.Width = 148;

@@ -9,7 +9,7 @@ namespace PortfolioViews
     {
         // The metric cards, the splitter above the growth chart, the metrics shown by default and the
         // embedded growth panel (the constructor makes them).
-        private CardListControl<MetricCardControl, MetricCardModel> cardsList;
+        private App.ModelCards.CardsListControl<MetricCardControl, MetricCardModel> cardsList;
         private AdvancedSplitter horizontalSplitter;
         private List<PortfolioMetrics> defaultMetrics;
         private PortfolioGrowthPanel portfolioGrowthPercentPaneIInstance;

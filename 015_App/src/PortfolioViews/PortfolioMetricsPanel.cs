@@ -22,7 +22,7 @@ namespace PortfolioViews
         public PortfolioMetricsPanel(Core2.AppContext app)
             : base(app)
         {
-            cardsList = new CardListControl<MetricCardControl, MetricCardModel>();
+            cardsList = new CardsListControl<MetricCardControl, MetricCardModel>();
             horizontalSplitter = new AdvancedSplitter();
             defaultMetrics = new List<PortfolioMetrics>
             {

@@ -24,5 +24,16 @@ namespace Positions
 		private System.Windows.Forms.ToolStripItem searchBox;
 		private System.Windows.Forms.ToolStripItem optionsButton;
 		private System.Windows.Forms.ToolStripItem clearButton => clearMenuItem;
+
+		// The toolbar button that opens the popup, drawn pressed while it is open (OnDeactivate releases it).
+		// The status bar item opens this rendering and reads IsOpen instead, so no button is attached here.
+		private PopupToolbarButton toolbarButton;
+
+		// The popup's settings as saved with the status bar (SavedProperties): its property list.
+		private EventsToolbarPanel propertyList => this;
+
+		private System.Collections.ArrayList GetItems() {
+			return Properties;
+		}
 	}
 }

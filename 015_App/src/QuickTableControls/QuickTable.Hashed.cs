@@ -287,5 +287,11 @@ namespace QuickTableControls
             get { return AllowDrop; }
             set { AllowDrop = value; }
         }
+
+        /// <summary>
+        /// The header-row setting the vertical details panels give the table after a refill (their
+        /// older rendering sets the table's headerRow to 2); held as the table's value.
+        /// </summary>
+        public int avvv { get; set; }
     }
 }

@@ -276,7 +276,7 @@ namespace Scalper
                 int titleHeight = 20;
                 int bubbleHeight = textHeight + titleHeight;
                 Rectangle bubbleRect = new Rectangle(infoRectangle.X + infoRectangle.Width / 2 - bubbleWidth / 2, infoRectangle.Y - (bubbleHeight + 7), bubbleWidth, bubbleHeight);
-                using (GraphicsPath path = ShapeHelper.CreateCalloutPath(bubbleRect, CalloutArrow.BottomCenter))
+                using (GraphicsPath path = AdvancedControls.InfoPopupForm.BuildBubblePath(bubbleRect, AdvancedControls.ArrowStyle.bottom_center))
                 {
                     gr.FillPath(this.bubbleBorderBrush, path);
                     bubbleRect.Inflate(-5, -5);

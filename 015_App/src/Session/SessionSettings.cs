@@ -96,5 +96,13 @@ namespace Session
 		{
 			SaveFavorite(name, instruments);
 		}
+
+		private readonly global::FastTrading.FastTradingAmountSettings fastTradingAmounts = new global::FastTrading.FastTradingAmountSettings();
+
+		/// <summary>The client settings' fast-trading amounts, as the amount boxes read their start amount from them.</summary>
+		public global::FastTrading.FastTradingAmountSettings getClientSettingsInstrumentFastTradingAmount()
+		{
+			return fastTradingAmounts;
+		}
 	}
 }

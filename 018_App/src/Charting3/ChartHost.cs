@@ -24,6 +24,11 @@ namespace Charting3
         public const int MaxBarsCount = 5000;
 
         /// <summary>
+        /// The bars one history request asks for, as set in the console (MaxBarsCount until set).
+        /// </summary>
+        public static int MaxBarsInRequest { get; set; } = MaxBarsCount;
+
+        /// <summary>
         /// Most bars a series built from other bars keeps; older ones are dropped (TrimHistory).
         /// </summary>
         protected const int MaxAllowedBars = 1000000;

@@ -86,9 +86,9 @@ namespace HistoryStorage
                             AutoUpdate = true
                         });
 
-                        // Each server call is limited to MaxBarsCount bars in ascending order, and
+                        // Each server call is limited to MaxBarsInRequest bars in ascending order, and
                         // the loop continues from the last bar returned.
-                        item.Limit = ChartHost.MaxBarsCount;
+                        item.Limit = ChartHost.MaxBarsInRequest;
                         item.Mode = HistoryRequest.RequestMode.Ascending;
 
                         historyParams.SetProgressState(HistoryPeriod.LoadingHistory);

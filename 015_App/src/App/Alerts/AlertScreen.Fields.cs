@@ -38,6 +38,8 @@ namespace App.Alerts
         private bool isLoading;
         private bool quoteChanged;
         private static bool isOpen;
+        // Whether an alert editor is open (the alerts list keeps itself open meanwhile).
+        internal static bool IsOpen => isOpen;
         private InstrumentAlert alert;
         private bool isEdit;
         private string notAvailableText;

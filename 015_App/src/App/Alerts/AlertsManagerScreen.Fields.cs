@@ -4,5 +4,8 @@ namespace App.Alerts
     {
         /// <summary>The alerts table (InitializeComponent makes it).</summary>
         private QuickTableControls.QuickTable quickTable;
+
+        /// <summary>The bar under the table holding the add-alert button (InitializeComponent makes it).</summary>
+        private Forms2.PanelControl bottomPanel;
     }
 }

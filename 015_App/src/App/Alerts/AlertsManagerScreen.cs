@@ -24,6 +24,9 @@ using TerminalUi;
 
 namespace App.Alerts
 {
+    // The theme's image modes under the name the table's icons ask for them.
+    using IconKind = AlertIconKinds;
+
     using GridRow = QuickTableControls.TableRow;
     using QuickTable = QuickTableControls.QuickTable;
     public partial class AlertsManagerScreen : AdvancedForm

@@ -6,6 +6,13 @@ using com.TalnoNor.Trading.Alerts;
 
 namespace App.Alerts
 {
+    // The row's column layouts (ColumnParams' alignment) and kinds, under the names this row calls them.
+    using ValueFormat = AccountSelection.ColumnAlignment;
+    using ChartStyle = InstrumentAlertColumnKinds;
+    // The row is a table item (the table reads it through ITableItem) built on the program's table row base.
+    using AlertRowBase = Accounts.TableItemBase;
+    using IItemProvider = ITableItem2.ITableItem;
+
     public class InstrumentAlertRow : AlertRowBase, IItemProvider
     {
 		private InstrumentAlert alert;
@@ -17,6 +24,9 @@ namespace App.Alerts
 		public long AlertId => (alert == null) ? (-1) : alert.AlertID;
 
 		public string ItemId => AlertId.ToString();
+
+		// The alert the row shows (the alerts screen reads it back from the selected row).
+		public InstrumentAlert Alert => alert;
 
 		/// <summary>
 		/// Column order is fixed: 0 instrument, 1 condition, 2 to 4 empty 25-pixel columns;

@@ -8,7 +8,7 @@ namespace App.ModelCards {
     /// <typeparam name="View">Type for cards</typeparam>
     /// <typeparam name="Model">Data model of cards</typeparam>
     [Controls2.ScreenNameAttribute("CardsListControl")]
-    public class CardsListControl<View, Model> : System.Windows.Forms.UserControl, Resources.IThemeable, global::Charting.ILocalizable, System.Windows.Forms.IMessageFilter where View : System.Windows.Forms.Control, IModelHost<Model>, new() where Model: class
+    public partial class CardsListControl<View, Model> : System.Windows.Forms.UserControl, Resources.IThemeable, global::Charting.ILocalizable, System.Windows.Forms.IMessageFilter where View : System.Windows.Forms.Control, IModelHost<Model>, new() where Model: class
     {
         public System.Drawing.Size CardSize {
             get { return cardSize; }

@@ -388,6 +388,8 @@ namespace Trading.Orders
 
         QuotingType QuotingType { get; set; }
 
+        bool IsCurrencyPriced { get; }
+
         List<VariableTick> VariableTickList { get; set; }
 
         /// <summary>

@@ -4,6 +4,8 @@ namespace com.TalnoNor.Trading.Alerts
     public enum AlertState : byte
     {
         Active,
-        NotActive
+        NotActive,
+        /// <summary>The alerts list's name for an armed alert, waiting to trigger (= Active).</summary>
+        Waiting = Active
     }
 }

@@ -1,0 +1,20 @@
+using System.Windows.Forms;
+using com.TalnoNor.Trading.Alerts;
+
+namespace App.Alerts
+{
+    /// <summary>
+    /// Opens the alert editor (AlertScreen) for the alerts list and tells whether one is open.
+    /// </summary>
+    internal static class AlertWindowHelper
+    {
+        /// <summary>An alert editor is open.</summary>
+        public static bool IsEditorOpen => AlertScreen.IsOpen;
+
+        /// <summary>Opens the editor on the alert: editing it (isEdit) or making a new one from it; allowMove centres a movable editor.</summary>
+        public static void ShowAlertEditor(bool isEdit, bool allowMove, InstrumentAlert alert, Form owner)
+        {
+            AlertScreen.ShowAlert(isEdit, allowMove, alert, owner);
+        }
+    }
+}

@@ -1,0 +1,45 @@
+namespace App.ModelCards {
+
+    /// <summary>
+    /// The names the portfolio metrics panel gives the cards list: the add button's click, a card's
+    /// remove request, adding one card, and the mouse being held by a neighbour control.
+    /// </summary>
+    public partial class CardsListControl<View, Model>
+    {
+        /// <summary>
+        /// Set while the mouse is over a neighbour control the user drags (the panel's splitter):
+        /// the list then filters no mouse messages, so no card starts a drag.
+        /// </summary>
+        public bool HasMouse
+        {
+            get { return isSuspended; }
+            set { isSuspended = value; }
+        }
+
+        /// <summary>
+        /// Click on the "Add new card" button (AddButtonClicked).
+        /// </summary>
+        public event System.Action OnClickHandler
+        {
+            add { AddButtonClicked += value; }
+            remove { AddButtonClicked -= value; }
+        }
+
+        /// <summary>
+        /// A card's remove button was pressed (RemoveCardRequested).
+        /// </summary>
+        public event System.Action<Model> MenuButtonPressed
+        {
+            add { RemoveCardRequested += value; }
+            remove { RemoveCardRequested -= value; }
+        }
+
+        /// <summary>
+        /// Adds one card for the model (AddModel).
+        /// </summary>
+        public void AddCard(Model model)
+        {
+            AddModel(model);
+        }
+    }
+}

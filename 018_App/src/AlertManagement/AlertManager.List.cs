@@ -1,0 +1,52 @@
+using System;
+using System.Collections.Generic;
+using com.TalnoNor.Trading.Alerts;
+
+namespace AlertManagement
+{
+    /// <summary>
+    /// The names the alerts list calls the manager by: the alerts it holds, the created / deleted / modified events,
+    /// the alert that fired (OnAlertImportance: the list plays its importance sound), a command sent in the alert's
+    /// own account, the new alert the editor opens with and the default alert settings.
+    /// </summary>
+    public partial class AlertManager
+    {
+        public static AlertManager GetInstance() { return Instance; }
+
+        public List<InstrumentAlert> ActiveAlerts => Alerts;
+
+        public event Action<InstrumentAlert> OnAlert
+        {
+            add { AlertCreated += value; }
+            remove { AlertCreated -= value; }
+        }
+
+        public event Action<InstrumentAlert> OnAlertRemoved
+        {
+            add { AlertDeleted += value; }
+            remove { AlertDeleted -= value; }
+        }
+
+        public event Action<InstrumentAlert> OnAlertUpdated
+        {
+            add { AlertModified += value; }
+            remove { AlertModified -= value; }
+        }
+
+        public event Action<InstrumentAlert> OnAlertImportance
+        {
+            add { AlertExecuted += value; }
+            remove { AlertExecuted -= value; }
+        }
+
+        public void SendCommand(long alertId, AlertCommand command)
+        {
+            alerts.TryGetValue(alertId, out InstrumentAlert alert);
+            SendCommand(alertId, alert?.AccountId, command);
+        }
+
+        public InstrumentAlert GetAlertBuilder() { return CreateDefaultAlert(); }
+
+        public AlertSettings.InstrumentAlertSettings Settings => DefaultSettings;
+    }
+}
