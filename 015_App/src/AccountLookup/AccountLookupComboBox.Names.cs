@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace AccountLookup
 {
@@ -14,6 +15,12 @@ namespace AccountLookup
             AddItems(newItems, saveChoice, defValue, setFirstItemByDefault);
         }
 
+        /// <summary>AddItems under the chart panel's name for filling its account selector.</summary>
+        public void Populate(List<T> newItems, bool saveChoice, T defValue, bool setFirstItemByDefault = true)
+        {
+            AddItems(newItems, saveChoice, defValue, setFirstItemByDefault);
+        }
+
         /// <summary>
         /// AllowMultySelect under the report selector's name: a lookup whose choice is applied with the drop-down's OK
         /// (several entries checked, then OK), as the users report selector turns it on beside UseAllItem.
@@ -22,6 +29,21 @@ namespace AccountLookup
         {
             get { return AllowMultySelect; }
             set { AllowMultySelect = value; }
+        }
+
+        /// <summary>
+        /// A multi-selection (the lookup's filter) is kept when the entries are loaded again: the entries still
+        /// offered stay selected (matched by their text, as the single choice is). Off by default.
+        /// </summary>
+        public bool AllowMultyFilterSaving { get; set; }
+
+        private void RestoreMultySelection(List<T> kept)
+        {
+            if (kept == null || kept.Count == 0)
+                return;
+            List<T> still = Items.OfType<T>().Where(item => kept.Any(k => k.ToString() == item.ToString())).ToList();
+            if (still.Count > 0)
+                SelectedItems = still;
         }
 
         /// <summary>

@@ -180,7 +180,9 @@ namespace AccountLookup
         }
         protected override void AddItemsWithClear(List<object> newItems, bool saveChoice, object defValue, bool setFirstItemByDefault)
         {
+            List<T> keptSelection = AllowMultyFilterSaving && AllowMultySelect ? SelectedItems?.ToList() : null;
             base.AddItemsWithClear(newItems, saveChoice, defValue, setFirstItemByDefault);
+            RestoreMultySelection(keptSelection);
             // With more than one item and an All item in use, the text box is disabled after the
             // items load. Before a handle exists this is skipped, because ShowDropDownButton may
             // need to marshal to the UI thread.

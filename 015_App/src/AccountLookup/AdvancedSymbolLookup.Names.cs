@@ -55,6 +55,12 @@ namespace AccountLookup
             return SelectInstrumentInternalAsync(instrument, skipSearchByName);
         }
 
+        /// <summary>SelectInstrument(instrument, skipSearchByName) under the chart panel's name for it.</summary>
+        public System.Threading.Tasks.Task SetInstrument(TradableInstrument instrument, bool skipSearchByName)
+        {
+            return SelectInstrument(instrument, skipSearchByName);
+        }
+
         /// <summary>
         /// IsListModeEnabled under the add-instruments popup's name (the other rendering of this lookup calls the same
         /// switch IsCompact): with several instruments selected the box shows their count and names instead of the text box.

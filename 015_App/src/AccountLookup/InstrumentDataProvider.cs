@@ -159,6 +159,19 @@ namespace AccountLookup
         /// <summary>At most this many instruments are listed (null: no limit).</summary>
         public byte? LookupLimit { get; set; }
 
+        /// <summary>The lookup starts on its default instrument (as the order entry that makes it asks).</summary>
+        public bool UseDefaultSelection { get; set; }
+
+        /// <summary>
+        /// UseDefaultSelection under its hashed name (the watchlist's instrument details panel turns it off on the
+        /// lookup it hides: the panel shows the instrument it is given, not the lookup's default one).
+        /// </summary>
+        public bool aeyi
+        {
+            get { return UseDefaultSelection; }
+            set { UseDefaultSelection = value; }
+        }
+
         /// <summary>Instruments for which this gives true are not offered (null: none excluded).</summary>
         public Func<IInstrument, bool> ExcludeFilter { get; set; }
 

@@ -15,6 +15,7 @@ using com.TalnoNor.Trading.util;
 using LorbeVik.Cache.Instruments;
 using InstrumentItem = Trading.Orders.IInstrument;
 using ApplicationHost = Charting.UserSession;
+using RuleKey = System.String;
 namespace Accounts
 {
     public partial class AccountRow : TableItemBase, ITableItem2.ITableItem, System.IDisposable, IItemFormatter

@@ -13,6 +13,7 @@ using ITableItem2;
 using ICSharpCode.NRefactory;
 using com.TalnoNor.Trading.util;
 using LorbeVik.Cache.Instruments;
+using OrderValidator = App.Localization.OrderEntryValidator;
 
 namespace Accounts
 {

@@ -24,6 +24,8 @@ namespace Accounts
 		private PositionBalanceData priceCalculator;
 		private Account _account;
 		private bool _isExpanded;
+		// The number format of the balance figures (two decimals), set up once by the static constructor.
+		private static TradeHistory.NumberFormatter NumberFormatInfo;
 
 		/// <summary>The instrument the row sums positions of, its listeners, its key (the text of the balance key) and
 		/// whether it aggregates the instrument's routes; the account its trading actions use (the panel's linked account).</summary>

@@ -15,6 +15,8 @@ namespace Accounts
 		// option trader the greeks are priced for (its RiskFreeRate setting; none: the greek columns stay hidden).
 		private static readonly App.Pricing.OptionPricingModel optionPricing = App.Pricing.OptionPricingModel.Create(App.Pricing.PricingModelKind.BlackScholes);
 		private PricingLibrary.OptionTrader pricingModel;
+		// The option positions panel hands its rows their option trader under this name.
+		public PricingLibrary.OptionTrader optionTrader { get { return pricingModel; } set { pricingModel = value; } }
 		private static string naText;
 
 		private static QuickTableComparingType[] dataTypes;

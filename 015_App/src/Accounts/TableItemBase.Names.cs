@@ -25,6 +25,8 @@ namespace Accounts
 		// The IPO calendar's rows read their row as tableItemTableInfo and set isShown (the row is shown: the table
 		// row's IsShown, which it mirrors onto the item) from their exchange/day filter.
 		public QuickTableControls.TableRow tableItemTableInfo { get { return Row; } }
+		// The positions panel's button strip reads a position row's table row as tableItem (to write its profit cell).
+		public QuickTableControls.TableRow tableItem { get { return Row; } }
 		public bool isShown { get { return Row != null && Row.IsShown; } set { if (Row != null) Row.IsShown = value; } }
 		protected QuickTableControls.TableRow OwnerTable { get { return Row; } }
 

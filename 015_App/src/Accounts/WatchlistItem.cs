@@ -21,6 +21,7 @@ using AccountFilter = TradeHistory.AccountFilter;
 using SyntheticInstrument = Trading.Orders.SyntheticBasket;
 using InstrumentChangedHandler = Trading.Orders.CompletedHandler;
 using SearchInstrumentType = Positions.SearchInstrumentType;
+using RulesSetType = System.String;
 namespace Accounts
 {
     using InstrumentCache = App.DataSource.InstrumentCache;

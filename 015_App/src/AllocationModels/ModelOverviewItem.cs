@@ -18,6 +18,9 @@ namespace AllocationModels
         private List<IItemListener> itemListeners;
         private GroupAccount model;
 
+        /// <summary>The model portfolio the row shows.</summary>
+        public GroupAccount Model => model;
+
         public ModelOverviewItem()
             : base(null)
         { itemListeners = new List<IItemListener>(); }

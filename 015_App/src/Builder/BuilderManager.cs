@@ -59,7 +59,9 @@ namespace Builder
 	using Localizable = Charting.ILocalizable;
 	using ITableSource = App.Panels.ITableCatalog;
 	using DockPanel = TalnoNor.Workspaces.Workspace;
-	using CSharpModule = App.Scripting.CSharpModule;
+	// A C# strategy's editor module (CreateStrategyPanel): the script module made from the project's info, in the info's own
+	// language (App.Scripting.CSharpModule only loads compiled C# scripts and is no editable ScriptModule2).
+	using CSharpModule = App.Scripting.ScriptModule;
 	using ScriptModule = App.Scripting.ScriptModule;
 	using ScriptSolution = App.Scripting.Solution;
 	using IScriptModule = App.Scripting.ScriptModule2;

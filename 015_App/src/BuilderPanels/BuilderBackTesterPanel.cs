@@ -15,6 +15,10 @@ namespace BuilderPanels
     // The script indicator the back tester casts its modules to is the program's one (Indicators.ScriptIndicator: the
     // chart's script processor, the runner's CurrentModule); the other rendering kept it in a namespace Scripting.
     using Scripting = Indicators;
+    // The script host the C# modules are registered through (ScriptHosting.ScriptHost, the script indicator's base).
+    using ScriptHost = ScriptHosting.ScriptHost;
+    // The bars a back test built: the program's bar store (as the chart panels name it).
+    using ChartDataCollection = Charting3.ChartHost;
 
     [Controls2.ScreenName("BuilderBackTesterPanel")]
     internal partial class BuilderBackTesterPanel : App.Panels.AdvancedChartPanel2, AccountSelection.IKeyPanel, RssManagement.IPanel
@@ -142,7 +146,8 @@ namespace BuilderPanels
 
             if (TcTr.util.Utils.IsLiteMode)
             {
-                Chart.DataSource.Mode = Charting.DataSourceMode.Backtest;
+                // The chart's series comes from the back test (the other rendering's data-source Backtest mode): an outside series.
+                Chart.CashItemState = Charting.CashItemSource.External;
                 Chart.DataSource.ApplyDefaults(TcTr.util.Utils.GetDefaultSettings());
             }
 
@@ -691,7 +696,7 @@ namespace BuilderPanels
         private void OnRunnerMessage(string s)
         {
         }
-        private void OnChartDataReceived(Builder.BackTestSettings item, Parties.ChartDataCollection cash)
+        private void OnChartDataReceived(Builder.BackTestSettings item, ChartDataCollection cash)
         {
             // Bulk chart data is drawn only when live visualisation is on and a test item with
             // results is assigned.

@@ -730,11 +730,12 @@ namespace BuilderPanels
                         object value = table.SelectedTableRows[0].Item.getValue(i);
                         if (value != null)
                         {
-                            if (table.tableColumns[i].ColumnType == ColumnAlignment.Time)
+                            // The column's kind from its ColumnParams (as at the x/y field lists) is the table column's Alignment.
+                            if (table.tableColumns[i].Alignment == ColumnAlignment.Time)
                             {
                                 value = new DateTime((long)value).ToString("HH:mm:ss");
                             }
-                            else if (table.tableColumns[i].ColumnType != ColumnAlignment.Text)
+                            else if (table.tableColumns[i].Alignment != ColumnAlignment.Text)
                             {
                                 value = Math.Round(Convert.ToDouble(value), 2);
                             }

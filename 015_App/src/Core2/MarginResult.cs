@@ -9,7 +9,7 @@ namespace Core2
     /// 10000 buy and the other code sell) together with the account it was asked for: the initial
     /// margin the order takes on a side, and the account's available funds once it is taken.
     /// </summary>
-    public class MarginResult
+    public partial class MarginResult
     {
         private readonly PriceRange range;
         private readonly Account account;

@@ -15,6 +15,9 @@ namespace DebugVisualization
 	using QuickTable = QuickTableControls.QuickTable;
 	using Localization = global::Localization.Localizer;
 	using BackTestingRow = ProjectWizard.BackTestingDataItem;
+	// The table's alignment is its columns' (AccountSelection.ColumnAlignment: Left = text to the left); GridCellEditors'
+	// GridAlignment has no readable names.
+	using GridAlignment = AccountSelection.ColumnAlignment;
 	// The instrument cache the form resolves a chosen description with (GetInstrument).
 	using IInstrumentCache = App.DataSource.InstrumentCache;
 	// The kinds of instrument the instrument cell's lookup lists.

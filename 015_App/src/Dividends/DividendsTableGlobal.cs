@@ -15,6 +15,9 @@ using Orders2;
 using TradeSelectors;
 using QuickTableRowBase = global::Accounts.TableItemBase;
 using LocaleProvider = Localization.Localizer;
+using GridCellEventArgs = QuickTableControls.CellPaintEventArgs;
+using IQuickTableColumnExtension = GridCellEditors.IGridCellRenderer;
+using DividendsData = App.Calendar.DividendCalendarEntry;
 
 namespace Dividends
 {

@@ -7,7 +7,7 @@ namespace Instruments2
     /// The rules of the account link between panels: which account a link may carry, whether a panel may link
     /// several accounts at once, and whether the terminal-wide account filter holds the accounts instead.
     /// </summary>
-    public static class ActionGate
+    public partial class ActionGate
     {
         /// <summary>
         /// A real account: not null and not the lookups' "All accounts" placeholder.

@@ -41,7 +41,9 @@ namespace Instruments2
         public int ProductType { get { return MainOrderType; } set { MainOrderType = value; } }
         public double Offset { get { return StopLimitOffset; } set { StopLimitOffset = value; } }
         public double ConvertType { get { return StopLimitOffset; } set { StopLimitOffset = value; } }
-        public double ExpireTime { get { return StopLimitOffset; } set { StopLimitOffset = value; } }
+
+        /// <summary>The linked leg's expiry (MinValue: the leg's validity decides).</summary>
+        public DateTime ExpireTime { get; set; } = DateTime.MinValue;
 
         public object Clone()
         {

@@ -152,6 +152,46 @@ namespace Instruments2
         public void SetConfirmMessage(string value) { confirmMessage = value; }
         public string GetConfirmMessage() => confirmMessage;
 
+        private OrderEntry.OrderValidationContext advancedParams;
+        private OrderEntry2.SltpMode? sltpMode;
+
+        /// <summary>The order type's parameters the order carries (none: the order entry keeps its own).</summary>
+        public OrderEntry.OrderValidationContext GetAdvancedParams() => advancedParams;
+
+        /// <summary>How the order's SL/TP legs are given (none: the order entry's own mode).</summary>
+        public OrderEntry2.SltpMode? GetSltpMode() => sltpMode;
+
+        /// <summary>
+        /// Takes the parts the other order has (an order entry's order as it will be placed), keeping this one's
+        /// parts the other leaves unset.
+        /// </summary>
+        public void ApplySettings(OrderParameters other)
+        {
+            if (other == null)
+                return;
+            account = other.account ?? account;
+            instrument = other.instrument ?? instrument;
+            side = other.side ?? side;
+            quantity = other.quantity ?? quantity;
+            lots = other.lots ?? lots;
+            disclosedQuantity = other.disclosedQuantity ?? disclosedQuantity;
+            price = other.price ?? price;
+            stopPrice = other.stopPrice ?? stopPrice;
+            limitPrice = other.limitPrice ?? limitPrice;
+            orderType = other.orderType ?? orderType;
+            timeInForce = other.timeInForce ?? timeInForce;
+            expireType = other.expireType ?? expireType;
+            expirationDate = other.expirationDate ?? expirationDate;
+            productType = other.productType ?? productType;
+            slTp = other.slTp ?? slTp;
+            placedFrom = other.placedFrom ?? placedFrom;
+            comment = other.comment ?? comment;
+            leverage = other.leverage ?? leverage;
+            extension = other.extension ?? extension;
+            advancedParams = other.advancedParams ?? advancedParams;
+            sltpMode = other.sltpMode ?? sltpMode;
+        }
+
         /// <summary>A copy whose SL/TP and second leg can be changed without changing this one's.</summary>
         public object Clone()
         {

@@ -17,6 +17,9 @@ namespace Instruments2
         public static string GetName(int orderType, string loc) { return GetText(orderType, loc); }
         public static string GetOrderTypeName(int orderType, string loc) { return GetText(orderType, loc); }
 
+        /// <summary>The name of the type code the order book found for an order; null when it found none (the row then formats its own text).</summary>
+        public static string FromOrderTypeEntry(int? orderType) { return orderType.HasValue ? GetText(orderType.Value, null) : null; }
+
         /// <summary>The names of the codes, in their order, in the current language.</summary>
         public static string[] GetNames(int[] orderTypes)
         {

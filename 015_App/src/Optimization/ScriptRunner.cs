@@ -37,6 +37,8 @@ namespace Optimization
         internal event EventHandler BacktestStarted;
         internal event EventHandler BacktestFinished;
         internal event QuoteEventHandler QuoteReceived;
+        /// <summary>The bars the run built for the item under test (the back tester draws them when it visualises the run).</summary>
+        internal event ChartDataEventHandler ChartDataReceived;
         internal event ModuleEventHandler ModuleAdded;
         internal event ModuleEventHandler ModuleRemoved;
         internal event Action<Builder.BackTestSettings, Indicators.IScriptRuntime> ResultAdded;
@@ -84,6 +86,9 @@ namespace Optimization
 
         /// <summary>The next debug run pauses before the script's first statement.</summary>
         internal bool BreakOnStart { get; set; }
+
+        /// <summary>The runner works in enterprise mode (its results need back-testing authentication to be viewed and are not imported from files); off unless set - nothing in this program sets it.</summary>
+        internal bool IsEnterprise { get; set; }
 
         /// <summary>The strategy trades the real account, so positions stay editable while it runs.</summary>
         internal bool DirectMarketAccess { get; set; }

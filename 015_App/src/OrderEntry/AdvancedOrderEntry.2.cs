@@ -313,7 +313,7 @@ namespace OrderEntry
             return result;
         }
 
-        protected static void ShowParameterMessage(Connection.CloseRequest parameter)
+        protected static void ShowParameterMessage(Connections.OrderResult parameter)
         {
             global::Dialogs.MessageBoxes.ShowMessage(parameter.Message); // the logic's common message box (ConfirmationParameters hands it the program's)
         }
@@ -539,7 +539,7 @@ namespace OrderEntry
                     // back through ShowParameterMessage, on whatever thread the service invokes
                     // the callback.
                     System.Threading.Tasks.Task.Run(() => Core2.AppContext.AppSession().AccountData.DCache.GetOrderService().CancelOrders(ids,
-                        new Connection.CloseCallback(ShowParameterMessage), null, panel));
+                        new Connections.ResultCallback(ShowParameterMessage), null, panel));
                 }
             }
         }

@@ -464,7 +464,7 @@ namespace OrderEntry
             positionSizeCalculator.SetContractSize(IPosition.GetContractSize(symbol));
             positionSizeCalculator.SetBalance(Utils.GetAssetValue(AssetField.Balance, account, assetBalance, null));
             // The cross rate falls back to 1 when the account has no data cache.
-            positionSizeCalculator.SetCrossRate(((DataCacheBusinessObject)account).DataCache?.CrossRateProvider.GetCrossPrice(assetBalance.Asset.Name, symbol.Exp2, PriceSource2.Phantom, RateMode.Default, null, null) ?? 1);
+            positionSizeCalculator.SetCrossRate(((DataCacheBusinessObject)account).DataCache?.CrossRateProvider.GetCrossPrice(assetBalance.Asset.Name, symbol.Exp2) ?? 1);
             positionSizeCalculator.SetOperation(Operation);
             // For this type the current ask for buys or bid for sells is used; stop-limit uses the
             // stop price, every other type the order price.

@@ -723,9 +723,9 @@ namespace OrderEntry
             _productTypeComboBox.Items.Clear();
             var prodTypes = GetAvailableProductTypes();
 
-            // With no product types, or only NONE, the combo stays empty and the state takes the
+            // With no product types, or only General (the "no product type" of a plan), the combo stays empty and the state takes the
             // default product type.
-            if (prodTypes.Count == 0 || (prodTypes.Count == 1 && prodTypes[0] == ProductType.NONE))
+            if (prodTypes.Count == 0 || (prodTypes.Count == 1 && prodTypes[0] == ProductType.General))
             {
                 OrderEntryState.SetProductType(InstrumentFormatter.GetDefaultProductType(OrderEntryState.GetInstrument(), SelectedAccount));
                 this.UpdateControls();

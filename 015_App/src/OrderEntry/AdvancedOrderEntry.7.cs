@@ -706,7 +706,7 @@ namespace OrderEntry
 				selectedAccount = com.TalnoNor.Trading.cache.Account.GetFirstAccount(AccountList.SelectedItems);
 
 			bool chNet;
-			ActionGate exch = Core2.AppContext.AppSession().AccountData.GetExchange();
+			ExchangeInfo exch = Core2.AppContext.AppSession().AccountData.GetExchange();
 			chNet = exch != null && (exch.GetExchangeType() == ExchangeType.BackOffice || exch.GetExchangeType() == ExchangeType.FrontOffice);
 
 			if (selectedAccount == null && chNet == false)

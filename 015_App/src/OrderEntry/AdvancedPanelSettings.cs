@@ -29,6 +29,8 @@ namespace OrderEntry
 
         public int LeftControlWidth { get; set; }
 
+        public int LeftColumnWidth { get { return LeftControlWidth; } set { LeftControlWidth = value; } }
+
         public int InverseInputWidth
         {
             get { return LeftControlWidth; }

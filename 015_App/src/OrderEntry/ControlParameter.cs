@@ -28,6 +28,9 @@ namespace OrderEntry
         /// <summary>The step an arrow click changes the value by.</summary>
         public decimal ChangeValue => maxIncrement;
 
+        /// <summary>The value the input is rounded to (its step).</summary>
+        public decimal PointValue => maxIncrement;
+
         /// <summary>The input is shown for the order type, so it can be used.</summary>
         public bool IsEnabled => visible;
 

@@ -116,7 +116,8 @@ namespace OrderEntry
 			
 			if (order != null && AccountFilterEvaluator.AllowPowerOfAttorney(orderPosition.GetInstrument(), orderPosition.GetAccount()))
 			{
-				ProtectiveOrderMode orderMode = order.OwnerCache.GetTradingStore().IsManaged(order) ? ProtectiveOrderMode.ManagedOrder : ProtectiveOrderMode.Order;
+				// A managed order's protective orders are not edited here (the control shows nothing for it).
+				ProtectiveOrdersMode orderMode = order.IsManaged ? ProtectiveOrdersMode.Hidden : ProtectiveOrdersMode.SlTpOnly;
 				sltpControl = new ProtectiveSlTpControl(orderMode, mode);
 				sltpControl.SL_ShowActivatingButton = false;
 				sltpControl.Operation = Operation;

@@ -14,6 +14,10 @@ namespace OrderEntry
         private AdvancedLabel marketPriceValueLabel => marketPriceValue;
         private AdvancedLabel marketPriceLabel => marketPriceText;
         private AdvancedLabel orderNumberValueLabel => orderNumberValue;
+        // This rendering has no stop-price row in the info band: the band ends below the order number row.
+        private AdvancedLabel stopPriceValueLabel => orderNumberValue;
+        // No order form is bound to this panel (null: its update is skipped).
+        private OrderFormFieldManager _formFieldMngr;
         private BaseOrderPosition OrderItem => orderPosition;
         private bool _isByGroup => isByGroup;
         private bool canModifyQuantity => allowModifyAmount;

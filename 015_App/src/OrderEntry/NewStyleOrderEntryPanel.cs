@@ -713,11 +713,11 @@ namespace OrderEntry
          // is refilled.
          populatingTifs = true;
 
-         int tif = AppTitles.GetTifSessionInfo(Utils.MarketStatus).Item1;
+         int tif = AppTitles.GetDefaultTifs(Utils.TifSettings).Item1;
 
          DateTime selectedDateTime =
-            Utils.GetExpireTime(orderType, Utils.BaseCurrencyConvertToConvert,
-               Utils.QuoteCurrencyConvertToConvert, Utils.RateCurrencyConvertToConvert, instrument);
+            Utils.GetExpireTime(orderType, Utils.CutExpireTimeAtHourEnd,
+               Utils.CutExpireTimeAtEvening, Utils.CutExpireTimeAtMorning, instrument);
 
          // The precedence is the user's current combo choice, then the explicit currentTif, then
          // the instrument default. The session-derived value is always replaced.
@@ -1333,10 +1333,10 @@ namespace OrderEntry
       {
          get
          {
-            // With nothing selected, the product type defaults to Parking.
+            // With nothing selected, the product type defaults to General (the "no product type" of the plans).
             return productTypeCombo.SelectedItem != null
                       ? (ProductType)((Utils.ComboItem)productTypeCombo.SelectedItem).value
-                      : ProductType.Parking;
+                      : ProductType.General;
          }
       }
       public void AttachQuantityBar(ChartQuantityBarControl quantityBar)
@@ -1425,7 +1425,7 @@ namespace OrderEntry
                ClosePositionsForm.ShowCloseAllPositions(true, null, new List<InstrumentDescription>() { parentBaseOrderPosition.Instrument?.InstrumentDescription }, null);
                break;
             case VisualTradingAction.OrderAndSimiliarPositionsClose:
-               ClosePositionsForm.ShowCloseAllPositions(true, null, null, parentBaseOrderPosition.GetRelatedPositions().ToList());
+               ClosePositionsForm.ShowCloseAllPositions(true, null, null, parentBaseOrderPosition.GetRelatedPositions().Select(p => p.Account).Distinct().ToList());
                break;
             case VisualTradingAction.CloseByMarket:
                {
@@ -1478,7 +1478,7 @@ namespace OrderEntry
 
                   if (PositionsPanel.ConfirmAction(Localizer.GetString("chart.menu.breakevenPoint.confirmation.message"),
                          Localizer.GetString("chart.menu.breakevenPoint.confirmation.caption")) == DialogResult.Yes)
-                     PositionsPanel.ClosePositionAsync(position, VisualPlacedFrom);
+                     PositionsPanel.ClosePositionsAsync(new List<IPosition> { position }, VisualPlacedFrom);
                   break;
                }
             case VisualTradingAction.ChangeQuantity:
@@ -1497,7 +1497,7 @@ namespace OrderEntry
                   if (positions == null)
                      break;
 
-                  PositionsPanel.ClosePositionsByMode(TradeActionKind.Close, null, null, false, null, positions, VisualPlacedFrom, null);
+                  PositionsPanel.ClosePositionsByMode(PositionCloseAction.CLOSE_ALL, null, null, false, null, positions, VisualPlacedFrom, null);
                   break;
                }
             case VisualTradingAction.ChangeRegularOrder:

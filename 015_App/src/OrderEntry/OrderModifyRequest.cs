@@ -33,6 +33,7 @@ namespace OrderEntry
         private bool tpAllowOtherTrading;
         private double? disclosedQuantity;
         private QuickSlTpParams quickSlTpParams;
+        private string comment;
 
         public OrderModifyRequest(PositionBase position, PlacedFrom placedFrom)
             : base(position, (ActiveTradeManager.PlacedFrom)(int)placedFrom)
@@ -97,6 +98,12 @@ namespace OrderEntry
         public double GetTrailingDistance() => TrailingStop ?? 0d;
         public void SetTrailingPrice(double price) { RealTrailingPrice = price; }
 
+        /// <summary>The order type's value for the entered parameters (its price): sent as the order's price.</summary>
+        public void SetAdvancedValue(double value) { StopPrice = value; }
+
+        /// <summary>The order's comment (the modify message's Comment).</summary>
+        public void SetComment(string text) { comment = text; }
+
         public void SetPowerOfAttorney(string id) { PowerOfAttorney = id; }
         public void SetPowerOfAttorneyID(string id) { PowerOfAttorney = id; }
         public void SetReceivedBy(int brokerId) { ReceivedBy = brokerId; }
@@ -142,6 +149,8 @@ namespace OrderEntry
                 var message = new ModifyOrderMessage(this);
                 if (disclosedQuantity.HasValue)
                     message.DisclosedQuantity = disclosedQuantity;
+                if (comment != null)
+                    message.Comment = comment;
                 OrderResult result = connection.ReplaceOrder(message);
                 Callback?.Invoke(result);
                 return Task.FromResult(result?.Message ?? string.Empty);

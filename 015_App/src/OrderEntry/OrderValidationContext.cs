@@ -43,6 +43,16 @@ namespace OrderEntry
         public int Operation { get { return base.Quantity; } set { base.Quantity = value; } }
 
         public ArrayList AdvancedParams { get { return Legs; } set { Legs = value; } }
+        // The same parameter list as saved with an order (its values restored on the panel) and as an order's
+        // parameters hand it over.
+        public ArrayList AdvancedData { get { return Legs; } set { Legs = value; } }
+        public ArrayList Items { get { return Legs; } set { Legs = value; } }
+
+        /// <summary>The order type the parameters belong to.</summary>
+        public int OrderTypeId { get; set; }
+
+        /// <summary>The route the order goes to (none: the order type's default).</summary>
+        public string Destination { get; set; }
         public ArrayList AdvancedParameters { get { return Legs; } set { Legs = value; } }
         public ArrayList Properties { get { return Legs; } set { Legs = value; } }
 

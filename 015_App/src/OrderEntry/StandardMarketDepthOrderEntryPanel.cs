@@ -21,6 +21,9 @@ using InformationTooltip = TooltipTypes.ToolTipR;
 using QuoteActionHandler = App.Alerts.QuoteMessageHandler;
 
 using OrderQueryMode = TradeHistory.OrderQueryMode;
+// The editors' tag of the parameter layout (its parameter: Property) and an order of the book as its id is read.
+using ParamControlTag = TableItems.AutoRowLayout;
+using OrderInfo = OrderTypes.ProtectiveOrder;
 
 namespace OrderEntry
 {

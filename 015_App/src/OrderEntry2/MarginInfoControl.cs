@@ -19,6 +19,8 @@ using System.Threading;
 using System.Windows.Forms;
 // The "no data" picture with its caption (016's control: its ImageRelation / LineAlignment).
 using PictureBoxWithText = AdvancedControls.PictureBoxWithText;
+// The server's margin answer for the order (its figures by side).
+using MXCPresentAccountCurrencyCommissionFields = Core2.MarginResult;
 
 namespace OrderEntry2
 {

@@ -8,6 +8,9 @@ namespace OrderEntry2
 		/// </summary>
 		private ITimeFrameInstrumentSource instrumentProvider;
 
+		/// <summary>The chart the selector belongs to (the chart panel hands it when it builds the selector).</summary>
+		public Charting.AdvancedChartControl parent;
+
 		/// <summary>
 		/// The selector's localization (ILocalizable) is its RefreshTexts.
 		/// </summary>

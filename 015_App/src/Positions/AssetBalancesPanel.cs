@@ -484,7 +484,7 @@ namespace Positions
       this.PopulateFilters(multiDataCache);
       // In default terminal mode with linking on, the row of the account already selected in the
       // details widget is selected again, matched by reference.
-      if (Core2.FeatureToggles.GetTerminalMode() == TerminalMode.Default && AccountDetailsPanel.IsAccountLinking)
+      if (TradeHistory.TerminalModeState.Mode == TerminalMode.Trade && AccountDetailsPanel.IsAccountLinking)
       {
         Account selectedAccount = MainForm.Instance.AccountDetailsWidget.SelectedAccount;
         if (selectedAccount != null)

@@ -77,4 +77,7 @@ public partial class MarketDepthPanel
     private Instruments2.VwapSubscription vwapSubscription;
 
     private List<double> workingQuantities;
+
+    // The header's symbol lookup while its popup is open (the panel keeps it as the popup it shows the toolbar for).
+    private AccountLookup.AdvancedSymbolLookup PopupForm;
 }

@@ -97,7 +97,7 @@ namespace Positions
 		}
 
 		/// <summary>The positions panel's modify submenu for the selected positions (the same quick SL/TP entries).</summary>
-		public static void PopulateMenu(ToolStripMenuItem menu, OrderActionCallback callback, PlacedFrom placedFrom, List<OrderTypes.Position2> positions)
+		public static void PopulateMenu(ToolStripMenuItem menu, OrderActionCallback callback, PlacedFrom placedFrom, List<OrderTypes.PositionBase> positions)
 		{
 			instance.Fill(menu, callback, placedFrom);
 		}

@@ -430,7 +430,7 @@ namespace Positions
 			}
 			// A valid-until date is only passed for duration 11003. Every other duration sends
 			// DateTime.MinValue.
-			var request = OrderExecutor.CreateModifyOrderMessage(tradeOrder.GetId(), tradeOrder.Instrument, tradeOrder.GetQuantity(), order.GetOrderType(), order.GetTimeInForce(), num, order.GetStopPrice(), boundTo, tradeOrder.GetAccount(), tradeOrder.GetSide(), ModifyCallback, order.GetTimeInForce() == 11003 ? order.GetExpirationDate() : DateTime.MinValue, order.IsSLOrder || order.IsTPOrder, (ActiveTradeManager.PlacedFrom)(int)PlacedFrom.DRAG_MODIFY, -1.0, null, null, null);
+			var request = OrderExecutor.CreateModifyOrderMessage(tradeOrder.GetId(), tradeOrder.Instrument, tradeOrder.GetQuantity(), order.GetOrderType(), order.GetTimeInForce(), num, order.GetStopPrice(), boundTo, tradeOrder.GetAccount(), tradeOrder.GetSide(), ModifyCallback, order.GetTimeInForce() == 11003 ? order.GetExpirationDate() : DateTime.MinValue, order.IsSLOrder || order.IsTPOrder, (ActiveTradeManager.PlacedFrom)(int)PlacedFrom.OTHER, -1.0, null, null, null);
 			tradeOrder.GetDataCache().ConnectionManager.ReplaceOrder(request);
 		}
 

@@ -206,9 +206,9 @@ namespace Positions
                 return;
             Instruments2.ActionGate actionGate = FeatureToggles.FeatureFlags.GetActionGate();
 
-            // Orders whose state flags the action gate blocks are never added, but an existing row
+            // Orders whose account the action gate blocks are never added, but an existing row
             // for such an order is neither updated nor removed here.
-            if (actionGate != null && actionGate.IsBlocked(((BaseOrderPosition)order).GetStateFlags(), false))
+            if (actionGate != null && actionGate.IsBlocked(((BaseOrderPosition)order).GetAccount(), false))
                 return;
 
             TableRow rw = orderGrid.FindRow(OrderTableModel.GetOrderId(order));

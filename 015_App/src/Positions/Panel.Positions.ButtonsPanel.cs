@@ -13,6 +13,10 @@ using TableRow = QuickTableControls.TableRow;
 
 namespace Positions
 {
+    // The position a positions row shows, as the button strip casts it for its total profit (the folder
+    // PositionInfo would hide the name at the file's top, so the alias sits here).
+    using PositionInfo = OrderTypes.Position2;
+
     [ScreenName("PositionsPanel")]
     public partial class PositionsPanel : ApplicationPanelBase
     {

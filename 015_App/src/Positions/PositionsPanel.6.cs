@@ -20,6 +20,8 @@ using PositionRow = Accounts.PositionRow;
 using TradePosition = OrderTypes.Position2;
 using ActiveTradeManager = Charting.ActiveTradeManager;
 using OrderDetailsMessage = App.Messages.OrderDetailsMessage;
+using ClosePositionOrder = App.Messages.OrderDetailsMessage;
+using OrderFactories = MessageFactories;
 using OrderExecutor = Indicators.OrderExecutor;
 
 using AccountFilter = Trading.Orders2.OrderFilter;

@@ -251,7 +251,7 @@ namespace Positions
 		private ToolStripDropDownButton toolsDropDown;
 		private AdvancedLabel totalLabel;
 		private ToolStripMenuItem transferMenuItem = new ToolStripMenuItem();
-		private Panel vertScrollbar = new Panel();
+		private ButtonScrollPanel vertScrollbar = new ButtonScrollPanel();
 		private ToolStripMenuItem viewMenuItem;
 		private bool IsInitialLoad;
 

@@ -395,9 +395,9 @@ namespace Positions
 			if (!flag)
 			{
 				ActionGate actionGate = this.Session.FeatureFlags.GetActionGate();
-				// Positions whose symbol the action gate blocks, or that are not visible under the
+				// Positions whose account the action gate blocks, or that are not visible under the
 				// current filter, are never added, neither buffered nor shown.
-				bool flag2 = actionGate != null && actionGate.IsBlocked(((BaseOrderPosition)position).Symbol, false);
+				bool flag2 = actionGate != null && actionGate.IsBlocked(((BaseOrderPosition)position).GetAccount(), false);
 				if (!flag2)
 				{
 					bool flag3 = !this.IsPositionVisible(position);

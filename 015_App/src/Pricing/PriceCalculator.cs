@@ -51,6 +51,9 @@ namespace Pricing
 
         public double GetRiskInput() => riskInput;
 
+        /// <summary>The risk entered, under the order entry's name (SetOffset).</summary>
+        public void SetRiskAmount(double value) { riskInput = value; }
+
         /// <summary>The decimals of the account's asset (the cash risk is rounded to them).</summary>
         public void SetAssetPrecision(int precision) { assetPrecision = precision; }
 
@@ -247,8 +250,40 @@ namespace Pricing
             return MovePrice(instrument, basePrice, value * sign, kind);
         }
 
+        /// <summary>
+        /// The price a trailing stop-loss starts at: <paramref name="trailingOffset"/> (of kind <paramref name="kind"/>)
+        /// from <paramref name="basePrice"/>, or the stop's own <paramref name="value"/> when no trailing offset is given.
+        /// </summary>
+        public static double CalculateTrailingPrice(IInstrument instrument, bool isBuy, double basePrice, double value, double trailingOffset, OrderSide kind)
+        {
+            double distance = trailingOffset > 0 ? trailingOffset : value;
+            return CalculatePositionSlTp(instrument, isBuy, true, basePrice, distance, kind);
+        }
+
         public static double CalculateSlTpPrice(IInstrument instrument, bool isBuy, bool isSl, double basePrice, double value, OrderSide kind)
             => CalculatePositionSlTp(instrument, isBuy, isSl, basePrice, value, kind);
+
+        /// <summary>
+        /// The price at which a new stop-loss activates: <paramref name="currentPrice"/> moved <paramref name="offset"/>
+        /// (of kind <paramref name="offsetKind"/>) toward profit - up for a buy, down for a sell; the current price
+        /// itself for no offset. The stop's own <paramref name="distance"/> is taken and not read.
+        /// </summary>
+        public static double GetActivationPrice(IInstrument instrument, bool isBuy, double currentPrice, double distance, double offset, OrderSide offsetKind)
+        {
+            if (double.IsNaN(offset) || offset == 0)
+                return currentPrice;
+            return CalculatePositionSlTp(instrument, isBuy, false, currentPrice, offset, offsetKind);
+        }
+
+        /// <summary>
+        /// The number of price steps an order moves to reach the <paramref name="levelCount"/>-th quote level away
+        /// from (<paramref name="away"/>) or closer to the market. No book is handed over, so one level is one step:
+        /// the level count itself; the side, price and price type are taken and not read.
+        /// </summary>
+        public static double GetQuoteTrueNthTradeable(bool isBuy, bool away, double price, int levelCount, object priceType)
+        {
+            return levelCount;
+        }
 
         /// <summary>
         /// The price of a leg given as a percent of <paramref name="basePrice"/>, kept at least

@@ -162,7 +162,8 @@ namespace QuickTableControls {
 					ScrollHorizontal(e.Location.X - horizontalThumbRect.Right - (int)(horizontalOffset * horizontalScale));
 				}
 				else if (!isLocked && allowColumnResize
-					&& (HU.Area == HitArea.HeaderSplitter || columnSelectMode == ColumnSelectMode.ByBorder && HU.Area == HitArea.ColumnEdge))
+					&& (HU.Area == HitArea.HeaderSplitter || columnSelectMode == ColumnSelectMode.ByBorder && HU.Area == HitArea.ColumnEdge)
+					&& !(ColumnResizeAvailableMode == QuickTableMode.ONLY_INNERS_WIDTH && HU.ColumnIndex == columns.Count - 1))
 				{
 					if (lockedColumnIndex != HU.ColumnIndex || !IsInteractive)
 					{

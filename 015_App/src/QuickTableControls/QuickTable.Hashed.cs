@@ -99,6 +99,26 @@ namespace QuickTableControls
             set { AllowSorting = value; }
         }
 
+        /// <summary>The group key's title the table sorts and shows groups by (= GroupTextProvider), under the margin info block's name.</summary>
+        public System.Func<string, string> SortStringConvertFunc
+        {
+            get { return GroupTextProvider; }
+            set { GroupTextProvider = value; }
+        }
+
+        /// <summary>The portfolio accounts grid's name for the same switch (= AllowSorting).</summary>
+        public bool supportSorting
+        {
+            get { return AllowSorting; }
+            set { AllowSorting = value; }
+        }
+
+        /// <summary>
+        /// The table is drawn with plain colours only (the portfolio accounts grid sets it); kept as set, as the
+        /// table's colouring comes from its columns' alerts and the theme.
+        /// </summary>
+        public bool simpleColoring { get; set; }
+
         /// <summary>The time-zone list's and the orders grid's name for the same switch (= AllowSorting).</summary>
         public bool AllowColumnSorting
         {
@@ -137,6 +157,12 @@ namespace QuickTableControls
             get { return PopupMenu; }
             set { PopupMenu = value; }
         }
+
+        /// <summary>
+        /// Which columns the user may resize by dragging: all (None), or only the inner ones
+        /// (QuickTableMode.ONLY_INNERS_WIDTH: the last column is not dragged, it fills the rest).
+        /// </summary>
+        public QuickTableMode ColumnResizeAvailableMode { get; set; }
 
         /// <summary>How a column is picked for resizing (by its header splitter only, or by its border too).</summary>
         public ColumnSelectMode ColumnSelectMode

@@ -25,6 +25,13 @@ namespace QuickTableControls
             set { IsButtonColumn = value; }
         }
 
+        /// <summary>The column's own renderer (CellRenderer) under the margin info block's name.</summary>
+        public CellStyle TextFormatSpec
+        {
+            get { return CellRenderer; }
+            set { CellRenderer = value; }
+        }
+
         /// <summary>The column's own renderer (CellRenderer) under the IPO calendar's name.</summary>
         public CellStyle CustomPainter
         {

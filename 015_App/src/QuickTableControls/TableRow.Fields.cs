@@ -130,6 +130,12 @@ namespace QuickTableControls
             get { return _cells; }
         }
 
+        /// <summary>The row's cells under the positions buttons panel's name.</summary>
+        public CellCollection Cell
+        {
+            get { return _cells; }
+        }
+
         public CellCollection tableCells
         {
             get { return _cells; }

@@ -391,6 +391,44 @@ namespace RssManagement
 			return Charting3.ChartHost.MaxBarsCount;
 		}
 
+		/// <summary>
+		/// The builder's results panel: the back test's performance summary (the builder's performance panel), which
+		/// reloads when the tested item's chart settings change.
+		/// </summary>
+		internal PerformancePanel ResultsPanel
+		{
+			get { return FirstPanel("BUILDERPERFORMANCEPANEL") as PerformancePanel; }
+		}
+
+		/// <summary>
+		/// Runs a module the builder has compiled: the session's module store loads it by its name and kind and it
+		/// runs on the back tester's chart, as the runner's current module.
+		/// </summary>
+		internal void RunModule(App.Scripting.ProjectModule module)
+		{
+			TradeHistory.IndicatorManager store = AccountData?.Manager?.ModuleStore;
+			if (module == null || store == null)
+				return;
+			Indicators.ScriptIndicator indicator = store.LoadByName(module.Name, module.ModuleType);
+			if (indicator == null)
+				return;
+			Optimization.ScriptRunner runner = Builder.BuilderManager.Instance?.Runner;
+			if (runner != null)
+				runner.CurrentModule = indicator;
+			BuilderBackTesterPanel tester = BackTesterPanel;
+			if (tester != null)
+				tester.AddIndicatorToTester(indicator);
+		}
+
+		/// <summary>
+		/// The file dialogs the builder's panels import and export with (the optimizer's results file dialog); none
+		/// when the program runs without a user to answer them (InstanceGuard's quiet mode).
+		/// </summary>
+		public object FileDialogs
+		{
+			get { return Instances.InstanceGuard.IsQuietMode() ? null : typeof(ResultsFileDialog); }
+		}
+
 		#endregion
 	}
 }

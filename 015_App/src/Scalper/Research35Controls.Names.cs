@@ -53,5 +53,19 @@ namespace Scalper
         public long TreshertMaxOrderSize { get { return labelLotsThreshold; } set { labelLotsThreshold = (int)value; } }
         public Color TradeSpreadBackColor { get { return SpreadBackColor; } set { SpreadBackColor = value; } }
         public Color TradeSpreadForeColor { get { return SpreadTextColor; } set { SpreadTextColor = value; } }
-    }
+    
+        /// <summary>
+        /// The paint piece's call: the trades whose price lies between the bottom and top prices the ladder shows,
+        /// in the ladder's font, their sizes as the user's lots setting says (the two brushes are the ladder's; the
+        /// column keeps its own buy/sell colours). No spread is collapsed for them (no bid/ask is handed over).
+        /// </summary>
+        public void Draw(Graphics gr, Rectangle rect, Quote3Record[] items, double topPrice, double bottomPrice, GAIB ins, Font font,
+            SolidBrush buyBrush, SolidBrush sellBrush, int height)
+        {
+            if (font != null)
+                TextFont = font;
+            var shown = System.Array.FindAll(items, item => item.Trade != null && item.Trade.Price <= topPrice && item.Trade.Price >= bottomPrice);
+            DrawTimeSales(gr, rect, shown, 0, 0, ins, Positions.LotsMode.General, false, 0, height);
+        }
+}
 }

@@ -3,6 +3,7 @@ using com.TalnoNor.Trading.controls.element.Scalper;
 using com.TalnoNor.Trading.util;
 
 using PopUpType = Scalper.CancelPopType;
+using OrderLine = Scalper.DraggingOrder;
 namespace Scalper
 {
 	public partial class ScalperControl : System.Windows.Forms.Control, ILocalizable, IQuoteListener, Resources.IPropertyProvider, Resources.IThemeable

@@ -442,7 +442,7 @@ namespace Scalper
                                 pendingModifications.Add(draggedOrders[i]);
                             }
                     
-                    var sendFrom = isBookerMode  ? com.TalnoNor.Trading.util.PlacedFrom.Booker : com.TalnoNor.Trading.util.PlacedFrom.MobileScalper;
+                    var sendFrom = isBookerMode  ? com.TalnoNor.Trading.util.PlacedFrom.LADDER_VIEW : com.TalnoNor.Trading.util.PlacedFrom.SCALPER;
                     // The modify runs off the UI thread; the pending entries are removed later
                     // through the callback.
                     System.Threading.Tasks.Task.Run(() => RunModifyOrdersAsync(new object[] { orderToModify, modifyToPrice, new PendingOrderCallback(RemovePendingOrder), new CloseCallback(OnOrderResponse), sendFrom }));

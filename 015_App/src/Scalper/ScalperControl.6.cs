@@ -708,7 +708,7 @@ namespace Scalper
 			double price = isSl ? mainOrder.GetStopLossPrice() : mainOrder.GetTakeProfitPrice();
 			// The synthetic order is on the side opposite to the parent order.
 			int side = ((OrderBase)mainOrder).GetSide() == 10000 ? 10001 : 10000;
-			return new Order(account.FDataCache, account.FDataCache?.GetConnection(), id, orderType, side, price, ((OrderBase)mainOrder).GetQuantity(), ((OrderBase)mainOrder).GetAccount(), ((OrderBase)mainOrder).Instrument, ((OrderBase)mainOrder).GetId());
+			return new Order(account.FDataCache, account.FDataCache?.QuoteController, id, orderType, side, price, ((OrderBase)mainOrder).GetQuantity(), ((OrderBase)mainOrder).GetAccount(), ((OrderBase)mainOrder).Instrument, ((OrderBase)mainOrder).GetId());
 		}
 
 		private void HandleBaseOrderChanged(DataCache sender, OrderBase baseOrderPosition)

@@ -22,6 +22,10 @@ using TradeItem = OrderTypes.PositionBase;
 using OrderSide = App.Alerts.OffsetType;
 using MarketDepth2 = Charting3.SpreadBook;
 using DepthSide = Charting3.QuoteCacheBase;
+using ISettingsProvider = QuickTableControls.ISettingsProvider;
+using ClosePositionOrder = App.Messages.OrderDetailsMessage;
+using ClosePositionMessageFactory = MessageFactories.ClosePositionOrderFactory;
+using static OrderEntry.OrderEntryExtensions;
 namespace Scalper
 {
     public partial class ScalperControl : Control, ILocalizable, IQuoteListener, IPropertyProvider, ISettingsProvider
@@ -562,7 +566,7 @@ namespace Scalper
                 {
                     // The cancel request goes out on a background task. Its result returns through
                     // OnCancelOrdersCompleted, possibly on a worker thread.
-                    Task.Run(() => Core2.AppContext.AppSession().AccountData.DCache.GetConnection().CancelOrders(ids, OnCancelOrdersCompleted, null, PlacedFrom.SCALPER));
+                    Task.Run(() => Core2.AppContext.AppSession().AccountData.DCache.ConnectionManager.CancelOrders(ids, OnCancelOrdersCompleted, null, PlacedFrom.SCALPER));
                 }
             }
             catch (Exception ex)

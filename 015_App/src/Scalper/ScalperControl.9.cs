@@ -42,7 +42,7 @@ namespace Scalper
 
 			// The placement source is stamped before the lot is adjusted and the order is sent, so
 			// the order carries the scalper or chart origin.
-			lastOrderInstrument.SetOrderPlacedFrom(isFutureScalper ? PlacedFrom.SCALPER : PlacedFrom.CHART);
+			lastOrderInstrument.SetOrderPlacedFrom(isFutureScalper ? PlacedFrom.SCALPER : PlacedFrom.CHART_OE);
 
 			lastOrderInstrument.ModifyEntryOrderLot(Utils.GetProperAmount(account, instrument));
 

@@ -14,6 +14,7 @@ using OrderSide = App.Alerts.OffsetType;
 using CloseCallback = Connections.ResultCallback;
 using CloseRequest = Connections.OrderResult;
 using ITrade = OrderTypes.PositionBase;
+using IClosePositionFields = App.Messages.OrderDetailsMessage;
 namespace Scalper
 {
 	public partial class ScalperControl

@@ -140,5 +140,19 @@ namespace Scalper
 
         /// <summary>Whether a level shows the change of its size since the last book (the menu's "size changes").</summary>
         public bool ShowVolumeDelta { get { return showVolumeDelta; } set { showVolumeDelta = value; } }
-    }
+    
+        /// <summary>
+        /// The paint piece's call: the ladder in the rectangle between the top and bottom prices it shows (passed
+        /// where DrawMarketDepth takes the prices its spread is laid out around), with the hovered point, the orders
+        /// per price, the highlighted price and the orders being dragged.
+        /// </summary>
+        public void Draw(Graphics gr, Rectangle rect, GAIB ins, com.TalnoNor.Trading.cache.Account account, double topPrice, double bottomPrice,
+            LadderItem[] items, IPosition position, HitTestInfo2 hoverInfo, System.Collections.Generic.List<PriceLevelInfo> ordersByPrice,
+            bool mouseOver, bool mouseTrading, double highlightedPrice, System.Collections.Generic.List<DraggingOrder> draggedOrders,
+            Rectangle headerRect, System.Collections.Generic.List<IPosition> positions = null)
+        {
+            DrawMarketDepth(gr, rect, ins, account, topPrice, bottomPrice, items, position, hoverInfo, ordersByPrice, mouseOver, mouseTrading,
+                highlightedPrice, draggedOrders, headerRect, positions);
+        }
+}
 }

@@ -30,5 +30,26 @@ namespace Scalper
         public Color FsumBuyForeground { get { return BidTextColor; } set { BidTextColor = value; } }
         public Color FsumSellBackground { get { return AskFullSumColor; } set { AskFullSumColor = value; } }
         public Color FsumSellForeground { get { return AskTextColor; } set { AskTextColor = value; } }
-    }
+    
+        /// <summary>The instrument whose sizes the bars show (the ladder hands it over on each switch).</summary>
+        public GAIB Instrument { get; private set; }
+
+        public void SetInstrument(GAIB instrument)
+        {
+            Instrument = instrument;
+        }
+
+        /// <summary>
+        /// The paint piece's call: the bars of the ladder's rows and the two sums, in the ladder's font, the sums
+        /// that do not fit their bar written in the side's brush. The sizes are shown as the user's lots setting
+        /// says, unrounded; the two volume colours are the renderer's and leave the bars' own colours as set.
+        /// </summary>
+        public void Draw(Graphics gr, Rectangle rect, LadderItem[] items, double bidSum, double askSum, SolidBrush buyBrush, SolidBrush sellBrush,
+            Font font, GAIB instrument, Color buyVolumeColor, Color sellVolumeColor)
+        {
+            if (font != null)
+                TextFont = font;
+            DrawVolumes(gr, rect, items, bidSum, askSum, false, 0, Positions.LotsMode.General, instrument, buyBrush, sellBrush);
+        }
+}
 }

@@ -11,7 +11,7 @@ namespace ScalperScale
     /// row). The centre price is the price at the middle row of the last height the scale was asked
     /// about; setting the centre moves the top price with it and the other way round.
     /// </summary>
-    public class PriceScale
+    public partial class PriceScale
     {
         private Trading.Orders.IInstrument instrument;
         private double topPrice;

@@ -62,7 +62,7 @@ namespace Screens
 			// Values are pushed through SetNumericValue, presumably to respect the control's
 			// range: max bars is 100000 to 10000000, ping timeout at least 1000 ms, and ping
 			// period at least 100 ms.
-			AdvancedNumeric.SetNumericValue((NumericUpDown)this.maxBarsNumeric, Parties.ChartDataCollection.MaxBarsInRequest);
+			AdvancedNumeric.SetNumericValue((NumericUpDown)this.maxBarsNumeric, Charting3.ChartHost.MaxBarsInRequest);
 			AdvancedNumeric.SetNumericValue((NumericUpDown)this.pingTimeoutNumeric, Connections.PingMonitor.PingInterval);
 			AdvancedNumeric.SetNumericValue((NumericUpDown)this.pingPeriodNumeric, Connections.PingMonitor.PingPeriod);
 			((CheckBox)this.displayAllSymbolsCheckBox).Checked = Positions.WatchlistSettings.DisplayAllSymbols;
@@ -170,7 +170,7 @@ namespace Screens
 			}
 			// These values are applied only after the optional key export, so cancelling the save
 			// dialog does not skip them.
-			Parties.ChartDataCollection.MaxBarsInRequest = Convert.ToInt32(this.maxBarsNumeric.Value);
+			Charting3.ChartHost.MaxBarsInRequest = Convert.ToInt32(this.maxBarsNumeric.Value);
 			Connections.PingMonitor.PingInterval = Convert.ToInt32(this.pingTimeoutNumeric.Value);
 			Connections.PingMonitor.PingPeriod = Convert.ToInt32(this.pingPeriodNumeric.Value);
 			Positions.WatchlistSettings.DisplayAllSymbols = ((CheckBox)this.displayAllSymbolsCheckBox).Checked;

@@ -216,6 +216,7 @@ namespace Screens {
 			// Report messages that arrived before loading finished were queued; they are replayed
 			// in arrival order once isLoaded is set, then cleared so they are not replayed again.
 			isLoaded = true;
+			isStarted = true;
 
 			if (pendingReportMessages.Count > 0) {
 				for (int i = 0; i < pendingReportMessages.Count; i++) {

@@ -319,7 +319,7 @@ namespace Screens
 					i = PropertyItem.Find(properties, "AutoAllocateAccountsMode");
 					if (i != null)
 					{
-						kgoB.MultiAccount.SetAutoAllocateMode((kgoB.AccountsAutoAllocationMode)i.GetValue());
+						MamAllocation.MamSettingsProvider.AutoAllocateMode = (MamAllocation.MamAllocationMode)i.GetValue();
 					}
 					i = PropertyItem.Find(properties, "_defaultInstrumentDescriptions");
 					object value4;

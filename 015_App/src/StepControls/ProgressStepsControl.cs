@@ -9,7 +9,7 @@ namespace StepControls
     /// Row of step markers joined by dashed lines, with a label under each; steps before the
     /// current one are filled.
     /// </summary>
-    public class ProgressStepsControl : UserControl, ILocalizable, Resources.IThemeEnable
+    public class ProgressStepsControl : UserControl, ILocalizable, Resources.IThemeable
     {
         private int currentStep;
         private List<ProgressStep> steps;

@@ -9,7 +9,7 @@ namespace TableItems
 	/// fills it: each time the panel is shown again its content is rebuilt by that callback (one callback a panel;
 	/// a later registration replaces the earlier one).
 	/// </summary>
-	public static class AdvancedLayoutHelper
+	public static partial class AdvancedLayoutHelper
 	{
 		private static readonly ConditionalWeakTable<Control, RefreshHandler> refreshHandlers = new ConditionalWeakTable<Control, RefreshHandler>();
 

@@ -47,6 +47,32 @@ namespace TradingIdeas2
             }
         }
 
+        /// <summary>The card's chart only shows: the chart's view-only interaction (as the back tester's replay chart).</summary>
+        private bool ReadOnlyMode
+        {
+            get { return ChartView != null && ChartView.InteractionMode == ChartInput.InteractionMode.ViewOnly; }
+            set
+            {
+                if (ChartView != null)
+                {
+                    ChartView.InteractionMode = value ? ChartInput.InteractionMode.ViewOnly : ChartInput.InteractionMode.Normal;
+                }
+            }
+        }
+
+        /// <summary>The panel shows its chart.</summary>
+        private bool Display
+        {
+            get { return ChartView != null && ChartView.Visible; }
+            set
+            {
+                if (ChartView != null)
+                {
+                    ChartView.Visible = value;
+                }
+            }
+        }
+
         public ChartPanel()
             : base(Core2.AppContext.AppSession(), false, App.Panels.PanelKind.stocks)
         {

@@ -20,6 +20,8 @@ using TypedItemFilter = Carousel.CarouselInstrumentItem;
 
 namespace TradingIdeas2
 {
+    // The list's scroll panel as the base panel it marks as the content area (IdeaListNames.IsContentPanel).
+    using PanelBase = AdvancedControls.AdvancedPanel;
 
     /// <summary>
     /// Scrollable list of collapsible idea cards, stacked top to bottom with a 7 px gap. A carousel

@@ -20,5 +20,12 @@ namespace Charting
         HistoryMode = 12,
         ShowEmptyBars = 13,
         ShowAllSessions = 14,
+
+        // The chart panel's names for the changes it follows: its title shows the instrument, its period combo the
+        // time frame, its drawing combo the allowed drawing types, and its tool buttons the functions the account allows.
+        Title = Instrument,
+        Periods = TimeFrame,
+        DrawingTypes = DrawingType,
+        Functions = Account,
     }
 }

@@ -19,6 +19,9 @@ namespace Charting
         public void SetInstrument(Trading.Orders.IInstrument instrument) { this.Instrument = instrument; }
         public void SetAccount(com.TalnoNor.Trading.cache.Account account) { this.Account = account; }
 
+        /// <summary>The chart's account, whose data cache the chart panel asks for the trading permission.</summary>
+        public com.TalnoNor.Trading.cache.Account GetDataCache() { return this.Account; }
+
         /// <summary>
         /// The back tester sets the chart's history depth, period and history type with these: the
         /// depth is CurrentInterval; the period and the type rebuild the selection as the

@@ -36,5 +36,12 @@ namespace Charting
         public bool GetSeparateScale() { return IsActive; }
         public void SetSeparateScale(bool separate) { IsActive = separate; }
         public void SetOverlayItem(LorbeVik.Cache.Instruments.InstrumentDescription description) { Instrument = description; }
+
+        /// <summary>The overlay's instrument under the chart panel's name (the panel points it at the refreshed cache instrument).</summary>
+        public Trading.Orders.IInstrument IndicatorOrDrawing
+        {
+            get { return InstrumentItem; }
+            set { InstrumentItem = value; }
+        }
     }
 }

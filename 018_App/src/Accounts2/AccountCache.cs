@@ -17,7 +17,7 @@ namespace Accounts2
     /// message OrderId, with secondary indexes by full name (ClientReference) and by account
     /// number.
     /// </summary>
-    public class AccountCache : IAccountRepository
+    public partial class AccountCache : IAccountRepository
     {
         private readonly AccountOmnibusCache omnibusCache;
         private readonly DataCache2 dataCache;

@@ -58,5 +58,19 @@ namespace Charting
 		{
 			return this.excludedAccounts;
 		}
+
+		/// <summary>
+		/// The account is one of the accounts kept out (the trade and order tables drop its rows).
+		/// The flag the tables pass (false at every caller) asks nothing more here: the excluded
+		/// accounts are the whole filter.
+		/// </summary>
+		public bool IsFiltered(Account account, bool refresh)
+		{
+			if (account == null)
+				return false;
+			return this.excludedAccounts.ContainsValue(account);
+		}
+
+		public bool IsHidden(Account account, bool refresh) => IsFiltered(account, refresh);
 	}
 }

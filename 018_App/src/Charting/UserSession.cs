@@ -430,6 +430,8 @@ namespace Charting
 		private readonly AccountLinking accountLinking = new AccountLinking();
 
 		public AccountLinking GetActionGate() { return this.accountLinking; }
+		/// <summary>The filter the trades table applies to new trades (the accounts kept out of linking).</summary>
+		public AccountLinking GetTradeFilter() { return this.accountLinking; }
 		public AccountLinking GetAccountSelection() { return this.accountLinking; }
 		public AccountLinking GetAccountLookup() { return this.accountLinking; }
 		public Dictionary<string, Account> GetExcludedAccounts() { return this.accountLinking.GetExcludedAccounts(); }

@@ -105,7 +105,7 @@ namespace EntitlementSubscriptions
     /// <summary>
     /// The class to hold the information for the Product Entitlement
     /// </summary>
-    public class ProductEntitlement
+    public partial class ProductEntitlement
     {
 
         #region Product Parameters

@@ -172,7 +172,7 @@ namespace EntitlementSubscriptions
 	/// Keeps product entitlements keyed by product number and raises events as definitions and
 	/// entitlement replies arrive.
 	/// </summary>
-	public class ProductManager
+	public partial class ProductManager
 	{
 		public event Action<ProductEntitlement> ProductAdded;
 
@@ -348,6 +348,7 @@ namespace EntitlementSubscriptions
 				this.productDataProvider.NotifyRejection(product, message.RejectCode);
 			}
 			product.ApplyResponse(message);
+			this.ProductStatusChanged?.Invoke(product);
 			Action<ProductEntitlement, EntitlementResponseMessage> action = this.ProductMessageReceived;
 			if (action != null)
 			{

@@ -1,13 +1,18 @@
+using System;
+
 namespace OrderTypes
 {
     /// <summary>
-    /// One notification message of the user (the server's message list): its id, and whether it
-    /// is unread and shown as a pop-up.
+    /// One notification message of the user (the server's message list): its id, whether it
+    /// is unread and shown as a pop-up, and its title, text and time as the notifications list shows them.
     /// </summary>
     public class IpoEntry
     {
         public string MessageId;
         public bool IsUnread;
         public bool IsPopup;
+        public string Title;
+        public string Body;
+        public DateTime Time;
     }
 }

@@ -18,7 +18,7 @@ namespace OrderTypes
 	/// Manual (admin-entered) order ticket. It carries price, cross rate, date, spread, commission,
 	/// algorithm, on-behalf-of, counterparty and layout-only rows.
 	/// </summary>
-	public class ManualOrderType : OrderTypeBase
+	public class ManualOrderType : OrderTypeBase, CommentedOrder
 	{
 		public const string SpreadValueKey = "controls.SpreadControl.SpreadValue";
 

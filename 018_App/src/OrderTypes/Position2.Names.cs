@@ -8,6 +8,12 @@ namespace OrderTypes
 	/// </summary>
 	public partial class Position2
 	{
+		/// <summary>The units one lot of the instrument holds (its LotSize), as the position size calculator takes it.</summary>
+		public static double GetContractSize(Trading.Orders.IInstrument instrument) => instrument.LotSize;
+
+		/// <summary>The value of one price unit per unit of quantity (= GetContractFactor: tick cost / pip size x multiplier, or the multiplier).</summary>
+		public static double GetPointCost(Trading.Orders.IInstrument instrument) => GetContractFactor(instrument);
+
 		/// <summary>The id shown for the position (its PositionId).</summary>
 		public string GetDisplayId() => PositionId;
 
@@ -32,5 +38,17 @@ namespace OrderTypes
 
 		/// <summary>The order that opened the position (OpenOrderId) while the book still holds it; null once it is gone.</summary>
 		public ProtectiveOrder GetOrder() => string.IsNullOrEmpty(OpenOrderId) ? null : DataCache?.OpenOrdersCache?.GetOrderById(OpenOrderId);
+
+		/// <summary>The type of the order that opened the position (its open order still held); a market order (10031) once it is gone.</summary>
+		public override int GetOrderType() => GetOrder()?.OrderType ?? 10031;
+
+		/// <summary>The position's P/L after fees in the account currency (= GetNetProfit(true)).</summary>
+		public double GetTotalProfit() => GetNetProfit(true);
+
+		/// <summary>
+		/// A leg of a net position whose net (super) position the book no longer holds; false for a position
+		/// that is not a leg.
+		/// </summary>
+		public bool IsOrphan() => HasSuperPosition && DataCache?.GetOrderCache()?.FindPosition(SuperPositionId) == null;
 	}
 }

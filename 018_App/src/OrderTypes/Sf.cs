@@ -1482,7 +1482,7 @@ namespace OrderTypes
         // The getters the orders panels and the order entry call.
         public string GetId() => this.PositionId;
 
-        public int GetOrderType() => this.OrderType;
+        public override int GetOrderType() => this.OrderType;
 
         public int Type => this.OrderType;
 

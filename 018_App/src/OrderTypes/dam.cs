@@ -317,6 +317,24 @@ namespace com.TalnoNor.Trading.cache
 			}
 			return 1.0;
 		}
+		/// <summary>The rate between two currencies for a trade of that side (a buy, 10000, at the bid table's rate, a sell at the ask table's).</summary>
+		public double GetCrossPrice(string exp1, string exp2, int side)
+		{
+			return GetCrossPrice(exp1, exp2, side == 10000 ? AlertLevel.Bid : AlertLevel.Ask);
+		}
+		/// <summary>
+		/// The live rate from the instrument's quote currency (Exp2) to the cache's base currency for a trade
+		/// of that side, as the other side overloads read it (a buy, side 10000, at the bid table's rate, a
+		/// sell at the ask table's); a null instrument gives 1.0.
+		/// </summary>
+		public double GetCrossPrice(IInstrument ins, int side)
+		{
+			if (ins == null)
+			{
+				return 1.0;
+			}
+			return GetCrossPrice(ins.Exp2, dataCache.BaseCurrency, side == 10000 ? AlertLevel.Bid : AlertLevel.Ask);
+		}
 		/// <summary>
 		/// The rate from the instrument's quote currency (Exp2) to the asset's currency for a
 		/// position of that side: a long position (side 10000) closes by selling, so it is valued at

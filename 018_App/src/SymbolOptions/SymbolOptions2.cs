@@ -23,6 +23,9 @@ namespace SymbolOptions
         Portfolio = 8,
         // Spot FX instruments: a kind of its own outside All (like Portfolio); the symbol lookup
         // clears it while analytics run.
-        SpotFx = 16
+        SpotFx = 16,
+        // The instruments of the user's watchlists: a kind of its own outside All too (the watchlist's
+        // instrument details panel adds it).
+        Watchlist = 32
     }
 }

@@ -67,6 +67,8 @@ namespace TradeHistory
 		/// user logged in on this connection.
 		/// </summary>
 		public CrossRatesCache CrossRateProvider { get { return CrossRates; } }
+		/// <summary>The session's live cross rates, under the name the trades table reads them by.</summary>
+		public CrossRatesCache Session { get { return CrossRates; } }
 		public CrossRatesCache CrossPriceCache { get { return CrossRates; } }
 
 		/// <summary>The connection's algorithm store (market consensus, heatmap, high/low lists).</summary>
@@ -95,6 +97,7 @@ namespace TradeHistory
 		/// <summary>The connection's user groups (the registry the server's group messages fill).</summary>
 		public OrderTypes.GroupRegistry UserGroups() { return OrderCache; }
 		public OrderTypes.GroupRegistry GetUserGroupCache() { return OrderCache; }
+		public OrderTypes.GroupRegistry accountGroups() { return OrderCache; }
 
 		/// <summary>The connection's trading ideas (strategies and their signals).</summary>
 		public TradingIdeas.TradingIdeaCache IdeasCache { get { return quoteCache; } }
@@ -162,6 +165,12 @@ namespace TradeHistory
 		/// </summary>
 		public TradeSession GetConnection() { return VendorStream; }
 		public TradeSession getCurrentConnection() { return VendorStream; }
+		/// <summary>The connection requests go out through (the news panel's summary request).</summary>
+		public TradeSession GetSender() { return VendorStream; }
+		/// <summary>The connection's order store, as the modify panel asks whether an order is managed: this cache.</summary>
+		public DataCache2 GetTradingStore() { return this; }
+		/// <summary>The order is managed (worked by the server for its parent: its IsManaged).</summary>
+		public bool IsManaged(OrderTypes.ProtectiveOrder order) { return order != null && order.IsManaged; }
 		public TradeSession GetVendor() { return VendorStream; }
 
 		/// <summary>

@@ -13,5 +13,10 @@ namespace TradeHistory
 
 		/// <summary>A price as a plain number (no instrument to take the precision from): = FormatNumber.</summary>
 		public string FormatPrice(double price) => FormatNumber(price);
+
+		/// <summary>The decimals of numbers (= SetDecimals) and of amounts written as money (the same decimals: one format here).</summary>
+		public void SetNumberDecimalDigits(int digits) => SetDecimals(digits);
+
+		public void SetCurrencyDecimalDigits(int digits) => SetDecimals(digits);
 	}
 }

@@ -10,7 +10,7 @@ namespace TradeHistory
 	/// zone. The time zone, the favourites and the selected account are those of the application's
 	/// ClientSettings (TradeApplication.Session), which this forwards to.
 	/// </summary>
-	public class SessionSettings
+	public partial class SessionSettings
 	{
 		private bool quantityInLots = true;
 

@@ -12,6 +12,9 @@ namespace TradeHistory
         /// <summary>Reads the reasons' texts again (LoadReasonMessages), as the main window does after the language changes.</summary>
         public static void ResetCache() => LoadReasonMessages();
 
+        /// <summary>The checked item passed (the positions panel's name of IsAllowed).</summary>
+        public bool HasMatch => IsAllowed;
+
         public static TradeAccessResult Success() => CreateAllowed();
         public static TradeAccessResult Successfully() => CreateAllowed();
         public static TradeAccessResult DefaultTrue() => CreateAllowed();

@@ -26,6 +26,8 @@ namespace App.Alerts
 {
     // The theme's image modes under the name the table's icons ask for them.
     using IconKind = AlertIconKinds;
+    // The alerts list's manager is the alert manager (its list names: GetInstance, ActiveAlerts, OnAlert ...).
+    using AlertsManager = global::AlertManagement.AlertManager;
 
     using GridRow = QuickTableControls.TableRow;
     using QuickTable = QuickTableControls.QuickTable;

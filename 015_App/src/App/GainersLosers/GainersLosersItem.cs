@@ -4,6 +4,7 @@ using AccountSelection;
 using com.TalnoNor.Trading.util;
 using System.Collections.Generic;
 using System.Text;
+using GainersLosersData = AlgorithmSettings.GainersLosersParameters;
 
 namespace App.GainersLosers
 {
@@ -17,26 +18,32 @@ namespace App.GainersLosers
         private readonly int itemId;
         public string ItemId => itemId.ToString();
 
-        private readonly __n3ef06c62da7a43b6c37a1d96.GainersLosersData entry;
+        private readonly GainersLosersData entry;
 
-        public GainersLosersItem(__n3ef06c62da7a43b6c37a1d96.GainersLosersData data) : base(null)
+        public GainersLosersItem(GainersLosersData data) : base(null)
         {
             itemId = nextId;
             nextId++;
             entry = data;
         }
 
+        /// <summary>
+        /// The row's instrument as the panel links and reselects it: the record's tradable id, the route
+        /// (exchange code) it trades on and its symbol.
+        /// </summary>
+        public GainersLosersTradable Tradable => new GainersLosersTradable(entry.InstrumentId, entry.ExchangeCode, entry.Name);
+
         public object getValue(int column)
         {
             switch (column)
             {
-                case 0: return entry.__nfe9b6ee940572e7d23660aec();
-                case 1: return entry.__n73c15b3e125a3fc154091344();
+                case 0: return entry.Name;
+                case 1: return entry.ParameterValue;
                 // Missing volume and last price become NaN so the column still holds a double; the
                 // label turns NaN into N/A.
-                case 2: return entry.__n3732604e543cffd4eb2be7ec().GetValueOrDefault(double.NaN);
-                case 3: return entry.__ncb6bea1c9b74801dbffbc599();
-                case 4: return entry.__nb802c3abb8a4ab59adc8ccd1().GetValueOrDefault(double.NaN);
+                case 2: return entry.Volume.GetValueOrDefault(double.NaN);
+                case 3: return entry.Exchange;
+                case 4: return entry.MinimumChange.GetValueOrDefault(double.NaN);
                 default: return string.Empty;
             }
         }

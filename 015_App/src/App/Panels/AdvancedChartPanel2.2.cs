@@ -30,6 +30,8 @@ namespace App.Panels
     // The chart's tool strip is the panels' button strip.
     using ButtonPanel = global::Positions.ButtonPanel;
     using App.Shared;
+    // The chart model's change keys.
+    using ChartModelItem = global::Charting.ChartPropertyKey;
     [ScreenName("AdvancedChartPanel")]
     internal partial class AdvancedChartPanel2
       : ApplicationPanelBase,
@@ -61,7 +63,7 @@ namespace App.Panels
 
             ichartVM.Dock = DockStyle.Fill;
 
-            ((MVCModelObject<ChartModelItem>)ichartVM.Model).ModelItemChanged += new MVCModelItemChanged<ChartModelItem>(MVCModelItemChanged);
+            ichartVM.Model.ModelItemChanged += new ChartItems.ItemChangedHandler<ChartPropertyKey>(MVCModelItemChanged);
 
             ichartVM.DataCallBack(new Action<ChartDataCollection>(ApplyCashUpdate));
             ichartVM.RefreshCallBack(new RefreshHandler(InvokePopulateCallback));

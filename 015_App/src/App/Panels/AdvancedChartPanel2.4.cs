@@ -18,11 +18,14 @@ using Resources;
 using Mvc;
 using Commands;
 using ChartElement = Charting.ChartIndicatorBase;
+using ChartElements;
 // The chart as the scripts' chart host (what the analysis elements are made for).
 using ChartHost = Charting.IChartHost;
 
 namespace App.Panels{
     using App.Shared;
+    // The chart's model is its settings (ChartSettings), which tell the panel what changed.
+    using ChartModel = global::Charting.ChartSettings;
 	[ScreenName("AdvancedChartPanel")]
 	internal partial class AdvancedChartPanel2:ApplicationPanelBase,IPanelContent,VisualTradingController,IPanelLinking,IModelObserver<ChartModel>,ICommandHandler<ChartsExecutorTarget>,IChartQuantityHost{
 		/// <summary>
@@ -59,7 +62,7 @@ namespace App.Panels{
 					widget.RemoveChartEventHandler(new Action<ChartDataCollection>(ApplyCashUpdate));
 					widget.RemoveRefreshHandler(new RefreshHandler(InvokePopulateCallback));
 					widget.RemoveResizeHandler(new EventHandler(OnContentPanelResized));
-					if(widget.Model!=null)((IObservableModel<ChartModel>)widget.Model).ModelItemChanged-=MVCModelItemChanged;
+					if(widget.Model!=null)widget.Model.ModelItemChanged-=MVCModelItemChanged;
 					widget.Release();widget=null;
 				}
 				if(chart!=null){chart.destroy();chart.Dispose();chart=null;

@@ -29,6 +29,8 @@ using ChartsExecutorTarget = com.TalnoNor.Trading.controls.ChartsExecutorTarget;
 using DialogResult = System.Windows.Forms.DialogResult;
 using IScreenHost = ChartStyles.ChartPanelContext;
 using ChartElement = Charting.ChartIndicatorBase;
+// The chart's bar series (what the time-and-sales indicator draws with).
+using BarSeries = Charting.ChartSeries2;
 // The chart control itself (the casts call its HasCorrectData, RefreshChart, CancelAction).
 using ChartHost = Charting.AdvancedChartControl;
 

@@ -30,6 +30,10 @@ namespace App.Panels
 {
     using App.Shared;
 	using InstrumentCache = App.DataSource.InstrumentCache;
+	// The chart model's change keys (the chart's settings: title = instrument, periods = time frame ...).
+	using AdvancedChartModelItem = global::Charting.ChartPropertyKey;
+	// The order an inline edit changes (what the modify request is made for).
+	using OrderBase = global::OrderTypes.PositionBase;
 	[ScreenName("AdvancedChartPanel")]
 	internal partial class AdvancedChartPanel2 : ApplicationPanelBase, IChartPanel, VisualTradingController, IPanelLinking, IMVCModelListener<AdvancedChartModelItem>, ICommandHandler<ChartsExecutorTarget>, IChartQuantityHost
 	{
@@ -163,7 +167,7 @@ namespace App.Panels
 			}
 		}
 
-		public virtual void MVCModelItemChanged(MVCModelItem<AdvancedChartModelItem> item)
+		public virtual void MVCModelItemChanged(ChartItems.IChartItem<AdvancedChartModelItem> item)
 		{
 			if (advancedChart == null)
 			{
@@ -173,7 +177,7 @@ namespace App.Panels
 			// ignored.
 			MethodInvoker update = delegate
 			{
-				AdvancedChartModelItem changedItem = item.GetItem();
+				AdvancedChartModelItem changedItem = item.GetKey();
 				switch (changedItem)
 				{
 				case AdvancedChartModelItem.Title:
@@ -416,12 +420,12 @@ namespace App.Panels
 			// back to the ruler icons.
 			return drawingType switch
 			{
-				AdvancedChartDrawingType.Horizontal => isHover ? horizontalHoverIcon : horizontalIcon, 
+				AdvancedChartDrawingType.HorizontalLine => isHover ? horizontalHoverIcon : horizontalIcon, 
 				AdvancedChartDrawingType.HorizontalClosePrice => isHover ? closePriceHoverIcon : closePriceIcon, 
 				AdvancedChartDrawingType.HorizontalHighPrice => isHover ? closePriceHoverIcon : closePriceIcon, 
 				AdvancedChartDrawingType.HorizontalLowPrice => isHover ? closePriceHoverIcon : closePriceIcon, 
 				AdvancedChartDrawingType.BestBidOffer => isHover ? bestBidOfferHoverIcon : bestBidOfferIcon, 
-				AdvancedChartDrawingType.Ruler => isHover ? rulerHoverIcon : rulerIcon, 
+				AdvancedChartDrawingType.Measure => isHover ? rulerHoverIcon : rulerIcon, 
 				AdvancedChartDrawingType.VerticalLine => isHover ? verticalLineHoverIcon : verticalLineIcon, 
 				AdvancedChartDrawingType.TrendLine => isHover ? trendLineHoverIcon : trendLineIcon, 
 				AdvancedChartDrawingType.Ray => isHover ? rayHoverIcon : rayIcon, 

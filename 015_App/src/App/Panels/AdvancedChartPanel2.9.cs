@@ -11,9 +11,13 @@ using Messaging;
 namespace App.Panels
 {
     using App.Shared;
+    // The chart's namespace (inside App.* the bare name reaches App.Charting).
+    using Charting = global::Charting;
     using InstrumentCache = App.DataSource.InstrumentCache;
     // The lookup's answer (InstrumentCache.GetForLookupByDescriptionAsync) is the cache's instrument.
     using InstrumentInfo = global::Trading.Orders.IInstrument;
+    // The kinds of instruments a lookup lists (as the other panels alias it).
+    using InstrumentSortType = global::SymbolOptions.SymbolOptions2;
     [ScreenName("AdvancedChartPanel")]
     internal partial class AdvancedChartPanel2 : ApplicationPanelBase, IChartView, VisualTradingController, IPanelLinking, IRequestTarget<Charting.ChartRequestResult>, ICommandHandler<ChartsExecutorTarget>, IChartQuantityHost
     {

@@ -61,6 +61,7 @@ namespace App.Panels
         /// lookup was busy).</summary>
         private LorbeVik.Cache.Instruments.InstrumentDescription pendingInstrumentDescription { get { return _wastakenInstrumentId; } set { _wastakenInstrumentId = value; } }
         private LorbeVik.Cache.Instruments.InstrumentDescription _pendingSymbol { get { return _wastakenInstrumentId; } set { _wastakenInstrumentId = value; } }
+        private LorbeVik.Cache.Instruments.InstrumentDescription savedInstrument { get { return _wastakenInstrumentId; } set { _wastakenInstrumentId = value; } }
 
         /// <summary>The account login read from the saved settings, applied once the account lookup is filled.</summary>
         private string pendingAccountLogin;
@@ -138,14 +139,20 @@ namespace App.Panels
         private AdvancedButton overlayButton;
         private AdvancedButton templateListButton;
         private AdvancedButton toolsButton;
-        private AdvancedButton TradingOnBtnCP;
-        private AdvancedButton newBtnCP;
-        private AdvancedButton toolBtnCP;
-        private AdvancedButton _orderEntryBtn;
-        private AdvancedButton _drawingBtn;
-        private AdvancedButton _analyticsBtn;
-        private AdvancedButton _objectManagerBtn;
-        private AdvancedButton _templateBtn;
+        /// <summary>
+        /// The tool strip's buttons (.2 makes them) under the names the theme and texts piece (.4) gives them: the same
+        /// tooltip keys tell which is which (mouse trading, add indicator, overlay, order entry, drawing tools, analysis
+        /// tools, object manager, template list; the date button's two drop-down items carry their keys in Tag).
+        /// </summary>
+        private AdvancedButton TradingOnBtnCP { get { return mouseTradeButton; } }
+        private AdvancedButton newBtnCP { get { return addIndicatorButton; } }
+        private AdvancedButton toolBtnCP { get { return overlayButton; } }
+        private AdvancedButton _orderEntryBtn { get { return oeButton; } }
+        private AdvancedButton _drawingBtn { get { return toolsButton; } }
+        private AdvancedButton _analyticsBtn { get { return analyseToolsButton; } }
+        private AdvancedButton _objectManagerBtn { get { return objectManagerButton; } }
+        private AdvancedButton _templateBtn { get { return templateListButton; } }
+        private AdvancedButton dateCBCP { get { return lastDateSelector; } }
         private AdvancedButton _orderEntryToggle;
         private AdvancedButton scaleButton;
         private AdvancedButton btnTimeSales;
@@ -154,8 +161,9 @@ namespace App.Panels
         private AdvancedButton btnTransfer;
         private AdvancedButton btnAllPrice;
 
-        private AdvancedComboBox _lookupPeriodCombo;
-        private AdvancedComboBox _rangeCombo;
+        /// <summary>The drawing style and the range combo boxes (.2 makes them) under the .4 piece's names.</summary>
+        private AdvancedComboBox _lookupPeriodCombo { get { return drawingStyleCombobox; } }
+        private AdvancedComboBox _rangeCombo { get { return styleTypeCombobox; } }
         private AdvancedComboBox _timeframeComboBox;
         private AdvancedComboBox periodComboBox;
         private AdvancedComboBox drawingTypeComboBox;

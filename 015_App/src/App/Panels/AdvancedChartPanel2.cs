@@ -1,5 +1,7 @@
 namespace App.Panels
 {
+    // The chart's namespace (inside App.* the bare name reaches App.Charting).
+    using Charting = global::Charting;
     [Controls2.ScreenNameAttribute("AdvancedChartPanel")]
     internal partial class AdvancedChartPanel2 : ApplicationPanelBase, Resources.ISymbolPanel, Resources.VisualTradingController, IPanelLinking, Commanding.ICommandTarget<Charting.ChartCommandType>, App.Shared.ICommandHandler<com.TalnoNor.Trading.controls.ChartsExecutorTarget>, IChartQuantityHost
     {

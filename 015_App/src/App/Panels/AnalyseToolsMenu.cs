@@ -39,6 +39,9 @@ namespace App.Panels
 
         public event EventHandler<bool> MenuVisibleChanged;
 
+        /// <summary>The chart panel's tear-down name of MenuVisibleChanged (the menu shown or hidden).</summary>
+        public event EventHandler<bool> CheckedChanged { add { MenuVisibleChanged += value; } remove { MenuVisibleChanged -= value; } }
+
         public AnalyseToolsMenu(IChartActionProcessor processor)
         {
             // -1 means no group index has been assigned yet.

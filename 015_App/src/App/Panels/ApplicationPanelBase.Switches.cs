@@ -129,5 +129,19 @@ namespace App.Panels
         public bool ShowTradeButtons { get; set; }
         public bool SupportResizeNoData { get; set; }
         public bool SupportsTemplates { get; set; }
+
+        // The portfolio model accounts panel's names: its load flag and resize switch are this base's
+        // (IsLoading, isResizable); the others are set-once switches as above.
+        protected bool isLoading { get { return IsLoading; } set { IsLoading = value; } }
+        protected bool allowResize { get { return isResizable; } set { isResizable = value; } }
+        public bool isReadOnly { get; set; }
+        public bool isDirty { get; set; }
+        public bool isVisibleInitially { get; set; }
+        public bool allowSorting { get; set; }
+        public bool showFilter { get; set; }
+        public bool isTopLevelShell { get; set; }
+        public bool allowEditing { get; set; }
+        public bool showFooter { get; set; }
+        public bool showHeader { get; set; }
     }
 }

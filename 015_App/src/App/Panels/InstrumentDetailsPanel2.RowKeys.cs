@@ -125,6 +125,44 @@ namespace App.Panels
         /// names its product type last) that the margin section of BuildPanelItems (.4) walks: the .cs list.</summary>
         private static string[] instrumentTypesList => _MARGIN_IN_ACCOUNT_CURRENCY_LIST;
 
+        /// <summary>
+        /// The general-information rows BuildPanelItemGroups (.2) lays out from sort index 70: the .cs keys of the
+        /// instrument's descriptive fields, in the order the older details panel lists its general group.
+        /// </summary>
+        private static string[] AllCategories => new[]
+        {
+            _SYMBOL, _DESCRIPTION, _EXCHANGE_TRADING, _EXCHANGE_MARKET_DATA, _ASSET_CLASS, _UNDERLIER, _DELIVERY_METHOD,
+            _CONTACT_MONTH, _FIRST_TRADE_DATE, _LAST_TRADE_DATE, _NOTICE_DATE, _SETTLEMENT_DATE, _STRIKE_PRICE,
+            _TRADING_BALANCE, _MATURITY_DATE, _FACE_VALUE, _COUPON_RATE, _COUPON_CYCLE, _YTM, _ACCRUED_INTEREST,
+            _PREVIOUS_PAYMENT_DATE, _NEXT_PAYMENT_DATE, _EXP1, _YIELD, _ISIN, _INSTRUMENT_INDUSTRY, _INSTRUMENT_SECTOR,
+            _OPTION_EXERCISE_STYLE
+        };
+
+        // The fee group's side and currency rows (.2 puts them after the fee rows).
+        private const string FeeSideLabel = "InstrumentDetailsPanel.Fees.Side";
+        private const string FeeCurrencyLabel = "InstrumentDetailsPanel.Fees.Currency";
+
+        /// <summary>
+        /// The charge rows (.cs calls their map ExchangeCommission): the commission kinds the commission model shows
+        /// (CommissionItem's show order) that the Fee list does not hold.
+        /// </summary>
+        private static string[] Charges => new[]
+        {
+            "InstrumentDetailsPanel.PerOrderVolume",
+            "InstrumentDetailsPanel.VolumeWithMinPD",
+            "InstrumentDetailsPanel.OptionExercise"
+        };
+
+        /// <summary>
+        /// The other charge rows (.cs: Extension): the commission kinds the commission model knows by key that
+        /// neither the Fee list nor Charges holds.
+        /// </summary>
+        private static string[] OtherCharges => new[]
+        {
+            "InstrumentDetailsPanel.Volume",
+            "InstrumentDetailsPanel.OrderVolume"
+        };
+
         /// <summary>The keys whose rows repeat per price band of a variable tick size.</summary>
         private static string[] VariableTickProperties => new[] { TickCost, PointSize };
     }

@@ -13,6 +13,8 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using BrokerMessageInfo = OrderTypes.IpoEntry;
+using Product = EntitlementSubscriptions.ProductEntitlement;
 
 namespace App.Panels
 {

@@ -29,6 +29,8 @@ using Screens;
 using Scripting;
 using Search;
 using AppContext = Core2.AppContext;
+// A script project of the user's script folders (the module store's entry).
+using ScriptProject = ProjectModel.ProjectEntry;
 
 namespace App.Panels
 {

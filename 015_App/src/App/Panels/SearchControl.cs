@@ -44,6 +44,13 @@ namespace App.Panels
         /// <summary>A search for the typed text has run.</summary>
         public event EventHandler SearchTriggered;
 
+        /// <summary>The calendar panels' name for SearchTriggered.</summary>
+        public event EventHandler OnSearchTextComboBoxChanged
+        {
+            add { SearchTriggered += value; }
+            remove { SearchTriggered -= value; }
+        }
+
         public SearchControl()
         {
             textBox = new TextBox { Width = 140, Dock = DockStyle.Left };
@@ -176,6 +183,16 @@ namespace App.Panels
             if (SearchRequested != null && textBox.Text.Length > 0)
                 lastResult = SearchRequested(textBox.Text);
             UpdateResults();
+        }
+
+        /// <summary>
+        /// Selects the rows of the bound table that match the typed text again (the table may have been
+        /// refilled since the text was typed) and gives the match count; null with no text or no table.
+        /// </summary>
+        public SearchMatchResult GetSelectedRows()
+        {
+            SelectFirstItem();
+            return textBox.Text.Length > 0 ? lastResult : null;
         }
 
         private void Navigate(bool isNext)

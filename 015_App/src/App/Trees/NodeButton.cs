@@ -30,6 +30,18 @@ namespace App.Trees
             IsHovered = false;
         }
 
+        /// <summary>Drawn hovered (the pointer is over it).</summary>
+        public void SetHoverState()
+        {
+            IsHovered = true;
+        }
+
+        /// <summary>Drawn normal (the pointer is not over it).</summary>
+        public void SetNormalState()
+        {
+            IsHovered = false;
+        }
+
         /// <summary>The mouse left the button (its node is no longer hovered).</summary>
         public void RaiseLeave()
         {

@@ -2,6 +2,15 @@ namespace App.Trees
 {
     public abstract partial class QuickTree<TNode>
     {
+        /// <summary>
+        /// The click that opens an item (hashed name, as the instrument defaults lookup sets it): with
+        /// kw.SingleClick one click acts as the double click, as it does in a small lookup.
+        /// </summary>
+        public kw fln { get; set; }
+
+        /// <summary>A switch the instrument defaults lookup sets on its tree (hashed name); kept as set.</summary>
+        public bool flb { get; set; }
+
         /// <summary>The name filter whose matches the nodes show highlighted (= searchText), under the lookups' names.</summary>
         public string CurrentFilter
         {

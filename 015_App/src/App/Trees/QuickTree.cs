@@ -1145,7 +1145,7 @@ namespace App.Trees
                             }
                         }
                     }
-                    else if (IsSmallLookup)
+                    else if (IsSmallLookup || fln == kw.SingleClick)
                     {
                         // In small lookup a single click on an item acts as a double click,
                         // because hovering already selects.

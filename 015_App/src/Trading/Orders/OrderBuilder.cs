@@ -278,6 +278,21 @@ namespace Trading.Orders
         public bool PlaceOrder(object oneClickTrading, bool isAsyncSubmit, object owner) => Submit(oneClickTrading, isAsyncSubmit, owner);
 
         /// <summary>The order as an order request, for a caller that places it itself.</summary>
+        private OrderEntry2.SltpMode? sltpMode;
+
+        /// <summary>The order type's parameter list the order carries (SetAdvancedParams), as the entries read it back.</summary>
+        public ArrayList GetOrderList() => Legs;
+
+        /// <summary>The account group the order goes to (its name; none for a one-account order).</summary>
+        public object GetOrderGroup() => GroupName;
+
+        /// <summary>How the SL/TP legs are given (as the order's parameters said; none: the entry's own mode).</summary>
+        public void SetSltpMode(OrderEntry2.SltpMode? mode) { sltpMode = mode; }
+        public OrderEntry2.SltpMode? GetSltpMode() => sltpMode;
+
+        /// <summary>The order as it will be placed, as order parameters (CreateOrderParameters).</summary>
+        public Instruments2.OrderParameters GetSettings() => CreateOrderParameters();
+
         public Instruments2.OrderParameters CreateOrderParameters()
         {
             var parameters = new Instruments2.OrderParameters();

@@ -22,7 +22,7 @@ namespace App.Localization
     /// and account warnings. Every message it produces is translated and ends with a line break,
     /// and an empty result means no problem was found.
     /// </summary>
-    internal class OrderEntryValidator
+    internal partial class OrderEntryValidator
     {
         private IInstrument instrument;
         private ProductType? productType;

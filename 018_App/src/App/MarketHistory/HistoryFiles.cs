@@ -17,6 +17,9 @@ using TradeHistory;
 
 namespace App.MarketHistory
 {
+// The history kinds of a file (chart's ChartElements namespace would hide them otherwise).
+using ChartElements = Charting3.ChartElements;
+
 /// <summary>
 /// Keeps price history on disk as chunk files per server, instrument, route, period and
 /// TRADES/QUOTES service, and merges incoming bars into those chunks.

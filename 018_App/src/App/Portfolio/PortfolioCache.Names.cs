@@ -89,5 +89,12 @@ namespace App.Portfolio
         public void addGroupsReloadedListener(Action listener) => AccountsChanged += listener;
 
         public void removeGroupsReloadedListener(Action listener) => AccountsChanged -= listener;
+
+        /// <summary>
+        /// The account groups of the user's portfolio group (the current group's group manager: which
+        /// group each account is assigned to, and the accounts of each model); null while there is no
+        /// current group.
+        /// </summary>
+        public PortfolioGroups.GroupManager getCallingCtxGroup() => CurrentGroup?.EventSource;
     }
 }

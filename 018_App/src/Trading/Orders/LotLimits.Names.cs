@@ -48,5 +48,28 @@ namespace Trading.Orders
         /// <summary>The step check of a quantity or cash amount (= ValidateQuantity) and its message for quantities.</summary>
         public static string CheckQuantityStep(decimal minChange, double quantity, bool isQtyInCash) { return ValidateQuantity(minChange, quantity, isQtyInCash); }
         public static string GetQuantityStepErrorText() { return WrongAmountMultiplicity; }
+
+        /// <summary>The order entry's constant quantity step of the instrument (= GetLotStepDouble).</summary>
+        public static double getQuantityConstIncrement(GAIB instrument, ProductType productType, Account account) { return GetLotStepDouble(instrument, productType, account); }
+
+        /// <summary>
+        /// The order type takes a quantity given as a cash amount, and so may be sent with an on-the-fly
+        /// currency exchange: the plain market and limit orders (10031, 10030).
+        /// </summary>
+        public static bool SupportsCash(int orderTypeId) { return orderTypeId == 10031 || orderTypeId == 10030; }
+
+        public static bool IsCrossCurrencyOrder(int orderType) { return SupportsCash(orderType); }
+
+        /// <summary>An amount may be entered in cash for the order type (= SupportsCash: market and limit).</summary>
+        public static bool IsCashAllowedForOrderType(int orderType) { return SupportsCash(orderType); }
+
+        /// <summary>The instrument's quantity format: "N" with its amount decimals (the culture writes the separators).</summary>
+        public static string GetNumberFormat(GAIB instrument, double value, bool showLots, System.Globalization.CultureInfo culture) { return "N" + GetRoundedLotAmount(instrument, showLots, ProductType.General); }
+
+        /// <summary>A quantity as the balance table writes it (= FormatVolume in units); the pending flag and the precision key change nothing here.</summary>
+        public static string GetQuantityText(GAIB instrument, double quantity, bool pending, string precisionKey) { return FormatVolume(instrument, quantity, false); }
+
+        /// <summary>The quantity multiplier of the instrument's product: 1 (no product multiplies quantities here).</summary>
+        public static int GetProductMultiplier(GAIB instrument) { return 1; }
     }
 }

@@ -10,6 +10,7 @@ using Core2;
 using Resources;
 using LorbeVik.Cache.Instruments;
 using InstrumentList = Trading.CustomLists.CustomList;
+using GroupAccount = global::App.Portfolio.PortfolioSnapshot;
 
 namespace App.PortfolioManagement.Charts
 {

@@ -19,6 +19,7 @@ using RiskCalculator = App.Risk.RiskCalculator;
 using IRiskCalculatorSource = App.Risk.IOrderRequest;
 using AccountInfo = App.Risk.AccountRiskInfo;
 using LostFocusAction = AdvancedControls.HitArea;
+using OrderSide = App.Alerts.OffsetType;
 
 namespace App.Trading.Protective
 {

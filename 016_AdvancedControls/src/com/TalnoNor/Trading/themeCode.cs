@@ -13,6 +13,11 @@ namespace com.TalnoNor.Trading {
 		/// <summary>
 		/// Светлая тема
 		/// </summary>
-		Light
+		Light,
+		/// <summary>
+		/// The high-contrast black theme the order entry colours its side buttons for; no theme of this
+		/// terminal has this code, so the order entry keeps its normal colours.
+		/// </summary>
+		HighContrastBlack
 	}
 }

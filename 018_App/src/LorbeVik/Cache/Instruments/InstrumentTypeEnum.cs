@@ -23,6 +23,12 @@ namespace LorbeVik.Cache.Instruments
         Metal = -6,
         Energy = -7,
         Combination = -8,
+        // The order entry's event contracts: no kind of their own here, a local key like the ones above.
+        EVENT = -9,
+        // The order book's commodity futures (they show no time in force): no kind of their own here, a local key.
+        COMMODITY_FUTURES = -10,
+        // The basket's futures on bills (shown with the futures' expiry): a local key like the ones above.
+        FUTURE_BILL = -11,
         UNKNOWN = -1,
         GENERAL = 0,
         FOREX = 1,

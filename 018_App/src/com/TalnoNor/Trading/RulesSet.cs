@@ -56,6 +56,21 @@ namespace com.TalnoNor.Trading
         }
 
         /// <summary>
+        /// Whether the user's rules let the account table show a column tied to the rule: a function rule
+        /// (FUNCTION_...) when it is allowed for the logged-in user, a value rule (VALUE_...) when it has a
+        /// value for him; without a session nothing is allowed.
+        /// </summary>
+        public static bool IsColumnAllowed( string ruleName )
+        {
+            var rules = TradeHistory.TradeApplication.Instance?.TradeManager?.DCache?.Rules;
+            if( rules == null || string.IsNullOrEmpty( ruleName ) )
+                return false;
+            if( ruleName.StartsWith( "VALUE_" ) )
+                return !string.IsNullOrEmpty( rules.GetRuleValue( ruleName ) );
+            return rules.isAllowedForMyUser( ruleName );
+        }
+
+        /// <summary>
         /// Each constant's value is the key looked up in the rule table, so changing a value
         /// changes which rule is read even though every reference to the constant still compiles.
         /// </summary>

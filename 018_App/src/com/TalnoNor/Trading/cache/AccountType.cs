@@ -9,6 +9,10 @@ namespace com.TalnoNor.Trading.cache
         OpenedFund = 3,
         // The analyst's manual-trade account kind the idea chart's account picker offers; no account of this
         // server is of it (a client-only key, never sent), so the picker stays empty.
-        manual = -1
+        manual = -1,
+        // The trades table's and the main form's account kinds (accounts of another exchange's session, a broker's
+        // sub-client account): no account of this server is of them either (client-only keys, never sent).
+        FOR_URS = -2,
+        SubClient = -3
     }
 }

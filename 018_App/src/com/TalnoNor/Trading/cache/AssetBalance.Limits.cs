@@ -4,6 +4,12 @@ namespace com.TalnoNor.Trading.cache {
     /// </summary>
     public partial class AssetBalance {
         /// <summary>
+        /// The buying-power breakdown of the balance (row key to amount) the order entry's info block lists;
+        /// no balance message of this server carries one, so it stays empty.
+        /// </summary>
+        public System.Collections.Generic.Dictionary<string, double> BuyingPowerAvailableFundsItems { get; } = new System.Collections.Generic.Dictionary<string, double>();
+
+        /// <summary>
         /// The funds available for new trades: the available margin (as Account.AvailableFunds).
         /// </summary>
         public double AvailableFunds {

@@ -19,6 +19,10 @@ namespace com.TalnoNor.Trading.cache
         MARGIN_NONE = 16,
         MARGIN_CUSTOM_COEF_WITH_FIXED_VALUE = 17,
         LONG_OPTIONS_FULLY_PAID_MARGIN = 18,
-        TIERED_PRICE_BASED_CUSTOM_COEF = 19
+        TIERED_PRICE_BASED_CUSTOM_COEF = 19,
+        // The tables' leverage and collateral-position kinds (the leverage column shows only for them): no
+        // margin type code of this server stands for them, so these are local keys no plan carries.
+        Leverage = -1,
+        COLLATERAL_POSITION = -2
     }
 }

@@ -19,6 +19,8 @@ namespace com.TalnoNor.Trading.cache
         Current = Last,
         // The option chain's name: the quote of the day, whatever its state.
         Day = Last,
-        LIVE = ValidForMarket
+        LIVE = ValidForMarket,
+        // The order entry's name of the quote a market order is priced from (its ask/bid and sizes).
+        ASK_BID_SIZE = ValidForMarket
     }
 }

@@ -28,12 +28,40 @@ namespace com.TalnoNor.Trading.util
         public static bool IsTpAllowed(IInstrument symbol, Account account) => IsTakeProfitAllowed(symbol, account);
 
         /// <summary>
+        /// The instrument notice a confirmation shows last (the trading idea card's name for
+        /// GetUnspreadedPriceAttention: the non-spread price notice, empty when none applies).
+        /// </summary>
+        public static string GetProductName(IInstrument instrument, int orderType) => GetUnspreadedPriceAttention(instrument, orderType);
+
+        /// <summary>
         /// The order tables' price columns (ResolveOrderPrice by the order type): the order's price (NaN
         /// for a stop-type order, which has no limit price) and its stop price.
         /// </summary>
         public static double GetOrderPrice(int orderType, double price, double stopPrice)
         {
             return ResolveOrderPrice(price, stopPrice, OrderPriceKind.LIMIT, orderType, true);
+        }
+
+        /// <summary>
+        /// The price the option trader counts an order's notional at: a market order (10031) at the current
+        /// market price, any other order at its own price (the current price while it has none).
+        /// </summary>
+        public static double GetCorrectOrderPrice(int orderType, double currentPrice, double price)
+        {
+            if (orderType == OrderTypeMarket || double.IsNaN(price) || price == 0)
+                return currentPrice;
+            return price;
+        }
+
+        /// <summary>
+        /// The same for the stop kinds: a stop (10073) at its trigger price, a trailing stop (10034), whose
+        /// trigger follows the market, at the current market price.
+        /// </summary>
+        public static double GetCorrectSpecialOrderPrice(int orderType, double currentPrice, double price)
+        {
+            if (orderType == OrderTypeTrailingStop)
+                return currentPrice;
+            return GetCorrectOrderPrice(orderType, currentPrice, price);
         }
 
         public static double GetStopPrice(int orderType, double price, double stopPrice)

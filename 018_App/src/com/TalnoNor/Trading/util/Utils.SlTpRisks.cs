@@ -29,5 +29,16 @@ namespace com.TalnoNor.Trading.util
                 return trimmed;
             return "http://" + trimmed;
         }
+
+        /// <summary>
+        /// A news story's link or text as the browser panel opens it: the server sends it HTML-escaped, so its
+        /// entities are decoded (&amp;amp; back to &amp;); null or empty as given.
+        /// </summary>
+        public static string DecodeFilePath(string path)
+        {
+            if (string.IsNullOrEmpty(path))
+                return path;
+            return System.Net.WebUtility.HtmlDecode(path);
+        }
     }
 }

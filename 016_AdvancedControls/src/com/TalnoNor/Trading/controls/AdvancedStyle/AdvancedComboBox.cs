@@ -2008,6 +2008,25 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
             }
         }
 
+        private string infoMessage;
+
+        /// <summary>
+        /// An information text about the current choice, shown as the box's tooltip while set (the order
+        /// entry's note that a stop is sent as a stop limit); null or empty takes the tooltip away.
+        /// </summary>
+        public string InfoMessage
+        {
+            get { return infoMessage; }
+            set
+            {
+                infoMessage = value;
+                if (string.IsNullOrEmpty(value))
+                    ToolTipForm.Instance.RemoveTip(this);
+                else
+                    ToolTipForm.Instance.ShowTip(this, value);
+            }
+        }
+
         public virtual TooltipPlacement TooltipDirection { get; set; }
 
         public virtual Rectangle TooltipArea

@@ -702,6 +702,8 @@ namespace com.TalnoNor.Trading.cache.Comissions
         // The tooltip key the details panel replaces with the instrument's short swap info (as
         // "InstrumentDetailsPanel.ShortComissionInfo" with the account's short commission info).
         public static readonly string KEY_ShortSwapInfo = "InstrumentDetailsPanel.ShortSwapInfo";
+        // The care (manually worked) order's commission row of the order entry's info block.
+        public const string KEY_CareOrder = "InstrumentDetailsPanel.CareOrderCommission";
 
         public static readonly string[] Fee =
         {

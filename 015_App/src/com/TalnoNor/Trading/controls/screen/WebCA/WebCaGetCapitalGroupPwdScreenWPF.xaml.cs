@@ -10,6 +10,7 @@ using UiThreading;
 using UiDispatch = Dispatching.UiDispatch;
 using com.TalnoNor.Trading;
 using System.Reflection;
+using PasswordPolicy = Screens.PasswordSettings;
 
 namespace com.TalnoNor.Trading.controls.screen.WebCA
 {

@@ -1,0 +1,42 @@
+using com.TalnoNor.Trading.Alerts;
+using com.TalnoNor.Trading.controls.element;
+
+namespace App.Alerts
+{
+    /// <summary>
+    /// The alerts list's names of the alert values: activating an alert is starting it, removing it deleting it; an
+    /// informative alert only notifies; a window notice is the pop-up; the notices an alert's settings ask for are its
+    /// Notifications. The importance-coloured information icons are the message box's alert icons (red = high, yellow =
+    /// medium, green = low, as the list picks them by importance).
+    /// </summary>
+    public static class AlertListNames
+    {
+        extension(AlertCommand)
+        {
+            public static AlertCommand Activate => AlertCommand.Start;
+            public static AlertCommand Remove => AlertCommand.Delete;
+        }
+
+        extension(AlertAction)
+        {
+            public static AlertAction Informative => AlertAction.Notify;
+        }
+
+        extension(AlertNotification)
+        {
+            public static AlertNotification Window => AlertNotification.Popup;
+        }
+
+        extension(AdvancedMessageBoxIcon)
+        {
+            public static AdvancedMessageBoxIcon InformationRed => AdvancedMessageBoxIcon.AlertHigh;
+            public static AdvancedMessageBoxIcon InformationYellow => AdvancedMessageBoxIcon.AlertMedium;
+            public static AdvancedMessageBoxIcon InformationGreen => AdvancedMessageBoxIcon.AlertLow;
+        }
+
+        extension(global::AlertSettings.AlertSettingsBase settings)
+        {
+            public AlertNotification Notification => settings.Notifications;
+        }
+    }
+}

@@ -1,0 +1,125 @@
+using System.Collections.Generic;
+using ChartElements;
+
+namespace App.Panels
+{
+    /// <summary>
+    /// The parts of the chart panel under the names its tear-down, theme, texts and update piece (.4) gives them.
+    /// </summary>
+    partial class AdvancedChartPanel2
+    {
+        /// <summary>
+        /// The chart as the host of the panel's callbacks (its widget). Releasing it (setting it to null) only ends that
+        /// role: the chart itself stays and is destroyed next under its own name.
+        /// </summary>
+        private bool widgetReleased;
+        private AdvancedChart widget { get { return widgetReleased ? null : ichartVM; } set { widgetReleased = value == null; } }
+
+        /// <summary>The drawing tool strip (.3 hooks its drag start and end).</summary>
+        private global::OrderEntry2.DrawingToolbar _dragSymbol { get { return chartToolBar; } set { chartToolBar = value; } }
+
+        /// <summary>The analysis tools menu (.3 hooks its shown / hidden notice).</summary>
+        private AnalyseToolsMenu _toolBar { get { return toolboxPanel; } set { toolboxPanel = value; } }
+
+        /// <summary>The all-prices side panel (.6 hooks its price selection, accepted prices, load end and loading state).</summary>
+        private AllPricePanel _priceChart { get { return allPricePanel; } set { allPricePanel = value; } }
+
+        /// <summary>The time-and-sales side panel (.6 hooks its load end and loading state).</summary>
+        private global::Positions.TimeSalesPanel panelBidAskInfo { get { return timeSalesPanel; } set { timeSalesPanel = value; } }
+
+        /// <summary>The time-and-sales indicator, whose selected time range the panel requests data for.</summary>
+        private TimeSalesIndicator _dateRangeBar { get { return timeSalesIndicator; } set { timeSalesIndicator = value; } }
+
+        /// <summary>The two analysis bars over the chart (time and sales, all prices) whose date selection bars follow the theme.</summary>
+        private BarAnalysisElement chart_time_sales { get { return timeSalesAnalysis; } }
+        private BarAnalysisElement all_price { get { return allPriceAnalysis; } }
+
+        /// <summary>
+        /// Parts of the panel's header that restyle and relabel themselves: the instrument info, the chart style strip and
+        /// the indicators strip. No piece of this rendering makes them, so they stay null.
+        /// </summary>
+        private interface IChartPanelStrip
+        {
+            void ThemeChanged();
+            void Localize();
+        }
+        private IChartPanelStrip _instrumentInfoCP;
+        private IChartPanelStrip _diagramStrip;
+        private IChartPanelStrip _techIndicatorsStrip;
+
+        /// <summary>The template last applied to the chart (cleared on tear-down).</summary>
+        private global::ChartTemplates.TemplateDescription _currentTemplate;
+
+        /// <summary>Whether this panel may show the order entry button at all (a panel kind without trading clears it).</summary>
+        private bool _orderEntryAllowed = true;
+
+        /// <summary>Latched once the chart's first series has data, so the loaded notices fire once per load.</summary>
+        private bool IsLoadly;
+
+        /// <summary>The state of one of the chart's series: nothing loaded yet, loading, or loaded.</summary>
+        private enum ConnectionState
+        {
+            None,
+            Loading,
+            Loaded,
+        }
+
+        private ChartDataContext dataContext;
+        private ChartDataContext _dataContext { get { return ichartVM == null ? null : dataContext ?? (dataContext = new ChartDataContext(this)); } }
+
+        /// <summary>
+        /// What the panel reads of its chart's data: the series the chart shows (the main series) with their state, and the
+        /// session's switches (a function the server does not allow is hidden).
+        /// </summary>
+        private sealed class ChartDataContext
+        {
+            private readonly AdvancedChartPanel2 panel;
+
+            public ChartDataContext(AdvancedChartPanel2 panel)
+            {
+                this.panel = panel;
+            }
+
+            public ChartDataContext FeatureFlags => this;
+
+            public bool IsHidden(string function)
+            {
+                var session = global::FeatureToggles.FeatureFlags;
+                return session == null || !session.IsEnabled(function);
+            }
+
+            public ChartDataContext GetChartData() => this;
+
+            public List<SeriesState> Series
+            {
+                get
+                {
+                    var list = new List<SeriesState>();
+                    var chart = panel.ichartVM;
+                    if (chart != null && chart.CurrentSeries != null)
+                    {
+                        list.Add(new SeriesState(chart));
+                    }
+                    return list;
+                }
+            }
+        }
+
+        private sealed class SeriesState
+        {
+            private readonly AdvancedChart chart;
+
+            public SeriesState(AdvancedChart chart)
+            {
+                this.chart = chart;
+            }
+
+            public ConnectionState GetState()
+            {
+                if (chart.IsLoading)
+                    return ConnectionState.Loading;
+                return chart.CurrentSeries != null && chart.CurrentSeries.Count > 0 ? ConnectionState.Loaded : ConnectionState.None;
+            }
+        }
+    }
+}

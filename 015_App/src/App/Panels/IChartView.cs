@@ -1,0 +1,7 @@
+namespace App.Panels
+{
+    /// <summary>A view that shows a chart (the chart panel); a marker, no member is asked of it.</summary>
+    internal interface IChartView
+    {
+    }
+}

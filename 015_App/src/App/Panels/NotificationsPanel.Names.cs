@@ -1,0 +1,53 @@
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace App.Panels
+{
+    partial class NotificationsPanel
+    {
+        // The colour the panel's edges are drawn in instead of the sliding panels' shared border
+        // (SetBorderColor; none set: the shared border shows).
+        private Color? edgeColor;
+
+        /// <summary>The panel's size when it is not docked (the base's detached size), as CreatePanel sets it.</summary>
+        internal Size RestoreSize
+        {
+            set { SetDetachedSize(value); }
+        }
+
+        /// <summary>
+        /// Reads the panel's items once the dock manager's layout is let go (the pass the workspace
+        /// manager skips while the layout is suspended): the base's UpdateItems, as the trading ideas
+        /// panel does after the same hold.
+        /// </summary>
+        internal void LayoutDockedPanels()
+        {
+            UpdateItems();
+        }
+
+        /// <summary>Draws the panel's top, bottom and right edges in this colour from now on.</summary>
+        protected void SetBorderColor(Color color)
+        {
+            edgeColor = color;
+            Invalidate();
+        }
+
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            base.OnPaint(e);
+            if (!edgeColor.HasValue)
+            {
+                return;
+            }
+            Rectangle rect = ClientRectangle;
+            rect.Width--;
+            rect.Height--;
+            using (Pen pen = new Pen(edgeColor.Value))
+            {
+                e.Graphics.DrawLine(pen, rect.Left, rect.Top, rect.Right, rect.Top);
+                e.Graphics.DrawLine(pen, rect.Left, rect.Bottom, rect.Right, rect.Bottom);
+                e.Graphics.DrawLine(pen, rect.Right, rect.Top, rect.Right, rect.Bottom);
+            }
+        }
+    }
+}

@@ -1,0 +1,41 @@
+namespace App.Panels
+{
+    /// <summary>
+    /// A script project of the module store under the script lookup's names: its name and file (the script's file path),
+    /// the name shown in the tree (the visible name), the short name and key (the file name without extension), its
+    /// class (the project name), its group (category), whether it ships with the terminal (system), and the
+    /// description and version texts of its description document.
+    /// </summary>
+    public static class ScriptProjectNames
+    {
+        extension(ProjectModel.ProjectEntry project)
+        {
+            public string GetName() => project.FileName;
+
+            public string GetFileName() => project.FileName;
+
+            public string GetFullName() => project.VisibleName;
+
+            public string ShortName => project.BaseName;
+
+            public string GetScriptKey() => project.BaseName;
+
+            public string ClassName => project.ProjectName;
+
+            public string Category => project.GroupName;
+
+            public bool IsSystem => project.IsBuiltIn;
+
+            public string GetDescription() => ReadText(project, "description");
+
+            public string GetVersion() => ReadText(project, "version");
+        }
+
+        private static string ReadText(ProjectModel.ProjectEntry project, string name)
+        {
+            if (project.Description == null)
+                return string.Empty;
+            return ProjectModel.ProjectRegistry.GetXmlValue(project.Description, name, false) as string ?? string.Empty;
+        }
+    }
+}

@@ -1,0 +1,117 @@
+using System;
+using System.Collections;
+using com.TalnoNor.Trading.util;
+
+namespace OrderEntry2
+{
+	/// <summary>
+	/// The quantity box's members under the names the advanced order entry (OrderEntry.AdvancedOrderEntry)
+	/// calls them by: its cash figure, the stored point, the rounding of a calculated size, the quick lot,
+	/// the saved properties and the state updates the entry runs on each layout.
+	/// </summary>
+	public partial class QuantityControl
+	{
+		private double cashAmount = double.NaN;
+
+		/// <summary>
+		/// The order's cost in the account's money (the margin the server works out for the quantity), shown
+		/// in the estimate row while the box is in cash mode; NaN while it is being worked out.
+		/// </summary>
+		public double CashAmount
+		{
+			get { return cashAmount; }
+			set
+			{
+				cashAmount = value;
+				if (QuantityMode != QuantityEnums.QuantityMode.CashQuantity || estQuantityLabel == null)
+					return;
+				estQuantityLabel.Text = string.Format(estQtyTextFormat ?? "{0}", double.IsNaN(value) ? calculatingText : value.ToString("N2"));
+			}
+		}
+
+		/// <summary>A size the calculator worked out, rounded to the box's decimals and step (RoundQuantity).</summary>
+		public double ConvertSize(double size) => RoundQuantity(size);
+
+		/// <summary>Tints the caption while the position-size calculator sets the amount (UpdateLabelColor).</summary>
+		public void UpdateState() => UpdateLabelColor();
+
+		/// <summary>
+		/// The calculator's state for the entry's layout (turn off, calculator allowed, stop loss allowed):
+		/// UpdateCalculatorState.
+		/// </summary>
+		public void UpdateState(bool isForceTurnOff, bool isAllowedPositionSizeCalculator, bool isAllowSL)
+		{
+			UpdateCalculatorState(isForceTurnOff, isAllowedPositionSizeCalculator, isAllowSL);
+		}
+
+		/// <summary>The last amount entered, kept in lots (StoredQuantity): the entry starts the box from it.</summary>
+		public decimal? QuantityPoint => StoredQuantity;
+
+		/// <summary>The value the amount is rounded to (LotStep): the lot's point in the entry's words.</summary>
+		public decimal CountLots
+		{
+			get { return LotStep; }
+			set { LotStep = value; }
+		}
+
+		/// <summary>
+		/// The amount's bounds from the instrument's lot limits for the account and product; an empty box
+		/// starts at the given quantity.
+		/// </summary>
+		public void UpdateAssetMinMax(Instrument instrument, decimal currentQuantity)
+		{
+			if (instrument == null)
+				return;
+			MinAllowed = (decimal)PriceFormatter.GetMinAmount(instrument, SelectedAccount, ProductKind);
+			MaxAllowed = (decimal)PriceFormatter.GetMaxAmount(instrument, SelectedAccount, ProductKind);
+			if (Quantity == 0 && currentQuantity > 0)
+				Quantity = currentQuantity;
+		}
+
+		/// <summary>The amount is a lot picked in lot style (a quick lot is valid while it is above 0).</summary>
+		public bool IsQuickLot => IsLotsMode && Quantity > 0;
+
+		/// <summary>Stops a pending recalculation of the estimate (the GUI-tick counter starts again).</summary>
+		public void KillClickUpdates()
+		{
+			updateCounter = 0;
+		}
+
+		/// <summary>The box's saved properties (ExportedProperties), added to the entry's own.</summary>
+		public ICollection ParamsList => ExportedProperties;
+
+		/// <summary>Applies saved properties to the box (SetProperties).</summary>
+		public void MergeParamsList(ArrayList properties)
+		{
+			SetProperties(properties);
+		}
+
+		/// <summary>Switches the unit the amount is entered in (SetQuantityType).</summary>
+		public void BindQuantityInfo(QuantityEnums.DefaultQuantityType type)
+		{
+			SetQuantityType(type);
+		}
+
+		/// <summary>
+		/// Enables or disables the box. The refresh and sell-allowed flags the entry hands over do not change
+		/// the box (the sides are checked when the order is sent).
+		/// </summary>
+		public void SetEnabledState(bool isEnabled, bool isAutoRefreshEnabled, bool isSellAllowed)
+		{
+			Enabled = isEnabled;
+		}
+
+		/// <summary>The amount read as a percentage while the box takes a risk amount (and percent is not locked out); otherwise none.</summary>
+		public double? PercentValue => QuantityMode == QuantityEnums.QuantityMode.RiskAmount && LockPercent != QuantityEnums.QuantityMode.Locked ? (double?)(double)Quantity : null;
+
+		/// <summary>Locked: the box is kept out of percent mode (the modify panel's quantity).</summary>
+		public QuantityEnums.QuantityMode LockPercent { get; set; }
+
+		/// <summary>The amount's upper bound from the instrument's lot limits for the account and product.</summary>
+		public void UpdateMaxQuantity()
+		{
+			if (SelectedInstrument != null)
+				MaxAllowed = (decimal)PriceFormatter.GetMaxAmount(SelectedInstrument, SelectedAccount, ProductKind);
+		}
+	}
+}

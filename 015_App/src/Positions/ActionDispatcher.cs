@@ -1,0 +1,35 @@
+using System.Windows.Forms;
+using Resources;
+
+namespace Positions
+{
+	/// <summary>
+	/// Opens the modify / close screen of a position for the panels (Screens.ModifyOrderScreen, which shows a
+	/// position in its position panel): one screen a position - a second request brings the open one to the
+	/// front - and none while disconnected, as the order's modify screen does.
+	/// </summary>
+	public static class ActionDispatcher
+	{
+		public static void Dispatch(PositionActionArgs args)
+		{
+			if (args == null || args.Position == null)
+				return;
+			string id = ((BaseOrderPosition)args.Position).GetOrderID();
+			if (Screens.ModifyOrderScreen.ActivateExisting(id))
+				return;
+			if (!Core2.AppContext.AppSession().GetConnection().IsConnected)
+			{
+				AdvancedMessageBox.ShowErrorDialog(Localizer.GetString("general.messageBox.Function is not allowed in disconnected mode!"), null);
+				return;
+			}
+			var screen = new Screens.ModifyOrderScreen((BaseOrderPosition)args.Position, args.ByGroup);
+			IWin32Window owner = args.Owner != null ? args.Owner.FindForm() : null;
+			if (args.ShowDialog)
+				screen.ShowDialog(owner);
+			else if (owner != null)
+				screen.Show(owner);
+			else
+				screen.Show();
+		}
+	}
+}

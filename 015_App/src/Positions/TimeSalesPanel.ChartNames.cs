@@ -1,0 +1,19 @@
+using System;
+
+namespace Positions
+{
+	/// <summary>
+	/// The time-and-sales panel under the names the chart panel gives it when it embeds it (as it names the
+	/// all-prices panel): the chart redraws when the panel's data has loaded (RefreshRequested = DataLoadFinished)
+	/// and rescales when its loading state changes (AutoScaleChanged = LoadingStateChanged). IsAutoSelected: false
+	/// while the panel is embedded in a chart, which hands it its instrument; held.
+	/// </summary>
+	public partial class TimeSalesPanel
+	{
+		public event EventHandler RefreshRequested { add { DataLoadFinished += value; } remove { DataLoadFinished -= value; } }
+
+		public event RefreshHandler AutoScaleChanged { add { LoadingStateChanged += value; } remove { LoadingStateChanged -= value; } }
+
+		public bool IsAutoSelected { get; set; } = true;
+	}
+}

@@ -1,0 +1,75 @@
+using System.Collections.Generic;
+
+namespace Scalper
+{
+	/// <summary>
+	/// The parts of the ladder's layout the pieces name besides those ScalperControl.State holds: the side
+	/// panels of the other layouts (control strip, details panel: not created in this layout, the pieces skip
+	/// them when null), the order panel and order buttons that follow the traded instrument and account, the
+	/// trader buttons strip over the ladder's foot, the strategy order settings (strategy mode is never switched
+	/// on here), the per-instrument lists the instrument switch clears, and the painters and flags the pieces
+	/// reach under other names.
+	/// </summary>
+	partial class ScalperControl
+	{
+		private ScalperSidePanel controlPanel;
+		private ScalperSidePanel detailsPanel;
+		// The instrument and account the order panel works on (the Instrument and TradingAccount setters keep them in step).
+		private readonly ScalperSidePanel orderPanel = new ScalperSidePanel();
+		// The order and quick-order buttons of the other layouts: none in this one.
+		private readonly ScalperOrderButton[] orderButtons = new ScalperOrderButton[0];
+		private readonly ScalperOrderButton[] quickButtons = new ScalperOrderButton[0];
+		// The trader buttons strip laid out at the ladder's foot (buttonsRect); the click handler asks it first
+		// as the toolbar.
+		private readonly ScalperOverlayPanel overlayPanel = new ScalperOverlayPanel();
+		private ScalperOverlayPanel toolbar => overlayPanel;
+		private StrategyOrderPanel strategyPanel;
+
+		// What belongs to the traded instrument and is dropped when it changes: the prices marked on the ladder,
+		// the ids of the orders waiting out the cooldown, the selected price levels.
+		private readonly List<double> orderMarkers = new List<double>();
+		private readonly List<string> cooldownOrders = new List<string>();
+		private readonly HashSet<double> selectedLevels = new HashSet<double>();
+		// The working orders drawn as lines, per side (showBuyLines / showSellLines); the renderer's name of the
+		// ladder's order lines is DraggingOrder.
+		private List<DraggingOrder> buyOrderLines;
+		private List<DraggingOrder> sellOrderLines;
+
+		// The entry order types whose position the ladder lets the user protect with a stop-loss or take-profit
+		// (limit 10030, market 10031, stop-limit 10033 and 10077: the types the ladder itself places).
+		private readonly HashSet<int> allowedOrderTypes = new HashSet<int> { 10030, 10031, 10033, 10077 };
+
+		// The paint piece (.4) draws the cumulative volume bars the constructor creates as volumeProfile, and the
+		// time & sales column over the trades the quote piece keeps as historyRenderer / historyItems.
+		private VolumeBarPainter volumeProfile => volumeBarPainter;
+		private TimeSalesRenderer historyRenderer => timeSalesRenderer;
+		private List<Quote3Record> historyItems => tradeHistory;
+
+		// The instrument switch asks the ladder to be rebuilt (priceLadder.NeedsRebuild = needsRebuild, which the
+		// quote piece (.5) acts on); StopScalper sets the stopped state in the level settings (= scalperStopped).
+		private ScalperControl priceLadder => this;
+		private ScalperControl scalperLevelSettings => this;
+		private bool NeedsRebuild { get { return needsRebuild; } set { needsRebuild = value; } }
+		private bool Stopped { get { return scalperStopped; } set { scalperStopped = value; } }
+
+		// The trading model of opening orders, which HasAllowedAccount reads as the settings (limit model:
+		// the account must allow limit orders, else market orders).
+		private com.TalnoNor.Trading.util.ScalperTradingModel settings => openPositionModel;
+
+		// The mouse piece (.6) converts pixels to prices with the ladder's price scale, over the row range
+		// the scale lays out around the bid and ask (its m_firstVisibleBar / m_lastVisibleBar).
+		private ScalperScale.PriceScale m_pipsConverter => scaleSettings;
+		private double m_firstVisibleBar => bid;
+		private double m_lastVisibleBar => ask;
+		// The position whose SL/TP line is moved in the advanced mode: none in this layout (the cursor check
+		// that reads it is skipped while it is null).
+		private OrderTypes.PositionBase m_advancedMovementInfo;
+
+		// The side panel's one-click buy (.9 PlaceOrder) is a market order at the price a buyer pays.
+		private double orderPrice => ask;
+		// The close column of the side panel's order grid (BuildPanel makes it read-only, right-aligned).
+		private readonly LadderColumn TmpCloseColumn = new LadderColumn();
+		// The expiry the side panel's order request carries (RefreshFromOrder keeps it while the expiry label shows).
+		private System.DateTime ExpireDate;
+	}
+}

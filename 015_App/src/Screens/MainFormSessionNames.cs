@@ -1,0 +1,72 @@
+using System.Xml;
+
+namespace Screens
+{
+    /// <summary>
+    /// Names the main window calls on the session and its report messages. The session's saved basket orders as the main window loads and saves them with the workspace: the
+    /// "BasketOrderSettings" node (one basketListElement per basket list, holding its orders) is the trading data
+    /// manager's BasketOrderXml; the window reads it back at start (LoadBasketOrderSettings) and adds it to the
+    /// settings document it saves (SaveToXml).
+    /// </summary>
+    internal static class MainFormSessionNames
+    {
+        extension(Charting.UserSession session)
+        {
+            public void LoadBasketOrderSettings(XmlNode node)
+            {
+                if (session.Manager != null)
+                {
+                    session.Manager.BasketOrderXml = node;
+                }
+            }
+
+            public XmlNode SaveToXml()
+            {
+                return session.Manager?.BasketOrderXml;
+            }
+
+            /// <summary>
+            /// The window's layout is refreshed (fonts, panels, menu, captions) whenever the user's rights arrive anew
+            /// (OnIsAllowedChanged: a connection's rules changed); a second call replaces the handler set before.
+            /// </summary>
+            public void SetLayoutRefreshHandler(System.Action handler)
+            {
+                if (layoutRefreshHandler != null)
+                {
+                    session.OnIsAllowedChanged -= layoutRefreshHandler;
+                }
+                layoutRefreshHandler = handler == null ? null : new AdvancedControls.RefreshHandler(handler);
+                if (layoutRefreshHandler != null)
+                {
+                    session.OnIsAllowedChanged += layoutRefreshHandler;
+                }
+            }
+        }
+
+        private static AdvancedControls.RefreshHandler layoutRefreshHandler;
+
+        extension(App.Messages2.DetailMessage message)
+        {
+            /// <summary>
+            /// The account a report is about: its "AdditionalProperty.Account" row holds the account's login (the order,
+            /// position, margin-call and account-operation reports write it after the user row); null when the report
+            /// names no account or the session does not know it.
+            /// </summary>
+            public com.TalnoNor.Trading.cache.Account GetAccount()
+            {
+                if (message.Data == null)
+                {
+                    return null;
+                }
+                foreach (string[] row in message.Data)
+                {
+                    if (row != null && row.Length > 1 && row[0] == "AdditionalProperty.Account" && !string.IsNullOrEmpty(row[1]))
+                    {
+                        return Charting.UserSession.Current?.GetAccountCache()?.GetByAccountLogin(row[1]);
+                    }
+                }
+                return null;
+            }
+        }
+    }
+}

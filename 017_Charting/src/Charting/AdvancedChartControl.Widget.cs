@@ -1,0 +1,220 @@
+using System;
+
+namespace Charting
+{
+    using CashItem = Charting3.ChartHost;
+
+    /// <summary>
+    /// The chart as the chart panel's pieces host their callbacks on it (the panel names it its widget): the chart's
+    /// model, the "loaded" notice (the chart's AllLoadingFinished, or the panel's own NotifyLoaded when its first
+    /// series has data), the series notice (a history load of a series finished: LoadHistoryNewFinished), the refresh
+    /// notice the panel's PopulateWaitFinish waits for (raised with the loaded notice: the chart was filled anew) and
+    /// the resize notice (the control's Resize).
+    /// </summary>
+    public partial class AdvancedChartControl
+    {
+        private Action loadedHandlers;
+        private AdvancedControls.RefreshHandler refreshHandlers;
+        private bool loadedNoticeHooked;
+
+        /// <summary>The chart's model (its settings: instrument, account, selection, drawing type), which tells its listeners what changed.</summary>
+        public ChartSettings Model => this.ChartModel;
+
+        private ChartCommandProcessor commandProcessor;
+        private ChartTimeFrameSelection selectedTimeFrameInfo;
+
+        /// <summary>Executes the panel's requests on the chart (run an indicator, reset the history's end).</summary>
+        public ChartCommandProcessor CommandProcessor => commandProcessor ?? (commandProcessor = new ChartCommandProcessor(this));
+
+        /// <summary>The end and depth of the chart's history as the panel's date button sets them.</summary>
+        public ChartTimeFrameSelection SelectedTimeFrameInfo => selectedTimeFrameInfo ?? (selectedTimeFrameInfo = new ChartTimeFrameSelection(this));
+
+        /// <summary>The panel's action buttons, one slot per action that has a caption (null until a button is made for it).</summary>
+        public System.Collections.Generic.Dictionary<ChartActionType, object> ActionButtons { get; } = new System.Collections.Generic.Dictionary<ChartActionType, object>();
+
+        private void HookLoadedNotice()
+        {
+            if (!loadedNoticeHooked)
+            {
+                loadedNoticeHooked = true;
+                this.AllLoadingFinished += RaiseLoadedNotice;
+            }
+        }
+
+        private void RaiseLoadedNotice()
+        {
+            loadedHandlers?.Invoke();
+            refreshHandlers?.Invoke();
+        }
+
+        public void SubscribeLoaded(Action handler)
+        {
+            HookLoadedNotice();
+            loadedHandlers += handler;
+        }
+
+        public void RemoveLoadedHandler(Action handler)
+        {
+            loadedHandlers -= handler;
+        }
+
+        /// <summary>The panel saw its first series leave the empty state: the loaded handlers run.</summary>
+        public void NotifyLoaded()
+        {
+            loadedHandlers?.Invoke();
+        }
+
+        public void SubscribeChartEvent(Action<CashItem> handler)
+        {
+            this.LoadHistoryNewFinished += handler;
+        }
+
+        public void DataCallBack(Action<CashItem> handler)
+        {
+            this.LoadHistoryNewFinished += handler;
+        }
+
+        public void RemoveChartEventHandler(Action<CashItem> handler)
+        {
+            this.LoadHistoryNewFinished -= handler;
+        }
+
+        // The refresh callbacks of the panel's own delegate type (the RefreshCallBack / RemoveRefreshHandler extension
+        // names below): kept apart from RemoveRefreshHandler(UpdateCallback), which method groups keep choosing.
+        internal void AddRefreshCallback(AdvancedControls.RefreshHandler handler)
+        {
+            HookLoadedNotice();
+            refreshHandlers += handler;
+        }
+
+        internal void RemoveRefreshCallback(AdvancedControls.RefreshHandler handler)
+        {
+            refreshHandlers -= handler;
+        }
+
+        public void ResizeCallBack(EventHandler handler)
+        {
+            this.Resize += handler;
+        }
+
+        public void RemoveResizeHandler(EventHandler handler)
+        {
+            this.Resize -= handler;
+        }
+
+        /// <summary>
+        /// The panel lets go of the chart as its widget: the callbacks still held are dropped. The chart itself is
+        /// destroyed by the panel afterwards (destroy, Dispose).
+        /// </summary>
+        public void Release()
+        {
+            loadedHandlers = null;
+            refreshHandlers = null;
+            if (loadedNoticeHooked)
+            {
+                this.AllLoadingFinished -= RaiseLoadedNotice;
+                loadedNoticeHooked = false;
+            }
+        }
+
+        /// <summary>
+        /// The chart is still setting itself up with data (its history loads): the panel parks a symbol that arrives
+        /// meanwhile and applies it afterwards.
+        /// </summary>
+        public bool IsInitialized => this.IsLoading;
+
+        /// <summary>The panel asks the chart for its data again (the lookup kinds name what the panel's lookup lists; the chart reloads its series).</summary>
+        public System.Threading.Tasks.Task RequestAdvancedChartDataAsync(SymbolOptions.SymbolOptions2 lookupKinds)
+        {
+            this.ReloadChart(true);
+            return System.Threading.Tasks.Task.CompletedTask;
+        }
+
+        /// <summary>The chart shows the instrument (the model takes it, as the panel's Instrument setter hands it over); the flag is the caller's reload request, which the model's change already causes.</summary>
+        public void SetInstrument(Trading.Orders.IInstrument instrument, bool reload)
+        {
+            this.ChartModel?.SetInstrument(instrument);
+        }
+
+        /// <summary>The chart is drawn again after its properties were edited in the dialog.</summary>
+        public void RefreshAdvancedChartPanel()
+        {
+            this.RequestRedraw();
+        }
+
+        /// <summary>The action processor under the panel's name for its link to the chart (the panel's actions and refresh requests go through it).</summary>
+        public ChartActionProcessor Bridge => this.ActionProcessor;
+
+        /// <summary>The hot key's reset of the view: the main window's zoom back to its default and its price scale to auto scale.</summary>
+        public void ResetView()
+        {
+            this.MainWindow2?.ResetZoom();
+            this.MainWindow2?.RequestAutoscale();
+            this.RequestRedraw();
+        }
+
+        /// <summary>What the chart asks for the analysis tools' tool strip item (the panel hands its menu's item over).</summary>
+        public Func<System.Windows.Forms.ToolStripItem> GetCustomToolstripItem { get; set; }
+
+        /// <summary>The chart's overlays (other instruments drawn on it), as the panel refreshes their instruments.</summary>
+        public System.Collections.Generic.List<InstrumentChartController> IndicatorProviders => this.Overlays;
+
+        /// <summary>The bars the chart shows (its main series' data).</summary>
+        public CashItem GetChartData() => this.CurrentSeries?.CashItem;
+
+        /// <summary>The chart's title: the shown instrument's name, with the series' period.</summary>
+        public string GetTitle()
+        {
+            var instrument = this.ChartModel?.Instrument;
+            if (instrument == null)
+                return string.Empty;
+            var period = this.CurrentSeries?.CashItem?.TimeFrame;
+            return period == null ? instrument.DisplayName : instrument.DisplayName + " " + period;
+        }
+
+        /// <summary>The chart's elements (indicators, drawings, overlays) saved into / read from the panel's settings.</summary>
+        public void SaveElementSettings(System.Xml.XmlElement xml) { this.SaveSettings(xml); }
+
+        public void LoadElementSettings(System.Xml.XmlElement xml) { this.LoadSettings(xml); }
+
+        /// <summary>The view built anew after a template was applied (the chart's reload, with the same three switches).</summary>
+        public void CreateViewInfo(bool reload, bool quietLoad, bool continueLoadingRequest)
+        {
+            this.ReloadChart(reload, quietLoad, continueLoadingRequest);
+        }
+
+        /// <summary>The session's settings changed (lots shown, formats): the chart draws anew with them.</summary>
+        public void UpdateSettings()
+        {
+            this.RequestRedraw();
+        }
+
+        /// <summary>Whether the order entry beside the chart places OCO orders (the chart's visual trading shows them as one group).</summary>
+        public bool OcoMode { get; private set; }
+
+        public void SetOcoMode(bool active)
+        {
+            OcoMode = active;
+        }
+
+        /// <summary>The panel's recalculation pass: the chart draws its current state again.</summary>
+        public void Recalculate()
+        {
+            this.RequestRedraw();
+        }
+    }
+
+    /// <summary>The chart panel's refresh callbacks (its RefreshHandler delegates) on the chart.</summary>
+    public static class AdvancedChartControlRefreshNames
+    {
+        public static void RefreshCallBack(this AdvancedChartControl chart, AdvancedControls.RefreshHandler handler)
+        {
+            chart.AddRefreshCallback(handler);
+        }
+
+        public static void RemoveRefreshHandler(this AdvancedChartControl chart, AdvancedControls.RefreshHandler handler)
+        {
+            chart.RemoveRefreshCallback(handler);
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Charting
+{
+    /// <summary>The requests the chart panel hands its chart's command processor.</summary>
+    public enum ChartCommandType
+    {
+        /// <summary>Run the indicator picked in the panel's indicator combo on the chart (value: the IndicatorInfo).</summary>
+        RequestRunIndicator,
+        /// <summary>Show the history up to the given date (value: the DateTime, in data time).</summary>
+        RequestResetCalendarRange,
+    }
+}

@@ -1,0 +1,42 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using App.Alerts;
+
+namespace EntitlementSubscriptions
+{
+    /// <summary>
+    /// The products panels' names for the product manager: the products, the change events (a product's
+    /// request state changed on an entitlement answer, an answer came, the products were cleared for a
+    /// reload) and the requests by product id (subscribe / unsubscribe sent without waiting, cancel and
+    /// the request history awaited).
+    /// </summary>
+    public partial class ProductManager
+    {
+        /// <summary>Raised after an entitlement answer changed a product's request state.</summary>
+        public event Action<ProductEntitlement> ProductStatusChanged;
+
+        public event Action<ProductEntitlement, EntitlementResponseMessage> RequestResponseReceived
+        {
+            add { ProductMessageReceived += value; }
+            remove { ProductMessageReceived -= value; }
+        }
+
+        public event Action ProductsReloaded
+        {
+            add { Cleared += value; }
+            remove { Cleared -= value; }
+        }
+
+        public List<ProductEntitlement> GetProducts() => Products;
+
+        public void Unsubscribe(int productId)
+        {
+            Task.Run(() => UnsubscribeAsync(productId));
+        }
+
+        public Task<bool> CancelRequestAsync(int productId) => CancelAsync(productId);
+
+        public Task<List<EntitlementRequest>> GetHistoryAsync(DateTime fromTimeUtc, DateTime toTimeUtc) => GetTradeHistoryAsync(fromTimeUtc, toTimeUtc);
+    }
+}

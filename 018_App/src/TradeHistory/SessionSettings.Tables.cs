@@ -1,0 +1,13 @@
+using System;
+
+namespace TradeHistory
+{
+	public partial class SessionSettings
+	{
+		/// <summary>Quantities of pending data are written in a format of their own (no such setting here: false).</summary>
+		public bool UsePendingDataFormat() => false;
+
+		/// <summary>The date in the exchange's time (the basket's counterpart of ToLocalDateTime: the same conversion).</summary>
+		public DateTime ToExchangeDate(DateTime utc, DataCache2 dc) => ToLocalDateTime(utc, dc);
+	}
+}

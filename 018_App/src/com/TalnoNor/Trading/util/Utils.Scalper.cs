@@ -1,0 +1,147 @@
+using System;
+using System.Drawing;
+using com.TalnoNor.Trading.cache;
+using com.TalnoNor.Trading.message;
+using Trading.Orders;
+
+namespace com.TalnoNor.Trading.util
+{
+    /// <summary>
+    /// What the price ladder asks of Utils when it places, drags and checks orders. The expiry
+    /// choices start empty (DateTime.MinValue: GetExpireTime then gives the order type's default);
+    /// the ladder's switches (trader hints, auto activation, reduce-only, an expiry label) are off
+    /// and no order tag is set, as no setting of this terminal holds them.
+    /// </summary>
+    public partial class Utils
+    {
+        public static DateTime DefaultTifMode = DateTime.MinValue;
+        public static DateTime DefaultExpireDate = DateTime.MinValue;
+        public static DateTime ExpirationMode = DateTime.MinValue;
+        public static DateTime ExpirationDate = DateTime.MinValue;
+        public static DateTime ExpirationTime = DateTime.MinValue;
+        public static DateTime ExpireOrderTime = DateTime.MinValue;
+        public static DateTime SetOrderExpiryTime = DateTime.MinValue;
+        public static DateTime ChangeOrderExpiryTime = DateTime.MinValue;
+
+        /// <summary>The expiry the order gets (= GetExpireTime).</summary>
+        public static DateTime GetUiTimeOfDurationType(int orderType, DateTime expireDate, DateTime expireTime, DateTime defaultExpire, IInstrument instrument)
+        {
+            return GetExpireTime(orderType, expireDate, expireTime, defaultExpire, instrument);
+        }
+
+        /// <summary>The time in force the order gets (= GetDefaultTif).</summary>
+        public static int OrderDurationIndexToOrderDuration(int orderType, IInstrument instrument)
+        {
+            return GetDefaultTif(orderType, instrument);
+        }
+
+        public static bool HasExpiryLabel = false;
+
+        public static int DefaultActivationOffset = 0;
+
+        public static bool IsTraderModeEnabled() => false;
+
+        public static bool IsAutoActivationEnabled() => false;
+
+        public static bool GetDefaultReduceOnly(Account account, IInstrument instrument) => false;
+
+        public static string GetOrderTag(Account account, IInstrument instrument) => null;
+
+        /// <summary>
+        /// The account may trade the instrument: its trading is allowed and the instrument is open to it
+        /// (false without an instrument or an account). Modifying orders and closing positions ask the same.
+        /// </summary>
+        public static bool CanPlaceOrders(IInstrument instrument, Account account)
+        {
+            if (instrument == null || account == null)
+                return false;
+            return TradeHistory.TradeAllowance.IsAccountTradingAllowed(account) && TradeHistory.TradeAllowance.CheckInstrumentAccess(instrument, account).IsAllowed;
+        }
+
+        public static bool CanModifyOrders(IInstrument instrument, Account account) => CanPlaceOrders(instrument, account);
+
+        public static bool CanClosePositions(IInstrument instrument, Account account) => CanPlaceOrders(instrument, account);
+
+        /// <summary>A line in the log: the user's action and its details.</summary>
+        public static void LogUserAction(string action, object[] details)
+        {
+            Log("{0}: {1}", action, details == null ? string.Empty : string.Join(", ", details));
+        }
+
+        /// <summary>A dragged stop loss below (at) the market may be sent.</summary>
+        public static bool IsPriceLessOrEqualToLeft(double trigger, double current) => trigger <= current;
+
+        /// <summary>A dragged take profit above (at) the market may be sent.</summary>
+        public static bool IsPriceLessOrEqualToRight(double trigger, double current) => current <= trigger;
+
+        /// <summary>
+        /// The new stop loss or take profit has already crossed the market: for a buy (side 10000) a stop loss
+        /// at or above the market price, a take profit at or below it; mirrored for a sell.
+        /// </summary>
+        public static bool IsPriceCrossed(double marketPrice, int side, double newPrice, bool isSl)
+        {
+            bool buy = side == SideBuy;
+            if (isSl)
+                return buy ? newPrice >= marketPrice : newPrice <= marketPrice;
+            return buy ? newPrice <= marketPrice : newPrice >= marketPrice;
+        }
+
+        /// <summary>
+        /// The price a market order of the side gets: the ask for a buy (10000), the bid for a sell, moved
+        /// offsetTicks ticks (MinDelta) away from the market; 0 without a quote.
+        /// </summary>
+        public static decimal GetMarketPrice(IInstrument instrument, int orderType, int side, decimal offsetTicks, bool useSpread, bool roundToTick)
+        {
+            Quote1Message quote = instrument?.GetLastQuote(QuoteValid.ValidForMarket) ?? instrument?.LastQuote;
+            if (quote == null)
+                return 0m;
+            bool buy = side == SideBuy;
+            double price = buy ? quote.AskSpread(instrument) : quote.BidSpread(instrument);
+            if (double.IsNaN(price) || double.IsInfinity(price))
+                return 0m;
+            decimal offset = offsetTicks * (decimal)instrument.MinDelta;
+            return buy ? (decimal)price + offset : (decimal)price - offset;
+        }
+
+        /// <summary>
+        /// The value of one price tick of the quantity in the balance's currency: the tick (MinDelta at the
+        /// price) x the quantity x the point cost (Position2.GetContractFactor) x the cross rate from the
+        /// instrument's quote currency to the balance's asset; 0 without an instrument.
+        /// </summary>
+        public static decimal GetTickCost(IInstrument instrument, Account account, decimal quantity, AssetBalance assetBalance, double price)
+        {
+            if (instrument == null)
+                return 0m;
+            double cross = 1.0;
+            string asset = assetBalance?.Asset?.Name;
+            var rates = account?.DataCache?.CrossRateProvider;
+            if (rates != null && !string.IsNullOrEmpty(asset) && !string.IsNullOrEmpty(instrument.Exp2) && instrument.Exp2 != asset)
+                cross = rates.GetCrossPrice(instrument.Exp2, asset);
+            double tick = instrument.MinDeltaOption(price) * OrderTypes.Position2.GetContractFactor(instrument) * cross;
+            if (double.IsNaN(tick) || double.IsInfinity(tick))
+                return 0m;
+            return (decimal)tick * quantity;
+        }
+
+        /// <summary>The side may be traded on the instrument: true unless trading is locked (read-only mode).</summary>
+        public static bool IsInstrumentSellAllowed(IInstrument instrument, Account account) => !IsTradingLocked();
+
+        public static bool IsInstrumentBuyAllowed(IInstrument instrument, Account account) => !IsTradingLocked();
+
+        /// <summary>The quantity the ladder starts an order of the instrument with: its smallest lot for the account.</summary>
+        public static double GetProperAmount(Account account, IInstrument instrument)
+        {
+            return LotLimits.GetMinLot(instrument, account, ProductType.General);
+        }
+
+        /// <summary>The colour at amount / (amount + total) of its own alpha (the ladder's fading volume bars).</summary>
+        public static Color Blend(Color color, int amount, int total)
+        {
+            int sum = amount + total;
+            if (sum <= 0)
+                return color;
+            int alpha = (int)Math.Round(color.A * (double)amount / sum);
+            return Color.FromArgb(Math.Max(0, Math.Min(255, alpha)), color);
+        }
+    }
+}
