@@ -77,6 +77,8 @@ public partial class AppContext2
 	public void AddThemeChangedListener(System.Delegate handler) { this.AddThemeChangedHandler(handler); }
 	public void AddThemeChangedListener(System.Delegate handler, bool baseType) { this.RegisterPalette(handler, baseType); }
 	public void SubscribeThemeChanged(System.Delegate handler) { this.AddThemeChangedHandler(handler); }
+	/// <summary>A panel's icon loader, run again on every theme change (the instrument details panel registers its icons so).</summary>
+	public void AddStockerBack(System.Action loader) { this.AddThemeChangedHandler((System.Delegate)loader); }
 	public void AddThemeChangedHandler(RefreshCallback handler) { this.AddThemeChangedHandler((System.Delegate)handler); }
 	public void RemoveThemeChangedHandler(RefreshCallback handler) { this.RemoveThemeChangedHandler((System.Delegate)handler); }
 	/// <summary>The handler (re)loads the caller's theme images when the theme changes; a base handler runs before the others.</summary>

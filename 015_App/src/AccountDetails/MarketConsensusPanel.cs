@@ -133,7 +133,8 @@ namespace AccountDetails
             quickTable.CheckCell = OnCheckContextMenu;
             quickTable.DisplayMode = GridDisplayMode.FullRowSelect;
             quickTable.Position(new MarketConsensusTableItem(isTopLong), this);
-            quickTable.tableColumns[0].CellRenderer = renderer;
+            // The column's renderer slot is a cell style that draws through its Painter: the consensus renderer's DrawCell.
+            quickTable.tableColumns[0].CellRenderer = new QuickTableControls.CellStyle { Painter = renderer.DrawCell };
             quickTable.CurrentCellChanged += Table_CurrentCellChanged;
             quickTable.CellDoubleClick = 0;
             quickTable.CellSingleClick = false;

@@ -15,6 +15,12 @@ namespace AccountLookup
             AddItems(newItems, saveChoice, defValue, setFirstItemByDefault);
         }
 
+        /// <summary>
+        /// Whether the lookup widens itself to its text. It keeps the width it is given (a text that does not fit shows
+        /// in its tooltip), so this stays false; the account performance panel sizes it itself and turns it off.
+        /// </summary>
+        public bool AutoWidth { get; set; }
+
         /// <summary>AddItems under the chart panel's name for filling its account selector.</summary>
         public void Populate(List<T> newItems, bool saveChoice, T defValue, bool setFirstItemByDefault = true)
         {

@@ -55,6 +55,39 @@ namespace AccountLookup
             return SelectInstrumentInternalAsync(instrument, skipSearchByName);
         }
 
+        /// <summary>The typed text is looked up as the user types (after a short pause); on by default.</summary>
+        public bool SearchOnType { get; set; } = true;
+
+        /// <summary>An instrument picked from the list is looked up again by its description (off: it is taken as picked); on by default.</summary>
+        public bool SearchOnItem { get; set; } = true;
+
+        /// <summary>The lookup's model (the instruments it offers), as the chart's symbol action hands it to the symbol dialog.</summary>
+        public InstrumentDataProvider SymbolsText
+        {
+            get { return DataProvider; }
+        }
+
+        /// <summary>How the lookup lists its instruments: by symbol (BySymbol, Alphabetical), else as the instrument cache gives them.</summary>
+        public void SetSortType(Data2.InstrumentSortType sortType)
+        {
+            if (DataProvider != null)
+                DataProvider.SortBySymbol = sortType == Data2.InstrumentSortType.BySymbol || sortType == Data2.InstrumentSortType.Alphabetical;
+        }
+
+        /// <summary>Raised when the lookup's drop-down list closes (the depth panel hides its toolbar again then).</summary>
+        public event ScreenEventHandler Closed;
+
+        internal void RaiseClosed()
+        {
+            Closed?.Invoke(this);
+        }
+
+        /// <summary>The selected instrument's description; null when none is selected.</summary>
+        public LorbeVik.Cache.Instruments.InstrumentDescription Description
+        {
+            get { return SelectedInstrument?.InstrumentDescription; }
+        }
+
         /// <summary>SelectInstrument(instrument, skipSearchByName) under the chart panel's name for it.</summary>
         public System.Threading.Tasks.Task SetInstrument(TradableInstrument instrument, bool skipSearchByName)
         {

@@ -1433,7 +1433,7 @@ namespace AccountLookup
             // Debounce for typing: a search runs only after more than 10 timer ticks with a
             // pending search while focused. The counter is not reset when new keys arrive, so
             // typing does not push the search further back.
-            if (hasPendingSearch && isFocused)
+            if (hasPendingSearch && isFocused && SearchOnType)
             {
                 pendingTickCount++;
                 // With 10 as the limit, the search fires on the 11th tick after the flag was first
@@ -1562,7 +1562,10 @@ namespace AccountLookup
             if (instrument != null)
             {
                 Text = GetDisplayText(instrument);
-                SearchInstrumentAsync(instrument?.InstrumentDescription, true);
+                if (SearchOnItem)
+                    SearchInstrumentAsync(instrument?.InstrumentDescription, true);
+                else
+                    SelectedInstrument = instrument;
             }
         }
 

@@ -2472,7 +2472,9 @@ namespace AccountLookup
 			if (this.ActiveLookup != null)
 			{
 				this.ActiveLookup.LastLookupResult = null;
+				AdvancedSymbolLookup closedLookup = this.ActiveLookup;
 				this.ActiveLookup = null;
+				closedLookup.RaiseClosed();
 			}
 			base.HideForm(parameter);
 		}

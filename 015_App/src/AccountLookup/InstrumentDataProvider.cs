@@ -25,6 +25,20 @@ namespace AccountLookup
         private bool isBusy;
         private CancellationTokenSource searchCancellation;
 
+        /// <summary>
+        /// The symbol dialog's model for the instruments of the given kinds, leaving out those <paramref name="skip"/>
+        /// accepts (null: none left out).
+        /// </summary>
+        public static InstrumentDataProvider Create(SymbolOptions2 types, Predicate<IInstrument> skip)
+        {
+            InstrumentDataProvider provider = new InstrumentDataProvider { InstrumentTypeMask = types };
+            if (skip != null)
+            {
+                provider.ExcludeFilter = instrument => skip(instrument);
+            }
+            return provider;
+        }
+
         /// <summary>A provider whose selection is the given instruments (a symbol dialog opened with them picked).</summary>
         public static InstrumentDataProvider ForSelection(List<IInstrument> instruments)
         {
@@ -155,6 +169,9 @@ namespace AccountLookup
 
         /// <summary>The instrument types offered (null: all).</summary>
         public HashSet<InstrumentTypeEnum> InstrumentTypes { get; set; }
+
+        /// <summary>The instruments are listed in the order of their symbols (otherwise as the instrument cache gives them).</summary>
+        public bool SortBySymbol { get; set; }
 
         /// <summary>At most this many instruments are listed (null: no limit).</summary>
         public byte? LookupLimit { get; set; }
@@ -324,6 +341,10 @@ namespace AccountLookup
             {
                 Func<IInstrument, bool> exclude = ExcludeFilter;
                 result = result.Where(x => !exclude(x));
+            }
+            if (SortBySymbol)
+            {
+                result = result.OrderBy(x => x.ShortName, StringComparer.OrdinalIgnoreCase);
             }
             if (LookupLimit.HasValue)
             {

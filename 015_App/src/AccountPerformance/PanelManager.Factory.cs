@@ -31,6 +31,18 @@ namespace AccountPerformance
             OnNewTradesRequested(sender, System.EventArgs.Empty);
         }
 
+        /// <summary>
+        /// Items dropped on a chart (the chart's drop screen hands them over): the chart takes their symbol or
+        /// account, as any panel does with a drop (HandleDroppedItems).
+        /// </summary>
+        public void OpenPanels(TradePanel sender, object[] droppedItems)
+        {
+            if (droppedItems != null)
+            {
+                HandleDroppedItems(sender, droppedItems);
+            }
+        }
+
         public BrowserPanel AddEmptyBrowserPanel(bool populate, bool show)
         {
             return CreateBrowserPanel(populate, show);

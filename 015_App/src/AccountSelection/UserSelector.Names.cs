@@ -28,6 +28,12 @@ namespace AccountSelection
             get { return usersLookup; }
         }
 
+        /// <summary>
+        /// Whether the selector shows a caption label before its lookup. This selector has none (the lookup carries
+        /// the text), so it stays false; the account performance panel turns it off.
+        /// </summary>
+        public bool LabelVisible { get; set; }
+
         /// <summary>True while SetAccounts sets the selection, so a panel can tell its own change from the user's.</summary>
         public bool IsPopulating
         {

@@ -10,6 +10,7 @@ using Instruments2;
 using ITableItem2;
 using Resources;
 using Math = System.Math;
+using IPositionInfo = OrderTypes.Position2;
 
 namespace Accounts
 {
@@ -29,7 +30,7 @@ namespace Accounts
         private double? fPL_Close;
         private ArrayList fListeners;
         private Hashtable positions;
-        private PriceFormatter fc;
+        private TradeHistory.NumberFormatter fc;
         private object positionLock;
         private double fPL_XE;
         private string fRoute;

@@ -14,7 +14,7 @@ namespace Bindings2
     /// reading the value of a combo box whose items are Utils.ComboItem (or plain values);
     /// menu lookup by command id; header text drawing; the help pages.
     /// </summary>
-    public static class ComboBoxHelper
+    public static partial class ComboBoxHelper
     {
         /// <summary>The main form: work that must run on the UI thread is invoked on it.</summary>
         public static Control UiThreadControl { get; set; }

@@ -5,7 +5,7 @@ namespace ControlLayout {
 	/// Parallel arrays that describe chart line styles. An entry at the same position in each array
 	/// belongs to the same style.
 	/// </summary>
-	public class LineStyleSet {
+	public partial class LineStyleSet {
 		private string[] names;
 		private int[] indices;
 		private string[] labels;

@@ -1,8 +1,13 @@
 namespace Data2
 {
-	/// <summary>How a symbol lookup orders the instruments it lists: by their symbol.</summary>
+	/// <summary>
+	/// How a symbol lookup lists the instruments: by their symbol (also Alphabetical, the chart's name), or every kind of instrument as the instrument
+	/// cache gives them (AllInstruments, the order-entry portfolio's list).
+	/// </summary>
 	public enum InstrumentSortType
 	{
-		BySymbol
+		BySymbol,
+		AllInstruments,
+		Alphabetical
 	}
 }

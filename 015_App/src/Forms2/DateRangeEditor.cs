@@ -5,9 +5,10 @@ using com.TalnoNor.Trading.controls.AdvancedStyle;
 namespace Forms2
 {
 	/// <summary>
-	/// The settings form's date range (field type 213): a start and an end date picker side by side. The end never
-	/// goes before the start (moving one past the other moves the other along); every change is reported through
-	/// ValueChanged with the new range, which DateRange also gives (its kind kept as set).
+	/// The settings form's date range (field type 213, a Charting.DateRange as 018's DynProperty stores it): a start
+	/// and an end date picker side by side. The end never goes before the start (moving one past the other moves the
+	/// other along); every change is reported through ValueChanged with the new range, which DateRange also gives
+	/// (the end date as its selected date). Kind is kept as the form sets it.
 	/// </summary>
 	public class DateRangeEditor : UserControl
 	{
@@ -17,12 +18,12 @@ namespace Forms2
 
 		public class ValueChangedArgs : EventArgs
 		{
-			public ValueChangedArgs(DateRangeValue range)
+			public ValueChangedArgs(Charting.DateRange range)
 			{
 				Range = range;
 			}
 
-			public DateRangeValue Range { get; private set; }
+			public Charting.DateRange Range { get; private set; }
 		}
 
 		public event EventHandler<ValueChangedArgs> ValueChanged;
@@ -52,9 +53,9 @@ namespace Forms2
 
 		public int Kind { get; set; }
 
-		public DateRangeValue DateRange
+		public Charting.DateRange DateRange
 		{
-			get { return new DateRangeValue { Start = Start, End = End, Selected = End, Kind = Kind }; }
+			get { return new Charting.DateRange { StartDate = Start, EndDate = End, SelectedDate = End }; }
 		}
 
 		protected override void OnLayout(LayoutEventArgs e)

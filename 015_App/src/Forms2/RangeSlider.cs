@@ -9,7 +9,8 @@ namespace Forms2
 	/// and the upper bound). The field's value is the pair (Values: two numbers); both bounds stay within the
 	/// field's minimum and maximum, step by its increment and show its decimals, and the lower bound never passes
 	/// the upper one. SliderRange gives the pair back with the number types it came with; every change is
-	/// reported through ValueChanged.
+	/// reported through ValueChanged. A field whose value is no such pair is shown with both bounds off, so it is
+	/// never overwritten.
 	/// </summary>
 	public class RangeSlider : UserControl
 	{
@@ -30,6 +31,8 @@ namespace Forms2
 			titleLabel = new AdvancedLabel { Dock = DockStyle.Left, Width = TitleWidth, Text = title };
 			fromBox = new AdvancedNumeric { Dock = DockStyle.Left, Width = BoxWidth };
 			toBox = new AdvancedNumeric { Dock = DockStyle.Left, Width = BoxWidth };
+			// Until the field gives its pair (Values) there is nothing to edit: the bounds stay off.
+			fromBox.Enabled = toBox.Enabled = false;
 			Controls.Add(toBox);
 			Controls.Add(fromBox);
 			Controls.Add(titleLabel);
@@ -53,7 +56,7 @@ namespace Forms2
 		public int DecimalPlaces
 		{
 			get { return fromBox.DecimalPlaces; }
-			set { fromBox.DecimalPlaces = toBox.DecimalPlaces = value; }
+			set { fromBox.DecimalPlaces = toBox.DecimalPlaces = Math.Max(0, Math.Min(99, value)); }
 		}
 
 		public double Increment
@@ -85,6 +88,7 @@ namespace Forms2
 					toType = value[1].GetType();
 					toBox.Value = Clamp(toBox, Convert.ToDecimal(value[1]));
 					fromBox.Value = Clamp(fromBox, Math.Min(Convert.ToDecimal(value[0]), toBox.Value));
+					fromBox.Enabled = toBox.Enabled = true;
 				}
 				finally
 				{

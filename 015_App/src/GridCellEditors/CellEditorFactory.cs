@@ -14,6 +14,8 @@ using com.TalnoNor.Trading.controls.AdvancedStyle;
 using TimeFrameInfo = Charting3.TimeFrameInfo;
 using DateTimeFormatKind = Charting.PropertyKindB;
 using ResourceHelper = Localization.Localizer;
+using InstrumentPicker = AccountLookup.AdvancedSymbolLookup;
+using MultiSelectBox = AccountLookup.AccountLookup2;
 
 namespace GridCellEditors
 {

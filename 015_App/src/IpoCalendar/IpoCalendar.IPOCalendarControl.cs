@@ -21,6 +21,8 @@ using Resources;
 using TableRow = QuickTableControls.TableRow;
 using IpoInfoItemData = IpoCalendar.IPOItem;
 using DayWeekSwitcherMode = Switchers.DayWeekSwitcherMode;
+using EntitlementSystemCache = EntitlementSubscriptions.ProductManager;
+using Product = EntitlementSubscriptions.ProductEntitlement;
 
 namespace IpoCalendar
 {

@@ -152,7 +152,7 @@ namespace OptionTrading
 				{
 					return 0.0;
 				}
-				return this.optionTrader.__nc397845f155bd7e11bcaa991();
+				return this.optionTrader.RiskFreeRate;
 			}
 		}
 
@@ -366,7 +366,7 @@ namespace OptionTrading
 					return 0L;
 				}
 				// Negative counts are clamped to 0.
-				return (this.instrument.InstrumentDayInfo.__n33f16e8ccc8fc087b5b11288() > 0L) ? this.instrument.InstrumentDayInfo.__n33f16e8ccc8fc087b5b11288() : 0L;
+				return (this.instrument.InstrumentDayInfo.getOpenInterest() > 0L) ? this.instrument.InstrumentDayInfo.getOpenInterest() : 0L;
 			default:
 				return null;
 			}
@@ -442,7 +442,7 @@ namespace OptionTrading
 				{
 					return num.ToString();
 				}
-				ProductType productType = (this.akin == null || num == 0.0) ? InstrumentFormatter.xAIB(this.instrument, null) : this.akin.ProductType;
+				ProductType productType = (this.akin == null || num == 0.0) ? InstrumentFormatter.GetDefaultProductType(this.instrument, null) : this.akin.ProductType;
 				return PriceFormatter.__ne993a624a5a629bd167f922b(this.instrument, num, Calculations.__n2e956e9cfed586ad4f1a10a1(), productType);
 			}
 			case 4:
@@ -514,25 +514,25 @@ namespace OptionTrading
 				{
 					return "---";
 				}
-				return this.instrument.InstrumentDayInfo.AQIB(this.CurrentAccount);
+				return this.instrument.InstrumentDayInfo.StrOpen(this.CurrentAccount);
 			case 20:
 				if (this.instrument == null)
 				{
 					return "---";
 				}
-				return this.instrument.InstrumentDayInfo.AgIB(this.CurrentAccount);
+				return this.instrument.InstrumentDayInfo.StrHigh(this.CurrentAccount);
 			case 21:
 				if (this.instrument == null)
 				{
 					return "---";
 				}
-				return this.instrument.InstrumentDayInfo.AwIB(this.CurrentAccount);
+				return this.instrument.InstrumentDayInfo.StrLow(this.CurrentAccount);
 			case 22:
 				if (this.instrument == null)
 				{
 					return "---";
 				}
-				return this.instrument.InstrumentDayInfo.BQIB(this.CurrentAccount);
+				return this.instrument.InstrumentDayInfo.StrPrevClose(this.CurrentAccount);
 			case 23:
 				if (this.instrument == null)
 				{
@@ -544,7 +544,7 @@ namespace OptionTrading
 				{
 					return "---";
 				}
-				return this.instrument.InstrumentDayInfo.EwIB();
+				return this.instrument.InstrumentDayInfo.OpenInterest.ToString();
 			default:
 				return value.ToString();
 			}

@@ -5,6 +5,8 @@ using System.Xml;
 using __nace610bb5dc23c8bbc321a66;
 using com.TalnoNor.Trading;
 using com.TalnoNor.Trading.util;
+// The workspace's folder watcher (a file list kept up to date for a folder and pattern).
+using FileWatcher = TalnoNor.Workspaces.FileWatcher;
 
 namespace OrderEntry
 {

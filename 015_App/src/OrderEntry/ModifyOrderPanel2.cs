@@ -15,6 +15,8 @@ using LorbeVik.Cache.Instruments;
 using Utils = com.TalnoNor.Trading.util.Utils;
 using OrderParams = OrderTypes.OrderTypeBase;
 using DataEventHandler = TradeHistory.OrderEventHandler;
+// The order book's bind candidates (the account's other working orders and positions on the instrument).
+using IOrderBinder = TradeHistory.IOrderBinder;
 
 namespace OrderEntry
 {

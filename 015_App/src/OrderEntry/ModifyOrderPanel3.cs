@@ -20,6 +20,8 @@ using PositionChangedHandler = TradeHistory.PositionEventHandler;
 using PositionModifyRequest = Connections.ProductOrder;
 // The SL/TP panels the advanced panel holds (re-themed with the panel): this version's SL/TP control.
 using ISLTPPanel = OrderEntry2.SlTpControl;
+// The instrument the panel's quote subscription is taken off (the base's UnsubscribeTarget type).
+using QuoteData = Trading.Orders.IInstrument;
 
 namespace OrderEntry
 {
@@ -166,7 +168,8 @@ namespace OrderEntry
             return Task.Run(() =>
             {
                 PositionModifyRequest request = position.CreateProductChangeRequest(newProductType, amount);
-                ((Position)position).GetServer().GetConnection().Send(request);
+                // The product change goes out through the connection's order executor (its ModifyPosition request).
+                ((Position)position).GetServer().ConnectionManager.ModifyPosition(request);
             });
         }
 

@@ -15,6 +15,9 @@ namespace OrderEntry
 		private readonly AdvancedNumeric stopPriceInput = new AdvancedNumeric();
 		private readonly AdvancedLabel expiryLabel = new AdvancedLabel();
 
+		/// <summary>The origin a host gives the entry's orders (the ladder view's LADDER_VIEW); none: the entry's own.</summary>
+		protected com.TalnoNor.Trading.util.PlacedFrom? placedFromOverride;
+
 		/// <summary>The entry sits in a chart's side panel (the chart sets it when it embeds the entry).</summary>
 		public bool IsChartEmbedded { get; set; }
 	}

@@ -92,7 +92,7 @@ namespace OrderEntry
          }
       }
 
-      public virtual com.TalnoNor.Trading.util.PlacedFrom PlacedFrom { get => com.TalnoNor.Trading.util.PlacedFrom.CHART_OE; }
+      public virtual com.TalnoNor.Trading.util.PlacedFrom PlacedFrom { get => placedFromOverride ?? com.TalnoNor.Trading.util.PlacedFrom.CHART_OE; set => placedFromOverride = value; }
       public virtual com.TalnoNor.Trading.util.PlacedFrom VisualPlacedFrom { get => com.TalnoNor.Trading.util.PlacedFrom.CHART_VISUAL; }
       public override OrderEntryPanelKind OrderEntryPanelType
       {
@@ -1425,7 +1425,7 @@ namespace OrderEntry
                ClosePositionsForm.ShowCloseAllPositions(true, null, new List<InstrumentDescription>() { parentBaseOrderPosition.Instrument?.InstrumentDescription }, null);
                break;
             case VisualTradingAction.OrderAndSimiliarPositionsClose:
-               ClosePositionsForm.ShowCloseAllPositions(true, null, null, parentBaseOrderPosition.GetRelatedPositions().Select(p => p.Account).Distinct().ToList());
+               ClosePositionsForm.ShowCloseAllPositions(true, null, null, parentBaseOrderPosition.GetRelatedPositions().ToList());
                break;
             case VisualTradingAction.CloseByMarket:
                {

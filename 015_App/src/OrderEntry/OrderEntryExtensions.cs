@@ -109,11 +109,16 @@ namespace OrderEntry
 				panel.Width = Math.Max(0, parent.ClientSize.Width - panel.Left);
 		}
 
-		/// <summary>The positions of the same instrument on the same account (the order's "similar positions").</summary>
-		public static List<Position2> GetRelatedPositions(this PositionBase position)
+		/// <summary>
+		/// The accounts an order or position relates to (its own account): the chart closes "the order and similar
+		/// positions" as the positions of these accounts, and measures a dragged trailing stop for them.
+		/// </summary>
+		public static List<Account> GetRelatedPositions(this PositionBase position)
 		{
-			Account account = position?.GetAccount();
-			return account?.DataCache?.GetCache()?.GetPositions(position.GetInstrument(), account) ?? new List<Position2>();
+			var accounts = new List<Account>();
+			if (position?.GetAccount() != null)
+				accounts.Add(position.GetAccount());
+			return accounts;
 		}
 
 		// ---- the order type's parameters ----

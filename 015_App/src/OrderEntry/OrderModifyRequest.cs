@@ -34,6 +34,10 @@ namespace OrderEntry
         private double? disclosedQuantity;
         private QuickSlTpParams quickSlTpParams;
         private string comment;
+        private double? initialQuantity;
+        private bool marketIfTouched;
+        private Instruments2.ModifyTarget modifyTarget;
+        private double? originalPrice;
 
         public OrderModifyRequest(PositionBase position, PlacedFrom placedFrom)
             : base(position, (ActiveTradeManager.PlacedFrom)(int)placedFrom)
@@ -101,6 +105,20 @@ namespace OrderEntry
         /// <summary>The order type's value for the entered parameters (its price): sent as the order's price.</summary>
         public void SetAdvancedValue(double value) { StopPrice = value; }
 
+        /// <summary>The leg the change is made to (the order, or its SL / TP when a dragged leg is dropped).</summary>
+        public void SetModifyTarget(Instruments2.ModifyTarget target) { modifyTarget = target; }
+        public Instruments2.ModifyTarget GetModifyTarget() => modifyTarget;
+
+        /// <summary>The price of the changed order or leg before the change.</summary>
+        public void SetOriginalPrice(double? price) { originalPrice = price; }
+        public double? GetOriginalPrice() => originalPrice;
+
+        /// <summary>The order's quantity before the change (the chart sets it with the new quantity).</summary>
+        public void SetInitialQuantity(double quantity) { initialQuantity = quantity; }
+
+        /// <summary>Whether the order executes as market-if-touched (the orders menu's "execute at market" sends false).</summary>
+        public void SetMarketIfTouched(bool value) { marketIfTouched = value; }
+
         /// <summary>The order's comment (the modify message's Comment).</summary>
         public void SetComment(string text) { comment = text; }
 
@@ -116,6 +134,8 @@ namespace OrderEntry
         public void SetSlOvernightExecution(bool? value) { slOvernightExecution = value; }
         public void SetTpOvernightExecution(bool? value) { tpOvernightExecution = value; }
         public void SetOvernight(bool value) { overnight = value; }
+        /// <summary>The order's overnight flag as the order reports it (unknown: not overnight).</summary>
+        public void SetOvernight(bool? value) { overnight = value ?? false; }
         public void SetAllowOtherTrading(bool value) { allowOtherTrading = value; }
         public void SetSlAllowOtherTrading(bool value) { slAllowOtherTrading = value; }
         public void SetTpAllowOtherTrading(bool value) { tpAllowOtherTrading = value; }

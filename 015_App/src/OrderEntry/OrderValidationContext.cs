@@ -51,6 +51,12 @@ namespace OrderEntry
         /// <summary>The order type the parameters belong to.</summary>
         public int OrderTypeId { get; set; }
 
+        /// <summary>
+        /// The order may carry the "received by" (expert advisor / dealer) parameter: the user is a dealer administrator
+        /// (the same switch the order entry's ReceivedBy row follows).
+        /// </summary>
+        public bool AllowExpertAdvisorFunctionality() => global::Trading.Orders.ReceivedByOptions.IsDealerAdmin();
+
         /// <summary>The route the order goes to (none: the order type's default).</summary>
         public string Destination { get; set; }
         public ArrayList AdvancedParameters { get { return Legs; } set { Legs = value; } }

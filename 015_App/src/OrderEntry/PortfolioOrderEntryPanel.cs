@@ -13,7 +13,13 @@ namespace OrderEntry
         /// Orders from this panel (the ladder view's order entry) are tagged as placed from the ladder
         /// view's order entry, its visual trading as placed from the ladder view.
         /// </summary>
-        public override PlacedFrom PlacedFrom => PlacedFrom.LADDER_VIEW_OE;
+        public override PlacedFrom PlacedFrom => placedFromOverride ?? PlacedFrom.LADDER_VIEW_OE;
+
+        /// <summary>
+        /// Set by the ladder view, whose narrow strip hosts this entry: the host's wish that the entry's captions be
+        /// read as tooltips (kept for the host; the entry lays itself out as usual).
+        /// </summary>
+        public bool ToolTipMode { get; set; }
 
         public override PlacedFrom VisualPlacedFrom => PlacedFrom.LADDER_VIEW;
 

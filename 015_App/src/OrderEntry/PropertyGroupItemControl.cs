@@ -6,6 +6,8 @@ using System.Windows.Forms;
 using AppSettings;
 using Localization;
 using Theming;
+// The id source of the content controls (GuidFactory.CreateGuid).
+using Tools = Infrastructure.GuidFactory;
 
 namespace OrderEntry {
 
@@ -65,6 +67,11 @@ namespace OrderEntry {
 			ptnlabel_propertyTextLabel.DisabledLinkColor = ThemeManager.Current2().ThemePalette.ContentColor;
 			BackColor = ThemeManager.Current2().ThemePalette.TableRowBackColor;
 			ptnlabel_propertyTextLabel.BackColor = Color.Transparent;
+		}
+
+		/// <summary>The item shows the text its owner gives it (LinkText); it has no text of its own to translate.</summary>
+		public void Localize()
+		{
 		}
 
 		private void OnLoad(Object sender, EventArgs e)

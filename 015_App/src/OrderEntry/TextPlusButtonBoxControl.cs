@@ -4,6 +4,9 @@ using AppSettings;
 using Theming;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 
+// The id source of the content controls (GuidFactory.CreateGuid).
+using Tools = Infrastructure.GuidFactory;
+
 namespace OrderEntry
 {
 

@@ -28,6 +28,9 @@ namespace OrderEntry2
 	{
 		internal AdvancedSymbolLookup SymbolsLookup => symbolLookup;
 
+		/// <summary>The header's symbol lookup as the depth panel hooks it (its focus and close).</summary>
+		public AdvancedSymbolLookup LookupPopup => symbolLookup;
+
 		internal AdvancedButton SettingsButton => optionSettingsButton;
 
 		internal DetailQuoteDesign QuotePanel => mQuoteDesign;

@@ -29,6 +29,7 @@ using ActiveTradeManager = Charting.ActiveTradeManager;
 using Condition2 = OrderTypes.Condition;
 using OrderSide = App.Alerts.OffsetType;
 using Orderbook = Trading.Orders.IInstrument;
+using AccountFilter = Trading.Orders2.OrderFilter;
 namespace Positions
 {
 	[ScreenName("OrdersPanel")]

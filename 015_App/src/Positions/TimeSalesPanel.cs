@@ -32,6 +32,7 @@ using AdvancedStyle = com.TalnoNor.Trading.controls.AdvancedStyle;
 using ColumnDefinition = QuickTableControls.QuickTableColumn;
 using VolumeProfileData = Charting3.CashFilter;
 using InstrumentSortType = SymbolOptions.SymbolOptions2;
+using TimeFrame = Parties.TimeFrame;
 namespace Positions
 {
     using InstrumentCache = App.DataSource.InstrumentCache;

@@ -36,6 +36,9 @@ using GroupRow = QuickTableControls.GroupRow;
 
 using ColumnKind = WatchlistColumns.ColumnKind;
 using InstrumentSortType = SymbolOptions.SymbolOptions2;
+using LookupMode = AccountLookup.SymbolLookupMode;
+using LookupFilter = AccountLookup.InstrumentDataProvider;
+using FavoriteTypeEnum = ugsB.wwsB;
 
 namespace Positions
 {

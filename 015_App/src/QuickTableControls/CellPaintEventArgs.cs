@@ -141,5 +141,11 @@ namespace QuickTableControls
         {
             get { return Cell; }
         }
+
+        /// <summary>The table style's drawing aids the cell painters use (the instrument details panel's divider pen).</summary>
+        public CellStyleInfo styleInfo
+        {
+            get { return CellStyleInfo.Current; }
+        }
     }
 }

@@ -106,6 +106,12 @@ namespace QuickTableControls
             set { GroupTextProvider = value; }
         }
 
+        /// <summary>What the mouse is over now (the last hit test): the IPO calendar draws its row tooltip for it.</summary>
+        public HitTestInfo2 currentCell
+        {
+            get { return hitInfo; }
+        }
+
         /// <summary>The portfolio accounts grid's name for the same switch (= AllowSorting).</summary>
         public bool supportSorting
         {

@@ -82,6 +82,7 @@ namespace QuickTableControls
         public string text
         {
             get { return Text; }
+            set { Text = value; }
         }
 
         public Rectangle bounds

@@ -17,6 +17,8 @@ namespace QuickTableControls
         ReadOnly,
         /// <summary>Column resizing: only the columns inside the table are resized (the last column keeps filling the rest).</summary>
         ONLY_INNERS_WIDTH,
+        /// <summary>Row order: the newest row first (new rows go to the top).</summary>
+        Descending,
         Simple = None,
         Log = Limited,
         RowLimit = Limited,

@@ -130,6 +130,12 @@ namespace QuickTableControls
             get { return _cells; }
         }
 
+        /// <summary>The row's cells under the positions panel's name.</summary>
+        public CellCollection CellMap
+        {
+            get { return _cells; }
+        }
+
         /// <summary>The row's cells under the positions buttons panel's name.</summary>
         public CellCollection Cell
         {

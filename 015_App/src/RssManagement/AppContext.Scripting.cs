@@ -422,11 +422,11 @@ namespace RssManagement
 
 		/// <summary>
 		/// The file dialogs the builder's panels import and export with (the optimizer's results file dialog); none
-		/// when the program runs without a user to answer them (InstanceGuard's quiet mode).
+		/// when the program runs without a user to answer them (no desktop: the start's quiet mode).
 		/// </summary>
 		public object FileDialogs
 		{
-			get { return Instances.InstanceGuard.IsQuietMode() ? null : typeof(ResultsFileDialog); }
+			get { return System.Environment.UserInteractive ? typeof(ResultsFileDialog) : null; }
 		}
 
 		#endregion

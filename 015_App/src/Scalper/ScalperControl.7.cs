@@ -21,6 +21,7 @@ using CloseCallback = Connections.ResultCallback;
 using CloseRequest = Connections.OrderResult;
 using OrderExecutionHelper = OrderTypes.OrderStatusMapper;
 using OrderRemovedCallback = Scalper.RemoveOrderCallback;
+using static global::OrderEntry.OrderEntryExtensions;
 namespace Scalper
 {
     public partial class ScalperControl : Control, Resources.IRefreshableView, IQuoteListener, Resources.IPropertyProvider, Resources.ISettingsOwner

@@ -319,7 +319,7 @@ namespace Screens
 					i = PropertyItem.Find(properties, "AutoAllocateAccountsMode");
 					if (i != null)
 					{
-						MamAllocation.MamSettingsProvider.AutoAllocateMode = (MamAllocation.MamAllocationMode)i.GetValue();
+						kgoB.MultiAccount.SetAutoAllocateMode((kgoB.AccountsAutoAllocationMode)i.GetValue());
 					}
 					i = PropertyItem.Find(properties, "_defaultInstrumentDescriptions");
 					object value4;

@@ -45,6 +45,34 @@ namespace Screens
 
         private static AdvancedControls.RefreshHandler layoutRefreshHandler;
 
+        extension(Charting.UserSession session)
+        {
+            /// <summary>
+            /// The session start waits here until the session's data is in (the trading data manager is ready, or its
+            /// Connected comes): done at once when it already is.
+            /// </summary>
+            public System.Threading.Tasks.Task InitializeAsync()
+            {
+                if (session.IsReady)
+                {
+                    return System.Threading.Tasks.Task.CompletedTask;
+                }
+                var loaded = new System.Threading.Tasks.TaskCompletionSource<bool>();
+                System.Action listener = null;
+                listener = () =>
+                {
+                    session.RemoveLoadedListener(listener);
+                    loaded.TrySetResult(true);
+                };
+                session.AddLoadedListener(listener);
+                if (session.IsReady)
+                {
+                    listener();
+                }
+                return loaded.Task;
+            }
+        }
+
         extension(App.Messages2.DetailMessage message)
         {
             /// <summary>

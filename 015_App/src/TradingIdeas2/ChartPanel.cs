@@ -112,14 +112,12 @@ namespace TradingIdeas2
             this.ChartView.GetChartInfoPanel().Visible = false;
 
             // Hides the high/low, range and bar count readouts while leaving other calculations
-            // visible.
-            foreach (Charting.ChartElement element in this.ChartView.CalcsPanel.Elements)
-            {
-                if (element is Charting.HighLowLabel || element is Charting.RangeCalculation || element is Charting.BarCountCalculation)
-                {
-                    element.Visible = false;
-                }
-            }
+            // visible: on this chart they are rows of its data box.
+            Charting.DataBoxWindow calcsPanel = this.ChartView.GetChartInfoPanel();
+            calcsPanel?.SetItemVisible(Charting.InfoWindowItemType.High, false);
+            calcsPanel?.SetItemVisible(Charting.InfoWindowItemType.Low, false);
+            calcsPanel?.SetItemVisible(Charting.InfoWindowItemType.HighLow, false);
+            calcsPanel?.SetItemVisible(Charting.InfoWindowItemType.Bars, false);
 
             this.ChartView.Crosshair.Visible = false;
         }
@@ -134,10 +132,6 @@ namespace TradingIdeas2
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-
-            // The chain stops at null because ThemeChanged can run before ChartView or its calcs
-            // panel exists.
-            this.ChartView?.CalcsPanel?.SetSeparatorColor(Core2.AppContext2.Current2().ThemeColors.Colors.TradingIdeas_ChartControl_BorderColor);
         }
 
         /// <summary>

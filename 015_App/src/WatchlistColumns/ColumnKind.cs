@@ -100,6 +100,14 @@ namespace WatchlistColumns
         Panel_Watchlist_LPPHighLow = 90,
         field_current_funding_rate = 91,
         field_next_funding_settlement = 92,
+        // Columns the watchlist panel places and watches (its commodity-spec override limits, the
+        // spot band override, the open P/L and OSPG), after the last; the watchlist row item defines
+        // columns 0-92 only, so its table needs columns of its own for these indices.
+        COMMODITY_SPEC_OVERRIDE_TOTAL_LIMIT = 93,
+        COMMODITY_SPEC_OVERRIDE_LIMIT = 94,
+        BAND_SPOT_OVERRIDE = 95,
+        OPEN_PNL = 96,
+        OSPG = 97,
 
         // The names the watchlist panel gives the same columns.
         DISPLAY_NAME = Panel_Watchlist_Instrument,

@@ -159,6 +159,9 @@ namespace AdvancedControls
                 // new branch must pass its theme colours in the same order, or text and fill get
                 // swapped.
                 case AdvancedButtonStyle.Standard:
+                case AdvancedButtonStyle.Custom:
+                case AdvancedButtonStyle.Default:
+                case AdvancedButtonStyle.Normal:
                     hmmm = new Dictionary<AdvancedButtonState, PaintStyle>()
                     {
                         { AdvancedButtonState.Normal, new PaintStyle(hmm.Button_Standard_BackgroundDefaultColor, hmm.Button_Standard_ForegroundDefaultColor, hmm.Button_Standard_BorderDefaultColor) },
@@ -178,6 +181,9 @@ namespace AdvancedControls
                 // its own look means splitting these two case labels.
                 case AdvancedButtonStyle.ToolBar:
                 case AdvancedButtonStyle.RssManager:
+                case AdvancedButtonStyle.Link:
+                case AdvancedButtonStyle.None:
+                case AdvancedButtonStyle.PanelButtonStyle:
                     hmmm = new Dictionary<AdvancedButtonState, PaintStyle>()
                     {
                         { AdvancedButtonState.Normal, new PaintStyle(hmm.Button_Toolbar_BackgroundDefaultColor, hmm.Button_Toolbar_ForegroundDefaultColor, hmm.Button_Toolbar_BorderDefaultColor) },

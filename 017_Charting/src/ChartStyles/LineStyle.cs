@@ -135,6 +135,9 @@ namespace ChartStyles
         public bool Enabled { get { return Checked; } set { Checked = value; } }
         public bool _convertForeignValues { get { return Checked; } set { Checked = value; } }
         public bool IsEx { get { return ShowCheckBox; } set { ShowCheckBox = value; } }
+        /// <summary>The scalper's pen settings: a pen shown as a child of its group (no check box of its own), and a pen whose switch applies as soon as it changes (held; nothing reads them yet).</summary>
+        public bool _convertForeignWhenChild { get; set; }
+        public bool _convertForeignOnChange { get; set; }
         /// <summary>The editor shows an Apply button, offers "no colour", and shows the outer-lines switch.</summary>
         public bool ShowApply { get; set; }
         public bool AllowNoneColor { get; set; }

@@ -212,6 +212,18 @@ namespace ChartStyles
         /// The editor shows the setting.
         /// </summary>
         public bool IsVisible { get { return !IsHidden; } set { IsHidden = !value; } }
+
+        /// <summary>How the order entries treat the item when they remember and restore their parameters (None unless set).</summary>
+        public ParamMode mode;
+
+        /// <summary>How the item's caption text is looked up (the positions panel's settings item sets it; nothing reads it yet).</summary>
+        public int localizationId { get; set; }
+
+        /// <summary>The settings screen group the item belongs to (held; the market depth panel sets it).</summary>
+        public PropertyContext Context { get; set; }
+
+        /// <summary>The parameter may be used: shown and editable.</summary>
+        public bool CanUse => !IsHidden && !IsReadOnly;
         public bool Visible { get { return IsVisible; } set { IsVisible = value; } }
         public bool visible { get { return IsVisible; } set { IsVisible = value; } }
         public bool Actual { get { return IsVisible; } set { IsVisible = value; } }
@@ -290,6 +302,15 @@ namespace ChartStyles
             {
                 DependencyCallback = value == null ? null : new Charting.DynProperty.DependencyRule((m, a) => value((PropertyItem)m, (PropertyItem)a));
             }
+        }
+        /// <summary>
+        /// The session inactivity monitor's name of the same dependency callback: a dependent value item asks it (main,
+        /// assigned) before it changes. One handler, as the callback holds one.
+        /// </summary>
+        public event System.Func<PropertyItem, PropertyItem, bool> ValueChanging
+        {
+            add { IsReadOnlyMethod = value; }
+            remove { DependencyCallback = null; }
         }
         public PropertyEditorKind RefreshMode { get; set; }
         public PropertyEditorKind DependencyKind { get; set; }

@@ -197,6 +197,70 @@ namespace Charting
             OcoMode = active;
         }
 
+        /// <summary>The main series' drawing as the panel's candle and bar time series (one renderer draws both styles).</summary>
+        public IAdvancedChartTimeSeriesDrawings CandleStickTimeSeries => this.CurrentSeriesRenderer;
+
+        public IAdvancedChartTimeSeriesDrawings BarTimeSeries => this.CurrentSeriesRenderer;
+
+        private DrawingTypeProvider drawingTypeProvider;
+
+        /// <summary>The drawing types the chart offers (the panel's hot key cycles through them).</summary>
+        public DrawingTypeProvider AnalysisModeDrawingTypeProvider => drawingTypeProvider ?? (drawingTypeProvider = new DrawingTypeProvider(this));
+
+        /// <summary>
+        /// The chart's common settings (its own properties: look, scales, trading display) saved into / read from the
+        /// panel's common settings, under a "chartProperties" element.
+        /// </summary>
+        public void SaveCommonSettings(System.Xml.XmlElement root)
+        {
+            SavePropertyList(root, "chartProperties", this.Properties);
+        }
+
+        public void LoadCommonSettings(System.Xml.XmlElement root)
+        {
+            var list = ReadPropertyList(root, "chartProperties");
+            if (list != null)
+                this.callBack(list);
+        }
+
+        /// <summary>The settings of the panel type's chart model (its history, sessions, empty bars) under a "chartModelProperties" element.</summary>
+        public void SavePanelTypeSettings(System.Xml.XmlElement root)
+        {
+            if (this.ChartModel != null)
+                SavePropertyList(root, "chartModelProperties", this.ChartModel.Properties);
+        }
+
+        public void LoadPanelTypeSettings(System.Xml.XmlElement root)
+        {
+            var list = ReadPropertyList(root, "chartModelProperties");
+            if (list != null && this.ChartModel != null)
+                this.ChartModel.callBack(list);
+        }
+
+        private static void SavePropertyList(System.Xml.XmlElement root, string name, System.Collections.ArrayList properties)
+        {
+            if (root == null || properties == null)
+                return;
+            System.Xml.XmlElement node = root.OwnerDocument.CreateElement(name);
+            root.AppendChild(AppendProperties(node, properties));
+        }
+
+        private static System.Collections.ArrayList ReadPropertyList(System.Xml.XmlElement root, string name)
+        {
+            if (root == null)
+                return null;
+            System.Xml.XmlNode node = root.SelectSingleNode(name);
+            if (node == null)
+                return null;
+            var list = new System.Collections.ArrayList();
+            foreach (System.Xml.XmlNode child in node.ChildNodes)
+            {
+                if (child is System.Xml.XmlElement)
+                    list.Add(new PropertyItem(child));
+            }
+            return list;
+        }
+
         /// <summary>The panel's recalculation pass: the chart draws its current state again.</summary>
         public void Recalculate()
         {

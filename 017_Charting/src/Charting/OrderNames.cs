@@ -141,6 +141,7 @@ namespace Charting
         public bool IsNoTrailingStop() => owner == null || !owner.HasSlTrailingStop;
         /// <summary>The scalper tools' reads: a take profit is set, the stop loss trails, the stop loss is kept as a price.</summary>
         public bool HasTakeProfit() => !IsNoTakeProfit();
+        public bool HasStopLoss() => !IsNoStopLoss();
         public bool IsTrailing() => !IsNoTrailingStop();
         public bool IsFixedPrice() => isSlCalcByPriceDistance();
 

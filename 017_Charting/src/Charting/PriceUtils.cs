@@ -51,6 +51,37 @@ namespace Charting
         /// <summary>How offsets are shown for the instrument: in ticks.</summary>
         public static OffsetModeView GetOffsetMode(IInstrument instrument) => OffsetModeView.Ticks;
 
+        /// <summary>
+        /// The mode an order's stop-loss / take-profit offset is kept in, as the orders table formats it: a distance in
+        /// ticks (also a trailing one) in ticks, in points in points, a percent in percent; a leg kept as a price has no
+        /// offset mode (null: the table then takes the instrument's mode).
+        /// </summary>
+        public static OffsetModeView? GetStopLossOffsetMode(IInstrument instrument, Execution.SlTpHolder holder)
+        {
+            return holder == null ? (OffsetModeView?)null : ToOffsetMode(holder.SlType);
+        }
+
+        public static OffsetModeView? GetTakeProfitOffsetMode(IInstrument instrument, Execution.SlTpHolder holder)
+        {
+            return holder == null ? (OffsetModeView?)null : ToOffsetMode(holder.TpType);
+        }
+
+        private static OffsetModeView? ToOffsetMode(App.Alerts.OffsetType kind)
+        {
+            switch (kind)
+            {
+                case App.Alerts.OffsetType.Ticks:
+                case App.Alerts.OffsetType.Trailing:
+                    return OffsetModeView.Ticks;
+                case App.Alerts.OffsetType.Points:
+                    return OffsetModeView.Points;
+                case App.Alerts.OffsetType.Percent:
+                    return OffsetModeView.Percent;
+                default:
+                    return null;
+            }
+        }
+
         /// <summary>The number of ticks between two prices.</summary>
         public static decimal GetTickDistance(double basePrice, double price, IInstrument instrument)
         {

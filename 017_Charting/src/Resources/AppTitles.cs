@@ -31,6 +31,19 @@ namespace Resources
         /// The times in force (ActiveTradeManager's tables): the codes in the order the order
         /// entries list them, their names at the same positions, and the name of one code.
         /// </summary>
+        /// <summary>
+        /// The default time in force for the user's TIF settings and its expiry kind: the first TIF the order entries list
+        /// (the callers set the value again on every branch right after), expiry kind 0.
+        /// </summary>
+        public static System.Tuple<int, int> GetDefaultTifs(object tifSettings)
+        {
+            int[] tifs = global::Charting.ActiveTradeManager.TifCodes;
+            return System.Tuple.Create(tifs != null && tifs.Length > 0 ? tifs[0] : 0, 0);
+        }
+
+        /// <summary>The order types that rest at a price (limit, stop, stop-limit, trailing stop): the ladder draws tools for them.</summary>
+        public static readonly System.Collections.Generic.HashSet<int> ActiveOrderStatuses = new System.Collections.Generic.HashSet<int> { 10030, 10073, 10033, 10034 };
+
         public static int[] TifOrder => global::Charting.ActiveTradeManager.TifCodes;
         public static int[] TifTypes => global::Charting.ActiveTradeManager.TifCodes;
         public static string[] TifNames => global::Charting.ActiveTradeManager.TifNames;

@@ -39,6 +39,12 @@ namespace Resources
             return GetProjectFolder(global::Runtime.Shared.ProjectType.Package);
         }
 
+        /// <summary>The start of the paths the script lookup leaves out: the library folder (its packages are not scripts to pick).</summary>
+        public static string GetExcludedPrefix()
+        {
+            return GetLibraryDirectory() ?? string.Empty;
+        }
+
         /// <summary>The user's desktop.</summary>
         public static string GetDesktopFolder()
         {

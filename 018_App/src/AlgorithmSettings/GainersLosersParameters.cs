@@ -6,7 +6,7 @@ namespace AlgorithmSettings
     /// <summary>
     /// Represents class that contains information about requested algorithm data instance
     /// </summary>
-    public class GainersLosersParameters
+    public partial class GainersLosersParameters
     {
         private string name;
         private long algorithmId;

@@ -56,6 +56,9 @@ namespace Algorithms
         /// exactly 1. Day with 3 gives "3" followed by the translation of "period.Days". Unknown
         /// range types give an empty string.
         /// </summary>
+        /// <summary>The range's text (= FormatRange), as the gainers / losers range box names it.</summary>
+        public static string GetDescription(AlgorithmDataRange range) => FormatRange(range);
+
         public static string FormatRange(AlgorithmDataRange range)
         {
             string result;

@@ -598,6 +598,10 @@ namespace Charting
             ALERTS_ANDROID = 108,
             ALERTS_IOS = 109,
             SERVER = 255,
+            // The panels' names: the option trader is the option master; the portfolio-management table has
+            // no origin code of its own (other).
+            OptionTrader = OPTION_MASTER,
+            TABLE_PORTFOLIOS_MANAGEMENT = OTHER,
         }
     }
 }

@@ -337,6 +337,7 @@ namespace Charting
 		public global::OrderTypes.OrderTypeCollection OrderTypes { get { return this.Manager?.sessionCalendar; } }
 		public global::OrderTypes.OrderTypeCollection OrderTypeRegistry { get { return this.OrderTypes; } }
 		public global::OrderTypes.OrderTypeCollection OrderTypesAll { get { return this.OrderTypes; } }
+		public global::OrderTypes.OrderTypeCollection OrderTypeChecks { get { return this.OrderTypes; } }
 
 		public global::OrderTypes.AccountGroupManager AccountGroups { get { return this.Manager?.AccountGroups; } }
 		public global::OrderTypes.AccountGroupManager GetGroupManager() { return this.AccountGroups; }

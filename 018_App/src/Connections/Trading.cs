@@ -496,7 +496,7 @@ namespace Connections
         public override MessageType2 Code => MessageType2.ICmdGetInstrumentCatalogue;
     }
 
-    public class PortfolioStatisticsRequest : TerminalMessage
+    public partial class PortfolioStatisticsRequest : TerminalMessage
     {
         private PortfolioStatisticsType statisticsType;
         private DateTime? startTime;

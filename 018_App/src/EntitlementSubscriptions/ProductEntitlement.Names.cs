@@ -33,6 +33,9 @@ namespace EntitlementSubscriptions
 
         public string GetCategory() => Exchange;
 
+        /// <summary>The dividends calendar's region of the product's exchanges (= GetCategory).</summary>
+        public string GetRegion() => GetCategory();
+
         /// <summary>The exchanges the product's price levels name, each once.</summary>
         public List<string> GetExchanges()
         {

@@ -30,6 +30,19 @@ namespace EntitlementSubscriptions
 
         public List<ProductEntitlement> GetProducts() => Products;
 
+        /// <summary>The product of that id (= GetProduct), as the notifications panel looks a message's product up.</summary>
+        public ProductEntitlement FindLimitedProductFirstID(int productId) => GetProduct(productId);
+
+        /// <summary>
+        /// The user's products entitle him to the instrument's gainers / losers data (delayed or live) on the
+        /// exchange (= IsInstrumentAllowed; the record names no instrument group, so none matches by group).
+        /// The currency does not enter the entitlement.
+        /// </summary>
+        public bool IsExistGainersAndLosersData(bool delayed, string exchange, int instrumentId, string currency)
+        {
+            return IsInstrumentAllowed(delayed, instrumentId.ToString(), -1, exchange);
+        }
+
         public void Unsubscribe(int productId)
         {
             Task.Run(() => UnsubscribeAsync(productId));

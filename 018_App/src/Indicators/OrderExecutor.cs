@@ -25,7 +25,7 @@ using QuoteField = Trading.Orders.QuoteField;
 using TradingStrategy = Indicators.CustomColumnFactory;
 namespace Indicators
 {
-	public class OrderExecutor
+	public partial class OrderExecutor
 	{
 		private const string NotConnectedText = "Not connected";
 		private const string ProductTypeInitialKey = "productTypeInitial";

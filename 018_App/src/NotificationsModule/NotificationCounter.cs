@@ -7,7 +7,7 @@ using System.Linq;
 using System.Threading;
 
 namespace NotificationsModule {
-    public class NotificationCounter {
+    public partial class NotificationCounter {
         private readonly NotificationsDataProvider notificationsDataProvider;
         public event Action<string> MessageMarkedRead;
         public event Action<int> UnreadCountChanged;

@@ -673,7 +673,7 @@ namespace OrderTypes
         }
     }
 
-    public class EventLogger
+    public partial class EventLogger
     {
         private static EventLogger instance;
         private List<LogEntry> events;

@@ -14,5 +14,7 @@ namespace OrderTypes
         public string Title;
         public string Body;
         public DateTime Time;
+        /// <summary>The product the message is about; null for a general message.</summary>
+        public int? ProductId;
     }
 }

@@ -9,7 +9,7 @@ namespace OrderTypes
     /// Maps order events and statuses to execution types, localization keys and numeric order type
     /// codes.
     /// </summary>
-    public static class OrderStatusMapper
+    public static partial class OrderStatusMapper
     {
         private const string CreatedEvent = "Created";
         private const string ModifiedEvent = "Modified";

@@ -22,7 +22,7 @@ namespace OrderTypes
   /// <summary>
   /// Базовый класс для типов ордеров
   /// </summary>
-  public abstract class OrderTypeBase
+  public abstract partial class OrderTypeBase
   {
     /// <summary>
     /// Keys used to look properties up by name in Properties and in OrderDetails.Legs; renaming one

@@ -19,6 +19,8 @@ namespace OrderTypes
 		}
 
 		public Dictionary<string, OrderTypeBase> GetAll() { return OrderTypes; }
+		/// <summary>The registered types by their localization key (= GetAll()), as the instrument details panel lists the allowed ones.</summary>
+		public Dictionary<string, OrderTypeBase> GetItems() { return OrderTypes; }
 
 		public void AddOrderType(OrderTypeBase orderType)
 		{

@@ -45,6 +45,14 @@ namespace OrderTypes
 		/// <summary>The position's P/L after fees in the account currency (= GetNetProfit(true)).</summary>
 		public double GetTotalProfit() => GetNetProfit(true);
 
+		/// <summary>The position is closed by an opposite position rather than by a market order (no such close here: false).</summary>
+		public bool IsCloseByPosition() => false;
+
+		/// <summary>The modify panel's names: the position's instrument as a cached instrument (its lot size and price format), and its connection's data cache.</summary>
+		public global::Trading.Orders.CachedInstrument GetTrader() => Instrument as global::Trading.Orders.CachedInstrument;
+
+		public DataCache2 GetServer() => GetOwnerCache();
+
 		/// <summary>
 		/// A leg of a net position whose net (super) position the book no longer holds; false for a position
 		/// that is not a leg.

@@ -29,6 +29,26 @@ namespace OrderTypes
 		/// <summary>The connection's data cache the order or position belongs to (= GetOwnerCache()).</summary>
 		public TradeHistory.DataCache2 OwnerCache => GetOwnerCache();
 
+		/// <summary>The modify panel's names: the connection's data cache (= GetOwnerCache()) and the side (= Operation).</summary>
+		public TradeHistory.DataCache2 Session => GetOwnerCache();
+
+		public int Side => this.Operation;
+
+		/// <summary>The order is flagged for overnight execution; no message carries the flag (null: unknown).</summary>
+		public bool? IsOvernight() => null;
+
+		/// <summary>The trigger price of a stop-kind order (TriggerPrice); null for other orders and for positions.</summary>
+		public double? GetTriggerPrice()
+		{
+			ProtectiveOrder order = this as ProtectiveOrder;
+			if (order == null || !(order.IsStopOrder() || order.OrderType == 10033))
+				return null;
+			return TriggerPrice;
+		}
+
+		/// <summary>The position this one is bound to; a position is bound to none.</summary>
+		public virtual Position2 GetBoundPosition() => null;
+
 		/// <summary>
 		/// The price at which the order triggers: a stop-limit order's (10033) stop price (StopLimit), the order
 		/// price for the others (a stop order's price is its stop).

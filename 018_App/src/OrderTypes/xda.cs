@@ -17,7 +17,7 @@ namespace OrderTypes
     /// Builds and checks the order-execution algorithm and on-behalf-of choices that dealer
     /// administrators set on an order.
     /// </summary>
-    public static class OrderExecutionHelper
+    public static partial class OrderExecutionHelper
     {
         /// <summary>
         /// Sentinel for "no on-behalf-of user chosen". It is the first combo entry and the default

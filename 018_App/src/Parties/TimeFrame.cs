@@ -19,6 +19,12 @@ namespace Parties
 		{
 		}
 
+		/// <summary>A history type with the account's spread plan (TimeFrameInfo's (historyType, plan) form: the time and
+		/// sales panel passes 4 or 1, history types).</summary>
+		public TimeFrame(int historyType, SpreadPlan plan) : base(historyType, plan)
+		{
+		}
+
 		public TimeFrame(int period, int historyType, ChartDataType chartDataType, string additionalKey) : base(period, historyType, chartDataType, additionalKey)
 		{
 		}

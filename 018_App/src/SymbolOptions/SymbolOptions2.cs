@@ -26,6 +26,12 @@ namespace SymbolOptions
         SpotFx = 16,
         // The instruments of the user's watchlists: a kind of its own outside All too (the watchlist's
         // instrument details panel adds it).
-        Watchlist = 32
+        Watchlist = 32,
+        // The instrument details panel's venue kinds: an exchange venue against RFQ-only instruments, and
+        // exchange venues only; kinds of their own outside All.
+        ExchVenueVersusOnlyRFQ = 64,
+        OnlyExchanceVenue = 128,
+        // The watchlist lookup's default kind: the other (non-option, non-forward) instruments, shares among them.
+        STOCK = Other
     }
 }

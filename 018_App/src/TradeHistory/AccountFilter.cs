@@ -10,7 +10,7 @@ namespace TradeHistory
     /// A question to the trade allowance: may these accounts place an order of this type and
     /// product on this instrument (TradeAllowance.Evaluate, which asks CheckNewOrder).
     /// </summary>
-    public class AccountFilter
+    public partial class AccountFilter
     {
         public List<Account> Accounts { get; }
 

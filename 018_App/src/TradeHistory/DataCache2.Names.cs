@@ -169,6 +169,22 @@ namespace TradeHistory
 		public TradeSession GetSender() { return VendorStream; }
 		/// <summary>The connection's order store, as the modify panel asks whether an order is managed: this cache.</summary>
 		public DataCache2 GetTradingStore() { return this; }
+		/// <summary>A request sent and answered synchronously (= SendToVendor: it returns once the reply sequence is in, the answer filling the request), under the portfolio panels' names.</summary>
+		public void ProcessRequest(Connections.TerminalMessage request) { SendToVendor(request); }
+		public void processRequest(Connections.TerminalMessage request) { SendToVendor(request); }
+		public void process(Connections.TerminalMessage request) { SendToVendor(request); }
+		/// <summary>The connection's notification messages (their counter and requests) and its products (the entitlements), as the notifications panel names them.</summary>
+		public NotificationsModule.NotificationCounter GetMessageCache() { return EventCache; }
+		public EntitlementSubscriptions.ProductManager GetProductCache() { return TradeRiskCache; }
+		/// <summary>The connection's product entitlements, as the gainers / losers list checks an instrument's data against them.</summary>
+		public EntitlementSubscriptions.ProductManager InstrumentDescriptionsCache { get { return TradeRiskCache; } }
+		/// <summary>The same product entitlements under the names the calendars and lists take them by (the user's entitled products and exchanges).</summary>
+		public EntitlementSubscriptions.ProductManager GetInstrumentFilter() { return TradeRiskCache; }
+		public EntitlementSubscriptions.ProductManager GetUserCache() { return TradeRiskCache; }
+		/// <summary>The connection's order executor (ConnectionManager) under the names the close and cancel paths use, and a position's close request sent through it.</summary>
+		public Indicators.OrderExecutor GetOrderService() { return ConnectionManager; }
+		public Indicators.OrderExecutor GetOrderManager() { return ConnectionManager; }
+		public Connections.OrderResult SendClosePosition(App.Messages.OrderDetailsMessage message) { return ConnectionManager.ClosePositionOnVendor(message); }
 		/// <summary>The order is managed (worked by the server for its parent: its IsManaged).</summary>
 		public bool IsManaged(OrderTypes.ProtectiveOrder order) { return order != null && order.IsManaged; }
 		public TradeSession GetVendor() { return VendorStream; }

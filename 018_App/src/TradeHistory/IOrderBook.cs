@@ -141,5 +141,7 @@ namespace TradeHistory
 		Position2 PositionByID(string id);
 		event OrderUpdateHandler HedgePositionClosed;
 		event OrderUpdateHandler NetPositionClosed;
+		/// <summary>The book's connection's route of that name (null when it has none).</summary>
+		global::com.TalnoNor.Trading.cache.Route GetRoute(string routeName);
 	}
 }

@@ -18,5 +18,12 @@ namespace TradeHistory
 		public void SetNumberDecimalDigits(int digits) => SetDecimals(digits);
 
 		public void SetCurrencyDecimalDigits(int digits) => SetDecimals(digits);
+
+		/// <summary>The currency exposure's names: the decimals (SetPoint and SetDigits both set them) and a number as text (= FormatNumber).</summary>
+		public void SetPoint(int point) => SetDecimals(point);
+
+		public void SetDigits(int digits) => SetDecimals(digits);
+
+		public string Format(double value) => FormatNumber(value);
 	}
 }

@@ -15,6 +15,8 @@ namespace TradeHistory
         /// <summary>The checked item passed (the positions panel's name of IsAllowed).</summary>
         public bool HasMatch => IsAllowed;
 
+        public bool isActive => IsAllowed;
+
         public static TradeAccessResult Success() => CreateAllowed();
         public static TradeAccessResult Successfully() => CreateAllowed();
         public static TradeAccessResult DefaultTrue() => CreateAllowed();

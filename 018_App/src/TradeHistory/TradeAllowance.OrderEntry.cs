@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using com.TalnoNor.Trading.cache;
 
 namespace TradeHistory
@@ -54,8 +55,56 @@ namespace TradeHistory
             return last;
         }
 
+        /// <summary>
+        /// The orders may be linked into an OCO group: two or more working orders of one account and one
+        /// instrument, none in an OCO group yet (one result for the set, as the panel's other order checks).
+        /// </summary>
+        public static TradeAccessResultSet CheckAddOco(OrderTypes.ProtectiveOrder[] orders)
+        {
+            bool allowed = orders != null && orders.Length >= 2
+                && orders.All(order => order != null && string.IsNullOrEmpty(order.OcoGroupId))
+                && orders.Select(order => order.Account).Distinct().Count() == 1
+                && orders.Select(order => order.Instrument).Distinct().Count() == 1;
+            return OcoResult(allowed);
+        }
+
+        /// <summary>The orders may be taken out of their OCO group: every one of them is in one.</summary>
+        public static TradeAccessResultSet CheckRemoveOco(OrderTypes.ProtectiveOrder[] orders)
+        {
+            bool allowed = orders != null && orders.Length > 0 && orders.All(order => order != null && !string.IsNullOrEmpty(order.OcoGroupId));
+            return OcoResult(allowed);
+        }
+
+        private static TradeAccessResultSet OcoResult(bool allowed)
+        {
+            TradeAccessResultSet set = new TradeAccessResultSet { IsBlocked = allowed };
+            set.Reasons.Add(allowed ? TradeAccessResult.CreateAllowed() : TradeAccessResult.Create());
+            return set;
+        }
+
         /// <summary>The order's price may be set, by its action and state flags: only while no restriction is flagged (0).</summary>
         public static bool HasSetPriceFlag(int actionFlags, int stateFlags) => actionFlags == 0;
+
+        /// <summary>The instrument's session is open for trading now (it has a tradable session period).</summary>
+        public static bool IsMarketOpen(IInstrument instrument, Account account)
+        {
+            return instrument != null && global::Trading.Orders.CachedInstrument.GetTradableSessions(instrument).Count > 0;
+        }
+
+        /// <summary>The positions may be traded (reversed) on their instruments (= CanReversePositions), as the reverse buttons ask.</summary>
+        public static TradeAccessResultSet IsInstrumentForTrading(OrderTypes.Position2[] positions, bool all)
+        {
+            return CanReversePositions(positions, all);
+        }
+
+        /// <summary>The position may be traded (reversed) (= CanReverse).</summary>
+        public static TradeAccessResult IsPositionAllowed(OrderTypes.Position2 position, bool ignoreLockTrading, bool atMarket)
+        {
+            return CanReverse(position, ignoreLockTrading, atMarket);
+        }
+
+        /// <summary>An order of the account on the instrument may be bound to another order or position (wherever both are known).</summary>
+        public static bool IsBindSupported(IInstrument instrument, Account account) => instrument != null && account != null;
 
         /// <summary>The account may not trade the instrument (its trading is off, or the instrument is closed to it).</summary>
         public static bool IsInstrumentBlocked(IInstrument instrument, Account account)

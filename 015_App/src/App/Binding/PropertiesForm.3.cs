@@ -37,6 +37,9 @@ using DoubleValue = BrokerModels.DoubleValue;
 using ButtonAction = Charting.ButtonItem;
 using LoginTestEditor = OrderEntry.ConnectionTester;
 using LoginTestOptions = OrderEntry.TestConnectionHandler;
+using DateRangeValue = Charting.DateRange;
+using CheckedItemsValue = Charting.BoolValueOptions;
+using DatePickerKind = com.TalnoNor.Trading.controls.AdvancedStyle.DateTimePickerType;
 
 namespace App.Binding
 {

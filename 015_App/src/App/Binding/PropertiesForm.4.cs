@@ -27,6 +27,7 @@ using OqEditor = AccountSelection.FontSelector;
 using TimeFrameInfo = Charting3.TimeFrameInfo;
 using DecimalValue = Charting.PriceOffset;
 using ListEntry = Charting.NamedFlag;
+using CheckedItemsData = Charting.BoolValueOptions;
 
 namespace App.Binding
 {

@@ -37,6 +37,9 @@ using ThemeRenderer = Core2.MenuRenderer;
 using DividendsManagementCache = App.Requests.DividendsQuery;
 using DividendsResponse = App.Requests.DividendsResult;
 using DividendsItem = App.Calendar.DividendCalendarEntry;
+using EntitlementSystemCache = EntitlementSubscriptions.ProductManager;
+using Product = EntitlementSubscriptions.ProductEntitlement;
+using DividendsExchanges = EntitlementSubscriptions.ProductEntitlement;
 
 namespace App.DividendsCalendar
 {

@@ -670,7 +670,7 @@ namespace App.ModelCards {
         protected override void OnKeyPress(System.Windows.Forms.KeyPressEventArgs e)
         {
             base.OnKeyPress(e);
-            du.KeyPressRouter.aasr(e.KeyChar);
+            Hotkeys.KeyPressDispatcher.ProcessKeyPress(e.KeyChar);
         }
 
         public CardsListControl<ModelCardControl, ModelInfo> cardsListControl;

@@ -15,5 +15,17 @@ namespace App.Panels
         {
             return OpenPanel("NAME_ADVANCED_ORDER_ENTRY_PANEL");
         }
+
+        /// <summary>The same under the orders panel's name ("new order": it links the panel to the selected order).</summary>
+        public ApplicationPanelBase AddSectionAsTab(bool flag1, bool flag2, bool flag3, Screen screen, object owner, bool flag4)
+        {
+            return OpenOrderEntry(flag1, flag2, flag3, screen, owner, flag4);
+        }
+
+        /// <summary>The same under the positions panel's name.</summary>
+        public ApplicationPanelBase OpenAdvancedOrderEntry(bool flag1, bool flag2, bool flag3, Screen screen, object owner, bool flag4)
+        {
+            return OpenOrderEntry(flag1, flag2, flag3, screen, owner, flag4);
+        }
     }
 }

@@ -31,6 +31,10 @@ using IScreenHost = ChartStyles.ChartPanelContext;
 using ChartElement = Charting.ChartIndicatorBase;
 // The chart's bar series (what the time-and-sales indicator draws with).
 using BarSeries = Charting.ChartSeries2;
+// An overlay of the chart (another instrument drawn on it) is its instrument controller.
+using IOverlay = Charting.InstrumentChartController;
+// The order an inline price edit is opened for.
+using InstrumentOrderBase = OrderTypes.PositionBase;
 // The chart control itself (the casts call its HasCorrectData, RefreshChart, CancelAction).
 using ChartHost = Charting.AdvancedChartControl;
 

@@ -27,6 +27,7 @@ using PropertySerializer = Charting.JsonFallbackParser;
 using ISymbolLinking = Charting.ILocalizable;
 using IAccountLinking = Resources.IThemeable;
 using SyntheticInstrument = Trading.Orders.SyntheticBasket;
+using ItemInfo = QuickTableControls.ColumnSetting;
 namespace App.Panels
 {
     using InstrumentCache = App.DataSource.InstrumentCache;

@@ -163,6 +163,17 @@ namespace App.Panels
             "InstrumentDetailsPanel.OrderVolume"
         };
 
+        // The block the instrument's flag rows (SMFlags) go to (.4): the trading information, where the .cs rows of
+        // what the instrument allows stand.
+        private static string visiblePropertyBlock => SYMBOL_CATEGORY_TRADING_INFO;
+
+        // The postfixes of a row key's intraday (short day) and overnight (long day) variants, which
+        // ResolveProductTypeKey (.4) strips before it reads the value, and the session row it reads for the first
+        // product type available (the .cs trading-session row). No key list names them; spelled from the names.
+        private const string dayShortPostfix = ".DayShort";
+        private const string dayLongPostfix = ".DayLong";
+        private static string sessionTypeKey => _CURRENT_SESSION;
+
         /// <summary>The keys whose rows repeat per price band of a variable tick size.</summary>
         private static string[] VariableTickProperties => new[] { TickCost, PointSize };
     }

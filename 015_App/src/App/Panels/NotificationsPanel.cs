@@ -15,6 +15,7 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using BrokerMessageInfo = OrderTypes.IpoEntry;
 using Product = EntitlementSubscriptions.ProductEntitlement;
+using Rules = com.TalnoNor.Trading.cache.Rules;
 
 namespace App.Panels
 {

@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using App.Products;
 using Core2;
 using __ndf3d9b4d0c7082d49524e2dd;
+using Product = EntitlementSubscriptions.ProductEntitlement;
 
 namespace App.Panels
 {

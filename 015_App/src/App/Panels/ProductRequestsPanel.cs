@@ -16,6 +16,7 @@ using EntitlementCache = EntitlementSubscriptions.ProductManager;
 using RequestStatus = EntitlementSubscriptions.ProductRequestStatus;
 using ProductHistoryItem = EntitlementSubscriptions.EntitlementRequest;
 using EntitlementResponse = App.Alerts.EntitlementResponseMessage;
+using Product = EntitlementSubscriptions.ProductEntitlement;
 namespace App.Panels;
 
 internal partial class ProductRequestsPanel : ApplicationPanelBase
@@ -40,7 +41,7 @@ internal partial class ProductRequestsPanel : ApplicationPanelBase
 		base.FormBorderStyle = FormBorderStyle.None;
 		base.Visible = true;
 		quickTable = new QuickTable();
-		dateRangeBar = new NewTradeSelector(value: false, enableDescription: true);
+		dateRangeBar = new NewTradeSelector(false, true);
 		headerPanel = new Panel
 		{
 			Dock = DockStyle.Top,

@@ -16,6 +16,8 @@ using Resources;
 using EntitlementCache = EntitlementSubscriptions.ProductManager;
 using Entitlement = App.Panels.SignDocumentsItem;
 using EntitlementResponse = App.Alerts.EntitlementResponseMessage;
+using Product = EntitlementSubscriptions.ProductEntitlement;
+using SubscribeStatus = EntitlementSubscriptions.SubscribeStatus;
 
 namespace App.Panels;
 
@@ -250,7 +252,7 @@ public partial class ProductsPanel : ApplicationPanelBase
 				{
 					CancelRequestAsync(dCache, product);
 				}
-				else if (!product.IsSubscribed())
+				else if (!product.IsSubscribed)
 				{
 					SubscribeAsync(dCache, product);
 				}

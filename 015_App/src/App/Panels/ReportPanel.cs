@@ -36,7 +36,7 @@ using AdditionalParams = global::App.Messages.AdditionalParams;
 namespace App.Panels
 {
 	[ScreenName("ReportPanel")]
-	public class ReportPanel : ApplicationPanelBase
+	public partial class ReportPanel : ApplicationPanelBase
 	{
 		public com.TalnoNor.Trading.AllowedReport SelectedReport
 		{
@@ -1123,7 +1123,7 @@ namespace App.Panels
 
 			// Loading goes through the dock manager before the panel is populated, so the report
 			// types load into a docked control.
-			Application2.DockManager.Instance.LoadPanelIfNotExists(rep, true, false);
+			Application2.DockManager.LoadPanelIfNotExists(rep, true, false);
 			if (rep != null)
 			{
 				rep.SetPanelMode();

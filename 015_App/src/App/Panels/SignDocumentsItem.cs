@@ -25,5 +25,8 @@ namespace App.Panels
 		{
 			userData = data;
 		}
+
+		/// <summary>What the user filled in on the page (null before the screen saved it).</summary>
+		public string GetUserData() => userData;
 	}
 }

@@ -6,6 +6,7 @@ using Controls2;
 using Resources;
 using TradeLogic.Common;
 using TradeLogic.Products;
+using Product = EntitlementSubscriptions.ProductEntitlement;
 
 namespace App.Products
 {

@@ -12,6 +12,7 @@ using App.Shared;
 using com.TalnoNor.Trading;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using ButtonStyle = AdvancedControls.PaintStyle;
+using Product = EntitlementSubscriptions.ProductEntitlement;
 
 namespace App.Products
 {
@@ -123,7 +124,7 @@ namespace App.Products
             // A product with a pending cancellable request is shown with the cancel button
             // whatever this flag says; the request check comes first in both style and text
             // selection.
-            isSubscribable = !product.IsSubscribed();
+            isSubscribable = !product.IsSubscribed;
             requestExistsAndCancellable = product.IsRequestCancellable();
             if (!String.IsNullOrEmpty(product.GetDescription()))
             {
@@ -181,7 +182,7 @@ namespace App.Products
                 UpdateProductPrice();
             // A subscribed product whose unsubscribe is disabled has no possible action, so the
             // button is hidden. The flags and styles above are still updated for it.
-            if (product.IsSubscribed() && product.IsUnsubscribeDisabled())
+            if (product.IsSubscribed && product.IsUnsubscribeDisabled())
             {
                 actionButton.Visible = false;
             }

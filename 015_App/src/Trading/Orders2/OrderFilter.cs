@@ -7,6 +7,8 @@ using com.TalnoNor.Trading.cache;
 using System.Windows.Forms;
 using com.TalnoNor.Trading.manager;
 using PositionRecord = OrderTypes.PositionBase;
+using CachedOrder = OrderTypes.PositionBase;
+using ClosedPosition = OrderTypes.Position2;
 
 namespace Trading.Orders2
 {

@@ -7,7 +7,7 @@ namespace App.Messages
     /// <summary>
     /// Order state as reported back; nullable flags mean the state is not known.
     /// </summary>
-    public class OrderDetailsMessage : OrderMessageBase
+    public partial class OrderDetailsMessage : OrderMessageBase
     {
         public bool? IsActive = null;
 

@@ -15,6 +15,9 @@ namespace App.Portfolio
 
         public IInstrument GetInstrument() => Instrument;
 
+        /// <summary>The allocation charts' name of the instrument (= Instrument).</summary>
+        public IInstrument GetData() => Instrument;
+
         public void SetInstrument(IInstrument instrument) => Instrument = instrument;
 
         public string GetTradableId() => TradableId;

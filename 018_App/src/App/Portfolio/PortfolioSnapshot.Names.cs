@@ -23,6 +23,11 @@ namespace App.Portfolio
         /// <summary>The cash line's share of the model, in percent.</summary>
         public double GetCashAllocation() => CashBalance;
 
+        /// <summary>The overview's names: the model's cash share (= CashBalance) and its instrument allocations (= GetAllocations()).</summary>
+        public double GetCashPercentage() => CashBalance;
+
+        public System.Collections.Generic.List<Allocation> GetModelInstructions() => GetAllocations();
+
         // The model's edit view writes the same fields back.
         public void SetName(string name) => Name = name;
 

@@ -5,10 +5,54 @@ namespace Trading.Orders
         /// <summary>The price precision of an order type without an instrument precision of its own (a manual order): two places.</summary>
         public static int DefaultPrecision = LevelTwo;
 
+        /// <summary>
+        /// The instrument's session periods in which orders may be placed now: its session's current period when
+        /// the session does not block trading and the period allows opening orders; empty otherwise.
+        /// </summary>
+        public static System.Collections.Generic.List<com.TalnoNor.Trading.cache.SessionPeriod> GetTradableSessions(IInstrument instrument)
+        {
+            var periods = new System.Collections.Generic.List<com.TalnoNor.Trading.cache.SessionPeriod>();
+            var session = instrument?.Session;
+            var period = session?.CurrentSessionPeriod;
+            if (period != null && !session.BlockTrading && (period.AllowedOperations & com.TalnoNor.Trading.cache.SessionOpeartions.Open) != 0)
+                periods.Add(period);
+            return periods;
+        }
+
+        /// <summary>
+        /// The instrument object the orders hold for an instrument: its connection's cached instrument of the same
+        /// tradable id and route, the instrument itself when it is that one or none is cached.
+        /// </summary>
+        public static IInstrument Normalize(IInstrument instrument)
+        {
+            if (instrument == null)
+                return null;
+            return instrument.DataCache?.Instruments?.GetInstrumentByTradableIdRouteId(instrument.TradableId, instrument.RouteId) ?? instrument;
+        }
+
+        /// <summary>A position's display name as the balance table shows it: the name itself, trimmed.</summary>
+        public static string FormatName(string name) => name?.Trim();
+
+        /// <summary>The instrument keeps its quote subscriptions for the whole session (none does here: false).</summary>
+        public bool IsPersistent => false;
+
         /// <summary>The instrument an order is placed on: the instrument itself (the caches hold no other instrument behind it).</summary>
         public static IInstrument Resolve(IInstrument instrument)
         {
             return instrument;
+        }
+
+        /// <summary>
+        /// The text a saved layout keeps for an instrument (its description serialized, as the chart panel saves
+        /// its symbol); a description is written the same way; null for none.
+        /// </summary>
+        public static string ToSettingsString(object item)
+        {
+            if (item is IInstrument instrument)
+                return instrument.InstrumentDescription?.Serialize();
+            if (item is LorbeVik.Cache.Instruments.InstrumentDescription description)
+                return description.Serialize();
+            return item?.ToString();
         }
 
         /// <summary>An instrument's description read back from the text a saved layout keeps for it.</summary>

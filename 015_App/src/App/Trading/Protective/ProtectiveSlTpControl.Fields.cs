@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using System.Windows.Forms;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 
 namespace App.Trading.Protective
@@ -29,5 +30,17 @@ namespace App.Trading.Protective
         private decimal maxRiskMin;
 
         private decimal maxRiskMax;
+
+        // The base SL/TP control of this build has no trailing-stop row, offset inputs or stop-limit
+        // switch (the rendering this control was written for had them): UpdateControls only hides and
+        // places them, so they stand here as controls of their own that are never added to the form.
+        private readonly Panel trailingStopPanel = new Panel();
+        private readonly AdvancedLabel trailingStopLabel = new AdvancedLabel();
+        private readonly AdvancedButton trailingStopButton = new AdvancedButton();
+        private readonly Control tpOffsetInput = new Control();
+        private readonly AdvancedLabel tpOffsetLabel = new AdvancedLabel();
+        private readonly Control slOffsetInput = new Control();
+        private readonly AdvancedLabel slOffsetLabel = new AdvancedLabel();
+        private readonly AdvancedButton slLimitButton = new AdvancedButton();
     }
 }

@@ -237,7 +237,7 @@ namespace App.Trading.Protective
             }
             else if (isVisibleSLTP && !AllowSL && !AllowTP)
             {
-                slPriceInput.SetActivatingButtonVisible(false);
+                slPriceInput.SetButtonVisible(false);
                 ((Control)trailingStopPanel).Visible = false;
                 ((Control)trailingStopLabel).Visible = false;
                 ((Control)trailingStopButton).Visible = false;

@@ -29,6 +29,28 @@ namespace LorbeVik.Cache.Instruments
         COMMODITY_FUTURES = -10,
         // The basket's futures on bills (shown with the futures' expiry): a local key like the ones above.
         FUTURE_BILL = -11,
+        // The instrument panels' and lookups' other kinds (unknown, other, the virtual equity / CFD / index-future
+        // kinds, ETF kinds, index currencies, warrants, FX or deposit, single-stock future boxes, hardware):
+        // no instrument type code of this server for them, local keys like the ones above.
+        UNKNOWN_TYPE = -12,
+        Other = -13,
+        VT_Equity = -14,
+        VT_EquityCFD = -15,
+        VT_FuturesCFD = -16,
+        VT_CommodityCFD = -17,
+        VT_IndexFuture = -18,
+        EtfPic = -19,
+        FundsETF = -20,
+        IndexCurrency = -21,
+        Warrant = -22,
+        FXorDEPO = -23,
+        SingleStockFutureBox = -24,
+        HARDWARE = -25,
+        // The order table's warrants (= Warrant) and the watchlist's tradable-instrument descriptions: a local key.
+        WARRANT = Warrant,
+        TRADABLEINSTRUMENT = -26,
+        // The modify panel's deals: a local key.
+        DEAL = -27,
         UNKNOWN = -1,
         GENERAL = 0,
         FOREX = 1,

@@ -17,6 +17,9 @@ namespace com.TalnoNor.Trading.DividendsCalendar
         [Description("panel.DividendsCalendar.DividendsTableItem.RecordDate")]
         Record,
         [Description("panel.DividendsCalendar.DividendsTableItem.PaymentDate")]
-        Payment
+        Payment,
+        // Every day type: the calendar's choice while none is picked.
+        [Description("panel.DividendsCalendar.DividendsTableItem.All")]
+        All = -1
     }
 }

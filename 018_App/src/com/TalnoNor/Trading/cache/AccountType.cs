@@ -13,6 +13,8 @@ namespace com.TalnoNor.Trading.cache
         // The trades table's and the main form's account kinds (accounts of another exchange's session, a broker's
         // sub-client account): no account of this server is of them either (client-only keys, never sent).
         FOR_URS = -2,
-        SubClient = -3
+        SubClient = -3,
+        // The positions table's FORTS (derivatives exchange) accounts: a client-only key as well.
+        FORTS = -4
     }
 }

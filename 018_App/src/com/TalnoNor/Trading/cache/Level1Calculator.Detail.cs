@@ -26,5 +26,8 @@ namespace com.TalnoNor.Trading.cache
 
         /// <summary>The time left to the next funding settlement, as text: null, no funding schedule is known.</summary>
         public string StrNextFundingSettlement => null;
+
+        /// <summary>The next funding settlement time: none is known (no funding schedule comes with the quotes).</summary>
+        public System.DateTime? GetNextFundingSettlement() => null;
     }
 }

@@ -23,6 +23,24 @@ namespace com.TalnoNor.Trading.cache
         // The tables' leverage and collateral-position kinds (the leverage column shows only for them): no
         // margin type code of this server stands for them, so these are local keys no plan carries.
         Leverage = -1,
-        COLLATERAL_POSITION = -2
+        COLLATERAL_POSITION = -2,
+        // The panels' names of the margin kinds: the tiered one is the tiered price-based kind above, the
+        // leveraged one the leverage key; the others (position value, tier cash, flat rate, the position
+        // calculation kinds, CPW, forex, hedged positions, long/short broker, price-based multiple
+        // coefficient) have no margin type code of this server: local keys no plan carries.
+        Tiered = TIERED_PRICE_BASED_CUSTOM_COEF,
+        TierMargin = TIERED_PRICE_BASED_CUSTOM_COEF,
+        Leveraged = Leverage,
+        PositionValue = -3,
+        TierCash = -4,
+        FlatRate = -5,
+        CleanPosCalcType = -6,
+        BasisPosCalcType = -7,
+        BasisOvernightPosCalcType = -8,
+        CPW = -9,
+        Forex = -10,
+        HEDGED_POSITIONS = -11,
+        LongShortBroker = -12,
+        MARGIN_PRICE_BASED_MULTIPLE_COEF = -13
     }
 }

@@ -15,5 +15,20 @@ namespace com.TalnoNor.Trading.cache
         {
             return book?.FindOrder(orderNumber)?.OrderType;
         }
+
+        /// <summary>
+        /// A filled or cancelled order of the session's history with that id; the book keeps no finished
+        /// orders (they leave it when they are done), so none is found.
+        /// </summary>
+        public static OrderTypes.ProtectiveOrder FindHistoryOrder(this IOrderBook book, string id)
+        {
+            return null;
+        }
+
+        /// <summary>The user logged in on the book's connection (the session's current user for another book).</summary>
+        public static User GetActiveUser(this IOrderBook book)
+        {
+            return (book as PositionOrderCache)?.GetActiveUser() ?? TradeApplication.Instance?.TradeManager?.DCache?.GetCurrentUser();
+        }
     }
 }

@@ -21,6 +21,8 @@ namespace com.TalnoNor.Trading.cache
         Day = Last,
         LIVE = ValidForMarket,
         // The order entry's name of the quote a market order is priced from (its ask/bid and sizes).
-        ASK_BID_SIZE = ValidForMarket
+        ASK_BID_SIZE = ValidForMarket,
+        // The panels' name of a fresh (valid) quote.
+        New = Valid
     }
 }

@@ -23,6 +23,12 @@ namespace com.TalnoNor.Trading.cache
         /// </summary>
         REGULAR = TickCost_TickSize,
         PriceBased = LotSize,
-        Percents = 2
+        Percents = 2,
+        // The instrument panels' names: percent quoting is Percents; quantity, points and stock quoting have
+        // no code of this server (local keys no instrument carries).
+        Percentage = Percents,
+        Qty = -2,
+        Points = -3,
+        Stock = -4
     }
 }

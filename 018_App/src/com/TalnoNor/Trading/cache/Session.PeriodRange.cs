@@ -4,6 +4,12 @@ namespace com.TalnoNor.Trading.cache
 {
 	public partial class Session
 	{
+		/// <summary>The instrument details panel's form with the session's settings (their client settings convert the times).</summary>
+		public string GetSessionPeriodTimeForInstrumentDetails(int sessionPeriodIndex, TradeHistory.SessionSettings sett, bool showSessionTime, bool showSessionName, TradeHistory.DataCache2 dc)
+		{
+			return GetSessionPeriodTimeForInstrumentDetails(sessionPeriodIndex, sett?.Client, showSessionTime, showSessionName, dc);
+		}
+
 		/// <summary>
 		/// The session range of the day holding the time (GetSessionPeriodRange), with the extended periods when
 		/// showExtendedSession; when the day has no such period and nextWhenNone is set, the first later day (up to a

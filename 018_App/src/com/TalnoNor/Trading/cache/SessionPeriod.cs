@@ -53,6 +53,9 @@ namespace com.TalnoNor.Trading.cache
             return this.ends[(int)dayOfWeek];
         }
 
+        /// <summary>Options may be exercised on their last trade date in this period (no period of this server says so).</summary>
+        public bool IsAllowedExerciseOnLastTradeDate => false;
+
         public bool IsMain
         {
             get

@@ -13,6 +13,8 @@ namespace com.TalnoNor.Trading.cache
         /// <summary>The position strip's names: one net position, or several (hedged) positions.</summary>
         Netting = OnePosition,
         Hedging = MultyPosition,
+        /// <summary>The orders panel's name: positions netted per instrument (one position).</summary>
+        ByInstrument = OnePosition,
 
         /// <summary>The order entry's names: one net position, all positions (hedged), and positions
         /// kept per side (gross, long and short apart).</summary>

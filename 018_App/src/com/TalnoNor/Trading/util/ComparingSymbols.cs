@@ -16,5 +16,7 @@ namespace com.TalnoNor.Trading.util
         NotEqual = 5,
         Contains = 6,
         NotContains = 7,
+        // A value between two bounds.
+        Between = 8,
     }
 }

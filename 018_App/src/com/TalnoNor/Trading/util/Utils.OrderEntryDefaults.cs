@@ -1,4 +1,5 @@
 using System;
+using com.TalnoNor.Trading.cache;
 
 namespace com.TalnoNor.Trading.util
 {
@@ -58,24 +59,21 @@ namespace com.TalnoNor.Trading.util
         public static double DefaultTrailingOffset = 0;
 
         /// <summary>
-        /// The trailing offset in ticks (MinDelta) from the related positions' average open price to the
-        /// dragged price; 0 without positions or a tick size.
+        /// The trailing offset in ticks (MinDelta) from the market side of the order (the ask for a buy, 10000,
+        /// the bid for a sell, with the spread) to the dragged price; 0 without a quote or a tick size. The
+        /// order's accounts do not change the quote here.
         /// </summary>
-        public static double CalculateTrailingDistance(IInstrument instrument, System.Collections.Generic.IEnumerable<OrderTypes.Position2> related, int side, double price)
+        public static double CalculateTrailingDistance(IInstrument instrument, System.Collections.Generic.List<Account> accounts, int side, double price)
         {
-            if (instrument == null || related == null || instrument.MinDelta <= 0)
+            if (instrument == null || instrument.MinDelta <= 0)
                 return 0;
-            double sum = 0, amount = 0;
-            foreach (OrderTypes.Position2 position in related)
-            {
-                if (position == null)
-                    continue;
-                sum += position.GetOpenPrice() * position.Amount;
-                amount += position.Amount;
-            }
-            if (amount == 0)
+            com.TalnoNor.Trading.message.Quote1Message quote = instrument.GetLastQuote(QuoteValid.ValidForMarket) ?? instrument.LastQuote;
+            if (quote == null)
                 return 0;
-            return Math.Round(Math.Abs(price - sum / amount) / instrument.MinDelta);
+            double market = side == SideBuy ? quote.AskSpread(instrument) : quote.BidSpread(instrument);
+            if (double.IsNaN(market))
+                return 0;
+            return Math.Round(Math.Abs(price - market) / instrument.MinDelta);
         }
 
         /// <summary>

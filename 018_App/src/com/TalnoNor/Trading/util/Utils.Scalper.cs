@@ -47,6 +47,9 @@ namespace com.TalnoNor.Trading.util
 
         public static string GetOrderTag(Account account, IInstrument instrument) => null;
 
+        /// <summary>The client code an order carries for the account; no account here keeps one (null).</summary>
+        public static string GetClientCode(Account account, IInstrument instrument) => null;
+
         /// <summary>
         /// The account may trade the instrument: its trading is allowed and the instrument is open to it
         /// (false without an instrument or an account). Modifying orders and closing positions ask the same.
@@ -121,6 +124,18 @@ namespace com.TalnoNor.Trading.util
             if (double.IsNaN(tick) || double.IsInfinity(tick))
                 return 0m;
             return (decimal)tick * quantity;
+        }
+
+        /// <summary>
+        /// The limit price of a stop-limit placed at the stop price: the stop moved StopLimitOffset ticks (MinDelta)
+        /// beyond it - up for a buy (10000), down for a sell.
+        /// </summary>
+        public static decimal CalculateOffsetPrice(IInstrument instrument, Account account, int side, decimal stopPrice, bool roundToTick)
+        {
+            if (instrument == null)
+                return stopPrice;
+            decimal offset = StopLimitOffset * (decimal)instrument.MinDelta;
+            return side == SideBuy ? stopPrice + offset : stopPrice - offset;
         }
 
         /// <summary>The side may be traded on the instrument: true unless trading is locked (read-only mode).</summary>

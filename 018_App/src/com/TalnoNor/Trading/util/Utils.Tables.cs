@@ -19,6 +19,9 @@ namespace com.TalnoNor.Trading.util
 
         public static bool IsPro() => false;
 
+        /// <summary>The portfolio manager of the session's connection has the user's portfolio group (a model system) loaded.</summary>
+        public static bool IsModelConnected() => TradeApplication.Instance?.TradeManager?.DCache?.GetPortfolioManager()?.CurrentGroup != null;
+
         public static bool IsSimplifiedMode = false;
 
         public static bool IsStaticVertion() => false;
@@ -35,7 +38,7 @@ namespace com.TalnoNor.Trading.util
 
         public static bool LabelExtensionIsOff = false;
 
-        public static bool UseOffsetOrders = false;
+        public static bool UseOffsetOrders() => false;
 
         public static double OffsetPips = 0;
 
@@ -53,6 +56,9 @@ namespace com.TalnoNor.Trading.util
         /// <summary>The balance table's number format: a formatter of its own (the row sets its digits).</summary>
         public static NumberFormatter SystemNumFormatter = new NumberFormatter();
 
+        /// <summary>A number formatter of its own for a table that sets its decimals (the currency exposure row's).</summary>
+        public static NumberFormatter FormatProvider => new NumberFormatter();
+
         /// <summary>The user administers users (the session's users-admin right).</summary>
         public static bool IsAdmin => TradeApplication.Instance?.TradeManager?.DCache?.Rules?.isAllowedForMyUser("FUNCTION_USERSADMIN") ?? false;
 
@@ -63,8 +69,8 @@ namespace com.TalnoNor.Trading.util
             return cache != null && !cache.IsReady;
         }
 
-        /// <summary>The account nets its positions per instrument (no account here says so: hedging).</summary>
-        public static bool GetIsNetting(IInstrument instrument, Account account) => false;
+        /// <summary>Positions of the instrument are netted (one position per instrument: its TradingPositionType).</summary>
+        public static bool GetIsNetting(IInstrument instrument, Account account) => instrument != null && instrument.TradingPositionType == TradingPositionType.OnePosition;
 
         public static bool IsFixedQuantity(IInstrument instrument, Account account) => false;
 
@@ -136,6 +142,9 @@ namespace com.TalnoNor.Trading.util
                 return stopPrice;
             return null;
         }
+
+        /// <summary>A time as the tables show it: the time itself, DateTime.MinValue for none.</summary>
+        public static DateTime? Normalize(DateTime? time) => time ?? DateTime.MinValue;
 
         /// <summary>An amount with two decimals; empty for none.</summary>
         public static string getAmountValue(double? amount)

@@ -539,7 +539,13 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle {
 
                 case AdvancedButtonStyle.ToolBar:
                 case AdvancedButtonStyle.Standard:
-                case AdvancedButtonStyle.Blue: {
+                case AdvancedButtonStyle.Blue:
+                case AdvancedButtonStyle.Link:
+                case AdvancedButtonStyle.Custom:
+                case AdvancedButtonStyle.Default:
+                case AdvancedButtonStyle.Normal:
+                case AdvancedButtonStyle.None:
+                case AdvancedButtonStyle.PanelButtonStyle: {
                         result = _standardButtonImageSplitDefault;
 
                         if (ButtonState == AdvancedButtonState.Disabled) {

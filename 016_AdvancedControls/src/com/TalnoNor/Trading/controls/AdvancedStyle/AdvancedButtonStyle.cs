@@ -23,6 +23,16 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle {
 		//Хитмап
 		HeatmapToolbar ,
 		//Cancel Button
-		CancelButton
+		CancelButton,
+		// A button drawn as a link (the toolbar's flat colours), and one whose owner sets its own colours (the
+		// standard colours until it does).
+		Link,
+		Custom,
+		// The panels' names of the plain looks: the default / normal button (the standard colours) and the
+		// frameless panel button (the toolbar's colours).
+		Default,
+		Normal,
+		None,
+		PanelButtonStyle
 	}
 }

@@ -22,6 +22,8 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
 		Date = Single,
 		DateRange = Range,
 		// One moment, date and time (the trades selector's picker).
-		DateTime = Single
+		DateTime = Single,
+		// The panels' name of the one-day picker.
+		DateTimePickerDay = Single
 	}
 }

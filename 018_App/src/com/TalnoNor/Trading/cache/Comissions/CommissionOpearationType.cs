@@ -19,6 +19,8 @@ namespace com.TalnoNor.Trading.cache.Comissions
         OPENSELL,
         OPENSHORT,
         CLOSEBUY,
-        CLOSESELL
+        CLOSESELL,
+        // No operation (the panels' unset choice; no plan item names it).
+        None = -1
     }
 }

@@ -24,6 +24,16 @@ namespace com.TalnoNor.Trading.commons.cache.PortfolioManagement
         WorstMonth,
         
         [Description("Portfolio.PortfolioMetrics.MaxDrawdown")]
-        MaxDrawdown
+        MaxDrawdown,
+        // The metrics panel's default cards: portfolio growth, realized gain/loss, dividend yield, market and
+        // cash value.
+        [Description("Portfolio.PortfolioMetrics.PortfolioGrowth")]
+        PortfolioGrowth,
+        [Description("Portfolio.PortfolioMetrics.RealizedGainLoss")]
+        RealizedGainLoss,
+        [Description("Portfolio.PortfolioMetrics.DividendYield")]
+        DividendYield,
+        [Description("Portfolio.PortfolioMetrics.MarketCashValue")]
+        MarketCashValue
     }
 }

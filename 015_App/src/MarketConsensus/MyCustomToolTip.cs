@@ -2,7 +2,7 @@ using System.Drawing;
 using TooltipColor = PanelNameAttribute.TooltipColor;
 using TooltipPlacement = AdvancedControls.TooltipPlacement;
 
-namespace Dividends
+namespace MarketConsensus
 {
     /// <summary>The tooltips the market consensus renderer asks for over parts of its cells.</summary>
     public static class MyCustomToolTip

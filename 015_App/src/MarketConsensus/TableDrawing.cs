@@ -1,6 +1,6 @@
 using System.Drawing;
 
-namespace Dividends
+namespace MarketConsensus
 {
     /// <summary>The text layouts the table cell renderers clone for their texts.</summary>
     public static class TableDrawing

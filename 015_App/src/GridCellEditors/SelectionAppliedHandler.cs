@@ -1,0 +1,5 @@
+namespace GridCellEditors
+{
+    /// <summary>A selection list closed: apply = the user confirmed the selection (else it was dropped).</summary>
+    public delegate void SelectionAppliedHandler(object sender, bool apply);
+}

@@ -1,0 +1,20 @@
+namespace OrderEntry2
+{
+	/// <summary>The status bar's calls on the session's event journal and on its deal tickets panel.</summary>
+	internal static class StatusBarExtensions
+	{
+		/// <summary>The session's event journal (its event log).</summary>
+		public static OrderTypes.EventLogger GetEventJournal(this Charting.UserSession session) => session?.GetEventLog();
+
+		public static void AddMessage(this OrderTypes.EventLogger journal, OrderTypes.LogEntry entry)
+		{
+			journal.AddEntry(entry);
+		}
+
+		/// <summary>Shows a ticket at once (the interactive-resize prompt), ahead of the queued ones.</summary>
+		public static void ShowInteractive(this com.TalnoNor.Trading.controls.element.DealTicketsPanelForStatusBar panel, Resources.ITooltip tooltip)
+		{
+			panel.ShowTooltip(tooltip);
+		}
+	}
+}

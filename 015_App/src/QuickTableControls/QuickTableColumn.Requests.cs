@@ -1,0 +1,44 @@
+namespace QuickTableControls
+{
+    /// <summary>Column members under the names the orders, positions, watchlist, time &amp; sales and alerts lists use.</summary>
+    public partial class QuickTableColumn
+    {
+        private ColumnList list;
+
+        /// <summary>The column's own cell painter (= CellRenderer), under the orders panel's name.</summary>
+        public CellStyle Renderer
+        {
+            get { return CellRenderer; }
+            set { CellRenderer = value; }
+        }
+
+        /// <summary>The drop-down list the column's header offers (a filter or an editor); kept as set.</summary>
+        public ColumnList List
+        {
+            get { return list; }
+            set { list = value; }
+        }
+
+        public ColumnList CellHandler
+        {
+            get { return list; }
+            set { list = value; }
+        }
+
+        public ColumnList Filter
+        {
+            get { return list; }
+            set { list = value; }
+        }
+
+        /// <summary>The header text (= HeaderText), under the alerts list's name.</summary>
+        public string Title
+        {
+            get { return HeaderText; }
+            set { HeaderText = value; }
+        }
+
+        /// <summary>A switch the time &amp; sales panel sets off on its second column (hashed name); kept as set.</summary>
+        public bool avxn { get; set; }
+    }
+}

@@ -1,0 +1,28 @@
+using System.Collections.Generic;
+using OrderTypes;
+
+namespace Charting
+{
+	/// <summary>The orders panel's list of the session's orders: the working ones only, or all of them (the active connection's order book).</summary>
+	public class SessionOrderList
+	{
+		private readonly TradeHistory.IOrderBook book;
+
+		public SessionOrderList(TradeHistory.IOrderBook book)
+		{
+			this.book = book;
+		}
+
+		public List<ProtectiveOrder> GetOrders(bool activeOnly)
+		{
+			if (book == null)
+				return new List<ProtectiveOrder>();
+			return activeOnly ? book.GetActiveOrders() : book.GetOrders();
+		}
+	}
+
+	public partial class UserSession
+	{
+		public SessionOrderList GetOrderCacheHandler() { return new SessionOrderList(this.DCache?.GetOrderCache()); }
+	}
+}

@@ -1,0 +1,24 @@
+namespace Connections
+{
+    /// <summary>
+    /// The portfolio panels' names for the statistics request: its kind, its answer's data (Payload: the
+    /// amounts, percents or summary the server sent) and whether the answer came (IsLast, the reply sequence
+    /// completed, as the metrics calculator reads it).
+    /// </summary>
+    public partial class PortfolioStatisticsRequest : IBrokerResponseCase
+    {
+        public com.TalnoNor.Trading.message.PortfolioStatisticsType GetStatisticsType() => StatisticsType;
+
+        public object GetData() => Payload;
+
+        public void SetData(object data) => Payload = data;
+
+        public bool responseOkay() => IsLast;
+
+        public bool isResult() => IsLast;
+
+        public object getResponseData() => Payload;
+
+        public object getResult() => Payload;
+    }
+}
