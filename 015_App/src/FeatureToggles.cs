@@ -44,6 +44,18 @@ public class FeatureToggles : global::FeatureFlags
 	public static bool IsMobile() { return false; }
 
 	/// <summary>
+	/// The toggles' main switch (the watchlist asks it before taking an upper-case key as a hotkey and before linking
+	/// accounts into the order entry it opens): on.
+	/// </summary>
+	public static bool IsEnabled() { return true; }
+
+	/// <summary>
+	/// The toggle the balance table's route column reads (its buy price is offered unless the user is a positions
+	/// admin or this is on): no such toggle is set in this terminal.
+	/// </summary>
+	public static bool IsActive() { return false; }
+
+	/// <summary>
 	/// A terminal restricted to one account and one workspace (no account pickers, no adding to the workspace): off.
 	/// </summary>
 	public static bool IsRestrictedMode() { return false; }

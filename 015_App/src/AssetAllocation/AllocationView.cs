@@ -34,6 +34,9 @@ using InstrumentRules;
 using AppContext = Core2.AppContext;
 using GroupAccount = global::App.Portfolio.PortfolioSnapshot;
 using ModelAllocation = global::App.Portfolio.Allocation;
+// The symbol dialog's model factory and its selection mode under the names this view uses.
+using SymbolLookupOptions = AccountLookup.InstrumentFilter;
+using LookupMode = AccountLookup.SymbolLookupMode;
 
 namespace AssetAllocation
 {
@@ -140,7 +143,7 @@ namespace AssetAllocation
 			List<GAIB> instrumentsInUse = modelAccount.GetInstrumentsInUse();
 			// The filter hides instruments that are not model types and instruments the model
 			// already holds, so one instrument cannot be added twice.
-			List<InstrumentDescription> list = AdvancedSymbolLookupDropDownForm.SelectInstruments(SymbolLookupOptions.Create(InstrumentSortType.Default, (GAIB x) => !InstrumentTypeRules.IsModelInstrumentType(x.InstrType) || instrumentsInUse.Contains(x)), null, true, null, false, true, LookupMode.Default);
+			List<InstrumentDescription> list = AdvancedSymbolLookupDropDownForm.SelectInstruments(SymbolLookupOptions.Create(default(InstrumentSortType) /* the lookup's default listing (by symbol) */, (GAIB x) => !InstrumentTypeRules.IsModelInstrumentType(x.InstrType) || instrumentsInUse.Contains(x)), null, true, null, false, true, LookupMode.Default);
 			if (list.Count <= 0)
 			{
 				return;

@@ -252,7 +252,7 @@ namespace GridCellEditors
 					((MultiSelectBox)control).ShowSelectAll = false;
 					((MultiSelectBox)control).DisplaySubAccounts = info.AllowPartial;
 					((MultiSelectBox)control).SetItems(accounts, true, ApplicationContext.TerminalContext().Caches.GetAccounts().ParseSelection(info.Cell.Text));
-					((MultiSelectBox)control).SelectionApplied += new SelectionAppliedHandler(OnAccountsApplied);
+					HookAccountsApplied((MultiSelectBox)control); // the box's applied selection (Action<List<Account>>) ends the edit
 					break;
 				}
 				case 175:
@@ -425,7 +425,7 @@ namespace GridCellEditors
 					((InstrumentPicker)editingControl).KeyInputSubmited -= OnInstrumentSubmitted;
 					break;
 				case 57:
-					((MultiSelectBox)editingControl).SelectionApplied -= OnAccountsApplied;
+					UnhookAccountsApplied((MultiSelectBox)editingControl);
 					break;
 				case 175:
 					editingControl.KeyDown -= OnEditorKeyDown;

@@ -23,6 +23,7 @@ using IpoInfoItemData = IpoCalendar.IPOItem;
 using DayWeekSwitcherMode = Switchers.DayWeekSwitcherMode;
 using EntitlementSystemCache = EntitlementSubscriptions.ProductManager;
 using Product = EntitlementSubscriptions.ProductEntitlement;
+using EntitlementScope = EntitlementSubscriptions.EntitlementScope;
 
 namespace IpoCalendar
 {

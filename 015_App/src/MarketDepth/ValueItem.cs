@@ -193,7 +193,7 @@ namespace MarketDepth
         }
     }
 
-    internal class DoubleItem : ValueItem<double>
+    internal partial class DoubleItem : ValueItem<double>
     {
         public DoubleItem()
         {

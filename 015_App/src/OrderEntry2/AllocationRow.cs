@@ -23,6 +23,8 @@ using App.Shared;
 using EventKind = OrderTypes.QuoteField2;
 using AccountGroup = OrderTypes.AccountGroup;
 using ApplicationHost = Charting.UserSession;
+// The status bar's entries of the event journal (a log entry with the ticket's status).
+using AlertMessage = OrderEntry2.StatusBarJournalMessage;
 namespace OrderEntry2
 {
 	/// <summary>

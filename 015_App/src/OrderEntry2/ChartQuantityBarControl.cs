@@ -183,10 +183,9 @@ namespace OrderEntry2
 
         private void OnChartLayoutChanged()
         {
-            var floatWindow = this.chart.FloatWindows.GetFloatWindow<Charting.ChartPriceScale>();
-            // When the price scale float window is shown, the bar moves down by its reserved space
-            // plus one pixel: reserved 20 gives offset 36.
-            var nextFloatWindowReservedSpace = floatWindow != null && !floatWindow.IsHidden() ? this.chart.FloatWindows.ReservedSpace + 1 : 0;
+            // The chart has no float windows (a float price scale would reserve space above the bar),
+            // so the bar keeps its offset of 15.
+            var nextFloatWindowReservedSpace = 0;
             this.VerticalOffset = 15 + nextFloatWindowReservedSpace;
             this.Invalidate();
         }
@@ -629,32 +628,31 @@ namespace OrderEntry2
         {
             Rectangle ChartDisplayRectangle = Rectangle.Empty;
 
-            if (this.chart?.ChartWindows != null)
+            if (this.chart?.WindowsContainer != null)
             {
-                Charting.PriceScaleWindow PriceScaleControl = ((Charting.WindowsContainer)this.chart.ChartWindows).Windows.OfType<Charting.PriceScaleWindow>().FirstOrDefault();
-                Charting.PriceScaleLayoutInfo priceScaleLayoutInfo;
+                Charting.LayoutInfo priceScaleLayoutInfo;
                 if (gr == null)
                 {
                     // With no paint Graphics available a temporary one is created for measuring
                     // and disposed straight away.
                     using (Graphics tempGraphics = this.CreateGraphics())
                     {
-                        priceScaleLayoutInfo = ((Charting3.ChartHost)this.chart).GetAdvancedChartPriceScaleLayoutInfo(tempGraphics);
+                        priceScaleLayoutInfo = this.chart.GetAdvancedChartPriceScaleLayoutInfo(tempGraphics);
                     }
                 }
                 else
                 {
-                    priceScaleLayoutInfo = ((Charting3.ChartHost)this.chart).GetAdvancedChartPriceScaleLayoutInfo(gr);
+                    priceScaleLayoutInfo = this.chart.GetAdvancedChartPriceScaleLayoutInfo(gr);
                 }
 
-                ChartDisplayRectangle.X = priceScaleLayoutInfo.Left;
-                ChartDisplayRectangle.Y = ((Charting.WindowsContainer)this.chart.ChartWindows).WindowBounds.Y;
+                ChartDisplayRectangle.X = priceScaleLayoutInfo.LeftAxisWidth;
+                ChartDisplayRectangle.Y = this.chart.WindowsContainer.LayoutRect.Y;
                 // Width is the smaller of the windows area and the parent, minus the price scale's
                 // left and right margins.
-                ChartDisplayRectangle.Width = Math.Min(((Charting.WindowsContainer)this.chart.ChartWindows).WindowBounds.Width, this.Parent.ClientRectangle.Width) - priceScaleLayoutInfo.Left - priceScaleLayoutInfo.Right;
-                // Height stops at the top of the price scale window when there is one, so the bar
-                // stays above it.
-                ChartDisplayRectangle.Height = Math.Min(PriceScaleControl != null ? PriceScaleControl.WindowBounds.Top : this.chart.ClientRectangle.Height, this.Parent.ClientRectangle.Height);
+                ChartDisplayRectangle.Width = Math.Min(this.chart.WindowsContainer.LayoutRect.Width, this.Parent.ClientRectangle.Width) - priceScaleLayoutInfo.LeftAxisWidth - priceScaleLayoutInfo.PriceScaleWidth;
+                // The time scale is drawn inside the windows area (no price-scale window of its own), so
+                // the height runs to the chart's bottom.
+                ChartDisplayRectangle.Height = Math.Min(this.chart.ClientRectangle.Height, this.Parent.ClientRectangle.Height);
             }
             else if (this.Parent != null)
             {

@@ -23,6 +23,10 @@ using PricingModels;
 using QuickTableControls;
 using Resources;
 using Screens;
+// A chart line's pen (colour, stroke style, width): the chart's line style, as the scalper's settings name it too.
+using PenSettings = ChartStyles.LineStyle;
+// The picker's callback: a colour handler (the advanced controls' colour-changed delegate).
+using ColorSelectedHandler = AdvancedControls.ColorChangedHandler;
 
 #endregion
 

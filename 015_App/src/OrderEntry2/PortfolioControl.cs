@@ -48,7 +48,8 @@ namespace OrderEntry2
 					{
 						for (int i = 0; i < value.Instruments.Count; i++)
 						{
-							MarketInstrument ins = value.Instruments[i];
+							// The portfolio lists descriptions; the row takes the cached instrument (as the lookup and drop handlers below do).
+							MarketInstrument ins = ((InstrumentCache)Core2.AppContext.AppSession().CacheManager.InstrumentsCache()).GetByDescription(value.Instruments[i]);
 							if (ins != null)
 							{
 								// The backing field is already set, so SelectedPortfolio here

@@ -6,6 +6,13 @@ namespace OrderEntry2
 	/// </summary>
 	public partial class ProbabilityAnalyzer
 	{
+		/// <summary>The price the simulated paths start from (the analyzer's current price): the option chart's base price.</summary>
+		public double BasePrice
+		{
+			get { return currentPrice; }
+			set { currentPrice = value; }
+		}
+
 		public com.TalnoNor.Trading.util.ProbabilityCalculationType ProbabilityType
 		{
 			get { return calculationType; }

@@ -62,7 +62,7 @@ namespace Panels
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            PanelIcon = Localizer.Load("resources.Panels.economicCalendar.ico");
+            PanelIcon = Localizer.LoadIcon("resources.Panels.economicCalendar.ico");
             PrimaryBitmap = Localizer.LoadLowRes("resources.Panels.economicCalendar.ico");
             if (this.m_panel != null)
             {

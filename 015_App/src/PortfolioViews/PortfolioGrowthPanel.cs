@@ -8,6 +8,9 @@ using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.message;
 using Connection;
 using OrderEntry2;
+// The growth statistics request and its answer check under the names this panel uses (core's request model).
+using PortfolioStatsRequestMessage = Connections.PortfolioStatisticsRequest;
+using IBrokerResponseCase = Connections.IBrokerResponseCase;
 
 namespace PortfolioViews
 {

@@ -12,6 +12,8 @@ using Controls2;
 using Resources;
 using __nc3ca25a93c7434f8a9ab41bd;
 using __n935ad9ce1e4426bf3d7ce147;
+// One computed metric of the account (value + metric), what the cards are made from.
+using PortfolioStatisticsBaseMessage = App.Portfolio.PortfolioMetricValue;
 
 namespace PortfolioViews
 {
@@ -217,12 +219,14 @@ namespace PortfolioViews
         {
             // An absent Core, cache or service gives an empty list, so the caller just shows no
             // cards.
-            var pmService = Core?.AccountData.DCache?.getPM();
-            if (pmService == null)
+            // The metrics are computed by the data cache's portfolio metrics calculator (the statistics requests of the
+            // account, formatted for the cards).
+            var dataCache = Core?.AccountData.DCache;
+            if (dataCache == null)
             {
                 return new List<PortfolioStatisticsBaseMessage>();
             }
-            return await pmService.getClient().getPortfolioMetricsAsync(metrics, account);
+            return await new global::App.Portfolio.MetricsCalculator(dataCache).CalculateMetricsAsync(metrics, account);
         }
         #endregion PortfolioManagement
     }

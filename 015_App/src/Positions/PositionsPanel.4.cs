@@ -22,6 +22,7 @@ using CloseCallback = Connections.ResultCallback;
 using CloseRequest = Connections.OrderResult;
 using ActiveTradeManager = Charting.ActiveTradeManager;
 using Condition2 = OrderTypes.Condition;
+using TotalsCalculator = com.TalnoNor.Trading.cache.TotalsCalculator;
 namespace Positions
 {
     [Controls2.ScreenName("PositionsPanel")]

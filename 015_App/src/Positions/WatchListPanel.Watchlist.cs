@@ -43,6 +43,8 @@ using FavoriteTypeEnum = ugsB.wwsB;
 namespace Positions
 {
     using OrderParameters = Instruments2.OrderParameters;
+    // The rule check the watchlist calls as Rules.isAllowedRule (a namespace of that name would hide it at the file's top).
+    using Rules = com.TalnoNor.Trading.cache.AccountRules;
     [ScreenName("WatchListPanel")]
     public partial class WatchlistPanel : ApplicationPanelBase
     {

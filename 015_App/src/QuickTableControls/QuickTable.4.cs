@@ -619,6 +619,14 @@ namespace QuickTableControls
                                                     else
                                                         image = cellStyle.Image;
 
+                                                    // A cell's own button pictures (the positions table's remove
+                                                    // buttons) take the place of the style's.
+                                                    CellButton cellButton = cell.ExistingButton;
+                                                    if (cellButton != null && cellButton.Image != null)
+                                                        image = flag5 && cellButton.HoverImage != null
+                                                            ? cellButton.HoverImage
+                                                            : cellButton.Image;
+
                                                     if (image != null)
                                                     {
                                                         int x = r.X + (r.Width - image.Width) / 2;

@@ -150,5 +150,13 @@ namespace QuickTableControls
         {
             RemoveRow(itemId);
         }
+
+        /// <summary>The user may add rows to the table (the option analyzer's line list sets it); held - rows come
+        /// from the table's owner, the table offers no add-row command of its own.</summary>
+        public bool AllowInsertedRows { get; set; }
+
+        /// <summary>The user may delete rows of the table (the option analyzer's line list sets it); held like
+        /// AllowInsertedRows - the owner removes rows through RemoveRow.</summary>
+        public bool AllowDeletedRows { get; set; }
     }
 }

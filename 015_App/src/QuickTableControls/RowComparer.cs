@@ -16,7 +16,12 @@ namespace QuickTableControls
             _groupByInt = _groupColumn != -1 && table.ColumnDataTypes[_groupColumn] == QuickTableComparingType.Int;
             if (_sortColumn != -1)
                 _sortType = table.ColumnDataTypes[_sortColumn];
+            // A column with an order of its own (SortCustom) compares its rows itself.
+            if (_sortColumn != -1 && table.tableColumns != null && _sortColumn < table.tableColumns.Count)
+                _customSort = table.tableColumns[_sortColumn]?.SortCustom;
         }
+
+        private readonly System.Collections.Generic.IComparer<TableRow> _customSort;
 
         public int Compare(TableRow x, TableRow y)
         {
@@ -62,6 +67,9 @@ namespace QuickTableControls
             {
                 QuickTableCell cellX = x._cells[_sortColumn, true];
                 QuickTableCell cellY = y._cells[_sortColumn, true];
+                if (_customSort != null)
+                    result = _customSort.Compare(x, y);
+                else
                 switch (_sortType)
                 {
                     case QuickTableComparingType.String:

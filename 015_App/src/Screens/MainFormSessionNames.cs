@@ -45,6 +45,35 @@ namespace Screens
 
         private static AdvancedControls.RefreshHandler layoutRefreshHandler;
 
+        extension(TradeHistory.DataCache2 cache)
+        {
+            /// <summary>The connection's notification messages (their unread count and list): its NotificationCounter.</summary>
+            public NotificationsModule.NotificationCounter GetMessageInfoStore()
+            {
+                return cache.EventCache;
+            }
+        }
+
+        extension(NotificationsModule.NotificationCounter store)
+        {
+            /// <summary>A message arrived: added to the list, counted as unread when asked and it is no pop-up.</summary>
+            public void Add(OrderTypes.IpoEntry messageInfo, bool updateCounter)
+            {
+                store.AddNotification(messageInfo, updateCounter);
+            }
+        }
+
+        extension(Positions.OrderActionService service)
+        {
+            /// <summary>
+            /// The quick SL/TP menu service on a language change: its menu reads its texts each time it is built, so
+            /// there is nothing to translate again.
+            /// </summary>
+            public void Localize()
+            {
+            }
+        }
+
         extension(Charting.UserSession session)
         {
             /// <summary>
@@ -71,6 +100,19 @@ namespace Screens
                 }
                 return loaded.Task;
             }
+
+            /// <summary>The session's basket orders (null while the session has no data manager).</summary>
+            public SessionOrderBasket GetOrderBasket()
+            {
+                return session.Manager == null ? null : new SessionOrderBasket(session.Manager);
+            }
+
+            /// <summary>The terminal-wide account filter to set up at the session start (null while none is made).</summary>
+            public FilterDataProvider GetFilterDataProvider()
+            {
+                Instruments2.ActionGate gate = Instruments2.ActionGate.Current;
+                return gate == null ? null : new FilterDataProvider(gate);
+            }
         }
 
         extension(App.Messages2.DetailMessage message)
@@ -80,6 +122,24 @@ namespace Screens
             /// position, margin-call and account-operation reports write it after the user row); null when the report
             /// names no account or the session does not know it.
             /// </summary>
+            /// <summary>A notice is shown for every report (no setting here narrows them).</summary>
+            public bool IsTooltipRequired()
+            {
+                return true;
+            }
+
+            /// <summary>The report's status: an error report (its log level Error) or none.</summary>
+            public Instruments2.EventStatus GetStatus()
+            {
+                return message.LogLevel == App.Messages2.ConnectionState.Error ? Instruments2.EventStatus.Error : Instruments2.EventStatus.None;
+            }
+
+            /// <summary>Where the report comes from: the server (the only origin a report carries here).</summary>
+            public MessageOrigin GetOrigin()
+            {
+                return MessageOrigin.Default;
+            }
+
             public com.TalnoNor.Trading.cache.Account GetAccount()
             {
                 if (message.Data == null)

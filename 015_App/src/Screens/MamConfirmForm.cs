@@ -70,13 +70,13 @@ namespace Screens
                     decimal max = 1000000000.0m;
                     decimal min = 0m;
                     decimal inc = 1.0m;
-                    int decimals = PriceFormatter.GetQuantityDecimals(mamGroup.GetPrimaryContract(), Core2.AppContext.AppSession().GetGeneralSettings().IsLotsMode(), mamGroup.Route, null);
+                    int decimals = PriceFormatter.GetQuantityDecimals(mamGroup.GetPrimaryContract(), Core2.AppContext.AppSession().GetGeneralSettings().IsLotsMode(), mamGroup.Product, null);
 
                     if (Core2.AppContext.AppSession().GetGeneralSettings().IsLotsMode())
                     {
-                        min = (decimal)PriceFormatter.GetMinQuantity(mamGroup.GetPrimaryContract(), mamGroup.Route);
-                        max = (decimal)PriceFormatter.GetMaxQuantity(mamGroup.GetPrimaryContract(), mamGroup.Route);
-                        inc = (decimal)PriceFormatter.GetQuantityIncrement(mamGroup.GetPrimaryContract(), mamGroup.Route, null);
+                        min = (decimal)PriceFormatter.GetMinOrderLots(mamGroup.GetPrimaryContract(), null, mamGroup.Product);
+                        max = (decimal)PriceFormatter.GetMaxOrderLots(mamGroup.GetPrimaryContract(), null, mamGroup.Product);
+                        inc = (decimal)PriceFormatter.GetQuantityStep(mamGroup.GetPrimaryContract(), mamGroup.Product, null);
                     }
                     else
                     {
@@ -84,9 +84,9 @@ namespace Screens
                         // LotSize. For example, a minimum of 0.01 lots with LotSize 100000 becomes
                         // 1000 units. The increment is scaled the same way, so steps stay whole
                         // lots.
-                        min = (decimal)PriceFormatter.GetMinQuantity(mamGroup.GetPrimaryContract(), mamGroup.Route) * (decimal)mamGroup.GetPrimaryContract().LotSize;
-                        max = (decimal)PriceFormatter.GetMaxQuantity(mamGroup.GetPrimaryContract(), mamGroup.Route) * (decimal)mamGroup.GetPrimaryContract().LotSize;
-                        inc = (decimal)PriceFormatter.GetQuantityIncrement(mamGroup.GetPrimaryContract(), mamGroup.Route, null) * (decimal)mamGroup.GetPrimaryContract().LotSize;
+                        min = (decimal)PriceFormatter.GetMinOrderLots(mamGroup.GetPrimaryContract(), null, mamGroup.Product) * (decimal)mamGroup.GetPrimaryContract().LotSize;
+                        max = (decimal)PriceFormatter.GetMaxOrderLots(mamGroup.GetPrimaryContract(), null, mamGroup.Product) * (decimal)mamGroup.GetPrimaryContract().LotSize;
+                        inc = (decimal)PriceFormatter.GetQuantityStep(mamGroup.GetPrimaryContract(), mamGroup.Product, null) * (decimal)mamGroup.GetPrimaryContract().LotSize;
                     }
                     // Maximum is set before Minimum. This keeps Minimum from ever being above
                     // Maximum while the range changes.

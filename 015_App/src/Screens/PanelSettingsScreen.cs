@@ -1778,7 +1778,7 @@ namespace Screens
 		{
 			// If no stored template exists, the panel's own table or properties element is used
 			// instead.
-			System.Xml.XmlElement node = isCommon ? TemplateStore.Instance.GetCommonTemplate(targetPanel.ToString(), isFactory) : TemplateStore.Instance.GetTemplate(targetPanel.ToString(), isFactory);
+			System.Xml.XmlElement node = isCommon ? TemplateStore.Instance.getColumnsProperty(targetPanel.ToString(), !isFactory) : TemplateStore.Instance.getProperty(targetPanel.ToString(), !isFactory);
 			if (node != null)
 			{
 				return node;

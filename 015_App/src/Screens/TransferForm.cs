@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.ComponentModel;
 using System.Drawing;
 using System.Threading;
@@ -19,6 +20,7 @@ using OrderEntry2;
 using Resources;
 using Transfers;
 using AccountIDComp = Trading.Orders.AccountIdComparer;
+using AccountFilter = Trading.Orders2.OrderFilter;
 using com.TalnoNor.Trading.cache.Comissions;
 
 namespace Screens
@@ -304,7 +306,7 @@ namespace Screens
                     User user = DCache.GetActiveUser().AsUser();
                     // Users with the admin function see all available accounts. Other users see
                     // only their own accounts, sorted by ID.
-                    if (Core2.AppContext.AppSession().AccountData.IsAllowed("FUNCTION_USERSADMIN", user))
+                    if (Core2.AppContext.AppSession().AccountData.HasUserGrant("FUNCTION_USERSADMIN", user))
                     {
                         if (DCache != null)
                         {
@@ -842,7 +844,7 @@ namespace Screens
                     // An empty response, or no transfer manager, leaves transferAccepted false and
                     // transferMessage empty, so no dialog is shown.
                     transferAccepted = response.IndexOf("accepted") > -1;
-                    transferMessage = Utils.ParseServerMessage(response);
+                    transferMessage = Utils.FormatServerMessage(response);
                 }
             }
             catch (Exception)

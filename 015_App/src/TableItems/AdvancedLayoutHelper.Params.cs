@@ -15,6 +15,8 @@ namespace TableItems
 	/// </summary>
 	public static partial class AdvancedLayoutHelper
 	{
+		private const string CaptionPrefix = "paramCaption:";
+
 		public static void UpdateValueListControl(AdvancedControls.AdvancedScrollablePanel panel, ArrayList properties, Action rebuild, Action<PropertyItem> onChanged,
 			bool readOnly, bool fitWidth, bool compact, int width, OrderEntry.AdvancedPanelSettings settings, int leftMargin, int rowGap)
 		{
@@ -23,7 +25,8 @@ namespace TableItems
 			Control.ControlCollection controls = panel.GetControls();
 			for (int i = controls.Count - 1; i >= 0; i--)
 			{
-				if (controls[i].Tag is AutoRowLayout || controls[i].Tag is string)
+				// Only the editors and captions built here go (a host's own controls in the panel stay).
+				if (controls[i].Tag is AutoRowLayout || (controls[i].Tag is string && controls[i].Name.StartsWith(CaptionPrefix)))
 				{
 					Control old = controls[i];
 					controls.RemoveAt(i);
@@ -51,6 +54,7 @@ namespace TableItems
 					{
 						Text = property.GetDisplayName(),
 						Tag = property.GetName(),
+						Name = CaptionPrefix + property.GetName(),
 						Bounds = new Rectangle(x, y, labelWidth, rowHeight),
 						TextAlign = ContentAlignment.MiddleLeft
 					};

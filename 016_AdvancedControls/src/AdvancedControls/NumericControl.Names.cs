@@ -12,6 +12,53 @@ namespace AdvancedControls
 	/// </summary>
 	public partial class NumericControl
 	{
+		/// <summary>
+		/// The owner draws the box in its own style, and an empty box counts as a value (the protective orders'
+		/// switches). The box keeps them for its owner; its drawing and validation do not read them.
+		/// </summary>
+		public bool UseCustomStyle { get; private set; }
+
+		public bool AllowEmptyValue { get; private set; }
+
+		public void SetUseCustomStyle(bool value) => UseCustomStyle = value;
+
+		public void SetAllowEmptyValue(bool value) => AllowEmptyValue = value;
+
+		private bool useAvailableBalance;
+		private decimal availableBalance;
+		private bool selectAllOnFocus;
+		private bool selectAllHooked;
+
+		/// <summary>
+		/// The transfer form's amount box: while the available balance is used, the box's maximum follows the
+		/// balance it is given (the most that may be moved).
+		/// </summary>
+		public void SetUseAvailableBalance(bool use) => useAvailableBalance = use;
+
+		public void SetAvailableBalance(decimal balance)
+		{
+			availableBalance = balance;
+			if (useAvailableBalance && balance >= Minimum)
+				Maximum = balance;
+		}
+
+		public decimal GetAvailableBalance() => availableBalance;
+
+		/// <summary>The box selects its whole text when it gets the focus.</summary>
+		public void SetSelectAllOnFocus(bool select)
+		{
+			selectAllOnFocus = select;
+			if (select && !selectAllHooked && InnerNumeric != null)
+			{
+				selectAllHooked = true;
+				InnerNumeric.Enter += (sender, e) =>
+				{
+					if (selectAllOnFocus)
+						InnerNumeric.Select(0, InnerNumeric.Text.Length);
+				};
+			}
+		}
+
 		/// <summary>The text as typed (empty while nothing is typed).</summary>
 		public string InputText => InnerNumeric.TextBoxText;
 

@@ -19,6 +19,9 @@ namespace Charting
         public void SetInstrument(Trading.Orders.IInstrument instrument) { this.Instrument = instrument; }
         public void SetAccount(com.TalnoNor.Trading.cache.Account account) { this.Account = account; }
 
+        /// <summary>The server does not allow the charts' volume bars (the main form sets it from FUNCTION_CHART_VOLUME_BARS on every reload).</summary>
+        public static bool VolumeBarsDisabled { get; set; }
+
         /// <summary>The chart's account, whose data cache the chart panel asks for the trading permission.</summary>
         public com.TalnoNor.Trading.cache.Account GetDataCache() { return this.Account; }
 

@@ -41,6 +41,9 @@ namespace Resources
             return System.Tuple.Create(tifs != null && tifs.Length > 0 ? tifs[0] : 0, 0);
         }
 
+        /// <summary>Objects dropped on a panel (the depth panel passes what was dropped on it to its drop listeners).</summary>
+        public delegate void DropHandler(object[] objects);
+
         /// <summary>The order types that rest at a price (limit, stop, stop-limit, trailing stop): the ladder draws tools for them.</summary>
         public static readonly System.Collections.Generic.HashSet<int> ActiveOrderStatuses = new System.Collections.Generic.HashSet<int> { 10030, 10073, 10033, 10034 };
 

@@ -96,5 +96,7 @@ namespace Accounts2
         void RemoveCurrentAccountChangedHandler(AccountEventHandler handler);
         void AddSwitchCurrentAccountHandler(AccountEventHandler handler);
         void RemoveSwitchCurrentAccountHandler(AccountEventHandler handler);
+        /// <summary>The accounts carry a fees table (the instrument details panel's fees rows); no account message here has one.</summary>
+        bool HasFeesTableValue();
     }
 }

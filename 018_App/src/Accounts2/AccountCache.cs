@@ -511,6 +511,8 @@ namespace Accounts2
         /// </summary>
         public List<Account> GetAccounts(bool addMAM, bool addLinked, bool addSpread) => GetFilteredAccounts(addMAM, addLinked, addSpread);
 
+        public bool HasFeesTableValue() => false;
+
         /// <summary>
         /// The account shown under this login (an account without its own login goes by its id).
         /// </summary>

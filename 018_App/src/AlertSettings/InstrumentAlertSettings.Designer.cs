@@ -123,7 +123,7 @@ namespace AlertSettings
         }
     }
 
-    public class AlertSettingsBase : ActionBase
+    public partial class AlertSettingsBase : ActionBase
     {
         private AlertImportance _importance;
         private AlertAfterExecuteAction _afterExecuteAction;

@@ -43,6 +43,11 @@ namespace Algorithms
 
         public List<int> Routes() => RouteIds;
 
+        /// <summary>The instrument group ids the algorithm runs on (empty while the algorithm message names none).</summary>
+        public List<int> InstrumentGroupIds = new List<int>();
+
+        public List<int> InstrumentGroups() => InstrumentGroupIds;
+
         public AlgorithmInfo(long AlgorithmId, AlgorithmType AlgorithmType, string AlgorithmName, AlgorithmStatus AlgorithmStatus)
         {
             Id = AlgorithmId;

@@ -7,5 +7,10 @@ namespace Charting
 
 		/// <summary>The session may keep its events locally (the event log reads its files): yes.</summary>
 		public bool IsCachingPossible() => true;
+
+		/// <summary>The totals currency the user chose (none: inactive) and the user's own totals switch (off).</summary>
+		public com.TalnoNor.Trading.cache.PriceTypeInfo GetDefaultSessionInfo() => new com.TalnoNor.Trading.cache.PriceTypeInfo();
+
+		public com.TalnoNor.Trading.cache.TotalsSettings GetUserSettings() => new com.TalnoNor.Trading.cache.TotalsSettings();
 	}
 }

@@ -24,5 +24,15 @@ namespace Charting
 	public partial class UserSession
 	{
 		public SessionOrderList GetOrderCacheHandler() { return new SessionOrderList(this.DCache?.GetOrderCache()); }
+
+		/// <summary>The session's accounts as the watchlist asks them: this session (its selected account).</summary>
+		public UserSession GetAccountsStorage() { return this; }
+
+		/// <summary>The account selected in the session when it passes the filter; null otherwise.</summary>
+		public com.TalnoNor.Trading.cache.Account GetSelectedAccount(System.Func<com.TalnoNor.Trading.cache.Account, bool> filter)
+		{
+			var account = TradeHistory.TradeApplication.Instance?.Session?.SelectedAccount;
+			return account != null && (filter == null || filter(account)) ? account : null;
+		}
 	}
 }

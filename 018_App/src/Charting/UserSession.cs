@@ -124,6 +124,10 @@ namespace Charting
 		public bool HasFunction(string name, Account account) { return this.IsFunctionAllowed(name, account); }
 		public bool IsAllowed(string name) { return this.IsFunctionAllowed(name); }
 		public bool IsAllowed(string name, Account account) { return this.IsFunctionAllowed(name, account); }
+		public bool HasFunctionRights(string name, Account account) { return this.IsFunctionAllowed(name, account); }
+		public bool checkFunction(string name) { return this.IsFunctionAllowed(name); }
+		/// <summary>The user logged in on the active connection.</summary>
+		public User GetActiveUser() { return this.DCache?.GetCurrentUser(); }
 		public bool IsFunctionAllowedForAccount(string name, Account account) { return this.IsFunctionAllowed(name, account); }
 		// A switch the server's rules give the user (a function or a flag such as TERMINAL_HTML).
 		public bool GetSetting(string name) { return this.IsFunctionAllowed(name); }
@@ -338,6 +342,7 @@ namespace Charting
 		public global::OrderTypes.OrderTypeCollection OrderTypeRegistry { get { return this.OrderTypes; } }
 		public global::OrderTypes.OrderTypeCollection OrderTypesAll { get { return this.OrderTypes; } }
 		public global::OrderTypes.OrderTypeCollection OrderTypeChecks { get { return this.OrderTypes; } }
+		public global::OrderTypes.OrderTypeCollection ActionManager { get { return this.OrderTypes; } }
 
 		public global::OrderTypes.AccountGroupManager AccountGroups { get { return this.Manager?.AccountGroups; } }
 		public global::OrderTypes.AccountGroupManager GetGroupManager() { return this.AccountGroups; }

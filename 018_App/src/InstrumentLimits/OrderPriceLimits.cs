@@ -12,7 +12,7 @@ namespace InstrumentLimits {
   /// Price limits for one instrument. NaN means no limit on that side, and LimitKind decides how a
   /// raw limit becomes a price.
   /// </summary>
-  public class OrderPriceLimits {
+  public partial class OrderPriceLimits {
     // The watchlist row's names of HighLimit / LowLimit.
     public double getHighLimit() { return HighLimit; }
     public double getLowLimit() { return LowLimit; }

@@ -11,6 +11,9 @@ namespace OrderTypes
 		/// <summary>The units one lot of the instrument holds (its LotSize), as the position size calculator takes it.</summary>
 		public static double GetContractSize(Trading.Orders.IInstrument instrument) => instrument.LotSize;
 
+		/// <summary>The instrument's lot size; 1 without an instrument or a lot size.</summary>
+		public static int GetLotSize(Trading.Orders.IInstrument instrument) => instrument == null || instrument.LotSize <= 0 ? 1 : instrument.LotSize;
+
 		/// <summary>The value of one price unit per unit of quantity (= GetContractFactor: tick cost / pip size x multiplier, or the multiplier).</summary>
 		public static double GetPointCost(Trading.Orders.IInstrument instrument) => GetContractFactor(instrument);
 

@@ -21,6 +21,11 @@ namespace OrderTypes
 		/// </summary>
 		public virtual int GetOrderType() => 0;
 
+		/// <summary>The kind of price the order is placed at, as the ladder's price calculator takes it: its order type code.</summary>
+		public int GetPriceType() => GetOrderType();
+
+		public int PriceType => GetPriceType();
+
 		/// <summary>The order's action and state flags (what may be done with it, its state); no message of this server carries them: 0.</summary>
 		public int GetActionFlags() => 0;
 

@@ -51,6 +51,15 @@ namespace OrderTypes
 
         public override Position2 GetBoundPosition() => GetParent() as Position2;
 
+        /// <summary>The price a trailing stop's distance is measured from: its parent's open price when it is attached, else its own price.</summary>
+        public double BasePrice => GetParent()?.GetOpenPrice() ?? Price;
+
+        /// <summary>An SL / TP or bound order attached to a parent order or position.</summary>
+        public bool IsAttachedOrder() => !IsIndependent();
+
+        /// <summary>The order only reduces the position (no order message carries the flag: false).</summary>
+        public bool GetReduceOnly() => false;
+
         /// <summary>The order as the SL / TP checks take it (they take the order itself).</summary>
         public PositionBase GetTradeContext() => this;
 

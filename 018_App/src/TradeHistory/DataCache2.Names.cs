@@ -69,6 +69,7 @@ namespace TradeHistory
 		public CrossRatesCache CrossRateProvider { get { return CrossRates; } }
 		/// <summary>The session's live cross rates, under the name the trades table reads them by.</summary>
 		public CrossRatesCache Session { get { return CrossRates; } }
+		public CrossRatesCache CrossPriceHandler { get { return CrossRates; } }
 		public CrossRatesCache CrossPriceCache { get { return CrossRates; } }
 
 		/// <summary>The connection's algorithm store (market consensus, heatmap, high/low lists).</summary>
@@ -167,8 +168,11 @@ namespace TradeHistory
 		public TradeSession getCurrentConnection() { return VendorStream; }
 		/// <summary>The connection requests go out through (the news panel's summary request).</summary>
 		public TradeSession GetSender() { return VendorStream; }
+		public TradeSession GetVendorConnection() { return VendorStream; }
 		/// <summary>The connection's order store, as the modify panel asks whether an order is managed: this cache.</summary>
 		public DataCache2 GetTradingStore() { return this; }
+		/// <summary>The exchanges' list settings the high / low list reads (none come from the server: the defaults).</summary>
+		public Algorithms.ExchangeConfig GetExchangeConfig() { return new Algorithms.ExchangeConfig(); }
 		/// <summary>A request sent and answered synchronously (= SendToVendor: it returns once the reply sequence is in, the answer filling the request), under the portfolio panels' names.</summary>
 		public void ProcessRequest(Connections.TerminalMessage request) { SendToVendor(request); }
 		public void processRequest(Connections.TerminalMessage request) { SendToVendor(request); }

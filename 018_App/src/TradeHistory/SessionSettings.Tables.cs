@@ -7,6 +7,9 @@ namespace TradeHistory
 		/// <summary>Quantities of pending data are written in a format of their own (no such setting here: false).</summary>
 		public bool UsePendingDataFormat() => false;
 
+		/// <summary>A time as the details pages and caches keep it (UTC as it is).</summary>
+		public DateTime CorrectTimeForPageAndCache(DateTime utc, DataCache2 dc) => utc;
+
 		/// <summary>The date in the exchange's time (the basket's counterpart of ToLocalDateTime: the same conversion).</summary>
 		public DateTime ToExchangeDate(DateTime utc, DataCache2 dc) => ToLocalDateTime(utc, dc);
 	}

@@ -106,6 +106,9 @@ namespace TradeHistory
         /// <summary>An order of the account on the instrument may be bound to another order or position (wherever both are known).</summary>
         public static bool IsBindSupported(IInstrument instrument, Account account) => instrument != null && account != null;
 
+        /// <summary>Panels of inactive workspaces load their data only when shown.</summary>
+        public static bool AllowLoadOnDemand() => true;
+
         /// <summary>The account may not trade the instrument (its trading is off, or the instrument is closed to it).</summary>
         public static bool IsInstrumentBlocked(IInstrument instrument, Account account)
         {

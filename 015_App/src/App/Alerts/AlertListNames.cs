@@ -34,6 +34,12 @@ namespace App.Alerts
             public static AdvancedMessageBoxIcon InformationGreen => AdvancedMessageBoxIcon.AlertLow;
         }
 
+        /// <summary>The list asks before it removes an alert when the terminal's confirmations are on (the chart panel's ConfirmActions).</summary>
+        extension(com.TalnoNor.Trading.util.Utils)
+        {
+            public static bool AskConfirmations => com.TalnoNor.Trading.util.Utils.isShowConfirms;
+        }
+
         extension(global::AlertSettings.AlertSettingsBase settings)
         {
             public AlertNotification Notification => settings.Notifications;

@@ -28,6 +28,8 @@ namespace App.Alerts
     using IconKind = AlertIconKinds;
     // The alerts list's manager is the alert manager (its list names: GetInstance, ActiveAlerts, OnAlert ...).
     using AlertsManager = global::AlertManagement.AlertManager;
+    // The header's context menu is the program's menu strip (the chart tools' ChartActionToolStrip, a ContextMenuStrip).
+    using AdvancedContextMenu = global::ChartTools.ChartActionToolStrip;
 
     using GridRow = QuickTableControls.TableRow;
     using QuickTable = QuickTableControls.QuickTable;

@@ -39,6 +39,11 @@ using LoginTestEditor = OrderEntry.ConnectionTester;
 using LoginTestOptions = OrderEntry.TestConnectionHandler;
 using DateRangeValue = Charting.DateRange;
 using CheckedItemsValue = Charting.BoolValueOptions;
+using InstrumentPicker = AccountLookup.AdvancedSymbolLookup;
+using MultiSelectBox = AccountLookup.AccountLookup2;
+using InstrumentSelectorMode = AccountLookup.InstrumentSelectorMode;
+using InstrumentsChangedHandler = AccountLookup.InstrumentsChangedHandler;
+using IInstrumentCache = Charting.IInstrumentProvider;
 using DatePickerKind = com.TalnoNor.Trading.controls.AdvancedStyle.DateTimePickerType;
 
 namespace App.Binding

@@ -28,6 +28,11 @@ using TimeFrameInfo = Charting3.TimeFrameInfo;
 using DecimalValue = Charting.PriceOffset;
 using ListEntry = Charting.NamedFlag;
 using CheckedItemsData = Charting.BoolValueOptions;
+using InstrumentPicker = AccountLookup.AdvancedSymbolLookup;
+using MultiSelectBox = AccountLookup.AccountLookup2;
+using InstrumentSelectorMode = AccountLookup.InstrumentSelectorMode;
+using InstrumentsChangedHandler = AccountLookup.InstrumentsChangedHandler;
+using IInstrumentCache = Charting.IInstrumentProvider;
 
 namespace App.Binding
 {

@@ -40,6 +40,7 @@ using DividendsItem = App.Calendar.DividendCalendarEntry;
 using EntitlementSystemCache = EntitlementSubscriptions.ProductManager;
 using Product = EntitlementSubscriptions.ProductEntitlement;
 using DividendsExchanges = EntitlementSubscriptions.ProductEntitlement;
+using IncludeOption = EntitlementSubscriptions.IncludeOption;
 
 namespace App.DividendsCalendar
 {

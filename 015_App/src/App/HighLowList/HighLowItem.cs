@@ -17,10 +17,10 @@ namespace App.HighLowList
         private readonly int itemId;
         public string ItemId => itemId.ToString();
 
-        private readonly __n182422cf9a34eaacb62a5bc5.HighLowData highLow;
+        private readonly HighLowData highLow;
         private readonly GAIB fallbackInstrument;
 
-        public HighLowItem(__n182422cf9a34eaacb62a5bc5.HighLowData data, GAIB instrument, Core2.SessionSettings sessionSettings) : base(sessionSettings)
+        public HighLowItem(HighLowData data, GAIB instrument, Core2.SessionSettings sessionSettings) : base(sessionSettings)
         {
             itemId = nextId;
             nextId++;
@@ -29,7 +29,7 @@ namespace App.HighLowList
         }
 
         /// <summary>The high/low entry the row shows, and the instrument it was built with (may be null).</summary>
-        public __n182422cf9a34eaacb62a5bc5.HighLowData Data => highLow;
+        public HighLowData Data => highLow;
 
         public GAIB Instrument => fallbackInstrument;
 
@@ -42,18 +42,18 @@ namespace App.HighLowList
             switch (column)
             {
                 case 0:
-                    if (!String.IsNullOrEmpty(highLow.__nfe9b6ee940572e7d23660aec()))
-                        return highLow.__nfe9b6ee940572e7d23660aec();
+                    if (!String.IsNullOrEmpty(highLow.GetSymbol()))
+                        return highLow.GetSymbol();
                     if (fallbackInstrument == null)
                         return Localizer.GetString("general.N_A");
                     return fallbackInstrument.DisplayName;
 
-                case 1: return highLow.__naab7fa5b453b78fed9bd9d65();
-                case 2: return highLow.__n73c15b3e125a3fc154091344();
-                case 3: return highLow.__nb802c3abb8a4ab59adc8ccd1();
-                case 4: return highLow.__n160b9a348bb2ca9d2ccf21a9();
-                case 5: return highLow.__n3732604e543cffd4eb2be7ec();
-                case 6: return highLow.__ncb6bea1c9b74801dbffbc599();
+                case 1: return highLow.GetChange();
+                case 2: return highLow.GetChangePercentage();
+                case 3: return highLow.GetLast();
+                case 4: return highLow.GetTime();
+                case 5: return highLow.GetVolume();
+                case 6: return highLow.GetExchangeName();
                 default: return null;
             }
         }
@@ -75,10 +75,10 @@ namespace App.HighLowList
                     // Without session settings only the time of day is shown, without the
                     // conversion applied below.
                     if (SessionSettings is null)
-                        return highLow.__n160b9a348bb2ca9d2ccf21a9().TimeOfDay.ToString();
-                    return SessionSettings.__nbadb628f5ede346e70c3451c(highLow.__n160b9a348bb2ca9d2ccf21a9(), Core2.AppContext.AppSession()?.AccountData?.DCache).ToString();
+                        return highLow.GetTime().TimeOfDay.ToString();
+                    return SessionSettings.__nbadb628f5ede346e70c3451c(highLow.GetTime(), Core2.AppContext.AppSession()?.AccountData?.DCache).ToString();
 
-                case 5: return Utils.__nb086f9c29bb62f67ed89190c((double)value, value.ToString(), com.TalnoNor.Trading.util.Utils.__n6a626067150499d70c91d142);
+                case 5: return Utils.FormatVolume((double)value, value.ToString(), com.TalnoNor.Trading.util.Utils.AbbreviateVolumes);
 
                 default:
                     // Other columns call ToString on the value directly, so a null value here

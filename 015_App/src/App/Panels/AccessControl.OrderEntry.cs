@@ -22,6 +22,18 @@ namespace App.Panels
             return OpenOrderEntry(flag1, flag2, flag3, screen, owner, flag4);
         }
 
+        /// <summary>The same under the watchlist's name (the instrument description is its owner argument).</summary>
+        public ApplicationPanelBase OpenOrderEntryPanel(bool flag1, bool flag2, bool flag3, Screen screen, object owner, bool flag4)
+        {
+            return OpenOrderEntry(flag1, flag2, flag3, screen, owner, flag4);
+        }
+
+        /// <summary>The access control under the watchlist's name (= Instance).</summary>
+        public static AccessControl LinkManager
+        {
+            get { return Instance; }
+        }
+
         /// <summary>The same under the positions panel's name.</summary>
         public ApplicationPanelBase OpenAdvancedOrderEntry(bool flag1, bool flag2, bool flag3, Screen screen, object owner, bool flag4)
         {

@@ -301,10 +301,34 @@ namespace App.Panels
             get { return this; }
         }
 
-        /// <summary>The same content host under its hashed name (the time and sales and aggressor balance panels zero its Padding).</summary>
-        protected internal System.Windows.Forms.Control zep
+        /// <summary>The same content host under its hashed name (the time and sales and aggressor balance panels zero its Padding;
+        /// the basket list asks it to lay its content out again through axny / ahto / ahtp).</summary>
+        protected internal ApplicationPanelBase zep
         {
             get { return this; }
+        }
+
+        /// <summary>A layout was asked for while the panel was hidden: done when it is shown next (ahtp sets it, OnVisibleChanged clears it).</summary>
+        private bool layoutPendingWhenShown;
+
+        /// <summary>The panel is shown (visible with its window created): a layout asked for now can run at once.</summary>
+        protected internal bool axny
+        {
+            get { return Visible && IsHandleCreated; }
+        }
+
+        /// <summary>Lays the panel's content out again now (the basket list changed what it shows).</summary>
+        protected internal void ahto()
+        {
+            layoutPendingWhenShown = false;
+            PerformLayout();
+            Invalidate(true);
+        }
+
+        /// <summary>Marks the panel for a layout when it is shown next (it is hidden now).</summary>
+        protected internal void ahtp()
+        {
+            layoutPendingWhenShown = true;
         }
 
         /// <summary>

@@ -689,6 +689,11 @@ namespace App.Panels
 				base.WindowState = savedWindowState;
 			}
 			base.OnVisibleChanged(e);
+			// A layout asked for while hidden (ahtp) runs now that the panel shows.
+			if (layoutPendingWhenShown && axny)
+			{
+				ahto();
+			}
 		}
 
 		public static bool HandleHeaderMouseDown(

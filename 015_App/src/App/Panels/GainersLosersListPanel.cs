@@ -499,8 +499,8 @@ namespace App.Panels
         /// </summary>
         public override void ResetToDefaults()
         {
-            XmlElement customSettingsCommonXmlElement = TemplateStore.DefaultInstance.GetStock(ToString());
-            XmlElement customSettingsXmlElement = TemplateStore.DefaultInstance.GetLayout(ToString());
+            XmlElement customSettingsCommonXmlElement = TemplateStore.Instance.GetDefaultLayout(ToString()); // the program's (stock) template
+            XmlElement customSettingsXmlElement = TemplateStore.Instance.GetAutoLayout(ToString()); // the user's layout over it
             if (customSettingsCommonXmlElement != null && customSettingsXmlElement != null)
             {
                 base.SetXmlSettings(customSettingsCommonXmlElement);

@@ -32,6 +32,8 @@ using ThemeRenderer = Core2.MenuRenderer;
 using IAlgorithmPanel = Algorithms.IMessageHandler;
 using EventNotification = App.Alerts.AlgorithmBaseMessage;
 using BusinessEventNotification = App.Alerts.AlgorithmHighLowMessage;
+// The symbol lookup's instrument kinds (what SetInstrumentTypeFilter takes): the list offers shares (STOCK).
+using InstrumentSortType = SymbolOptions.SymbolOptions2;
 using Algorithm2 = Algorithms.AlgorithmInfo;
 using AlgorithmCacheCollection = Algorithms.AlgorithmCache;
 
@@ -44,7 +46,7 @@ namespace App.Panels
     /// selector and the symbol lookup.
     /// </summary>
     [ScreenName("HighLowListPanel")]
-    public class HighLowListPanel : ApplicationPanelBase, IAlgorithmPanel
+    public partial class HighLowListPanel : ApplicationPanelBase, IAlgorithmPanel
     {
         /// <summary>
         /// highs and locker are created before jbInit and ThemeChanged run, because those paths use
@@ -211,8 +213,8 @@ namespace App.Panels
         /// </summary>
         public override void ResetToDefaults()
         {
-            XmlElement common = TemplateStore.Instance.ReadCommonLayout(ToString());
-            XmlElement user = TemplateStore.Instance.ReadUserLayout(ToString());
+            XmlElement common = TemplateStore.Instance.GetDefaultLayout(ToString()); // the program's template (common layout)
+            XmlElement user = TemplateStore.Instance.GetAutoLayout(ToString()); // the user's template over it
             if (common != null && user != null)
             {
                 base.SetXmlSettings(common);
@@ -401,7 +403,7 @@ namespace App.Panels
             List<int> availableInstrumentGroups = new List<int>();
             try
             {
-                symbolLookup.SetInstrumentTypeFilter(InstrumentSortType.Stocks);
+                symbolLookup.SetInstrumentTypeFilter(InstrumentSortType.STOCK);
                 AlgorithmCacheCollection highVolAlgorithmCacheItemCollection = Core?.AccountData?.DCache?.AlgorithmCache;
                 if (highVolAlgorithmCacheItemCollection != null)
                 {
@@ -484,7 +486,7 @@ namespace App.Panels
                 if (activeTable != null)
                 {
                     item = new PropertyItem("property.MaxRowsTable", activeTable.MaxRowCount, 0, "property.appearance");
-                    item.Editor = 1;
+                    item.Editor = (ChartStyles.PropertyEditorKind)1;
                     hashtable.Add(item);
                 }
                 // The exchange selection is stored as a hidden serialized property. callBack
@@ -741,7 +743,7 @@ namespace App.Panels
                         // instrument id; otherwise null is passed. Table_EventRowClicked looks it
                         // up later if it is still missing.
                         InstrumentDesc instrumentDesc = string.IsNullOrEmpty(highLowData.GetInstrumentId()) ? Core.AccountData.GetInstrumentCache().GetNonFixedInstrumentByTradableIdRouteId(highLowData.GetTradableId(), highLowData.GetQuoteRouteId()) : null;
-                        HighLowItem item = new HighLowItem(highLowData, instrumentDesc, Core.GetInstrumentCache());
+                        HighLowItem item = new HighLowItem(highLowData, instrumentDesc, Core.CurrentSessionSettings); // the row's third argument is the session's settings
                         // Event types other than the four listed are dropped without adding a row.
                         switch (highLowData.GetEventType())
                         {

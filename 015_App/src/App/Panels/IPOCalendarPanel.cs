@@ -31,7 +31,7 @@ namespace App.Panels
         {
             InitializeComponent();
             instrumentsTable = new IPOCalendarControl(this, app.CurrentSessionSettings,
-                app.AccountData.DCache.GetCommonCache(), app.AccountData.DCache.GetUserCache())
+                new IpoCalendar.IPOManagement(app.AccountData.DCache), app.AccountData.DCache.GetUserCache())
             {
                 Dock = DockStyle.Fill
             };

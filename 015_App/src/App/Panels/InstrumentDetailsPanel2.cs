@@ -32,6 +32,8 @@ using Utils = com.TalnoNor.Trading.util.Utils;
 using VerticalPanelDataProviderItem = com.TalnoNor.Trading.controls.cache.VerticalPanelDataProviderItem;
 using CouponCycle = Trading.Orders.CouponCycleKind;
 using InstrumentSortType = SymbolOptions.SymbolOptions2;
+// The session's order types (OrderTypeChecks gives them by their localization key); IsAvailable tests one against a context.
+using OrderParams = OrderTypes.OrderTypeBase;
 
 using ILocalizableControl = Charting.ILocalizable;
 using ISkinnableControl = Resources.IThemeable;
@@ -488,7 +490,7 @@ namespace App.Panels
                 par.Instrument = currentInstrument;
                 foreach (KeyValuePair<string, OrderParams> item in Core2.AppContext.AppSession().AccountData.OrderTypeChecks.GetItems())
                 {
-                    if (item.Value.IsAllowed(par))
+                    if (item.Value.IsAvailable(par))
                     {
                         res += Localizer.GetString(item.Key) + ", ";
                     }

@@ -15,14 +15,13 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using BrokerMessageInfo = OrderTypes.IpoEntry;
 using Product = EntitlementSubscriptions.ProductEntitlement;
-using Rules = com.TalnoNor.Trading.cache.Rules;
 
 namespace App.Panels
 {
     [ScreenName("NotificationsPanel")]
     partial class NotificationsPanel : SlidingPanel
     {
-        public static bool IsNotificationsAllowed { get { return Rules.isAllowedRule("FUNCTION_NOTIFICATIONS", (User)null); } }
+        public static bool IsNotificationsAllowed { get { return com.TalnoNor.Trading.cache.Rules.isAllowedRule("FUNCTION_NOTIFICATIONS", (User)null); } }
         public bool IsEmptyState { get { return isCompact; } set { isCompact = value; } }
 
         public override int CaptionWidth

@@ -27,6 +27,9 @@ namespace App.Panels
 {
 	using Rules = com.TalnoNor.Trading.cache.Rules;
 	using OptionTrader = PricingLibrary.OptionTrader;
+	// The chart alert call the visual-trading host gets (the chart panel aliases the same two types).
+	using ChartAlertAction = ChartStyles.AlertAction;
+	using ChartAlertArgs = ChartStyles.AlertMoveArgs;
 	[ScreenName( "OptionTraderPanel" )]
 	public partial class OptionTraderPanel : ApplicationPanelBase, IScreenHandler, VisualTradingController
 	{

@@ -21,6 +21,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using ChartHost = Charting.AdvancedChartControl;
+// The chart alert call the visual-trading host gets (the chart panel aliases the same two types).
+using AdvancedChartsAlertsOperation = ChartStyles.AlertAction;
+using AdvancedChartsAlertsOperationValues = ChartStyles.AlertMoveArgs;
 
 namespace App.Portfolio
 {

@@ -13,12 +13,21 @@ using Charting;
 using Resources;
 using OrderEntry2;
 using QuickTableControls;
+// The last statistics of an account (here its drawdowns) are asked with the portfolio statistics request (core's name for it).
+using GetLastStatisticsMessage = Connections.PortfolioStatisticsRequest;
 
 namespace App.PortfolioDrawDowns
 {
 	[ScreenName("PortfolioDrawDownsPanel")]
 	internal class PortfolioDrawDownsPanel : ApplicationPanelBase
 	{
+		/// <summary>The panel follows the theme's colours (= isThemeable, as the returns panel sets it in the same place).</summary>
+		private bool ColorScheme
+		{
+			get { return isThemeable; }
+			set { isThemeable = value; }
+		}
+
 		#region Private Fields
 
 		private Panel topPanel;

@@ -13,6 +13,7 @@ using com.TalnoNor.Trading;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using ButtonStyle = AdvancedControls.PaintStyle;
 using Product = EntitlementSubscriptions.ProductEntitlement;
+using BitmapScaling = App.Runtime.ScaleMode;
 
 namespace App.Products
 {
@@ -216,7 +217,7 @@ namespace App.Products
                     )
                 );
             }
-            logoPictureBox.ShadowImages = _shadowImages;
+            logoPictureBox.ShadowImages = _shadowImages?.ToArray();
         }
 
         /// <summary>

@@ -16,7 +16,7 @@ namespace Trading.Orders2
     /// Narrows a selection of orders or positions so that an admin is asked at most once per
     /// foreign account, and only confirmed items pass.
     /// </summary>
-    internal class OrderFilter
+    internal partial class OrderFilter
     {
         /// <summary>
         /// Returns true without prompting unless the phone-dealer application is active, the user

@@ -97,6 +97,8 @@ namespace App.Runtime {
 
         /// <summary>The line under a property row (the table grid's pen).</summary>
         public Pen GridCellBorderAfterRow() { return TableGridPen; }
+        /// <summary>The line under a focused row of the properties grid: the focus colour's pen.</summary>
+        public Pen GridCellBorderFocusedDark() { return WindowBorderFocusedPen; }
 
         /// <summary>The background of a table cell in error: the error tooltip's background colour.</summary>
         public System.Drawing.Brush ErrorBackBrush()

@@ -33,6 +33,24 @@ namespace Trading.Orders
         /// <summary>A position's display name as the balance table shows it: the name itself, trimmed.</summary>
         public static string FormatName(string name) => name?.Trim();
 
+        /// <summary>A number with that many decimals ("N" format).</summary>
+        public static string FormatNumber(double value, int decimals) => value.ToString("N" + System.Math.Max(0, decimals));
+
+        /// <summary>The session date of a day (the date itself); true.</summary>
+        public static bool GetSessionDate(IInstrument instrument, int day, int month, int year, out System.DateTime sessionDate)
+        {
+            sessionDate = new System.DateTime(year, month, day);
+            return true;
+        }
+
+        /// <summary>The instrument's session as the details panel names it: its current period's description, else the session's name.</summary>
+        public static string GetSessionInfoText(IInstrument instrument, TradeHistory.SessionSettings settings)
+        {
+            var session = instrument?.Session;
+            string period = session?.CurrentSessionPeriod?.Description;
+            return string.IsNullOrEmpty(period) ? session?.Name ?? string.Empty : period;
+        }
+
         /// <summary>The instrument keeps its quote subscriptions for the whole session (none does here: false).</summary>
         public bool IsPersistent => false;
 
@@ -53,6 +71,12 @@ namespace Trading.Orders
             if (item is LorbeVik.Cache.Instruments.InstrumentDescription description)
                 return description.Serialize();
             return item?.ToString();
+        }
+
+        /// <summary>The descriptions of a stored symbol list (InstrumentDescription.SerializeList's text); empty for none.</summary>
+        public static System.Collections.Generic.List<LorbeVik.Cache.Instruments.InstrumentDescription> ParseSymbolList(string text)
+        {
+            return (string.IsNullOrEmpty(text) ? null : LorbeVik.Cache.Instruments.InstrumentDescription.DeserializeList(text)) ?? new System.Collections.Generic.List<LorbeVik.Cache.Instruments.InstrumentDescription>();
         }
 
         /// <summary>An instrument's description read back from the text a saved layout keeps for it.</summary>

@@ -69,6 +69,15 @@ namespace Trading.Orders
         /// <summary>A quantity as the balance table writes it (= FormatVolume in units); the pending flag and the precision key change nothing here.</summary>
         public static string GetQuantityText(GAIB instrument, double quantity, bool pending, string precisionKey) { return FormatVolume(instrument, quantity, false); }
 
+        /// <summary>The per-symbol position limit of the account's plan (int.MaxValue: none, as the details panel reads it).</summary>
+        public static int GetMaxPositionQty(GAIB instrument, Account account, ProductType productType) { return RiskPlan.GetMaxPositionQtyPerSymbol(account, instrument, productType) ?? int.MaxValue; }
+
+        /// <summary>The most one order may carry (= GetMaxOrderLots).</summary>
+        public static decimal GetQtyPerOrder(Account account, GAIB instrument, ProductType productType) { return (decimal)GetMaxOrderLots(instrument, account, productType); }
+
+        /// <summary>The account's margin available for new trades (its MarginAvailable; NaN without an account).</summary>
+        public static double GetAvailableMargin(GAIB instrument, Account account, ProductType productType) { return account?.MarginAvailable ?? double.NaN; }
+
         /// <summary>The quantity multiplier of the instrument's product: 1 (no product multiplies quantities here).</summary>
         public static int GetProductMultiplier(GAIB instrument) { return 1; }
     }

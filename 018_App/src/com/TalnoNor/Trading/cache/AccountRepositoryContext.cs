@@ -23,6 +23,18 @@ namespace com.TalnoNor.Trading.cache
         /// <summary>The accounts' status figures: the store itself (each account carries its own).</summary>
         public static IAccountRepository statuses(this IAccountRepository repository) => repository;
 
+        /// <summary>The accounts without the demo ones (no account here is marked demo: = GetAccounts with the same flags).</summary>
+        public static System.Collections.Generic.List<Account> GetAccountsWithoutDemo(this IAccountRepository repository, bool addMAM, bool addLinked, bool addSpread)
+        {
+            return repository.GetAccounts(addMAM, addLinked, addSpread);
+        }
+
+        /// <summary>The account of a login (its id when no login matches).</summary>
+        public static Account GetAccount(this IAccountRepository repository, string login)
+        {
+            return repository.GetAccountByLogin(login) ?? repository.FindAccountById(login);
+        }
+
         /// <summary>
         /// Today's return of the account in percent: today's realized P/L plus the open P/L, over the
         /// balance the day started with (the balance less today's realized P/L); NaN without an

@@ -16,6 +16,12 @@ namespace com.TalnoNor.Trading.cache
         ProportionalByBalance = 7,
         ProportionalByEquity = 8,
         EquityPercent = 9,
-        ByEqualRisk = 10
+        ByEqualRisk = 10,
+        // The MAM confirmation's allocation kinds: equal quantity, equal weight, pro rata and weighted by
+        // quantity (numbered on, as the note above asks).
+        EQUAL_QUANTITY = 11,
+        EQUAL_WEIGHT = 12,
+        PRO_RATA = 13,
+        WEIGHTED_BY_QUANTITY = 14
     }
 }

@@ -11,5 +11,10 @@ namespace com.TalnoNor.Trading.cache
 		{
 			return false;
 		}
+
+		/// <summary>The plan's per-symbol position value limit and its currency: no plan column carries them (null: none).</summary>
+		public static double? GetMaxPositionValuePerSymbol(Account account, IInstrument instrument, ProductType productType) => null;
+
+		public static int? GetPositionValueCurrencyId(Account account, IInstrument instrument, ProductType productType) => null;
 	}
 }

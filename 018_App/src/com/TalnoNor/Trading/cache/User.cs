@@ -12,7 +12,7 @@ namespace com.TalnoNor.Trading.cache
     /// accounts to Accounts.
     /// </summary>
     [Serializable]
-    public class User : DataCacheBusinessObject, Instruments2.IInstrumentItem
+    public partial class User : DataCacheBusinessObject, Instruments2.IInstrumentItem
     {
         /// <summary>
         /// Role of the users that act for other clients (brokers, dealers); lower levels are the

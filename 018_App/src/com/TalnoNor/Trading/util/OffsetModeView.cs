@@ -34,6 +34,8 @@ namespace com.TalnoNor.Trading.util
         // its own, which the user's offset setting is compared with.
         View_For_Optionts = 4,
         // Offsets shown against the spread (the idea card's order entry checks for it); no setting here picks it.
-        SPREAD = 5
+        SPREAD = 5,
+        // The ladder's moving of an order by quote levels (the Nth tradeable quote) rather than by a fixed offset.
+        OffsetOnBQML = 6
     }
 }

@@ -11,6 +11,24 @@ namespace com.TalnoNor.Trading.util
     {
         private double lowestBalance;
 
+        /// <summary>
+        /// The net profit per trade in percent of the initial balance (all, buy and sell trades); NaN while no
+        /// initial balance is set.
+        /// </summary>
+        public StatisticValue AverageProfitPercent
+        {
+            get
+            {
+                StatisticValue average = AverageProfit;
+                StatisticValue result = new StatisticValue();
+                for (int i = 0; i < 3; i++)
+                {
+                    result[(StatisticRowType)i] = InitialBalance > 0 ? average[(StatisticRowType)i] / InitialBalance * 100.0 : double.NaN;
+                }
+                return result;
+            }
+        }
+
         /// <summary>The lowest the balance fell to.</summary>
         public double minBalance => lowestBalance;
 

@@ -138,6 +138,49 @@ namespace com.TalnoNor.Trading.util
             return side == SideBuy ? stopPrice + offset : stopPrice - offset;
         }
 
+        /// <summary>
+        /// The price a trailing stop of a position of that side stands at now: the market side it trails (the bid
+        /// for a buy position, 10000, the ask for a sell) moved trailingDistance ticks (MinDelta) against the
+        /// position, rounded to the instrument's precision (given out too); 0 without a quote. The SL / TP values
+        /// do not enter the trailing price; for a non-trailing order the market side itself is given.
+        /// </summary>
+        public static void CalculateSLTP(IInstrument symbol, out int precision, out decimal price, bool isTrailing, double trailingDistance, double stopLoss, double takeProfit, double stopLossOffset, double takeProfitOffset, int side, object context = null)
+        {
+            precision = symbol?.getPrecision() ?? 0;
+            price = 0m;
+            Quote1Message quote = symbol?.LastQuote;
+            if (quote == null)
+                return;
+            bool buy = side == SideBuy;
+            double market = buy ? quote.BidSpread(symbol) : quote.AskSpread(symbol);
+            if (double.IsNaN(market) || double.IsInfinity(market))
+                return;
+            double distance = isTrailing ? trailingDistance * symbol.MinDelta : 0;
+            double result = buy ? market - distance : market + distance;
+            price = Math.Round((decimal)result, Math.Max(0, Math.Min(precision, 28)));
+        }
+
+        /// <summary>
+        /// The amount lost if the position's stop loss fills: the price distance to the stop x the position's units x
+        /// the value of one price unit (Position2.GetContractFactor), in the base balance's currency (the cross rate
+        /// from the instrument's quote currency). The side, product and price kind do not change it; 0 without an
+        /// instrument.
+        /// </summary>
+        public static decimal CalculateStopLossEquivalent(IInstrument instrument, Account account, AssetBalance baseBalance, int side, decimal units, double openPrice, decimal slDifference, ProductType productType, int priceType, bool inBaseCurrency)
+        {
+            if (instrument == null)
+                return 0m;
+            double cross = 1.0;
+            string asset = baseBalance?.Asset?.Name;
+            var rates = account?.DataCache?.CrossRateProvider;
+            if (inBaseCurrency && rates != null && !string.IsNullOrEmpty(asset) && !string.IsNullOrEmpty(instrument.Exp2) && instrument.Exp2 != asset)
+                cross = rates.GetCrossPrice(instrument.Exp2, asset);
+            double factor = OrderTypes.Position2.GetContractFactor(instrument) * cross;
+            if (double.IsNaN(factor) || double.IsInfinity(factor))
+                return 0m;
+            return Math.Abs(slDifference) * units * (decimal)factor;
+        }
+
         /// <summary>The side may be traded on the instrument: true unless trading is locked (read-only mode).</summary>
         public static bool IsInstrumentSellAllowed(IInstrument instrument, Account account) => !IsTradingLocked();
 

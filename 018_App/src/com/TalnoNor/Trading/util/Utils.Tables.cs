@@ -19,6 +19,18 @@ namespace com.TalnoNor.Trading.util
 
         public static bool IsPro() => false;
 
+        /// <summary>The account kind the transfer form preselects the user's accounts of (none: all of them).</summary>
+        public static com.TalnoNor.Trading.cache.AccountType? ContractAccountType = null;
+
+        /// <summary>The user may switch an instrument's margin mode (no setting grants it here: false).</summary>
+        public static bool AllowChangeMarginModes = false;
+
+        /// <summary>The strategy tester runs (not in this terminal's panels: false).</summary>
+        public static bool _modeTesterRunning = false;
+
+        /// <summary>The account lists' "all accounts" entry (the login the performance panel keeps when no account is chosen).</summary>
+        public static string AllAccountsString = "All";
+
         /// <summary>The portfolio manager of the session's connection has the user's portfolio group (a model system) loaded.</summary>
         public static bool IsModelConnected() => TradeApplication.Instance?.TradeManager?.DCache?.GetPortfolioManager()?.CurrentGroup != null;
 
@@ -29,6 +41,9 @@ namespace com.TalnoNor.Trading.util
         public static bool IsQuantityCheckDisabled = false;
 
         public static bool IsShowCommonMessage = true;
+
+        /// <summary>The accounts that may trade (their trading is allowed), as the watchlist picks a default account.</summary>
+        public static Func<Account, bool> TradingAccountFilter => account => account != null && TradeAllowance.IsAccountTradingAllowed(account);
 
         public static bool IsShowCrossIdColumnInProtfolio = false;
 

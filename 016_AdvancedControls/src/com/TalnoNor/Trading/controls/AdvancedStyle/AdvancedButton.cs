@@ -5,6 +5,12 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle {
         /// </summary>
         const int DROPDOWN_WIDTH = 25;
 
+        /// <summary>
+        /// The width of the drop-down arrow part a form asks for (its designer's value); the button keeps it,
+        /// and draws its split part DROPDOWN_WIDTH wide.
+        /// </summary>
+        public int SubItemsExpandWidth { get; set; } = DROPDOWN_WIDTH;
+
         // The names the forms set for Style and MainButtonGroupLocation.
         public AdvancedButtonStyle AdvancedButtonStyle {
             get => Style;

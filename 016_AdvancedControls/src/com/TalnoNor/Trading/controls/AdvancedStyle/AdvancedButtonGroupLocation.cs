@@ -26,6 +26,8 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle {
 		// group, so only the left end is rounded (First).
 		MainCenterLeft = First,
 		MainBottomLeft = First,
-		FirstBottomLeft = First
+		FirstBottomLeft = First,
+		// A tool strip's button: on its own (no group framing).
+		ToolStrip = None
 	}
 }

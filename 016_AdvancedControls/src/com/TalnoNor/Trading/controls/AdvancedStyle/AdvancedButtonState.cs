@@ -15,6 +15,8 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle {
 		Checked = 4,
 		CheckedHover = 5,
 		CheckedPressed = 6,
-		CheckedDisabled = 7
+		CheckedDisabled = 7,
+		// The product card's name of the held-down state.
+		DOWN = Pressed
 	}
 }

@@ -16,6 +16,8 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
 		Products,
 		/// <summary>A tab strip inside a panel: the standard strip.</summary>
 		Panel = Standard,
+		// The settings screen's tab strip (the standard look).
+		Settings = Standard,
 		/// <summary>The optimizer's strip over its results and charts: the standard strip.</summary>
 		Chart = Standard,
 		/// <summary>The heatmap's auto-hide strip: full-height tabs on no tab background, the selected one underlined (the Products look).</summary>

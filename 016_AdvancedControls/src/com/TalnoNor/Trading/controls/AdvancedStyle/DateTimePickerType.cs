@@ -24,6 +24,9 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
 		// One moment, date and time (the trades selector's picker).
 		DateTime = Single,
 		// The panels' name of the one-day picker.
-		DateTimePickerDay = Single
+		DateTimePickerDay = Single,
+		// The settings form's from-to pickers (both ends).
+		DateFromTo = Range,
+		DateTimeRange = Range
 	}
 }

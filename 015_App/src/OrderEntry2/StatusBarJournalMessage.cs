@@ -4,11 +4,11 @@ namespace OrderEntry2
 {
 	/// <summary>
 	/// An event the status bar writes to the session's event journal (its log entry): the application as the source,
-	/// the ticket's header as the action and its text as the description, the event kind, and the event's status.
+	/// the ticket's header as the action and its text as the description, and the event kind (its status is the log entry's Status).
 	/// </summary>
-	public class AlertMessage : OrderTypes.LogEntry
+	public class StatusBarJournalMessage : OrderTypes.LogEntry
 	{
-		public AlertMessage(string source, string header, string text, OrderTypes.QuoteField2 kind, bool hidden)
+		public StatusBarJournalMessage(string source, string header, string text, OrderTypes.QuoteField2 kind, bool hidden)
 			: base(DateTime.Now, header, text, kind)
 		{
 			Source = source;
@@ -19,7 +19,5 @@ namespace OrderEntry2
 
 		/// <summary>The entry is kept out of the journal's list (not shown to the user).</summary>
 		public bool IsHidden { get; }
-
-		public EventStatus Status { get; set; }
 	}
 }

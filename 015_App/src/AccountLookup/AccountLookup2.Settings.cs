@@ -1,0 +1,38 @@
+using System;
+using System.Collections.Generic;
+using com.TalnoNor.Trading.cache;
+
+namespace AccountLookup
+{
+    /// <summary>
+    /// The account lookup as the settings form's account picker (MultiSelectBox there): the "All" entry
+    /// (AllowAll), an empty selection (AllowNone), the accounts with the one selected (Fill), and the
+    /// selection changed (SelectionChanged, the lookup's standard change event).
+    /// </summary>
+    public partial class AccountLookup2
+    {
+        public bool AllowAll
+        {
+            get { return UseAllItem; }
+            set { UseAllItem = value; }
+        }
+
+        public bool AllowNone
+        {
+            get { return AllowEmptySelection; }
+            set { AllowEmptySelection = value; }
+        }
+
+        /// <summary>AddItems: the accounts offered, whether the choice is kept, the account selected.</summary>
+        public void Fill(List<Account> accounts, bool saveChoice, Account selected)
+        {
+            AddItems(accounts, saveChoice, selected);
+        }
+
+        public event EventHandler SelectionChanged
+        {
+            add { StandardSelectedItemsChanged += value; }
+            remove { StandardSelectedItemsChanged -= value; }
+        }
+    }
+}

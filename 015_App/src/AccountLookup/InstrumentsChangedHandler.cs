@@ -1,0 +1,5 @@
+namespace AccountLookup
+{
+    /// <summary>The instrument (or instruments) of a symbol lookup made as a picker changed; sender is the lookup.</summary>
+    public delegate void InstrumentsChangedHandler(object sender);
+}
