@@ -17,6 +17,10 @@ namespace Accounts
 		private PricingLibrary.OptionTrader pricingModel;
 		// The option positions panel hands its rows their option trader under this name.
 		public PricingLibrary.OptionTrader optionTrader { get { return pricingModel; } set { pricingModel = value; } }
+		// The positions panel's close-all commands take the rows whose "UNP" box is on and ticked. The table of this
+		// rendering shows no such box column, so every row takes part (its box counts as on and ticked).
+		public bool CheckBoxUNP => true;
+		public RowCheckBox UnpCell { get; } = new RowCheckBox();
 		private static string naText;
 
 		private static QuickTableComparingType[] dataTypes;

@@ -166,5 +166,16 @@ namespace AppPaths
 		/// <summary>Whether the field's account choice offers all accounts at once, and may be left empty.</summary>
 		public bool AllowAll { get; set; }
 		public bool AllowNone { get; set; }
+
+		/// <summary>How the field's value is written for showing (the column header text with its line breaks restored);
+		/// null: as it is.</summary>
+		public System.Func<object, string> ValueFormatter { get; set; }
+
+		/// <summary>The search the field's numeric editor offers; null: none.</summary>
+		public FieldSearchOptions SearchOptions { get; set; }
+
+		/// <summary>The settings form's handler of the field's changes, cleared when the form goes so the field no longer
+		/// calls into it.</summary>
+		public System.Action<ConnectionField> ChangedCallback { get; set; }
 	}
 }

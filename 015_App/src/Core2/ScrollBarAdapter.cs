@@ -41,5 +41,13 @@ namespace Core2
         public void __nd277ad38fb4c68d84736a225(int value) { SetSmallChange(value); }
         public int __n0f6a3e384c5018c4ec3a803a() { return Minimum; }
         public int __n0f3c4abec98204ec5ac252c9() { return Maximum; }
+
+        /// <summary>
+        /// The bar's orientation, as the option chain's designer sets it (hashed, declared as called). The bar is the
+        /// program's vertical scroll bar (a VScrollBar), so Vertical is what it already is; it is kept, not applied.
+        /// </summary>
+        public void __nf838ee172ab2c5a613b6066b(__nfd92a0c8b7dc54b07567b03b.__nbf1d9d4b8f05fb0c5b39ebb0 orientation) { Orientation = orientation; }
+
+        public __nfd92a0c8b7dc54b07567b03b.__nbf1d9d4b8f05fb0c5b39ebb0 Orientation { get; private set; }
     }
 }

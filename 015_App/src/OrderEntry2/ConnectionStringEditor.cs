@@ -2,6 +2,10 @@ using System;
 using System.Linq;
 using System.Text;
 using TradeGraphics;
+// The host check the Test button asks for (the connection tester's handler and its request: the host and the
+// callback that gets the result state).
+using ConnectionHandler = OrderEntry.TestConnectionHandler;
+using ConnectionRequest = OrderEntry.TestConnectionEventArgs;
 
 namespace OrderEntry2
 {

@@ -6,6 +6,8 @@ using System.Linq;
 using System.Windows.Forms;
 using AccountSelection;
 using App.Panels;
+// The panel that hosts the MAM accounts table: an application panel (its table is bound to it).
+using MamManagerPanel = App.Panels.ApplicationPanelBase;
 using Charting;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
@@ -94,6 +96,17 @@ namespace OrderEntry2
 		/// types are ignored in TradeCacheObject_OnAccountChanged.
 		/// </summary>
 		private readonly HashSet<AccountOperationType> operationTypes;
+
+		/// <summary>The MAM manager control this table sits in (none when it is shown on its own, as in the confirmation form).</summary>
+		private MamManagerControl HostManager()
+		{
+			for (Control c = Parent; c != null; c = c.Parent)
+			{
+				if (c is MamManagerControl manager)
+					return manager;
+			}
+			return null;
+		}
 
 		public MamAccountManagerPanel( MamManagerPanel parentPanel )
 		{
@@ -682,7 +695,8 @@ namespace OrderEntry2
 				if(accountGroup.ErrorCount > 0)
 				{
 					warningPanel.Visible = true;
-					parentPanel.ContentPanel.RefreshLayout();
+					// The manager control that holds this table (the host panel's content) lays itself out again.
+					HostManager()?.RefreshLayout();
 					// With one error only the View button shows. With two or more errors, Prev and
 					// Next replace it.
 					prevLink.Visible = nextLink.Visible = accountGroup.ErrorCount > 1;

@@ -9,6 +9,8 @@ using FocusedButton = OrderEntry2.MessageBoxOptions;
 using AccountsGroupItem = OrderTypes.MamAccountSettings;
 // The header strips of the manager's account table and order entry: the bordered panel of the controls.
 using AdvancedHeaderPanel = AdvancedControls.AdvancedPanel;
+// The panel that hosts the MAM manager: an application panel (the manager reads its menu, linking and active table).
+using MamManagerPanel = App.Panels.ApplicationPanelBase;
 namespace OrderEntry2
 {
     using InstrumentCache = App.DataSource.InstrumentCache;

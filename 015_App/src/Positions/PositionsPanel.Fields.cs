@@ -219,7 +219,7 @@ namespace Positions
 		private AdvancedButton reverseSelectedToolStripButton = new AdvancedButton();
 		private ToolStripMenuItem rollbackMenuItem;
 		private bool savedInstrument;
-		private Panel searchPanel;
+		private SearchStripPanel searchPanel;
 		private ToolStripMenuItem showChartMenuItem;
 		private ToolStripMenuItem showCloseAllButtonItem = new ToolStripMenuItem();
 		private ToolStripMenuItem showCloseByButtonItem = new ToolStripMenuItem();

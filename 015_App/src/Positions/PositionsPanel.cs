@@ -52,7 +52,7 @@ namespace Positions
 			this.pendingRemovals = new ConcurrentDictionary<string, IPosition>();
 			this.pendingOrders = new List<Order>();
 			this.pendingOrdersLock = new object();
-			this.searchPanel = new Panel();
+			this.searchPanel = new SearchStripPanel();
 			this.buttonsPanel = new Panel();
 			this.actionToolStrip = new ChartActionToolStrip();
 			this.orderButtonPanel = new ButtonPanel();

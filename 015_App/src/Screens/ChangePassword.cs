@@ -5,6 +5,8 @@ using System.Windows.Forms;
 using com.TalnoNor.Trading.controls.element;
 using TradingAccount = Connections.VendorConnection;
 using VendorConnection = Connections.TradeSession;
+// The dialogs ask for the confirmation code through the change window's prompt.
+using ConfirmationPrompt = Screens.ConfirmCodeForm;
 using OrderEntry2;
 using Resources;
 
@@ -63,7 +65,7 @@ namespace Screens
 		/// </summary>
 		protected override void changePwd(object obj)
 		{
-			PasswordChangeRequest request = new PasswordChangeRequest();
+			DialogPasswordChangeRequest request = new DialogPasswordChangeRequest();
 			request.SetProperties(pTable);
 			// With no "password" item in the settings the stored value stays empty, so only an
 			// empty old-password entry passes the check below.
@@ -179,7 +181,7 @@ namespace Screens
 		}
 	}
 
-	public class ChangePasswordScreen : ChangePasswordForm
+	public partial class ChangePasswordScreen : ChangePasswordForm
 	{
 		public ChangePasswordScreen(DataCache dataCache)
 			: base(dataCache)

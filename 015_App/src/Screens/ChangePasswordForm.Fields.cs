@@ -18,6 +18,9 @@ namespace Screens
         private Thread changePasswordThread;
         private System.ComponentModel.IContainer components;
         private DataCache cache;
+
+        /// <summary>The connection's data cache the window changes the password of (the trading screen reads its connection).</summary>
+        protected DataCache Cache { get { return cache; } }
         private AdvancedLabel oldPasswordLabel;
         private AdvancedPasswordBox oldPasswordTextBox;
         private AdvancedLabel newPasswordLabel;

@@ -12,6 +12,8 @@ using OrderEntry2;
 using Resources;
 using SecurityUtils;
 using VendorConnection = Connections.TradeSession;
+// The cache's connection (DataCache2.GetConnection) under the name BuildChangeRequest gives it.
+using VendorSession = Connections.TradeSession;
 // The window's texts follow the language (its Localize, which the main window calls on open forms).
 using ITranslatableWindow = Charting.ILocalizable;
 // The window follows the terminal's theme (its ThemeChanged), as every theme listener.
@@ -340,7 +342,7 @@ namespace Screens
 						{
 							if (cache.GetConnection() != null)
 							{
-								((VendorConnection)cache.GetConnection()).SendMessageToVendor((IBrokerResponseCase)changePasswordRequest);
+								((VendorConnection)cache.GetConnection()).SendMessageToVendor(changePasswordRequest);
 							}
 							if (err == ChangeResult.CHPWD_OK)
 							{
@@ -427,7 +429,7 @@ namespace Screens
 				changePasswordRequest.SetResult("Connection lost.");
 				return changePasswordRequest;
 			}
-			((VendorConnection)session).SendMessageToVendor((IBrokerResponseCase)changePasswordRequest);
+			((VendorConnection)session).SendMessageToVendor(changePasswordRequest);
 			string result = changePasswordRequest.GetResult();
 			if (!string.IsNullOrEmpty(result))
 			{

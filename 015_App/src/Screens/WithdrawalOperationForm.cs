@@ -21,6 +21,7 @@ using AppContext = Core2.AppContext;
 using AdvancedToolTip = Controls2.ToolTipHelper;
 using AccountUpdateEventHandler = TradeHistory.AccountsEventHandler;
 using com.TalnoNor.Trading.cache.Comissions;
+using AccountFilter = Trading.Orders2.OrderFilter;
 
 namespace Screens
 {
@@ -836,7 +837,7 @@ namespace Screens
                     AdvancedMessageBox.ShowWithFocus(Localizer.GetString("screen.withdrawal.error.not_allowed"), text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
                     return;
                 }
-                var errorString = Utils.ParseError(responce);
+                var errorString = Utils.FormatServerMessage(responce);
                 if (!string.IsNullOrEmpty(errorString))
                 {
                     AdvancedMessageBox.ShowWithFocus(errorString, text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);

@@ -24,6 +24,19 @@ namespace AdvancedControls
 
 		public void SetAllowEmptyValue(bool value) => AllowEmptyValue = value;
 
+		/// <summary>
+		/// The withdrawal form's switches: the box's look follows the theme's control style, and the value the
+		/// x-multiplier keys multiply (the asset's smallest change). Kept for the owner; the box's own drawing and
+		/// keys do not read them.
+		/// </summary>
+		public bool ControlStyleChangeable { get; private set; }
+
+		public decimal XMultiplierReferenceValue { get; private set; }
+
+		public void SetControlStyleChangeble(bool value) => ControlStyleChangeable = value;
+
+		public void SetXMultiplierReferenceValue(decimal value) => XMultiplierReferenceValue = value;
+
 		private bool useAvailableBalance;
 		private decimal availableBalance;
 		private bool selectAllOnFocus;

@@ -107,6 +107,8 @@ namespace ChartStyles
         protected internal int style { get { return Style; } set { Style = value; } }
         public int LineType { get { return Style; } set { Style = value; } }
         public int LStyle { get { return Style; } set { Style = value; } }
+        /// <summary>The option analyzer's name of the pen's stroke (dash) style.</summary>
+        public int StrokeStyle { get { return Style; } set { Style = value; } }
         public int StyleIndex { get { return Style; } set { Style = value; } }
         public int StyleRay { get { return Style; } set { Style = value; } }
         public int Dash { get { return Style; } set { Style = value; } }

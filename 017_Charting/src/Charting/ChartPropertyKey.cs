@@ -22,9 +22,10 @@ namespace Charting
         ShowAllSessions = 14,
 
         // The chart panel's names for the changes it follows: its title shows the instrument, its period combo the
-        // time frame, its drawing combo the allowed drawing types, and its tool buttons the functions the account allows.
+        // selected time frame (the model's Selection), its drawing combo the allowed drawing types, and its tool
+        // buttons the functions the account allows.
         Title = Instrument,
-        Periods = TimeFrame,
+        Periods = Selection,
         DrawingTypes = DrawingType,
         Functions = Account,
     }

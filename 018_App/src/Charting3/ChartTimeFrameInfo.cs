@@ -10,7 +10,7 @@ using com.TalnoNor.Trading.cache;
 
 namespace Charting3
 {
-    public class TimeFrameInfo : ICloneable, IEquatable<TimeFrameInfo> {
+    public partial class TimeFrameInfo : ICloneable, IEquatable<TimeFrameInfo> {
         /// <summary>
         /// Falls back to BidAsk only when Mode is null, which is possible only through the
         /// constructor that takes a ChartMode.

@@ -360,10 +360,11 @@ namespace com.TalnoNor.Trading.cache
 		/// short one at the ask table's). The instrument's cross-rate mode and key are not used: the
 		/// tables hold one rate a currency pair and side.
 		/// </summary>
-		/// <summary>The rate between two currencies for a price source and rate mode (the mid table: 1.0 for a missing pair); the account and key change nothing here.</summary>
+		/// <summary>The rate between two currencies for a price source and rate mode (the bid / ask table for Bid / Ask, else the mid table; 1.0 for a missing pair); the mode, account and key change nothing here.</summary>
 		public double GetCrossPrice(string exp1, string exp2, com.TalnoNor.Trading.cache.PriceSource2 source, com.TalnoNor.Trading.cache.RateMode mode, com.TalnoNor.Trading.cache.Account account, CrossRateKey key)
 		{
-			return GetCrossPrice(exp1, exp2, AlertLevel.Default);
+			AlertLevel level = source == com.TalnoNor.Trading.cache.PriceSource2.Bid ? AlertLevel.Bid : source == com.TalnoNor.Trading.cache.PriceSource2.Ask ? AlertLevel.Ask : AlertLevel.Default;
+			return GetCrossPrice(exp1, exp2, level);
 		}
 		/// <summary>The rate from a currency to another for a position of that side (the six-argument form the currency exposure uses; the account and mode change nothing here).</summary>
 		public double GetCrossPrice(string exp1, string exp2, int side, global::Trading.Orders.CrossRateMode mode, com.TalnoNor.Trading.cache.Account account, CrossRateKey key)

@@ -19,6 +19,8 @@ namespace TradeHistory
 		public bool IsQuantityMode() { return IsEnabled; }
 		public bool IsAmountInLots() { return IsEnabled; }
 		public bool IsLotsMode() { return IsEnabled; }
+		/// <summary>Quantities are entered in units (not in lots).</summary>
+		public bool IsQuantityInUnits() { return !IsEnabled; }
 		public bool IsLotsVisible() { return IsEnabled; }
 		public void SetLotsVisible(bool value) { IsEnabled = value; }
 

@@ -70,6 +70,7 @@ namespace TradeHistory
 		/// <summary>The session's live cross rates, under the name the trades table reads them by.</summary>
 		public CrossRatesCache Session { get { return CrossRates; } }
 		public CrossRatesCache CrossPriceHandler { get { return CrossRates; } }
+		public CrossRatesCache MathCalculator { get { return CrossRates; } }
 		public CrossRatesCache CrossPriceCache { get { return CrossRates; } }
 
 		/// <summary>The connection's algorithm store (market consensus, heatmap, high/low lists).</summary>

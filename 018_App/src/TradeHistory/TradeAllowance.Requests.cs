@@ -10,6 +10,10 @@ namespace TradeHistory
             return CheckNewOrder(filter.Accounts, filter.Instrument, filter.OrderType, filter.ProductType);
         }
 
+        /// <summary>The same question under the name the orders menu asks it (its group-cancel rights, with a
+        /// Core2.AccountFilter, which is a filter of this kind): the new-order check of the request.</summary>
+        public static TradeAccessResult CheckFilter(AccountFilter filter) => Evaluate(filter);
+
         /// <summary>
         /// Whether the instrument's route takes the time in force for the order type (the order
         /// ticket's TIF check).

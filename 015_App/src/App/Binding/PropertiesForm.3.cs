@@ -1041,7 +1041,7 @@ namespace App.Binding
 				// as the item's value.
 				foreach (TimeZoneInfo timeZone in TimeZoneInfo.GetSystemTimeZones())
 				{
-					((ArrayList)timeZoneCombo.Items).Add(new Utils.ComboItem(Utils.FormatTimeZone(timeZone, null), timeZone));
+					((ArrayList)timeZoneCombo.Items).Add(new Utils.ComboItem(Utils.GetTimeZoneDisplayName(timeZone, null), timeZone));
 				}
 				UiHelper.SelectComboItem(timeZoneCombo, prop.GetValue());
 				timeZoneCombo.SelectedValueChanged += new EventHandler(HandleComboValueConverted);

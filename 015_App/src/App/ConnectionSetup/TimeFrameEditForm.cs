@@ -20,6 +20,7 @@ namespace App.ConnectionSetup
     using GridRow = QuickTableControls.TableRow;
     using QuickTable = QuickTableControls.QuickTable;
     using TimeFrameInfo = Charting3.TimeFrameInfo;
+    using TimeFramePropertiesPanel = Screens.TimeFramePropertiesPanel;
     public partial class TimeFrameEditForm : com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedForm
     {
         #region Fields.

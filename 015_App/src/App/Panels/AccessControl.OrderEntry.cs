@@ -34,6 +34,29 @@ namespace App.Panels
             get { return Instance; }
         }
 
+        /// <summary>
+        /// Opens a new order entry for a panel's request (the assets panel's asset sale) and links the request's account and
+        /// instrument to it, as a linked panel would; null when it may not be opened. Side, product type and quantity stay on
+        /// the request (the order entry takes none of them from outside).
+        /// </summary>
+        public static ApplicationPanelBase OpenOrderEntry(ApplicationPanelBase sender, OrderEntryRequest request)
+        {
+            ApplicationPanelBase panel = Instance?.OpenOrderEntry(false, true, false, null, sender, false);
+            if (panel == null || request == null)
+            {
+                return panel;
+            }
+            if (request.Account != null)
+            {
+                panel.AccountLinking_In(new System.Collections.Generic.List<com.TalnoNor.Trading.cache.Account> { request.Account }, sender);
+            }
+            if (request.Instrument != null && request.Instrument.InstrumentDescription != null)
+            {
+                panel.SymbolLinking_In(request.Instrument.InstrumentDescription, sender);
+            }
+            return panel;
+        }
+
         /// <summary>The same under the positions panel's name.</summary>
         public ApplicationPanelBase OpenAdvancedOrderEntry(bool flag1, bool flag2, bool flag3, Screen screen, object owner, bool flag4)
         {

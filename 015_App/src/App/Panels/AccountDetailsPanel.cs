@@ -37,6 +37,8 @@ using AccountAdditionalInfoItem = OrderTypes.ValueInfoItem;
 using AccountsGroupItem = OrderTypes.MamAccountSettings;
 using DockPanel = TalnoNor.Workspaces.Workspace;
 using StyledPanel = AdvancedControls.AdvancedPanel;
+// A column's rule is the rule's name (Accounts.ColumnRuleMap gives it, RulesSet.IsColumnAllowed reads it).
+using ColumnRule = System.String;
 
 namespace App.Panels {
     using AccountGroup = OrderTypes.AccountGroup;
@@ -1007,7 +1009,7 @@ namespace App.Panels {
             ColumnRule accessibleRule = default;
             // Volume-limit rows are left out when a column rule exists for the column and does not
             // allow it.
-            var hiddenByRules = ColumnRules.TryFindRule(AccountValueId.VolumeLimitPerInstrumentType, ref accessibleRule) && !RulesSet.IsColumnAllowed(accessibleRule);
+            var hiddenByRules = ColumnRuleMap.TryGetRule(AccountValueId.VolumeLimitPerInstrumentType, ref accessibleRule) && !RulesSet.IsColumnAllowed(accessibleRule); // the account columns' rule map
 
             if (instrumentTypes != null && instrumentTypes.Count > 0 && !hiddenByRules)
             {
@@ -1165,7 +1167,7 @@ namespace App.Panels {
                     // When the current user may not see results but the account allows the
                     // display-results function, dynamic and buying-power fields show N/A. Fixed
                     // numeric columns were already returned above, so this does not affect them.
-                    if (!Utils.IsShowResultsAllowed(AppContext.AppSession().FeatureFlags.DCache.GetUserManager().GetCurrentUser()) && AppContext.AppSession().FeatureFlags.DCache.AccountFees().IsAllowed("FUNCTION_DISPLAY_RESULTS", accInfo[0].currentAccount))
+                    if (!Utils.IsShowResultsAllowed(AppContext.AppSession().FeatureFlags.DCache.GetUserManager().GetCurrentUser()) && AppContext.AppSession().FeatureFlags.DCache.GetRules().IsAllowed("FUNCTION_DISPLAY_RESULTS", accInfo[0].currentAccount) /* the data cache's rules (AccountFees in the other rendering) */)
                     {
                         return Localizer.GetString("general.N_A");
                     }
@@ -1868,7 +1870,7 @@ namespace App.Panels {
                 FeatureToggles.FeatureFlags.Accounts.RemoveCurrentAccountChangedHandler(OnCurrentAccountChanged);
                 FeatureToggles.FeatureFlags.RemoveFeaturesChangedHandler(UpdateAvailableFeatures);
                 FeatureToggles.FeatureFlags.DCache.RemoveCashReinitializedHandler(OnCashReinitialized);
-                FeatureToggles.FeatureFlags.DCache.RemoveRiskPlanChangedHandler(OnRiskPlanChanged);
+                FeatureToggles.FeatureFlags.DCache.RemoveRiskPlanHandler(OnRiskPlanChanged); // the data cache's removal of AddRiskPlanChangedHandler
             }
 
             base.OnDisconnectFromCore();
@@ -1920,7 +1922,7 @@ namespace App.Panels {
 
                     selectAccount.RefreshTooltip();
 
-                    var primaryAccount = AppContext.AppSession().FeatureFlags.AccountSettings().PrimaryAccount;
+                    var primaryAccount = AppContext.AppSession().FeatureFlags.DCache.GetUserManager().GetCurrentUser().PrimaryAccount; // the session user's primary account
                     selectAccount.PopulateUsers(primaryAccount.AccountLogin, true);
                     AccountListBoxes.Clear();
                     AccountListBoxes.Add(selectAccount.AllSelectBox);

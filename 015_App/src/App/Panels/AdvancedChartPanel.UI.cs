@@ -25,6 +25,8 @@ using ChartHost = Charting.AdvancedChartControl;
 namespace App.Panels
 {
     using InstrumentCache = App.DataSource.InstrumentCache;
+    // The order action the quantity bar checks is the session's order type of that id.
+    using OrderParams = global::OrderTypes.OrderTypeBase;
     [ScreenName("AdvancedChartPanel")]
     internal partial class AdvancedChartPanel2 : ApplicationPanelBase, IClientConnectionManagerHolder, VisualTradingController, IPanelLinking, Products.IProductChangedTarget<ChartProduct>, ICommandHandler<ChartsExecutorTarget>, IChartQuantityHost
     {

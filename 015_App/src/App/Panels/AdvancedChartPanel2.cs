@@ -1,7 +1,8 @@
 namespace App.Panels
 {
-    // The chart's namespace (inside App.* the bare name reaches App.Charting).
+    // The chart's namespace (inside App.* the bare name reaches App.Charting), and the script kinds' (not App.Runtime).
     using Charting = global::Charting;
+    using Runtime = global::Runtime;
     [Controls2.ScreenNameAttribute("AdvancedChartPanel")]
     internal partial class AdvancedChartPanel2 : ApplicationPanelBase, Resources.ISymbolPanel, Resources.VisualTradingController, IPanelLinking, Commanding.ICommandTarget<Charting.ChartCommandType>, App.Shared.ICommandHandler<com.TalnoNor.Trading.controls.ChartsExecutorTarget>, IChartQuantityHost
     {

@@ -37,7 +37,7 @@ namespace App.Panels
 		/// Identifies orders started from this panel as coming from the option trader when they
 		/// reach the visual trading path.
 		/// </summary>
-		public PlacedFrom VisualPlacedFrom => PlacedFrom.OptionTrader;
+		public PlacedFrom VisualPlacedFrom => PlacedFrom.OPTION_MASTER; // the option trader is the option master panel
 
 		public override bool ShowToolBar
 		{

@@ -39,6 +39,13 @@ namespace App.Panels
             return store.FindByFileName(fileName, type) ?? store.FindByKey(fileName, type);
         }
 
+        /// <summary>The module of a running script (its module name is the project's file name without extension), or null.</summary>
+        public App.Scripting.ScriptModuleInfo FindModule(string moduleName, ProjectType type)
+        {
+            ProjectEntry entry = FindProject(moduleName, type);
+            return entry != null ? new App.Scripting.ScriptModuleInfo(entry) : null;
+        }
+
         /// <summary>The file names (without extension) of the projects of a kind.</summary>
         public string[] GetProjectFiles(ProjectType type)
         {

@@ -48,7 +48,7 @@ namespace App.Portfolio
             remove => portfolioReturnsChart.ChartStateChanged -= value;
         }
 
-        public PlacedFrom VisualPlacedFrom => PlacedFrom.TABLE_PORTFOLIOS_MANAGEMENT;
+        public PlacedFrom VisualPlacedFrom => PlacedFrom.PORTFOLIO_MANAGER; // orders from the portfolio management panels
 
         public bool IsAutoScaled
         {

@@ -34,6 +34,12 @@ namespace com.TalnoNor.Trading.cache
         /// <summary>True when no type has a limit.</summary>
         public bool IsEmpty => limits.Count == 0;
 
+        /// <summary>The instrument types the limits are set for.</summary>
+        public List<InstrumentTypeEnum> GetAllVolumeLimitsInstrumentTypes() => new List<InstrumentTypeEnum>(limits.Keys);
+
+        /// <summary>The account details row's localization key of a type's limit.</summary>
+        public static string GetLimitKey(InstrumentTypeEnum type) => "panel.accounts.VolumeLimit." + type;
+
         /// <summary>The limit of the type, 0 when it has none.</summary>
         public double GetLimit(InstrumentTypeEnum type)
         {

@@ -7,7 +7,7 @@ namespace com.TalnoNor.Trading.cache
     /// Represent RiskPlanItem
     /// </summary>
     [Serializable]
-    public class RiskPlanItem
+    public partial class RiskPlanItem
     {
         /// <summary>
         /// ProductType for RiskPlanItem

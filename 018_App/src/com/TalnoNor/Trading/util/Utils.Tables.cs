@@ -161,6 +161,12 @@ namespace com.TalnoNor.Trading.util
         /// <summary>A time as the tables show it: the time itself, DateTime.MinValue for none.</summary>
         public static DateTime? Normalize(DateTime? time) => time ?? DateTime.MinValue;
 
+        /// <summary>Two quantities added (the time and sales panel folds a print into its top row).</summary>
+        public static double __n5b42e1e8670a5e73e543a42c(double size, double quantity)
+        {
+            return size + quantity;
+        }
+
         /// <summary>An amount with two decimals; empty for none.</summary>
         public static string getAmountValue(double? amount)
         {

@@ -1,0 +1,17 @@
+namespace Positions
+{
+	/// <summary>
+	/// The orders grid's column snap, which the panel runs on every selection change: the grid is laid out and
+	/// redrawn at its columns' current widths (what else the snap would adjust is told nowhere).
+	/// </summary>
+	public partial class OrdersPanel
+	{
+		private void SnapToColumns()
+		{
+			if (orderGrid == null)
+				return;
+			orderGrid.PerformLayout();
+			orderGrid.Invalidate();
+		}
+	}
+}

@@ -1,0 +1,71 @@
+using System;
+
+namespace Screens
+{
+    /// <summary>
+    /// The names the time-frame edit form (App.ConnectionSetup.TimeFrameEditForm) calls the panel by,
+    /// each the panel's member of that use.
+    /// </summary>
+    partial class TimeFramePropertiesPanel
+    {
+        /// <summary>The settings became valid or invalid (= ValidStateChanged).</summary>
+        public event Action<bool> arxp
+        {
+            add { ValidStateChanged += value; }
+            remove { ValidStateChanged -= value; }
+        }
+
+        /// <summary>The panel wants this height (= RecalculatePanelHeight).</summary>
+        public event Action<int> arxq
+        {
+            add { RecalculatePanelHeight += value; }
+            remove { RecalculatePanelHeight -= value; }
+        }
+
+        /// <summary>
+        /// The time frame the controls show (= Series). A time frame that is not a Parties.TimeFrame
+        /// is rebuilt as one from its period, history type, chart mode, spread plan and session flag.
+        /// </summary>
+        public Charting3.TimeFrameInfo arxn
+        {
+            get { return Series; }
+            set
+            {
+                Series = value == null || value is Parties.TimeFrame
+                    ? (Parties.TimeFrame)value
+                    : new Parties.TimeFrame(value.Period, value.HistoryType, value.Mode, value.Plan, value.OnlyMainSession);
+            }
+        }
+
+        /// <summary>The instrument whose periods the panel offers (= LoadInstrumentPeriods).</summary>
+        public void uuf(Instrument instrument)
+        {
+            LoadInstrumentPeriods(instrument);
+        }
+
+        /// <summary>A market list is open: the one-instrument kinds are not offered (= SetMultiInstrumentMode).</summary>
+        public void uuh(bool isMarketList)
+        {
+            SetMultiInstrumentMode(isMarketList);
+        }
+
+        /// <summary>The saved time frame can be shown here (= IsTimeFrameVisible).</summary>
+        public bool uuj(Charting3.TimeFrameInfo info)
+        {
+            return IsTimeFrameVisible(info as Parties.TimeFrame
+                ?? new Parties.TimeFrame(info.Period, info.HistoryType, info.Mode, info.Plan, info.OnlyMainSession));
+        }
+
+        /// <summary>= LocalizeControls.</summary>
+        public void uuv()
+        {
+            LocalizeControls();
+        }
+
+        /// <summary>= ApplyTheme.</summary>
+        public void uux()
+        {
+            ApplyTheme();
+        }
+    }
+}
