@@ -4,7 +4,6 @@ using BookView = Parties.AggregationMethod;
 using OrderSide = App.Alerts.OffsetType;
 using ITradeItem = OrderTypes.PositionBase;
 
-using AccountFilter = TradeHistory.AccountFilter;
 using MarketDepth2 = Charting3.SpreadBook;
 namespace Positions
 {
@@ -19,6 +18,8 @@ namespace Positions
         using Bindings2;
         using Common;
         using Core2;
+        // Inside the block, after Core2 (whose AccountFilter would hide an alias at the file's top).
+        using AccountFilter = TradeHistory.AccountFilter;
         using Instruments2;
         using MarketDepth;
         using OrderEntry;

@@ -1,4 +1,3 @@
-using AccountFilter = Trading.Orders2.OrderFilter;
 using AccountCheckResult = TradeHistory.TradeAccessResultSet;
 using ApplicationHost = Charting.UserSession;
 namespace Positions
@@ -14,6 +13,8 @@ namespace Positions
     using OrderEntry2;
     using DateSelector;
     using Core2;
+    // Inside the block, after Core2 (whose AccountFilter would hide an alias at the file's top).
+    using AccountFilter = Trading.Orders2.OrderFilter;
     using FeatureToggles = global::FeatureToggles;
     using Instruments2;
     using Messages;

@@ -455,7 +455,7 @@ namespace QuickTableControls
                     UpdateColumnCells(scrollDirection, true);
                 }
                 List<TableRow> list = new List<TableRow>(rows.ToArray());
-                list.Sort(new RowComparer(this));
+                list.Sort(ItemSorter ?? new RowComparer(this)); // a table's own row order (ItemSorter) replaces the column comparer
                 List<TableRow> list2 = new List<TableRow>();
                 Dictionary<string, GroupRow> dictionary = new Dictionary<string, GroupRow>();
                 string text = null;
@@ -598,7 +598,7 @@ namespace QuickTableControls
                     // The list is copied and sorted, then replaces rows as a whole, so code that
                     // reads the old list never sees a list being sorted in place.
                     List<TableRow> list = new List<TableRow>(rows.ToArray());
-                    list.Sort(new RowComparer(this));
+                    list.Sort(ItemSorter ?? new RowComparer(this)); // a table's own row order (ItemSorter) replaces the column comparer
                     GroupRows(list);
                     rows = list;
                 }

@@ -158,5 +158,13 @@ namespace QuickTableControls
         /// <summary>The user may delete rows of the table (the option analyzer's line list sets it); held like
         /// AllowInsertedRows - the owner removes rows through RemoveRow.</summary>
         public bool AllowDeletedRows { get; set; }
+
+        /// <summary>The table's own row order (null: the sort column's comparer, RowComparer); DefaultItemSorter keeps the
+        /// rows by their item ids.</summary>
+        public System.Collections.Generic.IComparer<TableRow> ItemSorter { get; set; }
+
+        /// <summary>The table takes formula columns the user adds (the settings screen offers "Add custom" only then);
+        /// false unless a table sets it - held, the table adds no such column itself.</summary>
+        public bool AllowCustomColumns { get; set; }
     }
 }

@@ -1,5 +1,4 @@
 using Pricing;
-using AccountFilter = TradeHistory.AccountFilter;
 using VisualTradingAction = ChartStyles.VisualTradingAction;
 using CellState = Scalper.ToolState;
 namespace Scalper
@@ -11,6 +10,8 @@ namespace Scalper
     using com.TalnoNor.Trading.util;
     using Instruments2;
     using Core2;
+    // Inside the block, after Core2 (whose AccountFilter would hide an alias at the file's top).
+    using AccountFilter = TradeHistory.AccountFilter;
     using Calculations;
     using Charting;
     using Execution;

@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using Core2;
 using ITableItem2;
 using QuickTableControls;
+using InteractiveColumn = QuickTableControls.RowActionButton;
 
 namespace Screens
 {

@@ -218,7 +218,7 @@ namespace App.ConnectionSetup
             for (var i = 0; i < this.favoritesTable.arqf.Count; i++)
             {
                 var item = this.favoritesTable.arqf[i].sbh as TimeFrameRow;
-                if (item != null && TimeFrameInfo.__n075c1b4e67c2bdcc0f7a3b79(item.atvk, timeFrameInfoItem))
+                if (item != null && TimeFrameInfo.AreEqual(item.atvk, timeFrameInfoItem))
                 {
                     addNew = false;
                     break;

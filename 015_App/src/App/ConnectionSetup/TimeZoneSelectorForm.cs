@@ -78,7 +78,7 @@ namespace App.ConnectionSetup {
             timeZoneGrid.AllowMultiSelect = false;
             timeZoneGrid.FullRowSelect = true;
             timeZoneGrid.AutoSizeColumns = true;
-            timeZoneGrid.ItemSorter = new GridSorting.DefaultItemSorter();
+            timeZoneGrid.ItemSorter = new QuickTableControls.DefaultItemSorter();
             timeZoneGrid.ShowRowNumbers = false;
             timeZoneGrid.CheckOnClick = true;
             timeZoneGrid.RowCheckChanged += TimeZoneGrid_RowCheckChanged;

@@ -12,6 +12,9 @@ namespace App.Trees
         Dont = None,
         Always = All,
         OnlyTrueValues = CollapsedOnly,
-        OnlyFalseValues = ExpandedOnly
+        OnlyFalseValues = ExpandedOnly,
+
+        // The script lookup's name: the tree keeps its nodes' expanded state (= All).
+        Remember = All
     }
 }

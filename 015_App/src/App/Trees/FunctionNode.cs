@@ -8,7 +8,7 @@ namespace App.Trees
     /// info-bar settings): its text and images, its children, its check box and the object it stands for. The tree
     /// lays it out and keeps where it drew its parts (Bounds, TextBounds ...).
     /// </summary>
-    public class FunctionNode
+    public partial class FunctionNode
     {
         private string key;
 

@@ -16,6 +16,13 @@ namespace App.Trees
 
         public Action<object> Click { get; set; }
 
+        /// <summary>The click action under the script lookup's name (= Click).</summary>
+        public Action<object> ClickHandler
+        {
+            get { return Click; }
+            set { Click = value; }
+        }
+
         /// <summary>The image and the hover image under the names the info bar settings tree sets them by.</summary>
         public Image Normal
         {

@@ -230,5 +230,20 @@ namespace App.Runtime {
         public SolidBrush GetFooterBrush() { return WindowConfirmAreaBackgroundBrush; }
         public Pen GetFooterTopPen() { return WindowSeparatorConfirmTopPen; }
         public Pen GetFooterShadowPen() { return WindowSeparatorConfirmBottomPen; }
+
+        /// <summary>
+        /// The onboarding window's colours under the palette names it reads (WPF brushes, set by ApplyMediaBrushes):
+        /// the window copies DefaultTextForeground / Stone1 / OnyxPurple / PurpleViolet / Opal into its button text,
+        /// back, button hover, close-button hover and start-button hover brushes, so they are those slots; its page
+        /// texts are drawn in Onyx (plain text, and the underline) and Opal1 (underlined items, the last page's
+        /// line): the onboarding text and header colours.
+        /// </summary>
+        public System.Windows.Media.Brush DefaultTextForeground() { return OnBoardingButtonTextDefaultBrush; }
+        public System.Windows.Media.Brush Stone1() { return OnBoardingBackDefaultBrush; }
+        public System.Windows.Media.Brush OnyxPurple() { return OnBoardingButtonBackHoverBrush; }
+        public System.Windows.Media.Brush PurpleViolet() { return OnBoardingCloseButtonBackHoverBrush; }
+        public System.Windows.Media.Brush Opal() { return OnBoardingStartButtonHoverBrush; }
+        public System.Windows.Media.Brush Onyx() { return OnBoardingTextBrush; }
+        public System.Windows.Media.Brush Opal1() { return OnBoardingHeaderBrush; }
     }
 }

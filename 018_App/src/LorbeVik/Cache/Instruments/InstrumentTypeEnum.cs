@@ -51,6 +51,9 @@ namespace LorbeVik.Cache.Instruments
         TRADABLEINSTRUMENT = -26,
         // The modify panel's deals: a local key.
         DEAL = -27,
+        // The time-frame editor's market lists (an instrument standing for a list of instruments: only the kinds valid for
+        // many instruments are offered): a local key.
+        MARKET_LIST = -28,
         UNKNOWN = -1,
         GENERAL = 0,
         FOREX = 1,

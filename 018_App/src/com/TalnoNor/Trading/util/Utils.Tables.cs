@@ -45,6 +45,9 @@ namespace com.TalnoNor.Trading.util
         /// <summary>The accounts that may trade (their trading is allowed), as the watchlist picks a default account.</summary>
         public static Func<Account, bool> TradingAccountFilter => account => account != null && TradeAllowance.IsAccountTradingAllowed(account);
 
+        /// <summary>The logged-in user's login (the assets panel's user picker preselects by it); null before login.</summary>
+        public static string CurrentUserName => Charting.UserSession.Current?.DCache?.GetCurrentUser()?.Login;
+
         public static bool IsShowCrossIdColumnInProtfolio = false;
 
         public static bool includeAssetCurrency = false;
