@@ -210,5 +210,19 @@ namespace Screens
         private AdvancedPanel noneValueChangedPanel;
         private AdvancedButton btn_moreSetting;
         private readonly NumericInput marketProfileValue_numericInt = new NumericInput();
+        // Cluster groups filter the cluster's trades only while the groups block is offered.
+        private bool filterClusterTypes => clusterGroupsVisible;
+
+        // The Series code's renko colour and display options. The designer's renko page has no row for
+        // them: they are inputs of their own, not placed, that keep a loaded renko's values (the setter
+        // writes them, the getter reads them back) so an edited renko time frame keeps its colours.
+        private readonly NumericInput renko_upColor = new NumericInput();
+        private readonly NumericInput renko_downColor = new NumericInput();
+        private readonly NumericInput renko_noChangesColor = new NumericInput();
+        private readonly AdvancedLabel renko_downColor_Label = new AdvancedLabel();
+        private readonly AdvancedLabel renko_noChangesColor_Label = new AdvancedLabel();
+        private readonly AdvancedCheckBox renkoNew_HideNoChange = new AdvancedCheckBox();
+        private readonly AdvancedCheckBox renkoNew_ShowPercent = new AdvancedCheckBox();
+        private readonly AdvancedCheckBox renkoNew_showOnly50Percent = new AdvancedCheckBox();
     }
 }

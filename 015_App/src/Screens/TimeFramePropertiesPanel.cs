@@ -111,9 +111,9 @@ namespace Screens
             marketProfileBarCountInput.ValueChanged += RaiseValidStateChanged;
             marketProfileCountInput.ValueChanged += RaiseValidStateChanged;
             // These selections need the combos filled, so FillVolumeModeItems must run first.
-            Bindings2.ComboBoxHelper.SetSelectedValue(pairFirstModeCombo, com.TalnoNor.Trading.cash.VolumeMode.Normal);
-            Bindings2.ComboBoxHelper.SetSelectedValue(pairSecondModeCombo, com.TalnoNor.Trading.cash.VolumeMode.Normal);
-            Bindings2.ComboBoxHelper.SetSelectedValue(volumeModeCombo, com.TalnoNor.Trading.cash.VolumeMode.Normal);
+            Bindings2.ComboBoxHelper.SetSelectedValue(pairFirstModeCombo, com.TalnoNor.Trading.cash.VolumeMode.TotalVolume);
+            Bindings2.ComboBoxHelper.SetSelectedValue(pairSecondModeCombo, com.TalnoNor.Trading.cash.VolumeMode.TotalVolume);
+            Bindings2.ComboBoxHelper.SetSelectedValue(volumeModeCombo, com.TalnoNor.Trading.cash.VolumeMode.TotalVolume);
             Bindings2.ComboBoxHelper.SetSelectedValue(marketProfilePeriodCombo, com.TalnoNor.Trading.cash.TimePeriods.C15MIN);
             Bindings2.ComboBoxHelper.SetSelectedValue(marketProfileBarPeriodCombo, com.TalnoNor.Trading.cash.TimePeriods.C15MIN);
             // Applied last so the defaults override the C15MIN selections made just above for the
@@ -143,14 +143,14 @@ namespace Screens
         private void FillVolumeModeItems()
         {
             List<com.TalnoNor.Trading.util.Utils.ComboItem> list = new List<com.TalnoNor.Trading.util.Utils.ComboItem>();
-            list.Add(new com.TalnoNor.Trading.util.Utils.ComboItem(Resources.Localizer.GetString("property.VolumeMode.ClusterVolume"), com.TalnoNor.Trading.cash.VolumeMode.Normal));
-            list.Add(new com.TalnoNor.Trading.util.Utils.ComboItem(Resources.Localizer.GetString("property.VolumeMode.BuyVolume"), com.TalnoNor.Trading.cash.VolumeMode.AVBuy));
-            list.Add(new com.TalnoNor.Trading.util.Utils.ComboItem(Resources.Localizer.GetString("property.VolumeMode.SellVolume"), com.TalnoNor.Trading.cash.VolumeMode.AVSell));
+            list.Add(new com.TalnoNor.Trading.util.Utils.ComboItem(Resources.Localizer.GetString("property.VolumeMode.ClusterVolume"), com.TalnoNor.Trading.cash.VolumeMode.TotalVolume));
+            list.Add(new com.TalnoNor.Trading.util.Utils.ComboItem(Resources.Localizer.GetString("property.VolumeMode.BuyVolume"), com.TalnoNor.Trading.cash.VolumeMode.BuyVolume));
+            list.Add(new com.TalnoNor.Trading.util.Utils.ComboItem(Resources.Localizer.GetString("property.VolumeMode.SellVolume"), com.TalnoNor.Trading.cash.VolumeMode.SellVolume));
             list.Add(new com.TalnoNor.Trading.util.Utils.ComboItem(Resources.Localizer.GetString("property.VolumeMode.Delta"), com.TalnoNor.Trading.cash.VolumeMode.Delta));
-            list.Add(new com.TalnoNor.Trading.util.Utils.ComboItem(Resources.Localizer.GetString("property.VolumeMode.VolumePercents"), com.TalnoNor.Trading.cash.VolumeMode.VolumePercents));
-            list.Add(new com.TalnoNor.Trading.util.Utils.ComboItem(Resources.Localizer.GetString("property.VolumeMode.DeltaPercents"), com.TalnoNor.Trading.cash.VolumeMode.DeltaPercents));
+            list.Add(new com.TalnoNor.Trading.util.Utils.ComboItem(Resources.Localizer.GetString("property.VolumeMode.VolumePercents"), com.TalnoNor.Trading.cash.VolumeMode.LevelVolumePercent));
+            list.Add(new com.TalnoNor.Trading.util.Utils.ComboItem(Resources.Localizer.GetString("property.VolumeMode.DeltaPercents"), com.TalnoNor.Trading.cash.VolumeMode.DeltaPercent));
             list.Add(new com.TalnoNor.Trading.util.Utils.ComboItem(Resources.Localizer.GetString("property.VolumeMode.MaxTickVolume"), com.TalnoNor.Trading.cash.VolumeMode.MaxTickVolume));
-            list.Add(new com.TalnoNor.Trading.util.Utils.ComboItem(Resources.Localizer.GetString("property.VolumeMode.DeltaDivVolume"), com.TalnoNor.Trading.cash.VolumeMode.DeltaDivVolume));
+            list.Add(new com.TalnoNor.Trading.util.Utils.ComboItem(Resources.Localizer.GetString("property.VolumeMode.DeltaDivVolume"), com.TalnoNor.Trading.cash.VolumeMode.DeltaRatio));
             list.Add(new com.TalnoNor.Trading.util.Utils.ComboItem(Resources.Localizer.GetString("property.VolumeMode.Trades"), com.TalnoNor.Trading.cash.VolumeMode.Trades));
             pairFirstModeCombo.Items.AddRange(list);
             pairSecondModeCombo.Items.AddRange(list);

@@ -227,6 +227,8 @@ namespace Charting
 		public global::Session.SessionSettings getSessionSettings() { return this.GetSettings(); }
 		public global::Session.SessionSettings __ne4c9b87fb64783130bfcac02() { return this.GetSettings(); }
 		public global::Session.SessionSettings __nd5c86dd62025526d7412c49e() { return this.GetSettings(); }
+		// The session settings under the hashed name the time-frame editor's rows, the level-2 rows and the strategy runner read.
+		public global::Session.SessionSettings __n8bcef8ae2f3158f43c5dc967() { return this.GetSettings(); }
 		public global::Session.SessionSettings CurrentSessionSettings { get { return this.GetSettings(); } }
 		public global::Session.SessionSettings ListService { get { return this.GetSettings(); } }
 		public global::Session.SessionSettings TimeSettings { get { return this.GetSettings(); } }

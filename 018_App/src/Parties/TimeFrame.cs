@@ -53,5 +53,12 @@ namespace Parties
 		{
 			return TimeFrameInfo.GetPeriodMinutes(period, count);
 		}
+
+		/// <summary>The length in minutes of a number of time units (the market-profile settings compare their two periods by
+		/// it; the caller takes seconds and the absolute value itself): GetPeriodMinutes.</summary>
+		public static int GetMinutesForValueType(TimePeriods period, int count)
+		{
+			return TimeFrameInfo.GetPeriodMinutes(period, count);
+		}
 	}
 }

@@ -6,7 +6,7 @@ namespace App.MutualClosing;
 /// The login screen's names for the codes of the messages a connection receives while it logs in
 /// (Message.CODE_*): the screen tells the user which part of the data is loading.
 /// </summary>
-internal static class OffsetMode
+public static partial class OffsetMode
 {
 	public enum MessageCode
 	{

@@ -1039,7 +1039,7 @@ namespace App.Panels {
 
                         var productType = riskPlanItem.Key;
                         var headerPrefix = AppContext.AppSession().FeatureFlags.DCache.GetInstrumentGroupCache().GetRow(instrumentGroupRiskPlanItem.GetInstrumentGroupId())?.Name;
-                        var headerPostfix = productType != ProductType.UnknownProductType ? Localizer.GetString("ProductType." + productType.ToString()) : null;
+                        var headerPostfix = productType != UnknownProductType ? Localizer.GetString("ProductType." + productType.ToString()) : null;
 
                         items.Add(new VerticalPanelDataProviderItem
                         {
@@ -1167,7 +1167,7 @@ namespace App.Panels {
                     // When the current user may not see results but the account allows the
                     // display-results function, dynamic and buying-power fields show N/A. Fixed
                     // numeric columns were already returned above, so this does not affect them.
-                    if (!Utils.IsShowResultsAllowed(AppContext.AppSession().FeatureFlags.DCache.GetUserManager().GetCurrentUser()) && AppContext.AppSession().FeatureFlags.DCache.GetRules().IsAllowed("FUNCTION_DISPLAY_RESULTS", accInfo[0].currentAccount) /* the data cache's rules (AccountFees in the other rendering) */)
+                    if (!Utils.IsPrivilegedUser(AppContext.AppSession().FeatureFlags.DCache.GetUserManager().GetCurrentUser()) && AppContext.AppSession().FeatureFlags.DCache.GetRules().IsAllowed("FUNCTION_DISPLAY_RESULTS", accInfo[0].currentAccount) /* the data cache's rules (AccountFees in the other rendering) */)
                     {
                         return Localizer.GetString("general.N_A");
                     }
@@ -1318,7 +1318,7 @@ namespace App.Panels {
             int routeId = 0;
             bool isSuperGroup = false;
             int instrumentGroupId = 0;
-            ProductType productType = ProductType.UnknownProductType;
+            ProductType productType = UnknownProductType;
 
             // The four trailing fields are read from the end of the split. A key with fewer than
             // five parts, or with any trailing field that fails to parse, comes back unchanged

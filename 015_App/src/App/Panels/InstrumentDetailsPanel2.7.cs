@@ -164,10 +164,10 @@ namespace App.Panels
             InstrumentDetailsPanel2.CollectForbiddenKeys(currentInstrument, account, forbidden);
 
             // The && binds tighter than ||, so the mode-change row is hidden when mode changes are
-            // globally off, or when the only available product type is Default.
+            // globally off, or when the only available product type is the default (General).
             if (!Utils.AllowChangeMarginModes 
                 || RiskPlan.GetAvailableProductTypes(account, currentInstrument).Count == 1 
-                && RiskPlan.GetAvailableProductTypes(account, currentInstrument)[0] == ProductType.Default)
+                && RiskPlan.GetAvailableProductTypes(account, currentInstrument)[0] == ProductType.General)
             {
                 forbidden.Add(InstrumentDetailsPanel2.ChangeMarginModesKey);
             }

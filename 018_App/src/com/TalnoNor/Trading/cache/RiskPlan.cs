@@ -673,6 +673,15 @@ namespace com.TalnoNor.Trading.cache
 				productType);
 		}
 
+		/// <summary>The same setting in the given account's plan (the instrument details' account view); null kept as above.</summary>
+		public static bool? AllowOvernightTradingNullable(Account account, IInstrument instrument, ProductType productType)
+		{
+			return account?.RiskPlan?.RiskPlanCache.GetRiskFeature<bool?>(
+				instrument,
+				ColumnKind.ALLOW_OVERNIGHT_TRADING,
+				productType);
+		}
+
 		public static bool? AllowWithdrawUnrealizedProfitNullable(Account account, IInstrument instrument, ProductType productType)
 		{
 			return account?.RiskPlan?.RiskPlanCache.GetRiskFeature<bool?>(

@@ -48,6 +48,13 @@ namespace com.TalnoNor.Trading.util
         /// <summary>The logged-in user's login (the assets panel's user picker preselects by it); null before login.</summary>
         public static string CurrentUserName => Charting.UserSession.Current?.DCache?.GetCurrentUser()?.Login;
 
+        /// <summary>No reduced ("lite") edition here: the time-frame panel offers all its kinds.</summary>
+        public static bool IsLiteVersion => false;
+
+        /// <summary>Tick history is loaded by this application (TickHistoryLoader); the time-frame panel asks it beside the
+        /// connection's own capability (GetCapabilities().Supports(0)), which decides per server.</summary>
+        public static bool IsTickHistoryEnabled() => true;
+
         public static bool IsShowCrossIdColumnInProtfolio = false;
 
         public static bool includeAssetCurrency = false;
