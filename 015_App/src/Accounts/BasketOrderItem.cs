@@ -14,6 +14,8 @@ using ICSharpCode.NRefactory;
 using com.TalnoNor.Trading.util;
 using LorbeVik.Cache.Instruments;
 using OrderValidator = App.Localization.OrderEntryValidator;
+using OrderEntry;
+using CommentedOrder = OrderTypes.CommentedOrder;
 
 namespace Accounts
 {

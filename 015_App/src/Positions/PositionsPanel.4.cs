@@ -23,6 +23,8 @@ using CloseRequest = Connections.OrderResult;
 using ActiveTradeManager = Charting.ActiveTradeManager;
 using Condition2 = OrderTypes.Condition;
 using TotalsCalculator = com.TalnoNor.Trading.cache.TotalsCalculator;
+using ClosePositionMessage = App.Messages.OrderDetailsMessage;
+using PositionMessageCache = TradeHistory.PositionOrderCache;
 namespace Positions
 {
     [Controls2.ScreenName("PositionsPanel")]

@@ -45,6 +45,87 @@ namespace Screens
 
         private static AdvancedControls.RefreshHandler layoutRefreshHandler;
 
+        extension(Charting.UserSession session)
+        {
+            /// <summary>
+            /// Where the session's event notices go (the main window's order toasts); a second call replaces the handler
+            /// set before. Nothing in the session raises a notice yet, so the handler is only kept.
+            /// </summary>
+            public void SetEventNoticeHandler(System.Action<OrderNotice.NoticeParameters> handler)
+            {
+                eventNoticeHandler = handler;
+            }
+
+            /// <summary>Where the session's product errors go (the main window's error toast, its text); kept as the notices' handler.</summary>
+            public void SetProductsErrorHandler(System.Action<string> handler)
+            {
+                productsErrorHandler = handler;
+            }
+
+            /// <summary>Where the session's message boxes go (caption, message: the main window shows them); kept as the notices' handler.</summary>
+            public void SetMessageBoxHandler(System.Action<string, string> handler)
+            {
+                messageBoxHandler = handler;
+            }
+        }
+
+        extension(Charting.UserSession session)
+        {
+            /// <summary>
+            /// The session's script modules as the main window follows them (the compiled modules it records): the
+            /// script manager over the session's module store, as the script lookup reaches it; null without a store.
+            /// </summary>
+            public App.Panels.ScriptManager GetModuleLoader()
+            {
+                return App.Panels.ScriptManager.For(session.Manager?.ModuleStore);
+            }
+        }
+
+        extension(App.Panels.ScriptManager modules)
+        {
+            /// <summary>A module was loaded: the store tells it as a changed script (its IndicatorChanged).</summary>
+            public void AddModuleLoadedHandler(App.Panels.ScriptChangedHandler handler)
+            {
+                modules?.AddScriptChangedListener(handler);
+            }
+
+            /// <summary>
+            /// A module was reloaded (its file changed): the store tells it with the same IndicatorChanged, so a handler
+            /// given for both loads and reloads is registered once.
+            /// </summary>
+            public void AddModuleReloadedHandler(App.Panels.ScriptChangedHandler handler)
+            {
+                modules?.AddScriptChangedListener(handler);
+            }
+        }
+
+        private static System.Action<OrderNotice.NoticeParameters> eventNoticeHandler;
+
+        private static System.Action<string> productsErrorHandler;
+
+        private static System.Action<string, string> messageBoxHandler;
+
+        extension(Resources.OrderTooltip tooltip)
+        {
+            /// <summary>The notice an order toast was made from (kept with the toast).</summary>
+            public OrderNotice.NoticeParameters Parameters
+            {
+                get
+                {
+                    OrderNotice.NoticeParameters parameters;
+                    return noticeOfTooltip.TryGetValue(tooltip, out parameters) ? parameters : null;
+                }
+                set
+                {
+                    noticeOfTooltip.Remove(tooltip);
+                    noticeOfTooltip.Add(tooltip, value);
+                }
+            }
+        }
+
+        private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Resources.OrderTooltip, OrderNotice.NoticeParameters> noticeOfTooltip =
+            new System.Runtime.CompilerServices.ConditionalWeakTable<Resources.OrderTooltip, OrderNotice.NoticeParameters>();
+
         extension(TradeHistory.DataCache2 cache)
         {
             /// <summary>The connection's notification messages (their unread count and list): its NotificationCounter.</summary>

@@ -1298,7 +1298,7 @@ namespace App.Panels
                         if (_useCheckBoxes)
                             scriptNode.ShowCheckBox = true;
                         scriptNode.Value = new ScriptTreeItem(script, script.ClassName);
-                        string[] scriptDetails = GetScriptDetails(script.Document, script.IsSystem);
+                        string[] scriptDetails = GetScriptDetails(script.Description, script.IsSystem);
                         ScriptTreeItem scriptItem = (ScriptTreeItem)scriptNode.Value;
 
                         // When the description is hidden, Description becomes an empty string

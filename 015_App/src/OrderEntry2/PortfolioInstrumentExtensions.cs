@@ -1,0 +1,19 @@
+namespace OrderEntry2
+{
+	/// <summary>
+	/// The portfolio list's names for a portfolio's destination panel (the panel family it is listed in): the
+	/// portfolio's DestinationPanelValueProperty.
+	/// </summary>
+	internal static class PortfolioInstrumentExtensions
+	{
+		public static com.TalnoNor.Trading.cache.DestinationPanel GetDestinationPanel(this global::Trading.Orders.PortfolioInstrument portfolio)
+		{
+			return portfolio.DestinationPanelValueProperty;
+		}
+
+		public static void SetDestinationPanel(this global::Trading.Orders.PortfolioInstrument portfolio, com.TalnoNor.Trading.cache.DestinationPanel panel)
+		{
+			portfolio.DestinationPanelValueProperty = panel;
+		}
+	}
+}

@@ -1,0 +1,11 @@
+namespace Trading.Core
+{
+	public partial class AppContext
+	{
+		/// <summary>The instrument selected in the session (null while none is selected).</summary>
+		public global::Trading.Orders.IInstrument SelectedInstrument { get; set; }
+
+		/// <summary>The session's selected instrument; null while none is selected.</summary>
+		public global::Trading.Orders.IInstrument GetSelectedInstrument() => SelectedInstrument;
+	}
+}

@@ -1,0 +1,21 @@
+using System.Collections.Generic;
+using com.TalnoNor.Trading.commons.messages;
+
+namespace VendorMessaging
+{
+	/// <summary>
+	/// App.Messages.InformationMessage under the name the inactivity monitor uses; SetContents
+	/// replaces its contents.
+	/// </summary>
+	public class InformationMessage : App.Messages.InformationMessage
+	{
+		public InformationMessage(App.Messages.ContentRequestKind kind) : base(kind)
+		{
+		}
+
+		public void SetContents(List<InformationMessageContent> contents)
+		{
+			Contents = contents;
+		}
+	}
+}
