@@ -2,7 +2,7 @@ namespace AccountLookup
 {
     /// <summary>
     /// The commands of the environment menu and the sidebar: the general settings, the login, the
-    /// help, the status bar.
+    /// help, the status bar, the trading lock.
     /// </summary>
     public partial class ActionRegistry
     {
@@ -21,6 +21,8 @@ namespace AccountLookup
             });
             Register("ENVIROMENT_LOGIN", (object parameter) => Screens.MainFormBase.TryLogin(true));
             Register("ENVIROMENT_HELP", (object parameter) => ControlLayout.UiHelper.OpenHelpTopic(mainForm, parameter as string));
+            // The status bar's trading lock when the user may not act from the interface: it only locks.
+            Register("ENVIROMENT_LOCKTRADING", (object parameter) => com.TalnoNor.Trading.util.Utils.IsOverrideActive = true);
             Register("ENVIROMENT_SHOW_STATUSBAR", (object parameter) =>
             {
                 Screens.MainForm main = mainForm as Screens.MainForm;

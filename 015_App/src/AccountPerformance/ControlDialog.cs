@@ -4,6 +4,7 @@ using System.Drawing.Design;
 using System.Windows.Forms;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using TradePanel = App.Panels.ApplicationPanelBase;
 
 namespace AccountPerformance
 {
@@ -19,10 +20,10 @@ namespace AccountPerformance
 			this.Size = new Size(zrb.ytw, zrb.ytx);
 			this.StartPosition = FormStartPosition.CenterScreen;
 
-			// Moves the panel's first AdvancedListView into the dialog; adding a control to a new
-			// parent removes it from the old one.
+			// Moves the panel's first content panel (the scrollable host of its controls) into the
+			// dialog; adding a control to a new parent removes it from the old one.
 			foreach (Control c in zrb.Controls)
-				if (c is Forms2.AdvancedListView)
+				if (c is AdvancedControls.AdvancedScrollablePanel)
 				{
 					this.Controls.Add(c);
 					break;
@@ -30,7 +31,7 @@ namespace AccountPerformance
 			bar.zap = this;
 			// This subscription is removed in Dispose, so each dialog must be disposed to release
 			// the handler.
-			App.ConnectionSetup.MainForm.arvp.arwc += zrb.UpdateTotal;
+			Screens.MainForm.Instance.GuiTick6 += zrb.UpdateTotal;
 		}
 
 		public DialogResult ShowAndClose(IWin32Window owner = null)
@@ -51,7 +52,7 @@ namespace AccountPerformance
 
 		void IDisposable.Dispose()
 		{
-			App.ConnectionSetup.MainForm.arvp.arwc -= zrb.UpdateTotal;
+			Screens.MainForm.Instance.GuiTick6 -= zrb.UpdateTotal;
 		}
 	}
 }

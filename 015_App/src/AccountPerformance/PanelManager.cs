@@ -74,6 +74,18 @@ using PortfolioAccountsPanel = PortfolioPanels.PortfolioAccountsPanel;
 using MarketConsensusPanel = AccountDetails.MarketConsensusPanel;
 using UsersPanel = Positions.AssetBalancesPanel;
 using TerPanelLadder = App.Panels.LadderViewPanel;
+// The panels' rows a drag carries: the positions, orders, news and watchlist rows of this build.
+using PositionRow = Accounts.PositionRow;
+using OrderRow = Accounts.OrderTableModel;
+using NewsRow = Accounts.NewsItemRow;
+using InstrumentRow = Accounts.WatchlistItem;
+// A server report (its code and lines), the session's settings and the connection's data cache it comes with.
+using TradeMsgResponse = App.Messages2.DetailMessage;
+using TradeMsgResponseSessionSettings = Session.SessionSettings;
+using TradeMsgResponseDataCache = TradeHistory.DataCache2;
+// The script explorer is the scripts lookup window (its name is "SCRIPTEXPLORER"), listing scripts of a kind.
+using ControlExplorerWindow = App.Panels.ScriptsLookupScreen;
+using ExplorerKind = Resources.ScriptLookupMode;
 
 namespace AccountPerformance
 {
@@ -103,7 +115,7 @@ typeof(SymbolDescription),
 typeof(InstrumentRow),
 typeof(OrderRow),
 typeof(string),
-typeof(Strategy.Strategy),
+typeof(Indicators.CustomColumnFactory),
 typeof(ScriptProcess),
 typeof(IndexRow),
 typeof(TraderRow),

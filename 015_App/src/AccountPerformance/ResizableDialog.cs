@@ -3,6 +3,8 @@ using System.Drawing.Design;
 using System.Windows.Forms;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+// The panel the saved order's dialog hosts: the order entry panel.
+using ResizableHostForm = App.Panels.AdvancedOrderEntryPanel;
 
 namespace AccountPerformance
 {

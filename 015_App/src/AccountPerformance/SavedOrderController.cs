@@ -9,6 +9,22 @@ using Utils = com.TalnoNor.Trading.util.Utils;
 
 namespace AccountPerformance
 {
+    // The saved order is the terminal's basket order, run through the order ticket (it loads a basket order,
+    // checks it against the session, asks its confirmations and places it); the dialog is the order entry
+    // panel and its entry; the request built for an alert is the order's confirmation; the order table is the
+    // order entry's order parameters, and an order's legs are its order type's parameters.
+    using BasketOrder = OrderTypes.BasketOrder;
+    using BasketOrderManager = OrderTypes.OrderTicket;
+    using ResizableHostForm = App.Panels.AdvancedOrderEntryPanel;
+    using BasketOrderPanel = OrderEntry.AdvancedOrderEntry;
+    using IBasketOrderForm = OrderEntry.IBasketOrderForm;
+    using OrderParamTable = Instruments2.OrderParameters;
+    using OrderRequest = OrderTypes.OrderConfirmation;
+    using OrderLeg = OrderEntry.OrderValidationContext;
+    using PlacementInfo = Charting.ActiveTradeManager;
+    using Localization = Localization.Localizer;
+    using IInstrumentCache = App.DataSource.InstrumentLookupAggregator;
+
     /// <summary>
     /// Runs saved basket orders through one BasketOrderManager. At most one order dialog exists at
     /// a time, and only while ShowBasketOrderDialog is running.
@@ -162,7 +178,7 @@ namespace AccountPerformance
                 {
                     if (!AllowCreate)
                         return;
-                    basketOrder = new BasketOrder((Instrument)null, tradeApp);
+                    basketOrder = new BasketOrder((Instrument)null, TradeHistory.TradeApplication.Instance);
                 }
                 basketOrder.SetAccount(tradeApp.DataManager.GetTradingSession().Account.AccountLogin);
                 ApplyParameters(basketOrder, orderParameters);
@@ -259,7 +275,7 @@ namespace AccountPerformance
         {
             if (OrderCreated != null)
             {
-                BasketOrder basketOrder = new BasketOrder((Instrument)null, tradeApp);
+                BasketOrder basketOrder = new BasketOrder((Instrument)null, TradeHistory.TradeApplication.Instance);
                 ApplyParameters(basketOrder, orderParameters);
                 OrderCreated.Invoke(basketOrder);
             }
@@ -304,7 +320,7 @@ namespace AccountPerformance
                 if (param.GetAdvancedParams() != null)
                     basketOrder.AdvancedParams = param.GetAdvancedParams();
                 if (param.GetProductType().HasValue)
-                    basketOrder.ProductType = param.GetProductType().Value;
+                    basketOrder.productType = param.GetProductType().Value;
                 if (param.GetLegs() != null)
                     basketOrder.Legs = param.GetLegs();
                 OrderEdited?.Invoke(basketOrder);

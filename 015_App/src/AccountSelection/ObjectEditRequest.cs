@@ -16,6 +16,44 @@ namespace AccountSelection
 			Owner = owner;
 		}
 
+		/// <summary>The editor's title (its header).</summary>
+		public string Title
+		{
+			get { return HeaderText; }
+			set
+			{
+				HeaderText = value;
+				ShowHeader = !string.IsNullOrEmpty(value);
+			}
+		}
+
+		/// <summary>The editor keeps the size it opens with (held: the editor opened at a place is not resized).</summary>
+		public bool LockSize { get; set; }
+
+		/// <summary>The editor window's size.</summary>
+		public System.Drawing.Size? WindowSize
+		{
+			get { return PreferredSize; }
+			set { PreferredSize = value; }
+		}
+
+		/// <summary>How the editor lays out its names and values.</summary>
+		public LabelLayoutSettings PanelSettings
+		{
+			get { return LabelSettings; }
+			set { LabelSettings = value; }
+		}
+
+		/// <summary>The categories open expanded.</summary>
+		public bool ExpandCategories
+		{
+			get { return IsExpanded; }
+			set { IsExpanded = value; }
+		}
+
+		/// <summary>The editor offers a symbol search (held: the editor's own symbol properties carry their lookups).</summary>
+		public bool ShowSymbolSearch { get; set; }
+
 		private sealed class EditedProperties : AppPaths.ISettingsGroup
 		{
 			private readonly ArrayList properties;

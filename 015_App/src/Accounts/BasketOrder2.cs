@@ -348,7 +348,7 @@ namespace Accounts
             return _side == 10000 ? GetAsk() : GetBid();
         }
 
-        public decimal GetStrikePrice() => (decimal)(GetInstrument()?.StrikePrice ?? 0d);
+        public double GetStrikePrice() => GetInstrument()?.StrikePrice ?? 0d;
         public int GetOptionType() => GetInstrument()?.PutCall ?? 0;
         public int GetOptionKind() => GetOptionType();
 
@@ -504,6 +504,31 @@ namespace Accounts
         }
 
         /// <summary>Copies the order's settings (not its id, state or placed orders) into another order.</summary>
+        /// <summary>
+        /// The same order as another: instrument, account, side, type, quantity, prices, time in force and
+        /// trailing switch equal (the basket panel compares the grid with the saved list this way).
+        /// </summary>
+        public bool IsSameAs(BasketOrder2 other)
+        {
+            if (other == null)
+                return false;
+            if (ReferenceEquals(this, other))
+                return true;
+            var description = GetInstrumentDescription();
+            var otherDescription = other.GetInstrumentDescription();
+            bool sameInstrument = description == null ? otherDescription == null
+                : otherDescription != null && description.Serialize() == otherDescription.Serialize();
+            return sameInstrument
+                && string.Equals(_accountName ?? string.Empty, other._accountName ?? string.Empty)
+                && _side == other._side
+                && _orderType == other._orderType
+                && _quantity.Equals(other._quantity)
+                && _price.Equals(other._price)
+                && _stopPrice.Equals(other._stopPrice)
+                && _tif == other._tif
+                && _trailingStop == other._trailingStop;
+        }
+
         public void CopyTo(BasketOrder2 other)
         {
             if (other == null)

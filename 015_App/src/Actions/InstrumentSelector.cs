@@ -10,6 +10,11 @@ using AppPaths;
 using BrokerModels;
 using TalnoNor.Workspaces;
 using PatternComparer = AccountLookup.InstrumentComparer;
+using IInstrumentCache = Charting.IInstrumentProvider;
+using InstrumentQuery = Charting.MarketDataSource;
+using TradeCacheIndex = TradeHistory.DataCache2;
+using IDestinationInstrument = Trading.Orders.PortfolioInstrument;
+using LogType = OrderTypes.QuoteField2;
 
 namespace Actions
 {

@@ -7,7 +7,7 @@ namespace AppPaths
 	/// A setting field (ChartStyles.PropertyItem: name, value, type code, group) under the name the settings form and
 	/// the settings of the panels use.
 	/// </summary>
-	public class ConnectionField : ChartStyles.PropertyItem
+	public partial class ConnectionField : ChartStyles.PropertyItem
 	{
 		public ConnectionField()
 		{

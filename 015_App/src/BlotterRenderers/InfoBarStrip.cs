@@ -25,7 +25,7 @@ namespace BlotterRenderers
         {
             allHidden = true;
             MinimumSize = new Size(10, 38);
-            Renderer = InfoBarRenderers.axwu;
+            Renderer = Core2.ToolStripRendererProvider.Current2();
             Stretch = true;
             dragState = DragState.None;
             lastMouseLocation = Point.Empty;
@@ -34,6 +34,7 @@ namespace BlotterRenderers
             DataCollection.AddSettings(new AccountInfoBarItem(0));
             DataCollection.AddSettings(new SymbolsInfoBarItem(1, new List<int> { 3, 13 }));
             DataCollection.AddSettings(new jQEB(2, jQEB.DefaultTimeZones.ToArray()));
+            DataCollection.AddSettings(new Screens.InstrumentFeaturesInfoBarGroup(3));
             tickCounter = 0;
             contentWidth = 0;
             contextMenu = new ChartActionToolStrip();

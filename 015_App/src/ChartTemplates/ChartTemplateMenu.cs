@@ -25,7 +25,10 @@ namespace ChartTemplates
     /// </summary>
     class ChartTemplateMenu : ICommandHandler<ChartsTemplatesExecutorCommand>, IChartQuantityHost
     {
-        private static string createTemplateCaption;
+        private static string createTemplateCaptionText;
+        // The chart panel adds its template list button only while this is off; nothing in this
+        // program turns it on.
+        internal static bool createTemplateCaption;
         private static ChartActionToolStrip templateMenu;
         private static ChartActionMenuItem createTemplateItem;
         private static ToolStripSeparator separator;
@@ -43,7 +46,7 @@ namespace ChartTemplates
 
         static ChartTemplateMenu()
         {
-            createTemplateCaption = Localizer.Translate("chart.TemplateList.CreateTemplate");
+            createTemplateCaptionText = Localizer.Translate("chart.TemplateList.CreateTemplate");
             templateMenu = null;
             createTemplateItem = new ChartActionMenuItem(Localizer.GetString("chart.TemplateList.CreateTemplate"));
             separator = new ToolStripSeparator();

@@ -2,6 +2,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+// The application context's other name (TerminalCore.ApplicationContext.TerminalContext(): the terminal's context).
+using TradingSession = TerminalCore;
 
 namespace ControlLayout
 {
@@ -26,6 +28,7 @@ namespace ControlLayout
                     // its product so ResolveDynamicProperty can find it.
                     AppPaths.ConnectionField dynProp = new AppPaths.ConnectionField(product.GetName(), enabled, 4, "property.Notifications") { Order = counter++ };
                     dynProp.RelatedObject = product;
+                    dynProp.Source = App.Products.DynamicProductSource.Instance;
 
                     // An enabled product with fixed types is shown but cannot be changed, and it
                     // gets no default value.

@@ -8,6 +8,8 @@ namespace Data2
 	{
 		BySymbol,
 		AllInstruments,
-		Alphabetical
+		Alphabetical,
+		// The basket's symbol lookup names the by-symbol order ByName.
+		ByName = BySymbol
 	}
 }

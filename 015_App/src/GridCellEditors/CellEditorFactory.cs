@@ -16,6 +16,7 @@ using DateTimeFormatKind = Charting.PropertyKindB;
 using ResourceHelper = Localization.Localizer;
 using InstrumentPicker = AccountLookup.AdvancedSymbolLookup;
 using MultiSelectBox = AccountLookup.AccountLookup2;
+using IInstrumentCache = Charting.IInstrumentProvider;
 
 namespace GridCellEditors
 {

@@ -43,6 +43,8 @@ namespace GridCellEditors
 	public enum GridAlignment
 	{
 		Option0,
+		// The time-frame list's rows take the table's whole width (its first value).
+		Stretch = Option0,
 		Option1,
 		Option2,
 		Option3
@@ -51,6 +53,8 @@ namespace GridCellEditors
 	public enum GridCommand
 	{
 		Option0,
+		// The selection state's starting mode (its first value).
+		DetailsOnly = Option0,
 		Option1,
 		Option2,
 		Option3,
@@ -71,6 +75,8 @@ namespace GridCellEditors
 	{
 		Option0,
 		Option1,
+		// The last click landed on a row's cell and not on a cell button (QuickTable.arrl).
+		Service = Option1,
 		Option2,
 		Option3,
 		Option4,

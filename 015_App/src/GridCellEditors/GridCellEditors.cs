@@ -25,6 +25,7 @@ using BrushCache = ChartStyles.BrushCache;
 using ColumnCell = QuickTableControls.QuickTableCell;
 using PositionRow = Accounts.PositionRow;
 using AlertRowBase = Accounts.TableItemBase;
+using StopOrderInfo = OrderTypes.ProtectiveOrder;
 
 
 namespace GridCellEditors

@@ -13,6 +13,7 @@ using com.TalnoNor.Trading.commons.options;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using com.TalnoNor.Trading.message;
 using com.TalnoNor.Trading.util;
+using OptionCharts;
 
 namespace OrderEntry2
 {

@@ -11,6 +11,7 @@ using OrderEntry2;
 // The growth statistics request and its answer check under the names this panel uses (core's request model).
 using PortfolioStatsRequestMessage = Connections.PortfolioStatisticsRequest;
 using IBrokerResponseCase = Connections.IBrokerResponseCase;
+using PortfolioStatisticsDataMessage = Connections.AmountResult;
 
 namespace PortfolioViews
 {

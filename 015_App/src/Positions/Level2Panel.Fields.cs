@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using OrderEntry;
 using OrderEntry2;
 using PositionInfo;
-using QuickTable = QuickTableControls.QuickTable;
+using QuickTable = App.Tables.QuickTable;
 using BookView = Parties.AggregationMethod;
 using DepthSide = Positions.DepthSource;
 using ScrollBarAdapter = Core2.ScrollBarAdapter;

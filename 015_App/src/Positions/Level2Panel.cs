@@ -1,10 +1,12 @@
 using DepthSide = Positions.DepthSource;
-using QuickTable = QuickTableControls.QuickTable;
+using QuickTable = App.Tables.QuickTable;
 using BookView = Parties.AggregationMethod;
 using OrderSide = App.Alerts.OffsetType;
 using ITradeItem = OrderTypes.PositionBase;
 
 using MarketDepth2 = Charting3.SpreadBook;
+using BookEntry = Charting3.QuoteItem;
+using Level2Book = TradeHistory.QuoteCache;
 namespace Positions
 {
         using System;

@@ -20,5 +20,16 @@ namespace Positions
 				CanClose = PositionsPanel.CanClosePosition(position)
 			});
 		}
+
+		/// <summary>
+		/// The option exercise request of a position. Stand-in: no message or vendor call of this build's
+		/// protocol carries an exercise request, so nothing is sent; the request is written to the log.
+		/// </summary>
+		public static void SendExerciseRequest(IPosition position, ExerciseRequestType requestType)
+		{
+			if (position == null)
+				return;
+			com.TalnoNor.Trading.util.Utils.Log("option exercise request (" + requestType + ") for " + position + " not sent: the protocol has no exercise message");
+		}
 	}
 }

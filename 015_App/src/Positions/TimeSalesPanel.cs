@@ -33,6 +33,7 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
 using VolumeProfileData = Charting3.CashFilter;
 using InstrumentSortType = SymbolOptions.SymbolOptions2;
 using TimeFrame = Parties.TimeFrame;
+using ChartDataCollection = Charting3.ChartHost;
 namespace Positions
 {
     using InstrumentCache = App.DataSource.InstrumentCache;

@@ -9,7 +9,7 @@ namespace PricingLibrary
 	/// percentage point. A value that cannot be computed (no time left, no volatility, a price no
 	/// volatility reaches) is NaN, which the callers show as empty.
 	/// </summary>
-	public static class BlackScholes
+	public static partial class BlackScholes
 	{
 		private const double DaysInYear = 365.0;
 

@@ -286,6 +286,7 @@ namespace PricingLibrary
 			{
 				Quote3Received?.Invoke(q3);
 			}
+			OnChainQuote(quote);
 		}
 
 		public void SetPaperState(PaperState state)
@@ -314,6 +315,7 @@ namespace PricingLibrary
 			{
 				SetEditInstrument(null);
 			}
+			ReloadChain();
 			ParametersChanged?.Invoke();
 		}
 

@@ -32,6 +32,34 @@ namespace QuickTableControls
             set { CellRenderer = value; }
         }
 
+        /// <summary>The column's own renderer (CellRenderer) under the option chain's name.</summary>
+        public CellStyle ram
+        {
+            get { return CellRenderer; }
+            set { CellRenderer = value; }
+        }
+
+        /// <summary>
+        /// The column's cell button (the time-frame list's remove-row button): drawn in the column's cells and
+        /// given the mouse-downs on them, through the column's handler and renderer.
+        /// </summary>
+        public GridCellEditors.ButtonPainter rta
+        {
+            get { return (Handler as ButtonPainterHandler)?.Painter2; }
+            set
+            {
+                Handler = value == null ? null : new ButtonPainterHandler(value);
+                CellRenderer = Handler;
+            }
+        }
+
+        /// <summary>The column's place among the columns (DisplayIndex), as the option chain copies it between its tables.</summary>
+        public int qyo
+        {
+            get { return DisplayIndex; }
+            set { DisplayIndex = value; }
+        }
+
         /// <summary>The column's own renderer (CellRenderer) under the IPO calendar's name.</summary>
         public CellStyle CustomPainter
         {

@@ -279,6 +279,13 @@ namespace QuickTableControls
             set { _isDirty = value; }
         }
 
+        /// <summary>The row is shown (passes the filters: = Visible), as the option chain counts its strike rows.</summary>
+        public bool rjf
+        {
+            get { return _filterState; }
+            set { _filterState = value; }
+        }
+
         /// <summary>Some child of this (group) row has an alert.</summary>
         public bool HasAlert { get; set; }
 

@@ -6,6 +6,8 @@ using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.util;
 using Formatters;
 using ITableItem2;
+// The time column's description: the time in the user's date-time format.
+using DateFormatter = App.Panels.DateFormatter;
 
 namespace QuickTables
 {

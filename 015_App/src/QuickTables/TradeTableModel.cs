@@ -8,6 +8,9 @@ using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.util;
 using Formatters;
 using ITableItem2;
+// The time column's description (the user's date-time format) and the trade's packed buyer / seller ids.
+using DateFormatter = App.Panels.DateFormatter;
+using BuyerSellerPair = Charting3.PackedFieldId;
 
 namespace QuickTables
 {

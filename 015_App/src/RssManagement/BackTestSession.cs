@@ -28,5 +28,11 @@ namespace RssManagement
 		{
 			runner.Reset();
 		}
+
+		/// <summary>The builder's strategies are written out with the workspace (the trading data manager's file of them).</summary>
+		public void SaveState()
+		{
+			Core2.AppContext.AppSession().AccountData.Manager?.SaveStrategies();
+		}
 	}
 }

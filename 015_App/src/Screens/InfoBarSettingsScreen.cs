@@ -34,6 +34,10 @@ using InfoBarValue = global::Trading.Orders.AccountInfoBarItem;
 using SymbolEntry = global::Trading.Orders.SymbolInfoBarItem;
 // The symbol group's extra columns are the watch list row's column numbers.
 using ColumnKind = Screens.InfoBarColumnKind;
+using AdvancedPanelSettings = ControlLayout.LabelLayoutSettings;
+using DialogService = AccountSelection.DialogService;
+using ObjectEditRequest = AccountSelection.ObjectEditRequest;
+using EditMode = AccountSelection.EditMode;
 
 namespace Screens
 {

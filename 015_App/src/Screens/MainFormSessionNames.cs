@@ -45,6 +45,12 @@ namespace Screens
 
         private static AdvancedControls.RefreshHandler layoutRefreshHandler;
 
+        /// <summary>Runs the layout refresh the window registered (nothing when none is).</summary>
+        internal static void RefreshLayoutForRights()
+        {
+            layoutRefreshHandler?.Invoke();
+        }
+
         extension(Charting.UserSession session)
         {
             /// <summary>

@@ -183,13 +183,13 @@ namespace Screens
                 // 0.
                 double tp = order.GetTypeGroup() == 10073 ? order.GetPrice() : 0d;
                 int typeGroup = order.GetTypeGroup();
-                int id = order.GetId();
+                int id = order.GetSide();
                 double volume = order.GetVolume();
                 int orderKind = order.GetOrderKind();
-                string price = order.GetParent().formatPrice(sL, true);
-                string takeProfitPrice = order.GetParent().formatPrice(tp, true);
+                string price = order.GetInstrument().formatPrice(sL, true);
+                string takeProfitPrice = order.GetInstrument().formatPrice(tp, true);
                 string accountLogin = order.GetAccount().AccountLogin;
-                Instrument instrument = order.GetParent();
+                Instrument instrument = order.GetInstrument();
                 com.TalnoNor.Trading.cache.ProductType productType = order.ProductType;
                 SlTpHolder sltpHolder = slTpHolder;
                 bool? effectiveValue = order.IfEffectiveValue();
@@ -204,14 +204,14 @@ namespace Screens
         }
 
         /// <summary>
-        /// The result is null when the account does not allow OTH trading for this currency, or
+        /// The result is null when the account does not allow OTH trading, or
         /// when the holder already carries a new SL/TP for this side. It is the default value when
         /// no protective order exists, and otherwise the existing order's own value.
         /// </summary>
         public static bool? GetSltpAllowed(bool isSL, IPosition position, SlTpHolder slTpHolder)
         {
             BaseOrderPosition basePosition = (BaseOrderPosition)position;
-            if (!basePosition.GetAccount().IsAllowOTHTrading(basePosition.AccountCurrency))
+            if (!basePosition.GetAccount().IsAllowOTHTrading)
             {
                 return null;
             }
@@ -299,7 +299,7 @@ namespace Screens
         /// </summary>
         public static void CancelSltpOrder(IPosition pos, int type, PlacedFrom ModifyFromScreen = PlacedFrom.OTHER)
         {
-            RequestParams.CancelOrderParams cancelOrderParams;
+            App.Messages.GroupedOrderMessage cancelOrderParams;
             Order sltpOrder = type == 2 ? pos.GetStopLossOrder() : pos.GetTakeProfitOrder();
             if (sltpOrder != null)
             {

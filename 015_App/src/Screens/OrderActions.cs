@@ -25,6 +25,10 @@ using CancelRequest = OrderEntry.CancelRequest;
 using CloseRequest = Connections.OrderResult;
 using CloseCallback = Connections.ResultCallback;
 using __na7f8801c06be0fead0fb6cf4 = OrderTypes.PositionBase;
+// The cancel dialog's hashed type names: its confirmation (Screens.ModifyActionData), the cancel message and its factory.
+using __n4e74aa5d6a9b20dc7c6b3f2c = Screens.ModifyActionData;
+using __n5a075586583024f5c5aaf831 = App.Messages.GroupedOrderMessage;
+using __n9c7c7a9fe14cf7d7fffea94d = OrderRequests.RequestFactory;
 
 namespace Screens
 {

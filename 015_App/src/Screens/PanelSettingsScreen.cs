@@ -35,6 +35,10 @@ using PositionsPanel = Positions.PositionsPanel;
 using AdvancedLayoutHelper = App.Binding.PropertiesForm;
 using DockPanel = TalnoNor.Workspaces.Workspace;
 using ApplicationHost = Charting.UserSession;
+// The table's column kinds (QuickTable.CreateColumn takes them; Formula is its custom column).
+using ColumnKind = AccountSelection.ColumnAlignment2;
+// The alerts manager of this build is a screen (App.Alerts.AlertsManagerScreen), not a panel: no panel is one.
+using AlertsManagerPanel = App.Alerts.AlertsManagerScreen;
 
 namespace Screens
 {

@@ -2,6 +2,7 @@ using System;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.util;
 using ReportMessage = App.Messages2.DetailMessage;
+using OffsetMode = App.MutualClosing.OffsetMode;
 
 namespace Screens
 {

@@ -49,7 +49,7 @@ namespace Screens
                         // Price range frames are marked by the fixed range 2011; the setter checks
                         // for this same value to restore the price range controls, so both sides
                         // must change together.
-                        tf = new TimeFrame(2011, -1, new PriceRangeData("") { range = (int)priceRange.getValue() }, null, false);
+                        tf = new TimeFrame(2011, -1, new PriceRangeData("") { Interval = (int)priceRange.getValue() }, null, false);
                         break;
                     case "renkoNew":
                         RenkoStyle rstyle = (RenkoStyle)((ComboItem)renko_style.SelectedItem).value;
@@ -63,9 +63,9 @@ namespace Screens
                         TimePeriods mod = (TimePeriods)((ComboItem)renkoNew_mod.SelectedItem).value;
                         int mod_InMinutesMultiplier = (int)renkoNew_mod_multiplier.getValue();
 
-                        // With no-change bars kept on a one-minute period, percents are always
-                        // shown whatever the check box says.
-                        if (!hideNoChangebars && mod == TimePeriods.TIMEPERIOD_MINUTE && mod_InMinutesMultiplier == 1)
+                        // Without wicks on a one-tick base, the current bar is always built
+                        // whatever the check box says.
+                        if (!hideNoChangebars && mod == TimePeriods.Tick && mod_InMinutesMultiplier == 1)
                         {
                             showPercent = true;
                         }
@@ -98,7 +98,7 @@ namespace Screens
                         break;
                     case "cluster":
                         VolumeMode vm = (VolumeMode)((ComboItem)cluster_type.SelectedItem).value;
-                        VolumeProfileData clusterTypes = VolumeProfileData.CreateDefault();
+                        VolumeProfileData clusterTypes = VolumeProfileData.Default;
                         // Without type filtering the default profile data is used and the check
                         // list is ignored.
                         if (filterClusterTypes)
@@ -121,16 +121,16 @@ namespace Screens
                         ClusterData volumeChartDataType;
                         switch (vm)
                         {
-                            case VolumeMode.PRICE1_PRICE2:
+                            case VolumeMode.CustomPair:
                                 // This mode needs two sub-modes, read from the two price type
                                 // combos in order; the setter restores them only when exactly two
                                 // are stored.
                                 volumeChartDataType = new ClusterData(vm, clusterTypes, new List<VolumeMode>() { (VolumeMode)((ComboItem)clusterPriceType_1.SelectedItem).value, (VolumeMode)((ComboItem)clusterPriceType_2.SelectedItem).value });
                                 break;
-                            case VolumeMode.CLUSTER_SATURATION:
-                                // Saturation always uses delta and bid/ask as sub-modes, plus the
+                            case VolumeMode.VolumeImbalance:
+                                // Imbalance always uses delta and bid/ask as sub-modes, plus the
                                 // range and percent values.
-                                volumeChartDataType = new ClusterData(vm, clusterTypes, new List<VolumeMode>() { VolumeMode.VDELTA, VolumeMode.BIDASK }, (int)sat_rangeValue.getValue(), (int)sat_percentValue.getValue());
+                                volumeChartDataType = new ClusterData(vm, clusterTypes, new List<VolumeMode>() { VolumeMode.Delta, VolumeMode.BuySell }, (int)sat_rangeValue.getValue(), (int)sat_percentValue.getValue());
                                 break;
                             default:
                                 volumeChartDataType = new ClusterData(vm, clusterTypes);
@@ -188,18 +188,18 @@ namespace Screens
                             // Cluster and market profile frames share the tick chart data type and
                             // are told apart by their compare type, so these checks must come
                             // before the range checks.
-                            if (value.GetCompareType() == SeriesKind.VOLUME)
+                            if (value.GetCompareType() == SeriesKind.Cluster)
                             {
                                 ComboBoxHelper.setComboBox(cluster_mod, mod);
                                 // The stored range is turned back into a multiplier for the given
                                 // period.
                                 cluster_modMultiplier.setValue(TimeFrame.getRange(value.GetRange(), mod));
 
-                                ClusterData vc = value.ChartDataType as ClusterData;
+                                ClusterData vc = value.ChartData as ClusterData;
                                 if (vc != null)
                                 {
                                     ComboBoxHelper.setComboBox(cluster_type, vc.GetVolumeMode());
-                                    if (vc.GetVolumeMode() == VolumeMode.PRICE1_PRICE2)
+                                    if (vc.GetVolumeMode() == VolumeMode.CustomPair)
                                     {
                                         if (vc.getSubModes().Count == 2)
                                         {
@@ -207,7 +207,7 @@ namespace Screens
                                             ComboBoxHelper.setComboBox(clusterPriceType_2, vc.getSubModes()[1]);
                                         }
                                     }
-                                    else if (vc.GetVolumeMode() == VolumeMode.CLUSTER_SATURATION)
+                                    else if (vc.GetVolumeMode() == VolumeMode.VolumeImbalance)
                                     {
                                         // Values missing from older settings fall back to 150 and
                                         // 30.
@@ -221,12 +221,12 @@ namespace Screens
                                 ComboBoxHelper.setComboBox(chartTypeCombo, "cluster");
 
                             }
-                            else if (value.GetCompareType() == SeriesKind.MARKET_PROFILE)
+                            else if (value.GetCompareType() == SeriesKind.MarketProfile)
                             {
                                 ComboBoxHelper.setComboBox(marketProfile_mod, mod);
                                 marketProfile_modMultiplier.setValue(TimeFrame.getRange(value.GetRange(), mod));
 
-                                MarketProfileData md = value.ChartDataType as MarketProfileData;
+                                MarketProfileData md = value.ChartData as MarketProfileData;
                                 if (md != null)
                                 {
                                     ComboBoxHelper.setComboBox(volumeProfile_mod, md.VPModfactor);
@@ -242,7 +242,7 @@ namespace Screens
                             else if (value.GetRange() == 2011)
                             {
                                 ComboBoxHelper.setComboBox(chartTypeCombo, "priceRange");
-                                priceRange.setValue(((PriceRangeData)value.ChartDataType).range);
+                                priceRange.setValue(((PriceRangeData)value.ChartData).Interval);
                             }
                             else
                             {
@@ -284,7 +284,7 @@ namespace Screens
                         case ChartDataType.LINE_BREAK:
                             ComboBoxHelper.setComboBox(linebreak_mod, mod);
                             linebreak_mod_multiplier.setValue(TimeFrame.getRange(value.GetRange(), mod));
-                            lineBreaksCount.setValue(((LineBreakData)value.ChartDataType).getLineBreaks());
+                            lineBreaksCount.setValue(((LineBreakData)value.ChartData).getLineBreaks());
                             ComboBoxHelper.setComboBox(chartTypeCombo, "lineBreak");
                             break;
                         case ChartDataType.PNF:
@@ -299,7 +299,7 @@ namespace Screens
                             break;
                         case ChartDataType.VOLUME_RANGE:
                             ComboBoxHelper.setComboBox(chartTypeCombo, "VolumeRange");
-                            volumeRangeBarSize.setValue(((VolumeRangeData)value.ChartDataType).getBarValueDecimal());
+                            volumeRangeBarSize.setValue(((VolumeRangeData)value.ChartData).getBarValueDecimal());
                             break;
                         default:
                             // Unknown data types fall back to the time chart type, leaving its
@@ -342,9 +342,9 @@ namespace Screens
 
         private void HandleChartTypeChanged(object sender, EventArgs e)
         {
-            // The down and no-change color options only apply to the two newer renko styles.
+            // The extension and inversion rows only apply to the two advanced renko styles.
             RenkoStyle rstyle = (RenkoStyle)((ComboItem)renko_style.SelectedItem).value;
-            if (rstyle == RenkoStyle.NEW_PERCENT || rstyle == RenkoStyle.NEW_POINTS)
+            if (rstyle == RenkoStyle.AdvancedClassic || rstyle == RenkoStyle.AdvancedHighLow)
             {
                 SetRenkoOptionsVisible(true);
             }
@@ -367,7 +367,7 @@ namespace Screens
         private void HandleRenkoStyleSelected(object sender, EventArgs e)
         {
             RenkoStyle rstyle = (RenkoStyle)((ComboItem)renko_style.SelectedItem).value;
-            if (rstyle == RenkoStyle.NEW_PERCENT || rstyle == RenkoStyle.NEW_POINTS)
+            if (rstyle == RenkoStyle.AdvancedClassic || rstyle == RenkoStyle.AdvancedHighLow)
             {
                 SetRenkoOptionsVisible(true);
             }
@@ -377,7 +377,7 @@ namespace Screens
             }
         }
         /// <summary>
-        /// Shows or hides the down and no-change colors together with their labels.
+        /// Shows or hides the extension and inversion rows together with their labels.
         /// </summary>
         private void SetRenkoOptionsVisible(bool show)
         {
@@ -388,12 +388,12 @@ namespace Screens
         }
 
         /// <summary>
-        /// A minute period needs a multiplier of at least 2; other periods allow 1. Changing the
+        /// A tick period needs a multiplier of at least 2; other periods allow 1. Changing the
         /// period also resets the multiplier to that minimum, discarding the user's value.
         /// </summary>
         private void UpdateBrickSize(object sender, EventArgs e)
         {
-            if ((TimePeriods)((ComboItem)heiken_mod.SelectedItem).value == TimePeriods.TIMEPERIOD_MINUTE)
+            if ((TimePeriods)((ComboItem)heiken_mod.SelectedItem).value == TimePeriods.Tick)
             {
                 heiken_mod_multiplier.setMinimum(2);
                 heiken_mod_multiplier.setValue(2);

@@ -195,8 +195,9 @@ namespace Screens
         private AdvancedComboBox cluster_type => clusterDataTypeComboBox;
         private AdvancedComboBox clusterPriceType_1 => clusterPar1ComboBox;
         private AdvancedComboBox clusterPriceType_2 => clusterPar2ComboBox;
-        private NumericInput sat_percentValue => setPercentageNumeric;
-        private NumericInput sat_rangeValue => minDifferenceNumeric;
+        // The imbalance's ratio in percent (150 by default) and its minimal difference (30 by default).
+        private NumericInput sat_rangeValue => setPercentageNumeric;
+        private NumericInput sat_percentValue => minDifferenceNumeric;
         private MultiCheckBoxSelector cluster_showTypes => clusterBuyerSellerSelector;
         private AdvancedComboBox marketProfile_mod => mpBuildFromComboBox;
         private NumericInput marketProfile_modMultiplier => mpBuildFromValueNumeric;
@@ -213,16 +214,16 @@ namespace Screens
         // Cluster groups filter the cluster's trades only while the groups block is offered.
         private bool filterClusterTypes => clusterGroupsVisible;
 
-        // The Series code's renko colour and display options. The designer's renko page has no row for
-        // them: they are inputs of their own, not placed, that keep a loaded renko's values (the setter
-        // writes them, the getter reads them back) so an edited renko time frame keeps its colours.
-        private readonly NumericInput renko_upColor = new NumericInput();
-        private readonly NumericInput renko_downColor = new NumericInput();
-        private readonly NumericInput renko_noChangesColor = new NumericInput();
-        private readonly AdvancedLabel renko_downColor_Label = new AdvancedLabel();
-        private readonly AdvancedLabel renko_noChangesColor_Label = new AdvancedLabel();
-        private readonly AdvancedCheckBox renkoNew_HideNoChange = new AdvancedCheckBox();
-        private readonly AdvancedCheckBox renkoNew_ShowPercent = new AdvancedCheckBox();
-        private readonly AdvancedCheckBox renkoNew_showOnly50Percent = new AdvancedCheckBox();
+        // The Series code's renko names read the renko page's rows in their order: the brick size, the
+        // advanced styles' extension and inversion rows (with their labels), and the three check boxes
+        // (show wicks, build the current bar, a new box on a break).
+        private NumericInput renko_upColor => renkoReversalNumeric;
+        private NumericInput renko_downColor => renkoExtensionNumeric;
+        private NumericInput renko_noChangesColor => renkoNewExtensionNumeric;
+        private AdvancedLabel renko_downColor_Label => renkoExtensionLabel;
+        private AdvancedLabel renko_noChangesColor_Label => renkoNewExtensionLabel;
+        private AdvancedCheckBox renkoNew_HideNoChange => showWicksCheckBox;
+        private AdvancedCheckBox renkoNew_ShowPercent => buildCurrentBarCheckBox;
+        private AdvancedCheckBox renkoNew_showOnly50Percent => newBoxOnBreakCheckBox;
     }
 }

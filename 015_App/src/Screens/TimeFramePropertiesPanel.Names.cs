@@ -24,7 +24,8 @@ namespace Screens
 
         /// <summary>
         /// The time frame the controls show (= Series). A time frame that is not a Parties.TimeFrame
-        /// is rebuilt as one from its period, history type, chart mode, spread plan and session flag.
+        /// is rebuilt as one from its period, history type, chart mode, spread plan, session flag and
+        /// level 2 / volume dot flags.
         /// </summary>
         public Charting3.TimeFrameInfo arxn
         {
@@ -33,7 +34,11 @@ namespace Screens
             {
                 Series = value == null || value is Parties.TimeFrame
                     ? (Parties.TimeFrame)value
-                    : new Parties.TimeFrame(value.Period, value.HistoryType, value.Mode, value.Plan, value.OnlyMainSession);
+                    : new Parties.TimeFrame(value.Period, value.HistoryType, value.Mode, value.Plan, value.OnlyMainSession)
+                    {
+                        IsLevel2Visible = value.IsLevel2Visible,
+                        IsVolumeDotsVisible = value.IsVolumeDotsVisible
+                    };
             }
         }
 

@@ -5,6 +5,7 @@ using System.Linq;
 namespace Screens
 
 {
+    using OffsetMode = com.TalnoNor.Trading.cache;
 
     [Controls2.ScreenNameAttribute("TimeFramePropertiesPanel")]
     public partial class TimeFramePropertiesPanel
@@ -49,9 +50,9 @@ namespace Screens
             pnfStyleCombo.SelectedIndex = 0;
             foreach (com.TalnoNor.Trading.cash.TimePeriods value2 in Enum.GetValues(typeof(com.TalnoNor.Trading.cash.TimePeriods)))
             {
-                // One-minute and five-minute periods are offered only when tick history is
+                // Tick and second periods are offered only when tick history is
                 // enabled; every later SelectedIndex assumes the list as filtered here.
-                if ((value2 == com.TalnoNor.Trading.cash.TimePeriods.C1MIN && !com.TalnoNor.Trading.util.Utils.IsTickHistoryEnabled()) || (value2 == com.TalnoNor.Trading.cash.TimePeriods.C5MIN && !com.TalnoNor.Trading.util.Utils.IsTickHistoryEnabled()))
+                if ((value2 == com.TalnoNor.Trading.cash.TimePeriods.Tick && !com.TalnoNor.Trading.util.Utils.IsTickHistoryEnabled()) || (value2 == com.TalnoNor.Trading.cash.TimePeriods.Second && !com.TalnoNor.Trading.util.Utils.IsTickHistoryEnabled()))
                 {
                     continue;
                 }
@@ -66,16 +67,16 @@ namespace Screens
                 pnfPeriodCombo.Items.Add(item2);
                 lineBreakPeriodCombo.Items.Add(item2);
                 heikenAshiPeriodCombo.Items.Add(item2);
-                // The time aggregation never gets C1MIN, even when tick history is enabled.
-                if (value2 != com.TalnoNor.Trading.cash.TimePeriods.C1MIN)
+                // The time aggregation never gets Tick, even when tick history is enabled.
+                if (value2 != com.TalnoNor.Trading.cash.TimePeriods.Tick)
                 {
                     timePeriodCombo.Items.Add(item2);
                 }
             }
             clusterPeriodCombo.SelectedIndex = 0;
             // Items 0, 1 and 2 here are positions in the period list, not fixed periods, because
-            // C1MIN and C5MIN are left out when tick history is off. The time combo also never
-            // holds C1MIN, so its index 1 points at a different period than index 1 in the other
+            // Tick and Second are left out when tick history is off. The time combo also never
+            // holds Tick, so its index 1 points at a different period than index 1 in the other
             // combos.
             timePeriodCombo.SelectedIndex = renkoPeriodCombo.SelectedIndex = kagiPeriodCombo.SelectedIndex = pnfPeriodCombo.SelectedIndex = lineBreakPeriodCombo.SelectedIndex = 1;
             heikenAshiPeriodCombo.SelectedIndex = 2;
@@ -114,9 +115,9 @@ namespace Screens
             Bindings2.ComboBoxHelper.SetSelectedValue(pairFirstModeCombo, com.TalnoNor.Trading.cash.VolumeMode.TotalVolume);
             Bindings2.ComboBoxHelper.SetSelectedValue(pairSecondModeCombo, com.TalnoNor.Trading.cash.VolumeMode.TotalVolume);
             Bindings2.ComboBoxHelper.SetSelectedValue(volumeModeCombo, com.TalnoNor.Trading.cash.VolumeMode.TotalVolume);
-            Bindings2.ComboBoxHelper.SetSelectedValue(marketProfilePeriodCombo, com.TalnoNor.Trading.cash.TimePeriods.C15MIN);
-            Bindings2.ComboBoxHelper.SetSelectedValue(marketProfileBarPeriodCombo, com.TalnoNor.Trading.cash.TimePeriods.C15MIN);
-            // Applied last so the defaults override the C15MIN selections made just above for the
+            Bindings2.ComboBoxHelper.SetSelectedValue(marketProfilePeriodCombo, com.TalnoNor.Trading.cash.TimePeriods.Minute);
+            Bindings2.ComboBoxHelper.SetSelectedValue(marketProfileBarPeriodCombo, com.TalnoNor.Trading.cash.TimePeriods.Minute);
+            // Applied last so the defaults override the Minute selections made just above for the
             // market profile combos.
             ApplyDefaultValues();
         }
@@ -338,7 +339,7 @@ namespace Screens
                 }
                 // In Lite builds only time frames, and tick frames whose period is not 2011, stay
                 // visible.
-                return tFInfo.GetDataType() == com.TalnoNor.Trading.cash.ChartDataType.Time || (tFInfo.GetDataType() == com.TalnoNor.Trading.cash.ChartDataType.Tick && tFInfo.GetPeriodValue() != 2011);
+                return tFInfo.GetDataType() == com.TalnoNor.Trading.cash.ChartDataType.Default || (tFInfo.GetDataType() == com.TalnoNor.Trading.cash.ChartDataType.Default && tFInfo.GetPeriodValue() != 2011);
             }
             if (tFInfo.GetKind() == Parties.SeriesKind.Cluster)
             {
@@ -354,7 +355,7 @@ namespace Screens
             {
                 return flag;
             }
-            if (tFInfo.GetDataType() == com.TalnoNor.Trading.cash.ChartDataType.VolumeMode)
+            if (tFInfo.GetDataType() == com.TalnoNor.Trading.cash.ChartDataType.VolumeRange)
             {
                 int[] array = Core2.AppContext.AppSession().AccountData.DCache.GetDataKinds(0);
                 bool flag2 = array.Length != 0 && array.Contains(4);
@@ -395,13 +396,13 @@ namespace Screens
             num2 += 30;
             renkoStyleLabel.Location = new System.Drawing.Point(7, num + 5);
             renkoStyleCombo.Location = new System.Drawing.Point(132, num2 + 5);
-            // FixIc and FixId styles add two input rows; with those styles the checkboxes move
+            // The two advanced styles add two input rows (extension, inversion); with those styles the checkboxes move
             // down two rows.
             bool flag2 = true;
             if (renkoStyleCombo.SelectedItem != null)
             {
                 com.TalnoNor.Trading.cash.RenkoStyle renkoStyle = (com.TalnoNor.Trading.cash.RenkoStyle)((com.TalnoNor.Trading.util.Utils.ComboItem)renkoStyleCombo.SelectedItem).value;
-                if (renkoStyle == com.TalnoNor.Trading.cash.RenkoStyle.FixIc || renkoStyle == com.TalnoNor.Trading.cash.RenkoStyle.FixId)
+                if (renkoStyle == com.TalnoNor.Trading.cash.RenkoStyle.AdvancedClassic || renkoStyle == com.TalnoNor.Trading.cash.RenkoStyle.AdvancedHighLow)
                 {
                     flag2 = false;
                 }
@@ -453,7 +454,7 @@ namespace Screens
 
         private void OnVolumeModeChanged(object sender, EventArgs e)
         {
-            // Assumes a ComboItem is selected. This holds once the constructor has set Normal, but
+            // Assumes a ComboItem is selected. This holds once the constructor has set TotalVolume, but
             // would fail if the selection were ever cleared.
             com.TalnoNor.Trading.util.Utils.ComboItem comboItem = (com.TalnoNor.Trading.util.Utils.ComboItem)volumeModeCombo.SelectedItem;
             com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedComboBox advancedComboBox = pairFirstModeCombo;
@@ -492,7 +493,7 @@ namespace Screens
             // Both branches give 1, so the renko count default is always 1.
             renkoCountInput.Value = ((!flag) ? 1 : 1);
             renkoBrickSizeInput.Value = 10m;
-            Bindings2.ComboBoxHelper.SetSelectedValue(renkoStyleCombo, com.TalnoNor.Trading.cash.RenkoStyle.BlackWhite);
+            Bindings2.ComboBoxHelper.SetSelectedValue(renkoStyleCombo, com.TalnoNor.Trading.cash.RenkoStyle.Classic);
             renkoSecondInput.Value = 50m;
             renkoFirstInput.Value = 50m;
             renkoFirstCheckBox.Checked = false;
@@ -507,7 +508,7 @@ namespace Screens
             pnfBoxSizeInput.Value = 5m;
             // The point-and-figure style combo holds PNFStyle items but is given a RenkoStyle
             // value, so the match relies on how SetSelectedValue compares them.
-            Bindings2.ComboBoxHelper.SetSelectedValue(pnfStyleCombo, com.TalnoNor.Trading.cash.RenkoStyle.BlackWhite);
+            Bindings2.ComboBoxHelper.SetSelectedValue(pnfStyleCombo, com.TalnoNor.Trading.cash.RenkoStyle.Classic);
             lineBreakPeriodCombo.SelectedIndex = 2;
             lineBreakCountInput.Value = 1m;
             lineBreakLinesInput.Value = 3m;

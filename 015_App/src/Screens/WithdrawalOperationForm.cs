@@ -431,7 +431,7 @@ namespace Screens
                 // The button is enabled only if the trading function is allowed, the amount is
                 // non-zero, both inputs are valid and the available funds cover amount plus fee.
                 executeButton.Enabled = api.AccountData.VerifyTradingFunction("FUNCTION_RESERVER_WITHDRAWAL", api.AccountData.OperationType) &&
-                    amount != Decimal.Zero && withdrawalNumeric.IsValid && avaliableNumeric.IsValid && cachedAvailable >= finalSum;
+                    amount != Decimal.Zero && withdrawalNumeric.IsValid() && avaliableNumeric.IsValid() && cachedAvailable >= finalSum;
             }
             else
             {

@@ -27,7 +27,7 @@ using TradingPlatform = Charting.SettingsXmlStore;
 namespace ChartTools
 {
     //Base class for all drawing objects.
-    public class DrawingTool :
+    public partial class DrawingTool :
         ChildTool,
         IDrawableObject,
         IDrawableMouse,

@@ -26,6 +26,18 @@ namespace Charting
         /// <summary>Executes the panel's requests on the chart (run an indicator, reset the history's end).</summary>
         public ChartCommandProcessor CommandProcessor => commandProcessor ?? (commandProcessor = new ChartCommandProcessor(this));
 
+        /// <summary>
+        /// Reloads the chart's data in one request once the panel has applied its settings (populate): a period given
+        /// becomes the chart's selection first (as the model's time frame setter does); with none the chart keeps its
+        /// own. reload / continueLoadingRequest as ReloadChart takes them.
+        /// </summary>
+        public void RequestReSetData(bool reload, Charting3.TimeFrameInfo period, bool continueLoadingRequest)
+        {
+            if (period != null && this.ChartModel != null && !period.Equals(this.ChartModel.CurrentSelection))
+                this.ChartModel.CurrentSelection = period;
+            this.ReloadChart(reload, false, continueLoadingRequest);
+        }
+
         /// <summary>The end and depth of the chart's history as the panel's date button sets them.</summary>
         public ChartTimeFrameSelection SelectedTimeFrameInfo => selectedTimeFrameInfo ?? (selectedTimeFrameInfo = new ChartTimeFrameSelection(this));
 

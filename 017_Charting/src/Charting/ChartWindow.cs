@@ -1203,7 +1203,7 @@ namespace Charting
 
         protected readonly List<ChartIndicatorBase> priceRenderers = new List<ChartIndicatorBase>();
 
-        public bool IsVisible => mgrIsVisible;
+        public bool IsVisible { get => mgrIsVisible; set => mgrIsVisible = value; }
         public Rectangle LocationWindow => windowRect;
         public List<ChartIndicatorBase> WindowRenderers => renderers;
 

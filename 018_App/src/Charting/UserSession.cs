@@ -40,6 +40,9 @@ namespace Charting
 		/// <summary>The data manager (Manager), and the user groups of all connections, parents first (its MessageList).</summary>
 		public TradingDataManager GetCacheManager() { return this.Manager; }
 
+		/// <summary>The user's portfolio instruments (the data manager's local store); null before the application starts.</summary>
+		public App.DataSource.InstrumentLocalStore Portfolios() { return this.Manager?.PortfolioLookup as App.DataSource.InstrumentLocalStore; }
+
 		/// <summary>Handlers of the active connection's account updates (DCache.AccountsUpdated): the withdrawal form refreshes its list.</summary>
 		public void SubscribeAccountUpdated(AccountsEventHandler handler) { var cache = this.DCache; if (cache != null) cache.AccountsUpdated += handler; }
 

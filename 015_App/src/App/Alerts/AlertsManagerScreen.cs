@@ -18,7 +18,8 @@ using ControlLayout;
 using Forms2;
 using GridCellEditors;
 using MenuControls;
-using OrderDialogs;
+using OrderSupport;
+using OrderRequest = OrderTypes.OrderConfirmation;
 using TerminalLogic;
 using TerminalUi;
 
@@ -243,7 +244,7 @@ namespace App.Alerts
                 switch (index)
                 {
                     case 2:
-                        CellEditorFactory img = alert.Row.Cells[2, true].Editor;
+                        var img = alert.Row.Cells[2, true].Editor;
                         // The icon is swapped at once to the opposite state, matching the command
                         // just sent, before the row is refreshed.
                         if (alert.Alert.State == AlertState.Waiting)

@@ -44,6 +44,10 @@ using MultiSelectBox = AccountLookup.AccountLookup2;
 using InstrumentSelectorMode = AccountLookup.InstrumentSelectorMode;
 using InstrumentsChangedHandler = AccountLookup.InstrumentsChangedHandler;
 using IInstrumentCache = Charting.IInstrumentProvider;
+using ActionSettings = Charting.PenStyle;
+using OrderParamTable = Instruments2.OrderParameters;
+using GridModel = App.Binding.ISettingsTableModel;
+using AccountValue = Screens.AccountListValue;
 using DatePickerKind = com.TalnoNor.Trading.controls.AdvancedStyle.DateTimePickerType;
 
 namespace App.Binding
@@ -792,7 +796,7 @@ namespace App.Binding
 				quickTable.columns[2].Alignment = AccountSelection.ColumnAlignment.Left; // (the table's own alignment kinds)
 				quickTable.ShowFocus = false;
 				quickTable.AutoSizeColumns = true;
-				quickTable.ColumnAlignment = GridAlignment.Fill;
+				quickTable.FitColumnsToWidth = true; // (the columns fill the table: GridAlignment.Fill)
 				// (The table's edit handler shape, AfterEditHandler, is also its RowCheckChanged event's.)
 				quickTable.CellValueChanged += new QuickTable.AfterEditHandler(HandleCellValueChanged);
 				quickTable.ColumnChanged += new QuickTable.ColumnChangedHandler(HandleColumnChanged);
@@ -825,7 +829,7 @@ namespace App.Binding
 					{
 						for (int r = 0; r < quickTable.Rows.Count; r++)
 						{
-							GridCell cell = (GridCell)quickTable.Rows[r].Cell;
+							GridCell cell = (GridCell)quickTable.Rows[r].Item;
 							if (cell.Value != null && cell.Value.ToString() == selected[s])
 							{
 								cell.Checked = true;

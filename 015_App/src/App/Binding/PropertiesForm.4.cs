@@ -33,6 +33,9 @@ using MultiSelectBox = AccountLookup.AccountLookup2;
 using InstrumentSelectorMode = AccountLookup.InstrumentSelectorMode;
 using InstrumentsChangedHandler = AccountLookup.InstrumentsChangedHandler;
 using IInstrumentCache = Charting.IInstrumentProvider;
+using ActionHost = bj.ActionHost;
+using ColorEditor2 = OrderEntry2.ColorButton;
+using DrawItemHelper = AdvancedControls.CustomDrawEventArgs;
 
 namespace App.Binding
 {

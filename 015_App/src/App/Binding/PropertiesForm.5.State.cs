@@ -6,9 +6,21 @@ namespace App.Binding
     {
         // The state PropertiesForm.5.cs reads: how the form was opened, its three buttons of the
         // bottom row, and the pages told to apply / cancel the changes.
-        private ControlLayout.FormMode formMode;
-        private bool promptOnClose;
-        private bool titleFixed;
+        // How OK and Cancel act, read from the form's button layout: every layout applies the changes on OK
+        // (Normal) except Preview, which only asks about unsaved changes on Cancel.
+        private ControlLayout.FormMode formMode
+        {
+            get { return buttonLayout == ControlLayout.FormMode.Preview ? ControlLayout.FormMode.Preview : ControlLayout.FormMode.Normal; }
+        }
+        // The same switches the form's main piece keeps: ask about unsaved changes on closing, and a title given by the caller.
+        private bool promptOnClose
+        {
+            get { return showWarningOnClose; }
+        }
+        private bool titleFixed
+        {
+            get { return hasCustomTitle; }
+        }
         private AdvancedButton applyButton;
         private AdvancedButton setDefaultButton;
         private AdvancedButton loadDefaultButton;
@@ -16,7 +28,10 @@ namespace App.Binding
         private ISettingsPage extraChangeApplier;
         private ISettingsPage changeCanceller;
         private RefreshHandler appliedCallback;
-        private bj.IPropertiesApplier propertiesApplier;
+        private bj.IPropertiesApplier propertiesApplier
+        {
+            get { return changeApplier; }
+        }
         private bj.IPropertiesCallbackApplier callbackApplier;
     }
 }

@@ -216,7 +216,7 @@ namespace App.Binding {
                                 ? tDefinit.GetLocalizedName()
                                 : AppPaths.LocalizedStrings.Localize(tDefinit.GetName());
                             label.Name = tDefinit.GetName() + ".label";
-                            label.Font = Themes.ThemeManager.GetCurrent().GetFonts()
+                            label.Font = ThemeManager.GetCurrent().GetFonts()
                                 .GetLabelFont();
                             label.Anchor = AnchorStyles.Top | AnchorStyles.Left;
                             label.TextAlign = ContentAlignment.MiddleLeft;
@@ -374,17 +374,17 @@ namespace App.Binding {
         }
 
         /// <summary>
-        /// Values come back in list order, without entries that are not ConnectionField objects or
-        /// whose names are ignored, so indexes can differ from the input list.
+        /// The form edits copies of the fields (ConnectionField.CopyOf), in list order, without entries
+        /// that are not fields or whose names are ignored, so indexes can differ from the input list.
         /// </summary>
         public static ArrayList GetPropertyValues(ArrayList array, HashSet<string> propsToIgnore = null) {
             ArrayList result = new ArrayList(array.Count);
 
             for (int i = 0; i < array.Count; i++) {
-                if (array[i] is AppPaths.ConnectionField) {
-                    if (propsToIgnore == null || !propsToIgnore.Contains(((AppPaths.ConnectionField) array[i])
+                if (array[i] is ChartStyles.PropertyItem) {
+                    if (propsToIgnore == null || !propsToIgnore.Contains(((ChartStyles.PropertyItem) array[i])
                         .GetName())) {
-                        result.Add(((AppPaths.ConnectionField) array[i]).GetValue());
+                        result.Add(AppPaths.ConnectionField.CopyOf((ChartStyles.PropertyItem) array[i]));
                     }
                 }
             }
@@ -422,7 +422,7 @@ namespace App.Binding {
                 TalnoNor.Workspaces.WorkspaceManager.Current.SettingsChanged -= OnWorkspaceSettingsChanged;
             }
             else {
-                App.ConnectionSetup.MainForm.Instance.SettingsChanged -= OnMainFormSettingsChanged;
+                MainForm.Instance.SettingsChanged -= OnMainFormSettingsChanged;
             }
 
             // Clearing callbacks and the property list makes sure that properties outliving the

@@ -22,6 +22,10 @@ using Timer = System.Windows.Forms.Timer;
 using PropertyComparer = Controls2.ControlOrderComparer;
 // The form's applier of the changed settings (the .5 piece names it propertiesApplier).
 using IChangeApplier = bj.IPropertiesApplier;
+// The settings source that can go away (a chart's drawing): the form closes when it has.
+using UiTradeCaller = Charting.ICallerCheck;
+using CallerChangedHandler = System.Action;
+using PropertyValue = AppPaths.PropertyValue;
 
 namespace App.Binding
 {

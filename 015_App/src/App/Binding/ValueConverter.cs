@@ -8,7 +8,7 @@ namespace App.Binding
 	/// (ChartPeriods.DefaultPeriods) are offered by their names in the user's language (their "chart.tic.*" keys, the
 	/// names the form also hides the second and range periods by), and a chosen name is turned back into its period.
 	/// </summary>
-	internal static class ValueConverter
+	internal static partial class ValueConverter
 	{
 		public static object[] GetPeriodNames()
 		{

@@ -165,7 +165,7 @@ namespace App.ConnectionSetup
 
             this.favoritesTable = new QuickTable();
             this.favoritesTable.qwv = GridAlignment.Stretch;
-            this.favoritesTable.rhc(new TimeFrameRow(null, ApplicationContext.TerminalContext().__n8bcef8ae2f3158f43c5dc967()), null);
+            this.favoritesTable.BindTable(new TimeFrameRow(null, ApplicationContext.TerminalContext().__n8bcef8ae2f3158f43c5dc967()), null);
             this.favoritesTable.rde = true;
             this.favoritesTable.qwl = false;
             this.favoritesTable.qwj = false;
@@ -187,18 +187,18 @@ namespace App.ConnectionSetup
         /// </summary>
         private void OnRemoveRowClicked(GridRow row, Rectangle additionalActionRect)
         {
-            if (row != null && row.sbh != null)
+            if (row != null && row.Item != null)
             {
-                this.favoritesTable.rhz(row.sbh.ItemId);
-                if (this.favoritesTable.arqf.Count == 0)
+                this.favoritesTable.RemoveItem(row.Item.ItemId);
+                if (this.favoritesTable.Rows.Count == 0)
                 {
-                    var tf = new TimeFrameInfo(5, -1, ChartDataType.Intraday, string.Empty);
-                    this.favoritesTable.rhv(new TimeFrameRow(tf, null));
+                    var tf = new TimeFrameInfo(5, -1, ChartDataType.Default, string.Empty);
+                    this.favoritesTable.AddItem(new TimeFrameRow(tf, null));
                     this.onSelectedTimeFrameChanged?.Invoke(tf);
                     this.Close();
                 }
 
-                this.favoritesTable.rmd(true);
+                this.favoritesTable.UpdateAllItems(true);
             }
         }
 
@@ -215,9 +215,9 @@ namespace App.ConnectionSetup
             // Only adds the current settings when no existing row matches them, so the list holds
             // no duplicates added from here.
             var addNew = true;
-            for (var i = 0; i < this.favoritesTable.arqf.Count; i++)
+            for (var i = 0; i < this.favoritesTable.Rows.Count; i++)
             {
-                var item = this.favoritesTable.arqf[i].sbh as TimeFrameRow;
+                var item = this.favoritesTable.Rows[i].Item as TimeFrameRow;
                 if (item != null && TimeFrameInfo.AreEqual(item.atvk, timeFrameInfoItem))
                 {
                     addNew = false;
@@ -227,7 +227,7 @@ namespace App.ConnectionSetup
 
             if (addNew)
             {
-                this.favoritesTable.rhv(new TimeFrameRow(this.timeFramePropertiesPanel.arxn, null));
+                this.favoritesTable.AddItem(new TimeFrameRow(this.timeFramePropertiesPanel.arxn, null));
             }
         }
 
@@ -242,9 +242,9 @@ namespace App.ConnectionSetup
         /// </summary>
         private void FavoritesTable_Click(object sender, EventArgs e)
         {
-            if (this.favoritesTable.arrf.Count > 0 && this.favoritesTable.arrl == GridSortOrder.Service)
+            if (this.favoritesTable.SelectedItems.Count > 0 && this.favoritesTable.arrl == GridSortOrder.Service)
             {
-                var rowData = this.favoritesTable.arrf[0] as TimeFrameRow;
+                var rowData = this.favoritesTable.SelectedItems[0] as TimeFrameRow;
                 if (rowData != null)
                 {
                     this.onSelectedTimeFrameChanged?.Invoke(rowData.atvk);
@@ -259,14 +259,14 @@ namespace App.ConnectionSetup
         /// </summary>
         private void FillFavoritesTable(List<TimeFrameInfo> savedTFInfoItems)
         {
-            this.favoritesTable.rhl();
+            this.favoritesTable.Clear();
             for (var i = 0; i < savedTFInfoItems.Count; i++)
             {
                 var rowData = new TimeFrameRow(savedTFInfoItems[i], ApplicationContext.TerminalContext().__n8bcef8ae2f3158f43c5dc967())
                 {
                     akve = this.timeFramePropertiesPanel.uuj(savedTFInfoItems[i]),
                 };
-                this.favoritesTable.rhv(rowData);
+                this.favoritesTable.AddItem(rowData);
             }
         }
 
@@ -305,9 +305,9 @@ namespace App.ConnectionSetup
             if (this.onSavedListChanged != null)
             {
                 var list = new List<TimeFrameInfo>();
-                for (var i = 0; i < this.favoritesTable.arqf.Count; i++)
+                for (var i = 0; i < this.favoritesTable.Rows.Count; i++)
                 {
-                    if (this.favoritesTable.arqf[i].sbh is TimeFrameRow rowData)
+                    if (this.favoritesTable.Rows[i].Item is TimeFrameRow rowData)
                     {
                         list.Add(rowData.atvk);
                     }

@@ -1,4 +1,6 @@
 using System.Linq;
+// A model of the portfolio system (the model portfolio the other model panels take as GroupAccount).
+using GroupAccount = global::App.Portfolio.PortfolioSnapshot;
 
 namespace App.ModelCards {
 
@@ -530,7 +532,7 @@ namespace App.ModelCards {
             }
         }
 
-        private void OnModelAddedOrUpdated(__n935ad9ce1e4426bf3d7ce147.GroupAccount model)
+        private void OnModelAddedOrUpdated(GroupAccount model)
         {
             if (cardsListControl.FindModel(x => x is CardModel card && card.awqv.GetModelId() == model.GetModelId()) is CardModel cardFound)
             {
@@ -541,7 +543,7 @@ namespace App.ModelCards {
             cardsListControl.AddModel(new CardModel(model));
         }
 
-        private void OnModelRemoved(__n935ad9ce1e4426bf3d7ce147.GroupAccount model)
+        private void OnModelRemoved(GroupAccount model)
         {
             if (!(cardsListControl.FindModel(x => x is CardModel card && card.awqv.GetModelId() == model.GetModelId()) is CardModel cardModel))
                 return;
@@ -582,7 +584,7 @@ namespace App.ModelCards {
 
         private void OnOpenModelRequested(ModelInfo cardModel)
         {
-            if (!((cardModel as CardModel)?.awqv is __n935ad9ce1e4426bf3d7ce147.GroupAccount modelCard))
+            if (!((cardModel as CardModel)?.awqv is GroupAccount modelCard))
                 return;
 
             global::PortfolioManagement.ModelNavigator.aaww(this.zju, modelCard.__naf3d6d7629e37433abd1ccf2());
@@ -590,7 +592,7 @@ namespace App.ModelCards {
 
         private void OnRemoveModelRequested(ModelInfo cardModel)
         {
-            if (!((cardModel as CardModel)?.awqv is __n935ad9ce1e4426bf3d7ce147.GroupAccount modelCard))
+            if (!((cardModel as CardModel)?.awqv is GroupAccount modelCard))
                 return;
 
             var portfolioSystemId = zju.FeatureFlags.DCache.__n107683b3f1dcc97a8d824810().__n90233044a0bd76b370cfea8f();
@@ -683,7 +685,7 @@ namespace PortfolioManagement {
     /// </summary>
     internal class ModelDetailsPanel : System.Windows.Forms.Control, global::Charting.ILocalizable, Resources.IThemeable
     {
-        public ModelDetailsPanel(Core2.AppContext app, __n935ad9ce1e4426bf3d7ce147.GroupAccount model)
+        public ModelDetailsPanel(Core2.AppContext app, GroupAccount model)
         {
             InitializeComponent();
             this.Dock = System.Windows.Forms.DockStyle.Fill;

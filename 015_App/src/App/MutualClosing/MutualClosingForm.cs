@@ -16,6 +16,8 @@ using Position = OrderTypes.Position2;
 using MutualClosingRow = App.MutualClosing.PositionRow;
 using CloseRequest = Connections.OrderResult;
 using CloseCallback = Connections.ResultCallback;
+using ClosePositionMessage = App.Messages.OrderDetailsMessage;
+using IClosePositionFields = App.Messages.OrderDetailsMessage;
 
 
 namespace App.MutualClosing
@@ -415,7 +417,7 @@ namespace App.MutualClosing
 
 				fields.Account = ((Position)position).GetAccount();
 				fields.SetPlacedFrom(PlacedFrom.Default_Message);
-				fields.Operation = Resources.AppTitles.OperationKind.Mutual;
+				fields.Operation = global::Charting.ActiveTradeManager.OrderRequestKind.MutualClose;
 				fields.SetProductType(((Position)position).ProductType);
 				fields.SetPowerOfAttorney(powerOfAttorney);
 				fields.SetReceivedBy(receivedBy);

@@ -261,7 +261,7 @@ namespace App.Panels
 						Resources.Localizer.GetString("screen.Alerts.Alert"),
 						MessageBoxButtons.OKCancel, com.TalnoNor.Trading.controls.element.AdvancedMessageBoxIcon.Question))
 					{
-						Alerting.AlertManager.Instance().SendCommand(instrumentAlert.AlertID,
+						AlertManagement.AlertManager.Instance.SendCommand(instrumentAlert.AlertID,
 							instrumentAlert.AccountId,
 							com.TalnoNor.Trading.Alerts.AlertCommand.Delete);
 					}
@@ -378,7 +378,7 @@ namespace App.Panels
 					orderEntryForm.CanDock=orderEntryForm.CanFloat=orderEntryForm.IsInitialized=false;
 					orderEntryForm.IsTicket = true;
 					orderEntryForm.Owner = this;
-					Application2.DockManager.Instance.ShowForm(orderEntryForm, true, true);
+					Application2.DockManager.ShowForm(orderEntryForm, true, true);
 				}
 				else
 					orderEntryForm.OrderEntry.ApplyParams(placeOrderParams);

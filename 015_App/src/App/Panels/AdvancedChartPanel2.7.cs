@@ -24,7 +24,7 @@ namespace App.Panels
             var linkedWindows = new List<Charting.ChartWindow>();
             // Collects the windows that stay docked in the host and sit on the opposite plan from
             // the active window. Detached windows are never included.
-            foreach (var container in ((Charting.ChartHost)this.chartControl).Containers)
+            foreach (var container in this.chartControl.Containers)
                 foreach (var window in container.Windows)
                     if (window.IsDetached == false && this.chartControl.ActiveWindow.IsAlternatePlan != window.IsAlternatePlan)
                         linkedWindows.Add(window);
@@ -44,7 +44,7 @@ namespace App.Panels
                 // The plan is read once before the loop, so every window gets the same action even
                 // if opening a plan changes which window is active.
                 Charting.ChartActionType planAction = this.chartControl.ActiveWindow.IsAlternatePlan ? Charting.ChartActionType.OPEN_PLAN2 : Charting.ChartActionType.OPEN_PLAN1;
-                foreach (var container in ((Charting.ChartHost)this.chartControl).Containers)
+                foreach (var container in this.chartControl.Containers)
                     foreach (var window in container.Windows)
                         this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(planAction, window, true), false);
             }
@@ -66,10 +66,10 @@ namespace App.Panels
                     break;
                 case 55:
                     // Buy and sell differ only in the order side passed to a new order request.
-                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.PLACE_ORDER, new Charting.OrderRequest(Charting.OrderSide.Buy), true), false);
+                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.PLACE_ORDER, new Charting.ChartOrderRequest(Charting.OrderSide.Buy), true), false);
                     break;
                 case 56:
-                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.PLACE_ORDER, new Charting.OrderRequest(Charting.OrderSide.Sell), true), false);
+                    this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.PLACE_ORDER, new Charting.ChartOrderRequest(Charting.OrderSide.Sell), true), false);
                     break;
                 case 57:
                     SyncLinkedInstruments();

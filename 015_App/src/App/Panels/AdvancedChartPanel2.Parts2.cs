@@ -32,7 +32,29 @@ namespace App.Panels
         private AdvancedComboBox imperialComboBox2 { get { return styleTypeCombobox; } }
 
         /// <summary>The time frame selector of the tool strip (populate shows the chart's time frame in it).</summary>
-        private global::OrderEntry2.TimeFrameSelector timeFrameToolStripMenu { get { return styleControl; } }
+        private TimeFrameSelectorOfChart timeFrameToolStripMenu { get { return styleControl != null ? new TimeFrameSelectorOfChart(styleControl) : null; } }
+
+        /// <summary>
+        /// The time frame selector as populate hands it the chart's time frame: the chart holds a plain selection
+        /// (Charting3.TimeFrameInfo), the selector a Parties.TimeFrame, which is made with the selection's period,
+        /// history type, mode, spread plan and main-session switch when the selection is not one already.
+        /// </summary>
+        private sealed class TimeFrameSelectorOfChart
+        {
+            private readonly global::OrderEntry2.TimeFrameSelector selector;
+
+            public TimeFrameSelectorOfChart(global::OrderEntry2.TimeFrameSelector selector) { this.selector = selector; }
+
+            public global::Charting3.TimeFrameInfo SelectedTimeFrame
+            {
+                get { return selector.SelectedTimeFrame; }
+                set
+                {
+                    selector.SelectedTimeFrame = value as global::Parties.TimeFrame
+                        ?? (value == null ? null : new global::Parties.TimeFrame(value.Period, value.HistoryType, value.Mode, value.Plan, value.OnlyMainSession) { DisplayOrder = value.DisplayOrder });
+                }
+            }
+        }
 
         /// <summary>The analysis tools menu under the command piece's name.</summary>
         private AnalyseToolsMenu analyseToolsPanel { get { return toolboxPanel; } }

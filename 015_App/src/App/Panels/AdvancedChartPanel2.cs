@@ -3,6 +3,17 @@ namespace App.Panels
     // The chart's namespace (inside App.* the bare name reaches App.Charting), and the script kinds' (not App.Runtime).
     using Charting = global::Charting;
     using Runtime = global::Runtime;
+    // The reloaded script's indicators under this rendering's names (ReloadChartsByFile): the chart's items are its
+    // indicator renderers, each holding its script item; the windows' manager and a window holding renderers; the
+    // replacement is made from the old script indicator (its template) by the session's indicator factory.
+    using ChartItem = global::Charting.ChartIndicatorBase;
+    using IndicatorItem = global::Charting.AdvancedChartBaseIndicatorRenderer;
+    using IndicatorRenderer = global::Charting.AdvancedChartBaseIndicatorRenderer;
+    using PropertyHelper = global::Indicators.IScriptItem;
+    using IndicatorTemplate = global::Indicators.ScriptIndicator;
+    using IndicatorState = global::App.Panels.ChartIndicatorState;
+    using WindowsContainer = global::Charting.ChartWindowManager;
+    using ChartPriceScale = global::Charting.ChartWindow;
     [Controls2.ScreenNameAttribute("AdvancedChartPanel")]
     internal partial class AdvancedChartPanel2 : ApplicationPanelBase, Resources.ISymbolPanel, Resources.VisualTradingController, IPanelLinking, Commanding.ICommandTarget<Charting.ChartCommandType>, App.Shared.ICommandHandler<com.TalnoNor.Trading.controls.ChartsExecutorTarget>, IChartQuantityHost
     {
@@ -426,15 +437,15 @@ namespace App.Panels
                 // Each indicator item whose script module maps to the reloaded file is rebuilt in
                 // place; items that are not indicators, that have no indicator, or whose module
                 // lookup fails are left untouched. The file name comparison ignores case.
-                foreach (Charting.ChartItem q in chart.GetChartItems())
+                foreach (ChartItem q in chart.GetChartItems())
                 {
-                    Charting.IndicatorItem b = q as Charting.IndicatorItem;
+                    IndicatorItem b = q as IndicatorItem;
                     if (b == null)
                     {
                         continue;
                     }
 
-                    Indicators.PropertyHelper c = b.Indicator;
+                    PropertyHelper c = b.Indicator;
                     if (c == null)
                     {
                         continue;
@@ -449,7 +460,7 @@ namespace App.Panels
                     // The replacement is built from the old indicator's template with the same
                     // period and history type and the panel's current instrument. If creation
                     // fails, the old indicator keeps running unchanged.
-                    Indicators.PropertyHelper e = (Indicators.PropertyHelper)Core2.AppContext.AppSession().Services.GetIndicatorFactory().CreateIndicator((Indicators.IndicatorTemplate)c, Instrument == null ? null : Instrument.InstrumentDescription, c.Period, c.HistoryType, false, false, false);
+                    PropertyHelper e = (PropertyHelper)Core2.AppContext.AppSession().Services.GetIndicatorFactory().CreateIndicator((IndicatorTemplate)c, Instrument == null ? null : Instrument.InstrumentDescription, c.Period, c.HistoryType, false, false, false);
                     if (e == null)
                     {
                         continue;
@@ -457,17 +468,17 @@ namespace App.Panels
 
                     // The old indicator is stopped only after a replacement exists, so a failed
                     // rebuild never leaves the chart with a dead indicator.
-                    b.Indicator.SetState(Indicators.IndicatorState.Stopped);
-                    Indicators.PropertyHelper f = b.Indicator;
+                    b.Indicator.SetState(IndicatorState.Stopped);
+                    PropertyHelper f = b.Indicator;
                     // Every window's price scale may hold a renderer bound to this item, so each
                     // one is repointed to the new indicator before the item itself switches;
                     // otherwise a renderer could keep drawing the disposed instance.
-                    for (int g = 0; g < ((Charting.WindowsContainer)chart.Container).Windows.Count; g++)
+                    for (int g = 0; g < ((WindowsContainer)chart.Container).Windows.Count; g++)
                     {
-                        Charting.ChartPriceScale i = ((Charting.WindowsContainer)chart.Container).Windows[g].GetComponent<Charting.ChartPriceScale>();
+                        ChartPriceScale i = ((WindowsContainer)chart.Container).Windows[g].GetComponent<ChartPriceScale>();
                         if (i != null)
                         {
-                            Charting.IndicatorRenderer k = i.FindRenderer(b, false) as Charting.IndicatorRenderer;
+                            IndicatorRenderer k = i.FindRenderer(b, false) as IndicatorRenderer;
                             if (k != null)
                             {
                                 k.Indicator = e;

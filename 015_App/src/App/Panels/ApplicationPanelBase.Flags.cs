@@ -90,7 +90,7 @@ namespace App.Panels
 
         // Panel state flags the panels set in their constructors under hashed names only (the side panels,
         // the instrument details and order entry panels); no readable flag of the base is known to be one of them.
-        protected bool zby, zbx, zcg, zch, zcu, zdk, zdp, zdq, zff, zfg, zfh, zfi, zhr, agkr;
+        protected bool zby, zbx, zcg, zch, zcu, zdk, zdp, zdq, zff, zfg, zfh, zfi, zfj, zhr, ziu, agkr;
 
         /// <summary>Switches panels set on themselves in their constructors that nothing of the base reads
         /// (the script IDE's editors and function lookup set them off).</summary>

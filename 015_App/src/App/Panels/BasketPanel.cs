@@ -37,6 +37,7 @@ using Screens;
 
 using AccountChangedHandler = TradeHistory.PositionEventHandler;
 using OrderExecutionHelper = OrderTypes.OrderStatusMapper;
+using SymbolLookupSource = AccountLookup.InstrumentFilter;
 namespace App.Panels
 {
     using InstrumentCache = App.DataSource.InstrumentCache;
@@ -239,7 +240,7 @@ namespace App.Panels
                                                  }
                                              }
 
-                                             return orders;
+                                             return orders.ConvertAll(BasketOrderStore.ToStored);
                                          };
             _searchBar.PlaceAllActiveOrders += SubmitBasketOrders;
             _searchBar.Dock = DockStyle.Top;
@@ -1446,7 +1447,7 @@ namespace App.Panels
 
         private void SetCellError(QuickTableControls.TableRow row, int columnIndex, string errorText)
         {
-            row.Cells[columnIndex, true].backBrush = AppContext2.Current2().ThemeColors.Brushes.ErrorBackBrush();
+            row.Cells[columnIndex, true].backBrush = (SolidBrush)AppContext2.Current2().ThemeColors.Brushes.ErrorBackBrush();
             row.Cells[columnIndex, true].ToolTip = errorText;
         }
 

@@ -10,5 +10,11 @@ namespace App.Panels
         {
             return value.ToString(Utils.getDateTimeFormat());
         }
+
+        /// <summary>The time as the user reads it (FormatDateTime), shown beside a raw stored time.</summary>
+        public static string Describe(DateTime value)
+        {
+            return FormatDateTime(value);
+        }
     }
 }

@@ -297,11 +297,11 @@ namespace App.Panels
                 AddPretradeRiskRows(dailyLimitsKey, allLimitWorningsList, VerticalPanelDataProvider, sett);
                 AddPretradeRiskRows(pretradeWarningsKey, allLimitWorningsList, VerticalPanelDataProvider, sett);
 
-                PretradeRiskInfo pretradeRiskInfo;
+                SymbolInfoDataContainer<PretradeRiskInfo> pretradeRiskInfo;
                 // Risk rows follow the provider's limit-types item when it exists. Otherwise they
                 // start at 250.
                 int generalStartingOrder = 250;
-                var ri = VerticalPanelDataProvider.Items.FirstOrDefault(x => x.Id == limitTypesKey);
+                var ri = VerticalPanelDataProvider.AllItems.FirstOrDefault(x => x.Id == limitTypesKey);
                 if (ri != null)
                     generalStartingOrder = ri.SortIndex;
                 for (int i2 = 0; i2 < allLimitWorningsList.Count; i2++)
@@ -398,7 +398,7 @@ namespace App.Panels
                     // Flag rows are placed after the provider's last existing item, one slot
                     // apart. When the provider has no items, the null result falls through to
                     // 1000. The flag rows then all share sort index 1000, and i2 is not added.
-                    item.SortIndex = VerticalPanelDataProvider.Items.LastOrDefault()?.SortIndex + i2 + 1 ?? 1000;
+                    item.SortIndex = VerticalPanelDataProvider.AllItems.LastOrDefault()?.SortIndex + i2 + 1 ?? 1000;
                     item.LocalizationKey = keys[i2];
                     item.Id = keys[i2];
                     res.Add(item);

@@ -13,6 +13,7 @@ using Resources;
 using LorbeVik.Cache.Instruments;
 using ugsB;
 using InstrumentList = Trading.CustomLists.CustomList;
+using MarginItem = TradeHistory.MarginRequirement;
 
 using IHideHiddenItemsTable = Charting.ILocalizable;
 using IResetItemsTable = Resources.IThemeable;
@@ -693,9 +694,9 @@ namespace App.Panels
         {
             switch (productType)
             {
-                case ProductType.Position:
+                case ProductType.Delivery:
                     return product_type_position;
-                case ProductType.Transaction:
+                case ProductType.Intraday:
                     return product_type_transaction;
                 default:
                     return string.Empty;

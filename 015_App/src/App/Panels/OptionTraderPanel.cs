@@ -30,6 +30,8 @@ namespace App.Panels
 	// The chart alert call the visual-trading host gets (the chart panel aliases the same two types).
 	using ChartAlertAction = ChartStyles.AlertAction;
 	using ChartAlertArgs = ChartStyles.AlertMoveArgs;
+	// The analyzer's chart as a panel-hosted chart (the option analyzer's chart library).
+	using IChartStyle = OptionCharts.IChartStyle;
 	[ScreenName( "OptionTraderPanel" )]
 	public partial class OptionTraderPanel : ApplicationPanelBase, IScreenHandler, VisualTradingController
 	{

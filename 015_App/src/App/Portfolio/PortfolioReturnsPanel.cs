@@ -22,6 +22,14 @@ namespace App.Portfolio {
     using System.Threading.Tasks;
     using System.Windows.Forms;
     using System.Xml;
+    // The returns statistics requests and their answers (the server's dated percent results: daily returns,
+    // the assets' per-instrument returns, the best / worst months).
+    using PortfolioStatisticsType = App.Portfolio.ReturnsStatisticsKind;
+    using PortfolioStatisticsMessage = App.Portfolio.ReturnsStatisticsRequest;
+    using DailyReturn = global::Connections.PercentResult;
+    using AdditionalReturn = global::Connections.PercentResult;
+    using AssetReturn = global::Connections.TradableRouteResult;
+    using StatisticDetailsRange = global::Connections.BestWorstResult;
 
     [ScreenName("PortfolioReturnsPanel")]
     internal partial class PortfolioReturnsPanel : ApplicationPanelBase {

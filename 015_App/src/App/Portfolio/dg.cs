@@ -24,6 +24,11 @@ using ChartHost = Charting.AdvancedChartControl;
 // The chart alert call the visual-trading host gets (the chart panel aliases the same two types).
 using AdvancedChartsAlertsOperation = ChartStyles.AlertAction;
 using AdvancedChartsAlertsOperationValues = ChartStyles.AlertMoveArgs;
+// The returns the chart is given (the returns panel's answers): daily portfolio returns, the assets' monthly
+// per-instrument returns and the best / worst months.
+using DailyPortfolioResult = global::Connections.PercentResult;
+using MonthlyPortfolioResult = global::Connections.TradableRouteResult;
+using InstrumentResult = global::Connections.BestWorstResult;
 
 namespace App.Portfolio
 {

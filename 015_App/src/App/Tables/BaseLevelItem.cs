@@ -50,5 +50,26 @@ namespace App.Tables
         {
             return columnForeBrushes.TryGetValue(column, out var brush) ? brush : null;
         }
+
+        /// <summary>The row's text in a column (empty where the row has no such value).</summary>
+        protected abstract string GetText(LevelItemColumn column);
+
+        // The cell texts the grid paints and exports, by column: Qty = the size, Price, Mp = the market
+        // participant, V = the cumulative volume down to the row, N = the number of orders, E = the quoting
+        // source, U = the update time, Avg = the average price down to the row, BQty = the day's traded
+        // volume, Delta = the level's number, AQty / PS / ExtraText: no value of a level reads as them.
+        public string SizeStr => GetText(LevelItemColumn.Qty);
+        public string Price => GetText(LevelItemColumn.Price);
+        public string MMID => GetText(LevelItemColumn.Mp);
+        public string Add => GetText(LevelItemColumn.V);
+        public string Bid => GetText(LevelItemColumn.N);
+        public string Update => GetText(LevelItemColumn.E);
+        public string Upd => GetText(LevelItemColumn.U);
+        public string Avg => GetText(LevelItemColumn.AVG);
+        public string BQty => GetText(LevelItemColumn.B);
+        public string AQty => GetText(LevelItemColumn.A);
+        public string Delta => GetText(LevelItemColumn.D);
+        public string PS => GetText(LevelItemColumn.P);
+        public string ExtraText => GetText(LevelItemColumn.Extra);
     }
 }

@@ -33,7 +33,13 @@ namespace App.Tables
 
         public Quote2Message Quote => quote;
 
-        public double Price => quote?.Price ?? 0d;
+        public new double Price => quote?.Price ?? 0d;
+
+        /// <summary>The level's price (the grid's primary value; NaN-free 0 without a quote).</summary>
+        public double PriceRaw => Price;
+
+        /// <summary>The level's price, null without a quote.</summary>
+        public double? PriceDecimal => quote != null ? quote.Price : (double?)null;
 
         public double Size => quote?.Size ?? 0d;
 
@@ -48,6 +54,54 @@ namespace App.Tables
         public double AveragePrice => averagePrice;
 
         public bool IsHighlighted { get; private set; }
+
+        protected override string GetText(LevelItemColumn column)
+        {
+            if (quote == null)
+                return string.Empty;
+            switch (column)
+            {
+                case LevelItemColumn.Qty:
+                    return FormatSize(quote.Size);
+                case LevelItemColumn.Price:
+                    return FormatPrice(quote.Price);
+                case LevelItemColumn.Mp:
+                    return string.IsNullOrEmpty(quote.MMID) ? quote.Source ?? string.Empty : quote.MMID;
+                case LevelItemColumn.V:
+                    return FormatSize(cumulativeVolume);
+                case LevelItemColumn.N:
+                    return quote.NumberOfOrders.ToString(System.Globalization.CultureInfo.CurrentCulture);
+                case LevelItemColumn.E:
+                    return quote.Source ?? string.Empty;
+                case LevelItemColumn.U:
+                    return quote.cTime.ToString("HH:mm:ss", System.Globalization.CultureInfo.CurrentCulture);
+                case LevelItemColumn.AVG:
+                    return FormatPrice(averagePrice);
+                case LevelItemColumn.B:
+                    return FormatSize(quote.DayTradeVolume);
+                case LevelItemColumn.D:
+                    return (priceLevelIndex + 1).ToString(System.Globalization.CultureInfo.CurrentCulture);
+                default:
+                    return string.Empty;
+            }
+        }
+
+        private string FormatPrice(double price)
+        {
+            if (double.IsNaN(price))
+                return string.Empty;
+            return instrument != null ? instrument.formatPrice(price, true) : price.ToString(System.Globalization.CultureInfo.CurrentCulture);
+        }
+
+        /// <summary>A size in the table's unit: lots when the depth model shows lots, else as quoted.</summary>
+        private string FormatSize(double size)
+        {
+            if (double.IsNaN(size))
+                return string.Empty;
+            if (depthModel != null && depthModel.LotsMode == Positions.LotsMode.Lots && instrument != null && instrument.LotSize > 0)
+                size /= instrument.LotSize;
+            return size.ToString("0.########", System.Globalization.CultureInfo.CurrentCulture);
+        }
 
         /// <summary>The level is new since the last pass: it takes the highlight colours.</summary>
         public void Highlight(Brush backBrush, Brush foreBrush)

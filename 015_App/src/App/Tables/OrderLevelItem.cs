@@ -23,5 +23,29 @@ namespace App.Tables
 
         /// <summary>The order the row shows (the level holds one order per row).</summary>
         public OrderTypes.ProtectiveOrder Order => level?.Orders != null && level.Orders.Count > 0 ? level.Orders[0] : null;
+
+        /// <summary>The order row's texts: its quantity, its price and its kind (buy / sell, limit / stop).</summary>
+        protected override string GetText(LevelItemColumn column)
+        {
+            if (level == null)
+                return string.Empty;
+            switch (column)
+            {
+                case LevelItemColumn.Qty:
+                    double size = level.Quantity;
+                    if (depthModel != null && depthModel.LotsMode == Positions.LotsMode.Lots && instrument != null && instrument.LotSize > 0)
+                        size /= instrument.LotSize;
+                    return size.ToString("0.########", System.Globalization.CultureInfo.CurrentCulture);
+                case LevelItemColumn.Price:
+                    return instrument != null ? instrument.formatPrice(level.Price, true) : level.Price.ToString(System.Globalization.CultureInfo.CurrentCulture);
+                case LevelItemColumn.Mp:
+                    bool buy = Order != null && Order.GetSide() == 10000;
+                    string key = level.IsLimit ? (buy ? "chart.quickTrading.Buy limit" : "chart.quickTrading.Sell limit")
+                                               : (buy ? "chart.quickTrading.Buy stop" : "chart.quickTrading.Sell stop");
+                    return Resources.Localizer.GetString(key);
+                default:
+                    return string.Empty;
+            }
+        }
     }
 }

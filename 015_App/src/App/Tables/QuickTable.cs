@@ -17,6 +17,13 @@ using Scalper;
 
 namespace App.Tables
 {
+    // The grid's names of shared helpers: the painting registry and GDI copy (Core2.ChartHostRegistry),
+    // the menu renderer, the number parser and the column class the column settings screen edits.
+    using JalleTor = Core2.ChartHostRegistry;
+    using GdiNative = Interop.GdiNative;
+    using ToolStripRendererManager = Core2.MenuRenderer;
+    using NumberParser = Utilities.NumberParser;
+    using ColumnDefinition = QuickTableControls.QuickTableColumn;
     [ScreenName("Level2Control")]
     public class QuickTable : Control, IProperty, IBeforeExportColumns, IPropertyProvider, IQuickTableHost, CellBase
     {
@@ -978,7 +985,7 @@ namespace App.Tables
             // on. Any other key combination shows the limit hints.
             if (_lastMouseKeyPressed == Keys.Shift && UseShiftHints)
             {
-                if (Utils.UseStopLimitOrders())
+                if (Utils.UseStopLimit())
                 {
                     text = _strBuyStopLimit;
                     text2 = _strSellStopLimit;
@@ -1663,7 +1670,7 @@ namespace App.Tables
             }
 
             // Alignments are passed as an empty list, since no alignment is gathered per column.
-            return new DataTableResult(data, alignments, headers, visibleColumns, Name, new List<string>());
+            return new DataTableResult(data, alignments, headers, visibleColumns, HighlightColor, new List<string>());
         }
 
         #endregion

@@ -1,3 +1,4 @@
+using ColumnId = App.Tables.LevelItemColumn;
 namespace App.Tables {
     public partial class QuickTableColumn : Resources.ITableColumn, Resources.IPropertyProvider {
         public string HeaderText { get { return headerText; } set { headerText = value; } }

@@ -1488,6 +1488,7 @@ namespace App.Runtime
 
             // OPtion Master
             colors.OptionMaster_RightPanelLeftBorderColor = ColorTranslator.FromHtml("#C4C4C4");
+            colors.OptionMaster_InfoPanel_BorderColor = ColorTranslator.FromHtml("#C4C4C4");
             // These option master colours are Empty, so consumers that check IsEmpty skip painting
             // them in this scheme.
             colors.OptionMaster_AtmStrikeColor = Color.Empty;

@@ -1308,6 +1308,7 @@ namespace App.Runtime
 
                 ////OptionMaster
                 theme.OptionMaster_RightPanelLeftBorderColor = Color.Empty;
+                theme.OptionMaster_InfoPanel_BorderColor = Color.Empty;
                 theme.OptionMaster_AtmStrikeColor = Color.FromArgb(0x00, 0x25, 0x3d);
                 theme.OptionMaster_StdColor = Color.FromArgb(0x0b, 0x1a, 0x26);
                 theme.OptionMaster_stdColor_x_2 = Color.FromArgb(0x08, 0x14, 0x1d);

@@ -134,6 +134,17 @@ namespace App.DataSource
             }
         }
 
+        /// <summary>
+        /// The portfolio panel's names: the registered instruments, a new one, dropping and renaming one.
+        /// </summary>
+        public List<MultiInstrument> GetPortfolios() { return this.Instruments; }
+
+        public MultiInstrument CreatePortfolio(bool isHidden) { return this.CreateInstrument(isHidden); }
+
+        public void RemovePortfolio(MultiInstrument portfolio) { this.Unregister(portfolio); }
+
+        public Task<string> RenameAsync(MultiInstrument portfolio, string newName) { return this.RenameInstrument(portfolio, newName); }
+
         public MultiInstrument FindInstrument(string name)
         {
             if (name == null)

@@ -2227,6 +2227,8 @@ public partial class ThemeColors
 
     public Color OptionMaster_RightPanelLeftBorderColor { get; set; }
 
+    public Color OptionMaster_InfoPanel_BorderColor { get; set; }
+
     public Color OptionMaster_AtmStrikeColor { get; set; }
 
     public Color OptionMaster_InfoPanel_BackgroundColor { get; set; }

@@ -4,6 +4,7 @@ namespace com.TalnoNor.Trading.cache
     public enum DestinationPanel
     {
         Synthetic,
-        Spreads
+        Spreads,
+        Trading
     }
 }

@@ -9,7 +9,7 @@ namespace com.TalnoNor.Trading.cache
     /// the route's participants as an id collection (id, display text, broker code), the form the
     /// aggressor statistics match trade parties by.
     /// </summary>
-    public class SeriesCacheEntry : App.Alerts.InstrumentCollection
+    public partial class SeriesCacheEntry : App.Alerts.InstrumentCollection
     {
         private readonly List<BrokerEntry> brokers;
 

@@ -8,9 +8,6 @@ namespace com.TalnoNor.Trading.cash
         /// </summary>
         Default, Renco, HeikinAshi, Kagi, ThreeLinesBreak, TicTac, VolumeRange,
         // The time frame selector's dynamic bars (appended: the stored numbers stay); drawn as the default chart mode.
-        Dynamic,
-        // The time-frame editor's plain time bars (its fall-back when the last favourite is removed): the default chart
-        // mode under another name (ToString still gives "Default", so the stored text stays).
-        Intraday = Default
+        Dynamic
     }
 }

@@ -11,6 +11,7 @@ using StatusBar = OrderEntry2.StatusBarControl;
 using ITooltiper = Resources.ITooltip;
 using TooltiperType = AppPaths.TooltiperType;
 using IAreaLayer = Charting.ILocalizable;
+using GridsMessage = Screens.ReportMessageTooltip;
 
 namespace com.TalnoNor.Trading.controls.element
 {

@@ -1,0 +1,68 @@
+using System.Collections.Generic;
+
+namespace Accounts
+{
+    /// <summary>
+    /// The basket panel's orders (BasketOrder2) as the session's saved basket lists keep them
+    /// (TradingDataManager.GetBasket / SetBasket hold OrderTypes.BasketOrder): the fields both carry -
+    /// instrument, account, active, side, type, quantity, prices, time in force, disclosed quantity,
+    /// link, offset and trailing switch - are copied each way.
+    /// </summary>
+    public static class BasketOrderStore
+    {
+        /// <summary>A panel order as a saved basket list entry.</summary>
+        public static OrderTypes.BasketOrder ToStored(BasketOrder2 order)
+        {
+            if (order == null)
+                return null;
+            var stored = new OrderTypes.BasketOrder(order.GetInstrument(), TradeHistory.TradeApplication.Instance);
+            stored.Account = order.GetAccountName();
+            stored.Active = order.GetIsActive();
+            stored.Operation = order.GetSide();
+            stored.OrderType = order.GetOrderType();
+            stored.Quantity = order.GetQuantity();
+            stored.Price = order.GetPrice();
+            stored.StopPrice = order.GetStopPrice();
+            stored.TimeInForce = order.GetTif();
+            stored.DisclosedQty = order.GetDisclosedQuantity();
+            stored.LinkType = order.GetLink();
+            stored.Offset = order.GetOffset();
+            stored.IsTrailingStop = order.IsTrailingStop();
+            return stored;
+        }
+
+        /// <summary>A saved basket list entry as a panel order of the given session.</summary>
+        public static BasketOrder2 FromStored(OrderTypes.BasketOrder stored, Core2.AppContext context)
+        {
+            if (stored == null)
+                return null;
+            var order = new BasketOrder2(stored.Instrument, context);
+            if (stored.Description != null)
+                order.SetInstrumentDescription(stored.Description);
+            order.SetAccountName(stored.Account);
+            order.SetActive(stored.Active);
+            order.SetSide(stored.Operation);
+            order.SetOrderType(stored.OrderType);
+            order.SetQuantity(stored.Quantity);
+            order.SetPrice(stored.Price);
+            order.SetStopPrice(stored.StopPrice);
+            order.SetTif(stored.TimeInForce);
+            order.SetDisplaySize((int)stored.DisclosedQty);
+            order.SetPriceOffset(stored.Offset);
+            order.SetTrailingStop(stored.IsTrailingStop);
+            return order;
+        }
+
+        /// <summary>The saved list of that name as panel orders; null when the session keeps no such list.</summary>
+        public static List<BasketOrder2> GetList(Charting.UserSession session, string listName)
+        {
+            List<OrderTypes.BasketOrder> stored = session?.Manager?.GetBasket(listName);
+            if (stored == null)
+                return null;
+            var orders = new List<BasketOrder2>(stored.Count);
+            foreach (OrderTypes.BasketOrder entry in stored)
+                orders.Add(FromStored(entry, Core2.AppContext.AppSession()));
+            return orders;
+        }
+    }
+}

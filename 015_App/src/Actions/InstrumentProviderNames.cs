@@ -1,0 +1,144 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
+using LorbeVik.Cache.Instruments;
+using SymbolOptions;
+
+namespace Actions
+{
+    /// <summary>
+    /// The symbol lookup's instrument source (InstrumentSelector's IInstrumentCache) is the session's instrument
+    /// provider (Charting.IInstrumentProvider); these are its members under the names the selector calls them:
+    /// the batch-update event as the listener pair, the portfolio registry as the market listener provider (its
+    /// added / removed / replaced events and lookup by description), the remote search, the option contracts
+    /// request, the chain queries, lookup by name and the exchange list.
+    /// </summary>
+    public static class InstrumentProviderNames
+    {
+        extension(Charting.IInstrumentProvider provider)
+        {
+            public void AddInstrumentDescriptionListener(TradeHistory.InstrumentsEventHandler handler)
+            {
+                provider.InstrumentChanged += handler;
+            }
+
+            public void RemoveInstrumentDescriptionListener(TradeHistory.InstrumentsEventHandler handler)
+            {
+                provider.InstrumentChanged -= handler;
+            }
+
+            /// <summary>The user's portfolio (synthetic) instruments: the main market instruments added as they come.</summary>
+            public App.DataSource.IInstrumentRegistry MarketListenerProvider()
+            {
+                return provider.InstrumentCache;
+            }
+
+            public Task<Trading.Orders.IInstrument> FindByDescriptionAsync(InstrumentDescription description)
+            {
+                return provider.FindInstrumentAsync(description);
+            }
+
+            /// <summary>
+            /// The instruments of the lookup's kinds: options only beside stocks, portfolio instruments with combo
+            /// strategies (as the symbol lookup's picker maps these flags).
+            /// </summary>
+            public List<Trading.Orders.IInstrument> GetInstrumentDescriptions(InstrumentTypeFlags types)
+            {
+                SymbolOptions2 kinds = SymbolOptions2.All;
+                if (!types.HasFlag(InstrumentTypeFlags.Stock))
+                {
+                    kinds &= ~SymbolOptions2.Options;
+                }
+                if (types.HasFlag(InstrumentTypeFlags.COMBO_STRATEGY))
+                {
+                    kinds |= SymbolOptions2.Portfolio;
+                }
+                return provider.GetInstrumentsByType(kinds) ?? new List<Trading.Orders.IInstrument>();
+            }
+
+            /// <summary>
+            /// The instrument list is not fixed: instruments are searched on the server (the cache's remote lookup),
+            /// not only in the loaded list.
+            /// </summary>
+            public bool IsLookupOnlyMode()
+            {
+                App.DataSource.InstrumentCache cache = provider as App.DataSource.InstrumentCache;
+                return cache != null && cache.NonFixedList;
+            }
+
+            public bool GetInstrumentDescription(Action<List<Trading.Orders.IInstrument>> callback, long contractID, Trading.Orders.IInstrument baseInstrument)
+            {
+                return provider.LoadOptionChain(callback, contractID, baseInstrument);
+            }
+
+            public List<Trading.Orders.IInstrument> GetAllMappingExchanges(Charting.MarketDataSource query)
+            {
+                return provider.FindInstrumentsByQuery(query);
+            }
+
+            public List<Trading.Orders.IInstrument> GetAllExchanges(Charting.MarketDataSource query)
+            {
+                return provider.GetInstrumentsByQuery(query);
+            }
+
+            public List<Trading.Orders.IInstrument> GetInstrumentsListSync(WaitCallback callback, CancellationToken cancellationToken, string pattern, List<string> exchanges, List<InstrumentTypeEnum> instrumentTypes, bool generateStrikes, bool optionMasterLookupMode, byte? deliveryMethod)
+            {
+                return provider.SearchInstruments(callback, cancellationToken, pattern, exchanges, instrumentTypes, generateStrikes, optionMasterLookupMode, deliveryMethod);
+            }
+
+            public Trading.Orders.IInstrument GetInstrumentDescriptionSync(InstrumentDescription description)
+            {
+                return provider.FindInstrument(description);
+            }
+
+            public Trading.Orders.IInstrument GetInstrumentDescriptionByName(string name, bool useDisplayName)
+            {
+                return provider.GetInstrumentByName(name, useDisplayName);
+            }
+
+            public List<string> GetExchangesList()
+            {
+                return provider.GetExchanges();
+            }
+        }
+
+        extension(App.DataSource.IInstrumentRegistry registry)
+        {
+            public void AddMainMarketInstrumentListener(Action<InstrumentDescription> handler)
+            {
+                registry.InstrumentAdded += handler;
+            }
+
+            public void RemoveMainMarketInstrumentListener(Action<InstrumentDescription> handler)
+            {
+                registry.InstrumentAdded -= handler;
+            }
+
+            public void AddRemoveMainMarketInstrumentListener(Action<InstrumentDescription> handler)
+            {
+                registry.InstrumentRemoved += handler;
+            }
+
+            public void RemoveRemoveMainMarketInstrumentListener(Action<InstrumentDescription> handler)
+            {
+                registry.InstrumentRemoved -= handler;
+            }
+
+            public void AddUpdateMainMarketInstrumentListener(Action<InstrumentDescription, InstrumentDescription> handler)
+            {
+                registry.InstrumentReplaced += handler;
+            }
+
+            public void RemoveUpdateMainMarketInstrumentListener(Action<InstrumentDescription, InstrumentDescription> handler)
+            {
+                registry.InstrumentReplaced -= handler;
+            }
+
+            public Trading.Orders.IInstrument GetMainMarketDescription(InstrumentDescription description)
+            {
+                return registry.FindByDescription(description);
+            }
+        }
+    }
+}

@@ -1,0 +1,16 @@
+namespace Alerts
+{
+    /// <summary>
+    /// The alerts' notices as the main window shows them: their caption, kept in the current language (read anew
+    /// when the language changes).
+    /// </summary>
+    public static class AlertCenter
+    {
+        private static string caption = Resources.Localizer.GetString("screen.Alerts");
+
+        public static void LocalizeTexts()
+        {
+            caption = Resources.Localizer.GetString("screen.Alerts");
+        }
+    }
+}

@@ -1,0 +1,59 @@
+using System.Collections.Generic;
+using Charting3;
+using HistoryLoading;
+using TradeHistory;
+
+namespace App.Panels
+{
+    /// <summary>
+    /// What the local history store gives for one request, as the binary history viewer reads it: the stored
+    /// intervals of the request's time frame as quote, trade or bar records.
+    /// </summary>
+    public class StoredHistoryAnswer
+    {
+        public StoredHistoryAnswer(HistoryLoadResult result, HistoryRequest request)
+        {
+            Result = result;
+            TimeFrameInfo timeFrame = request?.Options;
+            __ncba34405cb8d4589c33b8d85 = FromIntervals(result?.Bars, timeFrame != null ? timeFrame.Period : 0, timeFrame != null ? timeFrame.HistoryType : 1);
+        }
+
+        /// <summary>
+        /// The records of stored intervals of one time frame: quotes for tick history of bid/ask (period 0,
+        /// history type 1), trades for tick history of trades (period 0, type 4), bars for every other time frame.
+        /// </summary>
+        public static List<Parties.__na8d1d99ed35773c2630e31ed> FromIntervals(IEnumerable<BaseInterval> intervals, int period, int historyType)
+        {
+            List<Parties.__na8d1d99ed35773c2630e31ed> result = new List<Parties.__na8d1d99ed35773c2630e31ed>();
+            if (intervals == null)
+                return result;
+            foreach (BaseInterval interval in intervals)
+            {
+                if (interval == null)
+                    continue;
+                if (period == 0 && historyType == 1)
+                    result.Add(new Parties.__nc249e333fc123a0a591e68ac(interval));
+                else if (period == 0 && historyType == 4)
+                    result.Add(new Parties.__ne2386634ce9636175c3de947(interval));
+                else
+                    result.Add(new Parties.__nd582eec1157d2bfd0270a6e9(interval));
+            }
+            return result;
+        }
+
+        public HistoryLoadResult Result { get; private set; }
+
+        /// <summary>The records, in the store's order.</summary>
+        public List<Parties.__na8d1d99ed35773c2630e31ed> __ncba34405cb8d4589c33b8d85 { get; private set; }
+    }
+
+    /// <summary>The binary history viewer's name for reading the local history store.</summary>
+    public static class StoredHistoryNames
+    {
+        /// <summary>Reads what the store holds for the request (LoadHistoryResult); no store gives no records.</summary>
+        public static StoredHistoryAnswer __n5b5c7bac50107a9dff4f4a2a(this IHistoryLoader store, HistoryRequest request)
+        {
+            return new StoredHistoryAnswer(store?.LoadHistoryResult(request), request);
+        }
+    }
+}

@@ -1,0 +1,75 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using com.TalnoNor.Trading.util;
+
+namespace App.Tables
+{
+    /// <summary>
+    /// The names the depth grid calls on the shared helpers it uses: its painting host, the export sheet,
+    /// the number parser, the column descriptors of its column enum and the quick-trading switch.
+    /// </summary>
+    public static class DepthGridNames
+    {
+        extension(Core2.ChartPanelHost host)
+        {
+            /// <summary>The content is to be drawn again and shown (NeedsRedraw).</summary>
+            public bool IsNeedRefreshing
+            {
+                get { return host.NeedsRedraw; }
+                set { host.NeedsRedraw = value; }
+            }
+
+            /// <summary>The GDI handle of the back buffer (BitmapHandle).</summary>
+            public IntPtr BackBufferHandle => host.BitmapHandle;
+
+            /// <summary>A back buffer of the control's new size (SetSize).</summary>
+            public void CreateBackBuffer(int width, int height)
+            {
+                host.SetSize(width, height);
+            }
+        }
+
+        extension(QuickTableControls.IExcelSyncExporter exporter)
+        {
+            /// <summary>The sheet takes the table's rows (UpdateData).</summary>
+            public void UpdateValues(object[,] data, Dictionary<int, Type> typesOfColumns)
+            {
+                exporter.UpdateData(data, typesOfColumns);
+            }
+
+            /// <summary>The sheet stops following the table (Stop).</summary>
+            public void StopSynchronization()
+            {
+                exporter.Stop();
+            }
+        }
+
+        extension(Utilities.NumberParser)
+        {
+            /// <summary>A number written with either decimal separator; false (value unchanged) when the text holds none.</summary>
+            public static bool TryParseDouble(string text, ref double value)
+            {
+                if (string.IsNullOrEmpty(text))
+                    return false;
+                return Utilities.NumberParser.TryParseLocalized(text.Replace(',', '.'), '.', ref value);
+            }
+        }
+
+        extension(EnumHelper.EnumText)
+        {
+            /// <summary>The descriptor attribute set on an enum value (null when it has none).</summary>
+            public static TDescriptor GetDescriptor<TEnum, TDescriptor>(TEnum value) where TEnum : Enum where TDescriptor : Attribute
+            {
+                FieldInfo field = typeof(TEnum).GetField(value.ToString());
+                return field?.GetCustomAttribute<TDescriptor>();
+            }
+        }
+
+        extension(Utils)
+        {
+            /// <summary>Quick trading from the grid is blocked while the terminal's trading is locked.</summary>
+            public static bool IsQuickTradingBlocked() => Utils.IsTradingLocked();
+        }
+    }
+}

@@ -1,0 +1,47 @@
+using System.Runtime.CompilerServices;
+using InfoBarSettings = global::Trading.Orders.InfoBarSettingsCollection;
+
+namespace BlotterRenderers
+{
+    /// <summary>
+    /// The info bar strip's hashed names. hAEB / hQEB are the two sides of one flag of a settings object: it is
+    /// still to be applied (true for every new settings object, a copy from the settings screen too), and applying
+    /// it clears it, so handing the strip the settings it already shows (the screen cancelled) rebuilds nothing.
+    /// The flag is kept beside the settings object (the collection stores none); a null object throws on the check.
+    /// __nee5b038547bf41933753ef8c is the default account (Utils.DefaultAccount, as the settings screen stores it).
+    /// </summary>
+    internal static class InfoBarStripNames
+    {
+        private sealed class Applied
+        {
+        }
+
+        private static readonly ConditionalWeakTable<InfoBarSettings, Applied> applied = new ConditionalWeakTable<InfoBarSettings, Applied>();
+
+        extension(InfoBarSettings settings)
+        {
+            public bool hAEB()
+            {
+                Applied marker;
+                return !applied.TryGetValue(settings, out marker);
+            }
+
+            public void hQEB(bool pending)
+            {
+                if (pending)
+                {
+                    applied.Remove(settings);
+                }
+                else
+                {
+                    applied.GetOrCreateValue(settings);
+                }
+            }
+        }
+
+        extension(com.TalnoNor.Trading.util.Utils)
+        {
+            public static string __nee5b038547bf41933753ef8c => com.TalnoNor.Trading.util.Utils.DefaultAccount;
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using Charting3;
+
+namespace Parties
+{
+    /// <summary>A trade record of a history answer.</summary>
+    public class __ne2386634ce9636175c3de947 : __na8d1d99ed35773c2630e31ed
+    {
+        public __ne2386634ce9636175c3de947(BaseInterval interval)
+            : base(interval)
+        {
+        }
+
+        /// <summary>The trade's data.</summary>
+        public Models.TradeData __n8d99553c35f99cfb06e65008()
+        {
+            return new Models.TradeData(this);
+        }
+    }
+}

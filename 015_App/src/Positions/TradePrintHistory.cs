@@ -1,0 +1,115 @@
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using Charting3;
+using TradeHistory;
+
+namespace Positions
+{
+    /// <summary>
+    /// The trade history of an instrument, loaded synchronously for the time and sales and aggressor balance
+    /// panels: the request goes to the vendor connection of the instrument's data cache (the first
+    /// connection when the cache names none) and its bars come back as trade prints.
+    /// </summary>
+    public class TradePrintHistory
+    {
+        /// <summary>The trade prints of the request; null when no connection can load history.</summary>
+        public List<Parties.__na8d1d99ed35773c2630e31ed> __n5b5c7bac50107a9dff4f4a2a(HistoryRequest request)
+        {
+            List<BaseInterval> bars = Load(request);
+            return bars == null ? null : ToTradePrints(bars);
+        }
+
+        /// <summary>The request's bars from the connection of its instrument; null when no connection can load history.</summary>
+        public static List<BaseInterval> Load(HistoryRequest request)
+        {
+            if (request == null)
+                return null;
+            TradeApplication application = TradeApplication.Instance;
+            if (application == null)
+                return null;
+            Connections.VendorConnection connection = null;
+            var cache = (request.Instrument as global::Trading.Orders.CachedInstrument)?.DataCache;
+            string vendor = cache?.ReturnQuoteCache()?.VendorName;
+            if (!string.IsNullOrEmpty(vendor) && application.Connections != null)
+                connection = application.Connections[vendor];
+            if (connection == null)
+                connection = application.FirstConnection;
+            return connection?.GetHistory2(request);
+        }
+
+        public static List<Parties.__na8d1d99ed35773c2630e31ed> ToTradePrints(List<BaseInterval> bars)
+        {
+            var trades = new List<Parties.__na8d1d99ed35773c2630e31ed>(bars.Count);
+            foreach (BaseInterval bar in bars)
+            {
+                if (bar != null)
+                    trades.Add(bar as Parties.__na8d1d99ed35773c2630e31ed ?? new Parties.__na8d1d99ed35773c2630e31ed(bar));
+            }
+            return trades;
+        }
+    }
+
+    /// <summary>The trade history names the time and sales and aggressor balance panels call on the session and on a loaded series.</summary>
+    public static class TradePrintHistoryNames
+    {
+        private static readonly ConditionalWeakTable<ChartHost, List<Parties.__na8d1d99ed35773c2630e31ed>> prints =
+            new ConditionalWeakTable<ChartHost, List<Parties.__na8d1d99ed35773c2630e31ed>>();
+
+        extension(Core2.AppContext session)
+        {
+            /// <summary>The session's trade history loader.</summary>
+            public TradePrintHistory __n5056800ae8f26f81d2908650() => new TradePrintHistory();
+
+            /// <summary>The session's connection list (the list the connections are held in).</summary>
+            public Connections.ConnectionList __n5e2dbd11b5ccaff9211211ba() => TradeApplication.Instance?.Connections;
+        }
+
+        extension(Connections.ConnectionList connections)
+        {
+            /// <summary>
+            /// The history requests still pending on the connections (a load bypasses the cache while others
+            /// run). The connection list keeps no queue of them: none are pending.
+            /// </summary>
+            public List<HistoryRequest> __n16b03ac4866e3987d0098359 => new List<HistoryRequest>();
+        }
+
+        extension(ChartHost)
+        {
+            /// <summary>
+            /// The trade history of the request as a series of the instrument, loaded before it is handed out
+            /// (Loading is false on return; an instrument without a connection gives an empty series).
+            /// </summary>
+            public static ChartHost __n5ceb3f6c79f75f0a6079f158(LorbeVik.Cache.Instruments.InstrumentDescription description, HistoryRequest request,
+                global::Charting.UserSession session, bool subscribe)
+            {
+                var series = ChartHost.CreateCashItem(description, request?.Options, null, false, false, false);
+                List<BaseInterval> bars = TradePrintHistory.Load(request);
+                series.Reload(bars ?? new List<BaseInterval>(), 0);
+                return series;
+            }
+        }
+
+        extension(ChartHost series)
+        {
+            /// <summary>The series' bars as trade prints (made once per series and kept while its bar count is unchanged).</summary>
+            public List<Parties.__na8d1d99ed35773c2630e31ed> __n4f5d3598856347cabddc51eb()
+            {
+                if (prints.TryGetValue(series, out var list) && list.Count == series.Count)
+                    return list;
+                list = TradePrintHistory.ToTradePrints(series.GetItems() ?? new List<BaseInterval>());
+                prints.Remove(series);
+                prints.Add(series, list);
+                return list;
+            }
+        }
+
+        extension(PackedFieldId brokers)
+        {
+            /// <summary>The buyer's broker id.</summary>
+            public int __n5bce2150a0298dbcc26dd494 => brokers.High16;
+
+            /// <summary>The seller's broker id.</summary>
+            public int __nca73393de7e3a06129bdcd9c => brokers.Low16;
+        }
+    }
+}

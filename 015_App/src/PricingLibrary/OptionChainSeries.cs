@@ -1,0 +1,165 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace PricingLibrary
+{
+	/// <summary>
+	/// The ways a series of the chain can be marked (flags): the series the chain tables show.
+	/// </summary>
+	[Flags]
+	public enum __n8e48442c7f2368d0b70ffae1
+	{
+		None = 0,
+		/// <summary>The series shown in the chain tables.</summary>
+		__nc4ecb2b206252f90abfd9359 = 1
+	}
+
+	/// <summary>Which strikes of the marked series are meant: all of them (the strike table's list).</summary>
+	public enum __nc04e75d718285a2c8476035a
+	{
+		__nf3968d99e705275792ba9632
+	}
+
+	/// <summary>How the chain rows are coloured: by moneyness from the underlier's quote (the default), or by the trader's highlight ranges.</summary>
+	public enum __nb361ede055efb6092f7c2f89
+	{
+		__nf257cd8ea64f72a458c93ab7 = 0,
+		Highlights = 1
+	}
+
+	/// <summary>Whether the chain scrolls the selected strike to the middle (the default) or stays where the user scrolled.</summary>
+	public enum __nc0ae90183da4574bb163e8f3
+	{
+		Centered = 0,
+		__ndced0aecbe99804163911bf5 = 1
+	}
+
+	/// <summary>A change of the series marks: which marks changed.</summary>
+	public class __n1c24b4a8273c03cfaed76707
+	{
+		public __n8e48442c7f2368d0b70ffae1 __n2e6dceb6c0aa9e400234d3b5;
+
+		public __n1c24b4a8273c03cfaed76707(__n8e48442c7f2368d0b70ffae1 changed)
+		{
+			__n2e6dceb6c0aa9e400234d3b5 = changed;
+		}
+	}
+
+	/// <summary>A strike of the chain whose row state changed: its expiration series, series version and strike.</summary>
+	public class __n5385095cdc3492f82940efd3
+	{
+		public ExpDateSerieInfo __n4978a404171ca9a39f64bdbe;
+
+		public string __na5566a935159d1626e95d27f;
+
+		public decimal __n070efe08181e382729f752d1;
+
+		public __n5385095cdc3492f82940efd3(ExpDateSerieInfo series, string version, decimal strike)
+		{
+			__n4978a404171ca9a39f64bdbe = series;
+			__na5566a935159d1626e95d27f = version;
+			__n070efe08181e382729f752d1 = strike;
+		}
+	}
+
+	/// <summary>One expiration series of the underlying's options, with the marks it carries.</summary>
+	public class SeriesItem
+	{
+		public SeriesItem(ExpDateSerieInfo series)
+		{
+			__n0a230322a202323c3b399276 = series;
+		}
+
+		/// <summary>The expiration series (its text is the series combo's entry).</summary>
+		public ExpDateSerieInfo __n0a230322a202323c3b399276 { get; private set; }
+
+		public __n8e48442c7f2368d0b70ffae1 Marks { get; set; }
+	}
+
+	/// <summary>
+	/// The expiration series of the trader's underlying and which of them are marked (the series the
+	/// chain shows). Marking with notification raises the trader's parameter change.
+	/// </summary>
+	public class SeriesList
+	{
+		private readonly List<SeriesItem> items = new List<SeriesItem>();
+
+		private readonly Action<__n8e48442c7f2368d0b70ffae1> changed;
+
+		public SeriesList(Action<__n8e48442c7f2368d0b70ffae1> changed)
+		{
+			this.changed = changed;
+		}
+
+		/// <summary>Takes the underlying's series (sorted by date); a series marked before keeps its marks.</summary>
+		internal void Load(IEnumerable<ExpDateSerieInfo> series)
+		{
+			List<SeriesItem> old;
+			lock (items)
+			{
+				old = new List<SeriesItem>(items);
+				items.Clear();
+				foreach (ExpDateSerieInfo s in (series ?? Enumerable.Empty<ExpDateSerieInfo>()).OrderBy(x => x.Date))
+				{
+					SeriesItem item = new SeriesItem(s);
+					SeriesItem before = old.FirstOrDefault(o => o.__n0a230322a202323c3b399276.Date == s.Date && o.__n0a230322a202323c3b399276.SeriesGroupName == s.SeriesGroupName);
+					if (before != null)
+					{
+						item.Marks = before.Marks;
+					}
+					items.Add(item);
+				}
+			}
+		}
+
+		/// <summary>All series.</summary>
+		public List<SeriesItem> __n9fa38136a7a5e1a5795909be()
+		{
+			lock (items)
+			{
+				return new List<SeriesItem>(items);
+			}
+		}
+
+		/// <summary>The series carrying that mark.</summary>
+		public List<SeriesItem> __nd2cbd1e9763a96b8615ff62b(__n8e48442c7f2368d0b70ffae1 mark)
+		{
+			lock (items)
+			{
+				return items.Where(i => (i.Marks & mark) != 0).ToList();
+			}
+		}
+
+		/// <summary>Sets or clears the mark on every series (no notification).</summary>
+		public void __n813c980e5655d96374ac6d3d(__n8e48442c7f2368d0b70ffae1 mark, bool set)
+		{
+			lock (items)
+			{
+				foreach (SeriesItem item in items)
+				{
+					item.Marks = set ? item.Marks | mark : item.Marks & ~mark;
+				}
+			}
+		}
+
+		/// <summary>Sets or clears the mark on that series; with notify the trader's listeners hear of the change.</summary>
+		public void __n4a964cf2f95838f2f4be891d(ExpDateSerieInfo series, __n8e48442c7f2368d0b70ffae1 mark, bool set, bool notify)
+		{
+			lock (items)
+			{
+				foreach (SeriesItem item in items)
+				{
+					if (Equals(item.__n0a230322a202323c3b399276, series))
+					{
+						item.Marks = set ? item.Marks | mark : item.Marks & ~mark;
+					}
+				}
+			}
+			if (notify)
+			{
+				changed?.Invoke(mark);
+			}
+		}
+	}
+}

@@ -1,0 +1,39 @@
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace Screens
+{
+    /// <summary>
+    /// Stand-in for the window that customizes the instrument features the info bar offers: it lists the features
+    /// the session makes available (InfoBarScreenNames.AvailableFeatureIds; none come from the server here) and
+    /// closes with OK.
+    /// </summary>
+    public class InstrumentFeaturesForm : Form
+    {
+        public InstrumentFeaturesForm()
+        {
+            Text = Resources.Localizer.GetString("screen.TimeZoneSelector.Customize");
+            FormBorderStyle = FormBorderStyle.FixedDialog;
+            StartPosition = FormStartPosition.CenterParent;
+            MinimizeBox = false;
+            MaximizeBox = false;
+            ShowInTaskbar = false;
+            ClientSize = new Size(260, 220);
+
+            ListBox features = new ListBox { Dock = DockStyle.Fill };
+            Session.SessionSettings settings = Core2.AppContext.AppSession()?.GetCache();
+            if (settings != null)
+            {
+                foreach (int id in settings.AvailableFeatureIds)
+                {
+                    features.Items.Add(id);
+                }
+            }
+
+            Button ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Dock = DockStyle.Bottom };
+            Controls.Add(features);
+            Controls.Add(ok);
+            AcceptButton = ok;
+        }
+    }
+}

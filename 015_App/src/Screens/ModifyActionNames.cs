@@ -1,0 +1,142 @@
+using com.TalnoNor.Trading.cache;
+using com.TalnoNor.Trading.util;
+using LorbeVik.Cache.Orders;
+
+namespace Screens
+{
+    /// <summary>
+    /// Names the modify screen and the cancel dialog use for an order's change confirmation and its checks: the
+    /// confirmation built from the order's values (Utils.CreateConfirmation), the order's type / amount / time in
+    /// force, whether its SL/TP works outside the trading hours, the connection its cancel goes through, and the
+    /// trading rights' checks of a change (TradeAllowance).
+    /// </summary>
+    internal static class ModifyActionNames
+    {
+        private static bool modifyDoubleClick;
+
+        extension(Utils)
+        {
+            /// <summary>
+            /// An order's confirmation: order type, side, amount, time in force, price and stop price texts,
+            /// account, instrument, product type, its SL/TP; the other arguments (second leg, group, spread, price
+            /// mode of a trailing stop, extra legs) as CreateConfirmation takes them; the effective-outside-hours
+            /// value is not a row of the confirmation.
+            /// </summary>
+            public static ModifyActionData GetActionData(int orderType, int side, double amount, int timeInForce, string price, string stopPrice,
+                string accountLogin, Trading.Orders.IInstrument instrument, ProductType productType, Execution.SlTpHolder slTp,
+                Trading.Orders.OrderTemplate secondLeg, bool isGroup, OrderTypes.SpreadSettings spread, bool priceIsPrice, System.Collections.ArrayList legs,
+                object changeInitiator, object reserved1, object reserved2, object reserved3, object reserved4, object reserved5, bool? effectiveValue)
+            {
+                OrderTypes.OrderConfirmation confirmation = Utils.CreateConfirmation(orderType, side, amount, timeInForce, price, stopPrice, accountLogin,
+                    instrument, productType, secondLeg, isGroup, spread, priceIsPrice, legs);
+                ApplySlTp(confirmation, slTp, instrument);
+                ModifyActionData data = new ModifyActionData(confirmation);
+                OrderTypes.PositionBase initiator = changeInitiator as OrderTypes.PositionBase;
+                if (initiator != null)
+                {
+                    data.SetChangeInitiatorPosition(initiator);
+                }
+                return data;
+            }
+
+            /// <summary>
+            /// A position's modify confirmation: the position's side, quantity, instrument, account and product with
+            /// the new SL/TP; the two effective values are not rows of the confirmation.
+            /// </summary>
+            public static ModifyActionData CreateModifyActionData(OrderTypes.Position2 position, Execution.SlTpHolder slTp, bool isLong, object reserved,
+                bool? slEffectiveValue, bool? tpEffectiveValue, object reserved2)
+            {
+                Trading.Orders.IInstrument instrument = position.GetInstrument();
+                string openPrice = instrument != null ? instrument.formatPrice(position.GetOpenPrice(), true) : position.GetOpenPrice().ToString();
+                OrderTypes.OrderConfirmation confirmation = Utils.CreateConfirmation(0, isLong ? 10000 : 10001, position.GetQuantity(), 0, openPrice, string.Empty,
+                    position.GetAccount()?.AccountLogin, instrument, position.ProductType, null, false, null, false, null);
+                ApplySlTp(confirmation, slTp, instrument);
+                ModifyActionData data = new ModifyActionData(confirmation);
+                data.SetChangeInitiatorPosition(position);
+                return data;
+            }
+
+            /// <summary>A new SL/TP works outside the trading hours only when the user sets it so.</summary>
+            public static bool DefaultEffectiveValue => false;
+
+            /// <summary>The modify screen's cancel of an SL/TP asks through the cancel dialog (off: it is sent at once).</summary>
+            public static bool ModifyDoubleClick
+            {
+                get { return modifyDoubleClick; }
+                set { modifyDoubleClick = value; }
+            }
+        }
+
+        extension(OrderTypes.ProtectiveOrder order)
+        {
+            /// <summary>The order's type (10031 market, 10030 limit, 10073 stop ...).</summary>
+            public int GetTypeGroup() => order.OrderType;
+
+            /// <summary>The order's quantity.</summary>
+            public double GetVolume() => order.GetQuantity();
+
+            /// <summary>The order's time in force.</summary>
+            public int GetOrderKind() => order.TimeInForce;
+
+            /// <summary>Whether the order works outside the trading hours; the order model keeps no such value (null).</summary>
+            public bool? IfEffectiveValue() => null;
+        }
+
+        extension(OrderConfirmationParameter)
+        {
+            /// <summary>The order id row.</summary>
+            public static OrderConfirmationParameter ID => OrderConfirmationParameter.OrderId;
+        }
+
+        extension(OrderTypes.PositionBase position)
+        {
+            /// <summary>The connection's data cache the order or position belongs to.</summary>
+            public TradeHistory.DataCache2 GetDataSource() => position.DataCache;
+        }
+
+        extension(TradeHistory.DataCache2 cache)
+        {
+            /// <summary>The connection's trading side: its order executor (place, cancel, modify).</summary>
+            public Indicators.OrderExecutor GetTradeConnection() => cache.ConnectionManager;
+        }
+
+        extension(TradeHistory.TradeAllowance)
+        {
+            /// <summary>Whether the way the order was received (voice, e-mail ...) may be used (CheckReceivedBy).</summary>
+            public static TradeHistory.TradeAccessResult Validate(Trading.Orders.MessengerType receivedBy) => TradeHistory.TradeAllowance.CheckReceivedBy(receivedBy);
+
+            public static bool CanModifyPosition(OrderTypes.Position2 position) => TradeHistory.TradeAllowance.CheckPositionModify(position).IsAllowed;
+
+            public static TradeHistory.TradeAccessResult ValidateOrder(OrderTypes.ProtectiveOrder order) => TradeHistory.TradeAllowance.CheckOrderModify(order);
+        }
+
+        /// <summary>The SL/TP rows: a price in price mode (as the instrument writes it), else the distance; a trailing stop as such.</summary>
+        private static void ApplySlTp(OrderTypes.OrderConfirmation confirmation, Execution.SlTpHolder slTp, Trading.Orders.IInstrument instrument)
+        {
+            if (confirmation == null || slTp == null)
+            {
+                return;
+            }
+            if (slTp.HasSl())
+            {
+                confirmation.StopLossIsTrailing = slTp.IsTrailingStop();
+                confirmation.StopLossIsOffset = !slTp.IsSlPriceMode() && !slTp.IsTrailingStop();
+                confirmation.StopLossPrice = Format(slTp.SlValue, slTp.IsSlPriceMode(), instrument);
+                if (slTp.IsStopLimit())
+                {
+                    confirmation.StopLossLimitPrice = Format(slTp.SlLimitValue, slTp.IsSlPriceMode(), instrument);
+                }
+            }
+            if (slTp.HasTp())
+            {
+                confirmation.TakeProfitIsOffset = !slTp.IsTpPriceMode();
+                confirmation.TakeProfitPrice = Format(slTp.TpValue, slTp.IsTpPriceMode(), instrument);
+            }
+        }
+
+        private static string Format(double value, bool isPrice, Trading.Orders.IInstrument instrument)
+        {
+            return isPrice && instrument != null ? instrument.formatPrice(value, true) : value.ToString();
+        }
+    }
+}

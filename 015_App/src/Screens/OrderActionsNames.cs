@@ -1,0 +1,123 @@
+using System.Collections.Generic;
+using com.TalnoNor.Trading.cache;
+using com.TalnoNor.Trading.util;
+using LorbeVik.Cache.Orders;
+
+namespace Screens
+{
+    /// <summary>
+    /// The cancel dialog's (OrderActions) names, spelled as it calls them, for the readable members they stand for:
+    /// the order's cancel message and the connection it goes through, the account / instrument lock (a cancel then
+    /// waits for the dealer), the texts of its answer, the trailing distance in ticks, the order's confirmation rows.
+    /// </summary>
+    internal static class OrderActionsNames
+    {
+        extension(OrderRequests.RequestFactory)
+        {
+            /// <summary>The order's cancel message (= CreateCancelParams).</summary>
+            public static App.Messages.GroupedOrderMessage __na68c70cdea1ed6ca437883a9(OrderTypes.ProtectiveOrder order, Connections.ResultCallback callback, OrderEntry.CancelRequest cancelRequest, PlacedFrom placedFrom)
+            {
+                return OrderRequests.RequestFactory.CreateCancelParams(order, callback, cancelRequest, placedFrom);
+            }
+        }
+
+        extension(OrderTypes.PositionBase position)
+        {
+            /// <summary>The connection's data cache of the order (= DataCache).</summary>
+            public TradeHistory.DataCache2 __ne4cfb5278dac8913346954f4 => position.DataCache;
+
+            /// <summary>The order's product type (= ProductType).</summary>
+            public ProductType __n94a81c7e9f8adf0c97a25d64 => position.ProductType;
+
+            /// <summary>The order or position the change starts from: the order itself.</summary>
+            public OrderTypes.PositionBase __n50c0b9e3a622ecd0e471e551() => position;
+        }
+
+        extension(TradeHistory.DataCache2 cache)
+        {
+            /// <summary>The connection's order executor (= GetTradeConnection).</summary>
+            public Indicators.OrderExecutor __ne21e858161918dd63e54476c() => cache.ConnectionManager;
+        }
+
+        extension(Indicators.OrderExecutor executor)
+        {
+            /// <summary>Sends the cancel (= CancelOrder).</summary>
+            public Connections.OrderResult __na37de03d7d43de508c2dccfa(App.Messages.GroupedOrderMessage message) => executor.CancelOrder(message);
+        }
+
+        extension(OrderTypes.ProtectiveOrder order)
+        {
+            /// <summary>The order's price as its instrument writes it.</summary>
+            public string __nabe658e9c1994dc92172d4f1()
+            {
+                return order.Instrument != null ? order.Instrument.formatPrice(order.GetPrice(), true) : order.GetPrice().ToString();
+            }
+
+            /// <summary>The order's time in force (= GetOrderKind).</summary>
+            public int __n48c401d693ed44880c68e4fc() => order.TimeInForce;
+
+            /// <summary>The order's stop price (= GetStopPrice).</summary>
+            public double __ncd55bc2928ef6614e242b7d0() => order.GetStopPrice();
+
+            /// <summary>Whether the order works outside the trading hours (= IfEffectiveValue).</summary>
+            public bool? __n016f7fd394792cbbf002f2e4() => order.IfEffectiveValue();
+
+            /// <summary>The orders bound to this one (its SL/TP; = GetLinkedOrders).</summary>
+            public List<OrderTypes.ProtectiveOrder> __ndb200ed7b77246e32ac7fd0d() => order.GetLinkedOrders();
+        }
+
+        extension(ModifyActionData data)
+        {
+            /// <summary>The confirmation's rows (= GetConfirmationParameters).</summary>
+            public OrderEntry2.ConfirmationParams<OrderConfirmationParameter> __n23eed16013deb7eda05db269() => data.GetConfirmationParameters();
+        }
+
+        extension(Utils)
+        {
+            /// <summary>
+            /// The account or the instrument is locked (by the dealer): an order sent then carries the lock marker
+            /// and waits to be confirmed, as the order executor marks it.
+            /// </summary>
+            public static bool __n007662ac17e1a64d98e4853b(Trading.Orders.IInstrument instrument, Account account)
+            {
+                return (account != null && account.LockedBySomebody) || (instrument != null && !string.IsNullOrEmpty(instrument.locked));
+            }
+
+            /// <summary>The user is told when a cancel's answer says the position was closed meanwhile.</summary>
+            public static bool __n3181bcc94ab4962869d7ceb8 => true;
+
+            /// <summary>The answer's text as a message box (as the positions panel shows an order's result).</summary>
+            public static void __nd0e018ec58899ee2e8c73d2a(string message)
+            {
+                Utils.ShowMessageBox(message);
+            }
+
+            /// <summary>A price distance in ticks (= TicksFromAbsoluteOffset).</summary>
+            public static decimal __nd74ec05836726f2594bb4a63(Trading.Orders.IInstrument instrument, Account account, int side, decimal distance, bool ignoreFractionalTicks)
+            {
+                return Utils.TicksFromAbsoluteOffset(instrument, account, side, distance, ignoreFractionalTicks);
+            }
+
+            /// <summary>The warning that the orders bound to the cancelled one go with it (their ids).</summary>
+            public static string __n3243c8fe8e55962f22d9bad4(OrderTypes.ProtectiveOrder order, List<OrderTypes.ProtectiveOrder> boundOrders)
+            {
+                List<string> ids = new List<string>();
+                foreach (OrderTypes.ProtectiveOrder bound in boundOrders)
+                {
+                    ids.Add(bound.GetId());
+                }
+                return string.Format(Resources.Localizer.GetString("general.trading.orderCanceling.Warning.boundedOrders"), string.Join(", ", ids));
+            }
+
+            /// <summary>The order's confirmation (= GetActionData).</summary>
+            public static ModifyActionData __n02f17d1735d8e6bace559bed(int orderType, int side, double amount, int timeInForce, string price, string stopPrice,
+                string accountLogin, Trading.Orders.IInstrument instrument, ProductType productType, Execution.SlTpHolder slTp,
+                Trading.Orders.OrderTemplate secondLeg, bool isGroup, OrderTypes.SpreadSettings spread, bool priceIsPrice, System.Collections.ArrayList legs,
+                object changeInitiator, object reserved1, object reserved2, object reserved3, object reserved4, object reserved5, bool? effectiveValue)
+            {
+                return Utils.GetActionData(orderType, side, amount, timeInForce, price, stopPrice, accountLogin, instrument, productType, slTp,
+                    secondLeg, isGroup, spread, priceIsPrice, legs, changeInitiator, reserved1, reserved2, reserved3, reserved4, reserved5, effectiveValue);
+            }
+        }
+    }
+}

@@ -1,0 +1,71 @@
+using System.Collections.Generic;
+using com.TalnoNor.Trading.util;
+
+namespace com.TalnoNor.Trading.controls.element
+{
+	/// <summary>
+	/// What the status bar's trading lock asks of the connections and of the shared utilities, under the names it
+	/// calls: the connection list's state events (StateChanged; DataChanged, raised when a connection's data such as
+	/// its rules has been applied) and its connections' states; whether trading is locked (the user's lock or the
+	/// server's password lock: Utils.IsOverrideActive, which the trade checks read); locking when trading is not
+	/// allowed; and whether the user may act from the interface (not in read-only mode).
+	/// </summary>
+	public static class TradingLockNames
+	{
+		extension(global::Connections.ConnectionList connections)
+		{
+			public void AddStateChangedHandler(System.EventHandler handler)
+			{
+				connections.StateChanged += handler;
+			}
+
+			public void AddStateAppliedHandler(System.EventHandler handler)
+			{
+				connections.DataChanged += handler;
+			}
+
+			public List<BrokerResponses.ClientConnection> ConnectionStatesList
+			{
+				get
+				{
+					List<BrokerResponses.ClientConnection> states = new List<BrokerResponses.ClientConnection>();
+					foreach (object connection in connections.Connections)
+					{
+						states.Add(new BrokerResponses.ClientConnection(connection as global::Connections.VendorConnection));
+					}
+					return states;
+				}
+			}
+		}
+
+		extension(Utils)
+		{
+			/// <summary>Trading is locked: by the user's lock or by the server's password lock.</summary>
+			public static bool IsAnyLockedStateConnection()
+			{
+				return Utils.IsOverrideActive;
+			}
+
+			/// <summary>
+			/// Locks trading (the user's lock) when the loaded rules do not allow the user to trade (FUNCTION_TRADING),
+			/// or always when forced; while the session's data is not loaded (logging in, disconnected) and when
+			/// trading is allowed, the lock stays as the user left it.
+			/// </summary>
+			public static void TryToLockWhenDisabled(bool force)
+			{
+				global::TradeHistory.TradingDataManager manager = global::TradeHistory.TradeApplication.Instance?.TradeManager;
+				bool loaded = manager != null && manager.DCache != null && manager.DCache.IsReady;
+				if (force || (loaded && !manager.IsAllowedForCurrentUser("FUNCTION_TRADING")))
+				{
+					Utils.IsOverrideActive = true;
+				}
+			}
+
+			/// <summary>The user may act from the interface: the terminal is not in read-only mode.</summary>
+			public static bool IsActionsFromUIAllowed()
+			{
+				return !Utils.IsReadOnlyMode;
+			}
+		}
+	}
+}

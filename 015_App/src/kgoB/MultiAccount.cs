@@ -1,0 +1,11 @@
+namespace kgoB
+{
+    /// <summary>The accounts traded together (MAM): the allocation mode the MAM manager's settings share.</summary>
+    public static class MultiAccount
+    {
+        public static void SetAutoAllocateMode(AccountsAutoAllocationMode mode)
+        {
+            OrderEntry2.MamPropertiesHolder.AutoAllocateMode = (MamAllocation.MamAllocationMode)(int)mode;
+        }
+    }
+}

@@ -1,0 +1,39 @@
+using System.Collections.Generic;
+
+namespace Charting
+{
+    /// <summary>
+    /// The chart under the names the chart panel's script reload uses: its items (the indicator renderers), its
+    /// windows' manager as its container, and its render state (invalidating it redraws the chart).
+    /// </summary>
+    public partial class AdvancedChartControl
+    {
+        public List<AdvancedChartBaseIndicatorRenderer> GetChartItems() => this.IndicatorRenderers;
+
+        /// <summary>The manager of the chart's windows (hides the component's container, which the chart does not use).</summary>
+        public new ChartWindowManager Container => this.WindowsContainer;
+
+        public ChartRenderState RenderState => new ChartRenderState(this);
+    }
+
+    /// <summary>Whether the chart must draw again: setting Invalidated asks for a redraw.</summary>
+    public sealed class ChartRenderState
+    {
+        private readonly AdvancedChartControl chart;
+
+        public ChartRenderState(AdvancedChartControl chart)
+        {
+            this.chart = chart;
+        }
+
+        public bool Invalidated
+        {
+            get { return false; }
+            set
+            {
+                if (value)
+                    chart.RequestRedraw();
+            }
+        }
+    }
+}

@@ -1,0 +1,20 @@
+namespace com.TalnoNor.Trading.util
+{
+    public partial class Utils
+    {
+        /// <summary>
+        /// The program keeps its settings per workspace (the settings form then edits and follows the workspace's
+        /// settings instead of the main window's). Nothing in the program turns this mode on, so it is off.
+        /// </summary>
+        public static bool IsKpcEnabled
+        {
+            get { return false; }
+        }
+
+        /// <summary>The same mode under the name the settings form's other piece reads it by.</summary>
+        public static bool IsWorkspaceMode
+        {
+            get { return IsKpcEnabled; }
+        }
+    }
+}
