@@ -63,6 +63,7 @@ namespace Tests.Connect006
             using (Session session = Connect("demo"))
             {
                 Assert.Equal(VendorConnection.ConnectedOkStatus, session.Status);
+                Assert.True(WaitForQuoteRoute(session));
                 Assert.True(session.Connection.Connection.SubscribeQuote(Subscription()));
                 Assert.True(WaitFor(() => session.Received.OfType<QuoteMessage>().Count(q => q.TradableId == "1001") >= 3));
             }
@@ -79,6 +80,7 @@ namespace Tests.Connect006
             using (Session session = Connect("demo"))
             {
                 Assert.Equal(VendorConnection.ConnectedOkStatus, session.Status);
+                Assert.True(WaitForQuoteRoute(session));
                 Assert.True(session.Connection.Connection.SubscribeQuote(Subscription()));
                 Assert.True(WaitFor(() => session.Received.OfType<QuoteMessage>().Any()));
 
@@ -191,6 +193,16 @@ namespace Tests.Connect006
             order.TimeInForce = 10008;
             order.ClientOrderId = clientId;
             return order;
+        }
+
+        /// <summary>
+        /// The instrument's quote route (id 1) has been announced. The connection subscribes a route's quotes on the
+        /// stream that serves it, learnt from the server's route messages that follow the logon; a subscription
+        /// made before that is only logged (as the program subscribes once it knows the instruments, it never is).
+        /// </summary>
+        private static bool WaitForQuoteRoute(Session session)
+        {
+            return WaitFor(() => session.Received.OfType<App.Alerts.RouteMessage>().Any(r => r.RouteId == 1));
         }
 
         private static bool WaitFor(Func<bool> condition)

@@ -18,7 +18,7 @@ namespace AccountPerformance
     ///   its "target price" is the second (stop) price. Its advanced parameters are its order type's parameters
     ///   (the basket's properties, which the ticket sends as the order's legs) with its SL/TP settings;
     /// - the order parameters' counterparts (the custom price type is the order type the advanced parameters
-    ///   belong to; the legs are those parameters' list);
+    ///   belong to; the legs are those parameters' list, and a leg set on them is their advanced parameters);
     /// - the order ticket as the basket-order manager: it loads a basket order, checks it against the session
     ///   (Prepare), asks its confirmations and places it (Submit); its busy and status events are the manager's
     ///   connection-state and error handlers, its group / one-order prompts the confirmations set on it;
@@ -102,6 +102,7 @@ namespace AccountPerformance
         public static double? GetTargetPrice(this Instruments2.OrderParameters parameters) { return parameters.GetStopPrice(); }
         public static void SetTargetPrice(this Instruments2.OrderParameters parameters, double? price) { parameters.SetStopPrice(price); }
         public static ArrayList GetLegs(this Instruments2.OrderParameters parameters) { return parameters.GetAdvancedParams()?.Legs; }
+        public static void SetLeg(this Instruments2.OrderParameters parameters, OrderEntry.OrderValidationContext leg) { parameters.SetAdvancedParams(leg); }
 
         extension(OrderEntry.OrderValidationContext parameters)
         {

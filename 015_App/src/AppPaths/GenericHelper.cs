@@ -4,7 +4,7 @@ namespace AppPaths
     /// The shown text of a column or caption key (the builder's debug visualizer captions, the new-module wizard's column
     /// table): the key's text in the current language, or in a language asked for (Localization.Localizer).
     /// </summary>
-    public static class GenericHelper
+    public static partial class GenericHelper
     {
         public static string GetColumnName(string key)
         {

@@ -5,7 +5,8 @@ namespace BlotterRenderers
 {
     /// <summary>
     /// The info bar strip's hashed names. hAEB / hQEB are the two sides of one flag of a settings object: it is
-    /// still to be applied (true for every new settings object, a copy from the settings screen too), and applying
+    /// still to be applied (true for every new settings object that has groups, a copy from the settings screen too; an
+    /// empty one, as the strip's constructor assigns before it adds the groups, has nothing to apply), and applying
     /// it clears it, so handing the strip the settings it already shows (the screen cancelled) rebuilds nothing.
     /// The flag is kept beside the settings object (the collection stores none); a null object throws on the check.
     /// __nee5b038547bf41933753ef8c is the default account (Utils.DefaultAccount, as the settings screen stores it).
@@ -23,7 +24,7 @@ namespace BlotterRenderers
             public bool hAEB()
             {
                 Applied marker;
-                return !applied.TryGetValue(settings, out marker);
+                return settings.Items.Count > 0 && !applied.TryGetValue(settings, out marker);
             }
 
             public void hQEB(bool pending)

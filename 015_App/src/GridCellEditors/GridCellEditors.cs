@@ -26,6 +26,9 @@ using ColumnCell = QuickTableControls.QuickTableCell;
 using PositionRow = Accounts.PositionRow;
 using AlertRowBase = Accounts.TableItemBase;
 using StopOrderInfo = OrderTypes.ProtectiveOrder;
+// The rows a drag carries, as the panel factory joins them: the instrument (watchlist) row and the orders table row.
+using InstrumentRow = Accounts.WatchlistItem;
+using OrderRow = Accounts.OrderTableModel;
 
 
 namespace GridCellEditors

@@ -157,6 +157,7 @@ namespace Instruments2
 
         /// <summary>The order type's parameters the order carries (none: the order entry keeps its own).</summary>
         public OrderEntry.OrderValidationContext GetAdvancedParams() => advancedParams;
+        public void SetAdvancedParams(OrderEntry.OrderValidationContext value) { advancedParams = value; }
 
         /// <summary>How the order's SL/TP legs are given (none: the order entry's own mode).</summary>
         public OrderEntry2.SltpMode? GetSltpMode() => sltpMode;

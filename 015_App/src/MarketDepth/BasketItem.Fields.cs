@@ -16,7 +16,12 @@ namespace MarketDepth
 	partial class BasketItem
 	{
 		private List<IItemListener> listeners;
-		private string stringHeaders;
+		private string[] stringHeaders;
+		private global::Charting.UserSession orderConfig;
+		private PricingLibrary.OptionTrader optionTrader;
+		private Dictionary<int, object> dynamicShortValues = new Dictionary<int, object>();
+		private Dictionary<int, string> dynamicLabels = new Dictionary<int, string>();
+		public global::Trading.Orders.PaperOrder Paper { get; private set; }
 		private bool isSortable;
 	}
 }

@@ -13,6 +13,8 @@ using com.TalnoNor.Trading.cache;
 
 namespace MarketDepth
 {
+    using Paper = global::Trading.Orders.PaperOrder;
+    using OptionTrader = PricingLibrary.OptionTrader;
     internal partial class BasketItem : TableItemBase, ITableItem, IQuickTableRow, IItemFormatter
     {
         private const int BUY = 10000;

@@ -2,7 +2,7 @@ using Charting3;
 
 namespace Parties
 {
-    /// <summary>A bid/ask quote record of a history answer.</summary>
+    /// <summary>A tick record of a history answer (a bid/ask quote; trades are ticks too).</summary>
     public class __nc249e333fc123a0a591e68ac : __na8d1d99ed35773c2630e31ed
     {
         public __nc249e333fc123a0a591e68ac(BaseInterval interval)

@@ -2,8 +2,8 @@ using Charting3;
 
 namespace Parties
 {
-    /// <summary>A trade record of a history answer.</summary>
-    public class __ne2386634ce9636175c3de947 : __na8d1d99ed35773c2630e31ed
+    /// <summary>A trade record of a history answer (a tick record, as the quote ticks are).</summary>
+    public class __ne2386634ce9636175c3de947 : __nc249e333fc123a0a591e68ac
     {
         public __ne2386634ce9636175c3de947(BaseInterval interval)
             : base(interval)

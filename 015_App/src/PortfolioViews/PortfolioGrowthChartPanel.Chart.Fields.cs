@@ -11,6 +11,7 @@ using com.TalnoNor.Trading.cache;
 using Controls2;
 using Resources;
 using Screens;
+using PortfolioGrowthChart = AdvancedCharts.GrowthChart;
 
 namespace PortfolioViews
 {

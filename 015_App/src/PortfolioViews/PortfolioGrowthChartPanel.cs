@@ -11,6 +11,8 @@ using com.TalnoNor.Trading.cache;
 using Controls2;
 using Resources;
 using Screens;
+using PortfolioGrowthChart = AdvancedCharts.GrowthChart;
+using Snapshot = Connections.AmountResult;
 using ImageState = PortfolioViews.NoDataStates;
 using ChartHost = Charting.AdvancedChartControl;
 

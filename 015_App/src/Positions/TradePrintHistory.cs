@@ -49,6 +49,18 @@ namespace Positions
         }
     }
 
+    /// <summary>
+    /// A loaded trade history as a series: the bars as the history gave them (no chart type derives other bars
+    /// from them, as the program's chart series do).
+    /// </summary>
+    public class TradePrintSeries : ChartHost
+    {
+        public TradePrintSeries(LorbeVik.Cache.Instruments.InstrumentDescription description, TimeFrameInfo timeFrame)
+            : base(description, null, timeFrame, false, true)
+        {
+        }
+    }
+
     /// <summary>The trade history names the time and sales and aggressor balance panels call on the session and on a loaded series.</summary>
     public static class TradePrintHistoryNames
     {
@@ -82,7 +94,7 @@ namespace Positions
             public static ChartHost __n5ceb3f6c79f75f0a6079f158(LorbeVik.Cache.Instruments.InstrumentDescription description, HistoryRequest request,
                 global::Charting.UserSession session, bool subscribe)
             {
-                var series = ChartHost.CreateCashItem(description, request?.Options, null, false, false, false);
+                var series = new TradePrintSeries(description, request?.Options);
                 List<BaseInterval> bars = TradePrintHistory.Load(request);
                 series.Reload(bars ?? new List<BaseInterval>(), 0);
                 return series;

@@ -378,6 +378,11 @@ namespace PricingLibrary
 			PaperStateChanged = null;
 			ParametersChanged = null;
 			ShowLotsChanged = null;
+			strikeInfoHandlers = null;
+			toolsUnloadedHandlers = null;
+			dayBarHandlers = null;
+			seriesMarksHandlers = null;
+			instrumentsLoadedHandlers = null;
 			editInstrument = null;
 			underlying = null;
 		}

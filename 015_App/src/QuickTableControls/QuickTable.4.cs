@@ -731,6 +731,10 @@ namespace QuickTableControls
                                             }
                                         }
 
+                                        // The column's cell button (its AdditionalAction) is drawn over the cell's right end.
+                                        if (tableColumn.AdditionalAction != null)
+                                            PaintAdditionalAction(gr, tableColumn.AdditionalAction, row, rectangle2);
+
                                         Brush solidBrush4 = highlightBrush;
                                         Brush solidBrush5 = highlightTextBrush;
 

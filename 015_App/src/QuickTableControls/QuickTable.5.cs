@@ -310,8 +310,10 @@ namespace QuickTableControls {
 								}
 								if (HU.ColumnIndex != -1)
 								{
+									// A click on the column's cell button (its AdditionalAction) is the button's, not the cell's.
+									bool actionHandled = HandleAdditionalAction(HU.ColumnIndex, rows[HU.RowIndex], e.Location);
 									ColumnHandler colum_header = tableColumns[HU.ColumnIndex].Handler;
-									if (colum_header == null || !colum_header.ProcessMouseDown(rows[HU.RowIndex], e))
+									if (!actionHandled && (colum_header == null || !colum_header.ProcessMouseDown(rows[HU.RowIndex], e)))
 									{
 										QuickTableCell cell = rows[HU.RowIndex].Cells[HU.ColumnIndex, true];
 										// Edit starts only for cells with IsEnabled false.

@@ -720,7 +720,7 @@ namespace Screens
 
                     // The request runs off the UI thread. The handle is kept so a later click can
                     // abort a request that is still running.
-                    backgroundCommandThread = ThreadPool2.PerforExecuteWorkItem(new WaitCallback(ExecuteOperation), withdroperation);
+                    backgroundCommandThread = ThreadPool2.Start(new WaitCallback(ExecuteOperation), withdroperation);
                 }
             }
             catch (Exception exc)

@@ -7,13 +7,16 @@ using Charting;
 using ChartStyles;
 using com.TalnoNor.Trading.AdvancedChartNamespace;
 using com.TalnoNor.Trading.cache;
-using CashItem = Charting3.ChartHost;
+using CashItem = Charting2.StatisticsSeries;
+using IntervalBarItem = Charting2.IntervalBarItem;
+using NoDataState = PortfolioCharts.NoDataState;
+using ExecutionObject = Charting.ChartPropertyKey;
 using BarItem = Charting3.BaseInterval;
 
 namespace AdvancedCharts
 {
     [TooltipTypes.Module("ProtfolioGrowthChart")]
-    public class GrowthChart : AdvancedChartControl
+    public partial class GrowthChart : AdvancedChartControl
     {
         public event Action ShowSettingsRequested;
         public event Action ReloadRequested;
@@ -324,7 +327,7 @@ namespace AdvancedCharts
                     TrackCursorInvert();
                     break;
                 case "chart.mainlayer.gridTime":
-                    m_charts.ActiveWindow.TimeScale.ShowGrid = !m_charts.ActiveWindow.TimeScale.ShowGrid;
+                    m_scaleX.ShowGrid = !m_scaleX.ShowGrid;
                     break;
                 case "chart.mainlayer.gridBalance":
                     m_balanceChart.ShowGrid = !m_balanceChart.ShowGrid;
@@ -387,12 +390,12 @@ namespace AdvancedCharts
                     ((object[])propItem.values)[i] = new com.TalnoNor.Trading.util.Utils.ComboItem(Localizer.ApplyResourcesTo("chart.tool." + AdvancedChartDrawingTypes[i].ToString().ToLower()), (int)AdvancedChartDrawingTypes[i]);
                 }
 
-                propItem.SeparatorGroup = 0;
+                propItem.Flags = 0;
                 propItem.index = 0;
                 // Changing the drawing style marks these colour properties as changed as well, so
                 // the editor refreshes them.
                 propItem.allChanged.AddRange(new string[] { "property.bodyColor", "property.borderColor", "property.wickColor", "property.Doji", "property.barsHiLowColor", "property.solidPriceColor", "property.HistogramLineColor" });
-                propItem.group = PropertyEditorKind.General;
+                propItem.EditorKind = PropertyEditorKind.ComboBox;
                 prop.Add(propItem);
 
                 prop.AddRange(m_main.Properties);
@@ -400,8 +403,8 @@ namespace AdvancedCharts
                 // applied to every item that comes after it in that group.
                 var SeparatorGroupID = "#-1#" + Localizer.ApplyResourcesTo("property.SeparatorGroup.WindowColors");
                 propItem = new PropertyItem("property.Backgr", ColorConverter.ToHtml(ChartBackgroundColor), 2, "property.appearance");
-                propItem.header = SeparatorGroupID;
-                propItem.SeparatorGroup = 0;
+                propItem.Separator = SeparatorGroupID;
+                propItem.Flags = 0;
                 prop.Add(propItem);
 
                 prop.AddRange(m_crossHair.Properties);
@@ -413,15 +416,15 @@ namespace AdvancedCharts
                         new com.TalnoNor.Trading.util.Utils.ComboItem(Localizer.ApplyResourcesTo("property.autoYScale.Auto"), 1),
                         new com.TalnoNor.Trading.util.Utils.ComboItem(Localizer.ApplyResourcesTo("property.autoYScale.Manual"), 0)
                     };
-                propItem.header = SeparatorGroupID;
-                propItem.SeparatorGroup = 0;
+                propItem.Separator = SeparatorGroupID;
+                propItem.Flags = 0;
                 prop.Add(propItem);
 
                 var m_balanceChartProps = m_balanceChart.Properties;
 
                 // The price grid option is renamed so that it reads as a balance grid on this
                 // chart.
-                var gridPriceItem = PropertyItem.getValue(m_balanceChartProps, "GridPrice");
+                var gridPriceItem = PropertyItem.Find(m_balanceChartProps, "GridPrice");
                 if (gridPriceItem != null)
                 {
                     gridPriceItem.SetDisplayName(Localizer.ApplyResourcesTo("property.GridBalance"));
@@ -449,7 +452,8 @@ namespace AdvancedCharts
         #region Fields
 
         protected internal ContextMenuStrip m_chartToolStripMenu;
-        protected internal ChartWindow m_panels;
+        /// <summary>The chart's main window (its panes and renderers).</summary>
+        protected internal ChartWindow m_panels => this.MainWindow2;
 
         #endregion
     }

@@ -14,7 +14,10 @@ using com.TalnoNor.Trading.AdvancedChartNamespace;
 using com.TalnoNor.Trading.message;
 using com.TalnoNor.Trading.util;
 using Instruments;
-using CashItem = Charting3.ChartHost;
+using CashItem = Charting2.StatisticsSeries;
+using IntervalBarItem = Charting2.IntervalBarItem;
+using NoDataState = PortfolioCharts.NoDataState;
+using ThemedContextMenuStrip = ChartTools.ChartActionToolStrip;
 using BarItem = Charting3.BaseInterval;
 // The return of one asset at a date (what the asset returns renderer draws).
 using InstrumentInfo = Charting.AssetReturnPoint;
@@ -26,7 +29,7 @@ namespace AdvancedCharts
 	/// with an optional per-asset breakdown drawn by the asset returns renderer.
 	/// </summary>
 	[TooltipTypes.ChartIdentifier("PortfolioReturnsChart")]
-	public class PortfolioReturnsChart : AdvancedChartControl
+	public partial class PortfolioReturnsChart : AdvancedChartControl
 	{
 		private AssetReturnsRenderer assetReturnsRenderer;
 		private LevelIndicatorRenderer lastValueRenderer;
@@ -458,7 +461,7 @@ namespace AdvancedCharts
 				}
 				if (text == "chart.mainlayer.gridTime")
 				{
-					this.ChartLayout.TimeAxis.Grid.GridVisible = !this.ChartLayout.TimeAxis.Grid.GridVisible;
+					this.TimeScale.GridVisible = !this.TimeScale.GridVisible;
 					return;
 				}
 				if (text == "chart.mainlayer.gridReturns")
@@ -925,8 +928,8 @@ namespace AdvancedCharts
 
         #region Fields
 
-        public ChartSettings MainSeries { get; set; }
-        public ChartWindow MainWindow { get; set; }
+        /// <summary>The main series' settings (the chart's model: its drawing type); the main window is the chart's own.</summary>
+        public new ChartSettings MainSeries => this.ChartModel;
 
         #endregion
     }

@@ -12,5 +12,7 @@ namespace ChartStyles
         CurrentMonth = 4,
         LastMonth = 5,
         CustomRange = 6,
+        // The all-prices group's name of the custom range.
+        Custom = CustomRange,
     }
 }

@@ -4,7 +4,7 @@ namespace Charting
 {
     /// <summary>
     /// The chart under the names the chart panel's script reload uses: its items (the indicator renderers), its
-    /// windows' manager as its container, and its render state (invalidating it redraws the chart).
+    /// windows' manager as its container, its render state (invalidating it redraws the chart) and its release.
     /// </summary>
     public partial class AdvancedChartControl
     {
@@ -14,6 +14,9 @@ namespace Charting
         public new ChartWindowManager Container => this.WindowsContainer;
 
         public ChartRenderState RenderState => new ChartRenderState(this);
+
+        /// <summary>Frees what the chart holds (its panel calls it when it closes): the chart is disposed.</summary>
+        public void ReleaseResources() { Dispose(); }
     }
 
     /// <summary>Whether the chart must draw again: setting Invalidated asks for a redraw.</summary>
@@ -28,7 +31,7 @@ namespace Charting
 
         public bool Invalidated
         {
-            get { return false; }
+            get { return chart.RenderTimer != null && chart.RenderTimer.Invalidated; }
             set
             {
                 if (value)

@@ -12,5 +12,10 @@ namespace Charting
         public GAIB Asset { get; }
 
         public double Return { get; }
+
+        /// <summary>The asset and its return under the returns info box's names.</summary>
+        public GAIB Instrument => Asset;
+
+        public double AccountNetPos => Return;
     }
 }

@@ -9,7 +9,7 @@ namespace Charting
 	/// <summary>
 	/// Info box showing the date and portfolio balance for the hovered bar, or the last bar.
 	/// </summary>
-	internal class BalanceInfoWindow : DataBoxWindow
+	internal partial class BalanceInfoWindow : DataBoxWindow
 	{
 		public BalanceInfoWindow(ChartWindow window)
 			: base(window)

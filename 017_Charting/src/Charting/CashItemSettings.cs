@@ -12,7 +12,7 @@ namespace Charting
     /// volume shown, the cluster and market profile options. The cluster study options come from
     /// the study of the chart's current time frame (a ClusterAnalysis).
     /// </summary>
-    public class CashItemSettings
+    public partial class CashItemSettings
     {
         /// <summary>
         /// How a profile marks its point of control.

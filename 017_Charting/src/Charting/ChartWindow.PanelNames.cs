@@ -8,6 +8,12 @@ namespace Charting
     {
         public bool IsAlternatePlan { get; set; }
 
+        /// <summary>
+        /// The room (in pixels) a chart asks to keep right of its last bar (the drawdown chart sets it). Held: this
+        /// window's layout keeps its price scale there and does not read it.
+        /// </summary>
+        public int RightOffset { get; set; }
+
         /// <summary>This chart's windows stay in the chart (none is taken out into a window of its own).</summary>
         public bool IsDetached => false;
 

@@ -9,7 +9,7 @@ namespace Charting
 	/// Info box showing the date and drawdown percent for the bar under the cursor, or the last
 	/// bar.
 	/// </summary>
-	internal class DrawdownInfoWindow : DataBoxWindow
+	public partial class DrawdownInfoWindow : DataBoxWindow
 	{
 		public DrawdownInfoWindow(ChartWindow window)
 			: base(window)

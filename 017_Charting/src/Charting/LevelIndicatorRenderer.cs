@@ -14,7 +14,7 @@ namespace Charting
 	/// Draws one horizontal level line and hands a label to the price scale; nothing draws while
 	/// Level is null.
 	/// </summary>
-	internal class LevelIndicatorRenderer : ChartIndicatorBase
+	public class LevelIndicatorRenderer : ChartIndicatorBase
 	{
 		private Pen indicatorPen;
 
@@ -156,7 +156,8 @@ namespace Charting
         #region Fields
 
         public double? LastValue { get; set; }
-        protected internal double? m_LineValue;
+        /// <summary>The level's value under the growth chart's name (Level).</summary>
+        protected internal double? m_LineValue { get { return Level; } set { Level = value; } }
 
         #endregion
     }

@@ -9,7 +9,7 @@ namespace Charting
 	/// <summary>
 	/// Marks the maximum drawdown with a line and a "max" label at its left end; NaN hides both.
 	/// </summary>
-	internal class MaxDrawdownRenderer : ChartIndicatorBase
+	public class MaxDrawdownRenderer : ChartIndicatorBase
 	{
 		private string labelText;
 

@@ -9,11 +9,15 @@ using ChartStyles;
 using Instruments;
 using AppHost;
 using AdvancedCharts;
+// The returns the box lists per date (an asset and its return) and the legend's keys (the assets).
+using InstrumentInfo = Charting.AssetReturnPoint;
+using InstrumentDefinition = Trading.Orders.IInstrument;
+using TextFormats = Localization.TextFormats;
 
 namespace Charting
 {
     using AppContext2 = AppHost.AppContext2;
-    class SeriesInfoWindow : DataBoxWindow
+    partial class SeriesInfoWindow : DataBoxWindow
     {
         private Dictionary<DateTime, List<InstrumentInfo>> seriesByDate;
         private Dictionary<InstrumentDefinition, Brush> legendBrushes;

@@ -8,7 +8,10 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using TooltipTypes;
-using CashItem = Charting3.ChartHost;
+using CashItem = Charting2.StatisticsSeries;
+using NoDataState = PortfolioCharts.NoDataState;
+using ThemedContextMenuStrip = ChartTools.ChartActionToolStrip;
+using ChartItemCommandKind = Charting.ChartPropertyKey;
 using BarItem = Charting3.BaseInterval;
 
 namespace Charting2
@@ -465,7 +468,7 @@ namespace Charting2
                     TrackCursorInvert();
                     break;
                 case "chart.mainlayer.gridTime":
-                    ChartPanel.TimeAxis.Scale.GridVisible = !ChartPanel.TimeAxis.Scale.GridVisible;
+                    TimeScale.GridVisible = !TimeScale.GridVisible;
                     break;
                 case "chart.mainlayer.gridPercent":
                     PercentScale.GridVisible = !PercentScale.GridVisible;

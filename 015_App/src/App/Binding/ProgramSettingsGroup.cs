@@ -17,7 +17,8 @@ namespace App.Binding
 
         public ArrayList Properties
         {
-            get { return Screens.MainForm.Instance.Properties; }
+            // Before the main window has read its settings it has none: the form then shows an empty list.
+            get { return Screens.MainForm.Instance.Properties ?? new ArrayList(); }
         }
 
         public void callBack(ArrayList properties)

@@ -60,11 +60,41 @@ namespace App.Binding
         }
 
         /// <summary>
+        /// The hotkeys category shows the hotkeys page (made the first time, over the program's hotkeys): it fills the
+        /// content area; OK applies its changes and Cancel takes them back (it is one of the form's pages).
+        /// </summary>
+        private void ShowHotkeysPage()
+        {
+            BuildPropertyControls(contentPanel, new ArrayList(), null, OnPropertyChanged, false, false, true, -1, labelSettings);
+            if (hotkeysPanel == null)
+            {
+                hotkeysPanel = new AccountSelection.HotkeyManager(HotkeyTable.Instance());
+                hotkeysPanel.SettingsChanged += OnSettingsPageChanged;
+                pages.Add(hotkeysPanel);
+            }
+            hotkeysPanel.Location = new System.Drawing.Point(0, 0);
+            hotkeysPanel.Size = contentPanel.ClientSize;
+            hotkeysPanel.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right | System.Windows.Forms.AnchorStyles.Bottom;
+            contentPanel.GetControls().Add(hotkeysPanel);
+        }
+
+        /// <summary>
         /// Builds the editors of the fields whose category or section is the category shown; with no category
         /// chosen the area is emptied.
         /// </summary>
         private void UpdateContent()
         {
+            // The hotkeys page is kept while the form is open: it leaves the content area before the editors are
+            // built again (the rebuild disposes what the area holds).
+            if (hotkeysPanel != null && hotkeysPanel.Parent != null)
+            {
+                hotkeysPanel.Parent.Controls.Remove(hotkeysPanel);
+            }
+            if (currentScheme != null && currentScheme.Category == "property.Hotkeys")
+            {
+                ShowHotkeysPage();
+                return;
+            }
             ArrayList shown = new ArrayList();
             if (currentScheme != null && properties != null)
             {

@@ -1,4 +1,6 @@
 using BrokerModels;
+// The position a close request is for: the positions' base class (as the order filter names it).
+using CachedOrder = OrderTypes.PositionBase;
 
 namespace App.ConnectionSetup
 {

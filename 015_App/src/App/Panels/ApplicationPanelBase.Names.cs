@@ -23,6 +23,21 @@ namespace App.Panels
             set { PositionStore = value; }
         }
 
+        /// <summary>The panel's main table (= PositionStore), as the MAM manager panel binds its allocation grid to it.</summary>
+        public QuickTableControls.QuickTable MainTable
+        {
+            get { return PositionStore; }
+            set { PositionStore = value; }
+        }
+
+        /// <summary>The panel's limited size (SetSizeLimited's width / height), as the dialog that hosts a panel takes it.</summary>
+        public int ytw => limitedWidth;
+
+        public int ytx => limitedHeight;
+
+        /// <summary>The dialog the panel is shown in (set by the hosting dialog; held).</summary>
+        public System.Windows.Forms.Form zap;
+
         /// <summary>The panel's application context under its hashed name (= application; the operation panel sets it to the one it is given).</summary>
         protected Core2.AppContext zju
         {

@@ -7,6 +7,8 @@ using Instruments2;
 using Performance;
 
 using TradeItem = OrderTypes.PositionBase;
+using AccountDataCache = TradeHistory.IOrderBook;
+using IPerformAccount = Performance.IAccountPerformItems;
 namespace App.Panels
 {
     //

@@ -11,6 +11,7 @@ using Resources;
 using Screens;
 using System.Collections;
 using AccountSelection;
+using PortfolioDrawDownsChart = Charting2.PortfolioDrawDownsChart;
 
 namespace App.PortfolioDrawDowns
 {

@@ -6,6 +6,8 @@ using Runtime.Script;
 using App.Grid;
 using OrderEntry;
 using VerticalPanelProviders;
+// The rows that know their columns' data types: every table row of the program (TableItemBase.GetDataType).
+using AlertRowBase = Accounts.TableItemBase;
 
 namespace com.TalnoNor.Trading.controls.builder.screens
 {
@@ -67,32 +69,23 @@ namespace com.TalnoNor.Trading.controls.builder.screens
         /// </summary>
         private static GridItem GetItemForPanelType(PanelType panelType)
         {
+            // The template row of each panel kind is the row type that panel shows (Runtime.Script.PanelType):
+            // orders, positions, order history, time and sales and the event log. Every other kind, like
+            // NotSpecified, has no template row.
             switch (panelType)
             {
                 case PanelType.NotSpecified:
                     return null;
-                case PanelType.Chart:
-                    return new ChartListViewItem();
-                case PanelType.TimeAndSales:
-                    return new TimeAndSalesListViewItem((InstrumentDescription)null, ApplicationContext.TerminalContext().CurrentSettings);
-                case PanelType.ConnectionStatus:
-                    return new ConnectionStatusListViewItem();
-                case PanelType.VolumeAtPrice:
-                    return new VolumeAtPriceListViewItem(ApplicationContext.TerminalContext().CurrentSettings);
                 case PanelType.Orders:
-                    return new OrderRow(ApplicationContext.TerminalContext().QueueManager, (BrokerModels.CachedOrder)null, ApplicationContext.TerminalContext().CurrentSettings);
-                case PanelType.Position:
-                    return new InstrumentRow(ApplicationContext.TerminalContext().QueueManager, (BrokerModels.CachedPosition)null, ApplicationContext.TerminalContext().CurrentSettings);
+                    return new global::Accounts.OrderTableModel((global::Charting.UserSession)null, null, FeatureToggles.CurrentSessionSettings);
+                case PanelType.Positions:
+                    return new global::Accounts.PositionRow(null, FeatureToggles.CurrentSessionSettings);
                 case PanelType.OrderHistory:
-                    return new OrderHistoryListViewItem(ApplicationContext.TerminalContext().QueueManager, (com.TalnoNor.Trading.cache.OrderHistory)null, ApplicationContext.TerminalContext().CurrentSettings);
-                case PanelType.TradeMonitorStackGrid:
-                    return new TradeMonitorStackListViewItem();
-                case PanelType.TradeMonitorLineGrid:
-                    return new TradeMonitorLineListViewItem();
-                case PanelType.Levels2:
-                    return new Levels2ListViewItem(ApplicationContext.TerminalContext().CurrentSettings, null);
-                case PanelType.NodeCoBMatrixGrid:
-                    return new NodeCoBMatrixListViewItem((CoBMatrixProvider)null);
+                    return new global::Accounts.OrderBookRow(FeatureToggles.FeatureFlags, null, FeatureToggles.CurrentSessionSettings);
+                case PanelType.TimeSales:
+                    return new global::Accounts.TimeSalesItem();
+                case PanelType.EventLog:
+                    return new global::Accounts.EventLogItem();
                 default:
                     return null;
             }

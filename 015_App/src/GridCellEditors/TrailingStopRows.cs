@@ -1,0 +1,42 @@
+using Accounts;
+using OrderTypes;
+
+namespace GridCellEditors
+{
+    /// <summary>
+    /// The trailing-stop painter's names for the rows it tests (the program's rows for the instrument and order
+    /// rows a drag carries: the watchlist row and the orders table row) and for their order's type and trail.
+    /// </summary>
+    public static class TrailingStopRows
+    {
+        extension(WatchlistItem row)
+        {
+            /// <summary>The row's working order: a watchlist row carries none in this build, so it draws no icon.</summary>
+            public ProtectiveOrder Order => null;
+        }
+
+        extension(OrderTableModel row)
+        {
+            /// <summary>The row's order (CurrentOrder).</summary>
+            public ProtectiveOrder CachedOrder => row.CurrentOrder;
+        }
+
+        /// <summary>The order a cached order stands for: the order itself.</summary>
+        public static ProtectiveOrder GetOrder(this ProtectiveOrder order)
+        {
+            return order;
+        }
+
+        /// <summary>The order's type id (OrderType; 10034 is the trailing stop).</summary>
+        public static int GetOrderTypeId(this ProtectiveOrder order)
+        {
+            return order.OrderType;
+        }
+
+        /// <summary>The order's trail (TrailingOffset; NaN when none is set).</summary>
+        public static double GetTrailOffset(this ProtectiveOrder order)
+        {
+            return order.TrailingOffset;
+        }
+    }
+}
