@@ -14,3 +14,4 @@ namespace UiAttributes { }
 namespace __n7e0fa4a557af8addfd02e6a5 { }
 namespace __nb94ddde254fc114687f65694 { }
 namespace l { }
+namespace __n3008c09e64ffbb286ccb09ac { }

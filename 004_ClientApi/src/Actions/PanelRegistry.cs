@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using AccountLookup;
 using App.PanelAccess;
 using ClientApi.Parameters;
+using RibbonItem = AccountLookup.RibbonCommand;
 
 namespace Actions
 {

@@ -5,6 +5,9 @@ using AccountSelection;
 using Accounts;
 using ITableItem2;
 using Resources;
+// A level's options are the chart's Fibonacci level (its value, line and caption style).
+using FibonacciOptions = Charting.FibonacciLevel;
+using static Charting.FibonacciLevelNames;
 
 namespace ChartControls
 {

@@ -60,10 +60,10 @@ namespace ChartControls
                 int n;
                 // Names are expected as a letter then a zero-based index, for example "X0" and
                 // "Y0". An index at or beyond Count/2 throws IndexOutOfRangeException.
-                if (property != null && int.TryParse(property.get_Name().Substring(1), out n))
+                if (property != null && int.TryParse(property.Name.Substring(1), out n))
                 {
                     // Any first letter other than "X" is stored as the Y (price) half.
-                    if (property.get_Name().Substring(0, 1) == "X")
+                    if (property.Name.Substring(0, 1) == "X")
                     {
                         points[n, 0] = property;
                     }
@@ -82,7 +82,7 @@ namespace ChartControls
                 {
                     QuickTableControls.TableRow row = qt.GetOrCreateRow(item);
                     // The price editor takes its step and decimal places from the Y property.
-                    InitRowAsPoint(row, item, item.YProperty.get_Step(), item.YProperty.get_DecimalPlaces());
+                    InitRowAsPoint(row, item, item.YProperty.Increment, item.YProperty.DecimalPlaces);
                 }
             }
             // Rows are added unsorted; sorting on column 0 puts them in point order.
@@ -100,11 +100,11 @@ namespace ChartControls
             {
                 // Time is stored as UTC ticks held in a double, the reverse of the conversion in
                 // PointTableItem.getValue.
-                pointItem.XProperty.set_Value((double)((DateTime)value).ToUniversalTime().Ticks);
+                pointItem.XProperty.Value = (double)((DateTime)value).ToUniversalTime().Ticks;
             }
             else if (index == 2)
             {
-                pointItem.YProperty.set_Value(value);
+                pointItem.YProperty.Value = value;
             }
             pointItem.DataTable.RefreshColumns(pointItem);
             qt.RequestRepaint();
@@ -292,7 +292,7 @@ namespace ChartControls
                 }
                 // Builds a format such as "{0:N2}" for 2 decimal places, so 1234.5 shows as
                 // "1,234.50" in an en-US culture.
-                return (string)String.Format("{0:N" + YProperty.get_DecimalPlaces().ToString() + "}", value);
+                return (string)String.Format("{0:N" + YProperty.DecimalPlaces.ToString() + "}", value);
             }
             else
             {
@@ -305,17 +305,17 @@ namespace ChartControls
             if (column == 0)
             {
                 // Shown numbering starts at 1: property "X0" is point 1.
-                return int.Parse(XProperty.get_Name().Substring(1))+1;
+                return int.Parse(XProperty.Name.Substring(1))+1;
             }
             else if (column == 1)
             {
                 // X value holds UTC ticks as a double; it is cast back to long and shown in local
                 // time.
-                return new DateTime((long)(double)XProperty.get_Value()).ToLocalTime();
+                return new DateTime((long)(double)XProperty.Value).ToLocalTime();
             }
             else if(column == 2)
             {
-                return (double)YProperty.get_Value();
+                return (double)YProperty.Value;
             }
             throw new NotSupportedException(String.Format("PointTableItem::getValue invalid index : {0}", column));
         }

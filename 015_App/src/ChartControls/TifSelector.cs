@@ -23,7 +23,7 @@ namespace ChartControls {
     /// types, keeping the chosen expiry date alongside the selected value.
     /// </summary>
     [ScreenName("TIFSelector")]
-    public class TifSelector : UserControl, CellBase, ICommandHandler<AdvancedComboBoxCommand>, IChartQuantityHost {
+    public partial class TifSelector : UserControl, CellBase, ICommandHandler<AdvancedComboBoxCommand>, IChartQuantityHost {
         private const int GtdTif = 11003;
 
         private string guid;

@@ -30,7 +30,7 @@ namespace OrderEntry2
         private App.Panels.AccountDetailsPanel panel;
         private AccountDetailsRenderer renderer;
         private AccountLinkControl linkControl;
-        private AccountDetailsDragWindow dragPreview;
+        private IAccountDetailsDragPreview dragPreview;
         private ChartActionToolStrip accountsMenu;
 
         /// <summary>The accounts menu, as the main window's account toolbar reads it.</summary>

@@ -95,7 +95,7 @@ namespace OrderEntry2 {
         #region Inits
 
         public AccountDetailsWidget() {
-            dragPreview = new AccountDetailsDragWindow();
+            dragPreview = CreateDragPreview();
             headerText = String.Empty;
             tooltipText = String.Empty;
             Guid = GuidFactory.NewGuid();
@@ -1006,7 +1006,7 @@ namespace OrderEntry2 {
                     gr.Clear(Color.Transparent);
                     Rectangle rect = new Rectangle(0, 0, width, height);
                     renderer.TryDrawFormattedText(gr, item.ItemId, dragPreview.CurrentFont, rect, previewFormat, true);
-                    dragPreview.SetDescription(Resources.Localizer.GetString(item.NameKey), ToImageSource(image));
+                    dragPreview.SetDescription(Resources.Localizer.GetString(item.NameKey), image);
                     dragPreview.Show();
                 }
             }

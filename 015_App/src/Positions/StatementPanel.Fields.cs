@@ -31,5 +31,10 @@ namespace Positions
 		private ToolStripMenuItem _viewMenu;
 		private ToolStripMenuItem _showTotalsMenu;
 		private bool _finishSetup;
+		private bool _toolBarInitialized;
+		private string noDataString;
+		private DateTime _lastStartTime = DateTime.MinValue;
+		private DateTime _lastEndTime = DateTime.MinValue;
+		private Thread StatementsLoader;
 	}
 }

@@ -21,6 +21,7 @@ using QuickTableControls;
 using Resources;
 using StatementData;
 using Thread = System.Threading.Thread;
+using Condition2 = OrderTypes.Condition;
 
 namespace Positions
 {

@@ -34,6 +34,8 @@ using VolumeProfileData = Charting3.CashFilter;
 using InstrumentSortType = SymbolOptions.SymbolOptions2;
 using TimeFrame = Parties.TimeFrame;
 using ChartDataCollection = Charting3.ChartHost;
+using __na862ef9919f5b4e090fc93be = Charting.TimeAndSalesGroup;
+using __n1aee3bbaf8a7a907dee17e66 = Charting.TimeAndSalesMode;
 namespace Positions
 {
     using InstrumentCache = App.DataSource.InstrumentCache;

@@ -45,8 +45,8 @@ namespace PricingModels
 			{
 				return null;
 			}
-			// A quarter of the span on each side, and at least a tenth of the highest price.
-			double margin = Math.Max((high - low) * 0.25, high * 0.1);
+			// A quarter of the span on each side, and at least a fifth of the highest price.
+			double margin = Math.Max((high - low) * 0.25, high * 0.2);
 			low = Math.Max(0, low - margin);
 			high += margin;
 

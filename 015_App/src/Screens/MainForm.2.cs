@@ -476,8 +476,7 @@ namespace Screens {
 			}
 			catch { }
 
-			if (!OnBoardingWindow.IsShown && !Core2.FeatureToggles.IsOnBoardingDisabled())
-				OnBoardingWindow.ShowWindow();
+			ShowOnBoardingIfNeeded();
 		}
 
 		/// <summary>

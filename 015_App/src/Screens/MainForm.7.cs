@@ -204,7 +204,7 @@ namespace Screens {
 
         private async Task OpenUrlAsync(string url, bool useInternalBrowser, string caption) {
             if (useInternalBrowser) {
-                await BrowserScreenWPF.ShowBrowserAsync(url, caption);
+                await ShowBrowserWindowAsync(url, caption);
             } else {
                 BrowserPanel.OpenUrl(url);
             }

@@ -664,7 +664,7 @@ namespace Screens
 				obj2 = PropertyItem.Find(properties, "OnBoardingIsShown");
 				if (obj2 != null)
 				{
-					OnBoardingWindow.Properties = new ArrayList { obj2 };
+					SetOnBoardingProperties(new ArrayList { obj2 });
 				}
 			}
 			TimeFrameSelector.LoadTimeFrames(properties);

@@ -131,8 +131,6 @@ namespace AdvancedCharts
 
             public List<ChartIndicatorBase> panelsAfter => window.Renderers;
 
-            /// <summary>The bars' width (the zoom), in pixels.</summary>
-            public void SetZoomScale(double barWidth) { window.BarWidth = barWidth; }
         }
 
         extension(PriceScaleRenderer2 scale)

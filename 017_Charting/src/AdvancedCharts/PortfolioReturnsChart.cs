@@ -18,12 +18,16 @@ using CashItem = Charting2.StatisticsSeries;
 using IntervalBarItem = Charting2.IntervalBarItem;
 using NoDataState = PortfolioCharts.NoDataState;
 using ThemedContextMenuStrip = ChartTools.ChartActionToolStrip;
+using InstrumentComparer = Trading.Orders.CachedInstrument;
 using BarItem = Charting3.BaseInterval;
 // The return of one asset at a date (what the asset returns renderer draws).
 using InstrumentInfo = Charting.AssetReturnPoint;
 
 namespace AdvancedCharts
 {
+	// The chart's panel context (a namespace of that name stands at the top level, so the alias is made here).
+	using TradeLogic = ChartStyles.ChartPanelContext;
+
 	/// <summary>
 	/// Chart panel that plots cumulative portfolio returns as a percent line, by day or by month,
 	/// with an optional per-asset breakdown drawn by the asset returns renderer.
@@ -533,7 +537,7 @@ namespace AdvancedCharts
 					"property.solidPriceColor",
 					"property.HistogramLineColor"
 				});
-				propertyItem.Enabled = PropertyEditorKind.ExpertEnabled;
+				propertyItem.EditorKind = PropertyEditorKind.ComboBox;
 				arrayList.Add(propertyItem);
 				// Main series properties are moved into the portfolio return group, so they appear
 				// under that heading instead of their own.
@@ -572,7 +576,7 @@ namespace AdvancedCharts
 				propertyItem3.DefaultValue = Convert.ToInt32(true);
 				// The multiplier ties this option to the auto Y-scale choice, which is hidden from
 				// the price scale dropdown's sub-properties.
-				propertyItem3.Multiplier = this.MainWindow.AutoYScale;
+				propertyItem3.Enabled = this.MainWindow.AutoYScale;
 				propertyItem3.ListIndex = 1;
 				propertyItem3.GroupKey = groupKey;
 				arrayList.Add(propertyItem3);

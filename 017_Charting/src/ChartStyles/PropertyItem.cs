@@ -117,6 +117,7 @@ namespace ChartStyles
         public static object GetObjectValue(ArrayList properties, string name, object defaultValue) { return GetValue(properties, name, defaultValue); }
         public static object GetValueOrDefault(ArrayList properties, string name, object defaultValue) { return GetValue(properties, name, defaultValue); }
         public static object GetPropertyValueByName(ArrayList properties, string name, object defaultValue) { return GetValue(properties, name, defaultValue); }
+        public static object GetValueByName(ArrayList properties, string name, object defaultValue) { return GetValue(properties, name, defaultValue); }
         public static object FindValue(ArrayList properties, string name, object defaultValue) { return GetValue(properties, name, defaultValue); }
         public static object FindValue(ArrayList properties, string name) { return GetValue(properties, name); }
         public static object GetPropValue(ArrayList properties, string name) { return GetValue(properties, name); }
@@ -164,6 +165,7 @@ namespace ChartStyles
         public string GroupName { get { return Name; } set { ParentGroup = value; } }
         public string GetGroup() { return Group; }
         public string GetCategory() { return Group; }
+        public void SetName(string name) { Name = name; }
         public void SetGroup(string group) { Group = group; }
         public void SetCategory(string group) { Group = group; }
         public string Category { get { return Group; } set { Group = value; } }

@@ -19,7 +19,7 @@ namespace Charting
         public void ReleaseResources() { Dispose(); }
     }
 
-    /// <summary>Whether the chart must draw again: setting Invalidated asks for a redraw.</summary>
+    /// <summary>Whether the chart must draw again: setting Invalidated (NeedsRedraw) asks for a redraw.</summary>
     public sealed class ChartRenderState
     {
         private readonly AdvancedChartControl chart;
@@ -37,6 +37,12 @@ namespace Charting
                 if (value)
                     chart.RequestRedraw();
             }
+        }
+
+        public bool NeedsRedraw
+        {
+            get { return Invalidated; }
+            set { Invalidated = value; }
         }
     }
 }

@@ -39,3 +39,16 @@ namespace Charting
         }
     }
 }
+
+namespace Charting
+{
+    /// <summary>The returns chart sets and reads its info box's display by the box's own variants.</summary>
+    partial class SeriesInfoWindow
+    {
+        public new DisplayVariant DisplayMode
+        {
+            get { return Variant; }
+            set { Variant = value; }
+        }
+    }
+}

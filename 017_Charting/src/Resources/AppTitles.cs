@@ -50,6 +50,10 @@ namespace Resources
         public static int[] TifOrder => global::Charting.ActiveTradeManager.TifCodes;
         public static int[] TifTypes => global::Charting.ActiveTradeManager.TifCodes;
         public static string[] TifNames => global::Charting.ActiveTradeManager.TifNames;
+        /// <summary>The times in force in the order the selectors list them (the trade manager's codes).</summary>
+        public static int[] TifList => global::Charting.ActiveTradeManager.TifCodes;
+        /// <summary>Every order kind the exchange takes (limit, market, stop, stop-limit, OCO, trailing stop).</summary>
+        public static System.Collections.Generic.IEnumerable<int> AllOrderTypes => global::Charting.ActiveTradeManager.ExchangeOrderKinds;
         public static string[] TifTypeNames => global::Charting.ActiveTradeManager.TifNames;
         public static string GetTifName(int tif) { return global::Charting.ActiveTradeManager.GetTifName(tif); }
         /// <summary>The TIF's name, which "property." + name makes the TIF's text key (as ActiveTradeManager reads them back).</summary>

@@ -39,7 +39,7 @@ namespace Charting
 					{
 						if (AppContext.instance == null)
 						{
-							AppContext.instance = (global::Trading.Core.AppContext)AppContext.CreateLast<AppContext>();
+							AppContext.instance = AppContext.CreateLast<global::Trading.Core.AppContext>();
 						}
 					}
 				}

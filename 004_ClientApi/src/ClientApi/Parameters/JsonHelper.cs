@@ -46,6 +46,41 @@ namespace ClientApi.Parameters
         }
 
         /// <summary>
+        /// Clicks the drawing tool whose name, tooltip or text is key on the toolbar (its drop-down tools too), on the
+        /// toolbar's thread. False when no tool has that key.
+        /// </summary>
+        internal static bool SelectDrawingTool(System.Windows.Forms.ToolStrip toolbar, string key)
+        {
+            bool clicked = false;
+            tm(toolbar, delegate
+            {
+                System.Windows.Forms.ToolStripItem item = FindTool(toolbar.Items, key);
+                if (item != null)
+                {
+                    item.PerformClick();
+                    clicked = true;
+                }
+            });
+            return clicked;
+        }
+
+        private static System.Windows.Forms.ToolStripItem FindTool(System.Windows.Forms.ToolStripItemCollection items, string key)
+        {
+            foreach (System.Windows.Forms.ToolStripItem item in items)
+            {
+                if (item.Name == key || item.ToolTipText == key || item.Text == key)
+                    return item;
+                if (item is System.Windows.Forms.ToolStripDropDownItem drop)
+                {
+                    System.Windows.Forms.ToolStripItem inner = FindTool(drop.DropDownItems, key);
+                    if (inner != null)
+                        return inner;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
         /// Writes the text to the program's log.
         /// </summary>
         internal static void tp(string text)

@@ -5,6 +5,7 @@ using ClientApi.api.ResponseModel;
 using __n3008c09e64ffbb286ccb09ac;
 using __nb94ddde254fc114687f65694;
 using Core;
+using TemplateRepository = global::Accounts.TemplateStore;
 
 namespace Menus.TemplatesSection
 {

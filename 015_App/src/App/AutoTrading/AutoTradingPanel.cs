@@ -42,6 +42,8 @@ namespace App.AutoTrading
 	using TableSelectionMode = QuickTableControls.TableSelectionMode;
 	using VoidHandler = cp.VoidHandler;
 	using BuildMode = RssManagement.BuildMode;
+	// The message box's check-box option (the last argument of MessageBoxHelper.ShowWithFocus).
+	using MessageBoxCheckMode = OrderEntry2.MessageBoxOptions;
 	[PanelRegistration("AutoTradingPanel")]
 	public class AutoTradingPanel : BasePanel
 	{

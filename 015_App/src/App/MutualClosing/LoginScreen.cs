@@ -1440,7 +1440,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 		loginButton.Text = "Login";
 		loginButton.Tooltip = "Login to system";
 		loginButton.Click += OnLoginClicked;
-		logoPictureBox.Image = (Image)resources.GetObject("LogoPictureBox.Image");
+		logoPictureBox.Image = LoadDesignerImage(resources, "LogoPictureBox.Image");
 		logoPictureBox.Location = new Point(40, 30);
 		logoPictureBox.Name = "LogoPictureBox";
 		logoPictureBox.Size = new Size(200, 57);
@@ -1514,7 +1514,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 		disconnectButton.Click += OnDisconnectClicked;
 		helpButton.AccessibleRole = AccessibleRole.PushButton;
 		helpButton.BackColor = Color.Transparent;
-		helpButton.Image = (Image)resources.GetObject("helpButton.Image");
+		helpButton.Image = LoadDesignerImage(resources, "helpButton.Image");
 		helpButton.Location = new Point(846, 417);
 		helpButton.Name = "helpButton";
 		helpButton.Size = new Size(20, 20);

@@ -7,6 +7,8 @@ using Resources;
 using Runtime.Shared;
 using Scripts;
 using PropertyHelper = Indicators.ScriptIndicator;
+// The running strategy the row shows is the script item whose project the edit cell looks up.
+using IScriptItem = Performance.IAccountPerformItems;
 
 namespace App.Panels
 {

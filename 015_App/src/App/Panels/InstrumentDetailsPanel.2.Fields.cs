@@ -27,9 +27,4 @@ namespace App.Panels
     {
         private AdvancedButton orderEntryButton;
     }
-
-    partial class MatrixPanel
-    {
-        private AdvancedButton orderEntryButton;
-    }
 }

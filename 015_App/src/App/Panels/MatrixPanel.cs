@@ -66,7 +66,7 @@ namespace App.Panels
                 AutoCheckOnClick = true,
                 IsTradingButton = true
             };
-            OrderEntry2.ButtonPanel.prepareAutoHideButton(this.orderEntryButton, AutoHideToolstripPanelAlignment.Right);
+            Positions.ButtonPanel.SetToolbarPanelAlignment(this.orderEntryButton, AutoHideToolstripPanelAlignment.Right);
             this.orderEntryButton.CheckedChanged += new System.EventHandler(this.OnOrderEntryButtonCheckedChanged);
             topPanel.ButtonControls.Add(orderEntryButton);
 

@@ -29,6 +29,8 @@ using AdvancedChartsAlertsOperationValues = ChartStyles.AlertMoveArgs;
 using DailyPortfolioResult = global::Connections.PercentResult;
 using MonthlyPortfolioResult = global::Connections.TradableRouteResult;
 using InstrumentResult = global::Connections.BestWorstResult;
+// The returns chart the panel hosts (the chart with the panel's names: 017 PortfolioReturnsChart.PanelNames.cs).
+using PortfolioReturnsChart = AdvancedCharts.PortfolioReturnsChart;
 
 namespace App.Portfolio
 {

@@ -82,9 +82,9 @@ namespace com.TalnoNor.Trading.util
         public static string ConfigFolder;
         public static string TempFolder;
         public static Action<List<TextSegment>, List<TextSegment>> OrdersChangedHandler;
-        private static Queue<WorkItem> QuickTableQueue;
+        private static Queue<WorkItem> QuickTableQueue = new Queue<WorkItem>();
         private static System.Threading.Thread QuickTableThread;
-        private static Queue<WorkItem> SlowTableQueue;
+        private static Queue<WorkItem> SlowTableQueue = new Queue<WorkItem>();
         private static System.Threading.Thread SlowTableThread;
         public static int MaxQueueSize;
         public static int ThreadPriorityLevel;

@@ -372,9 +372,9 @@ namespace com.TalnoNor.Trading.controls.element
 		public void LoadIcons()
 		{
 			var theme = ThemeManager.GetInstance().CurrentTheme;
-			_unlockTradingImage = theme.GetBitmap("f_statusbar.terminal_unlock_default.png", false);
-			_lockTradingImage = theme.GetBitmap("f_statusbar.terminal_lock_default.png", false);
-			_lockTradingHoverImage = theme.GetBitmap("f_statusbar.terminal_lock_hover.png", false);
+			_unlockTradingImage = OrBlank(theme.GetBitmap("f_statusbar.terminal_unlock_default.png", false));
+			_lockTradingImage = OrBlank(theme.GetBitmap("f_statusbar.terminal_lock_default.png", false));
+			_lockTradingHoverImage = OrBlank(theme.GetBitmap("f_statusbar.terminal_lock_hover.png", false));
 			var colors = theme.Colors;
 			_normalTradingBrush = AppPaths.Themer.GetBrushFromString(colors.StatusBar_LockTrading_Button_BackgroundLockedDefaultColor);
 			_hoverTradingBrush = AppPaths.Themer.GetBrushFromString(colors.StatusBar_LockTrading_Button_BackgroundLockedHoverColor);

@@ -1,11 +1,19 @@
 namespace OrderEntry2
 {
-	public partial class AccountDetailsWidget
+	/// <summary>
+	/// The WPF drag window as the widget's drag preview: the value's picture, drawn by the widget into a GDI+ bitmap, is
+	/// shown as a WPF image.
+	/// </summary>
+	public partial class AccountDetailsDragWindow : IAccountDetailsDragPreview
 	{
+		void IAccountDetailsDragPreview.SetDescription(string descriptionText, System.Drawing.Bitmap image)
+		{
+			SetDescription(descriptionText, ToImageSource(image));
+		}
+
 		/// <summary>
-		/// The drag preview (a WPF window) shows the value the renderer drew into a GDI+ bitmap:
-		/// the bitmap's 32-bit ARGB pixels (in memory B, G, R, A) copied into a frozen WPF
-		/// BitmapSource at 96 dpi, transparency kept, so the copy outlives the disposed bitmap.
+		/// The bitmap's 32-bit ARGB pixels (in memory B, G, R, A) copied into a frozen WPF BitmapSource at 96 dpi,
+		/// transparency kept, so the copy outlives the disposed bitmap.
 		/// </summary>
 		private static System.Windows.Media.Imaging.BitmapSource ToImageSource(System.Drawing.Bitmap image)
 		{

@@ -1,0 +1,38 @@
+using System.Collections.Generic;
+using App.QuickTables;
+using ClientApi.api.ResponseModel;
+using ClientApi.Parameters;
+using Core;
+using Model;
+using QuickTables2;
+
+namespace App.Menus
+{
+    /// <summary>
+    /// quicktree/set/filter: sets the filter of the given type (one of the types quicktree/get/value lists for the column) to the value, on a column (columnKey) of a
+    /// panel's quick table. True when the change was queued on the window's thread.
+    /// </summary>
+    internal class ExactFilterNode : Command
+    {
+        public override string Description => "Allow set a filter of a quick table column (Parameters: {\"GUID\":\"panel GUID\",\"quickTableGUID\":\"GUID\"(optional),\"columnKey\":\"key\",\"filterType\":\"type\",\"value\":\"value\"})";
+
+        public override List<string> Aliases => new List<string> { "filter" };
+
+        public override ApiResponse Execute(string request)
+        {
+            QuickTableRequest param = JsonHelper.Deserialize<QuickTableRequest>(request);
+            ApiResponse error;
+            IQuickTable table = QuickTableLookup.FindTable(param, out error);
+            if (table == null)
+                return error;
+            if (string.IsNullOrEmpty(param.ColumnKey) || string.IsNullOrEmpty(param.FilterType))
+                return ApiResponse.UseCorrectParameters;
+            ITableColumn column = QuickTableLookup.FindColumn(table, param.ColumnKey);
+            if (column == null)
+                return ApiResponse.CreateErrorResponse("Column not found");
+            if (!QuickTableFilters.TryApplyFilter(column, param.FilterType, param.Value ?? string.Empty))
+                return ApiResponse.CreateErrorResponse("The column has no filter " + param.FilterType);
+            return ApiResponse.CreateSuccessResponce(new SingleValue<bool>(true));
+        }
+    }
+}

@@ -1,0 +1,55 @@
+using System.Drawing;
+using com.TalnoNor.Trading.Alerts;
+
+namespace AlertCards
+{
+    /// <summary>
+    /// The alert card's names: its colours are the theme's card colours (the product and model cards': background,
+    /// hovered border, name and description text; the status in the positive / negative data colours), the alert's
+    /// comment is its message text, a stopped alert is a not active one, the instrument's image is its type badge
+    /// drawn to the logo's size, and the card's fonts are the program's font set.
+    /// </summary>
+    internal static class AlertCardNames
+    {
+        extension(com.TalnoNor.Trading.ThemeColors colors)
+        {
+            public Color AlertCard_BackColor => colors.ProductCardBackgroundDefaultColor;
+            public Color AlertCard_HoveredBorderColor => colors.ProductCardBorderHoverColor;
+            public Color AlertCard_SymbolLabel_ForeColor => colors.ModelCard_ModelNameForegroudColor;
+            public Color AlertCard_DescriptionLabel_ForeColor => colors.ProductCardDescriptionForegroundColor;
+            public Color AlertCard_CommentLabel_ForeColor => colors.ModelCard_ModelDescriptionForegroundColor;
+            public Color AlertCard_StatusLabel_Active_ForeColor => colors.AccountPerformance_AdvancedCroshHairDataPositiveColor;
+            public Color AlertCard_StatusLabel_Stopped_ForeColor => colors.AccountPerformance_AdvancedCroshHairDataNegativeColor;
+        }
+
+        extension(AlertState)
+        {
+            public static AlertState Stopped => AlertState.NotActive;
+        }
+
+        public static string GetComment(this InstrumentAlert alert) => alert?.MessageText;
+
+        extension(global::AppContext2 context)
+        {
+            public global::AppHost.FontSet GetFontStyle() => context.GetThemeSettings();
+        }
+
+        extension(Core2.InstrumentImageProvider)
+        {
+            /// <summary>The instrument's type badge drawn to that size (the logo box's).</summary>
+            public static Image GetInstrumentImage(global::Trading.Orders.IInstrument instrument, Size size)
+            {
+                Image badge = Core2.InstrumentImageProvider.GetInstrumentImage(instrument, false, Core2.SvgColorType.Normal);
+                if (badge == null || size.Width <= 0 || size.Height <= 0 || badge.Size == size)
+                    return badge;
+                return new Bitmap(badge, size);
+            }
+        }
+
+        extension(global::AppHost.FontSet fonts)
+        {
+            /// <summary>The card's regular text font (the set's label font).</summary>
+            public Font GetNormalFont() => fonts.GetLabelFont();
+        }
+    }
+}
