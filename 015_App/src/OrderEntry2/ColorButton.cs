@@ -274,7 +274,7 @@ namespace OrderEntry2
             // 
             // imageList
             // 
-            this.imageList.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("imageList.ImageStream")));
+            LoadDesignerImages(this.imageList, resources, "imageList.ImageStream");
             this.imageList.TransparentColor = System.Drawing.Color.Transparent;
             this.imageList.Images.SetKeyName(0, "color_no.png");
             // 

@@ -48,7 +48,7 @@ namespace TradeHistory
                     connection.Dispose();
                     connection = null;
                 }
-                connection = new SQLiteConnection(string.Format("Data Source={0}", databaseName), true);
+                connection = new SQLiteConnection(string.Format("Data Source={0}", databaseName.Replace('\\', System.IO.Path.DirectorySeparatorChar)), true);
                 connection.Open();
                 // Opens an existing file and only adds the columns its stored version lacks.
                 UpgradeSchema();
@@ -85,7 +85,7 @@ namespace TradeHistory
             // CreateFile makes an empty file, replacing any existing one at that path, so every
             // table below is created from scratch.
             SQLiteConnection.CreateFile(databaseName);
-            connection = new SQLiteConnection(string.Format("Data Source={0};", databaseName), true);
+            connection = new SQLiteConnection(string.Format("Data Source={0};", databaseName.Replace('\\', System.IO.Path.DirectorySeparatorChar)), true);
             connection.Open();
             #region Table BAR
             using (SQLiteCommand command = new SQLiteCommand(@"CREATE TABLE 'BAR' ('id' INTEGER PRIMARY KEY AUTOINCREMENT NOT NULL , 'open' DOUBLE,  'high' DOUBLE,  'low' DOUBLE,  'close' DOUBLE,  'description_id' INTEGER,  'time' BIGINT, 'volume' DOUBLE,  'ticks' BIGINT,  'open_interest' INTEGER,  'aggressor_flag' INTEGER,  'day_bar_real_time' BIGINT,  'session_id' INTEGER,  'sub_id' INTEGER,  'sub_id_date' BIGINT);", connection))

@@ -330,6 +330,7 @@ namespace TradeHistory
         private void pro_FatalError(Gateway.VendorConnection conn)
         {
             this.TradeManager.AddVendor(conn.Name);
+            this.TradeManager.ApplyActiveConnections(this.Connections.activeConnections);
         }
 
         /// <summary>

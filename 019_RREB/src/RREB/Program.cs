@@ -102,6 +102,10 @@ namespace RREB
 
                 TransferOldSettings();
 
+                // The settings document (program.ini in the settings folder, copied there from beside the program)
+                // is loaded before the application reads its connections from it.
+                Charting.AppConfig.LoadSettings();
+
                 try
                 {
                     // Creating a WPF Window early sets up WPF on this STA thread. Any failure is
