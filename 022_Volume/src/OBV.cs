@@ -1,4 +1,4 @@
-using System.Drawing;
+﻿using System.Drawing;
 using TradeApi;
 using TradeApi.History;
 using TradeApi.Indicators;

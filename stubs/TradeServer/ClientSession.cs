@@ -90,6 +90,7 @@ namespace TradeServer
                     closed = true;
                     break;
                 default:
+                    Console.WriteLine("not handled: message " + code);
                     FieldSet reject = TradingAccount.Message(49, requestId);
                     reject.SetString(f.Comment, "The stand-in server does not handle message " + code);
                     Send(reject);
@@ -169,17 +170,18 @@ namespace TradeServer
             // The account's order reports go to the stream that trades: the quote and history streams
             // of a cluster login (modes 1 and 4) log on as the same user but take none.
             int streamMode = request.GetInt(f.ConnectionMode);
-            if ((streamMode & 2) != 0 || (streamMode & (1 | 4)) == 0)
+            bool trades = (streamMode & 2) != 0 || (streamMode & (1 | 4)) == 0;
+            if (trades)
                 account.Send = Send;
-            SendInitialData();
+            SendInitialData(trades);
         }
 
         /// <summary>
         /// What the server sends after a logon: the route, the instrument type and the instruments,
-        /// the account with its balance, its positions and working orders, and the property that ends
-        /// the initial transfer.
+        /// on the stream that trades the account with its balance, its positions and working orders,
+        /// and the property that ends the initial transfer.
         /// </summary>
-        private void SendInitialData()
+        private void SendInitialData(bool trades)
         {
             FieldSet route = TradingAccount.Message(105, -1);
             route.SetInt(f.RouteId, Market.RouteId);
@@ -221,8 +223,9 @@ namespace TradeServer
                 Send(m);
             }
 
-            foreach (FieldSet m in account.Snapshot())
-                Send(m);
+            if (trades)
+                foreach (FieldSet m in account.Snapshot())
+                    Send(m);
 
             FieldSet finish = TradingAccount.Message(68, -1);
             finish.SetString(f.Name, "finishblocktransfer");

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
@@ -30,7 +31,8 @@ namespace Tests.Connect006
         }
 
         /// <summary>
-        /// Logon with the server's user and password gives connected.ok and the CONNECTED state;
+        /// Logon with the server's user and password gives connected.ok and the CONNECTED state, and
+        /// the session's property bag (which the data cache reads for the login) holds the user;
         /// a wrong password is rejected by the server (its reject message 56) and the connection
         /// ends disconnected with the reject's text.
         /// </summary>
@@ -42,6 +44,10 @@ namespace Tests.Connect006
                 Assert.Equal(VendorConnection.ConnectedOkStatus, session.Status);
                 Assert.True(WaitFor(() => session.Connection.State == ConnectionState.CONNECTED));
                 Assert.True(session.Connection.VendorConnectionObject.Connected);
+                Hashtable properties = DataCache2.GetVendorProperties(session.Connection.VendorConnectionObject);
+                Assert.NotNull(properties);
+                Assert.Equal("demo", properties["user"]);
+                Assert.Equal("127.0.0.1:" + server.Port, properties["hostName"]);
             }
 
             using (Session session = Connect("wrong"))
@@ -90,6 +96,9 @@ namespace Tests.Connect006
                 Assert.True(WaitFor(() => session.Received.OfType<PositionMessage>().Any()
                     && session.Received.OfType<TradeMessage>().Any()
                     && session.Received.OfType<OpenOrderMessage>().Any(o => o.OrderNumber == filled.Message)));
+                // The trade and the quote stream each ended their initial transfer before these (each
+                // stream's messages come in order); the terminal is told once, for the whole connection.
+                Assert.Single(session.Received.OfType<App.Messages2.PropertyMessage>().Where(p => p.name == "finishblocktransfer"));
 
                 App.Messages.OrderRequestMessage limit = Order(10030, "t6-limit");
                 limit.StopPrice = 1.0;

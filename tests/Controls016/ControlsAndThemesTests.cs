@@ -82,6 +82,47 @@ namespace Tests.Controls016
         }
 
         [Fact]
+        public void NumericFieldStepsWithinItsLimits()
+        {
+            TestForm form = OpenForm(out AdvancedComboBox combo, out AdvancedButton button);
+            try
+            {
+                AdvancedNumeric numeric = new AdvancedNumeric { Minimum = 0, Maximum = 10, Increment = 1, Value = 9, Location = new Point(200, 60), Size = new Size(100, 22) };
+                form.Controls.Add(numeric);
+                Application.DoEvents();
+
+                numeric.UpButton();
+                numeric.UpButton();
+                Assert.Equal(10m, numeric.Value);
+                numeric.DownButton();
+                Assert.Equal(9m, numeric.Value);
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
+
+        /// <summary>
+        /// No images ship with the program: a theme image the loaders do not find is a blank bitmap of the
+        /// size its name gives (16x16 when it gives none), so the code that draws or measures it goes on; a
+        /// lookup in the theme's own images only stays empty.
+        /// </summary>
+        [Fact]
+        public void MissingThemeImagesAreBlankOfTheirNamedSize()
+        {
+            ThemeManager.Colors = name => null;
+            Theme theme = ThemeManager.Instance.ActiveTheme;
+
+            Bitmap warning = theme.GetBitmap("i_messagebox.32x32_icon_warning.png");
+            Assert.Equal(new Size(32, 32), warning.Size);
+            Assert.Equal(0, warning.GetPixel(16, 16).A);
+            Assert.Equal(new Size(16, 16), theme.GetBitmap("components.window_header.16_16_close_default.png").Size);
+            Assert.Equal(new Size(16, 16), theme.GetBitmap("common_icons.icon_refresh.png").Size);
+            Assert.Null(theme.GetBitmap("a_header.logo_right.png", true));
+        }
+
+        [Fact]
         public void SwitchingTheThemeRepaintsOpenForms()
         {
             TestForm form = OpenForm(out AdvancedComboBox combo, out AdvancedButton button);

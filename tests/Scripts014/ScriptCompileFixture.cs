@@ -69,12 +69,20 @@ namespace Tests.Scripts014
         /// </summary>
         internal BuiltInIndicator Run(string script, string className, List<ITestHistoryData> bars, params Tuple<string, object>[] inputs)
         {
+            return Run(script, className, new TimeHistoricalRequest(null, DataType.Trade, Period.Minute, 1), bars, null, inputs);
+        }
+
+        /// <summary>
+        /// As Run, on a chart of the given request; the bars of loaded, when given, then reach the
+        /// script as the history it requested (HistoricalDataManager.OnLoaded).
+        /// </summary>
+        internal BuiltInIndicator Run(string script, string className, HistoricalRequest request, List<ITestHistoryData> bars, List<ITestHistoryData> loaded, params Tuple<string, object>[] inputs)
+        {
             Type type = Assemblies[script].GetType(className, true);
             IndicatorBuilder builder = (IndicatorBuilder)Activator.CreateInstance(type);
             foreach (Tuple<string, object> input in inputs)
                 type.GetField(input.Item1).SetValue(builder, input.Item2);
-            TimeHistoricalRequest request = new TimeHistoricalRequest(null, DataType.Trade, Period.Minute, 1);
-            return TestIndicator.Test(builder, request, bars);
+            return TestIndicator.Test(builder, request, bars, loaded);
         }
 
         /// <summary>One-minute bars from (open, high, low, close, volume) rows, oldest first.</summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using TradeApi.History;
 using TradeApi.Indicators;
 using TradeApi.UnitTest.TestHistoryData;
 using Xunit;
@@ -190,6 +191,157 @@ namespace Tests.Scripts014
             Assert.Equal(100 * 0.9919 / 1.2649, ind.GetValue(2, 0), 9);
             Assert.Equal(100 * 1.2103 / 1.65802, ind.GetValue(1, 0), 9);
             Assert.Equal(100, ind.GetValue(0, 0), 9);
+        }
+
+        /// <summary>
+        /// Carmine trend recolours a bar above its 17/34/72/144-bar averages as rising (body lines 2/3,
+        /// shadows 10/11) and a bar below all four as falling (body 4/5, shadows 6/7), zeroing the rest.
+        /// </summary>
+        [Fact]
+        public void CarmineTrendColoursBarsByTheirAverages()
+        {
+            // 150 rising bars (open 100+i, high 101.5+i, low 99.5+i, close 100.5+i), then a drop to 20.
+            var rows = Enumerable.Range(0, 150).Select(i => new double[] { 100 + i, 101.5 + i, 99.5 + i, 100.5 + i, 10 }).ToList();
+            rows.Add(new double[] { 249, 250, 10, 20, 10 });
+            BuiltInIndicator ind = scripts.Run("003_CarmineTrend/src/CarmineTrend.cs", "Carmine_Trend.CarmineTrend", ScriptCompileFixture.Bars(rows.ToArray()));
+            // bar 149: close 249.5 above all four averages (the 144-bar one is 100.5 + 77.5 = 178).
+            Assert.Equal(new double[] { 0, 0, 249, 249.5, 0, 0, 0, 0, 0, 0, 250.5, 248.5 }, Enumerable.Range(0, 12).Select(l => ind.GetValue(1, l)).ToArray());
+            // last bar: close 20 below all four.
+            Assert.Equal(new double[] { 0, 0, 0, 0, 249, 20, 250, 10, 0, 0, 0, 0 }, Enumerable.Range(0, 12).Select(l => ind.GetValue(0, l)).ToArray());
+        }
+
+        /// <summary>
+        /// Draledor (SMA, fast 2, media 3, slow 4) divides the fast and slow averages of the previous
+        /// close by the media one; the slow line stays at 1 until Count - 1 reaches the slow period.
+        /// </summary>
+        [Fact]
+        public void DraledorDividesAveragesOfThePreviousClose()
+        {
+            double[] closes = { 10, 11, 12, 14, 13, 15, 16, 18 };
+            var bars = ScriptCompileFixture.Bars(closes.Select(c => new double[] { c, c, c, c, 1 }).ToArray());
+            BuiltInIndicator ind = scripts.Run("007_Draledor/src/Draledor.cs", "Draledor.Draledor", bars,
+                Tuple.Create("Fast", (object)2), Tuple.Create("Media", (object)3), Tuple.Create("Slow", (object)4), Tuple.Create("MA_type", (object)SmoothMath.SmoothMode.SMA));
+            // From bar 4 (Count - 1 >= 3) the fast and media averages get the previous close: 12, 14, 13, 15, 16;
+            // the slow one from bar 5: 14, 13, 15, 16.
+            // bar 6: fast (14+13)/2 = 13.5, media (12+14+13)/3 = 13, slow (14+13)/2 = 13.5.
+            // bar 7: fast 14, media 14, slow (14+13+15)/3 = 14. bar 8: fast 15.5, media 44/3, slow 58/4 = 14.5.
+            Assert.Equal(15.5 * 3 / 44, ind.GetValue(0, 0), 9);
+            Assert.Equal(14.5 * 3 / 44, ind.GetValue(0, 1), 9);
+            Assert.Equal(1, ind.GetValue(1, 0), 9);
+            Assert.Equal(1, ind.GetValue(1, 1), 9);
+            Assert.Equal(13.5 / 13, ind.GetValue(2, 0), 9);
+            Assert.Equal(13.5 / 13, ind.GetValue(2, 1), 9);
+            // bar 4 (offset 4): the slow line is pinned to 1.
+            Assert.Equal(1, ind.GetValue(4, 1), 9);
+        }
+
+        /// <summary>
+        /// HiLo stair (SMA 2 of highs and lows, no shift): in an uptrend the line is the low average and
+        /// never falls; a close below it flips to the high average, which never rises, until a close above.
+        /// </summary>
+        [Fact]
+        public void HiloStairFlipsOnCrossings()
+        {
+            var bars = ScriptCompileFixture.Bars(
+                new double[] { 10, 11, 9, 10.5, 1 }, new double[] { 10.5, 12, 10, 11.5, 1 }, new double[] { 11.5, 13, 11, 12.5, 1 },
+                new double[] { 12.5, 14, 12, 13.5, 1 }, new double[] { 13.5, 15, 13, 14.5, 1 }, new double[] { 14.5, 16, 14, 15.5, 1 },
+                new double[] { 15, 15.5, 11, 12, 1 }, new double[] { 12, 13, 10, 11, 1 }, new double[] { 11, 16, 10.5, 15, 1 });
+            BuiltInIndicator ind = scripts.Run("010_HiloEscandina/src/HiloEscandina.cs", "HiloEscandina.HiloEscandina", bars,
+                Tuple.Create("i_MA_PerCal", (object)2), Tuple.Create("I_MA_DesVal", (object)0));
+            // A replayed bar runs Update for the bar and once more for its quote. Bar 3 starts up on the
+            // low average (10+11)/2 = 10.5; bars 4-6 rise with it: 11.5, 12.5, 13.5.
+            // bar 7 closes 12 < 13.5: down on the high average (16+15.5)/2 = 15.75; bar 8: min(14.25, 15.75).
+            // bar 9 closes 15 > 14.25: up on the low average (10+10.5)/2 = 10.25.
+            Assert.Equal(new double[] { 10.25, 0, 0, 13.5, 12.5, 11.5, 10.5 }, Enumerable.Range(0, 7).Select(i => ind.GetValue(i, 0)).ToArray());
+            Assert.Equal(new double[] { 0, 14.25, 15.75, 0, 0, 0, 0 }, Enumerable.Range(0, 7).Select(i => ind.GetValue(i, 1)).ToArray());
+        }
+
+        /// <summary>
+        /// Relative volume (SMA 3, RVOL trigger 1.2): volume over its average; a bar at or above the trigger
+        /// goes to the positive histogram, the others to the negative one.
+        /// </summary>
+        [Fact]
+        public void RelativeVolumeSplitsBarsAtTheTrigger()
+        {
+            BuiltInIndicator ind = scripts.Run("022_Volume/src/RVOL.cs", "Volume.RVOL", FiveBars(),
+                Tuple.Create("maLength", (object)3), Tuple.Create("maType", scripts.Assemblies["022_Volume/src/RVOL.cs"].GetType("Volume.MAType").GetField("SMA").GetValue(null)),
+                Tuple.Create("useRVOL", (object)true), Tuple.Create("rvolTrigger", (object)1.2));
+            // volumes 100, 150, 120, 200, 90. bar4: average 470/3, rvol 600/470 >= 1.2: positive 200.
+            // bar5: average 410/3, rvol 270/410: negative 90; the threshold line is 1.2 * average.
+            Assert.Equal(0, ind.GetValue(0, 0));
+            Assert.Equal(90, ind.GetValue(0, 1));
+            Assert.Equal(410.0 / 3, ind.GetValue(0, 2), 9);
+            Assert.Equal(270.0 / 410, ind.GetValue(0, 3), 9);
+            Assert.Equal(1.2 * 410 / 3, ind.GetValue(0, 5), 9);
+            Assert.Equal(200, ind.GetValue(1, 0));
+            Assert.Equal(0, ind.GetValue(1, 1));
+            Assert.Equal(600.0 / 470, ind.GetValue(1, 3), 9);
+        }
+
+        /// <summary>RVOLBS (length 3): volume over its simple average.</summary>
+        [Fact]
+        public void RvolbsIsVolumeOverItsAverage()
+        {
+            BuiltInIndicator ind = scripts.Run("022_Volume/src/RVOL.cs", "Volume.RVOLBS", FiveBars(), Tuple.Create("volumeLength", (object)3));
+            Assert.Equal(270.0 / 410, ind.GetValue(0, 0), 9);
+            Assert.Equal(600.0 / 470, ind.GetValue(1, 0), 9);
+            Assert.Equal(360.0 / 370, ind.GetValue(2, 0), 9);
+        }
+
+        /// <summary>
+        /// VWAP (2 days, all day) on an hourly chart: the daily bars it asks for are summed as typical price
+        /// times volume over volume, and each day's value is written at that day's chart bar.
+        /// </summary>
+        [Fact]
+        public void VwapAddsUpTheDailyBarsOfTheCycle()
+        {
+            DateTime day = new DateTime(2024, 1, 2, 12, 0, 0, DateTimeKind.Utc);
+            Func<DateTime, double, double, double, double, List<ITestHistoryData>, List<ITestHistoryData>> add = (t, h, l, c, v, list) =>
+            {
+                list.Add(new TestHistoryBar { TimeUtc = t, Open = c, High = h, Low = l, Close = c, Volume = v, Ticks = 1 });
+                return list;
+            };
+            var chart = new List<ITestHistoryData>();
+            foreach (DateTime t in new[] { day, day.AddHours(1), day.AddHours(2), day.AddDays(1), day.AddDays(1).AddHours(1) })
+                add(t, 11, 9, 10, 10, chart);
+            var daily = add(day.AddDays(1), 13, 10, 11, 290, add(day, 12, 9, 10, 370, new List<ITestHistoryData>()));
+            BuiltInIndicator ind = scripts.Run("022_Volume/src/VWAP.cs", "Volume.VWAP", new TimeHistoricalRequest(null, DataType.Trade, Period.Hour, 1), chart, daily,
+                Tuple.Create("DaysCount", (object)2));
+            // typical prices 31/3 and 34/3; day 1: 31/3; day 2: (31/3 * 370 + 34/3 * 290) / 660.
+            Assert.Equal(31.0 / 3, ind.GetValue(4, 0), 9);
+            Assert.Equal((31.0 / 3 * 370 + 34.0 / 3 * 290) / 660, ind.GetValue(1, 0), 9);
+        }
+            /// <summary>
+        /// Multi-timeframe moving average (SMA 2) with the chart's own time frame chosen: the trend line
+        /// holds its level while the close stays above it, and the second line copies it.
+        /// </summary>
+        [Fact]
+        public void MultiMovAvgHoldsTheLevelInAnUptrend()
+        {
+            double[] closes = { 20, 10, 16, 14, 11 };
+            var bars = ScriptCompileFixture.Bars(closes.Select(c => new double[] { c, c, c, c, 1 }).ToArray());
+            object sma = scripts.Assemblies["005_Valnolor/src/MultiMovAvg.cs"].GetType("Valnolor.StrategyType").GetField("SMA").GetValue(null);
+            BuiltInIndicator ind = scripts.Run("005_Valnolor/src/MultiMovAvg.cs", "Valnolor.MultiMovAvg", bars,
+                Tuple.Create("Strategy", sma), Tuple.Create("Movavg", (object)2), Tuple.Create("MULTIMovavg", (object)2),
+                Tuple.Create("Timeframe", (object)Period.MIN1), Tuple.Create("PeriodValue", (object)1));
+            // bar 2: SMA 15, close 10 above the empty level: up, 15. bar 3: SMA 13, close 16 > 15: still up, held at 15.
+            // bar 4: SMA 15, close 14 > 13: up, 15. bar 5: SMA 12.5, close 11 < 15: down, 12.5.
+            Assert.Equal(new double[] { 12.5, 15, 15, 15 }, Enumerable.Range(0, 4).Select(i => ind.GetValue(i, 0)).ToArray());
+            Assert.Equal(new double[] { 12.5, 15, 15, 15 }, Enumerable.Range(0, 4).Select(i => ind.GetValue(i, 1)).ToArray());
+        }
+
+        /// <summary>SuperTrend multi-timeframe on the chart's own time frame: both lines are the SuperTrend (as in SuperTrendFlipsOnADrop).</summary>
+        [Fact]
+        public void SuperTrendMultiTimeframeOnTheChartsFrame()
+        {
+            var bars = ScriptCompileFixture.Bars(
+                new double[] { 10, 11, 9, 10, 10 }, new double[] { 10, 12, 10, 11, 10 }, new double[] { 11, 12, 9, 10, 10 },
+                new double[] { 10, 13, 10, 12, 10 }, new double[] { 12, 12, 6, 7, 10 }, new double[] { 7, 8, 5, 6, 10 });
+            BuiltInIndicator ind = scripts.Run("005_Valnolor/src/SuperTrendMTv3.cs", "Valnolor.SuperTrendMTv3", bars,
+                Tuple.Create("AtrPeriod", (object)2), Tuple.Create("Digit", (object)1), Tuple.Create("DigitM", (object)1),
+                Tuple.Create("Timeframe", (object)Period.MIN1), Tuple.Create("PeriodValue", (object)1));
+            Assert.Equal(new double[] { 11, 13.5, 9, 9, 9 }, Enumerable.Range(0, 5).Select(i => ind.GetValue(i, 0)).ToArray());
+            Assert.Equal(new double[] { 11, 13.5, 9, 9, 9 }, Enumerable.Range(0, 5).Select(i => ind.GetValue(i, 1)).ToArray());
         }
     }
 }

@@ -40,5 +40,26 @@ namespace Tests.Scripts018
             Assert.False(Build(broken, work));
             Assert.False(File.Exists(Path.Combine(work, "Broken.dll")));
         }
+
+        /// <summary>
+        /// The program's compiler (BuildTools.ExternalCompiler, csc beside the program) reports a broken script's
+        /// error with its code and position, as the script editor lists it.
+        /// </summary>
+        [Fact]
+        public void CompilerReportsTheErrorAndItsPosition()
+        {
+            string work = Path.Combine(Path.GetTempPath(), "scripts018-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(work);
+            string broken = Path.Combine(work, "Broken.cs");
+            File.WriteAllText(broken, "using System;\nclass Broken { void F() { int x = ; } }\n");
+
+            var result = new BuildTools.ExternalCompiler().CompileAssemblyAsync(new BuildTools.CompileOptions(broken, work, broken)).GetAwaiter().GetResult();
+
+            Assert.False(result.Item1);
+            BuildTools.CompilerError error = Assert.Single(result.Item2, e => !e.IsWarning);
+            Assert.Equal("error CS1525", error.Code);
+            Assert.Equal(2, error.Line);
+            Assert.Equal(35, error.Column);
+        }
     }
 }

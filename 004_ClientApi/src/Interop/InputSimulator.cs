@@ -144,9 +144,9 @@ namespace Interop
             JsonHelper.tm(combobox, delegate
             {
                 Control parent = combobox.Parent;
-                while (parent != null && !(parent is Panels.OrderEntryBase))
+                while (parent != null && !(parent is global::OrderEntry.AdvancedOrderEntry))
                     parent = parent.Parent;
-                if (parent is Panels.OrderEntryBase orderEntry)
+                if (parent is global::OrderEntry.AdvancedOrderEntry orderEntry)
                     orderEntry.ExpireTime = date;
                 combobox.SelectedItem = item;
             });

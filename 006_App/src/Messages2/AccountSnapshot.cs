@@ -14,7 +14,7 @@ namespace Messages2
         private int? groupId, clientType, brokerId, type, fundType, availableDayTrades, tradeCount, maxOrdersPerDay, maxPositions, maxPendingOrders, maxOrderAmount;
         private double? tradingLevel, warningLevel, marginLevel, waivedMargin, maxDrawdownLevel, calculatedDrawdown, amount, maxDailyLossLimit, maxPendingOrdersValue,
             maxOrderCapital, maxWeeklyLossLimit, totalMaxPositionQty, maxUnrealizedLossLimit, lossLimitPerTrade;
-        private string userId, login, tradeRouteList, email, firstname, lastname, phone;
+        private string tradeRouteList, email, firstname, lastname, phone;
         private bool? dayTraderPattern, dayTraderPatternProtection, isMaster, isSigned, intradayRiskManagement;
         private byte? accState;
         private readonly List<AlertLevel> positionRecords = new List<AlertLevel>();
@@ -30,6 +30,8 @@ namespace Messages2
         }
 
         public void SetAccountId(string value) { OrderId = value; }
+        public void SetUserId(string value) { Instrument = value; }
+        public void SetLogin(string value) { Portfolio = value; }
         public void SetName(string value) { ClientReference = value; }
         public void SetCommisionPlanId(int? value) { Priority = value; }
         public void SetSpreadPlanId(int? value) { Depth = value; }
@@ -59,8 +61,6 @@ namespace Messages2
         public void SetWarningLevel(double? value) { warningLevel = value; }
         public void SetMarginLevel(double? value) { marginLevel = value; }
         public void SetWaivedMargin(double? value) { waivedMargin = value; }
-        public void SetUserId(string value) { userId = value; }
-        public void SetLogin(string value) { login = value; }
         public void SetBrokerId(int? value) { brokerId = value; }
         public void SetTradeRouteList(string value) { tradeRouteList = value; }
         public void SetType(int? value) { type = value; }

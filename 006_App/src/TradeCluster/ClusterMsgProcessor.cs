@@ -523,7 +523,11 @@ namespace TradeCluster
 
 		public void SendMessageToVendor(VendorMessageBase message)
 		{
-			this.RouteRequest(message);
+			// The session's property bag goes to the first (trade) stream, as any request of no account or node.
+			if (message is Connections.PropertyBagMessage)
+				this._firstConnectionProcessor?.SendMessageToVendor(message);
+			else
+				this.RouteRequest(message);
 		}
 
 		/// <summary>
@@ -836,12 +840,17 @@ namespace TradeCluster
 				case 314:
 					// The block-transfer end marker is forwarded only once every stream has
 					// reported it, so the listener sees one marker for the whole cluster.
+					// Each stream's messages come on its own thread: marking and checking are one step, so
+					// that of two streams ending at once only the later one forwards the marker.
 					if (((App.Messages2.PropertyMessage)message).name == "finishblocktransfer")
 					{
-						this.m_pMessagesProcessorSelector.MarkTransferFinished(sender);
-						if (!this.m_pMessagesProcessorSelector.IsTransferFinished())
+						lock (this.m_pMessagesProcessorSelector.m_vendorStreamsList)
 						{
-							return;
+							this.m_pMessagesProcessorSelector.MarkTransferFinished(sender);
+							if (!this.m_pMessagesProcessorSelector.IsTransferFinished())
+							{
+								return;
+							}
 						}
 					}
 					this.ForwardToListener(message);

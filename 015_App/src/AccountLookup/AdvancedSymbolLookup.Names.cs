@@ -20,6 +20,15 @@ namespace AccountLookup
             remove { SymbolChanged -= value; }
         }
 
+        /// <summary>
+        /// Loads the instrument whose name the text holds, as picking it in the drop-down does (SelectInstrument);
+        /// a name the instrument cache does not know selects nothing.
+        /// </summary>
+        public void loadInstrument()
+        {
+            SelectInstrument((object)Core2.AppContext.AppSession().AccountData.GetInstrumentCache().GetInstrumentByName(Text));
+        }
+
         /// <summary>A search of the lookup's data provider is running (the chart panel keeps only the latest linked symbol meanwhile).</summary>
         public bool IsBusy
         {

@@ -23,7 +23,7 @@ namespace OrderEntry2
 			ShowInTaskbar = false;
 			TopMost = true;
 			StartPosition = FormStartPosition.Manual;
-			SetStyle(ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer | ControlStyles.UserPaint, true);
+			SetStyle(ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer | ControlStyles.UserPaint | ControlStyles.SupportsTransparentBackColor, true);
 		}
 
 		public Font CurrentFont { get; private set; }

@@ -68,6 +68,23 @@ namespace OrderEntry2
 
 		#endregion
 
+		#region Constructor
+
+		/// <summary>
+		/// Builds the box's controls, remembers each amount typed (OnAmountChanged), counts the GUI ticks
+		/// for the estimate (Dispose unsubscribes) and sets texts and colours.
+		/// </summary>
+		public QuantityControl()
+		{
+			InitializeComponent();
+			amountNumeric.ValueChanged += OnAmountChanged;
+			Screens.MainForm.Instance.GuiTick1 += OnGuiTick;
+			Localize();
+			ThemeChanged();
+		}
+
+		#endregion
+
 
 		#region Properties
 

@@ -26,7 +26,7 @@ namespace Positions
 
 		private NewTradeSelector selector;
 
-		private Panel selectorPanel;
+		private Panel selectorPanel = new Panel();
 
 		private EventAdvancedCriteriaControl criteriaControl;
 
@@ -38,7 +38,7 @@ namespace Positions
 
 		protected ToolStripMenuItem clearMenuItem;
 
-		private Instruments2.EventColoring eventColoring;
+		private Instruments2.EventColoring eventColoring = new Instruments2.EventColoring();
 
 		/// <summary>
 		/// Showing or hiding the toolbar also shows or hides the selector, and the search control
@@ -203,8 +203,6 @@ namespace Positions
 		/// </summary>
 		public EventLogPanel(Core2.AppContext app) : base(app)
 		{
-			selectorPanel = new Panel();
-			eventColoring = new Instruments2.EventColoring();
 			PanelIcon = Resources.Localizer.LoadIcon("resources.Panels.eventLogPanel.ico");
 			InactiveImage = Resources.Localizer.LoadImage("resources.Panels.eventLogPanel.ico");
 			ActiveImage = Resources.Localizer.LoadImage("resources.Panels.Inverse.eventLogPanel.png");

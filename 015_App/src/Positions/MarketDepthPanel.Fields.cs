@@ -23,7 +23,7 @@ public partial class MarketDepthPanel
 
     private ValidationResult accountFilterResult;
 
-    private List<AccountSelection.ActionInfo> hotkeyActions;
+    private List<AccountSelection.ActionInfo> hotkeyActions = new List<AccountSelection.ActionInfo>();
 
     // The panel's context menu is the base's popup menu; the pieces name it toolBar.
     private ChartActionToolStrip toolBar { get { return popupMenu; } }

@@ -28,24 +28,24 @@ namespace Positions
         private CancellationTokenSource _cancellationTokenSource;
         private bool _disableClosing;
         private List<ActionInfo> actionList;
-        private ChartActionToolStrip contextMenu;
+        private ChartActionToolStrip contextMenu = new ChartActionToolStrip();
         private ToolStripMenuItem dropDownMenu;
         private bool hideToolBarSetting;
         private bool isGridReady;
         private bool isLayoutReady;
         private bool isMenuMouseDown;
         private bool isTradingPanel;
-        private ToolStripMenuItem menuItem1;
-        private ToolStripMenuItem menuItem10;
-        private ToolStripMenuItem menuItem11;
-        private ToolStripMenuItem menuItem2;
-        private ToolStripMenuItem menuItem3;
-        private ToolStripMenuItem menuItem4;
-        private ToolStripMenuItem menuItem5;
-        private ToolStripMenuItem menuItem6;
-        private ToolStripMenuItem menuItem7;
-        private ToolStripMenuItem menuItem8;
-        private ToolStripMenuItem menuItem9;
+        private ToolStripMenuItem menuItem1 = new ToolStripMenuItem();
+        private ToolStripMenuItem menuItem10 = new ToolStripMenuItem();
+        private ToolStripMenuItem menuItem11 = new ToolStripMenuItem();
+        private ToolStripMenuItem menuItem2 = new ToolStripMenuItem();
+        private ToolStripMenuItem menuItem3 = new ToolStripMenuItem();
+        private ToolStripMenuItem menuItem4 = new ToolStripMenuItem();
+        private ToolStripMenuItem menuItem5 = new ToolStripMenuItem();
+        private ToolStripMenuItem menuItem6 = new ToolStripMenuItem();
+        private ToolStripMenuItem menuItem7 = new ToolStripMenuItem();
+        private ToolStripMenuItem menuItem8 = new ToolStripMenuItem();
+        private ToolStripMenuItem menuItem9 = new ToolStripMenuItem();
         private ToolStripMenuItem miCancelAllInstGroup;
         private ToolStripMenuItem miChart;
         private ToolStripMenuItem miExecuteAsMarket;
@@ -58,7 +58,7 @@ namespace Positions
         private ToolStripMenuItem miViewToolbar;
         private ToolStripMenuItem miViewTotals;
         private QuickTable orderGrid;
-        private ButtonPanel orderSource;
+        private ButtonPanel orderSource = new ButtonPanel();
         private ApplicationPanelBase.PanelViewMode panelMode;
         private PlacedFrom placedFrom;
         private bool restrictCloseAll;
@@ -69,17 +69,17 @@ namespace Positions
         private PanelState syncObject;
         // The panel's context menu is the base's popup menu; the pieces name it toolBar.
         private ChartActionToolStrip toolBar { get { return popupMenu; } }
-        private AdvancedButton toolBarButton1;
-        private AdvancedButton toolBarButton10;
-        private AdvancedButton toolBarButton11;
-        private AdvancedButton toolBarButton2;
-        private AdvancedButton toolBarButton3;
-        private AdvancedButton toolBarButton4;
-        private AdvancedButton toolBarButton5;
-        private AdvancedButton toolBarButton6;
-        private AdvancedButton toolBarButton7;
-        private AdvancedButton toolBarButton8;
-        private AdvancedButton toolBarButton9;
-        private Panel toolBarPanel;
+        private AdvancedButton toolBarButton1 = new AdvancedButton { IsTradingButton = true };
+        private AdvancedButton toolBarButton10 = new AdvancedButton { IsTradingButton = true };
+        private AdvancedButton toolBarButton11 = new AdvancedButton { IsTradingButton = true };
+        private AdvancedButton toolBarButton2 = new AdvancedButton { IsTradingButton = true };
+        private AdvancedButton toolBarButton3 = new AdvancedButton { IsTradingButton = true };
+        private AdvancedButton toolBarButton4 = new AdvancedButton { IsTradingButton = true };
+        private AdvancedButton toolBarButton5 = new AdvancedButton { IsTradingButton = true };
+        private AdvancedButton toolBarButton6 = new AdvancedButton { IsTradingButton = true };
+        private AdvancedButton toolBarButton7 = new AdvancedButton { IsTradingButton = true };
+        private AdvancedButton toolBarButton8 = new AdvancedButton { IsTradingButton = true };
+        private AdvancedButton toolBarButton9 = new AdvancedButton { IsTradingButton = true };
+        private Panel toolBarPanel = new Panel();
     }
 }

@@ -386,31 +386,6 @@ namespace Positions
 
         public OrdersPanel(Core2.AppContext panel) : base(panel)
         {
-            toolBarButton1 = new AdvancedButton { IsTradingButton = true };
-            toolBarButton2 = new AdvancedButton { IsTradingButton = true };
-            toolBarButton3 = new AdvancedButton { IsTradingButton = true };
-            toolBarButton4 = new AdvancedButton { IsTradingButton = true };
-            toolBarButton5 = new AdvancedButton { IsTradingButton = true };
-            toolBarButton6 = new AdvancedButton { IsTradingButton = true };
-            toolBarButton7 = new AdvancedButton { IsTradingButton = true };
-            toolBarButton8 = new AdvancedButton { IsTradingButton = true };
-            toolBarButton9 = new AdvancedButton { IsTradingButton = true };
-            toolBarButton10 = new AdvancedButton { IsTradingButton = true };
-            toolBarButton11 = new AdvancedButton { IsTradingButton = true };
-            menuItem1 = new ToolStripMenuItem();
-            menuItem2 = new ToolStripMenuItem();
-            menuItem3 = new ToolStripMenuItem();
-            menuItem4 = new ToolStripMenuItem();
-            menuItem5 = new ToolStripMenuItem();
-            menuItem6 = new ToolStripMenuItem();
-            menuItem7 = new ToolStripMenuItem();
-            menuItem8 = new ToolStripMenuItem();
-            menuItem9 = new ToolStripMenuItem();
-            menuItem10 = new ToolStripMenuItem();
-            menuItem11 = new ToolStripMenuItem();
-            toolBarPanel = new Panel();
-            contextMenu = new ChartActionToolStrip();
-            orderSource = new ButtonPanel();
             placedFrom = PlacedFrom.ORDERS_PANEL_HOT_BTN;
             isTradingPanel = true;
             panelMode = ApplicationPanelBase.PanelViewMode.Table;

@@ -28,6 +28,17 @@ namespace QuickTableControls
             get { return cells.Length; }
         }
 
+        /// <summary>Count and the indexer under the client API's names.</summary>
+        public int GetCount()
+        {
+            return Count;
+        }
+
+        public QuickTableCell GetCell(int index, bool create)
+        {
+            return this[index, create];
+        }
+
         /// <summary>The cell of a column; with create, a missing cell is made (and the row grows to the column).</summary>
         public QuickTableCell this[int index, bool create]
         {

@@ -15,7 +15,7 @@ namespace QuickTableControls
     /// declares: the sort and group settings, the column lists under their other names, the
     /// row counts, the theme, and the callbacks a panel can plug in.
     /// </summary>
-    public partial class QuickTable
+    public partial class QuickTable : App.Shared.IIdentifiedItem
     {
         public delegate bool GroupTotalHandler(GroupRow groupRow, QuickTableColumn column, out double totalValue, out string formatedTotalValue);
 

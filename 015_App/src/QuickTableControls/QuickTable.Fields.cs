@@ -240,7 +240,7 @@ namespace QuickTableControls
         private int alertColumnIndex = -1;
         private List<int> aggregatedColumns { get { return aggregatedColumnIndexes; } }
         private bool wasDragged;
-        private List<int> visibleColumnIndexes;
+        private List<int> visibleColumnIndexes = new List<int>();
         private Rectangle verticalThumbRect { get { return verticalThumb; } }
         private bool verticalThumbDragging;
         private Rectangle verticalScrollRect { get { return verticalTrack; } }

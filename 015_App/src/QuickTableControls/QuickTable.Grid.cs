@@ -63,6 +63,18 @@ namespace QuickTableControls
             get { return Rows; }
         }
 
+        /// <summary>The rows the table shows now (in the table's order, those its filter lets through).</summary>
+        public IEnumerable<TableRow> GetVisibleRows()
+        {
+            var result = new List<TableRow>();
+            foreach (TableRow row in Rows)
+            {
+                if (row.IsVisible)
+                    result.Add(row);
+            }
+            return result;
+        }
+
         /// <summary>The selected rows that are still in the table and shown.</summary>
         public IEnumerable<TableRow> SelectedGridRows
         {

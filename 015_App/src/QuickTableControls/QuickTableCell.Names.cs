@@ -105,6 +105,28 @@ namespace QuickTableControls
             set { isEnabledGetter = value; }
         }
 
+        /// <summary>The read-only condition (ReadOnlyCondition; null: the stored flag ReadOnly holds), the cell's bounds,
+        /// its button (null when it has none) and the text it shows, under the client API's names.</summary>
+        public Func<bool> CanSetValue
+        {
+            get { return ReadOnlyCondition; }
+        }
+
+        public System.Drawing.Rectangle Rectangle
+        {
+            get { return Bounds; }
+        }
+
+        public CellButton CellButtons
+        {
+            get { return ExistingButton; }
+        }
+
+        public string StringValue
+        {
+            get { return FormattedText; }
+        }
+
         public string ToolTip
         {
             get { return TooltipText; }

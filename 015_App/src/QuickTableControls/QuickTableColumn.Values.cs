@@ -49,6 +49,22 @@ namespace QuickTableControls
             set { Description = value; }
         }
 
+        /// <summary>The header's key (Key), its tool tip (the description) and where the header was drawn last (HeaderBounds), under the client API's names.</summary>
+        public string HeaderKey
+        {
+            get { return Key; }
+        }
+
+        public string ToolTip
+        {
+            get { return Description; }
+        }
+
+        public Rectangle Rectangle
+        {
+            get { return HeaderBounds; }
+        }
+
         public bool HeaderChanged { get; set; }
 
         public com.TalnoNor.Trading.gui.element.ColouringModes Colouring

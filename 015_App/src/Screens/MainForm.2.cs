@@ -476,7 +476,14 @@ namespace Screens {
 			}
 			catch { }
 
-			ShowOnBoardingIfNeeded();
+			// The on-boarding window is a WPF window: where WPF cannot be loaded the call fails and
+			// is logged like the messages above, and the main window goes on showing.
+			try {
+				ShowOnBoardingIfNeeded();
+			}
+			catch (Exception ex) {
+				Utils.Log(ex);
+			}
 		}
 
 		/// <summary>

@@ -33,18 +33,23 @@ namespace Assets
         }
 
         /// <summary>
-        /// The picture is out of date (NeedRedraw).
+        /// The picture is out of date (NeedRedraw); marking it so ends a Pause.
         /// </summary>
         public bool Invalidated
         {
             get { return needRedraw; }
-            set { needRedraw = value; }
+            set
+            {
+                needRedraw = value;
+                if (value)
+                    paused = false;
+            }
         }
 
         private bool paused;
 
         /// <summary>
-        /// Stops redrawing until Resume (while the chart swaps its state).
+        /// Stops redrawing until Resume or the next Invalidated (while the chart swaps its state).
         /// </summary>
         public void Pause()
         {
@@ -104,16 +109,8 @@ namespace Assets
                     DrawHandler(g);
                 }
                 if (bitmapHandle != IntPtr.Zero)
-                    Interop.GdiNative.DeleteObject(bitmapHandle);
-                bitmapHandle = IntPtr.Zero;
-                try
-                {
-                    bitmapHandle = buffer.GetHbitmap();
-                }
-                catch (Exception)
-                {
-                    // no GDI bitmaps on this platform: OnPaint can't copy the picture
-                }
+                    NativeGdi.DeleteObject(bitmapHandle);
+                bitmapHandle = NativeGdi.CreateBitmapHandle(buffer);
             }
             UpdateHandler?.Invoke();
             ChartStyles.UpdateCallback after = AfterRefresh;
@@ -126,13 +123,7 @@ namespace Assets
         {
             if (bitmapHandle != IntPtr.Zero)
             {
-                try
-                {
-                    Interop.GdiNative.DeleteObject(bitmapHandle);
-                }
-                catch (Exception)
-                {
-                }
+                NativeGdi.DeleteObject(bitmapHandle);
                 bitmapHandle = IntPtr.Zero;
             }
             buffer?.Dispose();

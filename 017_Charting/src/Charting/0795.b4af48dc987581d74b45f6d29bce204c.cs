@@ -458,8 +458,9 @@ namespace Charting
 
         #region Fields
 
-        protected internal bool dcd;
-        protected internal Font dck;
+        // The names the time scale drawer reads the settings by.
+        protected internal bool dcd => gridVisible;
+        protected internal Font dck => labelFont;
         /// <summary>The time scale's background, axis line, label brush and grid pen (theme colours).</summary>
         public System.Drawing.SolidBrush dch => new System.Drawing.SolidBrush(AppHost.AppContext2.GetUiContext().AppTheme.Colors.Chart_TimeScaleBackColor);
         public System.Drawing.Pen dcf => new System.Drawing.Pen(AppHost.AppContext2.GetUiContext().AppTheme.Colors.Chart_TimeScaleAxisColor);
@@ -471,20 +472,20 @@ namespace Charting
         public bool ShowWeekSeparator { get => dss; set => dss = value; }
         public bool ShowMonthSeparator { get => dsq; set => dsq = value; }
         public bool ShowYearSeparator { get => dsr; set => dsr = value; }
-        protected internal bool dsq;
-        protected internal bool dsr;
-        protected internal bool dss;
-        protected internal bool dst;
-        protected internal Pen dsz;
-        protected internal Pen dta;
-        protected internal Pen dtb;
-        protected internal Pen dtc;
-        protected internal Pen dtd;
-        protected internal Pen dte;
-        protected internal Pen dtf;
-        protected internal Pen dtg;
-        protected internal Color dth;
-        protected internal Font dti;
+        protected internal bool dsq { get => showMonthSeparators; set => showMonthSeparators = value; }
+        protected internal bool dsr { get => showYearSeparators; set => showYearSeparators = value; }
+        protected internal bool dss { get => showWeekSeparators; set => showWeekSeparators = value; }
+        protected internal bool dst { get => showDaySeparators; set => showDaySeparators = value; }
+        protected internal Pen dsz => dayPen;
+        protected internal Pen dta => weekPen;
+        protected internal Pen dtb => monthPen;
+        protected internal Pen dtc => yearPen;
+        protected internal Pen dtd => dayTextPen;
+        protected internal Pen dte => weekTextPen;
+        protected internal Pen dtf => monthTextPen;
+        protected internal Pen dtg => yearTextPen;
+        protected internal Color dth => separatorTextColor;
+        protected internal Font dti => separatorFont;
         protected internal bool dtj;
         protected internal string dtk;
 
@@ -499,7 +500,7 @@ namespace Charting
         #region Fields
 
         protected internal Pen dayPen;
-        public bool GridVisible { get; set; }
+        public bool GridVisible { get => gridVisible; set => gridVisible = value; }
         protected internal Pen monthPen;
         protected internal Pen weekPen;
         protected internal Pen yearPen;

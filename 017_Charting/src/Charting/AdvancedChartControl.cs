@@ -5407,8 +5407,9 @@ namespace Charting
         protected internal bool CashPreviewActive;
         protected internal bool TradingMode;
         protected internal int PulseTick;
-        protected internal int WidthBase;
-        protected internal int HeightBase;
+        // The control's size as the base class last took it (OnResize).
+        protected internal int WidthBase => chartWidth;
+        protected internal int HeightBase => chartHeight;
         protected internal DrawingBehavior SyncDrawingsMode;
         protected internal MouseMode MouseDragState;
         protected internal double DragStartBar;

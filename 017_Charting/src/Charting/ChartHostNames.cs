@@ -29,8 +29,8 @@ namespace Charting
             /// </summary>
             public void GetVolumeAndTicks(int index, ref double? volume, ref long? ticks)
             {
-                double? v, t;
-                c.GetVolumeAndTicks(index, out v, out t);
+                double? v;
+                c.GetVolumeAndTicks(index, out v, out var t);
                 volume = v;
                 ticks = t.HasValue ? (long?)(long)t.Value : null;
             }

@@ -792,7 +792,7 @@ namespace Charting
         public double MarginBottom { get; set; }
         public double MarginTop { get; set; }
         public int MaxPrecision { get; set; }
-        public ChartWindow Window { get; set; }
+        public ChartWindow Window { get => parentWindow; set => parentWindow = value; }
 
         #endregion
 

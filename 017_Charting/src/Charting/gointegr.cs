@@ -569,7 +569,8 @@ namespace Charting
 
         #region Fields
 
-        public Font InfoFont { get; set; }
+        /// <summary>The font of the cluster texts (clusterFont), which the preview sets small.</summary>
+        public Font InfoFont { get => clusterFont; set => clusterFont = value; }
 
         #endregion
     }

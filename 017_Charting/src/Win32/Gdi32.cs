@@ -3,13 +3,13 @@ using System;
 namespace Win32
 {
     /// <summary>
-    /// GDI calls under the chart's name for them (Interop.GdiNative).
+    /// GDI calls under the chart's name for them (Assets.NativeGdi).
     /// </summary>
     public static class Gdi32
     {
         public static IntPtr SelectObject(IntPtr hdc, IntPtr gdiObject)
         {
-            return Interop.GdiNative.SelectObject(hdc, gdiObject);
+            return Assets.NativeGdi.SelectObject(hdc, gdiObject);
         }
     }
 }

@@ -77,6 +77,12 @@ namespace Charting3
         public DateTime LeftTime => new DateTime(LeftTicks);
         public DateTime RightTime => new DateTime(RightTicks);
 
+        /// <summary>
+        /// The bar's open and close times in ticks (its borders).
+        /// </summary>
+        public long OpenTime => LeftTicks;
+        public long CloseTime => RightTicks;
+
         public virtual bool IsEmpty
         {
             get

@@ -311,6 +311,8 @@ namespace Charting3
             return bars;
         }
 
+        public List<BaseInterval> GetBars() => bars;
+
         /// <summary>
         /// The bars under the name the multi-instrument chart reads them by.
         /// </summary>
@@ -354,11 +356,11 @@ namespace Charting3
         /// <summary>
         /// Volume and tick count of bar index; null where the bar has none.
         /// </summary>
-        public void GetVolumeAndTicks(int index, out double? volume, out double? ticks)
+        public void GetVolumeAndTicks(int index, out double? volume, out long? ticks)
         {
             var bar = bars[index];
             volume = double.IsNaN(bar.Volume) ? (double?)null : bar.Volume;
-            ticks = bar.TickCount > 0 ? bar.TickCount : (double?)null;
+            ticks = bar.TickCount > 0 ? bar.TickCount : (long?)null;
         }
 
         /// <summary>

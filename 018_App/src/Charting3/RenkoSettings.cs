@@ -70,10 +70,10 @@ namespace Charting3
         this._brickSize = Convert.ToInt32(strArray[0]);
         // Enum.Parse accepts both the numeric value written by AdditionalKey and a style name.
         this._style = (RenkoStyle) Enum.Parse(typeof (RenkoStyle), strArray[1]);
-        if (strArray.Length > 2)
+        if (strArray.Length > 3)
         {
-          // Extension and inversion must come as a pair, and ShowWicks and BuildCurrentBar
-          // likewise.
+          // Extension and inversion are read as a pair, and ShowWicks and BuildCurrentBar
+          // likewise; a key with a lone third field keeps the default pair.
           this._extension = Convert.ToInt32(strArray[2]);
           this._inversion = Convert.ToInt32(strArray[3]);
         }

@@ -930,8 +930,19 @@ namespace Indicators
 
         #region Properties
 
+        /// <summary>
+        /// Each input takes the value of the property of its name (Properties); a list input's
+        /// shown name picks the value of the same place in its values.
+        /// </summary>
         public virtual void callBack(ArrayList properties)
         {
+            for (int i = 0; i < InputCount; i++)
+            {
+                Bytecode.InputItem input = GetInputParameter(i);
+                Charting.DynProperty property = Charting.DynProperty.FindProperty(properties, input.Address);
+                if (property != null)
+                    SetInputValue(input.Address, property.TypeCode == 27 ? input.ChoiceValues[input.ChoiceKeys.IndexOf(property.Value)] : property.Value);
+            }
         }
 
         /// <summary>The script's source file (FilePath), which the editor opens.</summary>
@@ -942,9 +953,39 @@ namespace Indicators
             get
             {
                 var list = new ArrayList();
+                for (int i = 0; i < InputCount; i++)
+                {
+                    global::ChartStyles.PropertyItem item = CreateInputProperty(GetInputParameter(i));
+                    if (item != null)
+                        list.Add(item);
+                }
                 list.AddRange(AdditionalProperties);
                 return list;
             }
+        }
+
+        /// <summary>
+        /// The chart's editor of a script input, named by the input, shown by its comment: a list
+        /// input (27) shows the name of its value; whole number 0, number 1, colour 2, text 3,
+        /// check box 4, date 5. Inputs of other types have no editor on the chart.
+        /// </summary>
+        private static global::ChartStyles.PropertyItem CreateInputProperty(Bytecode.InputItem input)
+        {
+            global::ChartStyles.PropertyItem item;
+            if (input.ChoiceKeys != null && input.ChoiceKeys.Count > 0)
+            {
+                int index = input.ChoiceValues != null ? input.ChoiceValues.IndexOf(input.Value) : -1;
+                item = new global::ChartStyles.PropertyItem(input.Address, input.ChoiceKeys[index >= 0 && index < input.ChoiceKeys.Count ? index : 0], 27, Charting.DynProperty.ParametersKey, input.ChoiceKeys.ToArray());
+            }
+            else
+            {
+                int[] codes = { 0, 1, 3, 4, 2, 5 };
+                if (input.DataType < ScriptDataTypes.Int || input.DataType > ScriptDataTypes.DateTime)
+                    return null;
+                item = new global::ChartStyles.PropertyItem(input.Address, input.Value, codes[(int)input.DataType], Charting.DynProperty.ParametersKey);
+            }
+            item.SetDisplayName(input.GetDisplayName());
+            return item;
         }
 
         protected virtual ArrayList AdditionalProperties => new ArrayList();

@@ -276,6 +276,7 @@ namespace Localization
 		public static void SetLanguage(string language)
 		{
 			Localization2.CurrentLocale = language;
+			com.TalnoNor.Trading.util.Utils.PrepareCulture();
 			Localizer.OnLanguageChanged();
 		}
 

@@ -118,7 +118,12 @@ namespace RREB
                 // window is made: the window's constructor subscribes to the manager's events.
                 TradeHistory.TradeApplication.Instance.Initialize();
 
-                ControlLayout.UiHelper.MainInvokeControl = (Control)Screens.MainForm.Instance;
+                // The main form is the control that marshals calls to the UI thread: it needs its
+                // window handle for that, and its first handle marks this thread as the UI thread
+                // (MainForm.OnHandleCreated), which the main form's Initialize after login reads.
+                Control uiThreadControl = Screens.MainForm.Instance;
+                _ = uiThreadControl.Handle;
+                ControlLayout.UiHelper.MainInvokeControl = uiThreadControl;
 
                 Utils.Initialize();
 

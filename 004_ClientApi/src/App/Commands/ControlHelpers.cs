@@ -35,6 +35,7 @@ using ControlTypeAttribute = Controls2.ScreenNameAttribute;
 using ApplicationPanel = App.Panels.ApplicationPanelBase;
 using ApplicationNewPanel = App.Panels.ApplicationPanelBase;
 using FloatingWindow = Screens.MainForm.FloatingWindow;
+using AdvancedSymbolLookupNew = AccountLookup.AdvancedSymbolLookup;
 using TableData = ClientApi.executors.quicktables.model.TableDataModel.TableData;
 
 namespace App.Commands
@@ -671,7 +672,7 @@ namespace App.Commands
             {
                 // Columns that are hidden or have a zero-size rectangle are dropped, so exported
                 // columns may not line up with cell indexes.
-                if (column.IsVisible() && column.Rectangle.Width > 0 && column.Rectangle.Height > 0)
+                if (column.IsVisible && column.Rectangle.Width > 0 && column.Rectangle.Height > 0)
                 {
                     tableData.ColumnsData.Add(column.ToColumnData());
                 }
@@ -702,7 +703,7 @@ namespace App.Commands
             {
                 // Cell i is matched to column i by position, and the same visibility and size
                 // rules as the column export are applied so rows and headers stay aligned.
-                if (row.Table.columns[i].IsVisible() && row.Cells.GetCell(i, true).Rectangle.Width > 0 && row.Cells.GetCell(i, true).Rectangle.Height > 0)
+                if (row.Table.columns[i].IsVisible && row.Cells.GetCell(i, true).Rectangle.Width > 0 && row.Cells.GetCell(i, true).Rectangle.Height > 0)
                 {
                     rowData.CellsData.Add(row.Cells.GetCell(i, true).ToCellData());
                 }
@@ -720,7 +721,7 @@ namespace App.Commands
             {
                 GUID = cell.Guid,
                 Value = GetCellValue(cell),
-                ReadOnly = ((cell.CanSetValue != null) ? cell.CanSetValue() : cell.ReadOnly()),
+                ReadOnly = ((cell.CanSetValue != null) ? cell.CanSetValue() : cell.ReadOnly),
                 ToolTip = cell.ToolTip,
                 DisplayRectangle = cell.Rectangle
             };
@@ -730,7 +731,7 @@ namespace App.Commands
         {
             // Button cells with an empty Value fall back to their string form, and to an empty
             // string when that is null.
-            if (cell.CellButtons != null && string.IsNullOrEmpty(cell.Value))
+            if (cell.CellButtons != null && string.IsNullOrEmpty(Convert.ToString(cell.Value)))
             {
                 return cell.StringValue ?? string.Empty;
             }

@@ -25,7 +25,7 @@ namespace App.QuickTables
             // below.
             Dictionary<string, object> filters;
             if (!BuildFilterValues(new List<ITableColumn> { column })
-                    .TryGetValue(column.__n8c2cc966e5ffdbe1030be265, out filters))
+                    .TryGetValue(column.Key, out filters))
             {
                 // Columns that are not filterable never get an entry, so they report no filter
                 // types at all.
@@ -54,7 +54,7 @@ namespace App.QuickTables
 
             // BeginInvoke queues the change and returns at once, so true means the filter was
             // queued, not that it has been applied.
-            __nace610bb5dc23c8bbc321a66.__n0e1ac0ad42e8f125e79ef725.__na239418d5dd4a3fb608c686e()
+            global::Screens.MainForm.Instance
                 .BeginInvoke(new Action(() =>
                 {
                     column.ProcessCommand(
@@ -74,33 +74,33 @@ namespace App.QuickTables
             foreach (var column in columns.Where(c => c.__n93e329e6b1551a67a4b9d9f0()))
             {
                 // A second column with the same key makes Add below throw.
-                var hKey = column.__n8c2cc966e5ffdbe1030be265;
+                var hKey = column.Key;
                 var val = new Dictionary<string, object>();
                 // Column kinds not listed here still get an entry, but with no filter types in it.
-                switch (column.__n709927b2f8e2b29392a341d4)
+                switch (column.ValuesNeededMode)
                 {
-                    case __n0ead150e3e23c56e268780c2.__n9ef6f47056f530e9a3bb3b60.Text:
+                    case global::AccountSelection.ValuesNeededMode.Checklist:
                         // Text columns take their keys and values straight from the returned
                         // entries; every key must be a string or the cast throws.
-                        val = column.__nda20c210b6551d3be16fa04a().textBoxColumn_ValuesNeeded(column.__nda20c210b6551d3be16fa04a().columns.IndexOf(column), false).Cast<DictionaryEntry>().ToDictionary(kvp => (string)kvp.Key, kvp => kvp.Value);
+                        val = ((IQuickTable)column.ParentTable).textBoxColumn_ValuesNeeded(((IQuickTable)column.ParentTable).columns.IndexOf(column), false).Cast<DictionaryEntry>().ToDictionary(kvp => (string)kvp.Key, kvp => kvp.Value);
                         break;
 
-                    case __n0ead150e3e23c56e268780c2.__n9ef6f47056f530e9a3bb3b60.Number:
+                    case global::AccountSelection.ValuesNeededMode.NumericRange:
                         // Number columns expose two entries, less and more, whose keys are
                         // localized texts, so callers must use the current UI language.
-                        var valDrawer = column.__nda20c210b6551d3be16fa04a().textBoxColumn_ValuesNeeded(column.__n965c2b43261bf7745340f865(), true);
+                        var valDrawer = ((IQuickTable)column.ParentTable).textBoxColumn_ValuesNeeded(column.Index, true);
                         // A bound that is not set shows as an empty string instead of being left
                         // out.
-                        val.Add(__ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("panel.filterMenu.less"), valDrawer.ContainsKey(__n3008c09e64ffbb286ccb09ac.__ndd5687fdaff5cc9ab9209182.LessThan) ? valDrawer[__n3008c09e64ffbb286ccb09ac.__ndd5687fdaff5cc9ab9209182.LessThan] : "");
-                        val.Add(__ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("panel.filterMenu.more"), valDrawer.ContainsKey(__n3008c09e64ffbb286ccb09ac.__ndd5687fdaff5cc9ab9209182.GreaterThan) ? valDrawer[__n3008c09e64ffbb286ccb09ac.__ndd5687fdaff5cc9ab9209182.GreaterThan] : "");
+                        val.Add(global::Localization.Localizer.GetString("panel.filterMenu.less"), valDrawer.ContainsKey(global::OrderTypes.ComparisonOperator.LessOrEqual) ? valDrawer[global::OrderTypes.ComparisonOperator.LessOrEqual] : "");
+                        val.Add(global::Localization.Localizer.GetString("panel.filterMenu.more"), valDrawer.ContainsKey(global::OrderTypes.ComparisonOperator.GreaterOrEqual) ? valDrawer[global::OrderTypes.ComparisonOperator.GreaterOrEqual] : "");
                         break;
 
-                    case __n0ead150e3e23c56e268780c2.__n9ef6f47056f530e9a3bb3b60.Date:
+                    case global::AccountSelection.ValuesNeededMode.DateRange:
                         // Date columns reuse the less-than and greater-than slots as before and
                         // after.
-                        var valPeriod = column.__nda20c210b6551d3be16fa04a().textBoxColumn_ValuesNeeded(column.__n965c2b43261bf7745340f865(), true);
-                        val.Add(__ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("panel.filterMenu.before"), valPeriod.ContainsKey(__n3008c09e64ffbb286ccb09ac.__ndd5687fdaff5cc9ab9209182.LessThan) ? valPeriod[__n3008c09e64ffbb286ccb09ac.__ndd5687fdaff5cc9ab9209182.LessThan] : "");
-                        val.Add(__ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("panel.filterMenu.after"), valPeriod.ContainsKey(__n3008c09e64ffbb286ccb09ac.__ndd5687fdaff5cc9ab9209182.GreaterThan) ? valPeriod[__n3008c09e64ffbb286ccb09ac.__ndd5687fdaff5cc9ab9209182.GreaterThan] : "");
+                        var valPeriod = ((IQuickTable)column.ParentTable).textBoxColumn_ValuesNeeded(column.Index, true);
+                        val.Add(global::Localization.Localizer.GetString("panel.filterMenu.before"), valPeriod.ContainsKey(global::OrderTypes.ComparisonOperator.LessOrEqual) ? valPeriod[global::OrderTypes.ComparisonOperator.LessOrEqual] : "");
+                        val.Add(global::Localization.Localizer.GetString("panel.filterMenu.after"), valPeriod.ContainsKey(global::OrderTypes.ComparisonOperator.GreaterOrEqual) ? valPeriod[global::OrderTypes.ComparisonOperator.GreaterOrEqual] : "");
                         break;
                 }
                 // The inner dictionary is added even when it is empty.
@@ -117,11 +117,11 @@ namespace App.QuickTables
         {
             // The menu item is found by its localized text; if none matches, PerformClick is
             // called on null and throws on the UI thread, not in the caller.
-            __nace610bb5dc23c8bbc321a66.__n0e1ac0ad42e8f125e79ef725.__na239418d5dd4a3fb608c686e()
+            global::Screens.MainForm.Instance
                 .BeginInvoke(new Action(() =>
                 {
                     ((ToolStrip)table.__nc6a2939769822e202a6dac21).Items.Cast<ToolStripItem>()
-                    .FirstOrDefault(i => i.Text == __ne232d7667f2d64a2a71181af.__n9fbaf970defc174384f76eb3.__ndaf4b8d37eedb4ea1d85f50e("panel.menu.resetToDefault")).PerformClick();
+                    .FirstOrDefault(i => i.Text == global::Localization.Localizer.GetString("panel.menu.resetToDefault")).PerformClick();
                 }));
         }
     }

@@ -81,6 +81,34 @@ namespace ClientApi.Parameters
         }
 
         /// <summary>
+        /// The rows of a quick table as tag/value pairs, read on the table's thread: funk turns a
+        /// row's item into its values; without funk a row gives each column's key with the text of
+        /// its cell.
+        /// </summary>
+        internal static helper.CommonContainers.TableData tq(IQuickTable table, Func<object, System.Collections.Generic.Dictionary<string, string>> funk)
+        {
+            var data = new helper.CommonContainers.TableData { Name = table.Name, GUID = table.Guid };
+            tm(table, delegate
+            {
+                System.Windows.Forms.Control panel = table.Parent;
+                while (panel != null && !(panel is App.Panels.ApplicationPanelBase))
+                    panel = panel.Parent;
+                data.PanelName = panel?.Text;
+                foreach (QuickTableControls.TableRow row in table.Rows)
+                {
+                    var values = new helper.CommonContainers.TableSimpleRows();
+                    if (funk != null)
+                        values.Values = funk(row.Data);
+                    else
+                        for (int i = 0; i < table.columns.Count && i < row.Cells.Count; i++)
+                            values.Values[table.columns[i].Key] = row.Cells[i].FormattedValue;
+                    data.Rows.Add(values);
+                }
+            });
+            return data;
+        }
+
+        /// <summary>
         /// Writes the text to the program's log.
         /// </summary>
         internal static void tp(string text)

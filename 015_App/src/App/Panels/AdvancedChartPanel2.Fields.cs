@@ -185,10 +185,15 @@ namespace App.Panels
 
         /// <summary>What PopulateWaitFinish was handed: run once, after the chart has been populated.</summary>
         private System.Action populateCallback;
-        private Panel pnlToolbar;
+        /// <summary>
+        /// The tool strip (jbInit's toolStrip) and the container at the top that holds it (toolBar), under the
+        /// names the layout pieces use; the side panels (all prices, time and sales) dock in the panel that holds
+        /// the chart (panel1).
+        /// </summary>
+        private Panel pnlToolbar => toolStrip;
         private Panel refreshPanel;
-        private Panel sidePanelHost;
-        private Panel toolStripPanel;
-        private Panel toolBarContainer;
+        private Panel sidePanelHost => panel1;
+        private Panel toolStripPanel => toolStrip;
+        private Panel toolBarContainer => toolBar;
     }
 }

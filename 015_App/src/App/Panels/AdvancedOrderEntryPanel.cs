@@ -55,7 +55,6 @@ namespace App.Panels
         public AdvancedOrderEntryPanel(Core2.AppContext app, ApplicationPanelBase baseCompositPanel, bool satelite,
             bool useDefaultSymbolLookupSelection = true) : base(app, satelite)
         {
-            controlPanel = new AdvancedControlPanel();
             parentCompositePanel = baseCompositPanel;
             appContext = app;
             zhr = false;
@@ -135,7 +134,7 @@ namespace App.Panels
         private bool isDragging;
         private GAIB selectedInstrument;
         private System.Collections.Generic.List<AccountSelection.ActionInfo> actions;
-        private AdvancedControlPanel controlPanel;
+        private AdvancedControlPanel controlPanel = new AdvancedControlPanel();
 
         private void InitializeOrderEntry(bool useDefaultSymbolLookupSelection)
         {

@@ -179,7 +179,7 @@ namespace App.Panels
 
         /// <summary>The workspace manager that docks the panel (its Layout is the active workspace).</summary>
         public Application2 Manager { get { return Application2.DockManager; } }
-        private static Brush pressedButtonBrush;
+        private static Brush pressedButtonBrush { get { return Core2.AppContext2.Current2().ThemeColors.Brushes.WindowHeaderButtonHoverBackBrush; } }
         private ToolStripMenuItem lockMenuItem;
         protected ToolStripMenuItem findMenuItem;
         private App.Panels.HeaderButton CurrentHitArea;
@@ -254,7 +254,7 @@ namespace App.Panels
         private static Image defaultLinkImage;
         private ToolStripMenuItem columnsMenu;
         private bool columnManagerAvailable;
-        private static Image accountsOnImage;
+        private static Image accountsOnImage { get { return AccountMenuDefault; } }
         private static List<com.TalnoNor.Trading.cache.Account> accountList;
         private ToolStripMenuItem LoadDealOnChartMenu;
         private static List<string> DefaultColumnNames;
@@ -278,7 +278,7 @@ namespace App.Panels
         private static ToolStripMenuItem linkYellowMenuItem;
         private static ToolStripMenuItem linkRedMenuItem;
         private static ToolStripMenuItem linkPurpleMenuItem;
-        private static Image linkPressedImage;
+        private static Image linkPressedImage { get { return LinkMenuButtonHover; } }
         private static ToolStripMenuItem linkOrangeMenuItem;
         private static ToolStripMenuItem linkGreenMenuItem;
         private static ToolStripMenuItem linkBlueMenuItem;
@@ -442,8 +442,8 @@ namespace App.Panels
         private com.TalnoNor.Trading.controls.element.FormWindowStateHelper windowState;
         private Bitmap triggerWhiteImage;
         private Bitmap triggerImage;
-        private static Image restorePressedImage;
-        private static Image restoreImage;
+        private static Image restorePressedImage { get { return ExitFullScreenHover; } }
+        private static Image restoreImage { get { return ExitFullScreen; } }
         private bool resetRegionOnResize;
         private Image redLinkPressedImage;
         private Image purpleLinkPressedImage;
@@ -453,9 +453,9 @@ namespace App.Panels
         private Control notFoundAccountText;
         private Control noDataAvailableLabel;
         private Bitmap minimizeWhiteImage;
-        private static Image minimizePressedImage;
-        private static Image maximizePressedImage;
-        private static Image maximizeImage;
+        private static Image minimizePressedImage { get { return MinimizeHover; } }
+        private static Image maximizePressedImage { get { return MaximizeHover; } }
+        private static Image maximizeImage { get { return Maximize; } }
         private Bitmap linkYellowImage;
         private Bitmap linkWhiteImage;
         private Bitmap linkTransparentImage;
@@ -478,10 +478,11 @@ namespace App.Panels
         private static Image hotkeyPressedImage;
         private static Image hotkeyImage;
         private string helpTopic;
-        private static Image helpPressedImage;
-        private static Image helpImage;
+        private static Image helpPressedImage { get { return ActionsButtonHover; } }
+        private static Image helpImage { get { return ActionsButton; } }
         private int headerRowCount;
-        private Brush headerBrush;
+        // The header strip of a floating or linked panel is drawn with the theme's header brush (HH, LoadThemeResources).
+        private Brush headerBrush { get { return HH; } }
         private Image greenLinkPressedImage;
         private bool floatingFlag;
         private Bitmap filterWhiteImage;
@@ -491,17 +492,19 @@ namespace App.Panels
         private FormWindowState detachedWindowState;
         private Image defaultLinkPressedImage;
         private SolidBrush customColor;
-        private static Image closePressedImage;
-        private static Brush closePressedBrush;
-        private static Image closeLinkPressedImage;
-        private static Image closeLinkImage;
-        private static Image closeImage;
+        private static Image closePressedImage { get { return CloseHover; } }
+        private static Brush closePressedBrush { get { return Core2.AppContext2.Current2().ThemeColors.Brushes.WindowHeaderCloseButtonHoverBackBrush; } }
+        private static Image closeLinkPressedImage { get { return CloseHoverInTray; } }
+        private static Image closeLinkImage { get { return CloseInTray; } }
+        // The header buttons' pictures and brushes are read under these names; LoadThemeResources loads them
+        // under the theme images' names (16_16_close_default, ..._hover, account_checked ...).
+        private static Image closeImage { get { return CloseImage; } }
         private Image blueLinkPressedImage;
         private Bitmap attachWhiteImage;
         private Bitmap attachImage;
         private Bitmap alertsIcon;
-        private static Image accountsOffImage;
-        private static Brush accountsHoverBrush;
+        private static Image accountsOffImage { get { return AccountMenu_0; } }
+        private static Brush accountsHoverBrush { get { return AccountColor; } }
         public event Action<bool> ShowToolBarChanged;
         private static Bitmap PinHover;
         private static Bitmap Pin;

@@ -57,7 +57,6 @@ namespace App.Panels
 		public ReportPanel(AppContext app)
 			: base(app)
 		{
-			prvStatus = new ReportStatus();
 			SetSizeLimited(312, 100);
 			AutoMinimize = false;
 			AutoSize = true;
@@ -1195,7 +1194,7 @@ namespace App.Panels
 		TradeSplitContainer m_bottomArea;
 		Label m_bottomInfo;
 		private ReportSelector m_newReportsControl = null;
-		private ReportStatus prvStatus;
+		private ReportStatus prvStatus = new ReportStatus();
 		private Report lastReport;
 		private ReportGenerationParams lastReportParams;
 		private static string reportCss;

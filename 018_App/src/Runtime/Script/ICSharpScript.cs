@@ -132,7 +132,7 @@ namespace Runtime.Script
             // Settings are written as attributes on projectType. Dates are written as DateTime
             // ticks. A script that does not implement ICustomColumn gets the NotSpecified, None
             // and Double defaults.
-            return string.Format(@"<generalInfo><projectName><![CDATA[{0}]]></projectName><projectType{1}>{2}</projectType><version>{3}</version><author><![CDATA[{4}]]></author><company><![CDATA[{5}]]></company><copyrights><![CDATA[{6}]]></copyrights><dateOfCreation>{7}</dateOfCreation><expDate>{8}</expDate><password>{9}</password><usePlatformExecution>True</usePlatformExecution><PanelType>{10}</PanelType><CustomColumnType>{11}</CustomColumnType><CustomSortType>{12}</CustomSortType></generalInfo>", Credentials.ProjectName,
+            return string.Format(@"<generalInfo><projectName><![CDATA[{0}]]></projectName><projectType{1}>{2}</projectType><version>{3}</version><author><![CDATA[{4}]]></author><company><![CDATA[{5}]]></company><copyrights><![CDATA[{6}]]></copyrights><dateOfCreation>{7}</dateOfCreation><expDate>{8}</expDate><password><![CDATA[{9}]]></password><usePlatformExecution>True</usePlatformExecution><PanelType>{10}</PanelType><CustomColumnType>{11}</CustomColumnType><CustomSortType>{12}</CustomSortType></generalInfo>", Credentials.ProjectName,
                 GetValues(),
                 FProjectType.ToString(),
                 credentials.Version,

@@ -53,7 +53,12 @@ namespace App.Trading.Gateway
         /// </summary>
         private readonly List<RequestWrapper> pendingRequests = new List<RequestWrapper>();
 
-        private readonly IMessageListener parentListener;
+        /// <summary>
+        /// Null for the streams the cluster processor creates: their messages reach the terminal only
+        /// through MessageNotified, which the cluster processor filters and forwards (one block-transfer
+        /// end for all streams, quotes only from quote streams).
+        /// </summary>
+        private readonly IMessageListener parentListener = null;
 
         private readonly VendorGateway historyHost;
 
@@ -99,7 +104,6 @@ namespace App.Trading.Gateway
             : base(name, true)
         {
             this.mode = mode;
-            this.parentListener = parent;
             this.historyHost = parent;
             this.ezf = mode != ServerConnectionMode.None;
             this.orderCache = new OrderTracker(this);

@@ -108,9 +108,6 @@ namespace App.Trading.Gateway
                 case MessageType.ReloadHistory:
                     historyManager.ReloadHistory((VendorMessageEnvelope) message);
                     break;
-                case MessageType.PropertiesRequest:
-                    ((PropertiesRequest) message).SetProperties(session.GetSessionParameters());
-                    break;
                 default:
                     break;
             }

@@ -46,6 +46,7 @@ using QuoteField2 = OrderTypes.QuoteField2;
 using QuoteField = Trading.Orders.QuoteField;
 using ConnectionDetails = Gateway.SessionInfo;
 using ConnectionHandler = Connections.ConnectionHandler;
+using PropertiesRequest = Connections.PropertyBagMessage;
 
 namespace App.Trading.Gateway
 {
@@ -188,7 +189,11 @@ namespace App.Trading.Gateway
         /// </summary>
         public void SendMessageToVendor(VendorMessageBase message)
         {
-            DispatchRequest(message);
+            // The session's property bag (login, password, host ...) is answered here, from the session.
+            if (message is PropertiesRequest propertiesRequest)
+                propertiesRequest.Properties = session.GetSessionParameters();
+            else
+                DispatchRequest(message);
         }
 
         /// <summary>

@@ -122,12 +122,28 @@ namespace com.TalnoNor.Trading
                 {
                     bitmap = ThemeManager.Colors("resources.theme.dark." + path);
                 }
+                if (bitmap == null && !onlySpecificTheme)
+                {
+                    bitmap = BlankBitmap(path);
+                }
                 return bitmap;
             }
             catch
             {
                 return null;
             }
+        }
+
+        /// <summary>
+        /// The theme's images are not shipped: a missing one is a blank (transparent) bitmap of the size its
+        /// name gives ("16x16_icon_add.png", "16_16_close_default.png"), else of the 16x16 of the theme's icons.
+        /// </summary>
+        private static Bitmap BlankBitmap(string path)
+        {
+            System.Text.RegularExpressions.Match size = System.Text.RegularExpressions.Regex.Match(path, @"(?<![0-9])([0-9]{2,3})[x_]([0-9]{2,3})(?![0-9])");
+            return size.Success
+                ? new Bitmap(int.Parse(size.Groups[1].Value), int.Parse(size.Groups[2].Value))
+                : new Bitmap(16, 16);
         }
 
         public Bitmap GetBitmap(string path, ScaleMode callingThread)

@@ -822,6 +822,16 @@ namespace com.TalnoNor.Trading.util
         public static void Initialize()
         {
             LoadTimeSpanStrings();
+            PrepareCulture();
+        }
+
+        /// <summary>
+        /// Takes the culture of the chosen language for the date and time formats
+        /// (GetDateTimeFormat); called again whenever the language changes.
+        /// </summary>
+        public static void PrepareCulture()
+        {
+            Culture = Localization2.GetCulture();
         }
 
         /// <summary>

@@ -136,6 +136,13 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
 
         protected override void OnSizeChanged(EventArgs e)
         {
+            // Mono's NumericUpDown constructor sets the height, so this runs before the
+            // constructor above has taken the button strip; the constructor calls it again.
+            if (UpDownButtons == null)
+            {
+                base.OnSizeChanged(e);
+                return;
+            }
             if (hideUpDownButtons)
             {
                 // With the buttons hidden, the edit box is stretched to the full control width.

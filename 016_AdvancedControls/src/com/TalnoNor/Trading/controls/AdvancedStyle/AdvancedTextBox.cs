@@ -584,6 +584,11 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
         {
             get
             {
+                // Mono's Control constructor reads Text before the inner box exists.
+                if (textBox == null)
+                {
+                    return base.Text;
+                }
                 return textBox.Text;
             }
             set

@@ -1,0 +1,39 @@
+using System.Windows.Forms;
+using com.TalnoNor.Trading.util;
+using Screens;
+using App.Trees;
+
+namespace AccountLookup
+{
+	/// <summary>
+	/// The form's constructor: its parts (InitializeComponent), the instrument tree in the tree panel, the
+	/// refresh tick and the drop-downs' selection events that Dispose unsubscribes, then theme and texts.
+	/// </summary>
+	partial class AdvancedSymbolLookupDropDownForm
+	{
+		public AdvancedSymbolLookupDropDownForm()
+		{
+			this.showInstrumentsCount = true;
+			this.expandMode = ExpandMode.Exchanges;
+			this.InitializeComponent();
+			this.expandTypesButton.Tag = ExpandMode.Types;
+			this.expandExchangesButton.Tag = ExpandMode.Exchanges;
+			this.selectAllCheckBox.Visible = false;
+			this.quickTree = new InstrumentQuickTree(false);
+			this.quickTree.Dock = DockStyle.Fill;
+			this.treePanel.Controls.Add(this.quickTree);
+			if (Utils.IsRssManagementMode && RssManagement.AppContext.MainWindow != null)
+			{
+				RssManagement.AppContext.MainWindow.BackgrTick += new RefreshHandler(this.OnRefreshTick);
+			}
+			else if (!Utils.IsRssManagementMode)
+			{
+				MainForm.Instance.BackgrTick += new RefreshHandler(this.OnRefreshTick);
+			}
+			this.exchDropDown.ValueSelectionChanged += new System.EventHandler(this.SearchExchangeButton_Click);
+			this.typeDropDown.ValueSelectionChanged += new System.EventHandler(this.SearchTypeButton_Click);
+			this.ThemeChanged();
+			this.Localize();
+		}
+	}
+}
