@@ -224,14 +224,48 @@ namespace TradeServer
             }
 
             if (trades)
+            {
                 foreach (FieldSet m in account.Snapshot())
                     Send(m);
+                SendRights();
+            }
 
             FieldSet finish = TradingAccount.Message(68, -1);
             finish.SetString(f.Name, "finishblocktransfer");
             finish.SetString(f.Value, "true");
             Send(finish);
         }
+
+        /// <summary>
+        /// The user's rights, as server properties: a rule (owner type 1, the user, by user id) for
+        /// each function this server serves (trading and the views of its quotes, orders, positions
+        /// and account), and the feature flag (owner type 3) of orders with stop loss/take profit.
+        /// </summary>
+        private void SendRights()
+        {
+            foreach (string rule in UserRules)
+            {
+                FieldSet m = TradingAccount.Message(68, -1);
+                m.SetString(f.Name, "RULE");
+                m.SetString(f.Value, rule + "=1");
+                m.SetInt(f.OwnerType, 1);
+                m.SetLong(f.Id, account.UserId);
+                Send(m);
+            }
+            FieldSet flag = TradingAccount.Message(68, -1);
+            flag.SetString(f.Name, "PROTECTIVE_ORDERS");
+            flag.SetString(f.Value, "true");
+            flag.SetInt(f.OwnerType, 3);
+            flag.SetLong(f.Id, account.UserId);
+            Send(flag);
+        }
+
+        private static readonly string[] UserRules =
+        {
+            "FUNCTION_TRADING", "FUNCTION_CHART", "FUNCTION_WATCHLIST", "FUNCTION_LEVEL2", "FUNCTION_ORDER_BOOK",
+            "FUNCTION_SHOW_ORDERS", "FUNCTION_SHOW_POSITIONS", "FUNCTION_TRADES", "FUNCTION_ACCOUNTS", "FUNCTION_ASSETS",
+            "FUNCTION_EVENT_LOG", "FUNCTION_SYMBOL_INFO", "FUNCTION_POSITION_BALANCE"
+        };
 
         /// <summary>
         /// Subscribe or unsubscribe (action 1) the instruments of the request's groups; the answer

@@ -285,6 +285,10 @@ namespace TradeServer
             m.SetLong(f.OrderId, position.OrderId);
             m.SetDouble(f.OpenPrice, position.OpenPrice);
             m.SetDateTime(f.Date, position.OpenTime);
+            // An open position's last change is its opening; the cross price turns its quote
+            // currency into the account's (USD) at the open: 1 for .../USD, 1/price for USD/....
+            m.SetDateTime(f.CloseTime, position.OpenTime);
+            m.SetDouble(f.OpenCrossPrice, position.Instrument.Exp2 == "USD" ? 1 : 1 / position.OpenPrice);
             m.SetDouble(f.Commision, 0);
             m.SetDouble(f.Swap, 0);
             return m;

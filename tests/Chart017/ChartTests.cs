@@ -5,6 +5,8 @@ using System.Windows.Forms;
 using App.Runtime;
 using Charting;
 using Charting3;
+using com.TalnoNor.Trading;
+using com.TalnoNor.Trading.AdvancedChartNamespace;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using LorbeVik.Cache.Instruments;
 using TradeHistory;
@@ -124,6 +126,180 @@ namespace Tests.Chart017
             {
                 form.Close();
             }
+        }
+
+        /// <summary>
+        /// Choosing the line style in the chart model (as the panel's style box does) makes the
+        /// bar renderer draw the closes as one line in its line colour, and no candle bodies.
+        /// </summary>
+        [Fact]
+        public void LineStyleDrawsTheClosesAsALine()
+        {
+            AdvancedChartControl chart = OpenChart(out Form form);
+            try
+            {
+                chart.ApplyCashItem(Bars(60, 0.5));
+                chart.DataSource.DrawingType = AdvancedChartDrawingType.Line;
+                Assert.Equal(AdvancedChartDrawingType.Line, chart.MainPriceRenderer.DrawingType);
+                Dictionary<int, int> line = Paint(chart);
+                Assert.True(Count(line, chart.MainPriceRenderer.linePen.Color) > 200);
+                Assert.Equal(0, Count(line, chart.MainPriceRenderer.UpBrush.Color));
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
+
+        /// <summary>
+        /// The volume bars action (the chart menu's command, through the chart's action processor)
+        /// shows the volume study: columns in the theme's volume colours appear under the bars, and
+        /// the same action hides them again.
+        /// </summary>
+        [Fact]
+        public void VolumeBarsActionShowsAndHidesTheVolumeColumns()
+        {
+            AdvancedChartControl chart = OpenChart(out Form form);
+            try
+            {
+                ThemeColors theme = AppHost.AppContext2.Current().Theme.Colors;
+                Func<Dictionary<int, int>, int> volume = colours => Count(colours, theme.Chart_VolumeUpColor) + Count(colours, theme.Chart_VolumeDownColor) + Count(colours, theme.Chart_VolumeFixedColor);
+                chart.ApplyCashItem(Bars(60, 0.5));
+                Assert.Equal(0, volume(Paint(chart)));
+
+                chart.ActionManager.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.VolumeBars, null, true));
+                Assert.True(chart.VolumeBars.Visible);
+                Assert.True(volume(Paint(chart)) > 1000);
+
+                chart.ActionManager.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.VolumeBars, null, true));
+                Assert.Equal(0, volume(Paint(chart)));
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
+
+        /// <summary>
+        /// The VWAP action (chart menu command through the action processor) on a chart of an
+        /// instrument shows the volume-weighted average price: once its values are calculated the
+        /// line is drawn in the theme's first VWAP colour; hiding it removes the line.
+        /// </summary>
+        [Fact]
+        public void VwapActionDrawsTheAveragePriceLine()
+        {
+            AdvancedChartControl chart = OpenChart(out Form form);
+            try
+            {
+                TradingDataManager manager = TradeApplication.Instance.TradeManager;
+                com.TalnoNor.Trading.message.InstrumentMessage message = new com.TalnoNor.Trading.message.InstrumentMessage { Name = "EURUSD", Descr = "Euro", Precision = 2, PointSize = 0.01, LotSize = 1, InstrType = InstrumentTypeEnum.FOREX };
+                chart.ApplyCashItem(Bars(60, 0.5));
+                chart.DataSource.Instrument = new Trading.Orders.CachedInstrument(manager.ActiveCache, manager.DCache, message, "1001", 1);
+                Color line = AppHost.AppContext2.Current().Theme.Colors.Chart_VWAPRenderer_Line1Color;
+                Assert.Equal(0, Count(Paint(chart), line));
+
+                chart.ActionManager.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.Vwap, null, true));
+                Assert.True(chart.Vwap.Visible);
+                DateTime deadline = DateTime.UtcNow.AddSeconds(20);
+                while (chart.Vwap.HasPendingUpdate && DateTime.UtcNow < deadline)
+                {
+                    Application.DoEvents();
+                    System.Threading.Thread.Sleep(20);
+                }
+                Assert.False(chart.Vwap.HasPendingUpdate);
+                Assert.True(Count(Paint(chart), line) > 100);
+
+                chart.ActionManager.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.Vwap, null, true));
+                Assert.Equal(0, Count(Paint(chart), line));
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
+
+        /// <summary>
+        /// A trend line drawn as the user draws it: the drawing tools' line command (the chart's
+        /// action processor) and two clicks on the chart of an instrument. The line is stored with
+        /// the times and prices under the clicks (the later click right and lower) and drawn in
+        /// its colour.
+        /// </summary>
+        [Fact]
+        public void TwoClicksWithTheLineToolDrawATrendLine()
+        {
+            AdvancedChartControl chart = OpenChart(out Form form);
+            try
+            {
+                TradingDataManager manager = TradeApplication.Instance.TradeManager;
+                com.TalnoNor.Trading.message.InstrumentMessage message = new com.TalnoNor.Trading.message.InstrumentMessage { Name = "EURUSD", Descr = "Euro", Precision = 2, PointSize = 0.01, LotSize = 1, InstrType = InstrumentTypeEnum.FOREX };
+                chart.ApplyCashItem(Bars(60, 0.5));
+                chart.DataSource.Instrument = new Trading.Orders.CachedInstrument(manager.ActiveCache, manager.DCache, message, "1001", 1);
+                // The first picture settles the scroll position (as the render timer's frames do
+                // before a user can click).
+                Paint(chart);
+                Mouse(chart, "OnMouseMove", MouseButtons.None, 500, 350);
+                Color[] before = Segment(chart, new Point(100, 100), new Point(500, 350));
+
+                chart.ActionManager.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.DrawingTool, com.TalnoNor.Trading.cache.Tools.DataCacheToolToolType.Line, true));
+                Click(chart, 100, 100);
+                Mouse(chart, "OnMouseMove", MouseButtons.None, 300, 250);
+                Click(chart, 500, 350);
+
+                List<ChartDrawing> drawings = chart.Area.Tools.Tools;
+                Assert.Single(drawings);
+                double[][] points = drawings[0].Tool.Points;
+                Assert.Equal(2, points.Length);
+                Assert.True(points[1][0] > points[0][0], "times " + points[0][0] + " " + points[1][0]);
+                Assert.True(points[1][1] < points[0][1], "prices " + points[0][1] + " " + points[1][1]);
+                Color[] after = Segment(chart, new Point(100, 100), new Point(500, 350));
+                int changed = 0;
+                for (int i = 0; i < after.Length; i++)
+                {
+                    if (after[i] != before[i])
+                    {
+                        changed++;
+                    }
+                }
+                Assert.True(changed > after.Length * 3 / 4, "changed " + changed + " of " + after.Length);
+            }
+            finally
+            {
+                foreach (ChartDrawing drawing in new List<ChartDrawing>(chart.Area.Tools.Tools))
+                {
+                    ChartTools.ToolManager.Instance.RemoveTool(drawing.Tool);
+                }
+                form.Close();
+            }
+        }
+
+        /// <summary>The painted pixels along the inner part of a segment (its ends left out).</summary>
+        private static Color[] Segment(AdvancedChartControl chart, Point from, Point to)
+        {
+            chart.RenderTimer.Invalidated = true;
+            chart.RenderTimer.Flush();
+            List<Color> pixels = new List<Color>();
+            using (Bitmap bitmap = new Bitmap(chart.Width, chart.Height))
+            {
+                chart.DrawToBitmap(bitmap, new Rectangle(Point.Empty, chart.Size));
+                for (int step = 10; step <= 90; step++)
+                {
+                    pixels.Add(bitmap.GetPixel(from.X + (to.X - from.X) * step / 100, from.Y + (to.Y - from.Y) * step / 100));
+                }
+            }
+            return pixels.ToArray();
+        }
+
+        private static void Mouse(Control control, string handler, MouseButtons button, int x, int y)
+        {
+            typeof(Control).GetMethod(handler, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(control, new object[] { new MouseEventArgs(button, button == MouseButtons.None ? 0 : 1, x, y, 0) });
+        }
+
+        private static void Click(Control control, int x, int y)
+        {
+            Mouse(control, "OnMouseMove", MouseButtons.None, x, y);
+            Mouse(control, "OnMouseDown", MouseButtons.Left, x, y);
+            Mouse(control, "OnMouseUp", MouseButtons.Left, x, y);
         }
     }
 }

@@ -48,6 +48,16 @@ namespace Tests.Connect006
                 Assert.NotNull(properties);
                 Assert.Equal("demo", properties["user"]);
                 Assert.Equal("127.0.0.1:" + server.Port, properties["hostName"]);
+
+                // The account sent after the logon, routed as the program routes a connection's
+                // messages, is the logged-on user's account in the connection's data cache.
+                Assert.True(WaitFor(() => session.Received.OfType<App.Alerts.TradingRequestMessage>().Any()));
+                TradingDataManager manager = TradeApplication.Instance.TradeManager;
+                manager.AddVendor("connect006");
+                manager.RouteMessage("connect006", session.Received.OfType<App.Alerts.TradingRequestMessage>().First());
+                com.TalnoNor.Trading.cache.User user = manager.GetDataCache("connect006").AccountCache.FindUserByLogin("demo");
+                Assert.NotNull(user);
+                Assert.Single(user.Accounts);
             }
 
             using (Session session = Connect("wrong"))

@@ -343,5 +343,25 @@ namespace Tests.Scripts014
             Assert.Equal(new double[] { 11, 13.5, 9, 9, 9 }, Enumerable.Range(0, 5).Select(i => ind.GetValue(i, 0)).ToArray());
             Assert.Equal(new double[] { 11, 13.5, 9, 9, 9 }, Enumerable.Range(0, 5).Select(i => ind.GetValue(i, 1)).ToArray());
         }
+            /// <summary>
+        /// The chart's indicator properties carry a script's inputs: a period changed there and applied
+        /// recomputes the script with it (ATR Bands: the default 13 bars draw nothing over five bars, 3 does).
+        /// </summary>
+        [Fact]
+        public void InputSetThroughTheIndicatorPropertiesRecomputes()
+        {
+            BuiltInIndicator ind = scripts.Run("001_ATRBands/src/ATRBands.cs", "ATRBands.ATRBands", FiveBars());
+            var indicator = (Indicators.ScriptIndicator)ind.indicator;
+            Assert.Equal(0, ind.GetValue(0, 0));
+            System.Collections.ArrayList properties = indicator.Properties;
+            Charting.DynProperty period = Charting.DynProperty.FindProperty(properties, "ATR Bands v2.MAPeriod");
+            Assert.Equal(13, Convert.ToInt32(period.Value));
+            period.Value = 3;
+            indicator.callBack(properties);
+            indicator.Refresh(false);
+            // as in AtrBandsWidenTheBarByTheAverageTrueRange: lower band of the last bar 10 - 8/3.
+            Assert.Equal(10 - 8.0 / 3, ind.GetValue(0, 0), 9);
+            Assert.Equal(12 + 8.0 / 3, ind.GetValue(0, 1), 9);
+        }
     }
 }

@@ -78,6 +78,118 @@ namespace Tests.Startup019
         }
 
         /// <summary>
+        /// "autoconnect" logs in with the saved connection as soon as the login screen shows: the
+        /// stand-in server takes the login, the main window's session starts and its data loads,
+        /// which the program writes to its log. Without the argument nobody presses the login button.
+        /// </summary>
+        [Fact]
+        public void AutoConnectLogsInAndLoadsMainWindowData()
+        {
+            using (Tests.Connect006.StandInServer server = new Tests.Connect006.StandInServer())
+            using (ProgramRun run = ProgramRun.StartConnected(server.Address, "autoconnect"))
+            {
+                string log = run.WaitForLog("Startup: data loaded", 240);
+                Assert.True(log != null, "no \"Startup: data loaded\" in the program's log; output:\n" + run.Output);
+                Assert.Contains("Startup: session starting", log);
+            }
+        }
+
+        /// <summary>
+        /// A second start while the program runs hands over to the running one (which listens on
+        /// the port its settings folder names) and ends at once with exit code 0.
+        /// </summary>
+        [Fact]
+        public void SecondStartHandsOverToRunningProgram()
+        {
+            using (ProgramRun first = ProgramRun.Start())
+            {
+                string portFile = Path.Combine(first.SettingsFolder, "instance.port");
+                DateTime deadline = DateTime.UtcNow.AddSeconds(120);
+                int port;
+                while (!(File.Exists(portFile) && int.TryParse(File.ReadAllText(portFile).Trim(), out port)))
+                {
+                    Assert.False(first.HasExited, "the first start ended; output:\n" + first.Output);
+                    Assert.True(DateTime.UtcNow < deadline, "the first start wrote no port file");
+                    System.Threading.Thread.Sleep(200);
+                }
+
+                using (ProgramRun second = first.StartAnother())
+                {
+                    Assert.True(second.WaitForExit(60), "the second start did not end");
+                    Assert.Equal(0, second.ExitCode);
+                }
+                Assert.False(first.HasExited);
+            }
+        }
+
+        /// <summary>
+        /// A transfer.ini beside the program naming an older product ("oldname = X") has the start
+        /// copy that product's settings (program.ini, layouts: only the custom ones of its Layouts
+        /// folder) and documents into the program's folders, then note X as done.
+        /// </summary>
+        [Fact]
+        public void StartTransfersSettingsOfOlderProductName()
+        {
+            string transferIni = Path.Combine(ProgramRun.ProgramBin, "transfer.ini");
+            string old = "OldProduct" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            File.WriteAllText(transferIni, "[transfer]\noldname = " + old + "\n");
+            try
+            {
+                using (ProgramRun run = ProgramRun.StartPrepared(home =>
+                {
+                    string oldSettings = Path.Combine(home, ".config", old);
+                    Directory.CreateDirectory(Path.Combine(oldSettings, "Layouts"));
+                    File.WriteAllText(Path.Combine(oldSettings, "program.ini"), File.ReadAllText(Path.Combine(ProgramRun.ProgramBin, "program.ini")));
+                    File.WriteAllText(Path.Combine(oldSettings, "main.ttp"), "<layout />");
+                    File.WriteAllText(Path.Combine(oldSettings, "Layouts", "custom.mine.ttp"), "<layout />");
+                    File.WriteAllText(Path.Combine(oldSettings, "Layouts", "shipped.ttp"), "<layout />");
+                    Directory.CreateDirectory(Path.Combine(home, old, "My workspaces"));
+                    File.WriteAllText(Path.Combine(home, old, "My workspaces", "old.wrk"), "<settings />");
+                }))
+                {
+                    string marker = Path.Combine(run.SettingsFolder, "transfer_finished.dat");
+                    DateTime deadline = DateTime.UtcNow.AddSeconds(120);
+                    while (!File.Exists(marker) || File.ReadAllText(marker).Length == 0)
+                    {
+                        Assert.False(run.HasExited, "the program ended; output:\n" + run.Output);
+                        Assert.True(DateTime.UtcNow < deadline, "no transfer_finished.dat");
+                        System.Threading.Thread.Sleep(200);
+                    }
+
+                    Assert.Equal(old, File.ReadAllText(marker));
+                    Assert.True(File.Exists(Path.Combine(run.SettingsFolder, "main.ttp")));
+                    Assert.True(File.Exists(Path.Combine(run.SettingsFolder, "Layouts", "custom.mine.ttp")));
+                    Assert.False(File.Exists(Path.Combine(run.SettingsFolder, "Layouts", "shipped.ttp")));
+                    Assert.True(File.Exists(Path.Combine(run.Home, Charting.AppInfo.ProductFolderName, "My workspaces", "old.wrk")));
+                }
+            }
+            finally
+            {
+                File.Delete(transferIni);
+            }
+        }
+
+        /// <summary>
+        /// "collectmessages" switches on the keeping of the protocol's message records from the
+        /// start, for the full log panel to show later.
+        /// </summary>
+        [Fact]
+        public void CollectMessagesKeepsMessageRecords()
+        {
+            try
+            {
+                new CommandLine.CommandLineOptions().ParseArgs(new[] { "collectmessages" });
+                App.Content2.MessageRecord record = new App.Content2.MessageRecord();
+                App.Content2.ContentRegistry.ContentCreated?.Invoke(record);
+                Assert.Contains(record, App.Content2.CollectionSwitch.CachedEvents);
+            }
+            finally
+            {
+                App.Content2.CollectionSwitch.IsCollecting = false;
+            }
+        }
+
+        /// <summary>
         /// A path argument ("&lt;SPC&gt;" standing for a space) names the workspace the start opens
         /// when the file exists; a missing file clears it, and "autoconnect" leaves it alone.
         /// </summary>

@@ -17,12 +17,14 @@ namespace Tests.Startup019
         public static readonly string ProgramBin = Path.Combine(Root, "019_RREB", "bin", "Debug");
 
         public readonly string Home;
+        private readonly bool ownsHome;
         private readonly Process process;
         private readonly StringBuilder output = new StringBuilder();
 
-        private ProgramRun(string home, string[] args)
+        private ProgramRun(string home, bool ownsHome, string[] args)
         {
             Home = home;
+            this.ownsHome = ownsHome;
             ProcessStartInfo info = new ProcessStartInfo("mono", "--debug RREB.exe " + string.Join(" ", args.Select(a => "\"" + a + "\"")))
             {
                 WorkingDirectory = ProgramBin,
@@ -45,12 +47,76 @@ namespace Tests.Startup019
         /// <summary>Starts the program with a new, empty home folder.</summary>
         public static ProgramRun Start(params string[] args)
         {
+            return StartPrepared(home => { }, args);
+        }
+
+        /// <summary>Starts the program with a new home folder that prepare has filled first.</summary>
+        public static ProgramRun StartPrepared(Action<string> prepare, params string[] args)
+        {
             string home = Path.Combine(Path.GetTempPath(), "startup019-home-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(home);
-            return new ProgramRun(home, args);
+            prepare(home);
+            return new ProgramRun(home, true, args);
+        }
+
+        /// <summary>Starts the program once more with the home folder of a run that is going on.</summary>
+        public ProgramRun StartAnother(params string[] args)
+        {
+            return new ProgramRun(Home, false, args);
+        }
+
+        /// <summary>
+        /// Starts the program with a new home folder whose settings (the program.ini beside the
+        /// program) point the saved connection at the given server instead.
+        /// </summary>
+        public static ProgramRun StartConnected(string serverAddress, params string[] args)
+        {
+            return StartPrepared(home =>
+            {
+                string settings = Path.Combine(home, ".config", Charting.AppInfo.ProductFolderName);
+                Directory.CreateDirectory(settings);
+                string ini = File.ReadAllText(Path.Combine(ProgramBin, "program.ini")).Replace("127.0.0.1:5151", serverAddress);
+                File.WriteAllText(Path.Combine(settings, "program.ini"), ini);
+            }, args);
         }
 
         public int ExitCode => process.ExitCode;
+
+        public bool HasExited => process.HasExited;
+
+        /// <summary>The program's settings folder (program.ini, logs, the running instance's port file).</summary>
+        public string SettingsFolder => Path.Combine(Home, ".config", Charting.AppInfo.ProductFolderName);
+
+        /// <summary>
+        /// The program's log (logs/*_trace.log in its settings folder) once it holds the text, or
+        /// null when it does not within the time or the program ended first.
+        /// </summary>
+        public string WaitForLog(string text, int seconds)
+        {
+            string logs = Path.Combine(SettingsFolder, "logs");
+            DateTime deadline = DateTime.UtcNow.AddSeconds(seconds);
+            while (DateTime.UtcNow < deadline)
+            {
+                if (Directory.Exists(logs))
+                {
+                    foreach (string file in Directory.GetFiles(logs, "*_trace.log"))
+                    {
+                        string log;
+                        using (FileStream fs = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete))
+                        using (StreamReader reader = new StreamReader(fs))
+                        {
+                            log = reader.ReadToEnd();
+                        }
+                        if (log.Contains(text))
+                            return log;
+                    }
+                }
+                if (process.HasExited)
+                    return null;
+                System.Threading.Thread.Sleep(500);
+            }
+            return null;
+        }
 
         public string Output
         {
@@ -80,7 +146,10 @@ namespace Tests.Startup019
             {
             }
             process.Dispose();
-            try { Directory.Delete(Home, true); } catch { }
+            if (ownsHome)
+            {
+                try { Directory.Delete(Home, true); } catch { }
+            }
         }
     }
 }

@@ -523,8 +523,9 @@ namespace TradeCluster
 
 		public void SendMessageToVendor(VendorMessageBase message)
 		{
-			// The session's property bag goes to the first (trade) stream, as any request of no account or node.
-			if (message is Connections.PropertyBagMessage)
+			// The session's property bag and the ping time go to the first (trade) stream, as any request
+			// of no account or node.
+			if (message is Connections.PropertyBagMessage || message is Connections.PingRequest)
 				this._firstConnectionProcessor?.SendMessageToVendor(message);
 			else
 				this.RouteRequest(message);

@@ -134,7 +134,8 @@ namespace Positions
 		private ToolStripMenuItem exerciseOptionMenuItem;
 		private AdvancedButton exportButton = new AdvancedButton();
 		private Panel greySep = new Panel();
-		private ContextMenuStrip headerContextMenu;
+		// The header strip's menu is the action strip the constructor makes.
+		private ContextMenuStrip headerContextMenu { get { return actionToolStrip; } set { actionToolStrip = (ChartActionToolStrip)value; } }
 		private Panel headerPanel = new Panel();
 		private Panel helpLabelButtonsPanel = new Panel();
 		private bool hideWhenGroupInactive;

@@ -364,7 +364,7 @@ namespace QuickTableControls
         private bool expandNewGroups;
         private Image emptyImage;
         private Control editor;
-        private List<Type> draggableTypes;
+        private List<Type> draggableTypes = new List<Type>();
         private static Pen dragTargetPen;
         private int dragTargetIndex;
         private int dragStartIndex;

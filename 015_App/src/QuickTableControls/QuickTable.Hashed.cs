@@ -48,6 +48,12 @@ namespace QuickTableControls
             RequestRepaint();
         }
 
+        /// <summary>The columns menu (its last items reset the columns to default and open the columns manager).</summary>
+        public System.Windows.Forms.ToolStrip __nc6a2939769822e202a6dac21
+        {
+            get { return columnMenu; }
+        }
+
         /// <summary>Drops all rows before a refill (= ResetRows).</summary>
         public void qox()
         {

@@ -4,6 +4,21 @@ namespace QuickTableControls
 {
     public partial class QuickTableColumn
     {
+        /// <summary>The column offers a filter: its header shows the filter button (Enabled).</summary>
+        public bool __n93e329e6b1551a67a4b9d9f0()
+        {
+            return Enabled;
+        }
+
+        /// <summary>
+        /// A filter command: parameters are the column, the filter's item (the localized "less/more/before/after"
+        /// or a checklist value) and its value, applied as the column's SetFilter command applies them.
+        /// </summary>
+        public void ProcessCommand(com.TalnoNor.Trading.controls.QuickTableFilterExecutorCommand command, params object[] parameters)
+        {
+            ProcessCommand(com.TalnoNor.Trading.controls.QuickTableColumnCommand.SetFilter, parameters);
+        }
+
         /// <summary>The column can be sorted on (= AllowSorting), under the name the check-box list uses.</summary>
         public bool AllowSort
         {

@@ -306,7 +306,7 @@ namespace Charting
         public bool IsDirty { get; set; }
         public bool IsForeground { get; set; }
         public bool IsHidden { get; set; }
-        public int WindowIndex { get; set; }
+        public int WindowIndex { get { return _line; } set { _line = value; } }
 
         // The indicator renderers' names of the same state: the window the indicator is drawn in
         // (0: the main window), the chart, whether the indicator is selected (drawn thicker), and

@@ -17,21 +17,23 @@ namespace Charting
         public bool CursorChanged { get; set; }
         public ChartWindow CursorInObject { get; set; }
         protected internal bool eventValid;
-        protected internal ChartWindow eventWindow;
+        // The window under the mouse (CursorInObject) and the redraw request (NeedRedraw), under the
+        // names the renderers use.
+        protected internal ChartWindow eventWindow => CursorInObject;
         protected internal bool fat;
         public bool Handled { get; set; }
         public bool IsToolActivityUpdated { get; set; }
         protected internal bool mgrHandled;
         public bool NeedRedraw { get; set; }
-        protected internal bool needRepaint;
-        public bool NeedsRedraw { get; set; }
-        protected internal bool needUpdate;
+        protected internal bool needRepaint { get => NeedRedraw; set => NeedRedraw = value; }
+        public bool NeedsRedraw { get => NeedRedraw; set => NeedRedraw = value; }
+        protected internal bool needUpdate { get => NeedRedraw; set => NeedRedraw = value; }
         public bool OverButton { get; set; }
-        public bool Redraw { get; set; }
+        public bool Redraw { get => NeedRedraw; set => NeedRedraw = value; }
         public bool SkipRender { get; set; }
-        public ChartWindow TimeWindow { get; set; }
+        public ChartWindow TimeWindow { get => CursorInObject; set => CursorInObject = value; }
         public bool UpdateCrossHair { get; set; }
-        public ChartWindow Window { get; set; }
+        public ChartWindow Window { get => CursorInObject; set => CursorInObject = value; }
 
         #endregion
     }

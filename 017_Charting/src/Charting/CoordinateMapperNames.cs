@@ -19,6 +19,7 @@ namespace Charting
         public static double ToScreenY(this ICoordinateMapper m, double value) { return m.PriceToValue(value); }
         public static double GetScreenY(this ICoordinateMapper m, double value) { return m.PriceToValue(value); }
         public static double GetPixelY(this ICoordinateMapper m, double value) { return m.PriceToValue(value); }
+        public static double GetY(this ICoordinateMapper m, double value) { return m.PriceToValue(value); }
         public static double CalcY(this ICoordinateMapper m, double value) { return m.PriceToValue(value); }
         public static double DataToScreenY(this ICoordinateMapper m, double value) { return m.PriceToValue(value); }
         public static double priceToPixel(this ICoordinateMapper m, double value) { return m.PriceToValue(value); }

@@ -25,9 +25,11 @@ namespace Charting
         Log2 = InverseLogarithmic,
         RelativeToSelectedPrice = Relative,
         RelativeToMiddlePrice = Logarithmic,
-        StockPrice = 12,
-        StockPriceChange = 13,
-        StockPriceIncrement = 14,
+        // The cross-hair's names of the series price modes: the price, its change in percent, its
+        // increment in points (PRICES, PERCENTS, POINTS).
+        StockPrice = Regular,
+        StockPriceChange = Relative,
+        StockPriceIncrement = Logarithmic,
         FakeByVolume = 15,
         PRICES = Regular,
         PERCENTS = Relative,

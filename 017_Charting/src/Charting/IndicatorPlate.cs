@@ -149,10 +149,10 @@ namespace Charting {
             // connected steps, and anything else as a curve.
             for (int i = 0; i < indicatorModule.LinesCount; i++) {
                 if (indicatorModule.ShowLines[i]) {
-                    TradeHistory.VectorBase newsItemsArray = indicatorModule[i] as TradeHistory.VectorBase;
+                    TradeHistory.IDoubleVector newsItemsArray = indicatorModule[i];
                     // Buffers of this type can be shifted by a number of bars. Bar positions are
                     // offset by this delta before they are looked up in the series.
-                    int baseItemsDeltaIndex = newsItemsArray != null ? newsItemsArray.Offset : 0;
+                    int baseItemsDeltaIndex = newsItemsArray is TradeHistory.VectorBase shifted ? shifted.Offset : 0;
                     int startIndex = indicatorModule.BeginLineIndex[i];
                     int lineType = indicatorModule.LineStyles[i];
                     double emptyValue = indicatorModule.EmptyIndicatorValue[i];

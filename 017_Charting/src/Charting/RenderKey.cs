@@ -9,6 +9,8 @@ namespace Charting
         DrawMode = 1,
         ToolsVisible = 2,
         Coloring = 3,
-        chart_AnghorToBar = 4,
+        // The series renderer marks its pass as anchored to the bars under this name; the
+        // drawing tools read the same switch as ToolsVisible.
+        chart_AnghorToBar = ToolsVisible,
     }
 }

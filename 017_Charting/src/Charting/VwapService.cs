@@ -241,7 +241,11 @@ namespace Charting
 
             public static VwapManager GetInstance() => instance;
 
-            /// <summary>Calculates the line's points now and answers it with LastRequestedData.</summary>
+            /// <summary>
+            /// Hands out the line's calculator; the points are calculated and the line answered
+            /// with LastRequestedData after the subscription has returned (the line keeps the
+            /// calculator and marks itself loading first), on the caller's UI thread when it has one.
+            /// </summary>
             public VwapCalculator Subscribe(IVwapConsumer consumer)
             {
                 if (consumer == null)
@@ -251,6 +255,22 @@ namespace Charting
                 {
                     calculator = new VwapCalculator(nextId++);
                     calculators[calculator.GetId()] = calculator;
+                }
+                System.Threading.SynchronizationContext context = System.Threading.SynchronizationContext.Current;
+                if (context != null)
+                    context.Post(state => Answer(consumer, calculator), null);
+                else
+                    System.Threading.ThreadPool.QueueUserWorkItem(state => Answer(consumer, calculator));
+                return calculator;
+            }
+
+            private void Answer(IVwapConsumer consumer, VwapCalculator calculator)
+            {
+                lock (calculators)
+                {
+                    // A line that unsubscribed in the meantime gets no answer.
+                    if (!calculators.ContainsKey(calculator.GetId()))
+                        return;
                 }
                 string errorKey = null;
                 try
@@ -263,7 +283,6 @@ namespace Charting
                     errorKey = "chart.vwap.calculationError";
                 }
                 consumer.UpdateVWAP(new VwapData.VWAPResponceInfo(VwapData.VWAPResponceType.LastRequestedData, null, errorKey));
-                return calculator;
             }
 
             public void Unsubscribe(int id)

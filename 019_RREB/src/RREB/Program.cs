@@ -292,7 +292,7 @@ namespace RREB
                     if (allLines[i].StartsWith("oldname"))
                     {
                         // The last "oldname" line wins. For "oldname = Foo", this yields "Foo".
-                        afPath = allLines[i].Substring("oldname".Length).Trim().TrimStart(new char[] { '=' });
+                        afPath = allLines[i].Substring("oldname".Length).Trim().TrimStart(new char[] { '=' }).Trim();
                     }
                 }
 

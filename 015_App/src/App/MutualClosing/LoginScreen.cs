@@ -844,7 +844,10 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 			if (activeConnection.State == global::Connections.ConnectionState.Connected)
 			{
 				App.Sounds.SoundManager.SoundsEnabled = true;
-				if (!IsRelogin)
+				// Taken once: the main form's Initialize just below marks it initialized, which IsRelogin
+				// reads, and the workspace must still be loaded below on this first login.
+				bool relogin = IsRelogin;
+				if (!relogin)
 				{
 					// MainForm is initialised before waiting, so that incoming account data has
 					// somewhere to go. On relogin the existing main form is reused and
@@ -859,7 +862,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 				});
 				SetStatusText(Resources.Localizer.GetString("screen.LoginScreen.ReceivingDataFinished"));
 				cancelButton.Enabled = false;
-				if (!IsRelogin)
+				if (!relogin)
 				{
 					if (!Screens.MainForm.Instance.SkipWorkspaceLoading)
 					{

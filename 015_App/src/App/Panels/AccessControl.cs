@@ -140,12 +140,13 @@ namespace App.Panels
             }
             foreach (Type type in candidates)
             {
-                if (type.IsAbstract || !typeof(ApplicationPanelBase).IsAssignableFrom(type) || type.GetConstructors().Length == 0)
-                {
-                    continue;
-                }
+                // Under Mono a type with a WPF field fails to load here (TypeLoadException): it is skipped.
                 try
                 {
+                    if (type.IsAbstract || !typeof(ApplicationPanelBase).IsAssignableFrom(type) || type.GetConstructors().Length == 0)
+                    {
+                        continue;
+                    }
                     object probe = FormatterServices.GetUninitializedObject(type);
                     GC.SuppressFinalize(probe);
                     string typeId = probe.ToString();

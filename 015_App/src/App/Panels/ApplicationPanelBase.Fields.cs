@@ -228,7 +228,7 @@ namespace App.Panels
         private Control parentBeforeFullscreen;
         private string notAllowedCaptionKey;
         private AccountLookup.AdvancedSymbolLookup lookupControl;
-        private static Bitmap linkImage;
+        private static Bitmap linkImage { get { return defaultLinkImage as Bitmap; } set { defaultLinkImage = value; } }
         private static ToolStripMenuItem linkEmptyMenuItem;
         private bool isTitleShown;
         private bool isSatellite;
@@ -272,7 +272,7 @@ namespace App.Panels
         private FormWindowState savedWindowState;
         protected ToolStripMenuItem refreshMenuItem;
         private System.Xml.XmlElement propertiesElement;
-        private static Image minimizeImage;
+        private static Image minimizeImage { get { return Minimize; } set { Minimize = value as Bitmap; } }
         private Rectangle maximizeButtonRect;
         private Rectangle lockZone;
         private static ToolStripMenuItem linkYellowMenuItem;

@@ -15,6 +15,15 @@ namespace TalnoNor.Workspaces
     public class DockPanelHost : DockPanel
     {
         /// <summary>
+        /// The dock panel gets a theme with a colour palette (its default theme has none, and a panel
+        /// cannot be shown on it then).
+        /// </summary>
+        public DockPanelHost()
+        {
+            Theme = new WorkspaceDockTheme(Theme);
+        }
+
+        /// <summary>
         /// Writes the layout (the DockPanel element of the workspace file).
         /// </summary>
         public void dip(Stream stream, Encoding encoding, bool useIso)

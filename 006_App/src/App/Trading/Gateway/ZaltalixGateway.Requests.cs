@@ -54,9 +54,6 @@ namespace App.Trading.Gateway
                 case MessageType.ChangePassword:
                     PasswordHandler.Send(this, (ChangePasswordRequest) message);
                     break;
-                case MessageType.Heartbeat:
-                    heartbeat.Process((HeartbeatRequest) message);
-                    break;
                 case MessageType.InstrumentRequest:
                     InstrumentRequestHandler.Send(this, (InstrumentRequest) message);
                     break;

@@ -189,9 +189,12 @@ namespace App.Trading.Gateway
         /// </summary>
         public void SendMessageToVendor(VendorMessageBase message)
         {
-            // The session's property bag (login, password, host ...) is answered here, from the session.
+            // The session's property bag (login, password, host ...) and the ping time are answered
+            // here, from the session and the heartbeat.
             if (message is PropertiesRequest propertiesRequest)
                 propertiesRequest.Properties = session.GetSessionParameters();
+            else if (message is global::Connections.PingRequest pingRequest)
+                heartbeat.ApplyLatency(pingRequest);
             else
                 DispatchRequest(message);
         }
