@@ -227,6 +227,7 @@ namespace TradeServer
             {
                 foreach (FieldSet m in account.Snapshot())
                     Send(m);
+                SendUserAccounts();
                 SendRights();
             }
 
@@ -234,6 +235,26 @@ namespace TradeServer
             finish.SetString(f.Name, "finishblocktransfer");
             finish.SetString(f.Value, "true");
             Send(finish);
+        }
+
+        /// <summary>
+        /// The accounts of the user (416, keyed by the user id): one, with no management fee.
+        /// </summary>
+        private void SendUserAccounts()
+        {
+            FieldSet m = TradingAccount.Message(416, -1);
+            m.SetLong(f.Id, account.UserId);
+            m.SetInt(f.UserId, account.UserId);
+            m.SetInt(f.AssetId, 1);
+            m.SetInt(f.CounterAccountId, account.AccountId);
+            m.SetBool(f.ActivateMamFee, false);
+            FieldSet allocation = new FieldSet(42);
+            allocation.SetInt(f.AccountId, account.AccountId);
+            allocation.SetByte(f.MamAccountManagementFeeType, 0);
+            allocation.SetDouble(f.MamAccountManagementFee, 0);
+            allocation.SetDouble(f.MamAccountPerformanceFee, 0);
+            m.AddGroup(allocation);
+            Send(m);
         }
 
         /// <summary>

@@ -69,6 +69,14 @@ namespace Tests.Chart017
             return new ExportedHistorySeries(instrument, null, new TimeFrameInfo(1, 1), bars, 0);
         }
 
+        /// <summary>An instrument of the active data cache, built from its message as the cache builds the server's.</summary>
+        private static Trading.Orders.CachedInstrument EurUsd()
+        {
+            TradingDataManager manager = TradeApplication.Instance.TradeManager;
+            com.TalnoNor.Trading.message.InstrumentMessage message = new com.TalnoNor.Trading.message.InstrumentMessage { Name = "EURUSD", Descr = "Euro", Precision = 2, PointSize = 0.01, LotSize = 1, InstrType = InstrumentTypeEnum.FOREX };
+            return new Trading.Orders.CachedInstrument(manager.ActiveCache, manager.DCache, message, "1001", 1);
+        }
+
         /// <summary>The chart's picture as the control paints it, and the pixels of each colour in the main window.</summary>
         private static Dictionary<int, int> Paint(AdvancedChartControl chart)
         {
@@ -152,6 +160,37 @@ namespace Tests.Chart017
         }
 
         /// <summary>
+        /// A chart's settings as the panel saves them with the workspace (its property list) and
+        /// hands back to a new chart when the workspace opens (callBack): the style and the volume
+        /// study come back.
+        /// </summary>
+        [Fact]
+        public void SettingsSavedFromAChartRestoreStyleAndVolumeOnANewOne()
+        {
+            AdvancedChartControl chart = OpenChart(out Form form);
+            AdvancedChartControl restored = null;
+            try
+            {
+                chart.ApplyCashItem(Bars(60, 0.5));
+                chart.DataSource.DrawingType = AdvancedChartDrawingType.Bar;
+                chart.ActionManager.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.VolumeBars, null, true));
+                System.Collections.ArrayList saved = chart.Properties;
+
+                restored = new AdvancedChartControl(null, (AppHost.AppContext)AppHost.AppContext.CurrentContext());
+                Assert.Equal(AdvancedChartDrawingType.Candle, restored.MainPriceRenderer.DrawingType);
+                Assert.False(restored.VolumeBars.Visible);
+                restored.callBack(saved);
+                Assert.Equal(AdvancedChartDrawingType.Bar, restored.MainPriceRenderer.DrawingType);
+                Assert.True(restored.VolumeBars.Visible);
+            }
+            finally
+            {
+                restored?.Dispose();
+                form.Close();
+            }
+        }
+
+        /// <summary>
         /// The volume bars action (the chart menu's command, through the chart's action processor)
         /// shows the volume study: columns in the theme's volume colours appear under the bars, and
         /// the same action hides them again.
@@ -188,13 +227,15 @@ namespace Tests.Chart017
         [Fact]
         public void VwapActionDrawsTheAveragePriceLine()
         {
+            // The chart runs on a WinForms UI thread, whose context delivers the VWAP answer
+            // after the request returns (the test runner's own context would use a pool thread).
+            System.Threading.SynchronizationContext previous = System.Threading.SynchronizationContext.Current;
+            System.Threading.SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
             AdvancedChartControl chart = OpenChart(out Form form);
             try
             {
-                TradingDataManager manager = TradeApplication.Instance.TradeManager;
-                com.TalnoNor.Trading.message.InstrumentMessage message = new com.TalnoNor.Trading.message.InstrumentMessage { Name = "EURUSD", Descr = "Euro", Precision = 2, PointSize = 0.01, LotSize = 1, InstrType = InstrumentTypeEnum.FOREX };
                 chart.ApplyCashItem(Bars(60, 0.5));
-                chart.DataSource.Instrument = new Trading.Orders.CachedInstrument(manager.ActiveCache, manager.DCache, message, "1001", 1);
+                chart.DataSource.Instrument = EurUsd();
                 Color line = AppHost.AppContext2.Current().Theme.Colors.Chart_VWAPRenderer_Line1Color;
                 Assert.Equal(0, Count(Paint(chart), line));
 
@@ -215,6 +256,7 @@ namespace Tests.Chart017
             finally
             {
                 form.Close();
+                System.Threading.SynchronizationContext.SetSynchronizationContext(previous);
             }
         }
 
@@ -230,10 +272,8 @@ namespace Tests.Chart017
             AdvancedChartControl chart = OpenChart(out Form form);
             try
             {
-                TradingDataManager manager = TradeApplication.Instance.TradeManager;
-                com.TalnoNor.Trading.message.InstrumentMessage message = new com.TalnoNor.Trading.message.InstrumentMessage { Name = "EURUSD", Descr = "Euro", Precision = 2, PointSize = 0.01, LotSize = 1, InstrType = InstrumentTypeEnum.FOREX };
                 chart.ApplyCashItem(Bars(60, 0.5));
-                chart.DataSource.Instrument = new Trading.Orders.CachedInstrument(manager.ActiveCache, manager.DCache, message, "1001", 1);
+                chart.DataSource.Instrument = EurUsd();
                 // The first picture settles the scroll position (as the render timer's frames do
                 // before a user can click).
                 Paint(chart);

@@ -88,7 +88,7 @@ namespace Tests.Connect006
         /// <summary>
         /// Orders through the session (TradeSession). A market order is filled: the order result succeeds with the server's order number, and
         /// the order, its position and its trade come back as messages. A limit order far from the
-        /// market rests (working order message) and can be cancelled.
+        /// market rests (working order message), can be modified to another price and cancelled.
         /// </summary>
         [Fact]
         public void MarketOrderFillsAndLimitOrderRestsAndCancels()
@@ -101,6 +101,13 @@ namespace Tests.Connect006
                 Assert.True(WaitFor(() => session.Received.OfType<QuoteMessage>().Any()));
 
                 App.Messages.OrderRequestMessage market = Order(10031, "t6-market");
+                // The order is for the account as the program holds it: the account message routed into the
+                // connection's data cache.
+                Assert.True(WaitFor(() => session.Received.OfType<App.Alerts.TradingRequestMessage>().Any()));
+                TradingDataManager manager = TradeApplication.Instance.TradeManager;
+                manager.AddVendor("connect006");
+                manager.RouteMessage("connect006", session.Received.OfType<App.Alerts.TradingRequestMessage>().First());
+                market.Account = manager.GetDataCache("connect006").AccountCache.FindUserByLogin("demo").Accounts.Single();
                 OrderResult filled = session.Connection.VendorConnectionObject.PlaceOrder(market);
                 Assert.True(filled.Success, filled.Message);
                 Assert.True(WaitFor(() => session.Received.OfType<PositionMessage>().Any()
@@ -116,6 +123,19 @@ namespace Tests.Connect006
                 Assert.True(resting.Success, resting.Message);
                 Assert.NotEqual(filled.Message, resting.Message);
                 Assert.True(WaitFor(() => session.Received.OfType<OpenOrderMessage>().Any(o => o.OrderNumber == resting.Message)));
+
+                // Modified (47) to another price, still far from the market: the order comes back at that price.
+                App.Messages.ModifyOrderMessage modify = new App.Messages.ModifyOrderMessage();
+                modify.Comment = resting.Message;
+                modify.Instrument = EurUsd();
+                modify.DisplayQuantity = 10000;
+                modify.Priority = 10030;
+                modify.Price = 1;
+                modify.StopPrice = 1.01;
+                modify.TimeInForce = 10008;
+                OrderResult modified = session.Connection.VendorConnectionObject.ReplaceOrder(modify);
+                Assert.True(modified.Success, modified.Message);
+                Assert.True(WaitFor(() => session.Received.OfType<OpenOrderMessage>().Any(o => o.OrderNumber == resting.Message && o.Price == 1.01)));
 
                 App.Messages.GroupedOrderMessage cancel = new App.Messages.GroupedOrderMessage();
                 cancel.Comment = resting.Message;

@@ -35,7 +35,9 @@ namespace Tests.Startup019
             Directory.CreateDirectory(output);
             try
             {
-                string script = Path.Combine(ProgramRun.Root, "022_Volume", "src", "OBV.cs");
+                // The program saves a script before it compiles it: it gets a copy, not the repository's file.
+                string script = Path.Combine(output, "OBV.cs");
+                File.Copy(Path.Combine(ProgramRun.Root, "022_Volume", "src", "OBV.cs"), script);
                 using (ProgramRun run = ProgramRun.Start("/compile", "/out:" + output, script))
                 {
                     Assert.True(run.WaitForExit(300), "RREB.exe /compile did not end");

@@ -78,12 +78,10 @@ namespace ClientApi
                 string request = Uri.UnescapeDataString(context.Request.Url.AbsolutePath);
                 if (context.Request.HasEntityBody)
                 {
-                    using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
-                    {
-                        string body = reader.ReadToEnd();
-                        if (!string.IsNullOrWhiteSpace(body))
-                            request = body.Trim();
-                    }
+                    // The request stream stays open: closing the response reads what is left of it.
+                    string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
+                    if (!string.IsNullOrWhiteSpace(body))
+                        request = body.Trim();
                 }
                 var response = RequestDispatcher.Instance.ProcessRequest(request);
                 byte[] bytes = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(response));

@@ -14,8 +14,9 @@ namespace OrderEntry2
 	public partial class ConfirmationDialog<T>
 	{
 		private BorderedPanel parameterPanel;
-		private List<AdvancedLabel> nameLabels;
-		private List<AdvancedLabel> valueLabels;
+		// Field initializers: the base message box's constructor calls ThemeChanged, which walks both lists.
+		private List<AdvancedLabel> nameLabels = new List<AdvancedLabel>();
+		private List<AdvancedLabel> valueLabels = new List<AdvancedLabel>();
 		private string commissionInfo;
 		private Func<SortedDictionary<OrderConfirmationParameter, string>> orderParameters;
 

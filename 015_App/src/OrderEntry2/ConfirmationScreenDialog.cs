@@ -62,8 +62,6 @@ namespace OrderEntry2
         public ConfirmationDialog(ConfirmationParams<T> confirmationParams, string message, string caption, MessageBoxButtons buttons)
             : base(message, caption, buttons)
         {
-            nameLabels = new List<AdvancedLabel>();
-            valueLabels = new List<AdvancedLabel>();
             isDrawCaptionSeparator = true;
             bottomPanel.Height = 62;
             Size minimumSize = MinimumSize;

@@ -12,7 +12,8 @@ namespace Positions
 {
 	/// <summary>
 	/// The positions panel's controls and state, which its pieces share. The controls that no piece
-	/// creates are created here, as the designer did.
+	/// creates are created here, as the designer did; the menu items of that kind have no
+	/// localization key (an empty Tag), as no piece puts them in a menu.
 	/// </summary>
 	public partial class PositionsPanel
 	{
@@ -47,8 +48,8 @@ namespace Positions
 		private List<ActionInfo> actionList;
 		private ChartActionToolStrip actionToolStrip;
 		private ToolStripDropDownButton actionsDropDown;
-		private ToolStripMenuItem adminMenuItem = new ToolStripMenuItem();
-		private ToolStripMenuItem allocateSharesMenuItem = new ToolStripMenuItem();
+		private ToolStripMenuItem adminMenuItem = new ToolStripMenuItem { Tag = string.Empty };
+		private ToolStripMenuItem allocateSharesMenuItem = new ToolStripMenuItem { Tag = string.Empty };
 		private ToolStripMenuItem breakevenButtonMI = new ToolStripMenuItem();
 		private ToolStripMenuItem breakevenMenuItem;
 		private AdvancedButton breakevenSelectedToolStripButton = new AdvancedButton();
@@ -80,7 +81,7 @@ namespace Positions
 		private AdvancedButton closeAllToolStripButton = new AdvancedButton();
 		private AdvancedButton closeByButton = new AdvancedButton();
 		private ToolStripDropDownButton closeByDropDown;
-		private ToolStripMenuItem closeByMenuItem = new ToolStripMenuItem();
+		private ToolStripMenuItem closeByMenuItem = new ToolStripMenuItem { Tag = string.Empty };
 		private ToolStripMenuItem closeByOrderEntryMenuItem;
 		private ToolStripMenuItem closeCLXAllButtonMI = new ToolStripMenuItem();
 		private ToolStripMenuItem closeCLXForInstrumentButtonMI = new ToolStripMenuItem();
@@ -93,7 +94,7 @@ namespace Positions
 		private ToolStripMenuItem closeLimitMenuItem = new ToolStripMenuItem();
 		private AdvancedButton closeLongButton = new AdvancedButton();
 		private ToolStripMenuItem closeLongButtonMI = new ToolStripMenuItem();
-		private ToolStripMenuItem closeLongMenuItem = new ToolStripMenuItem();
+		private ToolStripMenuItem closeLongMenuItem = new ToolStripMenuItem { Tag = string.Empty };
 		private ToolStripMenuItem closeLongStripMenuItem = new ToolStripMenuItem();
 		private AdvancedButton closeLongToolStripButton = new AdvancedButton();
 		private ToolStripMenuItem closeLossMenuItem = new ToolStripMenuItem();
@@ -104,7 +105,7 @@ namespace Positions
 		private ToolStripSeparator closeMenuSeparator = new ToolStripSeparator();
 		private AdvancedButton closeNegativeButton = new AdvancedButton();
 		private ToolStripMenuItem closeNegativeButtonMI = new ToolStripMenuItem();
-		private ToolStripMenuItem closeNegativeMenuItem = new ToolStripMenuItem();
+		private ToolStripMenuItem closeNegativeMenuItem = new ToolStripMenuItem { Tag = string.Empty };
 		private ToolStripMenuItem closeNegativeStripMenuItem = new ToolStripMenuItem();
 		private AdvancedButton closeNegativeToolStripButton = new AdvancedButton();
 		private PlacedFrom closePlacedFrom;
@@ -120,7 +121,7 @@ namespace Positions
 		private AdvancedButton closeSelectedToolStripButton = new AdvancedButton();
 		private AdvancedButton closeShortButton = new AdvancedButton();
 		private ToolStripMenuItem closeShortButtonMI = new ToolStripMenuItem();
-		private ToolStripMenuItem closeShortMenuItem = new ToolStripMenuItem();
+		private ToolStripMenuItem closeShortMenuItem = new ToolStripMenuItem { Tag = string.Empty };
 		private ToolStripMenuItem closeShortStripMenuItem = new ToolStripMenuItem();
 		private AdvancedButton closeShortToolStripButton = new AdvancedButton();
 		private ToolStripMenuItem clxAllStripMenuItem = new ToolStripMenuItem();
@@ -129,7 +130,7 @@ namespace Positions
 		private AdvancedButton clxForInstrumentToolStripButton = new AdvancedButton();
 		private TradingInstrument currentInstrument;
 		private ToolStripMenuItem displayTradesMenuItem;
-		private ToolStripMenuItem doubleMenuItem = new ToolStripMenuItem();
+		private ToolStripMenuItem doubleMenuItem = new ToolStripMenuItem { Tag = string.Empty };
 		private ToolStripMenuItem exerciseMenuItem = new ToolStripMenuItem();
 		private ToolStripMenuItem exerciseOptionMenuItem;
 		private AdvancedButton exportButton = new AdvancedButton();
@@ -186,18 +187,18 @@ namespace Positions
 		private ToolStripMenuItem modifyGroupMenuItem;
 		private ToolStripMenuItem modifyMenuItem;
 		private ToolStripMenuItem modifyProductTypeMenuItem;
-		private ToolStripMenuItem mutualCloseMenuItem = new ToolStripMenuItem();
+		private ToolStripMenuItem mutualCloseMenuItem = new ToolStripMenuItem { Tag = string.Empty };
 		private ToolStripMenuItem mutualMenuItem;
 		private AdvancedButton openPositionsDialogButton = new AdvancedButton();
 		private ButtonPanel orderButtonPanel;
 		private Panel panelClosed;
 		private AdvancedButton partialCloseButton = new AdvancedButton();
-		private ToolStripMenuItem partialCloseMenuItem = new ToolStripMenuItem();
+		private ToolStripMenuItem partialCloseMenuItem = new ToolStripMenuItem { Tag = string.Empty };
 		private ConcurrentDictionary<string, IPosition> pendingAdds;
 		private List<Order> pendingOrders;
 		private object pendingOrdersLock;
 		private ConcurrentDictionary<string, IPosition> pendingRemovals;
-		private ToolStripMenuItem placeOrderMenuItem = new ToolStripMenuItem();
+		private ToolStripMenuItem placeOrderMenuItem = new ToolStripMenuItem { Tag = string.Empty };
 		private PlacedFrom placedFrom;
 		private ToolStripMenuItem positionsAdminMenuItem = new ToolStripMenuItem();
 		private ToolStripMenuItem productTypeQtyMenuItem = new ToolStripMenuItem();
@@ -244,14 +245,14 @@ namespace Positions
 		private bool showZeroPositions;
 		private ToolStripMenuItem showZeroPositionsMenuItem = new ToolStripMenuItem();
 		private AdvancedButton sltpButton = new AdvancedButton();
-		private ToolStripMenuItem sltpMenuItem = new ToolStripMenuItem();
+		private ToolStripMenuItem sltpMenuItem = new ToolStripMenuItem { Tag = string.Empty };
 		private TableLayoutPanel tableLayoutPanel = new TableLayoutPanel();
 		// The panel's context menu is the base's popup menu; the pieces name it toolBar.
 		private ChartActionToolStrip toolBar { get { return popupMenu; } }
 		private ToolStrip toolbarButtonsMenu = new ToolStrip();
 		private ToolStripDropDownButton toolsDropDown;
 		private AdvancedLabel totalLabel;
-		private ToolStripMenuItem transferMenuItem = new ToolStripMenuItem();
+		private ToolStripMenuItem transferMenuItem = new ToolStripMenuItem { Tag = string.Empty };
 		private ButtonScrollPanel vertScrollbar = new ButtonScrollPanel();
 		private ToolStripMenuItem viewMenuItem;
 		private bool IsInitialLoad;

@@ -236,6 +236,7 @@ namespace QuickTableControls
             BackColor = colors.TableRowBackColor;
             ForeColor = colors.TableForeColor;
             textBrush = new SolidBrush(colors.TableForeColor);
+            tableBackBrush = new SolidBrush(colors.TableBackcolor);
             HeaderBackColor = colors.TableHeaderBackColor;
             HeaderForeColor = colors.TableHeaderForeColor;
             HeaderTextColor = colors.TableHeaderForeColor;

@@ -65,7 +65,8 @@ namespace QuickTableControls
         private List<QuickTableColumn> customColumns { get { return formulaColumns; } }
         private ChartActionToolStrip columnMenu;
         private Rectangle horizontalTrack;
-        private List<QuickTableColumn> displayColumns { get { return formulaColumns; } }
+        // The columns in display order (the table paints its headers and cells through them).
+        private List<QuickTableColumn> displayColumns { get { return displayOrderColumns; } }
         private List<int> internalColumnIds = new List<int>();
         private int activeColumnIndex = -1;
         private int totalColumnWidth;
@@ -201,7 +202,8 @@ namespace QuickTableControls
         private Color hoverTextColor;
         private SolidBrush hoverTextBrush;
         private int horizontalScale;
-        private SolidBrush headerTextBrush;
+        // The header text is drawn with the brush HeaderForeColor makes.
+        private SolidBrush headerTextBrush { get { return headerForeDrawColor; } }
         private StringFormat headerFormat;
         private bool hasHorizontalScroll;
         private Action<QuickTable> handleAfterPainting;

@@ -355,6 +355,10 @@ namespace Screens {
 				try {
 					Resources.SettingsXml.Clear();
 
+					// The saved connections go first, as the main window of the older rendering
+					// saves them (NetTrader/MainForm.2.cs SaveSessionState): without them the next
+					// start has no connection to log in with.
+					Resources.SettingsXml.Add(TradeHistory.TradeApplication.Instance.Connections.ConnectionsNode);
 					Resources.SettingsXml.Add(WorkspaceState);
 					Resources.SettingsXml.Add(tabbedMdi.LayoutNode);
 					var ofd = Core2.AppContext.AppSession().AccountData.SaveToXml();

@@ -83,13 +83,19 @@ namespace Screens
                 return (account != null && account.LockedBySomebody) || (instrument != null && !string.IsNullOrEmpty(instrument.locked));
             }
 
-            /// <summary>The user is told when a cancel's answer says the position was closed meanwhile.</summary>
-            public static bool __n3181bcc94ab4962869d7ceb8 => true;
+            /// <summary>
+            /// The "confirm closing positions" setting (Utils.confirmClosePosition): with it on, a cancel's answer
+            /// saying the position was closed meanwhile is shown (as the table alerts' close action reads it).
+            /// </summary>
+            public static bool __n3181bcc94ab4962869d7ceb8 => Utils.confirmClosePosition;
 
-            /// <summary>The answer's text as a message box (as the positions panel shows an order's result).</summary>
+            /// <summary>
+            /// Any other answer of the server to the cancel is kept in the event log as a server message (as the
+            /// table alerts' close action hands its reply on).
+            /// </summary>
             public static void __nd0e018ec58899ee2e8c73d2a(string message)
             {
-                Utils.ShowMessageBox(message);
+                Utils.Log("Server", message, OrderTypes.QuoteField2.Information, default(Trading.Orders.QuoteField), false);
             }
 
             /// <summary>A price distance in ticks (= TicksFromAbsoluteOffset).</summary>

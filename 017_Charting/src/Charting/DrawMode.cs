@@ -7,18 +7,20 @@ namespace Charting
     public enum DrawMode
     {
         Normal = 0,
-        None = 1,
+        // The values of the pass switch (RenderKey) under its readers' names: before the bars
+        // (Normal) and after them (AnchorToBar).
+        None = Normal,
         Invisible = 2,
         Movement = 3,
-        BelowChart = 4,
-        AboveChart = 5,
-        Background = 6,
-        Foreground = 7,
+        BelowChart = Normal,
+        AboveChart = AnchorToBar,
+        Background = Normal,
+        Foreground = AnchorToBar,
         Single = 8,
         Selected = 9,
         InSelected = 10,
         QUOTES = 11,
-        Volume_Profile_Indicator = 12,
+        Volume_Profile_Indicator = AnchorToBar,
         AnchorToBar = 13,
     }
 }

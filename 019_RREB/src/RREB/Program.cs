@@ -67,6 +67,10 @@ namespace RREB
                 // The TradePanelApp instance must exist before argument parsing, because ParseArgs
                 // writes its static StartupFilePath.
                 new TradeHistory.TradeApplication();
+                // The start is the host of the application: beside it, it makes the application's
+                // trade panel (TradeApplication.TradePanel), which the data cache tells its own
+                // positions and quotes apart from.
+                new Starter().StartTradePanelInstance(TradeHistory.TradeApplication.Instance);
                 CommandLineOptions options = new CommandLineOptions();
                 options.ParseArgs(args);
 

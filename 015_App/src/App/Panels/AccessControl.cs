@@ -150,9 +150,12 @@ namespace App.Panels
                     object probe = FormatterServices.GetUninitializedObject(type);
                     GC.SuppressFinalize(probe);
                     string typeId = probe.ToString();
-                    if (IsTypeId(typeId) && !types.ContainsKey(typeId))
+                    // A subclass inherits its base's type id (e.g. a chart embedded in another screen): the
+                    // id stays with the base class, the panel itself.
+                    Type stored;
+                    if (IsTypeId(typeId) && (!types.TryGetValue(typeId, out stored) || stored.IsSubclassOf(type)))
                     {
-                        types.Add(typeId, type);
+                        types[typeId] = type;
                     }
                 }
                 catch (Exception)

@@ -94,6 +94,17 @@ namespace App.Panels
 			}
 		}
 
+		/// <summary>
+		/// The panel's parts: the sources selector with the search box, the news table and its menu.
+		/// </summary>
+		public RssPanel()
+		{
+			this.InitializeComponent();
+			this.InitializeSelector();
+			this.InitializeTable();
+			this.InitializeMenu();
+		}
+
 		private void InitializeSelector()
 		{
 			this.sourceSelector = new MultiCheckBoxSelector(null, null, new EventHandler(this.OpenSettings));

@@ -342,6 +342,9 @@ namespace com.TalnoNor.Trading.cache
             if (!string.IsNullOrEmpty(message.OrderId))
                 AccountId = message.OrderId;
             AccountLogin = message.ClientReference;
+            // The stream the account came from (cluster node) is where its orders are sent.
+            if (!string.IsNullOrEmpty(message.ClusterNode))
+                ClusterNode = message.ClusterNode;
             if (message.Currency != null)
                 Currency = message.Currency;
             if (message.AccountKind.HasValue)

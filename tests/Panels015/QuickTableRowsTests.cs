@@ -1,0 +1,96 @@
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
+using AccountSelection;
+using com.TalnoNor.Trading.util;
+using QuickTableControls;
+using Xunit;
+
+namespace Tests.Panels015
+{
+    public class QuickTableRowsTests
+    {
+        /// <summary>A row of a two-column table (symbol, price), as the panels' row items are made.</summary>
+        private class PriceRow : Accounts.TableItemBase, ITableItem2.ITableItem
+        {
+            private static readonly ColumnParams[] columns =
+            {
+                new ColumnParams("symbol", 100),
+                new ColumnParams("price", 70)
+            };
+
+            private readonly string id;
+            private readonly string symbol;
+            private readonly double price;
+
+            public PriceRow(string id, string symbol, double price)
+                : base(null)
+            {
+                this.id = id;
+                this.symbol = symbol;
+                this.price = price;
+            }
+
+            public string ItemId => id;
+
+            public int ColumnCount() => columns.Length;
+
+            public void addItemListener(IItemListener listener)
+            {
+            }
+
+            public void removeItemListener(IItemListener listener)
+            {
+            }
+
+            public object getValue(int column) => column == 0 ? (object)symbol : price;
+
+            public string getColumnLabel(int column, out object value)
+            {
+                value = getValue(column);
+                return value.ToString();
+            }
+
+            public ColumnParams GetColumnParams(int i) => columns[i];
+
+            public override QuickTableComparingType GetDataType(int columnIndex)
+            {
+                return columnIndex == 0 ? QuickTableComparingType.String : QuickTableComparingType.Double;
+            }
+        }
+
+        /// <summary>
+        /// Rows added to a table (GetOrCreateRow, as the panels add their items) take their cells' values and
+        /// texts from the item, and the table's sort (SortRowsAsync, as its refresh runs it) puts them in the
+        /// order of the sort column: descending by price.
+        /// </summary>
+        [Fact]
+        public void RowsShowTheirItemsValuesInSortOrder()
+        {
+            using (Form form = new Form { Size = new Size(400, 300) })
+            {
+                QuickTable table = new QuickTable { Dock = DockStyle.Fill };
+                form.Controls.Add(table);
+                table.BindTable(new PriceRow("0", "", 0), null);
+                table.SortColumnIndex = 1;
+                table.SortAscending = false;
+                form.Show();
+
+                table.GetOrCreateRow(new PriceRow("1", "EURUSD", 1.1));
+                table.GetOrCreateRow(new PriceRow("2", "GOLD", 2400.5));
+                table.GetOrCreateRow(new PriceRow("3", "OIL", 78.2));
+                table.SortRowsAsync(null);
+                Application.DoEvents();
+
+                List<string> symbols = new List<string>();
+                foreach (TableRow row in table.rows)
+                {
+                    symbols.Add(row.Cells[0, true].Text);
+                }
+                Assert.Equal(new[] { "GOLD", "OIL", "EURUSD" }, symbols);
+                Assert.Equal(2400.5, table.rows[0].Cells[1, true].Value);
+                form.Close();
+            }
+        }
+    }
+}
