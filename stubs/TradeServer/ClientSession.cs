@@ -225,6 +225,15 @@ namespace TradeServer
 
             if (trades)
             {
+                // The account's currency as an asset (414), which its balance group (asset id 1) names.
+                FieldSet asset = TradingAccount.Message(414, -1);
+                asset.SetLong(f.Id, 1);
+                asset.SetByte(f.Type, 0);
+                asset.SetString(f.Name, "USD");
+                asset.SetString(f.Description, "US Dollar");
+                asset.SetDouble(f.MinChange, 0.01);
+                Send(asset);
+
                 foreach (FieldSet m in account.Snapshot())
                     Send(m);
                 SendUserAccounts();

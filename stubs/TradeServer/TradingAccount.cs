@@ -263,6 +263,7 @@ namespace TradeServer
             m.SetDouble(f.Amount, order.Amount);
             m.SetDouble(f.Price, price);
             m.SetDouble(f.Commision, 0);
+            m.SetDouble(f.CrossPrice, order.Instrument.Exp2 == "USD" ? 1 : 1 / price);
             m.SetDouble(f.Pnl, Math.Round(pnl, 2));
             m.SetDateTime(f.Date, time);
             m.SetBool(f.IsBuy, order.Side == Buy);

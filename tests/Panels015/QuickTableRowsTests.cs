@@ -60,6 +60,91 @@ namespace Tests.Panels015
         }
 
         /// <summary>
+        /// A row of a name list grouped and ordered by two columns the table does not show (group, sort
+        /// index), as the account details table lists its rows.
+        /// </summary>
+        private class OrderedRow : Accounts.TableItemBase, ITableItem2.ITableItem
+        {
+            private static readonly ColumnParams[] columns =
+            {
+                new ColumnParams("name", 100),
+                new ColumnParams("group", 80) { Hidden = true },
+                new ColumnParams("sortIndex", 80) { Hidden = true }
+            };
+
+            private readonly string name;
+            private readonly string group;
+            private readonly int sortIndex;
+
+            public OrderedRow(string name, string group, int sortIndex)
+                : base(null)
+            {
+                this.name = name;
+                this.group = group;
+                this.sortIndex = sortIndex;
+            }
+
+            public string ItemId => name;
+
+            public int ColumnCount() => columns.Length;
+
+            public void addItemListener(IItemListener listener)
+            {
+            }
+
+            public void removeItemListener(IItemListener listener)
+            {
+            }
+
+            public object getValue(int column) => column == 0 ? name : column == 1 ? (object)group : sortIndex;
+
+            public string getColumnLabel(int column, out object value)
+            {
+                value = getValue(column);
+                return value.ToString();
+            }
+
+            public ColumnParams GetColumnParams(int i) => columns[i];
+
+            public override QuickTableComparingType GetDataType(int columnIndex)
+            {
+                return columnIndex == 2 ? QuickTableComparingType.Int : QuickTableComparingType.String;
+            }
+        }
+
+        /// <summary>
+        /// A grouped table sorted by a column it does not show still reads that column's values from the
+        /// items: rows added to a group (GetOrCreateRow) land in the order of their sort index.
+        /// </summary>
+        [Fact]
+        public void GroupedRowsTakeTheOrderOfAHiddenSortColumn()
+        {
+            using (Form form = new Form { Size = new Size(400, 300) })
+            {
+                QuickTable table = new QuickTable { Dock = DockStyle.Fill };
+                form.Controls.Add(table);
+                table.BindTable(new OrderedRow("", "", 0), null);
+                table.SortColumnIndex = 2;
+                table.SortAscending = true;
+                table.SortColumnIndex2 = 1;
+                form.Show();
+
+                table.GetOrCreateRow(new OrderedRow("Margin", "Account", 2));
+                table.GetOrCreateRow(new OrderedRow("Balance", "Account", 0));
+                table.GetOrCreateRow(new OrderedRow("Equity", "Account", 1));
+
+                List<string> names = new List<string>();
+                foreach (TableRow row in table.rows)
+                {
+                    if (!(row is QuickTableControls.GroupRow))
+                        names.Add(row.Cells[0, true].Text);
+                }
+                Assert.Equal(new[] { "Balance", "Equity", "Margin" }, names);
+                form.Close();
+            }
+        }
+
+        /// <summary>
         /// Rows added to a table (GetOrCreateRow, as the panels add their items) take their cells' values and
         /// texts from the item, and the table's sort (SortRowsAsync, as its refresh runs it) puts them in the
         /// order of the sort column: descending by price.

@@ -1235,7 +1235,12 @@ namespace Accounts
 			QuickTableComparingType.DOUBLE, //AskSource
 			QuickTableComparingType.DOUBLE, //LPPHighLow
 			QuickTableComparingType.DOUBLE, //CurrentFundingRate
-			QuickTableComparingType.DATE //NextFundingSettlement
+			QuickTableComparingType.DATE, //NextFundingSettlement
+			QuickTableComparingType.DOUBLE, //CommoditySpecOverrideTotalLimit
+			QuickTableComparingType.DOUBLE, //CommoditySpecOverrideLimit
+			QuickTableComparingType.DOUBLE, //BandSpotOverride
+			QuickTableComparingType.DOUBLE, //OpenPnL
+			QuickTableComparingType.DOUBLE //OSPG
 		};
 
 		#region Declare of columns
@@ -1338,7 +1343,14 @@ namespace Accounts
 			new ColumnParams("panel.watchlist.AskSource", 70, ColumnAlignment.Left, false, false, false, false, false, 0, 30, ColumnAlignment2.Default, true),
 			new ColumnParams("panel.watchlist.LPPHighLow", 70, ColumnAlignment.Left, false, false, false, false, false, 0, 30, ColumnAlignment2.Default, true),
 			new ColumnParams("panel.watchlist.CurrentFundingRate", 70, ColumnAlignment.Right, false, false, false, false, false, 0, 30, ColumnAlignment2.Default, true),
-			new ColumnParams("panel.watchlist.NextFundingSettlement", 70, ColumnAlignment.Center, false, false, false, false, false, 0, 30, ColumnAlignment2.Default, true)
+			new ColumnParams("panel.watchlist.NextFundingSettlement", 70, ColumnAlignment.Center, false, false, false, false, false, 0, 30, ColumnAlignment2.Default, true),
+			// The watchlist panel places these five (ColumnKind 93-97); no row value feeds them yet, so
+			// getValue gives them its default 0.0 and they start hidden.
+			new ColumnParams("panel.watchlist.CommoditySpecOverrideTotalLimit", 70, ColumnAlignment.Right, false, false, false, false, false, 0, 30, ColumnAlignment2.Default, true),
+			new ColumnParams("panel.watchlist.CommoditySpecOverrideLimit", 70, ColumnAlignment.Right, false, false, false, false, false, 0, 30, ColumnAlignment2.Default, true),
+			new ColumnParams("panel.watchlist.BandSpotOverride", 70, ColumnAlignment.Right, false, false, false, false, false, 0, 30, ColumnAlignment2.Default, true),
+			new ColumnParams("panel.watchlist.OpenPnL", 70, ColumnAlignment.Right, false, false, false, false, false, 0, 30, ColumnAlignment2.Default, true),
+			new ColumnParams("panel.watchlist.OSPG", 70, ColumnAlignment.Right, false, false, false, false, false, 0, 30, ColumnAlignment2.Default, true)
 		};
 		#endregion
 

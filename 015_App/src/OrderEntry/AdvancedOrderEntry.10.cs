@@ -19,7 +19,7 @@ namespace OrderEntry
             this.lotsInput = new OrderEntry2.QuantityControl();
             this.orderTypeLabel = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
             this.powerOfAttorneyLabel = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
-            this.orderTypeComboBox = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedComboBox();
+            this.orderTypeComboBox = this.orderTypeCombo;
             this.tifLabel = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
             this.labelProductType = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
             this.amountLabel = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();

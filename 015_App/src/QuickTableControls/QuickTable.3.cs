@@ -60,13 +60,13 @@ namespace QuickTableControls
 				// row from being added.
 				try
 				{
-					// For each column value
-					for (int i = 0; i < displayColumns.Count; i++)
+					// For each formula column (they carry the value accessor)
+					for (int i = 0; i < customColumns.Count; i++)
 					{
 						// Get the value
-						object obj = displayColumns[i].ValueAccessor.GetValue((ITableItem)row.Item);
-						row.Cells[displayColumns[i].Index, true].Value = obj;
-						row.Cells[displayColumns[i].Index, true].Text = displayColumns[i].ValueAccessor.FormatValue(obj, (ITableItem)row.Item);
+						object obj = customColumns[i].ValueAccessor.GetValue((ITableItem)row.Item);
+						row.Cells[customColumns[i].Index, true].Value = obj;
+						row.Cells[customColumns[i].Index, true].Text = customColumns[i].ValueAccessor.FormatValue(obj, (ITableItem)row.Item);
 					}
 				}
 				catch
@@ -74,7 +74,7 @@ namespace QuickTableControls
 				}
 				try
 				{
-					InitializeRowCells(row, displayColumns);
+					InitializeRowCells(row, customColumns);
 				}
 				catch
 				{

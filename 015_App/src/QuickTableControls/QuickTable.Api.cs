@@ -25,7 +25,6 @@ namespace QuickTableControls
         private bool sortAscendingOrder = true;
         private bool groupAscending = true;
         private bool refilterPending;
-        private readonly List<int> alwaysUpdatedColumns = new List<int>();
 
         private Action<QuickTable> firstPaintCallback;
         private AmountTextHandler countLabelChanged;
@@ -116,10 +115,11 @@ namespace QuickTableControls
             get { return pendingDisposables; }
         }
 
-        /// <summary>Columns refreshed on every update, also when hidden.</summary>
+        /// <summary>Columns refreshed on every update, also when hidden: the watched set CollectUpdateColumns
+        /// makes (selected, alert, sort and grouping columns, columns of active conditions).</summary>
         public List<int> AlwaysUpdatedColumns
         {
-            get { return alwaysUpdatedColumns; }
+            get { return internalColumnIds; }
         }
 
         /// <summary>Checks the table's alerts and filters against a row.</summary>

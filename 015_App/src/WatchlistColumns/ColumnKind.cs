@@ -101,8 +101,7 @@ namespace WatchlistColumns
         field_current_funding_rate = 91,
         field_next_funding_settlement = 92,
         // Columns the watchlist panel places and watches (its commodity-spec override limits, the
-        // spot band override, the open P/L and OSPG), after the last; the watchlist row item defines
-        // columns 0-92 only, so its table needs columns of its own for these indices.
+        // spot band override, the open P/L and OSPG): the row item's last five columns.
         COMMODITY_SPEC_OVERRIDE_TOTAL_LIMIT = 93,
         COMMODITY_SPEC_OVERRIDE_LIMIT = 94,
         BAND_SPOT_OVERRIDE = 95,

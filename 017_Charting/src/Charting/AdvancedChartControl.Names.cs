@@ -385,7 +385,8 @@ namespace Charting
 
         /// <summary>A handler called whenever the chart's windows are laid out again (the windows container's WindowsResized).</summary>
         public void AddLayoutChangedHandler(System.Action handler) { this.WindowsContainer.WindowsResized += AsUpdateCallback(handler); }
-        public void RemoveLayoutChangedHandler(System.Action handler) { this.WindowsContainer.WindowsResized -= AsUpdateCallback(handler); }
+        /// <summary>After the chart is disposed (its windows container dropped) there is nothing to remove the handler from.</summary>
+        public void RemoveLayoutChangedHandler(System.Action handler) { if (this.WindowsContainer != null) this.WindowsContainer.WindowsResized -= AsUpdateCallback(handler); }
 
         /// <summary>The same method as an UpdateCallback, equal for equal handlers, so removing one finds what was added.</summary>
         private static ChartStyles.UpdateCallback AsUpdateCallback(System.Action handler)

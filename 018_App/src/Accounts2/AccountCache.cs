@@ -86,7 +86,10 @@ namespace Accounts2
 
         public IAccountStore AccountFilter => omnibusCache;
 
-        public Account FindAccount(string id) => FindAccountById(id);
+        /// <summary>
+        /// By id or by the account's name (login), as the order tickets and entries look accounts up.
+        /// </summary>
+        public Account FindAccount(string id) => FindAccountByFullName(id);
 
         public Account GetAccountById(string id) => FindAccountById(id);
 

@@ -64,6 +64,9 @@ namespace App.Panels
             {
                 return null;
             }
+            // As the panel factory shows a new panel: its mode set and its data filled before it is placed.
+            panel.SetPanelMode(null);
+            panel.populate();
             WorkspaceManager.Instance.ActiveWorkspace.AddPanel(panel, true);
             return panel;
         }

@@ -649,15 +649,16 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                 var tlist = new List<XmlNode>();
                 for (int j = 0; j < legacyItems.Count; j++)
                 {
-                    var property = (PropertyItem)propertiesPanel[j];
-                    if ((property.GetCategory() == "property.hidden") &&
+                    // The list may hold plain DynProperty items too (the chart panel's alert settings).
+                    var property = (global::Charting.DynProperty)propertiesPanel[j];
+                    if ((property.Group == "property.hidden") &&
                         !includeHidden)
                     {
                         continue;
                     }
 
                     // For templates, the default column names are skipped.
-                    if (skipDefaults && DefaultColumnNames.Contains(property.GetName()))
+                    if (skipDefaults && DefaultColumnNames.Contains(property.Name))
                     {
                         continue;
                     }
@@ -674,7 +675,7 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                         {
                             tlist.Add(
                                 SettingsXml.XmlDocumentProvider.ImportNode(
-                                    property.ToXml(),
+                                    property.ToXmlNode(),
                                     true));
                         }
                     }
@@ -687,7 +688,7 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                         {
                             tlist.Add(
                                 SettingsXml.XmlDocumentProvider.ImportNode(
-                                    property.ToXml(),
+                                    property.ToXmlNode(),
                                     true));
                         }
                     }
@@ -789,7 +790,7 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
         /// </summary>
         public virtual ArrayList Properties
         {
-            get { return legacyItems; }
+            get { ListCommonProperties(); return legacyItems; }
             set { legacyItems = value; }
         }
 

@@ -99,6 +99,9 @@ namespace App.Panels
 		/// </summary>
 		public RssPanel()
 		{
+			// No source is selected yet: the first selection change compares against empty lists.
+			this.previousSources = new List<string>();
+			this.previousSelected = new List<string>();
 			this.InitializeComponent();
 			this.InitializeSelector();
 			this.InitializeTable();

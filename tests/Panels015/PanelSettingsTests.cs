@@ -1,0 +1,50 @@
+using System.Collections.Generic;
+using System.Xml;
+using App.Runtime;
+using Charting;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+using TradeHistory;
+using Xunit;
+
+namespace Tests.Panels015
+{
+    public class PanelSettingsTests
+    {
+        private static App.Panels.RssPanel OpenPanel()
+        {
+            ThemeManager.Colors = new BitmapLoader(Localization2.GetBitmap);
+            ThemeManager.CursorSource = new CursorLoader(App.Rendering.CursorResources.LoadCursorResource);
+            ThemeManager.Buttons = new IconLoader(Localization2.GetIcon);
+            ThemeManager.Lookup = new StringLoader(Localization2.Translate);
+            AdvancedForm.myDesignMode = false;
+            TradeApplication app = TradeApplication.Instance ?? new TradeApplication();
+            if (app.Session == null)
+            {
+                app.Initialize();
+            }
+            return new App.Panels.RssPanel();
+        }
+
+        /// <summary>
+        /// A panel's saved settings (GetXmlSettings, as the workspace saves a panel) carry its toolbar
+        /// switch, also when its property list holds plain DynProperty items (as the chart panel's alert
+        /// settings are), and a new panel given them (SetXmlSettings) takes the switch back.
+        /// </summary>
+        [Fact]
+        public void SavedSettingsBringTheToolbarSwitchBack()
+        {
+            using (App.Panels.RssPanel panel = OpenPanel())
+            using (App.Panels.RssPanel restored = OpenPanel())
+            {
+                panel.ShowToolBar = false;
+                panel.Properties.Add(new DynProperty("screen.Alerts.Notification", true, 4, "property.general"));
+
+                XmlElement settings = panel.GetXmlSettings(true, true, false);
+                restored.ShowToolBar = true;
+                restored.SetXmlSettings(settings);
+
+                Assert.False(restored.ShowToolBar);
+            }
+        }
+    }
+}
