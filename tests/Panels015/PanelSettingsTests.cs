@@ -10,7 +10,16 @@ namespace Tests.Panels015
 {
     public class PanelSettingsTests
     {
-        private static App.Panels.RssPanel OpenPanel()
+        /// <summary>A panel with the base's own properties only.</summary>
+        private class PlainPanel : App.Panels.ApplicationPanelBase
+        {
+            public PlainPanel()
+                : base(Trading.Core.AppContext.TerminalContext(), false)
+            {
+            }
+        }
+
+        private static PlainPanel OpenPanel()
         {
             ThemeManager.Colors = new BitmapLoader(Localization2.GetBitmap);
             ThemeManager.CursorSource = new CursorLoader(App.Rendering.CursorResources.LoadCursorResource);
@@ -22,7 +31,7 @@ namespace Tests.Panels015
             {
                 app.Initialize();
             }
-            return new App.Panels.RssPanel();
+            return new PlainPanel();
         }
 
         /// <summary>
@@ -33,8 +42,8 @@ namespace Tests.Panels015
         [Fact]
         public void SavedSettingsBringTheToolbarSwitchBack()
         {
-            using (App.Panels.RssPanel panel = OpenPanel())
-            using (App.Panels.RssPanel restored = OpenPanel())
+            using (PlainPanel panel = OpenPanel())
+            using (PlainPanel restored = OpenPanel())
             {
                 panel.ShowToolBar = false;
                 panel.Properties.Add(new DynProperty("screen.Alerts.Notification", true, 4, "property.general"));

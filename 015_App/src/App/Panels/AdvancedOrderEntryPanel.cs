@@ -310,9 +310,9 @@ namespace App.Panels
         /// </summary>
         public override void populate()
         {
-            // Populate only runs when the panel state is 1 and the session's account data check
+            // Populate only runs when the panel state is Ready and the session's account data check
             // passes. Otherwise both the order entry and the base are skipped.
-            if (zdd != (FormActivation.PanelState)1)
+            if (zdd != FormActivation.PanelState.Ready)
             {
                 return;
             }
