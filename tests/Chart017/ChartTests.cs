@@ -227,10 +227,8 @@ namespace Tests.Chart017
         [Fact]
         public void VwapActionDrawsTheAveragePriceLine()
         {
-            // The chart runs on a WinForms UI thread, whose context delivers the VWAP answer
-            // after the request returns (the test runner's own context would use a pool thread).
-            System.Threading.SynchronizationContext previous = System.Threading.SynchronizationContext.Current;
-            System.Threading.SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            // The VWAP answer comes through the chart's message queue, pumped here as the UI
+            // thread's loop pumps it.
             AdvancedChartControl chart = OpenChart(out Form form);
             try
             {
@@ -256,7 +254,6 @@ namespace Tests.Chart017
             finally
             {
                 form.Close();
-                System.Threading.SynchronizationContext.SetSynchronizationContext(previous);
             }
         }
 

@@ -81,8 +81,9 @@ namespace Tests.Startup019
 
         /// <summary>
         /// "autoconnect" logs in with the saved connection as soon as the login screen shows: the
-        /// stand-in server takes the login, the main window's session starts and its data loads,
-        /// which the program writes to its log. Without the argument nobody presses the login button.
+        /// stand-in server takes the login, the main window's session starts, its data loads and its
+        /// panels (the account bar among them) are filled, which the program writes to its log.
+        /// Without the argument nobody presses the login button.
         /// </summary>
         [Fact]
         public void AutoConnectLogsInAndLoadsMainWindowData()
@@ -90,9 +91,10 @@ namespace Tests.Startup019
             using (Tests.Connect006.StandInServer server = new Tests.Connect006.StandInServer())
             using (ProgramRun run = ProgramRun.StartConnected(server.Address, "autoconnect"))
             {
-                string log = run.WaitForLog("Startup: data loaded", 240);
-                Assert.True(log != null, "no \"Startup: data loaded\" in the program's log; output:\n" + run.Output);
+                string log = run.WaitForLog("Startup: ready", 240);
+                Assert.True(log != null, "no \"Startup: ready\" in the program's log; output:\n" + run.Output);
                 Assert.Contains("Startup: session starting", log);
+                Assert.Contains("Startup: data loaded", log);
             }
         }
 

@@ -8,7 +8,6 @@ namespace FormActivation
     {
         Normal,
         LOADING,
-        Loaded,
         Ready,
         dataArrived,
         Populated,
@@ -33,6 +32,8 @@ namespace FormActivation
         DashBoardMini = Disabled,
         NORMAL = Normal,
         ACTIVATED = Active,
-        ready = Ready
+        ready = Ready,
+        // The state the panels' populate waits for: the one an allowed panel is put in.
+        Loaded = Ready
     }
 }

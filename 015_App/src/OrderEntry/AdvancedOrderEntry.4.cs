@@ -151,10 +151,10 @@ namespace OrderEntry
                 {
                     // Each parameter is cloned so edits on the panel do not change the order
                     // type's own parameter definitions.
-                    PropertyItem pendingProp = sQAUB.CloneAdvancedParam(((PropertyItem)sQAUB.AdvancedParams[p]).GetName(), aProperty);
+                    PropertyItem pendingProp = sQAUB.CloneAdvancedParam(((Charting.DynProperty)sQAUB.AdvancedParams[p]).Name, aProperty);
                     if (layoutSettings.ShowBanner)
                     {
-                        pendingProp.SideData = GetParamDescriptor(((PropertyItem)sQAUB.AdvancedParams[p]).GetName(), sQAUB.GetOrderType());
+                        pendingProp.SideData = GetParamDescriptor(((Charting.DynProperty)sQAUB.AdvancedParams[p]).Name, sQAUB.GetOrderType());
                     }
                     pendingParams.Add(pendingProp);
                 }

@@ -119,7 +119,7 @@ namespace OrderEntry
         /// <summary>Whether the order executes as market-if-touched (the orders menu's "execute at market" sends false).</summary>
         public void SetMarketIfTouched(bool value) { marketIfTouched = value; }
 
-        /// <summary>The order's comment (the modify message's Comment).</summary>
+        /// <summary>The order's comment; the modify message has no field for it (its Comment carries the order's id).</summary>
         public void SetComment(string text) { comment = text; }
 
         public void SetPowerOfAttorney(string id) { PowerOfAttorney = id; }
@@ -169,8 +169,6 @@ namespace OrderEntry
                 var message = new ModifyOrderMessage(this);
                 if (disclosedQuantity.HasValue)
                     message.DisclosedQuantity = disclosedQuantity;
-                if (comment != null)
-                    message.Comment = comment;
                 OrderResult result = connection.ReplaceOrder(message);
                 Callback?.Invoke(result);
                 return Task.FromResult(result?.Message ?? string.Empty);

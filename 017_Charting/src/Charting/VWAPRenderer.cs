@@ -523,6 +523,9 @@ namespace Charting
             /// <summary>The bars the line is calculated on (the chart's series).</summary>
             public Charting3.ChartHost VwapBars => owner.ChartSeries?.CashItem;
 
+            /// <summary>The chart the line is drawn on.</summary>
+            public System.Windows.Forms.Control VwapChart => owner.chart;
+
             /// <summary>The line's calculator and the live point waiting to be stored.</summary>
             private VwapService.VwapCalculator calculator;
             private VwapData.VWAPDataItem pendingItem;

@@ -143,6 +143,8 @@ namespace Charting
         {
             VwapData.VWAPSettings GetVWAPSettings();
             Charting3.ChartHost VwapBars { get; }
+            /// <summary>The chart the line is drawn on: its UI thread takes the answer.</summary>
+            System.Windows.Forms.Control VwapChart { get; }
             void UpdateVWAP(VwapData.VWAPResponceInfo info);
         }
 
@@ -244,7 +246,9 @@ namespace Charting
             /// <summary>
             /// Hands out the line's calculator; the points are calculated and the line answered
             /// with LastRequestedData after the subscription has returned (the line keeps the
-            /// calculator and marks itself loading first), on the caller's UI thread when it has one.
+            /// calculator and marks itself loading first): through the chart's own message queue
+            /// when the line subscribes on the chart's thread, else the caller's UI context, else
+            /// the thread pool.
             /// </summary>
             public VwapCalculator Subscribe(IVwapConsumer consumer)
             {
@@ -256,8 +260,11 @@ namespace Charting
                     calculator = new VwapCalculator(nextId++);
                     calculators[calculator.GetId()] = calculator;
                 }
+                System.Windows.Forms.Control chart = consumer.VwapChart;
                 System.Threading.SynchronizationContext context = System.Threading.SynchronizationContext.Current;
-                if (context != null)
+                if (chart != null && chart.IsHandleCreated && !chart.InvokeRequired)
+                    chart.BeginInvoke(new Action(() => Answer(consumer, calculator)));
+                else if (context != null)
                     context.Post(state => Answer(consumer, calculator), null);
                 else
                     System.Threading.ThreadPool.QueueUserWorkItem(state => Answer(consumer, calculator));

@@ -23,6 +23,38 @@ namespace TalnoNor.Workspaces
             Theme = new WorkspaceDockTheme(Theme);
         }
 
+        private bool sendingStripBack;
+
+        /// <summary>
+        /// The auto-hide strip spans the whole dock panel and shows only its edge tabs through its
+        /// region; it stays behind the dock windows, so where a window system does not cut a child
+        /// window to its region (Mono's X11), it does not cover the docked panels.
+        /// </summary>
+        protected override void OnLayout(LayoutEventArgs levent)
+        {
+            base.OnLayout(levent);
+            if (sendingStripBack)
+            {
+                return;
+            }
+            sendingStripBack = true;
+            try
+            {
+                foreach (Control control in Controls)
+                {
+                    if (control is AutoHideStripBase)
+                    {
+                        control.SendToBack();
+                        break;
+                    }
+                }
+            }
+            finally
+            {
+                sendingStripBack = false;
+            }
+        }
+
         /// <summary>
         /// Writes the layout (the DockPanel element of the workspace file).
         /// </summary>
