@@ -426,6 +426,8 @@ namespace TradeServer
                     answer.AddGroup(tick);
                 }
             }
+            // One answer holds all the bars: it is the last of the request.
+            answer.SetBool(f.ResponceEnd, true);
             Send(answer);
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using App.Runtime;
 using Charting;
@@ -306,6 +307,53 @@ namespace Tests.Chart017
                     ChartTools.ToolManager.Instance.RemoveTool(drawing.Tool);
                 }
                 form.Close();
+            }
+        }
+
+        /// <summary>
+        /// The chart menu's export command (through the chart's action processor) writes the
+        /// chart's bars to a CSV file in the program's export folder: a header and one row per bar
+        /// with its prices.
+        /// </summary>
+        [Fact]
+        public void ExportDataWritesTheChartsBarsToACsvFile()
+        {
+            AdvancedChartControl chart = OpenChart(out Form form);
+            string file = null;
+            try
+            {
+                Trading.Orders.CachedInstrument instrument = EurUsd();
+                chart.ApplyCashItem(new InstrumentBars(Bars(60, 0.5), instrument));
+                chart.DataSource.Instrument = instrument;
+                com.TalnoNor.Trading.util.Utils.ExportSettings = null;
+                Assert.True(chart.ActionManager.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.ExportData, null, true)));
+
+                string folder = com.TalnoNor.Trading.util.Utils.ExportSettings.DirectoryName;
+                file = System.IO.Directory.GetFiles(folder, "*.csv").OrderByDescending(System.IO.File.GetLastWriteTimeUtc).First();
+                string[] lines = System.IO.File.ReadAllLines(file);
+                Assert.Equal(61, lines.Length);
+                Assert.Equal(6, lines[0].Split(',').Length);
+                // date and time, open, close, low, high, volume of the first bar
+                string[] first = lines.Single(line => line.StartsWith("2026-12-01 10:00,")).Split(',');
+                Assert.Equal(new[] { 100.0, 100.5, 99.8, 100.7, 100.0 }, first.Skip(1).Select(v => double.Parse(v, System.Globalization.CultureInfo.InvariantCulture)));
+            }
+            finally
+            {
+                if (file != null)
+                {
+                    System.IO.File.Delete(file);
+                }
+                form.Close();
+            }
+        }
+
+        /// <summary>Bars of an instrument of the cache (as the chart's series of a loaded instrument resolve it).</summary>
+        private sealed class InstrumentBars : ExportedHistorySeries
+        {
+            public InstrumentBars(ExportedHistorySeries bars, Trading.Orders.IInstrument instrument)
+                : base(bars.InstrumentDescription, null, new TimeFrameInfo(1, 1), new List<BaseInterval>(bars.GetIntervals()), 0)
+            {
+                baseInstrument = instrument;
             }
         }
 

@@ -933,6 +933,22 @@ internal class ProtocolFields {
    public int FieldShowPopup = 868; // FIELD_SHOW_POPUP
    public int FieldInstrumentListId = 869; // FIELD_INSTRUMENT_LIST_ID
 
+   // The names the history request (403, TalnoNor/Messages/InstrumentUpdateRequest.cs) and its answers
+   // (404 QuoteHistoryRequest, 408 SecurityDataResponse: MessageForBroker.History.cs) give tags of the
+   // table: the same value type, and the tags the history-bars request (437) sends the same values by.
+   public int Channel = 29; // BarsType: the history type
+   public int Flags = 308; // HISTORY_PERION_TYPE: the period
+   public int ExchangeCode = 151; // EXCHANGE
+   public int PortfolioId = 727; // FIELD_PORTFOLIO_SYSTEM_ID
+   public int ClientId = 98; // ClientType
+   public int Tradability = 386; // TRADE_SESSION_ID
+   public int Level = 200; // SIDE
+   public int TradableId = 655; // TRADABLE_INSTRUMENT_ID
+   public int SecurityId = 25; // InstrumentId
+   public int Payload = 304; // RAW_BYTES
+   public int Active = 364; // QUOTE_HISTORY_DEPTH_LIMIT_REACHED
+   public int Tradable = 526; // RESPONSE END
+
    /// <summary>
    /// Highest tag with a factory after trimming, or Int32.MaxValue if trimming failed.
    /// </summary>

@@ -287,7 +287,7 @@ namespace Builder
 
 		public void callBack(ArrayList properties)
 		{
-			Core2.AppContext.GetInstance().GetSettings().SetTimeZone((string)PropertyItem.GetPropertyValue(properties, "CurrentTimeZone", Context.GetSettings().GetTimeZone()));
+			Core2.AppContext.GetInstance().GetSettings().SetTimeZone((string)PropertyItem.GetPropertyValue(properties, "CurrentTimeZone", Context.GetSettings().GetTimeZoneId()));
 
 			if (settings != null)
 				settings.callBack(properties);

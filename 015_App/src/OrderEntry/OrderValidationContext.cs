@@ -17,7 +17,6 @@ namespace OrderEntry
     {
         private decimal quantity;
         private double? lot;
-        private bool isNewOrder = true;
         private bool canShowLimits;
         private bool canShowSltp;
         private bool canShowMob;
@@ -72,8 +71,9 @@ namespace OrderEntry
         /// <summary>The quantity (or, for the entry's price fields, the value) entered.</summary>
         public new decimal Quantity { get { return quantity; } set { quantity = value; } }
 
-        /// <summary>A new order rather than a modification.</summary>
-        public bool IsNewOrder { get { return isNewOrder; } set { isNewOrder = value; } }
+        /// <summary>A new order rather than a modification: the order types read it as IsActive (a new ticket's
+        /// price fields start at the market, a modified order's keep the order's prices).</summary>
+        public bool IsNewOrder { get { return IsActive; } set { IsActive = value; } }
 
         public double? Lot => lot;
         public OrderEntryPanelKind PanelKind => panelKind;

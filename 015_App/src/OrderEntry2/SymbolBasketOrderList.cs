@@ -37,9 +37,9 @@ namespace OrderEntry2
         {
             get
             {
-                // Takes the selected drop-down item's tag; if no item is selected, or the tag is
-                // not an api, the next line throws a NullReferenceException.
-                App.Panels.api api = DropDownItems.FirstOrDefault((ToolStripItem it) => it.Selected).Tag as App.Panels.api;
+                // The selected list's item is the one SelectCurrentList checks (Selected is only the
+                // highlight under the mouse, none when the list is selected by the program).
+                App.Panels.api api = DropDownItems.FirstOrDefault((ToolStripItem it) => it is ToolStripMenuItem item && item.Checked).Tag as App.Panels.api;
                 return api.awmg;
             }
         }

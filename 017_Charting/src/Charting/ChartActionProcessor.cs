@@ -860,6 +860,25 @@ case ChartProperty.ExternalAction2:
 case ChartProperty.ExternalAction3:
 chart?.Screens?.ProcessAction((int)action.ActionType);
 break;
+case ChartProperty.ExportData:
+if (chart != null && chart.CashItem != null) {
+// The chart's bars in the range of its own history request go to a CSV file in the program's
+// export folder, with the program's export settings (made once, with every column).
+ExportDataSettings settings = Utils.ExportSettings;
+if (settings == null) {
+settings = Utils.ExportSettings = new ExportDataSettings();
+settings.FieldsOrder = settings.FieldsOrder;
+settings.DirectoryName = AppConfig.ExportFolder;
+}
+Directory.CreateDirectory(settings.DirectoryName);
+ExportService.Enabled = true;
+string error = null;
+anyAction = ExportService.ExportCashItem(chart.CashItem, chart.CreateHistoryParams(), settings, null, out int exported, ref error);
+if (!anyAction) {
+Utils.ShowError(error);
+}
+}
+break;
 case ChartProperty.VolumeBars:
 if (chart != null) {
 // The flag is read before the toggle, so trades are requested only when analysis renderers go from

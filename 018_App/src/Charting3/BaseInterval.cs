@@ -56,8 +56,8 @@ namespace Charting3
         /// </summary>
         public double? Settlement;
 
-        // The names the bar series (renko, line break, point and figure, portfolio) read the
-        // same values by.
+        // The names the bar series (renko, line break, point and figure, portfolio) and the
+        // history loader read the same values by.
         public double[] Data { get => Values; set => Values = value; }
         public double[] Prices { get => Values; set => Values = value; }
         public double[] candle { get => Values; set => Values = value; }
@@ -68,6 +68,10 @@ namespace Charting3
         public int TradeCount { get => QuoteCount; set => QuoteCount = value; }
         public double Vol { get => Volume; set => Volume = value; }
         public double RealVolume { get => Volume; set => Volume = value; }
+        public long Timestamp { get => LeftTicks; set => LeftTicks = value; }
+        public long RightTimestamp { get => RightTicks; set => RightTicks = value; }
+        public double[] Buffer { get => Values; set => Values = value; }
+        public double LongBuffer { get => Volume; set => Volume = value; }
 
         public virtual double AskVolume
         {

@@ -20,13 +20,15 @@ namespace App.Messaging
 		/// </summary>
 		private bool? isConfirmed;
 
+		private List<HistoryBar> items;
+
 		private bool isVisible;
 
 		/// <summary>
 		/// The setter keeps the caller's list reference, so later changes to that list show through
 		/// here.
 		/// </summary>
-		public List<HistoryData.FilterItem> Items
+		public List<HistoryBar> Items
 		{
 			get
 			{

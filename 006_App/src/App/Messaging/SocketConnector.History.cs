@@ -14,7 +14,6 @@ using CertificateChecks;
 using com.TalnoNor.Trading.commons.connection;
 using com.TalnoNor.Trading.message;
 using com.TalnoNor.Trading.util;
-using ConnectionSettings;
 using FieldModel;
 using FileSystem;
 using Formatting;

@@ -42,6 +42,8 @@ namespace App.Messaging
 
 		private bool isClosed;
 
+		private HistoryData.HistoryParams.TradeCategory category;
+
 		public LorbeVik.Cache.Instruments.InstrumentDescription Instrument
 		{
 			get

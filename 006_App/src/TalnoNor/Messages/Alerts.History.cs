@@ -11,6 +11,7 @@ using Messages2;
 using Messages3;
 using SelviFen.Messages;
 using __nace610bb5dc23c8bbc321a66;
+using PositionKind = Charting3.PackedFieldId;
 
 namespace TalnoNor.Messages
 {

@@ -36,8 +36,17 @@ namespace App.Routing.Action {
             if (param.X.HasValue && param.Y.HasValue)
                 point = new System.Drawing.Point(param.X.Value, param.Y.Value);
 
-            element.SimulateMouseClick(point, button, param.ClickNumber ?? 1);
+            // A Windows Forms control is clicked by the input simulator itself: the helper for any
+            // element names WPF types, which the runtime must load before it runs the helper.
+            if (element is System.Windows.Forms.Control control)
+                InputSimulator.aai(control, point, button, param.ClickNumber ?? 1);
+            else
+                ClickElement(element, point, button, param.ClickNumber ?? 1);
             return ApiResponse.CreateSuccessResponce(null, null);
+        }
+
+        private static void ClickElement(IIdentifiedItem element, System.Drawing.Point? point, InputSimulator.MouseButton button, int clickNumber) {
+            element.SimulateMouseClick(point, button, clickNumber);
         }
     }
 }

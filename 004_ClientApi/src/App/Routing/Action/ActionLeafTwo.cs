@@ -31,9 +31,34 @@ namespace App.Routing.Action {
 
             if (param.Text == null)
                 return ApiResponse.UseCorrectParameters;
-            if (!element.SetText(param.Text))
+            bool set = element is System.Windows.Forms.Control control ? SetControlText(control, param.Text) : SetElementText(element, param.Text);
+            if (!set)
                 return ApiResponse.CreateErrorResponse("Text isn't set");
             return ApiResponse.CreateSuccessResponce(null, null);
+        }
+
+        /// <summary>
+        /// A Windows Forms control takes the text as the helper for any element gives it (that
+        /// helper names WPF types, which the runtime must load before it runs it): the symbol
+        /// lookup then takes the focus and loads the instrument of the text.
+        /// </summary>
+        private static bool SetControlText(System.Windows.Forms.Control control, string text) {
+            try {
+                JsonHelper.tm(control, delegate {
+                    control.Text = text;
+                    if (control is AccountLookup.AdvancedSymbolLookup lookup) {
+                        ((IIdentifiedItem)lookup).TryFocus();
+                        lookup.loadInstrument();
+                    }
+                });
+                return true;
+            } catch {
+                return false;
+            }
+        }
+
+        private static bool SetElementText(IIdentifiedItem element, string text) {
+            return element.SetText(text);
         }
     }
 }

@@ -1,41 +1,58 @@
+using System;
 using System.Collections.Generic;
+using System.Threading;
 using App.Messaging;
-using OrderReport = Trading.Orders.QuickTableSet;
-using ReportParams = App.Messages.ReportDefinition;
 using HistoryParams = Charting3.HistoryRequest;
-using VendorMessageEnvelope = Connections.TradeMessage2;
+using LoaderParams = HistoryData.HistoryParams;
 
 namespace App.Trading.Gateway
 {
     /// <summary>
-    /// History and reports: the per-server processor's history loader (bars and ticks from the
-    /// server) and its report service.
+    /// History: the per-server processor's history loader (bars and ticks from the server, each
+    /// request over a socket of its own to the server this stream is connected to).
     /// </summary>
     public partial class ZaltalixGateway
     {
         private HistoryLoader historyManager;
 
-        private ReportService reportManager;
+        /// <summary>
+        /// The report service (ZaltalixGateway.Reports.cs).
+        /// </summary>
+        partial void CreateReportManager();
 
         partial void CreateHistoryManagers()
         {
             this.historyManager = new HistoryLoader(this, this.orderCache);
-            this.reportManager = new ReportService(this, this.orderCache);
+            this.CreateReportManager();
         }
 
         partial void LoadHistory(HistoryParams historyParams, ref List<HistoryItem> history)
         {
-            history = this.historyManager.LoadHistory(historyParams);
+            history = this.historyManager.LoadHistory(new LoaderParams(historyParams));
         }
 
-        partial void LoadReport(ReportParams paramsTable, ref OrderReport report)
+        /// <summary>
+        /// Runs a history command of the loader once this stream has logged on (a history stream is
+        /// connected on demand, right before its first request); an empty list when the logon does
+        /// not come within the connection's time-out or the command is cancelled.
+        /// </summary>
+        internal List<HistoryBar> CmdGetHistory(LoaderParams historyParams, Func<LoaderParams, CancellationToken, List<HistoryBar>> command, CancellationToken token)
         {
-            report = reportManager.GetReport(paramsTable);
+            DateTime deadline = DateTime.UtcNow.AddMilliseconds(HistoryLogonTimeout);
+            while (!this.Connected && DateTime.UtcNow < deadline && !token.IsCancellationRequested)
+            {
+                Thread.Sleep(50);
+            }
+            if (!this.Connected || token.IsCancellationRequested)
+            {
+                return new List<HistoryBar>();
+            }
+            return command(historyParams, token);
         }
 
-        partial void ReloadHistory(VendorMessageEnvelope msg)
-        {
-            historyManager.ReloadHistory(msg);
-        }
+        /// <summary>
+        /// How long a history command waits for the stream's logon (the cluster's node time-out).
+        /// </summary>
+        private const int HistoryLogonTimeout = 10000;
     }
 }

@@ -85,7 +85,7 @@ namespace com.TalnoNor.Trading.cache
         public SequencedState ChargingPlan;
 
         public double? LossLimitPerTrade;
-        public double MaxDailyLossLimit = double.NaN;
+        public double MaxDailyLossLimit = -1;
         public double? MaxDrawDownLevel;
         public double? MaxRelativeDrawDownLevel;
         public double MaxOrderAmount = -1;

@@ -44,9 +44,15 @@ namespace com.TalnoNor.Trading.util
 
         /// <summary>
         /// Cuts the value after that many decimals (towards zero), e.g. 1.239 to 2 decimals is 1.23.
+        /// NaN (a level the account has not been sent) and values beyond decimal's range are
+        /// returned as they are.
         /// </summary>
         public static double TruncateDecimals(double value, int decimals)
         {
+            if (!(Math.Abs(value) * Math.Pow(10, decimals) < 7.9e28))
+            {
+                return value;
+            }
             return (double)Utils.TruncateDecimal((decimal)value, decimals);
         }
 
