@@ -1,6 +1,7 @@
 // Stand-in for the broker's trading server: one terminal connection. It answers hello (75), logon
 // (42, or the reject 56), ping (57), subscribe (71), history (403), new order (73), cancel (46),
-// replace (47) and logout (56), and streams quotes of the subscribed instruments.
+// replace (47), logout (56) and the history reload subscription (433, no notice follows), and streams
+// quotes of the subscribed instruments.
 using System;
 using System.Collections.Generic;
 using System.Net.Sockets;
@@ -89,9 +90,15 @@ namespace TradeServer
                 case 56:
                     closed = true;
                     break;
+                case 433:
+                    // The subscription to history reload notices: the walk's history never changes
+                    // afterwards, so none follows.
+                    break;
                 default:
                     Console.WriteLine("not handled: message " + code);
                     FieldSet reject = TradingAccount.Message(49, requestId);
+                    // The reject names the rejected request (its id), as the terminal logs it.
+                    reject.SetLong(f.Id, requestId);
                     reject.SetString(f.Comment, "The stand-in server does not handle message " + code);
                     Send(reject);
                     break;
@@ -123,9 +130,10 @@ namespace TradeServer
                 return;
             }
 
-            // A cluster login (connection mode 0) gets the access tokens and the servers that serve
-            // trades, quotes and history, which are all this one.
-            if (request.GetInt(f.ConnectionMode) == 0 && !tokenValid)
+            // A cluster login (connection mode 0, also one that logs in again with its access token after
+            // a lost connection) gets the access tokens and the servers that serve trades, quotes and
+            // history, which are all this one.
+            if (request.GetInt(f.ConnectionMode) == 0)
             {
                 FieldSet tokens = TradingAccount.Message(42, requestId);
                 tokens.SetString(f.AccessToken, Token(login));
@@ -399,22 +407,26 @@ namespace TradeServer
 
         /// <summary>
         /// Bars of the walk for the asked instrument and range (404), one tick group each. The
-        /// period is in minutes; 0 gets one-minute bars.
+        /// period is in minutes; 0 asks the ticks.
         /// </summary>
         private void History(FieldSet request, int requestId)
         {
+            // The terminal's request (InstrumentUpdateRequest) names the instrument by its tradable id,
+            // or a continuous one by its instrument id under the portfolio id tag.
             StandInInstrument instrument = null;
-            foreach (long id in new[] { request.GetLong(f.TradableInstrumentId), (long)request.GetInt(f.Number) })
-                instrument = instrument ?? market.Find(id);
-            if (instrument == null && market.Instruments.Count > 0)
-                instrument = market.Instruments.Find(x => x.InstrumentId == request.GetInt(f.InstrumentId));
+            if (request.HasField(f.TradableInstrumentId))
+                instrument = market.Find(request.GetLong(f.TradableInstrumentId));
+            else if (request.HasField(f.PortfolioId))
+                instrument = market.Instruments.Find(x => x.InstrumentId == request.GetInt(f.PortfolioId));
             FieldSet answer = TradingAccount.Message(404, requestId);
             if (instrument != null)
             {
                 DateTime to = request.HasField(f.EndTime) ? request.GetDateTime(f.EndTime) : DateTime.UtcNow;
                 DateTime from = request.HasField(f.StartTime) ? request.GetDateTime(f.StartTime) : to.AddDays(-1);
                 int minutes = request.HasField(f.HistoryPerionType) ? request.GetShort(f.HistoryPerionType) : 1;
-                foreach (Market.Bar bar in market.Bars(instrument, from, to, TimeSpan.FromMinutes(Math.Max(1, minutes)), 5000))
+                if (minutes == 0)
+                    Ticks(answer, instrument, from, to, request.HasField(f.BarsType) && request.GetByte(f.BarsType) == ServerTradesType);
+                else foreach (Market.Bar bar in market.Bars(instrument, from, to, TimeSpan.FromMinutes(Math.Max(1, minutes)), 5000))
                 {
                     FieldSet tick = new FieldSet(23);
                     tick.SetDateTime(f.Timestamp, bar.Time);
@@ -429,6 +441,44 @@ namespace TradeServer
             // One answer holds all the bars: it is the last of the request.
             answer.SetBool(f.ResponceEnd, true);
             Send(answer);
+        }
+
+        /// <summary>
+        /// The server's history type of trades (0 bid, 1 trades, 2 ask).
+        /// </summary>
+        private const byte ServerTradesType = 1;
+
+        /// <summary>
+        /// The ticks of the walk in a range (period 0), at most the latest 5000: every step's quote
+        /// (bid, ask and their sizes), or for the trades history every fourth step's trade at the
+        /// mid, as the quotes and trades are streamed.
+        /// </summary>
+        private void Ticks(FieldSet answer, StandInInstrument instrument, DateTime from, DateTime to, bool trades)
+        {
+            long last = market.StepAt(to < DateTime.UtcNow ? to : DateTime.UtcNow);
+            long first = Math.Max(market.StepAt(from), last - (trades ? 4 : 1) * 5000 + 1);
+            for (long step = first; step <= last; step++)
+            {
+                if (trades && step % 4 != 0)
+                    continue;
+                double bid = market.Bid(instrument, step);
+                double ask = market.Ask(instrument, step);
+                FieldSet tick = new FieldSet(23);
+                tick.SetDateTime(f.Timestamp, market.TimeOf(step));
+                if (trades)
+                {
+                    tick.SetDouble(f.Price, instrument.Round((bid + ask) / 2));
+                    tick.SetDouble(f.Volume, 100000);
+                }
+                else
+                {
+                    tick.SetDouble(f.Bid, bid);
+                    tick.SetDouble(f.Ask, ask);
+                    tick.SetDouble(f.BidVolume, 1000000);
+                    tick.SetDouble(f.AskVolume, 1000000);
+                }
+                answer.AddGroup(tick);
+            }
         }
 
         private void Send(FieldSet message)

@@ -22,6 +22,7 @@ namespace TradeServer
         public const int StatusFilled = 31;
         public const int StatusCancelled = 40;
         public const int StatusRejected = 41;
+        public const byte ExecutionFilled = 31;
 
         public readonly int AccountId;
         public readonly int UserId;
@@ -216,7 +217,8 @@ namespace TradeServer
                 Send(PositionMessage(opened));
             }
             Balance += Math.Round(pnl, 2);
-            Send(OrderMessage(order, StatusFilled, 1, order.Amount, price, time));
+            // A fill's execution type (31, filled): the terminal makes the order's state message of it.
+            Send(OrderMessage(order, StatusFilled, ExecutionFilled, order.Amount, price, time));
             Send(TradeMessage(order, tradeId, positionId, price, pnl, time));
             Send(AccountMessage());
         }
@@ -328,6 +330,7 @@ namespace TradeServer
         {
             ProtocolFields f = ProtocolFields.Instance;
             FieldSet m = Message(49, requestId);
+            m.SetLong(f.Id, requestId);
             m.SetString(f.Comment, text);
             return m;
         }

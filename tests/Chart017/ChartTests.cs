@@ -347,6 +347,54 @@ namespace Tests.Chart017
             }
         }
 
+        /// <summary>
+        /// The data box switched to follow the cursor (the chart menu's data box command, through
+        /// the action processor) shows the prices and volume of the bar under the mouse, and of
+        /// another bar when the mouse moves on.
+        /// </summary>
+        [Fact]
+        public void DataBoxShowsTheBarUnderTheCursor()
+        {
+            AdvancedChartControl chart = OpenChart(out Form form);
+            try
+            {
+                chart.ApplyCashItem(Bars(60, 0.5));
+                chart.DataSource.Instrument = EurUsd();
+                Paint(chart);
+                chart.ActionManager.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.InfoWindowDisplayMode, null, true));
+                Assert.Equal(DataBoxWindow.InfoWindowDisplayMode.Floated, chart.DataBox.DisplayMode);
+
+                foreach (int x in new[] { 300, 100 })
+                {
+                    Mouse(chart, "OnMouseMove", MouseButtons.None, x, 200);
+                    Paint(chart);
+                    int bar = (int)chart.CurrentSeries.TimeToIndex(chart.MainWindow.fie.PixelToTime(x), null);
+                    double open = 100 + 0.5 * bar;
+                    Assert.Equal(new[] { open, open + 0.5, open + 0.7, open - 0.2, 100.0 + bar },
+                        new[] { "Open", "Close", "High", "Low", "Volume" }.Select(item => DataBoxValue(chart, item)));
+                }
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
+
+        /// <summary>The value a data box row shows (its item named as InfoWindowItemType).</summary>
+        private static double DataBoxValue(AdvancedChartControl chart, string item)
+        {
+            System.Collections.IDictionary items = (System.Collections.IDictionary)typeof(DataBoxWindow).GetField("drawItems", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(chart.DataBox);
+            foreach (System.Collections.DictionaryEntry entry in items)
+            {
+                if (entry.Key.ToString() == item)
+                {
+                    string text = (string)entry.Value.GetType().GetProperty("Value").GetValue(entry.Value);
+                    return double.TryParse(text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double value) ? value : double.NaN;
+                }
+            }
+            return double.NaN;
+        }
+
         /// <summary>Bars of an instrument of the cache (as the chart's series of a loaded instrument resolve it).</summary>
         private sealed class InstrumentBars : ExportedHistorySeries
         {

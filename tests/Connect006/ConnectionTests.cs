@@ -145,6 +145,47 @@ namespace Tests.Connect006
             }
         }
 
+        /// <summary>
+        /// After the server is lost and a server listens there again, the connection's Reconnect (as
+        /// the terminal's reconnect asks it) logs on anew with its access token: connected.ok, and
+        /// the new session gets the account again.
+        /// </summary>
+        [Fact]
+        public void ConnectionReconnectsWhenTheServerIsBack()
+        {
+            StandInServer lost = new StandInServer();
+            StandInServer back = null;
+            try
+            {
+                LoadVendors();
+                VendorConnection connection = VendorConnection.Create("connect006reconnect", "PFSX I");
+                connection.HostName = lost.Address;
+                connection.UserName = "demo";
+                connection.Password = "demo";
+                using (Session session = new Session(connection))
+                {
+                    session.Status = connection.Connect();
+                    Assert.Equal(VendorConnection.ConnectedOkStatus, session.Status);
+
+                    // When the loss shows (a failed read, or a ping that cannot be sent) depends on
+                    // the sockets: the reconnect is asked once the server listens again.
+                    lost.Dispose();
+                    back = new StandInServer(lost.Port);
+                    while (session.Received.TryDequeue(out _))
+                    {
+                    }
+                    Assert.Equal(VendorConnection.ConnectedOkStatus, connection.Reconnect());
+                    Assert.True(WaitFor(() => connection.VendorConnectionObject.Connected));
+                    Assert.True(WaitFor(() => session.Received.OfType<App.Alerts.TradingRequestMessage>().Any()));
+                }
+            }
+            finally
+            {
+                lost.Dispose();
+                back?.Dispose();
+            }
+        }
+
         private Session Connect(string password)
         {
             LoadVendors();

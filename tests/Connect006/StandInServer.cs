@@ -15,13 +15,19 @@ namespace Tests.Connect006
     {
         public readonly int Port;
         private readonly Process process;
+        private bool disposed;
 
         public StandInServer()
+            : this(FreePort())
         {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            Port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+        }
+
+        /// <summary>
+        /// The stand-in on a given port (a server started again where a lost one listened).
+        /// </summary>
+        internal StandInServer(int port)
+        {
+            Port = port;
 
             string tests = Path.GetDirectoryName(typeof(StandInServer).Assembly.Location);
             string exe = Path.GetFullPath(Path.Combine(tests, "..", "..", "..", "stubs", "TradeServer", "bin", "Debug", "TradeServer.exe"));
@@ -64,8 +70,20 @@ namespace Tests.Connect006
 
         public string Address => "127.0.0.1:" + Port;
 
+        private static int FreePort()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
+
         public void Dispose()
         {
+            if (disposed)
+                return;
+            disposed = true;
             try
             {
                 if (!process.HasExited)

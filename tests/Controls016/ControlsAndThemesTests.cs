@@ -81,6 +81,60 @@ namespace Tests.Controls016
             }
         }
 
+        private class ClickableTabStrip : AdvancedTabStrip
+        {
+            public void Press(MouseButtons button, Point at)
+            {
+                OnMouseDown(new MouseEventArgs(button, 1, at.X, at.Y, 0));
+                OnMouseUp(new MouseEventArgs(button, 1, at.X, at.Y, 0));
+            }
+        }
+
+        /// <summary>
+        /// The workspace tabs as the main window's tab strip holds them: a click on a painted tab selects it,
+        /// tells the selection handler which tab it left, and shows only the selected tab's control; a middle
+        /// click asks to close the tab under the mouse.
+        /// </summary>
+        [Fact]
+        public void WorkspaceTabsSwitchAndCloseByMouse()
+        {
+            TestForm form = OpenForm(out AdvancedComboBox combo, out AdvancedButton button);
+            try
+            {
+                ClickableTabStrip strip = new ClickableTabStrip { AdvancedTabStripStyle = AdvancedTabStripStyle.Workspace, Location = new Point(0, 150), Size = new Size(400, 30) };
+                Panel firstPage = new Panel();
+                Panel secondPage = new Panel { Visible = false };
+                AdvancedTabItem first = new AdvancedTabItem("one") { AttachedControl = firstPage };
+                AdvancedTabItem second = new AdvancedTabItem("two") { AttachedControl = secondPage };
+                form.Controls.AddRange(new Control[] { strip, firstPage, secondPage });
+                strip.TabItems.AddTabItem(first);
+                strip.TabItems.AddTabItem(second);
+                strip.SelectedTabItem = first;
+                AdvancedControls.TabItemPair selection = null;
+                AdvancedTabItem closing = null;
+                strip.SelectedTabChanged += pair => selection = pair;
+                strip.OnRemoveTabItem += tab => closing = tab;
+                strip.Refresh();
+                Assert.False(second.DisplayRectangle.IsEmpty);
+
+                Rectangle tab2 = second.DisplayRectangle;
+                strip.Press(MouseButtons.Left, new Point(tab2.X + 3, tab2.Y + tab2.Height / 2));
+                Assert.Same(second, strip.SelectedTabItem);
+                Assert.Same(first, selection.LeftTab);
+                Assert.Same(second, selection.RightTab);
+                Assert.True(secondPage.Visible);
+                Assert.False(firstPage.Visible);
+
+                Rectangle tab1 = first.DisplayRectangle;
+                strip.Press(MouseButtons.Middle, new Point(tab1.X + 3, tab1.Y + tab1.Height / 2));
+                Assert.Same(first, closing);
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
+
         [Fact]
         public void NumericFieldStepsWithinItsLimits()
         {
@@ -142,35 +196,56 @@ namespace Tests.Controls016
             }
         }
 
+        /// <summary>
+        /// The theme manager screen's export (ThemeExporter) writes the theme's colours to xml/NAME.xml under
+        /// the exported themes folder; an exported theme there (its resources/theme/NAME folder, which holds
+        /// its images) is listed by the loaders the start hands ThemeManager and, chosen by its code, is
+        /// read back with the colours edited in its file.
+        /// </summary>
         [Fact]
         public void ThemeExportsToAFileAndImportsBack()
         {
-            // Exported as ThemeExporter does (Theme.ToXml saved to a file) and imported as a custom
-            // theme: CreateTheme asks the loaders the start hands in for its name and its XML.
-            string file = Path.GetTempFileName();
+            string documents = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            string savedDocuments = Charting.AppConfig.MyDocumentsFolder;
+            ThemeColorMapProvider savedNames = ThemeManager.ThemeNameProvider;
+            XmlThemeLoader savedXml = ThemeManager.Images;
+            ThemeManager.Buttons = name => null;
+            ThemeManager.Colors = name => null;
+            ThemeManager.Lookup = name => name;
             try
             {
-                Theme dark = ThemeManager.GetTheme(0, true);
-                dark.ToXml().Save(file);
-                ThemeManager.ThemeNameProvider = () => new Dictionary<string, int> { { "imported", 2 } };
-                ThemeManager.Images = code =>
-                {
-                    XmlDocument document = new XmlDocument();
-                    document.Load(file);
-                    return document;
-                };
+                Charting.AppConfig.MyDocumentsFolder = documents;
+                string folder = Charting.AppConfig.ExportedThemesFolder;
+                new App.ConnectionSetup.ThemeExporter().ExportTheme(folder, "mine");
+                string file = Path.Combine(folder, "xml", "mine.xml");
+                Assert.True(File.Exists(file));
+                Directory.CreateDirectory(Path.Combine(folder, "resources", "theme", "mine"));
 
-                Theme imported = ThemeManager.CreateTheme(2);
+                XmlDocument edited = new XmlDocument();
+                edited.Load(file);
+                XmlElement primary = (XmlElement)edited.SelectSingleNode("/Colors/color[@name='PrimaryColor']");
+                primary.SetAttribute("color", "#102030");
+                edited.Save(file);
 
-                Assert.Equal("imported", imported.Name);
-                Assert.Equal(dark.ToXml().OuterXml.Replace("\"dark\"", "\"imported\""), imported.ToXml().OuterXml);
-                Assert.NotEqual(ThemeManager.GetTheme(1, true).Colors.ToXml().OuterXml, imported.Colors.ToXml().OuterXml);
+                ThemeManager.ThemeNameProvider = new ThemeColorMapProvider(Charting.ThemeLoader.ListThemes);
+                ThemeManager.Images = new XmlThemeLoader(Charting.ThemeLoader.LoadThemeXml);
+                int code = ThemeManager.ThemeNameProvider()["mine"];
+                ThemeManager.Instance.SetTheme((ThemeCode)code, false);
+
+                Assert.Equal("mine", ThemeManager.Instance.ActiveTheme.Name);
+                edited.DocumentElement.RemoveAttribute("ThemeName");
+                Assert.Equal(edited.DocumentElement.OuterXml, ThemeManager.Instance.ActiveTheme.Colors.ToXml().OuterXml);
             }
             finally
             {
-                ThemeManager.ThemeNameProvider = null;
-                ThemeManager.Images = null;
-                File.Delete(file);
+                ThemeManager.Instance.SetTheme(ThemeCode.Dark, false);
+                ThemeManager.ThemeNameProvider = savedNames;
+                ThemeManager.Images = savedXml;
+                Charting.AppConfig.MyDocumentsFolder = savedDocuments;
+                if (Directory.Exists(documents))
+                {
+                    Directory.Delete(documents, true);
+                }
             }
         }
     }

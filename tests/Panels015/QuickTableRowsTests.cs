@@ -177,5 +177,63 @@ namespace Tests.Panels015
                 form.Close();
             }
         }
+
+        /// <summary>
+        /// The table paints its rows' texts: a row's first cell holds drawn text (pixels of more than the
+        /// row's background colour), and the column's sort command (what a header click asks for) orders the
+        /// rows by that column, the second time the other way round.
+        /// </summary>
+        [Fact]
+        public void RowsPaintTheirTextsAndSortByTheColumnCommand()
+        {
+            using (Form form = new Form { Size = new Size(400, 300) })
+            {
+                QuickTable table = new QuickTable { Dock = DockStyle.Fill };
+                form.Controls.Add(table);
+                table.BindTable(new PriceRow("0", "", 0), null);
+                form.Show();
+
+                table.GetOrCreateRow(new PriceRow("1", "EURUSD", 1.1));
+                table.GetOrCreateRow(new PriceRow("2", "GOLD", 2400.5));
+                table.GetOrCreateRow(new PriceRow("3", "OIL", 78.2));
+                Application.DoEvents();
+
+                using (Bitmap picture = new Bitmap(table.Width, table.Height))
+                {
+                    table.DrawToBitmap(picture, new Rectangle(0, 0, table.Width, table.Height));
+                    Rectangle cell = table.rows[0].Cells[0, true].Bounds;
+                    Assert.True(cell.Width > 0 && cell.Height > 0);
+                    HashSet<int> colours = new HashSet<int>();
+                    for (int x = cell.Left; x < cell.Right; x++)
+                    {
+                        for (int y = cell.Top; y < cell.Bottom; y++)
+                        {
+                            colours.Add(picture.GetPixel(x, y).ToArgb());
+                        }
+                    }
+                    Assert.True(colours.Count > 2, "the first cell shows no text");
+                }
+
+                QuickTableColumn price = table.Columns[1];
+                // The command queues the table's sort as a background job; it is run here as that job runs it.
+                price.ProcessCommand(com.TalnoNor.Trading.controls.QuickTableColumnCommand.Sort, price);
+                table.SortRowsAsync(null);
+                Assert.Equal(new[] { "EURUSD", "OIL", "GOLD" }, Symbols(table));
+                price.ProcessCommand(com.TalnoNor.Trading.controls.QuickTableColumnCommand.Sort, price);
+                table.SortRowsAsync(null);
+                Assert.Equal(new[] { "GOLD", "OIL", "EURUSD" }, Symbols(table));
+                form.Close();
+            }
+        }
+
+        private static List<string> Symbols(QuickTable table)
+        {
+            List<string> symbols = new List<string>();
+            foreach (TableRow row in table.GetVisibleRows())
+            {
+                symbols.Add(row.Cells[0, true].Text);
+            }
+            return symbols;
+        }
     }
 }

@@ -32,7 +32,8 @@ namespace Tests.Panels015
 
         /// <summary>
         /// A shown row of EUR/USD subscribes the instrument's quotes; the stand-in's quotes reach the
-        /// row's bid and ask cells (ask above bid) and keep changing them.
+        /// row's bid and ask cells (ask above bid) and keep changing them, and each tells the row's
+        /// listeners (the watchlist's table repaints the row on that).
         /// </summary>
         [Fact]
         public void WatchlistRowGetsTheStandInsQuotes()
@@ -43,6 +44,8 @@ namespace Tests.Panels015
                 LorbeVik.Cache.Instruments.InstrumentDescription eurUsd =
                     LorbeVik.Cache.Instruments.InstrumentDescription.CreateInstrumentDescription(default, "1", "EUR/USD", "1001", 1);
                 WatchlistItem row = new WatchlistItem(eurUsd, Core2.AppContext.AppSession().GetSettings());
+                Updates updates = new Updates();
+                row.addItemListener(updates);
                 row.ResolveInstrument(SearchInstrumentType.BY_ID);
                 Assert.NotNull(row.Instrument);
                 row.IsDisplayed = true;
@@ -52,6 +55,8 @@ namespace Tests.Panels015
                     Assert.True((double)row.getValue((int)ColumnKind.field_ask) > Bid(row));
                     double first = Bid(row);
                     Assert.True(WaitFor(() => Bid(row) > 0 && Bid(row) != first), "the row's bid did not change");
+                    int told = updates.Count;
+                    Assert.True(WaitFor(() => updates.Count >= told + 3), "the row's listeners were not told of new quotes");
                 }
                 finally
                 {
@@ -61,6 +66,18 @@ namespace Tests.Panels015
             finally
             {
                 TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        private sealed class Updates : AccountSelection.IItemListener
+        {
+            private int count;
+
+            public int Count => Volatile.Read(ref count);
+
+            public void updateItem(ITableItem2.ITableItem item)
+            {
+                Interlocked.Increment(ref count);
             }
         }
 

@@ -83,6 +83,8 @@ namespace Tests.Startup019
         /// "autoconnect" logs in with the saved connection as soon as the login screen shows: the
         /// stand-in server takes the login, the main window's session starts, its data loads and its
         /// panels (the account bar among them) are filled, which the program writes to its log.
+        /// The main window's settings reach all its parts, the script builder started with the
+        /// add-on modules among them (a failing part is logged as "callBack(main)").
         /// Without the argument nobody presses the login button.
         /// </summary>
         [Fact]
@@ -95,6 +97,7 @@ namespace Tests.Startup019
                 Assert.True(log != null, "no \"Startup: ready\" in the program's log; output:\n" + run.Output);
                 Assert.Contains("Startup: session starting", log);
                 Assert.Contains("Startup: data loaded", log);
+                Assert.DoesNotContain("callBack(main)", log);
             }
         }
 

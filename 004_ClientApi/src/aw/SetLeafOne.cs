@@ -27,9 +27,16 @@ namespace aw
             Parties.TimeFrame timeFrame = ChartFactory.CreateChart(param.TimeFrame);
             if (timeFrame == null)
                 return ApiResponse.UseCorrectParameters;
-            bool done = false;
-            JsonHelper.tm(panel, () => done = panel.chartControl.ActionProcessor.ProcessAdvancedChartAction(
-                Charting.ChartAction.Create(Charting.ChartActionType.DAILY_INTERVAL, timeFrame, true), false));
+            // The chart's action answers whether a tool mode changed, not whether the time frame did: the chart's
+            // time frame afterwards tells.
+            Charting3.TimeFrameInfo shown = null;
+            JsonHelper.tm(panel, delegate
+            {
+                panel.chartControl.ActionProcessor.ProcessAdvancedChartAction(
+                    Charting.ChartAction.Create(Charting.ChartActionType.DAILY_INTERVAL, timeFrame, true), false);
+                shown = panel.chartControl.TimeFrame;
+            });
+            bool done = shown != null && shown.Period == timeFrame.Period;
             return done ? ApiResponse.CreateSuccessResponce(null, null) : ApiResponse.CreateErrorResponse("The chart didn't take the time frame");
         }
     }

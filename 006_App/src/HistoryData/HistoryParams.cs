@@ -179,6 +179,14 @@ namespace HistoryData
             {
                 return this.timeFrame.ChartDataType;
             }
+
+            /// <summary>
+            /// Takes the period the server's pushed bars have.
+            /// </summary>
+            public void ChangeChartPeriodType(int period)
+            {
+                this.timeFrame.Period = period;
+            }
         }
     }
 }

@@ -12,8 +12,8 @@ namespace Messages2
     internal class AccountSnapshot : TradingRequestMessage
     {
         private int? groupId, clientType, brokerId, type, fundType, availableDayTrades, tradeCount, maxOrdersPerDay, maxPositions, maxPendingOrders, maxOrderAmount;
-        private double? tradingLevel, warningLevel, marginLevel, waivedMargin, maxDrawdownLevel, calculatedDrawdown, amount, maxDailyLossLimit, maxPendingOrdersValue,
-            maxOrderCapital, maxWeeklyLossLimit, totalMaxPositionQty, maxUnrealizedLossLimit, lossLimitPerTrade;
+        private double? waivedMargin, calculatedDrawdown, amount, maxPendingOrdersValue,
+            maxOrderCapital, maxWeeklyLossLimit, totalMaxPositionQty, maxUnrealizedLossLimit;
         private string tradeRouteList, email, firstname, lastname, phone;
         private bool? dayTraderPattern, dayTraderPatternProtection, isMaster, isSigned, intradayRiskManagement;
         private byte? accState;
@@ -57,14 +57,14 @@ namespace Messages2
 
         public void SetGroupId(int? value) { groupId = value; }
         public void SetClientType(int? value) { clientType = value; }
-        public void SetTradingLevel(double? value) { tradingLevel = value; }
-        public void SetWarningLevel(double? value) { warningLevel = value; }
-        public void SetMarginLevel(double? value) { marginLevel = value; }
+        public void SetTradingLevel(double? value) { TradingLevel = value; }
+        public void SetWarningLevel(double? value) { WarningLevel = value; }
+        public void SetMarginLevel(double? value) { MarginLevel = value; }
         public void SetWaivedMargin(double? value) { waivedMargin = value; }
         public void SetBrokerId(int? value) { brokerId = value; }
         public void SetTradeRouteList(string value) { tradeRouteList = value; }
         public void SetType(int? value) { type = value; }
-        public void SetMaxDrawdownLevel(double? value) { maxDrawdownLevel = value; }
+        public void SetMaxDrawdownLevel(double? value) { MaxDrawdownLevel = value; }
         public void SetCalculatedDrawdown(double? value) { calculatedDrawdown = value; }
         public void SetAvailableDayTrades(int? value) { availableDayTrades = value; }
         public void SetDayTraderPattern(bool? value) { dayTraderPattern = value; }
@@ -80,7 +80,7 @@ namespace Messages2
         public void SetLastname(string value) { lastname = value; }
         public void SetPhone(string value) { phone = value; }
         public void SetIntradayRiskManagement(bool? value) { intradayRiskManagement = value; }
-        public void SetMaxDailyLossLimit(double? value) { maxDailyLossLimit = value; }
+        public void SetMaxDailyLossLimit(double? value) { MaxDailyLossLimit = value; }
         public void SetMaxOrdersPerDay(int? value) { maxOrdersPerDay = value; }
         public void SetMaxPositions(int? value) { maxPositions = value; }
         public void SetMaxPendingOrders(int? value) { maxPendingOrders = value; }
@@ -90,6 +90,6 @@ namespace Messages2
         public void SetTotalMaxPositionQty(double? value) { totalMaxPositionQty = value; }
         public void SetMaxUnrealizedLossLimit(double? value) { maxUnrealizedLossLimit = value; }
         public void SetMaxOrderAmount(int? value) { maxOrderAmount = value; }
-        public void SetLossLimitPerTrade(double? value) { lossLimitPerTrade = value; }
+        public void SetLossLimitPerTrade(double? value) { LossLimitPerTrade = value; }
     }
 }

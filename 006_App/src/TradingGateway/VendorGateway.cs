@@ -60,6 +60,14 @@ namespace TradingGateway
         }
         public void InitRules(com.TalnoNor.Trading.cache.Rules ruleSet) { (_stream as IVendorStream)?.InitRules(ruleSet); }
         public ServerConnectionMode Mode { get; set; }
+
+        /// <summary>
+        /// The mode the vendor was opened in (Live, or Tester for the back-tester).
+        /// </summary>
+        internal string OpenedMode
+        {
+            get { return _workingMode.ToString(); }
+        }
         public void AddListener(IMessageListener listener)
         {
             // Duplicate registrations are ignored, so a listener receives each message once.

@@ -2,12 +2,13 @@ using System.Windows.Forms;
 using com.TalnoNor.Trading.util;
 using Screens;
 using App.Trees;
+using Core2;
 
 namespace AccountLookup
 {
 	/// <summary>
-	/// The form's constructor: its parts (InitializeComponent), the instrument tree in the tree panel, the
-	/// refresh tick and the drop-downs' selection events that Dispose unsubscribes, then theme and texts.
+	/// The form's constructor: its parts (InitializeComponent), the instrument tree in the tree panel with its
+	/// loading picture, the refresh tick and the drop-downs' selection events that Dispose unsubscribes, then theme and texts.
 	/// </summary>
 	partial class AdvancedSymbolLookupDropDownForm
 	{
@@ -22,6 +23,15 @@ namespace AccountLookup
 			this.quickTree = new InstrumentQuickTree(false);
 			this.quickTree.Dock = DockStyle.Fill;
 			this.treePanel.Controls.Add(this.quickTree);
+			// The loading picture the tree shows while the instruments load (IsLoading), centred by OnResize.
+			PictureBox loadingPicture = new PictureBox();
+			loadingPicture.Image = AppContext2.Current2().ThemeColors.GetBitmap("h_chart.loadingHistory.gif", false);
+			loadingPicture.Visible = false;
+			loadingPicture.Size = loadingPicture.Image.Size;
+			loadingPicture.BackColor = System.Drawing.Color.Transparent;
+			this.statusLoadingPanel = loadingPicture;
+			this.quickTree.Controls.Add(loadingPicture);
+			loadingPicture.BringToFront();
 			if (Utils.IsRssManagementMode && RssManagement.AppContext.MainWindow != null)
 			{
 				RssManagement.AppContext.MainWindow.BackgrTick += new RefreshHandler(this.OnRefreshTick);

@@ -798,6 +798,9 @@ namespace Positions
                         lastwlclick = -1;
                     }
                 }
+                // The rows whose items told them of a change (a new quote) take their values
+                // again; nothing else refreshes the table's changed rows.
+                PositionStore.ProcessUpdates();
             }
             catch { }
         }

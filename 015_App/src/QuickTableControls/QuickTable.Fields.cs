@@ -99,7 +99,9 @@ namespace QuickTableControls
         private bool isDirty;
         private bool interactive;
         private List<QuickTableColumn> formulaColumns = new List<QuickTableColumn>();
-        private StringFormat defaultFormat;
+        // The cell and header formats the paint reads are the ones the constructor makes: cells left
+        // (default) or right aligned, headers centred and wrapped, the empty-table text centred.
+        private StringFormat defaultFormat { get { return leftFormat; } }
         private ContextMenuStrip columnsMenu { get { return columnMenu; } }
         private ColumnMonitor columnMonitor;
         private int clientHeight;
@@ -145,7 +147,7 @@ namespace QuickTableControls
         private int scrollTrackHeight;
         private int scrollDragOffset;
         private int scrollBarAlpha = 255;
-        private StringFormat rightAlignedFormat;
+        private StringFormat rightAlignedFormat { get { return rightFormat; } }
         private Point mouseDownLocation;
         private bool liveUpdating;
         private bool keepMenuOpen;
@@ -204,7 +206,7 @@ namespace QuickTableControls
         private int horizontalScale;
         // The header text is drawn with the brush HeaderForeColor makes.
         private SolidBrush headerTextBrush { get { return headerForeDrawColor; } }
-        private StringFormat headerFormat;
+        private StringFormat headerFormat { get { return wrapCenterFormat; } }
         private bool hasHorizontalScroll;
         private Action<QuickTable> handleAfterPainting;
         private string guid;
@@ -394,7 +396,7 @@ namespace QuickTableControls
         private Brush checkedButtonBrush;
         private Color checkedButtonBorderColor;
         private bool checkTextFits;
-        private StringFormat centeredFormat;
+        private StringFormat centeredFormat { get { return centerFormat; } }
         private Brush buttonBrush;
         private Color buttonBorderColor;
         private int bufferWidth { get { return Width; } }

@@ -155,7 +155,8 @@ namespace Interop
 		/// Without Win32 the window is hidden (0, SW_HIDE) or shown through its control; the result
 		/// says whether it was visible. Showing a control activates its window, so 4
 		/// (SW_SHOWNOACTIVATE) and 8 (SW_SHOWNA) go through Mono's own window layer, which can
-		/// show a window and leave the focus where it is, as a popup must.
+		/// show a window and leave the focus where it is, as a popup must; its child controls are
+		/// made then, as the window's first showing makes them.
 		/// </summary>
 		public static Int32 ShowWindow(IntPtr hWnd, Int32 cmdShow)
 		{
@@ -171,6 +172,7 @@ namespace Interop
 			{
 				setVisible.Invoke(null, new object[] { hWnd, true, false });
 				visibleState.SetValue(control, true);
+				control.CreateControl();
 				control.Invalidate();
 			}
 			else

@@ -35,6 +35,7 @@ using ChartMouseEvent = Charting.ZoomRequest;
 using PlateIndicatorHost = Charting.IndicatorPlate;
 using DrawingAutoscale = Charting.ChartToolManager;
 using VisualTradingAction = ChartStyles.VisualTradingAction;
+using ScriptLookupMode = Resources.ScriptLookupMode;
 
 public partial class ChartActionProcessor : IAdvancedChartActions, IDisposable{
 /// <summary>
@@ -684,7 +685,7 @@ case ChartProperty.Indicators:
 if (chart != null && action.Details is ScreenType) {
 // The picker returns the indicator name. Null or empty means it was cancelled. Details true
 // instead means "remove all".
-string indicatorName = chart.Screens.ShowScreen((ScreenType)action.Details, new Hashtable() { { "ScriptLookupMode", "Indicators" } }) as string;
+string indicatorName = chart.Screens.ShowScreen((ScreenType)action.Details, new Hashtable() { { "ScriptLookupMode", ScriptLookupMode.Indicators } }) as string;
 if (!string.IsNullOrEmpty(indicatorName)) {
 Indicator indicator = AppHost.AppContext.CurrentContext().Cache.GetIndicatorModule(indicatorName) as Indicator;
 if (indicator != null) {

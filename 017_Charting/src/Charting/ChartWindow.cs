@@ -1201,17 +1201,16 @@ namespace Charting
 
         #region Seen from the chart control
 
-        protected readonly List<ChartIndicatorBase> priceRenderers = new List<ChartIndicatorBase>();
-
         public bool IsVisible { get => mgrIsVisible; set => mgrIsVisible = value; }
         public Rectangle LocationWindow => windowRect;
         public List<ChartIndicatorBase> WindowRenderers => renderers;
 
         /// <summary>
         /// Renderers the control draws straight on the screen over the chart's picture on every
-        /// paint (cursor-bound marks), not into the picture.
+        /// paint, not into the picture: the window's plates (data box, info windows, ruler, the
+        /// plate toolbar), which DrawWindow leaves out.
         /// </summary>
-        public List<ChartIndicatorBase> PriceRenderers => priceRenderers;
+        public List<ChartIndicatorBase> PriceRenderers => primaryRenderers;
 
         /// <summary>
         /// Maps screen pixels to the window's units (x: bar position, y: value).

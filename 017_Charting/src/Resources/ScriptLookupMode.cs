@@ -1,18 +1,18 @@
 namespace Resources
 {
     /// <summary>
-    /// Which scripts the script lookup lists (and which kind of module a load/compile notice is about). The first
-    /// four follow the lookup's filter combo (items 0..3).
+    /// Which scripts the script lookup lists (and which kind of module a load/compile notice is about). The
+    /// lookup tests a mode as flags (whether it holds Indicator, Strategy, AutoBroker, Macro); All lists every kind.
     /// </summary>
     public enum ScriptLookupMode
     {
-        All = 0,
+        All = Indicator | Strategy | AutoBroker | Macro,
         Indicator = 1,
         Strategy = 2,
-        AutoBroker = 3,
-        Indicators = 4,
-        Macro = 5,
-        CustomScript = 6,
-        Compiled = 7,
+        AutoBroker = 4,
+        Indicators = Indicator,
+        Macro = 8,
+        CustomScript = 16,
+        Compiled = 32,
     }
 }

@@ -273,8 +273,11 @@ namespace Charting
         ShowCancelAllFastOrdersHandler = 38,
         SCREENSHOT = 39,
         InstrumentSearch = 40,
-        ShowHideOrders = 41,
-        FundamentalsScreen = 42,
+        // The chart panel's study button (ShowHideOrders) opens the script picker and its object-manager
+        // button (FundamentalsScreen) the object manager: the same screens as GetScriptLookup and
+        // TogglePeriodOptions.
+        ShowHideOrders = GetScriptLookup,
+        FundamentalsScreen = TogglePeriodOptions,
         RelativeVolumeSymbols = 43,
         OpenOrderBook = 44,
         OpenTimeAndSales = 45,

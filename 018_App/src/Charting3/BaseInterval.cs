@@ -56,6 +56,11 @@ namespace Charting3
         /// </summary>
         public double? Settlement;
 
+        /// <summary>
+        /// The price decimals the server gives with a history bar, when it gives them.
+        /// </summary>
+        public int? Decimals;
+
         // The names the bar series (renko, line break, point and figure, portfolio) and the
         // history loader read the same values by.
         public double[] Data { get => Values; set => Values = value; }
@@ -72,6 +77,11 @@ namespace Charting3
         public long RightTimestamp { get => RightTicks; set => RightTicks = value; }
         public double[] Buffer { get => Values; set => Values = value; }
         public double LongBuffer { get => Volume; set => Volume = value; }
+        public MainTypes MainType { get => Session; set => Session = value; }
+        public bool IsNegative { get => Separated; set => Separated = value; }
+        public Quote3Message.AgressorFlagType AggressorFlag { get => AgressorFlag; set => AgressorFlag = value; }
+        public PackedFieldId? Kind { get => Brokers; set => Brokers = value; }
+        public long Sequence { get => SequenceNumber; set => SequenceNumber = (int)value; }
 
         public virtual double AskVolume
         {

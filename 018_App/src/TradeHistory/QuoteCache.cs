@@ -950,7 +950,7 @@ namespace TradeHistory
 
             // Returns true only when none of the flags in service has a listener. A null
             // instrument returns false.
-            Enum[] subscribeTypes = TypeMappings.IterateFlags(service).ToArray();
+            Enum[] subscribeTypes = TypeMappings.IterateFlags((ListenerFlags2)service).ToArray();
             QuoteCacheEntry info = GetOrCreateEntry(instrDescr);
             foreach (Enum iType in subscribeTypes)
             {
@@ -1317,7 +1317,7 @@ namespace TradeHistory
             // One queued command is created per flag bit, so a combined flag becomes several
             // independent subscribe or unsubscribe calls. The additional-info load below runs
             // immediately, not through the queue.
-            foreach (ListenerFlags2 subscribeType in TypeMappings.IterateFlags(flag))
+            foreach (ListenerFlags2 subscribeType in TypeMappings.IterateFlags((ListenerFlags2)flag))
             {
                 InstrumentCommandInvoker command = new InstrumentCommandInvoker(instrDescr, subscribeType, listener, source, commandDelegate);
                 subscriptionQueue.Push(command);

@@ -35,5 +35,13 @@ internal partial class MessageProcessor
     {
         return socketConnector.LoadHistory(message);
     }
+
+    /// <summary>
+    /// The history loader's name of SendMessage(TradeRecord): the server's bars of the request.
+    /// </summary>
+    internal PositionFilter GetHistory(TradeRecord message)
+    {
+        return SendMessage(message);
+    }
 }
 }

@@ -159,6 +159,8 @@ namespace TalnoNor.Messages
             InvalidValue = 31,
             [Description("BusinessRejectMessage.201")]
             RequestLimit = 201,
+            // The history loader's name of the request limit (the server's history queue is full).
+            MaxHistoryDepth = RequestLimit,
             [Description("BusinessRejectMessage.202")]
             RequestDenied = 202,
             [Description("BusinessRejectMessage.203")]

@@ -65,9 +65,9 @@ namespace TalnoNor.Messages
         }
 
         /// <summary>
-        /// This property is stored under the PortfolioId tag, and TradableId, QuoteRouteId and
-        /// AccountNumber below are also stored under tags with other names. Readers of the field
-        /// set must use the same tags.
+        /// This property is stored under the PortfolioId tag, and QuoteRouteId and AccountNumber
+        /// below are also stored under tags with other names. Readers of the field set must use the
+        /// same tags. TradableId, a long, goes under the long tradable instrument id tag.
         /// </summary>
         public int InstrumentId
         {
@@ -91,17 +91,17 @@ namespace TalnoNor.Messages
         {
             get
             {
-                if (!HasField(FieldTags.Number))
+                if (!HasField(FieldTags.TradableInstrumentId))
                 {
                     return 0L;
                 }
 
-                return (long)GetField(FieldTags.Number);
+                return (long)GetField(FieldTags.TradableInstrumentId);
             }
 
             set
             {
-                SetField(FieldTags.Number, value);
+                SetField(FieldTags.TradableInstrumentId, value);
             }
         }
 

@@ -2,9 +2,9 @@ namespace App.Panels
 {
     /// <summary>
     /// A script project of the module store under the script lookup's names: its name and file (the script's file path),
-    /// the name shown in the tree (the visible name), the short name and key (the file name without extension), its
-    /// class (the project name), its group (category), whether it ships with the terminal (system), and the
-    /// description and version texts of its description document.
+    /// the name shown in the tree and described (the visible name), the short name (the file name without extension),
+    /// the key the module store keeps it under (its lower-case path), its class (the project name), its group
+    /// (category), whether it ships with the terminal (system), and the version text of its description document.
     /// </summary>
     public static class ScriptProjectNames
     {
@@ -18,7 +18,7 @@ namespace App.Panels
 
             public string ShortName => project.BaseName;
 
-            public string GetScriptKey() => project.BaseName;
+            public string GetScriptKey() => project.LowerPath;
 
             public string ClassName => project.ProjectName;
 
@@ -26,7 +26,7 @@ namespace App.Panels
 
             public bool IsSystem => project.IsBuiltIn;
 
-            public string GetDescription() => ReadText(project, "description");
+            public string GetDescription() => project.VisibleName;
 
             public string GetVersion() => ReadText(project, "version");
         }

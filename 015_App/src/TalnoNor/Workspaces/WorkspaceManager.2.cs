@@ -266,10 +266,11 @@ namespace TalnoNor.Workspaces
         }
 
         /// <summary>
-        /// A workspace tab takes the theme's images of its lock state.
+        /// A workspace tab takes the theme: its workspace window and panels, and the tab the images of its lock state.
         /// </summary>
         public static void ApplyTabTheme(AdvancedTabItem item, Workspace workspace)
         {
+            workspace.ApplyThemeToPanels();
             SetLockIcon(item, workspace);
         }
         /// <summary>

@@ -429,6 +429,18 @@ namespace App.Alerts
             set => this.slippage = value;
         }
 
+        /// <summary>
+        /// The account's risk levels as the server sends them with the account (trading, warning and
+        /// margin level in percent, the daily loss limit, the loss limit per trade, the drawdown
+        /// level); null when not sent. Account.FillAccount copies them to the account.
+        /// </summary>
+        public double? TradingLevel { get; set; }
+        public double? WarningLevel { get; set; }
+        public double? MarginLevel { get; set; }
+        public double? MaxDailyLossLimit { get; set; }
+        public double? LossLimitPerTrade { get; set; }
+        public double? MaxDrawdownLevel { get; set; }
+
         public double? Threshold
         {
             get => this.threshold;

@@ -10,5 +10,12 @@ namespace App.Content2
             get => ContentCreated;
             set => ContentCreated = value;
         }
+
+        /// <summary>The connection's name of ContentCreated (it hands each logged message on).</summary>
+        public static Action<MessageRecord> Listener
+        {
+            get => ContentCreated;
+            set => ContentCreated = value;
+        }
     }
 }

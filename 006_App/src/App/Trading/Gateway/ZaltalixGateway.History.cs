@@ -2,6 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using App.Messaging;
+using HistoryData;
+using TradingGateway;
+using GatewaySession = App.Messaging.MessageProcessor;
+using GatewayRequest = TalnoNor.Messages.TradeMessageBase;
 using HistoryParams = Charting3.HistoryRequest;
 using LoaderParams = HistoryData.HistoryParams;
 
@@ -54,5 +58,52 @@ namespace App.Trading.Gateway
         /// How long a history command waits for the stream's logon (the cluster's node time-out).
         /// </summary>
         private const int HistoryLogonTimeout = 10000;
+
+        /// <summary>
+        /// The session the loader's history requests go through.
+        /// </summary>
+        internal GatewaySession DataStream
+        {
+            get { return this.session; }
+        }
+
+        /// <summary>
+        /// The socket side of the session (null before the session exists): a request needs it.
+        /// </summary>
+        internal SocketConnector SubscriptionStream
+        {
+            get { return this.session?.StreamManager; }
+        }
+
+        /// <summary>
+        /// The vendor this stream belongs to (its working mode goes with a history request).
+        /// </summary>
+        internal VendorGateway BusinessProcessor
+        {
+            get { return this.historyHost; }
+        }
+
+        /// <summary>
+        /// The highest field number the server announced (a request with fields above it is not sent).
+        /// </summary>
+        internal int ServerFieldCount
+        {
+            get { return this.ServerMaxFieldNumber; }
+        }
+
+        internal void Send(GatewayRequest message)
+        {
+            this.SendRequest(message);
+        }
+
+        /// <summary>
+        /// Raised with the time up to which a history is actual, as the server pushes it.
+        /// </summary>
+        internal Action<ZaltalixGateway, HistoryDescription, LoaderParams, DateTime> historyReceived = delegate { };
+
+        /// <summary>
+        /// Raised with the bars the server pushes for an instrument's history.
+        /// </summary>
+        internal Action<ZaltalixGateway, Instrument, HistoryDescription, LoaderParams> tickReceived = delegate { };
     }
 }

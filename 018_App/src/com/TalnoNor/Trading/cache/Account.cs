@@ -374,6 +374,18 @@ namespace com.TalnoNor.Trading.cache
                 CustodialPlanId = message.ExpiryTime.Value;
             if (message.Timestamp.HasValue)
                 InterestsOnBalancePlanId = message.Timestamp.Value;
+            if (message.TradingLevel.HasValue)
+                TradingLevel = message.TradingLevel.Value;
+            if (message.WarningLevel.HasValue)
+                WarningLevel = message.WarningLevel.Value;
+            if (message.MarginLevel.HasValue)
+                MarginLevel = message.MarginLevel.Value;
+            if (message.MaxDailyLossLimit.HasValue)
+                MaxDailyLossLimit = message.MaxDailyLossLimit.Value;
+            if (message.LossLimitPerTrade.HasValue)
+                LossLimitPerTrade = message.LossLimitPerTrade;
+            if (message.MaxDrawdownLevel.HasValue)
+                MaxDrawDownLevel = message.MaxDrawdownLevel;
             if (message.Executions != null)
                 FillExposures(message.Executions);
             if (message.Positions != null)

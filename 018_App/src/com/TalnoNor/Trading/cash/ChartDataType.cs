@@ -8,6 +8,8 @@ namespace com.TalnoNor.Trading.cash
         /// </summary>
         Default, Renco, HeikinAshi, Kagi, ThreeLinesBreak, TicTac, VolumeRange,
         // The time frame selector's dynamic bars (appended: the stored numbers stay); drawn as the default chart mode.
-        Dynamic
+        Dynamic,
+        // The plain bar chart the history loader asks bars for (appended like Dynamic).
+        BarChart
     }
 }

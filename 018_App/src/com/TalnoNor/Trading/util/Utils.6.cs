@@ -210,6 +210,7 @@ namespace com.TalnoNor.Trading.util
         public static void LogError(string text) { Utils.WriteLogLine("ERROR", text); }
         public static void LogError(string format, params object[] args) { Utils.WriteLogLine("ERROR", Utils.Format(format, args)); }
         public static void LogError(string source, string message) { Utils.WriteLogLine("ERROR", source + ": " + message); }
+        public static void LogError(string source, string message, cr.LogLevel level) { Utils.LogDebug(source + ": " + message, level); }
         public static void Enqueue(string source, string message) { Utils.LogError(source, message); }
 
         public static void ProcessException(Exception e) { Utils.LogException(e, null); }
@@ -265,6 +266,11 @@ namespace com.TalnoNor.Trading.util
             {
                 Utils.WriteLogLine("DEBUG", text);
             }
+        }
+
+        public static void DebugPrint(string caption, string text, cr.MessageKind level)
+        {
+            Utils.DebugPrint(caption + ": " + text);
         }
 
         public static void DebugPrint(Exception e)

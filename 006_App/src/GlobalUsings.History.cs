@@ -1,0 +1,10 @@
+// Names the history loader's files (App/Messaging/BusinessLogic.cs, SocketConnector.History.cs) give types that
+// stand elsewhere under other names: the instrument of a request (Trading.Orders.IInstrument), the trace of a
+// history request (App.Messaging.TraceLog), the full log's listeners (App.Content2.ContentRegistry).
+global using StaticParamsMessage = Trading.Orders.IInstrument;
+global using Instrument = Trading.Orders.IInstrument;
+global using Log = App.Messaging.TraceLog;
+global using FullLogSettings = App.Content2.ContentRegistry;
+// The level of a logged error and of a notice (018 cr.LogLevel, cr.MessageKind).
+global using LogSeverity = cr.LogLevel;
+global using NoticeLevel = cr.MessageKind;

@@ -1,0 +1,47 @@
+using System.Collections.Generic;
+using com.TalnoNor.Trading.cache;
+using HistoryData;
+using Trading.Orders;
+
+namespace SpreadHistory
+{
+    /// <summary>
+    /// The history of an instrument under the account's spread plan.
+    /// </summary>
+    internal static class SpreadSpecLogic
+    {
+        /// <summary>
+        /// Puts the plan's spread on the bars: each bid bar and the ask bar of the same time (the
+        /// quote legs) get the bid and ask the plan's item calculates from the two.
+        /// </summary>
+        public static void FillInInterfaceArrayUsingQuotesLegs(HistoryParams historyParams, List<HistoryBar> bidBars, List<HistoryBar> askBars, IInstrument instrument)
+        {
+            SpreadItem item = historyParams.GetChart().SpreadPlan?.GetItem(instrument.InstrumentDescription);
+            if (item == null || bidBars == null || askBars == null)
+            {
+                return;
+            }
+            Dictionary<long, HistoryBar> asks = new Dictionary<long, HistoryBar>();
+            foreach (HistoryBar askBar in askBars)
+            {
+                asks[askBar.Timestamp] = askBar;
+            }
+            foreach (HistoryBar bidBar in bidBars)
+            {
+                HistoryBar askBar;
+                if (!asks.TryGetValue(bidBar.Timestamp, out askBar))
+                {
+                    continue;
+                }
+                int count = System.Math.Min(bidBar.Buffer.Length, askBar.Buffer.Length);
+                for (int i = 0; i < count; i++)
+                {
+                    double bid = bidBar.Buffer[i];
+                    double ask = askBar.Buffer[i];
+                    bidBar.Buffer[i] = item.CalcBid(bid, ask, instrument);
+                    askBar.Buffer[i] = item.CalcAsk(bid, ask, instrument);
+                }
+            }
+        }
+    }
+}

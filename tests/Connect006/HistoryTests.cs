@@ -1,0 +1,197 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Xml;
+using Charting3;
+using TradeHistory;
+using Xunit;
+using VendorServices = com.TalnoNor.Trading.VendorServices;
+
+namespace Tests.Connect006
+{
+    /// <summary>
+    /// The program's history request against the stand-in trading server, joined as the program joins
+    /// it: the application's connection list from a settings node, the active connection connected
+    /// until the session's data is ready, and a history request built as the chart's history sources
+    /// build it (instrument of the session, range, time frame) asked of the first connection.
+    /// </summary>
+    public class HistoryTests : IClassFixture<StandInServer>
+    {
+        private readonly StandInServer server;
+
+        public HistoryTests(StandInServer server)
+        {
+            this.server = server;
+        }
+
+        /// <summary>
+        /// One-minute bars of EUR/USD for the last two hours: the connection's cluster opens its
+        /// history stream, whose loader asks the server (403) on a socket of its own and hands on the
+        /// server's bars (404): sorted, one minute wide, inside the range, with valid prices.
+        /// </summary>
+        [Fact]
+        public void HistoryRequestGetsTheServersBarsOfTheRange()
+        {
+            Connect();
+            try
+            {
+                Trading.Orders.IInstrument instrument = TradeApplication.Instance.TradeManager.DCache.Instruments.GetInstrumentByName("EUR/USD");
+                Assert.NotNull(instrument);
+                HistoryRequest request = new HistoryRequest();
+                request.SetInstrument(instrument);
+                DateTime now = DateTime.UtcNow;
+                request.FromTicks = now.AddHours(-2).Ticks;
+                request.ToTicks = now.Ticks;
+                request.Options = new TimeFrameInfo(1, instrument.DefaultChartHistoryType);
+
+                List<BaseInterval> bars = TradeApplication.Instance.FirstConnection.GetHistory2(request);
+
+                Assert.NotNull(bars);
+                Assert.InRange(bars.Count, 100, 121);
+                long minute = TimeSpan.FromMinutes(1).Ticks;
+                for (int i = 0; i < bars.Count; i++)
+                {
+                    BaseInterval bar = bars[i];
+                    Assert.Equal(minute, bar.RightTicks - bar.LeftTicks);
+                    Assert.InRange(bar.LeftTicks, request.FromTicks - minute, request.ToTicks);
+                    Assert.True(bar.IsValidBar);
+                    Assert.True(bar.Values[BaseInterval.IndexHigh] >= bar.Values[BaseInterval.IndexLow]);
+                    if (i > 0)
+                        Assert.True(bar.LeftTicks > bars[i - 1].LeftTicks);
+                }
+            }
+            finally
+            {
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
+        /// Ticks (period 0) of the last minute: the quote history gives one tick per quote of the
+        /// server (bid below ask, no width), the trades history (type 4, as the VWAP's volume history
+        /// asks it) the server's trades with their price and size; both in time order.
+        /// </summary>
+        [Fact]
+        public void TickHistoryGetsTheServersQuotesAndTrades()
+        {
+            Connect();
+            try
+            {
+                Trading.Orders.IInstrument instrument = TradeApplication.Instance.TradeManager.DCache.Instruments.GetInstrumentByName("EUR/USD");
+                Assert.NotNull(instrument);
+                foreach (int historyType in new[] { 1, 4 })
+                {
+                    HistoryRequest request = new HistoryRequest();
+                    request.SetInstrument(instrument);
+                    DateTime now = DateTime.UtcNow;
+                    request.FromTicks = now.AddMinutes(-1).Ticks;
+                    request.ToTicks = now.Ticks;
+                    request.Options = new TimeFrameInfo(0, historyType);
+
+                    List<BaseInterval> ticks = TradeApplication.Instance.FirstConnection.GetHistory2(request);
+
+                    Assert.NotNull(ticks);
+                    // The server quotes every 100 ms and trades every fourth quote.
+                    if (historyType == 1)
+                        Assert.InRange(ticks.Count, 500, 601);
+                    else
+                        Assert.InRange(ticks.Count, 125, 151);
+                    for (int i = 0; i < ticks.Count; i++)
+                    {
+                        BaseInterval tick = ticks[i];
+                        Assert.Equal(tick.LeftTicks, tick.RightTicks);
+                        Assert.InRange(tick.LeftTicks, request.FromTicks, request.ToTicks);
+                        if (historyType == 1)
+                            Assert.True(tick.Values[0] < tick.Values[1]);
+                        else
+                            Assert.True(tick.Values[0] > 0 && tick.Volume == 100000);
+                        if (i > 0)
+                            Assert.True(tick.LeftTicks > ticks[i - 1].LeftTicks);
+                    }
+                }
+            }
+            finally
+            {
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
+        /// The program's start steps that a login needs: the vendor plug-in found beside the program,
+        /// the application set up, its connection list from the settings' connection node, the active
+        /// one connected; waits until the session's data is loaded.
+        /// </summary>
+        private void Connect()
+        {
+            LoadVendors();
+            if (TradeApplication.Instance == null)
+                new TradeApplication();
+            TradeApplication.Instance.Initialize();
+            XmlDocument settings = new XmlDocument();
+            settings.LoadXml(
+                "<connectionList activeConnection=\"Local\"><connection name=\"Local\"><properties>" +
+                "<property name=\"name\" group=\"hidden\" type=\"3\" value=\"Local\" />" +
+                "<property name=\"hostName\" group=\"hidden\" type=\"3\" value=\"" + server.Address + "\" />" +
+                "<property name=\"useSSL\" group=\"hidden\" type=\"4\" value=\"False\" />" +
+                "<property name=\"user\" group=\"hidden\" type=\"3\" value=\"demo\" />" +
+                "<property name=\"password\" group=\"hidden\" type=\"3\" value=\"demo\" />" +
+                "</properties></connection></connectionList>");
+            TradeApplication.Instance.LoadConnections(settings.DocumentElement);
+            TradeApplication.Instance.Connections.ReconnectActive();
+            Assert.True(WaitFor(() => Core2.AppContext.AppSession().AccountData.IsReady), "the session's data was not loaded");
+        }
+
+        /// <summary>
+        /// VendorServices.LoadVendors over the tests' folder (where the build puts VeldeVo.dll, as
+        /// beside the program), with the start-up hook's rule (an exported type deriving from the
+        /// vendor base) applied in this domain.
+        /// </summary>
+        private static void LoadVendors()
+        {
+            if (VendorServices.VendorsNames.Contains("PFSX I"))
+                return;
+            var previous = VendorServices.CheckAssemblies;
+            VendorServices.CheckAssemblies = (storage, baseType, files) =>
+            {
+                foreach (FileInfo file in files)
+                {
+                    try
+                    {
+                        Assembly assembly = Assembly.LoadFrom(file.FullName);
+                        if (!assembly.GetExportedTypes().Any(t => t.BaseType == baseType))
+                            continue;
+                        foreach (string name in VendorServices.GetVendorNames(assembly) ?? new string[0])
+                            if (!storage.ContainsKey(name))
+                                storage.Add(name, assembly);
+                    }
+                    catch (Exception)
+                    {
+                    }
+                }
+            };
+            try
+            {
+                VendorServices.LoadVendors(Path.GetDirectoryName(typeof(HistoryTests).Assembly.Location));
+            }
+            finally
+            {
+                VendorServices.CheckAssemblies = previous;
+            }
+        }
+
+        private static bool WaitFor(Func<bool> condition)
+        {
+            DateTime deadline = DateTime.UtcNow.AddSeconds(20);
+            while (!condition())
+            {
+                if (DateTime.UtcNow > deadline)
+                    return false;
+                Thread.Sleep(50);
+            }
+            return true;
+        }
+    }
+}
