@@ -8,3 +8,8 @@ global using FullLogSettings = App.Content2.ContentRegistry;
 // The level of a logged error and of a notice (018 cr.LogLevel, cr.MessageKind).
 global using LogSeverity = cr.LogLevel;
 global using NoticeLevel = cr.MessageKind;
+// The history reload id request and its answer (018 Connections.TradeMessage2: the history params, the request id and the
+// answer; Trading.History.ReloadHistoryId) and the description of a history (018 TradeHistory.HistoryDescription).
+global using GetReloadHistoryRequestIdMsg = Connections.TradeMessage2;
+global using ReloadHistoryIdInfo = Trading.History.ReloadHistoryId;
+global using HistoryDescription = TradeHistory.HistoryDescription;

@@ -1,7 +1,7 @@
 // Stand-in for the broker's trading server: one terminal connection. It answers hello (75), logon
 // (42, or the reject 56), ping (57), subscribe (71), history (403), new order (73), cancel (46),
-// replace (47), logout (56) and the history reload subscription (433, no notice follows), and streams
-// quotes of the subscribed instruments.
+// replace (47), logout (56), the history reload subscription (433, no notice follows) and the history's
+// last change (437), and streams quotes of the subscribed instruments.
 using System;
 using System.Collections.Generic;
 using System.Net.Sockets;
@@ -89,6 +89,14 @@ namespace TradeServer
                     break;
                 case 56:
                     closed = true;
+                    break;
+                case 437:
+                    // The id of the last change of an instrument's history: the walk's history never
+                    // changes, so none (0), since the walk's start.
+                    FieldSet change = TradingAccount.Message(437, requestId);
+                    change.SetLong(f.LastHistoryChangeSequenceNum, 0);
+                    change.SetDateTime(f.LastHistoryChangeDate, market.Origin);
+                    Send(change);
                     break;
                 case 433:
                     // The subscription to history reload notices: the walk's history never changes

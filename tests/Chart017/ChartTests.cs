@@ -22,7 +22,7 @@ namespace Tests.Chart017
         /// the application object holds the data manager, and the connection's data cache is the
         /// active one (AddVendor on connect, ApplyActiveConnections with the connection list).
         /// </summary>
-        private static AdvancedChartControl OpenChart(out Form form)
+        internal static AdvancedChartControl OpenChart(out Form form)
         {
             ThemeManager.Colors = new BitmapLoader(Localization2.GetBitmap);
             ThemeManager.CursorSource = new CursorLoader(App.Rendering.CursorResources.LoadCursorResource);
@@ -79,7 +79,7 @@ namespace Tests.Chart017
         }
 
         /// <summary>The chart's picture as the control paints it, and the pixels of each colour in the main window.</summary>
-        private static Dictionary<int, int> Paint(AdvancedChartControl chart)
+        internal static Dictionary<int, int> Paint(AdvancedChartControl chart)
         {
             chart.RenderTimer.Invalidated = true;
             chart.RenderTimer.Flush();
@@ -100,7 +100,7 @@ namespace Tests.Chart017
             return colours;
         }
 
-        private static int Count(Dictionary<int, int> colours, Color colour)
+        internal static int Count(Dictionary<int, int> colours, Color colour)
         {
             return colours.TryGetValue(colour.ToArgb(), out int n) ? n : 0;
         }
@@ -325,6 +325,8 @@ namespace Tests.Chart017
                 Trading.Orders.CachedInstrument instrument = EurUsd();
                 chart.ApplyCashItem(new InstrumentBars(Bars(60, 0.5), instrument));
                 chart.DataSource.Instrument = instrument;
+                // The chart's history range starts with the bars' day.
+                chart.DataSource.RangeStart = new DateTime(2026, 12, 1);
                 com.TalnoNor.Trading.util.Utils.ExportSettings = null;
                 Assert.True(chart.ActionManager.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.ExportData, null, true)));
 

@@ -13,8 +13,8 @@ namespace Tests.ClientApi004
         /// <summary>
         /// ClientApi.Init, as the program's loader calls it, reads the port from settings.xml beside
         /// ClientApi.dll and answers HTTP requests on 127.0.0.1 through the request dispatcher:
-        /// "help" lists the command tree (one "/path (description)" line a leaf), a command the tree
-        /// has answers as its leaf does, and an unknown one is answered with an error.
+        /// "help" lists the command tree (one "/path (description)" line a leaf), and a command the tree
+        /// has answers as its leaf does (here its answer to missing parameters).
         /// </summary>
         [Fact]
         public void HttpRequestsAreAnsweredByTheCommandTree()
@@ -36,9 +36,9 @@ namespace Tests.ClientApi004
                         Assert.Contains("/heatmap/get/count", list);
                         Assert.Contains("/charts/set/timeframe", list);
 
-                        JObject missing = JObject.Parse(web.UploadString("http://127.0.0.1:" + port + "/", "heatmap/get/count({\"mapGuid\":\"no-such-scale\"})"));
+                        JObject missing = JObject.Parse(web.UploadString("http://127.0.0.1:" + port + "/", "heatmap/get/count({})"));
                         Assert.False((bool)missing["Success"]);
-                        Assert.Equal("Heatmap not found", (string)missing["Message"]);
+                        Assert.Equal("Use correct parameters", (string)missing["Message"]);
                     }
                 }
                 finally

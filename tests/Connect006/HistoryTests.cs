@@ -28,9 +28,10 @@ namespace Tests.Connect006
         }
 
         /// <summary>
-        /// One-minute bars of EUR/USD for the last two hours: the connection's cluster opens its
-        /// history stream, whose loader asks the server (403) on a socket of its own and hands on the
-        /// server's bars (404): sorted, one minute wide, inside the range, with valid prices.
+        /// One-minute bars of EUR/USD for the last two hours, of the bid/ask middle (history type
+        /// 1001, as the chart asks): the connection's cluster opens its history stream, whose loader
+        /// asks the server (403) for the bid and for the ask bars, each on a socket of its own, and
+        /// hands on the merged bars (404): sorted, one minute wide, inside the range, valid prices.
         /// </summary>
         [Fact]
         public void HistoryRequestGetsTheServersBarsOfTheRange()
@@ -45,7 +46,7 @@ namespace Tests.Connect006
                 DateTime now = DateTime.UtcNow;
                 request.FromTicks = now.AddHours(-2).Ticks;
                 request.ToTicks = now.Ticks;
-                request.Options = new TimeFrameInfo(1, instrument.DefaultChartHistoryType);
+                request.Options = new TimeFrameInfo(1, 1001);
 
                 List<BaseInterval> bars = TradeApplication.Instance.FirstConnection.GetHistory2(request);
 
@@ -112,6 +113,34 @@ namespace Tests.Connect006
                             Assert.True(tick.LeftTicks > ticks[i - 1].LeftTicks);
                     }
                 }
+            }
+            finally
+            {
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
+        /// The history cache's reload check (HistoryProvider.ApplyReloadHistoryId hands the request on
+        /// to the vendor): the id of the last change of the instrument's history comes from the
+        /// server (437) into the request's answer; the stand-in's history never changes (id 0).
+        /// </summary>
+        [Fact]
+        public void ReloadIdOfAHistoryComesFromTheServer()
+        {
+            Connect();
+            try
+            {
+                HistoryRequest request = new HistoryRequest();
+                request.SetInstrument(TradeApplication.Instance.TradeManager.DCache.Instruments.GetInstrumentByName("EUR/USD"));
+                request.Options = new TimeFrameInfo(1, 1);
+                Connections.TradeMessage2 reload = new Connections.TradeMessage2 { Side = request, OrderId = 0 };
+
+                ((Connections.ConnectionEndpoint)TradeApplication.Instance.FirstConnection.VendorConnectionObject).SendMessageToVendor(reload);
+
+                Assert.NotNull(reload.Fill);
+                Assert.Equal(0, reload.Fill.ReloadId);
+                Assert.InRange(reload.Fill.ReloadTime, DateTime.UtcNow.AddHours(-1), DateTime.UtcNow);
             }
             finally
             {

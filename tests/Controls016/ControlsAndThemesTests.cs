@@ -81,6 +81,43 @@ namespace Tests.Controls016
             }
         }
 
+        private class MouseButton : AdvancedButton
+        {
+            public void Press(Point at)
+            {
+                OnMouseMove(new MouseEventArgs(MouseButtons.None, 0, at.X, at.Y, 0));
+                OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, at.X, at.Y, 0));
+                OnMouseUp(new MouseEventArgs(MouseButtons.Left, 1, at.X, at.Y, 0));
+            }
+        }
+
+        /// <summary>
+        /// An image-only button (a toolbar's: no text) takes the mouse like a captioned one: hovering and
+        /// pressing reach its handlers, and a toggle button changes its state on the press.
+        /// </summary>
+        [Fact]
+        public void ImageOnlyButtonTakesTheMouse()
+        {
+            TestForm form = OpenForm(out AdvancedComboBox combo, out AdvancedButton button);
+            try
+            {
+                MouseButton imageButton = new MouseButton { Image = new Bitmap(16, 16), AutoCheckOnClick = true, Location = new Point(200, 100), Size = new Size(24, 24) };
+                form.Controls.Add(imageButton);
+                Application.DoEvents();
+                int presses = 0;
+                imageButton.MouseDown += (sender, e) => presses++;
+
+                imageButton.Press(new Point(12, 12));
+
+                Assert.Equal(1, presses);
+                Assert.True(imageButton.Checked);
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
+
         private class ClickableTabStrip : AdvancedTabStrip
         {
             public void Press(MouseButtons button, Point at)

@@ -30,38 +30,52 @@ namespace Tests.Core018
         /// <summary>
         /// A market order sent through the connection's order executor (as the order ticket sends it)
         /// is filled by the server, and the fill makes an open position in the connection's cache: the
-        /// account's, of the ordered instrument and side, at the fill price.
+        /// account's, of the ordered instrument, side and amount, at the fill price. Selling the same
+        /// amount closes it: the position leaves the cache and both fills are among the connection's
+        /// trades.
         /// </summary>
         [Fact]
-        public void FilledMarketOrderOpensThePositionOfTheAccount()
+        public void FilledMarketOrdersOpenAndCloseThePositionOfTheAccount()
         {
             DataCache2 cache = Connect();
             try
             {
                 PositionOrderCache positions = (PositionOrderCache)cache.OpenOrdersCache;
                 Account account = cache.AccountCache.FindUserByLogin("demo").Accounts.Single();
-                App.Messages.OrderRequestMessage order = new App.Messages.OrderRequestMessage();
-                order.Instrument = LorbeVik.Cache.Instruments.InstrumentDescription.CreateInstrumentDescription(default, "1", "EUR/USD", "1001", 1);
-                order.DisplayQuantity = 10000;
-                order.Price = 1;
-                order.Priority = 10031;
-                order.TimeInForce = 10008;
-                order.Account = account;
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                Assert.NotNull(eurUsd);
+                Trading.Events.PriceFeedSource trades = (Trading.Events.PriceFeedSource)cache.TradeCache;
+                int tradesBefore = trades.Trades.Count;
+                Assert.Empty(positions.Positions2);
 
-                Assert.True(cache.ConnectionManager.PlaceOrder(order).Success);
+                Assert.True(cache.ConnectionManager.PlaceOrder(MarketOrder(cache, eurUsd, Buy, account)).Success);
 
                 Assert.True(WaitFor(() => positions.Positions2.Count == 1), "the fill made no position");
                 Position2 position = positions.Positions2[0];
                 Assert.Same(account, position.Account);
                 Assert.Equal("EUR/USD", position.Instrument.ShortName);
-                Assert.Equal(10000, position.Operation);
-                Assert.True(position.Amount > 0);
+                Assert.Equal(Buy, position.Operation);
+                Assert.Equal(2, position.Amount);
                 Assert.True(position.Price > 0);
+
+                Assert.True(cache.ConnectionManager.PlaceOrder(MarketOrder(cache, eurUsd, Sell, account)).Success);
+
+                Assert.True(WaitFor(() => positions.Positions2.Count == 0), "the opposite fill did not close the position");
+                Assert.True(WaitFor(() => trades.Trades.Count == tradesBefore + 2), "the fills are not among the trades");
             }
             finally
             {
                 TradeApplication.Instance.Connections.DisconnectAll();
             }
+        }
+
+        private const int Buy = 10000;
+        private const int Sell = 10001;
+
+        /// <summary>A day market order for 2 lots, made as the order ticket makes it.</summary>
+        private static App.Messages.OrderRequestMessage MarketOrder(DataCache2 cache, Trading.Orders.IInstrument instrument, int side, Account account)
+        {
+            return cache.ConnectionManager.CreateOrderMessage(instrument, side, 2, double.NaN, double.NaN, 10008, 10031, account, instrument.RouteId, 0L, string.Empty, string.Empty, string.Empty, -1, null, DateTime.MinValue, false, false);
         }
 
         private DataCache2 Connect()

@@ -15,13 +15,14 @@ namespace Tests.Scripts018
     {
         private static string Root => Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", ".."));
 
-        private static bool Build(string source, string output)
+        private static bool Build(string source, string output, bool debug = false)
         {
             string programBin = Path.Combine(Root, "019_RREB", "bin", "Debug");
             var solution = new Solution(new ImportsResolver(programBin), new ModuleNameResolver(Path.GetFileNameWithoutExtension(source)), false);
             var module = solution.AddModule(source, false) as ScriptModule2;
             Assert.NotNull(module);
             module.OutputDirectory = output;
+            module.isEnabled = debug;
             return solution.BuildAsync(module).GetAwaiter().GetResult();
         }
 
@@ -39,6 +40,35 @@ namespace Tests.Scripts018
             Assert.True(File.Exists(Path.Combine(work, "ATRBands.dll")));
             Assert.False(Build(broken, work));
             Assert.False(File.Exists(Path.Combine(work, "Broken.dll")));
+        }
+
+        /// <summary>
+        /// The script editor's debug build: the module's source is copied with the debugger's calls put in
+        /// (DebugCallInjector: OnDebug before statements, the method dumps and local variables) and that copy is built;
+        /// the plain build has none of them.
+        /// </summary>
+        [Fact]
+        public void DebugBuildPutsTheDebuggersCallsIntoTheScript()
+        {
+            string work = Path.Combine(Path.GetTempPath(), "scripts018-" + Guid.NewGuid().ToString("N"));
+            string plain = Path.Combine(work, "plain");
+            string debug = Path.Combine(work, "debug");
+            Directory.CreateDirectory(plain);
+            Directory.CreateDirectory(debug);
+            File.Copy(Path.Combine(Root, "022_Volume", "src", "VOLUME.cs"), Path.Combine(plain, "VOLUME.cs"));
+            File.Copy(Path.Combine(Root, "022_Volume", "src", "VOLUME.cs"), Path.Combine(debug, "VOLUME.cs"));
+
+            Assert.True(Build(Path.Combine(plain, "VOLUME.cs"), plain + Path.DirectorySeparatorChar));
+            Assert.True(Build(Path.Combine(debug, "VOLUME.cs"), debug + Path.DirectorySeparatorChar, true));
+
+            string plainLibrary = System.Text.Encoding.ASCII.GetString(File.ReadAllBytes(Path.Combine(plain, "VOLUME.dll")));
+            string debugLibrary = System.Text.Encoding.ASCII.GetString(File.ReadAllBytes(Path.Combine(debug, "VOLUME.dll")));
+            foreach (string call in new[] { "OnDebugStatic", "PushMethodDumpStatic", "RegisterLocalVariableStatic" })
+            {
+                Assert.DoesNotContain(call, plainLibrary);
+                Assert.Contains(call, debugLibrary);
+            }
+            Assert.False(File.Exists(Path.Combine(debug, "VOLUME_debug.cs")));
         }
 
         /// <summary>

@@ -523,9 +523,9 @@ namespace TradeCluster
 
 		public void SendMessageToVendor(VendorMessageBase message)
 		{
-			// The session's property bag and the ping time go to the first (trade) stream, as any request
-			// of no account or node.
-			if (message is Connections.PropertyBagMessage || message is Connections.PingRequest)
+			// The session's property bag, the ping time and the history reload id go to the first (trade)
+			// stream, as any request of no account or node.
+			if (message is Connections.PropertyBagMessage || message is Connections.PingRequest || message is Connections.TradeMessage2)
 				this._firstConnectionProcessor?.SendMessageToVendor(message);
 			else
 				this.RouteRequest(message);

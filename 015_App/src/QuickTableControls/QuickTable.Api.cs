@@ -232,8 +232,9 @@ namespace QuickTableControls
         public virtual void ThemeChanged()
         {
             com.TalnoNor.Trading.ThemeColors colors = App.Runtime.ThemeManager.Instance.ActiveTheme.Colors;
-            backgroundColor = colors.TableRowBackColor;
-            BackColor = colors.TableRowBackColor;
+            // A palette that leaves the row colour empty (light) shows the table's own background under its rows.
+            backgroundColor = colors.TableRowBackColor.IsEmpty ? colors.TableBackcolor : colors.TableRowBackColor;
+            BackColor = backgroundColor;
             ForeColor = colors.TableForeColor;
             textBrush = new SolidBrush(colors.TableForeColor);
             tableBackBrush = new SolidBrush(colors.TableBackcolor);

@@ -5,5 +5,8 @@ namespace Reconnection
     partial class ReconnectManager
     {
         private Dictionary<ClientConnection, ReconnectState> statesByConnection;
+
+        /// <summary>The account sessions (the data caches) reset before a connection logs in again.</summary>
+        private TradeHistory.TradingDataManager sessions;
     }
 }

@@ -15,6 +15,8 @@ using ConnectionList = Connections.ConnectionList;
 using ConnectionStatus = Connections.ConnectionState;
 using ChangePasswordForm = Screens.ChangePasswordDialog;
 using ServerConnection = Connections.TradeSession;
+using AccountSession = TradeHistory.DataCache2;
+using ConnectionError = Connections.ErrorResponse;
 
 namespace Reconnection
 {
@@ -56,7 +58,7 @@ namespace Reconnection
 		private ReconnectManager()
 		{
 			this.statesByConnection = new Dictionary<ClientConnection, ReconnectState>();
-			__nace610bb5dc23c8bbc321a66.ApplicationContext context = __nace610bb5dc23c8bbc321a66.ApplicationContext.TerminalContext();
+			__nace610bb5dc23c8bbc321a66.ApplicationContext context = (__nace610bb5dc23c8bbc321a66.ApplicationContext)__nace610bb5dc23c8bbc321a66.ApplicationContext.TerminalContext();
 			this.sessions = context.Sessions;
 			this.mainControl = UiHelper.MainInvokeControl;
 		}

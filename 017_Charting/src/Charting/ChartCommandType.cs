@@ -7,5 +7,9 @@ namespace Charting
         RequestRunIndicator,
         /// <summary>Show the history up to the given date (value: the DateTime, in data time).</summary>
         RequestResetCalendarRange,
+        /// <summary>Show the instrument (value: the instrument); the chart loads its history.</summary>
+        SetInstrument,
+        /// <summary>Show the account's view of the instrument (value: the account); the chart loads its history.</summary>
+        SetAccount,
     }
 }

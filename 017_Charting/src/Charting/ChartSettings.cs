@@ -657,10 +657,11 @@ namespace Charting
         protected internal bool hxz { get => showAllSessions; set => showAllSessions = value; }
         protected internal bool hya { get => showEmptyBars; set => showEmptyBars = value; }
         protected internal Func<MenuAction, bool> isChartAllowed;
-        public Trading.Orders.IInstrument PreviousInstrument { get; set; }
+        // The chart reads the previous instrument, the history's from-date and the range kind under these names.
+        public Trading.Orders.IInstrument PreviousInstrument { get => previousInstrument; set => previousInstrument = value; }
         protected internal RangeKind rangeKind;
-        public DateTime RangeStart { get; set; }
-        public RangeKind RangeType { get; set; }
+        public DateTime RangeStart { get => historyFromDate; set => historyFromDate = value; }
+        public RangeKind RangeType { get => rangeKind; set => rangeKind = value; }
         protected internal bool refreshPending;
         protected internal ChartSelection selection;
         protected internal bool showAllSessions;

@@ -108,6 +108,28 @@ namespace Charting
         }
 
         /// <summary>
+        /// The chart panel's requests for the chart's instrument and account: the chart's model
+        /// takes the value and the chart loads its history (as the item commands above do).
+        /// </summary>
+        public void ExecuteCommand( Commanding.ICommand<ChartCommandType> command, object value )
+        {
+            if ( !Enabled || command == null )
+                return;
+            switch ( command.Type )
+            {
+                case ChartCommandType.SetInstrument:
+                    chart.ChartModel.Instrument = (Trading.Orders.IInstrument)value;
+                    break;
+                case ChartCommandType.SetAccount:
+                    chart.ChartModel.Account = (com.TalnoNor.Trading.cache.Account)value;
+                    break;
+                default:
+                    return;
+            }
+            chart.ReloadChart( false, false, false );
+        }
+
+        /// <summary>
         /// Dropping the chart reference before base disposal stops further commands from touching
         /// the chart.
         /// </summary>

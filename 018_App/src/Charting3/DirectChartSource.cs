@@ -314,6 +314,13 @@ namespace Charting3
             set
             {
                 this.currentBar = value;
+                // A bar that starts after the last kept one (a new bar built from quotes) joins the
+                // series' own bars.
+                if (value != null && (this.barsCount == 0 || value.LeftTicks > this.bars[this.barsCount - 1].LeftTicks))
+                {
+                    this.bars.Add(value);
+                    this.barsCount = this.bars.Count;
+                }
                 Action<BaseInterval> action = this.lastBIChanged;
                 if (action != null)
                 {
@@ -625,6 +632,10 @@ namespace Charting3
             {
                 return;
             }
+
+            // The history's bars are the series' own bars (StartReload counts them in barsCount).
+            this.bars = new List<BaseInterval>(list);
+            this.barsCount = this.bars.Count;
 
             bool correctLastIP = true;
             BaseInterval lastBar = list.Count > 0 ? list[list.Count - 1] : null;

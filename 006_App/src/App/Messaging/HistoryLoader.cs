@@ -6,5 +6,14 @@ namespace App.Messaging
         /// The stream whose server the history is asked of (the per-server processor).
         /// </summary>
         internal SessionLessContext Parent { get; private set; }
+
+        /// <summary>
+        /// Asks the server the id of the last change of the request's history (the reload id); the
+        /// answer is set on the request.
+        /// </summary>
+        public void ReloadHistory(GetReloadHistoryRequestIdMsg message)
+        {
+            HandleReloadHistoryId(message);
+        }
     }
 }

@@ -171,8 +171,7 @@ namespace App.Panels
                 // are only notified of real instruments.
                 if (chart != null && value != null)
                 {
-                    // The chart's model takes the instrument (the SetInstrument command of the chart).
-                    chart.DataSource.SetInstrument(value);
+                    chart.CommandExecutor.ExecuteCommand(new Charting.ChartCommand(Charting.ChartCommandType.SetInstrument), value);
                     if (chartToolBar != null) chartToolBar.SetInstrument(value);
                     SymbolLinking_Out(value != null ? value.InstrumentDescription : null);
                     if (secondaryPanel != null && secondaryPanel.SymbolView != null) secondaryPanel.SymbolView.Reset();
@@ -200,8 +199,7 @@ namespace App.Panels
                     return;
                 }
 
-                // The chart's model takes the account (the SetAccount command of the chart).
-                chart.DataSource.SetAccount(value);
+                chart.CommandExecutor.ExecuteCommand(new Charting.ChartCommand(Charting.ChartCommandType.SetAccount), value);
                 if (chartToolBar != null) chartToolBar.SetAccount(value);
                 AccountLinking_Out(value.ToList());
             }

@@ -8,6 +8,7 @@ using GatewaySession = App.Messaging.MessageProcessor;
 using GatewayRequest = TalnoNor.Messages.TradeMessageBase;
 using HistoryParams = Charting3.HistoryRequest;
 using LoaderParams = HistoryData.HistoryParams;
+using VendorMessageEnvelope = Connections.TradeMessage2;
 
 namespace App.Trading.Gateway
 {
@@ -35,19 +36,26 @@ namespace App.Trading.Gateway
             history = this.historyManager.LoadHistory(new LoaderParams(historyParams));
         }
 
+        partial void ReloadHistory(VendorMessageEnvelope msg)
+        {
+            historyManager.ReloadHistory(msg);
+        }
+
         /// <summary>
         /// Runs a history command of the loader once this stream has logged on (a history stream is
-        /// connected on demand, right before its first request); an empty list when the logon does
-        /// not come within the connection's time-out or the command is cancelled.
+        /// connected on demand, right before its first request): each request goes over a socket of
+        /// its own to the server of the logon (its session info), and opening one closes the
+        /// stream's own socket, so the logon, not the connection, is waited for. An empty list when
+        /// the logon does not come within the connection's time-out or the command is cancelled.
         /// </summary>
         internal List<HistoryBar> CmdGetHistory(LoaderParams historyParams, Func<LoaderParams, CancellationToken, List<HistoryBar>> command, CancellationToken token)
         {
             DateTime deadline = DateTime.UtcNow.AddMilliseconds(HistoryLogonTimeout);
-            while (!this.Connected && DateTime.UtcNow < deadline && !token.IsCancellationRequested)
+            while (this.session.SessionHolder == null && DateTime.UtcNow < deadline && !token.IsCancellationRequested)
             {
                 Thread.Sleep(50);
             }
-            if (!this.Connected || token.IsCancellationRequested)
+            if (this.session.SessionHolder == null || token.IsCancellationRequested)
             {
                 return new List<HistoryBar>();
             }

@@ -1,3 +1,7 @@
+using System;
+using System.Reflection;
+using System.Windows.Forms;
+
 namespace com.TalnoNor.Trading.controls.AdvancedStyle {
     public partial class AdvancedButton {
         /// <summary>
@@ -33,6 +37,21 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle {
         public int TextLeftOffset {
             get => textLeftOffset;
             set { textLeftOffset = value; Invalidate(); }
+        }
+
+        // Mono's LinkLabel keeps its links in order in sorted_links, drops that order whenever the links are
+        // cleared (the LinkArea the constructor sets) and makes it again only while it lays out a non-empty
+        // text; the mouse and focus handlers then read it. .NET's LinkLabel has neither member.
+        private static readonly FieldInfo linkOrderField = typeof(LinkLabel).GetField("sorted_links", BindingFlags.Instance | BindingFlags.NonPublic);
+        private static readonly MethodInfo orderLinksMethod = typeof(LinkLabel).GetMethod("SortLinks", BindingFlags.Instance | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+
+        /// <summary>
+        /// An image-only button (no text) gets its link order made before the base mouse handlers read it.
+        /// </summary>
+        private void EnsureLinkOrder() {
+            if (linkOrderField != null && orderLinksMethod != null && linkOrderField.GetValue(this) == null) {
+                orderLinksMethod.Invoke(this, null);
+            }
         }
     }
 }

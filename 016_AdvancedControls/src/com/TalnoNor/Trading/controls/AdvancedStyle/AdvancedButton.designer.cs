@@ -785,6 +785,7 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle {
         public event EventHandler PopupClose;
 
         protected override void OnMouseDown(MouseEventArgs e) {
+            EnsureLinkOrder();
             if (!Enabled) {
                 return;
             }
@@ -848,6 +849,7 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle {
         }
 
         protected override void OnMouseMove(MouseEventArgs e) {
+            EnsureLinkOrder();
             base.OnMouseMove(e);
 
             if (ShowSubItems) {

@@ -715,10 +715,13 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
                     return;
                 }
 
-                // The LParam of message 0x0083 is zeroed before base handling.
+                // Message 0x0083 (WM_NCCALCSIZE) is answered with its LParam zeroed: no non-client
+                // area is computed, and the default handler is not handed the zeroed pointer.
                 if (m.Msg == 0x0083)
                 {
                     m.LParam = IntPtr.Zero;
+                    m.Result = IntPtr.Zero;
+                    return;
                 }
             }
             catch { }

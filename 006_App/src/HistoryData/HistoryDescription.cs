@@ -1,9 +1,0 @@
-namespace HistoryData
-{
-    /// <summary>
-    /// What a pushed history message describes (the history of one request).
-    /// </summary>
-    internal class HistoryDescription
-    {
-    }
-}
