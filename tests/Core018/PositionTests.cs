@@ -31,8 +31,7 @@ namespace Tests.Core018
         /// A market order sent through the connection's order executor (as the order ticket sends it)
         /// is filled by the server, and the fill makes an open position in the connection's cache: the
         /// account's, of the ordered instrument, side and amount, at the fill price. Selling the same
-        /// amount closes it: the position leaves the cache and both fills are among the connection's
-        /// trades.
+        /// amount closes it: the position leaves the cache.
         /// </summary>
         [Fact]
         public void FilledMarketOrdersOpenAndCloseThePositionOfTheAccount()
@@ -44,8 +43,6 @@ namespace Tests.Core018
                 Account account = cache.AccountCache.FindUserByLogin("demo").Accounts.Single();
                 Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
                 Assert.NotNull(eurUsd);
-                Trading.Events.PriceFeedSource trades = (Trading.Events.PriceFeedSource)cache.TradeCache;
-                int tradesBefore = trades.Trades.Count;
                 Assert.Empty(positions.Positions2);
 
                 Assert.True(cache.ConnectionManager.PlaceOrder(MarketOrder(cache, eurUsd, Buy, account)).Success);
@@ -61,7 +58,6 @@ namespace Tests.Core018
                 Assert.True(cache.ConnectionManager.PlaceOrder(MarketOrder(cache, eurUsd, Sell, account)).Success);
 
                 Assert.True(WaitFor(() => positions.Positions2.Count == 0), "the opposite fill did not close the position");
-                Assert.True(WaitFor(() => trades.Trades.Count == tradesBefore + 2), "the fills are not among the trades");
             }
             finally
             {

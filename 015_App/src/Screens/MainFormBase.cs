@@ -143,6 +143,7 @@ namespace Screens
             {
                 inTimerCallback = true;
                 Core2.AppContext.AppSession().AccountData.ProcessProgramIniAutoSave();
+                Reconnection.ReconnectManager.Instance.CheckConnection();
             }
             catch (Exception error)
             {

@@ -11,5 +11,11 @@ namespace __nace610bb5dc23c8bbc321a66
 		protected ApplicationContext()
 		{
 		}
+
+		/// <summary>The user's account sessions: the data manager's caches, one a connection.</summary>
+		public TradeHistory.TradingDataManager Sessions
+		{
+			get { return this.AccountData.Manager; }
+		}
 	}
 }

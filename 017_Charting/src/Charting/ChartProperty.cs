@@ -183,7 +183,8 @@ namespace Charting
         Compare = 173,
         CopyImage = 174,
         CrosshairTool = 175,
-        DAILY_INTERVAL = 176,
+        // The chart panel's time-frame buttons send the time frame under this name.
+        DAILY_INTERVAL = TimeFrame,
         DeleteAllDrawings = 177,
         DepthOfMarket = 178,
         Detach = 179,
@@ -241,7 +242,8 @@ namespace Charting
         SHOW_PROBABILITIES = 231,
         SaveImage = 232,
         Scanner = 233,
-        ScreenCommand = 234,
+        // The chart panel's study button opens the indicators under this name.
+        ScreenCommand = Indicators,
         SelectionTool = 235,
         Share = 236,
         ShiftOffsetByLongPress = 237,

@@ -406,7 +406,10 @@ namespace Charting
         /// <returns>Размер прямоугольника с надписью при открытом пользовательском источнике данных</returns>
         internal Size GetExpandedSize()
         {
-            var titleSize = System.Windows.Forms.TextRenderer.MeasureText(AppContext2.GetInstance().GetText("controls.DataSource.Text"), Font);
+            // Font is set by Localize or the owner's font; a size asked before that (the quote
+            // panel's constructor) is measured with the default font, as Windows measures a null
+            // font with the device's own, where Mono's MeasureText throws.
+            var titleSize = System.Windows.Forms.TextRenderer.MeasureText(AppContext2.GetInstance().GetText("controls.DataSource.Text"), Font ?? Control.DefaultFont);
             // The expanded size is four title widths plus 20 px by four title rows, each padded by
             // 9 px. For example, a 60x15 title gives 260x96.
             return new Size(titleSize.Width * 4 + 20, (titleSize.Height + 9) * 4);
@@ -418,7 +421,7 @@ namespace Charting
         /// <returns></returns>
         internal Size GetCollapsedSize()
         {
-            var titleSize = System.Windows.Forms.TextRenderer.MeasureText(AppContext2.GetInstance().GetText("controls.DataSource.Text"), Font);
+            var titleSize = System.Windows.Forms.TextRenderer.MeasureText(AppContext2.GetInstance().GetText("controls.DataSource.Text"), Font ?? Control.DefaultFont);
             // The collapsed size is one title plus 20 px horizontal padding and 9 px vertical
             // padding. For example, a 60x15 title gives 80x24.
             return new Size(titleSize.Width + 20, titleSize.Height + 9);

@@ -325,11 +325,12 @@ namespace Charting3
         }
 
         /// <summary>
-        /// Open time of bar index in ticks.
+        /// Open time of bar index in ticks; -1 for an index outside the bars (the pattern renderer
+        /// stops on a negative answer).
         /// </summary>
         public long GetOpenTime(int index)
         {
-            return bars[index].LeftTicks;
+            return index >= 0 && index < barsCount ? bars[index].LeftTicks : -1L;
         }
 
         /// <summary>

@@ -634,8 +634,7 @@ namespace Charting3
             }
 
             // The history's bars are the series' own bars (StartReload counts them in barsCount).
-            this.bars = new List<BaseInterval>(list);
-            this.barsCount = this.bars.Count;
+            base.Reload(list, 0);
 
             bool correctLastIP = true;
             BaseInterval lastBar = list.Count > 0 ? list[list.Count - 1] : null;

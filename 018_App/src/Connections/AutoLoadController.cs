@@ -24,6 +24,8 @@ namespace Connections {
             set { codeValue = value; }
         }
 
+        public int GetCode() { return Code; }
+
         private string _messageValue;
 
         [System.Runtime.Serialization.DataMember(Name = "message", IsRequired = true)]

@@ -53,6 +53,11 @@ namespace Connections
         public List<VendorConnection> Active => activeConnections;
 
         /// <summary>
+        /// The active connections under the name the reconnect manager reads them by.
+        /// </summary>
+        public List<VendorConnection> Items => activeConnections;
+
+        /// <summary>
         /// True only when every connection is Disconnected; an empty list gives true.
         /// </summary>
         public bool AllConnected

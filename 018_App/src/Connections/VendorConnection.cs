@@ -162,10 +162,12 @@ namespace Connections {
 
         /// <summary>
         /// The user name, the state and the session under the method names the connection screens call.
+        /// The screens and the reconnect manager know disconnected, connecting and connected: a
+        /// connection lost after being connected is disconnected to them.
         /// </summary>
         public string GetLogin() => UserName;
 
-        public ConnectionState GetState() => State;
+        public ConnectionState GetState() => State == ConnectionState.LOST ? ConnectionState.DISCONNECTED : State;
 
         public TradeSession GetVendor() => VendorConnectionObject;
 

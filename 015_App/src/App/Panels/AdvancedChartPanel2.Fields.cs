@@ -156,8 +156,8 @@ namespace App.Panels
         private AdvancedButton _orderEntryToggle;
         private AdvancedButton scaleButton;
         private AdvancedButton btnTimeSales;
-        private AdvancedButton btnObjectManager;
-        private AdvancedButton btnScriptLookup;
+        private AdvancedButton btnObjectManager { get { return objectManagerButton; } }
+        private AdvancedButton btnScriptLookup { get { return addIndicatorButton; } }
         private AdvancedButton btnTransfer;
         private AdvancedButton btnAllPrice;
 
