@@ -198,7 +198,9 @@ namespace AccountLookup
         public override string Text
         {
             get { return textBox.Text; }
-            set { textBox.Text = value; textBox.SelectionStart = value.Length; }
+            // The text box upper-cases set text as well as typed text (CharacterCasing.Upper: the Windows edit control
+            // converts what it is given); Mono's text box converts only typed keys, so the text is given upper-cased.
+            set { textBox.Text = textBox.CharacterCasing == CharacterCasing.Upper ? value.ToUpper() : value; textBox.SelectionStart = value.Length; }
         }
 
         /// <summary>

@@ -23,9 +23,8 @@ namespace AccountLookup
 {
     partial class AdvancedSymbolLookupDropDownForm
     {
-        private Size MaximumSize;
-        private Size MinimumSize;
-        /// <summary>The filter box takes the focus each time the form is shown (as the other rendering of the form does).</summary>
-        private bool focusTextBoxOnShowingFormFlag = true;
+        /// <summary>The filter box takes the focus each time the form is shown (as the other rendering of the form does);
+        /// the compact symbol popup turns it off (its focusOnShow), so the typing stays in the symbol box.</summary>
+        protected bool focusTextBoxOnShowingFormFlag = true;
     }
 }

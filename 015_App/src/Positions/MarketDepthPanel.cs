@@ -29,6 +29,8 @@ using AccountFilter = TradeHistory.AccountFilter;
 
 using InstrumentCache = App.DataSource.InstrumentCache;
 using EditorKind = ChartStyles.PropertyEditorKind;
+// The depth grid's column names (LevelItemColumn.Source) stand in its names class.
+using static App.Tables.DepthGridNames;
 
 [Controls2.ScreenName("MarketDepthPanel")]
 public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapContracts.IVwapConsumer, IDisposable

@@ -11,7 +11,7 @@ namespace Screens
     /// </summary>
     public class InstrumentAddScreenParameter
     {
-        public InstrumentAddScreenParameter(char pressedSymbol, Rectangle mainScreenLocation, RefreshHandler symbolAddAction, RefreshHandler cancelCallback)
+        public InstrumentAddScreenParameter(char pressedSymbol, Rectangle mainScreenLocation, RefreshHandler cancelCallback, RefreshHandler symbolAddAction)
         {
             symbolText = pressedSymbol;
             MainScreenLocation = mainScreenLocation;

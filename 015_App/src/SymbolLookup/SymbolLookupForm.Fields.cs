@@ -15,7 +15,11 @@ namespace SymbolLookup
 {
     partial class SymbolLookupForm
     {
-        private bool focusOnShow;
-        private System.Drawing.Size MinimumSize;
+        /// <summary>Whether the form's filter box takes the focus when the form is shown (the base's focusTextBoxOnShowingFormFlag).</summary>
+        private bool focusOnShow
+        {
+            get { return focusTextBoxOnShowingFormFlag; }
+            set { focusTextBoxOnShowingFormFlag = value; }
+        }
     }
 }
