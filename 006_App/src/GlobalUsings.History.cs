@@ -13,3 +13,6 @@ global using NoticeLevel = cr.MessageKind;
 global using GetReloadHistoryRequestIdMsg = Connections.TradeMessage2;
 global using ReloadHistoryIdInfo = Trading.History.ReloadHistoryId;
 global using HistoryDescription = TradeHistory.HistoryDescription;
+// A part of a report answer (code 473, made by the decoder as 018 App.Alerts.ReportGroupResponseMessage; the report
+// service gathers the parts and the report is built from them).
+global using FinalizableMessage = App.Alerts.ReportGroupResponseMessage;

@@ -98,6 +98,14 @@ namespace TradeServer
                     change.SetDateTime(f.LastHistoryChangeDate, market.Origin);
                     Send(change);
                     break;
+                case 472:
+                    // A report: the trading stream's account answers it.
+                    if (account != null)
+                    {
+                        Send(account.Report(requestId));
+                        break;
+                    }
+                    goto default;
                 case 433:
                     // The subscription to history reload notices: the walk's history never changes
                     // afterwards, so none follows.
@@ -225,6 +233,7 @@ namespace TradeServer
                 m.SetString(f.NameExp1, instrument.Exp1);
                 m.SetString(f.NameExp2, instrument.Exp2);
                 m.SetString(f.Description, instrument.Description);
+                m.SetString(f.FieldTradingExchange, Market.RouteName);
                 m.SetDouble(f.PointSize, instrument.PointSize);
                 m.SetLong(f.LotSize, instrument.LotSize);
                 m.SetDouble(f.LotStep, 0.01);
@@ -284,8 +293,9 @@ namespace TradeServer
 
         /// <summary>
         /// The user's rights, as server properties: a rule (owner type 1, the user, by user id) for
-        /// each function this server serves (trading and the views of its quotes, orders, positions
-        /// and account), and the feature flag (owner type 3) of orders with stop loss/take profit.
+        /// each function this server serves (trading and the views of its quotes, orders, positions,
+        /// account and reports), the feature flag (owner type 3) of orders with stop loss/take profit,
+        /// and the report it serves.
         /// </summary>
         private void SendRights()
         {
@@ -304,13 +314,18 @@ namespace TradeServer
             flag.SetInt(f.OwnerType, 3);
             flag.SetLong(f.Id, account.UserId);
             Send(flag);
+            // The one report this server answers (472): the open positions, by its id and key.
+            FieldSet report = TradingAccount.Message(68, -1);
+            report.SetString(f.Name, "_REPORTKEY_Positions Report");
+            report.SetString(f.Value, "1");
+            Send(report);
         }
 
         private static readonly string[] UserRules =
         {
             "FUNCTION_TRADING", "FUNCTION_CHART", "FUNCTION_WATCHLIST", "FUNCTION_LEVEL2", "FUNCTION_ORDER_BOOK",
             "FUNCTION_SHOW_ORDERS", "FUNCTION_SHOW_POSITIONS", "FUNCTION_TRADES", "FUNCTION_ACCOUNTS", "FUNCTION_ASSETS",
-            "FUNCTION_EVENT_LOG", "FUNCTION_SYMBOL_INFO", "FUNCTION_POSITION_BALANCE"
+            "FUNCTION_EVENT_LOG", "FUNCTION_SYMBOL_INFO", "FUNCTION_POSITION_BALANCE", "FUNCTION_REPORT"
         };
 
         /// <summary>
@@ -392,12 +407,14 @@ namespace TradeServer
                     depth.SetByte(f.Type, 1);
                     for (int level = 0; level < 5; level++)
                     {
-                        foreach (byte side in new byte[] { 0, 1 })
+                        // Sides as the terminal's depth reads them: 1 bid, 2 ask.
+                        foreach (byte side in new byte[] { 1, 2 })
                         {
                             FieldSet row = new FieldSet(7);
                             row.SetByte(f.Side, side);
-                            row.SetString(f.QuoteId, Market.RouteName);
-                            row.SetDouble(f.Price, instrument.Round(side == 0 ? bid - level * instrument.PointSize : ask + level * instrument.PointSize));
+                            // The terminal keeps one quote per quote id (market maker): one a level.
+                            row.SetString(f.QuoteId, Market.RouteName + (level + 1));
+                            row.SetDouble(f.Price, instrument.Round(side == 1 ? bid - level * instrument.PointSize : ask + level * instrument.PointSize));
                             row.SetDouble(f.Volume, 1000000 * (level + 1));
                             row.SetInt(f.NumbersOfOrders, level + 1);
                             row.SetDateTime(f.Date, time);

@@ -339,6 +339,50 @@ namespace TradeServer
         /// A message of the code; a request id of 0 or more is echoed so that the terminal can match
         /// the answer to its request.
         /// </summary>
+        /// <summary>
+        /// The answer to a report request (472), whatever report it names: one part (473) that ends the
+        /// answer, holding one table, the account's open positions (account, instrument, side, amount,
+        /// open price).
+        /// </summary>
+        public FieldSet Report(int requestId)
+        {
+            ProtocolFields f = ProtocolFields.Instance;
+            FieldSet answer = Message(473, requestId);
+            answer.SetBool(f.ResponceEnd, true);
+            FieldSet table = new FieldSet(75);
+            table.SetString(f.Name, "positions");
+            FieldSet columns = new FieldSet(76);
+            // Column types as the terminal's report columns take them: 0 text, 1 number.
+            string[] names = { "account", "instrument", "side", "amount", "price" };
+            byte[] types = { 0, 0, 0, 1, 1 };
+            for (int i = 0; i < names.Length; i++)
+            {
+                FieldSet column = new FieldSet(77);
+                column.SetByte(f.Type, types[i]);
+                column.SetString(f.Name, names[i]);
+                columns.AddGroup(column);
+            }
+            table.AddGroup(columns);
+            lock (sync)
+            {
+                foreach (OpenPosition position in positions)
+                {
+                    FieldSet row = new FieldSet(78);
+                    row.SetValue(f.Content, new List<string>
+                    {
+                        Login,
+                        position.Instrument.Name,
+                        position.Side == Buy ? "buy" : "sell",
+                        position.Amount.ToString(System.Globalization.CultureInfo.InvariantCulture),
+                        position.OpenPrice.ToString(System.Globalization.CultureInfo.InvariantCulture)
+                    });
+                    table.AddGroup(row);
+                }
+            }
+            answer.AddGroup(table);
+            return answer;
+        }
+
         public static FieldSet Message(int code, int requestId)
         {
             ProtocolFields f = ProtocolFields.Instance;

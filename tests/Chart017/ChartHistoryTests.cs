@@ -8,6 +8,8 @@ using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
 using Charting;
+using Charting3;
+using com.TalnoNor.Trading.cash;
 using Tests.Connect006;
 using TradeHistory;
 using Xunit;
@@ -50,6 +52,81 @@ namespace Tests.Chart017
                 Dictionary<int, int> colours = ChartTests.Paint(chart);
                 Assert.True(ChartTests.Count(colours, chart.MainPriceRenderer.UpBrush.Color) > 100);
                 Assert.True(ChartTests.Count(colours, chart.MainPriceRenderer.DownBrush.Color) > 100);
+            }
+            finally
+            {
+                form?.Close();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
+        /// A chart type chosen in the chart panel's time-frame selector (the panel's reset-time-frame
+        /// request, each type with its default settings) makes the chart load its history again and
+        /// build that type's bars from it, which it draws: Renko bricks of 10 points, Kagi lines
+        /// reversing on 10 points, three-line-break lines, point-and-figure columns of 5-point boxes
+        /// reversing on 3 boxes. Each kind's rule is checked on the bars the chart shows (the last one
+        /// may still be forming).
+        /// </summary>
+        [Theory]
+        [InlineData("renko")]
+        [InlineData("kagi")]
+        [InlineData("lineBreak")]
+        [InlineData("pnf")]
+        public void ChartTypeBuildsItsBarsFromTheServersHistory(string type)
+        {
+            Connect();
+            Form form = null;
+            try
+            {
+                AdvancedChartControl chart = ChartTests.OpenChart(out form);
+                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), Core2.AppContext.AppSession().AccountData.GetCurrentUser().PrimaryAccount);
+                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetInstrument), TradeApplication.Instance.TradeManager.DCache.Instruments.GetInstrumentByName("EUR/USD"));
+                Assert.True(WaitFor(() => chart.CurrentSeries != null && chart.CurrentSeries.Count > 50 && !chart.IsLoading), "no bars reached the chart");
+                ChartHost timeBars = chart.CurrentSeries.CashItem;
+
+                Charting3.ChartMode mode = type == "renko" ? new Parties.RenkoData("") : type == "kagi" ? new Parties.KagiData("") : type == "lineBreak" ? (Charting3.ChartMode)new Parties.LineBreakData("") : new Parties.PointAndFigureData("");
+                chart.CommandProcessor.ExecuteCommand(new ChartCommand(ChartCommandType.RequestResetTimeFrame), new Parties.TimeFrame(1, -1, mode, null, false));
+                Assert.True(WaitFor(() => !chart.IsLoading && chart.CurrentSeries.CashItem != timeBars && chart.CurrentSeries.Count > 10), "no " + type + " bars reached the chart");
+                ChartHost bars = chart.CurrentSeries.CashItem;
+                // Live quotes may add bars meanwhile: the bars there now are checked, the last one left out.
+                int count = bars.Count;
+                double point = chart.ChartModel.Instrument.PointSize;
+                Func<int, PriceType, double> v = (i, price) => Math.Round(bars[i, price] / point);
+                for (int i = 1; i < count - 1; i++)
+                {
+                    double open = v(i, PriceType.Open), close = v(i, PriceType.Close), move = close - open, previousMove = v(i - 1, PriceType.Close) - v(i - 1, PriceType.Open);
+                    switch (type)
+                    {
+                        case "renko":
+                            Assert.Equal(10, Math.Abs(move));
+                            break;
+                        case "kagi":
+                            Assert.Equal(v(i - 1, PriceType.Close), open);
+                            Assert.True(Math.Sign(move) == -Math.Sign(previousMove) && Math.Abs(move) >= 10, "kagi line " + i);
+                            break;
+                        case "lineBreak":
+                            bool reversal = Math.Sign(move) != Math.Sign(previousMove);
+                            double previousClose = v(i - 1, PriceType.Close);
+                            if (!reversal)
+                                Assert.True(move > 0 ? close > previousClose : close < previousClose, "line " + i);
+                            else
+                            {
+                                // A reversal closes beyond the far end of the last three lines of the run it ends (all of a shorter run).
+                                int first = i - 1;
+                                while (first > 0 && first > i - 3 && Math.Sign(v(first - 1, PriceType.Close) - v(first - 1, PriceType.Open)) == Math.Sign(previousMove))
+                                    first--;
+                                Assert.True(Enumerable.Range(first, i - first).All(j => move > 0 ? close > Math.Max(v(j, PriceType.Open), v(j, PriceType.Close)) : close < Math.Min(v(j, PriceType.Open), v(j, PriceType.Close))), "reversal line " + i);
+                            }
+                            break;
+                        case "pnf":
+                            Assert.True(Math.Sign(move) == -Math.Sign(previousMove) && Math.Abs(move) % 5 == 0 && Math.Abs(move) >= 15, "column " + i);
+                            break;
+                    }
+                }
+
+                Dictionary<int, int> colours = ChartTests.Paint(chart);
+                Assert.True(ChartTests.Count(colours, chart.MainPriceRenderer.UpBrush.Color) + ChartTests.Count(colours, chart.MainPriceRenderer.DownBrush.Color) > 500);
             }
             finally
             {

@@ -8,6 +8,7 @@ using QuickTableControls;
 using Xunit;
 using AdvancedButton = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton;
 using AdvancedComboBox = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedComboBox;
+using AdvancedDateTimePicker = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedDateTimePicker;
 using AdvancedForm = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedForm;
 using AdvancedTextBox = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedTextBox;
 using ApiResponse = ClientApi.api.ResponseModel.ApiResponse;
@@ -100,6 +101,41 @@ namespace Tests.ClientApi004
                 form.Dispose();
             }
         }
+        /// <summary>
+        /// calendar/set/date puts the date and time into the program's date picker of an open window,
+        /// found by its GUID, as its own drop-down does (the picker tells of the change); a GUID no
+        /// open control has is answered with an error.
+        /// </summary>
+        [Fact]
+        public void CalendarJobSetsTheDateOfAnOpenWindowsPicker()
+        {
+            // The culture source the picker reads its date format from, as the program's start sets it.
+            App.Runtime.ThemeManager.Grids = new App.Runtime.CultureProvider(Charting.Localization2.GetCulture);
+            var form = new Window { ShowInTaskbar = false };
+            var picker = new AdvancedDateTimePicker();
+            form.Controls.Add(picker);
+            string pickerGuid = Identify(picker);
+            int changes = 0;
+            picker.ValueChanged += (s, e) => changes++;
+            form.Show();
+            try
+            {
+                var tree = new List<Command> { new Model.RootCommand() };
+                ApiResponse r = Command.Execute(tree, "calendar/set/date({\"controlGUID\":\"" + pickerGuid + "\",\"dateTime\":\"2026-03-05T14:30:00\"})");
+                Assert.True(r.Success, r.Message);
+                Assert.Equal(new System.DateTime(2026, 3, 5, 14, 30, 0), picker.Value);
+                Assert.True(changes > 0);
+
+                r = Command.Execute(tree, "calendar/set/date({\"controlGUID\":\"" + System.Guid.NewGuid() + "\",\"dateTime\":\"2026-03-05T14:30:00\"})");
+                Assert.False(r.Success);
+            }
+            finally
+            {
+                form.Close();
+                form.Dispose();
+            }
+        }
+
             /// <summary>A row of a two-column table (symbol, price), as the panels' row items are made.</summary>
         private class PriceRow : Accounts.TableItemBase, ITableItem2.ITableItem
         {
@@ -189,6 +225,72 @@ namespace Tests.ClientApi004
                 form.Close();
                 form.Dispose();
             }
+        }
+        /// <summary>
+        /// quicktables/action/filter ticks a value of a column's checklist filter (as the column's filter menu does,
+        /// on the main window's thread): only the rows with that value stay in the table, as quicktables/rows then
+        /// shows.
+        /// </summary>
+        [Fact]
+        public void QuickTableFilterJobFiltersTheRowsOfAnOpenWindow()
+        {
+            // The main window, whose thread the filter is applied on, made as at the program's start.
+            App.Runtime.ThemeManager.Colors = new App.Runtime.BitmapLoader(Charting.Localization2.GetBitmap);
+            App.Runtime.ThemeManager.CursorSource = new App.Runtime.CursorLoader(App.Rendering.CursorResources.LoadCursorResource);
+            App.Runtime.ThemeManager.Buttons = new App.Runtime.IconLoader(Charting.Localization2.GetIcon);
+            App.Runtime.ThemeManager.Lookup = new App.Runtime.StringLoader(Charting.Localization2.Translate);
+            AdvancedForm.myDesignMode = false;
+            TradeHistory.TradeApplication app = TradeHistory.TradeApplication.Instance ?? new TradeHistory.TradeApplication();
+            if (app.Session == null)
+            {
+                app.Initialize();
+            }
+            _ = Screens.MainForm.Instance.Handle;
+            var form = new Window { ShowInTaskbar = false, Size = new System.Drawing.Size(400, 300) };
+            var table = new QuickTable { Dock = DockStyle.Fill };
+            form.Controls.Add(table);
+            table.BindTable(new PriceRow("0", "", 0), null);
+            string formGuid = Identify(form);
+            form.Show();
+            try
+            {
+                table.GetOrCreateRow(new PriceRow("1", "EURUSD", 1.1));
+                table.GetOrCreateRow(new PriceRow("2", "GOLD", 2400.5));
+                table.Refresh();
+                var tree = new List<Command> { new Model.RootCommand() };
+                string p = "({\"GUID\":\"" + formGuid + "\"";
+
+                ApiResponse r = Command.Execute(tree, "quicktables/action/filter" + p + ",\"columnKey\":\"symbol\",\"filterType\":\"EURUSD\",\"value\":\"true\"})");
+                Assert.True(r.Success, r.Message);
+                Assert.True(WaitFor(() => !RowsJson(tree, p).Contains("GOLD")), "the filtered row stayed");
+                Assert.Contains("EURUSD", RowsJson(tree, p));
+            }
+            finally
+            {
+                form.Close();
+                form.Dispose();
+            }
+        }
+
+        private static string RowsJson(List<Command> tree, string p)
+        {
+            ApiResponse rows = Command.Execute(tree, "quicktables/rows" + p + "})");
+            Assert.True(rows.Success, rows.Message);
+            return Newtonsoft.Json.JsonConvert.SerializeObject(rows.Data);
+        }
+
+        /// <summary>Waits for a condition, pumping the window messages (the invoked work) meanwhile.</summary>
+        private static bool WaitFor(System.Func<bool> condition)
+        {
+            System.DateTime deadline = System.DateTime.UtcNow.AddSeconds(10);
+            while (!condition())
+            {
+                if (System.DateTime.UtcNow > deadline)
+                    return false;
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(50);
+            }
+            return true;
         }
     }
 }

@@ -146,6 +146,44 @@ namespace Tests.Connect006
         }
 
         /// <summary>
+        /// A report asked through the session as the report list asks it (report id and key): the
+        /// request (472) reaches the server and its answer (473) comes back as the report's table,
+        /// here the account's open positions, with the position of a filled market order.
+        /// </summary>
+        [Fact]
+        public void ReportComesBackFromTheServer()
+        {
+            using (Session session = Connect("demo"))
+            {
+                Assert.True(WaitForQuoteRoute(session));
+                Assert.True(session.Connection.Connection.SubscribeQuote(Subscription()));
+                Assert.True(WaitFor(() => session.Received.OfType<QuoteMessage>().Any()));
+                Assert.True(WaitFor(() => session.Received.OfType<App.Alerts.TradingRequestMessage>().Any()));
+                TradingDataManager manager = TradeApplication.Instance.TradeManager;
+                manager.AddVendor("connect006-report");
+                manager.RouteMessage("connect006-report", session.Received.OfType<App.Alerts.TradingRequestMessage>().First());
+                App.Messages.OrderRequestMessage market = Order(10031, "t6-report");
+                market.Account = manager.GetDataCache("connect006-report").AccountCache.FindUserByLogin("demo").Accounts.Single();
+                OrderResult filled = session.Connection.VendorConnectionObject.PlaceOrder(market);
+                Assert.True(filled.Success, filled.Message);
+                Assert.True(WaitFor(() => session.Received.OfType<PositionMessage>().Any()));
+
+                Trading.Orders.QuickTableSet report = session.Connection.VendorConnectionObject.GetReport(new App.Messages.ReportDefinition(1, "_REPORTKEY_Positions"));
+
+                Assert.NotNull(report);
+                Assert.Null(report.ErrorText);
+                Trading.Orders.QuickTable table = Assert.Single(report.Tables);
+                Assert.Equal("positions", table.Name);
+                Assert.Equal(new[] { "account", "instrument", "side", "amount", "price" }, table.Columns.Select(c => c.ColumnName));
+                Assert.Single(table.Rows);
+                Assert.Equal("demo", table.GetCell("account", 0).Text);
+                Assert.Equal("EUR/USD", table.GetCell("instrument", 0).Text);
+                // 10000 of a 10000 lot: one lot, a number column's value.
+                Assert.Equal(1d, table.GetCell("amount", 0).Value);
+            }
+        }
+
+        /// <summary>
         /// After the server is lost and a server listens there again, the connection's Reconnect (as
         /// the terminal's reconnect asks it) logs on anew with its access token: connected.ok, and
         /// the new session gets the account again.

@@ -235,9 +235,9 @@ namespace Tests.Controls016
 
         /// <summary>
         /// The theme manager screen's export (ThemeExporter) writes the theme's colours to xml/NAME.xml under
-        /// the exported themes folder; an exported theme there (its resources/theme/NAME folder, which holds
-        /// its images) is listed by the loaders the start hands ThemeManager and, chosen by its code, is
-        /// read back with the colours edited in its file.
+        /// the exported themes folder and makes its resources/theme/NAME folder (with no images to copy);
+        /// the loaders the start hands ThemeManager list the exported theme by that folder and, chosen by its
+        /// code, read it back with the colours edited in its file.
         /// </summary>
         [Fact]
         public void ThemeExportsToAFileAndImportsBack()
@@ -256,7 +256,6 @@ namespace Tests.Controls016
                 new App.ConnectionSetup.ThemeExporter().ExportTheme(folder, "mine");
                 string file = Path.Combine(folder, "xml", "mine.xml");
                 Assert.True(File.Exists(file));
-                Directory.CreateDirectory(Path.Combine(folder, "resources", "theme", "mine"));
 
                 XmlDocument edited = new XmlDocument();
                 edited.Load(file);

@@ -65,16 +65,58 @@ namespace Tests.Core018
             }
         }
 
-        private const int Buy = 10000;
-        private const int Sell = 10001;
+        /// <summary>
+        /// A position the server reports at login (opened in an earlier session) follows the market
+        /// like one opened while logged in: once the session's data is ready it has its quote, so the
+        /// positions panel shows its current price and P/L.
+        /// </summary>
+        [Fact]
+        public void PositionsReportedAtLoginGetTheirQuotes()
+        {
+            DataCache2 cache = Connect();
+            try
+            {
+                Account account = cache.AccountCache.FindUserByLogin("demo").Accounts.Single();
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                Assert.True(cache.ConnectionManager.PlaceOrder(MarketOrder(cache, eurUsd, Buy, account)).Success);
+                Assert.True(WaitFor(() => ((PositionOrderCache)cache.OpenOrdersCache).Positions2.Count == 1), "the fill made no position");
+                TradeApplication.Instance.Connections.DisconnectAll();
+
+                cache = Connect();
+                PositionOrderCache positions = (PositionOrderCache)cache.OpenOrdersCache;
+                Assert.True(WaitFor(() => positions.Positions2.Count == 1), "the login brought no position");
+                Position2 position = positions.Positions2[0];
+                Assert.True(WaitFor(() => position.HasQuote), "the position from the login has no quote");
+
+                account = cache.AccountCache.FindUserByLogin("demo").Accounts.Single();
+                eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                Assert.True(cache.ConnectionManager.PlaceOrder(MarketOrder(cache, eurUsd, Sell, account)).Success);
+                Assert.True(WaitFor(() => positions.Positions2.Count == 0), "the opposite fill did not close the position");
+            }
+            finally
+            {
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        internal const int Buy = 10000;
+        internal const int Sell = 10001;
 
         /// <summary>A day market order for 2 lots, made as the order ticket makes it.</summary>
-        private static App.Messages.OrderRequestMessage MarketOrder(DataCache2 cache, Trading.Orders.IInstrument instrument, int side, Account account)
+        internal static App.Messages.OrderRequestMessage MarketOrder(DataCache2 cache, Trading.Orders.IInstrument instrument, int side, Account account)
         {
             return cache.ConnectionManager.CreateOrderMessage(instrument, side, 2, double.NaN, double.NaN, 10008, 10031, account, instrument.RouteId, 0L, string.Empty, string.Empty, string.Empty, -1, null, DateTime.MinValue, false, false);
         }
 
         private DataCache2 Connect()
+        {
+            return Connect(server.Address);
+        }
+
+        /// <summary>
+        /// Logs in to the stand-in at the address as the login screen does and waits for the session's data.
+        /// </summary>
+        internal static DataCache2 Connect(string address)
         {
             LoadVendors();
             if (TradeApplication.Instance == null)
@@ -86,7 +128,7 @@ namespace Tests.Core018
             settings.LoadXml(
                 "<connectionList activeConnection=\"Local\"><connection name=\"Local\"><properties>" +
                 "<property name=\"name\" group=\"hidden\" type=\"3\" value=\"Local\" />" +
-                "<property name=\"hostName\" group=\"hidden\" type=\"3\" value=\"" + server.Address + "\" />" +
+                "<property name=\"hostName\" group=\"hidden\" type=\"3\" value=\"" + address + "\" />" +
                 "<property name=\"useSSL\" group=\"hidden\" type=\"4\" value=\"False\" />" +
                 "<property name=\"user\" group=\"hidden\" type=\"3\" value=\"demo\" />" +
                 "<property name=\"password\" group=\"hidden\" type=\"3\" value=\"demo\" />" +
@@ -135,7 +177,7 @@ namespace Tests.Core018
             }
         }
 
-        private static bool WaitFor(Func<bool> condition)
+        internal static bool WaitFor(Func<bool> condition)
         {
             DateTime deadline = DateTime.UtcNow.AddSeconds(20);
             while (!condition())

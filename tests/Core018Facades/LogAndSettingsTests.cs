@@ -24,7 +24,8 @@ namespace Tests.Core018Facades
 
         /// <summary>
         /// The settings parts the main window hands over on exit are written as the program's
-        /// settings file and found again by name when the file is loaded at the next start.
+        /// settings file and found again by name when the file is loaded at the next start, a
+        /// part of the file's own level before one of the same name inside another part.
         /// </summary>
         [Fact]
         public void SettingsPartsSavedOnExitAreFoundByNameAfterLoading()
@@ -34,8 +35,12 @@ namespace Tests.Core018Facades
             {
                 XmlElement connections = SettingsXmlStore.Document.CreateElement("connectionList");
                 connections.SetAttribute("activeConnection", "demo");
+                connections.AppendChild(SettingsXmlStore.Document.CreateElement("connection")).AppendChild(SettingsXmlStore.Document.CreateElement("properties"));
+                XmlElement properties = SettingsXmlStore.Document.CreateElement("properties");
+                properties.SetAttribute("owner", "main window");
                 SettingsXmlStore.Clear();
                 SettingsXmlStore.Add(connections);
+                SettingsXmlStore.Add(properties);
 
                 // as AppConfig.SaveSettingsOnExit builds the file
                 XmlDocument file = new XmlDocument();
@@ -50,6 +55,8 @@ namespace Tests.Core018Facades
                 SettingsXmlStore.Document.LoadXml(SettingsXmlStore.LoadDocument(path).OuterXml);
                 Assert.Equal("demo", SettingsXmlStore.GetNode("connectionList").Attributes["activeConnection"].Value);
                 Assert.Null(SettingsXmlStore.GetNode("workspaseMgr"));
+                // the main window's own properties, not the connection's written before them
+                Assert.Equal("main window", SettingsXmlStore.GetNode("properties").Attributes["owner"]?.Value);
             }
             finally
             {

@@ -38,10 +38,10 @@ namespace ScreenSettings
                 ArrayList properties = screen.SettingsSource?.Properties;
                 if (properties == null)
                     return;
-                foreach (object property in properties)
+                // The settings as the window shows them (its copies of the source's items, with their groups).
+                foreach (AppPaths.ConnectionField field in App.Binding.PropertiesForm.GetPropertyValues(properties))
                 {
-                    AppPaths.ConnectionField field = property as AppPaths.ConnectionField;
-                    if (field != null && field.GetSection() != HiddenGroup)
+                    if (field.GetSection() != HiddenGroup)
                         items.Add(field);
                 }
             });

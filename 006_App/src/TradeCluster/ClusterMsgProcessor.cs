@@ -318,6 +318,7 @@ namespace TradeCluster
 					select x).ToList<SubscriptionEntry>();
 			list.Sort();
 			bool success = false;
+			this.m_pMessagesProcessorSelector.ExpectedStreams = list.Count;
 			List<NodeConnectTask> list3 = new List<NodeConnectTask>();
 			for (int i = 0; i < list.Count; i++)
 			{

@@ -18,6 +18,12 @@ namespace TradeCluster
         internal readonly Dictionary<IVendorObject, StreamMapping> m_messagesProcessorAndVendorStreamsList = new Dictionary<IVendorObject, StreamMapping>();
 
         /// <summary>
+        /// How many streams the login connects. Each stream is added on its own connect thread, so
+        /// one may end its transfer before another is added.
+        /// </summary>
+        internal int ExpectedStreams;
+
+        /// <summary>
         /// The mapping of a stream, or null for a stream not added.
         /// </summary>
         internal StreamMapping this[IVendorObject stream]
@@ -85,12 +91,16 @@ namespace TradeCluster
         }
 
         /// <summary>
-        /// Whether every stream has ended its initial transfer.
+        /// Whether every stream of the login has ended its initial transfer.
         /// </summary>
         internal bool IsTransferFinished()
         {
             lock (this.m_vendorStreamsList)
             {
+                if (this.m_vendorStreamsList.Count < this.ExpectedStreams)
+                {
+                    return false;
+                }
                 foreach (StreamMapping mapping in this.m_vendorStreamsList.Values)
                 {
                     if (!mapping.m_bTransferFinished)

@@ -7,8 +7,7 @@ namespace Core2
     /// The program's custom-drawn controls (ChartPanelHost) and the device-context calls their
     /// OnPaint makes to copy a prepared back buffer onto the screen (CreateCompatibleDC, BitBlt,
     /// DeleteDC). The copy is the Win32 GDI's; outside Windows there is no GDI device context, so
-    /// there the calls copy nothing (a stand-in: CreateCompatibleDC gives no context and BitBlt
-    /// reports failure).
+    /// there the calls take Assets.NativeGdi's GDI+ copy.
     /// </summary>
     public static class ChartHostRegistry
     {
@@ -53,12 +52,14 @@ namespace Core2
 
         public static IntPtr CreateCompatibleDC(IntPtr hdc)
         {
-            return isWin32 ? NativeCreateCompatibleDC(hdc) : IntPtr.Zero;
+            return isWin32 ? NativeCreateCompatibleDC(hdc) : Assets.NativeGdi.CreateCompatibleDC(hdc);
         }
 
         public static bool BitBlt(IntPtr hdcDest, int xDest, int yDest, int width, int height, IntPtr hdcSource, int xSource, int ySource, TernaryRasterOperations operation)
         {
-            if (!isWin32 || hdcSource == IntPtr.Zero)
+            if (!isWin32)
+                return Assets.NativeGdi.BitBlt(hdcDest, xDest, yDest, width, height, hdcSource, xSource, ySource, (Assets.NativeGdi.RasterOperation)operation);
+            if (hdcSource == IntPtr.Zero)
                 return false;
             return NativeBitBlt(hdcDest, xDest, yDest, width, height, hdcSource, xSource, ySource, (uint)operation);
         }
@@ -76,7 +77,9 @@ namespace Core2
 
         public static bool DeleteDC(IntPtr hdc)
         {
-            if (!isWin32 || hdc == IntPtr.Zero)
+            if (!isWin32)
+                return Assets.NativeGdi.DeleteDC(hdc);
+            if (hdc == IntPtr.Zero)
                 return true;
             return NativeDeleteDC(hdc);
         }

@@ -39,7 +39,7 @@ namespace Core2
         /// <summary>
         /// The GDI handle of the back buffer (after SetSize; its OnPaint selects it into a
         /// memory context and copies it with ChartHostRegistry.BitBlt). Zero without a back
-        /// buffer and outside Windows, where GDI handles do not exist.
+        /// buffer; outside Windows a handle of Assets.NativeGdi's picture table.
         /// </summary>
         public IntPtr BitmapHandle
         {
@@ -47,10 +47,10 @@ namespace Core2
             {
                 lock (bufferLock)
                 {
-                    if (buffer == null || Environment.OSVersion.Platform != PlatformID.Win32NT)
+                    if (buffer == null)
                         return IntPtr.Zero;
                     if (bufferHandle == IntPtr.Zero)
-                        bufferHandle = buffer.GetHbitmap();
+                        bufferHandle = Assets.NativeGdi.CreateBitmapHandle(buffer);
                     return bufferHandle;
                 }
             }
@@ -173,7 +173,7 @@ namespace Core2
         {
             if (bufferHandle != IntPtr.Zero)
             {
-                DeleteObject(bufferHandle);
+                Assets.NativeGdi.DeleteObject(bufferHandle);
                 bufferHandle = IntPtr.Zero;
             }
             if (buffer != null)
@@ -196,14 +196,11 @@ namespace Core2
                 }
                 if (bufferHandle != IntPtr.Zero)
                 {
-                    DeleteObject(bufferHandle);
+                    Assets.NativeGdi.DeleteObject(bufferHandle);
                     bufferHandle = IntPtr.Zero;
                 }
             }
         }
-
-        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
-        private static extern bool DeleteObject(IntPtr handle);
 
         public bool GridLinesVisible { get; set; }
 

@@ -219,6 +219,12 @@ namespace OrderEntry
 
         public override void UpdateControls()
         {
+            // Layout can run from the base constructor (its first layout and resizes) before this
+            // entry's parts exist; it stops here until the constructor has made the visibility rules.
+            if (controlVisibilityRules == null)
+            {
+                return;
+            }
             accountSelector.Visible = AccountList.IsVisible = false;
             routeSelector.Visible = routeLabel.Visible = false;
             stopLossSelector.Visible = takeProfitSelector.Visible = trailingStopSelector.Visible = false;

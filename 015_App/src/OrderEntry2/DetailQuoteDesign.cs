@@ -1459,7 +1459,7 @@ namespace OrderEntry2
 			Graphics graphics = e.Graphics;
 			IntPtr hdc = graphics.GetHdc();
 			IntPtr hdcSrc = Core2.ChartHostRegistry.CreateCompatibleDC(hdc);
-			Interop.GdiNative.SelectObject(hdcSrc, renderer.BackBuffer);
+			Assets.NativeGdi.SelectObject(hdcSrc, renderer.BackBuffer);
 			Core2.ChartHostRegistry.BitBlt(hdc, 0, 0, controlWidth, controlHeight, hdcSrc, 0, 0, Core2.ChartHostRegistry.TernaryRasterOperations.SRCCOPY);
 			Core2.ChartHostRegistry.DeleteDC(hdcSrc);
 			graphics.ReleaseHdc(hdc);

@@ -17,6 +17,8 @@ using com.TalnoNor.Trading.controls.element;
 
 using PositionInfoControl = com.TalnoNor.Trading.controls.element.PositionInfoControl;
 using TooltipsManager = TooltipTypes.ToolTipR;
+// The back buffer's copy: GDI+ where GDI is absent.
+using GdiNative = Assets.NativeGdi;
 namespace PositionInfo
 {
 	/// <summary>

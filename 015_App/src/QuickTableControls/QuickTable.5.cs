@@ -348,6 +348,26 @@ namespace QuickTableControls {
 				this.Focus();
 		}
 
+		/// <summary>
+		/// A left click released on the header of the column it was pressed on sorts the table by that
+		/// column (the column's Sort command: the same column again turns the order round), where the
+		/// table and the column allow sorting.
+		/// </summary>
+		protected override void OnMouseUp(MouseEventArgs e)
+		{
+			base.OnMouseUp(e);
+			if (e.Button != MouseButtons.Left || isLocked || !allowSorting)
+				return;
+			HitTestInfo2 released = HitTest(e.Location);
+			HitTestInfo2 pressed = HitTest(mouseDownLocation);
+			if (released.Area == HitArea.Header && pressed.Area == HitArea.Header && released.ColumnIndex >= 0
+				&& released.ColumnIndex == pressed.ColumnIndex && tableColumns[released.ColumnIndex].AllowSorting)
+			{
+				QuickTableColumn column = tableColumns[released.ColumnIndex];
+				column.ProcessCommand(com.TalnoNor.Trading.controls.QuickTableColumnCommand.Sort, column);
+			}
+		}
+
 		public Boolean IsSelectable
 		{
 			get { return GetStyle(ControlStyles.Selectable); }

@@ -113,6 +113,9 @@ namespace Reconnection
 					if ((!activeConnection.IsReconnectInProgress() && this.statesByConnection[activeConnection].CountdownSeconds == 0.0) || this.forceReconnect)
 					{
 						this.IsReconnecting = true;
+						// Marked before the worker is queued: a worker that starts later than the next
+						// half-second check would otherwise be queued again and log in twice.
+						activeConnection.SetReconnectInProgress(true);
 						ThreadPoolRunner.QueueWork(new WaitCallback(this.ReconnectWorker), state);
 					}
 				}

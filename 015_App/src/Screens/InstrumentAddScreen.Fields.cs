@@ -16,8 +16,6 @@ namespace Screens
         private RefreshHandler onHideCallback;
         private AccountLookup.AdvancedSymbolLookup symbolsLookup;
         private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel instrumentsLabel;
-        private System.Drawing.SizeF AutoScaleDimensions;
-        private System.Drawing.Size ClientSize;
         private static InstrumentAddScreen instance;
         private System.ComponentModel.IContainer components;
     }

@@ -45,8 +45,14 @@ namespace VerticalPanelProviders
         public Func<VerticalPanelDataProvider2, ThemeSettings, List<string>> GetItemsDelegate;
         /// <summary>Rows built for the current data beside AllItems (margins, fees ... by product type).</summary>
         public Func<VerticalPanelDataProvider2, ThemeSettings, List<VerticalPanelDataProviderItem>> GetPanelItemsDelegate;
-        /// <summary>Called when the provider's rows are let go (the panel frees what it built for them).</summary>
-        public Action<VerticalPanelDataProvider2> ConfigureDelegate;
+        /// <summary>Called when the provider's rows are let go (the panel frees what it built for them): the
+        /// provider's ValueChanged, raised before a new value replaces the old one.</summary>
+        public Action<VerticalPanelDataProvider2> ConfigureDelegate
+        {
+            get => this.configureDelegate;
+            set { this.configureDelegate = value; this.ValueChanged = value == null ? null : new Events.SenderEventHandler(sender => value(this)); }
+        }
+        private Action<VerticalPanelDataProvider2> configureDelegate;
 
         public Func<string, VerticalPanelDataProvider2, ThemeSettings, string> OnFormatValue { get => this.GetValueDelegate; set => this.GetValueDelegate = value; }
         public Func<VerticalPanelDataProvider2, ThemeSettings, List<string>> OnGetVisibleKeys { get => this.GetItemsDelegate; set => this.GetItemsDelegate = value; }

@@ -1485,7 +1485,7 @@ namespace Charting
                         cashItem.Reload(0, null, true, request);
                     }
                 }
-                else if (timeFrame.GetKind() == SelectionKind.Standard || (timeFrame.GetKind() == SelectionKind.Cluster && AppHost.AppContext.CurrentContext().Cache.IsFunctionAllowed("FUNCTION_CHART_CLUSTER")) || (timeFrame.GetKind() == SelectionKind.Profile && AppHost.AppContext.CurrentContext().Cache.IsFunctionAllowed("FUNCTION_CHART_MARKET_PROFILE")))
+                else if (timeFrame.GetAnalysisKind() == SelectionKind.Standard || (timeFrame.GetKind() == SelectionKind.Cluster && AppHost.AppContext.CurrentContext().Cache.IsFunctionAllowed("FUNCTION_CHART_CLUSTER")) || (timeFrame.GetKind() == SelectionKind.Profile && AppHost.AppContext.CurrentContext().Cache.IsFunctionAllowed("FUNCTION_CHART_MARKET_PROFILE")))
                 {
                     if (this.CurrentCashItemRef != null)
                     {

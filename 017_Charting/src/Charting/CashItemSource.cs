@@ -1,12 +1,13 @@
 namespace Charting
 {
     /// <summary>
-    /// Where the chart's bars come from: its own load, a bar store handed in from outside, or a strategy's bars.
+    /// Where the chart's bars come from: its own load (as a new chart starts: the field's default), a bar store handed
+    /// in from outside, or a strategy's bars.
     /// </summary>
     public enum CashItemSource
     {
-        Strategy = 0,
-        Own = 1,
+        Own = 0,
+        Strategy = 1,
         External = 2,
     }
 }

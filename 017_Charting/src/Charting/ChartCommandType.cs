@@ -11,5 +11,9 @@ namespace Charting
         SetInstrument,
         /// <summary>Show the account's view of the instrument (value: the account); the chart loads its history.</summary>
         SetAccount,
+        /// <summary>Show the chosen time frame (value: the time frame with its chart type and settings); the chart loads its bars.</summary>
+        RequestResetTimeFrame,
+        /// <summary>Draw the bars in the chosen style (value: the AdvancedChartDrawingType).</summary>
+        RequestDrawingType,
     }
 }

@@ -29,7 +29,8 @@ namespace Charting {
 		public override void Draw(System.Drawing.Graphics gr, ChartWindow window, ChartWindowManager windowsContainer, object advParams = null) {
 			if (window == null || chart == null)
 				return;
-			var renderers = window.Renderers.OfType<IndicatorPlate>().ToList();
+			// The window's indicator container (its series group) holds the script indicators.
+			var renderers = window.SeriesGroup.Indicators.OfType<IndicatorPlate>().ToList();
 			if (renderers.Count == 0)
 				return;
 
@@ -685,7 +686,8 @@ namespace Charting {
         protected internal Point mouseLocation;
         protected internal List<OverlayPlate> overlayPlates;
         protected internal AdvancedChartControl ownerChart;
-        public int WindowIndex { get; set; }
+        /// <summary>The index of the chart window the toolbar lies in (the chart sets it; the layout starts the plates at that window's plot area).</summary>
+        public int WindowIndex { get { return chartWindowIndex; } set { chartWindowIndex = value; } }
 
         #endregion
 

@@ -62,6 +62,16 @@ namespace Charting
 
             public SelectionKind GetSelectionKind() { return t.GetKind(); }
 
+            /// <summary>
+            /// The study the series' bars are built for (the kind of the mode's trade analysis): clusters, a market
+            /// profile, or Standard for every other chart (time, tick, Renko, Kagi, line break, point and figure bars).
+            /// </summary>
+            public SelectionKind GetAnalysisKind()
+            {
+                SelectionKind kind = t.GetKind();
+                return kind == SelectionKind.Cluster || kind == SelectionKind.Profile ? kind : SelectionKind.Standard;
+            }
+
             /// <summary>The kind of bars the window draws (ChartDataType: plain bars, Renko, Kagi ...).</summary>
             public ChartDataType GetActualDataTypeInWindow() { return t.ChartDataType; }
 

@@ -88,10 +88,17 @@ namespace Charting
 		}
 
 		/// <summary>
-		/// The first element of that name in the loaded settings, or null.
+		/// The root's element of that name (the program's own section, e.g. its top-level
+		/// properties, not a connection's), else the first element of that name in the loaded
+		/// settings, or null.
 		/// </summary>
 		public static XmlNode GetNode(string name)
 		{
+			XmlNode top = SettingsXmlStore.document.DocumentElement?[name];
+			if (top != null)
+			{
+				return top;
+			}
 			XmlNodeList list = SettingsXmlStore.document.GetElementsByTagName(name);
 			return list.Count > 0 ? list[0] : null;
 		}

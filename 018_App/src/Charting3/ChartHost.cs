@@ -818,21 +818,19 @@ namespace Charting3
         }
 
         /// <summary>
-        /// Runs load on a worker and hands its bars to apply.
+        /// Loads the history and hands its bars to apply (the caller is on a worker already and
+        /// raises its after-load notice when this returns).
         /// </summary>
         public static void LoadAsync(Func<HistoryRequest, List<BaseInterval>> load, HistoryRequest request, Action<List<BaseInterval>> apply)
         {
-            ThreadRunner.StartBackground(state =>
+            try
             {
-                try
-                {
-                    apply(load(request));
-                }
-                catch (Exception ex)
-                {
-                    com.TalnoNor.Trading.util.Utils.LogException(ex);
-                }
-            });
+                apply(load(request));
+            }
+            catch (Exception ex)
+            {
+                com.TalnoNor.Trading.util.Utils.LogException(ex);
+            }
         }
 
         #endregion

@@ -333,6 +333,7 @@ namespace Charting3
           : base(symbol, parent, timeFrameInfo, false, false)
         {
             this.instrument = instrument;
+            this.baseInstrument = instrument;
         }
 
         public override bool BeginReload(int count, EventHandler callBack, bool forceDownload, HistoryRequest historyParams)
@@ -537,6 +538,7 @@ namespace Charting3
                 return true;
             }
 
+            this.Loading = true;
             if (async)
             {
                 ThreadRunner.StartBackground(new WaitCallback(this.LoadHistoryWorker), historyParams);
@@ -570,6 +572,7 @@ namespace Charting3
             {
                 // afterLoadHistory is raised even when loading throws, so listeners can re-enable
                 // quotes.
+                this.Loading = false;
                 Action action = this.afterLoadHistory;
                 if (action != null)
                 {

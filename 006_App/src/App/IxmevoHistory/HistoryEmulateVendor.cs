@@ -6,6 +6,8 @@ using System.Reflection;
 using com.TalnoNor.Trading.util;
 using LorbeVik.Connection;
 using LorbeVik.Cache.Instruments;
+using ConnectionHandler = Connections.ConnectionHandler;
+using QuoteSubscription = App.Messages.SubscriptionList;
 
 namespace App.IxmevoHistory
 {

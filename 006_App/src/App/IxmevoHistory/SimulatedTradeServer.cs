@@ -14,6 +14,17 @@ using cache = com.TalnoNor.Trading.cache;
 using connection = com.TalnoNor.Trading.commons.connection;
 using message = com.TalnoNor.Trading.message;
 using util = com.TalnoNor.Trading.util;
+using ConnectionHandler = Connections.ConnectionHandler;
+using QuoteHolder = Charting.QuoteSnapshot;
+using QuoteSubscription = App.Messages.SubscriptionList;
+using HistoryParams = Charting3.HistoryRequest;
+using PlaceOrderRequest = App.Messages.OrderRequestMessage;
+using ReportParams = App.Messages.ReportDefinition;
+using OrderReport = Trading.Orders.QuickTableSet;
+using Order = CashPricing.Order;
+using IOrderManager = CashPricing.IOrderStore;
+using IBalanceEngine = CashPricing.IPortfolio;
+using IVendorObject = App.Trading.Gateway.IVendorObject;
 
 namespace App.IxmevoHistory
 {

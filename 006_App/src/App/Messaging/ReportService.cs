@@ -1,6 +1,8 @@
 using com.TalnoNor.Trading.util;
 using System;
 using TalnoNor.Messages;
+using OrderReport = Trading.Orders.QuickTableSet;
+using ReportParams = App.Messages.ReportDefinition;
 
 namespace App.Messaging
 {
@@ -12,6 +14,8 @@ namespace App.Messaging
         private const string _Param_Login = "login";
 
         private MessageCaches _wrapperManager;
+
+        private MessageProcessor2 _parent;
 
         /// <summary>
         /// Default constructor
@@ -30,14 +34,14 @@ namespace App.Messaging
         /// </summary>
         /// <param name="reportParams">Report params</param>
         /// <returns>Report</returns>
-        public InstrumentModels.__nce16bcb8b720a3705f6b4e75 GetReport(ReferenceModels.__n1bff12dc8d0b54d745c3ef6d reportParams)
+        public OrderReport GetReport(ReportParams reportParams)
         {
-            // Without the value read from the parent's ezd there is no default wait timeout, so no
-            // request is sent and null is returned.
-            if (_parent.ezd == null) { return null; }
+            // Without the settings of a connect there is no default wait timeout, so no request is
+            // sent and null is returned.
+            if (_parent.Settings == null) { return null; }
 
-            // The parent's ezb is compared with the report id field to choose between the report
-            // request and the stop order based request.
+            // The highest field number the server takes is compared with the report id field to
+            // choose between the report request and the stop order based request.
             if (_parent.Session.ProtocolVersion >= FieldModel.ProtocolFields.Instance.FieldReportId)
             {
                 return SendReportRequest(reportParams);
@@ -51,24 +55,24 @@ namespace App.Messaging
         /// </summary>
         /// <param name="reportParams">Report params</param>
         /// <returns>Report</returns>
-        public InstrumentModels.__nce16bcb8b720a3705f6b4e75 SendReportRequest(ReferenceModels.__n1bff12dc8d0b54d745c3ef6d reportParams)
+        public OrderReport SendReportRequest(ReportParams reportParams)
         {
             ReportRequest reportPackage = new ReportRequest();
             // The request id is read back from the package so the collector below can match
             // replies carrying the same id.
             reportPackage.RequestId = (int)reportPackage.ReadRequestId();
-            reportPackage.SetReportId(reportParams.__n4a03a67e54b2888222693e0d()); //reportParams.ReportType
+            reportPackage.SetReportId(reportParams.ReportId); //reportParams.ReportType
 
             // Language is sent when the flag is unset or true; only an explicit false leaves it
             // out.
-            if (!reportParams.__nf81a72c02d0819b64c7e9d58().HasValue || reportParams.__nf81a72c02d0819b64c7e9d58().Value)
+            if (!reportParams.IsPublic.HasValue || reportParams.IsPublic.Value)
             {
-                reportPackage.SetLanguage(AdditionalProperties.__n9fbaf970defc174384f76eb3.__n6c78037753e7cddccf9d33bd());
+                reportPackage.SetLanguage(Localization.Localizer.CurrentLanguage);
             }
 
-            if (reportParams.__n7ca496283075d244bb23370e().HasValue)
+            if (reportParams.IsScheduled.HasValue)
             {
-                if (reportParams.__n7ca496283075d244bb23370e().Value)
+                if (reportParams.IsScheduled.Value)
                     reportPackage.SetIsTechnical(true);
             }
 
@@ -85,10 +89,10 @@ namespace App.Messaging
             messageFromServer.ReferenceId = reportPackage.RequestId;
 
             // A timeout given in the params takes precedence over the parent's default.
-            int maxWaitingTimeout = reportParams.__ne57835b4b74cfa25dcfe0e8f().HasValue ? reportParams.__ne57835b4b74cfa25dcfe0e8f().Value : _parent.ezd.fme;
+            int maxWaitingTimeout = reportParams.PageSize.HasValue ? reportParams.PageSize.Value : _parent.Settings.Timeout;
 
             _wrapperManager.WaitForResponse(messageFromServer, maxWaitingTimeout);
-            System.Collections.Generic.List<Messages2.FinalizableMessage> response = messageFromServer.Results;            
+            System.Collections.Generic.List<FinalizableMessage> response = messageFromServer.Results;            
 
             // No results can mean either a business reject or a timeout; only a reject yields a
             // report, holding just its comment.
@@ -99,8 +103,8 @@ namespace App.Messaging
 
                 if (garriVikMsgError != null)
                 {
-                    InstrumentModels.__nce16bcb8b720a3705f6b4e75 outPutReport = new InstrumentModels.__nce16bcb8b720a3705f6b4e75();
-                    outPutReport.__nc2604e2c46551e0693fa8525(garriVikMsgError.GetComment());
+                    OrderReport outPutReport = new OrderReport();
+                    outPutReport.ErrorText = garriVikMsgError.GetComment();
                     
                     return outPutReport;
                 }
@@ -110,7 +114,7 @@ namespace App.Messaging
             }
             else
             {
-                return InstrumentModels.__nce16bcb8b720a3705f6b4e75.__nd39b5a9d119a90486aafa1fb(response);                
+                return OrderReport.FromMessages(response);                
             }            
         }              
 
@@ -119,7 +123,7 @@ namespace App.Messaging
         /// </summary>
         /// <param name="reportParams">Report params</param>
         /// <returns>Report</returns>
-        public InstrumentModels.__nce16bcb8b720a3705f6b4e75 SendExtendedReportRequest(ReferenceModels.__n1bff12dc8d0b54d745c3ef6d reportParams)
+        public OrderReport SendExtendedReportRequest(ReportParams reportParams)
         {
             StopOrderRequest reportPackage = new StopOrderRequest();
             reportPackage.RequestId = (int)reportPackage.ReadRequestId();
@@ -127,21 +131,21 @@ namespace App.Messaging
             // IsEnabled also makes the collector wait for completion.
             reportPackage.OrderType = 1;
             // An empty description is stored in place of null.
-            reportPackage.Description = !string.IsNullOrEmpty(reportParams.__nd5c510e21c581fafce33eade()) ? reportParams.__nd5c510e21c581fafce33eade() : "";
-            reportPackage.AddField("reporttype", reportParams.__n4a03a67e54b2888222693e0d().ToString());
+            reportPackage.Description = !string.IsNullOrEmpty(reportParams.ReportName) ? reportParams.ReportName : "";
+            reportPackage.AddField("reporttype", reportParams.ReportId.ToString());
             reportPackage.IsEnabled = true;
 
             // Same rule as the plain request: language is added unless the flag is explicitly
             // false.
-            if (reportParams.__nf81a72c02d0819b64c7e9d58().HasValue ? reportParams.__nf81a72c02d0819b64c7e9d58().Value : true)
+            if (reportParams.IsPublic.HasValue ? reportParams.IsPublic.Value : true)
             {
-                reportPackage.Language = AdditionalProperties.__n9fbaf970defc174384f76eb3.__n6c78037753e7cddccf9d33bd();
+                reportPackage.Language = Localization.Localizer.CurrentLanguage;
             }
 
-            if (reportParams.__n7ca496283075d244bb23370e().HasValue)
+            if (reportParams.IsScheduled.HasValue)
             {
-                if (reportParams.__n7ca496283075d244bb23370e().Value)
-                    reportPackage.IsTechnical = reportParams.__n7ca496283075d244bb23370e().Value;
+                if (reportParams.IsScheduled.Value)
+                    reportPackage.IsTechnical = reportParams.IsScheduled.Value;
             }
 
             foreach (System.Collections.Generic.KeyValuePair<string, string> pair in GetMergedParameters(reportParams))
@@ -157,7 +161,7 @@ namespace App.Messaging
             messageFromServer.WaitForCompletion = reportPackage.IsEnabled;
             messageFromServer.ReferenceId = reportPackage.RequestId;
 
-            int maxWaitingTimeout = reportParams.__ne57835b4b74cfa25dcfe0e8f().HasValue ? reportParams.__ne57835b4b74cfa25dcfe0e8f().Value : _parent.ezd.fme;
+            int maxWaitingTimeout = reportParams.PageSize.HasValue ? reportParams.PageSize.Value : _parent.Settings.Timeout;
 
             _wrapperManager.WaitForResponse(messageFromServer, maxWaitingTimeout);
             System.Collections.Generic.List<Messages2.CompletableMessage> response = messageFromServer.Entries;
@@ -169,8 +173,8 @@ namespace App.Messaging
 
                 if (garriVikMsgError != null)
                 {
-                    InstrumentModels.__nce16bcb8b720a3705f6b4e75 outPutReport = new InstrumentModels.__nce16bcb8b720a3705f6b4e75();
-                    outPutReport.__nc2604e2c46551e0693fa8525(garriVikMsgError.GetComment());
+                    OrderReport outPutReport = new OrderReport();
+                    outPutReport.ErrorText = garriVikMsgError.GetComment();
 
                     return outPutReport;
                 }
@@ -192,7 +196,7 @@ namespace App.Messaging
         /// Joins the reply parts in arrival order and parses them as one XML document; returns null
         /// if the XML does not load.
         /// </summary>
-        internal static InstrumentModels.__nce16bcb8b720a3705f6b4e75 ParseReportResponse(System.Collections.Generic.List<Messages2.CompletableMessage> response)
+        internal static OrderReport ParseReportResponse(System.Collections.Generic.List<Messages2.CompletableMessage> response)
         {
             System.Text.StringBuilder reportBody = new System.Text.StringBuilder();
             response.ForEach(x => reportBody.Append(x.__na480fd7ca8c5d5f1662df5da()));
@@ -225,11 +229,11 @@ namespace App.Messaging
                 // first converted by the other static helper.
                 if (tableNodes != null && tableNodes.Count > 0)
                 {     
-                    return InstrumentModels.__nce16bcb8b720a3705f6b4e75.__nd39b5a9d119a90486aafa1fb(xmlDoc);
+                    return OrderReport.FromXml(xmlDoc);
                 }
                 else
                 {
-                    return InstrumentModels.__nce16bcb8b720a3705f6b4e75.__nd39b5a9d119a90486aafa1fb(InstrumentModels.__nce16bcb8b720a3705f6b4e75.__n2c10b90fe6cfe3743e72fa30(xmlDoc));
+                    return OrderReport.FromXml(OrderReport.ConvertReportToTable(xmlDoc));
                 }                
             }
             catch (Exception)
@@ -245,31 +249,31 @@ namespace App.Messaging
         /// </summary>
         /// <param name="reportParams">Report params</param>
         /// <returns>Parameters dictionary with parameters from param (named params) property and from report form complex parameters</returns>
-        private System.Collections.Generic.Dictionary<string, string> GetMergedParameters(ReferenceModels.__n1bff12dc8d0b54d745c3ef6d reportParams)
+        private System.Collections.Generic.Dictionary<string, string> GetMergedParameters(ReportParams reportParams)
         {
             System.Collections.Generic.Dictionary<string, string> parameters = new System.Collections.Generic.Dictionary<string, string>();
 
-            if (reportParams.__n8949ed847e7ff6f2746ba9bf() != null)
+            if (reportParams.Period != null)
             {
                 // Both ends of the range are converted from DateTime ticks by the Utils helper and
                 // then sent as strings.
-                parameters["fromDate"] = Utils.__n9eb94413645db4ecd78c1d06(reportParams.__n8949ed847e7ff6f2746ba9bf().__n9bdbd0a41ac862e552a306e6().Ticks).ToString();
-                parameters["toDate"] = Utils.__n9eb94413645db4ecd78c1d06(reportParams.__n8949ed847e7ff6f2746ba9bf().__n008ea4b1ede5000564c94c4b().Ticks).ToString();
+                parameters["fromDate"] = Utils.toTicks(reportParams.Period.From().Ticks).ToString();
+                parameters["toDate"] = Utils.toTicks(reportParams.Period.To().Ticks).ToString();
             }
 
-            if (!string.IsNullOrEmpty(reportParams.__nd30c476e8354fa3ceb14031e.__n6d5c1e7f65b2108185ad6f38()))
+            if (!string.IsNullOrEmpty(reportParams.Options.GetAccount()))
             {
-                parameters[_Param_Login] = reportParams.__nd30c476e8354fa3ceb14031e.__n6d5c1e7f65b2108185ad6f38();
+                parameters[_Param_Login] = reportParams.Options.GetAccount();
             }
 
-            if (string.IsNullOrEmpty(reportParams.__nc9667ca74b253b24854fa366()))
+            if (string.IsNullOrEmpty(reportParams.Filter))
             {
                 return parameters;
             }
 
             // The complex parameters come as a bare XML fragment of sibling elements, so they are
             // wrapped in a single root before parsing.
-            string xmlString = "<top>" + reportParams.__nc9667ca74b253b24854fa366() + "</top>";
+            string xmlString = "<top>" + reportParams.Filter + "</top>";
             var xmlDoc = new System.Xml.XmlDocument { XmlResolver = null };
 
             try

@@ -21,8 +21,19 @@ namespace App.Binding
             get { return Screens.MainForm.Instance.Properties ?? new ArrayList(); }
         }
 
+        /// <summary>
+        /// The main window keeps the values the form hands back (its list is what the form shows next and what is
+        /// saved with its settings), then applies them. The form hands copies, all of its settings on OK and only the
+        /// reset ones on Reset, so the values are taken over by name.
+        /// </summary>
         public void callBack(ArrayList properties)
         {
+            Hashtable values = new Hashtable();
+            foreach (global::Charting.DynProperty property in properties)
+            {
+                values[property.Name] = property.Value;
+            }
+            ChartStyles.PropertyItem.ApplyValues(Screens.MainForm.Instance.Properties, values);
             Screens.MainForm.Instance.callBack(properties);
         }
 

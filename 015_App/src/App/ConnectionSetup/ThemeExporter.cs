@@ -35,6 +35,9 @@ namespace App.ConnectionSetup
 			string key = "theme.dark.";
 			string str = "theme." + theme.Name + ".";
 			string text = "theme." + name + ".";
+			// The theme's resource folder is what the import lists the theme by (ThemeLoader.ListThemes); it is
+			// made even when there is no image to copy into it.
+			Directory.CreateDirectory(Path.Combine(path, "resources", "theme", name));
 			string[] resourceNames = ResourceLoading.ResourceLoader.ListResourceNames(null, null);
 			List<string> list = (from n in resourceNames
 								 where n.Contains(key)

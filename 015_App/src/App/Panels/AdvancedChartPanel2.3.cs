@@ -174,8 +174,7 @@ namespace App.Panels
         }
         private void ExecuteTimeframeSelected(Control sender, TimeFrame tfInfo)
         {
-            // The chosen time frame becomes the chart model's selection (the chart's reset-time-frame request).
-            chart.DataSource.CurrentSelection = tfInfo;
+            ((ICommandExecutor<ChartCommandType>)chart.CommandProcessor).ExecuteCommand(new ChartCommand(ChartCommandType.RequestResetTimeFrame), tfInfo);
         }
         private void OnChartActionClicked(object sender, EventArgs e)
         {
@@ -205,8 +204,7 @@ namespace App.Panels
             var drawingType = imperialComboBox.SelectedItem as Utils.ComboItem;
             if (drawingType != null)
             {
-                // The chart model's drawing style (the chart's drawing-type request).
-                chart.DataSource.DrawingType = (AdvancedChartDrawingType)drawingType.value;
+                ((ICommandExecutor<ChartCommandType>)chart.CommandProcessor).ExecuteCommand(new ChartCommand(ChartCommandType.RequestDrawingType), (AdvancedChartDrawingType)drawingType.value);
             }
         }
         private void OnOptionOneToggled(object sender, EventArgs e)

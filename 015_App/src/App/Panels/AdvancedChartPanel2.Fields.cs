@@ -98,8 +98,8 @@ namespace App.Panels
         protected global::Positions.ButtonPanel ExtraToolStrip => toolStrip;
         protected Control ToolbarPanel => toolBar;
         private Panel panel1;
-        /// <summary>The panel that fills the chart panel (jbInit makes it as panel1; the layout piece puts the tool strip container in it).</summary>
-        private Panel panel { get { return panel1; } set { panel1 = value; } }
+        /// <summary>The panel that fills the chart's part (jbInit makes it as mainChartPanelFiller, on top in panel1); the layout piece puts the tool strip container with the chart in it.</summary>
+        private Panel panel { get { return mainChartPanelFiller; } set { mainChartPanelFiller = value; } }
         /// <summary>Set while populate() refills the combo boxes (marks the changes as made by code; no piece reads it yet).</summary>
         private bool m_populatingComboBoxs;
         private Panel mainChartPanelFiller;

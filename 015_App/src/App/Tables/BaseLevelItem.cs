@@ -7,8 +7,8 @@ namespace App.Tables
     /// One row of the level-2 depth grid: the base of the quote level rows and the working-order rows
     /// the market depth panel builds for each side of the book (the grid takes them as one list).
     /// The panel colours a row (back and text brush) and may colour single columns over it (the size
-    /// or source column matched by a colour condition); the grid paints a column with its own brush
-    /// when it has one (null: the row's).
+    /// or source column matched by a colour condition); the grid paints a cell with the column's brush
+    /// when it has one, else with the row's.
     /// </summary>
     public abstract class BaseLevelItem
     {
@@ -43,12 +43,12 @@ namespace App.Tables
 
         public Brush GetColumnBackBrush(LevelItemColumn column)
         {
-            return columnBackBrushes.TryGetValue(column, out var brush) ? brush : null;
+            return columnBackBrushes.TryGetValue(column, out var brush) ? brush : backBrush;
         }
 
         public Brush GetColumnTextBrush(LevelItemColumn column)
         {
-            return columnForeBrushes.TryGetValue(column, out var brush) ? brush : null;
+            return columnForeBrushes.TryGetValue(column, out var brush) ? brush : foreBrush;
         }
 
         /// <summary>The row's text in a column (empty where the row has no such value).</summary>

@@ -7,7 +7,7 @@ namespace App.Tables
 {
     /// <summary>
     /// The names the depth grid calls on the shared helpers it uses: its painting host, the export sheet,
-    /// the number parser, the column descriptors of its column enum and the quick-trading switch.
+    /// the number parser, the column descriptors of its column enum, two of its columns' names and the quick-trading switch.
     /// </summary>
     public static class DepthGridNames
     {
@@ -64,6 +64,15 @@ namespace App.Tables
                 FieldInfo field = typeof(TEnum).GetField(value.ToString());
                 return field?.GetCustomAttribute<TDescriptor>();
             }
+        }
+
+        extension(LevelItemColumn)
+        {
+            /// <summary>The level's size column (Qty).</summary>
+            public static LevelItemColumn Size => LevelItemColumn.Qty;
+
+            /// <summary>The column of the market participant that quoted the level (Mp).</summary>
+            public static LevelItemColumn Source => LevelItemColumn.Mp;
         }
 
         extension(Utils)

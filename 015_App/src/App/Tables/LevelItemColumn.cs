@@ -2,9 +2,8 @@ namespace App.Tables
 {
     /// <summary>
     /// The columns of the level-2 depth grid (one bid or ask table of the market depth panel).
-    /// The grid's cell text names them by letter (Qty, Mp ...), the market depth panel by what they
-    /// show (Size, Source ...): Size is the Qty column (the level's size text) and Source the Mp column
-    /// (the market participant id that quoted the level), so those pairs share one value.
+    /// The grid's cell text names them by letter (Qty, Mp ...); the names the market depth panel
+    /// gives two of them (Size, Source) stand in DepthGridNames.
     /// </summary>
     public enum LevelItemColumn
     {
@@ -39,8 +38,6 @@ namespace App.Tables
         [ColumnDescriptor("panel.level2.value", 70, false)]
         Value,
         [ColumnDescriptor("panel.level2.Total value", 70, false)]
-        TotalValue,
-        Size = Qty,
-        Source = Mp
+        TotalValue
     }
 }

@@ -17,10 +17,11 @@ using Scalper;
 
 namespace App.Tables
 {
-    // The grid's names of shared helpers: the painting registry and GDI copy (Core2.ChartHostRegistry),
-    // the menu renderer, the number parser and the column class the column settings screen edits.
+    // The grid's names of shared helpers: the painting registry and GDI copy (Core2.ChartHostRegistry,
+    // Assets.NativeGdi: GDI+ where GDI is absent), the menu renderer, the number parser and the column
+    // class the column settings screen edits.
     using JalleTor = Core2.ChartHostRegistry;
-    using GdiNative = Interop.GdiNative;
+    using GdiNative = global::Assets.NativeGdi;
     using ToolStripRendererManager = Core2.MenuRenderer;
     using NumberParser = Utilities.NumberParser;
     using ColumnDefinition = QuickTableControls.QuickTableColumn;

@@ -10,7 +10,12 @@ namespace App.Trees
 {
     partial class InstrumentQuickTree
     {
-        private NodeCollection<InstrumentTreeNode> roots;
+        /// <summary>The top-level nodes: the base tree's list (hierarchiedNodesList), which it lists, lays out and draws.</summary>
+        private NodeCollection<InstrumentTreeNode> roots
+        {
+            get { return hierarchiedNodesList; }
+            set { hierarchiedNodesList = value; }
+        }
         private bool isInstrumentDefaultsMode;
 
         // The header column whose image button the pointer is over (hovered while the pointer stays

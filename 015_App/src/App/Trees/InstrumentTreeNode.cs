@@ -25,8 +25,11 @@ namespace App.Trees
         public Rectangle r_Additional_for_search_match;
         public Rectangle mainTitleExpandButtonArea;
 
-        /// <summary>The node's height in the tree (the tree sets it as it lays the nodes out).</summary>
-        public int Height;
+        /// <summary>
+        /// The node's height in the tree (the lookup's drop-down is as high as its rows): a row of 24 px, 35 px for a
+        /// node whose description goes on a second line under its title.
+        /// </summary>
+        public int Height => isDescriptionOnSecondLine ? 35 : 24;
 
         /// <summary>The node's depth in the tree as drawn.</summary>
         public int realLevel;
@@ -34,7 +37,8 @@ namespace App.Trees
         // What the tree worked out as it laid the node out.
         public bool isTitleOverhanging;
         public bool isExchangeTitleOverhanging;
-        public bool isDescriptionOnSecondLine;
+        /// <summary>A node with a description shows it on a second line, under its title.</summary>
+        public bool isDescriptionOnSecondLine => !string.IsNullOrEmpty(Description);
         public bool isOverhangingNodeDescription;
         public bool hasVisibledChilds;
 

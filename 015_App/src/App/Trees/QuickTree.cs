@@ -15,6 +15,7 @@ using ScrollPainter = App.Runtime.ScrollbarPainter;
 namespace App.Trees
 {
     using JalleTor = Core2.ChartHostRegistry;
+    using GdiNative = global::Assets.NativeGdi;
 
     public abstract partial class QuickTree<TNode> : UserControl, IThemeable, ILocalizable, CellBase where TNode : InstrumentTreeNode
     {

@@ -1,0 +1,10 @@
+namespace App.Messaging
+{
+    using System.Collections.Generic;
+
+    internal partial class ResultCollector
+    {
+        /// <summary>The report answer's parts gathered so far.</summary>
+        private List<FinalizableMessage> results;
+    }
+}

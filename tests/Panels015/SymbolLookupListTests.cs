@@ -1,0 +1,162 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using System.Xml;
+using App.Runtime;
+using App.Trees;
+using Charting;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+using Tests.Connect006;
+using TradeHistory;
+using Xunit;
+using VendorServices = com.TalnoNor.Trading.VendorServices;
+
+namespace Tests.Panels015
+{
+    /// <summary>
+    /// The symbol box's drop-down list against the stand-in trading server, logged in as the program logs in (the
+    /// connection list from a settings node, the active connection connected until the session's data is ready).
+    /// </summary>
+    public class SymbolLookupListTests : IClassFixture<StandInServer>
+    {
+        private readonly StandInServer server;
+
+        public SymbolLookupListTests(StandInServer server)
+        {
+            this.server = server;
+        }
+
+        /// <summary>
+        /// Text typed in the symbol box opens its drop-down (SymbolLookup.SymbolLookupForm, as the delayed search shows
+        /// it) with the instruments that match: of the stand-in's EUR/USD, GBP/USD and USD/JPY, "eur" lists EUR/USD,
+        /// and the list is as high as its rows.
+        /// </summary>
+        [Fact]
+        public void DropDownListsTheMatchingInstruments()
+        {
+            ThemeManager.Colors = new BitmapLoader(Localization2.GetBitmap);
+            ThemeManager.CursorSource = new CursorLoader(App.Rendering.CursorResources.LoadCursorResource);
+            ThemeManager.Buttons = new IconLoader(Localization2.GetIcon);
+            ThemeManager.Lookup = new StringLoader(Localization2.Translate);
+            AdvancedForm.myDesignMode = false;
+            Connect();
+            // The list's loading marks are set through the main window (MainForm.Instance.BeginInvoke).
+            _ = Screens.MainForm.Instance.Handle;
+            SymbolLookup.SymbolLookupForm dropDown = SymbolLookup.SymbolLookupForm.Instance2;
+            try
+            {
+                using (Form form = new Form())
+                {
+                    AccountLookup.AdvancedSymbolLookup lookup = new AccountLookup.AdvancedSymbolLookup((UserSession)null, SubscriptionFlags.InstrumentLookup, null);
+                    lookup.Location = new Point(10, 10);
+                    form.Controls.Add(lookup);
+                    form.Show();
+                    Application.DoEvents();
+                    lookup.Focus();
+                    lookup.Text = "eur";
+                    Application.DoEvents();
+                    dropDown.ShowForm(Point.Empty, lookup);
+                    System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+                    while (!dropDown.IsShown && watch.ElapsedMilliseconds < 20000)
+                    {
+                        Application.DoEvents();
+                        Thread.Sleep(10);
+                    }
+                    Assert.True(dropDown.IsShown, "the drop-down list did not open");
+
+                    InstrumentQuickTree tree = (InstrumentQuickTree)typeof(AccountLookup.AdvancedSymbolLookupDropDownForm)
+                        .GetProperty("instrumentTree", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dropDown);
+                    List<InstrumentTreeNode> rows = tree.VisibleNodes;
+                    Assert.Equal(new[] { "EUR/USD" }, rows.Select(node => node.Title).ToArray());
+                    Assert.Equal(rows.Sum(node => node.Height) + dropDown.Padding.Vertical, dropDown.Height);
+                    Assert.True(rows[0].Height > 0);
+                }
+            }
+            finally
+            {
+                dropDown.HideForm(null);
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
+        /// The program's start steps that a login needs: the vendor plug-in found beside the program, the
+        /// application set up, its connection list from the settings' connection node, the active one
+        /// connected; waits until the session's data is loaded.
+        /// </summary>
+        private void Connect()
+        {
+            LoadVendors();
+            if (TradeApplication.Instance == null)
+                new TradeApplication();
+            TradeApplication.Instance.Initialize();
+            XmlDocument settings = new XmlDocument();
+            settings.LoadXml(
+                "<connectionList activeConnection=\"Local\"><connection name=\"Local\"><properties>" +
+                "<property name=\"name\" group=\"hidden\" type=\"3\" value=\"Local\" />" +
+                "<property name=\"hostName\" group=\"hidden\" type=\"3\" value=\"" + server.Address + "\" />" +
+                "<property name=\"useSSL\" group=\"hidden\" type=\"4\" value=\"False\" />" +
+                "<property name=\"user\" group=\"hidden\" type=\"3\" value=\"demo\" />" +
+                "<property name=\"password\" group=\"hidden\" type=\"3\" value=\"demo\" />" +
+                "</properties></connection></connectionList>");
+            TradeApplication.Instance.LoadConnections(settings.DocumentElement);
+            TradeApplication.Instance.Connections.ReconnectActive();
+            Assert.True(WaitFor(() => Core2.AppContext.AppSession().AccountData.IsReady), "the session's data was not loaded");
+        }
+
+        /// <summary>
+        /// VendorServices.LoadVendors over the tests' folder (where the build puts VeldeVo.dll, as beside
+        /// the program), with the start-up hook's rule (an exported type deriving from the vendor base)
+        /// applied in this domain.
+        /// </summary>
+        private static void LoadVendors()
+        {
+            if (VendorServices.VendorsNames.Contains("PFSX I"))
+                return;
+            var previous = VendorServices.CheckAssemblies;
+            VendorServices.CheckAssemblies = (storage, baseType, files) =>
+            {
+                foreach (FileInfo file in files)
+                {
+                    try
+                    {
+                        Assembly assembly = Assembly.LoadFrom(file.FullName);
+                        if (!assembly.GetExportedTypes().Any(t => t.BaseType == baseType))
+                            continue;
+                        foreach (string name in VendorServices.GetVendorNames(assembly) ?? new string[0])
+                            if (!storage.ContainsKey(name))
+                                storage.Add(name, assembly);
+                    }
+                    catch (Exception)
+                    {
+                    }
+                }
+            };
+            try
+            {
+                VendorServices.LoadVendors(Path.GetDirectoryName(typeof(SymbolLookupListTests).Assembly.Location));
+            }
+            finally
+            {
+                VendorServices.CheckAssemblies = previous;
+            }
+        }
+
+        private static bool WaitFor(Func<bool> condition)
+        {
+            DateTime deadline = DateTime.UtcNow.AddSeconds(20);
+            while (!condition())
+            {
+                if (DateTime.UtcNow > deadline)
+                    return false;
+                Thread.Sleep(100);
+            }
+            return true;
+        }
+    }
+}
