@@ -11,6 +11,7 @@ namespace CandleStorage { }
 namespace CertificateChecks { }
 namespace CoreServices { }
 namespace Creators { }
+namespace Export { }
 namespace Fields { }
 namespace FileSystem { }
 namespace Formatting { }

@@ -193,7 +193,11 @@ namespace TradeServer
 
             // The account's order reports go to the stream that trades: the quote and history streams
             // of a cluster login (modes 1 and 4) log on as the same user but take none.
+            // A history stream (mode 4) only needs the logon's answer: its requests go over sockets of
+            // their own, and an initial transfer on it would end in a second transfer end for the login.
             int streamMode = request.GetInt(f.ConnectionMode);
+            if (streamMode == 4)
+                return;
             bool trades = (streamMode & 2) != 0 || (streamMode & (1 | 4)) == 0;
             if (trades)
                 account.Send = Send;

@@ -382,6 +382,43 @@ namespace Tests.Chart017
             }
         }
 
+        /// <summary>
+        /// Zoom by rectangle (the chart's zoom command, through the action processor) and a drag
+        /// over part of the bars: the window then shows about the dragged bars, wider, ending at the
+        /// drag's right edge; the scroll command (a drag of the time scale to the right) shows older
+        /// bars.
+        /// </summary>
+        [Fact]
+        public void RectangleZoomShowsTheDraggedBarsAndScrollingShowsOlderOnes()
+        {
+            AdvancedChartControl chart = OpenChart(out Form form);
+            try
+            {
+                chart.ApplyCashItem(Bars(200, 0.5));
+                Paint(chart);
+                int lastBar = (int)chart.CurrentSeries.TimeToIndex(chart.MainWindow.fie.PixelToTime(400), null);
+                int firstBar = (int)chart.CurrentSeries.TimeToIndex(chart.MainWindow.fie.PixelToTime(200), null);
+
+                Assert.True(chart.ActionManager.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.ZoomByRect, null, true)));
+                Mouse(chart, "OnMouseMove", MouseButtons.None, 200, 150);
+                Mouse(chart, "OnMouseDown", MouseButtons.Left, 200, 150);
+                Mouse(chart, "OnMouseMove", MouseButtons.Left, 400, 300);
+                Mouse(chart, "OnMouseUp", MouseButtons.Left, 400, 300);
+                Paint(chart);
+                Assert.InRange(chart.MainWindow.VisibleBarCount, (lastBar - firstBar) * 0.7, (lastBar - firstBar) * 1.5);
+                Assert.InRange(chart.MainWindow.Position, lastBar - 1, lastBar);
+
+                double position = chart.MainWindow.Position;
+                Assert.True(chart.ActionManager.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.ScrollChart, new ChartActionArgs(ChartDragDirection.Right), true)));
+                Paint(chart);
+                Assert.True(chart.MainWindow.Position < position);
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
+
         /// <summary>The value a data box row shows (its item named as InfoWindowItemType).</summary>
         private static double DataBoxValue(AdvancedChartControl chart, string item)
         {

@@ -50,6 +50,11 @@ namespace Tests.ClientApi004
             {
                 app.Initialize();
             }
+            // The control the panels send their refreshes to (the main window, in the program): one of this thread.
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Control uiThread = new Control();
+            uiThread.CreateControl();
+            Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
             var form = new Form { ShowInTaskbar = false };
             using (var panel = new FindPanel { TopLevel = false, Dock = DockStyle.Fill })
             {
@@ -78,6 +83,8 @@ namespace Tests.ClientApi004
                 {
                     form.Close();
                     form.Dispose();
+                    Bindings2.ComboBoxHelper.UiThreadControl = previous;
+                    uiThread.Dispose();
                 }
             }
         }

@@ -224,6 +224,40 @@ namespace Tests.Connect006
             }
         }
 
+        /// <summary>
+        /// While the full log listens, the session's messages become records that the full log
+        /// panel shows as rows: the server's logon answer comes in as an input record of code 42
+        /// whose row shows its fields by name (also after the panel's JSON export and import), and the
+        /// logon sent is an output record.
+        /// </summary>
+        [Fact]
+        public void FullLogShowsTheReceivedLogonAnswer()
+        {
+            ConcurrentQueue<App.Content2.MessageRecord> records = new ConcurrentQueue<App.Content2.MessageRecord>();
+            Action<App.Content2.MessageRecord> listener = records.Enqueue;
+            App.Content2.ContentRegistry.ContentCreated += listener;
+            try
+            {
+                using (Session session = Connect("demo"))
+                {
+                    Assert.Equal(VendorConnection.ConnectedOkStatus, session.Status);
+                    Assert.True(WaitFor(() => records.Any(r => r.Code == 42 && r.Side == com.TalnoNor.Trading.Util.FullLogs.FulLogMessageDirection.Input)));
+                    Assert.Contains(records, r => r.Code == 42 && r.Side == com.TalnoNor.Trading.Util.FullLogs.FulLogMessageDirection.Output);
+                    App.Panels.FullLogRow row = new App.Panels.FullLogRow(records.First(r => r.Code == 42 && r.Side == com.TalnoNor.Trading.Util.FullLogs.FulLogMessageDirection.Input));
+                    Assert.Equal("Input", row.getValue(5));
+                    Assert.StartsWith("Code='LogonMessage' REQUEST_ID[19]=", (string)row.getValue(6));
+
+                    // The panel's JSON import reads the line its export writes back to the same fields.
+                    App.Content2.MessageRecord imported = App.Content2.JsonMessage.FromJson(row.Message.ExportToJson()).ToMessageRecord();
+                    Assert.Equal(row.getValue(6), imported.Payload.ToStringView());
+                }
+            }
+            finally
+            {
+                App.Content2.ContentRegistry.ContentCreated -= listener;
+            }
+        }
+
         private Session Connect(string password)
         {
             LoadVendors();

@@ -32,6 +32,8 @@ namespace Tests.Connect006
         /// 1001, as the chart asks): the connection's cluster opens its history stream, whose loader
         /// asks the server (403) for the bid and for the ask bars, each on a socket of its own, and
         /// hands on the merged bars (404): sorted, one minute wide, inside the range, valid prices.
+        /// The request's sockets leave the history stream's own session up, so the connection stays
+        /// connected (a loss of that stream takes the whole connection down).
         /// </summary>
         [Fact]
         public void HistoryRequestGetsTheServersBarsOfTheRange()
@@ -63,6 +65,7 @@ namespace Tests.Connect006
                     if (i > 0)
                         Assert.True(bar.LeftTicks > bars[i - 1].LeftTicks);
                 }
+                Assert.True(TradeApplication.Instance.FirstConnection.VendorConnectionObject.Connected, "the history request took the connection down");
             }
             finally
             {

@@ -54,6 +54,12 @@ namespace Tests.Controls016
             try
             {
                 Assert.Equal(ThemeManager.Instance.ActiveTheme.Colors.Input_Alternative_BackGround_Color.ToArgb(), ComboFace(combo).ToArgb());
+                // The button paints its whole face, not only the strip of its text.
+                using (Bitmap face = new Bitmap(button.Width, button.Height))
+                {
+                    button.DrawToBitmap(face, new Rectangle(Point.Empty, button.Size));
+                    Assert.Equal(ThemeManager.Instance.ActiveTheme.Colors.Button_Standard_BackgroundDefaultColor.ToArgb(), face.GetPixel(3, button.Height - 4).ToArgb());
+                }
                 int clicks = 0;
                 button.Click += (sender, e) => clicks++;
                 button.PerformClick();

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -86,6 +87,29 @@ namespace Tests.Controls016
                     settings.Close();
                 }
                 ThemeManager.Instance.SetTheme(ThemeCode.Dark, false);
+            }
+        }
+
+        /// <summary>
+        /// The settings window's reset-all button, on the left of its bottom bar, is the control there that takes the mouse.
+        /// </summary>
+        [Fact]
+        public void ResetAllButtonOfSettingsIsNotCovered()
+        {
+            Setup();
+            _ = Screens.MainForm.Instance.Handle;
+            App.Binding.PropertiesForm.ShowSettings();
+            Form settings = Application.OpenForms.OfType<App.Binding.PropertiesForm>().Single();
+            try
+            {
+                Application.DoEvents();
+                AdvancedButton reset = AllControls(settings).OfType<AdvancedButton>().Single(b => b.Visible && 0.Equals(b.Tag));
+                Point middle = new Point(reset.Left + reset.Width / 2, reset.Top + reset.Height / 2);
+                Assert.Same(reset, reset.Parent.GetChildAtPoint(middle, GetChildAtPointSkip.Invisible));
+            }
+            finally
+            {
+                settings.Close();
             }
         }
     }

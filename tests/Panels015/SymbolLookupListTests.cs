@@ -75,11 +75,51 @@ namespace Tests.Panels015
                     Assert.Equal(new[] { "EUR/USD" }, rows.Select(node => node.Title).ToArray());
                     Assert.Equal(rows.Sum(node => node.Height) + dropDown.Padding.Vertical, dropDown.Height);
                     Assert.True(rows[0].Height > 0);
+                    // The rows show alone: no filter, info or button strip takes the list's room.
+                    Assert.Equal(rows.Sum(node => node.Height), tree.Height);
                 }
             }
             finally
             {
                 dropDown.HideForm(null);
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
+        /// A symbol box reset once the session's instruments are loaded (as the depth panel's header does when it is
+        /// populated) is not empty, so a symbol linked in later is taken at once; its arrows step through the
+        /// stand-in's instruments.
+        /// </summary>
+        [Fact]
+        public void ResetSymbolBoxHoldsTheInstrumentsItsArrowsStepThrough()
+        {
+            ThemeManager.Colors = new BitmapLoader(Localization2.GetBitmap);
+            ThemeManager.CursorSource = new CursorLoader(App.Rendering.CursorResources.LoadCursorResource);
+            ThemeManager.Buttons = new IconLoader(Localization2.GetIcon);
+            ThemeManager.Lookup = new StringLoader(Localization2.Translate);
+            AdvancedForm.myDesignMode = false;
+            Connect();
+            // The box's selection reaches its text through the main window's thread (ComboBoxHelper.UiThreadControl).
+            _ = Screens.MainForm.Instance.Handle;
+            try
+            {
+                using (AccountLookup.AdvancedSymbolLookup lookup = new AccountLookup.AdvancedSymbolLookup((UserSession)null, SubscriptionFlags.InstrumentLookup, null))
+                {
+                    lookup.ResetLookup(null, false);
+                    Assert.False(lookup.IsEmpty);
+
+                    lookup.MoveSelection(-1);
+                    string first = lookup.SelectedInstrument?.DisplayName;
+                    lookup.MoveSelection(-1);
+                    string second = lookup.SelectedInstrument?.DisplayName;
+                    Assert.NotNull(first);
+                    Assert.NotNull(second);
+                    Assert.NotEqual(first, second);
+                }
+            }
+            finally
+            {
                 TradeApplication.Instance.Connections.DisconnectAll();
             }
         }

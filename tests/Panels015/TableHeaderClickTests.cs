@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using AccountSelection;
@@ -91,6 +92,43 @@ namespace Tests.Panels015
                 table.SortRowsAsync(null);
                 Assert.Equal(new[] { "GOLD", "OIL", "EURUSD" }, Symbols(table));
                 form.Close();
+            }
+        }
+
+        /// <summary>
+        /// A left click on a column's filter button (the right end of its header) opens the column's filter menu with
+        /// the column's values; ticking one leaves only the rows that hold it.
+        /// </summary>
+        [Fact]
+        public void FilterButtonClickFiltersByTheTickedValue()
+        {
+            ContextMenuStrip menu = (ContextMenuStrip)typeof(QuickTableColumn).GetField("filterMenu", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            using (Form form = new Form { Size = new Size(400, 300) })
+            {
+                QuickTable table = new QuickTable { Dock = DockStyle.Fill };
+                form.Controls.Add(table);
+                table.BindTable(new PriceRow("0", "", 0), null);
+                form.Show();
+                table.GetOrCreateRow(new PriceRow("1", "GOLD", 2400.5));
+                table.GetOrCreateRow(new PriceRow("2", "EURUSD", 1.1));
+                table.GetOrCreateRow(new PriceRow("3", "OIL", 78.2));
+                Application.DoEvents();
+                try
+                {
+                    Rectangle button = table.Columns[0].FilterButtonBounds;
+                    Assert.True(button.Width > 0 && button.Height > 0, "the symbol column has no filter button");
+                    Click(table, new Point(button.X + button.Width / 2, button.Y + button.Height / 2));
+
+                    Assert.True(menu.Visible, "the filter menu did not open");
+                    ToolStripMenuItem gold = menu.Items.OfType<ToolStripMenuItem>().First(item => item.Text == "GOLD");
+                    gold.PerformClick();
+                    Assert.Equal(new[] { "GOLD" }, Symbols(table));
+                }
+                finally
+                {
+                    menu.Close();
+                    form.Close();
+                }
             }
         }
 

@@ -7,6 +7,7 @@ using Risk;
 using InstrumentModels;
 using com.TalnoNor.Trading.message;
 using ReferenceModels;
+using PlaceOrderMessage = App.Messages.OrderRequestMessage;
 
 namespace CashPricing
 {
@@ -27,52 +28,54 @@ namespace CashPricing
 
 
         /// <summary>
-        /// Builds an order from a place-order request. OrderQuantity, StopValue, OrderPrice,
-        /// OrderRevision, OrderKind and ConditionType must all have values, or reading .Value
-        /// throws.
+        /// Builds an order from a place-order request, whose fields hold what the order manager
+        /// sends (amount in Price, main price in StopPrice, stop price in LimitPrice, order type
+        /// in Priority, side in DisplayQuantity, expiry in ValidFrom, bound-to id in Notes).
+        /// Price, StopPrice, LimitPrice, TimeInForce, DisplayQuantity and Priority must all have
+        /// values, or reading .Value throws.
         /// </summary>
         internal static Order FromPlaceOrderMessage(PlaceOrderMessage placeOrderMessage)
         {
             Order orderInformation = new Order();
 
-            orderInformation.InstrumentName = placeOrderMessage.Instrument().InstrumentName;
-            orderInformation.TradableId = placeOrderMessage.Instrument().TradableId;
+            orderInformation.InstrumentName = placeOrderMessage.Instrument.InstrumentName;
+            orderInformation.TradableId = placeOrderMessage.Instrument.TradableId;
             // The route is looked up by instrument name, with the default route name passed as the
             // fallback argument.
-            orderInformation.RouteKey = RouteNetwork.GetRouteNameByInstrument(orderInformation.InstrumentName, RouteNames.Default.ToString());
-            orderInformation.Quantity = placeOrderMessage.OrderQuantity().Value;
-            // FilledQuantity is taken from the stop value of the request.
-            orderInformation.FilledQuantity = placeOrderMessage.StopValue().Value;
-            orderInformation.Price = placeOrderMessage.OrderPrice().Value;
+            orderInformation.RouteKey = RouteNetwork.GetRouteNameByInstrument(orderInformation.InstrumentName, RouteNames.DEFAULT.ToString());
+            orderInformation.Quantity = placeOrderMessage.Price.Value;
+            // FilledQuantity is taken from the main price of the request.
+            orderInformation.FilledQuantity = placeOrderMessage.StopPrice.Value;
+            orderInformation.Price = placeOrderMessage.LimitPrice.Value;
 
-            // For condition type 10072 the stop value replaces the order price set just above, so
-            // this must stay after the OrderPrice assignment.
-            int? placeOrderMessageCondType = placeOrderMessage.ConditionType();
+            // For order type 10072 the main price replaces the stop price set just above, so
+            // this must stay after that assignment.
+            int? placeOrderMessageCondType = placeOrderMessage.Priority;
             if (placeOrderMessageCondType == 10072)
-                orderInformation.Price = placeOrderMessage.StopValue().Value;
-            orderInformation.Revision = placeOrderMessage.OrderRevision().Value;
+                orderInformation.Price = placeOrderMessage.StopPrice.Value;
+            orderInformation.Revision = placeOrderMessage.TimeInForce.Value;
             orderInformation.Account = placeOrderMessage.Account;
             // CreatedAt holds the request's expiration date, or DateTime.MinValue when none is
             // given.
-            orderInformation.CreatedAt = placeOrderMessage.ExpirationDate().HasValue ? placeOrderMessage.ExpirationDate().Value : DateTime.MinValue;
-            orderInformation.Kind = placeOrderMessage.OrderKind().Value;
-            orderInformation.SourceId = placeOrderMessage.ConditionType().Value;
+            orderInformation.CreatedAt = placeOrderMessage.ValidFrom.HasValue ? placeOrderMessage.ValidFrom.Value : DateTime.MinValue;
+            orderInformation.Kind = placeOrderMessage.DisplayQuantity.Value;
+            orderInformation.SourceId = placeOrderMessage.Priority.Value;
             orderInformation.Comment = placeOrderMessage.Comment;
             // A null comment becomes an empty string, so Comment is never null after this method.
             if (orderInformation.Comment == null)
             {
                 orderInformation.Comment = "";
             }
-            orderInformation.ExternalId = placeOrderMessage.ExternalOrderId();
+            orderInformation.ExternalId = placeOrderMessage.ExchangeOrderId;
             // A missing external id becomes "-1", so ExternalId is never null after this method.
             if (orderInformation.ExternalId == null)
             {
                 orderInformation.ExternalId = "-1";
             }
-            // Fee is taken from the linked order id, 0 when absent; ProductType below from the
-            // currency, 0 when absent.
-            orderInformation.Fee = placeOrderMessage.LinkedOrderId().HasValue ? placeOrderMessage.LinkedOrderId().Value : 0;
-            orderInformation.ProductType = placeOrderMessage.Currency().HasValue ? placeOrderMessage.Currency().Value : 0;
+            // Fee is taken from the bound-to order id, 0 when absent; ProductType below 0 when
+            // absent.
+            orderInformation.Fee = long.TryParse(placeOrderMessage.Notes, out long linkedOrderId) ? linkedOrderId : 0;
+            orderInformation.ProductType = placeOrderMessage.ProductType.HasValue ? placeOrderMessage.ProductType.Value : 0;
             return orderInformation;
         }
         #endregion
@@ -92,6 +95,8 @@ namespace CashPricing
         internal string Comment;
         internal DateTime CreatedAt;
         internal DateTime UpdatedAt;
+
+        internal ProtectionLevels ProtectionLevel;
 
         internal Order Parent;
 
@@ -118,6 +123,8 @@ namespace CashPricing
         /// Object of type com.TalnoNor.Trading.cache.Account
         /// </summary>
         internal Account Account;
+
+        internal Account SubAccount;
 
         internal int Leverage;
 

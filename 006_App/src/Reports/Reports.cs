@@ -25,7 +25,7 @@ using com.TalnoNor.Trading.message.controller;
 namespace Reports
 {
 
-    internal abstract partial class ReportBase : LogMessage, IJsonExportable
+    internal abstract partial class ReportBase : LogMessage, App.Content2.IContentItem
     {
         #region ICloneable Members
         public long Id { get; private set; }
@@ -41,7 +41,7 @@ namespace Reports
         }
         public static void RegisterFactory()
         {
-            MessageFactory.JsonParser = FromJson;
+            App.Content2.ContentRegistry.ContentFactory = FromJson;
         }
 
         /// <summary>
@@ -101,16 +101,16 @@ namespace Reports
             BinaryBuffer bf = new BinaryBuffer();
             Fields.Write(bf, int.MaxValue);
 
-            return Utilities.JsonHelper.Serialize(bf.ToArray());
+            return Core.Json.JsonHelper.Serialize(bf.ToArray());
         }
 
         /// <summary>
         /// Reverses ExportToJson: the JSON holds the raw field bytes, and the report type is picked
         /// again from the message type field.
         /// </summary>
-        public static LogMessage FromJson(string json, long msgId)
+        public static ReportBase FromJson(string json, long msgId)
         {
-            var byteArray = Utilities.JsonHelper.Deserialize<byte[]>(json);
+            var byteArray = Core.Json.JsonHelper.Deserialize<byte[]>(json);
             FieldSet fieldSet = new FieldSet();
             BinaryBuffer stream = new BinaryBuffer(byteArray);
             fieldSet.Read(stream);
@@ -128,6 +128,10 @@ namespace Reports
                 return this.messageCode;
             }
         }
+
+        App.Content2.ContentKind App.Content2.IContentItem.ContentType => (App.Content2.ContentKind)ContentType;
+
+        object App.Content2.IContentItem.GetContent(List<App.Content2.IContentItem> inputList) => GetContent(inputList.Cast<LogMessage>().ToList());
     }
 }
 namespace Reports
@@ -209,17 +213,17 @@ namespace Reports
             var settingsDecoder = new OrderSettingsDecoder();
 
             {
-                var messages = new List<Messages2.MetadataReader>();
+                var messages = new List<App.Alerts.MetadataControlMessage>();
 
-                inputList.Cast<TextReport>().ToList().ForEach(x => messages.AddRange(settingsDecoder.ConvertFields(x.Fields).Select(y => (Messages2.MetadataReader) y).ToList()));
+                inputList.Cast<TextReport>().ToList().ForEach(x => messages.AddRange(settingsDecoder.ConvertFields(x.Fields).Select(y => (App.Alerts.MetadataControlMessage) y).ToList()));
 
                 string result = string.Empty;
-                foreach (Messages2.MetadataReader message in messages)
+                foreach (App.Alerts.MetadataControlMessage message in messages)
                 {
-                    var bytes = message.ToBytes();
+                    var bytes = message.MetadataData;
 
                     var json = System.Text.Encoding.UTF8.GetString(bytes);
-                    var jsonList = JsonModels.JsonEntry.ParseList(json);
+                    var jsonList = Newtonsoft.Json.Linq.JToken.Parse(json);
 
 
                     result += Newtonsoft.Json.JsonConvert.SerializeObject(jsonList, Newtonsoft.Json.Formatting.Indented) + "\n";
@@ -267,11 +271,11 @@ namespace Reports
         {
 
             var listDecoder = new NestedListDecoder2();
-            var messages = new List<Messages2.FinalizableMessage>();
+            var messages = new List<FinalizableMessage>();
 
-            inputList.Cast<TableReport>().ToList().ForEach(x => messages.AddRange(listDecoder.ConvertFields(x.Fields).Select(y => (Messages2.FinalizableMessage) y).ToList()));
+            inputList.Cast<TableReport>().ToList().ForEach(x => messages.AddRange(listDecoder.ConvertFields(x.Fields).Select(y => (FinalizableMessage) y).ToList()));
 
-            return InstrumentModels.MessageTableBuilder.BuildTable(messages);
+            return Trading.Orders.QuickTableSet.FromMessages(messages);
         }
     }
 	internal class MessageReport : ReportBase

@@ -18,6 +18,15 @@ namespace Vendor
     [Vendor]
     public class VendorServices
     {
+        /// <summary>
+        /// The full log panel rebuilds the protocol's logged messages from their JSON form through
+        /// the factory the plug-in registers.
+        /// </summary>
+        static VendorServices()
+        {
+            Reports.ReportBase.RegisterFactory();
+        }
+
         public static ArrayList GetConnectionParameters()
         {
             // Each entry is a connection setting shown in the General group, ordered by

@@ -3,12 +3,9 @@ namespace AccountLookup
     partial class AdvancedSymbolLookup
     {
         /// <summary>
-        /// In list mode without an "All" entry the instruments are picked one by one: the drop-down
-        /// shows check boxes and its OK/Cancel buttons.
+        /// The lookup's drop-down is a picker rather than a list: check boxes (in list mode), OK/Cancel buttons and a
+        /// taskbar entry. No lookup of the program turns it on: the symbol box's drop-down lists its rows alone.
         /// </summary>
-        public bool HideAllInstrumentsList
-        {
-            get { return !allowAllItem; }
-        }
+        public bool HideAllInstrumentsList { get; set; }
     }
 }

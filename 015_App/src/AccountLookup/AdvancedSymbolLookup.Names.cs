@@ -104,14 +104,10 @@ namespace AccountLookup
         }
 
         /// <summary>
-        /// IsListModeEnabled under the add-instruments popup's name (the other rendering of this lookup calls the same
-        /// switch IsCompact): with several instruments selected the box shows their count and names instead of the text box.
+        /// The add-instruments popup's small box (the older add form shows descriptions there instead). Not the list mode
+        /// (IsListModeEnabled): the popup takes the one instrument selected (InstrumentAddScreen.SelectedInstruments).
         /// </summary>
-        public bool CompactMode
-        {
-            get { return IsListModeEnabled; }
-            set { IsListModeEnabled = value; }
-        }
+        public bool CompactMode { get; set; }
 
         /// <summary>
         /// Selects the entry at that position of the lookup's list (the option trader takes the first one); a position

@@ -2198,9 +2198,12 @@ namespace AccountLookup
 				this.needRepopulateExchangesAndInstTypes = true;
 				this.InstrumentTypesToIgnore = lookup.InstrumentTypes;
 				// A small lookup waits for the data before showing. The full lookup shows at once
-				// and fills in as loading completes.
+				// and fills in as loading completes. The small lookup shows its rows alone (UpdateLocation
+				// sizes it to them), without the filter and info strips or the tree panel's margin.
 				if (this.quickTree.IsSmallLookup)
 				{
+					this.topPanel.Visible = this.infoPanel.Visible = false;
+					this.treePanel.Padding = Padding.Empty;
 					await this.ReloadDataAsync();
 				}
 				else

@@ -100,7 +100,10 @@ namespace AccountLookup
             }
         }
 
-        /// <summary>The instruments the last search found.</summary>
+        /// <summary>
+        /// The lookup's list: the instruments the last search found, else (after a reset) all it offers; empty until
+        /// the lookup is reset with the instrument cache loaded (IsEmpty). The up/down arrows step through it.
+        /// </summary>
         public List<IInstrument> LookupInstruments
         {
             get { return lookupInstruments; }
@@ -192,7 +195,7 @@ namespace AccountLookup
         /// <summary>Instruments for which this gives true are not offered (null: none excluded).</summary>
         public Func<IInstrument, bool> ExcludeFilter { get; set; }
 
-        /// <summary>Drops the last search's result and selects the given instrument, if any.</summary>
+        /// <summary>Reloads the lookup's list (the instruments it offers) and selects the given instrument, if any.</summary>
         public Task ResetAsync(IInstrument lastInstrument)
         {
             ResetSearch();
@@ -203,11 +206,11 @@ namespace AccountLookup
             return Task.FromResult(0);
         }
 
-        /// <summary>Drops the last search's result (a running search is cancelled).</summary>
+        /// <summary>Drops the last search's result (a running search is cancelled): the list is again all the lookup offers.</summary>
         public void ResetSearch()
         {
             searchCancellation?.Cancel();
-            lookupInstruments = new List<IInstrument>();
+            lookupInstruments = AllInstruments;
         }
 
         /// <summary>

@@ -479,7 +479,7 @@ namespace OrderEntry
 
                 OrderEntryState.SetDisclosedQuantity(quantityMarket);
 
-                OrderEntryState.SetPrice((double)advancedOrderType.GetPrice(OrderTypeAdvancedParams));
+                OrderEntryState.SetPrice(advancedOrderType.GetPriceValue(OrderTypeAdvancedParams));
                 OrderEntryState.SetStopPrice(global::OrderTypes.OrderTypeBase.GetPropertyValue(advancedParamList, "StopPrice"));
 
 

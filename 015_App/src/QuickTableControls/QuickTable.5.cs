@@ -349,22 +349,26 @@ namespace QuickTableControls {
 		}
 
 		/// <summary>
-		/// A left click released on the header of the column it was pressed on sorts the table by that
-		/// column (the column's Sort command: the same column again turns the order round), where the
-		/// table and the column allow sorting.
+		/// A left click released on the header of the column it was pressed on opens the column's filter
+		/// menu below its filter button when it is on that button (drawn at the header's right end), else
+		/// sorts the table by that column (the column's Sort command: the same column again turns the
+		/// order round), where the table and the column allow sorting.
 		/// </summary>
 		protected override void OnMouseUp(MouseEventArgs e)
 		{
 			base.OnMouseUp(e);
-			if (e.Button != MouseButtons.Left || isLocked || !allowSorting)
+			if (e.Button != MouseButtons.Left || isLocked)
 				return;
 			HitTestInfo2 released = HitTest(e.Location);
 			HitTestInfo2 pressed = HitTest(mouseDownLocation);
 			if (released.Area == HitArea.Header && pressed.Area == HitArea.Header && released.ColumnIndex >= 0
-				&& released.ColumnIndex == pressed.ColumnIndex && tableColumns[released.ColumnIndex].AllowSorting)
+				&& released.ColumnIndex == pressed.ColumnIndex)
 			{
 				QuickTableColumn column = tableColumns[released.ColumnIndex];
-				column.ProcessCommand(com.TalnoNor.Trading.controls.QuickTableColumnCommand.Sort, column);
+				if (!filterButtonsHidden && filterEnabled && column.Enabled && column.FilterButtonBounds.Contains(e.Location))
+					QuickTableColumn.ShowFilterMenu(PointToScreen(new Point(column.FilterButtonBounds.Left, column.HeaderBounds.Bottom)), column);
+				else if (allowSorting && column.AllowSorting)
+					column.ProcessCommand(com.TalnoNor.Trading.controls.QuickTableColumnCommand.Sort, column);
 			}
 		}
 

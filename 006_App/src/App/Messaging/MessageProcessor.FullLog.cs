@@ -31,7 +31,7 @@ internal partial class MessageProcessor
 	/// </summary>
 	/// <param name="message">Any responce message</param>
 	/// <param name="code">Any message's code attached from outside</param>
-	/// <param name="output">True if the message is an inpur message from server</param>
+	/// <param name="output">True if the message is sent to the server, false if it comes from it</param>
 	/// <param name="msgLength">Length of the message</param>
 	partial void RaiseFullLogRecord(FieldSet message, short code, bool output, int msgLength)
     {
@@ -41,7 +41,7 @@ internal partial class MessageProcessor
             App.Content2.MessageRecord foFullLogMessageEventArgs = new App.Content2.MessageRecord();
             foFullLogMessageEventArgs.Code = code;
             foFullLogMessageEventArgs.Payload = ReportBase.CreateFromCode(code, message, foFullLogMessageEventArgs.Id);
-            foFullLogMessageEventArgs.Side = output ? FulLogMessageDirection.Input : FulLogMessageDirection.Output;
+            foFullLogMessageEventArgs.Side = output ? FulLogMessageDirection.Output : FulLogMessageDirection.Input;
             foFullLogMessageEventArgs.Length = msgLength;
             foFullLogMessageEventArgs.Mode = aaz.Mode;
             if (SessionHolder != null)

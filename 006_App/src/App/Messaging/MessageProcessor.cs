@@ -787,7 +787,7 @@ internal partial class MessageProcessor : IDisposable
 	/// </summary>
 	/// <param name="message">Any responce message</param>
 	/// <param name="code">Any message's code attached from outside</param>
-	/// <param name="output">True if the message is an inpur message from server</param>
+	/// <param name="output">True if the message is sent to the server, false if it comes from it</param>
 	/// <param name="msgLength">Length of the message</param>
 	internal void RaiseFullLog(FieldSet message, short code, bool output, int msgLength)
     {

@@ -32,9 +32,13 @@ internal partial class SocketConnector {
 
 	public SocketConnector(MessageProcessor parent) { this.owner = parent; }
 
+	/// <summary>
+	/// A socket of its own beside the session's (history, downloads, single requests): made by a
+	/// connector of its own, so opening it does not close the session's client.
+	/// </summary>
 	public ISocketConnection CreateConnection(string connectTo, bool useSsl, out EndpointInfo streamParam) {
 		ConnectionParameters parameters = this.CreateParameters(connectTo, useSsl);
-		return this.CreateStream(parameters, out streamParam).Target;
+		return new SocketConnector(this.owner).CreateStream(parameters, out streamParam).Target;
 	}
 
 	public bool Connect(ConnectionParameters connectionsParameters) {

@@ -7,8 +7,8 @@ namespace App.Binding
 {
     /// <summary>
     /// The form's controls: the category list on the left (categoriesPanel), the editors of the chosen category on the
-    /// right (contentPanel), the bar of buttons at the bottom (buttonsPanel: the reset and extra buttons on its left in
-    /// bottomPanel, OK / Save / Cancel / Apply on its right, the set / load default buttons of a scheme's settings) and
+    /// right (contentPanel), the bar of buttons at the bottom (buttonsPanel: the caller's buttons from its left edge, a scheme's reset,
+    /// extra and set / load default buttons in bottomPanel, OK / Save / Cancel / Apply on its right) and
     /// the caption's menu strip.
     /// </summary>
     partial class PropertiesForm
@@ -72,6 +72,7 @@ namespace App.Binding
             this.resetButton.Size = new Size(100, 25);
             this.resetButton.Location = new Point(15, 17);
             this.resetButton.Text = "Reset";
+            this.resetButton.Visible = false;
             this.extraButton.Size = new Size(100, 25);
             this.extraButton.Location = new Point(119, 17);
             this.extraButton.Visible = false;
@@ -81,8 +82,11 @@ namespace App.Binding
             this.loadDefaultButton.Size = new Size(100, 25);
             this.loadDefaultButton.Location = new Point(119, 17);
             this.loadDefaultButton.Click += this.OnResetToMyClicked;
+            // The left part takes only the width of the buttons it shows, so that the buttons a caller adds to the bar
+            // (AddButtons, from x=15) stay clear of it.
             this.bottomPanel.Dock = DockStyle.Left;
-            this.bottomPanel.Width = 230;
+            this.bottomPanel.AutoSize = true;
+            this.bottomPanel.AutoSizeMode = AutoSizeMode.GrowAndShrink;
             this.bottomPanel.Controls.Add(this.resetButton);
             this.bottomPanel.Controls.Add(this.extraButton);
             this.bottomPanel.Controls.Add(this.setDefaultButton);

@@ -37,6 +37,17 @@ namespace App.Panels
 	[ScreenName("FullLogsPanel")]
 	public partial class FullLogsPanel : ApplicationPanelBase
 	{
+		/// <summary>
+		/// Records reach the panel through its queue, which adds them as rows on its own thread.
+		/// </summary>
+		public FullLogsPanel()
+		{
+			this.uncompressedMessageIds = new ConcurrentDictionary<string, bool>();
+			this.messageQueue = new Utilities.EventQueue<RawMessage>("FullLogsPanel", true);
+			this.messageQueue.Process += this.processMessage;
+			this.jbInit();
+		}
+
 		public override void Localize()
 		{
 			base.Localize();

@@ -44,9 +44,9 @@ namespace App.Trading.Gateway
         /// <summary>
         /// Runs a history command of the loader once this stream has logged on (a history stream is
         /// connected on demand, right before its first request): each request goes over a socket of
-        /// its own to the server of the logon (its session info), and opening one closes the
-        /// stream's own socket, so the logon, not the connection, is waited for. An empty list when
-        /// the logon does not come within the connection's time-out or the command is cancelled.
+        /// its own to the server of the logon (its session info), so the logon, not the connection,
+        /// is waited for. An empty list when the logon does not come within the connection's
+        /// time-out or the command is cancelled.
         /// </summary>
         internal List<HistoryBar> CmdGetHistory(LoaderParams historyParams, Func<LoaderParams, CancellationToken, List<HistoryBar>> command, CancellationToken token)
         {

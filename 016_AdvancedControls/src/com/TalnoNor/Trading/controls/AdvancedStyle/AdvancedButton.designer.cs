@@ -292,6 +292,8 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle {
         private static Dictionary<AdvancedButtonStyle, ButtonStyleMap> _styles = new Dictionary<AdvancedButtonStyle, ButtonStyleMap>();
         protected override void OnPaint(PaintEventArgs e) {
             base.OnPaint(e);
+            // Mono's link label leaves the clip on its text; the button paints its whole face.
+            e.Graphics.SetClip(e.ClipRectangle);
 
             if (AdvancedForm.myDesignMode) {
                 return;
