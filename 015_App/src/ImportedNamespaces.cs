@@ -14,6 +14,7 @@ namespace AlertStorage { }
 namespace AlgorithmResults { }
 namespace App.Actions { }
 namespace App.Login { }
+namespace App.MostTraded { }
 namespace App.Theming { }
 namespace AppServices { }
 namespace AppSettings { }

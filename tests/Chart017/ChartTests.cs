@@ -22,7 +22,7 @@ namespace Tests.Chart017
         /// the application object holds the data manager, and the connection's data cache is the
         /// active one (AddVendor on connect, ApplyActiveConnections with the connection list).
         /// </summary>
-        internal static AdvancedChartControl OpenChart(out Form form)
+        internal static AdvancedChartControl OpenChart(out Form form, Func<AppHost.AppContext, AdvancedChartControl> make = null)
         {
             ThemeManager.Colors = new BitmapLoader(Localization2.GetBitmap);
             ThemeManager.CursorSource = new CursorLoader(App.Rendering.CursorResources.LoadCursorResource);
@@ -41,7 +41,9 @@ namespace Tests.Chart017
             }
 
             form = new Form { Size = new Size(700, 450), StartPosition = FormStartPosition.Manual, Location = new Point(0, 0) };
-            AdvancedChartControl chart = new AdvancedChartControl(null, (AppHost.AppContext)AppHost.AppContext.CurrentContext()) { Dock = DockStyle.Fill };
+            AppHost.AppContext context = (AppHost.AppContext)AppHost.AppContext.CurrentContext();
+            AdvancedChartControl chart = make != null ? make(context) : new AdvancedChartControl(null, context);
+            chart.Dock = DockStyle.Fill;
             form.Controls.Add(chart);
             form.Show();
             Application.DoEvents();

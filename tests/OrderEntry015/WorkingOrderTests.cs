@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Forms;
 using App.Runtime;
 using Charting;
@@ -10,6 +11,7 @@ using Tests.Connect006;
 using Tests.Core018;
 using TradeHistory;
 using Xunit;
+using com.TalnoNor.Trading.cache;
 
 namespace Tests.OrderEntry015
 {
@@ -55,6 +57,7 @@ namespace Tests.OrderEntry015
                 panel.SetPanelMode(FormActivation.PanelState.Enabled);
                 panel.populate();
                 OrderEntry.AdvancedOrderEntry entry = (OrderEntry.AdvancedOrderEntry)panel.EntryControl;
+                Application.DoEvents();
                 entry.SetSymbol(eurUsd);
                 entry.SelectOrderType(10030);
                 entry.SetPrice(0.5m);
@@ -78,6 +81,66 @@ namespace Tests.OrderEntry015
                 panel?.Dispose();
                 TradeApplication.Instance.Connections.DisconnectAll();
             }
+        }
+
+        /// <summary>
+        /// A working order of the chart's instrument and account draws its line on the chart as soon
+        /// as the server reports it (the chart's trading lines follow the account's order book: an
+        /// order line tool of the chart's trading renderer, painted at its price), and the line
+        /// leaves the chart when the order is cancelled.
+        /// </summary>
+        [Fact]
+        public void WorkingOrderDrawsItsLineOnTheChartUntilCancelled()
+        {
+            Form form = null;
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                PositionOrderCache orders = (PositionOrderCache)cache.OpenOrdersCache;
+                Account account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                var chart = Tests.Chart017.ChartTests.OpenChart(out form);
+                chart.ApplyCashItem(Bars(eurUsd));
+                // The chart's instrument and account, as the chart hands them to its trading lines.
+                chart.TradingRenderer.Instrument = eurUsd;
+                chart.DataSource.Account = account;
+                var empty = Tests.Chart017.ChartTests.Paint(chart);
+
+                cache.ConnectionManager.PlaceOrder(cache.ConnectionManager.CreateOrderMessage(eurUsd, PositionTests.Buy, 1, 0.5, double.NaN, 10008, 10030, account, eurUsd.RouteId, 0L, string.Empty, string.Empty, string.Empty, -1, null, DateTime.MinValue, false, false));
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return chart.TradingRenderer.Tools.OfType<OrderChartTool>().Any(); }), "the working order has no line");
+                var withLine = Tests.Chart017.ChartTests.Paint(chart);
+                Assert.True(Changed(empty, withLine) > 500, "the order line was not painted");
+
+                cache.ConnectionManager.CancelOrderList(new List<string> { orders.Orders[0].PositionId }, null, null, ActiveTradeManager.PlacedFrom.OTHER);
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return chart.TradingRenderer.Tools.Count == 0; }), "the cancelled order's line stayed");
+                Assert.True(Changed(withLine, Tests.Chart017.ChartTests.Paint(chart)) > 500, "the cancelled order's line is still painted");
+            }
+            finally
+            {
+                form?.Close();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>Minute bars of the instrument between 0.45 and 0.55 (the range of the order's price).</summary>
+        private static Charting3.ExportedHistorySeries Bars(Trading.Orders.IInstrument instrument)
+        {
+            List<Charting3.BaseInterval> bars = new List<Charting3.BaseInterval>();
+            DateTime start = DateTime.UtcNow.AddMinutes(-50);
+            start = start.AddTicks(-(start.Ticks % TimeSpan.TicksPerMinute));
+            for (int i = 0; i < 60; i++)
+            {
+                double open = 0.45 + (i % 10) * 0.01;
+                bars.Add(new Charting3.BaseInterval { Values = new[] { open, open + 0.005, open + 0.006, open - 0.001 }, LeftTicks = start.AddMinutes(i).Ticks, RightTicks = start.AddMinutes(i + 1).Ticks, Volume = 100 });
+            }
+            return new Charting3.ExportedHistorySeries(instrument.InstrumentDescription, null, new Charting3.TimeFrameInfo(1, 1), bars, 0);
+        }
+
+
+        /// <summary>How many pixels at least differ between two paintings (by their colour counts).</summary>
+        private static int Changed(Dictionary<int, int> before, Dictionary<int, int> after)
+        {
+            return before.Keys.Union(after.Keys).Sum(c => Math.Abs((before.TryGetValue(c, out int a) ? a : 0) - (after.TryGetValue(c, out int b) ? b : 0))) / 2;
         }
     }
 }

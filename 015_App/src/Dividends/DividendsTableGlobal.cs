@@ -263,6 +263,9 @@ namespace MostTraded
 
 		public string ItemId { get; private set; }
 
+		/// <summary>The list entry the row shows (the most-traded panel reads its symbol and instrument).</summary>
+		public MostTradedData Data => mostTradedData;
+
 		public MostTradedTableItem(Session.SessionSettings sessionSettings, MostTradedData mostTradedData)
 			: base(sessionSettings)
 		{

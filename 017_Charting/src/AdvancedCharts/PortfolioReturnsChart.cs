@@ -786,6 +786,8 @@ namespace AdvancedCharts
 			CashItem cashItem = new CashItem(null, period, 4, null, true);
 			cashItem.Reload(data, 0);
 			this.ApplyCashItem(cashItem, false, null, false, true);
+			// As after a history load, the view moves to the newest return.
+			this.ScrollToEnd();
 			this.RecalculateLayout();
 			// Applies the automatic scale once for new data, even when the Y scale is set to
 			// manual.

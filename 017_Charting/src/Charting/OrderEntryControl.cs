@@ -39,7 +39,70 @@ namespace Charting
         public virtual bool FilterTrade(OrderTypes.PositionBase orderOrPosition) { return true; }
 
         public IInstrument Instrument { get; set; }
-        public Account Account { get; set; }
+
+        /// <summary>The chart's account; its data cache's order book is followed from then on.</summary>
+        public Account Account
+        {
+            get { return account; }
+            set
+            {
+                account = value;
+                Follow(value?.DataCache?.OpenOrdersCache);
+            }
+        }
+
+        private Account account;
+        private IOrderBook followed;
+
+        /// <summary>
+        /// The book's changes reach the chart's lines on the chart's thread: a working order of the
+        /// chart that opens or changes gets or updates its line (AddOrderPosition), an order that
+        /// leaves the book loses it (RemoveOrder).
+        /// </summary>
+        private void Follow(IOrderBook book)
+        {
+            if (followed == book)
+                return;
+            if (followed != null)
+            {
+                followed.OrderOpened -= OnOrderChanged;
+                followed.OrderChanged -= OnOrderChanged;
+                followed.OrderRemoved -= OnOrderRemoved;
+            }
+            followed = book;
+            if (followed != null)
+            {
+                followed.OrderOpened += OnOrderChanged;
+                followed.OrderChanged += OnOrderChanged;
+                followed.OrderRemoved += OnOrderRemoved;
+            }
+        }
+
+        private void OnOrderChanged(DataCache2 cache, ProtectiveOrder order)
+        {
+            OnChartThread(() =>
+            {
+                if (GetOrders().Contains(order))
+                    owner.AddOrderPosition(order);
+            });
+        }
+
+        private void OnOrderRemoved(DataCache2 cache, ProtectiveOrder order)
+        {
+            OnChartThread(() => owner.RemoveOrder(order));
+        }
+
+        private void OnChartThread(Action action)
+        {
+            var chart = owner?.Chart;
+            if (chart == null || chart.IsDisposed || !chart.IsHandleCreated)
+                return;
+            chart.BeginInvoke((Action)(() =>
+            {
+                action();
+                chart.RenderTimer.Invalidated = true;
+            }));
+        }
 
         public virtual bool IsReady => Instrument != null && Account != null && Account.DataCache != null;
 

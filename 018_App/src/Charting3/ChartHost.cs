@@ -818,14 +818,30 @@ namespace Charting3
         }
 
         /// <summary>
-        /// Loads the history and hands its bars to apply (the caller is on a worker already and
-        /// raises its after-load notice when this returns).
+        /// Loads the history on a thread of its own and hands its bars to apply (the caller is on a
+        /// worker already, waits for the load and raises its after-load notice when this returns).
+        /// A caller aborted meanwhile (a newer load replaces it) stops in the wait: the server read
+        /// ends on the load's own thread and its bars are dropped.
         /// </summary>
         public static void LoadAsync(Func<HistoryRequest, List<BaseInterval>> load, HistoryRequest request, Action<List<BaseInterval>> apply)
         {
+            List<BaseInterval> bars = null;
+            System.Threading.Thread loader = new System.Threading.Thread(() =>
+            {
+                try
+                {
+                    bars = load(request);
+                }
+                catch (Exception ex)
+                {
+                    com.TalnoNor.Trading.util.Utils.LogException(ex);
+                }
+            }) { IsBackground = true, Name = "History load" };
+            loader.Start();
+            loader.Join();
             try
             {
-                apply(load(request));
+                apply(bars);
             }
             catch (Exception ex)
             {

@@ -60,6 +60,14 @@ namespace TradeHistory
 
         public static bool IsInstrumentAllowed(com.TalnoNor.Trading.cache.Account account, Trading.Orders.IInstrument instrument) { return IsAccountInstrumentVisible(account, instrument); }
 
+        /// <summary>The most-traded list's check of an entry's tradable: the account sees one of the instruments of that
+        /// tradable (their route and group rules); a tradable its instrument cache does not hold is not hidden.</summary>
+        public static bool IsTradableAllowed(long tradableId, com.TalnoNor.Trading.cache.Account account)
+        {
+            var instruments = account?.DataCache?.Instruments?.GetInstrumentsByTradableId(tradableId.ToString());
+            return instruments == null || instruments.Count == 0 || instruments.Exists(instrument => IsAccountInstrumentVisible(account, instrument));
+        }
+
         public static TradeAccessResultSet CanCancelOrders(OrderTypes.ProtectiveOrder[] orders)
         {
             return CheckOrdersCancel(orders);

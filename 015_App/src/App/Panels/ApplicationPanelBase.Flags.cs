@@ -89,8 +89,8 @@ namespace App.Panels
         public virtual bool PinAtMaximizePosition { get; set; }
 
         // Panel state flags the panels set in their constructors under hashed names only (the side panels,
-        // the instrument details and order entry panels); no readable flag of the base is known to be one of them.
-        protected bool zby, zbx, zcg, zch, zcu, zdk, zdp, zdq, zff, zfg, zfh, zfi, zfj, zhr, ziu, agkr;
+        // the instrument details, order entry and most-traded panels); no readable flag of the base is known to be one of them.
+        protected bool zby, zbx, zcg, zch, zcu, zdk, zdp, zdq, zff, zfg, zfh, zfi, zfj, zhr, ziu, agkr, _celval, _HasForm;
 
         /// <summary>Switches panels set on themselves in their constructors that nothing of the base reads
         /// (the script IDE's editors and function lookup set them off).</summary>

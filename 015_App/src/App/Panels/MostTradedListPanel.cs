@@ -19,6 +19,10 @@ using QuickTableControls;
 using Resources;
 using ComboItem = com.TalnoNor.Trading.util.Utils.ComboItem;
 using ExchangeState = com.TalnoNor.Trading.controls.panels.ExchangeState;
+using MostTraded;
+using AlgorithmCache = Algorithms.AlgorithmCache;
+using IAlgorithmPanel = Algorithms.IMessageHandler;
+using MostTradedItem = MostTraded.MostTradedTableItem;
 
 namespace App.Panels
 {
@@ -97,7 +101,7 @@ namespace App.Panels
             _lTbl.HostToolBar = toolBar;
             // Column 1 is sorted by default.
             _lTbl.SortColumnIndex = 1;
-            _lTbl.AutoAddable = false;
+            _lTbl.AutoItemAdding = false;
             this.Controls.Add(_lTbl);
             this.toolbarPanel = new ToolbarPanel();
             this.algorithmComboBox = new AdvancedComboBox();
@@ -157,7 +161,7 @@ namespace App.Panels
             {
                 // The instrument is looked up by tradable id and route id together, because the
                 // same tradable can appear on several routes.
-                return ((InstrumentCache)Core.AccountData.GetInstrumentCache()).GetNonFixedInstrumentByTradableIdRouteId(book.Data.GetInstrumentTradableId(), book.Data.GetRouteId());
+                return ((InstrumentCache)Core.AccountData.GetInstrumentCache()).GetNonFixedInstrumentByTradableIdRouteId(book.Data.GetTradableId(), book.Data.GetRouteId());
             }
             return null;
         }
@@ -172,7 +176,7 @@ namespace App.Panels
         {
             base.Localize();
             if (this._lTbl != null)
-                this._lTbl.WaitingMessage = Localizer.GetString("general.WaitingForData");
+                this._lTbl.EmptyDataText = Localizer.GetString("general.WaitingForData");
             if (exchangesCombobox != null)
             {
                 exchangesCombobox.AllItemsText = Localizer.GetString("panel.AdvancedSymbolLookupDropDownForm.exchangeComboBox.All exchanges");
@@ -253,7 +257,7 @@ namespace App.Panels
         {
             this.OrderEntryMenu = new ToolStripMenuItem();
             // The Tag holds the panel type name that PanelChangerMouseUp passes to
-            // AccessControl.ChangePanelByType.
+            // AccessControl.OpenPanel.
             this.OrderEntryMenu.Tag = "NAME_ADVANCED_ORDER_ENTRY_PANEL";
             this.OrderEntryMenu.Click += new EventHandler(PanelChangerMouseUp);
             ((ToolStrip)toolBar).Items.Add(this.OrderEntryMenu);
@@ -266,19 +270,19 @@ namespace App.Panels
 
         private void RegisterChangeListenerAlgorithm()
         {
-            AlgorithmCache algCache = Core?.AccountData?.DCache?.Algorithms;
+            AlgorithmCache algCache = Core?.AccountData?.DCache?.AlgorithmsCache;
             if (algCache != null && _lastAlgorithm != -1)
             {
-                algCache.Register(this, _lastAlgorithm);
+                algCache.Subscribe(this, _lastAlgorithm);
             }
         }
 
         private void UnregisterChangeListenerAlgorithm()
         {
-            AlgorithmCache algCache = Core?.AccountData?.DCache?.Algorithms;
+            AlgorithmCache algCache = Core?.AccountData?.DCache?.AlgorithmsCache;
             if (algCache != null && _lastAlgorithm != -1)
             {
-                algCache.Unregister(this, _lastAlgorithm);
+                algCache.Unsubscribe(this, _lastAlgorithm);
             }
         }
 
@@ -290,16 +294,16 @@ namespace App.Panels
             algorithmComboBox.Items.Clear();
             var newIndex = 0;
 
-            AlgorithmCache algCache = Core?.AccountData?.DCache?.Algorithms;
+            AlgorithmCache algCache = Core?.AccountData?.DCache?.AlgorithmsCache;
             if (algCache != null)
             {
                 // Only rules of the system most-traded type are offered. They are sorted by name
                 // so the list order is stable.
-                var algorithms = algCache.GetByType(com.TalnoNor.Trading.commons.cache.Algorithm.AlgorithmType.SystemMostTradingInstruments);
-                algorithms.Sort((x, y) => x.GetName().CompareTo(y.GetName()));
+                var algorithms = algCache.GetAlgorithmsByType(com.TalnoNor.Trading.commons.cache.Algorithm.AlgorithmType.SystemMostTradingInstruments);
+                algorithms.Sort((x, y) => x.GetAlgorithmName().CompareTo(y.GetAlgorithmName()));
                 foreach (var alg in algorithms)
                 {
-                    var newAlgoritem = new ComboItem(alg.GetName(), alg.Id);
+                    var newAlgoritem = new ComboItem(alg.GetAlgorithmName(), alg.Id);
                     algorithmComboBox.Items.Add(newAlgoritem);
                     if (_lastAlgorithm == alg.Id)
                     {
@@ -447,7 +451,7 @@ namespace App.Panels
         {
             var instrumentCache = Core.AccountData.DCache.GetInstrumentFilter();
             var instrumentType = mostTradedData.GetInstrumentType().ToString();
-            var tradableId = mostTradedData.GetTradableId();
+            var tradableId = mostTradedData.GetTradableId().ToString();
             var exchange = mostTradedData.GetExchange();
 
             // A reverse entry is kept only when the normal filter rejects it and the reverse
@@ -556,7 +560,7 @@ namespace App.Panels
         /// May run off the UI thread. It only stores the message, and applying it is left to
         /// RecalculateTotal.
         /// </summary>
-        public void ProcessMessage(OffsetMode.ServerMessage message)
+        public void ProcessMessage(App.Alerts.AlgorithmBaseMessage message)
         {
             var mostTradedMessage = message as MostTradedMessage;
             if (mostTradedMessage != null)
@@ -603,7 +607,7 @@ namespace App.Panels
             var ts = sender as ToolStripMenuItem;
             if (ts != null)
             {
-                AccessControl.ChangePanelByType(ts.Tag.ToString(), this);
+                AccessControl.OpenPanel(ts.Tag.ToString(), this);
             }
         }
     }

@@ -1,0 +1,91 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using AdvancedCharts;
+using Charting;
+using Xunit;
+
+namespace Tests.Chart017
+{
+    public class PortfolioChartTests
+    {
+        /// <summary>
+        /// The portfolio growth chart as its panel feeds it (SetData with the server's growth amounts):
+        /// one bar a day whose close is that day's balance, drawn as the rising balance's dotted line.
+        /// </summary>
+        [Fact]
+        public void GrowthChartDrawsTheDailyBalancesAsALine()
+        {
+            GrowthChart chart = (GrowthChart)ChartTests.OpenChart(out Form form, app => new GrowthChart(app));
+            try
+            {
+                DateTime day = new DateTime(2026, 11, 2);
+                chart.SetData(Enumerable.Range(0, 30).Select(i => new Connections.AmountResult(day.AddDays(i), 1000 + 10 * i)).ToList(), null);
+                Assert.Equal(30, chart.CurrentSeries.Count);
+                Assert.Equal(1000, chart.CurrentSeries.GetValue(0, 4));
+                Assert.Equal(1290, chart.CurrentSeries.GetValue(29, 4));
+                Dictionary<int, int> colours = ChartTests.Paint(chart);
+                Assert.True(ChartTests.Count(colours, chart.MainPriceRenderer.UpBarPen.Color) > 300);
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
+
+        /// <summary>
+        /// The portfolio drawdowns chart as its panel feeds it (the server's day and drawdown in percent):
+        /// one bar a day closing at that day's drawdown, the deepest one marked as the maximal drawdown,
+        /// the last one as the level line.
+        /// </summary>
+        [Fact]
+        public void DrawDownsChartMarksTheDeepestDrawdown()
+        {
+            Charting2.PortfolioDrawDownsChart chart = (Charting2.PortfolioDrawDownsChart)ChartTests.OpenChart(out Form form, app => new Charting2.PortfolioDrawDownsChart(app));
+            try
+            {
+                double[] drawdowns = { 0, -1.5, -4, -2, -6.5, -3, -1, 0, -2.5, -0.5 };
+                DateTime day = new DateTime(2026, 11, 2);
+                chart.SetDrawDownsSeries(drawdowns.Select((value, i) => new App.PortfolioDrawDowns.BalanceSeriesResult(day.AddDays(i), value)).ToList());
+                Assert.Equal(drawdowns.Length, chart.CurrentSeries.Count);
+                Assert.Equal(-6.5, chart.CurrentSeries.GetValue(4, 4));
+                Assert.Equal(-6.5, chart.maxDrawdownRenderer.MaxDrawdown);
+                Assert.Equal(-0.5, chart.levelRenderer.Level);
+                Dictionary<int, int> colours = ChartTests.Paint(chart);
+                Assert.True(ChartTests.Count(colours, chart.MainPriceRenderer.DownBarPen.Color) > 100);
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
+
+        /// <summary>
+        /// The portfolio returns chart as its panel feeds it (the server's daily returns in percent): one
+        /// bar a day closing at that day's return, the view moved to the newest return so that a series
+        /// shorter than the view is drawn.
+        /// </summary>
+        [Fact]
+        public void ReturnsChartDrawsTheDailyReturns()
+        {
+            PortfolioReturnsChart chart = (PortfolioReturnsChart)ChartTests.OpenChart(out Form form, app => new PortfolioReturnsChart(null, app));
+            try
+            {
+                double[] returns = { 0.5, 1.2, -0.4, 2.0, 2.6, 1.1, 3.4 };
+                DateTime day = new DateTime(2026, 11, 2);
+                chart.SetData(returns.Select((value, i) => new Connections.PercentResult(day.AddDays(i), value)).ToList());
+                Assert.Equal(returns.Length, chart.CurrentSeries.Count);
+                Assert.Equal(2.0, chart.CurrentSeries.GetValue(3, 4));
+                Assert.Equal(returns.Length - 1 + chart.BarsToRightBars, chart.MainWindow.LastBar);
+                Dictionary<int, int> colours = ChartTests.Paint(chart);
+                Assert.True(ChartTests.Count(colours, chart.MainPriceRenderer.UpBarPen.Color) > 20);
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
+    }
+}
