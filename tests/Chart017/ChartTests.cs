@@ -51,7 +51,7 @@ namespace Tests.Chart017
         }
 
         /// <summary>Minute bars from 1 Dec 2026, each moving the price by step from its open to its close.</summary>
-        private static ExportedHistorySeries Bars(int count, double step)
+        internal static ExportedHistorySeries Bars(int count, double step)
         {
             List<BaseInterval> bars = new List<BaseInterval>();
             DateTime start = new DateTime(2026, 12, 1, 10, 0, 0, DateTimeKind.Utc);
@@ -73,7 +73,7 @@ namespace Tests.Chart017
         }
 
         /// <summary>An instrument of the active data cache, built from its message as the cache builds the server's.</summary>
-        private static Trading.Orders.CachedInstrument EurUsd()
+        internal static Trading.Orders.CachedInstrument EurUsd()
         {
             TradingDataManager manager = TradeApplication.Instance.TradeManager;
             com.TalnoNor.Trading.message.InstrumentMessage message = new com.TalnoNor.Trading.message.InstrumentMessage { Name = "EURUSD", Descr = "Euro", Precision = 2, PointSize = 0.01, LotSize = 1, InstrType = InstrumentTypeEnum.FOREX };
@@ -437,7 +437,7 @@ namespace Tests.Chart017
         }
 
         /// <summary>Bars of an instrument of the cache (as the chart's series of a loaded instrument resolve it).</summary>
-        private sealed class InstrumentBars : ExportedHistorySeries
+        internal sealed class InstrumentBars : ExportedHistorySeries
         {
             public InstrumentBars(ExportedHistorySeries bars, Trading.Orders.IInstrument instrument)
                 : base(bars.InstrumentDescription, null, new TimeFrameInfo(1, 1), new List<BaseInterval>(bars.GetIntervals()), 0)

@@ -201,6 +201,31 @@ namespace Tests.Controls016
         }
 
         /// <summary>
+        /// A number typed over the shown one is the field's value once the focus moves on (to an OK button, say).
+        /// </summary>
+        [Fact]
+        public void TypedNumberIsTakenWhenFocusLeaves()
+        {
+            TestForm form = OpenForm(out AdvancedComboBox combo, out AdvancedButton button);
+            try
+            {
+                AdvancedNumeric numeric = new AdvancedNumeric { Minimum = 0, Maximum = 10, Location = new Point(200, 60), Size = new Size(100, 22) };
+                form.Controls.Add(numeric);
+                numeric.Focus();
+                Application.DoEvents();
+                // Typing replaces the text of the field's edit box.
+                numeric.Controls[1].Text = "1";
+                button.Focus();
+                Application.DoEvents();
+                Assert.Equal(1m, numeric.Value);
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
+
+        /// <summary>
         /// No images ship with the program: a theme image the loaders do not find is a blank bitmap of the
         /// size its name gives (16x16 when it gives none), so the code that draws or measures it goes on; a
         /// lookup in the theme's own images only stays empty.
@@ -234,6 +259,38 @@ namespace Tests.Controls016
             }
             finally
             {
+                ThemeManager.Instance.SetTheme(ThemeCode.Dark, false);
+                form.Close();
+            }
+        }
+
+        /// <summary>
+        /// The main window hands a theme switch on to its workspace tabs, which sit in a panel of their own
+        /// colour: the tabs paint again in the new theme.
+        /// </summary>
+        [Fact]
+        public void WorkspaceTabsRepaintOnThemeSwitch()
+        {
+            TestForm form = OpenForm(out AdvancedComboBox combo, out AdvancedButton button);
+            AdvancedTabStrip strip = new AdvancedTabStrip { AdvancedTabStripStyle = AdvancedTabStripStyle.Workspace, Dock = DockStyle.Fill };
+            RefreshCallback handOn = new RefreshCallback(strip.ThemeChanged);
+            try
+            {
+                Panel bar = new Panel { BackColor = Color.Black, Location = new Point(0, 150), Size = new Size(400, 30) };
+                bar.Controls.Add(strip);
+                form.Controls.Add(bar);
+                strip.TabItems.AddTabItem(new AdvancedTabItem("one"));
+                Application.DoEvents();
+                int paints = 0;
+                strip.Paint += (sender, e) => paints++;
+                ThemeManager.Instance.AddThemeHandler(handOn);
+                ThemeManager.Instance.SetTheme(ThemeCode.Light, false);
+                Application.DoEvents();
+                Assert.True(paints > 0);
+            }
+            finally
+            {
+                ThemeManager.Instance.RemoveThemeHandler(handOn);
                 ThemeManager.Instance.SetTheme(ThemeCode.Dark, false);
                 form.Close();
             }

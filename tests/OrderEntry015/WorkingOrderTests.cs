@@ -25,11 +25,11 @@ namespace Tests.OrderEntry015
         }
 
         /// <summary>
-        /// A buy limit order below the market, entered in the order entry panel (instrument, order type,
-        /// limit price) and placed with its submit, rests at the stand-in and comes back as a working
-        /// order of the session's cache at the entered price; modified as the working orders panel
-        /// modifies it, it takes the new price and amount; cancelled as the panel cancels it, it leaves
-        /// the cache.
+        /// A buy limit order below the market, entered in the order entry panel (instrument, order
+        /// type, limit price in the order type's price box) and placed with its submit, rests at the
+        /// stand-in and comes back as a working order of the session's cache at the entered price;
+        /// modified as the working orders panel modifies it, it takes the new price and amount;
+        /// cancelled as the panel cancels it, it leaves the cache.
         /// </summary>
         [Fact]
         public void LimitOrderFromTheOrderEntryWorksUntilCancelled()
@@ -58,9 +58,12 @@ namespace Tests.OrderEntry015
                 panel.populate();
                 OrderEntry.AdvancedOrderEntry entry = (OrderEntry.AdvancedOrderEntry)panel.EntryControl;
                 Application.DoEvents();
+                // The user picks the instrument in the symbol box.
+                Assert.True(entry.Controls.Find("symbolsLookup", true).Single().Enabled, "the symbol box is disabled");
                 entry.SetSymbol(eurUsd);
                 entry.SelectOrderType(10030);
-                entry.SetPrice(0.5m);
+                // The limit price typed into the order type's price box.
+                ((NumericUpDown)entry.Controls.Find("Price", true).Single()).Value = 0.5m;
                 Application.DoEvents();
                 entry.SubmitOrder();
 

@@ -1,4 +1,8 @@
 using System.Reflection;
+using App.Commands;
+using App.PanelGroups;
+using App.Shared;
+using ClientApi.api.ResponseModel;
 using ClientApi.Parameters;
 using Newtonsoft.Json;
 
@@ -46,5 +50,24 @@ namespace Core
 
         [JsonProperty(ParameterKeys.Keys)]
         public string Keys { get; set; }
+
+        /// <summary>
+        /// The control the request names in its panel (the panel itself without controlGUID); null, with the
+        /// answer to send back in error, when the panel or the control is not found.
+        /// </summary>
+        internal IIdentifiedItem FindElement(out ApiResponse error)
+        {
+            error = null;
+            IIdentifiedItem panel = WindowFinder.FindPanel(PanelGuid, false);
+            if (panel == null)
+            {
+                error = ApiResponse.PanelNotFound;
+                return null;
+            }
+            IIdentifiedItem element = string.IsNullOrEmpty(ControlGuid) ? panel : panel.FindByGuid(ControlGuid);
+            if (element == null)
+                error = ApiResponse.CreateErrorResponse("Control not found");
+            return element;
+        }
     }
 }

@@ -26,12 +26,9 @@ namespace Interop
             if (param == null || string.IsNullOrEmpty(param.PanelGuid) || string.IsNullOrEmpty(param.Keys))
                 return ApiResponse.UseCorrectParameters;
 
-            IIdentifiedItem panel = WindowFinder.FindPanel(param.PanelGuid, false);
-            if (panel == null)
-                return ApiResponse.PanelNotFound;
-            IIdentifiedItem element = string.IsNullOrEmpty(param.ControlGuid) ? panel : panel.FindByGuid(param.ControlGuid);
+            IIdentifiedItem element = param.FindElement(out ApiResponse error);
             if (!(element is Control control))
-                return ApiResponse.CreateErrorResponse("Control not found");
+                return error ?? ApiResponse.CreateErrorResponse("Control not found");
 
             if (!element.TryFocus())
                 return ApiResponse.CreateErrorResponse("Control can't take the focus");

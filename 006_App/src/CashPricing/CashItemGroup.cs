@@ -1,6 +1,7 @@
 using System;
 using HistoryData;
 using AdditionalProperties;
+using CandleSeries = Charting3.ChartHost;
 
 namespace CashPricing
 {
@@ -18,7 +19,7 @@ namespace CashPricing
         {
             // Slot 0 holds period 1, slot 1 period 1000, slot 2 period 4; any other period is
             // dropped.
-            switch (cashitem.Period)
+            switch (cashitem.HistoryType)
             {
                 case 1: items[0] = cashitem; break;
                 case 1000: items[1] = cashitem; break;
@@ -38,7 +39,7 @@ namespace CashPricing
 
         internal static int GetPriority(CandleSeries cashitem)
         {
-            switch (cashitem.Period)
+            switch (cashitem.HistoryType)
             {
                 case 1: return 0;
                 case 4: return 2;
@@ -59,7 +60,7 @@ namespace CashPricing
                 currentSlot = 1;
             }
             UpdateCurrent();
-            readyState = currentItem.GetKind();
+            readyState = currentItem.GetChartType();
             // Lockstep advancing needs all three series non-empty and a kind of 0.
             hasAllItems = readyState == 0 && items[0] != null && items[0].Count > 0 && items[1] != null && items[1].Count > 0 && items[2] != null && items[2].Count > 0;
         }
@@ -137,7 +138,7 @@ namespace CashPricing
         {
             // The key is symbol and kind joined by "$"; period is left out so different periods
             // share a group.
-            return ci.GetSymbol() + "$" + ci.GetKind();
+            return ci.Symbol + "$" + ci.GetChartType();
         }
     }
 }

@@ -16,6 +16,8 @@ namespace CashPricing
     {
         DateTime CurTime { get; }
 
+        Quote GetNewQuote();
+
         void Dispose();
     }
 
@@ -49,17 +51,32 @@ namespace CashPricing
         List<Order> Positions { get; }
 
         bool PauseUpdateBalance { get; set; }
+
+        App.IxmevoHistory.LoginAccount ActiveUser { get; }
+
+        /// <summary>
+        /// The profit of a position moved from the price to the last price (Balance) and its
+        /// commission and swaps (Margin), rounded to cents.
+        /// </summary>
+        double RecalcBalance(bool isLong, double price, double lastPrice, Trading.Orders.IInstrument instrument, PositionFlags recalcMode, double volume, double crossPrice, double swaps);
+
+        /// <summary>
+        /// Closes the lots of the position (all of it for -1) at the quote and reports it; returns
+        /// the closing order's id, or a text ending in "_" that says why it could not.
+        /// </summary>
+        string ClosePosition(Order closingOrder, double closingLots, Quote quoteHolder, OrderResult parameter = null);
     }
 
     /// <summary>
-    /// Bit flags: Open and Closed can be combined, and All sets every bit of the byte.
+    /// What a balance recalculation counts, as bit flags: Balance the profit of the price change,
+    /// Margin the commission and the swaps; All sets every bit of the byte.
     /// </summary>
     [Flags]
     internal enum PositionFlags : byte
     {
         None = 0,
-        Open = 1,
-        Closed = 2,
+        Balance = 1,
+        Margin = 2,
         All = 255
     }
 }

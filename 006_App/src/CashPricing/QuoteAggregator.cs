@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using HistoryData;
 using AdditionalProperties;
 using com.TalnoNor.Trading.cash;
+using CandleSeries = Charting3.ChartHost;
+using Quote = Charting.QuoteSnapshot;
 
 namespace CashPricing
 {
@@ -87,11 +89,11 @@ namespace CashPricing
                             break;
                         case 'H':
                         case 'h':
-                            prices[i][j] = PriceType.Max;
+                            prices[i][j] = PriceType.High;
                             break;
                         case 'L':
                         case 'l':
-                            prices[i][j] = PriceType.Min;
+                            prices[i][j] = PriceType.Low;
                             break;
                         case 'C':
                         case 'c':
@@ -99,7 +101,7 @@ namespace CashPricing
                             break;
                         case 'M':
                         case 'm':
-                            prices[i][j] = PriceType.Middle;
+                            prices[i][j] = PriceType.Medium;
                             break;
                         case 'T':
                         case 't':
@@ -107,7 +109,7 @@ namespace CashPricing
                             break;
                         case 'W':
                         case 'w':
-                            prices[i][j] = PriceType.Weighted;
+                            prices[i][j] = PriceType.Weihgted;
                             break;
                     }
                 }

@@ -14,6 +14,9 @@ using CoreServices;
 using HistoryData;
 using InstrumentModels;
 using SeriesConverters;
+using Charting3;
+using CandleSeries = Charting3.ChartHost;
+using Quote = Charting.QuoteSnapshot;
 
 #endregion Using Directives
 
@@ -59,7 +62,7 @@ namespace CashPricing
 		private int destPointer;
 		private int sourcePointer;
 		private bool needReset2;
-		private static readonly PriceType[] OnePrices = new[] { PriceType.Bid };
+		private static readonly PriceType[] OnePrices = new[] { PriceType.Open };
 		#region Quote generation
 
 		/// <summary>
@@ -106,7 +109,7 @@ namespace CashPricing
 			var lastDealVolume = 0.0;
 			var ask = 0.0;
 			var bid = 0.0;
-			InstrumentBarGap barInterval = null;
+			BaseInterval barInterval = null;
 
 			var empty = false;
 
@@ -116,7 +119,7 @@ namespace CashPricing
 
 			if (cig.readyState == 0 && cig.currentSlot != 2)
 			{
-				CandleSeries tmpList = cig.currentSeries;
+				CandleSeries tmpList = cig.currentItem;
 				var offset = cig.currentIndex;
 				open = tmpList[offset, 1];
 				close = tmpList[offset, 2];
@@ -136,7 +139,7 @@ namespace CashPricing
 			else
 			{
 				index1 = cig.itemIndices[0];
-				list1 = cig.seriesList[0];
+				list1 = cig.items[0];
 
 				if (index1 != -1)
 				{
@@ -159,7 +162,7 @@ namespace CashPricing
 				}
 
 				index2 = cig.itemIndices[1];
-				list2 = cig.seriesList[1];
+				list2 = cig.items[1];
 
 				if (index2 != -1)
 				{
@@ -189,7 +192,7 @@ namespace CashPricing
 			}
 
 			index3 = cig.itemIndices[2];
-			list3 = cig.seriesList[2];
+			list3 = cig.items[2];
 
 			var agressorFlag = (Quote3Message.AgressorFlagType)255;
 			if (index3 != -1)
@@ -206,11 +209,11 @@ namespace CashPricing
 
 					lastDealVolume = index == 0 ? CorrectVolume(list3.GetVolume(index3), ref v2) : v2[index];
 
-					if (list.offsetType == 0 && prices.Length == 1)
+					if (list.GetChartType() == 0 && prices.Length == 1)
 					{
 						var lastInt = list3.GetInterval(index3);
 						if (lastInt != null)
-							agressorFlag = lastInt.IsAggressorBuyer;
+							agressorFlag = lastInt.AgressorFlag;
 					}
 				}
 			}
@@ -266,25 +269,25 @@ namespace CashPricing
 
 			var result = quoteCache.Factory();
 
-			var quoteMsgT = result.iQuote1;
+			var quoteMsgT = result.Quote1;
 			var openTicks = new DateTime(quoteTime, DateTimeKind.Utc);
 
 			quoteMsgT.quoteAdditionalInfo.AccumultedVolume = (int)volumeAccumulated;
-			quoteMsgT.ApplyData(m_data, -200, 1, close, open, openTicks, ask, bid, barInterval != null ? barInterval.SessType : MainTypes.None);
+			quoteMsgT.ApplyData(m_data, -200, 1, close, open, openTicks, ask, bid, barInterval != null ? barInterval.SessionFlag : MainTypes.MAIN_CONTINUOUS1);
 
 			quoteMsgT.quoteAdditionalInfo.CrossPrice = crossRate;
 			quoteMsgT.quoteAdditionalInfo.Day = openTicks.Day;
 			quoteMsgT.quoteAdditionalInfo.Ticks = quoteTime;
 			quoteMsgT.quoteAdditionalInfo.InstrumentDescription = m_data;
 
-			var lastDealMsg = result.iQuote3;
+			var lastDealMsg = result.Quote3;
 
 			lastDealMsg.TradableId = m_data.TradableId;
 			lastDealMsg.QuoteRouteId = -200;
 			lastDealMsg.cTime = openTicks;
 			lastDealMsg.Price = lastDealPrice;
 			lastDealMsg.Size = lastDealVolume;
-			lastDealMsg.SessionFlag = barInterval != null ? barInterval.SessType : MainTypes.None;
+			lastDealMsg.SessionFlag = barInterval != null ? barInterval.SessionFlag : MainTypes.MAIN_CONTINUOUS1;
 			lastDealMsg.LType = agressorFlag;
 			lastDealMsg.quoteAdditionalInfo.CrossPrice = crossRate;
 			lastDealMsg.quoteAdditionalInfo.InstrumentDescription = m_data;
@@ -305,7 +308,7 @@ namespace CashPricing
 			if (offT != offTI)
 				throw new Exception("QuoteSource::CreateMessageBy::Bid/Ask offset are not equal");
 
-			var priceType = PriceType.Bid;
+			var priceType = PriceType.Open;
 			var bidVolume = 0.0;
 			var aggregatedVolume = 0.0;
 			var ask = 0.0;
@@ -313,9 +316,9 @@ namespace CashPricing
 			var lastDealPrice = 0.0;
 			var lastDealVolume = 0.0;
 
-			var ivAsk = cig.seriesList[0];
-			var ivBid = cig.seriesList[1];
-			var ivLastDeal = cig.seriesList[2];
+			var ivAsk = cig.items[0];
+			var ivBid = cig.items[1];
+			var ivLastDeal = cig.items[2];
 			var intervalBid = ivBid.GetInterval(offTI);
 			var intervalAsk = ivAsk.GetInterval(offT);
 			var intervalLastDeal = ivLastDeal.GetInterval(offTX);
@@ -329,7 +332,7 @@ namespace CashPricing
 
 			if ((intervalBid != null) && (intervalAsk != null))
 			{
-				if (intervalBid.SessType != intervalAsk.SessType)
+				if (intervalBid.SessionFlag != intervalAsk.SessionFlag)
 					throw new Exception("QuoteSource::CreateMessageBy::Bid/Ask session tipe are not equal");
 			}
 
@@ -367,10 +370,10 @@ namespace CashPricing
 
 			var message_container = quoteCache.Factory();
 
-			var quoteMsgT = message_container.iQuote1;
+			var quoteMsgT = message_container.Quote1;
 			var maxTime = Math.Max(bidTimeExt, askTimeExt);
 			var openTimeCommon = new DateTime(maxTime, DateTimeKind.Utc);
-			var intervalAsk_SessType = intervalAsk != null ? intervalAsk.SessType : MainTypes.None;
+			var intervalAsk_SessType = intervalAsk != null ? intervalAsk.SessionFlag : MainTypes.MAIN_CONTINUOUS1;
 
 			quoteMsgT.quoteAdditionalInfo.AccumultedVolume = (int)volumeAccumulated;
 			quoteMsgT.ApplyData(m_data, -200, 1, ask,
@@ -382,10 +385,10 @@ namespace CashPricing
 			quoteMsgT.quoteAdditionalInfo.Ticks = maxTime;
 			quoteMsgT.quoteAdditionalInfo.Send = newDayQuote;
 
-			var lastDealMsg = message_container.iQuote3;
+			var lastDealMsg = message_container.Quote3;
 
-			var intervalLastDeal_SessType1 = intervalLastDeal != null ? intervalLastDeal.SessType : MainTypes.None;
-			var intervalLastDeal_LType = intervalLastDeal != null ? intervalLastDeal.IsAggressorBuyer : (Quote3Message.AgressorFlagType)255;
+			var intervalLastDeal_SessType1 = intervalLastDeal != null ? intervalLastDeal.SessionFlag : MainTypes.MAIN_CONTINUOUS1;
+			var intervalLastDeal_LType = intervalLastDeal != null ? intervalLastDeal.AgressorFlag : (Quote3Message.AgressorFlagType)255;
 
 			var openTime3 = new DateTime(lastDealTimeExt, DateTimeKind.Utc);
 
@@ -411,7 +414,7 @@ namespace CashPricing
 		/// </summary>
 		private void FillBarQuotes()
 		{
-			var series = cig.currentSeries;
+			var series = cig.currentItem;
 			var offset = cig.currentIndex;
 			var ticks = series.GetOpenTime(offset) + timezonediff;
 			var quoteTime = ticks + 1;
@@ -424,7 +427,7 @@ namespace CashPricing
 			}
 
 			var count = prices.Length;
-			if (count > 0 && series.offsetType != 0)
+			if (count > 0 && series.GetChartType() != 0)
 			{
 				// Example: a 60 s bar with 4 price types puts quotes 15 s apart from open time
 				// plus one tick.
@@ -493,11 +496,11 @@ namespace CashPricing
 						continue;
 					}
 
-					if (list.offsetType == 0)
+					if (list.GetChartType() == 0)
 					{
 						var quote = CreateAbstractBarItem(OnePrices, quoteTime, index: 0);
 
-						firstQuoteMessage = quote.iQuote1;
+						firstQuoteMessage = quote.Quote1;
 
 						// Generation stops at the series end or once a quote passes the end time;
 						// the quote is then dropped.
@@ -539,7 +542,7 @@ namespace CashPricing
 						{
 							var tmpP = prices[i];
 							var quote = CreateAbstractBarItem(tmpP, quoteTime, i);
-							firstQuoteMessage = quote.iQuote1;
+							firstQuoteMessage = quote.Quote1;
 
 							if (currentOffset >= emptyOffset || firstQuoteMessage.quoteAdditionalInfo.Ticks > end)
 							{
@@ -597,32 +600,19 @@ namespace CashPricing
 		{
 			SetQuoteBufferSize(count);
 
-			Utils.WaitFlag = 0;
 			cashItemGroup.Prepare();
 			cig = cashItemGroup;
 			this.prices = prices;
 			this.start = start;
 			this.end = end.Ticks;
-			var bars = cashItemGroup.currentSeries;
-			this.m_data = bars.GetInstrument().ChangeRouteToTESTER();
+			var bars = cashItemGroup.currentItem;
+			this.m_data = bars.InstrumentDescription.ChangeRouteToTESTER();
 			this.TradableId = m_data.TradableId;
 			this.SourceName = m_data.TradableId;
 
 			// Minute bars take one slot per price type; a zero timeframe needs only one.
-			barQuotes = new Quote[bars.GetTimeFrame() != 0 ? prices.Length : 1];
-			if (bars.LbiDesc != null)
-			{
-				if (bars.GetTimeFrame() > 60 && bars.GetTimeFrame() < 1440 && 1440 % bars.GetTimeFrame() == 0)
-				{
-					this.timezonediff = bars.LbiDesc.ServerTimeZone * Utils.TicksPerHour;
-				}
-				else
-				{
-					this.timezonediff = 0;
-				}
-			}
-			var instrument = ((InstrumentInfoProvider)CacheAccess.OrderCacheProvider().InstrumentCache.GetInfoProvider())
-				.FindInstrument(bars.GetInstrument());
+			barQuotes = new Quote[bars.GetPeriod() != 0 ? prices.Length : 1];
+			var instrument = bars.GetInstrument();
 			if (instrument != null)
 			{
 				if (instrument.FirstQuote != null)
@@ -637,7 +627,7 @@ namespace CashPricing
 					pointSize = instrument.PointSize;
 				}
 
-				crossRate = ((TradingInstrument)instrument).DataCache.instrumentProperties.GetCrossPrice(instrument, CrossPriceKind.Default);
+				crossRate = instrument.DataCache.CrossRateProvider.GetCrossPrice(instrument);
 			}
 			if (pointSize == 0)
 			{
@@ -686,7 +676,6 @@ namespace CashPricing
 					{
 						spinsCountReading = 0;
 						Thread.Sleep(10);
-						Utils.WaitFlag++;
 					}
 				}
 			}
@@ -711,12 +700,12 @@ namespace CashPricing
 			get
 			{
 				var quote = quotes[sourcePointer];
-				if (quote == null || quote.iQuote1 == null)
+				if (quote == null || quote.Quote1 == null)
 				{
 					return new DateTime(0);
 				}
 
-				return quote.iQuote1.cTime;
+				return quote.Quote1.cTime;
 			}
 		}
 
@@ -725,25 +714,25 @@ namespace CashPricing
 		/// </summary>
 		public int GetCount()
 		{
-			var series = cig.currentSeries;
+			var series = cig.currentItem;
 			var count = CountQuotes(series);
 
-			if (series.GetTimeFrame() != 0)
+			if (series.GetPeriod() != 0)
 			{
 				var otherCount = count;
 				if (cig.currentSlot == 0)
 				{
-					otherCount = CountQuotes(cig.seriesList[1]);
+					otherCount = CountQuotes(cig.items[1]);
 				}
 				else if (cig.currentSlot == 1)
 				{
-					otherCount = CountQuotes(cig.seriesList[0]);
+					otherCount = CountQuotes(cig.items[0]);
 				}
 
 				// Logs a warning when bid and ask quote counts differ by more than 1%.
 				if (series != null && otherCount != 0 && (double)Math.Abs(count - otherCount) / count > 0.01)
 				{
-					Utils.LogWarning("History on {0} seems to be broken - some data is missing", new object[] { series.GetInstrument() });
+					Utils.LogWarning(string.Format("History on {0} seems to be broken - some data is missing", series.GetInstrument()));
 				}
 			}
 
@@ -784,7 +773,7 @@ namespace CashPricing
 
 			// Bars from first up to last, times quotes per bar; 0 when the series or range is
 			// empty or disjoint.
-			return (last - first) * (series.GetTimeFrame() != 0 ? prices.Length : 1);
+			return (last - first) * (series.GetPeriod() != 0 ? prices.Length : 1);
 		}
 
 		/// <summary>
@@ -805,7 +794,7 @@ namespace CashPricing
 			{
 				for (var i = 0; i < 3; i++)
 				{
-					cig.itemIndices[i] = SetStartOffset(cig.seriesList[i]);
+					cig.itemIndices[i] = SetStartOffset(cig.items[i]);
 				}
 
 				cig.UpdateCurrent();
@@ -824,11 +813,11 @@ namespace CashPricing
 
 				if (threadGeneratingQuotes == null)
 				{
-					threadGeneratingQuotes = ThreadPoolHost.StartThread(new WaitCallback(CreateQuotesThread));
+					threadGeneratingQuotes = TradeCluster.ThreadHelper.StartThread(new WaitCallback(CreateQuotesThread), null);
 					threadGeneratingQuotes.Name = "Quote source generation";
 				}
 
-				list = cig.currentSeries;
+				list = cig.currentItem;
 				currentOffset = cig.currentIndex;
 				emptyOffset = list.Count;
 
@@ -836,7 +825,7 @@ namespace CashPricing
 				// by quotesPerBar.
 				quotesPerBar = this.prices.Length;
 
-				if (list.offsetType == 0)
+				if (cig.currentItem.GetChartType() == 0)
 				{
 					quotesPerBar = 1;
 				}
@@ -896,15 +885,8 @@ namespace CashPricing
 
 		private int GetLeftOffsetFor(CandleSeries il, long time)
 		{
-			if (il is CiFile ciFile)
-			{
-				if (ciFile.arrayConverter is SeekableSeriesKind)
-					return CandleSeries.Search(new CandleListView(ciFile, 0, il.Count), time, 0, il.Count - 1, false);
-				return OldFunc_FindLeftOffset(ciFile, time);
-			}
-
 			if (il.Count > 0)
-				return CandleSeries.Search(il.ToList(), time, 0, il.Count - 1, false);
+				return CandleSeries.IndexOf(il.GetItems(), time, 0, il.Count - 1, false);
 
 			return -1;
 		}
@@ -912,43 +894,6 @@ namespace CashPricing
 		#endregion
 
 		#region Private methods
-
-		/// <summary>
-		/// Linear scan from the nearer end: the last bar opening at or before time in the upper
-		/// half, else the first opening at or after it; -1 if none.
-		/// </summary>
-		private int OldFunc_FindLeftOffset(CiFile ciFile, long time)
-		{
-			var tMin = ciFile.GetOpenTime(0);
-			var tMax = (ciFile.GetOpenTime() + tMin) / 2;
-
-			if (time > tMax)
-			{
-				for (var i = ciFile.Count - 1; i >= 0; i--)
-				{
-					if (i >= ciFile.Count)
-					{
-						i = ciFile.Count - 1;
-					}
-					if (ciFile.GetOpenTime(i) <= time)
-					{
-						return i;
-					}
-				}
-			}
-			else
-			{
-				for (var i = 0; i < ciFile.Count; i++)
-				{
-					if (ciFile.GetOpenTime(i) >= time)
-					{
-						return i;
-					}
-				}
-			}
-
-			return -1;
-		}
 
 		public void Dispose()
 		{

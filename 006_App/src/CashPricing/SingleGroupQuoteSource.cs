@@ -1,6 +1,7 @@
 using System;
 using com.TalnoNor.Trading.cash;
 using AdditionalProperties;
+using Quote = Charting.QuoteSnapshot;
 
 namespace CashPricing
 {

@@ -1,4 +1,4 @@
-using __n9f67b98f5206ec35ec80913c;
+using App.IxmevoHistory;
 using AdditionalProperties;
 using CashPricing;
 using com.TalnoNor.Trading.message;
@@ -7,6 +7,8 @@ using InstrumentModels;
 using Messages2;
 using System;
 using System.Collections.Generic;
+using PriceType = App.Alerts.OffsetType;
+using Quote = Charting.QuoteSnapshot;
 
 namespace Emulation
 {
@@ -75,8 +77,8 @@ namespace Emulation
 		/// </summary>
 		private void FillOrder(Order inputOrder, string number, Quote quoteHolder, OrderCheckResult checkOrderResult)
 		{
-			Quote1Message bidAsk = quoteHolder.__ncfbda24f23bef6e1891c9db5;
-			Quote3Message lastTrade = quoteHolder.__n418bdb6b9d3f29067871685b;
+			Quote1Message bidAsk = quoteHolder.Quote1;
+			Quote3Message lastTrade = quoteHolder.Quote3;
 			Order position = inputOrder.Clone();
 			double fillAmount = checkOrderResult.FillAmount;
 			// A NaN or zero fill amount falls back to the whole order quantity.
@@ -84,7 +86,7 @@ namespace Emulation
 			position.Quantity = quantity;
 			// The last trade price is used only when the check asked for it and a trade exists;
 			// otherwise kind 10000 takes the ask and the other kind takes the bid.
-			double marketPrice = ((checkOrderResult.UseLastTradePrice == LinkState.gs && lastTrade != null) ? lastTrade.Price : ((position.Kind != 10000) ? bidAsk.Bid : bidAsk.Ask));
+			double marketPrice = ((checkOrderResult.UseLastTradePrice == LinkState.Connected && lastTrade != null) ? lastTrade.Price : ((position.Kind != 10000) ? bidAsk.Bid : bidAsk.Ask));
 			// A missing or zero bid/ask price falls back to a positive last trade price; if there
 			// is none, the fill goes ahead at that price.
 			if (double.IsNaN(marketPrice) || marketPrice == 0.0)
@@ -96,14 +98,14 @@ namespace Emulation
 			}
 			double fillPrice = 0.0;
 			fillPrice = ((position.SourceId == 10030) ? marketPrice : marketPrice);
-			Instrument instrument = position.els;
-			UserAccount activeUser = emulator.ActiveUser;
+			Trading.Orders.IInstrument instrument = position.Instrument;
+			LoginAccount activeUser = emulator.ActiveUser;
 			List<Order> positions = emulator.Positions;
 			// Multi-asset accounts swap balances between two currency holdings instead of keeping
 			// a position list.
 			if (emulator.MultiAsset)
 			{
-				if (!activeUser.egv.TryGetValue(instrument.Exp1, out PositionHolding firstHolding) || !activeUser.egv.TryGetValue(instrument.Exp2, out PositionHolding secondHolding))
+				if (!activeUser.AssetsByName.TryGetValue(instrument.Exp1, out PositionHolding firstHolding) || !activeUser.AssetsByName.TryGetValue(instrument.Exp2, out PositionHolding secondHolding))
 				{
 					return;
 				}
@@ -118,12 +120,12 @@ namespace Emulation
 				double credit = ((position.Kind != 10000) ? cost : units);
 				// Fills only when the paying holding can cover the debit; otherwise it returns
 				// silently without a message.
-				if (!(debitHolding.CashBalance < debit))
+				if (!(debitHolding.Balance < debit))
 				{
-					double balanceBefore = activeUser.eha();
-					creditHolding.CashBalance += credit;
-					debitHolding.CashBalance -= debit;
-					double balanceAfter = activeUser.eha();
+					double balanceBefore = activeUser.NormalizedBalance();
+					creditHolding.Balance += credit;
+					debitHolding.Balance -= debit;
+					double balanceAfter = activeUser.NormalizedBalance();
 					// The change in account balance across the swap is stored on the position.
 					position.StopPrice = balanceAfter - balanceBefore;
 					position.Commission = fillPrice;
@@ -132,12 +134,12 @@ namespace Emulation
 					position.Rate = quantity;
 					position.Exchange = position.Currency;
 					position.Priority = ((position.Kind != 10000) ? 1 : 0);
-					position.LimitPrice = emulator.RecalcBalance(position.Kind == 10000, fillPrice, fillPrice, position.els, PositionFlags.ek, Math.Abs(quantity), 1.0, 0.0);
+					position.LimitPrice = emulator.RecalcBalance(position.Kind == 10000, fillPrice, fillPrice, position.Instrument, PositionFlags.Margin, Math.Abs(quantity), 1.0, 0.0);
 					position.AveragePrice += position.LimitPrice;
-					activeUser.egk += position.LimitPrice;
-					debitHolding.OpenVolume += quantity;
-					debitHolding.OpenPositions++;
-					debitHolding.CashPL += position.LimitPrice;
+					activeUser.Balance += position.LimitPrice;
+					debitHolding.TodayVolume += quantity;
+					debitHolding.TodayTrades++;
+					debitHolding.TodayFees += position.LimitPrice;
 					emulator.SendSystemMessage(50, position, quoteHolder);
 					emulator.SendSystemMessage(14, null, null);
 				}
@@ -145,7 +147,7 @@ namespace Emulation
 			}
 			// Netting instruments keep one position per instrument name, so a new fill adds to,
 			// reduces or flips the existing one.
-			if (instrument != null && instrument.TradingPositionType == com.TalnoNor.Trading.cache.TradingPositionType.NETTING)
+			if (instrument != null && instrument.TradingPositionType == com.TalnoNor.Trading.cache.TradingPositionType.Netting)
 			{
 				position.Commission = fillPrice;
 				position.Multiplier = ((QuoteMessage)bidAsk).quoteAdditionalInfo.CrossPrice;
@@ -157,13 +159,13 @@ namespace Emulation
 					position.Rate = quantity;
 					position.Exchange = position.Currency;
 					position.Priority = ((position.Kind != 10000) ? 1 : 0);
-					position.LimitPrice = emulator.RecalcBalance(position.Kind == 10000, fillPrice, fillPrice, position.els, PositionFlags.ek, Math.Abs(quantity), 1.0, 0.0);
+					position.LimitPrice = emulator.RecalcBalance(position.Kind == 10000, fillPrice, fillPrice, position.Instrument, PositionFlags.Margin, Math.Abs(quantity), 1.0, 0.0);
 					position.AveragePrice += position.LimitPrice;
-					activeUser.egk += position.LimitPrice;
-					PositionHolding holding = activeUser.egu[0];
-					holding.OpenVolume += quantity;
-					holding.OpenPositions++;
-					holding.CashPL += position.LimitPrice;
+					activeUser.Balance += position.LimitPrice;
+					PositionHolding holding = activeUser.DailyStats[0];
+					holding.TodayVolume += quantity;
+					holding.TodayTrades++;
+					holding.TodayFees += position.LimitPrice;
 					emulator.SendSystemMessage(50, position, quoteHolder);
 				}
 				else
@@ -196,13 +198,13 @@ namespace Emulation
 						position.Rate = Math.Abs(netQuantity);
 						position.Exchange = existing.Currency;
 						position.Priority = ((existing.Kind != 10000) ? 1 : 0);
-						position.LimitPrice = emulator.RecalcBalance(position.Kind == 10000, fillPrice, fillPrice, existing.els, PositionFlags.ek, Math.Abs(quantity), 1.0, 0.0);
+						position.LimitPrice = emulator.RecalcBalance(position.Kind == 10000, fillPrice, fillPrice, existing.Instrument, PositionFlags.Margin, Math.Abs(quantity), 1.0, 0.0);
 						position.AveragePrice += position.LimitPrice;
-						activeUser.egk += position.LimitPrice;
-						PositionHolding holding = activeUser.egu[0];
-						holding.OpenVolume += Math.Abs(netQuantity);
-						holding.OpenPositions++;
-						holding.CashPL += position.LimitPrice;
+						activeUser.Balance += position.LimitPrice;
+						PositionHolding holding = activeUser.DailyStats[0];
+						holding.TodayVolume += Math.Abs(netQuantity);
+						holding.TodayTrades++;
+						holding.TodayFees += position.LimitPrice;
 						emulator.SendSystemMessage(50, position, quoteHolder);
 						// From here on the existing position is the one that gets protection
 						// orders and the final quantity and kind.
@@ -210,22 +212,22 @@ namespace Emulation
 					}
 					else if (Math.Abs(existingQuantity) > Math.Abs(addedQuantity))
 					{
-						double realized = emulator.RecalcBalance(existing.Kind == 10000, existing.Commission, fillPrice, existing.els, PositionFlags.hb, Math.Abs(addedQuantity), ((QuoteMessage)bidAsk).quoteAdditionalInfo.CrossPrice, existing.Margin);
-						activeUser.egk += realized;
-						double charge = emulator.RecalcBalance(existing.Kind == 10000, existing.Commission, fillPrice, existing.els, PositionFlags.ek, Math.Abs(addedQuantity), ((QuoteMessage)bidAsk).quoteAdditionalInfo.CrossPrice, existing.Margin);
-						activeUser.egk += charge;
+						double realized = emulator.RecalcBalance(existing.Kind == 10000, existing.Commission, fillPrice, existing.Instrument, PositionFlags.Balance, Math.Abs(addedQuantity), ((QuoteMessage)bidAsk).quoteAdditionalInfo.CrossPrice, existing.Margin);
+						activeUser.Balance += realized;
+						double charge = emulator.RecalcBalance(existing.Kind == 10000, existing.Commission, fillPrice, existing.Instrument, PositionFlags.Margin, Math.Abs(addedQuantity), ((QuoteMessage)bidAsk).quoteAdditionalInfo.CrossPrice, existing.Margin);
+						activeUser.Balance += charge;
 						position.StopPrice = realized;
 						position.Rate = Math.Abs(netQuantity);
 						position.Exchange = existing.Currency;
 						position.Priority = ((existing.Kind != 10000) ? 1 : 0);
 						position.LimitPrice = charge;
 						position.AveragePrice += position.LimitPrice;
-						activeUser.egk += position.LimitPrice;
-						PositionHolding holding = activeUser.egu[0];
-						holding.OpenVolume += Math.Abs(netQuantity);
-						holding.OpenPositions++;
-						holding.CashPL += position.LimitPrice;
-						holding.ClosedPL += position.StopPrice;
+						activeUser.Balance += position.LimitPrice;
+						PositionHolding holding = activeUser.DailyStats[0];
+						holding.TodayVolume += Math.Abs(netQuantity);
+						holding.TodayTrades++;
+						holding.TodayFees += position.LimitPrice;
+						holding.TodayPnl += position.StopPrice;
 						emulator.SendSystemMessage(50, position, quoteHolder);
 						// Reset after the message so the realized amount is not kept on the
 						// surviving position.
@@ -251,13 +253,13 @@ namespace Emulation
 						position.Rate = quantity;
 						position.Exchange = position.Currency;
 						position.Priority = ((position.Kind != 10000) ? 1 : 0);
-						position.LimitPrice = emulator.RecalcBalance(position.Kind == 10000, fillPrice, fillPrice, existing.els, PositionFlags.ek, Math.Abs(quantity), 1.0, 0.0);
+						position.LimitPrice = emulator.RecalcBalance(position.Kind == 10000, fillPrice, fillPrice, existing.Instrument, PositionFlags.Margin, Math.Abs(quantity), 1.0, 0.0);
 						position.AveragePrice += position.LimitPrice;
-						activeUser.egk += position.LimitPrice;
-						PositionHolding holding = activeUser.egu[0];
-						holding.OpenVolume += quantity;
-						holding.OpenPositions++;
-						holding.CashPL += position.LimitPrice;
+						activeUser.Balance += position.LimitPrice;
+						PositionHolding holding = activeUser.DailyStats[0];
+						holding.TodayVolume += quantity;
+						holding.TodayTrades++;
+						holding.TodayFees += position.LimitPrice;
 						emulator.SendSystemMessage(50, position, quoteHolder);
 						positions.Add(position);
 					}
@@ -277,13 +279,13 @@ namespace Emulation
 				// pending.
 				position.Exchange = ((position.Quantity != inputOrder.Quantity) ? emulator.GetFreeOrderID() : position.Currency);
 				position.Priority = ((position.Kind != 10000) ? 1 : 0);
-				position.LimitPrice = emulator.RecalcBalance(position.Kind == 10000, fillPrice, fillPrice, position.els, PositionFlags.ek, Math.Abs(quantity), 1.0, 0.0);
+				position.LimitPrice = emulator.RecalcBalance(position.Kind == 10000, fillPrice, fillPrice, position.Instrument, PositionFlags.Margin, Math.Abs(quantity), 1.0, 0.0);
 				position.AveragePrice += position.LimitPrice;
-				activeUser.egk += position.LimitPrice;
-				PositionHolding holding = activeUser.egu[0];
-				holding.OpenVolume += quantity;
-				holding.OpenPositions++;
-				holding.CashPL += position.LimitPrice;
+				activeUser.Balance += position.LimitPrice;
+				PositionHolding holding = activeUser.DailyStats[0];
+				holding.TodayVolume += quantity;
+				holding.TodayTrades++;
+				holding.TodayFees += position.LimitPrice;
 				emulator.SendSystemMessage(50, position, quoteHolder);
 			}
 			// Balance updates are turned back on only after all balance changes above are done.
@@ -308,7 +310,7 @@ namespace Emulation
 		/// </summary>
 		private Order CreateProtectionOrder(Order parentOrder, bool isSL)
 		{
-			ProtectionLevels protection = ((parentOrder != null) ? parentOrder.elf : null);
+			ProtectionLevels protection = ((parentOrder != null) ? parentOrder.ProtectionLevel : null);
 			if (protection == null)
 			{
 				return null;
@@ -322,7 +324,7 @@ namespace Emulation
 				return null;
 			}
 			Order protectionOrder = parentOrder.Clone();
-			protectionOrder.elf = null;
+			protectionOrder.ProtectionLevel = null;
 			protectionOrder.Status = (LorbeVik.Cache.Orders.OrderStatus)1;
 			protectionOrder.Exchange = parentOrder.Exchange;
 			if (isSL)
@@ -332,7 +334,7 @@ namespace Emulation
 				protectionOrder.Kind = ((parentOrder.Kind == 10000) ? 10001 : 10000);
 				// The level is either an absolute price or an offset from the fill price; for kind
 				// 10000 the stop offset is subtracted.
-				protectionOrder.Price = ((protection.__nef318569591b6548d1d2851f != PriceType.__na03c4acb354daba4ebef528f) ? (double)parentOrder.els.CalculatePrice(parentOrder.Commission, (decimal)(protection.__nb2c0209b9c0481c8557f950c * (double)((parentOrder.Kind == 10000) ? (-1) : 1)), false) : protection.__nb2c0209b9c0481c8557f950c);
+				protectionOrder.Price = ((protection.__nef318569591b6548d1d2851f != PriceType.Price) ? (double)parentOrder.Instrument.CalculatePrice(parentOrder.Commission, (decimal)(protection.__nb2c0209b9c0481c8557f950c * (double)((parentOrder.Kind == 10000) ? (-1) : 1)), false) : protection.__nb2c0209b9c0481c8557f950c);
 			}
 			else
 			{
@@ -340,9 +342,9 @@ namespace Emulation
 				protectionOrder.Kind = ((parentOrder.Kind == 10000) ? 10000 : 10001);
 				// The take-profit level goes in FilledQuantity, which the limit check reads as the
 				// limit price.
-				protectionOrder.FilledQuantity = ((protection.__n6da385b3fd1b91471265add7 != PriceType.__na03c4acb354daba4ebef528f) ? (double)parentOrder.els.CalculatePrice(parentOrder.Commission, (decimal)(protection.__n364f41e5eb8081af66f2fa22 * (double)((parentOrder.Kind == 10000) ? 1 : (-1))), false) : protection.__n364f41e5eb8081af66f2fa22);
+				protectionOrder.FilledQuantity = ((protection.__n6da385b3fd1b91471265add7 != PriceType.Price) ? (double)parentOrder.Instrument.CalculatePrice(parentOrder.Commission, (decimal)(protection.__n364f41e5eb8081af66f2fa22 * (double)((parentOrder.Kind == 10000) ? 1 : (-1))), false) : protection.__n364f41e5eb8081af66f2fa22);
 			}
-			protectionOrder.Currency = __n70c67ff3bedf9fe94a846535.__n8783d990124ca60487b3b892(parentOrder.Exchange, isSL);
+			protectionOrder.Currency = OrderTypes.ProtectiveOrder.BuildBoundOrderId(parentOrder.Exchange, isSL);
 			return protectionOrder;
 		}
 

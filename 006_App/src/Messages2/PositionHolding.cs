@@ -9,7 +9,7 @@ namespace Messages2
     /// terminal's balance entry (App.Alerts.AlertSettings2): each value goes to the slot that
     /// com.TalnoNor.Trading.cache.AssetBalance.FillByMessage reads it from.
     /// </summary>
-    internal class PositionHolding : AlertSettings2
+    internal partial class PositionHolding : AlertSettings2
     {
         private bool isEmpty;
         private InfoMap additionalInfo;

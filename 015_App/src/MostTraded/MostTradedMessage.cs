@@ -4,8 +4,8 @@ using App.Alerts;
 namespace MostTraded
 {
     /// <summary>
-    /// One result of a most-traded algorithm: its list of instruments (MostTradedData) and how many of them the
-    /// list shows (null: all of them). The algorithm cache hands it to the subscribed most-traded panels.
+    /// One result of a most-traded algorithm as the most-traded panel reads it in ProcessMessage: its list of
+    /// instruments (MostTradedData) and how many of them the list shows (null: all of them).
     /// </summary>
     public class MostTradedMessage : AlgorithmBaseMessage
     {

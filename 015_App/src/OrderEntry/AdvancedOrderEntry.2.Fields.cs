@@ -24,27 +24,10 @@ namespace OrderEntry
 {
     partial class AdvancedOrderEntry
     {
-        private bool settingEnabled13;
-        private bool settingEnabled14;
         private bool recalculationForced;
-        private bool settingEnabled17;
-        private bool settingEnabled6;
         private bool settingEnabled18;
-        private bool settingEnabled15;
-        private bool settingEnabled8;
-        private bool settingEnabled3;
-        private bool settingEnabled10;
-        private bool settingEnabled7;
-        private bool settingEnabled9;
-        private bool settingEnabled4;
-        private bool settingEnabled5;
-        private bool settingEnabled12;
-        private bool settingEnabled16;
-        private bool settingEnabled11;
-        private bool settingEnabled1;
         private bool recalculationPending;
         private int counter;
-        private bool settingEnabled2;
         private bool settingEnabled19;
         private Dictionary<int, ArrayList> paramListsByOrderType;
         protected ArrayList advancedParamList;

@@ -35,29 +35,29 @@ namespace OrderEntry
     {
         public AdvancedOrderEntry(ApplicationHost app, SessionSettings sessionSettings)
         {
-            this.settingEnabled1 = true;
-            this.settingEnabled2 = true;
-            this.settingEnabled3 = true;
-            this.settingEnabled4 = true;
+            this.isAutoRefreshEnabled = true;
+            this.isQuantityLocked = true;
+            this.isPriceLocked = true;
+            this.isStopLossEnabled = true;
             this.paramListsByOrderType = new Dictionary<int, ArrayList>();
             PriceCalculator calculator = new PriceCalculator();
             calculator.SetCalculationType(PriceCalculator.CalculationType.Utils);
             calculator.SetOffset(2.0);
             this.priceCalculator = calculator;
             this.advancedParamList = new ArrayList();
-            this.settingEnabled5 = true;
-            this.settingEnabled6 = true;
-            this.settingEnabled7 = true;
-            this.settingEnabled8 = true;
-            this.settingEnabled9 = true;
-            this.settingEnabled10 = true;
-            this.settingEnabled11 = true;
-            this.settingEnabled12 = true;
-            this.settingEnabled13 = true;
-            this.settingEnabled14 = true;
-            this.settingEnabled15 = true;
-            this.settingEnabled16 = true;
-            this.settingEnabled17 = true;
+            this.isTakeProfitEnabled = true;
+            this.isTrailingStopEnabled = true;
+            this.isBreakEvenEnabled = true;
+            this.isOcoEnabled = true;
+            this.isAdvancedQuantityVisible = true;
+            this.isAdvancedPriceVisible = true;
+            this.isAdvancedExpiryVisible = true;
+            this.isAdvancedDurationVisible = true;
+            this.isAdvancedCommentVisible = true;
+            this.canShowLimitButton = true;
+            this.canShowMarketButton = true;
+            this.careModeEnabled = true;
+            this.otherTradingAllowed = true;
             this.settingEnabled18 = true;
             this.settingEnabled19 = true;
             this.instanceId = GuidFactory.NewId();
@@ -250,29 +250,29 @@ namespace OrderEntry
         /// </summary>
         public AdvancedOrderEntry()
         {
-            this.settingEnabled1 = true;
-            this.settingEnabled2 = true;
-            this.settingEnabled3 = true;
-            this.settingEnabled4 = true;
+            this.isAutoRefreshEnabled = true;
+            this.isQuantityLocked = true;
+            this.isPriceLocked = true;
+            this.isStopLossEnabled = true;
             this.paramListsByOrderType = new Dictionary<int, ArrayList>();
             PriceCalculator calculator = new PriceCalculator();
             calculator.SetCalculationType(PriceCalculator.CalculationType.Utils);
             calculator.SetOffset(2.0);
             this.priceCalculator = calculator;
             this.advancedParamList = new ArrayList();
-            this.settingEnabled5 = true;
-            this.settingEnabled6 = true;
-            this.settingEnabled7 = true;
-            this.settingEnabled8 = true;
-            this.settingEnabled9 = true;
-            this.settingEnabled10 = true;
-            this.settingEnabled11 = true;
-            this.settingEnabled12 = true;
-            this.settingEnabled13 = true;
-            this.settingEnabled14 = true;
-            this.settingEnabled15 = true;
-            this.settingEnabled16 = true;
-            this.settingEnabled17 = true;
+            this.isTakeProfitEnabled = true;
+            this.isTrailingStopEnabled = true;
+            this.isBreakEvenEnabled = true;
+            this.isOcoEnabled = true;
+            this.isAdvancedQuantityVisible = true;
+            this.isAdvancedPriceVisible = true;
+            this.isAdvancedExpiryVisible = true;
+            this.isAdvancedDurationVisible = true;
+            this.isAdvancedCommentVisible = true;
+            this.canShowLimitButton = true;
+            this.canShowMarketButton = true;
+            this.careModeEnabled = true;
+            this.otherTradingAllowed = true;
             this.settingEnabled18 = true;
             this.settingEnabled19 = true;
         }

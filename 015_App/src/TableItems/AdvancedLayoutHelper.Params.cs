@@ -45,7 +45,9 @@ namespace TableItems
 			foreach (object item in properties)
 			{
 				PropertyItem property = item as PropertyItem;
-				if (property == null || property.IsHidden)
+				// The rows the order entry makes room for (OrderTypeBase.CountVisibleProperties): a
+				// parameter moved to the hidden group or disabled gets none.
+				if (property == null || property.IsHidden || property.Group == "property.hidden" || !property.EnabledWhenTrue)
 					continue;
 				int x = leftMargin;
 				if (showLabels)
@@ -146,7 +148,8 @@ namespace TableItems
 				check.CheckedChanged += (s, e) => { property.SetValue(check.Checked); changed(); };
 				editor = check;
 			}
-			else if ((property.Variants != null && property.Variants.Length > 0) || (property.Items != null && property.Items.Length > 0))
+			// A number's Items are its editor's options (a price's), not choices: it keeps its number box.
+			else if ((property.Variants != null && property.Variants.Length > 0) || (property.Items != null && property.Items.Length > 0 && !TryGetNumber(value, out number)))
 			{
 				var combo = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList };
 				if (property.Items != null && property.Items.Length > 0)

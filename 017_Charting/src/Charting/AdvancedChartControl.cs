@@ -1092,8 +1092,9 @@ namespace Charting
             // The "loading" label shows while any of these applies: an indicator load thread is
             // running, tick volume is loading, Level2 is shown, or a visible profile is still
             // loading. The left profile is checked only when profiles are active; the right and
-            // fill profiles are checked regardless.
-            if (this.IndicatorThread != null)
+            // fill profiles are checked regardless. A load thread counts while it runs: one that
+            // ends before its starter stores it stays in the field.
+            if (this.IndicatorThread != null && this.IndicatorThread.IsAlive)
                 flag = true;
             else if (this.CurrentSeriesRenderer.Series is ChartSeries2 && ((ChartSeries2)this.CurrentSeriesRenderer.Series).IsVolumeLoading)
                 flag = true;

@@ -92,6 +92,7 @@ ChartActionState state = GetAdvancedChartActionState(action);
 // unless they are also disabled, because only IsEnabled is tested.
 if (state == null || !state.IsEnabled)
 return false;
+action = ChartCommand(action);
 
 // A bool in Details forces a toggle tool on or off. Without one, the tool flips its current state.
 bool? checkedEnabled = null;
@@ -1139,8 +1140,12 @@ advancedChartActionState.IsVisible = false;
 return advancedChartActionState;
 }
 }
+action = ChartCommand(action);
 switch (action.ActionType)
 {
+case ChartProperty.ExportData:
+advancedChartActionState.MenuKey = "panel.menu.export";
+break;
 case ChartProperty.DefaultTool:
 advancedChartActionState.MenuKey = "chart.tools.default";
 advancedChartActionState.Caption = "h_chart.tools.16x16_icon_moving_default.png";
@@ -2409,6 +2414,10 @@ advancedChartActionState.MenuKey = "panel.menu.resetToDefault";
 break;
 }
 
+// Actions without a menu key of their own (the panel's menu items the chart has no command for) take
+// the key of the action's name.
+if (advancedChartActionState.MenuKey == null)
+advancedChartActionState.MenuKey = "AdvancedChartActionEnum." + action.ActionType + (action.Details != null ? "." + action.Details : string.Empty);
 // Can only clear visibility, never set it. A menu key hidden by the localizer hides the item.
 advancedChartActionState.IsVisible &= !Localizer.IsKeyHidden(advancedChartActionState.MenuKey);
 
@@ -2568,6 +2577,56 @@ if (action.ActionType == ChartProperty.TradingTool) {
 return true;
 }
 return false;
+}
+
+/// <summary>
+/// The chart panel's context menu names the chart's commands under names of its own (Symbol, Timeframe,
+/// Drawing and its drawing modes, ChartStyle, YAxisScale, ClearDrawings, Tools): the chart's
+/// command of the same job, or the action as it is.
+/// </summary>
+private ChartAction ChartCommand(ChartAction action)
+{
+object details = action.Details;
+ChartProperty type = action.ActionType;
+switch (type) {
+case ChartProperty.Symbol: type = ChartProperty.InstrumentsLookup; break;
+case ChartProperty.Timeframe: type = ChartProperty.TimeFrame; break;
+case ChartProperty.ClearDrawings: type = ChartProperty.DeleteAllTools; break;
+case ChartProperty.ToolsManager: type = ChartProperty.ObjectManager; break;
+case ChartProperty.RemoveAllTools: type = ChartProperty.Indicators; details = true; break;
+case ChartProperty.Tools: if (details == null) type = ChartProperty.Indicators; break;
+case ChartProperty.YAxisScale: type = ChartProperty.ScaleType; details = new object[] { details, chart.ScaleSettings, chart.MainWindow }; break;
+case ChartProperty.ChartStyle:
+type = ChartProperty.DrawingType;
+switch ((details as global::App.Panels.ChartStyleOption)?.Kind) {
+case global::App.Panels.ChartStyleKind.Candles: details = AdvancedChartDrawingType.Candle; break;
+case global::App.Panels.ChartStyleKind.Bars: details = AdvancedChartDrawingType.Bar; break;
+case global::App.Panels.ChartStyleKind.Line: details = AdvancedChartDrawingType.Line; break;
+case global::App.Panels.ChartStyleKind.Area: details = AdvancedChartDrawingType.Solid; break;
+case null: break;
+default: type = action.ActionType; break;
+}
+break;
+case ChartProperty.Drawing:
+type = ChartProperty.DrawingTool;
+switch (details as AdvancedChartDrawingType?) {
+case AdvancedChartDrawingType.Pointer: type = ChartProperty.DefaultTool; details = null; break;
+case AdvancedChartDrawingType.Crosshair: type = ChartProperty.View; details = CursorMode.Crosshair; break;
+case AdvancedChartDrawingType.Eraser: type = ChartProperty.Eraser; details = null; break;
+case AdvancedChartDrawingType.Line: details = DataCacheToolToolType.Line; break;
+case AdvancedChartDrawingType.HorizontalLine: details = DataCacheToolToolType.HorizontalLine; break;
+case AdvancedChartDrawingType.VerticalLine: details = DataCacheToolToolType.VerticalLine; break;
+case AdvancedChartDrawingType.Rectangle: details = DataCacheToolToolType.Rectangle; break;
+case AdvancedChartDrawingType.Ellipse: details = DataCacheToolToolType.Ellipse; break;
+case AdvancedChartDrawingType.Fibonacci: details = DataCacheToolToolType.FibonacciRetracement; break;
+case AdvancedChartDrawingType.Text: details = DataCacheToolToolType.Text; break;
+case AdvancedChartDrawingType.Channel: details = DataCacheToolToolType.PriceChannel; break;
+case AdvancedChartDrawingType.Measure: details = DataCacheToolToolType.InfoLine; break;
+case AdvancedChartDrawingType.Arrow: details = DataCacheToolToolType.LineArrow; break;
+}
+break;
+}
+return type == action.ActionType && details == action.Details ? action : ChartAction.Create(type, details, action.CloseWhenDone);
 }
 
 /// <summary>The chart panel's name of BuildContextMenu.</summary>

@@ -1388,7 +1388,8 @@ namespace Charting
         {
             get
             {
-                return VolumeData_thread != null;
+                // A volume thread that ends before its starter stores it stays in the field.
+                return VolumeData_thread != null && VolumeData_thread.IsAlive;
             }
         }
 

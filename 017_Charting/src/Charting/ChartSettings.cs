@@ -650,7 +650,7 @@ namespace Charting
         protected internal Cache hxs { get => instrument; set => instrument = value; }
         protected internal Account hxt { get => account; set => account = value; }
         protected internal ChartSelection hxu { get => selection; set => selection = value; }
-        protected internal AdvancedChartDrawingType hxv { get => drawingType; set => drawingType = value; }
+        protected internal AdvancedChartDrawingType hxv { get => DrawingType; set => DrawingType = value; }
         protected internal ChartScale hxw { get => currentInterval; set => currentInterval = value; }
         protected internal DateTime hxx { get => historyBaseDate; set => historyBaseDate = value; }
         protected internal ChartSeriesKind hxy { get => historyMode; set => historyMode = value; }

@@ -131,10 +131,10 @@ namespace Charting
     }
 
     /// <summary>
-    /// The VWAP calculation of the chart's lines, made on the chart's own bars: for each bar the
-    /// volume-weighted average of the bars' typical prices since the start of its cycle (the day,
-    /// or N days, or N minutes of an intraday cycle), counting only the bars inside the line's time
-    /// of day.
+    /// The VWAP calculation of the chart's lines, made on the chart's own bars by the program's VWAP
+    /// series: for each bar the volume-weighted average of the bars' typical prices since the start
+    /// of its cycle (N days, or N minutes of an intraday cycle), counting only the bars inside the
+    /// line's time of day.
     /// </summary>
     public static class VwapService
     {
@@ -184,53 +184,69 @@ namespace Charting
                 }
             }
 
+            /// <summary>
+            /// Runs the program's VWAP series (Trading.Orders.VwapSeries) over the line's bars, one
+            /// series a cycle from the first bar's day on, and keeps the point of each bar.
+            /// </summary>
             internal VwapData.VWAPDataItem Calculate(VwapData.VWAPSettings settings, Charting3.ChartHost bars)
             {
                 lock (byCloseTime)
                 {
                     byCloseTime.Clear();
-                    if (bars == null)
+                    List<Charting3.BaseInterval> items = bars?.GetItems()?.FindAll(bar => bar != null);
+                    if (items == null || items.Count == 0)
                         return null;
-                    List<Charting3.BaseInterval> items = bars.GetItems();
-                    if (items == null)
-                        return null;
-                    long currentCycle = long.MinValue;
-                    double sumPv = 0, sumV = 0;
-                    VwapData.VWAPDataItem last = null;
-                    foreach (var bar in items)
+                    var provider = new BarsProvider(items);
+                    var vwapSettings = new MarketData.VwapSettings
                     {
-                        if (bar == null) continue;
-                        var open = new DateTime(bar.LeftTicks);
-                        TimeSpan timeOfDay = open.TimeOfDay;
-                        if (!settings.TimeInterval.IsEmpty && (timeOfDay < settings.TimeInterval.Min || timeOfDay > settings.TimeInterval.Max))
-                            continue;
-                        long cycle = CycleStart(settings, open);
-                        if (cycle != currentCycle)
+                        Instrument = settings.Instrument,
+                        Cycle = settings.CalculationCycle,
+                        Period = new Interval<TimeSpan>(settings.TimeInterval.Min, settings.TimeInterval.Max),
+                        StartOffset = settings.IntradayCycle,
+                        EndOffset = settings.CustomCycle,
+                        HistorySettings = new MarketData.DateRange(items[0].LeftTime, provider.LastUpdate) { Step = settings.GetRequestInfo().DataSource },
+                    };
+                    VwapData.VWAPDataItem last = null;
+                    long left = Trading.Orders.VwapSeries.GetLeftBorder(vwapSettings, items[0].LeftTime, true);
+                    while (left < provider.LastUpdate.Ticks)
+                    {
+                        var series = Trading.Orders.VwapSeries.Create(vwapSettings, provider, left);
+                        List<Charting3.BaseInterval> quotes = provider.GetVwapQuotes(vwapSettings, series.Bounds, provider.LastUpdate, System.Threading.CancellationToken.None);
+                        series.Calculate(quotes, provider.LastUpdate, System.Threading.CancellationToken.None);
+                        foreach (var bar in quotes)
                         {
-                            currentCycle = cycle;
-                            sumPv = 0;
-                            sumV = 0;
+                            if (!series.Bounds.Contains(bar.RightTicks))
+                                continue;
+                            MarketData.VwapPoint point = series.GetPointAt(bar.RightTicks);
+                            if (point == null || point.Ticks <= bar.LeftTicks || point.Ticks > bar.RightTicks)
+                                continue;
+                            last = new VwapData.VWAPDataItem(point.Vwap, point.Volume, bar.LeftTicks, bar.RightTicks);
+                            byCloseTime[bar.RightTicks] = last;
                         }
-                        double volume = bar.Volume > 0 ? bar.Volume : 1d;
-                        sumPv += bar.TypicalPrice * volume;
-                        sumV += volume;
-                        if (sumV <= 0) continue;
-                        last = new VwapData.VWAPDataItem(sumPv / sumV, currentCycle, bar.LeftTicks, bar.RightTicks);
-                        byCloseTime[bar.RightTicks] = last;
+                        left = Trading.Orders.VwapSeries.GetNextLeftBorder(vwapSettings, left);
                     }
                     return last;
                 }
             }
+        }
 
-            private static long CycleStart(VwapData.VWAPSettings settings, DateTime time)
+        /// <summary>The line's bars as the VWAP series' history: times as the chart shows them.</summary>
+        private class BarsProvider : Trading.Scheduling.IVwapProvider
+        {
+            private readonly List<Charting3.BaseInterval> bars;
+
+            public BarsProvider(List<Charting3.BaseInterval> bars)
             {
-                if (settings.CalculationCycle == VWAPCalculationCycle.Intraday)
-                {
-                    long minutes = (long)time.TimeOfDay.TotalMinutes / settings.IntradayCycle * settings.IntradayCycle;
-                    return time.Date.AddMinutes(minutes).Ticks;
-                }
-                long days = time.Date.Ticks / TimeSpan.TicksPerDay;
-                return (days / settings.CustomCycle * settings.CustomCycle) * TimeSpan.TicksPerDay;
+                this.bars = bars;
+            }
+
+            public DateTime LastUpdate => bars[bars.Count - 1].RightTime;
+
+            public DateTime ComputeVwapTime(DateTime dateTime) => dateTime;
+
+            public List<Charting3.BaseInterval> GetVwapQuotes(MarketData.VwapSettings vwapSettings, Interval<long> borders, DateTime quoteSubscriptionTime, System.Threading.CancellationToken token)
+            {
+                return bars.FindAll(bar => bar.RightTicks > borders.From && bar.LeftTicks < borders.To);
             }
         }
 

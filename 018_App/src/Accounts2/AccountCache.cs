@@ -509,46 +509,6 @@ namespace Accounts2
         /// spread accounts are dropped only in read-only mode. Any exception returns the accounts
         /// gathered so far.
         /// </summary>
-        /// <summary>
-        /// GetFilteredAccounts under the name the scripts and panels call it by.
-        /// </summary>
-        public List<Account> GetAccounts(bool addMAM, bool addLinked, bool addSpread) => GetFilteredAccounts(addMAM, addLinked, addSpread);
-
-        public bool HasFeesTableValue() => false;
-
-        /// <summary>
-        /// The account shown under this login (an account without its own login goes by its id).
-        /// </summary>
-        public Account GetByAccountLogin(string login) => GetAccounts().Find(a => a.AccountLogin == login);
-        public Account GetAccountByLogin(string login) => GetByAccountLogin(login);
-        public Account FindByLogin(string login) => GetByAccountLogin(login);
-        public List<Account> GetAccountList(bool addMAM, bool addLinked, bool addSpread) => GetAccounts(addMAM, addLinked, addSpread);
-        public int GetAccountCount() => AccountCount;
-        public bool HasMultipleAccounts() => AccountCount > 1;
-        public Account GetLoadAccount(string accountId) => FindAccountById(accountId);
-        public List<Account> LookupAccounts() => GetAccounts();
-        public Account LookupAccount(string login) => FindByLogin(login);
-        public Account GetAccountFromLoad(string login) => FindByLogin(login);
-        public bool IsMultiAccount() => HasMultipleAccounts();
-        public Account GetCurrentAccount() => global::Charting.UserSession.Current?.GetAccountSelection().GetCurrentAccount();
-        public Account GetByName(string name) => GetByAccountLogin(name);
-        public Account lQwB(string login) => GetByAccountLogin(login);
-        public List<Account> oAwB(bool addMAM, bool addLinked, bool addSpread) => GetAccounts(addMAM, addLinked, addSpread);
-        public Account GetSelectedAccount() => GetCurrentAccount();
-        public Account GetDefaultAccount() => Account.GetDefaultAccout();
-        public List<Account> GetAccountsByEmail(string email) => GetAccounts().FindAll(a => string.Equals(a.Email, email, System.StringComparison.OrdinalIgnoreCase));
-        public List<Account> GetAccountsByUserLogin(string login) => GetAccounts().FindAll(a => a.UserLogin == login);
-        public List<Account> GetAccountsByGroup(long groupId) => GetAccounts().FindAll(a => a.User != null && a.User.GroupId == groupId);
-        public void AddAccountAddedHandler(AccountEventHandler handler) { ((IAccountRepository)this).AccountAdded += handler; }
-        public void RemoveAccountAddedHandler(AccountEventHandler handler) { ((IAccountRepository)this).AccountAdded -= handler; }
-        public void AddAccountRemovedHandler(AccountEventHandler handler) { ((IAccountRepository)this).AccountRemoved += handler; }
-        public void RemoveAccountRemovedHandler(AccountEventHandler handler) { ((IAccountRepository)this).AccountRemoved -= handler; }
-        // The current account changes in one place (the session's account linking); both names subscribe to it.
-        public void AddCurrentAccountChangedHandler(AccountEventHandler handler) { var linking = global::Charting.UserSession.Current?.GetAccountSelection(); if (linking != null) linking.CurrentAccountChanged += handler; }
-        public void RemoveCurrentAccountChangedHandler(AccountEventHandler handler) { var linking = global::Charting.UserSession.Current?.GetAccountSelection(); if (linking != null) linking.CurrentAccountChanged -= handler; }
-        public void AddSwitchCurrentAccountHandler(AccountEventHandler handler) => AddCurrentAccountChangedHandler(handler);
-        public void RemoveSwitchCurrentAccountHandler(AccountEventHandler handler) => RemoveCurrentAccountChangedHandler(handler);
-
         public List<Account> GetFilteredAccounts(bool addMAM = true, bool addLinked = true, bool addSpread = false)
         {
             List<Account> sortedList = new List<Account>();

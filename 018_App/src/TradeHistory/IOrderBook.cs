@@ -104,41 +104,8 @@ namespace TradeHistory
 		/// commands of the trading panels cancel them.
 		/// </summary>
 		List<ProtectiveOrder> GetMarketPositions(IInstrument instrument, string accountId);
-		/// <summary>The builder panels' names: an order by its id, the positions, a position by its id, and PositionClosed
-		/// under the names of the hedging and the netting close (the book raises one event for every closed position).</summary>
-		ProtectiveOrder GetOrderByTicket(string id);
-		List<ProtectiveOrder> OrdersList();
-		/// <summary>The balance panel's names: the open positions, the aggregated (net) positions (the book keeps none: empty),
-		/// the working orders, and the opened / updated / closed position events; the aggregated positions' listeners hear the
-		/// same three events.</summary>
-		List<Position2> GetAllPositions();
-		List<Position2> GetAggregatedPositions();
-		/// <summary>The positions panel's name: the open positions in the logged-in user's own accounts (Position2.IsMine).</summary>
-		List<Position2> GetListOpenMine();
-		/// <summary>The positions panel's three lists: the open positions, and those of trading competitions and of watchlist
-		/// paper trading, which the book does not keep (empty).</summary>
-		List<Position2> GetPositions();
-		List<Position2> GetCompetitionPositions();
-		List<Position2> GetWatchlistPositions();
-		/// <summary>The order panels' names of GetOrdersFor (by account): the working orders of the instrument in the
-		/// account, on that side (null: both), with or without their SL/TP orders; see OrderQueryMode.</summary>
-		List<ProtectiveOrder> GetOrders(IInstrument instrument, global::com.TalnoNor.Trading.cache.Account account, int? side, bool addSLTP, OrderQueryMode mode);
-		List<ProtectiveOrder> GetActiveOrders(IInstrument instrument, global::com.TalnoNor.Trading.cache.Account account, int? side, bool addSLTP, OrderQueryMode mode);
-		List<ProtectiveOrder> GetOpenOrders(bool addSLTP);
-		void AddAccountImbalanceEventHandler(PositionEventHandler handler);
-		void RemoveAccountImbalanceEventHandler(PositionEventHandler handler);
-		void AddAccountChangedHandler(PositionEventHandler handler);
-		void RemoveAccountChangedHandler(PositionEventHandler handler);
-		void AddPositionEventHandler(OrderUpdateHandler handler);
-		void RemovePositionEventHandler(OrderUpdateHandler handler);
-		void RegisterAccountImbalanceListener(PositionEventHandler handler);
-		void UnregisterAccountImbalanceListener(PositionEventHandler handler);
-		void RegisterAccountChangedListener(PositionEventHandler handler);
-		void UnregisterAccountChangedListener(PositionEventHandler handler);
-		void RegisterPositionUpdateListener(OrderUpdateHandler handler);
-		void UnregisterPositionUpdateListener(OrderUpdateHandler handler);
-		List<Position2> PositionBox();
-		Position2 PositionByID(string id);
+		/// <summary>PositionClosed under the names of the hedging and the netting close (the book raises one event for
+		/// every closed position).</summary>
 		event OrderUpdateHandler HedgePositionClosed;
 		event OrderUpdateHandler NetPositionClosed;
 		/// <summary>The book's connection's route of that name (null when it has none).</summary>

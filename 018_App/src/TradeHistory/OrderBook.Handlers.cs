@@ -37,46 +37,6 @@ namespace TradeHistory
 		/// <summary>The working orders of the instrument in the account of that id, from every connection's book.</summary>
 		public List<ProtectiveOrder> GetMarketPositions(IInstrument instrument, string accountId) => Books.SelectMany(b => b.GetMarketPositions(instrument, accountId)).ToList();
 
-		public ProtectiveOrder GetOrderByTicket(string id) => GetOrderById(id);
-
-		public List<ProtectiveOrder> OrdersList() => Orders;
-
-		// The balance panel's names (see IOrderBook).
-		public List<Position2> GetAllPositions() => ActivePositions;
-
-		public List<Position2> GetAggregatedPositions() => new List<Position2>();
-
-		public List<Position2> GetListOpenMine() => Position2.OpenMine(ActivePositions);
-
-		public List<Position2> GetPositions() => ActivePositions;
-
-		public List<Position2> GetCompetitionPositions() => new List<Position2>();
-
-		public List<Position2> GetWatchlistPositions() => new List<Position2>();
-
-		public List<ProtectiveOrder> GetOrders(IInstrument instrument, com.TalnoNor.Trading.cache.Account account, int? side, bool addSLTP, OrderQueryMode mode) => GetOrdersFor(instrument, account, side, addSLTP, PositionSearchMode.ByAccount);
-
-		public List<ProtectiveOrder> GetActiveOrders(IInstrument instrument, com.TalnoNor.Trading.cache.Account account, int? side, bool addSLTP, OrderQueryMode mode) => GetOrders(instrument, account, side, addSLTP, mode);
-
-		public List<ProtectiveOrder> GetOpenOrders(bool addSLTP) => GetAllOrders(addSLTP);
-
-		public void AddAccountImbalanceEventHandler(PositionEventHandler handler) => AddPositionAddedHandler(handler);
-		public void RemoveAccountImbalanceEventHandler(PositionEventHandler handler) => RemovePositionAddedHandler(handler);
-		public void AddAccountChangedHandler(PositionEventHandler handler) => AddPositionUpdatedHandler(handler);
-		public void RemoveAccountChangedHandler(PositionEventHandler handler) => RemovePositionUpdatedHandler(handler);
-		public void AddPositionEventHandler(OrderUpdateHandler handler) => AddPositionRemovedHandler(handler);
-		public void RemovePositionEventHandler(OrderUpdateHandler handler) => RemovePositionRemovedHandler(handler);
-		public void RegisterAccountImbalanceListener(PositionEventHandler handler) => AddPositionAddedHandler(handler);
-		public void UnregisterAccountImbalanceListener(PositionEventHandler handler) => RemovePositionAddedHandler(handler);
-		public void RegisterAccountChangedListener(PositionEventHandler handler) => AddPositionUpdatedHandler(handler);
-		public void UnregisterAccountChangedListener(PositionEventHandler handler) => RemovePositionUpdatedHandler(handler);
-		public void RegisterPositionUpdateListener(OrderUpdateHandler handler) => AddPositionRemovedHandler(handler);
-		public void UnregisterPositionUpdateListener(OrderUpdateHandler handler) => RemovePositionRemovedHandler(handler);
-
-		public List<Position2> PositionBox() => Positions;
-
-		public Position2 PositionByID(string id) => FindPositionById(id);
-
 		public event OrderUpdateHandler HedgePositionClosed
 		{
 			add { PositionClosed += value; }

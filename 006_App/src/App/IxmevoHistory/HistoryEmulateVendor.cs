@@ -8,6 +8,13 @@ using LorbeVik.Connection;
 using LorbeVik.Cache.Instruments;
 using ConnectionHandler = Connections.ConnectionHandler;
 using QuoteSubscription = App.Messages.SubscriptionList;
+using QuoteProcessorBase = Utilities.EventQueue<com.TalnoNor.Trading.message.QuoteMessage>;
+using Instrument1MGrid = Charting3.ChartHost;
+using InstrumentSource = CashPricing.CashItemGroup;
+using IQuotesProvider = CashPricing.QuoteAggregator;
+using MultiInstrumentQuotes = CashPricing.QuoteAggregator;
+using SingleInstrumentQuotes = CashPricing.SingleGroupQuoteSource;
+using ConnectionChangedEventArgs = Connections.ConnectionStatus;
 
 namespace App.IxmevoHistory
 {
@@ -61,7 +68,7 @@ namespace App.IxmevoHistory
             List<Instrument1MGrid> source;
             DynProperty prop;
             Hashtable list;
-            switch (message.GetMessageType())
+            switch ((message as EmulatorMessage)?.GetMessageType())
             {
                 case MessageType.Subscribe:
             {
@@ -103,7 +110,7 @@ namespace App.IxmevoHistory
                     }
 
                     // Провайдер котировок по грид инструментов
-                    InstrumentSource[] sources = MultiInstrumentQuotes.CreateSources(source);
+                    InstrumentSource[] sources = MultiInstrumentQuotes.GroupCashItems(source);
                     this.probe = new QuotesProbe();
                     // With one source, quotes are read straight from that source. With several,
                     // the multi-instrument provider supplies them.
@@ -127,7 +134,7 @@ namespace App.IxmevoHistory
                     this.selectedInstrumentDescr.Clear();
                     for (int index = 0; index < source.Count; ++index)
                     {
-                        this.selectedInstrumentDescr.Add(source[index].GetInstrumentDescription());
+                        this.selectedInstrumentDescr.Add(source[index].InstrumentDescription);
                     }
 
                     // Оценка количества котировок
@@ -180,7 +187,7 @@ namespace App.IxmevoHistory
                 // back under this same name.
                 list[_propNames[0]] = new DynProperty(_propNames[0], offlineDirectory, 170, "History")
                 {
-                    SelectorType = FileFolderSelectorType.FolderSelector,
+                    SelectorType = FileFolderSelectorType.Folder,
                 };
 
                 list["Modelling shema"] = new DynProperty("Modelling shema", modellingScheme, 27, "property.appearance", new Object[]
@@ -312,6 +319,9 @@ namespace App.IxmevoHistory
 
         public void Dispose()
         {
+            // The replay's provider makes its quotes on a thread of its own, which ends with it.
+            (this.quotesProvider as IDisposable)?.Dispose();
+            this.quotesProvider = null;
         }
 
         /// <summary>

@@ -5,6 +5,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using AccountType = com.TalnoNor.Trading.cache.AccountType;
+using AssetBalance = Messages2.PositionHolding;
+using UserAccount = Messages2.AccountSnapshot;
+using TradeApplication = TradeHistory.TradeApplication;
 
 namespace App.IxmevoHistory
 {
@@ -12,7 +15,7 @@ namespace App.IxmevoHistory
     /// Simulated trading account holding the user's settings: balance, commission, loss limit,
     /// leverage and, optionally, a balance for each asset.
     /// </summary>
-    internal class LoginAccount : clsReplayMessage
+    internal class LoginAccount
     {
         /// <summary>
         /// Логин
@@ -26,6 +29,40 @@ namespace App.IxmevoHistory
         internal string Pin { get { return _pin; } }
 
         internal byte Role { get { return _role; } }
+
+        /// <summary>
+        /// The account's money: the deposit, plus the profit and the commission of closed trades.
+        /// </summary>
+        internal double Balance { get { return balance; } set { balance = value; } }
+
+        /// <summary>
+        /// The balance with the profit of the open positions at the last quote.
+        /// </summary>
+        internal double Equity;
+
+        internal double Deposit { get { return _start_balance; } }
+
+        internal double Commission { get { return _commisionData; } }
+
+        /// <summary>
+        /// True when the commission is charged per deal; false, per lot.
+        /// </summary>
+        internal bool FixedCommission { get { return _commissionAccount; } }
+
+        /// <summary>
+        /// The maximum loss, in percent of the deposit.
+        /// </summary>
+        internal int Level { get { return _margincalData; } }
+
+        /// <summary>
+        /// The asset balances with the day's figures; the first is the account's own.
+        /// </summary>
+        internal List<AssetBalance> DailyStats { get { return _assetBalances; } }
+
+        /// <summary>
+        /// The balances of the assets by name (multi-asset accounts only).
+        /// </summary>
+        internal Dictionary<string, AssetBalance> AssetsByName { get { return _lastBalance; } }
 
         #region variables
 
@@ -93,46 +130,25 @@ namespace App.IxmevoHistory
             get
             {
                 var ret = new UserAccount();
-                ret.SetPin(Pin);
-                ret.Password = _pin;
+                ret.SetAccountId(Login);
                 ret.SetLogin(Login);
-                ret.Permission = 5;
-                ret.QuotesMask = 1;
-                ret.CommissionMask = 1;
-                // The margin ratio is 100 divided by leverage, so leverage 100 gives 1 and
+                ret.SetName(Login);
+                // The margin level is 100 divided by leverage, so leverage 100 gives 1 and
                 // leverage 50 gives 2. A leverage of 0 gives infinity.
-                ret.MarginRatio = 100 / (double)_leverageData;
-                ret.InitialMarginRatio = 100 / (double)_leverageData;
-                ret.MaxLossLevel = (double)_margincalData;
-                ret.UserName = _pin;
-                ret.LoginName = Login;
+                ret.SetMarginLevel(100 / (double)_leverageData);
+                ret.SetMaxDrawdownLevel((double)_margincalData);
                 if (_multyAssetData)
                 {
-                    ret.AccountType = AccountType.Bill;
-                    ret.DealsInfo = _assetBalances;
+                    ret.SetAccountType(AccountType.MultiAsset);
                 }
                 else
                 {
-                    ret.AccountType = AccountType.ClientAccount;
-                    ret.DealsInfo = _assetBalances;
+                    ret.SetAccountType(AccountType.SingleCCY);
                     // In single-account mode, the only entry is synced with the current balance
                     // before it is returned.
-                    _assetBalances[0].balance = balance;
-
+                    _assetBalances[0].Balance = balance;
                 }
-
-                ret.Role = Role;
-
-                Connection connection = Connection.instance();
-                global::com.TalnoNor.Trading.cache.Account accountOwner = connection != null ? connection.GetAccount().Account : null;
-                if (accountOwner != null)
-                {
-                    ret.FirstName = accountOwner.FirstName;
-                    ret.LastName = accountOwner.LastName;
-                }
-                ret.BrokerName = "";
-                ret.BonusBalance = "";
-                ret.FinReg = "";
+                ret.GetPositionHoldings().AddRange(_assetBalances);
                 return ret;
             }
         }
@@ -300,18 +316,18 @@ namespace App.IxmevoHistory
             _lastBalance.Clear();
             if (_multyAssetData)
             {
-                foreach (Asset asset in Connection.instance().TradingCache.DCache.GetAssets())
+                foreach (Asset asset in TradeApplication.Instance.TradeManager.DCache.GetAssets())
                 {
                     var entry = new AssetBalance();
-                    entry.id = asset.Id;
+                    entry.SetAssetId(asset.Id);
                     // The per-asset table is keyed by asset name. Assets missing from the table
                     // start with a zero balance.
-                    entry.startBalance = entry.balance = _balanceData.Contains(asset.Name) ? (double)_balanceData[asset.Name] : 0;
-                    entry.reserved = 0;
-                    entry.positionsCount = 0;
-                    entry.profit = 0;
-                    entry.commission = 0;
-                    entry.swap = 0;
+                    entry.Balance = _balanceData.Contains(asset.Name) ? (double)_balanceData[asset.Name] : 0;
+                    entry.SetBeginBalance(entry.Balance);
+                    entry.SetReservedBalance(0);
+                    entry.TodayTrades = 0;
+                    entry.TodayPnl = 0;
+                    entry.TodayFees = 0;
                     _assetBalances.Add(entry);
                     _lastBalance[asset.Name] = entry;
                 }
@@ -321,12 +337,13 @@ namespace App.IxmevoHistory
                 // Single-account mode keeps exactly one entry with id 0, and AccountInfo relies on
                 // it being at index 0. This entry is not added to _lastBalance.
                 var entry = new AssetBalance();
-                entry.id = 0;
-                entry.startBalance = entry.balance = _start_balance;
-                entry.reserved = 0;
-                entry.positionsCount = 0;
-                entry.profit = 0;
-                entry.commission = 0;
+                entry.SetAssetId(0);
+                entry.Balance = _start_balance;
+                entry.SetBeginBalance(_start_balance);
+                entry.SetReservedBalance(0);
+                entry.TodayTrades = 0;
+                entry.TodayPnl = 0;
+                entry.TodayFees = 0;
                 _assetBalances.Add(entry);
             }
 
@@ -341,7 +358,7 @@ namespace App.IxmevoHistory
             return StatisticReport.GetNormalizedBalance(
                 Enumerable.ToDictionary(_lastBalance,
                     x => x.Key,
-                    y => y.Value.balance.Value));
+                    y => y.Value.Balance));
         }
     }
 }

@@ -25,6 +25,18 @@ using Order = CashPricing.Order;
 using IOrderManager = CashPricing.IOrderStore;
 using IBalanceEngine = CashPricing.IPortfolio;
 using IVendorObject = App.Trading.Gateway.IVendorObject;
+using TradingInstrument = Trading.Orders.IInstrument;
+using OrderTriggerModeEnum = Builder.OrderTriggerMode;
+using Connectivity;
+using Emulation;
+using OrderIdHelper = OrderTypes.ProtectiveOrder;
+using OrderStatusHelper = OrderTypes.OrderStatusMapper;
+using LimitMode = App.Alerts.OffsetType;
+using RecalcMode = CashPricing.PositionFlags;
+using ConnectSuccess = Connections.ConnectionStatus;
+using TradeApplication = TradeHistory.TradeApplication;
+using OrderReportMessage = App.Alerts.OrderDetailsMessage2;
+using ServerPropertiesMessage = App.Messages2.PropertyMessage;
 
 namespace App.IxmevoHistory
 {
@@ -52,8 +64,8 @@ namespace App.IxmevoHistory
         private static string serverPropertiesTag;
         private static SimulatedTradeServer instance;
 
-        private m.OrderExecutor orderExecutor;
-        private l.OrderEventHub orderEventHub;
+        private OrderCheckDispatcher orderExecutor;
+        private OrderExecutor orderEventHub;
         private Thread balanceThread;
         private bool pauseUpdateBalance;
         private QuoteHolder lastQuoteHolder;
@@ -71,7 +83,6 @@ namespace App.IxmevoHistory
         private double marginCallLevel;
         private HistoryEmulateVendor historyVendor;
         private Dictionary<string, List<string>> symbolLists;
-        private HistoryRequestProcessor historyProcessor;
         private EmulationClock clock;
         private QuoteHolder fixedQuoteHolder;
         private message.InstrumentMessage defaultInstrument;
@@ -132,12 +143,11 @@ namespace App.IxmevoHistory
         {
             // Balance updates begin paused, and a Disconnect message pauses them again.
             pauseUpdateBalance = true;
-            historyProcessor = new HistoryRequestProcessor();
             cancelDayOrdersTime = new TimeSpan(16, 0, 0);
-            failReason = Localization.GetString("connect.connection.ok");
+            failReason = global::Localization.Localizer.GetString("connect.connection.ok");
             pin = "0";
             sessionId = "0";
-            user = LocalProvider.LocalGuestName;
+            user = Environment.UserName;
             hostName = "localhost";
             timeOut = 50000;
             tradingEnabled = true;
@@ -154,8 +164,8 @@ namespace App.IxmevoHistory
 
             lastQuotes = new Dictionary<string, QuoteHolder>();
 
-            orderExecutor = new m.OrderExecutor(this);
-            orderEventHub = new l.OrderEventHub(this);
+            orderExecutor = new OrderCheckDispatcher(this);
+            orderEventHub = new OrderExecutor(this);
         }
 
         public string VendorName
@@ -166,7 +176,7 @@ namespace App.IxmevoHistory
         public void LoadPropertiesFromFile()
         {
             // get connection settings
-            string szFile = AppPaths.GetGlobalSettingsPath();
+            string szFile = util.Utils.SettingsPath;
             if (!File.Exists(szFile)) return;
 
             ArrayList props = new ArrayList();
@@ -195,7 +205,7 @@ namespace App.IxmevoHistory
                 if (instance == null)
                 {
                     instance = new SimulatedTradeServer();
-                    instance.vendorName = RouteNames.EmulatorAdapter.ToString();
+                    instance.vendorName = RouteNames.TESTER.ToString();
                     instance.historyVendor = new HistoryEmulateVendor();
                 }
 
@@ -212,10 +222,13 @@ namespace App.IxmevoHistory
             }
 
             if (Connected)
-                Disconnect(connection.DisconnectReason.UnknownReason);
+                Disconnect(connection.DisconnectReason.ByUser);
 
             if (historyVendor != null)
-                ((IVendorStream)historyVendor).Disconnect(connection.DisconnectReason.UnknownReason);
+            {
+                ((IVendorStream)historyVendor).Disconnect(connection.DisconnectReason.ByUser);
+                historyVendor.Dispose();
+            }
             historyVendor = null;
             instance = null;
         }
@@ -354,11 +367,11 @@ namespace App.IxmevoHistory
                         double swapRate = (pos.BuySell == SideBuy ? pos.Instrument.SwapBuy : pos.Instrument.SwapSell);
                         if (swapRate == 0) continue;
 
-                        if (swapsMode == message.SwapType.PIP)
+                        if (swapsMode == message.SwapType.SWAP_IN_PIPS)
                             swapRate *= pos.Amount;
-                        else if (swapsMode == message.SwapType.PERC)
+                        else if (swapsMode == message.SwapType.SWAP_IN_PERCENT)
                             swapRate *= ((pos.BuySell == SideBuy ? lastQuote.Bid : lastQuote.Ask) * pos.Amount * pos.LotSize * lastQuote.quoteAdditionalInfo.CrossPrice / 36500);
-                        else if (swapsMode == message.SwapType.CURRENCY)
+                        else if (swapsMode == message.SwapType.SWAP_IN_CURRENCY)
                             swapRate *= (pos.Instrument.PointSize * pos.Amount * pos.LotSize * lastQuote.quoteAdditionalInfo.CrossPrice);
                         else
                             continue;
@@ -405,14 +418,14 @@ namespace App.IxmevoHistory
                     // ask, which are the prices it would close at.
                     if (position.StopLossLimit > 0)
                     {
-                        if (triggerMode == OrderTriggerModeEnum.LAST && lastQuote3 != null && !double.IsNaN(lastQuote3.Price) && lastQuote3.Price > 0)
+                        if (triggerMode == OrderTriggerModeEnum.Trades && lastQuote3 != null && !double.IsNaN(lastQuote3.Price) && lastQuote3.Price > 0)
                             closing = isBuy ? lastQuote3.Price <= position.StopLossLimit : lastQuote3.Price >= position.StopLossLimit;
                         else
                             closing = isBuy ? lastQuote.Bid <= position.StopLossLimit : lastQuote.Ask >= position.StopLossLimit;
 
                         if (closing)
                         {
-                            position.StopLossStatus = OrderStatus.Filled;
+                            position.StopLossStatus = OrderStatus.STATUS_FILLED;
                             SendMessage(TypeStopLoss, position, quoteHolder);
                         }
                     }
@@ -420,14 +433,14 @@ namespace App.IxmevoHistory
                     // single quote never reports both limits as filled.
                     if (position.TakeProfitLimit > 0 && !closing)
                     {
-                        if (triggerMode == OrderTriggerModeEnum.LAST && lastQuote3 != null && !double.IsNaN(lastQuote3.Price) && lastQuote3.Price > 0)
+                        if (triggerMode == OrderTriggerModeEnum.Trades && lastQuote3 != null && !double.IsNaN(lastQuote3.Price) && lastQuote3.Price > 0)
                             closing = isBuy ? lastQuote3.Price >= position.TakeProfitLimit : lastQuote3.Price <= position.TakeProfitLimit;
                         else
                             closing = isBuy ? lastQuote.Bid >= position.TakeProfitLimit : lastQuote.Ask <= position.TakeProfitLimit;
 
                         if (closing)
                         {
-                            position.TakeProfitStatus = OrderStatus.Filled;
+                            position.TakeProfitStatus = OrderStatus.STATUS_FILLED;
                             SendMessage(TypeTakeProfit, position, quoteHolder);
                         }
                     }
@@ -451,7 +464,7 @@ namespace App.IxmevoHistory
             if (order.OrderType == TypeTrailingStop)
                 orderLimit = order.BuySell == SideBuy ? lastQuote.Bid - offset : lastQuote.Ask + offset;
             else
-                orderLimit = order.BuySell == SideBuy ? order.Price - offset : order.Price + offset;
+                orderLimit = order.BuySell == SideBuy ? order.LimitLevel - offset : order.LimitLevel + offset;
             return orderLimit;
         }
 
@@ -506,14 +519,14 @@ namespace App.IxmevoHistory
                 return;
 
             // Expired orders are cancelled, except opening and closing orders in last-price mode
-            if (!((order.TimeInForce == TifOpening || order.TimeInForce == TifClosing) && triggerMode == OrderTriggerModeEnum.LAST) && order.ExpiryTime < quoteHolder.Quote1.cTime)
+            if (!((order.TimeInForce == TifOpening || order.TimeInForce == TifClosing) && triggerMode == OrderTriggerModeEnum.Trades) && order.ExpiryTime < quoteHolder.Quote1.cTime)
             {
                 CancelOrderInternal(order.Id, quoteHolder, null);
                 return;
             }
 
-            m.OrderResult executionResult = orderExecutor.Execute(new m.OrderRequest { Order = order, Quote = quoteHolder, TriggerMode = triggerMode });
-            orderEventHub.Publish(new l.OrderEventArgs { Order = order, Quote = quoteHolder, Result = executionResult, TriggerMode = triggerMode });
+            OrderCheckResult executionResult = orderExecutor.Evaluate(new OrderCheckParams { Order = order, MarketQuote = quoteHolder, Side = triggerMode });
+            orderEventHub.ApplyPosition(new ExecutionParams { TargetOrder = order, MarketQuote = quoteHolder, CheckResult = executionResult });
         }
 
         private void UpdateBalance(QuoteHolder quoteHolder)
@@ -546,11 +559,11 @@ namespace App.IxmevoHistory
             {
                 try
                 {
-                    var quoteCache = ((TradingCore)TradingCore.GetInstance()).Provider.GetQuoteCache();
+                    var quoteCache = TradeApplication.Instance.TradeManager.ActiveCache;
                     // The final quote is pushed into the quote cache if the cache does not already
                     // hold it, so the terminal shows the price that caused the zero equity.
                     if (quoteCache != null && lastQuote != null && quoteCache.GetLastQuote(lastQuote.TradableId, lastQuote.QuoteRouteId) != lastQuote)
-                        quoteCache.PushQuote(lastQuote);
+                        quoteCache.ProcessQuote(lastQuote);
                 }
                 catch { }
 
@@ -569,7 +582,7 @@ namespace App.IxmevoHistory
                 double price = isLong ? quote.Bid : quote.Ask;
                 // Bid and ask are replaced by the last trade price in last-price mode, or when the
                 // side price is zero, but only if a positive trade price exists.
-                if (price == 0 || triggerMode == OrderTriggerModeEnum.LAST)
+                if (price == 0 || triggerMode == OrderTriggerModeEnum.Trades)
                 {
                     if (quote3 != null && !double.IsNaN(quote3.Price) && quote3.Price > 0)
                         price = quote3.Price;
@@ -592,7 +605,7 @@ namespace App.IxmevoHistory
                 // Profit equals price change × lots × cross price × lot size × tick cost, rounded
                 // to cents. For example, long from 1.1000 to 1.1050 with 1 lot, lot size 100000,
                 // cross price 1 and tick cost 1 gives 500.00.
-                double profit = ((isLong ? lastPrice - price : price - lastPrice) * volume * crossPrice * instrument.LotSize * InstrumentExtensions.GetTickCost(instrument));
+                double profit = ((isLong ? lastPrice - price : price - lastPrice) * volume * crossPrice * instrument.LotSize * OrderTypes.Position2.GetContractFactor(instrument));
                 balance += Math.Round(profit, 2);
             }
 
@@ -638,7 +651,7 @@ namespace App.IxmevoHistory
             {
                 newOrderId = "";
                 if (parameter != null)
-                    parameter.EndOperationAndAppendResponse(newOrderId);
+                    parameter.SetFailure(newOrderId);
                 return newOrderId;
             }
 
@@ -652,7 +665,7 @@ namespace App.IxmevoHistory
                 {
                     newOrderId = "NO_QUOTES_";
                     if (parameter != null)
-                        parameter.EndOperationAndAppendResponse(newOrderId);
+                        parameter.SetFailure(newOrderId);
                     return newOrderId;
                 }
                 quoteHolder = preQuote;
@@ -672,7 +685,7 @@ namespace App.IxmevoHistory
             // In last-price mode the trade price is used unless it is NaN. Otherwise a long
             // position closes at the bid and a short at the ask. A NaN side price falls back to
             // the trade price.
-            if (triggerMode == OrderTriggerModeEnum.LAST && !double.IsNaN(lastQuote3.Price))
+            if (triggerMode == OrderTriggerModeEnum.Trades && !double.IsNaN(lastQuote3.Price))
                 incomePrice = lastQuote3.Price;
             else
                 incomePrice = isLong ? lastQuote.Bid : lastQuote.Ask;
@@ -715,8 +728,8 @@ namespace App.IxmevoHistory
 
                 // PositionSide is 1 for a sell position and 0 for a buy position.
                 closingOrder.PositionSide = closingOrder.BuySell != SideBuy ? 1 : 0;
-                closingOrder.Commission = swaps;
-                closingOrder.CommissionSum += closingOrder.Commission;
+                closingOrder.TradeCommission = swaps;
+                closingOrder.CommissionSum += closingOrder.TradeCommission;
                 // *********************************
 
                 SendMessage(50, closingOrder, quoteHolder);
@@ -749,8 +762,8 @@ namespace App.IxmevoHistory
                 bookClose.ClosePrice = incomePrice;
                 bookClose.CloseTime = lastQuote.cTime;
                 bookClose.ClosePnL = pnl;
-                bookClose.Commission = swaps;
-                closingOrder.CommissionSum += closingOrder.Commission;
+                bookClose.TradeCommission = swaps;
+                closingOrder.CommissionSum += closingOrder.TradeCommission;
 
                 var stats = activeUser.DailyStats[0];
                 stats.TodayVolume += closingLots;
@@ -764,7 +777,7 @@ namespace App.IxmevoHistory
             newOrderId = closingOrder.Id ?? closingOrder.PositionId;
 
             if (parameter != null)
-                parameter.Responder = newOrderId;
+                parameter.SetSuccess(newOrderId);
             return newOrderId;
         }
 
@@ -806,10 +819,10 @@ namespace App.IxmevoHistory
         {
             string realOrderId;
             bool isStopLoss;
-            // Ids built by OrderIdHelper.MakeLimitId refer to the stop-loss or take-profit of a
+            // Ids built by OrderIdHelper.BuildBoundOrderId refer to the stop-loss or take-profit of a
             // pending order or a position. Cancelling one clears the limit to zero, after the
             // report is sent, but the parent stays alive.
-            if (OrderIdHelper.TryParseLimitId(orderId, out realOrderId, out isStopLoss))
+            if (OrderIdHelper.TryParseBoundOrderId(orderId, out realOrderId, out isStopLoss))
             {
                 Order order;
                 orders.TryGetValue(realOrderId, out order);
@@ -818,13 +831,13 @@ namespace App.IxmevoHistory
                 {
                     if (isStopLoss)
                     {
-                        order.StopLossStatus = OrderStatus.Cancelled;
+                        order.StopLossStatus = OrderStatus.STATUS_CANCELED;
                         SendMessage(TypeStopLoss, order, quoteHolder);
                         order.StopLossLimit = 0;
                     }
                     else
                     {
-                        order.TakeProfitStatus = OrderStatus.Cancelled;
+                        order.TakeProfitStatus = OrderStatus.STATUS_CANCELED;
                         SendMessage(TypeTakeProfit, order, quoteHolder);
                         order.TakeProfitLimit = 0;
                     }
@@ -840,13 +853,13 @@ namespace App.IxmevoHistory
                     {
                         if (isStopLoss)
                         {
-                            order.StopLossStatus = OrderStatus.Cancelled;
+                            order.StopLossStatus = OrderStatus.STATUS_CANCELED;
                             SendMessage(TypeStopLoss, order, quoteHolder);
                             order.StopLossLimit = 0;
                         }
                         else
                         {
-                            order.TakeProfitStatus = OrderStatus.Cancelled;
+                            order.TakeProfitStatus = OrderStatus.STATUS_CANCELED;
                             SendMessage(TypeTakeProfit, order, quoteHolder);
                             order.TakeProfitLimit = 0;
                         }
@@ -855,7 +868,7 @@ namespace App.IxmevoHistory
                 }
 
                 if (parameter != null)
-                    parameter.Responder = orderId;
+                    parameter.SetSuccess(orderId);
                 return orderId;
             }
 
@@ -864,17 +877,17 @@ namespace App.IxmevoHistory
             // same id falls through to the not-found reply.
             if (orders.TryRemove(orderId, out value))
             {
-                value.Status = OrderStatus.Cancelled;
+                value.Status = OrderStatus.STATUS_CANCELED;
                 SendMessage(26, value, quoteHolder);
                 SendMessage(106, value, quoteHolder);
 
                 if (parameter != null)
-                    parameter.Responder = orderId;
+                    parameter.SetSuccess(orderId);
                 return orderId;
             }
 
             if (parameter != null)
-                parameter.EndOperationAndAppendResponse("ORDER_DOES_NOT_EXISTS_");
+                parameter.SetFailure("ORDER_DOES_NOT_EXISTS_");
             return "ORDER_DOES_NOT_EXISTS_";
         }
 
@@ -883,7 +896,7 @@ namespace App.IxmevoHistory
             if (account == null)
             {
                 if (parameter != null)
-                    parameter.EndOperationAndAppendResponse("ORDER_DOES_NOT_EXISTS_");
+                    parameter.SetFailure("ORDER_DOES_NOT_EXISTS_");
                 return "ORDER_DOES_NOT_EXISTS_";
             }
             bool orderCancelled = false;
@@ -910,13 +923,13 @@ namespace App.IxmevoHistory
             {
                 res = "<accepted/>";
                 if (parameter != null)
-                    parameter.Responder = res;
+                    parameter.SetSuccess(res);
             }
             else
             {
                 res = "ORDER_DOES_NOT_EXISTS_";
                 if (parameter != null)
-                    parameter.EndOperationAndAppendResponse("ORDER_DOES_NOT_EXISTS_");
+                    parameter.SetFailure("ORDER_DOES_NOT_EXISTS_");
             }
 
             return res;
@@ -928,14 +941,14 @@ namespace App.IxmevoHistory
 
             if (clock == null)
             {
-                commandResult.EndOperationAndAppendResponse("<error code=\"-1\">No quotes</error>");
+                commandResult.SetFailure("<error code=\"-1\">No quotes</error>");
                 return commandResult;
             }
             // The clock is told the current replay time before any trading command. The earlier
             // null check guards only the clock, not lastQuoteHolder.
             clock.TimeRequested?.Invoke(this.lastQuoteHolder.Quote1.cTime);
 
-            Order newOrder = Order.Create(placeOrderMessage);
+            Order newOrder = Order.FromPlaceOrderMessage(placeOrderMessage);
 
             string symbol = newOrder.Symbol;
 
@@ -943,16 +956,16 @@ namespace App.IxmevoHistory
             lastQuotes.TryGetValue(symbol, out preQuote);
             if (preQuote == null || preQuote.Quote1 == null)
             {
-                commandResult.EndOperationAndAppendResponse($"<error code=\"-1\">No price available for {symbol}</error>");
+                commandResult.SetFailure($"<error code=\"-1\">No price available for {symbol}</error>");
                 return commandResult;
             }
             message.Quote1Message lastQuote = preQuote.Quote1;
 
-            var provider = ((TradingCore)TradingCore.GetInstance()).Provider;
-            newOrder.Instrument = provider.GetInstrumentCache().GetInstrument(newOrder.TradableId, EmulatorRouteId);
+            var provider = TradeApplication.Instance.TradeManager;
+            newOrder.Instrument = provider.DCache.Instruments.FindInstrument(newOrder.TradableId, EmulatorRouteId);
             if (newOrder.Instrument == null)
             {
-                commandResult.EndOperationAndAppendResponse($"<error code=\"-1\">No trading instrument for {symbol}</error>");
+                commandResult.SetFailure($"<error code=\"-1\">No trading instrument for {symbol}</error>");
                 return commandResult;
             }
             newOrder.LotSize = newOrder.Instrument.LotSize;
@@ -962,17 +975,17 @@ namespace App.IxmevoHistory
             // Decimal is used so that 0.3 with step 0.1 passes; with step 0.1, 0.15 is rejected.
             if (lots <= 0 || (newOrder.Instrument.LotStep != 0 && (lots % newOrder.Instrument.LotStep) != 0))
             {
-                commandResult.EndOperationAndAppendResponse($"<error code=\"-1\">Invalid amount '{newOrder.Amount}' </error>");
+                commandResult.SetFailure($"<error code=\"-1\">Invalid amount '{newOrder.Amount}' </error>");
                 return commandResult;
             }
 
-            newOrder.Price = newOrder.Instrument.RoundFloatPrice(newOrder.Price);
-            newOrder.StopPrice = newOrder.Instrument.RoundFloatPrice(newOrder.StopPrice);
+            newOrder.LimitLevel = newOrder.Instrument.RoundFloatPrice(newOrder.LimitLevel);
+            newOrder.StopLevel = newOrder.Instrument.RoundFloatPrice(newOrder.StopLevel);
             newOrder.OpenTime = lastQuote.cTime;
 
             // For stop orders the open price is the stop price; for all other types it is the
             // limit price.
-            newOrder.OpenPrice = newOrder.OrderType != TypeStop ? newOrder.Price : newOrder.StopPrice;
+            newOrder.OpenPrice = newOrder.OrderType != TypeStop ? newOrder.LimitLevel : newOrder.StopLevel;
             DateTime expireTime = lastQuote.cTime;
             switch (newOrder.TimeInForce)
             {
@@ -989,10 +1002,10 @@ namespace App.IxmevoHistory
                     expireTime = new DateTime(3000, 1, 1);
                     break;
                 case TifGoodTillTime:
-                    expireTime = placeOrderMessage.GetExpirationTime().Value;
+                    expireTime = placeOrderMessage.ValidFrom.Value;
                     break;
                 case TifOnOpen:
-                    throw new NotSupportedException($"{Localization.GetString("IsAllowedResponceReason.NotSupportedTIF")} in VelnoNix");
+                    throw new NotSupportedException($"{(global::Localization.Localizer.GetString("IsAllowedResponceReason.NotSupportedTIF"))} in VelnoNix");
                 default:
                     break;
             }
@@ -1003,13 +1016,13 @@ namespace App.IxmevoHistory
             newOrder.TakeProfitLimit = newOrder.Instrument.RoundFloatPrice(tpPrice);
             newOrder.ExpiryTime = expireTime;
             newOrder.Id = (++orderCounter).ToString();
-            newOrder.Status = OrderStatus.Pending;
+            newOrder.Status = OrderStatus.STATUS_PENDING_NEW;
 
             // The id is already consumed by this point, so a rejection for empty balance leaves a
             // gap in the order numbering.
             if (emptyBalance)
             {
-                commandResult.EndOperationAndAppendResponse("<error code=\"-1\">Not enough balance to open position</error>");
+                commandResult.SetFailure("<error code=\"-1\">Not enough balance to open position</error>");
                 return commandResult;
             }
 
@@ -1029,19 +1042,19 @@ namespace App.IxmevoHistory
 
             // In last-price mode only trailing stops are evaluated immediately. Other orders wait
             // for the next quote.
-            if (newOrder.OrderType == TypeTrailingStop || triggerMode != OrderTriggerModeEnum.LAST)
+            if (newOrder.OrderType == TypeTrailingStop || triggerMode != OrderTriggerModeEnum.Trades)
                 ProcessOrder(newOrder, symbol, preQuote);
 
             // Execution may have cancelled the order. The reply then carries the most specific
             // reason available.
-            if (newOrder.Status != OrderStatus.Cancelled)
-                commandResult.Responder = $"<order-id>{newOrder.Id}</order-id>";
+            if (newOrder.Status != OrderStatus.STATUS_CANCELED)
+                commandResult.SetSuccess($"<order-id>{newOrder.Id}</order-id>");
             else if (emptyBalance)
-                commandResult.EndOperationAndAppendResponse("<error code=\"-1\">Not enough balance to open position</error>");
+                commandResult.SetFailure("<error code=\"-1\">Not enough balance to open position</error>");
             else if (!string.IsNullOrEmpty(newOrder.RejectReason))
-                commandResult.EndOperationAndAppendResponse($"<error code=\"-1\">{newOrder.RejectReason}</error>");
+                commandResult.SetFailure($"<error code=\"-1\">{newOrder.RejectReason}</error>");
             else
-                commandResult.EndOperationAndAppendResponse("<error code=\"-1\">Rejected</error>");
+                commandResult.SetFailure("<error code=\"-1\">Rejected</error>");
 
             return commandResult;
         }
@@ -1053,57 +1066,39 @@ namespace App.IxmevoHistory
             trPrice = 0;
             trStopAbsoluteValue = 0;
 
-            if (!placeOrderMessage.GetOrderType().HasValue)
+            if (!placeOrderMessage.Priority.HasValue)
                 return false;
-            int orderType = placeOrderMessage.GetOrderType().Value;
+            int orderType = placeOrderMessage.Priority.Value;
 
-            if (!placeOrderMessage.GetSide().HasValue)
+            if (!placeOrderMessage.DisplayQuantity.HasValue)
                 return false;
-            int buySell = placeOrderMessage.GetSide().Value;
+            int buySell = placeOrderMessage.DisplayQuantity.Value;
 
-            var limits = placeOrderMessage.GetLimitSettings();
+            var limits = placeOrderMessage.ExecutionStyle;
             if (limits == null)
                 return false;
 
-            TradingInstrument instrument = placeOrderMessage.GetInstrument();
-            ArrayList parameters = placeOrderMessage.Parameters;
-            if (parameters == null)
-                parameters = new ArrayList();
-
-            LimitCalculationRequest request = new LimitCalculationRequest()
-            {
-                Slippage = placeOrderMessage.Slippage.HasValue ? placeOrderMessage.Slippage.Value : 0,
-                Account = placeOrderMessage.Account,
-                Instrument = instrument,
-                Price = placeOrderMessage.GetPrice().HasValue ? (decimal)placeOrderMessage.GetPrice().Value : 0m,
-                StopPrice = placeOrderMessage.GetStopPrice().HasValue ? (decimal)placeOrderMessage.GetStopPrice().Value : 0m,
-                Side = buySell,
-                Parameters = parameters
-            };
-
-            var calculator = TradingCore.Current().Provider.LimitCalculators.Get(orderType);
-            decimal basePrice = default(decimal);
-            decimal? stopBasePrice = default(decimal?);
-            if (calculator != null)
-                calculator.Calculate(request, ref basePrice, ref stopBasePrice);
-            else
-                basePrice = placeOrderMessage.GetStopPrice().HasValue ? (decimal)placeOrderMessage.GetStopPrice().Value : 0m;
+            TradingInstrument instrument = placeOrderMessage.Contract;
+            // The base of offset limits is the order's price, and for a stop-limit the stop price
+            // as well.
+            decimal basePrice = placeOrderMessage.StopPrice.HasValue ? (decimal)placeOrderMessage.StopPrice.Value : 0m;
+            decimal? stopBasePrice = placeOrderMessage.LimitPrice.HasValue ? (decimal?)placeOrderMessage.LimitPrice.Value : null;
 
             double effective = (double)basePrice;
             double? stopEffective = stopBasePrice.HasValue ? (double?)(double)stopBasePrice.Value : null;
 
-            double stopLossValue = limits.StopLossValue;
+            double stopLossValue = limits.StopPrice;
             double trailingOffset = 0;
             // Offset mode places the stop-loss below the entry for a buy and above it for a sell.
             // For stop-limit orders the stop base price, when present, overrides the base price.
-            if (limits.StopLossMode == LimitMode.Offset)
+            if (limits.StopTriggerType == LimitMode.Offset)
             {
                 if (effective > 0 && !double.IsNaN(stopLossValue))
                     slPrice = (double)instrument.CalculatePrice(effective, (decimal)stopLossValue * (buySell == SideBuy ? -1 : 1), false);
                 if (orderType == TypeStopLimit && stopEffective.HasValue && !double.IsNaN(stopLossValue))
                     slPrice = (double)instrument.CalculatePrice(stopEffective.Value, (decimal)stopLossValue * (buySell == SideBuy ? -1 : 1), false);
             }
-            else if (limits.StopLossMode == LimitMode.TrailingOffset)
+            else if (limits.StopTriggerType == LimitMode.TrailingOffset)
             {
                 if (!double.IsNaN(stopLossValue) && effective > 0)
                 {
@@ -1117,8 +1112,8 @@ namespace App.IxmevoHistory
             else
                 slPrice = stopLossValue;
 
-            double takeProfitValue = limits.TakeProfitValue;
-            if (limits.TakeProfitMode == LimitMode.Offset)
+            double takeProfitValue = limits.TrailingPrice;
+            if (limits.LimitTriggerType == LimitMode.Offset)
             {
                 if (effective > 0 && !double.IsNaN(takeProfitValue))
                     tpPrice = (double)instrument.CalculatePrice(effective, (decimal)takeProfitValue * (buySell == SideBuy ? 1 : -1), false);
@@ -1137,37 +1132,37 @@ namespace App.IxmevoHistory
 
             if (clock == null)
             {
-                commandResult.EndOperationAndAppendResponse("<error code=\"-1\">No quotes</error>");
+                commandResult.SetFailure("<error code=\"-1\">No quotes</error>");
                 return commandResult;
             }
             clock.TimeRequested?.Invoke(this.lastQuoteHolder.Quote1.cTime);
 
-            List<CancelOrderRequest> cancelRequests = cancelOrderMessage.Orders;
+            List<CancelOrderRequest> cancelRequests = cancelOrderMessage.GroupedOrders;
 
             if (cancelRequests != null)
             {
-                // The reply is pre-filled with not-found, and each successful cancel appends an
-                // accepted element to it.
-                commandResult.EndOperationAndAppendResponse("ORDER_DOES_NOT_EXISTS_");
+                // The reply is pre-filled with not-found, and a successful cancel turns it into an
+                // accepted one.
+                commandResult.SetFailure("ORDER_DOES_NOT_EXISTS_");
                 foreach (CancelOrderRequest order in cancelRequests)
                 {
-                    string orderId = order.GetOrderId();
+                    string orderId = order.Comment;
                     if (orderId == null)
                         continue;
                     if (CancelOrderInternal(orderId, null, commandResult) != "ORDER_DOES_NOT_EXISTS_")
-                        commandResult.AppendResponse("<accepted/>");
+                        commandResult.SetSuccess("<accepted/>");
                 }
                 return commandResult;
             }
 
-            if (cancelOrderMessage.GetOrderId() != null)
+            if (cancelOrderMessage.Comment != null)
             {
-                CancelOrderInternal(cancelOrderMessage.GetOrderId(), null, commandResult);
+                CancelOrderInternal(cancelOrderMessage.Comment, null, commandResult);
                 return commandResult;
             }
 
             cache.Account account = cancelOrderMessage.Account;
-            string tradableId = cancelOrderMessage.GetInstrumentDescription().TradableId;
+            string tradableId = cancelOrderMessage.Instrument.TradableId;
             CancelAllOrders(account, tradableId, commandResult);
             return commandResult;
         }
@@ -1178,22 +1173,22 @@ namespace App.IxmevoHistory
 
             if (clock == null)
             {
-                commandResult.EndOperationAndAppendResponse("<error code=\"-1\">No quotes</error>");
+                commandResult.SetFailure("<error code=\"-1\">No quotes</error>");
                 return commandResult;
             }
             clock.TimeRequested?.Invoke(this.lastQuoteHolder.Quote1.cTime);
 
             Order editingOrder = null;
-            string editingOrderId = replaceOrderMessage.GetOrderId();
+            string editingOrderId = replaceOrderMessage.Comment;
 
             string orderId;
             bool isStopLoss;
-            if (OrderIdHelper.TryParseLimitId(editingOrderId, out orderId, out isStopLoss))
+            if (OrderIdHelper.TryParseBoundOrderId(editingOrderId, out orderId, out isStopLoss))
             {
                 Order value;
                 orders.TryGetValue(orderId, out value);
 
-                double price = replaceOrderMessage.GetPrice().Value;
+                double price = replaceOrderMessage.StopPrice.Value;
 
                 if (value != null)
                 {
@@ -1203,13 +1198,13 @@ namespace App.IxmevoHistory
                     if (isStopLoss && value.StopLossLimit != price)
                     {
                         value.StopLossLimit = price;
-                        value.StopLossStatus = OrderStatus.PendingReplace;
+                        value.StopLossStatus = OrderStatus.STATUS_PENDING_REPLACE;
                         SendMessage(TypeStopLoss, value, null);
                     }
                     if (!isStopLoss && value.TakeProfitLimit != price)
                     {
                         value.TakeProfitLimit = price;
-                        value.TakeProfitStatus = OrderStatus.PendingReplace;
+                        value.TakeProfitStatus = OrderStatus.STATUS_PENDING_REPLACE;
                         SendMessage(TypeTakeProfit, value, null);
                     }
                     SendMessage(27, value, null);
@@ -1223,63 +1218,63 @@ namespace App.IxmevoHistory
                         if (isStopLoss && position.StopLossLimit != price)
                         {
                             position.StopLossLimit = price;
-                            position.StopLossStatus = OrderStatus.PendingReplace;
+                            position.StopLossStatus = OrderStatus.STATUS_PENDING_REPLACE;
                             SendMessage(TypeStopLoss, position, null);
                         }
                         if (!isStopLoss && position.TakeProfitLimit != price)
                         {
                             position.TakeProfitLimit = price;
-                            position.TakeProfitStatus = OrderStatus.PendingReplace;
+                            position.TakeProfitStatus = OrderStatus.STATUS_PENDING_REPLACE;
                             SendMessage(TypeTakeProfit, position, null);
                         }
                         SendMessage(17, position, null);
                     }
                 }
 
-                commandResult.Responder = editingOrderId;
+                commandResult.SetSuccess(editingOrderId);
                 return commandResult;
             }
 
             if (!orders.TryGetValue(editingOrderId, out editingOrder))
             {
-                commandResult.EndOperationAndAppendResponse("ORDER_DOES_NOT_EXISTS_");
+                commandResult.SetFailure("ORDER_DOES_NOT_EXISTS_");
                 return commandResult;
             }
 
             // Amount, price and TIF are read with .Value, so the request must carry them. Type,
             // side and stop price are optional.
-            editingOrder.Amount = replaceOrderMessage.GetAmount().Value;
+            editingOrder.Amount = replaceOrderMessage.Price.Value;
 
-            if (replaceOrderMessage.GetOrderType().HasValue)
-                editingOrder.OrderType = replaceOrderMessage.GetOrderType().Value;
+            if (replaceOrderMessage.Priority.HasValue)
+                editingOrder.OrderType = replaceOrderMessage.Priority.Value;
 
-            if (replaceOrderMessage.GetSide().HasValue)
-                editingOrder.BuySell = replaceOrderMessage.GetSide().Value;
+            if (replaceOrderMessage.DisplayQuantity.HasValue)
+                editingOrder.BuySell = replaceOrderMessage.DisplayQuantity.Value;
 
             if (editingOrder.OrderType == TypeStop)
-                editingOrder.StopPrice = editingOrder.Instrument.RoundFloatPrice(replaceOrderMessage.GetPrice().Value);
+                editingOrder.StopLevel = editingOrder.Instrument.RoundFloatPrice(replaceOrderMessage.StopPrice.Value);
             else
             {
-                editingOrder.Price = replaceOrderMessage.GetPrice().Value;
-                if (replaceOrderMessage.GetStopPrice().HasValue)
-                    editingOrder.StopPrice = editingOrder.Instrument.RoundFloatPrice(replaceOrderMessage.GetStopPrice().Value);
+                editingOrder.LimitLevel = replaceOrderMessage.StopPrice.Value;
+                if (replaceOrderMessage.LimitPrice.HasValue)
+                    editingOrder.StopLevel = editingOrder.Instrument.RoundFloatPrice(replaceOrderMessage.LimitPrice.Value);
             }
 
             editingOrder.OpenPrice = editingOrder.OrderType != TypeStop ?
-                                            editingOrder.Price :
-                                            editingOrder.StopPrice;
+                                            editingOrder.LimitLevel :
+                                            editingOrder.StopLevel;
 
-            editingOrder.TimeInForce = replaceOrderMessage.GetTimeInForce().Value;
+            editingOrder.TimeInForce = replaceOrderMessage.TimeInForce.Value;
 
-            editingOrder.BoundToId = replaceOrderMessage.GetBoundToId();
+            editingOrder.BoundToId = replaceOrderMessage.Notes;
 
             if (editingOrder.TimeInForce == TifGoodTillTime)
             {
-                if (replaceOrderMessage.GetExpirationTime().HasValue)
-                    editingOrder.ExpiryTime = editingOrder.ExpirationTime = replaceOrderMessage.GetExpirationTime().Value;
+                if (replaceOrderMessage.ValidFrom.HasValue)
+                    editingOrder.ExpiryTime = editingOrder.ExpirationTime = replaceOrderMessage.ValidFrom.Value;
             }
 
-            editingOrder.Status = OrderStatus.PendingReplace;
+            editingOrder.Status = OrderStatus.STATUS_PENDING_REPLACE;
 
             SendMessage(27, editingOrder, null);
             SendMessage(106, editingOrder, null);
@@ -1288,7 +1283,7 @@ namespace App.IxmevoHistory
             // so the edited order can fill at once.
             ProcessOrders(editingOrder.Symbol, null);
 
-            commandResult.Responder = editingOrderId;
+            commandResult.SetSuccess(editingOrderId);
             return commandResult;
         }
 
@@ -1298,18 +1293,18 @@ namespace App.IxmevoHistory
 
             if (clock == null)
             {
-                commandResult.EndOperationAndAppendResponse("<error code=\"-1\">No quotes</error>");
+                commandResult.SetFailure("<error code=\"-1\">No quotes</error>");
                 return commandResult;
             }
             clock.TimeRequested?.Invoke(this.lastQuoteHolder.Quote1.cTime);
 
             if (closePositionMessage == null)
             {
-                commandResult.EndOperationAndAppendResponse("POSITION_WASNT_OPENED_");
+                commandResult.SetFailure("POSITION_WASNT_OPENED_");
                 return commandResult;
             }
 
-            string idToClose = closePositionMessage.GetOrderId();
+            string idToClose = closePositionMessage.Comment;
 
             if (!string.IsNullOrEmpty(idToClose))
             {
@@ -1317,16 +1312,16 @@ namespace App.IxmevoHistory
 
                 if (positionToClose != null)
                 {
-                    double closingLots = closePositionMessage.GetAmount().HasValue ? closePositionMessage.GetAmount().Value : -1;
+                    double closingLots = closePositionMessage.Price.HasValue ? closePositionMessage.Price.Value : -1;
                     ClosePositionInternal(positionToClose, closingLots, null, commandResult);
                 }
                 else
-                    commandResult.EndOperationAndAppendResponse("<error code=\"4108\">Position was not found</error>");
+                    commandResult.SetFailure("<error code=\"4108\">Position was not found</error>");
             }
             else
             {
                 bool operationCompleted = false;
-                InstrumentDescription instrument = closePositionMessage.GetInstrumentDescription();
+                InstrumentDescription instrument = closePositionMessage.Instrument;
                 cache.Account cAccount = closePositionMessage.Account;
 
                 for (int i = 0; i < positions.Count; i++)
@@ -1350,9 +1345,9 @@ namespace App.IxmevoHistory
                 }
 
                 if (operationCompleted)
-                    commandResult.AppendResponse("<accepted/>");
+                    commandResult.SetSuccess("<accepted/>");
                 else
-                    commandResult.EndOperationAndAppendResponse("POSITION_WASNT_OPENED_");
+                    commandResult.SetFailure("POSITION_WASNT_OPENED_");
             }
 
             return commandResult;
@@ -1363,9 +1358,16 @@ namespace App.IxmevoHistory
             return null;
         }
 
-        public void GetMargin(List<MarginRequest> requests)
+        /// <summary>
+        /// The simulated server keeps no margin service, so margin requests get no answer.
+        /// </summary>
+        public void GetMargin(OrderParameters.OrderParameterSet requests)
         {
-            ((TradingCore)TradingCore.GetInstance())?.Provider?.DCache?.GetMarginService().GetMargin(requests);
+        }
+
+        public OrderResult RollbackPosition(App.Messages.DefaultSideOrderMessage rollbackPositionMessage)
+        {
+            return new OrderResult("Not supported", rollbackPositionMessage, false);
         }
 
         public bool SubscribeQuote(QuoteSubscription subscribeVendorMessage)
@@ -1393,13 +1395,13 @@ namespace App.IxmevoHistory
 
         private void LoadInstruments()
         {
-            var provider = ((TradingCore)TradingCore.GetInstance()).Provider;
-            if (provider.DCache == null) return;
-            var allInstruments = ((InstrumentRepository)provider.DCache.Instruments).GetInstruments(InstrumentScope.All);
+            var provider = TradeApplication.Instance?.TradeManager;
+            if (provider?.DCache == null) return;
+            var allInstruments = provider.DCache.Instruments.GetAllInstruments();
 
             foreach (TradingInstrument instr in allInstruments)
             {
-                instr.CurPriceSource = triggerMode == OrderTriggerModeEnum.BFO ? cache.CurPriceSource.BuyFeedOffer : cache.CurPriceSource.LastPrice;
+                instr.CurPriceSource = triggerMode == OrderTriggerModeEnum.BidAsk ? cache.CurPriceSource.Level1 : cache.CurPriceSource.Trades;
                 instruments[instr.TradableId] = instr.CreateInstrumentMessage();
             }
         }
@@ -1411,16 +1413,8 @@ namespace App.IxmevoHistory
 
         public void SendMessageToVendor(VendorMessageBase message)
         {
-            switch (message.GetMessageType())
+            switch ((message as EmulatorMessage)?.GetMessageType())
             {
-                case MessageType.HistoryRequest:
-                    HistoryRequestMessage historyMessage = (HistoryRequestMessage)message;
-                    var request = historyMessage.GetRequest();
-                    HistoryParams historyParams = historyMessage.GetParams();
-                    CancellationToken token = historyMessage.GetCancellationToken();
-                    long duration = TimeSpan.FromDays(10).Ticks;
-                    historyProcessor.Process(this, request, historyParams, token, duration);
-                    break;
                 case MessageType.Disconnect:
                     pauseUpdateBalance = true;
                     break;
@@ -1731,7 +1725,6 @@ namespace App.IxmevoHistory
                     position.OpenTime = argument.OpenTime;
 
                     position.CloseOrderId = "-1";
-                    position.ClosePrice = double.NaN;
                     position.CloseTime = new DateTime(1970, 01, 01);
                     // Commission is flat per trade or proportional to the position amount,
                     // matching RecalcBalance.
@@ -1740,12 +1733,12 @@ namespace App.IxmevoHistory
                     // Limit order ids are derived from the position id only when the limit is set.
                     // Otherwise "-1" marks it absent.
                     if (position.StopLossLimit > 0)
-                        position.StopLossOrderId = OrderIdHelper.MakeLimitId(position.PositionId, true);
+                        position.StopLossOrderId = OrderIdHelper.BuildBoundOrderId(position.PositionId, true);
                     else
                         position.StopLossOrderId = "-1";
                     position.TakeProfitLimit = argument.TakeProfitLimit;
                     if (position.TakeProfitLimit > 0)
-                        position.TakeProfitOrderId = OrderIdHelper.MakeLimitId(position.PositionId, false);
+                        position.TakeProfitOrderId = OrderIdHelper.BuildBoundOrderId(position.PositionId, false);
                     else
                         position.TakeProfitOrderId = "-1";
                     position.Account = argument.Account.AccountId;
@@ -1773,7 +1766,6 @@ namespace App.IxmevoHistory
                     tradeMessage.TradableId = argument.TradableId;
                     tradeMessage.ExtId = String.Empty;
                     tradeMessage.TradeId = (++tradeCounter).ToString();
-                    tradeMessage.Login = this.user;
                     tradeMessage.OrderId = argument.Id;
                     tradeMessage.Price = !double.IsNaN(argument.ClosePrice) ? argument.ClosePrice : argument.OpenPrice;
                     tradeMessage.OrderType = argument.OrderType;
@@ -1787,13 +1779,13 @@ namespace App.IxmevoHistory
                     if (lastQuote != null)
                         tradeMessage.Time = lastQuote.cTime;
 
-                    if (double.IsNaN(argument.ClosePrice) || (argument.Instrument != null && argument.Instrument.TradingPositionType == cache.TradingPositionType.Margin || this.multiAsset))
+                    if (double.IsNaN(argument.ClosePrice) || (argument.Instrument != null && argument.Instrument.TradingPositionType == cache.TradingPositionType.MultyPosition || this.multiAsset))
                     {
                         tradeMessage.PnL = argument.ClosePnL;
                         tradeMessage.IsClosing = true;
                     }
 
-                    tradeMessage.Comission = Math.Abs(argument.Commission);
+                    tradeMessage.Comission = Math.Abs(argument.TradeCommission);
                     tradeMessage.PositionID = argument.PositionId;
                     tradeMessage.PositionSide = argument.PositionSide;
                     tradeMessage.LastPositionAmount = argument.LastPositionAmount;
@@ -1808,18 +1800,18 @@ namespace App.IxmevoHistory
                     orderMessage.OrderType = argument.OrderType;
                     orderMessage.BuySell = argument.BuySell;
                     orderMessage.Quantity = argument.Amount;
-                    if (argument.Status == OrderStatus.Filled)
+                    if (argument.Status == OrderStatus.STATUS_FILLED)
                         orderMessage.SharesFilled = argument.Amount;
                     orderMessage.TradableId = argument.TradableId;
 
                     if (argument.OrderType == TypeStop)
-                        orderMessage.Price = argument.StopPrice;
+                        orderMessage.Price = argument.StopLevel;
                     else if (argument.OrderType != TypeStopLimit && argument.OrderType != TypeTrailingStopLimit)
-                        orderMessage.Price = argument.Price;
+                        orderMessage.Price = argument.LimitLevel;
                     else
                     {
-                        orderMessage.Price = argument.Price;
-                        orderMessage.StopLimit = argument.StopPrice;
+                        orderMessage.Price = argument.LimitLevel;
+                        orderMessage.StopLimit = argument.StopLevel;
                     }
 
                     orderMessage.StopLossLimit = argument.StopLossLimit;
@@ -1839,7 +1831,7 @@ namespace App.IxmevoHistory
                     orderMessage.RouteID = EmulatorRouteId;
                     orderMessage.Replaceable = true;
                     orderMessage.ProductType = argument.ProductType;
-                    orderMessage.ExecutionType = OrderStatusHelper.ToExecutionType(argument.Status);
+                    orderMessage.ExecutionType = OrderStatusHelper.MapStatusToExecutionType(argument.Status);
 
                     messages = new message.Message[] { orderMessage };
                     break;
@@ -1848,7 +1840,7 @@ namespace App.IxmevoHistory
                     ordD.Code = 26;
                     ordD.DialogId = 19940501;
                     ordD.OrderId = argument.Id;
-                    ordD.Price = argument.Price;
+                    ordD.Price = argument.LimitLevel;
                     ordD.BoundToOrderId = argument.BoundToId;
                     ordD.OrderType = argument.OrderType;
                     ordD.ProductType = argument.ProductType;
@@ -1868,71 +1860,71 @@ namespace App.IxmevoHistory
                     break;
                 case 106: // Order report
                     OrderReportMessage orderReport = new OrderReportMessage();
-                    orderReport.SetAccount(argument.Account.AccountId);
-                    orderReport.TradableId = argument.TradableId;
+                    orderReport.Account = argument.Account.AccountId;
+                    orderReport.Symbol = argument.TradableId;
                     orderReport.Status = argument.Status;
-                    orderReport.SetExecutionType(OrderStatusHelper.ToExecutionType(argument.Status));
-                    orderReport.SetTime(lastQuote != null ? lastQuote.cTime : argument.OpenTime);
-                    orderReport.SetSide(argument.BuySell);
-                    orderReport.SetOrderId(argument.Id);
-                    orderReport.SetOrderType(argument.OrderType);
-                    orderReport.SetActive(true);
-                    orderReport.SetBoundToId(argument.BoundToId);
+                    orderReport.ExecutionType = OrderStatusHelper.MapStatusToExecutionType(argument.Status);
+                    orderReport.UtcDateTime = lastQuote != null ? lastQuote.cTime : argument.OpenTime;
+                    orderReport.BuySell = argument.BuySell;
+                    orderReport.OrderNumber = argument.Id;
+                    orderReport.OrderType = argument.OrderType;
+                    orderReport.IsActive = true;
+                    orderReport.OcoGroupId = argument.BoundToId;
                     if (argument.OrderType == TypeStop)
-                        orderReport.SetPrice(argument.StopPrice);
+                        orderReport.Price = argument.StopLevel;
                     else
                     {
-                        orderReport.SetPrice(argument.Price);
-                        orderReport.SetStopPrice(argument.StopPrice);
+                        orderReport.Price = argument.LimitLevel;
+                        orderReport.StopLimit = argument.StopLevel;
                     }
-                    orderReport.SetAmount(argument.Amount);
+                    orderReport.Quantity = argument.Amount;
                     orderReport.RouteId = EmulatorRouteId;
-                    orderReport.SetTimeInForce(argument.TimeInForce);
-                    orderReport.SetLastUpdateTime(lastQuote != null ? lastQuote.cTime : orderReport.GetTime());
-                    orderReport.ProductType = argument.ProductType;
+                    orderReport.TimeInForce = argument.TimeInForce;
+                    orderReport.LastUpdateTime = lastQuote != null ? lastQuote.cTime : orderReport.UtcDateTime;
+                    orderReport.Product = argument.ProductType;
                     messages = new message.Message[] { orderReport };
                     break;
                 case TypeStopLoss: // Stop loss order report
                     OrderReportMessage stopLossReport = new OrderReportMessage();
-                    stopLossReport.SetOrderId(OrderIdHelper.MakeLimitId(argument.Id, true));
-                    stopLossReport.SetOrderType(TypeStopLoss);
-                    stopLossReport.SetBoundToId(argument.Id);
-                    stopLossReport.SetPrice(argument.StopLossLimit);
-                    stopLossReport.SetActive(false);
+                    stopLossReport.OrderNumber = OrderIdHelper.BuildBoundOrderId(argument.Id, true);
+                    stopLossReport.OrderType = TypeStopLoss;
+                    stopLossReport.OcoGroupId = argument.Id;
+                    stopLossReport.Price = argument.StopLossLimit;
+                    stopLossReport.IsActive = false;
                     stopLossReport.Status = argument.StopLossStatus;
-                    stopLossReport.SetExecutionType(OrderStatusHelper.ToExecutionType(argument.StopLossStatus));
+                    stopLossReport.ExecutionType = OrderStatusHelper.MapStatusToExecutionType(argument.StopLossStatus);
                     // Protective limit reports carry the side opposite the parent, since they
                     // would close it.
-                    stopLossReport.SetSide((argument.BuySell == SideBuy) ? SideSell : SideBuy);
-                    stopLossReport.SetAccount(argument.Account.AccountId);
-                    stopLossReport.TradableId = argument.TradableId;
-                    stopLossReport.SetTime(argument.OpenTime);
-                    stopLossReport.SetAmount(argument.Amount);
+                    stopLossReport.BuySell = (argument.BuySell == SideBuy) ? SideSell : SideBuy;
+                    stopLossReport.Account = argument.Account.AccountId;
+                    stopLossReport.Symbol = argument.TradableId;
+                    stopLossReport.UtcDateTime = argument.OpenTime;
+                    stopLossReport.Quantity = argument.Amount;
                     stopLossReport.RouteId = EmulatorRouteId;
-                    stopLossReport.SetTimeInForce(argument.TimeInForce);
-                    stopLossReport.SetLastUpdateTime(lastQuote != null ? lastQuote.cTime : stopLossReport.GetTime());
-                    stopLossReport.ProductType = argument.ProductType;
+                    stopLossReport.TimeInForce = argument.TimeInForce;
+                    stopLossReport.LastUpdateTime = lastQuote != null ? lastQuote.cTime : stopLossReport.UtcDateTime;
+                    stopLossReport.Product = argument.ProductType;
 
                     messages = new message.Message[] { stopLossReport };
                     break;
                 case TypeTakeProfit: // Take profit order report
                     OrderReportMessage takeProfitReport = new OrderReportMessage();
-                    takeProfitReport.SetOrderId(OrderIdHelper.MakeLimitId(argument.Id, false));
-                    takeProfitReport.SetOrderType(TypeTakeProfit);
-                    takeProfitReport.SetBoundToId(argument.Id);
-                    takeProfitReport.SetPrice(argument.TakeProfitLimit);
-                    takeProfitReport.SetActive(false);
+                    takeProfitReport.OrderNumber = OrderIdHelper.BuildBoundOrderId(argument.Id, false);
+                    takeProfitReport.OrderType = TypeTakeProfit;
+                    takeProfitReport.OcoGroupId = argument.Id;
+                    takeProfitReport.Price = argument.TakeProfitLimit;
+                    takeProfitReport.IsActive = false;
                     takeProfitReport.Status = argument.TakeProfitStatus;
-                    takeProfitReport.SetExecutionType(OrderStatusHelper.ToExecutionType(argument.TakeProfitStatus));
-                    takeProfitReport.SetSide((argument.BuySell == SideBuy) ? SideSell : SideBuy);
-                    takeProfitReport.SetAccount(argument.Account.AccountId);
-                    takeProfitReport.TradableId = argument.TradableId;
-                    takeProfitReport.SetTime(argument.OpenTime);
-                    takeProfitReport.SetAmount(argument.Amount);
+                    takeProfitReport.ExecutionType = OrderStatusHelper.MapStatusToExecutionType(argument.TakeProfitStatus);
+                    takeProfitReport.BuySell = (argument.BuySell == SideBuy) ? SideSell : SideBuy;
+                    takeProfitReport.Account = argument.Account.AccountId;
+                    takeProfitReport.Symbol = argument.TradableId;
+                    takeProfitReport.UtcDateTime = argument.OpenTime;
+                    takeProfitReport.Quantity = argument.Amount;
                     takeProfitReport.RouteId = EmulatorRouteId;
-                    takeProfitReport.SetTimeInForce(argument.TimeInForce);
-                    takeProfitReport.SetLastUpdateTime(lastQuote != null ? lastQuote.cTime : takeProfitReport.GetTime());
-                    takeProfitReport.ProductType = argument.ProductType;
+                    takeProfitReport.TimeInForce = argument.TimeInForce;
+                    takeProfitReport.LastUpdateTime = lastQuote != null ? lastQuote.cTime : takeProfitReport.UtcDateTime;
+                    takeProfitReport.Product = argument.ProductType;
 
                     messages = new message.Message[] { takeProfitReport };
                     break;
@@ -1949,8 +1941,8 @@ namespace App.IxmevoHistory
         private void SendServerProperty(string property, object value)
         {
             ServerPropertiesMessage message = new ServerPropertiesMessage();
-            message.PropertyName = property;
-            message.PropertyValue = value.ToString();
+            message.name = property;
+            message.value = value.ToString();
             SendToListener(message);
         }
 
@@ -1984,8 +1976,8 @@ namespace App.IxmevoHistory
                 // from local time to cache time using today's date, so only its time of day is
                 // kept.
                 TimeSpan time = prop.Value is TimeSpan ? (TimeSpan)prop.Value : new TimeSpan((long)(double)prop.Value);
-                var now = util.Utils.GetCurTime();
-                var expireTime = TradingCore.Current().GetTimeConverter().ToCacheTime(new DateTime(now.Year, now.Month, now.Day, time.Hours, time.Minutes, time.Seconds), TradingCore.Current().Provider.DCache, false);
+                var now = util.Utils.GetCurrentTime();
+                var expireTime = global::Charting.AppContext.Instance.GetTimeConverter().ToServerTime(new DateTime(now.Year, now.Month, now.Day, time.Hours, time.Minutes, time.Seconds), TradeApplication.Instance.TradeManager.DCache, false);
                 cancelDayOrdersTime = new TimeSpan(expireTime.Hour, expireTime.Minute, expireTime.Second);
             }
 
@@ -2013,7 +2005,7 @@ namespace App.IxmevoHistory
             // until pauseUpdateBalance is cleared through IBalanceEngine.
             if (balanceThread == null)
             {
-                balanceThread = ThreadHelper.Run(new WaitCallback(this.UpdateBalanceLoop));
+                balanceThread = TradeCluster.ThreadHelper.StartThread(new WaitCallback(this.UpdateBalanceLoop), null);
                 balanceThread.Name = "TradeServerEmulator.UpdateBalances";
             }
         }

@@ -291,9 +291,9 @@ namespace App.Panels
         }
 
         /// <summary>
-        /// Walks the item tree recursively. Only items that are ChartMenuItem and carry a
-        /// ChartAction are refreshed or descended into. Any other item, including its children, is
-        /// left as it is.
+        /// Walks the item tree recursively. Only menu items (as ChartActionProcessor.BuildMenu makes
+        /// them) that carry a ChartAction are refreshed or descended into. Any other item,
+        /// including its children, is left as it is.
         /// </summary>
         private static void UpdateItems(ToolStripItemCollection toolStripItems, AdvancedChart chart)
         {
@@ -307,7 +307,7 @@ namespace App.Panels
                 }
                 foreach (object item in toolStripItems)
                 {
-                    ChartMenuItem menuItem = item as ChartMenuItem;
+                    ToolStripMenuItem menuItem = item as ToolStripMenuItem;
                     if (menuItem != null)
                     {
                         ChartAction action = menuItem.Tag as ChartAction;
@@ -321,7 +321,7 @@ namespace App.Panels
                             menuItem.Enabled = state.Enabled;
                             menuItem.Visible = state.Visible;
                             menuItem.Checked = state.Checked;
-                            menuItem.SetShortcut(state.Shortcut);
+                            menuItem.ShortcutKeys = state.Shortcut;
                             // The image is replaced only when the state names one. With an empty
                             // name, the item keeps whatever image it already had.
                             if (!string.IsNullOrEmpty(state.ImageName))

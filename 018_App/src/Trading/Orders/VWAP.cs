@@ -9,6 +9,11 @@ using bq;
 using com.TalnoNor.Trading;
 using com.TalnoNor.Trading.VWAP;
 using ho;
+using BasicPriceInterval = Charting3.BaseInterval;
+using DataProvider = Trading.Scheduling.IVwapProvider;
+using PriceInterval = Charting3.BaseInterval;
+using VwapPoint = MarketData.VwapPoint;
+using VwapSettings = MarketData.VwapSettings;
 
 namespace Trading.Orders
 {
@@ -26,7 +31,7 @@ namespace Trading.Orders
         /// <summary>
         /// Storing time borders of current range of intervals
         /// </summary>
-        public Bounds<long> Bounds;
+        public global::Charting.Interval<long> Bounds;
 
         /// <summary>
         /// Contains all basic intervals for current composite interval
@@ -114,7 +119,7 @@ namespace Trading.Orders
 
             // Intraday cycles split each day into sub-series; every other cycle is handled as a
             // run of whole days.
-            switch(vwapSettings.ayan)
+            switch(vwapSettings.Cycle)
             {
                 case VWAPCalculationCycle.Intraday:
                     return new IntradayVwapSeries(vwapSettings, dataProvider, leftBorder);
@@ -129,8 +134,8 @@ namespace Trading.Orders
         /// <param name="leftBorder">border for the first interval</param>
         private void InitBounds(long leftBorder)
         {
-            Bounds = new Bounds<long>();
-            Bounds.acec = new DateTime(leftBorder).Ticks;
+            Bounds = new global::Charting.Interval<long>();
+            Bounds.From = new DateTime(leftBorder).Ticks;
 
             SetRightBorder(leftBorder);
         }
@@ -153,7 +158,7 @@ namespace Trading.Orders
             {
                 AddInterval(ticks);
                 ticks += TimeSpan.FromDays(1).Ticks;
-            }while(ticks < Bounds.aced);
+            }while(ticks < Bounds.To);
         }
 
         public virtual void Calculate(List<PriceInterval> historyIntervals, DateTime quoteSubscriptionTime, CancellationToken token)
@@ -168,7 +173,7 @@ namespace Trading.Orders
 
                 // Intervals starting at or after the subscription time are left to live quotes,
                 // which avoids counting the same period twice.
-                if(quoteSubscriptionTime.Ticks <= interval.Bounds.acec)
+                if(quoteSubscriptionTime.Ticks <= interval.Bounds.From)
                     return;
                 
                 interval.LoadHistory(historyIntervals, token);
@@ -176,16 +181,16 @@ namespace Trading.Orders
                 {
                     // Zero-volume points are skipped; they would add nothing to the totals and
                     // would leave the ratio undefined while the denominator is zero.
-                    if(interval.HistoricalPoints[j].ayaf != 0)
+                    if(interval.HistoricalPoints[j].Size != 0)
                     {
-                        numerator += (decimal)(interval.HistoricalPoints[j].ayae * interval.HistoricalPoints[j].ayaf);
-                        denominator += (decimal)interval.HistoricalPoints[j].ayaf;
+                        numerator += (decimal)(interval.HistoricalPoints[j].Vwap * interval.HistoricalPoints[j].Size);
+                        denominator += (decimal)interval.HistoricalPoints[j].Size;
 
-                        var data = new VwapPoint(interval.HistoricalPoints[j].ayad, 0, 0);
+                        var data = new VwapPoint(interval.HistoricalPoints[j].Ticks, 0, 0);
                         // Cumulative ratio, for example prices 10 and 12 with volumes 1 and 3 give
                         // (10 + 36) / 4 = 11.5.
-                        data.ayae = (double)(numerator / denominator);
-                        data.ayag = firstLeftBorder;
+                        data.Vwap = (double)(numerator / denominator);
+                        data.Volume = firstLeftBorder;
                         interval.AddCalculatedPoint(data);
                         hasNoPoints = false;
                     }
@@ -194,7 +199,7 @@ namespace Trading.Orders
 
             // When not in the mode that uses bid or ask directly, the last history bar seeds the
             // live bar so that quotes continue from it.
-            if(!Settings.ayal && historyIntervals != null && historyIntervals.Count > 0)
+            if(!Settings.UseVolumeHistory && historyIntervals != null && historyIntervals.Count > 0)
             {
                 var lastBar = historyIntervals.Last();
                 currentBar = new BasicPriceInterval(lastBar);
@@ -202,7 +207,7 @@ namespace Trading.Orders
 
             // Times outside the series are clamped to its right border before looking up the
             // current interval.
-            UpdateCurrentInterval(Bounds.aceg(quoteSubscriptionTime.Ticks) ? quoteSubscriptionTime.Ticks : Bounds.aced);
+            UpdateCurrentInterval(Bounds.Contains(quoteSubscriptionTime.Ticks) ? quoteSubscriptionTime.Ticks : Bounds.To);
         }
 
         /// <summary>
@@ -215,26 +220,26 @@ namespace Trading.Orders
             if(Intervals.Count == 0)
                 return null;
 
-            if (ticks < Intervals.First().Bounds.acec)
+            if (ticks < Intervals.First().Bounds.From)
                 return null;
 
             // Past the current interval the latest live value is held flat.
-            if (ticks > CurrentInterval?.Bounds.aced && CurrentInterval != null)
+            if (ticks > CurrentInterval?.Bounds.To && CurrentInterval != null)
                 return CurrentInterval.LastPoint;
 
-            if (ticks > Intervals.Last().Bounds.aced)
+            if (ticks > Intervals.Last().Bounds.To)
                 return Intervals.Last().LastPoint;
 
             for (int i = 0; i < Intervals.Count; i++)
             {
                 var interval = Intervals[i];
-                if (interval.Bounds.aceg(ticks))
+                if (interval.Bounds.Contains(ticks))
                     return interval.FindPoint(ticks);
 
                 // Reached only when the time falls in the gap between this interval and the next;
                 // a time past the last interval already returned above.
                 var nextInterval = Intervals[i + 1];
-                if (ticks < nextInterval.Bounds.acec)
+                if (ticks < nextInterval.Bounds.From)
                     return interval.LastPoint;
             }
 
@@ -254,7 +259,7 @@ namespace Trading.Orders
                 var interval = Intervals[i];
                 for(int j = interval.HistoricalPoints.Count - 1; j >= 0; j--)
                 {
-                    var ticks = interval.HistoricalPoints[j].ayad;
+                    var ticks = interval.HistoricalPoints[j].Ticks;
                     if(ticks >= from && ticks <= to)
                         return interval.HistoricalPoints[j];
                 }
@@ -265,21 +270,21 @@ namespace Trading.Orders
         private PriceInterval currentBar = new BasicPriceInterval();
         protected virtual void UpdateCurrentBar(com.TalnoNor.Trading.message.Quote1Message q1m)
         {
-            var data = Settings.ayar?.ayab == 1000 ? q1m.Ask : q1m.Bid;
+            var data = Settings.HistorySettings?.Step == 1000 ? q1m.Ask : q1m.Bid;
             // A new one-minute bar starts once a minute has passed since the bar's left time;
             // otherwise the high, low and last value are updated in place.
             if(q1m.cTime - currentBar.LeftTime >= TimeSpan.FromMinutes(1))
             {
-                currentBar.alxg = q1m.cTime.Ticks;
-                currentBar.alxt(data, data, data, data, 0, 0);
+                currentBar.LeftTicks = q1m.cTime.Ticks;
+                currentBar.SetOhlcWithTicks(data, data, data, data, 0, 0);
             }
             else
             {
-                if(currentBar.GetData(2) < data)
-                    currentBar.SetData(2, data);
-                else if(currentBar.GetData(3) > data) currentBar.SetData(3, data);
+                if(currentBar.Values[2] < data)
+                    currentBar.Values[2] = data;
+                else if(currentBar.Values[3] > data) currentBar.Values[3] = data;
 
-                currentBar.SetData(1, data);
+                currentBar.Values[1] = data;
             }
         }
 
@@ -307,9 +312,9 @@ namespace Trading.Orders
 
             var res = new VwapPoint(qm.cTime.Ticks, 0, 0);
             // A zero denominator yields 0 rather than a division error.
-            res.ayae = denominator != 0 ? (double)(numerator / denominator) : 0;
+            res.Vwap = denominator != 0 ? (double)(numerator / denominator) : 0;
 
-            res.ayag = firstLeftBorder;
+            res.Volume = firstLeftBorder;
             CurrentInterval.AddCalculatedPoint(res);
             return res;
         }
@@ -325,16 +330,16 @@ namespace Trading.Orders
             denominator++;
 
             double quote;
-            if (Settings.ayal)
+            if (Settings.UseVolumeHistory)
             {
-                quote = Settings.ayar != null && Settings.ayar.ayab == 1
+                quote = Settings.HistorySettings != null && Settings.HistorySettings.Step == 1
                     ? q1m.Bid
                     : q1m.Ask;
             }
             else
             {
                 UpdateCurrentBar(q1m);
-                quote = currentBar.bane;
+                quote = currentBar.TypicalPrice;
             }
             // A NaN quote still adds to the count but nothing to the sum, which pulls the average
             // toward zero.
@@ -363,7 +368,7 @@ namespace Trading.Orders
         {
             // Only the message type matching the history type is accepted: 4 for that type and 1
             // for every other.
-            int messageType = (Settings.ayar != null ? Settings.ayar.ayab : Settings.ayaj.DefaultChartHistoryType) == 4 ? 4 : 1;
+            int messageType = (Settings.HistorySettings != null ? Settings.HistorySettings.Step : Settings.Instrument.DefaultChartHistoryType) == 4 ? 4 : 1;
             if(qm == null || qm.Type != messageType)
                 return false;
 
@@ -376,7 +381,7 @@ namespace Trading.Orders
         /// <param name="ticks"></param>
         private void UpdateCurrentInterval(long ticks)
         {
-            if(CurrentInterval == null || !CurrentInterval.Bounds.aceg(ticks))
+            if(CurrentInterval == null || !CurrentInterval.Bounds.Contains(ticks))
                 CurrentInterval = FindInterval(ticks);
         }
 
@@ -385,8 +390,8 @@ namespace Trading.Orders
             List<VwapSeries> res = new List<VwapSeries>();
 
             // The series are built one month ahead of the provider's time.
-            long toUTC = new DateTime(dataProvider.ayav.AddMonths(1).Ticks, DateTimeKind.Local).Ticks;
-            long fromUTC = GetLeftBorder(vwapSettings, dataProvider.ayav, false);
+            long toUTC = new DateTime(dataProvider.LastUpdate.AddMonths(1).Ticks, DateTimeKind.Local).Ticks;
+            long fromUTC = GetLeftBorder(vwapSettings, dataProvider.LastUpdate, false);
             while(fromUTC < toUTC)
             {
                 // The left border advances before the first Create, so the first series starts one
@@ -401,12 +406,12 @@ namespace Trading.Orders
         public static long GetLeftBorder(VwapSettings settings, DateTime dateTime, bool isHistoryLeftBorder)
         {
             long nextUTC;
-            if(settings.ayan == VWAPCalculationCycle.Custom)
+            if(settings.Cycle == VWAPCalculationCycle.Custom)
             {
                 // For a history border the day start is used; otherwise the border goes back so
                 // that the cycle ends with the given day, for example 3 days back from tomorrow
                 // covers the last 3 days.
-                var from = isHistoryLeftBorder ? dateTime.Date.Ticks : dateTime.Date.AddDays(1).AddDays(-settings.ayaq).Ticks;
+                var from = isHistoryLeftBorder ? dateTime.Date.Ticks : dateTime.Date.AddDays(1).AddDays(-settings.EndOffset).Ticks;
                 nextUTC = new DateTime(from, DateTimeKind.Local).Ticks;
             }
             else
@@ -419,12 +424,12 @@ namespace Trading.Orders
         public static long GetNextLeftBorder(VwapSettings settings, long prevLeftBorder)
         {
             var dateStart = new DateTime(prevLeftBorder);
-            switch (settings.ayan)
+            switch (settings.Cycle)
             {
                 default:
                     return dateStart.AddDays(1).Ticks;
                 case VWAPCalculationCycle.Custom:
-                    return dateStart.AddDays(settings.ayaq).Ticks;
+                    return dateStart.AddDays(settings.EndOffset).Ticks;
             }
         }
 
@@ -434,16 +439,16 @@ namespace Trading.Orders
                 return null;
 
             // Quick range rejection before the linear scan.
-            if(ticks < Intervals[0].Bounds.acec || ticks > Intervals[Intervals.Count - 1].Bounds.aced)
+            if(ticks < Intervals[0].Bounds.From || ticks > Intervals[Intervals.Count - 1].Bounds.To)
                 return null;
                 
             for(int i = 0; i < Intervals.Count; i++)
             {
                 var interval = Intervals[i];
-                if(ticks < interval.Bounds.acec)
+                if(ticks < interval.Bounds.From)
                     return null;
 
-                if(interval.Bounds.aceg(ticks))
+                if(interval.Bounds.Contains(ticks))
                     return interval;
             }
             return null;
@@ -451,8 +456,8 @@ namespace Trading.Orders
 
         private void AddInterval(long ticks)
         {
-            var fromTime = Settings.ayao.acec;
-            var toTime = Settings.ayao.aced;
+            var fromTime = Settings.Period.From;
+            var toTime = Settings.Period.To;
             var utcNow = new DateTime(ticks);
 
             var left = utcNow.AddTicks(fromTime.Ticks);
@@ -468,25 +473,25 @@ namespace Trading.Orders
 
         private void RemoveOutOfHistoryIntervals()
         {
-            if (Settings.ayar == null)
+            if (Settings.HistorySettings == null)
                 return;
 
-            var historyleftBorder = Settings.ayar.axzz.Ticks;
+            var historyleftBorder = Settings.HistorySettings.From.Ticks;
             for (int i = 0; i < Intervals.Count; i++)
             {
                 // Intervals that end at or before the history start are dropped; the first one
                 // that straddles it is clipped, and the scan stops there because the later ones
                 // start after it.
-                if (Intervals[i].Bounds.aced <= historyleftBorder)
+                if (Intervals[i].Bounds.To <= historyleftBorder)
                 {
                     // Decrementing i keeps the same index for the element that shifts into place.
                     Intervals.RemoveAt(i--);
                     continue;
                 }
 
-                if (Intervals[i].Bounds.acec < historyleftBorder)
+                if (Intervals[i].Bounds.From < historyleftBorder)
                 {
-                    Intervals[i].Bounds.acec = historyleftBorder;
+                    Intervals[i].Bounds.From = historyleftBorder;
                     return;                   
                 }
             }
@@ -500,8 +505,8 @@ namespace Trading.Orders
             if(IsEmpty)
                 return;
 
-            Bounds.acec = Intervals[0].Bounds.acec;
-            Bounds.aced = Intervals[Intervals.Count - 1].Bounds.aced;
+            Bounds.From = Intervals[0].Bounds.From;
+            Bounds.To = Intervals[Intervals.Count - 1].Bounds.To;
         }
 
         public override string ToString()
@@ -509,7 +514,7 @@ namespace Trading.Orders
             if(IsEmpty)
                 return string.Format("<Empty>");
 
-            return string.Format("{0} - {1} Basic intervals count - {2}", new DateTime(Bounds.acec), new DateTime(Bounds.aced), Intervals.Count);
+            return string.Format("{0} - {1} Basic intervals count - {2}", new DateTime(Bounds.From), new DateTime(Bounds.To), Intervals.Count);
         }
 
         private class CustomVwapSeries : VwapSeries
@@ -519,7 +524,7 @@ namespace Trading.Orders
 
             protected override void SetRightBorder(long leftBorder)
             {
-                Bounds.aced = new DateTime(leftBorder, DateTimeKind.Local).AddDays(Settings.ayaq).Ticks;
+                Bounds.To = new DateTime(leftBorder, DateTimeKind.Local).AddDays(Settings.EndOffset).Ticks;
             }
         }
 
@@ -551,7 +556,7 @@ namespace Trading.Orders
 
             protected override void SetRightBorder(long leftBorder)
             {
-                Bounds.aced = new DateTime(leftBorder, DateTimeKind.Local)
+                Bounds.To = new DateTime(leftBorder, DateTimeKind.Local)
                     .AddDays(1).Ticks;
             }
 
@@ -559,11 +564,11 @@ namespace Trading.Orders
             {
                 subSeries = new List<VwapSeries>();
 
-                var fromTime = Settings.ayao.acec;
-                var toTime = Settings.ayao.aced;
+                var fromTime = Settings.Period.From;
+                var toTime = Settings.Period.To;
 
                 // Sub-series length in minutes, for example 30 gives 30 × 60 × 10,000,000 ticks.
-                var delta = TimeSpan.TicksPerSecond * 60 * Settings.ayap;
+                var delta = TimeSpan.TicksPerSecond * 60 * Settings.StartOffset;
 
                 long left;
                 long right;
@@ -585,10 +590,10 @@ namespace Trading.Orders
 
                     // Each sub-series is a one-day custom series limited to its own time slot, so
                     // its totals reset each slot.
-                    var settings = Settings.xkz();
-                    settings.ayan = VWAPCalculationCycle.Custom;
-                    settings.ayaq = 1;
-                    settings.ayao = new Bounds<TimeSpan>(
+                    var settings = Settings.Clone();
+                    settings.Cycle = VWAPCalculationCycle.Custom;
+                    settings.EndOffset = 1;
+                    settings.Period = new global::Charting.Interval<TimeSpan>(
                         new DateTime(intradayLeft).TimeOfDay,
                         new DateTime(intradayRight).TimeOfDay);
 
@@ -596,10 +601,10 @@ namespace Trading.Orders
 
                     // Bounds are overwritten after construction because the constructor sets them
                     // from the slot's time of day only.
-                    bar.Bounds.acec = DataProvider.__n7cad954dcbc1751a5356b189(DateTime.FromBinary(intradayLeft)).Ticks;
-                    bar.Bounds.aced = DataProvider.__n7cad954dcbc1751a5356b189(DateTime.FromBinary(intradayRight)).Ticks;
+                    bar.Bounds.From = DataProvider.ComputeVwapTime(DateTime.FromBinary(intradayLeft)).Ticks;
+                    bar.Bounds.To = DataProvider.ComputeVwapTime(DateTime.FromBinary(intradayRight)).Ticks;
                     // Points are tagged with the slot start instead of the day start.
-                    bar.firstLeftBorder = bar.Bounds.acec;
+                    bar.firstLeftBorder = bar.Bounds.From;
                     subSeries.Add(bar);
 
                     left += delta;
@@ -611,18 +616,18 @@ namespace Trading.Orders
                 if (IsEmpty)
                     return;
 
-                Bounds.acec = subSeries[0].Bounds.acec;
-                Bounds.aced = subSeries[subSeries.Count - 1].Bounds.aced;
+                Bounds.From = subSeries[0].Bounds.From;
+                Bounds.To = subSeries[subSeries.Count - 1].Bounds.To;
             }
 
             public override void Calculate(List<PriceInterval> historyIntervals, DateTime quoteSubscriptionTime, CancellationToken token)
             {
                 // Sub-series bounds have gone through the provider conversion, so the subscription
                 // time is converted the same way before the comparison.
-                var utcQuoteSubscriptionTime = DataProvider.__n7cad954dcbc1751a5356b189(quoteSubscriptionTime).Ticks;
+                var utcQuoteSubscriptionTime = DataProvider.ComputeVwapTime(quoteSubscriptionTime).Ticks;
                 foreach (var intraday in subSeries)
                 {
-                    if (utcQuoteSubscriptionTime <= intraday.Bounds.acec)
+                    if (utcQuoteSubscriptionTime <= intraday.Bounds.From)
                         return;
 
                     intraday.Calculate(historyIntervals, quoteSubscriptionTime, token);
@@ -637,20 +642,20 @@ namespace Trading.Orders
                 if(subSeries.Count == 0)
                     return null;
 
-                if (ticks < subSeries.First().Bounds.acec)
+                if (ticks < subSeries.First().Bounds.From)
                     return null;
 
-                if (ticks > subSeries.Last().Bounds.aced)
+                if (ticks > subSeries.Last().Bounds.To)
                     return subSeries.Last().GetPointAt(ticks);
 
                 // Caches the last matched sub-series, because requests usually arrive in time
                 // order.
-                if(lastRequestedSeries?.Bounds.aceg(ticks) ?? false)
+                if(lastRequestedSeries?.Bounds.Contains(ticks) ?? false)
                     return lastRequestedSeries.GetPointAt(ticks);
 
                 foreach (var intraday in subSeries)
                 {
-                    if(intraday.Bounds.aceg(ticks))
+                    if(intraday.Bounds.Contains(ticks))
                     {
                         lastRequestedSeries = intraday;
                         return lastRequestedSeries.GetPointAt(ticks);
@@ -666,20 +671,20 @@ namespace Trading.Orders
                     return null;
 
                 var messageTicks = qm.cTime.Ticks;
-                if(messageTicks < subSeries.First().Bounds.acec)
+                if(messageTicks < subSeries.First().Bounds.From)
                 {
                     return null;
                 }
 
-                if (messageTicks > subSeries.Last().Bounds.aced)
+                if (messageTicks > subSeries.Last().Bounds.To)
                     return null;
 
-                if (lastRequestedSeries?.Bounds.aceg(messageTicks) ?? false)
+                if (lastRequestedSeries?.Bounds.Contains(messageTicks) ?? false)
                     return lastRequestedSeries.AddQuote(qm);
 
                 foreach(var intraday in subSeries)
                 {
-                    if(intraday.Bounds.aceg(messageTicks))
+                    if(intraday.Bounds.Contains(messageTicks))
                     {
                         lastRequestedSeries = intraday;
                         return lastRequestedSeries.AddQuote(qm);
@@ -693,7 +698,7 @@ namespace Trading.Orders
 
     internal class VwapInterval : IComparable<VwapInterval>
     {
-        public Bounds<long> Bounds;
+        public global::Charting.Interval<long> Bounds;
         protected VwapSettings Settings;
         protected DataProvider DataProvider;
         private readonly long initialLeftBorder;
@@ -747,17 +752,17 @@ namespace Trading.Orders
             Settings = vwapSettings;
             DataProvider = dataProvider;
 
-            from = DataProvider.__n7cad954dcbc1751a5356b189(from);
-            to = DataProvider.__n7cad954dcbc1751a5356b189(to);
-            Bounds = new Bounds<long>(from.Ticks, to.Ticks);
+            from = DataProvider.ComputeVwapTime(from);
+            to = DataProvider.ComputeVwapTime(to);
+            Bounds = new global::Charting.Interval<long>(from.Ticks, to.Ticks);
             // Kept apart from Bounds, which RemoveOutOfHistoryIntervals may clip, so every point
             // records the unclipped start.
-            initialLeftBorder = Bounds.acec;
+            initialLeftBorder = Bounds.From;
         }
 
         public void AddCalculatedPoint(VwapPoint data)
         {
-            data.ayah = initialLeftBorder;
+            data.Trades = initialLeftBorder;
             calculatedPoints.Add(data);
         }
 
@@ -766,7 +771,7 @@ namespace Trading.Orders
             if(calculatedPoints.Count == 0)
                 return null;
 
-            if(ticks >= LastPoint.ayad)
+            if(ticks >= LastPoint.Ticks)
                 return LastPoint;
 
             return FindNearestPoint(0, calculatedPoints.Count - 1, ticks);
@@ -794,15 +799,15 @@ namespace Trading.Orders
 
             var res = calculatedPoints[itemIndex];
 
-            if (res.ayad == ticks)
+            if (res.Ticks == ticks)
                 return res;
 
-            if (res.ayad > ticks)
+            if (res.Ticks > ticks)
             {
                 if (itemIndex > 0)
                 {
                     var prevRes = calculatedPoints[itemIndex - 1];
-                    if (prevRes.ayad < ticks)
+                    if (prevRes.Ticks < ticks)
                         return prevRes;
 
                     return FindNearestPoint(indexFrom, itemIndex, ticks);
@@ -814,7 +819,7 @@ namespace Trading.Orders
             if (itemIndex < calculatedPoints.Count - 1)
             {
                 var nextRes = calculatedPoints[itemIndex + 1];
-                if (nextRes.ayad > ticks)
+                if (nextRes.Ticks > ticks)
                     return res;
 
                 return FindNearestPoint(itemIndex, indexTo, ticks);
@@ -833,32 +838,32 @@ namespace Trading.Orders
                 var hi = history[i];
                 // Only bars whose right time falls strictly inside the interval, and whose left
                 // time is before its end, are used.
-                if (hi.alxh <= Bounds.acec)
+                if (hi.RightTicks <= Bounds.From)
                     continue;
 
-                if (hi.alxg >= Bounds.aced)
+                if (hi.LeftTicks >= Bounds.To)
                     continue;
 
                 long timeKey;
                 double closePrice;
                 double volume;
-                if (Settings.ayal)
+                if (Settings.UseVolumeHistory)
                 {
                     // One tick is taken off the right time, so a bar ending exactly on a border
                     // counts in the earlier interval.
-                    timeKey = hi.alxh - 1;
-                    closePrice = Settings.ayar?.ayab == 1
-                        ? hi.GetData(0)
-                        : hi.GetData(1);
+                    timeKey = hi.RightTicks - 1;
+                    closePrice = Settings.HistorySettings?.Step == 1
+                        ? hi.Values[0]
+                        : hi.Values[1];
 
                     // When the volume history mode is not 0, every bar weighs 1.
-                    volume = Settings.ayaj.VolumeHistoryMode == 0 ? hi.alxe : 1;
+                    volume = Settings.Instrument.VolumeHistoryMode == 0 ? hi.Volume : 1;
                 }
                 else
                 {
-                    timeKey = hi.alxh;
-                    closePrice = hi.bane;
-                    volume = hi.alxe;
+                    timeKey = hi.RightTicks;
+                    closePrice = hi.TypicalPrice;
+                    volume = hi.Volume;
                 }
                
                 HistoricalPoints.Add(new VwapPoint(timeKey, closePrice, volume));               
@@ -867,12 +872,12 @@ namespace Trading.Orders
 
         public int CompareTo(VwapInterval other)
         {
-            return Bounds.acec.CompareTo(other.Bounds.acec);
+            return Bounds.From.CompareTo(other.Bounds.From);
         }
 
         public override string ToString()
         {
-            return string.Format("{0} - {1} Historical data count - {2}", new DateTime(Bounds.acec), new DateTime(Bounds.aced), HistoricalPoints.Count);
+            return string.Format("{0} - {1} Historical data count - {2}", new DateTime(Bounds.From), new DateTime(Bounds.To), HistoricalPoints.Count);
         }
     }
 }

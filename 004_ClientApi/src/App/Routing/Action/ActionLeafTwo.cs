@@ -22,12 +22,9 @@ namespace App.Routing.Action {
             if (param == null || string.IsNullOrEmpty(param.PanelGuid))
                 return ApiResponse.UseCorrectParameters;
 
-            IIdentifiedItem panel = WindowFinder.FindPanel(param.PanelGuid, false);
-            if (panel == null)
-                return ApiResponse.PanelNotFound;
-            IIdentifiedItem element = string.IsNullOrEmpty(param.ControlGuid) ? panel : panel.FindByGuid(param.ControlGuid);
+            IIdentifiedItem element = param.FindElement(out ApiResponse error);
             if (element == null)
-                return ApiResponse.CreateErrorResponse("Control not found");
+                return error;
 
             if (param.Text == null)
                 return ApiResponse.UseCorrectParameters;

@@ -1220,6 +1220,9 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
             if (focusIn && scipValidation) return;
 
             base.UpdateEditText();
+            // Text equal to the shown one raises no TextChanged to clear the flag (Mono's text setter
+            // leaves it), so the next typed character would not count as the user's edit.
+            ChangingText = false;
         }
 
         public bool CorrectValue

@@ -1520,6 +1520,9 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle
 
             UpdateMoreButtonStyle();
             ForeColor = ThemeManager.Instance.ActiveTheme.Colors.AdvancedTabStrip_ForeColor;
+            // The tabs are painted with the theme's brushes; the owner's Refresh does not reach a
+            // strip nested in its panels under Mono.
+            Invalidate();
         }
         #endregion Theme Changed
 

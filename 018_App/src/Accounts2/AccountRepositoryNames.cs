@@ -1,0 +1,58 @@
+using System.Collections.Generic;
+using com.TalnoNor.Trading.cache;
+
+namespace Accounts2
+{
+    /// <summary>
+    /// The account stores' lookups and subscriptions under the names the scripts and panels call them by; the same
+    /// for the connection's store (AccountCache) and the stores of all connections (AggregatedCache).
+    /// </summary>
+    public static class AccountRepositoryNames
+    {
+        extension(IAccountRepository accounts)
+        {
+            /// <summary>GetFilteredAccounts under the name the scripts and panels call it by.</summary>
+            public List<Account> GetAccounts(bool addMAM, bool addLinked, bool addSpread) => accounts.GetFilteredAccounts(addMAM, addLinked, addSpread);
+
+            /// <summary>The accounts carry a fees table (the instrument details panel's fees rows); no account message here has one.</summary>
+            public bool HasFeesTableValue() => false;
+
+            /// <summary>The account shown under this login (an account without its own login goes by its id).</summary>
+            public Account GetByAccountLogin(string login) => accounts.GetAccounts().Find(a => a.AccountLogin == login);
+            public Account GetAccountByLogin(string login) => accounts.GetByAccountLogin(login);
+            public Account FindByLogin(string login) => accounts.GetByAccountLogin(login);
+            public List<Account> GetAccountList(bool addMAM, bool addLinked, bool addSpread) => accounts.GetAccounts(addMAM, addLinked, addSpread);
+            public int GetAccountCount() => accounts.AccountCount;
+            public bool HasMultipleAccounts() => accounts.AccountCount > 1;
+            /// <summary>The account operations' lookup of an operation's (counter) account by its id.</summary>
+            public Account GetLoadAccount(string accountId) => accounts.FindAccountById(accountId);
+            public List<Account> LookupAccounts() => accounts.GetAccounts();
+            public Account LookupAccount(string login) => accounts.FindByLogin(login);
+            public Account GetAccountFromLoad(string login) => accounts.FindByLogin(login);
+            public bool IsMultiAccount() => accounts.HasMultipleAccounts();
+            /// <summary>The session's current account (the linked panels' primary account, else the selected one).</summary>
+            public Account GetCurrentAccount() => global::Charting.UserSession.Current?.GetAccountSelection().GetCurrentAccount();
+            /// <summary>The account of an order's account name (an account's name is its login).</summary>
+            public Account GetByName(string name) => accounts.GetByAccountLogin(name);
+            /// <summary>The account of a login and the account list, under the hashed names the panels call.</summary>
+            public Account lQwB(string login) => accounts.GetByAccountLogin(login);
+            public List<Account> oAwB(bool addMAM, bool addLinked, bool addSpread) => accounts.GetAccounts(addMAM, addLinked, addSpread);
+            public Account GetSelectedAccount() => accounts.GetCurrentAccount();
+            /// <summary>The session's default account (the selected one, else the first of the connection).</summary>
+            public Account GetDefaultAccount() => Account.GetDefaultAccout();
+            public List<Account> GetAccountsByEmail(string email) => accounts.GetAccounts().FindAll(a => string.Equals(a.Email, email, System.StringComparison.OrdinalIgnoreCase));
+            public List<Account> GetAccountsByUserLogin(string login) => accounts.GetAccounts().FindAll(a => a.UserLogin == login);
+            /// <summary>The accounts whose user belongs to a user group (User.GroupId).</summary>
+            public List<Account> GetAccountsByGroup(long groupId) => accounts.GetAccounts().FindAll(a => a.User != null && a.User.GroupId == groupId);
+            public void AddAccountAddedHandler(AccountEventHandler handler) { accounts.AccountAdded += handler; }
+            public void RemoveAccountAddedHandler(AccountEventHandler handler) { accounts.AccountAdded -= handler; }
+            public void AddAccountRemovedHandler(AccountEventHandler handler) { accounts.AccountRemoved += handler; }
+            public void RemoveAccountRemovedHandler(AccountEventHandler handler) { accounts.AccountRemoved -= handler; }
+            // The current account changes in one place (the session's account linking); both names subscribe to it.
+            public void AddCurrentAccountChangedHandler(AccountEventHandler handler) { var linking = global::Charting.UserSession.Current?.GetAccountSelection(); if (linking != null) linking.CurrentAccountChanged += handler; }
+            public void RemoveCurrentAccountChangedHandler(AccountEventHandler handler) { var linking = global::Charting.UserSession.Current?.GetAccountSelection(); if (linking != null) linking.CurrentAccountChanged -= handler; }
+            public void AddSwitchCurrentAccountHandler(AccountEventHandler handler) => accounts.AddCurrentAccountChangedHandler(handler);
+            public void RemoveSwitchCurrentAccountHandler(AccountEventHandler handler) => accounts.RemoveCurrentAccountChangedHandler(handler);
+        }
+    }
+}

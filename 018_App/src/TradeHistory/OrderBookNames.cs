@@ -1,0 +1,63 @@
+using System.Collections.Generic;
+using OrderTypes;
+
+namespace TradeHistory
+{
+	/// <summary>
+	/// An order book's lookups and subscriptions under the names the panels call them by; the same for a connection's
+	/// book (PositionOrderCache) and the book of all connections (OrderBook).
+	/// </summary>
+	public static class OrderBookNames
+	{
+		extension(IOrderBook book)
+		{
+			/// <summary>The builder panels' names: an order by its id, the working orders, the positions, a position by its id.</summary>
+			public ProtectiveOrder GetOrderByTicket(string id) => book.GetOrderById(id);
+
+			public List<ProtectiveOrder> OrdersList() => book.Orders;
+
+			public List<Position2> PositionBox() => book.Positions;
+
+			public Position2 PositionByID(string id) => book.FindPositionById(id);
+
+			/// <summary>The balance panel's names: the open positions, and the aggregated (net) positions (the book keeps none: empty).</summary>
+			public List<Position2> GetAllPositions() => book.ActivePositions;
+
+			public List<Position2> GetAggregatedPositions() => new List<Position2>();
+
+			/// <summary>The positions panel's name: the open positions in the logged-in user's own accounts (Position2.IsMine).</summary>
+			public List<Position2> GetListOpenMine() => Position2.OpenMine(book.ActivePositions);
+
+			/// <summary>The positions panel's three lists: the open positions, and those of trading competitions and of watchlist
+			/// paper trading, which the book does not keep (empty).</summary>
+			public List<Position2> GetPositions() => book.ActivePositions;
+
+			public List<Position2> GetCompetitionPositions() => new List<Position2>();
+
+			public List<Position2> GetWatchlistPositions() => new List<Position2>();
+
+			/// <summary>The order panels' names of GetOrdersFor (by account): the working orders of the instrument in the
+			/// account, on that side (null: both), with or without their SL/TP orders; see OrderQueryMode.</summary>
+			public List<ProtectiveOrder> GetOrders(IInstrument instrument, com.TalnoNor.Trading.cache.Account account, int? side, bool addSLTP, OrderQueryMode mode) => book.GetOrdersFor(instrument, account, side, addSLTP, PositionSearchMode.ByAccount);
+
+			public List<ProtectiveOrder> GetActiveOrders(IInstrument instrument, com.TalnoNor.Trading.cache.Account account, int? side, bool addSLTP, OrderQueryMode mode) => book.GetOrders(instrument, account, side, addSLTP, mode);
+
+			public List<ProtectiveOrder> GetOpenOrders(bool addSLTP) => book.GetAllOrders(addSLTP);
+
+			/// <summary>The balance panel's subscriptions: the aggregated positions' listeners hear the opened / updated /
+			/// closed position events.</summary>
+			public void AddAccountImbalanceEventHandler(PositionEventHandler handler) => book.AddPositionAddedHandler(handler);
+			public void RemoveAccountImbalanceEventHandler(PositionEventHandler handler) => book.RemovePositionAddedHandler(handler);
+			public void AddAccountChangedHandler(PositionEventHandler handler) => book.AddPositionUpdatedHandler(handler);
+			public void RemoveAccountChangedHandler(PositionEventHandler handler) => book.RemovePositionUpdatedHandler(handler);
+			public void AddPositionEventHandler(OrderUpdateHandler handler) => book.AddPositionRemovedHandler(handler);
+			public void RemovePositionEventHandler(OrderUpdateHandler handler) => book.RemovePositionRemovedHandler(handler);
+			public void RegisterAccountImbalanceListener(PositionEventHandler handler) => book.AddPositionAddedHandler(handler);
+			public void UnregisterAccountImbalanceListener(PositionEventHandler handler) => book.RemovePositionAddedHandler(handler);
+			public void RegisterAccountChangedListener(PositionEventHandler handler) => book.AddPositionUpdatedHandler(handler);
+			public void UnregisterAccountChangedListener(PositionEventHandler handler) => book.RemovePositionUpdatedHandler(handler);
+			public void RegisterPositionUpdateListener(OrderUpdateHandler handler) => book.AddPositionRemovedHandler(handler);
+			public void UnregisterPositionUpdateListener(OrderUpdateHandler handler) => book.RemovePositionRemovedHandler(handler);
+		}
+	}
+}
