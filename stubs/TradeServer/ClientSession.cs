@@ -214,7 +214,8 @@ namespace TradeServer
             FieldSet route = TradingAccount.Message(105, -1);
             route.SetInt(f.RouteId, Market.RouteId);
             route.SetString(f.Name, Market.RouteName);
-            route.SetByte(f.ActiveFlag, 1);
+            // The route's state: running (5), as the terminal's trading checks read it.
+            route.SetByte(f.ActiveFlag, 5);
             route.SetByte(f.TradeMode, 1);
             route.SetInt(f.QuoteRouteId, Market.RouteId);
             // The order types the route takes and their validities, in wire bytes (order type:
@@ -296,10 +297,10 @@ namespace TradeServer
         }
 
         /// <summary>
-        /// The user's rights, as server properties: a rule (owner type 1, the user, by user id) for
-        /// each function this server serves (trading and the views of its quotes, orders, positions,
-        /// account and reports), the feature flag (owner type 3) of orders with stop loss/take profit,
-        /// and the report it serves.
+        /// The user's rights, as server properties: a rule (owner type 1, the user, by user id; name=1,
+        /// or name=value) for each function this server serves (trading, on the user's own accounts too, and the views of
+        /// its quotes, orders, positions, account and reports), the feature flag (owner type 3) of
+        /// orders with stop loss/take profit, and the report it serves.
         /// </summary>
         private void SendRights()
         {
@@ -307,7 +308,7 @@ namespace TradeServer
             {
                 FieldSet m = TradingAccount.Message(68, -1);
                 m.SetString(f.Name, "RULE");
-                m.SetString(f.Value, rule + "=1");
+                m.SetString(f.Value, rule.Contains("=") ? rule : rule + "=1");
                 m.SetInt(f.OwnerType, 1);
                 m.SetLong(f.Id, account.UserId);
                 Send(m);
@@ -327,9 +328,15 @@ namespace TradeServer
 
         private static readonly string[] UserRules =
         {
-            "FUNCTION_TRADING", "FUNCTION_CHART", "FUNCTION_WATCHLIST", "FUNCTION_LEVEL2", "FUNCTION_ORDER_BOOK",
+            "FUNCTION_TRADING", "SELF_TRADING", "FUNCTION_CHART", "FUNCTION_WATCHLIST", "FUNCTION_LEVEL2", "FUNCTION_ORDER_BOOK",
             "FUNCTION_SHOW_ORDERS", "FUNCTION_SHOW_POSITIONS", "FUNCTION_TRADES", "FUNCTION_ACCOUNTS", "FUNCTION_ASSETS",
-            "FUNCTION_EVENT_LOG", "FUNCTION_SYMBOL_INFO", "FUNCTION_POSITION_BALANCE", "FUNCTION_REPORT"
+            "FUNCTION_EVENT_LOG", "FUNCTION_SYMBOL_INFO", "FUNCTION_POSITION_BALANCE", "FUNCTION_REPORT",
+            // The walk trades round the clock: no trading session times apply.
+            "FUNCTION_IGNORE_TRADE_SESSION_TIME",
+            // Its one route and instrument types are the user's to see, and his working orders his
+            // to modify (type, amount, price, validity).
+            "VISIBILITY_ROUTE=$ALL$", "VISIBILITY_INSTRUMENT_TYPE=$ALL$",
+            "FUNCTION_MODIFY_ORDERTYPE", "FUNCTION_MODIFY_AMOUNT", "FUNCTION_MODIFY_PRICE", "FUNCTION_MODIFY_TIF"
         };
 
         /// <summary>

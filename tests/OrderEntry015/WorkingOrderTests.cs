@@ -28,8 +28,8 @@ namespace Tests.OrderEntry015
         /// A buy limit order below the market, entered in the order entry panel (instrument, order
         /// type, limit price in the order type's price box) and placed with its submit, rests at the
         /// stand-in and comes back as a working order of the session's cache at the entered price;
-        /// modified as the working orders panel modifies it, it takes the new price and amount;
-        /// cancelled as the panel cancels it, it leaves the cache.
+        /// modified as the working orders panel sends a modification, it takes the new price and
+        /// amount; cancelled as the panel cancels the selected orders, it leaves the cache.
         /// </summary>
         [Fact]
         public void LimitOrderFromTheOrderEntryWorksUntilCancelled()
@@ -73,6 +73,7 @@ namespace Tests.OrderEntry015
                 Assert.Equal(PositionTests.Buy, order.Operation);
                 Assert.Equal(0.5, order.Price);
 
+                // Modified as the working orders panel sends a modification (OrdersPanel.ModifyOrder).
                 cache.ConnectionManager.ReplaceOrder(OrderExecutor.CreateModifyOrderMessage(order.PositionId, order.Instrument, 2, order.OrderType, order.TimeInForce, 0.6, 0, "-1", order.Account, order.Operation, null, DateTime.MinValue, false, ActiveTradeManager.PlacedFrom.OTHER));
                 Assert.True(PositionTests.WaitFor(() => orders.Orders.Count == 1 && orders.Orders[0].Price == 0.6 && orders.Orders[0].Amount == 2), "the modification did not reach the working order");
 

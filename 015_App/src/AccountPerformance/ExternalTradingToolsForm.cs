@@ -7,7 +7,8 @@ using CommonLib.ExternalLinks;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using Forms2;
 using Theming;
-using I18n = AppPaths.I18n;
+using I18n = Localization.Localizer;
+using LinkButton = AdvancedControls.PictureBoxWithText;
 
 namespace AccountPerformance
 {
@@ -176,7 +177,7 @@ namespace AccountPerformance
                 {
                     // The window does not open the tool itself; it passes the link to the app-wide
                     // dispatcher under "EXTERNAL_LINK".
-                    Actions.AppActions.EventDispatcher.Dispatch("EXTERNAL_LINK", link);
+                    AccountLookup.ActionRegistry.ActionDispatcher.Dispatch("EXTERNAL_LINK", link);
                 }
             }
         }
@@ -213,6 +214,12 @@ namespace AccountPerformance
         #region Controls
 
         private IContainer components;
+
+        private List<LinkButton> linkItems;
+
+        private Dictionary<LinkButton, Image> imageOriginal;
+
+        private Dictionary<LinkButton, Image> imageHover;
 
         private Panel contentPanel;
 

@@ -653,7 +653,7 @@ namespace OrderEntry
 					UpdateDisclosedValidation();
 				}
 			}
-			bool result = lotsInput != null && lotsInput.IsValid && (checkBoxDisplayQuantity.Checked || !flag);
+			bool result = lotsInput != null && lotsInput.IsValid && (disclosedBox.IsValid() || !flag);
 
 			IPosition position = orderPosition as IPosition;
 			if (position != null && ProductTypeAllowed && AccountFilterEvaluator.GetProductTypeModifyState(position).IsAllowed)

@@ -22,6 +22,7 @@ namespace PortfolioModelDialogs
         private AdvancedTextBox tbName;
         private AdvancedLabel lblName;
         private AdvancedTextBox tbDescription;
+        private PanelControl infoPanel;
 
         public string GetName()
         {

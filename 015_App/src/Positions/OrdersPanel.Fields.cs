@@ -20,7 +20,7 @@ namespace Positions
         private ToolStripMenuItem CancelMenuItemTagToolStripMenuItem = new ToolStripMenuItem();
         private ToolStripMenuItem ExecuteMenuItemMamTagToolStripMenuItem = new ToolStripMenuItem();
         private ToolStripMenuItem ExecuteMenuItemTagToolStripMenuItem = new ToolStripMenuItem();
-        private ToolStripMenuItem OrderModifyTagToolStripMenuItem = new ToolStripMenuItem();
+        private ToolStripMenuItem OrderModifyTagToolStripMenuItem = new ToolStripMenuItem { Tag = "panel.orders.menu.ModifyOrder" };
         private ToolStripMenuItem RemoveOcoBracketToolStripMenuItem = new ToolStripMenuItem();
         private ToolStripMenuItem RemoveOcoToolStripMenuItem = new ToolStripMenuItem();
         private ToolStripMenuItem ShowToolbarToolStripMenuItem = new ToolStripMenuItem();
@@ -57,7 +57,9 @@ namespace Positions
         private ToolStripMenuItem miView;
         private ToolStripMenuItem miViewToolbar;
         private ToolStripMenuItem miViewTotals;
-        private QuickTable orderGrid;
+        // The panel's table is the base's (PositionStore), which the popup's preparation and the
+        // base's table commands read.
+        private QuickTable orderGrid { get { return PositionStore; } set { PositionStore = value; } }
         private ButtonPanel orderSource = new ButtonPanel();
         private ApplicationPanelBase.PanelViewMode panelMode;
         private PlacedFrom placedFrom;

@@ -133,8 +133,8 @@ namespace QuickTableControls
 
         public bool SelectWholeRow
         {
-            get { return selectionMode.HasFlag(TableSelectionMode.Row); }
-            set { selectionMode = value ? selectionMode | TableSelectionMode.Row : selectionMode & ~TableSelectionMode.Row; }
+            get { return FullRowSelect; }
+            set { FullRowSelect = value; }
         }
 
         public bool IsMultiselect

@@ -200,6 +200,8 @@ namespace AdvancedControls
                 // Each remaining kind reads its own group of theme colours by the same naming
                 // pattern: Button, then the group, then the part and the state.
                 case AdvancedButtonStyle.Blue:
+                case AdvancedButtonStyle.StrongRounded:
+                case AdvancedButtonStyle.PrimaryFlat:
                     hmmm = new Dictionary<AdvancedButtonState, PaintStyle>()
                     {
                         { AdvancedButtonState.Normal, new PaintStyle(hmm.Button_Blue_BackgroundDefaultColor, hmm.Button_Blue_ForegroundDefaultColor, hmm.Button_Blue_BorderDefaultColor) },

@@ -106,6 +106,16 @@ namespace AdvancedControls {
 			}
 		}
 
+		// The trading tools window's names of ImageRelation and LineAlignment: the relation is set
+		// first, as its setter resets the alignment.
+		public void SetImageTextAlign(TextImageRelation relation) {
+			ImageRelation = relation;
+		}
+
+		public void SetImageAlign(StringAlignment alignment) {
+			LineAlignment = alignment;
+		}
+
 		protected override void OnPaint(PaintEventArgs pe) {
 			var clientArea = new Rectangle(
 				ClientRectangle.X + Padding.Left,

@@ -373,6 +373,9 @@ namespace Drawing
 		/// </summary>
 		public Font GetLargeFont() => Font16;
 
+		/// <summary>The largest regular font (20 px), above the huge bold size (18 px): the trading tools' captions.</summary>
+		public Font GetHugePlus() => Font20;
+
 		public Font GetMediumFont() => Font14;
 
 		public Font GetSmallestFont() => Font10;

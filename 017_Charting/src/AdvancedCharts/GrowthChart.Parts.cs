@@ -53,14 +53,12 @@ namespace AdvancedCharts
         }
 
         /// <summary>A scale's grid and settings list (its settings object), and its held switches.</summary>
-        protected sealed class ScaleView
+        protected sealed class ScaleView : ScaleGridView
         {
-            private readonly object settings;
             private readonly ScaleSwitches switches;
 
-            public ScaleView(object settings, ScaleSwitches switches)
+            public ScaleView(object settings, ScaleSwitches switches) : base(settings)
             {
-                this.settings = settings;
                 this.switches = switches;
             }
 
@@ -68,31 +66,7 @@ namespace AdvancedCharts
             public bool ShowScaleLabels { get { return switches.ShowScaleLabels; } set { switches.ShowScaleLabels = value; } }
             public bool ShowYLine { get { return switches.ShowYLine; } set { switches.ShowYLine = value; } }
 
-            public bool ShowGrid
-            {
-                get
-                {
-                    if (settings is CustomMarkingsIndicator price) return price.GridVisible;
-                    if (settings is TimeScaleSeparators time) return time.GridVisible;
-                    return settings is ChartScaleSettings scale && scale.ShowGrid;
-                }
-                set
-                {
-                    if (settings is CustomMarkingsIndicator price) price.GridVisible = value;
-                    else if (settings is TimeScaleSeparators time) time.GridVisible = value;
-                    else if (settings is ChartScaleSettings scale) scale.ShowGrid = value;
-                }
-            }
-
-            public ArrayList Properties
-            {
-                get
-                {
-                    if (settings is ChartScaleSettings scale) return scale.Properties;
-                    if (settings is TimeScaleSeparators time) return time.Properties;
-                    return new ArrayList();
-                }
-            }
+            public bool ShowGrid { get { return GridVisible; } set { GridVisible = value; } }
         }
 
         /// <summary>A box's held switches (shown, its button shown).</summary>

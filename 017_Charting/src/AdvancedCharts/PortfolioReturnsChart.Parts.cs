@@ -84,15 +84,13 @@ namespace AdvancedCharts
         }
 
         /// <summary>A scale: its grid and settings list (its settings object), its scroll bar (the navigator), its held switches.</summary>
-        protected sealed class ReturnsScale
+        protected sealed class ReturnsScale : ScaleGridView
         {
-            private readonly object settings;
             private readonly ChartScrollBar navigator;
             private readonly ReturnsScaleSwitches switches;
 
-            public ReturnsScale(object settings, ChartScrollBar navigator, ReturnsScaleSwitches switches)
+            public ReturnsScale(object settings, ChartScrollBar navigator, ReturnsScaleSwitches switches) : base(settings)
             {
-                this.settings = settings;
                 this.navigator = navigator;
                 this.switches = switches;
             }
@@ -108,32 +106,6 @@ namespace AdvancedCharts
                 get { return navigator == null || navigator.IsVisible; }
                 set { if (navigator != null) navigator.IsVisible = value; }
             }
-
-            public bool GridVisible
-            {
-                get
-                {
-                    if (settings is CustomMarkingsIndicator price) return price.GridVisible;
-                    if (settings is TimeScaleSeparators time) return time.GridVisible;
-                    return settings is ChartScaleSettings scale && scale.ShowGrid;
-                }
-                set
-                {
-                    if (settings is CustomMarkingsIndicator price) price.GridVisible = value;
-                    else if (settings is TimeScaleSeparators time) time.GridVisible = value;
-                    else if (settings is ChartScaleSettings scale) scale.ShowGrid = value;
-                }
-            }
-
-            public ArrayList Properties
-            {
-                get
-                {
-                    if (settings is ChartScaleSettings scale) return scale.Properties;
-                    if (settings is TimeScaleSeparators time) return time.Properties;
-                    return new ArrayList();
-                }
-            }
         }
 
         /// <summary>A scale this chart does not have: whether it may be shown and is shown (held).</summary>
@@ -141,6 +113,44 @@ namespace AdvancedCharts
         {
             public bool CanShow { get; set; }
             public bool Visible { get; set; }
+        }
+    }
+
+    /// <summary>A chart scale's grid switch and settings list, over its settings object (the price scale's markings,
+    /// the time scale's separators or a scale's settings).</summary>
+    public class ScaleGridView
+    {
+        private readonly object settings;
+
+        public ScaleGridView(object settings)
+        {
+            this.settings = settings;
+        }
+
+        public bool GridVisible
+        {
+            get
+            {
+                if (settings is CustomMarkingsIndicator price) return price.GridVisible;
+                if (settings is TimeScaleSeparators time) return time.GridVisible;
+                return settings is ChartScaleSettings scale && scale.ShowGrid;
+            }
+            set
+            {
+                if (settings is CustomMarkingsIndicator price) price.GridVisible = value;
+                else if (settings is TimeScaleSeparators time) time.GridVisible = value;
+                else if (settings is ChartScaleSettings scale) scale.ShowGrid = value;
+            }
+        }
+
+        public ArrayList Properties
+        {
+            get
+            {
+                if (settings is ChartScaleSettings scale) return scale.Properties;
+                if (settings is TimeScaleSeparators time) return time.Properties;
+                return new ArrayList();
+            }
         }
     }
 

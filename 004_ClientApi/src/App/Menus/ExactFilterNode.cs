@@ -30,9 +30,12 @@ namespace App.Menus
             ITableColumn column = QuickTableLookup.FindColumn(table, param.ColumnKey);
             if (column == null)
                 return ApiResponse.CreateErrorResponse("Column not found");
-            if (!QuickTableFilters.TryApplyFilter(column, param.FilterType, param.Value ?? string.Empty))
+            if (!QuickTableFilters.TryApplyFilter(column, param.FilterType, FilterValue(param)))
                 return ApiResponse.CreateErrorResponse("The column has no filter " + param.FilterType);
             return ApiResponse.CreateSuccessResponce(new SingleValue<bool>(true));
         }
+
+        /// <summary>The value the filter is set to (the request's value).</summary>
+        protected virtual string FilterValue(QuickTableRequest param) => param.Value ?? string.Empty;
     }
 }

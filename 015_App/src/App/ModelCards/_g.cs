@@ -556,7 +556,7 @@ namespace App.ModelCards {
         /// </summary>
         private async void OnAddButtonClicked()
         {
-            var (name, description) = ModelNameDialog.aatb(this);
+            var (name, description) = PortfolioModelDialogs.CreatePortfolioModelForm.ShowModal(this);
 
             if (string.IsNullOrEmpty(name))
                 return;

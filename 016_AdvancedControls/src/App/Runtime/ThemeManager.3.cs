@@ -228,6 +228,13 @@ namespace App.Runtime
 
         public global::Drawing.AppFonts GetFonts() { return ThemeState; }
 
+        public global::Drawing.AppFonts GetRegularFonts() { return ThemeState; }
+
+        /// <summary>
+        /// A window of the given size centred over the owner's bounds (the trading tools window).
+        /// </summary>
+        public static Point GetLocation(Rectangle ownerBounds, Size size) { return CenterImageOrigin(ownerBounds, size); }
+
         public ThemeCode GetThemeCode() { return ThemeCode; }
 
         public void SetTheme(ThemeCode code, bool resetLayouts) { ApplyTheme(code, resetLayouts); }

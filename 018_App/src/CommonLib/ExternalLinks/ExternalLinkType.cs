@@ -16,6 +16,8 @@ namespace CommonLib.ExternalLinks
 		AutochartistIframe,
 		ITChartAdvanced,
 		// The browser panel's name of the link opened by a POST with the user's token and language.
-		POST = LinkTokenLang
+		POST = LinkTokenLang,
+		// The trading tools window's name of the Autochartist link.
+		Autochartist = AutochartistRP
 	}
 }

@@ -542,6 +542,8 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle {
                 case AdvancedButtonStyle.ToolBar:
                 case AdvancedButtonStyle.Standard:
                 case AdvancedButtonStyle.Blue:
+                case AdvancedButtonStyle.StrongRounded:
+                case AdvancedButtonStyle.PrimaryFlat:
                 case AdvancedButtonStyle.Link:
                 case AdvancedButtonStyle.Custom:
                 case AdvancedButtonStyle.Default:

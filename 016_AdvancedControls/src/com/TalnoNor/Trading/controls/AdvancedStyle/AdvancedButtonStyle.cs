@@ -33,6 +33,9 @@ namespace com.TalnoNor.Trading.controls.AdvancedStyle {
 		Default,
 		Normal,
 		None,
-		PanelButtonStyle
+		PanelButtonStyle,
+		// The dialogs' main action button (the new model's Create): the blue colours.
+		StrongRounded,
+		PrimaryFlat
 	}
 }
