@@ -218,8 +218,10 @@ namespace L2
                 // price better than its real one. Prices are first scaled by tickCoeff so the
                 // rounding works on whole numbers; e.g. tick size 0.25 gives tickCoeff 100 and
                 // tick 25, so an ask of 101.30 becomes 10130/25 = 405.2, ceiling 406, times 25 =
-                // 10150, then 101.50.
-                result = l2.GroupBy(p => side == Level2Side.Bid ? Math.Floor(p.Price*tickCoeff / tick) * tick : (Math.Ceiling(p.Price*tickCoeff / tick) * tick),
+                // 10150, then 101.50. The quotient is rounded to 6 decimals before that, so a price
+                // already on the grid stays there (1.08536 scales to 108536.00000000001, whose
+                // ceiling would be the next tick).
+                result = l2.GroupBy(p => side == Level2Side.Bid ? Math.Floor(Math.Round(p.Price*tickCoeff / tick, 6)) * tick : (Math.Ceiling(Math.Round(p.Price*tickCoeff / tick, 6)) * tick),
                 p => p.Size,
                 (key, g) => new Lev2 { Size = g.Sum(), Side = side, Price = key/tickCoeff });
             }

@@ -226,6 +226,42 @@ namespace Tests.Panels015
             }
         }
 
+        /// <summary>
+        /// A selected row paints its texts in the table's selection colours (as a click on a row of the
+        /// working orders panel selects it).
+        /// </summary>
+        [Fact]
+        public void SelectedRowPaintsItsTexts()
+        {
+            using (Form form = new Form { Size = new Size(400, 300) })
+            {
+                QuickTable table = new QuickTable { Dock = DockStyle.Fill, AllowMultiSelect = true };
+                form.Controls.Add(table);
+                table.BindTable(new PriceRow("0", "", 0), null);
+                form.Show();
+                table.GetOrCreateRow(new PriceRow("1", "EURUSD", 1.1));
+                table.SelectRow(table.rows[0]);
+                Application.DoEvents();
+
+                using (Bitmap picture = new Bitmap(table.Width, table.Height))
+                {
+                    table.DrawToBitmap(picture, new Rectangle(0, 0, table.Width, table.Height));
+                    Rectangle cell = table.rows[0].Cells[0, true].Bounds;
+                    Assert.True(cell.Width > 0 && cell.Height > 0, "the selected row was not painted");
+                    HashSet<int> colours = new HashSet<int>();
+                    for (int x = cell.Left; x < cell.Right; x++)
+                    {
+                        for (int y = cell.Top; y < cell.Bottom; y++)
+                        {
+                            colours.Add(picture.GetPixel(x, y).ToArgb());
+                        }
+                    }
+                    Assert.True(colours.Count > 2, "the selected row shows no text");
+                }
+                form.Close();
+            }
+        }
+
         private static List<string> Symbols(QuickTable table)
         {
             List<string> symbols = new List<string>();

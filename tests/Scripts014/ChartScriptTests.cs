@@ -42,7 +42,7 @@ namespace Tests.Scripts014
         [Fact]
         public void ScriptAddedToTheChartComputesOverTheServersBars()
         {
-            Connect();
+            Connect(server);
             Form form = null;
             try
             {
@@ -73,7 +73,7 @@ namespace Tests.Scripts014
         /// the application set up, its connection list from the settings' connection node, the active
         /// one connected; waits until the session's data is loaded.
         /// </summary>
-        private void Connect()
+        internal static void Connect(StandInServer server)
         {
             LoadVendors();
             if (TradeApplication.Instance == null)
@@ -132,7 +132,7 @@ namespace Tests.Scripts014
         }
 
         /// <summary>Waits for the condition, pumping the UI thread's messages (the chart's thread) meanwhile.</summary>
-        private static bool WaitFor(Func<bool> condition)
+        internal static bool WaitFor(Func<bool> condition)
         {
             DateTime deadline = DateTime.UtcNow.AddSeconds(20);
             while (!condition())

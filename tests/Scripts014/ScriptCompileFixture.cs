@@ -37,6 +37,7 @@ namespace Tests.Scripts014
             "022_Volume/src/RVOL.cs",
             "005_Valnolor/src/MultiMovAvg.cs",
             "005_Valnolor/src/SuperTrendMTv3.cs",
+            "011_Ibov/src/Ibov.cs",
         };
 
         public readonly Dictionary<string, Tuple<bool, List<CompilerError>>> Results = new Dictionary<string, Tuple<bool, List<CompilerError>>>();

@@ -363,5 +363,41 @@ namespace Tests.Scripts014
             Assert.Equal(10 - 8.0 / 3, ind.GetValue(0, 0), 9);
             Assert.Equal(12 + 8.0 / 3, ind.GetValue(0, 1), 9);
         }
+
+        /// <summary>
+        /// Ibov without the exchange's Bovespa feed: its due date, Selic and rolling points set through the
+        /// chart's indicator properties reach the program's Bovespa store, and while the store is not loaded
+        /// none of its four levels is drawn.
+        /// </summary>
+        [Fact]
+        public void IbovTakesItsInputsAndDrawsNoLevelsWithoutTheFeed()
+        {
+            TradeHistory.TradeApplication app = TradeHistory.TradeApplication.Instance ?? new TradeHistory.TradeApplication();
+            if (app.Session == null)
+                app.Initialize();
+            BuiltInIndicator ind = scripts.Run("011_Ibov/src/Ibov.cs", "Ibov.Ibov", FiveBars());
+            var indicator = (Indicators.ScriptIndicator)ind.indicator;
+            System.Collections.ArrayList properties = indicator.Properties;
+            Charting.DynProperty.FindProperty(properties, "Ibov.DueDate").Value = new DateTime(2025, 2, 19);
+            Charting.DynProperty.FindProperty(properties, "Ibov.Selic").Value = 13.25;
+            Charting.DynProperty.FindProperty(properties, "Ibov.RollingPoints").Value = 450.0;
+            indicator.callBack(properties);
+            indicator.Refresh(false);
+            var store = new BovespaIndicator.BovespaIndicatorDataCache(null);
+            try
+            {
+                Assert.Equal(new DateTime(2025, 2, 19), store.DueDate);
+                Assert.Equal(13.25, store.Selic);
+                Assert.Equal(450.0, store.RollingPoints);
+                Assert.False(store.IsDataLoaded);
+            }
+            finally
+            {
+                store.Complete();
+            }
+            // lines 1-4: IBOV on-line, fair WINFUT, by the Selic, by the rolling points.
+            for (int line = 1; line <= 4; line++)
+                Assert.Equal(new double[5], Enumerable.Range(0, 5).Select(i => ind.GetValue(i, line)).ToArray());
+        }
     }
 }

@@ -681,6 +681,23 @@ namespace Positions
 			}
 		}
 
+		/// <summary>
+		/// The context menu's cancel item: cancels the selected orders by id, as the toolbar's
+		/// cancel-selected button does.
+		/// </summary>
+		public void OnCancelOrderClick(object event_sender, EventArgs e)
+		{
+			List<string> ids = new List<string>();
+			foreach (object row in orderGrid.SelectedRows)
+			{
+				if (row is OrderTableModel && ((OrderTableModel)row).CurrentOrder != null)
+				{
+					ids.Add(((TradeOrder)((OrderTableModel)row).CurrentOrder).GetId());
+				}
+			}
+			SubmitOrderAction(8, null, null, ids, null, ShowOrderError, PlacedFrom.ORDERS_PANEL_CONTEXT_MENU);
+		}
+
 		public void OnSetSlClick(object event_sender, EventArgs e)
 		{
 			ArrayList arrayList = orderGrid.SelectedRows;

@@ -134,7 +134,7 @@ namespace Positions
             {
                 OrderTableModel item = rw.Item as OrderTableModel;
                 if (item != null)
-                    rw.updateItem(item);
+                    rw.RefreshColumns(item);
             }
         }
 

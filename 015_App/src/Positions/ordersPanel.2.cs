@@ -146,7 +146,7 @@ namespace Positions
 
             ToolStripMenuItem miCancelOrder = new ToolStripMenuItem(Localizer.GetString(@"panel.orders.menu.CancelOrder"));
             miCancelOrder.Tag = @"panel.orders.menu.CancelOrder";
-            miCancelOrder.Click += new System.EventHandler(this.OnModifyClick);
+            miCancelOrder.Click += new System.EventHandler(this.OnCancelOrderClick);
             this.subDropDownMenu.DropDownItems.Add(miCancelOrder);
             miCancelOrder.MergeIndex = 30;
 

@@ -338,7 +338,7 @@ namespace QuickTableControls
 
                             if (flag2 && (selectionMode == TableSelectionMode.Row || selectionMode.HasFlag(TableSelectionMode.ExtendedRow) ||
                                           selectionMode.HasFlag(TableSelectionMode.MultiRow)))
-                                solidBrush1 = selectedRowBrush;
+                                solidBrush1 = selectionBackBrush;
                             else if (isHierarchical && row.HasChildren)
                                 solidBrush1 = parentRowBrush;
                             else if (row.Bounds.Contains(mouseLocation) && row.IsHoverable)
@@ -396,7 +396,7 @@ namespace QuickTableControls
 
                                     if (flag2 && (selectionMode == TableSelectionMode.Row || selectionMode.HasFlag(TableSelectionMode.ExtendedRow) ||
                                                   selectionMode.HasFlag(TableSelectionMode.MultiRow)))
-                                        solidBrush2 = selectedTextBrush;
+                                        solidBrush2 = selectionForeBrush;
                                     else if (row.NeedsRefresh)
                                         solidBrush2 = refreshTextBrush;
                                     else if (cell.ForeBrush != null)

@@ -229,7 +229,7 @@ namespace QuickTableControls
         private bool drawBorder;
         private bool dragDropDisabled;
         private bool disableColoring;
-        private ContextMenuStrip contextMenu { get { return ContextMenuStrip; } }
+        private ContextMenuStrip contextMenu;
         private ColumnSelectMode columnSelectMode;
         private bool clearBackground;
         private bool canUpdateSort = true;

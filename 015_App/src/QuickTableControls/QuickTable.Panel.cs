@@ -155,11 +155,15 @@ namespace QuickTableControls
             set { countLabelChanged = value; }
         }
 
-        /// <summary>The menu the table shows on a right click.</summary>
+        /// <summary>
+        /// The menu the table shows on a right click on its rows (OnMouseDown; a click on the header shows the column
+        /// menu). The control's own ContextMenuStrip stays the empty strip the table is made with, so the framework's
+        /// context-menu message opens no second menu over these.
+        /// </summary>
         public ContextMenuStrip PopupMenu
         {
-            get { return ContextMenuStrip; }
-            set { ContextMenuStrip = value; }
+            get { return contextMenu; }
+            set { contextMenu = value; }
         }
 
         /// <summary>The item the table is bound to (BindTable).</summary>

@@ -65,6 +65,7 @@ namespace QuickTableControls
         // dividends calendars ...), written for a table with more options than this one; nothing of the table reads
         // them, they hold what the panels set.
         public bool AllowColumnSelection { get; set; }
+        public bool AllowRemoveRowsUI { get; set; }
         public bool AllowEditing { get; set; }
         public bool AllowEquallyReSizingRows { get; set; }
         public bool AllowHotkeys { get; set; }
@@ -79,6 +80,7 @@ namespace QuickTableControls
         public bool EnableCheckBoxes { get; set; }
         public bool EnableDataProvider { get; set; }
         public bool EnableDrawLine { get; set; }
+        public bool EnableFilterFullTextUI { get; set; }
         public bool EnableKeyDownFunctions { get; set; }
         public bool EnableMouseDownEvent { get; set; }
         public bool EnableSaveOrder { get; set; }

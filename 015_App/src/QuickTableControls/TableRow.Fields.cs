@@ -238,10 +238,10 @@ namespace QuickTableControls
             set { _filterState = value; }
         }
 
-        /// <summary>The row matches the table's filters.</summary>
+        /// <summary>The row matches the table's filters and the current search (rows that don't are not drawn).</summary>
         public bool MatchesFilter
         {
-            get { return _filterFlag; }
+            get { return _filterFlag && _isMatch; }
             set { _filterFlag = value; }
         }
 

@@ -14,6 +14,8 @@ using QuickTableControls;
 using Resources;
 using Serialization;
 using TableItems;
+using ISettingContainer = App.Binding.ISettingsPage;
+using ThemeConstants = App.Runtime.ScaleMode;
 
 namespace RssManagement
 {
@@ -50,16 +52,16 @@ namespace RssManagement
             // real row exists.
             view.BindTable(new RssFeedRow(new FeedSourceInfo()), null);
                 
-            view.AllowRemoveRows = false;
+            view.AllowDelete = false;
             view.AllowRemoveRowsUI = true;
             view.Dock = DockStyle.Fill;
             tablePanel.Controls.Add(view);
-            view.ToolStripVisible = true;
-            view.ActionToolStrip = new ChartActionToolStrip();
+            view.ShowToolbar = true;
+            view.toolstrip = new ChartActionToolStrip();
             view.EnableFilterFullTextUI = false;
             // The active and remove columns take clicks, not typed text.
-            view.tableColumns[0].CellEditable = false;
-            view.tableColumns[3].CellEditable = false;
+            view.tableColumns[0].IsEditable = false;
+            view.tableColumns[3].IsEditable = false;
             view.AfterEditItem += HandleCheckBoxEnabled;
             view.AfterButtonItem += HandleTableEditBegin;
             view.NoDataText = Localizer.GetString(NO_RSS_FEEDS_TO_DISPLAY_TEXT);
@@ -169,7 +171,7 @@ namespace RssManagement
             {
                 Type = CellDisplayType.Image,
                 ImageDefault = _removeButtonDefault,
-                ImageOver = _removeButtonHover
+                ImageHover = _removeButtonHover
             };
             row.Cells[clear_column, true].CellEditable = false;
         }

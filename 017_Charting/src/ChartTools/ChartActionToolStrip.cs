@@ -38,6 +38,13 @@ namespace ChartTools
                 return;
             }
             Shown?.Invoke(this, EventArgs.Empty);
+            // A menu that no owner filled does not open (the table's own empty strip, which only takes
+            // the control's context-menu message).
+            if (Items.Count == 0)
+            {
+                e.Cancel = true;
+                return;
+            }
             base.OnOpening(e);
         }
 

@@ -3565,6 +3565,10 @@ namespace Charting
             {
                 return false;
             }
+            // The plate is in its window before the script's Init runs, so the script finds its
+            // window there (ChartSource.FindWindow).
+            plate.Series = this.CurrentSeriesRenderer.Series;
+            this.MainWindow2.SeriesGroup.Indicators.Add(plate);
             Hashtable hashtable = new Hashtable();
             hashtable["ScriptIndicator"] = indicator;
             hashtable["Offline"] = false;
@@ -3585,8 +3589,6 @@ namespace Charting
                     ThreadPoolHost.Start(new WaitCallback(this.RefreshIndicator), hashtable);
                 }
             }
-            plate.Series = this.CurrentSeriesRenderer.Series;
-            this.MainWindow2.SeriesGroup.Indicators.Add(plate);
             this.RebuildIndicatorWindows();
             this.AddIndicatorRenderer?.Invoke(plate);
             return true;

@@ -916,6 +916,7 @@ if (chart != null) {
 bool hadAnalysis = chart.HasAnalysisRenderers;
 chart.BarStatistics.Visible = !chart.BarStatistics.Visible;
 if (chart.BarStatistics.Visible) {
+chart.BarStatistics.ScheduleCalculation();
 // When the statistics are wider than a bar, a confirmation offers to switch the main window to the
 // zoom level at index 9 of ZoomLevels.
 if (chart.BarStatistics.BarSize.Width > chart.MainWindow.BarWidth) {

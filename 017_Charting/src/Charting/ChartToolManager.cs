@@ -571,13 +571,14 @@ namespace Charting
 
             // The main layer first forwards the mouse-down to the tool layers of every expanded
             // indicator window. Their results only set the value that is returned at the end; they
-            // never stop this layer's own handling.
+            // never stop this layer's own handling. An indicator drawn in the main window has this
+            // layer as its window's one and is skipped.
             if (!(this is ToolsLayer) && Chart.IndicatorRenderers.Count > 0)
             {
                 for (int i = 0; i < Chart.IndicatorRenderers.Count; i++)
                 {
                     ChartWindow indicatorWindow = Chart.WindowsContainer.Windows[Chart.IndicatorRenderers[i].WindowIndex];
-                    if (!indicatorWindow.IsCollapsed && indicatorWindow.ToolsController.ProcessMouseDown(e))
+                    if (indicatorWindow.ToolsController != this && !indicatorWindow.IsCollapsed && indicatorWindow.ToolsController.ProcessMouseDown(e))
                         handled = true;
                 }
             }

@@ -9,7 +9,7 @@ using System.Windows.Forms;
 
 namespace Charting
 {
-    public partial class ChartWindow : IDisposable, ChartStyles.IThemeable, ChartContracts.IWindowInfo
+    public partial class ChartWindow : IDisposable, ChartStyles.IThemeable, ChartContracts.IWindowInfo, App.Panels.IChartWindow
     {
         /// <summary>
         /// Установка цвета рамки окна графика
@@ -789,6 +789,13 @@ namespace Charting
         double ChartContracts.IWindowInfo.LowestPrice => this.minValue;
 
         bool ChartContracts.IWindowInfo.IsMainWindow => this.isMainWindow;
+
+        // The same window as the scripts' chart API reads it (Runtime.Script.Charts.Window).
+        Rectangle App.Panels.IChartWindow.WindowRectangle => ClientRectangle;
+
+        double App.Panels.IChartWindow.HighestPrice => this.maxValue;
+
+        double App.Panels.IChartWindow.LowestPrice => this.minValue;
 
         public int WindowNumber => this.layout != null ? this.layout.Windows.IndexOf(this) : -1;
 

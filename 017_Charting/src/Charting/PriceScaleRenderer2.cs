@@ -200,7 +200,7 @@ namespace Charting
                         case WindowType.ChartWindow:
                         case WindowType.IndicatorWindow:
                             _seriesDataType = param.indicatorSerie != null && param.indicatorSerie.Series != null
-                                                  ? ((ChartSeries2) param.indicatorSerie.Series).Settings.SeriesDataType
+                                                  ? ((ChartSeries2) param.indicatorSerie.Series).Settings.ScaleType
                                                   : DataMode.PRICES;
                             break;
                         case WindowType.NetMonitorWindow:
@@ -379,9 +379,9 @@ namespace Charting
 			}
 			else if (seriesDataType == DataMode.POINTS)
 			{
-				// Points mode assumes indicatorSerie is set; the value is converted to points
-				// precision before formatting.
-				double value = vi;
+				// Points mode assumes indicatorSerie is set; the scale's log value is converted
+				// back to the price before formatting.
+				double value = ((ChartSeries2)advParamsObj.indicatorSerie.Series).Settings.LogScale.FromScale(vi);
 				if (instrument != null)
 					labelMarkString = instrument.formatPrice(value, false);
 			}

@@ -2,6 +2,7 @@ using System;
 using aj.aza.auob;
 using com.TalnoNor.Trading.util;
 using en;
+using TradeHistory;
 
 namespace BovespaIndicator
 {
@@ -12,10 +13,10 @@ namespace BovespaIndicator
 		private event Action DataLoaded;
 
 		public DateTime DueDate {
-			// The due date is converted through auof in both directions, so reads and writes of
-			// the cache field stay in the same representation.
-			get => auof.wpw(_bovespaDataCache.axni, uer.DCache, false);
-			set => _bovespaDataCache.axni = auof.wpv(value, uer.DCache);
+			// The due date is converted through the session's time zone in both directions, so reads
+			// and writes of the cache field stay in the same representation.
+			get => TradeApplication.Instance.Session.ToUtcTime(_bovespaDataCache.axni, TradeApplication.Instance.TradeManager.DCache, false);
+			set => _bovespaDataCache.axni = TradeApplication.Instance.Session.ToLocalTime(value, TradeApplication.Instance.TradeManager.DCache);
 		}
 
 		public double Selic {

@@ -800,21 +800,39 @@ namespace Charting3
 
         /// <summary>
         /// The series of the instrument and time frame: the quote cache's own when there is one
-        /// (it feeds it quotes), else a new one. subscribe asks for live quotes.
+        /// (it feeds it quotes), else a new one. subscribe asks for live quotes; loadHistory starts
+        /// loading the history of a series that has none yet.
         /// </summary>
         public static ChartHost GetOrCreate(InstrumentDescription instrDescr, TimeFrameInfo timeFrameInfo, QuoteCache cache, bool subscribe, bool loadHistory, bool onlyCached)
         {
             var existing = cache != null && instrDescr != null ? cache[instrDescr, timeFrameInfo] : null;
-            return existing ?? CreateCashItem(instrDescr, timeFrameInfo, cache, subscribe, loadHistory, onlyCached);
+            if (existing == null)
+                return CreateCashItem(instrDescr, timeFrameInfo, cache, subscribe, loadHistory, onlyCached);
+            if (loadHistory && existing.Count == 0 && !existing.Loading)
+                LoadHistory(existing);
+            return existing;
         }
 
         /// <summary>
         /// A new series of the instrument and time frame, of the kind its chart data type asks
-        /// for (ForwardingChart.CreateChartSource).
+        /// for (ForwardingChart.CreateChartSource), its history loading when loadHistory.
         /// </summary>
         public static ChartHost CreateCashItem(InstrumentDescription instrDescr, TimeFrameInfo timeFrameInfo, QuoteCache cache, bool subscribe, bool loadHistory, bool onlyCached)
         {
-            return ForwardingChart.CreateChartSource(instrDescr, cache, timeFrameInfo, subscribe);
+            ChartHost item = ForwardingChart.CreateChartSource(instrDescr, cache, timeFrameInfo, subscribe);
+            if (loadHistory)
+                LoadHistory(item);
+            return item;
+        }
+
+        /// <summary>
+        /// Starts loading the series' history in the background (Loading is set until it is there).
+        /// </summary>
+        private static void LoadHistory(ChartHost item)
+        {
+            HistoryRequest request = new HistoryRequest { Options = item.TimeFrame };
+            request.SetInstrument(item.GetInstrument());
+            item.BeginReload(MaxBarsInRequest, null, false, request);
         }
 
         /// <summary>

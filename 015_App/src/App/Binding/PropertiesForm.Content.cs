@@ -79,6 +79,25 @@ namespace App.Binding
         }
 
         /// <summary>
+        /// The RSS category shows the RSS sources page over the form's "rss_sources" field (made the first time): OK
+        /// writes the edited feed list into the field, which the main window then loads (one of the form's pages).
+        /// </summary>
+        private void ShowRssPage()
+        {
+            BuildPropertyControls(contentPanel, new ArrayList(), null, OnPropertyChanged, false, false, true, -1, labelSettings);
+            if (rssPanel == null)
+            {
+                rssPanel = new RssManagement.RssManagerPanel(ChartStyles.PropertyItem.Find(properties, RssSourcesKey));
+                rssPanel.SettingsChanged += OnSettingsPageChanged;
+                pages.Add(rssPanel);
+            }
+            rssPanel.Location = new System.Drawing.Point(0, 0);
+            rssPanel.Size = contentPanel.ClientSize;
+            rssPanel.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right | System.Windows.Forms.AnchorStyles.Bottom;
+            contentPanel.GetControls().Add(rssPanel);
+        }
+
+        /// <summary>
         /// Builds the editors of the fields whose category or section is the category shown; with no category
         /// chosen the area is emptied.
         /// </summary>
@@ -90,9 +109,18 @@ namespace App.Binding
             {
                 hotkeysPanel.Parent.Controls.Remove(hotkeysPanel);
             }
+            if (rssPanel != null && rssPanel.Parent != null)
+            {
+                rssPanel.Parent.Controls.Remove(rssPanel);
+            }
             if (currentScheme != null && currentScheme.Category == "property.Hotkeys")
             {
                 ShowHotkeysPage();
+                return;
+            }
+            if (currentScheme != null && currentScheme.Category == "property.Rss" && ChartStyles.PropertyItem.Find(properties, RssSourcesKey) != null)
+            {
+                ShowRssPage();
                 return;
             }
             ArrayList shown = new ArrayList();

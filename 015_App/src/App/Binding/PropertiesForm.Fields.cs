@@ -36,6 +36,8 @@ namespace App.Binding
         private Forms2.ScrollablePanel contentPanel;
         /// <summary>The hotkeys page, while the hotkeys category has been shown.</summary>
         private AccountSelection.HotkeyManager hotkeysPanel;
+        /// <summary>The RSS sources page, while the RSS category has been shown.</summary>
+        private RssManagement.RssManagerPanel rssPanel;
         /// <summary>The category button whose settings are shown.</summary>
         private CategoryButton selectedCategoryButton;
         /// <summary>The category shown, under the name the form's other piece reads it by (currentScheme).</summary>

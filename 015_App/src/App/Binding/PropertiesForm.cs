@@ -496,6 +496,8 @@ namespace App.Binding
             }
         }
 
+        private const string RssSourcesKey = "rss_sources";
+
         public static void ShowSettings()
         {
             // Only one general settings window exists; a second call brings the existing one
@@ -519,6 +521,12 @@ namespace App.Binding
             if (Utils.IsKpcEnabled)
             {
                 hashSet.Add("ribbon.enviroment.showInfoToolbar");
+            }
+            if (ChartStyles.PropertyItem.Find(settingsGroup.Properties, RssSourcesKey) == null)
+            {
+                // The RSS sources are kept with the program's settings (the serialized feed list the RSS page
+                // edits); settings saved without them start from the sources in use.
+                settingsGroup.Properties.Add(new ConnectionField(RssSourcesKey, Serialization.SettingsSerializer.Serialize(RssManagement.RssSourceList.Current.igcB()), 3, "property.Rss"));
             }
             ArrayList arrayList = new ArrayList();
             arrayList = PropertiesForm.GetPropertyValues(settingsGroup.Properties, hashSet);

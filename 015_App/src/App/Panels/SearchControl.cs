@@ -95,7 +95,10 @@ namespace App.Panels
                 Visible = value;
                 if (value)
                 {
-                    BringToFront();
+                    // Only a box over the panel's content is raised: docked in a toolbar, the front
+                    // of the z-order is docked last and gets no room beside the toolbar's own rows.
+                    if (OverLay())
+                        BringToFront();
                     textBox.Focus();
                     textBox.SelectAll();
                 }

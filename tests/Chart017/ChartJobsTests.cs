@@ -1,0 +1,121 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using Charting;
+using com.TalnoNor.Trading.AdvancedChartNamespace;
+using Xunit;
+using TradeHistory;
+using Tests.Connect006;
+
+namespace Tests.Chart017
+{
+    /// <summary>
+    /// The chart's jobs not covered elsewhere: the price scale's log mode and the volume profile
+    /// study, each through the chart's action processor.
+    /// </summary>
+    public class ChartJobsTests : IClassFixture<StandInServer>
+    {
+        private readonly StandInServer server;
+
+        public ChartJobsTests(StandInServer server)
+        {
+            this.server = server;
+        }
+
+        /// <summary>
+        /// The price scale's logarithmic mode (the chart menu's Y-axis scale command, through the
+        /// action processor) on bars rising by the same step from 100 to 1000: drawn as a line,
+        /// they rise evenly on the plain scale and ever less steeply on the log scale.
+        /// </summary>
+        [Fact]
+        public void LogScaleDrawsEqualStepsEverFlatter()
+        {
+            AdvancedChartControl chart = ChartTests.OpenChart(out Form form);
+            try
+            {
+                chart.ApplyCashItem(ChartTests.Bars(60, 15));
+                chart.DataSource.DrawingType = AdvancedChartDrawingType.Line;
+                // The line's row at its left end, middle and right end, top-down.
+                Func<double> middle = () =>
+                {
+                    List<int> rows = LineRows(chart).Where(row => row >= 0).ToList();
+                    Assert.True(rows.Count > 5);
+                    return (rows[rows.Count / 2] - rows.Last()) / (double)(rows.First() - rows.Last());
+                };
+                Assert.InRange(middle(), 0.4, 0.6);
+                chart.ActionManager.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.YAxisScale, DataMode.Logarithmic, true));
+                Assert.InRange(middle(), 0.1, 0.35);
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
+
+        /// <summary>
+        /// The volume profile (the chart menu's study, through the action processor) on the chart of
+        /// EUR/USD at the stand-in (account and instrument as the chart panel hands them): the
+        /// profile of the visible bars gets its data and is drawn beside the bars, more than 1000
+        /// pixels in colours the chart had not shown; the same action hides it again.
+        /// </summary>
+        [Fact]
+        public void VolumeProfileDrawsTheProfileOfTheVisibleBars()
+        {
+            Form form = null;
+            try
+            {
+                DataCache2 cache = Tests.Core018.PositionTests.Connect(server.Address);
+                AdvancedChartControl chart = ChartTests.OpenChart(out form);
+                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), Core2.AppContext.AppSession().AccountData.GetCurrentUser().PrimaryAccount);
+                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetInstrument), cache.Instruments.GetInstrumentByName("EUR/USD"));
+                Assert.True(Pumped(() => chart.CurrentSeries != null && chart.CurrentSeries.Count > 50 && !chart.IsLoading), "no bars reached the chart");
+                Dictionary<int, int> before = ChartTests.Paint(chart);
+                Func<Dictionary<int, int>, int> added = colours => colours.Where(c => !before.ContainsKey(c.Key)).Sum(c => c.Value);
+
+                chart.ActionManager.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.VolumeProfile, null, true));
+                Assert.True(Pumped(() => chart.VolumeProfileVisible && chart.VisibleVolumeProfile.HasData && !chart.VisibleVolumeProfile.IsLoading), "the profile got no data");
+                Assert.True(added(ChartTests.Paint(chart)) > 1000);
+
+                chart.ActionManager.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.VolumeProfile, null, true));
+                Assert.Equal(0, added(ChartTests.Paint(chart)));
+            }
+            finally
+            {
+                form?.Close();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>Waits for the condition, pumping the chart's thread's messages meanwhile.</summary>
+        private static bool Pumped(Func<bool> condition)
+        {
+            return Tests.Core018.PositionTests.WaitFor(() =>
+            {
+                Application.DoEvents();
+                return condition();
+            });
+        }
+
+        /// <summary>The top row of the line's colour in each 25th column of the main window (-1 where none).</summary>
+        private static IEnumerable<int> LineRows(AdvancedChartControl chart)
+        {
+            chart.RenderTimer.Invalidated = true;
+            chart.RenderTimer.Flush();
+            int line = chart.MainPriceRenderer.linePen.Color.ToArgb();
+            using (Bitmap bitmap = new Bitmap(chart.Width, chart.Height))
+            {
+                chart.DrawToBitmap(bitmap, new Rectangle(Point.Empty, chart.Size));
+                Rectangle area = chart.Area.ClientRectangle;
+                for (int x = area.Left; x < area.Right; x += 25)
+                {
+                    int row = -1;
+                    for (int y = area.Top; y < area.Bottom && row < 0; y++)
+                        if (bitmap.GetPixel(x, y).ToArgb() == line) row = y;
+                    yield return row;
+                }
+            }
+        }
+    }
+}
