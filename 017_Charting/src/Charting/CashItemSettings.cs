@@ -256,10 +256,11 @@ namespace Charting
         public bool ItemBarVolumeLoadingLimited { get; set; }
         public static bool VolumeDotsWhenVolumeLoadingLimited { get; set; }
         public int ArchiveInterval { get; set; }
-        public bool IsProfileLoadMode { get; set; }
+        /// <summary>The chart shows clusters or a market profile: the bars are built with their trades.</summary>
+        public bool IsProfileLoadMode => Model?.CurrentSelection?.Mode is ClusterAnalysis || Model?.CurrentSelection?.Mode is ProfileAnalysis;
         public IInstrument Instrument { get; set; }
         public bool ShowColoring { get; set; }
-        public bool ShowProfile { get; set; }
+        public bool ShowProfile => IsProfileLoadMode;
         public bool ShowWeekSeparators { get; set; }
 
         /// <summary>

@@ -1,0 +1,70 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using Charting;
+using com.TalnoNor.Trading.AdvancedChartNamespace;
+using com.TalnoNor.Trading.cash;
+using Tests.Connect006;
+using TradeHistory;
+using Xunit;
+using CashFilter = Charting3.CashFilter;
+using ChartHost = Charting3.ChartHost;
+
+namespace Tests.Chart017
+{
+    /// <summary>The chart's styles built from the instrument's trades.</summary>
+    public class ClusterChartTests : IClassFixture<StandInServer>
+    {
+        private readonly StandInServer server;
+
+        public ClusterChartTests(StandInServer server)
+        {
+            this.server = server;
+        }
+
+        /// <summary>
+        /// The cluster style, chosen in the chart panel's time-frame selector on the chart of EUR/USD
+        /// at the stand-in (which grants it), makes the chart load the instrument's trades and draw
+        /// its bars with their clusters of volume at price.
+        /// </summary>
+        [Fact]
+        public void ClusterStyleDrawsTheBarsClustersFromTheInstrumentsTrades()
+        {
+            Form form = null;
+            try
+            {
+                DataCache2 cache = Tests.Core018.PositionTests.Connect(server.Address);
+                AdvancedChartControl chart = ChartTests.OpenChart(out form);
+                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), Core2.AppContext.AppSession().AccountData.GetCurrentUser().PrimaryAccount);
+                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetInstrument), cache.Instruments.GetInstrumentByName("EUR/USD"));
+                Assert.True(Pumped(() => chart.CurrentSeries != null && chart.CurrentSeries.Count > 50 && !chart.IsLoading), "no bars reached the chart");
+                ChartHost timeBars = chart.CurrentSeries.CashItem;
+
+                Parties.ClusterData cluster = new Parties.ClusterData(VolumeMode.TotalVolume, CashFilter.Default);
+                chart.CommandProcessor.ExecuteCommand(new ChartCommand(ChartCommandType.RequestResetTimeFrame), new Parties.TimeFrame(1, -1, cluster, null, false));
+                Assert.True(Pumped(() => !chart.IsLoading && chart.CurrentSeries.CashItem != timeBars), "the cluster style was not taken");
+                Assert.Equal(AdvancedChartDrawingType.Cluster, chart.MainPriceRenderer.DrawingType);
+                Assert.True(Pumped(() =>
+                {
+                    ChartTests.Paint(chart);
+                    return chart.CurrentSeries.Bars.Count(bar => bar.Clusters != null && bar.Clusters.Count > 0) > 3;
+                }), "no bar was drawn with its clusters");
+            }
+            finally
+            {
+                form?.Close();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>Waits for the condition, pumping the chart's thread's messages meanwhile.</summary>
+        private static bool Pumped(Func<bool> condition)
+        {
+            return Tests.Core018.PositionTests.WaitFor(() =>
+            {
+                Application.DoEvents();
+                return condition();
+            });
+        }
+    }
+}
