@@ -331,6 +331,8 @@ namespace TradeServer
             "FUNCTION_TRADING", "SELF_TRADING", "FUNCTION_CHART", "FUNCTION_WATCHLIST", "FUNCTION_LEVEL2", "FUNCTION_ORDER_BOOK",
             "FUNCTION_SHOW_ORDERS", "FUNCTION_SHOW_POSITIONS", "FUNCTION_TRADES", "FUNCTION_ACCOUNTS", "FUNCTION_ASSETS",
             "FUNCTION_EVENT_LOG", "FUNCTION_SYMBOL_INFO", "FUNCTION_POSITION_BALANCE", "FUNCTION_REPORT",
+            // The account performance, taken from the trades it sends.
+            "FUNCTION_ACC_PERF",
             // The chart's cluster and market profile styles, built from the trades it streams and its trade history.
             "FUNCTION_CHART_CLUSTER", "FUNCTION_CHART_MARKET_PROFILE",
             // The walk trades round the clock: no trading session times apply.

@@ -57,6 +57,40 @@ namespace Tests.Chart017
             }
         }
 
+        /// <summary>
+        /// The market profile style on the chart of EUR/USD at the stand-in (hour profiles built
+        /// from five-minute periods) draws the chart's bars with their profiles.
+        /// </summary>
+        [Fact]
+        public void MarketProfileStyleDrawsTheBarsProfiles()
+        {
+            Form form = null;
+            try
+            {
+                DataCache2 cache = Tests.Core018.PositionTests.Connect(server.Address);
+                AdvancedChartControl chart = ChartTests.OpenChart(out form);
+                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), Core2.AppContext.AppSession().AccountData.GetCurrentUser().PrimaryAccount);
+                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetInstrument), cache.Instruments.GetInstrumentByName("EUR/USD"));
+                Assert.True(Pumped(() => chart.CurrentSeries != null && chart.CurrentSeries.Count > 50 && !chart.IsLoading), "no bars reached the chart");
+                ChartHost timeBars = chart.CurrentSeries.CashItem;
+
+                Parties.MarketProfileData profile = new Parties.MarketProfileData(TimePeriods.Minute, 5);
+                chart.CommandProcessor.ExecuteCommand(new ChartCommand(ChartCommandType.RequestResetTimeFrame), new Parties.TimeFrame(60, -1, profile, null, false));
+                Assert.True(Pumped(() => !chart.IsLoading && chart.CurrentSeries.CashItem != timeBars), "the market profile style was not taken");
+                Assert.Equal(AdvancedChartDrawingType.Profile, chart.MainPriceRenderer.DrawingType);
+                Assert.True(Pumped(() =>
+                {
+                    ChartTests.Paint(chart);
+                    return chart.CurrentSeries.Bars.Count(bar => bar.Profile != null) > 3;
+                }), "no bar was drawn with its profile");
+            }
+            finally
+            {
+                form?.Close();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
         /// <summary>Waits for the condition, pumping the chart's thread's messages meanwhile.</summary>
         private static bool Pumped(Func<bool> condition)
         {

@@ -17,8 +17,6 @@ namespace BuilderPanels
 {
     partial class PerformancePanel
     {
-        private PerformanceDataProvider dataProvider;
-        private PerformanceContainer performanceControl;
         private bool isAlgoPerfomance;
     }
 }

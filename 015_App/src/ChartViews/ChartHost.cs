@@ -23,13 +23,14 @@ namespace ChartViews
 
         public abstract bool HasCorrectData { get; }
 
-        /// <summary>The theme changed: the view takes its container's colours and is drawn again.</summary>
+        /// <summary>The theme changed: the view takes its container's background, the theme's chart text
+        /// colour, and is drawn again.</summary>
         public virtual void ThemeChanged()
         {
             if (Parent != null)
             {
                 BackColor = Parent.BackColor;
-                ForeColor = Parent.ForeColor;
+                ForeColor = Core2.AppContext2.Current2().ThemeColors.Colors.AccountPerformance_CumulativePlChartScaleTextColor;
             }
             Renderer.NeedsRedraw = true;
         }

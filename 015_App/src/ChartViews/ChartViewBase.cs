@@ -76,10 +76,11 @@ namespace ChartViews
             Invalidate();
         }
 
-        /// <summary>The space between two points along the x axis, in pixels.</summary>
+        /// <summary>The space between two points along the x axis, in pixels of the view's present width
+        /// (kept as its share of that width, so that the points keep their spread when the view is resized).</summary>
         public void SetValuesDistance(float distance)
         {
-            valuesDistance = distance;
+            valuesDistance = ClientSize.Width > 0 ? distance / ClientSize.Width : 0;
             Invalidate();
         }
 
@@ -143,15 +144,23 @@ namespace ChartViews
             List<ChartDataPoint> lines = series.Where(s => s.Color != Color.Empty && s.Values.Count > 0).Take(ValueSeriesCount).ToList();
             if (lines.Count == 0)
                 return;
-            double min = Math.Min(0d, lines.Min(s => s.Values.Min()));
-            double max = Math.Max(0d, lines.Max(s => s.Values.Max()));
+            // Bars stand on the zero line; a line (a balance) is scaled to its own range.
+            double min = lines.Min(s => s.Values.Min());
+            double max = lines.Max(s => s.Values.Max());
+            if (DrawBars)
+            {
+                min = Math.Min(0d, min);
+                max = Math.Max(0d, max);
+            }
             if (max - min <= double.Epsilon)
                 max = min + 1d;
             int points = lines.Max(s => s.Values.Count);
-            float step = valuesDistance > 0 && valuesDistance * points <= area.Width ? valuesDistance : area.Width / (float)Math.Max(1, points);
+            float distance = valuesDistance * area.Width;
+            float step = distance > 0 && distance * points <= area.Width ? distance : area.Width / (float)Math.Max(1, points);
             Func<double, float> y = v => area.Bottom - (float)((v - min) / (max - min) * area.Height);
-            using (Pen axis = new Pen(Color.FromArgb(96, ForeColor)))
-                gr.DrawLine(axis, area.Left, y(0d), area.Right, y(0d));
+            if (min <= 0d && max >= 0d)
+                using (Pen axis = new Pen(Color.FromArgb(96, ForeColor)))
+                    gr.DrawLine(axis, area.Left, y(0d), area.Right, y(0d));
             foreach (ChartDataPoint line in lines)
             {
                 using (Pen pen = new Pen(line.Color, 1.5f))

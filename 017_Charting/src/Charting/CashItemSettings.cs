@@ -256,11 +256,12 @@ namespace Charting
         public bool ItemBarVolumeLoadingLimited { get; set; }
         public static bool VolumeDotsWhenVolumeLoadingLimited { get; set; }
         public int ArchiveInterval { get; set; }
-        /// <summary>The chart shows clusters or a market profile: the bars are built with their trades.</summary>
-        public bool IsProfileLoadMode => Model?.CurrentSelection?.Mode is ClusterAnalysis || Model?.CurrentSelection?.Mode is ProfileAnalysis;
+        /// <summary>The chart shows clusters: the bars are built with their clusters from their trades.</summary>
+        public bool IsProfileLoadMode => VolumeOptions != null;
         public IInstrument Instrument { get; set; }
         public bool ShowColoring { get; set; }
-        public bool ShowProfile => IsProfileLoadMode;
+        /// <summary>The chart shows clusters or a market profile: the instrument's trades load for it.</summary>
+        public bool ShowProfile => IsProfileLoadMode || Model?.CurrentSelection?.Mode is ProfileAnalysis;
         public bool ShowWeekSeparators { get; set; }
 
         /// <summary>

@@ -242,12 +242,14 @@ namespace Charting3
 
         /// <summary>
         /// The price of bar index (0 the oldest): open, close, high and low are the bar's values;
-        /// median, typical and weighted are computed from them.
+        /// median, typical and weighted are computed from them; 0 where there is no bar.
         /// </summary>
         public virtual double this[int index, PriceType priceType]
         {
             get
             {
+                if (index < 0 || index >= barsCount)
+                    return 0d;
                 var values = bars[index].Values;
                 int column = (int)priceType;
                 if (column < values.Length && column <= (int)PriceType.Low)
@@ -334,11 +336,12 @@ namespace Charting3
         }
 
         /// <summary>
-        /// Close time of bar index in ticks (the right edge of the bar).
+        /// Close time of bar index in ticks (the right edge of the bar); -1 for an index outside
+        /// the bars, as GetOpenTime.
         /// </summary>
         public long GetCloseTime(int index)
         {
-            return bars[index].RightTicks;
+            return index >= 0 && index < barsCount ? bars[index].RightTicks : -1L;
         }
 
         public double GetVolume(int index)

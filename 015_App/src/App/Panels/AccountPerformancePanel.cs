@@ -65,6 +65,11 @@ namespace App.Panels
         /// <summary>The panel's content area (the control panel the performance view is added to); derived panels put their own view there.</summary>
         protected AdvancedControlPanel contentPanel => mainPanel;
 
+        /// <summary>The panel's performance view and its data under the names a derived panel sets them by (the builder's
+        /// performance panel puts its own view and provider there; the panel updates, themes and localizes them).</summary>
+        protected AccountPerformanceUi.AccountPerformancePanel performanceControl { get { return accountPerfomanceControl; } set { accountPerfomanceControl = value; } }
+        protected PerformanceDataProviderBase dataProvider { get { return accountsData; } set { accountsData = value; } }
+
         public override bool ShowToolBar
         {
             get

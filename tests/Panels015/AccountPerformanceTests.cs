@@ -1,0 +1,160 @@
+using System;
+using System.Drawing;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using AccountPerformanceUi;
+using App.Runtime;
+using Charting;
+using ChartViews;
+using com.TalnoNor.Trading.cache;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+using Performance;
+using Tests.Connect006;
+using Tests.Core018;
+using TradeHistory;
+using Xunit;
+
+namespace Tests.Panels015
+{
+    public class AccountPerformanceTests : IClassFixture<StandInServer>
+    {
+        private readonly StandInServer server;
+
+        public AccountPerformanceTests(StandInServer server)
+        {
+            this.server = server;
+            ThemeManager.Colors = new BitmapLoader(Localization2.GetBitmap);
+            ThemeManager.CursorSource = new CursorLoader(App.Rendering.CursorResources.LoadCursorResource);
+            ThemeManager.Buttons = new IconLoader(Localization2.GetIcon);
+            ThemeManager.Lookup = new StringLoader(Localization2.Translate);
+            AdvancedForm.myDesignMode = false;
+        }
+
+        /// <summary>
+        /// A trade opened and closed against the server is in the account performance panel's data (its
+        /// provider's reload, as the panel's period selector asks for it), and the panel's chart control
+        /// draws the cumulative P/L from the start capital to the capital after the trade, over the view's
+        /// height.
+        /// </summary>
+        [Fact]
+        public void ClosedTradeDrawsTheCumulativePnL()
+        {
+            Form form = null;
+            PerformanceDataProvider2 provider = null;
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                Account account = cache.AccountCache.FindUserByLogin("demo").Accounts.Single();
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                Assert.True(cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Buy, account)).Success);
+                Assert.True(PositionTests.WaitFor(() => cache.TradeCache.GetLastTrades().Count == 1), "the buy was not filled");
+                Assert.True(cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Sell, account)).Success);
+                Assert.True(PositionTests.WaitFor(() => cache.TradeCache.GetLastTrades().Count == 2), "the sell was not filled");
+
+                provider = new PerformanceDataProvider2(new App.Panels.BacktestContext());
+                ManualResetEventSlim loaded = new ManualResetEventSlim();
+                provider.DataUpdated += loaded.Set;
+                Assert.True(provider.ReloadData(DateTime.MinValue, DateTime.MaxValue, false, true));
+                Assert.True(loaded.Wait(20000), "the reload did not end");
+                Assert.Equal(2, provider.PerformItems.Report.ReportHistory.Count);
+
+                form = new Form { Size = new Size(700, 450), StartPosition = FormStartPosition.Manual, Location = new Point(0, 0) };
+                AccountPerformanceChartControl control = new AccountPerformanceChartControl(Core2.AppContext.AppSession());
+                control.Dock = DockStyle.Fill;
+                form.Controls.Add(control);
+                form.Show();
+                Application.DoEvents();
+                control.UpdateData3(provider);
+                Application.DoEvents();
+
+                AssertLineOverTheHeight(Find<CumulativeChartView>(control));
+            }
+            finally
+            {
+                form?.Close();
+                provider?.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
+        /// The builder's performance panel, where a back test's result is shown: the result handed to it
+        /// (CurrentPerformItems, as the back tester's panel hands it) is drawn on its chart tab as the
+        /// cumulative P/L of the result's trades.
+        /// </summary>
+        [Fact]
+        public void BacktestResultDrawsItsCumulativePnLInTheBuilderPerformancePanel()
+        {
+            PositionTests.Connect(server.Address);
+            // The control the panels send their UI work to (the main window, in the program): one of this thread.
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Control uiThread = new Control();
+            uiThread.CreateControl();
+            Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
+            Form form = new Form { ShowInTaskbar = false, Size = new Size(700, 450) };
+            BuilderPanels.PerformancePanel panel = null;
+            try
+            {
+                panel = new BuilderPanels.PerformancePanel(Core2.AppContext.AppSession(), true) { TopLevel = false, Dock = DockStyle.Fill };
+                form.Controls.Add(panel);
+                form.Show();
+                panel.Show();
+                Find<AdvancedTabStrip>(panel).SelectedTabIndex = 1;
+                Application.DoEvents();
+
+                BuilderPanels.BacktestResult result = new BuilderPanels.BacktestResult(null);
+                result.Report = new com.TalnoNor.Trading.util.StatisticReport();
+                result.Report.InitialBalance = 1000;
+                DateTime time = new DateTime(2026, 12, 1, 10, 0, 0);
+                result.Report.AddToStatisticReport(PositionTests.Buy, 50, 0, 1050, true, time, com.TalnoNor.Trading.util.AccountPerformanceRowsType.Closed, 1, "Trading", "1001", 1);
+                result.Report.AddToStatisticReport(PositionTests.Sell, -20, 0, 1030, true, time.AddHours(1), com.TalnoNor.Trading.util.AccountPerformanceRowsType.Closed, 1, "Trading", "1001", 1);
+                panel.CurrentPerformItems = result;
+                Application.DoEvents();
+
+                AssertLineOverTheHeight(Find<CumulativeChartView>(panel));
+            }
+            finally
+            {
+                panel?.destroy();
+                form.Close();
+                form.Dispose();
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+                uiThread.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>The chart's balance line is drawn in its colour in the top and the bottom quarter of the view.</summary>
+        private static void AssertLineOverTheHeight(CumulativeChartView chart)
+        {
+            Color line = Core2.AppContext2.Current2().ThemeColors.Colors.Chart_SolidPriceColor;
+            int top = 0, bottom = 0;
+            using (Bitmap bitmap = new Bitmap(chart.Width, chart.Height))
+            {
+                chart.DrawToBitmap(bitmap, new Rectangle(Point.Empty, chart.Size));
+                for (int x = 0; x < bitmap.Width; x++)
+                    for (int y = 0; y < bitmap.Height; y++)
+                        if (bitmap.GetPixel(x, y).ToArgb() == line.ToArgb())
+                        {
+                            if (y < bitmap.Height / 4)
+                                top++;
+                            else if (y > bitmap.Height * 3 / 4)
+                                bottom++;
+                        }
+            }
+            Assert.True(top > 0 && bottom > 0, "the line is not drawn over the view's height: " + top + " pixels at the top, " + bottom + " at the bottom");
+        }
+
+        private static T Find<T>(Control parent) where T : Control
+        {
+            foreach (Control child in parent.Controls)
+            {
+                T found = child as T ?? Find<T>(child);
+                if (found != null)
+                    return found;
+            }
+            return null;
+        }
+    }
+}
