@@ -1,7 +1,7 @@
 // Stand-in for the broker's trading server: one terminal connection. It answers hello (75), logon
 // (42, or the reject 56), ping (57), subscribe (71), history (403), new order (73), cancel (46),
-// replace (47), logout (56), the history reload subscription (433, no notice follows) and the history's
-// last change (437), and streams quotes of the subscribed instruments.
+// replace (47), logout (56), the history reload subscription (433, no notice follows), the history's
+// last change (437) and the user's price alerts (484-486), and streams quotes of the subscribed instruments.
 using System;
 using System.Collections.Generic;
 using System.Net.Sockets;
@@ -103,6 +103,17 @@ namespace TradeServer
                     if (account != null)
                     {
                         Send(account.Report(requestId));
+                        break;
+                    }
+                    goto default;
+                case 484:
+                case 485:
+                case 486:
+                    // The user's price alerts: the change comes back as the alert's message.
+                    FieldSet alert = account == null ? null : UserAlerts.Of(account.Login).Handle(request);
+                    if (alert != null)
+                    {
+                        Send(alert);
                         break;
                     }
                     goto default;
@@ -231,6 +242,9 @@ namespace TradeServer
 
             foreach (StandInInstrument instrument in market.Instruments)
             {
+                // An option goes out in its underlying's option class (SendOptions).
+                if (instrument.UnderlyingId >= 0)
+                    continue;
                 FieldSet m = TradingAccount.Message(2, -1);
                 m.SetInt(f.InstrumentId, instrument.InstrumentId);
                 m.SetLong(f.TradableInstrumentId, instrument.TradableId);
@@ -244,13 +258,14 @@ namespace TradeServer
                 m.SetDouble(f.LotStep, 0.01);
                 m.SetDouble(f.MinimalLot, 0.01);
                 m.SetDouble(f.TickCoast, instrument.PointSize * instrument.LotSize);
-                m.SetByte(f.Type, 1);
+                m.SetByte(f.Type, instrument.Type);
                 m.SetInt(f.FieldInstrumentTypeId, 1);
                 m.SetByte(f.TradeMode, 1);
                 m.SetInt(f.BaseInstrumentId, -1);
                 m.SetValue(f.RouteIds, new[] { Market.RouteId });
                 m.SetValue(f.TradeRouteIds, new[] { Market.RouteId });
                 Send(m);
+                SendOptions(instrument);
             }
 
             if (trades)
@@ -268,12 +283,79 @@ namespace TradeServer
                     Send(m);
                 SendUserAccounts();
                 SendRights();
+                foreach (FieldSet alert in UserAlerts.Of(account.Login).Snapshot())
+                    Send(alert);
             }
 
             FieldSet finish = TradingAccount.Message(68, -1);
             finish.SetString(f.Name, "finishblocktransfer");
             finish.SetString(f.Value, "true");
             Send(finish);
+        }
+
+        /// <summary>
+        /// The options of an underlying as the server sends them: one option instrument (type 4) based on the
+        /// underlying, holding a group (26) for each expiration with its strikes (39), and the contract (57) of
+        /// each put and call with its ticker, strike, side and tradable id.
+        /// </summary>
+        private void SendOptions(StandInInstrument underlying)
+        {
+            List<StandInInstrument> options = market.Instruments.FindAll(x => x.UnderlyingId == underlying.InstrumentId);
+            if (options.Count == 0)
+                return;
+            FieldSet m = TradingAccount.Message(2, -1);
+            m.SetInt(f.InstrumentId, underlying.InstrumentId + 100);
+            m.SetLong(f.TradableInstrumentId, underlying.TradableId + 1000);
+            m.SetString(f.Name, underlying.Name);
+            m.SetString(f.NameExp2, underlying.Exp2);
+            m.SetString(f.Description, underlying.Description + " options");
+            m.SetString(f.FieldTradingExchange, Market.RouteName);
+            m.SetDouble(f.PointSize, options[0].PointSize);
+            m.SetLong(f.LotSize, options[0].LotSize);
+            m.SetDouble(f.LotStep, 1);
+            m.SetDouble(f.MinimalLot, 1);
+            m.SetDouble(f.TickCoast, options[0].PointSize * options[0].LotSize);
+            m.SetByte(f.Type, 4);
+            m.SetInt(f.FieldInstrumentTypeId, 1);
+            m.SetByte(f.TradeMode, 1);
+            m.SetInt(f.BaseInstrumentId, underlying.InstrumentId);
+            m.SetValue(f.RouteIds, new[] { Market.RouteId });
+            m.SetValue(f.TradeRouteIds, new[] { Market.RouteId });
+            long contractId = 0;
+            foreach (DateTime expiry in new SortedSet<DateTime>(options.ConvertAll(x => x.Expiry)))
+            {
+                contractId++;
+                List<StandInInstrument> series = options.FindAll(x => x.Expiry == expiry);
+                FieldSet date = new FieldSet(26);
+                date.SetLong(f.ContractId, contractId);
+                date.SetDateTime(f.ContractMonthDate, expiry);
+                date.SetDateTime(f.LastTradeDate, expiry);
+                // The terminal takes the first series whose first-trade date has not passed as the option
+                // root's current one, and resolves the root's underlying through it: the expiration here.
+                date.SetDateTime(f.FirstTradeDate, expiry);
+                foreach (double strike in new SortedSet<double>(series.ConvertAll(x => x.Strike)))
+                {
+                    FieldSet row = new FieldSet(39);
+                    row.SetDouble(f.StrikePrice, strike);
+                    row.SetBool(f.EnableCall, series.Exists(x => x.Strike == strike && !x.Put));
+                    row.SetBool(f.EnablePut, series.Exists(x => x.Strike == strike && x.Put));
+                    date.AddGroup(row);
+                }
+                m.AddGroup(date);
+                foreach (StandInInstrument option in series)
+                {
+                    FieldSet contract = new FieldSet(57);
+                    contract.SetLong(f.ContractId, contractId);
+                    contract.SetLong(f.OptionContractId, option.InstrumentId);
+                    contract.SetString(f.Name, option.Name);
+                    contract.SetDouble(f.StrikePrice, option.Strike);
+                    contract.SetByte(f.OptionType, (byte)(option.Put ? 1 : 0));
+                    contract.SetLong(f.TradableInstrumentId, option.TradableId);
+                    contract.SetString(f.Description, option.Description);
+                    m.AddGroup(contract);
+                }
+            }
+            Send(m);
         }
 
         /// <summary>
@@ -335,8 +417,13 @@ namespace TradeServer
             "FUNCTION_ACC_PERF",
             // The chart's cluster and market profile styles, built from the trades it streams and its trade history.
             "FUNCTION_CHART_CLUSTER", "FUNCTION_CHART_MARKET_PROFILE",
+            // Price alerts, kept by the server.
+            "FUNCTION_ALERTS",
             // The walk trades round the clock: no trading session times apply.
             "FUNCTION_IGNORE_TRADE_SESSION_TIME",
+            // The option trader over the option chain it serves, with its analyzer, volatility smile and trading tabs.
+            "FUNCTION_OPTION_TRADER", "FUNCTION_OPTION_TRADER_ANALYZER", "FUNCTION_OPTION_TRADER_VOLATILITY_LAB",
+            "FUNCTION_OPTION_TRADER_POSITIONS", "FUNCTION_OPTION_TRADER_WORKING_ORDERS", "FUNCTION_OPTION_TRADER_TEST_ON_PAPER",
             // Its one route and instrument types are the user's to see, and his working orders his
             // to modify (type, amount, price, validity).
             "VISIBILITY_ROUTE=$ALL$", "VISIBILITY_INSTRUMENT_TYPE=$ALL$",

@@ -14,7 +14,24 @@ namespace TradeServer
             new StandInInstrument { InstrumentId = 1, TradableId = 1001, Name = "EUR/USD", Exp1 = "EUR", Exp2 = "USD", Description = "Euro vs US Dollar", PointSize = 0.00001, LotSize = 100000, StartPrice = 1.08500, HalfSpreadPoints = 5, StepPoints = 8 },
             new StandInInstrument { InstrumentId = 2, TradableId = 1002, Name = "GBP/USD", Exp1 = "GBP", Exp2 = "USD", Description = "British Pound vs US Dollar", PointSize = 0.00001, LotSize = 100000, StartPrice = 1.27000, HalfSpreadPoints = 7, StepPoints = 10 },
             new StandInInstrument { InstrumentId = 3, TradableId = 1003, Name = "USD/JPY", Exp1 = "USD", Exp2 = "JPY", Description = "US Dollar vs Japanese Yen", PointSize = 0.001, LotSize = 100000, StartPrice = 151.500, HalfSpreadPoints = 6, StepPoints = 9 },
+            new StandInInstrument { InstrumentId = 4, TradableId = 1004, Name = "XYZ", Exp1 = "XYZ", Exp2 = "USD", Description = "XYZ Corp", PointSize = 0.01, LotSize = 1, StartPrice = 100.00, HalfSpreadPoints = 2, StepPoints = 5, Type = 2 },
+            // XYZ's options of one expiration, priced at the start near a 30% volatility smile.
+            new StandInInstrument { InstrumentId = 11, TradableId = 2001, Name = "XYZ 90 C", Description = "XYZ Corp 90 call", PointSize = 0.01, LotSize = 100, StartPrice = 10.54, HalfSpreadPoints = 2, StepPoints = 1, Type = 4, UnderlyingId = 4, Strike = 90, Put = false, Expiry = OptionExpiry },
+            new StandInInstrument { InstrumentId = 12, TradableId = 2002, Name = "XYZ 90 P", Description = "XYZ Corp 90 put", PointSize = 0.01, LotSize = 100, StartPrice = 0.54, HalfSpreadPoints = 2, StepPoints = 1, Type = 4, UnderlyingId = 4, Strike = 90, Put = true, Expiry = OptionExpiry },
+            new StandInInstrument { InstrumentId = 13, TradableId = 2003, Name = "XYZ 95 C", Description = "XYZ Corp 95 call", PointSize = 0.01, LotSize = 100, StartPrice = 6.47, HalfSpreadPoints = 2, StepPoints = 1, Type = 4, UnderlyingId = 4, Strike = 95, Put = false, Expiry = OptionExpiry },
+            new StandInInstrument { InstrumentId = 14, TradableId = 2004, Name = "XYZ 95 P", Description = "XYZ Corp 95 put", PointSize = 0.01, LotSize = 100, StartPrice = 1.47, HalfSpreadPoints = 2, StepPoints = 1, Type = 4, UnderlyingId = 4, Strike = 95, Put = true, Expiry = OptionExpiry },
+            new StandInInstrument { InstrumentId = 15, TradableId = 2005, Name = "XYZ 100 C", Description = "XYZ Corp 100 call", PointSize = 0.01, LotSize = 100, StartPrice = 3.43, HalfSpreadPoints = 2, StepPoints = 1, Type = 4, UnderlyingId = 4, Strike = 100, Put = false, Expiry = OptionExpiry },
+            new StandInInstrument { InstrumentId = 16, TradableId = 2006, Name = "XYZ 100 P", Description = "XYZ Corp 100 put", PointSize = 0.01, LotSize = 100, StartPrice = 3.43, HalfSpreadPoints = 2, StepPoints = 1, Type = 4, UnderlyingId = 4, Strike = 100, Put = true, Expiry = OptionExpiry },
+            new StandInInstrument { InstrumentId = 17, TradableId = 2007, Name = "XYZ 105 C", Description = "XYZ Corp 105 call", PointSize = 0.01, LotSize = 100, StartPrice = 1.62, HalfSpreadPoints = 2, StepPoints = 1, Type = 4, UnderlyingId = 4, Strike = 105, Put = false, Expiry = OptionExpiry },
+            new StandInInstrument { InstrumentId = 18, TradableId = 2008, Name = "XYZ 105 P", Description = "XYZ Corp 105 put", PointSize = 0.01, LotSize = 100, StartPrice = 6.62, HalfSpreadPoints = 2, StepPoints = 1, Type = 4, UnderlyingId = 4, Strike = 105, Put = true, Expiry = OptionExpiry },
+            new StandInInstrument { InstrumentId = 19, TradableId = 2009, Name = "XYZ 110 C", Description = "XYZ Corp 110 call", PointSize = 0.01, LotSize = 100, StartPrice = 0.74, HalfSpreadPoints = 2, StepPoints = 1, Type = 4, UnderlyingId = 4, Strike = 110, Put = false, Expiry = OptionExpiry },
+            new StandInInstrument { InstrumentId = 20, TradableId = 2010, Name = "XYZ 110 P", Description = "XYZ Corp 110 put", PointSize = 0.01, LotSize = 100, StartPrice = 10.74, HalfSpreadPoints = 2, StepPoints = 1, Type = 4, UnderlyingId = 4, Strike = 110, Put = true, Expiry = OptionExpiry },
         };
+
+        /// <summary>
+        /// The options' expiration: thirty days after the server's start, at midnight UTC.
+        /// </summary>
+        public static readonly DateTime OptionExpiry = DateTime.UtcNow.Date.AddDays(30);
 
         public const int RouteId = 1;
         public const string RouteName = "STANDIN";

@@ -23,6 +23,19 @@ namespace TradeServer
         /// </summary>
         public int StepPoints;
 
+        /// <summary>
+        /// The instrument type's code on the wire (1 forex, 2 equity, 4 option).
+        /// </summary>
+        public byte Type = 1;
+
+        /// <summary>
+        /// An option's underlying (its InstrumentId; -1 for other instruments), strike, side and expiration.
+        /// </summary>
+        public int UnderlyingId = -1;
+        public double Strike;
+        public bool Put;
+        public System.DateTime Expiry;
+
         public double Round(double price)
         {
             return System.Math.Round(System.Math.Round(price / PointSize) * PointSize, 8);

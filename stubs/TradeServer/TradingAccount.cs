@@ -1,7 +1,8 @@
 // Stand-in for the broker's trading server: one user's account, its working orders and open
 // positions. Market orders fill at once at the current quote (buy at the ask, sell at the bid); limit
 // and stop orders fill when the walk crosses their price; stop-limit orders become limit orders when
-// the stop is crossed. Positions are netted first in, first out against the opposite side.
+// the stop is crossed. A working order keeps the stop loss and take profit it was sent with.
+// Positions are netted first in, first out against the opposite side.
 using System;
 using System.Collections.Generic;
 using FieldModel;
@@ -85,6 +86,7 @@ namespace TradeServer
                 Created = DateTime.UtcNow,
                 RequestId = requestId
             };
+            order.KeepProtection(request);
             lock (sync)
             {
                 if (instrument == null || order.Amount <= 0 || (order.Type != Market && order.Type != Limit && order.Type != Stop && order.Type != StopLimit))
@@ -141,6 +143,7 @@ namespace TradeServer
                     order.StopPrice = request.GetDouble(f.StopPrice);
                 if (request.HasField(f.OrderType))
                     order.Type = OrderEntryMessage.ToOrderTypeCode(request.GetByte(f.OrderType));
+                order.KeepProtection(request);
                 order.RequestId = requestId;
                 Send(OrderMessage(order, StatusReplaced, 2, 0, 0, DateTime.UtcNow));
                 TryFill(order, market.StepAt(DateTime.UtcNow));
@@ -251,6 +254,8 @@ namespace TradeServer
             m.SetString(f.Login, Login);
             m.SetDateTime(f.CreatedAt, order.Created);
             m.SetDateTime(f.Timestamp, time);
+            foreach (KeyValuePair<int, object> field in order.Protection)
+                m.SetValue(field.Key, field.Value);
             return m;
         }
 
@@ -412,6 +417,17 @@ namespace TradeServer
             public string Comment;
             public DateTime Created;
             public int RequestId;
+            // The stop loss (and its limit) and take profit the order carries, with their kinds, as
+            // the request sent them.
+            public readonly Dictionary<int, object> Protection = new Dictionary<int, object>();
+
+            public void KeepProtection(FieldSet request)
+            {
+                ProtocolFields f = ProtocolFields.Instance;
+                foreach (int field in new[] { f.SlPrice, f.SlLimitPrice, f.SlPriceType, f.TpPrice, f.TpPriceType })
+                    if (request.HasField(field))
+                        Protection[field] = request.GetValue(field);
+            }
         }
 
         private class OpenPosition

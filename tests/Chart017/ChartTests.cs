@@ -463,13 +463,13 @@ namespace Tests.Chart017
             return pixels.ToArray();
         }
 
-        private static void Mouse(Control control, string handler, MouseButtons button, int x, int y)
+        internal static void Mouse(Control control, string handler, MouseButtons button, int x, int y)
         {
             typeof(Control).GetMethod(handler, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
                 .Invoke(control, new object[] { new MouseEventArgs(button, button == MouseButtons.None ? 0 : 1, x, y, 0) });
         }
 
-        private static void Click(Control control, int x, int y)
+        internal static void Click(Control control, int x, int y)
         {
             Mouse(control, "OnMouseMove", MouseButtons.None, x, y);
             Mouse(control, "OnMouseDown", MouseButtons.Left, x, y);

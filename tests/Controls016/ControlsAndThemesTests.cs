@@ -226,6 +226,39 @@ namespace Tests.Controls016
         }
 
         /// <summary>
+        /// A field's tooltip (the order entry's quantity and price have one) shows without taking the focus from the
+        /// field being typed in.
+        /// </summary>
+        [Fact]
+        public void TooltipLeavesTheFocusInTheField()
+        {
+            TestForm form = OpenForm(out AdvancedComboBox combo, out AdvancedButton button);
+            try
+            {
+                AdvancedNumeric numeric = new AdvancedNumeric { Minimum = 0, Maximum = 10, Location = new Point(200, 60), Size = new Size(100, 22) };
+                form.Controls.Add(numeric);
+                numeric.Focus();
+                Application.DoEvents();
+                Cursor.Position = numeric.PointToScreen(new Point(10, 10));
+                AdvancedControls.ToolTipForm.Instance.ShowTip(numeric, "quantity", true);
+                System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+                while (!AdvancedControls.ToolTipForm.Instance.Visible && watch.ElapsedMilliseconds < 5000)
+                {
+                    Application.DoEvents();
+                    System.Threading.Thread.Sleep(10);
+                }
+                Application.DoEvents();
+                Assert.True(AdvancedControls.ToolTipForm.Instance.Visible, "the tooltip did not show");
+                Assert.True(numeric.Focused, "the tooltip took the focus");
+            }
+            finally
+            {
+                AdvancedControls.ToolTipForm.Instance.HideTip();
+                form.Close();
+            }
+        }
+
+        /// <summary>
         /// No images ship with the program: a theme image the loaders do not find is a blank bitmap of the
         /// size its name gives (16x16 when it gives none), so the code that draws or measures it goes on; a
         /// lookup in the theme's own images only stays empty.

@@ -62,8 +62,11 @@ namespace Tests.OrderEntry015
                 Assert.True(entry.Controls.Find("symbolsLookup", true).Single().Enabled, "the symbol box is disabled");
                 entry.SetSymbol(eurUsd);
                 entry.SelectOrderType(10030);
-                // The limit price typed into the order type's price box.
-                ((NumericUpDown)entry.Controls.Find("Price", true).Single()).Value = 0.5m;
+                // The limit price typed into the order type's price box, which a click where its number stands reaches
+                // (its caption is not over it).
+                NumericUpDown priceBox = (NumericUpDown)entry.Controls.Find("Price", true).Single();
+                Assert.Same(priceBox, priceBox.Parent.GetChildAtPoint(new System.Drawing.Point(priceBox.Left + 5, priceBox.Top + priceBox.Height / 2)));
+                priceBox.Value = 0.5m;
                 Application.DoEvents();
                 entry.SubmitOrder();
 
@@ -131,6 +134,84 @@ namespace Tests.OrderEntry015
                 cache.ConnectionManager.CancelOrderList(new List<string> { orders.Orders[0].PositionId }, null, null, ActiveTradeManager.PlacedFrom.OTHER);
                 Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return chart.TradingRenderer.Tools.Count == 0; }), "the cancelled order's line stayed");
                 Assert.True(Changed(withLine, Tests.Chart017.ChartTests.Paint(chart)) > 500, "the cancelled order's line is still painted");
+            }
+            finally
+            {
+                form?.Close();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
+        /// A working order placed with a stop loss and a take profit (the order's SL/TP settings) comes
+        /// back from the server with them and draws its stop-loss and take-profit lines beside its own
+        /// line; cancelled, all of them leave the chart.
+        /// </summary>
+        [Fact]
+        public void OrderWithStopLossAndTakeProfitDrawsTheirLinesUntilCancelled()
+        {
+            Form form = null;
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                PositionOrderCache orders = (PositionOrderCache)cache.OpenOrdersCache;
+                Account account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                var chart = Tests.Chart017.ChartTests.OpenChart(out form);
+                chart.ApplyCashItem(Bars(eurUsd));
+                chart.TradingRenderer.Instrument = eurUsd;
+                chart.DataSource.Account = account;
+                var empty = Tests.Chart017.ChartTests.Paint(chart);
+
+                var slTp = new HistoryRequests2.OrderTriggerState { StopPrice = 0.46, TrailingPrice = 0.54 };
+                cache.ConnectionManager.PlaceOrder(cache.ConnectionManager.CreateOrderMessage(eurUsd, PositionTests.Buy, 1, 0.5, double.NaN, 10008, 10030, account, eurUsd.RouteId, 0L, string.Empty, string.Empty, string.Empty, -1, null, DateTime.MinValue, false, false, sltpHolder: slTp));
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return chart.TradingRenderer.Tools.OfType<SlTpOrderTool>().Count() == 2; }), "the order's stop loss and take profit have no lines");
+                // Both labels are painted in the exit side's (sell's) label colour.
+                var withLines = Tests.Chart017.ChartTests.Paint(chart);
+                var labelColour = AppHost.AppContext2.GetUiContext().AppTheme.Colors.ChartVisualTrading_sellBackgroundActiveColor;
+                Assert.True(Tests.Chart017.ChartTests.Count(withLines, labelColour) - Tests.Chart017.ChartTests.Count(empty, labelColour) > 500, "the stop loss and take profit labels were not painted");
+
+                cache.ConnectionManager.CancelOrderList(new List<string> { orders.Orders[0].PositionId }, null, null, ActiveTradeManager.PlacedFrom.OTHER);
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return chart.TradingRenderer.Tools.Count == 0; }), "the cancelled order's lines stayed");
+            }
+            finally
+            {
+                form?.Close();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
+        /// A price alert the user creates with the chart's add-alert button (at the right edge of
+        /// the chart, at the price under the mouse) reaches the server, comes back as the user's alert
+        /// and draws its line on the chart; removed as the line's remove button asks, its line leaves
+        /// the chart.
+        /// </summary>
+        [Fact]
+        public void PriceAlertFromTheChartDrawsItsLineUntilRemoved()
+        {
+            Form form = null;
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                Account account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                var chart = Tests.Chart017.ChartTests.OpenChart(out form);
+                chart.ApplyCashItem(Bars(eurUsd));
+                chart.DataSource.Instrument = eurUsd;
+                chart.DataSource.Account = account;
+                PositionTests.WaitFor(() => { Application.DoEvents(); return !double.IsNaN(eurUsd.Level1.getBid(account)); });
+                var empty = Tests.Chart017.ChartTests.Paint(chart);
+
+                var area = chart.MainWindow.ClientRectangle;
+                Tests.Chart017.ChartTests.Click(chart, area.Right - 8, area.Top + area.Height / 3);
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return chart.TradingRenderer.Tools.OfType<AlertLinePanel>().Any(); }), "the alert has no line");
+                var withLine = Tests.Chart017.ChartTests.Paint(chart);
+                Assert.True(Changed(empty, withLine) > 200, "the alert line was not painted");
+
+                var alert = AlertManagement.AlertManager.Instance.Alerts.Single();
+                AlertManagement.AlertManager.Instance.SendCommand(alert.AlertID, alert.AccountId, com.TalnoNor.Trading.Alerts.AlertCommand.Delete);
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return chart.TradingRenderer.Tools.Count == 0; }), "the removed alert's line stayed");
             }
             finally
             {

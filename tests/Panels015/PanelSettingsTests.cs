@@ -55,5 +55,24 @@ namespace Tests.Panels015
                 Assert.False(restored.ShowToolBar);
             }
         }
+
+        /// <summary>
+        /// A panel's saved settings carry its place in the workspace's dock layout (asgy, which the
+        /// workspace sets before it writes the layout), so that the layout finds the panel again when
+        /// the workspace is loaded at the next start.
+        /// </summary>
+        [Fact]
+        public void SavedSettingsBringThePanelsDockPlaceBack()
+        {
+            using (PlainPanel panel = OpenPanel())
+            using (PlainPanel restored = OpenPanel())
+            {
+                panel.asgy = 2;
+
+                restored.SetXmlSettings(panel.GetXmlSettings(true, true, false));
+
+                Assert.Equal(2, restored.asgy);
+            }
+        }
     }
 }

@@ -87,6 +87,118 @@ namespace Tests.Panels015
         }
 
         /// <summary>
+        /// The drop-down is seen each time it opens, not only the first: once it was closed (and taken from the box's
+        /// form, its owner), the screen shows its list again where it opens.
+        /// </summary>
+        [Fact]
+        public void DropDownIsSeenAgainAfterItClosed()
+        {
+            ThemeManager.Colors = new BitmapLoader(Localization2.GetBitmap);
+            ThemeManager.CursorSource = new CursorLoader(App.Rendering.CursorResources.LoadCursorResource);
+            ThemeManager.Buttons = new IconLoader(Localization2.GetIcon);
+            ThemeManager.Lookup = new StringLoader(Localization2.Translate);
+            AdvancedForm.myDesignMode = false;
+            Connect();
+            _ = Screens.MainForm.Instance.Handle;
+            SymbolLookup.SymbolLookupForm dropDown = SymbolLookup.SymbolLookupForm.Instance2;
+            try
+            {
+                using (Form form = new Form { StartPosition = FormStartPosition.Manual, Location = new Point(100, 100) })
+                {
+                    AccountLookup.AdvancedSymbolLookup lookup = new AccountLookup.AdvancedSymbolLookup((UserSession)null, SubscriptionFlags.InstrumentLookup, null);
+                    lookup.Location = new Point(10, 10);
+                    form.Controls.Add(lookup);
+                    form.Show();
+                    Application.DoEvents();
+                    lookup.Focus();
+                    lookup.Text = "eur";
+                    Application.DoEvents();
+
+                    Color first = OpenAndLookAt(dropDown, lookup);
+                    dropDown.HideForm(null);
+                    Pump(300);
+                    Assert.NotEqual(first, ScreenAt(dropDown.Bounds));
+                    Assert.Equal(first, OpenAndLookAt(dropDown, lookup));
+                }
+            }
+            finally
+            {
+                dropDown.HideForm(null);
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
+        /// Keys typed in the symbol box reach its open list (the list's keyboard hook): Escape closes it.
+        /// </summary>
+        [Fact]
+        public void EscapeInTheBoxClosesTheList()
+        {
+            ThemeManager.Colors = new BitmapLoader(Localization2.GetBitmap);
+            ThemeManager.CursorSource = new CursorLoader(App.Rendering.CursorResources.LoadCursorResource);
+            ThemeManager.Buttons = new IconLoader(Localization2.GetIcon);
+            ThemeManager.Lookup = new StringLoader(Localization2.Translate);
+            AdvancedForm.myDesignMode = false;
+            Connect();
+            _ = Screens.MainForm.Instance.Handle;
+            SymbolLookup.SymbolLookupForm dropDown = SymbolLookup.SymbolLookupForm.Instance2;
+            try
+            {
+                using (Form form = new Form())
+                {
+                    AccountLookup.AdvancedSymbolLookup lookup = new AccountLookup.AdvancedSymbolLookup((UserSession)null, SubscriptionFlags.InstrumentLookup, null);
+                    form.Controls.Add(lookup);
+                    form.Show();
+                    lookup.Focus();
+                    lookup.Text = "usd";
+                    OpenAndLookAt(dropDown, lookup);
+                    // The key as the message loop hands it to the message filters before the box gets it.
+                    Message key = Message.Create(lookup.Controls.OfType<TextBox>().Single().Handle, 0x100, (IntPtr)Keys.Escape, IntPtr.Zero);
+                    Assert.True(Application.FilterMessage(ref key), "the list's keyboard hook did not take the key");
+                    Pump(300);
+                    Assert.False(dropDown.IsShown, "the list stayed open");
+                }
+            }
+            finally
+            {
+                dropDown.HideForm(null);
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        private static Color OpenAndLookAt(SymbolLookup.SymbolLookupForm dropDown, AccountLookup.AdvancedSymbolLookup lookup)
+        {
+            dropDown.ShowForm(Point.Empty, lookup);
+            System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+            while (!dropDown.IsShown && watch.ElapsedMilliseconds < 20000)
+                Pump(10);
+            Assert.True(dropDown.IsShown, "the drop-down list did not open");
+            Pump(500);
+            return ScreenAt(dropDown.Bounds);
+        }
+
+        /// <summary>The colour the screen shows a few pixels into the drop-down's top right corner.</summary>
+        private static Color ScreenAt(Rectangle bounds)
+        {
+            using (Bitmap pixel = new Bitmap(1, 1))
+            {
+                using (Graphics graphics = Graphics.FromImage(pixel))
+                    graphics.CopyFromScreen(bounds.Right - 4, bounds.Top + 4, 0, 0, new Size(1, 1));
+                return pixel.GetPixel(0, 0);
+            }
+        }
+
+        private static void Pump(int milliseconds)
+        {
+            System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+            while (watch.ElapsedMilliseconds < milliseconds)
+            {
+                Application.DoEvents();
+                Thread.Sleep(10);
+            }
+        }
+
+        /// <summary>
         /// A symbol box reset once the session's instruments are loaded (as the depth panel's header does when it is
         /// populated) is not empty, so a symbol linked in later is taken at once; its arrows step through the
         /// stand-in's instruments.

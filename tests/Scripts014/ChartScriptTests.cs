@@ -69,6 +69,65 @@ namespace Tests.Scripts014
         }
 
         /// <summary>
+        /// An oscillator (022 OBV, a script for a window of its own) registered from its library by the
+        /// session's script store and taken from it as the chart's script picker does: added to the
+        /// EUR/USD chart it opens a pane below the prices, whose own scale holds its line and is dragged
+        /// apart from the prices' scale; the Remove of its plate's menu closes the pane again.
+        /// </summary>
+        [Fact]
+        public void OscillatorGetsAPaneBelowThePricesThatItsPlateMenuCloses()
+        {
+            Connect(server);
+            Form form = null;
+            try
+            {
+                AdvancedChartControl chart = Tests.Chart017.ChartTests.OpenChart(out form);
+                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), Core2.AppContext.AppSession().AccountData.GetCurrentUser().PrimaryAccount);
+                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetInstrument), TradeApplication.Instance.TradeManager.DCache.Instruments.GetInstrumentByName("EUR/USD"));
+                Assert.True(WaitFor(() => chart.CurrentSeries != null && chart.CurrentSeries.Count > 50 && !chart.IsLoading), "no bars reached the chart");
+
+                // The library's script as the session's script store registers it (ProjectRegistry.LoadFile,
+                // under "folder/Class.class") and hands it to the chart's script picker.
+                Assembly library = scripts.Assemblies["022_Volume/src/OBV.cs"];
+                ConstructorInfo constructor = library.GetType("Volume.OBV").GetConstructor(Type.EmptyTypes);
+                ProjectModel.ProjectEntry entry = new ProjectModel.ProjectEntry("On Balance Volume", Path.Combine(Path.GetDirectoryName(library.Location), "OBV.class"),
+                    constructor, ScriptHosting.ScriptHost.ParseGenInfo(ScriptHosting.ScriptHost.CreateScript(constructor)), library.Location);
+                ScriptIndicator obv = TradeApplication.Instance.TradeManager.ModuleStore.LoadIndicator(entry);
+                Assert.True(chart.AddIndicator(obv, false, true, true, true), "the chart did not take the script");
+                Assert.True(WaitFor(() => obv.BarCount > 0 && obv.BarCount >= chart.CurrentCashItem.Count), "the script did not run over the chart's bars");
+
+                Assert.Equal(2, chart.WindowsContainer.Windows2.Count);
+                ChartWindow pane = chart.WindowsContainer.Windows2[1];
+                Assert.True(pane.ClientRectangle.Top >= chart.WindowsContainer.Windows2[0].ClientRectangle.Bottom);
+                AdvancedChartBaseIndicatorRenderer plate = pane.SeriesGroup.Indicators.Single();
+                Tests.Chart017.ChartTests.Paint(chart);
+                double last = obv[0][obv.BarCount - 1];
+                Assert.InRange(pane.Converter.PriceToY(last), pane.ClientRectangle.Top, pane.ClientRectangle.Bottom);
+
+                // Dragged on its scale (the pointer comes over it, presses, moves down), the pane's range
+                // stretches on its own: its scale turns manual, the prices' stays automatic.
+                var scale = pane.PriceScale.Rectangle;
+                int x = scale.X + scale.Width / 2, y = scale.Y + scale.Height / 3;
+                for (int step = 0; step <= 4; step++)
+                    Tests.Chart017.ChartTests.Mouse(chart, "OnMouseMove", MouseButtons.None, x, y - 10 + step * 2);
+                Tests.Chart017.ChartTests.Mouse(chart, "OnMouseDown", MouseButtons.Left, x, y);
+                for (int step = 1; step <= 4; step++)
+                    Tests.Chart017.ChartTests.Mouse(chart, "OnMouseMove", MouseButtons.Left, x, y + step * 10);
+                Tests.Chart017.ChartTests.Mouse(chart, "OnMouseUp", MouseButtons.Left, x, y + 40);
+                Assert.False(pane.Auto, "the pane's scale did not take the drag");
+                Assert.True(chart.WindowsContainer.Windows2[0].Auto);
+
+                chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.IndicatorRemove, plate, true), false);
+                Assert.Single(chart.WindowsContainer.Windows2);
+            }
+            finally
+            {
+                form?.Close();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// The program's start steps that a login needs: the vendor plug-in found beside the program,
         /// the application set up, its connection list from the settings' connection node, the active
         /// one connected; waits until the session's data is loaded.

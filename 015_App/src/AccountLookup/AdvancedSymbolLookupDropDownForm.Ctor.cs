@@ -22,6 +22,7 @@ namespace AccountLookup
 			this.selectAllCheckBox.Visible = false;
 			this.quickTree = new InstrumentQuickTree(false);
 			this.quickTree.Dock = DockStyle.Fill;
+			this.quickTree.NodeDoubleClick += this.quickTree_NodeMouseDoubleClick;
 			this.treePanel.Controls.Add(this.quickTree);
 			// The loading picture the tree shows while the instruments load (IsLoading), centred by OnResize.
 			PictureBox loadingPicture = new PictureBox();

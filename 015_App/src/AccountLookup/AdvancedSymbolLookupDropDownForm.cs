@@ -2472,6 +2472,12 @@ namespace AccountLookup
 			this.exchDropDown.HidePopup();
 			this.typeDropDown.HidePopup();
 			base.Owner = null;
+			// Mono's X11 driver moves a form taken from its owner under its hidden foster window, where
+			// no later showing is seen; a new handle makes the shown instance a top-level window again.
+			if (base.Visible && !base.Modal && Type.GetType("Mono.Runtime") != null)
+			{
+				base.RecreateHandle();
+			}
 			if (this.ActiveLookup != null)
 			{
 				this.ActiveLookup.LastLookupResult = null;

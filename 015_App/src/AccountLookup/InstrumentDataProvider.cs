@@ -115,7 +115,7 @@ namespace AccountLookup
             get
             {
                 InstrumentStore cache = DataStore;
-                return cache == null ? new List<IInstrument>() : Filter(cache.GetInstrumentsByType(InstrumentTypeMask), null, null);
+                return cache == null ? new List<IInstrument>() : Filter(Offered(cache), null, null);
             }
         }
 
@@ -232,9 +232,11 @@ namespace AccountLookup
             {
                 List<IInstrument> found = await Task.Run(() =>
                 {
-                    List<IInstrument> candidates = searchCache && !string.IsNullOrEmpty(pattern)
+                    List<IInstrument> candidates = IsOptionMasterLookupMode && !string.IsNullOrEmpty(pattern)
+                        ? Offered(cache).Where(x => x.ForwardBaseInstrument?.ShortName?.IndexOf(pattern, StringComparison.OrdinalIgnoreCase) >= 0).ToList()
+                        : searchCache && !string.IsNullOrEmpty(pattern)
                         ? cache.FilterInstrumentsByPattern(pattern)
-                        : cache.GetInstrumentsByType(InstrumentTypeMask);
+                        : Offered(cache);
                     if (mode == LookupInstrumentType.InstrumentListOnly && selectedInstruments.Count > 0)
                     {
                         candidates = candidates.Where(selectedInstruments.Contains).ToList();
@@ -319,6 +321,15 @@ namespace AccountLookup
             searchCancellation?.Cancel();
             SelectionChanged = null;
             StateChanged = null;
+        }
+
+        /// <summary>
+        /// The instruments of the lookup's kinds; in option master mode the option roots (one a underlier, holding
+        /// its expirations and strikes), which a search finds by their underlier's name.
+        /// </summary>
+        private List<IInstrument> Offered(InstrumentStore cache)
+        {
+            return IsOptionMasterLookupMode ? cache.GetAllOptionInstruments() : cache.GetInstrumentsByType(InstrumentTypeMask);
         }
 
         private List<IInstrument> Filter(List<IInstrument> instruments, List<string> exchanges, List<InstrumentTypeEnum> instrumentTypes)

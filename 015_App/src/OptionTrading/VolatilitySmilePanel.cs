@@ -160,7 +160,7 @@ namespace OptionTrading
 
 		private void Collect(CachedInstrument underlying)
 		{
-			double underlyingPrice = MidPrice(underlying.LastQuote);
+			double underlyingPrice = MidPrice(optionTrader.__n587d5e202003d0acdc649b6b);
 			if (double.IsNaN(underlyingPrice) || underlyingPrice <= 0.0)
 			{
 				return;

@@ -26,6 +26,8 @@ namespace PricingLibrary
 
 		private Action<IInstrument> instrumentsLoadedHandlers;
 
+		private readonly List<IInstrument> quoteInstruments = new List<IInstrument>();
+
 		private readonly Dictionary<Action, Action<PriceSource>> pricingHandlers = new Dictionary<Action, Action<PriceSource>>();
 
 		/// <summary>The underlying's expiration series; marking one with notification tells the series listeners.</summary>
@@ -47,20 +49,26 @@ namespace PricingLibrary
 			get { return PaperPositionCache; }
 		}
 
+		/// <summary>The underlier: the option root's base instrument (the root itself when it names none).</summary>
+		private IInstrument Underlier
+		{
+			get { return underlying?.ForwardBaseInstrument ?? underlying; }
+		}
+
 		/// <summary>The underlier's last level-1 quote (null before any).</summary>
 		public Quote1Message __n587d5e202003d0acdc649b6b
 		{
-			get { return underlying?.LastQuote; }
+			get { return Underlier?.LastQuote; }
 		}
 
 		/// <summary>The underlier's last price for the trader's account (NaN without an underlying).</summary>
 		public double __n4136a2263b2adfa3d51027cd()
 		{
-			if (underlying?.Level1 == null)
+			if (Underlier?.Level1 == null)
 			{
 				return double.NaN;
 			}
-			return underlying.Level1.getLastPrice(account, true);
+			return Underlier.Level1.getLastPrice(account, true);
 		}
 
 		/// <summary>The chain rows are coloured by moneyness from the underlier's quote.</summary>
@@ -247,14 +255,38 @@ namespace PricingLibrary
 			instrumentsLoadedHandlers -= handler;
 		}
 
-		/// <summary>Reloads the underlying's series and tells the chain its options are loaded.</summary>
+		/// <summary>
+		/// Reloads the underlying's series and tells the chain its options are loaded and each strike's row ready
+		/// (its quantity cell takes a paper). While updates run the trader listens (newQuote) to the level-1 quotes
+		/// of the underlier and of the chain's options; the previous chain's are dropped.
+		/// </summary>
 		private void ReloadChain()
 		{
 			__nb05cd79731d106b710779472.Load(underlying?.GetAllExpDates());
-			if (underlying != null)
+			UnsubscribeChainQuotes();
+			if (underlying == null)
 			{
-				instrumentsLoadedHandlers?.Invoke(underlying);
+				return;
 			}
+			instrumentsLoadedHandlers?.Invoke(underlying);
+			quoteInstruments.Add(Underlier);
+			foreach (ExpDateSerieInfo series in underlying.GetAllExpDates() ?? new List<ExpDateSerieInfo>())
+			{
+				foreach (StrikePriceSettings strike in __nd2b2927c6fa6ca0d5da50a9d(series))
+				{
+					quoteInstruments.Add(strike.CallEnabled ? FindInstrument(strike.TradableIdCall) : null);
+					quoteInstruments.Add(strike.PutEnabled ? FindInstrument(strike.TradableIdPut) : null);
+					strikeInfoHandlers?.Invoke(new __n5385095cdc3492f82940efd3(series, strike.StrikeVersion, (decimal)strike.StrikePrice));
+				}
+			}
+			quoteInstruments.RemoveAll(x => x == null || !updating);
+			quoteInstruments.ForEach(x => x.SubscribeQuoteRequestListener(this));
+		}
+
+		private void UnsubscribeChainQuotes()
+		{
+			quoteInstruments.ForEach(x => x.UnsubscribeQuoteRequestListener(this));
+			quoteInstruments.Clear();
 		}
 
 		private void OnChainQuote(QuoteMessage quote)

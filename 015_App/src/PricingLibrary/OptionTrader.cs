@@ -17,7 +17,7 @@ namespace PricingLibrary
 	/// The chain asks it for option instruments by tradable id on the underlying's route; the
 	/// chain's selection is handed back to the panel as an expiration/strike setting.
 	/// </summary>
-	public partial class OptionTrader : IDisposable
+	public partial class OptionTrader : IDisposable, App.Alerts.IQuoteListener
 	{
 		private const string PriceSourceKey = "OptionsTrader.PriceSource";
 
@@ -157,6 +157,7 @@ namespace PricingLibrary
 				return;
 			}
 			this.account = account;
+			PaperPositionCache.TradingAccount = account;
 			accountHandlers?.Invoke(account);
 			ParametersChanged?.Invoke();
 		}
@@ -210,6 +211,9 @@ namespace PricingLibrary
 				return;
 			}
 			underlying = instrument;
+			// The paper book follows the option root (its expirations) and the root's underlier.
+			PaperPositionCache.OptionSeries = instrument.ForwardBaseInstrument;
+			PaperPositionCache.Underlier = instrument;
 			selectedIndex = 0;
 			SetEditInstrument(null);
 			ParametersChanged?.Invoke();
@@ -367,6 +371,7 @@ namespace PricingLibrary
 		public virtual void Dispose()
 		{
 			updating = false;
+			UnsubscribeChainQuotes();
 			DisposePapers();
 			dateSettingsHandlers = null;
 			priceSourceHandlers = null;

@@ -301,7 +301,7 @@ namespace QuickTableControls
                 int selected = style.ItemObjects.FindIndex(x =>
                     (x is com.TalnoNor.Trading.util.Utils.ComboItem ci && Equals(ci.value, value)) || (x != null && x.ToString() == text));
                 objects.SelectedIndex = selected;
-                return objects;
+                return EndsEdit(objects, style);
             }
             if (style.Items != null)
             {
@@ -309,7 +309,7 @@ namespace QuickTableControls
                 combo.DropDownStyle = ComboBoxStyle.DropDownList;
                 combo.Items.AddRange(style.Items.ToArray());
                 combo.SelectedIndex = style.Items.IndexOf(text);
-                return combo;
+                return EndsEdit(combo, style);
             }
             if (value is double || value is decimal || value is int || value is long || style.DecimalPlaces > 0)
             {
@@ -330,11 +330,27 @@ namespace QuickTableControls
                     }
                 }
                 number.Value = Math.Max(number.Minimum, Math.Min(number.Maximum, current));
-                return number;
+                return EndsEdit(number, style);
             }
             TextBox box = new TextBox();
             box.Text = text;
-            return box;
+            return EndsEdit(box, style);
+        }
+
+        /// <summary>The editor ends its edit through the table that owns it: Enter applies the value, Escape drops it.</summary>
+        private static Control EndsEdit(Control editor, CellStyle style)
+        {
+            editor.KeyDown += (sender, e) =>
+            {
+                QuickTable owner = style.Owner;
+                if ((e.KeyCode == Keys.Return || e.KeyCode == Keys.Escape) && owner != null)
+                {
+                    // After the key's own handling: ending the edit disposes the editor.
+                    e.Handled = true;
+                    owner.BeginInvoke(new Action<object>(owner.EndEdit), e.KeyCode == Keys.Return);
+                }
+            };
+            return editor;
         }
 
         /// <summary>The value an editor holds (the chosen index of a list in selIndex, else -1).</summary>

@@ -169,8 +169,8 @@ namespace Screens
             // 
             aggregationTypePanel.Dock = DockStyle.Top;
             aggregationTypePanel.Height = 31;
-            aggregationTypePanel.Controls.Add(aggregationTypeLabel);
             aggregationTypePanel.Controls.Add(aggregationStyleComboBox);
+            aggregationTypePanel.Controls.Add(aggregationTypeLabel);
             // 
             // showWicksCheckBox
             // 

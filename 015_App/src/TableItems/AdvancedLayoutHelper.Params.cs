@@ -52,7 +52,7 @@ namespace TableItems
 				int x = leftMargin;
 				if (showLabels)
 				{
-					var label = new Label
+					var label = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel
 					{
 						Text = property.GetDisplayName(),
 						Tag = property.GetName(),

@@ -192,7 +192,7 @@ namespace Interop
 		/// Without Win32 (Mono's user32 stub does nothing) the window's control is placed and
 		/// sized unless SWP_NOMOVE (2) or SWP_NOSIZE (1) say otherwise; a form goes topmost for
 		/// HWND_TOPMOST (-1) and back for HWND_NOTOPMOST (-2); SWP_SHOWWINDOW (0x40) and
-		/// SWP_HIDEWINDOW (0x80) show and hide it.
+		/// SWP_HIDEWINDOW (0x80) show and hide it, SWP_NOACTIVATE (0x10) showing it as SW_SHOWNA does.
 		/// </summary>
 		public static Int32 SetWindowPos(IntPtr hWnd, IntPtr hWndAfter, Int32 X, Int32 Y, Int32 Width, Int32 Height, UInt32 flags)
 		{
@@ -209,7 +209,7 @@ namespace Interop
 			if (form != null && (flags & 4) == 0 && (hWndAfter == new IntPtr(-1) || hWndAfter == new IntPtr(-2)))
 				form.TopMost = hWndAfter == new IntPtr(-1);
 			if ((flags & 0x40) != 0)
-				control.Visible = true;
+				ShowWindow(hWnd, (flags & 0x10) != 0 ? 8 : 5);
 			if ((flags & 0x80) != 0)
 				control.Visible = false;
 			return 1;
@@ -376,17 +376,18 @@ namespace Interop
 
 		/// <summary>
 		/// Installs a hook for the calling thread; the caller keeps the delegate alive until it
-		/// unhooks. Without Win32 a mouse hook (7, WH_MOUSE) is a filter of the thread's message
-		/// loop that hands each mouse message to lpfn and drops it when lpfn returns non-zero;
-		/// other hook types are not installed (0).
+		/// unhooks. Without Win32 a mouse hook (7, WH_MOUSE) or a low-level keyboard hook (13,
+		/// WH_KEYBOARD_LL) is a filter of the thread's message loop that hands each mouse or key
+		/// message to lpfn and drops it when lpfn returns non-zero; other hook types are not
+		/// installed (0).
 		/// </summary>
 		public static int SetWindowsHookEx(int idHook, HookProcedure lpfn, IntPtr hMod, int dwThreadId)
 		{
 			if (IsWin32)
 				return SetWindowsHookExNative(idHook, lpfn, hMod, dwThreadId);
-			if (idHook != 7 || lpfn == null)
+			if ((idHook != 7 && idHook != 13) || lpfn == null)
 				return 0;
-			MouseHookFilter filter = new MouseHookFilter(lpfn);
+			IMessageFilter filter = idHook == 7 ? (IMessageFilter)new MouseHookFilter(lpfn) : new KeyboardHookFilter(lpfn);
 			Application.AddMessageFilter(filter);
 			mouseHookFilters[++lastHookId] = filter;
 			return lastHookId;
@@ -404,7 +405,7 @@ namespace Interop
 		{
 			if (IsWin32)
 				return UnhookWindowsHookExNative(idHook);
-			if (!mouseHookFilters.TryGetValue(idHook, out MouseHookFilter filter))
+			if (!mouseHookFilters.TryGetValue(idHook, out IMessageFilter filter))
 				return false;
 			Application.RemoveMessageFilter(filter);
 			mouseHookFilters.Remove(idHook);
@@ -422,13 +423,13 @@ namespace Interop
 		}
 
 		[ThreadStatic]
-		private static Dictionary<int, MouseHookFilter> mouseHookFiltersOfThread;
+		private static Dictionary<int, IMessageFilter> mouseHookFiltersOfThread;
 
 		private static int lastHookId;
 
-		private static Dictionary<int, MouseHookFilter> mouseHookFilters
+		private static Dictionary<int, IMessageFilter> mouseHookFilters
 		{
-			get { return mouseHookFiltersOfThread ?? (mouseHookFiltersOfThread = new Dictionary<int, MouseHookFilter>()); }
+			get { return mouseHookFiltersOfThread ?? (mouseHookFiltersOfThread = new Dictionary<int, IMessageFilter>()); }
 		}
 
 		/// <summary>
@@ -462,6 +463,39 @@ namespace Interop
 				try
 				{
 					Marshal.StructureToPtr(data, pointer, false);
+					return procedure(0, new IntPtr(m.Msg), pointer) != 0;
+				}
+				finally
+				{
+					Marshal.FreeHGlobal(pointer);
+				}
+			}
+		}
+
+		/// <summary>
+		/// A WH_KEYBOARD_LL hook of the message loop: key-down and key-up messages (0x100, 0x101,
+		/// 0x104, 0x105) reach the hook with their virtual key first in its KBDLLHOOKSTRUCT, as a
+		/// native low-level hook gets them.
+		/// </summary>
+		private sealed class KeyboardHookFilter : IMessageFilter
+		{
+			private readonly HookProcedure procedure;
+
+			public KeyboardHookFilter(HookProcedure procedure)
+			{
+				this.procedure = procedure;
+			}
+
+			public bool PreFilterMessage(ref Message m)
+			{
+				if (m.Msg != 0x100 && m.Msg != 0x101 && m.Msg != 0x104 && m.Msg != 0x105)
+					return false;
+				IntPtr pointer = Marshal.AllocHGlobal(24);
+				try
+				{
+					for (int offset = 0; offset < 24; offset += 4)
+						Marshal.WriteInt32(pointer, offset, 0);
+					Marshal.WriteInt32(pointer, unchecked((int)m.WParam.ToInt64()));
 					return procedure(0, new IntPtr(m.Msg), pointer) != 0;
 				}
 				finally

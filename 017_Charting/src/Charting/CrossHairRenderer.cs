@@ -357,7 +357,7 @@ namespace Charting
 
                 // Labels are skipped over the order area and the title area so they don't cover
                 // those elements.
-                if (!overOrders && !window.TitleArea.Bounds.Contains(_clientMousePoint))
+                if (!overOrders && window.TitleArea?.Bounds.Contains(_clientMousePoint) != true)
                     DrawPriceLabel(gr, clientRect, lastPriceRect, windowExtraHeightDelta, formattedValue);
 
                 if (chart.SelectedOverlay != null && chart.SelectedOverlay.LegendArea != null && !chart.SelectedOverlay.LegendArea.Bounds.Contains(_clientMousePoint))

@@ -50,7 +50,8 @@ namespace Charting
 
         #region Fields
 
-        public static ChartMode Editable { get; set; }
+        /// <summary>The state in which a trading line offers its buttons: hovered (Selected).</summary>
+        public static ChartMode Editable => ChartMode.Selected;
 
         #endregion
     }

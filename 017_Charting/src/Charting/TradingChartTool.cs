@@ -275,16 +275,18 @@ namespace Charting
 
         #region Fields
 
-        public HitArea ActiveArea { get; set; }
+        // The pressed and the hovered part of the line, kept in the drawing state's PressedArea and
+        // HoverArea (which the alert line reads) under the names the other lines use.
+        public HitArea ActiveArea { get { return (HitArea)PressedArea; } set { PressedArea = (int)value; } }
         protected internal HitArea hjb { get { return ActiveArea; } set { ActiveArea = value; } }
         protected internal HitArea hjc { get { return HoverArea; } set { HoverArea = value; } }
-        public HitArea HoverArea { get; set; }
+        public new HitArea HoverArea { get { return (HitArea)base.HoverArea; } set { base.HoverArea = (int)value; } }
 
         #endregion
 
         #region Fields
 
-        public HitArea HoverPoint { get; set; }
+        public HitArea HoverPoint { get { return HoverArea; } set { HoverArea = value; } }
 
         #endregion
     }

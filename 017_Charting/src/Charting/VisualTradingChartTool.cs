@@ -356,13 +356,37 @@ namespace Charting
         #endregion
 
         #region subscription
+        /// <summary>
+        /// The alerts the server creates, changes or deletes reach the chart's alert lines on the
+        /// chart's thread.
+        /// </summary>
         protected override void Subscribe()
         {
-
+            AlertManagement.AlertManager.Instance.AlertCreated += OnAlertChanged;
+            AlertManagement.AlertManager.Instance.AlertModified += OnAlertChanged;
+            AlertManagement.AlertManager.Instance.AlertDeleted += OnAlertDeleted;
         }
         protected override void Unsubscribe()
         {
+            AlertManagement.AlertManager.Instance.AlertCreated -= OnAlertChanged;
+            AlertManagement.AlertManager.Instance.AlertModified -= OnAlertChanged;
+            AlertManagement.AlertManager.Instance.AlertDeleted -= OnAlertDeleted;
+        }
 
+        private void OnAlertChanged(InstrumentAlert alert)
+        {
+            OnChartThread(() => { if (IsValidAlert(alert)) AddOrUpdateAlert(alert); else RemoveAlert(alert); });
+        }
+
+        private void OnAlertDeleted(InstrumentAlert alert)
+        {
+            OnChartThread(() => RemoveAlert(alert));
+        }
+
+        private void OnChartThread(Action action)
+        {
+            if (Chart != null && !Chart.IsDisposed && Chart.IsHandleCreated)
+                Chart.BeginInvoke((Action)(() => { action(); Chart.RenderTimer.Invalidated = true; }));
         }
 
         /// <summary>
@@ -1800,11 +1824,12 @@ namespace Charting
 
         /// <summary>
         /// The alert must be allowed for charts, be for the chart's instrument, and be for the
-        /// current account. No account means no alert lines.
+        /// current account (an alert the server sent carries none: it is the user's, on any of the
+        /// user's accounts). No account means no alert lines.
         /// </summary>
         public bool IsValidAlert(InstrumentAlert alert)
         {
-            return alert != null && alert.IsAllowedForChart() && (ReferenceEquals(alert.Instrument, Instrument) || (alert.Instrument != null && Instrument != null && Equals(alert.Instrument.InstrumentDescription, Instrument.InstrumentDescription))) && Account != null && alert.AccountId == Account.AccountId;
+            return alert != null && alert.IsAllowedForChart() && (ReferenceEquals(alert.Instrument, Instrument) || (alert.Instrument != null && Instrument != null && Equals(alert.Instrument.InstrumentDescription, Instrument.InstrumentDescription))) && Account != null && (alert.AccountId == null || alert.AccountId == Account.AccountId);
         }
 
         #endregion
@@ -1883,11 +1908,13 @@ namespace Charting
 
         #region Fields
 
-        protected internal Pen dxc;
-        protected internal Pen dxd;
-        protected internal bool dxi;
-        protected internal bool dxj;
-        protected internal bool dxk;
+        // The SL/TP lines' names of the settings above: the buy and sell order pens, whether orders
+        // and positions are shown, and the labels pinned to the left edge.
+        protected internal Pen dxc => _orderBuyStylePen;
+        protected internal Pen dxd => _orderSellStylePen;
+        protected internal bool dxi => _showOrders;
+        protected internal bool dxj => _showPositions;
+        protected internal bool dxk => IsHorizontalLayout;
 
         #endregion
 

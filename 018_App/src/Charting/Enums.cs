@@ -231,7 +231,9 @@ namespace Charting
         Screen18 = 18,
         // The chart's names of the screens above (as ChartStyles ScreenTypeNames reads them).
         PanelSettings = Screen0,
-        Properties = Screen1,
+        // The properties dialog of a study or drawing is the one the chart panel answers as
+        // ShowChangeOptionsFormOnly (modal; the study's plate reads its OK as a bool).
+        Properties = ShowChangeOptionsFormOnly,
         InstrumentLookup = Screen2,
         ObjectManager = Screen3,
         Panel = Screen4,

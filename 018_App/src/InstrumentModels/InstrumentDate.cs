@@ -4,9 +4,11 @@ using com.TalnoNor.Trading.cache;
 namespace InstrumentModels
 {
     /// <summary>
-    /// The settings the server sends for one contract of an instrument (group 57): its price
-    /// limits and how they are measured, its trading session, lot bounds, ISIN and extra fields.
-    /// ApplyTo copies them onto the instrument's date settings of the same contract.
+    /// The settings the server sends for one option contract of an expiration (group 57): the
+    /// expiration's contract id, its ticker (Name), strike (MinLot), put or call (Decimals, 1 =
+    /// put), tradable id (Description), ISIN, price limits and how they are measured, trading
+    /// session, lot bounds and extra fields. ApplyTo puts them on the put or call side of the
+    /// strike row of the same expiration.
     /// </summary>
     public class InstrumentDate
     {
@@ -44,8 +46,9 @@ namespace InstrumentModels
         }
 
         /// <summary>
-        /// The entries of the item's contract overwrite its settings; a value the server left out
-        /// (a NaN limit, a missing measure, an empty text) keeps the item's own.
+        /// The entries of the item's contract fill the side of their strike row (a row is added
+        /// for a strike the item lacks); a value the server left out (a NaN limit, a missing
+        /// measure, an empty text) keeps the row's own.
         /// </summary>
         public static void ApplyTo(InstrDateSettings item, List<InstrumentDate> dates)
         {
@@ -53,26 +56,54 @@ namespace InstrumentModels
             {
                 if (date.ContractId != item.ContractID)
                     continue;
-                if (!double.IsNaN(date.LowerLimit))
-                    item.LowLimit = date.LowerLimit;
-                if (!double.IsNaN(date.UpperLimit))
-                    item.HightLimit = date.UpperLimit;
-                if ((int)date.OptionType >= 0)
-                    item.PriceLimitMeasure = date.OptionType;
-                if (date.ExpiryDays.HasValue)
-                    item.TradeSessionStatusId = date.ExpiryDays;
-                if (date.ExchangeCode != null)
-                    item.ExchangeSessionName = date.ExchangeCode;
-                if (date.MinimalLot.HasValue)
-                    item.MinimalLot = date.MinimalLot;
-                if (date.MaximalLot.HasValue)
-                    item.MaximalLot = date.MaximalLot;
-                if (!string.IsNullOrEmpty(date.displayName))
-                    item.ISIN = date.displayName;
-                if (!string.IsNullOrEmpty(date.Code))
-                    item.Description = date.Code;
-                if (date.Properties != null && date.Properties.Count > 0)
-                    item.AdditionalFields = new Dictionary<string, string>(date.Properties);
+                bool put = date.Decimals == 1;
+                StrikePriceSettings row = item.StrikePricesList.Find(s => s.StrikePrice == date.MinLot);
+                if (row == null)
+                    item.StrikePricesList.Add(row = new StrikePriceSettings((decimal)date.MinLot, put, !put, null, null));
+                if (put)
+                {
+                    row.PutEnabled = true;
+                    row.PutTicker = date.Name;
+                    row.TradableIdPut = date.Description;
+                    if (!double.IsNaN(date.LowerLimit))
+                        row.LowLimitPut = date.LowerLimit;
+                    if (!double.IsNaN(date.UpperLimit))
+                        row.HighLimitPut = date.UpperLimit;
+                    if ((int)date.OptionType >= 0)
+                        row.PriceLimitMeasurePut = date.OptionType;
+                    row.TradeSessionStatusIdPut = date.ExpiryDays ?? row.TradeSessionStatusIdPut;
+                    row.ExchangeSessionNamePut = date.ExchangeCode ?? row.ExchangeSessionNamePut;
+                    row.MinimalLotPut = date.MinimalLot ?? row.MinimalLotPut;
+                    row.MaximalLotPut = date.MaximalLot ?? row.MaximalLotPut;
+                    if (!string.IsNullOrEmpty(date.displayName))
+                        row.ISINPut = date.displayName;
+                    if (!string.IsNullOrEmpty(date.Code))
+                        row.DescriptionPut = date.Code;
+                    if (date.Properties != null && date.Properties.Count > 0)
+                        row.ExtFieldsPut = new Dictionary<string, string>(date.Properties);
+                }
+                else
+                {
+                    row.CallEnabled = true;
+                    row.CallTicker = date.Name;
+                    row.TradableIdCall = date.Description;
+                    if (!double.IsNaN(date.LowerLimit))
+                        row.LowLimitCall = date.LowerLimit;
+                    if (!double.IsNaN(date.UpperLimit))
+                        row.HighLimitCall = date.UpperLimit;
+                    if ((int)date.OptionType >= 0)
+                        row.PriceLimitMeasureCall = date.OptionType;
+                    row.TradeSessionStatusIdCall = date.ExpiryDays ?? row.TradeSessionStatusIdCall;
+                    row.ExchangeSessionNameCall = date.ExchangeCode ?? row.ExchangeSessionNameCall;
+                    row.MinimalLotCall = date.MinimalLot ?? row.MinimalLotCall;
+                    row.MaximalLotCall = date.MaximalLot ?? row.MaximalLotCall;
+                    if (!string.IsNullOrEmpty(date.displayName))
+                        row.ISINCall = date.displayName;
+                    if (!string.IsNullOrEmpty(date.Code))
+                        row.DescriptionCall = date.Code;
+                    if (date.Properties != null && date.Properties.Count > 0)
+                        row.ExtFieldsCall = new Dictionary<string, string>(date.Properties);
+                }
             }
         }
     }

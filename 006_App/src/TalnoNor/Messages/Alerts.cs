@@ -1239,6 +1239,48 @@ namespace TalnoNor.Messages
         }
     }
 
+    /// <summary>
+    /// The terminal's alert requests on the wire: a new alert (484) or a change of one (485) with the
+    /// alert's fields in the account the request names, and a command on an alert (486). Null for
+    /// any other request.
+    /// </summary>
+    internal class AlertRequestMessage : AlertMessageBase
+    {
+        private AlertRequestMessage(int code, AlertMessage alert, string accountId)
+        {
+            Code = code;
+            if (code == ReplaceAlertMessage)
+                SetField(fieldIds.FieldAlertId, alert.AlertId);
+            if (int.TryParse(accountId, out int account))
+                SetField(fieldIds.AccountId, account);
+            TradableId = alert.InstrumentId;
+            QuoteRouteId = alert.RouteId;
+            Type = alert.Type;
+            Condition = alert.Condition;
+            Threshold = alert.Value;
+            Importance = alert.Importance;
+            AfterExecuteAction = alert.AfterExecuteAction;
+            Action = alert.Action;
+            Notification = alert.Notification;
+            Comment = alert.MessageText ?? string.Empty;
+            CreatedAt = alert.Expiration;
+        }
+
+        public static TradeMessageBase From(Connections.TerminalMessage message)
+        {
+            switch (message)
+            {
+                case Connections.AlertRaisedMessage raised:
+                    return new AlertRequestMessage(CreateAlertMessage, raised.Message, raised.AccountId);
+                case Connections.AlertChangedMessage changed:
+                    return new AlertRequestMessage(ReplaceAlertMessage, changed.Message, changed.AccountId);
+                case Connections.AlertCancelCommand command:
+                    return new AlertCommandMessage { AlertId = command.AlertId, Command = command.Command };
+            }
+            return null;
+        }
+    }
+
     internal partial class AlertCommandMessage : TradeMessageBase
     {
         public long AlertId

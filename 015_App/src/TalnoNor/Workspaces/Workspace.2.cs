@@ -166,9 +166,12 @@ namespace TalnoNor.Workspaces
             get { return IsVisible; }
         }
 
+        /// <summary>
+        /// The background timer's slow tick: the panels recalculate their totals (the GUI timer shows them).
+        /// </summary>
         public void UpdateState()
         {
-            UpdateTotal();
+            RecalculateTotals();
         }
 
         /// <summary>

@@ -63,6 +63,21 @@ namespace App.Trading.Gateway
                 request.SetBoundToOrderId(boundTo);
             }
             request.SetByStrategy(message.IsConfirmed.GetValueOrDefault());
+            // The stop loss (with its limit) and take profit the order carries, with their kinds.
+            HistoryRequests2.OrderTriggerState slTp = message.ExecutionStyle;
+            FieldModel.ProtocolFields fields = FieldModel.ProtocolFields.Instance;
+            if (slTp != null && !slTp.IsStopPriceUnset)
+            {
+                request.SetStopLossPrice(slTp.StopPrice);
+                request.SetField(fields.SlPriceType, (byte)slTp.StopTriggerType);
+                if (!slTp.IsLimitPriceUnset)
+                    request.SetField(fields.SlLimitPrice, slTp.LimitPrice);
+            }
+            if (slTp != null && !slTp.IsTrailingPriceUnset)
+            {
+                request.SetTakeProfitPrice(slTp.TrailingPrice);
+                request.SetField(fields.TpPriceType, (byte)slTp.LimitTriggerType);
+            }
             return Send(request, message, message.ClientOrderId);
         }
 

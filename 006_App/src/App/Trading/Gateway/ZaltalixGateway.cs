@@ -190,13 +190,16 @@ namespace App.Trading.Gateway
         public void SendMessageToVendor(VendorMessageBase message)
         {
             // The session's property bag (login, password, host ...) and the ping time are answered
-            // here, from the session and the heartbeat; the history reload id is asked of the server.
+            // here, from the session and the heartbeat; the history reload id is asked of the server,
+            // and the alert requests go to it as its alert messages.
             if (message is PropertiesRequest propertiesRequest)
                 propertiesRequest.Properties = session.GetSessionParameters();
             else if (message is global::Connections.PingRequest pingRequest)
                 heartbeat.ApplyLatency(pingRequest);
             else if (message is VendorMessageEnvelope reloadRequest)
                 ReloadHistory(reloadRequest);
+            else if (TalnoNor.Messages.AlertRequestMessage.From(message) is GatewayRequest alertRequest)
+                SendRequest(alertRequest);
             else
                 DispatchRequest(message);
         }

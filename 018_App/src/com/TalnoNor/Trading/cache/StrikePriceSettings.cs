@@ -8,7 +8,7 @@ namespace com.TalnoNor.Trading.cache
     /// its own tradable id, ticker, lot limits, price bands, session and extra fields.
     /// </summary>
     [Serializable]
-    public class StrikePriceSettings
+    public class StrikePriceSettings : IComparable<StrikePriceSettings>
     {
         public string StrikeVersion = string.Empty;
         public double StrikePrice;
@@ -60,6 +60,12 @@ namespace com.TalnoNor.Trading.cache
             : this(strikePrice, putEnabled, callEnabled, putTicker, callTicker)
         {
             StrikeVersion = strikeVersion ?? string.Empty;
+        }
+
+        /// <summary>Strikes sort by their price (the chain lists them upwards).</summary>
+        public int CompareTo(StrikePriceSettings other)
+        {
+            return other == null ? 1 : StrikePrice.CompareTo(other.StrikePrice);
         }
     }
 }
