@@ -1,7 +1,8 @@
 // Stand-in for the broker's trading server: one terminal connection. It answers hello (75), logon
 // (42, or the reject 56), ping (57), subscribe (71), history (403), new order (73), cancel (46),
 // replace (47), logout (56), the history reload subscription (433, no notice follows), the history's
-// last change (437) and the user's price alerts (484-486), and streams quotes of the subscribed instruments.
+// last change (437), the user's price alerts (484-486) and an account's portfolio statistics (479, also on a
+// connection without logon), and streams quotes of the subscribed instruments.
 using System;
 using System.Collections.Generic;
 using System.Net.Sockets;
@@ -114,6 +115,18 @@ namespace TradeServer
                     if (alert != null)
                     {
                         Send(alert);
+                        break;
+                    }
+                    goto default;
+                case 479:
+                    // An account's portfolio statistics, asked on a connection of its own (no logon).
+                    TradingAccount statisticsAccount;
+                    lock (accounts)
+                        statisticsAccount = new List<TradingAccount>(accounts.Values).Find(x => x.AccountId == request.GetInt(f.AccountId));
+                    FieldSet statistics = statisticsAccount == null ? null : PortfolioStatistics.Answer(request, statisticsAccount, requestId);
+                    if (statistics != null)
+                    {
+                        Send(statistics);
                         break;
                     }
                     goto default;
@@ -282,6 +295,7 @@ namespace TradeServer
                 foreach (FieldSet m in account.Snapshot())
                     Send(m);
                 SendUserAccounts();
+                SendPortfolioSystem();
                 SendRights();
                 foreach (FieldSet alert in UserAlerts.Of(account.Login).Snapshot())
                     Send(alert);
@@ -379,6 +393,28 @@ namespace TradeServer
         }
 
         /// <summary>
+        /// The user's portfolio management system (463, created; named by the user's login, as the terminal
+        /// looks it up) and the account in it, in no model yet (464, model -1).
+        /// </summary>
+        private void SendPortfolioSystem()
+        {
+            FieldSet system = TradingAccount.Message(463, -1);
+            system.SetInt(f.FieldPortfolioSystemId, account.UserId);
+            system.SetInt(f.FieldStatus, 0);
+            system.SetString(f.Login, account.Login);
+            system.SetString(f.Name, account.Login);
+            system.SetInt(f.OrderLinkType, 0);
+            Send(system);
+            FieldSet investor = TradingAccount.Message(464, -1);
+            investor.SetInt(f.FieldPortfolioSystemId, account.UserId);
+            investor.SetInt(f.FieldPortfolioModelId, -1);
+            investor.SetInt(f.AccountId, account.AccountId);
+            // The account's state in the system: out of any model (1).
+            investor.SetInt(f.FieldStatus, 1);
+            Send(investor);
+        }
+
+        /// <summary>
         /// The user's rights, as server properties: a rule (owner type 1, the user, by user id; name=1,
         /// or name=value) for each function this server serves (trading, on the user's own accounts too, and the views of
         /// its quotes, orders, positions, account and reports), the feature flag (owner type 3) of
@@ -419,6 +455,8 @@ namespace TradeServer
             "FUNCTION_CHART_CLUSTER", "FUNCTION_CHART_MARKET_PROFILE",
             // Price alerts, kept by the server.
             "FUNCTION_ALERTS",
+            // The portfolio manager's accounts and models, with the statistics worked out from the account.
+            "FUNCTION_PORTFOLIO_MANAGER",
             // The walk trades round the clock: no trading session times apply.
             "FUNCTION_IGNORE_TRADE_SESSION_TIME",
             // The option trader over the option chain it serves, with its analyzer, volatility smile and trading tabs.

@@ -30,6 +30,7 @@ namespace TradeServer
         public readonly string Login;
         public double Balance = 100000;
         public readonly double BeginBalance = 100000;
+        public readonly DateTime Opened = DateTime.UtcNow;
 
         /// <summary>
         /// Where the account's reports go; replaced on every logon of the user.
@@ -39,6 +40,8 @@ namespace TradeServer
         private readonly Market market;
         private readonly List<WorkingOrder> orders = new List<WorkingOrder>();
         private readonly List<OpenPosition> positions = new List<OpenPosition>();
+        // The realized result of each fill, at its time: the balance's changes.
+        private readonly List<KeyValuePair<DateTime, double>> results = new List<KeyValuePair<DateTime, double>>();
         private static long nextId = 1;
         private readonly object sync = new object();
 
@@ -61,6 +64,30 @@ namespace TradeServer
                 foreach (WorkingOrder order in orders)
                     result.Add(OrderMessage(order, StatusNew, 1, 0, 0, DateTime.UtcNow));
                 return result;
+            }
+        }
+
+        /// <summary>
+        /// The account's value at a time: its balance then, and from now on also the open positions'
+        /// result at the current quote (a buy closes at the bid, a sell at the ask).
+        /// </summary>
+        public double ValueAt(DateTime time)
+        {
+            lock (sync)
+            {
+                double value = BeginBalance;
+                foreach (KeyValuePair<DateTime, double> result in results)
+                    if (result.Key < time)
+                        value += result.Value;
+                if (time < DateTime.UtcNow)
+                    return value;
+                long step = market.StepAt(DateTime.UtcNow);
+                foreach (OpenPosition position in positions)
+                {
+                    double move = position.Side == Buy ? market.Bid(position.Instrument, step) - position.OpenPrice : position.OpenPrice - market.Ask(position.Instrument, step);
+                    value += move * position.Amount * position.Instrument.LotSize;
+                }
+                return value;
             }
         }
 
@@ -220,6 +247,7 @@ namespace TradeServer
                 Send(PositionMessage(opened));
             }
             Balance += Math.Round(pnl, 2);
+            results.Add(new KeyValuePair<DateTime, double>(time, Math.Round(pnl, 2)));
             // A fill's execution type (31, filled): the terminal makes the order's state message of it.
             Send(OrderMessage(order, StatusFilled, ExecutionFilled, order.Amount, price, time));
             Send(TradeMessage(order, tradeId, positionId, price, pnl, time));

@@ -4,13 +4,83 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using AdvancedCharts;
+using App.Runtime;
 using Charting;
+using com.TalnoNor.Trading.cache;
+using Tests.Connect006;
+using Tests.Core018;
+using TradeHistory;
 using Xunit;
 
 namespace Tests.Chart017
 {
-    public class PortfolioChartTests
+    public class PortfolioChartTests : IClassFixture<StandInServer>
     {
+        private readonly StandInServer server;
+
+        public PortfolioChartTests(StandInServer server)
+        {
+            this.server = server;
+        }
+
+        /// <summary>
+        /// The drawdowns panel of an account asks the server for the account's drawdowns over the panel's
+        /// period (the last seven days and today) and its chart draws them: a round trip's spread is today's
+        /// drawdown, the deepest one, below the earlier days at 0.
+        /// </summary>
+        [Fact]
+        public void DrawdownsPanelDrawsTheServersDrawdownsOfTheAccount()
+        {
+            Form form = null;
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                Account account = cache.AccountCache.FindUserByLogin("demo").Accounts.Single();
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                Assert.True(cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Buy, account)).Success);
+                Assert.True(cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Sell, account)).Success);
+                Assert.True(PositionTests.WaitFor(() => cache.TradeCache.GetLastTrades().Count == 2), "the round trip was not filled");
+
+                // The date formats the panel's period selector takes, as the program's start sets them.
+                ThemeManager.Grids = new CultureProvider(Localization2.GetCulture);
+                com.TalnoNor.Trading.util.Utils.PrepareCulture();
+                AdvancedChartControl other = ChartTests.OpenChart(out form);
+                form.Controls.Remove(other);
+                other.Dispose();
+                App.PortfolioDrawDowns.PortfolioDrawDownsPanel panel = new App.PortfolioDrawDowns.PortfolioDrawDownsPanel(Core2.AppContext.AppSession()) { TopLevel = false, Dock = DockStyle.Fill };
+                form.Controls.Add(panel);
+                panel.Show();
+                Application.DoEvents();
+                Charting2.PortfolioDrawDownsChart chart = Find<Charting2.PortfolioDrawDownsChart>(panel);
+                Dictionary<int, int> empty = ChartTests.Paint(chart);
+                panel.SetAccount(account);
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return chart.CurrentSeries?.Count == 8; }), "no drawdowns came");
+                Assert.Equal(0, chart.CurrentSeries.GetValue(6, 4));
+                Assert.True(chart.CurrentSeries.GetValue(7, 4) < 0);
+                Assert.Equal(chart.CurrentSeries.GetValue(7, 4), chart.maxDrawdownRenderer.MaxDrawdown);
+                Dictionary<int, int> colours = ChartTests.Paint(chart);
+                // The drawdowns' line and the deepest one's mark change the picture of the empty chart.
+                int changed = colours.Keys.Union(empty.Keys).Sum(c => Math.Abs(ChartTests.Count(colours, Color.FromArgb(c)) - ChartTests.Count(empty, Color.FromArgb(c)))) / 2;
+                Assert.True(changed > 500, changed + " pixels changed");
+            }
+            finally
+            {
+                form?.Close();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        private static T Find<T>(Control parent) where T : Control
+        {
+            foreach (Control child in parent.Controls)
+            {
+                T found = child as T ?? Find<T>(child);
+                if (found != null)
+                    return found;
+            }
+            return null;
+        }
+
         /// <summary>
         /// The portfolio growth chart as its panel feeds it (SetData with the server's growth amounts):
         /// one bar a day whose close is that day's balance, drawn as the rising balance's dotted line.

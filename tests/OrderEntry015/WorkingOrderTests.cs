@@ -143,6 +143,40 @@ namespace Tests.OrderEntry015
         }
 
         /// <summary>
+        /// A position of the chart's instrument and account that opens while the chart shows draws
+        /// its line (the chart follows the account's positions); closed, the line leaves the chart.
+        /// </summary>
+        [Fact]
+        public void OpenedPositionDrawsItsLineUntilClosed()
+        {
+            Form form = null;
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                PositionOrderCache positions = (PositionOrderCache)cache.OpenOrdersCache;
+                Account account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                var chart = Tests.Chart017.ChartTests.OpenChart(out form);
+                chart.ApplyCashItem(Bars(eurUsd));
+                chart.TradingRenderer.Instrument = eurUsd;
+                chart.DataSource.Account = account;
+
+                var empty = Tests.Chart017.ChartTests.Paint(chart);
+                Assert.True(cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Buy, account)).Success);
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return chart.TradingRenderer.Tools.OfType<PositionOverlay>().Any(); }), "the opened position has no line");
+                Assert.True(Changed(empty, Tests.Chart017.ChartTests.Paint(chart)) > 500, "the position line was not painted");
+
+                Assert.True(cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Sell, account)).Success);
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return positions.Positions2.Count == 0 && !chart.TradingRenderer.Tools.OfType<PositionOverlay>().Any(); }), "the closed position's line stayed");
+            }
+            finally
+            {
+                form?.Close();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// A working order placed with a stop loss and a take profit (the order's SL/TP settings) comes
         /// back from the server with them and draws its stop-loss and take-profit lines beside its own
         /// line; cancelled, all of them leave the chart.
@@ -170,6 +204,12 @@ namespace Tests.OrderEntry015
                 var withLines = Tests.Chart017.ChartTests.Paint(chart);
                 var labelColour = AppHost.AppContext2.GetUiContext().AppTheme.Colors.ChartVisualTrading_sellBackgroundActiveColor;
                 Assert.True(Tests.Chart017.ChartTests.Count(withLines, labelColour) - Tests.Chart017.ChartTests.Count(empty, labelColour) > 500, "the stop loss and take profit labels were not painted");
+
+                // Modified with a new stop loss (as a dragged SL line sends it), the SL line moves there.
+                ProtectiveOrder order = orders.Orders[0];
+                var modify = new ModifyOrderData(order, ActiveTradeManager.PlacedFrom.OTHER) { ExecutionStyle = new HistoryRequests2.OrderTriggerState { StopPrice = 0.47, TrailingPrice = 0.54 } };
+                cache.ConnectionManager.ReplaceOrder(OrderExecutor.CreateModifyOrderMessage(order.PositionId, order.Instrument, order.Amount, order.OrderType, order.TimeInForce, 0.5, 0, "-1", order.Account, order.Operation, null, DateTime.MinValue, false, ActiveTradeManager.PlacedFrom.OTHER, -1d, modify));
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return chart.TradingRenderer.Tools.OfType<SlTpOrderTool>().Any(t => t.Price == 0.47); }), "the modified stop loss's line did not move");
 
                 cache.ConnectionManager.CancelOrderList(new List<string> { orders.Orders[0].PositionId }, null, null, ActiveTradeManager.PlacedFrom.OTHER);
                 Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return chart.TradingRenderer.Tools.Count == 0; }), "the cancelled order's lines stayed");

@@ -19,6 +19,29 @@ namespace Tests.Panels015
             }
         }
 
+        /// <summary>A panel that adds an item of its own to the base's properties, as the chart panel adds its chart's.</summary>
+        private class OwnItemPanel : PlainPanel
+        {
+            public int Value;
+
+            public override System.Collections.ArrayList Properties
+            {
+                get
+                {
+                    System.Collections.ArrayList list = base.Properties;
+                    list.Add(new DynProperty("value", Value, 0, "property.hidden"));
+                    return list;
+                }
+                set { }
+            }
+
+            public override void callBack(System.Collections.ArrayList properties)
+            {
+                base.callBack(properties);
+                Value = (int)DynProperty.GetValue(properties, "value", Value);
+            }
+        }
+
         private static PlainPanel OpenPanel()
         {
             ThemeManager.Colors = new BitmapLoader(Localization2.GetBitmap);
@@ -36,17 +59,16 @@ namespace Tests.Panels015
 
         /// <summary>
         /// A panel's saved settings (GetXmlSettings, as the workspace saves a panel) carry its toolbar
-        /// switch, also when its property list holds plain DynProperty items (as the chart panel's alert
-        /// settings are), and a new panel given them (SetXmlSettings) takes the switch back.
+        /// switch, also when its property list holds plain DynProperty items (as the chart panel adds its
+        /// chart's alert settings), and a new panel given them (SetXmlSettings) takes the switch back.
         /// </summary>
         [Fact]
         public void SavedSettingsBringTheToolbarSwitchBack()
         {
-            using (PlainPanel panel = OpenPanel())
             using (PlainPanel restored = OpenPanel())
+            using (OwnItemPanel panel = new OwnItemPanel())
             {
                 panel.ShowToolBar = false;
-                panel.Properties.Add(new DynProperty("screen.Alerts.Notification", true, 4, "property.general"));
 
                 XmlElement settings = panel.GetXmlSettings(true, true, false);
                 restored.ShowToolBar = true;
@@ -72,6 +94,27 @@ namespace Tests.Panels015
                 restored.SetXmlSettings(panel.GetXmlSettings(true, true, false));
 
                 Assert.Equal(2, restored.asgy);
+            }
+        }
+
+        /// <summary>
+        /// A panel whose settings were read before (as the workspace and the settings screen read them) saves the
+        /// current value of an item it adds to the base's properties, and a new panel takes that value back.
+        /// </summary>
+        [Fact]
+        public void SavedSettingsHoldTheCurrentValueOfAPanelsOwnItem()
+        {
+            OpenPanel().Dispose();
+            using (OwnItemPanel panel = new OwnItemPanel())
+            using (OwnItemPanel restored = new OwnItemPanel())
+            {
+                panel.Value = 1;
+                _ = panel.Properties;
+                panel.Value = 2;
+
+                restored.SetXmlSettings(panel.GetXmlSettings(true, true, false));
+
+                Assert.Equal(2, restored.Value);
             }
         }
     }

@@ -524,10 +524,11 @@ namespace TradeCluster
 
 		public void SendMessageToVendor(VendorMessageBase message)
 		{
-			// The session's property bag, the ping time, the history reload id and the alert requests go
-			// to the first (trade) stream, as any request of no account or node.
+			// The session's property bag, the ping time, the history reload id, the alert requests and the
+			// portfolio statistics requests go to the first (trade) stream, as any request of no account or node.
 			if (message is Connections.PropertyBagMessage || message is Connections.PingRequest || message is Connections.TradeMessage2
-				|| message is Connections.AlertRaisedMessage || message is Connections.AlertChangedMessage || message is Connections.AlertCancelCommand)
+				|| message is Connections.AlertRaisedMessage || message is Connections.AlertChangedMessage || message is Connections.AlertCancelCommand
+				|| message is Connections.PortfolioStatisticsRequest)
 				this._firstConnectionProcessor?.SendMessageToVendor(message);
 			else
 				this.RouteRequest(message);

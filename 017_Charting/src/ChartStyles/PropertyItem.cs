@@ -354,7 +354,7 @@ namespace ChartStyles
         public string hasNotDefaultValue { get; set; }
         public List<string> actList { get; set; } = new List<string>();
         public List<string> allChanged { get; set; } = new List<string>();
-        public ArrayList Children { get; set; }
+        public ArrayList Children { get; set; } = new ArrayList();
 
         /// <summary>
         /// Texts the setting is shown only under (menu conditions).

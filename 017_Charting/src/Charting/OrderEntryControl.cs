@@ -57,7 +57,7 @@ namespace Charting
         /// <summary>
         /// The book's changes reach the chart's lines on the chart's thread: a working order of the
         /// chart that opens or changes gets or updates its line (AddOrderPosition), an order that
-        /// leaves the book loses it (RemoveOrder).
+        /// leaves the book loses it (RemoveOrder); positions likewise (below).
         /// </summary>
         private void Follow(IOrderBook book)
         {
@@ -68,6 +68,9 @@ namespace Charting
                 followed.OrderOpened -= OnOrderChanged;
                 followed.OrderChanged -= OnOrderChanged;
                 followed.OrderRemoved -= OnOrderRemoved;
+                followed.PositionOpened -= OnPositionChanged;
+                followed.PositionUpdated -= OnPositionChanged;
+                followed.PositionClosed -= OnPositionClosed;
             }
             followed = book;
             if (followed != null)
@@ -75,7 +78,31 @@ namespace Charting
                 followed.OrderOpened += OnOrderChanged;
                 followed.OrderChanged += OnOrderChanged;
                 followed.OrderRemoved += OnOrderRemoved;
+                followed.PositionOpened += OnPositionChanged;
+                followed.PositionUpdated += OnPositionChanged;
+                followed.PositionClosed += OnPositionClosed;
             }
+        }
+
+        /// <summary>
+        /// A position of the chart that opens or changes gets or updates its line and its SL/TP
+        /// lines; a closed position loses its line.
+        /// </summary>
+        private void OnPositionChanged(DataCache2 cache, Position2 position)
+        {
+            OnChartThread(() =>
+            {
+                if (!GetPositions().Contains(position))
+                    return;
+                owner.AddOrderPosition(position);
+                owner.AddSLOrder(position);
+                owner.AddTPOrder(position);
+            });
+        }
+
+        private void OnPositionClosed(DataCache2 cache, Position2 position)
+        {
+            OnChartThread(() => owner.RemovePosition(position));
         }
 
         private void OnOrderChanged(DataCache2 cache, ProtectiveOrder order)
@@ -92,7 +119,7 @@ namespace Charting
             OnChartThread(() => owner.RemoveOrder(order));
         }
 
-        private void OnChartThread(Action action)
+        internal void OnChartThread(Action action)
         {
             var chart = owner?.Chart;
             if (chart == null || chart.IsDisposed || !chart.IsHandleCreated)

@@ -225,7 +225,8 @@ namespace Charting
 
         public bool IsDraggableStarted { get; set; }
         public bool IsLocked { get; set; }
-        public OrderTypes.PositionBase Value { get; set; }
+        /// <summary>The position the line stands for (the order line's order).</summary>
+        public OrderTypes.PositionBase Value { get => order; set => order = value; }
 
         #endregion
     }

@@ -375,18 +375,12 @@ namespace Charting
 
         private void OnAlertChanged(InstrumentAlert alert)
         {
-            OnChartThread(() => { if (IsValidAlert(alert)) AddOrUpdateAlert(alert); else RemoveAlert(alert); });
+            _orderEntry?.OnChartThread(() => { if (IsValidAlert(alert)) AddOrUpdateAlert(alert); else RemoveAlert(alert); });
         }
 
         private void OnAlertDeleted(InstrumentAlert alert)
         {
-            OnChartThread(() => RemoveAlert(alert));
-        }
-
-        private void OnChartThread(Action action)
-        {
-            if (Chart != null && !Chart.IsDisposed && Chart.IsHandleCreated)
-                Chart.BeginInvoke((Action)(() => { action(); Chart.RenderTimer.Invalidated = true; }));
+            _orderEntry?.OnChartThread(() => RemoveAlert(alert));
         }
 
         /// <summary>

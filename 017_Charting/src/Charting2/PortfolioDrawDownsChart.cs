@@ -177,6 +177,17 @@ namespace Charting2
         }
 
         /// <summary>
+        /// The bars fill the drawing width (SetBalanceSeries), also when the chart got its series while it
+        /// had none (its tab hidden) and is shown or resized afterwards.
+        /// </summary>
+        protected override void OnResize(EventArgs e)
+        {
+            base.OnResize(e);
+            if (CurrentSeries != null && CurrentSeries.Count > 0 && ChartWindow.DrawingArea.Width > 0)
+                ChartWindow.SetBarWidth(ChartWindow.DrawingArea.Width / CurrentSeries.Count);
+        }
+
+        /// <summary>
         /// Метод очистки данных
         /// </summary>
         /// <param name="disposing">Состояние очистки</param>

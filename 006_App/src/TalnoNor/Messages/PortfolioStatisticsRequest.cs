@@ -68,21 +68,21 @@ namespace TalnoNor.Messages {
         /// Does one synchronous, session-less round trip and reports the outcome through message: a
         /// success flag first, then either the parsed data or an error text.
         /// </summary>
-        public static void RequestPortfolioStatistics(string address, bool useSSL, Messages3.__n89d749150e1c2f8cf518c743 message) {
+        public static void RequestPortfolioStatistics(string address, bool useSSL, global::Connections.PortfolioStatisticsRequest message) {
             // With no address nothing is sent. Only the failure flag is set, and no error text is
             // written.
             if(string.IsNullOrEmpty(address)) {
-                ((Messages3.BrokerResponseWriter)message).__n4c777afcf0a86ac4fdea8d31(false);
+                message.IsLast = false;
                 return;
             }
 
             // int.Parse throws on a non-numeric portfolio id, so that case fails before anything
             // is sent.
             var req = new PortfolioStatisticsRequest() {
-                PortfolioId = int.Parse(((Messages3.BrokerResponseWriter)message).__n18ec958686c56c2d1903d28a()),
-                StatisticsType = message.__nd5ff2e75e94e959aa0b9185e(),
-                FromDate = message.__nafaead1ac6594ddeec883e61(),
-                ToDate = message.__n043cf71843c0ed65e3eec780()
+                PortfolioId = int.Parse(message.AccountId),
+                StatisticsType = message.StatisticsType,
+                FromDate = message.StartTime,
+                ToDate = message.EndTime
             };
             // The request id has to be assigned before sending so the reply can be matched to this
             // request.
@@ -94,53 +94,57 @@ namespace TalnoNor.Messages {
             // The success flag is written before the data, so a reader of message sees success
             // even while data is still being built.
             if(accepted != null) {
-                ((Messages3.BrokerResponseWriter)message).__n4c777afcf0a86ac4fdea8d31(true);
+                message.IsLast = true;
                 object data = null;
 
                 // Each statistics type reads its own group number from the reply: 86, 87, 84, 83
                 // or 88. A type not listed here leaves data null, and that null is still handed
                 // on.
-                switch(message.__nd5ff2e75e94e959aa0b9185e()) {
-                    case PortfolioStatisticsType.GENERAL:
-                    case PortfolioStatisticsType.DAILY_PL:
+                switch(message.StatisticsType) {
+                    case PortfolioStatisticsType.PortfolioGrowth:
+                    case PortfolioStatisticsType.InvestedAmount:
                         // Each group 86 entry becomes one point made of its event time and amount.
                         var ticks = accepted.Fields.GetGroups<TimestampedMessage>(86);
-                        var charts = new List<Messages3.__n221b65e394e1756b0ad6b294>();
+                        var charts = new List<global::Connections.AmountResult>();
 
                         foreach(var tick in ticks) {
-                            charts.Add(new Messages3.__n221b65e394e1756b0ad6b294(tick.EventTime, tick.Amount));
+                            charts.Add(new global::Connections.AmountResult(tick.EventTime, tick.Amount));
                         }
 
                         data = charts;
                         break;
-                    case PortfolioStatisticsType.QUOTES_HITS:
-                    case PortfolioStatisticsType.PROFIT_FACTOR:
-                    case PortfolioStatisticsType.ORDERS_PROFITNESS:
-                    case PortfolioStatisticsType.ORDERS_POINTS_PROFITNESS:
-                    case PortfolioStatisticsType.ORDERS_QUANTITY_PROFITNESS:
+                    case PortfolioStatisticsType.DailyPortfolioReturn:
+                    case PortfolioStatisticsType.MonthlyPortfolioReturn:
+                    case PortfolioStatisticsType.DailyCashReturn:
+                    case PortfolioStatisticsType.MonthlyCashReturn:
+                    case PortfolioStatisticsType.Drawdowns:
+                    case PortfolioStatisticsType.MaxDrawdown:
                         // Each group 87 entry becomes one point made of its timestamp and price.
                         var entries = accepted.Fields.GetGroups<QuoteSnapshot>(87);
-                        var portEntries = new List<Messages3.__n716b1a75e0b46e97adb9b262>();
+                        var portEntries = new List<global::Connections.PercentResult>();
 
                         foreach(var entry in entries){
-                            portEntries.Add(new Messages3.__n716b1a75e0b46e97adb9b262(entry.Timestamp, entry.Price));
+                            portEntries.Add(new global::Connections.PercentResult(entry.Timestamp, entry.Price));
                         }
 
-                        data = portEntries;
+                        // The drawdowns panel takes its series as balance series points (day, drawdown in percent).
+                        data = message.StatisticsType == PortfolioStatisticsType.Drawdowns
+                            ? (object)portEntries.ConvertAll(x => new App.PortfolioDrawDowns.BalanceSeriesResult(x.Date, x.Percent)) : portEntries;
                         break;
-                    case PortfolioStatisticsType.QUANTITY_STATISTICS:
+                    case PortfolioStatisticsType.MonthlyBestWorstInstrumentReturn:
+                    case PortfolioStatisticsType.MonthlyBestWorstCashReturn:
                         // Each group 84 entry becomes one entry made of its time, price and
                         // amount.
                         var quantityEntries = accepted.Fields.GetGroups<QuoteUpdate>(84);
-                        var details = new List<Messages3.__n4bfc75ec8566b1440ad4b0b0>();
+                        var details = new List<global::Connections.BestWorstResult>();
 
                         foreach(var entry in quantityEntries) {
-                            details.Add(new Messages3.__n4bfc75ec8566b1440ad4b0b0(entry.Time, entry.Price, entry.Amount));
+                            details.Add(new global::Connections.BestWorstResult(entry.Time, entry.Price, entry.Amount));
                         }
 
                         data = details;
                         break;
-                    case PortfolioStatisticsType.TIME_STATISTICS:
+                    case PortfolioStatisticsType.MonthlyStatistics:
                         // Only the first group 83 is used. If there is none, data stays null even
                         // though success was already reported.
                         var timeStatsReport = accepted.Fields.GetFirstGroup<RankingFields>(83);
@@ -148,22 +152,22 @@ namespace TalnoNor.Messages {
                         if(timeStatsReport != null) {
                             // The best group becomes the short entry and the worst group the long
                             // entry, and they are passed to the constructor in that order.
-                            var shortEntry = new Messages3.__n4bfc75ec8566b1440ad4b0b0(timeStatsReport.BestGroup.feg, timeStatsReport.BestGroup.fee, timeStatsReport.BestGroup.fef);
-                            var longEntry = new Messages3.__n4bfc75ec8566b1440ad4b0b0(timeStatsReport.WorstGroup.feg, timeStatsReport.WorstGroup.fee, timeStatsReport.WorstGroup.fef);
-                            data = new Messages3.__n5287b9a593ed420844c71571(timeStatsReport.Summary.fei, timeStatsReport.Summary.fej, shortEntry, longEntry);
+                            var shortEntry = new global::Connections.BestWorstResult(timeStatsReport.BestGroup.Time, timeStatsReport.BestGroup.Price, timeStatsReport.BestGroup.Amount);
+                            var longEntry = new global::Connections.BestWorstResult(timeStatsReport.WorstGroup.Time, timeStatsReport.WorstGroup.Price, timeStatsReport.WorstGroup.Amount);
+                            data = new global::Connections.ResultSummary(timeStatsReport.Summary.Price, timeStatsReport.Summary.Amount, shortEntry, longEntry);
                         }
 
                         break;
-                    case PortfolioStatisticsType.ORDERS_PERCENT_STATISTICS:
-                    case PortfolioStatisticsType.ORDERS_POINTS_STATISTICS:
-                        // Both the percent and the points variants read the same group 88 with
+                    case PortfolioStatisticsType.DailyInstrumentReturn:
+                    case PortfolioStatisticsType.MonthlyInstrumentReturn:
+                        // The daily and the monthly instrument returns read the same group 88 with
                         // four values per entry.
                         var percentsEntries = accepted.Fields.GetGroups<QuoteDetails>(88);
-                        var percentStatsEntries = new List<Messages3.__nff3724a2425c1c41c8839867>();
+                        var percentStatsEntries = new List<global::Connections.TradableRouteResult>();
 
                         foreach(var entry in percentsEntries) {
                             percentStatsEntries.Add(
-                                new Messages3.__nff3724a2425c1c41c8839867(entry.Timestamp, entry.Price, entry.Volume, entry.QuoteRouteId)
+                                new global::Connections.TradableRouteResult(entry.Timestamp, entry.Price, entry.Volume, entry.QuoteRouteId)
                             );
                         }
 
@@ -171,21 +175,21 @@ namespace TalnoNor.Messages {
                         break;
                 }
 
-                message.__nddbdeac70430dee94532d0cb(data);
+                message.SetData(data);
                 return;
             }
 
-            ((Messages3.BrokerResponseWriter)message).__n4c777afcf0a86ac4fdea8d31(false);
+            message.IsLast = false;
             // A BusinessReject supplies its own comment. Anything else, including no reply at all,
             // is reported as "Timeout".
             var err = res as BusinessReject;
 
             if(err != null) {
-                ((Messages3.BrokerResponseWriter)message).__n146a0da73d7621d7d2d5cfa0(err.GetComment());
+                message.azpe = err.GetComment();
                 return;
             }
             
-            ((Messages3.BrokerResponseWriter)message).__n146a0da73d7621d7d2d5cfa0("Timeout");
+            message.azpe = "Timeout";
         }
     }
 }

@@ -681,20 +681,36 @@ namespace App.Panels
 
 		protected override void OnVisibleChanged(EventArgs e)
 		{
-			// A linked panel that was saved as maximized gets its maximized state back before it
-			// becomes visible. This goes through the base setter, so the bounds logic in the
-			// override is skipped.
-			if (IsLinkingEnabled && savedWindowState == FormWindowState.Maximized)
+			// A panel in a control that is shown after it had no size maps its window, which tells it
+			// again that it is shown (Mono's window manager of such a form): that notice is not taken.
+			if (visibleChanging)
 			{
-				base.WindowState = savedWindowState;
+				return;
 			}
-			base.OnVisibleChanged(e);
-			// A layout asked for while hidden (ahtp) runs now that the panel shows.
-			if (layoutPendingWhenShown && axny)
+			visibleChanging = true;
+			try
 			{
-				ahto();
+				// A linked panel that was saved as maximized gets its maximized state back before it
+				// becomes visible. This goes through the base setter, so the bounds logic in the
+				// override is skipped.
+				if (IsLinkingEnabled && savedWindowState == FormWindowState.Maximized)
+				{
+					base.WindowState = savedWindowState;
+				}
+				base.OnVisibleChanged(e);
+				// A layout asked for while hidden (ahtp) runs now that the panel shows.
+				if (layoutPendingWhenShown && axny)
+				{
+					ahto();
+				}
+			}
+			finally
+			{
+				visibleChanging = false;
 			}
 		}
+
+		private bool visibleChanging;
 
 		public static bool HandleHeaderMouseDown(
 			ApplicationPanelBase app,

@@ -250,6 +250,9 @@ namespace App.Portfolio {
         public override void Localize() {
             base.Localize();
             portfolioReturnsChartPanel?.Localize();
+            // The base constructor localizes the panel before this one has created its controls.
+            if (rangeSelector == null)
+                return;
             portfolioReturnsStatistics.Text = Localizer.GetString("panel.PortfolioManagement.ReturnsPanel.MenuItem.Returns");
             assetReturnsStatistics.Text = Localizer.GetString("panel.PortfolioManagement.ReturnsPanel.MenuItem.Assets");
             // Existing combo items are re-texted in place rather than rebuilt, which keeps the

@@ -55,6 +55,9 @@ namespace App.PortfolioManagement
             ShowSettingsButton = false;
             showExportButton = false;
             Width = 300;
+            // The panel's table (the base creates none), filling the panel under the tool bar added below.
+            table = new QuickTable { Dock = DockStyle.Fill };
+            Controls.Add(table);
             table.BindTable(new AccountRow(), this);
             // Column 112 is the remove column. Marking it as a button column routes clicks to
             // AfterButtonItem instead of the cell editor.

@@ -63,22 +63,29 @@ namespace App.Trading.Gateway
                 request.SetBoundToOrderId(boundTo);
             }
             request.SetByStrategy(message.IsConfirmed.GetValueOrDefault());
-            // The stop loss (with its limit) and take profit the order carries, with their kinds.
-            HistoryRequests2.OrderTriggerState slTp = message.ExecutionStyle;
+            SetProtection(request, message.ExecutionStyle);
+            return Send(request, message, message.ClientOrderId);
+        }
+
+        /// <summary>
+        /// The stop loss (with its limit) and take profit an order carries (ExecutionStyle: StopPrice,
+        /// LimitPrice, TrailingPrice), with their kinds.
+        /// </summary>
+        private static void SetProtection(TradeMessageBase request, HistoryRequests2.OrderTriggerState slTp)
+        {
             FieldModel.ProtocolFields fields = FieldModel.ProtocolFields.Instance;
             if (slTp != null && !slTp.IsStopPriceUnset)
             {
-                request.SetStopLossPrice(slTp.StopPrice);
+                request.SetField(fields.SlPrice, slTp.StopPrice);
                 request.SetField(fields.SlPriceType, (byte)slTp.StopTriggerType);
                 if (!slTp.IsLimitPriceUnset)
                     request.SetField(fields.SlLimitPrice, slTp.LimitPrice);
             }
             if (slTp != null && !slTp.IsTrailingPriceUnset)
             {
-                request.SetTakeProfitPrice(slTp.TrailingPrice);
+                request.SetField(fields.TpPrice, slTp.TrailingPrice);
                 request.SetField(fields.TpPriceType, (byte)slTp.LimitTriggerType);
             }
-            return Send(request, message, message.ClientOrderId);
         }
 
         public OrderResult ReplaceOrder(ModifyOrderMessage message)
@@ -101,6 +108,7 @@ namespace App.Trading.Gateway
             {
                 request.SetExpireTime(message.ValidFrom.Value);
             }
+            SetProtection(request, message.ExecutionStyle);
             return Send(request, message, null);
         }
 

@@ -191,7 +191,8 @@ namespace App.Trading.Gateway
         {
             // The session's property bag (login, password, host ...) and the ping time are answered
             // here, from the session and the heartbeat; the history reload id is asked of the server,
-            // and the alert requests go to it as its alert messages.
+            // the alert requests go to it as its alert messages, and a portfolio statistics request
+            // goes to this stream's server on a connection of its own.
             if (message is PropertiesRequest propertiesRequest)
                 propertiesRequest.Properties = session.GetSessionParameters();
             else if (message is global::Connections.PingRequest pingRequest)
@@ -200,6 +201,8 @@ namespace App.Trading.Gateway
                 ReloadHistory(reloadRequest);
             else if (TalnoNor.Messages.AlertRequestMessage.From(message) is GatewayRequest alertRequest)
                 SendRequest(alertRequest);
+            else if (message is global::Connections.PortfolioStatisticsRequest statisticsRequest)
+                TalnoNor.Messages.PortfolioStatisticsRequest.RequestPortfolioStatistics(Settings?.GetAddress(), Settings?.IsUseSsl() == true, statisticsRequest);
             else
                 DispatchRequest(message);
         }
@@ -1030,6 +1033,20 @@ namespace App.Trading.Gateway
                     orderCache.TryDispatch(message);
                     return;
                 case 483:
+                    NotifyListeners(message);
+                    return;
+                // The portfolio manager's systems, accounts, models and statistics; models,
+                // subscriptions and generated orders may also answer a pending request.
+                case 463:
+                case 464:
+                case 468:
+                case 481:
+                    NotifyListeners(message);
+                    return;
+                case 467:
+                case 469:
+                case 475:
+                    orderCache.TryDispatch(message);
                     NotifyListeners(message);
                     return;
                 // Codes 47 and 73 are accepted and deliberately ignored. Unknown codes are only
