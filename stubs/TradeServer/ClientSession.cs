@@ -19,7 +19,10 @@ namespace TradeServer
         private readonly ServerOptions options;
         private readonly FrameChannel channel;
         private readonly ProtocolFields f = ProtocolFields.Instance;
-        private readonly Dictionary<long, int> subscriptions = new Dictionary<long, int>();
+        /// <summary>
+        /// The subscribed services (quotes, depth, trades ...) of each instrument: an unsubscribe ends one service.
+        /// </summary>
+        private readonly Dictionary<long, HashSet<int>> subscriptions = new Dictionary<long, HashSet<int>>();
         private TradingAccount account;
         private bool closed;
 
@@ -482,10 +485,14 @@ namespace TradeServer
                 long tradableId = item.GetLong(f.TradableInstrumentId);
                 lock (subscriptions)
                 {
+                    if (!subscriptions.TryGetValue(tradableId, out HashSet<int> services))
+                        subscriptions[tradableId] = services = new HashSet<int>();
                     if (unsubscribe)
-                        subscriptions.Remove(tradableId);
+                        services.Remove(item.GetInt(f.SubscriptionType));
                     else
-                        subscriptions[tradableId] = item.GetInt(f.SubscriptionType);
+                        services.Add(item.GetInt(f.SubscriptionType));
+                    if (services.Count == 0)
+                        subscriptions.Remove(tradableId);
                 }
                 FieldSet echo = new FieldSet(2);
                 echo.SetLong(f.TradableInstrumentId, tradableId);
@@ -504,13 +511,13 @@ namespace TradeServer
         {
             if (closed)
                 return;
-            KeyValuePair<long, int>[] subscribed;
+            KeyValuePair<long, HashSet<int>>[] subscribed;
             lock (subscriptions)
-                subscribed = new List<KeyValuePair<long, int>>(subscriptions).ToArray();
+                subscribed = new List<KeyValuePair<long, HashSet<int>>>(subscriptions).ToArray();
             long step = market.StepAt(time);
             try
             {
-                foreach (KeyValuePair<long, int> item in subscribed)
+                foreach (KeyValuePair<long, HashSet<int>> item in subscribed)
                 {
                     StandInInstrument instrument = market.Find(item.Key);
                     if (instrument == null)

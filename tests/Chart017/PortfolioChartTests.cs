@@ -83,7 +83,8 @@ namespace Tests.Chart017
 
         /// <summary>
         /// The portfolio growth chart as its panel feeds it (SetData with the server's growth amounts):
-        /// one bar a day whose close is that day's balance, drawn as the rising balance's dotted line.
+        /// one bar a day whose close is that day's balance, drawn as the rising balance's dotted line; the
+        /// view shows the newest day also after the empty series the panel shows while no account is chosen.
         /// </summary>
         [Fact]
         public void GrowthChartDrawsTheDailyBalancesAsALine()
@@ -91,11 +92,14 @@ namespace Tests.Chart017
             GrowthChart chart = (GrowthChart)ChartTests.OpenChart(out Form form, app => new GrowthChart(app));
             try
             {
+                chart.SetData(new List<Connections.AmountResult>(), null);
+                ChartTests.Paint(chart);
                 DateTime day = new DateTime(2026, 11, 2);
                 chart.SetData(Enumerable.Range(0, 30).Select(i => new Connections.AmountResult(day.AddDays(i), 1000 + 10 * i)).ToList(), null);
                 Assert.Equal(30, chart.CurrentSeries.Count);
                 Assert.Equal(1000, chart.CurrentSeries.GetValue(0, 4));
                 Assert.Equal(1290, chart.CurrentSeries.GetValue(29, 4));
+                Assert.Equal(29 + chart.BarsToRightBars, chart.MainWindow.LastBar);
                 Dictionary<int, int> colours = ChartTests.Paint(chart);
                 Assert.True(ChartTests.Count(colours, chart.MainPriceRenderer.UpBarPen.Color) > 300);
             }
@@ -108,7 +112,7 @@ namespace Tests.Chart017
         /// <summary>
         /// The portfolio drawdowns chart as its panel feeds it (the server's day and drawdown in percent):
         /// one bar a day closing at that day's drawdown, the deepest one marked as the maximal drawdown,
-        /// the last one as the level line.
+        /// the last one as the level line; the time scale writes each bar's day (daily bars by their close).
         /// </summary>
         [Fact]
         public void DrawDownsChartMarksTheDeepestDrawdown()
@@ -124,6 +128,7 @@ namespace Tests.Chart017
                 Assert.Equal(-6.5, chart.maxDrawdownRenderer.MaxDrawdown);
                 Assert.Equal(-0.5, chart.levelRenderer.Level);
                 Dictionary<int, int> colours = ChartTests.Paint(chart);
+                Assert.Equal(day.AddDays(9), chart.CurrentSeries.Bars.Single(bar => bar.Index == 9).eew.Date);
                 Assert.True(ChartTests.Count(colours, chart.MainPriceRenderer.DownBarPen.Color) > 100);
             }
             finally

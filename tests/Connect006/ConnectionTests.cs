@@ -186,15 +186,21 @@ namespace Tests.Connect006
         /// <summary>
         /// After the server is lost and a server listens there again, the connection's Reconnect (as
         /// the terminal's reconnect asks it) logs on anew with its access token: connected.ok, and
-        /// the new session gets the account again.
+        /// the new session gets the account again. Its streams' pings (here every 0.2 s, answered
+        /// within 1 s) keep it connected, and the pings of the streams the reconnect closed report no
+        /// loss by ping ("Disconnect by ping" in the program's log).
         /// </summary>
         [Fact]
         public void ConnectionReconnectsWhenTheServerIsBack()
         {
             StandInServer lost = new StandInServer();
             StandInServer back = null;
+            int interval = PingMonitor.PingInterval, period = PingMonitor.PingPeriod;
+            DateTime start = DateTime.Now.AddSeconds(-1);
             try
             {
+                PingMonitor.PingInterval = 200;
+                PingMonitor.PingPeriod = 1000;
                 LoadVendors();
                 VendorConnection connection = VendorConnection.Create("connect006reconnect", "PFSX I");
                 connection.HostName = lost.Address;
@@ -205,9 +211,11 @@ namespace Tests.Connect006
                     session.Status = connection.Connect();
                     Assert.Equal(VendorConnection.ConnectedOkStatus, session.Status);
 
-                    // When the loss shows (a failed read, or a ping that cannot be sent) depends on
-                    // the sockets: the reconnect is asked once the server listens again.
+                    // The loss shows by the pings (one that cannot be sent); the reconnect is asked
+                    // once the server listens again.
+                    Thread.Sleep(1000);
                     lost.Dispose();
+                    Assert.True(WaitFor(() => !connection.VendorConnectionObject.Connected));
                     back = new StandInServer(lost.Port);
                     while (session.Received.TryDequeue(out _))
                     {
@@ -215,10 +223,18 @@ namespace Tests.Connect006
                     Assert.Equal(VendorConnection.ConnectedOkStatus, connection.Reconnect());
                     Assert.True(WaitFor(() => connection.VendorConnectionObject.Connected));
                     Assert.True(WaitFor(() => session.Received.OfType<App.Alerts.TradingRequestMessage>().Any()));
+
+                    Thread.Sleep(5000);
+                    Assert.True(connection.VendorConnectionObject.Connected);
+                    string[] log = File.Exists(com.TalnoNor.Trading.util.Utils.TraceFilePath) ? File.ReadAllLines(com.TalnoNor.Trading.util.Utils.TraceFilePath) : new string[0];
+                    Assert.DoesNotContain(log, line => line.Contains("Disconnect by ping at " + lost.Address)
+                        && DateTime.TryParse(line.Substring(0, Math.Min(23, line.Length)), out DateTime at) && at >= start);
                 }
             }
             finally
             {
+                PingMonitor.PingInterval = interval;
+                PingMonitor.PingPeriod = period;
                 lost.Dispose();
                 back?.Dispose();
             }

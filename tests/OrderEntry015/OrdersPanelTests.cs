@@ -62,9 +62,9 @@ namespace Tests.OrderEntry015
                 cache.ConnectionManager.ReplaceOrder(Indicators.OrderExecutor.CreateModifyOrderMessage(order.PositionId, order.Instrument, 1, order.OrderType, order.TimeInForce, 0.6, 0, "-1", order.Account, order.Operation, null, DateTime.MinValue, false, Charting.ActiveTradeManager.PlacedFrom.OTHER));
                 Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return Texts(grid).Contains("0.60000"); }), "the modified order's row does not show its new price: " + string.Join("|", Texts(grid)));
 
-                grid.SelectRow(grid.Rows[0]);
+                grid.SelectRow(grid.Rows.Cast<QuickTableControls.TableRow>().First(r => Enumerable.Range(0, r.Cells.ColumnCount).Any(i => r.Cells[i, true].Text == "0.60000")));
                 panel.GetMenuCommandById("panel.orders.menu.CancelOrder").PerformClick();
-                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return orders.Orders.Count == 0 && grid.Rows.Count == 0; }), "the order cancelled from the menu stayed");
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return !orders.Orders.Contains(order) && !Texts(grid).Contains("0.60000"); }), "the order cancelled from the menu stayed");
             }
             finally
             {

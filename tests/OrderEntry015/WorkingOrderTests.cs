@@ -260,6 +260,66 @@ namespace Tests.OrderEntry015
             }
         }
 
+        /// <summary>
+        /// A price alert the user creates in the alerts panel (its add button opens the alert form:
+        /// the instrument and the price chosen, the form's own expiration kept) reaches the server,
+        /// is listed in the panel and draws its line on an open chart of the instrument; removed as the
+        /// panel's remove column sends it, it leaves the list and the chart.
+        /// </summary>
+        [Fact]
+        public void PriceAlertFromTheAlertsPanelIsListedAndDrawnUntilRemoved()
+        {
+            ThemeManager.Colors = new BitmapLoader(Localization2.GetBitmap);
+            ThemeManager.CursorSource = new CursorLoader(App.Rendering.CursorResources.LoadCursorResource);
+            ThemeManager.Buttons = new IconLoader(Localization2.GetIcon);
+            ThemeManager.Lookup = new StringLoader(Localization2.Translate);
+            ThemeManager.Grids = new CultureProvider(Localization2.GetCulture);
+            AdvancedForm.myDesignMode = false;
+            if (Bindings2.ComboBoxHelper.UiThreadControl == null)
+            {
+                Control uiThread = new Control();
+                uiThread.CreateControl();
+                Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
+            }
+            Form form = null;
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                Account account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                var chart = Tests.Chart017.ChartTests.OpenChart(out form);
+                chart.ApplyCashItem(Bars(eurUsd));
+                chart.DataSource.Instrument = eurUsd;
+                chart.DataSource.Account = account;
+                var empty = Tests.Chart017.ChartTests.Paint(chart);
+
+                App.Alerts.AlertsManagerScreen.Show(form.Location, form);
+                var panel = Application.OpenForms.OfType<App.Alerts.AlertsManagerScreen>().Single();
+                ((AdvancedButton)panel.Controls.Find("addAlertButton", true).Single()).PerformClick();
+                var editor = Application.OpenForms.OfType<App.Alerts.AlertScreen>().Single();
+                ((AccountLookup.AdvancedSymbolLookup)editor.Controls.Find("advancedSymbolLookup", true).Single()).SelectInstrument((object)eurUsd);
+                ((AdvancedControls.NumericControl)editor.Controls.Find("ValueNumeric", true).Single()).SetValue(0.5m);
+                var create = (AdvancedButton)editor.Controls.Find("applyButton", true).Single();
+                Assert.True(create.Enabled, "the new alert cannot be created");
+                create.PerformClick();
+
+                var list = (QuickTableControls.QuickTable)panel.Controls.Find("quickTable", true).Single();
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return list.Rows.Count == 1 && chart.TradingRenderer.Tools.OfType<AlertLinePanel>().Any(); }), "the alert is not listed or has no line");
+                Assert.True(Changed(empty, Tests.Chart017.ChartTests.Paint(chart)) > 200, "the alert line was not painted");
+
+                var alert = AlertManagement.AlertManager.Instance.Alerts.Single();
+                AlertManagement.AlertManager.GetInstance().SendCommand(alert.AlertID, com.TalnoNor.Trading.Alerts.AlertCommand.Delete);
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return list.Rows.Count == 0 && chart.TradingRenderer.Tools.Count == 0; }), "the removed alert stayed");
+            }
+            finally
+            {
+                foreach (Form open in Application.OpenForms.Cast<Form>().Where(f => f is App.Alerts.AlertScreen || f is App.Alerts.AlertsManagerScreen).ToList())
+                    open.Close();
+                form?.Close();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
         /// <summary>Minute bars of the instrument between 0.45 and 0.55 (the range of the order's price).</summary>
         private static Charting3.ExportedHistorySeries Bars(Trading.Orders.IInstrument instrument)
         {

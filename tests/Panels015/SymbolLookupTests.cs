@@ -6,6 +6,7 @@ using Charting;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using TradeHistory;
 using Xunit;
+using AccountLookupDialog = AccountLookup.AccountLookupComboBox<com.TalnoNor.Trading.cache.Account>;
 
 namespace Tests.Panels015
 {
@@ -72,6 +73,33 @@ namespace Tests.Panels015
                 {
                     dropDown.HideForm(null);
                 }
+            }
+        }
+
+        /// <summary>
+        /// The accounts lookup shown as a dialog (the portfolio accounts panel's add button) leaves the window
+        /// it was opened over taking clicks once it is dismissed: the modal run disabled the open forms, and the
+        /// dialog only hides.
+        /// </summary>
+        [Fact]
+        public void FormsTakeClicksAfterTheAccountsLookupDialog()
+        {
+            Setup();
+            _ = Screens.MainForm.Instance.Handle;
+            using (Form form = new Form())
+            using (Timer timer = new Timer { Interval = 100 })
+            {
+                form.Show();
+                Application.DoEvents();
+                AccountLookupDialog.AccountLookupForm dialog = AccountLookupDialog.AccountLookupForm.Instance;
+                bool shown = false;
+                // Cancel and Escape hide the dialog.
+                timer.Tick += (sender, e) => { if (dialog.Visible) { shown = true; dialog.HideForm(); } };
+                timer.Start();
+                Assert.Empty(AccountLookupDialog.ShowLookupDialog(new List<com.TalnoNor.Trading.cache.Account>(), form, true));
+                timer.Stop();
+                Assert.True(shown, "the dialog did not show");
+                Assert.True(form.Enabled, "the window stays disabled");
             }
         }
     }

@@ -1212,7 +1212,12 @@ namespace AccountLookup
                     // the reverse of the popup settings in ShowForm.
                     sharedForm.TopMost = false;
                     sharedForm.ShowInTaskbar = true;
+                    // The modal run disables the other open forms; the runtime may enable them
+                    // again only when the dialog closes, and this form only hides (OnClosing), so
+                    // they are enabled here.
+                    var enabledForms = Application.OpenForms.Cast<Form>().Where(f => f.Enabled).ToList();
                     sharedForm.ShowDialog(parentForm);
+                    enabledForms.ForEach(f => f.Enabled = true);
 
                     #region getting result
                     // A result is produced only if OK or a double-click set accountChosen. Cancel,

@@ -514,6 +514,7 @@ namespace Screens
 			ActionRegistry.ActionDispatcher.ResetActions();
 			base.Reinitialize();
 			connectionIndicator?.Reset();
+			sidePanel?.UpdateVisibility();
 			statusBar.Clear();
 			statusBar.ShowSystemTooltip("dealTicket.messages.connectedSuccessfullyMessage");
 			adminPanel?.RefreshData();

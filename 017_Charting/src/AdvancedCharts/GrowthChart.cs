@@ -90,6 +90,9 @@ namespace AdvancedCharts
             // an empty series from dividing by zero. A 900 pixel wide panel with 300 points gives
             // a zoom of 3, and with 1000 points gives 0.
             m_panels.SetZoomScale(m_panels.ClientRectangle.Width / Math.Max(balanceSeries.Count, 1));
+            // The new series keeps the view of the one before (ApplyCashItem), e.g. the empty
+            // series shown while no account was chosen; the view moves to the newest point.
+            ScrollToEnd();
             // After the loop prevClose holds the last balance, or null when the series is empty,
             // so the last-value line follows the newest point.
             m_lastRenderer.m_LineValue = prevClose;

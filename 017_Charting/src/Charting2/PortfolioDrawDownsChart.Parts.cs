@@ -210,14 +210,15 @@ namespace Charting2
 
     /// <summary>
     /// A bar made from a point of a statistics series: the values are time ticks, open, high, low, close (and a
-    /// spare slot); the bar spans one interval from its time.
+    /// spare slot); the bar spans one interval from its time and closes at the interval's last tick, so that a day's
+    /// bar closes on its own day (the time scale writes daily bars by their close).
     /// </summary>
     public class IntervalBarItem : Charting3.BaseInterval
     {
         public IntervalBarItem(double[] values, long interval, int offset)
         {
             LeftTicks = (long)values[0];
-            RightTicks = LeftTicks + interval;
+            RightTicks = LeftTicks + interval - 1;
             Values = new[] { values[1], values[4], values[2], values[3] };
         }
     }

@@ -575,12 +575,14 @@ namespace AlertManagement
         }
         /// <summary>
         /// Falls back to the first watchlist instrument when the default description gives no
-        /// instrument. With an empty watchlist, the instrument stays unset.
+        /// instrument. With an empty watchlist, the instrument stays unset. The new alert expires at
+        /// the end of the current day in server (UTC) time, as alerts keep their expiration (the editor offers no earlier day).
         /// </summary>
         public InstrumentAlert CreateDefaultAlert()
         {
             InstrumentAlert instrumentAlert = new InstrumentAlert(-1L, InstrumentDescription.DefaultInstrumentDescription);
             instrumentAlert.Settings.callBack(DefaultSettings.Properties);
+            instrumentAlert.Expiration = com.TalnoNor.Trading.util.Utils.ServerUtcTime.Date.AddDays(1).AddSeconds(-1);
             if (instrumentAlert.Instrument == null)
             {
                 // The user's watchlists are the favourite lists of the session.

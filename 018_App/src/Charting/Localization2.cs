@@ -468,8 +468,9 @@ namespace Charting
 			try
 			{
 				// Falls back to the current thread culture when the name is not a known culture,
-				// because GetCultureInfo throws.
-				CultureInfo culture = CultureInfo.GetCultureInfo(Localization2.ToCultureName(Localization2.CurrentLocale));
+				// because CreateSpecificCulture throws. A neutral culture's clone would keep the cached
+				// culture's read-only formats, so the locale's specific culture is taken.
+				CultureInfo culture = CultureInfo.CreateSpecificCulture(Localization2.ToCultureName(Localization2.CurrentLocale));
 				CultureInfo result;
 				if (culture == null)
 				{
@@ -477,8 +478,7 @@ namespace Charting
 				}
 				else
 				{
-					// Cloned so that the result is writable; cultures from GetCultureInfo are
-					// read-only.
+					// Cloned so that callers that change the result leave the locale's culture as it is.
 					result = (culture.Clone() as CultureInfo);
 				}
 				return result;

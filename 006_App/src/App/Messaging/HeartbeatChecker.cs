@@ -82,6 +82,9 @@ namespace App.Messaging
                 }
             }
             
+            // The state as the tries end: a stream closed meanwhile (its socket lost, or released by a
+            // reconnect) is not reported lost by ping a second time.
+            connected = _parent.Connected;
             if (!_isCreatorWorking) { return null; }
 
             return "ok";

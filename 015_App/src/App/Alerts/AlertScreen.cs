@@ -960,7 +960,7 @@ namespace App.Alerts
         /// <summary>
         /// Rules are checked in this order, and only the first failing one sets the tooltip:
         /// missing prepared order, volume on a ccy instrument, bad message, past expiry, basket
-        /// instrument.
+        /// instrument. A new alert may have no instrument yet (no default symbol or watchlist).
         /// </summary>
         private void ValidateAlert()
         {
@@ -987,7 +987,7 @@ namespace App.Alerts
                 isValid = false;
                 applyAlertTooltip = Localizer.GetString("screen.Alerts.AddAlert.ExpirationError.Tooltip");
             }
-            else if (alert.Instrument.InstrType == InstrumentTypeEnum.PORTFOLIO)
+            else if (alert.Instrument?.InstrType == InstrumentTypeEnum.PORTFOLIO)
             {
                 isValid = false;
                 applyAlertTooltip = Localizer.GetString("screen.Alerts.AddAlert.SyntheticInstrumentError.Tooltip");

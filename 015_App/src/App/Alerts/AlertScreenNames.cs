@@ -10,8 +10,11 @@ namespace App.Alerts
     {
         extension(com.TalnoNor.Trading.controls.AdvancedStyle.DateTimePickerType)
         {
-            /// <summary>One moment, date and time (DateTime); the future bound is the picker's MinDate.</summary>
-            public static com.TalnoNor.Trading.controls.AdvancedStyle.DateTimePickerType DateTimeFuture => com.TalnoNor.Trading.controls.AdvancedStyle.DateTimePickerType.DateTime;
+            /// <summary>
+            /// One moment, date and time, in the picker's end value (ToValue, which the form reads and writes), as the trading
+            /// ideas' expiration picker keeps it: its fields and calendar show and set that value; the future bound is ToMinDate.
+            /// </summary>
+            public static com.TalnoNor.Trading.controls.AdvancedStyle.DateTimePickerType DateTimeFuture => com.TalnoNor.Trading.controls.AdvancedStyle.DateTimePickerType.TradingIdeas;
         }
 
         extension(com.TalnoNor.Trading.util.Utils)
