@@ -59,7 +59,7 @@ namespace Tests.Chart017
 
         /// <summary>
         /// The market profile style on the chart of EUR/USD at the stand-in (hour profiles built
-        /// from five-minute periods) draws the chart's bars with their profiles.
+        /// from five-minute periods) draws the chart's bars, back to its first, with their profiles.
         /// </summary>
         [Fact]
         public void MarketProfileStyleDrawsTheBarsProfiles()
@@ -83,6 +83,12 @@ namespace Tests.Chart017
                     ChartTests.Paint(chart);
                     return chart.CurrentSeries.Bars.Count(bar => bar.Profile != null) > 3;
                 }), "no bar was drawn with its profile");
+                // The profiles reach back to the chart's first bar, days before the newest one.
+                Assert.True(Pumped(() =>
+                {
+                    chart.CurrentSeries.BuildBarInfos(0, chart.CurrentSeries.Count - 1, chart.CurrentInstrument);
+                    return chart.CurrentSeries.Bars[0].Profile != null;
+                }), "the oldest bars were drawn without a profile");
             }
             finally
             {
