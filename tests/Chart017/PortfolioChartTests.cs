@@ -32,6 +32,12 @@ namespace Tests.Chart017
         public void DrawdownsPanelDrawsTheServersDrawdownsOfTheAccount()
         {
             Form form = null;
+            App.PortfolioDrawDowns.PortfolioDrawDownsPanel panel = null;
+            // The control the panels send their UI work to (the main window, in the program): one of this thread.
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Control uiThread = new Control();
+            uiThread.CreateControl();
+            Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
             try
             {
                 DataCache2 cache = PositionTests.Connect(server.Address);
@@ -47,7 +53,7 @@ namespace Tests.Chart017
                 AdvancedChartControl other = ChartTests.OpenChart(out form);
                 form.Controls.Remove(other);
                 other.Dispose();
-                App.PortfolioDrawDowns.PortfolioDrawDownsPanel panel = new App.PortfolioDrawDowns.PortfolioDrawDownsPanel(Core2.AppContext.AppSession()) { TopLevel = false, Dock = DockStyle.Fill };
+                panel = new App.PortfolioDrawDowns.PortfolioDrawDownsPanel(Core2.AppContext.AppSession()) { TopLevel = false, Dock = DockStyle.Fill };
                 form.Controls.Add(panel);
                 panel.Show();
                 Application.DoEvents();
@@ -65,7 +71,10 @@ namespace Tests.Chart017
             }
             finally
             {
+                panel?.Dispose();
                 form?.Close();
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+                uiThread.Dispose();
                 TradeApplication.Instance.Connections.DisconnectAll();
             }
         }

@@ -175,11 +175,9 @@ namespace Tests.Connect006
                 Trading.Orders.QuickTable table = Assert.Single(report.Tables);
                 Assert.Equal("positions", table.Name);
                 Assert.Equal(new[] { "account", "instrument", "side", "amount", "price" }, table.Columns.Select(c => c.ColumnName));
-                Assert.Single(table.Rows);
-                Assert.Equal("demo", table.GetCell("account", 0).Text);
-                Assert.Equal("EUR/USD", table.GetCell("instrument", 0).Text);
-                // 10000 of a 10000 lot: one lot, a number column's value.
-                Assert.Equal(1d, table.GetCell("amount", 0).Value);
+                // The order's position among the account's (an earlier test of the class may have left its own):
+                // 10000 of a 10000 lot is one lot, a number column's value.
+                Assert.Contains(Enumerable.Range(0, table.Rows.Count), i => table.GetCell("account", i).Text == "demo" && table.GetCell("instrument", i).Text == "EUR/USD" && 1d.Equals(table.GetCell("amount", i).Value));
             }
         }
 
