@@ -460,11 +460,17 @@ namespace TradeServer
             "FUNCTION_ALERTS",
             // The portfolio manager's accounts and models, with the statistics worked out from the account.
             "FUNCTION_PORTFOLIO_MANAGER",
+            // The time & sales, matrix, ladder, scalper and grid views of the quotes, trades and depth it streams,
+            // and the basket, risk calculator and currency exposure of the orders and positions it keeps.
+            "FUNCTION_LEVEL3", "FUNCTION_MATRIX", "FUNCTION_SUPER_DOM", "FUNCTION_SCALPER", "FUNCTION_GRID",
+            "FUNCTION_BASKET", "FUNCTION_RISK_CALCULATOR", "FUNCTION_CUR_EXP",
             // The walk trades round the clock: no trading session times apply.
             "FUNCTION_IGNORE_TRADE_SESSION_TIME",
             // The option trader over the option chain it serves, with its analyzer, volatility smile and trading tabs.
             "FUNCTION_OPTION_TRADER", "FUNCTION_OPTION_TRADER_ANALYZER", "FUNCTION_OPTION_TRADER_VOLATILITY_LAB",
             "FUNCTION_OPTION_TRADER_POSITIONS", "FUNCTION_OPTION_TRADER_WORKING_ORDERS", "FUNCTION_OPTION_TRADER_TEST_ON_PAPER",
+            // The script builder: the user writes, compiles and edits his own indicators and strategies.
+            "FUNCTION_SCRIPT_BUILDER", "FUNCTION_BUILDER",
             // Its one route and instrument types are the user's to see, and his working orders his
             // to modify (type, amount, price, validity).
             "VISIBILITY_ROUTE=$ALL$", "VISIBILITY_INSTRUMENT_TYPE=$ALL$",

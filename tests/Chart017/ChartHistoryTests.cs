@@ -61,6 +61,38 @@ namespace Tests.Chart017
         }
 
         /// <summary>
+        /// A live quote of a later minute than the last of the EUR/USD chart's one-minute bars (as the
+        /// quote cache hands the server's quotes to the chart's bars) opens a new bar, which the chart
+        /// shows at the quote's price.
+        /// </summary>
+        [Fact]
+        public void LiveQuoteOfTheNextMinuteAddsABarToTheChart()
+        {
+            Connect();
+            Form form = null;
+            try
+            {
+                AdvancedChartControl chart = ChartTests.OpenChart(out form);
+                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), Core2.AppContext.AppSession().AccountData.GetCurrentUser().PrimaryAccount);
+                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetInstrument), TradeApplication.Instance.TradeManager.DCache.Instruments.GetInstrumentByName("EUR/USD"));
+                Assert.True(WaitFor(() => chart.CurrentSeries != null && chart.CurrentSeries.Count > 50 && !chart.IsLoading), "no bars reached the chart");
+                ChartHost bars = chart.CurrentSeries.CashItem;
+                int shown = chart.CurrentSeries.Count;
+
+                var quote = new com.TalnoNor.Trading.message.Quote1Message { Bid = 1.5, Ask = 1.5, cTime = DateTime.UtcNow.AddMinutes(2) };
+                bars.newQuote(quote);
+
+                Assert.True(chart.CurrentSeries.Count > shown, "the chart shows no new bar");
+                Assert.Equal(1.5, bars[bars.Count - 1, PriceType.Close]);
+            }
+            finally
+            {
+                form?.Close();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// A chart type chosen in the chart panel's time-frame selector (the panel's reset-time-frame
         /// request, each type with its default settings) makes the chart load its history again and
         /// build that type's bars from it, which it draws: Renko bricks of 10 points, Kagi lines

@@ -67,5 +67,110 @@ namespace Tests.Chart017
                 form.Close();
             }
         }
+
+        /// <summary>
+        /// The drawing button of the chart panel's tool strip shows the drawing tools' strip beside the
+        /// chart, and a second click hides it again.
+        /// </summary>
+        [Fact]
+        public void ToolStripsDrawingButtonShowsAndHidesTheDrawingTools()
+        {
+            Form form;
+            ChartTests.OpenChart(out form).Dispose();
+            // The control the panels send their UI work to (the main window, in the program).
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Bindings2.ComboBoxHelper.UiThreadControl = form;
+            AdvancedChartPanel2 panel = null;
+            try
+            {
+                panel = new AdvancedChartPanel2(Trading.Core.AppContext.TerminalContext(), false) { TopLevel = false, Dock = DockStyle.Fill };
+                form.Controls.Add(panel);
+                panel.Show();
+                Application.DoEvents();
+                System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+                Control button = (Control)typeof(AdvancedChartPanel2).GetField("toolsButton", flags).GetValue(panel);
+                Control tools = (Control)typeof(AdvancedChartPanel2).GetField("chartToolBar", flags).GetValue(panel);
+                void Click()
+                {
+                    typeof(Control).GetMethod("OnClick", flags).Invoke(button, new object[] { EventArgs.Empty });
+                    Application.DoEvents();
+                }
+                bool shown = tools.Visible;
+
+                Click();
+                Assert.NotEqual(shown, tools.Visible);
+                Click();
+                Assert.Equal(shown, tools.Visible);
+            }
+            finally
+            {
+                ClosePanel(panel);
+                form.Close();
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+            }
+        }
+
+        /// <summary>
+        /// The style combo of the chart panel's tool strip lists the chart's styles, draws each item of
+        /// its list, and a style picked in it (Line) draws the chart's bars in that style.
+        /// </summary>
+        [Fact]
+        public void ToolStripsStyleComboListsTheStylesAndDrawsThePickedOne()
+        {
+            Form form;
+            ChartTests.OpenChart(out form).Dispose();
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Bindings2.ComboBoxHelper.UiThreadControl = form;
+            AdvancedChartPanel2 panel = null;
+            try
+            {
+                panel = new AdvancedChartPanel2(Trading.Core.AppContext.TerminalContext(), false) { TopLevel = false, Dock = DockStyle.Fill };
+                form.Controls.Add(panel);
+                panel.Show();
+                panel.Chart.ApplyCashItem(new ChartTests.InstrumentBars(ChartTests.Bars(60, 0.5), ChartTests.EurUsd()));
+                panel.Chart.DataSource.Instrument = ChartTests.EurUsd();
+                panel.Chart.DataSource.CurrentSelection = new Charting3.TimeFrameInfo(5, -1);
+                Application.DoEvents();
+                var combo = (com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedComboBox)typeof(AdvancedChartPanel2)
+                    .GetField("drawingStyleCombobox", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(panel);
+                object[] styles = combo.Items.Cast<com.TalnoNor.Trading.util.Utils.ComboItem>().Select(item => item.value).ToArray();
+                Assert.Contains(com.TalnoNor.Trading.AdvancedChartNamespace.AdvancedChartDrawingType.Candle, styles);
+                Assert.Contains(com.TalnoNor.Trading.AdvancedChartNamespace.AdvancedChartDrawingType.Line, styles);
+
+                int line = Array.IndexOf(styles, com.TalnoNor.Trading.AdvancedChartNamespace.AdvancedChartDrawingType.Line);
+                using (var bitmap = new System.Drawing.Bitmap(120, 25))
+                using (var graphics = System.Drawing.Graphics.FromImage(bitmap))
+                {
+                    graphics.Clear(System.Drawing.Color.Black);
+                    combo.RiseCustomDrawing(combo, new AdvancedControls.CustomDrawEventArgs(graphics, combo.Font, new System.Drawing.Rectangle(0, 0, 120, 25), line,
+                        DrawItemState.None, System.Drawing.Color.White, System.Drawing.Color.Black, false, false));
+                    Assert.Contains(Enumerable.Range(0, 120).SelectMany(x => Enumerable.Range(0, 25).Select(y => bitmap.GetPixel(x, y).R)), red => red > 128);
+                }
+
+                combo.SelectedIndex = line;
+                Application.DoEvents();
+                Assert.Equal(com.TalnoNor.Trading.AdvancedChartNamespace.AdvancedChartDrawingType.Line, panel.Chart.MainPriceRenderer.DrawingType);
+            }
+            finally
+            {
+                ClosePanel(panel);
+                form.Close();
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+            }
+        }
+
+        /// <summary>
+        /// Disposes the chart panel with the margin box its order entry keeps outside its controls, so that
+        /// no table of the panel is left to the finalizer after the window system closed.
+        /// </summary>
+        private static void ClosePanel(AdvancedChartPanel2 panel)
+        {
+            if (panel == null)
+                return;
+            System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+            object orderEntry = typeof(AdvancedChartPanel2).GetField("_orderEntry", flags).GetValue(panel);
+            (typeof(OrderEntry.AdvancedOrderEntry).GetField("marginInfoControl", flags)?.GetValue(orderEntry) as Control)?.Dispose();
+            panel.Dispose();
+        }
     }
 }

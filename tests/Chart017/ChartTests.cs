@@ -421,6 +421,35 @@ namespace Tests.Chart017
             }
         }
 
+        /// <summary>
+        /// The mouse wheel over the chart (its zoom buttons' wheel handler; the wheel's event as Mono's
+        /// message loop gives it) zooms in a notch up, so the window shows fewer bars, and out again a
+        /// notch down.
+        /// </summary>
+        [Fact]
+        public void MouseWheelZoomsTheChartInAndOut()
+        {
+            AdvancedChartControl chart = OpenChart(out Form form);
+            try
+            {
+                chart.ApplyCashItem(Bars(300, 0.5));
+                Paint(chart);
+                double shown = chart.MainWindow.VisibleBarCount;
+                System.Reflection.MethodInfo wheel = typeof(Control).GetMethod("OnMouseWheel", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+
+                wheel.Invoke(chart, new object[] { new MouseEventArgs(MouseButtons.None, 0, 300, 200, 120) });
+                Paint(chart);
+                Assert.True(chart.MainWindow.VisibleBarCount < shown, "the wheel did not zoom in");
+                wheel.Invoke(chart, new object[] { new MouseEventArgs(MouseButtons.None, 0, 300, 200, -120) });
+                Paint(chart);
+                Assert.Equal(shown, chart.MainWindow.VisibleBarCount, 1);
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
+
         /// <summary>The value a data box row shows (its item named as InfoWindowItemType).</summary>
         private static double DataBoxValue(AdvancedChartControl chart, string item)
         {

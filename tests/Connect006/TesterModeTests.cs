@@ -53,7 +53,8 @@ namespace Tests.Connect006
         [Fact]
         public void TesterFillsAMarketOrderAtTheReplayedAsk()
         {
-            TradeApplication app = TradeApplication.Instance ?? new TradeApplication();
+            // The tester's application, where the back-tester puts the test's instruments.
+            TradeApplication app = TradeApplication.TradePanel ?? TradeApplication.Instance ?? new TradeApplication();
             if (app.Session == null)
             {
                 app.Initialize();

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using App.Runtime;
@@ -24,7 +25,7 @@ namespace Tests.OrderEntry015
 
         /// <summary>
         /// A working order is listed in the working orders panel at its price; modified at the server,
-        /// its row shows the new price; the panel's context menu item "Cancel order" on the selected
+        /// its row shows the new price and the table repaints; the panel's context menu item "Cancel order" on the selected
         /// row cancels it and the row leaves the panel.
         /// </summary>
         [Fact]
@@ -59,12 +60,135 @@ namespace Tests.OrderEntry015
                 Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return Texts(grid).Contains("0.50000"); }), "the working order is not listed at its price");
                 ProtectiveOrder order = orders.Orders[0];
 
+                // (past the table's first seconds, in which its hover fade repaints it on every tick)
+                DateTime faded = DateTime.UtcNow.AddSeconds(4);
+                while (DateTime.UtcNow < faded)
+                    Application.DoEvents();
+                bool repainted = false;
+                grid.Invalidated += (sender, e) => repainted = true;
                 cache.ConnectionManager.ReplaceOrder(Indicators.OrderExecutor.CreateModifyOrderMessage(order.PositionId, order.Instrument, 1, order.OrderType, order.TimeInForce, 0.6, 0, "-1", order.Account, order.Operation, null, DateTime.MinValue, false, Charting.ActiveTradeManager.PlacedFrom.OTHER));
-                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return Texts(grid).Contains("0.60000"); }), "the modified order's row does not show its new price: " + string.Join("|", Texts(grid)));
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return Texts(grid).Contains("0.60000") && repainted; }), "the modified order's row does not show its new price: " + string.Join("|", Texts(grid)));
 
                 grid.SelectRow(grid.Rows.Cast<QuickTableControls.TableRow>().First(r => Enumerable.Range(0, r.Cells.ColumnCount).Any(i => r.Cells[i, true].Text == "0.60000")));
                 panel.GetMenuCommandById("panel.orders.menu.CancelOrder").PerformClick();
                 Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return !orders.Orders.Contains(order) && !Texts(grid).Contains("0.60000"); }), "the order cancelled from the menu stayed");
+            }
+            finally
+            {
+                panel?.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
+        /// An open position listed in the positions panel and selected opens its own screen (the modify
+        /// screen, as the panel's details of a position); closed by the handler of the item "Close", it asks its
+        /// confirmation in the close dialog; confirmed, it is closed at market: the position leaves the cache
+        /// and its row the panel.
+        /// </summary>
+        [Fact]
+        public void SelectedPositionModifiesAndClosesFromTheMenu()
+        {
+            ThemeManager.Colors = new BitmapLoader(Localization2.GetBitmap);
+            ThemeManager.CursorSource = new CursorLoader(App.Rendering.CursorResources.LoadCursorResource);
+            ThemeManager.Buttons = new IconLoader(Localization2.GetIcon);
+            ThemeManager.Lookup = new StringLoader(Localization2.Translate);
+            ThemeManager.Menus = new ResourceExistsCheck(Localization.Localizer.IsHidden);
+            AdvancedForm.myDesignMode = false;
+            if (Bindings2.ComboBoxHelper.UiThreadControl == null)
+            {
+                Control uiThread = new Control();
+                uiThread.CreateControl();
+                Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
+            }
+            Positions.PositionsPanel panel = null;
+            Form dialog = null;
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                PositionOrderCache positions = (PositionOrderCache)cache.OpenOrdersCache;
+                Account account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                panel = new Positions.PositionsPanel(Core2.AppContext.AppSession(), false);
+                panel.Show();
+                panel.SetPanelMode(FormActivation.PanelState.Normal);
+                panel.populate();
+                QuickTableControls.QuickTable grid = panel.PositionStore;
+
+                Assert.True(cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Buy, account)).Success);
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return grid.Rows.Count == 1; }), "the position is not listed");
+
+                grid.SelectRow((QuickTableControls.TableRow)grid.Rows[0]);
+                Positions.PositionActions.ShowDetails(panel, panel.GetSelectedPositions().Single());
+                dialog = Application.OpenForms.OfType<Screens.ModifyOrderScreen>().SingleOrDefault();
+                Assert.True(dialog != null, "the position's modify screen did not open");
+                dialog.Dispose();
+                // (the handler's own check, which else reports its refusal in a modal message box)
+                Assert.True(TradeAllowance.CheckPositionsClose(panel.GetSelectedPositions().ToArray()).IsAllowed, "the selected position may not be closed");
+                panel.OnClosePositionsMarket(panel, EventArgs.Empty);
+                dialog = Application.OpenForms.OfType<Screens.ClosePositionsForm>().SingleOrDefault();
+                Assert.True(dialog != null, "the close asked no confirmation");
+                AdvancedButton close = Descendants(dialog).OfType<AdvancedButton>().First(b => b.Text == Resources.Localizer.GetString("screen.CloseAllPosition.closePosition"));
+                close.PerformClick();
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return positions.Positions2.Count == 0 && grid.Rows.Count == 0; }), "the position closed from the menu stayed");
+            }
+            finally
+            {
+                dialog?.Dispose();
+                panel?.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        private static IEnumerable<Control> Descendants(Control control)
+        {
+            return control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Descendants(c)));
+        }
+
+        /// <summary>
+        /// A market order filled while the positions panel is open adds the position's row to that panel,
+        /// also after a chart's history was loaded (over a history stream of its own), and the row's
+        /// current price follows the quotes.
+        /// </summary>
+        [Fact]
+        public void OpenPositionsPanelListsTheFillAfterAHistoryLoad()
+        {
+            ThemeManager.Colors = new BitmapLoader(Localization2.GetBitmap);
+            ThemeManager.CursorSource = new CursorLoader(App.Rendering.CursorResources.LoadCursorResource);
+            ThemeManager.Buttons = new IconLoader(Localization2.GetIcon);
+            ThemeManager.Lookup = new StringLoader(Localization2.Translate);
+            AdvancedForm.myDesignMode = false;
+            if (Bindings2.ComboBoxHelper.UiThreadControl == null)
+            {
+                Control uiThread = new Control();
+                uiThread.CreateControl();
+                Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
+            }
+            Positions.PositionsPanel panel = null;
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                Account account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                panel = new Positions.PositionsPanel(Core2.AppContext.AppSession(), false);
+                panel.Show();
+                panel.SetPanelMode(FormActivation.PanelState.Normal);
+                panel.populate();
+                QuickTableControls.QuickTable grid = panel.PositionStore;
+                Charting3.HistoryRequest request = new Charting3.HistoryRequest();
+                request.SetInstrument(eurUsd);
+                request.FromTicks = DateTime.UtcNow.AddMinutes(-10).Ticks;
+                request.ToTicks = DateTime.UtcNow.Ticks;
+                request.Options = new Charting3.TimeFrameInfo(1, 1001);
+                Assert.NotEmpty(TradeApplication.Instance.FirstConnection.GetHistory2(request));
+
+                cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Buy, account));
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return Texts(grid).Contains("EUR/USD"); }), "the open panel did not add the new position");
+                // The row's current price (9) follows the quotes, as the main window's timer updates the panel.
+                string opened = grid.Rows[0].Cells[9, true].Text;
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); panel.UpdateItems(); return grid.Rows[0].Cells[9, true].Text != opened; }), "the position's current price stayed");
+                cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Sell, account));
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return grid.Rows.Count == 0; }), "the closed position stayed");
             }
             finally
             {

@@ -96,7 +96,7 @@ namespace Tests.OrderEntry015
         /// held only by the main window's tick: disposed here, on the thread that made it, rather than by the
         /// finalizer after the test run's window system has closed.
         /// </summary>
-        private static void DisposeReplacedMarginBlocks()
+        internal static void DisposeReplacedMarginBlocks()
         {
             var tick = (Delegate)typeof(Screens.MainFormBase).GetField("GuiTick1", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Screens.MainForm.Instance);
             foreach (var block in tick?.GetInvocationList().Select(handler => handler.Target).OfType<OrderEntry2.MarginInfoControl>().Where(block => block.Parent == null).ToList() ?? new List<OrderEntry2.MarginInfoControl>())

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using App.Runtime;
 using Charting;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
@@ -32,6 +34,50 @@ namespace Tests.Panels015
 
                 Assert.True(quotePanel.Size.Width > small.Width && quotePanel.Size.Height > small.Height);
             }
+        }
+
+        /// <summary>The ladder view (Terminal menu, LADDER_VIEW) is made by the panel factory (its ladder's columns are
+        /// set up by its base's constructor), and its ladder's paint copies its drawing onto the paint's Graphics (and
+        /// lets go of its device context).</summary>
+        [Fact]
+        public void LadderViewIsMadeByThePanelFactory()
+        {
+            ThemeManager.Colors = new BitmapLoader(Localization2.GetBitmap);
+            ThemeManager.CursorSource = new CursorLoader(App.Rendering.CursorResources.LoadCursorResource);
+            ThemeManager.Buttons = new IconLoader(Localization2.GetIcon);
+            ThemeManager.Lookup = new StringLoader(Localization2.Translate);
+            AdvancedForm.myDesignMode = false;
+            TradeApplication app = TradeApplication.Instance ?? new TradeApplication();
+            if (app.Session == null)
+            {
+                app.Initialize();
+            }
+            // The session's data cache, as the connection's after logon (AddVendor, ApplyActiveConnections).
+            if (TradeApplication.Instance.TradeManager.DCache == null)
+            {
+                TradeApplication.Instance.TradeManager.AddVendor("Local");
+                TradeApplication.Instance.TradeManager.ApplyActiveConnections(new System.Collections.Generic.List<Connections.VendorConnection> { new Connections.VendorConnection { Name = "Local" } });
+            }
+            // The ladder follows the main window's background tick.
+            _ = Screens.MainForm.Instance.Handle;
+            using (App.Panels.ApplicationPanelBase ladder = new App.Panels.AccessControl(Core2.AppContext.AppSession()).CreatePanel("LADDER_VIEW"))
+            {
+                Assert.NotNull(ladder);
+                // Its ladder's paint copies the ladder's drawing onto the device context of the paint's Graphics.
+                System.Windows.Forms.Control view = Descendants(ladder).OfType<Scalper.ScalperControlBase>().Single();
+                using (Bitmap screen = new Bitmap(200, 200))
+                using (Graphics graphics = Graphics.FromImage(screen))
+                {
+                    typeof(System.Windows.Forms.Control).GetMethod("OnPaint", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                        .Invoke(view, new object[] { new System.Windows.Forms.PaintEventArgs(graphics, new Rectangle(0, 0, 200, 200)) });
+                }
+            }
+            Tests.OrderEntry015.WorkingOrderTests.DisposeReplacedMarginBlocks();
+        }
+
+        private static IEnumerable<System.Windows.Forms.Control> Descendants(System.Windows.Forms.Control control)
+        {
+            return control.Controls.Cast<System.Windows.Forms.Control>().SelectMany(c => new[] { c }.Concat(Descendants(c)));
         }
     }
 }

@@ -117,5 +117,34 @@ namespace Tests.Panels015
                 Assert.Equal(2, restored.Value);
             }
         }
+
+        /// <summary>
+        /// The scalper panel's settings (as the workspace saves a panel it adds) hold its four trading models, and a
+        /// new scalper takes them back.
+        /// </summary>
+        [Fact]
+        public void ScalperSettingsHoldItsTradingModels()
+        {
+            OpenPanel().Dispose();
+            ThemeManager.CursorSource = new CursorLoader(App.Rendering.CursorResources.LoadCursorResource);
+            ThemeManager.Buttons = new IconLoader(Localization2.GetIcon);
+            // The session's data cache, as the connection's after logon (AddVendor, ApplyActiveConnections).
+            if (TradeApplication.Instance.TradeManager.DCache == null)
+            {
+                TradeApplication.Instance.TradeManager.AddVendor("Local");
+                TradeApplication.Instance.TradeManager.ApplyActiveConnections(new System.Collections.Generic.List<Connections.VendorConnection> { new Connections.VendorConnection { Name = "Local" } });
+            }
+            // The scalper follows the main window's background tick.
+            _ = Screens.MainForm.Instance.Handle;
+            using (App.Panels.ScalperPanel panel = new App.Panels.ScalperPanel(Core2.AppContext.AppSession()))
+            using (App.Panels.ScalperPanel restored = new App.Panels.ScalperPanel(Core2.AppContext.AppSession()))
+            {
+                XmlElement settings = panel.GetXmlSettings(true, true, false);
+                restored.SetXmlSettings(settings);
+
+                Assert.Contains("ScalperTradingModel", settings.OuterXml);
+                Assert.Equal(4, ((System.Collections.IList)DynProperty.GetValue(restored.Properties, "ScalperTradingModel", null)).Count);
+            }
+        }
     }
 }

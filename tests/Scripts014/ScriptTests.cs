@@ -266,6 +266,10 @@ namespace Tests.Scripts014
             BuiltInIndicator ind = scripts.Run("022_Volume/src/RVOL.cs", "Volume.RVOL", FiveBars(),
                 Tuple.Create("maLength", (object)3), Tuple.Create("maType", scripts.Assemblies["022_Volume/src/RVOL.cs"].GetType("Volume.MAType").GetField("SMA").GetValue(null)),
                 Tuple.Create("useRVOL", (object)true), Tuple.Create("rvolTrigger", (object)1.2));
+            // The script's alert opens the program's alert window where the script builder runs (an earlier test may
+            // have started it): closed, so that its table is not left to the finalizer.
+            foreach (var screen in System.Windows.Forms.Application.OpenForms.OfType<ProjectWizard.ScriptAlertScreen>().ToList())
+                screen.Close();
             // volumes 100, 150, 120, 200, 90. bar4: average 470/3, rvol 600/470 >= 1.2: positive 200.
             // bar5: average 410/3, rvol 270/410: negative 90; the threshold line is 1.2 * average.
             Assert.Equal(0, ind.GetValue(0, 0));

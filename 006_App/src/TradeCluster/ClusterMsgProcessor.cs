@@ -842,6 +842,12 @@ namespace TradeCluster
 			switch (message.Code)
 			{
 				case 314:
+					// A history stream opened for one request takes no part in the login's block
+					// transfer: its connect's start marker would leave the listener not ready.
+					if (((IVendorStream)sender).Mode == ServerConnectionMode.History && (((App.Messages2.PropertyMessage)message).name ?? string.Empty).EndsWith("blocktransfer"))
+					{
+						return;
+					}
 					// The block-transfer end marker is forwarded only once every stream has
 					// reported it, so the listener sees one marker for the whole cluster.
 					// Each stream's messages come on its own thread: marking and checking are one step, so

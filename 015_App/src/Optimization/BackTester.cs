@@ -1,3 +1,5 @@
+using BacktestResultFile = BuilderPanels.BacktestResult;
+using OptimizationTask = Optimization.FinanceOptimizer;
 using System;
 using System.Xml;
 using System.IO;
@@ -17,7 +19,7 @@ using LorbeVik.Cache.Instruments;
 using App.Grid;
 using App.Trading.Ui;
 using AppPaths;
-using BarData;
+using BarData = Charting3;
 using BrokerModels;
 using BrokerResponses;
 using DebugVisualization;
@@ -30,13 +32,50 @@ using Debugging;
 using Scripting;
 using Algorithms;
 using Messages;
-using Emulation;
+using TradingGateway;
 using LargeData;
 using Caching;
 using Storage;
-using ScriptModule = App.Scripting.ScriptModule;
+using ScriptModule = App.Scripting.ProjectModule;
 using ProjectModule = App.Scripting.ProjectModule;
 using CSharpModule = App.Scripting.CSharpModule;
+using TesterHost = Builder.BuilderManager;
+using StrategyItem = Builder.BackTestSettings;
+using TradingStrategy = Indicators.CustomColumnFactory;
+using ScriptInstance = Indicators.ScriptIndicator;
+using ScriptProcess = ProjectModel.ErrorReporter;
+using CashItem = Charting3.ChartHost;
+using CashItemWindow = Statistics.CashItemWindow;
+using QuoteCache = TradeHistory.QuoteCache;
+using CacheManager = TradeHistory.TradingDataManager;
+using IEmulatorHost = TradingGateway.IEmulatorAware;
+using TradeServerEmulator = App.IxmevoHistory.EmulatorHandle;
+using ExecutionMode = ProjectModel.WatchKind;
+using TestConnection = Connections.VendorConnection;
+using ConnectionState = Connections.ConnectionState;
+using IVendor = Connections.TradeSession;
+using IVendorChannel = Connections.ConnectionEndpoint;
+using ServerConnection = Connections.ConnectionEndpoint;
+using TestDataRequest = App.IxmevoHistory.Query;
+using UpdateSettingsRequest = App.IxmevoHistory.VendorOptionsMessage;
+using TestSettingsRequest = App.IxmevoHistory.ServerPropsMessage;
+using ConnectMessage = App.IxmevoHistory.ConnectMessage;
+using EmulationClock = App.IxmevoHistory.EmulationClock;
+using StopTestingRequest = App.IxmevoHistory.StopTestingRequest;
+using QuotePack = Charting.QuoteSnapshot;
+using AssetMessage = App.Alerts.AssetTypeMessage;
+using TesterWorkspace = RssManagement.AppContext;
+using LoadResult = ProjectModel.ConnectionMode;
+using DocumentVariantTwo = BuilderPanels.BuilderBackTesterPanel;
+using IMainChart = Charting.IChartHost;
+using ScriptPhase = Indicators.ScriptPhase;
+using BreakpointInfo = ProjectModel.CodeLocation;
+using DataSnapshotProvider = ProjectModel.MethodLookupHandler;
+using ProjectHost = App.Scripting.Solution;
+using ScriptContext = ScriptEngine.ScriptContext;
+using IChartIndicator = Indicators.IScriptItem;
+using ProjectEventHandler = App.Scripting.NotifyEventHandler;
+using ProjectEventArgs = App.Scripting.ModuleEventArgs;
 
 namespace Optimization
 {
@@ -47,7 +86,6 @@ namespace Optimization
         private Hashtable state;
         public bool loadingHistory;
         private RuntimeValueEvaluator debugController;
-        private OptimizationRunner optimizer;
         private bool isTestRunning;
         private EventHandler TestStarted;
         private EventHandler LoadingHistoryStarted;
@@ -83,11 +121,9 @@ namespace Optimization
         private OptimizationEventHandler ExceptionEvent;
         private ItemEventHandler AddScriptEvent;
         private ItemEventHandler RemoveScriptEvent;
-        private OptimizerPassHandler OptimizationStateChanged;
         private CashItemWindow testData;
         public string pendingMessage;
         private BacktestProgressHandler OnProgresInc;
-        private WalkForwardTester walkForward;
         private bool isWalkForward;
         private long optimizationStartTicks;
         internal BackTester(TesterHost builder)
@@ -95,16 +131,15 @@ namespace Optimization
             attachedCharts = new List<CashItem>();
             lastPercent = -1;
             debugLock = new object();
-            builderSettings = builder.Settings;
-            appContext = TerminalCore.ApplicationContext.Instance();
+            builderSettings = builder.BuilderSettings;
+            appContext = TradeHistory.TradeApplication.TradePanel;
             debugController = new RuntimeValueEvaluator(this);
             debugController.StateChanged += new WorkerAction(OnDebuggerStateChanged);
-            optimizer = new OptimizationRunner(this);
-            walkForward = new WalkForwardTester(this);
+            CreateOptimizer();
             state = new Hashtable();
             state["Next"] = null;
-            ServerHost.AddProjectOpened(new ProjectEventHandler(OnProjectOpened));
-            ServerHost.AddProjectClosed(new ProjectEventHandler(OnProjectClosed));
+            ServerHost.ModuleAdded += new ProjectEventHandler(OnProjectOpened);
+            ServerHost.ModuleRemoved += new ProjectEventHandler(OnProjectClosed);
         }
         /// <summary>
         /// Lock-free accessor: the combined delegate is swapped in only if the field still holds
@@ -145,51 +180,7 @@ namespace Optimization
                 return totalIterations;
             }
         }
-        /// <summary>
-        /// Records one finished pass. The result is stored and the per-pass event raised even
-        /// without an algorithm; logging and progress need the algorithm's iteration. Without
-        /// currentItem, which is cleared when RunTest(StrategyItem, ScriptModule) returns, the
-        /// result is dropped.
-        /// </summary>
-        internal void ReportOptimizationResult(Strategy.OptimizedStrategy strat)
-        {
-            if (currentItem == null)
-            {
-                return;
-            }
-            GridItem a = (GridItem)(object)strat.OptimizationResult;
-            currentItem.Results.Add(a);
-            RaiseOneEpochOptimize(currentItem, strat);
-            if (Optimizer.Algorithm == null)
-            {
-                return;
-            }
-            int b = Optimizer.Algorithm.GetTask().GetIteration();
-            string c = null;
-            string d = null;
-            // The remaining time extrapolates the elapsed time linearly. Iteration 25 of 100 after
-            // 10 minutes is 25 %, so (100 - 25) * 10 / 25 = 30 minutes remain. At 0 % no estimate
-            // is produced.
-            double e = (double)b / (double)totalIterations * 100;
-            DateTime f = Utils.Now();
-            BackTestingProgressInfo g;
-            if (e != 0)
-            {
-                long i = (f - startTime).Ticks;
-                c = Utils.FormatTimeSpan(new TimeSpan((long)((100 - e) * i / e)), TimeFormat.Default);
-            }
-            d = Utils.FormatTimeSpan(f - startTime, TimeFormat.Default);
-            TesterHost.Current.Log(Localization.Get("builder.Tester.Optimization. Iteration:") + " " + b + "/" +
-                totalIterations + ". " + Localization.Get("builder.Processing time") + ": " + d +
-                ". " + Localization.Get("builder.Estimated time") + ": " + c);
-            g = new BackTestingProgressInfo((int)e);
-            g.OptimizationCurrentIteration = b.ToString();
-            g.OptimizationTotalIteration = totalIterations.ToString();
-            g.OptimizationProcessingTime = d;
-            g.OptimizationEstimatedTime = c;
-            RaiseProgress(g);
-        }
-        public void RaiseOneEpochOptimize(StrategyItem item, Strategy.OptimizedStrategy strat)
+        public void RaiseOneEpochOptimize(StrategyItem item, TradingStrategy strat)
         {
             if (OneEpochOptimize != null)
             {
@@ -201,7 +192,7 @@ namespace Optimization
         /// </summary>
         private void OnDebuggerStateChanged()
         {
-            if (debugController.Step == StepMode.Begin)
+            if (debugController.DebuggingStep == StepMode.Begin)
             {
                 StopTest();
             }
@@ -228,14 +219,10 @@ namespace Optimization
                 }
                 if (ServerHost != null)
                 {
-                    ServerHost.RemoveProjectOpened(new ProjectEventHandler(OnProjectOpened));
-                    ServerHost.RemoveProjectClosed(new ProjectEventHandler(OnProjectClosed));
+                    ServerHost.ModuleAdded -= new ProjectEventHandler(OnProjectOpened);
+                    ServerHost.ModuleRemoved -= new ProjectEventHandler(OnProjectClosed);
                 }
-                if (optimizer != null)
-                {
-                    optimizer.Dispose();
-                    optimizer = null;
-                }
+                DisposeOptimizer();
                 vendor = null;
                 sourceCache = null;
                 testerCache = null;
@@ -250,24 +237,24 @@ namespace Optimization
         /// currently connected is taken out and the tester is appended. Removal goes through a
         /// separate list because the list cannot change inside foreach.
         /// </summary>
-        internal Strategy.TestConnection CreateTestConnection()
+        internal TestConnection CreateTestConnection()
         {
-            testConnection = new Strategy.TestConnection(RouteNames.TESTER.ToString());
-            appContext.Connections().Register(testConnection);
+            testConnection = TestConnection.Create(RouteNames.TESTER.ToString(), RouteNames.TESTER.ToString());
+            appContext.Connections.AddConnection(testConnection);
             var t = new List<ClientConnection>();
-            foreach (ClientConnection conn in appContext.Connections().List)
+            foreach (ClientConnection conn in appContext.Connections.ActiveConnections)
             {
-                if (conn.GetState() != ConnectionState.Connected)
+                if (conn.GetState() != ConnectionState.CONNECTED)
                 {
                     t.Add(conn);
                 }
             }
             foreach (ClientConnection conn in t)
             {
-                appContext.Connections().List.Remove(conn);
+                appContext.Connections.ActiveConnections.Remove(conn);
             }
-            appContext.Connections().List.Add(testConnection);
-            testConnection.SetMode(ConnectionModes.Tester);
+            appContext.Connections.ActiveConnections.Add(testConnection);
+            SetTesterConnectionMode();
             return testConnection;
         }
         internal bool IsConnected
@@ -278,7 +265,7 @@ namespace Optimization
                 {
                     return false;
                 }
-                return testConnection.GetState() == ConnectionState.Connected;
+                return testConnection.GetState() == ConnectionState.CONNECTED;
             }
         }
         /// <summary>
@@ -292,21 +279,21 @@ namespace Optimization
             {
                 CreateTestConnection();
             }
-            appContext.Connections().Register(testConnection);
-            if (!appContext.Connections().List.Contains(testConnection))
+            appContext.Connections.AddConnection(testConnection);
+            if (!appContext.Connections.ActiveConnections.Contains(testConnection))
             {
-                appContext.Connections().List.Add(testConnection);
+                appContext.Connections.ActiveConnections.Add(testConnection);
             }
-            if (testConnection.GetState() == ConnectionState.Connected)
+            if (testConnection.GetState() == ConnectionState.CONNECTED)
             {
                 testConnection.Disconnect(null);
             }
             if (ConnectRoute(testConnection))
             {
-                appContext.ApplyConnectionSettings(builderSettings.ConnectionSettings);
-                testerQuoteCache = appContext.Caches.GetQuoteCache(RouteNames.TESTER.ToString());
-                ((IDBOptimizerCache<QuoteMessage>)testerQuoteCache).Enabled = false;
-                testerDataCache = appContext.Caches.GetDataCache(RouteNames.TESTER.ToString());
+                ApplyTesterConnectionSettings();
+                testerQuoteCache = appContext.TradeManager.GetQuoteCache(RouteNames.TESTER.ToString());
+                ((Utilities.EventQueue<QuoteMessage>)testerQuoteCache).Enabled = false;
+                testerDataCache = appContext.TradeManager.GetDataCache(RouteNames.TESTER.ToString());
                 return true;
             }
             return false;
@@ -320,7 +307,7 @@ namespace Optimization
             bool a;
             try
             {
-                appContext.Connections().Connect(conn.GetName(), false);
+                appContext.Connections.SwitchActiveConnection(conn.GetName(), false);
                 a = this.IsConnected;
             }
             catch
@@ -337,7 +324,7 @@ namespace Optimization
         {
             if (appContext != null)
             {
-                appContext.Connections().DisconnectAll();
+                appContext.Connections.DisconnectAll();
             }
         }
         internal IVendor TradeVendor
@@ -358,21 +345,21 @@ namespace Optimization
         {
             get
             {
-                return TesterHost.Current.Host;
+                return TesterHost.Instance.Solution;
             }
         }
-        internal Strategy.ScriptInstance CurrentIndicator
+        internal ScriptInstance CurrentIndicator
         {
             get
             {
-                return currentProcess as Strategy.ScriptInstance;
+                return currentProcess as ScriptInstance;
             }
         }
-        internal Strategy.Strategy CurrentTestStrategy
+        internal TradingStrategy CurrentTestStrategy
         {
             get
             {
-                return currentProcess as Strategy.Strategy;
+                return currentProcess as TradingStrategy;
             }
         }
         internal RuntimeValueEvaluator DebugControllerAccess
@@ -400,13 +387,6 @@ namespace Optimization
                 {
                     debugController.StateChanged -= handler;
                 }
-            }
-        }
-        internal OptimizationRunner Optimizer
-        {
-            get
-            {
-                return optimizer;
             }
         }
         internal bool IsTestRunning
@@ -589,10 +569,10 @@ namespace Optimization
                 {
                     for (int a = 0; a < attachedCharts.Count; a++)
                     {
-                        attachedCharts[a].RemoveIndicator((Strategy.IChartIndicator)CurrentIndicator, true);
+                        attachedCharts[a].RemoveIndicator((IChartIndicator)CurrentIndicator, true);
                     }
                     StoreIndicatorsXml();
-                    CurrentIndicator.ClearIndicators();
+                    CurrentIndicator.SubIndicators.Clear();
                     attachedCharts.Clear();
                 }
             }
@@ -601,7 +581,7 @@ namespace Optimization
             }
         }
         /// <summary>
-        /// Writes one "indicator" element per child indicator into currentItem.IndicatorsXml. An
+        /// Writes one "indicator" element per child indicator into currentItem.IndicatorsInfo. An
         /// indicator without a property list is left out entirely, and nothing happens without
         /// currentItem.
         /// </summary>
@@ -610,22 +590,22 @@ namespace Optimization
             if (currentItem != null)
             {
                 XmlElement indicatorsElement = XmlDocumentFactory.Document.CreateElement("indicators");
-                for (int a = 0; a < CurrentIndicator.GetIndicators().Count; a++)
+                for (int a = 0; a < CurrentIndicator.SubIndicators.Count; a++)
                 {
-                    var props = ((object)CurrentIndicator.GetIndicators()[a] as ISettingsGroup).Properties;
+                    var props = ((object)CurrentIndicator.SubIndicators[a] as ISettingsGroup).Properties;
                     XmlElement b = XmlDocumentFactory.Document.CreateElement("indicator");
                     b.Attributes.Append(XmlDocumentFactory.Document.CreateAttribute("name"));
-                    b.Attributes["name"].Value = CurrentIndicator.GetIndicators()[a].Name;
+                    b.Attributes["name"].Value = CurrentIndicator.SubIndicators[a].Source.Name;
                     if (props != null)
                     {
                         indicatorsElement.AppendChild(AppendProperties(b, props));
                     }
                 }
-                currentItem.IndicatorsXml = indicatorsElement;
+                currentItem.IndicatorsInfo = indicatorsElement;
             }
         }
         /// <summary>
-        /// Entries that are not a ConnectionField, or that fail to serialize, are skipped silently.
+        /// Entries that are not a DynProperty, or that fail to serialize, are skipped silently.
         /// </summary>
         private XmlElement AppendProperties(XmlElement xml, ArrayList list)
         {
@@ -633,8 +613,8 @@ namespace Optimization
             {
                 try
                 {
-                    var b = list[a] as ConnectionField;
-                    xml.AppendChild(b.ToXml());
+                    var b = list[a] as DynProperty;
+                    xml.AppendChild(xml.OwnerDocument.ImportNode(b.ToXmlNode(), true));
                 }
                 catch
                 {
@@ -651,18 +631,14 @@ namespace Optimization
         {
             if (currentProcess != null)
             {
-                currentProcess.RemoveDebugStepHandler(HandleDebugStep);
-                currentProcess.RemoveExceptionHandler(HandleRuntimeException);
+                currentProcess.BreakPointRaised -= OnBreakPointRaised;
+                currentProcess.ExceptionRaised -= HandleRuntimeException;
             }
             if (testData != null)
             {
                 for (int a = 0; a < testData.Items.Count; a++)
                 {
-                    var b = testData.Items[a];
-                    if (!(b is StreamingCashItem))
-                    {
-                        b.Clear();
-                    }
+                    testData.Items[a].Clear();
                 }
                 testData.Items.Clear();
             }
@@ -702,8 +678,8 @@ namespace Optimization
         {
             if (currentProcess != null)
             {
-                currentProcess.RemoveDebugStepHandler(HandleDebugStep);
-                currentProcess.RemoveExceptionHandler(HandleRuntimeException);
+                currentProcess.BreakPointRaised -= OnBreakPointRaised;
+                currentProcess.ExceptionRaised -= HandleRuntimeException;
                 currentProcess.Dispose();
                 currentProcess = null;
             }
@@ -730,14 +706,14 @@ namespace Optimization
             {
                 return false;
             }
-            Strategy.Strategy strat = CurrentTestStrategy;
+            TradingStrategy strat = CurrentTestStrategy;
             isIndicator = currentProcess.GetProjectType() == ProjectType.Indicator;
             loadingHistory = false;
             // Item 0 is the instrument under test; additional items start at index 1 below.
             var lastTestedInstrument = testData.Items[0];
-            if (isIndicator && (!CurrentIndicator.GetInstruments().Contains(lastTestedInstrument.GetInstrument())))
+            if (isIndicator && strat != null && (!strat.GetInstruments().Contains(lastTestedInstrument.InstrumentDescription)))
             {
-                CurrentIndicator.GetInstruments().Add(lastTestedInstrument.GetInstrument());
+                strat.GetInstruments().Add(lastTestedInstrument.InstrumentDescription);
             }
             RaiseTestStarted();
             // The replay set-up runs only for a robot that no ScriptAdded handler cancelled.
@@ -745,20 +721,20 @@ namespace Optimization
             var eventCancelArgs = RaiseScriptAdded(CurrentIndicator);
             if ((eventCancelArgs != null) &&
                 (!eventCancelArgs.Cancel) &&
-                (((ScriptProcess)eventCancelArgs.Script).GetProjectType() == ProjectType.Robot))
+                (((ScriptProcess)eventCancelArgs.Script).GetProjectType() == ProjectType.Strategy))
             {
-                var addonsInfo = TalnoNor.Workspaces.TesterWorkspace.Current;
+                var addonsInfo = TesterWorkspace.Current;
                 if (addonsInfo != null)
                 {
                     // Both documents are tried in turn, so when both exist the test document's
                     // chart is the one kept.
-                    foreach (var indadm in new DocumentVariantTwo[] { addonsInfo.OptimizationDocument, addonsInfo.TestDocument })
+                    foreach (var indadm in new DocumentVariantTwo[] { addonsInfo.ChartBackTesterPanel, addonsInfo.BackTesterPanel })
                     {
                         if (indadm != null)
                         {
                             try
                             {
-                                ((Strategy.ScriptInstance)strat).MainChart = (IMainChart)indadm.Chart;
+                                ((ScriptInstance)strat).MainChart = (IMainChart)indadm.Chart;
                             }
                             catch (Exception dc)
                             {
@@ -773,31 +749,31 @@ namespace Optimization
                     ShowMessage(Localization.Get("builder.NotEnoughData"), PlacementInfo.ErrorCaption());
                     return false;
                 }
-                testerQuoteCache.Clear(false);
+                testerQuoteCache.ResetCaches(false);
                 // The first user of the tester data cache supplies the account. Its balance comes
                 // from "Balance, USD" when that field exists.
-                var acc = testerDataCache.GetUsers().GetList()[0].Account;
-                var balanceField = ConnectionField.Find(strat.GetProperties(), "Balance, USD");
+                var acc = testerDataCache.GetCurrentUser().Account;
+                var balanceField = DynProperty.FindProperty(strat.CustomProperties, "Balance, USD");
                 // MultiAsset defaults to false when the property is missing.
-                bool multiAsset = (bool)(object)ConnectionField.GetValue(strat.GetProperties(), "MultiAsset", false);
+                bool multiAsset = (bool)(object)DynProperty.GetValue(strat.CustomProperties, "MultiAsset", false);
                 if (balanceField != null)
                 {
-                    acc.Balance = Convert.ToSingle(balanceField.GetFieldValue());
+                    acc.Balance = Convert.ToSingle(balanceField.Value);
                 }
-                strat.SetAccount(acc.ToString());
-                strat.SetState(2);
+                strat.AccountName = acc.ToString();
+                strat.Mode = TradingStrategy.ModeOn;
                 // The default spread plan is applied first, then the strategy period together with
                 // the history type of item 0.
-                strat.TimeFrameInfo = strat.TimeFrameInfo.With(TerminalCore.ApplicationContext.TerminalContext().SpreadPlans().GetDefault());
+                strat.TimeFrameInfo = strat.TimeFrameInfo.With(TradeHistory.TradeApplication.Instance.Session.SpreadPlan);
                 int chartPeriod = testData.Items[0].HistoryType;
-                var currentDescr = lastTestedInstrument.GetInstrument().ChangeRouteToTESTER();
+                var currentDescr = lastTestedInstrument.InstrumentDescription.ChangeRouteToTESTER();
                 strat.TimeFrameInfo = strat.TimeFrameInfo.With(strat.Period, chartPeriod);
-                var resultData = testerQuoteCache.GetCashItem(currentDescr, strat.TimeFrameInfo);
+                var resultData = testerQuoteCache[currentDescr, strat.TimeFrameInfo];
                 strat.Parent = resultData;
                 strat.InstrumentDescription = currentDescr;
-                if (!strat.GetInstruments().Contains(lastTestedInstrument.GetInstrument()))
+                if (!strat.GetInstruments().Contains(lastTestedInstrument.InstrumentDescription))
                 {
-                    strat.GetInstruments().Add(lastTestedInstrument.GetInstrument());
+                    strat.GetInstruments().Add(lastTestedInstrument.InstrumentDescription);
                 }
                 resultData.Clear();
                 // The strategy is attached to its result data only outside optimization.
@@ -810,8 +786,8 @@ namespace Optimization
                 // first, then the strategy's own.
                 if (!isWalkForward)
                 {
-                    ((TerminalCore.ApplicationContext)TerminalCore.ApplicationContext.Instance()).Caches.ResetTrading((Strategy.Strategy)null, ResetScope.All, ResetOptions.None);
-                    ((TerminalCore.ApplicationContext)TerminalCore.ApplicationContext.Instance()).Caches.ResetTrading(strat, ResetScope.Default, ResetOptions.None);
+                    testerDataCache.ResetCaches();
+                    strat.ClearTradinsStatusHistory();
                 }
                 {
                     // Each additional item gets its own cleared tester-route cash item. When it is
@@ -819,12 +795,12 @@ namespace Optimization
                     for (int i = 1; i < testData.Items.Count; ++i)
                     {
                         var addingCashItem = testData.Items[i];
-                        var instr = addingCashItem.GetInstrument().ChangeRouteToTESTER();
-                        if (!strat.GetInstruments().Contains(addingCashItem.GetInstrument()))
+                        var instr = addingCashItem.InstrumentDescription.ChangeRouteToTESTER();
+                        if (!strat.GetInstruments().Contains(addingCashItem.InstrumentDescription))
                         {
-                            strat.GetInstruments().Add(addingCashItem.GetInstrument());
+                            strat.GetInstruments().Add(addingCashItem.InstrumentDescription);
                         }
-                        var cx = testerQuoteCache.GetCashItem(instr, strat.TimeFrameInfo.With(addingCashItem.GetPeriod(), testData.Items[i].HistoryType));
+                        var cx = testerQuoteCache[instr, strat.TimeFrameInfo.With(addingCashItem.GetPeriod(), testData.Items[i].HistoryType)];
                         cx.Clear();
                         cx.PotentiallyBigData = addingCashItem.PotentiallyBigData;
                         resultData.PotentiallyBigData |= addingCashItem.PotentiallyBigData;
@@ -846,11 +822,11 @@ namespace Optimization
                 // The source is the data cache of the instrument's vendor, falling back to the
                 // default data cache.
                 sourceCache = null;
-                var cache = TerminalCore.ApplicationContext.TerminalContext().Caches;
-                if (lastTestedInstrument.Instrument != null)
+                var cache = TradeHistory.TradeApplication.Instance.TradeManager;
+                if (lastTestedInstrument.GetInstrument() != null)
                 {
-                    string vendorName = lastTestedInstrument.Instrument.VendorName;
-                    sourceCache = cache.GetDataCache(vendorName);
+                    DataCache2 vendorCache = lastTestedInstrument.GetInstrument().DataCache;
+                    sourceCache = vendorCache;
                 }
                 if (sourceCache == null)
                 {
@@ -865,15 +841,15 @@ namespace Optimization
                         new List<InstrumentDescription>();
                     foreach (var lastTestedInstr in testData.Items)
                     {
-                        if (!subscribeInstruments.Contains(lastTestedInstr.GetInstrument()))
+                        if (!subscribeInstruments.Contains(lastTestedInstr.InstrumentDescription))
                         {
-                            subscribeInstruments.Add(lastTestedInstr.GetInstrument());
+                            subscribeInstruments.Add(lastTestedInstr.InstrumentDescription);
                         }
                     }
                     PrepareTesterInstruments(subscribeInstruments, sourceCache, testerCache, testerQuoteCache);
-                    testerCache.ResetAssets();
+                    testerCache.ClearAssets();
                     acc.assetBalances.Clear();
-                    acc.assetBalanceDefault = null;
+                    ResetDefaultAssetBalance(acc);
                     // With MultiAsset every source asset is copied. Without it, the default asset
                     // name is registered first with id 0 and any source asset of that name is
                     // skipped, so it exists once.
@@ -890,7 +866,7 @@ namespace Optimization
                     {
                         var defAsMessage = new AssetMessage();
                         defAsMessage.Name = sourceCache.DefaultAssetName;
-                        defAsMessage.Id = 0;
+                        defAsMessage.MinValue = 0;
                         testerCache.newMessage(this, defAsMessage);
                         var assets = sourceCache.GetAssets();
                         foreach (var ass in assets)
@@ -903,41 +879,36 @@ namespace Optimization
                             testerCache.newMessage(this, assMessage);
                         }
                     }
-                    testerCache.AssetRates = sourceCache.AssetRates;
+                    CopyAssetRates();
                 }
-                Hashtable balances = (Hashtable)(object)ConnectionField.GetValue(strat.GetProperties(), "Balances");
+                Hashtable balances = (Hashtable)(object)DynProperty.GetValue(strat.CustomProperties, "Balances");
                 // The initial balance is the normalized "Balances" table with MultiAsset,
                 // otherwise the "Balance, USD" value.
-                strat.Report.InitialBalance = multiAsset? StatisticReport.GetNormalizedBalance(balances): Convert.ToDouble(balanceField.GetFieldValue());
+                strat.Report.InitialBalance = multiAsset? StatisticReport.GetNormalizedBalance(balances.Cast<DictionaryEntry>().ToDictionary(e => e.Key, e => Convert.ToDouble(e.Value))): Convert.ToDouble(balanceField.Value);
                 Hashtable settings = new Hashtable(1);
-                var modschema = ConnectionField.Find(strat.GetProperties(), "Modelling shema");
+                var modschema = DynProperty.FindProperty(strat.CustomProperties, "Modelling shema");
                 // The modelling scheme is normalized in place on the strategy's own property
                 // before being sent.
-                modschema.SetFieldValue(
-                    PeriodHelper.NormalizeScheme(modschema.GetFieldValue().ToString()));
+                modschema.Value =
+                    BuilderSettings.PeriodToFormat(modschema.Value.ToString());
                 settings.Add("Modelling shema", modschema);
-                settings.Add("Netting", ConnectionField.Find(strat.GetProperties(), "Netting"));
-                settings.Add("MultiAsset", ConnectionField.Find(strat.GetProperties(), "MultiAsset"));
-                settings.Add("OrderTriggerMode", ConnectionField.Find(strat.GetProperties(), "OrderTriggerMode"));
-                settings.Add("CancelDayOrdersTime", ConnectionField.Find(strat.GetProperties(), "CancelDayOrdersTime"));
+                settings.Add("Netting", DynProperty.FindProperty(strat.CustomProperties, "Netting"));
+                settings.Add("MultiAsset", DynProperty.FindProperty(strat.CustomProperties, "MultiAsset"));
+                settings.Add("OrderTriggerMode", DynProperty.FindProperty(strat.CustomProperties, "OrderTriggerMode"));
+                settings.Add("CancelDayOrdersTime", DynProperty.FindProperty(strat.CustomProperties, "CancelDayOrdersTime"));
                 // Only these five fields go to the vendor as run settings.
-                var updsettings = new UpdateSettingsRequest();
-                updsettings.SetParameters(new ArrayList(settings.Values));
+                var updsettings = new UpdateSettingsRequest(new ArrayList(settings.Values));
                 ((ServerConnection)vendor).SendMessageToVendor(updsettings);
-                var accTypeQc = testerQuoteCache;
-                testerDataCache.PriceType =
-                    lastTestedInstrument.Instrument.GetDataCache().PriceType;
-                accTypeQc.PriceTypeId =
-                    lastTestedInstrument.Instrument.GetDataCache().PriceType;
+                CopyPriceType(lastTestedInstrument);
                 // The request returns the number of quotes to replay. That becomes totalQuotes for
                 // progress, and 0 means no data in the range.
                 int requestId = SendTestDataRequest(testData);
                 if (!isOptimize)
                 {
-                    var inst = (sourceCache != null) ? ((IInstrumentCache)sourceCache.Instruments).Find(lastTestedInstrument.GetInstrument()) : null;
+                    var inst = (sourceCache != null) ? sourceCache.Instruments.FindInstrument(lastTestedInstrument.InstrumentDescription) : null;
                     totalQuotes = requestId;
-                    TesterHost.Current.Log(Localization.Get("builder.Tester.Testing strategy") + 
-                                   " '" + strat.Name + "' on " + (inst?.DisplayName ?? lastTestedInstrument.GetInstrument().Serialize()) + "...");
+                    TesterHost.Instance.BuilderSettings.Log(Localization.Get("builder.Tester.Testing strategy") + 
+                                   " '" + strat.Name + "' on " + (inst?.DisplayName ?? lastTestedInstrument.InstrumentDescription.Serialize()) + "...");
                     RaiseProgress(new BackTestingProgressInfo(0));
                 }
                 isOptimizing = isOptimize;
@@ -976,7 +947,7 @@ namespace Optimization
                 }
 
                 string processingTime = Utils.FormatTimeSpan(Utils.Now() - startTime,
-                    TimeFormat.Default);
+                    TimePeriodsStringFormat.SHORT_ALL_PERIODS);
                 // An empty formatted time is shown as "1s".
                 if (string.IsNullOrEmpty(processingTime))
                 {
@@ -989,12 +960,12 @@ namespace Optimization
                 message += " " + Localization.Get("builder.Processing time") + ": " +
                            processingTime + ".";
                 // resultData.Count has already been read into the message before these resets.
-                testerDataCache.Reset();
-                testerQuoteCache.Clear(false);
-                TesterHost.Current.Log(message);
+                testerDataCache.ResetCaches();
+                testerQuoteCache.ResetCaches(false);
+                TesterHost.Instance.BuilderSettings.Log(message);
                 // A strategy in RealTime mode is stopped here, without the progress reset that
                 // follows.
-                if (strat.ActiveMode == ExecutionMode.RealTime)
+                if (strat.CurrentMode == ExecutionMode.RealTime)
                 {
                     StopTest();
                     return true;
@@ -1014,7 +985,7 @@ namespace Optimization
             if ((eventCancelArgs != null) &&
                 (((ScriptProcess)eventCancelArgs.Script).GetProjectType() == ProjectType.Indicator))
             {
-                if (((ScriptContext)CurrentIndicator).IsCompleted())
+                if (CurrentIndicator.Phase == ScriptPhase.Completed)
                 {
                     CompleteTest();
                 }
@@ -1036,22 +1007,21 @@ namespace Optimization
         /// </summary>
         internal static void PrepareTesterInstruments(List<InstrumentDescription> instrumentDescriptions, DataCache source, DataCache tester, QuoteCache qc)
         {
-            ((IClearableCollection)(object)tester.Instruments).ClearAll();
+            tester.Instruments.Reset();
             // Instrument types are copied only into an empty store, so repeated runs do not
             // duplicate them.
-            if (tester.GetInstrumentTypeStore().GetTypes().Count == 0)
+            if (tester.InstrumentTypes.InstrumentTypes.Count == 0)
             {
-                foreach (var it in source.GetInstrumentTypeStore().GetTypes())
+                foreach (var it in source.InstrumentTypes.InstrumentTypes)
                 {
-                    tester.newMessage(null,
-                        new InstrumentTypeMessage(it.SuperGroupId, it.GroupId, it.Name, it.SortId));
+                    tester.newMessage(null, it.CreateInstrumentTypeMessage());
                 }
             }
             foreach (var instrument in instrumentDescriptions)
             {
-                BrokerModels.Instrument instr = null;
-                if (source != null) instr = ((IInstrumentCache)source.Instruments).Find(instrument);
-                if (instr == null) instr = ((IInstrumentCache)TerminalCore.ApplicationContext.TerminalContext().Caches.GetInstruments()).Find(instrument);
+                Instrument instr = null;
+                if (source != null) instr = source.Instruments.FindInstrument(instrument);
+                if (instr == null) instr = TradeHistory.TradeApplication.Instance.TradeManager.DCache.Instruments.FindInstrument(instrument);
                 // A description that neither cache knows ends the whole method, and instruments
                 // after it in the list are not prepared.
                 if (instr == null) return;
@@ -1060,14 +1030,7 @@ namespace Optimization
                 try
                 {
                     int sessionId = 0;
-                    int sessionPeirodId = 0;
-                    var session = new TradingSessionMessage();
-                    session.Id = sessionId;
-                    session.Name = "TESTER SESSION";
-                    session.Periods = new List<SessionPeriod>()
-                        { new SessionPeriod(sessionPeirodId, "TESTER SESSION PERIOD", DayPeriods.Day, TimeSpan.Zero, new TimeSpan(24, 0, 0)) };
-                    session.MainPeriodId = sessionPeirodId;
-                    tester.newMessage(null, session);
+                    AddTesterSession(tester, sessionId);
                     // A copy is sent, so the source message keeps its own routes and session.
                     InstrumentMessage instrMesCopy = new InstrumentMessage();
                     instrMes.CopyMessageTo(instrMesCopy);
@@ -1080,10 +1043,10 @@ namespace Optimization
                     tester.newMessage(null, instrMesCopy);
                     // The lookup goes by tradable id first, then by name, and a hit has its route
                     // hidden. A failure for one instrument is swallowed and the loop moves on.
-                    BrokerModels.Instrument inst = tester.Instruments.FindByRoute(instrMesCopy.TradableId, (int)RouteNames.TESTER);
+                    Instrument inst = tester.Instruments.FindInstrument(instrMesCopy.TradableId, (int)RouteNames.TESTER);
                     if (inst == null)
                     {
-                        inst = tester.Instruments.FindByRoute(name, (int)RouteNames.TESTER);
+                        inst = tester.Instruments.GetInstrumentByName(name);
                     }
                     if (inst != null)
                     {
@@ -1095,14 +1058,14 @@ namespace Optimization
         }
         internal int SendTestDataRequest(CashItemWindow testData)
         {
-            TestDataRequest req = new TestDataRequest();
-            req.SetItems(testData.Items);
-            // The ticks are kept and only relabelled UTC, with no conversion: 10:00 local is sent
-            // as 10:00 UTC.
-            req.SetFrom(new DateTime(testData.StartTime.Ticks, DateTimeKind.Utc));
-            req.SetTo(new DateTime(testData.EndTime.Ticks, DateTimeKind.Utc));
+            TestDataRequest req = new TestDataRequest(testData.Items,
+                // The ticks are kept and only relabelled UTC, with no conversion: 10:00 local is sent
+                // as 10:00 UTC.
+                new DateTime(testData.StartTime.Ticks, DateTimeKind.Utc),
+                new DateTime(testData.EndTime.Ticks, DateTimeKind.Utc));
+            dataRequest = req;
             ((ServerConnection)vendor).SendMessageToVendor(req);
-            return req.GetQuotesCount();
+            return req.getQuotesCount();
         }
         public bool TestingPause
         {
@@ -1133,17 +1096,17 @@ namespace Optimization
         /// it. Without optimizationModule, which is set only for autonomous runs, the previous
         /// instance is returned unchanged.
         /// </summary>
-        private Strategy.Strategy RecreateStrategy(Strategy.Strategy previous)
+        private TradingStrategy RecreateStrategy(TradingStrategy previous)
         {
             if (optimizationModule == null)
             {
                 return previous;
             }
             var strat =
-                (Strategy.Strategy)(object)this.CreateProcess(optimizationModule.GetModule(), true, optimizationModule.ModuleKind, optimizationModule.GetExeFileName(), optimizationModule.GetFileName());
+                (TradingStrategy)(object)this.CreateProcess(optimizationModule.Document, true, optimizationModule.Kind, optimizationModule.FileName, optimizationModule.OriginalFileName);
             currentItem.OptimizedStrategy = strat;
             currentItem.ActiveProcess = strat;
-            strat.SetProperties(previous.GetProperties());
+            strat.CustomProperties = previous.CustomProperties;
             strat.TimeFrameInfo = previous.TimeFrameInfo;
             var settings = previous.Properties;
             // callBack applies the previous property list after SetProperties, and the time frame
@@ -1152,8 +1115,8 @@ namespace Optimization
             strat.InstrumentDescription = previous.InstrumentDescription;
             strat.TimeFrameInfo = previous.TimeFrameInfo;
             // "Balance, USD" wins when present; otherwise the previous initial balance is kept.
-            strat.Report.InitialBalance = (double)(object)ConnectionField.GetValue(settings, "Balance, USD", previous.Report.InitialBalance);
-            strat.RuntimeMode = ExecutionMode.Backtest;
+            strat.Report.InitialBalance = (double)(object)DynProperty.GetValue(settings, "Balance, USD", previous.Report.InitialBalance);
+            strat.RuntimeMode = ExecutionMode.Testing;
             strat.UpdateImmediately = false;
             // The new instance joins the previous parent and chart. If it already shares the
             // parent, it is added only when the chart does not contain it yet.
@@ -1164,13 +1127,13 @@ namespace Optimization
                     strat.Parent.RemoveIndicator(strat, false);
                 }
                 strat.Parent = previous.Parent;
-                previous.Chart.AddIndicator(strat);
+                previous.Parent.AddIndicator(strat);
             }
-            else if (!strat.Chart.ContainsIndicator(strat))
+            else if (!strat.Parent.ContainsIndicator(strat))
             {
-                previous.Chart.AddIndicator(strat);
+                previous.Parent.AddIndicator(strat);
             }
-            ((OptimizationTask)(object)Optimizer.Algorithm.GetTask()).TestStrategy = strat;
+            SetTaskStrategy(strat);
             if (previous != null)
             {
                 previous.Dispose();
@@ -1211,32 +1174,26 @@ namespace Optimization
                 {
                     return;
                 }
-                bool isMacros = testUnitStrategy.IsMacros();
+                bool isMacros = testUnitStrategy.Script is Runtime.Script.NETMacros;
                 // All tester caches are emptied before the settings request, so a run never sees
                 // data left by the previous one.
-                testerDataCache.Reset();
-                testerQuoteCache.Clear(false);
-                testerCache?.Reset();
-                // The request carries the strategy properties, the optimize flag and the script
-                // cache. The quote generator used below is read back from this same request after
-                // it has been sent.
-                TestDataRequest settings = new TestDataRequest();
-                settings.SetProperties(testUnitStrategy.GetProperties());
-                settings.SetOptimize(isOptimize);
-                settings.SetScriptCache(testUnitStrategy.CSharpScript?.ScriptCache);
+                testerDataCache.ResetCaches();
+                testerQuoteCache.ResetCaches(false);
+                testerCache?.ResetCaches();
+                // The request carries the strategy properties (the account's settings) and the
+                // clock of the replay. The quote generator used below is the data request's probe
+                // driven by this clock.
+                ConnectMessage settings = new ConnectMessage(testUnitStrategy.CustomProperties, new EmulationClock());
+                SetRequestOptions(settings, testUnitStrategy, isOptimize);
                 ((ServerConnection)VendorChannel).SendMessageToVendor(settings);
                 // Drops a margin-call mark left in the shared state table by an earlier run.
                 state.Remove("isUnderMarginCall");
-                var instrumentInfo = ((Strategy.ScriptInstance)testUnitStrategy).MainInstrument;
-                var curScript = ((Strategy.ScriptInstance)testUnitStrategy).CSharpScript;
-                if (curScript != null)
-                {
-                    curScript.ScriptCache.IsOptimization = isOptimize;
-                }
+                var instrumentInfo = ((ScriptInstance)testUnitStrategy).InstrumentDescription;
+                SetScriptOptimization(testUnitStrategy, isOptimize);
                 // The skipped-quote counter and the quotes-per-second baseline restart with every
                 // run.
                 anotherSessionQuotes = 0;
-                var quoteGeneratorInfo = settings.GetQuoteGenerator();
+                var quoteGeneratorInfo = new QuoteGeneratorInfo(dataRequest.getRootFail(), settings.GetClock());
                 lastUiUpdate = Utils.Now();
                 lastProcessedQuotes = 0;
                 var tradeServerEmulator = ((IEmulatorHost)(object)vendor).GetTradeServerEmulator();
@@ -1253,12 +1210,12 @@ namespace Optimization
                 // FinalizeTestRun only starts after it has returned.
                 RunQuoteEmulator(new QuoteGeneratorState(quoteGeneratorInfo)
                     {
-                        PendingTicks = currentItem.GetTimeFrameInfo().GetPeriod() == 0 ? currentItem.Latency.Ticks : 0,
+                        PendingTicks = currentItem.TimeFrameInfo.Period == 0 ? currentItem.Latency.Ticks : 0,
                         Instrument = instrumentInfo,
                         TestStrategy = testUnitStrategy,
                         QuoteCache = testerQuoteCache,
                         TesterCache = testerDataCache,
-                        InstrumentInfo = ((IInstrumentCache)TerminalCore.ApplicationContext.TerminalContext().Caches.GetInstruments()).Find(instrumentInfo),
+                        InstrumentInfo = TradeHistory.TradeApplication.Instance.TradeManager.DCache.Instruments.FindInstrument(instrumentInfo),
                         ActiveGenerator = this,
                         IsInitialized = !currentItem.AllSessions,
                         SessionTimes = currentItem.SessionTimes,
@@ -1266,9 +1223,9 @@ namespace Optimization
                         IsRunning = isOptimize,
                         IsCancelled = false,
                         CurrentStep = () =>
-                        currentProcess.ActiveMode != ExecutionMode.RealTime &&
+                        currentProcess.CurrentMode != ExecutionMode.RealTime &&
                         debugController != null &&
-                        debugController.Step != StepMode.Begin && !isMacros,
+                        debugController.DebuggingStep != StepMode.Begin && !isMacros,
                         LastResult = (qm, isThisSession) =>
                             {
                                 // pendingProgressUpdate and notifyQuote are one-shot flags raised
@@ -1287,7 +1244,7 @@ namespace Optimization
                                     {
                                         return;
                                     }
-                                    testUnitStrategy.IsSuspended = false;
+                                    testUnitStrategy.IsPaused = false;
                                     if (testUnitStrategy.VisualizeBacktesting & isThisSession && this.OnQuoteProcessed != null)
                                     {
                                         this.OnQuoteProcessed(this.quote1Message, currentItem);
@@ -1338,7 +1295,7 @@ namespace Optimization
             long latency = emulatorParameters.PendingTicks;
             InstrumentDescription stratSymbol = emulatorParameters.Instrument;
             var testUnitStrategy = emulatorParameters.TestStrategy;
-            var netSc = testUnitStrategy?.CSharpScript;
+            var netSc = testUnitStrategy?.Script;
             var OfflineQuoteCache = emulatorParameters.QuoteCache;
             var probe = emulatorParameters.ActiveGenerator;
             bool queueStore = emulatorParameters.IsInitialized;
@@ -1388,29 +1345,21 @@ namespace Optimization
                     {
                         if (netSc != null)
                         {
-                            netSc.ScriptCache.AddQuote(q1m);
+                            netSc.ScriptCache.UpdateSpreads(q1m);
                         }
                     }
-                    if (testUnitStrategy != null)
-                    {
-                        // The delayed-quote flag is raised only for the duration of these cache
-                        // writes and is dropped before the next pack.
-                        testUnitStrategy.SetDelayedQuote(true);
-                    }
+                    BeginDelayedQuote(testUnitStrategy);
                     // Quotes flagged Send are not written to the offline cache. The main loop
                     // keeps the same rule.
                     if (!q1m.quoteAdditionalInfo.Send)
                     {
-                        OfflineQuoteCache.AddQuote(q1m);
+                        OfflineQuoteCache.ProcessQuote(q1m);
                     }
                     if (!q3m.quoteAdditionalInfo.Send)
                     {
-                        OfflineQuoteCache.AddQuote(q3m);
+                        OfflineQuoteCache.ProcessQuote(q3m);
                     }
-                    if (testUnitStrategy != null)
-                    {
-                        testUnitStrategy.SetDelayedQuote(false);
-                    }
+                    EndDelayedQuote(testUnitStrategy);
                     cacheMessage = null;
                 }
                 while (true);
@@ -1496,9 +1445,8 @@ namespace Optimization
                         {
                             probe.Quote1Message = null;
                         }
-                        Strategy.StrategyRunnerExecutionBase.StopStrategy(testUnitStrategy.TerminalContext(),
-                            (Strategy.ScriptInstance)testUnitStrategy,
-                            Localization.Get("Panels.BackTester.EmptyBalance"), testUnitStrategy);
+                        testUnitStrategy.PrintMessage(Localization.Get("Panels.BackTester.EmptyBalance"), true);
+                        testUnitStrategy.Mode = TradingStrategy.ModeOff;
                     }
                     // Finish is called only when the generator runs dry or the balance is empty. A
                     // stop through the CurrentStep callback leaves the loop without it.
@@ -1516,7 +1464,7 @@ namespace Optimization
                             probe.TestingPause = false;
                             if (testUnitStrategy != null)
                             {
-                                testUnitStrategy.IsSuspended = true;
+                                testUnitStrategy.IsPaused = true;
                             }
                         }
                         // BestResult sees every pack, in session or not, before any cache write.
@@ -1528,7 +1476,7 @@ namespace Optimization
                             bool isStratSymbol = stratSymbol.Equals(nextQ1m.quoteAdditionalInfo.InstrumentDescription);
                             if (isStratSymbol && netSc != null)
                             {
-                                netSc.ScriptCache.AddQuote(nextQ1m);
+                                netSc.ScriptCache.UpdateSpreads(nextQ1m);
                             }
                             if (testUnitStrategy != null)
                             {
@@ -1540,11 +1488,11 @@ namespace Optimization
                                 {
                                     if (!send1_m)
                                     {
-                                        OfflineQuoteCache.AddQuote(nextQ1m);
+                                        OfflineQuoteCache.ProcessQuote(nextQ1m);
                                     }
                                     if (!send3_m)
                                     {
-                                        OfflineQuoteCache.AddQuote(nextQ3m);
+                                        OfflineQuoteCache.ProcessQuote(nextQ3m);
                                     }
                                 }
                                 else
@@ -1555,19 +1503,19 @@ namespace Optimization
                                     // called once on the chart, and the same quotes are handed to
                                     // the strategy through newQuote. Init therefore runs after the
                                     // cache already holds the quote.
-                                    testUnitStrategy.SetState(0);
+                                    testUnitStrategy.Mode = TradingStrategy.ModeOff;
                                     if (!send1_m)
                                     {
-                                        OfflineQuoteCache.AddQuote(nextQ1m);
+                                        OfflineQuoteCache.ProcessQuote(nextQ1m);
                                     }
                                     if (!send3_m)
                                     {
-                                        OfflineQuoteCache.AddQuote(nextQ3m);
+                                        OfflineQuoteCache.ProcessQuote(nextQ3m);
                                     }
-                                    testUnitStrategy.SetState(2);
+                                    testUnitStrategy.Mode = TradingStrategy.ModeOn;
                                     bool updateWhenEmulation = emulatorParameters.UpdateCheck(testUnitStrategy);
                                     testUnitStrategy.Init(updateWhenEmulation);
-                                    testUnitStrategy.OnQuote(testUnitStrategy.Chart, true, false);
+                                    testUnitStrategy.OnQuote(testUnitStrategy.Parent, true, false);
                                     if (!send1_m)
                                     {
                                         testUnitStrategy.newQuote(nextQ1m);
@@ -1582,11 +1530,11 @@ namespace Optimization
                             {
                                 if (!send1_m)
                                 {
-                                    OfflineQuoteCache.AddQuote(nextQ1m);
+                                    OfflineQuoteCache.ProcessQuote(nextQ1m);
                                 }
                                 if (!send3_m)
                                 {
-                                    OfflineQuoteCache.AddQuote(nextQ3m);
+                                    OfflineQuoteCache.ProcessQuote(nextQ3m);
                                 }
                             }
                         }
@@ -1597,41 +1545,10 @@ namespace Optimization
                         {
                             foreach (var ucbm in bars)
                             {
-                                OfflineQuoteCache.AddQuote(ucbm);
+                                OfflineQuoteCache.ProcessQuote(ucbm);
                             }
                         }
-                        // Open positions and orders are repriced only when they match this quote's
-                        // tradable id and route. An exception here is logged and the run
-                        // continues.
-                        if ((testUnitStrategy == null || testUnitStrategy.UpdateImmediately) && writeToCache)
-                        {
-                            var tradingState = (TradingState)(object)tester.GetTradingState();
-                            try
-                            {
-                                foreach (OpenPosition curTrade in tradingState.GetPositions())
-                                {
-                                    if ((((PositionRecord)curTrade).GetTradableId() == nextQ1m.TradableId) &&
-                                        (((PositionRecord)curTrade).GetRouteId() == nextQ1m.QuoteRouteId))
-                                    {
-                                        curTrade.UpdatePrice();
-                                        ((PositionRecord)curTrade).Recalculate();
-                                    }
-                                }
-                                foreach (CachedOrder curBar in tradingState.GetOrders())
-                                {
-                                    if ((((PositionRecord)curBar).GetTradableId() == nextQ1m.TradableId) &&
-                                        (((PositionRecord)curBar).GetRouteId() == nextQ1m.QuoteRouteId))
-                                    {
-                                        curBar.UpdatePrice();
-                                        ((PositionRecord)curBar).Recalculate();
-                                    }
-                                }
-                            }
-                            catch (Exception ex)
-                            {
-                                Utils.LogException(ex);
-                            }
-                        }
+                        RepriceTrading(testUnitStrategy, tester, writeToCache, nextQ1m);
                         // LastResult runs after the cache writes and repricing, so progress and
                         // the quote notification reflect this pack.
                         emulatorParameters.LastResult?.Invoke(nextQ1m, writeToCache);
@@ -1641,16 +1558,16 @@ namespace Optimization
                         if (!isOptimize &&
                             (testUnitStrategy == null || testUnitStrategy.UpdateImmediately) &&
                             (testUnitStrategy == null || testUnitStrategy.OptimizationSpeed != 2) &&
-                            (Utils.TestingDelay > 0 || (Utils.QuoteStepMode == QuoteStepping.Manual)) &&
+                            (Utils.BacktestingDelay > 0 || (Utils.QuoteStepMode == QuoteStepping.Manual)) &&
                             writeToCache)
                         {
                             // A delay above 1000 ms acts as a pause. The loop polls every 100 ms
                             // until the delay is lowered, then goes on without sleeping for this
                             // quote.
-                            if (Utils.TestingDelay > 1000)
+                            if (Utils.BacktestingDelay > 1000)
                             {
                                 //остановка вещания рынка пользователем: кнопкой
-                                while (Utils.TestingDelay > 1000)
+                                while (Utils.BacktestingDelay > 1000)
                                 {
                                     Thread.Sleep(100);
                                 }
@@ -1663,7 +1580,7 @@ namespace Optimization
                                     Thread.Sleep(100);
                                 }
                             }
-                            else if (Utils.TestingDelay == 1)
+                            else if (Utils.BacktestingDelay == 1)
                             {
                                 // A delay of 1 sleeps 1 ms only on every sixth quote. The counter
                                 // climbs to 6, sleeps once it passes 5, and restarts at 0.
@@ -1676,7 +1593,7 @@ namespace Optimization
                             }
                             else
                             {
-                                Thread.Sleep(Utils.TestingDelay);
+                                Thread.Sleep(Utils.BacktestingDelay);
                             }
                         }
                     }
@@ -1700,15 +1617,15 @@ namespace Optimization
                 while (nextQ1m != null && (probeInvokerIsValid == null || probeInvokerIsValid()));
             }
         }
-        private bool ShouldUpdateOnQuote(Strategy.Strategy testUnitStrategy)
+        private bool ShouldUpdateOnQuote(TradingStrategy testUnitStrategy)
         {
-            return !testUnitStrategy.UpdateImmediately || !TalnoNor.Workspaces.TesterWorkspace.Current.IsAnimationEnabled();
+            return !testUnitStrategy.UpdateImmediately || !TesterWorkspace.Current.IsAnimationEnabled();
         }
         /// <summary>
         /// Closing step of every run. Errors inside are swallowed, and the finally block always
         /// clears the finalizing flags and raises TestFinished.
         /// </summary>
-        private void FinalizeTestRun(bool isOptimize, Strategy.Strategy testUnitStrategy,
+        private void FinalizeTestRun(bool isOptimize, TradingStrategy testUnitStrategy,
             QuoteGeneratorInfo quoteGeneratorInfo,
             TradeServerEmulator tradeServerEmulator)
         {
@@ -1719,12 +1636,8 @@ namespace Optimization
                     testUnitStrategy.RuntimeMode == ExecutionMode.RealTime ||
                     this.ShouldUpdateOnQuote(testUnitStrategy);
                 DateTime initTime = Utils.Now();
-                testUnitStrategy.SetFinishTime(initTime);
-                // The duration is recorded only when update-immediately is off.
-                if (!testUnitStrategy.UpdateImmediately)
-                {
-                    testUnitStrategy.SetDuration(initTime.Ticks - testUnitStrategy.GetStartTime().Ticks);
-                }
+                testUnitStrategy.StatusEnd = initTime;
+                RecordDuration(testUnitStrategy, initTime);
                 // A strategy that never started, because no in-session quote of its own instrument
                 // reached it, gets one more pack from the generator and Init(false). Stop and the
                 // report then run on an initialized strategy.
@@ -1733,7 +1646,7 @@ namespace Optimization
                     this.quote1Message = quoteGeneratorInfo.NextQuotes().Quote1;
                     if (quote1Message != null)
                     {
-                        testerQuoteCache.AddQuote(quote1Message);
+                        testerQuoteCache.ProcessQuote(quote1Message);
                     }
                     testUnitStrategy.Init(false);
                 }
@@ -1743,16 +1656,16 @@ namespace Optimization
                 {
                     this.StoreIndicatorsXml();
                     testUnitStrategy.Complete();
-                    testUnitStrategy.ClearIndicators();
-                    testUnitStrategy.ResetIndicator(0);
+                    testUnitStrategy.SubIndicators.Clear();
+                    testUnitStrategy.Reset(0);
                 }
-                else if (testUnitStrategy != null && (testUnitStrategy.Chart != null))
+                else if (testUnitStrategy != null && (testUnitStrategy.Parent != null))
                 {
                     // Finish, detaching from the chart and the redraw apply only to a
                     // non-optimization run that has a chart.
-                    testUnitStrategy.Finish(autoMode);
-                    testUnitStrategy.Chart.RemoveIndicator(testUnitStrategy, false);
-                    testUnitStrategy.RefreshFrom(-1);
+                    testUnitStrategy.CompleteInternal(autoMode);
+                    testUnitStrategy.Parent.RemoveIndicator(testUnitStrategy, false);
+                    testUnitStrategy.Refresh(false);
                 }
                 if (testerCache != null)
                 {
@@ -1761,14 +1674,14 @@ namespace Optimization
                     // RealTime mode is switched to Backtest for this block and restored after it.
                     if (testUnitStrategy.RuntimeMode == ExecutionMode.RealTime)
                     {
-                        testUnitStrategy.RuntimeMode = ExecutionMode.Backtest;
+                        testUnitStrategy.RuntimeMode = ExecutionMode.Testing;
                     }
                     // Between optimization passes the emulator closes all positions and the tester
                     // cache is reset, so the next pass starts flat.
                     if (isOptimize)
                     {
                         tradeServerEmulator.CloseAllPositions();
-                        testerCache.Reset();
+                        testerCache.ResetCaches();
                     }
                     if (testUnitStrategy.RuntimeMode != initialMode)
                     {
@@ -1778,7 +1691,7 @@ namespace Optimization
                 }
                 if (testUnitStrategy != null)
                 {
-                    testUnitStrategy.Stop();
+                    testUnitStrategy.Mode = TradingStrategy.ModeOff;
                 }
                 ((ServerConnection)VendorChannel).SendMessageToVendor(new StopTestingRequest());
                 if (testUnitStrategy.Report != null)
@@ -1789,10 +1702,7 @@ namespace Optimization
                 // non-optimization run.
                 if (!testUnitStrategy.VisualizeBacktesting && !isOptimize)
                 {
-                    foreach (Strategy.IChartIndicator indicator in testUnitStrategy.GetIndicators())
-                    {
-                        testUnitStrategy.UpdateIndicator(indicator, false, true);
-                    }
+                    testUnitStrategy.Refresh(false);
                 }
             }
             catch (Exception) { }
@@ -1813,7 +1723,7 @@ namespace Optimization
         /// 000 processed and 10 000 skipped of 200 000 gives 20 %. After 2 minutes the estimate is
         /// (100 - 20) * 2 / 20 = 8 minutes.
         /// </summary>
-        private void UpdateProgress(Strategy.Strategy testUnitStrategy)
+        private void UpdateProgress(TradingStrategy testUnitStrategy)
         {
             DateTime a = Utils.Now();
             int b = testUnitStrategy.QuotesProcessed;
@@ -1828,10 +1738,10 @@ namespace Optimization
             {
                 long i = (a - startTime).Ticks;
                 f = Utils.FormatTimeSpan(new TimeSpan((long)((100 - d) * i / d)),
-                    TimeFormat.Default);
+                    TimePeriodsStringFormat.SHORT_ALL_PERIODS);
             }
             g = e + "%";
-            h = Utils.FormatTimeSpan(a - startTime, TimeFormat.Default);
+            h = Utils.FormatTimeSpan(a - startTime, TimePeriodsStringFormat.SHORT_ALL_PERIODS);
             // Seconds since the previous update, at 10 000 000 ticks per second. The rate uses
             // only the strategy's own count, so 5 000 quotes in 0.5 s reports 10 000. On the very
             // first call lastProgressTicks is still 0, so the rate comes out near zero.
@@ -1867,9 +1777,9 @@ namespace Optimization
         {
             ProgressInfo = new BackTestingProgressInfo(-1);
             RaiseProgress(ProgressInfo);
-            if (currentProcess is Strategy.Strategy)
+            if (currentProcess is TradingStrategy)
             {
-                ((Strategy.Strategy)currentProcess).SetState(0);
+                ((TradingStrategy)currentProcess).Mode = TradingStrategy.ModeOff;
             }
             sourceCache = null;
             testerCache = null;
@@ -1881,12 +1791,8 @@ namespace Optimization
             {
                 return xml;
             }
-            var cscript = what as CSharpScript;
-            if (cscript != null)
-            {
-                return ScriptContext.ToXml(cscript);
-            }
-            return null;
+            ScriptToXml(what, ref xml);
+            return xml;
         }
         internal ScriptProcess CreateProcess(ScriptModule testMod, bool allowNetProxy)
         {
@@ -1910,25 +1816,25 @@ namespace Optimization
         private ScriptProcess CreateProcess(object testModule, bool allowNetProxy, ProjectType modType, string exeFileName, string className)
         {
             ScriptProcess strategy = null;
-            var runtimeMode = ExecutionMode.Backtest;
+            var runtimeMode = ExecutionMode.Testing;
             switch (modType)
             {
                 case ProjectType.Indicator:
-                    strategy = new Strategy.ScriptInstance();
+                    strategy = new ScriptInstance();
                     strategy.RuntimeMode = runtimeMode;
-                    var isLoadedCS = ScriptProcess.TryLoad(exeFileName, testModule, ref strategy);
-                    if (isLoadedCS == LoadResult.NotFound)
+                    var isLoadedCS = ScriptProcess.LoadProject(exeFileName, testModule, ref strategy);
+                    if (isLoadedCS == LoadResult.InvalidSource)
                     {
                         var xml = this.GetXml(testModule);
                         if (xml != null)
                         {
-                            strategy = IndicatorFactory.FromXml(xml, (Strategy.ScriptInstance)(object)strategy);
+                            strategy = TradeHistory.IndicatorManager.LoadIndicatorSettings(xml, (ScriptInstance)(object)strategy);
                         }
                         else
                         {
                             strategy = null;
                         }
-                        ((IModuleFileCache)appContext.Caches.ModuleFiles()).Invalidate(
+                        appContext.TradeManager.ModuleStore.LoadFile(
                             exeFileName, true);
                     }
                     else
@@ -1937,13 +1843,10 @@ namespace Optimization
                     }
                     break;
 
-                case ProjectType.Robot:
+                case ProjectType.Strategy:
                     strategy =
-                        Strategy.Strategy.Create(exeFileName, testModule, runtimeMode);
-                    if (runtimeMode == ExecutionMode.Debug)
-                    {
-                        ((Strategy.Strategy)(object)strategy).SetRealTimeTrading(true);
-                    }
+                        TradingStrategy.Load(exeFileName, testModule, runtimeMode);
+                    SetRealTimeTrading(strategy, runtimeMode);
                     break;
 
                 default:
@@ -1961,8 +1864,8 @@ namespace Optimization
             vendor = ((ClientConnection)testConnection).GetVendor();
             TestSettingsRequest req = new TestSettingsRequest();
             ((ServerConnection)vendor).SendMessageToVendor(req);
-            Hashtable users = req.GetSettings();
-            Hashtable loginUsers = (Hashtable)(object)((ConnectionField)users["Users"]).GetFieldValue();
+            Hashtable users = req.GetServerProperties();
+            Hashtable loginUsers = (Hashtable)(object)((DynProperty)users["Users"]).Value;
             var loginPairs = (ArrayList)loginUsers["__INIT__"];
             if (users.ContainsKey("Modelling shema"))
             {
@@ -1987,23 +1890,14 @@ namespace Optimization
         /// </summary>
         private void PrepareStrategySettings()
         {
-            Strategy.Strategy a = CurrentTestStrategy;
+            TradingStrategy a = CurrentTestStrategy;
             if (a != null)
             {
-                if (a.GetProperties() == null)
+                if (a.CustomProperties == null)
                 {
-                    a.SetProperties(GetTestSettings());
+                    a.CustomProperties = GetTestSettings();
                 }
-                if (currentProcess != null)
-                {
-                    if (currentProcess.GetSettingsKey() != null)
-                    {
-                        if (currentProcess.GetProjectType() == ProjectType.Indicator)
-                        {
-                            IndicatorSettingsStore.Instance().Apply(currentProcess.GetSettingsKey(), (ISettingsGroup)(Strategy.ScriptInstance)(object)currentProcess);
-                        }
-                    }
-                }
+                ApplyIndicatorSettings();
             }
         }
         /// <summary>
@@ -2019,23 +1913,19 @@ namespace Optimization
                 {
                     this.RaiseScriptRemoved(CurrentIndicator);
                 }
-                var cscriptModule = testMod as CSharpModule;
-                if (cscriptModule != null)
-                {
-                    cscriptModule.Prepare();
-                }
+                PrepareModule(testMod);
                 currentProcess = CreateProcess(testMod, true);
                 item.ActiveProcess = currentProcess;
                 if (currentProcess == null)
                 {
                     return;
                 }
-                var curCSharpStrat = currentProcess as Strategy.ScriptInstance;
+                var curCSharpStrat = currentProcess as ScriptInstance;
                 if (curCSharpStrat != null)
                 {
-                    var settings = item.GetSettings(testMod);
+                    var settings = item.BuildProperties(testMod);
                     curCSharpStrat.callBack(settings);
-                    curCSharpStrat.BeginLoad();
+                    BeginLoad(curCSharpStrat);
                 }
                 if (indicatorLoaded != null)
                 {
@@ -2049,7 +1939,7 @@ namespace Optimization
                 finally
                 {
                     currentModule = null;
-                    curCSharpStrat?.EndLoad();
+                    EndLoad(curCSharpStrat);
                 }
             }
         }
@@ -2063,8 +1953,8 @@ namespace Optimization
             this.PrepareStrategySettings();
             if (currentProcess != null)
             {
-                currentProcess.AddDebugStepHandler(this.HandleDebugStep);
-                currentProcess.AddExceptionHandler(this.HandleRuntimeException);
+                currentProcess.BreakPointRaised += this.OnBreakPointRaised;
+                currentProcess.ExceptionRaised += this.HandleRuntimeException;
                 DebugControllerAccess.Reset();
                 try
                 {
@@ -2087,41 +1977,9 @@ namespace Optimization
             }
             return false;
         }
-        /// <summary>
-        /// Progress is reported as 0 of totalIterations before the run and as totalIterations of
-        /// totalIterations after it, whatever was reached. Any failure or abort resets progress and
-        /// completes the test.
-        /// </summary>
-        internal bool RunOptimization(Algorithms.Algorithm algo, CashItemWindow td)
-        {
-            try
-            {
-                TesterHost.Current.Log(Localization.Get("builder.Tester.Optimization started..."));
-                RaiseProgress(new BackTestingProgressInfo(0) { OptimizationCurrentIteration = "0", OptimizationTotalIteration = totalIterations.ToString() });
-                optimizationStartTicks = Utils.Now().Ticks;
-                bool isOk = optimizer.TryStartOptimization(algo, td);
-                TesterHost.Current.Log(Localization.Get("builder.Tester.Optimization finished.") + " " +
-                    Localization.Get("builder.Processing time") + ": " +
-                    Utils.FormatTimeSpan(Utils.Now() - startTime, TimeFormat.Default));
-                RaiseProgress(new BackTestingProgressInfo(0) { OptimizationCurrentIteration = totalIterations.ToString(), OptimizationTotalIteration = totalIterations.ToString() });
-                return isOk;
-            }
-            catch (ThreadAbortException)
-            {
-                this.AbortOptimization();
-                return false;
-            }
-            catch (Exception tx)
-            {
-                ShowMessage(Localization.Get("builder.Tester.Error during the optimization!"), PlacementInfo.ErrorCaption());
-                Utils.LogException("Error {0} during the optimization!", new object[] { tx.Message });
-                this.AbortOptimization();
-                return false;
-            }
-        }
         private ProjectModule FindProjectModule(ScriptProcess sender)
         {
-            return this.FindProjectModule(sender.GetFileName());
+            return this.FindProjectModule(sender.FilePath);
         }
         internal bool IsProjectModule(ProjectModule projModule)
         {
@@ -2145,7 +2003,7 @@ namespace Optimization
         internal ProjectModule FindProjectModule(string filename)
         {
             ProjectModule a = null;
-            foreach (ScriptModule curModule in ServerHost.GetModules())
+            foreach (ScriptModule curModule in ServerHost.Modules)
             {
                 var tm = curModule as CSharpModule;
                 if (tm != null)
@@ -2176,7 +2034,7 @@ namespace Optimization
                         }
                     }
 
-                    if (commonModule.ModuleType == ProjectType.CLROptimizationScript &&
+                    if (commonModule.ModuleType == ProjectType.CSharp &&
                         String.Compare(Path.GetFileName(commonModule.FileName), Path.GetFileName(filename), true) == 0)
                     {
                         if (!isTestRunning || curModule == currentModule)
@@ -2285,7 +2143,7 @@ namespace Optimization
                 if (script == null)
                 {
                     // The module lookup result is cached in sender.Tag.
-                    sender.Tag = script = this.FindProjectModule(sender.GetFileName());
+                    sender.Tag = script = this.FindProjectModule(sender.FilePath);
                 }
                 // Breakpoints are honoured only for a known module while a test runs or the
                 // debugger is active. Otherwise this only waits out a pause.
@@ -2294,12 +2152,12 @@ namespace Optimization
                     if (bpInfo != null &&
                         debugController.TryEnterBreakpoint(bpInfo, sender, script, getDataSnapShot))
                     {
-                        var ss = sender as Strategy.Strategy;
+                        var ss = sender as TradingStrategy;
                         if (ss != null)
                         {
                             this.UpdateProgress(ss);
                         }
-                        this.RaiseDebugStarted(new DebugStartArgs(sender.GetFileName(), bpInfo.Line, script));
+                        this.RaiseDebugStarted(new DebugStartArgs(sender.FilePath, bpInfo.Line, script));
                         if (OnQuoteProcessed != null)
                         {
                             OnQuoteProcessed(quote1Message, currentItem);
@@ -2308,7 +2166,7 @@ namespace Optimization
                         // another step mode is chosen. For an indicator the Windows message loop
                         // is pumped meanwhile.
                         debugController.DebuggingStep = StepMode.Free;
-                        while (debugController.Step == StepMode.Free)
+                        while (debugController.DebuggingStep == StepMode.Free)
                         {
                             if (this.isIndicator)
                             {
@@ -2340,7 +2198,7 @@ namespace Optimization
                     }
                 }
                 // The caller continues with whatever step mode is current on exit.
-                newDebuggingStep = debugController.Step;
+                newDebuggingStep = debugController.DebuggingStep;
             }
         }
         internal event OptimizationEventHandler ExceptionOccurred
@@ -2385,7 +2243,7 @@ namespace Optimization
         internal void HandleRuntimeException(ScriptProcess sender, BreakpointInfo breakPoint, string excMessage, out bool stop)
         {
             stop = false;
-            if (sender == null || sender.ActiveMode == ExecutionMode.RealTime)
+            if (sender == null || sender.CurrentMode == ExecutionMode.RealTime)
             {
                 return;
             }
@@ -2399,12 +2257,12 @@ namespace Optimization
             }
             if (breakPoint != null)
             {
-                this.RaiseExceptionOccurred(new ModuleMessageEventArgs(excMessage, sender.GetFileName(), breakPoint.Line));
+                this.RaiseExceptionOccurred(new ModuleMessageEventArgs(excMessage, sender.FilePath, breakPoint.Line));
                 return;
             }
             if (!String.IsNullOrEmpty(excMessage) && sender != null)
             {
-                this.RaiseExceptionOccurred(new ModuleMessageEventArgs(excMessage, sender.GetFileName()));
+                this.RaiseExceptionOccurred(new ModuleMessageEventArgs(excMessage, sender.FilePath));
             }
         }
         internal event ItemEventHandler ScriptAdded
@@ -2440,14 +2298,14 @@ namespace Optimization
         /// absent; errors there are logged. The caller reads Cancel from the returned args, and
         /// null input returns null.
         /// </summary>
-        protected ScriptCancelEventArgs RaiseScriptAdded(Strategy.ScriptInstance indicator)
+        protected ScriptCancelEventArgs RaiseScriptAdded(ScriptInstance indicator)
         {
             if (indicator == null)
             {
                 return null;
             }
             var eventCancelArgs = new ScriptCancelEventArgs(indicator);
-            if (indicator is Strategy.Strategy)
+            if (indicator is TradingStrategy)
             {
                 if (this.AddScriptEvent != null)
                 {
@@ -2458,15 +2316,15 @@ namespace Optimization
             {
                 try
                 {
-                    var curAO = TalnoNor.Workspaces.TesterWorkspace.Current;
-                    if (curAO.OptimizationDocument == null)
+                    var curAO = TesterWorkspace.Current;
+                    if (curAO.ChartBackTesterPanel == null)
                     {
                         return eventCancelArgs;
                     }
                     var dels = AddScriptEvent.GetInvocationList();
                     for (int i = 0; curAO != null && i < dels.Length; i++)
                     {
-                        if (dels[i].Target == curAO.OptimizationDocument)
+                        if (dels[i].Target == curAO.ChartBackTesterPanel)
                         {
                             dels[i].DynamicInvoke(new object[] { this, eventCancelArgs });
                         }
@@ -2506,7 +2364,7 @@ namespace Optimization
                 while ((object)a != (object)b);
             }
         }
-        protected void RaiseScriptRemoved(Strategy.ScriptInstance indicator)
+        protected void RaiseScriptRemoved(ScriptInstance indicator)
         {
             if (this.RemoveScriptEvent != null)
             {
@@ -2545,48 +2403,14 @@ namespace Optimization
             this.ResetProgress();
             this.CompleteTest();
         }
-        internal event OptimizerPassHandler OptimizationStateUpdated
-        {
-            add
-            {
-                OptimizerPassHandler a = OptimizationStateChanged;
-                OptimizerPassHandler b;
-                do
-                {
-                    b = a;
-                    OptimizerPassHandler c = (OptimizerPassHandler)(object)Delegate.Combine((Delegate)b, (Delegate)value);
-                    a = Interlocked.CompareExchange(ref OptimizationStateChanged, c, b);
-                }
-                while ((object)a != (object)b);
-            }
-            remove
-            {
-                OptimizerPassHandler a = OptimizationStateChanged;
-                OptimizerPassHandler b;
-                do
-                {
-                    b = a;
-                    OptimizerPassHandler c = (OptimizerPassHandler)(object)Delegate.Remove((Delegate)b, (Delegate)value);
-                    a = Interlocked.CompareExchange(ref OptimizationStateChanged, c, b);
-                }
-                while ((object)a != (object)b);
-            }
-        }
-        internal void RaiseOptimizationStateChanged(OptimizationProgressEventArgs oea)
-        {
-            if (OptimizationStateChanged != null)
-            {
-                OptimizationStateChanged(optimizer, oea);
-            }
-        }
         /// <summary>
         /// Used for a single pass: swaps in the data window and forces backtest mode.
         /// </summary>
-        internal bool RunTest(Strategy.Strategy strat, CashItemWindow data, bool isOptimize)
+        internal bool RunTest(TradingStrategy strat, CashItemWindow data, bool isOptimize)
         {
             testData = data;
             currentProcess = strat;
-            strat.RuntimeMode = ExecutionMode.Backtest;
+            strat.RuntimeMode = ExecutionMode.Testing;
             return RunTest(currentProcess, isOptimize);
         }
         /// <summary>
@@ -2599,28 +2423,29 @@ namespace Optimization
             try
             {
                 this.currentModule = module as ProjectModule;
-                var addonsInfo = TalnoNor.Workspaces.TesterWorkspace.Current;
+                var addonsInfo = TesterWorkspace.Current;
                 if (addonsInfo != null)
                 {
                     addonsInfo.IsAnimationEnabled();
                 }
                 bool updateImmediately = (addonsInfo != null) ? addonsInfo.IsUpdateImmediately() : false;
                 int optimizationSpeed = (addonsInfo != null) ? (int)addonsInfo.Mode : 1;
-                ((IModuleFileCache)TerminalCore.ApplicationContext.TerminalContext().Caches.ModuleFiles()).Invalidate(module.ExeFileName, true);
-                // The module file cache entry was invalidated just above, so FindModule reads the
-                // module again.
+                TradeHistory.TradeApplication.Instance.TradeManager.ModuleStore.LoadFile(module.ExeFileName, true);
+                // The module file cache entry was loaded again just above, so the lookup by the
+                // module's file (an entry's original file) finds the new one.
                 string exeFileName = module.ExeFileName;
                 optimizationModule = null;
-                var finf = TerminalCore.ApplicationContext.TerminalContext().Caches.ModuleFiles().FindModule(exeFileName, module.ModuleType);
-                object testModule = (finf != null) ? finf.GetModule() : null;
+                var finf = TradeHistory.TradeApplication.Instance.TradeManager.ModuleStore.FindByKey(exeFileName, module.ModuleType);
+                object testModule = (finf != null) ? finf.Document : null;
                 if (testModule != null)
                 {
                     this.RaiseOptimizationStarting(item);
-                    bool isAutonomous = (addonsInfo != null) ? addonsInfo.Mode == TalnoNor.Workspaces.TesterMode.Autonomous : false;
-                    bool isSaveResult = (addonsInfo != null) ? addonsInfo.ResultMode == TalnoNor.Workspaces.ResultStorage.Saved : false;
+                    bool isAutonomous = (addonsInfo != null) ? addonsInfo.Mode == RssManagement.BuildMode.Optimization : false;
+                    bool isSaveResult = (addonsInfo != null) ? item.UseWalkForward : false;
                     if (isAutonomous)
                     {
-                        bool optimizationOk = this.ValidateOptimizationParameters(item);
+                        bool optimizationOk = false;
+                        ValidateOptimization(item, ref optimizationOk);
                         if (!optimizationOk)
                         {
                             return false;
@@ -2633,10 +2458,10 @@ namespace Optimization
                     {
                         this.RaiseScriptRemoved(CurrentIndicator);
                     }
-                    Strategy.ScriptInstance chart = this.CurrentIndicator;
-                    if (chart != null && ((ScriptContext)chart).IsAttached() && chart.Chart != null)
+                    ScriptInstance chart = this.CurrentIndicator;
+                    if (chart != null && chart.Parent != null && chart.Parent != null)
                     {
-                        TerminalCore.ApplicationContext.TerminalContext().Caches.RemoveIndicator((Strategy.IChartIndicator)chart, true);
+                        TradeHistory.TradeApplication.Instance.TradeManager.RemoveIndicator((IChartIndicator)chart, true);
                     }
                     // The previous instance is disposed only when it is this item's tested
                     // strategy.
@@ -2644,15 +2469,15 @@ namespace Optimization
                     {
                         currentProcess.Dispose();
                     }
-                    ProjectType projType = (finf != null) ? finf.ModuleKind : ProjectType.None;
-                    currentProcess = this.CreateProcess(testModule, true, projType, finf?.GetExeFileName(), finf?.GetFileName());
+                    ProjectType projType = (finf != null) ? finf.Kind : ProjectType.Empty;
+                    currentProcess = this.CreateProcess(testModule, true, projType, finf?.FileName, finf?.OriginalFileName);
                     currentProcess.UpdateImmediately = updateImmediately;
                     currentProcess.OptimizationSpeed = optimizationSpeed;
-                    ((Strategy.ScriptInstance)(object)currentProcess).BeginLoad();
+                    BeginLoad(currentProcess as ScriptInstance);
                     item.ActiveProcess = currentProcess;
-                    System.Collections.ArrayList settings = item.GetSettings(module);
-                    Algorithms.Algorithm optAlgo = null;
-                    Strategy.Strategy testUnitStrategy = currentProcess as Strategy.Strategy;
+                    System.Collections.ArrayList settings = item.BuildProperties(module);
+                    object optAlgo = null;
+                    TradingStrategy testUnitStrategy = currentProcess as TradingStrategy;
                     if (testUnitStrategy != null)
                     {
                         currentItem = item;
@@ -2660,38 +2485,16 @@ namespace Optimization
                         {
                             item.RunCount = item.RunCount + 1;
                             item.OptimizedStrategy = testUnitStrategy;
-                            OptimizationTask obsInt = new OptimizationTask(testUnitStrategy);
-                            obsInt.Tester = this;
-                            obsInt.Targets = item.Targets;
-                            obsInt.SetInstrumentIds(item.InstrumentIds.ToArray());
-                            obsInt.IsBacktest = true;
-                            List<OptimizationParameter2> pvs = new List<OptimizationParameter2>();
-                            foreach (ParameterUpdate paramUpdValue in item.ParameterUpdates)
-                            {
-                                if (paramUpdValue.Enabled)
-                                {
-                                    pvs.Add(paramUpdValue.Parameter);
-                                }
-                            }
-                            obsInt.SetParameters(pvs.ToArray());
-                            // Algorithm type 0 is sized by PopulationSize, every other type by
-                            // SampleSize.
-                            optAlgo = AlgorithmFactory.Create((int)item.AlgorithmType, ((int)item.AlgorithmType == 0) ? item.PopulationSize : item.SampleSize, obsInt);
-                            Hashtable algoParams = item.GetAlgorithmSettings();
-                            // MaxIterations overrides any "Maximum of iterations" value in the
-                            // stored settings.
-                            algoParams["Maximum of iterations"] = item.MaxIterations;
-                            ((IConfigurableAlgorithm)optAlgo).Configure(algoParams);
-                            totalIterations = CalculateIterations(item, obsInt);
+                            PrepareOptimization(item, testUnitStrategy, ref optAlgo);
                         }
-                        testerQuoteCache.Clear(true);
-                        testUnitStrategy.SetProperties(TesterHost.Current.Tester.GetTestSettings());
+                        testerQuoteCache.ResetCaches(true);
+                        testUnitStrategy.CustomProperties = TesterHost.Instance.Tester.GetTestSettings();
                         testUnitStrategy.callBack(settings);
-                        testUnitStrategy.TimeFrameInfo = testUnitStrategy.TimeFrameInfo.With(item.TimeFrameInfo.GetPeriod());
-                        testUnitStrategy.RuntimeMode = ExecutionMode.Backtest;
+                        testUnitStrategy.TimeFrameInfo = testUnitStrategy.TimeFrameInfo.With(item.TimeFrameInfo.Period);
+                        testUnitStrategy.RuntimeMode = ExecutionMode.Testing;
                         try
                         {
-                            TesterHost.Current.Log(Localization.Get("builder.Tester.Loading history..."));
+                            TesterHost.Instance.BuilderSettings.Log(Localization.Get("builder.Tester.Loading history..."));
                             loadingHistory = true;
                             // The loading-history events are raised only for a backtest without
                             // update-immediately.
@@ -2710,7 +2513,7 @@ namespace Optimization
                             {
                                 this.RaiseLoadingHistoryEnded();
                             }
-                            TesterHost.Current.Log(Localization.Get("builder.Tester.Cancelled by user..."));
+                            TesterHost.Instance.BuilderSettings.Log(Localization.Get("builder.Tester.Cancelled by user..."));
                         }
                         item.TestedStrategy = testUnitStrategy;
                         if (addonsInfo != null)
@@ -2718,7 +2521,7 @@ namespace Optimization
                             addonsInfo.SetActiveItem(item);
                         }
                     }
-                    ((TerminalCore.ApplicationContext)TerminalCore.ApplicationContext.Instance()).Caches.DCache.SetOptimizationMode(isAutonomous);
+                    SetDataCacheOptimizationMode(isAutonomous);
                     // The data-cache optimization mode and the global Utils.IsOptimizing follow
                     // the autonomous setting on every run, including a plain backtest.
                     Utils.IsOptimizing = isAutonomous;
@@ -2739,14 +2542,9 @@ namespace Optimization
                             }
                             // Saved results select walk-forward testing; otherwise a plain
                             // optimization runs.
-                            if (isSaveResult)
-                            {
-                                return this.RunWalkForward(optAlgo, testData, item);
-                            }
-                            else
-                            {
-                                return this.RunOptimization(optAlgo, testData);
-                            }
+                            bool isOk = false;
+                            StartOptimization(optAlgo, testData, item, isSaveResult, ref isOk);
+                            return isOk;
                         }
                         else
                         {
@@ -2759,58 +2557,12 @@ namespace Optimization
             {
                 if (currentProcess != null)
                 {
-                    ((Strategy.ScriptInstance)(object)currentProcess).EndLoad();
+                    EndLoad(currentProcess as ScriptInstance);
                 }
                 currentItem = null;
                 currentModule = null;
             }
             return false;
-        }
-        /// <summary>
-        /// An enabled parameter with Min above Max fails at once, naming the parameter. With none
-        /// enabled, the message depends on whether any parameters exist.
-        /// </summary>
-        internal bool ValidateOptimizationParameters(StrategyItem item)
-        {
-            bool isEnabled = false;
-            for (int i = 0; i < item.ParameterUpdates.Count; i++)
-            {
-                ParameterUpdate paramUpdate = item.ParameterUpdates[i];
-                var p = paramUpdate.Parameter;
-                if (paramUpdate.Enabled && p.Min > p.Max)
-                {
-                    string msg = string.Format("{0} (\"{1}\")", Localization.Get("optimizator.invalidbounds"), p.DisplayName);
-                    ShowMessage(msg, PlacementInfo.WarningCaption());
-                    return false;
-                }
-                isEnabled = isEnabled || paramUpdate.Enabled;
-            }
-            if (!isEnabled)
-            {
-                if (item.ParameterUpdates.Count > 0)
-                {
-                    ShowMessage(Localization.Get("optimizator.noparameterschecked"), PlacementInfo.WarningCaption());
-                }
-                else
-                {
-                    ShowMessage(Localization.Get("optimizator.noparameters"), PlacementInfo.WarningCaption());
-                }
-                return false;
-            }
-            int totalPeriod = 0;
-            foreach (TargetWeight bound in item.Targets)
-            {
-                // Weights are summed by absolute value, so +2 and -2 give 4 and pass. A non-empty
-                // target list fails only when no used target has a nonzero weight, and an empty
-                // list passes.
-                if (bound.Use) totalPeriod += Math.Abs(bound.Weight);
-            }
-            if (item.Targets.Count > 0 && totalPeriod == 0)
-            {
-                ShowMessage(Localization.Get("optimizator.noTargetParameters"), PlacementInfo.WarningCaption());
-                return false;
-            }
-            return true;
         }
         /// <summary>
         /// Builds the window of histories for a run: the main instrument first, then each
@@ -2819,26 +2571,25 @@ namespace Optimization
         /// </summary>
         internal static CashItemWindow LoadTestData(StrategyItem item, LoadingProgressHandler LoadingHistoryProgress)
         {
-            var cache = ((TerminalCore.ApplicationContext)TerminalCore.ApplicationContext.Instance()).Caches.GetQuoteCache(RouteNames.TESTER.ToString());
             DateTime startTime = item.FromDate;
             DateTime stopTime = item.ToDate;
-            if (item.HistoryPeriod != OptimizationParameter.Custom_Interval)
+            if (item.Range != RangeType.Custom)
             {
-                Utils.ShiftStartTime(ref startTime, stopTime, PeriodHelper.GetDaysCount(item.HistoryPeriod));
+                Utils.ShiftStartTime(ref startTime, stopTime, BuilderSettings.RangeToDays(item.Range));
             }
-            var mthost = TerminalCore.ApplicationContext.TerminalContext().Caches.CreateQuoteCache();
-            var allDesc = TerminalCore.ApplicationContext.TerminalContext().Caches;
-            var tt = item.GetTimeFrameInfo();
-            // useOnlyTrades holds only for history type 4 combined with the Auto data type.
-            bool useOnlyTrades = item.MainInstrument.DefaultChartHistoryType == 4 && item.DataType == PlacementInfo.DataTypeForVGConverter.Auto;
+            var mthost = TradeHistory.TradeApplication.Instance.TradeManager.ActiveCache;
+            var allDesc = TradeHistory.TradeApplication.Instance.TradeManager;
+            var tt = item.TimeFrameInfo;
+            // useOnlyTrades holds only for history type 4.
+            bool useOnlyTrades = item.MainInstrument.DefaultChartHistoryType == 4;
+            CashItem nogChart = null;
             var history = new List<CashItem>(
                     LoadHistories(item, tt, item.MainInstrument.DefaultChartHistoryType, allDesc, mthost, item.MainInstrument,
-                    item.FromDate, item.ToDate, item.HistoryPeriod == OptimizationParameter.Custom_Interval,
-                    PeriodHelper.GetDaysCount(item.HistoryPeriod),
+                    item.FromDate, item.ToDate, item.Range == RangeType.Custom,
+                    BuilderSettings.RangeToDays(item.Range),
                     LoadingHistoryProgress
                     , useOnlyTrades
                     ));
-            CashItem nogChart = null;
             for (int k = 0; k < item.AdditionalData.Count; k++)
             {
                 var addingCashItem = item.AdditionalData[k];
@@ -2853,11 +2604,11 @@ namespace Optimization
                     loadType = 1000; //get both trades and quotes for the ask/bid additional instrument
                 }
                 // Each additional instrument loads through its own new quote cache.
-                mthost = TerminalCore.ApplicationContext.TerminalContext().Caches.CreateQuoteCache();
-                bool usesOnlyTrades = loadType == 4 && item.DataType == PlacementInfo.DataTypeForVGConverter.Auto;
+                mthost = TradeHistory.TradeApplication.Instance.TradeManager.ActiveCache;
+                bool usesOnlyTrades = loadType == 4;
                 var histories = LoadHistories(item, tt, loadType, allDesc, mthost, addingCashItem.instrument,
-                        item.FromDate, item.ToDate, item.HistoryPeriod == OptimizationParameter.Custom_Interval,
-                        PeriodHelper.GetDaysCount(item.HistoryPeriod),
+                        item.FromDate, item.ToDate, item.Range == RangeType.Custom,
+                        BuilderSettings.RangeToDays(item.Range),
                         LoadingHistoryProgress
                         , usesOnlyTrades
                         );
@@ -2870,7 +2621,7 @@ namespace Optimization
                     // A history whose instrument, period and type are already in the list is
                     // skipped.
                     if (history.FirstOrDefault(x =>
-                        addingHistoryItem.GetInstrument() == x.GetInstrument() &&
+                        addingHistoryItem.InstrumentDescription == x.InstrumentDescription &&
                         addingHistoryItem.GetPeriod() == x.GetPeriod() &&
                         addingHistoryItem.HistoryType == x.HistoryType) != null)
                     {
@@ -2878,63 +2629,9 @@ namespace Optimization
                     }
                     history.Add(addingHistoryItem);
                 }
-                // For the additional entry at MainChartIndex, the main chart is the history
-                // matching the item's period and the main instrument's default type. Failing that,
-                // a tester-route cache item is built from its first history. With no match
-                // MainItem stays null, and RunTest falls back to the result data.
-                if (item.MainChartIndex >= 0 && k == item.MainChartIndex)
-                {
-                    foreach (var h in histories)
-                    {
-                        if (item.TimeFrameInfo.GetPeriod() == h.GetPeriod() &&
-                            item.MainInstrument.DefaultChartHistoryType == h.HistoryType)
-                        {
-                            nogChart = h;
-                            break;
-                        }
-                    }
-                    if (nogChart == null && histories.Length > 0 && histories[0].Instrument != null)
-                    {
-                        var h = histories[0];
-                        var nogDescr = 
-                            h.GetInstrument().ChangeRouteToTESTER();
-                        nogChart = cache.GetCashItem(nogDescr,
-                            h.TimeFrame.With
-                            (item.TimeFrameInfo.GetPeriod(),
-                            item.MainInstrument.DefaultChartHistoryType));
-                    }
-                }
+                FindMainChart(item, k, histories, ref nogChart);
             }
-            return new CashItemWindow(history) { StartTime = startTime, EndTime = stopTime, IsLoaded = item.HistoryPeriod == OptimizationParameter.Custom_Interval, MainItem = nogChart };
-        }
-        /// <summary>
-        /// Expected pass count, used for progress. Genetic gives MaxIterations * Generations, or
-        /// MaxIterations * (Generations - 1) + 1 with KeepElite; with 20 and 10 that is 200 or 181.
-        /// Random uses the plain product and brute force counts the grid combinations. Any other
-        /// algorithm gives 0.
-        /// </summary>
-        internal static int CalculateIterations(StrategyItem item, OptimizationTask task)
-        {
-            if (item.AlgorithmType == OptimizationResult.Genetic)
-            {
-                if (!item.KeepElite)
-                {
-                    return item.MaxIterations * item.Generations;
-                }
-                return item.MaxIterations * (item.Generations - 1) + 1;
-            }
-            if (item.AlgorithmType == OptimizationResult.BruteForce)
-            {
-                return AlgorithmFactory.
-                    CountCombinations(task.GetStartValues(),
-                        task.GetEndValues(), task.GetSteps(),
-                        task.GetPrecisions());
-            }
-            if (item.AlgorithmType == OptimizationResult.Random)
-            {
-                return item.MaxIterations * item.Generations;
-            }
-            return 0;
+            return new CashItemWindow(history) { StartTime = startTime, EndTime = stopTime, IsLoaded = item.Range == RangeType.Custom, MainItem = nogChart };
         }
         /// <summary>
         /// In silent mode only the last message is kept, in pendingMessage.
@@ -2951,41 +2648,20 @@ namespace Optimization
             }
         }
         /// <summary>
-        /// Decides whether history is streamed rather than held in memory. The day count is
-        /// multiplied by the number of instruments, main plus additional. Period 1 streams from 365
-        /// instrument-days and period 0 from 10, so period 0 over 4 days with 2 additional
-        /// instruments gives 12 and streams. Other periods never stream.
-        /// </summary>
-        private static bool IsLargeData(StrategyItem item, int period, int daysCount)
-        {
-            double iterationCount = 1 + item.AdditionalData.Count;
-            if (period == 1)
-            {
-                return daysCount * iterationCount >= 365;
-            }
-            return period == 0 && daysCount * iterationCount >= 10;
-        }
-        /// <summary>
-        /// Loads one history for the tester. A StreamingCashItem already in the quote cache is
-        /// returned as is, and large requests get a new StreamingCashItem fed by a HistoryLoader.
-        /// Otherwise the cache item is reloaded and its bars come back in a new CashItem built from
-        /// a new list.
+        /// Loads one history for the tester: the bars of the range, as the quote cache's vendor
+        /// gives them, come back in a new CashItem built from a new list.
         /// </summary>
         private static CashItem LoadHistory(StrategyItem item, BarData.TimeFrameInfo info,
             int historyType,
             CacheManager md,
             QuoteCache quoteCashe,
-            BrokerModels.Instrument ins, DateTime startTime, DateTime stopTIme,
+            Instrument ins, DateTime startTime, DateTime stopTIme,
             bool customTimeRange, int daysCount,
             LoadingProgressHandler LoadingHistoryProgress)
         {
-            // The period is read before Normalize and Validate. The request and the cache key use
-            // this raw value, while the log and the streaming item use the normalized one.
-            int periodId = info.GetPeriod();
-            info.Normalize();
-            info.Validate();
-            TesterHost.Current.Log(Localization.Get("builder.Tester.Loading history") +
-                " " + ins.ShortName + " " + ValueConverter.PeriodToString(info.GetPeriod()));
+            int periodId = info.Period;
+            TesterHost.Instance.BuilderSettings.Log(Localization.Get("builder.Tester.Loading history") +
+                " " + ins.ShortName + " " + info.ToString());
             if (LoadingHistoryProgress != null)
             {
                 LoadingHistoryProgress("");
@@ -2998,42 +2674,25 @@ namespace Optimization
             }
             long fi = startTime.ToUniversalTime().Ticks;
             long ti = stopTIme.ToUniversalTime().Ticks;
-            var sp = TerminalCore.ApplicationContext.TerminalContext().SpreadPlans().GetDefault();
-            var addingCashItem = quoteCashe.GetCashItem(ins?.InstrumentDescription, new BarData.TimeFrameInfo(periodId, historyType, sp));
-            if (addingCashItem is StreamingCashItem)
-            {
-                return addingCashItem;
-            }
-            Utils.AdjustHistoryRange(ref fi, ref ti, ins?.InstrumentDescription,
-                addingCashItem, ((IDataCacheHolder)ins).DataCache != null ? ((IDataCacheHolder)ins).DataCache.GetHistorySource() : md.DataCache, false, customTimeRange);
-            var cs = new HistoryRequest();
-            cs.SetTimeFrame(new BarData.TimeFrameInfo(periodId, historyType, sp));
+            var sp = TradeHistory.TradeApplication.Instance.Session.SpreadPlan;
+            Utils.AdjustHistoryRange(ref fi, ref ti, ins?.InstrumentDescription, null, null, false, customTimeRange);
+            var cs = new BarData.HistoryRequest();
+            cs.Options = new BarData.TimeFrameInfo(periodId, historyType, sp);
             cs.FromTicks = fi;
             cs.ToTicks = ti;
             cs.SetInstrument(ins);
-            cs.SetUseCache(false);
-            cs.SetForTester(true);
             // The account id is empty when there is no current user or account.
-            cs.AccountId = md?.GetCurrentUser()?.Account != null ? md.GetCurrentUser().Account.AccountId : "";
-            if (customTimeRange)
+            cs.InstrumentsAccount = md?.DCache?.GetCurrentUser()?.Account != null ? md.DCache.GetCurrentUser().Account.AccountId : "";
+            CashItem streamed = null;
+            LoadLargeData(item, periodId, info, historyType, quoteCashe, ins, startTime, stopTIme, customTimeRange, daysCount, cs, ref streamed);
+            if (streamed != null)
             {
-                // For a custom range, the day count that IsLargeData sees is the number of whole
-                // days between start and stop.
-                daysCount = (stopTIme - startTime).Days;
+                return streamed;
             }
-            if (IsLargeData(item, periodId, daysCount))
-            {
-                var tqc = new StreamingCashItem(ins?.InstrumentDescription, quoteCashe, new BarData.TimeFrameInfo(info.GetPeriod(), historyType));
-                cs.SetVendor(quoteCashe.GetDataCache().GetVendor());
-                cs.SetTradableId(ins.TradableId);
-                var hist = new HistoryLoader(cs);
-                tqc.Load((ExportDataSettings)null, true, hist);
-                return tqc;
-            }
-            addingCashItem.Reload(600, (EventHandler)null, true, cs);
-            var readyCash = new CashItem(addingCashItem.GetInstrument(), addingCashItem.GetPeriod(),
-                addingCashItem.HistoryType, addingCashItem.Instrument, false);
-            readyCash.Reload(new System.Collections.Generic.List<BarItem>(addingCashItem.GetBars()), 0);
+            List<BarData.BaseInterval> bars = null;
+            quoteCashe.CallOnReload(ref bars, cs);
+            var readyCash = new BarData.ExportedHistorySeries(ins?.InstrumentDescription, quoteCashe,
+                new BarData.TimeFrameInfo(periodId, historyType, sp), bars ?? new List<BarData.BaseInterval>(), 0);
             return readyCash;
         }
         /// <summary>
@@ -3046,7 +2705,7 @@ namespace Optimization
             int historyType,
             CacheManager md,
             QuoteCache quoteCashe,
-            BrokerModels.Instrument ins, DateTime startTime, DateTime stopTIme,
+            Instrument ins, DateTime startTime, DateTime stopTIme,
             bool customTimeRange, int daysCount,
             LoadingProgressHandler LoadingHistoryProgress, bool useOnlyTrades)
         {
@@ -3197,13 +2856,6 @@ namespace Optimization
                 OnProgresInc(info);
             }
         }
-        internal WalkForwardTester WalkForward
-        {
-            get
-            {
-                return walkForward;
-            }
-        }
         internal bool IsWalkForward
         {
             get
@@ -3212,53 +2864,44 @@ namespace Optimization
             }
         }
         /// <summary>
-        /// isWalkForward stays set for the whole run, so RunTest skips the trading reset between
-        /// periods. AbortOptimization in finally always runs, on success too, and clears the flag
-        /// again through CompleteTest.
+        /// The autonomous optimization (BackTester.Optimization.cs): its optimizer and walk-forward
+        /// runner, the parameter check, the algorithm set-up and the run. Without that part an
+        /// optimization is refused and the single test runs alone.
         /// </summary>
-        internal bool RunWalkForward(Algorithms.Algorithm algo, CashItemWindow td, StrategyItem item)
-        {
-            try
-            {
-                TesterHost.Current.Log(Localization.Get("builder.Tester.Walk Forward testing started..."));
-                isWalkForward = true;
-                List<WalkForwardPeriod> periods = WalkForwardTester.BuildPeriods(td, item);
-                if (periods.Count == 0)
-                {
-                    ShowMessage(Localization.Get("optimizer.noperiods"), PlacementInfo.ErrorCaption());
-                    return false;
-                }
-                // GetOptimizationElapsedTicks measures from here, after the periods are built.
-                optimizationStartTicks = Utils.Now().Ticks;
-                bool isOk = this.walkForward.RunWalkForward(algo, td, periods);
-                TesterHost.Current.Log(Localization.Get("builder.Tester.Walk Forward testing finished."));
-                if (!isOk)
-                {
-                    ShowMessage(Localization.Get("optimizer.noperiods"), PlacementInfo.ErrorCaption());
-                }
-                return isOk;
-            }
-            catch (ThreadAbortException)
-            {
-                return false;
-            }
-            catch (Exception tx)
-            {
-                ShowMessage("Error during the Walk Forward testing!", PlacementInfo.ErrorCaption());
-                Utils.LogException("Error {0} during the Walk Forward testing!", new object[] { tx.Message });
-                return false;
-            }
-            finally
-            {
-                AbortOptimization();
-            }
-        }
+        partial void CreateOptimizer();
+        partial void DisposeOptimizer();
+        partial void SetTaskStrategy(TradingStrategy strat);
+        partial void ValidateOptimization(StrategyItem item, ref bool isValid);
+        partial void PrepareOptimization(StrategyItem item, TradingStrategy testUnitStrategy, ref object algorithm);
+        partial void StartOptimization(object algorithm, CashItemWindow testData, StrategyItem item, bool isSaveResult, ref bool isOk);
         /// <summary>
-        /// Measured from the last start of RunOptimization or RunWalkForward.
+        /// Steps of the run that rest on parts of the terminal not in this build
+        /// (BackTester.Unresolved.cs): the connection's tester mode and settings, the tester's
+        /// session, asset rates and price type, the script cache's optimization and delayed-quote
+        /// flags, the repricing of open trades on each quote, the run's duration, the script
+        /// loading brackets and settings store, the streamed history of large ranges and the
+        /// window's main chart. Without that part the run goes on without them.
         /// </summary>
-        internal long GetOptimizationElapsedTicks()
-        {
-            return Utils.Now().Ticks - optimizationStartTicks;
-        }
+        partial void SetTesterConnectionMode();
+        partial void ApplyTesterConnectionSettings();
+        partial void ResetDefaultAssetBalance(com.TalnoNor.Trading.cache.Account acc);
+        partial void CopyAssetRates();
+        partial void CopyPriceType(CashItem lastTestedInstrument);
+        static partial void AddTesterSession(DataCache tester, int sessionId);
+        partial void SetRequestOptions(ConnectMessage settings, TradingStrategy testUnitStrategy, bool isOptimize);
+        partial void SetScriptOptimization(TradingStrategy testUnitStrategy, bool isOptimize);
+        static partial void BeginDelayedQuote(TradingStrategy testUnitStrategy);
+        static partial void EndDelayedQuote(TradingStrategy testUnitStrategy);
+        static partial void RepriceTrading(TradingStrategy testUnitStrategy, TradeHistory.DataCache2 tester, bool writeToCache, Quote1Message nextQ1m);
+        partial void RecordDuration(TradingStrategy testUnitStrategy, DateTime initTime);
+        partial void ScriptToXml(object what, ref XmlDocument xml);
+        partial void SetRealTimeTrading(ScriptProcess strategy, ExecutionMode runtimeMode);
+        partial void ApplyIndicatorSettings();
+        partial void PrepareModule(ScriptModule testMod);
+        partial void BeginLoad(ScriptInstance script);
+        partial void EndLoad(ScriptInstance script);
+        partial void SetDataCacheOptimizationMode(bool isAutonomous);
+        static partial void FindMainChart(StrategyItem item, int k, CashItem[] histories, ref CashItem nogChart);
+        static partial void LoadLargeData(StrategyItem item, int periodId, BarData.TimeFrameInfo info, int historyType, QuoteCache quoteCashe, Instrument ins, DateTime startTime, DateTime stopTIme, bool customTimeRange, int daysCount, BarData.HistoryRequest cs, ref CashItem streamed);
     }
 }

@@ -1,3 +1,4 @@
+using StrategyItem = Builder.BackTestSettings;
 namespace Optimization
 {
 	internal delegate void WorkerAction();
@@ -35,7 +36,21 @@ namespace Optimization
 	/// </summary>
 	internal delegate void OptimizationEventHandler(BackTester sender, ModuleMessageEventArgs eea);
 
-	internal delegate void OptimizerPassHandler(OptimizationRunner optimizer, OptimizationProgressEventArgs e);
+	internal delegate void EpochOptimizedHandler(StrategyItem item, Indicators.CustomColumnFactory strategy);
+
+	internal delegate void QuoteProcessedHandler(com.TalnoNor.Trading.message.Quote1Message quote, StrategyItem item);
+
+	internal delegate void OptimizationStartingHandler(StrategyItem item);
+
+	/// <summary>The chart the animated run draws on (the item's main chart, or the strategy's result data).</summary>
+	internal delegate void AnimationHandler(StrategyItem item, Charting3.ChartHost chart);
+
+	internal delegate void OptimizationStoppedHandler();
+
+	internal delegate void DebugStartHandler(BackTester sender, DebugStartArgs e);
+
+	/// <summary>A line of the history load's progress (the back tester raises it before each history it loads).</summary>
+	internal delegate void LoadingProgressHandler(string message);
 
 	public enum OptimizationStage
 	{

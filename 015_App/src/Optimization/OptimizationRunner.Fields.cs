@@ -1,3 +1,4 @@
+using Algorithm = Algorithms.Algorithm;
 namespace Optimization
 {
     internal partial class OptimizationRunner

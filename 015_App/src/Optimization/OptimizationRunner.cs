@@ -1,3 +1,10 @@
+using ScriptProcess = ProjectModel.ErrorReporter;
+using TradingStrategy = Indicators.CustomColumnFactory;
+using BacktestResultFile = BuilderPanels.BacktestResult;
+using OptimizationTask = Optimization.FinanceOptimizer;
+using Algorithm = Algorithms.Algorithm;
+using CashItemWindow = Statistics.CashItemWindow;
+using Backtester = Optimization.BackTester;
 using System;
 using Statistics;
 using ScriptHistory;
@@ -247,7 +254,7 @@ namespace Optimization
         private string cacheFileName;
         private int cacheVersion;
         private string strategyName;
-        public bool TryCacheResult(Strategy strat)
+        public bool TryCacheResult(TradingStrategy strat)
         {
             ScriptModule optModuleInfo = null;
             if (owner.ActiveScript != null)

@@ -1,3 +1,4 @@
+using ScriptDataModule = App.Scripting.ProjectModule;
 using ScriptProcess = ProjectModel.ErrorReporter;
 
 namespace Optimization

@@ -1,3 +1,4 @@
+using ScriptInstance = Indicators.ScriptIndicator;
 namespace Optimization
 {
     internal partial class ScriptCancelEventArgs

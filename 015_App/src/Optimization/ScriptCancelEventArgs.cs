@@ -1,3 +1,4 @@
+using ScriptInstance = Indicators.ScriptIndicator;
 using System;
 using System.Collections;
 using System.ComponentModel;

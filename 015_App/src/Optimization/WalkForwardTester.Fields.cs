@@ -1,3 +1,5 @@
+using BacktestResultFile = BuilderPanels.BacktestResult;
+using OptimizationTask = Optimization.FinanceOptimizer;
 namespace Optimization
 {
     public partial class WalkForwardTester

@@ -1,3 +1,10 @@
+using CashItem = Charting3.ChartHost;
+using TradingStrategy = Indicators.CustomColumnFactory;
+using BacktestResultFile = BuilderPanels.BacktestResult;
+using OptimizationTask = Optimization.FinanceOptimizer;
+using AlgorithmTester = Optimization.BackTester;
+using StrategyItem = Builder.BackTestSettings;
+using CashItemWindow = Statistics.CashItemWindow;
 using System;
 using System.Collections.Generic;
 using com.TalnoNor.Trading;
@@ -211,7 +218,7 @@ namespace Optimization
 			return false;
 		}
 
-		private void OnEpochCompleted(Strategy.IStrategyResult obj)
+		private void OnEpochCompleted(IStrategyResult obj)
 		{
 			optimizedResult=obj as BacktestResultFile;
 		}
@@ -249,7 +256,7 @@ namespace Optimization
 		/// </summary>
 		internal event OptimizationEventHandler2 BacktestingCompleted;
  
-		private void OnBacktestingCompleted(Strategy.IStrategyResult strategy)
+		private void OnBacktestingCompleted(IStrategyResult strategy)
 		{
 			if (BacktestingCompleted != null && strategy != null)
 				BacktestingCompleted(strategy);

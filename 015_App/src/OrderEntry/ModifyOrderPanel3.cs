@@ -52,8 +52,10 @@ namespace OrderEntry
             // stay paired.
             Core2.AppContext.AppSession().AccountData.GetPositionCache().PositionClosed += new TradeHistory.OrderUpdateHandler(this.OnPositionRemoved);
             UpdateIsAllowTS();
-            // The account comes from the position being modified, so it cannot be changed here.
-            accountComboBox.Enabled = false;
+            // The account comes from the position being modified, so it cannot be changed here (the
+            // modify panel makes no account box of its own).
+            if (accountComboBox != null)
+                accountComboBox.Enabled = false;
             // Unsubscribed in Dispose; keep the two in step so the control does not keep this
             // panel alive.
             modifyProductTypeControl.ModifyQuantityCheckedChanged += OnModifyQuantityCheckedChanged;

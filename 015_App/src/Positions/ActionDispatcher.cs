@@ -4,9 +4,10 @@ using Resources;
 namespace Positions
 {
 	/// <summary>
-	/// Opens the modify / close screen of a position for the panels (Screens.ModifyOrderScreen, which shows a
+	/// Opens the modify screen of a position for the panels (Screens.ModifyOrderScreen, which shows a
 	/// position in its position panel): one screen a position - a second request brings the open one to the
-	/// front - and none while disconnected, as the order's modify screen does.
+	/// front - and none while disconnected, as the order's modify screen does. A close opens the close
+	/// dialog of the position (Screens.ClosePositionsForm).
 	/// </summary>
 	public static class ActionDispatcher
 	{
@@ -14,6 +15,12 @@ namespace Positions
 		{
 			if (args == null || args.Position == null)
 				return;
+			// A close asks its confirmation in the close dialog of the position.
+			if (args.CloseMode)
+			{
+				Screens.ClosePositionsForm.ShowCloseAllPositions(false, new System.Collections.Generic.List<OrderTypes.PositionBase> { args.Position }, null, null);
+				return;
+			}
 			string id = ((BaseOrderPosition)args.Position).GetOrderID();
 			if (Screens.ModifyOrderScreen.ActivateExisting(id))
 				return;

@@ -134,7 +134,11 @@ namespace Positions
             {
                 OrderTableModel item = rw.Item as OrderTableModel;
                 if (item != null)
+                {
                     rw.RefreshColumns(item);
+                    // The new texts are shown at the table's next paint.
+                    orderGrid.RequestRepaint();
+                }
             }
         }
 

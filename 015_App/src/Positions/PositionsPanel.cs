@@ -157,6 +157,14 @@ namespace Positions
 			ActionGate.StateUpdated += new Action(this.RefreshPanelIfVisible);
 			base.OnConnectToCore();
 		}
+		/// <summary>
+		/// The main window's timer: the rows whose positions told them of a change (a new quote, an
+		/// update) take their values again; nothing else refreshes the table's changed rows.
+		/// </summary>
+		public override void UpdateItems()
+		{
+			this.PositionStore?.ProcessUpdates();
+		}
 		public override void RecalculateTotal()
 		{
 			base.RecalculateTotal();

@@ -33,8 +33,9 @@ namespace QuickTableControls
         }
 
         /// <summary>
-        /// Where the last click landed: Service when on a row's cell and not on the column's cell button
-        /// (a column's rta), else Option0 (header, empty area, scroll bars, or the button).
+        /// Where the last click landed: Service when on a row's cell (HitTest's body area with a row and a
+        /// column) and not on the column's cell button (a column's rta), else Option0 (header, empty area,
+        /// scroll bars, or the button).
         /// </summary>
         public GridSortOrder arrl
         {
@@ -42,7 +43,7 @@ namespace QuickTableControls
             {
                 Point point = PointToClient(Cursor.Position);
                 HitTestInfo2 hit = HitTest(point);
-                if (hit == null || hit.Area != HitArea.Cell || hit.RowIndex < 0 || hit.ColumnIndex < 0 || hit.ColumnIndex >= tableColumns.Count)
+                if (hit == null || hit.Area != HitArea.Body || hit.RowIndex < 0 || hit.ColumnIndex < 0 || hit.ColumnIndex >= tableColumns.Count)
                     return GridSortOrder.Option0;
                 ButtonPainter button = tableColumns[hit.ColumnIndex].rta;
                 if (button != null && button.IsOverAdditionButton(new MouseEventArgs(MouseButtons.Left, 1, point.X, point.Y, 0)))

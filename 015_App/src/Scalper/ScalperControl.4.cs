@@ -485,7 +485,7 @@ namespace Scalper
             var gr = e.Graphics;
             var gr_hdc = gr.GetHdc();
             var tmp = Core2.ChartHostRegistry.CreateCompatibleDC(gr_hdc);
-            Interop.GdiNative.SelectObject(tmp, chartHost.BitmapHandle);
+            Assets.NativeGdi.SelectObject(tmp, chartHost.BitmapHandle);
             Core2.ChartHostRegistry.BitBlt(gr_hdc, 0, 0, clientWidth, clientHeight, tmp, 0, 0, Core2.ChartHostRegistry.TernaryRasterOperations.SRCCOPY);
             Core2.ChartHostRegistry.DeleteDC(tmp);
             // The device context must be released before the Graphics object can be used again.

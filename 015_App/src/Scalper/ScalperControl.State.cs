@@ -74,14 +74,16 @@ namespace Scalper
 		private com.TalnoNor.Trading.util.OffsetModeView offsetMode;
 		private com.TalnoNor.Trading.util.OffsetModeView slOffsetMode;
 		private com.TalnoNor.Trading.util.OffsetModeView tpOffsetMode;
-		private com.TalnoNor.Trading.util.ScalperTradingModel scalpMode_1;
-		private com.TalnoNor.Trading.util.ScalperTradingModel scalpMode_2;
-		private com.TalnoNor.Trading.util.ScalperTradingModel scalpMode_alt1;
-		private com.TalnoNor.Trading.util.ScalperTradingModel scalpMode_alt2;
-		private com.TalnoNor.Trading.util.ScalperTradingModel tradingModel1;
-		private com.TalnoNor.Trading.util.ScalperTradingModel tradingModel2;
-		private com.TalnoNor.Trading.util.ScalperTradingModel tradingModel3;
-		private com.TalnoNor.Trading.util.ScalperTradingModel tradingModel4;
+		// The four trading models the constructor makes (open, close, increase, decrease a position), in that
+		// order under the names of the settings pieces: Properties lists them, callBack takes them back.
+		private com.TalnoNor.Trading.util.ScalperTradingModel scalpMode_1 { get => openPositionModel; set => openPositionModel = value; }
+		private com.TalnoNor.Trading.util.ScalperTradingModel scalpMode_2 { get => closePositionModel; set => closePositionModel = value; }
+		private com.TalnoNor.Trading.util.ScalperTradingModel scalpMode_alt1 { get => increasePositionModel; set => increasePositionModel = value; }
+		private com.TalnoNor.Trading.util.ScalperTradingModel scalpMode_alt2 { get => decreasePositionModel; set => decreasePositionModel = value; }
+		private com.TalnoNor.Trading.util.ScalperTradingModel tradingModel1 => openPositionModel;
+		private com.TalnoNor.Trading.util.ScalperTradingModel tradingModel2 => closePositionModel;
+		private com.TalnoNor.Trading.util.ScalperTradingModel tradingModel3 => increasePositionModel;
+		private com.TalnoNor.Trading.util.ScalperTradingModel tradingModel4 => decreasePositionModel;
 		private com.TalnoNor.Trading.util.ScalperTradingModel buyTradingModel;
 		private com.TalnoNor.Trading.util.ScalperTradingModel sellTradingModel;
 		private com.TalnoNor.Trading.util.ScalperTradingModel closeTradingModel;

@@ -270,7 +270,7 @@ namespace Scalper
 			// up.
 			IntPtr hDC = gr.GetHdc();
 			IntPtr hDCMemory = Core2.ChartHostRegistry.CreateCompatibleDC(hDC);
-			Interop.GdiNative.SelectObject(hDCMemory, GraphicsBuffer.BitmapHandle);
+			Assets.NativeGdi.SelectObject(hDCMemory, GraphicsBuffer.BitmapHandle);
 			Core2.ChartHostRegistry.BitBlt(hDC, 0, 0, GraphicsWidth, GraphicsHeight, hDCMemory, 0, 0, Core2.ChartHostRegistry.TernaryRasterOperations.SRCCOPY);
 			Core2.ChartHostRegistry.DeleteDC(hDCMemory);
 			gr.ReleaseHdc(hDC);

@@ -23,7 +23,8 @@ namespace ScalperElements
         private VisualTradingOverlay overlayRenderer;
         private LadderGridRenderer gridRenderer;
         private TradeButtonsRenderer tradeButtonsRenderer;
-        private List<ColumnRenderer> columnRenderers;
+        // Made with the control: the base constructor's InitRenderers fills it before this class's constructor runs.
+        private List<ColumnRenderer> columnRenderers = new List<ColumnRenderer>();
         private PositionInfoPanel positionInfo;
 
         private bool needsRepaint;

@@ -167,7 +167,6 @@ namespace ScalperElements
             VisualTradingController visualTradingController)
             : base(visualTradingController)
         {
-            columnRenderers = new List<ColumnRenderer>();
         }
 
         protected override void InitRenderers()

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using CashItemInfo = Charting3.ChartHost;
 
 namespace Statistics
 {

@@ -394,7 +394,10 @@ namespace Charting
             try
             {
                 base.OnMouseWheel(e);
-                ((HandledMouseEventArgs)e).Handled = ProcessMouseWheel(e);
+                // Mono hands the wheel over as a plain MouseEventArgs, .NET as HandledMouseEventArgs.
+                bool handled = ProcessMouseWheel(e);
+                if (e is HandledMouseEventArgs wheel)
+                    wheel.Handled = handled;
                 MarkChartDirty();
             }
             catch (Exception excp)

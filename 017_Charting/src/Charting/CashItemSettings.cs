@@ -333,8 +333,9 @@ namespace Charting
         public bool GradientVerticalVolumesWithoutZeroCross { get; set; }
         public ProfilePipSizeModes ProfilePipSizeMode { get; set; }
         public double CustomPipSize { get; set; }
-        public double ProfilePipSizeInCurrency { get; set; }
-        public double CustomProfilePipSizeInCurrency { get => ProfilePipSizeInCurrency; set => ProfilePipSizeInCurrency = value; }
+        /// <summary>The profile's least row height in price: the span of one text line, as the renderer stores it at each draw.</summary>
+        public double ProfilePipSizeInCurrency { get => ProfileRowPriceHeight; set => ProfileRowPriceHeight = value; }
+        public double CustomProfilePipSizeInCurrency { get; set; }
         public double LastCalculatedProfilePipSize { get; set; }
 
         #endregion

@@ -78,11 +78,11 @@ namespace Charting
                 waited += 50;
             }
             List<BaseInterval> bars = cashItem.GetItems();
-            List<BaseInterval> ticks = trades.GetItems();
+            BaseInterval[] ticks = trades.CopyItems();
             lock (bars)
             {
                 var filled = new HashSet<BaseInterval>();
-                foreach (BaseInterval tick in ticks.ToArray())
+                foreach (BaseInterval tick in ticks)
                 {
                     if (token.HasValue && token.Value.IsCancellationRequested)
                         return;

@@ -2582,8 +2582,8 @@ return false;
 
 /// <summary>
 /// The chart panel's context menu names the chart's commands under names of its own (Symbol, Timeframe,
-/// Drawing and its drawing modes, ChartStyle, YAxisScale, ClearDrawings, Tools): the chart's
-/// command of the same job, or the action as it is.
+/// Drawing and its drawing modes, ChartStyle, YAxisScale, ClearDrawings, Tools), the zoom buttons their
+/// zoom by its drag direction: the chart's command of the same job, or the action as it is.
 /// </summary>
 private ChartAction ChartCommand(ChartAction action)
 {
@@ -2597,6 +2597,11 @@ case ChartProperty.ToolsManager: type = ChartProperty.ObjectManager; break;
 case ChartProperty.RemoveAllTools: type = ChartProperty.Indicators; details = true; break;
 case ChartProperty.Tools: if (details == null) type = ChartProperty.Indicators; break;
 case ChartProperty.YAxisScale: type = ChartProperty.ScaleType; details = new object[] { details, chart.ScaleSettings, chart.MainWindow }; break;
+// The zoom buttons and the wheel give the zoom as a drag direction: Plus in, Minus out, Zoom by rectangle.
+case ChartProperty.Zoom:
+if (details is ChartActionArgs zoom && zoom.Direction != ChartDragDirection.None)
+details = new ChartMouseEvent(zoom.Direction == ChartDragDirection.Plus ? AlertFlags.ZoomIn : zoom.Direction == ChartDragDirection.Minus ? AlertFlags.ZoomOut : AlertFlags.ZoomByRect, zoom.Location);
+break;
 case ChartProperty.ChartStyle:
 type = ChartProperty.DrawingType;
 switch ((details as global::App.Panels.ChartStyleOption)?.Kind) {

@@ -313,6 +313,18 @@ namespace Charting3
             return bars;
         }
 
+        /// <summary>
+        /// A copy of the bars, taken under the lock that the bars are added under (for readers on
+        /// other threads).
+        /// </summary>
+        public BaseInterval[] CopyItems()
+        {
+            lock (syncRoot)
+            {
+                return bars.ToArray();
+            }
+        }
+
         public List<BaseInterval> GetBars() => bars;
 
         /// <summary>
@@ -540,7 +552,10 @@ namespace Charting3
                 if (!listeners.Contains(indicator))
                     listeners.Add(indicator);
             }
-            indicator.Parent = this;
+            // A strategy leaving its chart drops the old chart (Parent's setter): an indicator
+            // already on these bars keeps them.
+            if (indicator.Parent != this)
+                indicator.Parent = this;
             return indicator;
         }
 
@@ -578,7 +593,13 @@ namespace Charting3
         protected void RefreshWithNewBar(bool callBound)
         {
             foreach (var indicator in listeners.ToArray())
-                indicator.NextBar(callBound, Loading);
+            {
+                // A strategy takes its bars through ProcessBars: no Update while it is off.
+                if (indicator is CustomColumnFactory strategy)
+                    strategy.ProcessBars(this, callBound, Loading);
+                else
+                    indicator.NextBar(callBound, Loading);
+            }
             OnNewBarIsAdded?.Invoke(this, EventArgs.Empty);
         }
 
@@ -831,11 +852,15 @@ namespace Charting3
 
         /// <summary>
         /// Starts loading the series' history in the background (Loading is set until it is there).
+        /// A series of an instrument its cache does not know (yet) has no history to ask for.
         /// </summary>
         private static void LoadHistory(ChartHost item)
         {
+            IInstrument instrument = item.GetInstrument();
+            if (instrument == null)
+                return;
             HistoryRequest request = new HistoryRequest { Options = item.TimeFrame };
-            request.SetInstrument(item.GetInstrument());
+            request.SetInstrument(instrument);
             item.BeginReload(MaxBarsInRequest, null, false, request);
         }
 

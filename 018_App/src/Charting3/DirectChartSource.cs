@@ -318,8 +318,11 @@ namespace Charting3
                 // series' own bars.
                 if (value != null && (this.barsCount == 0 || value.LeftTicks > this.bars[this.barsCount - 1].LeftTicks))
                 {
-                    this.bars.Add(value);
-                    this.barsCount = this.bars.Count;
+                    lock (this.syncRoot)
+                    {
+                        this.bars.Add(value);
+                        this.barsCount = this.bars.Count;
+                    }
                 }
                 Action<BaseInterval> action = this.lastBIChanged;
                 if (action != null)
@@ -334,6 +337,14 @@ namespace Charting3
         {
             this.instrument = instrument;
             this.baseInstrument = instrument;
+            // The indicators attached to these bars themselves (as a strategy on the tester's
+            // series) are told of each new bar and quote, as a forwarding chart tells its own.
+            this.OnNextBarOnQuote += (bar, time) => this.RefreshWithNewBar(true);
+            this.OnQuoteProcessed += message =>
+            {
+                foreach (var indicator in this.Indicators.ToArray())
+                    indicator.OnQuote(this, true, false);
+            };
         }
 
         public override bool BeginReload(int count, EventHandler callBack, bool forceDownload, HistoryRequest historyParams)
@@ -370,7 +381,28 @@ namespace Charting3
             }
         }
 
+        /// <summary>
+        /// The quote builds the bars (AddQuote), then the chart's series hears of it: of the bars it
+        /// added, and of the quote in the last bar.
+        /// </summary>
         public override void newQuote(QuoteMessage message)
+        {
+            int oldCount = this.barsCount;
+            this.AddQuote(message);
+            if (!this.AcceptQuote(message))
+            {
+                return;
+            }
+
+            if (this.barsCount > oldCount)
+            {
+                this.OnHistoryExpanded(oldCount, this.barsCount);
+            }
+
+            this.RaiseQuote(message);
+        }
+
+        private void AddQuote(QuoteMessage message)
         {
             lock (this.syncRoot)
             {
@@ -672,7 +704,7 @@ namespace Charting3
             // Period 0 bars are never reported as uncompleted.
             if (period != 0 && !correctLastIP && this.CurrentBar != null)
             {
-                this.lastBarUncompletedOnHistory(this.CurrentBar);
+                this.lastBarUncompletedOnHistory?.Invoke(this.CurrentBar);
             }
         }
     }

@@ -32,7 +32,7 @@ namespace Indicators
 	/// <summary>
 	/// Strategy is a class which can be attached to any symbol and timeframe and run in realtime.
 	/// </summary>
-	public class CustomColumnFactory : ScriptIndicator, ConnectionBase, IStringMatcher, IScriptRuntime
+	public partial class CustomColumnFactory : ScriptIndicator, ConnectionBase, IStringMatcher, IScriptRuntime
 	{
 		public const int MaxPrintMessages = 10000;
 		private EventQueue<CustomColumnFactory> calls;

@@ -436,8 +436,8 @@ namespace Indicators
         }
 
         /// <summary>
-        /// Adds one empty slot a line for the new bar (a constant line counts its bars in its own
-        /// vector), then runs Update for it.
+        /// Adds one empty slot a line for the new bar (a row line, constant or empty, counts its
+        /// bars in its own vector), then runs Update for it.
         /// </summary>
         public override void NextBar(bool callBound, bool isHistory)
         {
@@ -447,7 +447,7 @@ namespace Indicators
                 if (line != null)
                     line.Add(0);
                 else
-                    (lines[i] as ConstantSeries)?.Vector.Add(0);
+                    (lines[i] as RowSeries)?.Vector.Add(0);
             }
             ScriptCache?.RefreshBarCount();
             base.NextBar(callBound, isHistory);

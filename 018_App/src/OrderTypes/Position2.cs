@@ -232,7 +232,7 @@ namespace OrderTypes
 			return totalCost;
 		}
 
-		public bool HasAmount => amount != 0.0;
+		public bool HasAmount => Amount != 0.0;
 
 		public double RealizedPl
 		{

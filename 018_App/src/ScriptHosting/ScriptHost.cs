@@ -267,7 +267,9 @@ namespace ScriptHosting
                         assembly = Assembly.Load(rawAssembly);
                     }
                 }
-                string directoryName = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
+                // The program's folder: the entry assembly's, or this assembly's where the program is
+                // hosted without one (an application domain of a test runner).
+                string directoryName = Path.GetDirectoryName((Assembly.GetEntryAssembly() ?? typeof(ScriptHost).Assembly).Location);
                 string directoryName2 = Path.GetDirectoryName(fileName);
                 // When the library sits outside the host directory and needs a dll found only
                 // beside it, it is reloaded with LoadFrom so those references can resolve.

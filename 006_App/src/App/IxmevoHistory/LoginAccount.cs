@@ -131,6 +131,7 @@ namespace App.IxmevoHistory
             {
                 var ret = new UserAccount();
                 ret.SetAccountId(Login);
+                ret.SetUserId(Login);
                 ret.SetLogin(Login);
                 ret.SetName(Login);
                 // The margin level is 100 divided by leverage, so leverage 100 gives 1 and

@@ -44,6 +44,10 @@ namespace App.IxmevoHistory
     {
         private const int EmulatorRouteId = -200;
 
+        // The application the tester runs in (its TESTER connection is this server's): it holds
+        // the instruments the back-tester copies onto the tester's route.
+        private static TradeApplication TesterApplication => TradeApplication.TradePanel ?? TradeApplication.Instance;
+
         private const int SideBuy = 10000;
         private const int SideSell = 10001;
 
@@ -559,7 +563,7 @@ namespace App.IxmevoHistory
             {
                 try
                 {
-                    var quoteCache = TradeApplication.Instance.TradeManager.ActiveCache;
+                    var quoteCache = TesterApplication.TradeManager.ActiveCache;
                     // The final quote is pushed into the quote cache if the cache does not already
                     // hold it, so the terminal shows the price that caused the zero equity.
                     if (quoteCache != null && lastQuote != null && quoteCache.GetLastQuote(lastQuote.TradableId, lastQuote.QuoteRouteId) != lastQuote)
@@ -961,7 +965,7 @@ namespace App.IxmevoHistory
             }
             message.Quote1Message lastQuote = preQuote.Quote1;
 
-            var provider = TradeApplication.Instance.TradeManager;
+            var provider = TesterApplication.TradeManager;
             newOrder.Instrument = provider.DCache.Instruments.FindInstrument(newOrder.TradableId, EmulatorRouteId);
             if (newOrder.Instrument == null)
             {
@@ -1395,7 +1399,7 @@ namespace App.IxmevoHistory
 
         private void LoadInstruments()
         {
-            var provider = TradeApplication.Instance?.TradeManager;
+            var provider = TesterApplication?.TradeManager;
             if (provider?.DCache == null) return;
             var allInstruments = provider.DCache.Instruments.GetAllInstruments();
 
@@ -1413,6 +1417,9 @@ namespace App.IxmevoHistory
 
         public void SendMessageToVendor(VendorMessageBase message)
         {
+            // The session's property bag (its login) is answered from the connection's properties.
+            if (message is global::Connections.PropertyBagMessage propertyBag)
+                propertyBag.Properties = GetConnectionProperties();
             switch ((message as EmulatorMessage)?.GetMessageType())
             {
                 case MessageType.Disconnect:
@@ -1462,9 +1469,11 @@ namespace App.IxmevoHistory
 
                     if (historyVendor != null)
                     {
-                        ServerPropsMessage derivativeVendorMsg = new ServerPropsMessage();
+                        // The history vendor answers its parameters (symbols, periods, the
+                        // modelling scheme ...) to a parameters request.
+                        CustomBody derivativeVendorMsg = new CustomBody();
                         ((IVendorStream)historyVendor).SendMessageToVendor(derivativeVendorMsg);
-                        Hashtable serverProperties = derivativeVendorMsg.GetServerProperties();
+                        Hashtable serverProperties = derivativeVendorMsg.getParameters();
                         foreach (object key in serverProperties.Keys)
                         {
                             if (!props.ContainsKey(key))

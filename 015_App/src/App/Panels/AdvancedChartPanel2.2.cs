@@ -391,7 +391,8 @@ namespace App.Panels
 
         private void DrawComboItem(object sender, DrawItemEventArgs e) 
         {
-            ComboDrawItemEventArgs eApt = e as ComboDrawItemEventArgs;
+            // The combo paints its items through CustomDrawEventArgs (on its face or in its list).
+            var eApt = e as global::AdvancedControls.CustomDrawEventArgs;
             AdvancedComboBox cbx = sender as AdvancedComboBox;
             // Only combo draw events from an AdvancedComboBox are painted; anything else is
             // ignored.
@@ -402,7 +403,7 @@ namespace App.Panels
             // to pick the icon.
             Utils.ComboItem itemVe = (Utils.ComboItem)cbx.Items[e.Index];
             AdvancedChartDrawingType layer = (AdvancedChartDrawingType)itemVe.value;
-            Bitmap oBitmap = GetDrawingIcon(layer, eApt.IsSelected());
+            Bitmap oBitmap = GetDrawingIcon(layer, eApt.IsSelected);
             Rectangle rect = e.Bounds;
             // The icon is centred vertically; for example a 25 pixel row with a 16 pixel icon
             // gives a top margin of (25-16)/2 = 4.
@@ -414,7 +415,7 @@ namespace App.Panels
             var font = AppContext2.Current2().GetFonts().GetBoldMiddle();
             rect.Y += (rect.Height - font.Height) / 2;
             // The first status item shows only its icon and no text.
-            if (!eApt.IsFirstStatusItem())
+            if (!eApt.IsEditArea)
             {
                 e.Graphics.DrawString(itemVe.Text, font, new SolidBrush(e.ForeColor), rect, StringFormat.GenericDefault);
             }

@@ -202,7 +202,9 @@ namespace App.Panels
         private void OnDrawingTypeChanged(object sender, EventArgs e)
         {
             var drawingType = imperialComboBox.SelectedItem as Utils.ComboItem;
-            if (drawingType != null)
+            // Filling the combo from the model selects the chart's own style again: only another
+            // style is a request (the model's change would fill the combo anew).
+            if (drawingType != null && !Equals(drawingType.value, advancedChart.GetDrawingType()))
             {
                 ((ICommandExecutor<ChartCommandType>)chart.CommandProcessor).ExecuteCommand(new ChartCommand(ChartCommandType.RequestDrawingType), (AdvancedChartDrawingType)drawingType.value);
             }

@@ -166,7 +166,8 @@ namespace App.Panels
         private AdvancedComboBox _rangeCombo { get { return styleTypeCombobox; } }
         private AdvancedComboBox _timeframeComboBox;
         private AdvancedComboBox periodComboBox;
-        private AdvancedComboBox drawingTypeComboBox;
+        /// <summary>The drawing style combo (.2 makes it) under the name the model's changes fill it by (.8).</summary>
+        private AdvancedComboBox drawingTypeComboBox => drawingStyleCombobox;
 
         /// <summary>The container .3 builds around the chart (the chart in its content panel, the drawing strip docked at a
         /// side) under the other pieces' names: the settings piece re-docks the strip in it, the quantity bar and the inline
@@ -191,7 +192,8 @@ namespace App.Panels
         /// the chart (panel1).
         /// </summary>
         private Panel pnlToolbar => toolStrip;
-        private Panel refreshPanel;
+        /// <summary>The drawing tools' strip, which the tool strip's drawing button shows and hides (IsRefreshEnabled).</summary>
+        private Control refreshPanel => chartToolBar;
         private Panel sidePanelHost => panel1;
         private Panel toolStripPanel => toolStrip;
         private Panel toolBarContainer => toolBar;

@@ -76,6 +76,28 @@ namespace com.TalnoNor.Trading.util
         /// </summary>
         public static int BacktestingDelay;
 
+        /// <summary>
+        /// How a backtest's replay steps through its quotes (Off: paced by BacktestingDelay only).
+        /// </summary>
+        public static QuoteStepping QuoteStepMode;
+
+        /// <summary>
+        /// The back-tester shows no message boxes: a message is kept for the caller instead (runs
+        /// without a user, such as a batch of tests).
+        /// </summary>
+        public static bool IsSilentMode;
+
+        /// <summary>An optimization (many passes of a strategy) is running in the back-tester.</summary>
+        public static bool IsOptimizing;
+
+        /// <summary>
+        /// Moves the start of a history range to the given number of days before its end.
+        /// </summary>
+        public static void ShiftStartTime(ref DateTime startTime, DateTime stopTime, int daysCount)
+        {
+            startTime = stopTime.AddDays(-daysCount);
+        }
+
         public static double ValidOrDefault(double value, double defaultValue)
         {
             return double.IsNaN(value) || double.IsInfinity(value) ? defaultValue : value;

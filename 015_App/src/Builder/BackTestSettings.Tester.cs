@@ -1,0 +1,71 @@
+using System;
+using System.Collections.Generic;
+
+namespace Builder
+{
+    /// <summary>
+    /// The settings as the back-tester reads them when it runs this item (Optimization.BackTester).
+    /// </summary>
+    public partial class BackTestSettings
+    {
+        /// <summary>The start of the history range (the "From" setting of a custom range).</summary>
+        internal DateTime FromDate
+        {
+            get { return rangeStart; }
+        }
+
+        /// <summary>The end of the history range.</summary>
+        internal DateTime ToDate
+        {
+            get { return rangeEnd; }
+        }
+
+        /// <summary>The time frame the strategy is tested on (the "Period" setting).</summary>
+        internal Charting3.TimeFrameInfo TimeFrameInfo
+        {
+            get { return timeFrame; }
+        }
+
+        /// <summary>The delay of an order's arrival at the simulated server (tick runs).</summary>
+        internal TimeSpan Latency
+        {
+            get { return latency; }
+        }
+
+        /// <summary>Quotes of every session are replayed, not only those inside SessionTimes.</summary>
+        internal bool AllSessions
+        {
+            get { return !onlyMainSession; }
+        }
+
+        /// <summary>The hours of the day a run replays when only the main session is tested.</summary>
+        internal Charting.Interval<TimeSpan> SessionTimes
+        {
+            get { return sessionTimeInterval; }
+        }
+
+        /// <summary>The additional instruments of the test with their history types.</summary>
+        internal List<com.TalnoNor.Trading.util.ScripItemBackTestingData> AdditionalData
+        {
+            get { return additionalInstruments; }
+        }
+
+        /// <summary>An optimization of this item is tested walk-forward (in-sample optimization, out-of-sample test).</summary>
+        internal bool UseWalkForward
+        {
+            get { return useWalkForward; }
+        }
+
+        /// <summary>The strategy the last back test of this item ran (the back-tester sets it).</summary>
+        internal Indicators.CustomColumnFactory TestedStrategy { get; set; }
+
+        /// <summary>The strategy instance of the running optimization pass (the back-tester sets it).</summary>
+        internal Indicators.CustomColumnFactory OptimizedStrategy { get; set; }
+
+        /// <summary>The script process the back-tester runs for this item.</summary>
+        internal ProjectModel.ErrorReporter ActiveProcess { get; set; }
+
+        /// <summary>How many optimizations of this item were started.</summary>
+        internal int RunCount { get; set; }
+    }
+}

@@ -1,0 +1,338 @@
+using BacktestResultFile = BuilderPanels.BacktestResult;
+using OptimizationTask = Optimization.FinanceOptimizer;
+using System;
+using System.Xml;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Collections;
+using System.Collections.Generic;
+using System.Windows.Forms;
+using Runtime.Script;
+using Runtime.Shared;
+using com.TalnoNor.Trading;
+using com.TalnoNor.Trading.util;
+using com.TalnoNor.Trading.cache;
+using com.TalnoNor.Trading.message;
+using LorbeVik.Cache.Routes;
+using LorbeVik.Cache.Instruments;
+using App.Grid;
+using App.Trading.Ui;
+using AppPaths;
+using BarData = Charting3;
+using BrokerModels;
+using BrokerResponses;
+using DebugVisualization;
+using ScriptHistory;
+using Statistics;
+using TerminalCore;
+using ScriptRuntime;
+using Projects;
+using Debugging;
+using Scripting;
+using Algorithms;
+using Messages;
+using TradingGateway;
+using LargeData;
+using Caching;
+using Storage;
+using ScriptModule = App.Scripting.ProjectModule;
+using ProjectModule = App.Scripting.ProjectModule;
+using CSharpModule = App.Scripting.CSharpModule;
+using TesterHost = Builder.BuilderManager;
+using StrategyItem = Builder.BackTestSettings;
+using TradingStrategy = Indicators.CustomColumnFactory;
+using ScriptInstance = Indicators.ScriptIndicator;
+using ScriptProcess = ProjectModel.ErrorReporter;
+using CashItem = Charting3.ChartHost;
+using CashItemWindow = Statistics.CashItemWindow;
+using QuoteCache = TradeHistory.QuoteCache;
+using CacheManager = TradeHistory.TradingDataManager;
+using IEmulatorHost = TradingGateway.IEmulatorAware;
+using TradeServerEmulator = App.IxmevoHistory.EmulatorHandle;
+using ExecutionMode = ProjectModel.WatchKind;
+using TestConnection = Connections.VendorConnection;
+using ConnectionState = Connections.ConnectionState;
+using IVendor = Connections.TradeSession;
+using IVendorChannel = Connections.ConnectionEndpoint;
+using ServerConnection = Connections.ConnectionEndpoint;
+using TestDataRequest = App.IxmevoHistory.Query;
+using UpdateSettingsRequest = App.IxmevoHistory.VendorOptionsMessage;
+using TestSettingsRequest = App.IxmevoHistory.ServerPropsMessage;
+using ConnectMessage = App.IxmevoHistory.ConnectMessage;
+using EmulationClock = App.IxmevoHistory.EmulationClock;
+using StopTestingRequest = App.IxmevoHistory.StopTestingRequest;
+using QuotePack = Charting.QuoteSnapshot;
+using AssetMessage = App.Alerts.AssetTypeMessage;
+using TesterWorkspace = RssManagement.AppContext;
+using LoadResult = ProjectModel.ConnectionMode;
+using DocumentVariantTwo = BuilderPanels.BuilderBackTesterPanel;
+using IMainChart = Charting.IChartHost;
+using ScriptPhase = Indicators.ScriptPhase;
+using BreakpointInfo = ProjectModel.CodeLocation;
+using DataSnapshotProvider = ProjectModel.MethodLookupHandler;
+using ProjectHost = App.Scripting.Solution;
+using ScriptContext = ScriptEngine.ScriptContext;
+using IChartIndicator = Indicators.IScriptItem;
+using ProjectEventHandler = App.Scripting.NotifyEventHandler;
+using ProjectEventArgs = App.Scripting.ModuleEventArgs;
+
+namespace Optimization
+{
+    using Localization = global::Localization.Localizer;
+    /// <summary>
+    /// Steps of a back test that rest on parts of the terminal not in this build: the connection's
+    /// tester mode and settings, the tester's trading session, asset rates and price type, the
+    /// script cache's optimization and delayed-quote flags, the repricing of open trades on each
+    /// quote, the run's duration, the script loading brackets and indicator settings store, the
+    /// streamed history of large ranges and the window's main chart.
+    /// </summary>
+    internal partial class BackTester
+    {
+        partial void SetTesterConnectionMode()
+        {
+            testConnection.SetMode(ConnectionModes.Tester);
+        }
+
+        partial void ApplyTesterConnectionSettings()
+        {
+            appContext.ApplyConnectionSettings(builderSettings.ConnectionSettings);
+        }
+
+        partial void ResetDefaultAssetBalance(com.TalnoNor.Trading.cache.Account acc)
+        {
+            acc.assetBalanceDefault = null;
+        }
+
+        partial void CopyAssetRates()
+        {
+            testerCache.AssetRates = sourceCache.AssetRates;
+        }
+
+        partial void CopyPriceType(CashItem lastTestedInstrument)
+        {
+            var accTypeQc = testerQuoteCache;
+            testerDataCache.PriceType =
+                lastTestedInstrument.Instrument.GetDataCache().PriceType;
+            accTypeQc.PriceTypeId =
+                lastTestedInstrument.Instrument.GetDataCache().PriceType;
+        }
+
+        static partial void AddTesterSession(DataCache tester, int sessionId)
+        {
+            int sessionPeirodId = 0;
+            var session = new TradingSessionMessage();
+            session.Id = sessionId;
+            session.Name = "TESTER SESSION";
+            session.Periods = new List<SessionPeriod>()
+                { new SessionPeriod(sessionPeirodId, "TESTER SESSION PERIOD", DayPeriods.Day, TimeSpan.Zero, new TimeSpan(24, 0, 0)) };
+            session.MainPeriodId = sessionPeirodId;
+            tester.newMessage(null, session);
+        }
+
+        partial void SetRequestOptions(ConnectMessage settings, TradingStrategy testUnitStrategy, bool isOptimize)
+        {
+            settings.SetOptimize(isOptimize);
+            settings.SetScriptCache(testUnitStrategy.CSharpScript?.ScriptCache);
+        }
+
+        partial void SetScriptOptimization(TradingStrategy testUnitStrategy, bool isOptimize)
+        {
+            var curScript = ((Strategy.ScriptInstance)testUnitStrategy).CSharpScript;
+            if (curScript != null)
+            {
+                curScript.ScriptCache.IsOptimization = isOptimize;
+            }
+        }
+
+        static partial void BeginDelayedQuote(TradingStrategy testUnitStrategy)
+        {
+            if (testUnitStrategy != null)
+            {
+                // The delayed-quote flag is raised only for the duration of these cache
+                // writes and is dropped before the next pack.
+                testUnitStrategy.SetDelayedQuote(true);
+            }
+        }
+
+        static partial void EndDelayedQuote(TradingStrategy testUnitStrategy)
+        {
+            if (testUnitStrategy != null)
+            {
+                testUnitStrategy.SetDelayedQuote(false);
+            }
+        }
+
+        static partial void RepriceTrading(TradingStrategy testUnitStrategy, TradeHistory.DataCache2 tester, bool writeToCache, Quote1Message nextQ1m)
+        {
+            // Open positions and orders are repriced only when they match this quote's
+            // tradable id and route. An exception here is logged and the run
+            // continues.
+            if ((testUnitStrategy == null || testUnitStrategy.UpdateImmediately) && writeToCache)
+            {
+                var tradingState = (TradingState)(object)tester.GetTradingState();
+                try
+                {
+                    foreach (OpenPosition curTrade in tradingState.GetPositions())
+                    {
+                        if ((((PositionRecord)curTrade).GetTradableId() == nextQ1m.TradableId) &&
+                            (((PositionRecord)curTrade).GetRouteId() == nextQ1m.QuoteRouteId))
+                        {
+                            curTrade.UpdatePrice();
+                            ((PositionRecord)curTrade).Recalculate();
+                        }
+                    }
+                    foreach (CachedOrder curBar in tradingState.GetOrders())
+                    {
+                        if ((((PositionRecord)curBar).GetTradableId() == nextQ1m.TradableId) &&
+                            (((PositionRecord)curBar).GetRouteId() == nextQ1m.QuoteRouteId))
+                        {
+                            curBar.UpdatePrice();
+                            ((PositionRecord)curBar).Recalculate();
+                        }
+                    }
+                }
+                catch (Exception ex)
+                {
+                    Utils.LogException(ex);
+                }
+            }
+        }
+
+        partial void RecordDuration(TradingStrategy testUnitStrategy, DateTime initTime)
+        {
+            // The duration is recorded only when update-immediately is off.
+            if (!testUnitStrategy.UpdateImmediately)
+            {
+                testUnitStrategy.SetDuration(initTime.Ticks - testUnitStrategy.GetStartTime().Ticks);
+            }
+        }
+
+        partial void ScriptToXml(object what, ref XmlDocument xml)
+        {
+            var cscript = what as CSharpScript;
+            if (cscript != null)
+            {
+                xml = ScriptContext.ToXml(cscript);
+            }
+        }
+
+        partial void SetRealTimeTrading(ScriptProcess strategy, ExecutionMode runtimeMode)
+        {
+            if (runtimeMode == ExecutionMode.Debug)
+            {
+                ((Strategy.Strategy)(object)strategy).SetRealTimeTrading(true);
+            }
+        }
+
+        partial void ApplyIndicatorSettings()
+        {
+            if (currentProcess != null)
+            {
+                if (currentProcess.GetSettingsKey() != null)
+                {
+                    if (currentProcess.GetProjectType() == ProjectType.Indicator)
+                    {
+                        IndicatorSettingsStore.Instance().Apply(currentProcess.GetSettingsKey(), (ISettingsGroup)(Strategy.ScriptInstance)(object)currentProcess);
+                    }
+                }
+            }
+        }
+
+        partial void PrepareModule(ScriptModule testMod)
+        {
+            var cscriptModule = testMod as CSharpModule;
+            if (cscriptModule != null)
+            {
+                cscriptModule.Prepare();
+            }
+        }
+
+        partial void BeginLoad(ScriptInstance script)
+        {
+            script.BeginLoad();
+        }
+
+        partial void EndLoad(ScriptInstance script)
+        {
+            script?.EndLoad();
+        }
+
+        partial void SetDataCacheOptimizationMode(bool isAutonomous)
+        {
+            ((TerminalCore.ApplicationContext)TerminalCore.ApplicationContext.Instance()).Caches.DCache.SetOptimizationMode(isAutonomous);
+        }
+
+        static partial void FindMainChart(StrategyItem item, int k, CashItem[] histories, ref CashItem nogChart)
+        {
+            var cache = ((TerminalCore.ApplicationContext)TerminalCore.ApplicationContext.Instance()).Caches.GetQuoteCache(RouteNames.TESTER.ToString());
+            // For the additional entry at MainChartIndex, the main chart is the history
+            // matching the item's period and the main instrument's default type. Failing that,
+            // a tester-route cache item is built from its first history. With no match
+            // MainItem stays null, and RunTest falls back to the result data.
+            if (item.MainChartIndex >= 0 && k == item.MainChartIndex)
+            {
+                foreach (var h in histories)
+                {
+                    if (item.TimeFrameInfo.GetPeriod() == h.GetPeriod() &&
+                        item.MainInstrument.DefaultChartHistoryType == h.HistoryType)
+                    {
+                        nogChart = h;
+                        break;
+                    }
+                }
+                if (nogChart == null && histories.Length > 0 && histories[0].Instrument != null)
+                {
+                    var h = histories[0];
+                    var nogDescr = 
+                        h.GetInstrument().ChangeRouteToTESTER();
+                    nogChart = cache.GetCashItem(nogDescr,
+                        h.TimeFrame.With
+                        (item.TimeFrameInfo.GetPeriod(),
+                        item.MainInstrument.DefaultChartHistoryType));
+                }
+            }
+        }
+
+        static partial void LoadLargeData(StrategyItem item, int periodId, BarData.TimeFrameInfo info, int historyType, QuoteCache quoteCashe, Instrument ins, DateTime startTime, DateTime stopTIme, bool customTimeRange, int daysCount, BarData.HistoryRequest cs, ref CashItem streamed)
+        {
+            var sp = TerminalCore.ApplicationContext.TerminalContext().SpreadPlans().GetDefault();
+            var addingCashItem = quoteCashe.GetCashItem(ins?.InstrumentDescription, new BarData.TimeFrameInfo(periodId, historyType, sp));
+            if (addingCashItem is StreamingCashItem)
+            {
+                streamed = addingCashItem;
+                return;
+            }
+            if (customTimeRange)
+            {
+                // For a custom range, the day count that IsLargeData sees is the number of whole
+                // days between start and stop.
+                daysCount = (stopTIme - startTime).Days;
+            }
+            if (IsLargeData(item, periodId, daysCount))
+            {
+                var tqc = new StreamingCashItem(ins?.InstrumentDescription, quoteCashe, new BarData.TimeFrameInfo(info.GetPeriod(), historyType));
+                cs.SetVendor(quoteCashe.GetDataCache().GetVendor());
+                cs.SetTradableId(ins.TradableId);
+                var hist = new HistoryLoader(cs);
+                tqc.Load((ExportDataSettings)null, true, hist);
+                streamed = tqc;
+            }
+        }
+        /// <summary>
+        /// Decides whether history is streamed rather than held in memory. The day count is
+        /// multiplied by the number of instruments, main plus additional. Period 1 streams from 365
+        /// instrument-days and period 0 from 10, so period 0 over 4 days with 2 additional
+        /// instruments gives 12 and streams. Other periods never stream.
+        /// </summary>
+        private static bool IsLargeData(StrategyItem item, int period, int daysCount)
+        {
+            double iterationCount = 1 + item.AdditionalData.Count;
+            if (period == 1)
+            {
+                return daysCount * iterationCount >= 365;
+            }
+            return period == 0 && daysCount * iterationCount >= 10;
+        }
+    }
+}
