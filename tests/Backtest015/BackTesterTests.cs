@@ -88,22 +88,14 @@ namespace Tests.Backtest015
 
         /// <summary>
         /// A strategy script run by the back tester: compiled by the program's compiler, it buys
-        /// at the tenth bar of the replayed window, the simulated server fills the market order
-        /// and the run ends with the trade in the strategy's report.
+        /// at the tenth bar of the replayed window and closes the position at the thirtieth; the
+        /// simulated server fills both and the run ends with one closed trade, its profit, in the
+        /// strategy's report (the opening buy is no closed trade).
         /// </summary>
         [Fact]
         public void StrategyScriptTradesInTheTestRunAndEndsWithItsResult()
         {
-            string work = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "backtest015-" + Guid.NewGuid().ToString("N"));
-            System.IO.Directory.CreateDirectory(work);
-            string source = System.IO.Path.Combine(work, "BuyOnTenthBar.cs");
-            System.IO.File.WriteAllText(source, StrategySource);
-            string programBin = System.IO.Path.GetFullPath(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "019_RREB", "bin", "Debug"));
-            var options = new BuildTools.CompileOptions(source, work, source);
-            options.Outputs.Add(System.IO.Path.Combine(programBin, "RREB.exe"));
-            var compiled = System.Threading.Tasks.Task.Run(() => new BuildTools.ExternalCompiler().CompileAssemblyAsync(options)).GetAwaiter().GetResult();
-            Assert.True(compiled.Item1, string.Join("; ", compiled.Item2.Select(e => e.Message)));
-
+            string strategyFile = CompileStrategy();
             Tests.Core018.PositionTests.Connect(server.Address);
             bool silent = com.TalnoNor.Trading.util.Utils.IsSilentMode;
             com.TalnoNor.Trading.util.Utils.IsSilentMode = true;
@@ -114,24 +106,25 @@ namespace Tests.Backtest015
                 BackTester tester = BuilderManager.Instance.Tester;
                 Assert.True(tester.ConnectTester(), tester.pendingMessage);
                 var module = new App.Scripting.CSharpModule(BuilderManager.Instance.Solution);
-                Assert.True(module.Load(System.IO.Path.Combine(work, "BuyOnTenthBar.dll")));
+                Assert.True(module.Load(strategyFile));
 
-                BackTestSettings item = new BackTestSettings(null);
-                DateTime now = DateTime.UtcNow;
-                item.ApplyProperties(null, new ArrayList
-                {
-                    new ChartStyles.PropertyItem("Range", (int)RangeType.Custom, 3, "property.General"),
-                    new ChartStyles.PropertyItem("RangeTime", Tuple.Create(now.AddHours(-1), now), 3, "property.General")
-                });
+                BackTestSettings item = LastHour();
                 Assert.True(tester.RunTest(item, module), tester.pendingMessage);
 
                 Indicators.CustomColumnFactory strategy = item.TestedStrategy;
-                com.TalnoNor.Trading.message.TradeMessage trade = Assert.Single(strategy.TradeMessages);
-                Assert.Equal(10000, trade.BuySell);
-                Assert.Equal(2, trade.Amount);
-                Assert.True(trade.Price > 0);
+                Assert.Equal(2, strategy.TradeMessages.Count);
+                com.TalnoNor.Trading.message.TradeMessage buy = strategy.TradeMessages[0], close = strategy.TradeMessages[1];
+                Assert.Equal(10000, buy.BuySell);
+                Assert.Equal(2, buy.Amount);
+                Assert.True(buy.Price > 0);
+                Assert.False(buy.IsClosing);
+                // The close sells the 2 at its bar's bid: the trade that carries the round trip's profit.
+                Assert.True(close.IsClosing);
+                Assert.Equal(10001, close.BuySell);
+                Assert.NotEqual(0d, close.PnL);
                 Assert.Equal(1, strategy.Report.NumberOfTrades.Total);
                 Assert.Equal(10000d, strategy.Report.InitialBalance);
+                Assert.Equal(close.PnL, strategy.Report.NetProfit.Total, 2);
             }
             finally
             {
@@ -141,7 +134,96 @@ namespace Tests.Backtest015
             }
         }
 
-        // Buys 2 at market when its tenth bar opens. The place-order request carries the amount
+        /// <summary>
+        /// The builder's run of a strategy (what the editor's Run does once the module is compiled) with the
+        /// back tester's panel open: the back tester replays the active item's window and the panel shows the
+        /// item's result, the strategy with its trade.
+        /// </summary>
+        [Fact]
+        public void BuilderRunOfAStrategyShowsItsBackTestInTheBackTesterPanel()
+        {
+            string strategyFile = CompileStrategy();
+            Tests.Core018.PositionTests.Connect(server.Address);
+            bool silent = com.TalnoNor.Trading.util.Utils.IsSilentMode;
+            com.TalnoNor.Trading.util.Utils.IsSilentMode = true;
+            // The control the panels send their UI work to (the main window, in the program): one of this thread.
+            System.Windows.Forms.Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            System.Windows.Forms.Control uiThread = new System.Windows.Forms.Control();
+            uiThread.CreateControl();
+            Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
+            TalnoNor.Workspaces.WorkspaceManager workspaces = Screens.MainForm.Instance.Docking;
+            TalnoNor.Workspaces.Workspace workspace = null;
+            BuilderPanels.BuilderBackTesterPanel panel = null;
+            try
+            {
+                if (BuilderManager.Instance == null)
+                    BuilderManager.Startup();
+                if (workspaces.ActiveWorkspace == null)
+                {
+                    workspaces.AddNewWorkspace();
+                    workspace = workspaces.ActiveWorkspace;
+                }
+                panel = (BuilderPanels.BuilderBackTesterPanel)BuilderManager.Instance.CreatePanel("BUILDERBACKTESTERPANEL", false, false);
+                Assert.Same(panel, RssManagement.AppContext.Instance.BackTesterPanel);
+                var module = new App.Scripting.CSharpModule(BuilderManager.Instance.Solution);
+                Assert.True(module.Load(strategyFile));
+                BackTestSettings item = LastHour();
+                RssManagement.AppContext.Instance.SetActiveItem(item);
+
+                BuilderManager.Instance.RunModuleAsync(module).GetAwaiter().GetResult();
+
+                Assert.True(BuilderManager.Instance.Runner.IsCompleted, BuilderManager.Instance.Tester.pendingMessage);
+                Assert.Same(item, panel.ScriptItem);
+                Assert.Equal(item.Instrument.ToString(), panel.Chart.DataSource.SymbolItem?.ToString());
+                var result = Assert.IsAssignableFrom<Indicators.CustomColumnFactory>(panel.CurrentPerformItems);
+                Assert.Same(item.TestedStrategy, result);
+                Assert.Equal(2, result.TradeMessages.Count);
+            }
+            finally
+            {
+                com.TalnoNor.Trading.util.Utils.IsSilentMode = silent;
+                RssManagement.AppContext.Instance.SetActiveItem(null);
+                panel?.Dispose();
+                if (workspace != null)
+                    workspaces.CloseWorkspace(workspace, false);
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+                uiThread.Dispose();
+                TradeApplication.TradePanel?.Connections.DisconnectAll();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        // The item's default instrument over the last hour.
+        private static BackTestSettings LastHour()
+        {
+            BackTestSettings item = new BackTestSettings(null);
+            DateTime now = DateTime.UtcNow;
+            item.ApplyProperties(null, new ArrayList
+            {
+                new ChartStyles.PropertyItem("Range", (int)RangeType.Custom, 3, "property.General"),
+                new ChartStyles.PropertyItem("RangeTime", Tuple.Create(now.AddHours(-1), now), 3, "property.General")
+            });
+            return item;
+        }
+
+        // The strategy below compiled by the program's compiler (on a worker thread: waiting for it on the
+        // test's thread deadlocks); the library's path.
+        private static string CompileStrategy()
+        {
+            string work = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "backtest015-" + Guid.NewGuid().ToString("N"));
+            System.IO.Directory.CreateDirectory(work);
+            string source = System.IO.Path.Combine(work, "BuyOnTenthBar.cs");
+            System.IO.File.WriteAllText(source, StrategySource);
+            string programBin = System.IO.Path.GetFullPath(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "019_RREB", "bin", "Debug"));
+            var options = new BuildTools.CompileOptions(source, work, source);
+            options.Outputs.Add(System.IO.Path.Combine(programBin, "RREB.exe"));
+            var compiled = System.Threading.Tasks.Task.Run(() => new BuildTools.ExternalCompiler().CompileAssemblyAsync(options)).GetAwaiter().GetResult();
+            Assert.True(compiled.Item1, string.Join("; ", compiled.Item2.Select(e => e.Message)));
+            return System.IO.Path.Combine(work, "BuyOnTenthBar.dll");
+        }
+
+        // Buys 2 at market when its tenth bar opens and closes that position (the id of its trade)
+        // at its thirtieth. The place-order request carries the amount
         // in Price, the side in DisplayQuantity (10000 buy) and the order type in Priority.
         private const string StrategySource = @"
 using App.Messages;
@@ -159,9 +241,18 @@ public class BuyOnTenthBar : NETStrategy
 
     public void Update(TickStatus status)
     {
-        if (status != TickStatus.IsBar || ++bars != 10)
+        if (status != TickStatus.IsBar)
             return;
         DataCache2 cache = ScriptCache.DataCache;
+        if (++bars == 30)
+        {
+            OrderDetailsMessage close = new OrderDetailsMessage();
+            close.Account = cache.GetCurrentUser().Account;
+            close.SetId(((Indicators.CustomColumnFactory)ScriptCache.Indicator).TradeMessages[0].PositionID);
+            cache.SendClosePosition(close);
+        }
+        if (bars != 10)
+            return;
         OrderRequestMessage order = new OrderRequestMessage();
         order.Instrument = ScriptCache.Indicator.InstrumentDescription;
         order.Account = cache.GetCurrentUser().Account;

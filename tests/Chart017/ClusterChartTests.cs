@@ -44,11 +44,17 @@ namespace Tests.Chart017
                 chart.CommandProcessor.ExecuteCommand(new ChartCommand(ChartCommandType.RequestResetTimeFrame), new Parties.TimeFrame(1, -1, cluster, null, false));
                 Assert.True(Pumped(() => !chart.IsLoading && chart.CurrentSeries.CashItem != timeBars), "the cluster style was not taken");
                 Assert.Equal(AdvancedChartDrawingType.Cluster, chart.MainPriceRenderer.DrawingType);
+                System.Drawing.Color border = AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_ClusterBorderColor;
                 Assert.True(Pumped(() =>
                 {
                     ChartTests.Paint(chart);
                     return chart.CurrentSeries.Bars.Count(bar => bar.Clusters != null && bar.Clusters.Count > 0) > 3;
                 }), "no bar was drawn with its clusters");
+                Assert.True(ChartTests.Count(ChartTests.Paint(chart), border) > 100, "the bars' cluster boxes are not on the chart");
+                // The rows stand at least one text line apart, so their values don't cover each other.
+                var rows = chart.CurrentSeries.Bars.Where(bar => bar.Clusters != null && bar.Clusters.Count > 0)
+                    .Select(bar => bar.Clusters[0].Texts.Keys.OrderBy(price => price).ToList()).OrderByDescending(prices => prices.Count).First();
+                Assert.True(rows[1] - rows[0] >= chart.CurrentSeries.Settings.ClusterRowPriceHeight, "the cluster rows are drawn over each other");
             }
             finally
             {

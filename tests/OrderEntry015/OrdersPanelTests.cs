@@ -140,6 +140,52 @@ namespace Tests.OrderEntry015
             }
         }
 
+        /// <summary>
+        /// An order added to the basket panel is kept in the session's basket lists when the panel updates its
+        /// totals (it saves an unsaved list then).
+        /// </summary>
+        [Fact]
+        public void BasketPanelKeepsItsOrderInTheBasketLists()
+        {
+            ThemeManager.Colors = new BitmapLoader(Localization2.GetBitmap);
+            ThemeManager.CursorSource = new CursorLoader(App.Rendering.CursorResources.LoadCursorResource);
+            ThemeManager.Buttons = new IconLoader(Localization2.GetIcon);
+            ThemeManager.Lookup = new StringLoader(Localization2.Translate);
+            AdvancedForm.myDesignMode = false;
+            if (Bindings2.ComboBoxHelper.UiThreadControl == null)
+            {
+                Control uiThread = new Control();
+                uiThread.CreateControl();
+                Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
+            }
+            App.Panels.BasketPanel panel = null;
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                panel = (App.Panels.BasketPanel)new App.Panels.AccessControl(Core2.AppContext.AppSession()).CreatePanel("BASKETPANEL");
+                panel.Show();
+                panel.SetPanelMode(null);
+                panel.populate();
+                Application.DoEvents();
+                // (as the order dialog hands the panel the order it made, for the account)
+                Accounts.BasketOrder2 order = new Accounts.BasketOrder2(eurUsd, Core2.AppContext.AppSession());
+                order.SetAccountName(cache.AccountCache.FindUserByLogin("demo").Accounts[0].ToString());
+                panel.AddBasketOrderFromItem(order);
+                Assert.True(PositionTests.WaitFor(() =>
+                {
+                    Application.DoEvents();
+                    panel.RecalculateTotal();
+                    return Core2.AppContext.AppSession().AccountData.Manager.BasketLists.Values.Any(list => list.Count == 1 && list[0].Instrument == eurUsd);
+                }), "the basket's order is not kept in its list");
+            }
+            finally
+            {
+                panel?.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
         private static IEnumerable<Control> Descendants(Control control)
         {
             return control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Descendants(c)));

@@ -69,5 +69,21 @@ namespace Tests.Panels015
                 Assert.Equal(0, denied.Connections);
             }
         }
+
+        /// <summary>
+        /// The basket panel (Terminal menu, BASKETPANEL) is made by the panel factory, though its designer's images and
+        /// texts are not among this build's resources.
+        /// </summary>
+        [Fact]
+        public void BasketPanelIsMadeByThePanelFactory()
+        {
+            NewPanel().Dispose();
+            ThemeManager.CursorSource = new CursorLoader(App.Rendering.CursorResources.LoadCursorResource);
+            ThemeManager.Buttons = new IconLoader(Localization2.GetIcon);
+            using (App.Panels.ApplicationPanelBase basket = new App.Panels.AccessControl(Core2.AppContext.AppSession()).CreatePanel("BASKETPANEL"))
+            {
+                Assert.NotNull(basket);
+            }
+        }
     }
 }

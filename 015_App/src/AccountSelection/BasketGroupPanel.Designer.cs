@@ -83,7 +83,7 @@ namespace AccountSelection
             this.statusLabel.CustomBackColor = System.Drawing.Color.Empty;
             this.statusLabel.CustomForeColor = System.Drawing.Color.Empty;
             this.statusLabel.CustomShadowColor = System.Drawing.Color.Empty;
-            this.statusLabel.Image = ((System.Drawing.Image)(resources.GetObject("statusLabel.Image")));
+            this.statusLabel.Image = (System.Drawing.Image)LoadDesignerResource(resources, "statusLabel.Image");
             this.statusLabel.Location = new System.Drawing.Point(514, 2);
             this.statusLabel.MinimumSize = new System.Drawing.Size(30, 25);
             this.statusLabel.Name = "statusLabel";
@@ -184,7 +184,7 @@ namespace AccountSelection
             this.errorLabel.ShowToolTip = false;
             this.errorLabel.Size = new System.Drawing.Size(424, 23);
             this.errorLabel.TabIndex = 1;
-            this.errorLabel.Text = resources.GetString("errorLabel.Text");
+            this.errorLabel.Text = (string)LoadDesignerResource(resources, "errorLabel.Text");
             this.errorLabel.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
             this.errorLabel.TextAlignment = System.Drawing.StringAlignment.Near;
             this.errorLabel.TextLineAlignment = System.Drawing.StringAlignment.Center;

@@ -9,5 +9,21 @@ namespace AccountSelection
         {
             get { return placeAllOrdersButton; }
         }
+
+        /// <summary>
+        /// A design-time value of the panel from its form resources (an image, a text); the resources of the form are
+        /// not in this build (no .resx came with it), so a missing one gives null (no image, no text).
+        /// </summary>
+        private static object LoadDesignerResource(System.ComponentModel.ComponentResourceManager resources, string name)
+        {
+            try
+            {
+                return resources.GetObject(name);
+            }
+            catch (System.Resources.MissingManifestResourceException)
+            {
+                return null;
+            }
+        }
     }
 }

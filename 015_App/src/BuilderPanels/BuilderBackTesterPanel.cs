@@ -385,7 +385,7 @@ namespace BuilderPanels
             Positions.ButtonPanel.SetToolbarPanelAlignment(symbolComboBox, TcTr.controls.element.AutoHideToolstripPanelAlignment.Left);
             symbolComboBox.Visible = false;
             symbolComboBox.SelectedIndexChanged += new EventHandler(OnInstrumentSelected);
-            HeaderBar.CustomControls.Add(symbolComboBox);
+            MainToolStrip.Buttons.Add(symbolComboBox); // the panel's header: the tool strip over its chart
         }
 
         /// <summary>

@@ -200,6 +200,32 @@ namespace Optimization
             OnStateChanged();
         }
 
+        /// <summary>
+        /// A back test of the strategy module with the item's settings on the builder's back tester (its TESTER
+        /// connection, the item's history replayed): the panels hear BacktestStarted, then BacktestFinished with the
+        /// tested strategy as the item's result. False when the tester does not connect or the run fails.
+        /// </summary>
+        internal bool RunTest(Builder.BackTestSettings item, App.Scripting.ProjectModule module)
+        {
+            if (isRunning || item == null || module == null)
+                return false;
+            Settings = item;
+            isRunning = true;
+            isCompleted = false;
+            clock.Restart();
+            OnStateChanged();
+            BacktestStarted?.Invoke(this, EventArgs.Empty);
+            BackTester tester = manager.Tester;
+            isCompleted = tester.ConnectTester() && tester.RunTest(item, module);
+            if (isCompleted)
+            {
+                PerformItems = item.TestedStrategy;
+                item.SelectedResult = new Builder.SelectedResultInfo { PerformItems = item.TestedStrategy };
+            }
+            Stop();
+            return isCompleted;
+        }
+
         /// <summary>Stops the run: the debugger is released, the clock stopped and the panels told.</summary>
         internal void Stop()
         {

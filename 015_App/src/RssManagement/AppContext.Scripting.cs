@@ -406,6 +406,20 @@ namespace RssManagement
 		/// </summary>
 		internal void RunModule(App.Scripting.ProjectModule module)
 		{
+			// A strategy is back-tested with the active item's settings; the back tester's chart shows the result.
+			if (module != null && module.ModuleType == Runtime.Shared.ProjectType.Strategy)
+			{
+				Builder.BackTestSettings item = ActiveItem;
+				BuilderBackTesterPanel chart = BackTesterPanel;
+				if (Builder.BuilderManager.Instance?.Runner?.RunTest(item, module) == true && chart != null)
+				{
+					// As an applied optimization result: the item's chart, then its result's trades on it.
+					chart.SetTestItem(item, true);
+					Builder.BuilderManager.Instance.UpdateChartForItem(item, true);
+					chart.CurrentPerformItems = item.PerformItems;
+				}
+				return;
+			}
 			TradeHistory.IndicatorManager store = AccountData?.Manager?.ModuleStore;
 			if (module == null || store == null)
 				return;

@@ -70,7 +70,6 @@ namespace Charting
             RelativeScale = new PercentConverter();
             ValuePercent = 70;
             ShowLetters = true;
-            PriceStep = 1;
         }
 
         public CashItemSettings(ChartSettings model)
@@ -302,7 +301,8 @@ namespace Charting
         public double BoxSize => (Model?.CurrentSelection?.Mode is Charting3.RenkoSettings renko) ? renko.BrickSize * TickSize : 0d;
         public ClusterAnalysis CurrentProfileSettings => VolumeOptions;
 
-        public double PriceStep { get; set; }
+        /// <summary>The cluster rows' price step, as the cluster build last grouped the levels.</summary>
+        public double PriceStep { get => LastCalculatedProfilePipSize; set => LastCalculatedProfilePipSize = value; }
         public PriceStepMode StepMode { get; set; }
         public double CustomStep { get; set; }
         public bool ShowValueFilter { get; set; }
@@ -335,7 +335,8 @@ namespace Charting
         public double CustomPipSize { get; set; }
         /// <summary>The profile's least row height in price: the span of one text line, as the renderer stores it at each draw.</summary>
         public double ProfilePipSizeInCurrency { get => ProfileRowPriceHeight; set => ProfileRowPriceHeight = value; }
-        public double CustomProfilePipSizeInCurrency { get; set; }
+        /// <summary>The cluster rows' least height in price: the span of one text line, as the renderer stores it at each draw.</summary>
+        public double CustomProfilePipSizeInCurrency { get => ClusterRowPriceHeight; set => ClusterRowPriceHeight = value; }
         public double LastCalculatedProfilePipSize { get; set; }
 
         #endregion

@@ -1788,7 +1788,9 @@ namespace App.IxmevoHistory
                     if (lastQuote != null)
                         tradeMessage.Time = lastQuote.cTime;
 
-                    if (double.IsNaN(argument.ClosePrice) || (argument.Instrument != null && argument.Instrument.TradingPositionType == cache.TradingPositionType.MultyPosition || this.multiAsset))
+                    // The profit goes with the trades that close a position, with every trade of a netting instrument
+                    // and with every trade in multi-asset mode.
+                    if (!double.IsNaN(argument.ClosePrice) || (argument.Instrument != null && argument.Instrument.TradingPositionType == cache.TradingPositionType.OnePosition || this.multiAsset))
                     {
                         tradeMessage.PnL = argument.ClosePnL;
                         tradeMessage.IsClosing = true;

@@ -210,7 +210,8 @@ namespace com.TalnoNor.Trading.util
         public static bool IsUpdateCheckEnabled;
         public static bool IsAutoUpdate;
         public static bool IsUpdatePending;
-        public static string ScriptsFolder;
+        // The order type key a new basket order starts with (OrderTypeMapper); none set: no type.
+        public static string ScriptsFolder = string.Empty;
         public static string DefaultOrderKey;
         public static string ThemesFolder;
         public static string ImagesFolder;
