@@ -450,6 +450,30 @@ namespace Tests.Chart017
             }
         }
 
+        /// <summary>
+        /// A line-style setting of the chart (the cross-hair's) written as the workspace writes the
+        /// chart's settings and read back as it restores them gives the chart the saved colour and width.
+        /// </summary>
+        [Fact]
+        public void LineStyleSettingComesBackFromTheSavedChart()
+        {
+            AdvancedChartControl chart = OpenChart(out Form form);
+            try
+            {
+                ChartStyles.PropertyItem saved = ChartStyles.PropertyItem.Find(chart.Properties, "property.trackShowCrossHair");
+                ((ChartStyles.LineStyle)saved.GetValue()).Set(new ChartStyles.LineStyle(Color.Orange, 2, 3) { Checked = true });
+                chart.callBack(new System.Collections.ArrayList { new ChartStyles.PropertyItem(saved.ToXml()) });
+
+                ChartStyles.LineStyle restored = (ChartStyles.LineStyle)ChartStyles.PropertyItem.Find(chart.Properties, "property.trackShowCrossHair").GetValue();
+                Assert.Equal(Color.Orange.ToArgb(), restored.Color.ToArgb());
+                Assert.Equal(3, restored.Width);
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
+
         /// <summary>The value a data box row shows (its item named as InfoWindowItemType).</summary>
         private static double DataBoxValue(AdvancedChartControl chart, string item)
         {

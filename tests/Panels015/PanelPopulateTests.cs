@@ -25,6 +25,11 @@ namespace Tests.Panels015
                 Connections++;
                 base.OnConnectToCore();
             }
+
+            public List<OrderTypes.Condition> AccountFilters(List<com.TalnoNor.Trading.cache.Account> accounts)
+            {
+                return BuildAccountFilters(accounts, 1);
+            }
         }
 
         private static CountingPanel NewPanel()
@@ -67,6 +72,19 @@ namespace Tests.Panels015
                 denied.SetPanelMode(FormActivation.PanelState.Disabled);
                 denied.populate();
                 Assert.Equal(0, denied.Connections);
+            }
+        }
+
+        /// <summary>
+        /// The account filter a panel builds for its account lookup's "All" item (as the accounts panel's
+        /// lookup selects it first) holds no condition, so the panel's table hides none of the accounts.
+        /// </summary>
+        [Fact]
+        public void AllItemOfTheAccountLookupFiltersNoAccount()
+        {
+            using (CountingPanel panel = NewPanel())
+            {
+                Assert.Null(panel.AccountFilters(new List<com.TalnoNor.Trading.cache.Account> { AccountLookup.AccountLookup2.AllAccountItem }));
             }
         }
 

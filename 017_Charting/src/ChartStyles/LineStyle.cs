@@ -5,12 +5,14 @@ namespace ChartStyles
     /// <summary>
     /// The look of a line as a chart setting: colour, dash style (the index Utils.ApplyLineStyle
     /// takes) and width, with the switches that tell the property editor what it may change.
+    /// The chart's name of Charting.PenStyle (setting type 187), which the settings are written,
+    /// read and edited as.
     /// </summary>
-    public class LineStyle
+    public class LineStyle : Charting.PenStyle
     {
-        public Color Color;
-        public int Style;
-        public int Width;
+        public Color Color { get => lineColor; set => lineColor = value; }
+        public int Style { get => dashStyle; set => dashStyle = value; }
+        public int Width { get => base.width; set => base.width = value; }
 
         /// <summary>
         /// The editor offers a transparency slider for the colour.
@@ -30,7 +32,7 @@ namespace ChartStyles
         /// <summary>
         /// The editor lets the width be changed.
         /// </summary>
-        public bool width;
+        public new bool width;
 
         /// <summary>
         /// The editor lets the colour be changed.
@@ -41,17 +43,17 @@ namespace ChartStyles
         /// The editor shows a check box that switches the line on and off; Checked is its state.
         /// </summary>
         public bool ShowCheckBox;
-        public bool Checked;
+        public bool Checked { get => visible; set => visible = value; }
 
         public LineStyle()
+            : this(Color.Empty, 0, 0)
         {
         }
 
         public LineStyle(Color color, int style, int width)
+            : base(color, style, width)
         {
-            this.Color = color;
-            this.Style = style;
-            this.Width = width;
+            Checked = false;
         }
 
         /// <summary>
@@ -69,7 +71,7 @@ namespace ChartStyles
             set { Style = value; }
         }
 
-        public LineStyle Clone()
+        public new LineStyle Clone()
         {
             return (LineStyle)MemberwiseClone();
         }
@@ -99,11 +101,9 @@ namespace ChartStyles
 
         protected internal Color __n23678201ae93645cc0a9d6ca { get { return Color; } set { Color = value; } }
         protected internal Color color { get { return Color; } set { Color = value; } }
-        protected internal Color lineColor { get { return Color; } set { Color = value; } }
         public Color LColor { get { return Color; } set { Color = value; } }
         public Color StyleColor { get { return Color; } set { Color = value; } }
         protected internal int __ne61631db7c874126156ed601 { get { return Style; } set { Style = value; } }
-        protected internal int dashStyle { get { return Style; } set { Style = value; } }
         protected internal int style { get { return Style; } set { Style = value; } }
         public int LineType { get { return Style; } set { Style = value; } }
         public int LStyle { get { return Style; } set { Style = value; } }

@@ -52,6 +52,9 @@ namespace ChartStyles
 
         public PropertyItem(XmlNode what) : base(what)
         {
+            // A line style is read back as the PenStyle it was written as.
+            if (Value is Charting.PenStyle pen && !(pen is LineStyle))
+                Value = new LineStyle(pen.lineColor, pen.dashStyle, pen.width) { Checked = pen.visible };
         }
 
         /// <summary>

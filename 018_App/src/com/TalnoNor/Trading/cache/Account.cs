@@ -508,12 +508,14 @@ namespace com.TalnoNor.Trading.cache
         }
 
         /// <summary>
-        /// True when the accounts are every account of their connection (the "all accounts"
-        /// choice of an account lookup).
+        /// True when the accounts are the "All" item of an account lookup (an account with no
+        /// data cache and the login "All") or every account of their connection.
         /// </summary>
         public static bool IsAllLookupAccount(IEnumerable accounts)
         {
             List<Account> list = accounts?.OfType<Account>().ToList();
+            if (list != null && list.Count == 1 && list[0].FDataCache == null && list[0].AccountLogin == "All")
+                return true;
             if (list == null || list.Count == 0 || list[0].FDataCache == null)
                 return false;
             List<Account> all = list[0].FDataCache.AccountCache.GetAccounts();
