@@ -168,6 +168,48 @@ namespace Tests.Chart017
         }
 
         /// <summary>
+        /// The grid panel (Terminal > grid) shows four charts in cells of a quarter of its size: the controls of a cell's
+        /// tool strip, narrower than in a chart panel, do not stand over each other (the order entry button, placed from
+        /// the right edge, stood over the range combo), and EUR/USD picked in a cell's symbol box brings the server's
+        /// bars to that cell's chart.
+        /// </summary>
+        [Fact]
+        public void GridCellTakesTheSymbolOfItsToolStrip()
+        {
+            Connect();
+            Form form = new Form { Size = new Size(1000, 600) };
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Bindings2.ComboBoxHelper.UiThreadControl = form;
+            App.Panels.GridPanel grid = null;
+            try
+            {
+                form.Show();
+                grid = new App.Panels.GridPanel(Trading.Core.AppContext.TerminalContext()) { TopLevel = false, Dock = DockStyle.Fill };
+                form.Controls.Add(grid);
+                grid.Show();
+                Application.DoEvents();
+                var cell = (App.Panels.AdvancedChartPanel2)grid.ChildPanels[0];
+                var strip = (Positions.ButtonPanel)typeof(App.Panels.AdvancedChartPanel2).GetField("toolStrip", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(cell);
+                Control[] shown = strip.Buttons.Where(c => c.Visible && strip.ClientRectangle.IntersectsWith(c.Bounds)).ToArray();
+                Assert.DoesNotContain(shown, a => shown.Any(b => a != b && a.Bounds.IntersectsWith(b.Bounds)));
+
+                var lookup = shown.OfType<AccountLookup.AdvancedSymbolLookup>().Single();
+                var eurUsd = TradeApplication.Instance.TradeManager.DCache.Instruments.GetInstrumentByName("EUR/USD");
+                _ = lookup.SelectInstrumentInternalAsync(eurUsd);
+                Assert.True(WaitFor(() => cell.Chart.CurrentSeries != null && cell.Chart.CurrentSeries.Count > 50 && !cell.Chart.IsLoading), "no bars reached the cell's chart");
+                Assert.Equal(eurUsd.InstrumentDescription, cell.Instrument.InstrumentDescription);
+            }
+            finally
+            {
+                grid?.ChildPanels.OfType<App.Panels.AdvancedChartPanel2>().ToList().ForEach(ChartMenuTests.ClosePanel);
+                grid?.Dispose();
+                form.Close();
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// The program's start steps that a login needs: the vendor plug-in found beside the program,
         /// the application set up, its connection list from the settings' connection node, the active
         /// one connected; waits until the session's data is loaded.

@@ -163,7 +163,7 @@ namespace Tests.Chart017
         /// Disposes the chart panel with the margin box its order entry keeps outside its controls, so that
         /// no table of the panel is left to the finalizer after the window system closed.
         /// </summary>
-        private static void ClosePanel(AdvancedChartPanel2 panel)
+        internal static void ClosePanel(AdvancedChartPanel2 panel)
         {
             if (panel == null)
                 return;

@@ -10,7 +10,8 @@ namespace Positions
     /// The toolbar strip of the positions, orders and asset-balances panels: the controls added to
     /// <see cref="Buttons"/> stand in one row from the left, <see cref="LeftIndent"/> from the edge and
     /// <see cref="Spacing"/> apart, centred in the height of the strip; a control aligned Right (the
-    /// scalper's toolbar: <see cref="SetToolbarPanelAlignment"/>) stands from the right edge instead.
+    /// scalper's toolbar: <see cref="SetToolbarPanelAlignment"/>) stands from the right edge instead, and a control
+    /// of the row that does not fit before those is not shown.
     /// </summary>
     public class ButtonPanel : Panel
     {
@@ -99,17 +100,20 @@ namespace Positions
             int right = area.Right;
             foreach (Control control in buttons)
             {
-                if (!control.Visible)
+                if (!control.Visible || !rightAligned.TryGetValue(control, out _))
                     continue;
-                int y = area.Top + (area.Height - control.Height) / 2;
-                if (rightAligned.TryGetValue(control, out _))
-                {
-                    right -= control.Margin.Horizontal + control.Width;
-                    control.Location = new Point(right + control.Margin.Left, y);
-                    right -= spacing;
+                right -= control.Margin.Horizontal + control.Width;
+                control.Location = new Point(right + control.Margin.Left, area.Top + (area.Height - control.Height) / 2);
+                right -= spacing;
+            }
+            foreach (Control control in buttons)
+            {
+                if (!control.Visible || rightAligned.TryGetValue(control, out _))
                     continue;
-                }
-                control.Location = new Point(x + control.Margin.Left, y);
+                // A control that does not fit before the right-aligned ones stands past the strip's edge (out of sight)
+                // rather than over them.
+                bool fits = x + control.Margin.Horizontal + control.Width <= right;
+                control.Location = new Point(fits ? x + control.Margin.Left : area.Right + 1, area.Top + (area.Height - control.Height) / 2);
                 x += control.Margin.Horizontal + control.Width + spacing;
             }
         }

@@ -697,12 +697,12 @@ namespace Scalper
                 var largeStepInTick = RowHeight * ticksize;
                 var bigStepInTicks = ColumnWidth * ticksize;
 
-                // A row gets a line when its price is an exact multiple of the step, with the
+                // A row gets a line when its grid is shown and its price is an exact multiple of the step, with the
                 // comparison done in decimal so float error does not hide matches; major lines
                 // take priority over minor ones.
-                if ((decimal)price % (decimal)bigStepInTicks == 0 && showMajorGridLines)
+                if (showMajorGridLines && (decimal)price % (decimal)bigStepInTicks == 0)
                     gr.DrawLine(majorGridPen, 0, y + stepToTickOffset, clientWidth, y + stepToTickOffset);
-                else if ((decimal)price % (decimal)largeStepInTick == 0 && showMinorGridLines)
+                else if (showMinorGridLines && (decimal)price % (decimal)largeStepInTick == 0)
                     gr.DrawLine(minorGridPen, 0, y + stepToTickOffset, clientWidth, y + stepToTickOffset);
             }
         }

@@ -202,8 +202,9 @@ namespace Scalper
 		private int clientWidth;
 		private int clientHeight;
 		private int ladderWidth;
-		private int panelWidth;
-		private int panelHeight;
+		// The size OnResize takes (panelWidth, panelHeight) is the client size the layout and the paint read.
+		private int panelWidth { get => clientWidth; set => clientWidth = value; }
+		private int panelHeight { get => clientHeight; set => clientHeight = value; }
 		private int marketDepthChartWidth;
 		private int rowHeight;
 		private int columnWidth;
@@ -317,20 +318,23 @@ namespace Scalper
 		private static SolidBrush buyActiveColor;
 		private static SolidBrush sellActiveColor;
 		private Brush textBrush;
-		private Brush backgroundBrush;
-		private Brush valueTextBrush;
-		private Brush priceTextBrush;
+		// The info cells under the ladder (DrawLadderCells) are painted with the info brushes, pen and the regular
+		// font that ThemeChanged makes (background, values, captions, borders); the separator beside the trader
+		// buttons with the info grid's pen too.
+		private Brush backgroundBrush => infoBackBrush;
+		private Brush valueTextBrush => infoValueBrush;
+		private Brush priceTextBrush => infoLabelBrush;
 		private static Brush buyHintBrush;
 		private static Brush sellHintBrush;
 		private Brush bubbleBorderBrush;
 		private Brush bubbleBackBrush;
 		private Brush bubbleTitleBrush;
 		private Brush bubbleTextBrush;
-		private Pen borderPen;
-		private Pen separatorPen;
+		private Pen borderPen => infoGridPen;
+		private Pen separatorPen => infoGridPen;
 		private Pen majorGridPen;
 		private Pen minorGridPen;
-		private Font cellFont;
+		private Font cellFont => regularFont;
 		private static Font hintFont;
 		private Font regularFont;
 		private Font boldFont;

@@ -1,0 +1,84 @@
+using System.Drawing;
+using System.Reflection;
+using System.Windows.Forms;
+using App.Runtime;
+using Charting;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+using Tests.Connect006;
+using Tests.Core018;
+using TradeHistory;
+using Xunit;
+
+namespace Tests.Panels015
+{
+    /// <summary>The scalper panel (Terminal menu, SCALPERPANEL) against the stand-in trading server.</summary>
+    public class ScalperTests : IClassFixture<StandInServer>
+    {
+        private readonly StandInServer server;
+
+        public ScalperTests(StandInServer server)
+        {
+            this.server = server;
+        }
+
+        /// <summary>
+        /// A shown scalper given EUR/USD draws its ladder (the price rows around the market) into its back buffer
+        /// and is repainted, and its paint copies the rows onto the screen.
+        /// </summary>
+        [Fact]
+        public void ScalperLadderShowsThePriceRowsOfItsSymbol()
+        {
+            ThemeManager.Colors = new BitmapLoader(Localization2.GetBitmap);
+            ThemeManager.CursorSource = new CursorLoader(App.Rendering.CursorResources.LoadCursorResource);
+            ThemeManager.Buttons = new IconLoader(Localization2.GetIcon);
+            ThemeManager.Lookup = new StringLoader(Localization2.Translate);
+            AdvancedForm.myDesignMode = false;
+            App.Panels.ScalperPanel panel = null;
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                // The scalper follows the main window's background tick.
+                _ = Screens.MainForm.Instance.Handle;
+                panel = new App.Panels.ScalperPanel(Core2.AppContext.AppSession()) { Size = new Size(500, 700) };
+                panel.Show();
+                Scalper.ScalperControl ladder = (Scalper.ScalperControl)typeof(App.Panels.ScalperPanel).GetField("scalperControl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(panel);
+                // The symbol the user picks in the panel's symbol box.
+                ladder.Instrument = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+
+                // The ladder's host draws it into the back buffer and has it repainted, then runs AfterRefresh.
+                Core2.ChartPanelHost host = (Core2.ChartPanelHost)typeof(Scalper.ScalperControl).GetField("panelHost", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ladder);
+                bool shown = false;
+                AdvancedControls.RefreshHandler look = null;
+                look = () => { if (TextPixels(ladder) > 1000) shown = true; else host.AfterRefresh = look; };
+                host.AfterRefresh = look;
+
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return shown; }), "the ladder shows no rows");
+            }
+            finally
+            {
+                panel?.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>The pixels of the ladder's paint (onto a bitmap) that stand out of its background.</summary>
+        private static int TextPixels(Control ladder)
+        {
+            using (Bitmap screen = new Bitmap(ladder.Width, ladder.Height))
+            {
+                using (Graphics graphics = Graphics.FromImage(screen))
+                {
+                    typeof(Control).GetMethod("OnPaint", BindingFlags.NonPublic | BindingFlags.Instance)
+                        .Invoke(ladder, new object[] { new PaintEventArgs(graphics, new Rectangle(Point.Empty, ladder.Size)) });
+                }
+                Color background = screen.GetPixel(ladder.Width / 2, ladder.Height / 2);
+                int count = 0;
+                for (int x = 0; x < screen.Width; x++)
+                    for (int y = 0; y < screen.Height; y++)
+                        if (System.Math.Abs(screen.GetPixel(x, y).GetBrightness() - background.GetBrightness()) > 0.3f)
+                            count++;
+                return count;
+            }
+        }
+    }
+}
