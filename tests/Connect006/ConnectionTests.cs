@@ -280,6 +280,9 @@ namespace Tests.Connect006
             connection.UserName = "demo";
             connection.Password = password;
             Session session = new Session(connection);
+            // The decoders' order reports (for the event log) read the session's data cache, which a bare
+            // connection has not: they are off while it is open.
+            TradeApplication.Instance.TradeManager.IsSsrServiceEnabled = false;
             session.Status = connection.Connect();
             return session;
         }
@@ -401,6 +404,7 @@ namespace Tests.Connect006
             public void Dispose()
             {
                 Connection.Dispose();
+                TradeApplication.Instance.TradeManager.IsSsrServiceEnabled = true;
             }
         }
     }

@@ -29,10 +29,10 @@ namespace TradeHistory
         public bool IsTraceMessagesToWeb { get; set; }
 
         /// <summary>
-        /// The server-side report service the order reports (DetailMessage) go to is on; off until
-        /// set.
+        /// The server-side report service the order reports (DetailMessage) go to is on: the decoders
+        /// build each order's reports (read from the session's data cache), which the event log lists.
         /// </summary>
-        public bool IsSsrServiceEnabled { get; set; }
+        public bool IsSsrServiceEnabled { get; set; } = true;
 
         /// <summary>
         /// A setting the server gives the user (a rule of any connection); null when none sets it.

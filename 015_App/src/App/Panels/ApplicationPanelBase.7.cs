@@ -66,7 +66,9 @@ namespace App.Panels {
 
   [ScreenName("CurrencyExpositionPanel")]
   public class CurrencyExposurePanel : ApplicationPanelBase {
-    private QuickTable exposureGrid;
+    // The panel's table is the base's PositionStore (what the search box, the column manager and
+    // the saved layout work on).
+    private QuickTable exposureGrid { get { return PositionStore; } set { PositionStore = value; } }
     private bool aggregateByCurrency;
     private Panel toolBarPanel;
     private object lockObject;
