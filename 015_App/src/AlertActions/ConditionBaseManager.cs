@@ -199,7 +199,7 @@ namespace AlertActions
             // table still ends up empty because of the reset above.
             if (alert != null && !(alert is TextFilterAlert))
             {
-                advancedCheckBox1.Checked = alert.CheckAll;
+                advancedCheckBox1.Checked = alert.Enabled2;
 
                 for (var index = 0; index < alert.Groups.Count; index++)
                 {
@@ -443,7 +443,7 @@ namespace AlertActions
 
         private void CheckAllChanged(object sender, EventArgs e)
         {
-            gridActiveMenu.CheckAll = advancedCheckBox1.Checked;
+            gridActiveMenu.Enabled2 = advancedCheckBox1.Checked;
             NotifyChanges();
         }
 

@@ -30,12 +30,12 @@ namespace ChartControls
         #region Methods
 
         /// <summary>
-        /// Reads the current state as a new RoundingSetting each time; the source property is not
+        /// Reads the current state as a new CheckedValue each time; the source property is not
         /// updated here.
         /// </summary>
-        public Resources.RoundingSetting GetPropertyValue()
+        public Charting.CheckedValue GetPropertyValue()
         {
-            return new Resources.RoundingSetting(advancedCheckBox1.Checked, (double)advancedNumeric1.Value);
+            return new Charting.CheckedValue(advancedCheckBox1.Checked, (double)advancedNumeric1.Value);
         }
 
         private void handlerValueChanged(object sender, EventArgs e)
@@ -79,11 +79,11 @@ namespace ChartControls
             advancedNumeric1.Maximum = (decimal)property.MaxValue;
             advancedNumeric1.DecimalPlaces = property.DecimalPlaces;
             advancedNumeric1.Increment = (decimal)property.Increment;
-            // The property value must be a RoundingSetting, or the cast throws
+            // The property value must be a CheckedValue, or the cast throws
             // InvalidCastException.
-            Resources.RoundingSetting boolNumeric = (Resources.RoundingSetting)property.Value;
-            advancedCheckBox1.Checked = boolNumeric.Checker;
-            decimal value = (decimal)boolNumeric.NumericValue;
+            Charting.CheckedValue boolNumeric = (Charting.CheckedValue)property.Value;
+            advancedCheckBox1.Checked = boolNumeric.IsChecked;
+            decimal value = (decimal)boolNumeric.Amount;
             // The stored number is clamped into the property's range before being set, since
             // setting Value outside Minimum or Maximum throws.
             if (value > advancedNumeric1.Maximum)

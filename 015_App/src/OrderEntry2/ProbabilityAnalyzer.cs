@@ -318,7 +318,7 @@ namespace OrderEntry2
 				PropertyItem property = new PropertyItem(settingsPrefix + "SimulationModel", (int)simulationModel, 185, "property.Options analyzer");
 				property.SeparatorGroup = text;
 				property.SortIndex = 0;
-				property.DisplayStyle = 0;
+				property.ValueType = 0;
 				property.Items = new object[]
 				{
 				new com.TalnoNor.Trading.util.Utils.ComboItem(Resources.Localizer.GetString("property." + settingsPrefix + ProbabilitySimulationModel.AbsolutePrices), 0),
@@ -337,7 +337,7 @@ namespace OrderEntry2
                 PropertyItem property3 = new PropertyItem(settingsPrefix + "Scenario", (int)scenario, 185, "property.Options analyzer");
 				property3.SeparatorGroup = text;
 				property3.SortIndex = 2;
-				property3.DisplayStyle = 0;
+				property3.ValueType = 0;
 				property3.Items = new object[]
 				{
 				new com.TalnoNor.Trading.util.Utils.ComboItem(Resources.Localizer.GetString("property." + settingsPrefix + ProbabilityScenario.OneTouch), 0),

@@ -17,6 +17,7 @@ using com.TalnoNor.Trading.util.Keyboard;
 using LorbeVik.Cache;
 using LorbeVik.Cache.Instruments;
 using Resources;
+using RoundingSetting = Charting.CheckedValue;
 
 using DepthSide = Positions.DepthSource;
 
@@ -2174,8 +2175,8 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                 	"property.RoundedLotsPrecision");
                 if (prop != null)
                 {
-                    RoundLots = ((RoundingSetting)prop.GetValue()).IsRounded;
-                    LotsPrecision = (int)((RoundingSetting)prop.GetValue()).NumericValue; // the precision value of "property.RoundedLotsPrecision"
+                    RoundLots = ((RoundingSetting)prop.GetValue()).IsChecked;
+                    LotsPrecision = (int)((RoundingSetting)prop.GetValue()).Amount; // the precision value of "property.RoundedLotsPrecision"
                 }
 
                 PropertyItem fontProp = null;

@@ -19,6 +19,7 @@ using Core2;
 using Controls2;
 using Parties;
 using Charting;
+using RoundingSetting = Charting.CheckedValue;
 using Accounts;
 using QuickTableControls;
 using AccountLookup;
@@ -2099,8 +2100,8 @@ namespace Positions
 
                 if (prop != null)
                 {
-                    showAsLots = ((RoundingSetting)prop.__n52a838dbc41e7db394fb808d()).Checker;
-                    RoundedLotsPrecision = (int)((RoundingSetting)prop.__n52a838dbc41e7db394fb808d()).NumericValue;
+                    showAsLots = ((RoundingSetting)prop.__n52a838dbc41e7db394fb808d()).IsChecked;
+                    RoundedLotsPrecision = (int)((RoundingSetting)prop.__n52a838dbc41e7db394fb808d()).Amount;
                 }
 
                 prop = PropertyItem.__n15cc978ea4aca51199574e49(properties, "property.Time format");

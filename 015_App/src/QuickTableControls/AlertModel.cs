@@ -101,7 +101,7 @@ namespace QuickTableControls
             return element;
         }
 
-        /// <summary>Reads the alerts written by ToXml; each is made by the table's alert factory.</summary>
+        /// <summary>Reads the alerts written by ToXml; each is made by the table's alert factory, the search by the table.</summary>
         public void FromXml(XmlElement element, bool common)
         {
             if (element == null)
@@ -112,7 +112,9 @@ namespace QuickTableControls
                 XmlElement alertElement = node as XmlElement;
                 if (alertElement == null)
                     continue;
-                Alert alert = alertFactory();
+                // The list is laid out by position (SetAlerts): the table's filter first, its text search second,
+                // which the table makes itself, so that it stays the table's search.
+                Alert alert = alerts.Count == 1 && SearchAlertFactory != null ? SearchAlertFactory() : alertFactory();
                 alert.XmlSettings = alertElement;
                 alerts.Add(alert);
             }

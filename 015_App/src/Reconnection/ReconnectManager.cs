@@ -349,7 +349,11 @@ namespace Reconnection
 
 		private bool isSuspended;
 
-		private bool isClosing;
+		/// <summary>
+		/// The program is closing (the main window saves and logs out): a connection it drops is not
+		/// reconnected.
+		/// </summary>
+		private bool isClosing => TalnoNor.Workspaces.WorkspaceManager.IsShuttingDown;
 
 		private bool passwordDialogOpen;
 

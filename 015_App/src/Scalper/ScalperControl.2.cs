@@ -3,6 +3,7 @@ using com.TalnoNor.Trading.util;
 using Instruments2;
 using Pricing;
 using Resources;
+using RoundingSetting = Charting.CheckedValue;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -498,8 +499,8 @@ namespace Scalper
                 // truncated to an int for the digit count.
                 if (check is RoundingSetting v)
                 {
-                    this.depthChart.RoundSizeToPrecision = v.Checker;
-                    this.depthChart.RoundSizeToPrecisionDigits = (int)v.NumericValue;
+                    this.depthChart.RoundSizeToPrecision = v.IsChecked;
+                    this.depthChart.RoundSizeToPrecisionDigits = (int)v.Amount;
                 }
             }
 
@@ -509,8 +510,8 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is RoundingSetting v)
                 {
-                    this.depthChart.HighlightMyOrders = v.Checker;
-                    this.depthChart.HighlightMyOrdersThreshold = (int)v.NumericValue;
+                    this.depthChart.HighlightMyOrders = v.IsChecked;
+                    this.depthChart.HighlightMyOrdersThreshold = (int)v.Amount;
                 }
             }
 

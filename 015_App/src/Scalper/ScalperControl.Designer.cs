@@ -5,6 +5,7 @@ using System.Linq;
 using com.TalnoNor.Trading.util;
 using com.TalnoNor.Trading.controls.element.Scalper;
 using Resources;
+using RoundingSetting = Charting.CheckedValue;
 using OrderEntry;
 using Positions;
 using Pricing;

@@ -796,7 +796,7 @@ namespace Scalper {
                 list.Add(prop);
 
                 prop = new DynProperty("property.AutocenterType", (int) autocenterType, 185, "property.appearance");
-                prop.COMBOBOX_TYPE = 0;
+                prop.ValueType = 0;
 
                 List<Utils.ComboItem> items = new List<Utils.ComboItem>();
                 items.Add(new Utils.ComboItem(Localizer.Localize("panel.scalper.autocenterType.center"), (int) AutocenterMode.CENTER));

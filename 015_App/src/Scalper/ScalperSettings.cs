@@ -51,7 +51,7 @@ namespace Scalper
                 // those values.
                 DynProperty propertyCancelItemToPop = new DynProperty("property.scalper.setup.comboCancelPopType", (int)this._cancelPopType, 185, "property.appearance");
 
-                propertyCancelItemToPop.COMBOBOX_TYPE = 0;
+                propertyCancelItemToPop.ValueType = 0;
                 propertyCancelItemToPop.ObjectVariants = new object[]
                 {
                     new Utils.ComboItem(Localization.Localizer.GetString("property.scalper.setup.comboPopTypeItem.LIFO"), 0),
@@ -65,7 +65,7 @@ namespace Scalper
 
                 DynProperty propertyReplaceItemToPop = new DynProperty("property.scalper.setup.comboReplacePopType", (int)this._replacePopType, 185, "property.appearance");
 
-                propertyReplaceItemToPop.COMBOBOX_TYPE = 0;
+                propertyReplaceItemToPop.ValueType = 0;
                 propertyReplaceItemToPop.ObjectVariants = new object[]
                 {
                     new Utils.ComboItem(Localization.Localizer.GetString("property.scalper.setup.comboPopTypeItem.LIFO"), 0),

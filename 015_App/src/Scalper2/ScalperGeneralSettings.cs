@@ -111,7 +111,7 @@ namespace Scalper2
 
                 properties.Add(new PropertyItem("property.scalper.setup.comboCancelPopType", (int)cancelPopType, 185, "property.appearance")
                 {
-                    ComboStyle = 0,
+                    ValueType = 0,
                     ComboItems = CreatePopTypeItems(),
                     ToolTip = Localizer.GetString("property.scalper.setup.comboCancelPopType.tooltip"),
                     Order = 55,
@@ -120,7 +120,7 @@ namespace Scalper2
 
                 properties.Add(new PropertyItem("property.scalper.setup.comboReplacePopType", (int)replacePopType, 185, "property.appearance")
                 {
-                    ComboStyle = 0,
+                    ValueType = 0,
                     ComboItems = CreatePopTypeItems(),
                     ToolTip = Localizer.GetString("property.scalper.setup.comboReplacePopType.tooltip"),
                     Order = 60,

@@ -68,7 +68,7 @@ namespace ScalperRenderers
 				p.Group = "#1#" + Resources.Localizer.GetString ("property.SeparatorGroup.TableColors");
 				arr.Add(p);
 				p = new PropertyItem ("property.Scalper.LadderViewGridRenderer.GridType", (int)this.gridType, PropertyItem.PropertyType.ComboType, "property.appearance");
-				p.ComboStyle = 0;
+				p.ValueType = 0;
 				// Combo values are the enum's int values; callBack casts them straight back to
 				// GridDrawType.
 				p.ComboItems = new object[]{new ComboItem (Resources.Localizer.GetString("property.Scalper.LadderViewGridRenderer.GridType.comboPopTypeItem.VerticalHorizontal"), (int)GridDrawType.VerticalHorizontal), new ComboItem (Resources.Localizer.GetString("property.Scalper.LadderViewGridRenderer.GridType.comboPopTypeItem.Horizontal"), (int)GridDrawType.Horizontal), new ComboItem (Resources.Localizer.GetString("property.Scalper.LadderViewGridRenderer.GridType.comboPopTypeItem.Vertical"), (int)GridDrawType.Vertical), new ComboItem (Resources.Localizer.GetString("property.Scalper.LadderViewGridRenderer.GridType.comboPopTypeItem.None"), (int)GridDrawType.None)};

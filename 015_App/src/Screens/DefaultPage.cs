@@ -32,7 +32,7 @@ namespace Screens
         Sesonality = Seasonality,
         SettingsTab = General,
         Columns = General,
-        AlertsActive = Alerts,
+        AlertsActive = Filters,
         AlertsHidden = Alerts
     }
 }

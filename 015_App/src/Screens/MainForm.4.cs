@@ -421,6 +421,23 @@ namespace Screens
 
 		public override ArrayList Properties
 		{
+			// The settings as loaded and edited, with the favourite symbol lists (the watchlists' symbols) as they are
+			// now, under the name callBack reads them back by.
+			get
+			{
+				ArrayList properties = base.Properties ?? new ArrayList();
+				string favorites = session?.TradingSystem()?.Favorites?.Serialize();
+				PropertyItem saved = PropertyItem.Find(properties, "property.general.favoriteInstruments");
+				if (favorites != null && saved != null)
+				{
+					saved.Value = favorites;
+				}
+				else if (favorites != null)
+				{
+					properties.Add(new PropertyItem("property.general.favoriteInstruments", favorites, 3, "property.hidden"));
+				}
+				return properties;
+			}
 			set
 			{
 				_htProperties = value;

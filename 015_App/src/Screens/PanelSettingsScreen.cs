@@ -1656,6 +1656,9 @@ namespace Screens
 				case DefaultPage.PredefinedFilters:
 					SelectGroup(generalTab, "property.PredefinedFilters");
 					break;
+				case DefaultPage.Filters:
+					SelectGroup(generalTab, "property.Filters");
+					break;
 				case DefaultPage.Colors:
 					break;
 				case DefaultPage.View:

@@ -382,10 +382,6 @@ namespace ChartStyles
         public List<string> HiddenNames { get; } = new List<string>();
         /// <summary>The parent's value, or values as int[], for which this setting is enabled (the trading panels' name of CompareValue).</summary>
         public object DependsOnValue { get { return CompareValue; } set { CompareValue = value; } }
-        /// <summary>The kind of the combo box editor (the trading panels' name of COMBOBOX_TYPE; callers set 0, the plain drop-down).</summary>
-        public int ComboStyle { get { return COMBOBOX_TYPE; } set { COMBOBOX_TYPE = value; } }
-        /// <summary>How a combo setting is shown (the probability analyzer's name of ComboStyle).</summary>
-        public int DisplayStyle { get { return COMBOBOX_TYPE; } set { COMBOBOX_TYPE = value; } }
         /// <summary>The chart panel's names: the ids of the settings tied to this one (= DependentNames); the
         /// position in its group (= SortIndex: the order-entry options are numbered 0, 1, 2 ... in list order).</summary>
         public List<string> RelatedIds => DependentNames ?? (DependentNames = new List<string>());

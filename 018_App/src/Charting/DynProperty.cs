@@ -1702,8 +1702,6 @@ namespace Charting
         public com.TalnoNor.Trading.util.FileFolderSelectorType Filter { get { return this.SelectorType; } set { this.SelectorType = value; } }
         // The value of the linked property for which this one is shown (CompareValue).
         public int DisplayCondition { get { return this.CompareValue is int v ? v : 0; } set { this.CompareValue = value; } }
-        // The kind of the combo box editor (the callers set 0, the plain drop-down).
-        public int COMBOBOX_TYPE { get; set; }
         public void SetParentCategory(string parentCategory) { this.ParentGroup = parentCategory; }
         public void SetSummary(string summary) { this.Description = summary; }
         public void SetStringArray(string[] values) { this.Items = values; }

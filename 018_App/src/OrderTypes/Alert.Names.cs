@@ -31,9 +31,6 @@ namespace OrderTypes
 			set { ColoringAlert = value; }
 		}
 
-		/// <summary>The "all" check box of the condition editor, kept with the alert.</summary>
-		public bool CheckAll { get; set; }
-
 		/// <summary>The condition group whose Id is id, or null (= FindConditionGroup).</summary>
 		public ConditionGroup FindGroup(int id)
 		{

@@ -620,6 +620,7 @@ namespace App.Panels
 		private void InitializeComponent()
 		{
 			this.components = new System.ComponentModel.Container();
+			this.busyIndicator = new BackgroundProcessor();
 			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
 			this.Text = "RssPanel";
 		}

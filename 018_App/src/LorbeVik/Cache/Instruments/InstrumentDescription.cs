@@ -11,8 +11,10 @@ namespace LorbeVik.Cache.Instruments
     /// that travel with it (quote route, data source, underlier, expiry). Caches, quote
     /// subscriptions and saved workspaces find instruments by it. Two descriptions are equal when
     /// they name the same tradable id on the same route; synthetic (portfolio) ones go by name.
+    /// Saved as JSON with the favourite lists (FavoritesList.Serialize) by its fields, which a read gives back.
     /// </summary>
     [Serializable]
+    [Newtonsoft.Json.JsonObject(Newtonsoft.Json.MemberSerialization.Fields)]
     public class InstrumentDescription : ICloneable
     {
         /// <summary>

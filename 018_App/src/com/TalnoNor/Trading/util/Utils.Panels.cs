@@ -227,8 +227,8 @@ namespace com.TalnoNor.Trading.util
 
         public static ChartStyles.WheelZoomMode WheelZoomMode => chartMouseWheelAction;
 
-        /// <summary>The server's current time (the time-and-sales and aggressor panels cap their periods with it).</summary>
-        public static DateTime __ncc2d7961bc5e06ffccdd308b() { return Utils.ServerTime; }
+        /// <summary>The server's current time, in UTC as the server keeps its times (the time-and-sales and aggressor panels cap their periods with it).</summary>
+        public static DateTime __ncc2d7961bc5e06ffccdd308b() { return Utils.ServerUtcTime; }
 
         /// <summary>The value, or the default when it is NaN (a quote size not sent).</summary>
         public static double __n36e2799ffcc205e2cf9af2ae(double value, double defaultValue) { return Utils.ValueOrDefault(value, defaultValue); }

@@ -1,0 +1,179 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using System.Xml;
+using Accounts;
+using App.Runtime;
+using Charting;
+using com.TalnoNor.Trading.cache.instruments;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+using LorbeVik.Cache.Instruments;
+using Positions;
+using QuickTableControls;
+using TableAlerts;
+using TradeHistory;
+using Xunit;
+using Alert = OrderTypes.Alert;
+
+namespace Tests.Panels015
+{
+    /// <summary>
+    /// The market-data panels as a user keeps them: opened, filtered and brought back from a saved workspace.
+    /// </summary>
+    public class MarketPanelsTests
+    {
+        private static void Initialize()
+        {
+            ThemeManager.Colors = new BitmapLoader(Localization2.GetBitmap);
+            ThemeManager.CursorSource = new CursorLoader(App.Rendering.CursorResources.LoadCursorResource);
+            ThemeManager.Buttons = new IconLoader(Localization2.GetIcon);
+            ThemeManager.Lookup = new StringLoader(Localization2.Translate);
+            AdvancedForm.myDesignMode = false;
+            TradeApplication app = TradeApplication.Instance ?? new TradeApplication();
+            if (app.Session == null)
+                app.Initialize();
+            if (app.TradeManager.DCache == null)
+            {
+                app.TradeManager.AddVendor("Local");
+                app.TradeManager.ApplyActiveConnections(new List<Connections.VendorConnection> { new Connections.VendorConnection { Name = "Local" } });
+            }
+        }
+
+        /// <summary>
+        /// The RSS panel takes the feeds its loader read (the callback the loader calls when it is done, on its own
+        /// thread in the program), its busy state included.
+        /// </summary>
+        [Fact]
+        public void RssPanelTakesTheLoadedFeeds()
+        {
+            Initialize();
+            using (App.Panels.RssPanel panel = new App.Panels.RssPanel())
+            {
+                var loaded = (App.Panels.RssFeedLoader.FeedsLoadedCallback)System.Delegate.CreateDelegate(typeof(App.Panels.RssFeedLoader.FeedsLoadedCallback), panel, "OnFeedsLoaded");
+                loaded(new List<KeyValuePair<string, List<System.ServiceModel.Syndication.SyndicationItem>>>());
+            }
+        }
+
+        /// <summary>
+        /// The watchlist's column filter, edited as the settings screen's filter page edits it (its enable box ticked,
+        /// Instrument = xyz) and applied, leaves the XYZ row alone, also after the table's settings were saved and read
+        /// back as a workspace keeps them.
+        /// </summary>
+        [Fact]
+        public void WatchlistColumnFilterLeavesTheMatchingRow()
+        {
+            Initialize();
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Control uiThread = new Control();
+            uiThread.CreateControl();
+            Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
+            var form = new Form { ShowInTaskbar = false, Size = new Size(500, 400) };
+            var panel = new WatchlistPanel(Trading.Core.AppContext.TerminalContext(), false) { TopLevel = false, Dock = DockStyle.Fill };
+            var editor = new AlertActions.ConditionBaseManager();
+            try
+            {
+                form.Controls.Add(panel);
+                form.Show();
+                panel.Show();
+                QuickTable table = panel.PositionStore;
+                foreach (string symbol in new[] { "EUR/USD", "XYZ", "GBP/USD" })
+                    table.GetOrCreateRow(new WatchlistItem(InstrumentDescription.CreateInstrumentDescription(default, symbol, symbol, symbol, 1), null));
+                table.LoadXml(table.BuildXml(true));
+                Application.DoEvents();
+
+                Alert filter = (Alert)table.AlertSettings.Alerts.First(a => a.IsFilter).Clone();
+                Alert search = table.AlertSettings.Alerts.FirstOrDefault(a => a.IsFlagged);
+                Assert.NotNull(search);
+                editor.LoadAlert(filter, panel);
+                Descendants(editor).OfType<CheckBox>().First().Checked = true;
+                var group = new OrderTypes.ConditionGroup();
+                var condition = (ColumnCondition)filter.CreateConditionInstance();
+                condition.ColumnIndex = 0;
+                condition.Operator = OrderTypes.ComparisonOperator.Equal;
+                condition.GetValue().Text = "xyz";
+                condition.GetValue().Parse();
+                group.Conditions.Add(condition);
+                filter.Groups.Add(group);
+                panel.ApplyAlerts(new List<Alert> { filter, (Alert)search.Clone() });
+                table.Refresh();
+
+                Assert.Equal(new[] { "XYZ" }, table.Rows.Where(r => r.IsShown).Select(r => ((WatchlistItem)r.Item).Description.InstrumentName));
+            }
+            finally
+            {
+                editor.Dispose();
+                panel.destroy();
+                form.Close();
+                form.Dispose();
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+                uiThread.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// The watchlists' symbols are kept in the favourite lists, saved with the program's settings as JSON: read back,
+        /// a list holds the same instruments.
+        /// </summary>
+        [Fact]
+        public void FavouriteListKeepsItsInstrumentsThroughItsSavedText()
+        {
+            FavoritesList lists = new FavoritesList();
+            lists.AddList("Default", new List<InstrumentItem> { new InstrumentItem(InstrumentDescription.CreateInstrumentDescription(InstrumentTypeEnum.EQUITIES, "4", "XYZ", "1004", 1)) });
+
+            FavoritesList read = FavoritesList.Deserialize(lists.Serialize());
+
+            InstrumentDescription description = read["Default"].Instruments.Single().InstrumentDescription;
+            Assert.Equal("XYZ", description.InstrumentName);
+            Assert.Equal("1004", description.TradableId);
+            Assert.Equal(1, description.RouteId);
+        }
+
+        /// <summary>
+        /// Time &amp; sales saved with a workspace and read back keeps its settings after its lots rounding (a checked
+        /// amount, type 186), so the rest of them (its symbol) is read too.
+        /// </summary>
+        [Fact]
+        public void TimeSalesSettingsComeBackFromTheWorkspace()
+        {
+            Initialize();
+            using (var panel = new TimeSalesPanel(Core2.AppContext.AppSession(), false, false, false))
+            using (var restored = new TimeSalesPanel(Core2.AppContext.AppSession(), false, false, false))
+            {
+                panel.RoundedLotsPrecision = 3;
+                restored.SetXmlSettings(panel.GetXmlSettings(true, true, false));
+                Assert.Equal(3, restored.RoundedLotsPrecision);
+            }
+        }
+
+        /// <summary>
+        /// The option analyzer's probability settings (combo values, type 185) written as the workspace writes them are
+        /// read back as the numbers they were, so the option trader is not dropped from the workspace.
+        /// </summary>
+        [Fact]
+        public void OptionAnalyzerSettingsReadBackFromTheWorkspace()
+        {
+            var analyzer = new OrderEntry2.ProbabilityAnalyzer();
+            XmlDocument document = new XmlDocument();
+            XmlElement saved = document.CreateElement("properties");
+            foreach (DynProperty property in analyzer.Properties)
+                saved.AppendChild(document.ImportNode(property.ToXmlNode(), true));
+
+            ArrayList read = Screens.MainFormBase.ParseProperties(saved);
+            Assert.IsType<int>(DynProperty.FindProperty(read, "Options.Probability.SimulationModel").Value);
+            new OrderEntry2.ProbabilityAnalyzer().callBack(read);
+        }
+
+        private static IEnumerable<Control> Descendants(Control control)
+        {
+            foreach (Control child in control.Controls)
+            {
+                yield return child;
+                foreach (Control grandchild in Descendants(child))
+                    yield return grandchild;
+            }
+        }
+    }
+}
