@@ -474,7 +474,12 @@ namespace TradeServer
             // Its one route and instrument types are the user's to see, and his working orders his
             // to modify (type, amount, price, validity).
             "VISIBILITY_ROUTE=$ALL$", "VISIBILITY_INSTRUMENT_TYPE=$ALL$",
-            "FUNCTION_MODIFY_ORDERTYPE", "FUNCTION_MODIFY_AMOUNT", "FUNCTION_MODIFY_PRICE", "FUNCTION_MODIFY_TIF"
+            "FUNCTION_MODIFY_ORDERTYPE", "FUNCTION_MODIFY_AMOUNT", "FUNCTION_MODIFY_PRICE", "FUNCTION_MODIFY_TIF",
+            // The market panels over what it serves: the aggressor balance of the trades it answers (they carry no
+            // brokers), the trading ideas and portfolio instruments it sends (none), the high/low and gainers/losers
+            // lists of the algorithms it announces (none).
+            "FUNCTION_AGGRESSOR_BALANCE", "FUNCTION_MARKET_SIGNALS", "FUNCTION_INSTRUMENT_PORTFOLIO",
+            "FUNCTION_HIGH_LOW_ALGORITHM", "FUNCTION_GAINERS_LOSERS_ALGORITHM"
         };
 
         /// <summary>

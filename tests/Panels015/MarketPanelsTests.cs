@@ -27,11 +27,7 @@ namespace Tests.Panels015
     {
         private static void Initialize()
         {
-            ThemeManager.Colors = new BitmapLoader(Localization2.GetBitmap);
-            ThemeManager.CursorSource = new CursorLoader(App.Rendering.CursorResources.LoadCursorResource);
-            ThemeManager.Buttons = new IconLoader(Localization2.GetIcon);
-            ThemeManager.Lookup = new StringLoader(Localization2.Translate);
-            AdvancedForm.myDesignMode = false;
+            SetUpThemes();
             TradeApplication app = TradeApplication.Instance ?? new TradeApplication();
             if (app.Session == null)
                 app.Initialize();
@@ -40,6 +36,17 @@ namespace Tests.Panels015
                 app.TradeManager.AddVendor("Local");
                 app.TradeManager.ApplyActiveConnections(new List<Connections.VendorConnection> { new Connections.VendorConnection { Name = "Local" } });
             }
+        }
+
+        /// <summary>The images, cursors and texts the panels' controls take from the theme, as the program sets them.</summary>
+        internal static void SetUpThemes()
+        {
+            ThemeManager.Colors = new BitmapLoader(Localization2.GetBitmap);
+            ThemeManager.CursorSource = new CursorLoader(App.Rendering.CursorResources.LoadCursorResource);
+            ThemeManager.Buttons = new IconLoader(Localization2.GetIcon);
+            ThemeManager.Lookup = new StringLoader(Localization2.Translate);
+            ThemeManager.Grids = new CultureProvider(Localization2.GetCulture);
+            AdvancedForm.myDesignMode = false;
         }
 
         /// <summary>
@@ -173,6 +180,35 @@ namespace Tests.Panels015
                 yield return child;
                 foreach (Control grandchild in Descendants(child))
                     yield return grandchild;
+            }
+        }
+    }
+
+    public class MarketPanelRightsTests : IClassFixture<Connect006.StandInServer>
+    {
+        private readonly Connect006.StandInServer server;
+
+        public MarketPanelRightsTests(Connect006.StandInServer server)
+        {
+            this.server = server;
+        }
+
+        /// <summary>
+        /// Logged in to the stand-in, the demo user may open the aggressor balance, the trading ideas, the portfolio
+        /// instruments and the algorithm lists (the panel rights the server sends).
+        /// </summary>
+        [Fact]
+        public void MarketPanelsAreAllowedForTheDemoUser()
+        {
+            Scripts014.ChartScriptTests.Connect(server);
+            try
+            {
+                foreach (string panel in new[] { "NAME_AGGRESSOR_BALANCE_PANEL_NEW", "TRADING_IDEAS_PANEL_V2", "PORTFOLIOINSTRUMENTPANEL", "NAME_ALGORITHM_HIGH_LOW_LIST_PANEL", "NAME_ALGORITHM_GAINERS_LOSERS_LIST_PANEL" })
+                    Assert.Equal(App.PanelAccess.PanelMode.Allowed, App.PanelAccess.PanelDescriptor.ResolvePanelAccess(panel, null));
+            }
+            finally
+            {
+                TradeApplication.Instance.Connections.DisconnectAll();
             }
         }
     }
