@@ -178,10 +178,18 @@ namespace Tests.Backtest015
                 var result = Assert.IsAssignableFrom<Indicators.CustomColumnFactory>(panel.CurrentPerformItems);
                 Assert.Same(item.TestedStrategy, result);
                 Assert.Equal(2, result.TradeMessages.Count);
+                Assert.True(result.VisualizeBacktesting);
+
+                // The quick back test (the run menu's quick back-testing command): the same run, its results at its end.
+                new AccountLookup.ActionRegistry(null).Execute("BUILDER_BACKTESTING_QUICKBACKTESTING");
+                BuilderManager.Instance.RunModuleAsync(module).GetAwaiter().GetResult();
+                Assert.False(item.TestedStrategy.VisualizeBacktesting);
+                Assert.Equal(2, item.TestedStrategy.TradeMessages.Count);
             }
             finally
             {
                 com.TalnoNor.Trading.util.Utils.IsSilentMode = silent;
+                RssManagement.AppContext.Instance.VisualizeBacktesting = true;
                 RssManagement.AppContext.Instance.SetActiveItem(null);
                 panel?.Dispose();
                 if (workspace != null)

@@ -6,7 +6,7 @@ namespace AccountLookup
 {
     /// <summary>
     /// The commands of the "more" menu and the links of the panels: the broker's home page, the
-    /// program's data folder, the trading tools window (the server's trading tool links), an external
+    /// program's data folder, its log and a package of its logs, the on-boarding tour, the trading tools window (the server's trading tool links), an external
     /// link (a trading tool, a chart plug-in).
     /// </summary>
     public partial class ActionRegistry
@@ -15,6 +15,21 @@ namespace AccountLookup
         {
             Register("MORE_HOME", (object parameter) => App.Panels.BrowserPanel.OpenUrl(Charting.ActiveTradeManager.CompanyUrl));
             Register("MORE_DATAFOLDER", (object parameter) => Process.Start(Charting.AppConfig.AppDataAppFolder));
+            // The newest log file, in the program the system opens it with.
+            Register("MORE_VIEWLOG", (object parameter) =>
+            {
+                string log = Charting.AppConfig.GetLatestFiles(Charting.AppConfig.AppDataLogsFolder, 1).FirstOrDefault();
+                if (log != null)
+                    Process.Start(log);
+            });
+            // The log files packed into one archive in the data folder, which is then shown.
+            Register("MORE_GENERATE_LOGS_PACKAGE", (object parameter) =>
+            {
+                string package = System.IO.Path.Combine(Charting.AppConfig.AppDataAppFolder, "logs-" + System.DateTime.Now.ToString("yyyyMMdd-HHmmss"));
+                if (Charting.AppConfig.CreateArchive(package, Charting.AppConfig.GetLatestFiles(Charting.AppConfig.AppDataLogsFolder, int.MaxValue).ToArray()))
+                    Process.Start(Charting.AppConfig.AppDataAppFolder);
+            });
+            Register("MORE_ONBOARDING", (object parameter) => ShowOnBoarding());
             Register("EXTERNAL_TRADING_TOOLS", (object parameter) => AccountPerformance.ExternalTradingToolsForm.ShowForm(mainForm,
                 Charting.ActiveTradeManager.CurrentSession.GetExternalLinks().Where(link => link.Type == ExternalLinkType.TradingCentral || link.Type == ExternalLinkType.Autochartist).ToList()));
             Register("EXTERNAL_LINK", (object parameter) =>
@@ -25,6 +40,12 @@ namespace AccountLookup
                     App.Panels.BrowserPanel.OpenUrl(link.Url, link.UseInternalBrowser);
                 }
             });
+        }
+
+        // The on-boarding window is WPF: under Mono this method fails as a whole, and the registry logs it.
+        private static void ShowOnBoarding()
+        {
+            com.TalnoNor.Trading.controls.element.OnBoarding.OnBoardingWindow.ShowWindow();
         }
     }
 }

@@ -47,6 +47,7 @@ namespace AccountLookup
             RegisterAccountActions();
             RegisterToolsActions();
             RegisterMoreActions();
+            RegisterBuilderActions();
         }
 
         partial void RegisterWorkspaceActions();
@@ -58,6 +59,8 @@ namespace AccountLookup
         partial void RegisterToolsActions();
 
         partial void RegisterMoreActions();
+
+        partial void RegisterBuilderActions();
 
         protected void Register(string id, Func<object, Task> action)
         {

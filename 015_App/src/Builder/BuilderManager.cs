@@ -670,7 +670,7 @@ namespace Builder
 					BuilderBackTesterPanel optimizerPanel = context.ChartBackTesterPanel;
 					if (optimizerPanel != null && optimizerPanel.ScriptItem == item)
 						ApplyChartSettings(optimizerPanel, item);
-					IScriptModule module = item.EditorsPanel != null ? item.EditorsPanel.ProjectModule : null;
+					IScriptModule module = item?.EditorsPanel != null ? item.EditorsPanel.ProjectModule : null;
 					if (module != null && ((ModuleBase)module).ModuleType != ProjectType.Indicator)
 					{
 						BuilderBackTesterPanel backTesterPanel = context.BackTesterPanel;

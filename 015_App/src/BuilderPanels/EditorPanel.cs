@@ -1171,6 +1171,11 @@ namespace BuilderPanels
             textEditor.SelectAll();
         }
 
+        internal void DeleteText()
+        {
+            textEditor.TextArea.ReplaceSelection(string.Empty);
+        }
+
 
         internal void CutText()
         {

@@ -2492,6 +2492,7 @@ namespace Optimization
                         testUnitStrategy.callBack(settings);
                         testUnitStrategy.TimeFrameInfo = testUnitStrategy.TimeFrameInfo.With(item.TimeFrameInfo.Period);
                         testUnitStrategy.RuntimeMode = ExecutionMode.Testing;
+                        testUnitStrategy.VisualizeBacktesting = addonsInfo == null || addonsInfo.VisualizeBacktesting;
                         try
                         {
                             TesterHost.Instance.BuilderSettings.Log(Localization.Get("builder.Tester.Loading history..."));

@@ -34,6 +34,13 @@ namespace Optimization
 						continue;
 					}
 					((ScriptModule)module).OutputDirectory = string.IsNullOrEmpty(outputDirectory) ? Path.GetDirectoryName(filepath) : outputDirectory;
+					// The compiler's messages of the file, each with its place.
+					module.ModuleStatusChanged += (sender, result) =>
+					{
+						if (result.errors != null)
+							foreach (BuildTools.CompilerError error in result.errors)
+								Console.WriteLine("     " + filepath + "(" + error.Line + "," + error.Column + "): " + error.DisplayText);
+					};
 					// Blocks on the async build through Result, so files compile one at a time in
 					// list order.
 					if (!factory.BuildAsync(module).Result)

@@ -49,6 +49,12 @@ namespace RssManagement
 		}
 
 		/// <summary>
+		/// A back test is visual (its chart and result lists follow each replayed quote) unless a quick one is
+		/// chosen (the results come at its end).
+		/// </summary>
+		public bool VisualizeBacktesting { get; set; } = true;
+
+		/// <summary>
 		/// The kind of result the IDE's mode produces: a Pro back-test in the Pro mode, else a grid search.
 		/// </summary>
 		public FilePerformanceType PerformanceType

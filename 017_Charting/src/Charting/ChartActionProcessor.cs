@@ -2595,7 +2595,11 @@ case ChartProperty.Timeframe: type = ChartProperty.TimeFrame; break;
 case ChartProperty.ClearDrawings: type = ChartProperty.DeleteAllTools; break;
 case ChartProperty.ToolsManager: type = ChartProperty.ObjectManager; break;
 case ChartProperty.RemoveAllTools: type = ChartProperty.Indicators; details = true; break;
-case ChartProperty.Tools: if (details == null) type = ChartProperty.Indicators; break;
+case ChartProperty.Tools:
+if (details == null) type = ChartProperty.Indicators;
+// The custom group's script: an indicator picked in the scripts lookup.
+else if (details as DataCacheToolToolType? == DataCacheToolToolType.Script) { type = ChartProperty.Indicators; details = ScreenType.GetScriptLookup; }
+break;
 case ChartProperty.YAxisScale: type = ChartProperty.ScaleType; details = new object[] { details, chart.ScaleSettings, chart.MainWindow }; break;
 // The zoom buttons and the wheel give the zoom as a drag direction: Plus in, Minus out, Zoom by rectangle.
 case ChartProperty.Zoom:

@@ -59,7 +59,13 @@ namespace App.Panels
                 Utils.Log("Panel " + typeId + ": the limit of panels of this type is reached");
                 return null;
             }
-            ApplicationPanelBase panel = CreatePanel(typeId);
+            // The builder's panels: the builder makes, fills and places them.
+            ApplicationPanelBase panel = CreateBuilderPanel(typeId, true);
+            if (panel != null)
+            {
+                return panel;
+            }
+            panel = CreatePanel(typeId);
             if (panel == null)
             {
                 return null;
@@ -76,6 +82,11 @@ namespace App.Panels
         /// </summary>
         public ApplicationPanelBase CreatePanel(string typeId)
         {
+            ApplicationPanelBase builderPanel = CreateBuilderPanel(typeId, false);
+            if (builderPanel != null)
+            {
+                return builderPanel;
+            }
             Type type = GetPanelType(typeId);
             if (type == null)
             {
@@ -93,6 +104,17 @@ namespace App.Panels
                 Utils.LogException(e is TargetInvocationException && e.InnerException != null ? e.InnerException : e, "CreatePanel " + typeId);
                 return null;
             }
+        }
+
+        /// <summary>
+        /// A panel of the script builder (an editor, its explorer, output, watch, back tester ...), made by the
+        /// builder (BuilderManager.CreatePanel: their constructors are the builder's own); null for any other
+        /// type id, or while the builder is not started.
+        /// </summary>
+        private static ApplicationPanelBase CreateBuilderPanel(string typeId, bool show)
+        {
+            Builder.BuilderManager builder = Builder.BuilderManager.Instance;
+            return builder != null && builder.IsBuilderPanelName(typeId) ? builder.CreatePanel(typeId, show, show) : null;
         }
 
         /// <summary>
