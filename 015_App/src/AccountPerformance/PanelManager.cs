@@ -500,9 +500,9 @@ typeof(TradeItem)
 		/// <param name="populate"></param>
 		/// <param name="show"></param>
 		/// <returns></returns>
-		public StrategyParameters CreateAutoTradingPanel(bool populate, bool show)
+		public App.AutoTrading.AutoTradingPanel CreateAutoTradingPanel(bool populate, bool show)
 		{
-			StrategyParameters b = new StrategyParameters();
+			App.AutoTrading.AutoTradingPanel b = new App.AutoTrading.AutoTradingPanel(ApplicationContext.TerminalContext());
 			WorkspaceManager.Instance.ActiveWorkspace.addControl(b, show, false);
 			b.SetPanelMode(null);
 			if (populate)

@@ -11,5 +11,12 @@ namespace BuilderPanels
         private ToolStripMenuItem viewOnChartMenuItem;
         private object rowsLock;
         private bool isTslMode;
+
+        /// <summary>The trades of the trading system list's strategy: a trade shown on a chart goes to ViewOnChartRequested.</summary>
+        public override bool IsStrategyMode
+        {
+            get { return isTslMode; }
+            set { isTslMode = value; }
+        }
     }
 }

@@ -13,5 +13,8 @@ namespace QuickTableControls
 
         /// <summary>The button's picture while the mouse is over the cell (null: Image).</summary>
         public Image HoverImage { get; set; }
+
+        /// <summary>The button's offset in its cell (held).</summary>
+        public int Offset { get; set; }
     }
 }

@@ -15,6 +15,7 @@ namespace QuickTableControls
                 }
                 return button;
             }
+            set { button = value; }
         }
 
         /// <summary>The cell's button when one was made, else null (the painter reads it without creating one).</summary>

@@ -28,6 +28,8 @@ namespace Charting
         RemoveAll = Action2,
         Update = Action3,
         Clear = Action4,
+        /// <summary>The strategy is about to run again: its views drop what they drew of its last run.</summary>
+        Reload = Action5,
     }
 
     /// <summary>

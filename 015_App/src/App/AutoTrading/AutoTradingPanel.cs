@@ -18,7 +18,6 @@ using AutoTrade;
 using Charting;
 using Charting.Models;
 using Common;
-using MainWindow;
 using Panels;
 using Permissions;
 using Popups;
@@ -30,11 +29,9 @@ using StrategyTools;
 using TableItems;
 using Tables;
 using TimeFrames;
-using TradeData;
 using LorbeVik.Cache.Instruments;
 using TradingObjects;
 using TradingPanels;
-using Workspace;
 
 namespace App.AutoTrading
 {
@@ -44,6 +41,49 @@ namespace App.AutoTrading
 	using BuildMode = RssManagement.BuildMode;
 	// The message box's check-box option (the last argument of MessageBoxHelper.ShowWithFocus).
 	using MessageBoxCheckMode = OrderEntry2.MessageBoxOptions;
+	// The program's panel base and application context, its strategy (a script runtime run on an account) and the
+	// trade manager that keeps the session's strategies, the trading system list's row, and the builder's panels
+	// the list embeds for the selected strategy (the positions and orders panels over one strategy).
+	using BasePanel = App.Panels.ApplicationPanelBase;
+	using ShellContext = Core2.AppContext;
+	using Strategy = Indicators.CustomColumnFactory;
+	using TradingManager = TradeHistory.TradingDataManager;
+	using AutoTradeItem = App.Panels.AutoTradingItem;
+	using TableControl = QuickTableControls.QuickTable;
+	using TableRow = QuickTableControls.TableRow;
+	using LogPanel = BuilderPanels.LogPanel;
+	using TradeHistoryPanel = BuilderPanels.BuilderTradesHistoryPanel;
+	using OrderBookPanel = BuilderPanels.OrderBookPanel;
+	using StatisticsPanel = BuilderPanels.PerformancePanel;
+	using BacktesterPanel = BuilderPanels.BuilderBackTesterPanel;
+	using StrategyPositionsPanel = App.Panels.PositionsPanel;
+	using StrategyOrdersPanel = App.Panels.OrdersPanel;
+	using StrategyParamsScreen = App.StrategyParams.StrategyParamsScreen;
+	using StrategyPropertiesPopup = App.ConnectionSetup.StrategyPropertiesForm;
+	using ModelAction = global::Charting.ItemAction;
+	using ModelChangeType = global::Charting.ChangeType;
+	using ModelChangedHandler = global::Charting.ItemChangedHandler;
+	using StrategyPositionHandler = Indicators.PositionEventHandler;
+	using StrategyOpenOrderHandler = Indicators.OpenOrderEventHandler;
+	using StrategyTrader = Indicators.IScriptRuntime;
+	using Indicator = Indicators.IScriptItem;
+	using Renderer = global::Charting.AdvancedChartBaseIndicatorRenderer;
+	using SettingsRenderer = global::Charting.AdvancedChartBaseIndicatorRenderer;
+	using IndicatorRenderer = global::Charting.IndicatorPlate;
+	using ScriptProject = ProjectModel.ProjectEntry;
+	using TabItemActionHandler = AdvancedControls.TabItemHandler;
+	using ChartChangeType = global::Charting.ChartPropertyKey;
+	using StrategyConsole = ProjectWizard.ScriptConsoleVersionForm;
+	using TimeFrameSettings = Charting3.TimeFrameInfo;
+	using TradeRecord = Accounts.TradeRow;
+	using TradeSelectedHandler = BuilderPanels.ViewOnChartHandler;
+	using Position = OrderTypes.Position2;
+	using Trade = global::Trading.Orders.TradeExecution;
+	using TradingState = Indicators.ChartSide;
+	using TableItem = ITableItem2.ITableItem;
+	using CellButton = QuickTableControls.CellButton;
+	// A strategy's settings are the program's properties.
+	using PropertyItem = global::Charting.DynProperty;
 	[PanelRegistration("AutoTradingPanel")]
 	public class AutoTradingPanel : BasePanel
 	{
@@ -105,7 +145,7 @@ namespace App.AutoTrading
 					// gathered here and stored on that strategy. They are restored when it is
 					// selected again.
 					var indicatorsInfo = new List<IndicatorInfo>();
-					foreach (Renderer renderer in backtesterPanel.Chart.GetRenderers())
+					foreach (Renderer renderer in backtesterPanel.Chart.IndicatorRenderers)
 					{
 						IndicatorRenderer indicatorRenderer = renderer as IndicatorRenderer;
 						if (indicatorRenderer != null && !currentStrategy.GetIndicators().Contains(indicatorRenderer.Indicator))
@@ -117,24 +157,24 @@ namespace App.AutoTrading
 					// The handlers come off the outgoing strategy before the field is replaced.
 					// Otherwise its position and order events would keep reaching the panels of
 					// the new selection.
-					currentStrategy.RemoveIndicatorsChangedHandler(new EventHandler(OnStrategyIndicatorsChanged));
-					currentStrategy.RemovePositionHandler(new StrategyPositionHandler(OnStrategyPosition));
-					currentStrategy.RemoveOpenOrderHandler(new StrategyOpenOrderHandler(OnStrategyOpenOrder));
+					currentStrategy.ParametersChanged -= new EventHandler(OnStrategyIndicatorsChanged);
+					currentStrategy.PositionUpdated -= new StrategyPositionHandler(OnStrategyPosition);
+					currentStrategy.OpenOrderUpdated -= new StrategyOpenOrderHandler(OnStrategyOpenOrder);
 				}
 
 				currentStrategy = value;
 
 				if (currentStrategy != null)
 				{
-					currentStrategy.AddPositionHandler(new StrategyPositionHandler(OnStrategyPosition));
-					currentStrategy.AddIndicatorsChangedHandler(new EventHandler(OnStrategyIndicatorsChanged));
-					currentStrategy.AddOpenOrderHandler(new StrategyOpenOrderHandler(OnStrategyOpenOrder));
+					currentStrategy.PositionUpdated += new StrategyPositionHandler(OnStrategyPosition);
+					currentStrategy.ParametersChanged += new EventHandler(OnStrategyIndicatorsChanged);
+					currentStrategy.OpenOrderUpdated += new StrategyOpenOrderHandler(OnStrategyOpenOrder);
 				}
 
 				LoadStrategyChart(currentStrategy);
 
-				positionsPanel.Strategy = value;
-				ordersPanel.Strategy = value;
+				positionsPanel.PositionSource = value;
+				ordersPanel.OrderSource = value;
 				logPanel.CurrentPerformItems = value;
 				tradeHistoryPanel.CurrentPerformItems = value;
 				orderBookPanel.CurrentPerformItems = value;
@@ -168,7 +208,7 @@ namespace App.AutoTrading
 					// is replaced by an empty list first because every AddIndicator fires
 					// OnIndicatorAdded, which appends the indicator back into IndicatorsInfo;
 					// without the reset each entry would be doubled.
-					backtesterPanel.Chart.ClearRenderers(false, true);
+					backtesterPanel.Chart.RemoveAllIndicators(false, true);
 
 					if (savedIndicatorsInfo != null)
 					{
@@ -176,14 +216,13 @@ namespace App.AutoTrading
 
 						foreach (IndicatorInfo info in savedIndicatorsInfo)
 						{
-							backtesterPanel.Chart.AddIndicator(info.Indicator, false, true, true, true);
-							((SettingsRenderer)backtesterPanel.Chart.GetRenderers().Last()).callBack(info.Properties);
+							backtesterPanel.Chart.AddIndicator(info.Indicator as Indicators.ScriptIndicator, false, true, true, true);
+							((SettingsRenderer)backtesterPanel.Chart.IndicatorRenderers.Last()).callBack(info.Properties);
 							backtesterPanel.Chart.UpdateLayout();
 						}
 					}
 
-					backtesterPanel.StatsView.SetStrategy(value);
-					backtesterPanel.StatsView.RefreshStats();
+					backtesterPanel.RecalculateTotal();
 				}
 
 				// The visibility update is posted to the layout's message queue so it runs after
@@ -246,7 +285,7 @@ namespace App.AutoTrading
 			ThemeChanged();
 			themeSubPanels = true;
 
-			PanelIcon = Resources.GetBitmap("resources.Panels.Inverse.SygnalProviderPanel.png");
+			PanelIcon = Resources.GetIcon("resources.Panels.Inverse.SygnalProviderPanel.png");
 
 			HelpTopic = "autoTrading.helpIndex";
 
@@ -282,18 +321,18 @@ namespace App.AutoTrading
 			{
 				base.callBack(properties);
 
-				PropertyItem propertiesItem = PropertyItem.Find(properties, "IsPerformanceVisible");
+				PropertyItem propertiesItem = PropertyItem.FindProperty(properties, "IsPerformanceVisible");
 				// Only a bool value is accepted; any other stored type leaves the current value
 				// unchanged.
-				if (propertiesItem != null && propertiesItem.GetValue() is bool)
-					IsPerformanceVisible = (bool)propertiesItem.GetValue();
+				if (propertiesItem != null && propertiesItem.Value is bool)
+					IsPerformanceVisible = (bool)propertiesItem.Value;
 
-				propertiesItem = PropertyItem.Find(properties, "dockSettings");
+				propertiesItem = PropertyItem.FindProperty(properties, "dockSettings");
 				if (propertiesItem != null)
 				{
 					try
 					{
-						string res = (string)propertiesItem.GetValue();
+						string res = (string)propertiesItem.Value;
 						// The dock layout may be stored wrapped in a CDATA marker. The wrapper is
 						// stripped so that LoadXml receives bare XML.
 						if (res.StartsWith("<![CDATA["))
@@ -326,7 +365,7 @@ namespace App.AutoTrading
 			if (strategiesTable != null)
 			{
 				var strategiesTableElement = AppGlobals.XmlDocument.CreateElement("strategiesTable");
-				strategiesTableElement.AppendChild(strategiesTable.GetXmlSettings(isCommon));
+				strategiesTableElement.AppendChild(strategiesTable.BuildXml(isCommon));
 
 				element.AppendChild(strategiesTableElement);
 			}
@@ -394,7 +433,7 @@ namespace App.AutoTrading
 					continue;
 
 				if (strategiesTable != null && element.ChildNodes[i].Name == "strategiesTable")
-					strategiesTable.SetXmlSettings((XmlElement)element.ChildNodes[i].ChildNodes[0]);
+					strategiesTable.LoadXml((XmlElement)element.ChildNodes[i].ChildNodes[0]);
 				else if (positionsPanel != null && element.ChildNodes[i].Name == "positionsPanel")
 					positionsPanel.SetXmlSettings((XmlElement)element.ChildNodes[i].ChildNodes[0]);
 				else if (ordersPanel != null && element.ChildNodes[i].Name == "ordersPanel")
@@ -484,7 +523,7 @@ namespace App.AutoTrading
 			if (strategiesTable == null) return;
 
 			strategiesTable.ThemeChanged();
-			strategiesTable.AlternativeBackColor = theme.Colors.TableAlternativeBackgroundColor;
+			strategiesTable.AlternateRowColor = theme.Colors.TableAlternativeBackgroundColor;
 
 			foreach (TableRow row in strategiesTable.Rows)
 			{
@@ -498,15 +537,15 @@ namespace App.AutoTrading
 						// Status 0 draws the name in the normal table colour. Any other status
 						// draws it in the progress fill colour. The start and stop image follows
 						// the same status test.
-						row.Cells[0, true].ForeColor = item.Strategy.GetStatus() == 0
+						row.Cells[0, true].ForeColor = item.Strategy.Mode == 0
 							? ThemeManager.GetInstance().CurrentTheme.Colors.TableForeColor
 							: ThemeManager.GetInstance().CurrentTheme.Colors.ProgressBar_FillColor;
 
 						row.Cells[1, true].Button.Image = settingsImage;
 						row.Cells[1, true].Button.HoverImage = settingsHoverImage;
 
-						row.Cells[2, true].Button.Image = strategy.Status == 0 ? startImage : stopImage;
-						row.Cells[2, true].Button.HoverImage = strategy.Status == 0 ? startHoverImage : stopHoverImage;
+						row.Cells[2, true].Button.Image = strategy.Mode == 0 ? startImage : stopImage;
+						row.Cells[2, true].Button.HoverImage = strategy.Mode == 0 ? startHoverImage : stopHoverImage;
 
 						row.Cells[3, true].Button.Image = moreActionImage;
 						row.Cells[3, true].Button.HoverImage = moreActionHoverImage;
@@ -528,19 +567,19 @@ namespace App.AutoTrading
 			base.populate();
 
 			// The strategy list is only filled in the default panel mode.
-			if (Mode != PanelMode.Default)
+			if (Mode != global::Charting.PanelMode.Mode0)
 				return;
 
 			// IsUpdating stays set while rows are rebuilt. It is cleared before a row is selected,
 			// so the selection event runs against a finished table.
 			strategiesTable.IsUpdating = true;
 
-			strategiesTable.Clear();
+			strategiesTable.ClearRows();
 
 			if (backtesterPanel != null)
 				backtesterPanel.populate();
 
-			List<Strategy> strategies = ShellContext.GetInstance().TradingManager.GetStrategies();
+			List<Strategy> strategies = TradeHistory.TradeApplication.Instance.TradeManager.StrategyList;
 			// An empty list can get one default strategy, depending on a resource flag. The list
 			// here is fetched before that add, so the new strategy is expected to arrive through
 			// OnModelChanged instead of this loop.
@@ -554,7 +593,7 @@ namespace App.AutoTrading
 				// Macros are also strategies, but they are never listed in this panel.
 				if (!strategy.IsMacro())
 				{
-					var item = new AutoTradeItem(ShellContext.GetInstance().GetDataProvider(), strategy);
+					var item = new AutoTradeItem(FeatureToggles.CurrentSessionSettings, strategy);
 
 					if (backtesterPanel != null)
 						strategy.MainChart = backtesterPanel.Chart;
@@ -587,17 +626,17 @@ namespace App.AutoTrading
 		{
 			// Teardown starts by dropping the build handler and clearing the selection. That
 			// detaches the strategy handlers while the chart and sub-panels still exist.
-			ShellContext.GetInstance().TradingManager.GetScriptManager().RemoveBuildCompletedHandler(new BuildCompletedHandler(OnBuildCompleted));
+			App.Panels.ScriptManager.For(TradeHistory.TradeApplication.Instance.TradeManager.ModuleStore).RemoveScriptChangedListener(new App.Panels.ScriptChangedHandler(OnBuildCompleted));
 
 			CurrentStrategy = null;
 
 			if (backtesterPanel != null)
 			{
 				backtesterPanel.MaximizedChanged -= new EventHandler(OnBacktesterMaximizedChanged);
-				backtesterPanel.Chart.Model.ModelItemChanged -= new ModelItemChangedHandler<ChartChangeType>(OnChartModelChanged);
-				backtesterPanel.Chart.RemoveRenderersChangedHandler(new VoidHandler(OnChartRenderersChanged));
-				backtesterPanel.Chart.RemoveIndicatorAddedHandler(new Action<IndicatorRenderer>(OnIndicatorAdded));
-				backtesterPanel.Chart.RemoveIndicatorRemovedHandler(new Action<IndicatorRenderer>(OnIndicatorRemoved));
+				backtesterPanel.Chart.Model.ModelItemChanged -= new ChartItems.ItemChangedHandler<ChartChangeType>(OnChartModelChanged);
+				backtesterPanel.Chart.IndicatorsOverlaysChanged -= new Action(OnChartRenderersChanged);
+				backtesterPanel.Chart.AddIndicatorRenderer -= new Action<IndicatorRenderer>(OnIndicatorAdded);
+				backtesterPanel.Chart.RemoveIndicatorRenderer -= new Action<IndicatorRenderer>(OnIndicatorRemoved);
 				backtesterPanel.destroy();
 				backtesterPanel = null;
 			}
@@ -645,7 +684,7 @@ namespace App.AutoTrading
 
 			if (tradeHistoryPanel != null)
 			{
-				tradeHistoryPanel.TradeSelected -= new TradeSelectedHandler(OnTradeSelected);
+				tradeHistoryPanel.ViewOnChartRequested -= new TradeSelectedHandler(OnTradeSelected);
 				tradeHistoryPanel.destroy();
 				tradeHistoryPanel = null;
 			}
@@ -665,7 +704,7 @@ namespace App.AutoTrading
 			exportMenuItem.Click -= new EventHandler(OnImportExportClick);
 			consoleMenuItem.Click -= new EventHandler(OnConsoleClick);
 
-			ShellContext.GetInstance().TradingManager.RemoveModelChangedHandler(new ModelChangedHandler(OnModelChanged));
+			TradeHistory.TradeApplication.Instance.TradeManager.StrategyChanged -= new ModelChangedHandler(OnModelChanged);
 
 			base.destroy();
 		}
@@ -688,21 +727,21 @@ namespace App.AutoTrading
 
 			// Each table's refresh flag is cleared before RefreshData runs, so a change that
 			// arrives during the refresh sets the flag again for the next pass.
-			if (tradeHistoryPanel != null && tradeHistoryPanel.MainTable.NeedsRefresh)
+			if (tradeHistoryPanel != null && tradeHistoryPanel.MainTable.RefreshPending)
 			{
-				tradeHistoryPanel.MainTable.NeedsRefresh = false;
+				tradeHistoryPanel.MainTable.RefreshPending = false;
 				tradeHistoryPanel.MainTable.RefreshData();
 			}
 
-			if (orderBookPanel != null && orderBookPanel.MainTable.NeedsRefresh)
+			if (orderBookPanel != null && orderBookPanel.MainTable.RefreshPending)
 			{
-				orderBookPanel.MainTable.NeedsRefresh = false;
+				orderBookPanel.MainTable.RefreshPending = false;
 				orderBookPanel.MainTable.RefreshData();
 			}
 
-			if (logPanel != null && logPanel.MainTable.NeedsRefresh)
+			if (logPanel != null && logPanel.MainTable.RefreshPending)
 			{
-				logPanel.MainTable.NeedsRefresh = false;
+				logPanel.MainTable.RefreshPending = false;
 				logPanel.MainTable.RefreshData();
 			}
 
@@ -737,13 +776,13 @@ namespace App.AutoTrading
 					ordersPanel.MainTable.RecalculateTotal();
 
 				if (strategiesTable != null)
-					strategiesTable.RefreshRows(false);
+					strategiesTable.RefreshRows();
 
 				if (statisticsPanel != null)
 					statisticsPanel.UpdateData(true);
 
 				if (backtesterPanel != null)
-					backtesterPanel.StatsView.RefreshStats();
+					backtesterPanel.RecalculateTotal();
 			}
 			catch
 			{
@@ -784,25 +823,24 @@ namespace App.AutoTrading
 			strategiesTable.FullRowSelect = true;
 			strategiesTable.MultiSelect = false;
 			strategiesTable.AllowSorting = false;
-			strategiesTable.AllowColumnsMenu = false;
+			strategiesTable.AllowColumnMenu = false;
 			strategiesTable.AllowTotal = false;
 			strategiesTable.ShowCellToolTips = true;
 			strategiesTable.HighlightHoveredRow = true;
-			strategiesTable.SmoothScrolling = true;
 
-			strategiesTable.CellClick += new TableControl.CellClickHandler(OnCellClick);
+			strategiesTable.CellClicked += new QuickTableControls.CellClickEventHandler(OnCellClick);
 			strategiesTable.SelectionChanged += new EventHandler(OnSelectionChanged);
 			strategiesTable.MouseLeave += new EventHandler((sender, e) =>
 			{
-				TooltipManager.GetInstance().Hide(strategiesTable);
+				TooltipManager.GetInstance().Hide();
 			});
 			strategiesTable.AllowSorting = false;
 			strategiesTable.AllowColumnReorder = false;
 
-			strategiesTable.SelectionMode = TableSelectionMode.SingleRow;
-			strategiesTable.RowStyle = TableRowStyle.Flat;
+			strategiesTable.selectionMode = TableSelectionMode.SingleRow;
+			strategiesTable.RowStyle = QuickTableControls.TableRowStyle.Flat;
 
-			strategiesTable.MenuOpening = new CancelEventHandler(OnTableMenuOpening);
+			strategiesTable.ContextMenuOpening = new CancelEventHandler(OnTableMenuOpening);
 
 			RegisterInWorkspace = false;
 
@@ -811,17 +849,17 @@ namespace App.AutoTrading
 
 			// Columns 1 to 4 are the fixed-size buttons: settings, start or stop, more actions,
 			// remove. OnCellClick and SetupRowButtons rely on these indices.
-			strategiesTable.tableColumns[1].IsResizable = false;
-			strategiesTable.tableColumns[2].IsResizable = false;
-			strategiesTable.tableColumns[3].IsResizable = false;
-			strategiesTable.tableColumns[4].IsResizable = false;
+			strategiesTable.tableColumns[1].Resizable = false;
+			strategiesTable.tableColumns[2].Resizable = false;
+			strategiesTable.tableColumns[3].Resizable = false;
+			strategiesTable.tableColumns[4].Resizable = false;
 
 			strategiesTable.tableColumns[1].IsButtonColumn = true;
 			strategiesTable.tableColumns[2].IsButtonColumn = true;
 			strategiesTable.tableColumns[3].IsButtonColumn = true;
 			strategiesTable.tableColumns[4].IsButtonColumn = true;
 
-			strategiesTable.UpdateColumns();
+			strategiesTable.RefreshTable();
 			strategiesTable.Dock = DockStyle.Fill;
 			strategiesTable.SendToBack();
 			MainTable = strategiesTable;
@@ -842,7 +880,7 @@ namespace App.AutoTrading
 
 			SetToolbarVisible(false);
 
-			ShellContext.GetInstance().TradingManager.AddModelChangedHandler(new ModelChangedHandler(OnModelChanged));
+			TradeHistory.TradeApplication.Instance.TradeManager.StrategyChanged += new ModelChangedHandler(OnModelChanged);
 
 			isPerformanceVisible = true;
 
@@ -871,7 +909,7 @@ namespace App.AutoTrading
 			layout.BringToFront();
 
 			// log panel
-			logPanel = new LogPanel(ShellContext.GetInstance());
+			logPanel = new LogPanel(ShellContext.AppSession());
 			logPanel.TopLevel = false;
 			logPanel.Dock = DockStyle.Fill;
 			logPanel.IsEmbedded = true;
@@ -879,25 +917,25 @@ namespace App.AutoTrading
 			layout.LogContainer.Controls.Add(logPanel);
 			logPanel.Visible = true;
 			logPanel.ShowHeader = false;
-			logPanel.ShowCloseButton = false;
+			logPanel.showCloseButton = false;
 			logPanel.IsSplitted = false;
 			logPanel.ShowMenu = false;
 			logPanel.AllowSaveSettings = true;
 			logPanel.RegisterInWorkspace = false;
 
 			// trade history panel
-			tradeHistoryPanel = new TradeHistoryPanel(ShellContext.GetInstance());
+			tradeHistoryPanel = new TradeHistoryPanel(ShellContext.AppSession());
 			tradeHistoryPanel.TopLevel = false;
 			tradeHistoryPanel.IsStrategyMode = true;
 			tradeHistoryPanel.Dock = DockStyle.Fill;
 			tradeHistoryPanel.IsEmbedded = true;
 			tradeHistoryPanel.FormBorderStyle = FormBorderStyle.None;
-			tradeHistoryPanel.TradeSelected += new TradeSelectedHandler(OnTradeSelected);
+			tradeHistoryPanel.ViewOnChartRequested += new TradeSelectedHandler(OnTradeSelected);
 			layout.TradeHistoryContainer.Controls.Add(tradeHistoryPanel);
 			tradeHistoryPanel.Visible = true;
 			tradeHistoryPanel.ShowHeader = false;
 			tradeHistoryPanel.IsLinkedToStrategy = true;
-			tradeHistoryPanel.ShowCloseButton = false;
+			tradeHistoryPanel.showCloseButton = false;
 			tradeHistoryPanel.IsSplitted = false;
 			tradeHistoryPanel.ShowMenu = false;
 			tradeHistoryPanel.SaveDeafaultSettings(true);
@@ -905,7 +943,7 @@ namespace App.AutoTrading
 			tradeHistoryPanel.RegisterInWorkspace = false;
 
 			// order book panel
-			orderBookPanel = new OrderBookPanel(ShellContext.GetInstance());
+			orderBookPanel = new OrderBookPanel(ShellContext.AppSession());
 			orderBookPanel.TopLevel = false;
 			orderBookPanel.IsStrategyMode = true;
 			orderBookPanel.Dock = DockStyle.Fill;
@@ -915,7 +953,7 @@ namespace App.AutoTrading
 			orderBookPanel.Visible = true;
 			orderBookPanel.ShowHeader = false;
 			orderBookPanel.IsLinkedToStrategy = true;
-			orderBookPanel.ShowCloseButton = false;
+			orderBookPanel.showCloseButton = false;
 			orderBookPanel.IsSplitted = false;
 			orderBookPanel.ShowMenu = false;
 			orderBookPanel.SaveDeafaultSettings(true);
@@ -923,7 +961,7 @@ namespace App.AutoTrading
 			orderBookPanel.RegisterInWorkspace = false;
 
 			// statistics panel
-			statisticsPanel = new StatisticsPanel(ShellContext.GetInstance(), false);
+			statisticsPanel = new StatisticsPanel(ShellContext.AppSession(), false);
 			statisticsPanel.TopLevel = false;
 			statisticsPanel.Dock = DockStyle.Fill;
 			statisticsPanel.IsEmbedded = true;
@@ -931,28 +969,28 @@ namespace App.AutoTrading
 			layout.StatisticsContainer.Controls.Add(statisticsPanel);
 			statisticsPanel.Visible = true;
 			statisticsPanel.ShowHeader = false;
-			statisticsPanel.ShowCloseButton = false;
+			statisticsPanel.showCloseButton = false;
 			statisticsPanel.IsSplitted = false;
 			statisticsPanel.ShowMenu = false;
 			statisticsPanel.AllowSaveSettings = true;
 
 			// backtester panel
-			backtesterPanel = new BacktesterPanel(MainForm.Instance.Workspace, ShellContext.GetInstance(), null, true, true, true);
+			backtesterPanel = new BacktesterPanel(Builder.BuilderManager.Instance?.Runner, ShellContext.AppSession(), null, true, true, true);
 			backtesterPanel.TopLevel = false;
 			backtesterPanel.Dock = DockStyle.Fill;
 			backtesterPanel.IsEmbedded = true;
 			backtesterPanel.MaximizedChanged += new EventHandler(OnBacktesterMaximizedChanged);
-			backtesterPanel.Chart.AddIndicatorAddedHandler(new Action<IndicatorRenderer>(OnIndicatorAdded));
-			backtesterPanel.Chart.AddIndicatorRemovedHandler(new Action<IndicatorRenderer>(OnIndicatorRemoved));
+			backtesterPanel.Chart.AddIndicatorRenderer += new Action<IndicatorRenderer>(OnIndicatorAdded);
+			backtesterPanel.Chart.RemoveIndicatorRenderer += new Action<IndicatorRenderer>(OnIndicatorRemoved);
 			backtesterPanel.FormBorderStyle = FormBorderStyle.None;
 			layout.PerformanceContainer.Controls.Add(backtesterPanel);
 			backtesterPanel.ShowHeader = false;
-			backtesterPanel.ShowCloseButton = false;
+			backtesterPanel.showCloseButton = false;
 			backtesterPanel.IsSplitted = false;
 			backtesterPanel.ShowMenu = false;
 			backtesterPanel.HeaderStyle = PanelHeaderStyle.Compact;
-			backtesterPanel.Chart.Model.ModelItemChanged += new ModelItemChangedHandler<ChartChangeType>(OnChartModelChanged);
-			backtesterPanel.Chart.AddRenderersChangedHandler(new VoidHandler(OnChartRenderersChanged));
+			backtesterPanel.Chart.Model.ModelItemChanged += new ChartItems.ItemChangedHandler<ChartChangeType>(OnChartModelChanged);
+			backtesterPanel.Chart.IndicatorsOverlaysChanged += new Action(OnChartRenderersChanged);
 			backtesterPanel.SaveDeafaultSettings(true);
 
 			fullscreenButton = new AdvancedButton();
@@ -998,7 +1036,7 @@ namespace App.AutoTrading
 			// table.
 			OnSelectionChanged(null, null);
 
-			ShellContext.GetInstance().TradingManager.GetScriptManager().AddBuildCompletedHandler(new BuildCompletedHandler(OnBuildCompleted));
+			App.Panels.ScriptManager.For(TradeHistory.TradeApplication.Instance.TradeManager.ModuleStore).AddScriptChangedListener(new App.Panels.ScriptChangedHandler(OnBuildCompleted));
 		}
 
 		/// <summary>
@@ -1013,7 +1051,7 @@ namespace App.AutoTrading
 
 			foreach (Indicator indicator in currentStrategy.GetIndicators())
 			{
-				if (indicator != null && !backtesterPanel.Chart.GetRenderers().Any(renderer => renderer.Indicator == indicator))
+				if (indicator != null && !backtesterPanel.Chart.IndicatorRenderers.Any(renderer => renderer.Indicator == indicator))
 				{
 					currentStrategy.MainChart = null;
 					currentStrategy.MainChart = backtesterPanel.Chart;
@@ -1022,13 +1060,13 @@ namespace App.AutoTrading
 			}
 		}
 
-		private void OnChartModelChanged(ModelItemChange<ChartChangeType> item)
+		private void OnChartModelChanged(ChartItems.IChartItem<ChartChangeType> item)
 		{
 			// Only range changes made by the user are stored on the strategy. Changes made while
 			// LoadStrategyChart has the chart suspended are ignored, so loading a chart does not
 			// overwrite the strategy's saved range.
-			if (item.GetChangeType() == ChartChangeType.Range && CurrentStrategy != null && !backtesterPanel.Chart.State.IsSuspended)
-				CurrentStrategy.ChartRange = backtesterPanel.Chart.Model.GetRange();
+			if (item.GetKey() == ChartChangeType.Interval && CurrentStrategy != null && !backtesterPanel.Chart.Settings.SuspendRefresh)
+				CurrentStrategy.ChartRange = backtesterPanel.Chart.Model.CurrentInterval;
 		}
 
 		private void OnPerformanceTabAction(AdvancedTabItem tabItem)
@@ -1038,13 +1076,13 @@ namespace App.AutoTrading
 
 		private void OnTradeSelected(TradeRecord item)
 		{
-			TradeHistoryPanel.ShowTrade(item, backtesterPanel.Chart, null);
+			TradeHistoryPanel.ViewTradeOnChart(item, backtesterPanel.Chart, null);
 			// Tab 0 of the performance tabs is expected to be the chart that the trade is drawn
 			// on.
 			layout.PerformanceTabs.SelectedTabIndex = 0;
 		}
 
-		private void OnBuildCompleted(BuildMode mode, string fileName, string moduleName)
+		private void OnBuildCompleted(global::Resources.ScriptLookupMode mode, string fileName, string moduleName)
 		{
 			foreach (TableRow row in strategiesTable.Rows)
 			{
@@ -1054,9 +1092,9 @@ namespace App.AutoTrading
 					if (item != null)
 					{
 						Strategy strategy = item.Strategy;
-						ScriptProject project = ShellContext.GetInstance().TradingManager.GetScriptManager().FindProject(strategy.GetAssemblyPath(), ProjectType.Strategy);
+						ScriptProject project = App.Panels.ScriptManager.For(TradeHistory.TradeApplication.Instance.TradeManager.ModuleStore).FindProject(strategy.FilePath, global::Runtime.Shared.ProjectType.Strategy);
 						if (project != null)
-							string.Compare(project.GetProjectFilePath(), fileName, true);
+							string.Compare(project.OriginalFileName, fileName, true);
 					}
 				}
 			}
@@ -1077,19 +1115,19 @@ namespace App.AutoTrading
 		private void OnConsoleClick(object sender, EventArgs e)
 		{
 			if (CurrentStrategy != null)
-				StrategyConsole.Open(this, CurrentStrategy);
+				StrategyConsole.OpenForOwner(this, CurrentStrategy);
 		}
 
 		private void OnEditClick(object sender, EventArgs e)
 		{
 			// The project file is opened when a script project exists for the assembly. Otherwise
 			// the assembly path itself is passed to the editor.
-			string path = currentStrategy.GetAssemblyPath();
-			ScriptProject project = ShellContext.GetInstance().TradingManager.GetScriptManager().FindProject(currentStrategy.GetAssemblyPath(), ProjectType.Strategy);
+			string path = currentStrategy.FilePath;
+			ScriptProject project = App.Panels.ScriptManager.For(TradeHistory.TradeApplication.Instance.TradeManager.ModuleStore).FindProject(currentStrategy.FilePath, global::Runtime.Shared.ProjectType.Strategy);
 			if (project != null)
-				path = project.GetProjectFilePath();
+				path = project.OriginalFileName;
 
-			MainForm.Instance.OpenInEditor(path);
+			Builder.BuilderManager.Instance?.OpenFile(path);
 		}
 
 		private void OnLayoutHandleCreated(object sender, EventArgs e)
@@ -1111,7 +1149,7 @@ namespace App.AutoTrading
 
 				// clearStats is bound to the dialog's check box, which starts checked.
 				bool clearStats = true;
-				if (AdvancedMessageBox.Show(
+				if (AdvancedMessageBox.ShowWithButtonTexts(
 						Resources.Translate("panels.AutoTradingPanel.Strategy \"{1}\" has been modified. Do you want to reload it?", new string[] { CurrentStrategy.Name }, null),
 						Resources.Translate("panels.AutoTradingPanel.update strategy"),
 						MessageBoxButtons.OKCancel,
@@ -1125,15 +1163,15 @@ namespace App.AutoTrading
 					return;
 
 				Strategy strategy = CurrentStrategy;
-				TradingManager manager = ShellContext.GetInstance().TradingManager;
-				ScriptProject project = manager.GetScriptManager().FindProject(strategy.GetAssemblyPath(), ProjectType.Strategy);
+				TradingManager manager = TradeHistory.TradeApplication.Instance.TradeManager;
+				ScriptProject project = App.Panels.ScriptManager.For(TradeHistory.TradeApplication.Instance.TradeManager.ModuleStore).FindProject(strategy.FilePath, global::Runtime.Shared.ProjectType.Strategy);
 				if (project != null)
 				{
 					// The old strategy's properties, running state and report history are captured
 					// before it is removed, because the replacement is built from the rebuilt
 					// assembly.
 					ArrayList properties = strategy.Properties;
-					bool isRunning = strategy.ModuleType == ScriptModuleType.Strategy && strategy.GetTradingState() == TradingState.Running;
+					bool isRunning = strategy.State == TradingState.Running;
 					// The report history is copied into a new list so it stays intact after the
 					// old strategy is removed.
 					List<StatisticItem> reportHistory = new List<StatisticItem>((List<StatisticItem>)strategy.Report.ReportHistory);
@@ -1146,7 +1184,8 @@ namespace App.AutoTrading
 
 						manager.RemoveStrategy(strategy);
 
-						Strategy updatedStrategy = manager.AddStrategy(project.GetAssemblyPath(), strategy.InstrumentDescription, strategy.Period, strategy.HistoryType);
+						Strategy updatedStrategy = Strategy.Load(project.FileName, project.Document);
+						manager.AttachStrategy(updatedStrategy, strategy.InstrumentDescription, strategy.Period, strategy.TimeFrameInfo.HistoryType);
 						ArrayList newProperties = updatedStrategy.Properties;
 
 						// Mode is never carried over. Hash-prefixed properties are kept only when
@@ -1161,8 +1200,8 @@ namespace App.AutoTrading
 							}
 							else if (property.Name.StartsWith("#"))
 							{
-								PropertyItem newProperty = PropertyItem.Find(newProperties, property.Name);
-								if (newProperty == null || newProperty.GetPropertyType() != property.GetPropertyType())
+								PropertyItem newProperty = PropertyItem.FindProperty(newProperties, property.Name);
+								if (newProperty == null || newProperty.ValueType != property.ValueType)
 									properties.RemoveAt(i--);
 							}
 						}
@@ -1171,13 +1210,13 @@ namespace App.AutoTrading
 
 						if (!clearStats)
 						{
-							strategy.CopyStatisticsTo(updatedStrategy);
+							strategy.CopyStateTo(updatedStrategy);
 							updatedStrategy.Report.SetReportHistory(reportHistory);
 						}
 
-						manager.NotifyChanged(updatedStrategy, ModelAction.Update, ModelChangeType.State);
+						manager.ChangeStrategy(updatedStrategy, ModelAction.Update, ModelChangeType.Status);
 						LoadStrategyChart(currentStrategy);
-						updatedStrategy.Log(Resources.Translate("panels.AutoTradingPanel.Strategy updated succesfully"), false);
+						updatedStrategy.PrintMessage(Resources.Translate("panels.AutoTradingPanel.Strategy updated succesfully"), false);
 					}
 					finally
 					{
@@ -1195,15 +1234,15 @@ namespace App.AutoTrading
 				StrategyParamsScreen screen = new StrategyParamsScreen(null, backtesterPanel.Chart);
 				screen.OwnerPanel = UseAsDialogOwner ? this : null;
 				screen.Text = Resources.Translate("screen.StrategyParamsScreen.AddItem");
-				screen.ShowScreen(null, null);
+				screen.ShowDialog(screen.OwnerPanel);
 
-				if (screen.IsAccepted)
+				if (screen.DialogResult == DialogResult.OK)
 				{
-					screen.ApplyParams(null, null);
+					screen.OnOkClicked(null, null);
 
 					Strategy strategy = screen.Strategy;
 					if (strategy != null)
-						ShellContext.GetInstance().TradingManager.AddStrategy(strategy, strategy.InstrumentDescription, strategy.Period, strategy.HistoryType);
+						TradeHistory.TradeApplication.Instance.TradeManager.AttachStrategy(strategy, strategy.InstrumentDescription, strategy.Period, strategy.TimeFrameInfo.HistoryType);
 				}
 			}
 			catch (Exception ex) { Utils.Show(ex); }
@@ -1211,13 +1250,13 @@ namespace App.AutoTrading
 
 		private void AddStrategy(string strategyName)
 		{
-			TradingManager manager = ShellContext.GetInstance().TradingManager;
-			Strategy strategy = manager.CreateStrategy(strategyName);
+			TradingManager manager = TradeHistory.TradeApplication.Instance.TradeManager;
+			Strategy strategy = manager.GetStrategyByName(strategyName);
 			if (strategy != null)
 			{
 				StrategyParamsScreen screen = new StrategyParamsScreen(strategy, backtesterPanel.Chart);
-				screen.ApplyParams(null, EventArgs.Empty);
-				manager.AddStrategy(strategy, strategy.InstrumentDescription, strategy.Period, strategy.HistoryType);
+				screen.OnOkClicked(null, EventArgs.Empty);
+				manager.AttachStrategy(strategy, strategy.InstrumentDescription, strategy.Period, strategy.TimeFrameInfo.HistoryType);
 			}
 		}
 
@@ -1268,11 +1307,11 @@ namespace App.AutoTrading
 					string[] lines = new string[]
 					{
 						Resources.Translate("property.Name") + ": " + CurrentStrategy.Name,
-						Resources.Translate("property.Comments") + ": " + CurrentStrategy.GetComments(),
-						Resources.Translate("property.Copyrights") + ": " + CurrentStrategy.GetCopyright(),
-						Resources.Translate("property.Company") + ": " + CurrentStrategy.GetCompany(),
-						Resources.Translate("property.Author") + ": " + CurrentStrategy.GetAuthor(),
-						Resources.Translate("builder.mainform.version") + ": " + CurrentStrategy.GetVersion()
+						Resources.Translate("property.Comments") + ": " + CurrentStrategy.DisplayComments,
+						Resources.Translate("property.Copyrights") + ": " + CurrentStrategy.Copyrights,
+						Resources.Translate("property.Company") + ": " + CurrentStrategy.Company,
+						Resources.Translate("property.Author") + ": " + CurrentStrategy.Author,
+						Resources.Translate("builder.mainform.version") + ": " + CurrentStrategy.Version
 					};
 					infoIcon.ToolTipText = string.Join(Environment.NewLine, lines);
 				}
@@ -1286,7 +1325,7 @@ namespace App.AutoTrading
 			if (strat == null || backtesterPanel == null)
 				return;
 
-			Instrument instrument = ShellContext.GetInstance().TradingManager.GetInstruments().GetByDescription(strat.InstrumentDescription);
+			global::Trading.Orders.IInstrument instrument = TradeHistory.TradeApplication.Instance.TradeManager.PortfolioStore.FindInstrument(strat.InstrumentDescription);
 
 			if (instrument != null)
 			{
@@ -1294,28 +1333,27 @@ namespace App.AutoTrading
 				// one after another, so the intermediate states do not trigger range tracking in
 				// OnChartModelChanged. Errors leave the chart as it was, and the finally block
 				// always resumes it.
-				backtesterPanel.Chart.State.IsSuspended = true;
+				backtesterPanel.Chart.Settings.SuspendRefresh = true;
 				try
 				{
 					backtesterPanel.Chart.Model.SetInstrument(instrument);
-					backtesterPanel.Chart.Model.SetPeriod(strat.ChartPeriod);
-					backtesterPanel.Chart.Model.SetTimeFrame(strat.TimeFrameInfo.WithPeriod(strat.Period, instrument.DefaultChartHistoryType));
+					backtesterPanel.Chart.Model.SetTimeFrame(new Parties.TimeFrame(strat.Period, instrument.DefaultChartHistoryType));
 					// A strategy with no saved range falls back to a range derived from the time
 					// frame's period.
-					backtesterPanel.Chart.Model.SetRange(strat.ChartRange ?? ChartRange.FromPeriod(backtesterPanel.Chart.Model.GetTimeFrame().GetPeriod()));
+					backtesterPanel.Chart.Model.SetRange(strat.ChartRange ?? global::Charting.HistoryIntervals.GetDefaultInterval(backtesterPanel.Chart.Model.CurrentSelection.GetPeriod()));
 				}
 				catch
 				{
 				}
 				finally
 				{
-					backtesterPanel.Chart.State.IsSuspended = false;
+					backtesterPanel.Chart.Settings.SuspendRefresh = false;
 				}
 			}
 
 			// The strategy is bound and the chart reloaded even when its instrument cannot be
 			// found.
-			backtesterPanel.Chart.SetStrategy(strat);
+			backtesterPanel.CurrentPerformItems = strat;
 			backtesterPanel.Chart.Reload(false, false, false);
 		}
 
@@ -1341,12 +1379,12 @@ namespace App.AutoTrading
 		/// </summary>
 		private void RunStrategyItem(AutoTradeItem autoTradeItem)
 		{
-			if (autoTradeItem.Strategy.GetTradingState() == TradingState.Stopped)
+			if (autoTradeItem.Strategy.State == TradingState.Stopped)
 			{
 				autoTradeItem.IsStopRequested = false;
 				TryRunStrategy(autoTradeItem);
 			}
-			autoTradeItem.Row.Refresh(autoTradeItem);
+			autoTradeItem.Row.RefreshItem(autoTradeItem);
 		}
 
 		/// <summary>
@@ -1355,13 +1393,13 @@ namespace App.AutoTrading
 		/// </summary>
 		private void StartStrategyItem(AutoTradeItem autoTradeItem)
 		{
-			if (autoTradeItem.Strategy.GetTradingState() == TradingState.Running)
+			if (autoTradeItem.Strategy.State == TradingState.Running)
 			{
 				TryStartStrategy(autoTradeItem);
 				autoTradeItem.IsStopRequested = true;
 			}
-			autoTradeItem.Row.Refresh(autoTradeItem);
-			autoTradeItem.Row.Refresh(autoTradeItem);
+			autoTradeItem.Row.RefreshItem(autoTradeItem);
+			autoTradeItem.Row.RefreshItem(autoTradeItem);
 		}
 
 		public void OnRemoveStrategyClick()
@@ -1370,7 +1408,7 @@ namespace App.AutoTrading
 			{
 				if (strategiesTable != null)
 				{
-					DialogResult result = AdvancedMessageBox.Show(
+					DialogResult result = AdvancedMessageBox.ShowWithFocus(
 						Resources.Translate("panel.AutoTrading.AdvancedMessageBox.RemoveAssurance") + " \"" + CurrentStrategy.Name + "\"?\n" + Resources.Translate("panel.AutoTrading.AdvancedMessageBox.RemoveAssurance.DataLost") + "!",
 						"Confirmation",
 						MessageBoxButtons.YesNo,
@@ -1387,7 +1425,7 @@ namespace App.AutoTrading
 					if (result == DialogResult.No || result == DialogResult.Cancel)
 						return;
 
-					ShellContext.GetInstance().TradingManager.RemoveStrategy(CurrentStrategy);
+					TradeHistory.TradeApplication.Instance.TradeManager.RemoveStrategy(CurrentStrategy);
 				}
 			}
 			catch (Exception ex) { Utils.Show(ex); }
@@ -1411,7 +1449,7 @@ namespace App.AutoTrading
 				switch (action)
 				{
 					case ModelAction.Add:
-						item = new AutoTradeItem(ShellContext.GetInstance().GetDataProvider(), strategy);
+						item = new AutoTradeItem(FeatureToggles.CurrentSessionSettings, strategy);
 
 						TableRow row = strategiesTable.AddItem(item);
 						if (row != null)
@@ -1422,7 +1460,7 @@ namespace App.AutoTrading
 						if (strategiesTable.SelectedRows.Count == 0)
 						{
 							strategiesTable.SelectRow(row);
-							strategiesTable.ScrollToSelected();
+							strategiesTable.ScrollToRow(row);
 						}
 						break;
 
@@ -1433,7 +1471,7 @@ namespace App.AutoTrading
 					case ModelAction.Update:
 						// Statistics updates refresh the totals and rebuild the selected
 						// strategy's view. Other updates refresh only that strategy's row.
-						if (changesType == ModelChangeType.Statistics)
+						if (changesType == ModelChangeType.Trades)
 						{
 							UpdateTotal();
 							RefreshCurrentStrategy();
@@ -1450,12 +1488,12 @@ namespace App.AutoTrading
 									// The chart is reloaded only when the changed strategy's row
 									// is the selected one and its instrument or time frame
 									// changed.
-									if (changesType == ModelChangeType.Instrument || changesType == ModelChangeType.TimeFrame)
+									if (changesType == ModelChangeType.Instrument)
 										if (strategiesTable.SelectedRows.Contains(foundRow))
 											LoadStrategyChart(currentStrategy);
 								}
 
-								if (changesType == ModelChangeType.State)
+								if (changesType == ModelChangeType.Status)
 									UpdateMenuItems(strategy);
 							}
 						}
@@ -1483,7 +1521,7 @@ namespace App.AutoTrading
 
 			// Status 0 enables import and export. Status 2 disables them but keeps the console
 			// available. Any other status leaves the items as they are.
-			if (strategy.GetStatus() == 0)
+			if (strategy.Mode == 0)
 			{
 				importMenuItem.Enabled = true;
 				exportMenuItem.Enabled = true;
@@ -1491,7 +1529,7 @@ namespace App.AutoTrading
 				return;
 			}
 
-			if (strategy.GetStatus() == 2)
+			if (strategy.Mode == 2)
 			{
 				importMenuItem.Enabled = false;
 				exportMenuItem.Enabled = false;
@@ -1499,10 +1537,12 @@ namespace App.AutoTrading
 			}
 		}
 
-		private void OnCellClick(TableItem item, int index)
+		private void OnCellClick(TableControl table, int index, int rowIndex)
 		{
 			if (strategiesTable == null)
 				return;
+
+			TableItem item = table.Rows[rowIndex].Item;
 
 			AutoTradeItem autoTradeItem = item as AutoTradeItem;
 			if (autoTradeItem == null)
@@ -1521,14 +1561,14 @@ namespace App.AutoTrading
 				CurrentStrategy = autoTradeItem.Strategy;
 				// The button image and name colour switch right away, before the state change
 				// takes effect, so the row reflects the click at once.
-				if (autoTradeItem.Strategy.GetTradingState() == TradingState.Stopped)
+				if (autoTradeItem.Strategy.State == TradingState.Stopped)
 				{
 					autoTradeItem.Row.Cells[index, true].Button.Image = stopImage;
 					autoTradeItem.Row.Cells[index, true].Button.HoverImage = stopHoverImage;
 					autoTradeItem.Row.Cells[0, true].ForeColor = ThemeManager.GetInstance().CurrentTheme.Colors.ProgressBar_FillColor;
 					RunStrategyItem(autoTradeItem);
 				}
-				else if (autoTradeItem.Strategy.GetTradingState() == TradingState.Running)
+				else if (autoTradeItem.Strategy.State == TradingState.Running)
 				{
 					StartStrategyItem(autoTradeItem);
 					autoTradeItem.Row.Cells[index, true].Button.Image = startImage;
@@ -1542,8 +1582,8 @@ namespace App.AutoTrading
 
 				// Edit is available only when a source file is found for the assembly. Update is
 				// available only when the strategy reports an update.
-				editMenuItem.Enabled = !string.IsNullOrEmpty(MainForm.FindSourceFile(currentStrategy.GetAssemblyPath()));
-				updateMenuItem.Enabled = currentStrategy.HasUpdate;
+				editMenuItem.Enabled = !string.IsNullOrEmpty(App.Panels.ScriptManager.For(TradeHistory.TradeApplication.Instance.TradeManager.ModuleStore)?.FindProject(currentStrategy.FilePath, global::Runtime.Shared.ProjectType.Strategy)?.OriginalFileName);
+				updateMenuItem.Enabled = currentStrategy.NeedsReload;
 
 				Rectangle bounds = strategiesTable.RectangleToScreen(autoTradeItem.Row.Cells[index, true].Bounds);
 				ItemsMenu.Show(new Point(bounds.X, bounds.Bottom));
@@ -1560,7 +1600,7 @@ namespace App.AutoTrading
 			if (item == null)
 				return;
 
-			row.Cells[0, true].ForeColor = item.Strategy.GetStatus() == 0
+			row.Cells[0, true].ForeColor = item.Strategy.Mode == 0
 				? ThemeManager.GetInstance().CurrentTheme.Colors.TableForeColor
 				: ThemeManager.GetInstance().CurrentTheme.Colors.ProgressBar_FillColor;
 
@@ -1572,16 +1612,16 @@ namespace App.AutoTrading
 				HoverImage = settingsHoverImage
 			};
 			row.Cells[1, true].Button = button;
-			row.Cells[1, true].IsButtonCell = true;
+			row.Cells[1, true].EnableButton = true;
 
 			button = new CellButton
 			{
 				Offset = 174,
-				Image = item.Strategy.GetStatus() == 0 ? startImage : stopImage,
-				HoverImage = item.Strategy.GetStatus() == 0 ? startHoverImage : stopHoverImage
+				Image = item.Strategy.Mode == 0 ? startImage : stopImage,
+				HoverImage = item.Strategy.Mode == 0 ? startHoverImage : stopHoverImage
 			};
 			row.Cells[2, true].Button = button;
-			row.Cells[2, true].IsButtonCell = true;
+			row.Cells[2, true].EnableButton = true;
 
 			button = new CellButton
 			{
@@ -1590,7 +1630,7 @@ namespace App.AutoTrading
 				HoverImage = moreActionHoverImage
 			};
 			row.Cells[3, true].Button = button;
-			row.Cells[3, true].IsButtonCell = true;
+			row.Cells[3, true].EnableButton = true;
 
 			button = new CellButton
 			{
@@ -1599,7 +1639,7 @@ namespace App.AutoTrading
 				HoverImage = removeHoverImage
 			};
 			row.Cells[4, true].Button = button;
-			row.Cells[4, true].IsButtonCell = true;
+			row.Cells[4, true].EnableButton = true;
 		}
 
 		private void TryRunStrategy(AutoTradeItem item)
@@ -1699,14 +1739,14 @@ namespace App.AutoTrading
 			if (backtesterPanel == null)
 				return;
 
-			List<Renderer> renderers = backtesterPanel.Chart.GetRenderers()
+			List<Renderer> renderers = backtesterPanel.Chart.IndicatorRenderers
 				.Where(renderer => currentStrategy.GetIndicators().Contains(renderer.Indicator))
 				.ToList();
 
 			if (renderers != null)
 			{
 				for (int i = 0; i < renderers.Count; i++)
-					backtesterPanel.Chart.RemoveRenderer(renderers[i], true, true, false);
+					backtesterPanel.Chart.RemoveIndicator(renderers[i], true, true, false);
 			}
 		}
 
@@ -1718,12 +1758,12 @@ namespace App.AutoTrading
 				return;
 			}
 
-			ordersPanel.AddOrder(sender, message);
+			ordersPanel.OnOrderMessage(sender, message);
 		}
 
 		private void OnStrategyPosition(StrategyTrader sender, PositionMessage message)
 		{
-			positionsPanel.AddPosition(sender, message);
+			positionsPanel.OnPositionMessage(sender, message);
 		}
 
 		public void UpdateTabTitles()
@@ -1794,14 +1834,14 @@ namespace App.AutoTrading
 				for (int i = 0; i < strategiesTable.Rows.Count; i++)
 				{
 					AutoTradeItem autoTradeItem = strategiesTable.Rows[i].Item as AutoTradeItem;
-					if (autoTradeItem != null && autoTradeItem.Strategy != null && autoTradeItem.Strategy.GetTradingState() == TradingState.Running)
+					if (autoTradeItem != null && autoTradeItem.Strategy != null && autoTradeItem.Strategy.State == TradingState.Running)
 					{
 						hasRunningStrategy = true;
 						break;
 					}
 				}
 
-				if (hasRunningStrategy && AdvancedMessageBox.Show(
+				if (hasRunningStrategy && AdvancedMessageBox.ShowMessage(
 						Resources.Translate("panels.AutoTradingPanel.warnRunningStrategy"),
 						Text,
 						MessageBoxButtons.OKCancel,
@@ -1828,9 +1868,9 @@ namespace App.AutoTrading
 		{
 			try
 			{
-				strat.SetStatus(0);
-				strat.SetStopRequested(true);
-				ShellContext.GetInstance().TradingManager.NotifyChanged(strat, ModelAction.Update, ModelChangeType.State);
+				strat.Mode = Strategy.ModeOff;
+				strat.CompleteInternal(true);
+				TradeHistory.TradeApplication.Instance.TradeManager.ChangeStrategy(strat, ModelAction.Update, ModelChangeType.Status);
 
 				List<MessagePart> messageParts = new List<MessagePart>
 				{
@@ -1850,7 +1890,7 @@ namespace App.AutoTrading
 
 		public static void ToggleStrategy(Strategy strat)
 		{
-			if (strat.GetStatus() == 0)
+			if (strat.Mode == 0)
 			{
 				RunStrategy(strat);
 				return;
@@ -1886,10 +1926,10 @@ namespace App.AutoTrading
 
 				// The Reload notification comes before the status change, so listeners can drop
 				// the old renderers. Init then runs on the work queue, off the UI thread.
-				ShellContext.GetInstance().TradingManager.NotifyChanged(strat, ModelAction.Reload, ModelChangeType.State);
-				strat.SetStatus(2);
+				TradeHistory.TradeApplication.Instance.TradeManager.ChangeStrategy(strat, ModelAction.Reload, ModelChangeType.Status);
+				strat.Mode = Strategy.ModeOn;
 				WorkQueue.Enqueue(new WaitCallback(InitStrategy), strat);
-				ShellContext.GetInstance().TradingManager.NotifyChanged(strat, ModelAction.Update, ModelChangeType.State);
+				TradeHistory.TradeApplication.Instance.TradeManager.ChangeStrategy(strat, ModelAction.Update, ModelChangeType.Status);
 			}
 			catch (Exception ex) { Utils.Show(ex); }
 		}
@@ -1903,7 +1943,7 @@ namespace App.AutoTrading
 					return;
 
 				// The status is set to 2 again on the worker, right before Init.
-				strat.SetStatus(2);
+				strat.Mode = Strategy.ModeOn;
 				strat.Init(true);
 			}
 			catch (Exception ex) { Utils.Show(ex); }
@@ -1916,14 +1956,14 @@ namespace App.AutoTrading
 				return;
 
 			PropertyItem propertiesItem = null;
-			propertiesItem = PropertyItem.Find(properties, "TFInfo");
-			if (propertiesItem != null && propertiesItem.GetValue() is TimeFrameSettings)
+			propertiesItem = PropertyItem.FindProperty(properties, "TFInfo");
+			if (propertiesItem != null && propertiesItem.Value is TimeFrameSettings)
 			{
-				var timeFrame = (TimeFrameSettings)propertiesItem.GetValue();
+				var timeFrame = (TimeFrameSettings)propertiesItem.Value;
 
 				// A time frame value is expanded into separate hidden key and chart-type
 				// properties and a Period property, which the strategy's callBack reads.
-				var property = new PropertyItem("AdditionalKey", timeFrame.GetAdditionalKey(), 3, "property.hidden");
+				var property = new PropertyItem("AdditionalKey", timeFrame.AdditionalKey, 3, "property.hidden");
 				properties.Add(property);
 
 				property = new PropertyItem("ChartDataType", (int)timeFrame.GetChartDataType(), 0, "property.hidden");
@@ -1933,13 +1973,13 @@ namespace App.AutoTrading
 				properties.Add(property);
 			}
 
-			propertiesItem = PropertyItem.Find(properties, "Symbol");
+			propertiesItem = PropertyItem.FindProperty(properties, "Symbol");
 
 			// When the symbol changes, the history type is taken from that instrument and the
 			// current period is kept.
 			if (propertiesItem != null)
 				strat.TimeFrameInfo = strat.TimeFrameInfo
-					.WithPeriod(strat.TimeFrameInfo.GetPeriod(), ShellContext.GetInstance().TradingManager.GetHistoryType(propertiesItem.GetValue() as InstrumentDescription));
+					.CopyWith(strat.TimeFrameInfo.GetPeriod(), TradeHistory.TradeApplication.Instance.TradeManager.GetHistoryType(propertiesItem.Value as InstrumentDescription));
 
 			strat.callBack(properties);
 		}
@@ -1954,14 +1994,14 @@ namespace App.AutoTrading
 			// Every property is first put into the input category. Account and Symbol are then
 			// moved to the main parameters group.
 			for (int i = 0; i < tempProperties.Count; i++)
-				((PropertyItem)tempProperties[i]).SetCategory("2_input");
+				((PropertyItem)tempProperties[i]).Group = "2_input";
 
 			for (int i = 0; i < tempProperties.Count; i++)
 			{
 				PropertyItem property = (PropertyItem)tempProperties[i];
 				// Hidden properties and Period are never shown, because Period is edited through
 				// the combined time frame item.
-				if (property.GetCategory() == "property.hidden")
+				if (property.Group == "property.hidden")
 					continue;
 
 				if (property.Name == "Period")
@@ -1969,20 +2009,20 @@ namespace App.AutoTrading
 
 				if (property.Name == "Account")
 				{
-					property.SetCategory("6_main_params");
-					property.SetDisplayName(Resources.Contains("property." + property.Name) ? Resources.Translate("property." + property.Name) : property.Name);
+					property.Group = "6_main_params";
+					property.Caption = Resources.Contains("property." + property.Name) ? Resources.Translate("property." + property.Name) : property.Name;
 
-					if (property.Name == "Account" && (Resources.IsHidden("builder.panel.properties.Account") || ShellContext.GetInstance().TradingManager.IsOffline()))
+					if (property.Name == "Account" && (Resources.IsHidden("builder.panel.properties.Account") || TradeHistory.TradeApplication.Instance.TradeManager.IsOfflineMode))
 						property.Enabled = false;
 				}
 
 				if (property.Name == "Symbol")
 				{
-					property.SetCategory("6_main_params");
+					property.Group = "6_main_params";
 					// Symbol gets an empty list of possible values.
 					IEnumerable<string> values = new List<string>();
-					property.SetPossibleValues(values.ToArray());
-					property.SetDisplayName(Resources.Contains("property." + property.Name) ? Resources.Translate("property." + property.Name) : property.Name);
+					property.Items = values.ToArray();
+					property.Caption = Resources.Contains("property." + property.Name) ? Resources.Translate("property." + property.Name) : property.Name;
 				}
 
 				exposedProperties.Add(property);
@@ -1992,12 +2032,12 @@ namespace App.AutoTrading
 			// The time frame goes out as a single TFInfo item. ApplyStrategyProperties splits it
 			// back into separate properties.
 			item = new PropertyItem("TFInfo", strat.TimeFrameInfo, 175, "property.General");
-			item.SetDisplayName(Resources.Translate("property.Time Frame"));
+			item.Caption = Resources.Translate("property.Time Frame");
 			item.SortIndex = 10;
 			timeFrameProperties.Add(item);
 
 			for (int i = 0; i < timeFrameProperties.Count; i++)
-				((PropertyItem)timeFrameProperties[i]).SetCategory("6_main_params");
+				((PropertyItem)timeFrameProperties[i]).Group = "6_main_params";
 
 			exposedProperties.AddRange(timeFrameProperties);
 
@@ -2024,10 +2064,10 @@ namespace App.AutoTrading
 			Position position = trading as Position;
 			if (position != null)
 				return strat.Contains(position.GetStrategyId())
-					|| position.GetParentId() != "-1" && strat.Contains(position.GetParentId());
+					|| position.GetParentOrderId() != "-1" && strat.Contains(position.GetParentOrderId());
 
 			Trade trade = trading as Trade;
-			return trade != null && strat.Contains(trade.StrategyId);
+			return trade != null && strat.Contains(trade.OrderId);
 		}
 
 		static AutoTradingPanel()
@@ -2076,7 +2116,8 @@ namespace App.AutoTrading
 
 		private AdvancedButton fullscreenButton;
 
-		private List<BasePanel> subPanels;
+		// Made before the base constructor, which localizes and themes the panel (and so its sub-panels) already.
+		private List<BasePanel> subPanels = new List<BasePanel>();
 
 		private Strategy currentStrategy;
 

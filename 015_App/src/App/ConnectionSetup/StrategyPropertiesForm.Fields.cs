@@ -7,5 +7,7 @@ namespace App.ConnectionSetup
 		private Forms2.PanelControl buttonsPanel;
 		private Forms2.ScrollablePanelControl mainParams;
 		private Forms2.ScrollablePanelControl inputParams;
+		// The strategy whose parameters the form edits.
+		private Indicators.CustomColumnFactory strategy;
 	}
 }

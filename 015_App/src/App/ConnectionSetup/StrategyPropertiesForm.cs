@@ -32,7 +32,7 @@ namespace App.ConnectionSetup
 		/// items are created before InitPanel, which sets their Visible flags and needs them
 		/// non-null.
 		/// </summary>
-		private StrategyPropertiesForm(Strategy.Strategy strategy) : base()
+		private StrategyPropertiesForm(Indicators.CustomColumnFactory strategy) : base()
 		{
 			this.FormInput2Style = new ControlLayout.LabelLayoutSettings()
 			{
@@ -73,7 +73,7 @@ namespace App.ConnectionSetup
 			ApplyLocalization();
 		}
 
-		public static void Show(Strategy.Strategy strategy, Point location, System.Windows.Forms.IWin32Window owner)
+		public static void Show(Indicators.CustomColumnFactory strategy, Point location, System.Windows.Forms.IWin32Window owner)
 		{
 			// Any dialog still tracked in instance is closed before a new one is built, so at most
 			// one is tracked at a time.
@@ -99,22 +99,22 @@ namespace App.ConnectionSetup
 
 		private void InitPanel()
 		{
-			_parameters = AccountPerformance.StrategyParameters.GetDialogParameters(strategy);
+			_parameters = App.AutoTrading.AutoTradingPanel.GetStrategyProperties(strategy);
 			ArrayList mainParamsGroup = new ArrayList();
 			ArrayList inputsGroup = new ArrayList();
 
 			for (int i = 0; i < _parameters.Count; i++)
 			{
-				// Entries that are not ConnectionField are skipped for display but stay in
+				// Entries that are not properties are skipped for display but stay in
 				// _parameters, which Apply writes back whole.
-				if (!(_parameters[i] is AppPaths.ConnectionField goParam)) continue;
+				if (!(_parameters[i] is global::Charting.DynProperty goParam)) continue;
 
 				// Only these two group names get an editor; a parameter in any other group is kept
 				// in _parameters but never shown.
-				if (goParam.GetGroup() == "6_main_params")
+				if (goParam.Group == "6_main_params")
 					mainParamsGroup.Add(_parameters[i]);
 
-				else if (goParam.GetGroup() == "2_input")
+				else if (goParam.Group == "2_input")
 					inputsGroup.Add(_parameters[i]);
 			}
 
@@ -142,7 +142,7 @@ namespace App.ConnectionSetup
 		{
 			// Writes back the same _parameters list the editors were built from, including entries
 			// not shown in either tab.
-			AccountPerformance.StrategyParameters.SetDialogParameters(strategy, _parameters);
+			App.AutoTrading.AutoTradingPanel.ApplyStrategyProperties(strategy, _parameters);
 			// Setting DialogResult on a modal form closes it, which triggers OnFormClosed.
 			this.DialogResult = System.Windows.Forms.DialogResult.OK;
 		}
@@ -156,23 +156,14 @@ namespace App.ConnectionSetup
 		{
 			base.ThemeChanged();
 
-			this.Font = ThemeManager.GetCurrent().GetCustomAppearance().GetGlobalFont();
+			this.Font = ThemeManager.GetCurrent().GetFonts().GetControlFont();
 
             tabStrip?.ThemeChanged();
 
-			// Both parameter panels are cast to PanelControl here; ThemeChanged runs from the
-			// constructor after InitializeComponent, so they already exist.
+			// ThemeChanged runs from the constructor after InitializeComponent, so both parameter
+			// panels already exist.
 			if (mainPanel != null)
 			{
-				Color color;
-                color = ThemeManager.GetCurrent().ThemeBrushes.Colors.ToolStripSeparatorColor;
-                ((Forms2.PanelControl)inputParams).BorderBottom.SetColor(color);
-                ((Forms2.PanelControl)inputParams).BorderRight.SetColor(color);
-                ((Forms2.PanelControl)inputParams).BorderLeft.SetColor(color);
-                ((Forms2.PanelControl)mainParams).BorderBottom.SetColor(color);
-                ((Forms2.PanelControl)mainParams).BorderRight.SetColor(color);
-                ((Forms2.PanelControl)mainParams).BorderLeft.SetColor(color);
-
 				Color backColor = ThemeManager.GetCurrent().ThemeBrushes.Colors.Window_BackgroundColor;
 				inputParams.SetBackColor(backColor);
 				mainParams.SetBackColor(backColor);
@@ -231,7 +222,6 @@ namespace App.ConnectionSetup
             // 
             this.mainParams.AutoScroll = true;
             this.mainParams.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.mainParams.EnableScrollBarColorChange(true);
             this.mainParams.Location = new System.Drawing.Point(0, 25);
             this.mainParams.Margin = new System.Windows.Forms.Padding(0);
             this.mainParams.Name = "mainParams";
@@ -242,7 +232,6 @@ namespace App.ConnectionSetup
             // 
             this.inputParams.AutoScroll = true;
             this.inputParams.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.inputParams.EnableScrollBarColorChange(true);
             this.inputParams.Location = new System.Drawing.Point(0, 25);
             this.inputParams.Margin = new System.Windows.Forms.Padding(0);
             this.inputParams.Padding = new System.Windows.Forms.Padding(0, 0, 0, 1);
@@ -264,7 +253,7 @@ namespace App.ConnectionSetup
             this.tabStrip.addButton.Visible = false;
             this.tabStrip.DrawBottomLine = true;
             this.tabStrip.TabIndex = 0;
-            this.tabStrip.AdvancedTabStripStyle = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedTabStripStyle.Default;
+            this.tabStrip.AdvancedTabStripStyle = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedTabStripStyle.Standard;
             this.tabStrip.Text = "advancedTabStrip1";
             this.tabStrip.TooltipDirection = AdvancedControls.TooltipPlacement.Right;
             // 

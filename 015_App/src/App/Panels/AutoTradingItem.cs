@@ -41,6 +41,12 @@ namespace App.Panels
         private IAccountPerformItems script;
         public string ItemId => itemId;
 
+        /// <summary>The strategy the row shows (the program's strategy, a performance item of its account).</summary>
+        public Indicators.CustomColumnFactory Strategy => script as Indicators.CustomColumnFactory;
+
+        /// <summary>The row's strategy was asked to stop (its stop button clicked while it ran).</summary>
+        public bool IsStopRequested { get; set; }
+
         public AutoTradingItem(SessionSettings sett, IAccountPerformItems script)
             : base(sett)
         {

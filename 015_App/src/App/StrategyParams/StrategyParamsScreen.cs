@@ -17,7 +17,6 @@ using Data2;
 using Parties;
 using Resources;
 using Scripting;
-using Strategies;
 using TableItems;
 
 namespace App.StrategyParams
@@ -26,6 +25,9 @@ namespace App.StrategyParams
     using PropertyHelper = Indicators.ScriptIndicator;
     using InstrumentCache = App.DataSource.InstrumentCache;
     using TimeFrameHelper = Builder.TimeFrameHelper;
+    // The strategy picked in the script lookup: its project entry (module file and settings document).
+    using MetaClassInformation = ProjectModel.ProjectEntry;
+    using InstrumentSortType = SymbolOptions.SymbolOptions2;
     public class StrategyParamsScreen : AdvancedForm, IColorsEntity, ChartSymbol
     {
         private IWin32Window ownerWindow;
@@ -37,6 +39,19 @@ namespace App.StrategyParams
         private MetaClassInformation m_selectStrat;
 
         internal DataCache DataCache { get { return Core2.AppContext.AppSession().AccountData.DCache; } }
+
+        /// <summary>The window the script picker opens over.</summary>
+        internal IWin32Window OwnerPanel
+        {
+            get { return ownerWindow; }
+            set { ownerWindow = value; }
+        }
+
+        /// <summary>The strategy defined or edited here (the program's strategy).</summary>
+        internal Indicators.CustomColumnFactory Strategy
+        {
+            get { return strat as Indicators.CustomColumnFactory; }
+        }
 
         /// <summary>
         /// Switches the dialog to edit mode: the definition group, tab strip and remote-hosting row
@@ -115,12 +130,11 @@ namespace App.StrategyParams
             this.MaximizeBox = false;
             funcPanel.BackColor = Color.Transparent;
             StratAmountButton.Image = (Image)Localizer.GetEmbeddedImage("resources.Settings.scripts.png");
-            ((InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache()).getSortedInstruments(InstrumentSortType.Moex | InstrumentSortType.OtherDepositories);
             instrumentsLookup.SetInstrumentTypeFilter(InstrumentSortType.All);
             instrumentsLookup.ResetLookup(null, false);
 
             strategyParams.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
-            scrollablePanelNew2.newBackColor(AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor);
+            scrollablePanelNew2.SetBackColor(AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor);
             strategyParamsPanel.Dock = DockStyle.Fill;
             periodCombo.Items.AddRange(TimeFrameHelper.GetTimeFrames());
             // These two time frames are taken out of the period list, so they cannot be chosen
@@ -159,8 +173,18 @@ namespace App.StrategyParams
             strategyLookup?.Localize();
         }
 
-        public InstrumentDescription SelectedInstrument { get; internal set; }
-        public TimeFrame SelectedPeriod { get; internal set; }
+        /// <summary>The instrument chosen in the symbol lookup.</summary>
+        public InstrumentDescription SelectedInstrument => instrumentsLookup.SelectedInstrument?.InstrumentDescription;
+
+        /// <summary>The period chosen in the period list (its display name among the chart periods').</summary>
+        public TimeFrame SelectedPeriod
+        {
+            get
+            {
+                int index = Array.IndexOf(Charting4.ChartPeriods.DefaultPeriods.DisplayNames, periodCombo.SelectedItem as string);
+                return index < 0 ? null : new TimeFrame(Charting4.ChartPeriods.DefaultPeriods.GetPeriods()[index], 1);
+            }
+        }
 
         private void FillAccountLookup()
         {
@@ -204,9 +228,10 @@ namespace App.StrategyParams
                 SetProps(props);
             }
 
-            // The remote-hosting row and the store button appear only when a terminal type is set.
-            labIsRemoteHost.Visible = chIsRemotingHosting.Visible = !string.IsNullOrEmpty(Utils.TerminalType);
-            butStoreStrategy.Visible = !string.IsNullOrEmpty(Utils.TerminalType);
+            // The program hosts no strategy remotely and stores none on a server: the remote-hosting
+            // row and the store button stay hidden.
+            labIsRemoteHost.Visible = chIsRemotingHosting.Visible = false;
+            butStoreStrategy.Visible = false;
 
         }
 
@@ -241,7 +266,7 @@ namespace App.StrategyParams
                         i--;
                     }
                 }
-                AdvancedLayoutHelper.FillProperties(scrollablePanelNew2, props, null, null, false, true, false, -1, null, 8, 15);
+                App.Binding.PropertiesForm.BuildPropertyControls(scrollablePanelNew2, props, null, null, false, true, false, -1, null, 8, 15);
             }
             catch (Exception ex)
             {
@@ -277,7 +302,7 @@ namespace App.StrategyParams
                         account.SetValue(strategyLookup.SelectedItems);
                     }
 
-                    // Only controls whose Tag is a PropertyControl contribute, so parameters
+                    // Only controls whose Tag is a binding of its field contribute, so parameters
                     // without an editor keep their current values.
                     foreach (PropertyItem prop in GetExtensionParameters())
                     {
@@ -344,13 +369,15 @@ namespace App.StrategyParams
             var metaType = GetSelectedDefinition();
             if (metaType != null)
             {
-                var strategy = IAccountPerformItems.CreateStrategy(metaType.GetMetaType(), metaType.GetVersion());
-                // Mode, time frame, instrument and remote hosting are set right after creation,
-                // before the properties are read to fill the form.
-                strategy.SetMode(0);
-                ((PropertyHelper)strategy).TimeFrameInfo = SelectedPeriod.CreateTimeFrameInfo(((PropertyHelper)strategy).TimeFrameInfo.Interval);
+                var strategy = Indicators.CustomColumnFactory.Load(metaType.FileName, metaType.Document);
+                if (strategy == null)
+                    return null;
+                // Mode, time frame and instrument are set right after creation, before the
+                // properties are read to fill the form.
+                ((Indicators.CustomColumnFactory)strategy).Mode = Indicators.CustomColumnFactory.ModeOff;
+                if (SelectedPeriod != null)
+                    ((PropertyHelper)strategy).TimeFrameInfo = ((PropertyHelper)strategy).TimeFrameInfo.CopyWith(SelectedPeriod.Period);
                 ((PropertyHelper)strategy).InstrumentDescription = Core2.AppContext.AppSession()?.AccountData.GetInstrumentCache().GetByDescriptionOrDefault(SelectedInstrument).InstrumentDescription;
-                strategy.SetRemoteHosting(false);
                 return strategy;
             }
             return null;
@@ -360,19 +387,19 @@ namespace App.StrategyParams
         {
             if (m_selectStrat != null)
             {
-                // The definition is looked up again by name in the category cache for strategy
+                // The definition is looked up again by its file among the session's strategy
                 // projects.
-                var meta = Core2.AppContext.AppSession().AccountData.GetCategoryCache().GetCategoryByName(m_selectStrat.GetMetaName(), Runtime.Shared.ProjectType.Strategy);
+                var meta = App.Panels.ScriptManager.For(TradeHistory.TradeApplication.Instance.TradeManager.ModuleStore)?.FindProject(m_selectStrat.FileName, global::Runtime.Shared.ProjectType.Strategy);
                 if (meta != null)
                 {
-                    // A definition whose stored version or modifier differs from the picked one is
-                    // replaced by the cached copy, so the strategy is built from the current
-                    // definition rather than the one shown at pick time.
-                    if (meta.GetVersion() != m_selectStrat.GetVersion() || meta.ModifiedBy != m_selectStrat.ModifiedBy)
+                    // A definition that differs from the picked one is replaced by the cached copy,
+                    // so the strategy is built from the current definition rather than the one
+                    // shown at pick time.
+                    if (!ReferenceEquals(meta, m_selectStrat))
                     {
                         // The instance is created and disposed at once; only the cached definition
                         // is kept.
-                        IAccountPerformItems modifyStrategy = IAccountPerformItems.CreateStrategy(meta.GetMetaType(), meta.GetVersion());
+                        IAccountPerformItems modifyStrategy = Indicators.CustomColumnFactory.Load(meta.FileName, meta.Document);
                         if(modifyStrategy!=null)
                             modifyStrategy.Dispose();
 
@@ -386,7 +413,11 @@ namespace App.StrategyParams
 
         private ArrayList GetProperties(IAccountPerformItems strategy)
         {
-            ArrayList properties = ((PropertyHelper)strategy).Properties;
+            // The editors are built over settings fields: each of the strategy's properties is
+            // copied into one through its saved form.
+            ArrayList properties = new ArrayList();
+            foreach (DynProperty property in ((PropertyHelper)strategy).Properties)
+                properties.Add(new AppPaths.ConnectionField(property.ToXmlNode()));
 
             return properties;
         }
@@ -396,9 +427,10 @@ namespace App.StrategyParams
             var prop = new ArrayList();
             // Collects the edited parameter objects from the layout's controls in their order on
             // the panel.
-            for (int i = 0; i < strategyParams.Controls.Count; i++)
-                if (strategyParams.Controls[i].Tag is PropertyControl)
-                    prop.Add(((PropertyControl)strategyParams.Controls[i].Tag).property);
+            Control.ControlCollection controls = scrollablePanelNew2.GetControls();
+            for (int i = 0; i < controls.Count; i++)
+                if (controls[i].Tag is App.Binding.BindingRelation)
+                    prop.Add(((App.Binding.BindingRelation)controls[i].Tag).Field);
             return prop;
         }
         internal void UpdateStrategyProperties(IAccountPerformItems strat, ArrayList newProps)
@@ -413,7 +445,7 @@ namespace App.StrategyParams
         {
             try
             {
-                List<Account> accounts = Core2.AppContext.AppSession().AccountData.GetRole().GetRoleAccounts(true, true, false);
+                List<Account> accounts = new List<Account>(TradeHistory.TradeApplication.Instance.TradeManager.GetAccountsOfCurrentUser().Values);
                 accountLookup.AddItems(accounts, true, null, true);
             }
             catch (Exception ex)
