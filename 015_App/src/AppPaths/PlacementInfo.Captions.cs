@@ -10,5 +10,14 @@ namespace AppPaths
         {
             return global::Localization.Localizer.GetString(global::App.Localization.LocalizationKeys.GeneralMessageBoxError);
         }
+
+        /// <summary>
+        /// The caption of a warning message box (the builder's warning title, "builder.mainform.Warning"), as the back
+        /// tester titles the optimizer's refusals.
+        /// </summary>
+        public static string WarningCaption()
+        {
+            return global::Localization.Localizer.GetString("builder.mainform.Warning");
+        }
     }
 }

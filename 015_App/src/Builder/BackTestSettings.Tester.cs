@@ -65,6 +65,62 @@ namespace Builder
         /// <summary>The script process the back-tester runs for this item.</summary>
         internal ProjectModel.ErrorReporter ActiveProcess { get; set; }
 
+        /// <summary>The search an optimization of this item runs (the "OptAlgoType" setting).</summary>
+        internal Optimization.OptimizationAlgorithm AlgorithmType
+        {
+            get { return optimizationAlgorithm; }
+        }
+
+        /// <summary>The most epochs the search runs (the "CycleLimit" setting).</summary>
+        internal int MaxIterations
+        {
+            get { return cycleLimit; }
+        }
+
+        /// <summary>The genetic search's chromosomes (the "Chromosomes count" setting).</summary>
+        internal int PopulationSize
+        {
+            get { return chromosomesCount; }
+        }
+
+        /// <summary>The other searches' particles (the "Particles count" setting).</summary>
+        internal int SampleSize
+        {
+            get { return particlesCount; }
+        }
+
+        /// <summary>The genetic search keeps the best chromosome of a generation in the next (the "Use elitism" setting).</summary>
+        internal bool KeepElite
+        {
+            get { return useElitism; }
+        }
+
+        /// <summary>The optimization window of a walk-forward step (the "ISPeriod" setting) and its re-test window ("OSPeriod").</summary>
+        internal TimeSpan InSamplePeriod
+        {
+            get { return isPeriod; }
+        }
+
+        internal TimeSpan OutOfSamplePeriod
+        {
+            get { return osPeriod; }
+        }
+
+        /// <summary>The ids of the test's instruments: the main one first, then the additional ones.</summary>
+        internal List<string> InstrumentIds
+        {
+            get
+            {
+                List<string> ids = new List<string>();
+                if (instrument != null)
+                    ids.Add(instrument.InstrumentId);
+                foreach (com.TalnoNor.Trading.util.ScripItemBackTestingData data in additionalInstruments)
+                    if (data.instrument != null)
+                        ids.Add(data.instrument.InstrumentId);
+                return ids;
+            }
+        }
+
         /// <summary>How many optimizations of this item were started.</summary>
         internal int RunCount { get; set; }
     }

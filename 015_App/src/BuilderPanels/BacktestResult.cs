@@ -291,7 +291,7 @@ public partial class BacktestResult : IPerformItems
         this.report = strat.Report.Clone();
         this.filePerformanceType = (walkForwarding ? FilePerformanceType.WalkForward : FilePerformanceType.GridSearch);
         this.FillTableData(rowIndex, strat.Report);
-        this.fileName = BacktestResult.BuildFilePath(strat, mode);
+        this.fileName = BacktestResult.BuildFilePath(strat.GetScriptPath(), mode);
         if (serialize)
         {
             this.Save();
@@ -400,11 +400,11 @@ public partial class BacktestResult : IPerformItems
         this.tableData[40] = FReport.ExpectedPayoff[StatisticRowType.Total];
     }
 
-    internal static string BuildFilePath(IAccountPerformItems strat, BacktestResult.StorageLocation mode)
+    internal static string BuildFilePath(string scriptPath, BacktestResult.StorageLocation mode)
     {
         string directory = BacktestResult.GetDirectoryForMode(mode);
         ProjectPaths.EnsureDirectory(directory);
-        string name = Path.GetFileNameWithoutExtension(strat.GetScriptPath());
+        string name = Path.GetFileNameWithoutExtension(scriptPath);
         // Dots replace colons in the time because colons are not allowed in Windows file names,
         // e.g. "12.03.24 14.05.09 3" followed by the counter.
         string time = Utils.Now().ToString("dd.MM.yy HH.mm.ss f");

@@ -315,8 +315,8 @@ namespace BuilderPanels
             runner = BuilderManager.Instance.Runner;
             runner.ResultAdded += OnResultAdded;
             runner.OptimizationFinished += OnOptimizationFinished;
-            runner.WalkForward.StepAdded += OnWalkForwardResult;
-            runner.WalkForward.StepUpdated += OnWalkForwardResult;
+            runner.WalkForward.OptimizationCompleted += OnWalkForwardResult;
+            runner.WalkForward.BacktestingCompleted += OnWalkForwardResult;
             targetNames = new List<string>();
             // This key order fixes the position of each target name in ConstraintItem.TargetNames,
             // and RefreshLocalizedTexts must keep the same order.
@@ -945,8 +945,8 @@ namespace BuilderPanels
                 {
                     runner.ResultAdded -= OnResultAdded;
                     runner.OptimizationFinished -= OnOptimizationFinished;
-                    runner.WalkForward.StepAdded -= OnWalkForwardResult;
-                    runner.WalkForward.StepUpdated -= OnWalkForwardResult;
+                    runner.WalkForward.OptimizationCompleted -= OnWalkForwardResult;
+                    runner.WalkForward.BacktestingCompleted -= OnWalkForwardResult;
                     runner = null;
                 }
 

@@ -76,15 +76,17 @@ using ScriptContext = ScriptEngine.ScriptContext;
 using IChartIndicator = Indicators.IScriptItem;
 using ProjectEventHandler = App.Scripting.NotifyEventHandler;
 using ProjectEventArgs = App.Scripting.ModuleEventArgs;
+using ParameterUpdate = ProjectWizard.OptimizerItem;
+using IStrategyResult = Indicators.IScriptRuntime;
 
 namespace Optimization
 {
+    using Localization = global::Localization.Localizer;
     internal delegate void OptimizerPassHandler(OptimizationRunner optimizer, OptimizationProgressEventArgs e);
 
     /// <summary>A result of an optimization epoch or of a back test (the result file of the run).</summary>
     internal delegate void OptimizationEventHandler2(IStrategyResult result);
 
-    using Localization = global::Localization.Localizer;
     /// <summary>
     /// The autonomous optimization of the back tester: the optimizer and the walk-forward runner,
     /// the check of the optimized parameters, the algorithm built from the item's settings and
@@ -137,7 +139,7 @@ namespace Optimization
         }
         partial void SetTaskStrategy(TradingStrategy strat)
         {
-            ((OptimizationTask)(object)Optimizer.Algorithm.GetTask()).TestStrategy = strat;
+            ((OptimizationTask)(object)Optimizer.Algorithm.Scale).Strategy = strat;
         }
         partial void ValidateOptimization(StrategyItem item, ref bool isValid)
         {
@@ -145,14 +147,14 @@ namespace Optimization
         }
         partial void PrepareOptimization(StrategyItem item, TradingStrategy testUnitStrategy, ref object algorithm)
         {
-            Algorithms.Algorithm optAlgo;
+            Algorithms.IDataSeriesSource optAlgo;
             OptimizationTask obsInt = new OptimizationTask(testUnitStrategy);
             obsInt.Tester = this;
             obsInt.Targets = item.Targets;
             obsInt.SetInstrumentIds(item.InstrumentIds.ToArray());
             obsInt.IsBacktest = true;
             List<OptimizationParameter2> pvs = new List<OptimizationParameter2>();
-            foreach (ParameterUpdate paramUpdValue in item.ParameterUpdates)
+            foreach (ParameterUpdate paramUpdValue in item.OptimizerItems)
             {
                 if (paramUpdValue.Enabled)
                 {
@@ -162,18 +164,18 @@ namespace Optimization
             obsInt.SetParameters(pvs.ToArray());
             // Algorithm type 0 is sized by PopulationSize, every other type by
             // SampleSize.
-            optAlgo = AlgorithmFactory.Create((int)item.AlgorithmType, ((int)item.AlgorithmType == 0) ? item.PopulationSize : item.SampleSize, obsInt);
-            Hashtable algoParams = item.GetAlgorithmSettings();
+            optAlgo = Algorithms.OptimizerBase.CreateAlgorithm((int)item.AlgorithmType, ((int)item.AlgorithmType == 0) ? item.PopulationSize : item.SampleSize, obsInt);
+            Hashtable algoParams = item.GetOptimizationParameters();
             // MaxIterations overrides any "Maximum of iterations" value in the
             // stored settings.
             algoParams["Maximum of iterations"] = item.MaxIterations;
-            ((IConfigurableAlgorithm)optAlgo).Configure(algoParams);
+            optAlgo.Values = algoParams;
             totalIterations = CalculateIterations(item, obsInt);
             algorithm = optAlgo;
         }
         partial void StartOptimization(object algorithm, CashItemWindow testData, StrategyItem item, bool isSaveResult, ref bool isOk)
         {
-            Algorithms.Algorithm optAlgo = (Algorithms.Algorithm)algorithm;
+            Algorithms.IDataSeriesSource optAlgo = (Algorithms.IDataSeriesSource)algorithm;
             if (isSaveResult)
             {
                 isOk = this.RunWalkForward(optAlgo, testData, item);
@@ -202,7 +204,7 @@ namespace Optimization
             {
                 return;
             }
-            int b = Optimizer.Algorithm.GetTask().GetIteration();
+            int b = Optimizer.Algorithm.Scale.Iteration;
             string c = null;
             string d = null;
             // The remaining time extrapolates the elapsed time linearly. Iteration 25 of 100 after
@@ -239,7 +241,7 @@ namespace Optimization
         /// totalIterations after it, whatever was reached. Any failure or abort resets progress and
         /// completes the test.
         /// </summary>
-        internal bool RunOptimization(Algorithms.Algorithm algo, CashItemWindow td)
+        internal bool RunOptimization(Algorithms.IDataSeriesSource algo, CashItemWindow td)
         {
             try
             {
@@ -280,9 +282,9 @@ namespace Optimization
         internal bool ValidateOptimizationParameters(StrategyItem item)
         {
             bool isEnabled = false;
-            for (int i = 0; i < item.ParameterUpdates.Count; i++)
+            for (int i = 0; i < item.OptimizerItems.Count; i++)
             {
-                ParameterUpdate paramUpdate = item.ParameterUpdates[i];
+                ParameterUpdate paramUpdate = item.OptimizerItems[i];
                 var p = paramUpdate.Parameter;
                 if (paramUpdate.Enabled && p.Min > p.Max)
                 {
@@ -294,7 +296,7 @@ namespace Optimization
             }
             if (!isEnabled)
             {
-                if (item.ParameterUpdates.Count > 0)
+                if (item.OptimizerItems.Count > 0)
                 {
                     ShowMessage(Localization.Get("optimizator.noparameterschecked"), PlacementInfo.WarningCaption());
                 }
@@ -305,12 +307,12 @@ namespace Optimization
                 return false;
             }
             int totalPeriod = 0;
-            foreach (TargetWeight bound in item.Targets)
+            foreach (OptTarget bound in item.Targets)
             {
                 // Weights are summed by absolute value, so +2 and -2 give 4 and pass. A non-empty
                 // target list fails only when no used target has a nonzero weight, and an empty
                 // list passes.
-                if (bound.Use) totalPeriod += Math.Abs(bound.Weight);
+                if (bound.IsUsed) totalPeriod += Math.Abs(bound.Weight);
             }
             if (item.Targets.Count > 0 && totalPeriod == 0)
             {
@@ -327,24 +329,24 @@ namespace Optimization
         /// </summary>
         internal static int CalculateIterations(StrategyItem item, OptimizationTask task)
         {
-            if (item.AlgorithmType == OptimizationResult.Genetic)
+            if (item.AlgorithmType == OptimizationAlgorithm.Genetic)
             {
                 if (!item.KeepElite)
                 {
-                    return item.MaxIterations * item.Generations;
+                    return item.MaxIterations * item.GetPopulationSize();
                 }
-                return item.MaxIterations * (item.Generations - 1) + 1;
+                return item.MaxIterations * (item.GetPopulationSize() - 1) + 1;
             }
-            if (item.AlgorithmType == OptimizationResult.BruteForce)
+            if (item.AlgorithmType == OptimizationAlgorithm.BruteForce)
             {
-                return AlgorithmFactory.
-                    CountCombinations(task.GetStartValues(),
-                        task.GetEndValues(), task.GetSteps(),
-                        task.GetPrecisions());
+                return Algorithms.OptimizerBase.
+                    CountGridPoints(task.VariableCount,
+                        task.LowerBounds, task.UpperBounds,
+                        task.IntegerVariables);
             }
-            if (item.AlgorithmType == OptimizationResult.Random)
+            if (item.AlgorithmType == OptimizationAlgorithm.ParticleSwarm)
             {
-                return item.MaxIterations * item.Generations;
+                return item.MaxIterations * item.GetPopulationSize();
             }
             return 0;
         }
@@ -360,7 +362,7 @@ namespace Optimization
         /// periods. AbortOptimization in finally always runs, on success too, and clears the flag
         /// again through CompleteTest.
         /// </summary>
-        internal bool RunWalkForward(Algorithms.Algorithm algo, CashItemWindow td, StrategyItem item)
+        internal bool RunWalkForward(Algorithms.IDataSeriesSource algo, CashItemWindow td, StrategyItem item)
         {
             try
             {

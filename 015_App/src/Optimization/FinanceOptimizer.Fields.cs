@@ -7,7 +7,7 @@ namespace Optimization
     internal partial class FinanceOptimizer
     {
         /// <summary>The strategy whose inputs are optimized (Strategy).</summary>
-        private IAccountPerformItems strategy;
+        private IPerformItems strategy;
 
         /// <summary>The builder's runner the tests run on (OptimizationSettings).</summary>
         private ScriptRunner runner;
@@ -66,6 +66,26 @@ namespace Optimization
         private int constraintCount;
 
         private bool hasConstraints;
+
+        /// <summary>The back tester whose optimization the optimizer scores (set when the tester builds it).</summary>
+        internal BackTester Tester { get; set; }
+
+        /// <summary>The optimizer scores back tests (set by the back tester).</summary>
+        internal bool IsBacktest { get; set; }
+
+        /// <summary>The ids of the test's instruments (SetInstrumentIds).</summary>
+        private string[] instrumentIds;
+
+        internal void SetInstrumentIds(string[] ids)
+        {
+            instrumentIds = ids;
+        }
+
+        /// <summary>How many results have been scored so far (the number of the last result).</summary>
+        internal int GetNumber()
+        {
+            return evaluationCount;
+        }
 
         /// <summary>Set false at construction; nothing of this optimizer switches it on.</summary>
         private bool optionEnabled;

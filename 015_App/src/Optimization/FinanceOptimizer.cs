@@ -22,7 +22,7 @@ using ExecutionMode = ProjectModel.WatchKind;
 
 namespace Optimization {
 	internal partial class FinanceOptimizer : CAlgorithm, IDisposable {
-		internal FinanceOptimizer(IAccountPerformItems strat) {
+		internal FinanceOptimizer(IPerformItems strat) {
 			pendingTests = new List<TestThread>();
 			algorithmName = "FinanceOptimization";
 			parameterCount = 1;
@@ -44,7 +44,7 @@ namespace Optimization {
 			threadCount = Utils.GetThreadCount();
 		}
 
-		internal IAccountPerformItems Strategy {
+		internal IPerformItems Strategy {
 			get {
 				return strategy;
 			}

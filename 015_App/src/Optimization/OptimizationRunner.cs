@@ -2,7 +2,13 @@ using ScriptProcess = ProjectModel.ErrorReporter;
 using TradingStrategy = Indicators.CustomColumnFactory;
 using BacktestResultFile = BuilderPanels.BacktestResult;
 using OptimizationTask = Optimization.FinanceOptimizer;
-using Algorithm = Algorithms.Algorithm;
+using Algorithm = Optimization.Algorithms.IDataSeriesSource;
+using Strategy = Indicators.IScriptRuntime;
+using StrategyResult = Indicators.IScriptRuntime;
+using InputParameter = Bytecode.InputItem;
+using HistoryManager = Builder.BuilderManager;
+using ValueUtils = Bytecode.ScriptUtilities;
+using ScriptRuntimeMode = ProjectModel.WatchKind;
 using CashItemWindow = Statistics.CashItemWindow;
 using Backtester = Optimization.BackTester;
 using System;
@@ -21,7 +27,7 @@ namespace Optimization
         {
             this.tester = tester;
             // Unsubscribed in Dispose. Until then the tester's event keeps this runner reachable.
-            this.tester.OptimizationStopped += OnOptimizationStopped;
+            this.tester.OptimizationStopping += OnOptimizationStopped;
         }//OptimizationRunner(..)
         /// <summary>Callback of event <see cref="Backtester.OptimizationStopped"/></summary>
         /// <remarks>Resets member fields when optimization was ended</remarks>
@@ -29,8 +35,8 @@ namespace Optimization
         {
             // The cancel flag stops the epoch loop after the current report and keeps
             // RunOptimization from finishing a second time.
-            if (this.algorithm != null && this.algorithm.GetTask() != null)
-                ((OptimizationTask)this.algorithm.GetTask()).IsCanceled = true;
+            if (this.algorithm != null && this.algorithm.Scale != null)
+                ((OptimizationTask)this.algorithm.Scale).IsCancelled = true;
             this.isRunning = false;
         }//OnOptimizationStopped()
         /// <summary>Backtester to which it is related</summary>
@@ -44,7 +50,7 @@ namespace Optimization
         {
             if (this.tester != null)
             {
-                this.tester.OptimizationStopped -= OnOptimizationStopped;
+                this.tester.OptimizationStopping -= OnOptimizationStopped;
                 this.tester = null;
             }
             this.algorithm = null;
@@ -64,38 +70,38 @@ namespace Optimization
         {
             // The algorithm is stored even when the method returns false.
             algorithm = algo;
-            OptimizationTask parameters = (OptimizationTask)algo.GetTask();
-            Strategy sgy = parameters.SourceStrategy;
+            OptimizationTask parameters = (OptimizationTask)algo.Scale;
+            Strategy sgy = parameters.Strategy;
             if (data == null)
                 return false;
-            System.Collections.Generic.List<OptimizationParameter2> inputsInfo = parameters.InputsInfo;
+            System.Collections.Generic.List<OptimizationParameter2> inputsInfo = parameters.Parameters;
             // The first matrix row is written as input values before preparing, so the prepared
             // copy starts from them.
-            if (parameters.GetMatrix().Length > 0)
+            if (parameters.Matrix.Length > 0)
                 for (int i = 0; i < inputsInfo.Count; i++)
                 {
                     OptimizationParameter2 info = inputsInfo[i];
                     InputParameter fInfo = ((ScriptProcess)sgy).GetInputParameter(info.Index);
-                    object value = info.ValueAt(parameters.GetMatrix()[0, i]);
+                    object value = info.ValueAt(parameters.Matrix[0, i]);
                     ((ScriptProcess)sgy).SetInputValue(fInfo.GetName(), value);
                 }
             if (tester.TryPrepare(sgy, data, true))
             {
                 // From here on, work is done on the tester's prepared copy, and the input values
                 // are read back from it.
-                sgy = parameters.SourceStrategy = tester.AlgorithmCopy;
+                sgy = parameters.Strategy = tester.AlgorithmCopy;
                 double[,] bounds = new double[1, inputsInfo.Count];
                 for (int i = 0; i < inputsInfo.Count; i++)
                     bounds[0, i] = Convert.ToDouble(((ScriptProcess)sgy).GetInputParameter(inputsInfo[i].Index).GetValue());
                 // An empty matrix is created from those values. A one-row matrix is overwritten
                 // with them. Larger matrices are kept as they are.
-                if (parameters.GetMatrix() == null || parameters.GetMatrix().GetLength(0) == 0)
-                    parameters.SetMatrix(bounds);
-                else if (parameters.GetMatrix().GetLength(0) == 1)
+                if (parameters.Matrix == null || parameters.Matrix.GetLength(0) == 0)
+                    parameters.Matrix = bounds;
+                else if (parameters.Matrix.GetLength(0) == 1)
                     for (int i = 0; i < inputsInfo.Count; i++)
-                        parameters.GetMatrix()[0, i] = bounds[0, i];
-                if (!tester.IsBatchMode)
-                    HistoryManager.Instance.Log(string.Format("Optimizing '{0}' strategy...", ((ScriptProcess)sgy).GetName()));
+                        parameters.Matrix[0, i] = bounds[0, i];
+                if (!tester.IsWalkForward)
+                    HistoryManager.Instance.BuilderSettings.Log(string.Format("Optimizing '{0}' strategy...", ((ScriptProcess)sgy).Title));
                 RunOptimization(algo);
                 return true;
             }
@@ -136,7 +142,7 @@ namespace Optimization
         protected void RaiseEpochCompleted(Algorithm algo)
         {
             if (this.OneEpoch != null)
-                this.OneEpoch((algo.GetBestSolution().GetResult()) as StrategyResult);
+                this.OneEpoch((algo.Source.Tag) as StrategyResult);
         }//RaiseEpochCompleted(..)
         /// <summary>
         /// Runs synchronously on the caller's thread; state is just the Algorithm.
@@ -145,28 +151,28 @@ namespace Optimization
         {
             isRunning = true;
             Algorithm algo = (Algorithm)state;
-            OptimizationTask parameters = (OptimizationTask)algo.GetTask();
-            parameters.SetIteration(0);
-            ((ScriptProcess)parameters.SourceStrategy).RuntimeMode = ScriptRuntimeMode.Optimization;
-            parameters.IsCanceled = false;
+            OptimizationTask parameters = (OptimizationTask)algo.Scale;
+            parameters.Iteration = 0;
+            ((ScriptProcess)parameters.Strategy).RuntimeMode = ScriptRuntimeMode.Optimization;
+            parameters.IsCancelled = false;
             try
             {
-                algo.Start();
+                algo.Refresh();
                 // Start produces the first epoch, which is reported before the loop.
                 RaiseEpochCompleted(algo);
-                while (algo.NextEpoch())
+                while (algo.IsReady())
                 {
                     RaiseEpochCompleted(algo);
                     // Checked after each report, so the last epoch is always reported before
                     // stopping.
-                    if (tester == null || tester.AlgorithmCopy == null || !tester.IsOptimizing || parameters.IsCanceled)
+                    if (tester == null || tester.AlgorithmCopy == null || !tester.IsOptimizing || parameters.IsCancelled)
                         break;
                 }
             }
             catch (Exception) { }
             // Not finished here when canceled, because the stop path already ran, or in batch
             // mode.
-            if (tester != null && !parameters.IsCanceled && !tester.IsBatchMode)
+            if (tester != null && !parameters.IsCancelled && !tester.IsWalkForward)
                 tester.FinishOptimization();
         }//RunOptimization(..)
         /// <summary>Represents a matrix as a view</summary>
@@ -174,7 +180,7 @@ namespace Optimization
         /// <param name="algo">Optimized algorithm to which the matrix/input bounds information is related</param>
         internal System.Xml.XmlDocument BuildMatrixXml(Algorithm algo)
         {
-            double[,] matrix = algo.GetInputMatrix();
+            double[,] matrix = algo.Matrix;
             int rows = matrix.GetLength(0);
             int cols = matrix.GetLength(1);
             System.Xml.XmlDocument xmlDoc = new System.Xml.XmlDocument();
@@ -183,9 +189,9 @@ namespace Optimization
             System.Xml.XmlNode nodeMatrix = xmlDoc.GetElementsByTagName("matrix")[0];
             for (int iRow = 0; iRow < rows; iRow++)
             {
-                System.Xml.XmlNode nodeRow = xmlDoc.ImportNode(ValueUtils.CreateXmlElement("vector", ""), true);
+                System.Xml.XmlNode nodeRow = xmlDoc.ImportNode(ValueUtils.CreateElement("vector", ""), true);
                 for (int iCol = 0; iCol < cols; iCol++)
-                    nodeRow.AppendChild(xmlDoc.ImportNode(ValueUtils.CreateXmlElement("value", matrix[iRow, iCol]), true));
+                    nodeRow.AppendChild(xmlDoc.ImportNode(ValueUtils.CreateElement("value", matrix[iRow, iCol]), true));
                 nodeMatrix.AppendChild(nodeRow);
             }
             return xmlDoc;
@@ -208,7 +214,7 @@ namespace Optimization
                 for (int iCol = 0; iCol < cols; iCol++)
                     matrix[iRow, iCol] = com.TalnoNor.Trading.util.Utils.ParseDouble(nodeRow.ChildNodes[iCol].InnerText);
             }
-            ((OptimizationTask)algo.GetTask()).SetMatrix(matrix);
+            ((OptimizationTask)algo.Scale).Matrix = matrix;
         }//ApplyMatrixXml(..)
     }//OptimizationRunner
     /// <summary>Arguments of optimization progress</summary>
@@ -239,49 +245,4 @@ namespace Optimization
             return string.Format("Step #{0} (" + ((double)Processed / (double)Total * 100).ToString("N0") + "%)", Iteration, Processed, Total);
         }//ToString()
     }//OptimizationProgressEventArgs
-    /// <summary>Manager of optimization-worker application start</summary>
-    internal partial class BackTestResultPublisher : IDisposable
-    {
-        internal string CacheFileName
-        {
-            get { return this.cacheFileName; }
-        }
-        internal int CacheVersion
-        {
-            get { return this.cacheVersion;}
-        }
-        public System.Collections.ArrayList ResultFiles;
-        private string cacheFileName;
-        private int cacheVersion;
-        private string strategyName;
-        public bool TryCacheResult(TradingStrategy strat)
-        {
-            ScriptModule optModuleInfo = null;
-            if (owner.ActiveScript != null)
-                optModuleInfo = owner.ActiveScript.Module;
-            // In batch mode the conversion is asked to create a data provider as well.
-            BacktestResultFile.ConversionFlags flags = HistoryManager.Instance.Tester.IsBatchMode ? BacktestResultFile.ConversionFlags.FCreateDataProvider : BacktestResultFile.ConversionFlags.FNone;
-            strategyName = BacktestResultFile.ConvertStrategyToFiles(strat, flags);
-            string path = ApplicationContext.TerminalContext().Paths.DCache.Folder;
-            // Starting the worker fills the cache file name and version exposed above.
-            return ControlLayout.AgentClient.Instance.StartOptimizationWorker(optModuleInfo == null ? null : optModuleInfo.ExeFileName, path, ResultFiles, strategyName, out cacheFileName, out cacheVersion, optModuleInfo == null ? null : optModuleInfo.FileName);
-        }//TryCacheResult(..)
-        public void SaveIfSuccessful(com.TalnoNor.Trading.BackTestingResultInfo info)
-        {
-            // Failed backtests are not added to the optimizer.
-            if (!info.Success)
-                return;
-            BacktestResultFile algo = new BacktestResultFile(strategyName, true, 0);
-            optimizer.AddResult(algo, data);
-        }//SaveIfSuccessful(..)
-        public void Dispose()
-        {
-            this.data = null;
-            this.owner = null;
-            this.optimizer = null;
-        }//Dispose()
-        public BackTestResultPublisher()
-        {
-        }
-    }//BackTestResultPublisher
 }//namespace

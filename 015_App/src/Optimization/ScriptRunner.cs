@@ -18,7 +18,6 @@ namespace Optimization
         private readonly Builder.BuilderManager manager;
         private readonly DebugSession session;
         private readonly Stopwatch clock;
-        private readonly WalkForwardSteps walkForward;
         private Action stateHandlers;
         private bool isRunning;
         private bool isCompleted;
@@ -29,7 +28,6 @@ namespace Optimization
             this.manager = manager;
             session = new DebugSession();
             clock = new Stopwatch();
-            walkForward = new WalkForwardSteps();
         }
 
         internal event Action<Performance.IAccountPerformItems> StrategyLoaded;
@@ -147,10 +145,10 @@ namespace Optimization
             get { return session; }
         }
 
-        /// <summary>The steps of a walk-forward run.</summary>
-        internal WalkForwardSteps WalkForward
+        /// <summary>The walk-forward runner of the builder's back tester: it announces each step's optimized result and its re-test.</summary>
+        internal WalkForwardTester WalkForward
         {
-            get { return walkForward; }
+            get { return manager.Tester.WalkForward; }
         }
 
         /// <summary>Time the current (or last) run has taken, in TimeSpan ticks.</summary>

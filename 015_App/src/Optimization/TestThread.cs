@@ -35,12 +35,13 @@ namespace Optimization
         /// Hands the test to a free agent (or one it starts): the strategy's compiled script with these inputs, the
         /// result written to a new file of the optimizer's result folder. False when no agent takes it.
         /// </summary>
-        internal bool Start(IAccountPerformItems strategy)
+        internal bool Start(IPerformItems strategy)
         {
-            resultFileName = BacktestResult.BuildFilePath(strategy, BacktestResult.StorageLocation.GridSearch);
+            string scriptPath = ((ProjectModel.ErrorReporter)strategy).FilePath;
+            resultFileName = BacktestResult.BuildFilePath(scriptPath, BacktestResult.StorageLocation.GridSearch);
             string taskId;
             int sessionId;
-            bool started = ControlLayout.AgentClient.Instance.fwf(strategy.GetScriptPath(), null, Properties, resultFileName, out taskId, out sessionId, null);
+            bool started = ControlLayout.AgentClient.Instance.fwf(scriptPath, null, Properties, resultFileName, out taskId, out sessionId, null);
             TaskId = taskId;
             SessionId = sessionId;
             return started;

@@ -5,6 +5,9 @@ using OptimizationTask = Optimization.FinanceOptimizer;
 using AlgorithmTester = Optimization.BackTester;
 using StrategyItem = Builder.BackTestSettings;
 using CashItemWindow = Statistics.CashItemWindow;
+using Algorithm = Optimization.Algorithms.IDataSeriesSource;
+using IStrategyResult = Indicators.IScriptRuntime;
+using SearchScope = BuilderPanels.RunMode;
 using System;
 using System.Collections.Generic;
 using com.TalnoNor.Trading;
@@ -39,7 +42,7 @@ namespace Optimization
 		internal WalkForwardTester(AlgorithmTester tester)
 		{
 			algorithmTester=tester;
-			optimizer=algorithmTester.Runner;
+			optimizer=algorithmTester.Optimizer;
 		}
  
 		/// <summary>
@@ -64,10 +67,10 @@ namespace Optimization
 			while (true)
 			{
 				var EndDateOutOfSample = EndDate.Add(-si.OutOfSamplePeriod);
-				Utils.AlignToTradingDays(ref EndDateOutOfSample, EndDate, TSOut);
+				Utils.GetStartDateBackByTradingDays(out EndDateOutOfSample, EndDate, TSOut);
  
 				var StartDateOutOfSample = EndDateOutOfSample.Add(-si.InSamplePeriod);
-				Utils.AlignToTradingDays(ref StartDateOutOfSample, EndDateOutOfSample, TSIn);
+				Utils.GetStartDateBackByTradingDays(out StartDateOutOfSample, EndDateOutOfSample, TSIn);
  
 				// Stops once a training window would start before the data; a shorter partial
 				// window at the oldest end is never added.
@@ -97,7 +100,7 @@ namespace Optimization
 			var periods = BuildPeriods(new CashItemWindow(new List<CashItem>()) { StartTime = start, EndTime = end }, si);
 			// One extra iteration per period covers the re-test on the check window; for example
 			// 50 optimizer iterations over 4 periods gives 51 * 4 = 204.
-			return ((AlgorithmTester.GetIterationCount(si, algo) + 1) * periods.Count);
+			return ((AlgorithmTester.CalculateIterations(si, algo) + 1) * periods.Count);
 		}
  
 		/// <summary>
@@ -111,7 +114,7 @@ namespace Optimization
 		{
 			finishedCount = 0;
 			currentPeriods = periods;
-			var strat = (OptimizationTask)algo.GetStrategy();
+			var strat = (OptimizationTask)algo.Scale;
 
 			// optimizedResult is filled by this handler while TryStartOptimization runs; the
 			// finally block detaches it even on early return.
@@ -139,12 +142,12 @@ namespace Optimization
 						// A skipped period still counts its optimizer iterations, and
 						// ReportProgress adds one for the missing re-test, keeping the total in
 						// line.
-						finishedCount += algorithmTester.IterationCount; 
+						finishedCount += algorithmTester.TotalIterations; 
 						ReportProgress();
 						continue;
 					}
 
-					strat.Reset();
+					strat.ClearCache();
 					if (!optimizer.TryStartOptimization(algo, dataOpt))
 						return false;
  
@@ -153,14 +156,14 @@ namespace Optimization
 					if (optimizedResult != null)
 					{
 						optimizedResult.IsOptimized = true;
-						optimizedResult.SetPeriod(period.InSampleStart, period.InSampleEnd, 0, SearchScope.InSample);
-						optimizedResult.Cells[0]=optimizationCount;
-						optimizedResult.CompleteOptimization();
+						optimizedResult.SetWalkForwardData(period.InSampleStart, period.InSampleEnd, 0, SearchScope.cycle_opt);
+						optimizedResult.Values[0]=optimizationCount;
+						optimizedResult.Save();
 						OnOptimizationCompleted();
 
-						algorithmTester.ResultsGrid.Rows.Add(optimizedResult.OptimizationResult);
+						algorithmTester.ResultList.Add((GridItem)optimizedResult.OptimizationResult);
 
-						var bs=algorithmTester.CurrentStrategy;
+						var bs=algorithmTester.CurrentTestStrategy;
 						bs.Reinitialize();
 
 						// Parameters and ParameterValues are matched by position i, while the
@@ -172,19 +175,19 @@ namespace Optimization
 							bs.SetInputValue(ip.GetName(), optimizedResult.ParameterValues[i]);
 						}
 
-						algorithmTester.RunBacktest(bs, dataBktst, true);
+						algorithmTester.RunTest(bs, dataBktst, true);
 						algorithmTester.FinishBacktest(true);
 
 						ReportProgress();
 
-						bs=algorithmTester.CurrentStrategy;
+						bs=algorithmTester.CurrentTestStrategy;
  
-						var newStrat = OptimizationTask.CreateResult(strat.GetNumber() + 1, bs, strat.BuildReport(bs.Report, strat.Criteria), optimizedResult.ParameterValues, BacktestResultFile.ResultKind.Backtest, false);
+						var newStrat = OptimizationTask.CreateResult(strat.GetNumber() + 1, (IAccountPerformItems)(object)bs, strat.GetTargetValue(bs.Report, strat.Targets), optimizedResult.ParameterValues, BacktestResultFile.StorageLocation.WalkForward, false);
  
 						double percent = 0;
  
-						double valueOptimizing = optimizedResult.TargetValue;
-						double valueBacktesting = newStrat.TargetValue;
+						double valueOptimizing = optimizedResult.ResultValue;
+						double valueBacktesting = newStrat.ResultValue;
  
 						// With a zero optimized value the deviation cannot be a ratio: 0 when both
 						// are zero, else 100. Otherwise, for example 200 vs 150 gives 25.
@@ -193,14 +196,14 @@ namespace Optimization
 						else
 							percent = Math.Round(Math.Abs((valueBacktesting - valueOptimizing) / valueOptimizing * 100), 0);
 
-						newStrat.SetPeriod(period.OutSampleStart, period.OutSampleEnd, percent, SearchScope.OutOfSample);
-						newStrat.Cells[0]=optimizationCount;
-						newStrat.CompleteBacktest();
+						newStrat.SetWalkForwardData(period.OutSampleStart, period.OutSampleEnd, percent, SearchScope.cycle_test);
+						newStrat.Values[0]=optimizationCount;
+						newStrat.Save();
 						
 
 						OnBacktestingCompleted(newStrat);
  
-						algorithmTester.ResultsGrid.Rows.Add(newStrat.OptimizationResult);
+						algorithmTester.ResultList.Add((GridItem)newStrat.OptimizationResult);
  
 						optimizationCount++;
 					}
@@ -211,7 +214,7 @@ namespace Optimization
 			}
 			finally
 			{
-				BacktestResultFile.ResetCache();
+				BacktestResultFile.ClearTempFiles();
 				optimizer.EpochCompleted-=OnEpochCompleted;
 			}
  
@@ -230,14 +233,14 @@ namespace Optimization
 		{
 			finishedCount++;
 			// Total must match EstimateIterationCount: (iterations + 1) per period.
-			var total = (algorithmTester.IterationCount + 1) * currentPeriods.Count;
+			var total = (algorithmTester.TotalIterations + 1) * currentPeriods.Count;
  
-			Loggers.LogicLogger.Write("builder.Walk Forwarding. Iteration:".Localize() + " " + finishedCount + "/" + total);
+			Builder.BuilderManager.Instance.BuilderSettings.Log(Localization.Localizer.Get("builder.Walk Forwarding. Iteration:") + " " + finishedCount + "/" + total);
  
 			var BacktestData = new BackTestingProgressInfo(0);
 			// Integer percent, truncated; for example 7 of 204 finished gives 3.
 			BacktestData.percent = (int)((double)finishedCount / total * 100);
-			algorithmTester.OnProgress(BacktestData);
+			algorithmTester.RaiseProgress(BacktestData);
 		}
 
 		/// <summary>

@@ -15,7 +15,8 @@ public class MutationOperator
     {
         Uniform = 0,
         Delta = 1,
-        Polynomial = 2
+        Polynomial = 2,
+        Gaussian = 3
     }
 
     /// <summary>
@@ -107,6 +108,20 @@ public class MutationOperator
         }
     }
 
+    private void GaussianMethod(Chromosome Src, ref Chromosome Res)
+    {
+        int    gene;
+        double normal;
+
+        for(int i = 0; i < mutationGene; i++)
+        {
+            gene    = random.Next(0, Src.Length);
+            // A standard normal draw (Box-Muller); the step's deviation is a tenth of the gene's range.
+            normal  = Math.Sqrt(-2.0 * Math.Log(1.0 - random.NextDouble())) * Math.Cos(2.0 * Math.PI * random.NextDouble());
+            Res[gene] = Src[gene] + normal * (Src.MaximumBounds[gene] - Src.MinimumBounds[gene]) / 10.0;
+        }
+    }
+
     /// <summary>
     /// constructor
     /// </summary>
@@ -149,6 +164,9 @@ public class MutationOperator
                     break;
                 case MutationKind.Polynomial:
                     Mutator = new MutationHandler(this.DerivativeMethod);
+                    break;
+                case MutationKind.Gaussian:
+                    Mutator = new MutationHandler(this.GaussianMethod);
                     break;
             }
 

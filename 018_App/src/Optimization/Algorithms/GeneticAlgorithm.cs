@@ -3,7 +3,7 @@ using System.Collections;
 
 using Trading.Extras;
 using Optimization.Representation;
-using fo;
+using GeneticOperators;
 
 namespace Optimization.Algorithms
 {
@@ -38,7 +38,7 @@ namespace Optimization.Algorithms
         /// <summary>
         /// Best individual.
         /// </summary>
-        public Chromosome BestChromosome
+        public Chromosome Source
         {
             get { return best; }
         }
@@ -106,16 +106,16 @@ namespace Optimization.Algorithms
             crossoverProbability = DefaultCrossoverProbability;
             crossover = new CrossoverOperator(CrossoverOperator.CrossoverKind.Uniform);
             populationSize = chromosomes;
-            Dimension = pTask.axfx;
+            Dimension = pTask.VariableCount;
             // Two generation buffers: one is read as parents while the other is written as
             // children, alternating by iteration parity.
             population = new Chromosome[2, populationSize];
             for (int i = 0; i < populationSize; i++)
             {
-                population[0, i] = new Chromosome(Dimension, pTask.axga, pTask.axgb, pTask.axgc);
-                population[1, i] = new Chromosome(Dimension, pTask.axga, pTask.axgb, pTask.axgc);
+                population[0, i] = new Chromosome(Dimension, pTask.LowerBounds, pTask.UpperBounds, pTask.IntegerVariables);
+                population[1, i] = new Chromosome(Dimension, pTask.LowerBounds, pTask.UpperBounds, pTask.IntegerVariables);
             }
-            double[,] res  = pTask.axge;
+            double[,] res  = pTask.Matrix;
             int rows = res.GetLength(0);
             int cols = res.GetLength(1);
             // Seeds the first rows from the problem's starting matrix; more rows than the
@@ -135,7 +135,7 @@ namespace Optimization.Algorithms
             Progress = 0;
             // evaluate chromosomes
             for (int i = 0; i < populationSize; ++i)
-                population[0, i].Fitness = Task.tvl(population[0,i]);
+                population[0, i].Fitness = Task.Evaluate(population[0,i]);
             // Waits for the evaluations to finish before the best is chosen.
             Task.WaitForEnditeration();
             // find the best
@@ -174,10 +174,10 @@ namespace Optimization.Algorithms
                     population = new Chromosome[2, populationSize];
                     for (int i = 0; i < populationSize; ++i)
                     {
-                        population[0, i] = new Chromosome(Dimension, Problem.axga, Problem.axgb, Problem.axgc);
-                        population[0, i].Fitness = Problem.tvl(population[0, i]);
-                        population[1, i] = new Chromosome(Dimension, Problem.axga, Problem.axgb, Problem.axgc);
-                        population[1, i].Fitness = Problem.tvl(population[1, i]);
+                        population[0, i] = new Chromosome(Dimension, Scale.LowerBounds, Scale.UpperBounds, Scale.IntegerVariables);
+                        population[0, i].Fitness = Scale.Evaluate(population[0, i]);
+                        population[1, i] = new Chromosome(Dimension, Scale.LowerBounds, Scale.UpperBounds, Scale.IntegerVariables);
+                        population[1, i].Fitness = Scale.Evaluate(population[1, i]);
                     }
                 }
 
@@ -192,17 +192,17 @@ namespace Optimization.Algorithms
         public bool IsReady()
         {
             // test time
-            if (!ShouldContinue(BestChromosome))
+            if (!ShouldContinue(Source))
                 return false;
 
             // recalc sigma for mutation
-            mutation.axgh = Dimension * (1 - Progress / MaxIterations);
+            mutation.MutationGeneCount = Dimension * (1 - Progress / MaxIterations);
 
               // check the elistism mode and copy the best individual 
             if (UseElitism)
             {
                 // local optimization
-                if (UseGradient && Task.axft)
+                if (UseGradient && Task.IsConverged)
                     ImproveBest();
                 // Keeps slot 0 of the next generation for a copy of the best, so it cannot be
                 // lost.
@@ -246,16 +246,16 @@ namespace Optimization.Algorithms
                         while (Chromosome.IsSameAs(parent1, parent2));
                     }
 
-                    crossover.tvo(parent1, parent2, ref newChromosome);
+                    crossover.Handler(parent1, parent2, ref newChromosome);
                 }
                 else
                 {
                     // get mutant
-                    mutation.tvw(parent1, ref newChromosome);
+                    mutation.Mutator(parent1, ref newChromosome);
                 }
 
                 // evaluate
-                newChromosome.Fitness = Task.tvl(newChromosome);
+                newChromosome.Fitness = Task.Evaluate(newChromosome);
 
 
                 if (UseSharing )
@@ -269,8 +269,8 @@ namespace Optimization.Algorithms
                             // the same result on every pass.
                             if (Distance(newChromosome, parent1)	< SharingThreshold)
                             {
-                                mutation.tvw(newChromosome, ref newChromosome);
-                                newChromosome.Fitness = Task.tvl(newChromosome);
+                                mutation.Mutator(newChromosome, ref newChromosome);
+                                newChromosome.Fitness = Task.Evaluate(newChromosome);
                             }
                         }
                     }
@@ -343,7 +343,7 @@ namespace Optimization.Algorithms
                 }
                 // Shrinks the step by a random factor each time, so it decays quickly.
                 learningRate *= OptimizerBase.Generator.NextDouble();
-                searchCandidate.Fitness = Task.tvl(searchCandidate);
+                searchCandidate.Fitness = Task.Evaluate(searchCandidate);
                 iterate++;
             }
             while (searchCandidate.Fitness >= currfVal && iterate < maxIterate);
@@ -371,11 +371,11 @@ namespace Optimization.Algorithms
         /// <summary>
         /// Denotes genetic algorithm parameters.
         /// </summary>
-        public override Hashtable Parameters
+        public override Hashtable Values
         {
             get
             {
-                Hashtable props = base.Parameters;
+                Hashtable props = base.Values;
                 props["Use elitism"] = UseElitism;
                 props["Use gradient"] = UseGradient;
                 props["Use sharing"] = UseSharing;
@@ -395,7 +395,7 @@ namespace Optimization.Algorithms
                 crossoverProbability = value.ContainsKey("Crossover probability")  ? (double)value["Crossover probability"] : DefaultCrossoverProbability;
                 // Assigning a different count rebuilds and re-evaluates the whole population.
                 PopulationSize = value.ContainsKey("Chromosomes count")  ? (int)value["Chromosomes count"] :DefaultPopulationSize;   
-                base.Parameters = value;
+                base.Values = value;
             }
         }
 
@@ -406,10 +406,10 @@ namespace Optimization.Algorithms
         {
             string output = string.Format("{0:G}\n\n", Math.Pow(-1, (int)(ObjectiveDirection)) * best.Fitness);
             output += best.ToString() + "\n";
-            if (Problem.axfr != null)
+            if (Scale.Solution != null)
             {
-                for (int i = 0; i < Problem.axfr.Length; ++i)
-                    output += string.Format("{0:G}\n", Problem.axfr[i]);
+                for (int i = 0; i < Scale.Solution.Length; ++i)
+                    output += string.Format("{0:G}\n", Scale.Solution[i]);
             }
             else
                 output += " \n\n";
@@ -418,7 +418,7 @@ namespace Optimization.Algorithms
 
         #region IDataSeriesSource Members
 
-        public double[,] Population
+        public double[,] Matrix
         {
             get
             {

@@ -42,7 +42,7 @@ namespace Optimization.Algorithms
         /// <summary>
         /// Denotes the task of optimization procedure.
         /// </summary>
-        public OptimizationProblem Problem
+        public OptimizationProblem Scale
         {
             get { return Task; }
             set { Task = value; }
@@ -87,7 +87,7 @@ namespace Optimization.Algorithms
         /// </summary>
         protected ServiceMode ObjectiveDirection
         {
-            get { return Task.tus; }
+            get { return Task.Mode; }
         }
 
         #region Data input
@@ -132,7 +132,7 @@ namespace Optimization.Algorithms
         /// <summary>
         /// Denotes parameters for optimization algorithms.
         /// </summary>
-        public virtual Hashtable Parameters
+        public virtual Hashtable Values
         {
             get { Hashtable prop = Task.Properties;
                   prop["Maximum of iterations"] = MaxIterations; 

@@ -33,17 +33,17 @@ namespace Optimization.Algorithms
             globalGravity = DefaultGlobalGravity;
             localGravity = DefaultLocalGravity;
             particleCount = particles;
-            Dimension = pTask.axfx;
+            Dimension = pTask.VariableCount;
             this.particles = new Particle[particleCount];
             Task = pTask;
             for (int i = 0; i < particleCount; ++i)
             {
                 // The inertia field is never set before this, so particles start with zero
                 // inertia.
-                this.particles[i] = new Particle(Dimension, pTask.axga, pTask.axgb, pTask.axgc, inertia, globalGravity, localGravity);
-                this.particles[i].Evaluation = Task.tvl(this.particles[i]);
+                this.particles[i] = new Particle(Dimension, pTask.LowerBounds, pTask.UpperBounds, pTask.IntegerVariables, inertia, globalGravity, localGravity);
+                this.particles[i].Evaluation = Task.Evaluate(this.particles[i]);
             }
-            double[,] res = pTask.axge;
+            double[,] res = pTask.Matrix;
             int rows = res.GetLength(0);
             int cols = res.GetLength(1);
             // Overwrites the seeded particles' genes after they were evaluated; Refresh then
@@ -61,7 +61,7 @@ namespace Optimization.Algorithms
         public void Refresh()
         {
             for (int i = 0; i < particleCount; i++)
-                particles[i].Evaluation = Task.tvl(particles[i]);
+                particles[i].Evaluation = Task.Evaluate(particles[i]);
             Task.WaitForEnditeration();
         }
 
@@ -97,7 +97,7 @@ namespace Optimization.Algorithms
         /// <summary>
         /// Find best individual.
         /// </summary>
-        public Chromosome Best
+        public Chromosome Source
         {
             get { return GlobalBest; }
         }
@@ -117,7 +117,7 @@ namespace Optimization.Algorithms
         public bool IsReady()
         {
             // test time
-            if (!ShouldContinue(Best))
+            if (!ShouldContinue(Source))
                 return false;
             
             // set global best position
@@ -133,7 +133,7 @@ namespace Optimization.Algorithms
                 particles[i].MoveTowards(globalBest);
 
                 // evaluate
-                particles[i].Evaluation = Task.tvl(particles[i]);
+                particles[i].Evaluation = Task.Evaluate(particles[i]);
             }
             Iteration++;
             Task.WaitForEnditeration();
@@ -144,11 +144,11 @@ namespace Optimization.Algorithms
         /// <summary>
         /// Denotes particle swarm parameters.
         /// </summary>
-        public override Hashtable Parameters
+        public override Hashtable Values
         {
             get
             {
-                Hashtable props =  base.Parameters;
+                Hashtable props =  base.Values;
                 props["Particles count"] = particleCount;
                 props["Inertia"] = inertia;
                 props["Global gravity factor"] = globalGravity;
@@ -168,7 +168,7 @@ namespace Optimization.Algorithms
                 // Writes the shared static values, affecting every particle of every swarm.
                 Particle.MaxVelocity = value.ContainsKey("Maximal velocity") ? (double)value["Maximal velocity"] : Particle.MaxVelocity;
                 Particle.PartToMove = value.ContainsKey("Part to move")     ? (double)value["Part to move"] : Particle.PartToMove;                
-                base.Parameters = value;
+                base.Values = value;
             }
         }
 
@@ -179,12 +179,12 @@ namespace Optimization.Algorithms
         {
             Particle besParticle = GlobalBest;
             // Evaluates the objective again instead of using the stored score.
-            string output = string.Format("{0:G}\n\n", Math.Pow(-1, (int)ObjectiveDirection) * Problem.tvl(besParticle));
+            string output = string.Format("{0:G}\n\n", Math.Pow(-1, (int)ObjectiveDirection) * Scale.Evaluate(besParticle));
             output += besParticle.ToString() + "\n";
-            if (Problem.axfr != null)
+            if (Scale.Solution != null)
             {
-                for (int i = 0; i < Problem.axfr.Length; ++i)
-                    output += string.Format("{0:G}\n", Problem.axfr[i]);
+                for (int i = 0; i < Scale.Solution.Length; ++i)
+                    output += string.Format("{0:G}\n", Scale.Solution[i]);
             }
             else
                 output += " \n\n";
@@ -193,7 +193,7 @@ namespace Optimization.Algorithms
 
         #region IDataSeriesSource Members
 
-        public double[,] Positions
+        public double[,] Matrix
         {
             get
             {

@@ -26,17 +26,17 @@ namespace Optimization.Algorithms
         internal SequentialOptimizer(OptimizationProblem pTask)
             :base()
         {
-            double[] lbound = pTask.axga;
-            double[] hbound = pTask.axgb;
-            int[] precision = pTask.axgc;
-            current = new Chromosome(pTask.axfx, lbound, hbound, precision);
+            double[] lbound = pTask.LowerBounds;
+            double[] hbound = pTask.UpperBounds;
+            int[] precision = pTask.IntegerVariables;
+            current = new Chromosome(pTask.VariableCount, lbound, hbound, precision);
             // Best and current start as the same object until a better point replaces best.
             best = current; 
             Task = pTask; 
 
             Refresh();
             // Total grid points across all genes; the last batch is cut to this count.
-            combinationCount =  CountGridPoints(Task.axfx,Task.axga,Task.axgb,Task.axgc);
+            combinationCount =  CountGridPoints(Task.VariableCount,Task.LowerBounds,Task.UpperBounds,Task.IntegerVariables);
         }
 
         /// <summary>
@@ -44,7 +44,7 @@ namespace Optimization.Algorithms
         /// </summary>
         public void Refresh()
         {
-            best.Fitness = Task.tvl(best); 
+            best.Fitness = Task.Evaluate(best); 
         }
 
         /// <summary>
@@ -70,11 +70,11 @@ namespace Optimization.Algorithms
         /// <returns>True if step is success; false if optimization process is complete.</returns>
         public bool IsReady()
         {
-            double[] startValue = new double[Task.axfx];
-            double[] lowBound = Task.axga;
-            int[] values = new int[Task.axfx];
-            for (int i = 0; i < Task.axfx; i++)
-                values[i] = (int)((Task.axgb[i] - Task.axga[i]) * (int)Math.Pow(10, Task.axgc[i]) + 1);
+            double[] startValue = new double[Task.VariableCount];
+            double[] lowBound = Task.LowerBounds;
+            int[] values = new int[Task.VariableCount];
+            for (int i = 0; i < Task.VariableCount; i++)
+                values[i] = (int)((Task.UpperBounds[i] - Task.LowerBounds[i]) * (int)Math.Pow(10, Task.IntegerVariables[i]) + 1);
 
             int[] resIndex = new int[startValue.Length];
             int start = batchSize*step;
@@ -96,11 +96,11 @@ namespace Optimization.Algorithms
             {
                 resIndex = Bytecode.ScriptUtilities.ComputeIndices(start+i,values);
                 for (int j = 0; j < resIndex.Length; j++)
-                    startValue[j] = (double)(resIndex[j]) / (Math.Pow(10, Task.axgc[j]));
+                    startValue[j] = (double)(resIndex[j]) / (Math.Pow(10, Task.IntegerVariables[j]));
 
                 for (int j = 0; j < startValue.Length;j++ )
                     startValue[j] += lowBound[j];
-                current = new Chromosome(Task.axfx, startValue, Task.axgb, Task.axgc);
+                current = new Chromosome(Task.VariableCount, startValue, Task.UpperBounds, Task.IntegerVariables);
                 for (int j = 0; j < startValue.Length; j++)
                 {
                     // Pins both bounds to the point so the indexer cannot clamp it elsewhere.
@@ -108,7 +108,7 @@ namespace Optimization.Algorithms
                     current.MaximumBounds[j] = startValue[j];
                     current[j] = startValue[j];
                 }
-                current.Fitness = Task.tvl(current);
+                current.Fitness = Task.Evaluate(current);
                 UpdateBest();
             }
             step++;
@@ -137,10 +137,10 @@ namespace Optimization.Algorithms
             // minimisation.
             string output = string.Format("{0:G}\n\n", Math.Pow(-1, (int)ObjectiveDirection) * best.Fitness);
             output += best.ToString() + "\n";
-            if (Problem.axfr != null)
+            if (Scale.Solution != null)
             {
-                for (int i = 0; i < Problem.axfr.Length; ++i)
-                    output += string.Format("{0:G}\n", Problem.axfr[i]);
+                for (int i = 0; i < Scale.Solution.Length; ++i)
+                    output += string.Format("{0:G}\n", Scale.Solution[i]);
             }
             else
                 output += " \n\n";
@@ -149,13 +149,13 @@ namespace Optimization.Algorithms
 
         #region IDataSeriesSource Members
 
-        public double[,] PopulationMatrix
+        public double[,] Matrix
         {
             // The grid search keeps no population, so this is always an empty matrix.
             get { return new double[0,0];}
         }
 
-        public Chromosome Best
+        public Chromosome Source
         {
             get { return best; }
         }

@@ -1,0 +1,94 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Builder;
+using Optimization;
+using Optimization.Algorithms;
+using Optimization.Representation;
+using Statistics;
+using Trading.Extras;
+using Xunit;
+using CashItemInfo = Charting3.ChartHost;
+
+namespace Tests.Backtest015
+{
+    /// <summary>
+    /// The optimizer's searches (the algorithm family the back tester builds from an item's settings: genetic,
+    /// particle swarm and brute force over the optimized inputs' ranges) and the walk-forward windows of an item.
+    /// </summary>
+    public class OptimizerTests
+    {
+        /// <summary>
+        /// Two integer inputs, x in 0..5 and y in 0..4, scored -(x-3)^2-(y-2)^2 and maximized: as the strategy
+        /// optimizer's results do (FinanceOptimizer.ProcessResult), a chromosome's fitness is the negated score.
+        /// </summary>
+        private class TwoInputs : OptimizationProblem
+        {
+            internal int Evaluations;
+
+            internal TwoInputs()
+            {
+                variableCount = 2;
+                lowerBounds = new double[] { 0, 0 };
+                upperBounds = new double[] { 5, 4 };
+                integerVariables = new int[] { 0, 0 };
+            }
+
+            protected override double SuitabilityFunction(Chromosome xChr)
+            {
+                Evaluations++;
+                return Math.Pow(xChr[0] - 3, 2) + Math.Pow(xChr[1] - 2, 2);
+            }
+        }
+
+        [Fact]
+        public void EachSearchFindsTheBestInputsOfASmallRange()
+        {
+            foreach (OptimizationAlgorithm type in new[] { OptimizationAlgorithm.BruteForce, OptimizationAlgorithm.Genetic, OptimizationAlgorithm.ParticleSwarm })
+            {
+                var problem = new TwoInputs();
+                // As BackTester.PrepareOptimization: the item's search settings, the item's iteration limit.
+                Hashtable settings = new BackTestSettings(null).GetOptimizationParameters(type);
+                settings["Maximum of iterations"] = 10;
+                IDataSeriesSource search = OptimizerBase.CreateAlgorithm((int)type, 20, problem);
+                search.Values = settings;
+                // As OptimizationRunner.RunOptimization: the first epoch, then the next ones until the search ends.
+                search.Refresh();
+                while (search.IsReady())
+                {
+                }
+                Chromosome best = search.Source;
+                if (type == OptimizationAlgorithm.BruteForce)
+                {
+                    // Every one of the 6 x 5 points is scored once the search ends.
+                    Assert.Equal(new[] { 3d, 2d }, new[] { best[0], best[1] });
+                    Assert.True(problem.Evaluations >= 30);
+                }
+                // The search maximizes: the kept fitness is the negated score, and the best is at the optimum or next to it.
+                Assert.True(-best.Fitness >= -1, type + " found " + best);
+                Assert.InRange(best[0], 0, 5);
+                Assert.InRange(best[1], 0, 4);
+            }
+        }
+
+        [Fact]
+        public void WalkForwardWindowsTileTheTestRange()
+        {
+            var item = new BackTestSettings(null);
+            // Monday to the Friday two weeks later; the item's windows: 3 trading days in sample, 1 out of sample.
+            var window = new CashItemWindow(new List<CashItemInfo>()) { StartTime = new DateTime(2024, 3, 4), EndTime = new DateTime(2024, 3, 15, 23, 0, 0) };
+            List<WalkForwardPeriod> periods = WalkForwardTester.BuildPeriods(window, item);
+            Assert.True(periods.Count >= 2);
+            for (int i = 0; i < periods.Count; i++)
+            {
+                WalkForwardPeriod p = periods[i];
+                Assert.True(p.InSampleStart >= window.StartTime && p.InSampleStart < p.InSampleEnd);
+                Assert.Equal(p.InSampleEnd, p.OutSampleStart);
+                Assert.True(p.OutSampleStart < p.OutSampleEnd);
+                if (i > 0)
+                    Assert.Equal(periods[i - 1].OutSampleEnd, p.OutSampleStart);
+            }
+            Assert.Equal(window.EndTime, periods[periods.Count - 1].OutSampleEnd);
+        }
+    }
+}
