@@ -194,7 +194,8 @@ namespace ControlLayout
             {
                 return -1;
             }
-            string folder = Charting.AppConfig.ApplicationFolder;
+            // The folder in full: the process is started by its path (an empty program folder is the current one).
+            string folder = Path.GetFullPath(Path.Combine(Charting.AppConfig.ApplicationFolder, "."));
             string exe = Path.Combine(folder, Charting.AppConfig.ScriptAgentExeName);
             if (!File.Exists(exe))
             {

@@ -214,7 +214,16 @@ namespace Optimization
             OnStateChanged();
             BacktestStarted?.Invoke(this, EventArgs.Empty);
             BackTester tester = manager.Tester;
-            isCompleted = tester.ConnectTester() && tester.RunTest(item, module);
+            // The tester's progress is the run's progress while it runs.
+            tester.ProgressIncremented += ReportProgress;
+            try
+            {
+                isCompleted = tester.ConnectTester() && tester.RunTest(item, module);
+            }
+            finally
+            {
+                tester.ProgressIncremented -= ReportProgress;
+            }
             if (isCompleted)
             {
                 PerformItems = item.TestedStrategy;

@@ -194,9 +194,34 @@ namespace com.TalnoNor.Trading.util
 
         /// <summary>
         /// How many back-tests the strategy optimizer runs side by side: one a processor, as the
-        /// script agents it runs them on are allowed one a processor.
+        /// script agents it runs them on are allowed one a processor, unless the client that
+        /// started the script agent gave its own count (SetThreadCount).
         /// </summary>
-        public static int GetThreadCount() { return Environment.ProcessorCount; }
+        public static int GetThreadCount() { return threadCount; }
+
+        public static void SetThreadCount(int count) { threadCount = count; }
+
+        private static int threadCount = Environment.ProcessorCount;
+
+        /// <summary>The keys of the "/key:value" arguments a process of the program is started with ("/wd:", its working directory).</summary>
+        public enum CommandLineKey
+        {
+            WorkingDirectory
+        }
+
+        /// <summary>The arguments of a known key, with the text after the key's colon as their values.</summary>
+        public static System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<CommandLineKey, string>> ParseCommandLineArgs(string[] args)
+        {
+            var pairs = new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<CommandLineKey, string>>();
+            foreach (string arg in args)
+            {
+                if (arg != null && arg.StartsWith("/wd:", StringComparison.OrdinalIgnoreCase))
+                {
+                    pairs.Add(new System.Collections.Generic.KeyValuePair<CommandLineKey, string>(CommandLineKey.WorkingDirectory, arg.Substring(4)));
+                }
+            }
+            return pairs;
+        }
 
         /// <summary>
         /// A copy of the image drawn with the given opacity (0 transparent .. 1 opaque), as the
