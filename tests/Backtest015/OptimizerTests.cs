@@ -2,6 +2,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Builder;
+using com.TalnoNor.Trading.controls.builder.cache;
+using ProjectWizard;
+using Tests.Connect006;
 using Optimization;
 using Optimization.Algorithms;
 using Optimization.Representation;
@@ -16,8 +19,15 @@ namespace Tests.Backtest015
     /// The optimizer's searches (the algorithm family the back tester builds from an item's settings: genetic,
     /// particle swarm and brute force over the optimized inputs' ranges) and the walk-forward windows of an item.
     /// </summary>
-    public class OptimizerTests
+    public class OptimizerTests : IClassFixture<StandInServer>
     {
+        private readonly StandInServer server;
+
+        public OptimizerTests(StandInServer server)
+        {
+            this.server = server;
+        }
+
         /// <summary>
         /// Two integer inputs, x in 0..5 and y in 0..4, scored -(x-3)^2-(y-2)^2 and maximized: as the strategy
         /// optimizer's results do (FinanceOptimizer.ProcessResult), a chromosome's fitness is the negated score.
@@ -89,6 +99,49 @@ namespace Tests.Backtest015
                     Assert.Equal(periods[i - 1].OutSampleEnd, p.OutSampleStart);
             }
             Assert.Equal(window.EndTime, periods[periods.Count - 1].OutSampleEnd);
+        }
+
+        /// <summary>
+        /// The back tester takes an optimization only with an enabled input whose range is not reversed and a used
+        /// target of some weight; the passes it expects are the search's (genetic: iterations x population, one kept
+        /// chromosome a generation less with elitism; brute force: the grid's points).
+        /// </summary>
+        [Fact]
+        public void AnOptimizationNeedsAnEnabledRangeAndAWeightedTarget()
+        {
+            Tests.Core018.PositionTests.Connect(server.Address);
+            bool silent = com.TalnoNor.Trading.util.Utils.IsSilentMode;
+            com.TalnoNor.Trading.util.Utils.IsSilentMode = true;
+            try
+            {
+                if (BuilderManager.Instance == null)
+                    BuilderManager.Startup();
+                BackTester tester = BuilderManager.Instance.Tester;
+                var item = new BackTestSettings(null);
+                var range = new OptimizationParameter2 { Name = "Period", DisplayName = "Period", Min = 1, Max = 5 };
+                var input = new OptimizerItem(range, null);
+                item.OptimizerItems = new List<OptimizerItem> { input };
+                Assert.True(tester.ValidateOptimizationParameters(item));
+
+                var task = new FinanceOptimizer(null);
+                task.SetParameters(new[] { range });
+                Assert.Equal(10 * (20 - 1) + 1, BackTester.CalculateIterations(item, task));
+                item.ApplyProperties(null, new ArrayList { new ChartStyles.PropertyItem("OptAlgoType", (int)OptimizationAlgorithm.BruteForce, 185, "property.General") });
+                Assert.Equal(5, BackTester.CalculateIterations(item, task));
+
+                range.Min = 6;
+                Assert.False(tester.ValidateOptimizationParameters(item));
+                range.Min = 1;
+                input.Enabled = false;
+                Assert.False(tester.ValidateOptimizationParameters(item));
+                input.Enabled = true;
+                item.Targets = new List<OptTarget> { new OptTarget(Target.Profit, true, 0) };
+                Assert.False(tester.ValidateOptimizationParameters(item));
+            }
+            finally
+            {
+                com.TalnoNor.Trading.util.Utils.IsSilentMode = silent;
+            }
         }
     }
 }
