@@ -23,7 +23,7 @@ namespace ScriptAgent.Core {
         /// The inactivity clock starts when the app object is built, so the three-minute limit runs
         /// from construction until the first activity.
         /// </summary>
-        internal long lastActivityTicks = Utils.__ne8e2d81c671e0dc5c406f46d().Ticks;
+        internal long lastActivityTicks = Utils.GetCurrentTime().Ticks;
         /// <summary>
         /// Results stay here for the life of the process. No shown code removes an entry, so a
         /// result can be read after its run ends.
@@ -60,7 +60,7 @@ namespace ScriptAgent.Core {
         }
 
         private void OnTimerTick(object obj) {
-            DateTime c = Utils.__ne8e2d81c671e0dc5c406f46d();
+            DateTime c = Utils.GetCurrentTime();
             // While a backtest is active and reporting, activity is refreshed every tick, so a
             // long run never hits the inactivity exit.
             if (Builder.BuilderManager.Instance != null && Builder.BuilderManager.Instance.Runner.IsRunning && !string.IsNullOrEmpty(activeBacktestId)) {
@@ -210,8 +210,8 @@ namespace ScriptAgent.Core {
                 new ChartStyles.PropertyItem("HistoryType", 1, 185, "property.General"),
                 new ChartStyles.PropertyItem("Balance, USD", 10000.0, 1, "property.General"),
                 new ChartStyles.PropertyItem("Maximum loss level, %", 100, 0, "property.General"),
-                new ChartStyles.PropertyItem("StartTime", Utils.__n43f3e626504898ae8157b08f().Date.AddDays(-40).Ticks, 7, "property.General"),
-                new ChartStyles.PropertyItem("StopTime", Utils.__n43f3e626504898ae8157b08f().Date.AddDays(1).Ticks, 7, "property.General")
+                new ChartStyles.PropertyItem("StartTime", Utils.Now().Date.AddDays(-40).Ticks, 7, "property.General"),
+                new ChartStyles.PropertyItem("StopTime", Utils.Now().Date.AddDays(1).Ticks, 7, "property.General")
             };
             inputData.OutputFileName = @"C:\Downloads\1.txt";
             return RunWithInput(inputData);
@@ -263,7 +263,7 @@ namespace ScriptAgent.Core {
                 case "BACKTESTING_TASK":
                     // A new task counts as activity, so the inactivity exit does not fire before
                     // the run starts reporting.
-                    at.lastActivityTicks = Utils.__ne8e2d81c671e0dc5c406f46d().Ticks;
+                    at.lastActivityTicks = Utils.GetCurrentTime().Ticks;
                     InputData data = inputMsg.Data as InputData;
                     BackTestingResultInfo destributionResult = new BackTestingResultInfo();
                     // Dictionary.Add throws on a repeated ID before any of the state below
@@ -346,7 +346,7 @@ namespace ScriptAgent.Core {
                 new Program().StartTradePanelInstance(new TradeHistory.TradeApplication());
 
                 Utils.__n366d4518e6c8e51ff1b9030a = true;
-                Utils.__nc0e5e9451f961eb5a1b420ce = true;
+                Utils.m_bLoadScriptAgent = true;
 
                 if (args != null && args.Length > 0) {
                     foreach (var s in args) {
@@ -361,7 +361,7 @@ namespace ScriptAgent.Core {
                                         string workDir = param[0].Value.Remove(param[0].Value.Length - 1) + @"\";
                                     }
                                 } catch (Exception ie) {
-                                    Utils.__n93ab36ab64f21d2f8564a0ae(ie,
+                                    Utils.LogException(ie,
                                         "scriptagent can't parse path to terminal client");
                                 }
                             }
