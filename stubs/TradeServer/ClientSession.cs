@@ -2,7 +2,7 @@
 // (42, or the reject 56), ping (57), subscribe (71), history (403), new order (73), cancel (46),
 // replace (47), logout (56), the history reload subscription (433, no notice follows), the history's
 // last change (437), the user's price alerts (484-486) and an account's portfolio statistics (479, also on a
-// connection without logon), and streams quotes of the subscribed instruments.
+// connection without logon), and streams quotes of the subscribed instruments and the cross rates into USD.
 using System;
 using System.Collections.Generic;
 using System.Net.Sockets;
@@ -297,6 +297,7 @@ namespace TradeServer
 
                 foreach (FieldSet m in account.Snapshot())
                     Send(m);
+                SendCrossRates(market.StepAt(DateTime.UtcNow));
                 SendUserAccounts();
                 SendPortfolioSystem();
                 SendRights();
@@ -474,7 +475,9 @@ namespace TradeServer
             // Its one route and instrument types are the user's to see, and his working orders his
             // to modify (type, amount, price, validity).
             "VISIBILITY_ROUTE=$ALL$", "VISIBILITY_INSTRUMENT_TYPE=$ALL$",
-            "FUNCTION_MODIFY_ORDERTYPE", "FUNCTION_MODIFY_AMOUNT", "FUNCTION_MODIFY_PRICE", "FUNCTION_MODIFY_TIF"
+            "FUNCTION_MODIFY_ORDERTYPE", "FUNCTION_MODIFY_AMOUNT", "FUNCTION_MODIFY_PRICE", "FUNCTION_MODIFY_TIF",
+            // Stop loss and take profit of orders and positions, kept with the order (and as orders bound to a position).
+            "FUNCTION_SLTP"
         };
 
         /// <summary>
@@ -523,6 +526,8 @@ namespace TradeServer
             long step = market.StepAt(time);
             try
             {
+                if (account != null && step % 10 == 0)
+                    SendCrossRates(step);
                 foreach (KeyValuePair<long, HashSet<int>> item in subscribed)
                 {
                     StandInInstrument instrument = market.Find(item.Key);
@@ -581,6 +586,29 @@ namespace TradeServer
             {
                 closed = true;
             }
+        }
+
+        /// <summary>
+        /// The cross rates (87) of the instruments' currencies into the account's (USD), one group (34) each
+        /// (currency, USD, rate at the mid): the terminal converts the results of instruments quoted in another
+        /// currency by them. Sent after the logon and every tenth step.
+        /// </summary>
+        private void SendCrossRates(long step)
+        {
+            FieldSet rates = TradingAccount.Message(87, -1);
+            foreach (StandInInstrument instrument in market.Instruments)
+            {
+                string currency = instrument.Exp1 == "USD" ? instrument.Exp2 : instrument.Exp1;
+                if (instrument.Type != 1 || currency == null || currency == "USD")
+                    continue;
+                double mid = (market.Bid(instrument, step) + market.Ask(instrument, step)) / 2;
+                FieldSet rate = new FieldSet(34);
+                rate.SetString(f.NameExp1, currency);
+                rate.SetString(f.NameExp2, "USD");
+                rate.SetDouble(f.Price, instrument.Exp1 == "USD" ? 1 / mid : mid);
+                rates.AddGroup(rate);
+            }
+            Send(rates);
         }
 
         /// <summary>

@@ -1,7 +1,8 @@
 // Stand-in for the broker's trading server: one user's account, its working orders and open
 // positions. Market orders fill at once at the current quote (buy at the ask, sell at the bid); limit
 // and stop orders fill when the walk crosses their price; stop-limit orders become limit orders when
-// the stop is crossed. A working order keeps the stop loss and take profit it was sent with.
+// the stop is crossed. A working order keeps the stop loss and take profit it was sent with, and the order
+// it is bound to: of two orders linked one-cancels-other, a fill cancels the other.
 // Positions are netted first in, first out against the opposite side.
 using System;
 using System.Collections.Generic;
@@ -84,8 +85,9 @@ namespace TradeServer
                 long step = market.StepAt(DateTime.UtcNow);
                 foreach (OpenPosition position in positions)
                 {
-                    double move = position.Side == Buy ? market.Bid(position.Instrument, step) - position.OpenPrice : position.OpenPrice - market.Ask(position.Instrument, step);
-                    value += move * position.Amount * position.Instrument.LotSize;
+                    double close = position.Side == Buy ? market.Bid(position.Instrument, step) : market.Ask(position.Instrument, step);
+                    double move = position.Side == Buy ? close - position.OpenPrice : position.OpenPrice - close;
+                    value += move * position.Amount * position.Instrument.LotSize * ToUsd(position.Instrument, close);
                 }
                 return value;
             }
@@ -111,7 +113,8 @@ namespace TradeServer
                 Validity = OrderEntryMessage.ToValidityCode(request.GetByte(f.Validity)),
                 Comment = request.GetString(f.Comment),
                 Created = DateTime.UtcNow,
-                RequestId = requestId
+                RequestId = requestId,
+                BoundTo = request.HasField(f.BoundToOrderId) ? request.GetLong(f.BoundToOrderId) : 0
             };
             order.KeepProtection(request);
             lock (sync)
@@ -170,6 +173,8 @@ namespace TradeServer
                     order.StopPrice = request.GetDouble(f.StopPrice);
                 if (request.HasField(f.OrderType))
                     order.Type = OrderEntryMessage.ToOrderTypeCode(request.GetByte(f.OrderType));
+                if (request.HasField(f.BoundToOrderId))
+                    order.BoundTo = request.GetLong(f.BoundToOrderId);
                 order.KeepProtection(request);
                 order.RequestId = requestId;
                 Send(OrderMessage(order, StatusReplaced, 2, 0, 0, DateTime.UtcNow));
@@ -185,7 +190,8 @@ namespace TradeServer
             {
                 long step = market.StepAt(time);
                 foreach (WorkingOrder order in orders.ToArray())
-                    TryFill(order, step);
+                    if (orders.Contains(order))
+                        TryFill(order, step);
             }
         }
 
@@ -210,6 +216,12 @@ namespace TradeServer
                 return;
             orders.Remove(order);
             Fill(order, price, market.TimeOf(step));
+            // The order linked to it one-cancels-other (bound either way) is cancelled.
+            foreach (WorkingOrder linked in orders.FindAll(x => x.BoundTo == order.OrderId || x.OrderId == order.BoundTo))
+            {
+                orders.Remove(linked);
+                Send(OrderMessage(linked, StatusCancelled, 3, 0, 0, DateTime.UtcNow));
+            }
         }
 
         private void Fill(WorkingOrder order, double price, DateTime time)
@@ -246,12 +258,23 @@ namespace TradeServer
                 positionId = opened.PositionId;
                 Send(PositionMessage(opened));
             }
-            Balance += Math.Round(pnl, 2);
-            results.Add(new KeyValuePair<DateTime, double>(time, Math.Round(pnl, 2)));
+            // The result is in the quote currency: the account (USD) takes it at the fill's cross price.
+            double result = Math.Round(pnl * ToUsd(order.Instrument, price), 2);
+            Balance += result;
+            results.Add(new KeyValuePair<DateTime, double>(time, result));
             // A fill's execution type (31, filled): the terminal makes the order's state message of it.
             Send(OrderMessage(order, StatusFilled, ExecutionFilled, order.Amount, price, time));
             Send(TradeMessage(order, tradeId, positionId, price, pnl, time));
             Send(AccountMessage());
+        }
+
+        /// <summary>
+        /// The cross price from an instrument's quote currency into the account's (USD) at a price of it: 1 for
+        /// .../USD, 1/price for USD/....
+        /// </summary>
+        public static double ToUsd(StandInInstrument instrument, double price)
+        {
+            return instrument.Exp2 == "USD" || price <= 0 ? 1 : 1 / price;
         }
 
         private FieldSet OrderMessage(WorkingOrder order, int status, byte executionType, double filled, double fillPrice, DateTime time)
@@ -279,6 +302,8 @@ namespace TradeServer
             m.SetByte(f.ActiveFlag, (byte)(working ? 1 : 0));
             m.SetBool(f.IsOpen, working);
             m.SetString(f.Comment, order.Comment ?? "");
+            if (order.BoundTo > 0)
+                m.SetLong(f.BoundToOrderId, order.BoundTo);
             m.SetString(f.Login, Login);
             m.SetDateTime(f.CreatedAt, order.Created);
             m.SetDateTime(f.Timestamp, time);
@@ -298,7 +323,7 @@ namespace TradeServer
             m.SetDouble(f.Amount, order.Amount);
             m.SetDouble(f.Price, price);
             m.SetDouble(f.Commision, 0);
-            m.SetDouble(f.CrossPrice, order.Instrument.Exp2 == "USD" ? 1 : 1 / price);
+            m.SetDouble(f.CrossPrice, ToUsd(order.Instrument, price));
             m.SetDouble(f.Pnl, Math.Round(pnl, 2));
             m.SetDateTime(f.Date, time);
             m.SetBool(f.IsBuy, order.Side == Buy);
@@ -324,7 +349,7 @@ namespace TradeServer
             // An open position's last change is its opening; the cross price turns its quote
             // currency into the account's (USD) at the open: 1 for .../USD, 1/price for USD/....
             m.SetDateTime(f.CloseTime, position.OpenTime);
-            m.SetDouble(f.OpenCrossPrice, position.Instrument.Exp2 == "USD" ? 1 : 1 / position.OpenPrice);
+            m.SetDouble(f.OpenCrossPrice, ToUsd(position.Instrument, position.OpenPrice));
             m.SetDouble(f.Commision, 0);
             m.SetDouble(f.Swap, 0);
             return m;
@@ -445,6 +470,8 @@ namespace TradeServer
             public string Comment;
             public DateTime Created;
             public int RequestId;
+            // The order (OCO link) or position it is bound to; 0 or less for none.
+            public long BoundTo;
             // The stop loss (and its limit) and take profit the order carries, with their kinds, as
             // the request sent them.
             public readonly Dictionary<int, object> Protection = new Dictionary<int, object>();

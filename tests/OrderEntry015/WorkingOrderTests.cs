@@ -47,8 +47,11 @@ namespace Tests.OrderEntry015
                 Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
             }
             App.Panels.AdvancedOrderEntryPanel panel = null;
+            bool confirm = com.TalnoNor.Trading.util.Utils.SilentConfirmation;
             try
             {
+                // The user's setting turns the confirmation of new orders off.
+                com.TalnoNor.Trading.util.Utils.SilentConfirmation = false;
                 DataCache2 cache = PositionTests.Connect(server.Address);
                 PositionOrderCache orders = (PositionOrderCache)cache.OpenOrdersCache;
                 Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
@@ -85,6 +88,66 @@ namespace Tests.OrderEntry015
             }
             finally
             {
+                com.TalnoNor.Trading.util.Utils.SilentConfirmation = confirm;
+                panel?.Dispose();
+                DisposeReplacedMarginBlocks();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
+        /// The order entry as a new user fills it: the quantity box shows the instrument's lot decimals (0.01 lots is
+        /// "0.01", not "0"), and a stop loss and take profit set in its SL/TP rows go out with the limit order and come
+        /// back on the working order (the server grants the SL/TP right). Placed with confirmation off, as the user's
+        /// setting turns it off.
+        /// </summary>
+        [Fact]
+        public void OrderEntrySendsTheStopLossAndTakeProfitSetInIt()
+        {
+            ThemeManager.Colors = new BitmapLoader(Localization2.GetBitmap);
+            ThemeManager.CursorSource = new CursorLoader(App.Rendering.CursorResources.LoadCursorResource);
+            ThemeManager.Buttons = new IconLoader(Localization2.GetIcon);
+            ThemeManager.Lookup = new StringLoader(Localization2.Translate);
+            AdvancedForm.myDesignMode = false;
+            if (Bindings2.ComboBoxHelper.UiThreadControl == null)
+            {
+                Control uiThread = new Control();
+                uiThread.CreateControl();
+                Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
+            }
+            App.Panels.AdvancedOrderEntryPanel panel = null;
+            bool confirm = com.TalnoNor.Trading.util.Utils.SilentConfirmation;
+            try
+            {
+                com.TalnoNor.Trading.util.Utils.SilentConfirmation = false;
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                PositionOrderCache orders = (PositionOrderCache)cache.OpenOrdersCache;
+                panel = new App.Panels.AdvancedOrderEntryPanel(Core2.AppContext.AppSession(), null, false);
+                panel.Show();
+                panel.SetPanelMode(FormActivation.PanelState.Enabled);
+                panel.populate();
+                OrderEntry.AdvancedOrderEntry entry = (OrderEntry.AdvancedOrderEntry)panel.EntryControl;
+                Application.DoEvents();
+                entry.SetSymbol(cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1));
+                entry.SelectOrderType(10030);
+                Application.DoEvents();
+                System.Reflection.BindingFlags field = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+                Assert.Equal(2, ((OrderEntry2.QuantityControl)typeof(OrderEntry.AdvancedOrderEntry).GetField("lotsInput", field).GetValue(entry)).DecimalPlaces);
+                ((NumericUpDown)entry.Controls.Find("Price", true).Single()).Value = 0.5m;
+                OrderEntry2.SlTpControl slTp = (OrderEntry2.SlTpControl)typeof(OrderEntry.AdvancedOrderEntry).GetField("_slTpPanel", field).GetValue(entry);
+                slTp.ApplyHolder(new Execution.SlTpHolder { SlValue = 0.46, TpValue = 0.54 });
+                Application.DoEvents();
+                entry.SubmitOrder();
+
+                Assert.True(PositionTests.WaitFor(() => orders.Orders.Count == 1), "the limit order did not come back as a working order");
+                Assert.Equal(0.46, orders.Orders[0].SlTpHolder.SlPrice, 5);
+                Assert.Equal(0.54, orders.Orders[0].SlTpHolder.TpPrice, 5);
+                cache.ConnectionManager.CancelOrderList(new List<string> { orders.Orders[0].PositionId }, null, null, ActiveTradeManager.PlacedFrom.OTHER);
+                Assert.True(PositionTests.WaitFor(() => orders.Orders.Count == 0), "the order stayed");
+            }
+            finally
+            {
+                com.TalnoNor.Trading.util.Utils.SilentConfirmation = confirm;
                 panel?.Dispose();
                 DisposeReplacedMarginBlocks();
                 TradeApplication.Instance.Connections.DisconnectAll();

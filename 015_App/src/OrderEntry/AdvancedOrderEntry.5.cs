@@ -387,7 +387,13 @@ namespace OrderEntry
 
             CommitAndHideEditor();
             if (sltpPanel != null)
+            {
                 sltpPanel.AssetBalance = operationAssetBalance;
+                // The SL/TP rows take the account and instrument, as the modify panel hands them its order's:
+                // their steps, decimals and limits are the instrument's.
+                sltpPanel.Account = SelectedAccount;
+                sltpPanel.CurrentOrder = SelectedSymbol;
+            }
             if (lotsInput != null)
                 lotsInput.AssetBalance = operationAssetBalance;
         }

@@ -28,8 +28,8 @@ namespace OrderEntry
         /// <summary>The step an arrow click changes the value by.</summary>
         public decimal ChangeValue => maxIncrement;
 
-        /// <summary>The value the input is rounded to (its step).</summary>
-        public decimal PointValue => maxIncrement;
+        /// <summary>The decimals the input shows (its digits after the point).</summary>
+        public decimal PointValue => precision;
 
         /// <summary>The input is shown for the order type, so it can be used.</summary>
         public bool IsEnabled => visible;

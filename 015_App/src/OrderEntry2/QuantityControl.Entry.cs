@@ -47,11 +47,11 @@ namespace OrderEntry2
 		/// <summary>The last amount entered, kept in lots (StoredQuantity): the entry starts the box from it.</summary>
 		public decimal? QuantityPoint => StoredQuantity;
 
-		/// <summary>The value the amount is rounded to (LotStep): the lot's point in the entry's words.</summary>
+		/// <summary>The decimals the amount is shown with (DecimalPlaces): the lot's point (its digits) in the entry's words.</summary>
 		public decimal CountLots
 		{
-			get { return LotStep; }
-			set { LotStep = value; }
+			get { return DecimalPlaces; }
+			set { DecimalPlaces = (int)value; }
 		}
 
 		/// <summary>

@@ -220,8 +220,8 @@ namespace Positions
                     ValidationResult isAllowedResult = ValidateSlTpModify();
                     if (isAllowedResult.IsAllowed)
                     {
-                        AccountCheckResult cmdAddOCOOrder = AccountFilterEvaluator.CheckAddOco(visibleOrders.ToArray());
-                        AccountCheckResult cmdRemoveOCOOrder = AccountFilterEvaluator.CheckRemoveOco(visibleOrders.ToArray());
+                        AccountCheckResult cmdAddOCOOrder = AccountFilterEvaluator.CheckOrdersSl(visibleOrders.ToArray());
+                        AccountCheckResult cmdRemoveOCOOrder = AccountFilterEvaluator.CheckOrdersTp(visibleOrders.ToArray());
                         if (!cmdAddOCOOrder.IsAllowed)
                         {
                             Core2.MenuHelper.ApplyCheck(dropDownMenu, cmdAddOCOOrder);

@@ -381,7 +381,8 @@ namespace Positions
 
 		/// <summary>
 		/// Router callbacks can arrive off the UI thread, so the call is re-posted through
-		/// BeginInvoke before the warning is shown.
+		/// BeginInvoke before the warning is shown. A reply that succeeded carries the order's id,
+		/// no warning.
 		/// </summary>
 		public void OnModifyCompleted(CloseRequest parameter)
 		{
@@ -393,7 +394,8 @@ namespace Positions
 				});
 				return;
 			}
-			Utils.ShowMessageBox(parameter.Message);
+			if (!parameter.Success)
+				Utils.ShowMessageBox(parameter.Message);
 		}
 
 		/// <summary>

@@ -510,5 +510,24 @@ namespace Positions
 				}
 			});
 		}
+
+		/// <summary>
+		/// Sends the order executor's reverse request of each position (a market order of the opposite side), one
+		/// after another on one worker thread; positions that fail the reverse check are skipped.
+		/// </summary>
+		public static Task ReversePositionsAsync(List<IPosition> positions, PlacedFrom placedFrom)
+		{
+			return Task.Run(delegate()
+			{
+				foreach (IPosition position in positions)
+				{
+					if (AccountFilterEvaluator.CanReverse((TradePosition)position, false, false).IsAllowed)
+					{
+						App.Messages.OrderRequestMessage request = OrderExecutor.CreateReverseOrderMessage((TradePosition)position, (ActiveTradeManager.PlacedFrom)(int)placedFrom);
+						((TradePosition)position).GetConnection().GetOrderService().ReversePosition(request);
+					}
+				}
+			});
+		}
 	}
 }

@@ -89,7 +89,7 @@ namespace Positions
                     {
                         // Drop-down menu clicks are tagged PositionsPanelMenu, and any other
                         // sender is tagged PositionItemMenu.
-                        ClosePositionsAsync(myPos, is2click ? PlacedFrom.POSITIONS_PANEL_DB_CLICK : PlacedFrom.POSITIONS_PANEL_CONTEXT_MENU);
+                        ReversePositionsAsync(myPos, is2click ? PlacedFrom.POSITIONS_PANEL_DB_CLICK : PlacedFrom.POSITIONS_PANEL_CONTEXT_MENU);
                     }
                     // The reject warning is logged after sending as well, not only when nothing
                     // was sent.
@@ -166,7 +166,7 @@ namespace Positions
                 {
                     if (myPos.Count > 0)
                     {
-                        ClosePositionsAsync(myPos, is2click ? PlacedFrom.POSITIONS_PANEL_DB_CLICK : PlacedFrom.POSITIONS_PANEL_CONTEXT_MENU);
+                        ReversePositionsAsync(myPos, is2click ? PlacedFrom.POSITIONS_PANEL_DB_CLICK : PlacedFrom.POSITIONS_PANEL_CONTEXT_MENU);
                     }
                     if (!String.IsNullOrEmpty(reverseCheckMessage))
                         Utils.Log("Position reverse reject", reverseCheckMessage, EventKind.Warning);
@@ -211,7 +211,7 @@ namespace Positions
                     // other reverse handlers.
                     if (myPositions.Count > 0)
                     {
-                        ClosePositionsAsync(myPositions, is2click ? PlacedFrom.POSITIONS_PANEL_DB_CLICK : PlacedFrom.POSITIONS_PANEL_CONTEXT_MENU);
+                        ReversePositionsAsync(myPositions, is2click ? PlacedFrom.POSITIONS_PANEL_DB_CLICK : PlacedFrom.POSITIONS_PANEL_CONTEXT_MENU);
                     }
                     else if(!String.IsNullOrEmpty(reverseCheckMessage))
                         Utils.Log("Position reverse reject", reverseCheckMessage, EventKind.Warning);
@@ -316,7 +316,7 @@ namespace Positions
                 {
                     if (positions.Count > 0)
                     {
-                        ClosePositionsAsync(positions, is2click ? PlacedFrom.POSITIONS_PANEL_DB_CLICK : PlacedFrom.POSITIONS_PANEL_CONTEXT_MENU);
+                        ReversePositionsAsync(positions, is2click ? PlacedFrom.POSITIONS_PANEL_DB_CLICK : PlacedFrom.POSITIONS_PANEL_CONTEXT_MENU);
                     }
                     if (!String.IsNullOrEmpty(reverseCheckMessage))
                         Utils.Log("Position reverse reject", reverseCheckMessage, EventKind.Warning);

@@ -245,7 +245,6 @@ namespace Positions
 		private bool showZeroPositions;
 		private ToolStripMenuItem showZeroPositionsMenuItem = new ToolStripMenuItem();
 		private AdvancedButton sltpButton = new AdvancedButton();
-		private ToolStripMenuItem sltpMenuItem = new ToolStripMenuItem { Tag = string.Empty };
 		private TableLayoutPanel tableLayoutPanel = new TableLayoutPanel();
 		// The panel's context menu is the base's popup menu; the pieces name it toolBar.
 		private ChartActionToolStrip toolBar { get { return popupMenu; } }

@@ -59,7 +59,11 @@ namespace Positions
             allocateSharesMenuItem.Available = (FeatureToggles.FeatureFlags.HasFunction("FUNCTION_POSITIONSADMIN") || FeatureToggles.FeatureFlags.IsFunctionEnabled("FUNCTION_SLTP", null)) && (!Localizer.IsHidden(allocateSharesMenuItem.Tag.ToString()) && shareSecurityIds.Count > 0)
                 && FeatureToggles.FeatureFlags.IsFunctionEnabled("FUNCTION_MAM", null);
             modifyMenuItem.Available = FeatureToggles.FeatureFlags.IsFunctionEnabled("FUNCTION_SLTP", null) && !Localizer.IsHidden(modifyMenuItem.Tag.ToString()) & marketClosed;
-            sltpMenuItem.Available = FeatureToggles.FeatureFlags.IsFunctionEnabled("FUNCTION_SLTP", null) && !Localizer.IsHidden(sltpMenuItem.Tag.ToString()) & marketClosed;
+            quickSltpMenuItem.Available = FeatureToggles.FeatureFlags.IsFunctionEnabled("FUNCTION_SLTP", null) && !Localizer.IsHidden(quickSltpMenuItem.Tag.ToString()) & marketClosed;
+            // The Quick SL/TP submenu is filled here, as the orders panel fills its own: an item with no entries
+            // does not open, so its DropDownOpening alone would never build them.
+            if (quickSltpMenuItem.Available)
+                BuildCloseMenu(quickSltpMenuItem, EventArgs.Empty);
             closeMenuItem.Available = !FeatureToggles.FeatureFlags.IsFunctionEnabled("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && !Localizer.IsHidden(closeMenuItem.Tag.ToString());
             closeAllMenuItem.Available = !FeatureToggles.FeatureFlags.IsFunctionEnabled("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && !Localizer.IsHidden(closeAllMenuItem.Tag.ToString()) && !Utils.IsViewOnly();
             reverseMenuItem.Available = AccountFilterEvaluator.CheckGeneralTrading(true, true).IsAllowed && !Localizer.IsHidden(reverseMenuItem.Tag.ToString()) && !Utils.IsViewOnly();
@@ -130,7 +134,7 @@ namespace Positions
                     showClosePositiveButtonItem.Available = (showCloseNegativeButtonItem.Available = (showCloseByButtonItem.Available = (showPartialCloseButtonItem.Available = false)));
                 }
 
-                showSltpButtonItem.Available = FeatureToggles.FeatureFlags.IsFunctionEnabled("FUNCTION_SLTP", null) && !Localizer.IsHidden(sltpMenuItem.Tag.ToString());
+                showSltpButtonItem.Available = FeatureToggles.FeatureFlags.IsFunctionEnabled("FUNCTION_SLTP", null) && !Localizer.IsHidden(quickSltpMenuItem.Tag.ToString());
                 // A button shows only when its entry is both checked by the user and available.
                 // Each button's state therefore depends on the passes above running first.
                 sltpButton.Visible = showSltpButtonItem.Checked && showSltpButtonItem.Available;
@@ -260,15 +264,15 @@ namespace Positions
                 }
             }
 
-            // The modify submenu is rebuilt from the current selection only while the item is
+            // The Quick SL/TP submenu is rebuilt from the current selection only while the item is
             // enabled. Otherwise its old entries are cleared, so stale actions do not stay listed.
-            if (modifyMenuItem.Enabled)
+            if (quickSltpMenuItem.Enabled)
             {
-                OrderActionService.PopulateMenu(modifyMenuItem, new OrderActionCallback(ModifyPositions), PlacedFrom.POSITIONS_PANEL_CONTEXT_MENU, list);
+                OrderActionService.PopulateMenu(quickSltpMenuItem, new OrderActionCallback(ModifyPositions), PlacedFrom.POSITIONS_PANEL_CONTEXT_MENU, list);
             }
             else
             {
-                modifyMenuItem.DropDownItems.Clear();
+                quickSltpMenuItem.DropDownItems.Clear();
             }
         }
 

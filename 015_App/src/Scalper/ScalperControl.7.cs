@@ -119,7 +119,7 @@ namespace Scalper
             {
                 var hit = HitTest(e.X, e.Y); var clickPrice = hit.Price; List<Account> accounts = new List<Account>();
                 accounts.Add(TradingAccount);
-                if (HasTradableAccounts(accounts) && (hit.Area == ChartMode.LeftPriceColumn || hit.Area == ChartMode.RightPriceColumn))
+                if (HasTradableAccounts(accounts) && (hit.Area == ChartMode.SLBarLeft || hit.Area == ChartMode.TPBarLeft))
                 {
                     if (e.Button != System.Windows.Forms.MouseButtons.Middle && clickPrice != 0.0 && IsOrderingEnabled)
                     {
@@ -293,7 +293,7 @@ namespace Scalper
                         }
                     }
                 }
-                if (hit.Area == ChartMode.OrdersColumn)
+                if (hit.Area == ChartMode.Line)
                 {
                     if (e.Button == System.Windows.Forms.MouseButtons.Left && clickPrice != 0.0 && !isLocked && IsOrderingEnabled)
                     {

@@ -239,7 +239,7 @@ namespace Screens
 					Utils.useBindDetails = (bool)PropertyItem.GetPropertyValue(properties, "property.layout.useBindDetails", Utils.useBindDetails);
 					Utils.linking = (bool)PropertyItem.GetPropertyValue(properties, "property.layout.linking", Utils.linking);
 					Utils.specificWorkspace = (string)PropertyItem.GetPropertyValue(properties, "property.layout.specificWorkspace", Utils.specificWorkspace);
-					Utils.setOrderCreateConfirms((bool)PropertyItem.GetPropertyValue(properties, "property.oe.confirmOrderCreate", Utils.confirmOrderCreate()));
+					Utils.SilentConfirmation = (bool)PropertyItem.GetPropertyValue(properties, "property.oe.confirmOrderCreate", Utils.SilentConfirmation);
 					Utils.confirmOrderCancel = (bool)PropertyItem.GetPropertyValue(properties, "property.oe.confirmOrderCancel", Utils.confirmOrderCancel);
 					Utils.confirmOrderChange = (bool)PropertyItem.GetPropertyValue(properties, "property.oe.confirmOrderChange", Utils.confirmOrderChange);
 					Utils.confirmClosePosition = (bool)PropertyItem.GetPropertyValue(properties, "property.oe.confirmClosePosition", Utils.confirmClosePosition);

@@ -336,13 +336,13 @@ namespace AdvancedControls
 		public void SetHasErrorTooltip(bool hasErrorTooltip) => InnerNumeric.HasErrorTooltip = hasErrorTooltip;
 
 		/// <summary>The order entries' names: the up/down buttons shown (= ShowControlButtons); the box reporting a value out
-		/// of its range or step (its error tip, = SetHasErrorTooltip); the quantity's point value the value is rounded to
-		/// (= RoundToValue) and its change step (= Increment); the arrows' step (= ArrowIncrement).</summary>
+		/// of its range or step (its error tip, = SetHasErrorTooltip); the quantity's point
+		/// (its digits, = DecimalPlaces) and its change step (= Increment); the arrows' step (= ArrowIncrement).</summary>
 		public void SetShowSpinButtons(bool show) => ShowControlButtons = show;
 
 		public void SetValidationEnabled(bool enabled) => SetHasErrorTooltip(enabled);
 
-		public void SetPointStep(decimal step) => RoundToValue = step;
+		public void SetPointStep(decimal step) => DecimalPlaces = (int)step;
 
 		public void SetChangeStep(decimal step) => Increment = step;
 

@@ -7,10 +7,10 @@ namespace Dialogs
     /// </summary>
     internal static class ConfirmationSettings
     {
-        /// <summary>Whether the user turned the confirmation of new orders off (Utils.confirmOrderCreate).</summary>
+        /// <summary>Whether the user turned the confirmation of new orders off (Utils.SilentConfirmation).</summary>
         public static bool IsDisabled()
         {
-            return !Utils.confirmOrderCreate();
+            return !Utils.SilentConfirmation;
         }
     }
 }

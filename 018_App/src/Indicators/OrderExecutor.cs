@@ -294,7 +294,8 @@ namespace Indicators
 		{
 			try
 			{
-				if (parameter != null && !string.IsNullOrEmpty(parameter.Message))
+				// A reply that succeeded carries the order's id, no error.
+				if (parameter != null && !parameter.Success && !string.IsNullOrEmpty(parameter.Message))
 				{
 					Utils.ShowError(parameter.Message);
 				}

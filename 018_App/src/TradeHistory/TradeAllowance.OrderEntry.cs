@@ -55,33 +55,6 @@ namespace TradeHistory
             return last;
         }
 
-        /// <summary>
-        /// The orders may be linked into an OCO group: two or more working orders of one account and one
-        /// instrument, none in an OCO group yet (one result for the set, as the panel's other order checks).
-        /// </summary>
-        public static TradeAccessResultSet CheckAddOco(OrderTypes.ProtectiveOrder[] orders)
-        {
-            bool allowed = orders != null && orders.Length >= 2
-                && orders.All(order => order != null && string.IsNullOrEmpty(order.OcoGroupId))
-                && orders.Select(order => order.Account).Distinct().Count() == 1
-                && orders.Select(order => order.Instrument).Distinct().Count() == 1;
-            return OcoResult(allowed);
-        }
-
-        /// <summary>The orders may be taken out of their OCO group: every one of them is in one.</summary>
-        public static TradeAccessResultSet CheckRemoveOco(OrderTypes.ProtectiveOrder[] orders)
-        {
-            bool allowed = orders != null && orders.Length > 0 && orders.All(order => order != null && !string.IsNullOrEmpty(order.OcoGroupId));
-            return OcoResult(allowed);
-        }
-
-        private static TradeAccessResultSet OcoResult(bool allowed)
-        {
-            TradeAccessResultSet set = new TradeAccessResultSet { IsBlocked = allowed };
-            set.Reasons.Add(allowed ? TradeAccessResult.CreateAllowed() : TradeAccessResult.Create());
-            return set;
-        }
-
         /// <summary>The order's price may be set, by its action and state flags: only while no restriction is flagged (0).</summary>
         public static bool HasSetPriceFlag(int actionFlags, int stateFlags) => actionFlags == 0;
 

@@ -43,9 +43,13 @@ namespace App.Trading.Gateway
         {
             OnBehalfRequest request = new OnBehalfRequest();
             FillOrder(request, message);
-            request.SetSide(message.DisplayQuantity.GetValueOrDefault());
+            // A reverse (the executor's reverse request: the position's side and amount, the opposite side in
+            // ReverseSide) is a market order of the opposite side for twice the amount: it closes the position
+            // and opens its opposite.
+            bool reverse = message.Side == global::Charting.ActiveTradeManager.OrderRequestKind.Reverse;
+            request.SetSide(reverse ? message.ReverseSide.GetValueOrDefault() : message.DisplayQuantity.GetValueOrDefault());
             request.SetOrderType(message.Priority.GetValueOrDefault());
-            request.SetAmount(message.Price.GetValueOrDefault());
+            request.SetAmount(message.Price.GetValueOrDefault() * (reverse ? 2 : 1));
             request.SetPrice(message.StopPrice.GetValueOrDefault());
             request.SetStopPrice(message.LimitPrice.GetValueOrDefault());
             request.SetValidity(message.TimeInForce.GetValueOrDefault());
@@ -109,10 +113,35 @@ namespace App.Trading.Gateway
                 request.SetExpireTime(message.ValidFrom.Value);
             }
             SetProtection(request, message.ExecutionStyle);
+            // The order it is bound to (an OCO link; -1 none), which the executor hands on with each modification.
+            long boundTo;
+            if (long.TryParse(message.Notes, out boundTo))
+            {
+                request.SetField(FieldModel.ProtocolFields.Instance.BoundToOrderId, boundTo);
+            }
             return Send(request, message, null);
         }
 
+        /// <summary>
+        /// The cancel of an order, or of each order of the list the message is sent for (GroupedOrders, which
+        /// the order executor hands over in its first message): the result is the first failure, else the
+        /// last answer.
+        /// </summary>
         public OrderResult CancelOrder(GroupedOrderMessage message)
+        {
+            if (message.GroupedOrders == null || message.GroupedOrders.Count < 2)
+                return CancelOne(message);
+            OrderResult result = null;
+            foreach (GroupedOrderMessage order in message.GroupedOrders)
+            {
+                OrderResult answer = CancelOne(order);
+                if (result == null || result.Success)
+                    result = answer;
+            }
+            return result;
+        }
+
+        private OrderResult CancelOne(GroupedOrderMessage message)
         {
             OrderReference request = new OrderReference();
             long orderId;

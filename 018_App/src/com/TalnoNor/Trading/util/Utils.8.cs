@@ -123,9 +123,10 @@ namespace com.TalnoNor.Trading.util
         #region program-wide switches
 
         /// <summary>
-        /// Orders are sent without the confirmation dialog (the user ticked "don't ask again").
+        /// New orders are confirmed before they are sent: the user's setting property.oe.confirmOrderCreate,
+        /// which the confirmation dialog's "show next time" box turns off.
         /// </summary>
-        public static bool SilentConfirmation;
+        public static bool SilentConfirmation = true;
 
         /// <summary>
         /// The product type of an instrument that names none.

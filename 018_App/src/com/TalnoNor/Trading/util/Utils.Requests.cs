@@ -19,11 +19,6 @@ namespace com.TalnoNor.Trading.util
         public static bool confirmReversePosition = true;
         public static bool confirmSendAlert = true;
         public static bool isShowConfirms = true;
-        private static bool orderCreateConfirms = true;
-
-        public static bool confirmOrderCreate() { return orderCreateConfirms; }
-
-        public static void setOrderCreateConfirms(bool value) { orderCreateConfirms = value; }
 
         // Warnings before an order goes out: each with the amount it is checked against.
         public static bool warningIfTwoOrdersIsIdentical = true;

@@ -1,0 +1,121 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Charting;
+using com.TalnoNor.Trading.cache;
+using OrderTypes;
+using Tests.Connect006;
+using Tests.Core018;
+using TradeHistory;
+using Xunit;
+
+namespace Tests.OrderEntry015
+{
+    /// <summary>The positions and working orders panels' actions on the stand-in's positions and orders.</summary>
+    public class TradingActionsTests : IClassFixture<StandInServer>
+    {
+        private readonly StandInServer server;
+
+        public TradingActionsTests(StandInServer server)
+        {
+            this.server = server;
+        }
+
+        /// <summary>
+        /// Reverse (the positions panel's reverse items) turns a bought position into a sold one of the same amount.
+        /// </summary>
+        [Fact]
+        public void ReverseTurnsThePositionOver()
+        {
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                PositionOrderCache positions = (PositionOrderCache)cache.OpenOrdersCache;
+                Account account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Buy, account));
+                Assert.True(PositionTests.WaitFor(() => positions.Positions2.Count == 1), "the fill made no position");
+
+                Positions.PositionsPanel.ReversePositionsAsync(new List<Position2> { positions.Positions2[0] }, com.TalnoNor.Trading.util.PlacedFrom.POSITIONS_PANEL_CONTEXT_MENU).Wait();
+
+                Assert.True(PositionTests.WaitFor(() => positions.Positions2.Count == 1 && positions.Positions2[0].Operation == PositionTests.Sell), "the position was not reversed");
+                Assert.Equal(2, positions.Positions2[0].Amount);
+                cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Buy, account));
+                Assert.True(PositionTests.WaitFor(() => positions.Positions2.Count == 0), "the position stayed");
+            }
+            finally
+            {
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
+        /// Cancel all (the cancel of a list of orders, as the close-all dialog sends it) cancels every order of the list;
+        /// linking two orders as OCO (the orders panel's LinkAsOCO) binds each to the other with no failed reply, and the
+        /// fill of one cancels the other.
+        /// </summary>
+        [Fact]
+        public void CancelAllCancelsEachOrderAndOcoOrdersCancelEachOther()
+        {
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                PositionOrderCache orders = (PositionOrderCache)cache.OpenOrdersCache;
+                Account account = cache.AccountCache.FindUserByLogin("demo").Accounts[0];
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                foreach (double price in new[] { 0.5, 0.6, 0.7 })
+                    cache.ConnectionManager.PlaceOrder(Limit(cache, eurUsd, account, price));
+                Assert.True(PositionTests.WaitFor(() => orders.Orders.Count == 3), "the orders are not working");
+
+                cache.ConnectionManager.CancelOrderList(orders.Orders.Select(o => o.PositionId).ToList(), null, null, ActiveTradeManager.PlacedFrom.OTHER);
+                Assert.True(PositionTests.WaitFor(() => orders.Orders.Count == 0), "orders of the list stayed: " + orders.Orders.Count);
+
+                cache.ConnectionManager.PlaceOrder(Limit(cache, eurUsd, account, 0.5));
+                cache.ConnectionManager.PlaceOrder(Limit(cache, eurUsd, account, 0.6));
+                Assert.True(PositionTests.WaitFor(() => orders.Orders.Count == 2), "the orders are not working");
+                List<Connections.OrderResult> replies = new List<Connections.OrderResult>();
+                Positions.OrdersPanel.ModifyOrders(orders.Orders.ToList(), reply => { lock (replies) replies.Add(reply); });
+                Assert.True(PositionTests.WaitFor(() => orders.Orders.All(o => o.BoundOrderId != "-1" && o.BoundOrderId != null)), "the orders were not linked");
+                Assert.True(replies.All(r => r.Success), "a link was refused");
+                Assert.Equal(orders.Orders[1].PositionId, orders.Orders[0].BoundOrderId);
+
+                ProtectiveOrder first = orders.Orders[0];
+                cache.ConnectionManager.ReplaceOrder(Indicators.OrderExecutor.CreateModifyOrderMessage(first.PositionId, first.Instrument, 1, first.OrderType, first.TimeInForce, 5, 0, first.BoundOrderId, account, first.Operation, null, DateTime.MinValue, false, ActiveTradeManager.PlacedFrom.OTHER));
+                Assert.True(PositionTests.WaitFor(() => orders.Orders.Count == 0), "the other order of the OCO pair stayed");
+                cache.ConnectionManager.PlaceOrder(cache.ConnectionManager.CreateOrderMessage(eurUsd, PositionTests.Sell, 1, double.NaN, double.NaN, 10008, 10031, account, eurUsd.RouteId, 0L, string.Empty, string.Empty, string.Empty, -1, null, DateTime.MinValue, false, false));
+                Assert.True(PositionTests.WaitFor(() => ((PositionOrderCache)cache.OpenOrdersCache).Positions2.Count == 0), "the filled order's position stayed");
+            }
+            finally
+            {
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
+        /// The results of an instrument quoted in another currency than the account's are converted at the server's
+        /// cross rates: the session's cross rate of USD/JPY's quote currency (JPY) into the account's (USD) is the inverse
+        /// of its price, not 1.
+        /// </summary>
+        [Fact]
+        public void YenResultsAreConvertedAtTheCrossRate()
+        {
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                Trading.Orders.IInstrument usdJpy = cache.Instruments.GetInstrumentByTradableIdRouteId("1003", 1);
+                Assert.True(PositionTests.WaitFor(() => cache.crossRatesCache.GetCrossPrice(usdJpy) < 0.1), "no cross rate for JPY");
+                Assert.InRange(cache.crossRatesCache.GetCrossPrice(usdJpy), 1 / 200.0, 1 / 100.0);
+            }
+            finally
+            {
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>A day limit buy of one lot, as the order ticket makes it.</summary>
+        private static App.Messages.OrderRequestMessage Limit(DataCache2 cache, Trading.Orders.IInstrument instrument, Account account, double price)
+        {
+            return cache.ConnectionManager.CreateOrderMessage(instrument, PositionTests.Buy, 1, price, double.NaN, 10008, 10030, account, instrument.RouteId, 0L, string.Empty, string.Empty, string.Empty, -1, null, DateTime.MinValue, false, false);
+        }
+    }
+}
