@@ -18,6 +18,8 @@ using Runtime.Script;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.message;
 using com.TalnoNor.Trading.util;
+using QuoteCacheEntry = Trading.Orders.InstrumentQuoteState;
+using CashItemContainer = Trading.Orders.SeriesRegistry;
 
 namespace TradeHistory
 {
@@ -87,7 +89,7 @@ namespace TradeHistory
             {
                 foreach (var container in entries.Values)
                 {
-                    container.Reset();
+                    container.ResetState();
                 }
             }
 
@@ -103,7 +105,7 @@ namespace TradeHistory
         {
             QuoteCacheEntry container = GetOrCreateEntry(instrDescr);
 
-            container?.Reset();
+            container?.ResetState();
         }
 
         /// <summary>
@@ -195,13 +197,13 @@ namespace TradeHistory
                 {
                     try
                     {
-                        if (cashItemStore.Contains(instrumentDescription))
+                        if (cashItemStore.IsKnownInstrument(instrumentDescription))
                         {
-                            return cashItemStore.GetCashItem(instrumentDescription, timeFrameInfo);
+                            return cashItemStore.GetOrCreateSeries(instrumentDescription, timeFrameInfo);
                         }
 
                         QuoteCacheEntry container = GetOrCreateEntry(instrumentDescription);
-                        return container?.History.GetCashItem(instrumentDescription, timeFrameInfo);
+                        return container?.SeriesCache.GetOrCreateQuote(instrumentDescription, timeFrameInfo);
                     }
                     catch
                     {
@@ -238,8 +240,6 @@ namespace TradeHistory
             return container;
         }
 
-        internal QuoteCacheEntry FindEntryOf(string tradableId, int routeId) => FindEntry(tradableId, routeId);
-
         private QuoteCacheEntry FindEntry(string tradableId, int routeId)
         {
             if (containers.TryGetValue(tradableId, out var entries))
@@ -264,7 +264,7 @@ namespace TradeHistory
             {
                 return;
             }
-            var list = qcc.History.CashItems;
+            var list = qcc.SeriesCache.PrimaryQuotes;
             SortCashItems(instrumentDescription, timeFrameInfo, list);
         }
 
@@ -352,13 +352,13 @@ namespace TradeHistory
                     info.RuntimeMode = runtimeMode;
                 }
 
-                if (cashItemStore.Contains(instrumentDescription))
+                if (cashItemStore.IsKnownInstrument(instrumentDescription))
                 {
-                    instance.Parent = cashItemStore.GetCashItem(instrumentDescription, new TimeFrameInfo(period, type));
+                    instance.Parent = cashItemStore.GetOrCreateSeries(instrumentDescription, new TimeFrameInfo(period, type));
                 }
                 else
                 {
-                    instance.Parent = GetOrCreateEntry(instrumentDescription)?.History.GetCashItem(instrumentDescription,
+                    instance.Parent = GetOrCreateEntry(instrumentDescription)?.SeriesCache.GetOrCreateQuote(instrumentDescription,
                             new TimeFrameInfo(period, type));
                 }
             }
@@ -425,17 +425,17 @@ namespace TradeHistory
 
         public SpreadBook GetLevel2Cash(InstrumentDescription instrumentDescription)
         {
-            return GetOrCreateEntry(instrumentDescription)?.Level2;
+            return GetOrCreateEntry(instrumentDescription)?.Details;
         }
 
         public Quote1Message GetLastQuote(InstrumentDescription instrDescr)
         {
-            return GetOrCreateEntry(instrDescr)?.LastQuote;
+            return GetOrCreateEntry(instrDescr)?.LastQuote1;
         }
 
         public Quote1Message GetLastQuote(string tradableId, int routeId)
         {
-            return FindEntry(tradableId, routeId)?.LastQuote;
+            return FindEntry(tradableId, routeId)?.LastQuote1;
         }
 
         /// <summary>The instrument's last quote (= GetLastQuote(instrument.InstrumentDescription)); null without an instrument.</summary>
@@ -446,12 +446,12 @@ namespace TradeHistory
 
         public Quote3Message GetLastTrade(InstrumentDescription instrDescr)
         {
-            return GetOrCreateEntry(instrDescr)?.LastTrade;
+            return GetOrCreateEntry(instrDescr)?.LastQuote3;
         }
 
         public Quote3Message GetLastTrade(string tradableId, int routeId)
         {
-            return FindEntry(tradableId, routeId)?.LastTrade;
+            return FindEntry(tradableId, routeId)?.LastQuote3;
         }
 
         /// <summary>
@@ -460,7 +460,7 @@ namespace TradeHistory
         /// </summary>
         public InstrumentPricesMessage GetInstrumentPrices(InstrumentDescription instrumentDescription)
         {
-            return GetOrCreateEntry(instrumentDescription)?.InstrumentPrices;
+            return GetOrCreateEntry(instrumentDescription)?.LastPrices;
         }
 
         public event SubscribeVendorHandler SubscribeRequested
@@ -570,9 +570,9 @@ namespace TradeHistory
                 return;
             }
 
-            var l = qcc.History.CashItems;
+            var l = qcc.SeriesCache.PrimaryQuotes;
             PurgeCashItems(l, period, isAllPeriod);
-            l = qcc.History.SecondaryItems;
+            l = qcc.SeriesCache.SecondaryQuotes;
             PurgeCashItems(l, period, isAllPeriod);
         }
 
@@ -697,14 +697,14 @@ namespace TradeHistory
 
                     foreach (int service in availableServices)
                     {
-                        if (container.GetListenerCount(service) > 0)
+                        if (container.CountListeners(service) > 0)
                         {
                             subscribeMessagesList.Add(new SubscribeItem(cacheInstrument, service));
                             // Level-2 books are cleared before resubscribing, so stale levels are
                             // not merged with the fresh snapshot.
                             if (service == 2)
                             {
-                                container.Level2.ClearBooks();
+                                container.Details.ClearBooks();
                             }
                         }
                     }
@@ -780,7 +780,7 @@ namespace TradeHistory
             {
                 case 1:
                 case 4:
-                    result = container.GetListenerCount(service) == 0;
+                    result = container.CountListeners(service) == 0;
                     break;
             }
 
@@ -809,17 +809,17 @@ namespace TradeHistory
             // contract), the subscriber count decides instead of the listener count. The real
             // contract's entry may have no listeners of its own.
             bool isSubscribeNeed =
-                (listener == null ? container.GetSubscriberCount(service)
-                : container.GetListenerCount(service)) == 0;
+                (listener == null ? container.CountAllListeners(service)
+                : container.CountListeners(service)) == 0;
 
             if (isSubscribeNeed && service == 2)
             {
-                container.Level2.ClearBooks();
+                container.Details.ClearBooks();
             }
 
             if (listener != null)
             {
-                container.AddListener(listener, service);
+                container.AddListener(listener, service, false);
             }
 
             if (isSubscribeNeed)
@@ -920,7 +920,7 @@ namespace TradeHistory
             // The unsubscribe is sent only when the last listener for the service is gone. It
             // mirrors SubscribeInternal: continuous instruments recurse onto the real contract,
             // and portfolio instruments send nothing.
-            if (container.GetListenerCount(service) == 0)
+            if (container.CountListeners(service) == 0)
             {
                 if (instrDescr.IsContiniouse)
                 {
@@ -955,7 +955,7 @@ namespace TradeHistory
             foreach (Enum iType in subscribeTypes)
             {
                 SubscriptionFlags curType = (SubscriptionFlags)iType;
-                if (info.GetListenerCount((int)curType) > 0)
+                if (info.CountListeners((int)curType) > 0)
                 {
                     return false;
                 }
@@ -1006,21 +1006,21 @@ namespace TradeHistory
                     // For type 1, LastQuote is updated before the listeners are collected. For
                     // type 4, LastTrade is stored after collecting, so in both cases the cached
                     // value is current before any listener runs.
-                    container.LastQuote = (Quote1Message)quoteMessage;
-                    container.History.CollectListeners(1, listeners, sessionPeriod);
+                    container.LastQuote1 = (Quote1Message)quoteMessage;
+                    container.SeriesCache.CollectQuotes(1, listeners, sessionPeriod);
                     break;
                 case 4:
-                    container.History.CollectListeners(4, listeners, sessionPeriod);
-                    container.LastTrade = (Quote3Message)quoteMessage;
+                    container.SeriesCache.CollectQuotes(4, listeners, sessionPeriod);
+                    container.LastQuote3 = (Quote3Message)quoteMessage;
                     break;
                 case 2:
-                    listeners.Add(container.Level2);
+                    listeners.Add(container.Details);
                     break;
                 // Type 32 reaches the history listeners of both service 1 and service 4. Types 3
                 // and 16 reach only the per-entry listeners in NotifyListeners.
                 case 32:
-                    container.History.CollectListeners(1, listeners, sessionPeriod);
-                    container.History.CollectListeners(4, listeners, sessionPeriod);
+                    container.SeriesCache.CollectQuotes(1, listeners, sessionPeriod);
+                    container.SeriesCache.CollectQuotes(4, listeners, sessionPeriod);
                     break;
                 case 3:
                 case 16:
@@ -1138,7 +1138,7 @@ namespace TradeHistory
 
         private void NotifyListeners(QuoteMessage quoteMsg, QuoteCacheEntry listenersContainer)
         {
-            foreach (IQuoteListener listener in listenersContainer.GetListeners(quoteMsg.Type))
+            foreach (IQuoteListener listener in listenersContainer.GetSortedListeners(quoteMsg.Type))
             {
                 try
                 {
@@ -1262,14 +1262,14 @@ namespace TradeHistory
 
             // Instruments held by cashItemStore take their buffer from there and trigger no vendor
             // subscription. All others send a subscribe request first if none is active.
-            if (cashItemStore.Contains(indicator.InstrumentDescription))
+            if (cashItemStore.IsKnownInstrument(indicator.InstrumentDescription))
             {
-                buffer = cashItemStore.GetCashItem(indicator.InstrumentDescription, indicator.TimeFrameInfo);
+                buffer = cashItemStore.GetOrCreateSeries(indicator.InstrumentDescription, indicator.TimeFrameInfo);
             }
             else
             {
                 SendSubscribeIfNeeded(indicator.InstrumentDescription, indicator.HistoryType);
-                buffer = GetOrCreateEntry(indicator.InstrumentDescription).History.GetCashItem(indicator.InstrumentDescription, indicator.TimeFrameInfo);
+                buffer = GetOrCreateEntry(indicator.InstrumentDescription).SeriesCache.GetOrCreateQuote(indicator.InstrumentDescription, indicator.TimeFrameInfo);
             }
             indicator = buffer?.AddIndicator(indicator);
             indicator?.Refresh(refreshInNewThread);
@@ -1373,8 +1373,8 @@ namespace TradeHistory
 
 
             // isAllPeriod is true, so every item is cleared regardless of the 1440 period.
-            PurgeCashItems(container.History.CashItems, 1440, true);
-            PurgeCashItems(container.History.SecondaryItems, 1440, true);
+            PurgeCashItems(container.SeriesCache.PrimaryQuotes, 1440, true);
+            PurgeCashItems(container.SeriesCache.SecondaryQuotes, 1440, true);
         }
     }
 }

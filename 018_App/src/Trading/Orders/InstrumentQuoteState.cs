@@ -9,6 +9,8 @@ using ap;
 using av;
 using hv;
 using com.TalnoNor.Trading.cache;
+using Charting3;
+using TradeHistory;
 
 namespace Trading.Orders
 {
@@ -39,11 +41,11 @@ namespace Trading.Orders
         private readonly ConcurrentDictionary<int, ConcurrentDictionary<IQuoteListener, bool>> listenersByService =
             new ConcurrentDictionary<int, ConcurrentDictionary<IQuoteListener, bool>>();
 
-        private av.CashLevels details;
+        private SpreadBook details;
 
         private readonly QuoteRateTracker rateTracker;
 
-        public av.CashLevels Details
+        public SpreadBook Details
         {
             get { return details; }
         }
@@ -55,10 +57,10 @@ namespace Trading.Orders
         public Quote3Message LastQuote3 = null;
         public InstrumentPricesMessage LastPrices = null;
 
-        private hv.MarketDataSource marketDataSource;
+        private QuoteCache marketDataSource;
 
 
-        public InstrumentQuoteState(InstrumentDescription instrDescr, hv.MarketDataSource parent)
+        public InstrumentQuoteState(InstrumentDescription instrDescr, QuoteCache parent)
         {
             rateTracker = new QuoteRateTracker();
             seriesCache = new InstrumentSeriesCache(parent);
@@ -66,7 +68,7 @@ namespace Trading.Orders
 
             marketDataSource = parent;
 
-            details = new CashLevels(instrDescr);
+            details = new SpreadBook(instrDescr);
         }
 
         // ===================
@@ -120,7 +122,7 @@ namespace Trading.Orders
                         // and only when a controller is given. The entries are not removed here.
                         if (listenerKvp.Value && quoteController != null)
                         {
-                            quoteController.UnsubscribeListener(instrument, listenerKvp.Key, (InstrumentEvent)service, default(SubscriptionMode));
+                            quoteController.UnsubscribeListener(instrument, listenerKvp.Key, (SubscriptionFlags)service, default(SubscriptionSource));
                         }
                     }
                 }
@@ -147,21 +149,21 @@ namespace Trading.Orders
         {
             var listenersCount = CountListeners(service);
 
-            GAIB relatedInstrument = null;
+            IInstrument relatedInstrument = null;
             if (instrument.HasContiniouse)
             {
                 // Get continuous instrument
-                relatedInstrument = marketDataSource.axvm.axnp.GetInstrumentByTradableIdRouteId(instrument.GetContiniousTradableId(), instrument.RouteId);
+                relatedInstrument = marketDataSource.DataProvider.PortfolioStore.FindInstrument(instrument.GetContiniousTradableId(), instrument.RouteId);
             }
             else if (instrument.IsContiniouse)
             {
                 // Get non-continuous instrument
-                relatedInstrument = marketDataSource.axvm.axnp.GetInstrumentByTradableIdRouteId(instrument.GetCorrectTradableId(), instrument.RouteId);
+                relatedInstrument = marketDataSource.DataProvider.PortfolioStore.FindInstrument(instrument.GetCorrectTradableId(), instrument.RouteId);
             }
 
             if (relatedInstrument != null)
             {
-                listenersCount += marketDataSource.wgf(relatedInstrument.InstrumentDescription, default(SubscriptionMode))?.CountListeners(service) ?? 0;
+                listenersCount += marketDataSource.GetOrCreateEntry(relatedInstrument.InstrumentDescription, default(SubscriptionSource))?.CountListeners(service) ?? 0;
             }
 
             return listenersCount;
@@ -171,22 +173,22 @@ namespace Trading.Orders
         {
             var service = quoteType;
             // CrossTrader listeners are looked up under the level 1 service.
-            if (quoteType == (int)hv.InstrumentEvent.CrossTrader)
+            if (quoteType == (int)ListenerFlags2.Flag16)
             {
                 // CrossTrader uses the level 1 data for subscription
-                service = (int)hv.InstrumentEvent.VtspHtspFull;
+                service = (int)ListenerFlags2.Flag1;
             }
 
             // An unknown service gives a new empty list, never null.
             if (!listenersByService.TryGetValue(service, out var listeners)) return new List<IQuoteListener>();
 
             var listenerList = new List<IQuoteListener>(listeners.Keys);
-            // Puts cmj quote listeners ahead of all other listeners. List.Sort is not stable, so
+            // Puts chart series (ChartHost) listeners ahead of all other listeners. List.Sort is not stable, so
             // the order within each group is not kept.
             listenerList.Sort((x, y) =>
             {
-                var xIsQuote = x is cmj;
-                var yIsQuote = y is cmj;
+                var xIsQuote = x is ChartHost;
+                var yIsQuote = y is ChartHost;
 
                 if (xIsQuote && !yIsQuote) return -1;
                 else if (!xIsQuote && yIsQuote) return 1;

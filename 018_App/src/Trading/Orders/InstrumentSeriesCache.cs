@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using com.TalnoNor.Trading.cash;
+using Charting3;
+using TradeHistory;
 
 namespace Trading.Orders
 {
@@ -8,39 +11,39 @@ namespace Trading.Orders
     /// </summary>
     public class InstrumentSeriesCache
     {
-        private hv.MarketDataSource quoteCache;
-        public List<av.cmj> PrimaryQuotes;
-        public List<av.cmj> SecondaryQuotes;
+        private QuoteCache quoteCache;
+        public List<ChartHost> PrimaryQuotes;
+        public List<ChartHost> SecondaryQuotes;
 
-        public InstrumentSeriesCache(hv.MarketDataSource quoteCache)
+        public InstrumentSeriesCache(QuoteCache quoteCache)
         {
             this.quoteCache = quoteCache;
-            PrimaryQuotes = new List<av.cmj>();
-            SecondaryQuotes = new List<av.cmj>();
+            PrimaryQuotes = new List<ChartHost>();
+            SecondaryQuotes = new List<ChartHost>();
         }
 
         /// <summary>
-        /// Calls alpk on every quote in both lists and skips null entries. The lists themselves
+        /// Clears every series in both lists and skips null entries. The lists themselves
         /// keep their contents.
         /// </summary>
         internal void ResetQuotes()
         {
             foreach (var quote in PrimaryQuotes)
             {
-                quote?.alpk();
+                quote?.Clear();
             }
             foreach (var quote in SecondaryQuotes)
             {
-                quote?.alpk();
+                quote?.Clear();
             }
         }
 
-        public av.cmj GetOrCreateQuote(LorbeVik.Cache.Instruments.InstrumentDescription instrumentDescription, av.cnv timeFrameInfo)
+        public ChartHost GetOrCreateQuote(LorbeVik.Cache.Instruments.InstrumentDescription instrumentDescription, TimeFrameInfo timeFrameInfo)
         {
-            List<av.cmj> list = null;
-            // A time frame whose amfg is 4 is kept in the secondary list; every other time frame
+            List<ChartHost> list = null;
+            // A time frame whose history type is 4 is kept in the secondary list; every other time frame
             // goes to the primary list.
-            if (timeFrameInfo.amfg == 4)
+            if (timeFrameInfo.HistoryType == 4)
             {
                 list = SecondaryQuotes;
             }
@@ -49,13 +52,13 @@ namespace Trading.Orders
                 list = PrimaryQuotes;
             }
 
-            av.cmj quote = null;
+            ChartHost quote = null;
             // Linear search: a quote matches when its instrument equals the one asked for and
-            // av.cnv.amga accepts both time frames. The first match wins, so a duplicate further
+            // TimeFrameInfo.AreEqual accepts both time frames. The first match wins, so a duplicate further
             // down the list is never returned.
             foreach (var listQuote in list)
             {
-                if (listQuote.baku.Equals(instrumentDescription) && av.cnv.amga(listQuote.almi, timeFrameInfo))
+                if (listQuote.InstrumentDescription.Equals(instrumentDescription) && TimeFrameInfo.AreEqual(listQuote.TimeFrame, timeFrameInfo))
                 {
                     quote = listQuote;
                     break;
@@ -64,38 +67,33 @@ namespace Trading.Orders
 
             if (quote == null)
             {
-                // When the source's wft.axlm equals the one held by hv.AppContext.axju, a new
-                // quote goes to the front of the list instead of the end. Lookups and
+                // When the quote cache's data cache belongs to the application's data manager, a
+                // new quote goes to the front of the list instead of the end. Lookups and
                 // CollectQuotes then reach it first.
-                var isMonExchange = hv.AppContext.axju != null &&
+                var isMonExchange = TradeApplication.Instance != null &&
                                     quoteCache != null &&
-                                    quoteCache.wft != null &&
-                                    quoteCache.wft.axlm == hv.AppContext.axju.ugo;
+                                    quoteCache.vendorCatalog != null &&
+                                    quoteCache.vendorCatalog.TradeConnection == TradeApplication.Instance.TradeManager;
 
-                if (timeFrameInfo.banw != av.cnu.BanTNone)
+                if (timeFrameInfo.ChartDataType != ChartDataType.Default)
                 {
-                    quote = av.coj.amkq(instrumentDescription, quoteCache, timeFrameInfo, true);
-
-                    if (isMonExchange) list.Insert(0, quote);
-                    else list.Add(quote);
-                }
-                else if (timeFrameInfo.banu == (int)av.cni.BanuOrderBook)
-                {
-                    quote = new av.cou(instrumentDescription, quoteCache, timeFrameInfo, true);
+                    quote = ForwardingChart.CreateChartSource(instrumentDescription, quoteCache, timeFrameInfo, true);
 
                     if (isMonExchange) list.Insert(0, quote);
                     else list.Add(quote);
                 }
                 else
                 {
-                    quote = new av.cmj(instrumentDescription, quoteCache, timeFrameInfo, false, false);
+                    // A price-range time frame (period 2011) is built by the plain series too
+                    // (BaseInterval's range bars).
+                    quote = new DirectChartSource(instrumentDescription, quoteCache.vendorCatalog?.Instruments.GetInstrument(instrumentDescription), quoteCache, timeFrameInfo);
 
                     if (isMonExchange) list.Insert(0, quote);
                     else list.Add(quote);
                 }
 
                 // Always passes PrimaryQuotes, even when the new quote went into SecondaryQuotes.
-                hv.MarketDataSource.wgg(instrumentDescription, timeFrameInfo, PrimaryQuotes);
+                QuoteCache.SortCashItems(instrumentDescription, timeFrameInfo, PrimaryQuotes);
             }
             return quote;
         }
@@ -104,24 +102,25 @@ namespace Trading.Orders
         /// Adds the quotes kept for the given service to the provided notification list;
         /// restricted quotes are added only during the main session.
         /// </summary>
-        /// <param name="notifyList">List of <see cref="ap.IQuoteListener"/></param>
-        internal void CollectQuotes(int service, List<ap.IQuoteListener> notifyList, com.TalnoNor.Trading.cache.SessionPeriod currentSession)
+        /// <param name="notifyList">List of <see cref="App.Alerts.IQuoteListener"/></param>
+        internal void CollectQuotes(int service, List<App.Alerts.IQuoteListener> notifyList, com.TalnoNor.Trading.cache.SessionPeriod currentSession)
         {
-            // Only the VtspHtspFull service reads the primary list; every other service value
+            // Only the level-1 service (1) reads the primary list; every other service value
             // reads the secondary list.
-            var repo = service == (int)hv.InstrumentEvent.VtspHtspFull ?
+            var repo = service == (int)ListenerFlags2.Flag1 ?
                 PrimaryQuotes : SecondaryQuotes;
 
             for (var count = 0; count < repo.Count; count++)
             {
                 var quote = repo[count];
 
-                // A quote with almh set is added only when the current session is the main day
-                // period. A null session leaves those quotes out.
-                if (!quote.almh ||
-                    (currentSession != null && currentSession.DayPeriod == com.TalnoNor.Trading.cache.DayPeriods.MAIN))
+                // A series of the main session only is added only when the current session is the
+                // main day period. A null session leaves those quotes out. Series built from another
+                // series (renko, kagi ...) take their quotes through it and are no listeners.
+                if (quote is App.Alerts.IQuoteListener listener && (!quote.TimeFrame.OnlyMainSession ||
+                    (currentSession != null && currentSession.DayPeriod == com.TalnoNor.Trading.cache.DayPeriods.MAIN)))
                 {
-                    notifyList.Add(quote);
+                    notifyList.Add(listener);
                 }
             }
         }

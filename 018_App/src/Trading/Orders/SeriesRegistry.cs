@@ -3,14 +3,16 @@ using av;
 using hv;
 using com.TalnoNor.Trading.cash;
 using LorbeVik.Cache.Instruments;
+using Charting3;
+using TradeHistory;
 
 namespace Trading.Orders
 {
     internal class SeriesRegistry
     {
-        private readonly MarketDataSource marketDataSource;
+        private readonly QuoteCache marketDataSource;
 
-        public Dictionary<string, cmj> SeriesByKey;
+        public Dictionary<string, ChartHost> SeriesByKey;
 
         public void RenameSeries(string oldName, string newName)
         {
@@ -39,45 +41,46 @@ namespace Trading.Orders
                     SeriesByKey.Remove(keys[i]);
                 }
 
-                // Only cnq entries are told the new name through amcb.
-                var newConvQuote = (SeriesByKey[newKey] as cnq);
+                // Only portfolio instruments' series are told the new name.
+                var newConvQuote = (SeriesByKey[newKey] as MultiInstrumentChart);
                 if (newConvQuote != null)
-                    newConvQuote.amcb(newName);
+                    newConvQuote.RenameInstrument(newName);
             }
         }
 
         internal bool IsKnownInstrument(InstrumentDescription instDescr)
         {
-            return marketDataSource.axvm.axnr.MwsB(instDescr);
+            return marketDataSource.DataProvider.PortfolioLookup.Contains(instDescr);
         }
 
-        internal cmj GetOrCreateSeries(InstrumentDescription symbol, cnv timeFrameInfo)
+        internal ChartHost GetOrCreateSeries(InstrumentDescription symbol, TimeFrameInfo timeFrameInfo)
         {
-            // The cache key comes from MarketDataSource.wga, so series that map to the same key
+            // The cache key comes from QuoteCache.BuildCacheKey, so series that map to the same key
             // share one entry.
-            string quoteName = (MarketDataSource.wga(symbol, timeFrameInfo, false));
+            string quoteName = (QuoteCache.BuildCacheKey(symbol, timeFrameInfo, false));
             if (!SeriesByKey.TryGetValue(quoteName, out var quote))
             {
-                var instr2 = marketDataSource.axvm.axnr.MAsB(symbol);
+                var instr2 = marketDataSource.DataProvider.PortfolioLookup.FindByDescription(symbol);
 
-                // Both branches build a cnq from a derived time frame that is not stored or
-                // returned here. The stored series comes from coj.amkq for normal time frames and
-                // is a cou for the order book.
-                if (timeFrameInfo.banu != (int)cni.BanuOrderBook)
+                // Both branches build a portfolio series from a derived time frame that is not
+                // stored or returned here. The stored series comes from
+                // ForwardingChart.CreateChartSource for time frames other than a price range
+                // (period 2011); a price range is the plain portfolio series.
+                if (timeFrameInfo.Period != 2011)
                 {
-                    cnv orbt = timeFrameInfo.amgh(ChartDataType.Default, "");
-                    cnq conv = new cnq(instr2, marketDataSource, orbt, true);
+                    TimeFrameInfo orbt = timeFrameInfo.CopyWith(ChartDataType.Default, "");
+                    MultiInstrumentChart conv = new MultiInstrumentChart(instr2, marketDataSource, orbt, true);
 
                     // instr2 may be null; the null is then passed on as the instrument
                     // description.
-                    quote = coj.amkq(instr2?.InstrumentDescription, marketDataSource, timeFrameInfo, true);
+                    quote = ForwardingChart.CreateChartSource(instr2?.InstrumentDescription, marketDataSource, timeFrameInfo, true);
                 }
                 else
                 {
-                    cnv df = timeFrameInfo.amgh(0, ChartDataType.Default, "");
-                    cnq conv = new cnq(instr2, marketDataSource, df, true);
+                    TimeFrameInfo df = timeFrameInfo.CopyWith(0, ChartDataType.Default, "");
+                    MultiInstrumentChart conv = new MultiInstrumentChart(instr2, marketDataSource, df, true);
 
-                    quote = new cou(instr2?.InstrumentDescription, marketDataSource, timeFrameInfo, true);
+                    quote = new MultiInstrumentChart(instr2, marketDataSource, timeFrameInfo, true);
                 }
 
                 SeriesByKey[quoteName] = quote;
@@ -86,9 +89,9 @@ namespace Trading.Orders
             return quote;
         }
 
-        internal SeriesRegistry(MarketDataSource qc)
+        internal SeriesRegistry(QuoteCache qc)
         {
-            SeriesByKey = new Dictionary<string, cmj>();
+            SeriesByKey = new Dictionary<string, ChartHost>();
 
             marketDataSource = qc;
         }
