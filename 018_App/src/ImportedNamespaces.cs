@@ -25,6 +25,7 @@ namespace Trading.Localization { }
 namespace Trading.Offsets { }
 namespace Trading.Options { }
 namespace Trading.Orders.Quotes { }
+namespace Trading.Routing { }
 namespace aa { }
 namespace ab { }
 namespace ae { }

@@ -140,7 +140,7 @@ namespace AccountImport
                     {
                         return new ItemUpdateResult(false, "Field cannot be empty");
                     }
-                    var routeByRouteName = AppContext.AppSession().AccountData.GetRoutes().FindRoute(value);
+                    var routeByRouteName = AppContext.AppSession().AccountData.GetRoutes().FindRouteByName(value);
                     if (routeByRouteName == null)
                     {
                         return new ItemUpdateResult(false, $"Can't find route {value}");

@@ -269,7 +269,7 @@ namespace Accounts
                     return string.Empty;
                 case COL_ROUTE:
                     // Falls back to the numeric route id when the route is not found.
-                    var route = Core2.AppContext.AppSession().AccountData.GetRoutes().GetRouteById(trade.RouteId);
+                    var route = Core2.AppContext.AppSession().AccountData.GetRoutes().FindRouteById(trade.RouteId);
                     if (route != null)
                         return route.Name;
                     return trade.RouteId.ToString();

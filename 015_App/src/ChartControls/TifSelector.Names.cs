@@ -42,12 +42,12 @@ namespace ChartControls
             }
         }
 
-        extension(global::Trading.Routing.IRouteProvider routes)
+        extension(global::RouteCaches.IRouteLookup routes)
         {
             public IEnumerable<string> GeneratePermissionRoutingIDs() =>
-                (routes.Routes ?? new com.TalnoNor.Trading.cache.Route[0]).Where(r => r != null).Select(r => r.Name);
+                (routes.Routes ?? new List<com.TalnoNor.Trading.cache.Route>()).Where(r => r != null).Select(r => r.Name);
 
-            public com.TalnoNor.Trading.cache.Route MakeRoutingIDRoute(string routingId) => routes.GetRoute(routingId);
+            public com.TalnoNor.Trading.cache.Route MakeRoutingIDRoute(string routingId) => routes.FindRouteByName(routingId);
         }
     }
 }

@@ -528,7 +528,7 @@ namespace Positions
                         // Sorted books are read with the Sorted flag. Separated-source instruments
                         // also add Reset and New, and these flags are passed to GetEntries and to
                         // the comparer.
-                        Route route = value != null ? ((CachedInstrument)value).DataCache?.GetRoutes().GetRouteById(value.RouteId) : null;
+                        Route route = value != null ? ((CachedInstrument)value).DataCache?.GetRoutes().FindRouteById(value.RouteId) : null;
                         if (route != null)
                         {
                             if (route.SortedMD.HasValue)

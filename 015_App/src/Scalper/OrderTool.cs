@@ -86,7 +86,7 @@ namespace Scalper
 		{
 			get
 			{
-				com.TalnoNor.Trading.cache.Route route = ((BaseOrderPosition)Order).GetAccount().GetRoutes().FindRoute(((BaseOrderPosition)Order).RouteId);
+				com.TalnoNor.Trading.cache.Route route = ((BaseOrderPosition)Order).GetAccount().GetRoutes().FindRouteById(((BaseOrderPosition)Order).RouteId);
 				bool allowed = ((BaseOrderPosition)Order).GetAccount().GetPermissions().IsAllowed("FUNCTION_MODIFY_PRICE") && (route == null || route.AllowPriceModify);
 				return AccountFilterEvaluator.CheckOrderModify(Order).IsAllowed && allowed;
 			}

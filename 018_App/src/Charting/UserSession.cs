@@ -333,8 +333,8 @@ namespace Charting
 			return this.Manager?.GetAccountsOfCurrentUser() ?? new Dictionary<string, Account>();
 		}
 
-		public Trading.Routing.IRouteProvider GetRoutes() { return this.DCache?.RouteCache; }
-		public Trading.Routing.IRouteProvider Routes { get { return this.GetRoutes(); } }
+		public RouteCaches.IRouteLookup GetRoutes() { return this.DCache?.RouteCache; }
+		public RouteCaches.IRouteLookup Routes { get { return this.GetRoutes(); } }
 
 		/// <summary>
 		/// The instruments cache, asked which instruments are non-fixed (stand for a series).

@@ -778,7 +778,7 @@ namespace Charting3
         /// </summary>
         private LabelVisibility MarketType()
         {
-            var _cachines = m_instrument?.DataCache?.RouteCache?.GetRoute(m_InstrumentDescription.RouteId);
+            var _cachines = m_instrument?.DataCache?.RouteCache?.FindRouteById(m_InstrumentDescription.RouteId);
             if (_cachines == null || !_cachines.SortedMD.HasValue || !_cachines.SortedMD.Value)
             {
                 return LabelVisibility.OTC;

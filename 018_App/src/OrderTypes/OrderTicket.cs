@@ -1186,7 +1186,7 @@ namespace OrderTypes
 
 			if (OrderType != 10070)
 			{
-				Route oRoute = dataManager.OrdersStore.GetRoute(Instrument.RouteName);
+				Route oRoute = dataManager.OrdersStore.FindRouteByName(Instrument.RouteName);
 				if (oRoute != null)
 				{
 					bool isNotAllowableTif;
@@ -1740,7 +1740,7 @@ namespace OrderTypes
 				HashSet<Route> routes = new HashSet<Route>();
 				foreach (IInstrument cqh in indexCqh.Instruments)
 				{
-					routes.Add(cache.RouteCache.GetRoute(cqh.RouteName));
+					routes.Add(cache.RouteCache.FindRouteByName(cqh.RouteName));
 				}
 				bool allowableTif = routes.Count > 0;
 				foreach (Route oRoute in routes)
@@ -1754,7 +1754,7 @@ namespace OrderTypes
 				return allowableTif;
 			}
 
-			Route pRoute = cache.RouteCache.GetRoute(instrument.RouteName);
+			Route pRoute = cache.RouteCache.FindRouteByName(instrument.RouteName);
 			// A missing route counts as "not allowed" because the null result is compared against
 			// true.
 			return pRoute?.IsAllowableTif(lTif, m_lOrdType) == true;

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using LorbeVik.Cache.Routes;
 using hv;
+using TradeHistory;
 using com.TalnoNor.Trading.cache;
 
 namespace RouteCaches
@@ -12,11 +13,11 @@ namespace RouteCaches
     /// </summary>
     public class MultiRouteCache : IRouteLookup
     {
-        private MultiDataCache multiDataCache;
+        private TradingDataManager multiDataCache;
 
-        private List<DataCache2> DataCaches => multiDataCache.axoe;
+        private List<DataCache2> DataCaches => multiDataCache.DataCaches;
 
-        public MultiRouteCache(MultiDataCache multiDataCache)
+        public MultiRouteCache(TradingDataManager multiDataCache)
         {
             this.multiDataCache = multiDataCache;
         }
@@ -25,7 +26,7 @@ namespace RouteCaches
         {
             foreach (var dataCache in DataCaches)
             {
-                var route = dataCache.axlp.FindRouteByName(name);
+                var route = dataCache.RouteCache.FindRouteByName(name);
                 if (route != null)
                 {
                     return route;
@@ -39,7 +40,7 @@ namespace RouteCaches
         {
             foreach (var dataCache in DataCaches)
             {
-                var route = dataCache.axlp.FindRouteByAlias(name);
+                var route = dataCache.RouteCache.FindRouteByAlias(name);
                 if (route != null)
                 {
                     return route;
@@ -59,7 +60,7 @@ namespace RouteCaches
         {
             foreach (var dataCache in DataCaches)
             {
-                var route = dataCache.axlp.FindRouteById(id);
+                var route = dataCache.RouteCache.FindRouteById(id);
                 if (route != null)
                 {
                     return route;
@@ -80,7 +81,7 @@ namespace RouteCaches
                 var result = new List<string>();
                 foreach (var dataCache in this.DataCaches)
                 {
-                    result.AddRange(dataCache.axlp.RouteNames);
+                    result.AddRange(dataCache.RouteCache.RouteNames);
                 }
                 return result.ToArray();
             }
@@ -93,7 +94,7 @@ namespace RouteCaches
                 var result = new List<Route>();
                 foreach (var dataCache in this.DataCaches)
                 {
-                    result.AddRange(dataCache.axlp.Routes);
+                    result.AddRange(dataCache.RouteCache.Routes);
                 }
 
                 return result;
@@ -109,7 +110,7 @@ namespace RouteCaches
             var result = new List<int>();
             foreach (var dataCache in this.DataCaches)
             {
-                result.AddRange(dataCache.axlp.GetRouteIdsForQuoteRoute(quoteRouteId));
+                result.AddRange(dataCache.RouteCache.GetRouteIdsForQuoteRoute(quoteRouteId));
             }
 
             return result;

@@ -6,6 +6,8 @@ using ap;
 using App.Trading.MultiInstruments;
 using System.Collections.Concurrent;
 using hv;
+using App.Alerts;
+using TradeHistory;
 
 namespace RouteCaches
 {
@@ -44,11 +46,11 @@ namespace RouteCaches
         /// </summary>
         private void AddDefaultRoute()
         {
-            clh DefaultRouteMessage = new clh();
-            DefaultRouteMessage.baip = "";
-            DefaultRouteMessage.baio = LorbeVik.Cache.Routes.RouteNames.DEFAULT.ToString();
-            DefaultRouteMessage.bain = 1;
-            DefaultRouteMessage.alch = -100;
+            RouteMessage DefaultRouteMessage = new RouteMessage();
+            DefaultRouteMessage.Info = "";
+            DefaultRouteMessage.RouteName = LorbeVik.Cache.Routes.RouteNames.DEFAULT.ToString();
+            DefaultRouteMessage.RouteState = 1;
+            DefaultRouteMessage.RouteId = -100;
             UpdateRoute(DefaultRouteMessage);
         }
         public List<Route> Routes => new List<Route>(routesByName.Values);
@@ -90,9 +92,9 @@ namespace RouteCaches
             return result;
         }
 
-        public List<clh> GetRouteMessages(string[] routeNames)
+        public List<RouteMessage> GetRouteMessages(string[] routeNames)
         {
-            var res = new List<clh>();
+            var res = new List<RouteMessage>();
             foreach (var routeName in routeNames)
             {
                 var route = FindRouteByName(routeName);
@@ -104,47 +106,37 @@ namespace RouteCaches
             return res;
         }
 
-        public clh ToMessage(Route route)
+        public RouteMessage ToMessage(Route route)
         {
-            clh result = new clh
+            RouteMessage result = new RouteMessage
             {
-                baio = route.Name,
-                alch = route.RouteId,
-                baip = route.Exchanges,
-                bain = route.RouteStatus,
-                alcs = route.InstrumentDayBarMessageUpdateMode
+                RouteName = route.Name,
+                RouteId = route.RouteId,
+                Info = route.Exchanges,
+                RouteState = route.RouteStatus,
+                RouteFlags = route.InstrumentDayBarMessageUpdateMode ? Route.FlagDayBarUpdates : 0
             };
 
             return result;
         }
 
-        public void UpdateRoute(clh message)
+        public void UpdateRoute(RouteMessage message)
         {
-            // Flagged messages are also passed on to the data cache before the route is stored.
-            if (message.alcr == true)
-            {
-                dataCache.uwc.vrx(message);
-            }
-
             Route route;
             // An existing route or alias with this name is updated in place, never replaced.
-            if (routesByName.TryGetValue(message.baio, out route) || aliasRoutesByName.TryGetValue(message.baio, out route))
+            if (routesByName.TryGetValue(message.RouteName, out route) || aliasRoutesByName.TryGetValue(message.RouteName, out route))
             {
                 route.UpdateByMessage(message);
-            }
-            else if (message.bais && !message.bait)
-            {
-                AddAliasRoute(message);
             }
             else
             {
                 AddRoute(message);
             }
 
-            var routeId = message.alch;
+            var routeId = message.RouteId;
             // A route without its own quote route maps to itself, e.g. route 7 with no quote route
             // is listed under 7.
-            var quoteRouteId = message.alci ?? routeId;
+            var quoteRouteId = message.RouteOrder ?? routeId;
             List<int> routeIds;
             if (!routeIdsByQuoteRouteId.TryGetValue(quoteRouteId, out routeIds))
             {
@@ -183,27 +175,27 @@ namespace RouteCaches
             return routesById.ContainsKey(routeId);
         }
 
-        private void AddAliasRoute(clh message)
+        private void AddAliasRoute(RouteMessage message)
         {
             Route route = new Route(message);
-            this.aliasRoutesByName[message.baio] = route;
-            this.aliasRoutesById[message.alch] = route;
-            ((InstrumentCache2)this.dataCache.Instruments).UpdateRouteDayBars(route);
+            this.aliasRoutesByName[message.RouteName] = route;
+            this.aliasRoutesById[message.RouteId] = route;
+            this.dataCache.Instruments.ApplyRouteInfo(route);
         }
 
-        private void AddRoute(clh message)
+        private void AddRoute(RouteMessage message)
         {
             Route oldDefaultRoute;
             // Adding any real route first removes the placeholder default from both maps.
             this.routesByName.TryRemove(LorbeVik.Cache.Routes.RouteNames.DEFAULT.ToString(), out oldDefaultRoute);
             this.routesById.TryRemove(-100, out oldDefaultRoute);
             Route route = new Route(message);
-            this.routesByName[message.baio] = route;
-            this.routesById[message.alch] = route;
+            this.routesByName[message.RouteName] = route;
+            this.routesById[message.RouteId] = route;
             // The default route has no instruments to attach, so instrument refresh is skipped for
             // it.
             if (route.Name != LorbeVik.Cache.Routes.RouteNames.DEFAULT.ToString())
-                ((InstrumentCache2)this.dataCache.Instruments).UpdateRouteInstruments(route);
+                this.dataCache.Instruments.ApplyRouteUpdate(route);
         }
 
 

@@ -136,10 +136,10 @@ namespace TradeHistory
 		public bool IsLoaded() { return IsReady; }
 		public IAccountRepository GetAccountData() { return AccountCache; }
 
-		public IRouteProvider GetRoutes() { return RouteCache; }
-		public IRouteProvider GetRouteCache() { return RouteCache; }
-		public IRouteProvider Routes() { return RouteCache; }
-		public IRouteProvider GetRoutesCache() { return RouteCache; }
+		public RouteCaches.IRouteLookup GetRoutes() { return RouteCache; }
+		public RouteCaches.IRouteLookup GetRouteCache() { return RouteCache; }
+		public RouteCaches.IRouteLookup Routes() { return RouteCache; }
+		public RouteCaches.IRouteLookup GetRoutesCache() { return RouteCache; }
 
 		/// <summary>The user logged in on this connection (= GetCurrentUser) and an account of the connection by its id.</summary>
 		public User GetActiveUser() { return GetCurrentUser(); }

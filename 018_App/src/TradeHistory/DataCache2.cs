@@ -37,6 +37,8 @@ using Trading.Events;
 using Trading.History;
 using HistoryProvider = Trading.History.HistoryProvider;
 using Trading.Routing;
+using RouteProvider = RouteCaches.RouteCache;
+using IRouteProvider = RouteCaches.IRouteLookup;
 using LorbeVik.Cache.Instruments;
 using com.TalnoNor.Trading;
 using com.TalnoNor.Trading.cache;
@@ -320,7 +322,7 @@ namespace TradeHistory
 			case CacheItemKind.InstrumentHistory:
 				return JsonFallbackParser.Serialize(instrumentHistory);
 			case CacheItemKind.Routes:
-				return JsonFallbackParser.Serialize(routeProvider.Routes);
+				return JsonFallbackParser.Serialize(routeProvider.Routes2);
 			case CacheItemKind.InstrumentTypes:
 				return JsonFallbackParser.Serialize(instrumentTypeRepository.Types);
 			case CacheItemKind.InstrumentTypeSettings:
@@ -525,11 +527,11 @@ namespace TradeHistory
 				value = JsonFallbackParser.Deserialize(data);
 				if (value != null)
 				{
-					routeProvider.ReplaceRoutes((ConcurrentDictionary<string, Route>)value);
+					routeProvider.SetRoutes((ConcurrentDictionary<string, Route>)value);
 				}
 				else
 				{
-					routeProvider.ResetRoutes();
+					routeProvider.ResetCaches();
 				}
 				break;
 			case CacheItemKind.InstrumentTypes:
@@ -1165,7 +1167,7 @@ namespace TradeHistory
 			{
 				crossRatesCache.Clear();
 			}
-			routeProvider.Clear();
+			routeProvider.ClearRoutes();
 			instrumentItems.Clear();
 			orderItems.Clear();
 			optionOrders.Clear();
@@ -1198,7 +1200,7 @@ namespace TradeHistory
 		/// </summary>
 		public void SubscribeQuotes(string tradableId, int quoteRouteId, int delay, bool? isSnapshot, bool? isAllowSubscribeL1, int service)
 		{
-			foreach (IInstrument item in RouteCache.GetQuoteRouteIds(quoteRouteId).Select((int r) => Instruments.GetInstrumentByTradableRoute(tradableId, r)))
+			foreach (IInstrument item in RouteCache.GetRouteIdsForQuoteRoute(quoteRouteId).Select((int r) => Instruments.GetInstrumentByTradableRoute(tradableId, r)))
 			{
 				this.UpdateSubscription(item, delay, isSnapshot, isAllowSubscribeL1, service, updateDataSource: false);
 			}
@@ -2905,7 +2907,7 @@ namespace TradeHistory
 				ApplySessionOperations(message as SessionOperationsMessage);
 				break;
 			case 105:
-				routeProvider.ApplyRouteMessage((RouteMessage)message);
+				routeProvider.UpdateRoute((RouteMessage)message);
 				break;
 			case 106:
 				orderHistoryCache.OnOrderHistoryMessage((OrderDetailsMessage2)message);

@@ -25,6 +25,7 @@ using Indicators;
 using OrderTypes;
 using Trading.Events;
 using Trading.Routing;
+using IRouteProvider = RouteCaches.IRouteLookup;
 using LorbeVik.Cache.Instruments;
 using LorbeVik.Cache.Orders;
 using LorbeVik.Cache.Routes;
@@ -2300,7 +2301,7 @@ namespace TradeHistory
               positionInfo.StopPrice = Utils.ValueOrDefault(quote.AskSpread(position.Account, position.Symbol), 0.0);
             }
           }
-          Route route = this.Routes.FindRoute(position.RouteName);
+          Route route = this.Routes.FindRouteByName(position.RouteName);
           if (route != null)
           {
             // Time-in-force values are tried in a fixed order and the first one the route allows
@@ -2375,7 +2376,7 @@ namespace TradeHistory
       }
       if (pos.TakeProfitOrder != null)
         positionInfo.FilledQuantity = pos.TakeProfitOrder.Price;
-      Route route = this.Routes.FindRoute(pos.RouteName);
+      Route route = this.Routes.FindRouteByName(pos.RouteName);
       if (route != null)
       {
         if (route.IsAllowableTif(10011, 10031))

@@ -1051,7 +1051,7 @@ namespace TradeHistory
             // Every related route is looked up, and missing real instruments add null entries.
             // These are skipped below, and FirstOrDefault picks the first non-null one as the main
             // instrument.
-            DataProvider.OrdersStore.GetQuoteRouteIds(msg.QuoteRouteId)
+            DataProvider.OrdersStore.GetRouteIdsForQuoteRoute(msg.QuoteRouteId)
                 .ForEach(r => instruments.Add(DataProvider.PortfolioStore.FindInstrument(msg.TradableId, r)));
 
             foreach (var instr in instruments)

@@ -135,7 +135,7 @@ namespace TradeHistory
                 {
                     // The order type used for the route lookup depends on the heartbeat state.
                     int odrType = Utils.IsHeartbeatOk ? -99999 : OrderTypeBind;
-                    var route = ins.DataCache.RouteCache.GetRoute(ins.RouteName);
+                    var route = ins.DataCache.RouteCache.FindRouteByName(ins.RouteName);
                     // A route that lists no TIFs for the order type refuses it. When the route is
                     // not found, this check is skipped.
                     if (route != null && (!route.DictOrderTypeTifs.ContainsKey(odrType) || route.DictOrderTypeTifs[odrType].Count == 0))
@@ -820,7 +820,7 @@ namespace TradeHistory
             if (pos.OrderType == OrderTypeMarket)
                 return TradeAccessResult.Create(IsAllowedResponceReason.Unknown);
 
-            Route route = TradeApplication.Instance.TradeManager.OrdersStore.GetRoute(pos.RouteName);
+            Route route = TradeApplication.Instance.TradeManager.OrdersStore.FindRouteByName(pos.RouteName);
             if (route != null)
             {
                 // The route must accept market orders and allow a type change. If no route is
@@ -1419,7 +1419,7 @@ namespace TradeHistory
             if (ins == null || orderType == OrderTypePosition)
                 return true;
 
-            Route route = ins.DataCache.RouteCache.GetRoute(ins.RouteName);
+            Route route = ins.DataCache.RouteCache.FindRouteByName(ins.RouteName);
             if (route != null && route.DictOrderTypeTifs != null)
             {
                 // An order type of 0 always passes. An order type of -1 passes only when the route
@@ -1489,14 +1489,14 @@ namespace TradeHistory
             {
                 foreach (IInstrument curIns in ((MultiInstrument)ins).Instruments)
                 {
-                    Route route1 = curIns == null ? null : multiDataCache.OrdersStore.GetRoute(curIns.RouteName);
+                    Route route1 = curIns == null ? null : multiDataCache.OrdersStore.FindRouteByName(curIns.RouteName);
                     if (route1 != null && route1.RouteStatus == RouteStatusRunning)
                         return true;
                 }
                 return false;
             }
             string routeName = ins == null ? null : ins.RouteName;
-            Route route = string.IsNullOrEmpty(routeName) ? null : multiDataCache.OrdersStore.GetRoute(routeName);
+            Route route = string.IsNullOrEmpty(routeName) ? null : multiDataCache.OrdersStore.FindRouteByName(routeName);
             if (route == null)
             {
                 // If no route is found, or the route name is null or empty, the route counts as
@@ -1558,7 +1558,7 @@ namespace TradeHistory
 
                 if (string.IsNullOrEmpty(instrument.RouteName))
                     return false;
-                Route baseRoute = TradeApplication.Instance.TradeManager.OrdersStore.GetRoute(instrument.RouteName);
+                Route baseRoute = TradeApplication.Instance.TradeManager.OrdersStore.FindRouteByName(instrument.RouteName);
                 // An unknown route skips the route rule, and only the group rule is applied.
                 if (baseRoute != null && !IsRouteVisibleToAccount(baseRoute.RouteId, acc))
                     return false;
@@ -1622,7 +1622,7 @@ namespace TradeHistory
                 bool allowAmountModify = true;
                 bool allowPriceModify = true;
                 bool allowTifModify = true;
-                Route route = order.DataCache.RouteCache.GetRoute(order.RouteName);
+                Route route = order.DataCache.RouteCache.FindRouteByName(order.RouteName);
                 // When no route is found, route limits default to allowed, and only the rules
                 // restrict changes.
                 if (route != null)

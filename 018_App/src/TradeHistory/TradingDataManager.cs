@@ -18,7 +18,7 @@ namespace TradeHistory
     public partial class TradingDataManager : IDisposable, App.Alerts.QuoteController
     {
         private Accounts2.AggregatedCache accountCache;
-        private Trading.Routing.RouteProvider routeProvider;
+        private RouteCaches.MultiRouteCache routeProvider;
         private Reports.MultiReportCache reportService;
         private readonly Trading.Events.PriceFeedSource priceFeedSource;
         private readonly App.Caching.AggregatedOrderCache orderCache;
@@ -104,7 +104,7 @@ namespace TradeHistory
         public TradingDataManager(bool initObserver)
         {
             this.accountCache = new Accounts2.AggregatedCache(this);
-            this.routeProvider = new Trading.Routing.RouteProvider(this);
+            this.routeProvider = new RouteCaches.MultiRouteCache(this);
             this.reportService = new Reports.MultiReportCache(this);
             this.priceFeedSource = new Trading.Events.PriceFeedSource(this);
             this.orderCache = new App.Caching.AggregatedOrderCache(this);
@@ -136,7 +136,7 @@ namespace TradeHistory
             get { return this.accountCache; }
         }
 
-        public Trading.Routing.IRouteProvider OrdersStore
+        public RouteCaches.IRouteLookup OrdersStore
         {
             get { return this.routeProvider; }
         }

@@ -158,7 +158,7 @@ namespace App.Panels
             this.cache = cache;
         }
 
-        public IRouteProvider GetRouteCache()
+        public RouteCaches.IRouteLookup GetRouteCache()
         {
             return cache.GetRouteCache();
         }

@@ -235,7 +235,7 @@ namespace App.Panels
                 // wins. If none is allowed, the original instrument is kept.
                 foreach (int rid in instrument.TradableRoutes)
                 {
-                    var route = acc.DataCache?.GetCore().GetRouteCache().GetRoute(rid);
+                    var route = acc.DataCache?.GetCore().GetRouteCache().FindRouteById(rid);
                     if (route != null && acc.IsRouteAllowed(route.Name))
                     {
                         instrument = acc.DataCache?.GetCore().GetInstrumentCache().GetNonFixedInstrumentByTradableIdRouteId(tradableId, route.RouteId);

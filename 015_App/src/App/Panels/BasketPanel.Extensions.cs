@@ -132,7 +132,7 @@ namespace App.Panels
             }
         }
 
-        extension(global::Trading.Routing.IRouteProvider routes)
+        extension(global::RouteCaches.IRouteLookup routes)
         {
             /// <summary>
             /// The instruments the connection of these routes holds quote subscriptions for (empty when the

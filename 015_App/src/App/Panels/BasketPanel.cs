@@ -2021,7 +2021,7 @@ namespace App.Panels
                                     // The route lookup result is not used.
                                     if (order.GetInstrument() != null && ((CachedInstrument) order.GetInstrument()).DataCache != null)
                                     {
-                                        ((CachedInstrument) order.GetInstrument()).DataCache.Routes().GetRoute(order.GetInstrument().RouteName);
+                                        ((CachedInstrument) order.GetInstrument()).DataCache.Routes().FindRouteByName(order.GetInstrument().RouteName);
                                     }
 
                                     var types = AccountFilterEvaluator.GetAllowedOrderTypes(order.GetAccount(), order.GetInstrument(), false, true,
@@ -2637,7 +2637,7 @@ namespace App.Panels
                 if (instrument != null && ((CachedInstrument) instrument).DataCache != null)
                 {
                     var routeName = InstrumentFormatter.NormalizeRouteName(item.Order.GetInstrumentDescription().RouteName);
-                    Route route = ((CachedInstrument) instrument).DataCache.GetRoutes().GetRoute(routeName);
+                    Route route = ((CachedInstrument) instrument).DataCache.GetRoutes().FindRouteByName(routeName);
                     if (route != null)
                     {
                         solvedOrderType = route.IsAllowableOrderType(10034) && route.IsAllowableOrderType(10073);

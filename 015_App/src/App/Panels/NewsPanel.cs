@@ -308,7 +308,7 @@ namespace App.Panels
 							if (instrument.RoutesSupported != null && instrument.RoutesSupported.Count > 0)
 							{
 								int routeId = instrument.RoutesSupported[0];
-								Route route = instrument.DataCache?.GetRoutesCache().GetRoute(routeId);
+								Route route = instrument.DataCache?.GetRoutesCache().FindRouteById(routeId);
 								Instrument foundInstrument = Core2.AppContext.AppSession().AccountData.InstrumentCache.GetInstrumentByTradableIdRouteId(instrument.TradableId, route.RouteId);
 
 								if (foundInstrument != null)

@@ -19,6 +19,7 @@ using com.TalnoNor.Trading.util;
 using InstrumentBuilding;
 using Trading.CustomLists;
 using Trading.Routing;
+using RouteProvider = RouteCaches.RouteCache;
 using App.Alerts;
 using LorbeVik.Protocol.Instruments;
 using System.Collections;
@@ -429,7 +430,7 @@ namespace App.DataSource
 	    {
 		    var instrumentGroups = new Dictionary<int, List<IInstrument>>();
 		    // The value is discarded; only the Routes access itself happens here.
-		    _ = dataCache.RouteCache.Routes.Length;
+		    _ = dataCache.RouteCache.Routes.Count;
 
 		    foreach (var instr in unsortedInstrumentsList)
 		    {
@@ -999,7 +1000,7 @@ namespace App.DataSource
 		    // are not already set.
 		    if (inst.RouteName == null)
 		    {
-			    var route = dataCache.RouteCache.GetRoute(inst.RouteId);
+			    var route = dataCache.RouteCache.FindRouteById(inst.RouteId);
 			    if (route != null)
 			    {
 				    inst.RouteName = route.Name;
@@ -1079,7 +1080,7 @@ namespace App.DataSource
 
 			    if (quoteRouteId == -1)
 			    {
-				    var route = dataCache.RouteCache.GetRoute(routeId);
+				    var route = dataCache.RouteCache.FindRouteById(routeId);
 				    if (route != null)
 					    quoteRouteId = route.QuoteRouteId ?? route.RouteId;
 			    }
@@ -1135,10 +1136,10 @@ namespace App.DataSource
 		{
 			var routeId = inst.RouteId;
 
-			// Route -100 is always fully closed; other routes are fully closed when the route is
-			// closed and the instrument does not list it as tradable. Otherwise the trading mode
+			// Route -100 is always fully closed; other routes are fully closed when the connection
+			// has no such route and the instrument does not list it as tradable. Otherwise the trading mode
 			// is left as it is.
-			if (routeId == -100 || (!((RouteProvider)dataCache.RouteCache).IsRouteOpen(routeId) && !inst.TradableRoutes.Contains(routeId)))
+			if (routeId == -100 || (!((RouteProvider)dataCache.RouteCache).HasRouteId(routeId) && !inst.TradableRoutes.Contains(routeId)))
 			{
 				inst.TradingMode = TradingMode.FullyClosed;
 			}

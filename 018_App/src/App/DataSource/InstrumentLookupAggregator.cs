@@ -109,7 +109,7 @@ namespace App.DataSource
             DataCache2 cache = ActiveCache;
             if (cache?.RouteCache == null || string.IsNullOrEmpty(tradableId))
                 return result;
-            foreach (int routeId in cache.RouteCache.GetQuoteRouteIds(quoteRouteId))
+            foreach (int routeId in cache.RouteCache.GetRouteIdsForQuoteRoute(quoteRouteId))
             {
                 IInstrument continuous = cache.Instruments.GetInstrumentByTradableRoute(InstrumentDescription.ContiniousPrefix + tradableId, routeId);
                 if (continuous != null)

@@ -8,7 +8,7 @@ namespace com.TalnoNor.Trading.cache
         /// The routes and the rights of the connection the account belongs to (its data cache's own),
         /// as the order tools check whether an order's price may be changed.
         /// </summary>
-        public IRouteProvider GetRoutes()
+        public RouteCaches.IRouteLookup GetRoutes()
         {
             return FDataCache?.GetRoutes();
         }

@@ -713,7 +713,7 @@ namespace com.TalnoNor.Trading.cache {
         }
 
         public Route Route {
-            get => TradeApplication.Instance.TradeManager.DCache?.RouteCache.getRouteById(this.RouteId);
+            get => TradeApplication.Instance.TradeManager.DCache?.RouteCache.FindRouteById(this.RouteId);
         }
 
         /// <summary>

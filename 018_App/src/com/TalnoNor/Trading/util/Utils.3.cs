@@ -184,7 +184,7 @@ namespace com.TalnoNor.Trading.util
                 if (!isAllowedSlTp)
                     return false;
 
-                Route route = TradeApplication.Instance.TradeManager.DCache.RouteCache.getRouteByName(instrument.RouteName);
+                Route route = TradeApplication.Instance.TradeManager.DCache.RouteCache.FindRouteByName(instrument.RouteName);
                 if (route == null)
                 {
                     // An unknown route blocks SL/TP, except for the tester route, which allows it
@@ -504,7 +504,7 @@ namespace com.TalnoNor.Trading.util
 
             // dataCache is only null-checked above for the instrument lookup. This line assumes it
             // is present.
-            Route orderRoute = dataCache.RouteCache.getRouteById(orderRouteId);
+            Route orderRoute = dataCache.RouteCache.FindRouteById(orderRouteId);
 
             DetailField route = new DetailField
             {

@@ -518,7 +518,7 @@ namespace com.TalnoNor.Trading.util
             {
                 return false;
             }
-            Route route = i.DataCache.RouteCache.Get(i.RouteName);
+            Route route = i.DataCache.RouteCache.FindRouteByName(i.RouteName);
             if (route == null)
             {
                 return false;
