@@ -223,7 +223,7 @@ namespace Accounts
 			case 5:
 				if (this.instrument != null && ((CachedInstrument)this.instrument).DataCache != null)
 				{
-					InstrumentType instrumentType = ((CachedInstrument)this.instrument).DataCache.InstrumentTypes.GetById(this.instrument.GroupId);
+					InstrumentType instrumentType = ((CachedInstrument)this.instrument).DataCache.InstrumentTypes.GetInstrumentType(this.instrument.GroupId);
 					if (instrumentType != null)
 					{
 						return instrumentType.Name;

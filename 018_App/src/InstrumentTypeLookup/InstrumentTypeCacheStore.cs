@@ -6,6 +6,8 @@ namespace InstrumentTypeLookup
     using com.TalnoNor.Trading.cache;
     using com.TalnoNor.Trading.message;
     using Trading.Orders;
+    using OrderTypes;
+    using TradeHistory;
 
     /// <summary>
     /// Caches instrument types by id, and trading settings per type name, with a default settings
@@ -13,9 +15,9 @@ namespace InstrumentTypeLookup
     /// </summary>
     public class InstrumentTypeCacheStore : IInstrumentTypeCache
     {
-        private readonly hv.DataCache2 dataCacheTerm;
+        private readonly DataCache2 dataCacheTerm;
 
-        public List<InstrumentTypeSettings> InstrumentTypeSettingsList2
+        public List<InstrumentTypeSettings> InstrumentTypeSettingsList
         {
             get
             {
@@ -24,7 +26,7 @@ namespace InstrumentTypeLookup
             }
         }
 
-        public List<InstrumentType> SortedInstrumentTypes
+        public List<InstrumentType> InstrumentTypes
         {
             get
             {
@@ -77,7 +79,7 @@ namespace InstrumentTypeLookup
 
         private readonly ConcurrentDictionary<string, InstrumentTypeSettings> instrumentTypesTerminals = new ConcurrentDictionary<string, InstrumentTypeSettings>();
 
-        public InstrumentTypeCacheStore(hv.DataCache2 dataCache)
+        public InstrumentTypeCacheStore(DataCache2 dataCache)
         {
             dataCacheTerm = dataCache;
             // These defaults exist so that ApplyLimits can index the names it uses without a
@@ -139,7 +141,7 @@ namespace InstrumentTypeLookup
             }
         }
 
-        internal void ApplyLimits(InstrumentTypeLimit[] temp)
+        internal void ApplyLimits(InstrumentSettings[] temp)
         {
             InstrumentTypeSettings instrumentType = null;
 
@@ -149,7 +151,7 @@ namespace InstrumentTypeLookup
             {
                 instrumentType = null;
                 var litem = temp[i];
-                switch (temp[i].group)
+                switch (temp[i].InstrumentType)
                 {
                     case BaseInstrumentType.Forex:
                         instrumentType = this.instrumentTypesTerminals["Forex"];
@@ -166,7 +168,7 @@ namespace InstrumentTypeLookup
                     case BaseInstrumentType.Forward:
                         instrumentType = this.instrumentTypesTerminals["Forwards"];
                         break;
-                    case BaseInstrumentType.FixedIncome:
+                    case BaseInstrumentType.Bond:
                         instrumentType = this.instrumentTypesTerminals["FixedIncome"];
                         break;
                     case BaseInstrumentType.ETF :
@@ -175,7 +177,7 @@ namespace InstrumentTypeLookup
                 }
                 if (instrumentType != null)
                 {
-                    instrumentType.MaximalAmount = litem.maxSize;
+                    instrumentType.MaximalAmount = litem.MaxVolume;
                 }
             }
         }

@@ -15,11 +15,6 @@ namespace InstrumentTypes
         List<int> GetRelatedTypeIds(int typeId);
         List<com.TalnoNor.Trading.cache.InstrumentType> InstrumentTypes { get; }
         List<com.TalnoNor.Trading.cache.InstrumentTypeSettings> InstrumentTypeSettings { get; }
-        com.TalnoNor.Trading.cache.InstrumentType GetById(int typeId);
-        com.TalnoNor.Trading.cache.InstrumentTypeSettings GetSettings(string typeSettingsName);
-        List<int> GetLinkedRanks(int typeId);
-        List<int> GetTypeAndSubTypeIds(int typeId);
-        List<int> GetGroupIds(int typeId);
 
     }
 }

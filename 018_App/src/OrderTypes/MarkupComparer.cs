@@ -32,13 +32,13 @@ namespace OrderTypes
             // only numeric order applies.
             if (dataCache != null)
             {
-                List<int> list = dataCache.InstrumentTypeCache.GetLinkedRanks(rank);
+                List<int> list = dataCache.InstrumentTypeCache.GetInstrumentTypeIds(rank);
                 if (list.Contains(rank2))
                 {
                     return -1;
                 }
                 list.Clear();
-                list = dataCache.InstrumentTypeCache.GetLinkedRanks(rank2);
+                list = dataCache.InstrumentTypeCache.GetInstrumentTypeIds(rank2);
                 if (list.Contains(rank))
                 {
                     return 1;

@@ -576,7 +576,7 @@ namespace com.TalnoNor.Trading.cache
 					dictionary[entry.TypeId] = value;
 					continue;
 				}
-				foreach (int groupId in dataCache.InstrumentTypeCache.GetGroupIds(entry.TypeId))
+				foreach (int groupId in dataCache.InstrumentTypeCache.GetInstrumentTypeIds(entry.TypeId))
 				{
 					dictionary[groupId] = value;
 				}

@@ -38,6 +38,8 @@ using Trading.History;
 using HistoryProvider = Trading.History.HistoryProvider;
 using Trading.Routing;
 using RouteProvider = RouteCaches.RouteCache;
+using InstrumentTypeRepository = InstrumentTypeLookup.InstrumentTypeCacheStore;
+using IInstrumentTypeRepository = InstrumentTypeLookup.IInstrumentTypeCache;
 using IRouteProvider = RouteCaches.IRouteLookup;
 using LorbeVik.Cache.Instruments;
 using com.TalnoNor.Trading;
@@ -324,9 +326,9 @@ namespace TradeHistory
 			case CacheItemKind.Routes:
 				return JsonFallbackParser.Serialize(routeProvider.Routes2);
 			case CacheItemKind.InstrumentTypes:
-				return JsonFallbackParser.Serialize(instrumentTypeRepository.Types);
+				return JsonFallbackParser.Serialize(instrumentTypeRepository.InstrumentTypes);
 			case CacheItemKind.InstrumentTypeSettings:
-				return JsonFallbackParser.Serialize(instrumentTypeRepository.Settings);
+				return JsonFallbackParser.Serialize(instrumentTypeRepository.InstrumentTypeSettingsList);
 			case CacheItemKind.CommissionPlans:
 			{
 				ConcurrentDictionary<int, CommissionPlan> commissionPlans;
@@ -536,11 +538,11 @@ namespace TradeHistory
 				break;
 			case CacheItemKind.InstrumentTypes:
 				value = JsonFallbackParser.Deserialize(data);
-				instrumentTypeRepository.SetTypes(value as List<InstrumentType>);
+				instrumentTypeRepository.ReplaceTypes(value as List<InstrumentType>);
 				break;
 			case CacheItemKind.InstrumentTypeSettings:
 				value = JsonFallbackParser.Deserialize(data);
-				instrumentTypeRepository.SetSettings(value as List<InstrumentTypeSettings>);
+				instrumentTypeRepository.ReplaceSettings(value as List<InstrumentTypeSettings>);
 				break;
 			case CacheItemKind.CommissionPlans:
 				value = JsonFallbackParser.Deserialize(data);
@@ -754,7 +756,7 @@ namespace TradeHistory
 			if (message.ContainsKey("InstrumentTypeSettings"))
 			{
 				InstrumentSettings[] inTs = (InstrumentSettings[])message["InstrumentTypeSettings"];
-				instrumentTypeRepository.ApplySettings(inTs);
+				instrumentTypeRepository.ApplyLimits(inTs);
 			}
 			if (message.ContainsKey("AllowedPeriods") && message["AllowedPeriods"] is ChartPeriods chartPeriods)
 			{
@@ -1149,7 +1151,7 @@ namespace TradeHistory
 			priceFeedSource.Clear();
 			orderHistoryCache.ClearOrders();
 			instrumentCache.Reset();
-			instrumentTypeRepository.Clear();
+			instrumentTypeRepository.ClearTypes();
 			OrderCache.Clear();
 			textMessages.Clear();
 			spreadPlans.Clear();
@@ -2697,7 +2699,7 @@ namespace TradeHistory
 				instrumentCache.CreateInstrumentFromMessage((InstrumentMessage)message);
 				break;
 			case 31:
-				instrumentTypeRepository.AddInstrumentType((InstrumentTypeMessage)message);
+				instrumentTypeRepository.UpdateType((InstrumentTypeMessage)message);
 				break;
 			case 41:
 				OrderCache.Register((GroupMessage)message);

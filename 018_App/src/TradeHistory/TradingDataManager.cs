@@ -171,7 +171,7 @@ namespace TradeHistory
             get { return this.instrumentStore; }
         }
 
-        public InstrumentTypes.IInstrumentTypeRepository DataCacheSettings
+        public InstrumentTypeLookup.IInstrumentTypeCache DataCacheSettings
         {
             get { return this.DCache?.InstrumentTypeCache; }
         }
@@ -2281,7 +2281,7 @@ namespace TradeHistory
             bool flag = this.DataCaches.Count < 2;
             foreach (DataCache2 current in this.DataCaches)
             {
-                foreach (InstrumentTypeSettings instrumentTypeSettings in current.InstrumentTypeCache.InstrumentTypeSettings)
+                foreach (InstrumentTypeSettings instrumentTypeSettings in current.InstrumentTypeCache.InstrumentTypeSettingsList)
                 {
                     string text = " (" + current.RouteName + ")";
                     if (flag)
@@ -2405,7 +2405,7 @@ namespace TradeHistory
                         dictionary[instrumentTypeSttings].Add((Trading.Orders.CachedInstrument)list[j]);
                     }
                 }
-                foreach (InstrumentTypeSettings instrumentTypeSettings2 in current.InstrumentTypeCache.InstrumentTypeSettings)
+                foreach (InstrumentTypeSettings instrumentTypeSettings2 in current.InstrumentTypeCache.InstrumentTypeSettingsList)
                 {
                     try
                     {
@@ -2455,7 +2455,7 @@ namespace TradeHistory
             bool flag = this.DataCaches.Count < 2;
             foreach (DataCache2 current in this.DataCaches)
             {
-                foreach (InstrumentTypeSettings instrumentTypeSettings in current.InstrumentTypeCache.InstrumentTypeSettings)
+                foreach (InstrumentTypeSettings instrumentTypeSettings in current.InstrumentTypeCache.InstrumentTypeSettingsList)
                 {
                     string text = " (" + current.RouteName + ")";
                     if (flag)

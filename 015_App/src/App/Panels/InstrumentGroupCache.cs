@@ -10,9 +10,9 @@ namespace App.Panels
     /// </summary>
     public class InstrumentGroupCache
     {
-        private readonly IInstrumentTypeRepository types;
+        private readonly InstrumentTypeLookup.IInstrumentTypeCache types;
 
-        public InstrumentGroupCache(IInstrumentTypeRepository types)
+        public InstrumentGroupCache(InstrumentTypeLookup.IInstrumentTypeCache types)
         {
             this.types = types;
         }
@@ -21,7 +21,7 @@ namespace App.Panels
         {
             if (types == null)
                 return null;
-            var type = types.GetById(groupId);
+            var type = types.GetInstrumentType(groupId);
             if (type != null)
                 return new InstrumentGroupRow(groupId, type.DisplayName);
             List<com.TalnoNor.Trading.cache.InstrumentType> all = types.InstrumentTypes;

@@ -1127,12 +1127,12 @@ namespace Trading.Orders
 
         public InstrumentType getInstrumentType()
         {
-            return FDataCache?.InstrumentTypes.GetById(groupId);
+            return FDataCache?.InstrumentTypes.GetInstrumentType(groupId);
         }
 
         public int getInstrumentGroupId()
         {
-            var v = FDataCache?.InstrumentTypes.GetById(groupId);
+            var v = FDataCache?.InstrumentTypes.GetInstrumentType(groupId);
             if (v != null)
                 return v.GroupId;
 
@@ -1141,7 +1141,7 @@ namespace Trading.Orders
 
         public int getInstrumentSuperGroupId()
         {
-            var v = FDataCache?.InstrumentTypes.GetById(groupId);
+            var v = FDataCache?.InstrumentTypes.GetInstrumentType(groupId);
             if (v != null)
                 return v.SuperGroupId;
 
@@ -1150,7 +1150,7 @@ namespace Trading.Orders
 
         public string getInstrumentGroupName()
         {
-            var v = FDataCache?.InstrumentTypes.GetById(groupId);
+            var v = FDataCache?.InstrumentTypes.GetInstrumentType(groupId);
             if (v != null)
                 return v.DisplayName;
 
@@ -1205,7 +1205,7 @@ namespace Trading.Orders
             if (string.IsNullOrEmpty(instrumentTypeKey))
                 instrumentTypeKey = "Stocks";
 
-            var instrumentGroupSettings = FDataCache?.InstrumentTypes.GetSettings(instrumentTypeKey);
+            var instrumentGroupSettings = FDataCache?.InstrumentTypes.GetInstrumentTypeSettings(instrumentTypeKey);
 
             if (instrumentGroupSettings == null)
                 Utils.LogError(string.Format("Instrument settings not created for {0} instrument type", instrumentTypeKey));

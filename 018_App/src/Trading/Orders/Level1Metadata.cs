@@ -25,7 +25,7 @@ namespace Trading.Orders
 
             if (_dataCache != null)
             {
-                var lXCrsInstrIds = _dataCache.InstrumentTypeCache.GetLinkedRanks(xIns);
+                var lXCrsInstrIds = _dataCache.InstrumentTypeCache.GetInstrumentTypeIds(xIns);
 
                 if (lXCrsInstrIds.Contains(yIns))
                     return -1;
@@ -33,7 +33,7 @@ namespace Trading.Orders
                 // Clear runs on the returned list before the second lookup, so the list returned
                 // for x is emptied.
                 lXCrsInstrIds.Clear();
-                lXCrsInstrIds = _dataCache.InstrumentTypeCache.GetLinkedRanks(yIns);
+                lXCrsInstrIds = _dataCache.InstrumentTypeCache.GetInstrumentTypeIds(yIns);
                 if (lXCrsInstrIds.Contains(xIns))
                     return 1;
             }

@@ -132,7 +132,7 @@ namespace com.TalnoNor.Trading.cache
 					}
 					else
 					{
-						foreach (int key in dc.InstrumentTypeCache.GetTypeAndSubTypeIds(item.InstrumentTypeId))
+						foreach (int key in dc.InstrumentTypeCache.GetInstrumentTypeIds(item.InstrumentTypeId))
 						{
 							dictionary[key] = item;
 						}
