@@ -79,6 +79,7 @@ namespace fm { }
 namespace fn { }
 namespace fo { }
 namespace fz { }
+namespace bq { }
 namespace gi { }
 namespace gk { }
 namespace gl { }

@@ -3,6 +3,7 @@ using AccountGroupHandler = OrderTypes.AccountGroupHandler;
 using GroupAccountHandler = OrderTypes.AccountHandler;
 using SymbolInfo = Trading.Orders.IInstrument;
 using ApplicationHost = Charting.UserSession;
+using MamPropertiesHolder = MamAllocation.MamSettingsProvider;
 using AccountGroupManager = OrderTypes.AccountGroupManager;
 // The message box's first-focused button (Default: the box's own choice).
 using FocusedButton = OrderEntry2.MessageBoxOptions;
@@ -232,7 +233,7 @@ namespace OrderEntry2
                     item.Reset();
                 }
             }
-            this.propertiesHolder.Reload();
+            this.propertiesHolder.ApplyAutoAllocation();
             this.accountManager.RefreshAccounts();
         }
 
@@ -1167,7 +1168,7 @@ namespace OrderEntry2
             {
                 this.groupTable.ResetRows();
                 this.accountManager.RemoveUnknownAccounts();
-                this.propertiesHolder.Reload();
+                this.propertiesHolder.ApplyAutoAllocation();
                 List<AccountGroup> list = Core2.AppContext.AppSession().AccountData.GetGroupManager().GetAvailableGroups();
                 for (int i = 0; i < list.Count; i++)
                 {

@@ -5,7 +5,7 @@ namespace kgoB
     {
         public static void SetAutoAllocateMode(AccountsAutoAllocationMode mode)
         {
-            OrderEntry2.MamPropertiesHolder.AutoAllocateMode = (MamAllocation.MamAllocationMode)(int)mode;
+            MamAllocation.MamSettingsProvider.AutoAllocateMode = (MamAllocation.MamAllocationMode)(int)mode;
         }
     }
 }

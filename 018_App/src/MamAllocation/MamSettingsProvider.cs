@@ -8,6 +8,9 @@ using Trading.Orders;
 using fz;
 using hv;
 using bq;
+using Charting;
+using OrderProperty = ChartStyles.PropertyItem;
+using AccountGroup = OrderTypes.AccountGroup;
 
 namespace MamAllocation
 {
@@ -15,7 +18,7 @@ namespace MamAllocation
     /// Exposes the auto-allocation mode and per-group selection as editable properties and applies
     /// them to the shared static mode.
     /// </summary>
-    internal class MamSettingsProvider : IInfoBarSource
+    internal class MamSettingsProvider : Resources.IPropertyProvider
     {
         private const string GroupPrefix = "mamGroup.";
 
@@ -30,9 +33,9 @@ namespace MamAllocation
             set { MamSettingsProvider.autoAllocateMode = value; }
         }
 
-        private readonly MultiDataCache multiDataCache;
+        private readonly UserSession multiDataCache;
 
-        public MamSettingsProvider(MultiDataCache multiDataCache)
+        public MamSettingsProvider(UserSession multiDataCache)
         {
             this.multiDataCache = multiDataCache;
         }
@@ -43,15 +46,13 @@ namespace MamAllocation
             {
                 ArrayList propertySpecs = new ArrayList();
 
-                var groups = multiDataCache.MamGroups.GetGroups();
+                var groups = multiDataCache.GetGroupManager().GetAvailableGroups();
                 var modeProperty = new OrderProperty("MamManager.Settings.AutoAllocateAccounts", (Int32)MamSettingsProvider.AutoAllocateMode, 185, "property.Options");
-                modeProperty.pos = 0;
-                modeProperty.sortIndex = 0;
+                modeProperty.SortIndex = 0;
                 // Group properties depend on the mode so the editor refreshes their read-only
                 // state when it changes.
-                modeProperty.dependentProperties.AddRange((from g in groups select GroupPrefix + g.Name).ToList());
-                modeProperty.categoryForIHM = PropertyEditorKind.ComboBox;
-                modeProperty.items = Enum.GetValues(typeof(MamAllocationMode)).Cast<MamAllocationMode>().Select(e => new Utils.ComboItem(Localizer.GetString(EnumLocalizer.GetKey<MamAllocationMode>(e)), (int)e)).ToArray();
+                modeProperty.DependentNames.AddRange((from g in groups select GroupPrefix + g.Name).ToList());
+                modeProperty.Items = Enum.GetValues(typeof(MamAllocationMode)).Cast<MamAllocationMode>().Select(e => new Utils.ComboItem(Resources.Localizer.GetString(Core.Enums.EnumDescriptionExtensions.GetDescription<MamAllocationMode>(e)), (int)e)).ToArray();
                 propertySpecs.Add(modeProperty);
 
                 bool modeIsManual = MamSettingsProvider.AutoAllocateMode == MamAllocationMode.SpecificAccounts;
@@ -61,12 +62,10 @@ namespace MamAllocation
                         groups[i].IsSelected,
                         4,// Boolean
                         "property.Options");
-                    groupProperty.groupName = groups[i].Name;
-                    groupProperty.typeEditor = 2;
                     // In SpecificAccounts mode group checkboxes are read-only.
-                    groupProperty.readOnly = modeIsManual;
+                    groupProperty.IsReadOnly = modeIsManual;
                     // Index 0 is the mode property, so groups start at 1 and keep cache order.
-                    groupProperty.sortIndex = i + 1;
+                    groupProperty.SortIndex = i + 1;
                     propertySpecs.Add(groupProperty);
                 }
                 return propertySpecs;
@@ -75,7 +74,7 @@ namespace MamAllocation
 
         public void callBack(ArrayList properties)
         {
-            var groups = multiDataCache.MamGroups.GetGroups();
+            var groups = multiDataCache.GetGroupManager().GetAvailableGroups();
             object mode = OrderProperty.Find(properties, "MamManager.Settings.AutoAllocateAccounts")?.Value;
             // Mode is updated only when the value is an int; otherwise the previous mode stays.
             if (mode is Int32)
@@ -106,7 +105,7 @@ namespace MamAllocation
             if (MamSettingsProvider.AutoAllocateMode == MamAllocationMode.None)
                 return;
             List<Account> accounts = multiDataCache.GetAccounts().Values.ToList();
-            var groups = multiDataCache.MamGroups.GetGroups();
+            var groups = multiDataCache.GetGroupManager().GetAvailableGroups();
 
             // Accounts already in any group, matched by login, are excluded, so only unassigned
             // accounts are allocated.
@@ -114,11 +113,11 @@ namespace MamAllocation
             {
                 foreach (var accountInGroup in group.Accounts)
                 {
-                    accounts.RemoveAll(account => account.AccountLogin == accountInGroup.Login);
+                    accounts.RemoveAll(account => account.AccountLogin == accountInGroup.AccountLogin);
                 }
             }
             IEnumerable<AccountGroup> choisedGroups;
-            if (MamSettingsProvider.AutoAllocateMode != MamAllocationMode.AllGroups)
+            if (MamSettingsProvider.AutoAllocateMode != MamAllocationMode.AllAccounts)
                 choisedGroups = from g in groups where g.IsSelected select g;
             else
                 choisedGroups = groups;
