@@ -37,6 +37,10 @@ using Trading.Events;
 using Trading.History;
 using HistoryProvider = Trading.History.HistoryProvider;
 using Trading.Routing;
+using RouteProvider = RouteCaches.RouteCache;
+using InstrumentTypeRepository = InstrumentTypeLookup.InstrumentTypeCacheStore;
+using IInstrumentTypeRepository = InstrumentTypeLookup.IInstrumentTypeCache;
+using IRouteProvider = RouteCaches.IRouteLookup;
 using LorbeVik.Cache.Instruments;
 using com.TalnoNor.Trading;
 using com.TalnoNor.Trading.cache;
@@ -320,11 +324,11 @@ namespace TradeHistory
 			case CacheItemKind.InstrumentHistory:
 				return JsonFallbackParser.Serialize(instrumentHistory);
 			case CacheItemKind.Routes:
-				return JsonFallbackParser.Serialize(routeProvider.Routes);
+				return JsonFallbackParser.Serialize(routeProvider.Routes2);
 			case CacheItemKind.InstrumentTypes:
-				return JsonFallbackParser.Serialize(instrumentTypeRepository.Types);
+				return JsonFallbackParser.Serialize(instrumentTypeRepository.InstrumentTypes);
 			case CacheItemKind.InstrumentTypeSettings:
-				return JsonFallbackParser.Serialize(instrumentTypeRepository.Settings);
+				return JsonFallbackParser.Serialize(instrumentTypeRepository.InstrumentTypeSettingsList);
 			case CacheItemKind.CommissionPlans:
 			{
 				ConcurrentDictionary<int, CommissionPlan> commissionPlans;
@@ -525,20 +529,20 @@ namespace TradeHistory
 				value = JsonFallbackParser.Deserialize(data);
 				if (value != null)
 				{
-					routeProvider.ReplaceRoutes((ConcurrentDictionary<string, Route>)value);
+					routeProvider.SetRoutes((ConcurrentDictionary<string, Route>)value);
 				}
 				else
 				{
-					routeProvider.ResetRoutes();
+					routeProvider.ResetCaches();
 				}
 				break;
 			case CacheItemKind.InstrumentTypes:
 				value = JsonFallbackParser.Deserialize(data);
-				instrumentTypeRepository.SetTypes(value as List<InstrumentType>);
+				instrumentTypeRepository.ReplaceTypes(value as List<InstrumentType>);
 				break;
 			case CacheItemKind.InstrumentTypeSettings:
 				value = JsonFallbackParser.Deserialize(data);
-				instrumentTypeRepository.SetSettings(value as List<InstrumentTypeSettings>);
+				instrumentTypeRepository.ReplaceSettings(value as List<InstrumentTypeSettings>);
 				break;
 			case CacheItemKind.CommissionPlans:
 				value = JsonFallbackParser.Deserialize(data);
@@ -752,7 +756,7 @@ namespace TradeHistory
 			if (message.ContainsKey("InstrumentTypeSettings"))
 			{
 				InstrumentSettings[] inTs = (InstrumentSettings[])message["InstrumentTypeSettings"];
-				instrumentTypeRepository.ApplySettings(inTs);
+				instrumentTypeRepository.ApplyLimits(inTs);
 			}
 			if (message.ContainsKey("AllowedPeriods") && message["AllowedPeriods"] is ChartPeriods chartPeriods)
 			{
@@ -1147,7 +1151,7 @@ namespace TradeHistory
 			priceFeedSource.Clear();
 			orderHistoryCache.ClearOrders();
 			instrumentCache.Reset();
-			instrumentTypeRepository.Clear();
+			instrumentTypeRepository.ClearTypes();
 			OrderCache.Clear();
 			textMessages.Clear();
 			spreadPlans.Clear();
@@ -1165,7 +1169,7 @@ namespace TradeHistory
 			{
 				crossRatesCache.Clear();
 			}
-			routeProvider.Clear();
+			routeProvider.ClearRoutes();
 			instrumentItems.Clear();
 			orderItems.Clear();
 			optionOrders.Clear();
@@ -1198,7 +1202,7 @@ namespace TradeHistory
 		/// </summary>
 		public void SubscribeQuotes(string tradableId, int quoteRouteId, int delay, bool? isSnapshot, bool? isAllowSubscribeL1, int service)
 		{
-			foreach (IInstrument item in RouteCache.GetQuoteRouteIds(quoteRouteId).Select((int r) => Instruments.GetInstrumentByTradableRoute(tradableId, r)))
+			foreach (IInstrument item in RouteCache.GetRouteIdsForQuoteRoute(quoteRouteId).Select((int r) => Instruments.GetInstrumentByTradableRoute(tradableId, r)))
 			{
 				this.UpdateSubscription(item, delay, isSnapshot, isAllowSubscribeL1, service, updateDataSource: false);
 			}
@@ -2695,7 +2699,7 @@ namespace TradeHistory
 				instrumentCache.CreateInstrumentFromMessage((InstrumentMessage)message);
 				break;
 			case 31:
-				instrumentTypeRepository.AddInstrumentType((InstrumentTypeMessage)message);
+				instrumentTypeRepository.UpdateType((InstrumentTypeMessage)message);
 				break;
 			case 41:
 				OrderCache.Register((GroupMessage)message);
@@ -2905,7 +2909,7 @@ namespace TradeHistory
 				ApplySessionOperations(message as SessionOperationsMessage);
 				break;
 			case 105:
-				routeProvider.ApplyRouteMessage((RouteMessage)message);
+				routeProvider.UpdateRoute((RouteMessage)message);
 				break;
 			case 106:
 				orderHistoryCache.OnOrderHistoryMessage((OrderDetailsMessage2)message);

@@ -18,7 +18,7 @@ namespace TradeHistory
     public partial class TradingDataManager : IDisposable, App.Alerts.QuoteController
     {
         private Accounts2.AggregatedCache accountCache;
-        private Trading.Routing.RouteProvider routeProvider;
+        private RouteCaches.MultiRouteCache routeProvider;
         private Reports.MultiReportCache reportService;
         private readonly Trading.Events.PriceFeedSource priceFeedSource;
         private readonly App.Caching.AggregatedOrderCache orderCache;
@@ -104,7 +104,7 @@ namespace TradeHistory
         public TradingDataManager(bool initObserver)
         {
             this.accountCache = new Accounts2.AggregatedCache(this);
-            this.routeProvider = new Trading.Routing.RouteProvider(this);
+            this.routeProvider = new RouteCaches.MultiRouteCache(this);
             this.reportService = new Reports.MultiReportCache(this);
             this.priceFeedSource = new Trading.Events.PriceFeedSource(this);
             this.orderCache = new App.Caching.AggregatedOrderCache(this);
@@ -136,7 +136,7 @@ namespace TradeHistory
             get { return this.accountCache; }
         }
 
-        public Trading.Routing.IRouteProvider OrdersStore
+        public RouteCaches.IRouteLookup OrdersStore
         {
             get { return this.routeProvider; }
         }
@@ -171,7 +171,7 @@ namespace TradeHistory
             get { return this.instrumentStore; }
         }
 
-        public InstrumentTypes.IInstrumentTypeRepository DataCacheSettings
+        public InstrumentTypeLookup.IInstrumentTypeCache DataCacheSettings
         {
             get { return this.DCache?.InstrumentTypeCache; }
         }
@@ -2281,7 +2281,7 @@ namespace TradeHistory
             bool flag = this.DataCaches.Count < 2;
             foreach (DataCache2 current in this.DataCaches)
             {
-                foreach (InstrumentTypeSettings instrumentTypeSettings in current.InstrumentTypeCache.InstrumentTypeSettings)
+                foreach (InstrumentTypeSettings instrumentTypeSettings in current.InstrumentTypeCache.InstrumentTypeSettingsList)
                 {
                     string text = " (" + current.RouteName + ")";
                     if (flag)
@@ -2405,7 +2405,7 @@ namespace TradeHistory
                         dictionary[instrumentTypeSttings].Add((Trading.Orders.CachedInstrument)list[j]);
                     }
                 }
-                foreach (InstrumentTypeSettings instrumentTypeSettings2 in current.InstrumentTypeCache.InstrumentTypeSettings)
+                foreach (InstrumentTypeSettings instrumentTypeSettings2 in current.InstrumentTypeCache.InstrumentTypeSettingsList)
                 {
                     try
                     {
@@ -2455,7 +2455,7 @@ namespace TradeHistory
             bool flag = this.DataCaches.Count < 2;
             foreach (DataCache2 current in this.DataCaches)
             {
-                foreach (InstrumentTypeSettings instrumentTypeSettings in current.InstrumentTypeCache.InstrumentTypeSettings)
+                foreach (InstrumentTypeSettings instrumentTypeSettings in current.InstrumentTypeCache.InstrumentTypeSettingsList)
                 {
                     string text = " (" + current.RouteName + ")";
                     if (flag)
