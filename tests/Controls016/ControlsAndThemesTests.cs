@@ -259,9 +259,10 @@ namespace Tests.Controls016
         }
 
         /// <summary>
-        /// No images ship with the program: a theme image the loaders do not find is a blank bitmap of the
-        /// size its name gives (16x16 when it gives none), so the code that draws or measures it goes on; a
-        /// lookup in the theme's own images only stays empty.
+        /// No images ship with the program: a theme image the loaders do not find is a blank, plainly visible
+        /// (opaque) tile of the size its name gives (16x16 when it gives none), so the code that draws or
+        /// measures it goes on and an image-only button can be seen; a lookup in the theme's own images only
+        /// stays empty.
         /// </summary>
         [Fact]
         public void MissingThemeImagesAreBlankOfTheirNamedSize()
@@ -271,10 +272,12 @@ namespace Tests.Controls016
 
             Bitmap warning = theme.GetBitmap("i_messagebox.32x32_icon_warning.png");
             Assert.Equal(new Size(32, 32), warning.Size);
-            Assert.Equal(0, warning.GetPixel(16, 16).A);
+            Assert.Equal(255, warning.GetPixel(16, 16).A);
             Assert.Equal(new Size(16, 16), theme.GetBitmap("components.window_header.16_16_close_default.png").Size);
             Assert.Equal(new Size(16, 16), theme.GetBitmap("common_icons.icon_refresh.png").Size);
             Assert.Null(theme.GetBitmap("a_header.logo_right.png", true));
+            // The images the localizer hands out are such tiles too.
+            Assert.Equal(255, Localization.Localizer.GetImage("resources.missing_icon.png").GetPixel(8, 8).A);
         }
 
         [Fact]

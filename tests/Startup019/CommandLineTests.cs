@@ -130,6 +130,37 @@ namespace Tests.Startup019
         }
 
         /// <summary>
+        /// A second start that names a workspace file hands it to the running program, which opens it:
+        /// a file that holds no workspace is tried and its failure logged by the running one.
+        /// </summary>
+        [Fact]
+        public void SecondStartHandsItsWorkspaceFileToRunningProgram()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "startup019-second-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            try
+            {
+                string file = Path.Combine(dir, "handed.wrk");
+                File.WriteAllText(file, "not a workspace");
+                using (Tests.Connect006.StandInServer server = new Tests.Connect006.StandInServer())
+                using (ProgramRun first = ProgramRun.StartConnected(server.Address, "autoconnect"))
+                {
+                    Assert.True(first.WaitForLog("Startup: ready", 240) != null, "the first start did not log in; output:\n" + first.Output);
+                    using (ProgramRun second = first.StartAnother(file))
+                    {
+                        Assert.True(second.WaitForExit(60), "the second start did not end");
+                        Assert.Equal(0, second.ExitCode);
+                    }
+                    Assert.True(first.WaitForLog("WorkSpace::Load(File: " + file, 60) != null, "the running program did not open " + file);
+                }
+            }
+            finally
+            {
+                try { Directory.Delete(dir, true); } catch { }
+            }
+        }
+
+        /// <summary>
         /// A transfer.ini beside the program naming an older product ("oldname = X") has the start
         /// copy that product's settings (program.ini, layouts: only the custom ones of its Layouts
         /// folder) and documents into the program's folders, then note X as done.

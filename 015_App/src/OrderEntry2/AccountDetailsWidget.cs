@@ -1198,6 +1198,11 @@ namespace OrderEntry2 {
             if (disposing && components != null) {
                 components.Dispose();
             }
+            // The details popup is a window of its own, not a child control: it goes with the
+            // widget that made it.
+            if (disposing) {
+                panel?.Dispose();
+            }
             base.Dispose(disposing);
         }
         /// <summary>

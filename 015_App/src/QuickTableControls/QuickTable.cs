@@ -1011,6 +1011,13 @@ namespace QuickTableControls
 
 		protected override void Dispose(bool disposing)
 		{
+			// From the finalizer the view, the columns and the menus are finalized on their own;
+			// at exit the window system they would call is already gone.
+			if (!disposing)
+			{
+				base.Dispose(disposing);
+				return;
+			}
 			// Alert actions are disposed first, before rows, columns and the view are torn down.
 			for (int i = 0; i < filterModel.Alerts.Count; i++)
 			{
@@ -1056,8 +1063,7 @@ namespace QuickTableControls
 			{
 				columnsManagerMenuItem.Click -= OnColumnsManagerClick;
 			}
-			// Unsubscribing from the shared timer is what lets this control be collected. It runs
-			// on every Dispose call, whatever the disposing argument is.
+			// Unsubscribing from the shared timer is what lets this control be collected.
 			ThemeManager.Instance.RefreshTimer.Tick -= OnRefreshTick;
 			base.Dispose(disposing);
 		}

@@ -421,6 +421,19 @@ namespace Screens
 
 		public override ArrayList Properties
 		{
+			// The restore bounds and state that OnMove and OnResize keep go with the saved
+			// settings, where callBack reads them back at the next start.
+			get
+			{
+				ArrayList properties = base.Properties ?? new ArrayList();
+				PropertyItem[] bounds = { new PropertyItem("x", x, 0, "property.hidden"), new PropertyItem("y", y, 0, "property.hidden"), new PropertyItem("w", lw, 0, "property.hidden"), new PropertyItem("h", lh, 0, "property.hidden"), new PropertyItem("property.windowState", (int)WindowState, 0, "property.hidden") };
+				foreach (PropertyItem item in bounds)
+				{
+					properties.Remove(PropertyItem.Find(properties, item.Name));
+					properties.Add(item);
+				}
+				return properties;
+			}
 			set
 			{
 				_htProperties = value;

@@ -378,7 +378,7 @@ namespace Screens
     /// When called off the UI thread, only fonts are refreshed, through a blocking Invoke. Menu
     /// update and caption resizing run only on a direct UI-thread call.
     /// </summary>
-    internal void RefreshLayout()
+    private void RefreshLayout()
     {
       if (ComboBoxHelper.UiThreadControl == null)
         return;

@@ -663,6 +663,12 @@ namespace Screens
             Destroy();
             if (disposing)
             {
+                // The windows this one owns (the workspaces with their panels) go with it, as the
+                // framework's Form.Dispose does; Mono's only lets them go.
+                foreach (Form owned in OwnedForms)
+                {
+                    owned.Dispose();
+                }
                 if (ownedResource != null)
                 {
                     ownedResource.Dispose();

@@ -372,7 +372,7 @@ namespace Localization
 			return Localization2.DefaultWorkspacesPath;
 		}
 
-		// ---- images: missing ones are a blank placeholder ----
+		// ---- images: missing ones are a blank (grey) placeholder ----
 
 		public static Bitmap GetImage(string name)
 		{
@@ -423,7 +423,12 @@ namespace Localization
 			{
 				if (Localizer.placeholder == null)
 				{
+					// A plain grey tile, so that an image-only control can be seen.
 					Localizer.placeholder = new Bitmap(16, 16);
+					using (Graphics graphics = Graphics.FromImage(Localizer.placeholder))
+					{
+						graphics.Clear(Color.Gray);
+					}
 				}
 				return Localizer.placeholder;
 			}

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -10,7 +11,8 @@ namespace Instances
     /// <summary>
     /// Keeps one terminal running per user. The first instance listens on a loopback port that it
     /// writes to a file in the settings folder; a later start finds the port there, asks the
-    /// running instance to show its main window and ends.
+    /// running instance to show its main window, hands it its command line (a workspace file to
+    /// open) and ends.
     /// </summary>
     public static class InstanceGuard
     {
@@ -60,8 +62,12 @@ namespace Instances
                 {
                     client.Connect(IPAddress.Loopback, port);
                     NetworkStream stream = client.GetStream();
-                    byte[] request = Encoding.ASCII.GetBytes(ShowRequest);
+                    // The request word, then one line per argument; a file is named by its full
+                    // path, since the running instance has another working folder.
+                    string[] args = Environment.GetCommandLineArgs().Skip(1).Select(a => File.Exists(a) ? Path.GetFullPath(a) : a).ToArray();
+                    byte[] request = Encoding.UTF8.GetBytes(string.Join("\n", new[] { ShowRequest }.Concat(args)));
                     stream.Write(request, 0, request.Length);
+                    client.Client.Shutdown(SocketShutdown.Send);
                     // The running instance answers with the same word once it has the request.
                     byte[] answer = new byte[ShowRequest.Length];
                     stream.ReadTimeout = 5000;
@@ -87,17 +93,15 @@ namespace Instances
                 using (TcpClient client = listener.EndAcceptTcpClient(ar))
                 {
                     NetworkStream stream = client.GetStream();
-                    byte[] request = new byte[ShowRequest.Length];
                     stream.ReadTimeout = 5000;
-                    int read = 0, n;
-                    while (read < request.Length && (n = stream.Read(request, read, request.Length - read)) > 0)
+                    MemoryStream request = new MemoryStream();
+                    stream.CopyTo(request);
+                    string[] lines = Encoding.UTF8.GetString(request.ToArray()).Split('\n');
+                    if (lines[0] == ShowRequest)
                     {
-                        read += n;
-                    }
-                    if (Encoding.ASCII.GetString(request, 0, read) == ShowRequest)
-                    {
-                        stream.Write(request, 0, request.Length);
-                        ShowMainWindow();
+                        byte[] answer = Encoding.ASCII.GetBytes(ShowRequest);
+                        stream.Write(answer, 0, answer.Length);
+                        ShowMainWindow(lines.Skip(1).ToArray());
                     }
                 }
             }
@@ -114,9 +118,11 @@ namespace Instances
         }
 
         /// <summary>
-        /// The same as the main window's restore message: a window in the tray comes back.
+        /// The same as the main window's restore message: a window in the tray comes back. The
+        /// second start's command line is read as the first one's: a workspace file it names
+        /// opens as a tab of its own, or at the login when the workspaces are not there yet.
         /// </summary>
-        private static void ShowMainWindow()
+        private static void ShowMainWindow(string[] args)
         {
             if (!Screens.MainForm.HasInstance)
             {
@@ -134,6 +140,13 @@ namespace Instances
                     mainForm.InTray = false;
                 }
                 mainForm.Activate();
+                new CommandLine.CommandLineOptions().ParseArgs(args);
+                TalnoNor.Workspaces.WorkspaceManager workspaces = TalnoNor.Workspaces.WorkspaceManager.Instance;
+                if (workspaces.IsInitialized && !string.IsNullOrEmpty(AppCore.ApplicationContext.StartupWorkspaceFile))
+                {
+                    workspaces.RestoreWorkspaces();
+                    workspaces.ActiveWorkspace.PopulateAllPanels(null);
+                }
             }));
         }
     }

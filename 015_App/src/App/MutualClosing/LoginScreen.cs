@@ -648,8 +648,9 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 		{
 			languageComboBox.Location = new Point(left, savePasswordCheckBox.Bottom + languageSpacing);
 		}
-		// A fixed height that keeps the status panel, placed at y 377, inside the form.
-		Height = 410;
+		// A fixed height, held at the form's minimum size as the framework holds it, that keeps the
+		// status panel (y 377, 62 high, the error label in it) inside the form.
+		Height = Math.Max(410, MinimumSize.Height);
 		closeButton.Location = new Point(base.Width - closeButton.Width - 10, 10);
 	}
 

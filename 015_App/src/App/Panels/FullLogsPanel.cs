@@ -565,6 +565,22 @@ namespace App.Panels
 				this.logToggleButton.Text = "Stop logging";
 
 				this.addFilterButton.Enabled = this.messageFilterTextBox.Enabled = this.messageIdCombo.Enabled = false;
+				// The first start of logging, from the button or a restored "logging on" state,
+				// replays the messages kept since the program's start through the normal filter
+				// path and then switches the keeping off. Any replay failure is ignored so that
+				// logging still starts.
+				try
+				{
+					if (MessageEventCache.isEventCacheActive())
+					{
+						foreach (RawMessage item in MessageEventCache.CachedEvents)
+						{
+							this.processMessage(item);
+						}
+						MessageEventCache.setEventCacheActive(false);
+					}
+				}
+				catch { }
 				subscribe(this.onMessageArrived);
 
 				this.loggingEnabled = true;
@@ -779,23 +795,9 @@ namespace App.Panels
 			}
 
 			val = PropertyItem.Find(properties, "enableLogging");
-			// Restoring a saved "logging on" state first replays cached events through the normal
-			// filter path and then switches the cache off. Any replay failure is ignored so that
-			// logging still starts.
+			// Restoring a saved "logging on" state starts logging as the button does.
 			if (val != null && (bool)val.GetValue() && !this.loggingEnabled)
 			{
-				try
-				{
-					if (MessageEventCache.isEventCacheActive())
-					{
-						foreach (RawMessage item in MessageEventCache.CachedEvents)
-						{
-							this.processMessage(item);
-						}
-						MessageEventCache.setEventCacheActive(false);
-					}
-				}
-				catch { }
 				this.logToggleButton_Click(null, null);
 			}
 		}

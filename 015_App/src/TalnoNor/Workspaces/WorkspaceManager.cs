@@ -95,7 +95,7 @@ namespace TalnoNor.Workspaces
 
                     Screens.MainForm par = Screens.MainForm.Instance;
 
-                    par.RefreshLayout();
+                    par.RefreshPanelBounds();
 
                     if (activeWorkspace != null)
                     {
@@ -645,7 +645,7 @@ namespace TalnoNor.Workspaces
                 for (; usedNames.Contains(string.Format("{0}{1}", defaultName, j)); j++) ;
 
                 wrk.Name = string.Format("{0}{1}", defaultName, j);
-                wrk.FilePath = Path.ChangeExtension(Path.Combine(AppPaths.AppPaths.GetWorkspaceFolder(), wrk.Name), ".wrk");
+                wrk.FilePath = Path.Combine(AppPaths.AppPaths.GetWorkspaceFolder(), wrk.Name + ".wrk");
             }
             else
             {
@@ -664,7 +664,7 @@ namespace TalnoNor.Workspaces
             mainForm.WorkspaceTabs.TabItems.Add(wsp);
 
             ((Control)mainForm.WorkspaceTabs).Refresh();
-            mainForm.RefreshLayout();
+            mainForm.RefreshPanelBounds();
 
             if (mainForm.WorkspacesVisible)
                 wsForm.Show();

@@ -135,15 +135,21 @@ namespace com.TalnoNor.Trading
         }
 
         /// <summary>
-        /// The theme's images are not shipped: a missing one is a blank (transparent) bitmap of the size its
-        /// name gives ("16x16_icon_add.png", "16_16_close_default.png"), else of the 16x16 of the theme's icons.
+        /// The theme's images are not shipped: a missing one is a blank tile (plain grey, so that an image-only button
+        /// can be seen) of the size its name gives ("16x16_icon_add.png", "16_16_close_default.png"), else of the 16x16
+        /// of the theme's icons.
         /// </summary>
         private static Bitmap BlankBitmap(string path)
         {
             System.Text.RegularExpressions.Match size = System.Text.RegularExpressions.Regex.Match(path, @"(?<![0-9])([0-9]{2,3})[x_]([0-9]{2,3})(?![0-9])");
-            return size.Success
+            Bitmap blank = size.Success
                 ? new Bitmap(int.Parse(size.Groups[1].Value), int.Parse(size.Groups[2].Value))
                 : new Bitmap(16, 16);
+            using (Graphics graphics = Graphics.FromImage(blank))
+            {
+                graphics.Clear(Color.Gray);
+            }
+            return blank;
         }
 
         public Bitmap GetBitmap(string path, ScaleMode callingThread)
