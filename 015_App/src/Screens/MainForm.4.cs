@@ -422,7 +422,8 @@ namespace Screens
 		public override ArrayList Properties
 		{
 			// The settings as loaded and edited, with the favourite symbol lists (the watchlists' symbols) as they are
-			// now, under the name callBack reads them back by.
+			// now, under the name callBack reads them back by, and the restore bounds and state that OnMove and
+			// OnResize keep, which callBack reads back at the next start.
 			get
 			{
 				ArrayList properties = base.Properties ?? new ArrayList();
@@ -435,6 +436,12 @@ namespace Screens
 				else if (favorites != null)
 				{
 					properties.Add(new PropertyItem("property.general.favoriteInstruments", favorites, 3, "property.hidden"));
+				}
+				PropertyItem[] bounds = { new PropertyItem("x", x, 0, "property.hidden"), new PropertyItem("y", y, 0, "property.hidden"), new PropertyItem("w", lw, 0, "property.hidden"), new PropertyItem("h", lh, 0, "property.hidden"), new PropertyItem("property.windowState", (int)WindowState, 0, "property.hidden") };
+				foreach (PropertyItem item in bounds)
+				{
+					properties.Remove(PropertyItem.Find(properties, item.Name));
+					properties.Add(item);
 				}
 				return properties;
 			}
