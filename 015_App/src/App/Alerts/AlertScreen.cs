@@ -960,7 +960,8 @@ namespace App.Alerts
         /// <summary>
         /// Rules are checked in this order, and only the first failing one sets the tooltip:
         /// missing prepared order, volume on a ccy instrument, bad message, past expiry, basket
-        /// instrument. A new alert may have no instrument yet (no default symbol or watchlist).
+        /// instrument. An alert is on an instrument: with none chosen (no default symbol or watchlist
+        /// gave one) it can't be applied either.
         /// </summary>
         private void ValidateAlert()
         {
@@ -987,7 +988,7 @@ namespace App.Alerts
                 isValid = false;
                 applyAlertTooltip = Localizer.GetString("screen.Alerts.AddAlert.ExpirationError.Tooltip");
             }
-            else if (alert.Instrument?.InstrType == InstrumentTypeEnum.PORTFOLIO)
+            else if (alert.Instrument == null || alert.Instrument.InstrType == InstrumentTypeEnum.PORTFOLIO)
             {
                 isValid = false;
                 applyAlertTooltip = Localizer.GetString("screen.Alerts.AddAlert.SyntheticInstrumentError.Tooltip");

@@ -10,7 +10,7 @@ namespace App.Alerts
         /// Opens the alerts manager docked beside the sidebar, as the sidebar's other sliding panels
         /// open (one instance): at the bounds' top-left, as high as the bounds, owned by the form;
         /// closeCallback runs when it closes (the sidebar unchecks its button). A call while it is
-        /// open closes it, as Show does.
+        /// open closes it, as Show does, and so does unchecking the button.
         /// </summary>
         public static void ShowDocked(Action closeCallback, OrderEntry2.StyledButtonBase button, Rectangle bounds, Form owner)
         {
@@ -21,7 +21,17 @@ namespace App.Alerts
                 return;
             }
             instance.Height = bounds.Height;
-            instance.FormClosed += (sender, e) => closeCallback?.Invoke();
+            // The sidebar button is a toggle: unchecked by a second click, it closes the manager. A press on it that
+            // closed the manager by taking the focus leaves its click to nothing, as the sliding panels do.
+            AlertsManagerScreen shown = instance;
+            EventHandler toggled = (sender, e) => { if (!button.Checked) shown.Close(); };
+            button.CheckedStateChanged += toggled;
+            instance.FormClosed += (sender, e) =>
+            {
+                button.CheckedStateChanged -= toggled;
+                button.SuppressClick = Control.MouseButtons == MouseButtons.Left && button.ClientRectangle.Contains(button.PointToClient(Control.MousePosition));
+                closeCallback?.Invoke();
+            };
         }
     }
 }
