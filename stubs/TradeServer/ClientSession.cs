@@ -479,7 +479,9 @@ namespace TradeServer
             // brokers), the trading ideas and portfolio instruments it sends (none), the high/low and gainers/losers
             // lists of the algorithms it announces (none).
             "FUNCTION_AGGRESSOR_BALANCE", "FUNCTION_MARKET_SIGNALS", "FUNCTION_INSTRUMENT_PORTFOLIO",
-            "FUNCTION_HIGH_LOW_ALGORITHM", "FUNCTION_GAINERS_LOSERS_ALGORITHM"
+            "FUNCTION_HIGH_LOW_ALGORITHM", "FUNCTION_GAINERS_LOSERS_ALGORITHM",
+            // The heatmap of the instruments it sends (none with a market capitalization: an empty map).
+            "FUNCTION_HEATMAP"
         };
 
         /// <summary>

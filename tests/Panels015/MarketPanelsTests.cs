@@ -182,6 +182,33 @@ namespace Tests.Panels015
                     yield return grandchild;
             }
         }
+
+        /// <summary>
+        /// The heatmap panel (as the panel factory makes it) paints its map and its colour scale: each copies its back
+        /// buffer onto the paint's graphics and gives the graphics' device context back, so the graphics can be let go
+        /// (a context kept would leave them busy, and their release would fail, which ends the program).
+        /// </summary>
+        [Fact]
+        public void HeatmapPanelPaintsItsMapAndScale()
+        {
+            Initialize();
+            using (App.Panels.ApplicationPanelBase heatmap = new App.Panels.AccessControl(Core2.AppContext.AppSession()).CreatePanel("NAME_HEATMAP_PANEL"))
+            using (Bitmap bitmap = new Bitmap(200, 100))
+            {
+                Control[] painted = new Control[]
+                {
+                    heatmap.Controls.Find("HeatmapAreaControl", true).Single(),
+                    heatmap.Controls.Find("GradationScaleControl", true).Single()
+                };
+                MethodInfo onPaint = typeof(Control).GetMethod("OnPaint", BindingFlags.Instance | BindingFlags.NonPublic);
+                foreach (Control control in painted)
+                {
+                    Graphics graphics = Graphics.FromImage(bitmap);
+                    onPaint.Invoke(control, new object[] { new PaintEventArgs(graphics, new Rectangle(0, 0, 200, 100)) });
+                    graphics.Dispose();
+                }
+            }
+        }
     }
 
     public class MarketPanelRightsTests : IClassFixture<Connect006.StandInServer>
@@ -195,7 +222,7 @@ namespace Tests.Panels015
 
         /// <summary>
         /// Logged in to the stand-in, the demo user may open the aggressor balance, the trading ideas, the portfolio
-        /// instruments and the algorithm lists (the panel rights the server sends).
+        /// instruments, the algorithm lists and the heatmap (the panel rights the server sends).
         /// </summary>
         [Fact]
         public void MarketPanelsAreAllowedForTheDemoUser()
@@ -203,7 +230,7 @@ namespace Tests.Panels015
             Scripts014.ChartScriptTests.Connect(server);
             try
             {
-                foreach (string panel in new[] { "NAME_AGGRESSOR_BALANCE_PANEL_NEW", "TRADING_IDEAS_PANEL_V2", "PORTFOLIOINSTRUMENTPANEL", "NAME_ALGORITHM_HIGH_LOW_LIST_PANEL", "NAME_ALGORITHM_GAINERS_LOSERS_LIST_PANEL" })
+                foreach (string panel in new[] { "NAME_AGGRESSOR_BALANCE_PANEL_NEW", "TRADING_IDEAS_PANEL_V2", "PORTFOLIOINSTRUMENTPANEL", "NAME_ALGORITHM_HIGH_LOW_LIST_PANEL", "NAME_ALGORITHM_GAINERS_LOSERS_LIST_PANEL", "NAME_HEATMAP_PANEL" })
                     Assert.Equal(App.PanelAccess.PanelMode.Allowed, App.PanelAccess.PanelDescriptor.ResolvePanelAccess(panel, null));
             }
             finally

@@ -12,7 +12,7 @@ using Core2;
 using Controls2;
 using Resources;
 using App.Shared;
-using GdiNative = Interop.GdiNative;
+using GdiNative = Assets.NativeGdi;
 
 namespace GradationScale
 {

@@ -91,7 +91,7 @@ namespace GradationScale
                 // covers the cached width by height from the origin.
                 IntPtr dc = gr.GetHdc();
                 IntPtr baseAddr = Core2.ChartHostRegistry.CreateCompatibleDC(dc);
-                Interop.GdiNative.SetClientArea(baseAddr, hostSurface.BitmapHandle);
+                Assets.NativeGdi.SetClientArea(baseAddr, hostSurface.BitmapHandle);
                 Core2.ChartHostRegistry.BitBlt(dc, 0, 0, width, height, baseAddr, 0, 0, Core2.ChartHostRegistry.TernaryRasterOperations.SRCCOPY);
                 Core2.ChartHostRegistry.DeleteDC(baseAddr);
                 gr.ReleaseHdc(dc);
