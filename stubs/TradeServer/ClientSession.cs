@@ -482,7 +482,9 @@ namespace TradeServer
             "FUNCTION_AGGRESSOR_BALANCE", "FUNCTION_MARKET_SIGNALS", "FUNCTION_INSTRUMENT_PORTFOLIO",
             "FUNCTION_HIGH_LOW_ALGORITHM", "FUNCTION_GAINERS_LOSERS_ALGORITHM",
             // Stop loss and take profit of orders and positions, kept with the order (and as orders bound to a position).
-            "FUNCTION_SLTP"
+            "FUNCTION_SLTP",
+            // The heatmap of the instruments it sends (none with a market capitalization: an empty map).
+            "FUNCTION_HEATMAP"
         };
 
         /// <summary>

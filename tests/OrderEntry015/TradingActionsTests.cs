@@ -38,7 +38,7 @@ namespace Tests.OrderEntry015
 
                 Positions.PositionsPanel.ReversePositionsAsync(new List<Position2> { positions.Positions2[0] }, com.TalnoNor.Trading.util.PlacedFrom.POSITIONS_PANEL_CONTEXT_MENU).Wait();
 
-                Assert.True(PositionTests.WaitFor(() => positions.Positions2.Count == 1 && positions.Positions2[0].Operation == PositionTests.Sell), "the position was not reversed");
+                Assert.True(PositionTests.WaitFor(() => { Position2[] now = positions.Positions2.ToArray(); return now.Length == 1 && now[0].Operation == PositionTests.Sell; }), "the position was not reversed");
                 Assert.Equal(2, positions.Positions2[0].Amount);
                 cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Buy, account));
                 Assert.True(PositionTests.WaitFor(() => positions.Positions2.Count == 0), "the position stayed");
