@@ -70,7 +70,7 @@ namespace Tests.Chart017
 
         /// <summary>
         /// The drawing button of the chart panel's tool strip shows the drawing tools' strip beside the
-        /// chart, and a second click hides it again.
+        /// chart (which then starts right of it), and a second click hides it again.
         /// </summary>
         [Fact]
         public void ToolStripsDrawingButtonShowsAndHidesTheDrawingTools()
@@ -101,6 +101,10 @@ namespace Tests.Chart017
                 Assert.NotEqual(shown, tools.Visible);
                 Click();
                 Assert.Equal(shown, tools.Visible);
+                // Shown, the drawing tools stand beside the chart, not under it.
+                if (!tools.Visible)
+                    Click();
+                Assert.True(panel.Chart.Parent.Left >= tools.Right, "chart at " + panel.Chart.Parent.Left + ", tools to " + tools.Right);
             }
             finally
             {

@@ -246,7 +246,7 @@ namespace ChartTools
 						ArrayList list = new ArrayList();
 						foreach (XmlNode propertyNode in toolNode)
 						{
-							list.Add(new PropertyItem(propertyNode));
+							list.Add(new ToolProperty(propertyNode));
 						}
 						// The tool type is read from the "ToolType" property first, because it
 						// decides which DrawingTool subclass is built before callBack applies the

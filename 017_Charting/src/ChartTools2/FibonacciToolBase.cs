@@ -17,13 +17,13 @@ namespace ChartTools2
     /// </summary>
     public abstract class FibonacciToolBase : DrawingTool
     {
-        protected internal FibonacciLevel[] Levels;
+        // Starts empty rather than null, so the level methods and Properties work before any levels
+        // are set. An initializer runs before the base constructor, whose InitBlock sets a tool's
+        // default levels.
+        protected internal FibonacciLevel[] Levels = new FibonacciLevel[0];
 
         protected FibonacciToolBase()
         {
-            // Starts empty rather than null, so the level methods and Properties work before any
-            // levels are set.
-            Levels = new FibonacciLevel[0];
         }
 
         /// <summary>

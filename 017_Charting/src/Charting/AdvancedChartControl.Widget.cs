@@ -220,12 +220,14 @@ namespace Charting
         public DrawingTypeProvider AnalysisModeDrawingTypeProvider => drawingTypeProvider ?? (drawingTypeProvider = new DrawingTypeProvider(this));
 
         /// <summary>
-        /// The chart's common settings (its own properties: look, scales, trading display) saved into / read from the
-        /// panel's common settings, under a "chartProperties" element.
+        /// The chart's common settings (its own properties: look, scales, trading display, under a "chartProperties"
+        /// element; its studies, sub-window drawings and overlays) saved into / read from the panel's common settings.
+        /// The panel reads its style settings through here too, where LoadIndicators keeps the studies it has.
         /// </summary>
         public void SaveCommonSettings(System.Xml.XmlElement root)
         {
             SavePropertyList(root, "chartProperties", this.Properties);
+            this.SaveSettings(root);
         }
 
         public void LoadCommonSettings(System.Xml.XmlElement root)
@@ -233,6 +235,7 @@ namespace Charting
             var list = ReadPropertyList(root, "chartProperties");
             if (list != null)
                 this.callBack(list);
+            this.LoadSettings(root);
         }
 
         /// <summary>The settings of the panel type's chart model (its history, sessions, empty bars) under a "chartModelProperties" element.</summary>

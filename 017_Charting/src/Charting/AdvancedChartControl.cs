@@ -3375,7 +3375,7 @@ namespace Charting
             ArrayList arrayList = new ArrayList();
             for (int i = 0; i < xml.ChildNodes.Count; i++)
             {
-                PropertyItem item = new PropertyItem(xml.ChildNodes[i]);
+                PropertyItem item = new ToolProperty(xml.ChildNodes[i]);
                 if (item.GetName() == "property.Win num" && item.GetValue() != null)
                 {
                     windowNumber = Convert.ToInt32(item.GetValue());

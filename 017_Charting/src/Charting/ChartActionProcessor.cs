@@ -201,6 +201,7 @@ chart.Screens.ShowScreen(ScreenType.ObjectManager, null);
 }
 break;
 case ChartProperty.LayerManager:
+case ChartProperty.Properties:
 chart.Screens.ShowScreen(ScreenType.PanelSettings, null);
 break;
 case ChartProperty.DeleteTool:
@@ -2582,8 +2583,9 @@ return false;
 
 /// <summary>
 /// The chart panel's context menu names the chart's commands under names of its own (Symbol, Timeframe,
-/// Drawing and its drawing modes, ChartStyle, YAxisScale, ClearDrawings, Tools), the zoom buttons their
-/// zoom by its drag direction: the chart's command of the same job, or the action as it is.
+/// Drawing and its drawing modes, ChartStyle, YAxisScale, ClearDrawings, Tools), the object manager and the
+/// overlay button theirs too, the zoom buttons their zoom by its drag direction: the chart's command of the
+/// same job, or the action as it is.
 /// </summary>
 private ChartAction ChartCommand(ChartAction action)
 {
@@ -2595,7 +2597,26 @@ case ChartProperty.Timeframe: type = ChartProperty.TimeFrame; break;
 case ChartProperty.ClearDrawings: type = ChartProperty.DeleteAllTools; break;
 case ChartProperty.ToolsManager: type = ChartProperty.ObjectManager; break;
 case ChartProperty.RemoveAllTools: type = ChartProperty.Indicators; details = true; break;
-case ChartProperty.Tools: if (details == null) type = ChartProperty.Indicators; break;
+// The Tools menu's studies: the chart's own volume profile and VWAP, any other study from the study lookup.
+case ChartProperty.Tools:
+if (details == null) type = ChartProperty.Indicators;
+else if (details is DataCacheToolToolType study) {
+type = study == DataCacheToolToolType.VolumeProfile ? ChartProperty.VolumeProfile : study == DataCacheToolToolType.Vwap ? ChartProperty.Vwap : ChartProperty.Indicators;
+details = type == ChartProperty.Indicators ? ScreenType.GetScriptLookup : null;
+}
+break;
+// The object manager's commands on a row (or all rows) of its drawings, studies and overlays.
+case ChartProperty.RemoveObject: type = ChartProperty.DeleteTool; break;
+case ChartProperty.RemoveAllObjects: type = ChartProperty.DeleteAllTools; break;
+case ChartProperty.ShowDrawObjectPropertiesWindow: type = ChartProperty.ToolProperties; break;
+case ChartProperty.RemoveIndicator: type = ChartProperty.PlateIndicatorRemove; break;
+case ChartProperty.RemoveAllIndicators: type = ChartProperty.Indicators; break;
+case ChartProperty.ShowIndicatorPropertyWindow: type = ChartProperty.PlateIndicatorSettings; break;
+case ChartProperty.RemoveOverlay: type = ChartProperty.PlateOverlayRemove; break;
+case ChartProperty.RemoveAllOverlays: type = ChartProperty.Overlays; break;
+case ChartProperty.ShowOverlayPropertyWindow: type = ChartProperty.PlateOverlaySettings; break;
+// The overlay button asks for the overlay lookup.
+case ChartProperty.SymbolScreenCommand: type = ChartProperty.Overlays; break;
 case ChartProperty.YAxisScale: type = ChartProperty.ScaleType; details = new object[] { details, chart.ScaleSettings, chart.MainWindow }; break;
 // The zoom buttons and the wheel give the zoom as a drag direction: Plus in, Minus out, Zoom by rectangle.
 case ChartProperty.Zoom:

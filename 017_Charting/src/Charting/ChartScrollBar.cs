@@ -273,7 +273,7 @@ namespace Charting {
         protected internal Point lastMouseLocation;
         protected internal Point mouseDownLocation;
         protected internal bool mouseEnabled;
-        public bool ScrollEnabled { get; set; }
+        public bool ScrollEnabled { get; set; } = true;
         protected internal Rectangle thumbRect;
         protected internal bool transparentBackground;
 

@@ -552,6 +552,9 @@ namespace Charting
                                 case DataMode.Profit:
                                     text = value.ToString("N2") + "%";
                                     break;
+                                case DataMode.Logarithmic:
+                                    text = instrument.formatPrice(cashItemSeries.ecc.LogScale.FromScale(value), true);
+                                    break;
                                 case DataMode.Ticks:
                                     text = instrument.formatPrice(instrument.roundPrice(cashItemSeries.ecc.egz.__n028eb6a04815935da14a7fbf(value)), true);
                                     break;

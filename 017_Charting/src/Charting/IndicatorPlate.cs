@@ -823,10 +823,10 @@ namespace Charting {
                 if (indicatorModule != null) {
                     props.AddRange(indicatorModule.Properties);
                 }
-                // The window number is limited to 1 through the current window count.
+                // The window number is limited to 0 (the price window) through the current window count.
                 ChartStyles.PropertyItem pty = new ChartStyles.PropertyItem("property.Win num", cnd, 180,
                                        "property.Parameters");
-                pty.__n6a3a39b0f7063eb8b5a13caa(1);
+                pty.__n6a3a39b0f7063eb8b5a13caa(0);
                 pty.__n31f7d6dbb5b94618597bff55(cne.eir.gat.Count);
                 pty.__nc75f4c28d7117cb51695ecb2 = 100000;
                 props.Add(pty);

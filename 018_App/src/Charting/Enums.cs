@@ -229,28 +229,32 @@ namespace Charting
         Screen16 = 16,
         Screen17 = 17,
         Screen18 = 18,
-        // The chart's names of the screens above (as ChartStyles ScreenTypeNames reads them).
-        PanelSettings = Screen0,
+        // The chart's names of the screens above (as ChartStyles ScreenTypeNames reads them); those the
+        // chart panel answers are its requests below that read the same parameters (the settings' default
+        // page, the object manager's type, a panel's name, a script's file name, whether scripts may be
+        // edited, an overlay, a message box's texts and action, the cursor's time and price, a list of
+        // instruments, an order's parameters, an order and its area).
+        PanelSettings = ShowSettings,
         // The properties dialog of a study or drawing is the one the chart panel answers as
         // ShowChangeOptionsFormOnly (modal; the study's plate reads its OK as a bool).
         Properties = ShowChangeOptionsFormOnly,
-        InstrumentLookup = Screen2,
-        ObjectManager = Screen3,
-        Panel = Screen4,
-        ScriptEditor = Screen5,
-        ScriptEditorAllowed = Screen6,
+        InstrumentLookup = GetSubscribedSymbols,
+        ObjectManager = TogglePeriodOptions,
+        Panel = SetOptionsVisibility,
+        ScriptEditor = OpenScript,
+        ScriptEditorAllowed = IsTradingFlag,
         Toolbar = Screen7,
-        OverlayLookup = Screen8,
-        OverlaySettings = Screen9,
-        Confirmation = Screen10,
+        OverlayLookup = ShowNewOverlay,
+        OverlaySettings = AddOverlayFromScript,
+        Confirmation = ShowAdvancedMessageBox,
         TradingTool = Screen11,
-        SyncCursor = Screen12,
-        ChangeSymbol = Screen13,
+        SyncCursor = ScrollTo,
+        ChangeSymbol = OpenPanels,
         TimeFrameEditor = Screen14,
-        OrderEntry = Screen15,
+        OrderEntry = ShowCancelAllFastOrdersHandler,
         ChangeAmount = Screen16,
         HistoryPanel = Screen17,
-        SL_TP_CHANGE = Screen18,
+        SL_TP_CHANGE = ShowEditOrderHandler,
         InfoPanelSettings = Screen0,
         // The requests the chart panel answers in its ShowScreen (distinct values of their own).
         ShowPanelSettings = 19,

@@ -561,6 +561,8 @@ namespace App.Panels
 			if (refreshPanel != null)
 			{
 				refreshPanel.Visible = IsRefreshEnabled;
+				// The container lays the chart beside the drawing tools anew (its side panel changed size).
+				customToolStripContainer1?.PerformLayout();
 			}
 			pnlToolbar.Visible = ShowToolBar;
 			((Control)toolBarContainer).Height = ShowToolBar ? 25 + ((Control)toolBarContainer).Padding.Top + ((Control)toolBarContainer).Padding.Bottom : 0;

@@ -69,7 +69,7 @@ namespace App.Panels
 
         /// <summary>
         /// What the panel reads of its chart's data: the series the chart shows (the main series) with their state, and the
-        /// session's switches (a function the server does not allow is hidden).
+        /// server's options that hide parts of the panel.
         /// </summary>
         private sealed class ChartDataContext
         {
@@ -82,10 +82,11 @@ namespace App.Panels
 
             public ChartDataContext FeatureFlags => this;
 
-            public bool IsHidden(string function)
+            /// <summary>The server option of that name is on (the protective orders option hides the chart's trading
+            /// buttons, as it keeps the order entry off).</summary>
+            public bool IsHidden(string option)
             {
-                var session = global::FeatureToggles.FeatureFlags;
-                return session == null || !session.IsEnabled(function);
+                return Core2.AppContext.AppSession().AccountData.IsServerOptionEnabled(option);
             }
 
             public ChartDataContext GetChartData() => this;

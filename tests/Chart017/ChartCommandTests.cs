@@ -1,0 +1,252 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using System.Xml;
+using App.Panels;
+using Charting;
+using com.TalnoNor.Trading.cache.Tools;
+using Xunit;
+
+namespace Tests.Chart017
+{
+    /// <summary>
+    /// The chart's commands as the chart panel, its context menu and its object manager send them,
+    /// and the chart's drawings kept over a restart.
+    /// </summary>
+    public class ChartCommandTests : IClassFixture<Tests.Connect006.StandInServer>
+    {
+        private const BindingFlags Hidden = BindingFlags.Instance | BindingFlags.NonPublic;
+        private readonly Tests.Connect006.StandInServer server;
+
+        public ChartCommandTests(Tests.Connect006.StandInServer server)
+        {
+            this.server = server;
+        }
+
+        /// <summary>
+        /// The context menu's Tools > Volume studies run the chart's own studies: the volume profile
+        /// and the VWAP are shown, and the same entries hide them again.
+        /// </summary>
+        [Fact]
+        public void ContextMenusVolumeStudiesShowTheChartsOwnStudies()
+        {
+            AdvancedChartControl chart = ChartTests.OpenChart(out Form form);
+            try
+            {
+                chart.ApplyCashItem(ChartTests.Bars(60, 0.5));
+                ChartAction Study(DataCacheToolToolType study) => ChartAction.Create(ChartActionType.Tools, study, true);
+                chart.ActionProcessor.ProcessAdvancedChartAction(Study(DataCacheToolToolType.VolumeProfile), false);
+                chart.ActionProcessor.ProcessAdvancedChartAction(Study(DataCacheToolToolType.Vwap), false);
+                Assert.True(chart.VolumeProfileVisible);
+                Assert.True(chart.Vwap.Visible);
+                chart.ActionProcessor.ProcessAdvancedChartAction(Study(DataCacheToolToolType.VolumeProfile), false);
+                Assert.False(chart.VolumeProfileVisible);
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
+
+        /// <summary>
+        /// A Fibonacci retracement dragged on the chart draws its levels between the two prices; the
+        /// object manager's remove of its row takes it off the chart, and its remove-all every drawing.
+        /// </summary>
+        [Fact]
+        public void FibonacciDrawsItsLevelsAndTheObjectManagerRemovesDrawings()
+        {
+            ControlLayout.UiHelper.Noop();
+            AdvancedChartControl chart = ChartTests.OpenChart(out Form form);
+            try
+            {
+                chart.ApplyCashItem(ChartTests.Bars(60, 0.5));
+                chart.DataSource.Instrument = ChartTests.EurUsd();
+                ChartTests.Paint(chart);
+                Draw(chart, DataCacheToolToolType.FibonacciRetracement, 100, 300, 400, 100);
+                ChartDrawing fibonacci = chart.Area.Tools.Tools.Single();
+                ChartTests.Paint(chart);
+                var levels = ((ChartTools2.FibonacciRetracementTool2)fibonacci.Tool).Levels;
+                Assert.True(levels.Length > 3);
+                // Each level drawn in the window is a line at its own row between the two clicks' rows.
+                List<int> rows = levels.Where(level => level.GetScreenCoords() != null).Select(level => level.GetScreenCoords()[1]).Distinct().ToList();
+                Assert.True(rows.Count(row => row > 100 && row < 300) >= 3, "levels at rows " + string.Join(",", rows));
+
+                chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.RemoveObject, fibonacci, true), false);
+                Assert.Empty(chart.Area.Tools.Tools);
+                Draw(chart, DataCacheToolToolType.Line, 100, 300, 400, 100);
+                Draw(chart, DataCacheToolToolType.Line, 100, 100, 400, 300);
+                Assert.Equal(2, chart.Area.Tools.Tools.Count);
+                chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.RemoveAllObjects, null, true), false);
+                Assert.Empty(chart.Area.Tools.Tools);
+            }
+            finally
+            {
+                foreach (ChartDrawing drawing in new List<ChartDrawing>(chart.Area.Tools.Tools))
+                    ChartTools.ToolManager.Instance.RemoveTool(drawing.Tool);
+                form.Close();
+            }
+        }
+
+        /// <summary>
+        /// The drawings saved at exit (the tool manager's settings in program.ini) come back at the
+        /// next start: read from that XML, the trend line stands again at its two points.
+        /// </summary>
+        [Fact]
+        public void SavedDrawingComesBackAtTheNextStart()
+        {
+            ChartTools.ToolManager tools = ChartTools.ToolManager.Instance;
+            AdvancedChartControl chart = ChartTests.OpenChart(out Form form);
+            ChartTools.DrawingTool restored = null;
+            try
+            {
+                chart.ApplyCashItem(ChartTests.Bars(60, 0.5));
+                chart.DataSource.Instrument = ChartTests.EurUsd();
+                ChartTests.Paint(chart);
+                Draw(chart, DataCacheToolToolType.Line, 100, 300, 400, 100);
+                ChartTools.DrawingTool line = chart.Area.Tools.Tools.Single().Tool;
+                XmlDocument saved = new XmlDocument();
+                saved.AppendChild(saved.ImportNode(tools.ToolsXml, true));
+                tools.RemoveTool(line);
+
+                IList list = (IList)typeof(ChartTools.ToolManager).GetField("tools", Hidden).GetValue(tools);
+                int count = list.Count;
+                tools.ToolsXml = saved.DocumentElement;
+                Assert.Equal(count + 1, list.Count);
+                restored = (ChartTools.DrawingTool)list[count];
+                Assert.Equal(DataCacheToolToolType.Line, restored.ToolType);
+                double[] before = line.Points.SelectMany(point => point).ToArray(), after = restored.Points.SelectMany(point => point).ToArray();
+                Assert.Equal(before.Length, after.Length);
+                for (int i = 0; i < before.Length; i++)
+                    Assert.Equal(before[i], after[i], 6);
+            }
+            finally
+            {
+                if (restored != null)
+                    tools.RemoveTool(restored);
+                foreach (ChartDrawing drawing in new List<ChartDrawing>(chart.Area.Tools.Tools))
+                    tools.RemoveTool(drawing.Tool);
+                form.Close();
+            }
+        }
+
+        /// <summary>
+        /// The chart dragged to the right with the mouse shows older bars: its last bar moves back by
+        /// the bars the drag covers.
+        /// </summary>
+        [Fact]
+        public void DraggingTheChartShowsOlderBars()
+        {
+            AdvancedChartControl chart = ChartTests.OpenChart(out Form form);
+            try
+            {
+                chart.ApplyCashItem(ChartTests.Bars(600, 0.1));
+                chart.ScrollToEnd();
+                ChartTests.Paint(chart);
+                int last = chart.MainWindow2.LastBar;
+                ChartTests.Mouse(chart, "OnMouseMove", MouseButtons.None, 200, 200);
+                ChartTests.Mouse(chart, "OnMouseDown", MouseButtons.Left, 200, 200);
+                for (int x = 220; x <= 400; x += 20)
+                    ChartTests.Mouse(chart, "OnMouseMove", MouseButtons.Left, x, 200);
+                ChartTests.Mouse(chart, "OnMouseUp", MouseButtons.Left, 400, 200);
+                ChartTests.Paint(chart);
+                int bars = (int)Math.Round(200 / chart.MainWindow2.BarWidth);
+                Assert.InRange(chart.MainWindow2.LastBar, last - bars - 2, last - bars + 2);
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
+
+        /// <summary>
+        /// On the logarithmic price scale the data box still shows the prices of the bar under the
+        /// cursor: the close of a bar as the plain scale shows it.
+        /// </summary>
+        [Fact]
+        public void DataBoxShowsThePricesOnTheLogScale()
+        {
+            AdvancedChartControl chart = ChartTests.OpenChart(out Form form);
+            try
+            {
+                chart.ApplyCashItem(ChartTests.Bars(60, 0.5));
+                ChartTests.Paint(chart);
+                DataBoxWindow box = chart.DataBox;
+                box.Instrument = ChartTests.EurUsd();
+                string Close()
+                {
+                    typeof(DataBoxWindow).GetMethod("UpdateItemsValue", Hidden).Invoke(box, new object[] { 30, chart.CurrentSeries });
+                    IDictionary items = (IDictionary)typeof(DataBoxWindow).GetField("drawItems", Hidden).GetValue(box);
+                    object close = items[Enum.Parse(typeof(DataBoxWindow).Assembly.GetType("Charting.InfoWindowItemType"), "Close")];
+                    return (string)close.GetType().GetProperty("Value").GetValue(close);
+                }
+                string plain = Close();
+                Assert.Equal(ChartTests.EurUsd().formatPrice(115.5, true), plain);
+                chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.YAxisScale, DataMode.Logarithmic, true), false);
+                Assert.Equal(plain, Close());
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
+
+        /// <summary>
+        /// The order-entry button of the chart panel's tool strip (in a session with trading rights)
+        /// shows the chart's order entry beside the chart and stands checked while it shows; a second
+        /// click hides it.
+        /// </summary>
+        [Fact]
+        public void OrderEntryButtonShowsTheChartsOrderEntry()
+        {
+            Form form;
+            ChartTests.OpenChart(out form).Dispose();
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Bindings2.ComboBoxHelper.UiThreadControl = form;
+            AdvancedChartPanel2 panel = null;
+            try
+            {
+                Tests.Core018.PositionTests.Connect(server.Address);
+                panel = new AdvancedChartPanel2(Trading.Core.AppContext.TerminalContext(), false) { TopLevel = false, Dock = DockStyle.Fill };
+                form.Controls.Add(panel);
+                panel.Show();
+                Application.DoEvents();
+                var button = (com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton)typeof(AdvancedChartPanel2).GetField("oeButton", Hidden).GetValue(panel);
+                Control orderEntry = (Control)typeof(AdvancedChartPanel2).GetField("_orderEntry", Hidden).GetValue(panel);
+                void Click()
+                {
+                    typeof(Control).GetMethod("OnClick", Hidden).Invoke(button, new object[] { EventArgs.Empty });
+                    Application.DoEvents();
+                }
+
+                Click();
+                Assert.True(orderEntry.Visible);
+                Assert.True(button.Checked);
+                Click();
+                Assert.False(orderEntry.Visible);
+                Assert.False(button.Checked);
+            }
+            finally
+            {
+                ChartMenuTests.ClosePanel(panel);
+                form.Close();
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+                TradeHistory.TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>A drawing tool picked as the drawing tools do, pressed at one point and released at another.</summary>
+        private static void Draw(AdvancedChartControl chart, DataCacheToolToolType type, int x1, int y1, int x2, int y2)
+        {
+            chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.DrawingTool, type, true), false);
+            ChartTests.Mouse(chart, "OnMouseMove", MouseButtons.None, x1, y1);
+            ChartTests.Mouse(chart, "OnMouseDown", MouseButtons.Left, x1, y1);
+            ChartTests.Mouse(chart, "OnMouseMove", MouseButtons.Left, (x1 + x2) / 2, (y1 + y2) / 2);
+            ChartTests.Mouse(chart, "OnMouseMove", MouseButtons.Left, x2, y2);
+            ChartTests.Mouse(chart, "OnMouseUp", MouseButtons.Left, x2, y2);
+            ChartTests.Click(chart, x2, y2);
+        }
+    }
+}
