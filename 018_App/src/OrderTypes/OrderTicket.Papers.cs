@@ -1,26 +1,15 @@
 namespace OrderTypes
 {
-	using System.Collections.Generic;
 	using HistoryRequests2;
 	using TradeHistory;
 	using com.TalnoNor.Trading.cache;
 
 	/// <summary>
-	/// The ticket under the names the option paper book fills it by, and its way of sending several
-	/// papers at once: each paper is prepared on the ticket and staged (PrepareOrders keeps a copy of
-	/// the ticket's terms), then Submit(parameters) sends every staged order.
+	/// The ticket under the names the option paper book fills it by before it stages each paper
+	/// (PrepareOrders) and sends them all (Submit(parameters)).
 	/// </summary>
 	public partial class OrderTicket
 	{
-		/// <summary>The orders staged for one Submit.</summary>
-		public class SubmitParameters
-		{
-			/// <summary>The papers go to more than one account (set by the book; the accounts come from each ticket).</summary>
-			public bool HasMultipleAccounts;
-
-			internal readonly List<OrderTicket> Orders = new List<OrderTicket>();
-		}
-
 		public string GroupNames { get => GroupName; set => GroupName = value; }
 
 		public System.DateTime ExpiryDate { get => ExpireDate; set => ExpireDate = value; }
@@ -50,26 +39,6 @@ namespace OrderTypes
 		public bool PrepareRequest(SessionSettings settings, bool priceRequired = true)
 		{
 			return Prepare(settings?.Client, priceRequired);
-		}
-
-		/// <summary>Stages the order as the ticket holds it now; the ticket can then be filled anew.</summary>
-		public SubmitParameters PrepareOrders(SubmitParameters submitOrderParameters, object oneClickTrading = null, object owner = null)
-		{
-			submitOrderParameters.Orders.Add((OrderTicket)MemberwiseClone());
-			return submitOrderParameters;
-		}
-
-		/// <summary>
-		/// Sends every staged order; true when there was one and each was sent.
-		/// </summary>
-		public bool Submit(SubmitParameters submitOrderParameters, bool isAsyncSubmit = true)
-		{
-			bool submitted = submitOrderParameters.Orders.Count > 0;
-			foreach (OrderTicket order in submitOrderParameters.Orders)
-			{
-				submitted &= order.Submit(null, isAsyncSubmit, null);
-			}
-			return submitted;
 		}
 	}
 }

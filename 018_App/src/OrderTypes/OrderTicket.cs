@@ -1154,35 +1154,89 @@ namespace OrderTypes
 
 		public bool Submit(object oneClickTrading = null, bool isAsyncSubmit = true, object owner = null)
 		{
+			var parameters = new SubmitParameters();
+			var submitOrderParameters = PrepareOrders(parameters, oneClickTrading, owner);
+			return Submit(submitOrderParameters, isAsyncSubmit);
+		}
+
+		/// <summary>
+		/// Sends the prepared requests: ungrouped ones one by one, each with its own callback; a MAM
+		/// group in batches per instrument (SendGroupOrders sets the callback on each batch). With
+		/// no request prepared it reports illegal parameters.
+		/// </summary>
+		public bool Submit(SubmitParameters submitOrderParameters, bool isAsyncSubmit = true)
+		{
+			if (submitOrderParameters.Orders.Count == 0)
+			{
+				BusyChanged?.Invoke(false);
+				StatusChanged?.Invoke(Localization2.Translate("general.trading.illegalOrderParameters"));
+				return false;
+			}
+
+			if (!submitOrderParameters.IsGrouped)
+			{
+				foreach (var p in submitOrderParameters.Orders)
+				{
+					var acc = p.Account;
+					if (isAsyncSubmit)
+					{
+						// An async send gives up any exception from SendOrder to the
+						// unobserved task.
+						Task.Run(() => acc.DataCache.ConnectionManager.PlaceOrder(p));
+					}
+					else
+					{
+						acc.DataCache.ConnectionManager.PlaceOrder(p);
+					}
+				}
+			}
+			else if (submitOrderParameters.Accounts.Count > 0)
+			{
+				Task.Run(() => SendGroupOrders(submitOrderParameters.Accounts, submitOrderParameters.Orders));
+			}
+
+			// True means the request was dispatched, not that any order was accepted.
+			return true;
+		}
+
+		/// <summary>
+		/// Runs the account checks, the time-in-force check, the user's confirmation and a session
+		/// check, then adds one request for each account and instrument. Every early return hands
+		/// back the same object, which may hold accounts but no requests; Submit then reports
+		/// illegal parameters.
+		/// </summary>
+		public SubmitParameters PrepareOrders(SubmitParameters submitOrderParameters, object oneClickTrading = null, object owner = null)
+		{
 			// The connection is checked here before anything else, and the first subscription
 			// state is checked again after confirmation. The user can spend time in the dialog,
 			// and the connection may drop meanwhile.
 			if (TradeApplication.Instance.Connections.AllConnected)
 			{
 				MessageBoxes.ShowMessage(Localization2.Translate("panel.watchlist.cell.disconnected"), null);
-				return false;
+				return submitOrderParameters;
 			}
 
 			StatusChanged?.Invoke(Localization2.Translate("general.confirmation") + "...");
 
 			//приводим формат конфигурации счетов к линейному виду
 			var accounts = GetAccounts();
+			submitOrderParameters.Accounts.AddRange(accounts);
 
 			// CheckAccounts must run before the send loop, because it fills balances, counts,
 			// route ids and IsSkipped on each account. The loop below only reads them.
 			if (!CheckAccounts(accounts, Quantity, displayAmount))
 			{
 				StatusChanged?.Invoke(Localization2.Translate("general.trading.canceledByUser"));
-				return false;
+				return submitOrderParameters;
 			}
 			//--- определяем счет к которому привязано терминальное окно
 			Account acc1 = GetAccount();
 			//вылетаем если счет не будет найден
 			if (acc1 == null)
-				return false;
+				return submitOrderParameters;
 
 			if (Instrument == null)
-				return false;
+				return submitOrderParameters;
 
 			if (OrderType != 10070)
 			{
@@ -1198,14 +1252,14 @@ namespace OrderTypes
 					if (isNotAllowableTif)
 					{
 						MessageBoxes.ShowMessage(Localization2.Translate("panels.visualTrading.TIFnotSupport"), null);
-						return false;
+						return submitOrderParameters;
 					}
 				}
 			}
 			else
 			{
 				if (!OrderExecutionHelper.ValidateOrderProperties(Legs))
-					return false;
+					return submitOrderParameters;
 			}
 
 			// A trailing stop with no explicit trailing price takes a default offset from Price in
@@ -1228,7 +1282,7 @@ namespace OrderTypes
 			if (!proceed)
 			{
 				StatusChanged?.Invoke(Localization2.Translate("general.trading.canceledByUser"));
-				return false;
+				return submitOrderParameters;
 			}
 
 			if (TradeApplication.Instance.Connections.ActiveConnections.Count > 0)
@@ -1236,7 +1290,7 @@ namespace OrderTypes
 				if (TradeApplication.Instance.Connections.ActiveConnections[0].State != Connections.ConnectionState.CONNECTED)
 				{
 					MessageBoxes.ShowMessage(Localization2.Translate("panel.watchlist.cell.disconnected"), null);
-					return false;
+					return submitOrderParameters;
 				}
 			}
 
@@ -1247,9 +1301,9 @@ namespace OrderTypes
 
 			// MAM
 			bool isIndex = accounts.Count > 0 && accounts[0].Group != null;
+			submitOrderParameters.IsGrouped = isIndex;
 
 			int expressID = -1;
-			var mamGroupHashTableParams = new List<OrderRequestMessage>();
 			if (isIndex)
 			{
 				// MAM
@@ -1257,7 +1311,6 @@ namespace OrderTypes
 			}
 
 			//формируем сам ордер и отправляем его на выставление
-			bool containsOrderForSendingToAppertures = false;
 			for (int i = 0; i < accounts.Count; i++)
 			{
 				if (accounts[i].IsSkipped)
@@ -1345,9 +1398,6 @@ namespace OrderTypes
 							productTypeCash = accounts[i].ProductTypes[currentInstrumentDescription];
 						}
 
-						// This flag is set before CreateOrder and send. It records that an order
-						// was built, not that the send succeeded.
-						containsOrderForSendingToAppertures = true;
 						var p = acc.DataCache.ConnectionManager.CreateOrderMessage(
 							currentInstrument,
 							orderTif,
@@ -1382,23 +1432,7 @@ namespace OrderTypes
 							null,
 							algoProErrorString,
 							null);
-						if (isIndex)
-						{
-							mamGroupHashTableParams.Add(p);
-						}
-						else
-						{
-							if (isAsyncSubmit)
-							{
-								// An async send gives up any exception from SendOrder to the
-								// unobserved task.
-								Task.Run(() => acc.DataCache.ConnectionManager.PlaceOrder(p));
-							}
-							else
-							{
-								acc.DataCache.ConnectionManager.PlaceOrder(p);
-							}
-						}
+						submitOrderParameters.Orders.Add(p);
 
 						if (accounts.Count == 1)
 						{
@@ -1408,21 +1442,7 @@ namespace OrderTypes
 				}
 			}
 
-			if (mamGroupHashTableParams.Count > 0 && accounts.Count > 0)
-			{
-				Task.Run(() => SendGroupOrders(accounts, mamGroupHashTableParams));
-			}
-
-			// If no order was built (all accounts skipped, unknown, or with zero amounts), the
-			// busy state is cleared here. Otherwise it is cleared by OrderCallBack or stays set.
-			if (!containsOrderForSendingToAppertures)
-			{
-				BusyChanged?.Invoke(false);
-				StatusChanged?.Invoke(Localization2.Translate("general.trading.illegalOrderParameters"));
-			}
-
-			// True means the request was dispatched, not that any order was accepted.
-			return true;
+			return submitOrderParameters;
 		}
 
 		public bool SubmitOrderList(object owner, IInstrument instrument, List<AccountBalance> orderDataInfoList)
@@ -1758,6 +1778,16 @@ namespace OrderTypes
 			// A missing route counts as "not allowed" because the null result is compared against
 			// true.
 			return pRoute?.IsAllowableTif(lTif, m_lOrdType) == true;
+		}
+
+		/// <summary>The requests PrepareOrders builds for one Submit, and the accounts they go to.</summary>
+		public class SubmitParameters
+		{
+			public List<OrderRequestMessage> Orders { get; set; } = new List<OrderRequestMessage>();
+			public bool IsGrouped { get; internal set; } = false;
+			/// <summary>Set by a caller that stages papers of several accounts; each request still goes on its own.</summary>
+			public bool HasMultipleAccounts { get; set; } = false;
+			public List<GroupOperation> Accounts { get; set; } = new List<GroupOperation>();
 		}
 	}
 }
