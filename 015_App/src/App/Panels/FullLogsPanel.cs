@@ -339,7 +339,7 @@ namespace App.Panels
 		private void statisticsButton_Click(object sender, EventArgs e)
 		{
 			if (this.statisticsEnabled)
-				Exporter.ExportContentWioData(this.statisticsByMessageId);
+				App.ConnectionSetup.FullLogsStatisticsScreen.ShowScreen(new ConcurrentDictionary<int, AccountPerformance.ValueTriplet>(this.statisticsByMessageId.Values.Select(s => new KeyValuePair<int, AccountPerformance.ValueTriplet>((int)s.MessageId, new AccountPerformance.ValueTriplet { SecondaryCount = s.MessagesCount, TertiaryCount = (int)s.totalMessageSize }))));
 		}
 		private void statisticsCheckBoxChanded(object sender, EventArgs e)
 		{
