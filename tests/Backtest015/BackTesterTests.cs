@@ -201,6 +201,46 @@ namespace Tests.Backtest015
             }
         }
 
+        /// <summary>
+        /// A strategy written against TradeApi.Trading (StrategyBuilder) in a test run: it places a limit buy far
+        /// under the market, finds it among the working orders, moves it, cancels it, then buys at market and reads
+        /// its position and account; the simulated server carries each request out.
+        /// </summary>
+        [Fact]
+        public void TradeApiStrategySendsReplacesAndCancelsOrdersInTheTestRun()
+        {
+            string strategyFile = CompileStrategy("TradeApiRoundTrip", TradeApiStrategySource);
+            Tests.Core018.PositionTests.Connect(server.Address);
+            bool silent = com.TalnoNor.Trading.util.Utils.IsSilentMode;
+            com.TalnoNor.Trading.util.Utils.IsSilentMode = true;
+            try
+            {
+                if (BuilderManager.Instance == null)
+                    BuilderManager.Startup();
+                BackTester tester = BuilderManager.Instance.Tester;
+                Assert.True(tester.ConnectTester(), tester.pendingMessage);
+                var module = new App.Scripting.CSharpModule(BuilderManager.Instance.Solution);
+                Assert.True(module.Load(strategyFile));
+
+                BackTestSettings item = LastHour();
+                Assert.True(tester.RunTest(item, module), tester.pendingMessage);
+
+                Indicators.CustomColumnFactory strategy = item.TestedStrategy;
+                var steps = (System.Collections.Generic.List<string>)strategy.Script.GetType().GetField("Steps").GetValue(strategy.Script);
+                Assert.Equal(new[] { "placed", "working", "replaced", "moved", "cancelled", "gone", "bought", "position 2 Buy" }, steps.Take(8).ToArray());
+                Assert.Equal(strategy.Account.AccountLogin, steps[8]);
+                com.TalnoNor.Trading.message.TradeMessage buy = Assert.Single(strategy.TradeMessages);
+                Assert.Equal(10000, buy.BuySell);
+                Assert.Equal(2, buy.Amount);
+            }
+            finally
+            {
+                com.TalnoNor.Trading.util.Utils.IsSilentMode = silent;
+                TradeApplication.TradePanel?.Connections.DisconnectAll();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
         // The item's default instrument over the last hour.
         private static BackTestSettings LastHour()
         {
@@ -216,18 +256,19 @@ namespace Tests.Backtest015
 
         // The strategy below compiled by the program's compiler (on a worker thread: waiting for it on the
         // test's thread deadlocks); the library's path.
-        private static string CompileStrategy()
+        private static string CompileStrategy(string name = "BuyOnTenthBar", string text = StrategySource)
         {
             string work = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "backtest015-" + Guid.NewGuid().ToString("N"));
             System.IO.Directory.CreateDirectory(work);
-            string source = System.IO.Path.Combine(work, "BuyOnTenthBar.cs");
-            System.IO.File.WriteAllText(source, StrategySource);
+            string source = System.IO.Path.Combine(work, name + ".cs");
+            System.IO.File.WriteAllText(source, text);
             string programBin = System.IO.Path.GetFullPath(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "019_RREB", "bin", "Debug"));
             var options = new BuildTools.CompileOptions(source, work, source);
             options.Outputs.Add(System.IO.Path.Combine(programBin, "RREB.exe"));
+            options.Outputs.Add(System.IO.Path.Combine(programBin, "TradeApi.dll"));
             var compiled = System.Threading.Tasks.Task.Run(() => new BuildTools.ExternalCompiler().CompileAssemblyAsync(options)).GetAwaiter().GetResult();
             Assert.True(compiled.Item1, string.Join("; ", compiled.Item2.Select(e => e.Message)));
-            return System.IO.Path.Combine(work, "BuyOnTenthBar.dll");
+            return System.IO.Path.Combine(work, name + ".dll");
         }
 
         // Buys 2 at market when its tenth bar opens and closes that position (the id of its trade)
@@ -271,6 +312,63 @@ public class BuyOnTenthBar : NETStrategy
         order.LimitPrice = 0;
         order.TimeInForce = 10008;
         cache.ConnectionManager.PlaceOrder(order);
+    }
+}
+";
+
+        // Places a limit buy 10% under the close at its 5th bar, moves it to 20% under at its 7th, cancels it at
+        // its 9th, buys 2 at market at its 11th and reads its position and account at its 13th: each step notes
+        // what the orders, positions and accounts it reads show.
+        private const string TradeApiStrategySource = @"
+using System.Collections.Generic;
+using System.Linq;
+using Runtime.Script;
+using TradeApi.History;
+using TradeApi.Trading;
+
+public class TradeApiRoundTrip : StrategyBuilder
+{
+    public List<string> Steps = new List<string>();
+    private int bars;
+    private string id;
+
+    public override void Update(TickStatus status)
+    {
+        if (status != TickStatus.IsBar)
+            return;
+        double close = HistoryDataSeries.GetValue(PriceType.Close);
+        Order working = Orders.GetOrders(false, o => o.ID == id).FirstOrDefault();
+        switch (++bars)
+        {
+            case 5:
+                TradeResult placed = PlaceOrder(new OrderRequest(OrderType.Limit, null, null, OrderSide.Buy, 1, close * 0.9));
+                id = placed.Id;
+                Steps.Add(placed.HasError ? placed.Message : ""placed"");
+                break;
+            case 6:
+                Steps.Add(working != null && working.Side == OrderSide.Buy ? ""working"" : ""not working"");
+                break;
+            case 7:
+                Steps.Add(ReplaceOrder(new ReplaceOrderRequest(working, close * 0.8)).HasError ? ""not replaced"" : ""replaced"");
+                break;
+            case 8:
+                Steps.Add(working != null && working.Price < close * 0.85 ? ""moved"" : ""not moved"");
+                break;
+            case 9:
+                Steps.Add(CancelOrder(working).HasError ? ""not cancelled"" : ""cancelled"");
+                break;
+            case 10:
+                Steps.Add(working == null ? ""gone"" : ""still working"");
+                break;
+            case 11:
+                Steps.Add(PlaceOrder(new OrderRequest(OrderType.Market, null, null, OrderSide.Buy, 2)).HasError ? ""not bought"" : ""bought"");
+                break;
+            case 13:
+                Position position = Positions.GetPositions().FirstOrDefault();
+                Steps.Add(position == null ? ""no position"" : ""position "" + position.Quantity + "" "" + position.Side);
+                Steps.Add(Accounts.Current.Name);
+                break;
+        }
     }
 }
 ";

@@ -2,8 +2,6 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using com.TalnoNor.Trading.util;
-using com.TalnoNor.Trading.positions;
-using com.TalnoNor.Trading.statistics;
 
 namespace TradeApi.ToolBelt
 {
@@ -28,7 +26,7 @@ namespace TradeApi.ToolBelt
             {
                 // Every property casts the script to CSharpScript, so a Statistic built over any
                 // other BaseScript throws InvalidCastException.
-                return ((Runtime.Script.CSharpScript)_script).ScriptCache.StatisticsManagerBO.SendedOrdersCount;
+                return ((Runtime.Script.CSharpScript)_script).ScriptCache.DataFeed.OrdersSent;
             }
         }
 
@@ -41,7 +39,7 @@ namespace TradeApi.ToolBelt
             {
                 // The stored start time is converted to UTC, so a local value such as 14:00 at
                 // UTC+2 is returned as 12:00.
-                return ((Runtime.Script.CSharpScript)_script).ScriptCache.StatisticsManagerBO.StatisticsStartTime.ToUniversalTime();
+                return ((Runtime.Script.CSharpScript)_script).ScriptCache.DataFeed.SessionStart.ToUniversalTime();
             }
         }
 
@@ -53,7 +51,7 @@ namespace TradeApi.ToolBelt
             get
             {
                 // Reads the runtime tick count tracked by the statistics manager.
-                return ((Runtime.Script.CSharpScript)_script).ScriptCache.StatisticsManagerBO.RuntimeTickCountInCharts;
+                return ((Runtime.Script.CSharpScript)_script).ScriptCache.DataFeed.GetWorkingTime();
             }
         }
 
@@ -64,7 +62,7 @@ namespace TradeApi.ToolBelt
         {
             get
             {
-                return ((Runtime.Script.CSharpScript)_script).ScriptCache.StatisticsManagerBO.Account.CurrentBalance;
+                return ((Runtime.Script.CSharpScript)_script).ScriptCache.DataFeed.account.Balance;
             }
         }
 
@@ -75,7 +73,7 @@ namespace TradeApi.ToolBelt
         {
             get
             {
-                return ((Runtime.Script.CSharpScript)_script).ScriptCache.StatisticsManagerBO.AcceptedOrdersCount;
+                return ((Runtime.Script.CSharpScript)_script).ScriptCache.DataFeed.OrdersPlaced;
             }
         }
 
@@ -86,7 +84,7 @@ namespace TradeApi.ToolBelt
         {
             get
             {
-                return ((Runtime.Script.CSharpScript)_script).ScriptCache.StatisticsManagerBO.RejectedOrdersCount;
+                return ((Runtime.Script.CSharpScript)_script).ScriptCache.DataFeed.OrdersFailed;
             }
         }
 
@@ -100,7 +98,7 @@ namespace TradeApi.ToolBelt
                 // Each normal trade is counted as two fills, an entry and an exit, and each active
                 // position adds one more. For example, 5 trades and 2 open positions give 5 * 2 +
                 // 2 = 12.
-                return ((Runtime.Script.CSharpScript)_script).ScriptCache.StatisticsManagerBO.Report.NumberOfTrades[StatisticRowType.NORMAL] * 2 + GetPositions().Count;
+                return ((Runtime.Script.CSharpScript)_script).ScriptCache.DataFeed.Report.NumberOfTrades[StatisticRowType.Total] * 2 + GetPositions().Count;
             }
         }
 
@@ -111,7 +109,7 @@ namespace TradeApi.ToolBelt
         {
             get
             {
-                return ((Runtime.Script.CSharpScript)_script).ScriptCache.StatisticsManagerBO.CancelledOrderCount;
+                return ((Runtime.Script.CSharpScript)_script).ScriptCache.DataFeed.CanceledOrdersCount;
             }
         }
 
@@ -124,7 +122,7 @@ namespace TradeApi.ToolBelt
             {
                 // Counts only active positions whose type code is 10000, taken from the statistics
                 // source.
-                return GetPositions().Count(l => ((com.TalnoNor.Trading.cache.data.messages.IPosition)l).PositionType == 10000);
+                return GetPositions().Count(l => l.Operation == 10000);
             }
         }
 
@@ -136,7 +134,7 @@ namespace TradeApi.ToolBelt
             get
             {
                 // Counts only active positions whose type code is 10001.
-                return GetPositions().Count(l => ((com.TalnoNor.Trading.cache.data.messages.IPosition)l).PositionType == 10001);
+                return GetPositions().Count(l => l.Operation == 10001);
             }
         }
 
@@ -147,7 +145,7 @@ namespace TradeApi.ToolBelt
         {
             get
             {
-                return ((Runtime.Script.CSharpScript)_script).ScriptCache.StatisticsManagerBO.GetOpenProfitAsDouble();
+                return ((Runtime.Script.CSharpScript)_script).ScriptCache.DataFeed.GetOpenProfit();
             }
         }
 
@@ -158,7 +156,7 @@ namespace TradeApi.ToolBelt
         {
             get
             {
-                var gross = ((Runtime.Script.CSharpScript)_script).ScriptCache.StatisticsManagerBO.Report.GrossProfit;
+                var gross = ((Runtime.Script.CSharpScript)_script).ScriptCache.DataFeed.Report.GrossProfit;
                 // When the report has no gross profit yet, 0 is returned instead of a null
                 // dereference.
                 return gross != null ? gross.Total : 0.0;
@@ -167,11 +165,12 @@ namespace TradeApi.ToolBelt
 
         /// <summary>
         /// The active positions are read through the account's data cache and filtered by the
-        /// statistics manager as the statistics source.
+        /// strategy: its own positions.
         /// </summary>
-        private List<com.TalnoNor.Trading.cache.data.messages.IPositionBase> GetPositions()
+        private List<OrderTypes.Position2> GetPositions()
         {
-            return ((IPositionsHolder)((com.TalnoNor.Trading.cache.DataCacheBusinessObject)((Runtime.Script.CSharpScript)_script).ScriptCache.StatisticsManagerBO.Account).DataCache.Positionsholder).GetActivePositions((IStatisticsSource)((Runtime.Script.CSharpScript)_script).ScriptCache.StatisticsManagerBO);
+            var strategy = ((Runtime.Script.CSharpScript)_script).ScriptCache.DataFeed;
+            return strategy.account.DataCache.OpenOrdersCache.ActivePositions.Where(p => strategy.IsOwnOrder(p.PositionId)).ToList();
         }
     }
 }

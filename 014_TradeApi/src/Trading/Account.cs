@@ -3,8 +3,7 @@ using System.Collections.Generic;
 namespace TradeApi.Trading
 {
     using Cache = com.TalnoNor.Trading.cache;
-    using UTILS = com.TalnoNor.Trading.util.Utils;
-    using ORDERS = com.TalnoNor.Trading.orders;
+    using AccountStatus = OrderTypes.TradingStatus;
 
     /// <summary>
     ///Account class provide the functions and fields of the account
@@ -37,12 +36,7 @@ namespace TradeApi.Trading
         /// </summary>
         public Dictionary<string, string> GetAccountDetails(string assetName = null)
         {
-            // In design mode the terminal is not queried, and callers get an empty dictionary
-            // rather than null.
-            if (UTILS.IS_TERMINAL_RUNNING_IN_DESIGN_MODE)
-                return new Dictionary<string, string>();
-
-            return ORDERS.OrdersCommands.GetAccountDetails(account, assetName);
+            return Accounts.AccountRow.BuildAccountDetails(account, assetName);
         }
 
         /// <summary>

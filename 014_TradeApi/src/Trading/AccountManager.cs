@@ -24,7 +24,7 @@ namespace TradeApi.Trading
                 return new List<Account>();
             }
 
-            return script.ScriptCache.Cache.CreateAccountManager().GetAccounts(true, true, false).Select(x => new Account(x)).ToList();
+            return script.ScriptCache.DataCache.AccountCache.GetFilteredAccounts(true, true, false).Select(x => new Account(x)).ToList();
         }
         public List<Account> GetAccounts(Predicate<Account> predicate)
         {

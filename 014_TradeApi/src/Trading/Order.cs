@@ -4,7 +4,10 @@ using INSTRUMENT = TradeApi.Instruments;
 
 namespace TradeApi.Trading
 {
-    using ORDER = com.TalnoNor.Trading.Order;
+    using ORDER = OrderTypes.ProtectiveOrder;
+    using OrderStatus = LorbeVik.Cache.Orders.OrderStatus;
+    using ProductType = com.TalnoNor.Trading.cache.ProductType;
+    using TpSlTypeEnum = App.Alerts.OffsetType;
 
     /// <summary>
     /// Order class to create order and get order details.
@@ -27,12 +30,12 @@ namespace TradeApi.Trading
         /// <summary>
         /// Name of the order
         /// </summary>
-        public string Name => _script?.ScriptCache?.OrdersCache?.GetDictOrderNameByOrderIDForStore(ID) ?? string.Empty;
+        public string Name => _script?.ScriptCache?.DataFeed?.GetMagicNumber(ID) ?? string.Empty;
 
         /// <summary>
         /// Gets the Order quantity
         /// </summary>
-        public double Quantity => order.Qty;
+        public double Quantity => order.Amount;
 
         /// <summary>
         /// Gets the date time of when the order was last updated, in utc
@@ -42,27 +45,27 @@ namespace TradeApi.Trading
         /// <summary>
         /// An optional comment for this order
         /// </summary>
-        public string Comment => order.OrderComment;
+        public string Comment => order.Comment;
 
         /// <summary>
         /// Gets the date time at which this order expires
         /// </summary>
-        public DateTime ExpirationTimeUtc => order.ExpirationTime;
+        public DateTime ExpirationTimeUtc => order.ExpireTime;
 
         /// <summary>
         /// Gets the filled quantity of the order.
         /// </summary>
-        public double FilledQuantity => order.OrderFilledQty;
+        public double FilledQuantity => order.FilledQuantity;
 
         /// <summary>
         /// Gets the average price at which the Order is filled
         /// </summary>
-        public double AverageFilledPrice => order.OrderAverageFillPrice;
+        public double AverageFilledPrice => order.AverageFilledPrice;
 
         /// <summary>
         /// Gets the order id.
         /// </summary>
-        public string ID => order.OrdID;
+        public string ID => order.PositionId;
 
         /// <summary>
         /// Gets the Instrument for this order
@@ -74,7 +77,7 @@ namespace TradeApi.Trading
                 // The instrument is created on first read and reused afterwards. Dispose releases
                 // and clears it.
                 if (instrument == null)
-                    instrument = Instruments.Instrument.InstrumentFactory(order.Asset);
+                    instrument = Instruments.Instrument.InstrumentFactory(order.Instrument);
                 return instrument;
             }
         }
@@ -82,12 +85,12 @@ namespace TradeApi.Trading
         /// <summary>
         /// Gets if the order is still alive
         /// </summary>
-        public bool IsActive => order.IsOrderAlive;
+        public bool IsActive => order.IsActive;
 
         /// <summary>
         /// Current Order Status
         /// </summary>
-        public OrderStatus Status => order.OrderStatus;
+        public OrderStatus Status => order.Status;
 
         /// <summary>
         /// Gets if the order is an auto trade order
@@ -112,13 +115,13 @@ namespace TradeApi.Trading
             get
             {
                 // An empty id and "-1" both mean the order is bound to nothing.
-                if (string.IsNullOrEmpty(order.BoundToOrderID) || order.BoundToOrderID == "-1")
+                if (string.IsNullOrEmpty(order.GetBindToId()) || order.GetBindToId() == "-1")
                     return null;
-                else if (parentOrder?.ID?.ToString() == order.BoundToOrderID)
+                else if (parentOrder?.ID?.ToString() == order.GetBindToId())
                     return parentOrder;
                 else
                 {
-                    var boundToOrder = _script.ScriptCache.SessionCache.GetOrdersStore().GetOrderByOrderID(order.BoundToOrderID);
+                    var boundToOrder = _script.ScriptCache.DataCache.OpenOrdersCache.GetOrderById(order.GetBindToId());
                     // A miss in the store stores null, so the next read searches again.
                     return parentOrder = (boundToOrder != null) ? new Order(boundToOrder, _script) : null;
                 }
@@ -134,8 +137,8 @@ namespace TradeApi.Trading
             {
                 // "-1" is reported as an empty string, and any other value is returned as it
                 // stands.
-                if (order.BoundToOrderID != "-1")
-                    return order.BoundToOrderID;
+                if (order.GetBindToId() != "-1")
+                    return order.GetBindToId();
 
                 return string.Empty;
             }
@@ -149,12 +152,12 @@ namespace TradeApi.Trading
             get
             {
                 // Take-profit wins: stop-loss is looked at only when the take-profit level is NaN.
-                // Any level type other than NotDefined reports Ticks. For example, a NaN
-                // take-profit and a stop-loss of 10 with type NotDefined give Absolute.
-                if (!double.IsNaN(order.CurrentStandardTP))
-                    return order.TakeProfitType != TpSlTypeEnum.NotDefined ? SLTPPriceType.Ticks : SLTPPriceType.Absolute;
-                else if (!double.IsNaN(order.CurrentStandardSL))
-                    return order.StopLossType != TpSlTypeEnum.NotDefined ? SLTPPriceType.Ticks : SLTPPriceType.Absolute;
+                // Any level type other than Absolute reports Ticks. For example, a NaN
+                // take-profit and a stop-loss of 10 with type Absolute give Absolute.
+                if (!double.IsNaN(order.TakeProfitPrice))
+                    return order.TpPriceType != TpSlTypeEnum.Absolute ? SLTPPriceType.Ticks : SLTPPriceType.Absolute;
+                else if (!double.IsNaN(order.StopLossPrice))
+                    return order.SlPriceType != TpSlTypeEnum.Absolute ? SLTPPriceType.Ticks : SLTPPriceType.Absolute;
                 else
                     return SLTPPriceType.Absolute;
             }
@@ -168,12 +171,12 @@ namespace TradeApi.Trading
         /// <summary>
         /// Gets the stop price for placed order
         /// </summary>
-        public double StopPrice => order.StopPrice;
+        public double StopPrice => order.StopLimit;
 
         /// <summary>
         /// Gets the order side
         /// </summary>
-        public OrderSide Side => order.Side;
+        public OrderSide Side => (OrderSide)order.Operation;
 
         /// <summary>
         /// Returns the attached StopLoss price for this order
@@ -184,8 +187,8 @@ namespace TradeApi.Trading
             {
                 // NaN means no stop-loss is attached. A trailing stop is reported by
                 // TralingStopPrice instead, so at most one of the two is non-null.
-                if (!double.IsNaN(order.CurrentStandardSL) && order.StopLossType != TpSlTypeEnum.TrailingStop)
-                    return order.CurrentStandardSL;
+                if (!double.IsNaN(order.StopLossPrice) && order.SlPriceType != TpSlTypeEnum.TrailingStop)
+                    return order.StopLossPrice;
                 return null;
             }
         }
@@ -193,7 +196,7 @@ namespace TradeApi.Trading
         /// <summary>
         /// Returns the attached StopLoss limit price for this order
         /// </summary>
-        public double? StopLossLimitPrice => order.CurrentSLLimit;
+        public double? StopLossLimitPrice => order.StopLossLimitPrice;
 
         /// <summary>
         /// Returns the attached TakeProfit price for this order
@@ -202,8 +205,8 @@ namespace TradeApi.Trading
         {
             get
             {
-                if (!double.IsNaN(order.CurrentStandardTP))
-                    return order.CurrentStandardTP;
+                if (!double.IsNaN(order.TakeProfitPrice))
+                    return order.TakeProfitPrice;
                 return null;
             }
         }
@@ -215,8 +218,8 @@ namespace TradeApi.Trading
         {
             get
             {
-                if (!double.IsNaN(order.CurrentStandardSL) && order.StopLossType == TpSlTypeEnum.TrailingStop)
-                    return order.CurrentStandardSL;
+                if (!double.IsNaN(order.StopLossPrice) && order.SlPriceType == TpSlTypeEnum.TrailingStop)
+                    return order.StopLossPrice;
                 return null;
             }
         }
@@ -230,11 +233,11 @@ namespace TradeApi.Trading
             {
                 // When set, this returns the same CurrentStandardSL value that TralingStopPrice
                 // returns for a trailing stop.
-                if(double.IsNaN(order.CurrentStandardSL))
+                if(double.IsNaN(order.StopLossPrice))
                 return null;
 
-                if (order.StopLossType == TpSlTypeEnum.TrailingStop)
-                    return order.CurrentStandardSL;
+                if (order.SlPriceType == TpSlTypeEnum.TrailingStop)
+                    return order.StopLossPrice;
 
                 return null;
             }
@@ -248,7 +251,7 @@ namespace TradeApi.Trading
         /// <summary>
         /// Gets the time in force of the order.
         /// </summary>
-        public TimeInForce TIF => (TimeInForce)order.TIF;
+        public TimeInForce TIF => (TimeInForce)order.TimeInForce;
 
         /// <summary>
         /// Gets the Order type of placed order.
@@ -258,7 +261,7 @@ namespace TradeApi.Trading
         /// <summary>
         /// Gets the Order's Product Type
         /// </summary>
-        public ProductType ProductType => order.OrderProductType;
+        public ProductType ProductType => order.ProductType;
 
         /// <summary>
         /// The Account wrapper is built once per Order wrapper. It compares equal to other wrappers

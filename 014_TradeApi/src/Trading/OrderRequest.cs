@@ -4,9 +4,12 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.util;
-using TradeLogic.Runtime;
-using TradeLogic.Runtime.Script;
+using Runtime.Script;
 using Utils = com.TalnoNor.Trading.util.Utils;
+using ProductType = com.TalnoNor.Trading.cache.ProductType;
+using TradeUtils = Indicators.OrderExecutor;
+using TimeInForceDescriptor = Charting.ActiveTradeManager;
+using OrderTypeDescriptor = Charting.ActiveTradeManager;
 
 namespace TradeApi.Trading
 {
@@ -104,13 +107,13 @@ namespace TradeApi.Trading
 			if (script == null)
 				return true;
 
-			var errorHandler = script.ScriptCache.ErrorHandler;
+			var errorHandler = script.ScriptCache.DataFeed;
 			if (errorHandler == null)
 				return true;
 
 			if (Quantity <= 0)
 			{
-				errorHandler.RaiseError(ErrorCodes.WrongQuantity);
+				errorHandler.SetLastError(ErrorCodes.TRADE_ERROR_INVALID_AMOUNT);
 				return false;
 			}
 
@@ -119,24 +122,24 @@ namespace TradeApi.Trading
 			// OrderType.Market - market price
 			if (Price < 0 || StopPrice < 0)
 			{
-				errorHandler.RaiseError(ErrorCodes.WrongQuantity);
+				errorHandler.SetLastError(ErrorCodes.TRADE_ERROR_INVALID_AMOUNT);
 				return false;
 			}
 
 			//DEV -699 code, convert quantity to be multiple of instrument ALot
 			var internalInstrument = Instrument != null ? Instrument.InternalInstrument : null;
-			var account = script.ScriptCache.Account;
+			var account = script.ScriptCache.GetAccount();
 			// A double-to-decimal cast keeps at most 15 significant digits, so binary noise is
 			// dropped. For example, 0.30000000000000004 becomes 0.3 before the lot check.
 			double t = (double)(decimal)Quantity;
 			bool convert = true;
 			// Without an account, the quantity is not converted and the check counts as passed.
 			if (account != null)
-				convert = TradeUtils.ProcessOrderQuantity(internalInstrument, account, ref t,
-					com.TalnoNor.Trading.cache.ProductType.None);
+				convert = TradeUtils.ValidateLotAmount(internalInstrument, account, ref t,
+					ProductType);
 			if (!convert)
 			{
-				errorHandler.RaiseError(ErrorCodes.WrongOrderSizeToBuy);
+				errorHandler.SetLastError(ErrorCodes.TRADE_ERROR_INVALID_AMOUNT);
 				return false;
 			}
 
@@ -146,7 +149,7 @@ namespace TradeApi.Trading
 			if ((Price == 0 && Type != OrderType.Stop && Type != OrderType.Market) ||
 			    (StopPrice == 0 && Type == OrderType.Stop))
 			{
-				errorHandler.RaiseError(ErrorCodes.WrongPrice);
+				errorHandler.SetLastError(ErrorCodes.TRADE_ERROR_INVALID_PRICE);
 				return false;
 			}
 
@@ -157,28 +160,28 @@ namespace TradeApi.Trading
 				// An unknown route skips the time in force check.
 				if (route != null && !route.IsAllowableTif((int) TIF, (int) Type))
 				{
-					errorHandler.RaiseError(ErrorCodes.UnsupportedTimeInForce);
+					errorHandler.SetLastError(ErrorCodes.TRADE_ERROR_INVALID_TIFF);
 					return false;
 				}
 			}
 
-			// Stop loss and take profit are checked only when an account is known. In Ide mode the
-			// account's function permission decides. Outside Ide mode only external accounts are
+			// Stop loss and take profit are checked only when an account is known. In the interactive (normal) mode the
+			// account's function permission decides. Outside it only multi-asset accounts are
 			// refused.
 			if (!double.IsNaN(StopLossPrice) || !double.IsNaN(TakeProfitPrice))
 				if (account != null)
 				{
-					if (errorHandler.Mode == CSharpScript.UserMode.Ide)
+					if (errorHandler.RuntimeMode == ProjectModel.WatchKind.Normal)
 					{
-						if (!account.DataCache.FunctionCache.IsAllowed("FUNCTION_SLTP", account))
+						if (!account.DataCache.Rules.IsAllowed("FUNCTION_SLTP", account))
 						{
-							errorHandler.RaiseError(ErrorCodes.SLTPNotSupported);
+							errorHandler.SetLastError(ErrorCodes.COMMON_ERROR_NOT_ENOUGH_RIGHTS);
 							return false;
 						}
 					}
-					else if (account.AccountType == AccountType.External)
+					else if (account.AccountType == AccountType.MultiAsset)
 					{
-						errorHandler.RaiseError(ErrorCodes.SLTPNotSupported);
+						errorHandler.SetLastError(ErrorCodes.COMMON_ERROR_NOT_ENOUGH_RIGHTS);
 						return false;
 					}
 				}
@@ -198,8 +201,8 @@ namespace TradeApi.Trading
 			try
 			{
 				var tiffs = new HashSet<TimeInForce>();
-				var dataCache = TradeBaseReference.DataCache;
-				var orderTypes = orderType.HasValue ? new[] {(int) orderType.Value} : OrderTypeDescriptor.TYPES;
+				var dataCache = TradeHistory.TradeApplication.Instance.TradeManager.DCache;
+				var orderTypes = orderType.HasValue ? new[] {(int) orderType.Value} : OrderTypeDescriptor.ExchangeOrderKinds;
 
 				string[] routes;
 				// Without an instrument, every known route is considered.
@@ -213,9 +216,9 @@ namespace TradeApi.Trading
 					var route = dataCache.RouteCache.GetRoute(routeName);
 					foreach (int aOrderType in orderTypes)
 						if (route == null || route.IsAllowableOrderType(aOrderType))
-							for (int i = 0; i < TimeInForceDescriptor.VALUES.Length; i++)
+							for (int i = 0; i < TimeInForceDescriptor.TifCodes.Length; i++)
 							{
-								int tif = TimeInForceDescriptor.VALUES[i];
+								int tif = TimeInForceDescriptor.TifCodes[i];
 								if (route == null || route.IsAllowableTif(tif, aOrderType))
 									tiffs.Add((TimeInForce) tif);
 							}

@@ -2,12 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using com.TalnoNor.Trading.cache;
-using LorbeVik;
 using LorbeVik.Cache.Orders;
 using TradeApi.Trading;
 using TradeApi.Instruments;
-using TradeApi.Runtime.Script;
+using Runtime.Script;
 using OrderSide = TradeApi.Trading.OrderSide;
+using IField = Indicators.IStringMatcher;
+using OrdersCollection = TradeHistory.DataCache2;
 
 namespace TradeApi.Trading
 {
@@ -26,7 +27,7 @@ namespace TradeApi.Trading
                 // Without a script there is no cache to read, so the count falls back to 0 instead
                 // of throwing.
                 if (_script == null) return 0;
-                return _script.ScriptCache.OrdersCache.GetCollectionofOrders().getCollectionSize();
+                return _script.ScriptCache.DataCache.OpenOrdersCache.OrderCount;
             }
         }
 
@@ -43,7 +44,7 @@ namespace TradeApi.Trading
         /// <summary>
         /// Gets count of active orders of type stop loss or take profit.
         /// </summary>
-        public double SLTPCount => _script != null ? _script.ScriptCache.OrdersCache.GetCollectionofOrders().GetSlTpCount() : 0;
+        public double SLTPCount => _script != null ? GetOrders(true, o => o.IsStopLossOrder || o.IsTakeProfitOrder).Count : 0;
 
         /// <summary>
         /// Gets list of active orders.
@@ -61,10 +62,10 @@ namespace TradeApi.Trading
         {
             // This overload does not check _script for null, unlike Count; calling it before
             // construction finishes or after the script is cleared throws.
-            var rawCache = _script.ScriptCache.OrdersCache.GetCollectionofOrders();
+            var rawCache = _script.ScriptCache.DataCache.OpenOrdersCache;
             // SLTPinclude is passed straight to the cache, which decides whether stop loss and
             // take profit orders are kept.
-            var orders = rawCache.GetOrders(this, SLTPinclude);
+            var orders = rawCache.GetOrders(SLTPinclude);
             var result = new List<Order>();
             for (int ii = 0; ii < orders.Count; ii++)
             {
@@ -112,7 +113,7 @@ namespace TradeApi.Trading
         {
 
             _script = script;
-            _script.ScriptCache.AddCacheSubscriber(Subscribe);
+            _script.ScriptCache.Updated += Subscribe;
         }
 
         internal void Dispose()
@@ -130,10 +131,10 @@ namespace TradeApi.Trading
         {
             // _suscribed keeps a repeated cache callback from attaching the same listeners twice,
             // which would raise each event twice.
-            if (_script?.ScriptCache?.OrdersCache != null && !_suscribed)
+            if (_script?.ScriptCache?.DataCache != null && !_suscribed)
             {
-                _script.ScriptCache.OrdersCache.GetCollectionofOrders().AddCollectionChangedListener(OnAddOrder);
-                _script.ScriptCache.OrdersCache.GetCollectionofOrders().addRemoveOrdListener(OnRemoveOrder);
+                _script.ScriptCache.DataCache.OpenOrdersCache.AddOrderUpdatedHandler(OnAddOrder);
+                _script.ScriptCache.DataCache.OpenOrdersCache.AddOrderRemovedHandler(OnRemoveOrder);
                 _suscribed = true;
             }
         }
@@ -142,13 +143,13 @@ namespace TradeApi.Trading
         {
             if (_script?.ScriptCache != null)
             {
-                _script.ScriptCache.RemoveCacheSubscriber(Subscribe);
-                _script.ScriptCache.OrdersCache.GetCollectionofOrders().RemoveCollectionChangedListener(OnAddOrder);
-                _script.ScriptCache.OrdersCache.GetCollectionofOrders().removeRemoveOrdListener(OnRemoveOrder);
+                _script.ScriptCache.Updated -= Subscribe;
+                _script.ScriptCache.DataCache?.OpenOrdersCache.RemoveOrderUpdatedHandler(OnAddOrder);
+                _script.ScriptCache.DataCache?.OpenOrdersCache.RemoveOrderRemovedHandler(OnRemoveOrder);
             }
         }
 
-        void OnAddOrder(OrdersCollection sender, LorbeVik.Cache.Orders.Order order)
+        void OnAddOrder(OrdersCollection sender, OrderTypes.ProtectiveOrder order)
         {
             // Events are dropped, not queued, while the script disallows event handling.
             if (_script == null || !_script.AllowEventsHandling) return;
@@ -160,13 +161,13 @@ namespace TradeApi.Trading
             try
             {
                 // An order with no execution type raises no event.
-                if (order.GetOrderExecutionType() == null) return;
-                switch (order.GetOrderExecutionType().Value)
+                if (order.ExecutionType == null) return;
+                switch (order.ExecutionType.Value)
                 {
-                    case OrderExecutionType.Order:
+                    case OrderExecutionType.NEW:
                         action = OnPlace;
                         break;
-                    case OrderExecutionType.Modified:
+                    case OrderExecutionType.REPLACED:
                         action = OnUpdate;
                         break;
                     // Only placed and modified orders raise events here; every other execution
@@ -188,21 +189,21 @@ namespace TradeApi.Trading
             }
             catch (Exception ex)
             {
-                if (_script?.ScriptCache?.ErrorHandler != null)
+                if (_script?.ScriptCache?.Indicator != null)
                 {
-                    _script.ScriptCache.ErrorHandler.UpdateScriptStatus(ex, false);
+                    _script.ScriptCache.Indicator.ReportMessage(ex, false);
                 }
             }
         }
 
-        void OnRemoveOrder(OrdersCollection sender, LorbeVik.Cache.Orders.Order order)
+        void OnRemoveOrder(OrdersCollection sender, OrderTypes.ProtectiveOrder order)
         {
             Action<Order> action = null;
             // A removed order with status Filled raises nothing; PartiallyFilled maps to OnFill
             // and every other status to OnCancel.
-            if (order.GetStatus() != OrderStatus.Filled)
+            if (order.GetStatus() != OrderStatus.STATUS_FILLED)
             {
-                action = order.GetStatus() == OrderStatus.PartiallyFilled ? OnFill : OnCancel;
+                action = order.GetStatus() == OrderStatus.STATUS_PARTIALLY_FILLED ? OnFill : OnCancel;
             }
             try
             {
@@ -222,7 +223,7 @@ namespace TradeApi.Trading
             }
             catch (Exception ex)
             {
-                if (_script?.ScriptCache?.ErrorHandler != null) _script.ScriptCache.ErrorHandler.UpdateScriptStatus(ex, false);
+                if (_script?.ScriptCache?.Indicator != null) _script.ScriptCache.Indicator.ReportMessage(ex, false);
             }
 
         }

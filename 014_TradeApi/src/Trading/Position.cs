@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using TradeApi.Instruments;
 using Runtime.Script;
+using ProductType = com.TalnoNor.Trading.cache.ProductType;
 
 namespace TradeApi.Trading
 {
@@ -18,14 +19,14 @@ namespace TradeApi.Trading
                 // Created on first access and cached for this wrapper.
                 if (account == null)
                 {
-                    account = new Account(position.CTraderAccount);
+                    account = new Account(position.Account);
                 }
 
                 return account;
             }
         }
 
-        public double Quantity => position.InternalQuantity;
+        public double Quantity => position.Amount;
 
         /// <summary>
         /// Returns the orders linked to the position.
@@ -36,8 +37,8 @@ namespace TradeApi.Trading
             {
                 // Each read builds new Order wrappers. Stop-loss comes before take-profit, and the
                 // list is empty when neither exists.
-                var sl = position.InternalStopLossOrder != null ? new Order(position.InternalStopLossOrder, _script) : null;
-                var tp = position.InternalTakeProfit != null ? new Order(position.InternalTakeProfit, _script) : null;
+                var sl = position.StopLossOrder != null ? new Order(position.StopLossOrder, _script) : null;
+                var tp = position.TakeProfitOrder != null ? new Order(position.TakeProfitOrder, _script) : null;
                 List<Order> orders = new List<Order>();
                 if (sl != null)
                     orders.Add(sl);
@@ -50,12 +51,12 @@ namespace TradeApi.Trading
         /// <summary>
         /// AlgoBuilder Position ID. Use to find the Orders that openned the position.
         /// </summary>
-        public string ID => position.InternalId.ToString();
+        public string ID => position.PositionId;
 
         /// <summary>
         /// AlgoBuilder ID of the first order that openend the position.
         /// </summary>
-        public string OpenOrderID => position.Label;
+        public string OpenOrderID => position.OpenOrderId;
 
         public Instrument Instrument
         {
@@ -63,21 +64,21 @@ namespace TradeApi.Trading
             {
                 if (instrument == null)
                 {
-                    instrument = Instrument.InstrumentFactory(position.SymbolCode);
+                    instrument = Instrument.InstrumentFactory(position.Instrument);
                 }
 
                 return instrument;
             }
         }
 
-        public double OpenPrice => position.InternalOpenPrice;
+        public double OpenPrice => position.GetOpenPrice();
 
         /// <summary>
         /// Get TimeInUtc
         /// </summary>
-        public DateTime OpenTimeUtc => position.InternalOpenTime.UtcDateTime;
+        public DateTime OpenTimeUtc => position.OpenTime;
 
-        public PositionSide Side => (PositionSide)position.InternalTradeType;
+        public PositionSide Side => (PositionSide)position.Operation;
 
         public double NetPnL
         {
@@ -85,37 +86,34 @@ namespace TradeApi.Trading
             {
                 // Indicator scripts feed the position up to the current time before profit is
                 // read; other script types read it as it is.
-                if (_script.ScriptCache.ScriptType == ScriptType.Indicator)
+                if (_script.ProjectType == Runtime.Shared.ProjectType.Indicator)
                 {
-                    position.FeedUntilCurrentTime();
+                    position.RefreshQuoteValues();
                 }
-                var gross_pnl = position.InternalUnrealizedNetProfit(asCurrency: true);
-
-                // A null net profit comes back as NaN instead of failing the cast.
-                return gross_pnl == null ? double.NaN : (double)gross_pnl;
+                return position.GetNetProfit(true);
             }
         }
         public double GrossPnL
         {
             get
             {
-                if (_script.ScriptCache.ScriptType == ScriptType.Indicator)
+                if (_script.ProjectType == Runtime.Shared.ProjectType.Indicator)
                 {
-                    position.FeedUntilCurrentTime();
+                    position.RefreshQuoteValues();
                 }
-                return position.InternalGrossProfit(asCurrency: true);
+                return position.GetGrossProfit(true);
             }
         }
 
-        public ProductType ProductType => position.InternalProductType;
+        public ProductType ProductType => position.ProductType;
 
         public string SuperPositionId
         {
             get
             {
                 // Positions that are not super positions return an empty string.
-                if (!position.InternalIsSuperPosition) return string.Empty;
-                return position.InternalSuperPositionId();
+                if (!position.HasSuperPosition) return string.Empty;
+                return position.SuperPositionId;
             }
         }
 
@@ -125,22 +123,22 @@ namespace TradeApi.Trading
             // then.
             if (ProductType != productType)
             {
-                var changeTypeEvent = position.InternalSetProductType(productType, amount);
-                // The change goes through as an event queued on the backtester.
-                position.InternalServerContext.Backtester.AddEvent(changeTypeEvent);
+                var changeTypeEvent = new Connections.ProductOrder { Symbol = position.PositionId, ProductKind = productType, Price = amount };
+                // The change goes to the server through the strategy's order executor.
+                _script.ScriptCache.DataFeed.executor.ModifyPosition(changeTypeEvent);
             }
 
         }
 
         #region Unwrapped
 
-        internal Position(cAlgo.API.Position position, CSharpScript script)
+        internal Position(OrderTypes.Position2 position, CSharpScript script)
         {
             this.position = position;
             _script = script;
         }
 
-        internal cAlgo.API.Position InternalPosition => position;
+        internal OrderTypes.Position2 InternalPosition => position;
 
         public override int GetHashCode()
         {

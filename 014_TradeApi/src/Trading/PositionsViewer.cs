@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
-using com.TalnoNor.Trading.cache.data.messages;
-using com.TalnoNor.Trading.positions;
 using Runtime.Script;
+using IPositionBase = OrderTypes.Position2;
+using PositionsHolder = TradeHistory.DataCache2;
 
 namespace TradeApi.Trading
 {
@@ -36,7 +36,7 @@ namespace TradeApi.Trading
                 var script = _script;
                 if (script == null)
                     return 0;
-                return script.ScriptCache.PositionsManagerBO.Positionsholder.Count;
+                return script.ScriptCache.DataCache.OpenOrdersCache.PositionCount;
             }
         }
 
@@ -58,7 +58,7 @@ namespace TradeApi.Trading
                 return new List<Position>();
             // Active positions come first in the result and completed ones follow, because the
             // completed list is appended after the active one.
-            var collection = ((IPositionsHolder)script.ScriptCache.PositionsManagerBO.Positionsholder).GetActivePositions();
+            var collection = script.ScriptCache.DataCache.OpenOrdersCache.ActivePositions;
             var result = new List<Position>();
             foreach (IPositionBase item in collection)
             {
@@ -68,7 +68,7 @@ namespace TradeApi.Trading
                 if (predicate == null || predicate(pos))
                     result.Add(pos);
             }
-            var collection2 = script.ScriptCache.PositionsManagerBO.Positionsholder.GetCompletedPositions();
+            var collection2 = script.ScriptCache.DataCache.OpenOrdersCache.ClosedPositions;
             var result2 = new List<Position>();
             foreach (IPositionBase item in collection2)
             {
@@ -92,7 +92,7 @@ namespace TradeApi.Trading
                 if (OnAddFunc == null && _script != null)
                 {
                     OnAddFunc = OnAddPosition;
-                    _script.ScriptCache.PositionsManagerBO.Positionsholder.AddEventHandler(OnAddFunc);
+                    _script.ScriptCache.DataCache.OpenOrdersCache.AddPositionAddedHandler(OnAddFunc);
                 }
                 addPosition += value;
             }
@@ -117,7 +117,7 @@ namespace TradeApi.Trading
                 if (OnRemoveFunc == null && _script != null)
                 {
                     OnRemoveFunc = OnRemovePosition;
-                    _script.ScriptCache.PositionsManagerBO.Positionsholder.AddPositionClosedHandler(OnRemoveFunc);
+                    _script.ScriptCache.DataCache.OpenOrdersCache.AddPositionRemovedHandler(OnRemoveFunc);
                 }
                 removePosition += value;
             }
@@ -147,8 +147,8 @@ namespace TradeApi.Trading
             }
             catch (Exception exc)
             {
-                if (_script != null && _script.ScriptCache != null && _script.ScriptCache.TerminalCore != null)
-                    _script.ScriptCache.TerminalCore.ExceptionNotify(exc, false);
+                if (_script != null && _script.ScriptCache != null && _script.ScriptCache.Indicator != null)
+                    _script.ScriptCache.Indicator.ReportMessage(exc, false);
             }
         }
 
@@ -167,8 +167,8 @@ namespace TradeApi.Trading
             }
             catch (Exception exc)
             {
-                if (_script != null && _script.ScriptCache != null && _script.ScriptCache.TerminalCore != null)
-                    _script.ScriptCache.TerminalCore.ExceptionNotify(exc, false);
+                if (_script != null && _script.ScriptCache != null && _script.ScriptCache.Indicator != null)
+                    _script.ScriptCache.Indicator.ReportMessage(exc, false);
             }
         }
 
@@ -183,13 +183,13 @@ namespace TradeApi.Trading
                 if (OnAddFunc != null)
                 {
                     if (_script.ScriptCache != null)
-                        _script.ScriptCache.PositionsManagerBO.Positionsholder.RemoveEventHandler(OnAddFunc);
+                        _script.ScriptCache.DataCache?.OpenOrdersCache.RemovePositionAddedHandler(OnAddFunc);
                     OnAddFunc = null;
                 }
                 if (OnRemoveFunc != null)
                 {
                     if (_script.ScriptCache != null)
-                        _script.ScriptCache.PositionsManagerBO.Positionsholder.RemovePositionClosedHandler(OnRemoveFunc);
+                        _script.ScriptCache.DataCache?.OpenOrdersCache.RemovePositionRemovedHandler(OnRemoveFunc);
                     OnRemoveFunc = null;
                 }
                 // Clearing the script last lets the handler removals above still reach the cache.

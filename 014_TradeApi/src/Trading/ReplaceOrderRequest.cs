@@ -56,7 +56,7 @@ namespace TradeApi.Trading
 			Comment = Order.Comment;
 
 			// MIN_DATE_TIME means no expiration, so ExpirationTime stays null.
-			if (Order.ExpirationTimeUtc != Utils.MIN_DATE_TIME)
+			if (Order.ExpirationTimeUtc != Utils.MinDate)
 				ExpirationTime = Order.ExpirationTimeUtc;
 		}
 

@@ -1,4 +1,4 @@
-using TradeApi.Connect;
+using PositionPriceType = App.Alerts.OffsetType;
 
 namespace TradeApi.Trading
 {
@@ -20,19 +20,13 @@ namespace TradeApi.Trading
             }
         }
 
-        /// <summary>
-        /// TicksAbsolute maps to Ticks and TicksFromEntry to Absolute, so converting to the
-        /// interface and back does not return the original value for these two.
-        /// </summary>
         internal static SLTPPriceType ConvertToAPI(PositionPriceType slTpPRiceType)
         {
             switch (slTpPRiceType)
             {
                 case PositionPriceType.Ticks:
-                case PositionPriceType.TicksAbsolute:
                     return SLTPPriceType.Ticks;
                 case PositionPriceType.Absolute:
-                case PositionPriceType.TicksFromEntry:
                     return SLTPPriceType.Absolute;
                 case PositionPriceType.Percent:
                     return SLTPPriceType.Percent;

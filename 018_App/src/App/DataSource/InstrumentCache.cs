@@ -267,7 +267,12 @@ namespace App.DataSource
 	/// </summary>
 	public IInstrument GetByDescription(LorbeVik.Cache.Instruments.InstrumentDescription instrumentDescription) => FindInstrument(instrumentDescription);
 
-	public IInstrument GetByDescriptionOrDefault(LorbeVik.Cache.Instruments.InstrumentDescription instrumentDescription) => FindInstrument(instrumentDescription);
+	/// <summary>
+	/// The instrument of the description, else the default instrument, else the first one the cache holds (null only
+	/// when it holds none).
+	/// </summary>
+	public IInstrument GetByDescriptionOrDefault(LorbeVik.Cache.Instruments.InstrumentDescription instrumentDescription) =>
+		FindInstrument(instrumentDescription) ?? FindInstrument(LorbeVik.Cache.Instruments.InstrumentDescription.DefaultInstrumentDescription) ?? GetAllInstruments().FirstOrDefault(i => i != null && !i.InvisibleByUpdateHideRouteMode);
 
 	public Task<IInstrument> GetByDescriptionAsync(LorbeVik.Cache.Instruments.InstrumentDescription instrumentDescription) => GetInstrumentAsync(instrumentDescription);
 
