@@ -1,3 +1,6 @@
+using System;
+using System.Collections;
+using System.Linq;
 using Charting;
 using Tests.Connect006;
 using TradeHistory;
@@ -53,5 +56,117 @@ namespace Tests.Panels015
                 TradeApplication.Instance.Connections.DisconnectAll();
             }
         }
+
+        /// <summary>
+        /// The auto trader's job: a strategy written against TradeApi.Trading, compiled by the program's compiler, added
+        /// on the demo account (the add dialog's steps) and started: its limit and market orders reach the stand-in and
+        /// come back as the strategy's own working order and position. Stopped, its amount changed (the properties
+        /// popup's apply) and started again, it trades the new amount.
+        /// </summary>
+        [Fact]
+        public void TradeApiStrategyTradesOnTheDemoAccountAndTakesItsChangedParameter()
+        {
+            string library = CompileLiveStrategy();
+            DataCache2 cache = Tests.Core018.PositionTests.Connect(server.Address);
+            TradingDataManager manager = TradeApplication.Instance.TradeManager;
+            var registry = new ProjectModel.ProjectRegistry();
+            registry.LoadFile(library, false);
+            var entry = (ProjectModel.ProjectEntry)registry.GetItem(library, Runtime.Shared.ProjectType.Strategy);
+            Indicators.CustomColumnFactory strategy = Indicators.CustomColumnFactory.Load(entry.FileName, entry.Document);
+            // The started and stopped notices go to message windows over the active workspace (the main window's, in the program).
+            TalnoNor.Workspaces.WorkspaceManager workspaces = Screens.MainForm.Instance.Docking;
+            TalnoNor.Workspaces.Workspace workspace = null;
+            if (workspaces.ActiveWorkspace == null)
+            {
+                workspaces.AddNewWorkspace();
+                workspace = workspaces.ActiveWorkspace;
+            }
+            try
+            {
+                strategy.Mode = Indicators.CustomColumnFactory.ModeOff;
+                strategy.InstrumentDescription = cache.Instruments.GetByDescriptionOrDefault(null).InstrumentDescription;
+                com.TalnoNor.Trading.cache.Account account = cache.GetCurrentUser().Account;
+                strategy.callBack(new ArrayList { new DynProperty("Account", new System.Collections.Generic.List<com.TalnoNor.Trading.cache.Account> { account }, 57, "property.appearance") });
+                Assert.True(manager.AttachStrategy(strategy, strategy.InstrumentDescription, strategy.Period, strategy.TimeFrameInfo.HistoryType));
+
+                App.AutoTrading.AutoTradingPanel.RunStrategy(strategy);
+                Assert.True(Tests.Core018.PositionTests.WaitFor(() => OwnTrading(cache, strategy, 1)), "no own order and position of 1");
+
+                App.AutoTrading.AutoTradingPanel.StartStrategy(strategy);
+                Assert.Equal(Indicators.CustomColumnFactory.ModeOff, strategy.Mode);
+                ArrayList properties = App.AutoTrading.AutoTradingPanel.GetStrategyProperties(strategy);
+                properties.OfType<DynProperty>().Single(p => p.Name.EndsWith("Amount")).Value = 3;
+                App.AutoTrading.AutoTradingPanel.ApplyStrategyProperties(strategy, properties);
+                App.AutoTrading.AutoTradingPanel.RunStrategy(strategy);
+                Assert.True(Tests.Core018.PositionTests.WaitFor(() => OwnTrading(cache, strategy, 3)), "no own order of 3 after the change");
+            }
+            finally
+            {
+                strategy.Mode = Indicators.CustomColumnFactory.ModeOff;
+                manager.skipRemoveConfirm = true;
+                manager.ChangeStrategy(strategy, ItemAction.Remove, ChangeType.All);
+                manager.skipRemoveConfirm = false;
+                foreach (App.ConnectionSetup.ConfirmationScreen notice in App.ConnectionSetup.ConfirmationScreen.OpenScreens.ToList())
+                    notice.Dispose();
+                App.ConnectionSetup.ConfirmationScreen.OpenScreens.Clear();
+                if (workspace != null)
+                    workspaces.CloseWorkspace(workspace, false);
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        // Whether the strategy owns a working limit order and a position of that amount in the cache's book.
+        private static bool OwnTrading(DataCache2 cache, Indicators.CustomColumnFactory strategy, double amount)
+        {
+            return cache.OpenOrdersCache.GetOrders(false).Any(o => o.Amount == amount && o.OrderType == 10030 && strategy.IsOwnOrder(o.PositionId))
+                && cache.OpenOrdersCache.ActivePositions.Any(p => strategy.IsOwnOrder(p.PositionId));
+        }
+
+        // The strategy below compiled by the program's compiler against TradeApi.dll (on a worker thread); the library.
+        private static string CompileLiveStrategy()
+        {
+            string work = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "autotrading015-" + Guid.NewGuid().ToString("N"));
+            System.IO.Directory.CreateDirectory(work);
+            string source = System.IO.Path.Combine(work, "LiveRoundTrip.cs");
+            System.IO.File.WriteAllText(source, LiveStrategySource);
+            string programBin = System.IO.Path.GetFullPath(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "019_RREB", "bin", "Debug"));
+            var options = new BuildTools.CompileOptions(source, work, source);
+            options.Outputs.Add(System.IO.Path.Combine(programBin, "RREB.exe"));
+            options.Outputs.Add(System.IO.Path.Combine(programBin, "TradeApi.dll"));
+            var compiled = System.Threading.Tasks.Task.Run(() => new BuildTools.ExternalCompiler().CompileAssemblyAsync(options)).GetAwaiter().GetResult();
+            Assert.True(compiled.Item1, string.Join("; ", compiled.Item2.Select(e => e.Message)));
+            return System.IO.Path.Combine(work, "LiveRoundTrip.dll");
+        }
+
+        // At its first update after a start: a limit buy of Amount 10% under the close and a market buy of Amount.
+        private const string LiveStrategySource = @"
+using Runtime.Script;
+using TradeApi.History;
+using TradeApi.Trading;
+
+public class LiveRoundTrip : StrategyBuilder
+{
+    [InputParameter(InputType.Integer, ""Amount"", 0)]
+    [SimpleNumeric(1, 100)]
+    public int Amount = 1;
+
+    private bool sent;
+
+    public override void Init()
+    {
+        sent = false;
+    }
+
+    public override void Update(TickStatus status)
+    {
+        if (sent || HistoryDataSeries == null || HistoryDataSeries.Count == 0)
+            return;
+        sent = true;
+        double close = HistoryDataSeries.GetValue(PriceType.Close);
+        PlaceOrder(new OrderRequest(OrderType.Limit, null, null, OrderSide.Buy, Amount, close * 0.9));
+        PlaceOrder(new OrderRequest(OrderType.Market, null, null, OrderSide.Buy, Amount));
+    }
+}
+";
     }
 }

@@ -99,7 +99,11 @@ namespace App.ConnectionSetup
 
 		private void InitPanel()
 		{
-			_parameters = App.AutoTrading.AutoTradingPanel.GetStrategyProperties(strategy);
+			// The editors are built over settings fields: each of the strategy's properties is copied into one through
+			// its saved form, in the group the auto trader gives it.
+			_parameters = new ArrayList();
+			foreach (global::Charting.DynProperty property in App.AutoTrading.AutoTradingPanel.GetStrategyProperties(strategy))
+				_parameters.Add(new AppPaths.ConnectionField(property.ToXmlNode()) { Group = property.Group });
 			ArrayList mainParamsGroup = new ArrayList();
 			ArrayList inputsGroup = new ArrayList();
 
@@ -107,7 +111,7 @@ namespace App.ConnectionSetup
 			{
 				// Entries that are not properties are skipped for display but stay in
 				// _parameters, which Apply writes back whole.
-				if (!(_parameters[i] is global::Charting.DynProperty goParam)) continue;
+				if (!(_parameters[i] is AppPaths.ConnectionField goParam)) continue;
 
 				// Only these two group names get an editor; a parameter in any other group is kept
 				// in _parameters but never shown.
