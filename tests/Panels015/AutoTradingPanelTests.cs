@@ -90,7 +90,7 @@ namespace Tests.Panels015
                 Assert.True(manager.AttachStrategy(strategy, strategy.InstrumentDescription, strategy.Period, strategy.TimeFrameInfo.HistoryType));
 
                 App.AutoTrading.AutoTradingPanel.RunStrategy(strategy);
-                Assert.True(Tests.Core018.PositionTests.WaitFor(() => OwnTrading(cache, strategy, 1)), "no own order and position of 1");
+                Assert.True(Tests.Core018.PositionTests.WaitFor(() => OwnTrading(cache, strategy, 1)), "no own order and position of 1: " + State(strategy));
 
                 App.AutoTrading.AutoTradingPanel.StartStrategy(strategy);
                 Assert.Equal(Indicators.CustomColumnFactory.ModeOff, strategy.Mode);
@@ -98,7 +98,7 @@ namespace Tests.Panels015
                 properties.OfType<DynProperty>().Single(p => p.Name.EndsWith("Amount")).Value = 3;
                 App.AutoTrading.AutoTradingPanel.ApplyStrategyProperties(strategy, properties);
                 App.AutoTrading.AutoTradingPanel.RunStrategy(strategy);
-                Assert.True(Tests.Core018.PositionTests.WaitFor(() => OwnTrading(cache, strategy, 3)), "no own order of 3 after the change");
+                Assert.True(Tests.Core018.PositionTests.WaitFor(() => OwnTrading(cache, strategy, 3)), "no own order of 3 after the change: " + State(strategy));
             }
             finally
             {
@@ -113,6 +113,12 @@ namespace Tests.Panels015
                     workspaces.CloseWorkspace(workspace, false);
                 TradeApplication.Instance.Connections.DisconnectAll();
             }
+        }
+
+        // What the strategy did, for a failure's message.
+        private static string State(Indicators.CustomColumnFactory strategy)
+        {
+            return "mode " + strategy.Mode + ", account " + strategy.Account?.AccountId + ", orders sent " + strategy.OrdersSent + ", last error '" + strategy.ErrorDescription + "', quotes " + strategy.QuotesProcessed;
         }
 
         // Whether the strategy owns a working limit order and a position of that amount in the cache's book.

@@ -17,9 +17,10 @@ namespace TradeApi.Trading
         public StrategyBuilder()
         {
             SetProjectType(Runtime.Shared.ProjectType.Strategy);
-            // Made before the host attaches the script: they start listening when it does (ScriptCache.Updated).
-            Orders = new OrdersViewer(this);
-            Positions = new PositionsViewer(this);
+            // Made before the host attaches the script: they start listening when it does (ScriptCache.Updated). A
+            // constructor run again on the same script (the host's reset of its fields) keeps them.
+            Orders = Orders ?? new OrdersViewer(this);
+            Positions = Positions ?? new PositionsViewer(this);
         }
 
         /// <summary>
