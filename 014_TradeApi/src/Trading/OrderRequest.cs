@@ -155,7 +155,7 @@ namespace TradeApi.Trading
 
 			if (internalInstrument != null && account != null)
 			{
-				var route = account.DataCache.RouteCache.GetRoute(internalInstrument.RouteName);
+				var route = account.DataCache.RouteCache.FindRouteByName(internalInstrument.RouteName);
 
 				// An unknown route skips the time in force check.
 				if (route != null && !route.IsAllowableTif((int) TIF, (int) Type))
@@ -209,11 +209,11 @@ namespace TradeApi.Trading
 				if (instrument != null)
 					routes = new[] {instrument.InternalInstrument.RouteName};
 				else
-					routes = dataCache.RouteCache.GetRoutesShortNames();
+					routes = dataCache.RouteCache.RouteNames;
 
 				foreach (string routeName in routes)
 				{
-					var route = dataCache.RouteCache.GetRoute(routeName);
+					var route = dataCache.RouteCache.FindRouteByName(routeName);
 					foreach (int aOrderType in orderTypes)
 						if (route == null || route.IsAllowableOrderType(aOrderType))
 							for (int i = 0; i < TimeInForceDescriptor.TifCodes.Length; i++)
