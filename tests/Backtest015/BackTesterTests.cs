@@ -213,6 +213,9 @@ namespace Tests.Backtest015
             Tests.Core018.PositionTests.Connect(server.Address);
             bool silent = com.TalnoNor.Trading.util.Utils.IsSilentMode;
             com.TalnoNor.Trading.util.Utils.IsSilentMode = true;
+            // The user's order confirmation is off, as a strategy that trades on its own runs.
+            bool confirm = com.TalnoNor.Trading.util.Utils.SilentConfirmation;
+            com.TalnoNor.Trading.util.Utils.SilentConfirmation = false;
             try
             {
                 if (BuilderManager.Instance == null)
@@ -236,6 +239,7 @@ namespace Tests.Backtest015
             finally
             {
                 com.TalnoNor.Trading.util.Utils.IsSilentMode = silent;
+                com.TalnoNor.Trading.util.Utils.SilentConfirmation = confirm;
                 TradeApplication.TradePanel?.Connections.DisconnectAll();
                 TradeApplication.Instance.Connections.DisconnectAll();
             }

@@ -81,6 +81,9 @@ namespace Tests.Panels015
                 workspaces.AddNewWorkspace();
                 workspace = workspaces.ActiveWorkspace;
             }
+            // The user's order confirmation is off, as a strategy that trades on its own runs.
+            bool confirm = com.TalnoNor.Trading.util.Utils.SilentConfirmation;
+            com.TalnoNor.Trading.util.Utils.SilentConfirmation = false;
             try
             {
                 strategy.Mode = Indicators.CustomColumnFactory.ModeOff;
@@ -102,6 +105,7 @@ namespace Tests.Panels015
             }
             finally
             {
+                com.TalnoNor.Trading.util.Utils.SilentConfirmation = confirm;
                 strategy.Mode = Indicators.CustomColumnFactory.ModeOff;
                 manager.skipRemoveConfirm = true;
                 manager.ChangeStrategy(strategy, ItemAction.Remove, ChangeType.All);
