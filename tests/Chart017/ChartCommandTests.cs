@@ -237,6 +237,99 @@ namespace Tests.Chart017
             }
         }
 
+        /// <summary>
+        /// The mouse trading button of the chart panel's tool strip switches the chart's mouse trading on: the
+        /// button stands checked and the quick-trade bar shows over the chart's bars; the price scale keeps its
+        /// mode (a log scale stays). A second click switches it off and hides the bar.
+        /// </summary>
+        [Fact]
+        public void MouseTradingButtonShowsTheQuickTradeBarAndKeepsTheScale()
+        {
+            Form form;
+            ChartTests.OpenChart(out form).Dispose();
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Bindings2.ComboBoxHelper.UiThreadControl = form;
+            AdvancedChartPanel2 panel = null;
+            try
+            {
+                Tests.Core018.PositionTests.Connect(server.Address);
+                panel = new AdvancedChartPanel2(Trading.Core.AppContext.TerminalContext(), false) { TopLevel = false, Dock = DockStyle.Fill };
+                form.Controls.Add(panel);
+                panel.Show();
+                panel.Chart.ApplyCashItem(new ChartTests.InstrumentBars(ChartTests.Bars(60, 0.5), ChartTests.EurUsd()));
+                panel.Chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.YAxisScale, DataMode.Logarithmic, true), false);
+                Application.DoEvents();
+                var button = (com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButton)typeof(AdvancedChartPanel2).GetField("mouseTradeButton", Hidden).GetValue(panel);
+                var bar = (OrderEntry2.ChartQuantityBarControl)typeof(AdvancedChartPanel2).GetField("_quantityBar", Hidden).GetValue(panel);
+                void Click()
+                {
+                    typeof(Control).GetMethod("OnClick", Hidden).Invoke(button, new object[] { EventArgs.Empty });
+                    Application.DoEvents();
+                }
+
+                Click();
+                Assert.True(button.Checked);
+                Assert.True(bar.ControlVisible && bar.Visible);
+                Assert.Equal(DataMode.Logarithmic, panel.Chart.ScaleSettings.ScaleType);
+                Click();
+                Assert.False(button.Checked);
+                Assert.False(bar.Visible);
+                Assert.Equal(DataMode.Logarithmic, panel.Chart.ScaleSettings.ScaleType);
+            }
+            finally
+            {
+                ChartMenuTests.ClosePanel(panel);
+                form.Close();
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+                TradeHistory.TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
+        /// The chart's side order entry trades the chart's symbol in the chart's account: filled by the panel's
+        /// refresh, its buy market button places the order, which the server fills into a position.
+        /// </summary>
+        [Fact]
+        public void SideOrderEntryBuysTheChartsSymbol()
+        {
+            Form form;
+            ChartTests.OpenChart(out form).Dispose();
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Bindings2.ComboBoxHelper.UiThreadControl = form;
+            AdvancedChartPanel2 panel = null;
+            bool confirm = com.TalnoNor.Trading.util.Utils.SilentConfirmation;
+            try
+            {
+                com.TalnoNor.Trading.util.Utils.SilentConfirmation = false;
+                TradeHistory.DataCache2 cache = Tests.Core018.PositionTests.Connect(server.Address);
+                var positions = (TradeHistory.PositionOrderCache)cache.OpenOrdersCache;
+                panel = new AdvancedChartPanel2(Trading.Core.AppContext.TerminalContext(), false) { TopLevel = false, Dock = DockStyle.Fill };
+                form.Controls.Add(panel);
+                panel.Show();
+                panel.Instrument = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                panel.populate();
+                panel.ShowOrderEntry = true;
+                Application.DoEvents();
+                var entry = (OrderEntry.NewStyleOrderEntryPanel)typeof(AdvancedChartPanel2).GetField("_orderEntry", Hidden).GetValue(panel);
+                Assert.Equal("EUR/USD", entry.SelectedSymbol?.ShortName);
+                Assert.Same(panel.Account, entry.SelectedAccount);
+                int before = positions.Positions2.Count;
+                Control buy = entry.Controls.Find("AdvancedCharOE.buyMarketButton", false).Single();
+                Assert.True(buy.Visible && buy.Enabled);
+                typeof(Control).GetMethod("OnClick", Hidden).Invoke(buy, new object[] { EventArgs.Empty });
+                Assert.True(Tests.Core018.PositionTests.WaitFor(() => positions.Positions2.Count > before), "the buy made no position");
+            }
+            finally
+            {
+                com.TalnoNor.Trading.util.Utils.SilentConfirmation = confirm;
+                ChartMenuTests.ClosePanel(panel);
+                form.Close();
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+                Tests.OrderEntry015.WorkingOrderTests.DisposeReplacedMarginBlocks();
+                TradeHistory.TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
         /// <summary>A drawing tool picked as the drawing tools do, pressed at one point and released at another.</summary>
         private static void Draw(AdvancedChartControl chart, DataCacheToolToolType type, int x1, int y1, int x2, int y2)
         {

@@ -11,17 +11,7 @@ namespace OrderEntry2
 			PerformLayout();
 		}
 
-		/// <summary>The chart's instrument (the chart panel hands it on each change; the drawings placed from the strip are for it).</summary>
-		public Trading.Orders.IInstrument Instrument { get; private set; }
-
-		/// <summary>The chart's account (handed on each change).</summary>
-		public com.TalnoNor.Trading.cache.Account Account { get; private set; }
-
-		public void SetInstrument(Trading.Orders.IInstrument instrument) { Instrument = instrument; }
-
-		public void SetAccount(com.TalnoNor.Trading.cache.Account account) { Account = account; }
-
-		/// <summary>The chart's scale mode (log / auto) is on: the chart panel's scale button state.</summary>
+		/// <summary>Mouse trading (or quick orders) is on: the chart panel's mouse trading button state.</summary>
 		public bool ScaleModeActive { get; set; }
 	}
 }

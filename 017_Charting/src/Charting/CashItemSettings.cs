@@ -104,17 +104,6 @@ namespace Charting
 
         public DataMode ScaleType { get; set; }
 
-        /// <summary>The price scale is logarithmic (the panel's log-scale switch).</summary>
-        public bool GetLogScale() { return ScaleType == DataMode.Logarithmic; }
-
-        /// <summary>Switches the logarithmic scale on, or off back to the regular scale (another mode stays as it is).</summary>
-        public void SetLogScale(bool on)
-        {
-            if (on)
-                ScaleType = DataMode.Logarithmic;
-            else if (ScaleType == DataMode.Logarithmic)
-                ScaleType = DataMode.Regular;
-        }
         public DataMode SeriesDataType { get; set; }
         public DataMode Mode { get => ScaleType; set => ScaleType = value; }
         public DataMode PriceScaleMode { get => ScaleType; set => ScaleType = value; }

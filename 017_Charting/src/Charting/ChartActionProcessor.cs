@@ -2166,7 +2166,7 @@ advancedChartActionState.IsVisible = AppHost.AppContext.CurrentContext().Cache.I
 break;
 case ChartProperty.TradingTool:
 advancedChartActionState.IsEnabled = chart.HasCorrectData;
-advancedChartActionState.IsChecked = chart.TradingRenderer.IsToolActive;
+advancedChartActionState.IsChecked = chart.TradingRenderer.ShowQuickTradingButtons;
 break;
 case ChartProperty.RecalculateBarPattern:
 advancedChartActionState.IsEnabled = !chart.BarPattern.IsCalculated;
@@ -2617,6 +2617,8 @@ case ChartProperty.RemoveAllOverlays: type = ChartProperty.Overlays; break;
 case ChartProperty.ShowOverlayPropertyWindow: type = ChartProperty.PlateOverlaySettings; break;
 // The overlay button asks for the overlay lookup.
 case ChartProperty.SymbolScreenCommand: type = ChartProperty.Overlays; break;
+// The mouse trading button switches the chart's trading tool.
+case ChartProperty.ToggleMouseTradeMenu: type = ChartProperty.TradingTool; break;
 case ChartProperty.YAxisScale: type = ChartProperty.ScaleType; details = new object[] { details, chart.ScaleSettings, chart.MainWindow }; break;
 // The zoom buttons and the wheel give the zoom as a drag direction: Plus in, Minus out, Zoom by rectangle.
 case ChartProperty.Zoom:

@@ -1940,7 +1940,6 @@ namespace Charting
 
         public bool FitAlerts { get; set; }
         public bool FitOrdersPositions { get; set; }
-        public bool IsToolActive { get; set; }
 
         #endregion
     }

@@ -234,7 +234,7 @@ namespace Charting
         // The chart's names of the screens above (as ChartStyles ScreenTypeNames reads them); those the
         // chart panel answers are its requests below that read the same parameters (the settings' default
         // page, the object manager's type, a panel's name, a script's file name, whether scripts may be
-        // edited, an overlay, a message box's texts and action, the cursor's time and price, a list of
+        // edited, an overlay, a message box's texts and action, mouse trading on or off, the cursor's time and price, a list of
         // instruments, an order's parameters, an order and its area).
         PanelSettings = ShowSettings,
         // The properties dialog of a study or drawing is the one the chart panel answers as
@@ -249,7 +249,7 @@ namespace Charting
         OverlayLookup = ShowNewOverlay,
         OverlaySettings = AddOverlayFromScript,
         Confirmation = ShowAdvancedMessageBox,
-        TradingTool = Screen11,
+        TradingTool = SetTradingFlag,
         SyncCursor = ScrollTo,
         ChangeSymbol = OpenPanels,
         TimeFrameEditor = Screen14,

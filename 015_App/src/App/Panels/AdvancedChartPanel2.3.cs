@@ -281,10 +281,10 @@ namespace App.Panels
                 if (forecastWindowComboBox != null)
                 {
                     forecastWindowComboBox.Populate();
-                    // The forecast selector is filled first, then matched to the symbol that is
-                    // already selected.
+                    // The side order entry is filled first (its accounts), then set to the symbol
+                    // that is already selected.
                     if (symbolLookup != null)
-                        forecastWindowComboBox.SetSelectedInstrument(symbolLookup.SelectedInstrument);
+                        forecastWindowComboBox.SetSymbol(symbolLookup.SelectedInstrument);
                 }
                 base.populate();
                 if (timeFrameToolStripMenu != null)

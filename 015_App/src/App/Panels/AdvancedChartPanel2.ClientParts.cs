@@ -5,7 +5,7 @@ namespace App.Panels
     /// <summary>
     /// The chart panel's own settings and lists the screen and action pieces (.3, .6) read: the client switch for
     /// scrolling by a long press on the price scale (off unless set), the panel's extra actions (none registered), and
-    /// the forecast window selector of the other panel generation (no piece of this rendering makes it: null).
+    /// the side order entry under the name the refresh gives it.
     /// </summary>
     partial class AdvancedChartPanel2
     {
@@ -19,13 +19,7 @@ namespace App.Panels
 
         private readonly List<global::AccountSelection.ActionInfo> advancedChartPanelActions = new List<global::AccountSelection.ActionInfo>();
 
-        private interface IForecastWindowSelector
-        {
-            void Populate();
-
-            void SetSelectedInstrument(object instrument);
-        }
-
-        private IForecastWindowSelector forecastWindowComboBox;
+        /// <summary>The chart's side order entry, which the panel's refresh fills (its accounts) and sets to the chart's symbol.</summary>
+        private OrderEntry.NewStyleOrderEntryPanel forecastWindowComboBox => _orderEntry;
     }
 }

@@ -143,7 +143,8 @@ namespace App.Panels
         /// The tool strip's buttons (.2 makes them) under the names the theme and texts piece (.4) gives them: the same
         /// tooltip keys tell which is which (mouse trading, add indicator, overlay, order entry, drawing tools, analysis
         /// tools, object manager, template list; the date button's two drop-down items carry their keys in Tag); the order
-        /// entry's toggle is its button.
+        /// entry's toggle is its button; the button that shows whether mouse trading is on (RefreshCursorState) is the
+        /// mouse trading button.
         /// </summary>
         private AdvancedButton TradingOnBtnCP { get { return mouseTradeButton; } }
         private AdvancedButton newBtnCP { get { return addIndicatorButton; } }
@@ -155,7 +156,7 @@ namespace App.Panels
         private AdvancedButton _templateBtn { get { return templateListButton; } }
         private AdvancedButton dateCBCP { get { return lastDateSelector; } }
         private AdvancedButton _orderEntryToggle { get { return oeButton; } }
-        private AdvancedButton scaleButton;
+        private AdvancedButton scaleButton { get { return mouseTradeButton; } }
         private AdvancedButton btnTimeSales;
         private AdvancedButton btnObjectManager { get { return objectManagerButton; } }
         private AdvancedButton btnScriptLookup { get { return addIndicatorButton; } }

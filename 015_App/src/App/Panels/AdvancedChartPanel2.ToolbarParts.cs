@@ -4,8 +4,8 @@ namespace App.Panels
     /// The tool bar parts jbInit (.2) sets up: the panel's kind (a chart panel), the chart's model kept for the views
     /// outside the chart, the accounts it offers, the container at the top that holds the tool strip (the panel's
     /// tool bar, not the base's popup menu of that name), whether the account lookup follows the number of accounts
-    /// (on), and the mouse trading controller and price scale tool bar of the other panel generation (no piece of this
-    /// rendering makes them: null).
+    /// (on), the mouse trading controller of the other panel generation (no piece of this rendering makes it: null) and
+    /// the quick-trade bar.
     /// </summary>
     partial class AdvancedChartPanel2
     {
@@ -30,12 +30,7 @@ namespace App.Panels
 
         private IMouseTradeController mouseTradeController;
 
-        /// <summary>The price scale's tool bar of the other generation (shows whether a scale mode is on); no piece makes it: null.</summary>
-        private interface IPriceScaleToolbar
-        {
-            bool ScaleActive { set; }
-        }
-
-        private IPriceScaleToolbar priceScaleToolbar;
+        /// <summary>The quick-trade bar over the chart, shown while mouse trading is on (RefreshCursorState).</summary>
+        private OrderEntry2.ChartQuantityBarControl priceScaleToolbar => _quantityBar;
     }
 }

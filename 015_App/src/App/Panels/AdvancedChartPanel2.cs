@@ -172,7 +172,8 @@ namespace App.Panels
                 if (chart != null && value != null)
                 {
                     chart.CommandExecutor.ExecuteCommand(new Charting.ChartCommand(Charting.ChartCommandType.SetInstrument), value);
-                    if (chartToolBar != null) chartToolBar.SetInstrument(value);
+                    // The side order entry trades the chart's instrument.
+                    if (_orderEntry != null) _orderEntry.SetSymbol(value);
                     SymbolLinking_Out(value != null ? value.InstrumentDescription : null);
                     if (secondaryPanel != null && secondaryPanel.SymbolView != null) secondaryPanel.SymbolView.Reset();
                 }
@@ -200,7 +201,7 @@ namespace App.Panels
                 }
 
                 chart.CommandExecutor.ExecuteCommand(new Charting.ChartCommand(Charting.ChartCommandType.SetAccount), value);
-                if (chartToolBar != null) chartToolBar.SetAccount(value);
+                if (_orderEntry != null) _orderEntry.SetAccount(value);
                 AccountLinking_Out(value.ToList());
             }
         }
@@ -210,30 +211,31 @@ namespace App.Panels
             // Auto scaling reports as enabled only when the setting is on, restricted mode is off
             // and the global scale lock is off. The setter stores the raw setting, so reading back
             // right after setting true can still return false.
-            // Auto scale is the chart's main window's (ChartWindow.AutoScale), as the
-            // visual-trading scale step sets it.
-            get { return chart.MainWindow.AutoScale && !global::FeatureToggles.IsRestrictedMode() && !AdvancedChart.ScaleLocked; }
+            // It is the chart's quick orders (on while Ctrl is held, OnModifierKeyPressed).
+            get { return chart.TradingRenderer.AllowQuickOrders && !global::FeatureToggles.IsRestrictedMode() && !AdvancedChart.ScaleLocked; }
             set
             {
-                chart.MainWindow.AutoScale = value;
+                chart.TradingRenderer.AllowQuickOrders = value;
                 RefreshCursorState();
             }
         }
 
         public bool IsLogScaleEnabled
         {
-            // The same gating as auto scale applies to log scale.
-            get { return chart.Settings.GetLogScale() && !global::FeatureToggles.IsRestrictedMode() && !AdvancedChart.ScaleLocked; }
+            // The same gating as auto scale applies to log scale. It is the chart's mouse trading
+            // (its trading tool, which the chart switches through the panel's SetTradingFlag).
+            get { return chart.TradingRenderer.ShowQuickTradingButtons && !global::FeatureToggles.IsRestrictedMode() && !AdvancedChart.ScaleLocked; }
             set
             {
-                chart.Settings.SetLogScale(value);
+                chart.TradingRenderer.ShowQuickTradingButtons = value;
                 RefreshCursorState();
             }
         }
 
         /// <summary>
-        /// The scale button shows as checked when either log or auto scale is effectively on. The
-        /// price scale toolbar is active only when that button exists, is checked and is enabled.
+        /// The scale button (the mouse trading button) shows as checked when either log or auto scale
+        /// (mouse trading or quick orders) is effectively on. The price scale toolbar (the quick-trade
+        /// bar) is shown only when that button exists, is checked and is enabled.
         /// </summary>
         private void RefreshCursorState()
         {
@@ -245,7 +247,7 @@ namespace App.Panels
                 scaleButton.Invalidate();
             }
 
-            if (priceScaleToolbar != null) priceScaleToolbar.ScaleActive = scaleButton != null && scaleButton.Checked && scaleButton.Enabled;
+            if (priceScaleToolbar != null) priceScaleToolbar.ControlVisible = scaleButton != null && scaleButton.Checked && scaleButton.Enabled;
         }
 
         public string LinkedSymbol
