@@ -330,6 +330,81 @@ namespace Tests.Chart017
             }
         }
 
+        /// <summary>
+        /// A template saved from a candle chart and applied to the chart after it was switched to a line, as the
+        /// template menu saves and applies it, brings the candles back.
+        /// </summary>
+        [Fact]
+        public void TemplateAppliedBringsItsChartStyleBack()
+        {
+            Form form;
+            ChartTests.OpenChart(out form).Dispose();
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Bindings2.ComboBoxHelper.UiThreadControl = form;
+            AdvancedChartPanel2 panel = null;
+            string name = "ChartCommandTests " + Guid.NewGuid().ToString("N");
+            try
+            {
+                panel = new AdvancedChartPanel2(Trading.Core.AppContext.TerminalContext(), false) { TopLevel = false, Dock = DockStyle.Fill };
+                form.Controls.Add(panel);
+                panel.Show();
+                panel.Chart.ApplyCashItem(new ChartTests.InstrumentBars(ChartTests.Bars(60, 0.5), ChartTests.EurUsd()));
+                panel.Chart.DataSource.Instrument = ChartTests.EurUsd();
+                Application.DoEvents();
+                Accounts.TemplateStore.Instance.SaveTemplate(name, panel.GetXmlSettings(true, true, true), panel.GetXmlSettings(false, true, true));
+                panel.Chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.ChartStyle, new ChartStyleOption(ChartStyleKind.Line), true), false);
+                Assert.Equal(com.TalnoNor.Trading.AdvancedChartNamespace.AdvancedChartDrawingType.Line, panel.Chart.MainPriceRenderer.DrawingType);
+
+                string path = Accounts.TemplateStore.Instance.Templates.Single(template => template.name == name).path;
+                panel.ApplyTemplate(name, (XmlElement)Accounts.TemplateStore.Instance.LoadMainSettings(path).FirstChild,
+                    (XmlElement)Accounts.TemplateStore.Instance.LoadInstrumentsSettings(path).FirstChild);
+                Assert.Equal(com.TalnoNor.Trading.AdvancedChartNamespace.AdvancedChartDrawingType.Candle, panel.Chart.MainPriceRenderer.DrawingType);
+            }
+            finally
+            {
+                Accounts.TemplateStore.Instance.RemoveTemplate(name);
+                ChartMenuTests.ClosePanel(panel);
+                form.Close();
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+            }
+        }
+
+        /// <summary>
+        /// A press on the link-colour button of a chart panel's header (where its painter puts the menu button)
+        /// is the press its mouse-down handler opens the link-colour menu for; the colour picked stays over a restart.
+        /// </summary>
+        [Fact]
+        public void HeaderLinkButtonIsTheLinkMenusButton()
+        {
+            Form form;
+            ChartTests.OpenChart(out form).Dispose();
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Bindings2.ComboBoxHelper.UiThreadControl = form;
+            AdvancedChartPanel2 panel = null;
+            try
+            {
+                panel = new AdvancedChartPanel2(Trading.Core.AppContext.TerminalContext(), false) { TopLevel = false, Dock = DockStyle.Fill };
+                form.Controls.Add(panel);
+                panel.Show();
+                Type panelBase = typeof(ApplicationPanelBase);
+                panelBase.GetField("lockZone", Hidden).SetValue(panel, new System.Drawing.Rectangle(200, 2, 25, 25));
+                object zone = panelBase.GetMethod("HitTestBorder2", Hidden).Invoke(panel, new object[] { new System.Drawing.Point(212, 14) });
+                Assert.Equal(HeaderButton.Menu, zone);
+                // The colour picked in that menu is saved with the panel and read back at the next start.
+                panel.SetLinkColor(ApplicationPanelBase.ButtonState.Red);
+                var saved = new ChartStyles.PropertyItem(ChartStyles.PropertyItem.FindByKey(panel.Properties, "SymbolLinkColor").ToXml());
+                panel.SetLinkColor(ApplicationPanelBase.ButtonState.None);
+                panel.callBack(new System.Collections.ArrayList { saved });
+                Assert.Equal(ApplicationPanelBase.ButtonState.Red, panel.m_linking);
+            }
+            finally
+            {
+                ChartMenuTests.ClosePanel(panel);
+                form.Close();
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+            }
+        }
+
         /// <summary>A drawing tool picked as the drawing tools do, pressed at one point and released at another.</summary>
         private static void Draw(AdvancedChartControl chart, DataCacheToolToolType type, int x1, int y1, int x2, int y2)
         {

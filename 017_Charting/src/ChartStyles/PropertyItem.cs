@@ -293,7 +293,21 @@ namespace ChartStyles
         public string GroupKey { get; set; }
         public string FormattedCategory { get; set; }
 
-        public PropertyEditorKind EditorKind { get; set; }
+        /// <summary>
+        /// How the editor shows the setting. A combo box holds the int of the item chosen: its value type is 0
+        /// (the twin chart settings' COMBOBOX_TYPE), so the value read back from saved settings is that int.
+        /// </summary>
+        public PropertyEditorKind EditorKind
+        {
+            get { return editorKind; }
+            set
+            {
+                editorKind = value;
+                if (value == PropertyEditorKind.ComboBox)
+                    ValueType = 0;
+            }
+        }
+        private PropertyEditorKind editorKind;
         /// <summary>The back tester's name for EditorKind.</summary>
         public PropertyEditorKind Editor { get { return EditorKind; } set { EditorKind = value; } }
 

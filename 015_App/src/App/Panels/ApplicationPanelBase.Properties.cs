@@ -9,14 +9,16 @@ namespace App.Panels
         /// items to it, so a kept list would hold them once more on each read, and callBack would take the first,
         /// oldest value back) with, at their current values, the items callBack reads back from saved settings:
         /// the toolbar item, which the chart panel places in its group, and the panel's place in its workspace's
-        /// dock layout ("guid", PersistId), by which the layout finds the panel again on load.
+        /// dock layout ("guid", PersistId), by which the layout finds the panel again on load, and its symbol link
+        /// colour ("SymbolLinkColor"), so that linked panels stay linked.
         /// </summary>
         private void ListCommonProperties()
         {
             legacyItems = new ArrayList
             {
                 new PropertyItem("panel.caption.showHideToolbar", ShowToolBar, 4, "property.appearance"),
-                new PropertyItem("guid", PersistId, 0, "property.hidden")
+                new PropertyItem("guid", PersistId, 0, "property.hidden"),
+                new PropertyItem("SymbolLinkColor", (int)linkColor, 0, "property.hidden")
             };
         }
     }

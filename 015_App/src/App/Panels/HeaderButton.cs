@@ -1,19 +1,15 @@
 namespace App.Panels
 {
-    /// <summary>The part of a panel's header under the mouse (a button, the caption, the account link ...); also named HitZone.</summary>
+    /// <summary>
+    /// The zones of a panel's header: its caption and its buttons. The header's painter and its mouse-down
+    /// handler name each zone one way (Close, Minimize, ...); its tooltips (HitIn...), its hit test
+    /// (HitTestBorder2, also named HitZone) and the placement of its menus name the same zones another way:
+    /// those names stand for the same values.
+    /// </summary>
     public enum HeaderButton
     {
         None,
         HitInVoid,
-        HitInHeaderText,
-        HitInCloseButton,
-        HitInMinimizeButton,
-        HitInMaximizeButton,
-        HitInShowInFullSize,
-        HitInMenuButton,
-        HitInExpandButton,
-        HitIAccountLinkText,
-        HitIAccountLinkButton,
         Caption,
         Close,
         Minimize,
@@ -23,14 +19,24 @@ namespace App.Panels
         Linking,
         HotKeyGroup,
         MultiWndAccounts,
-        // The zones HitTestBorder2 reports (also named HitZone).
-        Header,
-        Actions,
-        LinkMenu,
-        AccountLink,
-        Lock,
-        Dock,
-        FullSize,
-        CloseZone
+        HitInHeaderText = Caption,
+        Header = Caption,
+        HitInCloseButton = Close,
+        HitInMinimizeButton = Minimize,
+        CloseZone = Minimize,
+        HitInMaximizeButton = Maximize,
+        // The link-colour menu button.
+        HitIAccountLinkText = Menu,
+        Lock = Menu,
+        LinkMenu = Menu,
+        // The panel's actions (or help) button.
+        HitInMenuButton = Help,
+        Actions = Help,
+        HitInExpandButton = Linking,
+        Dock = Linking,
+        HitInShowInFullSize = HotKeyGroup,
+        FullSize = HotKeyGroup,
+        HitIAccountLinkButton = MultiWndAccounts,
+        AccountLink = MultiWndAccounts,
     }
 }
