@@ -216,7 +216,7 @@ namespace Tests.Backtest015
 
         // The strategy below compiled by the program's compiler (on a worker thread: waiting for it on the
         // test's thread deadlocks); the library's path.
-        private static string CompileStrategy()
+        internal static string CompileStrategy()
         {
             string work = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "backtest015-" + Guid.NewGuid().ToString("N"));
             System.IO.Directory.CreateDirectory(work);

@@ -6,6 +6,7 @@ namespace BuilderPanels
         internal Builder.BackTestSettings ScriptItem
         {
             get { return testItem; }
+            set { testItem = value; }
         }
     }
 }

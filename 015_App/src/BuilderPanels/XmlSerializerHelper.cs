@@ -13,7 +13,10 @@ namespace BuilderPanels
         {
             TypeNameHandling = TypeNameHandling.All,
             ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
-            ConstructorHandling = ConstructorHandling.AllowNonPublicDefaultConstructor
+            ConstructorHandling = ConstructorHandling.AllowNonPublicDefaultConstructor,
+            // A serializable type is written by its fields, so those it marks NonSerialized (its data cache, account,
+            // instrument and owner) stay out, as in its binary form.
+            ContractResolver = new Newtonsoft.Json.Serialization.DefaultContractResolver { IgnoreSerializableAttribute = false }
         };
 
         /// <summary>The object's text; indented when asked (the statistic report).</summary>

@@ -100,6 +100,9 @@ namespace Optimization
 
         internal com.TalnoNor.Trading.BackTestingProgressInfo Progress { get; set; }
 
+        /// <summary>Why the last run failed (the back tester's message); null after a run that did not fail.</summary>
+        internal string ErrorMessage { get; set; }
+
         /// <summary>The settings of the item under test.</summary>
         internal Builder.BackTestSettings Settings { get; set; }
 
@@ -224,6 +227,8 @@ namespace Optimization
             {
                 tester.ProgressIncremented -= ReportProgress;
             }
+            if (!isCompleted)
+                ErrorMessage = tester.pendingMessage;
             if (isCompleted)
             {
                 PerformItems = item.TestedStrategy;
@@ -231,6 +236,22 @@ namespace Optimization
             }
             Stop();
             return isCompleted;
+        }
+
+        /// <summary>
+        /// An indicator script run with the item's settings: the indicator the program's module store loads for the
+        /// module becomes the run's module and the panels hear IndicatorLoaded. False when the store has no such indicator.
+        /// </summary>
+        internal bool RunTest(App.Scripting.ProjectModule module, Builder.BackTestSettings item)
+        {
+            TradeHistory.IndicatorManager store = TradeHistory.TradeApplication.Instance.TradeManager.ModuleStore;
+            Indicators.ScriptIndicator indicator = module == null ? null : store.LoadByName(module.Name, module.ModuleType);
+            if (indicator == null)
+                return false;
+            Settings = item;
+            CurrentModule = indicator;
+            IndicatorLoaded?.Invoke(indicator);
+            return true;
         }
 
         /// <summary>Stops the run: the debugger is released, the clock stopped and the panels told.</summary>

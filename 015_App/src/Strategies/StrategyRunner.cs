@@ -8,6 +8,11 @@ using ScriptHistory;
 using __n769bd89d87ef98146d31cb91;
 using __n7c02b70b3376f1deba9be1e3;
 using __nace610bb5dc23c8bbc321a66;
+using StrategyItem = Builder.BackTestSettings;
+using ScriptModule = App.Scripting.ProjectModule;
+using __na62eb7740ce030b4ee4dc758 = App.Scripting.Solution;
+using __n1cace11799bee09ce3450c8a = App.Scripting.ScriptModule2;
+using BacktestResultFile = BuilderPanels.BacktestResult;
 
 namespace Strategies
 {
@@ -48,8 +53,8 @@ namespace Strategies
         private StrategyItem GetStrategyBase(InputData data, ScriptModule module)
         {
             StrategyItem strat = new StrategyItem(null);
-            TalnoNor.Workspaces.zd.leo(strat, module);
-            strat.ltq(null, data.Properties);
+            strat.LoadParameters(Builder.BuilderManager.Instance.Tester.CreateProcess(module, false));
+            strat.ApplyProperties(null, data.Properties);
             return strat;
         }
 
@@ -65,7 +70,7 @@ namespace Strategies
             {
                 // The time zone is set first so that everything loaded or computed afterwards uses
                 // the caller's zone.
-                ApplicationContext.TerminalContext().__n8bcef8ae2f3158f43c5dc967().__nfb9cdaed65ef3dae1a2d7ff6(data.CurrentTimeZoneId);
+                ApplicationContext.TerminalContext().__n8bcef8ae2f3158f43c5dc967().SetTimeZone(data.CurrentTimeZoneId);
 
                 if (!File.Exists(data.FileName))
                 {
@@ -74,8 +79,8 @@ namespace Strategies
                 }
 
                 // Loading passes false; only container modules go through the extra step below.
-                __na62eb7740ce030b4ee4dc758 moduleIo = zx.arbj.arbq;
-                var module = moduleIo.__n519fb2d157432890941d6a0c(data.FileName, false);
+                __na62eb7740ce030b4ee4dc758 moduleIo = Builder.BuilderManager.Instance.Solution;
+                var module = moduleIo.AddModule(data.FileName, false);
 
                 if (module == null)
                 {
@@ -85,13 +90,13 @@ namespace Strategies
 
                 if (module is __n1cace11799bee09ce3450c8a container)
                 {
-                    moduleIo.__n70eb457db5e8f0eb1af64aba(container);
+                    moduleIo.BuildAsync(container).GetAwaiter().GetResult();
                 }
 
                 var si = this.GetStrategyBase(data, module);
                 // Clears any error left from an earlier run, because this field is copied into
                 // ErrorMessage after the run.
-                zx.arbj.arbt.nzi = null;
+                Builder.BuilderManager.Instance.Runner.ErrorMessage = null;
                 
                 int barCount = 0;
                 bool result = false;
@@ -103,7 +108,7 @@ namespace Strategies
                     System.Action func = () =>
                     {
                         ena.ShowToolBar = true;
-                        ena.nnc(true, module.ModuleType);
+                        ena.OnBacktestingStateChanged(true, module.ModuleType);
                     };
 
                     // The toolbar change touches Windows Forms controls, so it is marshalled to
@@ -117,22 +122,22 @@ namespace Strategies
                         func();
                     }
 
-                    ena.nmq = si;
-                    zx.arbj.lwh(ena, ena.nmq);
-                    ena.nnr(ena.nmq, false);
-                    ena.ykp.__n10ef7b41cdffb62dad588fc6 = __n5cc6112f3f124048d05d569a.ReadOnly;
+                    ena.ScriptItem = si;
+                    Builder.BuilderManager.Instance.ApplyChartSettings(ena, ena.ScriptItem);
+                    ena.SetTestItem(ena.ScriptItem, false);
+                    ena.Chart.__n10ef7b41cdffb62dad588fc6 = __n5cc6112f3f124048d05d569a.ReadOnly;
                     // Resets the streamed bar counter, so throttled redraws start again from bar
                     // 0.
-                    ena.ykp.__nc3b8b7bc2008198c4b5909ac(() => barCount = 0);
-                    if (module.ModuleType == Runtime.Shared.ProjectType.IndicatorScript)
+                    ena.Chart.LoadHistoryNewStarted += () => barCount = 0;
+                    if (module.ModuleType == Runtime.Shared.ProjectType.Indicator)
                     {
-                        ena.ykp.__n446a2eb97cec9a5d9d2743aa(true, false, false);
+                        ena.Chart.ReloadChart(true, false, false);
                     }
 
                     // Blocks until the refresh callback sets the flag. The helper is given 100 and
                     // 10 and no result is checked, so a timeout just goes on.
                     var refreshed = false;
-                    ((__nc9b6f0ddef3695a02dd242d8)ena.ykp).__n54092f05afce451823b4023a.__nea9f1bfc7a00a99e178f477b = new AppPaths.__nfb710eb974600bebb7124f48(() => refreshed = true);
+                    ena.Chart.AddRefreshCallback(() => refreshed = true);
                     ThreadPoolRunner.__n4f1e5ba3df22d5bd943b58ca(100, 10, false, () => refreshed);
                 }
 
@@ -141,13 +146,13 @@ namespace Strategies
                 // Baseline for the throttle below, in DateTime ticks rather than Stopwatch ticks.
                 var lastUpdate = DateTime.Now.Ticks;
 
-                if (module.ModuleType == Runtime.Shared.ProjectType.IndicatorScript)
+                if (module.ModuleType == Runtime.Shared.ProjectType.Indicator)
                 {
                     // The subscription is added on each indicator run and never removed here, so
                     // repeated runs stack handlers.
-                    zx.arbj.arbt.nyo += (ind) =>
+                    Builder.BuilderManager.Instance.Runner.IndicatorLoaded += (ind) =>
                     {
-                        ind.__n1330bfb6faa6210c379f9024 += () =>
+                        ind.Updated += (sender, e) =>
                         {
                             // Reads through Instance so the handler sees the current state if ena
                             // has since been cleared.
@@ -161,8 +166,8 @@ namespace Strategies
                             // skipped bars.
                             if (now - lastUpdate > THROTTLE_TIME_IN_NANO_SECOND)
                             {
-                                Instance.ena.ykp.CheckAndSeti1(barCount);
-                                ((__nc9b6f0ddef3695a02dd242d8)Instance.ena.ykp).__n64d31c99693264ba3f55bb29();
+                                Instance.ena.Chart.CheckAndSeti1(barCount);
+                                Instance.ena.Chart.RequestRedraw();
                                 lastUpdate = now;
                             }
                             barCount++;
@@ -174,33 +179,33 @@ namespace Strategies
                         // History has to finish loading before the indicator runs, otherwise it
                         // would see no bars; the wait uses 50 and 1000.
                         var historyLoad = false;
-                        ena.ykp.__n05a4f8109c1f40a47c7a333f(new AppPaths.__nfb710eb974600bebb7124f48(() => historyLoad = true));
-                        ena.ykp.__n446a2eb97cec9a5d9d2743aa(false, false, false);
+                        ena.Chart.SubscribeLoaded(() => historyLoad = true);
+                        ena.Chart.ReloadChart(false, false, false);
                         ThreadPoolRunner.__n4f1e5ba3df22d5bd943b58ca(50, 1000, false, () => historyLoad);
-                        ((__nc9b6f0ddef3695a02dd242d8)ena.ykp).__n54092f05afce451823b4023a.__nea9f1bfc7a00a99e178f477b = new AppPaths.__nfb710eb974600bebb7124f48(() =>
+                        ena.Chart.AddRefreshCallback(() =>
                         {
-                            ena.ykp.CheckAndSeti1(0);
-                            zx.arbj.arbt.oba(module, si);
+                            ena.Chart.CheckAndSeti1(0);
+                            Builder.BuilderManager.Instance.Runner.RunTest(module, si);
                             result = true;
                         });
                     }
                     // Runs at once as well, and result is set to true whether or not anything was
                     // produced.
-                    zx.arbj.arbt.oba(module, si);
+                    Builder.BuilderManager.Instance.Runner.RunTest(module, si);
                     result = true;
                 }
                 else
                 {
                     if (ena != null)
                     {
-                        ena.nnb();
+                        ena.DisableDelayControl();
                     }
                     // For non-indicator modules the argument order is swapped and a real success
                     // flag comes back.
-                    result = zx.arbj.arbt.oba(si, module);
+                    result = Builder.BuilderManager.Instance.Runner.RunTest(si, module);
                     if (ena != null)
                     {
-                        ena.nna();
+                        ena.EnableDelayControl();
                     }
                 }
 
@@ -209,9 +214,9 @@ namespace Strategies
                 {
                     // Switches the run state off even when the run failed, so the UI does not stay
                     // in running mode.
-                    ena.nnc(false, module.ModuleType);
+                    ena.OnBacktestingStateChanged(false, module.ModuleType);
                 }
-                this.ErrorMessage = zx.arbj.arbt.nzi;
+                this.ErrorMessage = Builder.BuilderManager.Instance.Runner.ErrorMessage;
                 // Fails if there is an error text, even when the run reported success.
                 if (!result || !string.IsNullOrEmpty(this.ErrorMessage))
                 {
@@ -220,18 +225,18 @@ namespace Strategies
 
                 // Only a Strategy result produces a backtest file; any other type returns false
                 // without an ErrorMessage.
-                var strategy = si.lrw as Strategy.Strategy;
+                var strategy = si.TestedStrategy as Performance.IAccountPerformItems;
                 if (strategy == null)
                 {
                     return false;
                 }
                 // Elapsed time covers loading, any waits and the run itself, because the stopwatch
                 // started before them.
-                new Statistics.BacktestResultFile(strategy, data.SourceFileName, 0.00, 1, sw.Elapsed, "1", new ArrayList(), false, Statistics.BacktestResultFile.brr.IndicatorScript, false)
+                new BacktestResultFile(strategy, data.SourceFileName, 0.00, 1, sw.Elapsed, "1", new ArrayList(), false, BacktestResultFile.StorageLocation.Reports, false)
                 {
-                    nku = data.OutputFileName,
-                    nko = si.lrq
-                }.nma();
+                    SaveFileName = data.OutputFileName,
+                    IndicatorsElement = si.IndicatorsInfo
+                }.Save();
                 return true;
             }
             catch (Exception e)
@@ -244,7 +249,7 @@ namespace Strategies
 
         public void Reset()
         {
-            zx.arbj.arbt.obe();
+            Builder.BuilderManager.Instance.Runner.Reset();
         }
 
         public void OnCompleted()

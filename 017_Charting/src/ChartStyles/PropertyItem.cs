@@ -8,6 +8,7 @@ namespace ChartStyles
     /// A chart setting as the property editor shows it: the chart's name of Charting.DynProperty.
     /// The chart hands these out in its Properties lists and reads them back in callBack.
     /// </summary>
+    [System.Serializable]
     public class PropertyItem : Charting.DynProperty
     {
         public PropertyItem()

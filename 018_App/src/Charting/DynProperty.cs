@@ -14,6 +14,7 @@ namespace Charting
     /// code decides how the XML constructor parses the value and how ToXmlNode writes it back, so
     /// the two switches must be changed together.
     /// </summary>
+    [Serializable]
     public partial class DynProperty
     {
         private bool isValid = true;
@@ -36,8 +37,8 @@ namespace Charting
         private string valueDisplayName;
         public DependencyMode DependencyModeValue;
         public bool DependencyResult;
-        public DependencyRule DependencyCallback;
-        private DynamicProperty valueEditor;
+        [NonSerialized] public DependencyRule DependencyCallback;
+        [NonSerialized] private DynamicProperty valueEditor;
         public bool EnabledWhenTrue;
         public bool EnabledWhenFalse;
         public string Caption;
@@ -55,15 +56,15 @@ namespace Charting
         public bool UseCheckBox;
         public object DefaultValue;
         public string Tooltip;
-        public ItemSource ItemSourceValue;
-        public LabelSpec ValueConverterValue;
+        [NonSerialized] public ItemSource ItemSourceValue;
+        [NonSerialized] public LabelSpec ValueConverterValue;
         public bool IsEditable;
         public string Key;
         public string Description;
         public delegate bool ValueValidator(DynProperty dp, object value, out string error);
         public delegate bool DependencyRule(DynProperty mainProperty, DynProperty assignedProperty);
         public bool NotSerialize;
-        public DynProperty.ValueValidator Validator;
+        [NonSerialized] public DynProperty.ValueValidator Validator;
 
         public static System.Action<object, bool, string> ValueChanged;
         private int type;

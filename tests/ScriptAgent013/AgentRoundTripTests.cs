@@ -1,0 +1,93 @@
+using System;
+using System.Collections;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using com.TalnoNor.Trading;
+using ControlLayout;
+using Tests.Connect006;
+using TradeHistory;
+using Xunit;
+using AgentChannels = __nace610bb5dc23c8bbc321a66.__n4e7538eb4514b00f1b4134b8;
+
+namespace Tests.ScriptAgent013
+{
+    /// <summary>
+    /// The script agent's round trip as the terminal drives it (ControlLayout.AgentClient): the client starts
+    /// ScriptAgent.exe beside the program and hands it a back test of a compiled strategy; the agent logs in with the
+    /// saved connection, runs the test on the simulated server, answers its progress and result and writes the result
+    /// file; a second task on the same agent is stopped by the client.
+    /// </summary>
+    public class AgentRoundTripTests : IClassFixture<StandInServer>
+    {
+        private readonly StandInServer server;
+
+        public AgentRoundTripTests(StandInServer server)
+        {
+            this.server = server;
+        }
+
+        [Fact]
+        public void TheAgentRunsABackTestAnswersItsResultAndIsStopped()
+        {
+            string strategy = Tests.Backtest015.BackTesterTests.CompileStrategy();
+            Tests.Core018.PositionTests.Connect(server.Address);
+            // The login's saved connection (in the settings folder's program.ini) is the one the agent logs in with.
+            Charting.AppConfig.LoadSettings();
+            string settingsFile = Charting.SettingsXmlStore.FilePath;
+            string savedSettings = File.ReadAllText(settingsFile);
+            TradeApplication.Instance.Connections.activeConnections[0].SavePassword = true;
+            Connections.VendorConnection.SaveConnectionSettings();
+            Assert.Contains(server.Address, File.ReadAllText(settingsFile));
+            string result = Path.Combine(Path.GetTempPath(), "agent-result-" + Guid.NewGuid().ToString("N") + ".xml");
+            // The test's settings: the last three hours of the item's default instrument.
+            DateTime now = DateTime.UtcNow;
+            ArrayList lastHour = new ArrayList
+            {
+                new ChartStyles.PropertyItem("Range", (int)Optimization.RangeType.Custom, 3, "property.General"),
+                new ChartStyles.PropertyItem("RangeTime", Tuple.Create(now.AddHours(-3), now), 3, "property.General")
+            };
+            string id = null;
+            int agent = -1;
+            try
+            {
+                Assert.True(AgentClient.Instance.fwf(strategy, null, lastHour, result, out id, out agent, strategy), "first task");
+                BackTestingResultInfo info = null;
+                bool progressSeen = false;
+                Assert.True(ThreadRunner.PollUntil(200, 600, () =>
+                {
+                    info = AgentClient.Instance.fwh(id, agent);
+                    progressSeen |= info != null && info.progressInfo != null;
+                    return info != null && info.Finished;
+                }), info == null ? "no answer" : info.ErrorMsg);
+                Assert.True(info.Success, info.ErrorMsg);
+                Assert.True(progressSeen, "progress");
+                // The result file: the strategy's round trip, its buy and its closing sell.
+                var file = new BuilderPanels.BacktestResult(result, true, 0);
+                Assert.Equal(2, file.TradeMessages.Count);
+                Assert.True(file.TradeMessages[1].IsClosing);
+
+                // A second task on the same (now idle) agent, stopped by the client once it has begun: it ends without success.
+                string stopped;
+                int sameAgent;
+                Assert.True(AgentClient.Instance.fwf(strategy, null, lastHour, result, out stopped, out sameAgent, strategy), "second task");
+                Assert.Equal(agent, sameAgent);
+                Assert.True(ThreadRunner.PollUntil(100, 300, () => (info = AgentClient.Instance.fwh(stopped, sameAgent)) != null && info.progressInfo != null), "no progress");
+                AgentClient.Instance.fwi(stopped, sameAgent);
+                Assert.True(ThreadRunner.PollUntil(100, 100, () => (info = AgentClient.Instance.fwh(stopped, sameAgent)) != null && (info.Finished || info.ErrorMsg != null)), info == null ? "no answer" : "running");
+                Assert.False(info.Success);
+            }
+            finally
+            {
+                foreach (var window in AgentChannels.__n7159e6af45bb3d6c01127c6a(-1, AgentChannels.__nb136f2f43122a4631b7c1586()).Where(w => w.Handle == agent))
+                {
+                    try { Process.GetProcessById(window.ProcessId).Kill(); } catch (ArgumentException) { }
+                }
+                TradeApplication.TradePanel?.Connections.DisconnectAll();
+                TradeApplication.Instance.Connections.DisconnectAll();
+                File.Delete(result);
+                File.WriteAllText(settingsFile, savedSettings);
+            }
+        }
+    }
+}
