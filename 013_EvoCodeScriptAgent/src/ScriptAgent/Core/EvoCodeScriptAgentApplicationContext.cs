@@ -60,6 +60,7 @@ namespace ScriptAgent.Core {
         }
 
         private void OnTimerTick(object obj) {
+            Builder.BuilderManager.ResumeDebugger();
             DateTime c = Utils.GetCurrentTime();
             // While a backtest is active and reporting, activity is refreshed every tick, so a
             // long run never hits the inactivity exit.
@@ -247,6 +248,8 @@ namespace ScriptAgent.Core {
                         EvoCodeScriptAgentMessage.CreateResponceMessage(inputMsg, am), at.mainForm);
                     break;
                 case "STOP_BACKTESTING":
+                    EvoCodeScriptAgentSettings settings = new EvoCodeScriptAgentSettings();
+                    settings.BacktesterSpeed = Utils.__n2b6149fa6f2d8bcbce843600;
                     id = (String)inputMsg.Data;
                     // An unknown id is ignored. The empty catch keeps a failed stop from ending
                     // message processing.
@@ -312,8 +315,28 @@ namespace ScriptAgent.Core {
                     break;
 
                 default:
-                    // Other commands are ignored: the data cache tasks ("DATACACHE_TASK_PREFIX_" and a task type) are
-                    // not sent by the terminal's client, whose agent logs in with a session of its own.
+                    // Other commands must be "DATACACHE_TASK_PREFIX_" plus an enum member name in
+                    // upper case. For example, a member named Bars matches
+                    // "DATACACHE_TASK_PREFIX_BARS". The match is case-sensitive, and a command
+                    // with no match is ignored.
+                    string asString = inputMsg.Command;
+                    if (string.IsNullOrEmpty(asString)) return;
+                    TradeHistory.DataCache2.__n7eb5552e077b6f4335544565? intEnum = null;
+                    foreach (TradeHistory.DataCache2.__n7eb5552e077b6f4335544565 item in Enum.GetValues(typeof(TradeHistory.DataCache2.__n7eb5552e077b6f4335544565))) {
+                        string enumString = "DATACACHE_TASK_PREFIX_" + item.ToString().ToUpper();
+                        if (enumString == asString) {
+                            intEnum = item;
+                            break;
+                        }
+                    }
+
+                    if (!intEnum.HasValue) return;
+                    // The task is recorded so WaitForDataCache waits for it. Data that is not a
+                    // string is passed as null.
+                    at.AddPendingTask(Task.Factory.StartNew(() => {
+                        Charting.AppContext.Instance.__n01dfe710683c3796b364e396.DCache.__nacfd38aef54d6ac262a2379b(
+                            intEnum.Value, inputMsg.Data as string);
+                    }));
                     break;
             }
         }
@@ -371,12 +394,13 @@ namespace ScriptAgent.Core {
 
                 // InitializeApplication runs before Application.Run, so no window messages are
                 // pumped until initialization ends.
-                InitializeApplication(app);
+                InitializeApplication(app, null);
                 Application.Run(app);
             } catch { }
         }
 
-        internal static void InitializeApplication(EvoCodeScriptAgentApp evoCodeScriptAgentApp) {
+        internal static void InitializeApplication(EvoCodeScriptAgentApp evoCodeScriptAgentApp,
+                EvoCodeScriptAgentSettings settings = null) {
             // The settings document (program.ini in the settings folder: the saved connection, the proxy) is loaded
             // before the application reads its connections from it, as the terminal's start does.
             Charting.AppConfig.LoadSettings();
