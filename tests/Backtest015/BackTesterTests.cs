@@ -216,18 +216,18 @@ namespace Tests.Backtest015
 
         // The strategy below compiled by the program's compiler (on a worker thread: waiting for it on the
         // test's thread deadlocks); the library's path.
-        internal static string CompileStrategy()
+        internal static string CompileStrategy(string text = StrategySource, string name = "BuyOnTenthBar")
         {
             string work = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "backtest015-" + Guid.NewGuid().ToString("N"));
             System.IO.Directory.CreateDirectory(work);
-            string source = System.IO.Path.Combine(work, "BuyOnTenthBar.cs");
-            System.IO.File.WriteAllText(source, StrategySource);
+            string source = System.IO.Path.Combine(work, name + ".cs");
+            System.IO.File.WriteAllText(source, text);
             string programBin = System.IO.Path.GetFullPath(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "019_RREB", "bin", "Debug"));
             var options = new BuildTools.CompileOptions(source, work, source);
             options.Outputs.Add(System.IO.Path.Combine(programBin, "RREB.exe"));
             var compiled = System.Threading.Tasks.Task.Run(() => new BuildTools.ExternalCompiler().CompileAssemblyAsync(options)).GetAwaiter().GetResult();
             Assert.True(compiled.Item1, string.Join("; ", compiled.Item2.Select(e => e.Message)));
-            return System.IO.Path.Combine(work, "BuyOnTenthBar.dll");
+            return System.IO.Path.Combine(work, name + ".dll");
         }
 
         // Buys 2 at market when its tenth bar opens and closes that position (the id of its trade)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using Builder;
 using com.TalnoNor.Trading.controls.builder.cache;
 using ProjectWizard;
@@ -143,5 +144,139 @@ namespace Tests.Backtest015
                 com.TalnoNor.Trading.util.Utils.IsSilentMode = silent;
             }
         }
+
+        /// <summary>
+        /// An optimization as the builder's run starts it in optimization mode (its runner with the item and the
+        /// compiled strategy, the optimizer panel open): the builder optimizes walk-forward, so for each window the
+        /// brute-force search over the strategy's entry bar runs its passes as back tests on script agents
+        /// (ScriptAgent.exe, logged in to the simulated server with the saved connection), the window's best is
+        /// re-tested on the window's check days, and both are reported to the optimizer panel's walk-forward table.
+        /// </summary>
+        [Fact]
+        public void AnOptimizationRunsItsPassesOnScriptAgentsAndReportsItsWindows()
+        {
+            string strategy = BackTesterTests.CompileStrategy(StrategySource, "BuyOnBar");
+            Action restoreSettings = Tests.ScriptAgent013.AgentRoundTripTests.LogInForAgents(server);
+            int[] agentsBefore = Tests.ScriptAgent013.AgentRoundTripTests.RunningAgents();
+            bool silent = com.TalnoNor.Trading.util.Utils.IsSilentMode;
+            com.TalnoNor.Trading.util.Utils.IsSilentMode = true;
+            System.Windows.Forms.Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            System.Windows.Forms.Control uiThread = new System.Windows.Forms.Control();
+            uiThread.CreateControl();
+            Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
+            TalnoNor.Workspaces.WorkspaceManager workspaces = Screens.MainForm.Instance.Docking;
+            TalnoNor.Workspaces.Workspace workspace = null;
+            App.Panels.ApplicationPanelBase panel = null;
+            var optimized = new List<BuilderPanels.BacktestResult>();
+            var retested = new List<BuilderPanels.BacktestResult>();
+            OptimizationEventHandler2 onOptimized = result => optimized.Add((BuilderPanels.BacktestResult)result);
+            OptimizationEventHandler2 onRetested = result => retested.Add((BuilderPanels.BacktestResult)result);
+            try
+            {
+                if (BuilderManager.Instance == null)
+                    BuilderManager.Startup();
+                if (workspaces.ActiveWorkspace == null)
+                {
+                    workspaces.AddNewWorkspace();
+                    workspace = workspaces.ActiveWorkspace;
+                }
+                panel = BuilderManager.Instance.CreatePanel("BUILDEROPTIMIZERPANEL", false, false);
+                var module = new App.Scripting.CSharpModule(BuilderManager.Instance.Solution);
+                Assert.True(module.Load(strategy));
+                var item = new BackTestSettings(null);
+                DateTime now = DateTime.UtcNow;
+                item.ApplyProperties(null, new ArrayList
+                {
+                    new ChartStyles.PropertyItem("Range", (int)RangeType.Custom, 3, "property.General"),
+                    new ChartStyles.PropertyItem("RangeTime", Tuple.Create(now.AddDays(-7), now), 3, "property.General"),
+                    new ChartStyles.PropertyItem("OptAlgoType", (int)OptimizationAlgorithm.BruteForce, 185, "property.General"),
+                    new ChartStyles.PropertyItem("ISPeriod", 1, 0, "property.General"),
+                    new ChartStyles.PropertyItem("OSPeriod", 1, 0, "property.General")
+                });
+                // 26 entry bars: the exhaustive search reports its best after each batch of 20.
+                item.OptimizerItems = new List<OptimizerItem> { new OptimizerItem(new OptimizationParameter2 { Name = "BuyBar", DisplayName = "BuyBar", Min = 5, Max = 30 }, null) };
+                RssManagement.AppContext.Instance.Mode = RssManagement.BuildMode.Optimization;
+                BuilderManager.Instance.Runner.WalkForward.OptimizationCompleted += onOptimized;
+                BuilderManager.Instance.Runner.WalkForward.BacktestingCompleted += onRetested;
+
+                bool ran = System.Threading.Tasks.Task.Run(() => BuilderManager.Instance.Runner.RunTest(item, module)).GetAwaiter().GetResult();
+
+                Assert.True(ran, BuilderManager.Instance.Tester.pendingMessage);
+                Assert.NotEmpty(optimized);
+                Assert.Equal(optimized.Count, retested.Count);
+                Assert.NotEmpty(Tests.ScriptAgent013.AgentRoundTripTests.RunningAgents().Except(agentsBefore));
+                for (int i = 0; i < optimized.Count; i++)
+                {
+                    // The window's best entry bar, scored by its profit, and its re-test with that entry bar.
+                    Assert.InRange(Convert.ToDouble(optimized[i].ParameterValues[0]), 5, 30);
+                    Assert.Equal(Convert.ToDouble(optimized[i].Values[6]), optimized[i].ResultValue, 6);
+                    Assert.Equal(optimized[i].ParameterValues[0], retested[i].ParameterValues[0]);
+                }
+            }
+            finally
+            {
+                BuilderManager.Instance.Runner.WalkForward.OptimizationCompleted -= onOptimized;
+                BuilderManager.Instance.Runner.WalkForward.BacktestingCompleted -= onRetested;
+                com.TalnoNor.Trading.util.Utils.IsSilentMode = silent;
+                RssManagement.AppContext.Instance.Mode = RssManagement.BuildMode.Default;
+                panel?.Dispose();
+                if (workspace != null)
+                    workspaces.CloseWorkspace(workspace, false);
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+                uiThread.Dispose();
+                Tests.ScriptAgent013.AgentRoundTripTests.EndAgents(agentsBefore);
+                restoreSettings();
+                TradeHistory.TradeApplication.TradePanel?.Connections.DisconnectAll();
+                TradeHistory.TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        // Buys 2 at market when its entry bar opens and closes that position twenty bars later (as the back tester's
+        // strategy test does).
+        private const string StrategySource = @"
+using App.Messages;
+using Runtime.Script;
+using ScriptRuntime.Script;
+using TradeHistory;
+
+public class BuyOnBar : NETStrategy
+{
+    [InputParameter(InputType.Integer, ""Entry bar"", 0)]
+    [SimpleNumeric(1, 1000)]
+    public int BuyBar = 10;
+
+    private int bars;
+
+    public void Init()
+    {
+    }
+
+    public void Update(TickStatus status)
+    {
+        if (status != TickStatus.IsBar)
+            return;
+        DataCache2 cache = ScriptCache.DataCache;
+        if (++bars == BuyBar + 20)
+        {
+            OrderDetailsMessage close = new OrderDetailsMessage();
+            close.Account = cache.GetCurrentUser().Account;
+            close.SetId(((Indicators.CustomColumnFactory)ScriptCache.Indicator).TradeMessages[0].PositionID);
+            cache.SendClosePosition(close);
+        }
+        if (bars != BuyBar)
+            return;
+        OrderRequestMessage order = new OrderRequestMessage();
+        order.Instrument = ScriptCache.Indicator.InstrumentDescription;
+        order.Account = cache.GetCurrentUser().Account;
+        order.DisplayQuantity = 10000;
+        order.Priority = 10031;
+        order.Price = 2;
+        order.StopPrice = 0;
+        order.LimitPrice = 0;
+        order.TimeInForce = 10008;
+        cache.ConnectionManager.PlaceOrder(order);
+    }
+}
+";
     }
 }

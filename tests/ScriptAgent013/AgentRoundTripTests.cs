@@ -31,14 +31,8 @@ namespace Tests.ScriptAgent013
         public void TheAgentRunsABackTestAnswersItsResultAndIsStopped()
         {
             string strategy = Tests.Backtest015.BackTesterTests.CompileStrategy();
-            Tests.Core018.PositionTests.Connect(server.Address);
-            // The login's saved connection (in the settings folder's program.ini) is the one the agent logs in with.
-            Charting.AppConfig.LoadSettings();
-            string settingsFile = Charting.SettingsXmlStore.FilePath;
-            string savedSettings = File.ReadAllText(settingsFile);
-            TradeApplication.Instance.Connections.activeConnections[0].SavePassword = true;
-            Connections.VendorConnection.SaveConnectionSettings();
-            Assert.Contains(server.Address, File.ReadAllText(settingsFile));
+            Action restoreSettings = LogInForAgents(server);
+            int[] agentsBefore = RunningAgents();
             string result = Path.Combine(Path.GetTempPath(), "agent-result-" + Guid.NewGuid().ToString("N") + ".xml");
             // The test's settings: the last three hours of the item's default instrument.
             DateTime now = DateTime.UtcNow;
@@ -79,14 +73,42 @@ namespace Tests.ScriptAgent013
             }
             finally
             {
-                foreach (var window in AgentChannels.__n7159e6af45bb3d6c01127c6a(-1, AgentChannels.__nb136f2f43122a4631b7c1586()).Where(w => w.Handle == agent))
-                {
-                    try { Process.GetProcessById(window.ProcessId).Kill(); } catch (ArgumentException) { }
-                }
+                EndAgents(agentsBefore);
                 TradeApplication.TradePanel?.Connections.DisconnectAll();
                 TradeApplication.Instance.Connections.DisconnectAll();
                 File.Delete(result);
-                File.WriteAllText(settingsFile, savedSettings);
+                restoreSettings();
+            }
+        }
+
+        /// <summary>
+        /// Logs in to the stand-in as the login screen does with its password saved: the saved connection (in the
+        /// settings folder's program.ini) is the one an agent logs in with. Gives back what puts the settings back.
+        /// </summary>
+        internal static Action LogInForAgents(StandInServer server)
+        {
+            Tests.Core018.PositionTests.Connect(server.Address);
+            Charting.AppConfig.LoadSettings();
+            string settingsFile = Charting.SettingsXmlStore.FilePath;
+            string savedSettings = File.ReadAllText(settingsFile);
+            TradeApplication.Instance.Connections.activeConnections[0].SavePassword = true;
+            Connections.VendorConnection.SaveConnectionSettings();
+            Assert.Contains(server.Address, File.ReadAllText(settingsFile));
+            return () => File.WriteAllText(settingsFile, savedSettings);
+        }
+
+        /// <summary>The processes of the agents listening now.</summary>
+        internal static int[] RunningAgents()
+        {
+            return AgentChannels.__n7159e6af45bb3d6c01127c6a(-1, AgentChannels.__nb136f2f43122a4631b7c1586()).Select(w => w.ProcessId).ToArray();
+        }
+
+        /// <summary>Ends the agents started since the given ones ran (they would end three minutes after their last task).</summary>
+        internal static void EndAgents(int[] before)
+        {
+            foreach (int id in RunningAgents().Except(before))
+            {
+                try { Process.GetProcessById(id).Kill(); } catch (ArgumentException) { }
             }
         }
     }

@@ -62,8 +62,18 @@ namespace Builder
         /// <summary>The strategy instance of the running optimization pass (the back-tester sets it).</summary>
         internal Indicators.CustomColumnFactory OptimizedStrategy { get; set; }
 
-        /// <summary>The script process the back-tester runs for this item.</summary>
-        internal ProjectModel.ErrorReporter ActiveProcess { get; set; }
+        /// <summary>The script process the back-tester runs for this item; the item takes its inputs (LoadParameters).</summary>
+        internal ProjectModel.ErrorReporter ActiveProcess
+        {
+            get { return activeProcess; }
+            set
+            {
+                activeProcess = value;
+                LoadParameters(value);
+            }
+        }
+
+        private ProjectModel.ErrorReporter activeProcess;
 
         /// <summary>The search an optimization of this item runs (the "OptAlgoType" setting).</summary>
         internal Optimization.OptimizationAlgorithm AlgorithmType

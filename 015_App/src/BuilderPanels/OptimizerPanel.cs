@@ -393,6 +393,8 @@ namespace BuilderPanels
             resultsTable.tableColumns[37].Hidden = true;
             walkForwardTable = new QuickTable();
             walkForwardTable.BindTable(resultTemplate, panel);
+            // The walk-forward's results are kept with its search until a window ends; the table shows them.
+            runner.ResultView = walkForwardTable;
             walkForwardTable.SortColumnIndex = 1;
             walkForwardTable.GroupingEnabled = true;
             walkForwardTable.AllowDelete = true;

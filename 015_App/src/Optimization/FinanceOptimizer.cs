@@ -33,6 +33,7 @@ namespace Optimization {
 			parameters = new List<ParameterRange>();
 			constraints = new List<ValueConstration>();
 			strategy = strat;
+			runner = BuilderManager.Instance != null ? BuilderManager.Instance.Runner : null;
 			backTestSettings = BuilderManager.Instance != null ? BuilderManager.Instance.Runner.Settings : null;
 			Targets = new List<OptTarget>(
 				new OptTarget[] { OptTarget.Profit }

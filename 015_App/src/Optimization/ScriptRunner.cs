@@ -91,8 +91,11 @@ namespace Optimization
         /// <summary>The strategy trades the real account, so positions stay editable while it runs.</summary>
         internal bool DirectMarketAccess { get; set; }
 
-        /// <summary>Results are kept out of memory until asked for (optimization of many passes).</summary>
-        internal bool DeferResults { get; set; }
+        /// <summary>Results are kept with the search's chromosomes instead of being listed at once: while the back tester runs walk-forward, each window's best is re-tested first.</summary>
+        internal bool DeferResults
+        {
+            get { return manager.Tester.IsWalkForward; }
+        }
 
         /// <summary>Set on every tick; the run recalculates and redraws its charts when it next can.</summary>
         internal bool NeedsRecalculation { get; set; }

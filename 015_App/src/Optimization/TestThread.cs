@@ -39,9 +39,13 @@ namespace Optimization
         {
             string scriptPath = ((ProjectModel.ErrorReporter)strategy).FilePath;
             resultFileName = BacktestResult.BuildFilePath(scriptPath, BacktestResult.StorageLocation.GridSearch);
+            // The process runs one class of the compiled library (its file name is the class's, "Name.class" beside the
+            // library, as the module store lists it); the agent loads the library.
+            ProjectModel.ProjectEntry entry = TradeHistory.TradeApplication.Instance.TradeManager.ModuleStore.FindByFileName(Path.GetFileNameWithoutExtension(scriptPath), Runtime.Shared.ProjectType.Strategy);
+            string library = entry != null && !string.IsNullOrEmpty(entry.OriginalFileName) ? entry.OriginalFileName : scriptPath;
             string taskId;
             int sessionId;
-            bool started = ControlLayout.AgentClient.Instance.fwf(scriptPath, null, Properties, resultFileName, out taskId, out sessionId, null);
+            bool started = ControlLayout.AgentClient.Instance.fwf(library, null, Properties, resultFileName, out taskId, out sessionId, scriptPath);
             TaskId = taskId;
             SessionId = sessionId;
             return started;

@@ -53,7 +53,7 @@ namespace Strategies
         private StrategyItem GetStrategyBase(InputData data, ScriptModule module)
         {
             StrategyItem strat = new StrategyItem(null);
-            strat.LoadParameters(Builder.BuilderManager.Instance.Tester.CreateProcess(module, false));
+            strat.ActiveProcess = Builder.BuilderManager.Instance.Tester.CreateProcess(module, false);
             strat.ApplyProperties(null, data.Properties);
             return strat;
         }
