@@ -26,6 +26,15 @@ namespace Optimization
         /// <summary>The simulated trade server of the run.</summary>
         public EmulatorHandle Emulator;
 
+        /// <summary>The run's signals, its orders' summary, its last step's parameters and its calculator, cleared for a new run.</summary>
+        public object Signals;
+        public object OrdersSummary;
+        public object LastStepParameters;
+        public object Calculator;
+
+        /// <summary>The durations the run's test may take (0 to 100 days when it starts).</summary>
+        public ChartStyles.ValueRange<TimeSpan> TestDurationRange;
+
         /// <summary>Whether the strategy is initialised for updates on each quote.</summary>
         public Func<Indicators.CustomColumnFactory, bool> UpdateCheck;
     }
