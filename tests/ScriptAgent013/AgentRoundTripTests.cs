@@ -61,10 +61,16 @@ namespace Tests.ScriptAgent013
                 Assert.Equal(2, file.TradeMessages.Count);
                 Assert.True(file.TradeMessages[1].IsClosing);
 
-                // A second task on the same (now idle) agent, stopped by the client once it has begun: it ends without success.
+                // A second task on the same (now idle) agent, over a week, stopped by the client once it has begun: it ends
+                // without success.
+                ArrayList lastWeek = new ArrayList
+                {
+                    new ChartStyles.PropertyItem("Range", (int)Optimization.RangeType.Custom, 3, "property.General"),
+                    new ChartStyles.PropertyItem("RangeTime", Tuple.Create(now.AddDays(-7), now), 3, "property.General")
+                };
                 string stopped;
                 int sameAgent;
-                Assert.True(AgentClient.Instance.fwf(strategy, null, lastHour, result, out stopped, out sameAgent, strategy), "second task");
+                Assert.True(AgentClient.Instance.fwf(strategy, null, lastWeek, result, out stopped, out sameAgent, strategy), "second task");
                 Assert.Equal(agent, sameAgent);
                 Assert.True(ThreadRunner.PollUntil(100, 300, () => (info = AgentClient.Instance.fwh(stopped, sameAgent)) != null && info.progressInfo != null), "no progress");
                 AgentClient.Instance.fwi(stopped, sameAgent);
