@@ -260,7 +260,7 @@ namespace Tests.Backtest015
 
         // The strategy below compiled by the program's compiler (on a worker thread: waiting for it on the
         // test's thread deadlocks); the library's path.
-        private static string CompileStrategy(string name = "BuyOnTenthBar", string text = StrategySource)
+        internal static string CompileStrategy(string name = "BuyOnTenthBar", string text = StrategySource)
         {
             string work = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "backtest015-" + Guid.NewGuid().ToString("N"));
             System.IO.Directory.CreateDirectory(work);
