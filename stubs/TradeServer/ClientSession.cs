@@ -106,7 +106,7 @@ namespace TradeServer
                     // A report: the trading stream's account answers it.
                     if (account != null)
                     {
-                        Send(account.Report(requestId));
+                        Send(account.Report(request, requestId));
                         break;
                     }
                     goto default;
@@ -441,11 +441,16 @@ namespace TradeServer
             flag.SetInt(f.OwnerType, 3);
             flag.SetLong(f.Id, account.UserId);
             Send(flag);
-            // The one report this server answers (472): the open positions, by its id and key.
-            FieldSet report = TradingAccount.Message(68, -1);
-            report.SetString(f.Name, "_REPORTKEY_Positions Report");
-            report.SetString(f.Value, "1");
-            Send(report);
+            // The reports this server answers (472), by key and id: the open positions, and the account
+            // performance's trades (149) and balance operations (150).
+            string[][] reports = { new[] { "_REPORTKEY_Positions Report", "1" }, new[] { "_TECHNICALREPORTKEY_Trades history", "149" }, new[] { "_TECHNICALREPORTKEY_Account operations", "150" } };
+            foreach (string[] key in reports)
+            {
+                FieldSet report = TradingAccount.Message(68, -1);
+                report.SetString(f.Name, key[0]);
+                report.SetString(f.Value, key[1]);
+                Send(report);
+            }
         }
 
         private static readonly string[] UserRules =

@@ -43,6 +43,8 @@ namespace TradeServer
         private readonly List<OpenPosition> positions = new List<OpenPosition>();
         // The realized result of each fill, at its time: the balance's changes.
         private readonly List<KeyValuePair<DateTime, double>> results = new List<KeyValuePair<DateTime, double>>();
+        // The fills, for the reports of the account's trades (149) and of its balance operations (150).
+        private readonly List<FillRecord> fills = new List<FillRecord>();
         private static long nextId = 1;
         private readonly object sync = new object();
 
@@ -230,6 +232,7 @@ namespace TradeServer
             double left = order.Amount;
             double pnl = 0;
             long positionId = 0;
+            string status = "OPEN";
             // Closes opposite positions first in, first out; what is left opens a new position.
             foreach (OpenPosition position in positions.FindAll(x => x.Instrument == order.Instrument && x.Side != order.Side))
             {
@@ -241,6 +244,7 @@ namespace TradeServer
                 position.Amount -= closed;
                 left -= closed;
                 positionId = position.PositionId;
+                status = position.Amount <= 1e-9 ? "CLOSE" : "DECREASE";
                 if (position.Amount <= 1e-9)
                 {
                     positions.Remove(position);
@@ -262,6 +266,7 @@ namespace TradeServer
             double result = Math.Round(pnl * ToUsd(order.Instrument, price), 2);
             Balance += result;
             results.Add(new KeyValuePair<DateTime, double>(time, result));
+            fills.Add(new FillRecord { Time = time, TradeId = tradeId, OrderId = order.OrderId, PositionId = positionId, Instrument = order.Instrument.Name, Side = order.Side, Amount = order.Amount, Result = result, Balance = Balance, Status = status });
             // A fill's execution type (31, filled): the terminal makes the order's state message of it.
             Send(OrderMessage(order, StatusFilled, ExecutionFilled, order.Amount, price, time));
             Send(TradeMessage(order, tradeId, positionId, price, pnl, time));
@@ -398,21 +403,62 @@ namespace TradeServer
         /// the answer to its request.
         /// </summary>
         /// <summary>
-        /// The answer to a report request (472), whatever report it names: one part (473) that ends the
-        /// answer, holding one table, the account's open positions (account, instrument, side, amount,
-        /// open price).
+        /// The answer to a report request (472): one part (473) that ends the answer, holding one table. The
+        /// report it names (its id): 149 the account's trades of the period (time, instrument, the position's
+        /// status after the trade, side, amount, result), 150 its balance operations of the period (the
+        /// opening deposit, and the result of each trade that closed a position, with the balance after it);
+        /// any other, the account's open positions (account, instrument, side, amount, open price).
         /// </summary>
-        public FieldSet Report(int requestId)
+        public FieldSet Report(FieldSet request, int requestId)
         {
             ProtocolFields f = ProtocolFields.Instance;
+            int reportId = request.HasField(f.FieldReportId) ? request.GetInt(f.FieldReportId) : 0;
+            DateTime from = DateTime.MinValue, to = DateTime.MaxValue;
+            foreach (FieldSet parameter in request.GetGroups(11))
+            {
+                string key = parameter.GetString(f.Key);
+                if (key == "fromDate" || key == "toDate")
+                {
+                    DateTime time = new DateTime(long.Parse(parameter.GetString(f.Value)) * 10000 + Epoch.Ticks, DateTimeKind.Utc);
+                    if (key == "fromDate") from = time; else to = time;
+                }
+            }
             FieldSet answer = Message(473, requestId);
             answer.SetBool(f.ResponceEnd, true);
+            List<List<string>> rows = new List<List<string>>();
+            string[] names;
+            // Column types as the terminal's report columns take them: 0 text, 1 number, 3 a time (in milliseconds).
+            byte[] types;
+            lock (sync)
+            {
+                if (reportId == 149)
+                {
+                    names = new[] { "time", "instrumentname", "positionstatus", "positionid", "operation", "tradeqty", "profit", "executionfee", "instrument_type", "routename" };
+                    types = new byte[] { 3, 0, 0, 0, 0, 1, 1, 1, 0, 0 };
+                    foreach (FillRecord fill in fills.FindAll(x => x.Time >= from && x.Time <= to))
+                        rows.Add(new List<string> { Millis(fill.Time), fill.Instrument, fill.Status, fill.PositionId.ToString(), fill.Side == Buy ? "Buy" : "Sell", Number(fill.Amount), Number(fill.Result), "0", "", "" });
+                }
+                else if (reportId == 150)
+                {
+                    names = new[] { "account", "login", "createdat", "accountoperationid", "orderid", "positionid", "tradeid", "operationtype", "value", "currency", "comments", "balance" };
+                    types = new byte[] { 0, 0, 3, 0, 0, 0, 0, 0, 1, 0, 0, 1 };
+                    if (Opened >= from && Opened <= to)
+                        rows.Add(new List<string> { AccountId.ToString(), Login, Millis(Opened), "0", "N/A", "N/A", "N/A", "Deposit", Number(BeginBalance), "USD", "", Number(BeginBalance) });
+                    foreach (FillRecord fill in fills.FindAll(x => x.Status != "OPEN" && x.Time >= from && x.Time <= to))
+                        rows.Add(new List<string> { AccountId.ToString(), Login, Millis(fill.Time), fill.TradeId.ToString(), fill.OrderId.ToString(), fill.PositionId.ToString(), fill.TradeId.ToString(), "Trading", Number(fill.Result), "USD",
+                            "side=" + (fill.Side == Buy ? "buy" : "sell") + " amt=" + Number(fill.Amount) + " smb=" + fill.Instrument, Number(fill.Balance) });
+                }
+                else
+                {
+                    names = new[] { "account", "instrument", "side", "amount", "price" };
+                    types = new byte[] { 0, 0, 0, 1, 1 };
+                    foreach (OpenPosition position in positions)
+                        rows.Add(new List<string> { Login, position.Instrument.Name, position.Side == Buy ? "buy" : "sell", Number(position.Amount), Number(position.OpenPrice) });
+                }
+            }
             FieldSet table = new FieldSet(75);
-            table.SetString(f.Name, "positions");
+            table.SetString(f.Name, reportId == 149 ? "trades" : reportId == 150 ? "operations" : "positions");
             FieldSet columns = new FieldSet(76);
-            // Column types as the terminal's report columns take them: 0 text, 1 number.
-            string[] names = { "account", "instrument", "side", "amount", "price" };
-            byte[] types = { 0, 0, 0, 1, 1 };
             for (int i = 0; i < names.Length; i++)
             {
                 FieldSet column = new FieldSet(77);
@@ -421,24 +467,26 @@ namespace TradeServer
                 columns.AddGroup(column);
             }
             table.AddGroup(columns);
-            lock (sync)
+            foreach (List<string> content in rows)
             {
-                foreach (OpenPosition position in positions)
-                {
-                    FieldSet row = new FieldSet(78);
-                    row.SetValue(f.Content, new List<string>
-                    {
-                        Login,
-                        position.Instrument.Name,
-                        position.Side == Buy ? "buy" : "sell",
-                        position.Amount.ToString(System.Globalization.CultureInfo.InvariantCulture),
-                        position.OpenPrice.ToString(System.Globalization.CultureInfo.InvariantCulture)
-                    });
-                    table.AddGroup(row);
-                }
+                FieldSet row = new FieldSet(78);
+                row.SetValue(f.Content, content);
+                table.AddGroup(row);
             }
             answer.AddGroup(table);
             return answer;
+        }
+
+        private static readonly DateTime Epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+
+        private static string Millis(DateTime time)
+        {
+            return ((time.Ticks - Epoch.Ticks) / 10000).ToString();
+        }
+
+        private static string Number(double value)
+        {
+            return value.ToString(System.Globalization.CultureInfo.InvariantCulture);
         }
 
         public static FieldSet Message(int code, int requestId)
@@ -483,6 +531,20 @@ namespace TradeServer
                     if (request.HasField(field))
                         Protection[field] = request.GetValue(field);
             }
+        }
+
+        private class FillRecord
+        {
+            public DateTime Time;
+            public long TradeId;
+            public long OrderId;
+            public long PositionId;
+            public string Instrument;
+            public int Side;
+            public double Amount;
+            public double Result;
+            public double Balance;
+            public string Status;
         }
 
         private class OpenPosition

@@ -9,7 +9,6 @@ using Charting;
 using ChartViews;
 using com.TalnoNor.Trading.cache;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
-using Performance;
 using Tests.Connect006;
 using Tests.Core018;
 using TradeHistory;
@@ -33,7 +32,8 @@ namespace Tests.Panels015
 
         /// <summary>
         /// A trade opened and closed against the server is in the account performance panel's data (its
-        /// provider's reload, as the panel's period selector asks for it), and the panel's chart control
+        /// series' reload of the account's trades and balance operations reports, as the panel's period
+        /// selector asks for it), and the panel's chart control
         /// draws the cumulative P/L from the start capital to the capital after the trade, over the view's
         /// height.
         /// </summary>
@@ -41,7 +41,7 @@ namespace Tests.Panels015
         public void ClosedTradeDrawsTheCumulativePnL()
         {
             Form form = null;
-            PerformanceDataProvider2 provider = null;
+            AccountPerformance.AccountPerformancePanel provider = null;
             try
             {
                 DataCache2 cache = PositionTests.Connect(server.Address);
@@ -52,12 +52,14 @@ namespace Tests.Panels015
                 Assert.True(cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Sell, account)).Success);
                 Assert.True(PositionTests.WaitFor(() => cache.TradeCache.GetLastTrades().Count == 2), "the sell was not filled");
 
-                provider = new PerformanceDataProvider2(new App.Panels.BacktestContext());
+                provider = new AccountPerformance.AccountPerformancePanel(new App.Panels.BacktestContext());
+                provider.Accounts = new System.Collections.Generic.List<Account> { account };
                 ManualResetEventSlim loaded = new ManualResetEventSlim();
-                provider.DataUpdated += loaded.Set;
-                Assert.True(provider.ReloadData(DateTime.MinValue, DateTime.MaxValue, false, true));
+                provider.ReloadDataFinished += loaded.Set;
+                Assert.True(provider.ReloadData(DateTime.Now.AddDays(-1), DateTime.Now.AddDays(1), false, true));
                 Assert.True(loaded.Wait(20000), "the reload did not end");
-                Assert.Equal(2, provider.PerformItems.Report.ReportHistory.Count);
+                Assert.Equal(2, provider.Item.Report.TradesReportHistory.Count);
+                Assert.Equal(1, provider.Item.Report.NumberOfTrades.Total);
 
                 form = new Form { Size = new Size(700, 450), StartPosition = FormStartPosition.Manual, Location = new Point(0, 0) };
                 AccountPerformanceChartControl control = new AccountPerformanceChartControl(Core2.AppContext.AppSession());

@@ -12,12 +12,22 @@ namespace AccountPerformance
     using com.TalnoNor.Trading.util;
     using AppPaths;
     using BrokerModels;
-    using Strategy;
     using __nace610bb5dc23c8bbc321a66;
     using __n0a9e1d419ab53b55c7fd7cf2;
     using ApplicationContext = __nace610bb5dc23c8bbc321a66.ApplicationContext;
+    using AdvancedControls;
+    using PerformanceReportType = PerformanceData.PerformanceReportType;
+    using OnReloadDataFinishHandler = AdvancedControls.RefreshHandler;
+    using PerformanceData = App.Panels.BacktestContext;
+    using TradeInfo = Trading.Orders.TradeExecution;
+    using AccountInfo = OrderTypes.AccountOperationRecord;
+    using ReportParamsHash = App.Messages.ReportDefinition;
+    using DateRange = App.Messages.DateRange;
+    using ReportResponse = Trading.Orders.QuickTableSet;
+    using Report = Trading.Orders.QuickTable;
+    using CachedInstrument = Trading.Orders.CachedInstrument;
 
-    public class AccountPerformancePanel : DataSeriesBase
+    public partial class AccountPerformancePanel : DataSeriesBase
     {
         private bool allowToReload;
         private Random random;
@@ -29,7 +39,7 @@ namespace AccountPerformance
         /// </summary>
         private Dictionary<string, int> positionsOpenDirectionPair;
 
-        public AccountPerformancePanel(DockingContentItem item)
+        public AccountPerformancePanel(PerformanceData item)
             : base(item)
         {
             this.allowToReload = true;
@@ -38,7 +48,7 @@ namespace AccountPerformance
             // Handlers are attached in the constructor and removed in Dispose. The method-group
             // delegates compare equal, so removal finds the same handlers.
             this.SubscribeEvents();
-            this.itemKind = LoginMode.None;
+            this.itemKind = PerformanceReportType.TradePerformance;
         }
 
 
@@ -84,9 +94,6 @@ namespace AccountPerformance
             allowToReload = false;
             if (this.reloadDataThread != null)
             {
-                this.settingsWebView?.StopLoading();
-                this.statisticWebView?.StopLoading();
-                this.operationHistoryWebView?.StopLoading();
                 try
                 {
                     this.reloadDataThread.Abort();
@@ -103,18 +110,13 @@ namespace AccountPerformance
                 }
             }
             // check permissions for statistic data
-            if (!Utils.isRunningOnMono && !ApplicationContext.TerminalContext().ActiveConnector.IsPermissionAllowed("FUNCTION_ACC_PERF", null))
+            if (!Utils.isRunningOnMono && !ApplicationContext.TerminalContext().Session.IsFunctionAllowed("FUNCTION_ACC_PERF", null))
             {
                 return false;
             }
 
-            // check for three possible reports, clear reports
-            this.settingsWebView?.ClearReport();
-            this.statisticWebView?.ClearReport();
-            this.operationHistoryWebView?.ClearReport();
-
             // Launch in new thread
-            this.reloadDataThread = ThreadPoolRunner.StartNew(new WaitCallback(ReloadTrades), new DateTime[] { startTime, endTime });
+            this.reloadDataThread = Core2.ThreadPool2.StartThread(new WaitCallback(ReloadTrades), new DateTime[] { startTime, endTime });
 
             return true;
         }
@@ -129,14 +131,14 @@ namespace AccountPerformance
             if (performanceData == null) return;
 
             // start reloading indicator
-            performanceData.wot();
+            performanceData.Reset();
 
             // When this flag is set, random test data is used instead of server data, and the
             // finish callback is still raised.
             if (this.IsLoaded)
             {
                 this.GenerateTestData();
-                performanceData.wou();
+                performanceData.CalculateReturns();
 
                 // invoke callback
                 OnReloadDataFinish?.Invoke();
@@ -146,8 +148,8 @@ namespace AccountPerformance
             if (obj is DateTime[])
             {
                 DateTime[] paramsArray = (DateTime[])obj;
-                ((PerformanceData)Item).woc = paramsArray[0];
-                ((PerformanceData)Item).wod = paramsArray[1];
+                ((PerformanceData)Item).StartDate = paramsArray[0];
+                ((PerformanceData)Item).EndDate = paramsArray[1];
 
                 Hashtable starterParams = new Hashtable();
                 // Only the first account is used. With no accounts, the parameters are empty
@@ -194,17 +196,17 @@ namespace AccountPerformance
         {
             if (Item == null) return false;
 
-            startTime = ApplicationContext.TerminalContext().Timezones().ShiftTimeToServerTime(startTime, dc, false);
-            endTime = ApplicationContext.TerminalContext().Timezones().ShiftTimeToServerTime(endTime, dc, false);
+            startTime = ApplicationContext.TerminalContext().GetSettings().ToServerTime(startTime, dc, false);
+            endTime = ApplicationContext.TerminalContext().GetSettings().ToServerTime(endTime, dc, false);
             // The end of the range is clamped to the current time, so the server is never asked
             // for a future range.
             if (endTime > Utils.GetCurrentTime()) endTime = Utils.GetCurrentTime();
 
             try
             {
-                if (dc?.getCurrentConnection() != null)
+                if (dc?.VendorStream != null)
                 {
-                    AllowedReport report = dc.getAllowedReports().getReportByID(149);
+                    AllowedReport report = dc.ReportCache.GetAllowedReport(149);
                     // When the report is not allowed for this connection, nothing is loaded and
                     // the method returns false.
                     if (report == null) return false;
@@ -213,15 +215,15 @@ namespace AccountPerformance
 
                     string account_login = par["login"].ToString();
 
-                    reportHash.SetTimeRange(new TimeRangeReportParam(startTime, endTime));
-                    reportHash.SetIsNeedPages(false);
-                    reportHash.SetIsReportForDownload(true);
-                    reportHash.SetAdvancedParameters(@"<param name='login' value='" + account_login + @"' />");
+                    reportHash.Period = new DateRange(startTime, endTime);
+                    reportHash.IsPublic = false;
+                    reportHash.IsScheduled = true;
+                    reportHash.Filter = @"<param name='login' value='" + account_login + @"' />";
 
                     ReportResponse ds = null;
                     try
                     {
-                        ds = dc.getCurrentConnection().GetReport(reportHash);
+                        ds = dc.VendorStream.GetReport(reportHash);
                     }
                     catch
                     {
@@ -236,35 +238,35 @@ namespace AccountPerformance
                         {
                             for (int i = 0; i < dt.Rows.Count; i++)
                             {
-                                if (dt.Rows[i].IsManagementField() == true)
+                                if (dt.Rows[i].IsTotalRow)
                                 {
                                     continue;
                                 }
                                 // A failed cast here abandons the rest of this table. Rows already
                                 // parsed from it are kept.
-                                DateTime time = (DateTime)dt.getValue("time", i).NonConvertedValue;
-                                string smb = dt.getValue("instrumentname", i).Text;
-                                string postStatus = dt.getValue("positionstatus", i).Text.ToUpper();
+                                DateTime time = (DateTime)dt.GetCell("time", i).Value;
+                                string smb = dt.GetCell("instrumentname", i).Text;
+                                string postStatus = dt.GetCell("positionstatus", i).Text.ToUpper();
                                 // Both full closes and partial decreases count as closing rows.
                                 // Every other status is treated as opening.
                                 bool isClosePos = (postStatus == "CLOSE" || postStatus == "DECREASE");
-                                string positionInstance = dt.getValue("positionid", i).Text;
+                                string positionInstance = dt.GetCell("positionid", i).Text;
                                 // The side is found by a case-insensitive substring match, so any
                                 // operation text containing "BUY" counts as a buy.
-                                int buySell = dt.getValue("operation", i).Text.ToUpper().Contains("BUY") ? 10001 : 10000;
-                                double qty = (double)dt.getValue("tradeqty", i).NonConvertedValue;
-                                double profit = (double)dt.getValue("profit", i).NonConvertedValue;
-                                double executionFee = (double)dt.getValue("executionfee", i).NonConvertedValue;
+                                int buySell = dt.GetCell("operation", i).Text.ToUpper().Contains("BUY") ? 10001 : 10000;
+                                double qty = (double)dt.GetCell("tradeqty", i).Value;
+                                double profit = (double)dt.GetCell("profit", i).Value;
+                                double executionFee = (double)dt.GetCell("executionfee", i).Value;
                                 var rows = isClosePos == true ? AccountPerformanceRowsType.Closed : AccountPerformanceRowsType.Open;//closed or open
-                                string instrType = dt.getValue("instrument_type", i).Text;
-                                string routeName = dt.getValue("routename", i).Text;
+                                string instrType = dt.GetCell("instrument_type", i).Text;
+                                string routeName = dt.GetCell("routename", i).Text;
                                 // Only opening rows record a direction. A later opening row for
                                 // the same position overwrites the earlier one.
                                 if (!isClosePos)
                                 {
                                     positionsOpenDirectionPair[positionInstance] = buySell;
                                 }
-                                smb = SymbolHelper.HandleSymbolFromItem(smb, routeName);
+                                smb = CachedInstrument.JoinSymbolRoute(smb, routeName);
                                 // The execution fee is stored negated. Closed rows are labelled
                                 // "Trading" and all other rows "Fee".
                                 items.Add(new StatisticItem(
@@ -296,7 +298,7 @@ namespace AccountPerformance
             }
             catch (Exception ex)
             {
-                Utils.SaveExceptionToLogs(ex);
+                Utils.LogException(ex);
                 return false;
             }
             return true;
@@ -308,8 +310,8 @@ namespace AccountPerformance
             if (Item == null)
                 return false;
             PerformanceData apdp = this.Item as PerformanceData;
-            startTime = ApplicationContext.TerminalContext().Timezones().ShiftTimeToServerTime(startTime, dc, false);
-            endTime = ApplicationContext.TerminalContext().Timezones().ShiftTimeToServerTime(endTime, dc, false);
+            startTime = ApplicationContext.TerminalContext().GetSettings().ToServerTime(startTime, dc, false);
+            endTime = ApplicationContext.TerminalContext().GetSettings().ToServerTime(endTime, dc, false);
 
             if (endTime > Utils.GetCurrentTime()) endTime = Utils.GetCurrentTime();
 
@@ -317,25 +319,25 @@ namespace AccountPerformance
 
             try
             {
-                if (dc.getCurrentConnection() != null)
+                if (dc.VendorStream != null)
                 {
-                    AllowedReport report = dc.getAllowedReports().getReportByID(150);
+                    AllowedReport report = dc.ReportCache.GetAllowedReport(150);
 
                     ReportParamsHash reportHash = new ReportParamsHash(report.Id, report.KeyForServer);
 
-                    reportHash.SetTimeRange(new TimeRangeReportParam(startTime, endTime));
+                    reportHash.Period = new DateRange(startTime, endTime);
 
                     string account_login = par["login"].ToString();
                     string account_asset = par["asset"].ToString();
 
-                    reportHash.SetIsNeedPages(false);
-                    reportHash.SetIsReportForDownload(true);
-                    reportHash.SetAdvancedParameters(@"<param name='asset' value='" + account_asset + @"' />" + @"<param name='login' value='" + account_login + @"' />");
+                    reportHash.IsPublic = false;
+                    reportHash.IsScheduled = true;
+                    reportHash.Filter = @"<param name='asset' value='" + account_asset + @"' />" + @"<param name='login' value='" + account_login + @"' />";
 
                     ReportResponse ds = new ReportResponse();
                     try
                     {
-                        ds = dc.getCurrentConnection().GetReport(reportHash);
+                        ds = dc.VendorStream.GetReport(reportHash);
                     }
                     catch (Exception)
                     {
@@ -356,27 +358,27 @@ namespace AccountPerformance
                         {
                             for (int i = 0; i < dt.Rows.Count; i++)
                             {
-                                if (dt.Rows[i].IsManagementField())
+                                if (dt.Rows[i].IsTotalRow)
                                 {
                                     continue;
                                 }
-                                string account = dt.getValue("account", i).Text;
-                                string login = dt.getValue("login", i).Text;
-                                DateTime createdat = (DateTime)dt.getValue("createdat", i).NonConvertedValue;
-                                string accountoperationid = dt.getValue("accountoperationid", i).Text;
-                                string orderid = dt.getValue("orderid", i).Text;
-                                string positionid = dt.getValue("positionid", i).Text;
-                                string tradeid = dt.getValue("tradeid", i).Text;
+                                string account = dt.GetCell("account", i).Text;
+                                string login = dt.GetCell("login", i).Text;
+                                DateTime createdat = (DateTime)dt.GetCell("createdat", i).Value;
+                                string accountoperationid = dt.GetCell("accountoperationid", i).Text;
+                                string orderid = dt.GetCell("orderid", i).Text;
+                                string positionid = dt.GetCell("positionid", i).Text;
+                                string tradeid = dt.GetCell("tradeid", i).Text;
                                 //Сделки - Trading
                                 //Вводы/Выводы - Deposit - Withdraw
-                                string operationtype = dt.getValue("operationtype", i).NonConvertedValue.ToString();
+                                string operationtype = dt.GetCell("operationtype", i).Value.ToString();
                                 // These casts throw when a cell is not of the expected type. The
                                 // catch below then drops the rest of that table, but not the rows
                                 // already added.
-                                double value = (double)dt.getValue("value", i).NonConvertedValue;
-                                string currency = dt.getValue("currency", i).Text;
-                                string comments = dt.getValue("comments", i).Text;
-                                double balance = (double)dt.getValue("balance", i).NonConvertedValue;
+                                double value = (double)dt.GetCell("value", i).Value;
+                                string currency = dt.GetCell("currency", i).Text;
+                                string comments = dt.GetCell("comments", i).Text;
+                                double balance = (double)dt.GetCell("balance", i).Value;
 
                                 accountOperationItems.Add(new AccountOperation(account,
                                                                                login,
@@ -424,7 +426,7 @@ namespace AccountPerformance
                     {
                         // The argument order is opening balance, withdrawals, deposits, closing
                         // balance.
-                        apdp.wov(beginSum, withdrawSum, depositSum, endSum);
+                        apdp.SetCapitalValues(beginSum, withdrawSum, depositSum, endSum);
                     }
                 }
 
@@ -545,9 +547,9 @@ namespace AccountPerformance
         /// </summary>
         protected void UnsubscribeEvents()
         {
-            ApplicationContext.TerminalContext().ActiveConnector.getMessageHandlers().removeTradeMessageHandler(TradeMessageHandler);
-            ApplicationContext.TerminalContext().ActiveConnector.removeAccountOperationInfoMessageHandler(AccountOperationInfoMessageHandler);
-            ApplicationContext.TerminalContext().ActiveConnector.removeAccountOperationMessageHandler(AccountOperationMessageHandler);
+            ApplicationContext.TerminalContext().Session.DCache.TradeCache.TradeAdded -= TradeMessageHandler;
+            ApplicationContext.TerminalContext().Session.Manager.AccountOperationInfo -= AccountOperationInfoMessageHandler;
+            ApplicationContext.TerminalContext().Session.Manager.AccountOperationReceived -= AccountOperationMessageHandler;
         }
 
         /// <summary>
@@ -555,9 +557,9 @@ namespace AccountPerformance
         /// </summary>
         protected void SubscribeEvents()
         {
-            ApplicationContext.TerminalContext().ActiveConnector.getMessageHandlers().addTradeMessageHandler(TradeMessageHandler);
-            ApplicationContext.TerminalContext().ActiveConnector.addAccountOperationInfoMessageHandler(AccountOperationInfoMessageHandler);
-            ApplicationContext.TerminalContext().ActiveConnector.addAccountOperationMessageHandler(AccountOperationMessageHandler);
+            ApplicationContext.TerminalContext().Session.DCache.TradeCache.TradeAdded += TradeMessageHandler;
+            ApplicationContext.TerminalContext().Session.Manager.AccountOperationInfo += AccountOperationInfoMessageHandler;
+            ApplicationContext.TerminalContext().Session.Manager.AccountOperationReceived += AccountOperationMessageHandler;
         }
 
         /// <summary>
@@ -592,6 +594,9 @@ namespace AccountPerformance
             this.allowToReload = true;
         }
 
+        /// <summary>Fills the series with random test data (AccountPerformancePanel.TestData.cs).</summary>
+        partial void GenerateTestData();
+
         /// <summary>
         /// Unsubscribes from messages and releases the panel.
         /// </summary>
@@ -603,141 +608,5 @@ namespace AccountPerformance
             base.Dispose();
         }
 
-        /// <summary>
-        /// Fills the panel with random test data.
-        /// </summary>
-        public void GenerateTestData()
-        {
-            var trades = new List<ReportElement2>();
-            for (int i = 0; i < 100; i++)
-            {
-                trades.Add(new ReportElement2
-                {
-                    Time = DateTime.Now.AddDays((-random.Next(4))),
-                    Volume = random.Next(15),
-                    Profit = random.Next(15),
-                    Balance = random.Next(25),
-                });
-            }
-            (Item as PerformanceData).asdu.AddRange(trades);
-
-            double balance = 0;
-            // The test cumulative profit starts at 10,000,000 and moves by a random step between
-            // -10000 and 9999 on each row.
-            double profit = 10000000;
-            for (int i = 0; i < 1000; i++)
-            {
-                balance = random.Next(-10000, 10000);
-                profit += balance;
-                Item.Report.ReportHistory.Add(new StatisticItem(10000, balance, 0, profit, true, 0, DateTime.Now, AccountPerformanceRowsType.Buy, 0, string.Empty, string.Empty));
-            }
-
-            for (int i = 0; i < 1000; i++)
-            {
-                Item.TradeMessages.Add(CreateTestTrade());
-            }
-
-            Item.Report.NetProfit[StatisticRowType.Total] = random.Next(1, 500);
-            // Open is a random fraction of total and closed is the remainder, so open plus closed
-            // always equals total. For example, a total of 100 and a fraction of 0.3 give 30 and
-            // 70.
-            Item.Report.NetProfit[StatisticRowType.Open] = Item.Report.NetProfit[StatisticRowType.Total] * random.NextDouble();
-            Item.Report.NetProfit[StatisticRowType.Closed] = Item.Report.NetProfit[StatisticRowType.Total] - Item.Report.NetProfit[StatisticRowType.Open];
-
-            Item.Report.GrossProfit[StatisticRowType.Total] = random.Next(1, 350);
-
-            Item.Report.Commission[StatisticRowType.Total] = random.Next(1, 15);
-            Item.Report.Commission[StatisticRowType.Open] = random.Next(1, 7);
-            Item.Report.Commission[StatisticRowType.Closed] = random.Next(1, 8);
-
-            Item.Report.ProfitFactor[StatisticRowType.Total] = random.NextDouble();
-            Item.Report.ProfitFactor[StatisticRowType.Open] = random.NextDouble();
-            Item.Report.ProfitFactor[StatisticRowType.Closed] = random.NextDouble();
-
-            Item.Report.ExpectedPayoff[StatisticRowType.Total] = random.NextDouble();
-            Item.Report.ExpectedPayoff[StatisticRowType.Open] = random.NextDouble();
-            Item.Report.ExpectedPayoff[StatisticRowType.Closed] = random.NextDouble();
-
-            Item.Report.MaxDrawdown = random.Next(1, 5);
-
-            Item.Report.SharpeRatio[StatisticRowType.Total] = random.NextDouble();
-            Item.Report.SharpeRatio[StatisticRowType.Open] = random.NextDouble();
-            Item.Report.SharpeRatio[StatisticRowType.Closed] = random.NextDouble();
-
-            Item.Report.WinLossRatio[StatisticRowType.Total] = random.NextDouble();
-            Item.Report.WinLossRatio[StatisticRowType.Open] = random.NextDouble();
-            Item.Report.WinLossRatio[StatisticRowType.Closed] = random.NextDouble();
-
-            Item.Report.LossesPnl[StatisticRowType.Total] = random.Next(100);
-            Item.Report.LossesPnl[StatisticRowType.Open] = random.Next(100);
-            Item.Report.LossesPnl[StatisticRowType.Closed] = random.Next(100);
-
-            Item.Report.WinsPnl[StatisticRowType.Total] = random.Next(100);
-            Item.Report.WinsPnl[StatisticRowType.Open] = random.Next(100);
-            Item.Report.WinsPnl[StatisticRowType.Closed] = random.Next(100);
-
-            Item.Report.LossesCount[StatisticRowType.Total] = random.Next(100);
-            Item.Report.LossesCount[StatisticRowType.Open] = random.Next(100);
-            Item.Report.LossesCount[StatisticRowType.Closed] = random.Next(100);
-
-            Item.Report.WinsCount[StatisticRowType.Total] = random.Next(100);
-            Item.Report.WinsCount[StatisticRowType.Open] = random.Next(100);
-            Item.Report.WinsCount[StatisticRowType.Closed] = random.Next(100);
-
-            Item.Report.NumberOfTrades[StatisticRowType.Total] = random.Next(100);
-            Item.Report.NumberOfTrades[StatisticRowType.Open] = random.Next(100);
-            Item.Report.NumberOfTrades[StatisticRowType.Closed] = random.Next(100);
-
-            Item.Report.AverageLossProfit[StatisticRowType.Total] = random.Next(100);
-            Item.Report.AverageLossProfit[StatisticRowType.Open] = random.Next(100);
-            Item.Report.AverageLossProfit[StatisticRowType.Closed] = random.Next(100);
-
-            Item.Report.AverageWinProfit[StatisticRowType.Total] = random.Next(100);
-            Item.Report.AverageWinProfit[StatisticRowType.Open] = random.Next(100);
-            Item.Report.AverageWinProfit[StatisticRowType.Closed] = random.Next(100);
-
-            Item.Report.AverageProfit[StatisticRowType.Total] = random.Next(100);
-            Item.Report.AverageProfit[StatisticRowType.Open] = random.Next(100);
-            Item.Report.AverageProfit[StatisticRowType.Closed] = random.Next(100);
-
-            Item.Report.ConsecLossesCount[StatisticRowType.Total] = random.Next(100);
-            Item.Report.ConsecLossesCount[StatisticRowType.Open] = random.Next(100);
-            Item.Report.ConsecLossesCount[StatisticRowType.Closed] = random.Next(100);
-
-            Item.Report.ConsecWinsCount[StatisticRowType.Total] = random.Next(100);
-            Item.Report.ConsecWinsCount[StatisticRowType.Open] = random.Next(100);
-            Item.Report.ConsecWinsCount[StatisticRowType.Closed] = random.Next(100);
-
-            Item.Report.ConsecLossesMoney[StatisticRowType.Total] = random.Next(100);
-            Item.Report.ConsecLossesMoney[StatisticRowType.Open] = random.Next(100);
-            Item.Report.ConsecLossesMoney[StatisticRowType.Closed] = random.Next(100);
-
-            Item.Report.ConsecWinMoney[StatisticRowType.Total] = random.Next(100);
-            Item.Report.ConsecWinMoney[StatisticRowType.Open] = random.Next(100);
-            Item.Report.ConsecWinMoney[StatisticRowType.Closed] = random.Next(100);
-
-            Item.Report.LargestLoss[StatisticRowType.Total] = random.Next(100);
-            Item.Report.LargestLoss[StatisticRowType.Open] = random.Next(100);
-            Item.Report.LargestLoss[StatisticRowType.Closed] = random.Next(100);
-
-            Item.Report.LargestWin[StatisticRowType.Total] = random.Next(100);
-            Item.Report.LargestWin[StatisticRowType.Open] = random.Next(100);
-            Item.Report.LargestWin[StatisticRowType.Closed] = random.Next(100);
-        }
-
-        public TradeMessage CreateTestTrade()
-        {
-            var tmsg = new TradeMessage();
-            tmsg.BuySell = random.Next(1, 2) % 2 == 0 ? 10001 : 10000;
-            tmsg.Amount = random.Next(1, 100);
-            var symbols = new string[] { "EUR/USD", "AUD/CAD", "EUR/JPY", "USD/GBP", "USD/CAD", "EUR/CAD", "USD/JPY", "USD/AUD" };
-            tmsg.TradeId = symbols[random.Next(0, 7)];
-            // Test trade times are spread over the last 100000 minutes before now, in UTC.
-            tmsg.Time = DateTime.UtcNow.AddMinutes(-random.Next(0, 100000));
-            tmsg.OpenCrossPrise = random.Next(1, 300);
-            tmsg.PnL = random.NextDouble();
-            tmsg.Comission = random.NextDouble();
-            return tmsg;
-        }
     }
 }

@@ -1,21 +1,22 @@
 using System;
+using PerformanceData;
 
 namespace AccountPerformance
 {
     public partial class DataSeriesBase : IDisposable
     {
         public bool IsLoaded;
-        protected LoginMode itemKind;
+        protected PerformanceReportType itemKind;
         public double[] samples;
-        public Strategy.CTChart Item { get { return ChartControl; } set { ChartControl = value;} }
-        public LoginMode ItemKind { get { return itemKind; } }
+        public IPerformItems Item { get { return ChartControl; } set { ChartControl = value;} }
+        public PerformanceReportType ItemKind { get { return itemKind; } }
 
         /// <summary>
         /// New series start with the Visible kind and are not loaded.
         /// </summary>
-        public DataSeriesBase(Strategy.CTChart item)
+        public DataSeriesBase(IPerformItems item)
         {
-            this.itemKind = LoginMode.Visible;
+            this.itemKind = PerformanceReportType.StrategyPerformance;
             this.Item = item;
         }
 

@@ -120,7 +120,7 @@ namespace AccountPerformanceUi
                 chartView.UpdateRiskVisibility(false);
             }
         }
-        public void UpdateData2(PerformanceDataProvider dataProvider, bool fullRefresh = true)
+        public void UpdateData2(global::AccountPerformance.DataSeriesBase dataProvider, bool fullRefresh = true)
         {
             if (chartView != null)
             {
@@ -133,7 +133,7 @@ namespace AccountPerformanceUi
                 dataView.Refresh(dataProvider, false);
             }
         }
-        public void UpdateCapital(PerformanceDataProvider dataProvider)
+        public void UpdateCapital(global::AccountPerformance.DataSeriesBase dataProvider)
         {
             if (dataView != null)
             {
@@ -260,12 +260,12 @@ namespace AccountPerformanceUi
             table.RefreshGroupAlerts();
             table.ExpandAllGroups();
         }
-        public void Refresh(PerformanceDataProvider dataProvider, bool onlyCapitalPanel = false)
+        public void Refresh(global::AccountPerformance.DataSeriesBase dataProvider, bool onlyCapitalPanel = false)
         {
-            IPerformItems cache = dataProvider.AccountPerfomanceInfo;
+            IPerformItems cache = dataProvider.Item;
             // The statistics cache is switched before anything reads it. Both the table rows and
             // the strip depend on this, even when only the strip is refreshed.
-            statistics.ExecuteChangeCache(cache, dataProvider.AccountDataProvider);
+            statistics.ExecuteChangeCache(cache, dataProvider);
             if (!onlyCapitalPanel)
             {
                 for (int i = 0; i < table.Rows.Count; i++)

@@ -5,6 +5,6 @@ namespace AccountPerformanceUi
     partial class AccountPerformanceChartControl
     {
         // The data the charts are filled from (UpdateData3).
-        private PerformanceDataProvider dataProvider;
+        private global::AccountPerformance.DataSeriesBase dataProvider;
     }
 }

@@ -27,7 +27,7 @@ namespace AccountPerformanceUi
     public partial class AccountPerformanceChartControl : UserControl, IThemedControl, ILocalizable, CellBase
     {
         public string Guid { get { return controlGuid; } }
-        private List<Account> accounts { get { if (dataProvider as PerformanceDataProvider2 != null) { return (dataProvider as PerformanceDataProvider2).Accounts; } return null; } }
+        private List<Account> accounts { get { if (dataProvider as global::AccountPerformance.AccountPerformancePanel != null) { return (dataProvider as global::AccountPerformance.AccountPerformancePanel).Accounts; } return null; } }
 
         public AccountPerformanceChartControl(Core2.AppContext App)
         {
@@ -90,13 +90,13 @@ namespace AccountPerformanceUi
             ComboBoxHelper.SetSelectedValue(chartSelector, ChartKind.CumulativePnL);
         }
 
-        public void UpdateData3(PerformanceDataProvider dataProvider, bool fullRefresh = true)
+        public void UpdateData3(global::AccountPerformance.DataSeriesBase dataProvider, bool fullRefresh = true)
         {
             this.dataProvider = dataProvider;
 
             // No items means no data. The charts are cleared on the UI thread, but only once the
             // handle exists, because BeginInvoke needs it.
-            if (this.dataProvider.PerformanceItems == null)
+            if (this.dataProvider.Item == null)
             {
                 if (this.Created)
                 {
@@ -272,7 +272,7 @@ namespace AccountPerformanceUi
             var volumeCumulativePnLData = new List<double>();
             var tradeMessageList_cumulativePnL = new List<string>();
 
-            var performanceItems = dataProvider.PerformanceItems;
+            var performanceItems = dataProvider.Item;
             var backtestResult = performanceItems as BacktestResult;
             if (backtestResult != null && !backtestResult.IsFullyLoaded)
             {
@@ -310,11 +310,11 @@ namespace AccountPerformanceUi
             }
 
             int itemNo = 1;
-            var backtestContext = dataProvider.PerformanceItems as BacktestContext;
+            var backtestContext = dataProvider.Item as BacktestContext;
             // A backtest context starts from StartPrice and a live report starts from
             // InitialBalance. With no report the start is 0, which would make the percentage mode
             // below divide by zero.
-            double balance = backtestContext != null ? backtestContext.StartPrice : dataProvider != null && dataProvider.PerformanceItems != null && dataProvider.PerformanceItems.Report != null ? dataProvider.PerformanceItems.Report.InitialBalance : 0d;
+            double balance = backtestContext != null ? backtestContext.StartPrice : dataProvider != null && dataProvider.Item != null && dataProvider.Item.Report != null ? dataProvider.Item.Report.InitialBalance : 0d;
 
             // In trades-label mode the curve starts at zero, so it shows accumulated profit rather
             // than account balance.
@@ -643,7 +643,7 @@ namespace AccountPerformanceUi
 
         private void _FillPnLHistory_MainData(bool fullRefresh = true)
         {
-            var performanceItems = dataProvider.PerformanceItems;
+            var performanceItems = dataProvider.Item;
             if (performanceItems == null)
             {
                 return;
@@ -677,10 +677,10 @@ namespace AccountPerformanceUi
                 // Indices 0 and 1 are the largest drawdown and its percentage. Indices 2 and 3 are
                 // the average depth and the average percentage, as built by
                 // CalculateDrawdownStats.
-                if (dataProvider.DrawdownStats != null)
+                if (dataProvider.samples != null)
                 {
-                    valueChart.SetMaxDrawdown(selectedInstrumentNames, dataProvider.DrawdownStats[0], dataProvider.DrawdownStats[1]);
-                    valueChart.SetAverageDrawdown(dataProvider.DrawdownStats[2], dataProvider.DrawdownStats[3]);
+                    valueChart.SetMaxDrawdown(selectedInstrumentNames, dataProvider.samples[0], dataProvider.samples[1]);
+                    valueChart.SetAverageDrawdown(dataProvider.samples[2], dataProvider.samples[3]);
                 }
 
                 if (((ChartHost)valueChart).HasCorrectData)
@@ -708,7 +708,7 @@ namespace AccountPerformanceUi
             var volumeData = new List<double>();
             var tradeTimeData = new List<string>();
 
-            var performanceItems = dataProvider.PerformanceItems;
+            var performanceItems = dataProvider.Item;
             var report = performanceItems.Report;
             if (report?.ReportHistory == null)
             {
@@ -792,7 +792,7 @@ namespace AccountPerformanceUi
 
             // The stats are computed here and stored on the provider. _FillPnLHistory_Drawdowns
             // then reads indices 0 to 3 from that array.
-            dataProvider.DrawdownStats = CalculateDrawdownStats(drawdownsData, balanceData, xdataDrawdowns);
+            dataProvider.samples = CalculateDrawdownStats(drawdownsData, balanceData, xdataDrawdowns);
 
             var newlyData1 = new AxisSeries();
             ((ChartDataPoint)newlyData1).GetXValues().AddRange(xdataDrawdowns);
@@ -922,7 +922,7 @@ namespace AccountPerformanceUi
 
         private void _FillPnLHistory_AggregatePnLChart(bool fullRefresh = true)
         {
-            if (dataProvider?.PerformanceItems == null)
+            if (dataProvider?.Item == null)
             {
                 return;
             }
@@ -979,7 +979,7 @@ namespace AccountPerformanceUi
 
         private List<ChartDataPoint> _getDataForAggregatePnL()
         {
-            var report = dataProvider.PerformanceItems.Report;
+            var report = dataProvider.Item.Report;
 
             List<StatisticItem> tradeEntryReportHistory = new List<StatisticItem>();
             if (report?.ReportHistory == null)
@@ -1261,7 +1261,7 @@ namespace AccountPerformanceUi
             var volumeCumulativePnLData = new List<double>();
             var tradeTimeCumulativePnLData = new List<string>();
 
-            var report = dataProvider.PerformanceItems.Report;
+            var report = dataProvider.Item.Report;
             if (report == null)
             {
                 return new List<InstrumentDataPoint>();
@@ -1423,7 +1423,7 @@ namespace AccountPerformanceUi
                 return null;
             }
 
-            var performanceItems = dataProvider.PerformanceItems;
+            var performanceItems = dataProvider.Item;
             if (performanceItems == null || performanceItems.Report == null)
             {
                 return new List<KeyValuePair<string, int>>();

@@ -24,14 +24,14 @@ namespace BuilderPanels
             get
             {
                 if (this.dataProvider != null)
-                    return this.dataProvider.CurrentPerformItems;
+                    return this.dataProvider.Item;
                 return null;
             }
             set
             {
                 if (this.dataProvider != null)
                 {
-                    this.dataProvider.CurrentPerformItems = value;
+                    this.dataProvider.Item = value;
                     // The setter only takes effect while a data provider exists; without one the
                     // assigned value is dropped.
                     UpdateData(true);
@@ -66,7 +66,7 @@ namespace BuilderPanels
         public override void populate()
         {
             base.populate();
-            if (dataProvider?.CurrentPerformItems != null && dataProvider.CurrentPerformItems.VisualizeBacktesting)
+            if (dataProvider?.Item != null && dataProvider.Item.VisualizeBacktesting)
             {
                 UpdateData(true);
             }
@@ -80,7 +80,7 @@ namespace BuilderPanels
 
         protected override void InitializeDataProvider()
         {
-            dataProvider = new PerformanceDataProvider(null);
+            dataProvider = new global::AccountPerformance.DataSeriesBase(null);
         }
         #endregion
         #region Top panel
@@ -104,7 +104,7 @@ namespace BuilderPanels
             base.RecalculateTotal();
             // Data is refreshed on totals only once a visualized backtest run has completed, so
             // rows are not rebuilt on every intermediate tick.
-            if (dataProvider?.CurrentPerformItems != null && dataProvider.CurrentPerformItems.VisualizeBacktesting && runner != null
+            if (dataProvider?.Item != null && dataProvider.Item.VisualizeBacktesting && runner != null
                 && runner.IsCompleted)
             {
                 UpdateData(true);

@@ -51,7 +51,7 @@ namespace App.Panels
         private System.Windows.Forms.Panel panelButtom;
         private AdvancedButton button;
         private ProgressRefreshButton RefreshControl;
-        private PerformanceDataProviderBase accountsData;
+        private global::AccountPerformance.DataSeriesBase accountsData;
         private bool _isLockPreed;
         private AccountPerformanceUi.AccountPerformancePanel accountPerfomanceControl;
         private LoadingOverlay loadingOverlay;
@@ -68,7 +68,7 @@ namespace App.Panels
         /// <summary>The panel's performance view and its data under the names a derived panel sets them by (the builder's
         /// performance panel puts its own view and provider there; the panel updates, themes and localizes them).</summary>
         protected AccountPerformanceUi.AccountPerformancePanel performanceControl { get { return accountPerfomanceControl; } set { accountPerfomanceControl = value; } }
-        protected PerformanceDataProviderBase dataProvider { get { return accountsData; } set { accountsData = value; } }
+        protected global::AccountPerformance.DataSeriesBase dataProvider { get { return accountsData; } set { accountsData = value; } }
 
         public override bool ShowToolBar
         {
@@ -88,7 +88,7 @@ namespace App.Panels
             {
                 if (accountsData != null)
                 {
-                    return accountsData.PerformItems;
+                    return accountsData.Item;
                 }
                 return null;
             }
@@ -96,7 +96,7 @@ namespace App.Panels
             {
                 if (accountsData != null)
                 {
-                    accountsData.PerformItems = value;
+                    accountsData.Item = value;
                 }
             }
         }
@@ -105,15 +105,15 @@ namespace App.Panels
         {
             get
             {
-                if (!(accountsData is PerformanceDataProvider2))
+                if (!(accountsData is global::AccountPerformance.AccountPerformancePanel))
                 {
                     return null;
                 }
-                return (accountsData as PerformanceDataProvider2).Accounts;
+                return (accountsData as global::AccountPerformance.AccountPerformancePanel).Accounts;
             }
             set
             {
-                PerformanceDataProvider2 provider = accountsData as PerformanceDataProvider2;
+                global::AccountPerformance.AccountPerformancePanel provider = accountsData as global::AccountPerformance.AccountPerformancePanel;
                 if (provider != null)
                 {
                     provider.Accounts = value;
@@ -284,7 +284,7 @@ namespace App.Panels
             // Takes the date range of the current BacktestContext, which InitializeDataProvider
             // installs as the provider's items. The cast result is used without a null check, so
             // the items must still be a BacktestContext when this runs.
-            BacktestContext o2 = accountsData.PerformItems as BacktestContext;
+            BacktestContext o2 = accountsData.Item as BacktestContext;
             // reload is false here, unlike the selector path, which passes true. allowCancel is
             // also false, so a manual or timed refresh cannot be cancelled.
             UpdateData(o2.StartDate, o2.EndDate, false, false);
@@ -306,7 +306,7 @@ namespace App.Panels
                 dialog.Filter = "Html (*.html)|*.htm";
 
                 string reportName = Localizer.GetString("panel.strategy");
-                if (accountsData.ReportType == PerformanceReportType.TradePerformance)
+                if (accountsData.ItemKind == PerformanceReportType.TradePerformance)
                 {
                     reportName = Localizer.GetString("panel.TradePerformance");
                 }
@@ -378,7 +378,7 @@ namespace App.Panels
 
                 // An early return here still runs the finally block. Because success is set to
                 // false first, the "saved" notice is suppressed and no file is written.
-                IPerformItems items = accountsData.PerformItems;
+                IPerformItems items = accountsData.Item;
                 if (items == null)
                 {
                     success = false;
@@ -407,13 +407,13 @@ namespace App.Panels
                 // The provider supplies drawdowns positionally: index 0 is the maximum, 1 its
                 // percent, 2 the average, 3 its percent and 4 the absolute drawdown. With fewer
                 // than five entries, every figure stays 0.
-                if (accountsData.DrawdownValues != null && accountsData.DrawdownValues.Count() > 4)
+                if (accountsData.samples != null && accountsData.samples.Count() > 4)
                 {
-                    maxDrawdown = accountsData.DrawdownValues[0];
-                    maxDrawdownPercent = accountsData.DrawdownValues[1];
-                    averageDrawdown = accountsData.DrawdownValues[2];
-                    averageDrawdownPercent = accountsData.DrawdownValues[3];
-                    absoluteDrawdown = accountsData.DrawdownValues[4];
+                    maxDrawdown = accountsData.samples[0];
+                    maxDrawdownPercent = accountsData.samples[1];
+                    averageDrawdown = accountsData.samples[2];
+                    averageDrawdownPercent = accountsData.samples[3];
+                    absoluteDrawdown = accountsData.samples[4];
                 }
 
                 // Each summary row pairs two localized keys. If either key is hidden, the whole
@@ -806,11 +806,11 @@ namespace App.Panels
 
         private void comboBox_SelectedIndexChanged(object sender, EventArgs e)
         {
-            PerformanceDataProvider2 o3 = accountsData as PerformanceDataProvider2;
+            global::AccountPerformance.AccountPerformancePanel o3 = accountsData as global::AccountPerformance.AccountPerformancePanel;
 
             if (o3 != null)
             {
-                o3.SelectedAsset = (Utils.ComboItem)comboBox.SelectedItem;
+                o3.AccountSelector = (Utils.ComboItem)comboBox.SelectedItem;
             }
 
             if (tradeSelectornew != null)
@@ -853,7 +853,7 @@ namespace App.Panels
         {
             if (tradeSelectornew != null)
             {
-                // The provider may raise DataUpdated off the UI thread. This re-posts the call
+                // The provider may raise ReloadDataFinished off the UI thread. This re-posts the call
                 // through the selector's handle so that controls are touched only on the UI
                 // thread.
                 if (tradeSelectornew.InvokeRequired)
@@ -885,8 +885,8 @@ namespace App.Panels
         protected virtual void InitializeDataProvider()
         {
             BacktestContext context = new BacktestContext();
-            accountsData = new PerformanceDataProvider2(context);
-            (accountsData as PerformanceDataProvider2).DataUpdated += new RefreshHandler(UpdateData2);
+            accountsData = new global::AccountPerformance.AccountPerformancePanel(context);
+            (accountsData as global::AccountPerformance.AccountPerformancePanel).ReloadDataFinished += new RefreshHandler(UpdateData2);
         }
 
         /// <summary>
@@ -896,9 +896,9 @@ namespace App.Panels
         {
             if (accountsData != null)
             {
-                if (accountsData is PerformanceDataProvider2)
+                if (accountsData is global::AccountPerformance.AccountPerformancePanel)
                 {
-                    (accountsData as PerformanceDataProvider2).DataUpdated -= new RefreshHandler(UpdateData2);
+                    (accountsData as global::AccountPerformance.AccountPerformancePanel).ReloadDataFinished -= new RefreshHandler(UpdateData2);
                 }
 
                 accountsData.Dispose();
@@ -1011,9 +1011,9 @@ namespace App.Panels
 
             if (accountsData != null)
             {
-                if (accountsData is PerformanceDataProvider2)
+                if (accountsData is global::AccountPerformance.AccountPerformancePanel)
                 {
-                    ((accountsData as PerformanceDataProvider2)).DataUpdated -= new RefreshHandler(UpdateData2);
+                    ((accountsData as global::AccountPerformance.AccountPerformancePanel)).ReloadDataFinished -= new RefreshHandler(UpdateData2);
                 }
 
                 accountsData.Dispose();

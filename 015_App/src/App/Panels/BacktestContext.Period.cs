@@ -8,12 +8,14 @@ namespace App.Panels
         public DateTime StartDate
         {
             get { return wvr; }
+            set { wvr = value; }
         }
 
         /// <summary>End of the report window (MaxValue: no limit).</summary>
         public DateTime EndDate
         {
             get { return wvs; }
+            set { wvs = value; }
         }
     }
 }

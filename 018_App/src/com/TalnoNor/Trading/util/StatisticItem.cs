@@ -27,7 +27,7 @@ namespace com.TalnoNor.Trading.util
         {
         }
 
-        public StatisticItem(int side, double profit, double commission, double balance, bool isClosed, double value, DateTime createdTime, AccountPerformanceRowsType type, double volume, string operationType, string tradableId = null, int routeId = -1)
+        public StatisticItem(int side, double profit, double commission, double balance, bool isClosed, double value, DateTime createdTime, AccountPerformanceRowsType type, double volume, string operationType, string tradableId = "", int routeId = -1)
         {
             this.side = side;
             this.profit = profit;
@@ -43,7 +43,7 @@ namespace com.TalnoNor.Trading.util
             this.routeId = routeId;
         }
 
-        /// <summary>The symbol the row is about (its tradable id).</summary>
+        /// <summary>The symbol the row is about (its tradable id; empty for a balance operation).</summary>
         public string symbol
         {
             get { return tradableId; }

@@ -181,7 +181,7 @@ namespace com.TalnoNor.Trading.util
         /// <summary>
         /// Adds a row and its figures.
         /// </summary>
-        public void AddToStatisticReport(int side, double profit, double commission, double balance, bool isClosed, DateTime time, AccountPerformanceRowsType type, double volume, string operationType, string tradableId = null, int routeId = -1)
+        public void AddToStatisticReport(int side, double profit, double commission, double balance, bool isClosed, DateTime time, AccountPerformanceRowsType type, double volume, string operationType, string tradableId = "", int routeId = -1)
         {
             StatisticItem item = new StatisticItem(side, profit, commission, balance, isClosed, 0, time, type, volume, operationType, tradableId, routeId);
             lock (reportHistory)

@@ -291,6 +291,9 @@ namespace com.TalnoNor.Trading.util
 
         public static bool IsWinOS() { return Environment.OSVersion.Platform == PlatformID.Win32NT; }
 
+        /// <summary>The program runs on Mono (the account performance series skips its server permission check there).</summary>
+        public static readonly bool isRunningOnMono = Type.GetType("Mono.Runtime") != null;
+
         public static bool isWindows() { return Utils.IsWinOS(); }
 
         /// <summary>An exception the caller caught and goes on after: logged.</summary>
