@@ -102,6 +102,9 @@ namespace AccountSelection
 
         public bool IsPercent { get; set; }
 
+        /// <summary>The column shows a time (the economic calendar's Time column).</summary>
+        public bool IsTimeColumn { get; set; }
+
         public bool IsDynamic { get; set; }
 
         public bool Highlighted { get; set; }

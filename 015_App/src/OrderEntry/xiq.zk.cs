@@ -1,4 +1,3 @@
-using AccountsPanel;
 using System;
 using System.Collections.Generic;
 using Ui2;
@@ -7,6 +6,7 @@ using Calendar;
 using Localization;
 using Contracts;
 using com.TalnoNor.Trading.util;
+using IEconomicCalendar = OrderTypes.EconomicEventMessage;
 
 
 namespace OrderEntry
@@ -55,11 +55,11 @@ namespace OrderEntry
             set
             {
                 if (calendar != null)
-                    ((ICalendarEvents)calendar).RemoveUpdateHandler(new EventHandler(OnCalendarUpdated));
+                    calendar.Changed -= new EventHandler(OnCalendarUpdated);
                 if (value != null)
                     calendar = value;
                 if (calendar != null)
-                    ((ICalendarEvents)calendar).AddUpdateHandler(new EventHandler(OnCalendarUpdated));
+                    calendar.Changed += new EventHandler(OnCalendarUpdated);
 
             }
         }
@@ -97,7 +97,7 @@ namespace OrderEntry
         {
             if (calendar != null)
             {
-                ((ICalendarEvents)calendar).RemoveUpdateHandler(new EventHandler(OnCalendarUpdated));
+                calendar.Changed -= new EventHandler(OnCalendarUpdated);
                 calendar = null;
             }
         }
@@ -175,17 +175,17 @@ namespace OrderEntry
                 case 0:
                     {
                         // DateTime.MinValue marks "no calendar" and is turned into an empty label.
-                        return calendar != null ? calendar.GetDateTime() : DateTime.MinValue;
+                        return calendar != null ? calendar.Date : DateTime.MinValue;
                     }
                 case 1:
                     {
-                        return calendar != null ? calendar.GetDateTime() : DateTime.MinValue;
+                        return calendar != null ? calendar.Date : DateTime.MinValue;
                     }
                 case 2:
                     {
                         if (calendar != null)
                         {
-                            return calendar.GetCountry();
+                            return calendar.Country;
                         }
                         return "";
                     }
@@ -193,7 +193,7 @@ namespace OrderEntry
                     {
                         if (calendar != null)
                         {
-                            return calendar.GetPeriod();
+                            return calendar.Period;
                         }
                         return "";
                     }
@@ -201,7 +201,7 @@ namespace OrderEntry
                     {
                         if (calendar != null)
                         {
-                            return calendar.GetEventName();
+                            return calendar.EventName;
                         }
                         return "";
                     }
@@ -209,7 +209,7 @@ namespace OrderEntry
                     {
                         if (calendar != null)
                         {
-                            return calendar.GetImportance();
+                            return calendar.Importance;
                         }
                         return "";
                     }
@@ -217,7 +217,7 @@ namespace OrderEntry
                     {
                         if (calendar != null)
                         {
-                            return calendar.GetActual();
+                            return calendar.Actual;
                         }
                         return "";
                     }
@@ -225,7 +225,7 @@ namespace OrderEntry
                     {
                         if (calendar != null)
                         {
-                            return calendar.GetForecast();
+                            return calendar.Forecast;
                         }
                         return "";
                     }
@@ -233,7 +233,7 @@ namespace OrderEntry
                     {
                         if (calendar != null)
                         {
-                            return calendar.GetPrevious();
+                            return calendar.Previous;
                         }
                         return "";
                     }
@@ -241,7 +241,7 @@ namespace OrderEntry
                     {
                         if (calendar != null)
                         {
-                            return calendar.GetRemark();
+                            return calendar.Remark;
                         }
                         return "";
                     }

@@ -2,75 +2,45 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 
-using Localization;
+using OrderEntry;
 using OrderTypes;
+using QuickTableControls;
 
 namespace Panels
 {
     /// <summary>
-    /// The economic calendar panel's content: the economic events the session's data cache holds (the
-    /// vendor's EconomicEventMessage entries, DataCache2.GetOptionOrders), one line each - date, country,
-    /// event, period, importance, actual, forecast, previous and remark - oldest first. Populate and
-    /// UpdateItems read the cache again; destroy empties the list.
+    /// The economic calendar panel's content: a table of the economic events the session's data cache
+    /// holds (the vendor's EconomicEventMessage entries, DataCache2.GetOptionOrders), one calendar row
+    /// (OrderEntry.CalendarTableItem) each, which follows its event's changes. Populate and UpdateItems
+    /// read the cache again; destroy empties the table.
     /// </summary>
     public class EconomicCalendarView : UserControl
     {
-        private readonly EconomicCalendar owner;
-        private readonly ListView list;
-
-        // The columns' localization keys and the text shown when a key has no translation.
-        private static readonly string[][] columnTexts =
-        {
-            new[] { "panel.economicCalendar.Date", "Date" },
-            new[] { "panel.economicCalendar.Country", "Country" },
-            new[] { "panel.economicCalendar.Event", "Event" },
-            new[] { "panel.economicCalendar.Period", "Period" },
-            new[] { "panel.economicCalendar.Importance", "Importance" },
-            new[] { "panel.economicCalendar.Actual", "Actual" },
-            new[] { "panel.economicCalendar.Forecast", "Forecast" },
-            new[] { "panel.economicCalendar.Previous", "Previous" },
-            new[] { "panel.economicCalendar.Remark", "Remark" },
-        };
-
-        private static readonly int[] columnWidths = { 120, 70, 180, 70, 70, 70, 70, 70, 200 };
+        private readonly QuickTable table;
+        private readonly List<CalendarTableItem> items = new List<CalendarTableItem>();
 
         public EconomicCalendarView(EconomicCalendar owner)
         {
-            this.owner = owner;
-            list = new ListView
-            {
-                Dock = DockStyle.Fill,
-                View = View.Details,
-                FullRowSelect = true,
-                HideSelection = false,
-                MultiSelect = false,
-            };
-            for (int i = 0; i < columnTexts.Length; i++)
-            {
-                list.Columns.Add(string.Empty, columnWidths[i]);
-            }
-            Controls.Add(list);
-            Localize();
+            table = new QuickTable();
+            table.BindTable(new CalendarTableItem(), owner);
+            table.AllowTotal = false;
+            table.Dock = DockStyle.Fill;
+            Controls.Add(table);
         }
 
         /// <summary>The column headers in the current language.</summary>
         public void Localize()
         {
-            for (int i = 0; i < columnTexts.Length && i < list.Columns.Count; i++)
-            {
-                string text = Localizer.GetString(columnTexts[i][0]);
-                list.Columns[i].Text = string.IsNullOrEmpty(text) || text == columnTexts[i][0] ? columnTexts[i][1] : text;
-            }
+            table.Localize();
         }
 
-        /// <summary>The list takes the panel's colours.</summary>
+        /// <summary>The table takes the theme's colours.</summary>
         public void ThemeChanged()
         {
-            list.BackColor = owner != null ? owner.BackColor : BackColor;
-            list.ForeColor = owner != null ? owner.ForeColor : ForeColor;
+            table.ThemeChanged();
         }
 
-        /// <summary>Fills the list from the session's data cache.</summary>
+        /// <summary>Fills the table from the session's data cache.</summary>
         public void Populate()
         {
             if (IsDisposed)
@@ -83,57 +53,39 @@ namespace Panels
                 return;
             }
 
-            List<EconomicEventMessage> events = ReadEvents();
-            events.Sort((a, b) => a.Date.CompareTo(b.Date));
-
-            list.BeginUpdate();
-            try
+            destroy();
+            var cache = Core2.AppContext.AppSession()?.AccountData?.DCache;
+            List<EconomicEventMessage> events = cache != null ? cache.GetOptionOrders() : null;
+            if (events == null)
             {
-                list.Items.Clear();
-                foreach (EconomicEventMessage ev in events)
-                {
-                    var item = new ListViewItem(ev.Date == default(DateTime) ? string.Empty : ev.Date.ToString("g"));
-                    item.SubItems.Add(ev.Country ?? string.Empty);
-                    item.SubItems.Add(ev.EventName ?? string.Empty);
-                    item.SubItems.Add(ev.Period ?? string.Empty);
-                    item.SubItems.Add(ev.Importance ?? string.Empty);
-                    item.SubItems.Add(ev.Actual ?? string.Empty);
-                    item.SubItems.Add(ev.Forecast ?? string.Empty);
-                    item.SubItems.Add(ev.Previous ?? string.Empty);
-                    item.SubItems.Add(ev.Remark ?? string.Empty);
-                    item.Tag = ev;
-                    list.Items.Add(item);
-                }
+                return;
             }
-            finally
+            foreach (EconomicEventMessage ev in events)
             {
-                list.EndUpdate();
+                CalendarTableItem item = new CalendarTableItem(ev, FeatureToggles.CurrentSessionSettings);
+                items.Add(item);
+                table.GetOrCreateRow(item);
             }
         }
 
-        /// <summary>New events came: the list is read again.</summary>
+        /// <summary>New events came: the table is read again.</summary>
         public void UpdateItems()
         {
             Populate();
         }
 
-        /// <summary>The panel closes: the list is emptied.</summary>
+        /// <summary>The panel closes: the rows let their events go and the table is emptied.</summary>
         public void destroy()
         {
-            if (!IsDisposed)
+            foreach (CalendarTableItem item in items)
             {
-                list.Items.Clear();
+                item.Dispose();
             }
-        }
-
-        private static List<EconomicEventMessage> ReadEvents()
-        {
-            var cache = Core2.AppContext.AppSession()?.AccountData?.DCache;
-            if (cache == null)
+            items.Clear();
+            if (!table.IsDisposed)
             {
-                return new List<EconomicEventMessage>();
+                table.ResetRows();
             }
-            return cache.GetOptionOrders() ?? new List<EconomicEventMessage>();
         }
     }
 }
