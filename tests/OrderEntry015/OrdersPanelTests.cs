@@ -245,7 +245,18 @@ namespace Tests.OrderEntry015
 
         private static string[] Texts(QuickTableControls.QuickTable grid)
         {
-            return grid.Rows.Cast<QuickTableControls.TableRow>().SelectMany(r => Enumerable.Range(0, r.Cells.ColumnCount).Select(i => r.Cells[i, true].Text)).ToArray();
+            // The panel's timer may change the rows while they are read: read again.
+            for (int attempt = 0; ; attempt++)
+            {
+                try
+                {
+                    return grid.Rows.Cast<QuickTableControls.TableRow>().SelectMany(r => Enumerable.Range(0, r.Cells.ColumnCount).Select(i => r.Cells[i, true].Text)).ToArray();
+                }
+                catch (System.InvalidOperationException) when (attempt < 20)
+                {
+                    System.Threading.Thread.Sleep(10);
+                }
+            }
         }
     }
 }

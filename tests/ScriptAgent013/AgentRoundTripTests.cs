@@ -94,13 +94,22 @@ namespace Tests.ScriptAgent013
         internal static Action LogInForAgents(StandInServer server)
         {
             Tests.Core018.PositionTests.Connect(server.Address);
+            // A first start finds no settings in the settings folder and takes the program.ini beside the program.
+            string folder = Path.Combine(Charting.AppConfig.AppDataFolder, Charting.AppInfo.ProductFolderName);
+            string settingsFile = Path.Combine(folder, Charting.AppConfig.SettingsInfo.ConfigFileName);
+            bool firstStart = !File.Exists(settingsFile);
+            if (firstStart)
+            {
+                Directory.CreateDirectory(folder);
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "program.ini"), settingsFile);
+            }
             Charting.AppConfig.LoadSettings();
-            string settingsFile = Charting.SettingsXmlStore.FilePath;
+            Assert.Equal(settingsFile, Charting.SettingsXmlStore.FilePath);
             string savedSettings = File.ReadAllText(settingsFile);
             TradeApplication.Instance.Connections.activeConnections[0].SavePassword = true;
             Connections.VendorConnection.SaveConnectionSettings();
             Assert.Contains(server.Address, File.ReadAllText(settingsFile));
-            return () => File.WriteAllText(settingsFile, savedSettings);
+            return () => { if (firstStart) File.Delete(settingsFile); else File.WriteAllText(settingsFile, savedSettings); };
         }
 
         /// <summary>The processes of the agents listening now.</summary>
