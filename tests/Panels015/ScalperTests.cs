@@ -61,6 +61,68 @@ namespace Tests.Panels015
             }
         }
 
+        /// <summary>
+        /// With mouse trading switched on in the scalper's toolbar, a left click on a row of its ladder below the
+        /// market sends a buy limit order at that row's price, which comes back as a working order; a left click in
+        /// the orders column at that row cancels it.
+        /// </summary>
+        [Fact]
+        public void ScalperClickPlacesAndCancelsALimitOrder()
+        {
+            ThemeManager.Colors = new BitmapLoader(Localization2.GetBitmap);
+            ThemeManager.CursorSource = new CursorLoader(App.Rendering.CursorResources.LoadCursorResource);
+            ThemeManager.Buttons = new IconLoader(Localization2.GetIcon);
+            ThemeManager.Lookup = new StringLoader(Localization2.Translate);
+            AdvancedForm.myDesignMode = false;
+            App.Panels.ScalperPanel panel = null;
+            bool confirm = com.TalnoNor.Trading.util.Utils.SilentConfirmation;
+            try
+            {
+                com.TalnoNor.Trading.util.Utils.SilentConfirmation = false;
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                PositionOrderCache orders = (PositionOrderCache)cache.OpenOrdersCache;
+                _ = Screens.MainForm.Instance.Handle;
+                panel = new App.Panels.ScalperPanel(Core2.AppContext.AppSession()) { Size = new Size(500, 1400) };
+                panel.Show();
+                panel.populate();
+                Scalper.ScalperControl ladder = (Scalper.ScalperControl)typeof(App.Panels.ScalperPanel).GetField("scalperControl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(panel);
+                ladder.Instrument = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return TextPixels(ladder) > 1000; }), "the ladder shows no rows");
+                // The panels' timer tick.
+                panel.UpdateTotal();
+                // The position limit set in the scalper's settings.
+                ladder.callBack(new System.Collections.ArrayList { new ChartStyles.PropertyItem("property.LimitPosition", "10", 3, null) });
+                // The toolbar's mouse trading button.
+                typeof(App.Panels.ScalperPanel).GetMethod("mouseTrading_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(panel, new object[] { null, System.EventArgs.Empty });
+
+                MethodInfo click = typeof(Control).GetMethod("OnMouseClick", BindingFlags.NonPublic | BindingFlags.Instance);
+                // The lowest row of the ladder, well below the market.
+                Point row = new Point(ladder.Width / 3, ladder.Height);
+                while (ladder.HitTest(row.X, row.Y).Area != Scalper.HitTestArea.SLBarLeft)
+                    row.Y--;
+                row.Y -= 6;
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return ladder.HitTest(row.X, row.Y).Price > 1; }), "the ladder has no prices");
+                double price = ladder.HitTest(row.X, row.Y).Price;
+                click.Invoke(ladder, new object[] { new MouseEventArgs(MouseButtons.Left, 1, row.X, row.Y, 0) });
+                Assert.True(PositionTests.WaitFor(() => orders.Orders.Count == 1), "the click placed no order");
+                Assert.Equal(10030, orders.Orders[0].OrderType);
+                Assert.Equal(PositionTests.Buy, orders.Orders[0].Operation);
+                Assert.Equal(price, orders.Orders[0].Price, 5);
+
+                // The order shows in the ladder's orders column, which then takes clicks.
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return ladder.HitTest(ladder.Width - 3, row.Y).Area == Scalper.HitTestArea.Line; }), "the orders column takes no click");
+                click.Invoke(ladder, new object[] { new MouseEventArgs(MouseButtons.Left, 1, ladder.Width - 3, row.Y, 0) });
+                Assert.True(PositionTests.WaitFor(() => orders.Orders.Count == 0), "the click cancelled no order");
+                Assert.Empty(orders.Positions2);
+            }
+            finally
+            {
+                com.TalnoNor.Trading.util.Utils.SilentConfirmation = confirm;
+                panel?.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
         /// <summary>The pixels of the ladder's paint (onto a bitmap) that stand out of its background.</summary>
         private static int TextPixels(Control ladder)
         {

@@ -414,8 +414,8 @@ namespace Scalper
 				{
 					bool result_succ = true;
 					double interval_price = m_pipsConverter.PriceFromY(info.Y,
-						m_chartArea.Y,
-						m_chartArea.Height,
+						ladderRect.Y,
+						ladderRect.Height,
 						m_firstVisibleBar,
 						m_lastVisibleBar);
 
@@ -489,11 +489,11 @@ namespace Scalper
 
 			// The information bar is hit only while ordering is off. Areas are tested in a fixed
 			// order, so the first one that contains the point wins.
-			if (!IsOrderingEnabled && m_informationBarArea.Contains(x, y))
+			if (!IsOrderingEnabled && splitterRect.Contains(x, y))
 			{
 				info.Area = HitTestArea.InformationBar;
 			}
-			else if (m_headerArea.Contains(x, y))
+			else if (headerRect.Contains(x, y))
 			{
 				info.Area = HitTestArea.Header;
 			}
@@ -505,11 +505,11 @@ namespace Scalper
 			{
 				info.Area = HitTestArea.Footer;
 			}
-			else if (m_chartArea.Contains(x, y))
+			else if (ladderRect.Contains(x, y))
 			{
-				int left = m_chartArea.X;
-				int middle = m_chartArea.Right - m_chartRenderer.OrderColumnWidth - m_chartRenderer.InfoColumnWidth;
-				int right = m_chartArea.Right - m_chartRenderer.OrderColumnWidth;
+				int left = ladderRect.X;
+				int middle = ladderRect.Right - m_chartRenderer.OrderColumnWidth - m_chartRenderer.InfoColumnWidth;
+				int right = ladderRect.Right - m_chartRenderer.OrderColumnWidth;
 
 				// The bounds are strict, so a point exactly on the left, middle or right boundary
 				// is not SL or TP. It falls to Line, or to no area if line orders are off.
@@ -554,7 +554,7 @@ namespace Scalper
 			}
 
 			// The price is computed for every point, even one outside the chart area.
-			info.Price = m_pipsConverter.PriceFromY(y, m_chartArea.Y, m_chartArea.Height, m_firstVisibleBar, m_lastVisibleBar);
+			info.Price = m_pipsConverter.PriceFromY(y, ladderRect.Y, ladderRect.Height, m_firstVisibleBar, m_lastVisibleBar);
 			return info;
 		}
 

@@ -212,7 +212,7 @@ namespace Scalper
                                     // The price is recomputed from the pixel Y rather than
                                     // hit.Price. When there is no current position, the click
                                     // places nothing.
-                                    double price = priceScale.YToPrice(hit.Y, chartBounds.Y, chartBounds.Height, bid, ask);
+                                    double price = priceScale.YToPrice(hit.Y, ladderRect.Y, ladderRect.Height, bid, ask);
                                     ModifyPositionAction(position, price, stopLossTrailing, isStrategyMode ? PlacedFrom.TRADINGSYSTEMLIST : PlacedFrom.SCALPER);
                                     return;
                                 }

@@ -46,7 +46,7 @@ namespace Scalper
 
             if (!useTicketRules)
             {
-                if (!tradingSupported)
+                if (!canPlaceOrders)
                 {
                     List<LocalizedMessage> warnMessages = new List<LocalizedMessage>() { new LocalizedMessage("Scalper.refuse") };
                     List<LocalizedMessage> additionalMessages = new List<LocalizedMessage>() { new LocalizedMessage("Scalper.Trading is not supported") };
@@ -113,7 +113,7 @@ namespace Scalper
         /// </summary>
         private void CancelOrdersAfterClose()
         {
-            if (!tradingSupported || useTicketRules) return;
+            if (!canPlaceOrders || useTicketRules) return;
 
             if (cancelAfterClose)
             {
@@ -129,7 +129,7 @@ namespace Scalper
         /// </summary>
         private void CancelOrdersBeforeOpen()
         {
-            if (!tradingSupported || useTicketRules) return;
+            if (!canPlaceOrders || useTicketRules) return;
 
             if (cancelBeforeOpen)
             {

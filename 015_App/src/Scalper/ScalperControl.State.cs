@@ -154,7 +154,6 @@ namespace Scalper
 		private bool usePositionAmount;
 		private bool usePositionQuantity;
 		private bool stopOnShow;
-		private bool tradingSupported;
 		private bool tradingEnabled;
 		private bool orderingEnabled;
 		private bool canPlaceOrders;
@@ -189,7 +188,9 @@ namespace Scalper
 		private bool m_isMoveAllowed;
 		private bool m_isDragAllowed;
 		private bool m_showOrderLine;
-		private bool m_allowLineOrders;
+		// The orders column takes clicks (HitTest's Line) while the ladder shows orders of its instrument (the
+		// price levels the paint groups them into; the other rendering's hasOrders).
+		private bool m_allowLineOrders => priceLevels.Count > 0;
 
 		// Hit tests: the last one under the mouse, the one at mouse down, the one a drag started from
 		private HitTestInfo2 hitInfo;
@@ -228,7 +229,6 @@ namespace Scalper
 		private Rectangle sidePanelRect;
 		private Rectangle profileRect;
 		private Rectangle splitterRect;
-		private Rectangle chartBounds;
 		private Rectangle backgroundRect;
 		private Rectangle quantityRect1;
 		private Rectangle quantityRect2;
@@ -242,9 +242,6 @@ namespace Scalper
 		private Rectangle infoRect2;
 		private Rectangle infoRect3;
 		private Rectangle infoRect4;
-		private Rectangle m_chartArea;
-		private Rectangle m_informationBarArea;
-		private Rectangle m_headerArea;
 		private Rectangle m_priceScaleArea;
 		private Rectangle m_footerArea;
 		private Rectangle m_buyArea;

@@ -51,14 +51,14 @@ namespace com.TalnoNor.Trading.util
         public static string GetClientCode(Account account, IInstrument instrument) => null;
 
         /// <summary>
-        /// The account may trade the instrument: its trading is allowed and the instrument is open to it
-        /// (false without an instrument or an account). Modifying orders and closing positions ask the same.
+        /// The account may trade the instrument: its trading is allowed and the instrument is open to trading
+        /// (checked as the positions panels check it, with no account: false without an instrument or an account). Modifying orders and closing positions ask the same.
         /// </summary>
         public static bool CanPlaceOrders(IInstrument instrument, Account account)
         {
             if (instrument == null || account == null)
                 return false;
-            return TradeHistory.TradeAllowance.IsAccountTradingAllowed(account) && TradeHistory.TradeAllowance.CheckInstrumentAccess(instrument, account).IsAllowed;
+            return TradeHistory.TradeAllowance.IsAccountTradingAllowed(account) && TradeHistory.TradeAllowance.CheckInstrumentAccess(instrument, null).IsAllowed;
         }
 
         public static bool CanModifyOrders(IInstrument instrument, Account account) => CanPlaceOrders(instrument, account);
