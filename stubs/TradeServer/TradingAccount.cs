@@ -119,6 +119,7 @@ namespace TradeServer
             order.KeepProtection(request);
             lock (sync)
             {
+                order.Closes = order.BoundTo > 0 && positions.Exists(x => x.PositionId == order.BoundTo);
                 if (instrument == null || order.Amount <= 0 || (order.Type != Market && order.Type != Limit && order.Type != Stop && order.Type != StopLimit))
                 {
                     Send(OrderMessage(order, StatusRejected, 4, 0, 0, DateTime.UtcNow));
@@ -300,7 +301,8 @@ namespace TradeServer
                 m.SetLong(f.TradableInstrumentId, order.Instrument.TradableId);
             bool working = status == StatusNew || status == StatusReplaced;
             m.SetByte(f.ActiveFlag, (byte)(working ? 1 : 0));
-            m.SetBool(f.IsOpen, working);
+            // IS_OPEN: the order opens a position; a close of a position (bound to it) does not.
+            m.SetBool(f.IsOpen, !order.Closes);
             m.SetString(f.Comment, order.Comment ?? "");
             if (order.BoundTo > 0)
                 m.SetLong(f.BoundToOrderId, order.BoundTo);
@@ -472,6 +474,8 @@ namespace TradeServer
             public int RequestId;
             // The order (OCO link) or position it is bound to; 0 or less for none.
             public long BoundTo;
+            // Bound to a position: the order closes it (a close-position request).
+            public bool Closes;
             // The stop loss (and its limit) and take profit the order carries, with their kinds, as
             // the request sent them.
             public readonly Dictionary<int, object> Protection = new Dictionary<int, object>();

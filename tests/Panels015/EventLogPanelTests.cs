@@ -8,6 +8,7 @@ using com.TalnoNor.Trading.controls.AdvancedStyle;
 using Tests.Connect006;
 using Tests.Core018;
 using TradeHistory;
+using OrderTypes;
 using Xunit;
 
 namespace Tests.Panels015
@@ -51,16 +52,34 @@ namespace Tests.Panels015
                 panel.SetPanelMode(null);
                 panel.populate();
                 int before = panel.QuickTable.Rows.Count;
+                DateTime start = DateTime.Now.AddSeconds(-1);
                 Account account = cache.AccountCache.FindUserByLogin("demo").Accounts.Single();
                 Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
                 Assert.True(cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Buy, account)).Success);
                 Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return panel.QuickTable.Rows.Count > before; }), "the order's reports are not listed");
+                // The fill of the order that opened the position is no close; the close of the position is.
+                Position2 position = null;
+                Assert.True(PositionTests.WaitFor(() => (position = ((PositionOrderCache)cache.OpenOrdersCache).Positions2.FirstOrDefault()) != null), "the fill made no position");
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return Reports(panel, start, position.OpenOrderId).Contains("Filled property.Market order"); }), "the opening fill is not listed as such");
+                Assert.DoesNotContain("Filled close property.Market order", Reports(panel, start, position.OpenOrderId));
+                int closes = Reports(panel, start, null).Count(x => x == "Filled close property.Market order");
+                Assert.True(cache.SendClosePosition(Indicators.OrderExecutor.CreateClosePositionMessage(position, ActiveTradeManager.PlacedFrom.OTHER)).Success);
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return Reports(panel, start, null).Count(x => x == "Filled close property.Market order") > closes; }), "the close is not listed as such");
             }
             finally
             {
                 panel?.Dispose();
                 TradeApplication.Instance.Connections.DisconnectAll();
             }
+        }
+
+        /// <summary>The texts of the panel's rows since the start (of one order's, given its number).</summary>
+        private static string[] Reports(App.Panels.ApplicationPanelBase panel, DateTime start, string orderNumber)
+        {
+            return panel.QuickTable.Rows.ToArray()
+                .Where(row => row.Cells.Any(cell => DateTime.TryParseExact(cell.Text, "MM/dd/yyyy HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out DateTime time) && time >= start))
+                .Where(row => orderNumber == null || row.Cells.Any(cell => cell.Text != null && cell.Text.Contains("Order number:" + orderNumber + ";")))
+                .SelectMany(row => row.Cells.Select(cell => cell.Text)).ToArray();
         }
     }
 }
