@@ -867,6 +867,14 @@ namespace Positions
       }
     }
 
+    /// <summary>
+    /// The main window's item timer: the rows RecalculateTotal marked take their accounts' values again.
+    /// </summary>
+    public override void UpdateItems()
+    {
+      this.PositionStore?.ProcessUpdates();
+    }
+
     public override string ToString()
     {
       return "ASSET_BALANCES_PANEL";

@@ -1,0 +1,93 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using App.Runtime;
+using Charting;
+using com.TalnoNor.Trading.cache;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+using Tests.Connect006;
+using Tests.Core018;
+using TradeHistory;
+using Xunit;
+
+namespace Tests.Panels015
+{
+    /// <summary>The account panels of the account widget and the Terminal menu against the stand-in trading server.</summary>
+    public class AccountPanelsTests : IClassFixture<StandInServer>
+    {
+        private readonly StandInServer server;
+
+        public AccountPanelsTests(StandInServer server)
+        {
+            this.server = server;
+            ThemeManager.Colors = new BitmapLoader(Localization2.GetBitmap);
+            ThemeManager.CursorSource = new CursorLoader(App.Rendering.CursorResources.LoadCursorResource);
+            ThemeManager.Buttons = new IconLoader(Localization2.GetIcon);
+            ThemeManager.Lookup = new StringLoader(Localization2.Translate);
+            ThemeManager.Grids = new CultureProvider(Localization2.GetCulture);
+            com.TalnoNor.Trading.util.Utils.PrepareCulture();
+            AdvancedForm.myDesignMode = false;
+            if (Bindings2.ComboBoxHelper.UiThreadControl == null)
+            {
+                Control uiThread = new Control();
+                uiThread.CreateControl();
+                Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
+            }
+        }
+
+        /// <summary>
+        /// An open asset balances panel (account widget, ASSET_BALANCES_PANEL) shows the account's new balance after
+        /// a position is closed at a profit or loss, on the main window's timer ticks.
+        /// </summary>
+        [Fact]
+        public void AssetBalancesPanelFollowsTheBalance()
+        {
+            App.Panels.ApplicationPanelBase panel = null;
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                Account account = cache.AccountCache.FindUserByLogin("demo").Accounts.Single();
+                // As the panel factory makes it (PanelManager.CreateAssetBalancesPanel).
+                panel = new Positions.AssetBalancesPanel(Trading.Core.AppContext.TerminalContext()) { Size = new System.Drawing.Size(800, 300) };
+                panel.SetPanelMode(null);
+                panel.populate();
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); Tick(panel); return Texts(panel).Contains(Balance(account)); }), "the panel shows no balance");
+                double before = account.Balance;
+                Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                Assert.True(cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Buy, account)).Success);
+                Assert.True(cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Sell, account)).Success);
+                Assert.True(PositionTests.WaitFor(() => account.Balance != before), "the balance did not change");
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); Tick(panel); return Texts(panel).Contains(Balance(account)); }), "the panel keeps the old balance");
+            }
+            finally
+            {
+                panel?.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>The main window's timers: the panels' totals, then their items (of the rows the table drew).</summary>
+        private static void Tick(App.Panels.ApplicationPanelBase panel)
+        {
+            using (System.Drawing.Bitmap screen = new System.Drawing.Bitmap(800, 300))
+            using (System.Drawing.Graphics graphics = System.Drawing.Graphics.FromImage(screen))
+            {
+                typeof(Control).GetMethod("OnPaint", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(panel.QuickTable, new object[] { new PaintEventArgs(graphics, new System.Drawing.Rectangle(0, 0, 800, 300)) });
+            }
+            panel.RecalculateTotal();
+            panel.UpdateTotal();
+            panel.UpdateItems();
+        }
+
+        private static string Balance(Account account)
+        {
+            return account.Balance.ToString("N2") + " USD";
+        }
+
+        private static string[] Texts(App.Panels.ApplicationPanelBase panel)
+        {
+            return panel.QuickTable.Rows.ToArray().SelectMany(row => row.Cells.Select(cell => cell.Text)).ToArray();
+        }
+    }
+}
