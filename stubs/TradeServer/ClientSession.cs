@@ -294,6 +294,11 @@ namespace TradeServer
                 asset.SetString(f.Description, "US Dollar");
                 asset.SetDouble(f.MinChange, 0.01);
                 Send(asset);
+                // The account's commission plan (409, id 1, which the account names): no fees.
+                FieldSet plan = TradingAccount.Message(409, -1);
+                plan.SetInt(f.CommisionPlanId, 1);
+                plan.SetString(f.Name, "Standard");
+                Send(plan);
 
                 foreach (FieldSet m in account.Snapshot())
                     Send(m);
@@ -482,7 +487,9 @@ namespace TradeServer
             "FUNCTION_AGGRESSOR_BALANCE", "FUNCTION_MARKET_SIGNALS", "FUNCTION_INSTRUMENT_PORTFOLIO",
             "FUNCTION_HIGH_LOW_ALGORITHM", "FUNCTION_GAINERS_LOSERS_ALGORITHM",
             // Stop loss and take profit of orders and positions, kept with the order (and as orders bound to a position).
-            "FUNCTION_SLTP"
+            "FUNCTION_SLTP",
+            // The account's operations (its deposit and withdrawal requests) and the products it offers (none).
+            "FUNCTION_FUNDING", "FUNCTION_PRODUCTS"
         };
 
         /// <summary>

@@ -375,6 +375,7 @@ namespace TradeServer
             m.SetInt(f.UserId, UserId);
             m.SetString(f.Login, Login);
             m.SetString(f.Currency, "USD");
+            m.SetInt(f.CommisionPlanId, 1);
             FieldSet asset = new FieldSet(37);
             asset.SetInt(f.AssetId, 1);
             asset.SetDouble(f.Balance, Balance);

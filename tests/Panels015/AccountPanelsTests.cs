@@ -25,6 +25,7 @@ namespace Tests.Panels015
             ThemeManager.Buttons = new IconLoader(Localization2.GetIcon);
             ThemeManager.Lookup = new StringLoader(Localization2.Translate);
             ThemeManager.Grids = new CultureProvider(Localization2.GetCulture);
+            ThemeManager.Menus = new ResourceExistsCheck(Localization.Localizer.IsHidden);
             com.TalnoNor.Trading.util.Utils.PrepareCulture();
             AdvancedForm.myDesignMode = false;
             if (Bindings2.ComboBoxHelper.UiThreadControl == null)
@@ -58,6 +59,36 @@ namespace Tests.Panels015
                 Assert.True(cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Sell, account)).Success);
                 Assert.True(PositionTests.WaitFor(() => account.Balance != before), "the balance did not change");
                 Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); Tick(panel); return Texts(panel).Contains(Balance(account)); }), "the panel keeps the old balance");
+            }
+            finally
+            {
+                panel?.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
+        /// The account widget's withdrawal (ACCOUNT_WITHDRAWAL, through the program's action registry) opens its form for
+        /// the account, whose commission plan the server sends; the products panel (NAME_PRODUCTS_PANEL) is the user's
+        /// to open (the server grants the products right) and builds, though its constructor localizes it before its tabs
+        /// exist.
+        /// </summary>
+        [Fact]
+        public void WithdrawalAndProductsOpen()
+        {
+            App.Panels.ApplicationPanelBase panel = null;
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                Account account = cache.AccountCache.FindUserByLogin("demo").Accounts.Single();
+                Assert.True(PositionTests.WaitFor(() => account.CommissionPlan != null), "the account has no commission plan");
+                new AccountLookup.ActionRegistry(null).Execute("ACCOUNT_WITHDRAWAL", account);
+                Screens.WithdrawalOperationForm form = Application.OpenForms.OfType<Screens.WithdrawalOperationForm>().SingleOrDefault();
+                Assert.NotNull(form);
+                form.Close();
+
+                Assert.Equal(App.PanelAccess.PanelMode.Allowed, App.PanelAccess.PanelDescriptor.ResolvePanelAccess("NAME_PRODUCTS_PANEL", cache.GetCurrentUser()));
+                panel = new App.Panels.ProductsPanel(Trading.Core.AppContext.TerminalContext(), false);
             }
             finally
             {

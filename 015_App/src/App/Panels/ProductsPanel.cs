@@ -324,9 +324,9 @@ public partial class ProductsPanel : ApplicationPanelBase
 
 	private void UpdateSubscriptionsTabText()
 	{
-		// Tab 0 is the subscriptions tab; the guard avoids indexing before tabs are added, since
-		// Localize runs from base constructors too.
-		if (tabHost.TabStrip.TabItems.Count > 0)
+		// Tab 0 is the subscriptions tab; the guard avoids indexing before the tabs (and their host)
+		// are made, since Localize runs from base constructors too.
+		if (tabHost?.TabStrip.TabItems.Count > 0)
 		{
 			// For example, 5 categories gives "Subscriptions (5)" with the localized label.
 			string text = $"{Localizer.GetString("panel.Products.Tab.Subscriptions")} ({subscriptionsPanel.CategoryCount})";
