@@ -97,6 +97,33 @@ namespace Tests.Panels015
             }
         }
 
+        /// <summary>
+        /// The risk calculator (NAME_RISK_CALCULATOR_PANEL) on EUR/USD takes the main window's timer tick: its quantity,
+        /// worked out from the stop loss and the risk (none yet: 0), is shown within the quantity box's lot bounds.
+        /// </summary>
+        [Fact]
+        public void RiskCalculatorTakesTheTimerTick()
+        {
+            App.Panels.AdvancedOrderEntryPanel panel = null;
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                // As the panel factory makes it (PanelManager, NAME_RISK_CALCULATOR_PANEL).
+                panel = new App.Panels.RiskCalculatorPanel(Trading.Core.AppContext.TerminalContext());
+                panel.Show();
+                panel.SetPanelMode(null);
+                panel.populate();
+                ((OrderEntry.AdvancedOrderEntry)panel.EntryControl).SetSymbol(cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1));
+                Application.DoEvents();
+                panel.UpdateTotal();
+            }
+            finally
+            {
+                panel?.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
         /// <summary>The main window's timers: the panels' totals, then their items (of the rows the table drew).</summary>
         private static void Tick(App.Panels.ApplicationPanelBase panel)
         {

@@ -549,7 +549,9 @@ namespace AdvancedControls
 
 		public decimal GetValue() => Value;
 
-		public void SetValue(decimal value) => Value = value;
+		/// <summary>The value within the bounds (a figure worked out elsewhere, such as the risk calculator's quantity, may
+		/// fall outside them: no figure is 0, below the least lot).</summary>
+		public void SetValue(decimal value) => Value = Math.Min(Maximum, Math.Max(Minimum, value));
 
 		public decimal GetMinimum() => Minimum;
 
