@@ -109,8 +109,16 @@ namespace Tests.Panels015
                 Assert.Equal(PositionTests.Buy, orders.Orders[0].Operation);
                 Assert.Equal(price, orders.Orders[0].Price, 5);
 
-                // The order shows in the ladder's orders column, which then takes clicks.
-                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return ladder.HitTest(ladder.Width - 3, row.Y).Area == Scalper.HitTestArea.Line; }), "the orders column takes no click");
+                // The order shows in the ladder's orders column (drawn as the ladder's host draws it), which then takes clicks.
+                MethodInfo draw = typeof(Scalper.ScalperControl).GetMethod("PaintContent", BindingFlags.NonPublic | BindingFlags.Instance);
+                Assert.True(PositionTests.WaitFor(() =>
+                {
+                    Application.DoEvents();
+                    using (Bitmap buffer = new Bitmap(ladder.Width, ladder.Height))
+                    using (Graphics graphics = Graphics.FromImage(buffer))
+                        draw.Invoke(ladder, new object[] { graphics });
+                    return ladder.HitTest(ladder.Width - 3, row.Y).Area == Scalper.HitTestArea.Line;
+                }), "the orders column takes no click");
                 click.Invoke(ladder, new object[] { new MouseEventArgs(MouseButtons.Left, 1, ladder.Width - 3, row.Y, 0) });
                 Assert.True(PositionTests.WaitFor(() => orders.Orders.Count == 0), "the click cancelled no order");
                 Assert.Empty(orders.Positions2);
