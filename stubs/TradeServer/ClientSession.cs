@@ -294,6 +294,11 @@ namespace TradeServer
                 asset.SetString(f.Description, "US Dollar");
                 asset.SetDouble(f.MinChange, 0.01);
                 Send(asset);
+                // The account's commission plan (409, id 1, which the account names): no fees.
+                FieldSet plan = TradingAccount.Message(409, -1);
+                plan.SetInt(f.CommisionPlanId, 1);
+                plan.SetString(f.Name, "Standard");
+                Send(plan);
 
                 foreach (FieldSet m in account.Snapshot())
                     Send(m);
@@ -489,7 +494,9 @@ namespace TradeServer
             // Stop loss and take profit of orders and positions, kept with the order (and as orders bound to a position).
             "FUNCTION_SLTP",
             // The heatmap of the instruments it sends (none with a market capitalization: an empty map).
-            "FUNCTION_HEATMAP"
+            "FUNCTION_HEATMAP",
+            // The account's operations (its deposit and withdrawal requests) and the products it offers (none).
+            "FUNCTION_FUNDING", "FUNCTION_PRODUCTS"
         };
 
         /// <summary>
