@@ -82,12 +82,12 @@ namespace Tests.Panels015
                 DataCache2 cache = PositionTests.Connect(server.Address);
                 PositionOrderCache orders = (PositionOrderCache)cache.OpenOrdersCache;
                 _ = Screens.MainForm.Instance.Handle;
-                panel = new App.Panels.ScalperPanel(Core2.AppContext.AppSession()) { Size = new Size(500, 1400) };
+                panel = new App.Panels.ScalperPanel(Core2.AppContext.AppSession()) { Size = new Size(500, 700) };
                 panel.Show();
-                panel.populate();
                 Scalper.ScalperControl ladder = (Scalper.ScalperControl)typeof(App.Panels.ScalperPanel).GetField("scalperControl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(panel);
                 ladder.Instrument = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
                 Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return TextPixels(ladder) > 1000; }), "the ladder shows no rows");
+                panel.populate();
                 // The panels' timer tick.
                 panel.UpdateTotal();
                 // The position limit set in the scalper's settings.
