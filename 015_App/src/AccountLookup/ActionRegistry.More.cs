@@ -6,7 +6,7 @@ namespace AccountLookup
 {
     /// <summary>
     /// The commands of the "more" menu and the links of the panels: the broker's home page, the
-    /// program's data folder, its log and a package of its logs, the on-boarding tour, the trading tools window (the server's trading tool links), an external
+    /// program's data folder, its log and a package of its logs, the on-boarding tour, the broker information and about windows, the trading tools window (the server's trading tool links), an external
     /// link (a trading tool, a chart plug-in).
     /// </summary>
     public partial class ActionRegistry
@@ -30,6 +30,8 @@ namespace AccountLookup
                     Process.Start(Charting.AppConfig.AppDataAppFolder);
             });
             Register("MORE_ONBOARDING", (object parameter) => ShowOnBoarding());
+            Register("MORE_BROKER_INFO", (object parameter) => ShowBrokerInfo());
+            Register("MORE_ABOUT", (object parameter) => ShowAbout());
             Register("EXTERNAL_TRADING_TOOLS", (object parameter) => AccountPerformance.ExternalTradingToolsForm.ShowForm(mainForm,
                 Charting.ActiveTradeManager.CurrentSession.GetExternalLinks().Where(link => link.Type == ExternalLinkType.TradingCentral || link.Type == ExternalLinkType.Autochartist).ToList()));
             Register("EXTERNAL_LINK", (object parameter) =>
@@ -42,10 +44,22 @@ namespace AccountLookup
             });
         }
 
-        // The on-boarding window is WPF: under Mono this method fails as a whole, and the registry logs it.
+        // The on-boarding, broker information and about windows are WPF: under Mono each of these methods
+        // fails as a whole, and the registry logs it.
         private static void ShowOnBoarding()
         {
             com.TalnoNor.Trading.controls.element.OnBoarding.OnBoardingWindow.ShowWindow();
+        }
+
+        private static void ShowBrokerInfo()
+        {
+            com.TalnoNor.Trading.controls.screen.BrokerInfoScreenWPF.ShowScreen();
+        }
+
+        // The about window's caption names the program.
+        private static void ShowAbout()
+        {
+            com.TalnoNor.Trading.controls.screen.AboutSceenWPF.ShowDialog(Charting.ActiveTradeManager.GetProductName());
         }
     }
 }

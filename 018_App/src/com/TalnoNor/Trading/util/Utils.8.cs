@@ -143,6 +143,15 @@ namespace com.TalnoNor.Trading.util
         }
 
         /// <summary>
+        /// When the running program's file was last written (the about screen shows it as the build date).
+        /// </summary>
+        public static DateTime GetRuntimeExecuteFileEditingTime()
+        {
+            System.Reflection.Assembly entry = System.Reflection.Assembly.GetEntryAssembly() ?? typeof(Utils).Assembly;
+            return File.GetLastWriteTime(entry.Location);
+        }
+
+        /// <summary>
         /// The key the login logo was last transformed for (Localization2 re-transforms it when
         /// this changes); null: the logo is shown as it is.
         /// </summary>

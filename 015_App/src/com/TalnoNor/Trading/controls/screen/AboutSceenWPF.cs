@@ -18,6 +18,12 @@ using MessageBox = System.Windows.MessageBox;
 using MessageBoxButton = System.Windows.MessageBoxButton;
 using MessageBoxResult = System.Windows.MessageBoxResult;
 using Size = System.Windows.Size;
+using ControlLayout;
+using WpfThemes;
+// The copyright link opens the copyrights form; the window is told of language and theme changes as the others are.
+using AdvancedForm2 = App.ConnectionSetup.CopyRightsForm;
+using LanguageUpdateHandler = Charting.ILocalizable;
+using StyleUpdateHandler = Drawing.IThemeListener;
 
 namespace com.TalnoNor.Trading.controls.screen
 {
@@ -83,17 +89,17 @@ namespace com.TalnoNor.Trading.controls.screen
             uiStyle = AppContext2.Current2().ThemeColors;
             // Each call appends another dictionary. Later merged dictionaries take precedence in
             // resource lookup, so the newest theme wins.
-            Resources.MergedDictionaries.Add(ThemeResources.getWPFResourceDictionary(uiStyle));
+            Resources.MergedDictionaries.Add(ThemeResources.GetCollectionColorFromTheme(uiStyle));
         }
 
         public void Localize()
         {
-            FontFamily = AppContext2.Current2().GetFontManager().GetWPFFont();
+            FontFamily = AppContext2.Current2().GetFontManager().MediaFontFamily;
             // When this key is enabled, the logo and all label texts are left unset.
             if (Localizer.IsEnabled("AboutScr.PanelBody"))
                 return;
 
-            LogoImage = ThemeResources.GetWPFBitmap(AppContext2.Current2().ThemeColors.GetBitmap(
+            LogoImage = ThemeResources.GetBitmapSource(AppContext2.Current2().ThemeColors.GetBitmap(
                 "g_login.login_branding.png", false));
 
             string GetLabelText(string key, string value)
@@ -103,10 +109,10 @@ namespace com.TalnoNor.Trading.controls.screen
                 return $"{key} {value}";
             }
 
-            ProductVersion = GetLabelText(Localizer.GetString("AboutScr.ProductVersion"), Utils.GetAssemblyVersion());
-            InstallerVersion = GetLabelText(Localizer.GetString(("AboutScr.Version")), ComboBoxHelper.InstallerVersion());
+            ProductVersion = GetLabelText(Localizer.GetString("AboutScr.ProductVersion"), Utils.GetVersionLabel());
+            InstallerVersion = GetLabelText(Localizer.GetString(("AboutScr.Version")), UiHelper.GetApplicationVersion());
             ReleaseLab = GetLabelText(Localizer.GetString(("screen.about.dateBuild")), Utils.GetRuntimeExecuteFileEditingTime().ToShortDateString());
-            Build = GetLabelText(Localizer.GetString(("AboutScr.Architecture")), ComboBoxHelper.Is64Bit ? "x64" : "x86");
+            Build = GetLabelText(Localizer.GetString(("AboutScr.Architecture")), UiHelper.Is64Bit ? "x64" : "x86");
             {
                 Trademarks = "© 2017-2026 VeldeLix Global LTD.";
                 // Each line is shown only while its key is not enabled. Hidden still reserves the

@@ -11,6 +11,8 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
+// The window is told of theme changes through ThemeChanged, as every theme listener.
+using ITerminalThemeAware = Drawing.IThemeListener;
 
 namespace com.TalnoNor.Trading.controls.screen
 {
@@ -115,7 +117,7 @@ namespace com.TalnoNor.Trading.controls.screen
         {
             // The setting is a semicolon-separated list with one label per part; a missing or
             // empty value leaves the panel empty.
-            var brokerInfo = TerminalConfiguration.GetValue("BRANDING_BROKER_INFORMATION");
+            var brokerInfo = TradeHistory.BrandingManager.FindRuleText("BRANDING_BROKER_INFORMATION");
             if (!string.IsNullOrEmpty(brokerInfo))
             {
                 // Empty parts, such as those from a trailing semicolon, still produce blank
@@ -132,7 +134,7 @@ namespace com.TalnoNor.Trading.controls.screen
                         Foreground = new SolidColorBrush(fontColor),
                         HorizontalContentAlignment = System.Windows.HorizontalAlignment.Center,
                         VerticalContentAlignment = System.Windows.VerticalAlignment.Center,
-                        FontFamily = AppContext2.Current2().GetFontService().GetFontFamilyMain(),
+                        FontFamily = AppContext2.Current2().GetFontManager().MediaFontFamily,
                         FontSize = 12,
                         FontWeight = System.Windows.FontWeights.Bold
                     };
