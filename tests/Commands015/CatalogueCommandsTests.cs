@@ -11,9 +11,11 @@ namespace Tests.Commands015
 {
     /// <summary>
     /// The catalogue's commands as the main window runs them (its action registry) on a session with the stand-in
-    /// server: the script builder's commands and keys, its panels made by the builder (BuilderManager.CreatePanel)
-    /// for a mode switch and for a saved workspace, the scripts lookup of the tools menu, the sidebar's logout; and
-    /// the console compile's messages and the function lookup's documentation.
+    /// server: every command a user can reach has its action; the script builder's commands and keys, its panels made
+    /// by the builder (BuilderManager.CreatePanel) for a mode switch and for a saved workspace, the scripts lookup of
+    /// the tools menu, the sidebar's logout; the builder's jobs (the wizard's new projects, a compile error in the
+    /// errors list, a strategy's quick and visual back tests in the result panels); and the console compile's
+    /// messages and the function lookup's documentation.
     /// </summary>
     public class CatalogueCommandsTests : IClassFixture<StandInServer>
     {
@@ -153,6 +155,212 @@ namespace Tests.Commands015
                 TradeHistory.TradeApplication.Instance.Connections.DisconnectAll();
             }
         }
+
+        /// <summary>
+        /// Each command of the catalogue (the menus, the toolbar's Customize dialog, the account and sidebar menus, the
+        /// builder's keys and run menu) has its action. Out: the close-account screen, left out of the build (README), and
+        /// the workspace bar switch, which no menu or dialog offers and nothing of the build shows or hides.
+        /// </summary>
+        [Fact]
+        public void EachCatalogueCommandHasItsAction()
+        {
+            var registry = new ActionRegistry(null);
+            string[] none = { "ACCOUNT_CLOSEACCOUNT", "ENVIROMENT_SHOW_WORKSPACE_BAR" };
+            Assert.Empty(RibbonCommand.allCommands.Select(c => c.Id).Where(id => !none.Contains(id) && !registry.CanExecute(id)));
+        }
+
+        /// <summary>
+        /// The new-project wizard (its name, folder and kind, then Create) gives the builder a project of that kind, which
+        /// the builder adds to its solution: an indicator and a strategy from the wizard's templates, both compiling.
+        /// </summary>
+        [Fact]
+        public void WizardMakesAnIndicatorAndAStrategyThatCompile()
+        {
+            InBuilderWorkspace(workspace =>
+            {
+                foreach (var kind in new[] { Tuple.Create("rbIndicator", "IndicatorBuilder"), Tuple.Create("rbTradingSystem", "NETStrategy") })
+                {
+                    App.Scripting.ScriptModule2 module = NewProject(kind.Item1);
+
+                    Assert.Contains("public class " + module.Name + " : " + kind.Item2, File.ReadAllText(module.FileName));
+                    Assert.True(Build(module));
+                    Assert.True(File.Exists(Path.Combine(module.OutputDirectory, module.Name + ".dll")));
+                }
+            });
+        }
+
+        /// <summary>
+        /// A compile error of a script is listed in the builder's errors list (the editor's errors pane, fed by the
+        /// module's compile event) with its message and line.
+        /// </summary>
+        [Fact]
+        public void CompileErrorIsListedWithItsLine()
+        {
+            InBuilderWorkspace(workspace =>
+            {
+                App.Scripting.ScriptModule2 module = NewProject("rbTradingSystem");
+                string source = File.ReadAllText(module.FileName).Replace("public void Init()\n        {\n", "public void Init()\n        {\n            int x = undefinedThing;\n");
+                module.TextSource = new TypedText(source);
+                int line = source.Split('\n').ToList().FindIndex(l => l.Contains("undefinedThing")) + 1;
+                using (var errors = new BuilderPanels.ErrorsControl(module))
+                {
+                    Assert.False(Build(module));
+
+                    QuickTableControls.QuickTable list = errors.Controls.OfType<QuickTableControls.QuickTable>().Single();
+                    ITableItem2.ITableItem error = Assert.Single(list.Rows.Select(r => r.Item), i => i.getColumnLabel(0, out _) == "Error");
+                    Assert.Contains("undefinedThing", error.getColumnLabel(1, out _));
+                    Assert.Equal(line.ToString(), error.getColumnLabel(2, out _));
+                }
+            });
+        }
+
+        /// <summary>
+        /// A strategy from the wizard, its trading typed in, is back-tested from the builder's back-testing mode, visual
+        /// and then quick: the mode's result panels (the trades list, the performance report, the back tester's chart)
+        /// show each run's result.
+        /// </summary>
+        [Fact]
+        public void StrategyBackTestsFillTheResultPanels()
+        {
+            ActionRegistry previous = ActionRegistry.ActionDispatcher;
+            ActionRegistry.ActionDispatcher = new ActionRegistry(null);
+            bool silent = com.TalnoNor.Trading.util.Utils.IsSilentMode;
+            com.TalnoNor.Trading.util.Utils.IsSilentMode = true;
+            try
+            {
+                InBuilderWorkspace(workspace =>
+                {
+                    App.Scripting.ScriptModule2 module = NewProject("rbTradingSystem");
+                    module.TextSource = new TypedText(File.ReadAllText(module.FileName)
+                        .Replace("using System;", "using System;\nusing App.Messages;\nusing TradeHistory;")
+                        .Replace("public void Init()", "private int bars;\n\n        public void Init()")
+                        .Replace("public void Update(TickStatus args)\n        {\n", "public void Update(TickStatus args)\n        {\n" + Trading));
+                    Assert.True(Build(module));
+                    DateTime now = DateTime.UtcNow;
+                    Builder.BackTestSettings item = new Builder.BackTestSettings(null);
+                    item.ApplyProperties(null, new System.Collections.ArrayList
+                    {
+                        new ChartStyles.PropertyItem("Range", (int)Optimization.RangeType.Custom, 3, "property.General"),
+                        new ChartStyles.PropertyItem("RangeTime", Tuple.Create(now.AddHours(-1), now), 3, "property.General")
+                    });
+                    RssManagement.AppContext.Instance.SetActiveItem(item);
+                    ActionRegistry.ActionDispatcher.Execute("BUILDER_BACKTESTING_MODE");
+                    var trades = (BuilderPanels.BuilderTradesHistoryPanel)workspace.PanelList.Cast<object>().Single(p => p is BuilderPanels.BuilderTradesHistoryPanel);
+                    var report = (BuilderPanels.PerformancePanel)workspace.PanelList.Cast<object>().Single(p => p is BuilderPanels.PerformancePanel);
+                    try
+                    {
+                        foreach (string run in new[] { "BUILDER_BACKTESTING_VISUALIZEBACKTESTING", "BUILDER_BACKTESTING_QUICKBACKTESTING" })
+                        {
+                            ActionRegistry.ActionDispatcher.Execute(run);
+                            BuilderManager.Instance.RunModuleAsync(module).GetAwaiter().GetResult();
+
+                            Indicators.CustomColumnFactory result = item.TestedStrategy;
+                            Assert.True(BuilderManager.Instance.Runner.IsCompleted, BuilderManager.Instance.Tester.pendingMessage);
+                            Assert.Equal(run.EndsWith("VISUALIZEBACKTESTING"), result.VisualizeBacktesting);
+                            Assert.Equal(2, result.TradeMessages.Count);
+                            Assert.Same(result, report.CurrentPerformItems);
+                            Assert.Same(result, RssManagement.AppContext.Instance.BackTesterPanel.CurrentPerformItems);
+                            Assert.Same(result, trades.CurrentPerformItems);
+                            for (int i = 0; i < 100 && trades.ActiveTable.Rows.Count < 2; i++)
+                                System.Threading.Thread.Sleep(50);
+                            Assert.Equal(2, trades.ActiveTable.Rows.Count);
+                        }
+                    }
+                    finally
+                    {
+                        RssManagement.AppContext.Instance.VisualizeBacktesting = true;
+                        RssManagement.AppContext.Instance.SetActiveItem(null);
+                    }
+                });
+            }
+            finally
+            {
+                com.TalnoNor.Trading.util.Utils.IsSilentMode = silent;
+                ActionRegistry.ActionDispatcher = previous;
+                TradeHistory.TradeApplication.TradePanel?.Connections.DisconnectAll();
+            }
+        }
+
+        // The wizard as the scripts lookup's "create new script" shows it: the kind chosen, the project put in a folder of
+        // its own, Create; then a solution takes it as the builder's does (BuilderManager.OpenModuleEditor, whose editor is WPF).
+        private static App.Scripting.ScriptModule2 NewProject(string kind)
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "wizard015-" + Guid.NewGuid().ToString("N"));
+            using (var wizard = new ProjectWizard.CreateProjectForm())
+            {
+                wizard.Controls.Find(kind, true).OfType<RadioButton>().Single().Checked = true;
+                wizard.Controls.Find("textSaveTo", true).OfType<com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedTextBox>().Single().Text = folder;
+                wizard.Controls.Find("butCreate", true).OfType<IButtonControl>().Single().PerformClick();
+                Assert.Equal(DialogResult.OK, wizard.DialogResult);
+                var module = (App.Scripting.ScriptModule2)Solution.AddModule(wizard);
+                module.OutputDirectory = folder;
+                module.DebugMode = RssManagement.AppContext.Instance.IsDebugMode();
+                return module;
+            }
+        }
+
+        // A solution as the builder's, its program folder RREB's (a test run's entry is the test runner).
+        private static readonly App.Scripting.Solution Solution = new App.Scripting.Solution(
+            new Optimization.ImportsResolver(Path.Combine(Root, "019_RREB", "bin", "Debug")), new Optimization.ModuleNameResolver("wizard"), false);
+
+        // The solution's compile of the module (on a worker thread: waiting for it on the test's thread, which the panels'
+        // UI work is sent to, deadlocks).
+        private static bool Build(App.Scripting.ScriptModule2 module)
+        {
+            return System.Threading.Tasks.Task.Run(() => Solution.BuildAsync(module)).GetAwaiter().GetResult();
+        }
+
+        // The script editor's text as the module reads it when it compiles (the editor is the module's text source): typed,
+        // so changed until the module takes it.
+        private sealed class TypedText : App.Scripting.IEditorDocument
+        {
+            private readonly string text;
+
+            public TypedText(string text)
+            {
+                this.text = text;
+                IsChanged = true;
+            }
+
+            public bool IsChanged { get; private set; }
+
+            public string GetText()
+            {
+                IsChanged = false;
+                return text;
+            }
+
+            public void SetChanged(bool changed) => IsChanged = changed;
+            public bool ContainsLine(int line) => true;
+            public bool IsBreakPointed(int line) => false;
+        }
+
+        // Buys 2 at market when the tenth bar opens and closes that position at the thirtieth (the place-order request
+        // carries the amount in Price, the side in DisplayQuantity, 10000 buy, and the order type in Priority).
+        private const string Trading = @"
+            DataCache2 cache = ScriptCache.DataCache;
+            if (args != TickStatus.IsBar)
+                return;
+            if (++bars == 30)
+            {
+                OrderDetailsMessage close = new OrderDetailsMessage();
+                close.Account = cache.GetCurrentUser().Account;
+                close.SetId(((Indicators.CustomColumnFactory)ScriptCache.Indicator).TradeMessages[0].PositionID);
+                cache.SendClosePosition(close);
+            }
+            if (bars != 10)
+                return;
+            OrderRequestMessage order = new OrderRequestMessage();
+            order.Instrument = ScriptCache.Indicator.InstrumentDescription;
+            order.Account = cache.GetCurrentUser().Account;
+            order.DisplayQuantity = 10000;
+            order.Priority = 10031;
+            order.Price = 2;
+            order.StopPrice = 0;
+            order.LimitPrice = 0;
+            order.TimeInForce = 10008;
+            cache.ConnectionManager.PlaceOrder(order);
+";
 
         /// <summary>RREB.exe /compile prints a broken script's compiler message with its line and column.</summary>
         [Fact]

@@ -417,12 +417,19 @@ namespace RssManagement
 			{
 				Builder.BackTestSettings item = ActiveItem;
 				BuilderBackTesterPanel chart = BackTesterPanel;
-				if (Builder.BuilderManager.Instance?.Runner?.RunTest(item, module) == true && chart != null)
+				if (Builder.BuilderManager.Instance?.Runner?.RunTest(item, module) != true)
+					return;
+				// As an applied optimization result: the item's chart, then the result in each result panel (the
+				// chart's trades, the performance report, the trades, orders and positions lists).
+				if (chart != null)
 				{
-					// As an applied optimization result: the item's chart, then its result's trades on it.
 					chart.SetTestItem(item, true);
 					Builder.BuilderManager.Instance.UpdateChartForItem(item, true);
-					chart.CurrentPerformItems = item.PerformItems;
+				}
+				for (int i = 0; PanelManager != null && i < PanelManager.Panels.Count; i++)
+				{
+					if (PanelManager.Panels[i] is IPanel)
+						((IPanel)PanelManager.Panels[i]).CurrentPerformItems = item.PerformItems;
 				}
 				return;
 			}
