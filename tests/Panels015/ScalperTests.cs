@@ -82,7 +82,7 @@ namespace Tests.Panels015
                 DataCache2 cache = PositionTests.Connect(server.Address);
                 PositionOrderCache orders = (PositionOrderCache)cache.OpenOrdersCache;
                 _ = Screens.MainForm.Instance.Handle;
-                panel = new App.Panels.ScalperPanel(Core2.AppContext.AppSession()) { Size = new Size(500, 700) };
+                panel = new App.Panels.ScalperPanel(Core2.AppContext.AppSession()) { Size = new Size(500, 1400) };
                 panel.Show();
                 Scalper.ScalperControl ladder = (Scalper.ScalperControl)typeof(App.Panels.ScalperPanel).GetField("scalperControl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(panel);
                 ladder.Instrument = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
@@ -118,7 +118,7 @@ namespace Tests.Panels015
                     using (Graphics graphics = Graphics.FromImage(buffer))
                         draw.Invoke(ladder, new object[] { graphics });
                     return ladder.HitTest(ladder.Width - 3, row.Y).Area == Scalper.HitTestArea.Line;
-                }), "the orders column takes no click");
+                }), "the orders column takes no click: " + ladder.HitTest(ladder.Width - 3, row.Y).Area + " at " + ladder.HitTest(row.X, row.Y).Price + " for the order at " + price + ", orders " + orders.Orders.Count);
                 click.Invoke(ladder, new object[] { new MouseEventArgs(MouseButtons.Left, 1, ladder.Width - 3, row.Y, 0) });
                 Assert.True(PositionTests.WaitFor(() => orders.Orders.Count == 0), "the click cancelled no order");
                 Assert.Empty(orders.Positions2);

@@ -290,10 +290,10 @@ namespace App.Panels
 
 		protected override void OnKeyPress(KeyPressEventArgs e)
 		{
-			// Typed characters open the instrument add screen only when the search box is hidden,
-			// an order entry panel exists and does not have focus, and no hotkey is being edited.
-			// Otherwise the key goes to the base handler.
-			bool handled = !instrumentSearchBox.Visible;
+			// Typed characters open the instrument add screen only when the search box is hidden (or
+			// not made, as on the back tester's chart), an order entry panel exists and does not have
+			// focus, and no hotkey is being edited. Otherwise the key goes to the base handler.
+			bool handled = instrumentSearchBox == null || !instrumentSearchBox.Visible;
 			handled = handled && orderEntryPanel != null && !((Control)orderEntryPanel).ContainsFocus;
 			handled = handled && !HotkeyManager.IsEditing();
 			if (handled)
