@@ -62,8 +62,8 @@ namespace Tests.Panels015
         }
 
         /// <summary>
-        /// With mouse trading switched on in the scalper's toolbar, a left click on a row of its ladder below the
-        /// market sends a buy limit order at that row's price, which comes back as a working order; a left click in
+        /// With mouse trading switched on in the scalper's toolbar, a left click on a row of its ladder scrolled
+        /// below the market sends a buy limit order at that row's price, which comes back as a working order; a left click in
         /// the orders column at that row cancels it.
         /// </summary>
         [Fact]
@@ -87,6 +87,9 @@ namespace Tests.Panels015
                 Scalper.ScalperControl ladder = (Scalper.ScalperControl)typeof(App.Panels.ScalperPanel).GetField("scalperControl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(panel);
                 ladder.Instrument = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
                 Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return TextPixels(ladder) > 1000; }), "the ladder shows no rows");
+                // The ladder scrolled well below the market (as the panel's mouse wheel does), so the walk of
+                // the stand-in's price does not reach the order during the test.
+                ladder.ScrollDown(600);
                 panel.populate();
                 // The panels' timer tick.
                 panel.UpdateTotal();
