@@ -164,6 +164,48 @@ namespace Tests.Chart017
         }
 
         /// <summary>
+        /// The chart's Properties command opens the panel settings window; a group clicked in it (View)
+        /// shows an editor for each of the panel's settings of that group.
+        /// </summary>
+        [Fact]
+        public void SettingsWindowsGroupShowsItsEditors()
+        {
+            Form form;
+            ChartTests.OpenChart(out form).Dispose();
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Bindings2.ComboBoxHelper.UiThreadControl = form;
+            AdvancedChartPanel2 panel = null;
+            Form settings = null;
+            try
+            {
+                panel = new AdvancedChartPanel2(Trading.Core.AppContext.TerminalContext(), false) { TopLevel = false, Dock = DockStyle.Fill };
+                form.Controls.Add(panel);
+                panel.Show();
+                // The settings window asks the builder whether the panel is one of its own.
+                if (Builder.BuilderManager.Instance == null)
+                    Builder.BuilderManager.Startup();
+                panel.ShowScreen(ScreenType.ShowSettings, null);
+                Application.DoEvents();
+                settings = Application.OpenForms.OfType<Screens.PanelSettingsScreen>().Single();
+                System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+                System.Reflection.PropertyInfo category = typeof(Screens.PanelSettingsScreen).GetProperty("SelectedCategory", flags);
+                category.SetValue(settings, Enum.Parse(category.PropertyType, "View"));
+                var page = (Control)typeof(Screens.PanelSettingsScreen).GetField("categoryScrollablePanel", flags).GetValue(settings);
+                string[] view = panel.Properties.OfType<ChartStyles.PropertyItem>().Where(item => item.GetGroup() == "property.appearance" && item.IsVisible)
+                    .Select(item => item.GetName()).ToArray();
+                Assert.NotEmpty(view);
+                Assert.All(view, name => Assert.NotEmpty(page.Controls.Find(name, true)));
+            }
+            finally
+            {
+                settings?.Close();
+                ClosePanel(panel);
+                form.Close();
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+            }
+        }
+
+        /// <summary>
         /// Disposes the chart panel with the margin box its order entry keeps outside its controls, so that
         /// no table of the panel is left to the finalizer after the window system closed.
         /// </summary>

@@ -451,7 +451,8 @@ namespace Screens
 					Owner = RssManagement.AppContext.MainWindow;
 				}
 			}
-			panelProperties = panel.Properties;
+			// The pages edit the panel's settings as the settings form's fields (copies, given back to the panel on apply).
+			panelProperties = AdvancedLayoutHelper.GetPropertyValues(panel.Properties);
 			// Property order here decides the order of editors in every category page, because
 			// ShowCategoryProperties preserves list order.
 			panelProperties.Sort(new ControlOrderComparer());
@@ -1195,8 +1196,8 @@ namespace Screens
 				}
 				// The "enable" property is left out of the editor list.
 				PropertyItem.RemoveProperty(props, "enable"); // (DynProperty's: drops the property of that name)
-				coloringProperties = props;
-				AdvancedLayoutHelper.BuildProperties(coloringScrollablePanel, props, null, OnPropertyChanged, true, false, true, -1, null, 8, 15);
+				coloringProperties = AdvancedLayoutHelper.GetPropertyValues(props);
+				AdvancedLayoutHelper.BuildProperties(coloringScrollablePanel, coloringProperties, null, OnPropertyChanged, true, false, true, -1, null, 8, 15);
 			}
 			else
 			{
@@ -1270,7 +1271,7 @@ namespace Screens
 				columnsScrollablePanel.Visible = false;
 				return;
 			}
-			ArrayList props = selectedPanels[0].Properties;
+			ArrayList props = AdvancedLayoutHelper.GetPropertyValues(selectedPanels[0].Properties);
 			if (selectedPanels.Count > 1)
 			{
 				// With several columns selected, only properties present by name in every selected
