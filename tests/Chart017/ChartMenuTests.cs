@@ -164,6 +164,39 @@ namespace Tests.Chart017
         }
 
         /// <summary>
+        /// The chart's menu, opened by a right click (which also hands the chart control its context-menu
+        /// message), closes at a click elsewhere in the program (a workspace tab), so that it does not stay open
+        /// over another chart and act on the hidden one.
+        /// </summary>
+        [Fact]
+        public void ChartMenuClosesAtAClickElsewhere()
+        {
+            Form form;
+            AdvancedChartControl chart = ChartTests.OpenChart(out form);
+            ContextMenuStrip menu = AdvancedChartContextMenu.GetInstance(chart);
+            try
+            {
+                chart.ApplyCashItem(new ChartTests.InstrumentBars(ChartTests.Bars(60, 0.5), ChartTests.EurUsd()));
+                chart.ChartMenu = menu;
+                ((IAssignableMenu)menu).Assign(chart);
+                Assert.Same(menu, chart.GetContextMenu(new MouseEventArgs(MouseButtons.Right, 1, 100, 100, 0), chart));
+                Application.DoEvents();
+                Assert.True(menu.Visible);
+                chart.ContextMenuStrip.Show(chart, new System.Drawing.Point(100, 100));
+                Application.DoEvents();
+                Assert.True(menu.Visible);
+                // The window system's loop closes the open menu at a press elsewhere while that menu holds the menu capture.
+                Assert.Same(menu, typeof(Application).GetField("keyboard_capture", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null));
+            }
+            finally
+            {
+                menu.Close();
+                ((IAssignableMenu)menu).UnAssign(chart);
+                form.Close();
+            }
+        }
+
+        /// <summary>
         /// The chart's Properties command opens the panel settings window; a group clicked in it (View)
         /// shows an editor for each of the panel's settings of that group.
         /// </summary>

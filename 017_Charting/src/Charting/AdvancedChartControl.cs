@@ -549,7 +549,9 @@ namespace Charting
             this.ScaleSettings = new CashItemSettings(this.ChartModel);
             this.GenerateChartId();
             this.DataCache = this.AppContext.Cache;
-            base.ContextMenuStrip = new ContextMenuStrip();
+            // The control's own menu only takes its context-menu message (the chart shows its menu on the click); empty, it
+            // does not open, so the chart's menu keeps closing at a click elsewhere.
+            base.ContextMenuStrip = new ChartTools.ChartActionToolStrip();
             this.TerminalScreens = context;
             this.ActionProcessorField = new DataProcessor(this);
             this.ToolCreator = new ToolFactory(new Func<DataCacheToolToolType, DrawingTool>(this.CreateTool), this);
