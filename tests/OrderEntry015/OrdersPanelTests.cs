@@ -141,11 +141,12 @@ namespace Tests.OrderEntry015
         }
 
         /// <summary>
-        /// An order added to the basket panel is kept in the session's basket lists when the panel updates its
-        /// totals (it saves an unsaved list then).
+        /// The basket panel's Add and Edit open the saved-order dialog (the order entry): the order made in it
+        /// becomes a row with the entry's account and symbol, an edit changes that row, and the panel keeps the
+        /// order in the session's basket lists when it updates its totals (it saves an unsaved list then).
         /// </summary>
         [Fact]
-        public void BasketPanelKeepsItsOrderInTheBasketLists()
+        public void BasketPanelAddsAndEditsOrdersInTheOrderDialog()
         {
             ThemeManager.Colors = new BitmapLoader(Localization2.GetBitmap);
             ThemeManager.CursorSource = new CursorLoader(App.Rendering.CursorResources.LoadCursorResource);
@@ -159,28 +160,60 @@ namespace Tests.OrderEntry015
                 Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
             }
             App.Panels.BasketPanel panel = null;
+            Timer dialogDriver = new Timer { Interval = 200 };
             try
             {
                 DataCache2 cache = PositionTests.Connect(server.Address);
                 Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
+                Trading.Orders.IInstrument gbpUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1002", 1);
+                string account = cache.AccountCache.FindUserByLogin("demo").Accounts[0].ToString();
                 panel = (App.Panels.BasketPanel)new App.Panels.AccessControl(Core2.AppContext.AppSession()).CreatePanel("BASKETPANEL");
                 panel.Show();
                 panel.SetPanelMode(null);
                 panel.populate();
                 Application.DoEvents();
-                // (as the order dialog hands the panel the order it made, for the account)
-                Accounts.BasketOrder2 order = new Accounts.BasketOrder2(eurUsd, Core2.AppContext.AppSession());
-                order.SetAccountName(cache.AccountCache.FindUserByLogin("demo").Accounts[0].ToString());
-                panel.AddBasketOrderFromItem(order);
+                QuickTableControls.QuickTable grid = Descendants(panel).OfType<QuickTableControls.QuickTable>().Single();
+                // (the user picks the symbol in the open dialog and presses its button)
+                Trading.Orders.IInstrument symbol = eurUsd;
+                int shown = 0;
+                dialogDriver.Tick += (sender, e) =>
+                {
+                    OrderEntry.AdvancedOrderEntry entry = Application.OpenForms.OfType<AccountPerformance.ResizableDialog>()
+                        .SelectMany(Descendants).OfType<OrderEntry.AdvancedOrderEntry>().FirstOrDefault();
+                    if (entry == null)
+                        return;
+                    dialogDriver.Stop();
+                    shown++;
+                    entry.SelectInstrument(symbol);
+                    entry.SubmitOrder();
+                };
+                dialogDriver.Start();
+                panel.GetMenuCommandById("panel.BasketOrder.menu.AddBasket").PerformClick();
+                Assert.Equal(1, shown);
+                Accounts.BasketOrderItem row = grid.Rows.Cast<QuickTableControls.TableRow>().Select(r => r.Data).OfType<Accounts.BasketOrderItem>().Single();
+                Assert.Equal(eurUsd, row.Order.GetInstrument());
+                Assert.Equal(account, row.Order.GetAccountName());
+
+                symbol = gbpUsd;
+                grid.SelectRow(grid.Rows.Cast<QuickTableControls.TableRow>().Single());
+                dialogDriver.Start();
+                panel.GetMenuCommandById("panel.BasketOrder.menu.EditOrder").PerformClick();
+                Assert.Equal(2, shown);
+                Assert.Same(row, grid.Rows.Cast<QuickTableControls.TableRow>().Single().Data);
+                Assert.Equal(gbpUsd, row.Order.GetInstrument());
+                Assert.Equal(account, row.Order.GetAccountName());
                 Assert.True(PositionTests.WaitFor(() =>
                 {
                     Application.DoEvents();
                     panel.RecalculateTotal();
-                    return Core2.AppContext.AppSession().AccountData.Manager.BasketLists.Values.Any(list => list.Count == 1 && list[0].Instrument == eurUsd);
+                    return Core2.AppContext.AppSession().AccountData.Manager.BasketLists.Values.Any(list => list.Count == 1 && list[0].Instrument == gbpUsd && list[0].Account == account);
                 }), "the basket's order is not kept in its list");
             }
             finally
             {
+                dialogDriver.Dispose();
+                foreach (Form open in Application.OpenForms.OfType<AccountPerformance.ResizableDialog>().ToList())
+                    open.Dispose();
                 panel?.Dispose();
                 TradeApplication.Instance.Connections.DisconnectAll();
             }

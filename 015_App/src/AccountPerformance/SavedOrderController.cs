@@ -89,6 +89,20 @@ namespace AccountPerformance
             orderDialog?.RecalculateTotal();
         }
 
+        public void UpdateDialogGraphics()
+        {
+            orderDialog?.UpdateGraphics();
+        }
+
+        /// <summary>Submits each order of a list as SubmitOrder does; true when every one was placed.</summary>
+        public bool SubmitOrders(System.Collections.Generic.List<BasketOrder> basketOrders, object oneClickTrading, PlacementInfo.PlacedFrom placedFrom)
+        {
+            bool placed = true;
+            foreach (BasketOrder basketOrder in basketOrders)
+                placed &= SubmitOrder(basketOrder, oneClickTrading, placedFrom);
+            return placed;
+        }
+
         /// <summary>
         /// Returns false, and does not raise BeforeSubmit, for a null order, an order without an
         /// instrument, or order type -1.
@@ -300,8 +314,8 @@ namespace AccountPerformance
                     basketOrder.SetPriceType(param.GetCustomPriceType().Value);
                 else if (param.GetPriceType().HasValue)
                     basketOrder.SetPriceType(param.GetPriceType().Value);
-                if (param.GetOrderType().HasValue)
-                    basketOrder.SetOrderType(param.GetOrderType().Value);
+                if (param.GetTif().HasValue)
+                    basketOrder.SetOrderType(param.GetTif().Value);
                 // Checked after the order type is set, so a type changed in this call decides
                 // whether the trigger price is copied.
                 if (basketOrder.GetOrderType() == 11003 || basketOrder.GetOrderType() == 11005)
@@ -346,7 +360,7 @@ namespace AccountPerformance
                 parameters.SetInstrumentDescription(basketOrder.GetInstrument()?.InstrumentDescription);
                 parameters.SetSide(basketOrder.GetSide());
                 parameters.SetPriceType(basketOrder.GetPriceType());
-                parameters.SetOrderType(basketOrder.GetOrderType());
+                parameters.SetTif(basketOrder.GetOrderType());
                 parameters.SetQuantity(basketOrder.GetQuantity());
                 parameters.SetTriggerPrice(basketOrder.GetTriggerPrice());
                 parameters.SetPrice(basketOrder.GetPrice());

@@ -4,9 +4,10 @@ namespace Accounts
 {
     /// <summary>
     /// The basket panel's orders (BasketOrder2) as the session's saved basket lists keep them
-    /// (TradingDataManager.GetBasket / SetBasket hold OrderTypes.BasketOrder): the fields both carry -
-    /// instrument, account, active, side, type, quantity, prices, time in force, disclosed quantity,
-    /// link, offset and trailing switch - are copied each way.
+    /// (TradingDataManager.GetBasket / SetBasket hold OrderTypes.BasketOrder) and as the saved-order
+    /// controller edits and places them: the fields both carry - instrument, account, active, side,
+    /// type, quantity, prices, time in force and expiry, disclosed quantity, link, offset, trailing
+    /// switch and product type - are copied each way; the placing tag goes out as the order's comment.
     /// </summary>
     public static class BasketOrderStore
     {
@@ -28,15 +29,21 @@ namespace Accounts
             stored.LinkType = order.GetLink();
             stored.Offset = order.GetOffset();
             stored.IsTrailingStop = order.IsTrailingStop();
+            stored.ExpiryDate = order.GetExpireTime();
+            stored.productType = order.ProductType;
+            stored.Message = order.RequestTag;
             return stored;
         }
 
-        /// <summary>A saved basket list entry as a panel order of the given session.</summary>
-        public static BasketOrder2 FromStored(OrderTypes.BasketOrder stored, Core2.AppContext context)
+        /// <summary>A saved basket list entry as a panel order of the given session (into the given order, else a new one).</summary>
+        public static BasketOrder2 FromStored(OrderTypes.BasketOrder stored, Core2.AppContext context, BasketOrder2 order = null)
         {
             if (stored == null)
-                return null;
-            var order = new BasketOrder2(stored.Instrument, context);
+                return order;
+            if (order == null)
+                order = new BasketOrder2(stored.Instrument, context);
+            else
+                order.SetInstrument(stored.Instrument);
             if (stored.Description != null)
                 order.SetInstrumentDescription(stored.Description);
             order.SetAccountName(stored.Account);
@@ -50,6 +57,8 @@ namespace Accounts
             order.SetDisplaySize((int)stored.DisclosedQty);
             order.SetPriceOffset(stored.Offset);
             order.SetTrailingStop(stored.IsTrailingStop);
+            order.SetExpireTime(stored.ExpiryDate);
+            order.ProductType = stored.ProductType;
             return order;
         }
 

@@ -47,7 +47,7 @@ namespace App.Panels
     /// <summary>
     /// Basket-order panel: a table of BasketOrderItem rows, one per BasketOrder2, with a list bar
     /// on top (_searchBar) and a totals/placement bar at the bottom (_submitPanel). Placement
-    /// itself is delegated to BasketOrderService; this class keeps the grid styles, editability and
+    /// itself is delegated to the saved-order controller; this class keeps the grid styles, editability and
     /// error highlights in step with each order.
     /// </summary>
     [ScreenName("SavedOrdersPanel")]
@@ -56,7 +56,7 @@ namespace App.Panels
         private OrderBasketList _searchBar;
         private bool _noPlaceableOrders;
         private bool _useOffsetStops;
-        private BasketOrderService _basketService;
+        private AccountPerformance.SavedOrderController _basketService;
         private BasketGroupPanel _submitPanel;
         private TradableInstrument _linkedInstrument;
         private Thread _submitThread;
@@ -74,6 +74,8 @@ namespace App.Panels
         /// callbacks do not write into one stale row.
         /// </summary>
         private BasketOrderItem _placingItem;
+        /// <summary>The row's order the order dialog edits while it is open (the dialog edits a saved-order copy of it).</summary>
+        private BasketOrder2 _editedOrder;
 
         public override bool ShowToolBar
         {
@@ -248,12 +250,12 @@ namespace App.Panels
             _searchBar.AddButtonClick += OnAddButtonClick;
             _searchBar.SelectedNameListChanged += LoadSelectedNameList;
             InitializeSearchControl(null, _searchBar);
-            _basketService = new BasketOrderService(app);
-            _basketService.PlacingStateChanged += OnPlacingStateChanged;
-            _basketService.StatusMessage += OnStatusMessage;
-            _basketService.PreparingParameters += OnPreparingParameters;
-            _basketService.OrderUpdated += OnServiceOrderUpdated;
-            _basketService.OrderCreated += OnCreateBasketOrder;
+            _basketService = new AccountPerformance.SavedOrderController(TerminalCore.ApplicationContext.TerminalContext());
+            _basketService.ConnectionStateChanged += OnPlacingStateChanged;
+            _basketService.ErrorReported += OnStatusMessage;
+            _basketService.BeforeSubmit += OnPreparingParameters;
+            _basketService.OrderEdited += OnSavedOrderEdited;
+            _basketService.OrderCreated += OnSavedOrderCreated;
             UpdatePanelName();
             // The Place (13) and Remove (25) button columns ignore table hotkeys and act as trader
             // shortcuts instead.
@@ -449,7 +451,7 @@ namespace App.Panels
             try
             {
                 var list = (List<BasketOrder2>) obj;
-                if (!_basketService.SubmitOrders(list, true, PlacedFrom.SAVED_ORDERS))
+                if (!_basketService.SubmitOrders(list.ConvertAll(BasketOrderStore.ToStored), true, global::Charting.ActiveTradeManager.PlacedFrom.SAVED_ORDERS))
                 {
                     _submitPanel.UpdateProgress();
                 }
@@ -869,6 +871,19 @@ namespace App.Panels
             }
         }
 
+        /// <summary>The order dialog edited the row's order (a saved-order copy of it): its values go into the row's order.</summary>
+        private void OnSavedOrderEdited(OrderTypes.BasketOrder editedOrder)
+        {
+            if (_editedOrder != null)
+                OnServiceOrderUpdated(BasketOrderStore.FromStored(editedOrder, _app, _editedOrder));
+        }
+
+        /// <summary>The order dialog made a new order: it becomes a row.</summary>
+        private void OnSavedOrderCreated(OrderTypes.BasketOrder createdOrder)
+        {
+            OnCreateBasketOrder(BasketOrderStore.FromStored(createdOrder, _app));
+        }
+
         private void OnCreateBasketOrder(BasketOrder2 basketOrder)
         {
             try
@@ -1107,11 +1122,11 @@ namespace App.Panels
 
             if (_basketService != null)
             {
-                _basketService.PlacingStateChanged -= OnPlacingStateChanged;
-                _basketService.StatusMessage -= OnStatusMessage;
-                _basketService.PreparingParameters -= OnPreparingParameters;
-                _basketService.OrderUpdated -= OnServiceOrderUpdated;
-                _basketService.OrderCreated -= OnCreateBasketOrder;
+                _basketService.ConnectionStateChanged -= OnPlacingStateChanged;
+                _basketService.ErrorReported -= OnStatusMessage;
+                _basketService.BeforeSubmit -= OnPreparingParameters;
+                _basketService.OrderEdited -= OnSavedOrderEdited;
+                _basketService.OrderCreated -= OnSavedOrderCreated;
                 _basketService.Dispose();
                 _basketService = null;
             }
@@ -1163,7 +1178,7 @@ namespace App.Panels
             try
             {
                 _searchBar.Repopulate();
-                _basketService?.Populate();
+                _basketService?.PopulateDialog();
             }
             catch (Exception ex)
             {
@@ -1241,7 +1256,7 @@ namespace App.Panels
         public override void UpdateTotal()
         {
             base.UpdateTotal();
-            _basketService?.UpdateTotal();
+            _basketService?.UpdateDialogTotal();
             if (_submitPanel != null)
             {
                 _submitPanel.PlaceAllButton.Enabled = !_noPlaceableOrders && !_submitPanel.IsProcessing;
@@ -1258,7 +1273,7 @@ namespace App.Panels
         public override void UpdateGraphics()
         {
             base.UpdateGraphics();
-            _basketService.UpdateGraphics();
+            _basketService.UpdateDialogGraphics();
         }
 
         /// <summary>
@@ -1500,7 +1515,7 @@ namespace App.Panels
                                                        "Info");
             }
 
-            _basketService?.ReInitialize();
+            _basketService?.ReinitializeDialog();
             RecalculateTotal();
             if (_tradeList2 != null)
             {
@@ -1518,7 +1533,7 @@ namespace App.Panels
         {
             try
             {
-                _basketService?.RecalculateTotal();
+                _basketService?.RecalculateDialogTotal();
                 if (_tradeList2 == null || _tradeList2.Rows == null || IsLoading || IsClosing)
                 {
                     return;
@@ -1872,7 +1887,7 @@ namespace App.Panels
         /// </summary>
         private void OnAddButtonClick(object sender, EventArgs e)
         {
-            _basketService.ShowOrderDialog(null, false, null);
+            _basketService.CreateBasketOrder();
         }
 
         /// <summary>
@@ -1897,7 +1912,9 @@ namespace App.Panels
                 if (orders.Count > 0)
                 {
                     var order = orders[0];
-                    _basketService.EditOrder(order, null, false, null);
+                    _editedOrder = order;
+                    _basketService.EditBasketOrder(BasketOrderStore.ToStored(order));
+                    _editedOrder = null;
                     UpdateMaximalAmount();
                     _searchBar.RefreshList();
                 }
@@ -3323,7 +3340,7 @@ namespace App.Panels
             if (index == 13 && item is BasketOrderItem orderItem)
             {
                 _placingItem = orderItem;
-                _basketService.SubmitOrders(new List<BasketOrder2> {orderItem.Order}, null, PlacedFrom.SAVED_ORDERS);
+                _basketService.SubmitOrders(new List<OrderTypes.BasketOrder> {BasketOrderStore.ToStored(orderItem.Order)}, null, global::Charting.ActiveTradeManager.PlacedFrom.SAVED_ORDERS);
             }
             else if (index == 25)
             {
