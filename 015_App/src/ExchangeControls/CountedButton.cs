@@ -5,6 +5,7 @@ using com.TalnoNor.Trading;
 using com.TalnoNor.Trading.controls.AdvancedStyle;
 using Core2;
 using Resources;
+using IThemeChangeListener = Resources.IThemeable;
 
 namespace ExchangeControls
 {
@@ -85,16 +86,16 @@ namespace ExchangeControls
       // A selected button uses the parent's back colour with the unread-colour border, so it looks
       // cut out of the surrounding strip.
       if (this.IsSelected)
-        AppContext2.drawBackgroundAndBorder(e.Graphics, this.parentBackBrush, this.unreadPen, clientRectangle, (Image) null, AdvancedButtonGroupLocation.Left, true, 7);
+        App.Runtime.ThemeManager.DrawButtonFrame(e.Graphics, this.parentBackBrush, this.unreadPen, clientRectangle, (Image) null, AdvancedButtonGroupLocation.Left, true, 7);
       else if (this.IsHovered)
       {
         // On hover the default fill is painted first and then the selected background brush over
         // the same rectangle, so the hover look is the two layered.
-        AppContext2.drawBackgroundAndBorder(e.Graphics, this.unreadBrush, (Pen) null, clientRectangle, (Image) null, AdvancedButtonGroupLocation.Left, true, 7);
-        AppContext2.drawBackgroundAndBorder(e.Graphics, this.selectedBackBrush, (Pen) null, clientRectangle, (Image) null, AdvancedButtonGroupLocation.Left, true, 7);
+        App.Runtime.ThemeManager.DrawButtonFrame(e.Graphics, this.unreadBrush, (Pen) null, clientRectangle, (Image) null, AdvancedButtonGroupLocation.Left, true, 7);
+        App.Runtime.ThemeManager.DrawButtonFrame(e.Graphics, this.selectedBackBrush, (Pen) null, clientRectangle, (Image) null, AdvancedButtonGroupLocation.Left, true, 7);
       }
       else
-        AppContext2.drawBackgroundAndBorder(e.Graphics, this.unreadBrush, (Pen) null, clientRectangle, (Image) null, AdvancedButtonGroupLocation.Left, true, 7);
+        App.Runtime.ThemeManager.DrawButtonFrame(e.Graphics, this.unreadBrush, (Pen) null, clientRectangle, (Image) null, AdvancedButtonGroupLocation.Left, true, 7);
       e.Graphics.DrawString(text, this.Font, brush, (RectangleF) clientRectangle, this.textFormat);
     }
 

@@ -156,12 +156,12 @@ namespace ExchangeControls
             unreadTextBrush = BrushFactory.ToColor(colors.NotificationCard_TextUnreaded_ForegroundColor);
             readTextBrush = BrushFactory.ToColor(colors.NotificationCard_TextReaded_ForegroundColor);
             titleBrush = BrushFactory.ToColor(colors.NotificationCard_TextTitle_ForegroundColor);
-            dateBrush = BrushFactory.ToColor(colors.NotificationCard_DateTime_ForegroundColor);
+            dateBrush = BrushFactory.ToColor(colors.NotificationCard_DateTimeUnreaded_ForegroundColor);
             separatorPen = BrushFactory.CreatePen(colors.NotificationCard_BorderColor, 1f);
             selectedPen = BrushFactory.CreatePen(colors.NotificationCard_SelectedBorderColor, 1f);
             hoveredPen = BrushFactory.CreatePen(colors.NotificationCard_HoveredBorderColor, 1f);
-            arrowRightImage = AppContext2.Current2().ThemeColors.GetBitmap("notifications.icon_arrow_right_hover.png", BitmapType.Default);
-            arrowLeftImage = AppContext2.Current2().ThemeColors.GetBitmap("notifications.icon_arrow_left_hover.png", BitmapType.Default);
+            arrowRightImage = AppContext2.Current2().ThemeColors.GetBitmap("notifications.icon_arrow_right_hover.png");
+            arrowLeftImage = AppContext2.Current2().ThemeColors.GetBitmap("notifications.icon_arrow_left_hover.png");
         }
 
         public void Localize()
@@ -220,8 +220,8 @@ namespace ExchangeControls
                 // Both now and the timestamp go through the session's converter so the same-day
                 // test uses the same time zone; a message from today shows a time, older ones show
                 // a date.
-                var dateTime = Core2.AppContext.AppSession().GetDateTimeConverter().Convert(Utils.Now(), Core2.AppContext.AppSession().AccountData.DCache);
-                var dateTime2 = Core2.AppContext.AppSession().GetDateTimeConverter().Convert(Timestamp, Core2.AppContext.AppSession().AccountData.DCache);
+                var dateTime = Core2.AppContext.AppSession().GetSettings().ToLocalTime(Utils.Now(), Core2.AppContext.AppSession().AccountData.DCache);
+                var dateTime2 = Core2.AppContext.AppSession().GetSettings().ToLocalTime(Timestamp, Core2.AppContext.AppSession().AccountData.DCache);
                 string text = dateTime2.Date == dateTime.Date
                     ? dateTime2.ToShortTimeString()
                     : dateTime2.ToShortDateString();

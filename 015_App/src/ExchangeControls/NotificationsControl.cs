@@ -9,40 +9,52 @@ using Resources;
 namespace ExchangeControls
 {
     /// <summary>
-    /// The notifications side panel's content: at the left the user's messages grouped by the product
-    /// they are about (a group per product, general messages in their own group; newest first, unread
-    /// ones in bold), at the right the selected message's title, time and text. Selecting a message
-    /// reports it (NotificationSelected, its id; null when the selection is cleared) and, if it was
-    /// unread, marks it read and reports that (NotificationRead) so the panel can tell the server.
+    /// The notifications side panel's content. At the left, the user's messages: a product button per
+    /// product they are about (CountedButton, general messages under their own button; the badge counts
+    /// the unread ones) and the selected product's messages as cards (NotificationCard, newest on top).
+    /// At the right, the selected message's title, time and text. Selecting a card reports it
+    /// (NotificationSelected, its id; null when the card is unselected) and, if it was unread, marks it
+    /// read and reports that (NotificationRead) so the panel can tell the server.
     /// </summary>
     public class NotificationsControl : UserControl
     {
         private const int ListWidth = 335;
 
-        private readonly TreeView list;
+        private const int CardHeight = 86;
+
+        private readonly Panel listPanel;
+
+        private readonly FlowLayoutPanel productStrip;
+
+        private readonly Panel cardsPanel;
 
         private readonly TextBox messageView;
 
         private readonly Dictionary<string, NotificationInfo> notifications = new Dictionary<string, NotificationInfo>();
 
+        private readonly Dictionary<string, CountedButton> productButtons = new Dictionary<string, CountedButton>();
+
+        private readonly Dictionary<string, NotificationCard> cards = new Dictionary<string, NotificationCard>();
+
+        private string selectedGroup;
+
         private string generalGroupText = string.Empty;
 
-        private Font unreadFont;
-
-        private bool updatingSelection;
+        private bool rebuilding;
 
         public NotificationsControl()
         {
-            list = new TreeView
+            productStrip = new FlowLayoutPanel
             {
-                Dock = DockStyle.Left,
-                Width = ListWidth,
-                HideSelection = false,
-                FullRowSelect = true,
-                ShowLines = false,
-                BorderStyle = BorderStyle.None
+                Dock = DockStyle.Top,
+                AutoSize = true,
+                WrapContents = true,
+                Padding = new Padding(6, 6, 6, 2)
             };
-            list.AfterSelect += OnAfterSelect;
+            cardsPanel = new Panel { Dock = DockStyle.Fill, AutoScroll = true };
+            listPanel = new Panel { Dock = DockStyle.Left, Width = ListWidth };
+            listPanel.Controls.Add(cardsPanel);
+            listPanel.Controls.Add(productStrip);
             messageView = new TextBox
             {
                 Dock = DockStyle.Fill,
@@ -52,7 +64,7 @@ namespace ExchangeControls
                 BorderStyle = BorderStyle.None
             };
             Controls.Add(messageView);
-            Controls.Add(list);
+            Controls.Add(listPanel);
             ThemeChanged();
             Localize();
         }
@@ -63,20 +75,26 @@ namespace ExchangeControls
         /// <summary>An unread message was opened here (its id): it is to be marked read on the server.</summary>
         public event Action<string> NotificationRead;
 
-        /// <summary>The list holds no message.</summary>
-        public bool HasNoProducts => list.Nodes.Count == 0;
+        /// <summary>The list holds no product, so no message.</summary>
+        public bool HasNoProducts => productButtons.Count == 0;
 
-        /// <summary>Drops every message.</summary>
+        /// <summary>Drops every message and product.</summary>
         public void Clear2()
         {
             notifications.Clear();
-            list.Nodes.Clear();
+            selectedGroup = null;
+            foreach (CountedButton button in productButtons.Values)
+            {
+                button.Dispose();
+            }
+            productButtons.Clear();
+            ClearCards();
             messageView.Text = string.Empty;
         }
 
         /// <summary>
         /// Adds the message, or updates it when the list has it already (same id). A new arrival
-        /// (isNew) is selected when nothing is.
+        /// (isNew) selects its product when none is.
         /// </summary>
         public void UpdateNotification(NotificationInfo info, bool isNew)
         {
@@ -89,46 +107,33 @@ namespace ExchangeControls
                 info.IsRead = true;
             }
             notifications[info.MessageId] = info;
-            TreeNode group = list.Nodes.Cast<TreeNode>().FirstOrDefault(n => (string)n.Tag == info.GroupKey);
-            if (group == null)
+            if (!productButtons.ContainsKey(info.GroupKey))
             {
-                group = new TreeNode(GroupText(info)) { Tag = info.GroupKey };
-                list.Nodes.Add(group);
+                AddProduct(info);
             }
-            TreeNode node = FindMessageNode(info.MessageId);
-            if (node != null && node.Parent != group)
+            UpdateBadge(info.GroupKey);
+            if (old != null && old.GroupKey != info.GroupKey)
             {
-                node.Remove();
-                node = null;
+                UpdateBadge(old.GroupKey);
             }
-            if (node == null)
+            if (isNew && selectedGroup == null)
             {
-                node = new TreeNode { Name = info.MessageId };
-                int index = 0;
-                while (index < group.Nodes.Count && notifications.TryGetValue(group.Nodes[index].Name, out NotificationInfo other) && other.Time >= info.Time)
-                {
-                    index++;
-                }
-                group.Nodes.Insert(index, node);
-                group.Expand();
+                SelectProduct(info.GroupKey);
             }
-            ApplyNode(node, info);
-            if (isNew && list.SelectedNode == null)
+            else if (info.GroupKey == selectedGroup || (old != null && old.GroupKey == selectedGroup))
             {
-                list.SelectedNode = node;
+                ShowCards();
             }
         }
 
-        /// <summary>When nothing is selected, the first group's newest message is.</summary>
+        /// <summary>When no product is selected, the first one is.</summary>
         public void EnsureProductSelected()
         {
-            if (list.SelectedNode != null || list.Nodes.Count == 0)
+            if (selectedGroup != null || productStrip.Controls.Count == 0)
             {
                 return;
             }
-            TreeNode group = list.Nodes[0];
-            group.Expand();
-            list.SelectedNode = group.Nodes.Count > 0 ? group.Nodes[0] : group;
+            SelectProduct(productButtons.First(p => p.Value == productStrip.Controls[0]).Key);
         }
 
         /// <summary>The server reports the message read: shown as read.</summary>
@@ -139,64 +144,123 @@ namespace ExchangeControls
                 return;
             }
             info.IsRead = true;
-            TreeNode node = FindMessageNode(messageId);
-            if (node != null)
+            if (cards.TryGetValue(messageId, out NotificationCard card))
             {
-                ApplyNode(node, info);
+                card.IsUnread = false;
             }
+            UpdateBadge(info.GroupKey);
         }
 
         public void ThemeChanged()
         {
             var colors = AppContext2.Current2().ThemeColors.Colors;
-            BackColor = list.BackColor = messageView.BackColor = colors.AlertsManagerPanel_BackColor;
-            ForeColor = list.ForeColor = messageView.ForeColor = colors.AdvancedTabStrip_ForeColor;
-            Font = list.Font = messageView.Font = App.Runtime.ThemeManager.Instance.ThemeState.DefaultFont;
-            unreadFont?.Dispose();
-            unreadFont = new Font(list.Font, FontStyle.Bold);
-            foreach (TreeNode group in list.Nodes)
+            BackColor = listPanel.BackColor = productStrip.BackColor = cardsPanel.BackColor = messageView.BackColor = colors.AlertsManagerPanel_BackColor;
+            ForeColor = messageView.ForeColor = colors.AdvancedTabStrip_ForeColor;
+            Font = messageView.Font = App.Runtime.ThemeManager.Instance.ThemeState.DefaultFont;
+            foreach (CountedButton button in productButtons.Values)
             {
-                foreach (TreeNode node in group.Nodes)
-                {
-                    if (notifications.TryGetValue(node.Name, out NotificationInfo info))
-                    {
-                        ApplyNode(node, info);
-                    }
-                }
+                button.ThemeChanged();
+            }
+            foreach (NotificationCard card in cards.Values)
+            {
+                card.ThemeChanged();
+                card.BackColor = UnreadColor;
             }
         }
 
         public void Localize()
         {
             generalGroupText = Localizer.GetString("panel.Notifications");
-            foreach (TreeNode group in list.Nodes)
+            foreach (NotificationCard card in cards.Values)
             {
-                if ((string)group.Tag == string.Empty)
+                card.Localize();
+            }
+        }
+
+        private static Color UnreadColor => AppContext2.Current2().ThemeColors.Colors.NotificationCard_DateTimeUnreaded_ForegroundColor;
+
+        private void AddProduct(NotificationInfo info)
+        {
+            string text = string.IsNullOrEmpty(info.GroupTitle) ? generalGroupText : info.GroupTitle;
+            CountedButton button = new CountedButton(new ProductInfo(info.Product?.ProductId ?? 0, text, UnreadColor)) { Margin = new Padding(0, 0, 6, 4) };
+            string key = info.GroupKey;
+            button.Click += (s, e) => SelectProduct(key);
+            productButtons[key] = button;
+            productStrip.Controls.Add(button);
+        }
+
+        private void UpdateBadge(string groupKey)
+        {
+            if (productButtons.TryGetValue(groupKey, out CountedButton button))
+            {
+                button.BadgeCount = notifications.Values.Count(n => n.GroupKey == groupKey && !n.IsRead);
+            }
+        }
+
+        private void SelectProduct(string groupKey)
+        {
+            if (groupKey == selectedGroup)
+            {
+                return;
+            }
+            selectedGroup = groupKey;
+            foreach (KeyValuePair<string, CountedButton> product in productButtons)
+            {
+                product.Value.IsSelected = product.Key == groupKey;
+            }
+            ShowCards();
+        }
+
+        /// <summary>
+        /// Lays out the selected product's cards, newest on top (a docked card stacks over the ones
+        /// added before it); the selected message stays selected.
+        /// </summary>
+        private void ShowCards()
+        {
+            string selectedId = cards.Values.FirstOrDefault(c => c.IsSelected)?.Tag as string;
+            rebuilding = true;
+            try
+            {
+                cardsPanel.SuspendLayout();
+                ClearCards();
+                foreach (NotificationInfo info in notifications.Values.Where(n => n.GroupKey == selectedGroup).OrderBy(n => n.Time))
                 {
-                    group.Text = generalGroupText;
+                    NotificationCard card = new NotificationCard
+                    {
+                        Dock = DockStyle.Top,
+                        Height = CardHeight,
+                        Caption = info.Title,
+                        Text = info.Body,
+                        Timestamp = info.Time,
+                        IsUnread = !info.IsRead,
+                        Tag = info.MessageId
+                    };
+                    card.SelectionChanged += OnCardSelectionChanged;
+                    cardsPanel.Controls.Add(card);
+                    card.BackColor = UnreadColor;
+                    cards[info.MessageId] = card;
+                    if (info.MessageId == selectedId)
+                    {
+                        card.IsSelected = true;
+                    }
                 }
+                cardsPanel.ResumeLayout();
             }
-        }
-
-        private string GroupText(NotificationInfo info)
-        {
-            return string.IsNullOrEmpty(info.GroupTitle) ? generalGroupText : info.GroupTitle;
-        }
-
-        private TreeNode FindMessageNode(string messageId)
-        {
-            TreeNode[] found = list.Nodes.Find(messageId, true);
-            return found.Length > 0 ? found[0] : null;
-        }
-
-        private void ApplyNode(TreeNode node, NotificationInfo info)
-        {
-            node.Text = (info.Title ?? info.MessageId) + (info.Time == DateTime.MinValue ? string.Empty : "  " + info.Time.ToString("g"));
-            node.NodeFont = info.IsRead ? null : unreadFont;
-            if (list.SelectedNode == node)
+            finally
             {
-                ShowMessage(info);
+                rebuilding = false;
             }
+        }
+
+        private void ClearCards()
+        {
+            foreach (NotificationCard card in cards.Values)
+            {
+                card.SelectionChanged -= OnCardSelectionChanged;
+                card.Dispose();
+            }
+            cards.Clear();
+            cardsPanel.Controls.Clear();
         }
 
         private void ShowMessage(NotificationInfo info)
@@ -206,32 +270,23 @@ namespace ExchangeControls
                 : (info.Title ?? string.Empty) + Environment.NewLine + (info.Time == DateTime.MinValue ? string.Empty : info.Time.ToString("g")) + Environment.NewLine + Environment.NewLine + (info.Body ?? string.Empty);
         }
 
-        private void OnAfterSelect(object sender, TreeViewEventArgs e)
+        private void OnCardSelectionChanged(object sender, EventArgs e)
         {
-            if (updatingSelection)
+            if (rebuilding)
             {
                 return;
             }
-            updatingSelection = true;
-            try
+            NotificationInfo info = null;
+            if (sender is NotificationCard card)
             {
-                NotificationInfo info = null;
-                if (e.Node != null)
-                {
-                    notifications.TryGetValue(e.Node.Name ?? string.Empty, out info);
-                }
-                ShowMessage(info);
-                NotificationSelected?.Invoke(info?.MessageId);
-                if (info != null && !info.IsRead)
-                {
-                    info.IsRead = true;
-                    ApplyNode(e.Node, info);
-                    NotificationRead?.Invoke(info.MessageId);
-                }
+                notifications.TryGetValue((string)card.Tag, out info);
             }
-            finally
+            ShowMessage(info);
+            NotificationSelected?.Invoke(info?.MessageId);
+            if (info != null && !info.IsRead)
             {
-                updatingSelection = false;
+                MarkAsRead(info.MessageId);
+                NotificationRead?.Invoke(info.MessageId);
             }
         }
     }

@@ -339,6 +339,11 @@ namespace Drawing
 
 		public Font GetSemiboldFont() => RegularBoldText();
 
+		/// <summary>The notification cards' title and message fonts.</summary>
+		public Font NotificationPTitle() => Font12Bold;
+
+		public Font NotificationPMain() => Font11;
+
 		public Font UnreadFont() => Font12Bold;
 
 		public Font RegularTitleFont() => Font14;

@@ -2313,6 +2313,9 @@ namespace App.Runtime
             colors.NotificationCard_DateTimeReaded_ForegroundColor = ColorTranslator.FromHtml("#8003A9F4");
             colors.NotificationCard_BorderColor = ColorTranslator.FromHtml("#C4C4C4");
             colors.NotificationCard_SelectedBorderColor = ColorTranslator.FromHtml("#3EA7DE");
+            colors.NotificationCard_HoveredBorderColor = ColorTranslator.FromHtml("#3EA7DE");
+            colors.NotificationCard_TextTitle_ForegroundColor = ColorTranslator.FromHtml("#1F1F1F");
+            colors.NotificationCarouselItem_Selected_BackgroundColor = ColorTranslator.FromHtml("#E1F1FA");
 
             // The caller receives the fully populated instance. Every call builds a new one, so
             // caching the result is up to the caller.

@@ -2076,6 +2076,9 @@ namespace App.Runtime
                 theme.NotificationCard_DateTimeReaded_ForegroundColor = ColorTranslator.FromHtml("#8003A9F4");
                 theme.NotificationCard_BorderColor = ColorTranslator.FromHtml("#2A3C53");
                 theme.NotificationCard_SelectedBorderColor = ColorTranslator.FromHtml("#70A7E6");
+                theme.NotificationCard_HoveredBorderColor = ColorTranslator.FromHtml("#70A7E6");
+                theme.NotificationCard_TextTitle_ForegroundColor = ColorTranslator.FromHtml("#E3E1E2");
+                theme.NotificationCarouselItem_Selected_BackgroundColor = ColorTranslator.FromHtml("#2A3C53");
             }
 
             // Every property the method sets is filled in on the returned object. Properties it

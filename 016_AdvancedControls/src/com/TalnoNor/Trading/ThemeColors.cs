@@ -3500,6 +3500,12 @@ public partial class ThemeColors
 
     public Color NotificationCard_SelectedBorderColor { get; set; }
 
+    public Color NotificationCard_HoveredBorderColor { get; set; }
+
+    public Color NotificationCard_TextTitle_ForegroundColor { get; set; }
+
+    public Color NotificationCarouselItem_Selected_BackgroundColor { get; set; }
+
     /// <summary>
     /// Builds a detached "Colors" element with one "color" child per BaseColor value that matches a
     /// property. Each child carries the name, an "#RRGGBB" colour and an opacity from 0.00 to 1.00.
