@@ -525,14 +525,14 @@ namespace TradeServer
             public long BoundTo;
             // Bound to a position: the order closes it (a close-position request).
             public bool Closes;
-            // The stop loss (and its limit) and take profit the order carries, with their kinds, as
-            // the request sent them.
+            // The stop loss (and its limit) and take profit the order carries, with their kinds, and
+            // its product type, as the request sent them.
             public readonly Dictionary<int, object> Protection = new Dictionary<int, object>();
 
             public void KeepProtection(FieldSet request)
             {
                 ProtocolFields f = ProtocolFields.Instance;
-                foreach (int field in new[] { f.SlPrice, f.SlLimitPrice, f.SlPriceType, f.TpPrice, f.TpPriceType })
+                foreach (int field in new[] { f.SlPrice, f.SlLimitPrice, f.SlPriceType, f.TpPrice, f.TpPriceType, f.ProductType })
                     if (request.HasField(field))
                         Protection[field] = request.GetValue(field);
             }

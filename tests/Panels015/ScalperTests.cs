@@ -87,9 +87,6 @@ namespace Tests.Panels015
                 Scalper.ScalperControl ladder = (Scalper.ScalperControl)typeof(App.Panels.ScalperPanel).GetField("scalperControl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(panel);
                 ladder.Instrument = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
                 Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return TextPixels(ladder) > 1000; }), "the ladder shows no rows");
-                // The ladder scrolled well below the market (as the panel's mouse wheel does), so the walk of
-                // the stand-in's price does not reach the order during the test.
-                ladder.ScrollDown(600);
                 panel.populate();
                 // The panels' timer tick.
                 panel.UpdateTotal();
@@ -98,6 +95,9 @@ namespace Tests.Panels015
                 // The toolbar's mouse trading button.
                 typeof(App.Panels.ScalperPanel).GetMethod("mouseTrading_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(panel, new object[] { null, System.EventArgs.Empty });
 
+                // The ladder scrolled well below the market (as the panel's mouse wheel does), so the walk of
+                // the stand-in's price does not reach the order during the test.
+                ladder.ScrollDown(600);
                 MethodInfo click = typeof(Control).GetMethod("OnMouseClick", BindingFlags.NonPublic | BindingFlags.Instance);
                 // The lowest row of the ladder, well below the market.
                 Point row = new Point(ladder.Width / 3, ladder.Height);
