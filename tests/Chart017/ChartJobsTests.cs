@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Charting;
+using com.TalnoNor.Trading.cache.Tools;
 using com.TalnoNor.Trading.AdvancedChartNamespace;
 using Xunit;
 using TradeHistory;
@@ -55,10 +56,10 @@ namespace Tests.Chart017
         }
 
         /// <summary>
-        /// The volume profile (the chart menu's study, through the action processor) on the chart of
+        /// The volume profile (the chart menu's study, its entry shown and run through the action processor) on the chart of
         /// EUR/USD at the stand-in (account and instrument as the chart panel hands them): the
         /// profile of the visible bars gets its data and is drawn beside the bars, more than 1000
-        /// pixels in colours the chart had not shown; the same action hides it again.
+        /// pixels in colours the chart had not shown; the chart's volume profile command hides it again.
         /// </summary>
         [Fact]
         public void VolumeProfileDrawsTheProfileOfTheVisibleBars()
@@ -74,7 +75,10 @@ namespace Tests.Chart017
                 Dictionary<int, int> before = ChartTests.Paint(chart);
                 Func<Dictionary<int, int>, int> added = colours => colours.Where(c => !before.ContainsKey(c.Key)).Sum(c => c.Value);
 
-                chart.ActionManager.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.VolumeProfile, null, true));
+                // The context menu's Tools > Volume > Volume profile entry: shown (the server grants the function) and run.
+                ChartAction entry = ChartAction.Create(ChartActionType.Tools, DataCacheToolToolType.VolumeProfile, true);
+                Assert.True(chart.ActionManager.GetAdvancedChartActionState(entry).IsVisible, "the menu hides the volume profile");
+                chart.ActionManager.ProcessAdvancedChartAction(entry);
                 Assert.True(Pumped(() => chart.VolumeProfileVisible && chart.VisibleVolumeProfile.HasData && !chart.VisibleVolumeProfile.IsLoading), "the profile got no data");
                 Assert.True(added(ChartTests.Paint(chart)) > 1000);
 
