@@ -148,14 +148,15 @@ namespace Tests.Backtest015
         /// <summary>
         /// An optimization as the builder's run starts it in optimization mode (its runner with the item and the
         /// compiled strategy, the optimizer panel open): the builder optimizes walk-forward, so for each window the
-        /// brute-force search over the strategy's entry bar runs its passes as back tests on script agents
-        /// (ScriptAgent.exe, logged in to the simulated server with the saved connection), the window's best is
-        /// re-tested on the window's check days, and both are reported to the optimizer panel's walk-forward table.
+        /// brute-force search over the strategy's round trips (1 to 3, scored by the trades) runs its passes as back
+        /// tests on script agents (ScriptAgent.exe, logged in to the simulated server with the saved connection), each
+        /// with its own inputs; the window's best, 3 round trips, is re-tested on the window's check days, and both are
+        /// reported to the optimizer panel's walk-forward table.
         /// </summary>
         [Fact]
         public void AnOptimizationRunsItsPassesOnScriptAgentsAndReportsItsWindows()
         {
-            string strategy = BackTesterTests.CompileStrategy("BuyOnBar", StrategySource);
+            string strategy = BackTesterTests.CompileStrategy("RoundTrips", StrategySource);
             Action restoreSettings = Tests.ScriptAgent013.AgentRoundTripTests.LogInForAgents(server);
             int[] agentsBefore = Tests.ScriptAgent013.AgentRoundTripTests.RunningAgents();
             bool silent = com.TalnoNor.Trading.util.Utils.IsSilentMode;
@@ -183,6 +184,9 @@ namespace Tests.Backtest015
                 panel = BuilderManager.Instance.CreatePanel("BUILDEROPTIMIZERPANEL", false, false);
                 var module = new App.Scripting.CSharpModule(BuilderManager.Instance.Solution);
                 Assert.True(module.Load(strategy));
+                RssManagement.AppContext.Instance.Mode = RssManagement.BuildMode.Optimization;
+                BuilderManager.Instance.Runner.WalkForward.OptimizationCompleted += onOptimized;
+                BuilderManager.Instance.Runner.WalkForward.BacktestingCompleted += onRetested;
                 var item = new BackTestSettings(null);
                 DateTime now = DateTime.UtcNow;
                 item.ApplyProperties(null, new ArrayList
@@ -193,25 +197,24 @@ namespace Tests.Backtest015
                     new ChartStyles.PropertyItem("ISPeriod", 1, 0, "property.General"),
                     new ChartStyles.PropertyItem("OSPeriod", 1, 0, "property.General")
                 });
-                // 26 entry bars: the exhaustive search reports its best after each batch of 20.
-                item.OptimizerItems = new List<OptimizerItem> { new OptimizerItem(new OptimizationParameter2 { Name = "BuyBar", DisplayName = "BuyBar", Min = 5, Max = 30 }, null) };
-                RssManagement.AppContext.Instance.Mode = RssManagement.BuildMode.Optimization;
-                BuilderManager.Instance.Runner.WalkForward.OptimizationCompleted += onOptimized;
-                BuilderManager.Instance.Runner.WalkForward.BacktestingCompleted += onRetested;
+                item.OptimizerItems = new List<OptimizerItem> { new OptimizerItem(new OptimizationParameter2 { Name = "Rounds", DisplayName = "Rounds", Min = 1, Max = 3 }, null) };
+                item.Targets = new List<OptTarget> { new OptTarget(Target.Trades, true, 1) };
 
                 bool ran = System.Threading.Tasks.Task.Run(() => BuilderManager.Instance.Runner.RunTest(item, module)).GetAwaiter().GetResult();
 
                 Assert.True(ran, BuilderManager.Instance.Tester.pendingMessage);
                 Assert.NotEmpty(optimized);
                 Assert.Equal(optimized.Count, retested.Count);
-                Assert.NotEmpty(Tests.ScriptAgent013.AgentRoundTripTests.RunningAgents().Except(agentsBefore));
                 for (int i = 0; i < optimized.Count; i++)
                 {
-                    // The window's best entry bar, scored by its profit, and its re-test with that entry bar.
-                    Assert.InRange(Convert.ToDouble(optimized[i].ParameterValues[0]), 5, 30);
-                    Assert.Equal(Convert.ToDouble(optimized[i].Values[6]), optimized[i].ResultValue, 6);
+                    // The window's best is the most round trips, as the passes ran their own (with the strategy's default
+                    // every pass makes one): the best pass made 3 trades, and is re-tested with its 3 round trips.
+                    Assert.Equal(3, Convert.ToInt32(optimized[i].ParameterValues[0]));
+                    Assert.Equal(3, Convert.ToInt32(optimized[i].Values[17]));
+                    Assert.Equal(Convert.ToDouble(optimized[i].Values[17]), optimized[i].ResultValue, 6);
                     Assert.Equal(optimized[i].ParameterValues[0], retested[i].ParameterValues[0]);
                 }
+                Assert.NotEmpty(Tests.ScriptAgent013.AgentRoundTripTests.RunningAgents().Except(agentsBefore));
             }
             finally
             {
@@ -231,19 +234,19 @@ namespace Tests.Backtest015
             }
         }
 
-        // Buys 2 at market when its entry bar opens and closes that position twenty bars later (as the back tester's
-        // strategy test does).
+        // Makes its round trips from the tenth bar on: buys 1 at market every tenth bar and closes that position five
+        // bars later, as many times as its input asks.
         private const string StrategySource = @"
 using App.Messages;
 using Runtime.Script;
 using ScriptRuntime.Script;
 using TradeHistory;
 
-public class BuyOnBar : NETStrategy
+public class RoundTrips : NETStrategy
 {
-    [InputParameter(InputType.Integer, ""Entry bar"", 0)]
-    [SimpleNumeric(1, 1000)]
-    public int BuyBar = 10;
+    [InputParameter(InputType.Integer, ""Round trips"", 0)]
+    [SimpleNumeric(1, 10)]
+    public int Rounds = 1;
 
     private int bars;
 
@@ -256,14 +259,18 @@ public class BuyOnBar : NETStrategy
         if (status != TickStatus.IsBar)
             return;
         DataCache2 cache = ScriptCache.DataCache;
-        if (++bars == BuyBar + 20)
+        bars++;
+        if (bars / 10 > Rounds)
+            return;
+        if (bars % 10 == 5 && bars > 10)
         {
+            var trades = ((Indicators.CustomColumnFactory)ScriptCache.Indicator).TradeMessages;
             OrderDetailsMessage close = new OrderDetailsMessage();
             close.Account = cache.GetCurrentUser().Account;
-            close.SetId(((Indicators.CustomColumnFactory)ScriptCache.Indicator).TradeMessages[0].PositionID);
+            close.SetId(trades[trades.Count - 1].PositionID);
             cache.SendClosePosition(close);
         }
-        if (bars != BuyBar)
+        if (bars % 10 != 0 || bars / 10 > Rounds)
             return;
         OrderRequestMessage order = new OrderRequestMessage();
         order.Instrument = ScriptCache.Indicator.InstrumentDescription;

@@ -679,7 +679,8 @@ namespace Builder
 			{
 				if (editorsPanel == null)
 				{
-					return new ArrayList();
+					// Settings with no editor tab (the builder runs a compiled module): those of the module under test.
+					return BuildProperties(BuilderManager.Instance?.Tester.TestedModule);
 				}
 
 				ScriptProject curModuleInScript = editorsPanel.CurrentModule;
@@ -1200,7 +1201,7 @@ namespace Builder
 				bool needRefresh = false;
 				PropertyItem prop = null;
 
-				// The grid names each input with a prefix. Values are converted back by the editor
+				// The grid names each input by its name. Values are converted back by the editor
 				// data type: 27 is a list (an unknown name maps to the first value), 55 is an
 				// instrument (resolved through the cache), and 8 is a time value held as a double
 				// of ticks.

@@ -14,6 +14,12 @@ namespace Optimization
         /// <summary>The module of the script under test.</summary>
         private App.Scripting.ProjectModule currentModule;
 
+        /// <summary>The module of the script under test while a test of settings runs (RunTest(item, module)).</summary>
+        internal App.Scripting.ProjectModule TestedModule
+        {
+            get { return currentModule; }
+        }
+
         /// <summary>The strategy item whose results the run collects.</summary>
         private StrategyItem currentItem;
 

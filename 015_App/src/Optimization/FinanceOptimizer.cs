@@ -144,7 +144,7 @@ namespace Optimization {
 						OptimizedParameter optimizedParameter = ((CStrategyProxy)strategy).GetInputParameter(parameterRange.Index);
 						object obj = parameterRange.ValueAt(xChr.GetValue(i));
 						((CStrategyProxy)strategy).SetInputValue(optimizedParameter.GetName(), obj);
-						string alias = PropertyHelper.GetAlias(optimizedParameter);
+						string alias = PropertyHelper.GetInputPrefix(optimizedParameter);
 						PropertyItem propertyItem = PropertyItem.Find(arrayList, alias);
 						if (propertyItem != null) {
 							propertyItem.SetValue(optimizedParameter.GetValue());
@@ -296,8 +296,8 @@ namespace Optimization {
 
 		/// <summary>
 		/// Reads each target from fixed slots in Values. Changing a slot here must match the layout
-		/// BacktestResult writes. The Trades slot holds an int, so it is unboxed as int before
-		/// widening to double.
+		/// BacktestResult writes. The Trades slot holds an int, or its text in a result read back
+		/// from its file (the results table's column type), so it is converted.
 		/// </summary>
 		internal double GetTargetValue(BacktestResult perfrormance, Target target) {
 			switch (target) {
@@ -324,7 +324,7 @@ namespace Optimization {
 				case Target.RelDrawDown:
 					return (double)perfrormance.Values[15];
 				case Target.Trades:
-					return (double)((int)perfrormance.Values[17]);
+					return Convert.ToDouble(perfrormance.Values[17]);
 				case Target.WinLossRatio:
 					return (double)perfrormance.Values[38];
 				case Target.AvgTradePerDay:

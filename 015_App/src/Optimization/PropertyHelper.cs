@@ -6,25 +6,18 @@ using Runtime.Shared;
 namespace Optimization
 {
     /// <summary>
-    /// A script's inputs as the items of the builder's settings grid and back: each input is one item, named by its
-    /// prefix ("input." and the input's name), with the grid's editor of the input's type (0 whole number, 1 number,
-    /// 2 colour, 3 text, 4 check box, 5 date and time, 8 time of day as a double of ticks, 27 a list of the input's
-    /// choice names, 55 an instrument by its description). BackTestSettings.ApplyProperties reads them back.
+    /// A script's inputs as the items of the builder's settings grid and back: each input is one item, named by the
+    /// input's name (as the script's own properties name it and its callBack reads it), with the grid's editor of the
+    /// input's type (0 whole number, 1 number, 2 colour, 3 text, 4 check box, 5 date and time, 8 time of day as a
+    /// double of ticks, 27 a list of the input's choice names, 55 an instrument by its description).
+    /// BackTestSettings.ApplyProperties reads them back.
     /// </summary>
     internal static class PropertyHelper
     {
-        private const string InputPrefix = "input.";
-
         /// <summary>The name of the grid item that holds the input.</summary>
         internal static string GetInputPrefix(Bytecode.InputItem input)
         {
-            return InputPrefix + input.GetName();
-        }
-
-        /// <summary>The name of the settings item that mirrors the input (the same item as GetInputPrefix names).</summary>
-        internal static string GetAlias(Bytecode.InputItem input)
-        {
-            return GetInputPrefix(input);
+            return input.GetName();
         }
 
         /// <summary>One grid item per input, in the inputs' order.</summary>

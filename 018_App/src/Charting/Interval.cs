@@ -4,6 +4,7 @@ namespace Charting {
 	/// <summary>
 	/// A closed range from From to To; nothing checks that From is not greater than To.
 	/// </summary>
+	[Serializable]
 	public struct Interval<TValue> : IEquatable<Interval<TValue>> where TValue : IEquatable<TValue>, IComparable<TValue> {
 		public TValue From, To;
 

@@ -10,6 +10,7 @@ using com.TalnoNor.Trading.cache;
 
 namespace Charting3
 {
+    [Serializable]
     public partial class TimeFrameInfo : ICloneable, IEquatable<TimeFrameInfo> {
         /// <summary>
         /// Falls back to BidAsk only when Mode is null, which is possible only through the
@@ -29,7 +30,7 @@ namespace Charting3
         public readonly ChartMode Mode;
         private int displayOrder;
         public int HistoryType;
-        public readonly SpreadPlan Plan;
+        [NonSerialized] public readonly SpreadPlan Plan;
         private bool onlyMainSession;
 
         /// <summary>
@@ -808,6 +809,7 @@ namespace Charting3
         }
     }
 
+    [Serializable]
     public abstract class ChartMode : ICloneable, ActionBase {
         public const string Separator = ":";
         public static readonly String[] Separators = { ":" };
@@ -904,6 +906,7 @@ namespace Charting3
             callBack(properties);
         }
     }
+    [Serializable]
     public class DefaultChart: ChartMode
     {
         public DefaultChart()

@@ -9,6 +9,7 @@ namespace Parties
 	/// under the name the time-frame selectors, the chart panel's interval menu and the trading
 	/// idea chart use.
 	/// </summary>
+	[System.Serializable]
 	public partial class TimeFrame : TimeFrameInfo
 	{
 		public TimeFrame()

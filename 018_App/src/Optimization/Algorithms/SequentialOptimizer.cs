@@ -44,6 +44,8 @@ namespace Optimization.Algorithms
         /// </summary>
         public void Refresh()
         {
+            // A new run (a walk-forward window's) searches the grid from its first point again.
+            step = 0;
             best.Fitness = Task.Evaluate(best); 
         }
 
@@ -80,6 +82,7 @@ namespace Optimization.Algorithms
             int start = batchSize*step;
             int iterateValue = 0;
             bool rv = true;
+            var batch = new System.Collections.Generic.List<Chromosome>();
             // Returns false on the batch that reaches the end, e.g. 45 points with batch 20 give
             // batches of 20, 20 and 5.
             if (batchSize* (step + 1) < combinationCount)
@@ -109,11 +112,17 @@ namespace Optimization.Algorithms
                     current[j] = startValue[j];
                 }
                 current.Fitness = Task.Evaluate(current);
-                UpdateBest();
+                batch.Add(current);
             }
             step++;
-            // Blocks until the problem reports the batch of evaluations finished.
+            // Blocks until the problem reports the batch of evaluations finished; a problem that scores its points
+            // later (the strategy optimizer's back tests) has given each its fitness by then.
             Task.WaitForEnditeration();
+            foreach (Chromosome evaluated in batch)
+            {
+                current = evaluated;
+                UpdateBest();
+            }
             return rv;
         }
 
