@@ -200,7 +200,9 @@ namespace Tests.Backtest015
                 item.OptimizerItems = new List<OptimizerItem> { new OptimizerItem(new OptimizationParameter2 { Name = "Rounds", DisplayName = "Rounds", Min = 1, Max = 3 }, null) };
                 item.Targets = new List<OptTarget> { new OptTarget(Target.Trades, true, 1) };
 
-                bool ran = System.Threading.Tasks.Task.Run(() => BuilderManager.Instance.Runner.RunTest(item, module)).GetAwaiter().GetResult();
+                var run = System.Threading.Tasks.Task.Run(() => BuilderManager.Instance.Runner.RunTest(item, module));
+                Assert.True(run.Wait(TimeSpan.FromMinutes(5)), "the optimization did not end");
+                bool ran = run.Result;
 
                 Assert.True(ran, BuilderManager.Instance.Tester.pendingMessage);
                 Assert.NotEmpty(optimized);

@@ -31,7 +31,7 @@ namespace Tests.Core018
             ThemeManager.Lookup = new StringLoader(Localization2.Translate);
             AdvancedForm.myDesignMode = false;
             // The control the program's account lists post to (the main window, made on the UI thread).
-            if (Bindings2.ComboBoxHelper.UiThreadControl == null)
+            if (Bindings2.ComboBoxHelper.UiThreadControl == null || Bindings2.ComboBoxHelper.UiThreadControl.InvokeRequired)
             {
                 System.Windows.Forms.Control uiThread = new System.Windows.Forms.Control();
                 uiThread.CreateControl();

@@ -40,7 +40,7 @@ namespace Tests.OrderEntry015
             ThemeManager.Lookup = new StringLoader(Localization2.Translate);
             AdvancedForm.myDesignMode = false;
             // The control the program's account lists post to (the main window, made on the UI thread).
-            if (Bindings2.ComboBoxHelper.UiThreadControl == null)
+            if (Bindings2.ComboBoxHelper.UiThreadControl == null || Bindings2.ComboBoxHelper.UiThreadControl.InvokeRequired)
             {
                 Control uiThread = new Control();
                 uiThread.CreateControl();
@@ -109,7 +109,7 @@ namespace Tests.OrderEntry015
             ThemeManager.Buttons = new IconLoader(Localization2.GetIcon);
             ThemeManager.Lookup = new StringLoader(Localization2.Translate);
             AdvancedForm.myDesignMode = false;
-            if (Bindings2.ComboBoxHelper.UiThreadControl == null)
+            if (Bindings2.ComboBoxHelper.UiThreadControl == null || Bindings2.ComboBoxHelper.UiThreadControl.InvokeRequired)
             {
                 Control uiThread = new Control();
                 uiThread.CreateControl();
@@ -338,7 +338,7 @@ namespace Tests.OrderEntry015
             ThemeManager.Lookup = new StringLoader(Localization2.Translate);
             ThemeManager.Grids = new CultureProvider(Localization2.GetCulture);
             AdvancedForm.myDesignMode = false;
-            if (Bindings2.ComboBoxHelper.UiThreadControl == null)
+            if (Bindings2.ComboBoxHelper.UiThreadControl == null || Bindings2.ComboBoxHelper.UiThreadControl.InvokeRequired)
             {
                 Control uiThread = new Control();
                 uiThread.CreateControl();

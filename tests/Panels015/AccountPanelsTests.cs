@@ -28,7 +28,7 @@ namespace Tests.Panels015
             ThemeManager.Menus = new ResourceExistsCheck(Localization.Localizer.IsHidden);
             com.TalnoNor.Trading.util.Utils.PrepareCulture();
             AdvancedForm.myDesignMode = false;
-            if (Bindings2.ComboBoxHelper.UiThreadControl == null)
+            if (Bindings2.ComboBoxHelper.UiThreadControl == null || Bindings2.ComboBoxHelper.UiThreadControl.InvokeRequired)
             {
                 Control uiThread = new Control();
                 uiThread.CreateControl();

@@ -33,7 +33,7 @@ namespace Tests.Panels015
             ThemeManager.Lookup = new StringLoader(Localization2.Translate);
             ThemeManager.Grids = new CultureProvider(Localization2.GetCulture);
             AdvancedForm.myDesignMode = false;
-            if (Bindings2.ComboBoxHelper.UiThreadControl == null)
+            if (Bindings2.ComboBoxHelper.UiThreadControl == null || Bindings2.ComboBoxHelper.UiThreadControl.InvokeRequired)
             {
                 Control uiThread = new Control();
                 uiThread.CreateControl();

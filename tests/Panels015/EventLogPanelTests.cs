@@ -28,7 +28,7 @@ namespace Tests.Panels015
             com.TalnoNor.Trading.util.Utils.PrepareCulture();
             AdvancedForm.myDesignMode = false;
             // The control the program's account lists post to (the main window, made on the UI thread).
-            if (Bindings2.ComboBoxHelper.UiThreadControl == null)
+            if (Bindings2.ComboBoxHelper.UiThreadControl == null || Bindings2.ComboBoxHelper.UiThreadControl.InvokeRequired)
             {
                 Control uiThread = new Control();
                 uiThread.CreateControl();
