@@ -1,7 +1,7 @@
 // Stand-in for the broker's trading server: one terminal connection. It answers hello (75), logon
 // (42, or the reject 56), ping (57), subscribe (71), history (403), new order (73), cancel (46),
 // replace (47), logout (56), the history reload subscription (433, no notice follows), the history's
-// last change (437), the user's price alerts (484-486) and an account's portfolio statistics (479, also on a
+// last change (437), the dividends of a date range (497), the user's price alerts (484-486) and an account's portfolio statistics (479, also on a
 // connection without logon), and streams quotes of the subscribed instruments and the cross rates into USD.
 using System;
 using System.Collections.Generic;
@@ -133,6 +133,9 @@ namespace TradeServer
                         break;
                     }
                     goto default;
+                case 497:
+                    Dividends(request, requestId);
+                    break;
                 case 433:
                     // The subscription to history reload notices: the walk's history never changes
                     // afterwards, so none follows.
@@ -458,6 +461,43 @@ namespace TradeServer
             }
         }
 
+        /// <summary>
+        /// The dividends (498) that have a date in the request's range, of one instrument (level 0) or of
+        /// all: each equity pays its dividend every quarter, ex-dividend on the 15th of March, June,
+        /// September and December, declared 30 days before, on record the next day, paid 15 days after.
+        /// </summary>
+        private void Dividends(FieldSet request, int requestId)
+        {
+            DateTime from = request.GetDateTime(f.BeginDayDate), to = request.GetDateTime(f.EndDayDate);
+            bool one = request.HasField(f.Type) && request.GetByte(f.Type) == 0;
+            FieldSet answer = TradingAccount.Message(498, requestId);
+            foreach (StandInInstrument instrument in market.Instruments)
+            {
+                if (instrument.Dividend <= 0 || one && instrument.TradableId != request.GetLong(f.TradableInstrumentId))
+                    continue;
+                for (DateTime ex = new DateTime(from.Year - 1, 3, 15); ex <= to.AddDays(30); ex = ex.AddMonths(3))
+                {
+                    DateTime declared = ex.AddDays(-30), record = ex.AddDays(1), paid = ex.AddDays(15);
+                    if (paid < from || declared > to)
+                        continue;
+                    FieldSet dividend = new FieldSet(102);
+                    dividend.SetDateTime(f.FieldAnnouncementDate, declared);
+                    dividend.SetDateTime(f.FieldDeclarationDate, declared);
+                    dividend.SetDateTime(f.FieldRecordDate, record);
+                    dividend.SetDateTime(f.FieldExDate, ex);
+                    dividend.SetDateTime(f.FieldPaymentDate, paid);
+                    dividend.SetDouble(f.Amount, instrument.Dividend);
+                    dividend.SetString(f.FieldUnit, instrument.Name);
+                    dividend.SetString(f.Name, instrument.Description);
+                    dividend.SetString(f.Description, instrument.Exp2);
+                    dividend.SetLong(f.TradableInstrumentId, instrument.TradableId);
+                    dividend.SetString(f.FieldTradingExchange, Market.RouteName);
+                    answer.AddGroup(dividend);
+                }
+            }
+            Send(answer);
+        }
+
         private static readonly string[] UserRules =
         {
             "FUNCTION_TRADING", "SELF_TRADING", "FUNCTION_CHART", "FUNCTION_WATCHLIST", "FUNCTION_LEVEL2", "FUNCTION_ORDER_BOOK",
@@ -495,6 +535,8 @@ namespace TradeServer
             "FUNCTION_SLTP",
             // The heatmap of the instruments it sends (none with a market capitalization: an empty map).
             "FUNCTION_HEATMAP",
+            // The dividends calendar of the equities it sends.
+            "FUNCTION_DIVIDENDS",
             // The account's operations (its deposit and withdrawal requests) and the products it offers (none).
             "FUNCTION_FUNDING", "FUNCTION_PRODUCTS"
         };

@@ -36,6 +36,11 @@ namespace TradeServer
         public bool Put;
         public System.DateTime Expiry;
 
+        /// <summary>
+        /// An equity's quarterly dividend a share, in its second currency (0: it pays none).
+        /// </summary>
+        public double Dividend;
+
         public double Round(double price)
         {
             return System.Math.Round(System.Math.Round(price / PointSize) * PointSize, 8);

@@ -222,7 +222,7 @@ namespace Tests.Panels015
 
         /// <summary>
         /// Logged in to the stand-in, the demo user may open the aggressor balance, the trading ideas, the portfolio
-        /// instruments, the algorithm lists and the heatmap (the panel rights the server sends).
+        /// instruments, the algorithm lists, the heatmap and the dividends calendar (the panel rights the server sends).
         /// </summary>
         [Fact]
         public void MarketPanelsAreAllowedForTheDemoUser()
@@ -230,8 +230,31 @@ namespace Tests.Panels015
             Scripts014.ChartScriptTests.Connect(server);
             try
             {
-                foreach (string panel in new[] { "NAME_AGGRESSOR_BALANCE_PANEL_NEW", "TRADING_IDEAS_PANEL_V2", "PORTFOLIOINSTRUMENTPANEL", "NAME_ALGORITHM_HIGH_LOW_LIST_PANEL", "NAME_ALGORITHM_GAINERS_LOSERS_LIST_PANEL", "NAME_HEATMAP_PANEL" })
+                foreach (string panel in new[] { "NAME_AGGRESSOR_BALANCE_PANEL_NEW", "TRADING_IDEAS_PANEL_V2", "PORTFOLIOINSTRUMENTPANEL", "NAME_ALGORITHM_HIGH_LOW_LIST_PANEL", "NAME_ALGORITHM_GAINERS_LOSERS_LIST_PANEL", "NAME_HEATMAP_PANEL", "NAME_DIVIDENDS_CALENDAR_PANEL" })
                     Assert.Equal(App.PanelAccess.PanelMode.Allowed, App.PanelAccess.PanelDescriptor.ResolvePanelAccess(panel, null));
+            }
+            finally
+            {
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
+        /// The dividends calendar's source asks the server for a week's dividends (message 497) and gets the
+        /// server's answer back (498): the stand-in's equity XYZ goes ex-dividend on 15 June.
+        /// </summary>
+        [Fact]
+        public void DividendsCalendarSourceGetsTheWeeksDividends()
+        {
+            Scripts014.ChartScriptTests.Connect(server);
+            try
+            {
+                App.Requests.DividendsResult result = Core2.AppContext.AppSession().AccountData.DCache.GetCalendarCache()
+                    .GetDividends(new System.DateTime(2026, 6, 14), new System.DateTime(2026, 6, 20), null);
+                App.Calendar.DividendCalendarEntry dividend = Assert.Single(result.Dividends);
+                Assert.Equal("XYZ", dividend.Symbol);
+                Assert.Equal(0.25, dividend.Amount);
+                Assert.Equal(15, dividend.ExDate.ToUniversalTime().Day);
             }
             finally
             {

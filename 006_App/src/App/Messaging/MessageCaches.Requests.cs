@@ -16,49 +16,6 @@ namespace App.Messaging
     internal partial class MessageCaches
     {
         /// <summary>
-        /// Waits until message will be received
-        /// </summary>
-        /// <typeparam name="T">Type of message which should be received</typeparam>
-        /// <param name="messageToSend">Message to wait for</param>
-        /// <param name="outputVendorMessage">Wrapped response</param>
-        public void SendAndGetSingle<T>(TradeMessageBase messageToSend, Messages3.BrokerResponseWriter outputVendorMessage)
-            where T : Message
-        {
-            long stampId = messageToSend.AssignRequestId();
-            this._parent.SendRequest(messageToSend);
-            OrderMatcher messageFromServer = new OrderMatcher();
-            messageFromServer.ReferenceId = stampId;
-
-            // Fixed 10 second wait. A reply of another type that is not a reject is reported as
-            // "Timout".
-            WaitForResponse(messageFromServer, 10000);
-
-            T message = messageFromServer.ResultMessage as T;
-            if (message != null)
-            {
-                outputVendorMessage.__n4c777afcf0a86ac4fdea8d31(true);
-                outputVendorMessage.__n02b088a3495eae475d67b107(message);
-            }
-            else
-            {
-                // Get error
-                BusinessReject error = messageFromServer.ResultMessage as BusinessReject;                
-                if (error != null)
-                {
-                    outputVendorMessage.__n4c777afcf0a86ac4fdea8d31(false);
-                    // The reject reason is narrowed to short before being widened back to int.
-                    outputVendorMessage.__n43af3246315d074850d02735((int)(short)error.GetRejectReason());
-                    outputVendorMessage.__n146a0da73d7621d7d2d5cfa0(error.GetComment());
-                }
-                else
-                {
-                    outputVendorMessage.__n4c777afcf0a86ac4fdea8d31(false);
-                    outputVendorMessage.__n146a0da73d7621d7d2d5cfa0("Timout");
-                }                
-            }            
-        }
-
-        /// <summary>
         /// Waits until messages will be received
         /// </summary>
         /// <typeparam name="T">Type of messages which should be received</typeparam>

@@ -97,6 +97,53 @@ namespace App.Messaging
 
         #endregion
 
+        #region Requests
+
+        /// <summary>
+        /// Waits until message will be received
+        /// </summary>
+        /// <typeparam name="T">Type of message which should be received</typeparam>
+        /// <param name="messageToSend">Message to wait for</param>
+        /// <param name="outputVendorMessage">Wrapped response</param>
+        public void SendAndGetSingle<T>(TradeMessageBase messageToSend, global::Connections.TerminalMessage outputVendorMessage)
+            where T : Message
+        {
+            long stampId = messageToSend.AssignRequestId();
+            this._parent.SendRequest(messageToSend);
+            OrderMatcher messageFromServer = new OrderMatcher();
+            messageFromServer.ReferenceId = stampId;
+
+            // Fixed 10 second wait. A reply of another type that is not a reject is reported as
+            // "Timout".
+            WaitForResponse(messageFromServer, 10000);
+
+            T message = messageFromServer.ResultMessage as T;
+            if (message != null)
+            {
+                outputVendorMessage.IsLast = true;
+                outputVendorMessage.SourceMessage = message;
+            }
+            else
+            {
+                // Get error
+                BusinessReject error = messageFromServer.ResultMessage as BusinessReject;                
+                if (error != null)
+                {
+                    outputVendorMessage.IsLast = false;
+                    // The reject reason is narrowed to short before being widened back to int.
+                    outputVendorMessage.Sequence = (int)(short)error.GetRejectReason();
+                    outputVendorMessage.Description = error.GetComment();
+                }
+                else
+                {
+                    outputVendorMessage.IsLast = false;
+                    outputVendorMessage.Description = "Timout";
+                }                
+            }            
+        }
+
+        #endregion
+
         #region Internal members
 
         internal void ScheduleCleanup()

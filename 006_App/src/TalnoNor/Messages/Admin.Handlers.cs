@@ -97,23 +97,6 @@ namespace TalnoNor.Messages
         }
     }
 
-    internal partial class TimeWindowRequest
-    {
-        internal static void Process(MessageProcessor2 selviFenMsgProcessor, Messages3.__n5492ec369ba51a276ddb9890 message)
-        {
-            TimeWindowRequest cenMsg = new TimeWindowRequest
-            {
-                UserId = Int32.Parse(((Messages3.BrokerResponseWriter)message).__n18ec958686c56c2d1903d28a()),
-                Quantity = message.__n27860f58c29b16bc5eb9c328(),
-                Mode = message.__n4648f59279131df69ad7a3e0(),
-                StartTime = message.__n9bdbd0a41ac862e552a306e6(),
-                EndTime = message.__n008ea4b1ede5000564c94c4b()
-            };
-
-            selviFenMsgProcessor.OrderCache.SendAndGetSingle<Messages2.__n58cf7f1001e7e367f5659b22>(cenMsg, message);
-        }
-    }
-
     internal partial class SequenceUpdate
     {
         internal static void Process(MessageProcessor2 selviFenMsgProcessor, Messages3.__n500a3c80785711963dd7a66b message)

@@ -764,6 +764,23 @@ namespace TalnoNor.Messages
 
     }
 
+    internal partial class TimeWindowRequest
+    {
+        internal static void Process(MessageProcessor2 selviFenMsgProcessor, global::Connections.HistoryRangeRequest message)
+        {
+            TimeWindowRequest cenMsg = new TimeWindowRequest
+            {
+                UserId = Int32.Parse(message.AccountId),
+                Quantity = message.RecordId,
+                Mode = message.Level,
+                StartTime = message.StartTime,
+                EndTime = message.EndTime
+            };
+
+            selviFenMsgProcessor.OrderCache.SendAndGetSingle<App.Alerts.DividendResponseMessage>(cenMsg, message);
+        }
+    }
+
     internal partial class SequenceUpdate : TradeMessageBase
     {
         private int SequenceNumber

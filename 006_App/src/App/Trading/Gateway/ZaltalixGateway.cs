@@ -192,7 +192,8 @@ namespace App.Trading.Gateway
             // The session's property bag (login, password, host ...) and the ping time are answered
             // here, from the session and the heartbeat; the history reload id is asked of the server,
             // the alert requests go to it as its alert messages, and a portfolio statistics request
-            // goes to this stream's server on a connection of its own.
+            // goes to this stream's server on a connection of its own; a dividends range request
+            // waits for the server's dividends.
             if (message is PropertiesRequest propertiesRequest)
                 propertiesRequest.Properties = session.GetSessionParameters();
             else if (message is global::Connections.PingRequest pingRequest)
@@ -203,6 +204,8 @@ namespace App.Trading.Gateway
                 SendRequest(alertRequest);
             else if (message is global::Connections.PortfolioStatisticsRequest statisticsRequest)
                 TalnoNor.Messages.PortfolioStatisticsRequest.RequestPortfolioStatistics(Settings?.GetAddress(), Settings?.IsUseSsl() == true, statisticsRequest);
+            else if (message is global::Connections.HistoryRangeRequest rangeRequest)
+                TalnoNor.Messages.TimeWindowRequest.Process(this, rangeRequest);
             else
                 DispatchRequest(message);
         }
@@ -1030,6 +1033,7 @@ namespace App.Trading.Gateway
                     NotifyListeners(message);
                     return;
                 case 473:
+                case 498:
                     orderCache.TryDispatch(message);
                     return;
                 case 483:
