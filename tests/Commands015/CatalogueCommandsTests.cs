@@ -73,8 +73,9 @@ namespace Tests.Commands015
         }
 
         /// <summary>
-        /// The builder's Ctrl+B sends the back-testing mode command: the builder is in that mode and the mode's panels
-        /// (the back tester's chart, its performance and trade lists) are in the workspace, made by the builder.
+        /// The builder's Ctrl+B, pressed in a builder panel, goes through the main window's hotkeys to the builder's keys
+        /// and sends the back-testing mode command: the builder is in that mode and the mode's panels (the back tester's
+        /// chart, its performance and trade lists) are in the workspace, made by the builder.
         /// </summary>
         [Fact]
         public void BacktestingModeKeyShowsTheModesPanels()
@@ -85,7 +86,12 @@ namespace Tests.Commands015
             {
                 InBuilderWorkspace(workspace =>
                 {
-                    Assert.True(BuilderManager.Instance.ProcessShortcut(Keys.Control | Keys.B));
+                    using (var output = (App.Panels.ApplicationPanelBase)new App.Panels.AccessControl(Core2.AppContext.AppSession()).CreatePanel("BUILDEROUTPUTPANEL"))
+                    {
+                        var key = new KeyEventArgs(Keys.Control | Keys.B);
+                        Screens.MainForm.ProcessHotkey(Screens.MainForm.Instance.Docking.MainDock, key, output);
+                        Assert.True(key.Handled);
+                    }
 
                     Assert.Equal(RssManagement.BuildMode.Backtesting, RssManagement.AppContext.Instance.BuildMode);
                     Assert.Contains(workspace.PanelList.Cast<object>(), p => p is BuilderPanels.BuilderBackTesterPanel);

@@ -130,8 +130,9 @@ namespace AccountSelection
         }
 
         /// <summary>
-        /// Runs the action bound to the pressed key: the panel's own first (ProcessKey), then a
-        /// global one for the panel. True when an action ran.
+        /// Runs the action bound to the pressed key: the panel's own first (ProcessKey, then a key
+        /// panel's own key handling, e.g. the builder's shortcuts), then a global one for the panel.
+        /// True when an action ran.
         /// </summary>
         public bool TryProcess(KeyEventArgs e, ApplicationPanelBase panel)
         {
@@ -142,6 +143,13 @@ namespace AccountSelection
                 return false;
             if (panel != null && panel.ProcessKey(key))
                 return true;
+            IKeyPanel keyPanel = panel as IKeyPanel;
+            if (keyPanel != null)
+            {
+                keyPanel.Panel_KeyUp(panel, e);
+                if (e.Handled)
+                    return true;
+            }
             foreach (ActionInfo action in actions)
             {
                 if (action.IsEnabled && action.HotKey != null && string.Equals(action.HotKey, key, System.StringComparison.OrdinalIgnoreCase))
