@@ -35,7 +35,6 @@ namespace Instruments2
         private PlacedFrom? placedFrom;
         private string clientCode;
         private string comment;
-        private long? positionId;
         private int? sourceId;
         private int? executionType;
         private short? leverage;
@@ -104,8 +103,9 @@ namespace Instruments2
         /// <summary>The SL/TP attached to the order, as the order entry applies it to its SL/TP control.</summary>
         public SlTpHolder GetAdditionalProperties() => slTp;
 
-        /// <summary>Where the order is placed from (reported with it).</summary>
+        /// <summary>Where the order is placed from (reported with it; an order entry that is given parameters carrying it places them at once).</summary>
         public void SetPlacedFrom(PlacedFrom value) { placedFrom = value; }
+        public PlacedFrom? GetPlacedFrom() => placedFrom;
 
         public void SetClientCode(string value) { clientCode = value; }
 
@@ -124,8 +124,6 @@ namespace Instruments2
         /// <summary>The side (10000 buy, 10001 sell) under the name the order summary reads it by.</summary>
         public int? GetPlacement() => side;
 
-        /// <summary>The position the order closes or belongs to.</summary>
-        public long? GetPositionId() => positionId;
 
         public void SetSourceId(int? value) { sourceId = value; }
 

@@ -306,14 +306,14 @@ namespace OrderEntry
 				if (loaSwitch != null)
 					loaSwitch.LOAChecked = param.GetLoaChecked() ?? Utils.defLOAChecked;
 
-				// When Utils.IsRoach() is false, a position id in the parameters submits the order
-				// straight away, so this step must stay last, after every other field has been
-				// applied.
+				// When Utils.IsRoach() is false, parameters that carry where they are placed from (an
+				// order of the chart's or the ladder's visual trading) submit the order straight away,
+				// so this step must stay last, after every other field has been applied.
 				if (!Utils.IsRoach())
 				{
-					if (param.GetPositionId() != null)
+					if (param.GetPlacedFrom() != null)
 					{
-						OrderEntryState.SetPositionId(param.GetPositionId().Value);
+						OrderEntryState.SetPlacedFrom(param.GetPlacedFrom().Value);
 						OnSubmitClicked(this.orderButton, System.EventArgs.Empty);
 					}
 				}

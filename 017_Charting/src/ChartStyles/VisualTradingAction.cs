@@ -46,18 +46,16 @@ namespace ChartStyles
         ClosePositions = 35,
         ChangeRegularOrder = 36,
         // The scalper's requests from its ladder (cancel and close, the SL/TP legs dragged, created, moved or removed,
-        // an order's price moved, a trade from a mouse click).
+        // an order's price moved).
         Cancel = 37,
         CancelingSL = 38,
         CancelingTP = 39,
         CloseAllPositions = 40,
-        CloseOrders = 41,
         DragSLL_Adjusting = 42,
         DragSL_Adjusting = 43,
         DragSL_Creating = 44,
         DragTP_Adjusting = 45,
         DragTP_Creating = 46,
-        FromChartByMouse = 47,
         ModifyAttachedStopLoss = 48,
         ModifyPrice = 49,
         ModifyStopLimit = 50,
@@ -74,5 +72,9 @@ namespace ChartStyles
         changeStopLoss = ORDER_SL,
         changeTakeProfit = ORDER_TP,
         cancelStopLimitOrder = CancelStopLoss,
+        // The scalper's trade from a mouse click (the order entry places the order it carries) and its cancel of the
+        // orders of a ladder row (the order entry cancels the orders it carries).
+        FromChartByMouse = TrailingStop,
+        CloseOrders = ChangeQuantity,
     }
 }

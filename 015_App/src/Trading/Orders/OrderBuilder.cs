@@ -39,7 +39,6 @@ namespace Trading.Orders
         private string tag;
         private string accountKey;
         private int source;
-        private long? positionId;
         private short? slTpOffset;
         private bool? notifyWhenTradable;
         private bool mamMode;
@@ -212,7 +211,6 @@ namespace Trading.Orders
         public void SetTag(string value) { tag = value; }
         public void SetAccountKey(string value) { accountKey = value; }
         public void SetSource(int value) { source = value; }
-        public void SetPositionId(long value) { positionId = value; }
         public void SetSlTpOffset(short? value) { slTpOffset = value; }
         public void SetNotifyWhenTradable(bool? value) { notifyWhenTradable = value; }
         public void SetMamMode(bool value) { mamMode = value; }

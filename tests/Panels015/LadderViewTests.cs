@@ -1,0 +1,75 @@
+using System.Drawing;
+using System.Reflection;
+using System.Windows.Forms;
+using App.Runtime;
+using Charting;
+using com.TalnoNor.Trading.controls.AdvancedStyle;
+using Tests.Connect006;
+using Tests.Core018;
+using TradeHistory;
+using Xunit;
+
+namespace Tests.Panels015
+{
+    /// <summary>The ladder view panel (Terminal menu, LadderViewPanel) against the stand-in trading server.</summary>
+    public class LadderViewTests : IClassFixture<StandInServer>
+    {
+        private readonly StandInServer server;
+
+        public LadderViewTests(StandInServer server)
+        {
+            this.server = server;
+        }
+
+        /// <summary>
+        /// A left click in the ladder's buy column on a row below the market sends a buy limit order at that row's price
+        /// through the panel's order entry, which comes back as a working order.
+        /// </summary>
+        [Fact]
+        public void LadderClickInTheBuyColumnPlacesALimitOrder()
+        {
+            ThemeManager.Colors = new BitmapLoader(Localization2.GetBitmap);
+            ThemeManager.CursorSource = new CursorLoader(App.Rendering.CursorResources.LoadCursorResource);
+            ThemeManager.Buttons = new IconLoader(Localization2.GetIcon);
+            ThemeManager.Lookup = new StringLoader(Localization2.Translate);
+            AdvancedForm.myDesignMode = false;
+            App.Panels.LadderViewPanel panel = null;
+            bool confirm = com.TalnoNor.Trading.util.Utils.SilentConfirmation;
+            try
+            {
+                com.TalnoNor.Trading.util.Utils.SilentConfirmation = false;
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                PositionOrderCache orders = (PositionOrderCache)cache.OpenOrdersCache;
+                _ = Screens.MainForm.Instance.Handle;
+                panel = new App.Panels.LadderViewPanel(Core2.AppContext.AppSession()) { Size = new Size(600, 1400) };
+                panel.Show();
+                panel.populate();
+                ScalperElements.ScalperControl ladder = (ScalperElements.ScalperControl)typeof(App.Panels.ScalperPanelBase).GetField("ViewPanelContent", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(panel);
+                // The symbol the user picks in the panel's symbol box.
+                panel.SymbolLinking_In(cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1).InstrumentDescription);
+                panel.UpdateTotal();
+                // The ladder's buy column once the account and the rows are in.
+                ScalperRenderers.MouseTradingRenderer buy = (ScalperRenderers.MouseTradingRenderer)typeof(ScalperElements.ScalperControl).GetField("buyMouseTraidingRenderer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ladder);
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return buy.Account != null && buy.RenderArea.Height > 100; }), "the ladder shows no rows");
+
+                // The toolbar's mouse trading button.
+                typeof(App.Panels.ScalperPanelBase).GetMethod("OnMouseTradingClicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(panel, new object[] { null, System.EventArgs.Empty });
+                MethodInfo down = typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance);
+                MethodInfo click = typeof(Control).GetMethod("OnMouseClick", BindingFlags.NonPublic | BindingFlags.Instance);
+                // The buy column's lowest row, well below the market.
+                MouseEventArgs press = new MouseEventArgs(MouseButtons.Left, 1, buy.RenderArea.X + 20, buy.RenderArea.Bottom - 30, 0);
+                down.Invoke(ladder, new object[] { press });
+                click.Invoke(ladder, new object[] { press });
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return orders.Orders.Count == 1; }), "the click placed no order");
+                Assert.Equal(10030, orders.Orders[0].OrderType);
+                Assert.Equal(PositionTests.Buy, orders.Orders[0].Operation);
+            }
+            finally
+            {
+                com.TalnoNor.Trading.util.Utils.SilentConfirmation = confirm;
+                panel?.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+    }
+}
