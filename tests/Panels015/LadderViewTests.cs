@@ -22,11 +22,12 @@ namespace Tests.Panels015
         }
 
         /// <summary>
-        /// A left click in the ladder's buy column on a row below the market sends a buy limit order at that row's price
-        /// through the panel's order entry, which comes back as a working order.
+        /// With mouse trading switched on in the panel's toolbar, a left click in the ladder's buy column on a row below the
+        /// market sends a buy limit order at that row's price through the panel's order entry, which comes back as a
+        /// working order; a click on the order's close button in that row cancels it.
         /// </summary>
         [Fact]
-        public void LadderClickInTheBuyColumnPlacesALimitOrder()
+        public void LadderClickPlacesAndCancelsALimitOrder()
         {
             ThemeManager.Colors = new BitmapLoader(Localization2.GetBitmap);
             ThemeManager.CursorSource = new CursorLoader(App.Rendering.CursorResources.LoadCursorResource);
@@ -48,21 +49,50 @@ namespace Tests.Panels015
                 // The symbol the user picks in the panel's symbol box.
                 panel.SymbolLinking_In(cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1).InstrumentDescription);
                 panel.UpdateTotal();
-                // The ladder's buy column once the account and the rows are in.
+                // The ladder's buy column once the account and the rows' prices are in.
                 ScalperRenderers.MouseTradingRenderer buy = (ScalperRenderers.MouseTradingRenderer)typeof(ScalperElements.ScalperControl).GetField("buyMouseTraidingRenderer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ladder);
-                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return buy.Account != null && buy.RenderArea.Height > 100; }), "the ladder shows no rows");
+                Assert.True(PositionTests.WaitFor(() =>
+                {
+                    Application.DoEvents();
+                    if (buy.Account != null && buy.RenderArea.Height > 100 && ladder.ScalperParam.GetPriceByPixel(buy.RenderArea.Y, buy.RenderArea.Bottom - 30) > 1)
+                        return true;
+                    // The rows around the market as the ladder lays them out again on a new symbol.
+                    ladder.ResetScalper();
+                    return false;
+                }), "the ladder shows no prices");
 
                 // The toolbar's mouse trading button.
                 typeof(App.Panels.ScalperPanelBase).GetMethod("OnMouseTradingClicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(panel, new object[] { null, System.EventArgs.Empty });
                 MethodInfo down = typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance);
                 MethodInfo click = typeof(Control).GetMethod("OnMouseClick", BindingFlags.NonPublic | BindingFlags.Instance);
+                MethodInfo up = typeof(Control).GetMethod("OnMouseUp", BindingFlags.NonPublic | BindingFlags.Instance);
                 // The buy column's lowest row, well below the market.
                 MouseEventArgs press = new MouseEventArgs(MouseButtons.Left, 1, buy.RenderArea.X + 20, buy.RenderArea.Bottom - 30, 0);
                 down.Invoke(ladder, new object[] { press });
                 click.Invoke(ladder, new object[] { press });
+                up.Invoke(ladder, new object[] { press });
                 Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return orders.Orders.Count == 1; }), "the click placed no order");
                 Assert.Equal(10030, orders.Orders[0].OrderType);
                 Assert.Equal(PositionTests.Buy, orders.Orders[0].Operation);
+
+                // The order shows in its row of the buy column; over it the mouse brings up the order's buttons, and a
+                // click on its close button at the column's right edge cancels it.
+                MethodInfo move = typeof(Control).GetMethod("OnMouseMove", BindingFlags.NonPublic | BindingFlags.Instance);
+                FieldInfo hover = typeof(ScalperRenderers.MouseTradingRenderer).GetField("hoverTool", BindingFlags.NonPublic | BindingFlags.Instance);
+                MouseEventArgs close = null;
+                Assert.True(PositionTests.WaitFor(() =>
+                {
+                    Application.DoEvents();
+                    // The order's row where the ladder shows it now.
+                    close = new MouseEventArgs(MouseButtons.Left, 1, buy.RenderArea.Right - 5, ladder.ScalperParam.GetPixelByPrice(buy.RenderArea.Top, orders.Orders[0].Price) + 2, 0);
+                    move.Invoke(ladder, new object[] { new MouseEventArgs(MouseButtons.None, 0, close.X, close.Y, 0) });
+                    return hover.GetValue(buy) != null;
+                }), "the order does not show in the ladder");
+                down.Invoke(ladder, new object[] { close });
+                click.Invoke(ladder, new object[] { close });
+                up.Invoke(ladder, new object[] { close });
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return orders.Orders.Count == 0; }), "the click cancelled no order");
+                Assert.Empty(orders.Positions2);
             }
             finally
             {
