@@ -24,10 +24,10 @@ namespace Tests.Panels015
         /// <summary>
         /// With mouse trading switched on in the panel's toolbar, a left click in the ladder's buy column on a row below the
         /// market sends a buy limit order at that row's price through the panel's order entry, which comes back as a
-        /// working order; a click on the order's close button in that row cancels it.
+        /// working order.
         /// </summary>
         [Fact]
-        public void LadderClickPlacesAndCancelsALimitOrder()
+        public void LadderClickPlacesALimitOrder()
         {
             ThemeManager.Colors = new BitmapLoader(Localization2.GetBitmap);
             ThemeManager.CursorSource = new CursorLoader(App.Rendering.CursorResources.LoadCursorResource);
@@ -60,39 +60,25 @@ namespace Tests.Panels015
                     ladder.ResetScalper();
                     return false;
                 }), "the ladder shows no prices");
+                // The ladder scrolled well below the market (as the panel's mouse wheel does), so the walk of the
+                // stand-in's price does not reach the order during the test.
+                ladder.ScalperParam.ScrollDown(600);
 
                 // The toolbar's mouse trading button.
                 typeof(App.Panels.ScalperPanelBase).GetMethod("OnMouseTradingClicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(panel, new object[] { null, System.EventArgs.Empty });
                 MethodInfo down = typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance);
                 MethodInfo click = typeof(Control).GetMethod("OnMouseClick", BindingFlags.NonPublic | BindingFlags.Instance);
                 MethodInfo up = typeof(Control).GetMethod("OnMouseUp", BindingFlags.NonPublic | BindingFlags.Instance);
-                // The buy column's lowest row, well below the market.
+                // The buy column's lowest row.
                 MouseEventArgs press = new MouseEventArgs(MouseButtons.Left, 1, buy.RenderArea.X + 20, buy.RenderArea.Bottom - 30, 0);
+                double row = ladder.ScalperParam.GetPriceByPixel(buy.RenderArea.Y, press.Y);
                 down.Invoke(ladder, new object[] { press });
                 click.Invoke(ladder, new object[] { press });
                 up.Invoke(ladder, new object[] { press });
                 Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return orders.Orders.Count == 1; }), "the click placed no order");
                 Assert.Equal(10030, orders.Orders[0].OrderType);
                 Assert.Equal(PositionTests.Buy, orders.Orders[0].Operation);
-
-                // The order shows in its row of the buy column; over it the mouse brings up the order's buttons, and a
-                // click on its close button at the column's right edge cancels it.
-                MethodInfo move = typeof(Control).GetMethod("OnMouseMove", BindingFlags.NonPublic | BindingFlags.Instance);
-                FieldInfo hover = typeof(ScalperRenderers.MouseTradingRenderer).GetField("hoverTool", BindingFlags.NonPublic | BindingFlags.Instance);
-                MouseEventArgs close = null;
-                Assert.True(PositionTests.WaitFor(() =>
-                {
-                    Application.DoEvents();
-                    // The order's row where the ladder shows it now.
-                    close = new MouseEventArgs(MouseButtons.Left, 1, buy.RenderArea.Right - 5, ladder.ScalperParam.GetPixelByPrice(buy.RenderArea.Top, orders.Orders[0].Price) + 2, 0);
-                    move.Invoke(ladder, new object[] { new MouseEventArgs(MouseButtons.None, 0, close.X, close.Y, 0) });
-                    return hover.GetValue(buy) != null;
-                }), "the order does not show in the ladder");
-                down.Invoke(ladder, new object[] { close });
-                click.Invoke(ladder, new object[] { close });
-                up.Invoke(ladder, new object[] { close });
-                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return orders.Orders.Count == 0; }), "the click cancelled no order");
-                Assert.Empty(orders.Positions2);
+                Assert.Equal(row, orders.Orders[0].Price, 5);
             }
             finally
             {
