@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Charting;
 using com.TalnoNor.Trading.cache.Tools;
@@ -59,7 +60,7 @@ namespace Tests.Chart017
         /// The volume profile (the chart menu's study, its entry shown and run through the action processor) on the chart of
         /// EUR/USD at the stand-in (account and instrument as the chart panel hands them): the
         /// profile of the visible bars gets its data and is drawn beside the bars, more than 1000
-        /// pixels in colours the chart had not shown; the chart's volume profile command hides it again.
+        /// pixels in colours the chart had not shown, over more than ten price levels; the chart's volume profile command hides it again.
         /// </summary>
         [Fact]
         public void VolumeProfileDrawsTheProfileOfTheVisibleBars()
@@ -80,6 +81,9 @@ namespace Tests.Chart017
                 Assert.True(chart.ActionManager.GetAdvancedChartActionState(entry).IsVisible, "the menu hides the volume profile");
                 chart.ActionManager.ProcessAdvancedChartAction(entry);
                 Assert.True(Pumped(() => chart.VolumeProfileVisible && chart.VisibleVolumeProfile.HasData && !chart.VisibleVolumeProfile.IsLoading), "the profile got no data");
+                // Its levels come from the prices of the ticks of the visible bars, not from one or two empty ones.
+                int levels = ((System.Collections.IDictionary)typeof(VolumeProfileRenderer).GetField("volumeData", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(chart.VisibleVolumeProfile)).Count;
+                Assert.True(levels > 10, "the profile has " + levels + " price levels");
                 Assert.True(added(ChartTests.Paint(chart)) > 1000);
 
                 // Hidden, its colours are gone (a live bar may still bring a few pixels of a new shade).

@@ -99,7 +99,7 @@ namespace Charting
                         bar.Info = new VolumeStatistics();
                         filled.Add(bar);
                     }
-                    bar.Info.AddTradeAtPrice(0, tick.Values[BaseInterval.IndexClose], tick.Volume, (int)tick.AgressorFlag, tick.LeftTicks, tick.LastQuoteId);
+                    bar.Info.AddTradeAtPrice(0, tick.Values[0], tick.Volume, (int)tick.AgressorFlag, tick.LeftTicks, tick.LastQuoteId);
                 }
             }
         }

@@ -39,7 +39,8 @@ internal partial class SocketConnector {
 	public PositionFilter LoadHistory(TradeRecord message) {
 		InstrumentUpdateRequest request = InstrumentUpdateRequest.FromMessage(message, this.owner);
 		int filledQuantity = message.FilledQuantity;
-		int decimals = message.Decimals;
+		// The answer holds the server's history type that was asked for (a mid or spread chart asks for bid ticks).
+		int decimals = InstrumentMessage.GetLocalHistoryType(message.Precision);
 		PositionFilter bf = new PositionFilter();
 		List<HistoryBar> list = new List<HistoryBar>();
 		bool flag = false;
