@@ -24,10 +24,10 @@ namespace Tests.Panels015
         /// <summary>
         /// With mouse trading switched on in the panel's toolbar, a left click in the ladder's buy column on a row below the
         /// market sends a buy limit order at that row's price through the panel's order entry, which comes back as a
-        /// working order.
+        /// working order; a click on the close button at the right edge of the order's row cancels it.
         /// </summary>
         [Fact]
-        public void LadderClickPlacesALimitOrder()
+        public void LadderClickPlacesALimitOrderAndItsCloseButtonCancelsIt()
         {
             ThemeManager.Colors = new BitmapLoader(Localization2.GetBitmap);
             ThemeManager.CursorSource = new CursorLoader(App.Rendering.CursorResources.LoadCursorResource);
@@ -36,9 +36,11 @@ namespace Tests.Panels015
             AdvancedForm.myDesignMode = false;
             App.Panels.LadderViewPanel panel = null;
             bool confirm = com.TalnoNor.Trading.util.Utils.SilentConfirmation;
+            bool confirmCancel = com.TalnoNor.Trading.util.Utils.ConfirmOrderCanceling;
             try
             {
                 com.TalnoNor.Trading.util.Utils.SilentConfirmation = false;
+                com.TalnoNor.Trading.util.Utils.ConfirmOrderCanceling = false;
                 DataCache2 cache = PositionTests.Connect(server.Address);
                 PositionOrderCache orders = (PositionOrderCache)cache.OpenOrdersCache;
                 _ = Screens.MainForm.Instance.Handle;
@@ -79,10 +81,21 @@ namespace Tests.Panels015
                 Assert.Equal(10030, orders.Orders[0].OrderType);
                 Assert.Equal(PositionTests.Buy, orders.Orders[0].Operation);
                 Assert.Equal(row, orders.Orders[0].Price, 5);
+
+                // The order's close button, shown while the pointer rests on the order's row.
+                MouseEventArgs close = new MouseEventArgs(MouseButtons.Left, 1, buy.RenderArea.Right - 7, press.Y, 0);
+                typeof(Control).GetMethod("OnMouseMove", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(ladder, new object[] { new MouseEventArgs(MouseButtons.None, 0, close.X, close.Y, 0) });
+                down.Invoke(ladder, new object[] { close });
+                click.Invoke(ladder, new object[] { close });
+                up.Invoke(ladder, new object[] { close });
+                Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return orders.Orders.Count == 0; }), "the close button left the order working");
+                // Cancelled, not filled.
+                Assert.Empty(orders.Positions);
             }
             finally
             {
                 com.TalnoNor.Trading.util.Utils.SilentConfirmation = confirm;
+                com.TalnoNor.Trading.util.Utils.ConfirmOrderCanceling = confirmCancel;
                 panel?.Dispose();
                 TradeApplication.Instance.Connections.DisconnectAll();
             }

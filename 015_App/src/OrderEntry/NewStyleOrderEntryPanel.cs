@@ -1419,7 +1419,7 @@ namespace OrderEntry
                   break;
                }
             case VisualTradingAction.TrailingStopOnPosition:
-               OrderActions.EditOrder((Order)parentBaseOrderPosition, VisualPlacedFrom, null);
+               OrderActions.ShowCancelOrder((Order)parentBaseOrderPosition, VisualPlacedFrom, null);
                break;
             case VisualTradingAction.AllPositionsClose:
                ClosePositionsForm.ShowCloseAllPositions(true, null, new List<InstrumentDescription>() { parentBaseOrderPosition.Instrument?.InstrumentDescription }, null);

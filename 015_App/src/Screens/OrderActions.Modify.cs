@@ -14,11 +14,5 @@ namespace Screens
         {
             ModifyOrderScreen.OpenModifyScreen(order, 0, false, false, false, false, null, placedFrom);
         }
-
-        /// <summary>ModifyOrder under the name the chart's order entry calls it by (editing a trailing stop).</summary>
-        public static void EditOrder(Order order, PlacedFrom placedFrom, IWin32Window owner = null)
-        {
-            ModifyOrder(order, placedFrom, owner);
-        }
     }
 }

@@ -45,9 +45,8 @@ namespace ChartStyles
         ChangeQuantity = 34,
         ClosePositions = 35,
         ChangeRegularOrder = 36,
-        // The scalper's requests from its ladder (cancel and close, the SL/TP legs dragged, created, moved or removed,
-        // an order's price moved).
-        Cancel = 37,
+        // The scalper's requests from its ladder (closing, the SL/TP legs dragged, created, moved or removed, an order's
+        // price moved).
         CancelingSL = 38,
         CancelingTP = 39,
         CloseAllPositions = 40,
@@ -72,9 +71,10 @@ namespace ChartStyles
         changeStopLoss = ORDER_SL,
         changeTakeProfit = ORDER_TP,
         cancelStopLimitOrder = CancelStopLoss,
-        // The scalper's trade from a mouse click (the order entry places the order it carries) and its cancel of the
-        // orders of a ladder row (the order entry cancels the orders it carries).
+        // The scalper's trade from a mouse click (the order entry places the order it carries), its cancel of the
+        // orders of a ladder row (the order entry cancels the orders it carries) and of one order (its close button).
         FromChartByMouse = TrailingStop,
         CloseOrders = ChangeQuantity,
+        Cancel = TrailingStopOnPosition,
     }
 }
