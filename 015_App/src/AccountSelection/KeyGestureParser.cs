@@ -131,7 +131,8 @@ namespace AccountSelection
 
         /// <summary>
         /// Runs the action bound to the pressed key: the panel's own first (ProcessKey, then a key
-        /// panel's own key handling, e.g. the builder's shortcuts), then a global one for the panel.
+        /// panel's own key handling, e.g. the builder's shortcuts), then a global one for the panel,
+        /// whose id a panel that takes hotkeys (IHotKeyHandler) also gets.
         /// True when an action ran.
         /// </summary>
         public bool TryProcess(KeyEventArgs e, ApplicationPanelBase panel)
@@ -155,6 +156,10 @@ namespace AccountSelection
                 if (action.IsEnabled && action.HotKey != null && string.Equals(action.HotKey, key, System.StringComparison.OrdinalIgnoreCase))
                 {
                     action.Execute(panel);
+                    // A panel that takes hotkeys (the chart) runs its own function for the action's id.
+                    AccountPerformance.IHotKeyHandler handler = panel as AccountPerformance.IHotKeyHandler;
+                    if (handler != null)
+                        handler.CallHotkeyFunction(action.GetID());
                     return true;
                 }
             }

@@ -1,6 +1,6 @@
 namespace Resources
 {
-    /// <summary>A panel that receives the terminal's hot keys (the chart panel); a marker, no member is asked of it.</summary>
+    /// <summary>A panel that receives the terminal's hot keys; the chart panel takes them under the fuller name AccountPerformance.IHotKeyHandler (CallHotkeyFunction).</summary>
     public interface IHotkeyReceiver
     {
     }

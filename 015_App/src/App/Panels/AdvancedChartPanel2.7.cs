@@ -15,7 +15,7 @@ namespace App.Panels
     using PropertyHelper = Indicators.ScriptIndicator;
 
     [Controls2.ScreenName("AdvancedChartPanel")]
-    internal partial class AdvancedChartPanel2 : ApplicationPanelBase, Resources.IHotkeyReceiver, Resources.VisualTradingController, IPanelLinking, Events.IEventListener<Charting.ChartEvent>, App.Shared.ICommandHandler<com.TalnoNor.Trading.controls.ChartsExecutorTarget>, IChartQuantityHost
+    internal partial class AdvancedChartPanel2 : ApplicationPanelBase, AccountPerformance.IHotKeyHandler, Resources.VisualTradingController, IPanelLinking, Events.IEventListener<Charting.ChartEvent>, App.Shared.ICommandHandler<com.TalnoNor.Trading.controls.ChartsExecutorTarget>, IChartQuantityHost
     {
         #region Region #7.10 OTHER
 

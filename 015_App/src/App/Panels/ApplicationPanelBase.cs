@@ -171,6 +171,22 @@ namespace App.Panels
 		}
 
 		/// <summary>
+		/// Focus entering the panel (a click into one of its controls) makes it the workspace's active
+		/// panel, which takes the keys. The Enter is raised on the panel's own controls: the panel is a
+		/// form, and under Mono focus moving between forms' controls raises no Enter on the form. A panel
+		/// shown while there is no workspace has none to be active in.
+		/// </summary>
+		protected override void OnControlAdded(ControlEventArgs e)
+		{
+			base.OnControlAdded(e);
+			e.Control.Enter += (sender, args) =>
+			{
+				if (Application2.DockManager.MainDock != null)
+					DoActivate();
+			};
+		}
+
+		/// <summary>
 		/// Estimates the header width in pixels for the given panel: a 5 px left cushion, the
 		/// caption text plus 6 px, then either 25 px for the collapsible window buttons or 10 px of
 		/// padding, plus 25 px per extra button shown when active. Returns 0 for a null panel.

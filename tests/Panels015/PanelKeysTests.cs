@@ -1,0 +1,137 @@
+using System.Windows.Forms;
+using AccountSelection;
+using App.Panels;
+using Xunit;
+
+namespace Tests.Panels015
+{
+    /// <summary>
+    /// The keys reach the panel the user works in: focus entering a panel's control makes it the
+    /// workspace's active panel, and a hotkey pressed in the chart runs the chart's function for
+    /// the bound action.
+    /// </summary>
+    public class PanelKeysTests : IClassFixture<Tests.Connect006.StandInServer>
+    {
+        private readonly Tests.Connect006.StandInServer server;
+
+        public PanelKeysTests(Tests.Connect006.StandInServer server)
+        {
+            this.server = server;
+        }
+
+        /// <summary>A global action bound to a key, with no work of its own.</summary>
+        private class BoundAction : ActionInfo
+        {
+            private readonly int id;
+
+            public BoundAction(int id, string key)
+            {
+                this.id = id;
+                HotKey = key;
+            }
+
+            public override void Action(ApplicationPanelBase panel)
+            {
+            }
+
+            public override int GetID()
+            {
+                return id;
+            }
+
+            public override string GetName()
+            {
+                return "test";
+            }
+        }
+
+        /// <summary>
+        /// Two panels in the main window's workspace: focus entering a control of the one not active
+        /// makes it the active panel, the one the main window's hotkeys go to.
+        /// </summary>
+        [Fact]
+        public void FocusEnteringAPanelMakesItTheActivePanel()
+        {
+            Tests.Core018.PositionTests.Connect(server.Address);
+            TalnoNor.Workspaces.WorkspaceManager workspaces = Screens.MainForm.Instance.Docking;
+            TalnoNor.Workspaces.Workspace added = null;
+            if (workspaces.ActiveWorkspace == null)
+            {
+                workspaces.AddNewWorkspace();
+                added = workspaces.ActiveWorkspace;
+            }
+            TalnoNor.Workspaces.Workspace workspace = workspaces.ActiveWorkspace;
+            ApplicationPanelBase before = workspace.ActivePanel;
+            Form form;
+            Tests.Chart017.ChartTests.OpenChart(out form).Dispose();
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Bindings2.ComboBoxHelper.UiThreadControl = form;
+            AdvancedChartPanel2 first = null, second = null;
+            try
+            {
+                first = new AdvancedChartPanel2(Trading.Core.AppContext.TerminalContext(), false) { TopLevel = false, Dock = DockStyle.Left, Width = 300 };
+                second = new AdvancedChartPanel2(Trading.Core.AppContext.TerminalContext(), false) { TopLevel = false, Dock = DockStyle.Right, Width = 300 };
+                TextBox box = new TextBox();
+                second.Controls.Add(box);
+                form.Controls.Add(first);
+                form.Controls.Add(second);
+                first.Show();
+                second.Show();
+                workspace.ActivePanel = first;
+                box.Focus();
+                Application.DoEvents();
+
+                Assert.Same(second, workspace.ActivePanel);
+            }
+            finally
+            {
+                workspace.ActivePanel = before;
+                Tests.Chart017.ChartMenuTests.ClosePanel(first);
+                Tests.Chart017.ChartMenuTests.ClosePanel(second);
+                form.Close();
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+                if (added != null)
+                    workspaces.CloseWorkspace(added, false);
+                TradeHistory.TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
+        /// A key bound to the 1-minute time frame's action, pressed in a 5-minute chart, switches the
+        /// chart to 1 minute through the chart panel's hotkey function.
+        /// </summary>
+        [Fact]
+        public void ChartHotkeyRunsTheChartsFunctionForTheBoundAction()
+        {
+            Form form;
+            Tests.Chart017.ChartTests.OpenChart(out form).Dispose();
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Bindings2.ComboBoxHelper.UiThreadControl = form;
+            AdvancedChartPanel2 panel = null;
+            BoundAction oneMinute = new BoundAction(65, "Ctrl+Shift+F9");
+            KeyGestureParser.Current().Actions.Add(oneMinute);
+            try
+            {
+                panel = new AdvancedChartPanel2(Trading.Core.AppContext.TerminalContext(), false) { TopLevel = false, Dock = DockStyle.Fill };
+                form.Controls.Add(panel);
+                panel.Show();
+                panel.Chart.ApplyCashItem(new Tests.Chart017.ChartTests.InstrumentBars(Tests.Chart017.ChartTests.Bars(60, 0.5), Tests.Chart017.ChartTests.EurUsd()));
+                panel.Chart.DataSource.Instrument = Tests.Chart017.ChartTests.EurUsd();
+                panel.Chart.DataSource.CurrentSelection = new Charting3.TimeFrameInfo(5, -1);
+                Application.DoEvents();
+
+                Assert.True(KeyGestureParser.Current().TryProcess(new KeyEventArgs(Keys.F9 | Keys.Control | Keys.Shift), panel));
+                Application.DoEvents();
+
+                Assert.Equal(1, panel.Chart.DataSource.CurrentSelection.Period);
+            }
+            finally
+            {
+                KeyGestureParser.Current().Actions.Remove(oneMinute);
+                Tests.Chart017.ChartMenuTests.ClosePanel(panel);
+                form.Close();
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+            }
+        }
+    }
+}
