@@ -248,9 +248,15 @@ namespace Charting3
         {
             get
             {
-                if (index < 0 || index >= barsCount)
-                    return 0d;
-                var values = bars[index].Values;
+                // Read under the writers' lock: a reload or clear on another thread (a back test's quote
+                // generation reads on its own) changes the bars and their count in two steps.
+                double[] values;
+                lock (syncRoot)
+                {
+                    if (index < 0 || index >= barsCount)
+                        return 0d;
+                    values = bars[index].Values;
+                }
                 int column = (int)priceType;
                 if (column < values.Length && column <= (int)PriceType.Low)
                     return values[column];
@@ -344,7 +350,8 @@ namespace Charting3
         /// </summary>
         public long GetOpenTime(int index)
         {
-            return index >= 0 && index < barsCount ? bars[index].LeftTicks : -1L;
+            lock (syncRoot)
+                return index >= 0 && index < barsCount ? bars[index].LeftTicks : -1L;
         }
 
         /// <summary>
@@ -353,7 +360,8 @@ namespace Charting3
         /// </summary>
         public long GetCloseTime(int index)
         {
-            return index >= 0 && index < barsCount ? bars[index].RightTicks : -1L;
+            lock (syncRoot)
+                return index >= 0 && index < barsCount ? bars[index].RightTicks : -1L;
         }
 
         public double GetVolume(int index)
