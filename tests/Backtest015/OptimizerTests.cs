@@ -146,8 +146,8 @@ namespace Tests.Backtest015
         }
 
         /// <summary>
-        /// An optimization as the builder's run starts it in optimization mode (its runner with the item and the
-        /// compiled strategy, the optimizer panel open): the builder optimizes walk-forward, so for each window the
+        /// An optimization as the builder's run starts it in optimization mode (the compiled strategy run with the IDE's
+        /// item, the optimizer panel open, whose inputs' ranges and targets the run takes): the builder optimizes walk-forward, so for each window the
         /// brute-force search over the strategy's round trips (1 to 3, scored by the trades) runs its passes as back
         /// tests on script agents (ScriptAgent.exe, logged in to the simulated server with the saved connection), each
         /// with its own inputs; the window's best, 3 round trips, is re-tested on the window's check days, and both are
@@ -197,14 +197,23 @@ namespace Tests.Backtest015
                     new ChartStyles.PropertyItem("ISPeriod", 1, 0, "property.General"),
                     new ChartStyles.PropertyItem("OSPeriod", 1, 0, "property.General")
                 });
-                item.OptimizerItems = new List<OptimizerItem> { new OptimizerItem(new OptimizationParameter2 { Name = "Rounds", DisplayName = "Rounds", Min = 1, Max = 3 }, null) };
                 item.Targets = new List<OptTarget> { new OptTarget(Target.Trades, true, 1) };
+                // The item's inputs come from the strategy's process (as the agent's runner gives them); the range kept
+                // for Rounds is 1 to 3. The optimizer panel shows them, and the run optimizes the panel's inputs.
+                item.ActiveProcess = BuilderManager.Instance.Tester.CreateProcess(module, false);
+                com.TalnoNor.Trading.controls.InputVarDescriptorOptimizatorSettings rounds = Assert.Single(item.OptimizationSettings);
+                rounds.Use = true;
+                rounds.Min = 1;
+                rounds.Max = 3;
+                RssManagement.AppContext.Instance.SetActiveItem(item);
 
-                var run = System.Threading.Tasks.Task.Run(() => BuilderManager.Instance.Runner.RunTest(item, module));
-                Assert.True(run.Wait(TimeSpan.FromMinutes(5)), "the optimization did not end");
-                bool ran = run.Result;
+                // The builder's run, on the program's thread as its run command calls it.
+                RssManagement.AppContext.Instance.RunModule(module);
 
-                Assert.True(ran, BuilderManager.Instance.Tester.pendingMessage);
+                Assert.True(BuilderManager.Instance.Runner.IsCompleted, BuilderManager.Instance.Tester.pendingMessage);
+                Assert.Same(item, ((BuilderPanels.ObbemexOptimizerPanel)panel).Optimizer.ScriptItem);
+                OptimizerItem optimizedInput = Assert.Single(item.OptimizerItems);
+                Assert.Equal(3, optimizedInput.Parameter.Max);
                 Assert.NotEmpty(optimized);
                 Assert.Equal(optimized.Count, retested.Count);
                 for (int i = 0; i < optimized.Count; i++)
@@ -223,6 +232,7 @@ namespace Tests.Backtest015
                 BuilderManager.Instance.Runner.WalkForward.OptimizationCompleted -= onOptimized;
                 BuilderManager.Instance.Runner.WalkForward.BacktestingCompleted -= onRetested;
                 com.TalnoNor.Trading.util.Utils.IsSilentMode = silent;
+                RssManagement.AppContext.Instance.SetActiveItem(null);
                 RssManagement.AppContext.Instance.Mode = RssManagement.BuildMode.Default;
                 panel?.Dispose();
                 if (workspace != null)

@@ -258,6 +258,9 @@ namespace RssManagement
 		{
 			if (editor != null && !editors.Contains(editor))
 				editors.Add(editor);
+			// The editor's script gets its back-test and optimization settings (the item hands itself to the editor).
+			if (editor != null && editor.ScriptModule == null)
+				new Builder.BackTestSettings(editor);
 		}
 
 		/// <summary>
@@ -417,6 +420,15 @@ namespace RssManagement
 			{
 				Builder.BackTestSettings item = ActiveItem;
 				BuilderBackTesterPanel chart = BackTesterPanel;
+				// An optimization runs with the optimizer panel's settings: the panel shows the item (its inputs' ranges,
+				// limits and targets) and its tables are put into the item before the run.
+				BuilderPanels.OptimizerPanel optimizer = OptimizerPanel?.Optimizer;
+				if (item != null && optimizer != null && BuildMode == BuildMode.Optimization)
+				{
+					if (optimizer.ScriptItem != item)
+						optimizer.ScriptItem = item;
+					optimizer.SaveSettingsToScript();
+				}
 				if (Builder.BuilderManager.Instance?.Runner?.RunTest(item, module) != true)
 					return;
 				// As an applied optimization result: the item's chart, then the result in each result panel (the
