@@ -50,11 +50,21 @@ namespace Optimization
         }
 
         /// <summary>
-        /// A walk-forward re-test has ended (RunTest finalized it): the tester no longer counts it as running, and the
-        /// window's history stays for the next period.
+        /// Ends a walk-forward re-test: RunTest of a pass only requests the window's quotes and leaves the strategy off its
+        /// bars, so the strategy, with the inputs set for it, joins its bars and the quotes are replayed to it as a back
+        /// test; the tester no longer counts it as running, and the window's history stays for the next period.
         /// </summary>
         internal void FinishBacktest(bool isOptimize)
         {
+            if (dataRequest != null && dataRequest.getQuotesCount() > 0)
+            {
+                TradingStrategy strategy = CurrentTestStrategy;
+                if (strategy != null && strategy.Parent != null && !strategy.Parent.ContainsIndicator(strategy))
+                {
+                    strategy.Parent.AddIndicator(strategy);
+                }
+                StartTestRun(false);
+            }
             isTestRunning = false;
         }
 
