@@ -109,10 +109,7 @@ public class FeatureToggles : global::FeatureFlags
 	public static bool IsAccountSharingEnabled() { return false; }
 	public static bool IsSingleAccountLinking() { return !Instruments2.ActionGate.IsMultiAccountMode(); }
 	public static bool IsAccountLinkRestricted() { return !Instruments2.ActionGate.IsMultiAccountMode(); }
-	public static bool IsAccountSelectorMode() { return Instruments2.ActionGate.IsMultiAccountMode(); }
-	public static bool IsOrderFilteringEnabled() { return Instruments2.ActionGate.IsMultiAccountMode(); }
 	public static bool IsServerFilteringEnabled() { return false; }
-	public static bool IsLinkingActive() { return Instruments2.ActionGate.IsMultiAccountMode(); }
 
 	/// <summary>
 	/// The route column and route choice are shown to users the server gives the routes administration.

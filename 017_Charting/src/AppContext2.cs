@@ -32,36 +32,17 @@ public partial class AppContext2
 	#region the active theme and its fonts
 
 	public com.TalnoNor.Trading.Theme ThemeColors { get { return global::App.Runtime.ThemeManager.Instance.ActiveTheme; } }
-	public com.TalnoNor.Trading.Theme AppTheme { get { return this.ThemeColors; } }
-	public com.TalnoNor.Trading.Theme Theme { get { return this.ThemeColors; } }
-	public com.TalnoNor.Trading.Theme CurrentTheme { get { return this.ThemeColors; } }
 
 	/// <summary>
 	/// Which theme is active, and switching to another (resetLayouts: the panels' layouts too).
 	/// </summary>
 	public com.TalnoNor.Trading.ThemeCode GetTheme() { return global::App.Runtime.ThemeManager.Instance.ThemeCode; }
-	public com.TalnoNor.Trading.ThemeCode GetThemeCode() { return this.GetTheme(); }
-	/// <summary>The theme code and the theme listener registration under their hashed names (as AppHost.AppContext2 has them).</summary>
-	public com.TalnoNor.Trading.ThemeCode __nc0c339170ebaa2456c605a1a() { return this.GetTheme(); }
-	public void __n4c12a0aeaf298c198a002a0f(System.Delegate handler, bool baseType = false) { this.RegisterPalette(handler, baseType); }
 	public void SetTheme(com.TalnoNor.Trading.ThemeCode code, bool resetLayouts) { global::App.Runtime.ThemeManager.Instance.ApplyTheme(code, resetLayouts); }
 
 	public Drawing.AppFonts GetFonts() { return global::App.Runtime.ThemeManager.Instance.ThemeState; }
-	public Drawing.AppFonts GetFontSettings() { return this.GetFonts(); }
-	public Drawing.AppFonts GetFontSet() { return this.GetFonts(); }
 	public Drawing.AppFonts Fonts { get { return this.GetFonts(); } }
 	public Drawing.AppFonts FontSettings { get { return this.GetFonts(); } }
-	public Drawing.AppFonts FontsScheme() { return this.GetFonts(); }
-	public Drawing.AppFonts GetFontProvider() { return this.GetFonts(); }
-	public Drawing.AppFonts GetFontManager() { return this.GetFonts(); }
-	public Drawing.AppFonts GetFontDialog() { return this.GetFonts(); }
 	public Drawing.AppFonts CurrentFont { get { return this.GetFonts(); } }
-	public Drawing.AppFonts GetSkin() { return this.GetFonts(); }
-	public Drawing.AppFonts GetStyle() { return this.GetFonts(); }
-	public Drawing.AppFonts GetLiveStreamFonts() { return this.GetFonts(); }
-	public Drawing.AppFonts GetFontSchema() { return this.GetFonts(); }
-	public Drawing.AppFonts GetButtonFont() { return this.GetFonts(); }
-	public Drawing.AppFonts GetPanelHeadersFont() { return this.GetFonts(); }
 	/// <summary>The chart's font set (its label font: GetThemeSettings().GetLabelFont()).</summary>
 	public global::AppHost.FontSet GetThemeSettings() { return global::AppHost.AppContext2.GetInstance().GetFontSet(); }
 	/// <summary>The chart font set under its hashed name (as AppHost.AppContext2 has it).</summary>
@@ -72,18 +53,12 @@ public partial class AppContext2
 	/// </summary>
 	public void AddThemeChangedHandler(System.Delegate handler) { global::App.Runtime.ThemeManager.Instance.AddThemeChangedHandler(handler); }
 	public void RemoveThemeChangedHandler(System.Delegate handler) { global::App.Runtime.ThemeManager.Instance.RemoveThemeChangedHandler(handler); }
-	public void AddThemeHandler(System.Delegate handler) { this.AddThemeChangedHandler(handler); }
-	public void AddThemeListener(System.Delegate handler) { this.AddThemeChangedHandler(handler); }
-	public void AddThemeChangedListener(System.Delegate handler) { this.AddThemeChangedHandler(handler); }
 	public void AddThemeChangedListener(System.Delegate handler, bool baseType) { this.RegisterPalette(handler, baseType); }
 	public void SubscribeThemeChanged(System.Delegate handler) { this.AddThemeChangedHandler(handler); }
 	/// <summary>A panel's icon loader, run again on every theme change (the instrument details panel registers its icons so).</summary>
 	public void AddStockerBack(System.Action loader) { this.AddThemeChangedHandler((System.Delegate)loader); }
 	public void AddThemeChangedHandler(RefreshCallback handler) { this.AddThemeChangedHandler((System.Delegate)handler); }
 	public void RemoveThemeChangedHandler(RefreshCallback handler) { this.RemoveThemeChangedHandler((System.Delegate)handler); }
-	/// <summary>The handler (re)loads the caller's theme images when the theme changes; a base handler runs before the others.</summary>
-	/// <summary>Restyles a control and its children for the current theme (each theme listener in the tree, parents first).</summary>
-	public static void ApplyTheme(System.Windows.Forms.Control control) { global::App.Runtime.ThemeManager.ApplyThemeRecursive(control); }
 	public void RegisterPalette(System.Delegate handler, bool baseType = false) { global::App.Runtime.ThemeManager.Instance.AddThemeChangedHandler(handler, baseType); }
 	public void AddThemeChangedHandler(System.Delegate handler, bool baseType) { this.RegisterPalette(handler, baseType); }
 
@@ -106,12 +81,6 @@ public partial class AppContext2
 		global::AppHost.AppContext2.DrawRoundedRectangle(gr, rect, rad, text, br, textColor, borderPen, showOutLine, sf, font, global::AppHost.TextAnchor.All, textCoords, yDelta, xDelta);
 	}
 
-	/// <summary>The rectangle of the given size centred in the area.</summary>
-	public static System.Drawing.Rectangle PlacementForCenter(System.Drawing.Rectangle area, System.Drawing.Size size)
-	{
-		return global::AppHost.AppContext2.GetCenteredRectangle(area, size);
-	}
-
 	/// <summary>The image size scaled to fit the box with its proportions kept, centred in the box.</summary>
 	public static System.Drawing.Rectangle ResizeImageForBox(System.Drawing.Rectangle box, System.Drawing.Size size)
 	{
@@ -119,12 +88,7 @@ public partial class AppContext2
 			return box;
 		double scale = System.Math.Min((double)box.Width / size.Width, (double)box.Height / size.Height);
 		System.Drawing.Size fitted = new System.Drawing.Size((int)(size.Width * scale), (int)(size.Height * scale));
-		return global::AppHost.AppContext2.GetCenteredRectangle(box, fitted);
-	}
-
-	public static System.Drawing.Rectangle AspectFit(System.Drawing.Rectangle box, System.Drawing.Size size)
-	{
-		return ResizeImageForBox(box, size);
+		return App.Runtime.ThemeManager.CenterImageRect(box, fitted);
 	}
 
 	/// <summary>
@@ -162,22 +126,6 @@ public partial class AppContext2
 		return regions;
 	}
 
-	/// <summary>The rectangle of the given size centred in the area (the trees' name).</summary>
-	public static System.Drawing.Rectangle CenterRectangle(System.Drawing.Rectangle area, System.Drawing.Size size)
-	{
-		return global::AppHost.AppContext2.CenterRectangle(area, size);
-	}
-
-	/// <summary>The same, under the alert screen's name (a window centred over the main form).</summary>
-	public static System.Drawing.Rectangle CenterInBounds(System.Drawing.Rectangle bounds, System.Drawing.Size size)
-	{
-		return CenterRectangle(bounds, size);
-	}
-
-	/// <summary>The outline of the rectangle with the given corners rounded (the caller disposes it).</summary>
-	/// <summary>The rounded outline of a rectangle under the product cards' name for it (CreateRoundedPath).</summary>
-	public static System.Drawing.Drawing2D.GraphicsPath GetRoundedRectanglePath(System.Drawing.Rectangle rect, int radius, global::AppHost.TextAnchor corners, bool isFill) { return CreateRoundedPath(rect, radius, corners, isFill); }
-
 	/// <summary>A localized text of the program (its translation of the key).</summary>
 	public string GetString(string key) { return global::Charting.Localization2.Translate(key); }
 
@@ -194,11 +142,6 @@ public partial class AppContext2
 
 	private static System.Windows.Forms.Timer uiTimer;
 
-	public static System.Drawing.Drawing2D.GraphicsPath CreateRoundedPath(System.Drawing.Rectangle rect, int radius, global::AppHost.TextAnchor corners, bool isFill)
-	{
-		return global::AppHost.AppContext2.CreateRoundedPath(rect, radius, corners, isFill);
-	}
-
 	/// <summary>
 	/// The shadow of a small rounded badge, drawn before the badge is filled over it: the rounded
 	/// outline of rect one pixel lower, stroked in a translucent dark colour with a pen of the width.
@@ -207,17 +150,11 @@ public partial class AppContext2
 	{
 		System.Drawing.Rectangle lowered = new System.Drawing.Rectangle(rect.X, rect.Y + 1, rect.Width, rect.Height);
 		global::AppHost.TextAnchor allCorners = global::AppHost.TextAnchor.TopLeft | global::AppHost.TextAnchor.TopRight | global::AppHost.TextAnchor.BottomLeft | global::AppHost.TextAnchor.BottomRight;
-		using (System.Drawing.Drawing2D.GraphicsPath path = CreateRoundedPath(lowered, radius, allCorners, false))
+		using (System.Drawing.Drawing2D.GraphicsPath path = AppHost.AppContext2.CreateRoundedPath(lowered, radius, allCorners, false))
 		using (System.Drawing.Pen pen = new System.Drawing.Pen(System.Drawing.Color.FromArgb(40, 0, 0, 0), width))
 		{
 			gr.DrawPath(pen, path);
 		}
-	}
-
-	/// <summary>The badge's shadow under the name the account-type menu item uses.</summary>
-	public static void FillRoundedRectangle(System.Drawing.Graphics gr, System.Drawing.Rectangle rect, int radius, float width)
-	{
-		DrawShadow(gr, rect, radius, width);
 	}
 
 	#endregion

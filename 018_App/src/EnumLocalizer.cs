@@ -21,18 +21,13 @@ public class EnumLocalizer
 		return EnumLocalizer.GetKey<T>(value);
 	}
 
-	public static string ufo(Enum value)
-	{
-		return Charting3.EnumDescriptionHelper.GetDescription(value);
-	}
-
 	public static string GetName<T>(T value) where T : Enum
 	{
-		return Localization.Localizer.GetString(EnumLocalizer.GetKey<T>(value));
+		return Charting.Localization2.Translate(EnumLocalizer.GetKey<T>(value));
 	}
 
 	public static string GetText(Enum value)
 	{
-		return Localization.Localizer.GetString(Charting3.EnumDescriptionHelper.GetDescription(value));
+		return Charting.Localization2.Translate(Charting3.EnumDescriptionHelper.GetDescription(value));
 	}
 }

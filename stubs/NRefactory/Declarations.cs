@@ -157,12 +157,6 @@ namespace Visuals
 
         public VisualOptions ParamModifier { get; set; }
 
-        public VisualOptions Modifier
-        {
-            get { return ParamModifier; }
-            set { ParamModifier = value; }
-        }
-
         public override object AcceptVisitor(IAstVisitor visitor, object data)
         {
             return visitor.VisitParameterDeclaration(this, data);
@@ -218,13 +212,6 @@ namespace Visuals
         }
 
         public string Type { get; set; }
-
-        /// <summary>The same as Type (the name the script module reads a base type's name by).</summary>
-        public string TypeName
-        {
-            get { return Type; }
-            set { Type = value; }
-        }
 
         /// <summary>The C# keyword the type was written with, or null.</summary>
         public string Keyword { get; set; }

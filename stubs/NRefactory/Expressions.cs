@@ -195,12 +195,6 @@ namespace Visuals
             set { body = Adopt(value); }
         }
 
-        public BlockStatement Block
-        {
-            get { return Body; }
-            set { Body = value; }
-        }
-
         public override object AcceptVisitor(IAstVisitor visitor, object data)
         {
             return visitor.VisitAccessorDeclaration(this, data);

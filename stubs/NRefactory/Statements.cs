@@ -156,12 +156,6 @@ namespace Visuals
             get { return elseIfSections.Count > 0; }
         }
 
-        /// <summary>The same as HasElseIfSections (the name the profiler uses).</summary>
-        public bool HasElseIf
-        {
-            get { return HasElseIfSections; }
-        }
-
         public override object AcceptVisitor(IAstVisitor visitor, object data)
         {
             return visitor.VisitIfElseStatement(this, data);

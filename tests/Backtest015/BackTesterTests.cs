@@ -63,7 +63,7 @@ namespace Tests.Backtest015
                 Assert.Equal(new[] { 1, 1000, 4 }, window.Items.Select(i => i.HistoryType).ToArray());
                 foreach (Charting3.ChartHost history in window.Items)
                 {
-                    Assert.Equal(item.MainInstrument.InstrumentDescription, history.InstrumentDescription);
+                    Assert.Equal(item.Instrument.InstrumentDescription, history.InstrumentDescription);
                     Assert.InRange(history.Count, 100, 121);
                     Assert.True(history.GetBars().All(b => b.Values[0] > 0));
                 }
@@ -73,7 +73,7 @@ namespace Tests.Backtest015
                 DataCache2 live = TradeApplication.Instance.TradeManager.DCache;
                 BackTester.PrepareTesterInstruments(window.Items.Select(i => i.InstrumentDescription).Distinct().ToList(),
                     live, testerCache, TradeApplication.TradePanel.TradeManager.GetQuoteCache("TESTER"));
-                Trading.Orders.IInstrument source = live.Instruments.FindInstrument(item.MainInstrument.InstrumentDescription);
+                Trading.Orders.IInstrument source = live.Instruments.FindInstrument(item.Instrument.InstrumentDescription);
                 Assert.NotNull(testerCache.Instruments.FindInstrument(source.TradableId, -200));
                 int quotes = tester.SendTestDataRequest(window);
                 Assert.True(quotes > window.Items[0].Count, "quotes " + quotes);
@@ -174,7 +174,7 @@ namespace Tests.Backtest015
 
                 Assert.True(BuilderManager.Instance.Runner.IsCompleted, BuilderManager.Instance.Tester.pendingMessage);
                 Assert.Same(item, panel.ScriptItem);
-                Assert.Equal(item.Instrument.ToString(), panel.Chart.DataSource.SymbolItem?.ToString());
+                Assert.Equal(item.Instrument.ToString(), panel.Chart.ViewSettings.Instrument?.ToString());
                 var result = Assert.IsAssignableFrom<Indicators.CustomColumnFactory>(panel.CurrentPerformItems);
                 Assert.Same(item.TestedStrategy, result);
                 Assert.Equal(2, result.TradeMessages.Count);

@@ -40,10 +40,10 @@ namespace Tests.Chart017
                 ChartAction Study(DataCacheToolToolType study) => ChartAction.Create(ChartActionType.Tools, study, true);
                 chart.ActionProcessor.ProcessAdvancedChartAction(Study(DataCacheToolToolType.VolumeProfile), false);
                 chart.ActionProcessor.ProcessAdvancedChartAction(Study(DataCacheToolToolType.Vwap), false);
-                Assert.True(chart.VolumeProfileVisible);
+                Assert.True(chart.VolumeProfileActive);
                 Assert.True(chart.Vwap.Visible);
                 chart.ActionProcessor.ProcessAdvancedChartAction(Study(DataCacheToolToolType.VolumeProfile), false);
-                Assert.False(chart.VolumeProfileVisible);
+                Assert.False(chart.VolumeProfileActive);
             }
             finally
             {
@@ -63,10 +63,10 @@ namespace Tests.Chart017
             try
             {
                 chart.ApplyCashItem(ChartTests.Bars(60, 0.5));
-                chart.DataSource.Instrument = ChartTests.EurUsd();
+                chart.ViewSettings.Instrument = ChartTests.EurUsd();
                 ChartTests.Paint(chart);
                 Draw(chart, DataCacheToolToolType.FibonacciRetracement, 100, 300, 400, 100);
-                ChartDrawing fibonacci = chart.Area.Tools.Tools.Single();
+                ChartDrawing fibonacci = chart.MainWindow2.Tools.Tools.Single();
                 ChartTests.Paint(chart);
                 var levels = ((ChartTools2.FibonacciRetracementTool2)fibonacci.Tool).Levels;
                 Assert.True(levels.Length > 3);
@@ -75,16 +75,16 @@ namespace Tests.Chart017
                 Assert.True(rows.Count(row => row > 100 && row < 300) >= 3, "levels at rows " + string.Join(",", rows));
 
                 chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.RemoveObject, fibonacci, true), false);
-                Assert.Empty(chart.Area.Tools.Tools);
+                Assert.Empty(chart.MainWindow2.Tools.Tools);
                 Draw(chart, DataCacheToolToolType.Line, 100, 300, 400, 100);
                 Draw(chart, DataCacheToolToolType.Line, 100, 100, 400, 300);
-                Assert.Equal(2, chart.Area.Tools.Tools.Count);
+                Assert.Equal(2, chart.MainWindow2.Tools.Tools.Count);
                 chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.RemoveAllObjects, null, true), false);
-                Assert.Empty(chart.Area.Tools.Tools);
+                Assert.Empty(chart.MainWindow2.Tools.Tools);
             }
             finally
             {
-                foreach (ChartDrawing drawing in new List<ChartDrawing>(chart.Area.Tools.Tools))
+                foreach (ChartDrawing drawing in new List<ChartDrawing>(chart.MainWindow2.Tools.Tools))
                     ChartTools.ToolManager.Instance.RemoveTool(drawing.Tool);
                 form.Close();
             }
@@ -103,10 +103,10 @@ namespace Tests.Chart017
             try
             {
                 chart.ApplyCashItem(ChartTests.Bars(60, 0.5));
-                chart.DataSource.Instrument = ChartTests.EurUsd();
+                chart.ViewSettings.Instrument = ChartTests.EurUsd();
                 ChartTests.Paint(chart);
                 Draw(chart, DataCacheToolToolType.Line, 100, 300, 400, 100);
-                ChartTools.DrawingTool line = chart.Area.Tools.Tools.Single().Tool;
+                ChartTools.DrawingTool line = chart.MainWindow2.Tools.Tools.Single().Tool;
                 XmlDocument saved = new XmlDocument();
                 saved.AppendChild(saved.ImportNode(tools.ToolsXml, true));
                 tools.RemoveTool(line);
@@ -126,7 +126,7 @@ namespace Tests.Chart017
             {
                 if (restored != null)
                     tools.RemoveTool(restored);
-                foreach (ChartDrawing drawing in new List<ChartDrawing>(chart.Area.Tools.Tools))
+                foreach (ChartDrawing drawing in new List<ChartDrawing>(chart.MainWindow2.Tools.Tools))
                     tools.RemoveTool(drawing.Tool);
                 form.Close();
             }
@@ -349,7 +349,7 @@ namespace Tests.Chart017
                 form.Controls.Add(panel);
                 panel.Show();
                 panel.Chart.ApplyCashItem(new ChartTests.InstrumentBars(ChartTests.Bars(60, 0.5), ChartTests.EurUsd()));
-                panel.Chart.DataSource.Instrument = ChartTests.EurUsd();
+                panel.Chart.ViewSettings.Instrument = ChartTests.EurUsd();
                 Application.DoEvents();
                 Accounts.TemplateStore.Instance.SaveTemplate(name, panel.GetXmlSettings(true, true, true), panel.GetXmlSettings(false, true, true));
                 panel.Chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.ChartStyle, new ChartStyleOption(ChartStyleKind.Line), true), false);
@@ -392,7 +392,7 @@ namespace Tests.Chart017
                 Assert.Equal(HeaderButton.Menu, zone);
                 // The colour picked in that menu is saved with the panel and read back at the next start.
                 panel.SetLinkColor(ApplicationPanelBase.ButtonState.Red);
-                var saved = new ChartStyles.PropertyItem(ChartStyles.PropertyItem.FindByKey(panel.Properties, "SymbolLinkColor").ToXml());
+                var saved = new ChartStyles.PropertyItem(ChartStyles.PropertyItem.Find(panel.Properties, "SymbolLinkColor").ToXmlNode());
                 panel.SetLinkColor(ApplicationPanelBase.ButtonState.None);
                 panel.callBack(new System.Collections.ArrayList { saved });
                 Assert.Equal(ApplicationPanelBase.ButtonState.Red, panel.m_linking);

@@ -45,7 +45,7 @@ namespace Tests.Chart017
             try
             {
                 AdvancedChartControl chart = ChartTests.OpenChart(out form);
-                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), Core2.AppContext.AppSession().AccountData.GetCurrentUser().PrimaryAccount);
+                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), Core2.AppContext.AppSession().AccountData.GetCurrentUser().Account);
                 chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetInstrument), TradeApplication.Instance.TradeManager.DCache.Instruments.GetInstrumentByName("EUR/USD"));
                 Assert.True(WaitFor(() => chart.CurrentSeries != null && chart.CurrentSeries.Count > 50 && !chart.IsLoading), "no bars reached the chart");
 
@@ -73,7 +73,7 @@ namespace Tests.Chart017
             try
             {
                 AdvancedChartControl chart = ChartTests.OpenChart(out form);
-                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), Core2.AppContext.AppSession().AccountData.GetCurrentUser().PrimaryAccount);
+                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), Core2.AppContext.AppSession().AccountData.GetCurrentUser().Account);
                 chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetInstrument), TradeApplication.Instance.TradeManager.DCache.Instruments.GetInstrumentByName("EUR/USD"));
                 Assert.True(WaitFor(() => chart.CurrentSeries != null && chart.CurrentSeries.Count > 50 && !chart.IsLoading), "no bars reached the chart");
                 ChartHost bars = chart.CurrentSeries.CashItem;
@@ -112,7 +112,7 @@ namespace Tests.Chart017
             try
             {
                 AdvancedChartControl chart = ChartTests.OpenChart(out form);
-                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), Core2.AppContext.AppSession().AccountData.GetCurrentUser().PrimaryAccount);
+                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), Core2.AppContext.AppSession().AccountData.GetCurrentUser().Account);
                 chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetInstrument), TradeApplication.Instance.TradeManager.DCache.Instruments.GetInstrumentByName("EUR/USD"));
                 Assert.True(WaitFor(() => chart.CurrentSeries != null && chart.CurrentSeries.Count > 50 && !chart.IsLoading), "no bars reached the chart");
                 ChartHost timeBars = chart.CurrentSeries.CashItem;

@@ -38,7 +38,7 @@ namespace Tests.Chart017
             try
             {
                 chart.ApplyCashItem(ChartTests.Bars(60, 15));
-                chart.DataSource.DrawingType = AdvancedChartDrawingType.Line;
+                chart.ViewSettings.DrawingType = AdvancedChartDrawingType.Line;
                 // The line's row at its left end, middle and right end, top-down.
                 Func<double> middle = () =>
                 {
@@ -47,7 +47,7 @@ namespace Tests.Chart017
                     return (rows[rows.Count / 2] - rows.Last()) / (double)(rows.First() - rows.Last());
                 };
                 Assert.InRange(middle(), 0.4, 0.6);
-                chart.ActionManager.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.YAxisScale, DataMode.Logarithmic, true));
+                chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.YAxisScale, DataMode.Logarithmic, true));
                 Assert.InRange(middle(), 0.1, 0.35);
             }
             finally
@@ -70,7 +70,7 @@ namespace Tests.Chart017
             {
                 DataCache2 cache = Tests.Core018.PositionTests.Connect(server.Address);
                 AdvancedChartControl chart = ChartTests.OpenChart(out form);
-                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), Core2.AppContext.AppSession().AccountData.GetCurrentUser().PrimaryAccount);
+                chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), Core2.AppContext.AppSession().AccountData.GetCurrentUser().Account);
                 chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetInstrument), cache.Instruments.GetInstrumentByName("EUR/USD"));
                 Assert.True(Pumped(() => chart.CurrentSeries != null && chart.CurrentSeries.Count > 50 && !chart.IsLoading), "no bars reached the chart");
                 Dictionary<int, int> before = ChartTests.Paint(chart);
@@ -78,16 +78,16 @@ namespace Tests.Chart017
 
                 // The context menu's Tools > Volume > Volume profile entry: shown (the server grants the function) and run.
                 ChartAction entry = ChartAction.Create(ChartActionType.Tools, DataCacheToolToolType.VolumeProfile, true);
-                Assert.True(chart.ActionManager.GetAdvancedChartActionState(entry).IsVisible, "the menu hides the volume profile");
-                chart.ActionManager.ProcessAdvancedChartAction(entry);
-                Assert.True(Pumped(() => chart.VolumeProfileVisible && chart.VisibleVolumeProfile.HasData && !chart.VisibleVolumeProfile.IsLoading), "the profile got no data");
+                Assert.True(chart.ActionProcessor.GetAdvancedChartActionState(entry).IsVisible, "the menu hides the volume profile");
+                chart.ActionProcessor.ProcessAdvancedChartAction(entry);
+                Assert.True(Pumped(() => chart.VolumeProfileActive && chart.VisibleVolumeProfile.HasData && !chart.VisibleVolumeProfile.IsLoading), "the profile got no data");
                 // Its levels come from the prices of the ticks of the visible bars, not from one or two empty ones.
                 int levels = ((System.Collections.IDictionary)typeof(VolumeProfileRenderer).GetField("volumeData", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(chart.VisibleVolumeProfile)).Count;
                 Assert.True(levels > 10, "the profile has " + levels + " price levels");
                 Assert.True(added(ChartTests.Paint(chart)) > 1000);
 
                 // Hidden, its colours are gone (a live bar may still bring a few pixels of a new shade).
-                chart.ActionManager.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.VolumeProfile, null, true));
+                chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.VolumeProfile, null, true));
                 Assert.True(added(ChartTests.Paint(chart)) < 100, "the hidden profile is still drawn");
             }
             finally
@@ -116,7 +116,7 @@ namespace Tests.Chart017
             using (Bitmap bitmap = new Bitmap(chart.Width, chart.Height))
             {
                 chart.DrawToBitmap(bitmap, new Rectangle(Point.Empty, chart.Size));
-                Rectangle area = chart.Area.ClientRectangle;
+                Rectangle area = chart.MainWindow2.ClientRectangle;
                 for (int x = area.Left; x < area.Right; x += 25)
                 {
                     int row = -1;

@@ -25,8 +25,8 @@ namespace Tests.Chart017
             try
             {
                 chart.ApplyCashItem(new ChartTests.InstrumentBars(ChartTests.Bars(60, 0.5), ChartTests.EurUsd()));
-                chart.DataSource.Instrument = ChartTests.EurUsd();
-                chart.DataSource.RangeStart = new DateTime(2026, 12, 1);
+                chart.ViewSettings.Instrument = ChartTests.EurUsd();
+                chart.ViewSettings.RangeStart = new DateTime(2026, 12, 1);
                 // A mouse press on the chart assigns the menu to it, before each opening.
                 void Open()
                 {
@@ -44,7 +44,7 @@ namespace Tests.Chart017
 
                 com.TalnoNor.Trading.util.Utils.ExportSettings = null;
                 ToolStripMenuItem export = Item(ChartActionType.Window).DropDownItems.OfType<ToolStripMenuItem>().Single(item => ((ChartAction)item.Tag).ActionType == ChartActionType.ExportData);
-                Assert.Equal(Localization.Localizer.GetString("panel.menu.export"), export.Text);
+                Assert.Equal(Charting.Localization2.Translate("panel.menu.export"), export.Text);
                 export.PerformClick();
                 file = System.IO.Directory.GetFiles(com.TalnoNor.Trading.util.Utils.ExportSettings.DirectoryName, "*.csv").OrderByDescending(System.IO.File.GetLastWriteTimeUtc).First();
                 Assert.Equal(61, System.IO.File.ReadAllLines(file).Length);
@@ -132,8 +132,8 @@ namespace Tests.Chart017
                 form.Controls.Add(panel);
                 panel.Show();
                 panel.Chart.ApplyCashItem(new ChartTests.InstrumentBars(ChartTests.Bars(60, 0.5), ChartTests.EurUsd()));
-                panel.Chart.DataSource.Instrument = ChartTests.EurUsd();
-                panel.Chart.DataSource.CurrentSelection = new Charting3.TimeFrameInfo(5, -1);
+                panel.Chart.ViewSettings.Instrument = ChartTests.EurUsd();
+                panel.Chart.ViewSettings.CurrentSelection = new Charting3.TimeFrameInfo(5, -1);
                 Application.DoEvents();
                 var combo = (com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedComboBox)typeof(AdvancedChartPanel2)
                     .GetField("drawingStyleCombobox", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(panel);

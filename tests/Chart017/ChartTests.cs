@@ -89,7 +89,7 @@ namespace Tests.Chart017
             using (Bitmap bitmap = new Bitmap(chart.Width, chart.Height))
             {
                 chart.DrawToBitmap(bitmap, new Rectangle(Point.Empty, chart.Size));
-                Rectangle area = chart.Area.ClientRectangle;
+                Rectangle area = chart.MainWindow2.ClientRectangle;
                 for (int x = area.Left; x < area.Right; x++)
                 {
                     for (int y = area.Top; y < area.Bottom; y++)
@@ -150,7 +150,7 @@ namespace Tests.Chart017
             try
             {
                 chart.ApplyCashItem(Bars(60, 0.5));
-                chart.DataSource.DrawingType = AdvancedChartDrawingType.Line;
+                chart.ViewSettings.DrawingType = AdvancedChartDrawingType.Line;
                 Assert.Equal(AdvancedChartDrawingType.Line, chart.MainPriceRenderer.DrawingType);
                 Dictionary<int, int> line = Paint(chart);
                 Assert.True(Count(line, chart.MainPriceRenderer.linePen.Color) > 200);
@@ -175,8 +175,8 @@ namespace Tests.Chart017
             try
             {
                 chart.ApplyCashItem(Bars(60, 0.5));
-                chart.DataSource.DrawingType = AdvancedChartDrawingType.Bar;
-                chart.ActionManager.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.VolumeBars, null, true));
+                chart.ViewSettings.DrawingType = AdvancedChartDrawingType.Bar;
+                chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.VolumeBars, null, true));
                 System.Collections.ArrayList saved = chart.Properties;
 
                 restored = new AdvancedChartControl(null, (AppHost.AppContext)AppHost.AppContext.CurrentContext());
@@ -204,16 +204,16 @@ namespace Tests.Chart017
             AdvancedChartControl chart = OpenChart(out Form form);
             try
             {
-                ThemeColors theme = AppHost.AppContext2.Current().Theme.Colors;
+                ThemeColors theme = AppHost.AppContext2.Current().AppTheme.Colors;
                 Func<Dictionary<int, int>, int> volume = colours => Count(colours, theme.Chart_VolumeUpColor) + Count(colours, theme.Chart_VolumeDownColor) + Count(colours, theme.Chart_VolumeFixedColor);
                 chart.ApplyCashItem(Bars(60, 0.5));
                 Assert.Equal(0, volume(Paint(chart)));
 
-                chart.ActionManager.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.VolumeBars, null, true));
+                chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.VolumeBars, null, true));
                 Assert.True(chart.VolumeBars.Visible);
                 Assert.True(volume(Paint(chart)) > 1000);
 
-                chart.ActionManager.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.VolumeBars, null, true));
+                chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.VolumeBars, null, true));
                 Assert.Equal(0, volume(Paint(chart)));
             }
             finally
@@ -236,11 +236,11 @@ namespace Tests.Chart017
             try
             {
                 chart.ApplyCashItem(Bars(60, 0.5));
-                chart.DataSource.Instrument = EurUsd();
-                Color line = AppHost.AppContext2.Current().Theme.Colors.Chart_VWAPRenderer_Line1Color;
+                chart.ViewSettings.Instrument = EurUsd();
+                Color line = AppHost.AppContext2.Current().AppTheme.Colors.Chart_VWAPRenderer_Line1Color;
                 Assert.Equal(0, Count(Paint(chart), line));
 
-                chart.ActionManager.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.Vwap, null, true));
+                chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.Vwap, null, true));
                 Assert.True(chart.Vwap.Visible);
                 DateTime deadline = DateTime.UtcNow.AddSeconds(20);
                 while (chart.Vwap.HasPendingUpdate && DateTime.UtcNow < deadline)
@@ -251,7 +251,7 @@ namespace Tests.Chart017
                 Assert.False(chart.Vwap.HasPendingUpdate);
                 Assert.True(Count(Paint(chart), line) > 100);
 
-                chart.ActionManager.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.Vwap, null, true));
+                chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.Vwap, null, true));
                 Assert.Equal(0, Count(Paint(chart), line));
             }
             finally
@@ -273,19 +273,19 @@ namespace Tests.Chart017
             try
             {
                 chart.ApplyCashItem(Bars(60, 0.5));
-                chart.DataSource.Instrument = EurUsd();
+                chart.ViewSettings.Instrument = EurUsd();
                 // The first picture settles the scroll position (as the render timer's frames do
                 // before a user can click).
                 Paint(chart);
                 Mouse(chart, "OnMouseMove", MouseButtons.None, 500, 350);
                 Color[] before = Segment(chart, new Point(100, 100), new Point(500, 350));
 
-                chart.ActionManager.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.DrawingTool, com.TalnoNor.Trading.cache.Tools.DataCacheToolToolType.Line, true));
+                chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.DrawingTool, com.TalnoNor.Trading.cache.Tools.DataCacheToolToolType.Line, true));
                 Click(chart, 100, 100);
                 Mouse(chart, "OnMouseMove", MouseButtons.None, 300, 250);
                 Click(chart, 500, 350);
 
-                List<ChartDrawing> drawings = chart.Area.Tools.Tools;
+                List<ChartDrawing> drawings = chart.MainWindow2.Tools.Tools;
                 Assert.Single(drawings);
                 double[][] points = drawings[0].Tool.Points;
                 Assert.Equal(2, points.Length);
@@ -304,7 +304,7 @@ namespace Tests.Chart017
             }
             finally
             {
-                foreach (ChartDrawing drawing in new List<ChartDrawing>(chart.Area.Tools.Tools))
+                foreach (ChartDrawing drawing in new List<ChartDrawing>(chart.MainWindow2.Tools.Tools))
                 {
                     ChartTools.ToolManager.Instance.RemoveTool(drawing.Tool);
                 }
@@ -326,11 +326,11 @@ namespace Tests.Chart017
             {
                 Trading.Orders.CachedInstrument instrument = EurUsd();
                 chart.ApplyCashItem(new InstrumentBars(Bars(60, 0.5), instrument));
-                chart.DataSource.Instrument = instrument;
+                chart.ViewSettings.Instrument = instrument;
                 // The chart's history range starts with the bars' day.
-                chart.DataSource.RangeStart = new DateTime(2026, 12, 1);
+                chart.ViewSettings.RangeStart = new DateTime(2026, 12, 1);
                 com.TalnoNor.Trading.util.Utils.ExportSettings = null;
-                Assert.True(chart.ActionManager.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.ExportData, null, true)));
+                Assert.True(chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.ExportData, null, true)));
 
                 string folder = com.TalnoNor.Trading.util.Utils.ExportSettings.DirectoryName;
                 file = System.IO.Directory.GetFiles(folder, "*.csv").OrderByDescending(System.IO.File.GetLastWriteTimeUtc).First();
@@ -363,9 +363,9 @@ namespace Tests.Chart017
             try
             {
                 chart.ApplyCashItem(Bars(60, 0.5));
-                chart.DataSource.Instrument = EurUsd();
+                chart.ViewSettings.Instrument = EurUsd();
                 Paint(chart);
-                chart.ActionManager.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.InfoWindowDisplayMode, null, true));
+                chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.InfoWindowDisplayMode, null, true));
                 Assert.Equal(DataBoxWindow.InfoWindowDisplayMode.Floated, chart.DataBox.DisplayMode);
 
                 foreach (int x in new[] { 300, 100 })
@@ -401,7 +401,7 @@ namespace Tests.Chart017
                 int lastBar = (int)chart.CurrentSeries.TimeToIndex(chart.MainWindow.fie.PixelToTime(400), null);
                 int firstBar = (int)chart.CurrentSeries.TimeToIndex(chart.MainWindow.fie.PixelToTime(200), null);
 
-                Assert.True(chart.ActionManager.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.ZoomByRect, null, true)));
+                Assert.True(chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.ZoomByRect, null, true)));
                 Mouse(chart, "OnMouseMove", MouseButtons.None, 200, 150);
                 Mouse(chart, "OnMouseDown", MouseButtons.Left, 200, 150);
                 Mouse(chart, "OnMouseMove", MouseButtons.Left, 400, 300);
@@ -411,7 +411,7 @@ namespace Tests.Chart017
                 Assert.InRange(chart.MainWindow.Position, lastBar - 1, lastBar);
 
                 double position = chart.MainWindow.Position;
-                Assert.True(chart.ActionManager.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.ScrollChart, new ChartActionArgs(ChartDragDirection.Right), true)));
+                Assert.True(chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.ScrollChart, new ChartActionArgs(ChartDragDirection.Right), true)));
                 Paint(chart);
                 Assert.True(chart.MainWindow.Position < position);
             }
@@ -462,7 +462,7 @@ namespace Tests.Chart017
             {
                 ChartStyles.PropertyItem saved = ChartStyles.PropertyItem.Find(chart.Properties, "property.trackShowCrossHair");
                 ((ChartStyles.LineStyle)saved.GetValue()).Set(new ChartStyles.LineStyle(Color.Orange, 2, 3) { Checked = true });
-                chart.callBack(new System.Collections.ArrayList { new ChartStyles.PropertyItem(saved.ToXml()) });
+                chart.callBack(new System.Collections.ArrayList { new ChartStyles.PropertyItem(saved.ToXmlNode()) });
 
                 ChartStyles.LineStyle restored = (ChartStyles.LineStyle)ChartStyles.PropertyItem.Find(chart.Properties, "property.trackShowCrossHair").GetValue();
                 Assert.Equal(Color.Orange.ToArgb(), restored.Color.ToArgb());

@@ -89,7 +89,7 @@ namespace Tests.Commands015
                     using (var output = (App.Panels.ApplicationPanelBase)new App.Panels.AccessControl(Core2.AppContext.AppSession()).CreatePanel("BUILDEROUTPUTPANEL"))
                     {
                         var key = new KeyEventArgs(Keys.Control | Keys.B);
-                        Screens.MainForm.ProcessHotkey(Screens.MainForm.Instance.Docking.MainDock, key, output);
+                        Screens.MainForm.ProcessHotkey(Screens.MainForm.Instance.Docking.ActiveWorkspace, key, output);
                         Assert.True(key.Handled);
                     }
 
@@ -403,7 +403,7 @@ namespace Tests.Commands015
 
             var tree = new DocumentationRendering.NamespaceTreeBuilder(document).FilterTree("CreateIndicator");
             App.Trees.FunctionNode smoothing = Assert.Single(tree, n => n.Text == "SmoothMath");
-            App.Trees.FunctionNode method = smoothing.ChildEntries.Single().ChildEntries.Single();
+            App.Trees.FunctionNode method = smoothing.Children.Single().Children.Single();
             Assert.StartsWith("CreateIndicator (HistoricalData, SmoothMode, int, int)", method.Text);
             string html = DocumentationRendering.DocBlockBase.Render((System.Xml.XmlNode)method.Data, new Highlight.Configuration.DefaultConfiguration());
             Assert.Contains("A smoother of the given method over length bars.", html);

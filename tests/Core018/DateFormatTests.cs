@@ -15,7 +15,7 @@ namespace Tests.Core018
         [Fact]
         public void DateFormatsFollowTheChosenLanguage()
         {
-            string before = Localizer.GetLanguage();
+            string before = Localizer.GetCurrentLanguage();
             try
             {
                 Localizer.SetLanguage("de");

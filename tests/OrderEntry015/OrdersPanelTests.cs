@@ -128,7 +128,7 @@ namespace Tests.OrderEntry015
                 panel.OnClosePositionsMarket(panel, EventArgs.Empty);
                 dialog = Application.OpenForms.OfType<Screens.ClosePositionsForm>().SingleOrDefault();
                 Assert.True(dialog != null, "the close asked no confirmation");
-                AdvancedButton close = Descendants(dialog).OfType<AdvancedButton>().First(b => b.Text == Resources.Localizer.GetString("screen.CloseAllPosition.closePosition"));
+                AdvancedButton close = Descendants(dialog).OfType<AdvancedButton>().First(b => b.Text == Charting.Localization2.Translate("screen.CloseAllPosition.closePosition"));
                 close.PerformClick();
                 Assert.True(PositionTests.WaitFor(() => { Application.DoEvents(); return positions.Positions2.Count == 0 && grid.Rows.Count == 0; }), "the position closed from the menu stayed");
             }
@@ -184,7 +184,7 @@ namespace Tests.OrderEntry015
                         return;
                     dialogDriver.Stop();
                     shown++;
-                    entry.SelectInstrument(symbol);
+                    entry.SetSymbol(symbol);
                     entry.SubmitOrder();
                 };
                 dialogDriver.Start();

@@ -49,7 +49,7 @@ namespace Tests.OrderEntry015
             {
                 box.Quantity = 7;
                 Assert.Equal(7m, box.Quantity);
-                Assert.Equal(7m, box.QuantityPoint);
+                Assert.Equal(7m, box.StoredQuantity);
 
                 box.DecimalPlaces = 2;
                 box.Step = 0.05m;
@@ -78,20 +78,20 @@ namespace Tests.OrderEntry015
                 box.MinAllowed = 0.1m;
                 box.MaxAllowed = 50m;
 
-                Assert.True(box.ValidateQuantity(10).IsValid);
-                Assert.True(box.ValidateQuantity(0.1).IsValid);
+                Assert.True(box.ValidateQuantity(10).TradingAllowed);
+                Assert.True(box.ValidateQuantity(0.1).TradingAllowed);
 
                 var low = box.ValidateQuantity(0.05);
-                Assert.False(low.IsValid);
+                Assert.False(low.TradingAllowed);
                 Assert.EndsWith("(0.1)", low.GetErrorText());
 
                 var high = box.ValidateQuantity(51);
-                Assert.False(high.IsValid);
+                Assert.False(high.TradingAllowed);
                 Assert.EndsWith("(50)", high.GetErrorText());
                 Assert.NotEqual(low.GetErrorText(), high.GetErrorText());
 
                 var infinite = box.ValidateQuantity(double.PositiveInfinity);
-                Assert.False(infinite.IsValid);
+                Assert.False(infinite.TradingAllowed);
                 Assert.DoesNotContain("(", infinite.GetErrorText());
             }
             finally

@@ -186,7 +186,7 @@ namespace Tests.OrderEntry015
                 chart.ApplyCashItem(Bars(eurUsd));
                 // The chart's instrument and account, as the chart hands them to its trading lines.
                 chart.TradingRenderer.Instrument = eurUsd;
-                chart.DataSource.Account = account;
+                chart.ViewSettings.Account = account;
                 var empty = Tests.Chart017.ChartTests.Paint(chart);
 
                 cache.ConnectionManager.PlaceOrder(cache.ConnectionManager.CreateOrderMessage(eurUsd, PositionTests.Buy, 1, 0.5, double.NaN, 10008, 10030, account, eurUsd.RouteId, 0L, string.Empty, string.Empty, string.Empty, -1, null, DateTime.MinValue, false, false));
@@ -222,7 +222,7 @@ namespace Tests.OrderEntry015
                 var chart = Tests.Chart017.ChartTests.OpenChart(out form);
                 chart.ApplyCashItem(Bars(eurUsd));
                 chart.TradingRenderer.Instrument = eurUsd;
-                chart.DataSource.Account = account;
+                chart.ViewSettings.Account = account;
 
                 var empty = Tests.Chart017.ChartTests.Paint(chart);
                 Assert.True(cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, eurUsd, PositionTests.Buy, account)).Success);
@@ -257,7 +257,7 @@ namespace Tests.OrderEntry015
                 var chart = Tests.Chart017.ChartTests.OpenChart(out form);
                 chart.ApplyCashItem(Bars(eurUsd));
                 chart.TradingRenderer.Instrument = eurUsd;
-                chart.DataSource.Account = account;
+                chart.ViewSettings.Account = account;
                 var empty = Tests.Chart017.ChartTests.Paint(chart);
 
                 var slTp = new HistoryRequests2.OrderTriggerState { StopPrice = 0.46, TrailingPrice = 0.54 };
@@ -301,8 +301,8 @@ namespace Tests.OrderEntry015
                 Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
                 var chart = Tests.Chart017.ChartTests.OpenChart(out form);
                 chart.ApplyCashItem(Bars(eurUsd));
-                chart.DataSource.Instrument = eurUsd;
-                chart.DataSource.Account = account;
+                chart.ViewSettings.Instrument = eurUsd;
+                chart.ViewSettings.Account = account;
                 PositionTests.WaitFor(() => { Application.DoEvents(); return !double.IsNaN(eurUsd.Level1.getBid(account)); });
                 var empty = Tests.Chart017.ChartTests.Paint(chart);
 
@@ -352,8 +352,8 @@ namespace Tests.OrderEntry015
                 Trading.Orders.IInstrument eurUsd = cache.Instruments.GetInstrumentByTradableIdRouteId("1001", 1);
                 var chart = Tests.Chart017.ChartTests.OpenChart(out form);
                 chart.ApplyCashItem(Bars(eurUsd));
-                chart.DataSource.Instrument = eurUsd;
-                chart.DataSource.Account = account;
+                chart.ViewSettings.Instrument = eurUsd;
+                chart.ViewSettings.Account = account;
                 var empty = Tests.Chart017.ChartTests.Paint(chart);
 
                 App.Alerts.AlertsManagerScreen.Show(form.Location, form);

@@ -116,14 +116,14 @@ namespace Tests.Panels015
                 form.Controls.Add(panel);
                 panel.Show();
                 panel.Chart.ApplyCashItem(new Tests.Chart017.ChartTests.InstrumentBars(Tests.Chart017.ChartTests.Bars(60, 0.5), Tests.Chart017.ChartTests.EurUsd()));
-                panel.Chart.DataSource.Instrument = Tests.Chart017.ChartTests.EurUsd();
-                panel.Chart.DataSource.CurrentSelection = new Charting3.TimeFrameInfo(5, -1);
+                panel.Chart.ViewSettings.Instrument = Tests.Chart017.ChartTests.EurUsd();
+                panel.Chart.ViewSettings.CurrentSelection = new Charting3.TimeFrameInfo(5, -1);
                 Application.DoEvents();
 
                 Assert.True(KeyGestureParser.Current().TryProcess(new KeyEventArgs(Keys.F9 | Keys.Control | Keys.Shift), panel));
                 Application.DoEvents();
 
-                Assert.Equal(1, panel.Chart.DataSource.CurrentSelection.Period);
+                Assert.Equal(1, panel.Chart.ViewSettings.CurrentSelection.Period);
             }
             finally
             {

@@ -89,11 +89,11 @@ namespace Tests.Panels015
             using (PlainPanel panel = OpenPanel())
             using (PlainPanel restored = OpenPanel())
             {
-                panel.asgy = 2;
+                panel.PersistId = 2;
 
                 restored.SetXmlSettings(panel.GetXmlSettings(true, true, false));
 
-                Assert.Equal(2, restored.asgy);
+                Assert.Equal(2, restored.PersistId);
             }
         }
 

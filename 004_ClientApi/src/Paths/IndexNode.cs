@@ -16,7 +16,7 @@ namespace Paths
 
         public override ApiResponse Execute(string request)
         {
-            string[] locales = global::Localization.Localizer.GetLanguages() ?? new string[0];
+            string[] locales = Charting.Localization2.GetVisibleLocales() ?? new string[0];
             return ApiResponse.CreateSuccessResponce(new SingleValue<string>(global::Localization.Localizer.CurrentLanguage), string.Join(",", locales.ToArray()));
         }
     }

@@ -20,8 +20,8 @@ namespace Paths
             if (parameters == null || string.IsNullOrEmpty(parameters.LocalizationKey))
                 return ApiResponse.UseCorrectParameters;
             string text = string.IsNullOrEmpty(parameters.Locale)
-                ? global::Localization.Localizer.GetString(parameters.LocalizationKey)
-                : global::Localization.Localizer.GetString(parameters.LocalizationKey, parameters.Locale);
+                ? Charting.Localization2.Translate(parameters.LocalizationKey)
+                : Charting.Localization2.TranslateIn(parameters.LocalizationKey, parameters.Locale);
             return ApiResponse.CreateSuccessResponce(new SingleValue<string>(text));
         }
     }

@@ -34,7 +34,7 @@ namespace aw
             {
                 panel.chartControl.ActionProcessor.ProcessAdvancedChartAction(
                     Charting.ChartAction.Create(Charting.ChartActionType.DAILY_INTERVAL, timeFrame, true), false);
-                shown = panel.chartControl.TimeFrame;
+                shown = panel.chartControl.CurrentTimeFrame;
             });
             bool done = shown != null && shown.Period == timeFrame.Period;
             return done ? ApiResponse.CreateSuccessResponce(null, null) : ApiResponse.CreateErrorResponse("The chart didn't take the time frame");

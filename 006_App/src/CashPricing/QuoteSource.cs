@@ -627,7 +627,7 @@ namespace CashPricing
 					pointSize = instrument.PointSize;
 				}
 
-				crossRate = instrument.DataCache.CrossRateProvider.GetCrossPrice(instrument);
+				crossRate = instrument.DataCache.CrossRates.GetCrossPrice(instrument);
 			}
 			if (pointSize == 0)
 			{

@@ -728,7 +728,7 @@ namespace FieldModel
                         else if (field.FieldId == Schema.ClientPanelId)
                         {
                             sbres.Append('\'');
-                            sbres.Append(field.Value != null ? Localization.Localizer.GetString("AdditionalProperty." + Enum.GetName(typeof(com.TalnoNor.Trading.util.PlacedFrom), field.Value)) : "");
+                            sbres.Append(field.Value != null ? Charting.Localization2.Translate("AdditionalProperty." + Enum.GetName(typeof(com.TalnoNor.Trading.util.PlacedFrom), field.Value)) : "");
                             sbres.Append('\'');
                         }
                         else if (field.FieldId == Schema.Timestamp || field.FieldId == Schema.FieldBrokerMessageResponseCases)
@@ -793,7 +793,7 @@ namespace FieldModel
                     }
                     else if (field.FieldId == Schema.ClientPanelId)
                     {
-                        item += string.Format("'{0}'", field.Value != null ? Localization.Localizer.GetString("AdditionalProperty." + Enum.GetName(typeof(com.TalnoNor.Trading.util.PlacedFrom), field.Value)) : "");
+                        item += string.Format("'{0}'", field.Value != null ? Charting.Localization2.Translate("AdditionalProperty." + Enum.GetName(typeof(com.TalnoNor.Trading.util.PlacedFrom), field.Value)) : "");
                     }
                     else if (field.FieldId == Schema.Timestamp || field.FieldId == Schema.FieldBrokerMessageResponseCases || field.FieldId == Schema.Content || field.FieldId == Schema.FieldTradingExchanges)
                     {

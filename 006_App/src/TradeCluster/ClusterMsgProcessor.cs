@@ -203,8 +203,8 @@ namespace TradeCluster
 						}
 						if (resultCode == ConnectResultCode.WrongVerificationCode && ClusterCallbacks.m_onTokenInvalidAndShowMessage != null)
 						{
-							ClusterCallbacks.m_onTokenInvalidAndShowMessage(Strings.GetString("screen.login.Wrong activation code. Please check code on your mail and try again."),
-								Strings.GetString("screen.login.Wrong activation code"));
+							ClusterCallbacks.m_onTokenInvalidAndShowMessage(Charting.Localization2.Translate("screen.login.Wrong activation code. Please check code on your mail and try again."),
+								Charting.Localization2.Translate("screen.login.Wrong activation code"));
 						}
 						Func<InputVerificationInfo, VerificationResult> onAdditionalVerification = ClusterCallbacks.m_onAdditionalVerification;
 						if (onAdditionalVerification == null)
@@ -288,7 +288,7 @@ namespace TradeCluster
 			{
 				string text2 = "Not found working servers";
 				this.LogConnectError(text2, array, null);
-				string text3 = Charting.Localization2.HasKey("AdditionalProperty." + text2) ? Strings.GetString("AdditionalProperty." + text2) : text2;
+				string text3 = Charting.Localization2.HasKey("AdditionalProperty." + text2) ? Charting.Localization2.Translate("AdditionalProperty." + text2) : text2;
 				ClusterConnectResult connectResult = new ClusterConnectResult(false);
 				connectResult.FailReason = text3;
 				return connectResult;
@@ -1143,7 +1143,7 @@ namespace TradeCluster
 			{
 				// The timeout comes from a string resource. A missing or non-numeric value leaves
 				// it null, and the 15000 ms default then applies.
-				string text = Strings.GetString("general.FirstConnectionTimeOutInMilliseconds");
+				string text = Charting.Localization2.Translate("general.FirstConnectionTimeOutInMilliseconds");
 				int value;
 				if (!string.IsNullOrEmpty(text) && int.TryParse(text, out value))
 				{

@@ -47,7 +47,7 @@ namespace AccountDetails
     [PanelName("MarketConsensusPanel")]
     public partial class MarketConsensusPanel : ChartPanelBase, IAlgorithmSubscriber
     {
-        public override string PanelHeader => Localization.GetString(
+        public override string PanelHeader => Charting.Localization2.Translate(
             "panel.Algorithm.MarketConsensus");
 
         public override string ToString()
@@ -85,13 +85,13 @@ namespace AccountDetails
             };
             LongContextMenu = new PanelContextMenu();
             ShortContextMenu = new PanelContextMenu();
-            ShowHeaders = true;
+            HasHeader = true;
             IsInitialized = true;
             CreateMenuItems();
             InitializeTable(isTopLong: true, LongTable, LongContextMenu, LongBarChart);
             InitializeTable(isTopLong: false, ShortTable, ShortContextMenu, ShortBarChart);
             FilterPanel.Controls.Add(InstrumentFilterTable);
-            InstrumentFilterTable.AlgorithmTemplateSelectionChanged += OnAlgorithmSelectionChanged;
+            InstrumentFilterTable.SelectionChanged += OnAlgorithmSelectionChanged;
             // Fill is added before Left because WinForms docks controls in reverse order of
             // addition; the left table must dock first for the fill table to take only the
             // remaining space.
@@ -128,14 +128,14 @@ namespace AccountDetails
                 NewOrderMenuItem,
                 AdvancedChartMenuItem
             });
-            ConfigureMenuItems(contextMenu.Items);
-            quickTable.contextMenuStrip = contextMenu;
-            quickTable.CheckCell = OnCheckContextMenu;
+            AddSymbolInfoMenu(contextMenu.Items);
+            quickTable.PopupMenu = contextMenu;
+            quickTable.ContextMenuOpening = OnCheckContextMenu;
             quickTable.DisplayMode = GridDisplayMode.FullRowSelect;
-            quickTable.Position(new MarketConsensusTableItem(isTopLong), this);
+            quickTable.BindTable(new MarketConsensusTableItem(isTopLong), this);
             // The column's renderer slot is a cell style that draws through its Painter: the consensus renderer's DrawCell.
             quickTable.tableColumns[0].CellRenderer = new QuickTableControls.CellStyle { Painter = renderer.DrawCell };
-            quickTable.CurrentCellChanged += Table_CurrentCellChanged;
+            quickTable.SelectionChanged += Table_CurrentCellChanged;
             quickTable.CellDoubleClick = 0;
             quickTable.CellSingleClick = false;
             quickTable.SortColumnIndex = -1;
@@ -148,15 +148,15 @@ namespace AccountDetails
             if (LongTable != null)
             {
                 LongTable.ThemeChanged();
-                LongTable.DataGridView_SelectionForeColor = AppStyle.GetInstance().CurrentTheme.Colors.MarketConsensusPanel_Table_HeaderTextColor;
-                LongTable.DataGridView_SelectionBackColor = AppStyle.GetInstance().CurrentTheme.Colors.MarketConsensusPanel_Table_SelectedBackColor;
+                LongTable.SelectionForeColor = AppStyle.GetInstance().CurrentTheme.Colors.MarketConsensusPanel_Table_HeaderTextColor;
+                LongTable.SelectionBackColor = AppStyle.GetInstance().CurrentTheme.Colors.MarketConsensusPanel_Table_SelectedBackColor;
             }
             ShortBarChart?.ThemeChanged();
             if (ShortTable != null)
             {
                 ShortTable.ThemeChanged();
-                ShortTable.DataGridView_SelectionForeColor = AppStyle.GetInstance().CurrentTheme.Colors.MarketConsensusPanel_Table_HeaderTextColor;
-                ShortTable.DataGridView_SelectionBackColor = AppStyle.GetInstance().CurrentTheme.Colors.MarketConsensusPanel_Table_SelectedBackColor;
+                ShortTable.SelectionForeColor = AppStyle.GetInstance().CurrentTheme.Colors.MarketConsensusPanel_Table_HeaderTextColor;
+                ShortTable.SelectionBackColor = AppStyle.GetInstance().CurrentTheme.Colors.MarketConsensusPanel_Table_SelectedBackColor;
             }
             MarketConsensusFilter.LoadBrushes();
             if (InstrumentFilterTable != null)
@@ -174,13 +174,13 @@ namespace AccountDetails
             if (LongTable != null)
             {
                 LongTable.Localize();
-                LongTable.DataGridView_NoDataText = Localization.GetString("general.WaitingForData");
+                LongTable.NoDataText = Charting.Localization2.Translate("general.WaitingForData");
             }
             ShortBarChart?.Localize();
             if (ShortTable != null)
             {
                 ShortTable.Localize();
-                ShortTable.DataGridView_NoDataText = Localization.GetString("general.WaitingForData");
+                ShortTable.NoDataText = Charting.Localization2.Translate("general.WaitingForData");
             }
             if (InstrumentFilterTable != null)
             {
@@ -188,15 +188,15 @@ namespace AccountDetails
             }
             if (NewOrderMenuItem != null)
             {
-                NewOrderMenuItem.Text = Localization.GetString("panel.neworder");
+                NewOrderMenuItem.Text = Charting.Localization2.Translate("panel.neworder");
             }
             if (AdvancedChartMenuItem != null)
             {
-                AdvancedChartMenuItem.Text = Localization.GetString("panel.advancedChart");
+                AdvancedChartMenuItem.Text = Charting.Localization2.Translate("panel.advancedChart");
             }
             if (SymbolInfoMenuItem != null)
             {
-                SymbolInfoMenuItem.Text = Localization.GetString("panel.menu.SymbolInfo");
+                SymbolInfoMenuItem.Text = Charting.Localization2.Translate("panel.menu.SymbolInfo");
             }
         }
 
@@ -253,7 +253,7 @@ namespace AccountDetails
         private void PopulateAlgorithms()
         {
             InstrumentFilterTable.ClearItems();
-            AlgorithmCache cache = Context?.LogicManager?.DCache?.AlgorithmCache;
+            AlgorithmCache cache = Core?.LogicManager?.DCache?.AlgorithmCache;
             if (cache == null)
             {
                 return;
@@ -299,37 +299,37 @@ namespace AccountDetails
 
         private void SubscribeToAlgorithm()
         {
-            if (selectedInstrument != null && Context?.LogicManager?.DCache?.AlgorithmCache != null)
+            if (selectedInstrument != null && Core?.LogicManager?.DCache?.AlgorithmCache != null)
             {
-                Context.LogicManager.DCache.AlgorithmCache.Subscribe(this, selectedInstrument.Key);
+                Core.LogicManager.DCache.AlgorithmCache.Subscribe(this, selectedInstrument.Key);
             }
         }
 
         private void UnsubscribeFromAlgorithm()
         {
-            if (selectedInstrument != null && Context?.LogicManager?.DCache?.AlgorithmCache != null)
+            if (selectedInstrument != null && Core?.LogicManager?.DCache?.AlgorithmCache != null)
             {
-                Context.LogicManager.DCache.AlgorithmCache.Unsubscribe(this, selectedInstrument.Key);
+                Core.LogicManager.DCache.AlgorithmCache.Unsubscribe(this, selectedInstrument.Key);
             }
         }
 
         private void ClearTables()
         {
-            LongTable?.ClearRows();
-            ShortTable?.ClearRows();
+            LongTable?.ResetRows();
+            ShortTable?.ResetRows();
         }
 
         private void RestoreTableState(GridControl table, Instrument2 lastSelectedInstrument, int lastScrollPosition)
         {
-            table.SetSelectedRow(null);
+            table.SelectRow(null);
             table.SetHoveredRow(null);
             table.NotifyDataUpdatedNoRecalculation();
             if (lastSelectedInstrument != null)
             {
                 SelectInstrument(table, lastSelectedInstrument);
             }
-            table.SetScrollPosition(lastScrollPosition);
-            table.RefreshTable();
+            table.ScrollToPosition(lastScrollPosition);
+            table.RefreshItems();
         }
 
         /// <summary>
@@ -371,9 +371,9 @@ namespace AccountDetails
             PanelContextMenu dataGridView_CheckTemplateContextMenu = ((table != LongTable) ? ShortContextMenu : LongContextMenu);
             // Menu actions are enabled only while a row with data is selected in the clicked
             // table.
-            ActionResult result = ((table.SelectedGridRows.FirstOrDefault()?.TemplateDataItem != null) ? ActionResult.CreateAllowed() : ActionResult.NotAllowed(IsAllowedResponceReason.NotAllowedNoInstrumentSelected));
-            MenuItemHelper.ApplyActionResult(NewOrderMenuItem, result);
-            MenuItemHelper.ApplyActionResult(AdvancedChartMenuItem, result);
+            ActionResult result = ((table.SelectedGridRows.FirstOrDefault()?.Item != null) ? ActionResult.CreateAllowed() : ActionResult.NotAllowed(IsAllowedResponceReason.NotAllowedNoInstrumentSelected));
+            MenuItemHelper.ApplyCheck(NewOrderMenuItem, result);
+            MenuItemHelper.ApplyCheck(AdvancedChartMenuItem, result);
             dataGridView_CheckTemplateContextMenu.Items.AddRange(new ToolStripItem[2]
             {
                 NewOrderMenuItem,
@@ -381,7 +381,7 @@ namespace AccountDetails
             });
             if (SymbolInfoMenuItem != null)
             {
-                MenuItemHelper.ApplyActionResult(SymbolInfoMenuItem, result);
+                MenuItemHelper.ApplyCheck(SymbolInfoMenuItem, result);
                 dataGridView_CheckTemplateContextMenu.Items.Add(SymbolInfoMenuItem);
             }
         }
@@ -403,8 +403,8 @@ namespace AccountDetails
             {
                 lastShortInstrument = lastSelectedInstrument;
             }
-            int lastLongScrollPosition = LongTable.GetScrollPosition();
-            int lastShortScrollPosition = ShortTable.GetScrollPosition();
+            int lastLongScrollPosition = LongTable.GetBorderWidth();
+            int lastShortScrollPosition = ShortTable.GetBorderWidth();
             // Both tables are cleared and refilled from the same message, so a row never survives
             // from an older message.
             ClearTables();
@@ -441,14 +441,14 @@ namespace AccountDetails
 
         private Instrument2 GetFirstInstrument(GridControl quickTable)
         {
-            return (quickTable.SelectedGridRows.FirstOrDefault()?.TemplateDataItem as MarketConsensusTableItem)?.Entry.Instrument;
+            return (quickTable.SelectedGridRows.FirstOrDefault()?.Item as MarketConsensusTableItem)?.Entry.Instrument;
         }
 
         private void SelectInstrument(GridControl quickTable, Instrument2 instrument)
         {
             // Rows match on tradable id and route id, not object identity, because each message
             // builds new table items. If no row matches, null is passed to SelectRow.
-            quickTable.SelectRow(quickTable.GridRows.FirstOrDefault((GridRow row) => row.TemplateDataItem is MarketConsensusTableItem tableItem && tableItem.Entry.TradableId == instrument.TradableId && tableItem.Entry.RouteId == instrument.RouteId));
+            quickTable.SelectRow(quickTable.GridRows.FirstOrDefault((GridRow row) => row.Item is MarketConsensusTableItem tableItem && tableItem.Entry.TradableId == instrument.TradableId && tableItem.Entry.RouteId == instrument.RouteId));
         }
 
         protected override void OpenSymbolInfo(object sender, EventArgs e)
@@ -517,7 +517,7 @@ namespace AccountDetails
             UpdateMaximumValue(lastMessage, isTopLong);
             foreach (MarketConsensusEntry item in isTopLong ? lastMessage.GetLongEntries() : lastMessage.GetShortEntries())
             {
-                if (!OrderValidator.IsRouteAllowed(item.RouteId, account) || !OrderValidator.IsMarketAllowed(item.MarketId, account))
+                if (!OrderValidator.IsRouteVisibleToAccount(item.RouteId, account) || !OrderValidator.IsInstrumentGroupVisibleToAccount(item.MarketId, account))
                 {
                     continue;
                 }
@@ -527,9 +527,9 @@ namespace AccountDetails
                 {
                     item.Instrument = AppContext.GetInstance().LogicManager.NonFixedInstruments.GetInstrumentByTradableId(result, item.RouteId);
                 }
-                if (item.Instrument != null && OrderValidator.IsInstrumentAllowed(account, item.Instrument))
+                if (item.Instrument != null && OrderValidator.IsAccountInstrumentVisible(account, item.Instrument))
                 {
-                    table.AddRow(new MarketConsensusTableItem(isTopLong, item));
+                    table.GetOrCreateRow(new MarketConsensusTableItem(isTopLong, item));
                 }
             }
         }

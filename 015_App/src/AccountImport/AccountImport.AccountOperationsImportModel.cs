@@ -22,7 +22,7 @@ namespace AccountImport {
 
 		public List<int> AllowedImportColumns => allowedImportColumns;
 		public List<string> DefaultHeaders => defaultHeaders;
-		public string Title => Localizer.GetString("screen.ImportAccountOperations.Title");
+		public string Title => Charting.Localization2.Translate("screen.ImportAccountOperations.Title");
 		public AccountOperationsImportModel(IOperationImporterProvider accountOperationImporterProvider) {
 			// Column indexes 0 to 13 line up with the header list below and with the cases in
 			// TrySetValue.
@@ -44,20 +44,20 @@ namespace AccountImport {
 			};
 
 			defaultHeaders = new List<string>() {
-				Localizer.GetString("screen.ImportAccountOperations.Account"),
-				Localizer.GetString("screen.ImportAccountOperations.OperationLabel"),
-				Localizer.GetString("screen.ImportAccountOperations.SummLabel"),
-				Localizer.GetString("screen.ImportAccountOperations.BasisLabel"),
-				Localizer.GetString("screen.ImportAccountOperations.CounterAccountLabel"),
-				Localizer.GetString("screen.ImportAccountOperations.CounterSummLabel"),
-				Localizer.GetString("screen.ImportAccountOperations.CreatedAtLabel"),
-				Localizer.GetString("screen.ImportAccountOperations.SettlementDateLabel"),
-				Localizer.GetString("screen.ImportAccountOperations.OrderIdLabel"),
-				Localizer.GetString("screen.ImportAccountOperations.TradeIdLabel"),
-				Localizer.GetString("screen.ImportAccountOperations.SettlementSystem"),
-				Localizer.GetString("screen.ImportAccountOperations.SessionId"),
-				Localizer.GetString("screen.ImportAccountOperations.PositionId"),
-				Localizer.GetString("screen.ImportAccountOperations.Details")
+				Charting.Localization2.Translate("screen.ImportAccountOperations.Account"),
+				Charting.Localization2.Translate("screen.ImportAccountOperations.OperationLabel"),
+				Charting.Localization2.Translate("screen.ImportAccountOperations.SummLabel"),
+				Charting.Localization2.Translate("screen.ImportAccountOperations.BasisLabel"),
+				Charting.Localization2.Translate("screen.ImportAccountOperations.CounterAccountLabel"),
+				Charting.Localization2.Translate("screen.ImportAccountOperations.CounterSummLabel"),
+				Charting.Localization2.Translate("screen.ImportAccountOperations.CreatedAtLabel"),
+				Charting.Localization2.Translate("screen.ImportAccountOperations.SettlementDateLabel"),
+				Charting.Localization2.Translate("screen.ImportAccountOperations.OrderIdLabel"),
+				Charting.Localization2.Translate("screen.ImportAccountOperations.TradeIdLabel"),
+				Charting.Localization2.Translate("screen.ImportAccountOperations.SettlementSystem"),
+				Charting.Localization2.Translate("screen.ImportAccountOperations.SessionId"),
+				Charting.Localization2.Translate("screen.ImportAccountOperations.PositionId"),
+				Charting.Localization2.Translate("screen.ImportAccountOperations.Details")
 			};
 
 			columnDescriptions = string.Empty;
@@ -67,7 +67,7 @@ namespace AccountImport {
 			importerProvider = accountOperationImporterProvider;
 
 			// A comma-separated tooltip becomes one settlement system per line.
-			string settlementSystemTooltip = Localizer.GetString("screen.ImportAccountOperations.SettlementSystem.Tooltip");
+			string settlementSystemTooltip = Charting.Localization2.Translate("screen.ImportAccountOperations.SettlementSystem.Tooltip");
 			if (!string.IsNullOrEmpty(settlementSystemTooltip)) {
 				this.settlementSystemTooltip = settlementSystemTooltip.Replace(",", Environment.NewLine);
 			}
@@ -189,10 +189,10 @@ namespace AccountImport {
 		/// Columns 6 and 7 show the expected date pattern as their tooltip.
 		/// </summary>
 		void UpdateColumnTooltips() {
-			importItem.GetColumnParams(1).Tooltip = columnDescriptions;
-			importItem.GetColumnParams(10).Tooltip = settlementSystemTooltip;
-			importItem.GetColumnParams(7).Tooltip = "dd-MM-yyyy HH:mm";
-			importItem.GetColumnParams(6).Tooltip = "dd-MM-yyyy HH:mm";
+			importItem.GetColumnParams(1).HeaderHint = columnDescriptions;
+			importItem.GetColumnParams(10).HeaderHint = settlementSystemTooltip;
+			importItem.GetColumnParams(7).HeaderHint = "dd-MM-yyyy HH:mm";
+			importItem.GetColumnParams(6).HeaderHint = "dd-MM-yyyy HH:mm";
 		}
 
 		/// <summary>

@@ -56,7 +56,7 @@ namespace AccountImport
             {
                 // Unknown or disallowed column names come back as -1 and are dropped. If two names
                 // map to the same index, the later key in dictionary order wins.
-                int columnIndex = ColumnLookup.FindColumnIndex(templateItem, columnName, AllowedImportColumns);
+                int columnIndex = ColumnLookup.GetColumnIndex(templateItem, columnName, AllowedImportColumns);
                 if (columnIndex != -1)
                     columnValues[columnIndex] = importParams[columnName];
             }
@@ -84,8 +84,8 @@ namespace AccountImport
             // Empty cells and the "N/A" text, in either the current UI language or English, count
             // as success and leave the order unchanged. This lets exported sheets round-trip.
             if (string.IsNullOrEmpty(value)
-                || Localizer.GetString("general.N_A") == value
-                || Localizer.GetStringForCulture("general.N_A", "en") == value)
+                || Charting.Localization2.Translate("general.N_A") == value
+                || Charting.Localization2.TranslateIn("general.N_A", "en") == value)
                 return new ItemUpdateResult(true, string.Empty);
 
             return new ItemUpdateResult(TrySetColumnValue(item.Order, columnIndex, value), string.Empty);
@@ -134,7 +134,7 @@ namespace AccountImport
                 case 6:
                     if (ColumnLookup.TryParseDouble(value, out double limitPrice))
                     {
-                        basketOrder.SetLimitPrice(limitPrice);
+                        basketOrder.SetPrice(limitPrice);
                         return true;
                     }
                     break;
@@ -252,7 +252,7 @@ namespace AccountImport
                     basketOrder.SetComment(GetComment(value));
                     if (!string.IsNullOrEmpty(value))
                     {
-                        basketOrder.AdvancedParams = BuildAdvancedParams(value);
+                        basketOrder.AdvancedParameters = BuildAdvancedParams(value);
                         return true;
                     }
                     break;
@@ -291,8 +291,8 @@ namespace AccountImport
         {
             // Parameter names are matched in the UI language first and then in English, so files
             // from either locale import.
-            return parsedAdvancedParams.TryGetValue(Localizer.GetString(name), out value)
-                || parsedAdvancedParams.TryGetValue(Localizer.GetStringForCulture(name, "en"), out value);
+            return parsedAdvancedParams.TryGetValue(Charting.Localization2.Translate(name), out value)
+                || parsedAdvancedParams.TryGetValue(Charting.Localization2.TranslateIn(name, "en"), out value);
         }
 
         private string GetComment(string advancedParamsStr)
@@ -358,7 +358,7 @@ namespace AccountImport
 
         public int GetColumnIndex(string columnName)
         {
-            return ColumnLookup.FindColumnIndex(templateItem, columnName, AllowedImportColumns);
+            return ColumnLookup.GetColumnIndex(templateItem, columnName, AllowedImportColumns);
         }
     }
 }

@@ -34,15 +34,10 @@ namespace AccountImport
                 if (column == null || string.IsNullOrEmpty(column.HeaderKey))
                     continue;
                 if (string.Equals(name, column.HeaderKey, StringComparison.OrdinalIgnoreCase)
-                    || string.Equals(name, Localizer.GetString(column.HeaderKey)?.Trim(), StringComparison.CurrentCultureIgnoreCase))
+                    || string.Equals(name, Charting.Localization2.Translate(column.HeaderKey)?.Trim(), StringComparison.CurrentCultureIgnoreCase))
                     return index;
             }
             return -1;
-        }
-
-        public static int FindColumnIndex(object item, string columnName, List<int> allowedColumns)
-        {
-            return GetColumnIndex(item, columnName, allowedColumns);
         }
 
         /// <summary>The symbols (on every route) whose display name is the given name, ignoring case.</summary>

@@ -34,14 +34,14 @@ namespace AccountImport
 
         public List<string> DefaultHeaders => defaultHeaders;
 
-        public string Title => Localizer.GetString("screen.ImportPositions.Title");
+        public string Title => Charting.Localization2.Translate("screen.ImportPositions.Title");
         private ImportPositionItem importedPositionEmpty;
         private OrderBuilder orderBuilder;
         private void InitOrderBuilder()
         {
             orderBuilder = new OrderBuilder(AppContext.AppSession().AccountData);
-            orderBuilder.AddAccountGroupValidator(new Func<List<MamAccount>, AccountGroup, string, bool>(OrderEntryChecks.CheckAccountGroup));
-            orderBuilder.AddOrderValidator(new Func<List<MamAccount>, MamAccount, InstrumentDescription, double, double, int, int, DateTime, double, ProductType, bool>(OrderEntryChecks.CheckOrder));
+            orderBuilder.AddAccountGroupValidator(new Func<List<MamAccount>, AccountGroup, string, bool>(OrderEntryChecks.ConfirmGroupOrder));
+            orderBuilder.AddOrderValidator(new Func<List<MamAccount>, MamAccount, InstrumentDescription, double, double, int, int, DateTime, double, ProductType, bool>(OrderEntryChecks.ShowOrderDialog));
         }
         public ImportPositionsScreen()
         {
@@ -50,23 +50,23 @@ namespace AccountImport
             allowedImportColumns = new List<int>() { 0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15, 16 };
             defaultHeaders = new List<string>()
             {
-                Localizer.GetString("screen.ImportPositions.Account"),
-                Localizer.GetString("screen.ImportPositions.Symbol"),
-                Localizer.GetString("screen.ImportPositions.Route"),
-                Localizer.GetString("screen.ImportPositions.Price"),
-                Localizer.GetString("screen.ImportPositions.OpenTime"),
-                Localizer.GetString("screen.ImportPositions.Side"),
-                Localizer.GetString("screen.ImportPositions.Amount"),
-                Localizer.GetString("screen.ImportPositions.PowerOfAttorney"),
-                Localizer.GetString("screen.ImportPositions.OrderAlgorithm"),
-                Localizer.GetString("screen.ImportPositions.OnBehalfOf"),
-                Localizer.GetString("screen.ImportPositions.ReceivedBy"),
-                Localizer.GetString("screen.ImportPositions.Commission"),
-                Localizer.GetString("screen.ImportPositions.Spread"),
-                Localizer.GetString("screen.ImportPositions.Counterparty"),
-                Localizer.GetString("screen.ImportPositions.Exchange"),
-                Localizer.GetString("screen.ImportPositions.CrossRate"),
-                Localizer.GetString("screen.ImportPositions.Comment")
+                Charting.Localization2.Translate("screen.ImportPositions.Account"),
+                Charting.Localization2.Translate("screen.ImportPositions.Symbol"),
+                Charting.Localization2.Translate("screen.ImportPositions.Route"),
+                Charting.Localization2.Translate("screen.ImportPositions.Price"),
+                Charting.Localization2.Translate("screen.ImportPositions.OpenTime"),
+                Charting.Localization2.Translate("screen.ImportPositions.Side"),
+                Charting.Localization2.Translate("screen.ImportPositions.Amount"),
+                Charting.Localization2.Translate("screen.ImportPositions.PowerOfAttorney"),
+                Charting.Localization2.Translate("screen.ImportPositions.OrderAlgorithm"),
+                Charting.Localization2.Translate("screen.ImportPositions.OnBehalfOf"),
+                Charting.Localization2.Translate("screen.ImportPositions.ReceivedBy"),
+                Charting.Localization2.Translate("screen.ImportPositions.Commission"),
+                Charting.Localization2.Translate("screen.ImportPositions.Spread"),
+                Charting.Localization2.Translate("screen.ImportPositions.Counterparty"),
+                Charting.Localization2.Translate("screen.ImportPositions.Exchange"),
+                Charting.Localization2.Translate("screen.ImportPositions.CrossRate"),
+                Charting.Localization2.Translate("screen.ImportPositions.Comment")
             };
             InitOrderBuilder();
             // This item has no position and no terminal. It is used for column-name lookup and is
@@ -193,7 +193,7 @@ namespace AccountImport
                 case 0://Account
                     // A login that is not found leaves TradingAccount null. TrySubmitPosition then
                     // refuses the row.
-                    importedPosition.TradingAccount = AppContext.AppSession().AccountData.GetUsers().FindAccount(value);
+                    importedPosition.TradingAccount = AppContext.AppSession().AccountData.GetAccountCache().FindAccount(value);
                     if (importedPosition.TradingAccount == null)
                     {
                         return new ItemUpdateResult(false, string.Empty);
@@ -226,7 +226,7 @@ namespace AccountImport
                 case 7://PowerOfAttorney
                     if (!String.IsNullOrEmpty(value))
                     {
-                        var poaAcc = AppContext.AppSession().AccountData.GetUsers().FindUser(value);
+                        var poaAcc = AppContext.AppSession().AccountData.GetAccountCache().FindUser(value);
                         // A user who is not found is stored as "-1" rather than left empty. An
                         // empty cell leaves the earlier value unchanged.
                         importedPosition.PowerOfAttorney = poaAcc != null ? OrderTypes.PowerOfAttorneyService.ResolveUserId(poaAcc.Pin, importedPosition.TradingAccount) : "-1";
@@ -359,7 +359,7 @@ namespace AccountImport
                     // possibly empty.
                     if (value.Length > 128)
                     {
-                        return new ItemUpdateResult(false, Localizer.GetString("panel.OE.IncorrectCommentLenght"));
+                        return new ItemUpdateResult(false, Charting.Localization2.Translate("panel.OE.IncorrectCommentLenght"));
                     }
                     importedPosition.Comment = value;
                     return new ItemUpdateResult(true, string.Empty);
@@ -484,7 +484,7 @@ namespace AccountImport
                     return false;
                 // When the terminal shows amounts in units instead of lots, the amount is divided
                 // by the lot size. For example, 250000 with a lot size of 100000 gives 2.5 lots.
-                var quantity = !AppContext.AppSession().GetTerminal().IsAmountInLots()
+                var quantity = !AppContext.AppSession().GetSession().IsAmountInLots()
                     ? importedPosition.Amount / instrumentInfo.LotSize
                     : importedPosition.Amount;
 
@@ -509,15 +509,15 @@ namespace AccountImport
                 orderBuilder.SetOpenTime(importedPosition.OpenTime.ToUniversalTime().Ticks); // Open time
                 orderBuilder.SetCommission(0);
                 orderBuilder.SetPowerOfAttorney(importedPosition.PowerOfAttorney);
-                orderBuilder.SetExecutionAlgorithm(importedPosition.ExecutionAlgorithm == null ? (int?)null : (int?)importedPosition.ExecutionAlgorithm);
-                orderBuilder.SetExtraParameters(importedPosition.ExtraParameters);
+                orderBuilder.SetReceivedBy(importedPosition.ExecutionAlgorithm == null ? (int?)null : (int?)importedPosition.ExecutionAlgorithm);
+                orderBuilder.SetAdvancedParams(importedPosition.ExtraParameters);
                 orderBuilder.SetPrice(importedPosition.OpenPrice);
                 // NaN marks that there is no trigger price for this position.
                 orderBuilder.SetTriggerPrice(Double.NaN);
                 orderBuilder.SetCounterparty(importedPosition.GetCounterpartyName());
-                orderBuilder.SetManualSpread(importedPosition.ManualSpreadPlan);
+                orderBuilder.SetSpread(importedPosition.ManualSpreadPlan);
                 orderBuilder.SetComment(importedPosition.Comment);
-                if (orderBuilder.Validate(AppContext.AppSession().GetTerminal(), true))
+                if (orderBuilder.Validate(AppContext.AppSession().GetSession(), true))
                 {
                     return orderBuilder.Send((object)true, false, (object)null);
                 }
@@ -538,8 +538,8 @@ namespace AccountImport
         {
             if (orderBuilder != null)
             {
-                orderBuilder.RemoveAccountGroupValidator(new Func<List<MamAccount>, AccountGroup, string, bool>(OrderEntryChecks.CheckAccountGroup));
-                orderBuilder.RemoveOrderValidator(new Func<List<MamAccount>, MamAccount, InstrumentDescription, double, double, int, int, DateTime, double, ProductType, bool>(OrderEntryChecks.CheckOrder));
+                orderBuilder.RemoveAccountGroupValidator(new Func<List<MamAccount>, AccountGroup, string, bool>(OrderEntryChecks.ConfirmGroupOrder));
+                orderBuilder.RemoveOrderValidator(new Func<List<MamAccount>, MamAccount, InstrumentDescription, double, double, int, int, DateTime, double, ProductType, bool>(OrderEntryChecks.ShowOrderDialog));
             }
         }
     }

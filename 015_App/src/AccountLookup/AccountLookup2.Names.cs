@@ -16,38 +16,10 @@ namespace AccountLookup
             set { ShowEnabled = value; }
         }
 
-        public bool AdvancedVisible
-        {
-            get { return ShowEnabled; }
-            set { ShowEnabled = value; }
-        }
-
         public bool IsShown
         {
             get { return ShowEnabled; }
             set { ShowEnabled = value; }
-        }
-
-        public bool ShowSelector
-        {
-            get { return ShowEnabled; }
-            set { ShowEnabled = value; }
-        }
-
-        public event Action<List<com.TalnoNor.Trading.cache.Account>> AccountsChanged
-        {
-            add { SelectedItemsChanged += value; }
-            remove { SelectedItemsChanged -= value; }
-        }
-
-        /// <summary>
-        /// UseAllItem (the lookup's "All accounts" entry) under its hashed name: the phone-deal check turns it off
-        /// together with AllowMultySelect, the two switches UserSelector turns on for this lookup.
-        /// </summary>
-        public bool axbm
-        {
-            get { return UseAllItem; }
-            set { UseAllItem = value; }
         }
 
         /// <summary>
@@ -64,13 +36,6 @@ namespace AccountLookup
         public void UpdateTexts()
         {
             Localize();
-        }
-
-        /// <summary>AccountsChanged under the ladder view's name.</summary>
-        public event Action<List<com.TalnoNor.Trading.cache.Account>> AccountsChangedEvent
-        {
-            add { SelectedItemsChanged += value; }
-            remove { SelectedItemsChanged -= value; }
         }
     }
 }

@@ -17,22 +17,10 @@ namespace AccountLookup
             set { UseAllItem = value; }
         }
 
-        public bool AllowNone
-        {
-            get { return AllowEmptySelection; }
-            set { AllowEmptySelection = value; }
-        }
-
         /// <summary>AddItems: the accounts offered, whether the choice is kept, the account selected.</summary>
         public void Fill(List<Account> accounts, bool saveChoice, Account selected)
         {
             AddItems(accounts, saveChoice, selected);
-        }
-
-        public event EventHandler SelectionChanged
-        {
-            add { StandardSelectedItemsChanged += value; }
-            remove { StandardSelectedItemsChanged -= value; }
         }
     }
 }

@@ -21,22 +21,6 @@ namespace AccountLookup
         /// </summary>
         public bool AutoWidth { get; set; }
 
-        /// <summary>AddItems under the chart panel's name for filling its account selector.</summary>
-        public void Populate(List<T> newItems, bool saveChoice, T defValue, bool setFirstItemByDefault = true)
-        {
-            AddItems(newItems, saveChoice, defValue, setFirstItemByDefault);
-        }
-
-        /// <summary>
-        /// AllowMultySelect under the report selector's name: a lookup whose choice is applied with the drop-down's OK
-        /// (several entries checked, then OK), as the users report selector turns it on beside UseAllItem.
-        /// </summary>
-        public bool Appliable
-        {
-            get { return AllowMultySelect; }
-            set { AllowMultySelect = value; }
-        }
-
         /// <summary>
         /// A multi-selection (the lookup's filter) is kept when the entries are loaded again: the entries still
         /// offered stay selected (matched by their text, as the single choice is). Off by default.
@@ -57,15 +41,5 @@ namespace AccountLookup
         /// balances panel's lookups turn it off, and the drop-down then shows the entries without the box).
         /// </summary>
         public bool AllowSearch { get; set; } = true;
-
-        /// <summary>
-        /// The selection the user applied (SelectedItemsChanged: a multi-selection is taken over with the
-        /// drop-down's OK, a single one on the click).
-        /// </summary>
-        public event Action<List<T>> SelectionApplied
-        {
-            add { SelectedItemsChanged += value; }
-            remove { SelectedItemsChanged -= value; }
-        }
     }
 }

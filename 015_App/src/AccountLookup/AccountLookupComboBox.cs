@@ -280,7 +280,7 @@ namespace AccountLookup
                 {
                     return customToolStripText;
                 }
-                return Localizer.GetString("autoHideToolStripItem.accountLookUp");
+                return Charting.Localization2.Translate("autoHideToolStripItem.accountLookUp");
             }
             set
             {
@@ -432,12 +432,12 @@ namespace AccountLookup
                     accountTree.ShowCheckBoxes = value;
                     // Nodes are updated in batch mode and refreshed once afterwards, instead of
                     // being redrawn per node.
-                    accountTree.IsUpdating = true;
+                    accountTree.IsDrawingSuspended = true;
                     foreach (var x in accountTree.FlattenedNodes.ToArray())
                     {
-                        x.CanCheck = footerVisible;
+                        x.Checkable = footerVisible;
                     }
-                    accountTree.IsUpdating = false;
+                    accountTree.IsDrawingSuspended = false;
                     accountTree.ScheduleRefresh();
                     if(ActiveLookup != null)
                     {
@@ -607,12 +607,12 @@ namespace AccountLookup
                 // syncs the box. Otherwise syncing the box would check or uncheck every node.
                 if (suppressEvents) return;
                 var nodesArray = accountTree.FlattenedNodes.ToArray();
-                accountTree.IsUpdating = true;
+                accountTree.IsDrawingSuspended = true;
                 for (int i = 0; i < nodesArray.Length; i++)
                 {
                     nodesArray[i].IsChecked = selectAllCheckBox.Checked;
                 }
-                accountTree.IsUpdating = false;
+                accountTree.IsDrawingSuspended = false;
                 accountTree.ScheduleRefresh();
             }
             protected bool MatchesFilter(string text, SearchConstraints orSearch)
@@ -623,11 +623,11 @@ namespace AccountLookup
             {
                 var node = new FunctionNode(group.ToString());
                 node.Object = new ObjectInfo(group, group.ToString());
-                node.Icon = groupIcon;
-                node.SelectedIcon = checkedGroupIcon;
+                node.Image = groupIcon;
+                node.SelectedImage = checkedGroupIcon;
                 if (footerVisible)
                 {
-                    node.CanCheck = true;
+                    node.Checkable = true;
                 }
                 // Groups are preselected either when everything is selected or when their name is
                 // in the saved comma list.
@@ -651,8 +651,8 @@ namespace AccountLookup
             }
             private void SetAccountIcons(Account account, FunctionNode node)
             {
-                node.Icon = accountIcon;
-                node.SelectedIcon = checkedAccountIcon;
+                node.Image = accountIcon;
+                node.SelectedImage = checkedAccountIcon;
             }
             private FunctionNode GetGroupNode(GroupItem userGroup, QuickTree2 treeView, Hashtable types)
             {
@@ -670,13 +670,13 @@ namespace AccountLookup
                     else
                     {
                         group = new FunctionNode(userGroup.GetDisplayName());
-                        group.Icon = groupIcon;
+                        group.Image = groupIcon;
 
-                        group.SelectedIcon = checkedGroupIcon;
+                        group.SelectedImage = checkedGroupIcon;
                         group.Object = new ObjectInfo(userGroup, true, userGroup.GetDisplayName());
                         if (footerVisible)
                         {
-                            group.CanCheck = true;
+                            group.Checkable = true;
                         }
                         types.Add(key, group);
                         var groupsCollection = treeView.Nodes;
@@ -782,7 +782,7 @@ namespace AccountLookup
                     (accountNode.Object as ObjectInfo).UserID = account.UserID;
                     if (footerVisible)
                     {
-                        accountNode.CanCheck = true;
+                        accountNode.Checkable = true;
                     }
 
                     // The account of the logged-in user gets the extra marker icon; all other
@@ -810,8 +810,8 @@ namespace AccountLookup
                     }
                     if (isMamMode)
                     {
-                        accountNode.Icon = mamIcon;
-                        accountNode.SelectedIcon = mamCheckedIcon;
+                        accountNode.Image = mamIcon;
+                        accountNode.SelectedImage = mamCheckedIcon;
                     }
                     else if (userNode != null)
                     {
@@ -829,19 +829,19 @@ namespace AccountLookup
                             {
                                 optimizationStructure[account.UserID] = userNode;
                             }
-                            item.Icon = accountIcon;
-                            item.SelectedIcon = checkedAccountIcon;
+                            item.Image = accountIcon;
+                            item.SelectedImage = checkedAccountIcon;
 
                             SetAccountIcons(account, item);
                             if (((item.Object as ObjectInfo).Object as Account).User == Core2.AppContext.AppSession().AccountData.DCache.GetCurrentSession().GetUser())
                             {
                                 item.IconAlt = Core2.AppContext2.Current2().Icons().LoggedUserIcon();
-                                item.IconAltBrush = BrushFactory.ToColor(Core2.AppContext2.Current2().ThemeColors.Colors.AccountLookupLoggedColor);
+                                item.IconAltBrush = BrushFactory.CreateSolidBrush(Core2.AppContext2.Current2().ThemeColors.Colors.AccountLookupLoggedColor);
                             }
 
                             if (footerVisible)
                             {
-                                item.CanCheck = true;
+                                item.Checkable = true;
                             }
 
                             userNode.Children.Add(item);
@@ -851,8 +851,8 @@ namespace AccountLookup
 
                             groupNode = userNode;
 
-                            groupNode.Icon = userIcon;
-                            groupNode.SelectedIcon = checkedUserIcon;
+                            groupNode.Image = userIcon;
+                            groupNode.SelectedImage = checkedUserIcon;
 
                             // A pending selection of the old leaf moves to its copy, because the
                             // parent is no longer a leaf and would not be collected.
@@ -898,13 +898,13 @@ namespace AccountLookup
                 // The user icon is used only when no icon was set.
                 if (!string.IsNullOrEmpty(account.LockedBy))
                 {
-                    accountNode.Icon = lockedUserIcon;
-                    accountNode.SelectedIcon = checkedLockedIcon;
+                    accountNode.Image = lockedUserIcon;
+                    accountNode.SelectedImage = checkedLockedIcon;
                 }
-                else if(accountNode.Icon == null)
+                else if(accountNode.Image == null)
                 {
-                    accountNode.Icon = userIcon;
-                    accountNode.SelectedIcon = checkedUserIcon;
+                    accountNode.Image = userIcon;
+                    accountNode.SelectedImage = checkedUserIcon;
                 }
                 if(!string.IsNullOrEmpty(account.LockedBy))
                 {
@@ -969,7 +969,7 @@ namespace AccountLookup
                 // takes effect on the next load. When the flag is on, accounts are nested under
                 // their user groups in AddAccountNode.
                 Core2.AppContext.AppSession().RefreshSettings();
-                isHtmlTerminal = Core2.AppContext.AppSession().AccountData.GetBoolProperty("TERMINAL_HTML") || Core2.FeatureToggles.IsLinkingActive();
+                isHtmlTerminal = Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("TERMINAL_HTML") || ActionGate.IsMultiAccountMode();
                 try
                 {
                     #region Reading data
@@ -1025,14 +1025,14 @@ namespace AccountLookup
                     FunctionNode accGroup = null;
                     if (groups.Count > 0)
                     {
-                        accGroup = new FunctionNode(Localizer.GetString("Account groups"));
-                        accGroup.Icon = groupIcon;
-                        accGroup.SelectedIcon = checkedGroupIcon;
+                        accGroup = new FunctionNode(Charting.Localization2.Translate("Account groups"));
+                        accGroup.Image = groupIcon;
+                        accGroup.SelectedImage = checkedGroupIcon;
                         accGroup.Object = new ObjectInfo(true);
 
                         if (footerVisible)
                         {
-                            accGroup.CanCheck = true;
+                            accGroup.Checkable = true;
                         }
                         AccountGroup group = null;
                         for (int i = 0; i < groups.Count; i++)
@@ -1081,10 +1081,10 @@ namespace AccountLookup
                     // empty group never appears.
                     if (userHidddenAccounts.Count > 0)
                     {
-                        FunctionNode hiddenAccountsGroup = new FunctionNode(Localizer.GetString("AdvancedAccountLookup.Linked accounts"));
-                        hiddenAccountsGroup.Icon = linkedIcon;
-                        hiddenAccountsGroup.SelectedIcon = linkedCheckedIcon;
-                        hiddenAccountsGroup.CanCheck = ShowSelectionFooter;
+                        FunctionNode hiddenAccountsGroup = new FunctionNode(Charting.Localization2.Translate("AdvancedAccountLookup.Linked accounts"));
+                        hiddenAccountsGroup.Image = linkedIcon;
+                        hiddenAccountsGroup.SelectedImage = linkedCheckedIcon;
+                        hiddenAccountsGroup.Checkable = ShowSelectionFooter;
 
                         var added = false;
                         foreach (var account in userHidddenAccounts)
@@ -1094,10 +1094,10 @@ namespace AccountLookup
                                 added = true;
                                 var acc = new FunctionNode(account.ToString());
                                 acc.Object = new ObjectInfo(account, account.ToString());
-                                acc.CanCheck = footerVisible;
+                                acc.Checkable = footerVisible;
                                 (acc.Object as ObjectInfo).UserID = account.UserID;
-                                acc.Icon = accountIcon;
-                                acc.SelectedIcon = checkedAccountIcon;
+                                acc.Image = accountIcon;
+                                acc.SelectedImage = checkedAccountIcon;
                                 hiddenAccountsGroup.Children.Add(acc);
                                 if (isAllSelected || (filterList != null && filterList.Contains(acc.Text)))
                                 {
@@ -1384,7 +1384,7 @@ namespace AccountLookup
                 }
                 okButton.Enabled = checkedNodes.Count > 0;
 
-                var acceptText = Localizer.GetString("AdvancedAccountLookup.Select");
+                var acceptText = Charting.Localization2.Translate("AdvancedAccountLookup.Select");
                 // For example, with 3 leaves checked the button reads the "Select" text followed
                 // by " [3]". With none checked it shows the plain text and is disabled.
                 this.okButton.Text = checkedNodes.Count > 0 ? (acceptText + " [" + checkedNodes.Count.ToString() + "]") : acceptText;
@@ -1459,11 +1459,11 @@ namespace AccountLookup
             }
             public override void Localize()
             {
-                okButton.Text = Localizer.GetString("AdvancedAccountLookup.Add");
-                cancelButton.Text = Localizer.GetString("AdvancedAccountLookup.Cancel");
-                selectAllCheckBox.Text = Localizer.GetString("AdvancedAccountLookup.Select All");
-                multiSelectCheckBox.Text = Localizer.GetString("AdvancedAccountLookup.Multy select");
-                filterTextBox.WatermarkText = Localizer.GetString("AdvancedAccountLookup.filterTextBox.WatermarkText");
+                okButton.Text = Charting.Localization2.Translate("AdvancedAccountLookup.Add");
+                cancelButton.Text = Charting.Localization2.Translate("AdvancedAccountLookup.Cancel");
+                selectAllCheckBox.Text = Charting.Localization2.Translate("AdvancedAccountLookup.Select All");
+                multiSelectCheckBox.Text = Charting.Localization2.Translate("AdvancedAccountLookup.Multy select");
+                filterTextBox.WatermarkText = Charting.Localization2.Translate("AdvancedAccountLookup.filterTextBox.WatermarkText");
             }
             protected override void OnShown(EventArgs e)
             {

@@ -29,8 +29,8 @@ namespace AccountLookup
                 if (Charting.AppConfig.CreateArchive(package, Charting.AppConfig.GetLatestFiles(Charting.AppConfig.AppDataLogsFolder, int.MaxValue).ToArray()))
                     Process.Start(Charting.AppConfig.AppDataAppFolder);
             });
-            Register("MORE_ONBOARDING", (object parameter) => ShowOnBoarding());
-            Register("MORE_BROKER_INFO", (object parameter) => ShowBrokerInfo());
+            Register("MORE_ONBOARDING", (object parameter) => com.TalnoNor.Trading.controls.element.OnBoarding.OnBoardingWindow.ShowWindow());
+            Register("MORE_BROKER_INFO", (object parameter) => com.TalnoNor.Trading.controls.screen.BrokerInfoScreenWPF.ShowScreen());
             Register("MORE_ABOUT", (object parameter) => ShowAbout());
             Register("EXTERNAL_TRADING_TOOLS", (object parameter) => AccountPerformance.ExternalTradingToolsForm.ShowForm(mainForm,
                 Charting.ActiveTradeManager.CurrentSession.GetExternalLinks().Where(link => link.Type == ExternalLinkType.TradingCentral || link.Type == ExternalLinkType.Autochartist).ToList()));
@@ -42,18 +42,6 @@ namespace AccountLookup
                     App.Panels.BrowserPanel.OpenUrl(link.Url, link.UseInternalBrowser);
                 }
             });
-        }
-
-        // The on-boarding, broker information and about windows are WPF: under Mono each of these methods
-        // fails as a whole, and the registry logs it.
-        private static void ShowOnBoarding()
-        {
-            com.TalnoNor.Trading.controls.element.OnBoarding.OnBoardingWindow.ShowWindow();
-        }
-
-        private static void ShowBrokerInfo()
-        {
-            com.TalnoNor.Trading.controls.screen.BrokerInfoScreenWPF.ShowScreen();
         }
 
         // The about window's caption names the program.

@@ -130,25 +130,6 @@ namespace AccountLookup
         }
 
         /// <summary>
-        /// A toolbar button dropped into a workspace: its command runs, and the panel it opens takes
-        /// the drop's place (the workspace's placement was set first).
-        /// </summary>
-        public void UpdateDockContainer(RibbonCommand command)
-        {
-            Execute(command);
-        }
-
-        public Task ExecuteAsync(string id, object parameter)
-        {
-            return Execute(id, parameter);
-        }
-
-        public Task Dispatch(string id, object parameter)
-        {
-            return Execute(id, parameter);
-        }
-
-        /// <summary>
         /// "PANELS_" + type id: a new panel of that type in the active workspace.
         /// </summary>
         public void OpenPanel(string id)

@@ -323,7 +323,7 @@ public partial class AdvancedLookup<T> : AdvancedComboBox, ILocalizable, IContai
     AutoComplete = true;
     OneItemMode = true;
     SelectAlways = false;
-    TooltipManager.Current2().SetTooltip(this.comboTextBox, string.Empty, false, false);
+    TooltipManager.Current2().SetToolTip(this.comboTextBox, string.Empty, false, false);
     ThemeChanged();
     Localize();
   }
@@ -597,7 +597,7 @@ public partial class AdvancedLookup<T> : AdvancedComboBox, ILocalizable, IContai
   public override void ThemeChanged()
   {
     base.ThemeChanged();
-    this.Font = Core2.AppContext2.Current2().GetFontSettings().GetDefaultFont();
+    this.Font = Core2.AppContext2.Current2().GetFonts().GetDefaultFont();
     UpdateColor();
     this.Refresh();
   }
@@ -634,8 +634,8 @@ public partial class AdvancedLookup<T> : AdvancedComboBox, ILocalizable, IContai
     {
       // The header key supplies the main text and the main key supplies the error text, following
       // the parameter order of ShowHint.
-      string key_mainText = Resources.Localizer.GetString(HeaderTextKey);
-      string key_errorText = Resources.Localizer.GetString(MainTextKey);
+      string key_mainText = Charting.Localization2.Translate(HeaderTextKey);
+      string key_errorText = Charting.Localization2.Translate(MainTextKey);
       Controls2.ValidationHint.ShowHint(this, key_mainText, key_errorText, Controls2.HintKind.Error, true);
     }
     this.Refresh();

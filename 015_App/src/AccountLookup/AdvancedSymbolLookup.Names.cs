@@ -13,13 +13,6 @@ namespace AccountLookup
         /// </summary>
         public event ScreenEventHandler FilterRequested;
 
-        /// <summary>SymbolChanged under the name the chart panel unwires it by (it wires the same handler to SymbolChanged).</summary>
-        public event ScreenEventHandler SelectedItemsChange
-        {
-            add { SymbolChanged += value; }
-            remove { SymbolChanged -= value; }
-        }
-
         /// <summary>
         /// Loads the instrument whose name the text holds, as picking it in the drop-down does (SelectInstrument);
         /// a name the instrument cache does not know selects nothing.
@@ -33,20 +26,6 @@ namespace AccountLookup
         public bool IsBusy
         {
             get { return DataProvider != null && DataProvider.IsBusy; }
-        }
-
-        /// <summary>SymbolChanged: raised when the lookup's instrument changes.</summary>
-        public event ScreenEventHandler SelectedInstrumentChanged
-        {
-            add { SymbolChanged += value; }
-            remove { SymbolChanged -= value; }
-        }
-
-        /// <summary>SymbolChanged under the ladder view's name.</summary>
-        public event ScreenEventHandler SymbolChangedEvent
-        {
-            add { SymbolChanged += value; }
-            remove { SymbolChanged -= value; }
         }
 
         /// <summary>The lookup's instrument (SelectedInstrument), as the ladder view hands it to its order entry.</summary>
@@ -70,12 +49,6 @@ namespace AccountLookup
         /// <summary>An instrument picked from the list is looked up again by its description (off: it is taken as picked); on by default.</summary>
         public bool SearchOnItem { get; set; } = true;
 
-        /// <summary>The lookup's model (the instruments it offers), as the chart's symbol action hands it to the symbol dialog.</summary>
-        public InstrumentDataProvider SymbolsText
-        {
-            get { return DataProvider; }
-        }
-
         /// <summary>How the lookup lists its instruments: by symbol (BySymbol, Alphabetical), else as the instrument cache gives them.</summary>
         public void SetSortType(Data2.InstrumentSortType sortType)
         {
@@ -95,12 +68,6 @@ namespace AccountLookup
         public LorbeVik.Cache.Instruments.InstrumentDescription Description
         {
             get { return SelectedInstrument?.InstrumentDescription; }
-        }
-
-        /// <summary>SelectInstrument(instrument, skipSearchByName) under the chart panel's name for it.</summary>
-        public System.Threading.Tasks.Task SetInstrument(TradableInstrument instrument, bool skipSearchByName)
-        {
-            return SelectInstrument(instrument, skipSearchByName);
         }
 
         /// <summary>
@@ -123,17 +90,6 @@ namespace AccountLookup
             SelectedInstrument = instruments[index];
         }
 
-        /// <summary>The lookup's model (DataProvider) and its replacement (SetLookupDataProvider), as the option trader checks and sets it.</summary>
-        public InstrumentDataProvider DataSource
-        {
-            get { return DataProvider; }
-        }
-
-        public void SetDataSource(InstrumentDataProvider dataSource)
-        {
-            SetLookupDataProvider(dataSource);
-        }
-
         /// <summary>ResetLookup: clears the typed text and shows the given instrument (or all).</summary>
         public void ResetInstrument(TradableInstrument lastSymbol, bool selectAll)
         {
@@ -144,12 +100,6 @@ namespace AccountLookup
         public void Reset(TradableInstrument lastSymbol, bool selectAll)
         {
             ResetLookup(lastSymbol, selectAll);
-        }
-
-        /// <summary>The lookup's model (DataProvider).</summary>
-        public InstrumentDataProvider LookupDataProvider
-        {
-            get { return DataProvider; }
         }
 
         /// <summary>LoadThemeResources: reloads the theme's icons, pens and brushes and repaints.</summary>
@@ -171,18 +121,6 @@ namespace AccountLookup
         public bool IsEditing
         {
             get { return hasPendingSearch; }
-        }
-
-        /// <summary>SetInstrumentTypeFilter under the instrument details panel's name: the kinds of instruments listed.</summary>
-        public void SetAvailableTypes(SymbolOptions.SymbolOptions2 lookupInstrumentTypes)
-        {
-            SetInstrumentTypeFilter(lookupInstrumentTypes);
-        }
-
-        /// <summary>The selected instrument, as the option trader's panel reads the lookup's selection.</summary>
-        public TradableInstrument SelectedItem
-        {
-            get { return SelectedInstrument; }
         }
     }
 }

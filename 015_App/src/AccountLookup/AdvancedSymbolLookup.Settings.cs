@@ -24,11 +24,6 @@ namespace AccountLookup
             set { IsListModeEnabled = value; }
         }
 
-        public bool IsMultiSelect
-        {
-            get { return IsListModeEnabled; }
-        }
-
         /// <summary>The single instrument picked (SelectedInstrument).</summary>
         public TradableInstrument Instrument
         {

@@ -123,7 +123,7 @@ namespace AccountLookup
                 }
                 else
                 {
-                    TooltipManager.GetInstance().Show(textBox, Localizer.GetString(IncorrectSymbolKey), Localizer.GetString(SymbolNotExistKey), textBox.RectangleToScreen(textBox.ClientRectangle), true, true);
+                    TooltipManager.GetInstance().Show(textBox, Charting.Localization2.Translate(IncorrectSymbolKey), Charting.Localization2.Translate(SymbolNotExistKey), textBox.RectangleToScreen(textBox.ClientRectangle), true, true);
                 }
 
                 ApplyColors();
@@ -213,7 +213,7 @@ namespace AccountLookup
         /// Gets the type of the lookup instrument.
         /// </summary>
         /// <value>The type of the lookup instrument.</value>
-        public LookupInstrumentType InstrumentTypeFilter { get { return DataProvider?.InstrumentTypeFilter ?? default(LookupInstrumentType); } }
+        public LookupInstrumentType InstrumentTypeFilter { get { return DataProvider?.InputMode ?? default(LookupInstrumentType); } }
 
         /// <summary>
         /// Gets or sets a value indicating whether lookup multi select mode.
@@ -570,7 +570,7 @@ namespace AccountLookup
             hoverBrush = AppContext2.Current2().ThemeColors.Brushes.InputAlternativeBackgroundHoverBrush;
             activeBrush = AppContext2.Current2().ThemeColors.Brushes.InputAlternativeBackgroundActiveBrush;
             disabledBrush = AppContext2.Current2().ThemeColors.Brushes.InputAlternativeBackgroundDisabledBrush;
-            countTextBrush = BrushFactory.ToColor(colors.AdvancedCombobox_ForegroundDisabledColor);
+            countTextBrush = BrushFactory.CreateSolidBrush(colors.AdvancedCombobox_ForegroundDisabledColor);
             nonFixedDelayIcon = theme.GetBitmap("components.lookup.12x14_icon _non_fixed_ list_delay.png", false);
             menuIconNormal = theme.GetBitmap("b_toolbar.toolStripMenuIcons.select_symbol_regular.png", false);
             menuIconHover = theme.GetBitmap("b_toolbar.toolStripMenuIcons.select_symbol_hover.png", false);
@@ -582,12 +582,12 @@ namespace AccountLookup
         public void Localize()
         {
             textBox.Font = AppContext2.Current2().GetFonts().DefaultFont;
-            descriptionText = Localizer.GetString("AdvancedSymbolLookUpNew.SymbolInfo.descr");
-            syntheticText = Localizer.GetString("IsAllowedResponceReason.NotAllowedForSynthetic");
-            tooltipText = Localizer.GetString("panel.newOrderEntry.symbolsLookup.ToolTip");
+            descriptionText = Charting.Localization2.Translate("AdvancedSymbolLookUpNew.SymbolInfo.descr");
+            syntheticText = Charting.Localization2.Translate("IsAllowedResponceReason.NotAllowedForSynthetic");
+            tooltipText = Charting.Localization2.Translate("panel.newOrderEntry.symbolsLookup.ToolTip");
             UpdateTooltip();
 
-            ToolStripItemText = Localizer.GetString("autoHideToolStripItem.symbolLookUp");
+            ToolStripItemText = Charting.Localization2.Translate("autoHideToolStripItem.symbolLookUp");
             if (SelectedInstrument != null)
             {
                 if (!IsAllSelected)
@@ -707,7 +707,7 @@ namespace AccountLookup
                 lookupInstrumentType &= ~InstrumentSortType.Portfolio;
             }
 
-            if (Utils.AnalyticsIsRunning)
+            if (Utils.GAEnabled)
             {
                 lookupInstrumentType &= ~InstrumentSortType.SpotFx;
             }
@@ -1022,7 +1022,7 @@ namespace AccountLookup
 
             bool flag = isDropDownHovered;
             // The icon acts as a hover target for details unless analytics is running.
-            isDropDownHovered = IconArea.Contains(mevent.Location) && !Utils.AnalyticsIsRunning;
+            isDropDownHovered = IconArea.Contains(mevent.Location) && !Utils.GAEnabled;
 
             if (isDropDownHovered != flag)
             {

@@ -64,11 +64,5 @@ namespace AccountLookup
 			get { return this.currentFilter; }
 			set { this.currentFilter = value; }
 		}
-
-		/// <summary>The static Populate under the hashed name the instruments-defaults lookup calls it by.</summary>
-		public static void aeww(InstrumentQuickTree quickTree, List<TradeInstrument> populateList, string currentNameFilter, List<string> currentExchangeFilter, List<InstrumentTypeEnum> currentTypeFilter, List<TradeInstrument> lastSelectedInstruments, HashSet<InstrumentTypeEnum> instrTypesToIgnore = null, bool isInstrumentsDefaultsMode = false, HashSet<InstrumentTypeEnum> existingInstumentTypes = null, UpdateUiCallback UpdateUICallback = null)
-		{
-			Populate(quickTree, populateList, currentNameFilter, currentExchangeFilter, currentTypeFilter, lastSelectedInstruments, instrTypesToIgnore, isInstrumentsDefaultsMode, existingInstumentTypes, UpdateUICallback);
-		}
 	}
 }

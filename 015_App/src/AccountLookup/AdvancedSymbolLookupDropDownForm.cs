@@ -162,7 +162,7 @@ namespace AccountLookup
 
 		private void HideToolTip_Click(object sender, EventArgs e)
 		{
-			ToolTipManager.Current2().HideTooltip(this);
+			ToolTipManager.Current().HideTooltip(this);
 		}
 
 		private void viewModeButton_Click(object sender, EventArgs e)
@@ -225,8 +225,8 @@ namespace AccountLookup
 			{
 				// The placeholder child of a strike-level node carries the forward instrument. It
 				// is read before Nodes.Clear, which removes it.
-				TradeInstrument forwardInstrument = ((ev.Node.Nodes.Count > 0) ? (ev.Node.Nodes[0].Tag as TradeInstrument) : null);
-				ev.Node.Nodes.Clear();
+				TradeInstrument forwardInstrument = ((ev.Node.Childs.Count > 0) ? (ev.Node.Childs[0].Tag as TradeInstrument) : null);
+				ev.Node.Childs.Clear();
 				if (forwardInstrument != null)
 				{
 					this.LazyLoadStrikeOnExpand(ev.Node, forwardInstrument);
@@ -242,7 +242,7 @@ namespace AccountLookup
 			{
 				// For an expiry-level node, the instrument comes from its first grandchild, two
 				// levels down, because the node's own Tag is not the instrument.
-				savedInstrument = ((ev.Node.Nodes.Count > 0 && ev.Node.Nodes[0].Nodes.Count > 0) ? (ev.Node.Nodes[0].Nodes[0].Tag as TradeInstrument) : null);
+				savedInstrument = ((ev.Node.Childs.Count > 0 && ev.Node.Childs[0].Childs.Count > 0) ? (ev.Node.Childs[0].Childs[0].Tag as TradeInstrument) : null);
 			}
 			// Options load contracts first and expiries second. Futures load only when the node's
 			// marker names the matching step, so an ordinary future node does not trigger a load.
@@ -290,7 +290,7 @@ namespace AccountLookup
 			this.quickTree.InvalidateLayout();
 			this.quickTree.RequestRedraw();
 			MainForm.Instance.BeginInvoke(new Action(() => this.IsLoading = true));
-			foreach (InstrumentTreeNode childNode in quickTreeNode.Nodes)
+			foreach (InstrumentTreeNode childNode in quickTreeNode.Childs)
 			{
 				if (!childNode.IsBusy)
 				{
@@ -307,33 +307,33 @@ namespace AccountLookup
 			{
 				return;
 			}
-			quickTreeNode.Nodes.Clear();
+			quickTreeNode.Childs.Clear();
 			foreach (TradeInstrument instr in expirations)
 			{
 				// Expiries from different series on the same date get distinct labels. Example:
 				// series "W1" on 03/15 gives "W1 (3/15/2024)" in short-date form; without a series
 				// name the label is just the date.
 				string expDateText = (!string.IsNullOrEmpty(instr.SeriesGroupName)) ? (instr.SeriesGroupName + " (" + instr.ExpDate.ToShortDateString() + ")") : instr.ExpDate.ToShortDateString();
-				InstrumentTreeNode expDateNode = quickTreeNode.Nodes.Find((InstrumentTreeNode a) => a.Text == expDateText);
+				InstrumentTreeNode expDateNode = quickTreeNode.Childs.Find((InstrumentTreeNode a) => a.Text == expDateText);
 				if (expDateNode == null)
 				{
 					expDateNode = new InstrumentTreeNode(expDateText);
-					expDateNode.ShowCheckBox = this.showCheckBoxes;
+					expDateNode.HasCheckbox = this.showCheckBoxes;
 					expDateNode.IsBusy = true;
-					quickTreeNode.Nodes.Add(expDateNode);
+					quickTreeNode.Childs.Add(expDateNode);
 				}
 				// A PutCall of 0 is labelled Call and any other value Put, so the node text is
 				// e.g. "105.5 Call". Lookup by text merges duplicate strikes.
 				string strike = instr.StrikePrice.ToString() + " " + ((instr.PutCall == 0) ? "Call" : "Put");
-				InstrumentTreeNode strikeNode = expDateNode.Nodes.Find((InstrumentTreeNode a) => a.Text == strike);
+				InstrumentTreeNode strikeNode = expDateNode.Childs.Find((InstrumentTreeNode a) => a.Text == strike);
 				if (strikeNode == null)
 				{
 					strikeNode = new InstrumentTreeNode(strike)
 					{
 						Tag = instr
 					};
-					strikeNode.ShowCheckBox = true;
-					expDateNode.Nodes.Add(strikeNode);
+					strikeNode.HasCheckbox = true;
+					expDateNode.Childs.Add(strikeNode);
 				}
 				// A placeholder strike, with price -1 or 0 and Exp2 "fakeNonFixedInstrument",
 				// marks its expiry for a further strike load on expand.
@@ -369,7 +369,7 @@ namespace AccountLookup
 				result.Sort(new InstrumentComparer());
 				return result;
 			});
-			quickTreeNode.Nodes.Clear();
+			quickTreeNode.Childs.Clear();
 			// The placeholder was counted once as an option. It is subtracted here, and each real
 			// strike added below is counted again, so the totals reflect loaded strikes.
 			this.mergedDicCounts[InstrumentTypeEnum.OPTIONS] -= 1;
@@ -383,37 +383,37 @@ namespace AccountLookup
 					// Other underlyings place expiry groups directly under the root.
 					if (fakeInstr.ForwardBaseInstrument.isFutureSymbol())
 					{
-						parentNode = quickTreeNode.Nodes.Find((InstrumentTreeNode a) => a.Tag == (object)instr.ForwardBaseInstrument);
+						parentNode = quickTreeNode.Childs.Find((InstrumentTreeNode a) => a.Tag == (object)instr.ForwardBaseInstrument);
 						if (parentNode == null)
 						{
 							parentNode = new InstrumentTreeNode(instr.ForwardBaseInstrument.DisplayName, instr.ForwardBaseInstrument.Description, fakeInstr.TradingExchange)
 							{
 								Tag = instr.ForwardBaseInstrument
 							};
-							parentNode.Tag_Bitmap = quickTreeNode.Tag_Bitmap;
-							parentNode.Tag_Flag = InstrumentImageProvider.GetFlagImage(instr.ForwardBaseInstrument.CountryId, StretchStyle.width16);
-							parentNode.ShowCheckBox = this.showCheckBoxes;
+							parentNode.auxiliaryItemImage = quickTreeNode.auxiliaryItemImage;
+							parentNode.FlagImage = InstrumentImageProvider.GetFlagImage(instr.ForwardBaseInstrument.CountryId, StretchStyle.width16);
+							parentNode.HasCheckbox = this.showCheckBoxes;
 							parentNode.IsBusy = true;
-							quickTreeNode.Nodes.Add(parentNode);
+							quickTreeNode.Childs.Add(parentNode);
 						}
 					}
-					InstrumentTreeNode expDateNode = parentNode.Nodes.Find((InstrumentTreeNode a) => a.Text == instr.ExpDate.ToShortDateString());
+					InstrumentTreeNode expDateNode = parentNode.Childs.Find((InstrumentTreeNode a) => a.Text == instr.ExpDate.ToShortDateString());
 					if (expDateNode == null)
 					{
 						expDateNode = new InstrumentTreeNode(instr.ExpDate.ToShortDateString(), instr.SeriesDescription);
-						expDateNode.Tag_Bitmap = parentNode.Tag_Bitmap;
-						expDateNode.ShowCheckBox = this.showCheckBoxes;
+						expDateNode.auxiliaryItemImage = parentNode.auxiliaryItemImage;
+						expDateNode.HasCheckbox = this.showCheckBoxes;
 						expDateNode.IsBusy = true;
-						parentNode.Nodes.Add(expDateNode);
+						parentNode.Childs.Add(expDateNode);
 					}
 					InstrumentTreeNode strikeNode = new InstrumentTreeNode(instr.DisplayName, instr.Description, instr.TradingExchange)
 					{
 						Tag = instr
 					};
-					strikeNode.Tag_Bitmap = parentNode.Tag_Bitmap;
-					strikeNode.Tag_Flag = InstrumentImageProvider.GetFlagImage(instr.CountryId, StretchStyle.width16);
-					strikeNode.ShowCheckBox = this.showCheckBoxes;
-					expDateNode.Nodes.Add(strikeNode);
+					strikeNode.auxiliaryItemImage = parentNode.auxiliaryItemImage;
+					strikeNode.FlagImage = InstrumentImageProvider.GetFlagImage(instr.CountryId, StretchStyle.width16);
+					strikeNode.HasCheckbox = this.showCheckBoxes;
+					expDateNode.Childs.Add(strikeNode);
 					this.mergedDicCounts[InstrumentTypeEnum.OPTIONS] += 1;
 					this.mergedDicFilterCounts[InstrumentTypeEnum.OPTIONS] += 1;
 				}
@@ -448,7 +448,7 @@ namespace AccountLookup
 		/// </summary>
 		private void LazyLoadStrikeOnExpand(InstrumentTreeNode quickTreeNode, TradeInstrument fakeInstr)
 		{
-			ThreadPool2.EnqueueItem(new WaitCallback(delegate(object empty)
+			ThreadPool2.QueueUserWorkItem(new WaitCallback(delegate(object empty)
 			{
 				this.quickTree.InvalidateLayout();
 				this.quickTree.RequestRedraw();
@@ -463,9 +463,9 @@ namespace AccountLookup
 					{
 						Tag = instrument
 					};
-					instrumentNode.Tag_Flag = InstrumentImageProvider.GetFlagImage(instrument.CountryId, StretchStyle.width16);
-					instrumentNode.ShowCheckBox = this.showCheckBoxes;
-					quickTreeNode.Nodes.Add(instrumentNode);
+					instrumentNode.FlagImage = InstrumentImageProvider.GetFlagImage(instrument.CountryId, StretchStyle.width16);
+					instrumentNode.HasCheckbox = this.showCheckBoxes;
+					quickTreeNode.Childs.Add(instrumentNode);
 				}
 				MainForm.Instance.BeginInvoke(new Action(() => this.IsLoading = false));
 				quickTreeNode.Name = null;
@@ -488,7 +488,7 @@ namespace AccountLookup
 			{
 				return;
 			}
-			quickTreeNode.Nodes.Clear();
+			quickTreeNode.Childs.Clear();
 			MainForm.Instance.BeginInvoke(new Action(() => this.IsLoading = true));
 			this.quickTree.InvalidateLayout();
 			this.quickTree.RequestRedraw();
@@ -501,7 +501,7 @@ namespace AccountLookup
 			foreach (TradeInstrument instr in contracts)
 			{
 				string displayName = instr.DisplayName;
-				InstrumentTreeNode contractNode = quickTreeNode.Nodes.Find((InstrumentTreeNode a) => a.Text == instr.DisplayName);
+				InstrumentTreeNode contractNode = quickTreeNode.Childs.Find((InstrumentTreeNode a) => a.Text == instr.DisplayName);
 				TradeInstrument savedInstrument = null;
 				InstrumentTreeNode tagNode = quickTreeNode.Tag as InstrumentTreeNode;
 				if (tagNode != null)
@@ -520,10 +520,10 @@ namespace AccountLookup
 					{
 						Tag = instr
 					};
-					contractNode.ShowCheckBox = this.showCheckBoxes;
+					contractNode.HasCheckbox = this.showCheckBoxes;
 					contractNode.IsBusy = true;
-					contractNode.Tag_Bitmap = optionsImage;
-					quickTreeNode.Nodes.Add(contractNode);
+					contractNode.auxiliaryItemImage = optionsImage;
+					quickTreeNode.Childs.Add(contractNode);
 				}
 				if (isOptionContract && contractNode != null)
 				{
@@ -535,9 +535,9 @@ namespace AccountLookup
 					}
 					InstrumentTreeNode expDateNode = new InstrumentTreeNode(instr.DisplayName);
 					expDateNode.IsBusy = true;
-					expDateNode.ShowCheckBox = this.showCheckBoxes;
-					expDateNode.Tag_Bitmap = optionsImage;
-					contractNode.Nodes.Add(expDateNode);
+					expDateNode.HasCheckbox = this.showCheckBoxes;
+					expDateNode.auxiliaryItemImage = optionsImage;
+					contractNode.Childs.Add(expDateNode);
 					if (isFakeNonFixedInstrumentItem)
 					{
 						expDateNode.Name = "LazyLoadStrikeOnExpand";
@@ -546,9 +546,9 @@ namespace AccountLookup
 					{
 						Tag = instr
 					};
-					instrumentNode.ShowCheckBox = this.showCheckBoxes;
-					instrumentNode.Tag_Bitmap = optionsImage;
-					expDateNode.Nodes.Add(instrumentNode);
+					instrumentNode.HasCheckbox = this.showCheckBoxes;
+					instrumentNode.auxiliaryItemImage = optionsImage;
+					expDateNode.Childs.Add(instrumentNode);
 					// The contract's Tag is replaced by its instrument node. The expand handler
 					// then reads the instrument through Tag.Tag on the next level.
 					contractNode.Tag = instrumentNode;
@@ -684,7 +684,7 @@ namespace AccountLookup
 						// menu item.
 						if (instrType != InstrumentTypeEnum.Null)
 						{
-							Utils.ComboItem comboItem = new Utils.ComboItem(Utils.InstrumentTypeToString(instrType, false), instrType);
+							Utils.ComboItem comboItem = new Utils.ComboItem(Utils.GetInstrumentCategory(instrType, false), instrType);
 							comboItems.Add(comboItem);
 						}
 					}
@@ -700,12 +700,12 @@ namespace AccountLookup
 					}
 					if (this.selectionMode == SelectionMode.SelectionFromFutRootToAllContracts)
 					{
-						ComboBoxHelper.SelectByValue(this.instrTypesMenuForViewModeComboBox, InstrumentTypeEnum.FUTURES);
+						ComboBoxHelper.SelectValue(this.instrTypesMenuForViewModeComboBox, InstrumentTypeEnum.FUTURES);
 						return;
 					}
-					if (this.selectedInstrTypes.Count > 0 && !ComboBoxHelper.SelectByValue(this.instrTypesMenuForViewModeComboBox, this.selectedInstrTypes[0]))
+					if (this.selectedInstrTypes.Count > 0 && !ComboBoxHelper.SelectValue(this.instrTypesMenuForViewModeComboBox, this.selectedInstrTypes[0]))
 					{
-						ComboBoxHelper.SelectByValue(this.instrTypesMenuForViewModeComboBox, InstrumentTypeEnum.EQUITIES);
+						ComboBoxHelper.SelectValue(this.instrTypesMenuForViewModeComboBox, InstrumentTypeEnum.EQUITIES);
 					}
 					return;
 				}
@@ -714,7 +714,7 @@ namespace AccountLookup
 				{
 					if (instrType != InstrumentTypeEnum.Null)
 					{
-						list.Add(new Utils.BoolValue(Utils.InstrumentTypeToString(instrType, false), true, instrType, null));
+						list.Add(new Utils.BoolValue(Utils.GetInstrumentCategory(instrType, false), true, instrType, null));
 					}
 				}
 				this.typeDropDown.Values = list;
@@ -900,7 +900,7 @@ namespace AccountLookup
 							notFilteredCount = notFilteredCount + dicFiltersCounts[currentInstrType].ToString() + "/";
 						}
 						this.itemsCount += dicFiltersCounts[currentInstrType];
-						comboboxItem.Text = Utils.InstrumentTypeToString(currentInstrType, false) + notFilteredCount + dicCounts[currentInstrType].ToString() + ")";
+						comboboxItem.Text = Utils.GetInstrumentCategory(currentInstrType, false) + notFilteredCount + dicCounts[currentInstrType].ToString() + ")";
 					}
 				}
 				this.instrTypesMenuForViewModeComboBox.Refresh();
@@ -925,7 +925,7 @@ namespace AccountLookup
 						notFilteredCount2 = notFilteredCount2 + dicFiltersCounts[currentInstrType2].ToString() + "/";
 					}
 					this.itemsCount += dicFiltersCounts[currentInstrType2];
-					boolValue.Value = Utils.InstrumentTypeToString(currentInstrType2, false) + notFilteredCount2 + dicCounts[currentInstrType2].ToString() + ")";
+					boolValue.Value = Utils.GetInstrumentCategory(currentInstrType2, false) + notFilteredCount2 + dicCounts[currentInstrType2].ToString() + ")";
 				}
 			}
 			// Values are re-sorted by their new label text, so the order follows the localized
@@ -951,8 +951,8 @@ namespace AccountLookup
 			try
 			{
 				quickTree.PaintSuspended = true;
-				quickTree.RootNodes.ClearNodes();
-				quickTree.CurrentFilter = currentNameFilter;
+				quickTree.RootNodes.Clear();
+				quickTree.FilterText = currentNameFilter;
 				Dictionary<string, Dictionary<InstrumentTypeEnum, Dictionary<InstrumentGroupKey, List<InstrumentTreeNode>>>> dictionary = new Dictionary<string, Dictionary<InstrumentTypeEnum, Dictionary<InstrumentGroupKey, List<InstrumentTreeNode>>>>();
 				List<InstrumentTreeNode> oldchoiseNodesInListNow = new List<InstrumentTreeNode>();
 				// Defaults mode puts all instruments under a single "All Exchanges" bucket. It
@@ -1089,7 +1089,7 @@ namespace AccountLookup
 															quickTreeNode2 = new InstrumentTreeNode(optionBaseName, optionBaseDescription, optTradeExchange);
 															if (baseCountryId != null)
 															{
-																quickTreeNode2.Tag_Flag = InstrumentImageProvider.GetFlagImage(baseCountryId.Value, StretchStyle.width16);
+																quickTreeNode2.FlagImage = InstrumentImageProvider.GetFlagImage(baseCountryId.Value, StretchStyle.width16);
 															}
 															dictionary[tExch][currentType][groupHeader].Add(quickTreeNode2);
 															// An exact match of the filter with an underlying
@@ -1110,14 +1110,14 @@ namespace AccountLookup
 																// exists from another source, all forward labels get
 																// the source appended in parentheses to tell them
 																// apart. Example: "ESZ4 (SRC)".
-																InstrumentTreeNode quickTreeNodeForward = ((instr.ForwardBaseInstrument != null && instr.ForwardBaseInstrument.isFutureSymbol()) ? quickTreeNode2.Nodes.Find((InstrumentTreeNode a) => (a.Text == tempForwardBasename || a.Text == tempForwardBasename + " (" + instr.SourceName + ")") && (a.Tag as string) == instr.SourceName) : quickTreeNode2);
+																InstrumentTreeNode quickTreeNodeForward = ((instr.ForwardBaseInstrument != null && instr.ForwardBaseInstrument.isFutureSymbol()) ? quickTreeNode2.Childs.Find((InstrumentTreeNode a) => (a.Text == tempForwardBasename || a.Text == tempForwardBasename + " (" + instr.SourceName + ")") && (a.Tag as string) == instr.SourceName) : quickTreeNode2);
 																bool needLazyLoadContractOnExpand = false;
 																if (quickTreeNodeForward == null)
 																{
-																	if (quickTreeNode2.Nodes.Where((InstrumentTreeNode a) => a.Tag_Name == tempForwardBasename).Count<InstrumentTreeNode>() > 0)
+																	if (quickTreeNode2.Childs.Where((InstrumentTreeNode a) => a.Name == tempForwardBasename).Count<InstrumentTreeNode>() > 0)
 																	{
 																		tempForwardBasename = tempForwardBasename + " (" + instr.SourceName + ")";
-																		foreach (InstrumentTreeNode quickTreeNode4 in quickTreeNode2.Nodes)
+																		foreach (InstrumentTreeNode quickTreeNode4 in quickTreeNode2.Childs)
 																		{
 																			if (!quickTreeNode4.Text.Contains(" ("))
 																			{
@@ -1129,29 +1129,29 @@ namespace AccountLookup
 																	quickTreeNodeForward = new InstrumentTreeNode(tempForwardBasename, futureDescr, quickTreeNode2.TradingExchange)
 																	{
 																		Tag = instr.SourceName,
-																		Tag_Name = instr.ForwardBaseInstrument.DisplayName
+																		Name = instr.ForwardBaseInstrument.DisplayName
 																	};
-																	quickTreeNodeForward.Tag_Flag = quickTreeNode2.Tag_Flag;
-																	quickTreeNodeForward.ShowCheckBox = showCheckBoxes;
+																	quickTreeNodeForward.FlagImage = quickTreeNode2.FlagImage;
+																	quickTreeNodeForward.HasCheckbox = showCheckBoxes;
 																	needLazyLoadContractOnExpand = instr.ForwardBaseInstrument != null && !instr.ForwardBaseInstrument.AllContractsLoaded;
-																	quickTreeNode2.Nodes.Add(quickTreeNodeForward);
+																	quickTreeNode2.Childs.Add(quickTreeNodeForward);
 																}
-																InstrumentTreeNode expDateNode = quickTreeNodeForward.Nodes.Find((InstrumentTreeNode a) => a.Text == instr.ExpDate.ToShortDateString());
+																InstrumentTreeNode expDateNode = quickTreeNodeForward.Childs.Find((InstrumentTreeNode a) => a.Text == instr.ExpDate.ToShortDateString());
 																if (expDateNode == null)
 																{
 																	expDateNode = new InstrumentTreeNode(instr.ExpDate.ToShortDateString(), instr.SeriesDescription);
-																	expDateNode.ShowCheckBox = showCheckBoxes;
-																	quickTreeNodeForward.Nodes.Add(expDateNode);
+																	expDateNode.HasCheckbox = showCheckBoxes;
+																	quickTreeNodeForward.Childs.Add(expDateNode);
 																}
 																quickTreeNode = new InstrumentTreeNode(instr.DisplayName, instr.Description, instr.TradingExchange)
 																{
 																	Tag = instr
 																};
-																quickTreeNode.ShowCheckBox = showCheckBoxes;
+																quickTreeNode.HasCheckbox = showCheckBoxes;
 																// A placeholder strike marks its expiry node with
 																// the strike lazy-load marker and busy state.
 																bool isFakeNonFixedInstrumentItem = (instr.StrikePrice == -1.0 || instr.StrikePrice == 0.0) && instr.Exp2 == "fakeNonFixedInstrument";
-																expDateNode.Nodes.Add(quickTreeNode);
+																expDateNode.Childs.Add(quickTreeNode);
 																bool needLazyLoadExpDateOnExpand = !instr.AllExpDateLoaded;
 																if (isFakeNonFixedInstrumentItem)
 																{
@@ -1179,9 +1179,9 @@ namespace AccountLookup
 																quickTreeNode2.IsBusy = needLazyLoadContractOnExpand;
 																quickTreeNodeForward.IsBusy = needLazyLoadExpDateOnExpand;
 																expDateNode.IsBusy = isFakeNonFixedInstrumentItem;
-																expDateNode.Tag_Bitmap = imageFramened;
-																quickTreeNodeForward.Tag_Bitmap = imageFramened2;
-																quickTreeNode2.Tag_Bitmap = imageFramened2;
+																expDateNode.auxiliaryItemImage = imageFramened;
+																quickTreeNodeForward.auxiliaryItemImage = imageFramened2;
+																quickTreeNode2.auxiliaryItemImage = imageFramened2;
 															}
 															else
 															{
@@ -1192,7 +1192,7 @@ namespace AccountLookup
 																quickTreeNode2.Tag = instr;
 																quickTreeNode2.IsBusy = false;
 																quickTreeNode2.Name = "LazyLoadOptionOnExpand";
-																quickTreeNode2.Nodes.Add(new InstrumentTreeNode(string.Empty, string.Empty));
+																quickTreeNode2.Childs.Add(new InstrumentTreeNode(string.Empty, string.Empty));
 																quickTreeNode = quickTreeNode2;
 															}
 														}
@@ -1202,15 +1202,15 @@ namespace AccountLookup
 															if (instr.ForwardBaseInstrument.isFutureSymbol())
 															{
 																quickTreeNode = new InstrumentTreeNode(instr.ForwardBaseInstrument.DisplayName, instr.ForwardBaseInstrument.Description, instr.ForwardBaseInstrument.TradingExchange);
-																quickTreeNode.ShowCheckBox = showCheckBoxes;
+																quickTreeNode.HasCheckbox = showCheckBoxes;
 																quickTreeNode.Tag = instr;
-																quickTreeNode2.Nodes.Add(quickTreeNode);
+																quickTreeNode2.Childs.Add(quickTreeNode);
 																quickTreeNode2.Tag = quickTreeNode;
 															}
 															else
 															{
 																quickTreeNode2.Text = instrDisplName;
-																quickTreeNode2.Text_Description = instrDescription;
+																quickTreeNode2.Description = instrDescription;
 																quickTreeNode2.Tag = instr;
 																quickTreeNode = quickTreeNode2;
 															}
@@ -1227,24 +1227,24 @@ namespace AccountLookup
 															}
 															quickTreeNode2.IsBusy = needLazyLoadContractsOnExpand;
 															quickTreeNode = new InstrumentTreeNode(instrDisplName, instr.Description ?? string.Empty, tExch);
-															quickTreeNode.ShowCheckBox = showCheckBoxes;
+															quickTreeNode.HasCheckbox = showCheckBoxes;
 															quickTreeNode.Tag = instr;
 															if (selectionMode == SelectionMode.SelectionFromFutRootToAllContracts)
 															{
 																quickTreeNode.Selectable = false;
 															}
-															quickTreeNode2.Nodes.Add(quickTreeNode);
+															quickTreeNode2.Childs.Add(quickTreeNode);
 															quickTreeNode2.Tag = quickTreeNode;
 														}
 														if (quickTreeNode2 != null)
 														{
-															quickTreeNode2.Tag_Bitmap = imageFramened2;
+															quickTreeNode2.auxiliaryItemImage = imageFramened2;
 														}
 													}
 													else
 													{
 														quickTreeNode = new InstrumentTreeNode(instrDisplName, instrDescription, tExch);
-														quickTreeNode.ShowCheckBox = showCheckBoxes;
+														quickTreeNode.HasCheckbox = showCheckBoxes;
 														quickTreeNode.Tag = populateList[i];
 														dictionary[tExch][currentType][groupHeader].Add(quickTreeNode);
 														if (instrDisplName.Equals(currentNameFilter))
@@ -1264,10 +1264,10 @@ namespace AccountLookup
 														}
 														oldchoiseNodesInListNow.Add(quickTreeNode);
 													}
-													quickTreeNode.Tag_Bitmap = imageFramened2;
-													if (quickTreeNode.Tag_Flag == null)
+													quickTreeNode.auxiliaryItemImage = imageFramened2;
+													if (quickTreeNode.FlagImage == null)
 													{
-														quickTreeNode.Tag_Flag = InstrumentImageProvider.GetFlagImage(populateList[i].CountryId, StretchStyle.width16);
+														quickTreeNode.FlagImage = InstrumentImageProvider.GetFlagImage(populateList[i].CountryId, StretchStyle.width16);
 													}
 												}
 											}
@@ -1314,23 +1314,23 @@ namespace AccountLookup
 						if (dictionary.ContainsKey(exchName))
 						{
 							InstrumentTreeNode exchGroupHeader = new InstrumentTreeNode(exchange);
-							exchGroupHeader.ShowCheckBox = showCheckBoxes;
+							exchGroupHeader.HasCheckbox = showCheckBoxes;
 							exchGroupHeader.ShowInstrumentsCount = showInstrumentsCount;
 							exchGroupHeader.Tag = "parent_exchange_node";
-							foreach (InstrumentTypeEnum instrType in dictionary[exchName].Keys.OrderBy((InstrumentTypeEnum key) => Utils.InstrumentTypeToString(key, false)))
+							foreach (InstrumentTypeEnum instrType in dictionary[exchName].Keys.OrderBy((InstrumentTypeEnum key) => Utils.GetInstrumentCategory(key, false)))
 							{
 								// In defaults mode with a filter active, types left empty by the
 								// filter are omitted.
 								if (!isInstrumentsDefaultsMode || string.IsNullOrEmpty(currentNameFilter) || dictionary["All Exchanges"][instrType].Count != 0)
 								{
 									Image instrFramenedImage = InstrumentImageProvider.GetIconSmallAsImage(instrType, false, StretchStyle.width16);
-									InstrumentTreeNode typeNode = new InstrumentTreeNode(Utils.InstrumentTypeToString(instrType, false));
-									typeNode.ShowCheckBox = showCheckBoxes;
+									InstrumentTreeNode typeNode = new InstrumentTreeNode(Utils.GetInstrumentCategory(instrType, false));
+									typeNode.HasCheckbox = showCheckBoxes;
 									typeNode.Tag = "instrument_type" + instrType.ToString();
 									typeNode.ShowInstrumentsCount = showInstrumentsCount;
 									if (showExchanges & showInstrTypes)
 									{
-										exchGroupHeader.Nodes.Add(typeNode);
+										exchGroupHeader.Childs.Add(typeNode);
 									}
 									else if (showInstrTypes)
 									{
@@ -1347,16 +1347,16 @@ namespace AccountLookup
 										if (!string.IsNullOrEmpty(groupHeader.HeaderText) && dictionary[exchName][instrType].Keys.Count > 1)
 										{
 											headerNode = new InstrumentTreeNode(groupHeader.HeaderText);
-											headerNode.Tag_Bitmap = instrFramenedImage;
-											headerNode.ShowCheckBox = showCheckBoxes;
+											headerNode.auxiliaryItemImage = instrFramenedImage;
+											headerNode.HasCheckbox = showCheckBoxes;
 										}
 										if (showInstrTypes && headerNode != null)
 										{
-											typeNode.Nodes.Add(headerNode);
+											typeNode.Childs.Add(headerNode);
 										}
 										else if (showExchanges && headerNode != null)
 										{
-											exchGroupHeader.Nodes.Add(headerNode);
+											exchGroupHeader.Childs.Add(headerNode);
 										}
 										else if (headerNode != null)
 										{
@@ -1367,37 +1367,37 @@ namespace AccountLookup
 										{
 											if (headerNode != null)
 											{
-												headerNode.Nodes.Add(item);
+												headerNode.Childs.Add(item);
 											}
 											else if (showInstrTypes)
 											{
-												typeNode.Nodes.Add(item);
+												typeNode.Childs.Add(item);
 											}
 											else if (showExchanges && item != null)
 											{
-												exchGroupHeader.Nodes.Add(item);
+												exchGroupHeader.Childs.Add(item);
 											}
 											else
 											{
 												quickTree.RootNodes.Add(item);
 											}
-											if (typeNode.Tag_Bitmap == null && item.Tag is TradeInstrument)
+											if (typeNode.auxiliaryItemImage == null && item.Tag is TradeInstrument)
 											{
-												typeNode.Tag_Bitmap = instrFramenedImage;
+												typeNode.auxiliaryItemImage = instrFramenedImage;
 											}
-											else if (typeNode.Tag_Bitmap == null && item.Name == "LazyLoadExpDateOnExpand")
+											else if (typeNode.auxiliaryItemImage == null && item.Name == "LazyLoadExpDateOnExpand")
 											{
-												typeNode.Tag_Bitmap = instrFramenedImage;
+												typeNode.auxiliaryItemImage = instrFramenedImage;
 											}
-											else if (typeNode.Tag_Bitmap == null && item.Tag is InstrumentTreeNode)
+											else if (typeNode.auxiliaryItemImage == null && item.Tag is InstrumentTreeNode)
 											{
-												typeNode.Tag_Bitmap = instrFramenedImage;
+												typeNode.auxiliaryItemImage = instrFramenedImage;
 											}
 										}
 									}
-									if (isInstrumentsDefaultsMode && typeNode.Tag_Bitmap == null)
+									if (isInstrumentsDefaultsMode && typeNode.auxiliaryItemImage == null)
 									{
-										typeNode.Tag_Bitmap = instrFramenedImage;
+										typeNode.auxiliaryItemImage = instrFramenedImage;
 									}
 								}
 							}
@@ -1586,13 +1586,13 @@ namespace AccountLookup
 		protected int CountNodeItems(InstrumentTreeNode node)
 		{
 			int nodeChildrenCount = 0;
-			foreach (InstrumentTreeNode childNode in node.Nodes)
+			foreach (InstrumentTreeNode childNode in node.Childs)
 			{
 				nodeChildrenCount += this.CountNodeItems(childNode);
 			}
 			if (nodeChildrenCount == 0)
 			{
-				nodeChildrenCount += node.Nodes.Count;
+				nodeChildrenCount += node.Childs.Count;
 			}
 			if (node.ShowInstrumentsCount)
 			{
@@ -1775,7 +1775,7 @@ namespace AccountLookup
 			}
 			if (this.okButton.Created)
 			{
-				string okBtnText = this.ShowCheckBoxes ? Localizer.GetString("panel.AdvancedSymbolLookupDropDownForm.Select") : Localizer.GetString("panel.AdvancedSymbolLookupDropDownForm.Add");
+				string okBtnText = this.ShowCheckBoxes ? Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.Select") : Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.Add");
 				if (this.IsModalMode)
 				{
 					// Both values are computed on the tick thread and captured by the delegate, so
@@ -1789,7 +1789,7 @@ namespace AccountLookup
 							this.okButton.BeginInvoke(new Action(delegate
 							{
 								bool isFilledSelectedInstruments = selectedInstrumentsCount > 0;
-								string explorePossibleHint = fakeStrikesFound ? Localizer.GetString("panel.AdvancedSymbolLookupDropDownForm.ExploreOptions") : string.Empty;
+								string explorePossibleHint = fakeStrikesFound ? Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.ExploreOptions") : string.Empty;
 								if (isFilledSelectedInstruments)
 								{
 									this.okButton.SetEnabilityByIsAllowed(true, string.Empty);
@@ -2038,13 +2038,13 @@ namespace AccountLookup
 
 		public override void Localize()
 		{
-			this.Text = Localizer.GetString("panel.AdvancedSymbolLookupDropDownForm.Header");
-			ToolTipManager.Current2().SetToolTip(this.filterTextBox, Localizer.GetString("panel.AdvancedSymbolLookupDropDownForm.filterTextBox.ToolTip"), false, false);
-			this.filterTextBox.WatermarkText = Localizer.GetString("AdvancedSymbolLookup.filterTextBox.WatermarkText");
-			ToolTipManager.Current2().SetToolTip(this.exchDropDown, Localizer.GetString("panel.AdvancedSymbolLookupDropDownForm.exchangeComboBox.ToolTip"), false, false);
-			this.okButton.Text = Localizer.GetString("panel.AdvancedSymbolLookupDropDownForm.Add");
-			this.cancelButton.Text = Localizer.GetString("panel.AdvancedSymbolLookupDropDownForm.Cancel");
-			this.selectAllCheckBox.Text = Localizer.GetString("panel.AdvancedSymbolLookupDropDownForm.Select all");
+			this.Text = Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.Header");
+			ToolTipManager.Current().SetToolTip(this.filterTextBox, Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.filterTextBox.ToolTip"), false, false);
+			this.filterTextBox.WatermarkText = Charting.Localization2.Translate("AdvancedSymbolLookup.filterTextBox.WatermarkText");
+			ToolTipManager.Current().SetToolTip(this.exchDropDown, Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.exchangeComboBox.ToolTip"), false, false);
+			this.okButton.Text = Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.Add");
+			this.cancelButton.Text = Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.Cancel");
+			this.selectAllCheckBox.Text = Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.Select all");
 			if (this.provider != null)
 			{
 				this.totalShowingItemsLabel.Text = Localizer.GetString("panel.AdvancedSymbolLookupDropDownForm.Showing x items", new string[] { this.provider.AllInstruments.Count.ToString() }, null);
@@ -2053,17 +2053,17 @@ namespace AccountLookup
 			{
 				this.totalShowingItemsLabel.Text = "";
 			}
-			this.quickTree.EmptyTableText = Localizer.GetString("panel.AdvancedSymbolLookupDropDownForm.table.EmptyTableText");
-			this.exchDropDown.AllItemsText = Localizer.GetString("panel.AdvancedSymbolLookupDropDownForm.exchangeComboBox.All exchanges");
-			this.exchDropDown.NoItemsText = Localizer.GetString("panel.AdvancedSymbolLookupDropDownForm.exchangeComboBox.No exchanges");
-			this.exchDropDown.ItemsCheckedText = Localizer.GetString("panel.AdvancedSymbolLookupDropDownForm.exchangeComboBox.exchanges");
+			this.quickTree.EmptyTableText = Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.table.EmptyTableText");
+			this.exchDropDown.AllItemsText = Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.exchangeComboBox.All exchanges");
+			this.exchDropDown.NoItemsText = Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.exchangeComboBox.No exchanges");
+			this.exchDropDown.ItemsCheckedText = Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.exchangeComboBox.exchanges");
 			this.exchDropDown.RefreshButtonText();
-			this.typeDropDown.AllItemsText = Localizer.GetString("panel.AdvancedSymbolLookupDropDownForm.typeComboBox.All types");
-			this.typeDropDown.NoItemsText = Localizer.GetString("panel.AdvancedSymbolLookupDropDownForm.typeComboBox.No types");
-			this.typeDropDown.ItemsCheckedText = Localizer.GetString("panel.AdvancedSymbolLookupDropDownForm.typeComboBox.types");
-			this.collapceAllButton.Tooltip = Localizer.GetString("panel.AdvancedSymbolLookupDropDownForm.collapceAllButton");
-			this.expandExchangesButton.Tooltip = Localizer.GetString("panel.AdvancedSymbolLookupDropDownForm.expandExchangesButton");
-			this.expandTypesButton.Tooltip = Localizer.GetString("panel.AdvancedSymbolLookupDropDownForm.expandTypesButton");
+			this.typeDropDown.AllItemsText = Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.typeComboBox.All types");
+			this.typeDropDown.NoItemsText = Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.typeComboBox.No types");
+			this.typeDropDown.ItemsCheckedText = Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.typeComboBox.types");
+			this.collapceAllButton.Tooltip = Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.collapceAllButton");
+			this.expandExchangesButton.Tooltip = Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.expandExchangesButton");
+			this.expandTypesButton.Tooltip = Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.expandTypesButton");
 			this.typeDropDown.RefreshButtonText();
 			this.quickTree.Localize();
 		}
@@ -2076,13 +2076,13 @@ namespace AccountLookup
 			if (this.quickTree != null)
 			{
 				this.quickTree.ThemeChanged();
-				this.quickTree.BackgroundBrush = BrushFactory.ToColor(colors.TableBackcolor);
+				this.quickTree.BackgroundBrush = BrushFactory.CreateSolidBrush(colors.TableBackcolor);
 			}
 			this.BackColor = colors.Window_BackgroundColor;
 			this.selectAllCheckBox.BackColor = colors.Window_ConfirmAreaBackgroundColor;
 			this.panelButtons.BackColor = colors.Window_ConfirmAreaBackgroundColor;
-			this.panelButtons.kryptonLineHorizontal1.SetFirstColor(colors.Window_SeparatorConfirmTopColor);
-			this.panelButtons.kryptonLineHorizontal1.SecondColor = colors.Window_SeparatorConfirmBottomColor;
+			this.panelButtons.Separator.SetFirstColor(colors.Window_SeparatorConfirmTopColor);
+			this.panelButtons.Separator.BottomColor = colors.Window_SeparatorConfirmBottomColor;
 			this.InfoLabel.LinkColor = colors.LinkColor;
 			ButtonStyle2 selectButtonClrs = ButtonStyle2.GenerateDefaultColors(AdvancedButtonStyle.Standard);
 			Bitmap collapseAllBmpNormal = theme.GetBitmap("components.advanced_symbol_lookup.icon_collapse_all_default.png", false);
@@ -2313,7 +2313,7 @@ namespace AccountLookup
 							// has finished, which is when Name is cleared.
 							if (selectedNode.Name == null)
 							{
-								this.AddSelectedInstrumentsFromGroupNodes(selectedNode.Nodes, selectedUnique);
+								this.AddSelectedInstrumentsFromGroupNodes(selectedNode.Childs, selectedUnique);
 							}
 						}
 						else
@@ -2336,7 +2336,7 @@ namespace AccountLookup
 		private HashSet<TradeInstrument> AddCurrentOptionExpanded(InstrumentTreeNode baseNode)
 		{
 			HashSet<TradeInstrument> selectedUnique = new HashSet<TradeInstrument>();
-			foreach (InstrumentTreeNode node in baseNode.Nodes)
+			foreach (InstrumentTreeNode node in baseNode.Childs)
 			{
 				TradeInstrument instrument = node.Tag as TradeInstrument;
 				if (instrument != null)
@@ -2381,7 +2381,7 @@ namespace AccountLookup
 				{
 					return true;
 				}
-				if (searchNode.IsExpanded && this.InstrumentListContainsOptionSymbolWithNullStrike(searchNode.Nodes))
+				if (searchNode.IsExpanded && this.InstrumentListContainsOptionSymbolWithNullStrike(searchNode.Childs))
 				{
 					return true;
 				}
@@ -2420,7 +2420,7 @@ namespace AccountLookup
 							{
 								if (node2.Name == null)
 								{
-									this.AddSelectedInstrumentsFromGroupNodes(node2.Nodes, selectedUnique);
+									this.AddSelectedInstrumentsFromGroupNodes(node2.Childs, selectedUnique);
 								}
 							}
 							else
@@ -2431,7 +2431,7 @@ namespace AccountLookup
 					}
 					else if ((this.IsModalMode && (node2.Name == null || !node2.IsBusy)) || this.selectionMode == SelectionMode.SelectionFromFutRootToAllContracts)
 					{
-						this.AddSelectedInstrumentsFromGroupNodes(node2.Nodes, selectedUnique);
+						this.AddSelectedInstrumentsFromGroupNodes(node2.Childs, selectedUnique);
 					}
 				}
 			}
@@ -2448,7 +2448,7 @@ namespace AccountLookup
 			{
 				if (node.Name == null || !node.IsBusy)
 				{
-					this.AddSelectedInstrumentsFromGroupNodes(node.Nodes, selectedUnique);
+					this.AddSelectedInstrumentsFromGroupNodes(node.Childs, selectedUnique);
 				}
 				TradeInstrument instr = node.Tag as TradeInstrument;
 				if (instr != null && (this.provider.IsOptionMasterLookupMode || instr.OptionType != OptionTypeEnum.Fake))
@@ -2464,7 +2464,7 @@ namespace AccountLookup
 		/// </summary>
 		public override void HideForm(object parameter = null)
 		{
-			ToolTipManager.Current2().HideTooltip(this);
+			ToolTipManager.Current().HideTooltip(this);
 			if (base.Modal)
 			{
 				base.Close();
@@ -2579,7 +2579,7 @@ namespace AccountLookup
 				this.quickTree.SetNodeCollapsed(quickTreeNode, false, false, false);
 				if (expandChildren)
 				{
-					foreach (InstrumentTreeNode quickTreeNode2 in quickTreeNode.Nodes)
+					foreach (InstrumentTreeNode quickTreeNode2 in quickTreeNode.Childs)
 					{
 						this.quickTree.SetNodeCollapsed(quickTreeNode2, false, false, false);
 					}

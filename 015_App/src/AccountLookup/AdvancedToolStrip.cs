@@ -140,10 +140,10 @@ namespace AccountLookup
                 }
                 else
                 {
-                    ToolStripButton toolStripButton = new ToolStripButton(Resources.Localizer.GetString(buttons_list[i].TextKey), buttons_list[i].DefaultImage);
+                    ToolStripButton toolStripButton = new ToolStripButton(Charting.Localization2.Translate(buttons_list[i].TitleKey), buttons_list[i].DefaultImage);
                     // The tooltip key is translated twice. The second lookup is applied to the
                     // already localized text.
-                    toolStripButton.ToolTipText = Resources.Localizer.GetString(Resources.Localizer.GetString(buttons_list[i].ToolTipKey));
+                    toolStripButton.ToolTipText = Charting.Localization2.Translate(Charting.Localization2.Translate(buttons_list[i].ToolTipKey));
                     toolStripButton.Tag = buttons_list[i];
                     toolStripButton.DisplayStyle = buttons_list[i].DisplayStyle;
                     toolStripButton.Alignment = (buttons_list[i].AlignRight) ? ToolStripItemAlignment.Right : ToolStripItemAlignment.Left;
@@ -195,10 +195,10 @@ namespace AccountLookup
             // often, and most of those events do not change the text.
             if (currentToolTip != toolTip)
             {
-                Controls2.ToolTipManager.Current2().SetToolTip(this, toolTip, false, false);
+                Controls2.ToolTipManager.Current().SetToolTip(this, toolTip, false, false);
                 // The overflow dropdown is a separate window, so it needs its own registration for
                 // hidden buttons to show a tooltip.
-                Controls2.ToolTipManager.Current2().SetToolTip(this.OverflowButton.DropDown, toolTip, false, false);
+                Controls2.ToolTipManager.Current().SetToolTip(this.OverflowButton.DropDown, toolTip, false, false);
                 currentToolTip = toolTip;
             }
         }
@@ -338,8 +338,8 @@ namespace AccountLookup
                 if (Items[i].Tag is RibbonCommand)
                 {
                     // Unlike RebuildItems, this looks the tooltip key up once.
-                    Items[i].ToolTipText = Resources.Localizer.GetString(((RibbonCommand)Items[i].Tag).ToolTipKey);
-                    Items[i].Text = Resources.Localizer.GetString(((RibbonCommand)Items[i].Tag).TextKey);
+                    Items[i].ToolTipText = Charting.Localization2.Translate(((RibbonCommand)Items[i].Tag).ToolTipKey);
+                    Items[i].Text = Charting.Localization2.Translate(((RibbonCommand)Items[i].Tag).TitleKey);
                 }
             }
         }
@@ -354,7 +354,7 @@ namespace AccountLookup
                 {
                     // Separators have no RibbonCommand tag, so they stay visible even when their
                     // neighbours are hidden.
-                    Items[i].Visible = manager_button.IsVisible;
+                    Items[i].Visible = manager_button.Visible;
                 }
             }
         }
@@ -458,8 +458,8 @@ namespace AccountLookup
         {
             // Both tooltip registrations made in ShowToolTip are removed. This runs on every
             // Dispose call, whether or not disposing is true.
-            Controls2.ToolTipManager.Current2().RemoveToolTip(this);
-            Controls2.ToolTipManager.Current2().RemoveToolTip(this.OverflowButton.DropDown);
+            Controls2.ToolTipManager.Current().RemoveTooltip(this);
+            Controls2.ToolTipManager.Current().RemoveTooltip(this.OverflowButton.DropDown);
             base.Dispose(disposing);
         }
         #endregion

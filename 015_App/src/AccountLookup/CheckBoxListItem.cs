@@ -132,7 +132,7 @@ namespace AccountLookup
 
             // The stored value is treated as a localization key, not as text to display directly.
             if (o != null)
-                return Localizer.GetString(o.ToString());
+                return Charting.Localization2.Translate(o.ToString());
             return "";
         }
 

@@ -53,17 +53,17 @@ namespace AccountLookup
             dataTable.AllowColumnResize = false;
             dataTable.AllowColumnReorder = false;
             dataTable.AllowTotal = false;
-            dataTable.AllowSelection = true;
+            dataTable.IsSelectable = true;
             dataTable.ShowCheckBoxInHeader = true;
             dataTable.HeaderVisible = true;
             dataTable.ShowRowHeaders = false;
-            dataTable.AllowContextMenu = false;
+            dataTable.ShowContextMenu = false;
 
             dataTable.BeforeEditItem += OnBeforeEditItem;
             dataTable.AfterEditItem += OnAfterEditItem;
             dataTable.CheckBoxInHeaderClicked += OnHeaderCheckBoxClicked;
 
-            dataTable.tableColumns[0].AllowSort = true;
+            dataTable.tableColumns[0].AllowSorting = true;
             dataTable.tableColumns[1].HeaderAlignment = DataGridViewContentAlignment.MiddleLeft;
             Controls.Add(dataTable);
 
@@ -86,7 +86,7 @@ namespace AccountLookup
             if (allowSearch)
             {
                 dataTable.HighlightSearchMatches = true;
-                dataTable.SearchMatchForeColor = BrushFactory.ToColor(Core2.AppContext2.Current2().ThemeColors.Colors.QuickTree_Node_SearchMatchForegroundColor);
+                dataTable.SearchMatchForeColor = BrushFactory.CreateSolidBrush(Core2.AppContext2.Current2().ThemeColors.Colors.QuickTree_Node_SearchMatchForegroundColor);
 
                 searchBox = new STBoolTableSearch
                                  {
@@ -148,7 +148,7 @@ namespace AccountLookup
         private void OnAfterEditItem(object sender, GridItem item, int index, object value, int comboIndex)
         {
             ((CheckBoxListItem)item).boolItem.Checked = (bool)value;
-            ((CheckBoxListItem)item).OwnerRow.RefreshColumns(item);
+            ((CheckBoxListItem)item).Row.RefreshColumns(item);
 
             // Keeps the header "All" check box in step after a single row changes (all, none or
             // mixed).

@@ -34,8 +34,6 @@ namespace AccountLookup
         /// <summary>The check button (its Checked, Text, border pen and tooltip are set by the owner).</summary>
         public AdvancedButton CheckBox => checkBox;
 
-        public AdvancedButton EnableCheckBox => checkBox;
-
         /// <summary>The second button beside the check button, shown with <see cref="ShowActivatingButton"/>.</summary>
         public AdvancedButton ActivationButton => activationButton;
 
@@ -57,15 +55,8 @@ namespace AccountLookup
             }
         }
 
-        public Control BoundControl { get { return LinkedControl; } set { LinkedControl = value; } }
-
-        public Control TargetControl { get { return LinkedControl; } set { LinkedControl = value; } }
-
         /// <summary>The hosted input under the order entry's name.</summary>
         public Control Editor { get { return LinkedControl; } set { LinkedControl = value; } }
-
-        /// <summary>The value can be switched off (the check button is shown), as the order entry asks it.</summary>
-        public bool IsOptional => IsEnabilityVisible;
 
         /// <summary>Whether the linked control is enabled only while the button is checked.</summary>
         public bool AutoEnable

@@ -65,9 +65,9 @@ namespace AccountLookup
                 if (value != null)
                 {
                     value.Enabled = true;
-                    for (int j = 0; j < value.Commands.Count; j++)
+                    for (int j = 0; j < value.Items.Count; j++)
                     {
-                        value.Commands[j].Enabled = true;
+                        value.Items[j].Enabled = true;
                     }
                 }
                 else
@@ -118,7 +118,7 @@ namespace AccountLookup
         /// </summary>
         public static ToolStripMenuItem CreateGroupItem(MenuGroup action, EventHandler ItemClick)
         {
-            ToolStripMenuItem groupItem = new ToolStripMenuItem(Resources.Localizer.GetString(action.Caption));
+            ToolStripMenuItem groupItem = new ToolStripMenuItem(Charting.Localization2.Translate(action.TitleKey));
 
             groupItem.Tag = action;
 
@@ -144,22 +144,22 @@ namespace AccountLookup
                 };
             }
 
-            for (int i = 0; i < action.Commands.Count; i++)
+            for (int i = 0; i < action.Items.Count; i++)
             {
-                if (action.Commands[i] is MenuGroup)
+                if (action.Items[i] is MenuGroup)
                 {
-                    groupItem.DropDownItems.Add(CreateGroupItem((MenuGroup)action.Commands[i], ItemClick));
+                    groupItem.DropDownItems.Add(CreateGroupItem((MenuGroup)action.Items[i], ItemClick));
                 }
-                else if (action.Commands[i] is MenuSeparator)
+                else if (action.Items[i] is MenuSeparator)
                 {
                     ToolStripSeparator cont = new ToolStripSeparator();
-                    cont.Tag = action.Commands[i];
+                    cont.Tag = action.Items[i];
                     groupItem.DropDownItems.Add(cont);
                 }
                 else
                 {
-                    ToolStripMenuItem menuItem = new ToolStripMenuItem(Resources.Localizer.GetString(action.Commands[i].Caption), action.Commands[i].MenuDefaultImage);
-                    menuItem.Tag = action.Commands[i];
+                    ToolStripMenuItem menuItem = new ToolStripMenuItem(Charting.Localization2.Translate(action.Items[i].TitleKey), action.Items[i].MenuDefaultImage);
+                    menuItem.Tag = action.Items[i];
                     menuItem.DisplayStyle = ToolStripItemDisplayStyle.ImageAndText;
                     menuItem.Click += ItemClick;
                     groupItem.DropDownItems.Add(menuItem);
@@ -168,11 +168,11 @@ namespace AccountLookup
 
             // Opening and closing handlers are attached only to groups that have at least one
             // command.
-            if (action.Commands.Count > 0 && action.DropDownOpening != null)
+            if (action.Items.Count > 0 && action.DropDownOpening != null)
             {
                 groupItem.DropDownOpening += action.DropDownOpening;
             }
-            if (action.Commands.Count > 0 && action.DropDownClosed != null)
+            if (action.Items.Count > 0 && action.DropDownClosed != null)
             {
                 groupItem.DropDownClosed += action.DropDownClosed;
             }
@@ -221,7 +221,7 @@ namespace AccountLookup
         {
             if (item.Tag is RibbonCommand)
             {
-                item.Text = Resources.Localizer.GetString(((RibbonCommand)item.Tag).Caption);
+                item.Text = Charting.Localization2.Translate(((RibbonCommand)item.Tag).TitleKey);
             }
 
             ToolStripMenuItem parent = item as ToolStripMenuItem;
@@ -254,7 +254,7 @@ namespace AccountLookup
             RibbonCommand actionBase = item.Tag as RibbonCommand;
             if (actionBase != null)
             {
-                IsGoneVal = Resources.Localizer.IsHidden(actionBase.Caption);
+                IsGoneVal = Resources.Localizer.IsHidden(actionBase.TitleKey);
 
                 item.Visible = actionBase.Visible && !IsGoneVal.Value;
             }

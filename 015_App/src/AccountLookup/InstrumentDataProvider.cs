@@ -155,20 +155,8 @@ namespace AccountLookup
         /// <summary>What a search offers (all instruments or the lookup's list only).</summary>
         public LookupInstrumentType InputMode { get; set; }
 
-        public LookupInstrumentType InstrumentTypeFilter
-        {
-            get { return InputMode; }
-            set { InputMode = value; }
-        }
-
         /// <summary>The kinds of instruments offered (options, forwards, portfolio instruments ...).</summary>
         public SymbolOptions2 InstrumentTypeMask { get; set; } = SymbolOptions2.All | SymbolOptions2.Portfolio;
-
-        /// <summary>InstrumentTypeMask under its hashed name (the scalper panel hands it back to SetInstrumentTypeFilter).</summary>
-        public SymbolOptions2 aeyg
-        {
-            get { return InstrumentTypeMask; }
-        }
 
         /// <summary>The instrument types offered (null: all).</summary>
         public HashSet<InstrumentTypeEnum> InstrumentTypes { get; set; }
@@ -181,16 +169,6 @@ namespace AccountLookup
 
         /// <summary>The lookup starts on its default instrument (as the order entry that makes it asks).</summary>
         public bool UseDefaultSelection { get; set; }
-
-        /// <summary>
-        /// UseDefaultSelection under its hashed name (the watchlist's instrument details panel turns it off on the
-        /// lookup it hides: the panel shows the instrument it is given, not the lookup's default one).
-        /// </summary>
-        public bool aeyi
-        {
-            get { return UseDefaultSelection; }
-            set { UseDefaultSelection = value; }
-        }
 
         /// <summary>Instruments for which this gives true are not offered (null: none excluded).</summary>
         public Func<IInstrument, bool> ExcludeFilter { get; set; }

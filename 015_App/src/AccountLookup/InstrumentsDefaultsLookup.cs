@@ -54,11 +54,11 @@ namespace AccountLookup
             instrumentComparer = new InstrumentComparer();
             cancellationTokenSource = new CancellationTokenSource();
             InitializeComponent();
-            Guid = GuidFactory.__nd271244bfa04d6a51a496c79();
+            Guid = GuidFactory.NewGuid();
             contextMenu = new ChartActionToolStrip();
             ((ToolStrip)contextMenu).Renderer = (ToolStripRenderer)Core2.MenuRenderer.Current2();
 
-            ToolStripMenuItem mi = new ToolStripMenuItem(Localizer.GetString("builder.ribbon.edit.Delete"));
+            ToolStripMenuItem mi = new ToolStripMenuItem(Charting.Localization2.Translate("builder.ribbon.edit.Delete"));
             mi.Click += DeleteMenuItem_Click;
             ((ToolStrip)contextMenu).Items.Add(mi);
             ContextMenuStrip = contextMenu;
@@ -94,7 +94,7 @@ namespace AccountLookup
             // The selected instrument is passed so the tree can select it after it is rebuilt.
             if (selectedInstrument != null) instrumentList.Add(selectedInstrument);
 
-            AdvancedSymbolLookupDropDownForm.aeww(qtreeInstruments, unsortedInstruments, searchText, new List<string>() { "All Exchanges" },
+            AdvancedSymbolLookupDropDownForm.Populate(qtreeInstruments, unsortedInstruments, searchText, new List<string>() { "All Exchanges" },
                 new List<InstrumentTypeEnum> { (InstrumentTypeEnum)(-1) }, instrumentList, null, true,
                 InstrumentTypeFilter, null);
 
@@ -108,7 +108,7 @@ namespace AccountLookup
             // the first visible node.
             if (rootNode == null && nodes != null && nodes.Count > 0 && String.IsNullOrEmpty(searchText))
             {
-                var instrumentType = System.Linq.Enumerable.FirstOrDefault(System.Linq.Enumerable.Where(nodes, (el) => el.fsw is string && (string)el.fsw == selectedInstrumentType));
+                var instrumentType = System.Linq.Enumerable.FirstOrDefault(System.Linq.Enumerable.Where(nodes, (el) => el.Tag is string && (string)el.Tag == selectedInstrumentType));
                 qtreeInstruments.SelectedNode = instrumentType ?? nodes[0];
             }
 
@@ -136,7 +136,7 @@ namespace AccountLookup
         private int AddDeleteButtons(InstrumentTreeNode node)
         {
             int counter = 0;
-            foreach (InstrumentTreeNode child in node.fss)
+            foreach (InstrumentTreeNode child in node.Childs)
                 counter += AddDeleteButtons(child);
 
             bool isInstrumentTypeNode = IsInstrumentTypeNode(node);
@@ -152,9 +152,9 @@ namespace AccountLookup
 
             node.ftd = new NodeImageSet
             {
-                __n4387f171d0ef93f071ff12c6 = AppContext2.Current2().ThemeColors.GetBitmap("g_login.16x16_icon_connections_remove.png", false),
-                __n642e2bb33c7248e171c9877f = AppContext2.Current2().ThemeColors.GetBitmap("g_login.16x16_icon_connections_remove_hover.png", false),
-                __n9c7f29816ed8c7568ad47761 = DeleteNode,
+                Image = AppContext2.Current2().ThemeColors.GetBitmap("g_login.16x16_icon_connections_remove.png", false),
+                HoverImage = AppContext2.Current2().ThemeColors.GetBitmap("g_login.16x16_icon_connections_remove_hover.png", false),
+                Click = DeleteNode,
             };
 
             return counter;
@@ -172,7 +172,7 @@ namespace AccountLookup
                 bool firstInstrument = true;
                 // The tradable IDs are collected so they can be looked up in one batch call.
                 var tradableIds = instrumentDescriptions.Select(desc => desc.TradableId).ToList();
-                var instrumentsDict = await Core2.AppContext.AppSession().AccountData.__nd46f66c1183f27a705a3e7aa().GetNonFixedInstrumentsByTradableIDsAsync(tradableIds, cancellationTokenSource.Token);
+                var instrumentsDict = await Core2.AppContext.AppSession().AccountData.GetInstrumentCache().GetNonFixedInstrumentsByTradableIDsAsync(tradableIds, cancellationTokenSource.Token);
                 // Only descriptions with at least one non-fixed instrument are resolved; the rest
                 // are dropped without notice.
                 var suitableInstrumentDescriptions = instrumentDescriptions.Where(desc => instrumentsDict.ContainsKey(desc.TradableId) && instrumentsDict[desc.TradableId].Count > 0).ToList();
@@ -209,7 +209,7 @@ namespace AccountLookup
 
         async Task<GAIB> ResolveInstrumentAsync(InstrumentDescription id)
         {
-            var instrument = AddInstrument(await ((InstrumentCache)Core2.AppContext.AppSession().AccountData.__nd46f66c1183f27a705a3e7aa()).GetForLookupByDescriptionAsync(id));
+            var instrument = AddInstrument(await ((InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache()).GetForLookupByDescriptionAsync(id));
             return instrument;
         }
 
@@ -378,11 +378,11 @@ namespace AccountLookup
         {
             // Children are copied and deleted first, so every instrument below is removed from
             // storage and the name map before its parent is handled.
-            var nodeChildren = nodeToDelete.fss.ToList();
+            var nodeChildren = nodeToDelete.Childs.ToList();
             foreach (var child in nodeChildren)
                 DeleteNode(child);
 
-            var instrument = nodeToDelete.fsw as GAIB;
+            var instrument = nodeToDelete.Tag as GAIB;
             if (instrument != null)
             {
                 storage.RemoveInstrument(instrument);
@@ -420,12 +420,12 @@ namespace AccountLookup
                             break;
                         }
                     }
-                    else if (node.ftg < nodeToDelete.ftg && node.fss.Count == 1 && node.fss[0] == nodeToDelete && !IsInstrumentTypeNode(node))
+                    else if (node.ftg < nodeToDelete.ftg && node.Childs.Count == 1 && node.Childs[0] == nodeToDelete && !IsInstrumentTypeNode(node))
                     {
                         nodeToDelete = node;
                         continue;
                     }
-                    else if (node.fss.Count == 1 && node.fss.Contains(nodeToDelete))
+                    else if (node.Childs.Count == 1 && node.Childs.Contains(nodeToDelete))
                         node.ftd = null;
                 }
             }
@@ -439,17 +439,17 @@ namespace AccountLookup
 
         private bool IsInstrumentTypeNode(InstrumentTreeNode node)
         {
-            return node.fsw is string && ((string)node.fsw).StartsWith("instrument_type");
+            return node.Tag is string && ((string)node.Tag).StartsWith("instrument_type");
         }
 
         private bool IsExchangeNode(InstrumentTreeNode node)
         {
-            return node.fsw != null && node.fsw.ToString() == "parent_exchange_node";
+            return node.Tag != null && node.Tag.ToString() == "parent_exchange_node";
         }
 
         private bool HasInstrumentTypeChildWithButton(InstrumentTreeNode node)
         {
-            foreach (InstrumentTreeNode child in node.fss)
+            foreach (InstrumentTreeNode child in node.Childs)
             {
                 if (IsInstrumentTypeNode(child) && child.ftd != null)
                 {
@@ -498,7 +498,7 @@ namespace AccountLookup
                 OnSelectionChanged(null);
                 return;
             }
-            var instrument = val.fsw as GAIB;
+            var instrument = val.Tag as GAIB;
             if (instrument != null)
             {
                 selectedInstrument = instrument;
@@ -508,7 +508,7 @@ namespace AccountLookup
                 return;
             }
 
-            if (val.fsw is string instType && instType.StartsWith("instrument_type"))
+            if (val.Tag is string instType && instType.StartsWith("instrument_type"))
             {
                 selectedInstrumentType = instType;
                 // The prefix is stripped and the rest is parsed as an enum name, so

@@ -7,19 +7,5 @@ namespace AccountLookup
         {
             get { return IsDropDownOpen; }
         }
-
-        /// <summary>Whether several values may be ticked (AllowMultiSelect).</summary>
-        public bool AllowMultipleSelection
-        {
-            get { return AllowMultiSelect; }
-            set { AllowMultiSelect = value; }
-        }
-
-        /// <summary>Whether the check list opens with its search box (ShowSearchBox, the list's filter).</summary>
-        public bool ShowFilter
-        {
-            get { return ShowSearchBox; }
-            set { ShowSearchBox = value; }
-        }
     }
 }

@@ -9,43 +9,9 @@ namespace AccountLookup
     /// </summary>
     partial class MultiCheckBoxSelector
     {
-        public List<BoolValue> CheckItems
-        {
-            get { return Values; }
-            set { Values = value; }
-        }
-
-        public List<BoolValue> ClusterTypes
-        {
-            get { return Values; }
-        }
-
-        public string AllScriptsLabel
-        {
-            get { return AllItemsText; }
-            set { AllItemsText = value; }
-        }
-
-        public string NoItemsShowingLabel
-        {
-            get { return NoItemsText; }
-            set { NoItemsText = value; }
-        }
-
-        public string ItemsShowingLabel
-        {
-            get { return ItemsCheckedText; }
-            set { ItemsCheckedText = value; }
-        }
 
         /// <summary>Shows the selection text of the entries just set.</summary>
         public void RefreshList()
-        {
-            RefreshButtonText();
-        }
-
-        /// <summary>Shows the selection text again with the texts just set.</summary>
-        public void UpdateTypeLabel()
         {
             RefreshButtonText();
         }

@@ -72,9 +72,9 @@ namespace AccountLookup
         {
             if (subButtonCallBack != null)
             {
-                DropDownButton.Style = AdvancedButtonStyle.ToolBar;
-                DropDownButton.SubButtonClick += subButtonCallBack;
-                DropDownButton.AutoExpandOnClick = false;
+                dropDownButton.Style = AdvancedButtonStyle.ToolBar;
+                dropDownButton.SubButtonClick += subButtonCallBack;
+                dropDownButton.AutoExpandOnClick = false;
             }
             refreshCallback = buttonCallback;
             popupButtonText = buttonText;
@@ -93,7 +93,7 @@ namespace AccountLookup
             List<BoolValue> result = CheckedValues.ToList();
 
             if (result == null || result.Count == 0 || result[0].Value == null)
-                return NotSelectedText;
+                return NoItemsText;
 
             return result[0].Value.ToString();
         }
@@ -105,10 +105,10 @@ namespace AccountLookup
         {
             if (refreshCallback != null)
             {
-                CheckBoxListPopupForm.Show(Values, DropDownButton, OnValuesSelected, AllowMultiSelect, ShowSearchBox, ShowSelectAll, true, refreshCallback, popupButtonText);
+                CheckBoxListPopupForm.Show(Values, dropDownButton, OnValuesSelected, AllowMultiSelect, ShowSearchBox, ShowSelectAll, true, refreshCallback, popupButtonText);
                 return;
             }
-            CheckBoxListPopupForm.Show(Values, DropDownButton, OnValuesSelected, AllowMultiSelect, ShowSearchBox, ShowSelectAll, false, null, null);
+            CheckBoxListPopupForm.Show(Values, dropDownButton, OnValuesSelected, AllowMultiSelect, ShowSearchBox, ShowSelectAll, false, null, null);
         }
 
         public void SetAllChecked(bool isChecked)

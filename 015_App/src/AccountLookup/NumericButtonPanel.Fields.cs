@@ -11,11 +11,5 @@ namespace AccountLookup
 
         /// <summary>Gives the value the refresh button puts in the number box (run off the UI thread).</summary>
         public Func<decimal> ValueProvider { get; set; }
-
-        /// <summary>The number box, as the settings form reaches it.</summary>
-        public AdvancedNumeric Numeric
-        {
-            get { return NumericBox; }
-        }
     }
 }

@@ -46,7 +46,6 @@ namespace AccountLookup
         private Image tertiaryImageValue;
 
         public string Id { get { return id; } }
-        public string TextKey { get { return text; } }
         public string ToolTipKey { get { return toolTip; } }
         public string Group { get { return group; } }
         public int SortIndex { get { return sortIndex; } }
@@ -63,12 +62,7 @@ namespace AccountLookup
 
         // The text key under the other names its callers use.
         public string TitleKey { get { return text; } }
-        public string Caption { get { return text; } }
-        public string NameKey { get { return text; } }
-        public string Key { get { return id; } }
         public string Name { get { return id; } }
-        public bool IsVisible { get { return visible; } set { visible = value; } }
-        public bool IsEnabled { get { return enabled; } set { enabled = value; } }
 
         /// <summary>
         /// The menu group and the place in it, as the group comparers sort by them.
@@ -80,6 +74,5 @@ namespace AccountLookup
         /// The commands of a group (MenuGroup), in menu order; null for a single command.
         /// </summary>
         public List<RibbonCommand> Items { get; set; }
-        public List<RibbonCommand> Commands { get { return Items; } }
     }
 }

@@ -66,15 +66,15 @@ namespace AccountMenu {
        
         public static void ApplyThemeColors() {
             ThemeColors colors = AppContext2.Current2().ThemeColors.Colors;
-            demoBrush = BrushFactory.ToColor(colors.AccountDetailsWidget_DemoColor);
-            liveBrush = BrushFactory.ToColor(colors.AccountDetailsWidget_LiveColor);
-            contestBrush = BrushFactory.ToColor(colors.AccountDetailsWidget_ContestColor);
-            challengeBrush = BrushFactory.ToColor(colors.AccountDetailsWidget_ChallengeColor);
-            fundedBrush = BrushFactory.ToColor(colors.AccountDetailsWidget_FundedColor);
-            accountTypeForeBrush = BrushFactory.ToColor(colors.AccountDetailsWidget_AccountTypeForegroundColor);
-            textBrush = BrushFactory.ToColor(colors.DropdownMenu_TextColor);
-            activeTextBrush = BrushFactory.ToColor(colors.DropdownMenu_ActiveTextColor);
-            activeBackBrush = BrushFactory.ToColor(colors.DropdownMenu_ActiveItemBackColor);
+            demoBrush = BrushFactory.CreateSolidBrush(colors.AccountDetailsWidget_DemoColor);
+            liveBrush = BrushFactory.CreateSolidBrush(colors.AccountDetailsWidget_LiveColor);
+            contestBrush = BrushFactory.CreateSolidBrush(colors.AccountDetailsWidget_ContestColor);
+            challengeBrush = BrushFactory.CreateSolidBrush(colors.AccountDetailsWidget_ChallengeColor);
+            fundedBrush = BrushFactory.CreateSolidBrush(colors.AccountDetailsWidget_FundedColor);
+            accountTypeForeBrush = BrushFactory.CreateSolidBrush(colors.AccountDetailsWidget_AccountTypeForegroundColor);
+            textBrush = BrushFactory.CreateSolidBrush(colors.DropdownMenu_TextColor);
+            activeTextBrush = BrushFactory.CreateSolidBrush(colors.DropdownMenu_ActiveTextColor);
+            activeBackBrush = BrushFactory.CreateSolidBrush(colors.DropdownMenu_ActiveItemBackColor);
         }
 
         /// <summary>
@@ -82,11 +82,11 @@ namespace AccountMenu {
         /// return null.
         /// </summary>
         public static void LoadAccountTypeLabels() {
-            demoText = Localizer.GetString("panel.accounts.accountDetails.DemoOrLive.Demo");
-            liveText = Localizer.GetString("panel.accounts.accountDetails.DemoOrLive.Live");
-            contestText = Localizer.GetString("panel.accounts.accountDetails.DemoOrLive.Contest");
-            challengeText = Localizer.GetString("panel.accounts.accountDetails.DemoOrLive.Challenge");
-            fundedText = Localizer.GetString("panel.accounts.accountDetails.DemoOrLive.Funded");
+            demoText = Charting.Localization2.Translate("panel.accounts.accountDetails.DemoOrLive.Demo");
+            liveText = Charting.Localization2.Translate("panel.accounts.accountDetails.DemoOrLive.Live");
+            contestText = Charting.Localization2.Translate("panel.accounts.accountDetails.DemoOrLive.Contest");
+            challengeText = Charting.Localization2.Translate("panel.accounts.accountDetails.DemoOrLive.Challenge");
+            fundedText = Charting.Localization2.Translate("panel.accounts.accountDetails.DemoOrLive.Funded");
         }
 
         public void DrawBackground(Graphics gr) {
@@ -162,9 +162,9 @@ namespace AccountMenu {
             var accountTypeRectRight = maxAccountTypeWidth == 0 ? accountTypeRect.Right : accountTypeRect.Left + maxAccountTypeWidth;
             int contentX = accountTypeRectRight + 9;
 
-            using (var path = AppContext2.CreateRoundedPath(accountTypeRect, 9, CornerType.All, true)) {
+            using (var path = AppHost.AppContext2.CreateRoundedPath(accountTypeRect, 9, CornerType.All, true)) {
                 // A rounded rectangle is filled before the coloured path is drawn over it.
-                AppContext2.FillRoundedRectangle(gr, accountTypeRect, 9, 1f);
+                AppContext2.DrawShadow(gr, accountTypeRect, 9, 1f);
 
                 gr.FillPath(brush, path);
             }
@@ -174,7 +174,7 @@ namespace AccountMenu {
             accountTypeRect.Y -= 1;
 
             var miniFont = AppContext2.Current2().GetFonts().GetMenuItemFont();
-            var height = TextMetrics.GetTextHeight(miniFont, accountType);
+            var height = TextMetrics.GetTopOffset(miniFont, accountType);
 
             var td = new Rectangle(accountTypeRect.X, accountTypeRect.Y + height, accountTypeRect.Width, accountTypeRect.Height);
             gr.DrawString(accountType, miniFont, accountTypeForeBrush, td, accountTypeFormat);

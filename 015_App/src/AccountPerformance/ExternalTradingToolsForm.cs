@@ -60,7 +60,7 @@ namespace AccountPerformance
             // Manual start position lets the Location set in ShowForm take effect instead of being
             // overridden.
             StartPosition = FormStartPosition.Manual;
-            Text = I18n.Get("ribbon.help.externalTradingTools");
+            Text = Charting.Localization2.Translate("ribbon.help.externalTradingTools");
             BackColor = Color.Black;
 
             init(list);
@@ -158,12 +158,12 @@ namespace AccountPerformance
                 case ExternalLinkType.TradingCentral:
                     linkImageOriginal = ThemeManager.GetInstance().ThemeBrushes.GetBitmap("external_trading_tools.trading_central_logo_default.png", false);
                     linkImageHover = ThemeManager.GetInstance().ThemeBrushes.GetBitmap("external_trading_tools.trading_central_logo_hover.png", false);
-                    controlText = I18n.Get("panel.tradingCentral");
+                    controlText = Charting.Localization2.Translate("panel.tradingCentral");
                     break;
                 case ExternalLinkType.Autochartist:
                     linkImageOriginal = ThemeManager.GetInstance().ThemeBrushes.GetBitmap("external_trading_tools.autochartist_logo_default.png", false);
                     linkImageHover = ThemeManager.GetInstance().ThemeBrushes.GetBitmap("external_trading_tools.autochartist_logo_hover.png", false);
-                    controlText = I18n.Get("panel.autochartist");
+                    controlText = Charting.Localization2.Translate("panel.autochartist");
                     break;
             }
             return (linkImageOriginal, linkImageHover, controlText);
@@ -177,7 +177,7 @@ namespace AccountPerformance
                 {
                     // The window does not open the tool itself; it passes the link to the app-wide
                     // dispatcher under "EXTERNAL_LINK".
-                    AccountLookup.ActionRegistry.ActionDispatcher.Dispatch("EXTERNAL_LINK", link);
+                    AccountLookup.ActionRegistry.ActionDispatcher.Execute("EXTERNAL_LINK", link);
                 }
             }
         }

@@ -11,11 +11,6 @@ namespace AccountPerformance
     /// </summary>
     partial class PanelManager
     {
-        /// <summary>A drag enters the panel: the drop is offered only for the kinds of item it takes (HandleDragEnter).</summary>
-        public void DoDragDrop(TradePanel sender, DragEventArgs e)
-        {
-            HandleDragEnter(sender, e);
-        }
 
         /// <summary>
         /// The chart's "copy to" commands: a level 2 panel (OnLevel2PanelRequested) or a time and sales panel
@@ -43,11 +38,6 @@ namespace AccountPerformance
             }
         }
 
-        public BrowserPanel AddEmptyBrowserPanel(bool populate, bool show)
-        {
-            return CreateBrowserPanel(populate, show);
-        }
-
         /// <summary>A new panel of that name in a document window of the workspace (CreatePanel).</summary>
         public TradePanel DocumentWindow_Add(string name, bool populate, bool show, bool needRecountOfPanels)
         {
@@ -60,7 +50,7 @@ namespace AccountPerformance
         /// </summary>
         public TradePanel GetSingleInstancePanel(string name, bool populate, bool show, bool needRecountOfPanels)
         {
-            WorkspaceManager manager = WorkspaceManager.DockManager;
+            WorkspaceManager manager = WorkspaceManager.Instance;
             if (manager != null)
             {
                 foreach (Workspace workspace in manager.Workspaces)

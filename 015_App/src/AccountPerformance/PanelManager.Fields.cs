@@ -24,11 +24,5 @@ namespace AccountPerformance
     partial class PanelManager
     {
         private ApplicationContext app;
-
-        /// <summary>The factory the panels ask for new panels (the one instance, null before the main window makes it).</summary>
-        public static PanelManager PanelFactory
-        {
-            get { return instance; }
-        }
     }
 }

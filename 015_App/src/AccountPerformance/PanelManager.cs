@@ -128,7 +128,7 @@ typeof(TradeItem)
 			System.Windows.Forms.ToolStripMenuItem p_LinkFunctionrRouter = p.GetMenuCommandById("subscr.popup.create_strategy");
 			if (p_LinkFunctionrRouter != null)
 			{
-				p_LinkFunctionrRouter.Visible = app.security.hasRightPanel("FUNCTION_BUILDER", null);
+				p_LinkFunctionrRouter.Visible = app.security.IsFunctionAllowed("FUNCTION_BUILDER", null);
 			}
 		}
 
@@ -315,7 +315,7 @@ typeof(TradeItem)
 
 		public virtual void OnChartPanelRequested(object sender, EventArgs e)
 		{
-			if (!app.security.hasRightPanel("FUNCTION_CHART", null))
+			if (!app.security.IsFunctionAllowed("FUNCTION_CHART", null))
 			{
 				return;
 			}
@@ -324,12 +324,12 @@ typeof(TradeItem)
 			// because CreatePanel opens both names as the same chart.
 			if (WorkspaceManager.IsPanelCountExceeded("CHARTPANEL", -1) == false)
 			{
-				MessageBoxHelper.ShowWithFocus(Lang.GetString("error.Throtling.Count", new string[] { Utils.GetPanelName("CHARTPANEL") }, null), "Info");
+				MessageBoxHelper.ShowWithFocus(Lang.GetString("error.Throtling.Count", new string[] { Utils.GetPanelTitle("CHARTPANEL") }, null), "Info");
 				return;
 			}
 			if (WorkspaceManager.IsPanelCountExceeded("NAME_TERCERACHART_PANEL", -1) == false)
 			{
-				MessageBoxHelper.ShowWithFocus(Lang.GetString("error.Throtling.Count", new string[] { Utils.GetPanelName("NAME_TERCERACHART_PANEL") }, null), "Info");
+				MessageBoxHelper.ShowWithFocus(Lang.GetString("error.Throtling.Count", new string[] { Utils.GetPanelTitle("NAME_TERCERACHART_PANEL") }, null), "Info");
 				return;
 			}
 			LorbeVik.Cache.Instruments.InstrumentDescription extInstrument = null;
@@ -382,7 +382,7 @@ typeof(TradeItem)
 		{
 			if (WorkspaceManager.IsPanelCountExceeded("LEVEL2PANEL", -1) == false)
 			{
-				MessageBoxHelper.ShowWithFocus(Lang.GetString("error.Throtling.Count", new string[] { Utils.GetPanelName("LEVEL2PANEL") }, null), "Info");
+				MessageBoxHelper.ShowWithFocus(Lang.GetString("error.Throtling.Count", new string[] { Utils.GetPanelTitle("LEVEL2PANEL") }, null), "Info");
 				return;
 			}
 
@@ -707,7 +707,7 @@ typeof(TradeItem)
 
 		public virtual TradePanel CreateOrderEntryPanel(bool populate, bool show, bool useDefaultSymbolLookupSelection = true, System.Windows.Forms.Screen parentScreen = null, LorbeVik.Cache.Instruments.InstrumentDescription defaultSymbol = null)
 		{
-			TradePanel p = ApplicationContext.TerminalContext().security.hasModule("PROTECTIVE_ORDERS")
+			TradePanel p = ApplicationContext.TerminalContext().security.HasFeatureFlag("PROTECTIVE_ORDERS")
 				? new RiskCalculatorPanel(ApplicationContext.TerminalContext())
 				: new ResizableHostForm(ApplicationContext.TerminalContext(), null, false, useDefaultSymbolLookupSelection);
 			// The symbol is linked before ShowPanel, so populate already sees it.
@@ -756,7 +756,7 @@ typeof(TradeItem)
 				// otherwise the message would be shown twice.
 				if ((needRecountOfPanels) && !WorkspaceManager.IsPanelCountExceeded(name, -1))
 				{
-					MessageBoxHelper.ShowWithFocus(Lang.GetString("error.Throtling.Count", new string[] { Utils.GetPanelName(name) }, null), "Info", System.Windows.Forms.MessageBoxButtons.OK, AdvancedMessageBoxIcon.None);
+					MessageBoxHelper.ShowWithFocus(Lang.GetString("error.Throtling.Count", new string[] { Utils.GetPanelTitle(name) }, null), "Info", System.Windows.Forms.MessageBoxButtons.OK, AdvancedMessageBoxIcon.None);
 					return null;
 				}
 				// Having at least one account counts as the right to open news. With no accounts,
@@ -837,13 +837,13 @@ typeof(TradeItem)
 					{
 						ps.Add(CreateNewsPanel(false, show, true));
 					}
-					ps[0].BringPanelToFront();
+					ps[0].Activate();
 					return ps[0];
 
 				}
 				else if (name == "ECONOMICCALENDARPANEL")
 				{
-					if (App.security.hasRightPanel("FUNCTION_ECONOMIC_CALENDAR", null))
+					if (App.security.IsFunctionAllowed("FUNCTION_ECONOMIC_CALENDAR", null))
 					{
 						return CreateEconomicCalendarPanel(populate, show);
 					}
@@ -992,21 +992,21 @@ typeof(TradeItem)
 					// created is brought to the front and returned, and null is returned when no
 					// right is held.
 					List<TradePanel> ps = new List<TradePanel>();
-					if (App.security.hasRightPanel("FUNCTION_SHOW_POSITIONS", null))
+					if (App.security.IsFunctionAllowed("FUNCTION_SHOW_POSITIONS", null))
 					{
 						ps.Add(CreatePositionsPanel(populate, show, true));
 					}
-					if (App.security.hasRightPanel("FUNCTION_TRADES", null))
+					if (App.security.IsFunctionAllowed("FUNCTION_TRADES", null))
 					{
 						ps.Add(CreateNewTradesPanel(populate, show, true));
 					}
-					if (App.security.hasRightPanel("FUNCTION_SHOW_ORDERS", null))
+					if (App.security.IsFunctionAllowed("FUNCTION_SHOW_ORDERS", null))
 					{
 						ps.Add(CreateOrdersPanel(populate, show, true));
 					}
 					// Order history needs both the order book right and the show orders right.
-					if (App.security.hasRightPanel("FUNCTION_ORDER_BOOK", null)
-						&& App.security.hasRightPanel("FUNCTION_SHOW_ORDERS", null))
+					if (App.security.IsFunctionAllowed("FUNCTION_ORDER_BOOK", null)
+						&& App.security.IsFunctionAllowed("FUNCTION_SHOW_ORDERS", null))
 					{
 						ps.Add(CreateOrderHistoryPanel(populate, show));
 					}
@@ -1014,7 +1014,7 @@ typeof(TradeItem)
 					{
 						return null;
 					}
-					ps[0].BringPanelToFront();
+					ps[0].Activate();
 					return ps[0];
 				}
 				else if (name == "NAME_AGGRESSOR_BALANCE_PANEL_NEW")
@@ -1120,11 +1120,11 @@ typeof(TradeItem)
 			MarketMakerController p = null;
 			for (int u = 0; u < WorkspaceManager.Instance.Workspaces.Count; u++)
 			{
-				for (int ctrls = 0; ctrls < WorkspaceManager.Instance.Workspaces[u].controlList.Count; ctrls++)
+				for (int ctrls = 0; ctrls < WorkspaceManager.Instance.Workspaces[u].PanelList.Count; ctrls++)
 				{
-					if (WorkspaceManager.Instance.Workspaces[u].controlList[ctrls] is MarketMakerController)
+					if (WorkspaceManager.Instance.Workspaces[u].PanelList[ctrls] is MarketMakerController)
 					{
-						p = (MarketMakerController)WorkspaceManager.Instance.Workspaces[u].controlList[ctrls];
+						p = (MarketMakerController)WorkspaceManager.Instance.Workspaces[u].PanelList[ctrls];
 						break;
 					}
 				}
@@ -1170,9 +1170,9 @@ typeof(TradeItem)
 			}
 			else
 			{
-				if (WorkspaceManager.Instance.ActiveWorkspace.controlList.Contains(p))
+				if (WorkspaceManager.Instance.ActiveWorkspace.PanelList.Contains(p))
 				{
-					p.BringPanelToFront();
+					p.Activate();
 				}
 			}
 			return p;
@@ -1556,9 +1556,9 @@ typeof(TradeItem)
 			{
 				return false;
 			}
-			if (WorkspaceManager.Instance.ActiveWorkspace.controlList.Contains(panelObject))
+			if (WorkspaceManager.Instance.ActiveWorkspace.PanelList.Contains(panelObject))
 			{
-				panelObject.BringPanelToFront();
+				panelObject.Activate();
 			}
 			return true;
 		}
@@ -1567,9 +1567,9 @@ typeof(TradeItem)
 		{
 			for (int u = 0; u < WorkspaceManager.Instance.Workspaces.Count; u++)
 			{
-				for (int index = 0; index < WorkspaceManager.Instance.Workspaces[u].controlList.Count; index++)
+				for (int index = 0; index < WorkspaceManager.Instance.Workspaces[u].PanelList.Count; index++)
 				{
-					ExternalComponentPanel panelObject = WorkspaceManager.Instance.Workspaces[u].controlList[index] as ExternalComponentPanel;
+					ExternalComponentPanel panelObject = WorkspaceManager.Instance.Workspaces[u].PanelList[index] as ExternalComponentPanel;
 					if (panelObject != null)
 					{
 						if (ContainsComponent(panelObject, content))

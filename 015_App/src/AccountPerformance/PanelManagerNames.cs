@@ -20,7 +20,7 @@ namespace AccountPerformance
         {
             public static void ShowInfo(string text)
             {
-                Screens.EventSender.ShowMessage(Resources.Localizer.GetString("Information"), text, App.ConnectionSetup.MessageFormType.Information, false);
+                Screens.EventSender.ShowMessage(Charting.Localization2.Translate("Information"), text, App.ConnectionSetup.MessageFormType.Information, false);
             }
         }
 

@@ -22,11 +22,11 @@ namespace AccountPerformance
 			ResizableHostForm bar = this.zrb as ResizableHostForm;
 			if (bar != null)
 			{
-				if (bar.xbq.asmu)
+				if (bar.OrderEntryControl.asmu)
 				{
 					this.FormBorderStyle = FormBorderStyle.Sizable;
 					// Width is kept at least 676 while the panel's flag allows resizing.
-					this.MinimumSize = new Size(676, bar.xbq.Height);
+					this.MinimumSize = new Size(676, bar.OrderEntryControl.Height);
 				}
 				else
 				{
@@ -35,7 +35,7 @@ namespace AccountPerformance
 				}
 				// Sets the same border style as the branches above, so both keep their border
 				// choice.
-				this.FormBorderStyle = bar.xbq.asmu ? FormBorderStyle.Sizable : FormBorderStyle.FixedSingle;
+				this.FormBorderStyle = bar.OrderEntryControl.asmu ? FormBorderStyle.Sizable : FormBorderStyle.FixedSingle;
 			}
 			// Runs after the border change so the final size reflects the chosen style.
 			base.OnSizeChanged(s);

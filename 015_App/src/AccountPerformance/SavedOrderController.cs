@@ -154,7 +154,7 @@ namespace AccountPerformance
             // When the session does not count in units, quantity is in lots: 3 lots with a LotSize
             // of 50 sends 150. For price type 10034 the first price is the raw number, otherwise
             // the instrument's formatted price.
-            OrderRequest request = Utils.CreateOrderRequest(
+            OrderRequest request = Utils.CreateConfirmation(
                 basketOrder.GetPriceType(),
                 basketOrder.GetSide(),
                 basketOrder.GetQuantity() * (ApplicationContext.TerminalContext().GetSession().IsQuantityInUnits() ? 1 : instrument.LotSize),
@@ -208,7 +208,7 @@ namespace AccountPerformance
                 if (!orderDialog.HasSavedSettings)
                     orderDialog.SaveDeafaultSettings(true);
                 orderDialog.StartPosition = FormStartPosition.CenterScreen;
-                orderDialog.Panel.DialogMode = true;
+                orderDialog.OrderEntryControl.DialogMode = true;
                 // The panel must be populated before saved parameters are applied to it.
                 orderDialog.populate();
                 if (basketOrder != null)
@@ -217,26 +217,26 @@ namespace AccountPerformance
                     // Without AllowCreate, every ParamsApplied also copies values onto the order,
                     // in addition to the copy after OK.
                     if (!AllowCreate)
-                        orderDialog.Panel.ParamsApplied += handleParameters;
+                        orderDialog.OrderEntryControl.PlaceOrderRequested += handleParameters;
                     if (parameters != null)
-                        ((IBasketOrderForm)orderDialog.Panel).ApplyParams(parameters);
+                        ((IBasketOrderForm)orderDialog.OrderEntryControl).ApplyParams(parameters);
                 }
                 else
                 {
                     // panel is assigned only when creating. ReadOnly, instrument preselection and
                     // the matching unsubscribe therefore apply only to new orders.
-                    panel = orderDialog.Panel;
+                    panel = orderDialog.OrderEntryControl;
                     if (!AllowCreate)
-                        panel.ParamsApplied += CreateOrderFromParameters;
+                        panel.PlaceOrderRequested += CreateOrderFromParameters;
                     panel.UpdateControls();
                 }
                 if (panel != null)
                     panel.ReadOnly = ReadOnlyMode;
                 // A caller-supplied localization key overrides the default title.
                 if (!string.IsNullOrEmpty(LocalizationKey))
-                    orderDialog.SetMode(Localization.GetText(LocalizationKey), AllowCreate);
+                    orderDialog.SetMode(Charting.Localization2.Translate(LocalizationKey), AllowCreate);
                 else
-                    orderDialog.SetMode(Localization.GetText(basketOrder != null ? "panel.BasketOrder.activeDialogMode.saveParams" : "panel.BasketOrder.activeDialogMode.AddOrder"), AllowCreate);
+                    orderDialog.SetMode(Charting.Localization2.Translate(basketOrder != null ? "panel.BasketOrder.activeDialogMode.saveParams" : "panel.BasketOrder.activeDialogMode.AddOrder"), AllowCreate);
                 dialog = new ResizableDialog(orderDialog, null);
                 if (basketOrderParams != null)
                 {
@@ -253,12 +253,12 @@ namespace AccountPerformance
                         dialog.Location = AdvancedComboBox.CorrectPopupLocation(hostedControl, dialog.Bounds, false);
                     }
                     if (descriptor != null && panel != null)
-                        panel.SelectInstrument(descriptor);
+                        panel.SetSymbol(descriptor);
                 }
-                orderDialog.PreferredSizeChanged += dialog.OnSizeChanged;
+                orderDialog.HeightChanged += dialog.OnSizeChanged;
                 // Only OK copies the dialog's parameters onto the order.
                 if (dialog.ShowAndClose(null) == DialogResult.OK)
-                    handleParameters(((IBasketOrderForm)orderDialog.Panel)?.OrderParams);
+                    handleParameters(((IBasketOrderForm)orderDialog.OrderEntryControl)?.OrderParams);
             }
             catch (Exception ex)
             {
@@ -272,9 +272,9 @@ namespace AccountPerformance
                 if (orderDialog != null)
                 {
                     if (dialog != null)
-                        orderDialog.PreferredSizeChanged -= dialog.OnSizeChanged;
+                        orderDialog.HeightChanged -= dialog.OnSizeChanged;
                     if (panel != null && !AllowCreate)
-                        panel.ParamsApplied -= CreateOrderFromParameters;
+                        panel.PlaceOrderRequested -= CreateOrderFromParameters;
                     orderDialog.destroy();
                     orderDialog = null;
                 }

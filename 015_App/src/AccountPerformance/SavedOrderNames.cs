@@ -155,10 +155,6 @@ namespace AccountPerformance
 
         extension(Utils)
         {
-            public static OrderConfirmation CreateOrderRequest(int orderType, int side, double amount, int tif, string price, string stopPrice, string accounts, IInstrument instrument, ProductType productType, ConditionSet secondLeg, bool isGroup, SpreadSettings spread, bool priceIsPrice, ArrayList legs)
-            {
-                return Utils.CreateConfirmation(orderType, side, amount, tif, price, stopPrice, accounts, instrument, productType, secondLeg, isGroup, spread, priceIsPrice, legs);
-            }
 
             public static decimal ConvertPrice(IInstrument instrument, Account account, int operation, decimal numberOfTicks, bool ignoreFractionalTicks)
             {

@@ -44,7 +44,7 @@ namespace AccountPerformanceUi
         public string Id { get { return id; } }
         public AccountPerformancePanel(Core2.AppContext App, SessionSettings settings)
         {
-            id = GuidFactory.NewId();
+            id = GuidFactory.NewGuid();
             InitializeComponent();
             app = App;
             this.settings = settings;
@@ -160,8 +160,8 @@ namespace AccountPerformanceUi
 
         public void Localize()
         {
-            dataTab.Text = Localizer.GetString("panel.AccountPerformance.DataTabItem");
-            chartTab.Text = Localizer.GetString("panel.AccountPerformance.ChartTabItem");
+            dataTab.Text = Charting.Localization2.Translate("panel.AccountPerformance.DataTabItem");
+            chartTab.Text = Charting.Localization2.Translate("panel.AccountPerformance.ChartTabItem");
             // The tab captions are set here rather than at creation. The "data" and "chart" passed
             // at creation are replaced once Localize runs.
             dataView.Localize();
@@ -199,7 +199,7 @@ namespace AccountPerformanceUi
         public string Id { get { return id; } }
         public AccountPerformanceDataView(SessionSettings settings)
         {
-            id = GuidFactory.NewId();
+            id = GuidFactory.NewGuid();
             InitializeComponent();
             InitAdvancedTable(settings);
             InitTable();
@@ -233,14 +233,14 @@ namespace AccountPerformanceUi
             table.lastRowLineEnabled = false;
             table.lastRowLineLastColumnOnly = false;
             table.EditMode = false;
-            table.useFullRow = true;
+            table.FullRowSelect = true;
             cellStyle = new AccountPerformanceCellStyle();
             // Only columns 0 to 3 get the colouring painter. Column 4 holds the group header and
             // keeps the default painting.
-            table.tableColumns[0].painter = cellStyle;
-            table.tableColumns[1].painter = cellStyle;
-            table.tableColumns[2].painter = cellStyle;
-            table.tableColumns[3].painter = cellStyle;
+            table.tableColumns[0].CellRenderer = cellStyle;
+            table.tableColumns[1].CellRenderer = cellStyle;
+            table.tableColumns[2].CellRenderer = cellStyle;
+            table.tableColumns[3].CellRenderer = cellStyle;
             
             // One table row is made for each value of AccountPerfomanceDataType, walked from the
             // last value to the first.
@@ -448,7 +448,7 @@ namespace AccountPerformanceUi
                 {
                     return string.Empty;
                 }
-                return Localizer.GetString("general.N_A");
+                return Charting.Localization2.Translate("general.N_A");
             }
             string text = string.Empty;
             switch (isMain ? Values2.CurrentType : Values2.SecondType)
@@ -505,7 +505,7 @@ namespace AccountPerformanceUi
                 switch (column)
                 {
                     case 0:
-                        return Localizer.GetString("panel.AccountPerformance.DataItem." + DataType.ToString());
+                        return Charting.Localization2.Translate("panel.AccountPerformance.DataItem." + DataType.ToString());
                     case 1:
                         // The cast keeps MainValue going through the same nullable path as the
                         // other values.
@@ -521,11 +521,11 @@ namespace AccountPerformanceUi
                         switch (Group)
                         {
                             case AccountPerfomanceGroupType.CumulativePL:
-                                return Localizer.GetString("panel.AccountPerformance.PanelHeader.CumulativeP/L");
+                                return Charting.Localization2.Translate("panel.AccountPerformance.PanelHeader.CumulativeP/L");
                             case AccountPerfomanceGroupType.TradesPopulation:
-                                return Localizer.GetString("panel.AccountPerformance.PanelHeader.TradesPopulation");
+                                return Charting.Localization2.Translate("panel.AccountPerformance.PanelHeader.TradesPopulation");
                             case AccountPerfomanceGroupType.DrawDowns:
-                                return Localizer.GetString("panel.AccountPerformance.PanelHeader.Drawdowns");
+                                return Charting.Localization2.Translate("panel.AccountPerformance.PanelHeader.Drawdowns");
                             default:
                                 return string.Empty;
                         }
@@ -568,12 +568,12 @@ namespace AccountPerformanceUi
         public override void DrawCell(Graphics gr, CellPaintEventArgs ev)
         {
             // Column 0 holds the row name and is never coloured.
-            if (ev.col == 0)
+            if (ev.ColumnIndex == 0)
             {
                 return;
             }
             Brush brush = null;
-            AccountPerformanceRow data = ev.dataRow as AccountPerformanceRow;
+            AccountPerformanceRow data = ev.Item as AccountPerformanceRow;
             // Ratio and drawdown rows always use the ratio colour, and win or loss rows use a
             // fixed colour. Only NetPL is coloured by the sign of its value.
             switch (data.DataType)
@@ -608,7 +608,7 @@ namespace AccountPerformanceUi
                     }
                     // Column 4 keeps value at 0 here, so it gets no brush.
                     double value = 0;
-                    switch (ev.col)
+                    switch (ev.ColumnIndex)
                     {
                         case 1:
                             value = data.Values2.MainValue;
@@ -635,10 +635,10 @@ namespace AccountPerformanceUi
             if (brush != null)
             {
                 // The text is inset 8 px on the left and right. The height is unchanged.
-                Rectangle rectangle = Rectangle.Inflate(ev.cell.bounds, -8, 0);
-                gr.DrawString(ev.cell.text, ev.font, brush, rectangle, ev.sf);
+                Rectangle rectangle = Rectangle.Inflate(ev.Cell.Bounds, -8, 0);
+                gr.DrawString(ev.Cell.text, ev.Font, brush, rectangle, ev.Format);
                 // Setting handled stops the table from drawing the text a second time.
-                ev.handled = true;
+                ev.Handled = true;
             }
         }
         public Charting.ToolTipParams GetToolTipPrams(TableRow row)
@@ -648,7 +648,7 @@ namespace AccountPerformanceUi
             {
                 // The tooltip key is built from the row's type name plus ".Tooltip", so every enum
                 // value needs a matching resource.
-                return new Charting.ToolTipParams(Localizer.GetString("panel.AccountPerformance.DataItem." + data.DataType.ToString() + ".Tooltip"), TooltipDirection2.Near, Rectangle.Empty);
+                return new Charting.ToolTipParams(Charting.Localization2.Translate("panel.AccountPerformance.DataItem." + data.DataType.ToString() + ".Tooltip"), TooltipDirection2.Near, Rectangle.Empty);
             }
             return null;
         }
@@ -674,9 +674,9 @@ namespace AccountPerformanceUi
         public void ThemeChanged()
         {
             var themeColors = AppContext2.Current2().ThemeColors.Colors;
-            ratioBrush = BrushFactory.ToColor(themeColors.AccountPerformance_Table_BluePositiveColor);
-            negativeBrush = BrushFactory.ToColor(themeColors.AccountPerformance_Table_LossColor);
-            positiveBrush = BrushFactory.ToColor(themeColors.AccountPerformance_Table_WinColor);
+            ratioBrush = BrushFactory.CreateSolidBrush(themeColors.AccountPerformance_Table_BluePositiveColor);
+            negativeBrush = BrushFactory.CreateSolidBrush(themeColors.AccountPerformance_Table_LossColor);
+            positiveBrush = BrushFactory.CreateSolidBrush(themeColors.AccountPerformance_Table_WinColor);
         }
     }
 }

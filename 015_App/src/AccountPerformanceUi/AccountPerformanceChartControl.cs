@@ -81,10 +81,10 @@ namespace AccountPerformanceUi
             chartSelector.SelectedIndexChanged += new EventHandler(ComboBoxCumulativePnLSelector_SelectedIndexChanged);
 
             List<Utils.ComboItem> combos = new List<Utils.ComboItem>();
-            combos.Add(new Utils.ComboItem(Localizer.GetString("panel.AccountPerformance.PanelHeader.CumulativeP/L"), ChartKind.CumulativePnL));
-            combos.Add(new Utils.ComboItem(Localizer.GetString("panel.AutoTrading.Aggregate P/L"), ChartKind.AggregatePnL));
-            combos.Add(new Utils.ComboItem(Localizer.GetString("panel.AccountPerformance.PanelHeader.TradesPopulation"), ChartKind.TradesPopulation));
-            combos.Add(new Utils.ComboItem(Localizer.GetString("panel.AccountPerformance.PanelHeader.Drawdowns"), ChartKind.Drawdowns));
+            combos.Add(new Utils.ComboItem(Localization2.Translate("panel.AccountPerformance.PanelHeader.CumulativeP/L"), ChartKind.CumulativePnL));
+            combos.Add(new Utils.ComboItem(Localization2.Translate("panel.AutoTrading.Aggregate P/L"), ChartKind.AggregatePnL));
+            combos.Add(new Utils.ComboItem(Localization2.Translate("panel.AccountPerformance.PanelHeader.TradesPopulation"), ChartKind.TradesPopulation));
+            combos.Add(new Utils.ComboItem(Localization2.Translate("panel.AccountPerformance.PanelHeader.Drawdowns"), ChartKind.Drawdowns));
 
             chartSelector.Items.AddRange(combos);
             ComboBoxHelper.SetSelectedValue(chartSelector, ChartKind.CumulativePnL);
@@ -220,27 +220,27 @@ namespace AccountPerformanceUi
                     }
 
                     totalChart.SetValueFormat((int)valueMode == 0 ? NumberFormats.GetFormat(2, "") : "#0.00 %");
-                    totalChart.SetValueTitle((int)valueMode == 0 ? Localizer.GetString("panel.PerformanceInfoCtrl.chartPnL.Cumulative P/L") : Localizer.GetString("panel.PerformanceInfoCtrl.chartPnL.Return=Return"));
+                    totalChart.SetValueTitle((int)valueMode == 0 ? Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Cumulative P/L") : Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Return=Return"));
 
                     switch (scaleType)
                     {
                         case YAxeScaleType.TRADES:
-                            ((ChartPanel)totalChart).SetValuesCaption(showTradesLabel ? Localizer.GetString("panel.PerformanceInfoCtrl.chartPnL.Trades") : Localizer.GetString("panel.PerformanceInfoCtrl.chartPnL.Operations"));
+                            ((ChartPanel)totalChart).SetValuesCaption(showTradesLabel ? Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Trades") : Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Operations"));
                             break;
                         case YAxeScaleType.HOUR:
-                            ((ChartPanel)totalChart).SetValuesCaption(Localizer.GetString("panel.PerformanceInfoCtrl.chartPnL.Hours"));
+                            ((ChartPanel)totalChart).SetValuesCaption(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Hours"));
                             break;
                         case YAxeScaleType.DAY:
-                            ((ChartPanel)totalChart).SetValuesCaption(Localizer.GetString("panel.PerformanceInfoCtrl.chartPnL.Days"));
+                            ((ChartPanel)totalChart).SetValuesCaption(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Days"));
                             break;
                         case YAxeScaleType.MONTH:
-                            ((ChartPanel)totalChart).SetValuesCaption(Localizer.GetString("panel.PerformanceInfoCtrl.chartPnL.Months"));
+                            ((ChartPanel)totalChart).SetValuesCaption(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Months"));
                             break;
                         default:
                             break;
                     }
 
-                    ((ChartPanel)totalChart).SetGraphValuesCaption(Localizer.GetString("panel.PerformanceInfoCtrl.chartPnL.PnL"));
+                    ((ChartPanel)totalChart).SetGraphValuesCaption(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.PnL"));
 
                     // Point spacing is recomputed after the data changes, because it depends on
                     // the series count.
@@ -367,7 +367,7 @@ namespace AccountPerformanceUi
                 // Volume is stored in lots. When the settings do not show lots it is multiplied by
                 // the instrument's LotSize. If the instrument is not found, the lot value is kept
                 // unchanged.
-                if (!Core2.AppContext.AppSession().GetSettings().IsVolumeInLots)
+                if (!Core2.AppContext.AppSession().GetSettings().IsQuantityInLots)
                 {
                     var instrument = Core2.AppContext.AppSession().AccountData.GetInstrumentCache().GetInstrumentByTradableIdRouteId(statItem.tradableId, statItem.routeId);
                     if (instrument != null)
@@ -376,7 +376,7 @@ namespace AccountPerformanceUi
                     }
                 }
 
-                currentTime = Core2.AppContext.AppSession().GetSettings().FromUnixTime(statItem.createdTime, Core2.AppContext.AppSession().AccountData.DCache);
+                currentTime = Core2.AppContext.AppSession().GetSettings().ToLocalTime(statItem.createdTime, Core2.AppContext.AppSession().AccountData.DCache);
 
                 if (minTradeTimeOfReport > currentTime)
                 {
@@ -596,8 +596,8 @@ namespace AccountPerformanceUi
             var cumulativePnLDataForDisplay = new List<ChartDataPoint>()
             {
                 newlyData1,
-                new ChartDataPoint(Localizer.GetString("panel.PerformanceInfoCtrl.chartPnL.Balance"), AppContext2.Current2().ThemeColors.Colors.Chart_SolidPriceColor, cumulativePnLData),
-                new ChartDataPoint(Localizer.GetString("panel.PerformanceInfoCtrl.chartPnL.Volume"), AppContext2.Current2().ThemeColors.Colors.Chart_VolumeFixedColor, volumeCumulativePnLData)
+                new ChartDataPoint(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Balance"), AppContext2.Current2().ThemeColors.Colors.Chart_SolidPriceColor, cumulativePnLData),
+                new ChartDataPoint(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Volume"), AppContext2.Current2().ThemeColors.Colors.Chart_VolumeFixedColor, volumeCumulativePnLData)
             };
 
             var newlyData2 = new AxisSeries();
@@ -636,9 +636,9 @@ namespace AccountPerformanceUi
             var profitNoCommissionValue = st.profit + st.commission;
             var profitNoCommission = account?.formatTruncatePrice(profitNoCommissionValue) ?? profitNoCommissionValue.ToString(dataFormat);
 
-            return Localizer.GetOperationName(st.operationType) + ": " +
+            return Localization2.Translate(st.operationType) + ": " +
                        profitNoCommission +
-                       (st.volume == 0d ? "" : (", " + volume.ToString() + (Core2.AppContext.AppSession().GetSettings().IsVolumeInLots ? " lots" : "")));
+                       (st.volume == 0d ? "" : (", " + volume.ToString() + (Core2.AppContext.AppSession().GetSettings().IsQuantityInLots ? " lots" : "")));
         }
 
         private void _FillPnLHistory_MainData(bool fullRefresh = true)
@@ -688,8 +688,8 @@ namespace AccountPerformanceUi
                     ((ChartPanel)valueChart).SetValuesDistance(((ChartPanel)valueChart).MainWindow.GetSize().Width / ((IChartDataSource)valueChartSource).Count);
                 }
 
-                ((ChartPanel)valueChart).SetValuesCaption(Localizer.GetString("panel.PerformanceInfoCtrl.chartPnL.Trades"));
-                ((ChartPanel)valueChart).SetGraphValuesCaption(Localizer.GetString("panel.PerformanceInfoCtrl.chartPnL.Value"));
+                ((ChartPanel)valueChart).SetValuesCaption(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Trades"));
+                ((ChartPanel)valueChart).SetGraphValuesCaption(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Value"));
 
                 ((ChartHost)valueChart).Renderer.NeedsRedraw = true;
                 ((ChartHost)valueChart).Renderer.AfterTransitionCallback = () =>
@@ -761,7 +761,7 @@ namespace AccountPerformanceUi
                     currVol = statItem.volume;
 
                     var instrument = Core2.AppContext.AppSession().AccountData.GetInstrumentCache().GetInstrumentByTradableIdRouteId(statItem.tradableId, statItem.routeId);
-                    if (!Core2.AppContext.AppSession().GetSettings().IsVolumeInLots
+                    if (!Core2.AppContext.AppSession().GetSettings().IsQuantityInLots
                         && instrument != null)
                     {
                         currVol *= instrument.LotSize;
@@ -772,7 +772,7 @@ namespace AccountPerformanceUi
                     drawdownsData.Add(currentDrawdown);
                     balanceData.Add(currentBalance);
                     volumeData.Add(currVol);
-                    tradeTimeData.Add(Core2.AppContext.AppSession().GetSettings().FromUnixTime(statItem.createdTime, Core2.AppContext.AppSession().AccountData.DCache).ToString());
+                    tradeTimeData.Add(Core2.AppContext.AppSession().GetSettings().ToLocalTime(statItem.createdTime, Core2.AppContext.AppSession().AccountData.DCache).ToString());
 
                     itemNo = itemNo + 1;
                 }
@@ -801,8 +801,8 @@ namespace AccountPerformanceUi
             var drawdownsDataForDisplay = new List<ChartDataPoint>()
             {
                 newlyData1,
-                new ChartDataPoint(Localizer.GetString("panel.PerformanceInfoCtrl.chartPnL.Downs"), AppContext2.Current2().ThemeColors.Colors.Chart_SolidPriceColor, drawdownsData),
-                new ChartDataPoint(Localizer.GetString("panel.PerformanceInfoCtrl.chartPnL.Volume"), AppContext2.Current2().ThemeColors.Colors.Chart_VolumeFixedColor, volumeData)
+                new ChartDataPoint(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Downs"), AppContext2.Current2().ThemeColors.Colors.Chart_SolidPriceColor, drawdownsData),
+                new ChartDataPoint(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Volume"), AppContext2.Current2().ThemeColors.Colors.Chart_VolumeFixedColor, volumeData)
             };
 
             var newlyData2 = new AxisSeries();
@@ -951,19 +951,19 @@ namespace AccountPerformanceUi
                     switch (scaleType)
                     {
                         case YAxeScaleType.HOUR:
-                            ((ChartViewBase)periodChart).SetValuesCaption(Localizer.GetString("panel.PerformanceInfoCtrl.chartPnL.Hours"));
+                            ((ChartViewBase)periodChart).SetValuesCaption(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Hours"));
                             break;
                         case YAxeScaleType.DAY:
-                            ((ChartViewBase)periodChart).SetValuesCaption(Localizer.GetString("panel.PerformanceInfoCtrl.chartPnL.Days"));
+                            ((ChartViewBase)periodChart).SetValuesCaption(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Days"));
                             break;
                         case YAxeScaleType.MONTH:
-                            ((ChartViewBase)periodChart).SetValuesCaption(Localizer.GetString("panel.PerformanceInfoCtrl.chartPnL.Months"));
+                            ((ChartViewBase)periodChart).SetValuesCaption(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Months"));
                             break;
                         default:
                             break;
                     }
 
-                    ((ChartViewBase)periodChart).SetGraphValuesCaption(Localizer.GetString("panel.PerformanceInfoCtrl.chartPnL.PnL"));
+                    ((ChartViewBase)periodChart).SetGraphValuesCaption(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.PnL"));
 
                     ((ChartHost)periodChart).Renderer.NeedsRedraw = true;
                     ((ChartHost)periodChart).Renderer.AfterTransitionCallback = () =>
@@ -1047,15 +1047,15 @@ namespace AccountPerformanceUi
                         // key -1. That key is stored but never read, because the output loop
                         // covers 0 to 23 only.
                         case YAxeScaleType.HOUR:
-                            currentTradeKey = tg.FromUnixTime(statItem.createdTime, dsf).Hour - 1;
+                            currentTradeKey = tg.ToLocalTime(statItem.createdTime, dsf).Hour - 1;
                             break;
                         case YAxeScaleType.DAY:
                             // DayOfWeek is numbered from Sunday = 0, and the label loop uses the
                             // same enum, so the keys and labels match.
-                            currentTradeKey = (int)tg.FromUnixTime(statItem.createdTime, dsf).DayOfWeek;
+                            currentTradeKey = (int)tg.ToLocalTime(statItem.createdTime, dsf).DayOfWeek;
                             break;
                         case YAxeScaleType.MONTH:
-                            currentTradeKey = tg.FromUnixTime(statItem.createdTime, dsf).Month - 1;
+                            currentTradeKey = tg.ToLocalTime(statItem.createdTime, dsf).Month - 1;
                             break;
                         default:
                             break;
@@ -1171,10 +1171,10 @@ namespace AccountPerformanceUi
                             axisData.Labels.Add((i + 1).ToString());
                             break;
                         case YAxeScaleType.DAY:
-                            axisData.Labels.Add(Localizer.GetString("general." + ((DayOfWeek)i).ToString()));
+                            axisData.Labels.Add(Localization2.Translate("general." + ((DayOfWeek)i).ToString()));
                             break;
                         case YAxeScaleType.MONTH:
-                            axisData.Labels.Add(Localizer.GetString("general.month." + (i + 1).ToString()));
+                            axisData.Labels.Add(Localization2.Translate("general.month." + (i + 1).ToString()));
                             break;
                         default:
                             break;
@@ -1186,10 +1186,10 @@ namespace AccountPerformanceUi
                 return new List<ChartDataPoint>()
                 {
                     axisData,
-                    new ChartDataPoint(Localizer.GetString("panel.PerformanceInfoCtrl.chartPnL.Gross"), AppContext2.Current2().ThemeColors.Colors.AccountPerformance_AgregatePlChartGrossPositive, grossData),
-                    new ChartDataPoint(Localizer.GetString("panel.PerformanceInfoCtrl.chartPnL.Net"), AppContext2.Current2().ThemeColors.Colors.AccountPerformance_AgregatePlChartNetPositive, netData),
-                    new ChartDataPoint(Localizer.GetString("panel.PerformanceInfoCtrl.chartPnL.Gross"), AppContext2.Current2().ThemeColors.Colors.AccountPerformance_AgregatePlChartGrossNegative, grossNegativeData),
-                    new ChartDataPoint(Localizer.GetString("panel.PerformanceInfoCtrl.chartPnL.Net"), AppContext2.Current2().ThemeColors.Colors.AccountPerformance_AgregatePlChartNetNegative, netNegativeData)
+                    new ChartDataPoint(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Gross"), AppContext2.Current2().ThemeColors.Colors.AccountPerformance_AgregatePlChartGrossPositive, grossData),
+                    new ChartDataPoint(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Net"), AppContext2.Current2().ThemeColors.Colors.AccountPerformance_AgregatePlChartNetPositive, netData),
+                    new ChartDataPoint(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Gross"), AppContext2.Current2().ThemeColors.Colors.AccountPerformance_AgregatePlChartGrossNegative, grossNegativeData),
+                    new ChartDataPoint(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Net"), AppContext2.Current2().ThemeColors.Colors.AccountPerformance_AgregatePlChartNetNegative, netNegativeData)
                 };
             }
 
@@ -1242,8 +1242,8 @@ namespace AccountPerformanceUi
                 // run after the current layout work.
                 instrumentChart.BeginInvoke(new Action(() =>
                 {
-                    ((ChartViewBase)instrumentChart).SetValuesCaption(Localizer.GetString("panel.PerformanceInfoCtrl.chartPnL.Trades"));
-                    ((ChartViewBase)instrumentChart).SetGraphValuesCaption(Localizer.GetString("panel.PerformanceInfoCtrl.chartPnL.PnL"));
+                    ((ChartViewBase)instrumentChart).SetValuesCaption(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Trades"));
+                    ((ChartViewBase)instrumentChart).SetGraphValuesCaption(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.PnL"));
                     instrumentChart.BringToFront();
                 }));
                 ((ChartHost)instrumentChart).Renderer.AfterTransitionCallback = () =>
@@ -1309,7 +1309,7 @@ namespace AccountPerformanceUi
                         // slice matches any symbol that was grouped into OtherInstruments.
                         if ((tradeMessageSymbol == instrumentName) ||
                             (instrumentBase == instrumentName) ||
-                            (instrumentName == Localizer.GetString("panel.PerformanceInfoCtrl.chartPnL.Other") && instrumentChartData.OtherInstruments.Any(item => string.Equals(item.Key, tradeMessageSymbol))))
+                            (instrumentName == Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Other") && instrumentChartData.OtherInstruments.Any(item => string.Equals(item.Key, tradeMessageSymbol))))
                         {
                             // This is the per-instrument cumulative net P/L, starting at 0 rather
                             // than at the account balance. Withdrawals add their commission but no
@@ -1321,7 +1321,7 @@ namespace AccountPerformanceUi
                             strXDataTradesPopulation.Add(itemNo.ToString());
                             cumulativePnLData.Add(cumulativeValue);
                             volumeCumulativePnLData.Add(currVol);
-                            tradeTimeCumulativePnLData.Add(Core2.AppContext.AppSession().GetSettings().FromUnixTime(tradesReportHistory[i].createdTime, Core2.AppContext.AppSession().AccountData.DCache).ToString());
+                            tradeTimeCumulativePnLData.Add(Core2.AppContext.AppSession().GetSettings().ToLocalTime(tradesReportHistory[i].createdTime, Core2.AppContext.AppSession().AccountData.DCache).ToString());
                             itemNo++;
                         }
                     }
@@ -1343,8 +1343,8 @@ namespace AccountPerformanceUi
 
             var tradesPopulationDataForDisplay = new List<InstrumentDataPoint>() {
                 gd,
-                new InstrumentDataPoint(Localizer.GetString("panel.PerformanceInfoCtrl.chartPnL.Balance"), AppContext2.Current2().ThemeColors.Colors.Chart_SolidPriceColor, cumulativePnLData),
-                new InstrumentDataPoint(Localizer.GetString("panel.PerformanceInfoCtrl.chartPnL.Volume"), AppContext2.Current2().ThemeColors.Colors.Chart_VolumeFixedColor, volumeCumulativePnLData)
+                new InstrumentDataPoint(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Balance"), AppContext2.Current2().ThemeColors.Colors.Chart_SolidPriceColor, cumulativePnLData),
+                new InstrumentDataPoint(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Volume"), AppContext2.Current2().ThemeColors.Colors.Chart_VolumeFixedColor, volumeCumulativePnLData)
             };
 
             var timeData = new InstrumentAxisSeries();
@@ -1495,7 +1495,7 @@ namespace AccountPerformanceUi
 
                 if (otherCount > 0)
                 {
-                    list.Add(new KeyValuePair<string, SymbolStats>(Localizer.GetString("panel.PerformanceInfoCtrl.chartPnL.Other"), new SymbolStats() { TradeCount = otherCount }));
+                    list.Add(new KeyValuePair<string, SymbolStats>(Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Other"), new SymbolStats() { TradeCount = otherCount }));
                 }
             }
 
@@ -1525,7 +1525,7 @@ namespace AccountPerformanceUi
 
         public void UpdateRiskVisibility(bool forceUpdate)
         {
-            bool riskFlag = Core2.AppContext.AppSession().AccountData.IsFunctionAvailable("FUNCTION_EXT_RISK", (Account)null);
+            bool riskFlag = Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_EXT_RISK", (Account)null);
             // A non-short-circuit OR is used. The state is re-applied when the flag changes or
             // when a forced update is requested.
             if ((allowExternalRisks != riskFlag) | forceUpdate)
@@ -1591,15 +1591,15 @@ namespace AccountPerformanceUi
                 ((ChartHost)instrumentChart).Localize();
             }
 
-            totalRadioButton.Text = Localizer.GetString("panel.AccountPerformance.Charts.Total");
-            longRadioButton.Text = Localizer.GetString("panel.AccountPerformance.Charts.Long");
-            shortRadioButton.Text = Localizer.GetString("panel.AccountPerformance.Charts.Short");
+            totalRadioButton.Text = Localization2.Translate("panel.AccountPerformance.Charts.Total");
+            longRadioButton.Text = Localization2.Translate("panel.AccountPerformance.Charts.Long");
+            shortRadioButton.Text = Localization2.Translate("panel.AccountPerformance.Charts.Short");
 
-            TooltipManager.Current2().SetTooltip(chartSelector, Localizer.GetString("panel.AccountPerformance.Charts.ChartSelector.Tooltip"), false, false);
+            TooltipManager.Current2().SetToolTip(chartSelector, Localization2.Translate("panel.AccountPerformance.Charts.ChartSelector.Tooltip"), false, false);
 
-            TooltipManager.Current2().SetTooltip(totalRadioButton, Localizer.GetString("panel.AccountPerformance.Charts.Total.Tooltip"), false, false);
-            TooltipManager.Current2().SetTooltip(longRadioButton, Localizer.GetString("panel.AccountPerformance.Charts.Long.Tooltip"), false, false);
-            TooltipManager.Current2().SetTooltip(shortRadioButton, Localizer.GetString("panel.AccountPerformance.Charts.Short.Tooltip"), false, false);
+            TooltipManager.Current2().SetToolTip(totalRadioButton, Localization2.Translate("panel.AccountPerformance.Charts.Total.Tooltip"), false, false);
+            TooltipManager.Current2().SetToolTip(longRadioButton, Localization2.Translate("panel.AccountPerformance.Charts.Long.Tooltip"), false, false);
+            TooltipManager.Current2().SetToolTip(shortRadioButton, Localization2.Translate("panel.AccountPerformance.Charts.Short.Tooltip"), false, false);
         }
 
         protected override void Dispose(bool disposing)

@@ -54,7 +54,7 @@ namespace AccountPerformanceUi
             string title;
             if (!titles.TryGetValue(cell.TitleKey, out title))
             {
-                title = Localizer.GetString(cell.TitleKey);
+                title = Charting.Localization2.Translate(cell.TitleKey);
                 if (string.IsNullOrEmpty(title) || title == cell.TitleKey)
                     title = cell.Title ?? cell.TitleKey;
                 titles[cell.TitleKey] = title;
@@ -106,7 +106,7 @@ namespace AccountPerformanceUi
                 return;
             hoveredCell = index;
             string key = index >= 0 ? cells[index].TooltipKey : null;
-            toolTip.SetToolTip(this, string.IsNullOrEmpty(key) ? null : Localizer.GetString(key));
+            toolTip.SetToolTip(this, string.IsNullOrEmpty(key) ? null : Charting.Localization2.Translate(key));
         }
 
         protected override void Dispose(bool disposing)

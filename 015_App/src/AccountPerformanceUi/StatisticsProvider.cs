@@ -57,7 +57,7 @@ namespace AccountPerformanceUi
                 case AccountPerfomanceDataType.Fee:
                     return Amounts(r.Commission);
                 case AccountPerfomanceDataType.ExpectedPayoff:
-                    return Amounts(r.ExpectedPayoff);
+                    return Amounts(r.AverageProfit);
                 case AccountPerfomanceDataType.RecoveryFactor:
                     return new PerformanceValues { MainValue = r.RecoveryFactor };
                 case AccountPerfomanceDataType.SharpeRatio:

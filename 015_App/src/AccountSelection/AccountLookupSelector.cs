@@ -68,7 +68,7 @@ namespace AccountSelection
             accountSelector.Location = new Point(0, 0);
             accountSelector.Size = accountSelector.MinimumSize = new Size(200, 25);
             Controls.Add(accountSelector);
-            TooltipTypes.ToolTipR.GetInstance().SetToolTip(accountSelector, Resources.Localizer.GetString("screen.reportSelector.UserAndGroupLookup.usersLookup.ToolTip"), false, false);
+            TooltipTypes.ToolTipR.GetInstance().SetToolTip(accountSelector, Charting.Localization2.Translate("screen.reportSelector.UserAndGroupLookup.usersLookup.ToolTip"), false, false);
 
             InitializeGroupControls();
         }
@@ -87,7 +87,7 @@ namespace AccountSelection
         {
             // Resolves the name through the session cache rather than the vendor cache used to
             // fill the list; an unknown name leaves the selection unchanged.
-            var account = Core2.AppContext.AppSession().AccountData.GetAccountStore().FindAccountByFullName(value);
+            var account = Core2.AppContext.AppSession().AccountData.GetAccountCache().FindAccountByFullName(value);
             if(account != null)
             {
                 accountSelector.SelectedItems = account.ToList();

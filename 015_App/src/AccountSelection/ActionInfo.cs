@@ -29,24 +29,6 @@ namespace AccountSelection
             return GetID();
         }
 
-        // The hotkey tables' names of the id and of the bound key string.
-        public int GetActionId()
-        {
-            return GetID();
-        }
-
-        /// <summary>The action's code under the name the ladder panels switch on (their key-up handling).</summary>
-        public int GetActionType()
-        {
-            return GetID();
-        }
-
-        public string KeyString
-        {
-            get { return HotKey; }
-            set { HotKey = value; }
-        }
-
         public string Key
         {
             get { return HotKey; }

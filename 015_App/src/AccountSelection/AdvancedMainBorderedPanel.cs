@@ -49,13 +49,6 @@ namespace AccountSelection
             {
                 TopColor = color;
             }
-
-            /// <summary>The bottom colour under the name the symbol lookup's button strip sets it by.</summary>
-            public Color SecondColor
-            {
-                get { return BottomColor; }
-                set { BottomColor = value; }
-            }
         }
 
         public AdvancedMainBorderedPanel()
@@ -66,12 +59,6 @@ namespace AccountSelection
         }
 
         public SeparatorLine Separator { get; private set; }
-
-        /// <summary>The separator under the designer name of the symbol lookup's button strip (its two-tone line).</summary>
-        public SeparatorLine kryptonLineHorizontal1
-        {
-            get { return Separator; }
-        }
 
         protected override void OnPaint(PaintEventArgs e)
         {

@@ -28,7 +28,7 @@ namespace AccountSelection
 
             nominalNumeric.Numeric.TradingNumeric = true;
 
-            placeAllOrdersButton.Text = Localizer.GetString("panel.BasketOrder.placeAllOrder");
+            placeAllOrdersButton.Text = Charting.Localization2.Translate("panel.BasketOrder.placeAllOrder");
 
             // Recalc
             ResetBasket();
@@ -41,12 +41,12 @@ namespace AccountSelection
 
         public void RefreshTexts()
         {
-            placeAllOrdersButton.Text = Localizer.GetString("panel.BasketOrder.placeAllOrder");
+            placeAllOrdersButton.Text = Charting.Localization2.Translate("panel.BasketOrder.placeAllOrder");
 
             if (nominalNumeric != null)
             {
                 // Размер корзины
-                ToolTipManager.Current2().SetToolTip(nominalNumeric.GetNumericControl(), Localizer.GetString("panel.BasketOrder.totalAmountNumeric"), false, false);
+                ToolTipManager.Current().SetToolTip(nominalNumeric.GetNumericControl(), Charting.Localization2.Translate("panel.BasketOrder.totalAmountNumeric"), false, false);
             }
 
             // The combo items are only renamed when ResetBasket has already filled both entries;
@@ -54,14 +54,14 @@ namespace AccountSelection
             if (cbRecalcArg != null && cbRecalcArg.Items.Count == 2)
             {
                 //Выбор центрального аргумента пересчета
-                cbRecalcArg.Items[0] = Localizer.GetString("panel.BasketOrder.recalcByRatio");
-                cbRecalcArg.Items[1] = Localizer.GetString("panel.BasketOrder.recalcByTotal");
+                cbRecalcArg.Items[0] = Charting.Localization2.Translate("panel.BasketOrder.recalcByRatio");
+                cbRecalcArg.Items[1] = Charting.Localization2.Translate("panel.BasketOrder.recalcByTotal");
 
                 //Тултип выбора центрального аргумента
-                ToolTipManager.Current2().SetToolTip(cbRecalcArg, Localizer.GetString("panel.BasketOrder.cbRecalcArg.ToolTip"), false, false);
+                ToolTipManager.Current().SetToolTip(cbRecalcArg, Charting.Localization2.Translate("panel.BasketOrder.cbRecalcArg.ToolTip"), false, false);
             }
 
-            recalcButton.Text = Localizer.GetString("panel.BasketOrder.recalcButton");
+            recalcButton.Text = Charting.Localization2.Translate("panel.BasketOrder.recalcButton");
         }
 
         public void ThemeChanged()
@@ -131,8 +131,8 @@ namespace AccountSelection
 
             //Строковые значения аргументов расчета и центрального аргумента
             cbRecalcArg.Items.Clear();
-            cbRecalcArg.Items.Add(Localizer.GetString("panel.BasketOrder.recalcByRatio"));
-            cbRecalcArg.Items.Add(Localizer.GetString("panel.BasketOrder.recalcByTotal"));
+            cbRecalcArg.Items.Add(Charting.Localization2.Translate("panel.BasketOrder.recalcByRatio"));
+            cbRecalcArg.Items.Add(Charting.Localization2.Translate("panel.BasketOrder.recalcByTotal"));
 
             // Selecting index 0 makes ratio the default recalculation argument after every reset.
             cbRecalcArg.SelectedIndex = 0;
@@ -178,7 +178,7 @@ namespace AccountSelection
             statusLabel.Visible = false;
             progressBarX1.Visible = true;
             placeAllOrdersButton.Enabled = false;
-            placeAllOrdersButton.Text = Localizer.GetString("panel.BasketOrder.processingRequest");
+            placeAllOrdersButton.Text = Charting.Localization2.Translate("panel.BasketOrder.processingRequest");
         }
 
         public void UpdateProgress()
@@ -198,7 +198,7 @@ namespace AccountSelection
             // to BeginProcessing; fewer calls leave IsProcessing true and the button disabled.
             if (progressBarX1.Value == progressBarX1.Maximum)
             {
-                string text = "<b>" + Localizer.GetString("panel.BasketOrder.operationFinished") + "</b> " + progressBarX1.Maximum + " " + Localizer.GetString("panel.BasketOrder.ordersPlacedSuccesfully");
+                string text = "<b>" + Charting.Localization2.Translate("panel.BasketOrder.operationFinished") + "</b> " + progressBarX1.Maximum + " " + Charting.Localization2.Translate("panel.BasketOrder.ordersPlacedSuccesfully");
                 ShowStatus(text);
             }
         }
@@ -216,7 +216,7 @@ namespace AccountSelection
             statusLabel.Text = text;
             statusLabel.Visible = true;
             placeAllOrdersButton.Enabled = true;
-            placeAllOrdersButton.Text = Localizer.GetString("panel.BasketOrder.placeAllOrder");
+            placeAllOrdersButton.Text = Charting.Localization2.Translate("panel.BasketOrder.placeAllOrder");
         }
 
         /// <summary>

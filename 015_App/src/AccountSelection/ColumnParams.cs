@@ -134,38 +134,15 @@ namespace AccountSelection
         {
             get { return HeaderKey; }
         }
-
-        // The same values under the rows' other names.
-        public string headerKey { get { return HeaderKey; } }
         public string header { get { return HeaderKey; } }
-        public string Header { get { return HeaderKey; } }
         public string Name { get { return HeaderKey; } }
         public string name { get { return HeaderKey; } }
         public string Title { get { return HeaderKey; } }
-        public string Caption { get { return HeaderKey; } }
-        public string SystemName { get { return HeaderKey; } }
-        public string LocalizationKey { get { return HeaderKey; } }
-        public string LabelKey { get { return HeaderKey; } set { HeaderKey = value; } }
-        public string Label { get { return HeaderKey; } set { HeaderKey = value; } }
-        public string Tooltip { get { return HeaderHint; } set { HeaderHint = value; } }
-        public ColumnAlignment ColumnType { get { return Alignment; } }
-        public bool IsHidden { get { return Hidden; } set { Hidden = value; } }
         public bool hidden { get { return Hidden; } }
-        public bool ColumnHidden { get { return Hidden; } set { Hidden = value; } }
-        public bool Hide { get { return Hidden; } set { Hidden = value; } }
-        public bool Disabled { get { return Hidden; } set { Hidden = value; } }
-        public bool Disable { get { return Hidden; } set { Hidden = value; } }
         public bool visible { get { return IsShown; } set { IsShown = value; } }
-        public bool IsVisible { get { return IsShown; } set { IsShown = value; } }
         public bool IsHideByDefault { get { return !IsShown; } set { IsShown = !value; } }
         public bool IsHiddenByDefault { get { return !IsShown; } set { IsShown = !value; } }
-        public bool IsSortable { get { return IsComparable; } set { IsComparable = value; } }
-        public bool IsToolTip { get { return ShowValuesToolTip; } set { ShowValuesToolTip = value; } }
-        public bool IsPriceColumn { get { return IsPrice; } set { IsPrice = value; } }
         public bool ReadOnly { get { return !Editable; } set { Editable = !value; } }
-        public bool Fixed { get { return Frozen; } set { Frozen = value; } }
-        public int menuIndex { get { return MenuIndex; } set { MenuIndex = value; } }
-        public int ColumnMenuIindex { get { return MenuIndex; } set { MenuIndex = value; } }
 
         /// <summary>A copy of the column's settings (a table that shows the same row type keeps its own Hidden flags).</summary>
         public object Clone()

@@ -109,7 +109,7 @@ namespace AccountSelection
 
 		public void Localize()
 		{
-			filePathCheckBox.Text = Resources.Localizer.GetString("UserControl.FileSelector.chFilePath");
+			filePathCheckBox.Text = Charting.Localization2.Translate("UserControl.FileSelector.chFilePath");
 		}
 
 		#endregion

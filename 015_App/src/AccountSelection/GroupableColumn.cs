@@ -63,16 +63,6 @@ namespace AccountSelection
         public string Prefix { get; set; } = string.Empty;
         public int FormulaPrecision { get; set; } = 2;
 
-        // the same settings under the names the designer code of the watch panel sets
-        public bool Groupable { get { return AllowGrouping; } set { AllowGrouping = value; } }
-        public bool Summable { get { return ShowTotal; } set { ShowTotal = value; } }
-        public TotalAggregation Aggregation { get { return TotalType; } set { TotalType = value; } }
-        public ViewMode ViewMode { get { return DisplayMode; } set { DisplayMode = value; } }
-        public BarType BarType { get { return BarSource; } set { BarSource = value; } }
-        public double BarScale { get { return ManualMaximum; } set { ManualMaximum = value; } }
-        public int Precision { get { return FormulaPrecision; } set { FormulaPrecision = value; } }
-        public ColumnAlignment Alignment { get { return SortRule; } set { SortRule = value; } }
-
         /// <summary>The header offers the value filter.</summary>
         public bool Filterable { get; set; } = true;
         /// <summary>The column identifies the row (the watch panel's name column).</summary>

@@ -822,7 +822,7 @@ namespace AccountSelection
             this.headerFormat.Trimming = StringTrimming.EllipsisCharacter;
             this.headerFormat.FormatFlags = StringFormatFlags.NoWrap;
             this.infoIcon = AppContext2.Current2().ThemeColors.GetBitmap("i_messagebox.32x32_icon_info.png", false);
-            this.emptySpaceHint = Localizer.GetString("panel.clickEmptyToAdd");
+            this.emptySpaceHint = Charting.Localization2.Translate("panel.clickEmptyToAdd");
             this.treeLinePen.DashStyle = DashStyle.Dot;
             this.treeLinePen.DashOffset = 1f;
             this.groupingState = new GroupingState();
@@ -1334,7 +1334,7 @@ namespace AccountSelection
                 }
                 catch (Exception ex)
                 {
-                    OrderEntry2.AdvancedMessageBox.ShowWithFocus(ex.Message, Localizer.GetString("Error"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Error, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
+                    OrderEntry2.AdvancedMessageBox.ShowWithFocus(ex.Message, Charting.Localization2.Translate("Error"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Error, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
                 }
                 // Reached when a table is fully printed or threw. The next table starts at row 0
                 // with its title and headers.
@@ -2288,7 +2288,7 @@ namespace AccountSelection
             int year = date / 10000;
             int month = date % 10000 / 100;
             int day = date % 10000 % 100;
-            return AppTitles.FormatDate(year, month, day).ToString() + " " + Localizer.GetString("general.month." + month) + " " + year.ToString();
+            return AppTitles.FormatDate(year, month, day).ToString() + " " + Charting.Localization2.Translate("general.month." + month) + " " + year.ToString();
         }
 
         public virtual void Clear()

@@ -48,7 +48,7 @@ namespace AccountSelection
 
 		public HotkeyManager(HotKeySettings hotKey)
 		{
-			instanceId = GuidFactory.NewId();
+			instanceId = GuidFactory.NewGuid();
 			InitializeComponent();
 			hotKeySettings = hotKey;
 			// originalSettings and hotKeySettings are the same object, so the backup taken here is
@@ -79,11 +79,11 @@ namespace AccountSelection
 
 		private void LocalizeControls()
 		{
-			userActionGroupName = Localizer.GetString("property.hotkeyManager.userAction");
-			addIndicatorItem.Text = Localizer.GetString("property.hotkeyManager.addInd");
-			quickAddIndicatorItem.Text = Localizer.GetString("property.hotkeyManager.quickAddInd");
-			resetButton.Text = Localizer.GetString("property.hotkeyManager.butSetToDefault");
-			ToolTipManager.Current().SetToolTip(resetButton, Localizer.GetString("property.hotkeyManager.butSetToDefault.ToolTip"), false, false);
+			userActionGroupName = Charting.Localization2.Translate("property.hotkeyManager.userAction");
+			addIndicatorItem.Text = Charting.Localization2.Translate("property.hotkeyManager.addInd");
+			quickAddIndicatorItem.Text = Charting.Localization2.Translate("property.hotkeyManager.quickAddInd");
+			resetButton.Text = Charting.Localization2.Translate("property.hotkeyManager.butSetToDefault");
+			ToolTipManager.Current().SetToolTip(resetButton, Charting.Localization2.Translate("property.hotkeyManager.butSetToDefault.ToolTip"), false, false);
 			resetButton.Visible = false;
 		}
 
@@ -139,7 +139,7 @@ namespace AccountSelection
 			grid = new QuickTable();
 			grid.BindTable(new UserActionRow(), null);
 			grid.AllowMultiSelect = false;
-			grid.ShowGroups = true;
+			grid.AllowGrouping = true;
 			grid.FullRowSelect = true;
 			gridPanel.Controls.Add(grid);
 			grid.Dock = DockStyle.Fill;
@@ -148,11 +148,11 @@ namespace AccountSelection
 			// Column 6 holds SortIndex; it is hidden but used as the inner sort key so rows within
 			// a group keep the settings' order rather than alphabetical order.
 			grid.SortColumnIndex = 6;
-			grid.AutoFitColumns = true;
-			grid.ShowRowLines = true;
-			grid.GroupCaptionFormatter = GetGroupCaption;
-			grid.GroupsExpandable = true;
-			grid.ContextToolStrip = new ChartActionToolStrip();
+			grid.AutoSizeColumns = true;
+			grid.ShowHorizontalGridLines = true;
+			grid.GroupTextProvider = GetGroupCaption;
+			grid.CollapsibleGroups = true;
+			grid.PopupMenu = new ChartActionToolStrip();
 			grid.ShowColumnMenu = false;
 			grid.tableColumns[6].Hidden = true;
 			grid.tableColumns[2].CellAlignment = DataGridViewContentAlignment.MiddleCenter;
@@ -178,14 +178,14 @@ namespace AccountSelection
 
 			// The "none" text shown in column 2 comes back as an edit value; treating it like null
 			// clears the hotkey instead of trying to assign the literal text.
-			if (value != null && value.ToString() != Localizer.GetString("property.hotkeyManager.noneHotkey"))
+			if (value != null && value.ToString() != Charting.Localization2.Translate("property.hotkeyManager.noneHotkey"))
 			{
 				// If TryAssignHotKey refuses the key, the action keeps its previous hotkey, but
 				// the row is still refreshed and SettingsChanged still fires.
 				if (hotKeySettings.TryAssignHotKey(userActionItem.ActionPair.Action, value.ToString(), null))
 				{
 					userActionItem.ActionPair.Action.HotKey = value.ToString();
-					userActionItem.OwnerRow.Cells[3, true].Disabled = false;
+					userActionItem.Row.Cells[3, true].IsEnabled = false;
 				}
 			}
 			else
@@ -194,7 +194,7 @@ namespace AccountSelection
 			}
 				
 
-			userActionItem.OwnerRow.RefreshColumns(userActionItem);
+			userActionItem.Row.RefreshColumns(userActionItem);
 			grid.RequestRepaint();
 
 			if (SettingsChanged != null)
@@ -216,8 +216,8 @@ namespace AccountSelection
 						// Clearing does not raise SettingsChanged, unlike an edit through the
 						// hotkey cell.
 						userActionItem.ActionPair.Action.HotKey = null;
-						userActionItem.OwnerRow.Cells[3, true].Disabled = true;
-						userActionItem.OwnerRow.RefreshColumns(userActionItem);
+						userActionItem.Row.Cells[3, true].IsEnabled = true;
+						userActionItem.Row.RefreshColumns(userActionItem);
 					}
 					break;
 				case 4: // edit
@@ -225,7 +225,7 @@ namespace AccountSelection
 					if( userActionItem != null && userActionItem.ActionPair.Action is IndicatorUserAction )
 					{
 						(( IndicatorUserAction )userActionItem.ActionPair.Action).Edit( );
-						userActionItem.OwnerRow.RefreshColumns(userActionItem);
+						userActionItem.Row.RefreshColumns(userActionItem);
 					}
 					break;
 				}
@@ -259,7 +259,7 @@ namespace AccountSelection
 				row.Cells[2, true].ToolTipText = ((UserActionRow)row.Item).ActionPair.Action.Description;
 
 			row.Cells[2, true].Style = image;
-			row.Cells[2, true].Disabled = false;
+			row.Cells[2, true].IsEnabled = false;
 			// Flags are set after the style is attached; this works only because the same
 			// CellStyle instance is shared with the cell.
 			image.Flags = 29;
@@ -301,7 +301,7 @@ namespace AccountSelection
 			}
 
 			// add user hotkeys
-			if( Core2.AppContext.AppSession().AccountData.IsAllowedAction( "FUNCTION_TRADING", (Account)null ) )
+			if( Core2.AppContext.AppSession().AccountData.IsFunctionAllowed( "FUNCTION_TRADING", (Account)null ) )
 			{
 				List<IndicatorUserAction> userActionList = hotKeySettings.GetUserActions();
 				for ( int i = 0;  i < userActionList.Count;  ++i )
@@ -312,24 +312,24 @@ namespace AccountSelection
 			{
 				UserActionRow item = new UserActionRow(pair);
 				grid.GetOrCreateRow(item);
-				InitRowImages(item.OwnerRow);
+				InitRowImages(item.Row);
 
 				// The clear button works only when there is a hotkey to clear.
 				if (string.IsNullOrEmpty(item.ActionPair.Action.HotKey))
 				{
-					item.OwnerRow.Cells[3, true].Disabled = true;
+					item.Row.Cells[3, true].IsEnabled = true;
 				}
 				else
 				{
-					item.OwnerRow.Cells[3, true].Disabled = false;
+					item.Row.Cells[3, true].IsEnabled = false;
 				}
 
 				// Edit and remove buttons are set only for custom actions; built-in rows keep the
 				// disabled state their cells otherwise have.
 				if (item.ActionPair.GroupKey == "#useraction#")
 				{
-					item.OwnerRow.Cells[4, true].Disabled = !item.ActionPair.Action.IsEditable;
-					item.OwnerRow.Cells[5, true].Disabled = false;
+					item.Row.Cells[4, true].IsEnabled = !item.ActionPair.Action.IsEditable;
+					item.Row.Cells[5, true].IsEnabled = false;
 				}
 			}
 
@@ -423,21 +423,21 @@ namespace AccountSelection
 		{
 			UserActionRow userActionItem = new UserActionRow(new UserActionPair("#useraction#", newUserAction));
 			grid.GetOrCreateRow(userActionItem);
-			userActionItem.OwnerRow.RefreshColumns(userActionItem);
+			userActionItem.Row.RefreshColumns(userActionItem);
 
 			// Images are initialized after RefreshColumns, so the new row first renders without
 			// its button icons until the next repaint.
-			InitRowImages(userActionItem.OwnerRow);
+			InitRowImages(userActionItem.Row);
 
-			userActionItem.OwnerRow.Cells[2, true].Disabled = false;
-			userActionItem.OwnerRow.Cells[4, true].Disabled = !newUserAction.IsEditable;
-			userActionItem.OwnerRow.Cells[5, true].Disabled = false;
+			userActionItem.Row.Cells[2, true].IsEnabled = false;
+			userActionItem.Row.Cells[4, true].IsEnabled = !newUserAction.IsEditable;
+			userActionItem.Row.Cells[5, true].IsEnabled = false;
 
 			// The new row is scrolled to and made the only selection so the user sees where it was
 			// added.
-			grid.ScrollToRow(userActionItem.OwnerRow);
+			grid.ScrollToRow(userActionItem.Row);
 			grid.ClearSelectedItems();
-			grid.SelectItem(userActionItem.OwnerRow);
+			grid.SelectItem(userActionItem.Row);
 
 			if (SettingsChanged != null)
 			{
@@ -591,7 +591,7 @@ namespace AccountSelection
 					return ActionPair.Action.GetDisplayName();
 				case 2:
 					if (string.IsNullOrEmpty(ActionPair.Action.HotKey))
-						return Localizer.GetString("property.hotkeyManager.noneHotkey");
+						return Charting.Localization2.Translate("property.hotkeyManager.noneHotkey");
 					else
 						return ActionPair.Action.HotKey;
 				case 3:

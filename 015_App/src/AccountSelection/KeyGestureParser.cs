@@ -114,21 +114,6 @@ namespace AccountSelection
             return sb.ToString();
         }
 
-        public string GetKeyName(KeyEventArgs e)
-        {
-            return GetKeyString(e);
-        }
-
-        public string Serialize(KeyEventArgs e)
-        {
-            return GetKeyString(e);
-        }
-
-        public string ConvertVirtualKeyToHotkeyString(KeyEventArgs e)
-        {
-            return GetKeyString(e);
-        }
-
         /// <summary>
         /// Runs the action bound to the pressed key: the panel's own first (ProcessKey, then a key
         /// panel's own key handling, e.g. the builder's shortcuts), then a global one for the panel,

@@ -85,13 +85,13 @@ namespace AccountSelection
             // Group controls start disabled; only the UseGroupFilter setter enables them.
             comboBox.Enabled = false;
             this.Controls.Add(comboBox);
-            TooltipTypes.ToolTipR.GetInstance().SetToolTip(comboBox, Resources.Localizer.GetString("screen.reportSelector.UserAndGroupLookup.byGroupCombobox.ToolTip"), false, false);
+            TooltipTypes.ToolTipR.GetInstance().SetToolTip(comboBox, Charting.Localization2.Translate("screen.reportSelector.UserAndGroupLookup.byGroupCombobox.ToolTip"), false, false);
 
 
             summary = new AdvancedCheckBox();
             summary.Checked = false;
             summary.Enabled = false;
-            summary.Text = Resources.Localizer.GetString("screen.reportSelector.summary");
+            summary.Text = Charting.Localization2.Translate("screen.reportSelector.summary");
             summary.Location = new Point(130, 51);
             summary.Width = 75;
             summary.Height = 20;

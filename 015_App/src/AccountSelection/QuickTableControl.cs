@@ -75,8 +75,8 @@ namespace AccountSelection
             // The item from CreateItem(true) is passed only to BindTable; grid rows come from
             // GetItems in HookUpItems.
             table.BindTable(this.data.CreateItem(true), null);
-            table.AllowSort = false;
-            table.AllowHeaderDrag = false;
+            table.AllowSorting = false;
+            table.AllowColumnReorder = false;
             // labelHeader on panelTop takes the place of the grid's own header.
             table.HeaderVisible = false; // Hide native header.
             table.AutoSizeRows = true;
@@ -125,7 +125,7 @@ namespace AccountSelection
                 if (columnStyle != null)
                 {
                     row.Cells[i, true].Style = columnStyle;
-                    row.Cells[i, true].Editable = false;
+                    row.Cells[i, true].IsEnabled = false;
                 }
             }
 
@@ -203,7 +203,7 @@ namespace AccountSelection
             table?.Localize();
 
             // Set header text
-            labelHeader.Text = Resources.Localizer.GetString(data.HeaderKey);
+            labelHeader.Text = Charting.Localization2.Translate(data.HeaderKey);
         }
         #endregion
 

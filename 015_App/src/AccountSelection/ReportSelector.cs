@@ -221,7 +221,7 @@ namespace AccountSelection
 				// the current report is kept.
 				if (Core2.AppContext.AppSession().AccountData.GetDataCaches().Count > 1)
 				{
-					Account acc = Core2.AppContext.AppSession().AccountData.GetAccountStore().FindAccount(value);
+					Account acc = Core2.AppContext.AppSession().AccountData.GetAccountCache().FindAccount(value);
 					if (acc != null && ((DataCacheBusinessObject)acc).DataCache != null)
 					{
 						string valueDataCacheName = ((DataCacheBusinessObject)acc).DataCache.GetKey();
@@ -332,22 +332,22 @@ namespace AccountSelection
 
 		public void Localize()
 		{
-			Text = Localizer.GetString("screen.reportSelector.title");
-			reportTypeLabel.Text = Localizer.GetString("screen.reportSelector.reportType");
+			Text = Charting.Localization2.Translate("screen.reportSelector.title");
+			reportTypeLabel.Text = Charting.Localization2.Translate("screen.reportSelector.reportType");
 			if (csvMenuItem != null)
 			{
-				csvMenuItem.Text = Localizer.GetString("screen.reportSelector.csv");
+				csvMenuItem.Text = Charting.Localization2.Translate("screen.reportSelector.csv");
 			}
 			if (excelMenuItem != null)
 			{
-				excelMenuItem.Text = Localizer.GetString("screen.reportSelector.excel");
+				excelMenuItem.Text = Charting.Localization2.Translate("screen.reportSelector.excel");
 			}
 			if (htmlMenuItem != null)
 			{
-				htmlMenuItem.Text = Localizer.GetString("screen.reportSelector.html");
+				htmlMenuItem.Text = Charting.Localization2.Translate("screen.reportSelector.html");
 			}
-			getReportButton.Text = Localizer.GetString("screen.reportSelector.exportToButton");
-			getReportButton.Tooltip = Localizer.GetString("screen.reportSelector.exportToButton");
+			getReportButton.Text = Charting.Localization2.Translate("screen.reportSelector.exportToButton");
+			getReportButton.Tooltip = Charting.Localization2.Translate("screen.reportSelector.exportToButton");
 			paramsPanel.Text = "";
 			int index = 0;
 			if (reportTypeCombo.SelectedIndex >= 0)
@@ -362,7 +362,7 @@ namespace AccountSelection
 				reportTypeCombo.SelectedIndex = index;
 				ReportTypeCombo_SelectedIndexChanged(reportTypeCombo, null);
 			}
-			TooltipManager.Instance().SetToolTip(reportTypeCombo, Localizer.GetString("screen.reportSelector.reportTypeCombobox.ToolTip"), false, false);
+			TooltipManager.Instance().SetToolTip(reportTypeCombo, Charting.Localization2.Translate("screen.reportSelector.reportTypeCombobox.ToolTip"), false, false);
 		}
 
 		public void ThemeChanged()
@@ -427,12 +427,12 @@ namespace AccountSelection
 			getReportButton.AutoExpandOnClick = enabled;
 			if (enabled)
 			{
-				getReportButton.Tooltip = (getReportButton.Text = Localizer.GetString("screen.reportSelector.exportToButton"));
+				getReportButton.Tooltip = (getReportButton.Text = Charting.Localization2.Translate("screen.reportSelector.exportToButton"));
 			}
 			else
 			{
 				getReportButton.Image = null;
-				getReportButton.Tooltip = (getReportButton.Text = Localizer.GetString("screen.reportSelector.processingRequset"));
+				getReportButton.Tooltip = (getReportButton.Text = Charting.Localization2.Translate("screen.reportSelector.processingRequset"));
 			}
 		}
 
@@ -510,7 +510,7 @@ namespace AccountSelection
 						// host.
 						if (fromDate > toDate)
 						{
-							AdvancedMessageBox.ShowErrorDialog(Localizer.GetString("screen.reportSelector.rangeError"), (string)null);
+							AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("screen.reportSelector.rangeError"), (string)null);
 							ReportReceived?.Invoke(null, null);
 							reportLoader.HideLoading();
 							return;
@@ -531,7 +531,7 @@ namespace AccountSelection
 					}
 					else
 					{
-						customXomlParams = $"<param name='showLots' value='{Core2.AppContext.AppSession().GetSettings().IsShowLots}' />";
+						customXomlParams = $"<param name='showLots' value='{Core2.AppContext.AppSession().GetSettings().IsQuantityInLots}' />";
 					}
 					pTable.Parameters.SetEmail(TradeHistory.BrandingManager.FindRuleText("BRANDING_EMAIL"));
 					pTable.Parameters.SetCompany(TradeHistory.BrandingManager.FindRuleText("BRANDING_COMPANY_DESC"));
@@ -544,14 +544,14 @@ namespace AccountSelection
 						// The currency is set only for a single account. With several masks the
 						// account parameter is blanked and only the owner is sent.
 						string uniqueAccMask = ((accountMasks.Length != 0) ? accountMasks[0] : "");
-						Account acc = multiDataCache.GetAccountStore().FindAccount(uniqueAccMask);
+						Account acc = multiDataCache.GetAccountCache().FindAccount(uniqueAccMask);
 						if (acc != null)
 						{
 							if (accountMasks.Length == 1)
 							{
 								if (acc != null)
 								{
-									pTable.Parameters.SetCurrency(acc.BaseCurrency);
+									pTable.Parameters.SetCurrency(acc.Currency);
 								}
 							}
 							else
@@ -559,7 +559,7 @@ namespace AccountSelection
 								pTable.Parameters.SetAccount("");
 							}
 						}
-						pTable.Parameters.SetOwner(Core2.AppContext.AppSession().AccountData.DCache.GetLoginInfo().GetUser().PrimaryAccount.Owner);
+						pTable.Parameters.SetOwner(Core2.AppContext.AppSession().AccountData.DCache.GetLoginInfo().GetUser().Account.Owner);
 					}
 				}
 				// The controls are disabled before the thread starts, so the UI is locked before
@@ -698,13 +698,13 @@ namespace AccountSelection
 						continue;
 					}
 					string paramName = "AdditionalProperty." + ((asp != null) ? "Account" : p.Name);
-					if (Localizer.HasString(paramName))
+					if (Localizer.HasKey(paramName))
 					{
 						AdvancedLabel lbl = new AdvancedLabel();
 						lbl.Size = new Size(80, 25);
 						lbl.TextLineAlignment = StringAlignment.Center;
 						lbl.Location = new Point(topOffset, paramY);
-						lbl.Text = Localizer.GetString(paramName);
+						lbl.Text = Charting.Localization2.Translate(paramName);
 						paramsPanel.Controls.Add(lbl);
 					}
 					paramsPanel.Controls.Add(c);
@@ -712,7 +712,7 @@ namespace AccountSelection
 					c.Bounds = new Rectangle(91, paramY, 200, 25);
 					if (p.Name == "IsShowLots")
 					{
-						((AdvancedCheckBox)c).Checked = Core2.AppContext.AppSession().GetSettings().IsShowLots;
+						((AdvancedCheckBox)c).Checked = Core2.AppContext.AppSession().GetSettings().IsQuantityInLots;
 						c.Visible = false;
 						paramsPanel.Controls.Add(c);
 						continue;
@@ -726,7 +726,7 @@ namespace AccountSelection
 					}
 					else if (c is AdvancedCheckBox checkBoxParam)
 					{
-						checkBoxParam.Text = Localizer.GetDisplayName(p.Name);
+						checkBoxParam.Text = Charting.Localization2.Translate(p.Name);
 						c.Left -= 4;
 						c.Top = paramY + 5;
 					}
@@ -746,7 +746,7 @@ namespace AccountSelection
 						if (opa.HasGroupItems)
 						{
 							AdvancedCheckBox checkBox = new AdvancedCheckBox();
-							checkBox.Text = Localizer.GetString("screen.reportSelector.byUserGroup");
+							checkBox.Text = Charting.Localization2.Translate("screen.reportSelector.byUserGroup");
 							checkBox.Location = new Point(0, paramY + 36);
 							checkBox.Width = 91;
 							checkBox.Height = 20;
@@ -1000,8 +1000,8 @@ namespace AccountSelection
 					adtp.DateTimePickerType = DateTimePickerType.To;
 				}
 				rv = adtp;
-				TooltipManager.Instance().SetToolTip(adtp, Localizer.GetString("screen.reportSelector.beginDatePicker.ToolTip"), false, false);
-				TooltipManager.Instance().SetToolTip(adtp.ButtonDropDown, Localizer.GetString("screen.reportSelector.beginDatePicker.ButtonDropDown.ToolTip"), false, false);
+				TooltipManager.Instance().SetToolTip(adtp, Charting.Localization2.Translate("screen.reportSelector.beginDatePicker.ToolTip"), false, false);
+				TooltipManager.Instance().SetToolTip(adtp.ButtonDropDown, Charting.Localization2.Translate("screen.reportSelector.beginDatePicker.ButtonDropDown.ToolTip"), false, false);
 				break;
 			}
 			}

@@ -8,7 +8,7 @@ namespace AccountSelection
 		public UserActionRow()
 			: base(null)
 		{
-			itemId = GuidFactory.NewId();
+			itemId = GuidFactory.NewGuid();
 		}
 
 		public UserActionRow(UserActionPair pair)

@@ -58,14 +58,14 @@ namespace AccountSelection
         {
             userSelector = new UserLookup();
             userSelector.UseAllItem = true;
-            userSelector.Appliable = true;
+            userSelector.AllowMultySelect = true;
             // When the vendor lookup in the base constructor found nothing, an empty list is
             // loaded instead of throwing.
             userSelector.AddItems(cache?.GetAccountCache().GetUsers() ?? new List<User>(), false, null, true);
             userSelector.Location = new Point(0, 0);
             userSelector.Size = userSelector.MinimumSize = new Size(200, 25);
             Controls.Add(userSelector);
-            TooltipTypes.ToolTipR.GetInstance().SetToolTip(userSelector, Resources.Localizer.GetString("screen.reportSelector.UserAndGroupLookup.usersLookup.ToolTip"), false, false);
+            TooltipTypes.ToolTipR.GetInstance().SetToolTip(userSelector, Charting.Localization2.Translate("screen.reportSelector.UserAndGroupLookup.usersLookup.ToolTip"), false, false);
             // Must run after the lookup is added so the group combo and summary checkbox sit below
             // it at y=51.
             InitializeGroupControls();

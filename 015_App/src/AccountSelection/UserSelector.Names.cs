@@ -8,25 +8,6 @@ namespace AccountSelection
     /// </summary>
     public partial class UserSelector
     {
-        internal AccountLookup2 LookupBox
-        {
-            get { return usersLookup; }
-        }
-
-        internal AccountLookup2 AccountListBox
-        {
-            get { return usersLookup; }
-        }
-
-        internal AccountLookup2 LookupControl
-        {
-            get { return usersLookup; }
-        }
-
-        internal AccountLookup2 AllSelectBox
-        {
-            get { return usersLookup; }
-        }
 
         /// <summary>
         /// Whether the selector shows a caption label before its lookup. This selector has none (the lookup carries

@@ -126,7 +126,7 @@ namespace AccountSelection
         {
             if (usersLookup != null)
             {
-                TooltipTypes.ToolTipR.GetInstance().SetToolTip(usersLookup, Resources.Localizer.GetString("usersLookup.Tooltip.Text"), false, false);
+                TooltipTypes.ToolTipR.GetInstance().SetToolTip(usersLookup, Charting.Localization2.Translate("usersLookup.Tooltip.Text"), false, false);
                 usersLookup.Localize();
             }
         }
@@ -150,7 +150,7 @@ namespace AccountSelection
             // SetDataCache first.
             if (dataCache != null)
             {
-                var accs = dataCache.GetAccountStore().GetFilteredAccounts(addMAM, true, false);
+                var accs = dataCache.GetAccountCache().GetFilteredAccounts(addMAM, true, false);
                 // A null or unknown def lets the lookup pick its own default.
                 usersLookup.AddItems(accs, true, dataCache.GetCacheManager().AccountsStore.FindAccountByFullName(def), true);
             }

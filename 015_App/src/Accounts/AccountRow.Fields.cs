@@ -39,8 +39,6 @@ namespace Accounts
 		private Account account;
 
 		private AssetBalance assetBalance;
-		// The row's account and asset balance as the account details panel reads them.
-		public Account currentAccount { get { return account; } }
 		// The account details panel points a row at the balance of the asset the user picked.
 		public AssetBalance currentAssetBalance
 		{
@@ -63,7 +61,6 @@ namespace Accounts
 		}
 		// The asset balances panel reads the same two as Account and AssetBalance.
 		public Account Account { get { return account; } }
-		public AssetBalance AssetBalance { get { return assetBalance; } }
 
 		private Asset estimatedCurrency;
 
@@ -80,15 +77,5 @@ namespace Accounts
 		private bool showAllColumns;
 
 		private bool disposed;
-
-		private Dictionary<int, object> extraValues
-		{
-			get { return ExtraValues; }
-		}
-
-		private Dictionary<int, string> extraLabels
-		{
-			get { return ExtraLabels; }
-		}
 	}
 }

@@ -288,9 +288,9 @@ namespace Accounts
                     // Minimum margin includes the margin deficiency. The currency setting chooses
                     // between asset-currency fields and cross-price fields, and no CrossRate is
                     // applied on either path.
-                    return assetBalance != null ? (settings.AccountData.ShowInAssetCurrency ? assetBalance.MinMargin + assetBalance.MarginDeficiency : assetBalance.MinMarginCrossPrice + assetBalance.MarginDeficiencyCrossPrice) : 0d;
+                    return assetBalance != null ? (settings.AccountData.ShowInAccountCurrency ? assetBalance.MinMargin + assetBalance.MarginDeficiency : assetBalance.MinMarginCrossPrice + assetBalance.MarginDeficiencyCrossPrice) : 0d;
                 case AccountValueId.BlockedByOrders:
-                    return assetBalance != null ? (settings.AccountData.ShowInAssetCurrency ? assetBalance.BlockedForOrders : assetBalance.BlockedForOrdersCrossPrice) : 0d;
+                    return assetBalance != null ? (settings.AccountData.ShowInAccountCurrency ? assetBalance.BlockedForOrders : assetBalance.BlockedForOrdersCrossPrice) : 0d;
                 case AccountValueId.CurMargin:
                     return Utils.GetAssetValue(AssetField.CurrentMargin, account, assetBalance, null);
                 case AccountValueId.MaintMargin:
@@ -371,7 +371,7 @@ namespace Accounts
                         return account.TelephoneNumber;
                     }
 
-                    return Localizer.GetString("panel.accounts.N/A_TelephoneNumber");
+                    return Charting.Localization2.Translate("panel.accounts.N/A_TelephoneNumber");
                 case AccountValueId.MarginUsedNew:
                     return Utils.GetAssetValue(AssetField.MarginUsed, account, assetBalance, null) * CrossRate;
                 case AccountValueId.BalancePlusAllRisks:
@@ -379,11 +379,11 @@ namespace Accounts
                 case AccountValueId.MarginRequirement:
                     // These fields assume assetBalance is set; unlike MinMargin, there is no null
                     // check.
-                    return settings.AccountData.ShowInAssetCurrency ? assetBalance.MaintanceMargin : assetBalance.MaintMarginForPositionCrossPrice;
+                    return settings.AccountData.ShowInAccountCurrency ? assetBalance.MaintanceMargin : assetBalance.MaintMarginForPositionCrossPrice;
                 case AccountValueId.MarginDeficiency:
-                    return settings.AccountData.ShowInAssetCurrency ? assetBalance.MarginDeficiency : assetBalance.MarginDeficiencyCrossPrice;
+                    return settings.AccountData.ShowInAccountCurrency ? assetBalance.MarginDeficiency : assetBalance.MarginDeficiencyCrossPrice;
                 case AccountValueId.MarginSurplus:
-                    return settings.AccountData.ShowInAssetCurrency ? assetBalance.MarginSurplus : assetBalance.MarginSurplusCrossPrice;
+                    return settings.AccountData.ShowInAccountCurrency ? assetBalance.MarginSurplus : assetBalance.MarginSurplusCrossPrice;
                 case AccountValueId.IntradayRiskManagement:
                     {
                         if (account.IntradayRiskManagement)
@@ -433,10 +433,10 @@ namespace Accounts
                 case AccountValueId.MarginAvailableReal:
                     return Utils.GetAssetValue(AssetField.MarginAvailableReal, account, assetBalance, null) * CrossRate;
                 case AccountValueId.FundsUsed:
-                    return settings.AccountData.ShowInAssetCurrency ? assetBalance.MinMargin + assetBalance.BlockedForOrders : assetBalance.MinMarginCrossPrice + assetBalance.BlockedForOrdersCrossPrice;
+                    return settings.AccountData.ShowInAccountCurrency ? assetBalance.MinMargin + assetBalance.BlockedForOrders : assetBalance.MinMarginCrossPrice + assetBalance.BlockedForOrdersCrossPrice;
                 case AccountValueId.FundsUsedPercent:
                     {
-                        if (settings.AccountData.ShowInAssetCurrency)
+                        if (settings.AccountData.ShowInAccountCurrency)
                         {
                             // The percentage is used funds over balance plus all risks, and a zero
                             // denominator gives 0 rather than dividing. For example, (300 + 200) /
@@ -451,7 +451,7 @@ namespace Accounts
                 case AccountValueId.AllowOvernightTrading:
                     return string.Empty;
                 case AccountValueId.AccountMode:
-                    return Localizer.GetString($"panel.accounts.accountDetails.DemoOrLive.{account.Type}");
+                    return Charting.Localization2.Translate($"panel.accounts.accountDetails.DemoOrLive.{account.Type}");
                 case AccountValueId.Asset:
                     return assetBalance.Asset.Name;
                 case AccountValueId.AssetDescription:
@@ -459,7 +459,7 @@ namespace Accounts
                 case AccountValueId.EstimateValue:
                     return Utils.GetAssetValue(AssetField.EstimateValue, account, assetBalance, estimatedCurrency) * CrossRate;
                 case AccountValueId.AccountType:
-                    return Localizer.GetString($"enum.AccountType.{account.AccountType}");
+                    return Charting.Localization2.Translate($"enum.AccountType.{account.AccountType}");
                 case AccountValueId.TodayTurnover:
                     return assetBalance.TodayTurnover * CrossRate;
                 case AccountValueId.AssetType:
@@ -494,7 +494,7 @@ namespace Accounts
                 case AccountValueId.AccountDescription:
                     return string.Empty;
                 case AccountValueId.TodaySwaps:
-                    return settings.AccountData.ShowInAssetCurrency ? assetBalance.TodaySwaps : assetBalance.TodaySwapsCrossPrice;
+                    return settings.AccountData.ShowInAccountCurrency ? assetBalance.TodaySwaps : assetBalance.TodaySwapsCrossPrice;
                 case AccountValueId.UnsettledCash:
                     return Utils.GetAssetValue(AssetField.UnsettledCash, account, assetBalance, null) * CrossRate;
                 case AccountValueId.MaxPendingOrdersValue:
@@ -684,15 +684,15 @@ namespace Accounts
             if (IsValueHidden(valueId))
             {
                 value = this.GetEmptyValue(valueId);
-                return Localizer.GetString("general.N_A");
+                return Charting.Localization2.Translate("general.N_A");
             }
 
             // Indexes past the fixed columns are served from extraLabels and extraValues, and both
             // maps must hold the same keys.
-            if (column >= columns.Length && extraLabels.ContainsKey(column))
+            if (column >= columns.Length && ExtraLabels.ContainsKey(column))
             {
-                value = extraValues[column];
-                return extraLabels[column];
+                value = ExtraValues[column];
+                return ExtraLabels[column];
             }
 
             // The raw value is fetched first because several cases below format it, and so does
@@ -701,7 +701,7 @@ namespace Accounts
             switch (valueId)
             {
                 case AccountValueId.Status:
-                    return Localizer.GetString($"panel.accounts.accountDetails.{value}");
+                    return Charting.Localization2.Translate($"panel.accounts.accountDetails.{value}");
                 case AccountValueId.Balance:
                     return Utils.FormatAssetValue(AssetField.Balance, account, assetBalance, null);
                 case AccountValueId.LockedBalance:
@@ -748,9 +748,9 @@ namespace Accounts
                 case AccountValueId.BeginBalance:
                     return Utils.FormatAssetValue(AssetField.BeginBalance, account, assetBalance, null);
                 case AccountValueId.TodayVolume:
-                    return assetBalance.TodayVolume.HasValue ? PriceFormatter.FormatVolume(null, assetBalance.TodayVolume.Value, false, ProductType.General) : Localizer.GetString("general.Calculating");
+                    return assetBalance.TodayVolume.HasValue ? PriceFormatter.FormatVolume(null, assetBalance.TodayVolume.Value, false, ProductType.General) : Charting.Localization2.Translate("general.Calculating");
                 case AccountValueId.TodayTrades:
-                    return assetBalance.TodayTrades.HasValue ? assetBalance.TodayTrades.Value.ToString() : Localizer.GetString("general.Calculating");
+                    return assetBalance.TodayTrades.HasValue ? assetBalance.TodayTrades.Value.ToString() : Charting.Localization2.Translate("general.Calculating");
                 case AccountValueId.StocksValue:
                     return Utils.FormatAssetValue(AssetField.StocksValue, account, assetBalance, null);
                 case AccountValueId.AccountValue:
@@ -784,8 +784,8 @@ namespace Accounts
                 case AccountValueId.IntradayRiskManagement:
                     {
                         if (account.IntradayRiskManagement)
-                            return Localizer.GetString("panel.accounts.accountDetails.RiskManagement.Trading.State.Enabled");
-                        return Localizer.GetString("panel.accounts.accountDetails.RiskManagement.Trading.State.Disabled");
+                            return Charting.Localization2.Translate("panel.accounts.accountDetails.RiskManagement.Trading.State.Enabled");
+                        return Charting.Localization2.Translate("panel.accounts.accountDetails.RiskManagement.Trading.State.Disabled");
                     }
 
                 case AccountValueId.CurrentStatus:
@@ -794,10 +794,10 @@ namespace Accounts
                     {
                         if (account.AllowTradingOnPrepostMarket)
                         {
-                            return Localizer.GetString("panel.accounts.accountDetails.RiskManagement.Trading.State.Enabled");
+                            return Charting.Localization2.Translate("panel.accounts.accountDetails.RiskManagement.Trading.State.Enabled");
                         }
 
-                        return Localizer.GetString("panel.accounts.accountDetails.RiskManagement.Trading.State.Disabled");
+                        return Charting.Localization2.Translate("panel.accounts.accountDetails.RiskManagement.Trading.State.Disabled");
                     }
 
                 case AccountValueId.MaxDailyLossLimit:
@@ -882,7 +882,7 @@ namespace Accounts
                     }
 
                 case AccountValueId.AssetType:
-                    return Localizer.GetString($"enum.AssetType.{assetBalance.Asset.Type}");
+                    return Charting.Localization2.Translate($"enum.AssetType.{assetBalance.Asset.Type}");
                 case AccountValueId.InterestRate:
                     return Utils.FormatAssetValue(AssetField.InterestRate, account, assetBalance, null);
                 case AccountValueId.TodayRebates:
@@ -1048,10 +1048,10 @@ namespace Accounts
 
                         if (!account.DayTraderPatternProtection)
                         {
-                            return Localizer.GetString("panel.accounts.accountDetails.RiskManagement.Trading.State.Disabled");
+                            return Charting.Localization2.Translate("panel.accounts.accountDetails.RiskManagement.Trading.State.Disabled");
                         }
 
-                        return Localizer.GetString("panel.accounts.accountDetails.RiskManagement.Trading.State.Enabled");
+                        return Charting.Localization2.Translate("panel.accounts.accountDetails.RiskManagement.Trading.State.Enabled");
                     }
 
                 case AccountValueId.LiveLeverage:
@@ -1166,7 +1166,7 @@ namespace Accounts
         }
         protected virtual string GetHeaderColumnLabel(int column)
         {
-            return Localizer.GetString(GetHeaderValue(column));
+            return Charting.Localization2.Translate(GetHeaderValue(column));
         }
         public bool ShowAllColumns
         {
@@ -1315,7 +1315,7 @@ namespace Accounts
             {
                 columnParam.Hidden = true;
             }
-            if (Localizer.IsHiddenKey(columnParam.HeaderKey))
+            if (Localizer.IsHidden(columnParam.HeaderKey))
             {
                 columnParam.Hidden = true;
             }
@@ -1377,7 +1377,7 @@ namespace Accounts
             {
                 // The ABBook column depends on the selected account, not on this row's account. It
                 // also needs back-office mode and an AB book value other than -1.
-                var acc = Core2.AppContext.AppSession().AccountData.GetAccountsCache().GetSelectedAccount();
+                var acc = Core2.AppContext.AppSession().AccountData.GetAccountCache().GetSelectedAccount();
                 columnParam.Hidden = !FeatureToggles.IsBackOfficeMode() || acc == null ||
                                      Utils.GetAssetValue(AssetField.AbBook, acc, acc.assetBalanceDefault, null) == -1;
             }
@@ -1488,7 +1488,7 @@ namespace Accounts
             // the first asset balance supplies the header columns
             var assetBalance = assetBalances.FirstOrDefault();
 
-            AccountRow headers = new AccountRow(account, Core2.AppContext.AppSession().GetSessionSettings(),
+            AccountRow headers = new AccountRow(account, Core2.AppContext.AppSession().GetSettings(),
               assetBalance.Value, assetBalance.Value.Asset);
 
             for (int i = 0; i < headers.ColumnCount(); i++)
@@ -1505,7 +1505,7 @@ namespace Accounts
             {
                 // Unlike the loop above, Add throws here if an additional-info title equals a
                 // column title or if AssetAdditionalInfo is null.
-                result.Add(Localizer.GetString(item.Key), ((AdditionalInfoItem)item.Value).Value.ToString());
+                result.Add(Charting.Localization2.Translate(item.Key), ((AdditionalInfoItem)item.Value).Value.ToString());
             }
 
             return result;

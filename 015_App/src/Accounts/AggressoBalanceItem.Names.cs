@@ -20,12 +20,5 @@ namespace Accounts
 			get { return statisticData; }
 			set { statisticData = value; }
 		}
-
-		/// <summary>The table row that shows the item (Row): the panel refreshes its cells after it ticks or unticks the
-		/// broker.</summary>
-		public QuickTableControls.TableRow aohz
-		{
-			get { return Row; }
-		}
 	}
 }

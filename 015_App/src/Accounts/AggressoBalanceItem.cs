@@ -111,7 +111,7 @@ namespace Accounts
 			{
 				if (double.IsNaN((double)value))
 				{
-					return Localizer.GetString("general.N_A");
+					return Charting.Localization2.Translate("general.N_A");
 				}
 				return ((double)value).ToString("N2");
 			}

@@ -73,24 +73,12 @@ namespace Accounts
         /// <summary>SL / TP of the order (the same holder under the two names the panel and the row use).</summary>
         public SlTpHolder StopsSettings { get; set; } = new SlTpHolder();
 
-        public SlTpHolder SlTpSettings
-        {
-            get { return StopsSettings; }
-            set { StopsSettings = value; }
-        }
-
         public BasketDiscretion Discretion { get; set; } = new BasketDiscretion();
 
         public ProductType ProductType { get; set; }
 
         /// <summary>The parameters of an advanced order type (its legs), under the two names the row and the import use.</summary>
         public ArrayList AdvancedParameters { get; set; }
-
-        public ArrayList AdvancedParams
-        {
-            get { return AdvancedParameters; }
-            set { AdvancedParameters = value; }
-        }
 
         /// <summary>The order type shown in the row when it differs from the one sent (null: the sent one).</summary>
         public int? DisplayOrderType { get; set; }
@@ -193,7 +181,7 @@ namespace Accounts
             {
                 var name = Charting.ActiveTradeManager.GetOperationName(side);
                 if (string.Equals(name, action?.Trim(), StringComparison.OrdinalIgnoreCase)
-                    || string.Equals(Resources.Localizer.GetString("general.trading." + name), action?.Trim(), StringComparison.OrdinalIgnoreCase))
+                    || string.Equals(Charting.Localization2.Translate("general.trading." + name), action?.Trim(), StringComparison.OrdinalIgnoreCase))
                 {
                     _side = side;
                     _action = name;
@@ -290,8 +278,6 @@ namespace Accounts
             RaiseUpdated();
         }
 
-        public void SetLimitPrice(double price) => SetPrice(price);
-
         public double GetStopPrice() => _stopPrice;
 
         public void SetStopPrice(double price)
@@ -350,7 +336,6 @@ namespace Accounts
 
         public double GetStrikePrice() => GetInstrument()?.StrikePrice ?? 0d;
         public int GetOptionType() => GetInstrument()?.PutCall ?? 0;
-        public int GetOptionKind() => GetOptionType();
 
         /// <summary>The order keeps no quote of the option's underlying: 0, unknown.</summary>
         public decimal GetUnderlyingPrice() => _underlyingPrice;
@@ -422,7 +407,7 @@ namespace Accounts
             var instrument = GetInstrument();
             if (instrument == null || double.IsNaN(StopsSettings.SlValue))
                 return double.NaN;
-            return PriceCalculator.CalculateSlTpPrice(instrument, _side == 10000, true, GetOpenPrice(), StopsSettings.SlValue, StopsSettings.SlMode);
+            return PriceCalculator.CalculatePositionSlTp(instrument, _side == 10000, true, GetOpenPrice(), StopsSettings.SlValue, StopsSettings.SlMode);
         }
 
         /// <summary>The limit price of a stop-limit SL: the default limit offset away from the SL price.</summary>
@@ -431,7 +416,7 @@ namespace Accounts
             var instrument = GetInstrument();
             if (instrument == null)
                 return double.NaN;
-            return PriceCalculator.CalculateStopLimitPrice(instrument, _side == 10000, GetOpenPrice(), GetDefaultSlOffset(), Utils.DefaultStopLimitOffset, OrderSide.Offset);
+            return PriceCalculator.CalculateLimitPrice(instrument, _side == 10000, GetOpenPrice(), GetDefaultSlOffset(), Utils.DefaultStopLimitOffset, OrderSide.Offset);
         }
 
         public double GetDefaultSlLimitOffset() => Utils.DefaultStopLimitOffset;
@@ -499,7 +484,7 @@ namespace Accounts
         public void Recalculate()
         {
             if (StopsSettings.IsSlPriceMode() && !double.IsNaN(StopsSettings.SlValue) && double.IsNaN(StopsSettings.SlLimitValue) && GetInstrument() != null)
-                StopsSettings.SlLimitValue = PriceCalculator.CalculateStopLimitPrice(GetInstrument(), _side == 10000, GetOpenPrice(), StopsSettings.SlValue, Utils.DefaultStopLimitOffset, OrderSide.Offset);
+                StopsSettings.SlLimitValue = PriceCalculator.CalculateLimitPrice(GetInstrument(), _side == 10000, GetOpenPrice(), StopsSettings.SlValue, Utils.DefaultStopLimitOffset, OrderSide.Offset);
             RaiseUpdated();
         }
 

@@ -123,9 +123,9 @@ namespace Accounts
                 // Instrument and account are checked before CheckQuantity because CheckQuantity
                 // dereferences both without null checks.
                 if (basketOrder.GetInstrument() == null)
-                    return Localizer.GetString("general.trading.Symbol is unknown.");
+                    return Charting.Localization2.Translate("general.trading.Symbol is unknown.");
                 if (_basketOrder.GetAccount() == null)
-                    return Localizer.GetString("general.trading.Account is unknown.");
+                    return Charting.Localization2.Translate("general.trading.Account is unknown.");
 
                 var error = CheckQuantity(basketOrder);
                 if (error.IsNullOrWhiteSpace() == false)
@@ -136,13 +136,13 @@ namespace Accounts
                 var quoteValid = basketOrder.GetCash();
                 if (quoteValid != null)
                 {
-                    if (!PriceFormatter.IsCashAllowedForOrderType(_basketOrder.GetOrderType()))
-                        return Localizer.GetString("general.trading.cashIsForbiddenForOrderType");
+                    if (!PriceFormatter.SupportsCash(_basketOrder.GetOrderType()))
+                        return Charting.Localization2.Translate("general.trading.cashIsForbiddenForOrderType");
 
                     if (!com.TalnoNor.Trading.cache.RiskPlan.GetIsCashTradingAllowed(basketOrder.GetAccount(),
                                                                                            basketOrder.GetInstrument(),
                                                                                            basketOrder.ProductType))
-                        return Localizer.GetString("general.trading.cashIsForbidden");
+                        return Charting.Localization2.Translate("general.trading.cashIsForbidden");
                 }
 
                 var ticket = new OrderValidator();
@@ -151,7 +151,7 @@ namespace Accounts
                 ticket.SetOperation(basketOrder.GetOperation());
                 ticket.SetOrderType(basketOrder.GetOrderType());
                 ticket.SetIsBasketOrder(true);
-                ticket.SetSlTpSettings(basketOrder.SlTpSettings);
+                ticket.SetSlTpSettings(basketOrder.StopsSettings);
                 ticket.SetIsModification(false);
                 ticket.SetProductType(basketOrder.ProductType);
                 // The validator receives the quantity in lots. For example, a stored quantity of
@@ -182,7 +182,7 @@ namespace Accounts
             // orders are checked against the account and instrument quantity step using the
             // quantity.
             return PriceFormatter.CheckQuantityStep(cash ? (decimal)asset.MinChange :
-                                                                                   PriceFormatter.GetQuantityStep(item.GetAccount(), item.GetInstrument(), item.ProductType),
+                                                                                   PriceFormatter.GetLotStep(item.GetAccount(), item.GetInstrument(), item.ProductType),
                                                                                    cash ? item.GetCash().Value : item.GetQuantity(), cash);
         }
 
@@ -382,7 +382,7 @@ namespace Accounts
                 // size of 3 gives exactly 0.3.
                 case 10:
                     if (_basketOrder.GetInstrument() != null)
-                        return Calculations.IsQuantityInLots ? _basketOrder.GetQuantity() :
+                        return SessionSettings.IsQuantityInLots ? _basketOrder.GetQuantity() :
                                                                     (double)((decimal)_basketOrder.GetQuantity() * (decimal)_basketOrder.GetInstrument().LotSize);
                     return _basketOrder.GetQuantity();
                 case 11:
@@ -398,7 +398,7 @@ namespace Accounts
                         else if (tif == 11005)
                             date = string.Format(" {0}", _basketOrder.GetExpirationDate());
 
-                        return Localizer.GetString("property." + Charting.ActiveTradeManager.GetTifName(_basketOrder.GetTif())) + date;
+                        return Charting.Localization2.Translate("property." + Charting.ActiveTradeManager.GetTifName(_basketOrder.GetTif())) + date;
                     }
                     return string.Empty;
                 case 12:
@@ -453,7 +453,7 @@ namespace Accounts
                             // Only expiry years after 2000 are shown. Earlier dates are treated as
                             // unset and leave the cell empty.
                             if (_basketOrder.GetInstrument().ExpDateReal.Year > 2000)
-                                return Calculations.ToExchangeDate(_basketOrder.GetInstrument().ExpDateReal,
+                                return SessionSettings.ToLocalTime(_basketOrder.GetInstrument().ExpDateReal,
                                                                        ((CachedInstrument)_basketOrder.GetInstrument()).DataCache).ToShortDateString();
                         }
                     }
@@ -488,7 +488,7 @@ namespace Accounts
                 case 29:
                     if (_basketOrder.GetInstrument() != null)
                     {
-                        return Calculations.IsQuantityInLots ?
+                        return SessionSettings.IsQuantityInLots ?
                             _basketOrder.GetDisclosedQuantity() :
                             (double)((decimal)_basketOrder.GetDisclosedQuantity() * (decimal)_basketOrder.GetInstrument().LotSize);
                     }
@@ -503,11 +503,11 @@ namespace Accounts
                     // Relative SL offsets are converted to the offset mode chosen in SlTpSettings,
                     // or the instrument default when none is set. Absolute offsets are returned as
                     // stored.
-                    if (_basketOrder.GetInstrument() != null && !_basketOrder.SlTpSettings.IsSlAbsolute())
+                    if (_basketOrder.GetInstrument() != null && !_basketOrder.StopsSettings.IsSlPriceMode())
                     {
-                        var modeView = PriceCalculator.GetSlOffsetMode(_basketOrder.GetInstrument(),
-                                                                                                                    _basketOrder.SlTpSettings) ??
-                                        PriceCalculator.GetDefaultOffsetMode(_basketOrder.GetInstrument());
+                        var modeView = PriceCalculator.GetSlMode(_basketOrder.GetInstrument(),
+                                                                                                                    _basketOrder.StopsSettings) ??
+                                        PriceCalculator.GetDefaultMode(_basketOrder.GetInstrument());
                         return PriceCalculator.ConvertOffset(
                             _basketOrder.GetSlOffset(), _basketOrder.GetInstrument(), modeView);
                     }
@@ -515,22 +515,22 @@ namespace Accounts
                         return _basketOrder.GetSlOffset();
                 case 39:
                     // The SL-limit offset uses the SL offset mode, not a separate one.
-                    if (_basketOrder.GetInstrument() != null && !_basketOrder.SlTpSettings.IsSlLimitAbsolute())
+                    if (_basketOrder.GetInstrument() != null && !_basketOrder.StopsSettings.IsSlPriceMode())
                     {
-                        var modeView = PriceCalculator.GetSlOffsetMode(_basketOrder.GetInstrument(),
-                                                                                                                    _basketOrder.SlTpSettings) ??
-                                        PriceCalculator.GetDefaultOffsetMode(_basketOrder.GetInstrument());
+                        var modeView = PriceCalculator.GetSlMode(_basketOrder.GetInstrument(),
+                                                                                                                    _basketOrder.StopsSettings) ??
+                                        PriceCalculator.GetDefaultMode(_basketOrder.GetInstrument());
                         return PriceCalculator.ConvertOffset(
                             _basketOrder.GetSlLimitOffset(), _basketOrder.GetInstrument(), modeView);
                     }
                     else
                         return _basketOrder.GetSlLimitOffset();
                 case 33:
-                    if (_basketOrder.GetInstrument() != null && !_basketOrder.SlTpSettings.IsTpAbsolute())
+                    if (_basketOrder.GetInstrument() != null && !_basketOrder.StopsSettings.IsTpPriceMode())
                     {
-                        var modeView = PriceCalculator.GetTpOffsetMode(_basketOrder.GetInstrument(),
-                                                                                                                    _basketOrder.SlTpSettings) ??
-                                        PriceCalculator.GetDefaultOffsetMode(_basketOrder.GetInstrument());
+                        var modeView = PriceCalculator.GetTpMode(_basketOrder.GetInstrument(),
+                                                                                                                    _basketOrder.StopsSettings) ??
+                                        PriceCalculator.GetDefaultMode(_basketOrder.GetInstrument());
                         return PriceCalculator.ConvertOffset(
                             _basketOrder.GetTpOffset(), _basketOrder.GetInstrument(), modeView);
                     }
@@ -550,13 +550,13 @@ namespace Accounts
                     {
                         Instrument = _basketOrder.GetInstrument(),
                         Account = _basketOrder.GetAccount(),
-                        AdvancedParameters = _basketOrder.AdvancedParameters
+                        AdvancedParams = _basketOrder.AdvancedParameters
                     };
                     string type_text = type1.FormatParameters(func_param, "| ");
                     // For CommentedOrder types, a non-blank comment is appended after the
                     // formatted parameters.
                     if (type1 is CommentedOrder && !this._basketOrder.GetComment().IsNullOrWhiteSpace())
-                        type_text += Localizer.GetString("panel.BasketOrder.Comment") + " = " + _basketOrder.GetComment();
+                        type_text += Charting.Localization2.Translate("panel.BasketOrder.Comment") + " = " + _basketOrder.GetComment();
                     return type_text;
                 case 36:
                     return _basketOrder.ChartCoefficient;
@@ -597,16 +597,16 @@ namespace Accounts
                 case 25:
                     return string.Empty;
                 case 3:
-                    var operText = Localizer.GetString("general.trading." + Charting.ActiveTradeManager.GetOperationName(_basketOrder.GetOperation()));
+                    var operText = Charting.Localization2.Translate("general.trading." + Charting.ActiveTradeManager.GetOperationName(_basketOrder.GetOperation()));
                     // For the operation column the sort value is replaced with the localized text,
                     // so sorting follows what is displayed.
                     value = operText;
-                    return Localizer.GetString("general.trading." + Charting.ActiveTradeManager.GetOperationName(_basketOrder.GetOperation()));
+                    return Charting.Localization2.Translate("general.trading." + Charting.ActiveTradeManager.GetOperationName(_basketOrder.GetOperation()));
 
                 case 22:
                     {
                         if (!(string.IsNullOrEmpty(value.ToString())))
-                            return Localizer.GetString("property." + value.ToString());
+                            return Charting.Localization2.Translate("property." + value.ToString());
                         return "";
                     }
                 case 11:
@@ -634,7 +634,7 @@ namespace Accounts
                     if (value is double && _basketOrder != null && _basketOrder.GetInstrument() != null && (double)value != -1)
                         return _basketOrder.GetInstrument().formatPrice((double)value, true);
                     if (value is double && (double)value == -1)
-                        return Localizer.GetString("general.N_A");
+                        return Charting.Localization2.Translate("general.N_A");
                     return value.ToString();
                 
                 case 10:
@@ -644,7 +644,7 @@ namespace Accounts
                         return string.Empty;
                     if (value is double && _basketOrder != null && _basketOrder.GetInstrument() != null)
                         return PriceFormatter.FormatVolume(_basketOrder.GetInstrument(),
-                                                                      (double)value, Calculations.IsQuantityInLots, _basketOrder.ProductType);
+                                                                      (double)value, SessionSettings.IsQuantityInLots, _basketOrder.ProductType);
                     if (value is long)
                         return Utils.QuantityFormatter.Format((long)value);
                     break;
@@ -684,7 +684,7 @@ namespace Accounts
                         return String.Empty;
                     if (value is double && _basketOrder != null && _basketOrder.GetInstrument() != null)
                         return PriceFormatter.FormatVolume(_basketOrder.GetInstrument(), (double)value,
-                                                                      Calculations.IsQuantityInLots, _basketOrder.ProductType);
+                                                                      SessionSettings.IsQuantityInLots, _basketOrder.ProductType);
                     if (value is long)
                         return Utils.QuantityFormatter.Format((long)value);
                     break;
@@ -708,9 +708,9 @@ namespace Accounts
                     {
                         // SL and SL-limit offsets share the SL offset mode, which matches getValue
                         // for columns 32 and 39.
-                        var ModeView = (PriceCalculator.GetSlOffsetMode(_basketOrder.GetInstrument(),
-                                                                                                                    _basketOrder.SlTpSettings)
-                                        ?? PriceCalculator.GetDefaultOffsetMode(_basketOrder.GetInstrument()));
+                        var ModeView = (PriceCalculator.GetSlMode(_basketOrder.GetInstrument(),
+                                                                                                                    _basketOrder.StopsSettings)
+                                        ?? PriceCalculator.GetDefaultMode(_basketOrder.GetInstrument()));
                         return PriceCalculator.FormatOffset(priceVal, _basketOrder.GetInstrument(), ModeView) + " " +
                             PriceCalculator.GetOffsetModeSuffix(ModeView);
                     }
@@ -721,9 +721,9 @@ namespace Accounts
                         return string.Empty;
                     if (_basketOrder.GetInstrument() != null)
                     {
-                        var ModeView = (PriceCalculator.GetTpOffsetMode(_basketOrder.GetInstrument(),
-                                                                                                                    _basketOrder.SlTpSettings)
-                                        ?? PriceCalculator.GetDefaultOffsetMode(_basketOrder.GetInstrument()));
+                        var ModeView = (PriceCalculator.GetTpMode(_basketOrder.GetInstrument(),
+                                                                                                                    _basketOrder.StopsSettings)
+                                        ?? PriceCalculator.GetDefaultMode(_basketOrder.GetInstrument()));
                         return PriceCalculator.FormatOffset(priceVal, _basketOrder.GetInstrument(), ModeView) + " " +
                             PriceCalculator.GetOffsetModeSuffix(ModeView);
                     }
@@ -736,7 +736,7 @@ namespace Accounts
                 case 40:
                     // A missing leverage shows as N/A rather than an empty cell.
                     if (value == null)
-                        return Localizer.GetString("general.N_A");
+                        return Charting.Localization2.Translate("general.N_A");
                     break;
 
                 case 41:
@@ -795,7 +795,7 @@ namespace Accounts
             // menuIndex and visible are set on the stored column object before it is returned. A
             // column index outside 0-41 throws.
             ColumnParams qi = _columns[i];
-            qi.menuIndex = GetMenuIndex(qi.header);
+            qi.MenuIndex = GetMenuIndex(qi.header);
             switch (i)
             {
                 case 14:

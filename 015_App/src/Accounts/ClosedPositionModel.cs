@@ -107,9 +107,9 @@ namespace Accounts
     {
       // Indices at or past the fixed column count are served from extraColumnValues before the
       // null-position check, so extra columns still show after Dispose.
-      if (column >= columns.Length && extraColumnValues.ContainsKey(column))
+      if (column >= columns.Length && ExtraValues.ContainsKey(column))
       {
-        return extraColumnValues[column];
+        return ExtraValues[column];
       }
 
       if (closedPosition == null)
@@ -131,14 +131,14 @@ namespace Accounts
 
         case 2: //Quantity
           {
-            if (calculations.IsQuantityInLots)
+            if (SessionSettings.IsQuantityInLots)
             {
               return closedPosition.Quantity;
             }
             // Instrument lookup is only tried when the position has a data cache; if no instrument
             // is found, the raw quantity is returned unscaled.
             var a = ((DataCacheBusinessObject)closedPosition).DataCache != null
-              ? Core2.AppContext.AppSession().AccountData.GetInstruments()
+              ? Core2.AppContext.AppSession().AccountData.GetInstrumentCache()
                 .GetInstrumentByTradableIdRouteId(closedPosition.TradableId, closedPosition.RouteId)
               : null;
             if (a != null)
@@ -166,26 +166,26 @@ namespace Accounts
         case 5:
           // Without calculations or a data cache, the raw stored time is shown with no time-zone
           // conversion.
-          if (calculations == null || ((DataCacheBusinessObject)closedPosition).FDataCache == null)
+          if (SessionSettings == null || ((DataCacheBusinessObject)closedPosition).FDataCache == null)
           {
             return closedPosition.OpenTime;
           }
           else
           {
-            return calculations.ConvertTime(closedPosition.OpenTime, ((DataCacheBusinessObject)closedPosition).FDataCache);
+            return SessionSettings.ToLocalTime(closedPosition.OpenTime, ((DataCacheBusinessObject)closedPosition).FDataCache);
           }
 
         case 6:
           return closedPosition.OpenPrice;
 
         case 7:
-          if (calculations == null || ((DataCacheBusinessObject)closedPosition).FDataCache == null)
+          if (SessionSettings == null || ((DataCacheBusinessObject)closedPosition).FDataCache == null)
           {
             return closedPosition.CloseTime;
           }
           else
           {
-            return calculations.ConvertTime(closedPosition.CloseTime, ((DataCacheBusinessObject)closedPosition).FDataCache);
+            return SessionSettings.ToLocalTime(closedPosition.CloseTime, ((DataCacheBusinessObject)closedPosition).FDataCache);
           }
 
         case 8:
@@ -196,13 +196,13 @@ namespace Accounts
 
         case 10:
           DateTime openTime;
-          if (calculations == null || ((DataCacheBusinessObject)closedPosition).FDataCache == null)
+          if (SessionSettings == null || ((DataCacheBusinessObject)closedPosition).FDataCache == null)
           {
             openTime = closedPosition.OpenTime;
           }
           else
           {
-            openTime = calculations.ConvertTime(closedPosition.OpenTime, ((DataCacheBusinessObject)closedPosition).FDataCache);
+            openTime = SessionSettings.ToLocalTime(closedPosition.OpenTime, ((DataCacheBusinessObject)closedPosition).FDataCache);
           }
           // Date columns take the date after conversion, so a converted time can land on a
           // different day than the raw value.
@@ -210,13 +210,13 @@ namespace Accounts
 
         case 11:
           DateTime closeTime;
-          if (calculations == null || ((DataCacheBusinessObject)closedPosition).FDataCache == null)
+          if (SessionSettings == null || ((DataCacheBusinessObject)closedPosition).FDataCache == null)
           {
             closeTime = closedPosition.CloseTime;
           }
           else
           {
-            closeTime = calculations.ConvertTime(closedPosition.CloseTime, ((DataCacheBusinessObject)closedPosition).FDataCache);
+            closeTime = SessionSettings.ToLocalTime(closedPosition.CloseTime, ((DataCacheBusinessObject)closedPosition).FDataCache);
           }
           return closeTime.Date;
       }
@@ -244,10 +244,10 @@ namespace Accounts
           if (((DataCacheBusinessObject)closedPosition).FDataCache != null)
           {
             return PriceFormatter.FormatVolume(
-              Core2.AppContext.AppSession().AccountData.GetInstruments()
+              Core2.AppContext.AppSession().AccountData.GetInstrumentCache()
                 .GetInstrumentByTradableIdRouteId(closedPosition.TradableId, closedPosition.RouteId),
               (double) value,
-              calculations.IsQuantityInLots,
+              SessionSettings.IsQuantityInLots,
               ProductType.General);
           }
           else
@@ -259,7 +259,7 @@ namespace Accounts
           // The out value is replaced by the localized operation text, so callers receive the
           // display string rather than the key from getValue.
           value = 
-            Resources.Localizer.GetString(
+            Charting.Localization2.Translate(
               "general.trading." + Charting.ActiveTradeManager.GetOrderSideName(closedPosition.OperationType));
           return value.ToString();
         case 5:

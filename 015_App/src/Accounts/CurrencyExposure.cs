@@ -50,7 +50,7 @@ namespace Accounts
 
             fCurrency = currency;
             // fAsset may be null here; callers fall back to plain number formatting in that case.
-            fAsset = Core2.AppContext.AppSession().AccountData?.DCache != null ? Core2.AppContext.AppSession().AccountData.DCache.GetAssetByName(currency) : null;
+            fAsset = Core2.AppContext.AppSession().AccountData?.DCache != null ? Core2.AppContext.AppSession().AccountData.DCache.FindAssetByName(currency) : null;
             Route = _Route;
             fAggregateByCurrency = aggregateByCurrency;
         }
@@ -71,8 +71,8 @@ namespace Accounts
             // of it as well.
             fc = com.TalnoNor.Trading.util.Utils.FormatProvider;
 
-            fc.SetPoint(4);
-            fc.SetDigits(4);
+            fc.SetDecimals(4);
+            fc.SetDecimals(4);
         }
 
         public override QuickTableComparingType GetDataType(int columnIndex)
@@ -195,7 +195,7 @@ namespace Accounts
                     var asset = ((IPositionInfo)pos).getAsset();
                     if (asset == null)
                         continue;
-                    BaseCurrency = asset.BaseCurrency;
+                    BaseCurrency = asset.Currency;
                     break;
                 }
             }
@@ -293,11 +293,11 @@ namespace Accounts
                 var dataCache = ((DataCacheBusinessObject)info.getAsset()).FDataCache;
 
                 // A missing data cache gives a rate of 1, which leaves amounts unconverted.
-                double coefToCurrency = dataCache?.CrossRateProvider.GetCrossPriceForPositionType(
-                        order, currency, info.getAccountId(), info.getAsset()) ?? 1.0;
+                double coefToCurrency = dataCache?.CrossRates.GetCrossPriceForPositionType(
+                        order, currency, info.GetSide(), info.getAsset()) ?? 1.0;
 
-                double coefToPositionCurrency = dataCache?.CrossRateProvider.GetCrossPrice(
-                    order.Exp1, currency, info.getAccountId(), order.CrossRateForPositionsType,
+                double coefToPositionCurrency = dataCache?.CrossRates.GetCrossPrice(
+                    order.Exp1, currency, info.GetSide(), order.CrossRateForPositionsType,
                     info.getAsset(), order.CrossRateKey) ?? 1.0;
 
                 // A zero or negative rate means no usable quote; 1 is used so the sum is not
@@ -361,10 +361,10 @@ namespace Accounts
         public virtual string getColumnLabel(int column, out object o)
         {
             // Columns past the fixed set come from the base class's extra field maps.
-            if (column >= columns.Length && fFieldsToShow.ContainsKey(column))
+            if (column >= columns.Length && ExtraLabels.ContainsKey(column))
             {
-                o = fColumnsObjects[column];
-                return (String)fFieldsToShow[column];
+                o = ExtraValues[column];
+                return (String)ExtraLabels[column];
             }
 
             o = getValue(column);
@@ -383,7 +383,7 @@ namespace Accounts
                     if (o != null)
                         return o.ToString();
                     // A null route value means the row aggregates several routes.
-                    return Localizer.GetString("panel.exposition.route.fewRoutes");
+                    return Charting.Localization2.Translate("panel.exposition.route.fewRoutes");
                 case 3:
                     // Uses the session currency's asset when it can be found, else the row's own;
                     // both null throws.
@@ -391,11 +391,11 @@ namespace Accounts
                 case 4:
                     return (GetAsset() ?? fAsset).formatTruncatePrice(fPL_XE);
                 case 5:
-                    return fAsset == null ? fc.Format(fPL_XE_Close) + " " + fCurrency : fAsset.formatTruncatePrice(fPL_XE_Close);
+                    return fAsset == null ? fc.FormatNumber(fPL_XE_Close) + " " + fCurrency : fAsset.formatTruncatePrice(fPL_XE_Close);
                 case 6:
                     // A null after-close total means at least one position had no value yet, so
                     // "calculating" is shown.
-                    return fPL_Close.HasValue ? TableItemBase.FormatValue(fPL_Close.Value) + " " + PositionRow.GetSessionName() : Localizer.GetString("general.Calculating");
+                    return fPL_Close.HasValue ? TableItemBase.FormatValue(fPL_Close.Value) + " " + PositionRow.GetSessionName() : Charting.Localization2.Translate("general.Calculating");
             }
 
             return "";
@@ -403,9 +403,9 @@ namespace Accounts
 
         public virtual object getValue(int column)
         {
-            if (column >= columns.Length && fColumnsObjects.ContainsKey(column))
+            if (column >= columns.Length && ExtraValues.ContainsKey(column))
             {
-                return fColumnsObjects[column];
+                return ExtraValues[column];
             }
 
             switch (column)
@@ -438,7 +438,7 @@ namespace Accounts
 
         protected virtual string GetHeaderColumnLabel(int column)
         {
-            return Localizer.GetString(GetHeaderValue(column));
+            return Charting.Localization2.Translate(GetHeaderValue(column));
         }
 
         public bool IsHighlighted
@@ -457,14 +457,14 @@ namespace Accounts
             {
                 // The same static ColumnParams instance is shared by all rows, so this sets Hide
                 // for every row at once.
-                column.Hide = !Core2.AppContext.AppSession().AccountData.HasPermission("FUNCTION_POSITIONSADMIN", (Account)null);
+                column.Hidden = !Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN", (Account)null);
             }
             return column;
         }
 
         private com.TalnoNor.Trading.cache.Asset GetAsset()
         {
-            return Core2.AppContext.AppSession()?.AccountData?.DCache?.GetAssetByName(PositionRow.GetSessionName());
+            return Core2.AppContext.AppSession()?.AccountData?.DCache?.FindAssetByName(PositionRow.GetSessionName());
         }
 
         /// <summary>

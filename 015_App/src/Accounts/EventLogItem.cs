@@ -99,9 +99,9 @@ namespace Accounts
 
         public object getValue(int column)
         {
-            if (column >= columns.Length && fColumnsObjects.ContainsKey(column))
+            if (column >= columns.Length && ExtraValues.ContainsKey(column))
             {
-                return fColumnsObjects[column];
+                return ExtraValues[column];
             }
 
             switch (column)
@@ -109,18 +109,18 @@ namespace Accounts
                 case 0:
                     return fEvent.GetEventTypeName();
                 case 1:
-                    return Calculations.ToLocalTime(fEvent.dateTime, fDatacache);
+                    return SessionSettings.ToLocalTime(fEvent.dateTime, fDatacache);
                 case 2:
                     // When the action has a translation it is used; otherwise the raw text is
                     // trimmed and newlines become spaces before a resource lookup.
-                    string action = Localizer.Translate(fEvent.action);
+                    string action = Charting.Localization2.Translate(fEvent.action);
                     if (action != fEvent.action)
                         return action;
                     else
-                        return Localizer.GetString(fEvent.action.Trim().Replace('\n',' '));
+                        return Charting.Localization2.Translate(fEvent.action.Trim().Replace('\n',' '));
                 case 3:
                     // Newlines become spaces so the message fits on one table line.
-                    return fEvent.ToDisplayString(Calculations.Client, fDatacache).Replace('\n',' ');
+                    return fEvent.ToDisplayString(SessionSettings.Client, fDatacache).Replace('\n',' ');
             }
 
             return "";
@@ -128,10 +128,10 @@ namespace Accounts
 
         public virtual string getColumnLabel(int column, out object o)
         {
-            if (column >= columns.Length && fFieldsToShow.ContainsKey(column))
+            if (column >= columns.Length && ExtraLabels.ContainsKey(column))
             {
-                o = fColumnsObjects[column];
-                return (String)fFieldsToShow[column];
+                o = ExtraValues[column];
+                return (String)ExtraLabels[column];
             }
 
             o = getValue(column);
@@ -149,7 +149,7 @@ namespace Accounts
 
         protected virtual string GetHeaderColumnLabel(int column)
         {
-            return Localizer.GetString(GetHeaderValue(column));
+            return Charting.Localization2.Translate(GetHeaderValue(column));
         }
 
         public bool IsSelected
@@ -170,24 +170,24 @@ namespace Accounts
         /// </summary>
         public override void ResetColors(System.Collections.Generic.List<int> columnIndex = null)
         {
-            if (fTable is null)
+            if (Row is null)
             {
                 return;
             }
             if (columnIndex is null)
             {
-                fTable.BackColor = fBackColor;
-                fTable.ForeColor = fForeColor;
+                Row.BackColor = fBackColor;
+                Row.ForeColor = fForeColor;
             }
             else
             {
                 for (int i = 0; i < columnIndex.Count; i++)
                 {
                     int j = columnIndex[i];
-                    if (j < fTable.Cells.Count)
+                    if (j < Row.Cells.Count)
                     {
-                        fTable.Cells[j, true].BackColor = fBackColor;
-                        fTable.Cells[j, true].ForeColor = fForeColor;
+                        Row.Cells[j, true].BackColor = fBackColor;
+                        Row.Cells[j, true].ForeColor = fForeColor;
                     }
                 }
             }

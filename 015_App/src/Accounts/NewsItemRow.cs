@@ -81,24 +81,24 @@ namespace Accounts
         public void ApplyReadState(bool isReaded, bool isUpdateInfo, bool isOverwrite = true)
         {
             this.IsRead = isReaded;
-            if (RowView != null)
+            if (Row != null)
             {
                 if (isReaded)
                 {
                     // Alpha 122 of 255 blends the theme's read colour about half-way to
                     // transparent, which dims read rows.
-                    RowView.ForeColor = System.Drawing.Color.FromArgb(122, Core2.AppContext2.Current2().ThemeColors.Colors.NewsItem_QuickTableRow_Readed_ForeColor);
+                    Row.ForeColor = System.Drawing.Color.FromArgb(122, Core2.AppContext2.Current2().ThemeColors.Colors.NewsItem_QuickTableRow_Readed_ForeColor);
                 }
                 else if (isOverwrite)
                 {
                     //還原
-                    RowView.ForeColor = Color.Empty;
+                    Row.ForeColor = Color.Empty;
                 }
                 if (isUpdateInfo)
                 {
                     // The tooltip is refreshed only while the row view is attached to a table.
-                    if (RowView.Table != null)
-                        RowView.Table.UpdateToolTip();
+                    if (Row.Table != null)
+                        Row.Table.UpdateToolTip();
                 }
             }
         }
@@ -186,7 +186,7 @@ namespace Accounts
                 case 0:
                     // The received time is converted with the logged-in account's data cache when
                     // one exists, otherwise with the record's own cache.
-                    return Calculations.GetConvertedTimeString(this.Source.GetReceivedTime(), Core2.AppContext.AppSession().AccountData != null ? Core2.AppContext.AppSession().AccountData.DCache : this.Source.FDataCache);
+                    return SessionSettings.GetConvertedTimeString(this.Source.GetReceivedTime(), Core2.AppContext.AppSession().AccountData != null ? Core2.AppContext.AppSession().AccountData.DCache : this.Source.FDataCache);
                 case 1:
                     return this.Source.GetSource();
                 case 2:
@@ -267,19 +267,19 @@ namespace Accounts
             {
                 if (value.ToString() == "")
                 {
-                    return Resources.Localizer.GetString("panel.News.Priority_All");
+                    return Charting.Localization2.Translate("panel.News.Priority_All");
                 }
                 if (value.ToString() == "1")
                 {
-                    return Resources.Localizer.GetString("panel.News.Priority_1");
+                    return Charting.Localization2.Translate("panel.News.Priority_1");
                 }
                 if (value.ToString() == "5")
                 {
-                    return Resources.Localizer.GetString("panel.News.Priority_5");
+                    return Charting.Localization2.Translate("panel.News.Priority_5");
                 }
                 if (value.ToString() == "10")
                 {
-                    return Resources.Localizer.GetString("panel.News.Priority_10");
+                    return Charting.Localization2.Translate("panel.News.Priority_10");
                 }
             }
             if (value is string)
@@ -306,7 +306,7 @@ namespace Accounts
 
         protected virtual string GetHeaderColumnLabel(int column)
         {
-            return Resources.Localizer.GetString(this.GetHeaderValue(column));
+            return Charting.Localization2.Translate(this.GetHeaderValue(column));
         }
 
         public bool IsHighlighted

@@ -35,8 +35,8 @@ namespace Accounts
             // process; the counter is static and not synchronised across threads.
             itemKey = "" + ++instanceCounter;
             this.dataCache = dataCache;
-            InstrumentExpiration instrumentExpiration1 = orderHistory != null && orderHistory.Instrument != null && Core2.AppContext.AppSession().AccountData.DCache != null ? Core2.AppContext.AppSession().AccountData.DCache.GetAssetByName(orderHistory.Instrument.Exp1) : null;
-            InstrumentExpiration cacheExpiration = orderHistory != null && orderHistory.Instrument != null && Core2.AppContext.AppSession().AccountData.DCache != null ? Core2.AppContext.AppSession().AccountData.DCache.GetAssetByName(orderHistory.Instrument.Exp2) : null;
+            InstrumentExpiration instrumentExpiration1 = orderHistory != null && orderHistory.Instrument != null && Core2.AppContext.AppSession().AccountData.DCache != null ? Core2.AppContext.AppSession().AccountData.DCache.FindAssetByName(orderHistory.Instrument.Exp1) : null;
+            InstrumentExpiration cacheExpiration = orderHistory != null && orderHistory.Instrument != null && Core2.AppContext.AppSession().AccountData.DCache != null ? Core2.AppContext.AppSession().AccountData.DCache.FindAssetByName(orderHistory.Instrument.Exp2) : null;
             this.expiryOne = instrumentExpiration1;
             this.expiryTwo = cacheExpiration;
         }
@@ -156,14 +156,14 @@ namespace Accounts
                 if (orderHistory.BuySell == 0) {
                     return "";
                 } else {
-                    return Localizer.GetString("general.trading." + Charting.ActiveTradeManager.GetOrderSideName(orderHistory.BuySell));
+                    return Charting.Localization2.Translate("general.trading." + Charting.ActiveTradeManager.GetOrderSideName(orderHistory.BuySell));
                 }
 
             case 3: // '\003'
                 return OrderExecutionHelper.GetExecutionTypeText(orderHistory.Event == null ? OrderExecutionType.UNKNOWN : orderHistory.Event.Value);
 
             case 4: // '\004'
-                return Localizer.GetString(orderHistory.Message);
+                return Charting.Localization2.Translate(orderHistory.Message);
 
             case 5: // '\005'
                 // Only the part before the first '-' is kept and parsed, so the column sorts
@@ -177,7 +177,7 @@ namespace Accounts
                 if (orderHistory.OrderType == 0) {
                     return "";
                 } else {
-                    return OrderTypeText.FromOrderType(orderHistory.OrderType, null);
+                    return OrderTypeText.GetText(orderHistory.OrderType, null);
                 }
             case 7: // '\007'
                 // Picks the limit or stop field by order type; NaN when there is no order.
@@ -187,7 +187,7 @@ namespace Accounts
                 // quantity negative. With 5 lots, LotSize 100 and shares mode on a non-10000 side
                 // the value is -500.
                 int i = orderHistory.BuySell != 10000 ? -1 : 1;
-                return (Calculations.IsQuantityInLots || GetCurrentInstrument() == null ? orderHistory.Quantity : orderHistory.Quantity * GetCurrentInstrument().LotSize) * i;
+                return (SessionSettings.IsQuantityInLots || GetCurrentInstrument() == null ? orderHistory.Quantity : orderHistory.Quantity * GetCurrentInstrument().LotSize) * i;
             case 9: // '\t'
                 if (!String.IsNullOrEmpty(orderHistory.Route)) {
                     return orderHistory.Route;
@@ -204,9 +204,9 @@ namespace Accounts
             case 10: // '\n'
                 return orderHistory.RemoteId;
             case 11: // '\013'
-                return Calculations.ToDisplayTime(orderHistory.Time, ((DataCacheBusinessObject) orderHistory).DataCache);
+                return SessionSettings.ToLocalTime(orderHistory.Time, ((DataCacheBusinessObject) orderHistory).DataCache);
             case 12: // '\f'
-                return Calculations.ToDisplayTime(orderHistory.Date, ((DataCacheBusinessObject) orderHistory).DataCache);
+                return SessionSettings.ToLocalTime(orderHistory.Date, ((DataCacheBusinessObject) orderHistory).DataCache);
             case 13: // '\r'
                 // Commodity futures never show a time in force.
                 if (orderHistory.Instrument != null && orderHistory.Instrument.InstrType == InstrumentTypeEnum.COMMODITY_FUTURES)
@@ -244,7 +244,7 @@ namespace Accounts
                     }
                     else
                     {
-                        return Utils.GetInstrumentTypeName(orderHistory.InstrumentType, false);
+                        return Utils.GetInstrumentCategory(orderHistory.InstrumentType, false);
                     }
                 }
                 return "";
@@ -252,13 +252,13 @@ namespace Accounts
             case 18: // '\022'
                 // The flag is true for side 10000; the Sold column passes the inverse.
                 if (orderHistory != null && orderHistory.Instrument != null)
-                    return ProfitLossCalculator.CalculateProfitLoss(orderHistory.BuySell == 10000, orderHistory.Quantity, orderHistory.Price, orderHistory.Instrument);
+                    return ProfitLossCalculator.GetSideAmount(orderHistory.BuySell == 10000, orderHistory.Quantity, orderHistory.Price, orderHistory.Instrument);
                 else
                 return 0;
 
             case 19: // '\023'
                 if (orderHistory != null && orderHistory.Instrument != null)
-                    return ProfitLossCalculator.CalculateProfitLoss(!(orderHistory.BuySell == 10000), orderHistory.Quantity, orderHistory.Price, orderHistory.Instrument);
+                    return ProfitLossCalculator.GetSideAmount(!(orderHistory.BuySell == 10000), orderHistory.Quantity, orderHistory.Price, orderHistory.Instrument);
                 else
                 return 0;
 
@@ -280,7 +280,7 @@ namespace Accounts
                 }
                 if (orderHistory != null) {
                     if (dd != default(DateTime)) {
-                        return Calculations.ToDisplayTime(dd, ((DataCacheBusinessObject) orderHistory).DataCache);
+                        return SessionSettings.ToLocalTime(dd, ((DataCacheBusinessObject) orderHistory).DataCache);
                     }
                 }
                 // MinValue is returned raw as the no-expiry marker that getColumnLabel blanks.
@@ -289,21 +289,21 @@ namespace Accounts
             case 22: // '\026'
                 // Quantities are shown in lots when that mode is on or the instrument is unknown;
                 // otherwise lots are multiplied by LotSize.
-                if (Calculations.IsQuantityInLots || orderHistory.Instrument == null) {
+                if (SessionSettings.IsQuantityInLots || orderHistory.Instrument == null) {
                     return orderHistory.DisclosedQty;
                 } else {
                     return orderHistory.DisclosedQty * orderHistory.Instrument.LotSize;
                 }
 
             case 23: // '\027'
-                if (!Calculations.IsQuantityInLots && orderHistory.Instrument != null) {
+                if (!SessionSettings.IsQuantityInLots && orderHistory.Instrument != null) {
                     return orderHistory.RemainingQuantity * orderHistory.Instrument.LotSize;
                 } else {
                     return orderHistory.RemainingQuantity;
                 }
 
             case 24: // '\030'
-                if (!Calculations.IsQuantityInLots && orderHistory.Instrument != null) {
+                if (!SessionSettings.IsQuantityInLots && orderHistory.Instrument != null) {
                     return orderHistory.FilledQuantity * orderHistory.Instrument.LotSize;
                 } else {
                     return orderHistory.FilledQuantity;
@@ -406,9 +406,9 @@ namespace Accounts
             }
 
             if (column == 8) {
-                double d = Calculations.IsQuantityInLots || orderHistory.Instrument == null ? orderHistory.Quantity : orderHistory.Quantity * orderHistory.Instrument.LotSize;
+                double d = SessionSettings.IsQuantityInLots || orderHistory.Instrument == null ? orderHistory.Quantity : orderHistory.Quantity * orderHistory.Instrument.LotSize;
                 if (((DataCacheBusinessObject) orderHistory).FDataCache != null) {
-                    return PriceFormatter.FormatVolume(orderHistory.Instrument, d, Calculations.IsQuantityInLots, orderHistory.ProductType);
+                    return PriceFormatter.FormatVolume(orderHistory.Instrument, d, SessionSettings.IsQuantityInLots, orderHistory.ProductType);
                 } else {
                     return d.ToString();
                 }
@@ -444,7 +444,7 @@ namespace Accounts
                 }
                 // The expirations looked up in the first constructor feed the formatter; rows
                 // built with the other constructor pass null for both.
-                return ProfitLossCalculator.FormatProfitLoss(Convert.ToDouble(o), orderHistory.BuySell == 10000, orderHistory.Instrument, expiryOne, expiryTwo);
+                return ProfitLossCalculator.FormatSideAmount(Convert.ToDouble(o), orderHistory.BuySell == 10000, orderHistory.Instrument, expiryOne, expiryTwo);
             }
 
             if (column == 19) {
@@ -457,7 +457,7 @@ namespace Accounts
                     return orderHistory.Sold;
                 }
                 // Same as the Bought column with the side flag inverted.
-                return ProfitLossCalculator.FormatProfitLoss(Convert.ToDouble(o), orderHistory.BuySell != 10000, orderHistory.Instrument, expiryOne, expiryTwo);
+                return ProfitLossCalculator.FormatSideAmount(Convert.ToDouble(o), orderHistory.BuySell != 10000, orderHistory.Instrument, expiryOne, expiryTwo);
             }
 
             // Strike values of zero or below show blank, matching getValue returning 0.0 for a
@@ -498,7 +498,7 @@ namespace Accounts
                 }
 
                 if (o is double && orderHistory != null && ((DataCacheBusinessObject) orderHistory).FDataCache != null) {
-                    return PriceFormatter.FormatVolume(orderHistory.Instrument, (double) o, Calculations.IsQuantityInLots, orderHistory.ProductType);
+                    return PriceFormatter.FormatVolume(orderHistory.Instrument, (double) o, SessionSettings.IsQuantityInLots, orderHistory.ProductType);
                 } else if (o is int) {
                     return Utils.IntegerFormatter.Format((int) o);
                 }
@@ -507,7 +507,7 @@ namespace Accounts
             // Leverage is null unless the margin type is COLLATERAL_POSITION; that case shows the
             // localized N/A text instead of an empty cell.
             if (column == 31 && o == null ) {
-                return Localizer.GetString("general.N_A");
+                return Charting.Localization2.Translate("general.N_A");
             }
 
             // Generic formatting: with an instrument, numbers go through its price formatter;
@@ -538,7 +538,7 @@ namespace Accounts
 
         protected virtual String GetHeaderColumnLabel(int column)
         {
-            return Localizer.GetString(GetHeaderValue(column));
+            return Charting.Localization2.Translate(GetHeaderValue(column));
         }
 
         public bool IsHighlighted
@@ -561,7 +561,7 @@ namespace Accounts
             AccountSelection.ColumnParams par = columns[i];
             par.MenuIndex = GetMenuIndex(par.HeaderKey);
             if (i == 7) {
-                par.IsPriceColumn = true;
+                par.IsPrice = true;
             }
             if (i == 4 || i == 10) {
                 par.IsHiddenByDefault = true;
@@ -569,7 +569,7 @@ namespace Accounts
             if (i == 9) {
                 // Route is visible by default only to users with the positions-admin function or
                 // trader users.
-                par.IsHiddenByDefault = !Core2.AppContext.AppSession().AccountData.HasFunction("FUNCTION_POSITIONSADMIN", null) && !FeatureToggles.IsUserTrader();
+                par.IsHiddenByDefault = !Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN", null) && !FeatureToggles.IsUserTrader();
             }
             if (i == 14) {
                 par.IsHiddenByDefault = true;

@@ -7,10 +7,6 @@ namespace Accounts
 	/// </summary>
 	public partial class OrderTableModel
 	{
-		public QuickTableControls.TableRow TableRow
-		{
-			get { return Row; }
-		}
 
 		public bool HasChildren
 		{

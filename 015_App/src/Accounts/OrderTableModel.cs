@@ -148,9 +148,9 @@ namespace Accounts
             // Indexes at or beyond columnParams.Length are custom columns. When no custom value is
             // registered for such an index, the switch below still runs and returns a built-in
             // value or "".
-            if (column >= columnParams.Length && customValues.ContainsKey(column))
+            if (column >= columnParams.Length && ExtraValues.ContainsKey(column))
             {
-                return customValues[column];
+                return ExtraValues[column];
             }
 
             // Each case must return the type that getColumnLabel casts for the same column. Cases
@@ -173,14 +173,14 @@ namespace Accounts
                         return "";
                     }
 
-                    return currentOrder.GetActionText(false, false, Calculations);
+                    return currentOrder.GetActionText(false, false, SessionSettings);
                 case 2:
                     // Columns 2 and 3 hold the same converted creation time. getColumnLabel shows
                     // only the date part for 2 and only the time part for 3, and both sort as
                     // DateTime.
-                    return ((currentOrder != null) ? Calculations.ConvertTime(currentOrder.GetCreationTime(), currentOrder.GetDataCache()) : DateTime.MinValue);
+                    return ((currentOrder != null) ? SessionSettings.ToLocalTime(currentOrder.GetCreationTime(), currentOrder.GetDataCache()) : DateTime.MinValue);
                 case 3:
-                    return ((currentOrder != null) ? Calculations.ConvertTime(currentOrder.GetCreationTime(), currentOrder.GetDataCache()) : DateTime.MinValue);
+                    return ((currentOrder != null) ? SessionSettings.ToLocalTime(currentOrder.GetCreationTime(), currentOrder.GetDataCache()) : DateTime.MinValue);
                 case 4:
                     {
                         if (currentOrder == null)
@@ -192,7 +192,7 @@ namespace Accounts
                         // that id. Both "-1" and "" mean the order is not bound.
                         if (currentOrder.GetOrderType() == 10031 && currentOrder.GetBindToId() != "-1" && currentOrder.GetBindToId() != "")
                         {
-                            return Localizer.GetString("general.trading.marketCloseFor") + " " + currentOrder.GetBindToId();
+                            return Charting.Localization2.Translate("general.trading.marketCloseFor") + " " + currentOrder.GetBindToId();
                         }
 
                         return OrderTypes.OrderTypeMapper.GetOrderTypeName(currentOrder.GetOrderType(), null);
@@ -207,7 +207,7 @@ namespace Accounts
                             // gives -200. getColumnLabel formats the unsigned amount, so the sign
                             // shows only in sorting.
                             int num2 = ((currentOrder.GetSide() == 10000) ? 1 : (-1));
-                            num = (Calculations.IsQuantityInLots ? currentOrder.GetQuantity() : (currentOrder.GetQuantity() * currentOrder.GetInstrument().LotSize)) * (double)num2;
+                            num = (SessionSettings.IsQuantityInLots ? currentOrder.GetQuantity() : (currentOrder.GetQuantity() * currentOrder.GetInstrument().LotSize)) * (double)num2;
                         }
 
                         return num;
@@ -218,7 +218,7 @@ namespace Accounts
                     // text for NaN.
                     return Utils.ReplaceNaN((currentOrder != null) ? Utils.GetOrderPrice(currentOrder.GetOrderType(), currentOrder.GetPrice(), currentOrder.GetStopPrice()) : double.NaN, 0.0);
                 case 7:
-                    return Utils.ReplaceNaN((currentOrder != null) ? Utils.GetOrderStopPrice(currentOrder.GetOrderType(), currentOrder.GetPrice(), currentOrder.GetStopPrice()) : double.NaN, 0.0);
+                    return Utils.ReplaceNaN((currentOrder != null) ? Utils.GetStopPrice(currentOrder.GetOrderType(), currentOrder.GetPrice(), currentOrder.GetStopPrice()) : double.NaN, 0.0);
                 case 8:
                     return ((currentOrder != null) ? currentOrder.AveragePrice : 0.0);
                 case 9:
@@ -233,7 +233,7 @@ namespace Accounts
                 case 10:
                     if (currentOrder != null)
                     {
-                        if (!Calculations.IsQuantityInLots)
+                        if (!SessionSettings.IsQuantityInLots)
                         {
                             return currentOrder.GetFilledQuantity() * currentOrder.GetInstrument().LotSize;
                         }
@@ -245,7 +245,7 @@ namespace Accounts
                 case 11:
                     if (currentOrder != null)
                     {
-                        if (!Calculations.IsQuantityInLots)
+                        if (!SessionSettings.IsQuantityInLots)
                         {
                             return currentOrder.GetRemainingQuantity() * currentOrder.GetInstrument().LotSize;
                         }
@@ -408,14 +408,14 @@ namespace Accounts
                     // currentOrder is not dereferenced here.
                     if (dateTime.Year > 2000)
                     {
-                        return Calculations.ConvertTime(dateTime, currentOrder.GetDataCache());
+                        return SessionSettings.ToLocalTime(dateTime, currentOrder.GetDataCache());
                     }
 
                     return DateTime.MinValue;
                 case 35:
                     if (currentOrder != null)
                     {
-                        if (!Calculations.IsQuantityInLots)
+                        if (!SessionSettings.IsQuantityInLots)
                         {
                             return currentOrder.GetDisclosedQuantity() * currentOrder.GetInstrument().LotSize;
                         }
@@ -441,7 +441,7 @@ namespace Accounts
                         // The localization key is built from the enum value's name, so every
                         // ExternalStatus member needs a matching
                         // "panel.orders.ExternalOrderStatus_" resource.
-                        return Localizer.GetString("panel.orders.ExternalOrderStatus_" + currentOrder.GetExternalStatus());
+                        return Charting.Localization2.Translate("panel.orders.ExternalOrderStatus_" + currentOrder.GetExternalStatus());
                     }
                 case 38:
                     if (currentOrder == null)
@@ -544,10 +544,10 @@ namespace Accounts
         {
             // A custom column's value must be registered in customValues whenever its label is
             // registered in customLabels. Otherwise the indexer throws for that column.
-            if (column >= columnParams.Length && customLabels.ContainsKey(column))
+            if (column >= columnParams.Length && ExtraLabels.ContainsKey(column))
             {
-                o = customValues[column];
-                return customLabels[column];
+                o = ExtraValues[column];
+                return ExtraLabels[column];
             }
 
             // The raw value is taken first, and each case below decides whether to format it or to
@@ -621,8 +621,8 @@ namespace Accounts
                         {
                             // This uses the unsigned quantity, so the sign applied in getValue for
                             // sells is not displayed.
-                            num = ((Calculations.IsQuantityInLots ? currentOrder.GetQuantity() : (currentOrder.GetQuantity() * currentOrder.GetInstrument().LotSize)));
-                            return PriceFormatter.FormatVolume(currentOrder.BaseInstrument, num, Calculations.IsQuantityInLots, currentOrder.ProductType);
+                            num = ((SessionSettings.IsQuantityInLots ? currentOrder.GetQuantity() : (currentOrder.GetQuantity() * currentOrder.GetInstrument().LotSize)));
+                            return PriceFormatter.FormatVolume(currentOrder.BaseInstrument, num, SessionSettings.IsQuantityInLots, currentOrder.ProductType);
                         }
 
                         return num.ToString();
@@ -632,7 +632,7 @@ namespace Accounts
                     {
                         if (o is double && currentOrder != null)
                         {
-                            return PriceFormatter.FormatVolume(currentOrder.BaseInstrument, (double)o, Calculations.IsQuantityInLots, currentOrder.ProductType);
+                            return PriceFormatter.FormatVolume(currentOrder.BaseInstrument, (double)o, SessionSettings.IsQuantityInLots, currentOrder.ProductType);
                         }
 
                         // getValue returns double for these columns, so the int branch applies
@@ -667,7 +667,7 @@ namespace Accounts
                     {
                         if (currentOrder != null)
                         {
-                            double a = Utils.GetOrderStopPrice(currentOrder.GetOrderType(), currentOrder.GetPrice(), currentOrder.GetStopPrice());
+                            double a = Utils.GetStopPrice(currentOrder.GetOrderType(), currentOrder.GetPrice(), currentOrder.GetStopPrice());
                             if (!double.IsNaN(a))
                             {
                                 return SLTPTriggerParameters.FormatPrice(currentOrder.GetInstrument().formatPrice(a, true), currentOrder.PriceTrigger);
@@ -682,7 +682,7 @@ namespace Accounts
                     // -1.0 is treated as "no current price" and shown as N/A.
                     if (currentOrder == null || !(o is double) || (double)o == -1.0)
                     {
-                        return Localizer.GetString("general.N_A");
+                        return Charting.Localization2.Translate("general.N_A");
                     }
 
                     return currentOrder.GetInstrument().formatPrice((double)o, true);
@@ -756,7 +756,7 @@ namespace Accounts
 
                     if (o is double && currentOrder != null)
                     {
-                        return PriceFormatter.FormatVolume(currentOrder.BaseInstrument, (double)o, Calculations.IsQuantityInLots, currentOrder.ProductType);
+                        return PriceFormatter.FormatVolume(currentOrder.BaseInstrument, (double)o, SessionSettings.IsQuantityInLots, currentOrder.ProductType);
                     }
 
                     // getValue returns double here, so the long branch applies only to values of
@@ -852,7 +852,7 @@ namespace Accounts
                 case 48:
                     return "";
                 case 51:
-                    return o?.ToString() ?? Localizer.GetString("general.N_A");
+                    return o?.ToString() ?? Charting.Localization2.Translate("general.N_A");
             }
 
             // Reached by the cases that break: column 4 with no label, 10 and 11 with other types,
@@ -891,7 +891,7 @@ namespace Accounts
 
         protected virtual string GetHeaderColumnLabel(int column)
         {
-            return Localizer.GetString(GetHeaderValue(column));
+            return Charting.Localization2.Translate(GetHeaderValue(column));
         }
 
         public bool IsHighlighted
@@ -988,7 +988,7 @@ namespace Accounts
             {
                 // Group id is shown to positions admins, or when the selected account's user is a
                 // managed user. A missing selected account passes a null user.
-                result.Hidden = !Core2.AppContext.AppSession().AccountData.HasFunction("FUNCTION_POSITIONSADMIN") && !AccountFilterEvaluator.IsMamUser(Core2.AppContext.AppSession().AccountData.GetAccountsCache().GetSelectedAccount()
+                result.Hidden = !Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN") && !AccountFilterEvaluator.IsMamUser(Core2.AppContext.AppSession().AccountData.GetAccountCache().GetSelectedAccount()
                     ?.User);
             }
 
@@ -1033,7 +1033,7 @@ namespace Accounts
             {
                 // Care comment is shown with either the care-orders rule or the builder function.
                 result.Hidden = !Core2.AppContext.AppSession().AccountData.DCache.Rules.isAllowedForMyUser("FUNCTION_CARE_ORDERS") &&
-                !Core2.AppContext.AppSession().AccountData.HasFunction("FUNCTION_BUILDER");
+                !Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_BUILDER");
             }
 
             if (i == 53)

@@ -40,9 +40,5 @@ namespace Accounts
 		/// <summary>The default columns and their value types (filled by the static constructor, in column order).</summary>
 		private static ColumnParams[] COLUMN_PARAMETERS_DEFAULT;
 		private static QuickTableComparingType[] COLUMN_DATA_TYPE_MAP;
-
-		/// <summary>The values and labels of the columns past the defaults (the formula columns the base keeps).</summary>
-		private Dictionary<int, object> _optionalData => ExtraValues;
-		private Dictionary<int, string> _optionalLabels => ExtraLabels;
 	}
 }

@@ -93,8 +93,8 @@ namespace Accounts
           "panel.PositionBalance.SymbolType", 75, ColumnAlignment.DEFAULT, false, false, true, false, false, 0d, 30, ColumnAlignment2.DEFAULT, true)};
 
       NumberFormatInfo = Utils.SystemNumFormatter;
-      NumberFormatInfo.SetNumberDecimalDigits(2);
-      NumberFormatInfo.SetCurrencyDecimalDigits(2);
+      NumberFormatInfo.SetDecimals(2);
+      NumberFormatInfo.SetDecimals(2);
     }
 
     #endregion
@@ -258,9 +258,9 @@ namespace Accounts
     {
       // Columns past the fixed set come from optional data first; an index past the fixed set with
       // no optional entry falls through to the switch and returns 0.
-      if (column >= COLUMN_PARAMETERS_DEFAULT.Length && _optionalData.ContainsKey(column))
+      if (column >= COLUMN_PARAMETERS_DEFAULT.Length && ExtraValues.ContainsKey(column))
       {
-        return _optionalData[column];
+        return ExtraValues[column];
       }
 
       switch (column)
@@ -313,12 +313,12 @@ namespace Accounts
 
     public virtual string getColumnLabel(int column, out object o)
     {
-      if (column >= COLUMN_PARAMETERS_DEFAULT.Length && _optionalLabels.ContainsKey(column))
+      if (column >= COLUMN_PARAMETERS_DEFAULT.Length && ExtraLabels.ContainsKey(column))
       {
         // The label branch checks only _optionalLabels but reads _optionalData, so both
         // dictionaries must hold the same column keys.
-        o = _optionalData[column];
-        return _optionalLabels[column];
+        o = ExtraValues[column];
+        return ExtraLabels[column];
       }
       o = getValue(column);
       if (column == 2)
@@ -328,18 +328,18 @@ namespace Accounts
         double v = (double)o;
         if (v >= 0)
           return _instrument.formatPricePrecision(v);
-        else return Localizer.GetString("general.N_A");
+        else return Charting.Localization2.Translate("general.N_A");
       }
       if (column == 3)
       {
         double v = (double)o;
         if (v >= 0)
           return _instrument.formatPricePrecision(v);
-        else return Localizer.GetString("general.N_A");
+        else return Charting.Localization2.Translate("general.N_A");
       }
       if (column == 4)
       {
-        if (double.IsNaN(priceCalculator.ProfitLoss)) return Localizer.GetString("general.N_A");
+        if (double.IsNaN(priceCalculator.ProfitLoss)) return Charting.Localization2.Translate("general.N_A");
         return FormatPrice(priceCalculator.ProfitLoss);
       }
       switch (column)
@@ -350,7 +350,7 @@ namespace Accounts
         case 11:
         case 12:
           if (o is double && _instrument != null)
-            return PriceFormatter.GetQuantityText(_instrument, (double)o, Calculations.UsePendingDataFormat(), Utils.PrecisionKey);
+            return PriceFormatter.GetQuantityText(_instrument, (double)o, SessionSettings.UsePendingDataFormat(), Utils.PrecisionKey);
           break;
         case 13:
           {
@@ -359,7 +359,7 @@ namespace Accounts
             {
               if (_currentAccount != null && AppContext.AppSession().AccountData.ShowBaseCurrency)
               {
-                return InstrumentFormatter.FormatDecimal((double)o, 2) + " " + _currentAccount.BaseCurrency;
+                return InstrumentFormatter.FormatDecimal((double)o, 2) + " " + _currentAccount.Currency;
               }
 
               return ((double)o).ToString();
@@ -382,15 +382,15 @@ namespace Accounts
             return o.ToString();
           return Localizer.GetString("panel.PositionBalance.route.fewRoutes", new [] { o.ToString() }, null);
         case 16:
-          if (double.IsNaN(priceCalculator.PositionValue)) return Localizer.GetString("general.N_A");
+          if (double.IsNaN(priceCalculator.PositionValue)) return Charting.Localization2.Translate("general.N_A");
           return FormatPrice(priceCalculator.PositionValue);
         case 17:
           double? v = priceCalculator.Net_PL;
-          if (!v.HasValue) return Localizer.GetString("general.Calculating");
+          if (!v.HasValue) return Charting.Localization2.Translate("general.Calculating");
           // Net P/L is formatted with the asset named by the instrument's Exp2 when it is found in
           // the cache, else as two decimals followed by that name, for example 1234.5 becomes
           // "1,234.50" plus the name.
-          Asset asset = AppContext.AppSession().AccountData.DCache.AssetByName(_instrument.Exp2);
+          Asset asset = AppContext.AppSession().AccountData.DCache.FindAssetByName(_instrument.Exp2);
           if (asset != null)
           {
             return asset.formatPrice(v.Value);
@@ -437,7 +437,7 @@ namespace Accounts
     }
     protected virtual string GetHeaderColumnLabel(int column)
     {
-      return Localizer.GetString(GetHeaderValue(column));
+      return Charting.Localization2.Translate(GetHeaderValue(column));
     }
     #endregion Methods
 
@@ -460,7 +460,7 @@ namespace Accounts
       // The route column's flag depends on the session's admin function and a feature toggle, and
       // is read afresh on every call.
       if (i == 15)
-        param.BuyPriceAvailable = !AppContext.AppSession().AccountData.HasFunction("FUNCTION_POSITIONSADMIN", null) && !FeatureToggles.IsActive();
+        param.BuyPriceAvailable = !AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN", null) && !FeatureToggles.IsActive();
 
 
       if (i == 18)
@@ -517,7 +517,7 @@ namespace Accounts
     /// Each link in the chain may be null, and then this gives null, which sends the callers to
     /// their fallback.
     /// </summary>
-    private Asset BaseCurrencyAsset => AppContext.AppSession()?.AccountData?.DCache?.AssetByName(PositionRow.GetSessionName());
+    private Asset BaseCurrencyAsset => AppContext.AppSession()?.AccountData?.DCache?.FindAssetByName(PositionRow.GetSessionName());
 
     public void Dispose()
     {

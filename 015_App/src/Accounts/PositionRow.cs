@@ -133,7 +133,7 @@ namespace Accounts
 			// True only when a status is present and equals UNKNOWN. A missing status leaves the
 			// close column enabled.
 			FValue=(FOESt2.GetValueOrDefault()==FOESt1 && FOESt2.HasValue);
-			Row.Cells[45,true].Disabled=FValue;
+			Row.Cells[45,true].IsEnabled=FValue;
 			Row.Cells[45,true].DisabledReason=(FValue ? ValidationResult.Create(IsAllowedResponceReason.NotAllowedPendingForExercise).Message : null);
 			// This overwrites the table-wide flag with this row's result, so the last row
 			// evaluated decides it.
@@ -210,9 +210,9 @@ namespace Accounts
 		{
 			// Custom values only apply to indexes beyond the built-in columns, so they can never
 			// shadow a built-in one.
-			if(column>=columns.Length&&customValues.ContainsKey(column))
+			if(column>=columns.Length&&ExtraValues.ContainsKey(column))
 			{
-				return customValues[column];
+				return ExtraValues[column];
 			}
 			double FTheoreticalPrice=0;
 			double FDelta=1;
@@ -288,7 +288,7 @@ namespace Accounts
 						// cell.
 						if(position!=null&&position.GetInstrument()!=null&&position.GetInstrument().ExpDateReal.Year>2000)
 						{
-							FTransDate=sessionSettings.ConvertToLocalTime(position.GetInstrument().ExpDateReal,position.GetConnection());
+							FTransDate=sessionSettings.ToLocalTime(position.GetInstrument().ExpDateReal,position.GetConnection());
 						}
 						else
 						{
@@ -334,7 +334,7 @@ namespace Accounts
 				}
 				case 8:
 				{
-					return (position != null ? sessionSettings.ConvertToLocalTime(position.GetOpenTime(),position.GetConnection()) : Utils.GetServerTime());
+					return (position != null ? sessionSettings.ToLocalTime(position.GetOpenTime(),position.GetConnection()) : Utils.GetServerTime());
 				}
 				case 9:
 				{
@@ -526,7 +526,7 @@ namespace Accounts
 					}
 					// Profit is divided by the cross rate that applies to this position's
 					// instrument currency and side.
-					double FCrossRate=position.GetConnection().CrossRateProvider.GetCrossPrice(position.GetInstrument().Exp2,position.GetSide(),position.GetInstrument().CrossRateForPositionsType,position.GetInstrument().CrossRateKey);
+					double FCrossRate=position.GetConnection().CrossRates.GetCrossPrice(position.GetInstrument().Exp2,position.GetSide(),position.GetInstrument().CrossRateForPositionsType,position.GetInstrument().CrossRateKey);
 					return (position.GetProfit(false)/FCrossRate);
 				}
 				case 32:
@@ -539,7 +539,7 @@ namespace Accounts
 					{
 						return 0d;
 					}
-					double FCrossRate=position.GetConnection().CrossRateProvider.GetCrossPrice(position.GetInstrument().Exp2,position.GetSide(),position.GetInstrument().CrossRateForPositionsType,position.GetInstrument().CrossRateKey);
+					double FCrossRate=position.GetConnection().CrossRates.GetCrossPrice(position.GetInstrument().Exp2,position.GetSide(),position.GetInstrument().CrossRateForPositionsType,position.GetInstrument().CrossRateKey);
 					double FPL=position.GetProfit(false)/FCrossRate;
 					double? FcCN=position.GetCommission(false);
 					// Subtracting a null commission gives null for the whole net figure.
@@ -603,7 +603,7 @@ namespace Accounts
 				case 58:
 					return "";
 				case 46:
-					return position?.GetCostBase(InBaseCurrency) ?? 0;
+					return position?.GetRiskBase(InBaseCurrency) ?? 0;
 				case 47:
 					return "";
 				case 48:
@@ -667,10 +667,10 @@ namespace Accounts
 		/// </summary>
 		public virtual string getColumnLabel(int column,out object o)
 		{
-			if(column>=columns.Length&&customLabels.ContainsKey(column))
+			if(column>=columns.Length&&ExtraLabels.ContainsKey(column))
 			{
-				o=customValues[column];
-				return customLabels[column];
+				o=ExtraValues[column];
+				return ExtraLabels[column];
 			}
 			o=getValue(column);
 			switch(column)
@@ -687,7 +687,7 @@ namespace Accounts
 				{
 					if(o is double doubleValue)
 					{
-						if(position!=null&&position.QuantitySettings!=null)
+						if(position!=null&&position.Instrument!=null)
 						{
 							return PriceFormatter.FormatVolume(position.InstrumentInfo,System.Math.Abs(doubleValue),sessionSettings.IsQuantityInLots,position.ProductType);
 						}
@@ -768,7 +768,7 @@ namespace Accounts
 						{
 							return FormatAmount(FRes.Value);
 						}
-						return Localizer.GetString("general.Calculating");
+						return Charting.Localization2.Translate("general.Calculating");
 					}
 					return "";
 				}
@@ -792,7 +792,7 @@ namespace Accounts
 						double? FRes=position.GetCommission(true);
 						if(FRes==null)
 						{
-							return Localizer.GetString("general.Calculating");
+							return Charting.Localization2.Translate("general.Calculating");
 						}
 						return FormatAmount(-FRes.Value);
 					}
@@ -822,7 +822,7 @@ namespace Accounts
 					}
 					if(o is double doubleO)
 					{
-					return (position.InstrumentInfo!=null ? position.InstrumentInfo.formatOffset(Convert.ToDouble(doubleO),false,false) : doubleO.ToString()) + " " + (Utils.OffsetMode==OffsetModeView.Points ? Resources.Localizer.GetString("panel.positions.PL_ticks.points") : Resources.Localizer.GetString("panel.positions.PL_ticks.ticks"));
+					return (position.InstrumentInfo!=null ? position.InstrumentInfo.formatOffset(Convert.ToDouble(doubleO),false,false) : doubleO.ToString()) + " " + (Utils.OffsetMode==OffsetModeView.Points ? Charting.Localization2.Translate("panel.positions.PL_ticks.points") : Charting.Localization2.Translate("panel.positions.PL_ticks.ticks"));
 					}
 					return "";
 				}
@@ -837,7 +837,7 @@ namespace Accounts
 					{
 						return FormatAmount(FRes.Value);
 					}
-					return Localizer.GetString("general.Calculating");
+					return Charting.Localization2.Translate("general.Calculating");
 				}
 				case 27:
 				{
@@ -864,7 +864,7 @@ namespace Accounts
 						{
 							return position.GetAccount().formatTruncatePrice(position.GetInitialRequirement(true)-position.GetMaintenanceMargin(true)+FCnn.Value);
 						}
-						return Localizer.GetString("general.Calculating");
+						return Charting.Localization2.Translate("general.Calculating");
 					}
 					return "";
 				}
@@ -885,7 +885,7 @@ namespace Accounts
 				{
 					if(position!=null)
 					{
-						Asset lAsset=AppContext.AppSession().AccountData.DCache.GetAssetByName(position.GetInstrument().Exp2);
+						Asset lAsset=AppContext.AppSession().AccountData.DCache.FindAssetByName(position.GetInstrument().Exp2);
 						if(lAsset!=null)
 						{
 							return lAsset.formatPrice(Convert.ToDouble(o));
@@ -901,7 +901,7 @@ namespace Accounts
 					{
 						return naText;
 					}
-					Asset lAsset=AppContext.AppSession().AccountData.DCache.GetAssetByName(position.GetInstrument().Exp2);
+					Asset lAsset=AppContext.AppSession().AccountData.DCache.FindAssetByName(position.GetInstrument().Exp2);
 					if(lAsset!=null)
 					{
 						return lAsset.formatPrice(Convert.ToDouble(o));
@@ -930,7 +930,7 @@ namespace Accounts
 					{
 						return naText;
 					}
-					Asset lAsset=AppContext.AppSession().AccountData.DCache.GetAssetByName(position.GetInstrument().Exp2);
+					Asset lAsset=AppContext.AppSession().AccountData.DCache.FindAssetByName(position.GetInstrument().Exp2);
 					if(lAsset!=null)
 					{
 						return lAsset.formatPrice(Convert.ToDouble(o));
@@ -997,7 +997,7 @@ namespace Accounts
 				}
 				case 46:
 				{
-					return FormatAmount(position?.GetCostBase(true) ?? 0);
+					return FormatAmount(position?.GetRiskBase(true) ?? 0);
 				}
 				case 50:
 				{
@@ -1014,7 +1014,7 @@ namespace Accounts
 				{
 					if(o is double doubleValue)
 					{
-						if(doubleValue!=0&&position!=null&&position.QuantitySettings!=null)
+						if(doubleValue!=0&&position!=null&&position.Instrument!=null)
 						{
 							return PriceFormatter.FormatVolume(position.InstrumentInfo,System.Math.Abs(doubleValue),sessionSettings.IsQuantityInLots,position.ProductType);
 						}
@@ -1024,12 +1024,12 @@ namespace Accounts
 				case 54:
 					return position?.GetInstrument()?.AssetName ?? string.Empty;
 				case 55:
-					return o?.ToString() ?? Localizer.GetString("general.N_A");
+					return o?.ToString() ?? Charting.Localization2.Translate("general.N_A");
 				case 56:
 				{
 					if(position == null || position.GetAccount() == null || position.GetInstrument() == null || position.GetAccruedInterest() == null)
 					{
-						return Localizer.GetString("general.N_A");
+						return Charting.Localization2.Translate("general.N_A");
 					}
 					return position.GetAccount().assetBalanceDefault.formatTruncatePrice((double)position.GetAccruedInterest());
 				}
@@ -1084,7 +1084,7 @@ namespace Accounts
 				if(position!=null)
 				{
 					decimal FLotSize=(decimal)(position.GetQuantity()*position.InstrumentInfo.LotSize);
-					AssetBalance FBase=position.GetAccount().GetAssetBalanceByName(position.GetAccount().BaseCurrency);
+					AssetBalance FBase=position.GetAccount().GetAssetBalanceByName(position.GetAccount().Currency);
 					if(position.GetStopLoss()!=null)
 					{
 						// Open price minus stop price, taken in decimal so that the difference
@@ -1173,7 +1173,7 @@ namespace Accounts
 			{
 				// The route column is visible to position admins, or to anyone when routing is
 				// enabled.
-				item.Hidden=AppContext.AppSession().AccountData.IsAllowed("FUNCTION_POSITIONSADMIN",null)==false && FeatureToggles.IsRoutingEnabled()==false;
+				item.Hidden=AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN",null)==false && FeatureToggles.IsRoutingEnabled()==false;
 			}
 			if(i==19)
 			{
@@ -1350,7 +1350,7 @@ namespace Accounts
 				}
 				// The position cache must be a TotalsCalculator, or the cast throws
 				// InvalidCastException.
-				return ((TotalsCalculator)AppContext.AppSession().AccountData.GetPositionCache()).GetSessionInfo().IsActive;
+				return ((TotalsCalculator)AppContext.AppSession().AccountData.GetTradingCache()).GetSessionInfo().IsActive;
 			}
 		}
 
@@ -1365,19 +1365,19 @@ namespace Accounts
 			{
 				return FDef.Names[0];
 			}
-			FDef=((TotalsCalculator)AppContext.AppSession().AccountData.GetPositionCache()).GetSessionInfo();
+			FDef=((TotalsCalculator)AppContext.AppSession().AccountData.GetTradingCache()).GetSessionInfo();
 			if(FDef.IsActive)
 			{
 				return FDef.Names[0];
 			}
-			return AppContext.AppSession().AccountData.DCache.DefaultSessionName;
+			return AppContext.AppSession().AccountData.DCache.DefaultAssetName;
 		}
 
 		static PositionRow()
 		{
 			// The N/A text is read once, when the type is first used, so it does not follow later
 			// language changes.
-			naText=Localizer.GetString("general.N_A");
+			naText=Charting.Localization2.Translate("general.N_A");
 			// Indexed by column number, in the same order as columns. Columns past the end of this
 			// array sort as DOUBLE through GetDataType, so a new string column needs an entry
 			// here, or it sorts numerically.

@@ -132,9 +132,9 @@ namespace Accounts
 				object value = this.getValue(i);
 				if (string.IsNullOrEmpty((value != null) ? value.ToString() : null))
 				{
-					return Localizer.GetString("StatementItem.PositionID.GroupKey.EmptyValue");
+					return Charting.Localization2.Translate("StatementItem.PositionID.GroupKey.EmptyValue");
 				}
-				return string.Format(Localizer.GetString("StatementItem.PositionID.GroupKey.Format"), value);
+				return string.Format(Charting.Localization2.Translate("StatementItem.PositionID.GroupKey.Format"), value);
 			}
 			else
 			{
@@ -145,7 +145,7 @@ namespace Accounts
 					string text = this.getValue(i)?.ToString();
 					if (string.IsNullOrEmpty(text))
 					{
-						return Localizer.GetString("StatementItem.Symbol.GroupKey.EmptyValue");
+						return Charting.Localization2.Translate("StatementItem.Symbol.GroupKey.EmptyValue");
 					}
 				}
 				return null;

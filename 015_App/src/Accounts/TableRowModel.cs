@@ -40,30 +40,10 @@ namespace Accounts
 
         public bool IsVisible { get; set; }
 
-        public bool IsAllowed
-        {
-            get { return AlertVisible; }
-        }
-
-        public bool MatchesFilter
-        {
-            get { return FilterVisible; }
-        }
-
         /// <summary>Values of the formula columns, by column index.</summary>
         public Dictionary<int, object> ExtraValues { get; private set; }
 
         /// <summary>Texts of the formula columns, by column index.</summary>
         public Dictionary<int, string> ExtraLabels { get; private set; }
-
-        public Dictionary<int, object> CustomValues
-        {
-            get { return ExtraValues; }
-        }
-
-        public Dictionary<int, string> CustomLabels
-        {
-            get { return ExtraLabels; }
-        }
     }
 }

@@ -22,11 +22,6 @@ namespace Accounts
 			get { return instance; }
 		}
 
-		public static TemplateStore Layouts
-		{
-			get { return instance; }
-		}
-
 		/// <summary>The program's template of the panel's settings.</summary>
 		public XmlElement GetDefaultLayout(string panelName)
 		{
@@ -37,16 +32,6 @@ namespace Accounts
 		public XmlElement GetAutoLayout(string panelName)
 		{
 			return Load(Charting.AppConfig.LayoutsFolder, panelName, Resources.AppTitles.Primary);
-		}
-
-		public XmlElement GetDefaultTemplate(string panelName)
-		{
-			return GetDefaultLayout(panelName);
-		}
-
-		public XmlElement GetUserTemplate(string panelName)
-		{
-			return GetAutoLayout(panelName);
 		}
 
 		/// <summary>The panel's settings template: the user's when asked and present, else the program's.</summary>

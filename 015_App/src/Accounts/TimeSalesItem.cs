@@ -213,7 +213,7 @@ namespace Accounts
 			case 1:
 				// getColumnLabel casts this value to DateTime, so column 1 must always return a
 				// DateTime. A non-null instrument must be a CachedInstrument, or the cast throws.
-				return Calculations.ConvertTime(this.time, (this.instrument != null && ((CachedInstrument)this.instrument).DataCache != null) ? ((CachedInstrument)this.instrument).DataCache : null);
+				return SessionSettings.ToLocalTime(this.time, (this.instrument != null && ((CachedInstrument)this.instrument).DataCache != null) ? ((CachedInstrument)this.instrument).DataCache : null);
 			case 2:
 				return this.price;
 			case 3:
@@ -278,7 +278,7 @@ namespace Accounts
 				// "0", "-1", null and empty all mean no buyer source is known, and they show N/A.
 				if (this.buyerSource == null || this.buyerSource == "0" || this.buyerSource == "-1" || this.buyerSource == string.Empty)
 				{
-					return Localizer.GetString("general.N_A");
+					return Charting.Localization2.Translate("general.N_A");
 				}
 				return this.buyerSource;
 			case 13:
@@ -289,7 +289,7 @@ namespace Accounts
 				// The same rule applies to the seller side: "0", "-1", null and empty show N/A.
 				if (this.sellerSource == null || this.sellerSource == "0" || this.sellerSource == "-1" || this.sellerSource == string.Empty)
 				{
-					return Localizer.GetString("general.N_A");
+					return Charting.Localization2.Translate("general.N_A");
 				}
 				return this.sellerSource;
 			}
@@ -334,7 +334,7 @@ namespace Accounts
 				}
 				if (double.IsNaN(this.Size))
 				{
-					return Localizer.GetString("general.N_A");
+					return Charting.Localization2.Translate("general.N_A");
 				}
 				if (this.useSizePrecision)
 				{
@@ -344,9 +344,9 @@ namespace Accounts
 				// go through FormatVolume after a cast to long, so 1500.0 prints as volume 1500.
 				if (this.Size - (double)((int)this.Size) > 0.0 && this.instrument != null && ((CachedInstrument)this.instrument).DataCache != null)
 				{
-					return PriceFormatter.FormatVolume(this.instrument, this.Size, Calculations.IsQuantityInLots, Utils.DefaultProductType);
+					return PriceFormatter.FormatVolume(this.instrument, this.Size, SessionSettings.IsQuantityInLots, Utils.DefaultProductType);
 				}
-				return Utils.NumberFormatter.FormatVolume((long)this.Size);
+				return Utils.NumberFormatter.FormatLong((long)this.Size);
 			}
 			else
 			{
@@ -360,7 +360,7 @@ namespace Accounts
 							// Showing the label can therefore change the stored bid.
 							return this.instrument.Level1.strBid(Core2.AppContext.AppSession().AccountData.GetSettings().GetPriceFormat(), out this.bid);
 						}
-						return Utils.NumberFormatter.FormatPrice(this.bid);
+						return Utils.NumberFormatter.FormatNumber(this.bid);
 					}
 					else
 					{
@@ -377,7 +377,7 @@ namespace Accounts
 							// the out argument.
 							return this.instrument.Level1.strAsk(Core2.AppContext.AppSession().AccountData.GetSettings().GetPriceFormat(), out this.ask);
 						}
-						return Utils.NumberFormatter.FormatPrice(this.ask);
+						return Utils.NumberFormatter.FormatNumber(this.ask);
 					}
 					else
 					{
@@ -394,25 +394,25 @@ namespace Accounts
 					}
 					if (this.aggressorFlag == -1 || this.aggressorFlag == 255)
 					{
-						return Localizer.GetString("panel.timeSales.AgressorFlag.None");
+						return Charting.Localization2.Translate("panel.timeSales.AgressorFlag.None");
 					}
 					if (this.aggressorFlag == 0)
 					{
-						return Localizer.GetString("panel.timeSales.AgressorFlag.Buy");
+						return Charting.Localization2.Translate("panel.timeSales.AgressorFlag.Buy");
 					}
 					if (this.aggressorFlag == 1)
 					{
-						return Localizer.GetString("panel.timeSales.AgressorFlag.Sell");
+						return Charting.Localization2.Translate("panel.timeSales.AgressorFlag.Sell");
 					}
 					if (this.aggressorFlag == 2)
 					{
-						return Localizer.GetString("panel.timeSales.AgressorFlag.CrossTrade");
+						return Charting.Localization2.Translate("panel.timeSales.AgressorFlag.CrossTrade");
 					}
 					if (this.aggressorFlag == 4)
 					{
-						return Localizer.GetString("panel.timeSales.AgressorFlag.RLP");
+						return Charting.Localization2.Translate("panel.timeSales.AgressorFlag.RLP");
 					}
-					return Localizer.GetString("panel.timeSales.AgressorFlag.Auction");
+					return Charting.Localization2.Translate("panel.timeSales.AgressorFlag.Auction");
 				}
 				else
 				{
@@ -435,7 +435,7 @@ namespace Accounts
 
 		protected virtual string GetHeaderColumnLabel(int column)
 		{
-			return Localizer.GetString(this.GetHeaderValue(column));
+			return Charting.Localization2.Translate(this.GetHeaderValue(column));
 		}
 
 		public bool Highlighted

@@ -94,8 +94,8 @@ namespace Accounts
             {
                 this.trade = value;
                 bool b = trade == null || trade.TradeInstrument == null || Core2.AppContext.AppSession().AccountData.DCache == null;
-                baseAsset = b ? null : Core2.AppContext.AppSession().AccountData.DCache.GetAssetByName(Trade.TradeInstrument.Exp1);
-                assetTerm = b ? null : Core2.AppContext.AppSession().AccountData.DCache.GetAssetByName(Trade.TradeInstrument.Exp2);
+                baseAsset = b ? null : Core2.AppContext.AppSession().AccountData.DCache.FindAssetByName(Trade.TradeInstrument.Exp1);
+                assetTerm = b ? null : Core2.AppContext.AppSession().AccountData.DCache.FindAssetByName(Trade.TradeInstrument.Exp2);
             }
         }
 
@@ -178,9 +178,9 @@ namespace Accounts
         {
             // Columns past the fixed set are served from dynamicValues, and they are served even
             // when the trade is null.
-            if (column >= cols.Length && dynamicValues.ContainsKey(column))
+            if (column >= cols.Length && ExtraValues.ContainsKey(column))
             {
-                return dynamicValues[column];
+                return ExtraValues[column];
             }
             if (trade == null)
             {
@@ -191,7 +191,7 @@ namespace Accounts
             // side is used. Otherwise the trade's stored CrossPriceToUsd is used. The display text
             // in getColumnLabel always uses the stored rate.
             double crossPrice = instrument != null && ((CachedInstrument)instrument).DataCache != null && !useRawPrice ?
-                ((CachedInstrument)instrument).DataCache.Session.GetCrossPrice(instrument, trade.Operation) :
+                ((CachedInstrument)instrument).DataCache.CrossRates.GetCrossPrice(instrument, trade.Operation) :
                 (double)trade.CrossPriceToUsd;
             switch (column)
             {
@@ -213,7 +213,7 @@ namespace Accounts
                         {
                             return trade.InstrumentName;
                         }
-                        return trade.SecurityId;
+                        return trade.TradableID;
                     }
                 case COL_ACCOUNT:
                     // Resolved through the trade's own data cache. The cell is empty when there is
@@ -224,11 +224,11 @@ namespace Accounts
                     {
                         if (trade.Operation == SIDE_BUY)
                         {
-                            return Resources.Localizer.GetString("panel.watchlist.Buy");
+                            return Charting.Localization2.Translate("panel.watchlist.Buy");
                         }
                         if (trade.Operation == SIDE_SELL)
                         {
-                            return Resources.Localizer.GetString("panel.watchlist.Sell");
+                            return Charting.Localization2.Translate("panel.watchlist.Sell");
                         }
                         return Charting.ActiveTradeManager.GetOperationName(trade.Operation);
                     }
@@ -236,7 +236,7 @@ namespace Accounts
                     // Sells are negative. For example, a sell of 2 lots with lot size 100 gives
                     // -200 when amounts are shown in units, and -2 when they are shown in lots.
                     int signFactor = trade.Operation == SIDE_BUY ? 1 : -1;
-                    return (Calculations.IsAmountInLots || trade.TradeInstrument == null ?
+                    return (SessionSettings.IsQuantityInLots || trade.TradeInstrument == null ?
                               trade.TradeAmount :
                               trade.TradeAmount * trade.TradeInstrument.LotSize) * signFactor;
 
@@ -257,10 +257,10 @@ namespace Accounts
                 case COL_TIME:
                     // Time and Date return the same local DateTime. Only the label differs: Time
                     // shows the long time, and Date uses the default ToString.
-                    return Calculations.ToLocalTime(trade.TradeDateTime, Core2.AppContext.AppSession().AccountData != null ? Core2.AppContext.AppSession().AccountData.DCache : ((DataCacheBusinessObject)trade).DataCache);
+                    return SessionSettings.ToLocalTime(trade.TradeDateTime, Core2.AppContext.AppSession().AccountData != null ? Core2.AppContext.AppSession().AccountData.DCache : ((DataCacheBusinessObject)trade).DataCache);
 
                 case COL_DATE:
-                    return Calculations.ToLocalTime(trade.TradeDateTime, Core2.AppContext.AppSession().AccountData != null ? Core2.AppContext.AppSession().AccountData.DCache : ((DataCacheBusinessObject)trade).DataCache);
+                    return SessionSettings.ToLocalTime(trade.TradeDateTime, Core2.AppContext.AppSession().AccountData != null ? Core2.AppContext.AppSession().AccountData.DCache : ((DataCacheBusinessObject)trade).DataCache);
                 case COL_EXT_ID:
                 case COL_EXTERNAL_TRADE_NO:
                     return trade.ExternalTradeNo;
@@ -290,7 +290,7 @@ namespace Accounts
                     {
                         return Utils.GetInstrumentTypeName(trade.TradeInstrument);
                     }
-                    return Utils.GetInstrumentTypeName(trade.GetInstrumentType(), false);
+                    return Utils.GetInstrumentCategory(trade.GetInstrumentType(), false);
                 case COL_NET_P_L:
                     var netPL = (double)(GetNetProfit(trade) * (decimal)crossPrice);
                     return TargetAsset?.TruncatePrice(netPL) ?? netPL;
@@ -339,7 +339,7 @@ namespace Accounts
                     }
                     if (expirationDate != default(DateTime))
                     {
-                        return Calculations.ToLocalTime(expirationDate, ((DataCacheBusinessObject)trade).DataCache);
+                        return SessionSettings.ToLocalTime(expirationDate, ((DataCacheBusinessObject)trade).DataCache);
                     }
                     return DateTime.MinValue;
                 case COL_EXTERNAL_ORDER_ID:
@@ -427,10 +427,10 @@ namespace Accounts
         {
             // Dynamic columns take their text from columnLabelOrange and their value from
             // dynamicValues.
-            if (column >= cols.Length && columnLabelOrange.ContainsKey(column))
+            if (column >= cols.Length && ExtraLabels.ContainsKey(column))
             {
-                value = dynamicValues[column];
-                return columnLabelOrange[column];
+                value = ExtraValues[column];
+                return ExtraLabels[column];
             }
             if (trade == null)
             {
@@ -448,12 +448,12 @@ namespace Accounts
                     return trade.TradeId;
 
                 case COL_AMOUNT:
-                    double amountOfCont = Calculations.IsAmountInLots || trade.TradeInstrument == null ? trade.TradeAmount : trade.TradeAmount * trade.TradeInstrument.LotSize;
+                    double amountOfCont = SessionSettings.IsQuantityInLots || trade.TradeInstrument == null ? trade.TradeAmount : trade.TradeAmount * trade.TradeInstrument.LotSize;
                     // Without an FDataCache, the amount is shown as a plain number with no
                     // instrument formatting.
                     if (((DataCacheBusinessObject)trade).FDataCache != null)
                     {
-                        return PriceFormatter.FormatAmount(trade.TradeInstrument, amountOfCont, Calculations.IsAmountInLots, trade.ProductTypeId);
+                        return PriceFormatter.FormatAmount(trade.TradeInstrument, amountOfCont, SessionSettings.IsQuantityInLots, trade.ProductTypeId);
                     }
                     return amountOfCont.ToString();
 
@@ -476,7 +476,7 @@ namespace Accounts
                 case COL_COMMISSION:
                     if ((double)value == double.MaxValue)
                     {
-                        return Resources.Localizer.GetString("general.N_A");
+                        return Charting.Localization2.Translate("general.N_A");
                     }
 
                     return FormatColumnValue((double)(-trade.TradeCommission * trade.CrossPriceToUsd));
@@ -484,7 +484,7 @@ namespace Accounts
                 case COL_REALIZED_PROFIT_LOSS:
                     if ((double)value == double.MaxValue)
                     {
-                        return Resources.Localizer.GetString("general.N_A");
+                        return Charting.Localization2.Translate("general.N_A");
                     }
 
                     return FormatColumnValue((double)(trade.RealizedProfitLoss * trade.CrossPriceToUsd));
@@ -534,7 +534,7 @@ namespace Accounts
                 case COL_NET_P_L:
                     if ((double)value == double.MaxValue)
                     {
-                        return Resources.Localizer.GetString("general.N_A");
+                        return Charting.Localization2.Translate("general.N_A");
                     }
 
                     return FormatColumnValue((double)(GetNetProfit(trade) * trade.CrossPriceToUsd));
@@ -587,7 +587,7 @@ namespace Accounts
                     return FormatColumnValue((double)value);
 
                 case COL_LEVERAGE:
-                    return value?.ToString() ?? Resources.Localizer.GetString("general.N_A");
+                    return value?.ToString() ?? Charting.Localization2.Translate("general.N_A");
 
                 default:
                     return value?.ToString() ?? "";
@@ -671,7 +671,7 @@ namespace Accounts
             }
             if (i == COL_ROUTE)
             {
-                columnParam.IsHideByDefault = !Core2.AppContext.AppSession().AccountData.HasGrant("FUNCTION_POSITIONSADMIN", null) && !Core2.FeatureToggles.IsRouteColumnEnabled();
+                columnParam.IsHideByDefault = !Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN", null) && !Core2.FeatureToggles.IsRouteColumnEnabled();
             }
 
             // Limited view hides these columns by default. For ExtID, the check below overwrites
@@ -687,7 +687,7 @@ namespace Accounts
             if (i == COL_EXT_ID)
             {
                 User user = Core2.AppContext.AppSession().AccountData.DCache.GetUsers().GetCurrentUser();
-                bool v = Core2.AppContext.AppSession().AccountData.HasUserGrant("FUNCTION_USERSADMIN", user);
+                bool v = Core2.AppContext.AppSession().AccountData.IsAllowedForUser("FUNCTION_USERSADMIN", user);
                 columnParam.IsHideByDefault = !v;
             }
 
@@ -719,13 +719,13 @@ namespace Accounts
 
             if (i == COL_EXECUTION_VENUE)
             {
-                bool isAccountCompanyIndividual = Core2.AppContext.AppSession().AccountData.IsGranted("FUNCTION_POSITIONSADMIN") || Resources.Localizer.IsDefinedTrue("panel.NewTrades.ExecutionVenue.ForceShow");
+                bool isAccountCompanyIndividual = Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN") || Resources.Localizer.GetBoolean("panel.NewTrades.ExecutionVenue.ForceShow");
                 columnParam.IsHideByDefault = !isAccountCompanyIndividual;
             }
 
             if (i == COL_PRICE)
             {
-                bool isShowAggregatedPrice = Core2.AppContext.AppSession().AccountData.IsGranted("FUNCTION_AGGREGATED_PRICE");
+                bool isShowAggregatedPrice = Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_AGGREGATED_PRICE");
                 // Users with the aggregated price grant skip the price column on MOEX.
                 columnParam.SkipOnMoex = isShowAggregatedPrice;
             }

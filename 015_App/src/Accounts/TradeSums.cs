@@ -22,16 +22,5 @@ namespace Accounts
 			Asset asset = baseSide ? baseAsset : termAsset;
 			return asset != null ? asset.formatPrice(value) : value.ToString();
 		}
-
-		// The order-history rows' names of the same two (their Bought / Sold columns).
-		public static double CalculateProfitLoss(bool baseSide, double amount, double price, IInstrument instrument)
-		{
-			return GetSideAmount(baseSide, amount, price, instrument);
-		}
-
-		public static string FormatProfitLoss(double value, bool baseSide, IInstrument instrument, Asset baseAsset, Asset termAsset)
-		{
-			return FormatSideAmount(value, baseSide, instrument, baseAsset, termAsset);
-		}
 	}
 }

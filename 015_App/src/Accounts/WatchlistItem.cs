@@ -144,9 +144,9 @@ namespace Accounts
 				// A nonzero PutCall is grouped as Put, and zero as Call. Only option instruments
 				// are grouped, on the Type column.
 				if (Instrument.PutCall != 0)
-					return Localizer.GetString("panel.watchlist.Type.Option.Put");
+					return Charting.Localization2.Translate("panel.watchlist.Type.Option.Put");
 				else
-					return Localizer.GetString("panel.watchlist.Type.Option.Call");
+					return Charting.Localization2.Translate("panel.watchlist.Type.Option.Call");
 			}
 
 			return null;
@@ -220,8 +220,8 @@ namespace Accounts
 			// Indices past the built-in columns are served from CustomValues. A custom index with
 			// no entry falls into the switch and usually yields the default 0.0.
 			if (column >= columns.Length &&
-				CustomValues.ContainsKey(column))
-				return CustomValues[column];
+				ExtraValues.ContainsKey(column))
+				return ExtraValues[column];
 
 			switch ((ColumnKind)column)
 			{
@@ -230,20 +230,20 @@ namespace Accounts
 				case ColumnKind.field_last:
 					return Instrument == null ? 0.0 : Utils.Round(Instrument.Level1.getLastPrice(MyAccount, true), 0.0);
 				case ColumnKind.field_last_size:
-					return Instrument == null ? 0.0 : Utils.Round(Instrument.Level1.getLastSize(Calculations.GetSizeFormat()), 0.0);
+					return Instrument == null ? 0.0 : Utils.Round(Instrument.Level1.getLastSize(SessionSettings.GetSizeFormat()), 0.0);
 				// Date and Time share one raw value, the last message time converted to exchange
 				// time. DateTime.MinValue means no message yet.
 				case ColumnKind.Panel_Watchlist_Date:
 				case ColumnKind.Panel_Watchlist_Time:
-					return Instrument == null || Instrument.Level1.getLastMessageTime == DateTime.MinValue ? DateTime.MinValue : Calculations.ToLocalTime(Instrument.Level1.getLastMessageTime, ((CachedInstrument)Instrument).DataCache);
+					return Instrument == null || Instrument.Level1.getLastMessageTime == DateTime.MinValue ? DateTime.MinValue : SessionSettings.ToLocalTime(Instrument.Level1.getLastMessageTime, ((CachedInstrument)Instrument).DataCache);
 				case ColumnKind.field_bid:
 					return Instrument == null ? 0.0 : Utils.Round(Instrument.Level1.getBid(MyAccount), 0.0);
 				case ColumnKind.field_bid_size:
-					return Instrument == null ? 0.0 : Utils.Round(Instrument.Level1.getBidSize(Calculations.GetSizeFormat()), 0.0);
+					return Instrument == null ? 0.0 : Utils.Round(Instrument.Level1.getBidSize(SessionSettings.GetSizeFormat()), 0.0);
 				case ColumnKind.field_ask:
 					return Instrument == null ? 0.0 : Utils.Round(Instrument.Level1.getAsk(MyAccount), 0.0);
 				case ColumnKind.field_ask_size:
-					return Instrument == null ? 0.0 : Utils.Round(Instrument.Level1.getAskSize(Calculations.GetSizeFormat()), 0.0);
+					return Instrument == null ? 0.0 : Utils.Round(Instrument.Level1.getAskSize(SessionSettings.GetSizeFormat()), 0.0);
 				case ColumnKind.Panel_Watchlist_Change:
 					return Instrument == null ? 0.0 : Instrument.Level1.getChange(MyAccount) ?? 0.0;
 				case ColumnKind.Panel_Watchlist_Change_Pr:
@@ -261,7 +261,7 @@ namespace Accounts
 				case ColumnKind.Panel_Watchlist_ExpDate:
 					{
 						if (Instrument != null)
-							return Instrument.ExpDateReal.Year > 2000 && Instrument.ExpDateReal.Month > 0 && Instrument.ExpDateReal.Day > 0 ? Calculations.ToLocalTime(Instrument.ExpDateReal, ((CachedInstrument)Instrument).DataCache) : DateTime.MinValue;
+							return Instrument.ExpDateReal.Year > 2000 && Instrument.ExpDateReal.Month > 0 && Instrument.ExpDateReal.Day > 0 ? SessionSettings.ToLocalTime(Instrument.ExpDateReal, ((CachedInstrument)Instrument).DataCache) : DateTime.MinValue;
 						// Without an instrument, the contract fields from the last resolve are
 						// used. A day of 0 gives the 1st of the contract month, and a missing
 						// month or year gives DateTime.MinValue.
@@ -286,9 +286,9 @@ namespace Accounts
 				case ColumnKind.Panel_Watchlist_IndicativeAuctionPrice:
 					return Instrument == null ? 0.0 : Utils.Round(Instrument.Level1.getIndicativeAuctionPrice, 0.0);
 				case ColumnKind.Panel_Watchlist_CurrentSession:
-					return Instrument == null ? Localizer.GetString("general.N_A") : Instrument.ExchangeSessionName;
+					return Instrument == null ? Charting.Localization2.Translate("general.N_A") : Instrument.ExchangeSessionName;
 				case ColumnKind.Panel_Watchlist_TradingStatus:
-					return InstrumentFormatter.GetInstrumentStatusText(Instrument, Calculations);
+					return InstrumentFormatter.GetInstrumentStatusText(Instrument, SessionSettings);
 				case ColumnKind.Panel_Watchlist_Ticks:
 					return Instrument == null ? 0.0 : Utils.Round((double)Instrument.InstrumentDayInfo.GetTicks(), 0.0);
 				case ColumnKind.field_open_interest:
@@ -317,7 +317,7 @@ namespace Accounts
 					}
 				case ColumnKind.Panel_Watchlist_Match_Volume:
 					{
-						return Instrument == null ? 0.0 : Utils.Round(Instrument.Level1.getIndicativeAuctionVolume(Calculations.GetSizeFormat()), 0.0);
+						return Instrument == null ? 0.0 : Utils.Round(Instrument.Level1.getIndicativeAuctionVolume(SessionSettings.GetSizeFormat()), 0.0);
 					}
 				case ColumnKind.Panel_Watchlist_Comment:
 					return !string.IsNullOrEmpty(Comment) ? Comment : string.Empty;
@@ -355,7 +355,7 @@ namespace Accounts
 					}
 				case ColumnKind.Panel_Watchlist_OffExchangeVolume:
 					{
-						return Instrument == null ? 0.0 : Utils.Round(Instrument.Level1.getOffExchangeVolume(Calculations.GetSizeFormat()), 0.0);
+						return Instrument == null ? 0.0 : Utils.Round(Instrument.Level1.getOffExchangeVolume(SessionSettings.GetSizeFormat()), 0.0);
 					}
 				case ColumnKind.Panel_Watchlist_OffExchangeValue:
 					{
@@ -379,7 +379,7 @@ namespace Accounts
 					}
 				case ColumnKind.field_auction_end_time:
 					{
-						return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : Instrument.Level1.AuctionEndTime;
+						return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.Level1.AuctionEndTime;
 					}
 				case ColumnKind.field_avg_price:
 					{
@@ -437,7 +437,7 @@ namespace Accounts
 					}
 				case ColumnKind.field_display_range:
 					{
-						return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : InstrumentFormatter.FormatPriceRange(Instrument);
+						return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : InstrumentFormatter.FormatPriceRange(Instrument);
 					}
 				case ColumnKind.field_instrument_name:
 					{
@@ -458,7 +458,7 @@ namespace Accounts
 				case ColumnKind.field_remaining_qty:
 					return Instrument?.Level1.RemainingQuantity ?? 0.0;
 				case ColumnKind.field_remaining_qty_side:
-					return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : Instrument.Level1.RemainingQuantitySideStr;
+					return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.Level1.RemainingQuantitySideStr;
 				// The order and chart cells carry no data value. Their content is drawn elsewhere.
 				case ColumnKind.Panel_Watchlist_Order:
 				case ColumnKind.Panel_Watchlist_MarketOrder:
@@ -467,11 +467,11 @@ namespace Accounts
 				case ColumnKind.Panel_Watchlist_ExchangeTrading:
 					return Instrument == null ? string.Empty : Instrument.TradingExchange;
 				case ColumnKind.Panel_Watchlist_LastSource:
-					return Instrument?.InstrumentDayInfo.GetLastSource() ?? Localizer.GetString("panel.watchlist.NA");
+					return Instrument?.InstrumentDayInfo.GetLastSource() ?? Charting.Localization2.Translate("panel.watchlist.NA");
 				case ColumnKind.Panel_Watchlist_BidSource:
-					return Instrument?.InstrumentDayInfo.GetBidSource() ?? Localizer.GetString("panel.watchlist.NA");
+					return Instrument?.InstrumentDayInfo.GetBidSource() ?? Charting.Localization2.Translate("panel.watchlist.NA");
 				case ColumnKind.Panel_Watchlist_AskSource:
-					return Instrument?.InstrumentDayInfo.GetAskSource() ?? Localizer.GetString("panel.watchlist.NA");
+					return Instrument?.InstrumentDayInfo.GetAskSource() ?? Charting.Localization2.Translate("panel.watchlist.NA");
 				case ColumnKind.Panel_Watchlist_LPPHighLow:
 					return Instrument?.Level1?.strLPPHighLow();
 				case ColumnKind.field_current_funding_rate:
@@ -491,10 +491,10 @@ namespace Accounts
 			// Custom columns take both the label and the value from the custom maps. A custom
 			// index present only in CustomValues goes through the generic formatting below
 			// instead.
-			if (column >= columns.Length && CustomLabels.ContainsKey(column))
+			if (column >= columns.Length && ExtraLabels.ContainsKey(column))
 			{
-				value = CustomValues[column];
-				return CustomLabels[column];
+				value = ExtraValues[column];
+				return ExtraLabels[column];
 			}
 
 			value = getValue(column);
@@ -507,46 +507,46 @@ namespace Accounts
 
 					return value.ToString();
 				case ColumnKind.field_last:
-					return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : Instrument.Level1.strLastPrice(MyAccount);
+					return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.Level1.strLastPrice(MyAccount);
 				case ColumnKind.field_last_size:
-					return Instrument == null || Instrument is SyntheticInstrument ? Localizer.GetString("panel.watchlist.NA") : Instrument.Level1.strLastSize(Calculations.GetSizeFormat());
+					return Instrument == null || Instrument is SyntheticInstrument ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.Level1.strLastSize(SessionSettings.GetSizeFormat());
 				case ColumnKind.Panel_Watchlist_Date:
 					{
 						DateTime date = (DateTime)value;
 						// N/A is shown before any quote time is known and when the time is
 						// DateTime.MinValue.
-						if (!hasQuoteTime || date == DateTime.MinValue) return Localizer.GetString("general.N_A");
-						return Instrument == null ? date.ToShortDateString() : Calculations.ToLocalTime(Instrument.Level1.getLastMessageTime, ((CachedInstrument)Instrument).DataCache).ToShortDateString();
+						if (!hasQuoteTime || date == DateTime.MinValue) return Charting.Localization2.Translate("general.N_A");
+						return Instrument == null ? date.ToShortDateString() : SessionSettings.ToLocalTime(Instrument.Level1.getLastMessageTime, ((CachedInstrument)Instrument).DataCache).ToShortDateString();
 					}
 				case ColumnKind.Panel_Watchlist_Time:
 					{
 						DateTime date = (DateTime)value;
-						if (!hasQuoteTime || date == DateTime.MinValue) return Localizer.GetString("general.N_A");
-						return Instrument == null ? date.ToLongTimeString() : Calculations.ToLocalTime(Instrument.Level1.getLastMessageTime, ((CachedInstrument)Instrument).DataCache).ToLongTimeString();
+						if (!hasQuoteTime || date == DateTime.MinValue) return Charting.Localization2.Translate("general.N_A");
+						return Instrument == null ? date.ToLongTimeString() : SessionSettings.ToLocalTime(Instrument.Level1.getLastMessageTime, ((CachedInstrument)Instrument).DataCache).ToLongTimeString();
 					}
 				case ColumnKind.field_bid:
-					return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : Instrument.Level1.strBid(MyAccount, out double bidValue);
+					return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.Level1.strBid(MyAccount, out double bidValue);
 				case ColumnKind.field_bid_size:
-					return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : Instrument.Level1.strBidSize(Calculations.GetSizeFormat());
+					return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.Level1.strBidSize(SessionSettings.GetSizeFormat());
 				case ColumnKind.field_ask:
-					return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : Instrument.Level1.strAsk(MyAccount, out double askValue);
+					return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.Level1.strAsk(MyAccount, out double askValue);
 				case ColumnKind.field_ask_size:
-					return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : Instrument.Level1.strAskSize(Calculations.GetSizeFormat());
+					return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.Level1.strAskSize(SessionSettings.GetSizeFormat());
 				case ColumnKind.Panel_Watchlist_Change:
-					return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : Instrument.Level1.strChange(MyAccount);
+					return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.Level1.strChange(MyAccount);
 				case ColumnKind.Panel_Watchlist_Change_Pr:
-					return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : Instrument.Level1.strChangePercent(MyAccount, "F2");
+					return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.Level1.strChangePercent(MyAccount, "F2");
 				case ColumnKind.Panel_Watchlist_Open:
-					return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : Instrument.InstrumentDayInfo.StrOpen(MyAccount);
+					return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.InstrumentDayInfo.StrOpen(MyAccount);
 				case ColumnKind.Panel_Watchlist_High:
-					return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : Instrument.InstrumentDayInfo.StrHigh(MyAccount);
+					return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.InstrumentDayInfo.StrHigh(MyAccount);
 				case ColumnKind.Panel_Watchlist_Low:
-					return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : Instrument.InstrumentDayInfo.StrLow(MyAccount);
+					return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.InstrumentDayInfo.StrLow(MyAccount);
 				case ColumnKind.Panel_Watchlist_PrevClose:
-					return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : Instrument.InstrumentDayInfo.StrPrevClose(MyAccount);
+					return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.InstrumentDayInfo.StrPrevClose(MyAccount);
 				case ColumnKind.Panel_Watchlist_LotSize:
 					{
-						if (Instrument == null) return Localizer.GetString("panel.watchlist.NA");
+						if (Instrument == null) return Charting.Localization2.Translate("panel.watchlist.NA");
 
 						if (Instrument.InstrType == InstrumentTypeEnum.FOREX)
 							return string.Empty;
@@ -556,7 +556,7 @@ namespace Accounts
 
 						// A lot size of -1 on a synthetic instrument means none is available.
 						if (Instrument is SyntheticInstrument && Instrument.LotSize == -1)
-							return Localizer.GetString("panel.watchlist.NA");
+							return Charting.Localization2.Translate("panel.watchlist.NA");
 						else
 							return Instrument.LotSize.ToString();
 					}
@@ -566,43 +566,43 @@ namespace Accounts
 						// strSpread is then never called, so that case shows N/A.
 						double spread = double.NaN;
 						string spreadTk = Instrument?.Level1.strSpread(MyAccount, out spread);
-						return double.IsNaN(spread) ? Localizer.GetString("panel.watchlist.NA") : spreadTk + " " +
-								Localizer.GetString("panel.watchlist.cell.ticks");
+						return double.IsNaN(spread) ? Charting.Localization2.Translate("panel.watchlist.NA") : spreadTk + " " +
+								Charting.Localization2.Translate("panel.watchlist.cell.ticks");
 					}
 				case ColumnKind.Panel_Watchlist_Spread_Pr:
-					return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : Instrument.Level1.strSpreadPercent(MyAccount);
+					return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.Level1.strSpreadPercent(MyAccount);
 				case ColumnKind.Panel_Watchlist_LastUpdate:
-					return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : Instrument.Level1.strLastUpdate;
+					return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.Level1.strLastUpdate;
 				case ColumnKind.Panel_Watchlist_IndicativeAuctionPrice:
 					return Instrument == null ?
-						Localizer.GetString("panel.watchlist.NA") : Instrument.Level1.strIndicativeAuctionPrice;
+						Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.Level1.strIndicativeAuctionPrice;
 				case ColumnKind.Panel_Watchlist_Ticks:
-					return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : Instrument.InstrumentDayInfo.StrTicks();
+					return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.InstrumentDayInfo.StrTicks();
 				case ColumnKind.field_open_interest:
 					{
-						return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : Instrument.InstrumentDayInfo.FormatOpenInterest();
+						return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.InstrumentDayInfo.FormatOpenInterest();
 					}
 				case ColumnKind.field_settlepx:
 					{
-						return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : Instrument.Level1.strSettlementPrice();
+						return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.Level1.strSettlementPrice();
 					}
 				case ColumnKind.field_prevsettlepx:
 					{
-						return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : Instrument.Level1.strPrevSettlementPrice();
+						return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.Level1.strPrevSettlementPrice();
 					}
 				case ColumnKind.field_prevcloseprice:
 					{
-						return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : Instrument.InstrumentDayInfo.StrClose(MyAccount);
+						return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.InstrumentDayInfo.StrClose(MyAccount);
 					}
 				case ColumnKind.Panel_Watchlist_Volume:
 					{
-						return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : Instrument.Level1.strVolume(false);
+						return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.Level1.strVolume(false);
 					}
 				case ColumnKind.Panel_Watchlist_Match_Volume:
 					if (Instrument == null || Instrument is SyntheticInstrument)
-						return Localizer.GetString("panel.watchlist.NA");
+						return Charting.Localization2.Translate("panel.watchlist.NA");
 
-					return Instrument.Level1.strIndicativeAuctionVolume(Calculations.GetSizeFormat());
+					return Instrument.Level1.strIndicativeAuctionVolume(SessionSettings.GetSizeFormat());
 				case ColumnKind.Panel_Watchlist_MainVolume:
 				case ColumnKind.Panel_Watchlist_VolumePreMarket:
 				case ColumnKind.Panel_Watchlist_VolumePostMarket:
@@ -629,7 +629,7 @@ namespace Accounts
 								return vol.ToString();
 						}
 						else
-							return Localizer.GetString("panel.watchlist.NA");
+							return Charting.Localization2.Translate("panel.watchlist.NA");
 					}
 				case ColumnKind.Panel_Watchlist_OpenPreMarket:
 				case ColumnKind.Panel_Watchlist_ClosePostMarket:
@@ -648,7 +648,7 @@ namespace Accounts
 							return strValue;
 						}
 						else
-							return Localizer.GetString("panel.watchlist.NA");
+							return Charting.Localization2.Translate("panel.watchlist.NA");
 					}
 				case ColumnKind.Panel_Watchlist_PreMarketChangePercent:
 				case ColumnKind.Panel_Watchlist_ChangeFromOpenPercent:
@@ -658,9 +658,9 @@ namespace Accounts
 					return 0.0.ToString("F2");
 				case ColumnKind.Panel_Watchlist_ExpDate:
 					if (Instrument != null)
-						return Instrument is SyntheticInstrument ? Localizer.GetString("panel.watchlist.NA") : Utils.FormatDate((DateTime)value);
+						return Instrument is SyntheticInstrument ? Charting.Localization2.Translate("panel.watchlist.NA") : Utils.FormatDate((DateTime)value);
 					else
-						return (contractYear >= Utils.Now().Year) ? InstrumentFormatter.FormatExpirationDate(Instrument, contractDay, contractMonth, contractYear) : Localizer.GetString("panel.watchlist.No expiry date");
+						return (contractYear >= Utils.Now().Year) ? InstrumentFormatter.FormatExpirationDate(Instrument, contractDay, contractMonth, contractYear) : Charting.Localization2.Translate("panel.watchlist.No expiry date");
 				case ColumnKind.Panel_Watchlist_Comment:
 					// Line breaks become spaces so a multi-line comment fits on one cell line. For
 					// example "a\nb" shows as "a b".
@@ -674,101 +674,101 @@ namespace Accounts
 					{
 						// These cases assume getValue returned a double. NaN shows as N/A.
 						if (Instrument == null || double.IsNaN((double)value))
-							return Localizer.GetString("panel.watchlist.NA");
+							return Charting.Localization2.Translate("panel.watchlist.NA");
 						else
 							return Instrument.formatPrice((double)value, true);
 					}
 				case ColumnKind.Panel_Watchlist_Descr:
 					{
 						if (Instrument is SyntheticInstrument)
-							return Localizer.GetString("panel.watchlist.SyntheticSymbol");
+							return Charting.Localization2.Translate("panel.watchlist.SyntheticSymbol");
 						// Non-synthetic descriptions break out to the generic type-based
 						// formatting below.
 						break;
 					}
 				case ColumnKind.Panel_Watchlist_ReferencePrice:
 					{
-						return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : Instrument.InstrumentDayInfo.StrReferencePrice();
+						return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.InstrumentDayInfo.StrReferencePrice();
 					}
 				case ColumnKind.Panel_Watchlist_TradedValue:
 					{
-						return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : Instrument.Level1.strTradedValue;
+						return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.Level1.strTradedValue;
 					}
 				case ColumnKind.Panel_Watchlist_OffExchangeVolume:
 					{
-						return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : Instrument.Level1.strOffExchangeVolume(Calculations.GetSizeFormat());
+						return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.Level1.strOffExchangeVolume(SessionSettings.GetSizeFormat());
 					}
 				case ColumnKind.Panel_Watchlist_OffExchangeValue:
 					{
-						return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : Instrument.Level1.strOffExchangeValue;
+						return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.Level1.strOffExchangeValue;
 					}
 				case ColumnKind.Panel_Watchlist_NormalMarketSize:
 					{
-						return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : Instrument.Level1.getNormalMarketSize;
+						return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.Level1.getNormalMarketSize;
 					}
 				case ColumnKind.Panel_Watchlist_Limit_High:
 					{
-						return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : Instrument.Limits.FormatUpperLimit();
+						return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.Limits.FormatUpperLimit();
 					}
 				case ColumnKind.Panel_Watchlist_Limit_Low:
 					{
-						return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : Instrument.Limits.FormatLowerLimit();
+						return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.Limits.FormatLowerLimit();
 					}
 				case ColumnKind.Panel_Watchlist_CBAuctionStart:
 					{
-						return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : Instrument.Level1.strCbAuctionStart(Calculations.Client);
+						return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.Level1.strCbAuctionStart(SessionSettings.Client);
 					}
 				case ColumnKind.field_auction_end_time:
 					{
-						return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : Instrument.Level1.AuctionEndTime;
+						return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.Level1.AuctionEndTime;
 					}
 				case ColumnKind.field_avg_price:
 					{
-						return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : Instrument.Level1.StrAveragePrice;
+						return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.Level1.StrAveragePrice;
 					}
 				case ColumnKind.field_total_buy_qty:
 					{
-						return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : Instrument.Level1.StrTotalBuyQuantity;
+						return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.Level1.StrTotalBuyQuantity;
 					}
 				case ColumnKind.field_hi_oi:
 					{
-						return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : Instrument.Level1.StrHighOpenInterest;
+						return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.Level1.StrHighOpenInterest;
 					}
 				case ColumnKind.field_low_oi:
 					{
-						return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : Instrument.Level1.StrLowOpenInterest;
+						return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.Level1.StrLowOpenInterest;
 					}
 				case ColumnKind.field_initiator_price:
 					{
-						return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : Instrument.Level1.StrInitiatorPrice;
+						return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.Level1.StrInitiatorPrice;
 					}
 				case ColumnKind.field_initiator_size:
 					{
-						return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : Instrument.Level1.StrInitiatorSize;
+						return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.Level1.StrInitiatorSize;
 					}
 				case ColumnKind.field_initiator_type:
 					{
-						return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : Instrument.Level1.StrInitiatorType;
+						return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.Level1.StrInitiatorType;
 					}
 				case ColumnKind.field_last_traded_time:
 					{
-						return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : Instrument.Level1.StrLastTradedTime;
+						return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.Level1.StrLastTradedTime;
 					}
 				case ColumnKind.field_total_sell_qty:
 					{
-						return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : Instrument.Level1.StrTotalSellQuantity;
+						return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.Level1.StrTotalSellQuantity;
 					}
 				case ColumnKind.field_calc_traded_val:
 					{
-						return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : Instrument.Level1.StrCalculatedTradedValue;
+						return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.Level1.StrCalculatedTradedValue;
 					}
 				case ColumnKind.field_auction_number:
 					{
-						return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : Instrument.Level1.StrAuctionNumber;
+						return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.Level1.StrAuctionNumber;
 					}
 				case ColumnKind.field_auction_status:
 					{
-						return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : Instrument.Level1.StrAuctionStatus;
+						return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.Level1.StrAuctionStatus;
 					}
 				case ColumnKind.field_instrument_id:
 					{
@@ -777,7 +777,7 @@ namespace Accounts
 					}
 				case ColumnKind.field_display_range:
 					{
-						return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : InstrumentFormatter.FormatPriceRange(Instrument);
+						return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : InstrumentFormatter.FormatPriceRange(Instrument);
 					}
 				case ColumnKind.field_instrument_name:
 					{
@@ -797,12 +797,12 @@ namespace Accounts
 					}
 				case ColumnKind.field_remaining_qty:
 					{
-						return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : Instrument.Level1.RemainingQuantityStr;
+						return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.Level1.RemainingQuantityStr;
 					}
 				case ColumnKind.field_current_funding_rate:
-					return Instrument == null ? Localizer.GetString("panel.watchlist.NA") : Instrument.Level1.GetSpreadedFundingRateValueString(MyAccount);
+					return Instrument == null ? Charting.Localization2.Translate("panel.watchlist.NA") : Instrument.Level1.GetSpreadedFundingRateValueString(MyAccount);
 				case ColumnKind.field_next_funding_settlement:
-					return Instrument?.Level1.StrNextFundingSettlement ?? Localizer.GetString("panel.watchlist.NA");
+					return Instrument?.Level1.StrNextFundingSettlement ?? Charting.Localization2.Translate("panel.watchlist.NA");
 			}
 
 			if (value is string)
@@ -975,7 +975,7 @@ namespace Accounts
 				// With AlwaysSubscribe set, the row counts as subscribed even with no instrument,
 				// although the subscription calls below still need an instrument.
 				IsSubscribed = Positions.WatchlistSettings.AlwaysSubscribe || Instrument != null;
-				OwnerTable?.RefreshItem(this);
+				Row?.RefreshColumns(this);
 				if (lastQuote == null)
 				{
 					// With no cached quote, an empty Quote1Message stands in so that listeners
@@ -1095,16 +1095,16 @@ namespace Accounts
 
 			// Columns in disabledColumns are always disabled here. The rules and the chart checks
 			// below can only disable further.
-			column.Disable = disabledColumns.Contains(columnKind);
+			column.Hidden = disabledColumns.Contains(columnKind);
 
-			column.ColumnMenuIindex = GetMenuIndex(column.HeaderKey);
+			column.MenuIndex = GetMenuIndex(column.HeaderKey);
 
 			RulesSetType rulesSetType = default;
 			// Rules that forbid a column disable it before any other check, including the advanced
 			// chart visibility below.
 			if (ColumnRules.TryGetRule(columnKind, ref rulesSetType) && !RulesSet.IsColumnAllowed(rulesSetType))
 			{
-				column.Disable = true;
+				column.Hidden = true;
 				return column;
 			}
 
@@ -1121,8 +1121,8 @@ namespace Accounts
 					else
 						visible = false;
 				}
-				column.Disable = !visible;
-				column.IsVisible = visible;
+				column.Hidden = !visible;
+				column.IsShown = visible;
 				return column;
 			}
 
@@ -1135,8 +1135,8 @@ namespace Accounts
 		/// The key and value are read in the "en" culture, so the match against user extended
 		/// fields does not depend on the UI language.
 		/// </summary>
-		private static readonly string advancedChartAllowKey = Localizer.GetStringForCulture("ITAdvancedChart.AllowKey", "en");
-		private static readonly string advancedChartAllowValue = Localizer.GetStringForCulture("ITAdvancedChart.AllowValue", "en");
+		private static readonly string advancedChartAllowKey = Charting.Localization2.TranslateIn("ITAdvancedChart.AllowKey", "en");
+		private static readonly string advancedChartAllowValue = Charting.Localization2.TranslateIn("ITAdvancedChart.AllowValue", "en");
 		/// <summary>
 		/// Sort type per column, indexed by ColumnKind value in the same order as the columns
 		/// array. Keep both arrays aligned when adding a column.
@@ -1478,8 +1478,8 @@ namespace Accounts
 			{
 				// Indices 83 and 84 are the positions of the Order and MarketOrder entries in the
 				// columns array. If that array is reordered, these indices must move with it.
-				QuickTableCell orderCell = OwnerTable.Cells[83, true];
-				QuickTableCell marketOrderCell = OwnerTable.Cells[84, true];
+				QuickTableCell orderCell = Row.Cells[83, true];
+				QuickTableCell marketOrderCell = Row.Cells[84, true];
 				// Each filter evaluates only one instrument with no account list, in check-only
 				// mode. The two filters differ only in the numeric code passed.
 				AccountFilter orderFilter = new AccountFilter((List<Account>)null, Instrument, 10030, Utils.DefaultProductType);

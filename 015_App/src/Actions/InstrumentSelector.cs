@@ -391,7 +391,7 @@ namespace Actions
                     if (DescriptionProvider.IsLookupOnlyMode())
                     {
                         GetNonFixedInstrumentList(SymbolFormatter.Normalize(pattern),out res, autocompleteCts.Token, exchanges, instrumentTypes, generateStrikes, DeliveryMethodFilter);
-                        if (AutoAddNewInstruments && ApplicationContext.TerminalContext().MultiDataCache.IsFunctionEnabled("FUNCTION_INSTRUMENT_PORTFOLIO", null)) 
+                        if (AutoAddNewInstruments && ApplicationContext.TerminalContext().MultiDataCache.IsFunctionAllowed("FUNCTION_INSTRUMENT_PORTFOLIO", null)) 
                         {
                             res.AddRange(_lookupedInstrumentDescriptions.FindAll(x => (!DeliveryMethodFilter.HasValue || x.DeliveryMethod == DeliveryMethodFilter) && x.InstrType == InstrumentTypeEnum.COMBO_STRATEGY && x.DisplayName.Contains(paternUpperCase)));
                         }
@@ -487,7 +487,7 @@ namespace Actions
         public static InstrumentSelector GetStandardTradingAdvancedSymbolLookupDataProvider() { return GetStandardTradingAdvancedSymbolLookupDataProvider(InstrumentTypeFlags.Future | InstrumentTypeFlags.Stock); }
 
         public static InstrumentSelector GetStandardTradingAdvancedSymbolLookupDataProvider(InstrumentTypeFlags lookupInstrumentType, Predicate<Instrument> skipInstrumentPredicate = null) {
-            if (!ApplicationContext.TerminalContext().MultiDataCache.IsFunctionEnabled("FUNCTION_INSTRUMENT_PORTFOLIO", null))
+            if (!ApplicationContext.TerminalContext().MultiDataCache.IsFunctionAllowed("FUNCTION_INSTRUMENT_PORTFOLIO", null))
             {
                 lookupInstrumentType &= ~InstrumentTypeFlags.COMBO_STRATEGY;
             }

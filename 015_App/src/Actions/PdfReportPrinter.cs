@@ -251,7 +251,7 @@ namespace Actions
                 if (dict.ContainsKey("created") && !String.IsNullOrEmpty(dict["created"].ToString()))
                 {
                     //печать Cоздано
-                    graphics.DrawString(Localizer.GetString("controls.Table.PDF.PdfCreator.Date"), textFont, textBrush, pageSize.Width - marginRight - mh, (float)posY);
+                    graphics.DrawString(Charting.Localization2.Translate("controls.Table.PDF.PdfCreator.Date"), textFont, textBrush, pageSize.Width - marginRight - mh, (float)posY);
 
                     graphics.DrawString(dict["created"].ToString(), textFont, textBrush, pageSize.Width - marginRight - graphics.MeasureString(dict["created"].ToString(), textFont).Width, (float)posY);
                     skipF += lineHeight;
@@ -259,14 +259,14 @@ namespace Actions
 
                 if (dict.ContainsKey("user") && !String.IsNullOrEmpty(dict["user"].ToString()))
                 {
-                    graphics.DrawString(Localizer.GetString("controls.Table.PDF.PdfCreator.Login"), textFont, textBrush, (float)(pageSize.Width - k - mh), (float)(posY + skipF));
+                    graphics.DrawString(Charting.Localization2.Translate("controls.Table.PDF.PdfCreator.Login"), textFont, textBrush, (float)(pageSize.Width - k - mh), (float)(posY + skipF));
                     graphics.DrawString(dict["user"].ToString(), textFont, textBrush, (float)(pageSize.Width - k - graphics.MeasureString(dict["user"].ToString(), textFont).Width), (float)(posY + skipF));
                     skipF += lineHeight;
                 }
 
                 if (dict.ContainsKey("owner") && !String.IsNullOrEmpty(dict["owner"].ToString()))
                 {
-                    graphics.DrawString(Localizer.GetString("controls.Table.PDF.PdfCreator.Owner"), textFont, textBrush, (float)(pageSize.Width - k - mh), (float)(posY + skipF));
+                    graphics.DrawString(Charting.Localization2.Translate("controls.Table.PDF.PdfCreator.Owner"), textFont, textBrush, (float)(pageSize.Width - k - mh), (float)(posY + skipF));
                     graphics.DrawString(dict["owner"].ToString(), textFont, textBrush, (float)(pageSize.Width - k - graphics.MeasureString(dict["owner"].ToString(), textFont).Width), (float)(posY + skipF));
                     skipF += lineHeight;
                 }
@@ -274,7 +274,7 @@ namespace Actions
                 if (dict.ContainsKey("currency") && !String.IsNullOrEmpty(dict["currency"].ToString()))
                 {
                     //печать Cоздано
-                    graphics.DrawString(Localizer.GetString("controls.Table.PDF.PdfCreator.Currency"), textFont, textBrush, pageSize.Width - marginRight - mh, (float)(posY + skipF));
+                    graphics.DrawString(Charting.Localization2.Translate("controls.Table.PDF.PdfCreator.Currency"), textFont, textBrush, pageSize.Width - marginRight - mh, (float)(posY + skipF));
                     graphics.DrawString(dict["currency"].ToString(), textFont, textBrush, pageSize.Width - marginRight - graphics.MeasureString(dict["currency"].ToString(), textFont).Width, (float)(posY + skipF));
                     skipF += lineHeight;
                 }

@@ -12,7 +12,7 @@ namespace Actions
         {
             public Charting.IInstrumentProvider GetDescriptionProvider()
             {
-                return session.GetInstruments();
+                return session.GetInstrumentCache();
             }
 
             public string GetControlParameter(string name, com.TalnoNor.Trading.cache.Account account)
@@ -31,7 +31,7 @@ namespace Actions
 
             public App.DataSource.IInstrumentRegistry MarketListenerProvider()
             {
-                return session.GetInstruments()?.PortfolioCache;
+                return session.GetInstrumentCache()?.PortfolioCache;
             }
         }
 

@@ -14,20 +14,5 @@ namespace AdvancedTabControls
         {
             get { return tabStrip; }
         }
-
-        public void adzk(Control apn, string localizeKey)
-        {
-            AddTab(apn, localizeKey);
-        }
-
-        public void adzk(Control apn, string localizeKey, Padding padding)
-        {
-            AddTab(apn, localizeKey, padding);
-        }
-
-        public void AddFloatingControl(Control apn, string localizeKey)
-        {
-            AddTab(apn, localizeKey);
-        }
     }
 }

@@ -101,7 +101,7 @@ namespace AdvancedTabControls
             panel.Dock = DockStyle.Fill;
             panel.Padding = padding;
             tabFrame.Controls.Add(panel);
-            var item = new AdvancedTabItem(Localizer.__n8d65d341c7c2363f50df522e(localizeKey))
+            var item = new AdvancedTabItem(Charting.Localization2.Translate(localizeKey))
             {
                 Enabled = apn.Enabled
             };
@@ -155,7 +155,7 @@ namespace AdvancedTabControls
             for (var i = 0; i < localizeKeys.Count; i++)
             {
                 tabStrip.TabItems[i].Text =
-                    Localizer.__n8d65d341c7c2363f50df522e(localizeKeys[i]);
+                    Charting.Localization2.Translate(localizeKeys[i]);
             }
 
             tabStrip?.Refresh();

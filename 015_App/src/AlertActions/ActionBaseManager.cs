@@ -33,7 +33,7 @@ namespace AlertActions
 			set
 			{
 				caption = value;
-                actionGrid.Title = Localizer.GetString(caption);
+                actionGrid.Title = Charting.Localization2.Translate(caption);
             }
 		}
 		public ActionBaseManager()
@@ -44,11 +44,11 @@ namespace AlertActions
 
             actionGrid = new QuickTable();
             actionGrid.BindTable(new ActionRow(), null);
-            actionGrid.IsColumnMovable = false;
-            actionGrid.IsColumnResizable = false;
+            actionGrid.AllowColumnReorder = false;
+            actionGrid.AllowColumnResize = false;
             actionGrid.HeaderVisible = false;
 
-            actionGrid.FitColumnsToWidth = true;
+            actionGrid.AutoSizeColumns = true;
             actionGrid.ShowRowBorders = true;
 
             // Columns 0 (ID) and 3 (Description) are kept in the bound layout but hidden, so the
@@ -124,7 +124,7 @@ namespace AlertActions
                 // The action goes into the alert's list first, so it is already stored there even
                 // if the grid returns no row for it.
                 alert.Actions.Add(actionBase);
-                ActionRow row = new ActionRow(actionBase, Core2.AppContext.AppSession().GetSessionSettings());
+                ActionRow row = new ActionRow(actionBase, Core2.AppContext.AppSession().GetSettings());
                 TableRow activatedRow = actionGrid.GetOrCreateRow(row);
                 if (activatedRow != null)
                 {
@@ -180,7 +180,7 @@ namespace AlertActions
             actionGrid.IsLiveUpdating = true;
             actionGrid.ResetRows();
 
-            SessionSettings sessionSettings = Core2.AppContext.AppSession().GetSessionSettings();
+            SessionSettings sessionSettings = Core2.AppContext.AppSession().GetSettings();
             if (alert != null)
             {
 
@@ -210,18 +210,18 @@ namespace AlertActions
         private void ApplyRowStyles(TableRow row)
         {
             row.Cells[1, true].Style = new CellStyle();
-            row.Cells[1, true].Style.EditorType = 4;
-            row.Cells[1, true].UseDefaultStyle = false;
+            row.Cells[1, true].Style.Kind = 4;
+            row.Cells[1, true].IsEnabled = false;
 
             row.Cells[4, true].Style = new CellStyle();
-            row.Cells[4, true].Style.EditorType = 174;
-            row.Cells[4, true].UseDefaultStyle = false;
+            row.Cells[4, true].Style.Kind = 174;
+            row.Cells[4, true].IsEnabled = false;
             row.Cells[4, true].Style.Image = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_edit_default.png");
             row.Cells[4, true].Style.HoverImage = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_edit_hover.png");
 
             row.Cells[5, true].Style = new CellStyle();
-            row.Cells[5, true].Style.EditorType = 174;
-            row.Cells[5, true].UseDefaultStyle = false;
+            row.Cells[5, true].Style.Kind = 174;
+            row.Cells[5, true].IsEnabled = false;
             row.Cells[5, true].Style.Image = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png");
             row.Cells[5, true].Style.HoverImage = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png");
         }
@@ -269,10 +269,10 @@ namespace AlertActions
             // Caption also updates the title at once.
             if (!string.IsNullOrEmpty(caption))
             {
-                actionGrid.Title = Localizer.GetString(caption);
+                actionGrid.Title = Charting.Localization2.Translate(caption);
             }
-			actionsLabel.Text = Localizer.GetString("propertyScreen.alerts.Actions");
-			addButton.Tooltip =Localizer.GetString("propertyScreen.alerts.AddActions.tooltip");
+			actionsLabel.Text = Charting.Localization2.Translate("propertyScreen.alerts.Actions");
+			addButton.Tooltip =Charting.Localization2.Translate("propertyScreen.alerts.AddActions.tooltip");
         }
         #endregion
 

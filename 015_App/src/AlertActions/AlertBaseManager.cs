@@ -27,7 +27,7 @@ namespace AlertActions
 			set
 			{
 				headerTitle = value;
-				this.alertsTable.HeaderText = Localizer.GetString(headerTitle);
+				this.alertsTable.HeaderText = Charting.Localization2.Translate(headerTitle);
 			}
 		}
 		public string LabelText
@@ -36,7 +36,7 @@ namespace AlertActions
 			set
 			{
 				labelText = value;
-				this.alertsLabel.Text = Localizer.GetString(labelText);
+				this.alertsLabel.Text = Charting.Localization2.Translate(labelText);
 			}
 		}
 		public string ButtonTooltip
@@ -45,7 +45,7 @@ namespace AlertActions
 			set
 			{
 				buttonTooltip = value;
-				butAddAlert.Tooltip = Localizer.GetString(buttonTooltip);
+				butAddAlert.Tooltip = Charting.Localization2.Translate(buttonTooltip);
 			}
 		}
 		public int AlertCount
@@ -95,7 +95,7 @@ namespace AlertActions
 			alertsTable.AllowColumnReorder = false;
 			alertsTable.AllowColumnResize = false;
 			alertsTable.HeaderVisible = false;
-			alertsTable.AutoFitColumns = true;
+			alertsTable.AutoSizeColumns = true;
 			alertsTable.ShowRowBorders = true;
 
 			// Columns 0 (ID) and 3 (Description) stay hidden; indices match the columnParams order
@@ -144,7 +144,7 @@ namespace AlertActions
 				// a valid name are kept, because value is stored untrimmed.
 				if (string.IsNullOrEmpty(newState.TrimStart(' ')))
 				{
-					AdvancedMessageBox.ShowErrorDialog(Localizer.GetString("propertyScreen.AlertBaseManager.illegalName"), null);
+					AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("propertyScreen.AlertBaseManager.illegalName"), null);
 					return;
 				}
 				((AlertRow)item).alert.Name = value.ToString();
@@ -191,7 +191,7 @@ namespace AlertActions
 			alertsTable.ResetRows();
             
 			// One session settings object is shared by all rows loaded here.
-			SessionSettings sessionSettings = Core2.AppContext.AppSession().GetSessionSettings();
+			SessionSettings sessionSettings = Core2.AppContext.AppSession().GetSettings();
             foreach (Alert alert in alerts)
             {   
                 AlertRow row = new AlertRow(alert, sessionSettings);
@@ -222,15 +222,15 @@ namespace AlertActions
 			// Kind values 4 and 174 pick cell kinds defined by the table library.
 			row.Cells[1, true].Style = new CellStyle();
 			row.Cells[1, true].Style.Kind = 4;
-			row.Cells[1, true].UseSelectionColor = false;
+			row.Cells[1, true].IsEnabled = false;
 			row.Cells[2, true].Style = new CellStyle();
-			row.Cells[2, true].UseSelectionColor = false;
+			row.Cells[2, true].IsEnabled = false;
 			row.Cells[4, true].Style = new CellStyle();
 			row.Cells[4, true].Style.Kind = 174;
-			row.Cells[4, true].UseSelectionColor = false;
+			row.Cells[4, true].IsEnabled = false;
 			// The images come from the last ThemeChanged call; rows added later pick up the
 			// current images here.
-			row.Cells[4, true].Style.DefaultImage = image_Default;
+			row.Cells[4, true].Style.Image = image_Default;
 			row.Cells[4, true].Style.HoverImage = image_Hover;
 		}
 
@@ -252,7 +252,7 @@ namespace AlertActions
 			{
 				if (row.Item != null)
 				{
-					row.Cells[4, true].Style.DefaultImage = image_Default;
+					row.Cells[4, true].Style.Image = image_Default;
 					row.Cells[4, true].Style.HoverImage = image_Hover;
                 }
             }
@@ -287,7 +287,7 @@ namespace AlertActions
 			}
 			alert.Name = alert.Name + " " + index.ToString();
 
-            AlertRow row = new AlertRow(alert, Core2.AppContext.AppSession().GetSessionSettings());
+            AlertRow row = new AlertRow(alert, Core2.AppContext.AppSession().GetSettings());
 
             TableRow newItem = alertsTable.GetOrCreateRow(row);
             if (newItem != null)
@@ -333,23 +333,23 @@ namespace AlertActions
             // default and keeps its last text.
             if (!string.IsNullOrEmpty(buttonTooltip))
             {
-				butAddAlert.Tooltip = Localizer.GetString(buttonTooltip);
+				butAddAlert.Tooltip = Charting.Localization2.Translate(buttonTooltip);
             }
             else
             {
-				butAddAlert.Tooltip = Localizer.GetString("propertyScreen.alerts.AddAlerts.tooltip");
+				butAddAlert.Tooltip = Charting.Localization2.Translate("propertyScreen.alerts.AddAlerts.tooltip");
             }
             if (!string.IsNullOrEmpty(headerTitle))
             {
-				alertsTable.HeaderText = Localizer.GetString(headerTitle);
+				alertsTable.HeaderText = Charting.Localization2.Translate(headerTitle);
             }
             if (!string.IsNullOrEmpty(labelText))
             {
-				alertsLabel.Text = Localizer.GetString(labelText);
+				alertsLabel.Text = Charting.Localization2.Translate(labelText);
             }
             else
             {
-				alertsLabel.Text = Localizer.GetString("propertyScreen.alerts.Alerts");
+				alertsLabel.Text = Charting.Localization2.Translate("propertyScreen.alerts.Alerts");
             }
         }
 

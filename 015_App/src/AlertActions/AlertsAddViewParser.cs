@@ -162,7 +162,7 @@ namespace AlertActions
 						}
 					}
 				}
-				return Localizer.GetString("propertyScreen.alerts.EmptyCondition");
+				return Charting.Localization2.Translate("propertyScreen.alerts.EmptyCondition");
 			}
 			if (o == null)
 			{
@@ -220,7 +220,7 @@ namespace QuickTableControls
 				for (int i = 0; i < copyColumnCollection.Count; i++)
 				{
 					tableColumn = copyColumnCollection[i];
-					Screens.QuickTableItem item = new Screens.QuickTableItem(Localizer.GetString(tableColumn.GetText()));
+					Screens.QuickTableItem item = new Screens.QuickTableItem(Charting.Localization2.Translate(tableColumn.GetText()));
 					item.Tag = tableColumn;
 					// The check box mirrors the column's current visibility.
 					item.IsChecked = tableColumn.IsVisible;
@@ -244,15 +244,15 @@ namespace QuickTableControls
 
 		private void SetupRow(TableRow row)
 		{
-			row.Cells[1, true].UseColumnStyle = false;
+			row.Cells[1, true].IsEnabled = false;
 			row.Cells[1, true].Style = new CellStyle();
-			row.Cells[1, true].Style.EditorType = 4;
+			row.Cells[1, true].Style.Kind = 4;
 			// Only formula columns get a remove button in cell 4.
 			if ((row.Item as Screens.QuickTableItem).Tag is QuickTableColumn && ((QuickTableColumn)(row.Item as Screens.QuickTableItem).Tag).IsFormulaColumn)
 			{
 				row.Cells[4, true].Style = new CellStyle();
-				row.Cells[4, true].Style.EditorType = 174;
-				row.Cells[4, true].UseColumnStyle = false;
+				row.Cells[4, true].Style.Kind = 174;
+				row.Cells[4, true].IsEnabled = false;
 				row.Cells[4, true].Style.Image = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
 				row.Cells[4, true].Style.HoverImage = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
 			}
@@ -339,7 +339,7 @@ namespace QuickTableControls
 			tableColumns[1].FixedWidth = 21;
 			tableColumns[2].CellAlignment = System.Windows.Forms.DataGridViewContentAlignment.MiddleLeft;
 			AllowRowDrag = true;
-			CellBorderStyle = CellBorderStyle2.Horizontal;
+			CellBorder = CellBorderStyle2.Horizontal;
 			ShowFocusRectangle = false;
 			AfterEditItem += OnAfterEditItem;
 			SelectionChanged += OnSelectionChanged;

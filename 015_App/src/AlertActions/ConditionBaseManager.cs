@@ -86,12 +86,12 @@ namespace AlertActions
             conditionsTable.HorizontalScrollBar = false;
             conditionsTable.VerticalScrollBar = false;
             conditionsTable.HeaderVisible = false;
-            conditionsTable.EnableSelection = true;
+            conditionsTable.IsSelectable = true;
             conditionsTable.ApplyColorProfileToCells = true;
             conditionsTable.tableColumns[0].Visible = false;
             conditionsTable.tableColumns[6].Visible = false;
-            conditionsTable.GroupingEnabled = true;
-            conditionsTable.GroupCaptionProvider = GetGroupCaption;
+            conditionsTable.AllowGrouping = true;
+            conditionsTable.GroupTextProvider = GetGroupCaption;
             conditionsTable.DisplayMode = TableSelectionMode.Grouped;
             conditionsTable.SortColumnIndex = 6;
             conditionsTable.SelectionChanged += EventHandler;
@@ -150,37 +150,37 @@ namespace AlertActions
 
         public void Localize()
         {
-            advancedGroupPanel1.Text = Localizer.GetString("propertyScreen.alerts.QuickFilters");
+            advancedGroupPanel1.Text = Charting.Localization2.Translate("propertyScreen.alerts.QuickFilters");
 
             if (!String.IsNullOrEmpty(QuickFiltersCaption))
             {
-                conditionsTable.FilterText = Localizer.GetString(QuickFiltersCaption);
+                conditionsTable.FilterText = Charting.Localization2.Translate(QuickFiltersCaption);
             }
             if (!string.IsNullOrEmpty(CheckAllCaption))
             {
-                advancedCheckBox1.Text = Localizer.GetString(CheckAllCaption);
+                advancedCheckBox1.Text = Charting.Localization2.Translate(CheckAllCaption);
             }
 
             // Custom captions are localisation keys; without one, the default alert keys are used.
             if (!String.IsNullOrEmpty(AddConditionsTooltip))
             {
-                butAddOrder.Tooltip = Localizer.GetString(AddConditionsTooltip);
+                butAddOrder.Tooltip = Charting.Localization2.Translate(AddConditionsTooltip);
             }
             else
             {
-                butAddOrder.Tooltip = Localizer.GetString("propertyScreen.alerts.AddConditions.tooltip");
+                butAddOrder.Tooltip = Charting.Localization2.Translate("propertyScreen.alerts.AddConditions.tooltip");
             }
 
             if (!String.IsNullOrEmpty(ConditionsCaption))
             {
-                conditionsLabel.Text = Localizer.GetString(ConditionsCaption);
+                conditionsLabel.Text = Charting.Localization2.Translate(ConditionsCaption);
             }
             else
             {
-                conditionsLabel.Text = Localizer.GetString("propertyScreen.alerts.Conditions");
+                conditionsLabel.Text = Charting.Localization2.Translate("propertyScreen.alerts.Conditions");
             }
-            andMenuItem.Text = Localizer.GetString("propertyScreen.alerts.menuAnd");
-            orMenuItem.Text = Localizer.GetString("propertyScreen.alerts.menuOr");
+            andMenuItem.Text = Charting.Localization2.Translate("propertyScreen.alerts.menuAnd");
+            orMenuItem.Text = Charting.Localization2.Translate("propertyScreen.alerts.menuOr");
         }
 
         public void LoadAlert(Alert alert, ApplicationPanelBase panel)
@@ -193,7 +193,7 @@ namespace AlertActions
             // Sorting is switched off during the load and set back to the hidden column 6
             // afterwards; column 6 is also the grouping and sort column set in the constructor.
             conditionsTable.SortColumnIndex2 = -1;
-            var st = Core2.AppContext.AppSession().GetSessionSettings();
+            var st = Core2.AppContext.AppSession().GetSettings();
 
             // Text filter alerts get no condition rows and leave the check-all box as it was; the
             // table still ends up empty because of the reset above.
@@ -245,7 +245,7 @@ namespace AlertActions
                     for (int i = 0; i < presetScanner[0].Conditions.Count; i++)
                     {
                         var label = new AdvancedLabel();
-                        label.Text = Localizer.GetString(presetScanner[0].Conditions[i].Label);
+                        label.Text = Charting.Localization2.Translate(presetScanner[0].Conditions[i].Label);
                         label.Location = new Point(0, posY);
                         label.Size = new Size(200, 21);
                         label.Name = "name" + i;
@@ -300,7 +300,7 @@ namespace AlertActions
             // The group value is the text of the hidden column 6 and must parse as an integer
             // group id, or int.Parse throws.
             int index = int.Parse(groupValue);
-            var group = gridActiveMenu.FindGroup(index);
+            var group = gridActiveMenu.FindConditionGroup(index);
             // Only the alert's first group is captioned "IF"; every later group reads "OR", so
             // groups are OR-ed together while conditions inside one group are AND-ed.
             if (group != null && gridActiveMenu.Groups.Count > 0 && gridActiveMenu.Groups[0] == group)
@@ -428,7 +428,7 @@ namespace AlertActions
             {
                 gridActiveMenu.Actions.Add(property);
 
-                var fil = new ActionRow(property, Core2.AppContext.AppSession().GetSessionSettings());
+                var fil = new ActionRow(property, Core2.AppContext.AppSession().GetSettings());
                 var row = conditionsTable.GetOrCreateRow(fil);
                 if (row != null)
                 {
@@ -457,7 +457,7 @@ namespace AlertActions
             Condition2 menuItem = gridActiveMenu.CreateConditionInstance();
 
             group.Conditions.Add(menuItem);
-            var fil = new ConditionRow(menuItem, Core2.AppContext.AppSession().GetSessionSettings(), group);
+            var fil = new ConditionRow(menuItem, Core2.AppContext.AppSession().GetSettings(), group);
 
             var row = conditionsTable.GetOrCreateRow(fil);
             if (row != null)
@@ -482,8 +482,8 @@ namespace AlertActions
             if (index == 5 || index == -1)
             {
                 row.Cells[5, true].Style = new CellStyle();
-                row.Cells[5, true].Style.DataType = ButtonCellDataType;
-                row.Cells[5, true].UseTableStyle = false;
+                row.Cells[5, true].Style.Kind = ButtonCellDataType;
+                row.Cells[5, true].IsEnabled = false;
                 row.Cells[5, true].Style.Image = Core2.AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
                 row.Cells[5, true].Style.HoverImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
             }
@@ -491,8 +491,8 @@ namespace AlertActions
             if (index == 4 || index == -1)
             {
                 row.Cells[4, true].Style = new CellStyle();
-                row.Cells[4, true].Style.DataType = TextCellDataType;
-                row.Cells[4, true].UseTableStyle = false;
+                row.Cells[4, true].Style.Kind = TextCellDataType;
+                row.Cells[4, true].IsEnabled = false;
                 // A ComparingTypes entry per column index is either a QuickTableComparingType,
                 // where only Numeric switches the value cell to a number cell, or a Hashtable
                 // whose keys become a sorted drop-down list of allowed values. Columns without an
@@ -506,7 +506,7 @@ namespace AlertActions
                         {
                             if ((QuickTableComparingType)comparingTypes[vPro.ColumnIndex] == QuickTableComparingType.Numeric)
                             {
-                                row.Cells[4, true].Style.DataType = NumberCellDataType;
+                                row.Cells[4, true].Style.Kind = NumberCellDataType;
                             }
                         }
                         else
@@ -520,7 +520,7 @@ namespace AlertActions
 
                             items.Sort();
 
-                            row.Cells[4, true].Style.ListValues = items;
+                            row.Cells[4, true].Style.Items = items;
                         }
                     }
                 }
@@ -529,8 +529,8 @@ namespace AlertActions
             if (index == 2 || index == -1)
             {
                 row.Cells[2, true].Style = new CellStyle();
-                row.Cells[2, true].Style.DataType = ComboCellDataType;
-                row.Cells[2, true].UseTableStyle = false;
+                row.Cells[2, true].Style.Kind = ComboCellDataType;
+                row.Cells[2, true].IsEnabled = false;
                 row.Cells[2, true].Style.ItemObjects = propertyComboItems;
                 row.RefreshColumns(row.Item);
                 conditionsTable.RequestRepaint();
@@ -539,8 +539,8 @@ namespace AlertActions
             if (index == 3 || index == -1)
             {
                 row.Cells[3, true].Style = new CellStyle();
-                row.Cells[3, true].Style.DataType = ComboCellDataType;
-                row.Cells[3, true].UseTableStyle = false;
+                row.Cells[3, true].Style.Kind = ComboCellDataType;
+                row.Cells[3, true].IsEnabled = false;
 
                 // Numeric operators are the default; a true flag in ComboItemFlags at the column
                 // index switches to text operators. Indexes outside the list, or a null list, keep
@@ -604,7 +604,7 @@ namespace AlertActions
             set
             {
                 _filtersCheckBoxString = value;
-                advancedCheckBox1.Text = Localizer.GetString(_filtersCheckBoxString);
+                advancedCheckBox1.Text = Charting.Localization2.Translate(_filtersCheckBoxString);
                 advancedCheckBox1.Visible = true;
                 conditionsLabel.Visible = false;
             }
@@ -616,7 +616,7 @@ namespace AlertActions
             set
             {
                 _contentHeader = value;
-                conditionsLabel.Text = Localizer.GetString(_contentHeader);
+                conditionsLabel.Text = Charting.Localization2.Translate(_contentHeader);
             }
         }
 
@@ -626,7 +626,7 @@ namespace AlertActions
             set
             {
                 _addButtonTooltip = value;
-                butAddOrder.Tooltip = Localizer.GetString(_addButtonTooltip);
+                butAddOrder.Tooltip = Charting.Localization2.Translate(_addButtonTooltip);
             }
         }
 
@@ -636,7 +636,7 @@ namespace AlertActions
             set
             {
                 _gridTableFilterText = value;
-                conditionsTable.FilterText = Localizer.GetString(_gridTableFilterText);
+                conditionsTable.FilterText = Charting.Localization2.Translate(_gridTableFilterText);
             }
         }
 
@@ -660,7 +660,7 @@ namespace AlertActions
                     propertyComboItems = new List<object>();
                     for (int i = 0; i < comboItemTexts.Count; i++)
                     {
-                        if (!Localizer.IsExcluded(comboItemTexts[i]))
+                        if (!Localizer.IsHidden(comboItemTexts[i]))
                         {
                             propertyComboItems.Add(new Utils.ComboItem(comboItemTexts[i], i));
                         }

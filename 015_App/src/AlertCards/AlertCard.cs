@@ -176,7 +176,7 @@ namespace AlertCards
             commentLabel.Font = ft.GetNormalFont();
             statusLabel.Font = ft.GetNormalFont();
 
-            var theme = AppContext2.Current2().CurrentTheme;
+            var theme = AppContext2.Current2().ThemeColors;
             var cols = theme.Colors;
 
             symbolLabel.CustomForeColor  = cols.AlertCard_SymbolLabel_ForeColor;
@@ -245,10 +245,10 @@ namespace AlertCards
             // Inset by 1 pixel on each side, with a radius 5 less than the clip region, so the
             // 1-pixel border stays inside the rounded Region set in UpdateRegion. With the default
             // Radius of 19 the border corners use radius 14.
-            using (var graphicsPath = AppContext2.CreateRoundedPath(new Rectangle(1, 1, Width - 2, Height - 2), Radius - 5, RoundAngles.All, false))
+            using (var graphicsPath = AppHost.AppContext2.CreateRoundedPath(new Rectangle(1, 1, Width - 2, Height - 2), Radius - 5, RoundAngles.All, false))
             {
                 using (var pen = new Pen(
-                    AppContext2.Current2().CurrentTheme.Colors.AlertCard_HoveredBorderColor, 1))
+                    AppContext2.Current2().ThemeColors.Colors.AlertCard_HoveredBorderColor, 1))
                 {
                     pen.Alignment = PenAlignment.Inset;
                     e.Graphics.DrawPath(pen, graphicsPath);
@@ -280,7 +280,7 @@ namespace AlertCards
             if (Alert == null)
                 return;
 
-            var scheme = AppContext2.Current2().CurrentTheme.Colors;
+            var scheme = AppContext2.Current2().ThemeColors.Colors;
             statusLabel.CustomForeColor =
                 Alert.State == AlertState.Active ? 
                     scheme.AlertCard_StatusLabel_Active_ForeColor : 
@@ -298,14 +298,14 @@ namespace AlertCards
             if (Alert == null)
                 return;
 
-            statusLabel.Text = Localizer.GetString(EnumText.GetTextKey<AlertState>(Alert.State));
+            statusLabel.Text = Charting.Localization2.Translate(EnumText.GetTextKey<AlertState>(Alert.State));
         }
 
         private void UpdateRegion()
         {
             // The Region clips both painting and hit testing to the rounded shape. It is rebuilt
             // on each size change because it is computed from ClientRectangle.
-            using (var graphicsPath = AppContext2.CreateRoundedPath(ClientRectangle, Radius, RoundAngles.All, false))
+            using (var graphicsPath = AppHost.AppContext2.CreateRoundedPath(ClientRectangle, Radius, RoundAngles.All, false))
             {
                 Region = new Region(graphicsPath);
             }

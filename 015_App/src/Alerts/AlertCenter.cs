@@ -6,11 +6,11 @@ namespace Alerts
     /// </summary>
     public static class AlertCenter
     {
-        private static string caption = Resources.Localizer.GetString("screen.Alerts");
+        private static string caption = Charting.Localization2.Translate("screen.Alerts");
 
         public static void LocalizeTexts()
         {
-            caption = Resources.Localizer.GetString("screen.Alerts");
+            caption = Charting.Localization2.Translate("screen.Alerts");
         }
     }
 }

@@ -78,13 +78,13 @@ namespace AllocationModels
                         return
                             Utils.FormatDateTimeFromMillis
                             (
-                                Calculations != null
-                                ? Calculations.ConvertToLocalTime(model.GetCreationDate(), Core2.AppContext.AppSession().AccountData.DCache)
+                                SessionSettings != null
+                                ? SessionSettings.ToLocalTime(model.GetCreationDate(), Core2.AppContext.AppSession().AccountData.DCache)
                                 : model.GetCreationDate()
                             );
                     }
 
-                    return Localizer.GetString("general.N_A");
+                    return Charting.Localization2.Translate("general.N_A");
 
                 default:
                     return string.Empty;

@@ -60,7 +60,7 @@ namespace AllocationModels
 			switch (column)
 			{
 			case 0:
-				return Localizer.GetString("screen.PortfolioManagement.ModelDetails.Overview.Allocation.Total");
+				return Charting.Localization2.Translate("screen.PortfolioManagement.ModelDetails.Overview.Allocation.Total");
 			case 6:
 				// Shows two decimals, so 99.999 shows as "100.00%" while UpdateTotalColor still
 				// paints it red.
@@ -140,7 +140,7 @@ namespace AllocationModels
 				{
 					return Instrument.DisplayName;
 				}
-				return Localizer.GetString("screen.PortfolioManagement.ModelDetails.Cash");
+				return Charting.Localization2.Translate("screen.PortfolioManagement.ModelDetails.Cash");
 			case 1:
 				return Instrument?.TradingExchange ?? string.Empty;
 			case 2:
@@ -148,15 +148,15 @@ namespace AllocationModels
 			case 3:
 				if (Instrument == null)
 				{
-					return Localizer.GetString("general.N_A");
+					return Charting.Localization2.Translate("general.N_A");
 				}
 				return InstrumentImageProvider.GetCountryName(Instrument.CountryId) ?? string.Empty;
 			case 4:
 				// Called even when Instrument is null (the cash row), so it relies on these
 				// helpers handling null.
-				return InstrumentList.GetSector(Instrument) ?? Localizer.GetString("general.N_A");
+				return InstrumentList.GetSector(Instrument) ?? Charting.Localization2.Translate("general.N_A");
 			case 5:
-				return InstrumentList.GetIndustry(Instrument) ?? Localizer.GetString("general.N_A");
+				return InstrumentList.GetIndustry(Instrument) ?? Charting.Localization2.Translate("general.N_A");
 			case 6:
 				return Allocation.GetPercentage().ToString("N2") + "%";
 			case 7:
@@ -175,7 +175,7 @@ namespace AllocationModels
 			// object is changed in place.
 			if (i == 8)
 			{
-				columnParams.IsHidden = true;
+				columnParams.Hidden = true;
 			}
 			return columnParams;
 		}

@@ -33,13 +33,6 @@ namespace AppPaths
 		{
 		}
 
-		/// <summary>The choices or extra parameters of the field (its Items).</summary>
-		public object[] Options
-		{
-			get { return Items; }
-			set { Items = value; }
-		}
-
 		/// <summary>The field's extra parameters (its Items: e.g. the on / off texts of a toggle) in the method form the editors use.</summary>
 		public object[] GetParams() { return Items; }
 
@@ -58,29 +51,6 @@ namespace AppPaths
 		public int GetDecimalPlaces() { return DecimalPlaces; }
 
 		public com.TalnoNor.Trading.util.FileTypesClassifier GetFileType() { return FileType; }
-
-		/// <summary>How the field's file editor picks its path (open a file, save a file or a folder: SelectorType).</summary>
-		public com.TalnoNor.Trading.util.FileFolderSelectorType FileDialogMode
-		{
-			get { return SelectorType; }
-		}
-
-		/// <summary>The names of the fields whose state follows this one (DependentNames).</summary>
-		public System.Collections.Generic.List<string> RelatedFields
-		{
-			get { return DependentNames; }
-		}
-
-		public System.Collections.Generic.List<string> Listeners
-		{
-			get { return DependentNames; }
-		}
-
-		/// <summary>The same names as the settings form reads them before it applies the dependencies (ApplyDependencies walks them).</summary>
-		public System.Collections.Generic.List<string> Dependencies
-		{
-			get { return DependentNames; }
-		}
 
 		/// <summary>
 		/// Updates the fields of the list that depend on the field (ApplyDependencies); false when
@@ -121,12 +91,6 @@ namespace AppPaths
 		{
 			get { return (PropertyFlags)base.Flags; }
 			set { base.Flags = (int)value; }
-		}
-
-		/// <summary>The names of the fields that follow this one (the form enables or shows them by its value).</summary>
-		public System.Collections.Generic.List<string> DependentFields
-		{
-			get { return ActiveDependencies; }
 		}
 
 		/// <summary>

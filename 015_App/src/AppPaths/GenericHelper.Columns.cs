@@ -8,7 +8,7 @@ namespace AppPaths
         /// </summary>
         public static bool IsIgnoredColumn(string key)
         {
-            return string.IsNullOrEmpty(key) || global::Localization.Localizer.GetString(key, "en") == "#hidden#";
+            return string.IsNullOrEmpty(key) || Charting.Localization2.TranslateIn(key, "en") == "#hidden#";
         }
     }
 }

@@ -8,7 +8,7 @@ namespace AppPaths
         /// </summary>
         public static string ErrorCaption()
         {
-            return global::Localization.Localizer.GetString(global::App.Localization.LocalizationKeys.GeneralMessageBoxError);
+            return Charting.Localization2.Translate(global::App.Localization.LocalizationKeys.GeneralMessageBoxError);
         }
 
         /// <summary>
@@ -17,7 +17,7 @@ namespace AppPaths
         /// </summary>
         public static string WarningCaption()
         {
-            return global::Localization.Localizer.GetString("builder.mainform.Warning");
+            return Charting.Localization2.Translate("builder.mainform.Warning");
         }
     }
 }

@@ -29,9 +29,5 @@ namespace AppPaths
     /// <summary>The brushes of the theme colours (ChartStyles.BrushCache: one solid brush kept per colour).</summary>
     public static class BrushCache
     {
-        public static System.Drawing.SolidBrush GetBrush(System.Drawing.Color color)
-        {
-            return global::ChartStyles.BrushCache.GetBrush(color);
-        }
     }
 }

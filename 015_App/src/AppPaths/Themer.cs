@@ -8,9 +8,5 @@ namespace AppPaths
     /// </summary>
     public static class Themer
     {
-        public static SolidBrush GetBrushFromString(Color color)
-        {
-            return ChartStyles.BrushCache.GetSolidBrush(color);
-        }
     }
 }

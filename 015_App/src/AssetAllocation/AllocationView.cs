@@ -77,7 +77,7 @@ namespace AssetAllocation
 			allocationTable.AllowTotal = false;
 			allocationTable.AllowReorder = false;
 			allocationTable.ShowToolbar = false;
-			allocationTable.AllowColumnMenu = false;
+			allocationTable.ShowColumnMenu = false;
 			// Rows are ordered by column 8, the SortIndex that SortRows assigns, so they keep the
 			// SortRows order rather than an order the user picks.
 			allocationTable.SortColumnIndex = 8;
@@ -140,7 +140,7 @@ namespace AssetAllocation
 
 		private void OnAddAssetClick(object sender, EventArgs e)
 		{
-			List<GAIB> instrumentsInUse = modelAccount.GetInstrumentsInUse();
+			List<GAIB> instrumentsInUse = modelAccount.GetInstruments();
 			// The filter hides instruments that are not model types and instruments the model
 			// already holds, so one instrument cannot be added twice.
 			List<InstrumentDescription> list = AdvancedSymbolLookupDropDownForm.SelectInstruments(SymbolLookupOptions.Create(default(InstrumentSortType) /* the lookup's default listing (by symbol) */, (GAIB x) => !InstrumentTypeRules.IsModelInstrumentType(x.InstrType) || instrumentsInUse.Contains(x)), null, true, null, false, true, LookupMode.Default);
@@ -161,7 +161,7 @@ namespace AssetAllocation
 				// A new asset starts at 0%, so adding one leaves the total unchanged.
 				allocation.SetPercentage(0.0);
 				modelAccount.AddAllocation(allocation);
-				ApplyCellStyles(allocationTable.GetOrCreateRow(new AllocationRow(allocation, context?.GetSessionSettings())));
+				ApplyCellStyles(allocationTable.GetOrCreateRow(new AllocationRow(allocation, context?.GetSettings())));
 			}
 			SortRows();
 			allocationTable.IsLiveUpdating = false;
@@ -173,9 +173,9 @@ namespace AssetAllocation
 		{
 			if (titleLabel != null)
 			{
-				titleLabel.Text = Localizer.GetString("screen.PortfolioManagement.ModelDetails.Overview.Allocation.Lablel.AssetAllocation");
+				titleLabel.Text = Charting.Localization2.Translate("screen.PortfolioManagement.ModelDetails.Overview.Allocation.Lablel.AssetAllocation");
 			}
-			ToolTipManager.Current2().SetToolTip(addAssetButton, Localizer.GetString("screen.PortfolioManagement.ModelDetails.Overview.Allocation.Button.AddAsset.Tooltip"), false, false);
+			ToolTipManager.Current().SetToolTip(addAssetButton, Charting.Localization2.Translate("screen.PortfolioManagement.ModelDetails.Overview.Allocation.Button.AddAsset.Tooltip"), false, false);
 			allocationTable?.Localize();
 		}
 
@@ -216,7 +216,7 @@ namespace AssetAllocation
 			cashAllocation.SetTradableId("-1");
 			cashAllocation.SetRouteId(-1);
 			cashAllocation.SetPercentage(modelAccount.GetCashAllocation());
-			ApplyCellStyles(allocationTable.GetOrCreateRow(new AllocationRow(cashAllocation, context?.GetSessionSettings())));
+			ApplyCellStyles(allocationTable.GetOrCreateRow(new AllocationRow(cashAllocation, context?.GetSettings())));
 			List<ModelAllocation> allocations = modelAccount.GetAllocations();
 			for (int i = 0; i < allocations.Count; i++)
 			{
@@ -228,11 +228,11 @@ namespace AssetAllocation
 					allocation.SetInstrument(((InstrumentCache)context.Caches.GetInstrumentCache()).GetNonFixedInstrumentByTradableIdRouteId(result, allocation.GetRouteId().Value));
 					if (allocation.GetInstrument() != null)
 					{
-						ApplyCellStyles(allocationTable.GetOrCreateRow(new AllocationRow(allocation, context?.GetSessionSettings())));
+						ApplyCellStyles(allocationTable.GetOrCreateRow(new AllocationRow(allocation, context?.GetSettings())));
 					}
 				}
 			}
-			allocationTable.GetOrCreateRow(new TotalRow(context?.GetSessionSettings()));
+			allocationTable.GetOrCreateRow(new TotalRow(context?.GetSettings()));
 			SortRows();
 			allocationTable.IsLiveUpdating = false;
 			allocationTable.CollectUpdateColumns();
@@ -349,13 +349,13 @@ namespace AssetAllocation
 				{
 				case 6:
 					style = new CellStyle();
-					style.EditorType = 1;
+					style.Kind = 1;
 					style.Minimum = 0m;
 					style.Maximum = new decimal(100);
 					// Sets the step to 0.01 (1 scaled by 10^-2), matching the two decimal places.
 					style.Increment = new decimal(1, 0, 0, isNegative: false, 2);
 					style.DecimalPlaces = 2;
-					row.Cells[i, true].UseDefaultStyle = false;
+					row.Cells[i, true].IsEnabled = false;
 					row.Cells[i, true].Style = style;
 					break;
 				case 7:
@@ -364,10 +364,10 @@ namespace AssetAllocation
 					if (allocation.GetInstrument() != null)
 					{
 						style = new CellStyle();
-						style.EditorType = 174;
+						style.Kind = 174;
 						style.Image = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
 						style.HoverImage = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
-						row.Cells[i, true].UseDefaultStyle = false;
+						row.Cells[i, true].IsEnabled = false;
 						row.Cells[i, true].Style = style;
 					}
 					break;
@@ -484,7 +484,7 @@ namespace AssetAllocation
 		{
 			if (titleLabel != null)
 			{
-				titleLabel.Text = Localizer.GetString("screen.PortfolioManagement.ModelDetails.Overview.General.Lablel.General");
+				titleLabel.Text = Charting.Localization2.Translate("screen.PortfolioManagement.ModelDetails.Overview.General.Lablel.General");
 			}
 			generalTable?.Localize();
 		}
@@ -497,7 +497,7 @@ namespace AssetAllocation
 		public void LoadGeneralSettings()
 		{
 			generalTable.ResetRows();
-			ApplyCellStyles(generalTable.GetOrCreateRow(new ModelOverviewItem(modelAccount, context?.GetSessionSettings())));
+			ApplyCellStyles(generalTable.GetOrCreateRow(new ModelOverviewItem(modelAccount, context?.GetSettings())));
 		}
 
 		public void CancelGridEdit()
@@ -533,11 +533,11 @@ namespace AssetAllocation
 				case 0:
 				case 1:
 					style = new CellStyle();
-					style.EditorType = 3;
+					style.Kind = 3;
 					break;
 				case 2:
 					style = new CellStyle();
-					style.EditorType = 1;
+					style.Kind = 1;
 					style.Minimum = 0m;
 					style.Maximum = new decimal(100);
 					style.Increment = new decimal(1, 0, 0, isNegative: false, 2);
@@ -546,7 +546,7 @@ namespace AssetAllocation
 				}
 				if (style != null)
 				{
-					row.Cells[i, true].UseDefaultStyle = false;
+					row.Cells[i, true].IsEnabled = false;
 					row.Cells[i, true].Style = style;
 				}
 			}

@@ -15,7 +15,7 @@ namespace Attachments {
 		}
 
 		public AttachmentControl() {
-			guid = GuidFactory.Create();
+			guid = GuidFactory.NewGuid();
 			InitializeComponent();
 		}
 

@@ -27,39 +27,6 @@ namespace Bindings2
             get { return (Control)OwnerForm ?? UiThreadControl; }
         }
 
-        public static Control MainWindow
-        {
-            get { return MainControl; }
-        }
-
-        /// <summary>UiThreadControl under the names the panels invoke on it by.</summary>
-        public static Control SyncControl
-        {
-            get { return UiThreadControl; }
-        }
-
-        public static Control InvokeTarget
-        {
-            get { return UiThreadControl; }
-        }
-
-        public static Control MainForm
-        {
-            get { return UiThreadControl; }
-        }
-
-        /// <summary>The same UI thread control as the option trader's info control queues its repaint on (Owner) and
-        /// the full logs fall back to for BeginInvoke when a panel has no handle yet (MainBar).</summary>
-        public static Control Owner
-        {
-            get { return UiThreadControl; }
-        }
-
-        public static Control MainBar
-        {
-            get { return UiThreadControl; }
-        }
-
         /// <summary>The control to invoke on while there is no UI thread control yet: the form that owns the dialogs.</summary>
         public static Control DefaultControl
         {
@@ -172,16 +139,6 @@ namespace Bindings2
             return true;
         }
 
-        public static bool SelectByValue(object combo, object value)
-        {
-            return SelectValue(combo, value);
-        }
-
-        public static bool SelectItemByValue(object combo, object value)
-        {
-            return SelectValue(combo, value);
-        }
-
         public static void SetSelectedValue(object combo, object value)
         {
             SelectValue(combo, value);
@@ -214,11 +171,6 @@ namespace Bindings2
                     return;
                 }
             }
-        }
-
-        public static void SetSelectedComboItem(object combo, string text)
-        {
-            setComboText(combo, text);
         }
 
         /// <summary>Selects this item (or the item with this value).</summary>
@@ -288,11 +240,6 @@ namespace Bindings2
             FillEnum<T>(combo, null);
         }
 
-        public static void gfp(object combo, object item)
-        {
-            SelectItem(combo, item);
-        }
-
         #endregion
 
         #region Menus, drawing, help
@@ -349,15 +296,9 @@ namespace Bindings2
             }
         }
 
-        /// <summary>Shows the help page of a topic (a localized key naming the page).</summary>
-        public static void ShowHelp(string topic)
-        {
-            OpenUrl(topic);
-        }
-
         public static void ShowHelp(Control parent, string topic)
         {
-            ShowHelp(topic);
+            OpenUrl(topic);
         }
 
         /// <summary>
@@ -366,7 +307,7 @@ namespace Bindings2
         /// </summary>
         private static string HelpPageUrl(string topic)
         {
-            string page = Localization.Localizer.GetString(topic);
+            string page = Charting.Localization2.Translate(topic);
             if (string.IsNullOrEmpty(page))
                 page = topic;
             if (Uri.IsWellFormedUriString(page, UriKind.Absolute))

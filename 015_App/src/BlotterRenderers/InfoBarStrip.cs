@@ -38,12 +38,12 @@ namespace BlotterRenderers
             tickCounter = 0;
             contentWidth = 0;
             contextMenu = new ChartActionToolStrip();
-            contextMenu.Renderer = Core2.__n3f26cdcbbf4cbffec763e1a9.__n1726a305706235c2965a0b20();
+            contextMenu.Renderer = Core2.__n3f26cdcbbf4cbffec763e1a9.Current2();
             ContextMenuStrip = contextMenu;
             tapeRollingItem = new ToolStripMenuItem
             {
                 Name = "tapeRolling",
-                Text = Resources.Localizer.GetString("InfoBar.contextMenu.tapeRolling"),
+                Text = Charting.Localization2.Translate("InfoBar.contextMenu.tapeRolling"),
                 Checked = DataCollection.TapeRolling
             };
             tapeRollingItem.Click += OnTapeRollingClick;
@@ -52,14 +52,14 @@ namespace BlotterRenderers
             var item = new ToolStripMenuItem
             {
                 Name = "customize",
-                Text = Resources.Localizer.GetString("InfoBar.contextMenu.customize")
+                Text = Charting.Localization2.Translate("InfoBar.contextMenu.customize")
             };
             item.Click += OnCustomizeClick;
             contextMenu.Items.Add(item);
             // Height 36 at y 1 matches the view area below; x and width are set once layout has
             // run.
             contentRect = new Rectangle(0, 1, 0, 36);
-            moveThread = Core2.ThreadPool2.__n4743aa14774120655797f80f(new WaitCallback(MoveThreadProc));
+            moveThread = Core2.ThreadPool2.StartThread(new WaitCallback(MoveThreadProc));
             moveThread.Name = "InfoBar_MoveThread";
             needsRedraw = true;
         }
@@ -71,7 +71,7 @@ namespace BlotterRenderers
             {
                 return
                     !Core2.AppContext.AppSession().AccountData.
-                    __n9d581b699a5ab479f645985c("FUNCTION_USERSADMIN") &&
+                    IsFunctionAllowed("FUNCTION_USERSADMIN") &&
                     !Core2.FeatureToggles.__ndcc266145057cb3df7889251();
             }
         }
@@ -112,7 +112,7 @@ namespace BlotterRenderers
                     // cache still resolves; any other entry is removed.
                     if (!(symbolsItem.Items[i] is SymbolEntry symbolEntry) ||
                         symbolEntry.Instrument == null ||
-                        ((global::App.DataSource.InstrumentCache)Core2.AppContext.AppSession().AccountData.__nd46f66c1183f27a705a3e7aa())
+                        ((global::App.DataSource.InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache())
                         .GetByDescription(symbolEntry.Instrument) != null) continue;
                     DataCollection.RemoveItem(symbolEntry);
                     // The removal shifts the later entries down one slot, so the index steps back
@@ -122,7 +122,7 @@ namespace BlotterRenderers
             }
             if (DataCollection[com.TalnoNor.Trading.cache.InfoBarDataType.Account] is AccountInfoBarItem accountItem)
             {
-                accountItem.Visible = Core2.AppContext.AppSession().AccountData.__n9d581b699a5ab479f645985c("FUNCTION_ACCOUNTS");
+                accountItem.Visible = Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_ACCOUNTS");
                 if (accountItem.Visible)
                 {
                     for (var i = 0; i < accountItem.Items.Count; i++)
@@ -131,7 +131,7 @@ namespace BlotterRenderers
                         foreach (var text in accountItem.Accounts)
                         {
                             var account = Core2.AppContext.AppSession().AccountData
-                                .__n0b99000dc1daeae97c2eac74().lQwB(text);
+                                .GetAccountCache().lQwB(text);
                             if (text != null || com.TalnoNor.Trading.cache.Account.IsAllLookupAccount(account))
                                 list.Add(account);
                         }
@@ -456,7 +456,7 @@ namespace BlotterRenderers
                 var toolStripItem = (ToolStripItem)obj;
                 if (!(toolStripItem is ToolStripSeparator))
                 {
-                    toolStripItem.Text = Resources.Localizer.GetString("InfoBar.contextMenu." +
+                    toolStripItem.Text = Charting.Localization2.Translate("InfoBar.contextMenu." +
                                                        toolStripItem.Name);
                 }
             }

@@ -183,13 +183,13 @@ namespace BlotterTabs
 			tabControl.Controls.Add(tabRootPanel);
 			// The tab's enabled state is copied once from the control and does not follow later
 			// changes.
-			AdvancedTabItem tabItem = new AdvancedTabItem(Localizer.GetString(localizeKey))
+			AdvancedTabItem tabItem = new AdvancedTabItem(Charting.Localization2.Translate(localizeKey))
 			{
 				Enabled = control.Enabled
 			};
 			tabItem.AttachedControl = tabRootPanel;
 			tabItem.AllowClose = false;
-			tabItem.Tooltip = (string.IsNullOrEmpty(tooltipLocalizeKey) ? null : Localizer.GetString(tooltipLocalizeKey));
+			tabItem.Tooltip = (string.IsNullOrEmpty(tooltipLocalizeKey) ? null : Charting.Localization2.Translate(tooltipLocalizeKey));
 			tabStrip.TabItems.AddItem(tabItem);
 			tabRootPanel.Controls.Add(control);
 			// Every added tab reselects the first tab, so after setup tab 0 is shown.
@@ -225,14 +225,14 @@ namespace BlotterTabs
 		{
 			for (int i = 0; i < optionTableTabNames.Count; i++)
 			{
-				tabStrip.TabItems[i].Text = Localizer.GetString(optionTableTabNames[i]);
+				tabStrip.TabItems[i].Text = Charting.Localization2.Translate(optionTableTabNames[i]);
 			}
 			for (int j = 0; j < optionTableTabTooltips.Count; j++)
 			{
 				// Tabs added without a tooltip key keep a null tooltip across language changes.
 				if (!string.IsNullOrEmpty(optionTableTabTooltips[j]))
 				{
-					tabStrip.TabItems[j].Tooltip = Localizer.GetString(optionTableTabTooltips[j]);
+					tabStrip.TabItems[j].Tooltip = Charting.Localization2.Translate(optionTableTabTooltips[j]);
 				}
 			}
 			tabStrip?.Refresh();

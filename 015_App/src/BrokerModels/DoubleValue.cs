@@ -23,12 +23,12 @@ namespace BrokerModels
 
 		public string GetText()
 		{
-			return Resources.Localizer.GetString(textKey);
+			return Charting.Localization2.Translate(textKey);
 		}
 
 		public string GetTooltip()
 		{
-			return Resources.Localizer.GetString(tooltipKey);
+			return Charting.Localization2.Translate(tooltipKey);
 		}
 
 		public double GetValue()

@@ -23,7 +23,7 @@ namespace Browsing
 			}
 			Utils.LogException(e.InitializationException, "WebView2 error");
 			Window window = sender is DependencyObject element ? Window.GetWindow(element) : null;
-			string text = global::Localization.Localizer.GetText("WebView2.InitializationError") + "\n" + RuntimeDownloadUrl;
+			string text = Charting.Localization2.Translate("WebView2.InitializationError") + "\n" + RuntimeDownloadUrl;
 			if (window != null)
 			{
 				MessageBox.Show(window, text, window.Title, MessageBoxButton.OK, MessageBoxImage.Error);

@@ -10,17 +10,5 @@ namespace Builder
         {
             get { return SelectedResult != null ? SelectedResult.PerformItems : null; }
         }
-
-        /// <summary>The main instrument of the test (the one the combo of the back tester shows first).</summary>
-        internal GAIB MainInstrument
-        {
-            get { return Instrument; }
-        }
-
-        /// <summary>The test's other instruments, in the order the back tester's combo lists them after the main one.</summary>
-        internal System.Collections.Generic.List<com.TalnoNor.Trading.util.ScripItemBackTestingData> OtherInstruments
-        {
-            get { return additionalInstruments; }
-        }
     }
 }

@@ -210,7 +210,7 @@ namespace Builder
 
 			// The default trigger mode comes from a setting: Trades only when the setting is the
 			// string "true", otherwise BidAsk.
-			orderTriggerMode = (Localizer.GetSetting("builder.executionTradesByDefault", "en") == "true") ? OrderTriggerMode.Trades : OrderTriggerMode.BidAsk;
+			orderTriggerMode = (Localization2.TranslateIn("builder.executionTradesByDefault", "en") == "true") ? OrderTriggerMode.Trades : OrderTriggerMode.BidAsk;
 			cancelDayOrdersTime = new TimeSpan(16, 0, 0);
 			useGradient = true;
 			useSharing = true;
@@ -252,7 +252,7 @@ namespace Builder
 				{
 					// With no default instrument, the first instrument in the loaded database is
 					// used. Failures are swallowed, so Instrument may stay null.
-					InstrumentDatabase c = new InstrumentDatabase((InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstruments());
+					InstrumentDatabase c = new InstrumentDatabase((InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache());
 					c.LoadInstruments(null);
 					Instrument = c.Instruments.Count > 0 ? c.Instruments[0] : null;
 				}
@@ -304,7 +304,7 @@ namespace Builder
 			// on this when it decides whether to reverse incoming data.
 			optimizeFields.Reverse();
 
-			noneLabel = Localizer.GetString("builder.properties.PropNone");
+			noneLabel = Localization2.Translate("builder.properties.PropNone");
 		}
 
 		protected virtual GAIB GetDefaultInstrument()
@@ -312,9 +312,9 @@ namespace Builder
 			try
 			{
 				InstrumentDescription def = InstrumentDescription.DefaultInstrumentDescription;
-				if (editorsPanel != null && editorsPanel.DefaultInstrument != null)
+				if (editorsPanel != null && editorsPanel.Symbol != null)
 				{
-					def = editorsPanel.DefaultInstrument;
+					def = editorsPanel.Symbol;
 				}
 				if (Core2.AppContext.AppSession() == null)
 				{
@@ -322,10 +322,10 @@ namespace Builder
 				}
 				// The lookup tries the panel's default description first, then the global default,
 				// and finally the first instrument in portfolio sort order.
-				GAIB gaib = ((InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstruments()).GetByDescription(def);
+				GAIB gaib = ((InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache()).GetByDescription(def);
 				if (gaib == null)
 				{
-					List<GAIB> list = ((InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstruments()).GetAllInstruments(); // the cache's instruments in its sort order
+					List<GAIB> list = ((InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache()).GetAllInstruments(); // the cache's instruments in its sort order
 					if (list != null && list.Count > 0)
 					{
 						gaib = list[0];
@@ -347,7 +347,7 @@ namespace Builder
 			{
 				if (Instrument == null) return;
 
-				GAIB dbi = ((InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstruments()).GetByDescription(Instrument.InstrumentDescription);
+				GAIB dbi = ((InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache()).GetByDescription(Instrument.InstrumentDescription);
 				// If the instrument is no longer in the cache, the exception is logged and
 				// Instrument keeps its old object.
 				if (dbi == null) throw new InvalidOperationException();
@@ -727,24 +727,24 @@ namespace Builder
 				// Instrument is assumed to be non-null here. If it is null this throws, and the
 				// caller's handler logs it.
 				PropertyItem prop = new PropertyItem("Symbol", Instrument.InstrumentDescription, 55, "property.General");
-				prop.SetDisplayName(Localizer.GetString("builder.panel.properties.Symbol"));
-				prop.Description = Localizer.GetString("builder.panel.properties.Symbol.Info");
+				prop.SetDisplayName(Localization2.Translate("builder.panel.properties.Symbol"));
+				prop.Description = Localization2.Translate("builder.panel.properties.Symbol.Info");
 				prop.LinkedProperties = new List<string> { "OrderTriggerMode" };
 				prop.PropertyOrder = 100;
 				prop.SetParentCategory("3_back_set");
 				list.Add(prop);
 
 				prop = new PropertyItem("TFInfo", timeFrame, 175, "property.General");
-				prop.SetDisplayName(Localizer.GetString("builder.panel.properties.Time Frame"));
-				prop.Description = Localizer.GetString("builder.panel.properties.Time Frame.Info");
+				prop.SetDisplayName(Localization2.Translate("builder.panel.properties.Time Frame"));
+				prop.Description = Localization2.Translate("builder.panel.properties.Time Frame.Info");
 				prop.ArgAsObject = new object[] { false };
 				prop.PropertyOrder = 110;
 				prop.SetParentCategory("3_back_set");
 				list.Add(prop);
 
 				prop = new PropertyItem("Range", (int)rangeType, 185, "property.General");
-				prop.SetDisplayName(Localizer.GetString("builder.panel.properties.Range"));
-				prop.Description = Localizer.GetString("builder.panel.properties.Range.Info");
+				prop.SetDisplayName(Localization2.Translate("builder.panel.properties.Range"));
+				prop.Description = Localization2.Translate("builder.panel.properties.Range.Info");
 				prop.PropertyOrder = 115;
 				prop.SetParentCategory("3_back_set");
 				prop.LinkedProperties = new List<string> { "RangeTime" };
@@ -752,66 +752,66 @@ namespace Builder
 				prop.ArgAsObject = new object[]
 				{
 					new Utils.ComboItem(
-						Localizer.GetString("builder.panel.properties.RangeRunning.Day"),
+						Localization2.Translate("builder.panel.properties.RangeRunning.Day"),
 						(int)RangeType.Day
 					),
 					new Utils.ComboItem(
-						Localizer.GetString("builder.panel.properties.RangeRunning.ThreeDay"),
+						Localization2.Translate("builder.panel.properties.RangeRunning.ThreeDay"),
 						(int)RangeType.ThreeDay
 					),
 					new Utils.ComboItem(
-						Localizer.GetString("builder.panel.properties.RangeRunning.FiveDay"),
+						Localization2.Translate("builder.panel.properties.RangeRunning.FiveDay"),
 						(int)RangeType.FiveDay
 					),
 					new Utils.ComboItem(
-						Localizer.GetString("builder.panel.properties.RangeRunning.TenDay"),
+						Localization2.Translate("builder.panel.properties.RangeRunning.TenDay"),
 						(int)RangeType.TenDay
 					),
 					new Utils.ComboItem(
-						Localizer.GetString("builder.panel.properties.RangeRunning.FifteenDay"),
+						Localization2.Translate("builder.panel.properties.RangeRunning.FifteenDay"),
 						(int)RangeType.FifteenDay
 					),
 					new Utils.ComboItem(
-						Localizer.GetString("builder.panel.properties.RangeRunning.TwentyDay"),
+						Localization2.Translate("builder.panel.properties.RangeRunning.TwentyDay"),
 						(int)RangeType.TwentyDay
 					),
 					new Utils.ComboItem(
-						Localizer.GetString("builder.panel.properties.RangeRunning.Month"),
+						Localization2.Translate("builder.panel.properties.RangeRunning.Month"),
 						(int)RangeType.Month
 					),
 					new Utils.ComboItem(
-						Localizer.GetString("builder.panel.properties.RangeRunning.TwoMonth"),
+						Localization2.Translate("builder.panel.properties.RangeRunning.TwoMonth"),
 						(int)RangeType.TwoMonth
 					),
 					new Utils.ComboItem(
-						Localizer.GetString("builder.panel.properties.RangeRunning.ThreeMonth"),
+						Localization2.Translate("builder.panel.properties.RangeRunning.ThreeMonth"),
 						(int)RangeType.ThreeMonth
 					),
 					new Utils.ComboItem(
-						Localizer.GetString("builder.panel.properties.RangeRunning.SixMonth"),
+						Localization2.Translate("builder.panel.properties.RangeRunning.SixMonth"),
 						(int)RangeType.SixMonth
 					),
 					new Utils.ComboItem(
-						Localizer.GetString("builder.panel.properties.RangeRunning.Year"),
+						Localization2.Translate("builder.panel.properties.RangeRunning.Year"),
 						(int)RangeType.Year
 					),
 					new Utils.ComboItem(
-						Localizer.GetString("builder.panel.properties.RangeRunning.FiveYear"),
+						Localization2.Translate("builder.panel.properties.RangeRunning.FiveYear"),
 						(int)RangeType.FiveYear
 					),
 					new Utils.ComboItem(
-						Localizer.GetString("builder.panel.properties.RangeRunning.TenYear"),
+						Localization2.Translate("builder.panel.properties.RangeRunning.TenYear"),
 						(int)RangeType.TenYear
 					),
 					new Utils.ComboItem(
-						Localizer.GetString("builder.panel.properties.RangeRunning.Custom"),
+						Localization2.Translate("builder.panel.properties.RangeRunning.Custom"),
 						(int)RangeType.Custom
 					),
 				};
 				list.Add(prop);
 
 				prop = new PropertyItem("RangeTime", new Tuple<DateTime, DateTime>(rangeStart, rangeEnd), 227, "property.General");
-				prop.SetDisplayName(Localizer.GetString("builder.panel.properties.RangeTime"));
+				prop.SetDisplayName(Localization2.Translate("builder.panel.properties.RangeTime"));
 				prop.PropertyOrder = 120;
 				prop.SetParentCategory("3_back_set");
 				prop.DisplayCondition = (int)RangeType.Custom;
@@ -834,14 +834,14 @@ namespace Builder
 				// A copy of the list is handed to the grid, so edits reach additionalInstruments
 				// only through ApplyProperties.
 				PropertyItem prop = new PropertyItem("Additional Data", new List<ScripItemBackTestingData>(additionalInstruments), 176, "property.General");
-				prop.SetDisplayName(Localizer.GetString("builder.panel.properties.Additional Data"));
-				prop.Description = Localizer.GetString("builder.panel.properties.Additional Data.Info");
+				prop.SetDisplayName(Localization2.Translate("builder.panel.properties.Additional Data"));
+				prop.Description = Localization2.Translate("builder.panel.properties.Additional Data.Info");
 				prop.PropertyOrder = 105;
 				list.Add(prop);
 
 				prop = new PropertyItem("Balance, USD", balance, 1, "property.General");
-				prop.SetDisplayName(Localizer.GetString("builder.panel.properties.Balance"));
-				prop.Description = Localizer.GetString("builder.panel.properties.Balance.Info");
+				prop.SetDisplayName(Localization2.Translate("builder.panel.properties.Balance"));
+				prop.Description = Localization2.Translate("builder.panel.properties.Balance.Info");
 				prop.PropertyOrder = 130;
 				prop.SetMin(1);
 				prop.SetMax(999999999999);
@@ -853,35 +853,35 @@ namespace Builder
 				list.Add(prop);
 
 				prop = new PropertyItem("Balances", balances, 192, "property.General");
-				prop.SetDisplayName(Localizer.GetString("builder.panel.properties.Assets balance"));
+				prop.SetDisplayName(Localization2.Translate("builder.panel.properties.Assets balance"));
 				prop.PropertyOrder = 140;
 				prop.Enable = multiAsset;
 				list.Add(prop);
 
 				prop = new PropertyItem("Modelling shema", BuilderSettings.PeriodToLabel(modellingScheme), 27, "property.General");
-				prop.SetDisplayName(Localizer.GetString("builder.panel.properties.Modelling scheme"));
-				prop.Description = Localizer.GetString("builder.panel.properties.Modelling scheme.Info");
+				prop.SetDisplayName(Localization2.Translate("builder.panel.properties.Modelling scheme"));
+				prop.Description = Localization2.Translate("builder.panel.properties.Modelling scheme.Info");
 				prop.PropertyOrder = 150;
 				prop.SetStringArray(EnumToStrings(modellingScheme));
 				list.Add(prop);
 
 				prop = new PropertyItem("Latency", (int)latency.TotalMilliseconds, 0, "property.General");
-				prop.SetDisplayName(Localizer.GetString("builder.panel.properties.Latency"));
-				prop.Description = Localizer.GetString("builder.panel.properties.Latency.Info");
+				prop.SetDisplayName(Localization2.Translate("builder.panel.properties.Latency"));
+				prop.Description = Localization2.Translate("builder.panel.properties.Latency.Info");
 				prop.PropertyOrder = 160;
 				prop.SetMin(0);
 				prop.SetMax(999999999);
 				list.Add(prop);
 
 				prop = new PropertyItem("SessionTimeInterval", new Tuple<bool, Interval<TimeSpan>>(onlyMainSession, sessionTimeInterval), 216, "property.General");
-				prop.SetDisplayName(Localizer.GetString("builder.panel.properties.OnlyMainSession"));
-				prop.Description = Localizer.GetString("builder.panel.properties.OnlyMainSession.Info");
+				prop.SetDisplayName(Localization2.Translate("builder.panel.properties.OnlyMainSession"));
+				prop.Description = Localization2.Translate("builder.panel.properties.OnlyMainSession.Info");
 				prop.PropertyOrder = 170;
 				list.Add(prop);
 
 				prop = new PropertyItem("OrderTriggerMode", (int)orderTriggerMode, 185, "property.General");
-				prop.SetDisplayName(Localizer.GetString("builder.panel.properties.OrderTriggerMode"));
-				prop.Description = Localizer.GetString("builder.panel.properties.OrderTriggerMode.Info");
+				prop.SetDisplayName(Localization2.Translate("builder.panel.properties.OrderTriggerMode"));
+				prop.Description = Localization2.Translate("builder.panel.properties.OrderTriggerMode.Info");
 
 				// When Symbol changes, the trigger-mode choices are narrowed to what the
 				// instrument's history supports.
@@ -891,11 +891,11 @@ namespace Builder
 				prop.ArgAsObject = new object[]
 				{
 					new Utils.ComboItem(
-						Localizer.GetString("builder.panel.properties.OrderTriggerMode.BidAsk"),
+						Localization2.Translate("builder.panel.properties.OrderTriggerMode.BidAsk"),
 						(int)OrderTriggerMode.BidAsk
 					),
 					new Utils.ComboItem(
-						Localizer.GetString("builder.panel.properties.OrderTriggerMode.Trades"),
+						Localization2.Translate("builder.panel.properties.OrderTriggerMode.Trades"),
 						(int)OrderTriggerMode.Trades
 					),
 				};
@@ -911,8 +911,8 @@ namespace Builder
 				// The value is passed as a double holding ticks. ApplyProperties rebuilds it with
 				// new TimeSpan((long)(double)value), so the type must stay a double.
 				prop = new PropertyItem("CancelDayOrdersTime", (double)new TimeSpan(localTime.Hour, localTime.Minute, localTime.Second).Ticks, 8, "property.General");
-				prop.SetDisplayName(Localizer.GetString("builder.panel.properties.CancelDayOrdersTime"));
-				prop.Description = Localizer.GetString("builder.panel.properties.CancelDayOrdersTime.Info");
+				prop.SetDisplayName(Localization2.Translate("builder.panel.properties.CancelDayOrdersTime"));
+				prop.Description = Localization2.Translate("builder.panel.properties.CancelDayOrdersTime.Info");
 				prop.PropertyOrder = 190;
 				list.Add(prop);
 
@@ -941,20 +941,20 @@ namespace Builder
 				if (Utils.IsParameterOptimizerAvailable || (RssManagement.AppContext.Instance != null && RssManagement.AppContext.Instance.Mode == BuildMode.Pro))
 				{
 					PropertyItem prop = new PropertyItem("OptAlgoType", (int)optimizationAlgorithm, 185, "property.General");
-					prop.SetDisplayName(Localizer.GetString("builder.panel.properties.Type"));
+					prop.SetDisplayName(Localization2.Translate("builder.panel.properties.Type"));
 					prop.PropertyOrder = 300;
 					prop.ArgAsObject = new object[]
 					{
 						new Utils.ComboItem(
-							Localizer.GetString("builder.panel.properties.Type.GeneticAlgorythm"),
+							Localization2.Translate("builder.panel.properties.Type.GeneticAlgorythm"),
 							(int)OptimizationAlgorithm.Genetic
 						),
 						new Utils.ComboItem(
-							Localizer.GetString("builder.panel.properties.Type.ParticalSwarm"),
+							Localization2.Translate("builder.panel.properties.Type.ParticalSwarm"),
 							(int)OptimizationAlgorithm.ParticleSwarm
 						),
 						new Utils.ComboItem(
-							Localizer.GetString("builder.panel.properties.Type.BruteForce"),
+							Localization2.Translate("builder.panel.properties.Type.BruteForce"),
 							(int)OptimizationAlgorithm.BruteForce
 						),
 					};
@@ -989,7 +989,7 @@ namespace Builder
 					if (optimizationAlgorithm != OptimizationAlgorithm.BruteForce)
 					{
 						prop = new PropertyItem("CycleLimit", cycleLimit, 0, "property.General");
-						prop.SetDisplayName(Localizer.GetString("builder.panel.properties.CycleLimit"));
+						prop.SetDisplayName(Localization2.Translate("builder.panel.properties.CycleLimit"));
 						prop.SetMin(1);
 						prop.PropertyOrder = 320;
 						list.Add(prop);
@@ -1009,11 +1009,11 @@ namespace Builder
 							prop.ArgAsObject = new object[]
 							{
 								new Utils.ComboItem(
-									Localizer.GetString("builder.panel.properties.Optimize.Maximize"),
+									Localization2.Translate("builder.panel.properties.Optimize.Maximize"),
 										(int)OptimizeDirection.Maximize
 									),
 								new Utils.ComboItem(
-									Localizer.GetString("builder.panel.properties.Optimize.Minimize"),
+									Localization2.Translate("builder.panel.properties.Optimize.Minimize"),
 										(int)OptimizeDirection.Minimize
 									),
 							};
@@ -1082,14 +1082,14 @@ namespace Builder
 
 				ArrayList tmpProps = new ArrayList();
 				prop = new PropertyItem("Name", projModule.Name, 3, "property.General");
-				prop.SetDisplayName(Localizer.GetString("builder.panel.properties.Name"));
+				prop.SetDisplayName(Localization2.Translate("builder.panel.properties.Name"));
 				prop.SetCategory("1.Tech info");
 				prop.PropertyOrder = 10;
 				tmpProps.Add(prop);
 
 				string path = BuilderSettings.ShortenPath(projModule.FileName ?? String.Empty, 75);
 				prop = new PropertyItem("Path", path, 3, "property.General");
-				prop.SetDisplayName(Localizer.GetString("builder.panel.properties.Path"));
+				prop.SetDisplayName(Localization2.Translate("builder.panel.properties.Path"));
 				prop.SetCategory("1.Tech info");
 				prop.PropertyOrder = 20;
 				tmpProps.Add(prop);
@@ -1097,7 +1097,7 @@ namespace Builder
 				if (projModule is ScriptProject)
 				{
 					prop = new PropertyItem("Language", ((ScriptProject)projModule).ModuleLanguage.ToString(), 3, "property.General");
-					prop.SetDisplayName(Localizer.GetString("builder.panel.properties.Language"));
+					prop.SetDisplayName(Localization2.Translate("builder.panel.properties.Language"));
 					prop.SetCategory("1.Tech info");
 					prop.PropertyOrder = 30;
 					tmpProps.Add(prop);
@@ -1109,7 +1109,7 @@ namespace Builder
 					// type (the program's type override, as ProjectModule.GetOutputDirectoryPath uses
 					// it; the written IsExpert()/Expert is a type the program does not have).
 					prop = new PropertyItem("Type", ((ScriptProject)projModule).IsMacro ? ProjectType.Macros.ToString() : projModule.ModuleType.ToString(), 3, "property.General");
-					prop.SetDisplayName(Localizer.GetString("builder.panel.properties.Type"));
+					prop.SetDisplayName(Localization2.Translate("builder.panel.properties.Type"));
 					prop.SetCategory("1.Tech info");
 					prop.PropertyOrder = 40;
 					tmpProps.Add(prop);
@@ -1160,7 +1160,7 @@ namespace Builder
 							ArrayList ISkoPro = new ArrayList();
 
 							prop = new PropertyItem("ISPeriod", (int)isPeriod.TotalDays, 0, "property.General");
-							prop.SetDisplayName(Localizer.GetString("builder.panel.properties.IS period (days)"));
+							prop.SetDisplayName(Localization2.Translate("builder.panel.properties.IS period (days)"));
 							prop.SetMin(1);
 							prop.SetMax(1000);
 							prop.PropertyOrder = 340;
@@ -1168,7 +1168,7 @@ namespace Builder
 							ISkoPro.Add(prop);
 
 							prop = new PropertyItem("OSPeriod", (int)osPeriod.TotalDays, 0, "property.General");
-							prop.SetDisplayName(Localizer.GetString("builder.panel.properties.OS period (days)"));
+							prop.SetDisplayName(Localization2.Translate("builder.panel.properties.OS period (days)"));
 							prop.SetMin(1);
 							prop.SetMax(1000);
 							prop.PropertyOrder = 350;
@@ -1237,7 +1237,7 @@ namespace Builder
 								}
 								else
 								{
-									GAIB instrumentValue = ((InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstruments()).GetByDescription(prop.GetValue() as InstrumentDescription);
+									GAIB instrumentValue = ((InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache()).GetByDescription(prop.GetValue() as InstrumentDescription);
 									varInput.SetValue(PropertyHelper.GetValueByType(prop.GetDataType(), instrumentValue));
 								}
 							}
@@ -1310,7 +1310,7 @@ namespace Builder
 					}
 					else
 					{
-						Instrument = ((InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstruments()).GetByDescription(prop.GetValue() as InstrumentDescription);
+						Instrument = ((InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache()).GetByDescription(prop.GetValue() as InstrumentDescription);
 					}
 
 					// An unknown or empty symbol falls back to the default instrument instead of
@@ -1698,7 +1698,7 @@ namespace Builder
 				InstrumentDescription instrumentDescription = mainProp.GetValue() as InstrumentDescription;
 				if (instrumentDescription != null)
 				{
-					GAIB gaibs = ((InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstruments()).GetByDescription(instrumentDescription);
+					GAIB gaibs = ((InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache()).GetByDescription(instrumentDescription);
 					if (gaibs != null)
 					{
 						// These are the trigger modes currently offered, read back from the combo
@@ -1720,7 +1720,7 @@ namespace Builder
 										ci = new Utils.ComboItem[]
 										{
 												new Utils.ComboItem(
-													Localizer.GetString("builder.panel.properties.OrderTriggerMode.BidAsk"),
+													Localization2.Translate("builder.panel.properties.OrderTriggerMode.BidAsk"),
 													(int)OrderTriggerMode.BidAsk
 												)
 										};
@@ -1736,11 +1736,11 @@ namespace Builder
 										ci = new Utils.ComboItem[]
 										{
 												new Utils.ComboItem(
-													Localizer.GetString("builder.panel.properties.OrderTriggerMode.BidAsk"),
+													Localization2.Translate("builder.panel.properties.OrderTriggerMode.BidAsk"),
 													(int)OrderTriggerMode.BidAsk
 												),
 												new Utils.ComboItem(
-													Localizer.GetString("builder.panel.properties.OrderTriggerMode.Trades"),
+													Localization2.Translate("builder.panel.properties.OrderTriggerMode.Trades"),
 													(int)OrderTriggerMode.Trades
 												)
 										};
@@ -1768,7 +1768,7 @@ namespace Builder
 					{
 						int byInstextid = Instrument != null ? Instrument.DefaultChartHistoryType : 0;
 
-						string ret = Localizer.GetString("builder.panel.properties.Default by instrument");
+						string ret = Localization2.Translate("builder.panel.properties.Default by instrument");
 
 						// For the default case, the instrument's own history type is shown in
 						// parentheses, for example "Default by instrument (Last)".
@@ -1778,13 +1778,13 @@ namespace Builder
 					}
 
 				case 1:
-					return Localizer.GetString("builder.panel.properties.Bid (+Ask)");
+					return Localization2.Translate("builder.panel.properties.Bid (+Ask)");
 
 				case 1000:
-					return Localizer.GetString("builder.panel.properties.Ask (+Bid)");
+					return Localization2.Translate("builder.panel.properties.Ask (+Bid)");
 
 				case 4:
-					return Localizer.GetString("builder.panel.properties.Last");
+					return Localization2.Translate("builder.panel.properties.Last");
 
 				default:
 					return "UNKNOWN";

@@ -95,7 +95,7 @@ namespace Builder
 
 		internal DockPanel Workspace
 		{
-			get => mainForm.Docking.ActiveDockPanel; 
+			get => mainForm.Docking.ActiveWorkspace; 
 		}
 		
 		public static BuilderManager Instance
@@ -165,7 +165,7 @@ namespace Builder
 		{
 			get
 			{
-				return AppTitles.GetApplicationTitle();
+				return AppTitles.GetTitle();
 			}
 		}
 
@@ -221,7 +221,7 @@ namespace Builder
 		{
 			get
 			{
-				return AppTitles.GetApplicationTitle();
+				return AppTitles.GetTitle();
 			}
 		}		
 
@@ -261,7 +261,7 @@ namespace Builder
 		{
 			if (!e.Handled)
 			{
-				string keyName = KeyGestureParser.Instance().GetKeyName(e);
+				string keyName = KeyGestureParser.Instance().GetKeyString(e);
 				ApplicationPanelBase activePanel = Workspace.ActivePanel;
 				if (activePanel != null)
 				{
@@ -287,7 +287,7 @@ namespace Builder
 
 		public void callBack(ArrayList properties)
 		{
-			Core2.AppContext.GetInstance().GetSettings().SetTimeZone((string)PropertyItem.GetPropertyValue(properties, "CurrentTimeZone", Context.GetSettings().GetTimeZoneId()));
+			Core2.AppContext.GetInstance().GetSettings().SetTimeZone((string)PropertyItem.GetValue(properties, "CurrentTimeZone", Context.GetSettings().GetTimeZoneId()));
 
 			if (settings != null)
 				settings.callBack(properties);
@@ -552,7 +552,7 @@ namespace Builder
 			{
 				if (runner == null)
 					return null;
-				return runner.Session;
+				return runner.AppState;
 			}
 		}
 
@@ -661,13 +661,13 @@ namespace Builder
 					BuilderBackTesterPanel backTesterPanel = context.BackTesterPanel;
 					if (backTesterPanel != null && backTesterPanel.ScriptItem == item)
 						ApplyChartSettings(backTesterPanel, item);
-					BuilderBackTesterPanel optimizerPanel = context.ChartBackTesterPanel;
+					BuilderBackTesterPanel optimizerPanel = context.BackTesterPanel;
 					if (optimizerPanel != null && optimizerPanel.ScriptItem == item)
 						ApplyChartSettings(optimizerPanel, item);
 				}
 				else
 				{
-					BuilderBackTesterPanel optimizerPanel = context.ChartBackTesterPanel;
+					BuilderBackTesterPanel optimizerPanel = context.BackTesterPanel;
 					if (optimizerPanel != null && optimizerPanel.ScriptItem == item)
 						ApplyChartSettings(optimizerPanel, item);
 					IScriptModule module = item?.EditorsPanel != null ? item.EditorsPanel.ProjectModule : null;
@@ -705,7 +705,7 @@ namespace Builder
 				{
 					if (((TradingItem)position).GetTradableId() == message.TradableId && ((TradingItem)position).GetQuoteRouteId() == message.QuoteRouteId)
 					{
-						position.UpdateFromQuote();
+						position.RefreshQuoteValues();
 						((TradingItem)position).NotifyChanged();
 					}
 				}
@@ -738,10 +738,10 @@ namespace Builder
 				// Refresh is suspended while the instrument, time frame, history type and range
 				// are set, so the chart redraws once after all four change.
 				btPanel.Chart.Settings.SuspendRefresh = true;
-				btPanel.Chart.DataSource.SetInstrument(instrument);
-				btPanel.Chart.DataSource.SetTimeFrame(timeFrame);
-				btPanel.Chart.DataSource.SetHistoryType(OverlayHelper.GetHistoryType(ChartDataKind.Default, instrument.DefaultChartHistoryType));
-				List<ChartRange> ranges = ChartRanges.GetRanges(timeFrame.GetPeriod());
+				btPanel.Chart.ViewSettings.SetInstrument(instrument);
+				btPanel.Chart.ViewSettings.SetTimeFrame(timeFrame);
+				btPanel.Chart.ViewSettings.SetHistoryType(OverlayHelper.GetHistoryType(ChartDataKind.Default, instrument.DefaultChartHistoryType));
+				List<ChartRange> ranges = ChartRanges.GetIntervals(timeFrame.GetPeriod());
 				int days = BuilderSettings.RangeToDays(scriptItem.Range);
 				// Integer division drops any remainder, so 45 days gives 1 month, and anything
 				// under 30 days gives 0 months, which disables the month test.
@@ -750,9 +750,9 @@ namespace Builder
 				ChartRange selectedRange = null;
 				for (int k = 0; k < ranges.Count; k++)
 				{
-					if (ranges[k].UnitMinutes == 1440 && ranges[k].Count == days
-						|| (months > 0 && ranges[k].UnitMinutes == 43200 && ranges[k].Count == months
-						|| years > 0 && ranges[k].UnitMinutes == 525960 && ranges[k].Count == years))
+					if (ranges[k].Unit == 1440 && ranges[k].Count == days
+						|| (months > 0 && ranges[k].Unit == 43200 && ranges[k].Count == months
+						|| years > 0 && ranges[k].Unit == 525960 && ranges[k].Count == years))
 					{
 						selectedRange = ranges[k];
 						break;
@@ -762,7 +762,7 @@ namespace Builder
 				// when the list is empty.
 				if (selectedRange == null && ranges.Count > 0)
 					selectedRange = ranges[ranges.Count - 1];
-				btPanel.Chart.DataSource.SetRange(selectedRange);
+				btPanel.Chart.ViewSettings.SetRange(selectedRange);
 				btPanel.Chart.Settings.SuspendRefresh = false;
 			}
 			catch (Exception ex)
@@ -920,7 +920,7 @@ namespace Builder
 								// The file is first handed to an already running builder process.
 								// Only if that send fails is a new instance started, with the path
 								// quoted after "/f:". That step rewrites the entry in filesArray.
-								Process runningBuilder = ProcessMessenger.FindProcess(AppTitles.GetApplicationTitle());
+								Process runningBuilder = ProcessMessenger.FindProcess(AppTitles.GetTitle());
 								bool isSent = false;
 								if (runningBuilder != null)
 								{
@@ -982,18 +982,18 @@ namespace Builder
 		public static void ShowFileError(MessageCode code, string errorFiles = null, int counterValue = 1)
 		{
 			string text = "";
-			string caption = Localizer.GetString("builder.filetypeNotSupported.caption");
+			string caption = Localization2.Translate("builder.filetypeNotSupported.caption");
 			switch (code)
 			{
 				case MessageCode.MaximumOpenedTabsLimit:
-					text = Localizer.GetString("builder.MaximumOpenedTabs.15");
+					text = Localization2.Translate("builder.MaximumOpenedTabs.15");
 					break;
 				case MessageCode.NotFound:
-					text = Localizer.GetString("controls.ObbemexTradeForm.MessageBox.FileNotFound") + "\r\n" + errorFiles;
-					caption = Localizer.GetString("controls.ObbemexTradeForm.MessageBox.FileNotFound");
+					text = Localization2.Translate("controls.ObbemexTradeForm.MessageBox.FileNotFound") + "\r\n" + errorFiles;
+					caption = Localization2.Translate("controls.ObbemexTradeForm.MessageBox.FileNotFound");
 					break;
 				case MessageCode.NotSupported:
-					text = Localizer.GetString("builder.filetypeNotSupported.text") + "\r\n" + errorFiles;
+					text = Localization2.Translate("builder.filetypeNotSupported.text") + "\r\n" + errorFiles;
 					break;
 				case MessageCode.NotAllSupported:
 					text = Localizer.GetString("builder.filetypesNotSupported.text",
@@ -1001,7 +1001,7 @@ namespace Builder
 						"\r\n" + errorFiles;
 					break;
 				case MessageCode.DllNotSupported:
-					text = Localizer.GetString("builder.dllFiletypeNotSupported.text") + "\r\n" + errorFiles;
+					text = Localization2.Translate("builder.dllFiletypeNotSupported.text") + "\r\n" + errorFiles;
 					break;
 			}
 			AdvancedMessageBox.ShowWithFocus(text, caption, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
@@ -1047,7 +1047,7 @@ namespace Builder
 		{
 			List<ApplicationPanelBase> builderEditorsPanels = new List<ApplicationPanelBase>();
 			// A panel shared by several dock panels is listed only once.
-			foreach (DockPanel ws in mainForm.Docking.DockPanels)
+			foreach (DockPanel ws in mainForm.Docking.Workspaces)
 			{
 				foreach (ApplicationPanelBase p in ws.Panels)
 				{
@@ -1249,7 +1249,7 @@ namespace Builder
 					// Editor panels go to the editors dock panel and all other panels go to the
 					// main one. No panel can be undocked or closed by the user.
 					if (panel is EditorsPanel)
-						workspace = RssManagement.AppContext.Instance.EditorsDockPanel;
+						workspace = RssManagement.AppContext.Instance.MainDockPanel;
 
 					if (workspace != null)
 						workspace.AddPanel(panel, show, false);
@@ -1398,27 +1398,27 @@ namespace Builder
 				// Header fields use sort indexes 50 to 90 in steps of 10, so they keep this order
 				// in the property list.
 				PropertyItem author = new PropertyItem(abModule.Name + ":Author", abModule.Author, 3, moduleOptionsGroup);
-				author.SetDisplayName(Localizer.GetString("builder.mainform.author"));
+				author.SetDisplayName(Localization2.Translate("builder.mainform.author"));
 				author.SortIndex = 50;
 				result.Add(author);
 
 				PropertyItem commets = new PropertyItem(abModule.Name + ":Comments", abModule.Comments, 3, moduleOptionsGroup);
-				commets.SetDisplayName(Localizer.GetString("builder.mainform.comments"));
+				commets.SetDisplayName(Localization2.Translate("builder.mainform.comments"));
 				commets.SortIndex = 60;
 				result.Add(commets);
 
 				PropertyItem company = new PropertyItem(abModule.Name + ":Company", abModule.Company, 3, moduleOptionsGroup);
-				company.SetDisplayName(Localizer.GetString("builder.mainform.company"));
+				company.SetDisplayName(Localization2.Translate("builder.mainform.company"));
 				company.SortIndex = 70;
 				result.Add(company);
 
 				PropertyItem copyright = new PropertyItem(abModule.Name + ":Copyright", abModule.Copyright, 3, moduleOptionsGroup);
-				copyright.SetDisplayName(Localizer.GetString("builder.mainform.copyrights"));
+				copyright.SetDisplayName(Localization2.Translate("builder.mainform.copyrights"));
 				copyright.SortIndex = 80;
 				result.Add(copyright);
 
 				PropertyItem version = new PropertyItem(abModule.Name + ":Version", abModule.Version, 3, moduleOptionsGroup);
-				version.SetDisplayName(Localizer.GetString("builder.mainform.version"));
+				version.SetDisplayName(Localization2.Translate("builder.mainform.version"));
 				version.SortIndex = 90;
 				result.Add(version);
 			}
@@ -1465,9 +1465,9 @@ namespace Builder
 		private void CollectOpenEditors(FindOptions options)
 		{
 			this.openEditors.Clear();
-			for (int i = 0; i < RssManagement.AppContext.Instance.EditorsDockPanel.Panels.Count; i++)
+			for (int i = 0; i < RssManagement.AppContext.Instance.MainDockPanel.Panels.Count; i++)
 			{
-				EditorsPanel p = RssManagement.AppContext.Instance.EditorsDockPanel.PanelList[i] as EditorsPanel;
+				EditorsPanel p = RssManagement.AppContext.Instance.MainDockPanel.PanelList[i] as EditorsPanel;
 				if (p != null)
 					this.openEditors.Add(p);
 			}
@@ -1565,7 +1565,7 @@ namespace Builder
 					}
 					else if (offset == -2)
 					{
-						AdvancedMessageBox.ShowErrorDialog(Localizer.GetString("builder.mainform.Search reached the starting point"), Localizer.GetString("builder.mainform.Warning"));
+						AdvancedMessageBox.ShowErrorDialog(Localization2.Translate("builder.mainform.Search reached the starting point"), Localization2.Translate("builder.mainform.Warning"));
 						searchPanel.Editor.SelectFoundRange();
 						this.searchRestarted = true;
 						return;
@@ -1643,7 +1643,7 @@ namespace Builder
 					if (this.searchRestarted)
 					{
 						this.searchRestarted = false;
-						AdvancedMessageBox.ShowErrorDialog("Can not find \"" + what + "\" in open documents!", AppTitles.GetApplicationTitle());
+						AdvancedMessageBox.ShowErrorDialog("Can not find \"" + what + "\" in open documents!", AppTitles.GetTitle());
 						return;
 					}
 					this.searchRestarted = true;
@@ -1900,7 +1900,7 @@ namespace Builder
 				ArrayList properties = ((PropertyHelper)strategy).Properties;
 				PropertyItem mode = PropertyItem.Find(properties, "Mode");
 				if (mode != null)
-					mode.SetValue(Localizer.GetString("<strategy_setup_scr_mode>2"));
+					mode.SetValue(Localization2.Translate("<strategy_setup_scr_mode>2"));
 				if (DialogService.ShowEditDialog(new ObjectEditRequest(properties, strategy, EditMode.Setup)))
 				{
 					Core2.AppContext.AppSession().AccountData.StartStrategy(strategy, symbol, period, 1);
@@ -1985,7 +1985,7 @@ namespace Builder
 			}
 			else if (e.KeyData == (Keys.W | Keys.Control))
 			{
-				RssManagement.AppContext.Instance.CloseActiveTab(false);
+				RssManagement.AppContext.Instance.CloseActivePanel(false);
 				e.Handled = true;
 			}
 			else if (e.KeyData == (Keys.B | Keys.Control))
@@ -2143,7 +2143,7 @@ namespace Builder
 				GridItem cols = app.QuickTable.Data;
 				headers = new string[cols.ColumnCount()];
 				for (int i = 0; i < headers.Length; i++)
-					headers[i] = cols.GetColumnParams(i).Header;
+					headers[i] = cols.GetColumnParams(i).HeaderKey;
 			}
 			else
 			{
@@ -2162,7 +2162,7 @@ namespace Builder
 
 			try
 			{
-				foreach (DockPanel wrk in Application2.DockManager.DockPanels)
+				foreach (DockPanel wrk in Application2.Instance.Workspaces)
 				{
 					for (int i = 0; i < wrk.PanelList.Count; i++)
 					{
@@ -2186,7 +2186,7 @@ namespace Builder
 
 			try
 			{
-				foreach (DockPanel wrk in Application2.DockManager.DockPanels)
+				foreach (DockPanel wrk in Application2.Instance.Workspaces)
 				{
 					for (int i = 0; i < wrk.PanelList.Count; i++)
 					{
@@ -2212,7 +2212,7 @@ namespace Builder
 
 			try
 			{
-				foreach (DockPanel wrk in Application2.DockManager.DockPanels)
+				foreach (DockPanel wrk in Application2.Instance.Workspaces)
 				{
 					for (int i = 0; i < wrk.PanelList.Count; i++)
 					{

@@ -17,16 +17,5 @@ namespace Builder
         {
             return ChartPeriods.DefaultPeriods.DisplayNames;
         }
-
-        /// <summary>The same period names under the names the strategy parameters screen fills its period list by.</summary>
-        public static string[] GetTimeFrames()
-        {
-            return GetPeriodStrings();
-        }
-
-        public static string FromPeriod(int period)
-        {
-            return PeriodToString(period);
-        }
     }
 }

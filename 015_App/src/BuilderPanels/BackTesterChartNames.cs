@@ -39,7 +39,7 @@ namespace BuilderPanels
             public void Detach(Indicators.ScriptIndicator module, int window, int position)
             {
                 if (series != null && module != null)
-                    series.DetachIndicator(module, false);
+                    series.RemoveIndicator(module, false);
             }
         }
 

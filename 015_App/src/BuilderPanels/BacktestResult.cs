@@ -363,12 +363,12 @@ public partial class BacktestResult : IPerformItems
         this.tableData[7] = FReport.GrossProfit[StatisticRowType.Total];
         this.tableData[8] = FReport.Commission[StatisticRowType.Total];
         this.tableData[9] = FReport.ProfitFactor[StatisticRowType.Total];
-        this.tableData[10] = FReport.PayoffRatio[StatisticRowType.Total];
+        this.tableData[10] = FReport.WinLossRatio[StatisticRowType.Total];
         this.tableData[11] = FReport.SharpeRatio[StatisticRowType.Total];
         this.tableData[12] = FReport.AnnualizedGain[StatisticRowType.Total];
         this.tableData[13] = FReport.minBalance;
-        this.tableData[14] = FReport.MaxDrawdown;
-        this.tableData[15] = FReport.RelDrawdown;
+        this.tableData[14] = FReport.MaximalDrawdown;
+        this.tableData[15] = FReport.RelativeDrawdown;
         this.tableData[16] = FReport.RecoveryFactor;
         this.tableData[17] = FReport.NumberOfTrades[StatisticRowType.Total];
         this.tableData[18] = FReport.NumberOfTrades[StatisticRowType.Buy];
@@ -397,7 +397,7 @@ public partial class BacktestResult : IPerformItems
         this.tableData[38] = FReport.WinLossRatio[StatisticRowType.Total];
         // The report keeps one average time in the market (a TimeSpan); the slot holds it in whole seconds (an INT column).
         this.tableData[39] = (int)FReport.AverageTimeInMarket.TotalSeconds;
-        this.tableData[40] = FReport.ExpectedPayoff[StatisticRowType.Total];
+        this.tableData[40] = FReport.AverageProfit[StatisticRowType.Total];
     }
 
     internal static string BuildFilePath(string scriptPath, BacktestResult.StorageLocation mode)

@@ -45,7 +45,7 @@ namespace BuilderPanels
 
         public override String PanelHeader
         {
-            get { return Localizer.GetString("builder.backtesterPanel"); }
+            get { return Charting.Localization2.Translate("builder.backtesterPanel"); }
         }
 
         public override bool CanClose() => true;

@@ -5,22 +5,10 @@ namespace BuilderPanels
         /// <summary>The instrument picked in the header's combo when no test item is set (the chart then shows it).</summary>
         private IInstrument selectedInstrument;
 
-        /// <summary>The back tester's chart (the panel's own chart control).</summary>
-        internal AdvancedChart ChartWindow
-        {
-            get { return Chart; }
-        }
-
         /// <summary>The script runner the panel tests with (its back tester).</summary>
         internal Optimization.ScriptRunner Tester
         {
             get { return backTester; }
-        }
-
-        /// <summary>The settings under test (the test item): its main and other instruments fill the instrument combo.</summary>
-        internal Builder.BackTestSettings AppState
-        {
-            get { return testItem; }
         }
 
         /// <summary>The instrument combo in the panel's header: slot 0 is the main instrument, slot i+1 the item's other instrument i.</summary>

@@ -41,7 +41,7 @@ namespace BuilderPanels
 
                     performItems = value;
 
-                    ((FilteredTradeSource)Chart.ToolsManager.GetRenderer()).PerfItem = value;
+                    ((FilteredTradeSource)Chart.TradingRenderer.GetRenderer()).PerfItem = value;
 
                     // The handler is attached only to IAccountPerformItems, because only that type
                     // raises instrument-change events.
@@ -66,7 +66,7 @@ namespace BuilderPanels
                 // Progress is reset to zero before it is shown, so a new run never flashes the
                 // last run's percentage.
                 if (value)
-                    progressElement.SetProgress(new TcTr.BackTestingProgressInfo(0));
+                    progressElement.SetProgressInfo(new TcTr.BackTestingProgressInfo(0));
 
                 progressElement.Visible = value;
             }
@@ -74,7 +74,7 @@ namespace BuilderPanels
 
         public void ReportProgress(TcTr.BackTestingProgressInfo info)
         {
-            progressElement.SetProgress(info);
+            progressElement.SetProgressInfo(info);
         }
 
         public List<Indicators.ScriptIndicator> loadedIndicators = new List<Indicators.ScriptIndicator>();
@@ -111,7 +111,7 @@ namespace BuilderPanels
 
             progressElement = new Charting.ProgressElement(Chart) { Visible = false };
             // Drawn in the chart's main window, among the renderers the chart adds there itself.
-            Chart.MainArea.Renderers.Add(progressElement);
+            Chart.MainWindow2.Renderers.Add(progressElement);
 
             // A null override switches the chart action off for this panel. Trading, drawing,
             // linking and export do not apply to a replay.
@@ -148,7 +148,7 @@ namespace BuilderPanels
             {
                 // The chart's series comes from the back test (the other rendering's data-source Backtest mode): an outside series.
                 Chart.CashItemState = Charting.CashItemSource.External;
-                Chart.DataSource.ApplyDefaults(TcTr.util.Utils.GetDefaultSettings());
+                Chart.ViewSettings.ApplyDefaults(TcTr.util.Utils.GetDefaultSettings());
             }
 
             ShowTradeButtons = false;
@@ -169,7 +169,7 @@ namespace BuilderPanels
                     nwPanelMenu.Visible = false;
             }
 
-            Positions.ButtonPanel.SetToolbarPanelAlignment(ExtraToolStrip, TcTr.controls.element.AutoHideToolstripPanelAlignment.Left);
+            Positions.ButtonPanel.SetToolbarPanelAlignment(MainToolStrip, TcTr.controls.element.AutoHideToolstripPanelAlignment.Left);
             Positions.ButtonPanel.SetToolbarPanelAlignment(MainToolStrip, TcTr.controls.element.AutoHideToolstripPanelAlignment.Left);
             UpdatePanelName();
             InitVisualizeDelayControl();
@@ -218,7 +218,7 @@ namespace BuilderPanels
         }
         public override string PanelHeader
         {
-            get { return Resources.Localizer.GetString("builder.backtesterPanel"); }
+            get { return Charting.Localization2.Translate("builder.backtesterPanel"); }
         }
 
         public override void BeforeSavePanelToWorkspace()
@@ -265,7 +265,7 @@ namespace BuilderPanels
             }
 
             if (TcTr.util.Utils.IsLiteMode)
-                Chart.DataSource.SetAccount(Core2.AppContext.AppSession().AccountData.GetCurrentUser()?.PrimaryAccount); // the logged-in user's primary account
+                Chart.ViewSettings.SetAccount(Core2.AppContext.AppSession().AccountData.GetCurrentUser()?.Account); // the logged-in user's primary account
 
             Chart.Options.UseSelectedInstrument = false;
 
@@ -499,52 +499,52 @@ namespace BuilderPanels
             {
                 case 10:
                     TcTr.util.Utils.BacktestingDelay = 0;
-                    delayLabel.Text = string.Format(" {0}", Resources.Localizer.GetString("Panels.BackTester.maximumSpeed"));
+                    delayLabel.Text = string.Format(" {0}", Charting.Localization2.Translate("Panels.BackTester.maximumSpeed"));
                     break;
 
                 case 9:
                     TcTr.util.Utils.BacktestingDelay = 1;
-                    delayLabel.Text = string.Format(" {0} {1}", Resources.Localizer.GetString("Panels.BackTester.Speed"), 9);
+                    delayLabel.Text = string.Format(" {0} {1}", Charting.Localization2.Translate("Panels.BackTester.Speed"), 9);
                     break;
 
                 case 8:
                     TcTr.util.Utils.BacktestingDelay = 5;
-                    delayLabel.Text = string.Format(" {0} {1}", Resources.Localizer.GetString("Panels.BackTester.Speed"), 8);
+                    delayLabel.Text = string.Format(" {0} {1}", Charting.Localization2.Translate("Panels.BackTester.Speed"), 8);
                     break;
 
                 case 7:
                     TcTr.util.Utils.BacktestingDelay = 10;
-                    delayLabel.Text = string.Format(" {0} {1}", Resources.Localizer.GetString("Panels.BackTester.Speed"), 7);
+                    delayLabel.Text = string.Format(" {0} {1}", Charting.Localization2.Translate("Panels.BackTester.Speed"), 7);
                     break;
 
                 case 6:
                     TcTr.util.Utils.BacktestingDelay = 20;
-                    delayLabel.Text = string.Format(" {0} {1}", Resources.Localizer.GetString("Panels.BackTester.Speed"), 6);
+                    delayLabel.Text = string.Format(" {0} {1}", Charting.Localization2.Translate("Panels.BackTester.Speed"), 6);
                     break;
 
                 case 5:
                     TcTr.util.Utils.BacktestingDelay = 30;
-                    delayLabel.Text = string.Format(" {0} {1}", Resources.Localizer.GetString("Panels.BackTester.Speed"), 5);
+                    delayLabel.Text = string.Format(" {0} {1}", Charting.Localization2.Translate("Panels.BackTester.Speed"), 5);
                     break;
 
                 case 4:
                     TcTr.util.Utils.BacktestingDelay = 50;
-                    delayLabel.Text = string.Format(" {0} {1}", Resources.Localizer.GetString("Panels.BackTester.Speed"), 4);
+                    delayLabel.Text = string.Format(" {0} {1}", Charting.Localization2.Translate("Panels.BackTester.Speed"), 4);
                     break;
 
                 case 3:
                     TcTr.util.Utils.BacktestingDelay = 100;
-                    delayLabel.Text = string.Format(" {0} {1}", Resources.Localizer.GetString("Panels.BackTester.Speed"), 3);
+                    delayLabel.Text = string.Format(" {0} {1}", Charting.Localization2.Translate("Panels.BackTester.Speed"), 3);
                     break;
 
                 case 2:
                     TcTr.util.Utils.BacktestingDelay = 200;
-                    delayLabel.Text = string.Format(" {0} {1}", Resources.Localizer.GetString("Panels.BackTester.Speed"), 2);
+                    delayLabel.Text = string.Format(" {0} {1}", Charting.Localization2.Translate("Panels.BackTester.Speed"), 2);
                     break;
 
                 case 1:
                     TcTr.util.Utils.BacktestingDelay = 500;
-                    delayLabel.Text = string.Format(" {0} {1}", Resources.Localizer.GetString("Panels.BackTester.Speed"), 1);
+                    delayLabel.Text = string.Format(" {0} {1}", Charting.Localization2.Translate("Panels.BackTester.Speed"), 1);
                     break;
 
                 default:
@@ -570,7 +570,7 @@ namespace BuilderPanels
         public void EnableDelayControl()
         {
             if (null != Chart)
-                Chart.EnableNavigation();
+                Chart.DisableScrollLock();
 
             if (null != symbolComboBox)
                 symbolComboBox.Enabled = true;
@@ -578,7 +578,7 @@ namespace BuilderPanels
         public void DisableDelayControl()
         {
             if (null != Chart)
-                Chart.DisableNavigation();
+                Chart.EnableScrollLock();
 
             if (null != symbolComboBox)
                 symbolComboBox.Enabled = false;
@@ -600,7 +600,7 @@ namespace BuilderPanels
             // steps from other indicators never advance the debugger.
             if (backTester != null && backTester.IsDebugging && backTester.CurrentModule == ind)
             {
-                backTester.DebugSettings.DebuggingStep = Debugging.DebuggingStep.Continue;
+                backTester.AppState.DebuggingStep = Debugging.DebuggingStep.Continue;
                 backTester.ContinueDebugging();
             }
         }
@@ -670,7 +670,7 @@ namespace BuilderPanels
             if (ind != null)
                 ind.Owner.Detach(ind, -1, -1);
 
-            Chart.ToolsManager.RemoveAllTools();
+            Chart.TradingRenderer.RemoveAllTools();
             // DetachIndicator casts to ScriptIndicator and calls into backTester, so a null module
             // or a null runner makes this throw.
             DetachIndicator(sea.Module);
@@ -719,7 +719,7 @@ namespace BuilderPanels
             if (TcTr.util.Utils.IsChartUpdateSuspended)
                 return;
 
-            Chart.ToolsManager.RemoveAllTools();
+            Chart.TradingRenderer.RemoveAllTools();
             Chart.Reset(true, false);
 
             // Non-Metastock runs draw against the current context, and OnBacktestFinished switches
@@ -748,7 +748,7 @@ namespace BuilderPanels
                 }
                 else if (null != testItem && testItem.PerformItems != null)
                 {
-                    Chart.RefreshView();
+                    Chart.RequestRedraw();
                     RepopulateTools();
                 }
             }
@@ -924,7 +924,7 @@ namespace BuilderPanels
             {
                 selectedInstrument = ((App.DataSource.InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache()).GetByDescription((TrCCI.InstrumentDescription)(symbolComboBox.SelectedItem as TcTr.util.Utils.ComboItem).value);
                 Chart.Options.UseSelectedInstrument = true;
-                Chart.DataSource.SetInstrument(selectedInstrument);
+                Chart.ViewSettings.SetInstrument(selectedInstrument);
                 Chart.Reload(false, false, false);
             }
         }
@@ -938,8 +938,8 @@ namespace BuilderPanels
         }
         private void RepopulateTools()
         {
-            Chart.ToolsManager.RepopulateTools();
-            Chart.Redraw();
+            Chart.TradingRenderer.RepopulateTools();
+            Chart.RequestRedraw();
         }
         private bool IsCurrentPerformItems(Object obj)
         {
@@ -1072,8 +1072,8 @@ namespace BuilderPanels
         {
             // The renderer is installed here because the CurrentPerformItems setter casts
             // GetRenderer() to FilteredTradeSource.
-            Chart.ToolsManager.SetRenderer(new FilteredTradeSource(app, Chart.ToolsManager));
-            Chart.ToolsManager.GetRenderer().AttachContext((Core2.AppContext)Core2.AppContext.GetCurrent());
+            Chart.TradingRenderer.SetRenderer(new FilteredTradeSource(app, Chart.TradingRenderer));
+            Chart.TradingRenderer.GetRenderer().AttachContext((Core2.AppContext)Core2.AppContext.GetCurrent());
         }
 
         protected override List<App.Panels.AdvancedChartPanel2.AdvancedChartToolbarButtonsType> ForbiddenButtons

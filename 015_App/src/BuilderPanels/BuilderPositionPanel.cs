@@ -111,7 +111,7 @@ BuilderPositionPanel : App.Panels.ApplicationPanelBase
 
     public override string PanelHeader
     {
-        get { return Resources.Localizer.GetString("builder.position"); }
+        get { return Charting.Localization2.Translate("builder.position"); }
     }
 
     public override void Localize()
@@ -123,8 +123,8 @@ BuilderPositionPanel : App.Panels.ApplicationPanelBase
         PositionStore = new QuickTableControls.QuickTable();
         PositionStore.BindTable(new Accounts.PositionRow(null, null), this);
         PositionStore.Dock = System.Windows.Forms.DockStyle.Fill;
-        PositionStore.AmountTextCallback = new QuickTableControls.QuickTable.AmountTextHandler(SetAmountText);
-        PositionStore.ToolBar = toolBar;
+        PositionStore.AmountText = new QuickTableControls.QuickTable.AmountTextHandler(SetAmountText);
+        PositionStore.PopupMenu = toolBar;
         PositionStore.FullRowSelect = true;
         PositionStore.ShowFilterRow = false;
         this.Controls.Add(PositionStore);

@@ -51,7 +51,7 @@ BuilderPositionsHistoryPanel : App.Panels.ApplicationPanelBase
             showEmptyText = value;
             if (PositionStore != null)
             {
-                PositionStore.EmptyText = showEmptyText ? Resources.Localizer.GetString("panels.builder.BuilderPositionsHistoryPanel.emptyText") : null;
+                PositionStore.EmptyText = showEmptyText ? Charting.Localization2.Translate("panels.builder.BuilderPositionsHistoryPanel.emptyText") : null;
                 PositionStore.RequestRepaint();
             }
         }
@@ -138,7 +138,7 @@ BuilderPositionsHistoryPanel : App.Panels.ApplicationPanelBase
         base.Localize();
         if (clearMenuItem != null)
         {
-            clearMenuItem.Text = Resources.Localizer.GetString("builder.positionHistoryPanel.menu.clear");
+            clearMenuItem.Text = Charting.Localization2.Translate("builder.positionHistoryPanel.menu.clear");
         }
     }
     public override void jbInit()
@@ -146,15 +146,15 @@ BuilderPositionsHistoryPanel : App.Panels.ApplicationPanelBase
         PositionStore = new QuickTableControls.QuickTable();
         PositionStore.BindTable(new Accounts.ClosedPositionModel(Core2.AppContext.AppSession().CurrentSessionSettings, null), this);
         PositionStore.Dock = System.Windows.Forms.DockStyle.Fill;
-        PositionStore.AmountTextCallback = new QuickTableControls.QuickTable.AmountTextHandler(SetAmountText);
-        PositionStore.ToolBar = toolBar;
+        PositionStore.AmountText = new QuickTableControls.QuickTable.AmountTextHandler(SetAmountText);
+        PositionStore.PopupMenu = toolBar;
         PositionStore.FullRowSelect = true;
         PositionStore.ShowFilterRow = false;
         this.Controls.Add(PositionStore);
 
         PositionStore.tableColumns[11].DisplayIndex = 8;
 
-        clearMenuItem = new ToolStripMenuItem(Resources.Localizer.GetString("builder.positionHistoryPanel.menu.clear"));
+        clearMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("builder.positionHistoryPanel.menu.clear"));
         clearMenuItem.Click += new EventHandler(OnClearClick);
         toolBar.Items.Add(clearMenuItem);
         BuildPopupMenu(false);
@@ -171,7 +171,7 @@ BuilderPositionsHistoryPanel : App.Panels.ApplicationPanelBase
 
     public override string PanelHeader
     {
-        get { return Resources.Localizer.GetString("builder.positionHistoryPanel"); }
+        get { return Charting.Localization2.Translate("builder.positionHistoryPanel"); }
     }
 
     public override void destroy()

@@ -122,7 +122,7 @@ BuilderTradesHistoryPanel : App.Panels.ApplicationPanelBase
         base.Localize();
         if (clearMenuItem != null)
         {
-            clearMenuItem.Text = Resources.Localizer.GetString("builder.tradesPanel.menu.clear");
+            clearMenuItem.Text = Charting.Localization2.Translate("builder.tradesPanel.menu.clear");
         }
     }
 
@@ -130,8 +130,8 @@ BuilderTradesHistoryPanel : App.Panels.ApplicationPanelBase
     {
         PositionStore = new QuickTableControls.QuickTable();
         PositionStore.BindTable(new Accounts.TradeRow(Core2.AppContext.AppSession().CurrentSessionSettings, null), this);
-        PositionStore.AmountTextCallback = new QuickTableControls.QuickTable.AmountTextHandler(SetAmountText);
-        PositionStore.ToolBar = toolBar;
+        PositionStore.AmountText = new QuickTableControls.QuickTable.AmountTextHandler(SetAmountText);
+        PositionStore.PopupMenu = toolBar;
         PositionStore.RowDoubleClicked += new QuickTableControls.GridRowEventHandler(OnRowDoubleClicked);
         PositionStore.Dock = System.Windows.Forms.DockStyle.Fill;
         PositionStore.FullRowSelect = true;
@@ -150,10 +150,10 @@ BuilderTradesHistoryPanel : App.Panels.ApplicationPanelBase
         PositionStore.tableColumns[16].Hidden = true;
         PositionStore.tableColumns[18].Hidden = true;
 
-        clearMenuItem = new ToolStripMenuItem(Resources.Localizer.GetString("builder.tradesPanel.menu.clear"));
+        clearMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("builder.tradesPanel.menu.clear"));
         clearMenuItem.Click += new EventHandler(OnClearClick);
         toolBar.Items.Add(clearMenuItem);
-        viewOnChartMenuItem = new ToolStripMenuItem(Resources.Localizer.GetString("Panels.BackTester.viewOnChart"));
+        viewOnChartMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("Panels.BackTester.viewOnChart"));
         viewOnChartMenuItem.Click += new EventHandler(OnViewOnChartClick);
         viewOnChartMenuItem.Name = "Panels.BackTester.viewOnChart";
         viewOnChartMenuItem.Tag = "Panels.BackTester.viewOnChart";
@@ -177,7 +177,7 @@ BuilderTradesHistoryPanel : App.Panels.ApplicationPanelBase
 
     public override string PanelHeader
     {
-        get { return Resources.Localizer.GetString("builder.tradesPanel"); }
+        get { return Charting.Localization2.Translate("builder.tradesPanel"); }
     }
 
     public override void destroy()
@@ -255,7 +255,7 @@ BuilderTradesHistoryPanel : App.Panels.ApplicationPanelBase
 
                 if (chart != null)
                 {
-                    AdvancedChart cw = chart.ChartWindow;
+                    AdvancedChart cw = chart.Chart;
                     // When the chart shows another instrument, the combo is switched first: index
                     // 0 is the main instrument and index i+1 is OtherInstruments[i], matched by
                     // instrument description. A failed switch is swallowed and the jump still
@@ -265,16 +265,16 @@ BuilderTradesHistoryPanel : App.Panels.ApplicationPanelBase
                         try
                         {
                             int inst = -1;
-                            if (chart.AppState.MainInstrument.InstrumentDescription
+                            if (chart.ScriptItem.Instrument.InstrumentDescription
                                 == mev.Trade.Instrument.InstrumentDescription)
                             {
                                 inst = 0;
                             }
                             else
                             {
-                                for (int i = 0; i < chart.AppState.OtherInstruments.Count; i++)
+                                for (int i = 0; i < chart.ScriptItem.AdditionalData.Count; i++)
                                 {
-                                    if (chart.AppState.OtherInstruments[i].instrument.InstrumentDescription
+                                    if (chart.ScriptItem.AdditionalData[i].instrument.InstrumentDescription
                                         == mev.Trade.Instrument.InstrumentDescription)
                                     {
                                         inst = i + 1;
@@ -311,14 +311,14 @@ BuilderTradesHistoryPanel : App.Panels.ApplicationPanelBase
         cw.TradeMarkers.SelectItem(newTradeItem.ItemId);
         DateTime now = newTradeItem.Trade.Time;
         DateTime begin, end;
-        cw.GetTimeRange(out begin, out end);
+        cw.GetVisibleTimeRange(out begin, out end);
         if (now >= begin && now <= end)
         {
             cw.JumpToTime(newTradeItem.Trade.Time, ChartNavigation.BarPosition.First_On_Window);
         }
         if (appToActivate != null)
         {
-            appToActivate.BringPanelToFront();
+            appToActivate.Activate();
         }
         cw.RecalcView();
     }

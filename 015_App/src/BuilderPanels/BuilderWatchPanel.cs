@@ -18,7 +18,7 @@ namespace BuilderPanels
 		{
 			get
 			{
-				return Builder.BuilderManager.Instance.Runner.CurrentSession;
+				return Builder.BuilderManager.Instance.Runner.AppState;
 			}
 		}
 
@@ -66,7 +66,7 @@ namespace BuilderPanels
 			// Third column holding the button that opens a complex value in a viewer;
 			// SetupViewCell fills index 2 of each row.
 			AccountSelection.GroupableColumn viewColumn = new AccountSelection.GroupableColumn();
-			viewColumn.HeaderText = Resources.Localizer.GetString("builder.watchform.Full");
+			viewColumn.HeaderText = Charting.Localization2.Translate("builder.watchform.Full");
 			dataGrid.Columns.Add(viewColumn);
 			viewColumn.Width = 50;
 			viewColumn.Resizable = System.Windows.Forms.DataGridViewTriState.False;
@@ -119,7 +119,7 @@ namespace BuilderPanels
 			((AccountSelection.PlainCell)row.Cells[2]).Style.BackColor = System.Drawing.Color.Empty;
 			((AccountSelection.PlainCell)row.Cells[2]).Style.Alignment = System.Windows.Forms.DataGridViewContentAlignment.MiddleCenter;
 			((AccountSelection.PlainCell)row.Cells[2]).ReadOnly = true;
-			row.Cells[2].Value = Resources.Localizer.GetString("builder.View");
+			row.Cells[2].Value = Charting.Localization2.Translate("builder.View");
 		}
 
 		public override void ThemeChanged()
@@ -164,7 +164,7 @@ namespace BuilderPanels
 		{
 			get
 			{
-				return Resources.Localizer.GetString("builder.watchform.caption");
+				return Charting.Localization2.Translate("builder.watchform.caption");
 			}
 		}
 
@@ -224,11 +224,11 @@ namespace BuilderPanels
 		public void Localize()
 		{
 			UpdatePanelName();
-			nameColumn.HeaderText = Resources.Localizer.GetString("builder.watchform.name");
-			valueColumn.HeaderText = Resources.Localizer.GetString("builder.watchform.value");
-			addMenuItem.Text = Resources.Localizer.GetString("builder.watchform.add");
-			deleteMenuItem.Text = Resources.Localizer.GetString("builder.watchform.delete");
-			clearMenuItem.Text = Resources.Localizer.GetString("builder.watchform.clear");
+			nameColumn.HeaderText = Charting.Localization2.Translate("builder.watchform.name");
+			valueColumn.HeaderText = Charting.Localization2.Translate("builder.watchform.value");
+			addMenuItem.Text = Charting.Localization2.Translate("builder.watchform.add");
+			deleteMenuItem.Text = Charting.Localization2.Translate("builder.watchform.delete");
+			clearMenuItem.Text = Charting.Localization2.Translate("builder.watchform.clear");
 		}
 
 		/// <summary>
@@ -334,57 +334,57 @@ namespace BuilderPanels
 			// 
 			// column1
 			// 
-			this.nameColumn.Groupable = true;
-			this.nameColumn.BarType = AccountSelection.BarType.NotSet;
-			this.nameColumn.Precision = 0;
-			this.nameColumn.BarScale = 0d;
+			this.nameColumn.AllowGrouping = true;
+			this.nameColumn.BarSource = AccountSelection.BarType.NotSet;
+			this.nameColumn.FormulaPrecision = 0;
+			this.nameColumn.ManualMaximum = 0d;
 			this.nameColumn.ColouringMode = com.TalnoNor.Trading.gui.element.ColouringModes.None;
 			dataGridViewCellStyle3.Format = "N2";
 			this.nameColumn.DefaultCellStyle = dataGridViewCellStyle3;
 			this.nameColumn.FillWeight = 91.37056F;
-			this.nameColumn.Summable = false;
+			this.nameColumn.ShowTotal = false;
 			this.nameColumn.HeaderText = "builder.watchform.name";
 			this.nameColumn.IsKey = false;
 			this.nameColumn.Name = "NameColumn";
 			this.nameColumn.Filterable = false;
 			this.nameColumn.LinkColor = System.Drawing.Color.FromArgb(0, 0, 192);
 			this.nameColumn.SortMode = System.Windows.Forms.DataGridViewColumnSortMode.NotSortable;
-			this.nameColumn.Alignment = AccountSelection.ColumnAlignment.NotSet;
+			this.nameColumn.SortRule = AccountSelection.ColumnAlignment.NotSet;
 			this.nameColumn.TotalAlignment = System.Windows.Forms.DataGridViewContentAlignment.NotSet;
 			this.nameColumn.TotalBackColor = System.Drawing.Color.Empty;
 			this.nameColumn.TotalFormat = null;
 			this.nameColumn.TotalForeColor = System.Drawing.Color.Empty;
 			this.nameColumn.TotalText = null;
-			this.nameColumn.Aggregation = AccountSelection.TotalAggregation.None;
+			this.nameColumn.TotalType = AccountSelection.TotalAggregation.None;
 			this.nameColumn.Hideable = false;
-			this.nameColumn.ViewMode = AccountSelection.ViewMode.Default;
+			this.nameColumn.DisplayMode = AccountSelection.ViewMode.Default;
             // 
             // column2
             // 
-            this.valueColumn.Groupable = true;
-            this.valueColumn.BarType = AccountSelection.BarType.NotSet;
-            this.valueColumn.Precision = 0;
-            this.valueColumn.BarScale = 0d;
+            this.valueColumn.AllowGrouping = true;
+            this.valueColumn.BarSource = AccountSelection.BarType.NotSet;
+            this.valueColumn.FormulaPrecision = 0;
+            this.valueColumn.ManualMaximum = 0d;
             this.valueColumn.ColouringMode = com.TalnoNor.Trading.gui.element.ColouringModes.None;
             dataGridViewCellStyle4.Format = "N2";
             this.valueColumn.DefaultCellStyle = dataGridViewCellStyle4;
             this.valueColumn.FillWeight = 108.6294F;
-            this.valueColumn.Summable = false;
+            this.valueColumn.ShowTotal = false;
             this.valueColumn.HeaderText = "builder.watchform.value";
             this.valueColumn.IsKey = false;
             this.valueColumn.Name = "ValueColumn";
             this.valueColumn.Filterable = false;
             this.valueColumn.LinkColor = System.Drawing.Color.FromArgb(0, 0, 192);
             this.valueColumn.SortMode = System.Windows.Forms.DataGridViewColumnSortMode.NotSortable;
-            this.valueColumn.Alignment = AccountSelection.ColumnAlignment.NotSet;
+            this.valueColumn.SortRule = AccountSelection.ColumnAlignment.NotSet;
             this.valueColumn.TotalAlignment = System.Windows.Forms.DataGridViewContentAlignment.NotSet;
             this.valueColumn.TotalBackColor = System.Drawing.Color.Empty;
             this.valueColumn.TotalFormat = null;
             this.valueColumn.TotalForeColor = System.Drawing.Color.Empty;
             this.valueColumn.TotalText = null;
-            this.valueColumn.Aggregation = AccountSelection.TotalAggregation.None;
+            this.valueColumn.TotalType = AccountSelection.TotalAggregation.None;
             this.valueColumn.Hideable = false;
-            this.valueColumn.ViewMode = AccountSelection.ViewMode.Default;
+            this.valueColumn.DisplayMode = AccountSelection.ViewMode.Default;
 			// 
 			// WatchPanel
 			// 
@@ -552,7 +552,7 @@ namespace BuilderPanels
 		{
 			get
 			{
-				return "<" + Resources.Localizer.GetString("builder.watchform.null") + ">";
+				return "<" + Charting.Localization2.Translate("builder.watchform.null") + ">";
 			}
 		}
 

@@ -164,7 +164,7 @@ namespace BuilderPanels
 
             try
             {
-                guid = GuidFactory.NewId();
+                guid = GuidFactory.NewGuid();
 
                 InitializeComponent();
 
@@ -415,20 +415,20 @@ namespace BuilderPanels
 
         public void Localize()
         {
-            TooltipManager.Current().SetTooltip(undoButton, Localizer.GetString("builder.Editor.Undo"), false, false);
-            TooltipManager.Current().SetTooltip(redoButton, Localizer.GetString("builder.Editor.Redo"), false, false);
+            TooltipManager.Current().SetToolTip(undoButton, Charting.Localization2.Translate("builder.Editor.Undo"), false, false);
+            TooltipManager.Current().SetToolTip(redoButton, Charting.Localization2.Translate("builder.Editor.Redo"), false, false);
 
-            TooltipManager.Current().SetTooltip(navigateBackButton, Localizer.GetString("builder.Editor.navigateBackward"), false, false);
-            TooltipManager.Current().SetTooltip(navigateForwardButton, Localizer.GetString("builder.Editor.navigateForward"), false, false);
+            TooltipManager.Current().SetToolTip(navigateBackButton, Charting.Localization2.Translate("builder.Editor.navigateBackward"), false, false);
+            TooltipManager.Current().SetToolTip(navigateForwardButton, Charting.Localization2.Translate("builder.Editor.navigateForward"), false, false);
 
-            TooltipManager.Current().SetTooltip(findButton, Localizer.GetString("builder.Editor.Find"), false, false);
-            TooltipManager.Current().SetTooltip(replaceButton, Localizer.GetString("builder.Editor.Replace"), false, false);
+            TooltipManager.Current().SetToolTip(findButton, Charting.Localization2.Translate("builder.Editor.Find"), false, false);
+            TooltipManager.Current().SetToolTip(replaceButton, Charting.Localization2.Translate("builder.Editor.Replace"), false, false);
 
-            TooltipManager.Current().SetTooltip(commentButton, Localizer.GetString("builder.Editor.Comment"), false, false);
-            TooltipManager.Current().SetTooltip(uncommentButton, Localizer.GetString("builder.Editor.Uncomment"), false, false);
+            TooltipManager.Current().SetToolTip(commentButton, Charting.Localization2.Translate("builder.Editor.Comment"), false, false);
+            TooltipManager.Current().SetToolTip(uncommentButton, Charting.Localization2.Translate("builder.Editor.Uncomment"), false, false);
 
 
-            TooltipManager.Current().SetTooltip(logButton, Localizer.GetString("builder.Editor.ErrorsControl"), false, false);
+            TooltipManager.Current().SetToolTip(logButton, Charting.Localization2.Translate("builder.Editor.ErrorsControl"), false, false);
         }
 
         #endregion
@@ -666,7 +666,7 @@ namespace BuilderPanels
 
             if (textEditor != null)
             {
-                vText = getBreakPoint(getLine()) != null ? Localizer.GetString("builder.mainform.menu.RemoveBreakpoint") : Localizer.GetString("builder.mainform.menu.AddBreakpoint");
+                vText = getBreakPoint(getLine()) != null ? Charting.Localization2.Translate("builder.mainform.menu.RemoveBreakpoint") : Charting.Localization2.Translate("builder.mainform.menu.AddBreakpoint");
             }
 
             return vText;
@@ -803,7 +803,7 @@ namespace BuilderPanels
         {
             // Called by the runner's state handler. The current-line marker is removed once the
             // debugger is inactive.
-            if (!BuilderManager.Instance.Runner.Debugger.IsActive)
+            if (!BuilderManager.Instance.Runner.AppState.IsActive)
             {
                 ClearCurrentLine();
             }
@@ -1080,7 +1080,7 @@ namespace BuilderPanels
                 {
                     // All dropped paths are passed on, including ones whose extension is not
                     // supported.
-                    BuilderManager.OpenFiles(paths, RssManagement.AppContext.Current.DocumentTabs, BuilderManager.CheckType.None);
+                    BuilderManager.OpenFiles(paths, RssManagement.AppContext.Current.TabStrip, BuilderManager.CheckType.None);
                 }
             }
             catch (Exception vE)
@@ -2065,8 +2065,8 @@ namespace BuilderPanels
             {
                 SeparatorLine vControl = separators[io];
 
-                vControl.Appearance.SetTopColor(AppContext2.Current2().ThemeColors.Colors.Window_SeparatorTopColor);
-                vControl.Appearance.BottomColor = AppContext2.Current2().ThemeColors.Colors.Window_SeparatorBottomColor;
+                vControl.Borders.SetTopColor(AppContext2.Current2().ThemeColors.Colors.Window_SeparatorTopColor);
+                vControl.Borders.BottomColor = AppContext2.Current2().ThemeColors.Colors.Window_SeparatorBottomColor;
             }
 
             if (textEditor != null)

@@ -11,10 +11,5 @@ namespace BuilderPanels
         internal InstrumentDescription Symbol { get; set; }
 
         internal int Period { get; set; }
-
-        internal InstrumentDescription DefaultInstrument
-        {
-            get { return Symbol; }
-        }
     }
 }

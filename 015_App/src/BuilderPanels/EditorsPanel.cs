@@ -170,7 +170,7 @@ namespace BuilderPanels
             // The tag holds the default encoding's display name. Later checks compare the module's
             // encoding name against this tag to tick the Default item.
             defaultEncodingMenuItem.Tag = Optimization.BuilderSettings.EncodingDisplayName(BuilderManager.Instance.BuilderSettings.DefaultEncoding);
-            defaultEncodingMenuItem.Text = Localizer.GetString("builder.mainform.menu.Default") + 
+            defaultEncodingMenuItem.Text = Charting.Localization2.Translate("builder.mainform.menu.Default") + 
                 $" ({defaultEncodingMenuItem.Tag?.ToString()})";
             defaultEncodingMenuItem.Click += EncodingMenuItem_Click;
             encodingsToolStripMenuItem.DropDownItems.Add(defaultEncodingMenuItem);
@@ -416,7 +416,7 @@ namespace BuilderPanels
                             // OnModuleLoaded finishes the setup on the UI thread.
                             if (allowCompile)
                             {
-                                asyncLoader = Core2.ThreadPool2.Start(new WaitCallback(LoadModuleAsynx), value);
+                                asyncLoader = Core2.ThreadPool2.StartThread(new WaitCallback(LoadModuleAsynx), value);
                                 return;
                             }
 
@@ -840,29 +840,29 @@ namespace BuilderPanels
 
         public void Localize()
         {
-            toDefinitionMenuItem.Text = Localizer.GetString("builder.mainform.menu.toDefinition");
-            addWatchMenuItem.Text = Localizer.GetString("builder.mainform.menu.addWatch");
-            compileToolStripMenuItem.Text = Localizer.GetString("builder.mainform.menu.compile");
-            buildToolStripMenuItem.Text = Localizer.GetString("builder.mainform.menu.compileall");
-            runToolStripMenuItem.Text = Localizer.GetString("builder.mainform.menu.run");
-            addBreakpointToolStripMenuItem.Text = Localizer.GetString("builder.mainform.menu.AddBreakpoint");
-            cutToolStripMenuItem.Text = Localizer.GetString("builder.mainform.menu.cut");
-            copyToolStripMenuItem.Text = Localizer.GetString("builder.mainform.menu.copy");
-            pasteToolStripMenuItem.Text = Localizer.GetString("builder.mainform.menu.paste");
-            commentToolStripMenuItem.Text = Localizer.GetString("builder.mainform.menu.comment");
-            uncommentToolStripMenuItem.Text = Localizer.GetString("builder.mainform.menu.uncomment");
-            findToolStripMenuItem1.Text = Localizer.GetString("builder.mainform.menu.find");
-            replaceToolStripMenuItem1.Text = Localizer.GetString("builder.mainform.menu.replace");
-            settingsToolStripMenuItem.Text = Localizer.GetString("builder.mainform.menu.settings");
-            saveMenuItem.Text = Localizer.GetString("builder.mainform.menu.save");
-            encodingsToolStripMenuItem.Text = Localizer.GetString("builder.mainform.menu.encoding");
-            formatToolStripMenuItem.Text = Localizer.GetString("builder.mainform.menu.format");
-            outlingMenuItem.Text = Localizer.GetString("builder.mainform.menu.outling");
-            toggleOutlingMenuItem.Text = Localizer.GetString("builder.mainform.menu.toggle");
-            toggleAllOutlingMenuItem.Text = Localizer.GetString("builder.mainform.menu.toggleall");
-            stopOutlingMenuItem.Text = Localizer.GetString("builder.mainform.menu.stopoutling");
-            collapseToDefinitionsMenuItem.Text = Localizer.GetString("builder.mainform.menu.collapse");
-            printToolStripMenuItem.Text = Localizer.GetString("builder.mainform.menu.print");
+            toDefinitionMenuItem.Text = Charting.Localization2.Translate("builder.mainform.menu.toDefinition");
+            addWatchMenuItem.Text = Charting.Localization2.Translate("builder.mainform.menu.addWatch");
+            compileToolStripMenuItem.Text = Charting.Localization2.Translate("builder.mainform.menu.compile");
+            buildToolStripMenuItem.Text = Charting.Localization2.Translate("builder.mainform.menu.compileall");
+            runToolStripMenuItem.Text = Charting.Localization2.Translate("builder.mainform.menu.run");
+            addBreakpointToolStripMenuItem.Text = Charting.Localization2.Translate("builder.mainform.menu.AddBreakpoint");
+            cutToolStripMenuItem.Text = Charting.Localization2.Translate("builder.mainform.menu.cut");
+            copyToolStripMenuItem.Text = Charting.Localization2.Translate("builder.mainform.menu.copy");
+            pasteToolStripMenuItem.Text = Charting.Localization2.Translate("builder.mainform.menu.paste");
+            commentToolStripMenuItem.Text = Charting.Localization2.Translate("builder.mainform.menu.comment");
+            uncommentToolStripMenuItem.Text = Charting.Localization2.Translate("builder.mainform.menu.uncomment");
+            findToolStripMenuItem1.Text = Charting.Localization2.Translate("builder.mainform.menu.find");
+            replaceToolStripMenuItem1.Text = Charting.Localization2.Translate("builder.mainform.menu.replace");
+            settingsToolStripMenuItem.Text = Charting.Localization2.Translate("builder.mainform.menu.settings");
+            saveMenuItem.Text = Charting.Localization2.Translate("builder.mainform.menu.save");
+            encodingsToolStripMenuItem.Text = Charting.Localization2.Translate("builder.mainform.menu.encoding");
+            formatToolStripMenuItem.Text = Charting.Localization2.Translate("builder.mainform.menu.format");
+            outlingMenuItem.Text = Charting.Localization2.Translate("builder.mainform.menu.outling");
+            toggleOutlingMenuItem.Text = Charting.Localization2.Translate("builder.mainform.menu.toggle");
+            toggleAllOutlingMenuItem.Text = Charting.Localization2.Translate("builder.mainform.menu.toggleall");
+            stopOutlingMenuItem.Text = Charting.Localization2.Translate("builder.mainform.menu.stopoutling");
+            collapseToDefinitionsMenuItem.Text = Charting.Localization2.Translate("builder.mainform.menu.collapse");
+            printToolStripMenuItem.Text = Charting.Localization2.Translate("builder.mainform.menu.print");
         }
 
         private void OnBottomPanelButtonClick(object sender, EventArgs e)
@@ -1075,7 +1075,7 @@ namespace BuilderPanels
         {
             if(defaultEncodingMenuItem != null)
             {
-                defaultEncodingMenuItem.Text = Localizer.GetString("builder.mainform.menu.Default") +
+                defaultEncodingMenuItem.Text = Charting.Localization2.Translate("builder.mainform.menu.Default") +
                 $" ({defaultEncodingMenuItem.Tag?.ToString()})";
             }
             // This visibility is overridden a few lines below, where the separator and settings
@@ -1109,7 +1109,7 @@ namespace BuilderPanels
                 addWatchMenuItem.Visible = false;
             }
 
-            if (Localizer.IsDisabled("builder.mainform.menu.print"))
+            if (Localizer.IsHidden("builder.mainform.menu.print"))
                 printToolStripMenuItem.Visible = false;
 
             formatToolStripMenuItem.Visible = this.outputState != null && this.outputState.ModuleLanguage == ProgramLanguage.CSharp;
@@ -1147,7 +1147,7 @@ namespace BuilderPanels
             }
             // Compile and build are disabled while a run is being prepared. This reads the context
             // without a null check.
-            compileToolStripMenuItem.Enabled = buildToolStripMenuItem.Enabled = !RssManagement.AppContext.Current.PrepareToRun;
+            compileToolStripMenuItem.Enabled = buildToolStripMenuItem.Enabled = !RssManagement.AppContext.Current.IsRunning;
         }
 
         private void replaceToolStripMenuItem_Click(object sender, EventArgs e)
@@ -1272,7 +1272,7 @@ namespace BuilderPanels
             {
                 if (outputState.IsChanged)
                 {
-                    if (AdvancedMessageBox.ShowWithFocus(Localizer.GetString("builder.AskForLoseChanges"), outputState.Name, MessageBoxButtons.YesNo,
+                    if (AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("builder.AskForLoseChanges"), outputState.Name, MessageBoxButtons.YesNo,
                         AdvancedMessageBoxIcon.None, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None) == DialogResult.No)
                         return;
                 }
@@ -1306,7 +1306,7 @@ namespace BuilderPanels
                 // prompt runs against outputState first. Answering No leaves the text and the
                 // stored encoding unchanged.
                 if (BuilderManager.Instance == null || 
-                    (outputState.IsChanged && AdvancedMessageBox.ShowWithFocus(Localizer.GetString("builder.AskForLoseChanges"), outputState.Name, MessageBoxButtons.YesNo,
+                    (outputState.IsChanged && AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("builder.AskForLoseChanges"), outputState.Name, MessageBoxButtons.YesNo,
                         AdvancedMessageBoxIcon.None, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None) == DialogResult.No))
                     return;
                 // An unknown display name yields null here, which is treated as "use the default".
@@ -1362,8 +1362,8 @@ namespace BuilderPanels
             if (outputState != null && outputState.IsChanged)
             {
                 res = AdvancedMessageBox.ShowWithFocus(
-                    String.Format(CultureInfo.CurrentCulture, "{0} \"{1}\"?", Localizer.GetString("builder.mainform.savepr"), outputState.Name),
-                    Localizer.GetString("builder.mainform.confirm"),
+                    String.Format(CultureInfo.CurrentCulture, "{0} \"{1}\"?", Charting.Localization2.Translate("builder.mainform.savepr"), outputState.Name),
+                    Charting.Localization2.Translate("builder.mainform.confirm"),
                     MessageBoxButtons.YesNoCancel, AdvancedMessageBoxIcon.Question, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
                 if (res == DialogResult.Yes)
                     outputState.Save();
@@ -1373,8 +1373,8 @@ namespace BuilderPanels
             {
 
                 res = AdvancedMessageBox.ShowWithFocus(
-                    String.Format(CultureInfo.CurrentCulture, "{0} \"{1}\"?", Localizer.GetString("builder.mainform.savepr"), System.IO.Path.GetFileName(fileName)),
-                    Localizer.GetString("builder.mainform.confirm"),
+                    String.Format(CultureInfo.CurrentCulture, "{0} \"{1}\"?", Charting.Localization2.Translate("builder.mainform.savepr"), System.IO.Path.GetFileName(fileName)),
+                    Charting.Localization2.Translate("builder.mainform.confirm"),
                     MessageBoxButtons.YesNoCancel, AdvancedMessageBoxIcon.Question, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
                 if (res == DialogResult.Yes)
                 {

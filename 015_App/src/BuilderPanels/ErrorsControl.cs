@@ -53,10 +53,10 @@ namespace BuilderPanels
             grid.MouseMove += new MouseEventHandler(table_MouseMove);
             // Column 0 holds only the icon set by MakeLabel, so it is narrowed to 30.
             grid.tableColumns[0].Width = 30;
-            grid.allowdrag = false;
-            if (grid.popup != null)
+            grid.AllowRowDrag = false;
+            if (grid.PopupMenu != null)
             {
-                grid.popup.Opening += popup_Opening;
+                grid.PopupMenu.Opening += popup_Opening;
                 grid.RebuildColumnMenu();
             }
             Controls.Add(grid);
@@ -72,7 +72,7 @@ namespace BuilderPanels
 
         private void popup_Opening(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            grid.popup.filterStart();
+            grid.PopupMenu.filterStart();
         }
 
         #region Events
@@ -144,7 +144,7 @@ namespace BuilderPanels
 
                 // The wording says success when ErrorCount is zero, even though hasErrors was
                 // true. In that case the list holds only warnings.
-                string message = args.ErrorCount == 0 ? Localizer.GetString("builder.compiled succesfully") : Localizer.GetString("builder.compiling failed");
+                string message = args.ErrorCount == 0 ? Charting.Localization2.Translate("builder.compiled succesfully") : Charting.Localization2.Translate("builder.compiling failed");
                 // Warnings are counted as total entries minus ErrorCount. For example, 5 entries
                 // with 2 errors reads "2 error(s), 3 warning(s)".
                 message = string.Format(" {0}: {1} error(s), {2} warning(s)", message, args.ErrorCount, errs.Count - args.ErrorCount);
@@ -172,7 +172,7 @@ namespace BuilderPanels
                 grid.GetOrCreateRow(newItem);
                 MakeLabel(newItem.Row, false);
 
-                string message = $" {Localizer.GetString("builder.compiling failed")} : 1 error!";
+                string message = $" {Charting.Localization2.Translate("builder.compiling failed")} : 1 error!";
                 if (CollapseChanged != null)
                 {
                     CollapseChanged(false);
@@ -191,7 +191,7 @@ namespace BuilderPanels
                 }
                 if (StatusTextChanged != null)
                 {
-                    StatusTextChanged($" {Localizer.GetString("builder.compiled succesfully")}");
+                    StatusTextChanged($" {Charting.Localization2.Translate("builder.compiled succesfully")}");
                 }
             }
         }
@@ -210,7 +210,7 @@ namespace BuilderPanels
         internal static string BuildErrorMessage(CompileChangedEventArgs ce)
         {
             string id = ce.errorCode.ToString();
-            string s = Localizer.GetString("builder.errorcodes." + id);
+            string s = Charting.Localization2.Translate("builder.errorcodes." + id);
             // Localizer hands back the key itself when no translation exists. In that case the raw
             // error number is shown instead, so an unknown code reads "E12", not
             // "builder.errorcodes.E12".
@@ -221,7 +221,7 @@ namespace BuilderPanels
 
             if (ce.details != null && ce.details.Length > 0)
             {
-                s += Localizer.GetString(ce.details);
+                s += Charting.Localization2.Translate(ce.details);
             }
 
             if (ce.errorCode == GeneratorReturnCodes.SyntaxError)
@@ -231,8 +231,8 @@ namespace BuilderPanels
 
             // The quoted placeholders $IDENTIFIER$ and $LITERAL$ are replaced with localized
             // words. The quotes are consumed along with the placeholder.
-            s = s.Replace("\"$IDENTIFIER$\"", Localizer.GetString("builder.errorcodes.$IDENTIFIER$"))
-                .Replace("\"$LITERAL$\"", Localizer.GetString("builder.errorcodes.$LITERAL$"));
+            s = s.Replace("\"$IDENTIFIER$\"", Charting.Localization2.Translate("builder.errorcodes.$IDENTIFIER$"))
+                .Replace("\"$LITERAL$\"", Charting.Localization2.Translate("builder.errorcodes.$LITERAL$"));
             return s;
         }
 
@@ -281,7 +281,7 @@ namespace BuilderPanels
             else
             {
                 // An empty text hides the tooltip when the pointer leaves the rows.
-                ToolTipManager.GetInstance().ShowText(grid, "", false, false);
+                ToolTipManager.GetInstance().SetToolTip(grid, "", false, false);
             }
         }
         HitTestInfo2 hitInfo;

@@ -94,7 +94,7 @@ namespace BuilderPanels
 			}
 		}
 
-		public override string PanelHeader => Localizer.GetString("builder.ribbon.enviroment.projectExplorer");
+		public override string PanelHeader => Charting.Localization2.Translate("builder.ribbon.enviroment.projectExplorer");
 
 		public override void preparePopup()
 		{
@@ -390,7 +390,7 @@ namespace BuilderPanels
 			}
 			else
 			{
-				BuilderManager.OpenFiles(new string[1] { fileInfo.FullName }, RssManagement.AppContext.Current.EditorTabs, CheckType.None);
+				BuilderManager.OpenFiles(new string[1] { fileInfo.FullName }, RssManagement.AppContext.Current.TabStrip, CheckType.None);
 			}
 		}
 
@@ -685,7 +685,7 @@ namespace BuilderPanels
 					if (sourceFile != null && sourceFile.DirectoryName != text)
 					{
 						string newFileName = text + "\\" + sourceFile.Name;
-						if (File.Exists(newFileName) && MessageBox.Show(Localizer.GetString("builder.scriptNavigator.overwrite"), AppTitles.GetTitle(), MessageBoxButtons.YesNo, MessageBoxIcon.Hand) == DialogResult.No)
+						if (File.Exists(newFileName) && MessageBox.Show(Charting.Localization2.Translate("builder.scriptNavigator.overwrite"), AppTitles.GetTitle(), MessageBoxButtons.YesNo, MessageBoxIcon.Hand) == DialogResult.No)
 						{
 							return;
 						}
@@ -698,7 +698,7 @@ namespace BuilderPanels
 					}
 					else if (sourceFile != null)
 					{
-						MessageBox.Show(Localizer.GetString("builder.scriptNavigator.cantCopyFileInYourself"), AppTitles.GetTitle(), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+						MessageBox.Show(Charting.Localization2.Translate("builder.scriptNavigator.cantCopyFileInYourself"), AppTitles.GetTitle(), MessageBoxButtons.OK, MessageBoxIcon.Hand);
 					}
 					else if (item is DirectoryInfo sourceDirectory)
 					{
@@ -715,7 +715,7 @@ namespace BuilderPanels
 						bool overwrite = true;
 						if (Directory.Exists(targetDirectory))
 						{
-							if (MessageBox.Show(Localizer.GetString("builder.scriptNavigator.direxist"), AppTitles.GetTitle(), MessageBoxButtons.YesNo, MessageBoxIcon.Hand) == DialogResult.Yes)
+							if (MessageBox.Show(Charting.Localization2.Translate("builder.scriptNavigator.direxist"), AppTitles.GetTitle(), MessageBoxButtons.YesNo, MessageBoxIcon.Hand) == DialogResult.Yes)
 							{
 								overwrite = true;
 							}
@@ -782,7 +782,7 @@ namespace BuilderPanels
 			{
 				if (selectedNode.Tag is FileInfo fileInfo)
 				{
-					if (AdvancedMessageBox.ShowWithFocus(string.Format(Localizer.GetString("builder.scriptNavigator.delfilequestion"), fileInfo.FullName), AppTitles.GetTitle(), MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Question, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None) == DialogResult.Yes)
+					if (AdvancedMessageBox.ShowWithFocus(string.Format(Charting.Localization2.Translate("builder.scriptNavigator.delfilequestion"), fileInfo.FullName), AppTitles.GetTitle(), MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Question, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None) == DialogResult.Yes)
 					{
 						fileInfo.Delete();
 						treeView.RemoveNode(selectedNode);
@@ -845,7 +845,7 @@ namespace BuilderPanels
 			}
 			catch (Exception ex)
 			{
-				AdvancedMessageBox.ShowWithFocus(Localizer.GetString("builder.scriptNavigator.cantopen"), AppTitles.GetTitle(), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Error, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
+				AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("builder.scriptNavigator.cantopen"), AppTitles.GetTitle(), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Error, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
 				Utils.LogError(ex);
 			}
 		}
@@ -858,15 +858,15 @@ namespace BuilderPanels
 		public void Localize()
 		{
 			UpdatePanelName();
-			refreshMenuItem.Text = Localizer.GetString("builder.scriptNavigator.refresh");
-			changeWorkingDirMenuItem.Text = Localizer.GetString("builder.scriptNavigator.changeWorking");
-			openMenuItem.Text = Localizer.GetString("builder.scriptNavigator.open");
-			cutMenuItem.Text = Localizer.GetString("builder.scriptNavigator.cut");
-			copyMenuItem.Text = Localizer.GetString("builder.scriptNavigator.copy");
-			pasteMenuItem.Text = Localizer.GetString("builder.scriptNavigator.paste");
-			deleteMenuItem.Text = Localizer.GetString("builder.scriptNavigator.delete");
-			renameMenuItem.Text = Localizer.GetString("builder.scriptNavigator.rename");
-			openInExplorerMenuItem.Text = Localizer.GetString("builder.scriptNavigator.openin");
+			refreshMenuItem.Text = Charting.Localization2.Translate("builder.scriptNavigator.refresh");
+			changeWorkingDirMenuItem.Text = Charting.Localization2.Translate("builder.scriptNavigator.changeWorking");
+			openMenuItem.Text = Charting.Localization2.Translate("builder.scriptNavigator.open");
+			cutMenuItem.Text = Charting.Localization2.Translate("builder.scriptNavigator.cut");
+			copyMenuItem.Text = Charting.Localization2.Translate("builder.scriptNavigator.copy");
+			pasteMenuItem.Text = Charting.Localization2.Translate("builder.scriptNavigator.paste");
+			deleteMenuItem.Text = Charting.Localization2.Translate("builder.scriptNavigator.delete");
+			renameMenuItem.Text = Charting.Localization2.Translate("builder.scriptNavigator.rename");
+			openInExplorerMenuItem.Text = Charting.Localization2.Translate("builder.scriptNavigator.openin");
 		}
 
 		private void InitializeComponent()

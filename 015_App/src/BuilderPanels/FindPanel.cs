@@ -46,7 +46,7 @@ namespace BuilderPanels
 
 			#region Настройка формы
 			
-			Owner = RssManagement.AppContext.BuilderWindow;
+			Owner = RssManagement.AppContext.MainWindow;
 			findPanelIcon = Localizer.GetIcon("resources.Builder.Panels.findResultsPanel.ico");
 			findPanelIconSmall = Localizer.GetImage("resources.Builder.Panels.findResultsPanel.ico");
 			findPanelIconInverse = Localizer.GetImage("resources.Builder.Panels.Inverse.findResultsPanel.png");
@@ -255,23 +255,23 @@ namespace BuilderPanels
 		
 		public void ApplyLocalizedText()
 		{
-			tabStrip.TabItems[0].Text = Localizer.GetString("builder.findform.Quick_Find");
-			tabStrip.TabItems[1].Text = Localizer.GetString("builder.findform.Quick_Replace");
+			tabStrip.TabItems[0].Text = Charting.Localization2.Translate("builder.findform.Quick_Find");
+			tabStrip.TabItems[1].Text = Charting.Localization2.Translate("builder.findform.Quick_Replace");
 			
-			this.VisName = Localizer.GetString("builder.findform.caption");
+			this.VisName = Charting.Localization2.Translate("builder.findform.caption");
 			if (tabStrip != null && tabStrip.TabItems.Count == 2)
 			{
-				this.findLabel.Text = Localizer.GetString("builder.findform.find_what") + ":";
+				this.findLabel.Text = Charting.Localization2.Translate("builder.findform.find_what") + ":";
 			}
-			this.replaceLabel.Text = Localizer.GetString("builder.findform.replace_with") + ":";
-			this.lookInLabel.Text = Localizer.GetString("builder.findform.look_in") + ":";
-			this.matchCaseCheckBox.Text = Localizer.GetString("builder.findform.match_case");
-			this.wholeWordCheckBox.Text = Localizer.GetString("builder.findform.whole_word");
-			this.searchUpCheckBox.Text = Localizer.GetString("builder.findform.search_up");
-			this.findNextButton.Text = Localizer.GetString("builder.findform.find_next");
-			this.replaceButton.Text = Localizer.GetString("builder.findform.replace");
-			this.replaceAllButton.Text = Localizer.GetString("builder.findform.replace_all");
-			this.findAllButton.Text = Localizer.GetString("builder.findall");
+			this.replaceLabel.Text = Charting.Localization2.Translate("builder.findform.replace_with") + ":";
+			this.lookInLabel.Text = Charting.Localization2.Translate("builder.findform.look_in") + ":";
+			this.matchCaseCheckBox.Text = Charting.Localization2.Translate("builder.findform.match_case");
+			this.wholeWordCheckBox.Text = Charting.Localization2.Translate("builder.findform.whole_word");
+			this.searchUpCheckBox.Text = Charting.Localization2.Translate("builder.findform.search_up");
+			this.findNextButton.Text = Charting.Localization2.Translate("builder.findform.find_next");
+			this.replaceButton.Text = Charting.Localization2.Translate("builder.findform.replace");
+			this.replaceAllButton.Text = Charting.Localization2.Translate("builder.findform.replace_all");
+			this.findAllButton.Text = Charting.Localization2.Translate("builder.findall");
 		}
 		
 		
@@ -650,7 +650,7 @@ namespace BuilderPanels
 			int index=0;
 			if (editorsPanel != null)
 			{
-				items.Add(Localizer.GetString("builder.findform.current_doc"));
+				items.Add(Charting.Localization2.Translate("builder.findform.current_doc"));
 				modeList.Add(FindPlace.Document);
 				// The current document is the default scope whenever an editor is open.
 				index = items.Count-1;
@@ -660,7 +660,7 @@ namespace BuilderPanels
 				EditorPanel editor = editorsPanel.Editor;
 				if (editor != null && editor.HasSelection)
 				{
-					items.Add(Localizer.GetString("builder.findform.selection"));
+					items.Add(Charting.Localization2.Translate("builder.findform.selection"));
 					modeList.Add(FindPlace.Selection);
 					int num;
 					int num2;
@@ -676,9 +676,9 @@ namespace BuilderPanels
 			List<EditorsPanel> list = new List<EditorsPanel>();
 			RssManagement.AppContext context = RssManagement.AppContext.Instance;
 			int num3 = 0;
-			while (context != null && num3 < context.EditorsDockPanel.Panels.Count)
+			while (context != null && num3 < context.MainDockPanel.Panels.Count)
 			{
-				EditorsPanel panel = context.EditorsDockPanel.PanelList[num3] as EditorsPanel;
+				EditorsPanel panel = context.MainDockPanel.PanelList[num3] as EditorsPanel;
 				if (panel != null)
 				{
 					list.Add(panel);
@@ -689,7 +689,7 @@ namespace BuilderPanels
 			// exactly one, Document already covers it.
 			if (list.Count > 1)
 			{
-				items.Add(Localizer.GetString("builder.findform.all_open"));
+				items.Add(Charting.Localization2.Translate("builder.findform.all_open"));
 				modeList.Add(FindPlace.All);
 			}
 			if (modeList.Count > 0)

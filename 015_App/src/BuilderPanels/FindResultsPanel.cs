@@ -30,7 +30,7 @@ namespace BuilderPanels
         {
             get
             {
-                return Localizer.GetString("resources.Builder.Panels.findResultsPanel.Header");
+                return Localization2.Translate("resources.Builder.Panels.findResultsPanel.Header");
             }
         }
 
@@ -54,7 +54,7 @@ namespace BuilderPanels
             resultsTable.AlternateRowBackColor = resultsTable.HeaderBackColor;
             resultsTable.AllowSorting = (false);
             resultsTable.HeaderVisible = (false);
-            resultsTable.AllowColumnMove = (false);
+            resultsTable.AllowColumnReorder = (false);
             resultsTable.AutoScrollToLast = (true);
             // With MaxRowCount at 10000, more matches than the table holds would break the
             // row-to-result index mapping.
@@ -69,7 +69,7 @@ namespace BuilderPanels
             this.PanelIcon = Localizer.GetIcon("resources.Builder.Panels.findResultsPanel.ico");
             this.InactiveImage = Localizer.GetImage("resources.Builder.Panels.findResultsPanel.ico");
             this.ActiveImage = Localizer.GetImage("resources.Builder.Panels.Inverse.findResultsPanel.png");
-            VisName = Localizer.GetString("builder.findresults.caption");
+            VisName = Localization2.Translate("builder.findresults.caption");
         }
 
         private void OnResultRowDoubleClicked(QuickTable table, TableRow row)
@@ -108,7 +108,7 @@ namespace BuilderPanels
             // Live updating is switched on while rows are rebuilt and switched off at the end; the
             // no-results branch returns early and leaves it on.
             resultsTable.IsLiveUpdating = (true);
-            VisName = Localizer.GetString("builder.mainform.menu.findresults") + " for \"" + what + "\"";
+            VisName = Localization2.Translate("builder.mainform.menu.findresults") + " for \"" + what + "\"";
             // The list is kept by reference, so the row-to-result mapping holds only while the
             // caller leaves the list unchanged.
             findResults = (results);
@@ -116,17 +116,17 @@ namespace BuilderPanels
             if (results.Count == 0)
             {
                 resultsTable.GetOrCreateRow(new OutputMessage(" Find all \"" + what + "\" : no results!",
-                                        Core2.AppContext.AppSession().GetSessionSettings()));
+                                        Core2.AppContext.AppSession().GetSettings()));
                 return;
             }
 
             resultsTable.GetOrCreateRow(new OutputMessage(" Find all \"" + what + "\" : " + results.Count + " matching\n",
-                         Core2.AppContext.AppSession().GetSessionSettings()));
+                         Core2.AppContext.AppSession().GetSettings()));
             for (int i = 0; i < results.Count; i++)
             {
                 // Each row shows the whole line containing the match, not only the matched text.
                 resultsTable.GetOrCreateRow(new OutputMessage(" " + results[i].Document.Title + ":   \"" + results[i].Document.Editor.GetLineTextAt(results[i].Offset) + "\"\n",
-                      Core2.AppContext.AppSession().GetSessionSettings()));
+                      Core2.AppContext.AppSession().GetSettings()));
             }
             resultsTable.IsLiveUpdating = (false);
         }

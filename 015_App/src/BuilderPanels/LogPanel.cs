@@ -101,11 +101,11 @@ namespace BuilderPanels
 		{
 			base.Localize();
             if (clearMenuItem != null)
-                clearMenuItem.Text = Localizer.GetString("builder.outputform.clear");
+                clearMenuItem.Text = Charting.Localization2.Translate("builder.outputform.clear");
             if (copyMenuItem != null)
-                copyMenuItem.Text = Localizer.GetString("panel.strategy.Copy");
+                copyMenuItem.Text = Charting.Localization2.Translate("panel.strategy.Copy");
             if (findMenuItem != null)
-                findMenuItem.Text = Localizer.GetString("builder.Editor.Find");
+                findMenuItem.Text = Charting.Localization2.Translate("builder.Editor.Find");
 		}
 
 		public override void jbInit()
@@ -120,7 +120,7 @@ namespace BuilderPanels
             findMenuItem.Tag = "panel.menu.export";
             findMenuItem.ShortcutKeys = Keys.Control | Keys.F;
             copyMenuItem = new ToolStripMenuItem();
-            copyMenuItem.Text = Localizer.GetString("panel.strategy.Copy");
+            copyMenuItem.Text = Charting.Localization2.Translate("panel.strategy.Copy");
             copyMenuItem.Click += new EventHandler(Copy_Click);
             copyMenuItem.Tag = "panel.menu.export";
             copyMenuItem.ShortcutKeys = Keys.Control | Keys.C;
@@ -132,7 +132,7 @@ namespace BuilderPanels
             outputTable.HeaderVisible = false;
             outputTable.ShowGridLines = false;
             outputTable.createWidthMenu = false;
-            outputTable.AmountTextProvider = new QuickTable.AmountTextHandler(SetAmountText);
+            outputTable.AmountText = new QuickTable.AmountTextHandler(SetAmountText);
             outputTable.AllowSorting = true;
             // Rows beyond this count are left to the table's own limit handling.
             outputTable.MaxRowCount = 10000;
@@ -145,9 +145,9 @@ namespace BuilderPanels
             PositionStore = outputTable;
             InitializeSearchControl(null, null);
 
-            PanelIcon = Localizer.LoadIcon("resources.Builder.Panels.outputPanel.ico");
-            InactiveImage = Localizer.LoadImage16("resources.Builder.Panels.outputPanel.ico");
-            ActiveImage = Localizer.LoadImage16("resources.Builder.Panels.Inverse.outputPanel.png");
+            PanelIcon = Localizer.GetIcon("resources.Builder.Panels.outputPanel.ico");
+            InactiveImage = Localizer.GetImage("resources.Builder.Panels.outputPanel.ico");
+            ActiveImage = Localizer.GetImage("resources.Builder.Panels.Inverse.outputPanel.png");
 
             HelpTopic = "outputPanel.helpIndex";
 
@@ -158,7 +158,7 @@ namespace BuilderPanels
 		{
 			get
 			{
-				return Localizer.GetString("builder.logPanel");
+				return Charting.Localization2.Translate("builder.logPanel");
 			}
 		}
 	
@@ -232,7 +232,7 @@ namespace BuilderPanels
                     string[] lines = loAlert.Text.Split(new char[] { '\n' });
                     foreach (string line in lines)
                     {
-                        OutputMessage item = new OutputMessage(line, Core2.AppContext.AppSession().GetSessionSettings());
+                        OutputMessage item = new OutputMessage(line, Core2.AppContext.AppSession().GetSettings());
                         // MinValue marks a message without a time, so the row keeps its default
                         // time instead of a converted minimum.
                         if (loAlert.Time != DateTime.MinValue)

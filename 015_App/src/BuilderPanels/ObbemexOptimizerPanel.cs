@@ -59,7 +59,7 @@ namespace BuilderPanels
 			{ 
 				if (optimizerControl != null && optimizerControl.myScannerToolPanelStr != null)
 					return optimizerControl.myScannerToolPanelStr.TrimEnd(new char[] { ':' });
-				return Localizer.GetString("builder.ribbon.Optimization");
+				return Charting.Localization2.Translate("builder.ribbon.Optimization");
 			}
 		}
 		
@@ -69,43 +69,43 @@ namespace BuilderPanels
 			optimizerControl.Dock = DockStyle.Fill;
 			this.Controls.Add(optimizerControl);
 
-			viewOnBacktestingMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.menu.viewOnBacktesting"));
+			viewOnBacktestingMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.menu.viewOnBacktesting"));
 			viewOnBacktestingMenuItem.Tag = "panel.menu.viewOnBacktesting";
 			viewOnBacktestingMenuItem.Click += new EventHandler(optimizerControl.ApplyOptimizationResult);
 			// An item is hidden when its English text is the "#hidden#" marker.
-			viewOnBacktestingMenuItem.Visible = Localizer.GetLanguageString("panel.menu.viewOnBacktesting", "en") != "#hidden#";
+			viewOnBacktestingMenuItem.Visible = Charting.Localization2.TranslateIn("panel.menu.viewOnBacktesting", "en") != "#hidden#";
 			toolBar.Items.Add(viewOnBacktestingMenuItem);
 
-			removeMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.menu.Remove"));
+			removeMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.menu.Remove"));
 			removeMenuItem.Tag = "panel.menu.Remove";
 			removeMenuItem.Click += new EventHandler(optimizerControl.DeleteSelectedResults);
-			removeMenuItem.Visible = Localizer.GetLanguageString("panel.menu.Remove", "en") != "#hidden#";
+			removeMenuItem.Visible = Charting.Localization2.TranslateIn("panel.menu.Remove", "en") != "#hidden#";
 			toolBar.Items.Add(removeMenuItem);
 
-			resultsMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.ObbemexOptimizerPanel.menu.Results"));
+			resultsMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.ObbemexOptimizerPanel.menu.Results"));
 			resultsMenuItem.Tag = "panel.ObbemexOptimizerPanel.menu.Results";
 			toolBar.Items.Add(resultsMenuItem);
 			
-			exportInputsMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.ObbemexOptimizerPanel.menu.ExportInputs"));
+			exportInputsMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.ObbemexOptimizerPanel.menu.ExportInputs"));
 			exportInputsMenuItem.Tag = "panel.ObbemexOptimizerPanel.menu.ExportInputs";
 			exportInputsMenuItem.Click += new EventHandler(optimizerControl.ExportSelectedResult);
 			exportInputsMenuItem.Visible = !Localizer.IsHidden("panel.ObbemexOptimizerPanel.menu.ExportInputs");
 			resultsMenuItem.DropDownItems.Add(exportInputsMenuItem);
 
-			exportResultMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.ObbemexOptimizerPanel.menu.ExportResult"));
+			exportResultMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.ObbemexOptimizerPanel.menu.ExportResult"));
 			exportResultMenuItem.Tag = "panel.ObbemexOptimizerPanel.menu.ExportResult";
 			exportResultMenuItem.Click += new EventHandler(optimizerControl.ExportResults);
 			resultsMenuItem.DropDownItems.Add(exportResultMenuItem);
 
-			importResultMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.ObbemexOptimizerPanel.menu.ImportResult"));
+			importResultMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.ObbemexOptimizerPanel.menu.ImportResult"));
 			importResultMenuItem.Tag = "panel.ObbemexOptimizerPanel.menu.ImportResult";
 			importResultMenuItem.Click += new EventHandler(optimizerControl.ImportResults);
 			resultsMenuItem.DropDownItems.Add(importResultMenuItem);
 
-			clearAllMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.menu.ClearAll"));
+			clearAllMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.menu.ClearAll"));
 			clearAllMenuItem.Tag = "panel.menu.ClearAll";
 			clearAllMenuItem.Click += new EventHandler(optimizerControl.ResetResults);
-			clearAllMenuItem.Visible = Localizer.GetLanguageString("panel.menu.ClearAll", "en") != "#hidden#";
+			clearAllMenuItem.Visible = Charting.Localization2.TranslateIn("panel.menu.ClearAll", "en") != "#hidden#";
 			toolBar.Items.Add(clearAllMenuItem);
 
 			BuildPopupMenu(false);

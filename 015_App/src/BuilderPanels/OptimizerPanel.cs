@@ -327,7 +327,7 @@ namespace BuilderPanels
             };
             foreach (string key in array)
             {
-                targetNames.Add(Localizer.GetString("enum.Target." + key));
+                targetNames.Add(Charting.Localization2.Translate("enum.Target." + key));
             }
 
             ConstraintItem.TargetNames = targetNames;
@@ -339,7 +339,7 @@ namespace BuilderPanels
             variablesTable.PopupMenu = popupMenu;
             variablesTable.ColoringRowsEnabled = false;
             variablesTable.AllowTotal = false;
-            variablesTable.AllowFiltering = false;
+            variablesTable.ShowFilterRow = false;
             variablesPanel.Controls.Add(variablesTable);
             variablesTable.Dock = DockStyle.Fill;
             variablesTable.tableColumns[0].Frozen = true;
@@ -351,7 +351,7 @@ namespace BuilderPanels
             limitsTable.AllowGrouping = false;
             limitsTable.ColoringRowsEnabled = false;
             limitsTable.AllowTotal = false;
-            limitsTable.AllowFiltering = false;
+            limitsTable.ShowFilterRow = false;
             limitsTable.tableColumns[3].Frozen = true;
             limitsTable.tableColumns[3].Resizable = false;
             limitsPanel.Controls.Add(limitsTable);
@@ -364,18 +364,18 @@ namespace BuilderPanels
             targetsTable.AllowTotal = false;
             targetsPanel.Controls.Add(targetsTable);
             targetsTable.Dock = DockStyle.Fill;
-            targetsTable.AllowColumnChooser = false;
+            targetsTable.ShowColumnMenu = false;
             targetsTable.FixedColumns = 1;
             targetsTable.AllowColumnReorder = false;
-            targetsTable.AllowColumnHide = false;
+            targetsTable.ShowColumnMenu = false;
             targetsTable.AllowSorting = false;
             targetsTable.tableColumns[0].Frozen = true;
             resultTemplate = new OptimizationRow();
             resultsTable = new QuickTable();
             resultsTable.BindTable(resultTemplate, panel);
             resultsTable.SortColumnIndex = 2;
-            resultsTable.AllowFiltering = false;
-            resultsTable.GroupingEnabled = false;
+            resultsTable.ShowFilterRow = false;
+            resultsTable.AllowGrouping = false;
             resultsTable.MultiSelect = true;
             resultsTable.AllowDelete = true;
             resultsTable.AllowTotal = false;
@@ -396,13 +396,13 @@ namespace BuilderPanels
             // The walk-forward's results are kept with its search until a window ends; the table shows them.
             runner.ResultView = walkForwardTable;
             walkForwardTable.SortColumnIndex = 1;
-            walkForwardTable.GroupingEnabled = true;
+            walkForwardTable.AllowGrouping = true;
             walkForwardTable.AllowDelete = true;
             walkForwardTable.AllowGrouping = false;
             walkForwardTable.PopupMenu = popupMenu;
             walkForwardTable.MultiSelect = true;
             walkForwardTable.AllowTotal = false;
-            walkForwardTable.AllowColumnChooser = false;
+            walkForwardTable.ShowColumnMenu = false;
             walkForwardTable.Visible = false;
             TablePanel.Controls.Add(walkForwardTable);
             walkForwardTable.Dock = DockStyle.Fill;
@@ -420,9 +420,9 @@ namespace BuilderPanels
             optimIndexComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
             typeGraphComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
             typeGraphComboBox.Items.Clear();
-            typeGraphComboBox.Items.Add(new ComboItem(Localizer.GetString("ObbemexOptimizerControl.Line"), OptimizationChartType.Line));
-            typeGraphComboBox.Items.Add(new ComboItem(Localizer.GetString("ObbemexOptimizerControl.Gistogramm"), OptimizationChartType.Histogram));
-            typeGraphComboBox.Items.Add(new ComboItem(Localizer.GetString("ObbemexOptimizerControl.Point"), OptimizationChartType.Point));
+            typeGraphComboBox.Items.Add(new ComboItem(Charting.Localization2.Translate("ObbemexOptimizerControl.Line"), OptimizationChartType.Line));
+            typeGraphComboBox.Items.Add(new ComboItem(Charting.Localization2.Translate("ObbemexOptimizerControl.Gistogramm"), OptimizationChartType.Histogram));
+            typeGraphComboBox.Items.Add(new ComboItem(Charting.Localization2.Translate("ObbemexOptimizerControl.Point"), OptimizationChartType.Point));
             typeGraphComboBox.SelectedIndex = 0;
             optimIndexComboBox.Visible = false;
             optimizerIndexLabel.Visible = false;
@@ -444,14 +444,14 @@ namespace BuilderPanels
             if (tabStrip.SelectedTabItem != null && tabStrip.SelectedTabItem.Tag is string)
             {
                 string text = null;
-                if (!Localizer.IsMissing("ObbemexOptimizerControl.TABTABLE.helpIndex"))
+                if (!Localizer.IsHidden("ObbemexOptimizerControl.TABTABLE.helpIndex"))
                 {
-                    text = Localizer.GetString("ObbemexOptimizerControl.TABTABLE.helpIndex");
+                    text = Charting.Localization2.Translate("ObbemexOptimizerControl.TABTABLE.helpIndex");
                 }
 
                 if (!string.IsNullOrEmpty(text))
                 {
-                    ComboBoxHelper.ShowHelp(text);
+                    ComboBoxHelper.OpenUrl(text);
                     hevent.Handled = true;
                 }
             }
@@ -817,11 +817,11 @@ namespace BuilderPanels
                 RssManagement.AppContext context = RssManagement.AppContext.Current;
                 IPerformItems result = optimizationRow.PerformItems;
                 optimizationRow.PerformItems.IsApplying = true;
-                for (int i = 0; i < context.PanelManager.Panels.Count; i++)
+                for (int i = 0; i < context.MainDockPanel.Panels.Count; i++)
                 {
-                    if (context.PanelManager.Panels[i] is IPanel)
+                    if (context.MainDockPanel.Panels[i] is IPanel)
                     {
-                        ((IPanel)context.PanelManager.Panels[i]).CurrentPerformItems = result;
+                        ((IPanel)context.MainDockPanel.Panels[i]).CurrentPerformItems = result;
                     }
                 }
 
@@ -835,7 +835,7 @@ namespace BuilderPanels
                 scriptItem.OptimizedParameters = new List<OptimizedParameter>(scriptItem.Parameters);
                 context.Mode = BuildMode.Backtest;
                 BuilderBackTesterPanel backTesterPanel = context.BackTesterPanel;
-                BuilderBackTesterPanel backTesterPanel2 = context.ChartBackTesterPanel;
+                BuilderBackTesterPanel backTesterPanel2 = context.BackTesterPanel;
                 scriptItem.SelectedResult = new SelectedResultInfo();
                 scriptItem.SelectedResult.PerformItems = optimizationRow.PerformItems;
                 backTesterPanel?.SetTestItem(scriptItem, true);
@@ -897,19 +897,19 @@ namespace BuilderPanels
             Point position = Cursor.Position;
             if (variablesTable.Bounds.Contains(variablesTable.PointToClient(position)))
             {
-                activeTableName = Localizer.GetString("Panels.BackTester.variables");
+                activeTableName = Charting.Localization2.Translate("Panels.BackTester.variables");
                 return variablesTable;
             }
 
             if (limitsTable.Bounds.Contains(limitsTable.PointToClient(position)))
             {
-                activeTableName = Localizer.GetString("Panels.BackTester.limits");
+                activeTableName = Charting.Localization2.Translate("Panels.BackTester.limits");
                 return limitsTable;
             }
 
             if (targetsTable.Bounds.Contains(targetsTable.PointToClient(position)))
             {
-                activeTableName = Localizer.GetString("Panels.BackTester.targets");
+                activeTableName = Charting.Localization2.Translate("Panels.BackTester.targets");
                 return targetsTable;
             }
 
@@ -917,7 +917,7 @@ namespace BuilderPanels
             {
                 if (walkForwardTable.Bounds.Contains(walkForwardTable.PointToClient(position)))
                 {
-                    activeTableName = Localizer.GetString("builder.ribbon.WalkForward");
+                    activeTableName = Charting.Localization2.Translate("builder.ribbon.WalkForward");
                     return walkForwardTable;
                 }
 
@@ -927,7 +927,7 @@ namespace BuilderPanels
 
             if (resultsTable.Bounds.Contains(resultsTable.PointToClient(position)))
             {
-                activeTableName = Localizer.GetString("builder.ribbon.Optimization");
+                activeTableName = Charting.Localization2.Translate("builder.ribbon.Optimization");
                 return resultsTable;
             }
 
@@ -1031,7 +1031,7 @@ namespace BuilderPanels
                 };
                 foreach (string key in array)
                 {
-                    targetNames.Add(Localizer.GetString("enum.Target." + key));
+                    targetNames.Add(Charting.Localization2.Translate("enum.Target." + key));
                 }
 
                 ConstraintItem.TargetNames = targetNames;
@@ -1045,27 +1045,27 @@ namespace BuilderPanels
                 }
             }
 
-            variablesLabel.Text = Localizer.GetString("Panels.BackTester.variables");
-            limitsLabel.Text = Localizer.GetString("Panels.BackTester.limits");
-            targetsLabel.Text = Localizer.GetString("Panels.BackTester.targets");
-            targetsCheckAllCheckBox.Text = variablesCheckAllCheckBox.Text = Localizer.GetString("Panels.BackTester.checkall");
-            addButton.Text = Localizer.GetString("Panels.BackTester.addLimit");
-            tableTab.Text = Localizer.GetString("Panels.BackTester.table");
-            chartTab.Text = Localizer.GetString("Panels.BackTester.chart");
-            typeGraphLabel.Text = Localizer.GetString("Panels.BackTester.Type Graph");
-            optimizerIndexLabel.Text = Localizer.GetString("Panels.BackTester.Optimizer index");
-            variablesCheckAllCheckBox.Text = Localizer.GetString("Panels.BackTester.checkall");
-            addButton.Text = Localizer.GetString("Panels.BackTester.addLimit");
-            tableTab.Text = Localizer.GetString("Panels.BackTester.table");
-            chartTab.Text = Localizer.GetString("Panels.BackTester.chart");
-            addButton.Tooltip = Localizer.GetString("Panels.BackTester.addLimit.ToolTip");
-            ToolTipManager.Current().SetToolTip(typeGraphComboBox, Localizer.GetString("ObbemexOptimizerControl.cbTypeGraph.ToolTip"), false, false);
-            ToolTipManager.Current().SetToolTip(xFieldComboBox, Localizer.GetString("ObbemexOptimizerControl.Axis.ToolTip"), false, false);
-            ToolTipManager.Current().SetToolTip(yFieldComboBox, Localizer.GetString("ObbemexOptimizerControl.Axis.ToolTip"), false, false);
-            ToolTipManager.Current().SetToolTip(optimIndexComboBox, Localizer.GetString("ObbemexOptimizerControl.cbOptimIndex.ToolTip"), false, false);
+            variablesLabel.Text = Charting.Localization2.Translate("Panels.BackTester.variables");
+            limitsLabel.Text = Charting.Localization2.Translate("Panels.BackTester.limits");
+            targetsLabel.Text = Charting.Localization2.Translate("Panels.BackTester.targets");
+            targetsCheckAllCheckBox.Text = variablesCheckAllCheckBox.Text = Charting.Localization2.Translate("Panels.BackTester.checkall");
+            addButton.Text = Charting.Localization2.Translate("Panels.BackTester.addLimit");
+            tableTab.Text = Charting.Localization2.Translate("Panels.BackTester.table");
+            chartTab.Text = Charting.Localization2.Translate("Panels.BackTester.chart");
+            typeGraphLabel.Text = Charting.Localization2.Translate("Panels.BackTester.Type Graph");
+            optimizerIndexLabel.Text = Charting.Localization2.Translate("Panels.BackTester.Optimizer index");
+            variablesCheckAllCheckBox.Text = Charting.Localization2.Translate("Panels.BackTester.checkall");
+            addButton.Text = Charting.Localization2.Translate("Panels.BackTester.addLimit");
+            tableTab.Text = Charting.Localization2.Translate("Panels.BackTester.table");
+            chartTab.Text = Charting.Localization2.Translate("Panels.BackTester.chart");
+            addButton.Tooltip = Charting.Localization2.Translate("Panels.BackTester.addLimit.ToolTip");
+            ToolTipManager.Current().SetToolTip(typeGraphComboBox, Charting.Localization2.Translate("ObbemexOptimizerControl.cbTypeGraph.ToolTip"), false, false);
+            ToolTipManager.Current().SetToolTip(xFieldComboBox, Charting.Localization2.Translate("ObbemexOptimizerControl.Axis.ToolTip"), false, false);
+            ToolTipManager.Current().SetToolTip(yFieldComboBox, Charting.Localization2.Translate("ObbemexOptimizerControl.Axis.ToolTip"), false, false);
+            ToolTipManager.Current().SetToolTip(optimIndexComboBox, Charting.Localization2.Translate("ObbemexOptimizerControl.cbOptimIndex.ToolTip"), false, false);
             if (chart != null)
             {
-                chart.NoDataText = Localizer.GetString("Chart.No data to display!");
+                chart.NoDataText = Charting.Localization2.Translate("Chart.No data to display!");
             }
         }
 
@@ -1446,7 +1446,7 @@ namespace BuilderPanels
             {
                 CellStyle style = new CellStyle();
                 style.Items = ConstraintItem.TargetNames;
-                style.EditorType = 27;
+                style.Kind = 27;
                 row.Cells[0, true].Style = style;
                 row.Cells[0, true].ReadOnly = false;
                 style = new CellStyle();
@@ -1455,11 +1455,11 @@ namespace BuilderPanels
                 string[] array = new string[ConstraintItem.ConditionTypes.Count];
                 ConstraintItem.ConditionTypes.Keys.CopyTo(array, 0);
                 style.Items = new List<string>(array);
-                style.EditorType = 27;
+                style.Kind = 27;
                 row.Cells[1, true].Style = style;
                 row.Cells[1, true].ReadOnly = false;
                 style = new CellStyle();
-                style.EditorType = 1;
+                style.Kind = 1;
                 style.Minimum = -999999m;
                 style.Maximum = 999999m;
                 style.DecimalPlaces = 2;
@@ -1467,7 +1467,7 @@ namespace BuilderPanels
                 row.Cells[2, true].Style = style;
                 row.Cells[2, true].ReadOnly = false;
                 style = new CellStyle();
-                style.EditorType = 174;
+                style.Kind = 174;
                 style.Image = removeImage;
                 style.HoverImage = removeHoverImage;
                 row.Cells[3, true].Style = style;
@@ -1477,14 +1477,14 @@ namespace BuilderPanels
             if (item is TargetRow)
             {
                 CellStyle style2 = new CellStyle();
-                style2.EditorType = 4;
+                style2.Kind = 4;
                 row.Cells[0, true].Style = style2;
                 row.Cells[0, true].ReadOnly = false;
                 style2 = new CellStyle();
                 row.Cells[1, true].Style = style2;
                 row.Cells[1, true].ReadOnly = true;
                 style2 = new CellStyle();
-                style2.EditorType = 0;
+                style2.Kind = 0;
                 style2.Minimum = -1000m;
                 style2.Maximum = 1000m;
                 style2.Increment = 1m;
@@ -1552,7 +1552,7 @@ namespace BuilderPanels
                 if (row != null)
                 {
                     CellStyle style = new CellStyle();
-                    style.EditorType = 4;
+                    style.Kind = 4;
                     row.Cells[0, true].Style = style;
                     row.Cells[0, true].ReadOnly = false;
                     if (Parameter is GroupedParameterRange)
@@ -1561,7 +1561,7 @@ namespace BuilderPanels
                     }
 
                     style = new CellStyle();
-                    style.EditorType = 1;
+                    style.Kind = 1;
                     if (descr != null)
                     {
                         style.Minimum = (decimal)descr.GetMin();
@@ -1573,7 +1573,7 @@ namespace BuilderPanels
                     row.Cells[2, true].Style = style;
                     row.Cells[2, true].ReadOnly = false;
                     style = new CellStyle();
-                    style.EditorType = 1;
+                    style.Kind = 1;
                     if (descr != null)
                     {
                         style.Minimum = (decimal)descr.GetMin();
@@ -1587,7 +1587,7 @@ namespace BuilderPanels
                     if (descr != null && descr.GetDataType() == ScriptDataTypes.Double)
                     {
                         style = new CellStyle();
-                        style.EditorType = 0;
+                        style.Kind = 0;
                         style.Minimum = 0m;
                         style.Maximum = 6m;
                         row.Cells[4, true].Style = style;
@@ -1701,14 +1701,14 @@ namespace BuilderPanels
                     ComboItem comboItem = null;
                     if (i < array.Length)
                     {
-                        if (array[i].ColumnType == ColumnAlignment.Time || array[i].ColumnType == ColumnAlignment.Number)
+                        if (array[i].Alignment == ColumnAlignment.Time || array[i].Alignment == ColumnAlignment.Number)
                         {
-                            if (array[i].LocalizationKey == "builder.strategytester.initdep" || array[i].LocalizationKey == "builder.strategytester.histvol" || array[i].LocalizationKey == "builder.strategytester.OptimizationIndex")
+                            if (array[i].HeaderKey == "builder.strategytester.initdep" || array[i].HeaderKey == "builder.strategytester.histvol" || array[i].HeaderKey == "builder.strategytester.OptimizationIndex")
                             {
                                 continue;
                             }
 
-                            comboItem = new ComboItem(Localizer.GetString(array[i].LocalizationKey), i);
+                            comboItem = new ComboItem(Charting.Localization2.Translate(array[i].HeaderKey), i);
                         }
                     }
                     else if (!resultsTable.tableColumns[i].Hidden)
@@ -1800,7 +1800,7 @@ namespace BuilderPanels
                 bool flag = false;
                 if (comboItem != null)
                 {
-                    flag = ComboBoxHelper.SelectByValue(optimIndexComboBox, comboItem.value);
+                    flag = ComboBoxHelper.SelectValue(optimIndexComboBox, comboItem.value);
                 }
 
                 if (!flag && optimIndexComboBox.Items.Count > 0)

@@ -103,7 +103,7 @@ namespace BuilderPanels
 		{
 			base.Localize();
 			if (clearMI != null)
-				clearMI.Text = Localizer.GetString("builder.orderHistoryPanel.menu.Clear");
+				clearMI.Text = Charting.Localization2.Translate("builder.orderHistoryPanel.menu.Clear");
 		}
 
 		public override void jbInit()
@@ -113,13 +113,13 @@ namespace BuilderPanels
 			// The template row built with a null history only defines the column layout; it
 			// carries no data.
 			PositionStore.BindTable(new OrderBookRow(AppContext.AppSession().FeatureFlags, (OrderHistory)null, AppContext.AppSession().CurrentSessionSettings), this);
-			PositionStore.AmountTextProvider = new QuickTable.AmountTextHandler(SetAmountText);
+			PositionStore.AmountText = new QuickTable.AmountTextHandler(SetAmountText);
 			PositionStore.PopupMenu = toolBar;
 			PositionStore.Dock = DockStyle.Fill;
 			PositionStore.SearchControlShowHideEnable = true;
 			PositionStore.ShowTableDataLoadIndicator = false;
 			// When the rowlimit property exists, the table keeps at most 10000 rows.
-			if (Localizer.HasProperty("property.orders.rowlimit"))
+			if (Localizer.HasKey("property.orders.rowlimit"))
 			{
 				PositionStore.Mode = QuickTableMode.RowLimited;
 				PositionStore.MaxRowCount = 10000;
@@ -153,7 +153,7 @@ namespace BuilderPanels
 
 			PositionStore.SortColumns();
 
-			clearMI = new ToolStripMenuItem(Localizer.GetString("builder.orderHistoryPanel.menu.Clear"));
+			clearMI = new ToolStripMenuItem(Charting.Localization2.Translate("builder.orderHistoryPanel.menu.Clear"));
 			clearMI.Click += new EventHandler(this.clear_Click);
 			toolBar.Items.Add(clearMI);
 			BuildPopupMenu(false);
@@ -165,7 +165,7 @@ namespace BuilderPanels
 		
 		public override String PanelHeader
 		{
-			get { return Localizer.GetString("builder.orderBookPanel"); }
+			get { return Charting.Localization2.Translate("builder.orderBookPanel"); }
 		}
 
 		public override void destroy()

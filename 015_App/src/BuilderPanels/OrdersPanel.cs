@@ -126,7 +126,7 @@ namespace BuilderPanels
 
 		public override String PanelHeader
 		{
-			get { return Localizer.GetString("builder.orders"); }
+			get { return Charting.Localization2.Translate("builder.orders"); }
 		}
 		
 		public override void Localize()
@@ -141,7 +141,7 @@ namespace BuilderPanels
 			// index-based settings below.
 			PositionStore.BindTable(new OrderTableModel(AppContext.AppSession().FeatureFlags, (Order)null, (SessionSettings)null), this);
 			PositionStore.Dock = DockStyle.Fill;
-			PositionStore.AmountTextProvider = new QuickTable.AmountTextHandler(SetAmountText);
+			PositionStore.AmountText = new QuickTable.AmountTextHandler(SetAmountText);
 			PositionStore.PopupMenu = toolBar;
 			PositionStore.SearchControlShowHideEnable = true;
 			this.Controls.Add(PositionStore);
@@ -152,13 +152,13 @@ namespace BuilderPanels
 			PositionStore.tableColumns[29].Hidden = true;
 			PositionStore.tableColumns[30].Hidden = true;
 			PositionStore.SortColumns();
-			ToolStripMenuItem showSLTPMI = new ToolStripMenuItem(Localizer.GetString("panel.orders.menu.Show_SL/TP"));
+			ToolStripMenuItem showSLTPMI = new ToolStripMenuItem(Charting.Localization2.Translate("panel.orders.menu.Show_SL/TP"));
 			showSLTPMI.Click += new EventHandler(this.OnShowSlTpToggled);
 			showSLTPMI.Tag = "panel.orders.menu.Show_SL/TP";
 			toolBar.Items.Add(showSLTPMI);
 			// The SL/TP toggle is shown only when the feature flag supports FUNCTION_SLTP;
 			// ShowSlTpOrders also checks that flag, so a hidden item never enables SL/TP rows.
-			showSLTPMI.Visible = FeatureToggles.FeatureFlags.SupportDependencyFunction("FUNCTION_SLTP", (Account)null);
+			showSLTPMI.Visible = FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_SLTP", (Account)null);
 			showSLTPMI.Checked = true;
 			BuildPopupMenu(false);
 			HelpTopic = "builder.ordersPanel.helpIndex";
@@ -171,7 +171,7 @@ namespace BuilderPanels
 			get
 			{
 				ToolStripMenuItem item = GetMenuCommandById("panel.orders.menu.Show_SL/TP");
-				return FeatureToggles != null && FeatureToggles.FeatureFlags.SupportDependencyFunction("FUNCTION_SLTP", (Account)null) && item != null && item.Checked;
+				return FeatureToggles != null && FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_SLTP", (Account)null) && item != null && item.Checked;
 			}
 		}
 		public void OnShowSlTpToggled(Object sender, EventArgs e)
@@ -241,9 +241,9 @@ namespace BuilderPanels
         {
             // While the runner is active and debugging has gone past validation, removals are
             // ignored so rows stay visible during a stepped run.
-            if (runner != null && runner.IsActive && runner.Analyzer != null &&
-                runner.Analyzer.DebuggingStep != DebuggingStep.BeforeStart &&
-                runner.Analyzer.DebuggingStep != DebuggingStep.PassedValidation)
+            if (runner != null && runner.IsRunning && runner.AppState != null &&
+                runner.AppState.DebuggingStep != DebuggingStep.BeforeStart &&
+                runner.AppState.DebuggingStep != DebuggingStep.PassedValidation)
                 return;
             if (order == null)
                 return;

@@ -53,7 +53,7 @@ namespace BuilderPanels
         {
             get
             {
-                return Localizer.GetString("builder.outputform.output");
+                return Charting.Localization2.Translate("builder.outputform.output");
             }
         }
 
@@ -76,7 +76,7 @@ namespace BuilderPanels
             findMenuItem.Click += clickFind;
             findMenuItem.ShortcutKeys = (Keys.F | Keys.Control);
             copyMenuItem = new ToolStripMenuItem();
-            copyMenuItem.Text = Localizer.GetString("panel.strategy.Copy");
+            copyMenuItem.Text = Charting.Localization2.Translate("panel.strategy.Copy");
             copyMenuItem.Click += OnCopyClick;
             copyMenuItem.ShortcutKeys = (Keys.C | Keys.Control);
             ((ToolStrip)toolBar).Items.AddRange(new ToolStripItem[] { clearMenuItem, copyMenuItem, findMenuItem });
@@ -85,7 +85,7 @@ namespace BuilderPanels
             outputTable = new OutputTable();
             outputTable.BindTable(new OutputMessage(), null);
             outputTable.AllowSorting = (false);
-            outputTable.AllowColumnMove = (false);
+            outputTable.AllowColumnReorder = (false);
             outputTable.AllowColumnResize = (false);
             outputTable.AutoScrollToLast = (true);
             outputTable.MaxRowCount = 10000;
@@ -114,9 +114,9 @@ namespace BuilderPanels
         public void Localize()
         {
             UpdatePanelName();
-            clearMenuItem.Text = Localizer.GetString("builder.outputform.clear");
-            copyMenuItem.Text = Localizer.GetString("panel.strategy.Copy");
-            findMenuItem.Text = Localizer.GetString("builder.Editor.Find");
+            clearMenuItem.Text = Charting.Localization2.Translate("builder.outputform.clear");
+            copyMenuItem.Text = Charting.Localization2.Translate("panel.strategy.Copy");
+            findMenuItem.Text = Charting.Localization2.Translate("builder.Editor.Find");
         }
 
         public override void destroy()
@@ -186,7 +186,7 @@ namespace BuilderPanels
                     for (int i = 0; i < parts.Length; i++)
                     {
                         outputTable.GetOrCreateRow(new OutputMessage(parts[i],
-                            Core2.AppContext.AppSession().GetSessionSettings()));
+                            Core2.AppContext.AppSession().GetSettings()));
                     }
                     // Layout is deferred so that a burst of rows is laid out once rather than once
                     // per row.
@@ -209,7 +209,7 @@ namespace BuilderPanels
                 try
                 {
                     outputTable.GetOrCreateRow(new OutputMessage(message,
-                        Core2.AppContext.AppSession().GetSessionSettings()){Time = dateTime});
+                        Core2.AppContext.AppSession().GetSettings()){Time = dateTime});
                     outputTable.SetUpDeferredLayout();
                 }
                 catch
@@ -290,11 +290,11 @@ namespace BuilderPanels
             {
                 // On failure the error line is written before the summary line, so the summary
                 // always closes the block for that build.
-                WriteOutput(Localizer.GetString("builder.Output.Error:") + " " + cea.message);
+                WriteOutput(Charting.Localization2.Translate("builder.Output.Error:") + " " + cea.message);
             }
 
-            WriteOutput("------ " + Localizer.GetString(buildedText) + " " + Localizer.GetString("builder.Output.Module:") + " " + ((BuildModule)sender).Name + ", " +
-                Localizer.GetString("builder.Output.Time:") + " " + Utils.Now().ToLongTimeString() + " ------");
+            WriteOutput("------ " + Charting.Localization2.Translate(buildedText) + " " + Charting.Localization2.Translate("builder.Output.Module:") + " " + ((BuildModule)sender).Name + ", " +
+                Charting.Localization2.Translate("builder.Output.Time:") + " " + Utils.Now().ToLongTimeString() + " ------");
         }
 
         private void OnBuildStarted(object sender, EventArgs e)
@@ -310,9 +310,9 @@ namespace BuilderPanels
                 // Two blank rows separate each build's block from earlier output.
                 WriteOutput("");
                 WriteOutput("");
-                WriteOutput("------ " + Localizer.GetString("builder.Output.Compiling started:") + " " + Localizer.GetString("builder.Output.Module:") + " " + name + ", " +
-                    Localizer.GetString("builder.Output.Time:") + " " + Utils.Now().ToLongTimeString() + " ------");
-                WriteOutput(Localizer.GetString("builder.mainform.compiling") + " " + name + "...");
+                WriteOutput("------ " + Charting.Localization2.Translate("builder.Output.Compiling started:") + " " + Charting.Localization2.Translate("builder.Output.Module:") + " " + name + ", " +
+                    Charting.Localization2.Translate("builder.Output.Time:") + " " + Utils.Now().ToLongTimeString() + " ------");
+                WriteOutput(Charting.Localization2.Translate("builder.mainform.compiling") + " " + name + "...");
             }
         }
 

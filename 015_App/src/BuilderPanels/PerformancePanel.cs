@@ -76,7 +76,7 @@ namespace BuilderPanels
         {
             return "BUILDERPERFORMANCEPANEL";
         }
-        public override String PanelHeader => Localizer.GetString("builder.performancePanel");
+        public override String PanelHeader => Charting.Localization2.Translate("builder.performancePanel");
 
         protected override void InitializeDataProvider()
         {

@@ -38,7 +38,7 @@ namespace BuilderPanels
 		{
 			get
 			{
-                return Localizer.GetString("builder.outputform.Profiler");
+                return Charting.Localization2.Translate("builder.outputform.Profiler");
 			}
 		}
 
@@ -70,7 +70,7 @@ namespace BuilderPanels
 
 			if(PositionStore != null)
 			{
-                PositionStore.emptyMessage = Localizer.GetString("panels.builder.profiler.emptyText");
+                PositionStore.EmptyText = Charting.Localization2.Translate("panels.builder.profiler.emptyText");
 			}
 		}
 
@@ -105,18 +105,18 @@ namespace BuilderPanels
             PositionStore.createWidthMenu = true;
             PositionStore.SortColumnIndex2 = 4;
             PositionStore.ColoringRowsEnabled = false;
-            PositionStore.contextMenuStrip = toolBar;
-            PositionStore.showPopupMenu = false;
+            PositionStore.PopupMenu = toolBar;
+            PositionStore.ShowContextMenu = false;
             PositionStore.AllowReorder = true;
             // Only the percent column shows a total; FormatWorkingTimeTotal supplies the
             // working-time total text.
             PositionStore.tableColumns[3].ShowTotal = true;
             PositionStore.CollectUpdateColumns();
             PositionStore.RowDoubleClicked += new GridRowEventHandler(onRowDoubleClick);
-            PositionStore.columnMenuShow = false;
+            PositionStore.ShowColumnMenu = false;
             PositionStore.TotalFormatter = new QuickTable.ColumnTotalHandler(FormatWorkingTimeTotal);
-            if (PositionStore.currentPopup != null)
-                PositionStore.currentPopup.Opening += new CancelEventHandler(myPopup_Opening);
+            if (PositionStore.PopupMenu != null)
+                PositionStore.PopupMenu.Opening += new CancelEventHandler(myPopup_Opening);
 
             Controls.Add(PositionStore);
 
@@ -127,7 +127,7 @@ namespace BuilderPanels
         void myPopup_Opening(Object sender, CancelEventArgs ev)
         {
             // The menu takes the current theme's renderer each time it opens, as the panels' popup does.
-            PositionStore.currentPopup.Renderer = MenuRenderers.Current();
+            PositionStore.PopupMenu.Renderer = MenuRenderers.Current();
         }
 
         private bool FormatWorkingTimeTotal(QuickTableColumn col, out double totalValue, out string formatedTotalValue, int parTotalCount, double parTotalValue, double parAbsTotalValue)
@@ -195,7 +195,7 @@ namespace BuilderPanels
                             // The statement's text: its end column is inclusive, GetLineText's end is not.
                             statement = editor.GetLineText(ps.StartLine, ps.StartColumn, ps.EndColumn + 1);
                         }));
-                    PositionStore.GetOrCreateRow(new ProfilerStatementRow(ps, Core2.AppContext.AppSession().GetSessionSettings(), (double)ps.WorkingTime / (double)totalTime * 100.0, statement));
+                    PositionStore.GetOrCreateRow(new ProfilerStatementRow(ps, Core2.AppContext.AppSession().GetSettings(), (double)ps.WorkingTime / (double)totalTime * 100.0, statement));
                 }
                 catch
                 { }

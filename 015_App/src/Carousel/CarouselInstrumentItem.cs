@@ -48,9 +48,9 @@ internal class CarouselInstrumentItem : IListItem<InstrumentTypeEnum>, IComparab
             // Unknown has no type name of its own, so it shows the localized "All" label instead.
             if (Type.Equals(InstrumentTypeEnum.UNKNOWN))
             {
-                return AppPaths.Localization.GetString("panel.tradingIdeasV2.CarouselControl.All");
+                return Charting.Localization2.Translate("panel.tradingIdeasV2.CarouselControl.All");
             }
-            return com.TalnoNor.Trading.util.Utils.GetInstrumentTypeName(Type, false);
+            return com.TalnoNor.Trading.util.Utils.GetInstrumentCategory(Type, false);
         }
     }
 

@@ -101,7 +101,7 @@ namespace ChartControls
             ControlName = property.Name;
             // Uses the display name when present, otherwise the localized text for the property
             // name.
-            SetText(!string.IsNullOrEmpty(property.Caption) ? property.Caption : Resources.Localizer.GetString(property.Name));
+            SetText(!string.IsNullOrEmpty(property.Caption) ? property.Caption : Charting.Localization2.Translate(property.Name));
             this.Enabled = property.Enabled;
         }
 

@@ -31,7 +31,7 @@ namespace ChartControls
         };
 
         private ChartObjectTimeFrameTableItem()
-            : base(Core2.AppContext.AppSession().GetTextHandler())
+            : base(Core2.AppContext.AppSession().GetSettings())
         {
         }
 

@@ -65,11 +65,11 @@ namespace ChartControls
             InitializeComponent();
 
             //Локализация.
-            colorPickerLabel.Text = Localizer.GetString("ColorGradientSelector.ColorPicker.LabelText");
-            colorExampleLabel.Text = Localizer.GetString("ColorGradientSelector.ColorExample.LabelText");
-            colorMinimumSelector.Label = Localizer.GetString("ColorGradientSelector.Minimum");
-            colorMiddleSelector.Label = Localizer.GetString("ColorGradientSelector.Middle");
-            colorMaximumSelector.Label = Localizer.GetString("ColorGradientSelector.Maximum");
+            colorPickerLabel.Text = Charting.Localization2.Translate("ColorGradientSelector.ColorPicker.LabelText");
+            colorExampleLabel.Text = Charting.Localization2.Translate("ColorGradientSelector.ColorExample.LabelText");
+            colorMinimumSelector.Label = Charting.Localization2.Translate("ColorGradientSelector.Minimum");
+            colorMiddleSelector.Label = Charting.Localization2.Translate("ColorGradientSelector.Middle");
+            colorMaximumSelector.Label = Charting.Localization2.Translate("ColorGradientSelector.Maximum");
             // The preview rectangle is fixed at 200 by 25 and does not follow the control's size.
             _colorRectangle = new Rectangle(0, 0, 200, 25);
         }
@@ -80,7 +80,7 @@ namespace ChartControls
             if (_colorBrush == null) { return; }
             Graphics graphics = e.Graphics;
             graphics.FillRectangle(_colorBrush, _colorRectangle);
-            DrawHelperController.DrawPolygon(graphics, System.Drawing.Pens.White, _colorRectangle, 0, 0, 0, 0);
+            DrawHelperController.DrawRoundedRectangle(graphics, System.Drawing.Pens.White, _colorRectangle, 0, 0, 0, 0);
         }
 
         /// <summary>
@@ -168,7 +168,7 @@ namespace ChartControls
             colorMinimumSelector.Name = "colorMinimumSelector";
             colorMinimumSelector.Size = new Size(52, 25);
             colorMinimumSelector.TabIndex = 0;
-            colorMinimumSelector.SelectedColorChanged += new EventHandler(colorValueChanged);
+            colorMinimumSelector.ColorChanged += new EventHandler(colorValueChanged);
 
             colorMiddleSelector.IsFirstInGroup = false;
             colorMiddleSelector.AutoSize = true;
@@ -181,7 +181,7 @@ namespace ChartControls
             colorMiddleSelector.Name = "colorMiddleSelector";
             colorMiddleSelector.Size = new Size(52, 25);
             colorMiddleSelector.TabIndex = 1;
-            colorMiddleSelector.SelectedColorChanged += new EventHandler(colorValueChanged);
+            colorMiddleSelector.ColorChanged += new EventHandler(colorValueChanged);
 
             colorMaximumSelector.IsFirstInGroup = false;
             colorMaximumSelector.AutoSize = true;
@@ -194,7 +194,7 @@ namespace ChartControls
             colorMaximumSelector.Name = "colorMaximumSelector";
             colorMaximumSelector.Size = new Size(52, 25);
             colorMaximumSelector.TabIndex = 2;
-            colorMaximumSelector.SelectedColorChanged += new EventHandler(colorValueChanged);
+            colorMaximumSelector.ColorChanged += new EventHandler(colorValueChanged);
 
             colorSelectorsPanel.Dock = DockStyle.Right;
             colorSelectorsPanel.Width = 200;

@@ -194,7 +194,7 @@ namespace ChartControls
             fibonacciProperties = propsForfibonacci;
             // Without the flag, negative values are allowed. The flag must be read before the rows
             // are built, because SetupRowColumns uses it for the minimum.
-            enableNegativeValues = (bool)PropertyItem.GetValueByName(propsForfibonacci, "EnableNegativeFibonacciValue", true);
+            enableNegativeValues = (bool)PropertyItem.GetValue(propsForfibonacci, "EnableNegativeFibonacciValue", true);
 
             quickTable.ResetRows();
             foreach (Object o in propsForfibonacci)
@@ -234,7 +234,7 @@ namespace ChartControls
             tColumn = new CellStyle();
             // Column 1 is the editable value, limited to -10000..10000 (0..10000 when negatives
             // are off), with two decimals and steps of 0.01.
-            tColumn.CellType = 1;
+            tColumn.Kind = 1;
             if (enableNegativeValues)
                 tColumn.Minimum = -10000;
             else
@@ -250,7 +250,7 @@ namespace ChartControls
             #region REMOVE BUTTON
             tColumn = new CellStyle();
             // Column 2 is a button cell; clicking it removes the row through OnButtonClicked.
-            tColumn.CellType = 174;
+            tColumn.Kind = 174;
             tColumn.Image = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
             tColumn.HoverImage = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
             row.Cells[2, true].Style = tColumn;
@@ -299,7 +299,7 @@ namespace ChartControls
             quickTable.SelectionChanged += OnSelectionChanged;
             quickTable.ShowColumnsMenu = false;
             quickTable.AllowSorting = false;
-            quickTable.AutoResizeColumns = true;
+            quickTable.AutoSizeColumns = true;
             this.addNewLevelButton.Text = string.Empty;
             ThemeChanged();
             Localize();
@@ -367,8 +367,8 @@ namespace ChartControls
 
         public void Localize()
         {
-            Localizer.GetString("FibonacciTableItem.Value");
-            addNewLevelButton.Tooltip = Localizer.GetString("FibonacciManager.AddNewLevel.Tooltip");
+            Charting.Localization2.Translate("FibonacciTableItem.Value");
+            addNewLevelButton.Tooltip = Charting.Localization2.Translate("FibonacciManager.AddNewLevel.Tooltip");
         }
         #endregion
 

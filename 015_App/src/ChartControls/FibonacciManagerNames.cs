@@ -27,7 +27,7 @@ namespace ChartControls
                 bool transparentBackColor, bool useGroupsSeparator, int fixedWidth, ControlLayout.LabelLayoutSettings settings,
                 int distanceBetweenControls, int leftOffset)
             {
-                App.Binding.PropertiesForm.BuildProperties(panel, properties, updatePropertyRelation, valueChanged, advancedMode,
+                App.Binding.PropertiesForm.BuildPropertyControls(panel, properties, updatePropertyRelation, valueChanged, advancedMode,
                     transparentBackColor, useGroupsSeparator, fixedWidth, settings, distanceBetweenControls, leftOffset);
             }
 

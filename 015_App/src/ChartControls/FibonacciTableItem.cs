@@ -86,7 +86,7 @@ namespace ChartControls
             if (column == 0)
             {
                 value = level;
-                return $"{Localizer.GetString("property.Level")} {level.ToString()}";
+                return $"{Charting.Localization2.Translate("property.Level")} {level.ToString()}";
             }
             if (column == 1)
             {
@@ -114,7 +114,7 @@ namespace ChartControls
             if (column == 2)
             {
                 // The delete column shows a localized label rather than data.
-                return Localizer.GetString("optimizer.del");
+                return Charting.Localization2.Translate("optimizer.del");
             }
             throw new NotSupportedException($"FibonacciTableItem::getValue invalid index : {column}");
         }

@@ -19,10 +19,10 @@ namespace ChartControls
         {
             guid = GuidFactory.NewGuid();
             InitializeComponent();
-            firstSelector.SelectedColorChanged += OnFirstColorChanged;
-            secondSelector.SelectedColorChanged += OnSecondColorChanged;
-            FirstText = Localizer.GetString("PairColorSelector.FirstText");
-            SecondText = Localizer.GetString("PairColorSelector.SecondText");
+            firstSelector.ColorChanged += OnFirstColorChanged;
+            secondSelector.ColorChanged += OnSecondColorChanged;
+            FirstText = Charting.Localization2.Translate("PairColorSelector.FirstText");
+            SecondText = Charting.Localization2.Translate("PairColorSelector.SecondText");
         }
         public ColorPair Value
         {

@@ -37,9 +37,9 @@ namespace ChartControls
             {
                 // The localized "all" entry becomes the separate all checkbox instead of a grid
                 // item, and it does not take a grid slot.
-                if (variants[i].ToString() == Localizer.GetString("property.chart.stickToPeriod.all"))
+                if (variants[i].ToString() == Charting.Localization2.Translate("property.chart.stickToPeriod.all"))
                 {
-                    allCheckBox.Text = Localizer.GetString("property.chart.stickToPeriod.all");
+                    allCheckBox.Text = Charting.Localization2.Translate("property.chart.stickToPeriod.all");
                     continue;
                 }
                 var check = new AdvancedCheckBox()
@@ -82,7 +82,7 @@ namespace ChartControls
             get
             {
                 if (allCheckBox.Checked)
-                    return Localizer.GetString("property.chart.stickToPeriod.all");
+                    return Charting.Localization2.Translate("property.chart.stickToPeriod.all");
                 string res = string.Empty;
                 for (int i = 0; i < variantsPanel.Controls.Count; i++)
                 {

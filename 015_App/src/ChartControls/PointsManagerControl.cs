@@ -38,11 +38,11 @@ namespace ChartControls
             // rows exist.
             qt.BindTable(new PointTableItem(null, null), null);
             qt.SortColumnIndex = 0;
-            qt.SortEnabled = true;
+            qt.AllowSorting = true;
             qt.AfterEditItem += new QuickTableControls.QuickTable.AfterEditHandler(OnItemSelected);
-            qt.VerticalScrollbarEnabled = true;
+            qt.VerticalScrollBar = true;
             qt.Dock = DockStyle.Fill;
-            qt.MovableColumns = false;
+            qt.AllowColumnReorder = false;
             qt.ThemeChanged();
         }
 
@@ -137,29 +137,29 @@ namespace ChartControls
         {
             QuickTableControls.CellStyle cell = new QuickTableControls.CellStyle();
             cell = new QuickTableControls.CellStyle();
-            row.cells[0, true].CellEditor = cell;
-            row.cells[0, true].Editable = true;
+            row.Cells[0, true].Style = cell;
+            row.Cells[0, true].IsEnabled = true;
 
             if (tItem.XProperty.Enabled)
             {
                 cell = new QuickTableControls.CellStyle();
                 // Cells are editable only when the property is enabled; otherwise no editor is
                 // set.
-                cell.ViewMask = 5;
-                row.cells[1, true].CellEditor = cell;
-                row.cells[1, true].Editable = false;
+                cell.Kind = 5;
+                row.Cells[1, true].Style = cell;
+                row.Cells[1, true].IsEnabled = false;
             }
             if (tItem.YProperty.Enabled)
             {
                 cell = new QuickTableControls.CellStyle();
-                cell.ViewMask = 1;
+                cell.Kind = 1;
                 // Price bounds are left open; only step and decimal places limit input.
                 cell.Minimum = decimal.MinValue;
                 cell.Maximum = decimal.MaxValue;
                 cell.Decimals = decPlaces;
                 cell.Step = (decimal)inc;
-                row.cells[2, true].CellEditor = cell;
-                row.cells[2, true].Editable = false;
+                row.Cells[2, true].Style = cell;
+                row.Cells[2, true].IsEnabled = false;
             }
         }
 
@@ -249,7 +249,7 @@ namespace ChartControls
         }
 
         private PointTableItem()
-            : base(Core2.AppContext.AppSession().GetTextHandler())
+            : base(Core2.AppContext.AppSession().GetSettings())
         {
         }
 

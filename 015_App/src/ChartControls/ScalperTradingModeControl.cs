@@ -86,8 +86,8 @@ namespace ChartControls {
 			var pointSize = 0;
 			
 			offsetLimitPrice = new Resources.NumericValue(1, 1, OffsetModeView.Step);
-			if(prop.Args is object[] && ((object[])prop.Args).Length > 0 && ((object[])prop.Args)[0] is GAIB) {
-				GAIB symbol = ((object[])prop.Args)[0] as GAIB;
+			if(prop.ArgAsObject is object[] && ((object[])prop.ArgAsObject).Length > 0 && ((object[])prop.ArgAsObject)[0] is GAIB) {
+				GAIB symbol = ((object[])prop.ArgAsObject)[0] as GAIB;
 				Utils.GetPointSizeAndStep(symbol, out pointSize, out minPriceStep,true);
 				offsetLimitPrice = new Resources.NumericValue(1, symbol.PointSize, Utils.DefaultOffsetMode);
 			}
@@ -116,7 +116,7 @@ namespace ChartControls {
 				models = prop.GetValue() as List<ScalperTradingModel>;
 				modeTabs.TabItems.Clear();
 				foreach(ScalperTradingModel t in models) {
-					var tabItem = new AdvancedTabItem(Resources.Localizer.HasString("property." + t.Name) ? Resources.Localizer.GetString("property." + t.Name) : Resources.Localizer.GetString(t.Name));
+					var tabItem = new AdvancedTabItem(Resources.Localizer.HasKey("property." + t.Name) ? Charting.Localization2.Translate("property." + t.Name) : Charting.Localization2.Translate(t.Name));
 					tabItem.Tag = t;
 					tabItem.AllowActionButton = false;
 					tabItem.AllowClose = false;
@@ -131,28 +131,28 @@ namespace ChartControls {
 
 			}
 			modeComboBox.Items.Clear();
-			modeComboBox.Items.Add(new Utils.ComboItem(Resources.Localizer.GetString("enum.ScalperTradingModelType.Market"), ScalperTradingModelType.Market));
-			modeComboBox.Items.Add(new Utils.ComboItem(Resources.Localizer.GetString("enum.ScalperTradingModelType.Limit"), ScalperTradingModelType.Limit));
-			modeComboBox.Items.Add(new Utils.ComboItem(Resources.Localizer.GetString("enum.ScalperTradingModelType.PutOverVolume"), ScalperTradingModelType.PutOverVolume));
-			Bindings2.ComboBoxHelper.SelectByValue(modeComboBox, CurrentModel.ScalperTradingModelType);
+			modeComboBox.Items.Add(new Utils.ComboItem(Charting.Localization2.Translate("enum.ScalperTradingModelType.Market"), ScalperTradingModelType.Market));
+			modeComboBox.Items.Add(new Utils.ComboItem(Charting.Localization2.Translate("enum.ScalperTradingModelType.Limit"), ScalperTradingModelType.Limit));
+			modeComboBox.Items.Add(new Utils.ComboItem(Charting.Localization2.Translate("enum.ScalperTradingModelType.PutOverVolume"), ScalperTradingModelType.PutOverVolume));
+			Bindings2.ComboBoxHelper.SelectValue(modeComboBox, CurrentModel.ScalperTradingModelType);
 			modeComboBox.SelectedIndexChanged += modeComboBox_SelectedIndexChanged;
 
 			cbLevelOffsetLimit.Items.Clear();
-			cbLevelOffsetLimit.Items.Add(new Utils.ComboItem(Resources.Localizer.GetString("enum.ScalperTradingModelType.Ask"), ScalperLevelOffsetLimitType.Ask));
-			cbLevelOffsetLimit.Items.Add(new Utils.ComboItem(Resources.Localizer.GetString("enum.ScalperTradingModelType.Bid"), ScalperLevelOffsetLimitType.Bid));
-			cbLevelOffsetLimit.Items.Add(new Utils.ComboItem(Resources.Localizer.GetString("enum.ScalperTradingModelType.Last"), ScalperLevelOffsetLimitType.Last));
-			Bindings2.ComboBoxHelper.SelectByValue(cbLevelOffsetLimit, CurrentModel.ScalperLevelOffsetLimitType);
+			cbLevelOffsetLimit.Items.Add(new Utils.ComboItem(Charting.Localization2.Translate("enum.ScalperTradingModelType.Ask"), ScalperLevelOffsetLimitType.Ask));
+			cbLevelOffsetLimit.Items.Add(new Utils.ComboItem(Charting.Localization2.Translate("enum.ScalperTradingModelType.Bid"), ScalperLevelOffsetLimitType.Bid));
+			cbLevelOffsetLimit.Items.Add(new Utils.ComboItem(Charting.Localization2.Translate("enum.ScalperTradingModelType.Last"), ScalperLevelOffsetLimitType.Last));
+			Bindings2.ComboBoxHelper.SelectValue(cbLevelOffsetLimit, CurrentModel.ScalperLevelOffsetLimitType);
 			cbLevelOffsetLimit.SelectedIndexChanged += cbLevelOffsetLimit_SelectedIndexChanged;
 
 			cbVolumeOffsetLimit.Items.Clear();
 			// This shares the same ComboItem objects as the level combo. The box is disabled in
 			// the designer and has no handler, so it only displays the model's value.
 			cbVolumeOffsetLimit.Items.AddRange(cbLevelOffsetLimit.Items);
-			Bindings2.ComboBoxHelper.SelectByValue(cbVolumeOffsetLimit, CurrentModel.ScalperVolumeOffsetLimitType);
+			Bindings2.ComboBoxHelper.SelectValue(cbVolumeOffsetLimit, CurrentModel.ScalperVolumeOffsetLimitType);
 
 			cbVolumeBuySell.Items.Clear();
-			cbVolumeBuySell.Items.Add(new Utils.ComboItem(Resources.Localizer.GetString("enum.ScalperTradingModelType.Buy"), ScalperOrderType.Buy));
-			cbVolumeBuySell.Items.Add(new Utils.ComboItem(Resources.Localizer.GetString("enum.ScalperTradingModelType.Sell"), ScalperOrderType.Sell));
+			cbVolumeBuySell.Items.Add(new Utils.ComboItem(Charting.Localization2.Translate("enum.ScalperTradingModelType.Buy"), ScalperOrderType.Buy));
+			cbVolumeBuySell.Items.Add(new Utils.ComboItem(Charting.Localization2.Translate("enum.ScalperTradingModelType.Sell"), ScalperOrderType.Sell));
 			cbVolumeBuySell.SelectedIndexChanged += cbVolumeBuySell_SelectedIndexChanged;
 			// The offset and volume inputs share one position, and ArrangeControls shows at most
 			// one of them.
@@ -162,11 +162,11 @@ namespace ChartControls {
 			// With no current model nothing is refreshed, so setting PropertyItem before a tab is
 			// chosen is harmless.
 			if(CurrentModel != null) {
-				Bindings2.ComboBoxHelper.SelectByValue(modeComboBox, CurrentModel.ScalperTradingModelType);
-				Bindings2.ComboBoxHelper.SelectByValue(cbLevelOffsetLimit, CurrentModel.ScalperLevelOffsetLimitType);
-				Bindings2.ComboBoxHelper.SelectByValue(cbVolumeOffsetLimit, CurrentModel.ScalperVolumeOffsetLimitType);
+				Bindings2.ComboBoxHelper.SelectValue(modeComboBox, CurrentModel.ScalperTradingModelType);
+				Bindings2.ComboBoxHelper.SelectValue(cbLevelOffsetLimit, CurrentModel.ScalperLevelOffsetLimitType);
+				Bindings2.ComboBoxHelper.SelectValue(cbVolumeOffsetLimit, CurrentModel.ScalperVolumeOffsetLimitType);
 				offsetLimitPrice.SetOffset(CurrentModel.LimitOffset);
-				offsetNumeric.SetValue(offsetLimitPrice.GetDisplayValue());
+				offsetNumeric.SetValue(offsetLimitPrice.GetPriceOffset());
 				volumeNumeric.SetValue((decimal)CurrentModel.Volume);
 
 				ArrangeControls();
@@ -193,10 +193,10 @@ namespace ChartControls {
 					// the level and offset from the model. A Sell choice is therefore replaced
 					// whenever the layout is rebuilt.
 					CurrentModel.ScalperOrderType = ScalperOrderType.Buy;
-					Bindings2.ComboBoxHelper.SelectByValue(cbVolumeBuySell, CurrentModel.ScalperOrderType);
-					Bindings2.ComboBoxHelper.SelectByValue(cbLevelOffsetLimit, CurrentModel.ScalperLevelOffsetLimitType);
+					Bindings2.ComboBoxHelper.SelectValue(cbVolumeBuySell, CurrentModel.ScalperOrderType);
+					Bindings2.ComboBoxHelper.SelectValue(cbLevelOffsetLimit, CurrentModel.ScalperLevelOffsetLimitType);
 					offsetLimitPrice.SetOffset(CurrentModel.LimitOffset);
-					offsetNumeric.SetValue(offsetLimitPrice.GetDisplayValue());
+					offsetNumeric.SetValue(offsetLimitPrice.GetPriceOffset());
 				} else {
 					cbVolumeBuySell.Visible = false;
 					orderTypeLabel.Visible = false;
@@ -241,18 +241,18 @@ namespace ChartControls {
 		private void UpdateTexts() {
 			if(modeComboBox.SelectedItem is Utils.ComboItem) {
 				if((ScalperTradingModelType)((Utils.ComboItem)modeComboBox.SelectedItem).value == ScalperTradingModelType.PutOverVolume) {
-					offsetLabel.Text = Resources.Localizer.GetString("ScalperTradingModeCtrl.Volume");
+					offsetLabel.Text = Charting.Localization2.Translate("ScalperTradingModeCtrl.Volume");
 				}
 				if((ScalperTradingModelType)((Utils.ComboItem)modeComboBox.SelectedItem).value == ScalperTradingModelType.Market) {
 					offsetLabel.Text = string.Empty;
 				}
 				if((ScalperTradingModelType)((Utils.ComboItem)modeComboBox.SelectedItem).value == ScalperTradingModelType.Limit) {
-					offsetLabel.Text = Resources.Localizer.GetString("ScalperTradingModeCtrl.Offset");
+					offsetLabel.Text = Charting.Localization2.Translate("ScalperTradingModeCtrl.Offset");
 				}
 			}
-			labelMode.Text = Resources.Localizer.GetString("ScalperTradingModeCtrl.labelMode");
-			levelOffsetLimitLabel.Text = Resources.Localizer.GetString("ScalperTradingModeCtrl.labelOffsetLimit");
-			orderTypeLabel.Text = Resources.Localizer.GetString("panel.newOrderEntry.typePanel");
+			labelMode.Text = Charting.Localization2.Translate("ScalperTradingModeCtrl.labelMode");
+			levelOffsetLimitLabel.Text = Charting.Localization2.Translate("ScalperTradingModeCtrl.labelOffsetLimit");
+			orderTypeLabel.Text = Charting.Localization2.Translate("panel.newOrderEntry.typePanel");
 		}
 		private void modeComboBox_SelectedIndexChanged(object sender, EventArgs e) {
 			// The model is written and Changed raised only when the choice differs. The layout is
@@ -285,9 +285,9 @@ namespace ChartControls {
 						OnChanged();
 						// After a buy or sell change, the level combo and the offset are reloaded
 						// from the model.
-						Bindings2.ComboBoxHelper.SelectByValue(cbLevelOffsetLimit, CurrentModel.ScalperLevelOffsetLimitType);
+						Bindings2.ComboBoxHelper.SelectValue(cbLevelOffsetLimit, CurrentModel.ScalperLevelOffsetLimitType);
 						offsetLimitPrice.SetOffset(CurrentModel.LimitOffset);
-						offsetNumeric.SetValue(offsetLimitPrice.GetDisplayValue());
+						offsetNumeric.SetValue(offsetLimitPrice.GetPriceOffset());
 					}
 				}
 			}
@@ -309,7 +309,7 @@ namespace ChartControls {
 			try {
 				// This still runs while updating is true, so offsetLimitPrice stays in step with
 				// the display. Only the write to the model and the Changed event are suppressed.
-				offsetLimitPrice.SetDisplayValue(offsetNumeric.GetValue());
+				offsetLimitPrice.SetFromPrice(offsetNumeric.GetValue());
 				// The model keeps LimitOffset as an int, so the offset is compared and stored
 				// whole. Any failure in conversion or parsing is swallowed, and the model keeps
 				// its previous offset.

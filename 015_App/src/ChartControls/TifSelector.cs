@@ -41,7 +41,7 @@ namespace ChartControls {
         public event EventHandler Changed;
 
         public TifSelector(PropertyItem prop) {
-            guid = GuidFactory.NewId();
+            guid = GuidFactory.NewGuid();
             InitializeComponent();
             HashSet<int> validTifsSet = new HashSet<int>();
             ApplicationHost host = Core2.AppContext.AppSession().AccountData;
@@ -68,7 +68,7 @@ namespace ChartControls {
             for (int i = 0; i < AppTitles.TifList.Length; i++) {
                 int curTif = AppTitles.TifList[i];
                 if (validTifsSet.Contains(curTif))
-                    items.Add(new ComboItem(Localizer.GetString(AppTitles.TifNames[i]), curTif));
+                    items.Add(new ComboItem(Charting.Localization2.Translate(AppTitles.TifNames[i]), curTif));
             }
 
             cbTIF.Items.AddRange(items);
@@ -78,7 +78,7 @@ namespace ChartControls {
             // value -1 rather than silently replaced by another choice.
             if (!setValue(cbTIF, expiry.timeInForce))
             {
-                cbTIF.Items.Add(new ComboItem(Localizer.GetString("Unsupported"), -1));
+                cbTIF.Items.Add(new ComboItem(Charting.Localization2.Translate("Unsupported"), -1));
                 setValue(cbTIF, -1);
             }
 
@@ -129,7 +129,7 @@ namespace ChartControls {
                     // skipping the expiry prompt on later changes.
                     isFilling = true;
                     setValue(cbTIF, GtdTif);
-                    (cbTIF.SelectedItem as ComboItem).Text = $"{Localizer.GetString(AppTitles.GetTifName(expiry.timeInForce))} {expiry.date.ToShortDateString()}";
+                    (cbTIF.SelectedItem as ComboItem).Text = $"{Charting.Localization2.Translate(Charting.ActiveTradeManager.GetTifName(expiry.timeInForce))} {expiry.date.ToShortDateString()}";
                     cbTIF.Refresh();
                 } finally {
                     isFilling = false;

@@ -56,7 +56,7 @@ namespace ChartOverlays
             histogramLineLabel.Height = 21;
             Localize();
 
-            Icon = Localizer.LoadIcon("resources.Panels.chartPanel.ico");
+            Icon = Localizer.GetIcon("resources.Panels.chartPanel.ico");
 
             barsBodyColor.Value = (new ColorPair(AppContext2.Current2().ThemeColors.Colors.Chart_BarsUpColor, AppContext2.Current2().ThemeColors.Colors.Chart_BarsDownColor));
             barsBorderColor.Value = (new ColorPair(AppContext2.Current2().ThemeColors.Colors.Chart_BarsUpBorderColor, AppContext2.Current2().ThemeColors.Colors.Chart_BarsDownBorderColor));
@@ -70,20 +70,20 @@ namespace ChartOverlays
 
             styleCombo.Items.Clear();
             styleCombo.Items.AddRange(new ComboItem[] {
-                new ComboItem(Localizer.GetString("chart.tool." + AdvancedChartDrawingType.Candle.ToString().ToLower()), AdvancedChartDrawingType.Candle),
-                new ComboItem(Localizer.GetString("chart.tool." + AdvancedChartDrawingType.Bar.ToString().ToLower()), AdvancedChartDrawingType.Bar),
-                new ComboItem(Localizer.GetString("chart.tool." + AdvancedChartDrawingType.HiLow.ToString().ToLower()), AdvancedChartDrawingType.HiLow),
-                new ComboItem(Localizer.GetString("chart.tool." + AdvancedChartDrawingType.Line.ToString().ToLower()), AdvancedChartDrawingType.Line),
+                new ComboItem(Localization2.Translate("chart.tool." + AdvancedChartDrawingType.Candle.ToString().ToLower()), AdvancedChartDrawingType.Candle),
+                new ComboItem(Localization2.Translate("chart.tool." + AdvancedChartDrawingType.Bar.ToString().ToLower()), AdvancedChartDrawingType.Bar),
+                new ComboItem(Localization2.Translate("chart.tool." + AdvancedChartDrawingType.HiLow.ToString().ToLower()), AdvancedChartDrawingType.HiLow),
+                new ComboItem(Localization2.Translate("chart.tool." + AdvancedChartDrawingType.Line.ToString().ToLower()), AdvancedChartDrawingType.Line),
                 // The area style is the chart's solid (filled) line, the histogram its forest bars
                 // (the overlay's solid-price and forest colours above).
-                new ComboItem(Localizer.GetString("chart.tool." + AdvancedChartDrawingType.Solid.ToString().ToLower()), AdvancedChartDrawingType.Solid),
-                new ComboItem(Localizer.GetString("chart.tool." + AdvancedChartDrawingType.Dot.ToString().ToLower()), AdvancedChartDrawingType.Dot),
-                new ComboItem(Localizer.GetString("chart.tool." + AdvancedChartDrawingType.Forest.ToString().ToLower()), AdvancedChartDrawingType.Forest)});
+                new ComboItem(Localization2.Translate("chart.tool." + AdvancedChartDrawingType.Solid.ToString().ToLower()), AdvancedChartDrawingType.Solid),
+                new ComboItem(Localization2.Translate("chart.tool." + AdvancedChartDrawingType.Dot.ToString().ToLower()), AdvancedChartDrawingType.Dot),
+                new ComboItem(Localization2.Translate("chart.tool." + AdvancedChartDrawingType.Forest.ToString().ToLower()), AdvancedChartDrawingType.Forest)});
             styleCombo.SelectedIndex = 0;
 
             priceScalingCombo.Items.Clear();
-            priceScalingCombo.Items.Add(new ComboItem(Localizer.GetString("OverlayScreen.Main scale"), false));
-            priceScalingCombo.Items.Add(new ComboItem(Localizer.GetString("OverlayScreen.Separate scale"), true));
+            priceScalingCombo.Items.Add(new ComboItem(Localization2.Translate("OverlayScreen.Main scale"), false));
+            priceScalingCombo.Items.Add(new ComboItem(Localization2.Translate("OverlayScreen.Separate scale"), true));
             // Item values are bools: false means the main scale and true means a separate scale.
             // Later code casts SelectedItem.value to bool, so new items must keep bool values. New
             // overlays default to a separate scale.
@@ -271,9 +271,9 @@ namespace ChartOverlays
                     sourceTypeCombo.Items.Clear();
                     for (int i = 0; i < hiastar.Count; i++)
                         if (settings <= 0 && (int)hiastar[i] == 1)
-                            sourceTypeCombo.Items.Add(new ComboItem(Localizer.GetString("chart.view.sourceBID/ASK"), hiastar[i]));
+                            sourceTypeCombo.Items.Add(new ComboItem(Localization2.Translate("chart.view.sourceBID/ASK"), hiastar[i]));
                         else
-                            sourceTypeCombo.Items.Add(new ComboItem(Localizer.GetString("chart.view.source" + hiastar[i]?.ToString()), hiastar[i]));
+                            sourceTypeCombo.Items.Add(new ComboItem(Localization2.Translate("chart.view.source" + hiastar[i]?.ToString()), hiastar[i]));
                     // The preselected source is the one matching the chart's own candle dimension
                     // and filter.
                     if (cw.CurrentTimeFrame != null)
@@ -296,14 +296,14 @@ namespace ChartOverlays
                 symbolLookup.SelectInstrumentInternalAsync(over.Symbol, false);
             ComboBoxHelper.SelectValue(sourceTypeCombo, over.HistoryType);
             ComboBoxHelper.SelectValue(styleCombo, over.GetDrawingType());
-            barsBodyColor.Value = (new ColorPair(over.Appearance.GetUpBodyBrush().Color, over.Appearance.GetDownBodyBrush().Color));
-            barsBorderColor.Value = (new ColorPair(over.Appearance.UpBorderPen.Color, over.Appearance.DownBorderPen.Color));
-            wickColor.Value = (new ColorPair(over.Appearance.UpWickPen.Color, over.Appearance.DownWickPen.Color));
+            barsBodyColor.Value = (new ColorPair(over.Series.GetUpBodyBrush().Color, over.Series.GetDownBodyBrush().Color));
+            barsBorderColor.Value = (new ColorPair(over.Series.dhw.Color, over.Series.dhz.Color));
+            wickColor.Value = (new ColorPair(over.Series.diu.Color, over.Series.dit.Color));
             barsHiLowColor.Color = over.GetHiLowColor();
-            solidPriceColor.Color = over.Appearance.GetSolidPriceColor();
-            dojiColor.Color = over.Appearance.DojiPen.Color;
-            histogramLineColor.Color = over.Appearance.HistogramPen.Color;
-            priceMarkerCheckBox.Checked = over.ShowPriceMarker;
+            solidPriceColor.Color = over.Series.GetSolidPriceColor();
+            dojiColor.Color = over.Series.dhy.Color;
+            histogramLineColor.Color = over.Series.HistogramPen.Color;
+            priceMarkerCheckBox.Checked = over.ShowMarker;
             ComboBoxHelper.SelectValue(priceScalingCombo, over.GetSeparateScale());
         }
 
@@ -316,7 +316,7 @@ namespace ChartOverlays
 
             if (cw.Overlays.Count >= 10)
             {
-                AdvancedMessageBox.ShowErrorDialog(Localizer.GetString("OverlayScreen.numberOverlaysError"), Localizer.GetString("OverlayScreen.Overlays"));
+                AdvancedMessageBox.ShowErrorDialog(Localization2.Translate("OverlayScreen.numberOverlaysError"), Localization2.Translate("OverlayScreen.Overlays"));
                 return;
             }
             using (OverlayScreen form = new OverlayScreen(cw))
@@ -334,22 +334,22 @@ namespace ChartOverlays
                         {
                             // The up body gets a new brush while the down body's existing brush is
                             // recoloured in place. Both leave the brush holding the chosen colour.
-                            over.Appearance.SetUpBodyBrush(new SolidBrush(form.barsBodyColor.Value.GetFirst()));
-                            over.Appearance.GetDownBodyBrush().Color = form.barsBodyColor.Value.GetSecond();
-                            over.Appearance.UpBarPen.Color = over.Appearance.UpBorderPen.Color = form.barsBorderColor.Value.GetFirst();
-                            over.Appearance.DownBarPen.Color = over.Appearance.DownBorderPen.Color = form.barsBorderColor.Value.GetSecond();
+                            over.Series.SetUpBodyBrush(new SolidBrush(form.barsBodyColor.Value.GetFirst()));
+                            over.Series.GetDownBodyBrush().Color = form.barsBodyColor.Value.GetSecond();
+                            over.Series.UpBarPen.Color = over.Series.dhw.Color = form.barsBorderColor.Value.GetFirst();
+                            over.Series.DownBarPen.Color = over.Series.dhz.Color = form.barsBorderColor.Value.GetSecond();
 
-                            over.Appearance.UpWickPen.Color = form.wickColor.Value.GetFirst();
-                            over.Appearance.DownWickPen.Color = form.wickColor.Value.GetSecond();
+                            over.Series.diu.Color = form.wickColor.Value.GetFirst();
+                            over.Series.dit.Color = form.wickColor.Value.GetSecond();
 
-                            over.Appearance.DojiPen.Color = form.dojiColor.Color;
-                            over.Appearance.HistogramPen.Color = form.histogramLineColor.Color;
+                            over.Series.dhy.Color = form.dojiColor.Color;
+                            over.Series.HistogramPen.Color = form.histogramLineColor.Color;
                             // The histogram fill is a three-stop gradient of the line colour, with
                             // alpha 230 at both ends and 90 in the middle.
-                            over.Appearance.HistogramFill.Colors = new System.Drawing.Color[] { Color.FromArgb(230, form.histogramLineColor.Color), Color.FromArgb(90, form.histogramLineColor.Color), Color.FromArgb(230, form.histogramLineColor.Color) };
+                            over.Series.HistogramFill.Colors = new System.Drawing.Color[] { Color.FromArgb(230, form.histogramLineColor.Color), Color.FromArgb(90, form.histogramLineColor.Color), Color.FromArgb(230, form.histogramLineColor.Color) };
                             over.SetHiLowColor(form.barsHiLowColor.Color);
-                            over.Appearance.SetSolidPriceColor(form.solidPriceColor.Color);
-                            over.ShowPriceMarker = form.priceMarkerCheckBox.Checked;
+                            over.Series.SetSolidPriceColor(form.solidPriceColor.Color);
+                            over.ShowMarker = form.priceMarkerCheckBox.Checked;
                             over.SetSeparateScale((bool)((ComboItem)form.priceScalingCombo.SelectedItem).value);
                         }
                     }
@@ -376,21 +376,21 @@ namespace ChartOverlays
 
                         // On edit, the bar pens follow the body colours, whereas when adding, the
                         // bar pens follow the border colours.
-                        over.Appearance.UpBarPen.Color = over.Appearance.GetUpBodyBrush().Color = form.barsBodyColor.Value.GetFirst();
-                        over.Appearance.DownBarPen.Color = over.Appearance.GetDownBodyBrush().Color = form.barsBodyColor.Value.GetSecond();
-                        over.Appearance.UpBorderPen.Color = form.barsBorderColor.Value.GetFirst();
-                        over.Appearance.DownBorderPen.Color = form.barsBorderColor.Value.GetSecond();
-                        over.Appearance.UpWickPen.Color = form.wickColor.Value.GetFirst();
-                        over.Appearance.DownWickPen.Color = form.wickColor.Value.GetSecond();
+                        over.Series.UpBarPen.Color = over.Series.GetUpBodyBrush().Color = form.barsBodyColor.Value.GetFirst();
+                        over.Series.DownBarPen.Color = over.Series.GetDownBodyBrush().Color = form.barsBodyColor.Value.GetSecond();
+                        over.Series.dhw.Color = form.barsBorderColor.Value.GetFirst();
+                        over.Series.dhz.Color = form.barsBorderColor.Value.GetSecond();
+                        over.Series.diu.Color = form.wickColor.Value.GetFirst();
+                        over.Series.dit.Color = form.wickColor.Value.GetSecond();
 
                         over.SetHiLowColor(form.barsHiLowColor.Color);
-                        over.Appearance.SetSolidPriceColor(form.solidPriceColor.Color);
-                        over.Appearance.DojiPen.Color = form.dojiColor.Color;
-                        over.Appearance.HistogramPen.Color = form.histogramLineColor.Color;
-                        over.Appearance.HistogramFill.Colors = new System.Drawing.Color[] { Color.FromArgb(230, form.histogramLineColor.Color), Color.FromArgb(90, form.histogramLineColor.Color), Color.FromArgb(230, form.histogramLineColor.Color) };
-                        over.ShowPriceMarker = form.priceMarkerCheckBox.Checked;
+                        over.Series.SetSolidPriceColor(form.solidPriceColor.Color);
+                        over.Series.dhy.Color = form.dojiColor.Color;
+                        over.Series.HistogramPen.Color = form.histogramLineColor.Color;
+                        over.Series.HistogramFill.Colors = new System.Drawing.Color[] { Color.FromArgb(230, form.histogramLineColor.Color), Color.FromArgb(90, form.histogramLineColor.Color), Color.FromArgb(230, form.histogramLineColor.Color) };
+                        over.ShowMarker = form.priceMarkerCheckBox.Checked;
                         over.SetSeparateScale((bool)((ComboItem)form.priceScalingCombo.SelectedItem).value);
-                        cw.RedrawCanvas();
+                        cw.RequestRedraw();
                     }
             }
         }
@@ -413,31 +413,31 @@ namespace ChartOverlays
         #region Component Designer generated code
         public void Localize() //localize dialog
         {
-            instrumentLabel.Text = Localizer.GetString("OverlayScreen.instrumentLabel");
-            dataLabel.Text = Localizer.GetString("OverlayScreen.dataLabel");
-            priceLabel.Text = Localizer.GetString("OverlayScreen.priceLabel");
-            styleLabel.Text = Localizer.GetString("OverlayScreen.styleLabel");
-            dojiLabel.Text = Localizer.GetString("OverlayScreen.dojiLabel");
-            histogramLineLabel.Text = Localizer.GetString("OverlayScreen.histogramLineLabel");
-            barsBodyLabel.Text = Localizer.GetString("OverlayScreen.barsBodyLabel");
-            barsBorderLabel.Text = Localizer.GetString("OverlayScreen.barsBorderLabel");
-            wickLabel.Text = Localizer.GetString("OverlayScreen.wickLabel");
-            barsHiLowLabel.Text = Localizer.GetString("OverlayScreen.barsHiLowLabel");
-            solidPriceLabel.Text = Localizer.GetString("OverlayScreen.solidPriceLabel");
-            priceMarkerCheckBox.Text = Localizer.GetString("OverlayScreen.priceMarkerCheckbox");
-            okButton.Text = Localizer.GetString("OverlayScreen.okButton");
-            cancelButton.Text = Localizer.GetString("OverlayScreen.cancelButton");
+            instrumentLabel.Text = Localization2.Translate("OverlayScreen.instrumentLabel");
+            dataLabel.Text = Localization2.Translate("OverlayScreen.dataLabel");
+            priceLabel.Text = Localization2.Translate("OverlayScreen.priceLabel");
+            styleLabel.Text = Localization2.Translate("OverlayScreen.styleLabel");
+            dojiLabel.Text = Localization2.Translate("OverlayScreen.dojiLabel");
+            histogramLineLabel.Text = Localization2.Translate("OverlayScreen.histogramLineLabel");
+            barsBodyLabel.Text = Localization2.Translate("OverlayScreen.barsBodyLabel");
+            barsBorderLabel.Text = Localization2.Translate("OverlayScreen.barsBorderLabel");
+            wickLabel.Text = Localization2.Translate("OverlayScreen.wickLabel");
+            barsHiLowLabel.Text = Localization2.Translate("OverlayScreen.barsHiLowLabel");
+            solidPriceLabel.Text = Localization2.Translate("OverlayScreen.solidPriceLabel");
+            priceMarkerCheckBox.Text = Localization2.Translate("OverlayScreen.priceMarkerCheckbox");
+            okButton.Text = Localization2.Translate("OverlayScreen.okButton");
+            cancelButton.Text = Localization2.Translate("OverlayScreen.cancelButton");
 
-            Text = Localizer.GetString("OverlayScreen.name");
+            Text = Localization2.Translate("OverlayScreen.name");
 
-            barsBodyColor.FirstText = Localizer.GetString("propery.MainPriceRenderer.Up");
-            barsBodyColor.SecondText = Localizer.GetString("propery.MainPriceRenderer.Down");
+            barsBodyColor.FirstText = Localization2.Translate("propery.MainPriceRenderer.Up");
+            barsBodyColor.SecondText = Localization2.Translate("propery.MainPriceRenderer.Down");
 
-            barsBorderColor.FirstText = Localizer.GetString("propery.MainPriceRenderer.Up");
-            barsBorderColor.SecondText = Localizer.GetString("propery.MainPriceRenderer.Down");
+            barsBorderColor.FirstText = Localization2.Translate("propery.MainPriceRenderer.Up");
+            barsBorderColor.SecondText = Localization2.Translate("propery.MainPriceRenderer.Down");
 
-            wickColor.FirstText = Localizer.GetString("propery.MainPriceRenderer.Up");
-            wickColor.SecondText = Localizer.GetString("propery.MainPriceRenderer.Down");
+            wickColor.FirstText = Localization2.Translate("propery.MainPriceRenderer.Up");
+            wickColor.SecondText = Localization2.Translate("propery.MainPriceRenderer.Down");
         }
         protected override void Dispose(bool disposing)
         {

@@ -46,9 +46,9 @@ namespace ChartTemplates
 
         static ChartTemplateMenu()
         {
-            createTemplateCaptionText = Localizer.Translate("chart.TemplateList.CreateTemplate");
+            createTemplateCaptionText = Charting.Localization2.Translate("chart.TemplateList.CreateTemplate");
             templateMenu = null;
-            createTemplateItem = new ChartActionMenuItem(Localizer.GetString("chart.TemplateList.CreateTemplate"));
+            createTemplateItem = new ChartActionMenuItem(Charting.Localization2.Translate("chart.TemplateList.CreateTemplate"));
             separator = new ToolStripSeparator();
             // The menu is built once here; template entries are added on each ShowMenu and removed
             // again in ClearMenu when it closes.
@@ -150,8 +150,8 @@ namespace ChartTemplates
             if (mainSettings == null || instrumentsSettings == null)
             {
                 AdvancedMessageBox.ShowWithFocus(
-                    string.Format(Localizer.GetString("chart.TemplateList.TemplateNotValid"), templateDescription.name),
-                    Localizer.GetString("general.MessageBox.error"),
+                    string.Format(Charting.Localization2.Translate("chart.TemplateList.TemplateNotValid"), templateDescription.name),
+                    Charting.Localization2.Translate("general.MessageBox.error"),
                     MessageBoxButtons.OK, AdvancedMessageBoxIcon.Error, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
                 return;
             }
@@ -169,13 +169,13 @@ namespace ChartTemplates
 
             // Picks the lowest free number, e.g. with "Prefix 1" and "Prefix 2" taken the
             // suggestion is "Prefix 3"; a gap such as a missing "Prefix 1" is reused first.
-            string newTemplatePrefix = Localizer.GetString("Chart.NewTemplate");
+            string newTemplatePrefix = Charting.Localization2.Translate("Chart.NewTemplate");
             int templateIndex = 1;
             while (TemplateStore.Instance.Templates.Any(template => template.name == $"{newTemplatePrefix} {templateIndex}"))
                 ++templateIndex;
 
             var newName = $"{newTemplatePrefix} {templateIndex}";
-            var templateName = NameInputDialog.ShowRenameDialog(newName, false, Localizer.GetString("chart.TemplateList.TemplateName"), null, NameRules.InvalidChars, IsNameValid, null);
+            var templateName = NameInputDialog.ShowRenameDialog(newName, false, Charting.Localization2.Translate("chart.TemplateList.TemplateName"), null, NameRules.InvalidChars, IsNameValid, null);
 
             // An empty or null result means the dialog was cancelled, and nothing is saved.
             if (!string.IsNullOrEmpty(templateName))
@@ -195,8 +195,8 @@ namespace ChartTemplates
                 || NameRules.ReservedPatterns.Any(pattern => Regex.IsMatch(newName, pattern, RegexOptions.IgnoreCase)))
             {
                 AdvancedMessageBox.ShowWithFocus(
-                    string.Format(Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.alredy exists.."), newName),
-                    Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.Create Failed"),
+                    string.Format(Charting.Localization2.Translate("panels.BasketOrder.BasketOrderListCtrl.alredy exists.."), newName),
+                    Charting.Localization2.Translate("panels.BasketOrder.BasketOrderListCtrl.Create Failed"),
                     MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
                 return false;
             }
@@ -232,7 +232,7 @@ namespace ChartTemplates
                 if (item.Tag is TemplateDescription templateDescription)
                 {
                     var templateName = NameInputDialog.ShowRenameDialog(templateDescription.name, false,
-                        Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.Rename"), null, NameRules.InvalidChars,
+                        Charting.Localization2.Translate("panels.BasketOrder.BasketOrderListCtrl.Rename"), null, NameRules.InvalidChars,
                         IsNameValid, null);
 
                     if (!string.IsNullOrEmpty(templateName))
@@ -253,8 +253,8 @@ namespace ChartTemplates
         }
         private static void DeleteChartTemplate(TemplateDescription templateDescription)
         {
-            string messageText = string.Format(Localizer.GetString("chart.TemplateList.RemoveTemplate"), templateDescription.name);
-            string caption = Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.Remove");
+            string messageText = string.Format(Charting.Localization2.Translate("chart.TemplateList.RemoveTemplate"), templateDescription.name);
+            string caption = Charting.Localization2.Translate("panels.BasketOrder.BasketOrderListCtrl.Remove");
             // The template is removed only on an explicit Yes; closing the box or answering No
             // keeps it.
             if (AdvancedMessageBox.ShowWithFocus(messageText, caption, MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Question, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None) == DialogResult.Yes)
@@ -263,13 +263,13 @@ namespace ChartTemplates
 
         private static void SetDropDownText()
         {
-            var renameTemplateTooltip = Localizer.GetString("chart.TemplateList.RenameTemplate.Tooltip");
-            var resaveTemplateTooltip = Localizer.GetString("chart.TemplateList.ResaveTemplate.Tooltip");
-            var removeTemplateTooltip = Localizer.GetString("chart.TemplateList.RemoveTemplate.Tooltip");
+            var renameTemplateTooltip = Charting.Localization2.Translate("chart.TemplateList.RenameTemplate.Tooltip");
+            var resaveTemplateTooltip = Charting.Localization2.Translate("chart.TemplateList.ResaveTemplate.Tooltip");
+            var removeTemplateTooltip = Charting.Localization2.Translate("chart.TemplateList.RemoveTemplate.Tooltip");
 
-            createTemplateItem.Text = Localizer.GetString("chart.TemplateList.CreateTemplate");
+            createTemplateItem.Text = Charting.Localization2.Translate("chart.TemplateList.CreateTemplate");
             createTemplateItem.Image = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.icon_create_template.png", false);
-            createTemplateItem.ToolTipText = Localizer.GetString("chart.TemplateList.CreateTemplate.Tooltip");
+            createTemplateItem.ToolTipText = Charting.Localization2.Translate("chart.TemplateList.CreateTemplate.Tooltip");
             foreach (TemplateDescription templateDescription in TemplateStore.Instance.Templates)
             {
                 var menuItem = new ChartActionMenuItem(templateDescription.name, "common_icons.16x16_icon_remove_default.png", "common_icons.16x16_icon_remove_hover.png", "common_icons.16x16_icon_rename_default.png",

@@ -10,10 +10,5 @@ namespace Connection
         private TradingAccount()
         {
         }
-
-        public static void Initialize()
-        {
-            OrderTypes.PositionBase.InitializeLabels();
-        }
     }
 }

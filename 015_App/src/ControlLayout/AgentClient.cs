@@ -67,11 +67,6 @@ namespace ControlLayout
             }
         }
 
-        public static AgentClient aqfs
-        {
-            get { return Instance; }
-        }
-
         private AgentClient()
         {
             // A hidden window of its own is the client's address, as the agent has one.

@@ -32,17 +32,6 @@ namespace ControlLayout
         /// </summary>
         public bool CheckboxPosition { get; set; }
 
-        /// <summary>The buttons' tooltips (OK, Cancel, the third button; an empty one is left as it is).</summary>
-        public void SetOkButtonDescriptors(string okDescription, string cancelDescription, string thirdDescription)
-        {
-            SetButtonTooltips(okDescription, cancelDescription, thirdDescription);
-        }
-
-        public void SetButtonLabelText(string okText, string cancelText, string thirdText)
-        {
-            SetButtonTexts(okText, cancelText, thirdText);
-        }
-
         /// <summary>Shows the box (modal or not, over the owner) and starts its count (ShowCounterDialog).</summary>
         public DialogResult ShowMessageBox(bool modal, Form owner)
         {

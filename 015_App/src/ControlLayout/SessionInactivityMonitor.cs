@@ -109,11 +109,11 @@ namespace ControlLayout
                     // first-change skip is armed again.
                     isFirstChange = true;
                     var enabledProperty = new PropertyItem("property.general.DisableInactivityPeriod", isDisabled, 4, "property.Options");
-                    enabledProperty.Order = 53;
+                    enabledProperty.PropertyOrder = 53;
                     enabledProperty.DefaultValue = isDisabled; // (the property's default, DynProperty.DefaultValue)
                     // The hidden value field depends on the visible checkbox, so changes to the
                     // checkbox reach OnDisablePropertyChanging through that field.
-                    enabledProperty.DependentProperties.Add("property.general.DisableInactivityPeriodValue");
+                    enabledProperty.LinkedProperties.Add("property.general.DisableInactivityPeriodValue");
                     properties.Add(enabledProperty);
 
                     var valueProperty = new PropertyItem("property.general.DisableInactivityPeriodValue", isDisabled, 4, "property.hidden");
@@ -269,7 +269,7 @@ namespace ControlLayout
             var isChecked = (bool)mainProperty.GetValue();
 
             // First activation
-            if (!mainProperty.IsEnabled)
+            if (!mainProperty.Enabled)
             {
                 isFirstChange = true;
                 return false;
@@ -286,8 +286,8 @@ namespace ControlLayout
             // back to the checkbox, and turning it off needs no dialog.
             if (isChecked)
             {
-                var message = AppPaths.Localizer.GetString("property.general.DisableInactivityPeriod.confirmation.message");
-                var caption = AppPaths.Localizer.GetString("property.general.DisableInactivityPeriod.confirmation.caption");
+                var message = Charting.Localization2.Translate("property.general.DisableInactivityPeriod.confirmation.message");
+                var caption = Charting.Localization2.Translate("property.general.DisableInactivityPeriod.confirmation.caption");
 
                 var result = MessageBoxHelper.ShowWithFocus(message, caption, MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.None, true, null, null, true, "", DialogFlags.None) == DialogResult.Yes; // (the message box's ten-argument form)
 
@@ -315,12 +315,12 @@ namespace ControlLayout
                 return;
             }
 
-            var headerText = AppPaths.Localizer.GetString("disconnectMessageBox.Header");
-            var text = AppPaths.Localizer.GetString("disconnectMessageBox.Text");
-            var logoutButtonDescript = AppPaths.Localizer.GetString("disconnectMessageBox.logoutButton.descr");
-            var cancelButtonDescript = AppPaths.Localizer.GetString("disconnectMessageBox.cancelButton.descr");
-            var logoutButtonText = AppPaths.Localizer.GetString("disconnectMessageBox.logoutButton");
-            var cancelButtonText = AppPaths.Localizer.GetString("disconnectMessageBox.cancelButton");
+            var headerText = Charting.Localization2.Translate("disconnectMessageBox.Header");
+            var text = Charting.Localization2.Translate("disconnectMessageBox.Text");
+            var logoutButtonDescript = Charting.Localization2.Translate("disconnectMessageBox.logoutButton.descr");
+            var cancelButtonDescript = Charting.Localization2.Translate("disconnectMessageBox.cancelButton.descr");
+            var logoutButtonText = Charting.Localization2.Translate("disconnectMessageBox.logoutButton");
+            var cancelButtonText = Charting.Localization2.Translate("disconnectMessageBox.cancelButton");
 
             // Set before the dialog is built, so checks made while it is open return early.
             isDialogShown = true;
@@ -339,8 +339,8 @@ namespace ControlLayout
                     CheckboxPosition = false
                 };
 
-                timeoutDialog.SetOkButtonDescriptors(logoutButtonDescript, cancelButtonDescript, null);
-                timeoutDialog.SetButtonLabelText(logoutButtonText, cancelButtonText, string.Empty);
+                timeoutDialog.SetButtonTooltips(logoutButtonDescript, cancelButtonDescript, null);
+                timeoutDialog.SetButtonTexts(logoutButtonText, cancelButtonText, string.Empty);
 
                 var position = FormStartPosition.CenterParent;
                 // When the owner window is minimized, centering on it would place the dialog off

@@ -96,7 +96,7 @@ namespace ControlLayout
         /// </summary>
         private static string DeleteLabelText
         {
-            get { return Localizer.GetString("TemplateElement.ChartTradeLabel.Text.DeleteObject"); }
+            get { return Charting.Localization2.Translate("TemplateElement.ChartTradeLabel.Text.DeleteObject"); }
         }
 
         private static Bitmap AddDeleteLabel(Bitmap bmp)
@@ -451,7 +451,7 @@ namespace ControlLayout
             {
                 if (!lastValidation)
                 {
-                    string message = Localizer.GetString("Validator.Value not correct");
+                    string message = Charting.Localization2.Translate("Validator.Value not correct");
                     ValidationErrors.SetError(control2, string.IsNullOrEmpty(lastValidationError) ? message : message + ": " + lastValidationError);
                     if (control2 is AdvancedTextBox)
                     {
@@ -635,7 +635,7 @@ namespace ControlLayout
             {
                 // The inner AdvancedNumeric is configured first. Only then is the editor's change
                 // handler run, so it sees the new bounds.
-                UiHelper.ApplyNumericSettings(numericCtrl.num_volume, instrument, SessionSettings, account);
+                UiHelper.ApplyNumericSettings(numericCtrl.Numeric, instrument, SessionSettings, account);
                 numericCtrl.num_volume_ValueChanged(instrument, numericCtrl.init_value, numericCtrl.lotsSizeChanged);
             }
             catch (Exception exception)
@@ -667,7 +667,7 @@ namespace ControlLayout
                     {
                         // A null SessionSettings is replaced by the terminal's current session
                         // settings, so callers may pass null.
-                        SessionSettings = TerminalCore.ApplicationContext.TerminalContext().GetSessionSettings();
+                        SessionSettings = TerminalCore.ApplicationContext.TerminalContext().GetSettings();
                     }
                     decimal num = (decimal)instrument.LotSize;
                     decimal minAmount = (decimal)Accesser.getMinDealAmount(instrument, account, Utils._CONST_DEALING_MODULE_BASE);
@@ -677,7 +677,7 @@ namespace ControlLayout
                     decimal num3 = (decimal)Accesser.getDealStepAmount(instrument) * ((instrument.getInstrumentTypeSettings() != null) ? instrument.getInstrumentTypeSettings().QtyInc : 1M);
                     int num4 = Accesser.getMaxPartialDealAmount(instrument, SessionSettings.isShowVolumeInMillions(), Utils._CONST_DEALING_MODULE_BASE);
                     decimal amt = minAmount;
-                    FastTradingAmountSet clientSettingsInstrumentFastTradingAmount = TerminalCore.ApplicationContext.TerminalContext().GetSessionSettings().getClientSettingsInstrumentFastTradingAmount().getClientSettingsInstrumentFastTradingAmountByLiquidity(instrument);
+                    FastTradingAmountSet clientSettingsInstrumentFastTradingAmount = TerminalCore.ApplicationContext.TerminalContext().GetSettings().getClientSettingsInstrumentFastTradingAmount().getClientSettingsInstrumentFastTradingAmountByLiquidity(instrument);
                     if (clientSettingsInstrumentFastTradingAmount != null)
                     {
                         // The start amount is the smallest active fast-trading amount that is not
@@ -784,7 +784,7 @@ namespace ControlLayout
 
         public static bool IsSessionConfigValid()
         {
-            if (!ClientSession.IsRunning() && !ShowConfigurationError())
+            if (!ClientSession.IsTrading() && !ShowConfigurationError())
             {
                 return false;
             }
@@ -988,7 +988,7 @@ namespace ControlLayout
             // has been set.
             for (int i = 0; i < property.Names.Length; i++)
             {
-                property.Labels[i] = Localizer.GetString(property.Names[i]);
+                property.Labels[i] = Charting.Localization2.Translate(property.Names[i]);
             }
             return property;
         }

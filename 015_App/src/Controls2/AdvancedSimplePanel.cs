@@ -6,9 +6,5 @@ namespace Controls2
     /// </summary>
     public class AdvancedSimplePanel : ColoredPanel
     {
-        public BorderColors PenStyle
-        {
-            get { return Borders; }
-        }
     }
 }

@@ -6,9 +6,5 @@ namespace Controls2
     /// </summary>
     public class BorderPanel : ColoredPanel
     {
-        public BorderColors Border
-        {
-            get { return Borders; }
-        }
     }
 }

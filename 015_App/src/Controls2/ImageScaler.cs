@@ -23,15 +23,5 @@ namespace Controls2
             }
             return result;
         }
-
-        public static Image Scale(Image image, int width, int height)
-        {
-            return ResizeImage(image, width, height);
-        }
-
-        public static Image Resize(Image image, int width, int height)
-        {
-            return ResizeImage(image, width, height);
-        }
     }
 }

@@ -6,14 +6,5 @@ namespace Controls2
     /// </summary>
     public class SeparatorLine : ColoredPanel
     {
-        public BorderColors Appearance
-        {
-            get { return Borders; }
-        }
-
-        public BorderColors Painter
-        {
-            get { return Borders; }
-        }
     }
 }

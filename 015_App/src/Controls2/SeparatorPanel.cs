@@ -6,9 +6,5 @@ namespace Controls2
     /// </summary>
     public class SeparatorPanel : ColoredPanel
     {
-        public BorderColors Separator
-        {
-            get { return Borders; }
-        }
     }
 }

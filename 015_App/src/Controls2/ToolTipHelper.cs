@@ -5,9 +5,5 @@ namespace Controls2
     /// </summary>
     public static class ToolTipHelper
     {
-        public static Forms2.ToolTipService Current2()
-        {
-            return Forms2.ToolTipService.Instance();
-        }
     }
 }

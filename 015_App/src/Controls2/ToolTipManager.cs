@@ -6,10 +6,5 @@ namespace Controls2
         protected ToolTipManager()
         {
         }
-
-        public static TooltipTypes.ToolTipR Current2()
-        {
-            return Current();
-        }
     }
 }

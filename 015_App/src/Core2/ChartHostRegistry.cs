@@ -25,31 +25,6 @@ namespace Core2
 
         private static readonly bool isWin32 = Environment.OSVersion.Platform == PlatformID.Win32NT;
 
-        public static void Register(ChartPanelHost host)
-        {
-            ChartPanelHost.Register(host);
-        }
-
-        public static void Unregister(ChartPanelHost host)
-        {
-            ChartPanelHost.Unregister(host);
-        }
-
-        /// <summary>
-        /// The string format that places a text in its rectangle as a grid cell alignment says
-        /// (Assets.NativeGdi.GetStringFormat); the ladder builds its text format with it.
-        /// </summary>
-        public static System.Drawing.StringFormat __nbab18994a7f5f9a359ab4d21(System.Windows.Forms.DataGridViewContentAlignment alignment)
-        {
-            return Assets.NativeGdi.GetStringFormat(alignment);
-        }
-
-        /// <summary>Lets go of every registered control at exit, so no repaint is queued on a closing window.</summary>
-        public static void ReleaseAll()
-        {
-            ChartPanelHost.UnregisterAll();
-        }
-
         public static IntPtr CreateCompatibleDC(IntPtr hdc)
         {
             return isWin32 ? NativeCreateCompatibleDC(hdc) : Assets.NativeGdi.CreateCompatibleDC(hdc);
@@ -62,17 +37,6 @@ namespace Core2
             if (hdcSource == IntPtr.Zero)
                 return false;
             return NativeBitBlt(hdcDest, xDest, yDest, width, height, hdcSource, xSource, ySource, (uint)operation);
-        }
-
-        /// <summary>CreateCompatibleDC / DeleteDC under the names the instrument trees use for the back buffer's copy.</summary>
-        public static IntPtr BeginPlatformPaint(IntPtr hdc)
-        {
-            return CreateCompatibleDC(hdc);
-        }
-
-        public static bool EndPlatformPaint(IntPtr hdc)
-        {
-            return DeleteDC(hdc);
         }
 
         public static bool DeleteDC(IntPtr hdc)

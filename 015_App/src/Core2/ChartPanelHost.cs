@@ -56,83 +56,9 @@ namespace Core2
             }
         }
 
-        public IntPtr BackBuffer
-        {
-            get { return BitmapHandle; }
-        }
-
-        /// <summary>The back buffer's handle under the name the heatmap's scale uses.</summary>
-        public IntPtr canvas
-        {
-            get { return BitmapHandle; }
-        }
-
-        /// <summary>PaintCallback under the name the heatmap's scale uses.</summary>
-        public PaintHandler Draw
-        {
-            get { return PaintCallback; }
-            set { PaintCallback = value; }
-        }
-
-        /// <summary>RefreshCallback under the name the heatmap's scale uses.</summary>
-        public AdvancedControls.RefreshHandler InvalidateControl
-        {
-            get { return RefreshCallback; }
-            set { RefreshCallback = value; }
-        }
-
-        /// <summary>The content is drawn again into the back buffer (NeedsRedraw under the name the quote grid uses).</summary>
-        public bool needRecacheBackground
-        {
-            get { return NeedsRedraw; }
-            set { NeedsRedraw = value; }
-        }
-
-        public PaintHandler updateFrame
-        {
-            get { return PaintCallback; }
-            set { PaintCallback = value; }
-        }
-
-        public AdvancedControls.RefreshHandler updateContent
-        {
-            get { return RefreshCallback; }
-            set { RefreshCallback = value; }
-        }
-
-        /// <summary>The names the instrument trees (App.Trees.QuickTree) give the same parts.</summary>
-        public AdvancedControls.RefreshHandler PostPaintAction
-        {
-            get { return AfterRefresh; }
-            set { AfterRefresh = value; }
-        }
-
-        public PaintHandler DrawContent
-        {
-            get { return PaintCallback; }
-            set { PaintCallback = value; }
-        }
-
-        public AdvancedControls.RefreshHandler OnLayoutComplete
-        {
-            get { return RefreshCallback; }
-            set { RefreshCallback = value; }
-        }
-
-        public bool UpdateCachedBackBuffer
-        {
-            get { return NeedsRedraw; }
-            set { NeedsRedraw = value; }
-        }
-
         public IntPtr Rectangle
         {
             get { return BitmapHandle; }
-        }
-
-        public void RecreateBackBuffer(int width, int height)
-        {
-            SetSize(width, height);
         }
 
         private readonly object bufferLock = new object();

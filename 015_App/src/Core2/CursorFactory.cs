@@ -8,22 +8,5 @@ namespace Core2
     /// </summary>
     public static class CursorFactory
     {
-        /// <summary>The cursor of the theme picture at the path (TimeSelection/TimeSelector2017.cs).</summary>
-        public static Cursor CreateCursor(string path, int hotX, int hotY)
-        {
-            return Assets.ImageCache.CreateCursor(path, hotX, hotY);
-        }
-
-        /// <summary>The same cursor under the name the visual-trading overlay uses (ScalperRenderers/VisualTradingOverlay.cs).</summary>
-        public static Cursor GetCursor(string path, int hotX, int hotY)
-        {
-            return CreateCursor(path, hotX, hotY);
-        }
-
-        /// <summary>The same cursor under the name the mouse-trading renderer uses (ScalperRenderers/MouseTradingRenderer.cs).</summary>
-        public static Cursor LoadCursor(string path, int hotX, int hotY)
-        {
-            return CreateCursor(path, hotX, hotY);
-        }
     }
 }

@@ -27,11 +27,5 @@ namespace Core2
         {
             return AppContext2.Current2().ThemeColors.GetBitmap(path, thread);
         }
-
-        /// <summary>The same bitmap under the name the heatmap's empty-state painter uses (HeatmapMessages/HeatmapMessageRenderer.cs).</summary>
-        public Image GetActualImage(App.Runtime.ScaleMode thread)
-        {
-            return GetImage(thread);
-        }
     }
 }

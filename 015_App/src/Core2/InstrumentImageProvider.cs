@@ -141,7 +141,7 @@ namespace Core2
             Color labelColor = AppContext2.Current2().ThemeColors.Colors.LabelForeColor;
             using (var defaultBrush = new SolidBrush(labelColor))
             using (var pen = new Pen(frameBrush ?? defaultBrush))
-            using (var path = AppContext2.CreateRoundedPath(new Rectangle(bounds.X, bounds.Y, bounds.Width - 1, bounds.Height - 1), 3, CornerType.All, false))
+            using (var path = AppHost.AppContext2.CreateRoundedPath(new Rectangle(bounds.X, bounds.Y, bounds.Width - 1, bounds.Height - 1), 3, CornerType.All, false))
             using (var format = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center })
             using (var font = new Font(FontFamily.GenericSansSerif, 6.5f))
             {
@@ -151,12 +151,6 @@ namespace Core2
                 gr.SmoothingMode = mode;
                 gr.DrawString(code, font, textBrush ?? defaultBrush, bounds, format);
             }
-        }
-
-        /// <summary>DrawInstrumentType under the name the account widget uses.</summary>
-        public static void DrawBadge(Graphics gr, Rectangle bounds, InstrumentTypeEnum type, Brush frameBrush, Brush textBrush)
-        {
-            DrawInstrumentType(gr, bounds, type, frameBrush, textBrush);
         }
 
         private static InstrumentTypeEnum GetDisplayType(Trading.Orders.IInstrument instrument)

@@ -36,7 +36,7 @@ namespace Core2
         /// </summary>
         public double GetFundsAfterTrade(int operation)
         {
-            double available = account?.assetBalanceDefault?.AvailableFunds ?? 0.0;
+            double available = account?.assetBalanceDefault?.AvailableMargin ?? 0.0;
             return available - (GetAmount(operation) ?? 0.0);
         }
 

@@ -26,17 +26,7 @@ namespace Core2
             control.Enabled = result == null || result.IsAllowed;
         }
 
-        public static void SetAvailability(ToolStripItem item, TradeAccessResult result, string tooltip)
-        {
-            ApplyValidation(item, result, tooltip);
-        }
-
         public static void setEnableButton(ToolStripItem item, TradeAccessResult result, string tooltip = null)
-        {
-            ApplyValidation(item, result, tooltip);
-        }
-
-        public static void checkMenuPermissionsPopUp(ToolStripItem item, TradeAccessResult result, string tooltip)
         {
             ApplyValidation(item, result, tooltip);
         }
@@ -44,12 +34,6 @@ namespace Core2
         public static void ApplyCheck(ToolStripItem item, TradeAccessResult result)
         {
             ApplyValidation(item, result, null);
-        }
-
-        /// <summary>The same (enable by the result, its reason as the tooltip) under the market consensus panel's name.</summary>
-        public static void ApplyActionResult(ToolStripItem item, TradeAccessResult result)
-        {
-            ApplyCheck(item, result);
         }
 
         /// <summary>The positions menu's name for ApplyCheck of a combined result; with no reason to show, the given tooltip.</summary>

@@ -12,10 +12,5 @@ namespace Core2
 		{
 			return TradeHistory.NewsSubscriptions.IsRead(news);
 		}
-
-		public static void MarkAsRead(NewsItem news)
-		{
-			TradeHistory.NewsSubscriptions.MarkRead(news);
-		}
 	}
 }

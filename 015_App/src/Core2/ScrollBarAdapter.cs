@@ -31,14 +31,6 @@ namespace Core2
         {
             ScrollValueChanged += handler;
         }
-
-        // The same members under the hashed names the option chain's table calls them by (it sets the
-        // range, then the large and the small change, in the order the SL/TP manager does, and clamps a
-        // position to the bar's two bounds).
-        public void __ncaccfa215ced7e115a6647bd(EventHandler handler) { SubscribeValueChanged(handler); }
-        public void __nb1bffdd0c504bb64cfaac8ed(int value) { SetMaximum(value); }
-        public void __n4681df32580fc8bad162b1ae(int value) { SetLargeChange(value); }
-        public void __nd277ad38fb4c68d84736a225(int value) { SetSmallChange(value); }
         public int __n0f6a3e384c5018c4ec3a803a() { return Minimum; }
         public int __n0f3c4abec98204ec5ac252c9() { return Maximum; }
 

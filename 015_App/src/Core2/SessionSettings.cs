@@ -17,14 +17,5 @@ namespace Core2
 		{
 			return false;
 		}
-
-		/// <summary>
-		/// A server (UTC) time as the page shows it for that connection's data (the instrument details' trade dates):
-		/// the user's time zone, as ToLocalTime gives it.
-		/// </summary>
-		public System.DateTime CorrectTimeForPageAndCache(System.DateTime utc, TradeHistory.DataCache2 dataCache)
-		{
-			return ToLocalTime(utc, dataCache);
-		}
 	}
 }

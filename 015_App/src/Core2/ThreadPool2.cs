@@ -16,64 +16,6 @@ namespace Core2
             return ThreadPool.QueueUserWorkItem(callback, state);
         }
 
-        public static bool QueueWorkItem(WaitCallback callback, object state = null)
-        {
-            return QueueUserWorkItem(callback, state);
-        }
-
-        public static bool QueueWork(WaitCallback callback, object state = null)
-        {
-            return QueueUserWorkItem(callback, state);
-        }
-
-        /// <summary>
-        /// A load its caller may have to stop: the work runs on a thread of its own, which is returned (the
-        /// all-prices panel keeps it and aborts it before the next load), as Start/CallMethodInBackground.
-        /// </summary>
-        public static Thread QueueTask(WaitCallback callback, object state = null)
-        {
-            return StartThread(callback, state);
-        }
-
-        public static bool Enqueue(WaitCallback callback, object state = null)
-        {
-            return QueueUserWorkItem(callback, state);
-        }
-
-        public static bool EnqueueItem(WaitCallback callback, object state = null)
-        {
-            return QueueUserWorkItem(callback, state);
-        }
-
-        /// <summary>Runs the work on a thread of its own and returns it (the callers name and keep the thread).</summary>
-        public static Thread Start(WaitCallback callback, object state = null)
-        {
-            return StartThread(callback, state);
-        }
-
-        /// <summary>Runs the work on a background thread of its own and returns the thread (the transfer form keeps it).</summary>
-        public static Thread CallMethodInBackground(WaitCallback callback, object state = null)
-        {
-            return StartThread(callback, state);
-        }
-
-        /// <summary>Queues the work on the thread pool (the margin control's rebuild of its values).</summary>
-        public static bool Run(WaitCallback callback, object state = null)
-        {
-            return QueueUserWorkItem(callback, state);
-        }
-
-        public static bool PerforExecuteWorkItem(WaitCallback callback, object state = null)
-        {
-            return QueueUserWorkItem(callback, state);
-        }
-
-        /// <summary>Runs the work on a background thread of its own and returns it (the callers keep it to name or abort it).</summary>
-        public static Thread __n4743aa14774120655797f80f(WaitCallback callback, object state = null)
-        {
-            return StartThread(callback, state);
-        }
-
         /// <summary>Runs the work on a background thread of its own.</summary>
         public static Thread StartThread(WaitCallback callback, object state = null)
         {
@@ -81,17 +23,6 @@ namespace Core2
             thread.IsBackground = true;
             thread.Start();
             return thread;
-        }
-
-        public static Thread CreateBackgroundThread(WaitCallback callback, object state = null)
-        {
-            return StartThread(callback, state);
-        }
-
-        /// <summary>A load its caller keeps and may abort: the work on a thread of its own (the account performance panel's reload).</summary>
-        public static Thread StartNew(WaitCallback callback, object state = null)
-        {
-            return StartThread(callback, state);
         }
 
         /// <summary>

@@ -11,10 +11,5 @@ namespace Core2
         protected __n3f26cdcbbf4cbffec763e1a9()
         {
         }
-
-        public static ThemedMenuRenderer __n1726a305706235c2965a0b20()
-        {
-            return Current2();
-        }
     }
 }

@@ -25,21 +25,21 @@ namespace DebugVisualization
             // enable Back.
             this.objStack = new ArrayList();
             initializeComponent();
-            this.Text = AppPaths.GenericHelper.GetColumnName("builder.DebugVisualizer");
+            this.Text = Charting.Localization2.Translate("builder.DebugVisualizer");
             textBoxX.Visible = false;
             textBoxX.Dock = DockStyle.Fill;
 
             m_grid = new QuickTable();
             // The grid gets a single column definition from the item type; every row added later
             // is a VisualizerListViewItem.
-            m_grid.AddColumn(new VisualizerListViewItem(), null);
+            m_grid.BindTable(new VisualizerListViewItem(), null);
             m_grid.Dock = DockStyle.Fill;
             m_grid.Visible = false;
 
-            m_grid.AutoScroll = true;
+            m_grid.AutoScrollToLast = true;
             m_grid.HeaderVisible = true;
-            m_grid.HeaderResizeable = false;
-            m_grid.VerticalScrollVisible = false;
+            m_grid.AllowColumnResize = false;
+            m_grid.VerticalScrollBar = false;
             m_grid.AllowColumnReorder = true;
 
             // Double-clicking a row drills into that row's value, pushing the current object so
@@ -50,9 +50,9 @@ namespace DebugVisualization
             this.panel.Controls.Add(m_grid);
 
 
-            emptyLabel.Text = AppPaths.GenericHelper.GetColumnName("builder.DebugVisualizer.Empty value");
-            OKButton.Text = AppPaths.GenericHelper.GetColumnName("builder.DebugVisualizer.Close");
-            backButton.Text = AppPaths.GenericHelper.GetColumnName("builder.DebugVisualizer.Back");
+            emptyLabel.Text = Charting.Localization2.Translate("builder.DebugVisualizer.Empty value");
+            OKButton.Text = Charting.Localization2.Translate("builder.DebugVisualizer.Close");
+            backButton.Text = Charting.Localization2.Translate("builder.DebugVisualizer.Back");
 
             ThemeChanged();
         }
@@ -67,12 +67,12 @@ namespace DebugVisualization
             {
                 m_grid.ThemeChanged();
 
-                foreach (GridRow treeGridRow in m_grid.InternalTreeGridRows)
+                foreach (GridRow treeGridRow in m_grid.Rows)
                 {
                     // Column 2 holds the view icon; existing rows are updated here because their
                     // images were captured from the previous theme.
-                    treeGridRow.SubItems[2, true].SubItemImage.ImageNormal = m_imgEditIcon;
-                    treeGridRow.SubItems[2, true].SubItemImage.ImageHover = m_imgEditIconHover;
+                    treeGridRow.Cells[2, true].Style.Image = m_imgEditIcon;
+                    treeGridRow.Cells[2, true].Style.HoverImage = m_imgEditIconHover;
                 }
             }
 
@@ -123,7 +123,7 @@ namespace DebugVisualization
             {
                 object obj = itr.Current;
                 if ((obj is IEnumerable) && !(obj is string))
-                    retStr += AppPaths.GenericHelper.GetColumnName("builder.DebugVisualizer.Array") + " [" + this.getEnumerableAsString((IEnumerable)obj) + "], ";
+                    retStr += Charting.Localization2.Translate("builder.DebugVisualizer.Array") + " [" + this.getEnumerableAsString((IEnumerable)obj) + "], ";
                 else
                     retStr += ((obj == null)? "" :  (obj.ToString() + ", "));
 
@@ -171,7 +171,7 @@ namespace DebugVisualization
                 iEn.Reset();
                 // Refresh is suppressed while rows are rebuilt and the list is refreshed once
                 // after the loop.
-                m_grid.SuppressRefreshOnForm = true;
+                m_grid.IsUpdating = true;
                 m_grid.ClearItems();
                 int I = 0;
             
@@ -186,9 +186,9 @@ namespace DebugVisualization
                     object obj2 = iEn.Current;
                     // A nested sequence is summarized inline, while RealValue keeps the object
                     // itself so a double-click can open it.
-                    item.VisualValue = (obj2 == null ? "" : (obj2 is IEnumerable && !(obj2 is string)) ? AppPaths.GenericHelper.GetColumnName("builder.DebugVisualizer.Array") + " [" + this.getEnumerableAsString((IEnumerable)obj2) + "]" : obj2.ToString());
+                    item.VisualValue = (obj2 == null ? "" : (obj2 is IEnumerable && !(obj2 is string)) ? Charting.Localization2.Translate("builder.DebugVisualizer.Array") + " [" + this.getEnumerableAsString((IEnumerable)obj2) + "]" : obj2.ToString());
                     item.RealValue = obj2;
-                    GridRow treeGridRow = m_grid.AddItem(item);
+                    GridRow treeGridRow = m_grid.GetOrCreateRow(item);
                     
                     CellEditorFactory subImage = new CellEditorFactory();
                     // Each row gets its own editor with the current theme icons in column 2.
@@ -196,13 +196,13 @@ namespace DebugVisualization
                     subImage.ImageNormal = m_imgEditIcon;
                     subImage.ImageHover = m_imgEditIconHover;
 
-                    treeGridRow.SubItems[2, true].IgnoreMouseOverStyle = false;
-                    treeGridRow.SubItems[2, true].SubItemImage = subImage;
+                    treeGridRow.Cells[2, true].IgnoreMouseOverStyle = false;
+                    treeGridRow.Cells[2, true].Style = subImage;
 
                     I++;
 
                 }
-                m_grid.SuppressRefreshOnForm = false;
+                m_grid.IsUpdating = false;
                 m_grid.Visible = true;
                 emptyLabel.Visible = false;
                 m_grid.RefreshList();
@@ -223,7 +223,7 @@ namespace DebugVisualization
                 // trimmed, so 100 becomes "1".
                 string value = string.Format("{0:f}", m_visObject).TrimEnd(trimChars);
                 textBoxX.Visible = false;
-                emptyLabel.Text = AppPaths.GenericHelper.GetColumnName("builder.DebugVisualizer.Value:") + " " + value;
+                emptyLabel.Text = Charting.Localization2.Translate("builder.DebugVisualizer.Value:") + " " + value;
                 emptyLabel.Visible = true;
             }
         }
@@ -235,7 +235,7 @@ namespace DebugVisualization
         public static void ShowVisualizer(object visObject, string name)
         {
             DebugVisualizerForm debugVisualizer = new DebugVisualizerForm();
-            debugVisualizer.Text = AppPaths.GenericHelper.GetColumnName("builder.DebugVisualizer") + " - \"" + name + "\"";
+            debugVisualizer.Text = Charting.Localization2.Translate("builder.DebugVisualizer") + " - \"" + name + "\"";
             debugVisualizer.OpenObject(visObject);
             debugVisualizer.Show();
         }

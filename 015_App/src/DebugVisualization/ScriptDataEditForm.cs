@@ -46,19 +46,19 @@ namespace DebugVisualization
 			base.HasCaption = false;
 			base.SetPadding(new Padding(9));
 			GridData = new QuickTable();
-			GridData.SetDefaultHeaders(new BackTestingRow(), null);
+			GridData.BindTable(new BackTestingRow(), null);
 			GridData.IgnoreEvents = false;
 			GridData.IsDynamicChanges = false;
-			GridData.IsMultiselect = false;
+			GridData.MultiSelect = false;
 			GridData.IsHScrollBar = true;
-			GridData.IsShowHeader = false;
+			GridData.ShowHeaders = false;
 			GridData.ReadOnly = false;
 			GridData.IsShowNewString = false;
 			GridData.Alignment = GridAlignment.Left;
 			GridData.Dock = DockStyle.Fill;
-			GridData.AutoColumnSize = true;
-			GridData.CellImageClick += OnCellImageClick;
-			GridData.RowCheckChanged += OnRowCheckChanged;
+			GridData.AutoSizeColumns = true;
+			GridData.AfterButtonItem += OnCellImageClick;
+			GridData.AfterEditItem += OnRowCheckChanged;
 			tablePanel.Controls.Add(GridData);
 			Localize();
 		}
@@ -79,24 +79,24 @@ namespace DebugVisualization
 			try
 			{
 				GridData.IsUpdating = true;
-				GridData.RemoveAllRows();
+				GridData.ResetRows();
 				GridData.LastRowIndex = -1;
 				for (int i = 0; i < 3; i++)
 				{
 					GridRow row = null;
 					if (dataArray != null && dataArray.Length > i)
 					{
-						BackTestingRow val = new BackTestingRow(dataArray[i], ApplicationContext.TerminalContext().GetIsOriginalScriptDataProvider());
-						row = GridData.AddRow(val);
+						BackTestingRow val = new BackTestingRow(dataArray[i], ApplicationContext.TerminalContext().GetSettings());
+						row = GridData.GetOrCreateRow(val);
 					}
 					else
 					{
-						row = GridData.AddRow(new BackTestingRow());
+						row = GridData.GetOrCreateRow(new BackTestingRow());
 					}
 					SetupRowEditors(row);
 				}
 				GridData.IsUpdating = false;
-				GridData.Colorize();
+				GridData.ColorColumns();
 			}
 			catch (Exception ex)
 			{
@@ -113,12 +113,12 @@ namespace DebugVisualization
 				// full instrument through the terminal's instrument cache.
 				if (index == 0)
 				{
-					val.Data.instrument = ((IInstrumentCache)ApplicationContext.TerminalContext().Directories.GetInstrumentCache()).GetInstrument((InstrumentDescription)value);
+					val.Data.instrument = ((IInstrumentCache)ApplicationContext.TerminalContext().AccountData.GetInstrumentCache()).GetInstrument((InstrumentDescription)value);
 				}
 				if (val.Colorizer != null)
 				{
 					val.Colorizer.Apply(val);
-					GridData.UpdateView();
+					GridData.RequestRepaint();
 				}
 			}
 		}
@@ -136,7 +136,7 @@ namespace DebugVisualization
 				// Unlike the check handler this does not test Colorizer for null, so a row without
 				// one throws here.
 				val.Colorizer.Apply(val);
-				GridData.UpdateView();
+				GridData.RequestRepaint();
 			}
 		}
 
@@ -200,8 +200,8 @@ namespace DebugVisualization
 			}
 			// Handlers are detached here, before the base close, so the grid no longer calls back
 			// into this form.
-			GridData.CellImageClick -= OnCellImageClick;
-			GridData.RowCheckChanged -= OnRowCheckChanged;
+			GridData.AfterButtonItem -= OnCellImageClick;
+			GridData.AfterEditItem -= OnRowCheckChanged;
 			base.OnFormClosing(e);
 		}
 
@@ -222,7 +222,7 @@ namespace DebugVisualization
 
 		private void Localize()
 		{
-			Text = Localization.Translate("builder.ScriptDataEditScreen.Backtesting data edit");
+			Text = Charting.Localization2.Translate("builder.ScriptDataEditScreen.Backtesting data edit");
 		}
 
 		protected override void Dispose(bool disposing)

@@ -11,16 +11,5 @@ namespace Dispatching
 			System.Windows.Forms.FormCollection forms = System.Windows.Forms.Application.OpenForms;
 			return forms.Count > 0 ? new UiContextProvider(forms[0]) : null;
 		}
-
-		/// <summary>The same provider under the names the certificate screens ask it by (null while no window is open).</summary>
-		public static UiContextProvider Instance()
-		{
-			return CurrentContextProvider();
-		}
-
-		public static UiContextProvider GetInstance()
-		{
-			return CurrentContextProvider();
-		}
 	}
 }

@@ -134,20 +134,20 @@ namespace Dividends
 				// instead of 01/01/0001.
 				if (dateTime == DateTime.MinValue)
 				{
-					return LocaleProvider.GetLabel("general.N_A");
+					return Charting.Localization2.Translate("general.N_A");
 				}
 				return dateTime.ToString("dd/MM/yyyy");
 			}
 			case 8:
 				// Amount and currency are formatted together. getValue still returns the bare
 				// decimal for sorting.
-				return DividendsData.FormatDividends(dividendsItem.GetDividends(), dividendsItem.GetCurrency());
+				return DividendsData.FormatAmount(dividendsItem.GetDividends(), dividendsItem.GetCurrency());
 			case 9:
 				if (dividendsItem.GetTaxation().HasValue)
 				{
 					return dividendsItem.GetTaxation().Value.ToString();
 				}
-				return LocaleProvider.GetLabel("general.N_A");
+				return Charting.Localization2.Translate("general.N_A");
 			default:
 			{
 				// Null text values such as a missing description are shown as an empty string.
@@ -367,9 +367,9 @@ namespace MarketConsensus
 
 		public static void LoadBrushes()
 		{
-			ThemeColors colors = Session.AppStyle.GetInstance().CurrentTheme.Colors;
-			defaultBrush = BrushFactory.GetSolidBrush(colors.MarketConsensusPanel_FilterPanelForegroundDefaultColor);
-			selectedBrush = BrushFactory.GetSolidBrush(colors.MarketConsensusPanel_FilterPanelForegroundSelectedColor);
+			ThemeColors colors = App.Runtime.ThemeManager.GetInstance().CurrentTheme.Colors;
+			defaultBrush = BrushFactory.CreateSolidBrush(colors.MarketConsensusPanel_FilterPanelForegroundDefaultColor);
+			selectedBrush = BrushFactory.CreateSolidBrush(colors.MarketConsensusPanel_FilterPanelForegroundSelectedColor);
 		}
 
 		/// <summary>
@@ -459,11 +459,11 @@ namespace MarketConsensus
 			ColumnParams result = colsParamsDefinition[i];
 			if (isLong)
 			{
-				result.LabelKey = "panel.Algorithm.MarketConsensus.TopLong";
+				result.HeaderKey = "panel.Algorithm.MarketConsensus.TopLong";
 			}
 			else
 			{
-				result.LabelKey = "panel.Algorithm.MarketConsensus.TopShort";
+				result.HeaderKey = "panel.Algorithm.MarketConsensus.TopShort";
 			}
 			return result;
 		}
@@ -586,42 +586,42 @@ namespace MarketConsensus
 		{
 			// The static constructor registers for theme changes, so the shared fill brushes are
 			// rebuilt whenever the theme switches, not only once.
-			Session.AppStyle.GetInstance().AddThemeChangedHandler(new Session.ThemeChangedHandler(LoadBrushes), true);
+			App.Runtime.ThemeManager.GetInstance().AddThemeChangedHandler(new Session.ThemeChangedHandler(LoadBrushes), true);
 			LoadBrushes();
 		}
 
 		private static void LoadBrushes()
 		{
-			ThemeColors colors = Session.AppStyle.GetInstance().CurrentTheme.Colors;
+			ThemeColors colors = App.Runtime.ThemeManager.GetInstance().CurrentTheme.Colors;
 			// Clearing first keeps exactly ten brushes after each theme change, so the modulo in
 			// DrawCell keeps the same cycle.
 			fillBrushes.Clear();
-			fillBrushes.Add(BrushFactory.GetSolidBrush(colors.MarketConsensusItem_FillPercentage_Color1));
-			fillBrushes.Add(BrushFactory.GetSolidBrush(colors.MarketConsensusItem_FillPercentage_Color2));
-			fillBrushes.Add(BrushFactory.GetSolidBrush(colors.MarketConsensusItem_FillPercentage_Color3));
-			fillBrushes.Add(BrushFactory.GetSolidBrush(colors.MarketConsensusItem_FillPercentage_Color4));
-			fillBrushes.Add(BrushFactory.GetSolidBrush(colors.MarketConsensusItem_FillPercentage_Color5));
-			fillBrushes.Add(BrushFactory.GetSolidBrush(colors.MarketConsensusItem_FillPercentage_Color6));
-			fillBrushes.Add(BrushFactory.GetSolidBrush(colors.MarketConsensusItem_FillPercentage_Color7));
-			fillBrushes.Add(BrushFactory.GetSolidBrush(colors.MarketConsensusItem_FillPercentage_Color8));
-			fillBrushes.Add(BrushFactory.GetSolidBrush(colors.MarketConsensusItem_FillPercentage_Color9));
-			fillBrushes.Add(BrushFactory.GetSolidBrush(colors.MarketConsensusItem_FillPercentage_Color10));
+			fillBrushes.Add(BrushFactory.CreateSolidBrush(colors.MarketConsensusItem_FillPercentage_Color1));
+			fillBrushes.Add(BrushFactory.CreateSolidBrush(colors.MarketConsensusItem_FillPercentage_Color2));
+			fillBrushes.Add(BrushFactory.CreateSolidBrush(colors.MarketConsensusItem_FillPercentage_Color3));
+			fillBrushes.Add(BrushFactory.CreateSolidBrush(colors.MarketConsensusItem_FillPercentage_Color4));
+			fillBrushes.Add(BrushFactory.CreateSolidBrush(colors.MarketConsensusItem_FillPercentage_Color5));
+			fillBrushes.Add(BrushFactory.CreateSolidBrush(colors.MarketConsensusItem_FillPercentage_Color6));
+			fillBrushes.Add(BrushFactory.CreateSolidBrush(colors.MarketConsensusItem_FillPercentage_Color7));
+			fillBrushes.Add(BrushFactory.CreateSolidBrush(colors.MarketConsensusItem_FillPercentage_Color8));
+			fillBrushes.Add(BrushFactory.CreateSolidBrush(colors.MarketConsensusItem_FillPercentage_Color9));
+			fillBrushes.Add(BrushFactory.CreateSolidBrush(colors.MarketConsensusItem_FillPercentage_Color10));
 		}
 
 		public void ThemeChanged()
 		{
-			Theme theme = Session.AppStyle.GetInstance().CurrentTheme;
+			Theme theme = App.Runtime.ThemeManager.GetInstance().CurrentTheme;
 			expertChoiceImage = theme.GetBitmap("market_consensus.expert_choice.png", Session.IconSize.Normal);
 			ThemeColors colors = theme.Colors;
-			nameBrush = BrushFactory.GetSolidBrush(colors.MarketConsensusItem_NameForeColor);
-			percentBrush = BrushFactory.GetSolidBrush(colors.MarketConsensusItem_PercentForeColor);
+			nameBrush = BrushFactory.CreateSolidBrush(colors.MarketConsensusItem_NameForeColor);
+			percentBrush = BrushFactory.CreateSolidBrush(colors.MarketConsensusItem_PercentForeColor);
 		}
 
 		public void Localize()
 		{
-			expertChoiceText = LocaleProvider.GetLabel("panel.Algorithm.MarketConsensus.ExpertChoice");
-			percentLongTooltip = LocaleProvider.GetLabel("panel.Algorithm.MarketConsensus.PercentLongTooltip");
-			percentShortTooltip = LocaleProvider.GetLabel("panel.Algorithm.MarketConsensus.PercentShortTooltip");
+			expertChoiceText = Charting.Localization2.Translate("panel.Algorithm.MarketConsensus.ExpertChoice");
+			percentLongTooltip = Charting.Localization2.Translate("panel.Algorithm.MarketConsensus.PercentLongTooltip");
+			percentShortTooltip = Charting.Localization2.Translate("panel.Algorithm.MarketConsensus.PercentShortTooltip");
 		}
 
 		public void DrawCell(Graphics gr, GridCellEventArgs ev)
@@ -641,7 +641,7 @@ namespace MarketConsensus
 				// The bar is a fixed 22 px high and centred vertically. In a 30 px row it starts 4
 				// px below the cell top.
 				Rectangle rectangle2 = new Rectangle(cellBounds.X, cellBounds.Y + (cellBounds.Height - 22) / 2, width, 22);
-				GraphicsPath graphicsPath = Session.AppStyle.CreateRoundedRectanglePath(rectangle2, 9, Session.RoundType.RT_ALL, true);
+				GraphicsPath graphicsPath = App.Runtime.ThemeManager.CreateRoundedPath(rectangle2, 9, Session.RoundType.RT_ALL, true);
 				// Fill colours cycle by row index over the brushes loaded from the theme. With ten
 				// brushes, row 12 uses brush 2.
 				int index = ev.RowIndex % fillBrushes.Count;
@@ -671,7 +671,7 @@ namespace MarketConsensus
 					// The icon rectangle is taken from the grid row rather than from cellBounds.
 					// This way the drawn icon and the mouse hit test in IsMouseInExpertChoice use
 					// the same bounds.
-					Rectangle rectangle4 = GetExpertChoiceBounds(ev.Grid.Rows[ev.RowIndex]);
+					Rectangle rectangle4 = GetExpertChoiceBounds(ev.Table.Rows[ev.RowIndex]);
 					gr.DrawImageUnscaledAndClipped(expertChoiceImage, rectangle4);
 				}
 				// Another 16 px is removed for the icon column. This happens even when the row has
@@ -738,7 +738,7 @@ namespace MarketConsensus
 			Rectangle bounds = row.Cells[0, true].Bounds;
 			// The percentage hit area is inset horizontally by the table's cell padding and is as
 			// wide as the measured text plus one pixel, anchored to the right edge.
-			bounds.Inflate(-row.Table.CellPadding, 0);
+			bounds.Inflate(-row.Table.SpacingWidth, 0);
 			double percentage = ((MarketConsensusTableItem)row.Item).marketConsensusData.Percent;
 			int width = System.Windows.Forms.TextRenderer.MeasureText((percentage / 100.0).ToString(string.Format("P{0}", com.TalnoNor.Trading.util.Utils.GetPriceScale((decimal)percentage))), row.Table.Font).Width + 1;
 			return new Rectangle(bounds.Right - width, bounds.Top, width, bounds.Height);

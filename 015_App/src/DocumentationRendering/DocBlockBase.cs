@@ -117,7 +117,7 @@ namespace DocumentationRendering
         protected void DrawNodeName(string headerText)
         {
             // The localization key comes from the derived class's Kind.
-            string nodeTypeLocalized = TerminalN.GetString($"builder.dictionaryNew.types.{Kind}");
+            string nodeTypeLocalized = Charting.Localization2.Translate($"builder.dictionaryNew.types.{Kind}");
 
             documentationString += $@"
                 <div id='panel-heading'>
@@ -128,7 +128,7 @@ namespace DocumentationRendering
 
         protected void DrawTableBegin(string headerText)
         {
-            string subheaderHeaderLocalised = TerminalN.GetString($"builder.dictionaryNew.headers.{headerText}");
+            string subheaderHeaderLocalised = Charting.Localization2.Translate($"builder.dictionaryNew.headers.{headerText}");
 
             documentationString += $@"
                 <h2 class='sub-header'>

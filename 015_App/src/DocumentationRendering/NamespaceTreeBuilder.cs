@@ -67,14 +67,14 @@ namespace DocumentationRendering
                         ConnectionNode memberItem = CreateMemberItem(childNode);
                         // If filter is null or empty then we did not filter items
                         if (string.IsNullOrEmpty(filterString) || memberItem.Text.IndexOf(filterString, StringComparison.OrdinalIgnoreCase) >= 0)
-                            classItem.ChildEntries.Add(memberItem);
+                            classItem.Children.Add(memberItem);
                     }
                     // add every class with his members
-                    if (string.IsNullOrEmpty(filterString) || classItem.Text.IndexOf(filterString, StringComparison.OrdinalIgnoreCase) >= 0 || classItem.ChildEntries.Count > 0)
-                        nsItem.ChildEntries.Add(classItem);
+                    if (string.IsNullOrEmpty(filterString) || classItem.Text.IndexOf(filterString, StringComparison.OrdinalIgnoreCase) >= 0 || classItem.Children.Count > 0)
+                        nsItem.Children.Add(classItem);
                 }
                 // Add only Namespaces with Items
-                if (nsItem.ChildEntries.Count > 0)
+                if (nsItem.Children.Count > 0)
                     list.Add(nsItem);
             }
 

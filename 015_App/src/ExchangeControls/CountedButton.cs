@@ -69,7 +69,7 @@ namespace ExchangeControls
       this.DoubleBuffered = true;
       this.Height = 24;
       this.item = item;
-      this.unreadBrush = BrushFactory.ToColor(item.tagStoryUnread);
+      this.unreadBrush = BrushFactory.CreateSolidBrush(item.tagStoryUnread);
       this.unreadPen = BrushFactory.getPen(item.tagStoryUnread);
       // The width is set once here from the initial font and label; the theme brushes must exist
       // before the first paint, hence the final call.
@@ -125,13 +125,13 @@ namespace ExchangeControls
       base.OnParentBackColorChanged(e);
       // This brush is null while the control has no parent, and a selected paint then passes null
       // as the fill.
-      this.parentBackBrush = this.Parent != null ? BrushFactory.ToColor(this.Parent.BackColor) : (SolidBrush) null;
+      this.parentBackBrush = this.Parent != null ? BrushFactory.CreateSolidBrush(this.Parent.BackColor) : (SolidBrush) null;
     }
 
     protected override void OnParentChanged(EventArgs e)
     {
       base.OnParentChanged(e);
-      this.parentBackBrush = this.Parent != null ? BrushFactory.ToColor(this.Parent.BackColor) : (SolidBrush) null;
+      this.parentBackBrush = this.Parent != null ? BrushFactory.CreateSolidBrush(this.Parent.BackColor) : (SolidBrush) null;
     }
 
     private void updateButtonSize()
@@ -160,9 +160,9 @@ namespace ExchangeControls
     public void ThemeChanged()
     {
       com.TalnoNor.Trading.ThemeColors colors = AppContext2.Current2().ThemeColors.Colors;
-      this.defaultForeBrush = BrushFactory.ToColor(colors.NotificationCarouselItem_Default_ForegroundColor);
-      this.selectedForeBrush = BrushFactory.ToColor(colors.NotificationCarouselItem_Selected_ForegroundColor);
-      this.selectedBackBrush = BrushFactory.ToColor(colors.NotificationCarouselItem_Selected_BackgroundColor);
+      this.defaultForeBrush = BrushFactory.CreateSolidBrush(colors.NotificationCarouselItem_Default_ForegroundColor);
+      this.selectedForeBrush = BrushFactory.CreateSolidBrush(colors.NotificationCarouselItem_Selected_ForegroundColor);
+      this.selectedBackBrush = BrushFactory.CreateSolidBrush(colors.NotificationCarouselItem_Selected_BackgroundColor);
     }
   }
 }

@@ -153,10 +153,10 @@ namespace ExchangeControls
         public void ThemeChanged()
         {
             var colors = AppContext2.Current2().ThemeColors.Colors;
-            unreadTextBrush = BrushFactory.ToColor(colors.NotificationCard_TextUnreaded_ForegroundColor);
-            readTextBrush = BrushFactory.ToColor(colors.NotificationCard_TextReaded_ForegroundColor);
-            titleBrush = BrushFactory.ToColor(colors.NotificationCard_TextTitle_ForegroundColor);
-            dateBrush = BrushFactory.ToColor(colors.NotificationCard_DateTimeUnreaded_ForegroundColor);
+            unreadTextBrush = BrushFactory.CreateSolidBrush(colors.NotificationCard_TextUnreaded_ForegroundColor);
+            readTextBrush = BrushFactory.CreateSolidBrush(colors.NotificationCard_TextReaded_ForegroundColor);
+            titleBrush = BrushFactory.CreateSolidBrush(colors.NotificationCard_TextTitle_ForegroundColor);
+            dateBrush = BrushFactory.CreateSolidBrush(colors.NotificationCard_DateTimeUnreaded_ForegroundColor);
             separatorPen = BrushFactory.CreatePen(colors.NotificationCard_BorderColor, 1f);
             selectedPen = BrushFactory.CreatePen(colors.NotificationCard_SelectedBorderColor, 1f);
             hoveredPen = BrushFactory.CreatePen(colors.NotificationCard_HoveredBorderColor, 1f);
@@ -328,8 +328,8 @@ namespace ExchangeControls
             if (BackColor != Color.Empty && BackColor != Color.Transparent && Parent != null &&
                 Parent.BackColor != Color.Empty && Parent.BackColor != Color.Transparent && Width > 0 && Height > 0)
             {
-                accentBrush = BrushFactory.ToColor(BackColor);
-                parentBrush = BrushFactory.ToColor(Parent.BackColor);
+                accentBrush = BrushFactory.CreateSolidBrush(BackColor);
+                parentBrush = BrushFactory.CreateSolidBrush(Parent.BackColor);
                 // The gradient is sized to the current client rectangle, so it is rebuilt on every
                 // resize; it fades horizontally from the parent color to this card's color at
                 // alpha 100.

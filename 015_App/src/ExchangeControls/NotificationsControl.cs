@@ -170,7 +170,7 @@ namespace ExchangeControls
 
         public void Localize()
         {
-            generalGroupText = Localizer.GetString("panel.Notifications");
+            generalGroupText = Charting.Localization2.Translate("panel.Notifications");
             foreach (NotificationCard card in cards.Values)
             {
                 card.Localize();

@@ -24,51 +24,25 @@ namespace Execution
         private double tpValue = double.NaN;
         private TriggerPrice? tpTrigger;
         private double activationPrice = double.NaN;
-
-        /// <summary>The kind of the stop-loss value.</summary>
-        public OrderSide SlType { get { return slType; } set { slType = value; } }
-        public OrderSide SlActivationModeType { get { return slType; } set { slType = value; } }
-        public OrderSide SlOffsetKind { get { return slType; } set { slType = value; } }
-        public OrderSide SlOffsetType { get { return slType; } set { slType = value; } }
         public OrderSide SlMode { get { return slType; } set { slType = value; } }
-        public OrderSide StopLossType { get { return slType; } set { slType = value; } }
-        public OrderSide OffsetType { get { return slType; } set { slType = value; } }
 
         /// <summary>The stop-loss value: a price or a distance, as <see cref="SlType"/> says.</summary>
         public double SlValue { get { return slValue; } set { slValue = value; } }
-        public double SlPriceValue { get { return slValue; } set { slValue = value; } }
-        public double SlPrice { get { return slValue; } set { slValue = value; } }
-        public double StopLossValue { get { return slValue; } set { slValue = value; } }
-        public double StopLossPrice { get { return slValue; } set { slValue = value; } }
 
         /// <summary>The limit of a stop-limit stop-loss: a price in price mode, else its distance from the stop.</summary>
         public double SlLimitValue { get { return slLimitValue; } set { slLimitValue = value; } }
-        public double SlLimitPrice { get { return slLimitValue; } set { slLimitValue = value; } }
-        public double StopLossLimitValue { get { return slLimitValue; } set { slLimitValue = value; } }
 
         /// <summary>The trailing price set beside the stop-loss.</summary>
         public double SlTrailingPrice { get { return slTrailingPrice; } set { slTrailingPrice = value; } }
 
         /// <summary>The quote the stop-loss triggers on; null for the default.</summary>
         public TriggerPrice? SlTrigger { get { return slTrigger; } set { slTrigger = value; } }
-        public TriggerPrice? SlTriggerPriceType { get { return slTrigger; } set { slTrigger = value; } }
-
-        /// <summary>The kind of the take-profit value.</summary>
-        public OrderSide TpType { get { return tpType; } set { tpType = value; } }
-        public OrderSide TpActivationModeType { get { return tpType; } set { tpType = value; } }
-        public OrderSide TpOffsetKind { get { return tpType; } set { tpType = value; } }
-        public OrderSide TpOffsetType { get { return tpType; } set { tpType = value; } }
-        public OrderSide TakeProfitType { get { return tpType; } set { tpType = value; } }
 
         /// <summary>The take-profit value: a price or a distance, as <see cref="TpType"/> says.</summary>
         public double TpValue { get { return tpValue; } set { tpValue = value; } }
-        public double TpPriceValue { get { return tpValue; } set { tpValue = value; } }
-        public double TpPrice { get { return tpValue; } set { tpValue = value; } }
-        public double TakeProfitValue { get { return tpValue; } set { tpValue = value; } }
 
         /// <summary>The quote the take-profit triggers on; null for the default.</summary>
         public TriggerPrice? TpTrigger { get { return tpTrigger; } set { tpTrigger = value; } }
-        public TriggerPrice? TpTriggerPriceType { get { return tpTrigger; } set { tpTrigger = value; } }
 
         public bool IsSlEmpty() => double.IsNaN(slValue);
         public bool IsSlLimitEmpty() => double.IsNaN(slLimitValue);
@@ -80,7 +54,6 @@ namespace Execution
 
         /// <summary>The stop-loss is a trailing stop.</summary>
         public bool IsTrailingStop() => slType == OrderSide.Trailing;
-        public bool IsSlTrailingStop() => IsTrailingStop();
 
         /// <summary>The leg holds an absolute price (not a distance).</summary>
         public bool IsSlPriceMode() => slType == OrderSide.Price;
@@ -88,16 +61,7 @@ namespace Execution
 
         /// <summary>The stop-loss holds a distance, not a price.</summary>
         public bool IsOffsetMode() => !IsSlPriceMode();
-
-        // The basket's names: the stop-loss in price mode, each leg held as an absolute price (the stop-limit's
-        // limit is a price when the stop-loss is, else a distance from the stop), and the stop-loss a stop-limit
-        // (its limit is set).
-        public bool IsPriceMode() => IsSlPriceMode();
-        public bool IsSlAbsolute() => IsSlPriceMode();
-        public bool IsSlLimitAbsolute() => IsSlPriceMode();
-        public bool IsTpAbsolute() => IsTpPriceMode();
         public bool IsStopLimit() => !IsSlLimitEmpty();
-        public double StopLimitValue { get { return slLimitValue; } set { slLimitValue = value; } }
 
         /// <summary>
         /// The scalper's stop-loss tooltip reads: the smallest distance the stop keeps from the price (NaN: none),
@@ -105,17 +69,7 @@ namespace Execution
         /// </summary>
         public double SLMinDelta { get; set; } = double.NaN;
         public double SLSteps => slType == OrderSide.Ticks ? slValue : double.NaN;
-
-        // The scalper's, the orders panel's and the chart tools' names for the same parts.
-        public OrderSide StopLossMode { get { return slType; } set { slType = value; } }
-        public OrderSide TakeProfitMode { get { return tpType; } set { tpType = value; } }
         public OrderSide TpMode { get { return tpType; } set { tpType = value; } }
-        public OrderSide StopLossSide { get { return slType; } set { slType = value; } }
-        public OrderSide TakeProfitSide { get { return tpType; } set { tpType = value; } }
-        public double SL { get { return slValue; } set { slValue = value; } }
-        public double StopLoss { get { return slValue; } set { slValue = value; } }
-        public double StopLimit { get { return slLimitValue; } set { slLimitValue = value; } }
-        public double TakeProfit { get { return tpValue; } set { tpValue = value; } }
 
         /// <summary>
         /// The price at which the stop loss becomes active (NaN: active at once); in price mode it
@@ -139,15 +93,6 @@ namespace Execution
             tpTrigger = other.tpTrigger;
             activationPrice = other.activationPrice;
         }
-        public double TpOffset { get { return tpValue; } set { tpValue = value; } }
-
-        public bool IsStopLossEmpty() => IsSlEmpty();
-        public bool IsTakeProfitEmpty() => IsTpEmpty();
-        public bool IsStopLimitEmpty() => IsSlLimitEmpty();
-        public bool HasStopLoss() => HasSl();
-        public bool HasTakeProfit() => HasTp();
-        public bool AnyStopLosses() => HasSl();
-        public bool AnyTakeProfits() => HasTp();
 
         /// <summary>The leg is set, as an absolute price.</summary>
         public bool HasStopLossPrice() => HasSl() && IsSlPriceMode();
@@ -156,9 +101,6 @@ namespace Execution
         /// <summary>The leg is set, as a distance from the base price.</summary>
         public bool HasStopLossOffset() => HasSl() && !IsSlPriceMode();
         public bool HasTakeProfitOffset() => HasTp() && !IsTpPriceMode();
-
-        /// <summary>The stop-loss holds an absolute price / a percent of the base price.</summary>
-        public bool IsFixedPrice() => IsSlPriceMode();
         public bool IsPercentOffset() => slType == OrderSide.Percent;
 
         /// <summary>
@@ -178,7 +120,7 @@ namespace Execution
             };
             if (!source.IsNoTrailingStop())
             {
-                holder.SlType = OrderSide.Trailing;
+                holder.SlMode = OrderSide.Trailing;
                 holder.SlValue = source.tsPips;
             }
             return holder;

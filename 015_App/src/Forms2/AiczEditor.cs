@@ -27,7 +27,7 @@ namespace Forms2
 				DecimalPlaces = prop.DecimalPlaces,
 				Increment = (decimal)prop.Increment
 			};
-			checkBox = new AdvancedCheckBox { Dock = DockStyle.Fill, Text = Resources.Localizer.GetString(prop.Name) };
+			checkBox = new AdvancedCheckBox { Dock = DockStyle.Fill, Text = Charting.Localization2.Translate(prop.Name) };
 			Charting.CheckedValue value = prop.Value as Charting.CheckedValue;
 			if (value != null)
 			{

@@ -74,7 +74,7 @@ namespace Forms2
 			}
 			foreach (int code in ActiveTradeManager.TifCodes)
 			{
-				tifList.Items.Add(Resources.Localizer.GetString(keyPrefix + "." + ActiveTradeManager.GetTifName(code)));
+				tifList.Items.Add(Charting.Localization2.Translate(keyPrefix + "." + ActiveTradeManager.GetTifName(code)));
 			}
 		}
 

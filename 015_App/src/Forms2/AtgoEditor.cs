@@ -14,17 +14,5 @@ namespace Forms2
 			get { return Hint; }
 			set { Hint = value; }
 		}
-
-		/// <summary>The pair as edited (the same object the value was set with).</summary>
-		public ColorPair SelectedValue
-		{
-			get { return Value; }
-		}
-
-		public event EventHandler ValueChanged
-		{
-			add { ColorsChanged += value; }
-			remove { ColorsChanged -= value; }
-		}
 	}
 }

@@ -13,17 +13,5 @@ namespace Forms2
 			: base(options, value)
 		{
 		}
-
-		/// <summary>The value of the chosen option.</summary>
-		public int EditedValue
-		{
-			get { return SelectedValue; }
-		}
-
-		public event EventHandler ValueChanged
-		{
-			add { SelectionChanged += value; }
-			remove { SelectionChanged -= value; }
-		}
 	}
 }

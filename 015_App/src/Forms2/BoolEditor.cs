@@ -59,12 +59,6 @@ namespace Forms2
 			set { AdvancedNumeric.SetNumericValue(numeric, Math.Max(minimum, Math.Min(maximum, value))); }
 		}
 
-		/// <summary>The value the setting stores (the number shown).</summary>
-		public int IsChecked
-		{
-			get { return Value; }
-		}
-
 		private void ApplyRange()
 		{
 			int value = Value;

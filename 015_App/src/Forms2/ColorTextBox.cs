@@ -39,12 +39,6 @@ namespace Forms2
 			}
 		}
 
-		/// <summary>The value to store: whether the switch is on.</summary>
-		public bool ColorText
-		{
-			get { return Checked; }
-		}
-
 		private void OnCheckedChanged(object sender, EventArgs e)
 		{
 			UpdateText();

@@ -16,12 +16,6 @@ namespace Forms2
         {
         }
 
-        /// <summary>The step of the arrows (the grid's cell editor sets one unit of the last decimal shown).</summary>
-        public void SetDecimalIncrement(decimal increment)
-        {
-            SetSmallIncrement(increment);
-        }
-
         /// <summary>
         /// Commits text typed but not applied yet: reading the box's value validates its text (NumericUpDown
         /// does so while the user is editing), so the grid reads the number the user typed.

@@ -9,28 +9,11 @@ namespace Forms2
 	/// </summary>
 	public class ObjectEditor : ChartControls.PeriodSelector
 	{
-		public void SetItems(object[] items)
-		{
-			SetVariants(items);
-		}
-
-		/// <summary>The chosen names as the setting keeps them.</summary>
-		public string SelectedText
-		{
-			get { return SelectedVariants; }
-			set { SelectedVariants = value; }
-		}
 
 		/// <summary>The value to store: the chosen names.</summary>
 		public object SelectedObject
 		{
 			get { return SelectedVariants; }
-		}
-
-		public event EventHandler ValueChanged
-		{
-			add { VariantsChanged += value; }
-			remove { VariantsChanged -= value; }
 		}
 	}
 }

@@ -19,11 +19,5 @@ namespace Forms2
 		{
 			get { return PropertyItem; }
 		}
-
-		public event EventHandler ValueChanged
-		{
-			add { Changed += value; }
-			remove { Changed -= value; }
-		}
 	}
 }

@@ -40,52 +40,12 @@ namespace Forms2
             SetToolTip(control, text, showImmediate, forceShow);
         }
 
-        public void AddToolTip(Control control, string text, bool showImmediate, bool forceShow)
-        {
-            SetToolTip(control, text, showImmediate, forceShow);
-        }
-
-        public void addTooltipToControl(Control control, string text, bool showImmediate, bool forceShow)
-        {
-            SetToolTip(control, text, showImmediate, forceShow);
-        }
-
-        public void SetHint(Control control, string text, bool showImmediate, bool forceShow)
-        {
-            SetToolTip(control, text, showImmediate, forceShow);
-        }
-
-        public void SetControlTooltip(Control control, string text, bool showImmediate, bool forceShow)
-        {
-            SetToolTip(control, text, showImmediate, forceShow);
-        }
-
-        public void registerControl(Control control, string text, bool showImmediate, bool forceShow)
-        {
-            SetToolTip(control, text, showImmediate, forceShow);
-        }
-
-        public void registerControl(Control control, string text, TooltipPlacement direction, Rectangle screenArea, bool showImmediate, bool forceShow)
-        {
-            ShowToolTip(control, text, direction, screenArea, showImmediate, forceShow);
-        }
-
-        public void UpdateToolTip(Control control, string text, bool showImmediate, bool forceShow)
-        {
-            SetToolTip(control, text, showImmediate, forceShow);
-        }
-
         /// <summary>Shows the control's current tooltip text again (after the text changed).</summary>
         public void UpdateToolTip(Control control)
         {
             string text = ToolTipForm.Instance.GetTipText(control);
             if (!string.IsNullOrEmpty(text))
                 ToolTipForm.Instance.ShowTip(control, text);
-        }
-
-        public void ShowToolTip(Control control, string text, bool showImmediate, bool forceShow)
-        {
-            SetToolTip(control, text, showImmediate, forceShow);
         }
 
         /// <summary>Shows a text for the control on a side of a screen area.</summary>
@@ -102,12 +62,6 @@ namespace Forms2
         public void RemoveToolTip(Control control)
         {
             SetToolTip(control, null, false, false);
-        }
-
-        /// <summary>RemoveToolTip under the name the status bar releases its tooltip by.</summary>
-        public void Unregister(Control control)
-        {
-            RemoveToolTip(control);
         }
     }
 }

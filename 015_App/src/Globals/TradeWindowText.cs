@@ -10,15 +10,5 @@ namespace Globals
 		protected TradeWindowText()
 		{
 		}
-
-		public static string En_SystemGetText(string key)
-		{
-			return GetString(key);
-		}
-
-		public static string En_SystemGetText(string key, string language)
-		{
-			return GetString(key, language);
-		}
 	}
 }

@@ -36,10 +36,10 @@ namespace GradationScale
             Name = "GradationScaleControl";
             DoubleBuffered = true;
             buffer = new ChartPanelHost(this);
-            buffer.Draw = RedrawGraphics;
-            buffer.InvalidateControl = RefreshDoubleBufferInternal;
+            buffer.PaintCallback = RedrawGraphics;
+            buffer.RefreshCallback = RefreshDoubleBufferInternal;
 
-            JalleTor.Register(buffer);
+            ChartPanelHost.Register(buffer);
 
             InitializeComponents();
 
@@ -144,7 +144,7 @@ namespace GradationScale
                 var hBitmap = JalleTor.CreateCompatibleDC(gr);
                 // The back buffer's canvas is blitted straight to the screen. All drawing happens
                 // in RedrawGraphics, driven by buffer.Invalidate, and never here.
-                GdiNative.SelectObject(hBitmap, buffer.canvas);
+                GdiNative.SelectObject(hBitmap, buffer.BitmapHandle);
                 JalleTor.BitBlt(gr, 0, 0, currentWidth, currentHeight, hBitmap, 0, 0, JalleTor.TernaryRasterOperations.SRCCOPY);
                 JalleTor.DeleteDC(hBitmap);
                 g.ReleaseHdc(gr);
@@ -171,7 +171,7 @@ namespace GradationScale
 
             string intervalName = interval.GetText();
 
-            gr.FillRectangle(interval.IsOn() ? BrushFactory.ToColor(interval.GetColor()) : BrushFactory.ToColor(intervalInactiveColor), intervalRect);
+            gr.FillRectangle(interval.IsOn() ? BrushFactory.CreateSolidBrush(interval.GetColor()) : BrushFactory.CreateSolidBrush(intervalInactiveColor), intervalRect);
             gr.DrawString(intervalName, textFont, textBrush, intervalRect, textFormat);
 
             // Point.Empty marks that the mouse has left the control, so the top-left pixel cannot
@@ -206,7 +206,7 @@ namespace GradationScale
                 currentHeight = Height;
                 if (currentWidth > 0 && currentHeight > 0)
                 {
-                    buffer.RecreateBackBuffer(currentWidth, currentHeight);
+                    buffer.SetSize(currentWidth, currentHeight);
                     buffer.Invalidate = true;
                 }
                 LayoutIntervals();
@@ -262,7 +262,7 @@ namespace GradationScale
         {
             try
             {
-                JalleTor.Unregister(buffer);
+                ChartPanelHost.Unregister(buffer);
                 if (buffer != null)
                     buffer.Dispose();
             }
@@ -272,7 +272,7 @@ namespace GradationScale
         public void RefreshStyle()
         {
             buffer.ClearBuffer();
-            textFont = AppContext2.Current2().GetFontSettings().GetFont();
+            textFont = AppContext2.Current2().GetFonts().GetFont();
             textBrush = new SolidBrush(settings.SymbolLevelFontColor);
             buffer.Invalidate = true;
         }
@@ -280,7 +280,7 @@ namespace GradationScale
         public void Localize()
         {
             // The combo's tooltip text in the current language (the program's tooltips).
-            TooltipTypes.ToolTipR.GetInstance().AddTooltip(multiplierCombobox, Localizer.GetString("panel.Heatmap.GradationScale.Multiplier.Tooltip"));
+            TooltipTypes.ToolTipR.GetInstance().AddTooltip(multiplierCombobox, Charting.Localization2.Translate("panel.Heatmap.GradationScale.Multiplier.Tooltip"));
         }
 
         public void ThemeChanged()

@@ -36,7 +36,7 @@ namespace GradationScale
         #region Constructors
         public HeatmapAreaControl(__nb55de7d91e5a9861e34f6897.MapRenderer mapContainer, Heatmap2.HeatmapSettingsHolder settings)
         {
-            identifier = GuidFactory.__nd271244bfa04d6a51a496c79();
+            identifier = GuidFactory.NewGuid();
             sectorAreas = new List<HeatmapMessages.awn>();
             subsectorAreas = new List<HeatmapMessages.awl>();
             industryAreas = new List<HeatmapMessages.awo>();
@@ -53,7 +53,7 @@ namespace GradationScale
             // holds a host without them.
             hostSurface.PaintCallback = new Core2.PaintHandler(DrawArea);
             hostSurface.RefreshCallback = new AdvancedControls.RefreshHandler(UploadOGL);
-            Core2.ChartHostRegistry.Register(hostSurface);
+            Core2.ChartPanelHost.Register(hostSurface);
             InitializeComponent();
         }
         #endregion
@@ -91,7 +91,7 @@ namespace GradationScale
                 // covers the cached width by height from the origin.
                 IntPtr dc = gr.GetHdc();
                 IntPtr baseAddr = Core2.ChartHostRegistry.CreateCompatibleDC(dc);
-                Assets.NativeGdi.SetClientArea(baseAddr, hostSurface.BitmapHandle);
+                Assets.NativeGdi.SelectObject(baseAddr, hostSurface.BitmapHandle);
                 Core2.ChartHostRegistry.BitBlt(dc, 0, 0, width, height, baseAddr, 0, 0, Core2.ChartHostRegistry.TernaryRasterOperations.SRCCOPY);
                 Core2.ChartHostRegistry.DeleteDC(baseAddr);
                 gr.ReleaseHdc(dc);
@@ -176,7 +176,7 @@ namespace GradationScale
             try
             {
                 mapContainer.Dispose();
-                Core2.ChartHostRegistry.Unregister(hostSurface);
+                Core2.ChartPanelHost.Unregister(hostSurface);
                 hostSurface?.Dispose();
             }
             catch

@@ -20,7 +20,7 @@ namespace GridCellEditors
             UnhookAccountsApplied(box);
             Action<List<Account>> handler = accounts => OnAccountsApplied(box, true);
             accountsAppliedHandlers.Add(box, handler);
-            box.SelectionApplied += handler;
+            box.SelectedItemsChanged += handler;
         }
 
         private static void UnhookAccountsApplied(MultiSelectBox box)
@@ -28,7 +28,7 @@ namespace GridCellEditors
             Action<List<Account>> handler;
             if (box != null && accountsAppliedHandlers.TryGetValue(box, out handler))
             {
-                box.SelectionApplied -= handler;
+                box.SelectedItemsChanged -= handler;
                 accountsAppliedHandlers.Remove(box);
             }
         }

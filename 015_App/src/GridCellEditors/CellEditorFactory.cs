@@ -219,7 +219,7 @@ namespace GridCellEditors
 					// AutoSelectDefault from IsLive.
 					if (info.SharedSource == null)
 					{
-						selector = new InstrumentSelector((IInstrumentCache)ApplicationContext.TerminalContext().Caches.GetInstruments());
+						selector = new InstrumentSelector((IInstrumentCache)ApplicationContext.TerminalContext().Caches.GetInstrumentCache());
 						selector.AutoSelectDefault = info.IsLive;
 					}
 					else
@@ -282,7 +282,7 @@ namespace GridCellEditors
 					UiHelper.ApplyNumericIntervals(((NumericWrapper)control).Numeric, info.NumericIntervals);
 					try
 					{
-						((NumericWrapper)control).SetDecimalIncrement((decimal)Math.Pow(10, -(double)info.DecimalPlaces));
+						((NumericWrapper)control).SetSmallIncrement((decimal)Math.Pow(10, -(double)info.DecimalPlaces));
 					}
 					catch
 					{ }
@@ -533,7 +533,7 @@ namespace GridCellEditors
 		}
 		public InstrumentSelector SharedSource;
 		public List<string> ComboItems;
-		public static Image DeleteBlendImage = ResourceHelper.LoadImage("resources.main.action_deleteBlend.gif");
+		public static Image DeleteBlendImage = ResourceHelper.GetImage("resources.main.action_deleteBlend.gif");
 
 		public CellEditorFactory()
 		{

@@ -94,7 +94,7 @@ namespace GridCellEditors
          this.cells[columnIndex].Text = label;
          this.cells[columnIndex].Value = val;
          // GroupWeight is null for rows that are not AlertRowBase.
-         this.cells[columnIndex].GroupWeight = (this.gridItem as AlertRowBase)?.GetGroupWeight(columnIndex);
+         this.cells[columnIndex].GroupValue = (this.gridItem as AlertRowBase)?.GetGroupWeight(columnIndex);
       }
 
       public void ClearCellValues()
@@ -203,7 +203,7 @@ namespace GridCellEditors
         {
             // Text area is the cell minus the grid padding on both sides and one pixel top and
             // bottom. For example, a 100x20 cell with padding 3 gives a 94x18 area.
-            var cellRec = new Rectangle(ev.CellBounds.X + ev.Grid.CellPadding, ev.CellBounds.Y + 1, ev.CellBounds.Width - ev.Grid.CellPadding * 2, ev.CellBounds.Height - 2);
+            var cellRec = new Rectangle(ev.CellBounds.X + ev.Table.SpacingWidth, ev.CellBounds.Y + 1, ev.CellBounds.Width - ev.Table.SpacingWidth * 2, ev.CellBounds.Height - 2);
 
             if (allowDelay && CanDrawDelay(ev))
             {
@@ -213,10 +213,10 @@ namespace GridCellEditors
                 gr.DrawImage(indicatorImage, cellRec.Right+1, cellRec.Y + (cellRec.Height - indicatorImage.Height) / 2);
             }
 
-            gr.DrawString(ev.Cell.Text, ev.CellFont, ev.CellBrush, cellRec, ev.ContentFormat);
+            gr.DrawString(ev.Cell.Text, ev.Font, ev.CellBrush, cellRec, ev.Format);
             // Later painting sees the reduced bounds, not the full cell.
             ev.CellBounds = cellRec;
-            ev.IsHandled = true;
+            ev.Handled = true;
         }
 
         public ToolTipParams GetToolTipPrams(GridRow row)
@@ -261,7 +261,7 @@ namespace GridCellEditors
         public bool CanDrawDelay(CellPaintEventArgs ev)
         {
             var instrument = ev.Item.GetCurrentInstrument();
-            var width = ev.CellBounds.Width - ev.Grid.CellPadding * 2;
+            var width = ev.CellBounds.Width - ev.Table.SpacingWidth * 2;
             // The icon is drawn only when the padded width is larger than the icon plus its
             // one-pixel gap, so narrow cells show text alone.
             return instrument != null && instrument.InstrumentDayInfo.GetInfo().GetValue(DayInfoField.DelayMinutes) > 0 && indicatorImage != null && width > indicatorImage.Width + 1;
@@ -288,9 +288,9 @@ namespace GridCellEditors
 
         public void DrawCell(Graphics gr, CellPaintEventArgs ev)
         {
-            var cellRec = new Rectangle(ev.Cell.Bounds.X + ev.Grid.CellPadding, ev.Cell.Bounds.Y + 1, ev.Cell.Bounds.Width - ev.Grid.CellPadding * 2, ev.Cell.Bounds.Height - 2);
+            var cellRec = new Rectangle(ev.Cell.Bounds.X + ev.Table.SpacingWidth, ev.Cell.Bounds.Y + 1, ev.Cell.Bounds.Width - ev.Table.SpacingWidth * 2, ev.Cell.Bounds.Height - 2);
             // Selected rows use the selected variant of the icon.
-            var image = ev.Grid.SelectedItems.Contains(ev.Item) ? selectedImage : defaultImage;
+            var image = ev.Table.SelectedRows.Contains(ev.Item) ? selectedImage : defaultImage;
 
             if (IsTrStopEnabled(ev.Item) && image != null && cellRec.Width > image.Width + 1)
             {
@@ -303,8 +303,8 @@ namespace GridCellEditors
                 cellRec.X += image.Width + 1;
             }
 
-            gr.DrawString(ev.Cell.Text, ev.CellFont, ev.CellBrush, cellRec, ev.ContentFormat);
-            ev.IsHandled = true;
+            gr.DrawString(ev.Cell.Text, ev.Font, ev.CellBrush, cellRec, ev.Format);
+            ev.Handled = true;
         }
 
         public ToolTipParams GetToolTipPrams(GridRow row)
@@ -449,7 +449,7 @@ namespace GridCellEditors
         {
             // Non-persistent buttons show only on selected rows. Persistent buttons show on any
             // row, but only while the mouse is inside the grid and over this cell.
-            if (!ev.Grid.SelectedItems.Contains(ev.Item) && !isPersistent)
+            if (!ev.Table.SelectedRows.Contains(ev.Item) && !isPersistent)
                 return;
 
             if (isPersistent && !(ev.Cell.Bounds.Contains(lastMousePosition) && isMouseInside))
@@ -466,7 +466,7 @@ namespace GridCellEditors
 
             DrawText(gr, ev);
 
-            ev.IsHandled = true;
+            ev.Handled = true;
         }
 
         public virtual bool ProcessMouseDown(GridRow row, MouseEventArgs e)
@@ -534,8 +534,8 @@ namespace GridCellEditors
             // The width works out to buttonBounds.Left minus the cell X and the padding, so the
             // text stops at the button. For example, a cell at X 100 and width 80 with padding 3
             // has its button at 164 and a text width of 61.
-            var textRectangle = new Rectangle(ev.Cell.Bounds.X + ev.Grid.CellPadding, ev.Cell.Bounds.Y + 1,
-                ev.Cell.Bounds.Width - (ev.Cell.Bounds.Width - buttonBounds.Left) - ev.Grid.CellPadding, ev.Cell.Bounds.Height - 2);
+            var textRectangle = new Rectangle(ev.Cell.Bounds.X + ev.Table.SpacingWidth, ev.Cell.Bounds.Y + 1,
+                ev.Cell.Bounds.Width - (ev.Cell.Bounds.Width - buttonBounds.Left) - ev.Table.SpacingWidth, ev.Cell.Bounds.Height - 2);
 
             var textColor = ev.CellBrush;
 
@@ -544,7 +544,7 @@ namespace GridCellEditors
             if (hoverFillBrush != null && isPersistent && isMouseInside && ev.Cell.Bounds.Contains(lastMousePosition))
                 textColor = hoverFillBrush;
 
-                gr.DrawString(ev.Cell.Text, ev.CellFont, textColor, textRectangle, ev.ContentFormat);
+                gr.DrawString(ev.Cell.Text, ev.Font, textColor, textRectangle, ev.Format);
             
         }
 

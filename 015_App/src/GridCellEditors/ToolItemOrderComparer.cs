@@ -12,7 +12,7 @@ namespace GridCellEditors
 			// relative to tagged items.
 			if (x != null && y != null && x.Tag is GridColumn && y.Tag is GridColumn)
 			{
-				return ((GridColumn)x.Tag).DisplayOrder.CompareTo(((GridColumn)y.Tag).DisplayOrder);
+				return ((GridColumn)x.Tag).DisplayIndex.CompareTo(((GridColumn)y.Tag).DisplayIndex);
 			}
 			return 0;
 		}

@@ -93,20 +93,20 @@ namespace Heatmap
             AdvancedLabel control2 = changeValueLabel;
             // Value labels use the main font and caption labels use the details font; the symbol
             // and description are set separately below.
-            System.Drawing.Font valueFont = changePercentValueLabel.Font = marketCapValueLabel.Font = AppContext2.Current2().FontsScheme().MainFont();
+            System.Drawing.Font valueFont = changePercentValueLabel.Font = marketCapValueLabel.Font = AppContext2.Current2().GetFonts().MainFont();
             control2.Font = valueFont;
             control.Font = valueFont;
             AdvancedLabel control3 = lastLabel;
             AdvancedLabel control4 = changeLabel;
-            valueFont = (changePercentLabel.Font = (marketCapLabel.Font = AppContext2.Current2().FontsScheme().DetailsLabelFont()));
+            valueFont = (changePercentLabel.Font = (marketCapLabel.Font = AppContext2.Current2().GetFonts().DetailsLabelFont()));
             control4.Font = valueFont;
             control3.Font = valueFont;
-            symbolLabel.Font = AppContext2.Current2().FontsScheme().MainFont();
-            descriptionRunningLabel.Font = AppContext2.Current2().FontsScheme().DetailsLabelFont();
-            lastLabel.Text = Localizer.GetString("panel.detail.last");
-            changeLabel.Text = Localizer.GetString("panel.detail.change");
-            changePercentLabel.Text = Localizer.GetString("panel.detail.changePr");
-            marketCapLabel.Text = Localizer.GetString("panel.Heatmap.Settings.View.MarketCap");
+            symbolLabel.Font = AppContext2.Current2().GetFonts().MainFont();
+            descriptionRunningLabel.Font = AppContext2.Current2().GetFonts().DetailsLabelFont();
+            lastLabel.Text = Charting.Localization2.Translate("panel.detail.last");
+            changeLabel.Text = Charting.Localization2.Translate("panel.detail.change");
+            changePercentLabel.Text = Charting.Localization2.Translate("panel.detail.changePr");
+            marketCapLabel.Text = Charting.Localization2.Translate("panel.Heatmap.Settings.View.MarketCap");
         }
 
         protected override void OnResize(EventArgs e)

@@ -100,91 +100,91 @@ namespace Heatmap2
         ArrayList arrayList = new ArrayList();
         // The "#n#" prefix comes before the localized group name, so groups can keep their order
         // whatever the language. ObjectId gives the order of items inside each group.
-        string sectorGroup = "#1#" + Localizer.GetString("panel.Heatmap.SettingsGroup.SectorLevel");
+        string sectorGroup = "#1#" + Localization2.Translate("panel.Heatmap.SettingsGroup.SectorLevel");
         // Colours are sent as ARGB ints; callBack turns them back with Color.FromArgb and casts
         // getValue straight to int, so the value type here and there must stay the same.
         PropertyItem propertyBag1 = new PropertyItem("panel.Heatmap.Settings.SectorLevel.Color", (object) this.SectorLevelBackgroundColor.ToArgb(), 2, "property.appearance");
-        propertyBag1.ObjectId = 1;
-        propertyBag1.GroupId = sectorGroup;
+        propertyBag1.PropertyOrder = 1;
+        propertyBag1.ParentGroup = sectorGroup;
         arrayList.Add((object) propertyBag1);
         PropertyItem propertyBag2 = new PropertyItem("panel.Heatmap.Settings.SectorLevel.FontColor", (object) this.SectorLevelFontColor.ToArgb(), 2, "property.appearance");
-        propertyBag2.ObjectId = 2;
-        propertyBag2.GroupId = sectorGroup;
+        propertyBag2.PropertyOrder = 2;
+        propertyBag2.ParentGroup = sectorGroup;
         arrayList.Add((object) propertyBag2);
-        string industryGroup = "#2#" + Localizer.GetString("panel.Heatmap.SettingsGroup.IndustryLevel");
+        string industryGroup = "#2#" + Localization2.Translate("panel.Heatmap.SettingsGroup.IndustryLevel");
         PropertyItem propertyBag3 = new PropertyItem("panel.Heatmap.Settings.IndustryLevel.Color", (object) this.IndustryLevelBackgroundColor.ToArgb(), 2, "property.appearance");
-        propertyBag3.ObjectId = 1;
-        propertyBag3.GroupId = industryGroup;
+        propertyBag3.PropertyOrder = 1;
+        propertyBag3.ParentGroup = industryGroup;
         arrayList.Add((object) propertyBag3);
         PropertyItem propertyBag4 = new PropertyItem("panel.Heatmap.Settings.IndustryLevel.FontColor", (object) this.IndustryLevelFontColor.ToArgb(), 2, "property.appearance");
-        propertyBag4.ObjectId = 2;
-        propertyBag4.GroupId = industryGroup;
+        propertyBag4.PropertyOrder = 2;
+        propertyBag4.ParentGroup = industryGroup;
         arrayList.Add((object) propertyBag4);
-        string symbolGroup = "#3#" + Localizer.GetString("panel.Heatmap.SettingsGroup.SymbolLevel");
+        string symbolGroup = "#3#" + Localization2.Translate("panel.Heatmap.SettingsGroup.SymbolLevel");
         // Min, mid and max travel as one CellColorSet item rather than three colour entries;
         // callBack takes all three only when the value really is a CellColorSet.
         PropertyItem propertyBag5 = new PropertyItem("panel.Heatmap.Settings.SymbolLevel.CellColors", (object) new CellColorSet(this.MinColor, this.MidColor, this.MaxColor), 226, "property.appearance");
-        propertyBag5.ObjectId = 1;
-        propertyBag5.GroupId = symbolGroup;
+        propertyBag5.PropertyOrder = 1;
+        propertyBag5.ParentGroup = symbolGroup;
         arrayList.Add((object) propertyBag5);
         PropertyItem propertyBag6 = new PropertyItem("panel.Heatmap.Settings.SymbolLevel.TitleBy", (object) (int) this.SymbolLevelTitleBy, 185, "property.appearance");
         // Each combo value is the int of the matching enum member. Adding an enum member needs a
         // new ComboItem here, or the editor cannot offer it.
-        propertyBag6.Enum = new object[2]
+        propertyBag6.ArgAsObject = new object[2]
         {
-          (object) new ComboItem(Localizer.GetString("panel.Heatmap.Settings.SymbolLevel.TitleBy.Symbol"), (object) 0),
-          (object) new ComboItem(Localizer.GetString("panel.Heatmap.Settings.SymbolLevel.TitleBy.Description"), (object) 1)
+          (object) new ComboItem(Localization2.Translate("panel.Heatmap.Settings.SymbolLevel.TitleBy.Symbol"), (object) 0),
+          (object) new ComboItem(Localization2.Translate("panel.Heatmap.Settings.SymbolLevel.TitleBy.Description"), (object) 1)
         };
-        propertyBag6.ObjectId = 2;
-        propertyBag6.GroupId = symbolGroup;
+        propertyBag6.PropertyOrder = 2;
+        propertyBag6.ParentGroup = symbolGroup;
         arrayList.Add((object) propertyBag6);
         PropertyItem propertyBag7 = new PropertyItem("panel.Heatmap.Settings.SymbolLevel.FirstValue", (object) (int) this.SymbolLevelFirstValue, 185, "property.appearance");
-        propertyBag7.Enum = new object[2]
+        propertyBag7.ArgAsObject = new object[2]
         {
-          (object) new ComboItem(Localizer.GetString("panel.Heatmap.Settings.SymbolLevel.FirstValue.None"), (object) 0),
-          (object) new ComboItem(Localizer.GetString("panel.Heatmap.Settings.SymbolLevel.FirstValue.Change percentage"), (object) 1)
+          (object) new ComboItem(Localization2.Translate("panel.Heatmap.Settings.SymbolLevel.FirstValue.None"), (object) 0),
+          (object) new ComboItem(Localization2.Translate("panel.Heatmap.Settings.SymbolLevel.FirstValue.Change percentage"), (object) 1)
         };
-        propertyBag7.ObjectId = 3;
-        propertyBag7.GroupId = symbolGroup;
+        propertyBag7.PropertyOrder = 3;
+        propertyBag7.ParentGroup = symbolGroup;
         arrayList.Add((object) propertyBag7);
         PropertyItem propertyBag8 = new PropertyItem("panel.Heatmap.Settings.SymbolLevel.SecondValue", (object) (int) this.SymbolLevelSecondValue, 185, "property.appearance");
-        propertyBag8.Enum = new object[3]
+        propertyBag8.ArgAsObject = new object[3]
         {
-          (object) new ComboItem(Localizer.GetString("panel.Heatmap.Settings.SymbolLevel.SecondValue.None"), (object) 0),
-          (object) new ComboItem(Localizer.GetString("panel.Heatmap.Settings.SymbolLevel.SecondValue.Last price"), (object) 1),
-          (object) new ComboItem(Localizer.GetString("panel.Heatmap.Settings.SymbolLevel.SecondValue.Market cap"), (object) 2)
+          (object) new ComboItem(Localization2.Translate("panel.Heatmap.Settings.SymbolLevel.SecondValue.None"), (object) 0),
+          (object) new ComboItem(Localization2.Translate("panel.Heatmap.Settings.SymbolLevel.SecondValue.Last price"), (object) 1),
+          (object) new ComboItem(Localization2.Translate("panel.Heatmap.Settings.SymbolLevel.SecondValue.Market cap"), (object) 2)
         };
-        propertyBag8.ObjectId = 4;
-        propertyBag8.GroupId = symbolGroup;
+        propertyBag8.PropertyOrder = 4;
+        propertyBag8.ParentGroup = symbolGroup;
         arrayList.Add((object) propertyBag8);
         PropertyItem propertyBag9 = new PropertyItem("panel.Heatmap.Settings.SymbolLevel.Color", (object) this.SymbolLevelFontColor.ToArgb(), 2, "property.appearance");
-        propertyBag9.ObjectId = 5;
-        propertyBag9.GroupId = symbolGroup;
+        propertyBag9.PropertyOrder = 5;
+        propertyBag9.ParentGroup = symbolGroup;
         arrayList.Add((object) propertyBag9);
         PropertyItem propertyBag10 = new PropertyItem("panel.Heatmap.Settings.SymbolLevel.Logo", (object) this.LogoVisible, 4, "property.appearance");
-        propertyBag10.ObjectId = 6;
-        propertyBag10.GroupId = symbolGroup;
+        propertyBag10.PropertyOrder = 6;
+        propertyBag10.ParentGroup = symbolGroup;
         arrayList.Add((object) propertyBag10);
         PropertyItem propertyBag11 = new PropertyItem("panel.Heatmap.Settings.SymbolLevel.SizeBy", (object) (int) this.SymbolLevelSizeBy, 185, "property.appearance");
-        propertyBag11.Enum = new object[1]
+        propertyBag11.ArgAsObject = new object[1]
         {
-          (object) new ComboItem(Localizer.GetString("panel.Heatmap.Settings.SymbolLevel.SizeBy.Market cap"), (object) 0)
+          (object) new ComboItem(Localization2.Translate("panel.Heatmap.Settings.SymbolLevel.SizeBy.Market cap"), (object) 0)
         };
-        propertyBag11.ObjectId = 7;
-        propertyBag11.GroupId = symbolGroup;
+        propertyBag11.PropertyOrder = 7;
+        propertyBag11.ParentGroup = symbolGroup;
         arrayList.Add((object) propertyBag11);
         PropertyItem propertyBag12 = new PropertyItem("panel.Heatmap.Settings.SymbolLevel.ColorBy", (object) (int) this.SymbolLevelColorBy, 185, "property.appearance");
-        propertyBag12.Enum = new object[1]
+        propertyBag12.ArgAsObject = new object[1]
         {
-          (object) new ComboItem(Localizer.GetString("panel.Heatmap.Settings.SymbolLevel.ColorBy.Change percentage"), (object) 0)
+          (object) new ComboItem(Localization2.Translate("panel.Heatmap.Settings.SymbolLevel.ColorBy.Change percentage"), (object) 0)
         };
-        propertyBag12.ObjectId = 8;
-        propertyBag12.GroupId = symbolGroup;
+        propertyBag12.PropertyOrder = 8;
+        propertyBag12.ParentGroup = symbolGroup;
         arrayList.Add((object) propertyBag12);
-        string scaleGroup = "#4#" + Localizer.GetString("panel.Heatmap.SettingsGroup.GradationScale");
+        string scaleGroup = "#4#" + Localization2.Translate("panel.Heatmap.SettingsGroup.GradationScale");
         PropertyItem propertyBag13 = new PropertyItem("panel.Heatmap.Settings.SymbolLevel.GradationScale.Visible", (object) this.GradationScaleVisible, 4, "property.appearance");
-        propertyBag13.ObjectId = 1;
-        propertyBag13.GroupId = scaleGroup;
+        propertyBag13.PropertyOrder = 1;
+        propertyBag13.ParentGroup = scaleGroup;
         arrayList.Add((object) propertyBag13);
         return arrayList;
       }
@@ -196,19 +196,19 @@ namespace Heatmap2
     /// </summary>
     public void callBack(ArrayList properties)
     {
-      PropertyItem item = PropertyItem.getElementByKey(properties, "panel.Heatmap.Settings.SectorLevel.Color");
+      PropertyItem item = PropertyItem.Find(properties, "panel.Heatmap.Settings.SectorLevel.Color");
       if (item != null)
         this.SectorLevelBackgroundColor = Color.FromArgb((int) item.getValue());
-      item = PropertyItem.getElementByKey(properties, "panel.Heatmap.Settings.SectorLevel.FontColor");
+      item = PropertyItem.Find(properties, "panel.Heatmap.Settings.SectorLevel.FontColor");
       if (item != null)
         this.SectorLevelFontColor = Color.FromArgb((int) item.getValue());
-      item = PropertyItem.getElementByKey(properties, "panel.Heatmap.Settings.IndustryLevel.Color");
+      item = PropertyItem.Find(properties, "panel.Heatmap.Settings.IndustryLevel.Color");
       if (item != null)
         this.IndustryLevelBackgroundColor = Color.FromArgb((int) item.getValue());
-      item = PropertyItem.getElementByKey(properties, "panel.Heatmap.Settings.IndustryLevel.FontColor");
+      item = PropertyItem.Find(properties, "panel.Heatmap.Settings.IndustryLevel.FontColor");
       if (item != null)
         this.IndustryLevelFontColor = Color.FromArgb((int) item.getValue());
-      item = PropertyItem.getElementByKey(properties, "panel.Heatmap.Settings.SymbolLevel.CellColors");
+      item = PropertyItem.Find(properties, "panel.Heatmap.Settings.SymbolLevel.CellColors");
       CellColorSet cellColorSet = item?.getValue() as CellColorSet;
       if (cellColorSet != null)
       {
@@ -219,7 +219,7 @@ namespace Heatmap2
       // Enum items may arrive as an int from the editor or as a string from XML. A string that is
       // not a number makes int.Parse throw, and a value of another type is ignored.
       object value;
-      item = PropertyItem.getElementByKey(properties, "panel.Heatmap.Settings.SymbolLevel.TitleBy");
+      item = PropertyItem.Find(properties, "panel.Heatmap.Settings.SymbolLevel.TitleBy");
       if (item != null)
       {
         value = item.getValue();
@@ -231,7 +231,7 @@ namespace Heatmap2
         else if (item.getValue() is string)
           this.SymbolLevelTitleBy = (HeatmapTitleBy) int.Parse((string) item.getValue());
       }
-      item = PropertyItem.getElementByKey(properties, "panel.Heatmap.Settings.SymbolLevel.FirstValue");
+      item = PropertyItem.Find(properties, "panel.Heatmap.Settings.SymbolLevel.FirstValue");
       if (item != null)
       {
         value = item.getValue();
@@ -243,7 +243,7 @@ namespace Heatmap2
         else if (item.getValue() is string)
           this.SymbolLevelFirstValue = (FirstValueType) int.Parse((string) item.getValue());
       }
-      item = PropertyItem.getElementByKey(properties, "panel.Heatmap.Settings.SymbolLevel.SecondValue");
+      item = PropertyItem.Find(properties, "panel.Heatmap.Settings.SymbolLevel.SecondValue");
       if (item != null)
       {
         value = item.getValue();
@@ -255,15 +255,15 @@ namespace Heatmap2
         else if (item.getValue() is string)
           this.SymbolLevelSecondValue = (SecondValueType) int.Parse((string) item.getValue());
       }
-      item = PropertyItem.getElementByKey(properties, "panel.Heatmap.Settings.SymbolLevel.Color");
+      item = PropertyItem.Find(properties, "panel.Heatmap.Settings.SymbolLevel.Color");
       // Colour and bool items are cast with no type check, unlike the enum items, so a value of
       // any other type throws an InvalidCastException.
       if (item != null)
         this.SymbolLevelFontColor = Color.FromArgb((int) item.getValue());
-      item = PropertyItem.getElementByKey(properties, "panel.Heatmap.Settings.SymbolLevel.Logo");
+      item = PropertyItem.Find(properties, "panel.Heatmap.Settings.SymbolLevel.Logo");
       if (item != null)
         this.LogoVisible = (bool) item.getValue();
-      item = PropertyItem.getElementByKey(properties, "panel.Heatmap.Settings.SymbolLevel.SizeBy");
+      item = PropertyItem.Find(properties, "panel.Heatmap.Settings.SymbolLevel.SizeBy");
       if (item != null)
       {
         value = item.getValue();
@@ -275,7 +275,7 @@ namespace Heatmap2
         else if (item.getValue() is string)
           this.SymbolLevelSizeBy = (SizeByType) int.Parse((string) item.getValue());
       }
-      item = PropertyItem.getElementByKey(properties, "panel.Heatmap.Settings.SymbolLevel.ColorBy");
+      item = PropertyItem.Find(properties, "panel.Heatmap.Settings.SymbolLevel.ColorBy");
       if (item != null)
       {
         value = item.getValue();
@@ -287,7 +287,7 @@ namespace Heatmap2
         else if (item.getValue() is string)
           this.SymbolLevelColorBy = (TreemapColorType) int.Parse((string) item.getValue());
       }
-      item = PropertyItem.getElementByKey(properties, "panel.Heatmap.Settings.SymbolLevel.GradationScale.Visible");
+      item = PropertyItem.Find(properties, "panel.Heatmap.Settings.SymbolLevel.GradationScale.Visible");
       if (item != null)
         this.GradationScaleVisible = (bool) item.getValue();
     }
@@ -369,9 +369,9 @@ namespace Heatmap2
       this.IndustryLevelBackgroundColor = AppContext2.Current2().ThemeColors.Colors.HeatmapPanelIndustryLevelBackgroundColor;
       this.IndustryLevelFontColor = AppContext2.Current2().ThemeColors.Colors.HeatmapPanelIndustryLevelFontColor;
       this.SymbolLevelFontColor = AppContext2.Current2().ThemeColors.Colors.HeatmapPanelSymbolLevelFontColor;
-      this.MinColor = AppContext2.Current2().ThemeColors.Colors.HeatmapPanelSymbolMinColor;
+      this.MinColor = AppContext2.Current2().ThemeColors.Colors.HeatmapPanelSymbolDecreaseColor;
       this.MidColor = AppContext2.Current2().ThemeColors.Colors.HeatmapPanelSymbolMidColor;
-      this.MaxColor = AppContext2.Current2().ThemeColors.Colors.HeatmapPanelSymbolMaxColor;
+      this.MaxColor = AppContext2.Current2().ThemeColors.Colors.HeatmapPanelSymbolIncreaseColor;
     }
   }
 }

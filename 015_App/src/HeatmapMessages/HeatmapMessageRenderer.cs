@@ -56,7 +56,7 @@ namespace HeatmapMessages
       if (num > 0 && this.infoImage != null)
       {
         // Height / 2 - 16 centres the icon vertically, taking it as 32 px tall.
-        gr.DrawImageUnscaled(this.infoImage.GetActualImage(ImageSizeMode.Default), num, clientRectangle.Height / 2 - 16);
+        gr.DrawImageUnscaled(this.infoImage.GetImage(ImageSizeMode.Default), num, clientRectangle.Height / 2 - 16);
         gr.DrawString(message, font, (Brush) AppContext2.Current2().ThemeColors.Brushes.FilterGoColor(), (float) (num + 42), (float) (clientRectangle.Height / 2 - font.Height / 2));
       }
       else
@@ -67,9 +67,9 @@ namespace HeatmapMessages
 
     public void Localize()
     {
-      this.noDataText = Localizer.GetString("panel.Heatmap.InfoText.NoData");
-      this.noDataForFilterText = Localizer.GetString("panel.Heatmap.InfoText.NoDataForCurrentFilter");
-      this.waitingDataText = Localizer.GetString("panel.Heatmap.InfoText.WaitingData");
+      this.noDataText = Charting.Localization2.Translate("panel.Heatmap.InfoText.NoData");
+      this.noDataForFilterText = Charting.Localization2.Translate("panel.Heatmap.InfoText.NoDataForCurrentFilter");
+      this.waitingDataText = Charting.Localization2.Translate("panel.Heatmap.InfoText.WaitingData");
     }
 
     public void ThemeChanged()

@@ -23,7 +23,7 @@ namespace HotKeys
         public CheckRadioButton()
         {
             // Created once per instance and exposed read-only through Guid.
-            guid = Theming.IdentifierFactory.StringToGUID();
+            guid = Infrastructure.GuidFactory.NewGuid();
             InitializeComponent();
         }
 

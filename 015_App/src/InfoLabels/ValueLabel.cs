@@ -42,16 +42,6 @@ namespace InfoLabels
             Changed();
         }
 
-        public string GetValueText()
-        {
-            return GetValue();
-        }
-
-        public void SetValueText(string text)
-        {
-            SetValue(text);
-        }
-
         public void SetCaptionColor(Color color)
         {
             captionColor = color;

@@ -74,12 +74,6 @@ namespace Instruments2
             }
         }
 
-        /// <summary>The terminal-wide filter is on.</summary>
-        public static bool IsGlobalFilter()
-        {
-            return IsEnabled();
-        }
-
         /// <summary>
         /// How the filter type is chosen: per trader the user picks login or e-mail (Manual); by user
         /// group the groups (Group); with no terminal filter every account (All).
@@ -211,10 +205,6 @@ namespace Instruments2
         {
             return new ArrayList();
         }
-
-        // The same question under the names the orders, positions and order-book panels ask it by.
-        public bool IsHidden(Account account, bool ignoreLinkedAccounts) { return IsHiddenByMode(account, ignoreLinkedAccounts); }
-        public bool IsBlocked(Account account, bool ignoreLinkedAccounts) { return IsHiddenByMode(account, ignoreLinkedAccounts); }
 
         private static bool Contains(string value, string text)
         {

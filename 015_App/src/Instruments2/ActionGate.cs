@@ -38,13 +38,5 @@ namespace Instruments2
         {
             return DefaultSelectionMode != Trading.Orders.TerminalMode.None;
         }
-
-        // The same state under the names the panels ask it by before they link accounts out or take linked ones in.
-        public static bool IsActive() { return IsEnabled(); }
-        public static bool IsBlocked() { return IsEnabled(); }
-        public static bool IsLocked() { return IsEnabled(); }
-        public static bool IsSuppressed() { return IsEnabled(); }
-        public static bool IsLinkingSuppressed() { return IsEnabled(); }
-        public static bool SAEB() { return IsEnabled(); }
     }
 }

@@ -3,9 +3,5 @@ namespace Instruments2
     /// <summary>The instruments' ready-made texts: the "not available" text of a quote, read again in the current language.</summary>
     public static class InstrumentTexts
     {
-        public static void ResetCache()
-        {
-            Trading.Orders.InstrumentQuoteState3.LoadNotAvailableText();
-        }
     }
 }

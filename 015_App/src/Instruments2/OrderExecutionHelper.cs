@@ -6,15 +6,5 @@ namespace Instruments2
     /// </summary>
     public static class OrderExecutionHelper
     {
-        public static void ResetCache()
-        {
-            OrderTypes.OrderStatusMapper.LoadAdditionalPropertyLabels();
-        }
-
-        /// <summary>A limit type: Limit (10030) or Care (10077) (= OrderStatusMapper.IsLimitOrderType).</summary>
-        public static bool IsLimitType(int orderType)
-        {
-            return OrderTypes.OrderStatusMapper.IsLimitOrderType(orderType);
-        }
     }
 }

@@ -14,11 +14,6 @@ namespace Instruments2
         private int linkedTif = -1;
 
         public int MainOrderType { get; set; } = -1;
-
-        public int LinkedOrderType { get { return linkedOrderType; } set { linkedOrderType = value; } }
-        public int StopOrderType { get { return linkedOrderType; } set { linkedOrderType = value; } }
-
-        public int LinkedTif { get { return linkedTif; } set { linkedTif = value; } }
         public int StopTif { get { return linkedTif; } set { linkedTif = value; } }
 
         /// <summary>The main (limit) leg's validity.</summary>
@@ -29,18 +24,8 @@ namespace Instruments2
 
         /// <summary>The order's side (10000 buy, 10001 sell); -1 takes the order's own.</summary>
         public int SideCode { get; set; } = -1;
-
-        // The same five values under the names the order entry, the chart's order and the OCO builders
-        // give them (in the order 018's OrderTemplate/BasketOrder fill theirs: the linked leg's side,
-        // type, limit offset and validity, then the main leg's type).
-        public int Operation { get { return SideCode; } set { SideCode = value; } }
         public int OrderType { get { return linkedOrderType; } set { linkedOrderType = value; } }
-        public int StopLimitOrderType { get { return linkedOrderType; } set { linkedOrderType = value; } }
         public int TIF { get { return linkedTif; } set { linkedTif = value; } }
-        public int StopLimitDuration { get { return linkedTif; } set { linkedTif = value; } }
-        public int ProductType { get { return MainOrderType; } set { MainOrderType = value; } }
-        public double Offset { get { return StopLimitOffset; } set { StopLimitOffset = value; } }
-        public double ConvertType { get { return StopLimitOffset; } set { StopLimitOffset = value; } }
 
         /// <summary>The linked leg's expiry (MinValue: the leg's validity decides).</summary>
         public DateTime ExpireTime { get; set; } = DateTime.MinValue;

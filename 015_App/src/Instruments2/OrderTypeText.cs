@@ -12,11 +12,6 @@ namespace Instruments2
             return OrderTypes.OrderTypeMapper.GetOrderTypeName(orderType, loc);
         }
 
-        // The same name under the names the order book row, the basket panel and the order entry call it.
-        public static string FromOrderType(int orderType, string loc) { return GetText(orderType, loc); }
-        public static string GetName(int orderType, string loc) { return GetText(orderType, loc); }
-        public static string GetOrderTypeName(int orderType, string loc) { return GetText(orderType, loc); }
-
         /// <summary>The name of the type code the order book found for an order; null when it found none (the row then formats its own text).</summary>
         public static string FromOrderTypeEntry(int? orderType) { return orderType.HasValue ? GetText(orderType.Value, null) : null; }
 

@@ -15,11 +15,5 @@ namespace IpoCalendar
         public string Exchange { get; }
 
         public string Region { get; }
-
-        /// <summary>The name the IPO calendar filters by (= Exchange).</summary>
-        public string ExchangeShortName => Exchange;
-
-        /// <summary>The name the filter table shows (= Exchange).</summary>
-        public string exchange_decryptedName => Exchange;
     }
 }

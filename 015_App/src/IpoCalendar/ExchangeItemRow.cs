@@ -74,7 +74,7 @@ namespace IpoCalendar
         case 0:
           return (object) (this.CheckedState == System.Windows.Forms.CheckState.Checked);
         case 1:
-          return this.exchangeItem.exchange_decryptedName;
+          return this.exchangeItem.Exchange;
         default:
           return (object) string.Empty;
       }

@@ -31,7 +31,7 @@ internal class IpoListedItemRow : Accounts.TableItemBase, ITableItem2.ITableItem
             instrument?.SubscribeListener(this, ChartPane.IPOCalendar, QuoteSubscriptionMode.Default, true);
         }
     }
-    public double LastPrice => Instrument?.Level1.getLastPrice(Core2.AppContext.AppSession().AccountData.GetAccountManager().GetSelectedAccount(), true) ?? double.NaN;
+    public double LastPrice => Instrument?.Level1.getLastPrice(Core2.AppContext.AppSession().AccountData.GetAccountCache().GetSelectedAccount(), true) ?? double.NaN;
 
     public double InitPrice => ipoInfo?.GetIpoPrice() ?? double.NaN;
     private Exchange2.IpoInfoItem ipoInfo;
@@ -48,8 +48,8 @@ internal class IpoListedItemRow : Accounts.TableItemBase, ITableItem2.ITableItem
             if (ipoInfo != null) {
                 // Without a tradable id the row has no instrument, so the live price and change
                 // since listing show as N/A.
-                if (ipoInfo.GetTradableId() is { } instrumentId) _ = Instrument = Core2.AppContext.AppSession().AccountData.GetInstruments().GetInstrumentByTradableIdRouteId(instrumentId.ToString(), ipoInfo.GetRouteId());
-                assetBalance = Core2.AppContext.AppSession().AccountData.GetAccountManager().GetSelectedAccount().GetAssetBalanceByName(ipoInfo.GetCurrency());
+                if (ipoInfo.GetTradableId() is { } instrumentId) _ = Instrument = Core2.AppContext.AppSession().AccountData.GetInstrumentCache().GetInstrumentByTradableIdRouteId(instrumentId.ToString(), ipoInfo.GetRouteId());
+                assetBalance = Core2.AppContext.AppSession().AccountData.GetAccountCache().GetSelectedAccount().GetAssetBalanceByName(ipoInfo.GetCurrency());
             }
         }
     }
@@ -133,13 +133,13 @@ internal class IpoListedItemRow : Accounts.TableItemBase, ITableItem2.ITableItem
                 var val = (double)value;
                 // Prices format through the instrument when one is present, else fall back to
                 // plain ToString.
-                return double.IsNaN(val) ? Resources.Localizer.GetString("general.N_A") : Instrument?.formatPrice(val, true) ?? val.ToString();
+                return double.IsNaN(val) ? Charting.Localization2.Translate("general.N_A") : Instrument?.formatPrice(val, true) ?? val.ToString();
             }
             case 3: {
                 var val = (double)value;
                 // Without an asset balance for the currency, the listing price falls back to three
                 // decimals.
-                return double.IsNaN(val) ? Resources.Localizer.GetString("general.N_A") : assetBalance?.formatTruncatePriceWithOutAssetCurrency(val) ?? val.ToString("N3");
+                return double.IsNaN(val) ? Charting.Localization2.Translate("general.N_A") : assetBalance?.formatTruncatePriceWithOutAssetCurrency(val) ?? val.ToString("N3");
             }
             case 5:
             case 6:
@@ -149,7 +149,7 @@ internal class IpoListedItemRow : Accounts.TableItemBase, ITableItem2.ITableItem
                 var val = (double)value;
                 // Percent columns hold whole-number percentages, so dividing by 100 lets the "P"
                 // format scale them back, for example 12.5 becomes 0.125 and shows as 12.50 %.
-                return double.IsNaN(val) ? Resources.Localizer.GetString("general.N_A") : (val / 100).ToString("P");
+                return double.IsNaN(val) ? Charting.Localization2.Translate("general.N_A") : (val / 100).ToString("P");
             }
         }
         // Columns with no case above show as text, and a null value shows as an empty string.
@@ -265,7 +265,7 @@ internal class IpoUpcomingItemRow : Accounts.TableItemBase, ITableItem2.ITableIt
             }
             ipoInfo = value;
             if (ipoInfo != null) {
-                assetBalance = Core2.AppContext.AppSession().AccountData.GetAccountManager().GetSelectedAccount().GetAssetBalanceByName(ipoInfo.GetCurrency());
+                assetBalance = Core2.AppContext.AppSession().AccountData.GetAccountCache().GetSelectedAccount().GetAssetBalanceByName(ipoInfo.GetCurrency());
             }
         }
     }
@@ -314,7 +314,7 @@ internal class IpoUpcomingItemRow : Accounts.TableItemBase, ITableItem2.ITableIt
             case 3: {
                 var val = (double)value;
                 // Without an asset balance, the offer price range falls back to two decimals.
-                return double.IsNaN(val) ? Resources.Localizer.GetString("general.N_A") : assetBalance?.formatTruncatePriceWithOutAssetCurrency(val) ?? val.ToString("N2");
+                return double.IsNaN(val) ? Charting.Localization2.Translate("general.N_A") : assetBalance?.formatTruncatePriceWithOutAssetCurrency(val) ?? val.ToString("N2");
             }
             case 5: {
                 return ((DateTime)value).ToShortDateString();

@@ -152,7 +152,7 @@ namespace IpoCalendar
 
         public IPOCalendarControl(ApplicationPanelBase applicationPanel, SessionSettings sessionSettings, IPOManagement ipoManagement, EntitlementSystemCache entitlementSystemCache)
         {
-            Guid = GuidFactory.GenerateTabGuid();
+            Guid = GuidFactory.NewGuid();
 
             _applicationPanel = applicationPanel;
             _sessionSettings = sessionSettings;
@@ -212,7 +212,7 @@ namespace IpoCalendar
             _weekQuickTable.HighlightRowOnMouseHover = true;
             _weekQuickTable.AllowColumnSelection = true;
             _weekQuickTable.HandleCompareByName = false;
-            _weekQuickTable.HandleSorting = false;
+            _weekQuickTable.AllowSorting = false;
             // Binding with index -1 and no data gives a template row used only to define the
             // columns.
             _weekQuickTable.BindTable(new IpoWeekRow(-1, null, _sessionSettings), null);
@@ -237,11 +237,11 @@ namespace IpoCalendar
             // Both IPO tables share the same menu item instances. A ToolStripItem can belong to
             // only one strip at a time, so contextMenuOpening moves them onto the strip being
             // opened.
-            _ipoListedQuickTable.rcmTable = new ChartActionToolStrip
+            _ipoListedQuickTable.PopupMenu = new ChartActionToolStrip
             {
                 Renderer = MenuRenderer.Current2()
             };
-            _ipoListedQuickTable.rcmTable.Items.AddRange(new ToolStripMenuItem[]
+            _ipoListedQuickTable.PopupMenu.Items.AddRange(new ToolStripMenuItem[]
             {
                 _tableFindProductMenuItem,
                 _tableSymbolInfoMenuItem,
@@ -260,7 +260,7 @@ namespace IpoCalendar
             _ipoListedQuickTable.ShowedColumnsIndex.Add(10);
             _ipoListedQuickTable.ShowedColumnsIndex.Add(11);
 
-            _ipoListedQuickTable.tableColumns[4].CustomPainter = new ListedCellRenderer();
+            _ipoListedQuickTable.tableColumns[4].CellRenderer = new ListedCellRenderer();
 
             ipoInfoPanel.Controls.Add(_ipoListedQuickTable);
         }
@@ -271,12 +271,12 @@ namespace IpoCalendar
             {
                 Dock = DockStyle.Fill,
                 Name = "ipoUpcomingQuickTable",
-                rcmTable = new ChartActionToolStrip
+                PopupMenu = new ChartActionToolStrip
                 {
                     Renderer = MenuRenderer.Current2()
                 },
             };
-            _ipoUpcomingQuickTable.rcmTable.Items.AddRange(new ToolStripMenuItem[]
+            _ipoUpcomingQuickTable.PopupMenu.Items.AddRange(new ToolStripMenuItem[]
             {
                 _tableFindProductMenuItem,
                 _tableColumnsManagerMenuItem
@@ -293,10 +293,10 @@ namespace IpoCalendar
             {
                 Dock = DockStyle.Fill,
                 HandleCompareByName = false,
-                HandleSorting = true,
+                AllowSorting = true,
                 AllowTotal = false,
                 HighlightRowOnMouseHover = true,
-                ShowHeaderCheckBox = true,
+                ShowCheckBoxInHeader = true,
                 HeaderVisible = true,
                 AllowPointTo = false,
                 HandleSelection = false,
@@ -311,7 +311,7 @@ namespace IpoCalendar
 
             _exchangesQuickTable.tableColumns[0].AllowResizing = true;
             _exchangesQuickTable.tableColumns[1].CellAlignment = DataGridViewContentAlignment.MiddleLeft;
-            _exchangesQuickTable.tableColumns[1].CustomPainter = new ExchangeCellRenderer();
+            _exchangesQuickTable.tableColumns[1].CellRenderer = new ExchangeCellRenderer();
 
             exchangesPanel.Controls.Add(_exchangesQuickTable);
         }
@@ -344,11 +344,11 @@ namespace IpoCalendar
             // The owning strip identifies which table's menu was clicked. This depends on the
             // items having been moved onto that table's strip when it opened.
             var currentParent = menuItem.GetCurrentParent();
-            if (currentParent == _ipoUpcomingQuickTable.rcmTable)
+            if (currentParent == _ipoUpcomingQuickTable.PopupMenu)
             {
                 return _ipoUpcomingQuickTable;
             }
-            else if (currentParent == _ipoListedQuickTable.rcmTable)
+            else if (currentParent == _ipoListedQuickTable.PopupMenu)
             {
                 return _ipoListedQuickTable;
             }
@@ -358,10 +358,10 @@ namespace IpoCalendar
 
         private void changeExchangesQuickTableItemCheckeState(ExchangeItemRow tableItem, bool isChecked, bool applyFilter)
         {
-            var table = tableItem.tableItemTableInfo.hostingTable;
+            var table = tableItem.Row.Table;
             
             tableItem.CheckedState = isChecked ? CheckState.Checked : CheckState.Unchecked;
-            tableItem.tableItemTableInfo.RefreshColumns(tableItem);
+            tableItem.Row.RefreshColumns(tableItem);
             // The header checkbox is recomputed after each row change so it shows checked,
             // unchecked or mixed correctly.
             table.RefreshHeaderCheckState(table.tableColumns[0]);
@@ -404,17 +404,17 @@ namespace IpoCalendar
             _filteredExchanges.Clear();
             foreach (TableRow row in this._exchangesQuickTable.Rows)
             {
-                ExchangeItemRow item = row.tableItem as ExchangeItemRow;
+                ExchangeItemRow item = row.Item as ExchangeItemRow;
                 if (item != null && item.CheckedState == CheckState.Checked)
                 {
-                    _filteredExchanges.Add(item.exchange.ExchangeShortName);
+                    _filteredExchanges.Add(item.exchange.Exchange);
                 }
             }
 
             // Updating the visibility of the IPO rows.
             foreach (TableRow row in this._ipoUpcomingQuickTable.Rows)
             {
-                var tableItem = row.tableItem as IpoUpcomingItemRow;
+                var tableItem = row.Item as IpoUpcomingItemRow;
                 if (tableItem != null)
                 {
                     // Rows are hidden rather than removed, so clearing a filter needs no reload.
@@ -423,7 +423,7 @@ namespace IpoCalendar
             }
             foreach (TableRow row in this._ipoListedQuickTable.Rows)
             {
-                IpoListedItemRow tableItem = row.tableItem as IpoListedItemRow;
+                IpoListedItemRow tableItem = row.Item as IpoListedItemRow;
                 if (tableItem != null)
                 {
                     tableItem.isShown = tableItem.MatchesFilter(_filteredExchanges, _filterDayOfWeek);
@@ -470,15 +470,15 @@ namespace IpoCalendar
                     var tableItem = new ExchangeItemRow(new ExchangeItem(exchangeName, product.GetCategory()), _sessionSettings);
                     var row = _exchangesQuickTable.GetOrCreateRow(tableItem);
                     var checkBoxStyle = new CellStyle { LeftPadding = 4 };
-                    row.tableItemPartsColors[0, true].cellStyle = checkBoxStyle;
-                    row.tableItemPartsColors[0, true].isHighlighted = false;
+                    row.Cells[0, true].Style = checkBoxStyle;
+                    row.Cells[0, true].isHighlighted = false;
                     // An exchange is checked when no filter has been set yet, or when it appears
                     // in the saved filter list. Exchanges that are new since the filter was saved
                     // start unchecked.
-                    var isChecked = _filteredExchanges == null || _filteredExchanges.Contains(tableItem.exchange.ExchangeShortName);
+                    var isChecked = _filteredExchanges == null || _filteredExchanges.Contains(tableItem.exchange.Exchange);
                     // Filtering is deferred to a single pass after all rows are added.
                     changeExchangesQuickTableItemCheckeState(tableItem, isChecked, false);
-                    row.hostingTable.RefreshHeaderCheckState(row.hostingTable.tableColumns[0]);
+                    row.Table.RefreshHeaderCheckState(row.Table.tableColumns[0]);
                 }
             }
             _exchangesQuickTable.SortRowsAsync(null);
@@ -561,21 +561,21 @@ namespace IpoCalendar
 
         public void Localize()
         {
-            _ipoTextFont = AppContext2.Current2().GetFontProvider().GetFont();
-            _placeholderMessage = Localizer.GetString("general.WaitingForData");
-            _noResultsMessage = Localizer.GetString("general.NoResultsForSearchCriteria");
+            _ipoTextFont = AppContext2.Current2().GetFonts().GetFont();
+            _placeholderMessage = Charting.Localization2.Translate("general.WaitingForData");
+            _noResultsMessage = Charting.Localization2.Translate("general.NoResultsForSearchCriteria");
 
             foreach (AdvancedTabItem tabItem in _calendarTypeTabStrip.TabItems)
             {
                 var type = (IPOCalendarType)tabItem.Tag;
-                tabItem.Text = Localizer.GetString(EnumText.GetResourceKey(type));
+                tabItem.Text = Charting.Localization2.Translate(EnumText.GetResourceKey(type));
             }
 
             _monthCalendar.Localize();
 
-            _tableFindProductMenuItem.Text = Localizer.GetString("panel.menu.filter.Find");
-            _tableSymbolInfoMenuItem.Text = Localizer.GetString("panel.menu.SymbolInfo");
-            _tableColumnsManagerMenuItem.Text = Localizer.GetString("panel.menu.ColumnsManager");
+            _tableFindProductMenuItem.Text = Charting.Localization2.Translate("panel.menu.filter.Find");
+            _tableSymbolInfoMenuItem.Text = Charting.Localization2.Translate("panel.menu.SymbolInfo");
+            _tableColumnsManagerMenuItem.Text = Charting.Localization2.Translate("panel.menu.ColumnsManager");
         }
 
         public ArrayList Properties
@@ -599,7 +599,7 @@ namespace IpoCalendar
 
         public void callBack(ArrayList properties)
         {
-            var filterProperty = PropertyItem.GetChildItem(properties, "ExchangeFilter");
+            var filterProperty = PropertyItem.Find(properties, "ExchangeFilter");
             if (filterProperty != null)
             {
                 if (filterProperty.GetValue() is string value)
@@ -732,13 +732,13 @@ namespace IpoCalendar
             var count = 0; // Zero by default.
             foreach (TableRow row in this._weekQuickTable.Rows)
             {
-                var tableItem = row.tableItem as IpoWeekRow;
+                var tableItem = row.Item as IpoWeekRow;
                 if (tableItem != null && tableItem.workingData != null)
                 {
                     // Every week row shares the same _weekWorkingData, so the first row that
                     // carries data gives the count for the whole column.
                     var whichDay = IpoWeekRow.ColumnDayOfWeek(column.Index);
-                    count = tableItem.workingData.GetIpoInfoItemListByDayOfWeek(whichDay).Count;
+                    count = tableItem.workingData.getIpoItemsForDay(whichDay).Count;
                     break;
                 }
             }
@@ -754,8 +754,8 @@ namespace IpoCalendar
             if (updatedMenu != null)
             {
                 // Delete Old Items.
-                _ipoUpcomingQuickTable.rcmTable.Items.Clear();
-                _ipoListedQuickTable.rcmTable.Items.Clear();
+                _ipoUpcomingQuickTable.PopupMenu.Items.Clear();
+                _ipoListedQuickTable.PopupMenu.Items.Clear();
                 // Add New Items
                 if (updatedMenu == _ipoListedQuickTable)
                 {
@@ -769,7 +769,7 @@ namespace IpoCalendar
                 {
                     _tableSymbolInfoMenuItem.Available = false;
                 }
-                updatedMenu.rcmTable.Items.AddRange(new ToolStripMenuItem[] {
+                updatedMenu.PopupMenu.Items.AddRange(new ToolStripMenuItem[] {
                     _tableFindProductMenuItem,
                     _tableSymbolInfoMenuItem,
                     _tableColumnsManagerMenuItem
@@ -809,7 +809,7 @@ namespace IpoCalendar
 
         private void ipoListedQuickTable_RowDoubleClicked(QuickTable table, TableRow row)
         {
-            var tableItem = row.tableItem as IpoListedItemRow;
+            var tableItem = row.Item as IpoListedItemRow;
             if (tableItem != null)
             {
                 ChartShowRequested?.Invoke(tableItem.GetCurrentInstrument()?.InstrumentDescription);
@@ -822,9 +822,9 @@ namespace IpoCalendar
         private void ipoListedQuickTable_TableCellPainting(object sender, PaintEventArgs e)
         {
             var cell = _ipoListedQuickTable.currentCell;
-            if (cell != null && !cell.isHeader && cell.rowIndex != -1)
+            if (cell != null && !cell.isHeader && cell.RowIndex != -1)
             {
-                var tableItem = _ipoListedQuickTable.Rows[cell.rowIndex].tableItem as IpoListedItemRow;
+                var tableItem = _ipoListedQuickTable.Rows[cell.RowIndex].Item as IpoListedItemRow;
                 if (tableItem != null)
                 {
                     // Invoke marshals PointToClient to the control's UI thread, in case the paint
@@ -835,17 +835,17 @@ namespace IpoCalendar
                     int size;
                     var firstLabel = _ipoListedQuickTable.tableColumns[6].HeaderText + ":";
                     var firstValue = tableItem.getColumnLabel(6, out _);
-                    var firstBrush = tableItem.tableItemTableInfo.tableItemPartsColors[6, true].colorValue ?? _ipoInfoTooltipTextBrush;
+                    var firstBrush = tableItem.Row.Cells[6, true].ForeBrush ?? _ipoInfoTooltipTextBrush;
                     var secondLabel = _ipoListedQuickTable.tableColumns[9].HeaderText + ":";
                     var secondValue = tableItem.getColumnLabel(9, out _);
-                    var secondBrush = tableItem.tableItemTableInfo.tableItemPartsColors[9, true].colorValue ?? _ipoInfoTooltipTextBrush;
+                    var secondBrush = tableItem.Row.Cells[9, true].ForeBrush ?? _ipoInfoTooltipTextBrush;
 
                     var thirdLabel = _ipoListedQuickTable.tableColumns[10].HeaderText + ":";
                     var thirdValue = tableItem.getColumnLabel(10, out _);
-                    var thirdBrush = tableItem.tableItemTableInfo.tableItemPartsColors[10, true].colorValue ?? _ipoInfoTooltipTextBrush;
+                    var thirdBrush = tableItem.Row.Cells[10, true].ForeBrush ?? _ipoInfoTooltipTextBrush;
                     var fourthLabel = _ipoListedQuickTable.tableColumns[11].HeaderText + ":";
                     var fourthValue = tableItem.getColumnLabel(11, out _);
-                    var fourthBrush = tableItem.tableItemTableInfo.tableItemPartsColors[11, true].colorValue ?? _ipoInfoTooltipTextBrush;
+                    var fourthBrush = tableItem.Row.Cells[11, true].ForeBrush ?? _ipoInfoTooltipTextBrush;
 
                     // Tooltip width is the widest "label value" line plus 20 px of padding. For
                     // example, a 140 px line gives a width of 160. The height is fixed at 80 px: 8

@@ -100,8 +100,8 @@ public class IpoMonthCalendarView : UserControl, Resources.IThemeable, ILocaliza
     public void Localize() {
         calendar.ApplyLocalization();
         dateRangeLabel.Font = Core2.AppContext2.Current2().GetFonts().GetDefaultFont();
-        dayWeekSwitcher.SetDayText(Resources.Localizer.GetString("panel.IPOCalendar.MonthCalendar.Day"));
-        dayWeekSwitcher.SetWeekText(Resources.Localizer.GetString("panel.IPOCalendar.MonthCalendar.Week"));
+        dayWeekSwitcher.SetDayText(Charting.Localization2.Translate("panel.IPOCalendar.MonthCalendar.Day"));
+        dayWeekSwitcher.SetWeekText(Charting.Localization2.Translate("panel.IPOCalendar.MonthCalendar.Week"));
     }
 
 

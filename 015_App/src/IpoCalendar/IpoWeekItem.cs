@@ -52,11 +52,6 @@ namespace IpoCalendar
             }
         }
 
-        public void ApplyExchangeFilter(List<string> exchanges)
-        {
-            ApplyFilter(exchanges);
-        }
-
         /// <summary>The number of week rows: the filtered entries of the fullest day.</summary>
         public int GetDataCount()
         {
@@ -68,26 +63,10 @@ namespace IpoCalendar
             return count;
         }
 
-        public int WeekCount()
-        {
-            return GetDataCount();
-        }
-
         /// <summary>The filtered entries of a day (empty when it has none).</summary>
         public List<IPOItem> getIpoItemsForDay(DayOfWeek day)
         {
             return filtered.TryGetValue(day, out List<IPOItem> list) ? list : new List<IPOItem>();
-        }
-
-        /// <summary>getIpoItemsForDay under the names the calendars' column headers count a day's entries by.</summary>
-        public List<IPOItem> GetItems(DayOfWeek day)
-        {
-            return getIpoItemsForDay(day);
-        }
-
-        public List<IPOItem> GetIpoInfoItemListByDayOfWeek(DayOfWeek day)
-        {
-            return getIpoItemsForDay(day);
         }
     }
 }

@@ -51,7 +51,7 @@ namespace LiveStreams
         }
         internal static void LoadLiveNowText()
         {
-            _nowLiveText = Localizer.GetString("accountDetailsWidget.LiveStream.LiveNowText");
+            _nowLiveText = Charting.Localization2.Translate("accountDetailsWidget.LiveStream.LiveNowText");
         }
         static LiveStreamCard()
         {
@@ -71,13 +71,13 @@ namespace LiveStreams
             // A live stream shows the localized "live now" text in place of its time period.
             _startTimeLabel.Text = _liveStreamInfo.IsLive ? _nowLiveText : _liveStreamInfo.TimePeriodStr;
             _titleLabel.Text = liveStreamInfo.Title;
-            _channelNameLabel.Text = liveStreamInfo.ChannelName;
-            _pictureBox.Image = liveStreamInfo.DownloadedLivestreamImage;
-            if (liveStreamInfo.DownloadedLivestreamChannelImage != null)
+            _channelNameLabel.Text = liveStreamInfo.OwnerName;
+            _pictureBox.Image = liveStreamInfo.Thumbnail;
+            if (liveStreamInfo.OwnerThumbnail != null)
             {
                 // The channel image is scaled to the oval box's current size, 50x50 as set in
                 // InitializeComponent. Without a channel image, the box stays empty.
-                _channelImagePictureBox.Image = ImageScaler.ResizeImage(liveStreamInfo.DownloadedLivestreamChannelImage,
+                _channelImagePictureBox.Image = ImageScaler.ResizeImage(liveStreamInfo.OwnerThumbnail,
                     _channelImagePictureBox.Width, _channelImagePictureBox.Height);
             }
             // This must run after InitializeComponent, so every child already exists. Controls
@@ -115,7 +115,7 @@ namespace LiveStreams
         private void UpdateStartTimePanelVisibilityAndColors()
         {
             // Hidden or disabled streams get no live or upcoming status row.
-            if (_liveStreamInfo.IsHidden || !_liveStreamInfo.Enabled)
+            if (_liveStreamInfo.HasEnd || !_liveStreamInfo.Enabled)
             {
                 _startTimePanel.Visible = false;
             }
@@ -127,7 +127,7 @@ namespace LiveStreams
         }
         public void ThemeChanged()
         {
-            var tradingFontsManager = AppContext2.Current2().GetLiveStreamFonts();
+            var tradingFontsManager = AppContext2.Current2().GetFonts();
             _startTimeLabel.Font = tradingFontsManager.StreamStartTimeFont();
             _titleLabel.Font = tradingFontsManager.StreamTitleFont();
             _channelNameLabel.Font = tradingFontsManager.StreamStartTimeFont();

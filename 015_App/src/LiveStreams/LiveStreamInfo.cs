@@ -26,17 +26,6 @@ namespace LiveStreams
         /// <summary>The link is a live stream (not a recorded video).</summary>
         public bool IsLiveStream { get; set; }
 
-        // the same facts under the names of the other stream list and of the card
-        public string ChannelName { get { return OwnerName; } set { OwnerName = value; } }
-        public Image PreviewImage { get { return Thumbnail; } set { Thumbnail = value; } }
-        public Image DownloadedLivestreamImage { get { return Thumbnail; } set { Thumbnail = value; } }
-        public Image OwnerAvatarImage { get { return OwnerThumbnail; } set { OwnerThumbnail = value; } }
-        public Image DownloadedLivestreamChannelImage { get { return OwnerThumbnail; } set { OwnerThumbnail = value; } }
-        public DateTime ScheduledStartDate { get { return StartTime; } set { StartTime = value; } }
-        public DateTime ScheduledEndDate { get { return EndTime; } set { EndTime = value; } }
-        public bool IsStarted { get { return HasStart; } set { HasStart = value; } }
-        public bool IsFinished { get { return HasEnd; } set { HasEnd = value; } }
-
         /// <summary>
         /// Live now: started, not ended, and its start time is past.
         /// </summary>
@@ -44,12 +33,6 @@ namespace LiveStreams
         {
             get { return HasStart && !HasEnd && StartTime <= Utils.UtcNow().ToLocalTime(); }
         }
-
-        public bool IsLiveNow { get { return IsLive; } }
-        public bool IsMessagesPending { get { return IsLive; } }
-
-        /// <summary>An ended stream shows no live or upcoming status.</summary>
-        public bool IsHidden { get { return HasEnd; } }
 
         /// <summary>A stream with a known start (started or scheduled) shows its status.</summary>
         public bool Enabled { get { return HasStart || StartTime != DateTime.MinValue; } }

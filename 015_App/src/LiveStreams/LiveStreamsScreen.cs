@@ -112,7 +112,7 @@ namespace LiveStreams
         {
             // True when any cached entry reports pending messages; this reads the cache as last
             // swapped in by a refresh.
-            return liveStreamInfoCache.Any(ci => ci.Value.IsMessagesPending);
+            return liveStreamInfoCache.Any(ci => ci.Value.IsLive);
         }
 
         private static Regex youtubeUrlRegex = new Regex(@"^(https?://)?(www\.)?(youtube\.com|youtu\.?be)/.+", RegexOptions.IgnoreCase | RegexOptions.Compiled);
@@ -174,57 +174,57 @@ namespace LiveStreams
                 match = endTimestampRegex.Match(html);
                 if (match.Success)
                 {
-                    info.ScheduledEndDate = ParseTimestamp(match);
-                    info.IsFinished = true;
+                    info.EndTime = ParseTimestamp(match);
+                    info.HasEnd = true;
                 }
 
                 match = startTimestampRegex.Match(html);
                 if (match.Success)
                 {
-                    info.ScheduledStartDate = ParseTimestamp(match);
-                    info.IsStarted = true;
+                    info.StartTime = ParseTimestamp(match);
+                    info.HasStart = true;
                 }
                 else
                 {
                     match = datePublishedRegex.Match(html);
                     // Without a start timestamp, IsStarted is true only if the page reports an
                     // offline live-stream status.
-                    info.IsStarted = offlineStatusRegex.Match(html).Success;
+                    info.HasStart = offlineStatusRegex.Match(html).Success;
                     if (match.Success)
                     {
                         if (DateTime.TryParse(match.Groups[1].Value, out var result))
                         {
-                            info.ScheduledStartDate = result;
+                            info.StartTime = result;
                         }
                         else
                         {
                             // When no usable publish date exists, the start is set one minute in
                             // the past so the entry counts as already begun.
-                            info.ScheduledStartDate = Utils.UtcNow().ToLocalTime().AddMinutes(-1);
+                            info.StartTime = Utils.UtcNow().ToLocalTime().AddMinutes(-1);
                         }
                     }
                     else
                     {
-                        info.ScheduledStartDate = Utils.UtcNow().ToLocalTime().AddMinutes(-1);
+                        info.StartTime = Utils.UtcNow().ToLocalTime().AddMinutes(-1);
                     }
                 }
 
                 // A plain video (not a live stream) with no end timestamp counts as finished,
                 // ending at its start date.
-                if (!liveStream.IsLiveStream && info.ScheduledEndDate == DateTime.MinValue)
+                if (!liveStream.IsLiveStream && info.EndTime == DateTime.MinValue)
                 {
-                    info.IsFinished = true;
-                    info.ScheduledEndDate = info.ScheduledStartDate;
+                    info.HasEnd = true;
+                    info.EndTime = info.StartTime;
                 }
 
                 match = channelThumbnailRegex.Match(html);
-                info.OwnerAvatarImage = DownloadThumbnail(match.Groups[1].Value);
+                info.OwnerThumbnail = DownloadThumbnail(match.Groups[1].Value);
 
                 match = channelNameRegex.Match(html);
                 info.OwnerName = WebUtility.HtmlDecode(match.Groups[1].Value);
 
                 match = imageSrcRegex.Match(html);
-                info.PreviewImage = DownloadThumbnail(match.Groups[1].Value);
+                info.Thumbnail = DownloadThumbnail(match.Groups[1].Value);
             }
             catch (Exception e)
             {
@@ -335,7 +335,7 @@ namespace LiveStreams
 
                                 // Finished streams and ones not started stop refreshing on the
                                 // timer; only started, unfinished streams keep being refetched.
-                                if (info.IsFinished || !info.IsStarted)
+                                if (info.HasEnd || !info.HasStart)
                                 {
                                     liveStream.UpdateOnTimer = false;
                                 }
@@ -413,7 +413,7 @@ namespace LiveStreams
         private async void ExternalLink_Click(object sender, EventArgs e)
         {
             // The card's Tag is the link object, which the dispatcher opens.
-            await ActionRegistry.ActionDispatcher.ExecuteAsync("EXTERNAL_LINK", (sender as Control).Tag);
+            await ActionRegistry.ActionDispatcher.Execute("EXTERNAL_LINK", (sender as Control).Tag);
         }
         
         public override void ThemeChanged()
@@ -435,9 +435,9 @@ namespace LiveStreams
         {
             base.Localize();
 
-            loadingDataLabel.Text = Localizer.GetString("accountDetailsWidget.LiveStream.LoadingData");
+            loadingDataLabel.Text = Charting.Localization2.Translate("accountDetailsWidget.LiveStream.LoadingData");
             loadingDataLabel.Font = AppContext2.Current2().GetFonts().GetSemiboldFont();
-            noDataPictureBox.Text = Localizer.GetString("accountDetailsWidget.LiveStream.NoData");
+            noDataPictureBox.Text = Charting.Localization2.Translate("accountDetailsWidget.LiveStream.NoData");
             noDataPictureBox.Font = AppContext2.Current2().GetFonts().GetSemiboldFont();
 
             LiveStreamCard.LoadLiveNowText();

@@ -133,10 +133,10 @@ namespace MarketDepth
 		{
 			// Columns beyond the fixed twelve are served from the extra value and label maps when
 			// present.
-			if (column >= anwr.Length && aoie.ContainsKey(column))
+			if (column >= anwr.Length && ExtraLabels.ContainsKey(column))
 			{
-				o = aoid[column];
-				return aoie[column];
+				o = ExtraValues[column];
+				return ExtraLabels[column];
 			}
 			o = getValue(column);
 			// Labels come pre-formatted from the account data, per column kind, rather than from
@@ -166,7 +166,7 @@ namespace MarketDepth
 
 		protected virtual string GetHeaderColumnLabel(int column)
 		{
-			return Localizer.GetString(GetHeaderValue(column));
+			return Charting.Localization2.Translate(GetHeaderValue(column));
 		}
 
 		public bool IsSelected

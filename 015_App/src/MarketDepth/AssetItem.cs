@@ -242,14 +242,14 @@ namespace MarketDepth
 				{
 					return Instrument?.formatPrice(num, true) ?? num.ToString();
 				}
-				return Localizer.GetString("general.N_A");
+				return Charting.Localization2.Translate("general.N_A");
 			case 10:
 			case 13:
 				// Value columns use -1 as the marker for an unavailable value and show "N/A" for
 				// it.
 				if (num == -1.0)
 				{
-					return Localizer.GetString("general.N_A");
+					return Charting.Localization2.Translate("general.N_A");
 				}
 				return anvu?.assetBalanceDefault?.Asset.formatPrice(num) ?? num.ToString();
 			default:
@@ -326,7 +326,7 @@ namespace MarketDepth
 
 		private double ApplyLotSize(double input)
 		{
-			if (Calculations.__n2e956e9cfed586ad4f1a10a1())
+			if (SessionSettings.__n2e956e9cfed586ad4f1a10a1())
 			{
 				return input;
 			}

@@ -22,10 +22,6 @@ namespace MarketDepth
 
         public string Id => anzm;
 
-        public string LocalizationKey => anzn;
-
-        public string Key => anzn;
-
         public string Title
         {
             get { return anzo; }
@@ -49,9 +45,5 @@ namespace MarketDepth
         public Color[] BackColors => backColors;
 
         public Color[] ForeColors => foreColors;
-
-        public Color[] aohu => backColors;
-
-        public Color[] aohv => foreColors;
     }
 }

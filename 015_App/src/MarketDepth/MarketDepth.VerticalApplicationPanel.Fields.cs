@@ -16,12 +16,6 @@ namespace MarketDepth
 
         protected VerticalPanelDataProvider2 anyj;
 
-        protected VerticalPanelDataProvider2 DataProvider
-        {
-            get { return anyj; }
-            set { anyj = value; }
-        }
-
         protected VerticalPanelDataProvider2 mVerticalPanelDataProvider
         {
             get { return anyj; }

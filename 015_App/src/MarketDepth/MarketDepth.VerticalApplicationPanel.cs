@@ -38,8 +38,8 @@ namespace MarketDepth
             var themeColors = Core2.AppContext2.Current2().ThemeColors.Colors;
             if (this.zeo != null)
             {
-                this.zeo.tableColumns[0].avxu = themeColors.TableVerticalNameForegroundColor;
-                this.zeo.tableColumns[1].avxu = themeColors.TableVerticalValueForegroundColor;
+                this.zeo.tableColumns[0].ForeColor = themeColors.TableVerticalNameForegroundColor;
+                this.zeo.tableColumns[1].ForeColor = themeColors.TableVerticalValueForegroundColor;
             }
         }
         public override void Localize()
@@ -77,7 +77,7 @@ namespace MarketDepth
             {
                 // Restoring a panel with no "dataItems" entry leaves row settings unchanged and
                 // only rebuilds the table.
-                var propertyItems = PropertyItem.__n15cc978ea4aca51199574e49(properties, "dataItems");
+                var propertyItems = PropertyItem.Find(properties, "dataItems");
                 if (propertyItems != null) {
                     List<VerticalPanelDataProviderItem> items = null;
                     // Type 221 means the entry holds nested PropertyItem lists as written by
@@ -89,7 +89,7 @@ namespace MarketDepth
                         items = subitems.Select(x => new VerticalPanelDataProviderItem((ArrayList)x.__n52a838dbc41e7db394fb808d())).ToList();
                     } else
                     {
-                        items = __n26802bb78aabe429af9aea37.__n7cfd756c4b083def7b3c863e(propertyItems.__n52a838dbc41e7db394fb808d().ToString()) as List<VerticalPanelDataProviderItem>;
+                        items = __n26802bb78aabe429af9aea37.Deserialize(propertyItems.__n52a838dbc41e7db394fb808d().ToString()) as List<VerticalPanelDataProviderItem>;
                     }
                     // Saved settings are matched to current rows by id, so rows added or removed
                     // since saving are simply left at their defaults or ignored.
@@ -123,31 +123,31 @@ namespace MarketDepth
             anyj.Account = this.GetAccount();
             anyj.AssetBalance = this.GetAssetBalance();
             this.anyj.LoadVisibleItems(anyj, anyk);
-            this.zeo.qts();
+            this.zeo.BeginUpdate();
             // avul stays true for the whole refill and is reset only after the last row is added
             // and qtr has run.
-            this.zeo.avul = true;
-            this.zeo.qox();
+            this.zeo.IsUpdating = true;
+            this.zeo.ResetRows();
             for (int i = 0; i < this.anyj.VisibleItems.Count; i++)
             {
-                TableRow row = this.zeo.qpf(this.anyj.VisibleItems[i]);
+                TableRow row = this.zeo.GetOrCreateRow(this.anyj.VisibleItems[i]);
                 // Color.Empty means no custom colour, so the cell gets a null brush rather than a
                 // transparent one.
-                row.rjl[0, true].BackColor = this.anyj.VisibleItems[i].aohu[0];
-                row.rjl[0, true].ForeColor = this.anyj.VisibleItems[i].aohv[0];
-                row.rjl[1, true].BackColor = this.anyj.VisibleItems[i].aohu[1];
-                row.rjl[1, true].ForeColor = this.anyj.VisibleItems[i].aohv[1];
+                row.Cells[0, true].BackColor = this.anyj.VisibleItems[i].BackColors[0];
+                row.Cells[0, true].ForeColor = this.anyj.VisibleItems[i].ForeColors[0];
+                row.Cells[1, true].BackColor = this.anyj.VisibleItems[i].BackColors[1];
+                row.Cells[1, true].ForeColor = this.anyj.VisibleItems[i].ForeColors[1];
                 // Both cells of the row get the same localised tooltip when the row has a
                 // tooltip key.
                 if (!string.IsNullOrEmpty(anyj.VisibleItems[i].TooltipKey))
-                    row.rjl[0, true].TooltipText = row.rjl[1, true].TooltipText = Localizer.GetString(anyj.VisibleItems[i].TooltipKey);
+                    row.Cells[0, true].TooltipText = row.Cells[1, true].TooltipText = Charting.Localization2.Translate(anyj.VisibleItems[i].TooltipKey);
 
                 //Добавляет в ячейку значений контрол редактора.
                 AttachEditor(row, anyj.VisibleItems[i].ControlType);
             }
             this.zeo.avvv = 2;
-            this.zeo.qtr(null);
-            this.zeo.avul = false;
+            this.zeo.EndUpdate(null);
+            this.zeo.IsUpdating = false;
             // Raised only after the table has been fully rebuilt, never when populating returned
             // early.
             if (PopulateTableCompleted != null)
@@ -163,8 +163,8 @@ namespace MarketDepth
             // other value makes the value cell use that editor type.
             if (controlType != 3)
             {
-                row.rjl[1, true].avxf = false;
-                row.rjl[1, true].qwy = new CellStyle { EditorType = controlType };
+                row.Cells[1, true].IsEnabled = false;
+                row.Cells[1, true].Style = new CellStyle { Kind = controlType };
             }
         }
         /// <summary>

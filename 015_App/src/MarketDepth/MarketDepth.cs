@@ -66,7 +66,7 @@ namespace MarketDepth
 						// units without going back to the instrument. A null instrument falls back
 						// to 1, so a division by it leaves the amount unchanged.
 						aoaj = aoai.LotSize;
-						aoat = Core2.AppContext.AppSession().AccountData.DCache.GetAssetByName(aoai.Exp2);
+						aoat = Core2.AppContext.AppSession().AccountData.DCache.FindAssetByName(aoai.Exp2);
 					}
 					else
 					{
@@ -88,7 +88,7 @@ namespace MarketDepth
 		/// The parameterless constructor takes its settings from the current application session,
 		/// so it must only run after a session exists.
 		/// </summary>
-		public Level2QuoteItem() : this(Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e())
+		public Level2QuoteItem() : this(Core2.AppContext.AppSession().GetSettings())
 		{
 		}
 
@@ -132,10 +132,10 @@ namespace MarketDepth
 		/// </summary>
 		public string getColumnLabel(int column, out object value)
 		{
-			if (column >= aobh.Length && aoie.ContainsKey(column))
+			if (column >= aobh.Length && ExtraLabels.ContainsKey(column))
 			{
-				value = aoid[column];
-				return aoie[column];
+				value = ExtraValues[column];
+				return ExtraLabels[column];
 			}
 			value = getValue(column);
 			// A row carries either a quote or the other data object; the quote is checked first,
@@ -157,7 +157,7 @@ namespace MarketDepth
 					{
 						if (!double.IsNaN(Instrument.Level1.getIndicativeAuctionPrice))
 						{
-							return Instrument.Level1.strIndicativeAuctionPrice + " " + Localizer.GetString("panel.level2.Auction");
+							return Instrument.Level1.strIndicativeAuctionPrice + " " + Charting.Localization2.Translate("panel.level2.Auction");
 						}
 						else
 						{
@@ -181,13 +181,13 @@ namespace MarketDepth
 				case 4:
 					return aoai.formatPricePrecision(aoam);
 				case 5:
-					return PriceFormatter.FormatVolume(aoai, (double)value, aohw.__n2e956e9cfed586ad4f1a10a1(), Utils.DefaultProductType);
+					return PriceFormatter.FormatVolume(aoai, (double)value, SessionSettings.__n2e956e9cfed586ad4f1a10a1(), Utils.DefaultProductType);
 				case 8:
 					// With lots display switched on in the session settings, the day volume goes
 					// through the fractional formatter. Otherwise it is shown as a whole number.
-					if (Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__n2e956e9cfed586ad4f1a10a1())
+					if (Core2.AppContext.AppSession().GetSettings().__n2e956e9cfed586ad4f1a10a1())
 					{
-						return PriceFormatter.FormatVolume(aoai, (double)value, aohw.__n2e956e9cfed586ad4f1a10a1(), Utils.DefaultProductType);
+						return PriceFormatter.FormatVolume(aoai, (double)value, SessionSettings.__n2e956e9cfed586ad4f1a10a1(), Utils.DefaultProductType);
 					}
 					return aoai.formatPrice((int)aoag.DayTradeVolume);
 				case 9:
@@ -257,7 +257,7 @@ namespace MarketDepth
 				return PortfolioLevel1Calculator.getFormatVolumePortfolio(size);
 			}
 			double amount = size;
-			bool inLots = Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__n2e956e9cfed586ad4f1a10a1();
+			bool inLots = Core2.AppContext.AppSession().GetSettings().__n2e956e9cfed586ad4f1a10a1();
 			if (mdLotsMode == LotsMode.Lots)
 			{
 				inLots = true;
@@ -271,7 +271,7 @@ namespace MarketDepth
 			// N/A text.
 			if (double.IsNaN(amount))
 			{
-				return Localizer.GetString("general.N_A");
+				return Charting.Localization2.Translate("general.N_A");
 			}
 			if (inLots)
 			{
@@ -317,9 +317,9 @@ namespace MarketDepth
 
 		public object getValue(int column)
 		{
-			if (column >= aobh.Length && aoid.ContainsKey(column))
+			if (column >= aobh.Length && ExtraValues.ContainsKey(column))
 			{
-				return aoid[column];
+				return ExtraValues[column];
 			}
 			if (aoai == null)
 			{
@@ -337,7 +337,7 @@ namespace MarketDepth
 					// The lots and units choice here repeats FormatVolume so that sorting uses the
 					// same scale as the displayed text. Quote sizes arrive in units and are
 					// divided by the lot size for lots.
-					bool inLots = Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__n2e956e9cfed586ad4f1a10a1();
+					bool inLots = Core2.AppContext.AppSession().GetSettings().__n2e956e9cfed586ad4f1a10a1();
 					if (aoap == LotsMode.Lots)
 					{
 						inLots = true;
@@ -357,19 +357,19 @@ namespace MarketDepth
 					}
 					return size;
 				case 3:
-					return Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__nbadb628f5ede346e70c3451c(((QuoteMessage)aoag).cTime, ((CachedInstrument)aoai).DataCache);
+					return Core2.AppContext.AppSession().GetSettings().ToLocalTime(((QuoteMessage)aoag).cTime, ((CachedInstrument)aoai).DataCache);
 				case 4:
 					return aoam;
 				case 5:
 					// The total is divided by the lot size only when the session shows lots. The
 					// explicit per-row lots mode is not consulted here.
-					return aoao / (double)(Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__n2e956e9cfed586ad4f1a10a1() ? aoaj : 1);
+					return aoao / (double)(Core2.AppContext.AppSession().GetSettings().__n2e956e9cfed586ad4f1a10a1() ? aoaj : 1);
 				case 6:
 					return aoag.Source;
 				case 7:
 					return aoal;
 				case 8:
-					if (Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__n2e956e9cfed586ad4f1a10a1())
+					if (Core2.AppContext.AppSession().GetSettings().__n2e956e9cfed586ad4f1a10a1())
 					{
 						// When the day volume in lots would fall below 0.01, the raw volume is
 						// returned instead, so tiny lot fractions are not shown.
@@ -401,7 +401,7 @@ namespace MarketDepth
 				case 1:
 					return aoah.Price;
 				case 2:
-					bool inLots = Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__n2e956e9cfed586ad4f1a10a1();
+					bool inLots = Core2.AppContext.AppSession().GetSettings().__n2e956e9cfed586ad4f1a10a1();
 					if (aoap == LotsMode.Lots)
 					{
 						inLots = true;
@@ -427,7 +427,7 @@ namespace MarketDepth
 					// method falls through to the column default.
 					if (aoah.LimitOrders.Count > 0)
 					{
-						return Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__nbadb628f5ede346e70c3451c(aoah.LimitOrders[aoah.LimitOrders.Count - 1].GetCreationTime(), ((CachedInstrument)aoai).DataCache);
+						return Core2.AppContext.AppSession().GetSettings().ToLocalTime(aoah.LimitOrders[aoah.LimitOrders.Count - 1].GetCreationTime(), ((CachedInstrument)aoai).DataCache);
 					}
 					break;
 				case 7:
@@ -549,7 +549,7 @@ namespace Accounts
 			{
 				// The row id comes from the data object, so two rows built over equal data share
 				// an id.
-				return Data.__nc050d695934924cc5775528a().ToString();
+				return Data.GetId().ToString();
 			}
 		}
 
@@ -588,10 +588,10 @@ namespace Accounts
 
 		public string getColumnLabel(int column, out object value)
 		{
-			if (column >= aocf.Length && aoie.ContainsKey(column))
+			if (column >= aocf.Length && ExtraLabels.ContainsKey(column))
 			{
-				value = aoid[column];
-				return aoie[column];
+				value = ExtraValues[column];
+				return ExtraLabels[column];
 			}
 			value = getValue(column);
 			object obj = value;
@@ -601,54 +601,54 @@ namespace Accounts
 
 		public object getValue(int column)
 		{
-			if (column >= aocf.Length && aoid.ContainsKey(column))
+			if (column >= aocf.Length && ExtraValues.ContainsKey(column))
 			{
-				return aoid[column];
+				return ExtraValues[column];
 			}
 			string result;
 			switch (column)
 			{
 			case 0:
-				result = Data.__n658a64658c17640dc4d8facf();
+				result = Data.GetAccount();
 				break;
 			case 1:
-				result = Data.__n02d17ee507ca301f3b7244d9();
+				result = Data.GetOperationLabelId();
 				break;
 			case 2:
-				result = Data.__nbedf1d2531c2ab5fad1a2a94();
+				result = Data.GetSumm();
 				break;
 			case 3:
-				result = Data.__n966db39eff97ef940d4d14a8();
+				result = Data.GetAccountOperationBasisRowId();
 				break;
 			case 4:
-				result = Data.__n8c8d47d70eb6791e2c63c30d();
+				result = Data.GetCounterAccount();
 				break;
 			case 5:
-				result = Data.__n75059911d6ca21cd7cf90112();
+				result = Data.GetCounterSumm();
 				break;
 			case 6:
-				result = Data.__n35d6317875a2ce0c21d03737();
+				result = Data.GetCreatedAt();
 				break;
 			case 7:
-				result = Data.__nc699c1f527326d7802997d88();
+				result = Data.GetSettlementDate();
 				break;
 			case 8:
-				result = Data.__n58ac8a8926b824f5abf0b73e();
+				result = Data.GetOrderRawId();
 				break;
 			case 9:
-				result = Data.__n38d97eeb355316cc5d09940b();
+				result = Data.GetTradeRowId();
 				break;
 			case 10:
-				result = Data.__n7c8c14ecd306aca6ff34593d();
+				result = Data.GetSettlementSystemRawId();
 				break;
 			case 11:
-				result = Data.__nde68818415ab3a753f4ad68a();
+				result = Data.GetSessionRowId();
 				break;
 			case 12:
-				result = Data.__n5031f40916e08731f81654fc();
+				result = Data.GetPositionRowId();
 				break;
 			case 13:
-				result = Data.__n3bc68bc07ac1796157f66aec();
+				result = Data.GetDetails();
 				break;
 			// Unknown columns return an empty string rather than null.
 			default:
@@ -713,7 +713,7 @@ namespace Accounts
 		{
 			get
 			{
-				return ImportedPosition.ayhz.ToString();
+				return ImportedPosition.Id.ToString();
 			}
 		}
 
@@ -751,10 +751,10 @@ namespace Accounts
 
 		public string getColumnLabel(int column, out object value)
 		{
-			if (column >= aofh.Length && aoie.ContainsKey(column))
+			if (column >= aofh.Length && ExtraLabels.ContainsKey(column))
 			{
-				value = aoid[column];
-				return aoie[column];
+				value = ExtraValues[column];
+				return ExtraLabels[column];
 			}
 			value = getValue(column);
 			// Null values are shown as empty before the switch, so the cases below can cast value
@@ -768,49 +768,49 @@ namespace Accounts
 			case 0:
 				// The account column shows the login of the account object rather than its
 				// ToString.
-				return ImportedPosition.ayia.AccountLogin;
+				return ImportedPosition.TradingAccount.AccountLogin;
 			case 3:
 			{
-				GAIB halksymb = ImportedPosition.aoel();
+				GAIB halksymb = ImportedPosition.GetInstrument();
 				if (halksymb == null)
 				{
 					// Without an instrument, the price falls back to a formatter given 2, because
 					// there is no instrument precision to use.
-					return InstrumentFormatter.__n517f90cf668437fd0e2ffde0(ImportedPosition.ayid, 2);
+					return InstrumentFormatter.__n517f90cf668437fd0e2ffde0(ImportedPosition.OpenPrice, 2);
 				}
-				return halksymb.formatPrice(ImportedPosition.ayid, true);
+				return halksymb.formatPrice(ImportedPosition.OpenPrice, true);
 			}
 			case 4:
 				// DateTime.MinValue marks an unset open time and shows as empty.
 				return (((DateTime)value != DateTime.MinValue) ? ((DateTime)value).ToString() : string.Empty);
 			case 5:
-				return Localizer.GetString("general.trading." + value);
+				return Charting.Localization2.Translate("general.trading." + value);
 			case 8:
 				return ((int)value).ToString();
 			case 9:
 				// The id is looked up in the execution options list. When nothing matches, the
 				// cell is empty.
 				return (from x in ExecutionOptions.GetOnBehalfOfUsers()
-				where x.id == ImportedPosition.ayin
+				where x.id == ImportedPosition.ManualUserId
 				select x).FirstOrDefault()?.login ?? string.Empty;
 			case 10:
-				if (ImportedPosition.ayii == null)
+				if (ImportedPosition.ExecutionAlgorithm == null)
 				{
 					return string.Empty;
 				}
-				return global::Core.Enums.EnumDescriptionExtensions.GetDescription(ImportedPosition.ayii.Value);
+				return global::Core.Enums.EnumDescriptionExtensions.GetDescription(ImportedPosition.ExecutionAlgorithm.Value);
 			case 12:
-				return FormatSpread(ImportedPosition.ayij);
+				return FormatSpread(ImportedPosition.ManualSpreadPlan);
 			case 13:
-				return ImportedPosition.ayil ?? string.Empty;
+				return ImportedPosition.CounterpartyName ?? string.Empty;
 			case 14:
-				return ImportedPosition.ayik ?? string.Empty;
+				return ImportedPosition.ExchangeName ?? string.Empty;
 			case 15:
-				if (ImportedPosition.ayip == null)
+				if (ImportedPosition.OpenCrossRatePrice == null)
 				{
 					return string.Empty;
 				}
-				return InstrumentFormatter.__n517f90cf668437fd0e2ffde0((double)ImportedPosition.ayip, InstrumentFormatter.MaxDecimalPlaces);
+				return InstrumentFormatter.__n517f90cf668437fd0e2ffde0((double)ImportedPosition.OpenCrossRatePrice, InstrumentFormatter.MaxDecimalPlaces);
 			}
 			// Case 15 returns empty when the value is null, but the earlier null check already
 			// covers that.
@@ -819,46 +819,46 @@ namespace Accounts
 
 		public object getValue(int column)
 		{
-			if (column >= aofh.Length && aoid.ContainsKey(column))
+			if (column >= aofh.Length && ExtraValues.ContainsKey(column))
 			{
-				return aoid[column];
+				return ExtraValues[column];
 			}
 			switch (column)
 			{
 			case 0:
-				return ImportedPosition.ayia;
+				return ImportedPosition.TradingAccount;
 			case 1:
-				return ImportedPosition.ayib;
+				return ImportedPosition.InstrumentName;
 			case 2:
-				return ImportedPosition.ayic;
+				return ImportedPosition.RouteName;
 			case 3:
-				return ImportedPosition.ayid;
+				return ImportedPosition.OpenPrice;
 			case 4:
-				return ImportedPosition.ayie;
+				return ImportedPosition.OpenTime;
 			case 5:
-				return global::Charting.ActiveTradeManager.GetOperationName(ImportedPosition.ayif);
+				return global::Charting.ActiveTradeManager.GetOperationName(ImportedPosition.PositionType);
 			case 6:
-				return ImportedPosition.ayig;
+				return ImportedPosition.Amount;
 			case 7:
-				return ImportedPosition.ayih;
+				return ImportedPosition.PowerOfAttorney;
 			case 8:
-				return ImportedPosition.ayim;
+				return ImportedPosition.ManualAlgo;
 			case 9:
-				return ImportedPosition.ayin;
+				return ImportedPosition.ManualUserId;
 			case 10:
-				return ImportedPosition.ayii;
+				return ImportedPosition.ExecutionAlgorithm;
 			case 11:
-				return ImportedPosition.ayio;
+				return ImportedPosition.ManualCommissionPlanType;
 			case 12:
-				return ImportedPosition.ayij;
+				return ImportedPosition.ManualSpreadPlan;
 			case 13:
-				return ImportedPosition.ayil;
+				return ImportedPosition.CounterpartyName;
 			case 14:
-				return ImportedPosition.ayik;
+				return ImportedPosition.ExchangeName;
 			case 15:
-				return ImportedPosition.ayip;
+				return ImportedPosition.OpenCrossRatePrice;
 			case 16:
-				return ImportedPosition.ayiq;
+				return ImportedPosition.Comment;
 			}
 			return string.Empty;
 		}

@@ -101,9 +101,9 @@ namespace MarketDepth
         {
             // Extra columns past the fixed ones are read from the value map before the fixed
             // switch.
-            if (column >= anxf.Length && aoid.ContainsKey(column))
+            if (column >= anxf.Length && ExtraValues.ContainsKey(column))
             {
-                return aoid[column];
+                return ExtraValues[column];
             }
             switch (column)
             {
@@ -122,10 +122,10 @@ namespace MarketDepth
 
         public virtual string getColumnLabel(int column, out object o)
         {
-            if (column >= anxf.Length && aoie.ContainsKey(column))
+            if (column >= anxf.Length && ExtraLabels.ContainsKey(column))
             {
-                o = aoid[column];
-                return aoie[column];
+                o = ExtraValues[column];
+                return ExtraLabels[column];
             }
             o = getValue(column);
             // The checkbox column has no text, since the cell shows its boolean value instead.
@@ -162,7 +162,7 @@ namespace MarketDepth
 
         protected virtual string GetHeaderColumnLabel(int column)
         {
-            return Localizer.GetString(GetHeaderValue(column));
+            return Charting.Localization2.Translate(GetHeaderValue(column));
         }
 
         public bool IsSelected
@@ -304,7 +304,7 @@ namespace MarketDepth
         {
             // Produces an optional prefix and " - ", then day, localized month name and year, e.g.
             // a prefix A with 5 March 2024 gives "A - 5 <March> 2024".
-            return (String.IsNullOrEmpty(expDateSerieInfo.SeriesGroupName) ? "" : expDateSerieInfo.SeriesGroupName + " - ") + expDateSerieInfo.Date.Day + " " + Localizer.GetString("general.month." + expDateSerieInfo.Date.Month) + " " + expDateSerieInfo.Date.Year;
+            return (String.IsNullOrEmpty(expDateSerieInfo.SeriesGroupName) ? "" : expDateSerieInfo.SeriesGroupName + " - ") + expDateSerieInfo.Date.Day + " " + Charting.Localization2.Translate("general.month." + expDateSerieInfo.Date.Month) + " " + expDateSerieInfo.Date.Year;
         }
     }
 
@@ -338,7 +338,7 @@ namespace MarketDepth
         {
             // The model name is used as part of a resource key, so the stored name must match its
             // localization key.
-            return Localizer.GetString("property.OptionsVolatilityModel." + o);
+            return Charting.Localization2.Translate("property.OptionsVolatilityModel." + o);
         }
     }
 }

@@ -219,9 +219,9 @@ namespace Optimization
                 c = Utils.FormatTimeSpan(new TimeSpan((long)((100 - e) * i / e)), TimePeriodsStringFormat.SHORT_ALL_PERIODS);
             }
             d = Utils.FormatTimeSpan(f - startTime, TimePeriodsStringFormat.SHORT_ALL_PERIODS);
-            TesterHost.Instance.BuilderSettings.Log(Localization.Get("builder.Tester.Optimization. Iteration:") + " " + b + "/" +
-                totalIterations + ". " + Localization.Get("builder.Processing time") + ": " + d +
-                ". " + Localization.Get("builder.Estimated time") + ": " + c);
+            TesterHost.Instance.BuilderSettings.Log(Charting.Localization2.Translate("builder.Tester.Optimization. Iteration:") + " " + b + "/" +
+                totalIterations + ". " + Charting.Localization2.Translate("builder.Processing time") + ": " + d +
+                ". " + Charting.Localization2.Translate("builder.Estimated time") + ": " + c);
             g = new BackTestingProgressInfo((int)e);
             g.OptimizationCurrentIteration = b.ToString();
             g.OptimizationTotalIteration = totalIterations.ToString();
@@ -245,12 +245,12 @@ namespace Optimization
         {
             try
             {
-                TesterHost.Instance.BuilderSettings.Log(Localization.Get("builder.Tester.Optimization started..."));
+                TesterHost.Instance.BuilderSettings.Log(Charting.Localization2.Translate("builder.Tester.Optimization started..."));
                 RaiseProgress(new BackTestingProgressInfo(0) { OptimizationCurrentIteration = "0", OptimizationTotalIteration = totalIterations.ToString() });
                 optimizationStartTicks = Utils.Now().Ticks;
                 bool isOk = optimizer.TryStartOptimization(algo, td);
-                TesterHost.Instance.BuilderSettings.Log(Localization.Get("builder.Tester.Optimization finished.") + " " +
-                    Localization.Get("builder.Processing time") + ": " +
+                TesterHost.Instance.BuilderSettings.Log(Charting.Localization2.Translate("builder.Tester.Optimization finished.") + " " +
+                    Charting.Localization2.Translate("builder.Processing time") + ": " +
                     Utils.FormatTimeSpan(Utils.Now() - startTime, TimePeriodsStringFormat.SHORT_ALL_PERIODS));
                 RaiseProgress(new BackTestingProgressInfo(0) { OptimizationCurrentIteration = totalIterations.ToString(), OptimizationTotalIteration = totalIterations.ToString() });
                 return isOk;
@@ -262,7 +262,7 @@ namespace Optimization
             }
             catch (Exception tx)
             {
-                ShowMessage(Localization.Get("builder.Tester.Error during the optimization!"), PlacementInfo.ErrorCaption());
+                ShowMessage(Charting.Localization2.Translate("builder.Tester.Error during the optimization!"), PlacementInfo.ErrorCaption());
                 Utils.LogException("Error {0} during the optimization!", new object[] { tx.Message });
                 this.AbortOptimization();
                 return false;
@@ -288,7 +288,7 @@ namespace Optimization
                 var p = paramUpdate.Parameter;
                 if (paramUpdate.Enabled && p.Min > p.Max)
                 {
-                    string msg = string.Format("{0} (\"{1}\")", Localization.Get("optimizator.invalidbounds"), p.DisplayName);
+                    string msg = string.Format("{0} (\"{1}\")", Charting.Localization2.Translate("optimizator.invalidbounds"), p.DisplayName);
                     ShowMessage(msg, PlacementInfo.WarningCaption());
                     return false;
                 }
@@ -298,11 +298,11 @@ namespace Optimization
             {
                 if (item.OptimizerItems.Count > 0)
                 {
-                    ShowMessage(Localization.Get("optimizator.noparameterschecked"), PlacementInfo.WarningCaption());
+                    ShowMessage(Charting.Localization2.Translate("optimizator.noparameterschecked"), PlacementInfo.WarningCaption());
                 }
                 else
                 {
-                    ShowMessage(Localization.Get("optimizator.noparameters"), PlacementInfo.WarningCaption());
+                    ShowMessage(Charting.Localization2.Translate("optimizator.noparameters"), PlacementInfo.WarningCaption());
                 }
                 return false;
             }
@@ -316,7 +316,7 @@ namespace Optimization
             }
             if (item.Targets.Count > 0 && totalPeriod == 0)
             {
-                ShowMessage(Localization.Get("optimizator.noTargetParameters"), PlacementInfo.WarningCaption());
+                ShowMessage(Charting.Localization2.Translate("optimizator.noTargetParameters"), PlacementInfo.WarningCaption());
                 return false;
             }
             return true;
@@ -366,21 +366,21 @@ namespace Optimization
         {
             try
             {
-                TesterHost.Instance.BuilderSettings.Log(Localization.Get("builder.Tester.Walk Forward testing started..."));
+                TesterHost.Instance.BuilderSettings.Log(Charting.Localization2.Translate("builder.Tester.Walk Forward testing started..."));
                 isWalkForward = true;
                 List<WalkForwardPeriod> periods = WalkForwardTester.BuildPeriods(td, item);
                 if (periods.Count == 0)
                 {
-                    ShowMessage(Localization.Get("optimizer.noperiods"), PlacementInfo.ErrorCaption());
+                    ShowMessage(Charting.Localization2.Translate("optimizer.noperiods"), PlacementInfo.ErrorCaption());
                     return false;
                 }
                 // GetOptimizationElapsedTicks measures from here, after the periods are built.
                 optimizationStartTicks = Utils.Now().Ticks;
                 bool isOk = this.walkForward.RunWalkForward(algo, td, periods);
-                TesterHost.Instance.BuilderSettings.Log(Localization.Get("builder.Tester.Walk Forward testing finished."));
+                TesterHost.Instance.BuilderSettings.Log(Charting.Localization2.Translate("builder.Tester.Walk Forward testing finished."));
                 if (!isOk)
                 {
-                    ShowMessage(Localization.Get("optimizer.noperiods"), PlacementInfo.ErrorCaption());
+                    ShowMessage(Charting.Localization2.Translate("optimizer.noperiods"), PlacementInfo.ErrorCaption());
                 }
                 return isOk;
             }

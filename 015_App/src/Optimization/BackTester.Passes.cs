@@ -43,12 +43,6 @@ namespace Optimization
             return AlgorithmCopy != null;
         }
 
-        /// <summary>The optimization has ended: the test is completed and its progress reset.</summary>
-        internal void FinishOptimization()
-        {
-            AbortOptimization();
-        }
-
         /// <summary>
         /// Ends a walk-forward re-test: RunTest of a pass only requests the window's quotes and leaves the strategy off its
         /// bars, so the strategy, with the inputs set for it, joins its bars and the quotes are replayed to it as a back

@@ -316,7 +316,7 @@ namespace Optimization
             }
             if (!a)
             {
-                ShowMessage(Localization.Get("builder.needupdate"), PlacementInfo.ErrorCaption());
+                ShowMessage(Charting.Localization2.Translate("builder.needupdate"), PlacementInfo.ErrorCaption());
             }
             return a;
         }
@@ -728,7 +728,7 @@ namespace Optimization
                 {
                     // Both documents are tried in turn, so when both exist the test document's
                     // chart is the one kept.
-                    foreach (var indadm in new DocumentVariantTwo[] { addonsInfo.ChartBackTesterPanel, addonsInfo.BackTesterPanel })
+                    foreach (var indadm in new DocumentVariantTwo[] { addonsInfo.BackTesterPanel, addonsInfo.BackTesterPanel })
                     {
                         if (indadm != null)
                         {
@@ -746,7 +746,7 @@ namespace Optimization
                 startTime = Utils.Now();
                 if (testData == null || testData.Items.Count == 0)
                 {
-                    ShowMessage(Localization.Get("builder.NotEnoughData"), PlacementInfo.ErrorCaption());
+                    ShowMessage(Charting.Localization2.Translate("builder.NotEnoughData"), PlacementInfo.ErrorCaption());
                     return false;
                 }
                 testerQuoteCache.ResetCaches(false);
@@ -907,7 +907,7 @@ namespace Optimization
                 {
                     var inst = (sourceCache != null) ? sourceCache.Instruments.FindInstrument(lastTestedInstrument.InstrumentDescription) : null;
                     totalQuotes = requestId;
-                    TesterHost.Instance.BuilderSettings.Log(Localization.Get("builder.Tester.Testing strategy") + 
+                    TesterHost.Instance.BuilderSettings.Log(Charting.Localization2.Translate("builder.Tester.Testing strategy") + 
                                    " '" + strat.Name + "' on " + (inst?.DisplayName ?? lastTestedInstrument.InstrumentDescription.Serialize()) + "...");
                     RaiseProgress(new BackTestingProgressInfo(0));
                 }
@@ -922,11 +922,11 @@ namespace Optimization
                     // not-enough-data message is shown.
                     if (testData.StartTime > testData.EndTime)
                     {
-                        ShowMessage(Localization.Get("builder.NotEnoughData.Date"), PlacementInfo.ErrorCaption());
+                        ShowMessage(Charting.Localization2.Translate("builder.NotEnoughData.Date"), PlacementInfo.ErrorCaption());
                     }
                     else
                     {
-                        ShowMessage(Localization.Get("builder.NotEnoughData"), PlacementInfo.ErrorCaption());
+                        ShowMessage(Charting.Localization2.Translate("builder.NotEnoughData"), PlacementInfo.ErrorCaption());
                     }
                     // Only an optimization pass returns here. A backtest with no quotes still
                     // logs, resets and stops below.
@@ -953,11 +953,11 @@ namespace Optimization
                 {
                     processingTime = "1s";
                 }
-                string message = Localization.Get("builder.Testing") + " '" + strat.Name +
-                                 "' " + Localization.Get("builder.finished") + ".";
-                message += " " + Localization.Get("builder.Processed bars") + ": " +
+                string message = Charting.Localization2.Translate("builder.Testing") + " '" + strat.Name +
+                                 "' " + Charting.Localization2.Translate("builder.finished") + ".";
+                message += " " + Charting.Localization2.Translate("builder.Processed bars") + ": " +
                                  resultData.Count + ".";
-                message += " " + Localization.Get("builder.Processing time") + ": " +
+                message += " " + Charting.Localization2.Translate("builder.Processing time") + ": " +
                            processingTime + ".";
                 // resultData.Count has already been read into the message before these resets.
                 testerDataCache.ResetCaches();
@@ -1445,7 +1445,7 @@ namespace Optimization
                         {
                             probe.Quote1Message = null;
                         }
-                        testUnitStrategy.PrintMessage(Localization.Get("Panels.BackTester.EmptyBalance"), true);
+                        testUnitStrategy.PrintMessage(Charting.Localization2.Translate("Panels.BackTester.EmptyBalance"), true);
                         testUnitStrategy.Mode = TradingStrategy.ModeOff;
                     }
                     // Finish is called only when the generator runs dry or the balance is empty. A
@@ -2317,14 +2317,14 @@ namespace Optimization
                 try
                 {
                     var curAO = TesterWorkspace.Current;
-                    if (curAO.ChartBackTesterPanel == null)
+                    if (curAO.BackTesterPanel == null)
                     {
                         return eventCancelArgs;
                     }
                     var dels = AddScriptEvent.GetInvocationList();
                     for (int i = 0; curAO != null && i < dels.Length; i++)
                     {
-                        if (dels[i].Target == curAO.ChartBackTesterPanel)
+                        if (dels[i].Target == curAO.BackTesterPanel)
                         {
                             dels[i].DynamicInvoke(new object[] { this, eventCancelArgs });
                         }
@@ -2495,7 +2495,7 @@ namespace Optimization
                         testUnitStrategy.VisualizeBacktesting = addonsInfo == null || addonsInfo.VisualizeBacktesting;
                         try
                         {
-                            TesterHost.Instance.BuilderSettings.Log(Localization.Get("builder.Tester.Loading history..."));
+                            TesterHost.Instance.BuilderSettings.Log(Charting.Localization2.Translate("builder.Tester.Loading history..."));
                             loadingHistory = true;
                             // The loading-history events are raised only for a backtest without
                             // update-immediately.
@@ -2514,7 +2514,7 @@ namespace Optimization
                             {
                                 this.RaiseLoadingHistoryEnded();
                             }
-                            TesterHost.Instance.BuilderSettings.Log(Localization.Get("builder.Tester.Cancelled by user..."));
+                            TesterHost.Instance.BuilderSettings.Log(Charting.Localization2.Translate("builder.Tester.Cancelled by user..."));
                         }
                         item.TestedStrategy = testUnitStrategy;
                         if (addonsInfo != null)
@@ -2532,7 +2532,7 @@ namespace Optimization
                         {
                             if (optAlgo == null)
                             {
-                                this.ShowMessage(Localization.Get("optimizer.nostrategies"), PlacementInfo.ErrorCaption());
+                                this.ShowMessage(Charting.Localization2.Translate("optimizer.nostrategies"), PlacementInfo.ErrorCaption());
                                 return false;
                             }
                             if (IsTestRunning)
@@ -2582,10 +2582,10 @@ namespace Optimization
             var allDesc = TradeHistory.TradeApplication.Instance.TradeManager;
             var tt = item.TimeFrameInfo;
             // useOnlyTrades holds only for history type 4.
-            bool useOnlyTrades = item.MainInstrument.DefaultChartHistoryType == 4;
+            bool useOnlyTrades = item.Instrument.DefaultChartHistoryType == 4;
             CashItem nogChart = null;
             var history = new List<CashItem>(
-                    LoadHistories(item, tt, item.MainInstrument.DefaultChartHistoryType, allDesc, mthost, item.MainInstrument,
+                    LoadHistories(item, tt, item.Instrument.DefaultChartHistoryType, allDesc, mthost, item.Instrument,
                     item.FromDate, item.ToDate, item.Range == RangeType.Custom,
                     BuilderSettings.RangeToDays(item.Range),
                     LoadingHistoryProgress
@@ -2598,9 +2598,9 @@ namespace Optimization
                 // An additional instrument with history type 0 takes the main instrument's type.
                 if (loadType == 0)
                 {
-                    loadType = item.MainInstrument.DefaultChartHistoryType;
+                    loadType = item.Instrument.DefaultChartHistoryType;
                 }
-                if (loadType == 1 && item.MainInstrument.DefaultChartHistoryType == 1000)
+                if (loadType == 1 && item.Instrument.DefaultChartHistoryType == 1000)
                 {
                     loadType = 1000; //get both trades and quotes for the ask/bid additional instrument
                 }
@@ -2661,7 +2661,7 @@ namespace Optimization
             LoadingProgressHandler LoadingHistoryProgress)
         {
             int periodId = info.Period;
-            TesterHost.Instance.BuilderSettings.Log(Localization.Get("builder.Tester.Loading history") +
+            TesterHost.Instance.BuilderSettings.Log(Charting.Localization2.Translate("builder.Tester.Loading history") +
                 " " + ins.ShortName + " " + info.ToString());
             if (LoadingHistoryProgress != null)
             {

@@ -489,22 +489,22 @@ namespace Optimization
             PropertyItem prop = null;
 
             prop = new PropertyItem("Name", getInfo.Name, 3, "property.appearance");
-            prop.SetSummary(Localizer.GetString("builder.mainform.name"));
+            prop.SetSummary(Charting.Localization2.Translate("builder.mainform.name"));
             pp.Add(prop);
             prop = new PropertyItem("Version", getInfo.Version, 3, "property.appearance");
-            prop.SetSummary(Localizer.GetString("builder.mainform.version"));
+            prop.SetSummary(Charting.Localization2.Translate("builder.mainform.version"));
             pp.Add(prop);
             prop = new PropertyItem("property.Author", getInfo.Author, 3, "property.appearance");
-            prop.SetSummary(Localizer.GetString("builder.mainform.author"));
+            prop.SetSummary(Charting.Localization2.Translate("builder.mainform.author"));
             pp.Add(prop);
             prop = new PropertyItem("property.Company", getInfo.Company, 3, "property.appearance");
-            prop.SetSummary(Localizer.GetString("builder.mainform.company"));
+            prop.SetSummary(Charting.Localization2.Translate("builder.mainform.company"));
             pp.Add(prop);
             prop = new PropertyItem("Comments", getInfo.Comments, 3, "property.appearance");
-            prop.SetSummary(Localizer.GetString("builder.mainform.comments"));
+            prop.SetSummary(Charting.Localization2.Translate("builder.mainform.comments"));
             pp.Add(prop);
             prop = new PropertyItem("Copyright", getInfo.Copyright, 3, "property.appearance");
-            prop.SetSummary(Localizer.GetString("builder.mainform.copyrights"));
+            prop.SetSummary(Charting.Localization2.Translate("builder.mainform.copyrights"));
             pp.Add(prop);
             PropertyBag pe = new PropertyBag(pp);
 

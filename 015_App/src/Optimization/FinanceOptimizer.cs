@@ -218,7 +218,7 @@ namespace Optimization {
 				evaluationCount++;
 				arrayList2[v] = evaluationCount;
 				filePerformance.Values[33] = (filePerformance.ResultIndex = backTestSettings.SelectedResultIndex.ToString());
-				var optimizationRow = new OptimizationRow(filePerformance, Core2.AppContext.AppSession().GetStatistics());
+				var optimizationRow = new OptimizationRow(filePerformance, Core2.AppContext.AppSession().GetSettings());
 				filePerformance.OptimizationResult = optimizationRow;
 				filePerformance.Save();
 				if (runner.DeferResults) {
@@ -252,11 +252,11 @@ namespace Optimization {
 				case Target.ProfitFactor:
 					return report.ProfitFactor[StatisticRowType.All];
 				case Target.PayoffRatio:
-					return report.PayoffRatio[StatisticRowType.All];
+					return report.WinLossRatio[StatisticRowType.All];
 				case Target.ExpectedPayoff:
-					return report.ExpectedPayoff[StatisticRowType.All];
+					return report.AverageProfit[StatisticRowType.All];
 				case Target.MaxDrawDown:
-					return report.MaxDrawdown;
+					return report.MaximalDrawdown;
 				case Target.GrossProfit:
 					return report.GrossProfit[StatisticRowType.All];
 				case Target.AverageProfit:
@@ -268,7 +268,7 @@ namespace Optimization {
 				case Target.SharpeRatio:
 					return report.SharpeRatio[StatisticRowType.All];
 				case Target.RelDrawDown:
-					return report.RelDrawdown;
+					return report.RelativeDrawdown;
 				case Target.Trades:
 					return report.NumberOfTrades[StatisticRowType.All];
 				case Target.WinLossRatio:
@@ -371,7 +371,7 @@ namespace Optimization {
 			var ns = sa.Settings;
 			string text = ns != null && ns.Template != null ? ns.Template.Name : ((CStrategyProxy)strategy).Title;
 			var performance = new BacktestResult(strategy, text, resultValue, id, new TimeSpan(sa.GetElapsedTicks()), (ns != null) ? ns.SelectedResultIndex.ToString() : null, parametersList, sa.DeferResults, mode, serialize);
-			var optimizationRow = new OptimizationRow(performance, Core2.AppContext.AppSession().GetStatistics());
+			var optimizationRow = new OptimizationRow(performance, Core2.AppContext.AppSession().GetSettings());
 			performance.OptimizationResult = optimizationRow;
 			if (ns != null) {
 				performance.DataSource = ns.DataSource;

@@ -108,7 +108,7 @@ namespace Optimization
             else
             {
                 if (tester != null)
-                    tester.FinishOptimization();
+                    tester.AbortOptimization();
                 return false;
             }
         }//TryStartOptimization(..)
@@ -173,7 +173,7 @@ namespace Optimization
             // Not finished here when canceled, because the stop path already ran, or in batch
             // mode.
             if (tester != null && !parameters.IsCancelled && !tester.IsWalkForward)
-                tester.FinishOptimization();
+                tester.AbortOptimization();
         }//RunOptimization(..)
         /// <summary>Represents a matrix as a view</summary>
         /// <remarks>Counterpart of <see cref="ApplyMatrixXml"/></remarks>

@@ -62,11 +62,6 @@ namespace Optimization
             get { return isRunning; }
         }
 
-        internal bool IsActive
-        {
-            get { return isRunning; }
-        }
-
         /// <summary>True once a run has ended by itself; a new run or Reset clears it.</summary>
         internal bool IsCompleted
         {
@@ -115,33 +110,7 @@ namespace Optimization
         /// <summary>The module the run executes, the debugger's current module.</summary>
         internal Indicators.ScriptIndicator CurrentModule { get; set; }
 
-        /// <summary>The debugging session of the runner (one for its whole life).</summary>
-        internal DebugSession Session
-        {
-            get { return session; }
-        }
-
-        internal DebugSession CurrentSession
-        {
-            get { return session; }
-        }
-
-        internal DebugSession Debugger
-        {
-            get { return session; }
-        }
-
-        internal DebugSession DebugSettings
-        {
-            get { return session; }
-        }
-
         internal DebugSession AppState
-        {
-            get { return session; }
-        }
-
-        internal DebugSession Analyzer
         {
             get { return session; }
         }

@@ -235,7 +235,7 @@ namespace Optimization
 			// Total must match EstimateIterationCount: (iterations + 1) per period.
 			var total = (algorithmTester.TotalIterations + 1) * currentPeriods.Count;
  
-			Builder.BuilderManager.Instance.BuilderSettings.Log(Localization.Localizer.Get("builder.Walk Forwarding. Iteration:") + " " + finishedCount + "/" + total);
+			Builder.BuilderManager.Instance.BuilderSettings.Log(Charting.Localization2.Translate("builder.Walk Forwarding. Iteration:") + " " + finishedCount + "/" + total);
  
 			var BacktestData = new BackTestingProgressInfo(0);
 			// Integer percent, truncated; for example 7 of 204 finished gives 3.

@@ -88,14 +88,14 @@ namespace OptionTrading
             optionTrader.__n4a956029b3545e23c739f94c(InstrumentDayBarMsg);
             optionTrader.__n41f4210bc4b83a78fd3cb663(LoadParmChanged);
             optionTrader.__n26c75a7ec5dd7051240b43b4(OnPmTypeChanged);
-            optionTrader.__n84678bd7f9e860ebdd277506.TwYB(new global::Trading.Orders.PaperHandler(onPaperExecute_Quote3Method));
-            optionTrader.__n84678bd7f9e860ebdd277506.VQYB(new global::Trading.Orders.PaperQuoteHandler(onPaperExecute_Quote1Method));
-            optionTrader.__n84678bd7f9e860ebdd277506.UgYB(new global::Trading.Orders.PaperHandler(OnPaperExecute_TtusType));
+            optionTrader.PaperPositionCache.TwYB(new global::Trading.Orders.PaperHandler(onPaperExecute_Quote3Method));
+            optionTrader.PaperPositionCache.VQYB(new global::Trading.Orders.PaperQuoteHandler(onPaperExecute_Quote1Method));
+            optionTrader.PaperPositionCache.UgYB(new global::Trading.Orders.PaperHandler(OnPaperExecute_TtusType));
             strikeTable = new QuickTable();
-            strikeTable.BindTable(new StrikePriceItem(null, null, Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e()), null);
+            strikeTable.BindTable(new StrikePriceItem(null, null, Core2.AppContext.AppSession().GetSettings()), null);
             // Column 0 is hidden; column 1 is the visible strike column styled here.
-            strikeTable.tableColumns[1].avxx = DataGridViewContentAlignment.MiddleCenter;
-            strikeTable.tableColumns[1].ram = new StrikeColumnStyle();
+            strikeTable.tableColumns[1].CellAlignment = DataGridViewContentAlignment.MiddleCenter;
+            strikeTable.tableColumns[1].CellRenderer = new StrikeColumnStyle();
             strikeTable.qdt = false;
             strikeTable.Dock = DockStyle.Fill;
             strikeTable.HeaderVisible = true;
@@ -110,14 +110,14 @@ namespace OptionTrading
             strikeTable.SelectionChanged += new EventHandler(Table_SelectionChanged);
             strikesPanel.Controls.Add(strikeTable);
             scrollBar.HandleCreated += Scrollbar_HandleCreated;
-            scrollBar.__ncaccfa215ced7e115a6647bd(Scrollbar_ValueChanged);
+            scrollBar.SubscribeValueChanged(Scrollbar_ValueChanged);
             overlayPanel = new Controls2.__n6837ac807bbada3d996f00c6();
             overlayPanel.Visible = false;
             overlayPanel.Paint += NoData_Paint;
-            overlayPanel.__nf78f89b6e3e1d3fc84699423.__n08068ad98770b287471f0e69 = true;
-            overlayPanel.__ne04d7dbf055c54bfc94f7b29.__n08068ad98770b287471f0e69 = true;
-            overlayPanel.__n2013f7e71ba1c2b931b3e64f.__n08068ad98770b287471f0e69 = true;
-            overlayPanel.__n8dd2cb621a06dbc3dee22405.__n08068ad98770b287471f0e69 = true;
+            overlayPanel.TopSeparator.__n08068ad98770b287471f0e69 = true;
+            overlayPanel.BorderDescription.__n08068ad98770b287471f0e69 = true;
+            overlayPanel.__nfaa4e15618e18234eb41faca.__n08068ad98770b287471f0e69 = true;
+            overlayPanel.BottomSeparator.__n08068ad98770b287471f0e69 = true;
             this.Controls.Add(overlayPanel);
         }
 
@@ -154,7 +154,7 @@ namespace OptionTrading
             PricingLibrary.SeriesItem item = playListIndexes.Count > 0 ? playListIndexes[0] : optionTrader.__nb05cd79731d106b710779472.__n9fa38136a7a5e1a5795909be().Count > 0 ? optionTrader.__nb05cd79731d106b710779472.__n9fa38136a7a5e1a5795909be()[0] : null;
             if (item != null)
             {
-                ComboBoxHelper.gfp(seriesComboBox, item);
+                ComboBoxHelper.SelectItem(seriesComboBox, item);
             }
         }
 
@@ -194,7 +194,7 @@ namespace OptionTrading
             strikeTable.ResetRows();
             foreach (StrikePriceSettings strike in optionTrader.__n63a6b2419ddbf7d5b3edf41e(PricingLibrary.__n8e48442c7f2368d0b70ffae1.__nc4ecb2b206252f90abfd9359, PricingLibrary.__nc04e75d718285a2c8476035a.__nf3968d99e705275792ba9632))
             {
-                strikeTable.GetOrCreateRow(new StrikePriceItem(optionTrader.GetUnderlying(), strike, Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e()));
+                strikeTable.GetOrCreateRow(new StrikePriceItem(optionTrader.GetUnderlying(), strike, Core2.AppContext.AppSession().GetSettings()));
             }
         }
 
@@ -302,7 +302,7 @@ namespace OptionTrading
         /// </summary>
         private void InstrumentDayBarMsg(InstrumentDayBarMessage idbm)
         {
-            GAIB instrument = Core2.AppContext.AppSession().AccountData.__nd46f66c1183f27a705a3e7aa().GetInstrumentByTradableIdRouteId(idbm.TradableId, idbm.QuoteRouteId);
+            GAIB instrument = Core2.AppContext.AppSession().AccountData.GetInstrumentCache().GetInstrumentByTradableIdRouteId(idbm.TradableId, idbm.QuoteRouteId);
             if (instrument == null)
             {
                 return;
@@ -318,7 +318,7 @@ namespace OptionTrading
             TableRow row = chain.agvq.FindRow(key);
             if (row != null)
             {
-                row.updateItem(row.rjr);
+                row.updateItem(row.Item);
                 chain.agvq.RequestRepaint();
             }
         }
@@ -437,7 +437,7 @@ namespace OptionTrading
                 QuickTable table = sourceTable == callTable.agvq ? putTable.agvq : callTable.agvq;
                 for (int a = 0; a < sourceTable.tableColumns.Count; a++)
                 {
-                    table.tableColumns[a].qyo = sourceTable.tableColumns[a].qyo;
+                    table.tableColumns[a].DisplayIndex = sourceTable.tableColumns[a].DisplayIndex;
                     table.tableColumns[a].Visible = sourceTable.tableColumns[a].Visible;
                 }
 
@@ -627,12 +627,12 @@ namespace OptionTrading
         {
             // If the quote's own route finds nothing, the lookup is retried with the same tradable
             // id on the alternate route, when one exists.
-            GAIB instrument = Core2.AppContext.AppSession().AccountData.__nd46f66c1183f27a705a3e7aa().GetInstrumentByTradableIdRouteId(qm.TradableId, qm.QuoteRouteId);
+            GAIB instrument = Core2.AppContext.AppSession().AccountData.GetInstrumentCache().GetInstrumentByTradableIdRouteId(qm.TradableId, qm.QuoteRouteId);
             if (instrument == null)
             {
                 if (optionTrader?.GetUnderlier() != null)
                 {
-                    instrument = Core2.AppContext.AppSession().AccountData.__nd46f66c1183f27a705a3e7aa().GetInstrumentByTradableIdRouteId(qm.TradableId, optionTrader.GetUnderlier().RouteId);
+                    instrument = Core2.AppContext.AppSession().AccountData.GetInstrumentCache().GetInstrumentByTradableIdRouteId(qm.TradableId, optionTrader.GetUnderlier().RouteId);
                 }
             }
 
@@ -651,8 +651,8 @@ namespace OptionTrading
             TableRow row = chain.agvq.FindRow(key);
             if (row != null)
             {
-                ((OptionExpDateItem)row.rjr).ApplyQuote(qm);
-                row.updateItem(row.rjr);
+                ((OptionExpDateItem)row.Item).ApplyQuote(qm);
+                row.updateItem(row.Item);
                 chain.agvq.RequestRepaint();
             }
         }
@@ -705,14 +705,14 @@ namespace OptionTrading
                     {
                         foreach (TableRow row in strikeTable.Rows)
                         {
-                            StrikePriceItem rowData = row.rjr as StrikePriceItem;
+                            StrikePriceItem rowData = row.Item as StrikePriceItem;
                             if (rowData != null && atmStrikes.Contains(rowData.StrikePrice))
                             {
-                                row.rjl[1, true].avxg = Core2.AppContext2.Current2().ThemeColors.Colors.OptionTraderClassicControl_AtmStrikeCellColor;
+                                row.Cells[1, true].BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.OptionTraderClassicControl_AtmStrikeCellColor;
                             }
                             else
                             {
-                                row.rjl[1, true].avxg = Core2.AppContext2.Current2().ThemeColors.Colors.OptionTraderClassicControl_StrikeCellColor;
+                                row.Cells[1, true].BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.OptionTraderClassicControl_StrikeCellColor;
                             }
                         }
 
@@ -779,9 +779,9 @@ namespace OptionTrading
             // The value is reset to 0 before the range is changed, so it cannot sit outside the
             // new range.
             scrollBar.Value = 0;
-            scrollBar.__nb1bffdd0c504bb64cfaac8ed(visibleRowsCount);
-            scrollBar.__n4681df32580fc8bad162b1ae(1);
-            scrollBar.__nd277ad38fb4c68d84736a225(1);
+            scrollBar.SetMaximum(visibleRowsCount);
+            scrollBar.SetLargeChange(1);
+            scrollBar.SetSmallChange(1);
             if (centerScroll)
             {
                 UpdateTableScrollPositions();
@@ -822,7 +822,7 @@ namespace OptionTrading
                     // Shifts back by half the rows not covered by ScrollRange. With index 50, 40
                     // rows whose rjf is set and a ScrollRange of 25: 50 - (40 - 25) / 2 = 50 - 7 =
                     // 43. The result is then clamped to the two scrollbar bounds.
-                    num -= (strikeTable.Rows.Count((TableRow x) => x.rjf) - strikeTable.ScrollRange) / 2;
+                    num -= (strikeTable.Rows.Count((TableRow x) => x.Visible) - strikeTable.ScrollRange) / 2;
                     if (num < 0)
                     {
                         scrollBar.Value = scrollBar.__n0f6a3e384c5018c4ec3a803a();
@@ -846,15 +846,15 @@ namespace OptionTrading
             ThemeColors colors = Core2.AppContext2.Current2().ThemeColors.Colors;
             strikeTable.ThemeChanged();
             strikeTable.HeaderBackColor = (strikeTable.AlternateRowBackColor = colors.OptionTraderClassicControl_TableStrikes_RowBackColor);
-            strikeTable.tableColumns[0].avxu = (strikeTable.tableColumns[1].avxu = colors.ContentColor);
+            strikeTable.tableColumns[0].ForeColor = (strikeTable.tableColumns[1].ForeColor = colors.ContentColor);
             strikeTable.SeparatorColor = colors.OptionTraderClassicControl_TableStrikes_TableBorderColor;
             callTable?.ThemeChanged();
             putTable?.ThemeChanged();
             overlayPanel.BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.TableBackcolor;
-            overlayPanel.__nf78f89b6e3e1d3fc84699423.__n5af0f2a8e480de977ad8b5f6(colors.TableGridColor);
-            overlayPanel.__ne04d7dbf055c54bfc94f7b29.__n5af0f2a8e480de977ad8b5f6(colors.TableGridColor);
-            overlayPanel.__n2013f7e71ba1c2b931b3e64f.__n5af0f2a8e480de977ad8b5f6(colors.TableGridColor);
-            overlayPanel.__n8dd2cb621a06dbc3dee22405.__n5af0f2a8e480de977ad8b5f6(colors.TableGridColor);
+            overlayPanel.TopSeparator.__n5af0f2a8e480de977ad8b5f6(colors.TableGridColor);
+            overlayPanel.BorderDescription.__n5af0f2a8e480de977ad8b5f6(colors.TableGridColor);
+            overlayPanel.__nfaa4e15618e18234eb41faca.__n5af0f2a8e480de977ad8b5f6(colors.TableGridColor);
+            overlayPanel.BottomSeparator.__n5af0f2a8e480de977ad8b5f6(colors.TableGridColor);
             // Setting the flag makes the next ApplyPendingUpdates repaint the strike cell colours
             // with the new theme.
             quotesChanged = true;
@@ -1001,9 +1001,9 @@ namespace OptionTrading
             optionTrader.__n849330a73ee0c39afef50dfe(InstrumentDayBarMsg);
             optionTrader.__n1a06baefa67f60cfe5d6c9e8(LoadParmChanged);
             optionTrader.__n23b2d91b84550b16e5e97e1e(OnPmTypeChanged);
-            optionTrader.__n84678bd7f9e860ebdd277506.UAYB(new global::Trading.Orders.PaperHandler(onPaperExecute_Quote3Method));
-            optionTrader.__n84678bd7f9e860ebdd277506.VgYB(new global::Trading.Orders.PaperQuoteHandler(onPaperExecute_Quote1Method));
-            optionTrader.__n84678bd7f9e860ebdd277506.UwYB(new global::Trading.Orders.PaperHandler(OnPaperExecute_TtusType));
+            optionTrader.PaperPositionCache.UAYB(new global::Trading.Orders.PaperHandler(onPaperExecute_Quote3Method));
+            optionTrader.PaperPositionCache.VgYB(new global::Trading.Orders.PaperQuoteHandler(onPaperExecute_Quote1Method));
+            optionTrader.PaperPositionCache.UwYB(new global::Trading.Orders.PaperHandler(OnPaperExecute_TtusType));
             optionTrader = null;
             if (disposing && extraDisposable != null)
             {

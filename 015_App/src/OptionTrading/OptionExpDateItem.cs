@@ -136,7 +136,7 @@ namespace OptionTrading
 				// The cross rate converts the instrument's currency into the account's default
 				// asset. With no data cache the rate is taken as 1.0, so the value stays in the
 				// instrument's own currency.
-				double crossPrice = ((CachedInstrument)gaib).DataCache?.CrossRateProvider.GetCrossPrice(gaib.Exp2, this.optionTrader.GetAccount().assetBalanceDefault.Asset.Name, PriceSource2.Account, RateMode.All, null, null) ?? 1.0;
+				double crossPrice = ((CachedInstrument)gaib).DataCache?.CrossRates.GetCrossPrice(gaib.Exp2, this.optionTrader.GetAccount().assetBalanceDefault.Asset.Name, PriceSource2.Account, RateMode.All, null, null) ?? 1.0;
 				// Stock-quoted instruments use the lot size as the multiplier. For example, last
 				// 1.5 × lot 100 × cross 0.9 gives 135.
 				double num2 = (gaib.QuotingType == QuotingType.Stock) ? gaib.LotSize : IPosition.GetContractFactor(gaib);
@@ -323,7 +323,7 @@ namespace OptionTrading
 				// Depending on a session setting, the position is shown either in lots as stored
 				// or in units. Lots are multiplied by lot size in decimal so products like 3 × 0.1
 				// come out exact.
-				double num2 = Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__n2e956e9cfed586ad4f1a10a1() ? this.akin.Amount : ((double)((Decimal)this.akin.Amount * (Decimal)this.instrument.LotSize));
+				double num2 = Core2.AppContext.AppSession().GetSettings().__n2e956e9cfed586ad4f1a10a1() ? this.akin.Amount : ((double)((Decimal)this.akin.Amount * (Decimal)this.instrument.LotSize));
 				return num2 * (double)num;
 			case 4:
 				return this.CalculateGreeks().Item3;
@@ -443,7 +443,7 @@ namespace OptionTrading
 					return num.ToString();
 				}
 				ProductType productType = (this.akin == null || num == 0.0) ? InstrumentFormatter.GetDefaultProductType(this.instrument, null) : this.akin.ProductType;
-				return PriceFormatter.__ne993a624a5a629bd167f922b(this.instrument, num, Calculations.__n2e956e9cfed586ad4f1a10a1(), productType);
+				return PriceFormatter.__ne993a624a5a629bd167f922b(this.instrument, num, SessionSettings.__n2e956e9cfed586ad4f1a10a1(), productType);
 			}
 			case 4:
 				return this.FormatGreek(num);
@@ -538,7 +538,7 @@ namespace OptionTrading
 				{
 					return "---";
 				}
-				return Calculations.__nbadb628f5ede346e70c3451c(this.instrument.Level1.getLastMessageTime, ((CachedInstrument)this.instrument).DataCache).ToLongTimeString();
+				return SessionSettings.ToLocalTime(this.instrument.Level1.getLastMessageTime, ((CachedInstrument)this.instrument).DataCache).ToLongTimeString();
 			case 24:
 				if (this.instrument == null)
 				{
@@ -571,7 +571,7 @@ namespace OptionTrading
 			}
 			if (i == 3)
 			{
-				columnParams[i].Hidden = !Core2.AppContext.AppSession().AccountData.__n9d581b699a5ab479f645985c("FUNCTION_OPTION_TRADER_TEST_ON_PAPER");
+				columnParams[i].Hidden = !Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_OPTION_TRADER_TEST_ON_PAPER");
 			}
 			return columnParams[i];
 		}

@@ -52,7 +52,7 @@ namespace OptionTrading
 				{
 					return null;
 				}
-				return string.Format(Localizer.GetString("strikePrice.InfoTooltip"), underlier.DisplayName + strikeVersion);
+				return string.Format(Charting.Localization2.Translate("strikePrice.InfoTooltip"), underlier.DisplayName + strikeVersion);
 			}
 		}
 

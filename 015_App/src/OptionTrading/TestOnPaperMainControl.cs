@@ -54,7 +54,7 @@ namespace OptionTrading
             };
             Controls.Add(optionTable);
             Controls.Add(totalLabel);
-            book = optionTrader?.PaperPositions;
+            book = optionTrader?.PaperPositionCache;
             if (book != null)
             {
                 book.PaperAdded += OnPaperAdded;
@@ -114,12 +114,6 @@ namespace OptionTrading
             UpdateTotalButton();
         }
 
-        /// <summary>The totals while the papers' quotes move.</summary>
-        public void UpdateIntermediateTotal()
-        {
-            UpdateTotalButton();
-        }
-
         /// <summary>The totals line under the table.</summary>
         public void UpdateTotalButton()
         {
@@ -131,8 +125,8 @@ namespace OptionTrading
             List<PaperOrder> papers = book?.ActivePapers ?? new List<PaperOrder>();
             double net = papers.Sum(p => Signed(p, p.Amount));
             totalLabel.Text = string.Format("{0}: {1}   {2}: {3:0.####}   Delta: {4}   Gamma: {5}   Vega: {6}   Theta: {7}",
-                Localizer.GetString("panel.TestOnPaper.Papers"), papers.Count,
-                Localizer.GetString("panel.TestOnPaper.NetAmount"), net,
+                Charting.Localization2.Translate("panel.TestOnPaper.Papers"), papers.Count,
+                Charting.Localization2.Translate("panel.TestOnPaper.NetAmount"), net,
                 Sum(papers, p => p.Delta), Sum(papers, p => p.Gamma), Sum(papers, p => p.Vega), Sum(papers, p => p.Theta));
         }
 
@@ -163,7 +157,7 @@ namespace OptionTrading
 
         private PaperRowItem CreateItem(PaperOrder paper)
         {
-            return new PaperRowItem(paper, Core2.AppContext.AppSession().GetSessionSettings(), () => netAmounts);
+            return new PaperRowItem(paper, Core2.AppContext.AppSession().GetSettings(), () => netAmounts);
         }
 
         private static double Signed(PaperOrder paper, double value)

@@ -27,7 +27,7 @@ namespace OptionTrading
 			panel.Dock = DockStyle.Fill;
 			base.Controls.Add(panel);
 			PositionStore = panel.optionTable;
-			PositionStore.ToolBar = toolBar;
+			PositionStore.PopupMenu = toolBar;
 			ProcessHotkeysMenu();
 			UpdatePanelName();
 			InitializeSearchControl(null, null);
@@ -81,12 +81,12 @@ namespace OptionTrading
 			panel?.UpdateSettings(showLots);
 		}
 
-		public override string PanelHeader => Localizer.GetString("panel.Test on paper");
+		public override string PanelHeader => Charting.Localization2.Translate("panel.Test on paper");
 
 		public override void populate()
 		{
 			base.populate();
-			if (panelState == PanelState.Net)
+			if (zdd == PanelState.Net)
 			{
 				panel.SetOptionTableStyleByNetColumn();
 			}
@@ -106,7 +106,7 @@ namespace OptionTrading
 				base.UpdateTotal();
 				if (panel != null)
 				{
-					panel.UpdateIntermediateTotal();
+					panel.UpdateTotalButton();
 				}
 			}
 			catch

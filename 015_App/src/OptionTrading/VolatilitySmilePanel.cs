@@ -119,12 +119,6 @@ namespace OptionTrading
 			Invalidate();
 		}
 
-		/// <summary>Redraws what was last calculated.</summary>
-		public void UpdateView()
-		{
-			Invalidate();
-		}
-
 		public void ApplyTheme()
 		{
 			var colors = Core2.AppContext2.Current2().ThemeColors.Colors;
@@ -139,8 +133,8 @@ namespace OptionTrading
 
 		public void ApplyLocalization()
 		{
-			titleText = Localizer.GetString("OptionTraderPanel.Tab.Volatility smile");
-			noDataText = Localizer.GetString("general.N_A");
+			titleText = Charting.Localization2.Translate("OptionTraderPanel.Tab.Volatility smile");
+			noDataText = Charting.Localization2.Translate("general.N_A");
 			Invalidate();
 		}
 

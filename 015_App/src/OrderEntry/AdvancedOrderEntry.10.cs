@@ -134,13 +134,13 @@ namespace OrderEntry
             this.labelProductType.TextLineAlignment = StringAlignment.Center;
             this.disclosedQtyNumeric.DecimalPlaces = (int)1;
             this.disclosedQtyNumeric.Name = "disclosedQtyNumeric";
-            this.disclosedQtyNumeric.ShowButtons = (bool)true;
+            this.disclosedQtyNumeric.ShowControlButtons = (bool)true;
             this.disclosedQtyNumeric.Increment = (decimal)1m;
             this.disclosedQtyNumeric.CustomBorderColor = Color.Empty; // the border colour (no custom colour)
-            this.disclosedQtyNumeric.EvenOdd = com.TalnoNor.Trading.controls.AdvancedStyle.EvenOddMode.None;
-            this.disclosedQtyNumeric.DeltaArrowLayout = (decimal)1m;
+            this.disclosedQtyNumeric.EvenOddMode = com.TalnoNor.Trading.controls.AdvancedStyle.EvenOddMode.None;
+            this.disclosedQtyNumeric.ArrowIncrement = (decimal)1m;
             this.disclosedQtyNumeric.Location = new Point((int)73, (int)144);
-            this.disclosedQtyNumeric.ButtonGroupLocation = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonGroupLocation.First;
+            this.disclosedQtyNumeric.LocationStyle = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonGroupLocation.First;
             this.disclosedQtyNumeric.Margin = new System.Windows.Forms.Padding(0);
             // Disclosed quantity accepts values from 0 up to 1,000,000,000, stepping by 1 with the
             // arrow buttons.

@@ -60,12 +60,12 @@ namespace OrderEntry
             this.otherTradingAllowed = true;
             this.settingEnabled18 = true;
             this.settingEnabled19 = true;
-            this.instanceId = GuidFactory.NewId();
+            this.instanceId = GuidFactory.NewGuid();
             this.app = app;
             this.sessionSettings = sessionSettings;
             this.OrderEntryState = new OrderBuilder(this.app);
             this.OrderEntryState.SetConfirmationHandler(this.ConfirmOrderForAccounts);
-            this.OrderEntryState.SetOrderFilter(OrderTypeFilter.CheckOrder);
+            this.OrderEntryState.SetOrderFilter(OrderTypeFilter.ShowOrderDialog);
             this.OrderEntryState.SetBlockHandler(this.SetControlsBlocked);
             // Session settings may be null, for example when the control is created through the
             // parameterless constructor path. In that case settings changes are not tracked.
@@ -94,15 +94,15 @@ namespace OrderEntry
             // Silent mode is set before the quantity style and other inputs are wired, which keeps
             // setup from raising order-state notifications.
             this.OrderEntryState.SetSilentMode(true);
-            this.Font = AppContext2.Current2().GetFontProvider().GetDefaultFont();
+            this.Font = AppContext2.Current2().GetFonts().GetDefaultFont();
             this.UpdateQuantityStyle(DefaultValueUpdate.None, false);
             this.lotsInput.IsQuantityEnabled = true;
-            this.lotsInput.IsRiskEnabled = false;
-            this.lotsInput.DataValuesChanged += this.OnQuantityChanged;
-            this.lotsInput.ValueChanged += this.OnSubmitStateChanged;
-            this.lotsInput.QuantityTypeChanged += this.QtyControl_QuantityTypeChanged;
-            this.lotsInput.OrderTypeChanged += this.HandleAccountErrorState;
-            this.lotAmountInput.SetValidationEnabled(true);
+            this.lotsInput.IsCalculatorEnabled = false;
+            this.lotsInput.InputValidated += this.OnQuantityChanged;
+            this.lotsInput.InputValidated += this.OnSubmitStateChanged;
+            this.lotsInput.TypeChanged += this.QtyControl_QuantityTypeChanged;
+            this.lotsInput.TypeChanged += this.HandleAccountErrorState;
+            this.lotAmountInput.SetHasErrorTooltip(true);
             this.lotAmountInput.SetShowSpinButtons(false);
             NumericInput input = this.lotAmountInput;
             // The handler is appended to the existing delegate rather than replacing it, so
@@ -132,7 +132,7 @@ namespace OrderEntry
             this.lotsInput.TabIndex = 6;
             base.Controls.Add(this.lotsInput);
             this.InitializeSLTPControl(this.SLTPMode);
-            this.placeButton.Style = AdvancedButtonStyle.Buy;
+            this.submitButton.Style = AdvancedButtonStyle.Buy;
             this.OrderEntryState.SetCancelRequest(new CancelRequest());
             this.CancelRequestObject.SetCompletedHandler(this.RefreshControlsSafely);
             base.Height = 600;
@@ -153,7 +153,7 @@ namespace OrderEntry
             Core2.AppContext.AppSession().AccountData.AddDataChangedHandler(this.OnDataChanged);
             this.Localize();
             // The risk details control is shown only when a localized label exists for it.
-            bool visible = !Localizer.IsMissing("panel.newOrderEntry.riskDetailsLabel");
+            bool visible = !Localizer.IsHidden("panel.newOrderEntry.riskDetailsLabel");
             this.slideLimitRiskDetailsControl.Visible = visible;
             this.InitializeMarketDataControl();
             foreach (DataCache dataCache in this.app.GetDataCaches())
@@ -218,13 +218,13 @@ namespace OrderEntry
             // account and symbol.
             if (!this.IsOrderTypeEnabled)
             {
-                this.lotsInput.QuantityStyle = QuantityMode.RiskAmount;
+                this.lotsInput.QuantityMode = QuantityMode.RiskAmount;
             }
             else
             {
                 // Without an order state, the default product type is used for the cash-trading
                 // check.
-                this.lotsInput.QuantityStyle = (RiskPlan.GetIsCashTradingAllowed(this.SelectedAccount, this.SelectedSymbol, this.OrderEntryState?.GetProductType() ?? Utils.DefaultProductType) ? QuantityMode.CashQuantity : QuantityMode.RiskAmount);
+                this.lotsInput.QuantityMode = (RiskPlan.GetIsCashTradingAllowed(this.SelectedAccount, this.SelectedSymbol, this.OrderEntryState?.GetProductType() ?? Utils.DefaultProductType) ? QuantityMode.CashQuantity : QuantityMode.RiskAmount);
             }
             if (applyControlsParams)
             {
@@ -291,7 +291,7 @@ namespace OrderEntry
             {
                 // For multi-asset (cash) accounts, the balance is looked up by the instrument's Exp2 asset.
                 // Every other account type uses its base currency.
-                result = ((account.AccountType == AccountType.MultiAsset) ? account.GetAssetBalanceByName(instrument.Exp2) : account.GetAssetBalanceByName(account.BaseCurrency));
+                result = ((account.AccountType == AccountType.MultiAsset) ? account.GetAssetBalanceByName(instrument.Exp2) : account.GetAssetBalanceByName(account.Currency));
             }
             return result;
         }
@@ -308,7 +308,7 @@ namespace OrderEntry
             {
                 // For multi-asset (cash) accounts, side 10000 or any future or option uses the Exp2 asset, and
                 // every other case uses Exp1. Non-cash accounts always use the base currency.
-                result = ((account.AccountType == AccountType.MultiAsset) ? ((Operation == 10000 || instrument.isFutureOrOption()) ? account.GetAssetBalanceByName(instrument.Exp2) : account.GetAssetBalanceByName(instrument.Exp1)) : account.GetAssetBalanceByName(account.BaseCurrency));
+                result = ((account.AccountType == AccountType.MultiAsset) ? ((Operation == 10000 || instrument.isFutureOrOption()) ? account.GetAssetBalanceByName(instrument.Exp2) : account.GetAssetBalanceByName(instrument.Exp1)) : account.GetAssetBalanceByName(account.Currency));
             }
             return result;
         }
@@ -358,7 +358,7 @@ namespace OrderEntry
             powerOfAttorneyCombobox.Items.Clear();
             // The "None" entry carries the value "-1" and is always at index 0. The combo is
             // enabled only when at least one real power of attorney follows it.
-            powerOfAttorneyCombobox.Items.Add(new Utils.ComboItem(Localizer.GetString("panel.newOrderEntry.PowerOfAttorney.None"), "-1"));
+            powerOfAttorneyCombobox.Items.Add(new Utils.ComboItem(Charting.Localization2.Translate("panel.newOrderEntry.PowerOfAttorney.None"), "-1"));
             foreach (KeyValuePair<string, string> keyValuePair in global::OrderTypes.PowerOfAttorneyService.GetPoaUserMap(account))
             {
                 powerOfAttorneyCombobox.Items.Add(new Utils.ComboItem(keyValuePair.Key, keyValuePair.Value));
@@ -394,7 +394,7 @@ namespace OrderEntry
                             if (flag4)
                             {
                                 string arg = (num == 11003) ? dateTime.ToShortDateString() : dateTime.ToString();
-                                comboItem.Text = string.Concat(Localizer.GetString("property." + AppTitles.TifNames[num2]), " ", arg);
+                                comboItem.Text = string.Concat(Charting.Localization2.Translate("property." + AppTitles.TifNames[num2]), " ", arg);
                             }
                         }
                     }
@@ -422,7 +422,7 @@ namespace OrderEntry
                     bool flag = num2 != -1;
                     if (flag)
                     {
-                        comboItem.Text = string.Concat(Localizer.GetString("property." + AppTitles.TifNames[num2]), " ", arg);
+                        comboItem.Text = string.Concat(Charting.Localization2.Translate("property." + AppTitles.TifNames[num2]), " ", arg);
                     }
                     tifsCombo.Refresh();
                 }
@@ -498,7 +498,7 @@ namespace OrderEntry
                 // Orders are matched by reference equality on the resolved instrument and the
                 // account, so an order that holds a different instrument object for the same
                 // symbol is not picked up.
-                List<Order> list = Core2.AppContext.AppSession().AccountData.GetOrderCache().GetOrders().Where(delegate(Order order)
+                List<Order> list = Core2.AppContext.AppSession().AccountData.GetTradingCache().GetOrders().Where(delegate(Order order)
                 {
                     TradeOrder tradeOrder = (TradeOrder)order;
                     return tradeOrder.GetInstrument() == inst && tradeOrder.GetAccount() == account && tradeOrder.GetSide() == buySell;
@@ -605,13 +605,13 @@ namespace OrderEntry
             // but still refreshes the button.
             if (side == 10000)
             {
-                this.placeButton.Style = AdvancedButtonStyle.Buy;
+                this.submitButton.Style = AdvancedButtonStyle.Buy;
             }
             else if (side == 10001)
             {
-                this.placeButton.Style = AdvancedButtonStyle.Sell;
+                this.submitButton.Style = AdvancedButtonStyle.Sell;
             }
-            this.placeButton.Refresh();
+            this.submitButton.Refresh();
         }
     }
 }

@@ -154,7 +154,7 @@ namespace OrderEntry
                             return;
                         lotsInput.CashAmount = amount.Value;
                         slTpControl.CashAmount = (decimal)amount.Value;
-                        StopLossValue = lotsInput.QuantityValue;
+                        StopLossValue = lotsInput.Quantity;
                         slTpControl.RefreshValues();
                     }));
 
@@ -192,7 +192,7 @@ namespace OrderEntry
                 objInvoke.BeginInvoke(new RefreshHandler(RefreshOrderTypes));
                 return;
             }
-            var typesManager = Core2.AppContext.AppSession().AccountData.OrderTypeRegistry;
+            var typesManager = Core2.AppContext.AppSession().AccountData.OrderTypes;
             if (typesManager == null)
                 return;
 
@@ -205,7 +205,7 @@ namespace OrderEntry
             OrderParams stopParamsDefault = null;
             foreach (var kvp in typesManager.GetAll().Where(kvp => alowedOrderTypes.Contains(kvp.Value.GetOrderType())))
             {
-                orderTypeComboBox.Items.Add(new Utils.ComboItem(Localizer.GetString(kvp.Key), kvp.Value));
+                orderTypeComboBox.Items.Add(new Utils.ComboItem(Charting.Localization2.Translate(kvp.Key), kvp.Value));
                 if (kvp.Value.GetKey() == Utils.DefaultStopOrderKey)
                 {
                     stopParamsDefault = kvp.Value;
@@ -260,15 +260,15 @@ namespace OrderEntry
                         // If the list holds no stop type, the stop-limit type is kept but still
                         // flagged as replaced.
                         advancedOrderType = FindOrderTypeItem(OrderTypeStop) ?? advancedOrderType;
-                        stopOsTooltip = Localizer.GetString("panel.OrderEntry.StopLimitInsteadStop.Tooltip");
+                        stopOsTooltip = Charting.Localization2.Translate("panel.OrderEntry.StopLimitInsteadStop.Tooltip");
                         break;
                     case 10076:
                         stopLimitInsteadStopParams = new OrderExtension
                         {
                             SideCode = Operation,
-                            StopLimitOrderType = OrderTypeStop,
-                            ConvertType = Utils.DefaultConversionMode,
-                            StopLimitDuration = Duration,
+                            OrderType = OrderTypeStop,
+                            StopLimitOffset = Utils.DefaultConversionMode,
+                            StopTif = Duration,
                             MainOrderType = 10030
                         };
                         break;
@@ -343,8 +343,8 @@ namespace OrderEntry
                 case "Tr. Stop Price":
                     // When the trailing-limit type defines this property, the price comes from its
                     // own conversion instead of the raw property value.
-                    var trailingLimitDefaults = Core2.AppContext.AppSession().AccountData.OrderTypeRegistry.GetByType(OrderTypeTrailingLimit);
-                    if (trailingLimitDefaults != null && OrderTypeAdvancedParams.Properties != null && PropertyItem.FindByName(OrderTypeAdvancedParams.Properties, "Tr. Stop Price") != null)
+                    var trailingLimitDefaults = Core2.AppContext.AppSession().AccountData.OrderTypes.GetByType(OrderTypeTrailingLimit);
+                    if (trailingLimitDefaults != null && OrderTypeAdvancedParams.Properties != null && PropertyItem.Find(OrderTypeAdvancedParams.Properties, "Tr. Stop Price") != null)
                     {
                         ReceivedQuantity = (decimal)trailingLimitDefaults.GetTrailingPrice(OrderTypeAdvancedParams);
                         break;
@@ -400,8 +400,8 @@ namespace OrderEntry
         private void InitializeCalculationTypes()
         {
             var list = new Dictionary<string, object>();
-            var fixedStr = Localizer.GetString("panel.OrderEntry.PositionSizeCalculator.Type.Fixed");
-            var percStr = Localizer.GetString("panel.OrderEntry.PositionSizeCalculator.Type.Percentage");
+            var fixedStr = Charting.Localization2.Translate("panel.OrderEntry.PositionSizeCalculator.Type.Fixed");
+            var percStr = Charting.Localization2.Translate("panel.OrderEntry.PositionSizeCalculator.Type.Percentage");
             var selectedTypeString = positionSizeCalculator.GetCalculationType() == PriceCalculator.CalculationType.Fixed ? fixedStr : percStr;
             list.Add(fixedStr, PriceCalculator.CalculationType.Fixed);
             list.Add(percStr, PriceCalculator.CalculationType.Percentage);
@@ -427,11 +427,11 @@ namespace OrderEntry
                 // 0.01 if that is unknown.
                 riskNumericGroup.SetMinimum(minChange);
                 riskNumericGroup.SetMaximum(decimal.MaxValue);
-                riskNumericGroup.GetUnitLabel().Font = Core2.AppContext2.Current2().GetFontProvider().GetDefaultFont();
+                riskNumericGroup.GetUnitLabel().Font = Core2.AppContext2.Current2().GetFonts().GetDefaultFont();
                 riskNumericGroup.GetUnitLabel().Text = assetBalance?.ToString();
                 // The label names the other measure, which riskResultLabel shows as the derived
                 // value.
-                riskTypeLabel.Text = Localizer.GetString("panel.OrderEntry.PositionSizeCalculator.PercentageRisk");
+                riskTypeLabel.Text = Charting.Localization2.Translate("panel.OrderEntry.PositionSizeCalculator.PercentageRisk");
             }
             else
             {
@@ -443,7 +443,7 @@ namespace OrderEntry
                 riskNumericGroup.SetStep(new decimal(0.01));
                 riskNumericGroup.GetUnitLabel().Font = Core2.AppContext2.Current2().GetTheme().GetSymbolFont();
                 riskNumericGroup.GetUnitLabel().Text = "%";
-                riskTypeLabel.Text = Localizer.GetString("panel.OrderEntry.PositionSizeCalculator.CashRisk");
+                riskTypeLabel.Text = Charting.Localization2.Translate("panel.OrderEntry.PositionSizeCalculator.CashRisk");
             }
             // The type is set before the value, so the numeric shows the risk in the new unit.
             positionSizeCalculator.SetCalculationType(newType);
@@ -464,7 +464,7 @@ namespace OrderEntry
             positionSizeCalculator.SetContractSize(IPosition.GetContractSize(symbol));
             positionSizeCalculator.SetBalance(Utils.GetAssetValue(AssetField.Balance, account, assetBalance, null));
             // The cross rate falls back to 1 when the account has no data cache.
-            positionSizeCalculator.SetCrossRate(((DataCacheBusinessObject)account).DataCache?.CrossRateProvider.GetCrossPrice(assetBalance.Asset.Name, symbol.Exp2) ?? 1);
+            positionSizeCalculator.SetCrossRate(((DataCacheBusinessObject)account).DataCache?.CrossRates.GetCrossPrice(assetBalance.Asset.Name, symbol.Exp2) ?? 1);
             positionSizeCalculator.SetOperation(Operation);
             // For this type the current ask for buys or bid for sells is used; stop-limit uses the
             // stop price, every other type the order price.
@@ -476,13 +476,13 @@ namespace OrderEntry
                 positionSizeCalculator.SetPrice((double)ReceivedQuantity.GetValueOrDefault());
             // The stop-loss distance is derived from an offset in offset mode and from an absolute
             // stop price otherwise.
-            var value = slTpHolder.IsOffsetMode() ? PriceCalculator.GetOffsetDistance(symbol, Operation == OperationBuy, true, positionSizeCalculator.GetPrice(), slTpHolder.StopLossValue, slTpHolder.OffsetType) : PriceCalculator.GetPriceDistance(symbol, Operation == OperationBuy, positionSizeCalculator.GetPrice(), slTpHolder.StopLossValue, slTpHolder.StopLossPrice, slTpHolder.OffsetType);
+            var value = slTpHolder.IsOffsetMode() ? PriceCalculator.GetOffsetDistance(symbol, Operation == OperationBuy, true, positionSizeCalculator.GetPrice(), slTpHolder.SlValue, slTpHolder.SlMode) : PriceCalculator.GetPriceDistance(symbol, Operation == OperationBuy, positionSizeCalculator.GetPrice(), slTpHolder.SlValue, slTpHolder.SlValue, slTpHolder.SlMode);
             positionSizeCalculator.SetStopLossDistance(value);
             if (positionSizeCalculator.GetCalculationType() == PriceCalculator.CalculationType.Fixed)
             {
                 riskResultLabel.Text = $"{positionSizeCalculator.GetPercentRisk()}%";
                 if (positionSizeCalculator.GetRiskInput() > positionSizeCalculator.GetMaxCashRisk())
-                    riskNumericGroup.GetNumeric().SetCustomError(Localizer.GetString("UserControl.AdvancedNumeric.ValueGreaterMax") + positionSizeCalculator.GetMaxCashRisk());
+                    riskNumericGroup.GetNumeric().SetCustomError(Charting.Localization2.Translate("UserControl.AdvancedNumeric.ValueGreaterMax") + positionSizeCalculator.GetMaxCashRisk());
                 else
                     riskNumericGroup.GetNumeric().RemoveCustomError();
 
@@ -491,7 +491,7 @@ namespace OrderEntry
             {
                 riskResultLabel.Text = assetBalance.formatPrice(positionSizeCalculator.GetCashRisk());
                 if (positionSizeCalculator.GetRiskInput() > 100)
-                    riskNumericGroup.GetNumeric().SetCustomError(Localizer.GetString("UserControl.AdvancedNumeric.ValueGreaterMax") + " 100");
+                    riskNumericGroup.GetNumeric().SetCustomError(Charting.Localization2.Translate("UserControl.AdvancedNumeric.ValueGreaterMax") + " 100");
                 else
                     riskNumericGroup.GetNumeric().RemoveCustomError();
             }
@@ -510,8 +510,8 @@ namespace OrderEntry
             lotsInput?.UpdateState();
 
             // Calculated sizes are tinted; Color.Empty restores the default colour.
-            var foreColor = lotsInput != null && lotsInput.IsCalculatedSize ? Core2.AppContext2.Current2().ThemeColors.Colors.TableTotalForeColor : System.Drawing.Color.Empty;
-            positionSizeLabel.CustomForeColor = riskTypeLabel.CustomForeColor = foreColor;
+            var foreColor = lotsInput != null && lotsInput.IsCalculatorEnabled ? Core2.AppContext2.Current2().ThemeColors.Colors.TableTotalForeColor : System.Drawing.Color.Empty;
+            accountRiskLabel.CustomForeColor = riskTypeLabel.CustomForeColor = foreColor;
 
             string priceLabelTag;
             // Picks the label of the price that feeds the sizing, matching the price choice in
@@ -536,13 +536,13 @@ namespace OrderEntry
                 .ForEach(label => label.CustomForeColor = foreColor);
 
             if (slTpControl != null)
-                slTpControl.PriceForeColor = slTpControl.TrailingPriceForeColor = slTpControl.StopPriceForeColor = foreColor;
+                slTpControl.SlLabelForeColor = slTpControl.SlPriceRiskForeColor = slTpControl.SlLimitForeColor = foreColor;
         }
 
         protected virtual void InitializeMarginInfoControlState()
         {
             // The setting is read as a localized string in English and must be exactly "true".
-            if (marginInfoControl != null && Localizer.GetLocalizedString("panel.newOrderEntry.menu.view.InfoBlockModeShowAllTime", "en") == "true")
+            if (marginInfoControl != null && Charting.Localization2.TranslateIn("panel.newOrderEntry.menu.view.InfoBlockModeShowAllTime", "en") == "true")
                 infoBlockMenuItem.SetChecked(marginInfoControl.IsShown = true);
         }
 

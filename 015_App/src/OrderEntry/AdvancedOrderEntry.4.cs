@@ -84,7 +84,7 @@ namespace OrderEntry
                 // SelectedItem.
                 _tifCombo.Items.Clear();
 
-                OrderParams ot = Core2.AppContext.AppSession().AccountData.OrderTypesAll.GetOrderTypeById(orderType);
+                OrderParams ot = Core2.AppContext.AppSession().AccountData.OrderTypes.GetOrderTypeById(orderType);
                 // When the order type is unknown or cannot run for this instrument, account and
                 // destination, the combo is left empty; the finally block still runs and appends
                 // the expiry dates.
@@ -96,9 +96,9 @@ namespace OrderEntry
                     int Tif = AppTitles.TifOrder[z];
                     // Tifs are added in AppTitles.TifOrder sequence, and TifNames is read with the
                     // same index, so the two arrays must stay aligned.
-                    if (OrderBuilder.HasSuitableTif(instrument, Tif, orderType))
+                    if (OrderBuilder.IsTifAllowed(instrument, Tif, orderType))
                     {
-                        _tifCombo.Items.Add(new Utils.ComboItem(Localizer.GetString(AppTitles.TifNames[z]), Tif));
+                        _tifCombo.Items.Add(new Utils.ComboItem(Charting.Localization2.Translate(AppTitles.TifNames[z]), Tif));
                     }
                 }
                 // If the remembered Tif is not among the offered ones, the first offered item is
@@ -154,7 +154,7 @@ namespace OrderEntry
                     PropertyItem pendingProp = sQAUB.CloneAdvancedParam(((Charting.DynProperty)sQAUB.AdvancedParams[p]).Name, aProperty);
                     if (layoutSettings.ShowBanner)
                     {
-                        pendingProp.SideData = GetParamDescriptor(((Charting.DynProperty)sQAUB.AdvancedParams[p]).Name, sQAUB.GetOrderType());
+                        pendingProp.Descriptor = GetParamDescriptor(((Charting.DynProperty)sQAUB.AdvancedParams[p]).Name, sQAUB.GetOrderType());
                     }
                     pendingParams.Add(pendingProp);
                 }
@@ -165,7 +165,7 @@ namespace OrderEntry
                 {
                     foreach (PropertyItem prop in pendingParams)
                     {
-                        var savedProp = PropertyItem.FindProperty(_savedAdvancedParams.AdvancedData, prop.GetName());
+                        var savedProp = PropertyItem.FindProperty(_savedAdvancedParams.AdvancedParams, prop.GetName());
                         if (savedProp != null)
                         {
                             prop.SetValue(savedProp.GetValue());
@@ -321,25 +321,25 @@ namespace OrderEntry
 
             // Если есть валидный текущий квик лот - записываем его в точку
             // (this version's box holds a plain amount: a quick lot is valid while it is above 0)
-            if (lotsInput.IsLotStyle && lotsInput.Quantity > 0)
+            if (lotsInput.IsLotsMode && lotsInput.Quantity > 0)
                 quantityValue = (double)lotsInput.Quantity;
             // В точке хранится кол-во в лотах, получаем кол-во в единицах и записываем в точку.
-            else if (lotsInput.QuantityPoint.HasValue)
+            else if (lotsInput.StoredQuantity.HasValue)
             {
                 // The point holds lots; when the account is not tradable in lots it is converted
                 // to units, for example 3 lots with lot size 100 gives 300.
-                quantityValue = (double)lotsInput.QuantityPoint.Value;
+                quantityValue = (double)lotsInput.StoredQuantity.Value;
                 if (!IsAccountTradable)
                     quantityValue *= SelectedSymbol.LotSize;
             }
 
             // In lot style, steps and limits come from the risk plan asset: the minimum change is
             // both the step and the minimum, and the maximum is int.MaxValue.
-            if (lotsInput.IsLotStyle)
+            if (lotsInput.IsLotsMode)
             {
-                if (UsedRiskPlanCache != null)
+                if (selectedAssetBalance != null)
                 {
-                    var asset = UsedRiskPlanCache.Asset;
+                    var asset = selectedAssetBalance.Asset;
 
                     // заполняем контрол.
                     decimal point = (decimal)asset.MinChange;
@@ -348,22 +348,22 @@ namespace OrderEntry
                     lotsInput.CountLots = asset.Point;
 
                     // измнение значения при изменении стрелочками, число которых соответствует кол-ву Lots
-                    lotsInput.ChangeValue = point;
+                    lotsInput.Step = point;
 
                     // шаг ввода с клавиатуры
                     lotsInput.Step = point;
 
-                    lotsInput.MinValue = point;
+                    lotsInput.MinAllowed = point;
 
                     // предел ввода
-                    lotsInput.MaxValue = int.MaxValue;
+                    lotsInput.MaxAllowed = int.MaxValue;
                 }
             }
             else
             {
                 // иначе обновление кол-ва
                 lotsInput.CountLots = controlsParams["Quantity"].PointValue;
-                lotsInput.ChangeValue = controlsParams["Quantity"].ChangeValue;
+                lotsInput.Step = controlsParams["Quantity"].ChangeValue;
                 lotsInput.Step = CalculateQuantityStep();
 
                 double currentQuantity = 0;
@@ -374,15 +374,15 @@ namespace OrderEntry
                 lotsInput.UpdateAssetMinMax(instrument, (decimal)currentQuantity);
                 if (instrument != null)
                 {
-                    lotsInput.MinValue = controlsParams["Quantity"].MinValue;
-                    lotsInput.MaxValue = controlsParams["Quantity"].MaxValue;
+                    lotsInput.MinAllowed = controlsParams["Quantity"].MinValue;
+                    lotsInput.MaxAllowed = controlsParams["Quantity"].MaxValue;
                 }
             }
 
             // The quantity value is written only when an UPDATE_QUANTITY bit is set, so other
             // refreshes keep what the user typed.
             if ((updateToDefaultValue & DefaultValueUpdate.UPDATE_QUANTITY) == DefaultValueUpdate.UPDATE_QUANTITY)
-                AdvancedNumeric.SetNumericValue(lotsInput.GetNumericControl(), quantityValue);
+                AdvancedNumeric.SetNumericValue(lotsInput.GetNumeric(), quantityValue);
         }
 
         protected virtual void ApplyControlsParamsTable(Dictionary<string, ControlParameter> controlsParams, DefaultValueUpdate updateToDefaultValue)
@@ -455,7 +455,7 @@ namespace OrderEntry
 
                 // Amount is reset so only the quantity set below defines order size.
                 OrderEntryState.SetAmount(0);
-                double quantityBase = (double)lotsInput.CurrentQuantity;
+                double quantityBase = (double)lotsInput.Quantity;
                 double quantityMarket = (double)_disclosedQtyControls.GetValue();
 
                 // если квантити контрол показывает не единицы а лоты , то конвертируем лоты в ед.
@@ -464,7 +464,7 @@ namespace OrderEntry
                     // Units are converted back to lots for accounts not tradable in lots, for
                     // example 300 units with lot size 100 gives 3; a lot-style main quantity is
                     // already in lots and is not divided.
-                    if (!lotsInput.IsLotStyle)
+                    if (!lotsInput.IsLotsMode)
                         quantityBase /= instrument.LotSize;
                     quantityMarket /= instrument.LotSize;
                 }
@@ -559,7 +559,7 @@ namespace OrderEntry
                 OrderEntryState.SetTag(_tagTextBox.Text);
 
                 if (CanTradeOtherSymbol)
-                    OrderEntryState.SetNotifyWhenTradable(new bool?(_notifyTool.IsEnabled));
+                    OrderEntryState.SetNotifyWhenTradable(new bool?(overnightExecutionCheckBox.Checked));
                 else
                     OrderEntryState.SetNotifyWhenTradable(null);
             }
@@ -579,7 +579,7 @@ namespace OrderEntry
             => new AdvancedPanelSettings
         {
             LeftControlWidth = 0,
-            LeftControlHeight = 200,
+            PanelHeight = 200,
             RowHeight = 21,
             RightControlWidth = LeftControlWidth,
             BannerWidth = LeftControlWidth,
@@ -641,7 +641,7 @@ namespace OrderEntry
                 PlaceOrderRequested -= OnOrderParametersConfirmed;
             // Global session and cache handlers must be detached, otherwise the shared caches keep
             // this disposed control alive and keep calling it.
-            Core2.AppContext.AppSession().AccountData.InstrumentsCache().OnUpdateInstrumentEvent -= OnInstrumentUpdated;
+            Core2.AppContext.AppSession().AccountData.GetInstrumentCache().OnUpdateInstrumentEvent -= OnInstrumentUpdated;
             Core2.AppContext.AppSession().AccountData.RemoveDataChangedHandler(OnDataChanged);
 
             if (commandCache != null && commandCache.GetDataCaches() != null)
@@ -663,12 +663,12 @@ namespace OrderEntry
             }
             if (lotsInput != null)
             {
-                lotsInput.ValueChanged -= OnSubmitStateChanged;
+                lotsInput.InputValidated -= OnSubmitStateChanged;
                 lotsInput.Dispose();
                 lotsInput = null;
             }
             if (_counterpartyInfo != null)
-                _counterpartyInfo.OnRefreshOe -= OnRefreshRequested;
+                _counterpartyInfo.StateChanged -= OnRefreshRequested;
             if (disposing && components != null)
                 components.Dispose();
 
@@ -682,7 +682,7 @@ namespace OrderEntry
             if (OrderEntryState != null)
             {
                 OrderEntryState.RemoveConfirmHandler(ConfirmOrderForAccounts);
-                OrderEntryState.RemoveOrderValidator(OrderTypeFilter.CheckOrder);
+                OrderEntryState.RemoveOrderValidator(OrderTypeFilter.ShowOrderDialog);
                 OrderEntryState.RemoveBlockedHandler(SetControlsBlocked);
             }
 
@@ -707,7 +707,7 @@ namespace OrderEntry
             this._slTpPanel = new SlTpControl(mode);
             _slTpPanel.Operation = this.Operation;
             _slTpPanel.OrderParamsChanged += RaiseUpdateOrderParams;
-            _slTpPanel.RefreshControlsOnParentControl = UpdateControls;
+            _slTpPanel.LayoutChanged = UpdateControls;
             Controls.Add(_slTpPanel);
         }
 
@@ -720,7 +720,7 @@ namespace OrderEntry
                 BeginInvoke(new Action(RefreshProductTypes));
                 return;
             }
-            _productTypeComboBox.Items.Clear();
+            productTypeCombo.Items.Clear();
             var prodTypes = GetAvailableProductTypes();
 
             // With no product types, or only General (the "no product type" of a plan), the combo stays empty and the state takes the
@@ -732,18 +732,18 @@ namespace OrderEntry
                 return;
             }
             foreach (var pT in prodTypes)
-                _productTypeComboBox.Items.Add(new Utils.ComboItem(InstrumentFormatter.GetProductTypeName(OrderEntryState.GetInstrument(), pT), pT));
+                productTypeCombo.Items.Add(new Utils.ComboItem(InstrumentFormatter.GetProductTypeName(OrderEntryState.GetInstrument(), pT), pT));
             // A single product type is shown but locked; with several the default is preselected
             // and can be changed.
             if (prodTypes.Count == 1)
             {
-                _productTypeComboBox.Enabled = false;
-                ComboBoxHelper.SelectValue(_productTypeComboBox, prodTypes[0]);
+                productTypeCombo.Enabled = false;
+                ComboBoxHelper.SelectValue(productTypeCombo, prodTypes[0]);
             }
             else
             {
-                _productTypeComboBox.Enabled = true;
-                ComboBoxHelper.SelectValue(_productTypeComboBox, InstrumentFormatter.GetDefaultProductType(OrderEntryState.GetInstrument(), SelectedAccount));
+                productTypeCombo.Enabled = true;
+                ComboBoxHelper.SelectValue(productTypeCombo, InstrumentFormatter.GetDefaultProductType(OrderEntryState.GetInstrument(), SelectedAccount));
             }
             RaiseUpdateOrderParams();
             this.UpdateControls();
@@ -759,7 +759,7 @@ namespace OrderEntry
                 return;
             }
 
-            leverageComboBox.PopulateKeys(AvailableLeverages);
+            leverageControl.SetLeverages(AvailableLeverages);
 
             RaiseUpdateOrderParams();
 

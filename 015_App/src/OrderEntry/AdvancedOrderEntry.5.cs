@@ -60,7 +60,7 @@ namespace OrderEntry
             if (Instrument != null)
             {
                 InstrumentDefaults instrumentLimits = Core2.AppContext.AppSession().GetSession().AlertSettings.GetInstrumentSettings(Instrument);
-                Account account = cacheAccessor.GetCache().FindAccount(Account);
+                Account account = commandCache.GetCache().FindAccount(Account);
 
                 // The cast truncates any fractional lot size.
                 int lotsize = (int)Instrument.LotSize;
@@ -116,7 +116,7 @@ namespace OrderEntry
                     price = instrumentLimits.DefaultLots.Where(l => l.Selected && l.Lots >= (double)min).Select(l => l.Lots).DefaultIfEmpty((double)min).Min();
                 }
 
-                decimal qtyInc = PriceFormatter.GetQuantityIncrement(SelectedAccount, Instrument, productType);
+                decimal qtyInc = PriceFormatter.GetLotStep(SelectedAccount, Instrument, productType);
                 // With instrument defaults, their quantity increment multiplies the
                 // account/product increment from the line above. Without them, that value is
                 // replaced by the constant increment times the type settings' QtyInc, or times 1
@@ -224,7 +224,7 @@ namespace OrderEntry
 
             if (isAllowedResponce.IsAllowed && advancedOrderType == null)
             {
-                isAllowedResponce = ValidationResult.CreateIsAllowedResponse(Localizer.GetString("NoAllowedResponse.NotSelectedOrderType"));
+                isAllowedResponce = ValidationResult.Create(Charting.Localization2.Translate("NoAllowedResponse.NotSelectedOrderType"));
             }
 
             if (isAllowedResponce.IsAllowed)
@@ -239,7 +239,7 @@ namespace OrderEntry
             // The counterparty check only applies while the quantity is locked.
             if (isAllowedResponce.IsAllowed && IsQuantityLocked)
             {
-                var prop = PropertyItem.FindByName(advancedParamList, "panel.newOrderEntry.Counterparty");
+                var prop = PropertyItem.Find(advancedParamList, "panel.newOrderEntry.Counterparty");
                 if (prop != null)
                 {
                     isAllowedResponce = AccountFilterEvaluator.CheckCounterparty(prop.GetValue()?.ToString(), prop.isMandatory);
@@ -257,17 +257,17 @@ namespace OrderEntry
                 info.SetTakeProfitEnabled(IsTakeProfitEnabled);
                 // This result replaces any earlier result, but it is only reached when those
                 // earlier checks allowed the order.
-                isAllowedResponce = AccountFilterEvaluator.AllowedResponseOnGeneral(info);
+                isAllowedResponce = AccountFilterEvaluator.Evaluate(info);
                 // A non-empty SL/TP error overrides the general result even when that result
                 // allowed the order.
                 string tpslErrorMessage = sltpPanel.CheckSLTPOrderParams();
                 if (!string.IsNullOrEmpty(tpslErrorMessage))
                 {
-                    isAllowedResponce = ValidationResult.CreateIsAllowedResponse(tpslErrorMessage);
+                    isAllowedResponce = ValidationResult.Create(tpslErrorMessage);
                 }
             }
 
-            if (isAllowedResponce.IsAllowed && lotsInput != null && lotsInput.IsActive)
+            if (isAllowedResponce.IsAllowed && lotsInput != null && lotsInput.IsCalculatorEnabled)
             {
                 double actualQuantity = GetPositionSize();
                 isAllowedResponce = lotsInput.ValidateQuantity(actualQuantity);
@@ -275,13 +275,13 @@ namespace OrderEntry
 
             if (isAllowedResponce.IsAllowed)
             {
-                var comment = PropertyItem.FindByName(advancedParamList, "controls.Manual.Comment");
+                var comment = PropertyItem.Find(advancedParamList, "controls.Manual.Comment");
                 if (comment != null)
                 {
                     AdvancedTextBox commentCtrl = FindControlForParam(comment) as AdvancedTextBox;
                     if (commentCtrl != null && commentCtrl.State == AdvancedTextBoxState.Error)
                     {
-                        isAllowedResponce = ValidationResult.CreateIsAllowedResponse(commentCtrl.ErrorStateLabel);
+                        isAllowedResponce = ValidationResult.Create(commentCtrl.ErrorStateLabel);
                     }
                 }
             }
@@ -297,7 +297,7 @@ namespace OrderEntry
             if (isAllowedResponce == null)
                 return;
 
-            panelButtons.SetEnabilityByIsAllowed(isAllowedResponce.IsAllowed, isAllowedResponce.GetMessage());
+            submitButton.SetEnabilityByIsAllowed(isAllowedResponce.IsAllowed, isAllowedResponce.GetMessage());
 
             sltpPanel?.ProcessCustomErrors();
         }
@@ -350,7 +350,7 @@ namespace OrderEntry
                 if ((storedProp.mode.HasFlag(ParamMode.MultiInstrument) && onlyMultiInstrumentProps) || (storedProp.mode.HasFlag(ParamMode.AccountProps) && processAccountPros))
                     continue;
 
-                PropertyItem actualProp = PropertyItem.FindByName(actualProps, storedProp.GetName());
+                PropertyItem actualProp = PropertyItem.Find(actualProps, storedProp.GetName());
                 if (actualProp != null)
                 {
                     // The model value is set first and the matching editor is then synced to it; a
@@ -486,14 +486,14 @@ namespace OrderEntry
 
             if (message != null)
             {
-                disclosedBox.Validator.SetCustomError(message);
-                if (lotsInput.IsShown)
+                disclosedBox.InnerControl.SetCustomError(message);
+                if (lotsInput.Visible)
                     lotsInput.Refresh();
             }
             else
             {
-                message = Localizer.GetString("panel.newOrderEntry.disclosedPanel.descr");
-                disclosedBox.Validator.RemoveCustomError();
+                message = Charting.Localization2.Translate("panel.newOrderEntry.disclosedPanel.descr");
+                disclosedBox.InnerControl.RemoveCustomError();
                 // The box is not repainted while the user is editing it, so typing is not
                 // disturbed.
                 if (!disclosedBox.IsEditing())
@@ -511,7 +511,7 @@ namespace OrderEntry
 
             SetLoadingState(false);
             PopulateAccounts();
-            PopulatePowerOfAttorneyCombo(powerOfAttorneyCombo, SelectedAccount);
+            PopulatePowerOfAttorneyCombo(powerOfAttorneyComboBox, SelectedAccount);
         }
 
         public virtual void Reinitilize()
@@ -529,7 +529,7 @@ namespace OrderEntry
             }
             if (sltpPanel != null)
                 sltpPanel.Tick();
-            if (lotsInput != null && lotsInput.IsActive)
+            if (lotsInput != null && lotsInput.IsCalculatorEnabled)
                 RecalculatePositionSize();
             UpdateDisclosedValidation();
             ProcessIsTrading();

@@ -85,35 +85,35 @@ namespace OrderEntry
                 accountLabel.Bounds = new Rectangle(x, yPos, num, 21);
                 AccountList.Bounds = new Rectangle(num5, yPos, num4, 21);
                 yPos += height + num6;
-                accountLabel.Visible = (AccountList.AdvancedVisible = true);
+                accountLabel.Visible = (AccountList.ShowEnabled = true);
             }
             else
             {
-                accountLabel.Visible = (AccountList.AdvancedVisible = false);
+                accountLabel.Visible = (AccountList.ShowEnabled = false);
             }
 
             if (global::OrderTypes.PowerOfAttorneyService.IsPowerOfAttorneyEnabled())
             {
                 powerOfAttorneyLabel.Bounds = new Rectangle(x, yPos, num, 21);
-                powerOfAttorneyCombobox.Bounds = new Rectangle(num5, yPos, num4, 21);
+                powerOfAttorneyComboBox.Bounds = new Rectangle(num5, yPos, num4, 21);
                 yPos += height + num6;
-                powerOfAttorneyLabel.Visible = (powerOfAttorneyCombobox.Visible = true);
+                powerOfAttorneyLabel.Visible = (powerOfAttorneyComboBox.Visible = true);
             }
             else
             {
-                powerOfAttorneyLabel.Visible = (powerOfAttorneyCombobox.Visible = false);
+                powerOfAttorneyLabel.Visible = (powerOfAttorneyComboBox.Visible = false);
             }
 
             //instrument
             instrumentLabel.Bounds = new Rectangle(x, yPos, num, 21);
-            instrumentLookup.Bounds = new Rectangle(num5, yPos, num4, 21);
+            symbolSelector.Bounds = new Rectangle(num5, yPos, num4, 21);
             yPos += height + num6;
-            instrumentLabel.Visible = (instrumentLookup.Visible = true);
+            instrumentLabel.Visible = (symbolSelector.Visible = true);
             // This method never re-enables the lookup. Once it is disabled here, something else
             // must turn it back on.
             if (!IsAdvancedDurationVisible)
             {
-                instrumentLookup.Enabled = false;
+                symbolSelector.Enabled = false;
             }
 
             //buyside sellside
@@ -144,7 +144,7 @@ namespace OrderEntry
                 lotsInput.Bounds = new Rectangle(0, yPos, num8, 0);
                 lotsInput.ArrangeControls(IsOcoEnabled, x, num, num5, num4, height, num6);
                 yPos += lotsInput.Height;
-                lotsInput.UpdateState(false, IsAutoRefreshEnabled, quoteData);
+                lotsInput.UpdateCalculatorState(false, IsAutoRefreshEnabled, IsStopLossEnabled);
             }
             //disclosed
             separatingPanel.Visible = false;
@@ -152,7 +152,7 @@ namespace OrderEntry
             // combo, at least one order type, and no open position.
             if (!Localizer.IsHidden("panel.newOrderEntry.disclosedLabel")
                 && disclosedCombobox.Enabled
-                && typePanelCombobox.Items.Count > 0 && !IsPositionOpen)
+                && cboOrderTypes.Items.Count > 0 && !IsPositionOpen)
             {
                 disclosedLabel.Visible = (disclosedCombobox.Visible = true);
                 disclosedLabel.Bounds = new Rectangle(x, yPos, num, disclosedLabel.Height);
@@ -165,9 +165,9 @@ namespace OrderEntry
             }
             //type
             typePanelLabel.Bounds = new Rectangle(x, yPos, num, 21);
-            typePanelCombobox.Bounds = new Rectangle(num5, yPos, num4, 21);
+            cboOrderTypes.Bounds = new Rectangle(num5, yPos, num4, 21);
             yPos += height + num6;
-            typePanelLabel.Visible = (typePanelCombobox.Visible = true);
+            typePanelLabel.Visible = (cboOrderTypes.Visible = true);
             bool visible = true;
             tifPanelCombobox.Visible = visible;
             tifPanelLabel.Visible = visible;
@@ -179,33 +179,33 @@ namespace OrderEntry
             }
             if (HasPendingOrders)
             {
-                ProductTypeLabel.Visible = (ProductTypeCombobox.Visible = true);
-                ProductTypeLabel.Bounds = new Rectangle(x, yPos, num, 21);
-                ProductTypeCombobox.Bounds = new Rectangle(num5, yPos, num4, 21);
+                productTypeLabel.Visible = (productTypeCombo.Visible = true);
+                productTypeLabel.Bounds = new Rectangle(x, yPos, num, 21);
+                productTypeCombo.Bounds = new Rectangle(num5, yPos, num4, 21);
                 yPos += height + num6;
             }
             else
             {
-                ProductTypeLabel.Visible = (ProductTypeCombobox.Visible = false);
+                productTypeLabel.Visible = (productTypeCombo.Visible = false);
             }
 
-            if (leveragePanel != null)
+            if (leverageControl != null)
             {
                 if (HasLeverages)
                 {
-                    leveragePanel.Bounds = new Rectangle(0, yPos, num8, height);
-                    leveragePanel.ArrangeControls(x, num, num5, num4);
-                    leveragePanel.Visible = true;
+                    leverageControl.Bounds = new Rectangle(0, yPos, num8, height);
+                    leverageControl.LayoutControls(x, num, num5, num4);
+                    leverageControl.Visible = true;
 
                     yPos += height + num6;
                 }
                 else
                 {
-                    leveragePanel.Visible = false;
+                    leverageControl.Visible = false;
                 }
             }
 
-            if (typePanelCombobox.SelectedItem != null)
+            if (cboOrderTypes.SelectedItem != null)
             {
                 ArrangeParamControls(num, num4, height, num6, x, ref yPos);
             }
@@ -213,11 +213,11 @@ namespace OrderEntry
             {
                 advancedControlsPanel.Visible = false;
             }
-            if (lotsInput != null && lotsInput.IsCalculatorVisible)
+            if (lotsInput != null && lotsInput.IsCalculatorEnabled)
             {
-                accountRiskLabel.Visible = (accountRiskInput.Visible = true);
+                accountRiskLabel.Visible = (riskNumericGroup.Visible = true);
                 accountRiskLabel.Bounds = new Rectangle(x, yPos, num, 21);
-                accountRiskInput.Bounds = new Rectangle(num5, yPos, num4, 21);
+                riskNumericGroup.Bounds = new Rectangle(num5, yPos, num4, 21);
                 yPos += height + num6;
                 riskAmountLabel.Visible = (riskAmountInput.Visible = true);
                 riskAmountLabel.Bounds = new Rectangle(x, yPos, num, 21);
@@ -228,7 +228,7 @@ namespace OrderEntry
             {
                 // Both risk rows are hidden through a single chained assignment.
                 AdvancedLabel label = accountRiskLabel;
-                AdvancedNumericGroup input = accountRiskInput;
+                AdvancedNumericGroup input = riskNumericGroup;
                 bool hidden;
                 riskAmountLabel.Visible = hidden = (riskAmountInput.Visible = false);
                 label.Visible = input.Visible = hidden;
@@ -253,10 +253,10 @@ namespace OrderEntry
                 // As with lotsInput, the height comes from UpdateControls. The stop-loss panel
                 // must be arranged before yPos reads its Height.
                 stopLossPanel.Bounds = new Rectangle(0, yPos, num8, 0);
-                stopLossPanel.UpdateControls(orderSettings, IsCareModeEnabled, quoteData, orderData, x, num, num5, num4, height, num6);
+                stopLossPanel.UpdateControls(orderSettings, IsCareModeEnabled, IsStopLossEnabled, IsTakeProfitEnabled, x, num, num5, num4, height, num6);
                 // lotsInput is dereferenced here without the null check used above, so this block
                 // relies on lotsInput being set whenever stopLossPanel is.
-                stopLossPanel.SL_ShowActivatingButton = !lotsInput.IsCalculatorVisible;
+                stopLossPanel.SL_ShowActivatingButton = !lotsInput.IsCalculatorEnabled;
                 yPos += stopLossPanel.Height;
             }
             CommentLabel.Visible = (CommentTextBox.Visible = IsCareCommentVisible);
@@ -276,7 +276,7 @@ namespace OrderEntry
             bool flag = false;
             if (expiryInfoPanel != null)
             {
-                flag = IsAdvancedExpiryVisible && expiryInfoPanel.HasContent;
+                flag = IsAdvancedExpiryVisible && expiryInfoPanel.HasCustomExpiry;
                 if (flag)
                 {
                     if (riskInfoPanel != null && riskInfoPanel.Visible)
@@ -284,7 +284,7 @@ namespace OrderEntry
                         // When both info panels show, this keeps a 1 px gap between them.
                         yPos++;
                     }
-                    expiryInfoPanel.ArrangeControls(num7, ref yPos, num4 + num);
+                    expiryInfoPanel.ArrangeBelow(num7, ref yPos, num4 + num);
                 }
                 expiryInfoPanel.Visible = flag;
             }
@@ -319,11 +319,11 @@ namespace OrderEntry
                 // positiveReqButton, which starts at x + dimension + 2.
                 if (IsInitialized)
                 {
-                    buyReqsButton.Bounds = new Rectangle(num7, 0, (num + num4) / 2 - 4, 26);
+                    submitButton.Bounds = new Rectangle(num7, 0, (num + num4) / 2 - 4, 26);
                 }
                 else
                 {
-                    buyReqsButton.Bounds = new Rectangle(num7, 0, num4 + num, 26);
+                    submitButton.Bounds = new Rectangle(num7, 0, num4 + num, 26);
                 }
                 cancelRequestButton.Visible = true;
                 SetLoadingState(false);
@@ -336,7 +336,7 @@ namespace OrderEntry
             {
                 if (!IsInitialized)
                 {
-                    negativeRequestLabel.Text = Localizer.GetString("Panels.NewStyleOE.CanCancelRequest");
+                    negativeRequestLabel.Text = Charting.Localization2.Translate("Panels.NewStyleOE.CanCancelRequest");
                 }
                 negativeRequestLabel.Bounds = new Rectangle(x, 0, num + num4, 25);
                 int dimension = (num4 + num) / 2;
@@ -385,7 +385,7 @@ namespace OrderEntry
 				lastQuote = (Quote1Message)message;
 				if (stopLossPanel != null)
 				{
-					stopLossPanel.RefreshQuote();
+					stopLossPanel.MarkDirty();
 				}
 				// A quote request is answered only if its reply arrives within 1 second
 				// (10,000,000 ticks). Later replies are ignored.
@@ -463,7 +463,7 @@ namespace OrderEntry
 
                 if (stopLossPanel != null)
                 {
-                    stopLossPanel.RefreshQuote();
+                    stopLossPanel.MarkDirty();
                 }
             }
             catch { }
@@ -498,7 +498,7 @@ namespace OrderEntry
             // disconnected (the session's connection state, as the positions panel asks it).
             if (Core2.AppContext.AppSession().GetConnectionStatus().IsDisconnected())
             {
-                string disconnected_text = Localizer.GetString("panel.watchlist.cell.disconnected");
+                string disconnected_text = Charting.Localization2.Translate("panel.watchlist.cell.disconnected");
                 AdvancedMessageBox.ShowErrorDialog(disconnected_text, null);
 
                 var logText = disconnected_text;
@@ -536,7 +536,7 @@ namespace OrderEntry
                 // settings already applied. In that case this method does not place it itself.
                 if (OnPlaceOrder != null)
                 {
-                    aChargsOrderEntrie.ApplySettings(OrderEntryState.GetSettings());
+                    aChargsOrderEntrie.ApplySettings(OrderEntryState.CreateOrderParameters());
                     if (isAlgoOrder)
                     {
                         aChargsOrderEntrie.SetSourceId(new int?(10073));
@@ -572,12 +572,12 @@ namespace OrderEntry
 			{
 				positiveReqButton.Font = Core2.AppContext2.Current2().GetFonts().GetButtonFont();
 			}
-			if (buyReqsButton != null)
+			if (submitButton != null)
 			{
-				buyReqsButton.Font = Core2.AppContext2.Current2().GetFonts().GetButtonFont();
+				submitButton.Font = Core2.AppContext2.Current2().GetFonts().GetButtonFont();
 			}
 
-			com.TalnoNor.Trading.ThemeColors themeColors = Core2.AppContext2.Current2().Theme.Colors;
+			com.TalnoNor.Trading.ThemeColors themeColors = Core2.AppContext2.Current2().ThemeColors.Colors;
 			disclosedCombobox.BackColor = themeColors.Window_BackgroundColor;
 			separatingPanel.BackColor = themeColors.Window_BackgroundColor;
 			separatingPanel.Separator.SetTopColor(themeColors.Window_SeparatorTopColor);
@@ -589,11 +589,11 @@ namespace OrderEntry
 			sellSideRadiobutton.CustomForeColor = themeColors.SellColor;
 			// Only the sell button gets explicit border colors, and only in the high-contrast
 			// black theme.
-			if (Core2.AppContext2.Current2().GetThemeCode() == ThemeCode.HighContrastBlack)
+			if (Core2.AppContext2.Current2().GetTheme() == ThemeCode.HighContrastBlack)
 			{
 				sellSideRadiobutton.SetCustomColors(themeColors.RadioButton_DefaultBorderColor, themeColors.SellColor, themeColors.RadioButton_DisabledBorderColor, themeColors.SellColor, themeColors.RadioButton_CheckedDisabledBackgroundColor);
 			}
-			instrumentLookup.ApplyTheme();
+			symbolSelector.ApplyTheme();
 			AccountList.ThemeChanged();
 			disclosedCombobox.ThemeChanged();
 			if (stopLossPanel != null)
@@ -601,7 +601,7 @@ namespace OrderEntry
 				stopLossPanel.ThemeChanged();
 			}
 			lotsInput.ThemeChanged();
-			BackColor = Core2.AppContext2.Current2().Theme.Colors.Window_BackgroundColor;
+			BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
 			if (sidePanel != null)
 			{
 				sidePanel.ThemeChanged();
@@ -627,46 +627,46 @@ namespace OrderEntry
 
 		public virtual void Localize()
 		{
-			disclosedCombobox.InputBox.SetCustomErrorHeader(Localizer.GetString("advancedNumeric.ErrorHeaderText"));
-			typePanelLabel.Text = Localizer.GetString("panel.newOrderEntry.typePanel");
-			powerOfAttorneyLabel.Text = Localizer.GetString("panel.newOrderEntry.PowerOfAttorney");
-			tifPanelLabel.Text = Localizer.GetString("panel.newOrderEntry.tifPanel");
-			ProductTypeLabel.Text = Localizer.GetString("panel.newOrderEntry.ProductType");
-			sellSideRadiobutton.Text = Localizer.GetString("panel.newOrderEntry.sellSideCheckBox");
-			buySideRadiobutton.Text = Localizer.GetString("panel.newOrderEntry.buySideCheckBox");
-			sideLabel.Text = Localizer.GetString("panel.newOrderEntry.Side");
-			CommentLabel.Text = Localizer.GetString("panel.newOrderEntry.careCommentLabel");
-			TooltipManager.Instance().SetToolTip(riskDetailsPanel, Localizer.GetString("panel.newOrderEntry.riskDetailsPanel"), false, false);
-			buyReqsButton.Text = Localizer.GetString("panel.newOrderEntry.placeOrderButton");
-			instrumentLabel.Text = Localizer.GetString("panel.newOrderEntry.instrumentLabel");
-			accountLabel.Text = Localizer.GetString("panel.newOrderEntry.accountLabel");
-			positiveReqButton.Text = Localizer.GetString("panel.newOrderEntry.cancelButton");
+			disclosedCombobox.InnerControl.SetCustomErrorHeader(Charting.Localization2.Translate("advancedNumeric.ErrorHeaderText"));
+			typePanelLabel.Text = Charting.Localization2.Translate("panel.newOrderEntry.typePanel");
+			powerOfAttorneyLabel.Text = Charting.Localization2.Translate("panel.newOrderEntry.PowerOfAttorney");
+			tifPanelLabel.Text = Charting.Localization2.Translate("panel.newOrderEntry.tifPanel");
+			productTypeLabel.Text = Charting.Localization2.Translate("panel.newOrderEntry.ProductType");
+			sellSideRadiobutton.Text = Charting.Localization2.Translate("panel.newOrderEntry.sellSideCheckBox");
+			buySideRadiobutton.Text = Charting.Localization2.Translate("panel.newOrderEntry.buySideCheckBox");
+			sideLabel.Text = Charting.Localization2.Translate("panel.newOrderEntry.Side");
+			CommentLabel.Text = Charting.Localization2.Translate("panel.newOrderEntry.careCommentLabel");
+			TooltipManager.Instance().SetToolTip(riskDetailsPanel, Charting.Localization2.Translate("panel.newOrderEntry.riskDetailsPanel"), false, false);
+			submitButton.Text = Charting.Localization2.Translate("panel.newOrderEntry.placeOrderButton");
+			instrumentLabel.Text = Charting.Localization2.Translate("panel.newOrderEntry.instrumentLabel");
+			accountLabel.Text = Charting.Localization2.Translate("panel.newOrderEntry.accountLabel");
+			positiveReqButton.Text = Charting.Localization2.Translate("panel.newOrderEntry.cancelButton");
 			// A cancel button hidden by localization is hidden here. UpdateControls may later make
 			// it visible again.
 			positiveReqButton.Visible = !Localizer.IsHidden("panel.newOrderEntry.cancelButton");
-			TooltipManager.Instance().SetToolTip(AccountList, Localizer.GetString("panel.newOrderEntry.usersLookup.ToolTip"), false, false);
-			instrumentLookup.Localize();
-			disclosedLabel.Text = Localizer.GetString("panel.newOrderEntry.disclosedLabel");
+			TooltipManager.Instance().SetToolTip(AccountList, Charting.Localization2.Translate("panel.newOrderEntry.usersLookup.ToolTip"), false, false);
+			symbolSelector.Localize();
+			disclosedLabel.Text = Charting.Localization2.Translate("panel.newOrderEntry.disclosedLabel");
 			if (sidePanel != null)
 			{
 				sidePanel.Localize();
 			}
 			if (overnightExecutionCheckBox != null)
 			{
-				overnightExecutionCheckBox.Text = Localizer.GetString("panel.newOrderEntry.OvernightExecution");
-				overnightExecutionCheckBox.ActiveInfoText = Localizer.GetString("panel.newOrderEntry.OvernightExecution.Info.Active");
-				overnightExecutionCheckBox.InactiveInfoText = Localizer.GetString("panel.newOrderEntry.OvernightExecution.Info.InActive");
+				overnightExecutionCheckBox.Text = Charting.Localization2.Translate("panel.newOrderEntry.OvernightExecution");
+				overnightExecutionCheckBox.ActiveInfoText = Charting.Localization2.Translate("panel.newOrderEntry.OvernightExecution.Info.Active");
+				overnightExecutionCheckBox.InactiveInfoText = Charting.Localization2.Translate("panel.newOrderEntry.OvernightExecution.Info.InActive");
 			}
 			if (stopLossPanel != null)
 			{
 				stopLossPanel.Localize();
 			}
 			lotsInput?.Localize();
-			leveragePanel?.Localize();
+			leverageControl?.Localize();
 			// Order types, power-of-attorney entries and calculation types are rebuilt so that
 			// their display texts use the new language.
 			RefreshOrderTypes();
-			PopulatePowerOfAttorneyCombo(powerOfAttorneyCombobox, SelectedAccount);
+			PopulatePowerOfAttorneyCombo(powerOfAttorneyComboBox, SelectedAccount);
 			if (riskInfoPanel != null)
 			{
 				riskInfoPanel.Localize();
@@ -674,17 +674,17 @@ namespace OrderEntry
 			expiryInfoPanel.Localize();
 			AccountList?.Localize();
 			InitializeCalculationTypes();
-			accountRiskLabel.Text = Localizer.GetString("panel.OrderEntry.PositionSizeCalculator.AccountRisk");
-			TooltipManager.Instance().SetToolTip(accountRiskInput.GetInputControl(), Localizer.GetString("panel.OrderEntry.PositionSizeCalculator.AccountRisk.Tooltip"), false, false);
-			TooltipManager.Instance().SetToolTip(this.typePanelCombobox, Localizer.GetString("panel.newOrderEntry.typePanel.descr"), false, false);
-			TooltipManager.Instance().SetToolTip(powerOfAttorneyCombobox, Localizer.GetString("panel.newOrderEntry.PowerOfAttorney.descr"), false, false);
-			TooltipManager.Instance().SetToolTip(powerOfAttorneyLabel, Localizer.GetString("panel.newOrderEntry.PowerOfAttorney.Tooltip"), TooltipDirection2.LeftCenter, Rectangle.Empty, false, false);
-			TooltipManager.Instance().SetToolTip(this.tifPanelCombobox, Localizer.GetString("panel.newOrderEntry.tifPanel.descr"), false, false);
-			TooltipManager.Instance().SetToolTip(this.ProductTypeCombobox, Localizer.GetString("panel.newOrderEntry.ProductType.descr"), false, false);
-			TooltipManager.Instance().SetToolTip(this.disclosedCombobox, Localizer.GetString("panel.newOrderEntry.disclosedPanel.descr"), false, false);
-			TooltipManager.Instance().SetToolTip(this.buyReqsButton, Localizer.GetString("panel.newOrderEntry.placeOrderButton.descr"), false, false);
-			TooltipManager.Instance().SetToolTip(this.positiveReqButton, Localizer.GetString("panel.newOrderEntry.cancelButton.descr"), false, false);
-			TooltipManager.Instance().SetToolTip(this.CommentTextBox, Localizer.GetString("panel.newOrderEntry.careCommentTextboxTooltip"), TooltipDirection2.Default, Rectangle.Empty, false, false);
+			accountRiskLabel.Text = Charting.Localization2.Translate("panel.OrderEntry.PositionSizeCalculator.AccountRisk");
+			TooltipManager.Instance().SetToolTip(riskNumericGroup.GetInputControl(), Charting.Localization2.Translate("panel.OrderEntry.PositionSizeCalculator.AccountRisk.Tooltip"), false, false);
+			TooltipManager.Instance().SetToolTip(this.cboOrderTypes, Charting.Localization2.Translate("panel.newOrderEntry.typePanel.descr"), false, false);
+			TooltipManager.Instance().SetToolTip(powerOfAttorneyComboBox, Charting.Localization2.Translate("panel.newOrderEntry.PowerOfAttorney.descr"), false, false);
+			TooltipManager.Instance().SetToolTip(powerOfAttorneyLabel, Charting.Localization2.Translate("panel.newOrderEntry.PowerOfAttorney.Tooltip"), TooltipDirection2.LeftCenter, Rectangle.Empty, false, false);
+			TooltipManager.Instance().SetToolTip(this.tifPanelCombobox, Charting.Localization2.Translate("panel.newOrderEntry.tifPanel.descr"), false, false);
+			TooltipManager.Instance().SetToolTip(this.productTypeCombo, Charting.Localization2.Translate("panel.newOrderEntry.ProductType.descr"), false, false);
+			TooltipManager.Instance().SetToolTip(this.disclosedCombobox, Charting.Localization2.Translate("panel.newOrderEntry.disclosedPanel.descr"), false, false);
+			TooltipManager.Instance().SetToolTip(this.submitButton, Charting.Localization2.Translate("panel.newOrderEntry.placeOrderButton.descr"), false, false);
+			TooltipManager.Instance().SetToolTip(this.positiveReqButton, Charting.Localization2.Translate("panel.newOrderEntry.cancelButton.descr"), false, false);
+			TooltipManager.Instance().SetToolTip(this.CommentTextBox, Charting.Localization2.Translate("panel.newOrderEntry.careCommentTextboxTooltip"), TooltipDirection2.Default, Rectangle.Empty, false, false);
 		}
     }
 }

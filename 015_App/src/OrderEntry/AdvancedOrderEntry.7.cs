@@ -48,9 +48,9 @@ namespace OrderEntry
 					result.Add(new PropertyItem("Symbol", (object)((symbolSelector != null) && (symbolSelector.SelectedInstrument != null) ? InstrumentFormatter.Format(symbolSelector.SelectedInstrument) : ""), 3, "property.hidden"));
 					result.Add(new PropertyItem("Account", (object)(com.TalnoNor.Trading.cache.Account.GetAccountsNames(AccountList.SelectedItems)), 3, "property.hidden"));
 					if (vwapPanel != null)
-						result.Add(new PropertyItem("vwapPanelVisible", (object)vwapPanel.VwapPanelVisible, 4, "property.hidden"));
-					if (lotsInput.ParamsList != null)
-						result.AddRange(lotsInput.ParamsList);
+						result.Add(new PropertyItem("vwapPanelVisible", (object)vwapPanel.ToggleVisible, 4, "property.hidden"));
+					if (lotsInput.ExportedProperties != null)
+						result.AddRange(lotsInput.ExportedProperties);
 
 					return result;
 				}
@@ -66,11 +66,11 @@ namespace OrderEntry
 		{
 			try
 			{
-				PropertyItem tmp = PropertyItem.GetParameter(properties, "Account");
+				PropertyItem tmp = PropertyItem.Find(properties, "Account");
 				if ((tmp != null) && ((tmp.GetValue() is string) && (AccountList != null)))
 				{
 					string    value = (string)tmp.GetValue();
-					com.TalnoNor.Trading.cache.Account account = accountSource.GetAccountManager().FindAccount(value);
+					com.TalnoNor.Trading.cache.Account account = commandCache.GetAccountCache().FindAccount(value);
 					if (account != null)
 					{
 						AccountList.SelectedItems = account.ToList();
@@ -78,13 +78,13 @@ namespace OrderEntry
 				}
 				if (vwapPanel != null)
 				{
-					tmp = PropertyItem.GetParameter(properties, "vwapPanelVisible");
+					tmp = PropertyItem.Find(properties, "vwapPanelVisible");
 					if ((tmp != null) && (tmp.GetValue() is bool))
 					{
-						vwapPanel.VwapPanelVisible = (bool)tmp.GetValue();
+						vwapPanel.ToggleVisible = (bool)tmp.GetValue();
 					}
 				}
-				tmp = PropertyItem.GetParameter(properties, "Symbol");
+				tmp = PropertyItem.Find(properties, "Symbol");
 				if ((tmp != null) && ((tmp.GetValue() != null) && (symbolSelector != null)))
 				{
 					// The symbol is only stored here; it is not applied to the selector at this
@@ -164,9 +164,9 @@ namespace OrderEntry
 					int operation = (int)param.GetOperation();
 					// 10000 is BUY; any other operation value is taken as SELL.
 					if (operation == 10000)//2	10000	BUY
-						rbBuy.Checked = true;
+						buySideRadiobutton.Checked = true;
 					else//1	10001	SELL
-						rbSell.Checked = true;
+						sellSideRadiobutton.Checked = true;
 
 					Operation = operation;
 				}
@@ -178,14 +178,14 @@ namespace OrderEntry
 					if (param.GetOrderType() != null)
 					{
 						int typ = (int)param.GetOrderType();
-						var orderName = OrderTypeText.GetOrderTypeName(typ, null);
+						var orderName = OrderTypeText.GetText(typ, null);
 
 						OrderParams ordertype = null;
 						// Looks up by display name first; if that fails, scans the registry by
 						// numeric type and keeps the last entry with a matching type.
-						if (!Core2.AppContext.AppSession().AccountData.OrderTypeRegistry.GetOrderTypes().TryGetValue(orderName, out ordertype))
+						if (!Core2.AppContext.AppSession().AccountData.OrderTypes.GetOrderTypes().TryGetValue(orderName, out ordertype))
 						{
-							foreach (var orderTypeEntry in Core2.AppContext.AppSession().AccountData.OrderTypeRegistry.GetOrderTypes())
+							foreach (var orderTypeEntry in Core2.AppContext.AppSession().AccountData.OrderTypes.GetOrderTypes())
 							{
 								if (orderTypeEntry.Value.GetOrderType() == typ)
 									ordertype = orderTypeEntry.Value;
@@ -244,7 +244,7 @@ namespace OrderEntry
 
 				if (param.GetProductType() != null)
 				{
-					ComboBoxHelper.SelectValue(cboProductTypes, (int)param.GetProductType());
+					ComboBoxHelper.SelectValue(productTypeCombo, (int)param.GetProductType());
 				}
 
 				if (param.GetQuantity() != null)
@@ -304,7 +304,7 @@ namespace OrderEntry
 				}
 
 				if (loaSwitch != null)
-					loaSwitch.LOAChecked = param.GetLoaChecked() ?? Utils.defLOAChecked;
+					loaSwitch.Checked = param.GetLoaChecked() ?? Utils.defLOAChecked;
 
 				// When Utils.IsRoach() is false, parameters that carry where they are placed from (an
 				// order of the chart's or the ladder's visual trading) submit the order straight away,
@@ -314,7 +314,7 @@ namespace OrderEntry
 					if (param.GetPlacedFrom() != null)
 					{
 						OrderEntryState.SetPlacedFrom(param.GetPlacedFrom().Value);
-						OnSubmitClicked(this.orderButton, System.EventArgs.Empty);
+						OnSubmitClicked(this.submitButton, System.EventArgs.Empty);
 					}
 				}
 			}
@@ -329,7 +329,7 @@ namespace OrderEntry
 			get
 			{
 				if (leverageControl != null && HasLeverages)
-					return leverageControl.SelectedValue;
+					return leverageControl.SelectedLeverage;
 				return null;
 			}
 		}
@@ -339,7 +339,7 @@ namespace OrderEntry
 			get
 			{
 				if (advancedOrderType == null) return isOnflyCurrencyExchange;
-				return PriceFormatter.IsCrossCurrencyOrder(advancedOrderType.GetOrderType()) && isOnflyCurrencyExchange;
+				return PriceFormatter.SupportsCash(advancedOrderType.GetOrderType()) && isOnflyCurrencyExchange;
 			}
 			protected set
 			{
@@ -396,12 +396,12 @@ namespace OrderEntry
 			// Trailing stop orders (type 10034) keep their price under a different parameter name.
 			string name = (OrderEntryState.GetOrderType() == 10034)? "Tr. Stop Price" : "Price";
 
-			PropertyItem priceItem = PropertyItem.GetParameter(advancedParams, name);
+			PropertyItem priceItem = PropertyItem.Find(advancedParams, name);
 			// If the parameter is missing, no value is set, but the display helper is still called
 			// with null.
 			priceItem?.SetValue((double)price);
 
-			AdvancedLayoutHelper.ShowParameterValue(priceItem, FindControlForParam(priceItem));
+			AdvancedLayoutHelper.SetMainControlValue(priceItem, FindControlForParam(priceItem));
 		}
 
 		public void SetStopPrice(decimal price)
@@ -411,10 +411,10 @@ namespace OrderEntry
 
 		public void SetStopPrice(decimal price, ArrayList advancedParams)
 		{
-			PropertyItem priceItem = PropertyItem.GetParameter(advancedParams, "StopPrice");
+			PropertyItem priceItem = PropertyItem.Find(advancedParams, "StopPrice");
 			priceItem?.SetValue((double)price);
 
-			AdvancedLayoutHelper.ShowParameterValue(priceItem, FindControlForParam(priceItem));
+			AdvancedLayoutHelper.SetMainControlValue(priceItem, FindControlForParam(priceItem));
 		}
 
 		public void SelectOrderType(int OrderType)
@@ -453,12 +453,12 @@ namespace OrderEntry
 					break;
 				case "SL":
 				case "SLL":
-					if (isEnableSL)
-						slTpControl.SetFocusElement(controlName);
+					if (IsStopLossEnabled)
+						slTpControl.FocusControl(controlName);
 					break;
 				case "TP":
-					if (isEnableTP)
-						slTpControl.SetFocusElement(controlName);
+					if (IsTakeProfitEnabled)
+						slTpControl.FocusControl(controlName);
 					break;
 				case "Price":
 				case "StopPrice":
@@ -479,7 +479,7 @@ namespace OrderEntry
 		{
 			if (slTpControl != null)
 			{
-				slTpControl.ResetSLTPState();
+				slTpControl.RefreshAll();
 			}
 		}
 
@@ -494,7 +494,7 @@ namespace OrderEntry
 			// call.
 			PlaceOrderRequested += OnOrderParametersConfirmed;
 			if (!string.IsNullOrEmpty(placeOrderButtonText))
-				orderButton.Text = placeOrderButtonText;
+				submitButton.Text = placeOrderButtonText;
 
 			IsInitialized = true;
 
@@ -512,16 +512,16 @@ namespace OrderEntry
 			if (advocType.GetOrderType() == 10070)
 			{
 				var advControlCrossBuying = FindControlForParam(
-					PropertyItem.GetParameter(advancedParamList, "AdditionalProperty.crossrate"));
+					PropertyItem.Find(advancedParamList, "AdditionalProperty.crossrate"));
 
 				if (advControlCrossBuying is EnabilityControl enabilityControl)
-					if (enabilityControl.IsOptional && enabilityControl.CheckBox.Checked)
+					if (enabilityControl.IsEnabilityVisible && enabilityControl.CheckBox.Checked)
 					{
 						if (enabilityControl.Editor is NumericInput crossRateInput)
 						{
 							if (!crossRateInput.IsValid())
 							{
-								AdvancedMessageBox.ShowErrorDialog(Localizer.GetString("panel.OE.IncorrectCrossPrice"), null);
+								AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("panel.OE.IncorrectCrossPrice"), null);
 								return false;
 							}
 						}
@@ -534,7 +534,7 @@ namespace OrderEntry
 				if (!lotsInput.IsValueValid)
 				{
 					string errorString = lotsInput.ErrorText;
-					AdvancedMessageBox.ShowErrorDialog(String.IsNullOrEmpty(errorString) ? Localizer.GetString("panel.OE.IncorrectAmount") : errorString, null);
+					AdvancedMessageBox.ShowErrorDialog(String.IsNullOrEmpty(errorString) ? Charting.Localization2.Translate("panel.OE.IncorrectAmount") : errorString, null);
 					return false;
 				}
 
@@ -543,8 +543,8 @@ namespace OrderEntry
 				// A disclosed quantity is only rejected when its control is visible.
 				if (!discQuantity.IsValid() && discQuantity.Visible)
 				{
-					var errorString = discQuantity.ValidationErrorProvider.ErrorText;
-					AdvancedMessageBox.ShowErrorDialog(String.IsNullOrEmpty(errorString) ? Localizer.GetString("panel.OE.IncorrectAmount") : errorString, null);
+					var errorString = discQuantity.InnerControl.ErrorText;
+					AdvancedMessageBox.ShowErrorDialog(String.IsNullOrEmpty(errorString) ? Charting.Localization2.Translate("panel.OE.IncorrectAmount") : errorString, null);
 					return false;
 				}
 			}
@@ -556,15 +556,15 @@ namespace OrderEntry
 				// Which price fields are checked depends on the order type; types with no price
 				// field pass this step. Limit and Care orders (the limit types) check Price.
 				if (global::OrderTypes.OrderStatusMapper.IsLimitOrderType(advocType.GetOrderType()))
-					prcLs.Add(PropertyItem.GetParameter(advancedParamList, "Price"));
+					prcLs.Add(PropertyItem.Find(advancedParamList, "Price"));
 				else if (advocType.GetOrderType() == 10073)
-					prcLs.Add(PropertyItem.GetParameter(advancedParamList, "StopPrice"));
+					prcLs.Add(PropertyItem.Find(advancedParamList, "StopPrice"));
 				else if (advocType.GetOrderType() == 10034)
-					prcLs.Add(PropertyItem.GetParameter(advancedParamList, "Tr. Stop Price"));
+					prcLs.Add(PropertyItem.Find(advancedParamList, "Tr. Stop Price"));
 				else if ((advocType.GetOrderType() == 10033) || (advocType.GetOrderType() == 10076))
 				{
-					prcLs.Add(PropertyItem.GetParameter(advancedParamList, "Price"));
-					prcLs.Add(PropertyItem.GetParameter(advancedParamList, "StopPrice"));
+					prcLs.Add(PropertyItem.Find(advancedParamList, "Price"));
+					prcLs.Add(PropertyItem.Find(advancedParamList, "StopPrice"));
 				}
 
 				if (prcLs.Count > 0)
@@ -591,7 +591,7 @@ namespace OrderEntry
 
 						if (!correctPrice)
 						{
-							AdvancedMessageBox.ShowErrorDialog(Localizer.GetString("panel.OE.IncorrectPrice"), null);
+							AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("panel.OE.IncorrectPrice"), null);
 							return false;
 						}
 					}
@@ -602,9 +602,9 @@ namespace OrderEntry
 			{
 				// SL or TP fails only when it is filled but holds an incorrect value; empty fields
 				// pass.
-				if (slTpControl.HasStopLossFilled && !slTpControl.HasStopLossCorrectValues || slTpControl.HasTakeProfitFilled && !slTpControl.HasTakeProfitCorrectValues)
+				if (slTpControl.IsSlEnabled && !slTpControl.IsSlCorrectValue || slTpControl.IsTpEnabled && !slTpControl.IsTpCorrectValue)
 				{
-					AdvancedMessageBox.ShowErrorDialog(Localizer.GetString("panel.OE.IncorrectSlTP"), null);
+					AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("panel.OE.IncorrectSlTP"), null);
 					return false;
 				}
 			}
@@ -619,7 +619,7 @@ namespace OrderEntry
 			// Only positions on the currently selected symbol and account are counted (all of the
 			// position book's positions are filtered); references are compared, so an equal but
 			// distinct instrument object does not match.
-			var    ls = Core2.AppContext.AppSession().AccountData.GetPositionCache().Positions.OfType<IPosition>().Where(pos => ((PositionInfo)pos).GetInstrument() == instrument && ((PositionInfo)pos).GetAccount() == account).ToList();
+			var    ls = Core2.AppContext.AppSession().AccountData.GetTradingCache().Positions.OfType<IPosition>().Where(pos => ((PositionInfo)pos).GetInstrument() == instrument && ((PositionInfo)pos).GetAccount() == account).ToList();
 
 			double result = 0;
 			// With no matching position the result stays 0, and ApplyPositionQuantity then leaves
@@ -634,7 +634,7 @@ namespace OrderEntry
 						IPosition posFirst = ls.First();
 						// In quantity mode lots are used as is; otherwise they are scaled by lot
 						// size, e.g. 2 lots with LotSize 100000 gives 200000.
-						result = Core2.AppContext.AppSession().GetTradingSettings().IsQuantityMode() ? ((PositionInfo)posFirst).GetLots()
+						result = Core2.AppContext.AppSession().GetSession().IsQuantityMode() ? ((PositionInfo)posFirst).GetLots()
 						: ((PositionInfo)posFirst).GetLots() * instrument.LotSize;
 						break;
 					}
@@ -642,14 +642,14 @@ namespace OrderEntry
 					{
 					// Gross takes only the most recently opened position, not the total.
 					IPosition posLast = ls.OrderBy(pos => pos.GetOpenTime()).Last();
-						result = Core2.AppContext.AppSession().GetTradingSettings().IsQuantityMode() ? ((PositionInfo)posLast).GetLots()
+						result = Core2.AppContext.AppSession().GetSession().IsQuantityMode() ? ((PositionInfo)posLast).GetLots()
 						: ((PositionInfo)posLast).GetLots() * instrument.LotSize;
 						break;
 					}
 				case TradingPositionType.Hedge:
 					// Hedge adds up every matching position, e.g. 1.5 + 0.5 lots gives 2 before
 					// any lot-size scaling.
-					result = Core2.AppContext.AppSession().GetTradingSettings().IsQuantityMode() ? ls.Sum(pos => ((PositionInfo)pos).GetLots())
+					result = Core2.AppContext.AppSession().GetSession().IsQuantityMode() ? ls.Sum(pos => ((PositionInfo)pos).GetLots())
 					: ls.Sum(pos => ((PositionInfo)pos).GetLots()) * instrument.LotSize;
 					break;
 				}
@@ -664,13 +664,13 @@ namespace OrderEntry
 			int ctrlsWidth = 0;
 			if (subPanelOrderEntry != null)
 			{
-				subPanelOrderEntry.UpdateBidAskAlignment(this.Width, IsOrderEntryReadOnly);
+				subPanelOrderEntry.UpdateLayout(this.Width, IsOrderEntryReadOnly);
 				ctrlsWidth = subPanelOrderEntry.Width;
 			}
 
 			// Six pixels are reserved for a scrollbar only in a visible tab and when the sub-panel
 			// is absent or not in column layout.
-			int scrollBarWidth = ((IsHostedInVisibleTab == true) && ((subPanelOrderEntry == null) || (subPanelOrderEntry.IsColumnLayout == false))) ? 6 : 0;
+			int scrollBarWidth = ((IsHostedInVisibleTab == true) && ((subPanelOrderEntry == null) || (subPanelOrderEntry.IsExpanded == false))) ? 6 : 0;
 
 			OrderEntryParametersControl.Bounds = new Rectangle(this.Width - ctrlsWidth - OrderEntryParametersControl.Width - scrollBarWidth + 1, 0, 10, this.Height);
 
@@ -678,7 +678,7 @@ namespace OrderEntry
 			{
 				// In column layout the parameters control is moved left so it does not overlap the
 				// sub-panel.
-				if ((OrderEntryParametersControl.Bounds.Right > subPanelOrderEntry.Bounds.X) && (subPanelOrderEntry.IsColumnLayout == true))
+				if ((OrderEntryParametersControl.Bounds.Right > subPanelOrderEntry.Bounds.X) && (subPanelOrderEntry.IsExpanded == true))
 				{
 					OrderEntryParametersControl.Location = new Point(subPanelOrderEntry.Bounds.X - OrderEntryParametersControl.Bounds.Width + 1, OrderEntryParametersControl.Location.Y);
 				}
@@ -697,7 +697,7 @@ namespace OrderEntry
 
 			com.TalnoNor.Trading.cache.Account selectedAccount = null;
 			if (!string.IsNullOrEmpty(accountLogin))
-				selectedAccount = accountSource.GetAccountManager().FindAccount(accountLogin);
+				selectedAccount = commandCache.GetAccountCache().FindAccount(accountLogin);
 
 			// Fallback order: the remembered login, then the first selected account, then the
 			// global selected login, but this last step only on exchanges that are neither back
@@ -711,7 +711,7 @@ namespace OrderEntry
 
 			if (selectedAccount == null && chNet == false)
 			{
-				selectedAccount = accountSource.GetAccountManager().FindAccount(Utils.DefaultAccountLogin);
+				selectedAccount = commandCache.GetAccountCache().FindAccount(Utils.DefaultAccountLogin);
 			}
 
 			AccountList.AddItems(accounts, true, selectedAccount, !chNet);

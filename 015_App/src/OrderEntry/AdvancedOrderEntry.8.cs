@@ -39,7 +39,7 @@ namespace OrderEntry
 					// it even if rewriting the item text throws.
 					isTifUpdating = true;
 					ComboBoxHelper.SelectValue(tifComboBox, 11003);
-					(tifComboBox.SelectedItem as ComboItem).Text = Resources.Localizer.GetString(Resources.AppTitles.GetTifName(Duration)) + " " + ExpireTime.ToShortDateString();
+					(tifComboBox.SelectedItem as ComboItem).Text = Charting.Localization2.Translate(Charting.ActiveTradeManager.GetTifName(Duration)) + " " + ExpireTime.ToShortDateString();
 					tifComboBox.Refresh();
 				}
 				finally
@@ -183,7 +183,7 @@ namespace OrderEntry
 		}
       private void OnBuyOperationChecked(object sender, EventArgs e)
 		{
-			if (buyRadioButton.Checked)
+			if (buySideRadiobutton.Checked)
 			{
 				Operation = 10000;
 			}
@@ -193,13 +193,13 @@ namespace OrderEntry
 			}
 			if (marginCalculator != null)
 			{
-				marginCalculator.Parameters.IsBuy = buyRadioButton.Checked;
+				marginCalculator.Parameters.IsBuy = buySideRadiobutton.Checked;
 			}
 			submitPanel.RefreshState();
 			RaiseUpdateOrderParams();
 			if (submitPanel != null)
 			{
-				submitPanel.Operation = (buyRadioButton.Checked ? 10000 : 10001);
+				submitPanel.Operation = (buySideRadiobutton.Checked ? 10000 : 10001);
 			}
 			SetSideButtonStyle(Operation);
 			RefreshAccountSymbolState();
@@ -211,7 +211,7 @@ namespace OrderEntry
 		}
       private void OnSellOperationChecked(object sender, EventArgs e)
 		{
-			if (sellRadioButton.Checked)
+			if (sellSideRadiobutton.Checked)
 			{
 				Operation = 10001;
 			}
@@ -223,7 +223,7 @@ namespace OrderEntry
 			{
 				// The side is always read from buyRadioButton, so both side handlers give the
 				// calculator the same value.
-				marginCalculator.Parameters.IsBuy = buyRadioButton.Checked;
+				marginCalculator.Parameters.IsBuy = buySideRadiobutton.Checked;
 			}
 			submitPanel.RefreshState();
 			RaiseUpdateOrderParams();
@@ -240,7 +240,7 @@ namespace OrderEntry
 			// The quantity goes to the state, the submit panel and the margin calculator before
 			// any recalculation runs, so every recalculation sees the new amount.
 			OrderEntryState.SetQuantity(lotsInput.Amount);
-			StopLossValue = lotsInput.LotValue;
+			StopLossValue = lotsInput.Quantity;
 			TrailingPercent = lotsInput.PercentValue;
 			if (submitPanel != null)
 			{
@@ -277,7 +277,7 @@ namespace OrderEntry
 			{
 				num /= OrderEntryState.GetInstrument().LotSize;
 			}
-			OrderEntryState.SetLotAmount(num);
+			OrderEntryState.SetAmount(num);
 			TakeProfitValue = lotAmountInput.GetValue();
 		}
       private void OnProductTypeChanged(object sender, EventArgs e)
@@ -383,11 +383,11 @@ namespace OrderEntry
 			}
 			return new Instruments2.OrderExtension
 			{
-				Operation = Operation,
+				SideCode = Operation,
 				OrderType = 10073,
 				ExpireTime = Utils.DefaultExpireTime,
 				TIF = Duration,
-				ProductType = 10030
+				MainOrderType = 10030
 			};
 		}
       private void OnAccountComboChanged(object sender, EventArgs e)
@@ -451,7 +451,7 @@ namespace OrderEntry
 			{
 				return OrderTypeFilter.ConfirmGroupOrder(accountInfos, accountsGroup, confirmMessage);
 			}
-			return OrderTypeFilter.ConfirmOrder(accountInfos, accountsGroup, confirmMessage);
+			return OrderTypeFilter.ShowOrderConfirmation(accountInfos, accountsGroup, confirmMessage);
 		}
       private void OnSubmitStateChanged(object sender, EventArgs e)
 		{
@@ -478,7 +478,7 @@ namespace OrderEntry
 		}
       private void OnRiskAmountChanged(object sender, EventArgs e)
 		{
-			riskSettings.SetRiskAmount(riskAmountInput.GetValue());
+			positionSizeCalculator.SetRiskAmount(riskAmountInput.GetValue());
 		}
       protected virtual void tiffButtonList_OnSameItemSelected(object sender, EventArgs e)
 		{

@@ -14,11 +14,6 @@ namespace OrderEntry
     /// </summary>
     public partial class AdvancedOrderEntry : IBasketOrderForm
     {
-        public event Action<OrderParameters> ParamsApplied
-        {
-            add { PlaceOrderRequested += value; }
-            remove { PlaceOrderRequested -= value; }
-        }
 
         public bool ReadOnly
         {
@@ -29,10 +24,5 @@ namespace OrderEntry
         public bool DialogMode { get; set; }
 
         public bool asmu { get; set; }
-
-        public void SelectInstrument(Trading.Orders.IInstrument instrument)
-        {
-            SetSymbol(instrument);
-        }
     }
 }

@@ -27,21 +27,10 @@ namespace OrderEntry
         private Action OnOrderTypeChanged => OrderTypeChanged;
         // Listeners of the order parameters are told of a change (RaiseUpdateOrderParams).
         private Action OnUpdateOrderParams => UpdateOrderParams;
-
-        // Controls and state the pieces name differently: the product-type combo, the
-        // power-of-attorney combo, the place-order button, the care comment box, the account
-        // lookup (the modify panel disables it: the account comes from the order), the SL/TP
-        // switches, and the asset balances the margin info is computed on (the operation's and the
-        // account's, as UpdateAssetBalances sets them).
-        private AdvancedComboBox cboProductTypes => productTypeComboBox;
         // The validity combo, where a good-till-date's date is appended (AppendTifDatesToCombo).
         private AdvancedComboBox cboExpTime => tiffButtonList;
-        private AdvancedComboBox powerOfAttorneyCombo => powerOfAttorneyList;
-        private AdvancedButton orderButton => placeOrderButton;
         protected AdvancedTextBox commentTextBox => careCommentTextBox;
         private protected AccountLookup.AccountLookup2 accountComboBox => accountList;
-        private bool isEnableSL => IsStopLossEnabled;
-        private bool isEnableTP => IsTakeProfitEnabled;
         private AssetBalance selectedAssetBalance => operationAssetBalance;
         private AssetBalance counterAssetBalance => accountAssetBalance;
 
@@ -55,7 +44,5 @@ namespace OrderEntry
             get { return app; }
             set { app = value; }
         }
-        private Charting.UserSession accountSource => app;
-        private Charting.UserSession cacheAccessor => app;
     }
 }

@@ -58,9 +58,6 @@ namespace OrderEntry
 		private readonly ToolStripMenuItem infoBlockMenuItem = new ToolStripMenuItem();
 		private readonly AdvancedRadioButton realtimeRadioButton = new AdvancedRadioButton();
 
-		/// <summary>The asset the order trades from (its point and minimum change size the lot-style quantity).</summary>
-		private AssetBalance UsedRiskPlanCache => operationAssetBalance;
-
 		// The route the order types are checked for (none chosen: the order type's default).
 		private string _destination;
 
@@ -71,9 +68,6 @@ namespace OrderEntry
 
 		// The order's tag (no tag input is laid out in this rendering: the tag is empty).
 		private readonly AdvancedTextBox _tagTextBox = new AdvancedTextBox();
-
-		/// <summary>"Notify when tradable": the overnight execution switch shown while other symbols may be traded.</summary>
-		private OvernightExecutionControl _notifyTool => overnightExecutionCheckBox;
 
 		/// <summary>The data source strip, whose refresh the entry follows (its OnRefreshOe).</summary>
 		private DataSourceControl _counterpartyInfo => dataSourceControl;
@@ -103,13 +97,6 @@ namespace OrderEntry
 			recalculationForced = false;
 			marginRequestCancellation?.Cancel();
 		});
-
-		/// <summary>The risk sizing's settings: the position size calculator.</summary>
-		private Pricing.PriceCalculator riskSettings => positionSizeCalculator;
-
-		// Whether stop loss / take profit may be set (the SL/TP rows' layout and the calculator's SL switch).
-		private bool quoteData => isEnableSL;
-		private bool orderData => isEnableTP;
 
 		/// <summary>Starts the new account's figures (the margin request) in the background.</summary>
 		private void StartAsync()

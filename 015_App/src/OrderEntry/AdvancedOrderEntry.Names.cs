@@ -18,17 +18,6 @@ namespace OrderEntry
 			get { return powerOfAttorneyList; }
 		}
 
-		protected AdvancedComboBox powerOfAttorneyCombobox
-		{
-			get { return powerOfAttorneyList; }
-		}
-
-		// The order-type row ("panel.newOrderEntry.typePanel") as the layout piece names it.
-		protected AdvancedComboBox typePanelCombobox
-		{
-			get { return orderTypeComboBox; }
-		}
-
 		protected AdvancedLabel typePanelLabel
 		{
 			get { return orderTypeLabel; }
@@ -45,50 +34,13 @@ namespace OrderEntry
 			get { return sellSideCheckBox; }
 		}
 
-		protected AdvancedRadioButton buyRadioButton
-		{
-			get { return buySideCheckBox; }
-		}
-
-		protected AdvancedRadioButton sellRadioButton
-		{
-			get { return sellSideCheckBox; }
-		}
-
-		protected AdvancedRadioButton rbBuy
-		{
-			get { return buySideCheckBox; }
-		}
-
-		protected AdvancedRadioButton rbSell
-		{
-			get { return sellSideCheckBox; }
-		}
-
 		// The symbol lookup the construction piece creates as symbolsLookup.
 		protected AccountLookup.AdvancedSymbolLookup symbolSelector
 		{
 			get { return symbolsLookup; }
 		}
 
-		protected AccountLookup.AdvancedSymbolLookup instrumentLookup
-		{
-			get { return symbolsLookup; }
-		}
-
-		// The leverage list the construction piece creates as advancedConditionsControl (a
-		// LeverageListControl: SetLeverages, SelectLeverage, SelectedLeverage, SetLabelVisible).
-		protected LeverageListControl leverageSelector
-		{
-			get { return advancedConditionsControl; }
-		}
-
 		protected LeverageListControl leverageControl
-		{
-			get { return advancedConditionsControl; }
-		}
-
-		protected LeverageListControl leverageComboBox
 		{
 			get { return advancedConditionsControl; }
 		}
@@ -119,44 +71,16 @@ namespace OrderEntry
 		{
 			get { return storedOrderTypeProperties; }
 		}
-
-		// The designer piece (AdvancedOrderEntry.9) adds fifteen controls whose field names were lost
-		// (auxControl1..15). They are the controls InitializeComponents (AdvancedOrderEntry.10) creates and
-		// nothing else adds to the entry, in the order it creates them, leaving out those known by their
-		// own names (tiffButtonList - its handlers carry that name -, lotsInput and advancedControlsPanel,
-		// which are added under those names): the one control of them that is ISupportInitialize, the
-		// disclosed-quantity numeric, falls on auxControl8, which the designer begins and ends
-		// initializing; the care comment box, sixteenth, is left over.
-		protected AdvancedComboBox auxControl1 => productTypeComboBox;
-		protected AdvancedLabel auxControl2 => orderTypeLabel;
 		protected AdvancedLabel auxControl3 => powerOfAttorneyLabel;
-		protected AdvancedComboBox auxControl4 => orderTypeComboBox;
 		protected AdvancedLabel auxControl5 => tifLabel;
-		protected AdvancedLabel auxControl6 => labelProductType;
-		protected AdvancedLabel auxControl7 => amountLabel;
 		protected NumericInput auxControl8 => disclosedQtyNumeric;
 		protected AdvancedLabel auxControl9 => disclosedLabel;
 		protected AdvancedLabel auxControl10 => instrumentLabel;
-		protected AdvancedLabel auxControl11 => primaryPositionSizingRiskLabel;
 		protected AdvancedLabel auxControl12 => secondaryPositionSizingRiskLabel;
-		protected Controls2.AdvancedNumericGroup auxControl13 => positionSizingRiskNumeric;
 		protected AdvancedLabel auxControl14 => secondaryPositionSizingRiskResultLabel;
-		protected AdvancedLabel auxControl15 => careCommentLabel;
 
 		// The place-order button the designer piece creates as placeOrderButton.
 		protected AdvancedButton submitButton
-		{
-			get { return placeOrderButton; }
-		}
-
-		protected AdvancedButton placeButton
-		{
-			get { return placeOrderButton; }
-		}
-
-		// The button the allowed state is shown on (ApplyAllowedState), as the other rendering's ApplyIsAllowed
-		// names it submitButton: the place-order button.
-		protected AdvancedButton panelButtons
 		{
 			get { return placeOrderButton; }
 		}
@@ -183,11 +107,6 @@ namespace OrderEntry
 			get { return amountLabel; }
 		}
 
-		protected AdvancedLabel commentLabel
-		{
-			get { return careCommentLabel; }
-		}
-
 		protected AdvancedTextBox commentInput
 		{
 			get { return careCommentTextBox; }
@@ -206,16 +125,6 @@ namespace OrderEntry
 			get { return tiffButtonList; }
 		}
 
-		protected AdvancedLabel ProductTypeLabel
-		{
-			get { return labelProductType; }
-		}
-
-		protected AdvancedComboBox ProductTypeCombobox
-		{
-			get { return productTypeComboBox; }
-		}
-
 		protected AdvancedLabel CommentLabel
 		{
 			get { return careCommentLabel; }
@@ -226,19 +135,9 @@ namespace OrderEntry
 			get { return careCommentTextBox; }
 		}
 
-		protected LeverageListControl leveragePanel
-		{
-			get { return advancedConditionsControl; }
-		}
-
 		protected AdvancedLabel accountRiskLabel
 		{
 			get { return primaryPositionSizingRiskLabel; }
-		}
-
-		protected Controls2.AdvancedNumericGroup accountRiskInput
-		{
-			get { return positionSizingRiskNumeric; }
 		}
 
 		// The other risk measure (cash or percentage) and its derived value, beside the account risk.
@@ -279,11 +178,6 @@ namespace OrderEntry
 		protected AdvancedComboBox cboOrderTypes
 		{
 			get { return orderTypeComboBox; }
-		}
-
-		protected AdvancedComboBox _productTypeComboBox
-		{
-			get { return productTypeComboBox; }
 		}
 
 		protected OrderEntry2.SlTpControl sltpPanel
@@ -336,16 +230,6 @@ namespace OrderEntry
 			get { return sideLabel; }
 		}
 
-		protected AdvancedRadioButton buyButton
-		{
-			get { return buySideCheckBox; }
-		}
-
-		protected AdvancedRadioButton sellButton
-		{
-			get { return sellSideCheckBox; }
-		}
-
 		protected AdvancedTextBox commentBox
 		{
 			get { return careCommentTextBox; }
@@ -362,7 +246,6 @@ namespace OrderEntry
 		// (their texts are the placeOrderButton / cancelButton keys), and the cancel-request strip
 		// (cancelPanel with its caption labCancelInfo) laid over the row until the entry is ready.
 		protected System.Windows.Forms.Panel cancelRequestButton => buttonsPanel;
-		protected AdvancedButton buyReqsButton => placeOrderButton;
 		protected AdvancedButton positiveReqButton => cancelButton;
 		protected AdvancedLabel negativeRequestLabel => labCancelInfo;
 		protected Controls2.CustomPanel progressBarPanel => cancelPanel;
@@ -371,11 +254,6 @@ namespace OrderEntry
 		// ten-argument UpdateControls call as in the chart and compact entries, its activating button
 		// switched with the position-size calculator, themed and localized with the entry.
 		protected OrderEntry2.SlTpControl stopLossPanel => _slTpPanel;
-
-		// The product-type combo under the name of the test that shows its row: every layout (this
-		// class's, the chart entry's, the compact, MAM and depth entries') shows the product-type
-		// caption and combo only "if (HasPendingOrders)", which reads this combo's item count.
-		protected AdvancedComboBox listBoxPendingOrders => productTypeComboBox;
 
 		/// <summary>
 		/// The order is being sent: the builder's busy state (its BusyChanged, which SetControlsBlocked
@@ -394,12 +272,6 @@ namespace OrderEntry
 		}
 
 		/// <summary>
-		/// Fills the entry from an order's parameters (= ApplyParams), as the chart panel calls it
-		/// for its embedded order entry after a visual trading action.
-		/// </summary>
-		public void UpdateParams(Instruments2.OrderParameters param) { ApplyParams(param); }
-
-		/// <summary>
 		/// Asks for the margin/risk figures to be worked out again (= RequestRecalculation: only
 		/// flags the request), as the chart panel does on each of its recalculations.
 		/// </summary>
@@ -410,15 +282,6 @@ namespace OrderEntry
 		/// shows the entry in a form of its own (the chart's order ticket) closes it.
 		/// </summary>
 		public event System.Action CancelRequested;
-
-		/// <summary>
-		/// The limit and market quick buttons may be shown at all (the static flag the visibility
-		/// setting panel.newOrderEntry.LimitOrderButtons.Visibility gives, which IsLimitButtonVisible
-		/// and IsMarketButtonVisible AND with): the settings screens of the chart, the ladder and the
-		/// scalper offer those two buttons' settings only then.
-		/// </summary>
-		public static bool OneClickTradingEnabled => limitOrderButtonsVisible;
-		public static bool DefaultClickMode => limitOrderButtonsVisible;
 		public static bool CanChangeCloseReverseOrder => limitOrderButtonsVisible;
 
 		/// <summary>
@@ -428,7 +291,7 @@ namespace OrderEntry
 		/// </summary>
 		public async System.Threading.Tasks.Task ChangeInstrumentAsync(LorbeVik.Cache.Instruments.InstrumentDescription symbol)
 		{
-			var instrument = await Core2.AppContext.AppSession().AccountData.GetInstruments().GetInstrumentAsync(symbol);
+			var instrument = await Core2.AppContext.AppSession().AccountData.GetInstrumentCache().GetInstrumentAsync(symbol);
 			if (instrument != null)
 			{
 				SetSymbol(instrument);

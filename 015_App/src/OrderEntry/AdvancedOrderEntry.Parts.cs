@@ -14,10 +14,6 @@ namespace OrderEntry
 		// strip has a localized label).
 		private Controls2.CustomPanel slideLimitRiskDetailsControl => riskDetailsPanel;
 
-		// The position-sizing row's caption (the account-risk row, the first of the two sizing
-		// rows), tinted with the other row's caption when the size is a calculated one.
-		private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel positionSizeLabel => primaryPositionSizingRiskLabel;
-
 		// The second sizing row, under the calculator's account-risk row: the other risk measure's
 		// caption and its derived value (riskTypeLabel / riskResultLabel in the entry's names).
 		private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel riskAmountLabel => secondaryPositionSizingRiskLabel;

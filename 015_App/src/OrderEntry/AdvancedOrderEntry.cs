@@ -280,7 +280,7 @@ namespace OrderEntry
         /// </summary>
         public bool HasPendingOrders
         {
-            get { return listBoxPendingOrders.Items.Count > 0; }
+            get { return productTypeCombo.Items.Count > 0; }
         }
 
         /// <summary>
@@ -292,7 +292,7 @@ namespace OrderEntry
             {
                 // Each read calls ProcessIsTrading, so the result is recomputed on every access
                 // and is not cached.
-                return ProcessIsTrading().IsTrading;
+                return ProcessIsTrading().TradingAllowed;
             }
         }
 
@@ -481,7 +481,7 @@ namespace OrderEntry
             get
             {
                 // Reports false until the lots input has been created.
-                return lotsInput?.IsPositionOpen ?? false;
+                return lotsInput?.IsCalculatorEnabled ?? false;
             }
         }
 
@@ -519,7 +519,7 @@ namespace OrderEntry
         static AdvancedOrderEntry()
         {
             // Show the limit order buttons depending on the visibility setting.
-            limitOrderButtonsVisible = !Localizer.GetFlag("panel.newOrderEntry.LimitOrderButtons.Visibility");
+            limitOrderButtonsVisible = !Localizer.GetBoolean("panel.newOrderEntry.LimitOrderButtons.Visibility");
         }
     }
 }

@@ -13,37 +13,11 @@ namespace OrderEntry
     {
         public int? PanelHeight { get; set; }
 
-        public int? LeftControlHeight
-        {
-            get { return PanelHeight; }
-            set { PanelHeight = value; }
-        }
-
         public int RowHeight { get; set; }
-
-        public int LabelHeight
-        {
-            get { return RowHeight; }
-            set { RowHeight = value; }
-        }
 
         public int LeftControlWidth { get; set; }
 
-        public int LeftColumnWidth { get { return LeftControlWidth; } set { LeftControlWidth = value; } }
-
-        public int InverseInputWidth
-        {
-            get { return LeftControlWidth; }
-            set { LeftControlWidth = value; }
-        }
-
         public int RightControlWidth { get; set; }
-
-        public int InputWidth
-        {
-            get { return RightControlWidth; }
-            set { RightControlWidth = value; }
-        }
 
         public int BannerWidth { get; set; }
 

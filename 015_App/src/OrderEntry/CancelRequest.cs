@@ -63,11 +63,6 @@ namespace OrderEntry
             return pending;
         }
 
-        public bool IsPending() => IsActive();
-
-        /// <summary>The user pressed cancel on the pending request (the compact entry's name of IsCancelled).</summary>
-        public bool cancelPressed => IsCancelled;
-
         /// <summary>The deal confirmation is shown: the request is pending and not yet handled.</summary>
         public bool ConfirmDealActive()
         {

@@ -33,10 +33,6 @@ namespace OrderEntry
 
         /// <summary>The input is shown for the order type, so it can be used.</summary>
         public bool IsEnabled => visible;
-
-        // The same settings under the names the protective SL/TP control reads them by.
-        public decimal Minimum => minAmount;
-        public decimal Maximum => maxAmount;
         public decimal Increment => maxIncrement;
         public int DecimalPlaces => precision;
     }

@@ -21,9 +21,6 @@ namespace OrderEntry
 			}
 		}
 
-		/// <summary>Open, the section stands as a column beside the inputs.</summary>
-		public bool IsColumnLayout => IsExpanded;
-
 		/// <summary>Places the section at the right edge of an entry of the given width (a read-only entry keeps it closed).</summary>
 		public void UpdateLayout(int ownerWidth, bool readOnly)
 		{
@@ -33,8 +30,6 @@ namespace OrderEntry
 			Left = ownerWidth - Width;
 		}
 
-		public void UpdateBidAskAlignment(int ownerWidth, bool readOnly) => UpdateLayout(ownerWidth, readOnly);
-
 		/// <summary>Commits the edit in progress (the form validates its active input, which writes the value back).</summary>
 		public void ApplyChanges()
 		{
@@ -43,7 +38,7 @@ namespace OrderEntry
 
 		public void ThemeChanged()
 		{
-			BackColor = Core2.AppContext2.Current2().Theme.Colors.Window_BackgroundColor;
+			BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
 		}
 
 		public void Localize()

@@ -3,10 +3,5 @@ namespace OrderEntry
 	/// <summary>The order entry's LOA switch: a check box whose state the order's parameters carry (LOAChecked).</summary>
 	public class LoaSwitch : AdvancedControls.AdvancedCheckBox
 	{
-		public bool LOAChecked
-		{
-			get { return Checked; }
-			set { Checked = value; }
-		}
 	}
 }

@@ -19,14 +19,6 @@ namespace OrderEntry
 		// (AdvancedOrderEntry.UpdateControls) puts the instrument label and lookup there, under the
 		// same switch; this rendering calls them the duration row.
 		private AdvancedLabel durationLabel => instrumentLabel;
-		private AccountLookup.AdvancedSymbolLookup durationComboBox => instrumentLookup;
-
-		// The submit row and the cancel-request strip under this rendering's names: the row
-		// (buttonsPanel), the cancel button beside the submit button, the strip over the row before
-		// the entry is ready (cancelPanel) and its caption.
-		// The product-type row (shown under HasPendingOrders, as in the base layout).
-		private AdvancedLabel pendingOrdersLabel => labelProductType;
-		private AdvancedComboBox pendingOrdersComboBox => productTypeComboBox;
 
 		private System.Windows.Forms.Panel submitButtonPanel => buttonsPanel;
 		private new AdvancedButton cancelRequestButton => cancelButton;

@@ -146,7 +146,7 @@ namespace OrderEntry
             IsOrderTypeEnabled = false;
 
             if (stopLossTakeProfitControl != null)
-                stopLossTakeProfitControl.AllowTrailingStop = false;
+                stopLossTakeProfitControl.SlTrailingStopAllowed = false;
 
             // Any change of group selection applies an empty account list; the group's own account
             // is picked through the overridden getter.
@@ -212,24 +212,24 @@ namespace OrderEntry
             accountLabel.Visible = AccountList.IsShown = false;
 
             durationLabel.Bounds = new Rectangle(BorderOffset, Top, InversedInputWidth, Height);
-            durationComboBox.Bounds = new Rectangle(InputLeft, Top, InputWidth, Height);
+            symbolSelector.Bounds = new Rectangle(InputLeft, Top, InputWidth, Height);
 
             Top += Height + VerticalGap;
-            durationLabel.Visible = durationComboBox.Visible = true;
+            durationLabel.Visible = symbolSelector.Visible = true;
             if (IsAdvancedDurationVisible == false)
             {
-                durationComboBox.Enabled = false;
+                symbolSelector.Enabled = false;
             }
             sideLabel.Bounds = new Rectangle(BorderOffset, Top, InversedInputWidth, Height);
             if (!Utils.IsReversedButtonsOrder)
             {
-                sellButton.Bounds = new Rectangle(InputLeft - 3, Top, InputWidth / 2, Height);
-                buyButton.Bounds = new Rectangle(InputLeft + InputWidth / 2 - 5 , Top, InputWidth / 2, Height);
+                sellSideRadiobutton.Bounds = new Rectangle(InputLeft - 3, Top, InputWidth / 2, Height);
+                buySideRadiobutton.Bounds = new Rectangle(InputLeft + InputWidth / 2 - 5 , Top, InputWidth / 2, Height);
             }
             else
             {
-                sellButton.Bounds = new Rectangle(InputLeft + InputWidth / 2 - 5, Top, InputWidth / 2, Height);
-                buyButton.Bounds = new Rectangle(InputLeft - 3, Top, InputWidth / 2, Height);
+                sellSideRadiobutton.Bounds = new Rectangle(InputLeft + InputWidth / 2 - 5, Top, InputWidth / 2, Height);
+                buySideRadiobutton.Bounds = new Rectangle(InputLeft - 3, Top, InputWidth / 2, Height);
             }
             
             Top += Height + VerticalGap;
@@ -242,7 +242,7 @@ namespace OrderEntry
             }
 
             disclosedHintLabel.Visible = false;
-            if (!Localizer.IsEmpty("panel.newOrderEntry.disclosedLabel") && disclosedQuantityInput.Enabled && !IsPositionOpen)
+            if (!Localizer.IsHidden("panel.newOrderEntry.disclosedLabel") && disclosedQuantityInput.Enabled && !IsPositionOpen)
             {
                 disclosedQuantityLabel.Visible = disclosedQuantityInput.Visible = true;
 
@@ -279,14 +279,14 @@ namespace OrderEntry
 
             if (HasPendingOrders)
             {
-                pendingOrdersLabel.Visible = pendingOrdersComboBox.Visible = true;
-                pendingOrdersLabel.Bounds = new Rectangle(BorderOffset, Top, InversedInputWidth, Height);
-                pendingOrdersComboBox.Bounds = new Rectangle(InputLeft, Top, InputWidth, Height);
+                productTypeLabel.Visible = productTypeCombo.Visible = true;
+                productTypeLabel.Bounds = new Rectangle(BorderOffset, Top, InversedInputWidth, Height);
+                productTypeCombo.Bounds = new Rectangle(InputLeft, Top, InputWidth, Height);
                 Top += Height + VerticalGap;
             }
             else
             {
-                pendingOrdersLabel.Visible = pendingOrdersComboBox.Visible = false;
+                productTypeLabel.Visible = productTypeCombo.Visible = false;
             }
 
             if (orderTypeComboBox.SelectedItem != null)
@@ -303,7 +303,7 @@ namespace OrderEntry
                 if (HasLeverages)
                 {
                     leverageControl.Bounds = new Rectangle(0, Top, this.Width, Height);
-                    leverageControl.ArrangeControls(BorderOffset, InversedInputWidth, InputLeft, InputWidth);
+                    leverageControl.LayoutControls(BorderOffset, InversedInputWidth, InputLeft, InputWidth);
 
                     leverageControl.Visible = true;
 
@@ -367,7 +367,7 @@ namespace OrderEntry
             {
                 if (!IsInitialized)
                 {
-                    cancelRequestLabel.Text = Localizer.GetString("Panels.NewStyleOE.CanCancelRequest");
+                    cancelRequestLabel.Text = Charting.Localization2.Translate("Panels.NewStyleOE.CanCancelRequest");
                 }
                 cancelRequestLabel.Bounds = new Rectangle(BorderOffset, 0, InversedInputWidth + InputWidth, 25);
                 int controlWidth = (InputWidth + InversedInputWidth) / 2;
@@ -396,9 +396,9 @@ namespace OrderEntry
             return new AdvancedPanelSettings
             {
                 PanelHeight = 200,
-                InverseInputWidth = 0,
-                LabelHeight = 21,
-                InputWidth = 100,
+                LeftControlWidth = 0,
+                RowHeight = 21,
+                RightControlWidth = 100,
                 Top = 0,
                 DragToSubmit = false,
                 AllowSpin = true
@@ -416,7 +416,7 @@ namespace OrderEntry
 
         public override void SetPlacedFrom()
         {
-            OrderEntryState.SetOrderSource(PlacedFrom.MAM_OE);
+            OrderEntryState.SetPlacedFrom(PlacedFrom.MAM_OE);
         }
 
         protected override List<ProductType> GetAvailableProductTypes()
@@ -463,7 +463,7 @@ namespace OrderEntry
         {
             base.ApplyControlsParamsTable(controlsParams, updateToDefaultValue);
 
-            lotsInputMode = lotsInput.InputMode;
+            lotsInputMode = lotsInput.DecimalPlaces;
         }
 
         protected override ValidationResult ProcessIsTrading()
@@ -472,7 +472,7 @@ namespace OrderEntry
             // order is checked against the enabled accounts of the selected group.
             if (MamEnabled)
             {
-                ValidationResult accounts = ValidationResult.Fail("MAM trading not allowed");
+                ValidationResult accounts = ValidationResult.Create("MAM trading not allowed");
                 ApplyAllowedState(accounts);
                 return accounts;
             }
@@ -496,9 +496,9 @@ namespace OrderEntry
             // The stop loss value is divided by the symbol's lot size only when quantities are not
             // shown in lots and a symbol is chosen; otherwise the divisor is 1. A value of 500
             // with a lot size of 100 gives 5.
-            double varCalLotValue = (double)StopLossValue / (Core2.AppContext.AppSession().GetUserSettings().IsQuantityInLots || SelectedSymbol == null ? 1 : SelectedSymbol.LotSize);
+            double varCalLotValue = (double)StopLossValue / (Core2.AppContext.AppSession().GetSettings().IsQuantityInLots || SelectedSymbol == null ? 1 : SelectedSymbol.LotSize);
 
-            lotsInput.SetLotRange(varCalLotValue, minMamLots, maxMamLots, lotsInputMode);
+            lotsInput.ValidateMamLots(varCalLotValue, minMamLots, maxMamLots, lotsInputMode);
         }
 
         /// <summary>

@@ -87,14 +87,6 @@ namespace OrderEntry
 			set { _slTpPanel = value; }
 		}
 
-		/// <summary>
-		/// The care-order comment row is the order entry's comment label and box.
-		/// </summary>
-		protected AdvancedLabel acsAccCommentLbl
-		{
-			get { return careCommentLabel; }
-		}
-
 		protected AdvancedTextBox acsAccComment
 		{
 			get { return careCommentTextBox; }

@@ -148,7 +148,7 @@ namespace OrderEntry
 			// selected value.
 			data.SetPowerOfAttorney(powerOfAttorney != null && powerOfAttorney.Items.Count > 0 ? (string)((Utils.ComboItem)powerOfAttorney.SelectedItem).value : "-1");
 
-			if (OrderTypeAdvancedParams.IsReceivedByRequired())
+			if (OrderTypeAdvancedParams.IsReceivedByAvailable())
 			{
 				PropertyItem receivedByField = PropertyItem.Find(data.AdvancedParams, "panel.newOrderEntry.ReceivedBy");
 				if (receivedByField != null)
@@ -219,7 +219,7 @@ namespace OrderEntry
 				// The order stores expiry in UTC; it is shown in local time, and the empty or
 				// minimum date becomes DateTime.MinValue so that SendModifyOrderAsync passes it
 				// back untouched.
-				expireTime = order.GetExpireTime() != Utils.GetEmptyDate() && order.GetExpireTime() != DateTime.MinValue ? Core2.AppContext.AppSession().GetSettings().ConvertUtcToLocal(order.GetExpireTime(), Core2.AppContext.AppSession().AccountData.DCache) : DateTime.MinValue;
+				expireTime = order.GetExpireTime() != Utils.GetEmptyDate() && order.GetExpireTime() != DateTime.MinValue ? Core2.AppContext.AppSession().GetSettings().ToLocalTime(order.GetExpireTime(), Core2.AppContext.AppSession().AccountData.DCache) : DateTime.MinValue;
 			}
 			
 			instrumentLabel.Text = InstrumentFormatter.FormatName(orderPosition.InstrumentRoute.DisplayName);
@@ -245,8 +245,8 @@ namespace OrderEntry
 			}
 			
 			leverageLabel.Text = (orderPosition.GetLeverage().HasValue)?
-				string.Format(Localizer.GetString("controls.LeverageListControl.LeverageFormat"), orderPosition.GetLeverage().Value):
-				Localizer.GetString("general.N_A");
+				string.Format(Charting.Localization2.Translate("controls.LeverageListControl.LeverageFormat"), orderPosition.GetLeverage().Value):
+				Charting.Localization2.Translate("general.N_A");
 
 			List<BaseOrderPosition> list = new List<BaseOrderPosition>();
 
@@ -311,7 +311,7 @@ namespace OrderEntry
 
 				if (isPosition)
 				{
-					sltpControl.IsBreakevenVisible = !Localizer.IsKeyHidden("panel.newOrderEntry.breakeven");
+					sltpControl.IsBreakevenVisible = !Localizer.IsHidden("panel.newOrderEntry.breakeven");
 					sltpControl.BreakevenPrice = Utils.GetBreakevenPrice((IPosition)(object)orderPosition);
 				}
 
@@ -573,12 +573,12 @@ namespace OrderEntry
 				top += sltpControl.Height;	
 			}
 			
-			acsAccCommentLbl.Visible = acsAccComment.Visible = IsCareCommentVisible;
+			CommentLabel.Visible = acsAccComment.Visible = IsCareCommentVisible;
 			
 			if(IsCareCommentVisible)
 			{
 				top += 8;
-				acsAccCommentLbl.Bounds = new Rectangle(9, top, 98, 25);
+				CommentLabel.Bounds = new Rectangle(9, top, 98, 25);
 				acsAccComment.Bounds = new Rectangle(controlXloc, top, 200, 25);
 				top += 33;
 			}
@@ -591,17 +591,17 @@ namespace OrderEntry
 		
 		public override void Localize()
 		{
-			instrumentLabelLbl.Text = Localizer.GetString("screen.modifyOrder.instrument");
-			routeNameLabelLbl.Text = Localizer.GetString("screen.modifyOrder.route");
-			orderTypeLabelLbl.Text = Localizer.GetString("screen.modifyOrder.operation");
-			leverageLabelLbl.Text = Localizer.GetString("screen.modifyOrder.leverage");
-			orderAmountLbl.Text = Localizer.GetString("screen.modifyOrder.amount");
-			displayQuantityTitle.Text = Localizer.GetString("screen.modifyOrder.disclosedQty");
-			marketPriceText.Text = Localizer.GetString("screen.modifyOrder.market_price");
+			instrumentLabelLbl.Text = Charting.Localization2.Translate("screen.modifyOrder.instrument");
+			routeNameLabelLbl.Text = Charting.Localization2.Translate("screen.modifyOrder.route");
+			orderTypeLabelLbl.Text = Charting.Localization2.Translate("screen.modifyOrder.operation");
+			leverageLabelLbl.Text = Charting.Localization2.Translate("screen.modifyOrder.leverage");
+			orderAmountLbl.Text = Charting.Localization2.Translate("screen.modifyOrder.amount");
+			displayQuantityTitle.Text = Charting.Localization2.Translate("screen.modifyOrder.disclosedQty");
+			marketPriceText.Text = Charting.Localization2.Translate("screen.modifyOrder.market_price");
 
-			mainGroupBox.Text = Localizer.GetString("screen.modifyOrder.Main parameters");
+			mainGroupBox.Text = Charting.Localization2.Translate("screen.modifyOrder.Main parameters");
 			// ModifyOrderPanel3 shows this label inside its own panel without a trailing colon.
-			powerOfAttorneyLbl.Text = Localizer.GetString("panel.newOrderEntry.PowerOfAttorney") + (this is ModifyOrderPanel3 ? "" : ":");
+			powerOfAttorneyLbl.Text = Charting.Localization2.Translate("panel.newOrderEntry.PowerOfAttorney") + (this is ModifyOrderPanel3 ? "" : ":");
 			
 			if (sltpControl != null)
 			{
@@ -609,7 +609,7 @@ namespace OrderEntry
 			}
 
 			modifyProductTypeControl?.Localize();
-			ToolTipManager.Current2().SetToolTip(powerOfAttorney, Localizer.GetString("panel.newOrderEntry.PowerOfAttorney.descr"), false, false);
+			ToolTipManager.Current().SetToolTip(powerOfAttorney, Charting.Localization2.Translate("panel.newOrderEntry.PowerOfAttorney.descr"), false, false);
 		}
 		
 		public override void Tick()
@@ -641,7 +641,7 @@ namespace OrderEntry
 		{
 			// The disclosed-quantity check applies only when its text key is shown and the
 			// checkbox is enabled; validation runs on the UI thread.
-			bool flag = !Localizer.IsKeyHidden("screen.modifyOrder.disclosedQty") && checkBoxDisplayQuantity.Enabled;
+			bool flag = !Localizer.IsHidden("screen.modifyOrder.disclosedQty") && checkBoxDisplayQuantity.Enabled;
 			if (flag)
 			{
 				if (InvokeRequired)
@@ -730,7 +730,7 @@ namespace OrderEntry
 				}
 				else
 				{
-					marketPriceValue.Text = Localizer.GetString("general.N_A");
+					marketPriceValue.Text = Charting.Localization2.Translate("general.N_A");
 				}
 			}
 			else
@@ -855,7 +855,7 @@ namespace OrderEntry
 			orderAmountValue = new AdvancedLabel();
 			InitializeSLTPControl(SLTPMode);
 			((UserControl)acsAccComment).TextChanged += OnCareCommentTextChanged;
-			Controls.Add(acsAccCommentLbl);
+			Controls.Add(CommentLabel);
 			Controls.Add(acsAccComment);
 		}
 		
@@ -890,7 +890,7 @@ namespace OrderEntry
 			mainGroupBox.Controls.Add(orderAmountLbl);
 			rowTops.Add(OrderPanelRow.Amount, 0);
 			
-			if (!Localizer.IsKeyHidden("screen.modifyOrder.disclosedQty"))
+			if (!Localizer.IsHidden("screen.modifyOrder.disclosedQty"))
 			{
 				mainGroupBox.Controls.Add(displayQuantityTitle);
 				rowTops.Add(OrderPanelRow.DisclosedQuantity, 0);
@@ -1028,7 +1028,7 @@ namespace OrderEntry
 			if(acsAccComment.Text.Length == 0)
 			{
 				acsAccComment.SetTextBoxState(AdvancedTextBoxState.Error, null, false);
-				ErrorTipManager.SetError(acsAccComment, AppContext2.Current2().GetString("screen.error.title"), Localizer.GetString("panel.newOrderEntry.careCommentTextboxError"), ErrorTipIcon.Error, true);
+				ErrorTipManager.SetError(acsAccComment, AppContext2.Current2().GetString("screen.error.title"), Charting.Localization2.Translate("panel.newOrderEntry.careCommentTextboxError"), ErrorTipIcon.Error, true);
 			}
 			else
 			{
@@ -1061,11 +1061,11 @@ namespace OrderEntry
 				
 				if (order.GetStatus() == OrderStatus.STATUS_CANCELED)
 				{
-					AdvancedMessageBox.ShowErrorDialog(Localizer.GetString("screen.modifyOrder.orderWasCanceledMessage"), Localizer.GetString("screen.modifyOrder.modifyingOrder"));
+					AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("screen.modifyOrder.orderWasCanceledMessage"), Charting.Localization2.Translate("screen.modifyOrder.modifyingOrder"));
 				}
 				else
 				{
-					AdvancedMessageBox.ShowErrorDialog(Localizer.GetString("screen.modifyOrder.orderWasFilledMessage"), Localizer.GetString("screen.modifyOrder.modifyingOrder"));
+					AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("screen.modifyOrder.orderWasFilledMessage"), Charting.Localization2.Translate("screen.modifyOrder.modifyingOrder"));
 				}
 				
 				RaiseCloseRequested();
@@ -1093,8 +1093,8 @@ namespace OrderEntry
 			
 			if (isSLSelected)
 			{
-				OffsetModeView modeSL = PriceCalculator.GetSlOffsetMode(instrument, currentSlTp)
-					.GetValueOrDefault(PriceCalculator.GetDefaultOffsetMode(instrument));
+				OffsetModeView modeSL = PriceCalculator.GetSlMode(instrument, currentSlTp)
+					.GetValueOrDefault(PriceCalculator.GetDefaultMode(instrument));
 				// An offset of zero clears the SL price and trailing price instead of setting
 				// them.
 				if (offset != 0)
@@ -1103,13 +1103,13 @@ namespace OrderEntry
 					
 					// For positions the offset is turned into an absolute price from the position
 					// price; for orders the offset itself is stored with its offset mode.
-					double sl = isPosition ? PriceCalculator.CalculateSlTpPrice(instrument, isBuy, true, orderPosPrice, offset, slMode) : offset;
+					double sl = isPosition ? PriceCalculator.CalculatePositionSlTp(instrument, isBuy, true, orderPosPrice, offset, slMode) : offset;
 					
 					// A trailing price is set when the holder had neither SL nor TP, or already
 					// had an SL under default tick offsets.
 					bool forceSL = (!currentSlTp.HasSl() && !currentSlTp.HasTp()) || (currentSlTp.HasSl() && Utils.IsOffsetModeDefault());
-					currentSlTp.SlOffsetKind = isPosition ? OrderSide.Price : slMode;
-					currentSlTp.SlPrice = sl;
+					currentSlTp.SlMode = isPosition ? OrderSide.Price : slMode;
+					currentSlTp.SlValue = sl;
 					
 					if (forceSL)
 					{
@@ -1119,7 +1119,7 @@ namespace OrderEntry
 				}
 				else
 				{
-					currentSlTp.SlPrice = double.NaN;
+					currentSlTp.SlValue = double.NaN;
 					currentSlTp.SlTrailingPrice = double.NaN;
 				}
 			}
@@ -1130,16 +1130,16 @@ namespace OrderEntry
 				// a price for positions, the raw offset for orders.
 				if (offset != 0)
 				{
-					OrderSide tpMode = PriceCalculator.ToOffsetKind(PriceCalculator.GetTpOffsetMode(instrument, currentSlTp)
-						.GetValueOrDefault(PriceCalculator.GetDefaultOffsetMode(instrument)));
-					double tp = isPosition ? PriceCalculator.CalculateSlTpPrice(instrument, isBuy, false, orderPosPrice, offset, tpMode) : offset;
+					OrderSide tpMode = PriceCalculator.ToOffsetKind(PriceCalculator.GetTpMode(instrument, currentSlTp)
+						.GetValueOrDefault(PriceCalculator.GetDefaultMode(instrument)));
+					double tp = isPosition ? PriceCalculator.CalculatePositionSlTp(instrument, isBuy, false, orderPosPrice, offset, tpMode) : offset;
 					
-					currentSlTp.TpOffsetKind = isPosition ? OrderSide.Price : tpMode;
-					currentSlTp.TpPrice = tp;
+					currentSlTp.TpMode = isPosition ? OrderSide.Price : tpMode;
+					currentSlTp.TpValue = tp;
 				}
 				else
 				{
-					currentSlTp.TpPrice = double.NaN;
+					currentSlTp.TpValue = double.NaN;
 				}
 			}
 			

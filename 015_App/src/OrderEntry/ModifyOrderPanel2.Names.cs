@@ -14,12 +14,8 @@ namespace OrderEntry
         private AdvancedLabel marketPriceValueLabel => marketPriceValue;
         private AdvancedLabel marketPriceLabel => marketPriceText;
         private AdvancedLabel orderNumberValueLabel => orderNumberValue;
-        // This rendering has no stop-price row in the info band: the band ends below the order number row.
-        private AdvancedLabel stopPriceValueLabel => orderNumberValue;
         // No order form is bound to this panel (null: its update is skipped).
         private OrderFormFieldManager _formFieldMngr;
-        private BaseOrderPosition OrderItem => orderPosition;
-        private bool _isByGroup => isByGroup;
         private bool canModifyQuantity => allowModifyAmount;
         private bool canModifyDuration => allowModifyTif;
         private bool canSetMarketPrice => allowModifyPrice;
@@ -34,10 +30,6 @@ namespace OrderEntry
         // value label; the order type row (text key panel.newOrderEntry.typePanel) is the order
         // entry's order-type combo.
         private AdvancedLabel quantityValueLabel => orderAmountValue;
-        private AdvancedComboBox orderTypePanel => orderTypeComboBox;
-
-        // The origin the modify request is sent with (the modify screen's PlacedFrom).
-        private com.TalnoNor.Trading.util.PlacedFrom ModifyContext => PlacedFrom;
 
 		// The order's quantity and disclosed quantity (in lots), which the quantity inputs start
 		// at when the panel opens.

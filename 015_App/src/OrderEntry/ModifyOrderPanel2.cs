@@ -38,12 +38,12 @@ namespace OrderEntry
         /// The care comment appears only for care orders whose symbol allows comments.
         /// </summary>
         protected override bool IsCareCommentVisible => _modifyOrder != null && _modifyOrder.GetOrderType() == OrderTypeCare && SelectedSymbol.IsCommentEnabled;
-        private Order _modifyOrder => (Order)OrderItem;
+        private Order _modifyOrder => (Order)Position;
 
         public ModifyOrderPanel2(Order order, CancelRequest cancelRequestObject, bool isByGroup) : base(order, cancelRequestObject, isByGroup)
         {
             // This subscribes to order changes. Dispose removes the handler.
-            Core2.AppContext.AppSession().AccountData.GetOrders().OrderChanged += new DataEventHandler(OnOrderChanged);
+            Core2.AppContext.AppSession().AccountData.GetTradingCache().OrderChanged += new DataEventHandler(OnOrderChanged);
             // The quantity input is locked out of percent mode.
             lotsInput.LockPercent = QuantityMode.Locked;
             lotsInput.UpdateMaxQuantity();
@@ -69,11 +69,11 @@ namespace OrderEntry
 
             try
             {
-                var modifyParam = new OrderModifyRequest(_modifyOrder, ModifyContext);
+                var modifyParam = new OrderModifyRequest(_modifyOrder, PlacedFrom);
                 // The type comes from the label Tag that Populate sets from the order, so a
                 // modification never changes the order type.
                 modifyParam.SetOrderType((int)orderTypeValueLabel.Tag);
-                modifyParam.SetByGroup(_isByGroup);
+                modifyParam.SetByGroup(IsByGroup);
                 modifyParam.SetOpenPrice(_modifyOrder.GetOpenPrice());
                 modifyParam.SetTriggerPrice(_modifyOrder.TriggerType);
                 // If there is no advanced order type control, 0 is sent.
@@ -94,7 +94,7 @@ namespace OrderEntry
                 decimal newQty = orderQty - (decimal)_modifyOrder.GetFilledQuantity();
                 decimal minQty = newQty < TakeProfitValue ? newQty : TakeProfitValue;
                 int lotSize = PriceFormatter.GetLotSize(_modifyOrder.Symbol);
-                if(!Core2.AppContext.AppSession().GetSessionSettings().IsQuantityInLots)
+                if(!Core2.AppContext.AppSession().GetSettings().IsQuantityInLots)
                 {
                     // When quantities are shown in units, both values are divided by the lot size,
                     // so the request always carries lots. For example, 5000 units with a lot size
@@ -108,10 +108,10 @@ namespace OrderEntry
                 int tif = tifComboBox.SelectedItem != null ? (int)(tifComboBox.SelectedItem as Utils.ComboItem).value : _modifyOrder.GetTimeInForce();
                 modifyParam.SetTimeInForce(tif);
                 string bindTo;
-                bindTo = bindToComboBox.SelectedItem != null ? bindToComboBox.SelectedItem.ToString() : Localizer.GetString("screen.modifyOrder.[none]");
+                bindTo = bindToComboBox.SelectedItem != null ? bindToComboBox.SelectedItem.ToString() : Charting.Localization2.Translate("screen.modifyOrder.[none]");
                 // The comparison ignores case. Selecting the localized "none" item, or having no
                 // selection, sends "-1". Populate reads "-1" from GetBindToId() as "not bound".
-                if (bindTo.ToUpper() == Localizer.GetString("screen.modifyOrder.[none]").ToUpper())
+                if (bindTo.ToUpper() == Charting.Localization2.Translate("screen.modifyOrder.[none]").ToUpper())
                 {
                     bindTo = "-1";
                 }
@@ -154,7 +154,7 @@ namespace OrderEntry
             // The list is rebuilt on every Populate, and Localize calls Populate. "None" is always
             // item 0, so SelectedIndex 0 means "not bound".
             bindToComboBox.Items.Clear();
-            bindToComboBox.Items.Add(Localizer.GetString("screen.modifyOrder.[none]"));
+            bindToComboBox.Items.Add(Charting.Localization2.Translate("screen.modifyOrder.[none]"));
             if (AccountFilterEvaluator.IsBindSupported(_modifyOrder.GetInstrument(), _modifyOrder.GetAccount()) && _modifyOrder.Session.GetOrders().HasBoundOrder(_modifyOrder))
             {
                 IPosition boundOrder = _modifyOrder.GetBoundPosition();
@@ -216,7 +216,7 @@ namespace OrderEntry
                 }
             }
 
-            var offsetMode = Core2.AppContext.AppSession().GetSessionSettings();
+            var offsetMode = Core2.AppContext.AppSession().GetSettings();
             int lotSize = PriceFormatter.GetLotSize(_modifyOrder.Symbol);
             decimal minAmount = (decimal)PriceFormatter.GetMinLot(_modifyOrder.Symbol, _modifyOrder.GetAccount(), _modifyOrder.Product);
             decimal disclosedMinAmount = (decimal)PriceFormatter.GetMinLot(_modifyOrder.Symbol, _modifyOrder.GetAccount(), _modifyOrder.Product);
@@ -241,18 +241,18 @@ namespace OrderEntry
                 stepAmount *= lotSize;
             }
 
-            lotsInput.Instrument = OrderItem?.GetInstrument();
+            lotsInput.Instrument = Position?.GetInstrument();
             lotsInput.Digits = digits;
-            lotsInput.StepAmount = stepAmount;
-            lotsInput.MaximumValue = maxAmount;
-            lotsInput.MinimumValue = minAmount;
+            lotsInput.Step = stepAmount;
+            lotsInput.MaxAllowed = maxAmount;
+            lotsInput.MinAllowed = minAmount;
             // The boxes check their range always and compare with no amount of their own (no
             // compared-amount or limit switch in this version's numeric box).
 
             if (_modifyOrder != null && _modifyOrder.GetInstrument() != null)
             {
                 var instr = _modifyOrder.GetInstrument();
-                var subInstrumementsList = Core2.AppContext.AppSession().GetSessionSettings().GetInstrumentDefaults()
+                var subInstrumementsList = Core2.AppContext.AppSession().GetSettings().GetInstrumentDefaults()
                                   .Find(instr);
 
                 double idealQty = (double)minAmount;
@@ -395,7 +395,7 @@ namespace OrderEntry
             setMarketPriceButton.Style = AdvancedButtonStyle.Buy;
             setMarketPriceButton.Click += SetMarketPriceButton_Click;
 
-            lotsInput.ValueChanged += LotsInput_ValueChanged;
+            lotsInput.InputValidated += LotsInput_ValueChanged;
             disclosedQtyInput.ValueChangedHandler += OnDisclosedQtyChanged;
         }
 
@@ -417,7 +417,7 @@ namespace OrderEntry
 
             // The bind row is added only when binding is permitted for the account, the order is
             // not a group order (HasGroup: it carries a group id) and the localizer has no "bind_to" key.
-            if(_modifyOrder.GetConnection().GetPermissions().IsAllowed("FUNCTION_BINDEDORDERS", _modifyOrder.GetAccount()) && !_modifyOrder.HasGroup() && !Localizer.ContainsKey("screen.modifyOrder.bind_to"))
+            if(_modifyOrder.GetConnection().GetPermissions().IsAllowed("FUNCTION_BINDEDORDERS", _modifyOrder.GetAccount()) && !_modifyOrder.HasGroup() && !Localizer.HasKey("screen.modifyOrder.bind_to"))
             {
                 mainPanel.Controls.Add(bindToLabel);
                 mainPanel.Controls.Add(bindToComboBox);
@@ -439,7 +439,7 @@ namespace OrderEntry
                 mainPanel.Controls.Add(lotsInput);
                 // The disclosed quantity input is added only when the localizer lacks the
                 // "disclosedQty" key.
-                if (!Localizer.ContainsKey("screen.modifyOrder.disclosedQty"))
+                if (!Localizer.HasKey("screen.modifyOrder.disclosedQty"))
                 {
                     mainPanel.Controls.Add(disclosedQtyInput);
                 }
@@ -458,18 +458,18 @@ namespace OrderEntry
         {
             base.Localize();
 
-            orderNumberLabel.Text = Localizer.GetString(_isByGroup ? "screen.modifyOrder.MAM Group ID" : "screen.modifyOrder.orderNumber");
-            durationLabel.Text = Localizer.GetString("screen.modifyOrder.duration");
-            bindToLabel.Text = Localizer.GetString("screen.modifyOrder.bind_to");
-            orderTypeLabel.Text = Localizer.GetString("screen.modifyOrder.ordertype");
+            orderNumberLabel.Text = Charting.Localization2.Translate(IsByGroup ? "screen.modifyOrder.MAM Group ID" : "screen.modifyOrder.orderNumber");
+            durationLabel.Text = Charting.Localization2.Translate("screen.modifyOrder.duration");
+            bindToLabel.Text = Charting.Localization2.Translate("screen.modifyOrder.bind_to");
+            orderTypeLabel.Text = Charting.Localization2.Translate("screen.modifyOrder.ordertype");
 
-            TooltipManager.Instance().SetToolTip(lotsInput.GetNumeric(), Localizer.GetString("screen.modifyOrder.AmountNumeric.ToolTip"), false, false);
-            TooltipManager.Instance().SetToolTip(tifComboBox, Localizer.GetString("screen.modifyOrder.durationNumeric.ToolTip"), false, false);
-            TooltipManager.Instance().SetToolTip(bindToComboBox, Localizer.GetString("screen.modifyOrder.bindToNumeric.ToolTip"), false, false);
-            TooltipManager.Instance().SetToolTip(setMarketPriceButton, Localizer.GetString("screen.modifyOrder.setMarketPriceTooltip"), false, false);
-            TooltipManager.Instance().SetToolTip(disclosedQtyInput, Localizer.GetString("screen.modifyOrder.DisclosedQtyNumeric.ToolTip"), false, false);
-            TooltipManager.Instance().SetToolTip(orderTypePanel, Localizer.GetString("panel.newOrderEntry.typePanel.descr"), false, false);
-            TooltipManager.Instance().SetToolTip(tifComboBox, Localizer.GetString("panel.newOrderEntry.tifPanel.descr"), false, false);
+            TooltipManager.Instance().SetToolTip(lotsInput.GetNumeric(), Charting.Localization2.Translate("screen.modifyOrder.AmountNumeric.ToolTip"), false, false);
+            TooltipManager.Instance().SetToolTip(tifComboBox, Charting.Localization2.Translate("screen.modifyOrder.durationNumeric.ToolTip"), false, false);
+            TooltipManager.Instance().SetToolTip(bindToComboBox, Charting.Localization2.Translate("screen.modifyOrder.bindToNumeric.ToolTip"), false, false);
+            TooltipManager.Instance().SetToolTip(setMarketPriceButton, Charting.Localization2.Translate("screen.modifyOrder.setMarketPriceTooltip"), false, false);
+            TooltipManager.Instance().SetToolTip(disclosedQtyInput, Charting.Localization2.Translate("screen.modifyOrder.DisclosedQtyNumeric.ToolTip"), false, false);
+            TooltipManager.Instance().SetToolTip(cboOrderTypes, Charting.Localization2.Translate("panel.newOrderEntry.typePanel.descr"), false, false);
+            TooltipManager.Instance().SetToolTip(tifComboBox, Charting.Localization2.Translate("panel.newOrderEntry.tifPanel.descr"), false, false);
 
             // Populating again rebuilds the "none" item in the current language.
             Populate();
@@ -577,7 +577,7 @@ namespace OrderEntry
         {
             base.Dispose(disposing);
             // The handler is removed after the base class has been disposed.
-            Core2.AppContext.AppSession().AccountData.GetOrders().OrderChanged -= new DataEventHandler(OnOrderChanged);
+            Core2.AppContext.AppSession().AccountData.GetTradingCache().OrderChanged -= new DataEventHandler(OnOrderChanged);
         }
 
         protected override void tiffButtonList_SelectedIndexChanged(object sender, EventArgs e)
@@ -604,7 +604,7 @@ namespace OrderEntry
             Graphics g = e.Graphics;
             // The info band ends 7 pixels below the stop price label when the order has a trigger
             // price, otherwise below the order number.
-            int drawTo = (OrderItem.GetTriggerPrice().HasValue ? stopPriceValueLabel.Bottom : orderNumberValueLabel.Bottom) + 7;
+            int drawTo = (Position.GetTriggerPrice().HasValue ? orderNumberValueLabel.Bottom : orderNumberValueLabel.Bottom) + 7;
             int drawFrom = Width;
             g.FillRectangle(AppContext2.Current2().ThemeColors.Brushes.WindowInfoAreaBrush, 0, 0, drawFrom, drawTo);
         }
@@ -675,7 +675,7 @@ namespace OrderEntry
                 }
             }
             // f may still be null here when no matching parameter exists.
-            AdvancedLayoutHelper.RefreshParamControl(f, FindControlForParam(f));
+            AdvancedLayoutHelper.SetMainControlValue(f, FindControlForParam(f));
         }
     }
 }

@@ -14,8 +14,6 @@ namespace OrderEntry
 		private Dictionary<OrderPanelRow, int> controlsYCoords => rowTops;
 		private GroupPanel panelEditable => mainGroupBox;
 		private AdvancedLabel noLabel => orderNumberLabel;
-		private bool isPammGroup => isByGroup;
-		private bool isGroupModify => isByGroup;
 		// The power-of-attorney row: the base panel lays out powerOfAttorneyPanel (full width, like
 		// the product-type control) for this panel only, with its caption powerOfAttorneyLbl.
 		private GroupPanel scrollableMainPanel => powerOfAttorneyPanel;
@@ -45,7 +43,7 @@ namespace OrderEntry
 		private System.Windows.Forms.Panel valueArea;
 		private System.Windows.Forms.Panel commentLabelArea;
 
-		private AdvancedLabel slLabel => slCaption ?? (slCaption = new AdvancedLabel { AutoSize = true, Text = Resources.Localizer.GetString("panel.newOrderEntry.stopLossCheckBox") });
+		private AdvancedLabel slLabel => slCaption ?? (slCaption = new AdvancedLabel { AutoSize = true, Text = Charting.Localization2.Translate("panel.newOrderEntry.stopLossCheckBox") });
 
 		private AdvancedLabel sl => slValue ?? (slValue = new AdvancedLabel { AutoSize = true, Text = FormatStopLoss() });
 

@@ -50,7 +50,7 @@ namespace OrderEntry
             // Subscribes to position removal (the position book's PositionClosed) so the panel can
             // close when this position disappears. Dispose removes the handler again, so the two must
             // stay paired.
-            Core2.AppContext.AppSession().AccountData.GetPositionCache().PositionClosed += new TradeHistory.OrderUpdateHandler(this.OnPositionRemoved);
+            Core2.AppContext.AppSession().AccountData.GetTradingCache().PositionClosed += new TradeHistory.OrderUpdateHandler(this.OnPositionRemoved);
             UpdateIsAllowTS();
             // The account comes from the position being modified, so it cannot be changed here (the
             // modify panel makes no account box of its own).
@@ -97,8 +97,8 @@ namespace OrderEntry
             }
             else
             {
-                OrderModifyRequest orderRequest = new OrderModifyRequest((Position)position, isGroupModify);
-                orderRequest.SetPammGroup(isPammGroup);
+                OrderModifyRequest orderRequest = new OrderModifyRequest((Position)position, IsByGroup);
+                orderRequest.SetPammGroup(IsByGroup);
                 orderRequest.SetProductType(((Position)this.position).GetProductType());
                 // A missing or invalid open price is sent as 0.
                 orderRequest.SetOpenPrice(Utils.ToValidDouble(((Position)this.position).GetOpenPrice(), 0d));
@@ -143,15 +143,15 @@ namespace OrderEntry
         {
             if (Core2.AppContext.AppSession().GetConnectionStatus().IsDisconnected())
             {
-                AdvancedMessageBox.ShowErrorDialog(Localizer.GetString("general.messageBox.Function is not allowed in disconnected mode!"), null);
+                AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("general.messageBox.Function is not allowed in disconnected mode!"), null);
                 return;
             }
 
             if (Utils.AskConfirmation)
             {
-                if (AdvancedMessageBox.ShowWithInstrument(string.Format(Localizer.GetString("panel.positions.confirmation.ModifyProductType"), ((Position)position).Symbol, newProductType,
+                if (AdvancedMessageBox.ShowWithInstrument(string.Format(Charting.Localization2.Translate("panel.positions.confirmation.ModifyProductType"), ((Position)position).Symbol, newProductType,
                    ((Position)position).Instrument.DisplayName, Accounts.PositionRow.ConvertAmount(amount, ((Position)position).Instrument, Core2.AppContext.AppSession().GetSettings()), ((Position)position).Instrument.formatPrice(((Position)position).GetOpenPrice(), true)),
-                     Localizer.GetString("general.messageBox.Confirmation"), MessageBoxButtons.YesNo, ref Utils.AskConfirmation, null, null, null, null, true) == DialogResult.Yes)
+                     Charting.Localization2.Translate("general.messageBox.Confirmation"), MessageBoxButtons.YesNo, ref Utils.AskConfirmation, null, null, null, null, true) == DialogResult.Yes)
                 {
                     ModifyProductTypeAsync(position, newProductType, amount);
                 }
@@ -171,7 +171,7 @@ namespace OrderEntry
             {
                 PositionModifyRequest request = position.CreateProductChangeRequest(newProductType, amount);
                 // The product change goes out through the connection's order executor (its ModifyPosition request).
-                ((Position)position).GetServer().ConnectionManager.ModifyPosition(request);
+                ((Position)position).GetOwnerCache().ConnectionManager.ModifyPosition(request);
             });
         }
 
@@ -243,7 +243,7 @@ namespace OrderEntry
                 StopLossValue = (decimal)amount;
                 // When amounts are shown in units rather than lots, the value is scaled by lot
                 // size. For example, amount 2 with lot size 100 gives 200.
-                if (!Core2.AppContext.AppSession().GetSettings().IsAmountInLots)
+                if (!Core2.AppContext.AppSession().GetSettings().IsQuantityInLots)
                     StopLossValue = (decimal)amount * lotSize;
                 sltpHandler.position = position;
                 sltpHandler.isActivatedLimit = ((Position)position).IsActivatedLimit;
@@ -254,17 +254,17 @@ namespace OrderEntry
 
             openPrice.Text = ((Position)position).GetTrader().formatPricePrecision(((Position)position).GetOpenPrice());
             // The opening time is converted from the server's time to local display time.
-            created.Text = Core2.AppContext.AppSession().GetSettings().ConvertToLocalTime(((Position)position).GetOpenTime(), ((Position)position).GetServer()).ToString();
+            created.Text = Core2.AppContext.AppSession().GetSettings().ToLocalTime(((Position)position).GetOpenTime(), ((Position)position).GetOwnerCache()).ToString();
         }
 
         /// <summary> Localizes this object. </summary>
         public override void Localize()
         {
             base.Localize();
-            openPriceLabel.Text = Localizer.GetString("screen.modifyOrder.price");
+            openPriceLabel.Text = Charting.Localization2.Translate("screen.modifyOrder.price");
             // For a group modify, the number label shows the group ID caption instead.
-            noLabel.Text = Localizer.GetString(isPammGroup ? "screen.modifyOrder.MAM Group ID" : "screen.modifyOrder.number");
-            createdLabel.Text = Localizer.GetString("screen.modifyOrder.created");
+            noLabel.Text = Charting.Localization2.Translate(IsByGroup ? "screen.modifyOrder.MAM Group ID" : "screen.modifyOrder.number");
+            createdLabel.Text = Charting.Localization2.Translate("screen.modifyOrder.created");
         }
 
         /// <summary> Handles the theme change. </summary>
@@ -377,7 +377,7 @@ namespace OrderEntry
             base.Dispose(disposing);
             // The handler is removed with a fresh delegate for the same method, which .NET matches
             // by target and method, so it is the same subscription.
-            Core2.AppContext.AppSession().AccountData.GetPositionCache().PositionClosed -= new TradeHistory.OrderUpdateHandler(this.OnPositionRemoved);
+            Core2.AppContext.AppSession().AccountData.GetTradingCache().PositionClosed -= new TradeHistory.OrderUpdateHandler(this.OnPositionRemoved);
         }
 
         /// <summary>
@@ -436,7 +436,7 @@ namespace OrderEntry
                 }
                 else
                 {
-                    AdvancedMessageBox.ShowErrorDialog(Localizer.GetString("screen.modifyOrder.positionWasRemovedMessage"), Localizer.GetString("screen.modifyOrder.modifyingPosition"));
+                    AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("screen.modifyOrder.positionWasRemovedMessage"), Charting.Localization2.Translate("screen.modifyOrder.modifyingPosition"));
                     RaiseCloseRequested();
                 }
             }

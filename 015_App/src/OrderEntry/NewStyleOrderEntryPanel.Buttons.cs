@@ -42,12 +42,5 @@ namespace OrderEntry
             get { return showCancelAllButton; }
             set { showCancelAllButton = value; }
         }
-
-        // The chart's names for the same switches (its OE_ClosePos ... OE_CancelAll settings).
-        public bool ClosePos { get { return ClosePosButtonVisible; } set { ClosePosButtonVisible = value; } }
-        public bool ReversePos { get { return ReversePosButtonVisible; } set { ReversePosButtonVisible = value; } }
-        public bool CancelBids { get { return CancelBidsButtonVisible; } set { CancelBidsButtonVisible = value; } }
-        public bool CancelAsks { get { return CancelAsksButtonVisible; } set { CancelAsksButtonVisible = value; } }
-        public bool CancelAll { get { return CancelAllButtonVisible; } set { CancelAllButtonVisible = value; } }
     }
 }

@@ -46,9 +46,5 @@ namespace OrderEntry
 		// piece's tiffButtonList, _slTpPanel, overnightExecutionControl).
 		protected AdvancedComboBox tifCombo => tiffButtonList;
 		private OrderEntry2.SlTpControl sltpControl => _slTpPanel;
-		private OvernightExecutionControl overnightButton => overnightExecutionCheckBox;
-		// The order-type row (text key panel.newOrderEntry.typePanel) is the order entry's order-type combo, as
-		// ModifyOrderPanel2 and the layout piece (typePanelCombobox) name it.
-		private AdvancedComboBox orderTypePanel => orderTypeComboBox;
 	}
 }

@@ -9,8 +9,6 @@ namespace OrderEntry
     public partial class NewStyleOrderEntryPanel
     {
         protected bool sltpVisible => isAllowTS;
-        protected bool stopLossEnabled => IsStopLossEnabled;
-        protected bool takeProfitEnabled => IsTakeProfitEnabled;
 
         /// <summary>The origin reported for closes from the close-position dialog (set by the constructor).</summary>
         private com.TalnoNor.Trading.util.PlacedFrom cancelPlacedFrom;

@@ -123,9 +123,9 @@ namespace OrderEntry
          this.CreateQuickButtons();
 
          accountLabel.Visible = false;
-         AccountList.ShowSelector = false;
+         AccountList.ShowEnabled = false;
          symbolSelector.Visible = false;
-         orderTypePanel.Visible = false;
+         cboOrderTypes.Visible = false;
          priceLabel.Visible = false;
          priceInput.Visible = false;
          stopPriceInput.Visible = false;
@@ -133,8 +133,8 @@ namespace OrderEntry
          orderTypeLabel.Visible = false;
          orderTypeCombo.Visible = false;
          directionLabel.Visible = false;
-         buyButton.Visible = false;
-         sellButton.Visible = false;
+         buySideRadiobutton.Visible = false;
+         sellSideRadiobutton.Visible = false;
 
          // Only the TIF selector stays visible out of the standard fields.
          tifCombo.Visible = isTifVisible;
@@ -145,7 +145,7 @@ namespace OrderEntry
          advancedControlsPanel.Visible = false;
          commentBox.Visible = false;
          priceLabel.Visible = false;
-         commentLabel.Visible = false;
+         CommentLabel.Visible = false;
 
          IsAdvancedExpiryVisible = false;
          IsSkipConfirmation = true;
@@ -154,7 +154,7 @@ namespace OrderEntry
          IsOrderTypeEnabled = false;
          IsQuantityLocked = false;
          IsPriceLocked = false;
-         leverageSelector?.SetLabelVisible(false);
+         leverageControl?.SetLabelVisible(false);
 
          if (sltpControl != null)
             sltpControl.ShowInfoButton = false;
@@ -208,8 +208,8 @@ namespace OrderEntry
 
             DialogResult res = DialogResult.Yes;
             if (!string.IsNullOrEmpty(reverseErrorMessage))
-               res = AdvancedMessageBox.ShowWithInstrumentAndWarnings(Localizer.GetString("panel.positions.confirmation.ReverseAllPositions"),
-                  Localizer.GetString("screen.confirmation.ReversePosition"), MessageBoxButtons.YesNo,
+               res = AdvancedMessageBox.ShowWithInstrumentAndWarnings(Charting.Localization2.Translate("panel.positions.confirmation.ReverseAllPositions"),
+                  Charting.Localization2.Translate("screen.confirmation.ReversePosition"), MessageBoxButtons.YesNo,
                   ref Utils.ExpiryTimeConfirmationShow, null, null, null, reverseErrorMessage, true, "");
 
             // An empty position list sends nothing even when the answer is Yes.
@@ -302,9 +302,9 @@ namespace OrderEntry
          canClosePositions = sec != null && account != null && positionsA.Length > 0
                                             && AccountFilterEvaluator.CanClosePositions(positionsA, true).TradingAllowed;
          canCancelSellOrders = sec != null && account != null && sellOrdersA.Length > 0
-                                            && AccountFilterEvaluator.CanCancelOrders(sellOrdersA).TradingAllowed;
+                                            && AccountFilterEvaluator.CheckOrdersCancel(sellOrdersA).TradingAllowed;
          canCancelBuyOrders = sec != null && account != null && buyOrdersA.Length > 0
-                                            && AccountFilterEvaluator.CanCancelOrders(buyOrdersA).TradingAllowed;
+                                            && AccountFilterEvaluator.CheckOrdersCancel(buyOrdersA).TradingAllowed;
          canReversePositions = sec != null && account != null && positionsA.Length > 0
                                             && AccountFilterEvaluator.CanReversePositions(positionsA, false).TradingAllowed;
       }
@@ -395,35 +395,35 @@ namespace OrderEntry
             }
 
             // Leverage
-            if (leverageSelector != null)
+            if (leverageControl != null)
             {
                if (HasLeverages)
                {
-                  leverageSelector.Bounds =
+                  leverageControl.Bounds =
                      new Rectangle(left, labelTopOffset, Width, labelWidth);
-                  leverageSelector.ArrangeControls(labelLeftOffset, left, labelControlLeftOffset, controlHeight);
+                  leverageControl.LayoutControls(labelLeftOffset, left, labelControlLeftOffset, controlHeight);
 
-                  leverageSelector.Visible = true;
+                  leverageControl.Visible = true;
                   labelTopOffset += labelWidth + minOffset;
                }
                else
                {
-                  leverageSelector.Visible = false;
+                  leverageControl.Visible = false;
                }
             }
 
-            if (overnightButton != null)
+            if (overnightExecutionCheckBox != null)
             {
                if (IsOtherTradingAllowed && CanTradeOtherSymbol)
                {
-                  overnightButton.Bounds
+                  overnightExecutionCheckBox.Bounds
                      = new Rectangle(labelControlLeftOffset, labelTopOffset, controlHeight, labelWidth);
-                  overnightButton.Visible = true;
+                  overnightExecutionCheckBox.Visible = true;
                   labelTopOffset += labelWidth + minOffset;
                }
                else
                {
-                  overnightButton.Visible = false;
+                  overnightExecutionCheckBox.Visible = false;
                }
             }
 
@@ -432,7 +432,7 @@ namespace OrderEntry
             if (sltpControl != null && Created)
             {
                sltpControl.Bounds = new Rectangle(left, labelTopOffset, Width, 0);
-               sltpControl.UpdateControls(sltpVisible, IsCareModeEnabled, stopLossEnabled, takeProfitEnabled, labelLeftOffset, left, labelControlLeftOffset, controlHeight, labelWidth, minOffset);
+               sltpControl.UpdateControls(sltpVisible, IsCareModeEnabled, IsStopLossEnabled, IsTakeProfitEnabled, labelLeftOffset, left, labelControlLeftOffset, controlHeight, labelWidth, minOffset);
                labelTopOffset += sltpControl.Height;
 
                if (sltpControl.Visible)
@@ -449,8 +449,8 @@ namespace OrderEntry
             {
                lotsInput.Visible = false;
             }
-            if (overnightButton != null)
-               overnightButton.Visible = false;
+            if (overnightExecutionCheckBox != null)
+               overnightExecutionCheckBox.Visible = false;
 
             if (sltpControl != null)
                sltpControl.Visible = false;
@@ -796,7 +796,7 @@ namespace OrderEntry
       /// </summary>
       public static void AddTifItems(List<Utils.ComboItem> tiffList, Instrument instrument, Account account, int orderType)
       {
-         OrderParams orderParams = AppContext.AppSession().AccountData.OrderTypeRegistry.GetOrderParams(orderType);
+         OrderParams orderParams = AppContext.AppSession().AccountData.OrderTypes.GetOrderParams(orderType);
          if (orderParams == null || !orderParams.IsAllowed(new OrderValidationContext() { Instrument = instrument, Account = account }))
             return;
 
@@ -813,7 +813,7 @@ namespace OrderEntry
                          OrderBuilder.IsTifAllowed(instrument, tif, 10076);
 
             if (allowed)
-               tiffList.Add(new Utils.ComboItem(Localizer.GetString(AppTitles.TifTypeNames[tifPos]), tif));
+               tiffList.Add(new Utils.ComboItem(Charting.Localization2.Translate(AppTitles.TifTypeNames[tifPos]), tif));
          }
       }
 
@@ -823,56 +823,56 @@ namespace OrderEntry
 
          if (closePositionsButton != null)
          {
-            closePositionsButton.Text = Localizer.GetString("panel.newOrderEntry.closePosButton");
-            reversePositionsButton.Text = Localizer.GetString("panel.newOrderEntry.reversePosButton");
-            cancelAllButton.Text = Localizer.GetString("panel.newOrderEntry.cancelAllButton");
-            cancelAsksButton.Text = Localizer.GetString("panel.newOrderEntry.cancelAsksButton");
-            cancelBidsButton.Text = Localizer.GetString("panel.newOrderEntry.cancelBidsButton");
+            closePositionsButton.Text = Charting.Localization2.Translate("panel.newOrderEntry.closePosButton");
+            reversePositionsButton.Text = Charting.Localization2.Translate("panel.newOrderEntry.reversePosButton");
+            cancelAllButton.Text = Charting.Localization2.Translate("panel.newOrderEntry.cancelAllButton");
+            cancelAsksButton.Text = Charting.Localization2.Translate("panel.newOrderEntry.cancelAsksButton");
+            cancelBidsButton.Text = Charting.Localization2.Translate("panel.newOrderEntry.cancelBidsButton");
 
-            closePositionsButton.Tooltip = Localizer.GetString("panel.newOrderEntry.closePosButton.tooltip");
-            reversePositionsButton.Tooltip = Localizer.GetString("panel.newOrderEntry.reversePosButton.tooltip");
-            cancelAllButton.Tooltip = Localizer.GetString("panel.newOrderEntry.cancelAllButton.tooltip");
-            cancelAsksButton.Tooltip = Localizer.GetString("panel.newOrderEntry.cancelAsksButton.tooltip");
-            cancelBidsButton.Tooltip = Localizer.GetString("panel.newOrderEntry.cancelBidsButton.tooltip");
+            closePositionsButton.Tooltip = Charting.Localization2.Translate("panel.newOrderEntry.closePosButton.tooltip");
+            reversePositionsButton.Tooltip = Charting.Localization2.Translate("panel.newOrderEntry.reversePosButton.tooltip");
+            cancelAllButton.Tooltip = Charting.Localization2.Translate("panel.newOrderEntry.cancelAllButton.tooltip");
+            cancelAsksButton.Tooltip = Charting.Localization2.Translate("panel.newOrderEntry.cancelAsksButton.tooltip");
+            cancelBidsButton.Tooltip = Charting.Localization2.Translate("panel.newOrderEntry.cancelBidsButton.tooltip");
          }
 
          if (sellMarketButton != null)
          {
-            sellMarketButton.Text = Localizer.GetString("panel.newOrderEntry.SellMarketButton");
-            buyMarketButton.Text = Localizer.GetString("panel.newOrderEntry.BuyMarketButton");
-            sellBidButton.Text = Localizer.GetString("panel.newOrderEntry.SellBidButton");
-            buyAskButton.Text = Localizer.GetString("panel.newOrderEntry.BuyAskButton");
-            addAskButton.Text = Localizer.GetString("panel.newOrderEntry.AddAskButton");
-            addBidButton.Text = Localizer.GetString("panel.newOrderEntry.AddBitButton");
+            sellMarketButton.Text = Charting.Localization2.Translate("panel.newOrderEntry.SellMarketButton");
+            buyMarketButton.Text = Charting.Localization2.Translate("panel.newOrderEntry.BuyMarketButton");
+            sellBidButton.Text = Charting.Localization2.Translate("panel.newOrderEntry.SellBidButton");
+            buyAskButton.Text = Charting.Localization2.Translate("panel.newOrderEntry.BuyAskButton");
+            addAskButton.Text = Charting.Localization2.Translate("panel.newOrderEntry.AddAskButton");
+            addBidButton.Text = Charting.Localization2.Translate("panel.newOrderEntry.AddBitButton");
 
-            sellMarketButton.Tooltip = Localizer.GetString("panel.newOrderEntry.SellMarketButton.ToolTip");
-            buyMarketButton.Tooltip = Localizer.GetString("panel.newOrderEntry.BuyMarketButton.ToolTip");
-            sellBidButton.Tooltip = Localizer.GetString("panel.newOrderEntry.SellBidButton.ToolTip");
-            buyAskButton.Tooltip = Localizer.GetString("panel.newOrderEntry.BuyAskButton.ToolTip");
-            addAskButton.Tooltip = Localizer.GetString("panel.newOrderEntry.AddAskButton.ToolTip");
-            addBidButton.Tooltip = Localizer.GetString("panel.newOrderEntry.AddBitButton.ToolTip");
+            sellMarketButton.Tooltip = Charting.Localization2.Translate("panel.newOrderEntry.SellMarketButton.ToolTip");
+            buyMarketButton.Tooltip = Charting.Localization2.Translate("panel.newOrderEntry.BuyMarketButton.ToolTip");
+            sellBidButton.Tooltip = Charting.Localization2.Translate("panel.newOrderEntry.SellBidButton.ToolTip");
+            buyAskButton.Tooltip = Charting.Localization2.Translate("panel.newOrderEntry.BuyAskButton.ToolTip");
+            addAskButton.Tooltip = Charting.Localization2.Translate("panel.newOrderEntry.AddAskButton.ToolTip");
+            addBidButton.Tooltip = Charting.Localization2.Translate("panel.newOrderEntry.AddBitButton.ToolTip");
          }
          
          if (singleOrderButton != null)
          {
-            singleOrderButton.Text = Localizer.GetString("panel.newOrderEntry.singleOrderRadio");
-            singleOrderButton.Tooltip = Localizer.GetString("panel.newOrderEntry.singleOrderRadio.descr");
+            singleOrderButton.Text = Charting.Localization2.Translate("panel.newOrderEntry.singleOrderRadio");
+            singleOrderButton.Tooltip = Charting.Localization2.Translate("panel.newOrderEntry.singleOrderRadio.descr");
          }
 
          if (ocoOrderButton != null)
          {
-            ocoOrderButton.Tooltip = Localizer.GetString("panel.newOrderEntry.ocoOrderButton.descr");
+            ocoOrderButton.Tooltip = Charting.Localization2.Translate("panel.newOrderEntry.ocoOrderButton.descr");
          }
          
-         if (overnightButton != null)
+         if (overnightExecutionCheckBox != null)
          {
-            overnightButton.Text = Localizer.GetString("panel.newOrderEntry.OvernightExecution.Short");
-            overnightButton.ActiveInfoText = Localizer.GetString("panel.newOrderEntry.OvernightExecution.Info.Active");
-            overnightButton.InactiveInfoText = Localizer.GetString("panel.newOrderEntry.OvernightExecution.Info.InActive");
+            overnightExecutionCheckBox.Text = Charting.Localization2.Translate("panel.newOrderEntry.OvernightExecution.Short");
+            overnightExecutionCheckBox.ActiveInfoText = Charting.Localization2.Translate("panel.newOrderEntry.OvernightExecution.Info.Active");
+            overnightExecutionCheckBox.InactiveInfoText = Charting.Localization2.Translate("panel.newOrderEntry.OvernightExecution.Info.InActive");
          }
 
          if (sltpControl != null)
-            sltpControl.SetInfoText(Localizer.GetString("panel.advancedChart.OE.SLTP.InfoText"));
+            sltpControl.SetInfoText(Charting.Localization2.Translate("panel.advancedChart.OE.SLTP.InfoText"));
 
          chartQuantityBar?.Localize();
       }
@@ -906,7 +906,7 @@ namespace OrderEntry
          isStopAllowed = IsOrderTypeAllowed(10073);
          isStopLimitAllowed = IsOrderTypeAllowed(10033);
 
-         ValidationResult tradingAllowed = ValidationResult.DefaultTrue();
+         ValidationResult tradingAllowed = ValidationResult.CreateAllowed();
 
          if (sellMarketButton != null)
          {
@@ -950,7 +950,7 @@ namespace OrderEntry
          // visual trading while the bar is shown. Other orders keep the panel's expiry.
          if (chartQuantityBar != null
             && chartQuantityBar.ControlVisible 
-            && OrderEntryState.GetOrigin() == com.TalnoNor.Trading.util.PlacedFrom.CHART_VISUAL)
+            && OrderEntryState.GetPlacedFrom() == com.TalnoNor.Trading.util.PlacedFrom.CHART_VISUAL)
          {
             double quantity = (double)chartQuantityBar.Quantity;
             // The bar's quantity is turned into lots when the account is not tradable by units.
@@ -1021,7 +1021,7 @@ namespace OrderEntry
             ApplyOperation();
             // The origin is set after ApplyOperation so it is not replaced when the state is
             // rebuilt. Submission must come last.
-            OrderEntryState.SetOrigin(com.TalnoNor.Trading.util.PlacedFrom.CHART_OE);
+            OrderEntryState.SetPlacedFrom(com.TalnoNor.Trading.util.PlacedFrom.CHART_OE);
             OnSubmitClicked(submitButton, EventArgs.Empty);
          }
       }
@@ -1035,7 +1035,7 @@ namespace OrderEntry
             SelectOrderType(10030);
             SetPrice((decimal)quoteMessage.AskSpread(SelectedAccount, SelectedSymbol, true));
             ApplyOperation();
-            OrderEntryState.SetOrigin(com.TalnoNor.Trading.util.PlacedFrom.CHART_OE);
+            OrderEntryState.SetPlacedFrom(com.TalnoNor.Trading.util.PlacedFrom.CHART_OE);
             OnSubmitClicked(submitButton, EventArgs.Empty);
          }
       }
@@ -1049,7 +1049,7 @@ namespace OrderEntry
             SelectOrderType(10030);
             SetPrice((decimal)quoteMessage.AskSpread(SelectedAccount, SelectedSymbol, true));
             ApplyOperation();
-            OrderEntryState.SetOrigin(com.TalnoNor.Trading.util.PlacedFrom.CHART_OE);
+            OrderEntryState.SetPlacedFrom(com.TalnoNor.Trading.util.PlacedFrom.CHART_OE);
             OnSubmitClicked(submitButton, EventArgs.Empty);
          }
       }
@@ -1063,7 +1063,7 @@ namespace OrderEntry
             SelectOrderType(10030);
             SetPrice((decimal)quoteMessage.BidSpread(SelectedAccount, SelectedSymbol, true));
             ApplyOperation();
-            OrderEntryState.SetOrigin(com.TalnoNor.Trading.util.PlacedFrom.CHART_OE);
+            OrderEntryState.SetPlacedFrom(com.TalnoNor.Trading.util.PlacedFrom.CHART_OE);
             OnSubmitClicked(submitButton, EventArgs.Empty);
          }
       }
@@ -1073,7 +1073,7 @@ namespace OrderEntry
          Operation = 10000;
          SelectOrderType(10031);
          ApplyOperation();
-         OrderEntryState.SetOrigin(com.TalnoNor.Trading.util.PlacedFrom.CHART_OE);
+         OrderEntryState.SetPlacedFrom(com.TalnoNor.Trading.util.PlacedFrom.CHART_OE);
          OnSubmitClicked(submitButton, EventArgs.Empty);
       }
 
@@ -1082,7 +1082,7 @@ namespace OrderEntry
          Operation = 10001;
          SelectOrderType(10031);
          ApplyOperation();
-         OrderEntryState.SetOrigin(com.TalnoNor.Trading.util.PlacedFrom.CHART_OE);
+         OrderEntryState.SetPlacedFrom(com.TalnoNor.Trading.util.PlacedFrom.CHART_OE);
          OnSubmitClicked(submitButton, EventArgs.Empty);
       }
       private void CreateQuickButtons()
@@ -1101,7 +1101,7 @@ namespace OrderEntry
 
          sellMarketButton.TooltipDirection = TooltipDirection2.Left;
          sellMarketButton.Click += new EventHandler(this.OnSellMarketClick);
-         sellMarketButton.Text = Localizer.GetString("panel.newOrderEntry.SellMarketButton");
+         sellMarketButton.Text = Charting.Localization2.Translate("panel.newOrderEntry.SellMarketButton");
          sellMarketButton.TabStop = false;
          this.Controls.Add(sellMarketButton);
 
@@ -1113,7 +1113,7 @@ namespace OrderEntry
          buyMarketButton.Style = AdvancedButtonStyle.Buy;
          buyMarketButton.TooltipDirection = TooltipDirection2.Left;
          buyMarketButton.Click += new EventHandler(this.OnBuyMarketClick);
-         buyMarketButton.Text = Localizer.GetString("panel.newOrderEntry.BuyMarketButton");
+         buyMarketButton.Text = Charting.Localization2.Translate("panel.newOrderEntry.BuyMarketButton");
          buyMarketButton.TabStop = false;
          this.Controls.Add(buyMarketButton);
 
@@ -1126,7 +1126,7 @@ namespace OrderEntry
 
          sellBidButton.TooltipDirection = TooltipDirection2.Left;
          sellBidButton.Click += new EventHandler(this.OnSellBidClick);
-         sellBidButton.Text = Localizer.GetString("panel.newOrderEntry.SellBidButton");
+         sellBidButton.Text = Charting.Localization2.Translate("panel.newOrderEntry.SellBidButton");
          sellBidButton.TabStop = false;
          this.Controls.Add(sellBidButton);
 
@@ -1139,7 +1139,7 @@ namespace OrderEntry
 
          buyAskButton.TooltipDirection = TooltipDirection2.Left;
          buyAskButton.Click += new EventHandler(this.OnBuyAskClick);
-         buyAskButton.Text = Localizer.GetString("panel.newOrderEntry.BuyAskButton");
+         buyAskButton.Text = Charting.Localization2.Translate("panel.newOrderEntry.BuyAskButton");
          buyAskButton.TabStop = false;
 
          Controls.Add(buyAskButton);
@@ -1154,7 +1154,7 @@ namespace OrderEntry
          addAskButton.TooltipDirection = TooltipDirection2.Left;
          addAskButton.Click += new System.EventHandler(this.OnAddAskClick);
 
-         addAskButton.Text = Localizer.GetString("panel.newOrderEntry.AddAskButton");
+         addAskButton.Text = Charting.Localization2.Translate("panel.newOrderEntry.AddAskButton");
          addAskButton.TabStop = false;
          this.Controls.Add(addAskButton);
 
@@ -1167,7 +1167,7 @@ namespace OrderEntry
 
          addBidButton.TooltipDirection = TooltipDirection2.Left;
          addBidButton.Click += new EventHandler(this.OnAddBidClick);
-         addBidButton.Text = Localizer.GetString("panel.newOrderEntry.AddBitButton");
+         addBidButton.Text = Charting.Localization2.Translate("panel.newOrderEntry.AddBitButton");
          addBidButton.TabStop = false;
          this.Controls.Add(addBidButton);
       }
@@ -1177,7 +1177,7 @@ namespace OrderEntry
          EventHandler Checked_Changed)
       {
          singleOrderButton = new AdvancedButton();
-         singleOrderButton.Text = Localizer.GetString("panel.newOrderEntry.singleOrderRadio");
+         singleOrderButton.Text = Charting.Localization2.Translate("panel.newOrderEntry.singleOrderRadio");
          singleOrderButton.Style = AdvancedButtonStyle.GroupButton;
          singleOrderButton.MainButtonGroupLocation = AdvancedButtonGroupLocation.Left;
          // Each half is 49 by 21 pixels. The OCO half is placed right after the single half's
@@ -1186,7 +1186,7 @@ namespace OrderEntry
          singleOrderButton.Checked = true;
          singleOrderButton.Click += Checked_Changed;
          singleOrderButton.TabStop = true;
-         singleOrderButton.Tooltip = Localizer.GetString("panel.newOrderEntry.singleOrderRadio.descr");
+         singleOrderButton.Tooltip = Charting.Localization2.Translate("panel.newOrderEntry.singleOrderRadio.descr");
          
          ocoOrderButton = new AdvancedButton();
          ocoOrderButton.Text = "OCO";
@@ -1200,7 +1200,7 @@ namespace OrderEntry
             singleOrderButton.Location.X + singleOrderButton.Width,
             ocoOrderButton.Location.Y);
 
-         ocoOrderButton.Tooltip = Localizer.GetString("panel.newOrderEntry.ocoOrderButton.descr");
+         ocoOrderButton.Tooltip = Charting.Localization2.Translate("panel.newOrderEntry.ocoOrderButton.descr");
 
          // The group links the two buttons as one exclusive choice. The buttons keep it reachable
          // after this local reference is dropped.
@@ -1227,8 +1227,8 @@ namespace OrderEntry
             };
          closePositionsButton.Style = AdvancedButtonStyle.Blue;
          closePositionsButton.Click += new EventHandler(this.OnClosePositionsClick);
-         closePositionsButton.Text = Localizer.GetString("panel.newOrderEntry.closePosButton");
-         closePositionsButton.Tooltip = Localizer.GetString("panel.newOrderEntry.closePosButton.tooltip");
+         closePositionsButton.Text = Charting.Localization2.Translate("panel.newOrderEntry.closePosButton");
+         closePositionsButton.Tooltip = Charting.Localization2.Translate("panel.newOrderEntry.closePosButton.tooltip");
          closePositionsButton.TabStop = false;
          closePositionsButton.Height = 24;
          this.Controls.Add(closePositionsButton);
@@ -1239,11 +1239,11 @@ namespace OrderEntry
             };
          reversePositionsButton.Style = AdvancedButtonStyle.Blue;
          reversePositionsButton.Click += new EventHandler(this.OnReversePositionsClick);
-         reversePositionsButton.Text = Localizer.GetString("panel.newOrderEntry.reversePosButton");
-         reversePositionsButton.Tooltip = Localizer.GetString("panel.newOrderEntry.reversePosButton.tooltip");
+         reversePositionsButton.Text = Charting.Localization2.Translate("panel.newOrderEntry.reversePosButton");
+         reversePositionsButton.Tooltip = Charting.Localization2.Translate("panel.newOrderEntry.reversePosButton.tooltip");
          reversePositionsButton.TabStop = false;
          // The reverse button is hidden when its text key is missing from the localization.
-         reversePositionsButton.Visible = !Localizer.IsKeyMissing("panel.newOrderEntry.reversePosButton");
+         reversePositionsButton.Visible = !Localizer.IsHidden("panel.newOrderEntry.reversePosButton");
          this.Controls.Add(reversePositionsButton);
 
          cancelAllButton = new AdvancedButton()
@@ -1252,8 +1252,8 @@ namespace OrderEntry
             };
          cancelAllButton.Style = AdvancedButtonStyle.Blue;
          cancelAllButton.Click += new EventHandler(this.OnCancelOrdersClick);
-         cancelAllButton.Text = Localizer.GetString("panel.newOrderEntry.cancelAllButton");
-         cancelAllButton.Tooltip = Localizer.GetString("panel.newOrderEntry.cancelAllButton.tooltip");
+         cancelAllButton.Text = Charting.Localization2.Translate("panel.newOrderEntry.cancelAllButton");
+         cancelAllButton.Tooltip = Charting.Localization2.Translate("panel.newOrderEntry.cancelAllButton.tooltip");
          cancelAllButton.TabStop = false;
          this.Controls.Add(cancelAllButton);
 
@@ -1263,8 +1263,8 @@ namespace OrderEntry
             };
          cancelAsksButton.Style = AdvancedButtonStyle.Blue;
          cancelAsksButton.Click += new System.EventHandler(this.OnCancelOrdersClick);
-         cancelAsksButton.Text = Localizer.GetString("panel.newOrderEntry.cancelAsksButton");
-         cancelAsksButton.Tooltip = Localizer.GetString("panel.newOrderEntry.cancelAsksButton.tooltip");
+         cancelAsksButton.Text = Charting.Localization2.Translate("panel.newOrderEntry.cancelAsksButton");
+         cancelAsksButton.Tooltip = Charting.Localization2.Translate("panel.newOrderEntry.cancelAsksButton.tooltip");
          cancelAsksButton.TabStop = false;
          this.Controls.Add(cancelAsksButton);
 
@@ -1275,12 +1275,12 @@ namespace OrderEntry
             };
          cancelBidsButton.Style = AdvancedButtonStyle.Blue;
          cancelBidsButton.Click += new EventHandler(this.OnCancelOrdersClick);
-         cancelBidsButton.Text = Localizer.GetString("panel.newOrderEntry.cancelBidsButton");
-         cancelBidsButton.Tooltip = Localizer.GetString("panel.newOrderEntry.cancelBidsButton.tooltip");
+         cancelBidsButton.Text = Charting.Localization2.Translate("panel.newOrderEntry.cancelBidsButton");
+         cancelBidsButton.Tooltip = Charting.Localization2.Translate("panel.newOrderEntry.cancelBidsButton.tooltip");
          cancelBidsButton.TabStop = false;
          this.Controls.Add(cancelBidsButton);
 
-         closePositionsButton.Font = reversePositionsButton.Font = cancelAllButton.Font = cancelAsksButton.Font = cancelBidsButton.Font = AppContext2.Current2().GetFontProvider().GetRegularFont();
+         closePositionsButton.Font = reversePositionsButton.Font = cancelAllButton.Font = cancelAsksButton.Font = cancelBidsButton.Font = AppContext2.Current2().GetFonts().GetRegularFont();
       }
       
       public override void Reinitilize()
@@ -1297,7 +1297,7 @@ namespace OrderEntry
       protected bool IsOrderTypeAllowed(int orderType, bool checkSession = true)
       {
          // A missing registry or order type means not allowed.
-         OrderParams orderParams = AppContext.AppSession().AccountData.OrderTypeRegistry?.GetOrderParams(orderType);
+         OrderParams orderParams = AppContext.AppSession().AccountData.OrderTypes?.GetOrderParams(orderType);
          if (orderParams == null)
             return false;
 
@@ -1305,13 +1305,13 @@ namespace OrderEntry
          {
             Instrument = SelectedSymbol,
             Account = SelectedAccount,
-            CheckSessionTiming = checkSession
+            CheckSession = checkSession
          });
       }
 
       private bool IsOcoAllowed()
       {
-         OrderParams orderParams = AppContext.AppSession().AccountData.OrderTypeRegistry.GetOrderParams(10076);
+         OrderParams orderParams = AppContext.AppSession().AccountData.OrderTypes.GetOrderParams(10076);
          if (orderParams == null)
             return false;
 
@@ -1411,7 +1411,7 @@ namespace OrderEntry
 
                      extension.StopLimitOffset = Utils.StopLimitOffsetPoints;
                      baseOrderPosition.SetTif(Utils.GetCorrectTifByInstrument(extension.MainOrderType, SelectedSymbol));
-                     extension.LinkedTif = Utils.GetCorrectTifByInstrument(extension.LinkedOrderType, SelectedSymbol);
+                     extension.StopTif = Utils.GetCorrectTifByInstrument(extension.OrderType, SelectedSymbol);
                   }
 
                   ApplyParams(AdvancedChartTradingOperationValues.Order);
@@ -1429,8 +1429,8 @@ namespace OrderEntry
                break;
             case VisualTradingAction.CloseByMarket:
                {
-                  if (OrdersPanel.ShowYesNoMessage(Localizer.GetString("chart.menu.changeToMarket.confirmation.message"),
-                         Localizer.GetString("chart.menu.changeToMarket.confirmation.caption")) == DialogResult.Yes)
+                  if (OrdersPanel.ShowYesNoMessage(Charting.Localization2.Translate("chart.menu.changeToMarket.confirmation.message"),
+                         Charting.Localization2.Translate("chart.menu.changeToMarket.confirmation.caption")) == DialogResult.Yes)
                      OrdersPanel.ExecuteAsMarket(this, new ArrayList() { parentBaseOrderPosition }, this.VisualPlacedFrom, false);
                   break;
                }
@@ -1476,8 +1476,8 @@ namespace OrderEntry
                      break;
                   }
 
-                  if (PositionsPanel.ConfirmAction(Localizer.GetString("chart.menu.breakevenPoint.confirmation.message"),
-                         Localizer.GetString("chart.menu.breakevenPoint.confirmation.caption")) == DialogResult.Yes)
+                  if (PositionsPanel.ConfirmAction(Charting.Localization2.Translate("chart.menu.breakevenPoint.confirmation.message"),
+                         Charting.Localization2.Translate("chart.menu.breakevenPoint.confirmation.caption")) == DialogResult.Yes)
                      PositionsPanel.ClosePositionsAsync(new List<IPosition> { position }, VisualPlacedFrom);
                   break;
                }
@@ -1523,10 +1523,10 @@ namespace OrderEntry
 
          if (isTrStop)
          {
-            sltp.SlActivationModeType = OrderSide.TrailingStop;
+            sltp.SlMode = OrderSide.TrailingStop;
             // A trailing stop is always held as a point distance from the base price, whatever the
             // SL/TP mode.
-            sltp.SlPriceValue = PriceCalculator.GetPointsDistance(origBase, slPrice, instrument);
+            sltp.SlValue = PriceCalculator.CalculateTicks(origBase, slPrice, instrument);
          }
          else if (!isPosition & isOffestLocal)
          {
@@ -1536,17 +1536,17 @@ namespace OrderEntry
             if (Utils.IsStopLimitEnabled())
                ss = OrderSide.Points;
             else if (!sltp.IsTpEmpty())
-               ss = sltp.TpActivationModeType;
+               ss = sltp.TpMode;
             else
                ss = PriceCalculator.ToActivationMode(Utils.OffsetModeView);
             
             double priceSelect =
                ss == OrderSide.Percent
                   ? PriceCalculator.GetPercentDistance(origBase, slPrice)
-                  : PriceCalculator.GetPointsDistance(origBase, slPrice, instrument);
+                  : PriceCalculator.CalculateTicks(origBase, slPrice, instrument);
 
-            sltp.SlActivationModeType = ss;
-            sltp.SlPriceValue = priceSelect;
+            sltp.SlMode = ss;
+            sltp.SlValue = priceSelect;
 
             if (Utils.IsStopLimitEnabled())
             {
@@ -1555,12 +1555,12 @@ namespace OrderEntry
          }
          else
          {
-            sltp.SlActivationModeType = OrderSide.Price;
-            sltp.SlPriceValue = slPrice;
+            sltp.SlMode = OrderSide.Price;
+            sltp.SlValue = slPrice;
 
             if (Utils.IsStopLimitEnabled())
             {
-               int points = PriceCalculator.GetPointsDistance(origBase, slPrice, instrument);
+               int points = PriceCalculator.CalculateTicks(origBase, slPrice, instrument);
                // In price mode the limit is also an absolute price. It is derived from the stop's
                // point distance from the base price plus the stop-limit offset.
                sltp.SlLimitValue = PriceCalculator.CalculateLimitPrice(instrument, baseOrderPosition.GetSide() == 10000, origBase,
@@ -1568,7 +1568,7 @@ namespace OrderEntry
             }
          }
          
-         sltp.SlTriggerPriceType = SLTPTriggerParameters.GetDefaultTriggerPrice(baseOrderPosition, true);
+         sltp.SlTrigger = SLTPTriggerParameters.GetDefaultTriggerPrice(baseOrderPosition, true);
          
          return sltp;
       }
@@ -1581,8 +1581,8 @@ namespace OrderEntry
 
          if (isTrStop)
          {
-            sltp.SlActivationModeType = OrderSide.TrailingStop;
-            sltp.SlPriceValue = PriceCalculator.GetPointsDistance(origBase, slPrice, instrument);
+            sltp.SlMode = OrderSide.TrailingStop;
+            sltp.SlValue = PriceCalculator.CalculateTicks(origBase, slPrice, instrument);
             // A trailing stop carries no limit part, so any previous limit value is cleared.
             sltp.SlLimitValue = double.NaN;
          }
@@ -1591,8 +1591,8 @@ namespace OrderEntry
             // The change is computed in decimal so that moving the limit by the same delta does
             // not pick up binary rounding. For example, SL 1.2000 moved to 1.2010 with limit
             // 1.1990 gives a limit of 1.2000.
-            decimal delta_sl = (decimal) slPrice - (decimal) sltp.SlPriceValue;
-            sltp.SlPriceValue = slPrice;
+            decimal delta_sl = (decimal) slPrice - (decimal) sltp.SlValue;
+            sltp.SlValue = slPrice;
 
             // An empty limit stays empty, and only an existing limit is shifted.
             if (!sltp.IsSlLimitEmpty())
@@ -1600,7 +1600,7 @@ namespace OrderEntry
                sltp.SlLimitValue = (double) ((decimal)sltp.SlLimitValue + delta_sl);
             }
          }
-         else if (sltp.IsSlTrailingStop())
+         else if (sltp.IsTrailingStop())
          {
             // A trailing stop dragged while locked is turned back into a plain stop. Positions, or
             // orders with relative SL/TP off, get an absolute price. Other orders get an offset in
@@ -1618,7 +1618,7 @@ namespace OrderEntry
                if (Utils.IsStopLimitEnabled())
                {
                   bool isPositionSide = baseOrderPosition.GetSide() == 10000;
-                  double offsetValue = PriceCalculator.ConvertToOffset(instrument, origBase, priceSelect, OrderSide.Price);
+                  double offsetValue = PriceCalculator.CalculatePriceDistance(instrument, origBase, priceSelect, OrderSide.Price);
                   priceLimitSelect = PriceCalculator.CalculateLimitPrice(instrument, isPositionSide, origBase, offsetValue,
                      Utils.StopLimitOffsetPoints, OrderSide.Points);
                }
@@ -1627,7 +1627,7 @@ namespace OrderEntry
             {
                priceSelect = ss == OrderSide.Percent
                   ? PriceCalculator.GetPercentDistance(origBase, slPrice)
-                  : PriceCalculator.GetPointsDistance(origBase, slPrice, instrument);
+                  : PriceCalculator.CalculateTicks(origBase, slPrice, instrument);
 
                if (Utils.IsStopLimitEnabled())
                {
@@ -1635,17 +1635,17 @@ namespace OrderEntry
                }
             }
 
-            sltp.SlActivationModeType = ss;
-            sltp.SlPriceValue = priceSelect;
+            sltp.SlMode = ss;
+            sltp.SlValue = priceSelect;
             sltp.SlLimitValue = priceLimitSelect;
          }
          else
          {
             // In offset mode the existing mode (percent or points) is kept and only the distance
             // from the base price is recomputed.
-            sltp.SlPriceValue = sltp.SlActivationModeType == OrderSide.Percent
+            sltp.SlValue = sltp.SlMode == OrderSide.Percent
                ? PriceCalculator.GetPercentDistance(origBase, slPrice)
-               : PriceCalculator.GetPointsDistance(origBase, slPrice, instrument);
+               : PriceCalculator.CalculateTicks(origBase, slPrice, instrument);
          }
 
          return sltp;
@@ -1660,9 +1660,9 @@ namespace OrderEntry
          // first, so the dragged limit price can be turned into an offset from it.
          if (!sltp.IsSlPriceMode())
          {
-            double stopPrice = PriceCalculator.GetAbsolutePrice(instrument, baseOrderPosition.GetSide() == 10000, true, origBase,
-               sltp.SlPriceValue, sltp.SlActivationModeType);
-            sltp.SlLimitValue = PriceCalculator.GetOffsetValue(instrument, stopPrice, sllPrice, OrderSide.Price);
+            double stopPrice = PriceCalculator.CalculatePositionSlTp(instrument, baseOrderPosition.GetSide() == 10000, true, origBase,
+               sltp.SlValue, sltp.SlMode);
+            sltp.SlLimitValue = PriceCalculator.CalculatePriceDistance(instrument, stopPrice, sllPrice, OrderSide.Price);
          }
          else
          {
@@ -1676,9 +1676,9 @@ namespace OrderEntry
          SlTpHolder sltp = baseOrderPosition.SlTpHolder;
          // NaN marks the level as empty. Both stop and limit are cleared together, along with the
          // trigger type, so no orphan limit remains.
-         sltp.SlPriceValue = double.NaN;
+         sltp.SlValue = double.NaN;
          sltp.SlLimitValue = double.NaN;
-         sltp.SlTriggerPriceType = null;
+         sltp.SlTrigger = null;
 
          return sltp;
       }
@@ -1691,7 +1691,7 @@ namespace OrderEntry
 
          // This mirrors the SL rule. An existing fixed-mode SL decides the TP representation. With
          // no SL, or a trailing SL, the user's relative-SL/TP setting decides.
-         bool isOffestLocal = sltp.IsSlEmpty() || sltp.IsSlTrailingStop()
+         bool isOffestLocal = sltp.IsSlEmpty() || sltp.IsTrailingStop()
             ? Utils.UseRelativeSlTp()
             : !sltp.IsSlPriceMode();
          
@@ -1700,25 +1700,25 @@ namespace OrderEntry
             OrderSide ss;
             // A trailing SL's points cannot be reused as a TP mode, so the view's default offset
             // mode is taken instead.
-            if (sltp.IsSlEmpty() || sltp.IsSlTrailingStop())
+            if (sltp.IsSlEmpty() || sltp.IsTrailingStop())
                ss = PriceCalculator.ToActivationMode(Utils.OffsetModeView);
             else
-               ss = sltp.SlActivationModeType;
+               ss = sltp.SlMode;
 
             double priceSelect = ss == OrderSide.Percent
                ? PriceCalculator.GetPercentDistance(origBase, tpPrice)
-               : PriceCalculator.GetPointsDistance(origBase, tpPrice, instrument);
+               : PriceCalculator.CalculateTicks(origBase, tpPrice, instrument);
 
-            sltp.TpActivationModeType = ss;
-            sltp.TpPriceValue = priceSelect;
+            sltp.TpMode = ss;
+            sltp.TpValue = priceSelect;
          }
          else
          {
-            sltp.TpActivationModeType = OrderSide.Price;
-            sltp.TpPriceValue = tpPrice;
+            sltp.TpMode = OrderSide.Price;
+            sltp.TpValue = tpPrice;
          }
 
-         sltp.TpTriggerPriceType = SLTPTriggerParameters.GetDefaultTriggerPrice(baseOrderPosition, false);
+         sltp.TpTrigger = SLTPTriggerParameters.GetDefaultTriggerPrice(baseOrderPosition, false);
                   
          return sltp;
       }
@@ -1731,13 +1731,13 @@ namespace OrderEntry
 
          if (sltp.IsTpPriceMode())
          {
-            sltp.TpPriceValue = tpPrice;
+            sltp.TpValue = tpPrice;
          }
          else
          {
-            sltp.TpPriceValue = sltp.TpActivationModeType == OrderSide.Percent 
+            sltp.TpValue = sltp.TpMode == OrderSide.Percent 
                                    ? PriceCalculator.GetPercentDistance(origBase, tpPrice) 
-                                   : PriceCalculator.GetPointsDistance(origBase, tpPrice, instrument);
+                                   : PriceCalculator.CalculateTicks(origBase, tpPrice, instrument);
          }
          
          return sltp;
@@ -1747,8 +1747,8 @@ namespace OrderEntry
          SlTpHolder sltp = baseOrderPosition.SlTpHolder;
                   
          // NaN marks the TP as empty, and its trigger type is dropped with it.
-         sltp.TpPriceValue = double.NaN;
-         sltp.TpTriggerPriceType = null;
+         sltp.TpValue = double.NaN;
+         sltp.TpTrigger = null;
 
          return sltp;
       }
@@ -1896,14 +1896,14 @@ namespace OrderEntry
             // direction. This lets each absolute level move by the same number of points the order
             // moved, up or down.
             int factor = oldPrice < AdvancedChartTradingOperationValues.Value ? 1 : -1;
-            int points = PriceCalculator.GetPointsDistance(oldPrice, newPrice, parentItem.GetInstrument());
+            int points = PriceCalculator.CalculateTicks(oldPrice, newPrice, parentItem.GetInstrument());
 
             if (moveSl)
             {
                // The stop-loss price and, when present, its limit price shift by the same signed
                // points. This keeps the SL and its limit at the same distance from the new order
                // price.
-               data.SlTpHolder.SlPriceValue = (double)instrument.CalculatePrice(data.SlTpHolder.SlPriceValue, points * factor, true);
+               data.SlTpHolder.SlValue = (double)instrument.CalculatePrice(data.SlTpHolder.SlValue, points * factor, true);
                if (!data.SlTpHolder.IsSlLimitEmpty())
                {
                   data.SlTpHolder.SlLimitValue = (double)instrument.CalculatePrice(data.SlTpHolder.SlLimitValue, points * factor, true);
@@ -1912,7 +1912,7 @@ namespace OrderEntry
 
             if (moveTp)
             {
-               data.SlTpHolder.TpPriceValue = (double)instrument.CalculatePrice(data.SlTpHolder.TpPriceValue, points * factor, true);
+               data.SlTpHolder.TpValue = (double)instrument.CalculatePrice(data.SlTpHolder.TpValue, points * factor, true);
             }
          }
 

@@ -15,27 +15,6 @@ namespace OrderEntry
     {
         protected OrderEntry2.SlTpControl mPctOut => _slTpPanel;
 
-        /// <summary>
-        /// The scalper refreshes the embedded entry after each position update: the close, reverse
-        /// and cancel buttons' availability for the current symbol and account.
-        /// </summary>
-        public void UpdateState() => UpdateActionAvailability();
-
-        /// <summary>The entry's order parameters changed (the scalper's name of UpdateOrderParams).</summary>
-        public event System.Action OrderChanged
-        {
-            add { UpdateOrderParams += value; }
-            remove { UpdateOrderParams -= value; }
-        }
-
-        // The SL/TP control's switches under the compact layout's names (the base passes them as
-        // sltpVisible, stopLossEnabled, takeProfitEnabled in the same places).
-        protected bool cbxOut => sltpVisible;
-        protected bool ShowPercentage => stopLossEnabled;
-        protected bool percentageNumber => takeProfitEnabled;
-
-        protected OrderEntry2.LeverageListControl btnDurationTime => leverageControl;
-
         protected AdvancedButton btnOnPrice => addAskButton;
         protected AdvancedButton btnHybrid => sellBidButton;
         protected AdvancedButton btnBuy => sellMarketButton;
@@ -49,12 +28,6 @@ namespace OrderEntry
         protected AdvancedButton btnAccountSummary => cancelAsksButton;
         protected AdvancedButton btnClosePosition => cancelAllButton;
 
-        protected bool aSettings => showClosePositionsButton;
-        protected bool reverseBtn => showReversePositionsButton;
-        protected bool tpsl => showCancelBidsButton;
-        protected bool optsMsg => showCancelAsksButton;
-        protected bool cBtnActions => showCancelAllButton;
-
         // The top of the compact layout, row for row the base's UpdateControls: the single/OCO mode
         // pair in its panel (shown while OCO is allowed; the first button half the width, the second
         // the rest), the product-type row (caption and combo, under the same HasPendingOrders test as
@@ -64,10 +37,7 @@ namespace OrderEntry
         protected Panel pnlCompound => orderModePanel;
         protected AdvancedButton rdlcCompoundChange => singleOrderButton;
         protected AdvancedButton rblCompoundPref => ocoOrderButton;
-        protected AdvancedLabel lblPendingOrdersCaption => productTypeLabel;
-        protected AdvancedComboBox lblPendingOrders => productTypeCombo;
         protected AdvancedLabel lblSelectedAccount => tifLabel;
-        protected AdvancedComboBox lblSymbolName => tifCombo;
         protected bool renderMain => isMarketAllowed;
         protected bool renderOptional => isLimitAllowed;
 
@@ -76,7 +46,6 @@ namespace OrderEntry
         // cancel button beside it, and the strip itself (cancelPanel) laid over the buttons' rows
         // until the entry is initialized.
         protected AdvancedLabel lblCanCancel => labCancelInfo;
-        protected AdvancedButton btnCancelCancelTrade => cancelButton;
         protected Controls2.CustomPanel btnCancel => cancelPanel;
     }
 }

@@ -101,45 +101,45 @@ public partial class NewStyleOrderEntryPanel2 : NewStyleOrderEntryPanel
 		}
 		if (HasPendingOrders)
 		{
-			lblPendingOrdersCaption.Visible = lblPendingOrders.Visible = true;
-			lblPendingOrdersCaption.Bounds = new Rectangle(named525Offset, yOffset, named525IconWidth, 21);
-			lblPendingOrders.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 21);
+			productTypeLabel.Visible = productTypeCombo.Visible = true;
+			productTypeLabel.Bounds = new Rectangle(named525Offset, yOffset, named525IconWidth, 21);
+			productTypeCombo.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 21);
 			yOffset += ElementHeight + ElementSpacing - 3;
 		}
 		else
 		{
-			lblPendingOrdersCaption.Visible = lblPendingOrders.Visible = false;
+			productTypeLabel.Visible = productTypeCombo.Visible = false;
 		}
 		pnlLongShort.Bounds = new Rectangle(named525Spacing, yOffset, num3, num4);
 		yOffset += num4 + ElementSpacing;
 		pnlLongShort.Visible = true;
 		bool flag = true;
-		lblSymbolName.Visible = flag;
+		tifCombo.Visible = flag;
 		lblSelectedAccount.Visible = flag;
 		if (flag)
 		{
 			lblSelectedAccount.Bounds = new Rectangle(named525Offset, yOffset, named525IconWidth, ElementHeight);
-			lblSymbolName.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, ElementHeight);
+			tifCombo.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, ElementHeight);
 			yOffset += ElementHeight + ElementSpacing;
 		}
-		if (btnDurationTime != null)
+		if (leverageControl != null)
 		{
 			if (HasLeverages)
 			{
-				btnDurationTime.Bounds = new Rectangle(0, yOffset, base.Width, ElementHeight);
-				btnDurationTime.LayoutControls(named525Offset, named525IconWidth, named525FullOffset, named525Width);
-				btnDurationTime.Visible = true;
+				leverageControl.Bounds = new Rectangle(0, yOffset, base.Width, ElementHeight);
+				leverageControl.LayoutControls(named525Offset, named525IconWidth, named525FullOffset, named525Width);
+				leverageControl.Visible = true;
 				yOffset += ElementHeight + ElementSpacing;
 			}
 			else
 			{
-				btnDurationTime.Visible = false;
+				leverageControl.Visible = false;
 			}
 		}
 		if (mPctOut != null)
 		{
 			mPctOut.Bounds = new Rectangle(0, yOffset, base.Width, 0);
-			mPctOut.UpdateControls(cbxOut, IsCareModeEnabled, ShowPercentage, percentageNumber, named525Offset, named525IconWidth, named525FullOffset, named525Width, ElementHeight, ElementSpacing);
+			mPctOut.UpdateControls(sltpVisible, IsCareModeEnabled, IsStopLossEnabled, IsTakeProfitEnabled, named525Offset, named525IconWidth, named525FullOffset, named525Width, ElementHeight, ElementSpacing);
 			yOffset += mPctOut.Height;
 			// The extra spacing is added only while the percentage section is visible, but its own
 			// height is always added.
@@ -244,7 +244,7 @@ public partial class NewStyleOrderEntryPanel2 : NewStyleOrderEntryPanel
 		}
 		// Both branches stack the same two button groups but in opposite order. r and r2 always
 		// follow the row below the last button placed from the first group.
-		if (!Utils.invertMarketOrderButtonPosition)
+		if (!Utils.InvertQuickOrdersButton)
 		{
 			if (visible6)
 			{
@@ -339,19 +339,19 @@ public partial class NewStyleOrderEntryPanel2 : NewStyleOrderEntryPanel
 		}
 		// The cancel controls appear when the panel is initialized, or when a cancel request is
 		// pending and its cancel has not yet been pressed.
-		if (IsInitialized || (CancelRequestObject != null && !CancelRequestObject.cancelPressed && CancelRequestObject.IsPending()))
+		if (IsInitialized || (CancelRequestObject != null && !CancelRequestObject.IsCancelled && CancelRequestObject.IsActive()))
 		{
 			if (!IsInitialized)
 			{
 				// The request-cancel caption is set only in the pending-request case, so the
 				// initialized case keeps whatever text the label already has.
-				lblCanCancel.Text = Localizer.GetString("Panels.NewStyleOE.CanCancelRequest");
+				lblCanCancel.Text = Charting.Localization2.Translate("Panels.NewStyleOE.CanCancelRequest");
 			}
 			// These two controls are placed at y 0, not at the running yOffset.
 			lblCanCancel.Bounds = new Rectangle(named525Offset, 0, named525IconWidth + named525Width, 25);
 			int num5 = (named525Width + named525IconWidth) / 2;
-			btnCancelCancelTrade.Bounds = new Rectangle(named525Offset + num5 + 2, 0, num5 - 4, 25);
-			btnCancelCancelTrade.Visible = true;
+			positiveReqButton.Bounds = new Rectangle(named525Offset + num5 + 2, 0, num5 - 4, 25);
+			positiveReqButton.Visible = true;
 			btnCancel.Bounds = new Rectangle(0, btnBuy.Top, num3, mBtnOnPrice.Bottom - btnBuy.Top);
 			btnCancel.Visible = !IsInitialized;
 			// Space is reserved only in the pending-request case, where btnCancel is visible.
@@ -360,11 +360,11 @@ public partial class NewStyleOrderEntryPanel2 : NewStyleOrderEntryPanel
 		else
 		{
 			btnCancel.Visible = false;
-			btnCancelCancelTrade.Visible = false;
+			positiveReqButton.Visible = false;
 		}
 		if (btnAccountButton != null)
 		{
-			if (aSettings)
+			if (ClosePosButtonVisible)
 			{
 				btnAccountButton.Visible = true;
 				btnAccountButton.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 25);
@@ -379,7 +379,7 @@ public partial class NewStyleOrderEntryPanel2 : NewStyleOrderEntryPanel
 		// is.
 		if (btnEditButton != null && !Localizer.IsHidden("panel.newOrderEntry.reversePosButton"))
 		{
-			if (reverseBtn)
+			if (ReversePosButtonVisible)
 			{
 				btnEditButton.Visible = true;
 				btnEditButton.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 25);
@@ -392,7 +392,7 @@ public partial class NewStyleOrderEntryPanel2 : NewStyleOrderEntryPanel
 		}
 		if (UpdateOrRealTradeBtn != null)
 		{
-			if (tpsl)
+			if (CancelBidsButtonVisible)
 			{
 				UpdateOrRealTradeBtn.Visible = true;
 				UpdateOrRealTradeBtn.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 25);
@@ -405,7 +405,7 @@ public partial class NewStyleOrderEntryPanel2 : NewStyleOrderEntryPanel
 		}
 		if (btnAccountSummary != null)
 		{
-			if (optsMsg)
+			if (CancelAsksButtonVisible)
 			{
 				btnAccountSummary.Visible = true;
 				btnAccountSummary.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 25);
@@ -418,7 +418,7 @@ public partial class NewStyleOrderEntryPanel2 : NewStyleOrderEntryPanel
 		}
 		if (btnClosePosition != null)
 		{
-			if (cBtnActions)
+			if (CancelAllButtonVisible)
 			{
 				btnClosePosition.Visible = true;
 				btnClosePosition.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, 25);

@@ -98,7 +98,7 @@ namespace OrderEntry
 		/// <summary>A strip laid out by the entry: its colours follow the theme.</summary>
 		public static void ThemeChanged(this Controls2.CustomPanel panel)
 		{
-			panel.BackColor = Core2.AppContext2.Current2().Theme.Colors.Window_BackgroundColor;
+			panel.BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
 		}
 
 		/// <summary>The risk details strip takes the width left beside the side panel (the whole width while it is collapsed).</summary>

@@ -30,9 +30,6 @@ namespace OrderEntry
 
 		public bool HasContent => !string.IsNullOrEmpty(textLabel.Text);
 
-		/// <summary>The expiry strip's name for its content: a custom expiry is shown.</summary>
-		public bool HasCustomExpiry => HasContent;
-
 		/// <summary>Places the strip at (x, y) across the width when it has a text and moves y below it (a 4 px gap after it with addGap).</summary>
 		public void ArrangeControls(int x, ref int y, int width, bool addGap = false)
 		{
@@ -47,7 +44,7 @@ namespace OrderEntry
 
 		public void ThemeChanged()
 		{
-			BackColor = Core2.AppContext2.Current2().Theme.Colors.Window_BackgroundColor;
+			BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
 		}
 
 		/// <summary>The text comes from the order; nothing of the strip itself is translated.</summary>

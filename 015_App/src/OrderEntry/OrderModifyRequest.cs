@@ -73,9 +73,6 @@ namespace OrderEntry
         /// <summary>The order type's parameters sent with the change.</summary>
         public ArrayList AdvancedParams { get { return AdvancedParameters; } set { AdvancedParameters = value; } }
 
-        /// <summary>The stop loss and take profit under the scalper's name (its legs may be edited in place before sending).</summary>
-        public SlTpHolder SlTp { get { return SlTpHolder; } set { SlTpHolder = value; } }
-
         public PositionBase GetOrder() => Position;
 
         public void SetOrderType(int orderType) { Priority = orderType; }

@@ -33,18 +33,13 @@ namespace OrderEntry
 
         public IInstrument Instrument { get { return Request; } set { Request = value; } }
         public new IInstrument Symbol { get { return Request; } set { Request = value; } }
-        public IInstrument FInstrument { get { return Request; } set { Request = value; } }
 
         public Account Account { get { return TradingAccount; } set { TradingAccount = value; } }
-        public Account FAccount { get { return TradingAccount; } set { TradingAccount = value; } }
 
         public int Side { get { return base.Quantity; } set { base.Quantity = value; } }
         public int Operation { get { return base.Quantity; } set { base.Quantity = value; } }
 
         public ArrayList AdvancedParams { get { return Legs; } set { Legs = value; } }
-        // The same parameter list as saved with an order (its values restored on the panel) and as an order's
-        // parameters hand it over.
-        public ArrayList AdvancedData { get { return Legs; } set { Legs = value; } }
         public ArrayList Items { get { return Legs; } set { Legs = value; } }
 
         /// <summary>The order type the parameters belong to.</summary>
@@ -58,12 +53,10 @@ namespace OrderEntry
 
         /// <summary>The route the order goes to (none: the order type's default).</summary>
         public string Destination { get; set; }
-        public ArrayList AdvancedParameters { get { return Legs; } set { Legs = value; } }
         public ArrayList Properties { get { return Legs; } set { Legs = value; } }
 
         /// <summary>Whether the instrument's trading session is checked too (the order type's checkSession).</summary>
         public bool CheckSession { get { return IsVisible; } set { IsVisible = value; } }
-        public bool CheckSessionTiming { get { return IsVisible; } set { IsVisible = value; } }
 
         /// <summary>The order is modified for a whole account group.</summary>
         public bool IsByGroup { get { return IsEnabled; } set { IsEnabled = value; } }
@@ -101,6 +94,5 @@ namespace OrderEntry
         /// which the entries then read and send with the order or its modification.
         /// </summary>
         public bool IsReceivedByAvailable() => PropertyItem.Find(Legs, "panel.newOrderEntry.ReceivedBy") != null;
-        public bool IsReceivedByRequired() => IsReceivedByAvailable();
     }
 }

@@ -57,7 +57,7 @@ namespace OrderEntry
 		private void UpdateText()
 		{
 			marginLabel.Text = account == null ? string.Empty
-				: Resources.Localizer.GetString("panel.accounts.AvailableMargin") + " " + account.MarginAvailable.ToString("N2") + " " + account.BaseCurrency;
+				: Charting.Localization2.Translate("panel.accounts.AvailableMargin") + " " + account.MarginAvailable.ToString("N2") + " " + account.Currency;
 		}
 	}
 }

@@ -22,7 +22,7 @@ namespace OrderEntry {
 
 		public PropertyGroupItemControl()
 		{
-            _guid = Tools.CreateGuid();
+            _guid = Tools.NewGuid();
             InitializeComponent();
             // Scaling is off so the fixed pixel offsets below stay exact.
             AutoScaleMode = AutoScaleMode.None;

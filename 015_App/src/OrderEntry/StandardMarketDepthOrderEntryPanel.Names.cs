@@ -9,14 +9,6 @@ namespace OrderEntry
 	public partial class StandardMarketDepthOrderEntryPanel
 	{
 		private OrderEntry2.SlTpControl stopLossTakeProfitPanel => _slTpPanel;
-		private AdvancedComboBox orderTypeSelector => orderTypeComboBox;
 		private AdvancedComboBox timeInForceSelector => tiffButtonList;
-		// The product-type combo, a grid cell shown under HasPendingOrders as the other layouts' row.
-		private AdvancedComboBox pendingOrdersControl => productTypeComboBox;
-
-		// The market depth panel's names: the order the form describes (null when it does not
-		// validate) and the orders attached to it.
-		public Instruments2.OrderParameters GetOrderParameters() => BuildOrderFromForm();
-		public System.Collections.ArrayList GetAttachedOrders() => GetOrdersList();
 	}
 }

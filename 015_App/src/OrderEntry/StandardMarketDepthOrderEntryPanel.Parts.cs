@@ -18,7 +18,6 @@ namespace OrderEntry
 	public partial class StandardMarketDepthOrderEntryPanel
 	{
 		private AdvancedLabel accountSelector => accountLabel;
-		private AdvancedLabel sideSelector => sideLabel;
 		private AdvancedTextBox notesControl => careCommentTextBox;
 
 		private readonly Control routeSelector = Hidden();

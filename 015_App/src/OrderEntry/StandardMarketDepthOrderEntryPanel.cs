@@ -49,32 +49,32 @@ namespace OrderEntry
             IsOrderTypeEnabled = false;
             IsOtherTradingAllowed = true;
 
-            leverageSelector.SetLabelVisible(false);
+            leverageControl.SetLabelVisible(false);
 
             buyButton = new AdvancedButton() { IsTradingButton = true };
             buyButton.Style = AdvancedButtonStyle.Buy;
-            buyButton.Text = Localizer.GetString("panel.Level2.oe.BuyButton");
+            buyButton.Text = Charting.Localization2.Translate("panel.Level2.oe.BuyButton");
             buyButton.Name = "MD_OE_AVDVANCED_BUY_BUTTON_NAME";
             buyButton.Click += BuyButtonClick;
             this.Controls.Add(buyButton);
-            InformationTooltip.GetInstance().SetToolTip(buyButton, Localizer.GetString("panel.Level2.oe.tooltip.buyButton"), false, false);
+            InformationTooltip.GetInstance().SetToolTip(buyButton, Charting.Localization2.Translate("panel.Level2.oe.tooltip.buyButton"), false, false);
 
             cancelAllButton = new AdvancedButton() { IsTradingButton = true };
-            cancelAllButton.Text = Localizer.GetString("Panels.MarketDepth.CancelAll");
+            cancelAllButton.Text = Charting.Localization2.Translate("Panels.MarketDepth.CancelAll");
             cancelAllButton.Name = "MD_OE_AVDVANCED_CANCELL_ALL_BUTTON_NAME";
             cancelAllButton.Style = AdvancedButtonStyle.CancelButton;
             cancelAllButton.Click += CancelAllButtonClick;
             this.Controls.Add(cancelAllButton);
-            InformationTooltip.GetInstance().SetToolTip(cancelAllButton, Localizer.GetString("panel.Level2.oe.tooltip.clxButton"), false, false);
+            InformationTooltip.GetInstance().SetToolTip(cancelAllButton, Charting.Localization2.Translate("panel.Level2.oe.tooltip.clxButton"), false, false);
 
             sellButton = new AdvancedButton() { IsTradingButton = true };
             sellButton.Style = AdvancedButtonStyle.Sell;
-            sellButton.Text = Localizer.GetString("panel.Level2.oe.SellButton");
+            sellButton.Text = Charting.Localization2.Translate("panel.Level2.oe.SellButton");
             sellButton.Name = "MD_OE_AVDVANCED_SELL_BUTTON_NAME";
             sellButton.Visible = true;
             sellButton.Click += SellButtonClick;
             this.Controls.Add(sellButton);
-            InformationTooltip.GetInstance().SetToolTip(sellButton, Localizer.GetString("panel.Level2.oe.tooltip.sellButton"), false, false);
+            InformationTooltip.GetInstance().SetToolTip(sellButton, Charting.Localization2.Translate("panel.Level2.oe.tooltip.sellButton"), false, false);
 
             MinimumSize = new Size(100, 0);
             DoubleBuffered = true;
@@ -82,7 +82,7 @@ namespace OrderEntry
             // The English resource is read on purpose, so the button order does not depend on the
             // user's language; "true" reverses it, any other non-empty value keeps the normal
             // order.
-            string buttonsOrder = Localizer.GetStringForLanguage("marketDepthPanel.ReverseButtonsOrder", "en");
+            string buttonsOrder = Charting.Localization2.TranslateIn("marketDepthPanel.ReverseButtonsOrder", "en");
             if (!string.IsNullOrEmpty(buttonsOrder))
             {
                 reverseButtonsOrder = buttonsOrder == "true";
@@ -96,8 +96,8 @@ namespace OrderEntry
 
             // The order of these rules sets the order in which the optional controls are placed in
             // UpdateControls.
-            controlVisibilityRules.Add(new Tuple<Control, Func<bool>>(pendingOrdersControl, () => HasPendingOrders));
-            controlVisibilityRules.Add(new Tuple<Control, Func<bool>>(leverageSelector, () => HasLeverages));
+            controlVisibilityRules.Add(new Tuple<Control, Func<bool>>(productTypeCombo, () => HasPendingOrders));
+            controlVisibilityRules.Add(new Tuple<Control, Func<bool>>(leverageControl, () => HasLeverages));
             controlVisibilityRules.Add(new Tuple<Control, Func<bool>>(careCommentControl, () => IsCareCommentVisible));
             controlVisibilityRules.Add(new Tuple<Control, Func<bool>>(overnightExecutionCheckBox, () => CanTradeOtherSymbol));
 
@@ -105,7 +105,7 @@ namespace OrderEntry
             // them.
             UpdateControls();
 
-            UpdateLotsMinimum(Core2.AppContext.AppSession().GetSettings().ShowInLots);
+            UpdateLotsMinimum(Core2.AppContext.AppSession().GetSettings().IsQuantityInLots);
         }
 
         private void BuyButtonClick(object sender, EventArgs e)
@@ -153,21 +153,21 @@ namespace OrderEntry
             {
                 return;
             }
-            buyButton.Text = Localizer.GetString("panel.Level2.oe.BuyButton");
-            cancelAllButton.Text = Localizer.GetString("Panels.MarketDepth.CancelAll");
-            sellButton.Text = Localizer.GetString("panel.Level2.oe.SellButton");
+            buyButton.Text = Charting.Localization2.Translate("panel.Level2.oe.BuyButton");
+            cancelAllButton.Text = Charting.Localization2.Translate("Panels.MarketDepth.CancelAll");
+            sellButton.Text = Charting.Localization2.Translate("panel.Level2.oe.SellButton");
 
             if (overnightExecutionCheckBox != null)
             {
-                overnightExecutionCheckBox.Text = Localizer.GetString("panel.newOrderEntry.OvernightExecution.Short");
-                overnightExecutionCheckBox.ActiveInfoText =  Localizer.GetString("panel.newOrderEntry.OvernightExecution.Info.NoSLTP.Active");
-                overnightExecutionCheckBox.InactiveInfoText =  Localizer.GetString("panel.newOrderEntry.OvernightExecution.Info.NoSLTP.InActive");
+                overnightExecutionCheckBox.Text = Charting.Localization2.Translate("panel.newOrderEntry.OvernightExecution.Short");
+                overnightExecutionCheckBox.ActiveInfoText =  Charting.Localization2.Translate("panel.newOrderEntry.OvernightExecution.Info.NoSLTP.Active");
+                overnightExecutionCheckBox.InactiveInfoText =  Charting.Localization2.Translate("panel.newOrderEntry.OvernightExecution.Info.NoSLTP.InActive");
             }
 
             // localize tooltips
-            InformationTooltip.GetInstance().SetToolTip(buyButton, Localizer.GetString("panel.Level2.oe.tooltip.buyButton"), false, false);
-            InformationTooltip.GetInstance().SetToolTip(cancelAllButton, Localizer.GetString("panel.Level2.oe.tooltip.clxButton"), false, false);
-            InformationTooltip.GetInstance().SetToolTip(sellButton, Localizer.GetString("panel.Level2.oe.tooltip.sellButton"), false, false);
+            InformationTooltip.GetInstance().SetToolTip(buyButton, Charting.Localization2.Translate("panel.Level2.oe.tooltip.buyButton"), false, false);
+            InformationTooltip.GetInstance().SetToolTip(cancelAllButton, Charting.Localization2.Translate("panel.Level2.oe.tooltip.clxButton"), false, false);
+            InformationTooltip.GetInstance().SetToolTip(sellButton, Charting.Localization2.Translate("panel.Level2.oe.tooltip.sellButton"), false, false);
         }
 
         protected override ValidationResult ProcessIsTrading()
@@ -195,18 +195,18 @@ namespace OrderEntry
             buyButton.SetEnabilityByIsAllowed(result.IsAllowed, result.GetReason());
             sellButton.SetEnabilityByIsAllowed(result.IsAllowed, result.GetReason());
 
-            bool hasClientActiveOrders = Core2.AppContext.AppSession().AccountData.GetOrders().HasOrders(SelectedSymbol, SelectedAccount, null);
+            bool hasClientActiveOrders = Core2.AppContext.AppSession().AccountData.GetTradingCache().HasOrders(SelectedSymbol, SelectedAccount, null);
             ValidationResult cancelAllResult;
             // Cancel all is enabled only when a symbol is selected, it has active orders, and the
             // cancel operation is allowed, in that order of checks.
             if (SelectedSymbol == null)
             {
-                cancelAllResult = ValidationResult.Denied("Symbol have not selected");
+                cancelAllResult = ValidationResult.Create("Symbol have not selected");
 
             }
             else if (!hasClientActiveOrders)
             {
-                cancelAllResult = ValidationResult.Denied("Have not active orders");
+                cancelAllResult = ValidationResult.Create("Have not active orders");
             }
             else
             {
@@ -232,7 +232,7 @@ namespace OrderEntry
             expiryDatePicker.Visible = expiryTimePicker.Visible = false;
             expiryLabel.Visible = false;
             positionInfoControl.Visible = false;
-            sideSelector.Visible = false;
+            directionLabel.Visible = false;
             accountInfoControl.Visible = false;
             notesControl.Visible = false;
             quantityTypeSelector.Visible = false;
@@ -261,8 +261,8 @@ namespace OrderEntry
             stopLossTakeProfitPanel.Bounds = new Rectangle(columnX, slOnlyPanelY, columnWidth, 25);
             stopLossTakeProfitPanel.Visible = isStopLossTakeProfitVisible;
 
-            orderTypeSelector.Bounds = new Rectangle(columnX, leftColumnY, columnWidth, 25);
-            orderTypeSelector.Visible = true;
+            cboOrderTypes.Bounds = new Rectangle(columnX, leftColumnY, columnWidth, 25);
+            cboOrderTypes.Visible = true;
 
             timeInForceSelector.Bounds = new Rectangle(middleColumnX, leftColumnY, columnWidth, 25);
             timeInForceSelector.Visible = true;
@@ -273,27 +273,27 @@ namespace OrderEntry
 
             if (HasPendingOrders)
             {
-                pendingOrdersControl.Size = new Size(columnWidth, 25);
-                pendingOrdersControl.Visible = true;
+                productTypeCombo.Size = new Size(columnWidth, 25);
+                productTypeCombo.Visible = true;
             }
             else
             {
-                pendingOrdersControl.Visible = false;
+                productTypeCombo.Visible = false;
             }
 
             // Leverage
-            if (leverageSelector != null)
+            if (leverageControl != null)
             {
                 if (HasLeverages)
                 {
-                    leverageSelector.Size = new Size(columnWidth, 25);
-                    leverageSelector.SetColumnWidths(0, columnWidth, 0, columnWidth);
-                    leverageSelector.Visible = true;
-                    leverageSelector.BringToFront();
+                    leverageControl.Size = new Size(columnWidth, 25);
+                    leverageControl.LayoutControls(0, columnWidth, 0, columnWidth);
+                    leverageControl.Visible = true;
+                    leverageControl.BringToFront();
                 }
                 else
                 {
-                    leverageSelector.Visible = false;
+                    leverageControl.Visible = false;
                 }
             }
 
@@ -439,7 +439,7 @@ namespace OrderEntry
             paddingDelta += 26;
             Height = paddingDelta;
 
-            UpdateLotsMinimum(Core2.AppContext.AppSession().GetSettings().ShowInLots);
+            UpdateLotsMinimum(Core2.AppContext.AppSession().GetSettings().IsQuantityInLots);
             Refresh();
         }
 
@@ -490,8 +490,8 @@ namespace OrderEntry
                 // by the lot size, e.g. 0.1 lots * 100000 = 10000.
                 if (minimalQuantity > 0M)
                 {
-                    lotsInput.Minimum =
-                        Core2.AppContext.AppSession().GetSettings().ShowInLots
+                    lotsInput.MinAllowed =
+                        Core2.AppContext.AppSession().GetSettings().IsQuantityInLots
                             ? minimalQuantity : minimalQuantity * (decimal) instrument.LotSize;
                 }
             }
@@ -518,7 +518,7 @@ namespace OrderEntry
 
             // The extra trigger and price fields from other order types are added unless the
             // account has the function that turns these static controls off.
-            if (!Core2.AppContext.AppSession().AccountData.HasFunction("FUNCTION_DISABLE_STATIC_MD_CONTROLS", null))
+            if (!Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_DISABLE_STATIC_MD_CONTROLS", null))
             {
                 switch (orderType.GetId())
                 {
@@ -581,7 +581,7 @@ namespace OrderEntry
             // Fields taken from another order type cannot be configured, so ApplyRateLimit gives
             // them no descriptor.
             actualParam.IsConfigurable = false;
-            actualParam.SortOrder = 1;
+            actualParam.PropertyOrder = 1;
             actualProps.Add(actualParam);
         }
 
@@ -594,7 +594,7 @@ namespace OrderEntry
             PropertyItem actualParam =
                 orderTypeProps.GetParam("Price", orderTypeAdvancedParams);
             actualParam.IsConfigurable = false;
-            actualParam.SortOrder = 0;
+            actualParam.PropertyOrder = 0;
             actualProps.Add(actualParam);
         }
 
@@ -602,7 +602,7 @@ namespace OrderEntry
         {
             AdvancedPanelSettings tableStyle = new AdvancedPanelSettings();
             tableStyle.PanelWidth = 200;
-            tableStyle.LabelHeight = 21;
+            tableStyle.RowHeight = 21;
             tableStyle.MinControlWidth = 100;
             tableStyle.MaxControlWidth = 100;
             tableStyle.LayoutMode = PanelLayoutMode.Grid;
@@ -618,10 +618,10 @@ namespace OrderEntry
             // The quantity input is taken out while the panel is rebuilt and put back afterwards
             // as its last control, so it keeps its place after the order parameters.
             advancedControlsPanel.GetControls().Remove(lotsInput);
-            AdvancedLayoutHelper.BuildPanel(advancedControlsPanel, advancedParamList,
+            AdvancedLayoutHelper.UpdateValueListControl(advancedControlsPanel, advancedParamList,
                 delegate
                 {
-                    AdvancedLayoutHelper.Rebuild(advancedControlsPanel,
+                    AdvancedLayoutHelper.FreezeRefreshList(advancedControlsPanel,
                         delegate { PopulateAdvancedControls(); });
                 }, UpdateDependentParams, false, true, false, -1, tableStyle, 10, 15);
             advancedControlsPanel.GetControls().Add(lotsInput);
@@ -701,11 +701,11 @@ namespace OrderEntry
 
                 List<Order>
                     activeOrders =
-                        Core2.AppContext.AppSession().AccountData.GetOrders()
+                        Core2.AppContext.AppSession().AccountData.GetTradingCache()
                             .GetActiveOrders(instrument, account, null, true, OrderQueryMode.Client);
                 // The order list is read here and cancelled on a worker thread, so the UI does not
                 // wait for the gateway.
-                ThreadPool2.QueueWork(CancelOrdersCallback,
+                ThreadPool2.QueueUserWorkItem(CancelOrdersCallback,
                     new object[] {activeOrders, instrument});
             }
             catch (Exception ex)

@@ -19,7 +19,7 @@ namespace OrderEntry
 		}
 		public TextPlusButtonBoxControl()
 		{
-            _guid = Tools.CreateGuid();
+            _guid = Tools.NewGuid();
             InitializeComponent();
 		}
 		public event EventHandler ChangeParamsRequested;

@@ -109,9 +109,9 @@ namespace OrderEntry
         /// </summary>
         private void OnCalendarUpdated(object sender, EventArgs e)
         {
-            if (AppContext2.AppContext.CurrentUser() != null && ComboHelper.SyncControl != null && ComboHelper.SyncControl.InvokeRequired)
+            if (AppContext2.AppContext.CurrentUser() != null && ComboHelper.UiThreadControl != null && ComboHelper.UiThreadControl.InvokeRequired)
             {
-                ComboHelper.SyncControl.BeginInvoke(new EventHandler(OnCalendarUpdated), new object[] { sender, e });
+                ComboHelper.UiThreadControl.BeginInvoke(new EventHandler(OnCalendarUpdated), new object[] { sender, e });
             }
             else
             {
@@ -308,7 +308,7 @@ namespace OrderEntry
 
         protected virtual string GetHeaderColumnLabel(int column)
         {
-            return Localizer.Translate(GetHeaderValue(column));
+            return Charting.Localization2.Translate(GetHeaderValue(column));
         }
 
         public bool IsVisible
@@ -338,16 +338,16 @@ namespace OrderEntry
             // language active at that moment. Only the Date column is 80 wide; the rest are 110.
             // Date and Time are right-aligned and the rest left-aligned.
             columnParams = new ColumnParams[] {
-                new ColumnParams(Localizer.Translate("EconomicCalendar.Date"), 80, ColumnAlignment.Right, false, true, false, false, false, 0d, 30, ColumnFormat.None, true),
-                new ColumnParams(Localizer.Translate("EconomicCalendar.Time"), 110, ColumnAlignment.Right, false, true, false, false, false, 0d, 30, ColumnFormat.None, true),
-                new ColumnParams(Localizer.Translate("EconomicCalendar.Country"), 110, ColumnAlignment.Left, false, true, false, false, false, 0d, 30, ColumnFormat.None, true),
-                new ColumnParams(Localizer.Translate("EconomicCalendar.Period"), 110, ColumnAlignment.Left, false, true, false, false, false, 0d, 30, ColumnFormat.None, true),
-                new ColumnParams(Localizer.Translate("EconomicCalendar.Event"), 110, ColumnAlignment.Left, false, true, false, false, false, 0d, 30, ColumnFormat.None, true),
-                new ColumnParams(Localizer.Translate("EconomicCalendar.Importance"), 110, ColumnAlignment.Left, false, true, false, false, false, 0d, 30, ColumnFormat.None, true),
-                new ColumnParams(Localizer.Translate("EconomicCalendar.Actual"), 110, ColumnAlignment.Left, false, true, false, false, false, 0d, 30, ColumnFormat.None, true),
-                new ColumnParams(Localizer.Translate("EconomicCalendar.Forecast"), 110, ColumnAlignment.Left, false, true, false, false, false, 0d, 30, ColumnFormat.None, true),
-                new ColumnParams(Localizer.Translate("EconomicCalendar.Previous"), 110, ColumnAlignment.Left, false, true, false, false, false, 0d, 30, ColumnFormat.None, true),
-                new ColumnParams(Localizer.Translate("EconomicCalendar.Remark"), 110, ColumnAlignment.Left, false, true, false, false, false, 0d, 30, ColumnFormat.None, true),
+                new ColumnParams(Charting.Localization2.Translate("EconomicCalendar.Date"), 80, ColumnAlignment.Right, false, true, false, false, false, 0d, 30, ColumnFormat.None, true),
+                new ColumnParams(Charting.Localization2.Translate("EconomicCalendar.Time"), 110, ColumnAlignment.Right, false, true, false, false, false, 0d, 30, ColumnFormat.None, true),
+                new ColumnParams(Charting.Localization2.Translate("EconomicCalendar.Country"), 110, ColumnAlignment.Left, false, true, false, false, false, 0d, 30, ColumnFormat.None, true),
+                new ColumnParams(Charting.Localization2.Translate("EconomicCalendar.Period"), 110, ColumnAlignment.Left, false, true, false, false, false, 0d, 30, ColumnFormat.None, true),
+                new ColumnParams(Charting.Localization2.Translate("EconomicCalendar.Event"), 110, ColumnAlignment.Left, false, true, false, false, false, 0d, 30, ColumnFormat.None, true),
+                new ColumnParams(Charting.Localization2.Translate("EconomicCalendar.Importance"), 110, ColumnAlignment.Left, false, true, false, false, false, 0d, 30, ColumnFormat.None, true),
+                new ColumnParams(Charting.Localization2.Translate("EconomicCalendar.Actual"), 110, ColumnAlignment.Left, false, true, false, false, false, 0d, 30, ColumnFormat.None, true),
+                new ColumnParams(Charting.Localization2.Translate("EconomicCalendar.Forecast"), 110, ColumnAlignment.Left, false, true, false, false, false, 0d, 30, ColumnFormat.None, true),
+                new ColumnParams(Charting.Localization2.Translate("EconomicCalendar.Previous"), 110, ColumnAlignment.Left, false, true, false, false, false, 0d, 30, ColumnFormat.None, true),
+                new ColumnParams(Charting.Localization2.Translate("EconomicCalendar.Remark"), 110, ColumnAlignment.Left, false, true, false, false, false, 0d, 30, ColumnFormat.None, true),
             };
         }
 

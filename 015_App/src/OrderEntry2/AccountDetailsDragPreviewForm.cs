@@ -59,7 +59,7 @@ namespace OrderEntry2
 
 		public void ThemeChanged()
 		{
-			CurrentFont = AppContext2.Current2().GetFontDialog().GetDefaultFont();
+			CurrentFont = AppContext2.Current2().GetFonts().GetDefaultFont();
 			BackColor = AppContext2.Current2().ThemeColors.Colors.AccountDetailsWidgetDragWindow_BackgroundColor;
 			borderColor = AppContext2.Current2().ThemeColors.Colors.AccountDetailsWidgetDragWindow_BorderColor;
 			ForeColor = AppContext2.Current2().ThemeColors.Colors.TextBox_ForeGround_Color;

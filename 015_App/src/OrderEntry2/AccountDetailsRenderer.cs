@@ -412,14 +412,14 @@ namespace OrderEntry2
 
             // The plain up, down and default brushes come from BrushFactory instead of being
             // updated in place like the widget brushes.
-            upBrush = BrushFactory.ToColor(Core2.AppContext2.Current2().ThemeColors.Colors.TableValueUpForeColor);
-            downBrush = BrushFactory.ToColor(Core2.AppContext2.Current2().ThemeColors.Colors.TableValueDownForeColor);
-            defaultBrush = BrushFactory.ToColor(Core2.AppContext2.Current2().ThemeColors.Colors.AccountDetailsWidget_ForegroundColor);
+            upBrush = BrushFactory.CreateSolidBrush(Core2.AppContext2.Current2().ThemeColors.Colors.TableValueUpForeColor);
+            downBrush = BrushFactory.CreateSolidBrush(Core2.AppContext2.Current2().ThemeColors.Colors.TableValueDownForeColor);
+            defaultBrush = BrushFactory.CreateSolidBrush(Core2.AppContext2.Current2().ThemeColors.Colors.AccountDetailsWidget_ForegroundColor);
         }
 
         public void Localize()
         {
-            notAvailableText = Resources.Localizer.GetString("general.N_A");
+            notAvailableText = Charting.Localization2.Translate("general.N_A");
         }
     }
 }

@@ -32,9 +32,6 @@ namespace OrderEntry2
         private AccountLinkControl linkControl;
         private IAccountDetailsDragPreview dragPreview;
         private ChartActionToolStrip accountsMenu;
-
-        /// <summary>The accounts menu, as the main window's account toolbar reads it.</summary>
-        public ChartActionToolStrip ActionStrip { get { return AccountsMenu; } }
         private String guid;
         private HoverArea hoverArea;
         private Boolean isDragging;

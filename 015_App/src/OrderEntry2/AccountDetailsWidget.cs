@@ -88,7 +88,7 @@ namespace OrderEntry2 {
 
         private Boolean HasMultipleOwners {
             get {
-                return Core2.AppContext.AppSession().AccountData.GetAccountsRegister().GetUsers().Count > 1;
+                return Core2.AppContext.AppSession().AccountData.GetAccountCache().GetUsers().Count > 1;
             }
         }
 
@@ -158,17 +158,17 @@ namespace OrderEntry2 {
         /// stay set while the panel populates and writes default settings, then both are cleared.
         /// </summary>
         private void CreatePanel() {
-            Application2.DockManager.IsLoading = true;
+            Application2.Instance.IsLoading = true;
             panel = new App.Panels.AccountDetailsPanel(Core2.AppContext.AppSession(), Core2.AppContext.AppSession().GetSettings());
             Screens.MainFormBase.registeredItems.Add(panel);
             panel.ShowInTaskbar = false;
-            panel.IsLoadingSettings = true;
+            panel.IsInitializing = true;
             panel.SetPanelMode();
             panel.populate();
             if (!panel.HasSavedSettings) {
                 panel.SaveDeafaultSettings(true);
             }
-            panel.IsLoadingSettings = false;
+            panel.IsInitializing = false;
             // Column widths restored by SerializedState are held until the panel exists, applied
             // once here, and then cleared so a later rebuild keeps the user's live widths.
             if (nameColumnWidth != null) {
@@ -180,7 +180,7 @@ namespace OrderEntry2 {
                 valueColumnWidth = null;
             }
             UpdateWidgetItems();
-            Application2.DockManager.IsLoading = false;
+            Application2.Instance.IsLoading = false;
             panel.ActiveTable.IsDragSource = true;
             panel.Deactivate += OnPanelDeactivate;
             panel.MouseLeave += OnPopupMouseLeave;
@@ -253,7 +253,7 @@ namespace OrderEntry2 {
                         var command = AccountsMenu.Items[i].Tag as AccountLookup.RibbonCommand;
                         if (command != null) {
                             if (command.Id == "ENVIROMENT_TRADING_PASSWORD" || command.Id == "ENVIROMENT_PASSWORD") {
-                                showSeparator |= !Resources.Localizer.IsHidden(command.TextKey) && command.IsEnabled;
+                                showSeparator |= !Resources.Localizer.IsHidden(command.TitleKey) && command.Enabled;
                             }
                         }
                     }
@@ -444,7 +444,7 @@ namespace OrderEntry2 {
         private void OnMenuOpening(Object sender, CancelEventArgs e) {
             RemoveAccountItems();
             if (!HasMultipleOwners) {
-                var accounts = Core2.AppContext.AppSession().AccountData.GetAccountsRegister().GetFilteredAccounts(true, true);
+                var accounts = Core2.AppContext.AppSession().AccountData.GetAccountCache().GetFilteredAccounts(true, true);
                 if (accounts.Count > 1) {
                     var showLeverageString = accounts.Exists(acc => acc.PrefferedInstrumentType != global::LorbeVik.Cache.Instruments.InstrumentTypeEnum.UNKNOWN);
                     var maxIconWidth = AccountMenu.AccountTypeMenuItem.GetMaxAccountTypeWidth(accounts);
@@ -462,7 +462,7 @@ namespace OrderEntry2 {
             } else {
                 linkControl.SetSelectedAccount(SelectedAccount);
                 linkControl.LinkButtonChecked = panel.IsLinkChecked;
-                linkControl.ButtonVisible = !Instruments2.ActionGate.IsLinkingSuppressed();
+                linkControl.ButtonVisible = !Instruments2.ActionGate.IsEnabled();
                 linkControl.Size = new Size(AccountsMenu.DisplayRectangle.Width, 38);
                 var accountsListHost = new ToolStripControlHost(linkControl);
                 AccountsMenu.Items.Insert(0, accountsListHost);
@@ -571,13 +571,13 @@ namespace OrderEntry2 {
             var background = GetBackgroundBrush(true);
             var penColor = GetBorderPen();
             if (hasFocus) {
-                using (GraphicsPath rounded = Core2.AppContext2.CreateRoundedPath(new Rectangle(newBounds.X, newBounds.Y, newBounds.Width - 1, newBounds.Height - 1), 6, AppHost.TextAnchor.All, true)) {
+                using (GraphicsPath rounded = AppHost.AppContext2.CreateRoundedPath(new Rectangle(newBounds.X, newBounds.Y, newBounds.Width - 1, newBounds.Height - 1), 6, AppHost.TextAnchor.All, true)) {
                     e.Graphics.DrawPath(penColor, rounded);
                     e.Graphics.SetClip(rounded);
                     e.Graphics.FillRectangle(background, newBounds);
                 }
             } else {
-                using (GraphicsPath rounded = Core2.AppContext2.CreateRoundedPath(newBounds, 11, AppHost.TextAnchor.All, true)) {
+                using (GraphicsPath rounded = AppHost.AppContext2.CreateRoundedPath(newBounds, 11, AppHost.TextAnchor.All, true)) {
                     e.Graphics.SetClip(rounded);
                     e.Graphics.FillRectangle(background, newBounds);
                 }
@@ -637,7 +637,7 @@ namespace OrderEntry2 {
         protected override void OnMouseMove(MouseEventArgs e) {
             base.OnMouseMove(e);
 
-            if (linkIconBounds.Contains(e.Location) && !HasMultipleOwners && !Instruments2.ActionGate.IsLinkingSuppressed()) {
+            if (linkIconBounds.Contains(e.Location) && !HasMultipleOwners && !Instruments2.ActionGate.IsEnabled()) {
                 CurrentHover = HoverArea.LinkIcon;
             } else if (accountTypeBounds.Contains(e.Location)) {
                 CurrentHover = HoverArea.AccountType;
@@ -673,7 +673,7 @@ namespace OrderEntry2 {
             base.OnMouseClick(e);
 
             if (CurrentHover == HoverArea.LinkIcon) {
-                if (!Instruments2.ActionGate.IsLinkingSuppressed()) {
+                if (!Instruments2.ActionGate.IsEnabled()) {
                     panel.IsLinkChecked = !panel.IsLinkChecked;
                 }
             }
@@ -716,7 +716,7 @@ namespace OrderEntry2 {
 
             if (tooltipText != toolTipMessage) {
                 tooltipText = toolTipMessage;
-                TooltipManager.Current2().ShowTooltip(
+                TooltipManager.Current2().SetTooltip(
                     this, tooltipText,
                     TooltipDirection2.Below,
                     RectangleToScreen(toolTipBounds),
@@ -759,7 +759,7 @@ namespace OrderEntry2 {
             if (CurrentHover == HoverArea.AccountType || CurrentHover == HoverArea.LinkIcon || AccountsMenu.Visible) {
                 var background = GetBackgroundBrush(true);
                 var penColor = GetBorderPen();
-                using (GraphicsPath rounded = Core2.AppContext2.CreateRoundedPath(new Rectangle(arrowRect.X, arrowRect.Y, arrowRect.Width - 1, arrowRect.Height - 1), 6, AppHost.TextAnchor.All, true)) {
+                using (GraphicsPath rounded = AppHost.AppContext2.CreateRoundedPath(new Rectangle(arrowRect.X, arrowRect.Y, arrowRect.Width - 1, arrowRect.Height - 1), 6, AppHost.TextAnchor.All, true)) {
                     gr.DrawPath(penColor, rounded);
                     gr.FillPath(background, rounded);
                 }
@@ -773,7 +773,7 @@ namespace OrderEntry2 {
             Rectangle accTypeRect = new Rectangle(arrowRect.X, arrowRect.Y + arrowRect.Height / 2 + 2, typeWidth, 13);
             Core2.AppContext2.DrawShadow(gr, accTypeRect, 9, 1f);
             var typeBackground = GetBackgroundBrush(false);
-            using (GraphicsPath typeRounded = Core2.AppContext2.CreateRoundedPath(accTypeRect, 9, AppHost.TextAnchor.All, true)) {
+            using (GraphicsPath typeRounded = AppHost.AppContext2.CreateRoundedPath(accTypeRect, 9, AppHost.TextAnchor.All, true)) {
                 gr.FillPath(typeBackground, typeRounded);
             }
 
@@ -784,7 +784,7 @@ namespace OrderEntry2 {
             gr.DrawString(accType, badgeFont, accountTypeTextBrush, accTypeTextRect, badgeFormat);
 
             var accIcon = App.Panels.AccountDetailsPanel.IsAccountLinking ? linkedAccountIcon : accountIcon;
-            if (!HasMultipleOwners && CurrentHover == HoverArea.LinkIcon && !Instruments2.ActionGate.IsLinkingSuppressed()) {
+            if (!HasMultipleOwners && CurrentHover == HoverArea.LinkIcon && !Instruments2.ActionGate.IsEnabled()) {
                 accIcon = App.Panels.AccountDetailsPanel.IsAccountLinking ? linkActiveHoverIcon : linkInactiveHoverIcon;
             }
             // The link icon hit area is recomputed on every paint, so OnMouseMove tests against
@@ -796,7 +796,7 @@ namespace OrderEntry2 {
             if (SelectedAccount.PrefferedInstrumentType != global::LorbeVik.Cache.Instruments.InstrumentTypeEnum.UNKNOWN) {
                 var instrumentBadgeBackRect = new Rectangle(accTypeRect.Right + 2, accTypeRect.Y + 1, 28, 13);
                 Rectangle instrumentRect = new Rectangle(instrumentBadgeBackRect.X + instrumentBadgeBackRect.Width / 2 - prefIcon.Width / 2, linkIconBounds.Y + linkIconBounds.Height / 2 - prefIcon.Height / 2, prefIcon.Width, prefIcon.Height);
-                Core2.InstrumentImageProvider.DrawBadge(gr, instrumentBadgeBackRect, SelectedAccount.PrefferedInstrumentType, null, null);
+                Core2.InstrumentImageProvider.DrawInstrumentType(gr, instrumentBadgeBackRect, SelectedAccount.PrefferedInstrumentType, null, null);
                 gr.DrawImageUnscaledAndClipped(prefIcon, instrumentRect);
             } else {
                 Rectangle arrowIconRect = new Rectangle(accTypeRect.Right + 2, linkIconBounds.Y + linkIconBounds.Height / 2 - prefIcon.Height / 2, prefIcon.Width, prefIcon.Height);
@@ -848,7 +848,7 @@ namespace OrderEntry2 {
             var icon = isHovered ? dropHoverIcon : dropIcon;
             Rectangle rect = new Rectangle(rectangle.X, rectangle.Y, rectangle.Width - (Int32)penColor.Width, rectangle.Height - (Int32)penColor.Width);
             gr.DrawRectangle(penColor, rect);
-            gr.DrawImage(icon, Core2.AppContext2.CenterInBounds(rect, icon.Size));
+            gr.DrawImage(icon, App.Runtime.ThemeManager.CenterImageRect(rect, icon.Size));
         }
 
         private void DrawSeparator(Graphics gr, Int32 x) {
@@ -1006,7 +1006,7 @@ namespace OrderEntry2 {
                     gr.Clear(Color.Transparent);
                     Rectangle rect = new Rectangle(0, 0, width, height);
                     renderer.TryDrawFormattedText(gr, item.ItemId, dragPreview.CurrentFont, rect, previewFormat, true);
-                    dragPreview.SetDescription(Resources.Localizer.GetString(item.NameKey), image);
+                    dragPreview.SetDescription(Charting.Localization2.Translate(item.NameKey), image);
                     dragPreview.Show();
                 }
             }
@@ -1083,23 +1083,23 @@ namespace OrderEntry2 {
             // 255 * 24 / 100 = 61 in integer math, which is about 24% opacity for the account type
             // fills.
             var alpha = 255 * 24 / 100;
-            demoBrush = BrushFactory.ToColor(Color.FromArgb(alpha, colors.AccountDetailsWidget_DemoColor));
+            demoBrush = BrushFactory.CreateSolidBrush(Color.FromArgb(alpha, colors.AccountDetailsWidget_DemoColor));
             demoPen = BrushFactory.ToPen(colors.AccountDetailsWidget_DemoColor);
-            liveBrush = BrushFactory.ToColor(Color.FromArgb(alpha, colors.AccountDetailsWidget_LiveColor));
+            liveBrush = BrushFactory.CreateSolidBrush(Color.FromArgb(alpha, colors.AccountDetailsWidget_LiveColor));
             livePen = BrushFactory.ToPen(colors.AccountDetailsWidget_LiveColor);
-            contestBrush = BrushFactory.ToColor(Color.FromArgb(alpha, colors.AccountDetailsWidget_ContestColor));
+            contestBrush = BrushFactory.CreateSolidBrush(Color.FromArgb(alpha, colors.AccountDetailsWidget_ContestColor));
             contestPen = BrushFactory.ToPen(colors.AccountDetailsWidget_ContestColor);
-            challengeBrush = BrushFactory.ToColor(Color.FromArgb(alpha, colors.AccountDetailsWidget_ChallengeColor));
+            challengeBrush = BrushFactory.CreateSolidBrush(Color.FromArgb(alpha, colors.AccountDetailsWidget_ChallengeColor));
             challengePen = BrushFactory.ToPen(colors.AccountDetailsWidget_ChallengeColor);
-            fundedBrush = BrushFactory.ToColor(Color.FromArgb(alpha, colors.AccountDetailsWidget_FundedColor));
+            fundedBrush = BrushFactory.CreateSolidBrush(Color.FromArgb(alpha, colors.AccountDetailsWidget_FundedColor));
             fundedPen = BrushFactory.ToPen(colors.AccountDetailsWidget_FundedColor);
-            foregroundBrush = BrushFactory.ToColor(colors.AccountDetailsWidget_ForegroundColor);
-            accountTypeTextBrush = BrushFactory.ToColor(colors.AccountDetailsWidget_AccountTypeForegroundColor);
-            accountBrush = BrushFactory.ToColor(colors.AccountDetailsWidget_AccountForegroundColor);
+            foregroundBrush = BrushFactory.CreateSolidBrush(colors.AccountDetailsWidget_ForegroundColor);
+            accountTypeTextBrush = BrushFactory.CreateSolidBrush(colors.AccountDetailsWidget_AccountTypeForegroundColor);
+            accountBrush = BrushFactory.CreateSolidBrush(colors.AccountDetailsWidget_AccountForegroundColor);
             borderPen = BrushFactory.ToPen(colors.Window_DarkBorderColor);
             activeBorderPen = BrushFactory.ToPen(colors.Window_ActiveBorderColor);
-            defaultRowBrush = BrushFactory.ToColor(colors.AccountDetailsWidget_SelectedItem_DefaultRow_ForegroundColor);
-            selectedRowBrush = BrushFactory.ToColor(colors.AccountDetailsWidget_SelectedItem_SelectedRow_ForegroundColor);
+            defaultRowBrush = BrushFactory.CreateSolidBrush(colors.AccountDetailsWidget_SelectedItem_DefaultRow_ForegroundColor);
+            selectedRowBrush = BrushFactory.CreateSolidBrush(colors.AccountDetailsWidget_SelectedItem_SelectedRow_ForegroundColor);
 
             accountIcon = theme.GetBitmap("a_header.account_details_widget_account.png");
             linkedAccountIcon = theme.GetBitmap("a_header.account_details_widget_account_linked.png");
@@ -1120,7 +1120,7 @@ namespace OrderEntry2 {
         public void Localize() {
             Font = Core2.AppContext2.Current2().GetFonts().GetDefaultFont();
             badgeFont = Core2.AppContext2.Current2().GetFonts().GetBadgeFont();
-            headerText = Resources.Localizer.GetString("accountDetailsWidget.DropdownButton").ToUpperInvariant();
+            headerText = Charting.Localization2.Translate("accountDetailsWidget.DropdownButton").ToUpperInvariant();
             panel?.Localize();
             leftItem?.Localize();
             centerItem?.Localize();
@@ -1184,11 +1184,11 @@ namespace OrderEntry2 {
 
             public void Localize() {
                 if (!String.IsNullOrEmpty(DescriptionKey)) {
-                    Title = Resources.Localizer.GetString(DescriptionKey).ToUpperInvariant();
+                    Title = Charting.Localization2.Translate(DescriptionKey).ToUpperInvariant();
                 }
 
                 if (!String.IsNullOrEmpty(TooltipKey)) {
-                    Tooltip = Resources.Localizer.GetString(TooltipKey);
+                    Tooltip = Charting.Localization2.Translate(TooltipKey);
                 }
             }
         }

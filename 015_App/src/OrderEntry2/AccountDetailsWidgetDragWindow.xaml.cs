@@ -38,7 +38,7 @@ namespace OrderEntry2
         {
             // The System.Drawing font is turned into WPF label properties. Only size, family name
             // and bold are carried over, so italic and underline are dropped.
-            CurrentFont = AppContext2.Current2().GetFontDialog().GetDefaultFont();
+            CurrentFont = AppContext2.Current2().GetFonts().GetDefaultFont();
             descriptionLabel.FontSize = CurrentFont.Size;
             descriptionLabel.FontFamily = new System.Windows.Media.FontFamily(CurrentFont.FontFamily.Name);
             descriptionLabel.FontWeight = CurrentFont.Bold ? FontWeights.Bold : FontWeights.Regular;

@@ -77,7 +77,7 @@ namespace OrderEntry2
             this.table.AllowSorting = true;
             this.table.AllowColumnFilter = true;
             this.table.HeaderVisible = true;
-            this.table.ShowGroupHeaders = false;
+            this.table.AllowGrouping = false;
             this.table.FullRowSelect = true;
             this.table.AllowRowDrag = false;
             this.table.Dock = DockStyle.Fill;
@@ -96,8 +96,8 @@ namespace OrderEntry2
             this.table.tableColumns[9].UserChange = false;
             this.table.tableColumns[8].AllwaysDrawGrid = false;
             this.table.tableColumns[9].AllwaysDrawGrid = false;
-            this.table.tableColumns[8].IsButton = true;
-            this.table.tableColumns[9].IsButton = true;
+            this.table.tableColumns[8].IsButtonColumn = true;
+            this.table.tableColumns[9].IsButtonColumn = true;
             this.table.tableColumns[5].RendereNumberChanged = true;
             this.table.tableColumns[10].RendereNumberChanged = true;
             this.panelMain.Controls.Add(this.table);
@@ -107,7 +107,7 @@ namespace OrderEntry2
             this.table.AfterButtonItem += new QuickTable.AfterButtonHandler(this.OnCellButtonClick);
             this.table.AfterEditItem += new QuickTable.AfterEditHandler(this.OnCellEdited);
             if (FeatureToggles.IsMobile()) {
-                this.table.AmountTextCallback = new QuickTable.AmountTextHandler(parentPanel.SetAmountText);
+                this.table.AmountText = new QuickTable.AmountTextHandler(parentPanel.SetAmountText);
             }
             // Selection clicks are handled by the parent panel. This handler is not removed in
             // Unsubscribe.
@@ -130,7 +130,7 @@ namespace OrderEntry2
         {
             Core2.AppContext.AppSession().AccountData.RemoveAccountOperationHandler(new AccountOperationHandler(this.OnAccountOperationUpdated));
             if (this.table != null) {
-                this.table.AmountTextCallback = null;
+                this.table.AmountText = null;
             }
             try {
                 if (this.requestThread != null) {
@@ -187,7 +187,7 @@ namespace OrderEntry2
                     // AccountOperationInfo it already holds.
                     iItem.updateItem(iItem.Item);
                 } else {
-                    AccountOperationRow fe = new AccountOperationRow(accOperInfo, Core2.AppContext.AppSession().GetSessionSettings());
+                    AccountOperationRow fe = new AccountOperationRow(accOperInfo, Core2.AppContext.AppSession().GetSettings());
                     iItem = this.table.GetOrCreateRow(fe);
                 }
                 this.UpdateRowEditors(iItem);
@@ -207,7 +207,7 @@ namespace OrderEntry2
                 this.table.ResetRows();
                 List<AccountOperationInfo> vResult = Core2.AppContext.AppSession().AccountData.GetAccountOperations();
                 for (int i = 0; i < vResult.Count; i++) {
-                    AccountOperationRow ao = new AccountOperationRow(vResult[i], Core2.AppContext.AppSession().GetSessionSettings());
+                    AccountOperationRow ao = new AccountOperationRow(vResult[i], Core2.AppContext.AppSession().GetSettings());
                     TableRow iItem = this.table.GetOrCreateRow(ao);
                     this.UpdateRowEditors(iItem);
                 }
@@ -231,11 +231,11 @@ namespace OrderEntry2
                     return;
                 }
                 AccountOperationInfo accOperInfo = ao.AccountOperation;
-                Account account = Core2.AppContext.AppSession().AccountData.GetAccountsRegister().GetLoadAccount(accOperInfo.CounterAccountId);
+                Account account = Core2.AppContext.AppSession().AccountData.GetAccountCache().GetLoadAccount(accOperInfo.CounterAccountId);
                 // Rounding precision comes from the counter account's default asset. If that
                 // account is missing, is a multi-asset account, or has no default balance, the
                 // registered asset of the operation is used instead.
-                Asset asset = account == null || account.AccountType == AccountType.MultiAsset || account.assetBalanceDefault == null ? Core2.AppContext.AppSession().AccountData.DCache.GetRegisteredAsset(accOperInfo.AssetId) : account.assetBalanceDefault.Asset;
+                Asset asset = account == null || account.AccountType == AccountType.MultiAsset || account.assetBalanceDefault == null ? Core2.AppContext.AppSession().AccountData.DCache.FindAsset(accOperInfo.AssetId) : account.assetBalanceDefault.Asset;
 
                 switch (index) {
                     case 6:
@@ -259,8 +259,8 @@ namespace OrderEntry2
                 // The row is refreshed even when the edit threw an exception, so the cells show
                 // the stored values rather than whatever the user typed.
                 if (this.table != null) {
-                    if (ao?.OwnerRow != null) {
-                        ao.OwnerRow.RefreshColumns(ao);
+                    if (ao?.Row != null) {
+                        ao.Row.RefreshColumns(ao);
                         this.table.RequestRepaint();
                     }
                 }
@@ -370,7 +370,7 @@ namespace OrderEntry2
                             // in OnCellEdited.
                             if (ai.OperationType == 17) {
                                 cmb = new CellStyle();
-                                cmb.EditorType = 1;
+                                cmb.Kind = 1;
                                 cmb.Maximum = new decimal(1316134902, 2328, 0, false, 1);
                                 cmb.Minimum = new decimal(1, 0, 0, false, 5);
                                 cmb.DecimalPlaces = 5;
@@ -380,7 +380,7 @@ namespace OrderEntry2
                             break;
                         case 8:
                             cmb = new CellStyle();
-                            cmb.EditorType = 174;
+                            cmb.Kind = 174;
                             // Here disable = true means enabled, because it is negated when
                             // assigned to Disabled below.
                             disable = true;
@@ -389,20 +389,20 @@ namespace OrderEntry2
                             break;
                         case 9:
                             cmb = new CellStyle();
-                            cmb.EditorType = 174;
+                            cmb.Kind = 174;
                             cmb.Image = this.declineImage;
                             cmb.HoverImage = this.declineHoverImage;
                             disable = true;
                             break;
                         case 10:
                             cmb = new CellStyle();
-                            cmb.EditorType = 1;
+                            cmb.Kind = 1;
                             cmb.Maximum = new decimal(1316134902, 2328, 0, false, 1);
                             // The minimum is the negative of the maximum, so the counter amount
                             // may be entered as a negative value.
                             cmb.Minimum = new decimal(1316134902, 2328, 0, true, 1);
-                            Account account = Core2.AppContext.AppSession().AccountData.GetAccountsRegister().GetLoadAccount(ai.CounterAccountId);
-                            Asset asset = Core2.AppContext.AppSession().AccountData.DCache != null ? Core2.AppContext.AppSession().AccountData.DCache.GetRegisteredAsset(ai.AssetId) : null;
+                            Account account = Core2.AppContext.AppSession().AccountData.GetAccountCache().GetLoadAccount(ai.CounterAccountId);
+                            Asset asset = Core2.AppContext.AppSession().AccountData.DCache != null ? Core2.AppContext.AppSession().AccountData.DCache.FindAsset(ai.AssetId) : null;
                             if (account != null && account.AccountType != AccountType.MultiAsset)
                                 asset = account.assetBalanceDefault.Asset;
                             // When no asset is available, the counter amount falls back to 2
@@ -414,10 +414,10 @@ namespace OrderEntry2
                     }
 
                     if (ai.Mode == (0) && cmb != null) {
-                        row.Cells[i, true].Disabled = !disable;
+                        row.Cells[i, true].IsEnabled = !disable;
                         row.Cells[i, true].Editor = cmb;
                     } else {
-                        row.Cells[i, true].Disabled = true;
+                        row.Cells[i, true].IsEnabled = true;
                         row.Cells[i, true].Editor = null;
                     }
                 }

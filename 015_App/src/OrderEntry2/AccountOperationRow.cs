@@ -99,10 +99,10 @@ namespace OrderEntry2
             itemId = counter.ToString();
             accountOperation = accOperInfo;
             if ((accOperInfo != null)) {
-                account = Core2.AppContext.AppSession().AccountData.GetAccountsRegister().GetLoadAccount(accOperInfo.AccountId);
+                account = Core2.AppContext.AppSession().AccountData.GetAccountCache().GetLoadAccount(accOperInfo.AccountId);
                 // Account and asset are resolved once, when the row is built. The counter account
                 // is looked up again on each read because it may load later.
-                asset = Core2.AppContext.AppSession().AccountData.DCache.GetRegisteredAsset(accOperInfo.AssetId);
+                asset = Core2.AppContext.AppSession().AccountData.DCache.FindAsset(accOperInfo.AssetId);
             }
         }
 
@@ -148,19 +148,19 @@ namespace OrderEntry2
                             return "";
                         }
                     case 2:
-                        Account acc = Core2.AppContext.AppSession().AccountData.GetAccountsRegister().GetLoadAccount(accountOperation.CounterAccountId);
+                        Account acc = Core2.AppContext.AppSession().AccountData.GetAccountCache().GetLoadAccount(accountOperation.CounterAccountId);
                         if ((acc != null)) {
                             return acc.AccountLogin;
                         } else if (accountOperation.CounterAccountId != "")
-                            return Localizer.GetString("panel.accountoperation.UnknownAccount");
+                            return Charting.Localization2.Translate("panel.accountoperation.UnknownAccount");
                         else
                             return "";
                     case 3:
                         int pType = accountOperation.OperationType;
                         if ((pType == 3)) {
-                            return Localizer.GetString("panel.accountoperation.Withdrawal");
+                            return Charting.Localization2.Translate("panel.accountoperation.Withdrawal");
                         } else if ((pType == 17)) {
-                            return Localizer.GetString("panel.accountoperation.Transfer");
+                            return Charting.Localization2.Translate("panel.accountoperation.Transfer");
                         } else {
                             return "";
                         }
@@ -168,11 +168,11 @@ namespace OrderEntry2
                         int mode = accountOperation.Mode;
                         // Any mode other than 0 or 1 is displayed as cancelled.
                         if ((mode == 0)) {
-                            return Localizer.GetString("panel.accountoperation.Pending");
+                            return Charting.Localization2.Translate("panel.accountoperation.Pending");
                         } else if ((mode == 1)) {
-                            return Localizer.GetString("panel.accountoperation.Approve");
+                            return Charting.Localization2.Translate("panel.accountoperation.Approve");
                         } else {
-                            return Localizer.GetString("panel.accountoperation.Cancel");
+                            return Charting.Localization2.Translate("panel.accountoperation.Cancel");
                         }
                     case 5:
                         return accountOperation.Amount;
@@ -181,7 +181,7 @@ namespace OrderEntry2
                     case 7:
                         // The operation time is converted to session time on every read rather
                         // than stored.
-                        return Core2.AppContext.AppSession().GetSessionSettings().ToSessionTime(accountOperation.OperationTime, Core2.AppContext.AppSession().AccountData.DCache);
+                        return Core2.AppContext.AppSession().GetSettings().ToLocalTime(accountOperation.OperationTime, Core2.AppContext.AppSession().AccountData.DCache);
                     case 8:
                         return null;
                     case 9:
@@ -203,7 +203,7 @@ namespace OrderEntry2
             switch (column) {
                 case 2:
                     if (o is double) {
-                        if (Calculations.IsAndroidCoreClr()) {
+                        if (SessionSettings.IsAndroidCoreClr()) {
                             return ((double)o).ToString();
                         } else {
                             return ((double)o).ToString("N0");
@@ -230,7 +230,7 @@ namespace OrderEntry2
                 // multi-asset accounts the registered asset of the operation is used instead.
                 case 5:
                     if (o is double) {
-                        Account account = Core2.AppContext.AppSession().AccountData.GetAccountsRegister().GetLoadAccount(accountOperation.AccountId);
+                        Account account = Core2.AppContext.AppSession().AccountData.GetAccountCache().GetLoadAccount(accountOperation.AccountId);
                         if ((account != null)) {
                             if (account.AccountType != AccountType.MultiAsset) {
                                 return account.assetBalanceDefault.formatTruncatePrice((double)o);
@@ -246,7 +246,7 @@ namespace OrderEntry2
                 // back to the operation's own account when the counter account is not loaded.
                 case 10:
                     if (o is double) {
-                        Account account = Core2.AppContext.AppSession().AccountData.GetAccountsRegister().GetLoadAccount(accountOperation.CounterAccountId);
+                        Account account = Core2.AppContext.AppSession().AccountData.GetAccountCache().GetLoadAccount(accountOperation.CounterAccountId);
                         if ((account != null)) {
                             if (account.AccountType != AccountType.MultiAsset) {
                                 return account.assetBalanceDefault.formatTruncatePrice((double)o);
@@ -254,7 +254,7 @@ namespace OrderEntry2
                                 return asset.formatTruncatePrice((double)o);
                             }
                         }
-                        account = Core2.AppContext.AppSession().AccountData.GetAccountsRegister().GetLoadAccount(accountOperation.AccountId);
+                        account = Core2.AppContext.AppSession().AccountData.GetAccountCache().GetLoadAccount(accountOperation.AccountId);
                         if ((account != null)) {
                             if (account.AccountType != AccountType.MultiAsset) {
                                 return account.assetBalanceDefault.formatTruncatePrice((double)o);
@@ -287,7 +287,7 @@ namespace OrderEntry2
 
         protected virtual string GetHeaderColumnLabel(int column)
         {
-            return Localizer.GetString(GetHeaderValue(column));
+            return Charting.Localization2.Translate(GetHeaderValue(column));
         }
 
         public bool IsHighlighted

@@ -68,7 +68,7 @@ namespace OrderEntry2
         public AccountPhoneDealCheckControl()
         {
             InitializeComponent();
-            userSelector.AccountLookup.axbm = false;
+            userSelector.AccountLookup.UseAllItem = false;
             // Overrides the designer value IsActive = true set in InitializeComponent.
             userSelector.IsActive = false;
             // The check uses only the first selected account, so only one account can be selected.
@@ -109,8 +109,8 @@ namespace OrderEntry2
 
         public void ApplyLocalizedTexts()
         {
-            labPhonePass.Text = Resources.Localizer.GetString("UserControl.AccountPhoneDealCheckCtrl.labPhonePass");
-            butCheck.Text = Resources.Localizer.GetString("UserControl.AccountPhoneDealCheckCtrl.butCheck");
+            labPhonePass.Text = Charting.Localization2.Translate("UserControl.AccountPhoneDealCheckCtrl.labPhonePass");
+            butCheck.Text = Charting.Localization2.Translate("UserControl.AccountPhoneDealCheckCtrl.butCheck");
             if(userSelector != null)userSelector.RefreshTooltip();
         }
 
@@ -165,21 +165,21 @@ namespace OrderEntry2
                 // No account selected counts as a failed check, and no password is checked.
                 if (account == null)
                 {
-                    labResCheck.Text = Resources.Localizer.GetString("UserControl.AccountPhoneDealCheckCtrl.AccountIncorrect");
+                    labResCheck.Text = Charting.Localization2.Translate("UserControl.AccountPhoneDealCheckCtrl.AccountIncorrect");
                     labResCheck.CustomForeColor = Color.FromArgb(232, 101, 102);
                 }
                 else 
                 {
                     if (DateSelector.PasswordVerifier.grz(account.UserLogin, textPassword.Text))
                     {
-                        labResCheck.Text = Resources.Localizer.GetString("UserControl.AccountPhoneDealCheckCtrl.PasswordCorrect");
+                        labResCheck.Text = Charting.Localization2.Translate("UserControl.AccountPhoneDealCheckCtrl.PasswordCorrect");
                         // Success uses the theme colour, while both failure cases use the same
                         // fixed red.
                         labResCheck.CustomForeColor = Core2.AppContext2.Current2().ThemeColors.Colors.TableValueUpForeColor;
                     }
                     else
                     {
-                        labResCheck.Text = Resources.Localizer.GetString("UserControl.AccountPhoneDealCheckCtrl.PasswordWrong");
+                        labResCheck.Text = Charting.Localization2.Translate("UserControl.AccountPhoneDealCheckCtrl.PasswordWrong");
                         labResCheck.CustomForeColor = Color.FromArgb(232, 101, 102);
                     }
                 }

@@ -48,7 +48,7 @@ namespace OrderEntry2
             hoverBorderPen = BrushFactory.ToPen(colors.ColorAdvancedSelector_BorderHoverColor);
             defaultBorderPen = BrushFactory.ToPen(colors.ColorAdvancedSelector_BorderDefaultColor);
             disableBorderPen = BrushFactory.ToPen(colors.ColorAdvancedSelector_BorderDisabledColor);
-            disableBrush = BrushFactory.ToColor(colors.ColorAdvancedSelector_DisabledColor);
+            disableBrush = BrushFactory.CreateSolidBrush(colors.ColorAdvancedSelector_DisabledColor);
             noColor = new Core2.ImageResource("components.ColorPicker.49x20_emptyColor.png");
         }
 

@@ -194,37 +194,37 @@ namespace OrderEntry2
                 _okButton.Visible = false;
                 _cancelButton.Style = AdvancedButtonStyle.Standard;
                 _cancelButton.DialogResult = DialogResult.OK;
-                _cancelButton.Text = Localizer.GetString("general.messageBox.ok");
+                _cancelButton.Text = Charting.Localization2.Translate("general.messageBox.ok");
                 Icon = AdvancedMessageBoxIcon.Information;
             }
             else if (buttons == MessageBoxButtons.YesNo)
             {
                 _okButton.DialogResult = DialogResult.Yes;
                 _cancelButton.DialogResult = DialogResult.No;
-                _okButton.Text = Localizer.GetString("general.messageBox.yes");
-                _cancelButton.Text = Localizer.GetString("general.messageBox.no");
+                _okButton.Text = Charting.Localization2.Translate("general.messageBox.yes");
+                _cancelButton.Text = Charting.Localization2.Translate("general.messageBox.no");
                 Icon = AdvancedMessageBoxIcon.Question;
             }
             else if (buttons == MessageBoxButtons.YesNoCancel)
             {
-                _thirdButton.Text = Localizer.GetString("general.messageBox.yes");
+                _thirdButton.Text = Charting.Localization2.Translate("general.messageBox.yes");
                 _thirdButton.DialogResult = DialogResult.Yes;
                 _thirdButton.Visible = true;
 
-                _okButton.Text = Localizer.GetString("general.messageBox.no");
+                _okButton.Text = Charting.Localization2.Translate("general.messageBox.no");
                 _okButton.DialogResult = DialogResult.No;
-                _cancelButton.Text = Localizer.GetString("general.messageBox.cancel");
+                _cancelButton.Text = Charting.Localization2.Translate("general.messageBox.cancel");
                 _cancelButton.DialogResult = DialogResult.Cancel;
                 Icon = AdvancedMessageBoxIcon.Question;
             }
             else
             {
-                _okButton.Text = Localizer.GetString("general.messageBox.ok");
-                _cancelButton.Text = Localizer.GetString("general.messageBox.cancel");
+                _okButton.Text = Charting.Localization2.Translate("general.messageBox.ok");
+                _cancelButton.Text = Charting.Localization2.Translate("general.messageBox.cancel");
                 Icon = AdvancedMessageBoxIcon.Question;
             }
 
-            _showNextTimeCheckBox.Text = Localizer.GetString("general.messageBox.showNextTime");
+            _showNextTimeCheckBox.Text = Charting.Localization2.Translate("general.messageBox.showNextTime");
 
             ThemeChanged();
             Resize();
@@ -430,7 +430,7 @@ namespace OrderEntry2
             // localized title. Every static entry point repeats this check.
             if (caption == "Confirmation")
             {
-                caption = Localizer.GetString("general.messageBox.Confirmation");
+                caption = Charting.Localization2.Translate("general.messageBox.Confirmation");
             }
 
             if (string.IsNullOrEmpty(message)) return DialogResult.OK;
@@ -460,7 +460,7 @@ namespace OrderEntry2
         {
             if (caption == "Confirmation")
             {
-                caption = Localizer.GetString("general.messageBox.Confirmation");
+                caption = Charting.Localization2.Translate("general.messageBox.Confirmation");
             }
             DialogResult result;
             using (var dlg = new AdvancedMessageBox(string.Empty, caption, buttons))
@@ -489,7 +489,7 @@ namespace OrderEntry2
         {
             if (caption == "Confirmation")
             {
-                caption = Localizer.GetString("general.messageBox.Confirmation");
+                caption = Charting.Localization2.Translate("general.messageBox.Confirmation");
             }
 
             if (string.IsNullOrEmpty(message)) return DialogResult.OK;
@@ -556,7 +556,7 @@ namespace OrderEntry2
         {
             if (caption == "Confirmation")
             {
-                caption = Localizer.GetString("general.messageBox.Confirmation");
+                caption = Charting.Localization2.Translate("general.messageBox.Confirmation");
             }
 
             if (string.IsNullOrEmpty(message)) return DialogResult.OK;
@@ -584,7 +584,7 @@ namespace OrderEntry2
 
         public static DialogResult ShowErrorDialog(string message, string caption = null)
         {
-            return ShowWithFocus(message, caption ?? Localizer.GetString("screen.error.title"));
+            return ShowWithFocus(message, caption ?? Charting.Localization2.Translate("screen.error.title"));
         }
 
         #region excepiton message boxes
@@ -717,7 +717,7 @@ namespace OrderEntry2
         {
             if (caption == "Confirmation")
             {
-                caption = Localizer.GetString("general.messageBox.Confirmation");
+                caption = Charting.Localization2.Translate("general.messageBox.Confirmation");
             }
 
             DialogResult result;
@@ -759,7 +759,7 @@ namespace OrderEntry2
         {
             if (caption == "Confirmation")
             {
-                caption = Localizer.GetString("general.messageBox.Confirmation");
+                caption = Charting.Localization2.Translate("general.messageBox.Confirmation");
             }
 
             var mbox = new AdvancedMessageBox(message, caption, buttons);
@@ -787,7 +787,7 @@ namespace OrderEntry2
 
             if (caption == "Confirmation")
             {
-                caption = Localizer.GetString("general.messageBox.Confirmation");
+                caption = Charting.Localization2.Translate("general.messageBox.Confirmation");
             }
 
             var mbox = new AdvancedMessageBox(message, caption, buttons);

@@ -19,9 +19,6 @@ namespace OrderEntry2
 		private int totalWidth;
 		private NewStatusBarPanelBase hoveredPanel;
 
-		// The bar's panel height and text brushes (hovered or not) as its panels read them.
-		internal static int PanelHeight => panelHeight;
-
 		internal static System.Drawing.Brush TextBrush => defaultTextBrush;
 
 		internal static System.Drawing.Brush HoverTextBrush => defaultTextHoverBrush;

@@ -16,11 +16,6 @@ namespace OrderEntry2
 		// The height left between the top and bottom padding.
 		internal static int ContentHeight => panelHeight - 2 * panelPadding;
 
-		// Plain text, hovered or not.
-		internal static Brush activeTextBrush => defaultTextHoverBrush;
-
-		internal static Brush inactiveTextBrush => defaultTextBrush;
-
 		// Deal-ticket titles: normal, rejected, trading idea, and entitlement products (the default ticket).
 		internal static Brush activeTitleBrush => dealTicketTitleHoverBrush;
 
@@ -39,20 +34,11 @@ namespace OrderEntry2
 		// A ticket message is drawn on the bar's own background.
 		internal static Brush bgErrorColorBrush => backgroundBrush;
 
-		// The panel under the pointer.
-		internal NewStatusBarPanelBase _selectedPanel => hoveredPanel;
-
 		internal NewStatusBarPanelBase CurrentItemHovered => hoveredPanel;
 
 		// Where the deal-ticket and trading-idea panels last drew their message.
 		internal Rectangle itemBorders;
 
 		internal Rectangle ideasItemBorders;
-
-		// Redraws the bar now.
-		internal void UpdatePanel()
-		{
-			Invalidate();
-		}
 	}
 }

@@ -189,7 +189,7 @@ namespace OrderEntry2
 				{
 					if (Group != null && Group.GetAccounts().Count > 0 && Group.GetAccounts()[0].GetAccountInfo() != null)
 					{
-						text = Group.GetAccounts()[0].GetAccountInfo().BaseCurrency;
+						text = Group.GetAccounts()[0].GetAccountInfo().Currency;
 					}
 				}
 				else
@@ -197,7 +197,7 @@ namespace OrderEntry2
 					var cache = accountData.DCache;
 					if (cache != null)
 					{
-						text = cache.Currency;
+						text = cache.DefaultAssetName;
 					}
 				}
 				if (column == 4)
@@ -213,7 +213,7 @@ namespace OrderEntry2
 			// The allocation type text becomes part of a localisation key.
 			if (o is string && column == 5)
 			{
-				return Localizer.GetString("panel.MamAccountMrg.AllocationType." + (string)o);
+				return Localization2.Translate("panel.MamAccountMrg.AllocationType." + (string)o);
 			}
 			if (o == null)
 			{
@@ -236,7 +236,7 @@ namespace OrderEntry2
 		}
 		protected virtual string GetHeaderColumnLabel(int column)
 		{
-			return Localizer.GetString(GetHeaderValue(column));
+			return Localization2.Translate(GetHeaderValue(column));
 		}
 	}
 
@@ -304,7 +304,7 @@ namespace OrderEntry2
 					// those panels unchanged.
 					for (int i = 0; i < panels.Count; i++)
 					{
-						XmlElement panelXml = panels[i].XmlState;
+						XmlElement panelXml = panels[i].SavedState;
 						if (panelXml != null)
 						{
 							xmlElement.AppendChild(panelXml);
@@ -335,7 +335,7 @@ namespace OrderEntry2
 						{
 							if (panels[j] != null && value.ChildNodes[i].Name == panels[j].ToString())
 							{
-								panels[j].XmlState = (XmlElement)value.ChildNodes[i];
+								panels[j].SavedState = (XmlElement)value.ChildNodes[i];
 							}
 						}
 						// Menu checks are resynced after each child element so they mirror each
@@ -472,10 +472,10 @@ namespace OrderEntry2
 				var panel = panels[i];
 				if (panel.IsVisible && panel.CanDraw)
 				{
-					panel.Bounds = new Rectangle(x - panel.PanelWidth, 0, panel.PanelWidth, panelHeight);
-					var isDrawSeparator = panel.Draw(e.Graphics, x, layoutChanged);
-					x -= panel.PanelWidth;
-					totalWidth += panel.PanelWidth;
+					panel.Bounds = new Rectangle(x - panel.ItemWidth, 0, panel.ItemWidth, panelHeight);
+					var isDrawSeparator = panel.DrawPanel(e.Graphics, x, layoutChanged);
+					x -= panel.ItemWidth;
+					totalWidth += panel.ItemWidth;
 
 					//draw separator
 					if (isDrawSeparator)
@@ -530,7 +530,7 @@ namespace OrderEntry2
 			{
 				var menuItem = (System.Windows.Forms.ToolStripMenuItem)item;
 				var localizeStr = "statusBar.contextMenuItems." + menuItem.Name;
-				menuItem.Text = Localizer.GetString(localizeStr);
+				menuItem.Text = Localization2.Translate(localizeStr);
 			}
 		}
 		public void RefreshPanelValues()
@@ -571,7 +571,7 @@ namespace OrderEntry2
 			base.OnMouseMove(e);
 			var panel = GetPanelAt(e.Location);
 			hoveredPanel = panel;
-			var newTip = panel?.Tooltip;
+			var newTip = panel?.ToolTipText;
 			var newCursor = panel != null ? panel.GetCursor() : Cursors.Default;
 			if (this.Cursor != newCursor)
 			{
@@ -585,7 +585,7 @@ namespace OrderEntry2
 			// movement inside one panel does nothing.
 			if (newTip != tooltipText || r != tooltipBounds)
 			{
-				TooltipManager.Current2().ShowTooltip(this, newTip, TooltipDirection2.None, r, false, false);
+				TooltipManager.Current2().SetTooltip(this, newTip, TooltipDirection2.None, r, false, false);
 				tooltipText = newTip;
 				tooltipBounds = r;
 			}
@@ -643,7 +643,7 @@ namespace OrderEntry2
 			}
 
 			var journal = Core2.AppContext.AppSession()?.AccountData?.GetEventJournal();
-			journal?.AddMessage(new AlertMessage(Utils.GetApplicationName(), orderRejectTooltip.GetHeader(), orderRejectTooltip.GetText(), EventKind.Trading, false)
+			journal?.AddMessage(new AlertMessage(ActiveTradeManager.GetProductName(), orderRejectTooltip.GetHeader(), orderRejectTooltip.GetText(), EventKind.Trading, false)
 			{
 				Status = EventStatus.Error,
 			});
@@ -661,7 +661,7 @@ namespace OrderEntry2
 			if (session?.AccountData?.GetEventJournal() != null)
 			{
 				session.AccountData.GetEventJournal().AddMessage(
-					new AlertMessage(Utils.GetApplicationName(), "panel.tooltiper.System", localizeKey, EventKind.System, false));
+					new AlertMessage(ActiveTradeManager.GetProductName(), "panel.tooltiper.System", localizeKey, EventKind.System, false));
 			}
 		}
 
@@ -683,7 +683,7 @@ namespace OrderEntry2
 			var queue = tooltip.TooltipType == TooltipType.SendOrder || tooltip.TooltipType == TooltipType.Fix ? tradingIdeaTooltips : dealTooltips;
 			// When only the last tooltip should show, earlier pending tooltips in the same queue
 			// are dropped before the new one is added.
-			if (Localizer.GetBool("tooltip.showOnlyLast"))
+			if (Localizer.GetBoolean("tooltip.showOnlyLast"))
 			{
 				queue.Clear();
 			}

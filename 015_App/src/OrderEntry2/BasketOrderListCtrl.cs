@@ -90,7 +90,7 @@ namespace OrderEntry2
 			comboList.StandartContextMenuBehaviour = true;
 			comboList.MinimumDropDownSize = new Size(200, 0);
 			addNewSeparator = new ToolStripSeparator();
-			addNewItem = new ChartActionMenuItem(Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.Add new.."));
+			addNewItem = new ChartActionMenuItem(Charting.Localization2.Translate("panels.BasketOrder.BasketOrderListCtrl.Add new.."));
 			addNewItem.AutoSize = false;
 			addNewItem.Height = 22;
 			addNewItem.Width = comboList.MinimumDropDownSize.Width;
@@ -168,19 +168,19 @@ namespace OrderEntry2
 		public virtual void Localize()
 		{
 			// Toolstrip Properties
-			comboList.Tooltip = Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.Combo.tooltip");
-			Forms2.ToolTipService.Instance().SetToolTip(butAddOrder, Resources.Localizer.GetString(addButtonTooltipKey), false, false);
+			comboList.Tooltip = Charting.Localization2.Translate("panels.BasketOrder.BasketOrderListCtrl.Combo.tooltip");
+			Forms2.ToolTipService.Instance().SetToolTip(butAddOrder, Charting.Localization2.Translate(addButtonTooltipKey), false, false);
 
 			for (var i = 0; i < comboList.DropDownItems.Count; i++)
 			{
 				if (comboList.DropDownItems[i] is ChartActionMenuItem item)
 				{
-					item.ChangeNameToolTip = Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.Rename");
-					item.DeleteNameToolTip = Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.Remove");
+					item.ChangeNameToolTip = Charting.Localization2.Translate("panels.BasketOrder.BasketOrderListCtrl.Rename");
+					item.DeleteNameToolTip = Charting.Localization2.Translate("panels.BasketOrder.BasketOrderListCtrl.Remove");
 				}
 			}
-			addNewItem.Text = Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.Add new..");
-			placeAllActiveOrdersButton.Text = Resources.Localizer.GetString("panel.BasketOrder.placeAllOrder");
+			addNewItem.Text = Charting.Localization2.Translate("panels.BasketOrder.BasketOrderListCtrl.Add new..");
+			placeAllActiveOrdersButton.Text = Charting.Localization2.Translate("panel.BasketOrder.placeAllOrder");
 		}
 
 		private void OnListItemClick(object sender, EventArgs e)
@@ -235,8 +235,8 @@ namespace OrderEntry2
 						// The width is set to 1000 here; the drop-down's 200 minimum width applies
 						// only to the "Add new" item.
 						item.Width = 1000;
-						item.ChangeNameToolTip = Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.Rename");
-						item.DeleteNameToolTip = Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.Remove");
+						item.ChangeNameToolTip = Charting.Localization2.Translate("panels.BasketOrder.BasketOrderListCtrl.Rename");
+						item.DeleteNameToolTip = Charting.Localization2.Translate("panels.BasketOrder.BasketOrderListCtrl.Remove");
 						// Rebuilding keeps the check mark on the list that was selected before the
 						// clear.
 						item.Checked = item.Text == restoreName;
@@ -282,7 +282,7 @@ namespace OrderEntry2
 
 		private string RenameListName(string oldName)
 		{
-			var str2 = Screens.NameInputDialog.uim(oldName, false, Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.Rename"), Resources.Localizer.GetString("Panels.BasketPanel.NameListOfBasketOrders"), new char[4]
+			var str2 = App.ConnectionSetup.RenameDialog.ShowRenameDialog(oldName, false, Charting.Localization2.Translate("panels.BasketOrder.BasketOrderListCtrl.Rename"), Charting.Localization2.Translate("Panels.BasketPanel.NameListOfBasketOrders"), new char[4]
 			{
 				'*',
 				'$',
@@ -300,7 +300,7 @@ namespace OrderEntry2
 			{
 				if (Core2.AppContext.AppSession().AccountData.Manager.BasketLists.ContainsKey(str2))
 				{
-					AdvancedMessageBox.ShowWithFocus(string.Format(Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.alredy exists.."), str2), Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.Rename Failed"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Default, true);
+					AdvancedMessageBox.ShowWithFocus(string.Format(Charting.Localization2.Translate("panels.BasketOrder.BasketOrderListCtrl.alredy exists.."), str2), Charting.Localization2.Translate("panels.BasketOrder.BasketOrderListCtrl.Rename Failed"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Default, true);
 					return null;
 				}
 				RenameList(str2, oldName);
@@ -344,13 +344,13 @@ namespace OrderEntry2
 				// removing it would leave no lists at all.
 				if (comboList.DropDownItems.Count == 3)
 				{
-					AdvancedMessageBox.ShowWithFocus(Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.LastListRemove"), Resources.Localizer.GetString("general.MessageBox.error"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Default, true);
+					AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("panels.BasketOrder.BasketOrderListCtrl.LastListRemove"), Charting.Localization2.Translate("general.MessageBox.error"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Default, true);
 					return;
 				}
 				if (sender is ToolStripMenuItem item && AdvancedMessageBox.ShowWithFocus(Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.want to remove?", new string[1]
 {
 					item.Text
-}), Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.Remove"), MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Default, true) == DialogResult.Yes)
+}), Charting.Localization2.Translate("panels.BasketOrder.BasketOrderListCtrl.Remove"), MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Default, true) == DialogResult.Yes)
 				{
 					RemoveList(item.Text);
 					comboList.DropDownItems.Remove(item);

@@ -252,13 +252,13 @@ namespace OrderEntry2
                 if (this.tifComboBox.SelectedItem != null)
                     newSelectedTif = (int)((Utils.ComboItem)this.tifComboBox.SelectedItem).value;
 
-                if (!Bindings2.ComboBoxHelper.SelectByValue(this.tifComboBox, newSelectedTif) && this.tifComboBox.Items.Count > 0)
+                if (!Bindings2.ComboBoxHelper.SelectValue(this.tifComboBox, newSelectedTif) && this.tifComboBox.Items.Count > 0)
                     this.tifComboBox.SelectedIndex = 0;
 
                 // The expiry is reset only when none is set yet or a futures symbol's last trade
                 // date falls before the stored expiry; otherwise the caller's expiry survives a
                 // reload of the list.
-                setExpireTime = (setExpireTime && (this.ExpireDate == DateTime.MinValue || (this.chart.Instrument.isFutureSymbol() && this.chart.Instrument.LastTradeDate < this.ExpireDate)));
+                setExpireTime = (setExpireTime && (this.ExpireDate == DateTime.MinValue || (this.chart.CurrentInstrument.isFutureSymbol() && this.chart.CurrentInstrument.LastTradeDate < this.ExpireDate)));
 
                 // Only the two TIF values compared below take the default expiry date; other TIF
                 // types keep whatever expiry is stored.
@@ -703,11 +703,11 @@ namespace OrderEntry2
 
             this.BackColor = themeColors.ChartQuantityBar_BackgroundColor;
 
-            var backgroundBrush = BrushFactory.ToColor(themeColors.ChartQuantityBar_BackgroundColor);
-            var backgroundHoverBrush = BrushFactory.ToColor(themeColors.Button_Toolbar_BackgroundHoverColor);
-            var backgroundDisabledBrush = BrushFactory.ToColor(themeColors.Button_Toolbar_BackgroundDisabledColor);
-            var backgroundPressedBrush = BrushFactory.ToColor(themeColors.Button_Toolbar_BackgroundPressedColor);
-            var backgroundCheckedHoverBrush = BrushFactory.ToColor(themeColors.Button_Toolbar_BackgroundCheckedHoverColor);
+            var backgroundBrush = BrushFactory.CreateSolidBrush(themeColors.ChartQuantityBar_BackgroundColor);
+            var backgroundHoverBrush = BrushFactory.CreateSolidBrush(themeColors.Button_Toolbar_BackgroundHoverColor);
+            var backgroundDisabledBrush = BrushFactory.CreateSolidBrush(themeColors.Button_Toolbar_BackgroundDisabledColor);
+            var backgroundPressedBrush = BrushFactory.CreateSolidBrush(themeColors.Button_Toolbar_BackgroundPressedColor);
+            var backgroundCheckedHoverBrush = BrushFactory.CreateSolidBrush(themeColors.Button_Toolbar_BackgroundCheckedHoverColor);
 
             // The pen is recreated on every theme change; the previous pen is not disposed here.
             this.separatorPen = BrushFactory.CreatePen(themeColors.ChartQuantityBar_SeparatorColor);
@@ -732,13 +732,13 @@ namespace OrderEntry2
         {
             if (singleOrderButton != null)
             {
-                singleOrderButton.Text = Resources.Localizer.GetString("panel.newOrderEntry.singleOrderRadio");
-                singleOrderButton.Tooltip = Resources.Localizer.GetString("panel.newOrderEntry.singleOrderRadio.descr");
+                singleOrderButton.Text = Charting.Localization2.Translate("panel.newOrderEntry.singleOrderRadio");
+                singleOrderButton.Tooltip = Charting.Localization2.Translate("panel.newOrderEntry.singleOrderRadio.descr");
             }
 
             if (ocoOrderButton != null)
             {
-                ocoOrderButton.Tooltip = Resources.Localizer.GetString("panel.newOrderEntry.ocoOrderButton.descr");
+                ocoOrderButton.Tooltip = Charting.Localization2.Translate("panel.newOrderEntry.ocoOrderButton.descr");
             }
 
             this.leverageListControl?.Localize();
@@ -758,8 +758,8 @@ namespace OrderEntry2
                         // The guard stops the selection change below from running the expiry logic
                         // and overwriting the date just set.
                         isUpdatingTif = true;
-                        Bindings2.ComboBoxHelper.SelectByValue(this.tifComboBox, 11003);
-                        (this.tifComboBox.SelectedItem as Utils.ComboItem).Text = Resources.Localizer.GetString("property." + Resources.AppTitles.GetTifName(11003)) + " " + this.ExpireDate.ToShortDateString();
+                        Bindings2.ComboBoxHelper.SelectValue(this.tifComboBox, 11003);
+                        (this.tifComboBox.SelectedItem as Utils.ComboItem).Text = Charting.Localization2.Translate("property." + Charting.ActiveTradeManager.GetTifName(11003)) + " " + this.ExpireDate.ToShortDateString();
                         this.tifComboBox.Refresh();
                     }
                     finally

@@ -14,14 +14,5 @@ namespace OrderEntry2
 				Invalidate();
 			}
 		}
-
-		/// <summary>
-		/// ResizeContentToHeight under its hashed name: the aggressor-balance panel refits its three blocks'
-		/// content to their height on resize, splitter moves and toolbar changes.
-		/// </summary>
-		public void ahnv()
-		{
-			ResizeContentToHeight();
-		}
 	}
 }

@@ -16,12 +16,6 @@ namespace OrderEntry2
 			set { SelectedColor = value; }
 		}
 
-		public event EventHandler SelectedColorChanged
-		{
-			add { ColorChanged += value; }
-			remove { ColorChanged -= value; }
-		}
-
 		public string Caption
 		{
 			set { ButtonText = value; }

@@ -102,10 +102,10 @@ namespace OrderEntry2
 
         public string ColorName
         {
-            get { return Controls2.ToolTipManager.Current2().GetToolTip(colorPanel); }
+            get { return Controls2.ToolTipManager.Current().GetToolTip(colorPanel); }
             set 
             {
-                Controls2.ToolTipManager.Current2().SetToolTip(colorPanel, value, false, false); 
+                Controls2.ToolTipManager.Current().SetToolTip(colorPanel, value, false, false); 
             }
         }
 
@@ -139,7 +139,7 @@ namespace OrderEntry2
         {
             try
             {
-                Controls2.ToolTipManager.Current2().RemoveToolTip(colorPanel);
+                Controls2.ToolTipManager.Current().RemoveTooltip(colorPanel);
                 if (disposing && (components != null))
                 {
                     components.Dispose();

@@ -78,18 +78,10 @@ namespace OrderEntry2
 		// sets (the drop-down is open until the subclass takes the chosen values).
 		protected AdvancedButton dropDownButton => mainButton;
 
-		protected AdvancedButton DropDownButton => mainButton;
-
 		public bool AllowMultiSelect
 		{
 			get { return multiSelect; }
 			set { multiSelect = value; }
-		}
-
-		public string NotSelectedText
-		{
-			get { return noItemsText; }
-			set { noItemsText = value; }
 		}
 
 		protected bool IsDropDownOpen

@@ -137,7 +137,7 @@ namespace OrderEntry2
                 Dock = DockStyle.Top
             };
             base.Controls.Add(parameterPanel);
-            Font font = AppContext2.Current2().GetFontSettings().GetDefaultFont();
+            Font font = AppContext2.Current2().GetFonts().GetDefaultFont();
             int num = 22;
             foreach (KeyValuePair<T, string> confirmationParamsList2 in confirmationParamsList)
             {
@@ -152,7 +152,7 @@ namespace OrderEntry2
                         AutoEllipsis = true,
                         Bounds = new Rectangle(16, num, 132, 15),
                         Font = font,
-                        Text = Localizer.GetString(EnumText.GetTextKey<T>(confirmationParamsList2.Key)) + ":"
+                        Text = Charting.Localization2.Translate(EnumText.GetTextKey<T>(confirmationParamsList2.Key)) + ":"
                     };
                     AdvancedLabel advancedLabel2 = new AdvancedLabel
                     {
@@ -182,7 +182,7 @@ namespace OrderEntry2
         private void AddCommissionInfo(string commissionInfo)
         {
             AdvancedLabel advancedLabel = new AdvancedLabel();
-            ((Control)advancedLabel).Font = AppContext2.Current2().GetFontSettings().GetDefaultFont();
+            ((Control)advancedLabel).Font = AppContext2.Current2().GetFonts().GetDefaultFont();
             ((Control)advancedLabel).Name = "commissionInfoLabel";
             ((Control)advancedLabel).AutoSize = false;
             advancedLabel.TextAlign = ContentAlignment.MiddleLeft;
@@ -478,15 +478,15 @@ namespace OrderEntry2
             com.TalnoNor.Trading.ThemeColors colors = theme.Colors;
             NormalImage = theme.GetBitmap("a_header.account_details_widget_alerts_default.png", false);
             CheckedImage = theme.GetBitmap("a_header.account_details_widget_alerts_hover.png", false);
-            BadgeForeground = BrushFactory.ToColor(colors.AccountDetailsWidget_AlertsForegroundCounterColor);
-            BadgeBackground = BrushFactory.ToColor(colors.AccountDetailsWidget_AlertsBackgroundCounterColor);
+            BadgeForeground = BrushFactory.CreateSolidBrush(colors.AccountDetailsWidget_AlertsForegroundCounterColor);
+            BadgeBackground = BrushFactory.CreateSolidBrush(colors.AccountDetailsWidget_AlertsBackgroundCounterColor);
         }
 
         public override void Localize()
         {
             base.Localize();
             // ImageName holds the localized tooltip text.
-            ImageName = Localizer.GetString("screen.Alerts.AddAlert.Tooltip");
+            ImageName = Charting.Localization2.Translate("screen.Alerts.AddAlert.Tooltip");
         }
     }
     [ScreenName("HelpButton")]
@@ -510,7 +510,7 @@ namespace OrderEntry2
         public override void Localize()
         {
             base.Localize();
-            ImageName = Localizer.GetString("ribbon.enviroment.help");
+            ImageName = Charting.Localization2.Translate("ribbon.enviroment.help");
         }
     }
     public partial class LeverageListControl : UserControl, ILocalizable
@@ -548,8 +548,8 @@ namespace OrderEntry2
 
         public void Localize()
         {
-            leverageLabel.Text = Localizer.GetString("controls.LeverageListControl.Leverage");
-            TooltipManager.Current2().SetTooltip((Control)leverageComboBox, Localizer.GetString("controls.LeverageListControl.Leverage.descr"), false, false);
+            leverageLabel.Text = Charting.Localization2.Translate("controls.LeverageListControl.Leverage");
+            TooltipManager.Current2().SetToolTip((Control)leverageComboBox, Charting.Localization2.Translate("controls.LeverageListControl.Leverage.descr"), false, false);
         }
 
         public void LayoutControls(int leftControlX, int leftControlWidth, int rightControlX, int rightControlWidth)
@@ -570,7 +570,7 @@ namespace OrderEntry2
             foreach (short item in list)
             {
                 // The localized format string receives the leverage as argument {0}.
-                leverageComboBox.Items.Add(new ComboItem(string.Format(Localizer.GetString("controls.LeverageListControl.LeverageFormat"), item), item));
+                leverageComboBox.Items.Add(new ComboItem(string.Format(Charting.Localization2.Translate("controls.LeverageListControl.LeverageFormat"), item), item));
             }
             leverageComboBox.SelectedIndex = leverageComboBox.Items.Count - 1;
         }
@@ -659,7 +659,7 @@ namespace OrderEntry2
         public override void Localize()
         {
             base.Localize();
-            ImageName = Localizer.GetString("accountDetailsWidget.LiveStream.Tooltip");
+            ImageName = Charting.Localization2.Translate("accountDetailsWidget.LiveStream.Tooltip");
         }
     }
     [ScreenName("LoginButton")]
@@ -683,7 +683,7 @@ namespace OrderEntry2
         public override void Localize()
         {
             base.Localize();
-            ImageName = Localizer.GetString("ribbon.enviroment.login");
+            ImageName = Charting.Localization2.Translate("ribbon.enviroment.login");
         }
     }
     [ScreenName("LogoutButton")]
@@ -707,7 +707,7 @@ namespace OrderEntry2
         public override void Localize()
         {
             base.Localize();
-            ImageName = Localizer.GetString("ribbon.enviroment.logout");
+            ImageName = Charting.Localization2.Translate("ribbon.enviroment.logout");
         }
     }
 }

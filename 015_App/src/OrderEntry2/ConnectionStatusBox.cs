@@ -147,15 +147,15 @@ namespace OrderEntry2
 
 		public void Localize()
 		{
-			connectedText = Resources.Localizer.GetString("general.connection.status.Connected");
-			disconnectedText = Resources.Localizer.GetString("general.connection.status.Disconnected");
-			reconnectingText = Resources.Localizer.GetString("general.connection.status.Reconnecting");
+			connectedText = Charting.Localization2.Translate("general.connection.status.Connected");
+			disconnectedText = Charting.Localization2.Translate("general.connection.status.Disconnected");
+			reconnectingText = Charting.Localization2.Translate("general.connection.status.Reconnecting");
 			// The stored ping is reset so that a language change does not reuse a value.
 			lastPing = 0.0;
-			noDataTooltip = Resources.Localizer.GetString("panel.accounts.Ping.NoData");
-			pingUnit = Resources.Localizer.GetString("panel.accounts.Ping.Time");
-			normalPingTooltip = Resources.Localizer.GetString("NewStatusBar.Ping.normalPingTooltip");
-			tooHighPingTooltip = Resources.Localizer.GetString("NewStatusBar.Ping.tooHighPingTooltip");
+			noDataTooltip = Charting.Localization2.Translate("panel.accounts.Ping.NoData");
+			pingUnit = Charting.Localization2.Translate("panel.accounts.Ping.Time");
+			normalPingTooltip = Charting.Localization2.Translate("NewStatusBar.Ping.normalPingTooltip");
+			tooHighPingTooltip = Charting.Localization2.Translate("NewStatusBar.Ping.tooHighPingTooltip");
 		}
 
 		public void Redraw()

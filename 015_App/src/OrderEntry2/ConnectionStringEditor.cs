@@ -144,7 +144,7 @@ namespace OrderEntry2
             // an empty address.
             if (String.IsNullOrEmpty(ConnectionTextBox.Text))
             {
-                AdvancedMessageBox.ShowErrorDialog(Resources.Localizer.GetString("general.testConnection.HostNameEmpty"), this.Text);
+                AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("general.testConnection.HostNameEmpty"), this.Text);
                 return;
             }
 

@@ -98,7 +98,7 @@ namespace OrderEntry2 {
 
       font = Core2.AppContext2.Current2().Fonts.GetDefaultFont();
 
-      text = Localizer.GetString("controls.DataSource.Text");
+      text = Charting.Localization2.Translate("controls.DataSource.Text");
     }
 
     /// <summary>
@@ -113,9 +113,9 @@ namespace OrderEntry2 {
 
       BackColor  = backColorDefault = IsTradingIdeaMode ? colors.DataSourceTradingIdeaOeBackgroundColor : colors.OeMarketDataControl_BackgroundDefaultColor;
       backColorHovered       =        IsTradingIdeaMode ? colors.DataSourceTradingIdeaOeBackgroundHoveredColor : colors.OeMarketDataControl_BackgroundHoverColor;
-      hoveredTextBrush       = BrushFactory.ToColor(colors.DataSourceOeHoveredTextColor);
-      disabledTextBrush      = BrushFactory.ToColor(colors.DataSourceOeDisabledTextColor);
-      defaultTextBrush       = BrushFactory.ToColor(colors.DataSourceOeDefaultTextColor);
+      hoveredTextBrush       = BrushFactory.CreateSolidBrush(colors.DataSourceOeHoveredTextColor);
+      disabledTextBrush      = BrushFactory.CreateSolidBrush(colors.DataSourceOeDisabledTextColor);
+      defaultTextBrush       = BrushFactory.CreateSolidBrush(colors.DataSourceOeDefaultTextColor);
       hoveredBorderPen       = BrushFactory.ToPen(colors.DataSourceOeHoveredBorderPenColor);
       defaultBorderPen       = BrushFactory.ToPen(colors.DataSourceOeDefaultBorderPenColor);
       separatorBrush         = theme.Brushes.SeparatorBrush();
@@ -126,8 +126,8 @@ namespace OrderEntry2 {
       expandHoverImage = theme.GetBitmap("components.DataSource.9x5_oe_arrow_expand_hover.png", false);
       expandDisabledImage = theme.GetBitmap("components.DataSource.9x5_oe_arrow_expand_disabled.png", false);
 
-      instrumentView.SetLabelBrush(BrushFactory.ToColor(colors.DataSourceOeLabelTextColor));
-      instrumentView.SetValueBrush(BrushFactory.ToColor(colors.DataSourceOeValueTextColor));
+      instrumentView.SetLabelBrush(BrushFactory.CreateSolidBrush(colors.DataSourceOeLabelTextColor));
+      instrumentView.SetTextBrush(BrushFactory.CreateSolidBrush(colors.DataSourceOeValueTextColor));
     }
 
     protected override void OnMouseEnter(EventArgs e) {
@@ -253,7 +253,7 @@ namespace OrderEntry2 {
     /// cleared. The header bounds are converted to screen coordinates for placement.
     /// </summary>
     private void UpdateTooltip() {
-      var tooltipText = instrumentView.GetTooltipText(isCollapsed);
+      var tooltipText = instrumentView.GetAllowedStateText(isCollapsed);
       var tooltip =
         isHeaderHovered ?
           new Charting.TooltipInfo(tooltipText, TooltipDirection2.Bottom, headerBounds)
@@ -267,7 +267,7 @@ namespace OrderEntry2 {
       currentTooltip = tooltip;
 
       if (tooltip == null) {
-        TooltipManager.Current2().SetTooltip(this, string.Empty, true, false);
+        TooltipManager.Current2().SetToolTip(this, string.Empty, true, false);
 
         return;
       }

@@ -43,31 +43,5 @@ namespace OrderEntry2
 
 		// A request made while a load is running only cancels that load and starts no new one.
 		public bool CancelOnly { get; set; }
-
-		public DateTime From => StartTime;
-
-		public DateTime To => EndTime;
-
-		public DateTime StartDate => StartTime;
-
-		public DateTime EndDate => EndTime;
-
-		public DateTime FilterStartDate => StartTime;
-
-		public DateTime FilterEndDate => EndTime;
-
-		public DateTime _newStartTime => StartTime;
-
-		public DateTime _newEndTime => EndTime;
-
-		public DateTime startTime => StartTime;
-
-		public DateTime endTime => EndTime;
-
-		public Hashtable Filter => Categories;
-
-		public bool AllowCancel => CancelOnly;
-
-		public bool StopRequested => CancelOnly;
 	}
 }

@@ -134,7 +134,7 @@ namespace OrderEntry2
         {
             if (IsEmpty)
             {
-                return Resources.Localizer.GetString(
+                return Charting.Localization2.Translate(
                     "screen.TimeFrameEdit.AddNew.ToolTip");
             }
 

@@ -106,7 +106,7 @@ namespace OrderEntry2
 		{
 			if (renderer != null)
 			{
-				renderer.needRecacheBackground = true;
+				renderer.NeedsRedraw = true;
 			}
 		}
 
@@ -148,7 +148,7 @@ namespace OrderEntry2
 			checkBoxOffset = 2;
 			maxWidth = 800;
 			accounts = new List<com.TalnoNor.Trading.cache.Account>();
-			itemFont = (Font)Core2.AppContext2.Current2().GetFontSettings().GetQuoteFont().Clone();
+			itemFont = (Font)Core2.AppContext2.Current2().GetFonts().GetQuoteFont().Clone();
 			nameBrush = Brushes.Black;
 			valueBrush = Brushes.Blue;
 			syncLock = new object();
@@ -166,10 +166,10 @@ namespace OrderEntry2
 			noWrapFormat.FormatFlags = StringFormatFlags.NoWrap;
 			noWrapFormat.Trimming = StringTrimming.EllipsisCharacter;
 			renderer = new Core2.ChartPanelHost(this);
-			renderer.updateFrame = PaintContent;
-			renderer.updateContent = RedrawThreadSafe;
-			Core2.ChartHostRegistry.Register(renderer);
-			this.Font = Core2.AppContext2.Current2().GetFontSettings().GetControlFont();
+			renderer.PaintCallback = PaintContent;
+			renderer.RefreshCallback = RedrawThreadSafe;
+			Core2.ChartPanelHost.Register(renderer);
+			this.Font = Core2.AppContext2.Current2().GetFonts().GetControlFont();
 			this.BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.DetailQuoteDesign_BackColor;
 			this.DoubleBuffered = true;
 			Rectangle clientRectangle = this.ClientRectangle;
@@ -224,90 +224,90 @@ namespace OrderEntry2
 		{
 			ContextMenuStrip = new ChartActionToolStrip();
 			ContextMenuStrip.Renderer = Core2.MenuRenderer.Current2();
-			customizeMenuItem = new ToolStripMenuItem(Resources.Localizer.GetString("panel.detail.Customize"));
+			customizeMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.detail.Customize"));
 			customizeMenuItem.Click += OnCustomizeClick;
 			ContextMenuStrip.Items.Add(customizeMenuItem);
 			lock (syncLock)
 			{
-				DetailQuoteCell cell = new DetailQuoteCell(new DetailQuote("panel.detail.high", Resources.Localizer.GetString("panel.detail.high") + ":", "N/A", 0, 0));
+				DetailQuoteCell cell = new DetailQuoteCell(new DetailQuote("panel.detail.high", Charting.Localization2.Translate("panel.detail.high") + ":", "N/A", 0, 0));
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.low", Resources.Localizer.GetString("panel.detail.low") + ":", "N/A", 1, 0));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.low", Charting.Localization2.Translate("panel.detail.low") + ":", "N/A", 1, 0));
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.open", Resources.Localizer.GetString("panel.detail.open") + ":", "N/A", 2, 0));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.open", Charting.Localization2.Translate("panel.detail.open") + ":", "N/A", 2, 0));
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.bid", Resources.Localizer.GetString("panel.detail.bid") + ":", "N/A", 0, 1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.bid", Charting.Localization2.Translate("panel.detail.bid") + ":", "N/A", 0, 1));
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.ask", Resources.Localizer.GetString("panel.detail.ask") + ":", "N/A", 2, 1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.ask", Charting.Localization2.Translate("panel.detail.ask") + ":", "N/A", 2, 1));
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.spread", Resources.Localizer.GetString("panel.detail.spread") + ":", "N/A", 1, 1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.spread", Charting.Localization2.Translate("panel.detail.spread") + ":", "N/A", 1, 1));
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.LastTrade", Resources.Localizer.GetString("panel.detail.LastTrade") + ":", "N/A", 3, 0));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.LastTrade", Charting.Localization2.Translate("panel.detail.LastTrade") + ":", "N/A", 3, 0));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.change", Resources.Localizer.GetString("panel.detail.change") + ":", "N/A", 3, 1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.change", Charting.Localization2.Translate("panel.detail.change") + ":", "N/A", 3, 1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.last", Resources.Localizer.GetString("panel.detail.last") + ":", "N/A", 4, 0));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.last", Charting.Localization2.Translate("panel.detail.last") + ":", "N/A", 4, 0));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.close", Resources.Localizer.GetString("panel.detail.close") + ":", "N/A", 4, 1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.close", Charting.Localization2.Translate("panel.detail.close") + ":", "N/A", 4, 1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.volume", Resources.Localizer.GetString("panel.detail.volume") + ":", "N/A", 5, 0));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.volume", Charting.Localization2.Translate("panel.detail.volume") + ":", "N/A", 5, 0));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.sizeBid", Resources.Localizer.GetString("panel.detail.sizeBid") + ":", "N/A", 5, 1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.sizeBid", Charting.Localization2.Translate("panel.detail.sizeBid") + ":", "N/A", 5, 1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.BidSource", Resources.Localizer.GetString("panel.detail.BidSource") + ":", "N/A", -1, -1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.BidSource", Charting.Localization2.Translate("panel.detail.BidSource") + ":", "N/A", -1, -1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.sizeAsk", Resources.Localizer.GetString("panel.detail.sizeAsk") + ":", "N/A", 6, 0));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.sizeAsk", Charting.Localization2.Translate("panel.detail.sizeAsk") + ":", "N/A", 6, 0));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.AskSource", Resources.Localizer.GetString("panel.detail.AskSource") + ":", "N/A", -1, -1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.AskSource", Charting.Localization2.Translate("panel.detail.AskSource") + ":", "N/A", -1, -1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.LastSize", Resources.Localizer.GetString("panel.detail.LastSize") + ":", "N/A", 6, 1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.LastSize", Charting.Localization2.Translate("panel.detail.LastSize") + ":", "N/A", 6, 1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.LastSource", Resources.Localizer.GetString("panel.detail.LastSource") + ":", "N/A", -1, -1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.LastSource", Charting.Localization2.Translate("panel.detail.LastSource") + ":", "N/A", -1, -1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.IndAuctionPrice", Resources.Localizer.GetString("panel.detail.IndAuctionPrice") + ":", "N/A", 7, 1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.IndAuctionPrice", Charting.Localization2.Translate("panel.detail.IndAuctionPrice") + ":", "N/A", 7, 1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.SettlementPrice", Resources.Localizer.GetString("panel.detail.SettlementPrice") + ":", "N/A", 8, 0));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.SettlementPrice", Charting.Localization2.Translate("panel.detail.SettlementPrice") + ":", "N/A", 8, 0));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.PrevSettlementPrice", Resources.Localizer.GetString("panel.detail.PrevSettlementPrice") + ":", "N/A", 8, 1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.PrevSettlementPrice", Charting.Localization2.Translate("panel.detail.PrevSettlementPrice") + ":", "N/A", 8, 1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.TotalBuyQuantity", Resources.Localizer.GetString("panel.detail.TotalBuyQuantity") + ":", "N/A", 9, 1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.TotalBuyQuantity", Charting.Localization2.Translate("panel.detail.TotalBuyQuantity") + ":", "N/A", 9, 1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.TotalSellQuantity", Resources.Localizer.GetString("panel.detail.TotalSellQuantity") + ":", "N/A", 10, 0));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.TotalSellQuantity", Charting.Localization2.Translate("panel.detail.TotalSellQuantity") + ":", "N/A", 10, 0));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.LastTradedTime", Resources.Localizer.GetString("panel.detail.LastTradedTime") + ":", "N/A", 10, 1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.LastTradedTime", Charting.Localization2.Translate("panel.detail.LastTradedTime") + ":", "N/A", 10, 1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.LastUpdateTime", Resources.Localizer.GetString("panel.detail.LastUpdateTime") + ":", "N/A", 11, 0));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.LastUpdateTime", Charting.Localization2.Translate("panel.detail.LastUpdateTime") + ":", "N/A", 11, 0));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.AverageTradedPrice", Resources.Localizer.GetString("panel.detail.AverageTradedPrice") + ":", "N/A", 11, 1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.AverageTradedPrice", Charting.Localization2.Translate("panel.detail.AverageTradedPrice") + ":", "N/A", 11, 1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.Value", Resources.Localizer.GetString("panel.detail.Value") + ":", "N/A", 12, 0));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.Value", Charting.Localization2.Translate("panel.detail.Value") + ":", "N/A", 12, 0));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.HighLowLimit", Resources.Localizer.GetString("panel.detail.HighLowLimit") + ":", "N/A", 12, 1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.HighLowLimit", Charting.Localization2.Translate("panel.detail.HighLowLimit") + ":", "N/A", 12, 1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.FiftyTwoWeekHighPrice", Resources.Localizer.GetString("panel.detail.FiftyTwoWeekHighPrice") + ":", "N/A", 12, 1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.FiftyTwoWeekHighPrice", Charting.Localization2.Translate("panel.detail.FiftyTwoWeekHighPrice") + ":", "N/A", 12, 1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.FiftyTwoWeekLowPrice", Resources.Localizer.GetString("panel.detail.FiftyTwoWeekLowPrice") + ":", "N/A", 12, 1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.FiftyTwoWeekLowPrice", Charting.Localization2.Translate("panel.detail.FiftyTwoWeekLowPrice") + ":", "N/A", 12, 1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
 				cell = new DetailQuoteCell(new DetailQuote("VWAP+", "N/A", 13, 0)
@@ -316,37 +316,37 @@ namespace OrderEntry2
 				});
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.ReferencePrice", Resources.Localizer.GetString("panel.detail.ReferencePrice") + ":", "N/A", 14, 1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.ReferencePrice", Charting.Localization2.Translate("panel.detail.ReferencePrice") + ":", "N/A", 14, 1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.TradedValue", Resources.Localizer.GetString("panel.detail.TradedValue") + ":", "N/A", 15, 1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.TradedValue", Charting.Localization2.Translate("panel.detail.TradedValue") + ":", "N/A", 15, 1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.OffExchangeVolume", Resources.Localizer.GetString("panel.detail.OffExchangeVolume") + ":", "N/A", 16, 1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.OffExchangeVolume", Charting.Localization2.Translate("panel.detail.OffExchangeVolume") + ":", "N/A", 16, 1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.OffExchangeValue", Resources.Localizer.GetString("panel.detail.OffExchangeValue") + ":", "N/A", 17, 1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.OffExchangeValue", Charting.Localization2.Translate("panel.detail.OffExchangeValue") + ":", "N/A", 17, 1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.NormalMarketSize", Resources.Localizer.GetString("panel.detail.NormalMarketSize") + ":", "N/A", 18, 1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.NormalMarketSize", Charting.Localization2.Translate("panel.detail.NormalMarketSize") + ":", "N/A", 18, 1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.Limit.High", Resources.Localizer.GetString("panel.detail.Limit.High") + ":", "N/A", 19, 1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.Limit.High", Charting.Localization2.Translate("panel.detail.Limit.High") + ":", "N/A", 19, 1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.Limit.Low", Resources.Localizer.GetString("panel.detail.Limit.Low") + ":", "N/A", 20, 1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.Limit.Low", Charting.Localization2.Translate("panel.detail.Limit.Low") + ":", "N/A", 20, 1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.CurrentSession", Resources.Localizer.GetString("panel.detail.CurrentSession") + ":", "N/A", 21, 1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.CurrentSession", Charting.Localization2.Translate("panel.detail.CurrentSession") + ":", "N/A", 21, 1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.TradingStatus", Resources.Localizer.GetString("panel.detail.TradingStatus") + ":", "N/A", 22, 1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.TradingStatus", Charting.Localization2.Translate("panel.detail.TradingStatus") + ":", "N/A", 22, 1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.CBAuctionStart", Resources.Localizer.GetString("panel.detail.CBAuctionStart") + ":", "N/A", 23, 1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.CBAuctionStart", Charting.Localization2.Translate("panel.detail.CBAuctionStart") + ":", "N/A", 23, 1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.AuctionEndTime", Resources.Localizer.GetString("panel.detail.AuctionEndTime") + ":", "N/A", 24, 1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.AuctionEndTime", Charting.Localization2.Translate("panel.detail.AuctionEndTime") + ":", "N/A", 24, 1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
 			}
@@ -360,99 +360,99 @@ namespace OrderEntry2
 		{
 			ContextMenuStrip = new ChartActionToolStrip();
 			ContextMenuStrip.Renderer = Core2.MenuRenderer.Current2();
-			customizeMenuItem = new ToolStripMenuItem(Resources.Localizer.GetString("panel.detail.Customize"));
+			customizeMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.detail.Customize"));
 			customizeMenuItem.Click += OnCustomizeClick;
 			ContextMenuStrip.Items.Add(customizeMenuItem);
 			if (!optionsMode)
 			{
-				DetailQuoteCell cell = new DetailQuoteCell(new DetailQuote("panel.detail.last", Resources.Localizer.GetString("panel.detail.last") + ":", "N/A", 1, 0, ColouringModes.Previous));
+				DetailQuoteCell cell = new DetailQuoteCell(new DetailQuote("panel.detail.last", Charting.Localization2.Translate("panel.detail.last") + ":", "N/A", 1, 0, ColouringModes.Previous));
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.high", Resources.Localizer.GetString("panel.detail.high") + ":", "N/A", 0, 1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.high", Charting.Localization2.Translate("panel.detail.high") + ":", "N/A", 0, 1));
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.low", Resources.Localizer.GetString("panel.detail.low") + ":", "N/A", 0, 2));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.low", Charting.Localization2.Translate("panel.detail.low") + ":", "N/A", 0, 2));
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.open", Resources.Localizer.GetString("panel.detail.open") + ":", "N/A", 0, 0));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.open", Charting.Localization2.Translate("panel.detail.open") + ":", "N/A", 0, 0));
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.changePr", Resources.Localizer.GetString("panel.detail.change") + ":", "N/A", 1, 1, ColouringModes.Signed));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.changePr", Charting.Localization2.Translate("panel.detail.change") + ":", "N/A", 1, 1, ColouringModes.Signed));
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.volume", Resources.Localizer.GetString("panel.detail.volume") + ":", "N/A", 1, 2));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.volume", Charting.Localization2.Translate("panel.detail.volume") + ":", "N/A", 1, 2));
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.spread", Resources.Localizer.GetString("panel.detail.spread") + ":", "N/A", -1, -1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.spread", Charting.Localization2.Translate("panel.detail.spread") + ":", "N/A", -1, -1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.LastTrade", Resources.Localizer.GetString("panel.detail.LastTrade") + ":", "N/A", -1, -1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.LastTrade", Charting.Localization2.Translate("panel.detail.LastTrade") + ":", "N/A", -1, -1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.ETB", Resources.Localizer.GetString("panel.detail.ETB") + ":", "N/A", -1, -1, ColouringModes.Manual));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.ETB", Charting.Localization2.Translate("panel.detail.ETB") + ":", "N/A", -1, -1, ColouringModes.Manual));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.close", Resources.Localizer.GetString("panel.detail.close") + ":", "N/A", -1, -1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.close", Charting.Localization2.Translate("panel.detail.close") + ":", "N/A", -1, -1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.OpenInterest", Resources.Localizer.GetString("panel.detail.OpenInterest") + ":", "N/A", -1, -1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.OpenInterest", Charting.Localization2.Translate("panel.detail.OpenInterest") + ":", "N/A", -1, -1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.change", Resources.Localizer.GetString("panel.detail.change") + ":", "N/A", -1, -1, ColouringModes.Signed));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.change", Charting.Localization2.Translate("panel.detail.change") + ":", "N/A", -1, -1, ColouringModes.Signed));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.ask", Resources.Localizer.GetString("panel.detail.ask") + ":", "N/A", 1, 4));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.ask", Charting.Localization2.Translate("panel.detail.ask") + ":", "N/A", 1, 4));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.bid", Resources.Localizer.GetString("panel.detail.bid") + ":", "N/A", -1, -1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.bid", Charting.Localization2.Translate("panel.detail.bid") + ":", "N/A", -1, -1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.sizeBid", Resources.Localizer.GetString("panel.detail.sizeBid") + ":", "N/A", -1, -1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.sizeBid", Charting.Localization2.Translate("panel.detail.sizeBid") + ":", "N/A", -1, -1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.BidSource", Resources.Localizer.GetString("panel.detail.BidSource") + ":", "N/A", -1, -1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.BidSource", Charting.Localization2.Translate("panel.detail.BidSource") + ":", "N/A", -1, -1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.sizeAsk", Resources.Localizer.GetString("panel.detail.sizeAsk") + ":", "N/A", -1, -1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.sizeAsk", Charting.Localization2.Translate("panel.detail.sizeAsk") + ":", "N/A", -1, -1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.AskSource", Resources.Localizer.GetString("panel.detail.AskSource") + ":", "N/A", -1, -1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.AskSource", Charting.Localization2.Translate("panel.detail.AskSource") + ":", "N/A", -1, -1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.LastSize", Resources.Localizer.GetString("panel.detail.LastSize") + ":", "N/A", -1, -1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.LastSize", Charting.Localization2.Translate("panel.detail.LastSize") + ":", "N/A", -1, -1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.LastSource", Resources.Localizer.GetString("panel.detail.LastSource") + ":", "N/A", -1, -1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.LastSource", Charting.Localization2.Translate("panel.detail.LastSource") + ":", "N/A", -1, -1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.IndAuctionPrice", Resources.Localizer.GetString("panel.detail.IndAuctionPrice") + ":", "N/A", 3, 0));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.IndAuctionPrice", Charting.Localization2.Translate("panel.detail.IndAuctionPrice") + ":", "N/A", 3, 0));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.SettlementPrice", Resources.Localizer.GetString("panel.detail.SettlementPrice") + ":", "N/A", 3, 1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.SettlementPrice", Charting.Localization2.Translate("panel.detail.SettlementPrice") + ":", "N/A", 3, 1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.PrevSettlementPrice", Resources.Localizer.GetString("panel.detail.PrevSettlementPrice") + ":", "N/A", 3, 2));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.PrevSettlementPrice", Charting.Localization2.Translate("panel.detail.PrevSettlementPrice") + ":", "N/A", 3, 2));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.TotalBuyQuantity", Resources.Localizer.GetString("panel.detail.TotalBuyQuantity") + ":", "N/A", 4, 0));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.TotalBuyQuantity", Charting.Localization2.Translate("panel.detail.TotalBuyQuantity") + ":", "N/A", 4, 0));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.TotalSellQuantity", Resources.Localizer.GetString("panel.detail.TotalSellQuantity") + ":", "N/A", 4, 1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.TotalSellQuantity", Charting.Localization2.Translate("panel.detail.TotalSellQuantity") + ":", "N/A", 4, 1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.LastTradedTime", Resources.Localizer.GetString("panel.detail.LastTradedTime") + ":", "N/A", 4, 2));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.LastTradedTime", Charting.Localization2.Translate("panel.detail.LastTradedTime") + ":", "N/A", 4, 2));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.LastUpdateTime", Resources.Localizer.GetString("panel.detail.LastUpdateTime") + ":", "N/A", 4, 3));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.LastUpdateTime", Charting.Localization2.Translate("panel.detail.LastUpdateTime") + ":", "N/A", 4, 3));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.AverageTradedPrice", Resources.Localizer.GetString("panel.detail.AverageTradedPrice") + ":", "N/A", 5, 0));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.AverageTradedPrice", Charting.Localization2.Translate("panel.detail.AverageTradedPrice") + ":", "N/A", 5, 0));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.Value", Resources.Localizer.GetString("panel.detail.Value") + ":", "N/A", 5, 1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.Value", Charting.Localization2.Translate("panel.detail.Value") + ":", "N/A", 5, 1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.HighLowLimit", Resources.Localizer.GetString("panel.detail.HighLowLimit") + ":", "N/A", 5, 2));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.HighLowLimit", Charting.Localization2.Translate("panel.detail.HighLowLimit") + ":", "N/A", 5, 2));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.FiftyTwoWeekHighPrice", Resources.Localizer.GetString("panel.detail.FiftyTwoWeekHighPrice") + ":", "N/A", 5, 2));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.FiftyTwoWeekHighPrice", Charting.Localization2.Translate("panel.detail.FiftyTwoWeekHighPrice") + ":", "N/A", 5, 2));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.FiftyTwoWeekLowPrice", Resources.Localizer.GetString("panel.detail.FiftyTwoWeekLowPrice") + ":", "N/A", 5, 2));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.FiftyTwoWeekLowPrice", Charting.Localization2.Translate("panel.detail.FiftyTwoWeekLowPrice") + ":", "N/A", 5, 2));
 				cell.Quote.Visible = false;
 				items.Add(cell);
 				cell = new DetailQuoteCell(new DetailQuote("VWAP+", "N/A", 5, 3)
@@ -461,137 +461,137 @@ namespace OrderEntry2
 				});
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.ReferencePrice", Resources.Localizer.GetString("panel.detail.ReferencePrice") + ":", "N/A", 5, 3));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.ReferencePrice", Charting.Localization2.Translate("panel.detail.ReferencePrice") + ":", "N/A", 5, 3));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.TradedValue", Resources.Localizer.GetString("panel.detail.TradedValue") + ":", "N/A", -1, -1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.TradedValue", Charting.Localization2.Translate("panel.detail.TradedValue") + ":", "N/A", -1, -1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.OffExchangeVolume", Resources.Localizer.GetString("panel.detail.OffExchangeVolume") + ":", "N/A", -1, -1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.OffExchangeVolume", Charting.Localization2.Translate("panel.detail.OffExchangeVolume") + ":", "N/A", -1, -1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.OffExchangeValue", Resources.Localizer.GetString("panel.detail.OffExchangeValue") + ":", "N/A", -1, -1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.OffExchangeValue", Charting.Localization2.Translate("panel.detail.OffExchangeValue") + ":", "N/A", -1, -1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.NormalMarketSize", Resources.Localizer.GetString("panel.detail.NormalMarketSize") + ":", "N/A", -1, -1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.NormalMarketSize", Charting.Localization2.Translate("panel.detail.NormalMarketSize") + ":", "N/A", -1, -1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.Limit.High", Resources.Localizer.GetString("panel.detail.Limit.High") + ":", "N/A", -1, -1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.Limit.High", Charting.Localization2.Translate("panel.detail.Limit.High") + ":", "N/A", -1, -1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.Limit.Low", Resources.Localizer.GetString("panel.detail.Limit.Low") + ":", "N/A", -1, -1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.Limit.Low", Charting.Localization2.Translate("panel.detail.Limit.Low") + ":", "N/A", -1, -1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.CurrentSession", Resources.Localizer.GetString("panel.detail.CurrentSession") + ":", "N/A", -1, -1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.CurrentSession", Charting.Localization2.Translate("panel.detail.CurrentSession") + ":", "N/A", -1, -1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.TradingStatus", Resources.Localizer.GetString("panel.detail.TradingStatus") + ":", "N/A", -1, -1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.TradingStatus", Charting.Localization2.Translate("panel.detail.TradingStatus") + ":", "N/A", -1, -1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.CBAuctionStart", Resources.Localizer.GetString("panel.detail.CBAuctionStart") + ":", "N/A", -1, -1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.CBAuctionStart", Charting.Localization2.Translate("panel.detail.CBAuctionStart") + ":", "N/A", -1, -1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.AuctionEndTime", Resources.Localizer.GetString("panel.detail.AuctionEndTime") + ":", "N/A", -1, -1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.AuctionEndTime", Charting.Localization2.Translate("panel.detail.AuctionEndTime") + ":", "N/A", -1, -1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.RemainingQuantity", Resources.Localizer.GetString("panel.detail.RemainingQuantity") + ":", "N/A", -1, -1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.RemainingQuantity", Charting.Localization2.Translate("panel.detail.RemainingQuantity") + ":", "N/A", -1, -1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.RemainingQuantitySide", Resources.Localizer.GetString("panel.detail.RemainingQuantitySide") + ":", "N/A", -1, -1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.RemainingQuantitySide", Charting.Localization2.Translate("panel.detail.RemainingQuantitySide") + ":", "N/A", -1, -1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.LPPHighLow", Resources.Localizer.GetString("panel.detail.LPPHighLow") + ":", "N/A", -1, -1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.LPPHighLow", Charting.Localization2.Translate("panel.detail.LPPHighLow") + ":", "N/A", -1, -1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.Funding", Resources.Localizer.GetString("panel.detail.Funding") + ":", "N/A", -1, -1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.Funding", Charting.Localization2.Translate("panel.detail.Funding") + ":", "N/A", -1, -1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.Countdown", Resources.Localizer.GetString("panel.detail.Countdown") + ":", "N/A", -1, -1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.Countdown", Charting.Localization2.Translate("panel.detail.Countdown") + ":", "N/A", -1, -1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
 				return;
 			}
 			if (optionsMode)
 			{
-				DetailQuoteCell cell = new DetailQuoteCell(new DetailQuote("panel.detail.last", Resources.Localizer.GetString("panel.detail.last") + ":", "N/A", 0, 0, ColouringModes.Previous));
+				DetailQuoteCell cell = new DetailQuoteCell(new DetailQuote("panel.detail.last", Charting.Localization2.Translate("panel.detail.last") + ":", "N/A", 0, 0, ColouringModes.Previous));
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.ask", Resources.Localizer.GetString("panel.detail.ask") + ":", "N/A", 0, 1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.ask", Charting.Localization2.Translate("panel.detail.ask") + ":", "N/A", 0, 1));
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.bid", Resources.Localizer.GetString("panel.detail.bid") + ":", "N/A", 0, 2));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.bid", Charting.Localization2.Translate("panel.detail.bid") + ":", "N/A", 0, 2));
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.change", Resources.Localizer.GetString("panel.detail.change") + ":", "N/A", 0, 3, ColouringModes.Signed));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.change", Charting.Localization2.Translate("panel.detail.change") + ":", "N/A", 0, 3, ColouringModes.Signed));
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.volume", Resources.Localizer.GetString("panel.detail.volume") + ":", "N/A", 0, 4));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.volume", Charting.Localization2.Translate("panel.detail.volume") + ":", "N/A", 0, 4));
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.open", Resources.Localizer.GetString("panel.detail.open") + ":", "N/A", 1, 0));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.open", Charting.Localization2.Translate("panel.detail.open") + ":", "N/A", 1, 0));
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.high", Resources.Localizer.GetString("panel.detail.high") + ":", "N/A", 1, 1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.high", Charting.Localization2.Translate("panel.detail.high") + ":", "N/A", 1, 1));
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.low", Resources.Localizer.GetString("panel.detail.low") + ":", "N/A", 1, 2));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.low", Charting.Localization2.Translate("panel.detail.low") + ":", "N/A", 1, 2));
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.close", Resources.Localizer.GetString("panel.detail.close") + ":", "N/A", 1, 3));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.close", Charting.Localization2.Translate("panel.detail.close") + ":", "N/A", 1, 3));
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.LastTrade", Resources.Localizer.GetString("panel.detail.LastTrade") + ":", "N/A", 2, 1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.LastTrade", Charting.Localization2.Translate("panel.detail.LastTrade") + ":", "N/A", 2, 1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.spread", Resources.Localizer.GetString("panel.detail.spread") + ":", "N/A", 2, 1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.spread", Charting.Localization2.Translate("panel.detail.spread") + ":", "N/A", 2, 1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.sizeBid", Resources.Localizer.GetString("panel.detail.sizeBid") + ":", "N/A", 2, 1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.sizeBid", Charting.Localization2.Translate("panel.detail.sizeBid") + ":", "N/A", 2, 1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.BidSource", Resources.Localizer.GetString("panel.detail.BidSource") + ":", "N/A", 2, 1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.BidSource", Charting.Localization2.Translate("panel.detail.BidSource") + ":", "N/A", 2, 1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.sizeAsk", Resources.Localizer.GetString("panel.detail.sizeAsk") + ":", "N/A", 2, 2));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.sizeAsk", Charting.Localization2.Translate("panel.detail.sizeAsk") + ":", "N/A", 2, 2));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.AskSource", Resources.Localizer.GetString("panel.detail.AskSource") + ":", "N/A", 2, 2));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.AskSource", Charting.Localization2.Translate("panel.detail.AskSource") + ":", "N/A", 2, 2));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.OpenInterest", Resources.Localizer.GetString("panel.detail.OpenInterest") + ":", "N/A", 2, 3));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.OpenInterest", Charting.Localization2.Translate("panel.detail.OpenInterest") + ":", "N/A", 2, 3));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.LastSize", Resources.Localizer.GetString("panel.detail.LastSize") + ":", "N/A", 2, 3));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.LastSize", Charting.Localization2.Translate("panel.detail.LastSize") + ":", "N/A", 2, 3));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.LastSource", Resources.Localizer.GetString("panel.detail.LastSource") + ":", "N/A", 2, 3));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.LastSource", Charting.Localization2.Translate("panel.detail.LastSource") + ":", "N/A", 2, 3));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.IndAuctionPrice", Resources.Localizer.GetString("panel.detail.IndAuctionPrice") + ":", "N/A", 3, 0));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.IndAuctionPrice", Charting.Localization2.Translate("panel.detail.IndAuctionPrice") + ":", "N/A", 3, 0));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.SettlementPrice", Resources.Localizer.GetString("panel.detail.SettlementPrice") + ":", "N/A", 3, 1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.SettlementPrice", Charting.Localization2.Translate("panel.detail.SettlementPrice") + ":", "N/A", 3, 1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.PrevSettlementPrice", Resources.Localizer.GetString("panel.detail.PrevSettlementPrice") + ":", "N/A", 3, 2));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.PrevSettlementPrice", Charting.Localization2.Translate("panel.detail.PrevSettlementPrice") + ":", "N/A", 3, 2));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.TotalBuyQuantity", Resources.Localizer.GetString("panel.detail.TotalBuyQuantity") + ":", "N/A", 4, 0));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.TotalBuyQuantity", Charting.Localization2.Translate("panel.detail.TotalBuyQuantity") + ":", "N/A", 4, 0));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.TotalSellQuantity", Resources.Localizer.GetString("panel.detail.TotalSellQuantity") + ":", "N/A", 4, 1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.TotalSellQuantity", Charting.Localization2.Translate("panel.detail.TotalSellQuantity") + ":", "N/A", 4, 1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.LastTradedTime", Resources.Localizer.GetString("panel.detail.LastTradedTime") + ":", "N/A", 4, 2));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.LastTradedTime", Charting.Localization2.Translate("panel.detail.LastTradedTime") + ":", "N/A", 4, 2));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.LastUpdateTime", Resources.Localizer.GetString("panel.detail.LastUpdateTime") + ":", "N/A", 4, 3));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.LastUpdateTime", Charting.Localization2.Translate("panel.detail.LastUpdateTime") + ":", "N/A", 4, 3));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.AverageTradedPrice", Resources.Localizer.GetString("panel.detail.AverageTradedPrice") + ":", "N/A", 5, 0));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.AverageTradedPrice", Charting.Localization2.Translate("panel.detail.AverageTradedPrice") + ":", "N/A", 5, 0));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.Value", Resources.Localizer.GetString("panel.detail.Value") + ":", "N/A", 5, 1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.Value", Charting.Localization2.Translate("panel.detail.Value") + ":", "N/A", 5, 1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.HighLowLimit", Resources.Localizer.GetString("panel.detail.HighLowLimit") + ":", "N/A", 5, 2));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.HighLowLimit", Charting.Localization2.Translate("panel.detail.HighLowLimit") + ":", "N/A", 5, 2));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.RemainingQuantity", Resources.Localizer.GetString("panel.detail.RemainingQuantity") + ":", "N/A", -1, -1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.RemainingQuantity", Charting.Localization2.Translate("panel.detail.RemainingQuantity") + ":", "N/A", -1, -1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
-				cell = new DetailQuoteCell(new DetailQuote("panel.detail.RemainingQuantitySide", Resources.Localizer.GetString("panel.detail.RemainingQuantitySide") + ":", "N/A", -1, -1));
+				cell = new DetailQuoteCell(new DetailQuote("panel.detail.RemainingQuantitySide", Charting.Localization2.Translate("panel.detail.RemainingQuantitySide") + ":", "N/A", -1, -1));
 				cell.Quote.Visible = false;
 				items.Add(cell);
 			}
@@ -605,18 +605,18 @@ namespace OrderEntry2
 		{
 			if (customizeMenuItem != null)
 			{
-				customizeMenuItem.Text = Resources.Localizer.GetString("panel.detail.Customize");
+				customizeMenuItem.Text = Charting.Localization2.Translate("panel.detail.Customize");
 			}
 			if (items != null)
 			{
 				for (int i = 0; i < items.Count; i++)
 				{
-					items[i].Quote.Text = Resources.Localizer.GetString(items[i].Quote.Key) + ":";
+					items[i].Quote.Text = Charting.Localization2.Translate(items[i].Quote.Key) + ":";
 				}
 			}
 			if (renderer != null)
 			{
-				renderer.needRecacheBackground = true;
+				renderer.NeedsRedraw = true;
 			}
 		}
 
@@ -629,7 +629,7 @@ namespace OrderEntry2
 		{
 			Core2.AppContext.AppSession().AccountData.GetInstrumentCache().OnUpdateInstrumentEvent -= OnInstrumentUpdated;
 			Screens.MainForm.Instance.GuiTick6 -= OnGuiTick;
-			Core2.ChartHostRegistry.Unregister(renderer);
+			Core2.ChartPanelHost.Unregister(renderer);
 			renderer.Dispose();
 			if (items != null)
 			{
@@ -662,7 +662,7 @@ namespace OrderEntry2
 			downColor = Core2.AppContext2.Current2().ThemeColors.Colors.TableValueDownForeColor;
 			if (renderer != null)
 			{
-				renderer.needRecacheBackground = true;
+				renderer.NeedsRedraw = true;
 			}
 		}
 
@@ -766,7 +766,7 @@ namespace OrderEntry2
 				}
 				if (renderer != null)
 				{
-					renderer.needRecacheBackground = true;
+					renderer.NeedsRedraw = true;
 				}
 			}
 			catch (Exception e)
@@ -788,13 +788,13 @@ namespace OrderEntry2
 					com.TalnoNor.Trading.cache.Account account = PrimaryAccount;
 					if (account == null)
 					{
-						account = Core2.AppContext.AppSession().AccountData.GetAccountsRegister().GetDefaultAccount();
+						account = Core2.AppContext.AppSession().AccountData.GetAccountCache().GetDefaultAccount();
 					}
-					SessionSettings settings = Core2.AppContext.AppSession().GetSessionSettings();
-					bool isBank = settings.ShowLots; // the sizes' showLots flag (strLastSize/strBidSize/strAskSize): sizes in lots
+					SessionSettings settings = Core2.AppContext.AppSession().GetSettings();
+					bool isBank = settings.IsQuantityInLots; // the sizes' showLots flag (strLastSize/strBidSize/strAskSize): sizes in lots
 					// The last-message time shows "N/A" until a message has arrived (the
 					// DateTime.MinValue case).
-					string result = (instrument.Level1.getLastMessageTime != DateTime.MinValue) ? settings.ConvertToLocalTime(instrument.Level1.getLastMessageTime, ((CachedInstrument)instrument).DataCache).ToLongTimeString() : "N/A";
+					string result = (instrument.Level1.getLastMessageTime != DateTime.MinValue) ? settings.ToLocalTime(instrument.Level1.getLastMessageTime, ((CachedInstrument)instrument).DataCache).ToLongTimeString() : "N/A";
 					Dictionary<string, string> dictionary = new Dictionary<string, string>
 					{
 						{
@@ -839,7 +839,7 @@ namespace OrderEntry2
 						},
 						{
 							"panel.detail.spread",
-							(instrument.Level1.strSpread(account, out convertedValue) != Resources.Localizer.GetString("general.N_A")) ? (instrument.Level1.strSpread(account, out convertedValue) + " " + Resources.Localizer.GetString("panel.watchlist.cell.ticks")) : "N/A"
+							(instrument.Level1.strSpread(account, out convertedValue) != Charting.Localization2.Translate("general.N_A")) ? (instrument.Level1.strSpread(account, out convertedValue) + " " + Charting.Localization2.Translate("panel.watchlist.cell.ticks")) : "N/A"
 						},
 						{
 							"panel.detail.IndAuctionPrice",
@@ -1302,7 +1302,7 @@ namespace OrderEntry2
 		{
 			if (renderer != null)
 			{
-				renderer.needRecacheBackground = true;
+				renderer.NeedsRedraw = true;
 			}
 		}
 
@@ -1459,7 +1459,7 @@ namespace OrderEntry2
 			Graphics graphics = e.Graphics;
 			IntPtr hdc = graphics.GetHdc();
 			IntPtr hdcSrc = Core2.ChartHostRegistry.CreateCompatibleDC(hdc);
-			Assets.NativeGdi.SelectObject(hdcSrc, renderer.BackBuffer);
+			Assets.NativeGdi.SelectObject(hdcSrc, renderer.BitmapHandle);
 			Core2.ChartHostRegistry.BitBlt(hdc, 0, 0, controlWidth, controlHeight, hdcSrc, 0, 0, Core2.ChartHostRegistry.TernaryRasterOperations.SRCCOPY);
 			Core2.ChartHostRegistry.DeleteDC(hdcSrc);
 			graphics.ReleaseHdc(hdc);
@@ -1638,7 +1638,7 @@ namespace OrderEntry2
 		{
 			if (!IsEditMode && renderer != null)
 			{
-				renderer.needRecacheBackground = true;
+				renderer.NeedsRedraw = true;
 			}
 		}
 
@@ -1657,7 +1657,7 @@ namespace OrderEntry2
 				if (controlWidth > 0 && controlHeight > 0 && renderer != null)
 				{
 					renderer.SetSize(controlWidth, controlHeight);
-					renderer.needRecacheBackground = true;
+					renderer.NeedsRedraw = true;
 				}
 				base.OnResize(e);
 				int num = 0;
@@ -2020,7 +2020,7 @@ namespace OrderEntry2
 							catch (Exception)
 							{
 							}
-							DetailQuoteCell cell = new DetailQuoteCell(new DetailQuote(text, Resources.Localizer.GetString(text) + ":", "N/A", row, column)
+							DetailQuoteCell cell = new DetailQuoteCell(new DetailQuote(text, Charting.Localization2.Translate(text) + ":", "N/A", row, column)
 							{
 								Rule = rule,
 								Mode = mode
@@ -2076,7 +2076,7 @@ namespace OrderEntry2
 				selectedItem = GetItemAt(e.Location);
 				if (renderer != null)
 				{
-					renderer.needRecacheBackground = true;
+					renderer.NeedsRedraw = true;
 				}
 				UpdateCheckBoxes(isVisible: true);
 			}
@@ -2104,7 +2104,7 @@ namespace OrderEntry2
 				}
 				if (renderer != null)
 				{
-					renderer.needRecacheBackground = true;
+					renderer.NeedsRedraw = true;
 				}
 				UpdateCheckBoxes(isVisible: true);
 			}

@@ -264,7 +264,7 @@ namespace OrderEntry2
                 return;
             }
 
-            TooltipManager.Current2().ShowToolTip(this, toolTip, false, false);
+            TooltipManager.Current2().SetToolTip(this, toolTip, false, false);
             currentToolTip = toolTip;
         }
 
@@ -311,7 +311,7 @@ namespace OrderEntry2
                 var toolbarButton = item.Tag as DrawingToolbarButton;
                 if (toolbarButton != null)
                 {
-                    item.ToolTipText = Localizer.GetString(toolbarButton.TooltipKey);
+                    item.ToolTipText = Localization2.Translate(toolbarButton.TooltipKey);
                 }
             }
         }
@@ -369,7 +369,7 @@ namespace OrderEntry2
             }
 
             // Group buttons show no tooltip, since their popup lists the tools by name.
-            SetToolTip(child.IsGroup ? string.Empty : Localizer.GetString(child.TooltipKey));
+            SetToolTip(child.IsGroup ? string.Empty : Localization2.Translate(child.TooltipKey));
         }
 
         private void OnButtonMouseLeave(object sender, EventArgs e)

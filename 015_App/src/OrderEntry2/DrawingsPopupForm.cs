@@ -80,7 +80,7 @@ namespace OrderEntry2
 
             // The widest text seen since ShowFor sets the popup width, so the width can grow while
             // open but never shrinks until the next ShowFor.
-            var text = Localizer.GetString(item.TooltipKey);
+            var text = Localization2.Translate(item.TooltipKey);
             var textSize = gr.MeasureString(text, AppContext2.Current2().GetFonts().GetDefaultFont());
             if (textSize.Width > maxTextWidth)
             {

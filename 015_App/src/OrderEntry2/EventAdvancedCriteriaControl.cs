@@ -64,10 +64,10 @@ namespace OrderEntry2
         /// </summary>
         public void UpdateCheckBoxLabels()
         {
-            tradingCB.Text = Resources.Localizer.GetString("panel.EventLog.selector.trading");
-            exceptionCB.Text = Resources.Localizer.GetString("panel.EventLog.selector.exception");
-            systemCB.Text = Resources.Localizer.GetString("panel.EventLog.selector.system");
-            updaterCB.Text = Resources.Localizer.GetString("panel.EventLog.selector.updater");
+            tradingCB.Text = Charting.Localization2.Translate("panel.EventLog.selector.trading");
+            exceptionCB.Text = Charting.Localization2.Translate("panel.EventLog.selector.exception");
+            systemCB.Text = Charting.Localization2.Translate("panel.EventLog.selector.system");
+            updaterCB.Text = Charting.Localization2.Translate("panel.EventLog.selector.updater");
         }
 
         private void OnCheckBoxCheckedChanged(object sender, EventArgs e)

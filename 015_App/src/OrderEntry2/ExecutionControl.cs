@@ -111,8 +111,8 @@ namespace OrderEntry2
 
         public void Localize()
         {
-            labewelroTolgorithm.Text = Localizer.GetString("controls.ExecutionControl.OrderAlgorithm");
-            labelOwner.Text = Localizer.GetString("controls.ExecutionControl.OnBehalfOf");
+            labewelroTolgorithm.Text = Charting.Localization2.Translate("controls.ExecutionControl.OrderAlgorithm");
+            labelOwner.Text = Charting.Localization2.Translate("controls.ExecutionControl.OnBehalfOf");
             if (comboOwner != null)
             {
                 // The owner entry whose value is -1 carries the "not selected" text; it is found
@@ -120,7 +120,7 @@ namespace OrderEntry2
                 ComboItem item = comboOwner.Items.OfType<ComboItem>().FirstOrDefault(x => object.Equals(x.value, -1));
                 if (item != null)
                 {
-                    item.Text = Localizer.GetString("controls.ExecutionControl.NotSelected");
+                    item.Text = Charting.Localization2.Translate("controls.ExecutionControl.NotSelected");
                 }
             }
         }

@@ -93,7 +93,7 @@ namespace OrderEntry2
         /// </summary>
         public void SetSelectedAccount(Account selectedAccount)
         {
-            accountLookup.AddItems(Core2.AppContext.AppSession().AccountData.GetAccountsRegister().GetFilteredAccounts(true, true, false), false, selectedAccount, true);
+            accountLookup.AddItems(Core2.AppContext.AppSession().AccountData.GetAccountCache().GetFilteredAccounts(true, true, false), false, selectedAccount, true);
         }
 
         private void InitializeControls()
@@ -450,7 +450,7 @@ namespace OrderEntry2
         /// </summary>
         private void UpdateRegion()
         {
-            using (GraphicsPath path = AppContext2.CreateRoundedPath(ClientRectangle, 7, AppHost.TextAnchor.All, true))
+            using (GraphicsPath path = AppHost.AppContext2.CreateRoundedPath(ClientRectangle, 7, AppHost.TextAnchor.All, true))
             {
                 Region = new Region(path);
             }
@@ -518,7 +518,7 @@ namespace OrderEntry2
             {
                 if (image != null)
                 {
-                    Rectangle dstRect = AppContext2.CenterRectangle(buttonRect, image.Size);
+                    Rectangle dstRect = App.Runtime.ThemeManager.CenterImageRect(buttonRect, image.Size);
                     dstRect.Offset(-4, 0);
                     gr.DrawImageUnscaledAndClipped(image, dstRect);
                 }
@@ -544,8 +544,8 @@ namespace OrderEntry2
         {
             com.TalnoNor.Trading.ThemeColors colors = AppContext2.Current2().ThemeColors.Colors;
 
-            NormalBrush = BrushFactory.ToColor(colors.AppWindow_BackgroundColor);
-            CheckedBrush = BrushFactory.ToColor(colors.SlidingPanel_BackgroundColor);
+            NormalBrush = BrushFactory.CreateSolidBrush(colors.AppWindow_BackgroundColor);
+            CheckedBrush = BrushFactory.CreateSolidBrush(colors.SlidingPanel_BackgroundColor);
         }
 
         public virtual void Localize()

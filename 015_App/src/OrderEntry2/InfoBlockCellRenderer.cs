@@ -34,7 +34,7 @@ namespace OrderEntry2
         {
             var theme = Core2.AppContext2.Current2().ThemeColors;
             infoIcon = theme.GetBitmap("components.advanced_symbol_lookup.info_icon_default.png", false);
-            textBrush = BrushFactory.ToColor(theme.Colors.TableForeColor);
+            textBrush = BrushFactory.CreateSolidBrush(theme.Colors.TableForeColor);
         }
 
         public override void DrawCell(Graphics gr, CellPaintEventArgs ev)
@@ -136,7 +136,7 @@ namespace OrderEntry2
         private Rectangle GetIconBounds(TableRow row)
         {
             var titleCell = row.Cells[0, true].Bounds;
-            titleCell.Inflate(-row.Table.CellPadding, 0);
+            titleCell.Inflate(-row.Table.SpacingWidth, 0);
             var titleColumn = 0;
             object valueUnused;
             var title = ((QuickTableRow)row.Item).getColumnLabel(titleColumn, out valueUnused);

@@ -154,7 +154,7 @@ namespace OrderEntry2
                     // of a formatted number.
                     if (instrument == null || double.IsNaN(d))
                     {
-                        return Localizer.GetString("general.N_A");
+                        return Charting.Localization2.Translate("general.N_A");
                     }
 
 					return instrument.formatPrice(d, true);

@@ -365,7 +365,7 @@ namespace OrderEntry2
                 }
 
                 // Shrinking by the pen width keeps the right and bottom stroke inside the overlay.
-                AppHost.AppContext2.DrawRoundedRectangle(e.Graphics, br, pen, new Rectangle(rect.X, rect.Y, rect.Width - (int)pen.Width, rect.Height - (int)pen.Width), (Image)null, AdvancedButtonGroupLocation.Single, true, 7);
+                AppHost.AppContext2.DrawButtonRect(e.Graphics, br, pen, new Rectangle(rect.X, rect.Y, rect.Width - (int)pen.Width, rect.Height - (int)pen.Width), (Image)null, AdvancedButtonGroupLocation.Single, true, 7);
                 SolidBrush brush = (_customLabelBrush != null) ? _customLabelBrush : AppContext2.Current2().ThemeColors.Brushes.GetBlackBrush();
                 e.Graphics.DrawString(LabelText, this.LabelFont, brush, 3 + this._textOffset, this._labeledControl.TopTextOffset);
                 if (_border)
@@ -398,11 +398,11 @@ namespace OrderEntry2
         {
             if (panelBorder != null)
             {
-                ToolTipManager.Current2().SetToolTip(panelBorder, toolTip, false, false);
+                ToolTipManager.Current().SetToolTip(panelBorder, toolTip, false, false);
             }
             if (_pictureBox != null)
             {
-                ToolTipManager.Current2().SetToolTip(_pictureBox, toolTip, false, false);
+                ToolTipManager.Current().SetToolTip(_pictureBox, toolTip, false, false);
             }
         }
 

@@ -30,7 +30,7 @@ namespace OrderEntry2
             // Passing false disables the input, body and button panels, so nothing can be edited
             // or re-sent until the result handler re-enables them.
             SetBlockSendingEmail(false);
-            Text = Resources.Localizer.GetString("screen.email.sending");
+            Text = Charting.Localization2.Translate("screen.email.sending");
             // Each box is split on ';' as typed, so entries keep any surrounding spaces.
             string[] mailTo = addressTextBox.Text.Split(';');
             string[] mailCopy = copyToTextBox.Text.Split(';');
@@ -56,7 +56,7 @@ namespace OrderEntry2
             ms.Subject = subjectTextBox.Text;
             ms.Body = richTextBox.Text;
             ms.Callback = new global::Charting.MailSenderCallback(OnSuccessResultHandler);
-            global::Charting.SmtpMailer.Current2().SendMail(ms);
+            global::Charting.SmtpMailer.Current2().QueueMessage(ms);
         }
 
         /// <summary>
@@ -86,8 +86,8 @@ namespace OrderEntry2
                 // This re-enables the panels that were disabled when sending started.
                 SetBlockSendingEmail(true);
                 RssManagement.MessageDisplay.ShowSendResult(table,
-                Resources.Localizer.GetString("screen.email.success"),
-                Resources.Localizer.GetString("screen.email.info"));
+                Charting.Localization2.Translate("screen.email.success"),
+                Charting.Localization2.Translate("screen.email.info"));
             }
         }
 
@@ -129,14 +129,14 @@ namespace OrderEntry2
         /// </summary>
         public void Localize()
         {
-            addressLabel.Text = Resources.Localizer.GetString("screen.email.address");
-            copyToLabel.Text = Resources.Localizer.GetString("screen.email.copy");
-            subjectLabel.Text = Resources.Localizer.GetString("screen.email.subject");
-            addressTextBox.WatermarkText = Resources.Localizer.GetString("screen.email.email.watermark");
-            copyToTextBox.WatermarkText = Resources.Localizer.GetString("screen.email.copy.watermark");
-            subjectTextBox.WatermarkText = Resources.Localizer.GetString("screen.email.subject.watermark");
-            sendButton.Text = Resources.Localizer.GetString("screen.email.send");
-            cancelButton.Text = Resources.Localizer.GetString("screen.email.cancel");
+            addressLabel.Text = Charting.Localization2.Translate("screen.email.address");
+            copyToLabel.Text = Charting.Localization2.Translate("screen.email.copy");
+            subjectLabel.Text = Charting.Localization2.Translate("screen.email.subject");
+            addressTextBox.WatermarkText = Charting.Localization2.Translate("screen.email.email.watermark");
+            copyToTextBox.WatermarkText = Charting.Localization2.Translate("screen.email.copy.watermark");
+            subjectTextBox.WatermarkText = Charting.Localization2.Translate("screen.email.subject.watermark");
+            sendButton.Text = Charting.Localization2.Translate("screen.email.send");
+            cancelButton.Text = Charting.Localization2.Translate("screen.email.cancel");
         }
 
         /// <summary>

@@ -184,7 +184,7 @@ namespace OrderEntry2
                             // In lots mode the raw quantity is shown; otherwise it is lots times
                             // LotSize, done in decimal so products like 3 × 0.1 do not pick up
                             // binary rounding noise before going back to double.
-                            return (Calculations.IsLotsMode == true) ? accountItem.GetQuantity() : (double)((decimal)accountItem.GetQuantity() * (decimal)accountItem.GetInstrument().LotSize);
+                            return (SessionSettings.IsQuantityInLots == true) ? accountItem.GetQuantity() : (double)((decimal)accountItem.GetQuantity() * (decimal)accountItem.GetInstrument().LotSize);
                         }
                         return accountItem.GetQuantity();
                     }
@@ -197,7 +197,7 @@ namespace OrderEntry2
                         if (accountItem.GetInstrument() != null)
                         {
                             // Same lots-versus-units rule as the Qty column, applied to the cap.
-                            return (Calculations.IsLotsMode == true) ? accountItem.MaxQuantity : (double)((decimal)accountItem.MaxQuantity * (decimal)accountItem.GetInstrument().LotSize);
+                            return (SessionSettings.IsQuantityInLots == true) ? accountItem.MaxQuantity : (double)((decimal)accountItem.MaxQuantity * (decimal)accountItem.GetInstrument().LotSize);
                         }
                         return accountItem.MaxQuantity;
                     }
@@ -304,7 +304,7 @@ namespace OrderEntry2
                     // Qty reuses the already converted value from getValue and formats it by the
                     // instrument, so lots mode decides both the number and its format.
                     if (accountItem.GetInstrument() != null)
-                        return PriceFormatter.FormatVolume(accountItem.GetInstrument(), (double)o, Calculations.IsLotsMode, Utils.QuantityFormat);
+                        return PriceFormatter.FormatVolume(accountItem.GetInstrument(), (double)o, SessionSettings.IsQuantityInLots, Utils.QuantityFormat);
 
                     return o.ToString();
 
@@ -332,7 +332,7 @@ namespace OrderEntry2
                     {
                         // No asset balance gives 0, formatted with the account's default asset
                         // balance.
-                        value = accountItem.AssetBalance?.AvailableFunds ?? 0d;
+                        value = accountItem.AssetBalance?.AvailableMargin ?? 0d;
                         if (accountItem.AssetBalance == null)
                             return accountItem.GetAccount().assetBalanceDefault.formatTruncatePrice(value);
                         return accountItem.AssetBalance.formatTruncatePrice(value);
@@ -386,7 +386,7 @@ namespace OrderEntry2
 
                 case ColumnFeeType:
                     if (accountItem != null && accountItem.GetAccount() != null)
-                        return Resources.Localizer.GetString(accountItem.ManagementFeeType.ToString());
+                        return Charting.Localization2.Translate(accountItem.ManagementFeeType.ToString());
                     return "";
 
                 case ColumnManagementFee:
@@ -874,7 +874,7 @@ namespace OrderEntry2
         /// <param name="column">Column.</param>
         protected virtual string GetHeaderColumnLabel(int column)
         {
-            return Resources.Localizer.GetString(GetHeaderValue(column));
+            return Charting.Localization2.Translate(GetHeaderValue(column));
         }
         public bool IsVisible { get { return isVisible; } set { isVisible = value; } }
     }

@@ -72,7 +72,7 @@ namespace OrderEntry2
 		public 	GAIB	SelectedInstrument
 		{
 			get { return ((IInstrumentView)infoPresenter).Instrument; }
-			set { infoPresenter.SetInstrument(value); }
+			set { infoPresenter.TryApplyInstrument(value); }
 		}
 
 		/// <summary>
@@ -192,7 +192,7 @@ namespace OrderEntry2
 		{
 			if(this.tableView != null)
 			{
-				this.tableView.IsColumnMoveEnable = true;
+				this.tableView.AllowColumnReorder = true;
 				this.tableView.IsPureSorting      = true;
 				this.tableView.ClickToColumn      = true;
 				this.tableView.AllowReorder       = true;
@@ -204,7 +204,7 @@ namespace OrderEntry2
 					if(i != 9)
 					{
 						tableView.tableColumns[i].CalcBestColumnWidth  = true;
-						tableView.tableColumns[i].Aggregation = TotalAggregation.None;
+						tableView.tableColumns[i].TotalType = TotalAggregation.None;
 					}
 				}
 				tableView.tableColumns[0].Width = 50;
@@ -265,8 +265,8 @@ namespace OrderEntry2
 				{
 					if (row.Item != null && row.Cells[6, true].Style != null)
 					{
-						row.Cells[6, true].Style.Icon = removeIcon;
-						row.Cells[6, true].Style.HoverIcon = removeHoverIcon;
+						row.Cells[6, true].Style.Image = removeIcon;
+						row.Cells[6, true].Style.HoverImage = removeHoverIcon;
 					}
 				}
 			}
@@ -304,7 +304,7 @@ namespace OrderEntry2
 					// An account login that the session does not know is assigned a null account.
 					// RefreshRow then disables such a member and locks its checkbox.
 					Mgr.GetAccounts()[ i ].SetAccount(accs.ContainsKey(Mgr.GetAccounts()[i].GetAccountLogin())?accs[Mgr.GetAccounts()[i].GetAccountLogin()]:null);
-					MamAccountItem item_acc_member = new MamAccountItem( Mgr.GetAccounts()[ i ], Core2.AppContext.AppSession().GetInstrumentNameResolver() );
+					MamAccountItem item_acc_member = new MamAccountItem( Mgr.GetAccounts()[ i ], Core2.AppContext.AppSession().GetSettings() );
 					RefreshRow(item_acc_member);
 				}
 
@@ -339,7 +339,7 @@ namespace OrderEntry2
 
 				if(accountMember.AccountItem.GetAccount() == null)
 				{
-					row.Cells[0, true].Disabled = true;
+					row.Cells[0, true].IsEnabled = true;
 				}
 			}
 			catch(Exception ex)
@@ -400,28 +400,28 @@ namespace OrderEntry2
 					{
 						case 0: // Checkbox
 							el = new CellStyle();
-							el.EditorType = 4;
+							el.Kind = 4;
 							break;
 						// The quantity editor accepts 0.01 to 1000 in 0.01 steps. A value of zero
 						// or below is still flagged by RecalculateMargin as a wrong quantity.
 						case 5: // Количество
 							el = new CellStyle();
-							el.EditorType = 1;
-							el.MaxValue = 1000.0M;
-							el.MinValue = 0.01M;
+							el.Kind = 1;
+							el.Maximum = 1000.0M;
+							el.Minimum = 0.01M;
 							el.DecimalPlaces = 2;
 							el.Increment = 0.01M;
 							break;
 						case 15:
 							el = new CellStyle();
-							el.EditorType = 174;
-							el.Icon = removeIcon;
-							el.HoverIcon = removeHoverIcon;
+							el.Kind = 174;
+							el.Image = removeIcon;
+							el.HoverImage = removeHoverIcon;
 							break;
 					}
 
 					if (el != null) {
-						row.Cells[i, true].Disabled = (!custom);
+						row.Cells[i, true].IsEnabled = (!custom);
 						row.Cells[i, true].Style = el;
 					}
 				}
@@ -490,12 +490,12 @@ namespace OrderEntry2
 										// diff is the available funds minus the funds after the
 										// trade. For example, 1000 available and 700 after the
 										// trade gives 300.
-										double diff = accountMember.AccountItem.AccountState.AvailableFunds - finInst;
+										double diff = accountMember.AccountItem.AccountState.AvailableMargin - finInst;
 										// When the enabling cost is zero, the values from the
 										// previous calculation stay in place.
 										if (del.CostForEnabling != 0d)
 										{
-											accountMember.AccountItem.MarginRequired = del.CostForEnabling;
+											accountMember.AccountItem.InitialMargin = del.CostForEnabling;
 											accountMember.AccountItem.MarginReleased = del.CostForDisabling;
 
 											accountMember.AccountItem.FundsAfterTrade = finInst;
@@ -504,7 +504,7 @@ namespace OrderEntry2
 									}
 									else
 									{
-										accountMember.AccountItem.MarginRequired   = 0;
+										accountMember.AccountItem.InitialMargin   = 0;
 										accountMember.AccountItem.MarginReleased   = 0;
 										accountMember.AccountItem.FundsDifference  = 0;
 										accountMember.AccountItem.FundsAfterTrade = 0;
@@ -521,9 +521,9 @@ namespace OrderEntry2
 									// Accounts with the FUNCTION_DO_NOT_MARGIN module forbidden
 									// skip the margin and negative-funds checks. The quantity
 									// check still applies to them.
-									bool checkDenyModule = !Core2.AppContext.AppSession().AccountData.IsModuleForbidden("FUNCTION_DO_NOT_MARGIN", account);
+									bool checkDenyModule = !Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_DO_NOT_MARGIN", account);
 									accountGroup.ActiveCount++;
-									if (checkDenyModule == true && accountMember.AccountItem.AccountState != null && accountMember.AccountItem.MarginRequired > accountMember.AccountItem.AccountState.AvailableFunds)
+									if (checkDenyModule == true && accountMember.AccountItem.AccountState != null && accountMember.AccountItem.InitialMargin > accountMember.AccountItem.AccountState.AvailableMargin)
 									{
 										row.Cells[11, true].BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.TableValueRedBackColor;
 										accountMember.AccountItem.HasError = true;
@@ -586,7 +586,7 @@ namespace OrderEntry2
 									// ErrorCount drives the warning panel. It counts rows, not
 									// problems, so a row with three errors adds one.
 									accountGroup.ErrorCount++;
-									accountMember.AccountItem.ErrorText = Resources.Localizer.GetString(errorMessageTooltip);
+									accountMember.AccountItem.ErrorText = Localization2.Translate(errorMessageTooltip);
 								}
 								else
 								{
@@ -605,7 +605,7 @@ namespace OrderEntry2
 				// without a linked account.
 				for(int i = 0; i < tableView.Rows.Count; i++)
 				{
-					tableView.Rows[i].Cells[0, true].Disabled = accountGroup.HasTypeMismatch;
+					tableView.Rows[i].Cells[0, true].IsEnabled = accountGroup.HasTypeMismatch;
 				}
 
 				CalcWarningPanelText();
@@ -636,7 +636,7 @@ namespace OrderEntry2
 		{
 			bool useAccountCurrency = true; // if all accounts currencies are equal
 			Asset commonAccountCurrency = null;
-			MamAccountItem gridSelectedAccount = tableView.SelectedItem as MamAccountItem;
+			MamAccountItem gridSelectedAccount = tableView.CurrentItem as MamAccountItem;
 
 			List<MamAccountItem> visibleMamAccounts = tableView.Rows
 				.Where(row => row.IsVisible)
@@ -657,7 +657,7 @@ namespace OrderEntry2
 					else if (commonAccountCurrency != visibleItem.AccountItem.AccountState?.Asset)
 					{
 						useAccountCurrency = false;
-						commonAccountCurrency = Core2.AppContext.AppSession().AccountData.DCache.GetBaseCurrency();
+						commonAccountCurrency = Core2.AppContext.AppSession().AccountData.DCache.GetBaseAsset();
 					}
 				}
 			}
@@ -767,7 +767,7 @@ namespace OrderEntry2
 				{
 					// Only a checkbox change alters which accounts are in the group. A quantity
 					// edit does not need the collection rebuilt.
-					accountGroup.UpdateAccountsCollection();
+					accountGroup.RaiseRecalculated();
 				}
 			}
 		}
@@ -961,7 +961,7 @@ namespace OrderEntry2
 		internal void RemoveUnknownAccounts()
 		{
 			var allAccounts = Core2.AppContext.AppSession().AccountData.GetAccounts().Values.ToList();
-			Core2.AppContext.AppSession().AccountData.GetGroupSettings().GetGroups().ForEach(group => group.GetAccounts().RemoveAll(accountInGroup => !allAccounts.Any(account => account.AccountLogin == accountInGroup.GetAccountLogin())));
+			Core2.AppContext.AppSession().AccountData.GetGroupManager().GetGroups().ForEach(group => group.GetAccounts().RemoveAll(accountInGroup => !allAccounts.Any(account => account.AccountLogin == accountInGroup.GetAccountLogin())));
 		}
 
 		protected override void Dispose(bool disposing)

@@ -126,27 +126,27 @@ namespace OrderEntry2
             ChartActionToolStrip toolStrip = parentPanel.PopupMenu;
             ((ToolStripDropDown)toolStrip).Opening += new CancelEventHandler(this.OnMenuOpening);
             ((ToolStrip)toolStrip).Renderer = (ToolStripRenderer)global::App.Runtime.ThemedMenuRenderer.Instance;
-            this.createGroupMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.MamManagerCtrl.menu.CreateGroup"));
+            this.createGroupMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.MamManagerCtrl.menu.CreateGroup"));
             ToolStripMenuItem createGroupItem = this.createGroupMenuItem;
             createGroupItem.Click += new EventHandler(this.OnCreateGroup);
             ((ToolStrip)toolStrip).Items.Add(createGroupItem);
-            this.deleteGroupMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.MamManagerCtrl.menu.Delete"));
+            this.deleteGroupMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.MamManagerCtrl.menu.Delete"));
             ToolStripMenuItem deleteGroupItem = this.deleteGroupMenuItem;
             deleteGroupItem.Click += new EventHandler(this.OnDeleteGroups);
             ((ToolStrip)toolStrip).Items.Add(deleteGroupItem);
-            this.addAccountMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.MamManagerCtrl.menu.AddAccount"));
+            this.addAccountMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.MamManagerCtrl.menu.AddAccount"));
             ToolStripMenuItem addAccountItem = this.addAccountMenuItem;
             addAccountItem.Click += new EventHandler(this.OnAddAccounts);
             ((ToolStrip)toolStrip).Items.Add(addAccountItem);
-            this.deleteAccountMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.MamManagerCtrl.menu.Delete"));
+            this.deleteAccountMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.MamManagerCtrl.menu.Delete"));
             ToolStripMenuItem deleteAccountItem = this.deleteAccountMenuItem;
             deleteAccountItem.Click += new EventHandler(this.OnDeleteAccounts);
             ((ToolStrip)toolStrip).Items.Add(deleteAccountItem);
             // The menu text is passed through Localizer.GetString twice, so the localized text is
             // used as a second key.
-            ToolStripMenuItem viewMenuItem = new ToolStripMenuItem(Localizer.GetString(Localizer.GetString("panel.MamManagerCtrl.menu.View")));
+            ToolStripMenuItem viewMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate(Charting.Localization2.Translate("panel.MamManagerCtrl.menu.View")));
             ((ToolStrip)toolStrip).Items.Add(viewMenuItem);
-            this.orderEntryMenuItem = new ToolStripMenuItem(Localizer.GetString(Localizer.GetString("panel.MamManagerCtrl.menu.OE")));
+            this.orderEntryMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate(Charting.Localization2.Translate("panel.MamManagerCtrl.menu.OE")));
             ToolStripMenuItem orderEntryItem = this.orderEntryMenuItem;
             orderEntryItem.Click += new EventHandler(this.OnToggleOrderEntry);
             orderEntryItem.CheckOnClick = true;
@@ -164,7 +164,7 @@ namespace OrderEntry2
             }
             this.groupTable = new QuickTable();
             this.groupTable.BindTable(new AllocationRow(), this.parentPanel);
-            this.groupTable.TableMenu = toolStrip;
+            this.groupTable.PopupMenu = toolStrip;
             this.ConfigureGroupTable();
             this.groupTable.SelectionChanged += new EventHandler(this.OnGroupSelectionChanged);
             this.groupTable.AfterEditItem += new QuickTable.AfterEditHandler(this.OnCellValueChanged);
@@ -205,7 +205,7 @@ namespace OrderEntry2
             // Priority matters. A mixed-type group hides any per-account warning.
             if (this.selectedGroup != null && this.selectedGroup.HasMixedTypes)
             {
-                this.warningLabel.Text = Localizer.GetString("panel.MamAccountMrg.Warning.MixingType");
+                this.warningLabel.Text = Charting.Localization2.Translate("panel.MamAccountMrg.Warning.MixingType");
                 return;
             }
             if (this.accountTable.SelectedTableRows.Count > 0 && ((MamAccountItem)this.accountTable.SelectedTableRows[0].Item).AccountItem.WarningText != null)
@@ -215,7 +215,7 @@ namespace OrderEntry2
             }
             if (this.selectedGroup != null)
             {
-                this.warningLabel.Text = "(" + this.selectedGroup.ValidAccountsCount.ToString() + ") " + Localizer.GetString("panel.MamAccountMrg.Warning.NoMatchCondition");
+                this.warningLabel.Text = "(" + this.selectedGroup.ValidAccountsCount.ToString() + ") " + Charting.Localization2.Translate("panel.MamAccountMrg.Warning.NoMatchCondition");
             }
         }
 
@@ -352,15 +352,15 @@ namespace OrderEntry2
             if (this.groupTable != null)
             {
                 this.groupTable.AllowSorting = true;
-                this.groupTable.AllowColumnHiding = true;
+                this.groupTable.ShowColumnMenu = true;
                 this.groupTable.AllowMultiSelect = true;
                 this.groupTable.AllowReorder = true;
-                this.groupTable.ShowGroupHeaders = false;
+                this.groupTable.AllowGrouping = false;
                 // Columns 1 to 4 are made sortable, and their totals are suppressed.
                 for (int i = 1; i < 5; i++)
                 {
-                    this.groupTable.tableColumns[i].Sortable = true;
-                    this.groupTable.tableColumns[i].Aggregation = TotalAggregation.None;
+                    this.groupTable.tableColumns[i].AllowSorting = true;
+                    this.groupTable.tableColumns[i].TotalType = TotalAggregation.None;
                 }
                 this.groupTable.CollectUpdateColumns();
             }
@@ -450,15 +450,15 @@ namespace OrderEntry2
         {
             if (this.viewButton != null && this.accountsLabel != null)
             {
-                this.viewButton.Text = Localizer.GetString("panel.MamAccountMrg.View");
-                this.excludeButton.Text = Localizer.GetString("panel.MamAccountMrg.ExcludeWrongAccs");
-                this.nextButton.Text = Localizer.GetString("panel.MamAccountMrg.Next");
-                this.prevButton.Text = Localizer.GetString("panel.MamAccountMrg.Prev");
-                this.warningLabel.Text = Localizer.GetString("panel.MamAccountMrg.Warning");
-                this.accountsLabel.Text = Localizer.GetString("panel.MamManagerCtrl.Accounts");
-                this.butAddAccounts.Text = Localizer.GetString("panel.MamManagerCtrl.AddAccounts");
-                this.groupsLabel.Text = Localizer.GetString("panel.MamManagerCtrl.Groups");
-                this.butCreateGroup.Text = Localizer.GetString("panel.MamManagerCtrl.CreateGroup");
+                this.viewButton.Text = Charting.Localization2.Translate("panel.MamAccountMrg.View");
+                this.excludeButton.Text = Charting.Localization2.Translate("panel.MamAccountMrg.ExcludeWrongAccs");
+                this.nextButton.Text = Charting.Localization2.Translate("panel.MamAccountMrg.Next");
+                this.prevButton.Text = Charting.Localization2.Translate("panel.MamAccountMrg.Prev");
+                this.warningLabel.Text = Charting.Localization2.Translate("panel.MamAccountMrg.Warning");
+                this.accountsLabel.Text = Charting.Localization2.Translate("panel.MamManagerCtrl.Accounts");
+                this.butAddAccounts.Text = Charting.Localization2.Translate("panel.MamManagerCtrl.AddAccounts");
+                this.groupsLabel.Text = Charting.Localization2.Translate("panel.MamManagerCtrl.Groups");
+                this.butCreateGroup.Text = Charting.Localization2.Translate("panel.MamManagerCtrl.CreateGroup");
             }
             if (this.groupTable != null)
             {
@@ -476,10 +476,10 @@ namespace OrderEntry2
             {
                 this.accountManager.Localize2();
             }
-            this.refreshMarginReqLink.Text = Localizer.GetString("panel.MamManagerCtrl.RefreshMarginReq");
-            TooltipManager.Current2().SetTooltip(this.butCreateGroup, Localizer.GetString("panel.MamManagerCtrl.butCreateGroup.ToolTip"), false, false);
-            TooltipManager.Current2().SetTooltip(this.butAddAccounts, Localizer.GetString("panel.MamManagerCtrl.butAddAccounts.ToolTip"), false, false);
-            TooltipManager.Current2().SetTooltip(this.oeButton, Localizer.GetString("panel.newOrderEntry.headerPanel"), false, false);
+            this.refreshMarginReqLink.Text = Charting.Localization2.Translate("panel.MamManagerCtrl.RefreshMarginReq");
+            TooltipManager.Current2().SetToolTip(this.butCreateGroup, Charting.Localization2.Translate("panel.MamManagerCtrl.butCreateGroup.ToolTip"), false, false);
+            TooltipManager.Current2().SetToolTip(this.butAddAccounts, Charting.Localization2.Translate("panel.MamManagerCtrl.butAddAccounts.ToolTip"), false, false);
+            TooltipManager.Current2().SetToolTip(this.oeButton, Charting.Localization2.Translate("panel.newOrderEntry.headerPanel"), false, false);
         }
 
         public void ThemeChanged()
@@ -510,8 +510,8 @@ namespace OrderEntry2
                     CellStyle cellStyle = current.Cells[6, true].Style;
                     if (cellStyle != null)
                     {
-                        cellStyle.ImageDefault = this.removeImage;
-                        cellStyle.ImageHover = this.removeHoverImage;
+                        cellStyle.Image = this.removeImage;
+                        cellStyle.HoverImage = this.removeHoverImage;
                     }
                 }
             }
@@ -966,7 +966,7 @@ namespace OrderEntry2
                             // account logins from colliding wherever the two are listed together.
                             if (!string.IsNullOrEmpty(text) && !groupManager.GroupExists(text))
                             {
-                                List<Account> accCollection = Core2.AppContext.AppSession().AccountData.GetAccountsRegister().GetFilteredAccounts(true, true, false);
+                                List<Account> accCollection = Core2.AppContext.AppSession().AccountData.GetAccountCache().GetFilteredAccounts(true, true, false);
                                 bool flag = true;
                                 for (int i = 0; i < accCollection.Count; i++)
                                 {
@@ -982,12 +982,12 @@ namespace OrderEntry2
                                 }
                                 else
                                 {
-                                    AdvancedMessageBox.ShowErrorDialog(Localizer.GetString("screen.AccountGroups.IllegalName"), null);
+                                    AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("screen.AccountGroups.IllegalName"), null);
                                 }
                             }
                             else if (row.Group.GetName() != text && groupManager.GroupExists(text))
                             {
-                                AdvancedMessageBox.ShowErrorDialog(Localizer.GetString("screen.AccountGroups.groupExists"), null);
+                                AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("screen.AccountGroups.groupExists"), null);
                             }
                         }
                         break;
@@ -1001,10 +1001,10 @@ namespace OrderEntry2
                                 // value is a display string, so it can only be mapped back to an
                                 // AllocationType through this matching text.
                                 List<Utils.ComboItem> list = new List<Utils.ComboItem>();
-                                list.Add(new Utils.ComboItem(Localizer.GetString("panel.MamAccountMrg.AllocationType.FixedLots"), AllocationType.Fixed));
-                                list.Add(new Utils.ComboItem(Localizer.GetString("panel.MamAccountMrg.AllocationType.Percentage"), AllocationType.Persentage));
-                                list.Add(new Utils.ComboItem(Localizer.GetString("panel.MamAccountMrg.AllocationType.ProportionalBalance"), AllocationType.ProportionalByBalance));
-                                list.Add(new Utils.ComboItem(Localizer.GetString("panel.MamAccountMrg.AllocationType.ProportionalEquity"), AllocationType.ProportionalByEquity));
+                                list.Add(new Utils.ComboItem(Charting.Localization2.Translate("panel.MamAccountMrg.AllocationType.FixedLots"), AllocationType.Fixed));
+                                list.Add(new Utils.ComboItem(Charting.Localization2.Translate("panel.MamAccountMrg.AllocationType.Percentage"), AllocationType.Persentage));
+                                list.Add(new Utils.ComboItem(Charting.Localization2.Translate("panel.MamAccountMrg.AllocationType.ProportionalBalance"), AllocationType.ProportionalByBalance));
+                                list.Add(new Utils.ComboItem(Charting.Localization2.Translate("panel.MamAccountMrg.AllocationType.ProportionalEquity"), AllocationType.ProportionalByEquity));
                                 if (value != null && value is string)
                                 {
                                     for (int j = 0; j < list.Count; j++)
@@ -1102,7 +1102,7 @@ namespace OrderEntry2
         {
             try
             {
-                this.selectedInstrument = ((InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstruments()).GetByDescription(value);
+                this.selectedInstrument = ((InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache()).GetByDescription(value);
                 if (this.selectedGroup != null)
                 {
                     this.selectedGroup.SetInstrument(this.selectedInstrument);
@@ -1197,7 +1197,7 @@ namespace OrderEntry2
 
         public void OnInstrumentChanged(InstrumentDescription newName)
         {
-            SymbolInfo byDescription = ((InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstruments()).GetByDescription(newName);
+            SymbolInfo byDescription = ((InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache()).GetByDescription(newName);
             if (byDescription != null && this.orderEntry != null)
             {
                 this.orderEntry.SetSymbol(byDescription);
@@ -1310,7 +1310,7 @@ namespace OrderEntry2
                 }
                 if (this.groupTable.SelectedRows.Count == 0)
                 {
-                    AdvancedMessageBox.ShowErrorDialog(Localizer.GetString("panel.MamManagerCtrl.Message.NoSelectedGroups"), null);
+                    AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("panel.MamManagerCtrl.Message.NoSelectedGroups"), null);
                     return;
                 }
                 AllocationRow row = this.groupTable.SelectedRows[0] as AllocationRow;
@@ -1318,12 +1318,12 @@ namespace OrderEntry2
                 {
                     return;
                 }
-                string messageText = Localizer.GetString("panel.MamManagerCtrl.Message.YouSureDeleteGroup");
+                string messageText = Charting.Localization2.Translate("panel.MamManagerCtrl.Message.YouSureDeleteGroup");
                 if (this.groupTable.SelectedRows.Count > 1)
                 {
-                    messageText = Localizer.GetString("panel.MamManagerCtrl.Message.YouSureDeleteGroups");
+                    messageText = Charting.Localization2.Translate("panel.MamManagerCtrl.Message.YouSureDeleteGroups");
                 }
-                if (AdvancedMessageBox.ShowWithFocus(messageText, Localizer.GetString("panel.MamManagerCtrl.Message.DeleteGroup"), MessageBoxButtons.OKCancel, AdvancedMessageBoxIcon.Question, true, null, null, true, "", FocusedButton.Default) == DialogResult.Cancel)
+                if (AdvancedMessageBox.ShowWithFocus(messageText, Charting.Localization2.Translate("panel.MamManagerCtrl.Message.DeleteGroup"), MessageBoxButtons.OKCancel, AdvancedMessageBoxIcon.Question, true, null, null, true, "", FocusedButton.Default) == DialogResult.Cancel)
                 {
                     return;
                 }
@@ -1432,15 +1432,15 @@ namespace OrderEntry2
                 }
                 if (this.accountTable.SelectedRows.Count == 0)
                 {
-                    AdvancedMessageBox.ShowErrorDialog(Localizer.GetString("panel.MamManagerCtrl.Message.NoSelectedAccounts"), null);
+                    AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("panel.MamManagerCtrl.Message.NoSelectedAccounts"), null);
                     return;
                 }
-                string messageText = Localizer.GetString("panel.MamManagerCtrl.Message.YouSureDeleteAccount");
+                string messageText = Charting.Localization2.Translate("panel.MamManagerCtrl.Message.YouSureDeleteAccount");
                 if (this.accountTable.SelectedRows.Count > 1)
                 {
-                    messageText = Localizer.GetString("panel.MamManagerCtrl.Message.YouSureDeleteAccounts");
+                    messageText = Charting.Localization2.Translate("panel.MamManagerCtrl.Message.YouSureDeleteAccounts");
                 }
-                if (AdvancedMessageBox.ShowWithFocus(messageText, Localizer.GetString("panel.MamManagerCtrl.Message.DeleteAccount"), MessageBoxButtons.OKCancel, AdvancedMessageBoxIcon.Question, true, null, null, true, "", FocusedButton.Default) == DialogResult.Cancel)
+                if (AdvancedMessageBox.ShowWithFocus(messageText, Charting.Localization2.Translate("panel.MamManagerCtrl.Message.DeleteAccount"), MessageBoxButtons.OKCancel, AdvancedMessageBoxIcon.Question, true, null, null, true, "", FocusedButton.Default) == DialogResult.Cancel)
                 {
                     return;
                 }
@@ -1500,22 +1500,22 @@ namespace OrderEntry2
                     {
                         case 0:
                             cellStyle = new CellStyle();
-                            cellStyle.CellType = 3;
+                            cellStyle.Kind = 3;
                             break;
                         case 5:
                             cellStyle = new CellStyle();
-                            cellStyle.CellType = 27;
-                            cellStyle.ComboItems = new List<string>();
-                            cellStyle.ComboItems.Add(Localizer.GetString("panel.MamAccountMrg.AllocationType.FixedLots"));
-                            cellStyle.ComboItems.Add(Localizer.GetString("panel.MamAccountMrg.AllocationType.Percentage"));
-                            cellStyle.ComboItems.Add(Localizer.GetString("panel.MamAccountMrg.AllocationType.ProportionalBalance"));
-                            cellStyle.ComboItems.Add(Localizer.GetString("panel.MamAccountMrg.AllocationType.ProportionalEquity"));
+                            cellStyle.Kind = 27;
+                            cellStyle.Items = new List<string>();
+                            cellStyle.Items.Add(Charting.Localization2.Translate("panel.MamAccountMrg.AllocationType.FixedLots"));
+                            cellStyle.Items.Add(Charting.Localization2.Translate("panel.MamAccountMrg.AllocationType.Percentage"));
+                            cellStyle.Items.Add(Charting.Localization2.Translate("panel.MamAccountMrg.AllocationType.ProportionalBalance"));
+                            cellStyle.Items.Add(Charting.Localization2.Translate("panel.MamAccountMrg.AllocationType.ProportionalEquity"));
                             break;
                         case 6:
                             cellStyle = new CellStyle();
-                            cellStyle.CellType = 174;
-                            cellStyle.ImageDefault = this.removeImage;
-                            cellStyle.ImageHover = this.removeHoverImage;
+                            cellStyle.Kind = 174;
+                            cellStyle.Image = this.removeImage;
+                            cellStyle.HoverImage = this.removeHoverImage;
                             break;
                     }
                     if (cellStyle != null)

@@ -5,7 +5,6 @@ namespace OrderEntry2
 	/// </summary>
 	public partial class MarginInfoControl
 	{
-		public bool IsVisible => IsShown;
 
 		/// <summary>The info block is expanded (shown): the entry starts it collapsed.</summary>
 		public bool IsExpanded

@@ -143,15 +143,15 @@ namespace OrderEntry2
 			this.table.AllowGrouping = true;
 			this.table.GroupsDefaultCollapsed = false;
 			this.table.GroupAndMergeVisible = true;
-			this.table.ShowGroupHeaders = true;
+			this.table.AllowGrouping = true;
 			this.table.ColumnSelectMode = ColumnSelectMode.Single;
 			this.table.SortColumnIndex2 = 2;
 			this.table.SortColumnIndex = 3;
 			this.table.Dock = DockStyle.Fill;
-			this.table.AllowUserToResizeColumns = false;
+			this.table.AllowColumnResize = false;
 			this.table.TabStop = false;
 			this.table.DrawCell += this.OnDrawCell;
-			this.table.SortStringConvertFunc = (string item) => this.GetGroupTitle(item);
+			this.table.GroupTextProvider = (string item) => this.GetGroupTitle(item);
 			this.table.AllowSorting = true;
 			this.table.tableColumns[0].CellAlignment = DataGridViewContentAlignment.MiddleLeft;
 			this.table.tableColumns[0].HeaderAlignment = DataGridViewContentAlignment.MiddleLeft;
@@ -159,7 +159,7 @@ namespace OrderEntry2
 			this.table.tableColumns[1].HeaderAlignment = DataGridViewContentAlignment.MiddleLeft;
 			this.table.LinkExpandingToRowCollapsingEnabled = false;
 			this.table.RowHeight = 23;
-			this.table.tableColumns[0].TextFormatSpec = this.cellRenderer;
+			this.table.tableColumns[0].CellRenderer = this.cellRenderer;
 			this.borderedPanel.Controls.Add(this.table);
 			this.bottomPanel = new Panel();
 			this.bottomPanel.Height = 51;
@@ -190,12 +190,12 @@ namespace OrderEntry2
 			if (this.table != null)
 			{
 				this.table.ThemeChanged();
-				this.table.tableColumns[0].CellForeColor = themeColors.TableVerticalNameForegroundColor;
-				this.table.tableColumns[1].CellForeColor = themeColors.TableVerticalValueForegroundColor;
+				this.table.tableColumns[0].ForeColor = themeColors.TableVerticalNameForegroundColor;
+				this.table.tableColumns[1].ForeColor = themeColors.TableVerticalValueForegroundColor;
 				this.table.BorderColor = themeColors.Window_BackgroundColor;
-				this.blueBackBrush = BrushFactory.ToColor(themeColors.TableValueBlueBackColor);
-				this.upBrush = BrushFactory.ToColor(themeColors.TableValueUpForeColor);
-				this.downBrush = BrushFactory.ToColor(themeColors.TableValueDownForeColor);
+				this.blueBackBrush = BrushFactory.CreateSolidBrush(themeColors.TableValueBlueBackColor);
+				this.upBrush = BrushFactory.CreateSolidBrush(themeColors.TableValueUpForeColor);
+				this.downBrush = BrushFactory.CreateSolidBrush(themeColors.TableValueDownForeColor);
 			}
 			this.noDataPictureBoxWithText.Image = AppContext2.Current2().ThemeColors.GetBitmap("i_messagebox.32x32_icon_info.png", false);
 			this.noDataPictureBoxWithText.ForeColor = themeColors.LabelForeColor;
@@ -209,8 +209,8 @@ namespace OrderEntry2
 
 		public void Localize()
 		{
-			ToolTipManager.Current2().SetToolTip(this.refreshButton, Localizer.GetString("panel.newOrderEntry.RefreshMarginReq"), false, false);
-			this.noDataPictureBoxWithText.Text = Localizer.GetString("MarginInfoControl.NotAllowedForSynth");
+			ToolTipManager.Current().SetToolTip(this.refreshButton, Charting.Localization2.Translate("panel.newOrderEntry.RefreshMarginReq"), false, false);
+			this.noDataPictureBoxWithText.Text = Charting.Localization2.Translate("MarginInfoControl.NotAllowedForSynth");
 			this.noDataPictureBoxWithText.Font = AppContext2.Current2().CurrentFont.Font15;
 		}
 
@@ -271,7 +271,7 @@ namespace OrderEntry2
 			// of this, the later server-only cases can use serverMargin without a null check.
 			if (serverMargin == null && MarginInfoControl.IsServerCalculated(key))
 			{
-				return Localizer.GetString("general.Calculating");
+				return Charting.Localization2.Translate("general.Calculating");
 			}
 			// Side code 10000 is the buy side throughout this class. It picks the buy or sell
 			// field of each server pair.
@@ -364,7 +364,7 @@ namespace OrderEntry2
 					{
 						return "---";
 					}
-					string baseCurrency = (assetBalance != null) ? assetBalance.Asset.Name : account.BaseCurrency;
+					string baseCurrency = (assetBalance != null) ? assetBalance.Asset.Name : account.Currency;
 					// The mid rate in the automatic mode: the cross-rate cache's default rate for the pair.
 					double crossPrice = Core2.AppContext.AppSession().AccountData.DCache.CrossRates.GetCrossPrice(instrument.Exp2, baseCurrency);
 					double num8 = (double)amount * instrument.LotSize;
@@ -372,7 +372,7 @@ namespace OrderEntry2
 					// the balance currency × point cost, shown negated. The spreads are subtracted
 					// in decimal to avoid double rounding. Example: spreads 0.0003 and 0.0001, 2
 					// lots of 100000, cross rate 1, point cost 1 give a cost of 40, shown as -40.
-					double num9 = (double)((decimal)num7 - (decimal)num6) * num8 * crossPrice * IPosition.GetPointCost(instrument);
+					double num9 = (double)((decimal)num7 - (decimal)num6) * num8 * crossPrice * IPosition.GetContractFactor(instrument);
 					return MarginInfoControl.FormatWithCurrency(-num9, assetBalance, account);
 				}
 				case "OrderEntry.InfoBlock.Tick cost * Qty.":
@@ -402,14 +402,14 @@ namespace OrderEntry2
 					{
 						if (assetBalance.TodayTrades == null)
 						{
-							return Localizer.GetString("general.Calculating");
+							return Charting.Localization2.Translate("general.Calculating");
 						}
 						todayTrades = assetBalance.TodayTrades;
 						return todayTrades.ToString();
 					}
 					if (account.TodayTrades == null)
 					{
-						return Localizer.GetString("general.Calculating");
+						return Charting.Localization2.Translate("general.Calculating");
 					}
 					todayTrades = account.TodayTrades;
 					return todayTrades.ToString();
@@ -516,7 +516,7 @@ namespace OrderEntry2
 		{
 			// Rows are rebuilt on the thread pool. Grid calls here run off the UI thread, and only
 			// UpdateNoDataPanel marshals with Invoke.
-			ThreadPool2.Enqueue(new WaitCallback(this.RecalculateRows));
+			ThreadPool2.QueueUserWorkItem(new WaitCallback(this.RecalculateRows));
 		}
 
 		private void RecalculateRows(object obj)
@@ -527,7 +527,7 @@ namespace OrderEntry2
 			}
 			// This expects marginParameters to be set before scheduling; it is dereferenced
 			// without a check.
-			this.feeCurrencyForFormatGroup = CommissionPlan.GetTargetCurrency(this.marginParameters.Account, this.marginParameters.Instrument, this.orderBuilder.DefaultSide == 10000);
+			this.feeCurrencyForFormatGroup = CommissionPlan.GetTargetCurrency(this.marginParameters.Account, this.marginParameters.Instrument, this.orderBuilder.Side == 10000);
 			if (this.assetBalance != null)
 			{
 				this.currencyForFormatGroup = this.assetBalance.Asset.Name;
@@ -536,7 +536,7 @@ namespace OrderEntry2
 			{
 				// With no balance, the group suffix is " - " plus the base currency. Together with
 				// the space added in GetGroupTitle, this gives a title like "Risk  - USD".
-				this.currencyForFormatGroup = ((this.marginParameters.Account != null) ? (" - " + this.marginParameters.Account.BaseCurrency) : string.Empty);
+				this.currencyForFormatGroup = ((this.marginParameters.Account != null) ? (" - " + this.marginParameters.Account.Currency) : string.Empty);
 			}
 			this.rows = this.CreateRows(this.marginParameters.Instrument, this.marginParameters.Account, this.IsBuySide, this.sessionSettings, this.marginParameters.ProductType);
 			// Group expansion is saved before the rows are reset, so the user's collapsed groups
@@ -550,7 +550,7 @@ namespace OrderEntry2
 				{
 					// Rows whose localization key is hidden for the customer stay in this.rows, so
 					// they are still calculated, but they are never added to the table.
-					if (!Localizer.IsKeyHiddenForCustomer(this.rows[i].LocalizationKey))
+					if (!Localizer.IsHidden(this.rows[i].LocalizationKey))
 					{
 						this.table.GetOrCreateRow(this.rows[i]);
 					}
@@ -614,7 +614,7 @@ namespace OrderEntry2
 
 		private List<string> GetFeeGroupKeys(Instrument instrument, Account account)
 		{
-			if (Localizer.IsKeyHiddenForCustomer("OrderEntry.InfoBlock.2.FeeGroup"))
+			if (Localizer.IsHidden("OrderEntry.InfoBlock.2.FeeGroup"))
 			{
 				return new List<string>();
 			}
@@ -627,11 +627,11 @@ namespace OrderEntry2
 			{
 				groupRowComissionKeys.Add("OrderEntry.InfoBlock.SwapInfo");
 			}
-			if (!Localizer.IsKeyHiddenForCustomer("OrderEntry.InfoBlock.SwapBuy"))
+			if (!Localizer.IsHidden("OrderEntry.InfoBlock.SwapBuy"))
 			{
 				groupRowComissionKeys.Add("OrderEntry.InfoBlock.SwapBuy");
 			}
-			if (!Localizer.IsKeyHiddenForCustomer("OrderEntry.InfoBlock.SwapSell"))
+			if (!Localizer.IsHidden("OrderEntry.InfoBlock.SwapSell"))
 			{
 				groupRowComissionKeys.Add("OrderEntry.InfoBlock.SwapSell");
 			}
@@ -640,7 +640,7 @@ namespace OrderEntry2
 
 		private List<string> GetRiskGroupKeys(Instrument instrument, Account account, bool isBuySide, ProductType productType)
 		{
-			if (Localizer.IsKeyHiddenForCustomer("OrderEntry.InfoBlock.1.RiskGroup"))
+			if (Localizer.IsHidden("OrderEntry.InfoBlock.1.RiskGroup"))
 			{
 				return new List<string>();
 			}
@@ -759,7 +759,7 @@ namespace OrderEntry2
 			}
 			// The fee group title takes its currency from the first server commission item for the
 			// current side. When there is none, the last known currency stays.
-			MarginInfoControl.UpdateFeeCurrency(this.serverMargin, ref this.feeCurrencyForFormatGroup, this.orderBuilder.DefaultSide == 10000);
+			MarginInfoControl.UpdateFeeCurrency(this.serverMargin, ref this.feeCurrencyForFormatGroup, this.orderBuilder.Side == 10000);
 			this.table.IsLiveUpdating = true;
 			int num = -1;
 			foreach (QuickTableRow row in this.rows)
@@ -777,7 +777,7 @@ namespace OrderEntry2
 					{
 						row.IsVisible = false;
 					}
-					else if (row.ItemId == "OrderEntry.InfoBlock.Total fee" && this.serverMargin != null && this.serverMargin.GetFreeCommission(this.orderBuilder.DefaultSide) == null)
+					else if (row.ItemId == "OrderEntry.InfoBlock.Total fee" && this.serverMargin != null && this.serverMargin.GetFreeCommission(this.orderBuilder.Side) == null)
 					{
 						// With no free-commission value from the server, the total-fee row shows
 						// only when more than one fee-group row came before it, since num starts
@@ -892,7 +892,7 @@ namespace OrderEntry2
 
 		public string GetGroupTitle(string groupValue, string currencyForFormatGroup, string feeCurrencyForFormatGroup)
 		{
-			string @string = Localizer.GetString(groupValue);
+			string @string = Charting.Localization2.Translate(groupValue);
 			string text = groupValue;
 			if (text != null)
 			{

@@ -70,7 +70,7 @@ namespace OrderEntry2
 			InitializeComponent();
 			// Links the checkbox to the numeric field so that ticking the box controls whether the
 			// quantity can be edited.
-			modifyQuantityEnabilityControl.TargetControl = modifyQuantityNumericControl;
+			modifyQuantityEnabilityControl.LinkedControl = modifyQuantityNumericControl;
 			modifyQuantityEnabilityControl.CheckBox.CheckedChanged += OnModifyQuantityCheckBoxCheckedChanged;
 			modifyQuantityNumericControl.SetShowButtons(value: true);
 			modifyQuantityNumericControl.SetButtonsLocation(com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonGroupLocation.Both);
@@ -85,8 +85,8 @@ namespace OrderEntry2
 
 		public void ThemeChanged()
 		{
-			additionalInfoPanel.Separator.SetTopColor(Core2.AppContext2.Current2().ThemeColors.Colors.Window_SeparatorTopColor);
-			additionalInfoPanel.Separator.BottomColor = Core2.AppContext2.Current2().ThemeColors.Colors.Window_SeparatorBottomColor;
+			additionalInfoPanel.Borders.SetTopColor(Core2.AppContext2.Current2().ThemeColors.Colors.Window_SeparatorTopColor);
+			additionalInfoPanel.Borders.BottomColor = Core2.AppContext2.Current2().ThemeColors.Colors.Window_SeparatorBottomColor;
 			additionalInfoLabel.CustomForeColor = Core2.AppContext2.Current2().ThemeColors.Colors.TableValueDownForeColor;
 			additionalInfoPictureBox.Image = Core2.AppContext2.Current2().ThemeColors.GetBitmap("i_messagebox.32x32_icon_warning.png", false);
 			targetProductTypeCombobox.ThemeChanged();
@@ -95,13 +95,13 @@ namespace OrderEntry2
 
 		public void Localize()
 		{
-			additionalInfoLabel.Text = Resources.Localizer.GetString("screen.modifyOrder.modifyPosition.ModifyQuantity.SlTpInfo");
-			qtyLessMinValueText = Resources.Localizer.GetString("general.trading.qtyLessMinValue");
-			qtyMoreTodayTradedText = Resources.Localizer.GetString("general.trading.qtyMoreTodayTradedValue");
-			qtyNoAvailableText = Resources.Localizer.GetString("general.trading.qtyNoAvailableToModify");
-			targetProductTypeLabel.Text = Resources.Localizer.GetString("screen.modifyOrder.modifyPosition.TargetProductType");
-			modifyQuantityLabel.Text = Resources.Localizer.GetString("screen.modifyOrder.modifyPosition.ModifyQuantity");
-			modifyQuantityEnabilityControl.CheckBox.Text = Resources.Localizer.GetString("screen.modifyOrder.modifyPosition.ModifyQuantityButton");
+			additionalInfoLabel.Text = Charting.Localization2.Translate("screen.modifyOrder.modifyPosition.ModifyQuantity.SlTpInfo");
+			qtyLessMinValueText = Charting.Localization2.Translate("general.trading.qtyLessMinValue");
+			qtyMoreTodayTradedText = Charting.Localization2.Translate("general.trading.qtyMoreTodayTradedValue");
+			qtyNoAvailableText = Charting.Localization2.Translate("general.trading.qtyNoAvailableToModify");
+			targetProductTypeLabel.Text = Charting.Localization2.Translate("screen.modifyOrder.modifyPosition.TargetProductType");
+			modifyQuantityLabel.Text = Charting.Localization2.Translate("screen.modifyOrder.modifyPosition.ModifyQuantity");
+			modifyQuantityEnabilityControl.CheckBox.Text = Charting.Localization2.Translate("screen.modifyOrder.modifyPosition.ModifyQuantityButton");
 			FillProductTypes();
 		}
 
@@ -205,19 +205,19 @@ namespace OrderEntry2
 				}
 				if (num3 <= decimal.Zero)
 				{
-					modifyQuantityNumericControl.ErrorTooltip.SetCustomError(qtyNoAvailableText);
+					modifyQuantityNumericControl.InnerControl.SetCustomError(qtyNoAvailableText);
 				}
 				else if (modifyQuantityNumericControl.GetValue() > num3)
 				{
-					modifyQuantityNumericControl.ErrorTooltip.SetCustomError(qtyMoreTodayTradedText);
+					modifyQuantityNumericControl.InnerControl.SetCustomError(qtyMoreTodayTradedText);
 				}
 				else if (modifyQuantityNumericControl.GetValue() < (decimal)num2)
 				{
-					modifyQuantityNumericControl.ErrorTooltip.SetCustomError($"{qtyLessMinValueText} = {num2}");
+					modifyQuantityNumericControl.InnerControl.SetCustomError($"{qtyLessMinValueText} = {num2}");
 				}
-				else if (!string.IsNullOrEmpty(modifyQuantityNumericControl.ErrorTooltip.ErrorText))
+				else if (!string.IsNullOrEmpty(modifyQuantityNumericControl.InnerControl.ErrorText))
 				{
-					modifyQuantityNumericControl.ErrorTooltip.RemoveCustomError();
+					modifyQuantityNumericControl.InnerControl.RemoveCustomError();
 				}
 			}
 		}
@@ -310,7 +310,7 @@ namespace OrderEntry2
 			additionalInfoPictureBox = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedPictureBox();
 			additionalInfoLabel = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel();
 			SuspendLayout();
-			modifyQuantityEnabilityControl.TargetControl = null;
+			modifyQuantityEnabilityControl.LinkedControl = null;
 			modifyQuantityEnabilityControl.Location = new Point(173, 27);
 			modifyQuantityEnabilityControl.Name = "modifyQuantityEnabilityControl";
 			modifyQuantityEnabilityControl.AutoEnable = true;

@@ -55,7 +55,7 @@ namespace OrderEntry2
 			// With no overflowed items only the background is filled, so the button stays blank.
 			if (HasOverflowItems && backgroundImg != null)
 			{
-				e.Graphics.DrawImage(backgroundImg, Core2.AppContext2.PlacementForCenter(this.ClientRectangle, backgroundImg.Size));
+				e.Graphics.DrawImage(backgroundImg, App.Runtime.ThemeManager.CenterImageRect(this.ClientRectangle, backgroundImg.Size));
 			}
 		}
 
@@ -151,7 +151,7 @@ namespace OrderEntry2
 			defaultImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("a_header.more_action_default_button.png", false);
 			hoverImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("a_header.more_action_hover_button.png", false);
 			defaultBrush = Core2.AppContext2.Current2().ThemeColors.Brushes.MoreActionBackground();
-			hoverBrush = BrushFactory.ToColor(Core2.AppContext2.Current2().ThemeColors.Colors.AppWindow_MoreActionBackColor);
+			hoverBrush = BrushFactory.CreateSolidBrush(Core2.AppContext2.Current2().ThemeColors.Colors.AppWindow_MoreActionBackColor);
 		}
 	}
 }

@@ -102,7 +102,7 @@ namespace OrderEntry2
             {
                 var radioButton = new AdvancedRadioButton
                 {
-                    Text = Localizer.TranslationAvailable($"property.{variants[i]}") ? Localizer.GetString($"property.{variants[i]}") : Localizer.GetString($"{variants[i]}"),
+                    Text = Localizer.HasKey($"property.{variants[i]}") ? Charting.Localization2.Translate($"property.{variants[i]}") : Charting.Localization2.Translate($"{variants[i]}"),
                     ForeColor = AppContext2.Current2().ThemeColors.Colors.ContentColor,
                     Cursor = Cursors.Hand,
                     AutoSize = false,

@@ -21,20 +21,6 @@ namespace OrderEntry2
 		// The panels' names: the period combo (their range types / period selector), the date picker,
 		// hosting in a panel's toolbar, the captions after a language change, and the saved settings.
 		public AdvancedComboBox PeriodSelector => periodComboBox;
-		public AdvancedComboBox rangeTypes => periodComboBox;
-		public AdvancedDateTimePicker StartPicker => RangePicker;
-
-		public void AttachHost(System.Windows.Forms.Control control)
-		{
-			AttachToHost(control);
-		}
-
-		public void RefreshLocalization()
-		{
-			RefreshCaptions();
-		}
-
-		public System.Collections.ArrayList BuildPropertyList() => GetProperties();
 
 		// The captions of the host's show / hide criteria toggle, as the event log hands them (the selector has no
 		// toggle of its own: held for the host).
@@ -49,7 +35,5 @@ namespace OrderEntry2
 		// button after the period combo (StartEndSetupControl) and, while that panel is shown
 		// (_SeriesControl), after the range picker too.
 		public System.Windows.Forms.Panel ajst => rangePanel;
-		public System.Windows.Forms.Panel _SeriesControl => rangePanel;
-		public AdvancedComboBox StartEndSetupControl => periodComboBox;
 	}
 }

@@ -79,14 +79,14 @@ namespace OrderEntry2
             // SelectedIndexChanged. Because OnPeriodChanged is subscribed only after this line,
             // construction does not trigger a reload.
             IsFutureMode = isFutureMode;
-            periodComboBox.Font = (RangePicker.Font = AppContext2.Current2().GetFontSettings().GetDefaultFont());
+            periodComboBox.Font = (RangePicker.Font = AppContext2.Current2().GetFonts().GetDefaultFont());
             periodComboBox.SelectedIndexChanged += OnPeriodChanged;
             RangePicker.Format = DateTimePickerFormat.Custom;
             RangePicker.CustomFormat = Utils.getDateTimeFormat();
             // The picker defaults to the start of the current UTC day, converted to terminal time,
             // for both ends.
-            RangePicker.Value = AppContext.AppSession().GetTimeConverter().ToTerminalTime(Utils.GetUtcNow().Date, AppContext.AppSession().AccountData.DCache);
-            RangePicker.ToValue = AppContext.AppSession().GetTimeConverter().ToTerminalTime(Utils.GetUtcNow().Date, AppContext.AppSession().AccountData.DCache);
+            RangePicker.Value = AppContext.AppSession().GetSettings().ToLocalTime(Utils.GetUtcNow().Date, AppContext.AppSession().AccountData.DCache);
+            RangePicker.ToValue = AppContext.AppSession().GetSettings().ToLocalTime(Utils.GetUtcNow().Date, AppContext.AppSession().AccountData.DCache);
             ThemeChanged();
             RefreshCaptions();
         }
@@ -95,13 +95,13 @@ namespace OrderEntry2
         {
             foreach (Utils.ComboItem item in periodComboBox.Items)
             {
-                item.Text = Localizer.GetString(item.value.ToString());
+                item.Text = Charting.Localization2.Translate(item.value.ToString());
             }
             // Reassigning the property re-applies the hidden state, closing the action dropdown if
             // it should not be visible.
             DropDownVisible = dropDownVisible;
-            ToolTipManager.Current2().SetToolTip(periodComboBox, Localizer.GetString("panel.selector.periodComboBox.ToolTip"), false, false);
-            ToolTipManager.Current2().SetToolTip(actionButton, Localizer.GetString("panel.selector.buttonAction.ToolTip"), false, false);
+            ToolTipManager.Current().SetToolTip(periodComboBox, Charting.Localization2.Translate("panel.selector.periodComboBox.ToolTip"), false, false);
+            ToolTipManager.Current().SetToolTip(actionButton, Charting.Localization2.Translate("panel.selector.buttonAction.ToolTip"), false, false);
             if (actionButton != null && actionButton.DropDownItems.Count > 0)
             {
                 for (int i = 0; i < actionButton.DropDownItems.Count; i++)
@@ -109,7 +109,7 @@ namespace OrderEntry2
                     ToolStripItem toolStripItem = actionButton.DropDownItems[i];
                     // Menu item names double as localization key suffixes. A renamed item loses
                     // its caption unless a matching key exists.
-                    toolStripItem.Text = Localizer.GetString("panel.EventLog.propertiesForTemplate." + toolStripItem.Name);
+                    toolStripItem.Text = Charting.Localization2.Translate("panel.EventLog.propertiesForTemplate." + toolStripItem.Name);
                 }
             }
             RangePicker?.Localize();
@@ -183,7 +183,7 @@ namespace OrderEntry2
                 mainPanel.Controls.Add(actionButton);
                 ArrayList properties = criteriaControl.BuildProperties();
                 ToolStripMenuItem toolStripMenuItem = new ToolStripMenuItem();
-                toolStripMenuItem.Text = Localizer.GetString("panel.EventLog.propertiesForTemplate.Exception");
+                toolStripMenuItem.Text = Charting.Localization2.Translate("panel.EventLog.propertiesForTemplate.Exception");
                 toolStripMenuItem.Name = "Exception";
                 toolStripMenuItem.CheckOnClick = true;
                 toolStripMenuItem.Click += OnCategoryItemClick;
@@ -197,7 +197,7 @@ namespace OrderEntry2
                     toolStripMenuItem.Checked = (bool)propertyItem.GetValue();
                 }
                 toolStripMenuItem = new ToolStripMenuItem();
-                toolStripMenuItem.Text = Localizer.GetString("panel.EventLog.propertiesForTemplate.System");
+                toolStripMenuItem.Text = Charting.Localization2.Translate("panel.EventLog.propertiesForTemplate.System");
                 toolStripMenuItem.Name = "System";
                 toolStripMenuItem.CheckOnClick = true;
                 toolStripMenuItem.Click += OnCategoryItemClick;
@@ -208,13 +208,13 @@ namespace OrderEntry2
                     toolStripMenuItem.Checked = (bool)propertyItem.GetValue();
                 }
                 toolStripMenuItem = new ToolStripMenuItem();
-                toolStripMenuItem.Text = Localizer.GetString("panel.EventLog.propertiesForTemplate.Trading");
+                toolStripMenuItem.Text = Charting.Localization2.Translate("panel.EventLog.propertiesForTemplate.Trading");
                 toolStripMenuItem.Name = "Trading";
                 toolStripMenuItem.CheckOnClick = true;
                 toolStripMenuItem.Click += OnCategoryItemClick;
                 // The Trading category can be hidden through localization, but it still takes part
                 // in saving and restoring properties.
-                toolStripMenuItem.Visible = !Localizer.IsKeyHidden("panel.EventLog.propertiesForTemplate.Trading");
+                toolStripMenuItem.Visible = !Localizer.IsHidden("panel.EventLog.propertiesForTemplate.Trading");
                 actionButton.DropDownItems.Add(toolStripMenuItem);
                 propertyItem = PropertyItem.Find(properties, "Trading");
                 if (propertyItem != null)
@@ -222,7 +222,7 @@ namespace OrderEntry2
                     toolStripMenuItem.Checked = (bool)propertyItem.GetValue();
                 }
                 toolStripMenuItem = new ToolStripMenuItem();
-                toolStripMenuItem.Text = Localizer.GetString("panel.EventLog.propertiesForTemplate.Updater");
+                toolStripMenuItem.Text = Charting.Localization2.Translate("panel.EventLog.propertiesForTemplate.Updater");
                 toolStripMenuItem.Name = "Updater";
                 toolStripMenuItem.CheckOnClick = true;
                 toolStripMenuItem.Click += OnCategoryItemClick;
@@ -372,11 +372,11 @@ namespace OrderEntry2
             // Both values start as terminal "now". The second is then truncated to 23:59:59 today
             // and serves as the default end for the rolling presets (Daily, 24 hours, 7/30/90
             // days).
-            DateTime dateTime = AppContext.AppSession().GetTimeConverter().ToTerminalTime(Utils.GetUtcNow(), AppContext.AppSession().AccountData.DCache);
+            DateTime dateTime = AppContext.AppSession().GetSettings().ToLocalTime(Utils.GetUtcNow(), AppContext.AppSession().AccountData.DCache);
             DateTime dateTime2 = new DateTime(dateTime.Year, dateTime.Month, dateTime.Day, 23, 59, 59);
             // This is a second, separate snapshot of terminal "now". The future-mode cases base
             // today, week and month on it and leave the first two values to be overwritten.
-            DateTime dateTime3 = AppContext.AppSession().GetTimeConverter().ToTerminalTime(Utils.GetUtcNow(), AppContext.AppSession().AccountData.DCache);
+            DateTime dateTime3 = AppContext.AppSession().GetSettings().ToLocalTime(Utils.GetUtcNow(), AppContext.AppSession().AccountData.DCache);
             bool flag = false;
             Utils.ComboItem comboItem = periodComboBox.SelectedItem as Utils.ComboItem;
             // The period key is stored as the combo item's value, not its localized text. The
@@ -450,8 +450,8 @@ namespace OrderEntry2
                     // Choosing the future-mode range resets both picker ends to the current
                     // terminal time before reading them, so any earlier pick is discarded on each
                     // selection.
-                    RangePicker.Value = AppContext.AppSession().GetTimeConverter().ToTerminalTime(Utils.GetUtcNow(), AppContext.AppSession().AccountData.DCache);
-                    RangePicker.ToValue = AppContext.AppSession().GetTimeConverter().ToTerminalTime(Utils.GetUtcNow(), AppContext.AppSession().AccountData.DCache);
+                    RangePicker.Value = AppContext.AppSession().GetSettings().ToLocalTime(Utils.GetUtcNow(), AppContext.AppSession().AccountData.DCache);
+                    RangePicker.ToValue = AppContext.AppSession().GetSettings().ToLocalTime(Utils.GetUtcNow(), AppContext.AppSession().AccountData.DCache);
                     dateTime = RangePicker.Value;
                     dateTime2 = RangePicker.ToValue;
                     if (RangePicker.Format == DateTimePickerFormat.Short)
@@ -475,8 +475,8 @@ namespace OrderEntry2
             // All computed bounds are in terminal time up to here. They are converted back only
             // now, so the preset arithmetic (midnight, 23:59:59, day offsets) stays on
             // terminal-clock boundaries.
-            dateTime = AppContext.AppSession().GetTimeConverter().FromTerminalTime(dateTime, AppContext.AppSession().AccountData.DCache, false);
-            dateTime2 = AppContext.AppSession().GetTimeConverter().FromTerminalTime(dateTime2, AppContext.AppSession().AccountData.DCache, false);
+            dateTime = AppContext.AppSession().GetSettings().ToServerTime(dateTime, AppContext.AppSession().AccountData.DCache, false);
+            dateTime2 = AppContext.AppSession().GetSettings().ToServerTime(dateTime2, AppContext.AppSession().AccountData.DCache, false);
             // Only custom ranges update the stored range bounds. Preset periods leave the last
             // custom range untouched.
             if (flag)
@@ -500,33 +500,33 @@ namespace OrderEntry2
             {
                 if (!futureMode)
                 {
-                    periodComboBox.Items.Add(new Utils.ComboItem(Localizer.GetString("panel.selector.DC.Daily"), "panel.selector.DC.Daily"));
+                    periodComboBox.Items.Add(new Utils.ComboItem(Charting.Localization2.Translate("panel.selector.DC.Daily"), "panel.selector.DC.Daily"));
                     // The non-short-circuit & still evaluates both sides. An item is added only
                     // when its key is visible and additional items are enabled.
-                    if (!Localizer.IsKeyHidden("panel.selector.DC.24hours") & additionalItemsEnabled)
+                    if (!Localizer.IsHidden("panel.selector.DC.24hours") & additionalItemsEnabled)
                     {
-                        periodComboBox.Items.Add(new Utils.ComboItem(Localizer.GetString("panel.selector.DC.24hours"), "panel.selector.DC.24hours"));
+                        periodComboBox.Items.Add(new Utils.ComboItem(Charting.Localization2.Translate("panel.selector.DC.24hours"), "panel.selector.DC.24hours"));
                     }
-                    if (!Localizer.IsKeyHidden("panel.selector.DC.7days") & additionalItemsEnabled)
+                    if (!Localizer.IsHidden("panel.selector.DC.7days") & additionalItemsEnabled)
                     {
-                        periodComboBox.Items.Add(new Utils.ComboItem(Localizer.GetString("panel.selector.DC.7days"), "panel.selector.DC.7days"));
+                        periodComboBox.Items.Add(new Utils.ComboItem(Charting.Localization2.Translate("panel.selector.DC.7days"), "panel.selector.DC.7days"));
                     }
-                    if (!Localizer.IsKeyHidden("panel.selector.DC.30days") & additionalItemsEnabled)
+                    if (!Localizer.IsHidden("panel.selector.DC.30days") & additionalItemsEnabled)
                     {
-                        periodComboBox.Items.Add(new Utils.ComboItem(Localizer.GetString("panel.selector.DC.30days"), "panel.selector.DC.30days"));
+                        periodComboBox.Items.Add(new Utils.ComboItem(Charting.Localization2.Translate("panel.selector.DC.30days"), "panel.selector.DC.30days"));
                     }
-                    if (!Localizer.IsKeyHidden("panel.selector.DC.90days") & additionalItemsEnabled)
+                    if (!Localizer.IsHidden("panel.selector.DC.90days") & additionalItemsEnabled)
                     {
-                        periodComboBox.Items.Add(new Utils.ComboItem(Localizer.GetString("panel.selector.DC.90days"), "panel.selector.DC.90days"));
+                        periodComboBox.Items.Add(new Utils.ComboItem(Charting.Localization2.Translate("panel.selector.DC.90days"), "panel.selector.DC.90days"));
                     }
-                    periodComboBox.Items.Add(new Utils.ComboItem(Localizer.GetString("panel.selector.DC.Range"), "panel.selector.DC.Range"));
+                    periodComboBox.Items.Add(new Utils.ComboItem(Charting.Localization2.Translate("panel.selector.DC.Range"), "panel.selector.DC.Range"));
                 }
                 else
                 {
-                    periodComboBox.Items.Add(new Utils.ComboItem(Localizer.GetString("panel.selector.DC.FutureMode.Today"), "panel.selector.DC.FutureMode.Today"));
-                    periodComboBox.Items.Add(new Utils.ComboItem(Localizer.GetString("panel.selector.DC.FutureMode.Week"), "panel.selector.DC.FutureMode.Week"));
-                    periodComboBox.Items.Add(new Utils.ComboItem(Localizer.GetString("panel.selector.DC.FutureMode.Month"), "panel.selector.DC.FutureMode.Month"));
-                    periodComboBox.Items.Add(new Utils.ComboItem(Localizer.GetString("panel.selector.DC.FutureMode.Range"), "panel.selector.DC.FutureMode.Range"));
+                    periodComboBox.Items.Add(new Utils.ComboItem(Charting.Localization2.Translate("panel.selector.DC.FutureMode.Today"), "panel.selector.DC.FutureMode.Today"));
+                    periodComboBox.Items.Add(new Utils.ComboItem(Charting.Localization2.Translate("panel.selector.DC.FutureMode.Week"), "panel.selector.DC.FutureMode.Week"));
+                    periodComboBox.Items.Add(new Utils.ComboItem(Charting.Localization2.Translate("panel.selector.DC.FutureMode.Month"), "panel.selector.DC.FutureMode.Month"));
+                    periodComboBox.Items.Add(new Utils.ComboItem(Charting.Localization2.Translate("panel.selector.DC.FutureMode.Range"), "panel.selector.DC.FutureMode.Range"));
                 }
             }
             else
@@ -536,7 +536,7 @@ namespace OrderEntry2
                 string[] array = items;
                 foreach (string item in array)
                 {
-                    periodComboBox.Items.Add(new Utils.ComboItem(Localizer.GetString(item), item));
+                    periodComboBox.Items.Add(new Utils.ComboItem(Charting.Localization2.Translate(item), item));
                 }
             }
             ResetSelection();
@@ -560,7 +560,7 @@ namespace OrderEntry2
             // before GetRangeCompleted, so listeners waiting for completion are not notified.
             if (RangePicker.Value > RangePicker.ToValue)
             {
-                AdvancedMessageBox.ShowErrorDialog(Localizer.GetString("panel.selector.invalidDateTime"), null);
+                AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("panel.selector.invalidDateTime"), null);
                 return;
             }
             if (ReloadRequested != null)
@@ -588,8 +588,8 @@ namespace OrderEntry2
                 }
                 // The picker works in terminal time. The range is converted before being stored
                 // and sent, as on the combo path.
-                value = AppContext.AppSession().GetTimeConverter().FromTerminalTime(value, AppContext.AppSession().AccountData.DCache, false);
-                toValue = AppContext.AppSession().GetTimeConverter().FromTerminalTime(toValue, AppContext.AppSession().AccountData.DCache, false);
+                value = AppContext.AppSession().GetSettings().ToServerTime(value, AppContext.AppSession().AccountData.DCache, false);
+                toValue = AppContext.AppSession().GetSettings().ToServerTime(toValue, AppContext.AppSession().AccountData.DCache, false);
                 rangeFrom = value;
                 rangeTo = toValue;
                 DateRangeChangedArgs args = new DateRangeChangedArgs(value, toValue, PeriodRangeMode.Custom)

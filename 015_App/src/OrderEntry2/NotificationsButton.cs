@@ -52,14 +52,14 @@ namespace OrderEntry2
 			NormalImage = theme.GetBitmap("a_header.account_details_widget_notifications_default.png", false);
 			CheckedImage = theme.GetBitmap("a_header.account_details_widget_notifications_hover.png", false);
 			// The badge colours come from the theme's counter colours.
-			BadgeForeground = BrushFactory.ToColor(colors.TradingIdeas_ForeGround_CounterColor);
-			BadgeBackground = BrushFactory.ToColor(colors.TradingIdeas_BackGround_CounterColor);
+			BadgeForeground = BrushFactory.CreateSolidBrush(colors.TradingIdeas_ForeGround_CounterColor);
+			BadgeBackground = BrushFactory.CreateSolidBrush(colors.TradingIdeas_BackGround_CounterColor);
 		}
 
 		public override void Localize()
 		{
 			base.Localize();
-			ImageName = Resources.Localizer.GetString("panel.Notifications.Tooltip");
+			ImageName = Charting.Localization2.Translate("panel.Notifications.Tooltip");
 		}
 
 		protected override void OnMouseEnter(EventArgs e)

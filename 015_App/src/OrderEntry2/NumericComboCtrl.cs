@@ -252,7 +252,7 @@ namespace OrderEntry2
 				// text exists.
 				if (aish)
 				{
-					return !Localizer.IsEmpty("NumericComboCtrl.Edit");
+					return !Localizer.IsHidden("NumericComboCtrl.Edit");
 				}
 				return false;
 			}
@@ -460,7 +460,7 @@ namespace OrderEntry2
 					val /= (decimal)aisd.LotSize;
 				}
 				// The menu is rebuilt only when the recent-value list reports that it changed.
-				if (aisc[instrumentId].aiva(val))
+				if (aisc[instrumentId].Push(val))
 				{
 					SetInstrument(aisd, aise, aisf);
 				}
@@ -618,7 +618,7 @@ namespace OrderEntry2
 						list2.Add(str);
 					}
 				}
-				if (aisc.TryGetValue(aisd.InstrumentId, out var value) && value.axrw > 0)
+				if (aisc.TryGetValue(aisd.InstrumentId, out var value) && value.Count > 0)
 				{
 					if (aisq.DropDownItems.Count > 0)
 					{
@@ -651,7 +651,7 @@ namespace OrderEntry2
 					}
 					if (aisd != null)
 					{
-						ToolStripMenuItem toolStripMenuItem2 = new ToolStripMenuItem(Localizer.GetString("NumericComboCtrl.Edit"));
+						ToolStripMenuItem toolStripMenuItem2 = new ToolStripMenuItem(Charting.Localization2.Translate("NumericComboCtrl.Edit"));
 						toolStripMenuItem2.Click += OnEditItemClick;
 						aisq.DropDownItems.Add(toolStripMenuItem2);
 					}

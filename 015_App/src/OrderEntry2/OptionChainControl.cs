@@ -53,14 +53,14 @@ namespace OrderEntry2
                     return;
                 // Handlers are detached from a menu being replaced, so the same menu is never
                 // wired twice.
-                if (gridChain.RowContextMenuStrip != null)
+                if (gridChain.PopupMenu != null)
                 {
-                    gridChain.RowContextMenuStrip.ItemClicked -= Grid_ItemClicked;
-                    gridChain.RowContextMenuStrip.Opening -= Grid_Opening;
+                    gridChain.PopupMenu.ItemClicked -= Grid_ItemClicked;
+                    gridChain.PopupMenu.Opening -= Grid_Opening;
                 }
-                gridChain.RowContextMenuStrip = value;
-                gridChain.RowContextMenuStrip.ItemClicked += Grid_ItemClicked;
-                gridChain.RowContextMenuStrip.Opening += Grid_Opening;
+                gridChain.PopupMenu = value;
+                gridChain.PopupMenu.ItemClicked += Grid_ItemClicked;
+                gridChain.PopupMenu.Opening += Grid_Opening;
             }
         }
 
@@ -83,9 +83,9 @@ namespace OrderEntry2
             gridChain.AfterEditItem += Grid_AfterEditItem;
             gridChain.Dock = DockStyle.Fill;
             gridChain.FullRowSelect = true;
-            gridChain.ShowGroupPanel = false;
+            gridChain.AllowGrouping = false;
             gridChain.ShowRowHeaderColumn = false;
-            gridChain.AllowColumnChooser = false;
+            gridChain.ShowColumnMenu = false;
             gridChain.Tag = putCall;
             gridChain.EnableStatistics = true;
             gridChain.AutoSizeRows = false;
@@ -100,10 +100,10 @@ namespace OrderEntry2
             for (int i = 0; i < gridChain.tableColumns.Count; i++)
                 gridChain.tableColumns[i].ColouringMode = ColouringModes.Previous;
             gridChain.tableColumns[3].ColouringMode = ColouringModes.Signed;
-            gridChain.tableColumns[3].DefaultBackgroundColor = AppContext2.Current2().ThemeColors.Colors.Scalper_MarketDepth_BidBackgroundColor;
-            gridChain.tableColumns[3].DefaultForeColor = AppContext2.Current2().ThemeColors.Colors.Scalper_MarketDepth_BidTextColor;
-            gridChain.tableColumns[3].DefaultSecondaryBackgroundColor = AppContext2.Current2().ThemeColors.Colors.Scalper_MarketDepth_AskBackgroundColor;
-            gridChain.tableColumns[3].DefaultSecondaryForeColor = AppContext2.Current2().ThemeColors.Colors.Scalper_MarketDepth_AskTextColor;
+            gridChain.tableColumns[3].BackColor = AppContext2.Current2().ThemeColors.Colors.Scalper_MarketDepth_BidBackgroundColor;
+            gridChain.tableColumns[3].ForeColor = AppContext2.Current2().ThemeColors.Colors.Scalper_MarketDepth_BidTextColor;
+            gridChain.tableColumns[3].ValueDownBackColor = AppContext2.Current2().ThemeColors.Colors.Scalper_MarketDepth_AskBackgroundColor;
+            gridChain.tableColumns[3].ValueDownForeColor = AppContext2.Current2().ThemeColors.Colors.Scalper_MarketDepth_AskTextColor;
 
             ApplyColumnOrder();
 
@@ -162,7 +162,7 @@ namespace OrderEntry2
                 if (result)
                 {
                     string key = item.Instrument.TradableId;
-                    TradeInstrument instrument = _optionTrader.GetInstrumentByTradableId(key);
+                    TradeInstrument instrument = _optionTrader.FindInstrument(key);
                     // The instrument and account links are each applied only when present. The
                     // price is set only when the opened panel is an advanced order entry.
                     ApplicationPanelBase panel = AccessControl.Instance.OpenOrderEntry(true, true, true, Screen.FromControl(this), null, false);
@@ -174,7 +174,7 @@ namespace OrderEntry2
                     {
                         panel.AccountLinking_In(_optionTrader.GetAccounts().ToList(), null);
                     }
-                    AdvancedOrderEntry orderEntry = (panel as AdvancedOrderEntryPanel)?.Entry;
+                    AdvancedOrderEntry orderEntry = (panel as AdvancedOrderEntryPanel)?.OrderEntryControl;
                     if (orderEntry != null)
                     {
                         orderEntry.SetPrice((decimal)price);
@@ -192,7 +192,7 @@ namespace OrderEntry2
 
             var model = gridChain.SelectedTableRows[0].Item as OptionExpDateItem;
             InstrDateSettings item = new InstrDateSettings();
-            item.ExpirationDate = model.ExpDate.ExpirationDate;
+            item.ExpirationDate = model.ExpDate.Date;
             item.StrikePricesList = new List<StrikePriceSettings>();
 
             bool put = model.PutCall == 1;
@@ -247,18 +247,18 @@ namespace OrderEntry2
             if (strikeExist)
             {
                 CellStyle style = new CellStyle();
-                style.EditorType = 1;
-                style.MaxValue = 1000000m;
-                style.MinValue = -1000000m;
+                style.Kind = 1;
+                style.Maximum = 1000000m;
+                style.Minimum = -1000000m;
                 OptionExpDateItem model = row.Item as OptionExpDateItem;
                 if (model != null && model.Instrument != null)
                 {
                     TradeInstrument inst = model.Instrument;
-                    style.DecimalPlaces = PriceFormatter.GetRoundedLotAmount(inst, AppContext.AppSession().GetSettings().ShowLots, Utils.DefaultProductType, null);
+                    style.DecimalPlaces = PriceFormatter.GetRoundedLotAmount(inst, AppContext.AppSession().GetSettings().IsQuantityInLots, Utils.DefaultProductType, null);
                     // When quantities are shown in units, the spin step is the instrument's
                     // quantity step times LotSize. Example: step 1 and LotSize 100 give an
                     // increment of 100.
-                    style.Increment = (decimal)PriceFormatter.GetQuantityStep(inst, Utils.DefaultProductType, null) * (decimal)(!AppContext.AppSession().GetSettings().ShowLots ? inst.LotSize : 1);
+                    style.Increment = (decimal)PriceFormatter.GetQuantityStep(inst, Utils.DefaultProductType, null) * (decimal)(!AppContext.AppSession().GetSettings().IsQuantityInLots ? inst.LotSize : 1);
                 }
                 else
                 {
@@ -323,7 +323,7 @@ namespace OrderEntry2
                         // Typed quantities are shown in units unless ShowLots is on, so they are
                         // divided by LotSize to get lots before building the paper. Example: 300
                         // typed with LotSize 100 gives 3 lots.
-                        doubleAmount = !AppContext.AppSession().GetSettings().ShowLots ? (doubleAmount / gridItem.Instrument.LotSize) : doubleAmount;
+                        doubleAmount = !AppContext.AppSession().GetSettings().IsQuantityInLots ? (doubleAmount / gridItem.Instrument.LotSize) : doubleAmount;
                     }
 
                     // The sign of the typed amount picks buy (10000) or sell (10001); the paper
@@ -335,7 +335,7 @@ namespace OrderEntry2
                             // New and modified papers are priced at the row's current bid.
                             double val = gridItem.Bid;
 
-                            gridItem.Paper = new Paper(gridItem.Instrument, _optionTrader, gridItem.PutCall, 10030, gridItem.StrikeVersion, (double)gridItem.StrikePrice, val, val, 0, doubleAmount > 0 ? 10000 : 10001, Math.Abs(doubleAmount), gridItem.ExpDate.ExpirationDate, new DateTime());
+                            gridItem.Paper = new Paper(gridItem.Instrument, _optionTrader, gridItem.PutCall, 10030, gridItem.StrikeVersion, (double)gridItem.StrikePrice, val, val, 0, doubleAmount > 0 ? 10000 : 10001, Math.Abs(doubleAmount), gridItem.ExpDate.Date, new DateTime());
                             status = PaperChangeType.Added;
                         }
                         else
@@ -369,7 +369,7 @@ namespace OrderEntry2
             bool hasSelection = gridChain.SelectedTableRows.Count != 0;
             // Every item is disabled when no row is selected, whatever its permission-based
             // visibility.
-            foreach (object entry in gridChain.RowContextMenuStrip.Items)
+            foreach (object entry in gridChain.PopupMenu.Items)
             {
                 ToolStripMenuItem menuItem = entry as ToolStripMenuItem;
                 if (menuItem == null)
@@ -380,20 +380,20 @@ namespace OrderEntry2
                     switch (menuItem.Tag.ToString())
                     {
                         case "panel.neworder":
-                            menuItem.Visible = AppContext.AppSession().AccountData.IsAllowed("FUNCTION_TRADING", null)
-                                || AppContext.AppSession().AccountData.IsAllowed("FUNCTION_POSITIONSADMIN", null);
+                            menuItem.Visible = AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_TRADING", null)
+                                || AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN", null);
                             break;
                         case "panel.chart":
-                            menuItem.Visible = AppContext.AppSession().AccountData.IsAllowed("FUNCTION_CHART", null);
+                            menuItem.Visible = AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_CHART", null);
                             break;
                         case "panel.LadderViewPanel":
-                            menuItem.Visible = AppContext.AppSession().AccountData.IsAllowed("FUNCTION_SUPER_DOM", null);
+                            menuItem.Visible = AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_SUPER_DOM", null);
                             break;
                         case "panel.level2":
-                            menuItem.Visible = AppContext.AppSession().AccountData.IsAllowed("FUNCTION_LEVEL2", null);
+                            menuItem.Visible = AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_LEVEL2", null);
                             break;
                         case "OptionTraderPanel.ContextMenu.AddToWatchlist":
-                            menuItem.Visible = AppContext.AppSession().AccountData.IsAllowed("FUNCTION_WATCHLIST", null);
+                            menuItem.Visible = AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_WATCHLIST", null);
                             // The favourites submenu is rebuilt on every opening, so it reflects
                             // the lists that exist at that moment.
                             SymbolBasketOrderList.PopulateFavoritesMenu(menuItem, new EventHandler(AddToWatchlist_Click));
@@ -609,10 +609,10 @@ namespace OrderEntry2
                 // column.
                 if (gridChain.tableColumns.Count > 3)
                 {
-                    gridChain.tableColumns[3].DefaultBackgroundColor = AppContext2.Current2().ThemeColors.Colors.Scalper_MarketDepth_BidBackgroundColor;
-                    gridChain.tableColumns[3].DefaultForeColor = AppContext2.Current2().ThemeColors.Colors.Scalper_MarketDepth_BidTextColor;
-                    gridChain.tableColumns[3].DefaultSecondaryBackgroundColor = AppContext2.Current2().ThemeColors.Colors.Scalper_MarketDepth_AskBackgroundColor;
-                    gridChain.tableColumns[3].DefaultSecondaryForeColor = AppContext2.Current2().ThemeColors.Colors.Scalper_MarketDepth_AskTextColor;
+                    gridChain.tableColumns[3].BackColor = AppContext2.Current2().ThemeColors.Colors.Scalper_MarketDepth_BidBackgroundColor;
+                    gridChain.tableColumns[3].ForeColor = AppContext2.Current2().ThemeColors.Colors.Scalper_MarketDepth_BidTextColor;
+                    gridChain.tableColumns[3].ValueDownBackColor = AppContext2.Current2().ThemeColors.Colors.Scalper_MarketDepth_AskBackgroundColor;
+                    gridChain.tableColumns[3].ValueDownForeColor = AppContext2.Current2().ThemeColors.Colors.Scalper_MarketDepth_AskTextColor;
                 }
                 gridChain.ColorColumns();
             }
@@ -624,13 +624,13 @@ namespace OrderEntry2
 
         public void Localize()
         {
-            if (gridChain?.RowContextMenuStrip != null)
+            if (gridChain?.PopupMenu != null)
             {
                 // Only items with a Tag are relabelled; the Tag doubles as the localisation key.
-                foreach (ToolStripMenuItem item in gridChain.RowContextMenuStrip.Items)
+                foreach (ToolStripMenuItem item in gridChain.PopupMenu.Items)
                 {
                     if (item.Tag != null)
-                        item.Text = Localizer.GetString(item.Tag.ToString());
+                        item.Text = Charting.Localization2.Translate(item.Tag.ToString());
                 }
             }
         }

@@ -120,10 +120,10 @@ namespace OrderEntry2
 
             optionTrader.EditInstrumentChanged += OptionTrader_EditInstrumentChanged;
             optionTrader.Q1Changed += OptionTrader_Q1Changed;
-            optionTrader.OptionsTraderManager.PaperAdded += OnPositionAdded;
-            optionTrader.OptionsTraderManager.PaperChanged += OnPositionUpdated;
-            optionTrader.OptionsTraderManager.Refreshed += OnPositionsRefreshed;
-            optionTrader.OptionsTraderManager.PaperUpdated += OnPaperChanged;
+            optionTrader.PaperPositionCache.PaperAdded += OnPositionAdded;
+            optionTrader.PaperPositionCache.PaperChanged += OnPositionUpdated;
+            optionTrader.PaperPositionCache.Refreshed += OnPositionsRefreshed;
+            optionTrader.PaperPositionCache.PaperUpdated += OnPaperChanged;
 
             chartTypeCombo.Items.Add(new Utils.ComboItem(
                 "", ChartTypeModel.ProfitLoss));
@@ -154,13 +154,13 @@ namespace OrderEntry2
             // SelectedIndex straight to ProbabilityCalculationType; reordering them would select
             // the wrong mode.
             cbox_ProbabilityCalculationType.Items.Add(new Utils.ComboItem(
-                Localizer.GetString("ProbabilityCalculationType.NONE"), (int)ProbabilityCalculationType.NONE));
+                Localization2.Translate("ProbabilityCalculationType.NONE"), (int)ProbabilityCalculationType.NONE));
             cbox_ProbabilityCalculationType.Items.Add(new Utils.ComboItem(
-                Localizer.GetString("ProbabilityCalculationType.SINGLE"), (int)ProbabilityCalculationType.SINGLE));
+                Localization2.Translate("ProbabilityCalculationType.SINGLE"), (int)ProbabilityCalculationType.SINGLE));
             cbox_ProbabilityCalculationType.Items.Add(new Utils.ComboItem(
-                Localizer.GetString("ProbabilityCalculationType.OR"), (int)ProbabilityCalculationType.OR));
+                Localization2.Translate("ProbabilityCalculationType.OR"), (int)ProbabilityCalculationType.OR));
             cbox_ProbabilityCalculationType.Items.Add(new Utils.ComboItem(
-                Localizer.GetString("ProbabilityCalculationType.AND"), (int)ProbabilityCalculationType.AND));
+                Localization2.Translate("ProbabilityCalculationType.AND"), (int)ProbabilityCalculationType.AND));
 
             // Here the handler is attached before the index is set, so it does fire.
             // SetProbabilityType returns at once at this point because optionChart is still null.
@@ -190,7 +190,7 @@ namespace OrderEntry2
             // writes the same value back into CalculationDays.
             daysNumeric.ValueChanged += DaysNumeric_ValueChanged;
 
-            AdvancedNumeric.SetNumericValue(daysNumeric.NumericUpDown, (decimal)probabilityAnalyzer.CalculationDays);
+            AdvancedNumeric.SetNumericValue(daysNumeric.InnerControl, (decimal)probabilityAnalyzer.CalculationDays);
             rightPanel.Controls.Add(daysNumeric);
 
             modeLabel = new AdvancedLabel
@@ -250,7 +250,7 @@ namespace OrderEntry2
             quickTableLineProps.AllowInsertedRows = true;
             quickTableLineProps.AllowDeletedRows = true;
             quickTableLineProps.IsSelectable = false;
-            quickTableLineProps.CellBorderStyle = CellBorderStyle2.Horizontal;
+            quickTableLineProps.CellBorder = CellBorderStyle2.Horizontal;
             // Columns 2 and 3 trade display places, so the width column shows before the colour
             // swatch while the code keeps addressing them by their own indexes.
             quickTableLineProps.tableColumns[0].DisplayIndex = 0;
@@ -329,7 +329,7 @@ namespace OrderEntry2
                 Location = new Point(5, 300),
                 Size = new Size(rightPanel.Width - 10, 18)
             };
-            lb_ProbabilityCalculationType.Text = Localizer.GetString("OptionAnalyzer.ProbabilityCalculationType");
+            lb_ProbabilityCalculationType.Text = Localization2.Translate("OptionAnalyzer.ProbabilityCalculationType");
             probabilitySpacerLabel.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
             rightPanel.Controls.Add(probabilitySpacerLabel);
 
@@ -402,16 +402,16 @@ namespace OrderEntry2
                 TableRow r = quickTableLineProps.GetOrCreateRow(new DoubleItem(false, Color.FromArgb(55, 117, 14), 10 * i, i.ToString()));
 
                 r.Cells[0, true].Style = new CellStyle();
-                r.Cells[0, true].Style.EditorType = 4;
+                r.Cells[0, true].Style.Kind = 4;
                 r.Cells[0, true].IsEditable = false;
 
                 r.Cells[1, true].Style = new CellStyle();
-                r.Cells[1, true].Style.EditorType = 1;
+                r.Cells[1, true].Style.Kind = 1;
                 r.Cells[1, true].IsEditable = false;
 
                 // The line width cell accepts 1 to 10.
                 r.Cells[3, true].Style = new CellStyle();
-                r.Cells[3, true].Style.EditorType = 0;
+                r.Cells[3, true].Style.Kind = 0;
                 r.Cells[3, true].Style.Maximum = 10m;
                 r.Cells[3, true].Style.Minimum = 1m;
                 r.Cells[3, true].IsEditable = false;
@@ -607,13 +607,13 @@ namespace OrderEntry2
 
         public void LocalizeTexts()
         {
-            ((ChartHost)optionChart).NoDataMessage = Localizer.GetString("OptionTradernalizer.Chart.NoDataToDisplay");
-            topLabel.Text = Localizer.GetString("VolatilitySmile.Chart lines");
-            chartTypeLabel.Text = Localizer.GetString("VolatilitySmile.Chart type");
-            linesLabel.Text = Localizer.GetString("VolatilitySmile.Lines");
+            ((ChartHost)optionChart).NoDataMessage = Localization2.Translate("OptionTradernalizer.Chart.NoDataToDisplay");
+            topLabel.Text = Localization2.Translate("VolatilitySmile.Chart lines");
+            chartTypeLabel.Text = Localization2.Translate("VolatilitySmile.Chart type");
+            linesLabel.Text = Localization2.Translate("VolatilitySmile.Lines");
             quickTableLineProps.Localize();
 
-            refreshButton.Tooltip = Localizer.GetString("OptionTraderAnalyzer.Probability.Refresh");
+            refreshButton.Tooltip = Localization2.Translate("OptionTraderAnalyzer.Probability.Refresh");
 
             UpdateLineProps(null, null);
 
@@ -621,51 +621,51 @@ namespace OrderEntry2
             {
                 if ((ChartTypeModel)item.value == ChartTypeModel.ProfitLoss)
                 {
-                    item.Text = Localizer.GetString("OptionsTrader.ChartTypeModel.PL");
+                    item.Text = Localization2.Translate("OptionsTrader.ChartTypeModel.PL");
                 }
                 else if ((ChartTypeModel)item.value == ChartTypeModel.Delta)
                 {
-                    item.Text = Localizer.GetString("OptionsTrader.ChartTypeModel.Delta");
+                    item.Text = Localization2.Translate("OptionsTrader.ChartTypeModel.Delta");
                 }
                 else if ((ChartTypeModel)item.value == ChartTypeModel.Vega)
                 {
-                    item.Text = Localizer.GetString("OptionsTrader.ChartTypeModel.Vega");
+                    item.Text = Localization2.Translate("OptionsTrader.ChartTypeModel.Vega");
                 }
                 else if ((ChartTypeModel)item.value == ChartTypeModel.Gamma)
                 {
-                    item.Text = Localizer.GetString("OptionsTrader.ChartTypeModel.Gamma");
+                    item.Text = Localization2.Translate("OptionsTrader.ChartTypeModel.Gamma");
                 }
                 else if ((ChartTypeModel)item.value == ChartTypeModel.Theta)
                 {
-                    item.Text = Localizer.GetString("OptionsTrader.ChartTypeModel.Theta");
+                    item.Text = Localization2.Translate("OptionsTrader.ChartTypeModel.Theta");
                 }
                 else if ((ChartTypeModel)item.value == ChartTypeModel.Rho)
                 {
-                    item.Text = Localizer.GetString("OptionsTrader.ChartTypeModel.Rho");
+                    item.Text = Localization2.Translate("OptionsTrader.ChartTypeModel.Rho");
                 }
             }
             foreach (Utils.ComboItem item in linesCombo.Items)
             {
                 if ((LinesModel)item.value == LinesModel.VolatilityChange)
                 {
-                    item.Text = Localizer.GetString("OptionsTrader.LinesModel.VolatilityChange");
+                    item.Text = Localization2.Translate("OptionsTrader.LinesModel.VolatilityChange");
                 }
                 else if ((LinesModel)item.value == LinesModel.TimeChange)
                 {
-                    item.Text = Localizer.GetString("OptionsTrader.LinesModel.TimeChange");
+                    item.Text = Localization2.Translate("OptionsTrader.LinesModel.TimeChange");
                 }
             }
 
             if (daysLabel != null)
-                daysLabel.Text = Localizer.GetString("OptionAnalyzer.DaysLabel");
+                daysLabel.Text = Localization2.Translate("OptionAnalyzer.DaysLabel");
 
             if (modeLabel != null)
-                modeLabel.Text = Localizer.GetString("OptionAnalyzer.ModeLabel");
+                modeLabel.Text = Localization2.Translate("OptionAnalyzer.ModeLabel");
 
             if (calculatorButton != null)
             {
-                calculatorButton.Text = Localizer.GetString("OptionAnalyzer.OptionCalculatorButton");
-                TooltipManager.Current2().SetTooltip(calculatorButton, Localizer.GetString("OptionAnalyzer.OptionCalculatorButton.Tooltip"), false, false);
+                calculatorButton.Text = Localization2.Translate("OptionAnalyzer.OptionCalculatorButton");
+                TooltipManager.Current2().SetToolTip(calculatorButton, Localization2.Translate("OptionAnalyzer.OptionCalculatorButton.Tooltip"), false, false);
             }
         }
 
@@ -687,15 +687,15 @@ namespace OrderEntry2
 
                     PenSettings oldColorStyleWidth = optionChart.GetLines()[i].ColorStyleWidth;
                     optionChart.GetLines()[i].ColorStyleWidth =
-                        new PenSettings(lineProps.LineColor, oldColorStyleWidth.StrokeStyle, lineProps.LineWidth);
+                        new PenSettings(lineProps.LineColor, oldColorStyleWidth.Style, lineProps.LineWidth);
 
                     // In volatility mode the numeric is the T+ day count (whole numbers, at least
                     // 0), and each row's shift is a volatility change in percent that may be
                     // negative, with two decimals.
                     if ((LinesModel)((Utils.ComboItem)linesCombo.SelectedItem).value == LinesModel.VolatilityChange)
                     {
-                        volatilityChangeLabel.Text = Localizer.GetString("VolatilitySmile.T+");
-                        changeLabel.Text = Localizer.GetString("VolatilitySmile.Volatility, %");
+                        volatilityChangeLabel.Text = Localization2.Translate("VolatilitySmile.T+");
+                        changeLabel.Text = Localization2.Translate("VolatilitySmile.Volatility, %");
                         volatilityChangeNumeric.SetMinimum(0m);
                         volatilityChangeNumeric.SetMaximum(decimal.MaxValue);
                         volatilityChangeNumeric.SetIncrement(1m);
@@ -706,8 +706,8 @@ namespace OrderEntry2
                     }
                     else
                     {
-                        volatilityChangeLabel.Text = Localizer.GetString("VolatilitySmile.Volatility change");
-                        changeLabel.Text = Localizer.GetString("VolatilitySmile.T+, days");
+                        volatilityChangeLabel.Text = Localization2.Translate("VolatilitySmile.Volatility change");
+                        changeLabel.Text = Localization2.Translate("VolatilitySmile.T+, days");
                         volatilityChangeNumeric.SetMinimum(decimal.MinValue);
                         volatilityChangeNumeric.SetMaximum(decimal.MaxValue);
                         volatilityChangeNumeric.SetIncrement(0.01m);
@@ -731,13 +731,13 @@ namespace OrderEntry2
             // found.
             if ((LinesModel)((Utils.ComboItem)linesCombo.SelectedItem).value == LinesModel.VolatilityChange)
             {
-                volatilityChangeLabel.Text = Localizer.GetString("VolatilitySmile.T+");
-                changeLabel.Text = Localizer.GetString("VolatilitySmile.Volatility, %");
+                volatilityChangeLabel.Text = Localization2.Translate("VolatilitySmile.T+");
+                changeLabel.Text = Localization2.Translate("VolatilitySmile.Volatility, %");
             }
             else
             {
-                volatilityChangeLabel.Text = Localizer.GetString("VolatilitySmile.Volatility change");
-                changeLabel.Text = Localizer.GetString("VolatilitySmile.T+, days");
+                volatilityChangeLabel.Text = Localization2.Translate("VolatilitySmile.Volatility change");
+                changeLabel.Text = Localization2.Translate("VolatilitySmile.T+, days");
             }
 
             needUpdate = true;
@@ -760,7 +760,7 @@ namespace OrderEntry2
         {
             try
             {
-                List<Paper> positions = optionTrader.OptionsTraderManager.AnalyzablePapers;
+                List<Paper> positions = optionTrader.PaperPositionCache.AnalyzablePapers;
                 ((OptionChartController)((ChartHost)optionChart).Controller).Calculations.Update(positions, tradeSettings, chartType);
 
                 optionChart.SetData(GetChartData(positions, out basePrice));
@@ -959,7 +959,7 @@ namespace OrderEntry2
             optionChart.callBack(v);
             probabilityAnalyzer.callBack(v);
             // The days numeric is refreshed after the analyzer has read its own saved values.
-            AdvancedNumeric.SetNumericValue(daysNumeric.NumericUpDown, (decimal)probabilityAnalyzer.CalculationDays);
+            AdvancedNumeric.SetNumericValue(daysNumeric.InnerControl, (decimal)probabilityAnalyzer.CalculationDays);
 
             PropertyItem chartTypeComboProp =
                             PropertyItem.Find(v, "chartTypeCombo");
@@ -1003,7 +1003,7 @@ namespace OrderEntry2
                     {
                         var colorStyleWidth = (PenSettings)newproplp.GetValue();
                         lineProps.LineWidth = colorStyleWidth.StrokeWidth;
-                        lineProps.IsVisible = colorStyleWidth.StrokeStyle == 0;
+                        lineProps.IsVisible = colorStyleWidth.Style == 0;
                         lineProps.LineColor = colorStyleWidth.Color;
                         item.RefreshColumns(lineProps);
                     }
@@ -1034,7 +1034,7 @@ namespace OrderEntry2
         ///</summary>
         private void RefreshButton_Click(object sender, EventArgs e)
         {
-            if (optionTrader.OptionsTraderManager.IsRefreshingQuotes())
+            if (optionTrader.PaperPositionCache.IsRefreshingQuotes())
             {
                 return;
             }
@@ -1045,7 +1045,7 @@ namespace OrderEntry2
                 calculationThread = null;
             }
 
-            calculationThread = Core2.ThreadPool2.CreateBackgroundThread(new WaitCallback(CalculateProbability));
+            calculationThread = Core2.ThreadPool2.StartThread(new WaitCallback(CalculateProbability));
         }
         private void ProbabilityCombo_SelectedIndexChanged(object sender, EventArgs e)
         {
@@ -1168,10 +1168,10 @@ namespace OrderEntry2
             optionTrader.EditInstrumentChanged -= OptionTrader_EditInstrumentChanged;
             optionTrader.Q1Changed -= OptionTrader_Q1Changed;
 
-            optionTrader.OptionsTraderManager.PaperAdded -= OnPositionAdded;
-            optionTrader.OptionsTraderManager.PaperChanged -= OnPositionUpdated;
-            optionTrader.OptionsTraderManager.Refreshed -= OnPositionsRefreshed;
-            optionTrader.OptionsTraderManager.PaperUpdated -= OnPaperChanged;
+            optionTrader.PaperPositionCache.PaperAdded -= OnPositionAdded;
+            optionTrader.PaperPositionCache.PaperChanged -= OnPositionUpdated;
+            optionTrader.PaperPositionCache.Refreshed -= OnPositionsRefreshed;
+            optionTrader.PaperPositionCache.PaperUpdated -= OnPaperChanged;
 
             optionTrader = null;
 
@@ -1408,7 +1408,7 @@ namespace OrderEntry2
             this.quickTableLineProps.IsLiveUpdating = false;
             this.quickTableLineProps.TabIndex = 3;
             this.quickTableLineProps.Text = "quickTable1";
-            this.quickTableLineProps.ShowCellToolTips = false;
+            this.quickTableLineProps.ShowToolTips = false;
             // 
             // shevronButton
             // 

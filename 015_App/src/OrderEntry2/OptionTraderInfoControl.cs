@@ -79,17 +79,17 @@ namespace OrderEntry2
             _optionTrader = optionTrader;
 
             // Every handler added here must have a matching removal in Dispose.
-            optionTrader.PositionCache.AddPaperAddedHandler(new PaperPositionHandler(OnPaperChanged));
-            optionTrader.PositionCache.AddPaperChangedHandler(new PaperChangedHandler(OnPaperChanged));
-            optionTrader.PositionCache.AddPaperRemovedHandler(new PaperPositionHandler(OnPaperChanged));
-            optionTrader.PositionCache.AddRepopulateHandler(new RefreshHandler(OnPapersUpdated));
+            optionTrader.PaperPositionCache.AddPaperAddedHandler(new PaperPositionHandler(OnPaperChanged));
+            optionTrader.PaperPositionCache.AddPaperChangedHandler(new PaperChangedHandler(OnPaperChanged));
+            optionTrader.PaperPositionCache.AddPaperRemovedHandler(new PaperPositionHandler(OnPaperChanged));
+            optionTrader.PaperPositionCache.AddRepopulateHandler(new RefreshHandler(OnPapersUpdated));
 
-            optionTrader.PositionCache.AddOrderChangedHandler(new Action<DataCache, Order>(OnOrderPositionChanged));
-            optionTrader.PositionCache.AddPositionAddedHandler(new Action<DataCache, IPosition>(OnOrderPositionChanged));
-            optionTrader.PositionCache.AddPositionChangedHandler(new Action<DataCache, IPosition>(OnOrderPositionChanged));
-            optionTrader.PositionCache.AddDataChangedHandler(new DataEventHandler(OnOrderPositionChanged));
-            optionTrader.PositionCache.AddPositionRemovedHandler(new Action<DataCache, IPosition>(OnOrderPositionChanged));
-            optionTrader.PositionCache.AddPositionClosedHandler(new Action<DataCache, IPosition>(OnOrderPositionChanged));
+            optionTrader.PaperPositionCache.AddOrderChangedHandler(new Action<DataCache, Order>(OnOrderPositionChanged));
+            optionTrader.PaperPositionCache.AddPositionAddedHandler(new Action<DataCache, IPosition>(OnOrderPositionChanged));
+            optionTrader.PaperPositionCache.AddPositionChangedHandler(new Action<DataCache, IPosition>(OnOrderPositionChanged));
+            optionTrader.PaperPositionCache.AddDataChangedHandler(new DataEventHandler(OnOrderPositionChanged));
+            optionTrader.PaperPositionCache.AddPositionRemovedHandler(new Action<DataCache, IPosition>(OnOrderPositionChanged));
+            optionTrader.PaperPositionCache.AddPositionClosedHandler(new Action<DataCache, IPosition>(OnOrderPositionChanged));
 
             Screens.MainForm.Instance.GuiTick1 += new RefreshHandler(OnGuiTick);
         }
@@ -117,7 +117,7 @@ namespace OrderEntry2
                 return;
             }
 
-            var available = account.assetBalanceDefault.AvailableFunds;
+            var available = account.assetBalanceDefault.AvailableMargin;
 
             // Example: a balance plus risks of 50000, with 12000 maintenance margin and 3000
             // blocked for orders, gives 35000.
@@ -164,7 +164,7 @@ namespace OrderEntry2
             // stays alive and keeps this control reachable.
             Screens.MainForm.Instance.GuiTick1 -= new RefreshHandler(OnGuiTick);
 
-            var cacheQuote = _optionTrader?.PositionCache;
+            var cacheQuote = _optionTrader?.PaperPositionCache;
 
             if (cacheQuote != null)
             {
@@ -210,7 +210,7 @@ namespace OrderEntry2
                 // every tick. The next try comes from a new event or the 30 s timeout.
                 _refreshPending = false;
 
-                if (_optionTrader.PositionCache == null)
+                if (_optionTrader.PaperPositionCache == null)
                 {
                     return;
                 }
@@ -221,7 +221,7 @@ namespace OrderEntry2
                 }
 
                 var paperPositions =
-                        _optionTrader.PositionCache.GetPapers();
+                        _optionTrader.PaperPositionCache.GetPapers();
 
                 var account = _optionTrader.GetAccount();
 
@@ -330,7 +330,7 @@ namespace OrderEntry2
                 var analyzedCallsTheta = (decimal)0;
 
                 List<Paper> paperPositions =
-                    _optionTrader.PositionCache.GetPapers();
+                    _optionTrader.PaperPositionCache.GetPapers();
 
                 for (var i = 0; i < paperPositions.Count; i++)
                 {
@@ -397,7 +397,7 @@ namespace OrderEntry2
         private void LayoutPanels()
         {
             var show = Core2.AppContext.AppSession().AccountData.
-                HasFunction("FUNCTION_OPTION_TRADER_TEST_ON_PAPER");
+                IsFunctionAllowed("FUNCTION_OPTION_TRADER_TEST_ON_PAPER");
 
             availablePanel.Visible = show;
 
@@ -467,30 +467,30 @@ namespace OrderEntry2
         {
             // The control takes the style's tooltip font. Child labels pick it up unless they set
             // their own font.
-            Font = AppContext2.Current2().GetStyle()
+            Font = AppContext2.Current2().GetFonts()
             .GetTooltipFont();
 
             // These texts replace the placeholder texts set in InitializeComponent.
-            portfolioDescLbl.Text = Localizer.GetString("OptionsInfo.Current portfolio");
-            analyzedDescLbl.Text = Localizer.GetString("OptionsInfo.Portfolio + analyzed paper positions");
-            greeksDescLbl.Text = Localizer.GetString("OptionsInfo.Portfolio greeks");
+            portfolioDescLbl.Text = Charting.Localization2.Translate("OptionsInfo.Current portfolio");
+            analyzedDescLbl.Text = Charting.Localization2.Translate("OptionsInfo.Portfolio + analyzed paper positions");
+            greeksDescLbl.Text = Charting.Localization2.Translate("OptionsInfo.Portfolio greeks");
 
-            portfolioAvailableLbl.SetCaption(Localizer.GetString("panel.accounts.AvailableMargin"));
-            portfolioInitReqLbl.SetCaption(Localizer.GetString("panel.positions.InitReq"));
+            portfolioAvailableLbl.SetCaption(Charting.Localization2.Translate("panel.accounts.AvailableMargin"));
+            portfolioInitReqLbl.SetCaption(Charting.Localization2.Translate("panel.positions.InitReq"));
             // The buying-power label uses the "OptionsInfo.AvailableMargin" key, while the
             // available label uses "panel.accounts.AvailableMargin".
-            portfolioBuyingPowerLbl.SetCaption(Localizer.GetString("OptionsInfo.AvailableMargin"));
-            portfolioMaintReqLbl.SetCaption(Localizer.GetString("panel.positions.MaintReq"));
+            portfolioBuyingPowerLbl.SetCaption(Charting.Localization2.Translate("OptionsInfo.AvailableMargin"));
+            portfolioMaintReqLbl.SetCaption(Charting.Localization2.Translate("panel.positions.MaintReq"));
 
-            analyzedAvailableLbl.SetCaption(Localizer.GetString("panel.accounts.AvailableMargin"));
-            analyzedInitReqLbl.SetCaption(Localizer.GetString("panel.positions.InitReq"));
-            analyzedBuyingPowerLbl.SetCaption(Localizer.GetString("OptionsInfo.AvailableMargin"));
-            analyzedMaintReqLbl.SetCaption(Localizer.GetString("panel.positions.MaintReq"));
+            analyzedAvailableLbl.SetCaption(Charting.Localization2.Translate("panel.accounts.AvailableMargin"));
+            analyzedInitReqLbl.SetCaption(Charting.Localization2.Translate("panel.positions.InitReq"));
+            analyzedBuyingPowerLbl.SetCaption(Charting.Localization2.Translate("OptionsInfo.AvailableMargin"));
+            analyzedMaintReqLbl.SetCaption(Charting.Localization2.Translate("panel.positions.MaintReq"));
 
-            deltaLbl.SetCaption(Localizer.GetString("OptionsInfo.Delta"));
-            gammaLbl.SetCaption(Localizer.GetString("OptionsInfo.Gamma"));
-            vegaLbl.SetCaption(Localizer.GetString("OptionsInfo.Vega"));
-            thetaLbl.SetCaption(Localizer.GetString("OptionsInfo.Theta"));
+            deltaLbl.SetCaption(Charting.Localization2.Translate("OptionsInfo.Delta"));
+            gammaLbl.SetCaption(Charting.Localization2.Translate("OptionsInfo.Gamma"));
+            vegaLbl.SetCaption(Charting.Localization2.Translate("OptionsInfo.Vega"));
+            thetaLbl.SetCaption(Charting.Localization2.Translate("OptionsInfo.Theta"));
         }
 
         // Options Info Panel (Delta,Gamma,Theta,Vega, Available...)

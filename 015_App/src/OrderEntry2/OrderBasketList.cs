@@ -44,8 +44,8 @@ namespace OrderEntry2
             // the same name is not reported as a clash.
             if (Core2.AppContext.AppSession().AccountData.Manager.BasketLists.ContainsKey(newName) && (oldName == null || !equals))
             {
-                AdvancedMessageBox.ShowWithFocus(string.Format(Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.alredy exists.."), newName),
-                    Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.Caption.Error"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, null, null, true, "", MessageBoxOptions.None);
+                AdvancedMessageBox.ShowWithFocus(string.Format(Charting.Localization2.Translate("panels.BasketOrder.BasketOrderListCtrl.alredy exists.."), newName),
+                    Charting.Localization2.Translate("panels.BasketOrder.BasketOrderListCtrl.Caption.Error"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, null, null, true, "", MessageBoxOptions.None);
                 return false;
             }
 
@@ -57,10 +57,10 @@ namespace OrderEntry2
         protected override void CreateNewList(bool createDefault)
         {
             // The name entered by the user starts from the first free numbered default.
-            var newListName = createDefault ? Resources.Localizer.GetString("Panels.BasketOrders.BasketList.Default") : GenerateDefaultListName();
+            var newListName = createDefault ? Charting.Localization2.Translate("Panels.BasketOrders.BasketList.Default") : GenerateDefaultListName();
             if (!createDefault)
             {
-                newListName = ShowNameDialog(newListName, Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.List name"), ValidateNewName);
+                newListName = ShowNameDialog(newListName, Charting.Localization2.Translate("panels.BasketOrder.BasketOrderListCtrl.List name"), ValidateNewName);
             }
 
             if (string.IsNullOrEmpty(newListName))
@@ -70,8 +70,8 @@ namespace OrderEntry2
 
             if (Core2.AppContext.AppSession().AccountData.Manager.BasketLists.ContainsKey(newListName))
             {
-                AdvancedMessageBox.ShowWithFocus(string.Format(Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.alredy exists.."), newListName),
-                    Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.Create Failed"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, null, null, true, "", MessageBoxOptions.None);
+                AdvancedMessageBox.ShowWithFocus(string.Format(Charting.Localization2.Translate("panels.BasketOrder.BasketOrderListCtrl.alredy exists.."), newListName),
+                    Charting.Localization2.Translate("panels.BasketOrder.BasketOrderListCtrl.Create Failed"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, null, null, true, "", MessageBoxOptions.None);
                 return;
             }
 
@@ -96,7 +96,7 @@ namespace OrderEntry2
                 if (Core2.AppContext.AppSession() != null && Core2.AppContext.AppSession().AccountData.Manager.GetListNames() != null)
                 {
                     int num = 1;
-                    string text = Resources.Localizer.GetString("Panels.BasketOrders.BasketList.Name");
+                    string text = Charting.Localization2.Translate("Panels.BasketOrders.BasketList.Name");
                     // Counts up from 1 until the store has no list with that name, so gaps are
                     // filled before higher numbers are used.
                     while (Core2.AppContext.AppSession().AccountData.Manager.GetListNames().Contains(text + num.ToString()))
@@ -106,7 +106,7 @@ namespace OrderEntry2
                     return text + num;
                 }
                 // Without a session or a list store, the first numbered name is used unchecked.
-                return Resources.Localizer.GetString("Panels.BasketOrders.BasketList.Name") + "1";
+                return Charting.Localization2.Translate("Panels.BasketOrders.BasketList.Name") + "1";
             }
             catch (Exception ex)
             {
@@ -119,7 +119,7 @@ namespace OrderEntry2
         {
             // A null caption falls back to the localized Save caption; names containing * $ : ;
             // are refused.
-            return Screens.NameInputDialog.uim(oldName, false, caption ?? Resources.Localizer.GetString("Panels.BasketPanel.Save"), Resources.Localizer.GetString("Panels.BasketPanel.NameListOfBasketOrders"), new[] { '*', '$', ':', ';' }, handler, null);
+            return App.ConnectionSetup.RenameDialog.ShowRenameDialog(oldName, false, caption ?? Charting.Localization2.Translate("Panels.BasketPanel.Save"), Charting.Localization2.Translate("Panels.BasketPanel.NameListOfBasketOrders"), new[] { '*', '$', ':', ';' }, handler, null);
         }
 
         protected override void Dispose(bool disposing)
@@ -165,7 +165,7 @@ namespace OrderEntry2
                 }
                 if (string.IsNullOrEmpty(text))
                 {
-                    text = ShowNameDialog(text, Resources.Localizer.GetString("Panels.BasketPanel.Save"), new NameValidator(ValidateListName));
+                    text = ShowNameDialog(text, Charting.Localization2.Translate("Panels.BasketPanel.Save"), new NameValidator(ValidateListName));
                 }
                 if (string.IsNullOrEmpty(text))
                 {
@@ -175,7 +175,7 @@ namespace OrderEntry2
                 // existing list is refused.
                 if (Core2.AppContext.AppSession().AccountData.Manager.BasketLists.ContainsKey(text) && text != SelectedListName)
                 {
-                    AdvancedMessageBox.ShowWithFocus(string.Format(Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.alredy exists.."), text), Resources.Localizer.GetString("panels.BasketOrder.BasketOrderListCtrl.Save Failed"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, null, null, true, "", MessageBoxOptions.None);
+                    AdvancedMessageBox.ShowWithFocus(string.Format(Charting.Localization2.Translate("panels.BasketOrder.BasketOrderListCtrl.alredy exists.."), text), Charting.Localization2.Translate("panels.BasketOrder.BasketOrderListCtrl.Save Failed"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, null, null, true, "", MessageBoxOptions.None);
                     return;
                 }
                 // The name is checked before the items are fetched, so a refused name never calls

@@ -22,14 +22,6 @@ namespace OrderEntry2
 			set { Checked = value; }
 		}
 
-		// The SL/TP panel's names for the same state: overnight execution on (the active state, whose
-		// info text is ActiveInfoText).
-		public bool OvernightExecution
-		{
-			get { return Checked; }
-			set { Checked = value; }
-		}
-
 		public bool IsActive
 		{
 			get { return Checked; }
@@ -43,8 +35,6 @@ namespace OrderEntry2
 			get { return Checked; }
 			set { Checked = value; }
 		}
-
-		public bool IsEnabled => Checked;
 
 		public string ActiveInfoText
 		{

@@ -49,7 +49,7 @@ namespace OrderEntry2
 						for (int i = 0; i < value.Instruments.Count; i++)
 						{
 							// The portfolio lists descriptions; the row takes the cached instrument (as the lookup and drop handlers below do).
-							MarketInstrument ins = ((InstrumentCache)Core2.AppContext.AppSession().CacheManager.InstrumentsCache()).GetByDescription(value.Instruments[i]);
+							MarketInstrument ins = ((InstrumentCache)Core2.AppContext.AppSession().CacheManager.GetInstrumentCache()).GetByDescription(value.Instruments[i]);
 							if (ins != null)
 							{
 								// The backing field is already set, so SelectedPortfolio here
@@ -71,7 +71,7 @@ namespace OrderEntry2
 				}
 				// The help text only appears when no portfolio is selected. The instruments
 				// context menu stays closed while it is shown.
-				instrumentsTable.HelpComment = currentPortfolio == null ? Localizer.GetString("panel.PortfolioInstruments.helpComment") as object : null;
+				instrumentsTable.HelpComment = currentPortfolio == null ? Charting.Localization2.Translate("panel.PortfolioInstruments.helpComment") as object : null;
 
 				// This fires on every assignment, including null and the same portfolio again.
 				if (SelectionChanged != null)
@@ -101,8 +101,8 @@ namespace OrderEntry2
 
 			// The remove icons are loaded before any row gets a style. ThemeChanged reloads them
 			// and updates rows that already exist.
-			removeImage = Core2.AppContext2.Current2().Theme.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
-			removeHoverImage = Core2.AppContext2.Current2().Theme.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
+			removeImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
+			removeHoverImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
 
 			InitializeComponent();
 
@@ -120,7 +120,7 @@ namespace OrderEntry2
 			portfoliosTable.SelectionChanged += OnPortfolioSelectionChanged;
 			portfoliosTable.Dock = System.Windows.Forms.DockStyle.Fill;
 			portfoliosTable.FullRowSelect = true;
-			portfoliosTable.ShowGroupHeaders = false;
+			portfoliosTable.AllowGrouping = false;
 			portfoliosTable.AllowSorting = false;
 			portfoliosTable.DisplayMode = TableSelectionMode.allTogether;
 
@@ -143,7 +143,7 @@ namespace OrderEntry2
 			instrumentsTable.AutoRefresh = true;
 			instrumentsTable.FullRowSelect = true;
 
-			instrumentsTable.tableColumns[0].Filter = new QuickTableControls.ColumnFilter(false);
+			instrumentsTable.tableColumns[0].CellHandler = new QuickTableControls.ColumnFilter(false);
 			// Column 4 holds the remove button. It is moved to the end and kept narrow and fixed.
 			instrumentsTable.tableColumns[4].DisplayIndex = 5;
 
@@ -152,12 +152,12 @@ namespace OrderEntry2
 
 			rightPanel.Controls.Add(instrumentsTable);
 
-			System.Windows.Forms.ToolStripMenuItem addMenuItem = new System.Windows.Forms.ToolStripMenuItem(Localizer.GetString("panel.PortfolioInstruments.menu.AddInstrument"));
+			System.Windows.Forms.ToolStripMenuItem addMenuItem = new System.Windows.Forms.ToolStripMenuItem(Charting.Localization2.Translate("panel.PortfolioInstruments.menu.AddInstrument"));
 			addMenuItem.Tag = "panel.PortfolioInstruments.menu.AddInstrument";
 			addMenuItem.Click += new EventHandler(OnAddInstrumentClick);
 			instrumentsMenu.Items.Add(addMenuItem);
 
-			System.Windows.Forms.ToolStripMenuItem removeMenuItem = new System.Windows.Forms.ToolStripMenuItem(Localizer.GetString("panel.PortfolioInstruments.menu.RemoveInstrument"));
+			System.Windows.Forms.ToolStripMenuItem removeMenuItem = new System.Windows.Forms.ToolStripMenuItem(Charting.Localization2.Translate("panel.PortfolioInstruments.menu.RemoveInstrument"));
 			removeMenuItem.Tag = "panel.PortfolioInstruments.menu.RemoveInstrument";
 			removeMenuItem.Click += new EventHandler(OnRemoveInstrumentClick);
 			removeInstrumentItem = removeMenuItem;
@@ -167,13 +167,13 @@ namespace OrderEntry2
 			rightPanel.ContextMenuStrip = instrumentsMenu;
 			instrumentsTable.ContextMenuStrip = instrumentsMenu;
 
-			System.Windows.Forms.ToolStripMenuItem addPortfolioMenuItem = new System.Windows.Forms.ToolStripMenuItem(Localizer.GetString("panel.PortfolioInstruments.menu.AddPortfolio"));
+			System.Windows.Forms.ToolStripMenuItem addPortfolioMenuItem = new System.Windows.Forms.ToolStripMenuItem(Charting.Localization2.Translate("panel.PortfolioInstruments.menu.AddPortfolio"));
 			addPortfolioMenuItem.Tag = "panel.PortfolioInstruments.menu.AddPortfolio";
 			addPortfolioMenuItem.Click += newGroupBI_Click;
 			portfoliosMenu.Items.Add(addPortfolioMenuItem);
 
 
-			System.Windows.Forms.ToolStripMenuItem removePortfolioMenuItem = new System.Windows.Forms.ToolStripMenuItem(Localizer.GetString("panel.PortfolioInstruments.menu.RemovePortfolio"));
+			System.Windows.Forms.ToolStripMenuItem removePortfolioMenuItem = new System.Windows.Forms.ToolStripMenuItem(Charting.Localization2.Translate("panel.PortfolioInstruments.menu.RemovePortfolio"));
 			removePortfolioMenuItem.Tag = "panel.PortfolioInstruments.menu.RemovePortfolio";
 			removePortfolioMenuItem.Click += OnRemovePortfolioClick;
 			removePortfolioItem = removePortfolioMenuItem;
@@ -243,7 +243,7 @@ namespace OrderEntry2
 		{
 			listButton.ClearDropDownItems();
 
-			fromLookupMenuItem = new System.Windows.Forms.ToolStripMenuItem(Localizer.GetString("panel.watchlist.menu.FromLookup"));
+			fromLookupMenuItem = new System.Windows.Forms.ToolStripMenuItem(Charting.Localization2.Translate("panel.watchlist.menu.FromLookup"));
 			fromLookupMenuItem.Tag = "panel.watchlist.menu.FromLookup";
 			fromLookupMenuItem.Click += OnFromLookupClick;
 			listButton.DropDownItems.Add(fromLookupMenuItem);
@@ -329,7 +329,7 @@ namespace OrderEntry2
 				{
 					// Descriptions the instrument cache cannot resolve are counted as invalid and
 					// skipped.
-					MarketInstrument instrument = ((InstrumentCache)Core2.AppContext.AppSession().CacheManager.InstrumentsCache()).GetByDescription(list[count1]);
+					MarketInstrument instrument = ((InstrumentCache)Core2.AppContext.AppSession().CacheManager.GetInstrumentCache()).GetByDescription(list[count1]);
 					if (instrument == null)
 					{
 						hasInvalidDescription++;
@@ -363,7 +363,7 @@ namespace OrderEntry2
 				{
 					// The added count is the total minus duplicates minus invalid entries. For
 					// example, 10 requested with 2 duplicates and 1 invalid reports 7 added.
-					AdvancedMessageBox.ShowErrorOnUiThread(Localizer.GetString("PortfolioControl.AddingInstrument.Message", new string[] { (list.Count - notAdded - hasInvalidDescription).ToString(), notAdded.ToString(), hasInvalidDescription.ToString() }), Localizer.GetString("panel.portfolioInstruments"));
+					AdvancedMessageBox.ShowErrorOnUiThread(Localizer.GetString("PortfolioControl.AddingInstrument.Message", new string[] { (list.Count - notAdded - hasInvalidDescription).ToString(), notAdded.ToString(), hasInvalidDescription.ToString() }), Charting.Localization2.Translate("panel.portfolioInstruments"));
 				}
 			}
 
@@ -371,13 +371,13 @@ namespace OrderEntry2
 		}
 		public void ApplyLocalizedText()
 		{
-			leftLabel.Text = Localizer.GetString("panel.PortfolioInstruments.leftLabel");
-			rightLabel.Text = Localizer.GetString("panel.PortfolioInstruments.rightLabel");
+			leftLabel.Text = Charting.Localization2.Translate("panel.PortfolioInstruments.leftLabel");
+			rightLabel.Text = Charting.Localization2.Translate("panel.PortfolioInstruments.rightLabel");
 
 			createButton.Text = "";
-			createButton.Tooltip = Localizer.GetString("panel.PortfolioInstruments.create.tooltip");
+			createButton.Tooltip = Charting.Localization2.Translate("panel.PortfolioInstruments.create.tooltip");
 
-			listButton.Tooltip = Localizer.GetString("panel.PortfolioInstruments.listButton.Tooltip");
+			listButton.Tooltip = Charting.Localization2.Translate("panel.PortfolioInstruments.listButton.Tooltip");
 
 			if (instrumentsMenu != null)
 			{
@@ -385,7 +385,7 @@ namespace OrderEntry2
 				{
 					if (instrumentsMenu.Items[i].Tag is string)
 					{
-						instrumentsMenu.Items[i].Text = Localizer.GetString((string)instrumentsMenu.Items[i].Tag);
+						instrumentsMenu.Items[i].Text = Charting.Localization2.Translate((string)instrumentsMenu.Items[i].Tag);
 					}
 				}
 			}
@@ -394,7 +394,7 @@ namespace OrderEntry2
 
 			if (instrumentsTable != null)
 			{
-				instrumentsTable.HelpComment = currentPortfolio == null ? Localizer.GetString("panel.PortfolioInstruments.helpComment") as object : null;
+				instrumentsTable.HelpComment = currentPortfolio == null ? Charting.Localization2.Translate("panel.PortfolioInstruments.helpComment") as object : null;
 			}
 		}
 
@@ -554,16 +554,16 @@ namespace OrderEntry2
 						QuickTableControls.TableRow edittingRow = group.Row;
 						if (value.ToString() == "" || edittingRow != null && edittingRow != (item as PortfolioTableItem).Row)
 						{
-							AdvancedMessageBox.ShowErrorDialog("This Portfolio name alredy exists, or is empty.", Localizer.GetString("panel.portfolioInstruments"));
+							AdvancedMessageBox.ShowErrorDialog("This Portfolio name alredy exists, or is empty.", Charting.Localization2.Translate("panel.portfolioInstruments"));
 						}
 						else
 						{
 							// Names are stored in upper case. A non-empty answer is error text to
 							// show; an empty or null answer means the rename worked.
-							string answer = await Core2.AppContext.AppSession().CacheManager.Portfolios().RenameAsync(group.Portfolio, value.ToString().ToUpper());
+							string answer = await Core2.AppContext.AppSession().CacheManager.Portfolios().RenameInstrument(group.Portfolio, value.ToString().ToUpper());
 							if (!string.IsNullOrEmpty(answer))
 							{
-								AdvancedMessageBox.ShowErrorDialog(answer, Localizer.GetString("panel.portfolioInstruments"));
+								AdvancedMessageBox.ShowErrorDialog(answer, Charting.Localization2.Translate("panel.portfolioInstruments"));
 							}
 						}
 					}
@@ -613,16 +613,16 @@ namespace OrderEntry2
 				// are rejected, and so is the portfolio itself, matched by display name.
 				case 0:
 					{
-						MarketInstrument ins = ((InstrumentCache)Core2.AppContext.AppSession().CacheManager.InstrumentsCache()).GetByDescription(value as InstrumentDescription);
+						MarketInstrument ins = ((InstrumentCache)Core2.AppContext.AppSession().CacheManager.GetInstrumentCache()).GetByDescription(value as InstrumentDescription);
 						if (ins != null && infoRow.Instrument != ins)
 						{
 							if (((Instruments2.IPortfolioEditor)currentPortfolio).GetInstrumentDescriptions().Contains(ins.InstrumentDescription))
 							{
-								AdvancedMessageBox.ShowErrorDialog(Localizer.GetString("panel.PortfolioInstruments.AlreadyExists"), Localizer.GetString("panel.portfolioInstruments"));
+								AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("panel.PortfolioInstruments.AlreadyExists"), Charting.Localization2.Translate("panel.portfolioInstruments"));
 							}
 							else if (currentPortfolio.DisplayName == ins.DisplayName)
 							{
-								AdvancedMessageBox.ShowErrorDialog(Localizer.GetString("panel.PortfolioInstruments.CurrentPortfolio"), Localizer.GetString("panel.portfolioInstruments"));
+								AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("panel.PortfolioInstruments.CurrentPortfolio"), Charting.Localization2.Translate("panel.portfolioInstruments"));
 							}
 							else
 							{
@@ -712,7 +712,7 @@ namespace OrderEntry2
 			// Confirmation is asked only for portfolios that hold instruments. Empty portfolios
 			// are removed without asking, and Cancel keeps the portfolio.
 			if (needConfirm && ((Instruments2.IPortfolioEditor)portfolio).GetInstrumentDescriptions() != null && ((Instruments2.IPortfolioEditor)portfolio).GetInstrumentDescriptions().Count > 0 &&
-				AdvancedMessageBox.ShowWithFocus(Localizer.GetString("panel.PortfolioInstruments.AreYouSureToRemove") + " " + portfolio.ToString() + "?", Localizer.GetString("panel.PortfolioInstruments.confirmation"), System.Windows.Forms.MessageBoxButtons.OKCancel, com.TalnoNor.Trading.controls.element.AdvancedMessageBoxIcon.None, true, null, null, true, "", MessageBoxOptions.None) == System.Windows.Forms.DialogResult.Cancel)
+				AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("panel.PortfolioInstruments.AreYouSureToRemove") + " " + portfolio.ToString() + "?", Charting.Localization2.Translate("panel.PortfolioInstruments.confirmation"), System.Windows.Forms.MessageBoxButtons.OKCancel, com.TalnoNor.Trading.controls.element.AdvancedMessageBoxIcon.None, true, null, null, true, "", MessageBoxOptions.None) == System.Windows.Forms.DialogResult.Cancel)
 			{
 				return;
 			}
@@ -720,7 +720,7 @@ namespace OrderEntry2
 
 			try
 			{
-				Core2.AppContext.AppSession().CacheManager.Portfolios().RemovePortfolio(portfolio);
+				Core2.AppContext.AppSession().CacheManager.Portfolios().Unregister(portfolio);
 				// The row is matched by portfolio reference. Any exception here is swallowed, so a
 				// missing row leaves the list unchanged.
 				portfoliosTable.RemoveRow(portfoliosTable.Rows.Find(m => (m.Item as PortfolioTableItem).Portfolio == portfolio).Item.ItemId);
@@ -813,7 +813,7 @@ namespace OrderEntry2
 				if (row.Item is InstrumentTableItem)
 				{
 					QuickTableControls.CellStyle itemColumnType = new QuickTableControls.CellStyle();
-					itemColumnType.EditorType = 55;
+					itemColumnType.Kind = 55;
 					row.Cells[0, true].Style = itemColumnType;
 					// The style is attached to the cell before SortType is set, so this relies on
 					// the cell keeping a reference to the style object.
@@ -821,7 +821,7 @@ namespace OrderEntry2
 					row.Cells[0, true].ReadOnly = false;
 
 					itemColumnType = new QuickTableControls.CellStyle();
-					itemColumnType.EditorType = 1;
+					itemColumnType.Kind = 1;
 					// Weights can be edited from -1,000,000 to 1,000,000 in steps of 0.01, since
 					// decimal(1,0,0,false,2) is 1 scaled by 10^-2, and are shown with two
 					// decimals.
@@ -833,7 +833,7 @@ namespace OrderEntry2
 					row.Cells[1, true].ReadOnly = false;
 
 					itemColumnType = new QuickTableControls.CellStyle();
-					itemColumnType.EditorType = 174;
+					itemColumnType.Kind = 174;
 					itemColumnType.Image = removeImage;
 					itemColumnType.HoverImage = removeHoverImage;
 					row.Cells[4, true].Style = itemColumnType;
@@ -853,7 +853,7 @@ namespace OrderEntry2
 					row.Cells[0, true].ReadOnly = false;
 
 					itemColumnType = new QuickTableControls.CellStyle();
-					itemColumnType.EditorType = 174;
+					itemColumnType.Kind = 174;
 					itemColumnType.Image = removeImage;
 					itemColumnType.HoverImage = removeHoverImage;
 					row.Cells[2, true].Style = itemColumnType;
@@ -897,7 +897,7 @@ namespace OrderEntry2
 		/// </summary>
 		public void ThemeChanged()
 		{
-			com.TalnoNor.Trading.Theme theme = Core2.AppContext2.Current2().Theme;
+			com.TalnoNor.Trading.Theme theme = Core2.AppContext2.Current2().ThemeColors;
 
 			removeImage = theme.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
 			removeHoverImage = theme.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);

@@ -151,14 +151,14 @@ namespace OrderEntry2
 
                     if (section == null || section.LastQuote == null)
                     {
-                        return Localizer.GetString("panels.portfolio.NoAvailable");
+                        return Charting.Localization2.Translate("panels.portfolio.NoAvailable");
                     }
                     return section.formatPrice(section.LastQuote.Bid, true);
                 case 3:
 
                     if (section == null)
                     {
-                        return Localizer.GetString("general.N_A");
+                        return Charting.Localization2.Translate("general.N_A");
                     }
                     double bid;
                     return section.Level1.strBid(Core2.AppContext.AppSession().GetSession().CurrentAccount, out bid);
@@ -166,7 +166,7 @@ namespace OrderEntry2
 
                     if (section == null)
                     {
-                        return Localizer.GetString("general.N_A");
+                        return Charting.Localization2.Translate("general.N_A");
                     }
                     double ask;
                     return section.Level1.strAsk(Core2.AppContext.AppSession().GetSession().CurrentAccount, out ask);
@@ -174,7 +174,7 @@ namespace OrderEntry2
 
                     if (section == null)
                     {
-                        return Localizer.GetString("general.N_A");
+                        return Charting.Localization2.Translate("general.N_A");
                     }
                     return section.Level1.strLastPrice(Core2.AppContext.AppSession().GetSession().CurrentAccount);
 

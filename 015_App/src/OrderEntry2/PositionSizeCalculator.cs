@@ -53,7 +53,7 @@ namespace OrderEntry2
 				{
 					// Only called on an actual change. The localized text gives the reason shown
 					// when the button is disabled.
-					positionSizeCalculatorButton.SetEnabilityByIsAllowed(value, Resources.Localizer.GetString("panel.OrderEntry.PositionSizeCalculator.SLNotAllowed"));
+					positionSizeCalculatorButton.SetEnabilityByIsAllowed(value, Charting.Localization2.Translate("panel.OrderEntry.PositionSizeCalculator.SLNotAllowed"));
 				}
 			}
 		}
@@ -109,7 +109,7 @@ namespace OrderEntry2
 			// Same guard as ThemeChanged, for calls made before the button exists.
 			if (positionSizeCalculatorButton != null)
 			{
-				positionSizeCalculatorButton.Tooltip = Resources.Localizer.GetString("panel.OrderEntry.PositionSizeCalculator.Button.Tooltip");
+				positionSizeCalculatorButton.Tooltip = Charting.Localization2.Translate("panel.OrderEntry.PositionSizeCalculator.Button.Tooltip");
 			}
 		}
 
@@ -181,10 +181,10 @@ namespace OrderEntry2
 			if (positionSizeCalculatorButton.Checked && positionSizeInfoShown)
 			{
 				positionSizeCalculatorButton.ResetState();
-				string link = Resources.Localizer.GetString("panel.OrderEntry.PositionSizeCalculator.Info.Link");
-				string text = Resources.Localizer.GetString("panel.OrderEntry.PositionSizeCalculator.Info.LinkText");
-				string message = Resources.Localizer.GetString("panel.OrderEntry.PositionSizeCalculator.Info");
-				AdvancedMessageBox.ShowLink(new MessageLink(link, text, string.Format(message, text)), Resources.Localizer.GetString("panel.OrderEntry.PositionSizeCalculator"), MessageBoxButtons.OK, ref positionSizeInfoShown, AdvancedMessageBoxIcon.Information, FindForm(), false);
+				string link = Charting.Localization2.Translate("panel.OrderEntry.PositionSizeCalculator.Info.Link");
+				string text = Charting.Localization2.Translate("panel.OrderEntry.PositionSizeCalculator.Info.LinkText");
+				string message = Charting.Localization2.Translate("panel.OrderEntry.PositionSizeCalculator.Info");
+				AdvancedMessageBox.ShowLink(new MessageLink(link, text, string.Format(message, text)), Charting.Localization2.Translate("panel.OrderEntry.PositionSizeCalculator"), MessageBoxButtons.OK, ref positionSizeInfoShown, AdvancedMessageBoxIcon.Information, FindForm(), false);
 			}
 			this.PositionSizeModeCheckedChanged?.Invoke(sender, e);
 			// Manual editing stays disabled for as long as calculator mode is checked, and is

@@ -312,22 +312,22 @@ namespace OrderEntry2
             get
             {
                 ArrayList arrayList = new ArrayList();
-                string text = "#1#" + Resources.Localizer.GetString("property.SeparatorGroup.ProbabilitySimulations");
+                string text = "#1#" + Charting.Localization2.Translate("property.SeparatorGroup.ProbabilitySimulations");
 				// Combo values 0 to 2 must match the enum values, since callBack casts the stored
 				// int straight back to ProbabilitySimulationModel.
 				PropertyItem property = new PropertyItem(settingsPrefix + "SimulationModel", (int)simulationModel, 185, "property.Options analyzer");
-				property.SeparatorGroup = text;
+				property.ParentGroup = text;
 				property.SortIndex = 0;
 				property.ValueType = 0;
 				property.Items = new object[]
 				{
-				new com.TalnoNor.Trading.util.Utils.ComboItem(Resources.Localizer.GetString("property." + settingsPrefix + ProbabilitySimulationModel.AbsolutePrices), 0),
-				new com.TalnoNor.Trading.util.Utils.ComboItem(Resources.Localizer.GetString("property." + settingsPrefix + ProbabilitySimulationModel.RelativePrices), 1),
-				new com.TalnoNor.Trading.util.Utils.ComboItem(Resources.Localizer.GetString("property." + settingsPrefix + ProbabilitySimulationModel.LogarithmicPrices), 2)
+				new com.TalnoNor.Trading.util.Utils.ComboItem(Charting.Localization2.Translate("property." + settingsPrefix + ProbabilitySimulationModel.AbsolutePrices), 0),
+				new com.TalnoNor.Trading.util.Utils.ComboItem(Charting.Localization2.Translate("property." + settingsPrefix + ProbabilitySimulationModel.RelativePrices), 1),
+				new com.TalnoNor.Trading.util.Utils.ComboItem(Charting.Localization2.Translate("property." + settingsPrefix + ProbabilitySimulationModel.LogarithmicPrices), 2)
 				};
 				arrayList.Add(property);
                 PropertyItem property2 = new PropertyItem(settingsPrefix + "SimulationExamples", simulationExamples, 0, "property.Options analyzer");
-				property2.SeparatorGroup = text;
+				property2.ParentGroup = text;
 				property2.SortIndex = 1;
 				// A minimum of 100 samples keeps the hit fraction from resting on a handful of
 				// draws.
@@ -335,13 +335,13 @@ namespace OrderEntry2
 				property2.SetIncrement(1.0);
 				arrayList.Add(property2);
                 PropertyItem property3 = new PropertyItem(settingsPrefix + "Scenario", (int)scenario, 185, "property.Options analyzer");
-				property3.SeparatorGroup = text;
+				property3.ParentGroup = text;
 				property3.SortIndex = 2;
 				property3.ValueType = 0;
 				property3.Items = new object[]
 				{
-				new com.TalnoNor.Trading.util.Utils.ComboItem(Resources.Localizer.GetString("property." + settingsPrefix + ProbabilityScenario.OneTouch), 0),
-				new com.TalnoNor.Trading.util.Utils.ComboItem(Resources.Localizer.GetString("property." + settingsPrefix + ProbabilityScenario.OutOfRange), 1)
+				new com.TalnoNor.Trading.util.Utils.ComboItem(Charting.Localization2.Translate("property." + settingsPrefix + ProbabilityScenario.OneTouch), 0),
+				new com.TalnoNor.Trading.util.Utils.ComboItem(Charting.Localization2.Translate("property." + settingsPrefix + ProbabilityScenario.OutOfRange), 1)
 				};
 				arrayList.Add(property3);
 
@@ -352,7 +352,7 @@ namespace OrderEntry2
 				var property5 = new PropertyItem(settingsPrefix + "Days", days, 0, "property.hidden");
 				arrayList.Add(property5);
 				var property6 = new PropertyItem(settingsPrefix + "HistoryPeriod", historyYears, 0, "property.Options analyzer");
-				property6.SeparatorGroup = text;
+				property6.ParentGroup = text;
 				property6.SortIndex = 3;
 				property6.SetMinimum(1.0);
 				property6.SetIncrement(1.0);

@@ -125,11 +125,11 @@ namespace OrderEntry2
         static void ThemeChanged()
         {
             var colors = Core2.AppContext2.Current2().ThemeColors.Colors;
-            AA_BackColor1 = BrushFactory.ToColor(colors.TimerRefresh_BackgroundColor_Default);
+            AA_BackColor1 = BrushFactory.CreateSolidBrush(colors.TimerRefresh_BackgroundColor_Default);
             BB_BackgroundPen = BrushFactory.ToPen(colors.TimerRefresh_BorderColor);
-            DD_FillPieColor = BrushFactory.ToColor(colors.TimerRefresh_FillPieColor_Default);
-            AA_BackColor2 = BrushFactory.ToColor(colors.TimerRefresh_BackgroundColor_Hover);
-            CC_FillPieColor = BrushFactory.ToColor(colors.TimerRefresh_FillPieColor_Hover);
+            DD_FillPieColor = BrushFactory.CreateSolidBrush(colors.TimerRefresh_FillPieColor_Default);
+            AA_BackColor2 = BrushFactory.CreateSolidBrush(colors.TimerRefresh_BackgroundColor_Hover);
+            CC_FillPieColor = BrushFactory.CreateSolidBrush(colors.TimerRefresh_FillPieColor_Hover);
         }
         /// <summary>
         /// The hover flag selects the hover brushes; Invalidate queues one repaint.

@@ -35,18 +35,6 @@ namespace OrderEntry2
 		/// <summary>Tints the caption while the position-size calculator sets the amount (UpdateLabelColor).</summary>
 		public void UpdateState() => UpdateLabelColor();
 
-		/// <summary>
-		/// The calculator's state for the entry's layout (turn off, calculator allowed, stop loss allowed):
-		/// UpdateCalculatorState.
-		/// </summary>
-		public void UpdateState(bool isForceTurnOff, bool isAllowedPositionSizeCalculator, bool isAllowSL)
-		{
-			UpdateCalculatorState(isForceTurnOff, isAllowedPositionSizeCalculator, isAllowSL);
-		}
-
-		/// <summary>The last amount entered, kept in lots (StoredQuantity): the entry starts the box from it.</summary>
-		public decimal? QuantityPoint => StoredQuantity;
-
 		/// <summary>The decimals the amount is shown with (DecimalPlaces): the lot's point (its digits) in the entry's words.</summary>
 		public decimal CountLots
 		{
@@ -76,9 +64,6 @@ namespace OrderEntry2
 		{
 			updateCounter = 0;
 		}
-
-		/// <summary>The box's saved properties (ExportedProperties), added to the entry's own.</summary>
-		public ICollection ParamsList => ExportedProperties;
 
 		/// <summary>Applies saved properties to the box (SetProperties).</summary>
 		public void MergeParamsList(ArrayList properties)

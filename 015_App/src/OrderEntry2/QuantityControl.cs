@@ -198,8 +198,8 @@ namespace OrderEntry2
 					// quantity of 2.5 with a lot size of 100000 gives 250000.
 					return Core2.AppContext
 					.AppSession()
-					.GetTradingSettings()
-					.IsQuantityInLots
+					.GetSession()
+					.IsEnabled
 						? (decimal)rawQuantity
 						: ((decimal)rawQuantity * (decimal)SelectedInstrument.LotSize);
 				}
@@ -215,7 +215,7 @@ namespace OrderEntry2
 		{
 			// This undoes the unit scaling done in Quantity, so the value is always in lots: a
 			// Quantity of 250000 with a lot size of 100000 shows as 2.5.
-			get { return Core2.AppContext.AppSession().GetTradingSettings().IsQuantityInLots ? Quantity : (Quantity / (decimal)SelectedInstrument.LotSize); }
+			get { return Core2.AppContext.AppSession().GetSession().IsEnabled ? Quantity : (Quantity / (decimal)SelectedInstrument.LotSize); }
 		}
 
 		/// <summary>
@@ -375,12 +375,12 @@ namespace OrderEntry2
 		/// </summary>
 		public void Localize()
 		{
-			estQtyTextFormat = Resources.Localizer.GetString("QuantityControl.EstQtyText");
-			calculatingText = Resources.Localizer.GetString("general.Calculating");
-			amountLabel.Text = Resources.Localizer.GetString("panel.newOrderEntry.amountLabel");
-			amountNumeric.GetNumericControl().SetCustomErrorHeader(Resources.Localizer.GetString("advancedNumeric.ErrorHeaderText"));
-			Controls2.ToolTipHelper.Current2().SetToolTip(amountNumeric.GetNumericControl(), Resources.Localizer.GetString("panel.newOrderEntry.amountPanel.descr"), false, false);
-			Controls2.ToolTipHelper.Current2().SetToolTip(quantityTypeCombo, Resources.Localizer.GetString("QuantityTypeCombobox.Tooltip"), false, false);
+			estQtyTextFormat = Charting.Localization2.Translate("QuantityControl.EstQtyText");
+			calculatingText = Charting.Localization2.Translate("general.Calculating");
+			amountLabel.Text = Charting.Localization2.Translate("panel.newOrderEntry.amountLabel");
+			amountNumeric.GetNumericControl().SetCustomErrorHeader(Charting.Localization2.Translate("advancedNumeric.ErrorHeaderText"));
+			Forms2.ToolTipService.Instance().SetToolTip(amountNumeric.GetNumericControl(), Charting.Localization2.Translate("panel.newOrderEntry.amountPanel.descr"), false, false);
+			Forms2.ToolTipService.Instance().SetToolTip(quantityTypeCombo, Charting.Localization2.Translate("QuantityTypeCombobox.Tooltip"), false, false);
 
 			// update quantity types list
 			FillQuantityTypes();
@@ -423,8 +423,8 @@ namespace OrderEntry2
 			double accLotSize = (double)Utils.SafeDivide(((decimal)RawQuantity), accBaseCurrPrice);
 			if (!Core2.AppContext
 						.AppSession()
-						.GetTradingSettings()
-						.IsQuantityInLots)
+						.GetSession()
+						.IsEnabled)
 			{
 				// The estimate is in lots at this point. It is converted to units only when
 				// settings show quantities in units, matching the flag passed to FormatQuantity
@@ -434,8 +434,8 @@ namespace OrderEntry2
 			string estQuantityMax = PriceFormatter.FormatVolume(selectedInstrument, accLotSize,
 				Core2.AppContext
 					.AppSession()
-					.GetTradingSettings()
-					.IsQuantityInLots, ProductKind);
+					.GetSession()
+					.IsEnabled, ProductKind);
 
 			estQuantityLabel.Text = string.Format(estQtyTextFormat, estQuantityMax);
 		}
@@ -495,14 +495,14 @@ namespace OrderEntry2
 			// control has decimal places.
 			var pattern = string.Format("G{0}", amountNumeric.DecimalPlaces);
 			if (double.IsInfinity(calculatedQuantity))
-				return ValidationResult.Fail(Resources.Localizer.GetString("IsAllowedResponceReason.NotAllowedQuantityCalculationError"));
+				return ValidationResult.Create(Charting.Localization2.Translate("IsAllowedResponceReason.NotAllowedQuantityCalculationError"));
 			// The minimum is checked before the maximum, so if both fail only the minimum message
 			// is returned.
 			if (calculatedQuantity < (double)amountNumeric.Minimum)
-				return ValidationResult.Fail(Resources.Localizer.GetString("IsAllowedResponceReason.NotAllowedQuantityLessThanMinAllowed") + " (" + MinAllowed.ToString(pattern) + ")");
+				return ValidationResult.Create(Charting.Localization2.Translate("IsAllowedResponceReason.NotAllowedQuantityLessThanMinAllowed") + " (" + MinAllowed.ToString(pattern) + ")");
 			if (calculatedQuantity > (double)amountNumeric.Maximum)
-				return ValidationResult.Fail(Resources.Localizer.GetString("IsAllowedResponceReason.NotAllowedQuantityMoreThanMaxAllowed") + " (" + MaxAllowed.ToString(pattern) + ")");
-			return ValidationResult.Success();
+				return ValidationResult.Create(Charting.Localization2.Translate("IsAllowedResponceReason.NotAllowedQuantityMoreThanMaxAllowed") + " (" + MaxAllowed.ToString(pattern) + ")");
+			return ValidationResult.CreateAllowed();
 		}
 
 		/// <summary>
@@ -591,14 +591,14 @@ namespace OrderEntry2
 			// fail, the upper-limit message replaces the lower-limit one.
 			if (selectedAmountLots < minMamLots)
 			{
-				fullError = Resources.Localizer.GetString("panel.MamAccountMrg.Warning.Not enough volume to allocate at least min lot.");
-				fullError += $"{Environment.NewLine}{Resources.Localizer.GetString("panel.MamAccountMrg.Warning.Min quantity")}={minMamLots.ToString("f" + decimalPlaces)}";
+				fullError = Charting.Localization2.Translate("panel.MamAccountMrg.Warning.Not enough volume to allocate at least min lot.");
+				fullError += $"{Environment.NewLine}{Charting.Localization2.Translate("panel.MamAccountMrg.Warning.Min quantity")}={minMamLots.ToString("f" + decimalPlaces)}";
 			}
 
 			if (selectedAmountLots > maxMamLots)
 			{
-				fullError = Resources.Localizer.GetString("panel.MamAccountMrg.Warning.Too large volume to allocate.");
-				fullError += $"{Environment.NewLine}{Resources.Localizer.GetString("panel.MamAccountMrg.Warning.Max quantity")}={maxMamLots.ToString("f" + decimalPlaces)}";
+				fullError = Charting.Localization2.Translate("panel.MamAccountMrg.Warning.Too large volume to allocate.");
+				fullError += $"{Environment.NewLine}{Charting.Localization2.Translate("panel.MamAccountMrg.Warning.Max quantity")}={maxMamLots.ToString("f" + decimalPlaces)}";
 			}
 
 			if (!string.IsNullOrEmpty(fullError))
@@ -625,7 +625,7 @@ namespace OrderEntry2
 		{
 			try
 			{
-				var defaultQtyType = PropertyItem.FindValue(properties, "defaultQuantityType");
+				var defaultQtyType = PropertyItem.GetValue(properties, "defaultQuantityType");
 				if (defaultQtyType is QuantityEnums.DefaultQuantityType)
 				{
 					var quantityType = (QuantityEnums.DefaultQuantityType)defaultQtyType;
@@ -734,8 +734,8 @@ namespace OrderEntry2
 				if (StoredQuantity != null)
 					SetAmountValue((double)(Core2.AppContext
 					.AppSession()
-					.GetTradingSettings()
-					.IsQuantityInLots
+					.GetSession()
+					.IsEnabled
 						? StoredQuantity.Value
 						: (StoredQuantity.Value * (decimal)SelectedInstrument.LotSize)));
 			}
@@ -797,8 +797,8 @@ namespace OrderEntry2
 			// there is no lot size to divide by.
 			StoredQuantity = (Core2.AppContext
 					.AppSession()
-					.GetTradingSettings()
-					.IsQuantityInLots
+					.GetSession()
+					.IsEnabled
 					 || SelectedInstrument == null)
 					 ? accValue
 					 : (accValue / (decimal)SelectedInstrument.LotSize);
@@ -814,8 +814,8 @@ namespace OrderEntry2
 			quantityTypeCombo.Items.Clear();
 			// The items must be added in the numeric order of DefaultQuantityType, because
 			// SelectedIndex is set by casting the enum to int.
-			quantityTypeCombo.Items.Add(new Utils.ComboItem(Resources.Localizer.GetString(EnumHelper.EnumText.GetDescription<QuantityEnums.DefaultQuantityType>(QuantityEnums.DefaultQuantityType.Quantity)), (int)QuantityEnums.DefaultQuantityType.Quantity));
-			quantityTypeCombo.Items.Add(new Utils.ComboItem(Resources.Localizer.GetString(EnumHelper.EnumText.GetDescription<QuantityEnums.DefaultQuantityType>(QuantityEnums.DefaultQuantityType.Volume)), (int)QuantityEnums.DefaultQuantityType.Volume));
+			quantityTypeCombo.Items.Add(new Utils.ComboItem(Charting.Localization2.Translate(EnumHelper.EnumText.GetDescription<QuantityEnums.DefaultQuantityType>(QuantityEnums.DefaultQuantityType.Quantity)), (int)QuantityEnums.DefaultQuantityType.Quantity));
+			quantityTypeCombo.Items.Add(new Utils.ComboItem(Charting.Localization2.Translate(EnumHelper.EnumText.GetDescription<QuantityEnums.DefaultQuantityType>(QuantityEnums.DefaultQuantityType.Volume)), (int)QuantityEnums.DefaultQuantityType.Volume));
 
 			// no change event here, so changing the index of the combo box explicitly
 			quantityTypeCombo.SelectedIndex = (int)defaultQuantityType;

@@ -113,7 +113,7 @@ namespace OrderEntry2
             {
                 switch (column)
                 {
-                    case 0: return Resources.Localizer.GetString(LocalizationKey);
+                    case 0: return Charting.Localization2.Translate(LocalizationKey);
                     case 1: return ValueText;
                     case 2: return GroupText;
                     // Returned boxed as int although column 3 compares as Double.
@@ -154,8 +154,8 @@ namespace OrderEntry2
 
             columnParams = new AccountSelection.ColumnParams[] 
             {
-                new AccountSelection.ColumnParams(Resources.Localizer.GetString("OrderEntry.quickTable.Name"), 270, AccountSelection.ColumnAlignment.NOT_SORTED, false, true, false, false, false, 0, 30, AccountSelection.ColumnAlignment2.LEFT, true),
-                new AccountSelection.ColumnParams(Resources.Localizer.GetString("OrderEntry.quickTable.Value"), 230, AccountSelection.ColumnAlignment.NOT_SORTED, false, true, false, false, false, 0, 30, AccountSelection.ColumnAlignment2.LEFT, true),
+                new AccountSelection.ColumnParams(Charting.Localization2.Translate("OrderEntry.quickTable.Name"), 270, AccountSelection.ColumnAlignment.NOT_SORTED, false, true, false, false, false, 0, 30, AccountSelection.ColumnAlignment2.LEFT, true),
+                new AccountSelection.ColumnParams(Charting.Localization2.Translate("OrderEntry.quickTable.Value"), 230, AccountSelection.ColumnAlignment.NOT_SORTED, false, true, false, false, false, 0, 30, AccountSelection.ColumnAlignment2.LEFT, true),
                 new AccountSelection.ColumnParams("Group", 80, AccountSelection.ColumnAlignment.NOT_SORTED, false, false, true, false, false, 0, 30, AccountSelection.ColumnAlignment2.LEFT, true),
                 new AccountSelection.ColumnParams("SortIndex", 80, AccountSelection.ColumnAlignment.NOT_SORTED, false, false, true, false, false, 0, 30, AccountSelection.ColumnAlignment2.LEFT, true)
             };

@@ -20,8 +20,6 @@ namespace OrderEntry2
 		// The number of values held.
 		public int Count => values.Count;
 
-		public int axrw => Count;
-
 		// Records a value; true when the list changed (false when it already was the newest).
 		public bool Push(T value)
 		{
@@ -37,11 +35,6 @@ namespace OrderEntry2
 				values.RemoveAt(0);
 			}
 			return true;
-		}
-
-		public bool aiva(T value)
-		{
-			return Push(value);
 		}
 
 		public IEnumerator<T> GetEnumerator()

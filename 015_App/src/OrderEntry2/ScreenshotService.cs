@@ -46,17 +46,5 @@ namespace OrderEntry2
                 handler(image, text);
             return image;
         }
-
-        /// <summary>The bug report's name for Capture.</summary>
-        public static Image CaptureRegion(Action<Image, string> handler, Rectangle area, Size maxSize, string text)
-        {
-            return Capture(handler, area, maxSize, text);
-        }
-
-        /// <summary>The analyst chart panel's name for Capture (text is the file path).</summary>
-        public static Image ScreenCapture(Action<Image, string> handler, Rectangle area, Size maxSize, string text)
-        {
-            return Capture(handler, area, maxSize, text);
-        }
     }
 }

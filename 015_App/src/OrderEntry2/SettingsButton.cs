@@ -29,7 +29,7 @@ namespace OrderEntry2
 		public override void Localize()
 		{
 			base.Localize();
-			ImageName = Resources.Localizer.GetString("ribbon.enviroment.settings.descr");
+			ImageName = Charting.Localization2.Translate("ribbon.enviroment.settings.descr");
 		}
 	}
 }

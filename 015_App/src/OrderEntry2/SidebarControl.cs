@@ -155,7 +155,7 @@ namespace OrderEntry2 {
     /// there is no main workspace form.
     /// </summary>
     private void HandleButton(StyledButtonBase button) {
-      var w = Application2.DockManager.MainWorkspace?.Form;
+      var w = Application2.Instance.ActiveWorkspace?.HostForm;
       if (w == null) {
         return;
       }

@@ -69,9 +69,9 @@ namespace OrderEntry2
             // a pending order against its own price's.
             bool isOrder = !isPosition && !isActivatedLimit;
             string text = null;
-            if (!double.IsNaN(holder.SlValue) && holder.SlType != OrderSide.Trailing)
+            if (!double.IsNaN(holder.SlValue) && holder.SlMode != OrderSide.Trailing)
             {
-                double slPrice = PriceCalculator.CalculatePositionSlTp(instrument, isBuy, true, basePrice, holder.SlValue, holder.SlType);
+                double slPrice = PriceCalculator.CalculatePositionSlTp(instrument, isBuy, true, basePrice, holder.SlValue, holder.SlMode);
                 if (isBuy && slPrice >= basePrice)
                     text = Append(text, isOrder ? "panel.positions.checkSLTP.slLessOrder" : "panel.positions.checkSLTP.slLessBid");
                 else if (!isBuy && slPrice <= basePrice)
@@ -80,7 +80,7 @@ namespace OrderEntry2
             }
             if (!double.IsNaN(holder.TpValue))
             {
-                double tpPrice = PriceCalculator.CalculatePositionSlTp(instrument, isBuy, false, basePrice, holder.TpValue, holder.TpType);
+                double tpPrice = PriceCalculator.CalculatePositionSlTp(instrument, isBuy, false, basePrice, holder.TpValue, holder.TpMode);
                 if (isBuy && tpPrice <= basePrice)
                     text = Append(text, isOrder ? "panel.positions.checkSLTP.tpMoreOrder" : "panel.positions.checkSLTP.tpMoreMarket");
                 else if (!isBuy && tpPrice >= basePrice)
@@ -97,13 +97,13 @@ namespace OrderEntry2
                 return text;
             PriceRange range = PriceCalculator.GetPriceRange(instrument);
             if ((decimal)legPrice < range.Minimum)
-                return text + "\n" + Localizer.GetString("UserControl.AdvancedNumeric.ValueLessMin") + range.Minimum.ToString("0.###############");
+                return text + "\n" + Charting.Localization2.Translate("UserControl.AdvancedNumeric.ValueLessMin") + range.Minimum.ToString("0.###############");
             return text;
         }
 
         private static string Append(string text, string key)
         {
-            return text + "\n" + Localizer.GetString(key);
+            return text + "\n" + Charting.Localization2.Translate(key);
         }
     }
 }

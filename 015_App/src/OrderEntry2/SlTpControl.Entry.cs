@@ -51,9 +51,5 @@ namespace OrderEntry2
 					SetInfoText(null);
 			}
 		}
-
-		public Color PriceForeColor { get { return SlLabelForeColor; } set { SlLabelForeColor = value; } }
-		public Color StopPriceForeColor { get { return SlLimitForeColor; } set { SlLimitForeColor = value; } }
-		public Color TrailingPriceForeColor { get { return SlPriceRiskForeColor; } set { SlPriceRiskForeColor = value; } }
 	}
 }

@@ -5,29 +5,6 @@ namespace OrderEntry2
 	/// </summary>
 	public partial class SlTpControl
 	{
-		public void FocusModificator(string controlType)
-		{
-			FocusControl(controlType);
-		}
-
-		public void SetFocusElement(string controlType)
-		{
-			FocusControl(controlType);
-		}
-
-		// The entries' names of the control's switches and checks: whether a trailing stop may be
-		// chosen, whether each leg holds a correct value, whether each leg is set (switched on; a
-		// leg switched off counts as empty), and the legs to show (SlTpState).
-		public bool AllowTrailingStop
-		{
-			get { return SlTrailingStopAllowed; }
-			set { SlTrailingStopAllowed = value; }
-		}
-
-		public bool HasStopLossCorrectValues => IsSlCorrectValue;
-		public bool HasTakeProfitCorrectValues => IsTpCorrectValue;
-		public bool HasStopLossFilled => IsSlEnabled;
-		public bool HasTakeProfitFilled => IsTpEnabled;
 
 		public void SetState(Execution.SlTpHolder holder)
 		{
@@ -64,19 +41,6 @@ namespace OrderEntry2
 			set { layoutChanged = value; }
 		}
 
-		public System.Action UpdateLayoutAction
-		{
-			get { return layoutChanged; }
-			set { layoutChanged = value; }
-		}
-
-		/// <summary>The same hook under the order entry's name (AdvancedOrderEntry hands it its UpdateControls).</summary>
-		public System.Action RefreshControlsOnParentControl
-		{
-			get { return layoutChanged; }
-			set { layoutChanged = value; }
-		}
-
 		/// <summary>
 		/// The order's own price and its stop (trigger) price, which the legs are measured from: the
 		/// control holds them as SlValue and TpValue (the base price is SlValue, or TpValue for a stop
@@ -92,24 +56,6 @@ namespace OrderEntry2
 		{
 			get { return TpValue; }
 			set { TpValue = value; }
-		}
-
-		/// <summary>
-		/// A new quote arrived (the order entry tells the control on each quote): the spreads and
-		/// risk texts are redone from the instrument's last quote on the next Tick (MarkDirty).
-		/// </summary>
-		public void RefreshQuote()
-		{
-			MarkDirty();
-		}
-
-		/// <summary>
-		/// Re-reads the SL/TP modes, ranges and defaults from the settings (RefreshAll), as the order entry asks
-		/// after the user's settings changed (its RefreshSlTp, run from the panels' UpdateSettings).
-		/// </summary>
-		public void ResetSLTPState()
-		{
-			RefreshAll();
 		}
 	}
 }

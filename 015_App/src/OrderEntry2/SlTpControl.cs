@@ -550,11 +550,11 @@ namespace OrderEntry2
             {
                 if (!IsOvernightTradingAllowed)
                     return null;
-                return slOvernightExecutionControl.OvernightExecution;
+                return slOvernightExecutionControl.Checked;
             }
             // A null value sets the default overnight-execution setting, because the control holds
             // a plain bool.
-            set { slOvernightExecutionControl.OvernightExecution = value.GetValueOrDefault(Utils.DefaultOvernightExecution); }
+            set { slOvernightExecutionControl.Checked = value.GetValueOrDefault(Utils.DefaultOvernightExecution); }
         }
 
         public bool? TpOvernightExecution
@@ -563,9 +563,9 @@ namespace OrderEntry2
             {
                 if (!IsOvernightTradingAllowed)
                     return null;
-                return tpOvernightExecutionControl.OvernightExecution;
+                return tpOvernightExecutionControl.Checked;
             }
-            set { tpOvernightExecutionControl.OvernightExecution = value.GetValueOrDefault(Utils.DefaultOvernightExecution); }
+            set { tpOvernightExecutionControl.Checked = value.GetValueOrDefault(Utils.DefaultOvernightExecution); }
         }
 
         public bool SlOvernightActive
@@ -743,7 +743,7 @@ namespace OrderEntry2
                 return holder;
             if (IsSlEnabled)
             {
-                holder.SlType = IsSlTrailingStop ? OrderSide.Trailing :
+                holder.SlMode = IsSlTrailingStop ? OrderSide.Trailing :
                                PriceCalculator.ToOffsetType(this.SlMode);
                 // slOffset is the collapsed value: offset units in offset mode, or the price in
                 // price mode.
@@ -760,7 +760,7 @@ namespace OrderEntry2
             }
             if (IsTpEnabled)
             {
-                holder.TpType = PriceCalculator.ToOffsetType(this.TpMode);
+                holder.TpMode = PriceCalculator.ToOffsetType(this.TpMode);
                 holder.TpValue = (double)tpOffset;
                 if (IsTriggerAllowed)
                     holder.TpTrigger = new TriggerPrice?(this.tpTrigger);
@@ -992,7 +992,7 @@ namespace OrderEntry2
         {
             if (!(isSL ? IsSlEnabled : IsTpEnabled)) return ""; // не ставили - не показываем
 
-            var pl_in_quote = Core2.AppContext.AppSession().AccountData.HasFunction("FUNCTION_PL_IN_QUOTE_CURRENCY");
+            var pl_in_quote = Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_PL_IN_QUOTE_CURRENCY");
 
             var price = isSL ? SlBasePrice : TpBasePrice;
             var priceRiskOffset = GetPriceRiskOffset(isSL);
@@ -1001,7 +1001,7 @@ namespace OrderEntry2
             if (position != null)
                 cross_price = position.OpenCrossPrice;
             else if (pl_in_quote)
-                cross_price = Core2.AppContext.AppSession().AccountData.DCache.CrossPriceCache.GetCrossPriceForPositionType(CurrentOrder, assetBalance.Asset.Name, Operation, Account);
+                cross_price = Core2.AppContext.AppSession().AccountData.DCache.CrossRates.GetCrossPriceForPositionType(CurrentOrder, assetBalance.Asset.Name, Operation, Account);
             else
                 cross_price = 1d;
 
@@ -1199,7 +1199,7 @@ namespace OrderEntry2
                     AdvancedNumeric.SetNumericValue(slLimitNumeric.Numeric, bracketSL);
                 }
 
-                TooltipManager.Current2().SetToolTip(slNumeric, Localizer.GetString("panel.newOrderEntry.stopLossNumeric.ToolTip"), false, false);
+                TooltipManager.Current2().SetToolTip(slNumeric, Charting.Localization2.Translate("panel.newOrderEntry.stopLossNumeric.ToolTip"), false, false);
             }
             else
             {
@@ -1217,7 +1217,7 @@ namespace OrderEntry2
                     AdvancedNumeric.SetNumericValue(slNumeric.GetNumeric(), PriceCalculator.ExpandValue((double)slInTicks, inst, PriceCalculator.GetTicksMode(CurrentOrder)));
                 }
 
-                TooltipManager.Current2().SetToolTip(slNumeric.GetNumeric(), Localizer.GetString("panel.newOrderEntry.SetTrailingStop.ToolTip"), false, false);
+                TooltipManager.Current2().SetToolTip(slNumeric.GetNumeric(), Charting.Localization2.Translate("panel.newOrderEntry.SetTrailingStop.ToolTip"), false, false);
             }
 
             RaiseLayoutChanged();
@@ -1613,79 +1613,79 @@ namespace OrderEntry2
         public virtual void Localize()
         {
             this.slNumeric.GetButton().Text = "";
-            this.slPriceRiskLabel.Text = this.SlMode.HasValue ? Localizer.GetString("panel.newOrderEntry.slPriceRisk") : Localizer.GetString("panel.newOrderEntry.slPriceRiskOffset");
-            this.tpPriceRiskLabel.Text = this.TpMode.HasValue ? Localizer.GetString("panel.newOrderEntry.tpPriceRisk") : Localizer.GetString("panel.newOrderEntry.tpPriceRiskOffset");
-            this.breakevenLabel.Text = Localizer.GetString("panel.newOrderEntry.breakeven");
-            this.breakevenButton.Tooltip = Localizer.GetString("panel.newOrderEntry.breakeven.tooltip");
+            this.slPriceRiskLabel.Text = this.SlMode.HasValue ? Charting.Localization2.Translate("panel.newOrderEntry.slPriceRisk") : Charting.Localization2.Translate("panel.newOrderEntry.slPriceRiskOffset");
+            this.tpPriceRiskLabel.Text = this.TpMode.HasValue ? Charting.Localization2.Translate("panel.newOrderEntry.tpPriceRisk") : Charting.Localization2.Translate("panel.newOrderEntry.tpPriceRiskOffset");
+            this.breakevenLabel.Text = Charting.Localization2.Translate("panel.newOrderEntry.breakeven");
+            this.breakevenButton.Tooltip = Charting.Localization2.Translate("panel.newOrderEntry.breakeven.tooltip");
 
             if (this.SlMode.HasValue)
             {
-                this.slLabel.Text = Localizer.GetString("panel.newOrderEntry.stopLossCheckBox.offset");
-                this.slLimitLabel.Text = Localizer.GetString("panel.newOrderEntry.stopLossLimit.offset");
+                this.slLabel.Text = Charting.Localization2.Translate("panel.newOrderEntry.stopLossCheckBox.offset");
+                this.slLimitLabel.Text = Charting.Localization2.Translate("panel.newOrderEntry.stopLossLimit.offset");
             }
             else
             {
-                this.slLabel.Text = Localizer.GetString("panel.newOrderEntry.stopLossCheckBox");
-                this.slLimitLabel.Text = Localizer.GetString("panel.newOrderEntry.stopLossLimit");
+                this.slLabel.Text = Charting.Localization2.Translate("panel.newOrderEntry.stopLossCheckBox");
+                this.slLimitLabel.Text = Charting.Localization2.Translate("panel.newOrderEntry.stopLossLimit");
             }
 
             if (this.TpMode.HasValue)
             {
-                this.tpLabel.Text = Localizer.GetString("panel.newOrderEntry.takeProfitCheckBox.offset");
+                this.tpLabel.Text = Charting.Localization2.Translate("panel.newOrderEntry.takeProfitCheckBox.offset");
             }
             else
             {
-                this.tpLabel.Text = Localizer.GetString("panel.newOrderEntry.takeProfitCheckBox");
+                this.tpLabel.Text = Charting.Localization2.Translate("panel.newOrderEntry.takeProfitCheckBox");
             }
 
             if (slNumeric.IsButtonVisible && IsSlTrailingStop)
-                TooltipManager.Current2().SetToolTip(this.slNumeric.GetNumeric(), Localizer.GetString("panel.newOrderEntry.SetTrailingStop.ToolTip"), false, false);
+                TooltipManager.Current2().SetToolTip(this.slNumeric.GetNumeric(), Charting.Localization2.Translate("panel.newOrderEntry.SetTrailingStop.ToolTip"), false, false);
             else
             {       
                 if (this.SlMode.HasValue)
                 {
-                    TooltipManager.Current2().SetToolTip(this.slNumeric.GetNumeric(), Localizer.GetString("panel.newOrderEntry.stopLossNumeric.ToolTip.offset"), false, false);
-                    TooltipManager.Current2().SetToolTip(this.slLimitNumeric, Localizer.GetString("panel.newOrderEntry.stopLossLimitNumeric.ToolTip.offset"), false, false);
+                    TooltipManager.Current2().SetToolTip(this.slNumeric.GetNumeric(), Charting.Localization2.Translate("panel.newOrderEntry.stopLossNumeric.ToolTip.offset"), false, false);
+                    TooltipManager.Current2().SetToolTip(this.slLimitNumeric, Charting.Localization2.Translate("panel.newOrderEntry.stopLossLimitNumeric.ToolTip.offset"), false, false);
                 }
                 else
                 {
-                    TooltipManager.Current2().SetToolTip(this.slNumeric.GetNumeric(), Localizer.GetString("panel.newOrderEntry.stopLossNumeric.ToolTip"), false, false);
-                    TooltipManager.Current2().SetToolTip(this.slLimitNumeric, Localizer.GetString("panel.newOrderEntry.stopLossLimitNumeric.ToolTip"), false, false);
+                    TooltipManager.Current2().SetToolTip(this.slNumeric.GetNumeric(), Charting.Localization2.Translate("panel.newOrderEntry.stopLossNumeric.ToolTip"), false, false);
+                    TooltipManager.Current2().SetToolTip(this.slLimitNumeric, Charting.Localization2.Translate("panel.newOrderEntry.stopLossLimitNumeric.ToolTip"), false, false);
                 }
             }
 
             if (this.TpMode.HasValue)
             {
-                TooltipManager.Current2().SetToolTip(this.tpNumeric, Localizer.GetString("panel.newOrderEntry.takeProfitNumeric.ToolTip.offset"), false, false);
+                TooltipManager.Current2().SetToolTip(this.tpNumeric, Charting.Localization2.Translate("panel.newOrderEntry.takeProfitNumeric.ToolTip.offset"), false, false);
             }
             else
             {
-                TooltipManager.Current2().SetToolTip(this.tpNumeric, Localizer.GetString("panel.newOrderEntry.takeProfitNumeric.ToolTip"), false, false);
+                TooltipManager.Current2().SetToolTip(this.tpNumeric, Charting.Localization2.Translate("panel.newOrderEntry.takeProfitNumeric.ToolTip"), false, false);
             }
 
-            TooltipManager.Current2().SetToolTip(this.slEnabilityControl.CheckBox, Localizer.GetString("panel.newOrderEntry.stopLossCheckBox.descr"), false, false);
-            TooltipManager.Current2().SetToolTip(this.slNumeric.GetButton(), Localizer.GetString("panel.newOrderEntry.SetTrailingStop"), false, false);
-            TooltipManager.Current2().SetToolTip(this.tpEnabilityControl.CheckBox, Localizer.GetString("panel.newOrderEntry.takeProfitCheckBox.descr"), false, false);
+            TooltipManager.Current2().SetToolTip(this.slEnabilityControl.CheckBox, Charting.Localization2.Translate("panel.newOrderEntry.stopLossCheckBox.descr"), false, false);
+            TooltipManager.Current2().SetToolTip(this.slNumeric.GetButton(), Charting.Localization2.Translate("panel.newOrderEntry.SetTrailingStop"), false, false);
+            TooltipManager.Current2().SetToolTip(this.tpEnabilityControl.CheckBox, Charting.Localization2.Translate("panel.newOrderEntry.takeProfitCheckBox.descr"), false, false);
 
             // In the new-style order entry the tooltips set above are replaced, except for the SL
             // tooltip while trailing.
             if (this.Parent != null && this.Parent is NewStyleOrderEntryPanel)
             {
-                TooltipManager.Current2().SetToolTip(this.tpNumeric, Localizer.GetString("panel.newOrderEntry.takeProfitNumeric.matrixOe.ToolTip"), false, false);
+                TooltipManager.Current2().SetToolTip(this.tpNumeric, Charting.Localization2.Translate("panel.newOrderEntry.takeProfitNumeric.matrixOe.ToolTip"), false, false);
                 if (!IsSlTrailingStop)
-                    TooltipManager.Current2().SetToolTip(this.slNumeric.GetNumeric(), Localizer.GetString("panel.newOrderEntry.stopLossNumeric.matrixOe.ToolTip"), false, false);
+                    TooltipManager.Current2().SetToolTip(this.slNumeric.GetNumeric(), Charting.Localization2.Translate("panel.newOrderEntry.stopLossNumeric.matrixOe.ToolTip"), false, false);
             }
 
-            this.slTriggerLabel.Text = Localizer.GetString("panel.newOrderEntry.SLTrigger");
-            this.tpTriggerLabel.Text = Localizer.GetString("panel.newOrderEntry.TPTrigger");
+            this.slTriggerLabel.Text = Charting.Localization2.Translate("panel.newOrderEntry.SLTrigger");
+            this.tpTriggerLabel.Text = Charting.Localization2.Translate("panel.newOrderEntry.TPTrigger");
             
-            this.slAskTriggerRadioButton.Text = Localizer.GetString("property.Ask");
-            this.slBidTriggerRadioButton.Text = Localizer.GetString("property.Bid");
-            this.tpAskTriggerRadioButton.Text = Localizer.GetString("property.Ask");
-            this.tpBidTriggerRadioButton.Text = Localizer.GetString("property.Bid");
-            this.slOvernightExecutionControl.Text = this.tpOvernightExecutionControl.Text = Localizer.GetString("panel.newOrderEntry.OvernightExecution");
-            this.slOvernightExecutionControl.ActiveInfoText = this.tpOvernightExecutionControl.ActiveInfoText = Localizer.GetString("panel.newOrderEntry.OvernightExecution.Info.ExistingOrders.Active");
-            this.slOvernightExecutionControl.InactiveInfoText = this.tpOvernightExecutionControl.InactiveInfoText = Localizer.GetString("panel.newOrderEntry.OvernightExecution.Info.ExistingOrders.InActive");
+            this.slAskTriggerRadioButton.Text = Charting.Localization2.Translate("property.Ask");
+            this.slBidTriggerRadioButton.Text = Charting.Localization2.Translate("property.Bid");
+            this.tpAskTriggerRadioButton.Text = Charting.Localization2.Translate("property.Ask");
+            this.tpBidTriggerRadioButton.Text = Charting.Localization2.Translate("property.Bid");
+            this.slOvernightExecutionControl.Text = this.tpOvernightExecutionControl.Text = Charting.Localization2.Translate("panel.newOrderEntry.OvernightExecution");
+            this.slOvernightExecutionControl.ActiveInfoText = this.tpOvernightExecutionControl.ActiveInfoText = Charting.Localization2.Translate("panel.newOrderEntry.OvernightExecution.Info.ExistingOrders.Active");
+            this.slOvernightExecutionControl.InactiveInfoText = this.tpOvernightExecutionControl.InactiveInfoText = Charting.Localization2.Translate("panel.newOrderEntry.OvernightExecution.Info.ExistingOrders.InActive");
         }
 
         public void ThemeChanged()
@@ -1706,11 +1706,11 @@ namespace OrderEntry2
             var breakevenDisabledImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("components.sl_tp.12x12_breakeven_arrow_disabled.png", false);
             breakevenButton.ApplyImages(breakevenImage, breakevenActiveImage, breakevenDisabledImage, breakevenActiveImage, breakevenActiveImage, breakevenActiveImage, false);
             var toolbarIconColors = Core2.AppContext2.Current2().ThemeColors.Colors;
-            breakevenButton.ApplyCustomBackgroundStyle(BrushFactory.ToColor(toolbarIconColors.Button_Toolbar_BackgroundDefaultColor),
-                                                        BrushFactory.ToColor(toolbarIconColors.Button_Toolbar_BackgroundHoverColor),
-                                                        BrushFactory.ToColor(toolbarIconColors.Button_Toolbar_BackgroundDisabledColor),
-                                                        BrushFactory.ToColor(toolbarIconColors.Button_Toolbar_BackgroundPressedColor),
-                                                        BrushFactory.ToColor(toolbarIconColors.Button_Toolbar_BackgroundCheckedHoverColor));
+            breakevenButton.ApplyCustomBackgroundStyle(BrushFactory.CreateSolidBrush(toolbarIconColors.Button_Toolbar_BackgroundDefaultColor),
+                                                        BrushFactory.CreateSolidBrush(toolbarIconColors.Button_Toolbar_BackgroundHoverColor),
+                                                        BrushFactory.CreateSolidBrush(toolbarIconColors.Button_Toolbar_BackgroundDisabledColor),
+                                                        BrushFactory.CreateSolidBrush(toolbarIconColors.Button_Toolbar_BackgroundPressedColor),
+                                                        BrushFactory.CreateSolidBrush(toolbarIconColors.Button_Toolbar_BackgroundCheckedHoverColor));
             // The disabled trailing icon is the default image drawn at 48% opacity.
             var iconDisabled = Utils.SetImageOpacity(defaultSLTicksImage, 0.48f);
             var bracketDirectionButtonStyle =
@@ -1720,11 +1720,11 @@ namespace OrderEntry2
             bracketDirectionButtonStyle.SetImages(defaultSLTicksImage, enabledSLTicksImage, defaultSLTicksImage, iconDisabled);
             bracketDirectionButtonStyle.SetCheckedImages(defaultSLTicksImage, defaultSLTicksImage, defaultSLTicksImage, iconDisabled);
             this.slNumeric.GetButton().ApplyStyles(bracketDirectionButtonStyle);
-            this.slNumeric.GetButton().ApplyCustomBackgroundStyle(BrushFactory.ToColor(toolbarIconColors.Button_NumericButton_BackgroundDefaultColor), 
-                                                                   BrushFactory.ToColor(toolbarIconColors.Button_NumericButton_BackgroundHoverColor),
-                                                                   BrushFactory.ToColor(toolbarIconColors.Button_NumericButton_BackgroundDisabledColor), 
-                                                                   BrushFactory.ToColor(toolbarIconColors.Button_NumericButton_BackgroundPressedColor), 
-                                                                   BrushFactory.ToColor(toolbarIconColors.Button_NumericButton_BackgroundCheckedHoverColor));
+            this.slNumeric.GetButton().ApplyCustomBackgroundStyle(BrushFactory.CreateSolidBrush(toolbarIconColors.Button_NumericButton_BackgroundDefaultColor), 
+                                                                   BrushFactory.CreateSolidBrush(toolbarIconColors.Button_NumericButton_BackgroundHoverColor),
+                                                                   BrushFactory.CreateSolidBrush(toolbarIconColors.Button_NumericButton_BackgroundDisabledColor), 
+                                                                   BrushFactory.CreateSolidBrush(toolbarIconColors.Button_NumericButton_BackgroundPressedColor), 
+                                                                   BrushFactory.CreateSolidBrush(toolbarIconColors.Button_NumericButton_BackgroundCheckedHoverColor));
         }
 
         /// <summary>
@@ -1742,11 +1742,11 @@ namespace OrderEntry2
                     var slValue = SlMode == OffsetModeView.Ticks ? slRawValue : slOffset;
                     if (slValue > this.slMaximum)
                     {
-                        this.slNumeric.GetNumeric().SetCustomError(Localizer.GetString("UserControl.AdvancedNumeric.ValueGreaterMax") + this.slMaximum.ToString("0.###############"));
+                        this.slNumeric.GetNumeric().SetCustomError(Charting.Localization2.Translate("UserControl.AdvancedNumeric.ValueGreaterMax") + this.slMaximum.ToString("0.###############"));
                     }
                     else if (slValue < this.slMinimum)
                     {
-                        this.slNumeric.GetNumeric().SetCustomError(Localizer.GetString("UserControl.AdvancedNumeric.ValueLessMin") + this.slMinimum.ToString("0.###############"));
+                        this.slNumeric.GetNumeric().SetCustomError(Charting.Localization2.Translate("UserControl.AdvancedNumeric.ValueLessMin") + this.slMinimum.ToString("0.###############"));
                     }
                     else
                         this.slNumeric.GetNumeric().RemoveCustomError();
@@ -1763,11 +1763,11 @@ namespace OrderEntry2
                     var tpValue = TpMode == OffsetModeView.Ticks ? tpRawValue : tpOffset;
                     if (tpValue > this.tpMaximum)
                     {
-                        this.tpNumeric.SetCustomError(Localizer.GetString("UserControl.AdvancedNumeric.ValueGreaterMax") + this.tpMaximum.ToString("0.###############"));
+                        this.tpNumeric.SetCustomError(Charting.Localization2.Translate("UserControl.AdvancedNumeric.ValueGreaterMax") + this.tpMaximum.ToString("0.###############"));
                     }
                     else if (tpValue < this.tpMinimum)
                     {
-                        this.tpNumeric.SetCustomError(Localizer.GetString("UserControl.AdvancedNumeric.ValueLessMin") + this.tpMinimum.ToString("0.###############"));
+                        this.tpNumeric.SetCustomError(Charting.Localization2.Translate("UserControl.AdvancedNumeric.ValueLessMin") + this.tpMinimum.ToString("0.###############"));
                     }
                     else
                         this.tpNumeric.RemoveCustomError();

@@ -261,9 +261,9 @@ namespace OrderEntry2
             {
                 timeFrameButton.Text = SelectedTimeFrame.ToString();
             }
-            Tooltip = Resources.Localizer.GetString("chart.agregationType.Button.ToolTip");
+            Tooltip = Charting.Localization2.Translate("chart.agregationType.Button.ToolTip");
             // This text becomes the header of the menu built by GetToolstripItem.
-            ToolStripItemText = Resources.Localizer.GetString("autoHideToolStripItem.agreggationTypes");
+            ToolStripItemText = Charting.Localization2.Translate("autoHideToolStripItem.agreggationTypes");
         }
 
         #region Context menu

@@ -35,10 +35,6 @@ namespace OrderEntry2
 
 		internal DetailQuoteDesign QuotePanel => mQuoteDesign;
 
-		internal DetailQuoteDesign DetailQuoteItems => mQuoteDesign;
-
-		public Instrument Instrument => CurrentSymbol;
-
 		public string AccountLogin
 		{
 			set
@@ -51,13 +47,6 @@ namespace OrderEntry2
 		public string AccountName
 		{
 			set { AccountLogin = value; }
-		}
-
-		/// <summary>The market depth's name for HeaderVisible: the header row with the lookups and buttons.</summary>
-		public bool ToolBarVisible
-		{
-			get { return HeaderVisible; }
-			set { HeaderVisible = value; }
 		}
 
 		/// <summary>The market depth's name for IsExpanded: the quote grid shown (and subscribed).</summary>

@@ -254,7 +254,7 @@ namespace OrderEntry2
             IsOptionsMode = OptionsMode;
 
             InitializeComponent();
-            BackColor = Core2.AppContext2.Current2().Theme.Colors.Window_BackgroundColor;
+            BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
             mUserData = Core2.AppContext.AppSession().AccountData;
             mQuoteDesign = new DetailQuoteDesign(DetailQuoteDesign.DetailLayout.MarketDepth, maxColumn, maxRow, OptionsMode);
             mQuoteDesign.TabStop = false;
@@ -441,12 +441,12 @@ namespace OrderEntry2
                 symbolLookup.Localize();
             accountsLookup?.Localize();
 
-            Controls2.ToolTipManager.Instance().SetToolTip(accountsLookup, Resources.Localizer.GetString("panel.MDTopPanel.usersLookup.ToolTip"), false, false);
-            Controls2.ToolTipManager.Instance().SetToolTip(symbolLookup, Resources.Localizer.GetString("panel.MDTopPanel.symbolsLookup.ToolTip"), false, false);
-            Controls2.ToolTipManager.Instance().SetToolTip(mouseTradingButton, Resources.Localizer.GetString("Scalper.mouseTradingButton.tooltip"), false, false);
-            Controls2.ToolTipManager.Instance().SetToolTip(oeButton, Resources.Localizer.GetString("panel.MDTopPanel.orderEntryButton.ToolTip"), false, false);
-            Controls2.ToolTipManager.Instance().SetToolTip(optionInfoButton, Resources.Localizer.GetString("panel.MDTopPanel.optionInfoButton.ToolTip"), false, false);
-            Controls2.ToolTipManager.Instance().SetToolTip(optionSettingsButton, Resources.Localizer.GetString("panel.MDTopPanel.optionSettingsButton.ToolTip"), false, false);
+            Controls2.ToolTipManager.Instance().SetToolTip(accountsLookup, Charting.Localization2.Translate("panel.MDTopPanel.usersLookup.ToolTip"), false, false);
+            Controls2.ToolTipManager.Instance().SetToolTip(symbolLookup, Charting.Localization2.Translate("panel.MDTopPanel.symbolsLookup.ToolTip"), false, false);
+            Controls2.ToolTipManager.Instance().SetToolTip(mouseTradingButton, Charting.Localization2.Translate("Scalper.mouseTradingButton.tooltip"), false, false);
+            Controls2.ToolTipManager.Instance().SetToolTip(oeButton, Charting.Localization2.Translate("panel.MDTopPanel.orderEntryButton.ToolTip"), false, false);
+            Controls2.ToolTipManager.Instance().SetToolTip(optionInfoButton, Charting.Localization2.Translate("panel.MDTopPanel.optionInfoButton.ToolTip"), false, false);
+            Controls2.ToolTipManager.Instance().SetToolTip(optionSettingsButton, Charting.Localization2.Translate("panel.MDTopPanel.optionSettingsButton.ToolTip"), false, false);
 
         }
         #endregion
@@ -454,7 +454,7 @@ namespace OrderEntry2
         #region Theme change
         public void ThemeChanged()
         {
-            Theme theme = Core2.AppContext2.Current2().Theme;
+            Theme theme = Core2.AppContext2.Current2().ThemeColors;
             com.TalnoNor.Trading.ThemeColors colors = theme.Colors;
             BackColor = colors.Window_BackgroundColor;
 
@@ -635,7 +635,7 @@ namespace OrderEntry2
         {
             if (IsOptionsMode)
             {
-                optionInfoButton.Visible = Core2.AppContext.AppSession().AccountData.DCache.GetPermissions().isAllowedForMyUser("FUNCTION_TRADING") && !Resources.Localizer.IsUndefined("panel.MDTopPanel.optionInfoButton.ToolTip");
+                optionInfoButton.Visible = Core2.AppContext.AppSession().AccountData.DCache.GetPermissions().isAllowedForMyUser("FUNCTION_TRADING") && !Resources.Localizer.IsHidden("panel.MDTopPanel.optionInfoButton.ToolTip");
             }
             RefreshAccounts();
             GetInstrumentFromSearchInstrumentAsync();
@@ -668,20 +668,20 @@ namespace OrderEntry2
         /// </summary>
         private void RefreshAccounts()
         {
-            List<Account> accList = mUserData.GetAccountList().GetAccounts(false, true, false);
+            List<Account> accList = mUserData.GetAccountCache().GetAccounts(false, true, false);
             string newAccNames = Account.GetAccountsNames(accountsLookup.SelectedItems);
             Account account = null;
             if (!string.IsNullOrEmpty(forcedAccLogin))
             {
-                account = Core2.AppContext.AppSession().AccountData.GetAccountList().FindByLogin(forcedAccLogin);
+                account = Core2.AppContext.AppSession().AccountData.GetAccountCache().FindByLogin(forcedAccLogin);
             }
             if (account == null && !string.IsNullOrEmpty(newAccNames))
             {
-                account = Core2.AppContext.AppSession().AccountData.GetAccountList().FindByLogin(newAccNames);
+                account = Core2.AppContext.AppSession().AccountData.GetAccountCache().FindByLogin(newAccNames);
             }
             if (account == null && !string.IsNullOrEmpty(Utils.DefaultAccountLogin))
             {
-                account = Core2.AppContext.AppSession().AccountData.GetAccountList().FindByLogin(Utils.DefaultAccountLogin);
+                account = Core2.AppContext.AppSession().AccountData.GetAccountCache().FindByLogin(Utils.DefaultAccountLogin);
             }
             accountsLookup.AddItems(accList, true, account, true);
 

@@ -21,14 +21,14 @@ namespace OrderEntry2 {
       NormalImage = theme.GetBitmap("a_header.account_details_widget_trading_ideas_default.png", false);
       // The checked state reuses the hover bitmap.
       CheckedImage = theme.GetBitmap("a_header.account_details_widget_trading_ideas_hover.png", false);
-      BadgeForeground = BrushFactory.ToColor(colors.TradingIdeas_ForeGround_CounterColor);
-      BadgeBackground = BrushFactory.ToColor(colors.TradingIdeas_BackGround_CounterColor);
+      BadgeForeground = BrushFactory.CreateSolidBrush(colors.TradingIdeas_ForeGround_CounterColor);
+      BadgeBackground = BrushFactory.CreateSolidBrush(colors.TradingIdeas_BackGround_CounterColor);
     }
 
     public override void Localize() {
       base.Localize();
 
-      ImageName = Resources.Localizer.GetString("panel.tradingIdeasV2");
+      ImageName = Charting.Localization2.Translate("panel.tradingIdeasV2");
     }
   }
 }

@@ -6,11 +6,6 @@ namespace OrderEntry2
 	/// </summary>
 	public partial class VwapPanel
 	{
-		public bool VwapPanelVisible
-		{
-			get => ToggleVisible;
-			set => ToggleVisible = value;
-		}
 
 		/// <summary>
 		/// The state the strip prices by (the order price, real-time switch...), which the order entry

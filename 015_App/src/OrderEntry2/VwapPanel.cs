@@ -108,7 +108,7 @@ namespace OrderEntry2
 			buyPanel.MouseEnter += ChangeColor;
 			// The visibility flag is the inverse of the localizer flag; it also sets
 			// _isPanelVisible, which gates every hover and click handler below.
-			showVWPPanel.Visible = (_isPanelVisible = !Resources.Localizer.GetFlag("panel.newOrderEntry.showVWPPanel"));
+			showVWPPanel.Visible = (_isPanelVisible = !Resources.Localizer.GetBoolean("panel.newOrderEntry.showVWPPanel"));
 			ThemeChanged();
 			Localize();
 			snapshotControl.MouseEnter += ChangeColor;
@@ -239,16 +239,16 @@ namespace OrderEntry2
 							// The quantity is in lots when the trading settings say so and is
 							// turned into units with the lot size before the book is walked.
 							var totalQuantity = (double)_lastDisplayData.Quantity;
-							if (Core2.AppContext.AppSession().GetTradingSettings().IsQuantityInLots && currentOrder != null)
+							if (Core2.AppContext.AppSession().GetSession().IsEnabled && currentOrder != null)
 							{
 								totalQuantity *= currentOrder.LotSize;
 							}
 							// Compact mode, an account already set on the order builder, or no
 							// local account all fall back to the primary account; the same rule is
 							// used in UpdateQuotePrices so both rows price against one account.
-							var targetAccount = (_isCompact || !string.IsNullOrEmpty(_orderProcessor.GetAccountId()) || _account == null) ? Core2.AppContext.AppSession().AccountData.GetCurrentUser()?.PrimaryAccount : _account;
-							var buyCostResult = level2Data.GetAskSide(targetAccount);
-							var sellCostResult = level2Data.GetBidSide(targetAccount);
+							var targetAccount = (_isCompact || !string.IsNullOrEmpty(_orderProcessor.GetAccountId()) || _account == null) ? Core2.AppContext.AppSession().AccountData.GetCurrentUser()?.Account : _account;
+							var buyCostResult = level2Data.GetAskBook(targetAccount);
+							var sellCostResult = level2Data.GetBidBook(targetAccount);
 							// For limit kinds each side is priced from the opposite book side,
 							// capped at the limit price, with a flag per side; market kinds walk
 							// their own side with no cap.
@@ -457,7 +457,7 @@ namespace OrderEntry2
 				return;
 			}
 			var a = _orderAccessor;
-			var account = _isCompact || !string.IsNullOrEmpty(_orderProcessor.GetAccountId()) || _account == null ? Core2.AppContext.AppSession().AccountData.GetCurrentUser()?.PrimaryAccount : _account;
+			var account = _isCompact || !string.IsNullOrEmpty(_orderProcessor.GetAccountId()) || _account == null ? Core2.AppContext.AppSession().AccountData.GetCurrentUser()?.Account : _account;
 			var text = N_AText;
 			var text2 = N_AText;
 			var text3 = System.String.Empty;
@@ -473,9 +473,9 @@ namespace OrderEntry2
 			buyPanel.Text = text;
 			sellPanel.Text = text2;
 			spreadLabel.Text = text3;
-			Controls2.ToolTipManager.Current2().SetToolTip(spreadLabel, text3, false, false);
-			Controls2.ToolTipManager.Current2().SetToolTip(buyPanel, buyPanel.Text, false, false);
-			Controls2.ToolTipManager.Current2().SetToolTip(sellPanel, sellPanel.Text, false, false);
+			Controls2.ToolTipManager.Current().SetToolTip(spreadLabel, text3, false, false);
+			Controls2.ToolTipManager.Current().SetToolTip(buyPanel, buyPanel.Text, false, false);
+			Controls2.ToolTipManager.Current().SetToolTip(sellPanel, sellPanel.Text, false, false);
 		}
 		private void UpdateExpandButton(bool hover = false)
 		{
@@ -559,9 +559,9 @@ namespace OrderEntry2
 		public void Localize()
 		{
 			ApplyFonts();
-			vwapSellValue.Font = (vwapBuyValue.Font = Core2.AppContext2.Current2().GetFontSettings().VwapFont());
-			Controls2.ToolTipManager.Current2().SetToolTip(showVWPPanel, Resources.Localizer.GetString("panel.newOrderEntry.showVWPPanel"), false, false);
-			N_AText = Resources.Localizer.GetString("general.N_A");
+			vwapSellValue.Font = (vwapBuyValue.Font = Core2.AppContext2.Current2().GetFonts().VwapFont());
+			Controls2.ToolTipManager.Current().SetToolTip(showVWPPanel, Charting.Localization2.Translate("panel.newOrderEntry.showVWPPanel"), false, false);
+			N_AText = Charting.Localization2.Translate("general.N_A");
 			snapshotControl?.Localize();
 		}
 		// Windows 8 and 8.1 (NT 6.2 and 6.3), where the side prices take the smaller bold font.
@@ -573,19 +573,19 @@ namespace OrderEntry2
 		{
 			if (IsCompact)
 			{
-				sellPanel.Font = (buyPanel.Font = Core2.AppContext2.Current2().GetFontSettings().GetLargeFont());
-				spreadLabel.Font = Core2.AppContext2.Current2().GetFontSettings().SmallFont();
+				sellPanel.Font = (buyPanel.Font = Core2.AppContext2.Current2().GetFonts().GetLargeFont());
+				spreadLabel.Font = Core2.AppContext2.Current2().GetFonts().SmallFont();
 				return;
 			}
 			if (IsWindows8) // Windows 8 and 8.1 (NT 6.2, 6.3)
 			{
-				sellPanel.Font = (buyPanel.Font = Core2.AppContext2.Current2().GetFontSettings().MiniBoldFont());
-				spreadLabel.Font = Core2.AppContext2.Current2().GetFontSettings().SmallFont();
+				sellPanel.Font = (buyPanel.Font = Core2.AppContext2.Current2().GetFonts().MiniBoldFont());
+				spreadLabel.Font = Core2.AppContext2.Current2().GetFonts().SmallFont();
 				return;
 			}
 			// Medium size (14, as AppFonts.GetMediumFont) in bold for the prices.
-			sellPanel.Font = (buyPanel.Font = Core2.AppContext2.Current2().GetFontSettings().Font14Bold);
-			spreadLabel.Font = Core2.AppContext2.Current2().GetFontSettings().GetMediumFont();
+			sellPanel.Font = (buyPanel.Font = Core2.AppContext2.Current2().GetFonts().Font14Bold);
+			spreadLabel.Font = Core2.AppContext2.Current2().GetFonts().GetMediumFont();
 		}
 		private void InitializeComponent()
 		{

@@ -43,8 +43,8 @@ namespace OrderEntry3
         }
         public void Localize()
         {
-            delayedDataLabel.Text = Localizer.GetString("panel.OrderEntry.OeSnapshot.DelayedData");
-            getSnapshotButton.Text = Localizer.GetString("panel.OrderEntry.OeSnapshot.GetSnapshot");
+            delayedDataLabel.Text = Charting.Localization2.Translate("panel.OrderEntry.OeSnapshot.DelayedData");
+            getSnapshotButton.Text = Charting.Localization2.Translate("panel.OrderEntry.OeSnapshot.GetSnapshot");
         }
 
         public void ThemeChanged()
@@ -177,12 +177,12 @@ namespace OrderEntry3
             if (availableRequests > 0 || availableRequests == -1)
             {
                 getSnapshotButton.IsEnabled = true;
-                Controls2.ToolTipManager.Current2().SetToolTip(getSnapshotButton, Localizer.GetString("panel.OrderEntry.OeSnapshot.GetSnapshot.Tooltip"), false, false);
+                Controls2.ToolTipManager.Current().SetToolTip(getSnapshotButton, Charting.Localization2.Translate("panel.OrderEntry.OeSnapshot.GetSnapshot.Tooltip"), false, false);
             }
             else
             {
                 getSnapshotButton.IsEnabled = false;
-                Controls2.ToolTipManager.Current2().SetToolTip(getSnapshotButton, Localizer.GetString("Screen.GetSnapshot.Error.ToManyRequests"), false, false);
+                Controls2.ToolTipManager.Current().SetToolTip(getSnapshotButton, Charting.Localization2.Translate("Screen.GetSnapshot.Error.ToManyRequests"), false, false);
             }
         }
         protected override void Dispose(bool disposing)

@@ -6,7 +6,7 @@ namespace OrderFormatting {
     internal static class ParamTableFormatter {
         public static string DescribeParams(OrderParamTable param) {
             if (param == null) {
-                return AppPaths.Localization.GetText("property.actions.emptyOrderParams");
+                return Charting.Localization2.Translate("property.actions.emptyOrderParams");
             }
             string a = "<";
             // A non-empty stored description wins over the built summary, so none of the
@@ -23,7 +23,7 @@ namespace OrderFormatting {
                 return "Illegal param table";
             }
             if (param.GetPlacement().HasValue) {
-                a = string.Concat(a, AppPaths.PlacementInfo.Describe(param.GetPlacement().Value), "; ");
+                a = string.Concat(a, Charting.ActiveTradeManager.GetOrderSideName(param.GetPlacement().Value), "; ");
             } else {
                 return "Illegal param table";
             }

@@ -61,18 +61,18 @@ namespace OrderProcessing
 			var request = new OrderEntry.OrderModifyRequest(position, placedFrom);
 			if (orderType == 10071)
 			{
-				request.SlTp.TpValue = price;
-				request.SlTp.TpMode = OrderSide.Price;
+				request.SlTpHolder.TpValue = price;
+				request.SlTpHolder.TpMode = OrderSide.Price;
 			}
 			else if (orderType == 10075)
 			{
-				request.SlTp.SlValue = Math.Abs(Pricing.PriceCalculator.TicksBetween(position.GetCurrentPrice(), price, instrument));
-				request.SlTp.SlMode = OrderSide.Trailing;
+				request.SlTpHolder.SlValue = Math.Abs(Pricing.PriceCalculator.TicksBetween(position.GetCurrentPrice(), price, instrument));
+				request.SlTpHolder.SlMode = OrderSide.Trailing;
 			}
 			else
 			{
-				request.SlTp.SlValue = price;
-				request.SlTp.SlMode = OrderSide.Price;
+				request.SlTpHolder.SlValue = price;
+				request.SlTpHolder.SlMode = OrderSide.Price;
 			}
 			request.SetRequiresConfirmation(false);
 			return new OrderRequest(request);

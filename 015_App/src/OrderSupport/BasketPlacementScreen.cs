@@ -18,11 +18,6 @@ namespace OrderSupport
         {
         }
 
-        public static DialogResult ShowConfirmationScreen(AccountGroup group, string confirmMessage, List<BrokerAccount> accounts)
-        {
-            return ShowMamConfirmation(group, confirmMessage, accounts);
-        }
-
         /// <summary>
         /// The group's quantity and allocation are read into the dialog by its constructor, and
         /// AddOrdersToBasket recalculates the margins before it allocates, so there is nothing left to
@@ -30,11 +25,6 @@ namespace OrderSupport
         /// </summary>
         public void UpdateKeys()
         {
-        }
-
-        public void AddOrdersToBasket()
-        {
-            ConfirmAllocations();
         }
     }
 }

@@ -140,7 +140,7 @@ namespace OrderSupport
 
         public static bool ConfirmGroupOrder(List<BrokerAccount> accounts, AccountGroup accGroup, string confirmMessage)
         {
-            return BasketPlacementScreen.ShowConfirmationScreen(accGroup, confirmMessage, accounts) == DialogResult.Yes;
+            return BasketPlacementScreen.ShowMamConfirmation(accGroup, confirmMessage, accounts) == DialogResult.Yes;
         }
 
         /// <summary>
@@ -150,7 +150,7 @@ namespace OrderSupport
         {
             BasketPlacementScreen screen = new BasketPlacementScreen(accGroup, confirmMessage, accounts);
             screen.UpdateKeys();
-            screen.AddOrdersToBasket();
+            screen.ConfirmAllocations();
             return true;
         }
     }

@@ -39,10 +39,10 @@ namespace OrderSupport
             messageLabel.Text = Describe(accounts, instDescr, amount, origLotSize, orderType, duration, expireTime, disclosedQty, productType);
 
             okButton.Size = new Size(90, 26);
-            okButton.Text = Localizer.GetString("mamConfirmScreen.OK");
+            okButton.Text = Charting.Localization2.Translate("mamConfirmScreen.OK");
             okButton.DialogResult = DialogResult.OK;
             cancelButton.Size = new Size(90, 26);
-            cancelButton.Text = Localizer.GetString("mamConfirmScreen.Cancel");
+            cancelButton.Text = Charting.Localization2.Translate("mamConfirmScreen.Cancel");
             cancelButton.DialogResult = DialogResult.Cancel;
 
             Controls.Add(messageLabel);
@@ -57,7 +57,7 @@ namespace OrderSupport
             MinimizeBox = false;
             ShowInTaskbar = false;
             StartPosition = FormStartPosition.CenterScreen;
-            Text = Localizer.GetString("mamConfirmScreen.Text");
+            Text = Charting.Localization2.Translate("mamConfirmScreen.Text");
             ResumeLayout(false);
 
             // The buttons sit under the text, right-aligned; the form grows with the account list.
@@ -77,13 +77,13 @@ namespace OrderSupport
             int orderType, int duration, DateTime expireTime, double disclosedQty, ProductType productType)
         {
             StringBuilder sb = new StringBuilder();
-            sb.AppendLine(instDescr != null ? instDescr.DisplayName : string.Empty);
+            sb.AppendLine(instDescr != null ? instDescr.InstrumentName : string.Empty);
             string quantity = amount.ToString("0.########");
             if (origLotSize > 0 && origLotSize != 1)
             {
                 quantity += " (" + (amount * origLotSize).ToString("0.########") + ")";
             }
-            sb.AppendLine(Localizer.GetString("panel.newOrderEntry.amountLabel") + " " + quantity);
+            sb.AppendLine(Charting.Localization2.Translate("panel.newOrderEntry.amountLabel") + " " + quantity);
             sb.AppendLine(OrderTypes.OrderTypeMapper.GetOrderTypeName(orderType) + ", " + Charting.ActiveTradeManager.GetTifName(duration));
             if (expireTime != DateTime.MinValue && expireTime != default(DateTime))
             {
@@ -93,11 +93,11 @@ namespace OrderSupport
             {
                 sb.AppendLine(disclosedQty.ToString("0.########"));
             }
-            sb.AppendLine(Localizer.GetString("panel.newOrderEntry.ProductType") + " " + productType);
+            sb.AppendLine(Charting.Localization2.Translate("panel.newOrderEntry.ProductType") + " " + productType);
             if (accounts != null)
             {
                 sb.AppendLine();
-                sb.AppendLine(Localizer.GetString("panel.newOrderEntry.accountLabel"));
+                sb.AppendLine(Charting.Localization2.Translate("panel.newOrderEntry.accountLabel"));
                 foreach (BrokerAccount account in accounts)
                 {
                     if (account != null)

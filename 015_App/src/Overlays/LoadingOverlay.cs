@@ -72,16 +72,6 @@ namespace Overlays
             });
         }
 
-        public void BlockText(Func<string> textProvider)
-        {
-            ShowLoading(textProvider);
-        }
-
-        public void StopBlockText()
-        {
-            HideLoading();
-        }
-
         private void RunOnHost(Action action)
         {
             if (host.IsHandleCreated && host.InvokeRequired)

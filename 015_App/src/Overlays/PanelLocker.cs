@@ -20,11 +20,6 @@ namespace Overlays
                 overlay.Paint += OnPaint;
         }
 
-        public void SetMessage(Func<string> provider)
-        {
-            SetTextProvider(provider);
-        }
-
         public void SetTextProvider(Func<string> provider)
         {
             textProvider = provider;

@@ -14,11 +14,6 @@ namespace Overlays
         {
         }
 
-        public void Show(Func<string> textProvider)
-        {
-            ShowLoading(textProvider);
-        }
-
         public void Hide()
         {
             HideLoading();

@@ -38,8 +38,8 @@ namespace Panels
             this.m_panel.Dock = DockStyle.Fill;
             this.Controls.Add(this.m_panel);
 
-            ResizePanel(794, 350);
-            CenterOnOwner();
+            SetSizeLimited(794, 350);
+            CenterToParent();
             HelpTopic = "EconomicCalendarPanel.helpIndex";
         }
 
@@ -62,8 +62,8 @@ namespace Panels
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            PanelIcon = Localizer.LoadIcon("resources.Panels.economicCalendar.ico");
-            PrimaryBitmap = Localizer.LoadLowRes("resources.Panels.economicCalendar.ico");
+            PanelIcon = Localizer.GetIcon("resources.Panels.economicCalendar.ico");
+            InactiveImage = Localizer.GetImage("resources.Panels.economicCalendar.ico");
             if (this.m_panel != null)
             {
                 this.m_panel.ThemeChanged();
@@ -71,7 +71,7 @@ namespace Panels
         }
 
         
-        public override string PanelHeader { get { return Localizer.Get("panel.economicCalendarPanel"); } }
+        public override string PanelHeader { get { return Charting.Localization2.Translate("panel.economicCalendarPanel"); } }
 
         /// <summary>
         /// Base populate always runs, but the view loads data only in Normal mode.
@@ -79,7 +79,7 @@ namespace Panels
         public override void populate()
         {
             base.populate();
-            if (panelMode != PanelState.Normal)
+            if (zdd != PanelState.Normal)
                 return;
             if (this.m_panel != null)
             {

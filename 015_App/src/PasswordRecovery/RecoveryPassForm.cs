@@ -75,15 +75,15 @@ namespace PasswordRecovery
 
         public void ApplyLocalizedTexts()
         {
-            this.Text = AppPaths.Localizer.Translate("screen.RecoveryPassForm.Title");
-            loginLabel.Text = AppPaths.Localizer.Translate("screen.RecoveryPassForm.Login");
-            emailLabel.Text = AppPaths.Localizer.Translate("screen.RecoveryPassForm.Email");
-            sendButton.Text = AppPaths.Localizer.Translate("screen.RecoveryPassForm.Send");
-            processLabel.Text = AppPaths.Localizer.Translate("screen.RecoveryPassForm.Processing");
-            chckUseCode.Text = AppPaths.Localizer.Translate("screen.RecoveryPassForm.HaveCode");
-            labNewPass.Text = AppPaths.Localizer.Translate("screen.RecoveryPassForm.New password");
-            labKey.Text = AppPaths.Localizer.Translate("screen.RecoveryPassForm.Key");
-            labConfirmPass.Text = AppPaths.Localizer.Translate("screen.RecoveryPassForm.Confirm");
+            this.Text = Charting.Localization2.Translate("screen.RecoveryPassForm.Title");
+            loginLabel.Text = Charting.Localization2.Translate("screen.RecoveryPassForm.Login");
+            emailLabel.Text = Charting.Localization2.Translate("screen.RecoveryPassForm.Email");
+            sendButton.Text = Charting.Localization2.Translate("screen.RecoveryPassForm.Send");
+            processLabel.Text = Charting.Localization2.Translate("screen.RecoveryPassForm.Processing");
+            chckUseCode.Text = Charting.Localization2.Translate("screen.RecoveryPassForm.HaveCode");
+            labNewPass.Text = Charting.Localization2.Translate("screen.RecoveryPassForm.New password");
+            labKey.Text = Charting.Localization2.Translate("screen.RecoveryPassForm.Key");
+            labConfirmPass.Text = Charting.Localization2.Translate("screen.RecoveryPassForm.Confirm");
         }
 
         public override void ThemeChanged()
@@ -141,7 +141,7 @@ namespace PasswordRecovery
             // login, email and the send button whatever mode is active.
             currentForm.IsEnableControls = true;
             BrokerResponses.RecoveryResultCode code = resultMessage.GetCode();
-            string message = AppPaths.Localizer.Translate(resultMessage.GetMessage());
+            string message = Charting.Localization2.Translate(resultMessage.GetMessage());
             if (code == BrokerResponses.RecoveryResultCode.Success)
             {
                 if (resultMessage is AccountMessages.RecoveryCodeSent)
@@ -151,7 +151,7 @@ namespace PasswordRecovery
                 }
                 else
                 {
-                    message = AppPaths.Localizer.Translate("screen.RecoveryPassForm.Your request for password recovering has sent successfully. Please check your email!");
+                    message = Charting.Localization2.Translate("screen.RecoveryPassForm.Your request for password recovering has sent successfully. Please check your email!");
                 }
                 MessageBoxHelper.ShowWithFocus(message, currentForm.Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Information, true, null, null, true, "", DialogFlags.None);
                 // The message box blocks, and the dialog may have been closed while it was open,
@@ -271,7 +271,7 @@ namespace PasswordRecovery
             // The login is sent in both modes, so it is checked before the mode is looked at.
             if (string.IsNullOrEmpty(loginTextBox.Text))
             {
-                MessageBoxHelper.ShowWithFocus(AppPaths.Localizer.Translate("screen.RecoveryPassForm.Login field is obligatory"), Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", DialogFlags.None);
+                MessageBoxHelper.ShowWithFocus(Charting.Localization2.Translate("screen.RecoveryPassForm.Login field is obligatory"), Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", DialogFlags.None);
                 return;
             }
             
@@ -304,7 +304,7 @@ namespace PasswordRecovery
                 }
                 else
                 {
-                    MessageBoxHelper.ShowWithFocus(AppPaths.Localizer.Translate("screen.RecoveryPassForm.Login field and Email field are obligatory"), Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", DialogFlags.None);
+                    MessageBoxHelper.ShowWithFocus(Charting.Localization2.Translate("screen.RecoveryPassForm.Login field and Email field are obligatory"), Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", DialogFlags.None);
                 }
             }
             else
@@ -315,7 +315,7 @@ namespace PasswordRecovery
                     // On a mismatch both fields are cleared and nothing is sent.
                     if (textNewPass.Text != textConfirm.Text)
                     {
-                        MessageBoxHelper.ShowWithFocus(AppPaths.Localizer.Translate("screen.RecoveryPassForm.New password and Confirm are not concured!"), Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", DialogFlags.None);
+                        MessageBoxHelper.ShowWithFocus(Charting.Localization2.Translate("screen.RecoveryPassForm.New password and Confirm are not concured!"), Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", DialogFlags.None);
                         textNewPass.Text = textConfirm.Text = "";
                         return;
                     }
@@ -344,7 +344,7 @@ namespace PasswordRecovery
                 }
                 else
                 {
-                    MessageBoxHelper.ShowWithFocus(AppPaths.Localizer.Translate("screen.RecoveryPassForm.Key field, New password field and Confirm field are obligatory"), Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", DialogFlags.None);
+                    MessageBoxHelper.ShowWithFocus(Charting.Localization2.Translate("screen.RecoveryPassForm.Key field, New password field and Confirm field are obligatory"), Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", DialogFlags.None);
                 }
             }
         }
@@ -370,7 +370,7 @@ namespace PasswordRecovery
             // code, and the code panel only for changing the password.
             emailTextBox.Enabled = !chckUseCode.Checked;
             panelCode.Enabled = chckUseCode.Checked;
-            sendButton.Text = chckUseCode.Checked ? AppPaths.Localizer.Translate("screen.RecoveryPassForm.Change") : AppPaths.Localizer.Translate("screen.RecoveryPassForm.Send");
+            sendButton.Text = chckUseCode.Checked ? Charting.Localization2.Translate("screen.RecoveryPassForm.Change") : Charting.Localization2.Translate("screen.RecoveryPassForm.Send");
             UpdateSendButtonState();
         }
 

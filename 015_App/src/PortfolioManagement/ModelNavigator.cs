@@ -19,7 +19,7 @@ namespace PortfolioManagement
 
             Form form = new Form
             {
-                Text = Localization.Localizer.GetString("screen.PortfolioManagement.ModelDetails.Header"),
+                Text = Charting.Localization2.Translate("screen.PortfolioManagement.ModelDetails.Header"),
                 StartPosition = FormStartPosition.CenterScreen,
                 Size = new Size(800, 600)
             };

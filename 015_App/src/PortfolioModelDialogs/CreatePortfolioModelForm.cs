@@ -222,11 +222,11 @@ namespace PortfolioModelDialogs
         /// </summary>
         private void InitializeResources()
         {
-            Text = AppPaths.Localization.GetString("screen.PortfolioManagement.CreateNewModel.Header");
-            lblName.Text = AppPaths.Localization.GetString("screen.PortfolioManagement.CreateNewModel.Name");
-            lblDescription.Text = AppPaths.Localization.GetString("screen.PortfolioManagement.CreateNewModel.Description");
-            btnCreateNew.Text = AppPaths.Localization.GetString("screen.PortfolioManagement.CreateNewModel.Create");
-            _nameNotAllowedMessage = AppPaths.Localization.GetString("screen.PortfolioManagement.NameNotAllowedResponse");
+            Text = Charting.Localization2.Translate("screen.PortfolioManagement.CreateNewModel.Header");
+            lblName.Text = Charting.Localization2.Translate("screen.PortfolioManagement.CreateNewModel.Name");
+            lblDescription.Text = Charting.Localization2.Translate("screen.PortfolioManagement.CreateNewModel.Description");
+            btnCreateNew.Text = Charting.Localization2.Translate("screen.PortfolioManagement.CreateNewModel.Create");
+            _nameNotAllowedMessage = Charting.Localization2.Translate("screen.PortfolioManagement.NameNotAllowedResponse");
         }
         #endregion
     }

@@ -13,12 +13,12 @@ namespace PortfolioText
     {
         public static string GetName(PortfolioMetrics metric)
         {
-            return Localizer.GetString(EnumDescriptionExtensions.GetDescription(metric));
+            return Charting.Localization2.Translate(EnumDescriptionExtensions.GetDescription(metric));
         }
 
         public static string GetDescription(PortfolioMetrics metric)
         {
-            return Localizer.GetString(EnumDescriptionExtensions.GetDescription(metric) + ".descr");
+            return Charting.Localization2.Translate(EnumDescriptionExtensions.GetDescription(metric) + ".descr");
         }
     }
 }

@@ -60,8 +60,8 @@ namespace PortfolioViews
         }
         public void Localize()
         {
-            Text = Localizer.GetString("screen.PortfolioManagement.AddMethrics.Header");
-            addButton.Text = Localizer.GetString("screen.PortfolioManagement.AddMethrics.Button.Add");
+            Text = Charting.Localization2.Translate("screen.PortfolioManagement.AddMethrics.Header");
+            addButton.Text = Charting.Localization2.Translate("screen.PortfolioManagement.AddMethrics.Button.Add");
         }
         public override void ThemeChanged()
         {

@@ -35,7 +35,7 @@ namespace PortfolioViews
                 growthChart.RemoveChartUpdatedHandler(value);
             }
         }
-        public override string PanelHeader => Localizer.GetString("panel.PortfolioManagement.GrowthPanel.Header");
+        public override string PanelHeader => Localization2.Translate("panel.PortfolioManagement.GrowthPanel.Header");
         public PortfolioGrowthChartPanel(Core2.AppContext app)
             : base(app)
         {
@@ -119,7 +119,7 @@ namespace PortfolioViews
                 // Removal passes a new delegate for the same method and instance, which equals the
                 // one added in the constructor, so the handler is detached.
                 growthChart.RemoveSettingsRequestedHandler(new Action(OnSettingsRequested));
-                ((AdvancedChart)growthChart).ReleaseResources();
+                ((AdvancedChart)growthChart).Dispose();
             }
             base.Dispose(disposing);
         }

@@ -30,7 +30,7 @@ namespace PortfolioViews
             // always agree after a set.
             set => topPanel.Visible = base.ShowToolBar = value;
         }
-        public override string PanelHeader => Resources.Localizer.GetString("panel.PortfolioManagement.GrowthPanel.Header");
+        public override string PanelHeader => Localization2.Translate("panel.PortfolioManagement.GrowthPanel.Header");
         #endregion
 
         #region Constructor
@@ -144,7 +144,7 @@ namespace PortfolioViews
         {
             // The task is discarded, so an exception thrown inside the refresh is not observed
             // here.
-            _ = refreshPortfolioGrowth(prms.startTime, prms.endTime);
+            _ = refreshPortfolioGrowth(prms.StartTime, prms.EndTime);
         }
 
         private async Task refreshPortfolioGrowth(DateTime startTime, DateTime endTime)
@@ -161,7 +161,7 @@ namespace PortfolioViews
             var message = new PortfolioStatsRequestMessage(accountFiltered.AccountId, PortfolioStatisticsType.PortfolioGrowth, startTime, endTime);
             // The request runs on a worker thread so the UI thread stays free; execution comes
             // back here once it is done.
-            await System.Threading.Tasks.Task.Run(() => Core.AccountData.DCache.processRequest(message));
+            await System.Threading.Tasks.Task.Run(() => Core.AccountData.DCache.SendToVendor(message));
             if (((IBrokerResponseCase)message).responseOkay())
             {
                 // The chart only changes when the response is OK and its data is a list of this

@@ -40,7 +40,7 @@ namespace PortfolioViews
             isLinkEnabled = false;
             isGroupEnabled = false;
             IsInitialized = false;
-            showMaximizeButton = false;
+            MaximizeButtonVisible = false;
             Visible = true;
             IsDockable = true;
             FormBorderStyle = FormBorderStyle.None;
@@ -62,7 +62,7 @@ namespace PortfolioViews
             // space left under the cards and splitter.
             SuspendLayout();
             //Add Portfolio panel as a child.
-            portfolioGrowthPercentPaneIInstance = new PortfolioGrowthPanel(TradingApplication);
+            portfolioGrowthPercentPaneIInstance = new PortfolioGrowthPanel(Core);
             Controls.Add(portfolioGrowthPercentPaneIInstance);
             //horizontalSplitter
             horizontalSplitter.Name = "horizontalSplitter";
@@ -74,8 +74,8 @@ namespace PortfolioViews
             cardsList.Dock = DockStyle.Top;
             cardsList.Height = 110;
             cardsList.CardSize = new Size(170, 80);
-            cardsList.OnClickHandler += showPortfolioByPortFolioValue;
-            cardsList.MenuButtonPressed += cardClosePressed;
+            cardsList.AddButtonClicked += showPortfolioByPortFolioValue;
+            cardsList.RemoveCardRequested += cardClosePressed;
             Controls.Add(cardsList);
             ResumeLayout(true);
         }
@@ -134,7 +134,7 @@ namespace PortfolioViews
             }
             foreach (var cardData in allMetrics)
             {
-                cardsList.AddCard(new PortfolioCard(cardData));
+                cardsList.AddModel(new PortfolioCard(cardData));
             }
         }
 

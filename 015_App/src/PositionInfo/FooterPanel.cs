@@ -40,7 +40,7 @@ namespace PositionInfo
 			this.synchronizer = new ChartPanelHost(this);
 			this.synchronizer.RefreshCallback = new RefreshHandler(this.SynchronizerRefresh);
 			this.synchronizer.PaintCallback = new PaintHandler(this.DrawGraphics);
-			ChartHostRegistry.Register(this.synchronizer);
+			ChartPanelHost.Register(this.synchronizer);
 		}
 
 		private void SynchronizerRefresh()
@@ -107,7 +107,7 @@ namespace PositionInfo
 				this.Cursor = FooterPanel._handCursor;
 				// The tooltip key is built from the enum name: a value Foo looks up
 				// "PositionInfo.FooToolTip".
-				TooltipsManager.Current2().ShowText(this, Localizer.GetString("PositionInfo." + positionInfoTypeEnum.ToString() + "ToolTip"), true, false);
+				TooltipsManager.Current2().SetToolTip(this, Charting.Localization2.Translate("PositionInfo." + positionInfoTypeEnum.ToString() + "ToolTip"), true, false);
 			}
 			else
 			{
@@ -127,7 +127,7 @@ namespace PositionInfo
 		{
 			base.OnResize(e);
 			this.UpdateSize();
-			this.talnoNor_Markets_Form.MarketAreaRectangle = base.ClientRectangle;
+			this.talnoNor_Markets_Form.RenderArea = base.ClientRectangle;
 		}
 
 
@@ -223,7 +223,7 @@ namespace PositionInfo
 		private void ClearHover()
 		{
 			this.Cursor = null;
-			TooltipsManager.Current2().ClearText(this);
+			TooltipsManager.Current2().RemoveTooltip(this);
 			TooltipsManager.Current2().Hide();
 		}
 
@@ -236,7 +236,7 @@ namespace PositionInfo
 			{
 				if (this.synchronizer != null)
 				{
-					ChartHostRegistry.Unregister(this.synchronizer);
+					ChartPanelHost.Unregister(this.synchronizer);
 					this.synchronizer.Dispose();
 					this.synchronizer = null;
 				}

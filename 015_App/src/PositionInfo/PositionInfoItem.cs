@@ -432,7 +432,7 @@ namespace PositionInfo
                         // offset-mode branch alone can make isOption true.
                         var isOption = calculator.instrument != null && (calculator.instrument.isOptionSymbol() || Utils.OffSetMode == OffsetModeView.View_For_Optionts);
 
-                        return (isOption ? calculator.instrument.formatPrice(dValue, true) : dValue.ToString()) + " " + (isOption ? Localizer.GetString("panel.positions.PL_ticks.points") : Localizer.GetString("panel.positions.PL_ticks.ticks"));
+                        return (isOption ? calculator.instrument.formatPrice(dValue, true) : dValue.ToString()) + " " + (isOption ? Localization2.Translate("panel.positions.PL_ticks.points") : Localization2.Translate("panel.positions.PL_ticks.ticks"));
                     }
                 case PositionInfoControl.PositionInfoTypeEnum.AverageOpenPrice:
                 case PositionInfoControl.PositionInfoTypeEnum.BreakEven:
@@ -656,11 +656,11 @@ namespace PositionInfo
                 {
                     if (Utils.OffSetMode != OffsetModeView.View_For_Optionts)
                     {
-                        item.Text = Localizer.GetString("PositionInfo.PositionInfoItem.PositionInfoType.PLByTicks");
+                        item.Text = Localization2.Translate("PositionInfo.PositionInfoItem.PositionInfoType.PLByTicks");
                     }
                     else
                     {
-                        item.Text = Localizer.GetString("PositionInfo.PositionInfoItem.PositionInfoType.PLByPoints");
+                        item.Text = Localization2.Translate("PositionInfo.PositionInfoItem.PositionInfoType.PLByPoints");
                     }
                 }
             }
@@ -672,10 +672,10 @@ namespace PositionInfo
         public void Localize()
         {
             // Labels are cached strings. Call this again after a language change, then redraw.
-            plLabel = Localizer.GetString("PositionInfo.PositionInfoItem.P/L");
-            priceLabel = Localizer.GetString("PositionInfo.PositionInfoItem.Price");
-            qtyLabel = Localizer.GetString("PositionInfo.PositionInfoItem.QTY");
-            breakEvenLabel = Localizer.GetString("PositionInfo.PositionInfoItem.BEven");
+            plLabel = Localization2.Translate("PositionInfo.PositionInfoItem.P/L");
+            priceLabel = Localization2.Translate("PositionInfo.PositionInfoItem.Price");
+            qtyLabel = Localization2.Translate("PositionInfo.PositionInfoItem.QTY");
+            breakEvenLabel = Localization2.Translate("PositionInfo.PositionInfoItem.BEven");
         }
 
         /// <summary>
@@ -702,7 +702,7 @@ namespace PositionInfo
         {
             // Visibility is changed only when the property is present and holds a bool. Otherwise
             // the current value stays.
-            var sortIndexProp = PropertyItem.getProperty(properties, infoType.ToString() + "_itemVisible");
+            var sortIndexProp = PropertyItem.Find(properties, infoType.ToString() + "_itemVisible");
             if(sortIndexProp != null && sortIndexProp.getValue() is bool)
                 isVisible = (bool)sortIndexProp.getValue();
         }

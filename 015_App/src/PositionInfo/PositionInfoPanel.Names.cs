@@ -8,23 +8,12 @@ namespace PositionInfo
     /// </summary>
     public partial class PositionInfoPanel
     {
-        public Rectangle MarketAreaRectangle
-        {
-            get { return bounds; }
-            set { bounds = value; }
-        }
 
         // The scalper's name of the same area (it lays the strip out as a 30-pixel bar under its columns).
         public Rectangle RenderArea
         {
             get { return bounds; }
             set { bounds = value; }
-        }
-
-        /// <summary>The item kind under the mouse (= HitTestItem; the scalper shows that kind's tooltip).</summary>
-        public com.TalnoNor.Trading.controls.element.PositionInfoControl.PositionInfoTypeEnum GetInfoType(System.Windows.Forms.MouseEventArgs e)
-        {
-            return HitTestItem(e);
         }
 
         /// <summary>The account whose positions the strip shows (the host sets it with the instrument; RefreshSettings

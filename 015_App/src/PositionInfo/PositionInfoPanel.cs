@@ -75,7 +75,7 @@ namespace PositionInfo
             // Overwrites the default set above. The flag is true when either tick-label key is
             // missing from the localizer. ToggleTicksCurrency works only while it is true, and
             // callBack resets the P/L view only while it is false.
-            plByCurrencyOnly = !Localizer.Contains("panel.positions.PL_ticks.ticks") || !Localizer.Contains("panel.positions.PL_ticks.points");
+            plByCurrencyOnly = !Localizer.IsHidden("panel.positions.PL_ticks.ticks") || !Localizer.IsHidden("panel.positions.PL_ticks.points");
             ThemeChanged();
         }
        
@@ -392,19 +392,19 @@ namespace PositionInfo
                 PropertyItem property;
                 ColorPair colors = new ColorPair(firstItem.BuyTextColor, firstItem.BuyBackColor);
                 property = new PropertyItem("property.BuyColor", colors, 183, "property.colors_param");
-                property.Order = 0;
+                property.PropertyOrder = 0;
                 properties.Add(property);
                 colors = new ColorPair(firstItem.SellTextColor, firstItem.SellBackColor);
                 property = new PropertyItem("property.SellColor", colors, 183, "property.colors_param");
-                property.Order = 1;
+                property.PropertyOrder = 1;
                 properties.Add(property);
                 colors = new ColorPair(firstItem.ProfitTextColor, firstItem.ProfitBackColor);
                 property = new PropertyItem("property.ProfitColor", colors, 183, "property.colors_param");
-                property.Order = 2;
+                property.PropertyOrder = 2;
                 properties.Add(property);
                 colors = new ColorPair(firstItem.LossTextColor, firstItem.LossBackColor);
                 property = new PropertyItem("property.LossColor", colors, 183, "property.colors_param");
-                property.Order = 3;
+                property.PropertyOrder = 3;
                 properties.Add(property);
                 foreach (PositionInfoItem item in items)
                 {

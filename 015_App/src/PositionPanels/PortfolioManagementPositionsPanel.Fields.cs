@@ -24,18 +24,6 @@ namespace PositionPanels
 
         // The panel's own table, and its toolbar and status bar switches (the embedded panel has neither).
         private QuickTableControls.QuickTable positionsTable => PositionStore;
-
-        private bool showToolbar
-        {
-            get { return ShowToolBar; }
-            set { ShowToolBar = value; }
-        }
-
-        private bool showStatusBar
-        {
-            get { return ShowStatusBar; }
-            set { ShowStatusBar = value; }
-        }
     }
     partial class PositionItem
     {

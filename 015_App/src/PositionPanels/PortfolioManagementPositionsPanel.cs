@@ -94,7 +94,7 @@ namespace PositionPanels
 			if (position == null)
 				return double.NaN;
 
-			var api = position?.GetDataCache()?.GetPortfolioManager().GetTargetAllocations().Find(position?.GetInstrument(), position?.GetAccount())?.GetWeight();
+			var api = position?.GetDataCache()?.GetPortfolioManager().GetTargetAllocations().GetInstrumentMetrics(position?.GetInstrument(), position?.GetAccount())?.GetWeight();
 			if (api == null)
 				return double.NaN;
 
@@ -107,7 +107,7 @@ namespace PositionPanels
 		public static string FormatPercent(double val)
 		{
 			if (double.IsNaN(val))
-				return Resources.Localizer.GetString("general.N_A");
+				return Charting.Localization2.Translate("general.N_A");
 
 			return string.Format("{0}%", val.ToString("N2"));
 		}
@@ -136,8 +136,8 @@ namespace PositionPanels
 		{
 			TopLevel = false;
 			this.Dock = System.Windows.Forms.DockStyle.Fill;
-			showToolbar = false;
-			showStatusBar = false;
+			ShowToolBar = false;
+			ShowStatusBar = false;
 			this.isResizable = false;
 			this.IsInitialized = false;
 			base.Visible = true;
@@ -222,7 +222,7 @@ namespace PositionPanels
 				}
 			}
 			positionsTable.ApplyColumnLayout();
-			positionsTable.RefreshHeader();
+			positionsTable.RequestRepaint();
 		}
 
 		/// <summary>

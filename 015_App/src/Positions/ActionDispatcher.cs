@@ -26,7 +26,7 @@ namespace Positions
 				return;
 			if (!Core2.AppContext.AppSession().GetConnection().IsConnected)
 			{
-				AdvancedMessageBox.ShowErrorDialog(Localizer.GetString("general.messageBox.Function is not allowed in disconnected mode!"), null);
+				AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("general.messageBox.Function is not allowed in disconnected mode!"), null);
 				return;
 			}
 			var screen = new Screens.ModifyOrderScreen((BaseOrderPosition)args.Position, args.ByGroup);

@@ -91,11 +91,11 @@ namespace Positions
         public AggressorBalancePanel(Core2.AppContext application, bool satelite) : base(application, satelite)
         {
             this.kgl = new global::System.Collections.Concurrent.ConcurrentQueue<com.TalnoNor.Trading.message.QuoteMessage>();
-            this.zfk = App.Panels.HeaderButtonFlags.Settings;
+            this.headerButtonFlags = App.Panels.HeaderButtonFlags.Settings;
             this.kfs = AggressorBalancePanel.IncludedTradesType.All;
             this.kft = new global::System.Collections.Concurrent.ConcurrentDictionary<string, com.TalnoNor.Trading.Charts.ColorAndHistoryPair>();
             this.kfq = new OrderTypes.InstrumentStatistics();
-            this.kfp = new zg(Core2.AppContext2.Current2().__nc0c339170ebaa2456c605a1a());
+            this.kfp = new zg(Core2.AppContext2.Current2().GetTheme());
             this.zch = true;
             this.zdq = true;
             this.kgb = 0;
@@ -109,7 +109,7 @@ namespace Positions
             this.kfa.Height = 34;
             this.kfa.Padding = new global::System.Windows.Forms.Padding(0, 8, 0, 0);
             base.Controls.Add(this.kfa);
-            this.kew = new AccountLookup.AdvancedSymbolLookup(AccountLookup.aza.afab(Data2.InstrumentSortType.BySymbol, null), FeatureToggles.FeatureFlags, ChartPane.AggressorBalance, null);
+            this.kew = new AccountLookup.AdvancedSymbolLookup(AccountLookup.InstrumentFilter.Create(Data2.InstrumentSortType.BySymbol, null), FeatureToggles.FeatureFlags, ChartPane.AggressorBalance, null);
             this.kew.SymbolChanged += this.OnSymbolChanged;
             this.kew.SetBounds(8, 8, 150, 21);
             this.kfa.Controls.Add(this.kew);
@@ -166,20 +166,20 @@ namespace Positions
             this.keg.BindTable(new Accounts.AggressoBalanceItem(string.Empty, null, null), this);
             this.keg.Dock = global::System.Windows.Forms.DockStyle.Fill;
             this.keg.Visible = false;
-            this.keg.qer = this.toolBar;
-            this.keg.qil = true;
-            this.keg.qeb = true;
-            this.keg.qec = true;
+            this.keg.PopupMenu = this.toolBar;
+            this.keg.AutoSizeColumns = true;
+            this.keg.AllowSorting = true;
+            this.keg.AllowColumnReorder = true;
             this.keg.AllowTotal = true;
             // Tables sort by column 2 by default. Column 0 is the selection column that
             // OnAfterEditItem reacts to.
             this.keg.SortColumnIndex = 2;
             this.keg.tableColumns[4].qzx = true;
             this.keg.tableColumns[5].qzx = true;
-            this.keg.tableColumns[0].qzb = true;
+            this.keg.tableColumns[0].IsCheckBox = true;
             this.keg.AfterEditItem += this.OnAfterEditItem;
-            this.keg.qir = false;
-            this.keg.qkm = true;
+            this.keg.ShowFilterRow = false;
+            this.keg.AllowDrop = true;
             this.keg.DragEnter += this.OnTableDragEnter;
             this.keg.DragDrop += this.OnTableDragDrop;
             this.kfb.Controls.Add(this.keg);
@@ -188,19 +188,19 @@ namespace Positions
             this.keh.BindTable(new Accounts.AggressoBalanceItem(string.Empty, null, null), this);
             this.keh.Dock = global::System.Windows.Forms.DockStyle.Fill;
             this.keh.Visible = false;
-            this.keh.qer = this.toolBar;
-            this.keh.qil = true;
-            this.keh.qeb = true;
-            this.keh.qec = true;
+            this.keh.PopupMenu = this.toolBar;
+            this.keh.AutoSizeColumns = true;
+            this.keh.AllowSorting = true;
+            this.keh.AllowColumnReorder = true;
             this.keh.AllowTotal = true;
             this.keh.qdn = true;
             this.keh.tableColumns[4].qzx = true;
             this.keh.tableColumns[5].qzx = true;
             this.keh.AfterEditItem += this.OnAfterEditItem;
-            this.keh.tableColumns[0].qzb = true;
-            this.keh.qir = false;
+            this.keh.tableColumns[0].IsCheckBox = true;
+            this.keh.ShowFilterRow = false;
             this.keh.SortColumnIndex = 2;
-            this.keh.qkm = true;
+            this.keh.AllowDrop = true;
             this.keh.DragEnter += this.OnTableDragEnter;
             this.keh.DragDrop += this.OnTableDragDrop;
             this.kfb.Controls.Add(this.keh);
@@ -209,19 +209,19 @@ namespace Positions
             this.kei.BindTable(new Accounts.AggressoBalanceItem(string.Empty, null, null), this);
             this.kei.Dock = global::System.Windows.Forms.DockStyle.Fill;
             this.kei.Visible = false;
-            this.kei.qer = this.toolBar;
-            this.kei.qil = true;
-            this.kei.qeb = true;
-            this.kei.qec = true;
+            this.kei.PopupMenu = this.toolBar;
+            this.kei.AutoSizeColumns = true;
+            this.kei.AllowSorting = true;
+            this.kei.AllowColumnReorder = true;
             this.kei.AllowTotal = true;
             this.kei.qdn = true;
             this.kei.tableColumns[4].qzx = true;
             this.kei.tableColumns[5].qzx = true;
             this.kei.AfterEditItem += this.OnAfterEditItem;
-            this.kei.tableColumns[0].qzb = true;
-            this.kei.qir = false;
+            this.kei.tableColumns[0].IsCheckBox = true;
+            this.kei.ShowFilterRow = false;
             this.kei.SortColumnIndex = 2;
-            this.kei.qkm = true;
+            this.kei.AllowDrop = true;
             this.kei.DragEnter += this.OnTableDragEnter;
             this.kei.DragDrop += this.OnTableDragDrop;
             this.kfb.Controls.Add(this.kei);
@@ -230,10 +230,10 @@ namespace Positions
             this.kej.BindTable(new Accounts.AggressoBalanceItem(string.Empty, null, null), this);
             this.kej.Dock = global::System.Windows.Forms.DockStyle.Fill;
             this.kej.Visible = false;
-            this.kej.qer = this.toolBar;
-            this.kej.qil = true;
-            this.kej.qeb = true;
-            this.kej.qec = true;
+            this.kej.PopupMenu = this.toolBar;
+            this.kej.AutoSizeColumns = true;
+            this.kej.AllowSorting = true;
+            this.kej.AllowColumnReorder = true;
             this.kej.AllowTotal = true;
             this.kej.qdn = true;
             this.kej.tableColumns[4].qzx = true;
@@ -241,10 +241,10 @@ namespace Positions
             // The Total table hides column 5, which the other three tables show.
             this.kej.tableColumns[5].Hidden = true;
             this.kej.AfterEditItem += this.OnAfterEditItem;
-            this.kej.tableColumns[0].qzb = true;
-            this.kej.qir = false;
+            this.kej.tableColumns[0].IsCheckBox = true;
+            this.kej.ShowFilterRow = false;
             this.kej.SortColumnIndex = 2;
-            this.kej.qkm = true;
+            this.kej.AllowDrop = true;
             this.kej.DragEnter += this.OnTableDragEnter;
             this.kej.DragDrop += this.OnTableDragDrop;
             this.kfb.Controls.Add(this.kej);
@@ -337,9 +337,9 @@ namespace Positions
             if (e.Data.GetDataPresent(typeof(string)))
             {
                 object obj = e.Data.GetData(typeof(string));
-                if (obj != null && App.Panels.AccessControl.awpm != null)
+                if (obj != null && App.Panels.AccessControl.Instance != null)
                 {
-                    App.Panels.AccessControl.awpm.aaco(this, new object[]
+                    App.Panels.AccessControl.Instance.attach(this, new object[]
                     {
                         obj
                     });
@@ -349,9 +349,9 @@ namespace Positions
             else if (e.Data.GetDataPresent(typeof(object[])))
             {
                 object[] array = (object[])e.Data.GetData(typeof(object[]));
-                if (array != null && App.Panels.AccessControl.awpm != null)
+                if (array != null && App.Panels.AccessControl.Instance != null)
                 {
-                    App.Panels.AccessControl.awpm.aaco(this, array);
+                    App.Panels.AccessControl.Instance.attach(this, array);
                 }
             }
         }
@@ -556,7 +556,7 @@ namespace Positions
             if (symbol != null && this.kew != null)
             {
                 // Linking ignores symbols that cannot be resolved in the instrument cache.
-                GAIB instrument = ((App.DataSource.InstrumentCache)Core2.AppContext.AppSession().AccountData.__nd46f66c1183f27a705a3e7aa()).GetByDescription(symbol);
+                GAIB instrument = ((App.DataSource.InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache()).GetByDescription(symbol);
                 if (instrument == null)
                 {
                     return;
@@ -576,71 +576,71 @@ namespace Positions
         {
             if (this.ker != null)
             {
-                this.ker.Text = Resources.Localizer.GetString("panel.aggressorBalancePanel.Buyers");
+                this.ker.Text = Charting.Localization2.Translate("panel.aggressorBalancePanel.Buyers");
             }
             if (this.kes != null)
             {
-                this.kes.Text = Resources.Localizer.GetString("panel.aggressorBalancePanel.Sellers");
+                this.kes.Text = Charting.Localization2.Translate("panel.aggressorBalancePanel.Sellers");
             }
             if (this.ket != null)
             {
-                this.ket.Text = Resources.Localizer.GetString("panel.aggressorBalancePanel.Balance");
+                this.ket.Text = Charting.Localization2.Translate("panel.aggressorBalancePanel.Balance");
             }
             if (this.keu != null)
             {
-                this.keu.Text = Resources.Localizer.GetString("panel.aggressorBalancePanel.Total");
+                this.keu.Text = Charting.Localization2.Translate("panel.aggressorBalancePanel.Total");
             }
             if (this.keg != null)
             {
-                this.keg.qbt = Resources.Localizer.GetString("panel.aggressorBalancePanel.NoData");
+                this.keg.EmptyText = Charting.Localization2.Translate("panel.aggressorBalancePanel.NoData");
                 this.keg.Localize();
             }
             if (this.keh != null)
             {
-                this.keh.qbt = Resources.Localizer.GetString("panel.aggressorBalancePanel.NoData");
+                this.keh.EmptyText = Charting.Localization2.Translate("panel.aggressorBalancePanel.NoData");
                 this.keh.Localize();
             }
             if (this.kei != null)
             {
-                this.kei.qbt = Resources.Localizer.GetString("panel.aggressorBalancePanel.NoData");
+                this.kei.EmptyText = Charting.Localization2.Translate("panel.aggressorBalancePanel.NoData");
                 this.kei.Localize();
             }
             if (this.kej != null)
             {
-                this.kej.qbt = Resources.Localizer.GetString("panel.aggressorBalancePanel.NoData");
+                this.kej.EmptyText = Charting.Localization2.Translate("panel.aggressorBalancePanel.NoData");
                 this.kej.Localize();
             }
             if (this.kew != null)
             {
-                Controls2.ToolTipHelper.Current2().SetToolTip(this.kew, Resources.Localizer.GetString("panel.aggressorBalancePanel.symbolsLookup.ToolTip"), false, false);
+                Forms2.ToolTipService.Instance().SetToolTip(this.kew, Charting.Localization2.Translate("panel.aggressorBalancePanel.symbolsLookup.ToolTip"), false, false);
             }
             if (this.kfh != null)
             {
-                this.kfh.ahnt = Resources.Localizer.GetString("panel.aggressorBalancePanel.DataBlock");
+                this.kfh.ahnt = Charting.Localization2.Translate("panel.aggressorBalancePanel.DataBlock");
             }
             if (this.kfi != null)
             {
-                this.kfi.ahnt = Resources.Localizer.GetString("panel.aggressorBalancePanel.DiagramsBlock");
+                this.kfi.ahnt = Charting.Localization2.Translate("panel.aggressorBalancePanel.DiagramsBlock");
             }
             if (this.kfj != null)
             {
-                this.kfj.ahnt = Resources.Localizer.GetString("panel.aggressorBalancePanel.EvolutionInTimeBlock");
+                this.kfj.ahnt = Charting.Localization2.Translate("panel.aggressorBalancePanel.EvolutionInTimeBlock");
             }
             if (this.kem != null)
             {
-                this.kem.Text = Resources.Localizer.GetString("panel.aggressorBalancePanel.Buyers");
+                this.kem.Text = Charting.Localization2.Translate("panel.aggressorBalancePanel.Buyers");
             }
             if (this.ken != null)
             {
-                this.ken.Text = Resources.Localizer.GetString("panel.aggressorBalancePanel.Sellers");
+                this.ken.Text = Charting.Localization2.Translate("panel.aggressorBalancePanel.Sellers");
             }
             if (this.keo != null)
             {
-                this.keo.Text = Resources.Localizer.GetString("panel.aggressorBalancePanel.Balance");
+                this.keo.Text = Charting.Localization2.Translate("panel.aggressorBalancePanel.Balance");
             }
             if (this.kep != null)
             {
-                this.kep.Text = Resources.Localizer.GetString("panel.aggressorBalancePanel.Total");
+                this.kep.Text = Charting.Localization2.Translate("panel.aggressorBalancePanel.Total");
             }
             ChartViews.ChartHost chartHost = this.kex;
             if (chartHost != null)
@@ -717,7 +717,7 @@ namespace Positions
             zg colorPool = this.kfp;
             if (colorPool != null)
             {
-                colorPool.kjs(Core2.AppContext2.Current2().__nc0c339170ebaa2456c605a1a());
+                colorPool.kjs(Core2.AppContext2.Current2().GetTheme());
             }
             this.RefreshBarColors();
             ChartViews.ChartHost chartHost = this.kex;
@@ -739,7 +739,7 @@ namespace Positions
             {
                 this.kff.BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
             }
-            this.kgk = BrushFactory.ToColor(Core2.AppContext2.Current2().ThemeColors.Colors.SplitterHoverColor);
+            this.kgk = BrushFactory.CreateSolidBrush(Core2.AppContext2.Current2().ThemeColors.Colors.SplitterHoverColor);
             base.ThemeChanged();
         }
 
@@ -752,7 +752,7 @@ namespace Positions
         {
             get
             {
-                return Resources.Localizer.GetString("panel.aggressorBalancePanel");
+                return Charting.Localization2.Translate("panel.aggressorBalancePanel");
             }
         }
 
@@ -812,16 +812,16 @@ namespace Positions
                 tradeTypeProperty.__nc886bc6262302a859163d5fb = 0;
                 object[] tradeTypeItems = new global::com.TalnoNor.Trading.util.Utils.ComboItem[]
                 {
-                    new global::com.TalnoNor.Trading.util.Utils.ComboItem(Resources.Localizer.GetString("panel.aggressorBalancePanel.includedTrades.All"), (int)AggressorBalancePanel.IncludedTradesType.All),
-                    new global::com.TalnoNor.Trading.util.Utils.ComboItem(Resources.Localizer.GetString("panel.aggressorBalancePanel.includedTrades.Standard"), (int)AggressorBalancePanel.IncludedTradesType.Standard),
-                    new global::com.TalnoNor.Trading.util.Utils.ComboItem(Resources.Localizer.GetString("panel.aggressorBalancePanel.includedTrades.Auction"), (int)AggressorBalancePanel.IncludedTradesType.Auction),
-                    new global::com.TalnoNor.Trading.util.Utils.ComboItem(Resources.Localizer.GetString("panel.aggressorBalancePanel.includedTrades.CrossTrade"), (int)AggressorBalancePanel.IncludedTradesType.CrossTrade),
-                    new global::com.TalnoNor.Trading.util.Utils.ComboItem(Resources.Localizer.GetString("panel.aggressorBalancePanel.includedTrades.RLP"), (int)AggressorBalancePanel.IncludedTradesType.Rlp),
-                    new global::com.TalnoNor.Trading.util.Utils.ComboItem(Resources.Localizer.GetString("panel.aggressorBalancePanel.includedTrades.StandardAuction"), (int)AggressorBalancePanel.IncludedTradesType.StandardAuction),
-                    new global::com.TalnoNor.Trading.util.Utils.ComboItem(Resources.Localizer.GetString("panel.aggressorBalancePanel.includedTrades.StandardCrossTrade"), (int)AggressorBalancePanel.IncludedTradesType.StandardCrossTrade),
-                    new global::com.TalnoNor.Trading.util.Utils.ComboItem(Resources.Localizer.GetString("panel.aggressorBalancePanel.includedTrades.AuctionCrossTrade"), (int)AggressorBalancePanel.IncludedTradesType.AuctionCrossTrade)
+                    new global::com.TalnoNor.Trading.util.Utils.ComboItem(Charting.Localization2.Translate("panel.aggressorBalancePanel.includedTrades.All"), (int)AggressorBalancePanel.IncludedTradesType.All),
+                    new global::com.TalnoNor.Trading.util.Utils.ComboItem(Charting.Localization2.Translate("panel.aggressorBalancePanel.includedTrades.Standard"), (int)AggressorBalancePanel.IncludedTradesType.Standard),
+                    new global::com.TalnoNor.Trading.util.Utils.ComboItem(Charting.Localization2.Translate("panel.aggressorBalancePanel.includedTrades.Auction"), (int)AggressorBalancePanel.IncludedTradesType.Auction),
+                    new global::com.TalnoNor.Trading.util.Utils.ComboItem(Charting.Localization2.Translate("panel.aggressorBalancePanel.includedTrades.CrossTrade"), (int)AggressorBalancePanel.IncludedTradesType.CrossTrade),
+                    new global::com.TalnoNor.Trading.util.Utils.ComboItem(Charting.Localization2.Translate("panel.aggressorBalancePanel.includedTrades.RLP"), (int)AggressorBalancePanel.IncludedTradesType.Rlp),
+                    new global::com.TalnoNor.Trading.util.Utils.ComboItem(Charting.Localization2.Translate("panel.aggressorBalancePanel.includedTrades.StandardAuction"), (int)AggressorBalancePanel.IncludedTradesType.StandardAuction),
+                    new global::com.TalnoNor.Trading.util.Utils.ComboItem(Charting.Localization2.Translate("panel.aggressorBalancePanel.includedTrades.StandardCrossTrade"), (int)AggressorBalancePanel.IncludedTradesType.StandardCrossTrade),
+                    new global::com.TalnoNor.Trading.util.Utils.ComboItem(Charting.Localization2.Translate("panel.aggressorBalancePanel.includedTrades.AuctionCrossTrade"), (int)AggressorBalancePanel.IncludedTradesType.AuctionCrossTrade)
                 };
-                tradeTypeProperty.__n7f6eac47f3bdfcfe6f3a0c8a = tradeTypeItems;
+                tradeTypeProperty.ArgAsObject = tradeTypeItems;
                 properties.Add(new PropertyItem("SelectedBrokers", global::Serialization.SettingsSerializer.Serialize(this.kft), 3, "property.hidden"));
                 properties.Add(tradeTypeProperty);
                 properties.Add(new PropertyItem("TabStrip.SelectedTab", this.keq.SelectedTabIndex, 0, "property.hidden"));
@@ -845,12 +845,12 @@ namespace Positions
         public override void callBack(global::System.Collections.ArrayList properties)
         {
             bool tradeTypeChanged = false;
-            PropertyItem property = PropertyItem.__n15cc978ea4aca51199574e49(properties, "Symbol");
+            PropertyItem property = PropertyItem.Find(properties, "Symbol");
             if (property != null && property.__n52a838dbc41e7db394fb808d() != null && this.kew != null)
             {
                 this.kga = InstrumentFormatter.__n238dd3e5997a3a145657895e(property.__n52a838dbc41e7db394fb808d().ToString());
             }
-            property = PropertyItem.__n15cc978ea4aca51199574e49(properties, "panel.aggressorBalancePanel.tradeType");
+            property = PropertyItem.Find(properties, "panel.aggressorBalancePanel.tradeType");
             if (property != null && property.__n52a838dbc41e7db394fb808d() is int)
             {
                 AggressorBalancePanel.IncludedTradesType includedTrades = (AggressorBalancePanel.IncludedTradesType)((int)property.__n52a838dbc41e7db394fb808d());
@@ -862,7 +862,7 @@ namespace Positions
             }
             try
             {
-                property = PropertyItem.__n15cc978ea4aca51199574e49(properties, "SelectedBrokers");
+                property = PropertyItem.Find(properties, "SelectedBrokers");
                 if (property != null)
                 {
                     // Selected brokers are deserialized from the saved string. A null result is
@@ -877,32 +877,32 @@ namespace Positions
             catch
             {
             }
-            property = PropertyItem.__n15cc978ea4aca51199574e49(properties, "TabStrip.SelectedTab");
+            property = PropertyItem.Find(properties, "TabStrip.SelectedTab");
             if (property != null && property.__n52a838dbc41e7db394fb808d() is int)
             {
                 this.keq.SelectedTabIndex = (int)property.__n52a838dbc41e7db394fb808d();
             }
-            property = PropertyItem.__n15cc978ea4aca51199574e49(properties, "LastSplitter1Distance");
+            property = PropertyItem.Find(properties, "LastSplitter1Distance");
             if (property != null)
             {
                 this.kgd = (int)property.__n52a838dbc41e7db394fb808d();
             }
-            property = PropertyItem.__n15cc978ea4aca51199574e49(properties, "LastSplitter2Distance");
+            property = PropertyItem.Find(properties, "LastSplitter2Distance");
             if (property != null)
             {
                 this.kge = (int)property.__n52a838dbc41e7db394fb808d();
             }
-            property = PropertyItem.__n15cc978ea4aca51199574e49(properties, "LastDataCollapsedState");
+            property = PropertyItem.Find(properties, "LastDataCollapsedState");
             if (property != null)
             {
                 this.kgg = (bool)property.__n52a838dbc41e7db394fb808d();
             }
-            property = PropertyItem.__n15cc978ea4aca51199574e49(properties, "LastDiagramsCollapsedState");
+            property = PropertyItem.Find(properties, "LastDiagramsCollapsedState");
             if (property != null)
             {
                 this.kgh = (bool)property.__n52a838dbc41e7db394fb808d();
             }
-            property = PropertyItem.__n15cc978ea4aca51199574e49(properties, "LastEvolutionIntimeCollapsedState");
+            property = PropertyItem.Find(properties, "LastEvolutionIntimeCollapsedState");
             if (property != null)
             {
                 this.kgi = (bool)property.__n52a838dbc41e7db394fb808d();
@@ -996,7 +996,7 @@ namespace Positions
                     this.kfo = this.kev.RangePicker.Value;
                     // The picked date is converted by the session service before the session open
                     // time is applied to it.
-                    this.kfo = Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__n7cad954dcbc1751a5356b189(this.kfo, Core2.AppContext.AppSession().AccountData.DCache, false);
+                    this.kfo = Core2.AppContext.AppSession().GetSettings().__n7cad954dcbc1751a5356b189(this.kfo, Core2.AppContext.AppSession().AccountData.DCache, false);
                     this.kfn = this.GetRangeEnd(this.kev.RangePicker.ToValue);
                     global::System.TimeSpan timeOfDay = AggressorBalancePanel.GetSessionStart(this.kfk).TimeOfDay;
                     this.kfo = new global::System.DateTime(this.kfo.Year, this.kfo.Month, this.kfo.Day, timeOfDay.Hours, timeOfDay.Minutes, timeOfDay.Seconds);
@@ -1144,7 +1144,7 @@ namespace Positions
             }
             // The statistics source is pointed at the new instrument's data cache before the
             // period reload is triggered.
-            this.kfq.Instruments = ((CachedInstrument)this.kew.SelectedInstrument).DataCache.__n9282b522de93359fd9027804(this.kew.SelectedInstrument);
+            this.kfq.Instruments = ((CachedInstrument)this.kew.SelectedInstrument).DataCache.GetSeriesEntry(this.kew.SelectedInstrument);
             this.OnPeriodChanged(null, null);
         }
 
@@ -1597,19 +1597,19 @@ namespace Positions
             OrderEntry2.CollapsiblePanel dataBlock = this.kfh;
             if (dataBlock != null)
             {
-                dataBlock.ahnv();
+                dataBlock.ResizeContentToHeight();
             }
             OrderEntry2.CollapsiblePanel diagramsBlock = this.kfi;
             if (diagramsBlock != null)
             {
-                diagramsBlock.ahnv();
+                diagramsBlock.ResizeContentToHeight();
             }
             OrderEntry2.CollapsiblePanel evolutionBlock = this.kfj;
             if (evolutionBlock == null)
             {
                 return;
             }
-            evolutionBlock.ahnv();
+            evolutionBlock.ResizeContentToHeight();
         }
 
         /// <summary>
@@ -1621,7 +1621,7 @@ namespace Positions
             {
                 this.kfj.ahnt = string.Concat(new string[]
                 {
-                    Resources.Localizer.GetString("panel.aggressorBalancePanel.EvolutionInTimeBlock"),
+                    Charting.Localization2.Translate("panel.aggressorBalancePanel.EvolutionInTimeBlock"),
                     " (",
                     AggressorBalancePanel.GetSessionDisplayDate(this.kfk).Date.ToShortDateString(),
                     ")"
@@ -1629,7 +1629,7 @@ namespace Positions
             }
             else
             {
-                this.kfj.ahnt = Resources.Localizer.GetString("panel.aggressorBalancePanel.EvolutionInTimeBlock");
+                this.kfj.ahnt = Charting.Localization2.Translate("panel.aggressorBalancePanel.EvolutionInTimeBlock");
             }
             this.kfj.Invalidate();
         }
@@ -1695,7 +1695,7 @@ namespace Positions
         {
             global::System.DateTime sessionDate = AggressorBalancePanel.GetSessionStart(sess).Date;
             global::System.DateTime dateTime = new global::System.DateTime(sessionDate.Year, sessionDate.Month, sessionDate.Day, com.TalnoNor.Trading.util.Utils.__ncc2d7961bc5e06ffccdd308b().Hour, com.TalnoNor.Trading.util.Utils.__ncc2d7961bc5e06ffccdd308b().Minute, com.TalnoNor.Trading.util.Utils.__ncc2d7961bc5e06ffccdd308b().Second);
-            return Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__nbadb628f5ede346e70c3451c(dateTime, Core2.AppContext.AppSession().AccountData.DCache);
+            return Core2.AppContext.AppSession().GetSettings().ToLocalTime(dateTime, Core2.AppContext.AppSession().AccountData.DCache);
         }
 
         /// <summary>
@@ -1706,14 +1706,14 @@ namespace Positions
         {
             Parties.__na3352957f0d2c28d331a7c23 query = new Parties.__na3352957f0d2c28d331a7c23
             {
-                __nd360cee2f8b0007b8f2174e1 = (Core2.AppContext.AppSession().AccountData?.__n5de8853def396fb0010a140a()?.PrimaryAccount?.AccountId ?? string.Empty)
+                __nd360cee2f8b0007b8f2174e1 = (Core2.AppContext.AppSession().AccountData?.GetCurrentUser()?.Account?.AccountId ?? string.Empty)
             };
-            query.__n949b9edb151ff1edcb1908ff(instrument);
+            query.SetInstrument(instrument);
             query.__n899b3e39b712f549fc2ed9e0(new Parties.TimeFrame(0, 4));
-            query.__ne6a95b2dfb83932c8b6c33f1 = from;
-            query.__ne4c756715a583f9be3423b0d = to;
-            query.__nd5d0586ef2c3e1634970f54e(forceReoload);
-            query.__n34ee25e2d26be83cfe596b16(true);
+            query.FromTicks = from;
+            query.ToTicks = to;
+            query.SetAlreadySubscribed(forceReoload);
+            query.SetTradesHistory(true);
             return query;
         }
 
@@ -1761,17 +1761,17 @@ namespace Positions
                 QuickTableControls.TableRow newRow = table.GetOrCreateRow(new Accounts.AggressoBalanceItem(key.ToString(), this.kfr, data));
                 // Newly created rows get a custom style on the first column, and that cell is
                 // marked non-editable.
-                newRow.rjl[0, true].qwy = new QuickTableControls.CellStyle();
-                newRow.rjl[0, true].qwy.rgp = 4;
-                newRow.rjl[0, true].avxf = false;
+                newRow.Cells[0, true].Style = new QuickTableControls.CellStyle();
+                newRow.Cells[0, true].Style.Kind = 4;
+                newRow.Cells[0, true].IsEnabled = false;
             }
-            else if (row.rjr is Accounts.AggressoBalanceItem)
+            else if (row.Item is Accounts.AggressoBalanceItem)
             {
-                Accounts.AggressoBalanceItem item = row.rjr as Accounts.AggressoBalanceItem;
+                Accounts.AggressoBalanceItem item = row.Item as Accounts.AggressoBalanceItem;
                 data.IsChecked = item.aofu.IsChecked;
                 item.aofu = data;
-                row.rjm = true;
-                row.rjn = true;
+                row.NeedsAlertCheck = true;
+                row.IsDirty = true;
                 this.UpdateBrokerBars(key.BrokerId);
             }
             table.ProcessUpdates();
@@ -1931,7 +1931,7 @@ namespace Positions
             }
             else
             {
-                buyerItem = (Accounts.AggressoBalanceItem)buyerRow.rjr;
+                buyerItem = (Accounts.AggressoBalanceItem)buyerRow.Item;
                 brokerName = buyerItem.Symbol;
             }
             Accounts.AggressoBalanceItem sellerItem;
@@ -1941,7 +1941,7 @@ namespace Positions
             }
             else
             {
-                sellerItem = (Accounts.AggressoBalanceItem)sellerRow.rjr;
+                sellerItem = (Accounts.AggressoBalanceItem)sellerRow.Item;
                 brokerName = sellerItem.Symbol;
             }
             Accounts.AggressoBalanceItem balanceItem;
@@ -1951,7 +1951,7 @@ namespace Positions
             }
             else
             {
-                balanceItem = (Accounts.AggressoBalanceItem)balanceRow.rjr;
+                balanceItem = (Accounts.AggressoBalanceItem)balanceRow.Item;
                 brokerName = balanceItem.Symbol;
             }
             Accounts.AggressoBalanceItem totalItem;
@@ -1961,7 +1961,7 @@ namespace Positions
             }
             else
             {
-                totalItem = (Accounts.AggressoBalanceItem)totalRow.rjr;
+                totalItem = (Accounts.AggressoBalanceItem)totalRow.Item;
                 brokerName = totalItem.Symbol;
             }
             list.Add(buyerItem);
@@ -2000,13 +2000,13 @@ namespace Positions
                 {
                     if (state)
                     {
-                        row.rjl[1, true].ForeColor = color;
+                        row.Cells[1, true].ForeColor = color;
                     }
                     else
                     {
-                        row.rjl[1, true].ForeColor = global::System.Drawing.Color.Empty;
+                        row.Cells[1, true].ForeColor = global::System.Drawing.Color.Empty;
                     }
-                    Accounts.AggressoBalanceItem item = row.rjr as Accounts.AggressoBalanceItem;
+                    Accounts.AggressoBalanceItem item = row.Item as Accounts.AggressoBalanceItem;
                     if (item.aofu.IsChecked != state)
                     {
                         affectedRows++;
@@ -2014,7 +2014,7 @@ namespace Positions
                     }
                     // The row columns are refreshed even when the state did not change, so the
                     // color cell always reflects the state.
-                    item.aohz.RefreshColumns(row.rjr);
+                    item.Row.RefreshColumns(row.Item);
                 }
             }
             return color;
@@ -2029,7 +2029,7 @@ namespace Positions
             GAIB instrument = null;
             if (this.kga != null)
             {
-                instrument = await ((App.DataSource.InstrumentCache)Core2.AppContext.AppSession().AccountData.__nd46f66c1183f27a705a3e7aa()).GetForLookupByDescriptionAsync(this.kga);
+                instrument = await ((App.DataSource.InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache()).GetForLookupByDescriptionAsync(this.kga);
                 this.kga = null;
             }
             this.kew.ResetLookup(instrument, false);
@@ -2088,10 +2088,10 @@ namespace Positions
                     }
                     foreach (Parties.__na8d1d99ed35773c2630e31ed trade in trades)
                     {
-                        if (AggressorBalancePanel.IsIncludedTrade(this.kfs, trade.__n3c6011017c5155a3b425d6c4))
+                        if (AggressorBalancePanel.IsIncludedTrade(this.kfs, trade.AggressorFlag))
                         {
                             this.kfq.AddInterval(trade, AggressorBalancePanel.GetSessionStart(this.kfk));
-                            lastTradeTime = trade.__n84c7c2cddb5073fd3b82c64d;
+                            lastTradeTime = trade.Timestamp;
                         }
                     }
                 }
@@ -2220,7 +2220,7 @@ namespace Positions
         /// </summary>
         private void StopLoading()
         {
-            Core2.ThreadPool2.__n4743aa14774120655797f80f(new global::System.Threading.WaitCallback(this.AbortLoading));
+            Core2.ThreadPool2.StartThread(new global::System.Threading.WaitCallback(this.AbortLoading));
         }
 
         private void CreateTradeSelector()
@@ -2238,14 +2238,14 @@ namespace Positions
             this.kev.RangePicker.ToMaxDate = global::System.DateTime.Now.Date;
             // Both range ends default to the converted current date. The picker allows the last 90
             // days.
-            this.kev.RangePicker.Value = Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__nbadb628f5ede346e70c3451c(com.TalnoNor.Trading.util.Utils.__ncc2d7961bc5e06ffccdd308b(), Core2.AppContext.AppSession().AccountData.DCache);
-            this.kev.RangePicker.ToValue = Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__nbadb628f5ede346e70c3451c(com.TalnoNor.Trading.util.Utils.__ncc2d7961bc5e06ffccdd308b(), Core2.AppContext.AppSession().AccountData.DCache);
+            this.kev.RangePicker.Value = Core2.AppContext.AppSession().GetSettings().ToLocalTime(com.TalnoNor.Trading.util.Utils.__ncc2d7961bc5e06ffccdd308b(), Core2.AppContext.AppSession().AccountData.DCache);
+            this.kev.RangePicker.ToValue = Core2.AppContext.AppSession().GetSettings().ToLocalTime(com.TalnoNor.Trading.util.Utils.__ncc2d7961bc5e06ffccdd308b(), Core2.AppContext.AppSession().AccountData.DCache);
             this.kev.RangePicker.DateTimePickerType = com.TalnoNor.Trading.controls.AdvancedStyle.DateTimePickerType.Range;
             this.kev.AttachToHost(null);
             this.kev.GetRangeCompleted += this.OnRangeCompleted;
             this.kev.ajss.Items.Clear();
-            this.kev.ajss.Items.Add(new com.TalnoNor.Trading.util.Utils.ComboItem(Resources.Localizer.GetString("panel.selector.DC.Daily"), "panel.selector.DC.Daily"));
-            this.kev.ajss.Items.Add(new com.TalnoNor.Trading.util.Utils.ComboItem(Resources.Localizer.GetString("panel.selector.DC.Range"), "panel.selector.DC.Range"));
+            this.kev.ajss.Items.Add(new com.TalnoNor.Trading.util.Utils.ComboItem(Charting.Localization2.Translate("panel.selector.DC.Daily"), "panel.selector.DC.Daily"));
+            this.kev.ajss.Items.Add(new com.TalnoNor.Trading.util.Utils.ComboItem(Charting.Localization2.Translate("panel.selector.DC.Range"), "panel.selector.DC.Range"));
             this.kev.ajss.SelectedIndex = 0;
             this.kev.ajss.SelectedIndexChanged += this.OnPeriodChanged;
             this.kfa.Controls.Add(this.kev);

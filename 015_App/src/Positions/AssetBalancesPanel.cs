@@ -108,7 +108,7 @@ namespace Positions
       get
       {
         // False when there is no table or the total item is not an AccountRow.
-        AccountRow totalRow = this.PositionStore?.TotalItem as AccountRow;
+        AccountRow totalRow = this.PositionStore?.Data as AccountRow;
         return totalRow != null && totalRow.UseAccountCurrency;
       }
     }
@@ -167,7 +167,7 @@ namespace Positions
       {
         // Shown only when phone dealing is allowed and user administration is allowed with no
         // specific account.
-        this.phoneDealCheckControl.CheckVisible = FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_PHONEDEALER") && FeatureToggles.FeatureFlags.IsFunctionAllowedForAccount("FUNCTION_USERSADMIN", null);
+        this.phoneDealCheckControl.CheckVisible = FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_PHONEDEALER") && FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_USERSADMIN", null);
       }
 
       if (this.PositionStore == null)
@@ -197,7 +197,7 @@ namespace Positions
     public override void jbInit()
     {
       this.toolBar.Items.Clear();
-      this.importMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.accounts.menu.ImportAccountOperations"));
+      this.importMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.accounts.menu.ImportAccountOperations"));
       this.importMenuItem.Click += this.OnImportAccountOperationsClick;
       // preparePopup finds the item again by this same key.
       this.importMenuItem.Tag = "panel.accounts.menu.ImportAccountOperations";
@@ -205,9 +205,9 @@ namespace Positions
 
       // Without secure functions available, import starts disabled. preparePopup later recomputes
       // its visibility and enables it each time the popup opens.
-      if (this.Core?.MessageHub?.DCache?.SecureFunctions != null)
+      if (this.Core?.MessageHub?.DCache?.Rules != null)
       {
-        this.importMenuItem.Enabled = this.Core.MessageHub.DCache.SecureFunctions.isAllowedForMyUser("FUNCTION_FUNDING");
+        this.importMenuItem.Enabled = this.Core.MessageHub.DCache.Rules.isAllowedForMyUser("FUNCTION_FUNDING");
       }
       else
       {
@@ -222,9 +222,9 @@ namespace Positions
       this.PositionStore.Dock = DockStyle.Fill;
       this.PositionStore.HasInsertedColumns = true;
       this.PositionStore.AllowTotal = true;
-      this.PositionStore.IsShowTotal = true;
-      this.PositionStore.ToolBar = this.toolBar;
-      this.PositionStore.AmountTextProvider = new QuickTable.AmountTextHandler(this.SetAmountText);
+      this.PositionStore.ShowTotalRow = true;
+      this.PositionStore.PopupMenu = this.toolBar;
+      this.PositionStore.AmountText = new QuickTable.AmountTextHandler(this.SetAmountText);
 
       this.PositionStore.SelectionChanged += this.OnTableSelectionChanged;
       this.PositionStore.FilterUpdated += this.OnFilterUpdated;
@@ -236,7 +236,7 @@ namespace Positions
       if (Core2.FeatureToggles.IsReportingPlugin())
       {
         this.PositionStore.DisplayMode = TableSelectionMode.MultiRow;
-        this.PositionStore.SelectWholeRow = true;
+        this.PositionStore.FullRowSelect = true;
       }
 
       // Listed columns stay visible. Every other column is hidden and given display positions from
@@ -299,7 +299,7 @@ namespace Positions
 
       if (this.FeatureToggles != null)
       {
-        this.phoneDealCheckControl.CheckVisible = FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_PHONEDEALER") && FeatureToggles.FeatureFlags.IsFunctionAllowedForAccount("FUNCTION_USERSADMIN", null);
+        this.phoneDealCheckControl.CheckVisible = FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_PHONEDEALER") && FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_USERSADMIN", null);
       }
 
       this.ProcessHotkeysMenu();
@@ -701,7 +701,7 @@ namespace Positions
       bool useAccountCurrency = true;
       Asset assetToUse = null;
 
-      AccountRow totalBusinessObject = this.PositionStore.TotalItem as AccountRow;
+      AccountRow totalBusinessObject = this.PositionStore.Data as AccountRow;
       // Rows are copied with ToList before filtering, so the loop walks a snapshot rather than the
       // live collection.
       IEnumerable<TableRow> visibleBusinessObjects = this.PositionStore.Rows
@@ -718,12 +718,12 @@ namespace Positions
           {
             if (assetToUse == null)
             {
-              assetToUse = item.AssetBalance?.Asset;
+              assetToUse = item.currentAssetBalance?.Asset;
             }
-            else if (!ReferenceEquals(assetToUse, item.AssetBalance?.Asset))
+            else if (!ReferenceEquals(assetToUse, item.currentAssetBalance?.Asset))
             {
               useAccountCurrency = false;
-              assetToUse = this.Core.MessageHub.DCache.GetDefaultAsset();
+              assetToUse = this.Core.MessageHub.DCache.GetBaseAsset();
             }
           }
         }
@@ -816,14 +816,14 @@ namespace Positions
     }
 
     /// <inheritdoc />
-    public override string PanelHeader => Localizer.GetString("panel.assetBalances");
+    public override string PanelHeader => Charting.Localization2.Translate("panel.assetBalances");
 
     /// <inheritdoc />
     public override void destroy()
     {
       if (this.PositionStore != null)
       {
-        this.PositionStore.AmountTextProvider = null;
+        this.PositionStore.AmountText = null;
         this.PositionStore.SelectionChanged -= this.OnTableSelectionChanged;
         this.PositionStore.FilterUpdated -= this.OnFilterUpdated;
       }
@@ -987,10 +987,10 @@ namespace Positions
             StringBuilder errorString = new StringBuilder();
             for (int j = 0; j < errors.Length; j++)
             {
-              errorString.Append(Localizer.GetString(errors[j]) + ". ");
+              errorString.Append(Charting.Localization2.Translate(errors[j]) + ". ");
             }
 
-            OrderEntry2.AdvancedMessageBox.ShowWithFocus(Localizer.GetString("screen.ImportAccountOperations.ErrorInLine") + " " + (i + 1) + ": " + errorString, this.Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
+            OrderEntry2.AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("screen.ImportAccountOperations.ErrorInLine") + " " + (i + 1) + ": " + errorString, this.Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
           }
         }
 
@@ -1000,11 +1000,11 @@ namespace Positions
         {
           if (successOpsCount == acctBalanceOperationRecs.Count)
           {
-            OrderEntry2.AdvancedMessageBox.ShowWithFocus(Localizer.GetString("screen.ImportAccountOperations.ImportSuccess"), this.Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Information, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
+            OrderEntry2.AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("screen.ImportAccountOperations.ImportSuccess"), this.Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Information, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
           }
           else
           {
-            OrderEntry2.AdvancedMessageBox.ShowWithFocus(string.Format("{0} {1} {2} {3}", successOpsCount, Localizer.GetString("screen.ImportAccountOperations.ImportOf"), acctBalanceOperationRecs.Count, Localizer.GetString("screen.ImportAccountOperations.AccountImportedSuccess")), this.Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Information, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
+            OrderEntry2.AdvancedMessageBox.ShowWithFocus(string.Format("{0} {1} {2} {3}", successOpsCount, Charting.Localization2.Translate("screen.ImportAccountOperations.ImportOf"), acctBalanceOperationRecs.Count, Charting.Localization2.Translate("screen.ImportAccountOperations.AccountImportedSuccess")), this.Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Information, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
           }
         }
       }
@@ -1120,7 +1120,7 @@ namespace Positions
         base.preparePopup();
 
         ToolStripMenuItem item = this.GetMenuCommandById("panel.accounts.menu.ImportAccountOperations");
-        item.Visible = FeatureToggles.FeatureFlags.DCache.SecureFunctions.isAllowedForMyUser("FUNCTION_FUNDING");
+        item.Visible = FeatureToggles.FeatureFlags.DCache.Rules.isAllowedForMyUser("FUNCTION_FUNDING");
         item.Enabled = true;
         this.usersAdminSeparator.Visible = FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_USERSADMIN");
       }
@@ -1194,7 +1194,7 @@ namespace Positions
       this.userGroupLookup = new UserGroupLookup();
       this.userGroupLookup.Margin = Padding.Empty;
       this.userGroupLookup.Width = 150;
-      this.userGroupLookup.SelectionApplied += this.OnUserGroupsSelected;
+      this.userGroupLookup.SelectedItemsChanged += this.OnUserGroupsSelected;
       this.userGroupLookup.AllowMultyFilterSaving = false;
       this.userGroupLookup.AllowMultySelect = true;
       this.userGroupLookup.AllowEmptySelection = false;
@@ -1204,7 +1204,7 @@ namespace Positions
       this.accountLookup = new AccountLookup2();
       this.accountLookup.Margin = Padding.Empty;
       this.accountLookup.Width = 150;
-      this.accountLookup.SelectionApplied += this.OnAccountsSelected;
+      this.accountLookup.SelectedItemsChanged += this.OnAccountsSelected;
       this.accountLookup.AllowMultyFilterSaving = true;
       this.accountLookup.AllowMultySelect = true;
       this.accountLookup.AllowSearch = false;
@@ -1261,7 +1261,7 @@ namespace Positions
 
     private void OnFilterTypeChanged(object sender, EventArgs e)
     {
-      if (!ActionGate.IsGlobalFilter())
+      if (!ActionGate.IsEnabled())
       {
         return;
       }
@@ -1280,9 +1280,9 @@ namespace Positions
       // CurrentPanelMode casts the stored value back to PanelMode, so each value has to be the
       // numeric value of the mode named in its label.
       this.filterTypeComboBox.Items.Add(new Utils.ComboItem(
-        Localizer.GetString(EnumText.GetText(PanelMode.UserLogin)), 2));
+        Charting.Localization2.Translate(EnumText.GetText(PanelMode.UserLogin)), 2));
       this.filterTypeComboBox.Items.Add(new Utils.ComboItem(
-        Localizer.GetString(EnumText.GetText(PanelMode.UserEmail)), 1));
+        Charting.Localization2.Translate(EnumText.GetText(PanelMode.UserEmail)), 1));
 
       // Login is index 0 and e-mail is index 1; any other gate mode selects login.
       this.filterTypeComboBox.SelectedIndex =
@@ -1322,7 +1322,7 @@ namespace Positions
 
       Task.Run(() => this.ReloadTable()).ContinueWith(t => { this.totalsDirty = true; });
 
-      if (ActionGate.IsGlobalFilter())
+      if (ActionGate.IsEnabled())
       {
         List<Account> filteredAccounts = this.dataFilter.GetAccounts();
 
@@ -1383,7 +1383,7 @@ namespace Positions
     {
       return new AdvancedButton()
       {
-        Text = Localizer.GetString(localizationKey),
+        Text = Charting.Localization2.Translate(localizationKey),
         AutoSize = true,
         TextAlign = ContentAlignment.MiddleRight,
         MinimumSize = new Size(0, 21),
@@ -1473,7 +1473,7 @@ namespace Positions
     /// </summary>
     private void OnAccountsSelected(List<Account> accounts)
     {
-      if (ActionGate.IsGlobalFilter())
+      if (ActionGate.IsEnabled())
       {
         if (this.isPopulating || GetActivePanel() != this)
         {
@@ -1537,7 +1537,7 @@ namespace Positions
           {
             AccountRow row = this.PositionStore.SelectedTableRows[0].Item as AccountRow;
             account = row.Account;
-            assetBalance = row.AssetBalance;
+            assetBalance = row.currentAssetBalance;
           }
 
           WithdrawalOperationForm.ShowWindow(account, assetBalance);
@@ -1575,13 +1575,13 @@ namespace Positions
     internal static AssetBalancesPanel GetActivePanel()
     {
       AssetBalancesPanel activePanel = null;
-      for (int i = 0; i < Application2.DockManager.Windows.Count; i++)
+      for (int i = 0; i < Application2.Instance.Workspaces.Count; i++)
       {
-        if (Application2.DockManager.Windows[i].IsActive)
+        if (Application2.Instance.Workspaces[i].IsActive)
         {
-          for (int j = 0; j < Application2.DockManager.Windows[i].Panels.Count; j++)
+          for (int j = 0; j < Application2.Instance.Workspaces[i].Panels.Count; j++)
           {
-            if (Application2.DockManager.Windows[i].Panels[j] is AssetBalancesPanel panel)
+            if (Application2.Instance.Workspaces[i].Panels[j] is AssetBalancesPanel panel)
             {
               activePanel = panel;
               break;
@@ -1605,7 +1605,7 @@ namespace Positions
     /// </summary>
     internal void OnDataCacheRefresh()
     {
-      if (!Application2.DockManager.ActiveWindow.Panels.Contains(this))
+      if (!Application2.Instance.ActiveWorkspace.Panels.Contains(this))
       {
         return;
       }

@@ -51,12 +51,6 @@ namespace Positions
             control.Parent?.PerformLayout();
         }
 
-        /// <summary>The ladder view's name of <see cref="SetToolbarPanelAlignment"/>.</summary>
-        public static void AddToToolStripPanel(Control control, AutoHideToolstripPanelAlignment alignment)
-        {
-            SetToolbarPanelAlignment(control, alignment);
-        }
-
         public int LeftIndent
         {
             get { return leftIndent; }

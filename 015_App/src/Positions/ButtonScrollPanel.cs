@@ -8,10 +8,5 @@ namespace Positions
 	/// </summary>
 	public class ButtonScrollPanel : Panel
 	{
-		public bool ScrollerVisible
-		{
-			get { return AutoScroll; }
-			set { AutoScroll = value; }
-		}
 	}
 }

@@ -75,7 +75,7 @@ namespace Positions
 			}
 			if (loadingIndicator != null)
 			{
-				loadingIndicator.UpdateTheme();
+				loadingIndicator.ThemeChanged();
 			}
 			eventColoring.RequestBackColor = Core2.AppContext2.Current2().ThemeColors.Colors.EventLog_RequestBackColor;
 			eventColoring.RequestForeColor = Core2.AppContext2.Current2().ThemeColors.Colors.EventLog_RequestForeColor;
@@ -203,10 +203,10 @@ namespace Positions
 		/// </summary>
 		public EventLogPanel(Core2.AppContext app) : base(app)
 		{
-			PanelIcon = Resources.Localizer.LoadIcon("resources.Panels.eventLogPanel.ico");
-			InactiveImage = Resources.Localizer.LoadImage("resources.Panels.eventLogPanel.ico");
-			ActiveImage = Resources.Localizer.LoadImage("resources.Panels.Inverse.eventLogPanel.png");
-			VisName = Resources.Localizer.GetString("panel.EventLog.NamePanel");
+			PanelIcon = Resources.Localizer.GetIcon("resources.Panels.eventLogPanel.ico");
+			InactiveImage = Resources.Localizer.GetImage("resources.Panels.eventLogPanel.ico");
+			ActiveImage = Resources.Localizer.GetImage("resources.Panels.Inverse.eventLogPanel.png");
+			VisName = Charting.Localization2.Translate("panel.EventLog.NamePanel");
 			jbInit();
 			UpdatePanelName();
 			IsInitialized = true;
@@ -219,7 +219,7 @@ namespace Positions
 		{
 			get
 			{
-				return Resources.Localizer.GetString("panel.log");
+				return Charting.Localization2.Translate("panel.log");
 			}
 		}
 
@@ -278,20 +278,20 @@ namespace Positions
 			InitializeLayout();
 			PositionStore = new QuickTable();
 			PositionStore.BindTable(new EventLogItem(), this);
-			PositionStore.IsAddingRows = false;
+			PositionStore.IsUpdating = false;
 			PositionStore.AllowTotal = false;
 			PositionStore.Dock = DockStyle.Fill;
 			PositionStore.AllowMultiSelect = true;
 			PositionStore.FullRowSelect = true;
 			base.Controls.Add(PositionStore);
-			PositionStore.ToolBarMenu = toolBar;
-			PositionStore.AmountTextProvider = SetAmountText;
-			PositionStore.tableColumns[3].Sortable = false;
-			PositionStore.tableColumns[3].HasButton = true;
+			PositionStore.PopupMenu = toolBar;
+			PositionStore.AmountText = SetAmountText;
+			PositionStore.tableColumns[3].AllowSorting = false;
+			PositionStore.tableColumns[3].IsButtonColumn = true;
 			PositionStore.AfterButtonItem += new QuickTable.AfterButtonHandler(OnAfterButtonClick);
 			PositionStore.AllowGrouping = false;
 			loadingIndicator = new WaitingController(PositionStore);
-			clearMenuItem = new ToolStripMenuItem(Resources.Localizer.GetString("panel.EventLog.menu.Clear"));
+			clearMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.EventLog.menu.Clear"));
 			clearMenuItem.Click += OnClearClick;
 			toolBar.Items.Add(clearMenuItem);
 			SetSizeLimited(794, 350);
@@ -299,8 +299,8 @@ namespace Positions
 			selector = new NewTradeSelector(false, false);
 			selector.Dock = DockStyle.Fill;
 			selector.ReloadRequested += OnReloadRequested;
-			selector.ShowCriteriaText = Resources.Localizer.GetString("panel.EventLog.selector.criterias.show");
-			selector.HideCriteriaText = Resources.Localizer.GetString("panel.EventLog.selector.criterias.hide");
+			selector.ShowCriteriaText = Charting.Localization2.Translate("panel.EventLog.selector.criterias.show");
+			selector.HideCriteriaText = Charting.Localization2.Translate("panel.EventLog.selector.criterias.hide");
 			criteriaControl = new EventAdvancedCriteriaControl();
 			selector.AttachToHost(criteriaControl);
 			// The selector strip has a fixed height of 26 pixels and is docked at the top, above
@@ -436,45 +436,45 @@ namespace Positions
 				ArrayList colorProperties = base.ColorProperties;
 				if (PositionStore != null)
 				{
-					string group = "#1#" + Resources.Localizer.GetString("Eventlog.TradingEventsColors");
+					string group = "#1#" + Charting.Localization2.Translate("Eventlog.TradingEventsColors");
 					ColorPair colorPair = new ColorPair(eventColoring.RequestForeColor, eventColoring.RequestBackColor);
 					PropertyItem property = new PropertyItem("property.RequestColor", colorPair, 183, "property.colors_param");
-					property.SortOrder = 1;
+					property.PropertyOrder = 1;
 					property.Group = group;
 					colorProperties.Add(property);
 					colorPair = new ColorPair(eventColoring.MarginCallForeColor, eventColoring.MarginCallBackColor);
 					property = new PropertyItem("property.MarginCallColor", colorPair, 183, "property.colors_param");
-					property.SortOrder = 7;
+					property.PropertyOrder = 7;
 					property.Group = group;
 					colorProperties.Add(property);
 					colorPair = new ColorPair(eventColoring.RefusedForeColor, eventColoring.RefusedBackColor);
 					property = new PropertyItem("property.RefusedColor", colorPair, 183, "property.colors_param");
 					property.Group = group;
-					property.SortOrder = 5;
+					property.PropertyOrder = 5;
 					colorProperties.Add(property);
 					colorPair = new ColorPair(eventColoring.RiskWarningForeColor, eventColoring.RiskWarningBackColor);
 					property = new PropertyItem("RiskWarning", colorPair, 183, "property.colors_param");
 					property.Group = group;
-					property.SortOrder = 4;
+					property.PropertyOrder = 4;
 					colorProperties.Add(property);
 					colorPair = new ColorPair(eventColoring.FilledForeColor, eventColoring.FilledBackColor);
 					property = new PropertyItem("FilledColor", colorPair, 183, "property.colors_param");
 					property.Group = group;
-					property.SortOrder = 4;
+					property.PropertyOrder = 4;
 					colorProperties.Add(property);
 					colorPair = new ColorPair(eventColoring.ModifyForeColor, eventColoring.ModifyBackColor);
 					property = new PropertyItem("property.ModifyColor", colorPair, 183, "property.colors_param");
-					property.SortOrder = 3;
+					property.PropertyOrder = 3;
 					property.Group = group;
 					colorProperties.Add(property);
 					colorPair = new ColorPair(eventColoring.CreateForeColor, eventColoring.CreateBackColor);
 					property = new PropertyItem("property.CreateColor", colorPair, 183, "property.colors_param");
 					property.Group = group;
-					property.SortOrder = 2;
+					property.PropertyOrder = 2;
 					colorProperties.Add(property);
 					colorPair = new ColorPair(eventColoring.RemoveForeColor, eventColoring.RemoveBackColor);
 					property = new PropertyItem("property.RemoveColor", colorPair, 183, "property.colors_param");
-					property.SortOrder = 6;
+					property.PropertyOrder = 6;
 					property.Group = group;
 					colorProperties.Add(property);
 				}
@@ -553,17 +553,17 @@ namespace Positions
 			base.Localize();
 			if (clearMenuItem != null)
 			{
-				clearMenuItem.Text = Resources.Localizer.GetString("panel.EventLog.menu.Clear");
+				clearMenuItem.Text = Charting.Localization2.Translate("panel.EventLog.menu.Clear");
 			}
 			if (sendEventMenuItem != null)
 			{
-				sendEventMenuItem.Text = Resources.Localizer.GetString("panel.EventLog.menu.SendEvent");
+				sendEventMenuItem.Text = Charting.Localization2.Translate("panel.EventLog.menu.SendEvent");
 			}
 			if (selector != null)
 			{
 				selector.RefreshCaptions();
-				selector.ShowCriteriaText = Resources.Localizer.GetString("panel.EventLog.selector.criterias.show");
-				selector.HideCriteriaText = Resources.Localizer.GetString("panel.EventLog.selector.criterias.hide");
+				selector.ShowCriteriaText = Charting.Localization2.Translate("panel.EventLog.selector.criterias.show");
+				selector.HideCriteriaText = Charting.Localization2.Translate("panel.EventLog.selector.criterias.hide");
 			}
 			if (criteriaControl != null)
 			{
@@ -618,7 +618,7 @@ namespace Positions
 			}
 			EventMessage message = new EventMessage
 			{
-				Title = Resources.Localizer.TranslateMessage(ev.action)
+				Title = Charting.Localization2.Translate(ev.action)
 			};
 			Instrument instrument = null;
 			// Without an account cache the instrument stays null, and the message is still built
@@ -634,7 +634,7 @@ namespace Positions
 				string text;
 				if (!ev.IsPlainText())
 				{
-					text = Resources.Localizer.TranslateMessage(ev.Fields[0].Name);
+					text = Charting.Localization2.Translate(ev.Fields[0].Name);
 					// The ": value" suffix is added only when the value is a non-empty string; a
 					// value of any other type leaves the translated name alone.
 					if (!string.IsNullOrEmpty(ev.Fields[0].Value as string))
@@ -791,7 +791,7 @@ namespace Positions
 			if (PositionStore != null)
 			{
 				PositionStore.AfterButtonItem -= OnAfterButtonClick;
-				PositionStore.AmountTextProvider = null;
+				PositionStore.AmountText = null;
 			}
 			if (selector != null)
 			{
@@ -826,7 +826,7 @@ namespace Positions
 			}
 			refreshCancellation = new CancellationTokenSource();
 			CancellationToken token = refreshCancellation.Token;
-			loadingIndicator.ShowLoading();
+			loadingIndicator.Start();
 			// Existing rows are cleared before the load starts, so the table only ever holds
 			// events from the range being loaded.
 			clickClearall(null, null);
@@ -840,12 +840,12 @@ namespace Positions
 			{
 				return;
 			}
-			loadingIndicator.HideLoading();
+			loadingIndicator.Stop();
 		}
 
 		private void LoadEvents(DateRangeChangedArgs prms, CancellationToken cancellationToken)
 		{
-			List<AlertMessage> list = FeatureToggles.FeatureFlags.GetEventLog().GetEvents(prms.From, prms.To, prms.Filter);
+			List<AlertMessage> list = FeatureToggles.FeatureFlags.GetEventLog().GetEvents(prms.StartTime, prms.EndTime, prms.Categories);
 			// The query itself can't be interrupted, so cancellation is checked after it returns
 			// and again before each row.
 			if (cancellationToken.IsCancellationRequested)
@@ -856,7 +856,7 @@ namespace Positions
 			// the loop that would otherwise leave the table in live-update mode.
 			if (list.Count == 0)
 			{
-				loadingIndicator.HideLoading();
+				loadingIndicator.Stop();
 				return;
 			}
 			// Live-update mode stays on for the whole batch and is turned off only after the last
@@ -870,9 +870,9 @@ namespace Positions
 				}
 				// IsAddingRows is true only around each insert and false otherwise, which matches
 				// the false value set in jbInit for normal use.
-				PositionStore.IsAddingRows = true;
+				PositionStore.IsUpdating = true;
 				AddEvent(list[i]);
-				PositionStore.IsAddingRows = false;
+				PositionStore.IsUpdating = false;
 			}
 			PositionStore.IsLiveUpdating = false;
 			PositionStore.RequestRepaint();

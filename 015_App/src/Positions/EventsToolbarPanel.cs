@@ -45,9 +45,9 @@ namespace Positions {
 			if (popupInstance == null) {
 				// The flag is set only around construction so the dock manager can tell this
 				// creation apart from user docking.
-				Application2.DockManager.isInternalEvent = true;
+				Application2.Instance.IsLayoutSuspended = true;
 				popupInstance = new EventsToolbarPanel(Core2.AppContext.AppSession());
-				Application2.DockManager.isInternalEvent = false;
+				Application2.Instance.IsLayoutSuspended = false;
 			}
 			// A repeat call while the popup is visible hides it, so one button toggles the window.
 			if (popupInstance.Visible) {
@@ -146,7 +146,7 @@ namespace Positions {
 				if (popupInstance != null) {
 					var arr = popupInstance.propertyList.GetItems();
 					for (int i = 0; i < arr.Count; i++) {
-						n0.AppendChild(Resources.SettingsXml.XmlDocumentProvider.ImportNode((arr[i] as PropertyItem).ToXml(), true));
+						n0.AppendChild(Resources.SettingsXml.XmlDocumentProvider.ImportNode((arr[i] as PropertyItem).ToXmlNode(), true));
 					}
 				}
 				return n0;

@@ -551,7 +551,7 @@ namespace Positions
                         instrument = value;
                         // The expiration data is looked up again for each instrument and passes to
                         // every level row.
-                        expirationData = instrument != null ? Core2.AppContext.AppSession().AccountData.DCache.GetAssetByName(instrument.Exp2) : null;
+                        expirationData = instrument != null ? Core2.AppContext.AppSession().AccountData.DCache.FindAssetByName(instrument.Exp2) : null;
 
                         footerPanel.Instrument = instrument;
 
@@ -721,7 +721,7 @@ namespace Positions
                 BlackBackBrush = ThemeBrushFactory.FromColor(Color.Black);
                 BlackForeBrush = ThemeBrushFactory.FromColor(Color.Black);
 
-                var defaultFont = AppContext2.Current2().GetFontSettings().GetDefaultFont();
+                var defaultFont = AppContext2.Current2().GetFonts().GetDefaultFont();
                 bidsTable.Font = defaultFont;
                 asksTable.Font = defaultFont;
                 topPanel.HeaderFont = new Font(defaultFont.Name, defaultFont.Size - .75f, defaultFont.Style, defaultFont.Unit);
@@ -1091,7 +1091,7 @@ namespace Positions
                     }
                     else if (DisplayMode == DepthMode.Volume || DisplayMode == DepthMode.FixedVolume)
                     {
-                        temp.SetBackBrush(BrushFactory.ToColor(
+                        temp.SetBackBrush(BrushFactory.CreateSolidBrush(
                             GetVolumeColor(MostSaturatedBidForeBrush.GetColor(), MostSaturatedAskForeBrush.GetColor(), isBid, minVolume, residual, levelItem.Quote.Size)));
 
                         temp.SetForeBrush((isBid ? MostSaturatedBidBackBrush : MostSaturatedAskBackBrush).GetBrush());
@@ -1108,7 +1108,7 @@ namespace Positions
                             (int)color.G,
                             (int)color.B);
 
-                        temp.SetBackBrush(BrushFactory.ToColor(newColor));
+                        temp.SetBackBrush(BrushFactory.CreateSolidBrush(newColor));
                         temp.SetForeBrush((isBid ? MostSaturatedBidBackBrush : MostSaturatedAskBackBrush).GetBrush());
                     }
                     else if (DisplayMode == DepthMode.Source)
@@ -1189,7 +1189,7 @@ namespace Positions
             {
                 // In lots mode, volume is divided by the lot size so the thresholds compare in
                 // lots. With no instrument it divides by 1.
-                if (Core2.AppContext.AppSession().GetSettings().ShowInLots)
+                if (Core2.AppContext.AppSession().GetSettings().IsQuantityInLots)
                     volume /= Instrument2 != null ? Instrument2.LotSize : 1;
 
                 foreach (var cond in parentPanel.VolumeConditions)
@@ -1332,7 +1332,7 @@ namespace Positions
                     // Quantity is converted to lots when the settings show units, since the shown
                     // value is then in units.
                     double qty = (double)orderEntryPanel.StopLossValue;
-                    if (!Core2.AppContext.AppSession().GetSettings().ShowInLots)
+                    if (!Core2.AppContext.AppSession().GetSettings().IsQuantityInLots)
                     {
                         qty = qty / Instrument2.LotSize;
                     }
@@ -1414,7 +1414,7 @@ namespace Positions
 
                 // Cancellation runs on the pool. The callback reads the instrument field at run
                 // time, not at the moment of the click.
-                ThreadPool2.QueueWork(JobAction_CancelOrder_UI, orderIDs);
+                ThreadPool2.QueueUserWorkItem(JobAction_CancelOrder_UI, orderIDs);
             }
 
             private void JobAction_CancelOrder_UI(object obj)
@@ -1516,14 +1516,14 @@ namespace Positions
             {
                 if (bidsTable != null && instrument != null)
                 {
-                    bidsTable.SetColumnHeader(LevelItemColumn.Value, instrument.Exp2 + " " + Localizer.GetString("panel.level2.value"));
-                    bidsTable.SetColumnHeader(LevelItemColumn.TotalValue, instrument.Exp2 + " " + Localizer.GetString("panel.level2.Total value"));
+                    bidsTable.SetColumnHeader(LevelItemColumn.Value, instrument.Exp2 + " " + Charting.Localization2.Translate("panel.level2.value"));
+                    bidsTable.SetColumnHeader(LevelItemColumn.TotalValue, instrument.Exp2 + " " + Charting.Localization2.Translate("panel.level2.Total value"));
                 }
 
                 if (asksTable != null && instrument != null)
                 {
-                    asksTable.SetColumnHeader(LevelItemColumn.Value, instrument.Exp2 + " " + Localizer.GetString("panel.level2.value"));
-                    asksTable.SetColumnHeader(LevelItemColumn.TotalValue, instrument.Exp2 + " " + Localizer.GetString("panel.level2.Total value"));
+                    asksTable.SetColumnHeader(LevelItemColumn.Value, instrument.Exp2 + " " + Charting.Localization2.Translate("panel.level2.value"));
+                    asksTable.SetColumnHeader(LevelItemColumn.TotalValue, instrument.Exp2 + " " + Charting.Localization2.Translate("panel.level2.Total value"));
                 }
             }
 
@@ -1783,13 +1783,13 @@ namespace Positions
                 if (bidsTable != null)
                 {
                     bidsTable.Localize();
-                    bidsTable.Text = Localizer.GetString("FLev2Panel.FBidsGridQ.TableName");
+                    bidsTable.Text = Charting.Localization2.Translate("FLev2Panel.FBidsGridQ.TableName");
                 }
 
                 if (asksTable != null)
                 {
                     asksTable.Localize();
-                    asksTable.Text = Localizer.GetString("FLev2Panel.FAsksGridQ.TableName");
+                    asksTable.Text = Charting.Localization2.Translate("FLev2Panel.FAsksGridQ.TableName");
                 }
 
                 UpdateTableTitles();

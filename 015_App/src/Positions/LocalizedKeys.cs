@@ -8,7 +8,7 @@ namespace Positions
 	{
 		public static string GetString(this string key)
 		{
-			return Localizer.GetString(key);
+			return Charting.Localization2.Translate(key);
 		}
 
 		public static string GetString(this string key, string[] parameters, string language)

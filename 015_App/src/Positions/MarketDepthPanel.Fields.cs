@@ -25,9 +25,6 @@ public partial class MarketDepthPanel
 
     private List<AccountSelection.ActionInfo> hotkeyActions = new List<AccountSelection.ActionInfo>();
 
-    // The panel's context menu is the base's popup menu; the pieces name it toolBar.
-    private ChartActionToolStrip toolBar { get { return popupMenu; } }
-
     private ToolStripMenuItem addMmidMenuItem;
     private ToolStripMenuItem addPriceMenuItem;
     private ToolStripMenuItem instrInfoMenuItem;

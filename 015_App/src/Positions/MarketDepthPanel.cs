@@ -51,7 +51,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             // bar exists.
             if (level2Panel.HeaderBar != null)
             {
-                level2Panel.HeaderBar.ToolBarVisible = showToolBar;
+                level2Panel.HeaderBar.HeaderVisible = showToolBar;
                 level2Panel.HeaderBar.UpdateLayout();
             }
         }
@@ -190,7 +190,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
         IsContextMenuHidden = true;
         rightPanelWidthRatio = 2.5D;
         jbInit();
-        ShowInstrumentInName = true;
+        ShowInstrumentInHeader = true;
         UpdatePanelName();
         SetSizeLimited(410, 450);
         PositionOnOwner();
@@ -231,9 +231,9 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
         level2Panel.HeaderBar.AllowDrop = true;
         level2Panel.HeaderBar.DragEnter += InstrCombo_DragEnter;
         level2Panel.HeaderBar.DragDrop += InstrCombo_DragDrop;
-        level2Panel.HeaderBar.QuotePanel.SettingsChanged += OnQuoteSettingsChanged;
+        level2Panel.HeaderBar.QuotePanel.ItemsChanged += OnQuoteSettingsChanged;
         level2Panel.TableStyle = toolBar;
-        SetVwapCell(level2Panel.HeaderBar.QuotePanel.FindCell("VWAP+"));
+        SetVwapCell(level2Panel.HeaderBar.QuotePanel.FindItem("VWAP+"));
         ToolStripMenuItem toolStripMenuItem = GetMenuCommandById("panel.menu.view.layout.Grid");
         if (toolStripMenuItem != null)
         {
@@ -245,8 +245,8 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
         panel.BringToFront();
         level2Panel.HeaderBar.SendToBack();
         level2Panel.OrderEntryPanel.SendToBack();
-        CanLinkSymbol = true;
-        CanLinkAccount = true;
+        SymbolLinkEnabled = true;
+        AllowAccountLinking = true;
         // Set through the property so the menu check and the table title follow the same value.
         InstrInfoVisible = false;
         PopupForm = level2Panel.HeaderBar.LookupPopup;
@@ -332,9 +332,9 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             return;
         }
 
-        if (App.Panels.AccessControl.DropHandler != null)
+        if (App.Panels.AccessControl.Instance != null)
         {
-            App.Panels.AccessControl.DropHandler.ProcessDrop(this, data);
+            App.Panels.AccessControl.Instance.attach(this, data);
         }
     }
 
@@ -395,7 +395,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             level2Panel.SetAccount(newAccount);
         }
         // newAccount must be non-null here, because ToList is called on it.
-        if (!Instruments2.ActionGate.IsSuppressed())
+        if (!Instruments2.ActionGate.IsEnabled())
         {
             AccountLinking_Out(newAccount.ToList());
         }
@@ -447,7 +447,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                 orderType, account, instrument.RouteId, orderParameters.GetExpiration().Value,
                 string.Empty, string.Empty, orderParameters.GetComment(), -1, null, instrument.ExpDate, false, false,
                 PlacedFrom.MARKETDEPTH, orderExtraParameters, -1.0,
-                callback, null, level2Panel.OrderEntryPanel.GetAttachedOrders(), null,
+                callback, null, level2Panel.OrderEntryPanel.GetOrdersList(), null,
                 orderParameters.GetProductType().Value, "-1",
                 null, null, null, null, null, null,
                 orderParameters.GetLeverage(), null, null, null, null);
@@ -469,11 +469,11 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
         {
             Account account = level2Panel.OrderEntryPanel.SelectedAccount;
             double amount = level2Panel.OrderEntryPanel.GetOpenPositionQuantity();
-            if (!Core2.AppContext.AppSession().GetSettings().UseLots)
+            if (!Core2.AppContext.AppSession().GetSettings().IsQuantityInLots)
             {
                 amount /= instrument.LotSize;
             }
-            var orderParameters = level2Panel.OrderEntryPanel.GetOrderParameters();
+            var orderParameters = level2Panel.OrderEntryPanel.BuildOrderFromForm();
             if (amount > 0 && orderParameters != null)
             {
                 // An explicit order type overrides the one chosen in order entry.
@@ -511,7 +511,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             }
 
             amount = (double)level2Panel.OrderEntryPanel.StopLossValue;
-            if (!Core2.AppContext.AppSession().GetSettings().UseLots)
+            if (!Core2.AppContext.AppSession().GetSettings().IsQuantityInLots)
             {
                 amount /= instrument.LotSize;
             }
@@ -523,7 +523,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             amount = workingQuantities[qtyIndex];
         }
 
-        var orderParameters = level2Panel.OrderEntryPanel.GetOrderParameters();
+        var orderParameters = level2Panel.OrderEntryPanel.BuildOrderFromForm();
         // Zero or negative quantities and missing parameters are dropped without a message.
         if (amount > 0 && orderParameters != null)
         {
@@ -599,15 +599,15 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
 
     public override Instrument? GetLinkingSymbol()
     {
-        return level2Panel.HeaderBar?.Instrument;
+        return level2Panel.HeaderBar?.CurrentSymbol;
     }
     
     // Back to default settings
     public override void ResetToDefaults()
 	{
-		var xmlElement = Accounts.TemplateStore.Instance.GetUserTemplate(ToString());
+		var xmlElement = Accounts.TemplateStore.Instance.GetAutoLayout(ToString());
 		var element1 = xmlElement?.ChildNodes.OfType<XmlElement>().FirstOrDefault(node => node.Name == "Level2");
-        var xmlElement2 = Accounts.TemplateStore.Instance.GetDefaultTemplate(ToString());
+        var xmlElement2 = Accounts.TemplateStore.Instance.GetDefaultLayout(ToString());
         var element2 = xmlElement2?.ChildNodes.OfType<XmlElement>().FirstOrDefault(node => node.Name == "Level2");
         if (element1 == null && element2 == null)
 		{
@@ -951,7 +951,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                 if (element.HasAttribute("IsVisibleOE"))
                 {
                     OrderEntryVisible = bool.Parse(element.Attributes["IsVisibleOE"].Value) && 
-                        Core2.AppContext.AppSession().AccountData.HasFunction("FUNCTION_TRADING");
+                        Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_TRADING");
                 }
                 if (element.HasAttribute("IsVisibleQuotes"))
                 {
@@ -1580,17 +1580,17 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                 new Utils.ComboItem("property.quotes.MDOrderSide.Offers".GetString(), 1)
             };
             p.IsVisible = level2Panel.DisplayMode == DepthMode.ByPriceLevel;
-            p.DependsOnValue = 0;
+            p.ConditionalPropObject = 0;
             p.EditorKind = EditorKind.FirstColumn;
             // Listing the tier keys here lets the editor refresh their visibility when the side
             // changes.
-            p.DependentProperties = new List<string> { "quotes.tair_color1_bids", "quotes.tair_color2_bids", "quotes.tair_color3_bids", "quotes.tair_color4_bids", "quotes.tair_color5_bids", "quotes.tair_color1_offers", "quotes.tair_color2_offers", "quotes.tair_color3_offers", "quotes.tair_color4_offers", "quotes.tair_color5_offers" };
+            p.LinkedProperties = new List<string> { "quotes.tair_color1_bids", "quotes.tair_color2_bids", "quotes.tair_color3_bids", "quotes.tair_color4_bids", "quotes.tair_color5_bids", "quotes.tair_color1_offers", "quotes.tair_color2_offers", "quotes.tair_color3_offers", "quotes.tair_color4_offers", "quotes.tair_color5_offers" };
             tmpColorProperties.Add(p);
 
             cc = new ColorPair(level2Panel.BidLayer0ForeBrush.GetColor(), level2Panel.BidLayer0BackBrush.GetColor());
             p = new PropertyItem("quotes.tair_color1_bids", cc, 183, "property.colors_param");
             p.SetDisplayName("property.quotes.tair_color1".GetString());
-            p.DependsOnValue = 0;
+            p.ConditionalPropObject = 0;
             p.IsVisible = level2Panel.DisplayMode == DepthMode.ByPriceLevel && orderSide == DepthSide.Bids;
             p.Group = tiersGroupId;
             p.SortIndex = 2;
@@ -1599,7 +1599,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             cc = new ColorPair(level2Panel.BidLayer1ForeBrush.GetColor(), level2Panel.BidLayer1BackBrush.GetColor());
             p = new PropertyItem("quotes.tair_color2_bids", cc, 183, "property.colors_param");
             p.SetDisplayName("property.quotes.tair_color2".GetString());
-            p.DependsOnValue = 0;
+            p.ConditionalPropObject = 0;
             p.IsVisible = level2Panel.DisplayMode == DepthMode.ByPriceLevel && orderSide == DepthSide.Bids;
             p.Group = tiersGroupId;
             p.SortIndex = 3;
@@ -1608,7 +1608,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             cc = new ColorPair(level2Panel.BidLayer2ForeBrush.GetColor(), level2Panel.BidLayer2BackBrush.GetColor());
             p = new PropertyItem("quotes.tair_color3_bids", cc, 183, "property.colors_param");
             p.SetDisplayName("property.quotes.tair_color3".GetString());
-            p.DependsOnValue = 0;
+            p.ConditionalPropObject = 0;
             p.IsVisible = level2Panel.DisplayMode == DepthMode.ByPriceLevel && orderSide == DepthSide.Bids;
             p.Group = tiersGroupId;
             p.SortIndex = 4;
@@ -1617,7 +1617,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             cc = new ColorPair(level2Panel.BidLayer3ForeBrush.GetColor(), level2Panel.BidLayer3BackBrush.GetColor());
             p = new PropertyItem("quotes.tair_color4_bids", cc, 183, "property.colors_param");
             p.SetDisplayName("property.quotes.tair_color4".GetString());
-            p.DependsOnValue = 0;
+            p.ConditionalPropObject = 0;
             p.IsVisible = level2Panel.DisplayMode == DepthMode.ByPriceLevel && orderSide == DepthSide.Bids;
             p.Group = tiersGroupId;
             p.SortIndex = 5;
@@ -1626,7 +1626,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             cc = new ColorPair(level2Panel.BidLayer4ForeBrush.GetColor(), level2Panel.BidLayer4BackBrush.GetColor());
             p = new PropertyItem("quotes.tair_color5_bids", cc, 183, "property.colors_param");
             p.SetDisplayName("property.quotes.tair_color5".GetString());
-            p.DependsOnValue = 0;
+            p.ConditionalPropObject = 0;
             p.IsVisible = level2Panel.DisplayMode == DepthMode.ByPriceLevel && orderSide == DepthSide.Bids;
             p.Group = tiersGroupId;
             p.SortIndex = 6;
@@ -1635,7 +1635,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             cc = new ColorPair(level2Panel.AskLayer0ForeBrush.GetColor(), level2Panel.AskLayer0BackBrush.GetColor());
             p = new PropertyItem("quotes.tair_color1_offers", cc, 183, "property.colors_param");
             p.SetDisplayName("property.quotes.tair_color1".GetString());
-            p.DependsOnValue = 1;
+            p.ConditionalPropObject = 1;
             p.IsVisible = level2Panel.DisplayMode == DepthMode.ByPriceLevel && orderSide == DepthSide.Offers;
             p.Group = tiersGroupId;
             p.SortIndex = 2;
@@ -1644,7 +1644,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             cc = new ColorPair(level2Panel.AskLayer1ForeBrush.GetColor(), level2Panel.AskLayer1BackBrush.GetColor());
             p = new PropertyItem("quotes.tair_color2_offers", cc, 183, "property.colors_param");
             p.SetDisplayName("property.quotes.tair_color2".GetString());
-            p.DependsOnValue = 1;
+            p.ConditionalPropObject = 1;
             p.IsVisible = level2Panel.DisplayMode == DepthMode.ByPriceLevel && orderSide == DepthSide.Offers;
             p.Group = tiersGroupId;
             p.SortIndex = 3;
@@ -1653,7 +1653,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             cc = new ColorPair(level2Panel.AskLayer2ForeBrush.GetColor(), level2Panel.AskLayer2BackBrush.GetColor());
             p = new PropertyItem("quotes.tair_color3_offers", cc, 183, "property.colors_param");
             p.SetDisplayName("property.quotes.tair_color3".GetString());
-            p.DependsOnValue = 1;
+            p.ConditionalPropObject = 1;
             p.IsVisible = level2Panel.DisplayMode == DepthMode.ByPriceLevel && orderSide == DepthSide.Offers;
             p.Group = tiersGroupId;
             p.SortIndex = 4;
@@ -1662,7 +1662,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             cc = new ColorPair(level2Panel.AskLayer3ForeBrush.GetColor(), level2Panel.AskLayer3BackBrush.GetColor());
             p = new PropertyItem("quotes.tair_color4_offers", cc, 183, "property.colors_param");
             p.SetDisplayName("property.quotes.tair_color4".GetString());
-            p.DependsOnValue = 1;
+            p.ConditionalPropObject = 1;
             p.IsVisible = level2Panel.DisplayMode == DepthMode.ByPriceLevel && orderSide == DepthSide.Offers;
             p.Group = tiersGroupId;
             p.SortIndex = 5;
@@ -1671,7 +1671,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             cc = new ColorPair(level2Panel.AskLayer4ForeBrush.GetColor(), level2Panel.AskLayer4BackBrush.GetColor());
             p = new PropertyItem("quotes.tair_color5_offers", cc, 183, "property.colors_param");
             p.SetDisplayName("property.quotes.tair_color5".GetString());
-            p.DependsOnValue = 1;
+            p.ConditionalPropObject = 1;
             p.IsVisible = level2Panel.DisplayMode == DepthMode.ByPriceLevel && orderSide == DepthSide.Offers;
             p.Group = tiersGroupId;
             p.SortIndex = 6;
@@ -1680,7 +1680,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             cc = new ColorPair(level2Panel.MostSaturatedAskBackBrush.GetColor(), level2Panel.MostSaturatedAskForeBrush.GetColor());
             p = new PropertyItem("property.quotes.MostSaturatedAskColor", cc, 183, "property.colors_param");
             // Shown for the coloring-method values 1, 3 and 2, matching the IsVisible modes below.
-            p.DependsOnValue = new int[] { 1, 3, 2 };
+            p.ConditionalPropObject = new int[] { 1, 3, 2 };
             p.IsVisible = level2Panel.DisplayMode == DepthMode.RelativeToVolume ||
                           level2Panel.DisplayMode == DepthMode.ByUpdateTime ||
                           level2Panel.DisplayMode == DepthMode.StepToMaxVolume;
@@ -1690,7 +1690,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
 
             cc = new ColorPair(level2Panel.MostSaturatedBidBackBrush.GetColor(), level2Panel.MostSaturatedBidForeBrush.GetColor());
             p = new PropertyItem("property.quotes.MostSaturatedBidColor", cc, 183, "property.colors_param");
-            p.DependsOnValue = new int[] { 1, 3, 2 };
+            p.ConditionalPropObject = new int[] { 1, 3, 2 };
             p.IsVisible = level2Panel.DisplayMode == DepthMode.RelativeToVolume ||
                           level2Panel.DisplayMode == DepthMode.ByUpdateTime ||
                           level2Panel.DisplayMode == DepthMode.StepToMaxVolume;
@@ -1700,7 +1700,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
 
             cc = new ColorPair(level2Panel.MostSaturatedAskForeColor.GetColor(), level2Panel.MostSaturatedAskBackColor.GetColor());
             p = new PropertyItem("quotes.SizeHistogramAskColor", cc, 183, "property.colors_param");
-            p.DependsOnValue = new int[] { 7 };
+            p.ConditionalPropObject = new int[] { 7 };
             p.IsVisible = level2Panel.DisplayMode == DepthMode.SizeHistogram;
             p.Group = tiersGroupId;
             p.SortIndex = 9;
@@ -1708,7 +1708,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
 
             cc = new ColorPair(level2Panel.MostSaturatedBidForeColor.GetColor(), level2Panel.MostSaturatedBidBackColor.GetColor());
             p = new PropertyItem("quotes.SizeHistogramBidColor", cc, 183, "property.colors_param");
-            p.DependsOnValue = new int[] { 7 };
+            p.ConditionalPropObject = new int[] { 7 };
             p.IsVisible = level2Panel.DisplayMode == DepthMode.SizeHistogram;
             p.Group = tiersGroupId;
             p.SortIndex = 10;
@@ -1854,7 +1854,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             lots = new PropertyItem("LotsMode", (int)LotsMode, 185, "property.appearance");
             lots.SortIndex = -3;
             lots.Items = new object[] {
-                new Utils.ComboItem("MDLotsMode.General".GetString(new[] { Core.GetSettings().UseLots ? "MDLotsMode.General.lots".GetString() : "MDLotsMode.General.real size".GetString() }, null),
+                new Utils.ComboItem("MDLotsMode.General".GetString(new[] { Core.GetSettings().IsQuantityInLots ? "MDLotsMode.General.lots".GetString() : "MDLotsMode.General.real size".GetString() }, null),
                                               (int)LotsMode.General),
                 new Utils.ComboItem("MDLotsMode.Lots".GetString(), (int)LotsMode.Lots),
                 new Utils.ComboItem("MDLotsMode.RealSize".GetString(), (int)LotsMode.RealSize)};
@@ -1894,7 +1894,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                     new Utils.ComboItem("MarketDepth.AggregateMethod.None".GetString(), 1)
                 };
 
-                aggregateByPriceOrOrdersProperty.DependentProperties.AddRange(["property.marketDepth.highlightNewOrder"]);
+                aggregateByPriceOrOrdersProperty.LinkedProperties.AddRange(["property.marketDepth.highlightNewOrder"]);
                 myProperties.Add(aggregateByPriceOrOrdersProperty);
             }
 
@@ -1928,7 +1928,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             
             tmp.Items = lstCb.Cast<object>().ToArray();
             tmp.EditorKind = EditorKind.FirstColumn;
-            tmp.DependentProperties.AddRange([
+            tmp.LinkedProperties.AddRange([
                 "property.quotes.MDOrderSide",
                 "property.quotes.MostSaturatedAskColor",
                 "property.quotes.MostSaturatedBidColor",
@@ -1947,7 +1947,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
 
             tmp = new PropertyItem("property.quotes.StepToMaxVolume", Convert.ToDecimal(level2Panel.FixedVolume).ToString(),
                 3, "property.colors_param");
-            tmp.DependsOnValue = 2;
+            tmp.ConditionalPropObject = 2;
             tmp.IsVisible = level2Panel.DisplayMode == DepthMode.StepToMaxVolume;
             tmp.Group = tiersGroupId;
             tmp.SortIndex = 13;
@@ -1963,7 +1963,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             sourceConditionList.ForEach(sc => sourceConditions.Add(sc.GetClone()));
             tmp = new PropertyItem("property.MarketDepth.SourceCondition", new AccountSelection.SourceConditionsList(sourceConditions) { MarketMakers = level2Panel?.GetMarketMakers() },
                 211, "property.colors_param");
-            tmp.DependsOnValue = 6;
+            tmp.ConditionalPropObject = 6;
             tmp.IsVisible = level2Panel != null &&
                             level2Panel.DisplayMode == DepthMode.BySourceAndVolumeConditions;
             tmp.Group = tiersGroupId;
@@ -1972,14 +1972,14 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             myProperties.Add(tmp);
 
             tmp = new PropertyItem("property.MarketDepth.SourceCondition.ColorWholeRow", sourceConditionWholeRow, 4, "property.colors_param");
-            tmp.DependsOnValue = 6;
+            tmp.ConditionalPropObject = 6;
             tmp.IsVisible = level2Panel.DisplayMode == DepthMode.BySourceAndVolumeConditions;
             // The two whole-row flags are mutually exclusive: each is disabled while the other is
             // set.
-            tmp.IsEnabled = !volumeConditionWholeRow;
+            tmp.Enabled = !volumeConditionWholeRow;
             tmp.Group = tiersGroupId;
             tmp.SortIndex = 8;
-            tmp.DependentProperties = ["property.MarketDepth.VolumeCondition.ColorWholeRow"];
+            tmp.LinkedProperties = ["property.MarketDepth.VolumeCondition.ColorWholeRow"];
             tmp.IsMutuallyExclusive = true;
 
             myProperties.Add(tmp);
@@ -1988,7 +1988,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             List<Condition<double>> volumeConditions = [];
             VolumeConditions.ForEach(vc => volumeConditions.Add(vc.GetClone()));
             tmp = new PropertyItem("property.MarketDepth.VolumeCondition", new AccountSelection.VolumeConditionsList(volumeConditions), 211, "property.colors_param");
-            tmp.DependsOnValue = 6;
+            tmp.ConditionalPropObject = 6;
             tmp.IsVisible = level2Panel.DisplayMode == DepthMode.BySourceAndVolumeConditions;
             tmp.Group = tiersGroupId;
             tmp.Context = PropertyContext.Conditions;
@@ -1996,20 +1996,20 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             myProperties.Add(tmp);
 
             tmp = new PropertyItem("property.MarketDepth.VolumeCondition.ColorWholeRow", volumeConditionWholeRow, 4, "property.colors_param");
-            tmp.DependsOnValue = 6;
+            tmp.ConditionalPropObject = 6;
             tmp.IsVisible = level2Panel.DisplayMode == DepthMode.BySourceAndVolumeConditions;
-            tmp.IsEnabled = !sourceConditionWholeRow;
+            tmp.Enabled = !sourceConditionWholeRow;
             tmp.Group = tiersGroupId;
             tmp.SortIndex = 10;
-            tmp.DependentProperties = ["property.MarketDepth.SourceCondition.ColorWholeRow"];
+            tmp.LinkedProperties = ["property.MarketDepth.SourceCondition.ColorWholeRow"];
             tmp.IsMutuallyExclusive = true;
 
             myProperties.Add(tmp);
 
             tmp = new PropertyItem("property.marketDepth.highlightNewOrder", level2Panel.ShowTimeHighlight, 4, "property.appearance");
-            tmp.DependsOnValue = 1;
+            tmp.ConditionalPropObject = 1;
             // Highlighting new orders can be edited only when aggregation is None.
-            tmp.IsEnabled = level2Panel.ZeroPriceLevel == Parties.AggregationMethod.None;
+            tmp.Enabled = level2Panel.ZeroPriceLevel == Parties.AggregationMethod.None;
             tmp.SortIndex = 18;
             myProperties.Add(tmp);
 
@@ -2038,7 +2038,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             myProperties.Add(tmp);
 
             // The VWAP interval is offered only when the account has the VWAP chart function.
-            if (Core2.AppContext.AppSession().AccountData.HasFunction("FUNCTION_CHART_VWAP"))
+            if (Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_CHART_VWAP"))
             {
                 id = $"#{2}#{"VWAP"}";
                 tmp = new PropertyItem("property.MD.VWAP.TimeInterval", vwapInterval, 212, "Market depth Additional");
@@ -2094,7 +2094,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
         // passes. With minimum 0.00000001 any value with at most 8 decimals passes.
         if (dp.GetMinimum() != 0 && (decimal)dv % new decimal(dp.GetMinimum()) != decimal.Zero)
         {
-            err = (Localizer.GetString("UserControl.AdvancedNumeric.ValueNotMultiple") + dp.GetMinimum().ToString(numFormat));
+            err = (Charting.Localization2.Translate("UserControl.AdvancedNumeric.ValueNotMultiple") + dp.GetMinimum().ToString(numFormat));
             return false;
         }
         err = "";
@@ -2159,7 +2159,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
 
             try
             {
-                var value = PropertyItem.FindValue(properties, "LotsMode");
+                var value = PropertyItem.GetValue(properties, "LotsMode");
                 int tmpValue = (int)LotsMode;
                 if (value is int i32)
                     tmpValue = i32;
@@ -2267,7 +2267,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                     // checked against the instrument parsed from the "symbol" property above.
                     if ((tmpcpt == DepthMode.BySourceConditionsWholeRow || tmpcpt == DepthMode.ByVolumeConditionsWholeRow || tmpcpt == DepthMode.BySourceAndVolumeConditions) 
                         && !IsSourceColoringAvailable(instrument ??
-                                                      ((InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstruments()).
+                                                      ((InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache()).
                                                       GetByDescription(newInstrument)))
                     {
                         level2Panel.DisplayMode = DepthMode.ByPriceLevel;
@@ -2558,7 +2558,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
                 {
                     // As in SetXmlSettings, order entry needs both the saved flag and the trading
                     // function.
-                    OrderEntryVisible = bool.Parse(value.Attributes["IsVisibleOE"].Value) && Core2.AppContext.AppSession().AccountData.HasFunction("FUNCTION_TRADING");
+                    OrderEntryVisible = bool.Parse(value.Attributes["IsVisibleOE"].Value) && Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_TRADING");
                 }
                 if (value.HasAttribute("IsVisibleInstrInfo"))
                 {
@@ -2604,8 +2604,8 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
         if (DepthView == null || DepthView.OrderEntryPanel == null) return;
 
         bool unsProp = instrument.UseUnsprededPriceInMarketDepthOE;
-        double selectedPrice = !unsProp || !ea.UnspreadSelectedPrice.HasValue ? ea.SelectedPrice : (double)ea.UnspreadSelectedPrice.Value;
-        double currentPrice = !unsProp || !ea.UnspreadOppositePrice.HasValue ? ea.OppositePrice : (double)ea.UnspreadOppositePrice.Value;
+        double selectedPrice = !unsProp || !ea.UnspreadBid.HasValue ? ea.SelectedPrice : (double)ea.UnspreadBid.Value;
+        double currentPrice = !unsProp || !ea.UnspreadAsk.HasValue ? ea.PrimaryValue : (double)ea.UnspreadAsk.Value;
 
         // For order type 10034 the stop value becomes the distance between the two prices. For
         // example, 101.5 against 100 gives 1.5.
@@ -2664,7 +2664,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
 			str = PanelHeader;
 		}
 
-        if (ShowInstrumentInName && instrument != null && level2Panel != null)
+        if (ShowInstrumentInHeader && instrument != null && level2Panel != null)
         {
             str += " " + instrument.DisplayName;
         }
@@ -2711,7 +2711,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
             List<AccountSelection.ActionInfo> actions = [];
             for (int i = 0; i < hotkeyActions.Count; i++)
             {
-                var curAction = hotkeyActions[i].GetActionId();
+                var curAction = hotkeyActions[i].GetID();
                 switch (curAction)
                 {
                     case 155:
@@ -2760,7 +2760,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
         AccountSelection.ActionInfo? result = null;
         for (int i = 0; i < hotkeyActions.Count; i++)
         {
-            if (hotkeyActions[i].KeyString != null && hotkeyActions[i].KeyString.ToLower() == key.ToLower())
+            if (hotkeyActions[i].HotKey != null && hotkeyActions[i].HotKey.ToLower() == key.ToLower())
             {
                 result = hotkeyActions[i];
                 break;
@@ -2781,7 +2781,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
         }
         
         // Releasing the key bound to action 153 ends the short-order mode.
-        if (curr_action.GetActionId() == 153)
+        if (curr_action.GetID() == 153)
         {
             level2Panel.IsShortOrderMode = false;
             return;
@@ -2810,7 +2810,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
         }
 
         // Action 188 copies the position quantity into order entry on key down.
-        if (curr_action.GetActionId() == 188)
+        if (curr_action.GetID() == 188)
         {
             level2Panel.OrderEntryPanel.ApplyPositionQuantity();
             return;
@@ -2826,7 +2826,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
     /// </summary>
     private void OnQuoteSettingsChanged()
     {
-        var vwapItem = level2Panel.HeaderBar.QuotePanel.FindCell("VWAP+");
+        var vwapItem = level2Panel.HeaderBar.QuotePanel.FindItem("VWAP+");
         if (vwapItem == null)
         {
             return;
@@ -2908,7 +2908,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
 		}
 		if (flag)
 		{
-            level2Panel.HeaderBar.QuotePanel.Redraw();
+            level2Panel.HeaderBar.QuotePanel.RedrawThreadSafe();
 		}
 	}
 

@@ -60,9 +60,9 @@ namespace Positions
             // override whatever the button refresh left on shared items.
             UpdateButtonStates();
 
-            bool fifoMode = FeatureToggles.FeatureFlags.IsFlagSet("FUNCTION_FIFO_POSITIONS");
+            bool fifoMode = FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_FIFO_POSITIONS");
 
-            var protectiveOrdersIsAllowed = Core2.AppContext.AppSession().AccountData.IsFlagSet("PROTECTIVE_ORDERS");
+            var protectiveOrdersIsAllowed = Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("PROTECTIVE_ORDERS");
             
             ValidationResult fIsAllowed;
 
@@ -78,7 +78,7 @@ namespace Positions
                 // selection. A panel with open positions but nothing selected can still enable
                 // Close and Reverse here.
                 fIsAllowed = GetPendingClosePositions().Count == 0 ? 
-				ValidationResult.Create(Localizer.GetString("IsAllowedResponceReason.NoPositionsSelected")) : ValidationResult.CreateAllowed();
+				ValidationResult.Create(Charting.Localization2.Translate("IsAllowedResponceReason.NoPositionsSelected")) : ValidationResult.CreateAllowed();
             }
 
             MenuHelper.setEnableButton(menuItemReverse, fIsAllowed, null);
@@ -86,7 +86,7 @@ namespace Positions
 
             // The selection items only need a non-empty row selection; they do not depend on
             // trading being enabled.
-            var isAllowedSelectRowsResult = PositionStore.SelectedRows.Count > 0 ? ValidationResult.CreateAllowed() : ValidationResult.Create(Localizer.GetString("IsAllowedResponceReason.NoPositionsSelected"));
+            var isAllowedSelectRowsResult = PositionStore.SelectedRows.Count > 0 ? ValidationResult.CreateAllowed() : ValidationResult.Create(Charting.Localization2.Translate("IsAllowedResponceReason.NoPositionsSelected"));
 
             if (menuItemSelection1 != null)
             {
@@ -139,9 +139,9 @@ namespace Positions
 
                 if (closeByOeItem != null)
                 {
-                    var closeViaOeToolTip = Localizer.GetString("panel.positions.ClosingViaOE.Tooltip");
+                    var closeViaOeToolTip = Charting.Localization2.Translate("panel.positions.ClosingViaOE.Tooltip");
                     closeByOeItem.Text = BuildCloseByOeText(point);
-                    closeByOeItem.Visible = !Localizer.IsFlagSet("panel.positions.menu.CloseByOE");
+                    closeByOeItem.Visible = !Localizer.IsHidden("panel.positions.menu.CloseByOE");
                     MenuHelper.setEnableButton(closeByOeItem, AccountFilterEvaluator.CanCloseByOe(point.Position, default(CheckContext), false), closeViaOeToolTip);
                 }
 
@@ -154,16 +154,16 @@ namespace Positions
                     {
                         closeAllBySymbolResponce = AccountFilterEvaluator.CheckGeneralTrading(true, true);
                     }
-                    menuItemCloseAllBySymbol.Text = Localizer.GetString("panel.positions.menu.Close.CloseAllBySymbol");
+                    menuItemCloseAllBySymbol.Text = Charting.Localization2.Translate("panel.positions.menu.Close.CloseAllBySymbol");
                     MenuHelper.setEnableButton(menuItemCloseAllBySymbol, closeAllBySymbolResponce, null);
-                    menuItemCloseAllBySymbol.Visible = !fifoMode && !Localizer.IsFlagSet("panel.positions.menu.Close.CloseAllBySymbol");
+                    menuItemCloseAllBySymbol.Visible = !fifoMode && !Localizer.IsHidden("panel.positions.menu.Close.CloseAllBySymbol");
                 }
 
                 if (menuItemCloseAllForAccount != null)
                 {
-                    menuItemCloseAllForAccount.Text = Localizer.GetString("panel.positions.menu.Close.CloseAllForAccount");
+                    menuItemCloseAllForAccount.Text = Charting.Localization2.Translate("panel.positions.menu.Close.CloseAllForAccount");
                     MenuHelper.setEnableButton(menuItemCloseAllForAccount, AccountFilterEvaluator.CheckGeneralTrading(true, true), null);
-                    menuItemCloseAllForAccount.Visible = !fifoMode && !Localizer.IsFlagSet("panel.positions.menu.Close.CloseAllForAccount");
+                    menuItemCloseAllForAccount.Visible = !fifoMode && !Localizer.IsHidden("panel.positions.menu.Close.CloseAllForAccount");
                 }
 
                 var isAllowedEdit = AccountFilterEvaluator.CanModify(menuList.ToArray());
@@ -254,22 +254,22 @@ namespace Positions
                     {
                         // In single-account mode the account suffix is empty. Otherwise, for
                         // example, it reads " in account 12345" after the symbol.
-                        var title = Core2.AppContext.AppSession().AccountData.IsSingleAccount ? string.Empty : $" {Localizer.GetString("panel.positions.menu.InAccount")} {((TradeItem)point.Position).GetAccount()}";
+                        var title = Core2.AppContext.AppSession().AccountData.IsSingleAccount ? string.Empty : $" {Charting.Localization2.Translate("panel.positions.menu.InAccount")} {((TradeItem)point.Position).GetAccount()}";
                         MenuHelper.setEnableButton(reverseSelectedItem, AccountFilterEvaluator.CanReversePositions(menuList.ToArray(), false));
 
                         if (selectedRows.Count == 1)
                         {
-                            reverseSelectedItem.Text = $"{Localizer.GetString("panel.positions.menu.reverse")} {((TradeItem)point.Position).GetSymbolName()}{title}";
+                            reverseSelectedItem.Text = $"{Charting.Localization2.Translate("panel.positions.menu.reverse")} {((TradeItem)point.Position).GetSymbolName()}{title}";
                         }
                         else
                         {
-                            reverseSelectedItem.Text = $"{Localizer.GetString("panel.positions.menu.reverseSelected")} {Localizer.GetString("panel.positions.menu.SelectedPositions")} [{selectedRows.Count}]";
+                            reverseSelectedItem.Text = $"{Charting.Localization2.Translate("panel.positions.menu.reverseSelected")} {Charting.Localization2.Translate("panel.positions.menu.SelectedPositions")} [{selectedRows.Count}]";
                         }
-                        reverseSelectedItem.Visible = !Localizer.IsFlagSet("panel.positions.menu.reverse");
+                        reverseSelectedItem.Visible = !Localizer.IsHidden("panel.positions.menu.reverse");
                     }
                     if (menuItemReverseAllBySymbol != null)
                     {
-                        menuItemReverseAllBySymbol.Text = Localizer.GetString("panel.positions.menu.reverse.reverseAllBySymbol");
+                        menuItemReverseAllBySymbol.Text = Charting.Localization2.Translate("panel.positions.menu.reverse.reverseAllBySymbol");
                         if (isAllowedSelectedReverse.IsAllowed)
                         {
                             responseReason = AccountFilterEvaluator.CheckInstrumentAccess(((TradeItem)point.Position).Instrument, null);
@@ -280,18 +280,18 @@ namespace Positions
                             MenuHelper.setEnableButton(menuItemReverseAllBySymbol, isAllowedSelectedReverse, null);
                         }
 
-                        menuItemReverseAllBySymbol.Visible = !Localizer.IsFlagSet("panel.positions.menu.reverse.reverseAllBySymbol");
+                        menuItemReverseAllBySymbol.Visible = !Localizer.IsHidden("panel.positions.menu.reverse.reverseAllBySymbol");
                     }
 
                     if (menuItemReverseAllForAccount != null)
                     {
-                        menuItemReverseAllForAccount.Text = Localizer.GetString("panel.positions.menu.reverse.reverseAllForAccount");
+                        menuItemReverseAllForAccount.Text = Charting.Localization2.Translate("panel.positions.menu.reverse.reverseAllForAccount");
                         var visibleCount = 0;
 
                         // Reverse-all-for-account checks every visible row, not only the
                         // selection. The count it fills in is not used here.
                         MenuHelper.setEnableButton(menuItemReverseAllForAccount, AccountFilterEvaluator.CanReversePositions(GetVisibleRows(ref visibleCount).Cast<IPosition>().ToList().ToArray(), true));
-                        menuItemReverseAllForAccount.Visible = !Localizer.IsFlagSet("panel.positions.menu.reverse.reverseAllForAccount");
+                        menuItemReverseAllForAccount.Visible = !Localizer.IsHidden("panel.positions.menu.reverse.reverseAllForAccount");
                     }
                 }
 
@@ -304,7 +304,7 @@ namespace Positions
                 {
                     // Mutual close requires three things: the selection must qualify, the feature
                     // must be allowed, and the close check for the selection must pass.
-                    menuCommandMutual.Enabled = MutualClosingForm.CanMutuallyClose(selectedRows) && FeatureToggles.FeatureFlags.IsAllowed("FUNCTION_MUTUAL_CLOSE", (Account)null) && closeCheck.IsAllowed;
+                    menuCommandMutual.Enabled = MutualClosingForm.CanMutuallyClose(selectedRows) && FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_MUTUAL_CLOSE", (Account)null) && closeCheck.IsAllowed;
                 }
                 var listGroupBy = new List<long>();
                 var hasMamPositions = false;
@@ -337,7 +337,7 @@ namespace Positions
                     // row itself is null.
                     if (point != null && point.Position != null)
                     {
-                        var closePositionsEnable = !FeatureToggles.FeatureFlags.IsAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", (Account)null);
+                        var closePositionsEnable = !FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", (Account)null);
                         // The group submenu is rebuilt from scratch on every opening, so click
                         // handlers are never attached twice to old items.
                         menuItemCloseAllForGroup.DropDownItems.Clear();
@@ -346,7 +346,7 @@ namespace Positions
                         // cleared submenu.
                         if (listGroupBy.Count == 1)
                         {
-                            menuItemCloseAllForGroup.Text = $"{Localizer.GetString("panel.positions.menu.Close.CloseAllForGroup")} [{listGroupBy[0]}]";
+                            menuItemCloseAllForGroup.Text = $"{Charting.Localization2.Translate("panel.positions.menu.Close.CloseAllForGroup")} [{listGroupBy[0]}]";
                             menuItemCloseAllForGroup.Tag = listGroupBy[0].ToString();
                             if (hasMamPositions)
                             {
@@ -359,7 +359,7 @@ namespace Positions
                         }
                         else if (listGroupBy.Count > 1)
                         {
-                            menuItemCloseAllForGroup.Text = Localizer.GetString("panel.positions.menu.Close.CloseAllForGroup");
+                            menuItemCloseAllForGroup.Text = Charting.Localization2.Translate("panel.positions.menu.Close.CloseAllForGroup");
                             menuItemCloseAllForGroup.Tag = null;
                             // The "All" entry's Tag is a comma-joined id list with a trailing
                             // comma. For example, groups 7 and 9 give "7,9,".
@@ -440,16 +440,16 @@ namespace Positions
 
                 if (menuItemCloseAllBySymbol != null)
                 {
-                    menuItemCloseAllBySymbol.Text = Localizer.GetString("panel.positions.menu.Close.CloseAllBySymbol");
+                    menuItemCloseAllBySymbol.Text = Charting.Localization2.Translate("panel.positions.menu.Close.CloseAllBySymbol");
                     MenuHelper.setEnableButton(menuItemCloseAllBySymbol, responseReason, null);
-                    menuItemCloseAllBySymbol.Visible = !Localizer.IsFlagSet("panel.positions.menu.Close.CloseAllBySymbol");
+                    menuItemCloseAllBySymbol.Visible = !Localizer.IsHidden("panel.positions.menu.Close.CloseAllBySymbol");
                 }
 
                 if (menuItemCloseAllForAccount != null)
                 {
-                    menuItemCloseAllForAccount.Text = Localizer.GetString("panel.positions.menu.Close.CloseAllForAccount");
+                    menuItemCloseAllForAccount.Text = Charting.Localization2.Translate("panel.positions.menu.Close.CloseAllForAccount");
                     MenuHelper.setEnableButton(menuItemCloseAllForAccount, responseReason, null);
-                    menuItemCloseAllForAccount.Visible = !Localizer.IsFlagSet("panel.positions.menu.Close.CloseAllForAccount");
+                    menuItemCloseAllForAccount.Visible = !Localizer.IsHidden("panel.positions.menu.Close.CloseAllForAccount");
                 }
 
                 if (menuItemReverse != null && !AccountFilterEvaluator.CheckGeneralTrading(true, true).IsAllowed)
@@ -459,23 +459,23 @@ namespace Positions
 
                 if (reverseSelectedItem != null)
                 {
-                    reverseSelectedItem.Text = Localizer.GetString("panel.positions.menu.reverseSelected");
+                    reverseSelectedItem.Text = Charting.Localization2.Translate("panel.positions.menu.reverseSelected");
                     MenuHelper.setEnableButton(reverseSelectedItem, responseReason, null);
-                    reverseSelectedItem.Visible = !Localizer.IsFlagSet("panel.positions.menu.reverseSelected");
+                    reverseSelectedItem.Visible = !Localizer.IsHidden("panel.positions.menu.reverseSelected");
                 }
 
                 if (menuItemReverseAllBySymbol != null)
                 {
-                    menuItemReverseAllBySymbol.Text = Localizer.GetString("panel.positions.menu.reverse.reverseAllBySymbol");
+                    menuItemReverseAllBySymbol.Text = Charting.Localization2.Translate("panel.positions.menu.reverse.reverseAllBySymbol");
                     MenuHelper.setEnableButton(menuItemReverseAllBySymbol, responseReason, null);
-                    menuItemReverseAllBySymbol.Visible = !Localizer.IsFlagSet("panel.positions.menu.reverse.reverseAllBySymbol");
+                    menuItemReverseAllBySymbol.Visible = !Localizer.IsHidden("panel.positions.menu.reverse.reverseAllBySymbol");
                 }
 
                 if (menuItemReverseAllForAccount != null)
                 {
-                    menuItemReverseAllForAccount.Text = Localizer.GetString("panel.positions.menu.reverse.reverseAllForAccount");
+                    menuItemReverseAllForAccount.Text = Charting.Localization2.Translate("panel.positions.menu.reverse.reverseAllForAccount");
                     MenuHelper.setEnableButton(menuItemReverseAllForAccount, responseReason, null);
-                    menuItemReverseAllForAccount.Visible = !Localizer.IsFlagSet("panel.positions.menu.reverse.reverseAllForAccount");
+                    menuItemReverseAllForAccount.Visible = !Localizer.IsHidden("panel.positions.menu.reverse.reverseAllForAccount");
                 }
 
                 if (menuCommandMutual != null)
@@ -532,13 +532,13 @@ namespace Positions
             if (menuItemCloseAll != null)
             {
                 MenuHelper.setEnableButton(menuItemCloseAll, AccountFilterEvaluator.CheckGeneralTrading(true, true), null);
-                menuItemCloseAll.Visible = !fifoMode && !Localizer.IsFlagSet("panel.positions.menu.Close.CloseAll");
+                menuItemCloseAll.Visible = !fifoMode && !Localizer.IsHidden("panel.positions.menu.Close.CloseAll");
             }
 
             if (menuItemBreakeven != null)
             {
                 // Breakeven is hidden whenever the account's protective-orders flag is set.
-                menuItemBreakeven.Visible = !protectiveOrdersIsAllowed && !Localizer.IsFlagSet("panel.positions.menu.Breakeven");
+                menuItemBreakeven.Visible = !protectiveOrdersIsAllowed && !Localizer.IsHidden("panel.positions.menu.Breakeven");
             }
 
             if (menuItemReverseAll != null)
@@ -546,7 +546,7 @@ namespace Positions
                 // Reverse-all is checked against the positions pending close, matching the
                 // top-level menu check, not against the selection.
                 MenuHelper.setEnableButton(menuItemReverseAll, AccountFilterEvaluator.CanReversePositions(GetPendingClosePositions().ToArray(), true));
-                menuItemReverseAll.Visible = !Localizer.IsFlagSet("panel.positions.menu.reverse.reverseAll");
+                menuItemReverseAll.Visible = !Localizer.IsHidden("panel.positions.menu.reverse.reverseAll");
             }
 
             // The Close menu is shown only if at least one child would actually show. The children

@@ -41,13 +41,6 @@ namespace Positions
 			}
 		}
 
-		/// <summary>The panel the menu calls back, under the positions panel's name.</summary>
-		public object ActivePanel
-		{
-			get { return Owner; }
-			set { Owner = value; }
-		}
-
 		/// <summary>
 		/// Takes the preset distances from the workspace's properties; a missing or half-empty value gives the
 		/// defaults on both sides.
@@ -108,10 +101,10 @@ namespace Positions
 			owner = newCallback?.Target;
 			placedFrom = newPlacedFrom;
 			menu.DropDownItems.Clear();
-			string sl = Localizer.GetString("panel.orders.SL");
-			string tp = Localizer.GetString("panel.orders.TP");
-			string ticks = Localizer.GetString("panel.orders.ticks");
-			string remove = Localizer.GetString("OrdersPanel.CreateQuickSLTPmenu.Remove");
+			string sl = Charting.Localization2.Translate("panel.orders.SL");
+			string tp = Charting.Localization2.Translate("panel.orders.TP");
+			string ticks = Charting.Localization2.Translate("panel.orders.ticks");
+			string remove = Charting.Localization2.Translate("OrdersPanel.CreateQuickSLTPmenu.Remove");
 			var slList = slPresets;
 			var tpList = tpPresets;
 			for (int i = slList.Count - 1; i >= 0; i--)

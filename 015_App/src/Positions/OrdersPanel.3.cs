@@ -95,39 +95,39 @@ namespace Positions
 		
 		public override void Localize()
 		{
-			menuItem1.Text = Localizer.GetString("panels.orders.buttons.CancelAllButton");
-			menuItem2.Text = Localizer.GetString("panels.orders.buttons.CancelBuyButton");
-			menuItem3.Text = Localizer.GetString("panels.orders.buttons.CancelSellButton");
-			menuItem4.Text = Localizer.GetString("panels.orders.buttons.CancelStopsButton");
-			menuItem5.Text = Localizer.GetString("panels.orders.buttons.CancelLimitsButton");
-			menuItem6.Text = Localizer.GetString("panels.orders.buttons.CancelDayButton");
-			menuItem7.Text = Localizer.GetString("panels.orders.buttons.CancelGTCButton");
-			menuItem8.Text = Localizer.GetString("panels.orders.buttons.CancelSelectedButton");
-			menuItem9.Text = Localizer.GetString("panels.orders.buttons.CancelByInstrumentButton");
-			menuItem10.Text = Localizer.GetString("panels.orders.buttons.ModifyOrder");
-			menuItem11.Text = Localizer.GetString("panels.orders.buttons.AsMarket");
-			toolBarButton1.Text = Localizer.GetString("panels.orders.buttons.CancelAllButton");
-			toolBarButton2.Text = Localizer.GetString("panels.orders.buttons.CancelBuyButton");
-			toolBarButton3.Text = Localizer.GetString("panels.orders.buttons.CancelSellButton");
-			toolBarButton4.Text = Localizer.GetString("panels.orders.buttons.CancelStopsButton");
-			toolBarButton5.Text = Localizer.GetString("panels.orders.buttons.CancelLimitsButton");
-			toolBarButton6.Text = Localizer.GetString("panels.orders.buttons.CancelDayButton");
-			toolBarButton7.Text = Localizer.GetString("panels.orders.buttons.CancelGTCButton");
-			toolBarButton8.Text = Localizer.GetString("panels.orders.buttons.CancelSelectedButton");
-			toolBarButton9.Text = Localizer.GetString("panels.orders.buttons.CancelByInstrumentButton");
-			toolBarButton10.Text = Localizer.GetString("panels.orders.buttons.ModifyOrder");
-			toolBarButton11.Text = Localizer.GetString("panels.orders.buttons.AsMarket");
-			toolBarButton1.Tooltip = Localizer.GetString("panels.orders.buttons.CancelAllButton.tooltip");
-			toolBarButton2.Tooltip = Localizer.GetString("panels.orders.buttons.CancelBuyButton.tooltip");
-			toolBarButton3.Tooltip = Localizer.GetString("panels.orders.buttons.CancelSellButton.tooltip");
-			toolBarButton4.Tooltip = Localizer.GetString("panels.orders.buttons.CancelStopsButton.tooltip");
-			toolBarButton5.Tooltip = Localizer.GetString("panels.orders.buttons.CancelLimitsButton.tooltip");
-			toolBarButton6.Tooltip = Localizer.GetString("panels.orders.buttons.CancelDayButton.tooltip");
-			toolBarButton7.Tooltip = Localizer.GetString("panels.orders.buttons.CancelGTCButton.tooltip");
-			toolBarButton8.Tooltip = Localizer.GetString("panels.orders.buttons.CancelSelectedButton.tooltip");
-			toolBarButton9.Tooltip = Localizer.GetString("panels.orders.buttons.CancelByInstrumentButton.tooltip");
-			toolBarButton10.Tooltip = Localizer.GetString("panels.orders.buttons.ModifyOrder.tooltip");
-			toolBarButton11.Tooltip = Localizer.GetString("panels.orders.buttons.AsMarketButton.tooltip");
+			menuItem1.Text = Charting.Localization2.Translate("panels.orders.buttons.CancelAllButton");
+			menuItem2.Text = Charting.Localization2.Translate("panels.orders.buttons.CancelBuyButton");
+			menuItem3.Text = Charting.Localization2.Translate("panels.orders.buttons.CancelSellButton");
+			menuItem4.Text = Charting.Localization2.Translate("panels.orders.buttons.CancelStopsButton");
+			menuItem5.Text = Charting.Localization2.Translate("panels.orders.buttons.CancelLimitsButton");
+			menuItem6.Text = Charting.Localization2.Translate("panels.orders.buttons.CancelDayButton");
+			menuItem7.Text = Charting.Localization2.Translate("panels.orders.buttons.CancelGTCButton");
+			menuItem8.Text = Charting.Localization2.Translate("panels.orders.buttons.CancelSelectedButton");
+			menuItem9.Text = Charting.Localization2.Translate("panels.orders.buttons.CancelByInstrumentButton");
+			menuItem10.Text = Charting.Localization2.Translate("panels.orders.buttons.ModifyOrder");
+			menuItem11.Text = Charting.Localization2.Translate("panels.orders.buttons.AsMarket");
+			toolBarButton1.Text = Charting.Localization2.Translate("panels.orders.buttons.CancelAllButton");
+			toolBarButton2.Text = Charting.Localization2.Translate("panels.orders.buttons.CancelBuyButton");
+			toolBarButton3.Text = Charting.Localization2.Translate("panels.orders.buttons.CancelSellButton");
+			toolBarButton4.Text = Charting.Localization2.Translate("panels.orders.buttons.CancelStopsButton");
+			toolBarButton5.Text = Charting.Localization2.Translate("panels.orders.buttons.CancelLimitsButton");
+			toolBarButton6.Text = Charting.Localization2.Translate("panels.orders.buttons.CancelDayButton");
+			toolBarButton7.Text = Charting.Localization2.Translate("panels.orders.buttons.CancelGTCButton");
+			toolBarButton8.Text = Charting.Localization2.Translate("panels.orders.buttons.CancelSelectedButton");
+			toolBarButton9.Text = Charting.Localization2.Translate("panels.orders.buttons.CancelByInstrumentButton");
+			toolBarButton10.Text = Charting.Localization2.Translate("panels.orders.buttons.ModifyOrder");
+			toolBarButton11.Text = Charting.Localization2.Translate("panels.orders.buttons.AsMarket");
+			toolBarButton1.Tooltip = Charting.Localization2.Translate("panels.orders.buttons.CancelAllButton.tooltip");
+			toolBarButton2.Tooltip = Charting.Localization2.Translate("panels.orders.buttons.CancelBuyButton.tooltip");
+			toolBarButton3.Tooltip = Charting.Localization2.Translate("panels.orders.buttons.CancelSellButton.tooltip");
+			toolBarButton4.Tooltip = Charting.Localization2.Translate("panels.orders.buttons.CancelStopsButton.tooltip");
+			toolBarButton5.Tooltip = Charting.Localization2.Translate("panels.orders.buttons.CancelLimitsButton.tooltip");
+			toolBarButton6.Tooltip = Charting.Localization2.Translate("panels.orders.buttons.CancelDayButton.tooltip");
+			toolBarButton7.Tooltip = Charting.Localization2.Translate("panels.orders.buttons.CancelGTCButton.tooltip");
+			toolBarButton8.Tooltip = Charting.Localization2.Translate("panels.orders.buttons.CancelSelectedButton.tooltip");
+			toolBarButton9.Tooltip = Charting.Localization2.Translate("panels.orders.buttons.CancelByInstrumentButton.tooltip");
+			toolBarButton10.Tooltip = Charting.Localization2.Translate("panels.orders.buttons.ModifyOrder.tooltip");
+			toolBarButton11.Tooltip = Charting.Localization2.Translate("panels.orders.buttons.AsMarketButton.tooltip");
 			
 			// Instrument cells are rebuilt so their text follows the new language. A failure part
 			// way leaves the rest of the rows unchanged.
@@ -160,7 +160,7 @@ namespace Positions
 			{
 				// A row whose order or instrument is null still gets its cell set, to whatever
 				// GetInstrumentText returns for null.
-				orderItem.Row.SubItems[0, true].FormattedText = Utils.GetInstrumentText(orderItem.CurrentOrder?.GetInstrument());
+				orderItem.Row.Cells[0, true].FormattedText = Utils.GetInstrumentText(orderItem.CurrentOrder?.GetInstrument());
 			}
 		}
 		
@@ -168,7 +168,7 @@ namespace Positions
 		{
 			if (orderItem != null)
 			{
-				orderItem.Row.SubItems[52, true].FormattedText = orderItem.CurrentOrder?.GetStopLimitError();
+				orderItem.Row.Cells[52, true].FormattedText = orderItem.CurrentOrder?.GetCareComment();
 			}
 		}
 		
@@ -182,15 +182,15 @@ namespace Positions
 			string str = "";
 			if (hasFilter)
 			{
-				str = " " + Localizer.GetString("panels.orders.buttons.filtered");
+				str = " " + Charting.Localization2.Translate("panels.orders.buttons.filtered");
 			}
-			this.toolBarButton1.Text = Localizer.GetString("panels.orders.buttons.CancelAllButton") + str;
-			this.toolBarButton2.Text = Localizer.GetString("panels.orders.buttons.CancelBuyButton") + str;
-			this.toolBarButton3.Text = Localizer.GetString("panels.orders.buttons.CancelSellButton") + str;
-			this.toolBarButton4.Text = Localizer.GetString("panels.orders.buttons.CancelStopsButton") + str;
-			this.toolBarButton5.Text = Localizer.GetString("panels.orders.buttons.CancelLimitsButton") + str;
-			this.toolBarButton6.Text = Localizer.GetString("panels.orders.buttons.CancelDayButton") + str;
-			this.toolBarButton7.Text = Localizer.GetString("panels.orders.buttons.CancelGTCButton") + str;
+			this.toolBarButton1.Text = Charting.Localization2.Translate("panels.orders.buttons.CancelAllButton") + str;
+			this.toolBarButton2.Text = Charting.Localization2.Translate("panels.orders.buttons.CancelBuyButton") + str;
+			this.toolBarButton3.Text = Charting.Localization2.Translate("panels.orders.buttons.CancelSellButton") + str;
+			this.toolBarButton4.Text = Charting.Localization2.Translate("panels.orders.buttons.CancelStopsButton") + str;
+			this.toolBarButton5.Text = Charting.Localization2.Translate("panels.orders.buttons.CancelLimitsButton") + str;
+			this.toolBarButton6.Text = Charting.Localization2.Translate("panels.orders.buttons.CancelDayButton") + str;
+			this.toolBarButton7.Text = Charting.Localization2.Translate("panels.orders.buttons.CancelGTCButton") + str;
 		}
 		
 		private void UpdateButtonStates()
@@ -227,39 +227,39 @@ namespace Positions
 				// Buttons 8 to 11 depend on the selection, but the cancel-by-instrument, selected
 				// and as-market checks are given every visible order, not only the selected rows.
 				// The order they read comes from the first selected row alone.
-				if (orderGrid.SelectedItems.Count > 0)
+				if (orderGrid.SelectedRows.Count > 0)
 				{
-					ArrayList path2_1 = orderGrid.SelectedItems;
+					ArrayList path2_1 = orderGrid.SelectedRows;
 					List<Order> pathr2_1 = GetVisibleOrders();
 					
-					if (orderGrid.SelectedItems[0] is OrderTableModel)
+					if (orderGrid.SelectedRows[0] is OrderTableModel)
 					{
 						Order path2_2 = ((OrderTableModel)path2_1[0]).CurrentOrder;
 						List<Account> account2 = new List<Account>();
 						account2.Add(path2_2.GetAccount());
-						this.toolBarButton9.Enabled = AccountFilterEvaluator.DisplayCancelByInstrumentButton(pathr2_1.ToArray()).Value;
-						this.toolBarButton8.Enabled = AccountFilterEvaluator.DisplayCancelByInstrumentButton(pathr2_1.ToArray()).Value;
+						this.toolBarButton9.Enabled = AccountFilterEvaluator.CheckOrdersCancel(pathr2_1.ToArray()).Value;
+						this.toolBarButton8.Enabled = AccountFilterEvaluator.CheckOrdersCancel(pathr2_1.ToArray()).Value;
 						this.toolBarButton10.Enabled = AccountFilterEvaluator.CheckOrderModify(path2_2).IsAllowed;
 						string itemModifyMessage = null;
 						int num = this.CountSingleOrders(pathr2_1, out itemModifyMessage);
 						// When CountSingleOrders returns zero or less, the button takes the Value
 						// of a failure result and is never asked about conversion to market.
-						this.toolBarButton11.Enabled = num <= 0 ? ValidationResult.Failure("Unable to modify order opened through MAM panel").Value : AccountFilterEvaluator.CanConvertToMarket(pathr2_1.ToArray()).Value;
+						this.toolBarButton11.Enabled = num <= 0 ? ValidationResult.Create("Unable to modify order opened through MAM panel").Value : AccountFilterEvaluator.CheckOrdersExecuteAtMarket(pathr2_1.ToArray()).Value;
 						string str1 = path2_2.GetInstrument()?.DisplayName ?? "";
 						// The button label gets the first selected order's instrument name; with
 						// no instrument it ends with a trailing space. The else branch puts back
 						// the plain label.
-						this.toolBarButton9.Text = Localizer.GetString("panels.orders.buttons.CancelByInstrumentButton") + " " + str1;
+						this.toolBarButton9.Text = Charting.Localization2.Translate("panels.orders.buttons.CancelByInstrumentButton") + " " + str1;
 					}
 				}
 				else
 				{
 					this.toolBarButton9.Enabled = this.toolBarButton11.Enabled = this.toolBarButton8.Enabled = this.toolBarButton10.Enabled = false;
-					this.toolBarButton9.Text = Localizer.GetString("panels.orders.buttons.CancelByInstrumentButton");
+					this.toolBarButton9.Text = Charting.Localization2.Translate("panels.orders.buttons.CancelByInstrumentButton");
 				}
 				// The seven bulk cancel buttons are all disabled when the grid is empty or the
 				// session lacks the trading function, whatever the selection is.
-				if (orderGrid.Items.Count == 0 || !Core2.AppContext.AppSession().AccountData.HasFunction("FUNCTION_TRADING"))
+				if (orderGrid.Items.Count == 0 || !Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_TRADING"))
 				{
 					// Buttons 8 to 11 are not reset here; they keep whatever the selection branch
 					// above set.
@@ -418,41 +418,41 @@ namespace Positions
 			// the matching toolbar button becomes visible. Items never set Checked start with
 			// their buttons hidden.
 			AddMenuItem(this.menuItem1);
-			this.menuItem1.Text = Localizer.GetString("panels.orders.buttons.CancelAllButton");
+			this.menuItem1.Text = Charting.Localization2.Translate("panels.orders.buttons.CancelAllButton");
 			this.menuItem1.Tag = "panels.orders.buttons.CancelAllButton";
 			AddMenuItem(this.menuItem2);
-			this.menuItem2.Text = Localizer.GetString("panels.orders.buttons.CancelBuyButton");
+			this.menuItem2.Text = Charting.Localization2.Translate("panels.orders.buttons.CancelBuyButton");
 			this.menuItem2.Tag = "panels.orders.buttons.CancelBuyButton";
 			AddMenuItem(this.menuItem3);
-			this.menuItem3.Text = Localizer.GetString("panels.orders.buttons.CancelSellButton");
+			this.menuItem3.Text = Charting.Localization2.Translate("panels.orders.buttons.CancelSellButton");
 			this.menuItem3.Tag = "panels.orders.buttons.CancelSellButton";
 			AddMenuItem(this.menuItem4);
-			this.menuItem4.Text = Localizer.GetString("panels.orders.buttons.CancelStopsButton");
+			this.menuItem4.Text = Charting.Localization2.Translate("panels.orders.buttons.CancelStopsButton");
 			this.menuItem4.Tag = "panels.orders.buttons.CancelStopsButton";
 			this.menuItem4.Checked = true;
 			AddMenuItem(this.menuItem5);
-			this.menuItem5.Text = Localizer.GetString("panels.orders.buttons.CancelLimitsButton");
+			this.menuItem5.Text = Charting.Localization2.Translate("panels.orders.buttons.CancelLimitsButton");
 			this.menuItem5.Tag = "panels.orders.buttons.CancelLimitsButton";
 			this.menuItem5.Checked = true;
 			AddMenuItem(this.menuItem6);
-			this.menuItem6.Text = Localizer.GetString("panels.orders.buttons.CancelDayButton");
+			this.menuItem6.Text = Charting.Localization2.Translate("panels.orders.buttons.CancelDayButton");
 			this.menuItem6.Tag = "panels.orders.buttons.CancelDayButton";
 			AddMenuItem(this.menuItem7);
-			this.menuItem7.Text = Localizer.GetString("panels.orders.buttons.CancelGTCButton");
+			this.menuItem7.Text = Charting.Localization2.Translate("panels.orders.buttons.CancelGTCButton");
 			this.menuItem7.Tag = "panels.orders.buttons.CancelGTCButton";
 			AddMenuItem(this.menuItem8);
-			this.menuItem8.Text = Localizer.GetString("panels.orders.buttons.CancelSelectedButton");
+			this.menuItem8.Text = Charting.Localization2.Translate("panels.orders.buttons.CancelSelectedButton");
 			this.menuItem8.Tag = "panels.orders.buttons.CancelSelectedButton";
 			this.menuItem8.Checked = true;
 			AddMenuItem(this.menuItem9);
-			this.menuItem9.Text = Localizer.GetString("panels.orders.buttons.CancelByInstrumentButton");
+			this.menuItem9.Text = Charting.Localization2.Translate("panels.orders.buttons.CancelByInstrumentButton");
 			this.menuItem9.Tag = "panels.orders.buttons.CancelByInstrumentButton";
 			AddMenuItem(this.menuItem10);
-			this.menuItem10.Text = Localizer.GetString("panels.orders.buttons.ModifyOrder");
+			this.menuItem10.Text = Charting.Localization2.Translate("panels.orders.buttons.ModifyOrder");
 			this.menuItem10.Tag = "panels.orders.buttons.ModifyOrder";
 			this.menuItem10.Checked = true;
 			AddMenuItem(this.menuItem11);
-			this.menuItem11.Text = Localizer.GetString("panels.orders.buttons.AsMarket");
+			this.menuItem11.Text = Charting.Localization2.Translate("panels.orders.buttons.AsMarket");
 			this.menuItem11.Tag = "panels.orders.buttons.AsMarket";
 			this.menuItem11.Checked = true;
 			// Availability is applied after all items exist and carry their tags.

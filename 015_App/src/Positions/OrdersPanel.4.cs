@@ -30,57 +30,57 @@ namespace Positions
             if (toolBarPanel != null)
             {
                 ConfigureButton(toolBarButton1);
-                toolBarButton1.Text = Localizer.GetString(("panels.orders.buttons.CancelAllButton"));
+                toolBarButton1.Text = Charting.Localization2.Translate(("panels.orders.buttons.CancelAllButton"));
                 toolBarButton1.Tag = ("panels.orders.buttons.CancelAllButton");
                 toolBarButton1.Click += OnButtonClick;
 
                 ConfigureButton(toolBarButton2);
-                toolBarButton2.Text = Localizer.GetString(("panels.orders.buttons.CancelBuyButton"));
+                toolBarButton2.Text = Charting.Localization2.Translate(("panels.orders.buttons.CancelBuyButton"));
                 toolBarButton2.Tag = ("panels.orders.buttons.CancelBuyButton");
                 toolBarButton2.Click += OnButtonClick;
 
                 ConfigureButton(toolBarButton3);
-                toolBarButton3.Text = Localizer.GetString(("panels.orders.buttons.CancelSellButton"));
+                toolBarButton3.Text = Charting.Localization2.Translate(("panels.orders.buttons.CancelSellButton"));
                 toolBarButton3.Tag = ("panels.orders.buttons.CancelSellButton");
                 toolBarButton3.Click += OnButtonClick;
 
                 ConfigureButton(toolBarButton4);
-                toolBarButton4.Text = Localizer.GetString(("panels.orders.buttons.CancelStopsButton"));
+                toolBarButton4.Text = Charting.Localization2.Translate(("panels.orders.buttons.CancelStopsButton"));
                 toolBarButton4.Tag = ("panels.orders.buttons.CancelStopsButton");
                 toolBarButton4.Click += OnButtonClick;
 
                 ConfigureButton(toolBarButton5);
-                toolBarButton5.Text = Localizer.GetString(("panels.orders.buttons.CancelLimitsButton"));
+                toolBarButton5.Text = Charting.Localization2.Translate(("panels.orders.buttons.CancelLimitsButton"));
                 toolBarButton5.Tag = ("panels.orders.buttons.CancelLimitsButton");
                 toolBarButton5.Click += OnButtonClick;
 
                 ConfigureButton(toolBarButton6);
-                toolBarButton6.Text = Localizer.GetString(("panels.orders.buttons.CancelDayButton"));
+                toolBarButton6.Text = Charting.Localization2.Translate(("panels.orders.buttons.CancelDayButton"));
                 toolBarButton6.Tag = ("panels.orders.buttons.CancelDayButton");
                 toolBarButton6.Click += OnButtonClick;
 
                 ConfigureButton(toolBarButton7);
-                toolBarButton7.Text = Localizer.GetString(("panels.orders.buttons.CancelGTCButton"));
+                toolBarButton7.Text = Charting.Localization2.Translate(("panels.orders.buttons.CancelGTCButton"));
                 toolBarButton7.Tag = ("panels.orders.buttons.CancelGTCButton");
                 toolBarButton7.Click += OnButtonClick;
 
                 ConfigureButton(toolBarButton8);
-                toolBarButton8.Text = Localizer.GetString(("panels.orders.buttons.CancelSelectedButton"));
+                toolBarButton8.Text = Charting.Localization2.Translate(("panels.orders.buttons.CancelSelectedButton"));
                 toolBarButton8.Tag = ("panels.orders.buttons.CancelSelectedButton");
                 toolBarButton8.Click += OnButtonClick;
 
                 ConfigureButton(toolBarButton9);
-                toolBarButton9.Text = Localizer.GetString(("panels.orders.buttons.CancelByInstrumentButton"));
+                toolBarButton9.Text = Charting.Localization2.Translate(("panels.orders.buttons.CancelByInstrumentButton"));
                 toolBarButton9.Tag = ("panels.orders.buttons.CancelByInstrumentButton");
                 toolBarButton9.Click += OnButtonClick;
 
                 ConfigureButton(toolBarButton10);
-                toolBarButton10.Text = Localizer.GetString(("panels.orders.buttons.ModifyOrder"));
+                toolBarButton10.Text = Charting.Localization2.Translate(("panels.orders.buttons.ModifyOrder"));
                 toolBarButton10.Tag = ("panels.orders.buttons.ModifyOrder");
                 toolBarButton10.Click += OnButtonClick;
 
                 ConfigureButton(toolBarButton11);
-                toolBarButton11.Text = Localizer.GetString(("panels.orders.buttons.AsMarket"));
+                toolBarButton11.Text = Charting.Localization2.Translate(("panels.orders.buttons.AsMarket"));
                 toolBarButton11.Tag = ("panels.orders.buttons.AsMarket");
                 toolBarButton11.Click += OnButtonClick;
 

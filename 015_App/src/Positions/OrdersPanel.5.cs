@@ -61,8 +61,8 @@ namespace Positions
                 CancelAllFromAccountMenuItem.Visible = !Resources.Localizer.IsHidden("panel.orders.menu.CancelAllForAccount");
             }
 
-            bool functionTrading = Core2.AppContext.AppSession().AccountData.HasFunction("FUNCTION_TRADING");
-            bool functionProtective = Core2.AppContext.AppSession().AccountData.IsFunctionActive("PROTECTIVE_ORDERS");
+            bool functionTrading = Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_TRADING");
+            bool functionProtective = Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("PROTECTIVE_ORDERS");
 
             // Constant true, so it never changes the result of the protective-orders menu
             // condition it is combined with.
@@ -118,7 +118,7 @@ namespace Positions
 
             // Any selection, even of orders that cannot be linked, enables the OCO add and remove
             // items; only an empty selection disables them, with a localized reason.
-            ValidationResult result = allSelectedOrders.Count > 0 ? ValidationResult.Success() : ValidationResult.NotAllowed(Resources.Localizer.GetString("IsAllowedResponceReason.NoOrdersSelected"));
+            ValidationResult result = allSelectedOrders.Count > 0 ? ValidationResult.CreateAllowed() : ValidationResult.Create(Charting.Localization2.Translate("IsAllowedResponceReason.NoOrdersSelected"));
             if (AddOcoToolStripMenuItem != null) Core2.MenuHelper.ApplyValidation(AddOcoToolStripMenuItem, result, null);
             if (RemoveOcoToolStripMenuItem != null) Core2.MenuHelper.ApplyValidation(RemoveOcoToolStripMenuItem, result, null);
             if (AddOcoBracketToolStripMenuItem != null) Core2.MenuHelper.ApplyValidation(AddOcoBracketToolStripMenuItem, result, null);
@@ -136,14 +136,14 @@ namespace Positions
                 }
                 else
                 {
-                    Core2.MenuHelper.ApplyValidation(RemoveMenuItem, ValidationResult.NotAllowed("No orders"), null);
+                    Core2.MenuHelper.ApplyValidation(RemoveMenuItem, ValidationResult.Create("No orders"), null);
                 }
             }
 
             // Execute-as-market is first checked against every order in the cache so the item has
             // a state even with no selection; inside the clicked-order branch it is checked again
             // against the visible orders only.
-            List<Order> allOrders = new List<Order>(from s in Core2.AppContext.AppSession().AccountData.GetOrderCache().GetOrders(false).Cast<Order>() select s);
+            List<Order> allOrders = new List<Order>(from s in Core2.AppContext.AppSession().AccountData.GetTradingCache().GetOrders(false).Cast<Order>() select s);
             AccountCheckResult executeAsMarketResult = AccountFilterEvaluator.CheckOrdersExecuteAtMarket(allOrders.ToArray());
             Core2.MenuHelper.ApplyCheck(ExecuteMenuItem, executeAsMarketResult);
             // Per-order actions are evaluated only when a row is selected and the panel is not the
@@ -161,8 +161,8 @@ namespace Positions
                 
                 // Captions are reset here because the disabled branch below writes plain captions,
                 // and a count or id from a previous opening must not remain.
-                CancelAllByInstrumentMenuItem.Text = Resources.Localizer.GetString("panel.orders.menu.CancelAllByInstrument");
-                CancelAllFromAccountMenuItem.Text = Resources.Localizer.GetString("panel.orders.menu.CancelAllForAccount");
+                CancelAllByInstrumentMenuItem.Text = Charting.Localization2.Translate("panel.orders.menu.CancelAllByInstrument");
+                CancelAllFromAccountMenuItem.Text = Charting.Localization2.Translate("panel.orders.menu.CancelAllForAccount");
                 if (subDropDownMenu != null)
                 {
                     subDropDownMenu.Enabled = cmdCancelOrder.IsAllowed;
@@ -176,12 +176,12 @@ namespace Positions
                 // one row it shows the order id of the clicked order instead.
                 if (allSelectedOrders.Count > 1)
                 {
-                    CancelOrderMenuItem.Text = Resources.Localizer.GetString("panel.orders.menu.CancelSelected") + " "
-                        + (Resources.Localizer.GetString("panel.orders.menu.SelectedOrders")) + " [" + allSelectedOrders.Count.ToString() + "]";
+                    CancelOrderMenuItem.Text = Charting.Localization2.Translate("panel.orders.menu.CancelSelected") + " "
+                        + (Charting.Localization2.Translate("panel.orders.menu.SelectedOrders")) + " [" + allSelectedOrders.Count.ToString() + "]";
                 }
                 else
                 {
-                    CancelOrderMenuItem.Text = Resources.Localizer.GetString("panel.orders.menu.CancelOrder") + " [" + (orderClicked as TradeOrder).GetId() + "]";
+                    CancelOrderMenuItem.Text = Charting.Localization2.Translate("panel.orders.menu.CancelOrder") + " [" + (orderClicked as TradeOrder).GetId() + "]";
                 }
 
                 // Collects the distinct group ids in the selection, each only once. Any selected
@@ -209,7 +209,7 @@ namespace Positions
                 {
                     ExecuteMenuItemTagToolStripMenuItem.Enabled = orderGroups.Count == 1 && !isBracketsSelected;
                     ExecuteMenuItemTagToolStripMenuItem.ToolTipText = "";
-                    ExecuteMenuItemTagToolStripMenuItem.Visible = cmdModifyOrder.IsAllowed && orderGroups.Count > 0 && FeatureToggles.FeatureFlags.IsEnabled("FUNCTION_MAM", null) && !Resources.Localizer.IsHidden(ExecuteMenuItemTagToolStripMenuItem.Tag.ToString());
+                    ExecuteMenuItemTagToolStripMenuItem.Visible = cmdModifyOrder.IsAllowed && orderGroups.Count > 0 && FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_MAM", null) && !Resources.Localizer.IsHidden(ExecuteMenuItemTagToolStripMenuItem.Tag.ToString());
                 }
                 if (dropDownMenu != null)
                 {
@@ -265,40 +265,40 @@ namespace Positions
                     executeAsMarketResult = AccountFilterEvaluator.CheckOrdersExecuteAtMarket(visibleOrders.ToArray());
                     if (groupCount <= 0)
                     {
-                        Core2.MenuHelper.ApplyValidation(ExecuteMenuItemSelected, ValidationResult.NotAllowed("Unable to modify order opened through MAM panel"), null);
+                        Core2.MenuHelper.ApplyValidation(ExecuteMenuItemSelected, ValidationResult.Create("Unable to modify order opened through MAM panel"), null);
                     }
                     else
                     {
                         Core2.MenuHelper.ApplyCheck(ExecuteMenuItemSelected, executeAsMarketResult);
                     }
-                    ExecuteMenuItemSelected.Text = Resources.Localizer.GetString("panel.orders.menu.ExecuteAsMarket") +
+                    ExecuteMenuItemSelected.Text = Charting.Localization2.Translate("panel.orders.menu.ExecuteAsMarket") +
                       ((groupCount == 1) ? (" [" + groupStr + "]") :
-                       (groupCount == 0) ? ("") : (" " + (Resources.Localizer.GetString("panel.orders.menu.SelectedOrders")) + " [" + groupCount + "]"));
+                       (groupCount == 0) ? ("") : (" " + (Charting.Localization2.Translate("panel.orders.menu.SelectedOrders")) + " [" + groupCount + "]"));
                     ExecuteMenuItemMamTagToolStripMenuItem.Visible = orderGroups.Count > 0 && !Resources.Localizer.IsHidden("panel.orders.menu.ExecuteAsMarket");
                     if (orderGroups.Count <= 0)
                     {
-                        Core2.MenuHelper.ApplyValidation(ExecuteMenuItemMamTagToolStripMenuItem, ValidationResult.NotAllowed("listGroups.Count <= 0"), null);
+                        Core2.MenuHelper.ApplyValidation(ExecuteMenuItemMamTagToolStripMenuItem, ValidationResult.Create("listGroups.Count <= 0"), null);
                     }
                     else
                     {
-                        Core2.MenuHelper.ApplyValidation(ExecuteMenuItemMamTagToolStripMenuItem, ValidationResult.Success(), null);
+                        Core2.MenuHelper.ApplyValidation(ExecuteMenuItemMamTagToolStripMenuItem, ValidationResult.CreateAllowed(), null);
                     }
 
                     // Submenu entries are rebuilt on every opening; clearing first keeps entries
                     // and click handlers from piling up across openings.
                     ExecuteMenuItemMamTagToolStripMenuItem.DropDownItems.Clear();
-                    if (orderGroups.Count == 0 || !FeatureToggles.FeatureFlags.IsEnabled("FUNCTION_MAM", null))
+                    if (orderGroups.Count == 0 || !FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_MAM", null))
                     {
                         ExecuteMenuItemMamTagToolStripMenuItem.Visible = false;
                     }
                     else if (orderGroups.Count == 1)
                     {
-                        ExecuteMenuItemMamTagToolStripMenuItem.Text = Resources.Localizer.GetString("panel.orders.menu.ExecuteAsMarketAllByGroup") + " [" + orderGroups[0] + "]";
+                        ExecuteMenuItemMamTagToolStripMenuItem.Text = Charting.Localization2.Translate("panel.orders.menu.ExecuteAsMarketAllByGroup") + " [" + orderGroups[0] + "]";
                         ExecuteMenuItemMamTagToolStripMenuItem.Tag = orderGroups[0].ToString();
                     }
                     else if (orderGroups.Count > 1)
                     {
-                        ExecuteMenuItemMamTagToolStripMenuItem.Text = Resources.Localizer.GetString("panel.orders.menu.ExecuteAsMarketAllByGroup");
+                        ExecuteMenuItemMamTagToolStripMenuItem.Text = Charting.Localization2.Translate("panel.orders.menu.ExecuteAsMarketAllByGroup");
                         ExecuteMenuItemMamTagToolStripMenuItem.Tag = null;
                         string groups = "";
                         ToolStripMenuItem menuItem;
@@ -323,15 +323,15 @@ namespace Positions
                     // The filter is built from the clicked order's account, instrument, side and
                     // route, so group cancel permission follows the first selected row, not each
                     // selected order.
-                    ValidationResult group0res = AccountFilterEvaluator.CheckFilter(
+                    ValidationResult group0res = AccountFilterEvaluator.Evaluate(
                         new Core2.AccountFilter(new List<Account>() { (orderClicked as TradeOrder).GetAccount() }, (orderClicked as TradeOrder).GetInstrument(), 
                             orderClicked.GetSide(), (orderClicked as TradeOrder).GetRoute()));
-                    if (orderClicked != null && FeatureToggles.FeatureFlags.IsEnabled("FUNCTION_MAM", null) && group0res.IsAllowed)
+                    if (orderClicked != null && FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_MAM", null) && group0res.IsAllowed)
                     {
                         // Group cancel items are shown when positions are tracked by instrument,
                         // or when closing positions is not disabled by the feature flag.
-                        bool onlyChanged = (orderClicked as TradeOrder).AccountSettings.TradingPositionType == TradingPositionType.ByInstrument ||
-                            !FeatureToggles.FeatureFlags.IsEnabled("FUNCTION_CLOSE_POSITIONS_DISABLE", null);
+                        bool onlyChanged = (orderClicked as TradeOrder).Instrument.TradingPositionType == TradingPositionType.ByInstrument ||
+                            !FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", null);
 
                         CancelMenuItemTagToolStripMenuItem.DropDownItems.Clear();
                         if (orderGroups.Count == 0)
@@ -345,13 +345,13 @@ namespace Positions
                             // null, so on a later opening the Tag check no longer uses the
                             // original value.
                             CancelMenuItemTagToolStripMenuItem.Visible = CancelMenuItemTagToolStripMenuItem.Visible = onlyChanged && CancelMenuItemTagToolStripMenuItem.Tag != null ? !Resources.Localizer.IsHidden(CancelMenuItemTagToolStripMenuItem.Tag.ToString()) : false;
-                            CancelMenuItemTagToolStripMenuItem.Text = Resources.Localizer.GetString("panel.orders.menu.CancelAllByGroup") + " [" + orderGroups[0] + "]";
+                            CancelMenuItemTagToolStripMenuItem.Text = Charting.Localization2.Translate("panel.orders.menu.CancelAllByGroup") + " [" + orderGroups[0] + "]";
                             CancelMenuItemTagToolStripMenuItem.Tag = orderGroups[0].ToString();
                         }
                         else if (orderGroups.Count > 1)
                         {
                             CancelMenuItemTagToolStripMenuItem.Visible = onlyChanged && CancelMenuItemTagToolStripMenuItem.Tag != null ? !Resources.Localizer.IsHidden(CancelMenuItemTagToolStripMenuItem.Tag.ToString()) : false;
-                            CancelMenuItemTagToolStripMenuItem.Text = Resources.Localizer.GetString("panel.orders.menu.CancelAllByGroup");
+                            CancelMenuItemTagToolStripMenuItem.Text = Charting.Localization2.Translate("panel.orders.menu.CancelAllByGroup");
                             CancelMenuItemTagToolStripMenuItem.Tag = null;
                             // Child ids and the comma-joined "All" tag are built the same way as
                             // for execute-by-group.
@@ -383,15 +383,15 @@ namespace Positions
             {
                 if (Utils.IsPro())
                 {
-                    notAllowedResult = ValidationResult.NotAllowed(IsAllowedResponceReason.ProOnly.ToString());
+                    notAllowedResult = ValidationResult.Create(IsAllowedResponceReason.ProOnly.ToString());
                 }
                 else if (Utils.IsMAMPanel())
                 {
-                    notAllowedResult = ValidationResult.NotAllowed(IsAllowedResponceReason.MAMOpenedOrderCanNotBeChanged.ToString());
+                    notAllowedResult = ValidationResult.Create(IsAllowedResponceReason.MAMOpenedOrderCanNotBeChanged.ToString());
                 }
                 else
                 {
-                    notAllowedResult = ValidationResult.NotAllowed("No orders selected");
+                    notAllowedResult = ValidationResult.Create("No orders selected");
                 }
                 
                 Core2.MenuHelper.ApplyValidation(ModifyMenuItem, notAllowedResult, null);
@@ -410,11 +410,11 @@ namespace Positions
                 }
                 
                 Core2.MenuHelper.ApplyValidation(ExecuteMenuItemSelected, notAllowedResult, null);
-                ExecuteMenuItemSelected.Text = Resources.Localizer.GetString("panel.orders.menu.ExecuteAsMarket");
+                ExecuteMenuItemSelected.Text = Charting.Localization2.Translate("panel.orders.menu.ExecuteAsMarket");
                 Core2.MenuHelper.ApplyValidation(ExecuteMenuItemMamTagToolStripMenuItem, notAllowedResult, null);
-                CancelOrderMenuItem.Text = Resources.Localizer.GetString("panel.orders.menu.CancelOrder");
-                CancelAllByInstrumentMenuItem.Text = Resources.Localizer.GetString("panel.orders.menu.CancelAllByInstrument");
-                CancelAllFromAccountMenuItem.Text = Resources.Localizer.GetString("panel.orders.menu.CancelAllForAccount");
+                CancelOrderMenuItem.Text = Charting.Localization2.Translate("panel.orders.menu.CancelOrder");
+                CancelAllByInstrumentMenuItem.Text = Charting.Localization2.Translate("panel.orders.menu.CancelAllByInstrument");
+                CancelAllFromAccountMenuItem.Text = Charting.Localization2.Translate("panel.orders.menu.CancelAllForAccount");
                 CancelMenuItemTagToolStripMenuItem.Visible = false;
                 Core2.MenuHelper.ApplyValidation(CancelOrderMenuItem, notAllowedResult, null);
                 Core2.MenuHelper.ApplyValidation(CancelAllByInstrumentMenuItem, notAllowedResult, null);
@@ -429,21 +429,21 @@ namespace Positions
             // same pro-only, then MAM-panel precedence, then an empty order list.
             if (Utils.IsPro())
             {
-                notAllowedResult = ValidationResult.NotAllowed(IsAllowedResponceReason.ProOnly.ToString());
+                notAllowedResult = ValidationResult.Create(IsAllowedResponceReason.ProOnly.ToString());
                 Core2.MenuHelper.ApplyValidation(RemoveMenuItem, notAllowedResult, null);
                 Core2.MenuHelper.ApplyValidation(subDropDownMenu, notAllowedResult, null);
                 Core2.MenuHelper.ApplyValidation(secondSubDropDownMenu, notAllowedResult, null);
             }
             else if (Utils.IsMAMPanel())
             {
-                notAllowedResult = ValidationResult.NotAllowed(IsAllowedResponceReason.MAMOpenedOrderCanNotBeChanged.ToString());
+                notAllowedResult = ValidationResult.Create(IsAllowedResponceReason.MAMOpenedOrderCanNotBeChanged.ToString());
                 Core2.MenuHelper.ApplyValidation(RemoveMenuItem, notAllowedResult, null);
                 Core2.MenuHelper.ApplyValidation(subDropDownMenu, notAllowedResult, null);
                 Core2.MenuHelper.ApplyValidation(secondSubDropDownMenu, notAllowedResult, null);
             }
             else if (GetAllOrders().Count <= 0)
             {
-                notAllowedResult = ValidationResult.NotAllowed("No orders");
+                notAllowedResult = ValidationResult.Create("No orders");
                 Core2.MenuHelper.ApplyValidation(RemoveMenuItem, notAllowedResult, null);
                 Core2.MenuHelper.ApplyValidation(subDropDownMenu, notAllowedResult, null);
             }
@@ -454,7 +454,7 @@ namespace Positions
                 // re-enabled below.
                 if (!AccountFilterEvaluator.CheckGeneralTrading(false, true).IsAllowed && visibleOrders.Count == 0)
                 {
-                    notAllowedResult = ValidationResult.NotAllowed("No orders selected");
+                    notAllowedResult = ValidationResult.Create("No orders selected");
                     Core2.MenuHelper.ApplyValidation(RemoveMenuItem, notAllowedResult, null);
                     Core2.MenuHelper.ApplyValidation(subDropDownMenu, notAllowedResult, null);
                     Core2.MenuHelper.ApplyValidation(secondSubDropDownMenu, notAllowedResult, null);

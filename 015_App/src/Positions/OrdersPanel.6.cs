@@ -52,40 +52,40 @@ namespace Positions
                 var order = row.CurrentOrder;
                 if (order.IsSLOrder || order.IsTPOrder || (order.GetOrderType() == 10031 && order.getStopOrderType() != "-1" && order.getStopOrderType() != ""))
                 {
-                    return ValidationResult.PlainMessage("Selected no SLTP order");
+                    return ValidationResult.Create("Selected no SLTP order");
                 }
 
                 SlTpHolder sltpHolder = ((TradeOrder)order).SlTpHolder;
                 // An order that has an offset but no price on either leg is refused.
                 if ((!sltpHolder.HasStopLossPrice() && sltpHolder.HasStopLossOffset()) || (!sltpHolder.HasTakeProfitPrice() && sltpHolder.HasTakeProfitOffset()))
                 {
-                    return ValidationResult.PlainMessage("To modify group of orders, each one has to take SL/TP values in offset");
+                    return ValidationResult.Create("To modify group of orders, each one has to take SL/TP values in offset");
                 }
-                if (sltpHolder.HasTakeProfitPrice() && (sltpHolder.HasStopLossPrice() || sltpHolder.HasStopLoss()) && !Utils.GetSltpOffsetMode())
+                if (sltpHolder.HasTakeProfitPrice() && (sltpHolder.HasStopLossPrice() || sltpHolder.HasSl()) && !Utils.GetSltpOffsetMode())
                 {
-                    return ValidationResult.PlainMessage("To modify group of orders, the option Set SL/TP values in offset has to take value true");
+                    return ValidationResult.Create("To modify group of orders, the option Set SL/TP values in offset has to take value true");
                 }
 
                 // Only legs with no fixed price add to the offset mode tally. A leg set by price
                 // never counts as mixed.
                 if (!sltpHolder.HasStopLossPrice())
                 {
-                    if (!flag && sltpHolder.StopLossMode == OrderSide.OFFSET_PERCENT)
+                    if (!flag && sltpHolder.SlMode == OrderSide.OFFSET_PERCENT)
                     {
                         flag = true;
                     }
-                    if (!flag2 && sltpHolder.StopLossMode != OrderSide.OFFSET_PERCENT)
+                    if (!flag2 && sltpHolder.SlMode != OrderSide.OFFSET_PERCENT)
                     {
                         flag2 = true;
                     }
                 }
                 if (!sltpHolder.HasTakeProfitPrice())
                 {
-                    if (!flag && sltpHolder.TakeProfitMode == OrderSide.OFFSET_PERCENT)
+                    if (!flag && sltpHolder.TpMode == OrderSide.OFFSET_PERCENT)
                     {
                         flag = true;
                     }
-                    if (!flag2 && sltpHolder.TakeProfitMode != OrderSide.OFFSET_PERCENT)
+                    if (!flag2 && sltpHolder.TpMode != OrderSide.OFFSET_PERCENT)
                     {
                         flag2 = true;
                     }
@@ -94,12 +94,12 @@ namespace Positions
                 // selection, even if across different orders.
                 if (flag & flag2)
                 {
-                    return ValidationResult.PlainMessage("To modify group of orders, each one has to take SL/TP values in same offset");
+                    return ValidationResult.Create("To modify group of orders, each one has to take SL/TP values in same offset");
                 }
                 // A percent offset is only accepted for a single order.
                 if (flag && arrayList.Count > 1)
                 {
-                    return ValidationResult.PlainMessage("Not allow modify group of orders in percent offset");
+                    return ValidationResult.Create("Not allow modify group of orders in percent offset");
                 }
             }
 
@@ -107,9 +107,9 @@ namespace Positions
             // own percent leg.
             if(Utils.OffsetInSLTP == OffsetModeView.Percent && arrayList.Count > 1)
             {
-                return ValidationResult.PlainMessage("Not allow modify group of orders in percent offset");
+                return ValidationResult.Create("Not allow modify group of orders in percent offset");
             }
-            return ValidationResult.Success();
+            return ValidationResult.CreateAllowed();
         }
 
         /// <summary>
@@ -139,12 +139,12 @@ namespace Positions
 		/// </summary>
 		public override void callBack(ArrayList properties)
 		{
-			if (FeatureToggles.FeatureFlags.IsAllowed("FUNCTION_SLTP", (Account)null))
+			if (FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_SLTP", (Account)null))
 			{
 				try
 				{
 					// The SL/TP menu state is only restored while the SL/TP feature is allowed.
-					object boxValue = PropertyItem.GetBoxValue(properties, "show_sl_tp");
+					object boxValue = PropertyItem.GetValue(properties, "show_sl_tp");
 					ToolStripMenuItem menuCommandById = GetMenuCommandById("panel.orders.menu.Show_SL/TP");
 					if (boxValue != null && menuCommandById != null && boxValue is bool)
 					{
@@ -157,57 +157,57 @@ namespace Positions
 			}
 			try
 			{
-				PropertyItem property = PropertyItem.GetProperty(properties, "CancelAllButtonMI");
+				PropertyItem property = PropertyItem.Find(properties, "CancelAllButtonMI");
 				if (property != null)
 				{
 					menuItem1.Checked = (bool)property.GetValue();
 				}
-				property = PropertyItem.GetProperty(properties, "CancelBuyButtonMI");
+				property = PropertyItem.Find(properties, "CancelBuyButtonMI");
 				if (property != null)
 				{
 					menuItem2.Checked = (bool)property.GetValue();
 				}
-				property = PropertyItem.GetProperty(properties, "CancelSellButtonMI");
+				property = PropertyItem.Find(properties, "CancelSellButtonMI");
 				if (property != null)
 				{
 					menuItem3.Checked = (bool)property.GetValue();
 				}
-				property = PropertyItem.GetProperty(properties, "CancelStopsButtonMI");
+				property = PropertyItem.Find(properties, "CancelStopsButtonMI");
 				if (property != null)
 				{
 					menuItem4.Checked = (bool)property.GetValue();
 				}
-				property = PropertyItem.GetProperty(properties, "CancelLimitsButtonMI");
+				property = PropertyItem.Find(properties, "CancelLimitsButtonMI");
 				if (property != null)
 				{
 					menuItem5.Checked = (bool)property.GetValue();
 				}
-				property = PropertyItem.GetProperty(properties, "CancelDayButtonMI");
+				property = PropertyItem.Find(properties, "CancelDayButtonMI");
 				if (property != null)
 				{
 					menuItem6.Checked = (bool)property.GetValue();
 				}
-				property = PropertyItem.GetProperty(properties, "CancelGTCButtonMI");
+				property = PropertyItem.Find(properties, "CancelGTCButtonMI");
 				if (property != null)
 				{
 					menuItem7.Checked = (bool)property.GetValue();
 				}
-				property = PropertyItem.GetProperty(properties, "CancelSelectedButtonMI");
+				property = PropertyItem.Find(properties, "CancelSelectedButtonMI");
 				if (property != null)
 				{
 					menuItem8.Checked = (bool)property.GetValue();
 				}
-				property = PropertyItem.GetProperty(properties, "CancelByInstrumentButtonMI");
+				property = PropertyItem.Find(properties, "CancelByInstrumentButtonMI");
 				if (property != null)
 				{
 					menuItem9.Checked = (bool)property.GetValue();
 				}
-				property = PropertyItem.GetProperty(properties, "ModifyOrderButtonMI");
+				property = PropertyItem.Find(properties, "ModifyOrderButtonMI");
 				if (property != null)
 				{
 					menuItem10.Checked = (bool)property.GetValue();
 				}
-				property = PropertyItem.GetProperty(properties, "AsMarketButtonMI");
+				property = PropertyItem.Find(properties, "AsMarketButtonMI");
 				if (property != null)
 				{
 					menuItem11.Checked = (bool)property.GetValue();
@@ -229,7 +229,7 @@ namespace Positions
 			{
 				var arrayList = base.Properties;
 				bool flag = false;
-				if (FeatureToggles.FeatureFlags.IsAllowed("FUNCTION_SLTP", (Account)null))
+				if (FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_SLTP", (Account)null))
 				{
 					ToolStripMenuItem menuCommandById = GetMenuCommandById("panel.orders.menu.Show_SL/TP");
 					if (menuCommandById != null)
@@ -542,7 +542,7 @@ namespace Positions
         {
             // Population is skipped until the panel is in the StaticData state and account data
             // has finished initializing.
-            if (syncObject != PanelState.StaticData)
+            if (Status != PanelState.StaticData)
             {
                 return;
             }
@@ -550,7 +550,7 @@ namespace Positions
             {
                 return;
             }
-            if (!FeatureToggles.FeatureFlags.IsAllowed("FUNCTION_SHOW_ORDERS", (Account)null))
+            if (!FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_SHOW_ORDERS", (Account)null))
             {
                 // When orders may not be shown, the grid is emptied instead of being left with
                 // stale rows.
@@ -588,7 +588,7 @@ namespace Positions
         private void OnOrderDoubleClick(QuickTable table, TableRow row)
 		{
 			// A true value for this localized setting turns double-click modify off.
-			if (Localizer.GetBool("panel.orders.doubleClickAvailability"))
+			if (Localizer.GetBoolean("panel.orders.doubleClickAvailability"))
 			{
 				return;
 			}
@@ -606,7 +606,7 @@ namespace Positions
 			if (arrayList.Count > 0)
 			{
 				Order order = ((OrderTableModel)arrayList[0]).CurrentOrder;
-				bool flag = Core2.AppContext.AppSession().AccountData.HasPermission("FUNCTION_TRADING");
+				bool flag = Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_TRADING");
 				ValidationResult validationResult = AccountFilterEvaluator.ValidateOrderBook(order, isMultipleValidation: false, isValidationFromBuySell: false, isSimpleTrade: false);
 				// A validation failure message takes precedence over the missing trading
 				// permission message.
@@ -616,11 +616,11 @@ namespace Positions
 				}
 				else if (!validationResult.IsAllowed)
 				{
-					AdvancedMessageBox.ShowWithFocus(validationResult.Message, Localizer.GetString("panel.orders.Warning"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
+					AdvancedMessageBox.ShowWithFocus(validationResult.Message, Charting.Localization2.Translate("panel.orders.Warning"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
 				}
 				else
 				{
-					AdvancedMessageBox.ShowWithFocus(Localizer.GetString("panel.orders.CancellingForbidden"), Localizer.GetString("panel.orders.Warning"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
+					AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("panel.orders.CancellingForbidden"), Charting.Localization2.Translate("panel.orders.Warning"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
 				}
 			}
 		}

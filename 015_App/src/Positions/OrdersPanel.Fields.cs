@@ -68,10 +68,6 @@ namespace Positions
         private bool skipAfterLinkage;
         private ToolStripMenuItem sltpmTooltip = new ToolStripMenuItem();
         private ToolStripMenuItem subDropDownMenu;
-        // The panel's state, as its populate reads it.
-        private PanelState syncObject { get { return Status; } }
-        // The panel's context menu is the base's popup menu; the pieces name it toolBar.
-        private ChartActionToolStrip toolBar { get { return popupMenu; } }
         private AdvancedButton toolBarButton1 = new AdvancedButton { IsTradingButton = true };
         private AdvancedButton toolBarButton10 = new AdvancedButton { IsTradingButton = true };
         private AdvancedButton toolBarButton11 = new AdvancedButton { IsTradingButton = true };

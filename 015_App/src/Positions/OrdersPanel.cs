@@ -76,7 +76,7 @@ namespace Positions
             {
                 // Grid event handlers are detached so the grid no longer holds references to this
                 // panel.
-                orderGrid.ContextMenuItem = null;
+                orderGrid.PopupMenu = null;
                 orderGrid.RowDoubleClicked -= OnOrderDoubleClick;
                 orderGrid.AfterButtonItem -= HandleColumnEdit;
                 orderGrid.MouseDown -= OnMouseMoveOrders;
@@ -118,8 +118,8 @@ namespace Positions
                     // Column 46 holds the remove icon, and its bitmaps are theme-specific, so
                     // every existing row is given the new images before the grid repaints; new
                     // rows get them from PopulateRow.
-                    row.Cells[46, true].Style.BackgroundImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
-                    row.Cells[46, true].Style.BackgroundImageHover = Core2.AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
+                    row.Cells[46, true].Style.Image = Core2.AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
+                    row.Cells[46, true].Style.HoverImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
                 }
                 orderGrid.ThemeChanged();
                 orderGrid.RequestRepaint();
@@ -212,7 +212,7 @@ namespace Positions
 
             // Orders whose account the action gate blocks are never added, but an existing row
             // for such an order is neither updated nor removed here.
-            if (actionGate != null && actionGate.IsBlocked(((BaseOrderPosition)order).GetAccount(), false))
+            if (actionGate != null && actionGate.IsHiddenByMode(((BaseOrderPosition)order).GetAccount(), false))
                 return;
 
             TableRow rw = orderGrid.FindRow(OrderTableModel.GetOrderId(order));
@@ -245,7 +245,7 @@ namespace Positions
         {
             // Session events are ignored while the panel is not docked in the host, which avoids
             // rebuilding a grid nobody sees.
-            if (!Application2.DockManager.Panels.Contains(this))
+            if (!Application2.Instance.Panels.Contains(this))
                 return;
 
             // Rows are cleared before populate so orders from the previous session do not remain.
@@ -279,25 +279,25 @@ namespace Positions
                             UpdateSecondaryColumn(item);
                             break;
                         case 5:
-                            cp = new CellStyle { Justify = 174, Wrap = false };
+                            cp = new CellStyle { Kind = 174, Wrap = false };
                             if (item.CurrentOrder.IsStopOrder())
                                 row.Cells[i, true].ReadOnlyCondition = () => true;
                             else
                                 row.Cells[i, true].ReadOnlyCondition = () => ((BaseOrderPosition)item.CurrentOrder).IsActivatedLimit;
                             break;
                         case 6:
-                            cp = new CellStyle { Justify = 174, Wrap = false };
+                            cp = new CellStyle { Kind = 174, Wrap = false };
                             if (item.CurrentOrder.OrderType == 10031 || item.CurrentOrder.OrderType == 10034 || item.CurrentOrder.OrderType == 10073)
                                 row.Cells[i, true].ReadOnlyCondition = () => true;
                             else
                                 row.Cells[i, true].ReadOnlyCondition = () => !CanEditOrder(item, false);
                             break;
                         case 7:
-                            cp = new CellStyle { Justify = 174, Wrap = false };
+                            cp = new CellStyle { Kind = 174, Wrap = false };
                             // This test runs once per PopulateRow, so an order that becomes an
                             // activated limit later only turns read-only after the next add or
                             // update event repopulates the row.
-                            if (OrderTypes.OrderExecutionHelper.IsReadOnlyStopOrder(item.CurrentOrder.OrderType) || item.CurrentOrder.OrderType == 10031 || ((BaseOrderPosition)item.CurrentOrder).IsActivatedLimit)
+                            if (OrderTypes.OrderStatusMapper.IsTrailingType(item.CurrentOrder.OrderType) || item.CurrentOrder.OrderType == 10031 || ((BaseOrderPosition)item.CurrentOrder).IsActivatedLimit)
                                 row.Cells[i, true].ReadOnlyCondition = () => true;
                             else
                                 row.Cells[i, true].ReadOnlyCondition = () => !CanEditOrder(item, true);
@@ -305,7 +305,7 @@ namespace Positions
                         case 21:
                         case 22:
                             cp = new CellStyle();
-                            cp.Justify = 174;
+                            cp.Kind = 174;
                             cp.Wrap = false;
                             break;
                         case 41:
@@ -313,22 +313,22 @@ namespace Positions
                         case 49:
                         case 50:
                             cp = new CellStyle();
-                            cp.Justify = 174;
+                            cp.Kind = 174;
                             cp.Wrap = false;
                             row.Cells[i, true].ReadOnlyCondition = () => !IsOrderActive(item);
                             break;
                         case 42:
                         case 44:
                             cp = new CellStyle();
-                            cp.Justify = 174;
+                            cp.Kind = 174;
                             cp.Wrap = false;
                             row.Cells[i, true].ReadOnlyCondition = () => !IsOrderEnabled(item);
                             break;
                         case 46:
                             cp = new CellStyle();
-                            cp.Justify = 174;
-                            cp.BackgroundImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
-                            cp.BackgroundImageHover = Core2.AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
+                            cp.Kind = 174;
+                            cp.Image = Core2.AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
+                            cp.HoverImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
                             row.Cells[i, true].ReadOnlyCondition = () => !IsOrderActive(item);
                             break;
                     }
@@ -342,7 +342,7 @@ namespace Positions
                         // stop types, stay enabled even though their ReadOnlyCondition returns
                         // true, so they render as normal cells rather than greyed ones.
                         if ((i == 6 && (item.CurrentOrder.OrderType == 10034 || item.CurrentOrder.OrderType == 10073)) ||
-                            (i == 7 && OrderTypes.OrderExecutionHelper.IsReadOnlyStopOrder(item.CurrentOrder.OrderType)))
+                            (i == 7 && OrderTypes.OrderStatusMapper.IsTrailingType(item.CurrentOrder.OrderType)))
                             row.Cells[i, true].IsEnabled = true;
                         else
                             row.Cells[i, true].IsEnabled = !IsOrderEnabled(item) || cp == null;
@@ -397,12 +397,12 @@ namespace Positions
             // The grid is bound using a model with no order, which only sets up the columns; rows
             // are created later per order.
             orderGrid.BindTable(CreateOrderItem(panel.AccountData, null, FeatureToggles.CurrentSessionSettings), this);
-            orderGrid.tableColumns[4].Renderer = new ColumnRenderer();
+            orderGrid.tableColumns[4].CellRenderer = new ColumnRenderer();
             isGridReady = true;
             isLayoutReady = true;
             // The stored flag means hide when false, so it is inverted here and then ANDed in
             // ShowToolBar.
-            hideToolBarSetting = !Resources.Localizer.GetFlag("panel.orders.menu.ShowToolbar");
+            hideToolBarSetting = !Resources.Localizer.GetBoolean("panel.orders.menu.ShowToolbar");
             jbInit();
             UpdatePanelName();
             SetUpSearchControl(null, toolBarPanel, false);
@@ -418,7 +418,7 @@ namespace Positions
 
         public override string PanelHeader
         {
-            get { return Resources.Localizer.GetString("panel.orders"); }
+            get { return Charting.Localization2.Translate("panel.orders"); }
         }
 
         public override bool ShowToolBar

@@ -66,7 +66,7 @@ namespace Positions
             // screen.
             PlacedFrom ModifyFromScreen = inModifyFromScreen == PlacedFrom.OTHER ? PlacedFrom.ORDERS_PANEL_HOT_BTN : inModifyFromScreen;
             ArrayList selectedRows = new ArrayList();
-            foreach (OrderTableModel r in orderGrid.SelectedItems)
+            foreach (OrderTableModel r in orderGrid.SelectedRows)
             {
                 // Quick SL/TP leaves out rows that are themselves SL or TP orders, so only parent
                 // orders get the offset applied.
@@ -157,10 +157,10 @@ namespace Positions
                                         Position = m,
                                         IsModify = true,
                                         CanClose = PositionsPanel.CanClosePosition(m),
-                                        SourcePanel = this,
+                                        Owner = this,
                                         Offset = offset,
                                         ByGroup = isByGroup,
-                                        SltpOptions = new SltpSelection(isQuickSLTP, row.CurrentOrder.IsSLOrder, !row.CurrentOrder.IsSLOrder),
+                                        SltpSelection = new SltpSelection(isQuickSLTP, row.CurrentOrder.IsSLOrder, !row.CurrentOrder.IsSLOrder),
                                         ShowDialog = false,
                                         ProductTypeQtySelected = isProductTypeQtySelected
                                     });
@@ -206,7 +206,7 @@ namespace Positions
                 {
                     return;
                 }
-                if (orderGrid.SelectedItems != null)
+                if (orderGrid.SelectedRows != null)
                 {
                     Dictionary<int, Order> execs = new Dictionary<int, Order>();
                     // The menu item's Tag holds comma-separated order ids. Unparsable ids are
@@ -217,7 +217,7 @@ namespace Positions
                         int id = -1;
                         if (int.TryParse(ids[i], out id))
                         {
-                            var possibleOrders = Core2.AppContext.AppSession().AccountData.GetOrderCache().GetGroupOrders(id);
+                            var possibleOrders = Core2.AppContext.AppSession().AccountData.GetTradingCache().GetGroupOrders(id);
                             if (possibleOrders.Count > 0 && possibleOrders[0] != null)
                             {
                                 execs[id] = possibleOrders[0];
@@ -236,8 +236,8 @@ namespace Positions
                         }
                         orderIds = orderIds.TrimEnd(',');
                         String message, title;
-                        message = Localizer.GetString("panel.orders.AreYouSureYouWantToCloseAllOrdersByGroupId") + "?";
-                        title = Localizer.GetString("panel.orders.ConfirmOrderCanceling");
+                        message = Charting.Localization2.Translate("panel.orders.AreYouSureYouWantToCloseAllOrdersByGroupId") + "?";
+                        title = Charting.Localization2.Translate("panel.orders.ConfirmOrderCanceling");
                         ConfirmationParams<OrderConfirmationParameter> paramcontainer = new ConfirmationParams<OrderConfirmationParameter>();
                         paramcontainer.SetDictParameterText(new SortedDictionary<OrderConfirmationParameter, string>()
                         {
@@ -282,7 +282,7 @@ namespace Positions
                 }
                 else
                 {
-                    AdvancedMessageBox.ShowErrorDialog(Localizer.GetString(parameter.Message), Localizer.GetString("Confirmation"));
+                    AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate(parameter.Message), Charting.Localization2.Translate("Confirmation"));
                 }
             }
         }
@@ -290,7 +290,7 @@ namespace Positions
         public void ExecuteAllOrders(object sender, EventArgs e)
         {
             List<Order> Sls = new List<Order>();
-            ArrayList SlsP = orderGrid.SelectedItems;
+            ArrayList SlsP = orderGrid.SelectedRows;
             if (SlsP != null)
             {
 
@@ -346,7 +346,7 @@ namespace Positions
                 // That is caught below, and nothing is executed.
                 foreach (string id in ((ToolStripMenuItem)sender).Tag.ToString().Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
                 {
-                    List<Order> possibleOrders = Core2.AppContext.AppSession().AccountData.GetOrderCache().GetGroupOrders(Convert.ToInt32(id));
+                    List<Order> possibleOrders = Core2.AppContext.AppSession().AccountData.GetTradingCache().GetGroupOrders(Convert.ToInt32(id));
                     if (possibleOrders.Count > 0)
                     {
                         // Only the first order found for each id is executed.
@@ -392,7 +392,7 @@ namespace Positions
 
                 // All four conditions must hold before the question is asked. A null sender or
                 // showConfirm = false goes straight to execution.
-                if (showConfirm && sender != null && Utils.InstantClosingConfirmOrders && ShowYesNoMessage(Localizer.GetString("panel.orders.menu.ExecuteAsMarket.question"), Localizer.GetString("panel.orders.menu.ExecuteAsMarket")) != DialogResult.Yes)
+                if (showConfirm && sender != null && Utils.InstantClosingConfirmOrders && ShowYesNoMessage(Charting.Localization2.Translate("panel.orders.menu.ExecuteAsMarket.question"), Charting.Localization2.Translate("panel.orders.menu.ExecuteAsMarket")) != DialogResult.Yes)
                 {
                     return;
                 }
@@ -546,7 +546,7 @@ namespace Positions
                     }
                     if (Utils.NotifySuccessfulCancellation && istrue)
                     {
-                        ShowToolTipMessage(new CloseRequest(Localizer.GetString("Orders was canceled successfully"), null, true));
+                        ShowToolTipMessage(new CloseRequest(Charting.Localization2.Translate("Orders was canceled successfully"), null, true));
                     }
                 }
             }
@@ -562,13 +562,13 @@ namespace Positions
             if (orderGrid != null && orderGrid.SelectedRows != null && orderGrid.SelectedRows.Count > 0)
             {
                 // Only the first selected row is used to open and link the new tab.
-                selectedRow = (OrderTableModel)orderGrid.SelectedTableRows[0].TaggedObject;
+                selectedRow = (OrderTableModel)orderGrid.SelectedTableRows[0].Item;
             }
 
             if (selectedRow != null)
             {
                 Order order_In = selectedRow.CurrentOrder;
-                var p = AccessControl.Instance.AddSectionAsTab(true, true, true, null, null, false);
+                var p = AccessControl.Instance.OpenOrderEntry(true, true, true, null, null, false);
                 // Symbol linking is skipped when the order has no instrument spec, but account
                 // linking always runs.
                 if (order_In.Instrument != null)
@@ -598,7 +598,7 @@ namespace Positions
 
         private void OnMouseMoveOrders(object sender, MouseEventArgs e)
         {
-            if (orderGrid != null && orderGrid.SelectedItems.Count > 0)
+            if (orderGrid != null && orderGrid.SelectedRows.Count > 0)
             {
                 HitTestInfo2 hitTestResult = orderGrid.HitTest(e.Location);
                 // Syncing happens only over a cell. A null hit-test result is treated as a cell.
@@ -612,11 +612,11 @@ namespace Positions
 
         private void SyncToInstrument()
         {
-            if (orderGrid.SelectedItems.Count == 0) return;
+            if (orderGrid.SelectedRows.Count == 0) return;
 
             // The first selected item decides the linked instrument. With no quote, null is passed
             // on.
-            OrderTableModel selectedRow = (OrderTableModel)orderGrid.SelectedItems[0];
+            OrderTableModel selectedRow = (OrderTableModel)orderGrid.SelectedRows[0];
             SymbolLinking_Out(selectedRow.CurrentOrder.GetInstrument()?.InstrumentDescription);
         }
 
@@ -661,7 +661,7 @@ namespace Positions
             // Only top-level rows are scanned, so expanded rows nested deeper are not returned.
             foreach (TableRow row in orderGrid.ChildRows)
             {
-                var oBO = row.TaggedObject as OrderTableModel;
+                var oBO = row.Item as OrderTableModel;
                 if (oBO != null && oBO.HasChildren && oBO.Row.IsExpanded)
                 {
                     Order order = oBO.CurrentOrder;
@@ -678,7 +678,7 @@ namespace Positions
 
         private void OnRefreshConnectedOrders(Order order)
         {
-            TableRow row = orderGrid.AddRow(CreateOrderItem(null, order, FeatureToggles.CurrentSessionSettings));
+            TableRow row = orderGrid.GetOrCreateRow(CreateOrderItem(null, order, FeatureToggles.CurrentSessionSettings));
             PopulateRow(row);
         }
 

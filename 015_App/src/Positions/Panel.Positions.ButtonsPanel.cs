@@ -150,7 +150,7 @@ namespace Positions
                 PropertyItem property = PropertyItem.Find(list, "parentRowColors");
                 if (property != null)
                 {
-                    property.SetDisplayName(Localizer.GetString("panel.positions.properties.highlightSuperposition"));
+                    property.SetDisplayName(Charting.Localization2.Translate("panel.positions.properties.highlightSuperposition"));
                 }
                 return list;
             }
@@ -163,49 +163,49 @@ namespace Positions
         public override void Localize()
         {
             // The menu items keep no tooltip, so only their Text is set here.
-            breakevenButtonMI.Text = Localizer.GetString("panels.positions.buttons.breakeven");
-            closeAllButtonMI.Text = Localizer.GetString("panels.positions.buttons.closeAll");
-            closeCLXAllButtonMI.Text = Localizer.GetString("panels.positions.buttons.clxAll");
-            reverseAllButtonMI.Text = Localizer.GetString("panels.positions.buttons.reverseAll");
-            closeNegativeButtonMI.Text = Localizer.GetString("panels.positions.buttons.closeNegative");
-            closePositiveButtonMI.Text = Localizer.GetString("panels.positions.buttons.closePositive");
-            closeLongButtonMI.Text = Localizer.GetString("panels.positions.buttons.closeLong");
-            closeShortButtonMI.Text = Localizer.GetString("panels.positions.buttons.closeShort");
-            closeForInstrumentButtonMI.Text = Localizer.GetString("panels.positions.buttons.closeForInstrument");
-            closeSelectedButtonMI.Text = Localizer.GetString("panels.positions.buttons.closeSelected");
-            reverseForInstrumentButtonMI.Text = Localizer.GetString("panels.positions.buttons.reverseForInstrument");
-            reverseSelectedButtonMI.Text = Localizer.GetString("panels.positions.buttons.reverseSelected");
-            closeCLXForInstrumentButtonMI.Text = Localizer.GetString("panels.positions.buttons.clxForInstrument");
+            breakevenButtonMI.Text = Charting.Localization2.Translate("panels.positions.buttons.breakeven");
+            closeAllButtonMI.Text = Charting.Localization2.Translate("panels.positions.buttons.closeAll");
+            closeCLXAllButtonMI.Text = Charting.Localization2.Translate("panels.positions.buttons.clxAll");
+            reverseAllButtonMI.Text = Charting.Localization2.Translate("panels.positions.buttons.reverseAll");
+            closeNegativeButtonMI.Text = Charting.Localization2.Translate("panels.positions.buttons.closeNegative");
+            closePositiveButtonMI.Text = Charting.Localization2.Translate("panels.positions.buttons.closePositive");
+            closeLongButtonMI.Text = Charting.Localization2.Translate("panels.positions.buttons.closeLong");
+            closeShortButtonMI.Text = Charting.Localization2.Translate("panels.positions.buttons.closeShort");
+            closeForInstrumentButtonMI.Text = Charting.Localization2.Translate("panels.positions.buttons.closeForInstrument");
+            closeSelectedButtonMI.Text = Charting.Localization2.Translate("panels.positions.buttons.closeSelected");
+            reverseForInstrumentButtonMI.Text = Charting.Localization2.Translate("panels.positions.buttons.reverseForInstrument");
+            reverseSelectedButtonMI.Text = Charting.Localization2.Translate("panels.positions.buttons.reverseSelected");
+            closeCLXForInstrumentButtonMI.Text = Charting.Localization2.Translate("panels.positions.buttons.clxForInstrument");
 
-            ((Control)cb_breakeven).Text = Localizer.GetString("panels.positions.buttons.breakeven");
-            ((Control)cb_closeAll).Text = Localizer.GetString("panels.positions.buttons.closeAll");
-            ((Control)cb_closeCLXAll).Text = Localizer.GetString("panels.positions.buttons.clxAll");
-            ((Control)cb_reverseAll).Text = Localizer.GetString("panels.positions.buttons.reverseAll");
-            ((Control)cb_closeNegative).Text = Localizer.GetString("panels.positions.buttons.closeNegative");
-            ((Control)cb_closePositive).Text = Localizer.GetString("panels.positions.buttons.closePositive");
-            ((Control)cb_closeLong).Text = Localizer.GetString("panels.positions.buttons.closeLong");
-            ((Control)cb_closeShort).Text = Localizer.GetString("panels.positions.buttons.closeShort");
-            ((Control)cb_closeForInstrument).Text = Localizer.GetString("panels.positions.buttons.closeForInstrument");
-            ((Control)cb_closeSelected).Text = Localizer.GetString("panels.positions.buttons.closeSelected");
-            ((Control)cb_reverseForInstrument).Text = Localizer.GetString("panels.positions.buttons.reverseForInstrument");
-            ((Control)cb_reverseSelected).Text = Localizer.GetString("panels.positions.buttons.reverseSelected");
-            ((Control)cb_closeCLXForInstrument).Text = Localizer.GetString("panels.positions.buttons.clxForInstrument");
+            ((Control)cb_breakeven).Text = Charting.Localization2.Translate("panels.positions.buttons.breakeven");
+            ((Control)cb_closeAll).Text = Charting.Localization2.Translate("panels.positions.buttons.closeAll");
+            ((Control)cb_closeCLXAll).Text = Charting.Localization2.Translate("panels.positions.buttons.clxAll");
+            ((Control)cb_reverseAll).Text = Charting.Localization2.Translate("panels.positions.buttons.reverseAll");
+            ((Control)cb_closeNegative).Text = Charting.Localization2.Translate("panels.positions.buttons.closeNegative");
+            ((Control)cb_closePositive).Text = Charting.Localization2.Translate("panels.positions.buttons.closePositive");
+            ((Control)cb_closeLong).Text = Charting.Localization2.Translate("panels.positions.buttons.closeLong");
+            ((Control)cb_closeShort).Text = Charting.Localization2.Translate("panels.positions.buttons.closeShort");
+            ((Control)cb_closeForInstrument).Text = Charting.Localization2.Translate("panels.positions.buttons.closeForInstrument");
+            ((Control)cb_closeSelected).Text = Charting.Localization2.Translate("panels.positions.buttons.closeSelected");
+            ((Control)cb_reverseForInstrument).Text = Charting.Localization2.Translate("panels.positions.buttons.reverseForInstrument");
+            ((Control)cb_reverseSelected).Text = Charting.Localization2.Translate("panels.positions.buttons.reverseSelected");
+            ((Control)cb_closeCLXForInstrument).Text = Charting.Localization2.Translate("panels.positions.buttons.clxForInstrument");
 
-            cb_breakeven.Tooltip = Localizer.GetString("panels.positions.buttons.breakeven.tooltip");
-            cb_closeAll.Tooltip = Localizer.GetString("panels.positions.buttons.closeAll.tooltip");
-            cb_closeCLXAll.Tooltip = Localizer.GetString("panels.positions.buttons.clxAll.tooltip");
-            cb_reverseAll.Tooltip = Localizer.GetString("panels.positions.buttons.reverseAll.tooltip");
-            cb_closeNegative.Tooltip = Localizer.GetString("panels.positions.buttons.closeNegative.tooltip");
-            cb_closePositive.Tooltip = Localizer.GetString("panels.positions.buttons.closePositive.tooltip");
-            cb_closeLong.Tooltip = Localizer.GetString("panels.positions.buttons.closeLong.tooltip");
-            cb_closeShort.Tooltip = Localizer.GetString("panels.positions.buttons.closeShort.tooltip");
-            cb_closeForInstrument.Tooltip = Localizer.GetString("panels.positions.buttons.closeForInstrument.tooltip");
-            cb_closeSelected.Tooltip = Localizer.GetString("panels.positions.buttons.closeSelected.tooltip");
-            cb_reverseForInstrument.Tooltip = Localizer.GetString("panels.positions.buttons.reverseForInstrument.tooltip");
-            cb_reverseSelected.Tooltip = Localizer.GetString("panels.positions.buttons.reverseSelected.tooltip");
-            cb_closeCLXForInstrument.Tooltip = Localizer.GetString("panels.positions.buttons.clxForInstrument.tooltip");
+            cb_breakeven.Tooltip = Charting.Localization2.Translate("panels.positions.buttons.breakeven.tooltip");
+            cb_closeAll.Tooltip = Charting.Localization2.Translate("panels.positions.buttons.closeAll.tooltip");
+            cb_closeCLXAll.Tooltip = Charting.Localization2.Translate("panels.positions.buttons.clxAll.tooltip");
+            cb_reverseAll.Tooltip = Charting.Localization2.Translate("panels.positions.buttons.reverseAll.tooltip");
+            cb_closeNegative.Tooltip = Charting.Localization2.Translate("panels.positions.buttons.closeNegative.tooltip");
+            cb_closePositive.Tooltip = Charting.Localization2.Translate("panels.positions.buttons.closePositive.tooltip");
+            cb_closeLong.Tooltip = Charting.Localization2.Translate("panels.positions.buttons.closeLong.tooltip");
+            cb_closeShort.Tooltip = Charting.Localization2.Translate("panels.positions.buttons.closeShort.tooltip");
+            cb_closeForInstrument.Tooltip = Charting.Localization2.Translate("panels.positions.buttons.closeForInstrument.tooltip");
+            cb_closeSelected.Tooltip = Charting.Localization2.Translate("panels.positions.buttons.closeSelected.tooltip");
+            cb_reverseForInstrument.Tooltip = Charting.Localization2.Translate("panels.positions.buttons.reverseForInstrument.tooltip");
+            cb_reverseSelected.Tooltip = Charting.Localization2.Translate("panels.positions.buttons.reverseSelected.tooltip");
+            cb_closeCLXForInstrument.Tooltip = Charting.Localization2.Translate("panels.positions.buttons.clxForInstrument.tooltip");
 
-            ((Control)helpLabelButtonsPanel).Text = Localizer.GetString("panels.positions.ButtonsPanel.helpLabel");
+            ((Control)helpLabelButtonsPanel).Text = Charting.Localization2.Translate("panels.positions.ButtonsPanel.helpLabel");
 
             // The table may not exist yet when Localize runs during setup. In that case only the
             // buttons are translated, and rows are filled later.
@@ -214,7 +214,7 @@ namespace Positions
                 // Selection is cleared before the row text is rewritten.
                 quickTable.ClearSelectedItems();
                 // Column 0 holds the label for the total row, which also comes from the resources.
-                quickTable.tableColumns[0].TotalText = Localizer.GetString("panels.positions.quickTable.totalText");
+                quickTable.tableColumns[0].TotalText = Charting.Localization2.Translate("panels.positions.quickTable.totalText");
                 // A failure while walking the rows stops the refresh for the rows after it. The
                 // base Localize still runs afterward.
                 try
@@ -242,7 +242,7 @@ namespace Positions
         /// </summary>
         private static void ApplyItemText(PositionRow positionItem)
         {
-            var item = positionItem?.tableItem;
+            var item = positionItem?.Row;
 
             // A row that is null or not yet bound to a table item is skipped without error.
             if (item is null)

@@ -24,24 +24,16 @@ namespace Positions
 
 		public Control Owner { get; set; }
 
-		public Control SourcePanel { get { return Owner; } set { Owner = value; } }
-
 		public double Offset { get; set; }
 
 		public bool ByGroup { get; set; }
 
-		public bool IsByGroup { get { return ByGroup; } set { ByGroup = value; } }
-
 		public OrderEntry.QuickSlTpParams SltpSelection { get; set; }
-
-		public OrderEntry.QuickSlTpParams SltpOptions { get { return SltpSelection; } set { SltpSelection = value; } }
 
 		/// <summary>True: the screen opens modal; else beside the panel.</summary>
 		public bool ShowDialog { get; set; }
 
 		public bool ProductTypeQtySelected { get; set; }
-
-		public bool IsProductTypeQty { get { return ProductTypeQtySelected; } set { ProductTypeQtySelected = value; } }
 
 		public bool CheckQuantity { get; set; }
 

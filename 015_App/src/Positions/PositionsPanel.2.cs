@@ -23,7 +23,7 @@ namespace Positions
         /// </summary>
         public override void jbInit()
         {
-            modifyMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.positions.menu.Modify"));
+            modifyMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.positions.menu.Modify"));
 
             modifyMenuItem.Click += new System.EventHandler(OnModifyClick);
             modifyMenuItem.Tag = "panel.positions.menu.Modify";
@@ -32,13 +32,13 @@ namespace Positions
             // merged into another strip. Items without a value keep the default of -1.
             modifyMenuItem.MergeIndex = 20;
 
-            breakevenMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.positions.menu.Breakeven"));
+            breakevenMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.positions.menu.Breakeven"));
 
             breakevenMenuItem.Click += new System.EventHandler(OnBreakevenClick);
             breakevenMenuItem.Tag = "panel.positions.menu.Breakeven";
             toolBar.Items.Add(breakevenMenuItem);
 
-            modifyGroupMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.positions.menu.ModifyGroup"));
+            modifyGroupMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.positions.menu.ModifyGroup"));
 
             // Modify, Modify Group and Modify Product Type all share OnModifyClick. Any difference
             // between them has to come from the handler checking the sender or the selection.
@@ -46,7 +46,7 @@ namespace Positions
             modifyGroupMenuItem.Tag = "panel.positions.menu.ModifyGroup";
             toolBar.Items.Add(modifyGroupMenuItem);
 
-            quickSltpMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.positions.menu.Quick_SLTP"));
+            quickSltpMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.positions.menu.Quick_SLTP"));
 
             quickSltpMenuItem.Tag = "panel.positions.menu.Quick_SLTP";
             quickSltpMenuItem.Name = "quickSLTPItem";
@@ -55,21 +55,21 @@ namespace Positions
             quickSltpMenuItem.DropDownOpening += new System.EventHandler(BuildCloseMenu);
             toolBar.Items.Add(quickSltpMenuItem);
 
-            closeMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.positions.menu.Close"));
+            closeMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.positions.menu.Close"));
 
             closeMenuItem.Tag = "panel.positions.menu.Close";
             toolBar.Items.Add(closeMenuItem);
 
             // The selected-rows close item reuses the parent's text and tag key. The parent Close
             // item has no Click handler of its own and only opens this submenu.
-            closeSelectedMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.positions.menu.Close"));
+            closeSelectedMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.positions.menu.Close"));
 
             closeSelectedMenuItem.Click += new System.EventHandler(OnClosePositionsMarket);
             closeSelectedMenuItem.Tag = "panel.positions.menu.Close";
             closeMenuItem.DropDownItems.Add(closeSelectedMenuItem);
             closeSelectedMenuItem.MergeIndex = 19;
 
-            closeByOrderEntryMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.positions.menu.CloseByOE"));
+            closeByOrderEntryMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.positions.menu.CloseByOE"));
 
             closeByOrderEntryMenuItem.Click += new System.EventHandler(OnClosePositionsAtLimit);
             closeByOrderEntryMenuItem.Tag = "panel.positions.menu.CloseByOE";
@@ -79,25 +79,25 @@ namespace Positions
             // or Add will fail.
             closeMenuItem.DropDownItems.Add(closeMenuSeparator);
 
-            closeAllBySymbolMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.positions.menu.Close.CloseAllBySymbol"));
+            closeAllBySymbolMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.positions.menu.Close.CloseAllBySymbol"));
 
             closeAllBySymbolMenuItem.Click += new System.EventHandler(OnCloseInstrumentsClicked);
             closeAllBySymbolMenuItem.Tag = "panel.positions.menu.Close.CloseAllBySymbol";
             closeMenuItem.DropDownItems.Add(closeAllBySymbolMenuItem);
 
-            closeAllForAccountMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.positions.menu.Close.CloseAllForAccount"));
+            closeAllForAccountMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.positions.menu.Close.CloseAllForAccount"));
 
             closeAllForAccountMenuItem.Click += new System.EventHandler(OnCloseAccountsClicked);
             closeAllForAccountMenuItem.Tag = "panel.positions.menu.Close.CloseAllForAccount";
             closeMenuItem.DropDownItems.Add(closeAllForAccountMenuItem);
 
-            closeAllForGroupMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.positions.menu.Close.CloseAllForGroup"));
+            closeAllForGroupMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.positions.menu.Close.CloseAllForGroup"));
 
             closeAllForGroupMenuItem.Click += new System.EventHandler(OnCloseGroupMenuClicked);
             closeAllForGroupMenuItem.Tag = "panel.positions.menu.Close.CloseAllForGroup";
             closeMenuItem.DropDownItems.Add(closeAllForGroupMenuItem);
 
-            closeAllMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.positions.menu.Close.CloseAll"));
+            closeAllMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.positions.menu.Close.CloseAll"));
 
             closeAllMenuItem.Click += new System.EventHandler(closeAllPositions);
             closeAllMenuItem.Tag = "panel.positions.menu.Close.CloseAll";
@@ -110,7 +110,7 @@ namespace Positions
                 toolBar.Items.Add(positionsAdminMenuItem);
             }
 
-            rollbackMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.positions.menu.Rollback"));
+            rollbackMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.positions.menu.Rollback"));
 
             rollbackMenuItem.Click += new System.EventHandler(OnCloseSelectedPositions);
             rollbackMenuItem.Tag = "panel.positions.menu.Rollback";
@@ -118,81 +118,81 @@ namespace Positions
 
             rollbackMenuItem.MergeIndex = 22;
 
-            mutualMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.positions.menu.Mutual"));
+            mutualMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.positions.menu.Mutual"));
 
             mutualMenuItem.Click += new System.EventHandler(OnOpenPositionsDialogClick);
             mutualMenuItem.Tag = "panel.positions.menu.Mutual";
             toolBar.Items.Add(mutualMenuItem);
 
-            reverseMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.positions.menu.reverse"));
+            reverseMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.positions.menu.reverse"));
 
             reverseMenuItem.Tag = "panel.positions.menu.reverse";
             toolBar.Items.Add(reverseMenuItem);
 
-            reverseSelectedMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.positions.menu.reverse"));
+            reverseSelectedMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.positions.menu.reverse"));
 
             reverseSelectedMenuItem.Click += new System.EventHandler(ReversePositionItemClick);
             reverseSelectedMenuItem.Tag = "panel.positions.menu.reverse";
             reverseMenuItem.DropDownItems.Add(reverseSelectedMenuItem);
 
-            reverseAllBySymbolMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.positions.menu.reverse.reverseAllBySymbol"));
+            reverseAllBySymbolMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.positions.menu.reverse.reverseAllBySymbol"));
 
             reverseAllBySymbolMenuItem.Click += new System.EventHandler(ReverseBySymbolItemClick);
             reverseAllBySymbolMenuItem.Tag = "panel.positions.menu.reverse.reverseAllBySymbol";
             reverseMenuItem.DropDownItems.Add(reverseAllBySymbolMenuItem);
 
-            reverseAllForAccountMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.positions.menu.reverse.reverseAllForAccount"));
+            reverseAllForAccountMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.positions.menu.reverse.reverseAllForAccount"));
 
             reverseAllForAccountMenuItem.Click += new System.EventHandler(ReverseByAccountItemClick);
             reverseAllForAccountMenuItem.Tag = "panel.positions.menu.reverse.reverseAllForAccount";
             reverseMenuItem.DropDownItems.Add(reverseAllForAccountMenuItem);
 
-            reverseAllMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.positions.menu.reverse.reverseAll"));
+            reverseAllMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.positions.menu.reverse.reverseAll"));
 
             reverseAllMenuItem.Click += new System.EventHandler(ReverseAllPositionsClick);
             reverseAllMenuItem.Tag = "panel.positions.menu.reverse.reverseAll";
             reverseMenuItem.DropDownItems.Add(reverseAllMenuItem);
 
-            importPositionsMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.positions.menu.ImportPositions"));
+            importPositionsMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.positions.menu.ImportPositions"));
 
             importPositionsMenuItem.Click += new System.EventHandler(ImportPositionsClick);
             importPositionsMenuItem.Tag = "panel.positions.menu.ImportPositions";
             toolBar.Items.Add(importPositionsMenuItem);
 
-            exerciseOptionMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.positions.menu.ExerciseOption"));
+            exerciseOptionMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.positions.menu.ExerciseOption"));
 
             exerciseOptionMenuItem.Click += new System.EventHandler(ShowPositionDetailsClick);
             exerciseOptionMenuItem.Tag = "panel.positions.menu.ExerciseOption";
             toolBar.Items.Add(exerciseOptionMenuItem);
 
-            cancelExerciseOptionMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.positions.menu.CancelExerciseOption"));
+            cancelExerciseOptionMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.positions.menu.CancelExerciseOption"));
 
             cancelExerciseOptionMenuItem.Click += new System.EventHandler(CancelExerciseClick);
             cancelExerciseOptionMenuItem.Tag = "panel.positions.menu.CancelExerciseOption";
             toolBar.Items.Add(cancelExerciseOptionMenuItem);
 
-            modifyProductTypeMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.positions.menu.ModifyProductType"));
+            modifyProductTypeMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.positions.menu.ModifyProductType"));
             modifyProductTypeMenuItem.Tag = "panel.positions.menu.ModifyProductType";
             modifyProductTypeMenuItem.Click += new EventHandler(OnModifyClick);
             toolBar.Items.Add(modifyProductTypeMenuItem);
 
-            viewMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.positions.menu.View"));
+            viewMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.positions.menu.View"));
             viewMenuItem.Tag = "panel.positions.menu.View";
             toolBar.Items.Add(viewMenuItem);
 
-            showTotalsMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.positions.menu.ShowTotals"));
+            showTotalsMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.positions.menu.ShowTotals"));
             showTotalsMenuItem.Tag = "panel.positions.menu.ShowTotals";
             // The Show Totals item is wired to OnToggleAutoRefreshClick. Check that handler before
             // changing what this item toggles.
             showTotalsMenuItem.Click += new System.EventHandler(OnToggleAutoRefreshClick);
             viewMenuItem.DropDownItems.Add(showTotalsMenuItem);
 
-            showToolbarMenuItem = new System.Windows.Forms.ToolStripMenuItem(Localizer.GetString("panel.positions.menu.ShowToolbar"));
+            showToolbarMenuItem = new System.Windows.Forms.ToolStripMenuItem(Charting.Localization2.Translate("panel.positions.menu.ShowToolbar"));
             showToolbarMenuItem.Tag = "panel.positions.menu.ShowToolbar";
             showToolbarMenuItem.Click += new System.EventHandler(OnToggleToolBarClick);
             viewMenuItem.DropDownItems.Add(showToolbarMenuItem);
 
-            this.displayTradesMenuItem = new System.Windows.Forms.ToolStripMenuItem(Localizer.GetString("panel.positions.properties.DisplayTrades"));
+            this.displayTradesMenuItem = new System.Windows.Forms.ToolStripMenuItem(Charting.Localization2.Translate("panel.positions.properties.DisplayTrades"));
             this.displayTradesMenuItem.Tag = "panel.positions.properties.DisplayTrades";
             this.displayTradesMenuItem.Click += new EventHandler(OnToggleGroupingClick);
             // Availability is decided once, at build time, from the helper's result. It is not
@@ -203,10 +203,10 @@ namespace Positions
             // The separator is added once, and only when at least one of the four panel shortcuts
             // below will be added, so the toolbar never ends with a separator and nothing after
             // it. The four keys checked here must stay the same as the ones in the blocks below.
-            if (!Localizer.CheckVisible("panel.positions.showChartMI") ||
-                !Localizer.CheckVisible("panel.positions.showMDMI") ||
-                !Localizer.CheckVisible("panel.positions.showTSMI") ||
-                !Localizer.CheckVisible("panel.positions.showOEMI"))
+            if (!Localizer.IsHidden("panel.positions.showChartMI") ||
+                !Localizer.IsHidden("panel.positions.showMDMI") ||
+                !Localizer.IsHidden("panel.positions.showTSMI") ||
+                !Localizer.IsHidden("panel.positions.showOEMI"))
             {
                 toolBar.Items.Add(new ToolStripSeparator());
             }
@@ -214,33 +214,33 @@ namespace Positions
             // The item is added only when CheckVisible returns false for its key. The Tag holds
             // the panel identifier that OnPanelMenuClick passes to AccessControl.ShowHideToggle,
             // so it must not be used as a localization key like the other tags.
-            if (!Localizer.CheckVisible("panel.positions.showChartMI"))
+            if (!Localizer.IsHidden("panel.positions.showChartMI"))
             {
-                showChartMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.positions.showChartMI"));
+                showChartMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.positions.showChartMI"));
                 showChartMenuItem.Tag = "CHARTPANEL";
                 showChartMenuItem.Click += new EventHandler(OnPanelMenuClick);
                 toolBar.Items.Add(showChartMenuItem);
             }
 
-            if (!Localizer.CheckVisible("panel.positions.showMDMI"))
+            if (!Localizer.IsHidden("panel.positions.showMDMI"))
             {
-                showMarketDepthMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.positions.showMDMI"));
+                showMarketDepthMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.positions.showMDMI"));
                 showMarketDepthMenuItem.Tag = "LEVEL2PANEL";
                 showMarketDepthMenuItem.Click += new EventHandler(OnPanelMenuClick);
                 toolBar.Items.Add(showMarketDepthMenuItem);
             }
 
-            if (!Localizer.CheckVisible("panel.positions.showTSMI"))
+            if (!Localizer.IsHidden("panel.positions.showTSMI"))
             {
-                showTimeAndSalesMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.positions.showTSMI"));
+                showTimeAndSalesMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.positions.showTSMI"));
                 showTimeAndSalesMenuItem.Tag = "TRADESPANEL";
                 showTimeAndSalesMenuItem.Click += new EventHandler(OnPanelMenuClick);
                 toolBar.Items.Add(showTimeAndSalesMenuItem);
             }
 
-            if (!Localizer.CheckVisible("panel.positions.showOEMI"))
+            if (!Localizer.IsHidden("panel.positions.showOEMI"))
             {
-                showOrderEntryMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.positions.showOEMI"));
+                showOrderEntryMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.positions.showOEMI"));
                 showOrderEntryMenuItem.Tag = "NAME_ADVANCED_ORDER_ENTRY_PANEL";
                 showOrderEntryMenuItem.Click += new EventHandler(OnPanelMenuClick);
                 toolBar.Items.Add(showOrderEntryMenuItem);
@@ -260,8 +260,8 @@ namespace Positions
             this.PositionStore.MultiLink = true;
             // The toolbar doubles as the table's right-click menu, so every item added above also
             // shows up there.
-            this.PositionStore.ContextMenuStripControl = this.toolBar;
-            this.PositionStore.SetAmountSumText = SetAmountText;
+            this.PositionStore.PopupMenu = this.toolBar;
+            this.PositionStore.AmountText = SetAmountText;
             this.PositionStore.MouseDown += new System.Windows.Forms.MouseEventHandler(OnGridMouseDown);
             this.PositionStore.SelectionChanged += new System.EventHandler(OnPositionsChanged);
             this.PositionStore.RowDoubleClicked += new GridRowEventHandler(OnRowDoubleClick);
@@ -275,8 +275,8 @@ namespace Positions
             fdc[10].Visible = true;
             fdc[50].Visible = true;
             fdc[11].Visible = true;
-            fdc[0].List = new ColumnFilter(false);
-            fdc[10].List = new ColumnEditor();
+            fdc[0].CellHandler = new ColumnFilter(false);
+            fdc[10].CellHandler = new ColumnEditor();
             fdc[45].IsEditable = fdc[58].IsEditable = false;
             fdc[45].Hideable = fdc[58].Hideable = true;
 

@@ -55,7 +55,7 @@ namespace Positions
                                 liAdvancedButton.Enabled = false;
 
                         }
-                        vertScrollbar.ScrollerVisible = false;
+                        vertScrollbar.AutoScroll = false;
                         return;
                     }
 
@@ -63,8 +63,8 @@ namespace Positions
                     // close-positions kill switch is off, and at least one position exists. When
                     // this is false, every "has" flag stays false, so the profit and order-reason
                     // buttons all end up disabled.
-                    bool hasDataForToolBar = AppContext.AppSession().AccountData.IsGroupAllowed("FUNCTION_TRADING") &&
-                        !FeatureToggles.FeatureFlags.IsFunctionEnabled("FUNCTION_CLOSE_POSITIONS_DISABLE", null) &&
+                    bool hasDataForToolBar = AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_TRADING") &&
+                        !FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", null) &&
                         PositionStore.positionsMap.Count > 0;
 
                     bool canCloseAll;
@@ -175,18 +175,18 @@ namespace Positions
                     // Only the first row of sortedPos is used. It names the instrument in the
                     // three "for instrument" captions and is the single entry in poss. If that row
                     // is not a PositionRow, poss stays empty.
-                    if (PositionStore.sortedPos.Count > 0)
+                    if (PositionStore.Rows.Count > 0)
                     {
                         // sortedPos holds the sorted TableRows; their items are the position rows.
-                        ArrayList list = new ArrayList(PositionStore.sortedPos.ConvertAll(r => r.Item));
+                        ArrayList list = new ArrayList(PositionStore.Rows.ConvertAll(r => r.Item));
                         if (list[0] is PositionRow)
                         {
                             IPosition pos = (list[0] as PositionRow).Position;
                             poss.Add(pos);
                             string instrument = pos.GetInstrument().DisplayName;
-                            closeForInstrumentToolStripButton.Text = Localizer.GetString("panels.positions.buttons.closeForInstrument") + " " + instrument;
-                            reverseForInstrumentToolStripButton.Text = Localizer.GetString("panels.positions.buttons.reverseForInstrument") + " " + instrument;
-                            clxForInstrumentToolStripButton.Text = Localizer.GetString("panels.positions.buttons.clxForInstrument") + " " + instrument;
+                            closeForInstrumentToolStripButton.Text = Charting.Localization2.Translate("panels.positions.buttons.closeForInstrument") + " " + instrument;
+                            reverseForInstrumentToolStripButton.Text = Charting.Localization2.Translate("panels.positions.buttons.reverseForInstrument") + " " + instrument;
+                            clxForInstrumentToolStripButton.Text = Charting.Localization2.Translate("panels.positions.buttons.clxForInstrument") + " " + instrument;
                         }
                     }
                     // The reverse-all button is re-evaluated only while its menu item is checked
@@ -196,7 +196,7 @@ namespace Positions
                     {
                         IPosition[] positions = GetPendingClosePositions().Where(pos => !pos.HasGroup()).ToArray();
                         reverseAllToolStripButton.Enabled = positions.Length > 0 && AccountFilterEvaluator
-                                                                                          .IsInstrumentForTrading(positions, false).isActive;
+                                                                                          .CanReversePositions(positions, false).isActive;
                     }
                     closeAllToolStripButton.Enabled = canCloseAll;
                     clxAllToolStripButton.Enabled = canClxAll;
@@ -210,11 +210,11 @@ namespace Positions
                     // non-empty but its first row is not a PositionRow, poss is empty, and the
                     // IndexOutOfRange exception is caught by the outer catch. The remaining
                     // buttons then stay unchanged.
-                    clxForInstrumentToolStripButton.Enabled = PositionStore.sortedPos.Count > 0 && AccountFilterEvaluator.CheckInstrumentAccess(poss[0].GetInstrument(), null).IsAllowed;
-                    closeForInstrumentToolStripButton.Enabled = PositionStore.sortedPos.Count > 0 && AccountFilterEvaluator.CheckInstrumentAccess(poss[0].GetInstrument(), null).IsAllowed;
-                    reverseForInstrumentToolStripButton.Enabled = PositionStore.sortedPos.Count > 0 && AccountFilterEvaluator.IsPositionAllowed(poss[0], true, false).isActive;
-                    reverseSelectedToolStripButton.Enabled = PositionStore.sortedPos.Count > 0 && AccountFilterEvaluator.IsInstrumentForTrading(poss.ToArray(), false).isActive;
-                    closeSelectedToolStripButton.Enabled = PositionStore.sortedPos.Count > 0 && AccountFilterEvaluator.CanClosePositions(poss.ToArray(), true).IsAllowed;
+                    clxForInstrumentToolStripButton.Enabled = PositionStore.Rows.Count > 0 && AccountFilterEvaluator.CheckInstrumentAccess(poss[0].GetInstrument(), null).IsAllowed;
+                    closeForInstrumentToolStripButton.Enabled = PositionStore.Rows.Count > 0 && AccountFilterEvaluator.CheckInstrumentAccess(poss[0].GetInstrument(), null).IsAllowed;
+                    reverseForInstrumentToolStripButton.Enabled = PositionStore.Rows.Count > 0 && AccountFilterEvaluator.CanReverse(poss[0], true, false).TradingAllowed;
+                    reverseSelectedToolStripButton.Enabled = PositionStore.Rows.Count > 0 && AccountFilterEvaluator.CanReversePositions(poss.ToArray(), false).isActive;
+                    closeSelectedToolStripButton.Enabled = PositionStore.Rows.Count > 0 && AccountFilterEvaluator.CanClosePositions(poss.ToArray(), true).IsAllowed;
                     string message;
                     // The validation message is discarded. Only the boolean result drives the
                     // button.
@@ -238,7 +238,7 @@ namespace Positions
 
                     // At this point the static mode has already returned, so this always shows the
                     // scroller.
-                    vertScrollbar.ScrollerVisible = !Utils.IsStaticVertion();
+                    vertScrollbar.AutoScroll = !Utils.IsStaticVertion();
                     tableLayoutPanel.Refresh();
                 }
             }
@@ -303,7 +303,7 @@ namespace Positions
             if (pos == null ||
                 pos.GetInstrument() == null ||
                 pos.getPortfolio() == null ||
-                AccountFilterEvaluator.IsInstrumentForTrading(new IPosition[] { pos }, false).isActive)
+                AccountFilterEvaluator.CanReversePositions(new IPosition[] { pos }, false).isActive)
                 return true;
 
             return false;
@@ -396,7 +396,7 @@ namespace Positions
             if (menuStrip != null)
             {
                 AddMenuItem(breakevenStripMenuItem);
-                breakevenStripMenuItem.Text = Localizer.GetString("panels.positions.buttons.breakeven");
+                breakevenStripMenuItem.Text = Charting.Localization2.Translate("panels.positions.buttons.breakeven");
                 breakevenStripMenuItem.Tag = "panels.positions.buttons.breakeven";
 
                 // The item is set to false before being wired and then to true after. This forces
@@ -404,7 +404,7 @@ namespace Positions
                 // visible even if the item arrived already checked.
                 closeAllStripMenuItem.Checked = false;
                 AddMenuItem(closeAllStripMenuItem);
-                closeAllStripMenuItem.Text = Localizer.GetString("panels.positions.buttons.closeAll");
+                closeAllStripMenuItem.Text = Charting.Localization2.Translate("panels.positions.buttons.closeAll");
                 closeAllStripMenuItem.Tag = "panels.positions.buttons.closeAll";
                 // Items set to Checked after AddMenuItem fire the handler, which shows their
                 // button and refreshes. Unchecked items leave their buttons hidden as
@@ -413,52 +413,52 @@ namespace Positions
                 closeAllStripMenuItem.Checked = true;
 
                 AddMenuItem(clxAllStripMenuItem);
-                clxAllStripMenuItem.Text = Localizer.GetString("panels.positions.buttons.clxAll");
+                clxAllStripMenuItem.Text = Charting.Localization2.Translate("panels.positions.buttons.clxAll");
                 clxAllStripMenuItem.Tag = "panels.positions.buttons.clxAll";
                 clxAllStripMenuItem.Checked = true;
 
                 AddMenuItem(reverseAllStripMenuItem);
-                reverseAllStripMenuItem.Text = Localizer.GetString("panels.positions.buttons.reverseAll");
+                reverseAllStripMenuItem.Text = Charting.Localization2.Translate("panels.positions.buttons.reverseAll");
                 reverseAllStripMenuItem.Tag = "panels.positions.buttons.reverseAll";
 
                 AddMenuItem(closeNegativeStripMenuItem);
-                closeNegativeStripMenuItem.Text = Localizer.GetString("panels.positions.buttons.closeNegative");
+                closeNegativeStripMenuItem.Text = Charting.Localization2.Translate("panels.positions.buttons.closeNegative");
                 closeNegativeStripMenuItem.Tag = "panels.positions.buttons.closeNegative";
                 closeNegativeStripMenuItem.Checked = true;
 
                 AddMenuItem(closePositiveStripMenuItem);
-                closePositiveStripMenuItem.Text = Localizer.GetString("panels.positions.buttons.closePositive");
+                closePositiveStripMenuItem.Text = Charting.Localization2.Translate("panels.positions.buttons.closePositive");
                 closePositiveStripMenuItem.Tag = "panels.positions.buttons.closePositive";
                 closePositiveStripMenuItem.Checked = true;
 
                 AddMenuItem(closeLongStripMenuItem);
-                closeLongStripMenuItem.Text = Localizer.GetString("panels.positions.buttons.closeLong");
+                closeLongStripMenuItem.Text = Charting.Localization2.Translate("panels.positions.buttons.closeLong");
                 closeLongStripMenuItem.Tag = "panels.positions.buttons.closeLong";
 
                 AddMenuItem(closeShortStripMenuItem);
-                closeShortStripMenuItem.Text = Localizer.GetString("panels.positions.buttons.closeShort");
+                closeShortStripMenuItem.Text = Charting.Localization2.Translate("panels.positions.buttons.closeShort");
                 closeShortStripMenuItem.Tag = "panels.positions.buttons.closeShort";
 
                 AddMenuItem(closeForInstrumentStripMenuItem);
-                closeForInstrumentStripMenuItem.Text = Localizer.GetString("panels.positions.buttons.closeForInstrument");
+                closeForInstrumentStripMenuItem.Text = Charting.Localization2.Translate("panels.positions.buttons.closeForInstrument");
                 closeForInstrumentStripMenuItem.Tag = "panels.positions.buttons.closeForInstrument";
 
                 AddMenuItem(closeSelectedStripMenuItem);
-                closeSelectedStripMenuItem.Text = Localizer.GetString("panels.positions.buttons.closeSelected");
+                closeSelectedStripMenuItem.Text = Charting.Localization2.Translate("panels.positions.buttons.closeSelected");
                 closeSelectedStripMenuItem.Tag = "panels.positions.buttons.closeSelected";
                 closeSelectedStripMenuItem.Checked = true;
 
                 AddMenuItem(reverseForInstrumentStripMenuItem);
-                reverseForInstrumentStripMenuItem.Text = Localizer.GetString("panels.positions.buttons.reverseForInstrument");
+                reverseForInstrumentStripMenuItem.Text = Charting.Localization2.Translate("panels.positions.buttons.reverseForInstrument");
                 reverseForInstrumentStripMenuItem.Tag = "panels.positions.buttons.reverseForInstrument";
 
                 AddMenuItem(reverseSelectedStripMenuItem);
-                reverseSelectedStripMenuItem.Text = Localizer.GetString("panels.positions.buttons.reverseSelected");
+                reverseSelectedStripMenuItem.Text = Charting.Localization2.Translate("panels.positions.buttons.reverseSelected");
                 reverseSelectedStripMenuItem.Tag = "panels.positions.buttons.reverseSelected";
                 reverseSelectedStripMenuItem.Checked = true;
 
                 AddMenuItem(clxForInstrumentStripMenuItem);
-                clxForInstrumentStripMenuItem.Text = Localizer.GetString("panels.positions.buttons.clxForInstrument");
+                clxForInstrumentStripMenuItem.Text = Charting.Localization2.Translate("panels.positions.buttons.clxForInstrument");
                 clxForInstrumentStripMenuItem.Tag = "panels.positions.buttons.clxForInstrument";
                 UpdateButtonStates();
             }
@@ -469,80 +469,80 @@ namespace Positions
             if (tableLayoutPanel != null)
             {
                 ConfigureButton(breakevenSelectedToolStripButton);
-                breakevenSelectedToolStripButton.Text = Localizer.GetString("panels.positions.buttons.breakeven");
-                breakevenSelectedToolStripButton.Tooltip = Localizer.GetString("panels.positions.buttons.breakeven.tooltip");
+                breakevenSelectedToolStripButton.Text = Charting.Localization2.Translate("panels.positions.buttons.breakeven");
+                breakevenSelectedToolStripButton.Tooltip = Charting.Localization2.Translate("panels.positions.buttons.breakeven.tooltip");
                 breakevenSelectedToolStripButton.Click += new EventHandler(OnBreakevenClick);
                 breakevenSelectedToolStripButton.AutoSize = true;
 
                 ConfigureButton(closeAllToolStripButton);
-                closeAllToolStripButton.Text = Localizer.GetString("panels.positions.buttons.closeAll");
-                closeAllToolStripButton.Tooltip = Localizer.GetString("panels.positions.buttons.closeAll.tooltip");
+                closeAllToolStripButton.Text = Charting.Localization2.Translate("panels.positions.buttons.closeAll");
+                closeAllToolStripButton.Tooltip = Charting.Localization2.Translate("panels.positions.buttons.closeAll.tooltip");
                 closeAllToolStripButton.Click += new EventHandler(OnCloseAllClick);
                 closeAllToolStripButton.AutoSize = true;
 
                 ConfigureButton(clxAllToolStripButton);
-                clxAllToolStripButton.Text = Localizer.GetString("panels.positions.buttons.clxAll");
-                clxAllToolStripButton.Tooltip = Localizer.GetString("panels.positions.buttons.clxAll.tooltip");
+                clxAllToolStripButton.Text = Charting.Localization2.Translate("panels.positions.buttons.clxAll");
+                clxAllToolStripButton.Tooltip = Charting.Localization2.Translate("panels.positions.buttons.clxAll.tooltip");
                 clxAllToolStripButton.Click += new EventHandler(OnClxAllClick);
                 clxAllToolStripButton.AutoSize = true;
 
                 ConfigureButton(reverseAllToolStripButton);
-                reverseAllToolStripButton.Text = Localizer.GetString("panels.positions.buttons.reverseAll");
-                reverseAllToolStripButton.Tooltip = Localizer.GetString("panels.positions.buttons.reverseAll.tooltip");
+                reverseAllToolStripButton.Text = Charting.Localization2.Translate("panels.positions.buttons.reverseAll");
+                reverseAllToolStripButton.Tooltip = Charting.Localization2.Translate("panels.positions.buttons.reverseAll.tooltip");
                 reverseAllToolStripButton.Click += new EventHandler(ReverseAllPositionsClick);
                 reverseAllToolStripButton.AutoSize = true;
 
                 ConfigureButton(closeNegativeToolStripButton);
-                closeNegativeToolStripButton.Text = Localizer.GetString("panels.positions.buttons.closeNegative");
-                closeNegativeToolStripButton.Tooltip = Localizer.GetString("panels.positions.buttons.closeNegative.tooltip");
+                closeNegativeToolStripButton.Text = Charting.Localization2.Translate("panels.positions.buttons.closeNegative");
+                closeNegativeToolStripButton.Tooltip = Charting.Localization2.Translate("panels.positions.buttons.closeNegative.tooltip");
                 closeNegativeToolStripButton.Click += new EventHandler(OnCloseNegativeClick);
                 closeNegativeToolStripButton.AutoSize = true;
 
                 ConfigureButton(closePositiveToolStripButton);
-                closePositiveToolStripButton.Text = Localizer.GetString("panels.positions.buttons.closePositive");
-                closePositiveToolStripButton.Tooltip = Localizer.GetString("panels.positions.buttons.closePositive.tooltip");
+                closePositiveToolStripButton.Text = Charting.Localization2.Translate("panels.positions.buttons.closePositive");
+                closePositiveToolStripButton.Tooltip = Charting.Localization2.Translate("panels.positions.buttons.closePositive.tooltip");
                 closePositiveToolStripButton.Click += new EventHandler(OnClosePositiveClick);
                 closePositiveToolStripButton.AutoSize = true;
 
                 ConfigureButton(closeLongToolStripButton);
-                closeLongToolStripButton.Text = Localizer.GetString("panels.positions.buttons.closeLong");
-                closeLongToolStripButton.Tooltip = Localizer.GetString("panels.positions.buttons.closeLong.tooltip");
+                closeLongToolStripButton.Text = Charting.Localization2.Translate("panels.positions.buttons.closeLong");
+                closeLongToolStripButton.Tooltip = Charting.Localization2.Translate("panels.positions.buttons.closeLong.tooltip");
                 closeLongToolStripButton.Click += new EventHandler(OnCloseLongClick);
                 closeLongToolStripButton.AutoSize = true;
 
                 ConfigureButton(closeShortToolStripButton);
-                closeShortToolStripButton.Text = Localizer.GetString("panels.positions.buttons.closeShort");
-                closeShortToolStripButton.Tooltip = Localizer.GetString("panels.positions.buttons.closeShort.tooltip");
+                closeShortToolStripButton.Text = Charting.Localization2.Translate("panels.positions.buttons.closeShort");
+                closeShortToolStripButton.Tooltip = Charting.Localization2.Translate("panels.positions.buttons.closeShort.tooltip");
                 closeShortToolStripButton.Click += new EventHandler(OnCloseShortClick);
                 closeShortToolStripButton.AutoSize = true;
 
                 ConfigureButton(closeForInstrumentToolStripButton);
-                closeForInstrumentToolStripButton.Text = Localizer.GetString("panels.positions.buttons.closeForInstrument");
-                closeForInstrumentToolStripButton.Tooltip = Localizer.GetString("panels.positions.buttons.closeForInstrument.tooltip");
+                closeForInstrumentToolStripButton.Text = Charting.Localization2.Translate("panels.positions.buttons.closeForInstrument");
+                closeForInstrumentToolStripButton.Tooltip = Charting.Localization2.Translate("panels.positions.buttons.closeForInstrument.tooltip");
                 closeForInstrumentToolStripButton.Click += new EventHandler(OnCloseForInstrumentClick);
                 closeForInstrumentToolStripButton.AutoSize = true;
 
                 ConfigureButton(closeSelectedToolStripButton);
-                closeSelectedToolStripButton.Text = Localizer.GetString("panels.positions.buttons.closeSelected");
-                closeSelectedToolStripButton.Tooltip = Localizer.GetString("panels.positions.buttons.closeSelected.tooltip");
+                closeSelectedToolStripButton.Text = Charting.Localization2.Translate("panels.positions.buttons.closeSelected");
+                closeSelectedToolStripButton.Tooltip = Charting.Localization2.Translate("panels.positions.buttons.closeSelected.tooltip");
                 closeSelectedToolStripButton.Click += new EventHandler(OnCloseSelectedClick);
                 closeSelectedToolStripButton.AutoSize = true;
 
                 ConfigureButton(reverseForInstrumentToolStripButton);
-                reverseForInstrumentToolStripButton.Text = Localizer.GetString("panels.positions.buttons.reverseForInstrument");
-                reverseForInstrumentToolStripButton.Tooltip = Localizer.GetString("panels.positions.buttons.reverseForInstrument.tooltip");
+                reverseForInstrumentToolStripButton.Text = Charting.Localization2.Translate("panels.positions.buttons.reverseForInstrument");
+                reverseForInstrumentToolStripButton.Tooltip = Charting.Localization2.Translate("panels.positions.buttons.reverseForInstrument.tooltip");
                 reverseForInstrumentToolStripButton.Click += new EventHandler(ReverseBySymbolItemClick);
                 reverseForInstrumentToolStripButton.AutoSize = true;
 
                 ConfigureButton(reverseSelectedToolStripButton);
-                reverseSelectedToolStripButton.Text = Localizer.GetString("panels.positions.buttons.reverseSelected");
-                reverseSelectedToolStripButton.Tooltip = Localizer.GetString("panels.positions.buttons.reverseSelected.tooltip");
+                reverseSelectedToolStripButton.Text = Charting.Localization2.Translate("panels.positions.buttons.reverseSelected");
+                reverseSelectedToolStripButton.Tooltip = Charting.Localization2.Translate("panels.positions.buttons.reverseSelected.tooltip");
                 reverseSelectedToolStripButton.Click += new EventHandler(ReversePositionItemClick);
                 reverseSelectedToolStripButton.AutoSize = true;
 
                 ConfigureButton(clxForInstrumentToolStripButton);
-                clxForInstrumentToolStripButton.Text = Localizer.GetString("panels.positions.buttons.clxForInstrument");
-                clxForInstrumentToolStripButton.Tooltip = Localizer.GetString("panels.positions.buttons.clxForInstrument.tooltip");
+                clxForInstrumentToolStripButton.Text = Charting.Localization2.Translate("panels.positions.buttons.clxForInstrument");
+                clxForInstrumentToolStripButton.Tooltip = Charting.Localization2.Translate("panels.positions.buttons.clxForInstrument.tooltip");
                 clxForInstrumentToolStripButton.Click += new EventHandler(OnClxForInstrumentClick);
                 clxForInstrumentToolStripButton.AutoSize = true;
 
@@ -585,7 +585,7 @@ namespace Positions
             // request.
             if (PositionStore != null)
             {
-                ArrayList list = new ArrayList(PositionStore.sortedPos.ConvertAll(r => r.Item));
+                ArrayList list = new ArrayList(PositionStore.Rows.ConvertAll(r => r.Item));
                 if (list.Count > 0)
                 {
                     List<string> positionIds = new List<string>();
@@ -622,7 +622,7 @@ namespace Positions
         {
             if (PositionStore != null)
             {
-                ArrayList list = new ArrayList(PositionStore.sortedPos.ConvertAll(r => r.Item));
+                ArrayList list = new ArrayList(PositionStore.Rows.ConvertAll(r => r.Item));
                 if (list.Count > 0 && list[0] is PositionRow)
                 {
                     ClosePositionsByMode(PositionCloseAction.CLOSE_SELECTED, (list[0] as PositionRow).Position.GetInstrument(), null, needCancelOrders, GetSelectedPositions(), GetPendingClosePositions(), PlacedFrom.POSITIONS_PANEL_HOT_BTN, null);

@@ -188,7 +188,7 @@ namespace Positions
 
                 // With both of these functions, the id list is narrowed by the account filter
                 // before anything is closed.
-                if (AppContext.AppSession().AccountData.HasFunction("FUNCTION_PHONEDEALER") &&
+                if (AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_PHONEDEALER") &&
                     AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_USERSADMIN"))
                     positionIds = AccountFilter.FilterAccessibleItems(positionIds);
 
@@ -415,7 +415,7 @@ namespace Positions
                 // Images in custom columns
                 foreach (var column in PositionStore.Rows)
                 {
-                    var row = column.CellMap;
+                    var row = column.Cells;
                     // Buttons in cells 45 and 58 get the same remove icons, so both follow the
                     // theme.
                     row[45, true].Button.Image = row[58, true].Button.Image = theme.GetBitmap("common_icons.16x16_icon_remove_default.png");
@@ -436,7 +436,7 @@ namespace Positions
         {
             // Clearing the active panel first keeps order actions from reaching a panel being
             // destroyed.
-            OrderActionService.Instance.ActivePanel = null;
+            OrderActionService.Instance.Owner = null;
 
             if (PositionStore != null)
             {
@@ -531,7 +531,7 @@ namespace Positions
         /// </summary>
         private void OnRowDoubleClick(QuickTable table, TableRow row)
         {
-            if (Resources.Localizer.IsKeyDisabled("panel.positions.doubleClickAvailability")) return;
+            if (Resources.Localizer.IsHidden("panel.positions.doubleClickAvailability")) return;
             if (Utils.IsTradingLocked()) return;
 
             // Double click closes only the first selected row's position, and only when the
@@ -553,12 +553,10 @@ namespace Positions
                         AdvancedMessageBox.ShowErrorDialog(q.Message, null);
                         break;
                     case IsAllowedResponceReason.IATradingHaltedInTheTradingSessionwide:
-                        AdvancedMessageBox.ShowErrorDialog(Resources.Localizer.
-                            GetString("panel.positions.closingdisabledbytradinghalted"), null);
+                        AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("panel.positions.closingdisabledbytradinghalted"), null);
                         break;
                     default:
-                        AdvancedMessageBox.ShowErrorDialog(Resources.Localizer.
-                            GetString("panel.positions.closingdisabled"), null);
+                        AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("panel.positions.closingdisabled"), null);
                         break;
                 }
             }

@@ -57,10 +57,10 @@ namespace Positions
 
         protected virtual List<IPosition> GetPositionList()
         {
-            var res = FeatureToggles.FeatureFlags.GetPositionsCache().GetPositions();
+            var res = FeatureToggles.FeatureFlags.GetTradingCache().GetPositions();
 
-            res.AddRange(FeatureToggles.FeatureFlags.GetPositionsCache().GetCompetitionPositions());
-            res.AddRange(FeatureToggles.FeatureFlags.GetPositionsCache().GetWatchlistPositions());
+            res.AddRange(FeatureToggles.FeatureFlags.GetTradingCache().GetCompetitionPositions());
+            res.AddRange(FeatureToggles.FeatureFlags.GetTradingCache().GetWatchlistPositions());
             return res;
         }
 
@@ -88,7 +88,7 @@ namespace Positions
                 // transactional position through the visibility check.
                 if (((BasePosition)position).GetPosAmount() != 0)
                 {
-                    TableRow row = PositionStore.AddRow(CreatePositionItem(position, FeatureToggles.CurrentSessionSettings));
+                    TableRow row = PositionStore.GetOrCreateRow(CreatePositionItem(position, FeatureToggles.CurrentSessionSettings));
                     ApplyPositionTags(row, position);
                     BuildPositionRow(row);
                 }
@@ -145,7 +145,7 @@ namespace Positions
         {
             bool useAccountCurrency = true;
             Asset defaultAssetBalance = null;
-            PositionRow totalRow = PositionStore.TotalItem as PositionRow;
+            PositionRow totalRow = PositionStore.Data as PositionRow;
 
             // Проверяем, все ли видимые ряды относятся к одной и той же валюте
             var visibleItems = PositionStore.UnorderedRows.ToList()
@@ -155,7 +155,7 @@ namespace Positions
 
             foreach (TableRow totalItem in visibleItems)
             {
-                if (totalItem._Row is PositionRow item)
+                if (totalItem.Item is PositionRow item)
                 {
                     visiblePositionsItems.Add(item);
 
@@ -176,7 +176,7 @@ namespace Positions
                             useAccountCurrency = false;
                             // Visible rows with mixed account currencies make the total fall back
                             // to the base currency.
-                            defaultAssetBalance = Core.AccountData.DCache.GetBaseCurrency();
+                            defaultAssetBalance = Core.AccountData.DCache.GetBaseAsset();
                         }
                     }
                 }
@@ -509,7 +509,7 @@ namespace Positions
                 if (Utils.IsShowCommonMessage && showDialogForAccepted)
                 {
                     // The success text goes through ShowErrorDialog.
-                    AdvancedMessageBox.ShowErrorDialog(Localizer.GetString("Positions was closed successfully"), null);
+                    AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("Positions was closed successfully"), null);
                 }
             }
             catch (Exception ex)
@@ -556,7 +556,7 @@ namespace Positions
         {
             // Multi-close at market is skipped entirely when the FIFO positions function is
             // enabled.
-            if (FeatureToggles.FeatureFlags.IsFunctionEnabled("FUNCTION_FIFO_POSITIONS"))
+            if (FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_FIFO_POSITIONS"))
             {
                 return;
             }
@@ -648,7 +648,7 @@ namespace Positions
         {
             foreach (IPosition position in positions)
             {
-                AdvancedOrderEntry orderEntry = (AccessControl.Instance.OpenAdvancedOrderEntry(true, true, false, Screen.FromControl(this), ((BasePosition)position).Instrument?.InstrumentDescription, false) as AdvancedOrderEntryPanel)?.OrderEntryControl;
+                AdvancedOrderEntry orderEntry = (AccessControl.Instance.OpenOrderEntry(true, true, false, Screen.FromControl(this), ((BasePosition)position).Instrument?.InstrumentDescription, false) as AdvancedOrderEntryPanel)?.OrderEntryControl;
                 if (orderEntry == null)
                 {
                     // If one order entry form fails to open, the remaining positions get no form
@@ -680,7 +680,7 @@ namespace Positions
                 {
                     case IsAllowedResponceReason.TradingHalted:
                         {
-                            AdvancedMessageBox.ShowErrorDialog(Localizer.GetString("panel.positions.closingdisabledbytradinghalted"), null);
+                            AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("panel.positions.closingdisabledbytradinghalted"), null);
                             return;
                         }
                     case IsAllowedResponceReason.ReasonCodeSort:
@@ -689,18 +689,18 @@ namespace Positions
                         {
                             // These reasons carry their own message text, so it is shown as a
                             // warning rather than the generic refusal.
-                            AdvancedMessageBox.ShowWithFocus(isAllowedResp.Message, Localizer.GetString("property.Warning"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
+                            AdvancedMessageBox.ShowWithFocus(isAllowedResp.Message, Charting.Localization2.Translate("property.Warning"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
                             return;
                         }
                     default:
                         {
-                            AdvancedMessageBox.ShowErrorDialog(Localizer.GetString("panel.positions.closingdisabled"), null);
+                            AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("panel.positions.closingdisabled"), null);
                             return;
                         }
                 }
             }
 
-            AdvancedMessageBox.ShowErrorDialog(Localizer.GetString("panel.positions.closingdisabled"), null);
+            AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("panel.positions.closingdisabled"), null);
         }
 
         private List<LorbeVik.Cache.Instruments.InstrumentDescription> GetSelectedInstruments()
@@ -778,7 +778,7 @@ namespace Positions
 
             for (int i = 0; i < PositionStore.UnorderedRows.Count; i++)
             {
-                PositionRow row = PositionStore.UnorderedRows[i]._Row as PositionRow;
+                PositionRow row = PositionStore.UnorderedRows[i].Item as PositionRow;
                 // Collects only rows whose UNP checkbox column is enabled and whose cell is
                 // ticked.
                 if (row != null && row.CheckBoxUNP && row.UnpCell.IsChecked)

@@ -39,7 +39,7 @@ namespace Positions
 			// Zero selected rows also take this branch and show a count of 0.
 			if (positionsCount != 1)
 			{
-				return Localizer.GetString("panel.positions.menu.CloseSelected") + " " + Localizer.GetString("panel.positions.menu.SelectedPositions") + " [" + positionsCount + "]";
+				return Charting.Localization2.Translate("panel.positions.menu.CloseSelected") + " " + Charting.Localization2.Translate("panel.positions.menu.SelectedPositions") + " [" + positionsCount + "]";
 			}
 			// The account suffix is built before the FIFO check but is used only in the
 			// market-close text.
@@ -52,12 +52,12 @@ namespace Positions
 					((TradePosition)position.Position).GetInstrument().DisplayName
 				}, null);
 			}
-			return string.Format(Localizer.GetString("panel.positions.menu.CloseByMkt"), ((TradePosition)position.Position).GetOrderType()) + text;
+			return string.Format(Charting.Localization2.Translate("panel.positions.menu.CloseByMkt"), ((TradePosition)position.Position).GetOrderType()) + text;
 		}
 
 		private string BuildCloseByOeText(PositionRow position)
 		{
-			return string.Format(Localizer.GetString("panel.positions.menu.CloseByOE"), ((TradePosition)position.Position).GetOrderType()) + this.BuildInAccountSuffix(position);
+			return string.Format(Charting.Localization2.Translate("panel.positions.menu.CloseByOE"), ((TradePosition)position.Position).GetOrderType()) + this.BuildInAccountSuffix(position);
 		}
 
 		private string BuildInAccountSuffix(PositionRow position)
@@ -66,7 +66,7 @@ namespace Positions
 			{
 				return string.Empty;
 			}
-			return " " + Localizer.GetString("panel.positions.menu.InAccount") + " " + ((TradePosition)position.Position).GetAccount()?.ToString();
+			return " " + Charting.Localization2.Translate("panel.positions.menu.InAccount") + " " + ((TradePosition)position.Position).GetAccount()?.ToString();
 		}
 
 		public AccountCheckResult ValidateSelection()
@@ -123,7 +123,7 @@ namespace Positions
 			catch
 			{
 			}
-			if (flag || !AppContext.AppSession().FeatureFlags.HasFunction("FUNCTION_TRADING") || !FeatureToggles.FeatureFlags.HasFunction("FUNCTION_POSITIONSADMIN"))
+			if (flag || !AppContext.AppSession().FeatureFlags.IsFunctionAllowed("FUNCTION_TRADING") || !FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_POSITIONSADMIN"))
 			{
 				return;
 			}
@@ -171,9 +171,9 @@ namespace Positions
 		{
 			// With single-account linking active, anything other than exactly one account clears
 			// the account filter instead of applying a partial one.
-			if (FeatureToggles.IsSingleAccountLinking() && ActionGate.IsActive() && accounts.Count != 1)
+			if (FeatureToggles.IsSingleAccountLinking() && ActionGate.IsEnabled() && accounts.Count != 1)
 			{
-				PositionStore.ApplyAccountFilters(null, false, true);
+				PositionStore.ApplyFilter(null, false, true);
 				return;
 			}
 			base.AccountLinking_In(accounts, app);
@@ -182,7 +182,7 @@ namespace Positions
 			// null list is applied and clears it.
 			if (list == null || list.Count > 0)
 			{
-				PositionStore.ApplyAccountFilters(list, false, true);
+				PositionStore.ApplyFilter(list, false, true);
 			}
 			this.IsInitialLoad = true;
 		}
@@ -235,14 +235,14 @@ namespace Positions
 				10030
 			}))
 			{
-				message = Localizer.GetString("panel.positions.breakeven.routeOrderType");
+				message = Charting.Localization2.Translate("panel.positions.breakeven.routeOrderType");
 				return false;
 			}
 			// Break-even moves the existing stop-loss, so a position without one cannot proceed to
 			// the modification check below.
 			if (row.Position.GetStopLossOrder() == null)
 			{
-				message = Localizer.GetString("panel.positions.breakeven.slOrderIsNotExists");
+				message = Charting.Localization2.Translate("panel.positions.breakeven.slOrderIsNotExists");
 				return false;
 			}
 			ValidationResult showMessage = AccountFilterEvaluator.CheckOrderModify(row.Position.GetStopLossOrder());
@@ -254,7 +254,7 @@ namespace Positions
 			// The price check runs only when the caller asks for it.
 			if (checkPrice && !Utils.IsPriceValidForOrder(row.Position))
 			{
-				message = Localizer.GetString("breakeven.slModificationPriceWarning");
+				message = Charting.Localization2.Translate("breakeven.slModificationPriceWarning");
 				return false;
 			}
 			OptionExerciseStatus? num = row.Position.OptionExerciseStatus;
@@ -291,7 +291,7 @@ namespace Positions
 			string message;
 			if (!TryValidateSingleSelection(out message, true))
 			{
-				AdvancedMessageBox.ShowWithFocus(message, Localizer.GetString("panel.positions.menu.Breakeven"), MessageBoxButtons.OK, com.TalnoNor.Trading.controls.element.AdvancedMessageBoxIcon.Warning);
+				AdvancedMessageBox.ShowWithFocus(message, Charting.Localization2.Translate("panel.positions.menu.Breakeven"), MessageBoxButtons.OK, com.TalnoNor.Trading.controls.element.AdvancedMessageBoxIcon.Warning);
 				return;
 			}
 			this.ModifyPositions(true, false, false, false, true, 0.0, PlacedFrom.POSITIONS_PANEL_CONTEXT_MENU, null);
@@ -299,7 +299,7 @@ namespace Positions
 
 		public static bool CanClosePosition(IPosition p)
 		{
-			return !AppContext.AppSession().FeatureFlags.IsFunctionEnabled("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && !Localizer.IsScreenDisabled("screen.closePosition.title") && !Utils.IsReadOnlyMode && AccountFilterEvaluator.CheckPositionClose(p, false, true).IsAllowed;
+			return !AppContext.AppSession().FeatureFlags.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && !Localizer.IsHidden("screen.closePosition.title") && !Utils.IsReadOnlyMode && AccountFilterEvaluator.CheckPositionClose(p, false, true).IsAllowed;
 		}
 
 		private void ModifyPositions(bool isSLselected, bool isTPselected, bool isProductTypeQtySelected, bool isByGroup, bool isQuickSLTP, double offset, PlacedFrom inModifyFromScreen, string focusControl = null)
@@ -372,12 +372,12 @@ namespace Positions
 						CanClose = PositionsPanel.CanClosePosition(row2.Position),
 						Owner = this,
 						Offset = offset,
-						IsByGroup = isByGroup,
+						ByGroup = isByGroup,
 						SltpSelection = new SltpSelection(isQuickSLTP, isSLselected, isTPselected),
 						CheckQuantity = false,
 						PlacedFrom = inModifyFromScreen2,
 						FocusControl = focusControl,
-						IsProductTypeQty = isProductTypeQtySelected
+						ProductTypeQtySelected = isProductTypeQtySelected
 					});
 				}
 			}
@@ -470,14 +470,14 @@ namespace Positions
 			// The dialog is not opened while disconnected, since the close could not be sent.
 			if (AppContext.AppSession().GetConnectionStatus().IsDisconnected())
 			{
-				AdvancedMessageBox.ShowErrorDialog(Localizer.GetString("general.messageBox.Function is not allowed in disconnected mode!"), null);
+				AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("general.messageBox.Function is not allowed in disconnected mode!"), null);
 				return;
 			}
 			TradePosition tradePosition = (TradePosition)position;
 			ActionDispatcher.Dispatch(new PositionActionArgs
 			{
 				CanClose = true,
-				CanModify = AccountFilterEvaluator.CheckPositionModify(position).IsAllowed && !Localizer.IsScreenDisabled("screen.modifyOrder.modifyPosition"),
+				CanModify = AccountFilterEvaluator.CheckPositionModify(position).IsAllowed && !Localizer.IsHidden("screen.modifyOrder.modifyPosition"),
 				CloseMode = true,
 				PlacedFrom = Placed_from,
 				Position = position,
@@ -505,7 +505,7 @@ namespace Positions
 					if (AccountFilterEvaluator.CheckPositionClose(position, false, false).IsAllowed)
 					{
 						ClosePositionOrder closePositionOrder = OrderFactories.ClosePositionOrderFactory.Create(position, placedFrom);
-						((TradePosition)position).GetConnection().GetOrderService().PlaceCloseOrder(closePositionOrder);
+						((TradePosition)position).GetConnection().GetOrderService().ClosePositionOnVendor(closePositionOrder);
 					}
 				}
 			});

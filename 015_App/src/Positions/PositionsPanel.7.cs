@@ -29,10 +29,10 @@ namespace Positions
             try
             {
                 // Nothing happens when there is no grid or no right-clicked rows.
-                if (visibleGrid == null || visibleGrid.contextClickedRows == null)
+                if (visibleGrid == null || visibleGrid.SelectedRows == null)
                     return;
 
-                ArrayList selRows = visibleGrid.contextClickedRows;
+                ArrayList selRows = visibleGrid.SelectedRows;
                 // A drop-down menu sender decides whether confirmation may be shown and which
                 // PlacedFrom value is sent.
                 bool is2click = event_sender is ToolStripDropDownItem;
@@ -70,16 +70,16 @@ namespace Positions
                     string message;
                     // The plural wording depends on all context-clicked rows, not only the user's
                     // own positions.
-                    if (visibleGrid.contextClickedRows.Count > 1)
-                        message = Localizer.GetString("panel.positions.confirmation.ReverseSelectedPositions");
+                    if (visibleGrid.SelectedRows.Count > 1)
+                        message = Charting.Localization2.Translate("panel.positions.confirmation.ReverseSelectedPositions");
                     else
-                        message = Localizer.GetString("panel.positions.confirmation.ReversePosition");
-                    dr = AdvancedMessageBox.ShowWithInstrumentAndWarnings(message, Localizer.GetString("screen.confirmation.ReversePosition"), MessageBoxButtons.YesNo, ref Utils.needUseOrderPopupRouting, null, null, null, reverseCheckMessage, true, "");
+                        message = Charting.Localization2.Translate("panel.positions.confirmation.ReversePosition");
+                    dr = AdvancedMessageBox.ShowWithInstrumentAndWarnings(message, Charting.Localization2.Translate("screen.confirmation.ReversePosition"), MessageBoxButtons.YesNo, ref Utils.needUseOrderPopupRouting, null, null, null, reverseCheckMessage, true, "");
                 }
                 // Excluded accounts are filtered out after the dialog has been built, so its count
                 // and wording still reflect the unfiltered list. The filter applies only to users
                 // who have both the phone-dealer and users-admin functions.
-                if (Core2.AppContext.AppSession().AccountData.HasFunction("FUNCTION_PHONEDEALER") && Core2.AppContext.AppSession().AccountData.HasAccountFunction("FUNCTION_USERSADMIN", null))
+                if (Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_PHONEDEALER") && Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_USERSADMIN", null))
                     myPos = AccountFilter.FilterAccessibleItems(myPos);
                 if (dr == DialogResult.Yes)
                 {
@@ -106,7 +106,7 @@ namespace Positions
         {
             try
             {
-                ArrayList selRows = visibleGrid.contextClickedRows;
+                ArrayList selRows = visibleGrid.SelectedRows;
                 bool is2click = event_sender is ToolStripDropDownItem;
 
                 List<string[]> instruments = new List<string[]>();
@@ -124,7 +124,7 @@ namespace Positions
                     }
 
                 List<IPosition> myPos = new List<IPosition>();
-                List<IPosition> myPositions = Core2.AppContext.AppSession().AccountData.GetPositions().GetListOpenMine();
+                List<IPosition> myPositions = Core2.AppContext.AppSession().AccountData.GetTradingCache().GetListOpenMine();
                 for (int i = 0; i < myPositions.Count; i++)
                 {
                     // A failure on one position skips only that position, and the loop continues.
@@ -153,14 +153,14 @@ namespace Positions
                 if (myPos.Count > 0 && IsPositionInvalid(myPos[0]))
                     reverseCheckMessage = null;
                 else
-                    reverseCheckMessage = Localizer.GetString("positions.reverseError", new string[] { Localizer.GetString("PammPerformanceCtrl.All") }, null);
+                    reverseCheckMessage = Localizer.GetString("positions.reverseError", new string[] { Charting.Localization2.Translate("PammPerformanceCtrl.All") }, null);
 
                 DialogResult dr = DialogResult.Yes;
                 if ((Utils.needUseOrderPopupRouting || !String.IsNullOrEmpty(reverseCheckMessage)) && is2click)
                 {
-                    dr = AdvancedMessageBox.ShowWithInstrumentAndWarnings(Localizer.GetString("panel.positions.confirmation.ReverseByInstrument"), Localizer.GetString("screen.confirmation.ReversePosition"), MessageBoxButtons.YesNo, ref Utils.needUseOrderPopupRouting, null, null, null, reverseCheckMessage, true, "");
+                    dr = AdvancedMessageBox.ShowWithInstrumentAndWarnings(Charting.Localization2.Translate("panel.positions.confirmation.ReverseByInstrument"), Charting.Localization2.Translate("screen.confirmation.ReversePosition"), MessageBoxButtons.YesNo, ref Utils.needUseOrderPopupRouting, null, null, null, reverseCheckMessage, true, "");
                 }
-                if (Core2.AppContext.AppSession().AccountData.HasFunction("FUNCTION_PHONEDEALER") && Core2.AppContext.AppSession().AccountData.HasAccountFunction("FUNCTION_USERSADMIN", null))
+                if (Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_PHONEDEALER") && Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_USERSADMIN", null))
                     myPos = AccountFilter.FilterAccessibleItems(myPos);
                 if (dr == DialogResult.Yes)
                 {
@@ -200,10 +200,10 @@ namespace Positions
                 DialogResult dr = DialogResult.Yes;
                 if ((Utils.needUseOrderPopupRouting || !String.IsNullOrEmpty(reverseCheckMessage)) && is2click)
                 {
-                    dr = AdvancedMessageBox.ShowWithInstrumentAndWarnings(Localizer.GetString("panel.positions.confirmation.ReverseByAccount"), Localizer.GetString("screen.confirmation.ReversePosition"),
+                    dr = AdvancedMessageBox.ShowWithInstrumentAndWarnings(Charting.Localization2.Translate("panel.positions.confirmation.ReverseByAccount"), Charting.Localization2.Translate("screen.confirmation.ReversePosition"),
                           MessageBoxButtons.YesNo, ref Utils.needUseOrderPopupRouting, null, null, null, reverseCheckMessage, true, "");
                 }
-                if (Core2.AppContext.AppSession().AccountData.HasFunction("FUNCTION_PHONEDEALER") && Core2.AppContext.AppSession().AccountData.HasAccountFunction("FUNCTION_USERSADMIN", null))
+                if (Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_PHONEDEALER") && Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_USERSADMIN", null))
                     myPositions = AccountFilter.FilterAccessibleItems(myPositions);
                 if (dr == DialogResult.Yes)
                 {
@@ -232,7 +232,7 @@ namespace Positions
         private ListPos GetPositionsByAccount(ref int groupPartCount)
         {
             ListPos myPositions = new ListPos();
-            ArrayList selRows = visibleGrid.contextClickedRows;
+            ArrayList selRows = visibleGrid.SelectedRows;
             try
             {
                 List<string> accounts = new List<string>();
@@ -245,7 +245,7 @@ namespace Positions
                         && !accounts.Contains(((Position)((PositionRow)selRows[i]).Position).GetAccount().AccountLogin))
                         accounts.Add(((Position)((PositionRow)selRows[i]).Position).GetAccount().AccountLogin);
                 }
-                ListPos allPositions = Core2.AppContext.AppSession().AccountData.GetPositions().GetListOpenMine();
+                ListPos allPositions = Core2.AppContext.AppSession().AccountData.GetTradingCache().GetListOpenMine();
                 for (int i = 0; i < allPositions.Count; i++)
                 {
                     IPosition pos = allPositions[i];
@@ -277,13 +277,13 @@ namespace Positions
                // Only rows that are visible and whose group row is expanded are taken, so
                // positions in collapsed groups are never reversed. Subgroup parts and blocked
                // positions are counted as unreversible instead.
-               foreach(TableRow row in visibleGrid.rowsCollection)
+               foreach(TableRow row in visibleGrid.Rows)
                 {   
-                    if(row.DataItem is PositionRow)
+                    if(row.Item is PositionRow)
                     {
-                        IPosition pos = ((PositionRow)row.DataItem).Position;
+                        IPosition pos = ((PositionRow)row.Item).Position;
 
-                        if (row.Visible && row.IsParentExpanded)
+                        if (row.Visible && row.ParentExpanded)
                         {
                             if (!((Position)pos).IsMasterSubGroupPart() && !pos.IsBlocked())
                                 gridRows.Add(pos);
@@ -308,9 +308,9 @@ namespace Positions
 
                 if ((Utils.needUseOrderPopupRouting || !String.IsNullOrEmpty(reverseCheckMessage)) && is2click)
                 {
-                    dr = AdvancedMessageBox.ShowWithInstrumentAndWarnings(Localizer.GetString("panel.positions.confirmation.ReverseAllPositions"), Localizer.GetString("screen.confirmation.ReversePosition"), MessageBoxButtons.YesNo, ref Utils.needUseOrderPopupRouting, null, null, null, reverseCheckMessage, true, "");
+                    dr = AdvancedMessageBox.ShowWithInstrumentAndWarnings(Charting.Localization2.Translate("panel.positions.confirmation.ReverseAllPositions"), Charting.Localization2.Translate("screen.confirmation.ReversePosition"), MessageBoxButtons.YesNo, ref Utils.needUseOrderPopupRouting, null, null, null, reverseCheckMessage, true, "");
                 }
-                if (Core2.AppContext.AppSession().AccountData.HasFunction("FUNCTION_PHONEDEALER") && Core2.AppContext.AppSession().AccountData.HasAccountFunction("FUNCTION_USERSADMIN", null))
+                if (Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_PHONEDEALER") && Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_USERSADMIN", null))
                     positions = AccountFilter.FilterAccessibleItems(positions);
                 if (dr == DialogResult.Yes)
                 {
@@ -349,7 +349,7 @@ namespace Positions
         private void AddPositionRow(IPosition position)
         {
             TableRow graphicRow =
-             visibleGrid.AddValue(CreatePositionItem(position, FeatureToggles.CurrentSessionSettings));
+             visibleGrid.GetOrCreateRow(CreatePositionItem(position, FeatureToggles.CurrentSessionSettings));
 
             ApplyPositionTags(graphicRow, position);
             BuildPositionRow(graphicRow);

@@ -246,8 +246,6 @@ namespace Positions
 		private ToolStripMenuItem showZeroPositionsMenuItem = new ToolStripMenuItem();
 		private AdvancedButton sltpButton = new AdvancedButton();
 		private TableLayoutPanel tableLayoutPanel = new TableLayoutPanel();
-		// The panel's context menu is the base's popup menu; the pieces name it toolBar.
-		private ChartActionToolStrip toolBar { get { return popupMenu; } }
 		private ToolStrip toolbarButtonsMenu = new ToolStrip();
 		private ToolStripDropDownButton toolsDropDown;
 		private AdvancedLabel totalLabel;

@@ -35,7 +35,7 @@ namespace Positions
                         // none keeps its SL cells read-only; the take-profit cell likewise.
                         case 10:
                         case 50:
-                            cp = new CellStyle { Justify = 174, Wrap = false };
+                            cp = new CellStyle { Kind = 174, Wrap = false };
                             if (position != null && position.GetStopLossOrder() == null
                                 && !Utils.IsStopLossAllowed(position.GetInstrument(), position.GetAccount()))
                             {
@@ -43,7 +43,7 @@ namespace Positions
                             }
                             break;
                         case 11:
-                            cp = new CellStyle { Justify = 174, Wrap = false };
+                            cp = new CellStyle { Kind = 174, Wrap = false };
                             if (position != null && position.GetTakeProfitOrder() == null
                                 && !Utils.IsTakeProfitAllowed(position.GetInstrument(), position.GetAccount()))
                             {
@@ -51,9 +51,9 @@ namespace Positions
                             }
                             break;
                         case 45:
-                            cp = new CellStyle { Justify = 174 };
-                            cp.BackgroundImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
-                            cp.BackgroundImageHover = Core2.AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
+                            cp = new CellStyle { Kind = 174 };
+                            cp.Image = Core2.AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
+                            cp.HoverImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
                             break;
                     }
                     // Frozen columns keep their own settings; only the cells given a style above

@@ -104,7 +104,7 @@ namespace Positions
 		{
 			get
 			{
-				return Localizer.GetString("panel.positions");
+				return Charting.Localization2.Translate("panel.positions");
 			}
 		}
 		private bool HasActiveOrder
@@ -282,7 +282,7 @@ namespace Positions
 		}
 		private void RefreshRow(IPosition position)
 		{
-			TableRow row = this.Table.RetrieveRow(((BaseOrderPosition)position).GetItemId());
+			TableRow row = this.Table.FindRow(((BaseOrderPosition)position).GetItemId());
 			bool flag = row != null;
 			if (flag)
 			{
@@ -372,7 +372,7 @@ namespace Positions
 					}
 					else
 					{
-						TableRow tableRow = this.Table.RetrieveRow(((BaseOrderPosition)position).GetItemId());
+						TableRow tableRow = this.Table.FindRow(((BaseOrderPosition)position).GetItemId());
 						bool flag3 = tableRow == null;
 						if (!flag3)
 						{
@@ -405,7 +405,7 @@ namespace Positions
 				ActionGate actionGate = this.Session.FeatureFlags.GetActionGate();
 				// Positions whose account the action gate blocks, or that are not visible under the
 				// current filter, are never added, neither buffered nor shown.
-				bool flag2 = actionGate != null && actionGate.IsBlocked(((BaseOrderPosition)position).GetAccount(), false);
+				bool flag2 = actionGate != null && actionGate.IsHiddenByMode(((BaseOrderPosition)position).GetAccount(), false);
 				if (!flag2)
 				{
 					bool flag3 = !this.IsPositionVisible(position);
@@ -424,7 +424,7 @@ namespace Positions
 							{
 								// The row is added first, then tagged and built; both later steps
 								// need the row returned here.
-								TableRow row = this.Table.AddRowData(this.CreatePositionItem(position, this.Session.CurrentSessionSettings));
+								TableRow row = this.Table.GetOrCreateRow(this.CreatePositionItem(position, this.Session.CurrentSessionSettings));
 								this.ApplyPositionTags(row, position);
 								this.BuildPositionRow(row);
 								bool flag5 = this.HasActiveOrder;
@@ -449,7 +449,7 @@ namespace Positions
 			bool orphan = position.IsOrphan();
 			if (orphan)
 			{
-				bool flag = this.Table != null && this.Table.RetrieveRow(((BaseOrderPosition)position).GetItemId()) != null;
+				bool flag = this.Table != null && this.Table.FindRow(((BaseOrderPosition)position).GetItemId()) != null;
 				if (flag)
 				{
 					this.BaseDataCache_RemovePositionEvent(sender, position);
@@ -461,7 +461,7 @@ namespace Positions
 		{
 			// Only panels that are open in the dock manager reload; the table is cleared first so
 			// populate starts from empty rows.
-			bool flag = !Application2.DockManager.Panels.Contains(this);
+			bool flag = !Application2.Instance.Panels.Contains(this);
 			if (!flag)
 			{
 				this.Table?.Clear();
@@ -474,11 +474,11 @@ namespace Positions
 			bool flag = positionRow?.Position == null;
 			// A row needs quotes when its position, or its stop or limit order, matches the
 			// account filter; rows with no position never do.
-			return !flag && (AccountFilterEvaluator.EvaluatePosition(positionRow.Position).HasMatch || AccountFilterEvaluator.EvaluateOrders(new Order[]
+			return !flag && (AccountFilterEvaluator.EvaluatePosition(positionRow.Position).TradingAllowed || AccountFilterEvaluator.EvaluateOrders(new Order[]
 			{
 				positionRow.Position.GetStopOrder(),
 				positionRow.Position.GetLimitOrder()
-			}).HasMatch);
+			}).TradingAllowed);
 		}
 		public override string ToString()
 		{

@@ -46,7 +46,7 @@ namespace Positions
                     }, item.Security(), 10031, item.ProductType));
                     // Security ids are kept distinct, so the count reflects distinct shares rather
                     // than rows. Rows without an account are skipped.
-                    if (item.IsShare() && validationResult.Result && !shareSecurityIds.Contains(item.SecurityId()))
+                    if (item.IsShare() && validationResult.TradingAllowed && !shareSecurityIds.Contains(item.SecurityId()))
                     {
                         shareSecurityIds.Add(item.SecurityId());
                     }
@@ -56,33 +56,33 @@ namespace Positions
             bool isTransferAllowed = false;
             bool marketClosed = IsSelectionMarketClosed(PositionStore.SelectedRows);
             placeOrderMenuItem.Available = !Localizer.IsHidden(placeOrderMenuItem.Tag.ToString()) & marketClosed;
-            allocateSharesMenuItem.Available = (FeatureToggles.FeatureFlags.HasFunction("FUNCTION_POSITIONSADMIN") || FeatureToggles.FeatureFlags.IsFunctionEnabled("FUNCTION_SLTP", null)) && (!Localizer.IsHidden(allocateSharesMenuItem.Tag.ToString()) && shareSecurityIds.Count > 0)
-                && FeatureToggles.FeatureFlags.IsFunctionEnabled("FUNCTION_MAM", null);
-            modifyMenuItem.Available = FeatureToggles.FeatureFlags.IsFunctionEnabled("FUNCTION_SLTP", null) && !Localizer.IsHidden(modifyMenuItem.Tag.ToString()) & marketClosed;
-            quickSltpMenuItem.Available = FeatureToggles.FeatureFlags.IsFunctionEnabled("FUNCTION_SLTP", null) && !Localizer.IsHidden(quickSltpMenuItem.Tag.ToString()) & marketClosed;
+            allocateSharesMenuItem.Available = (FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_POSITIONSADMIN") || FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_SLTP", null)) && (!Localizer.IsHidden(allocateSharesMenuItem.Tag.ToString()) && shareSecurityIds.Count > 0)
+                && FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_MAM", null);
+            modifyMenuItem.Available = FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_SLTP", null) && !Localizer.IsHidden(modifyMenuItem.Tag.ToString()) & marketClosed;
+            quickSltpMenuItem.Available = FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_SLTP", null) && !Localizer.IsHidden(quickSltpMenuItem.Tag.ToString()) & marketClosed;
             // The Quick SL/TP submenu is filled here, as the orders panel fills its own: an item with no entries
             // does not open, so its DropDownOpening alone would never build them.
             if (quickSltpMenuItem.Available)
                 BuildCloseMenu(quickSltpMenuItem, EventArgs.Empty);
-            closeMenuItem.Available = !FeatureToggles.FeatureFlags.IsFunctionEnabled("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && !Localizer.IsHidden(closeMenuItem.Tag.ToString());
-            closeAllMenuItem.Available = !FeatureToggles.FeatureFlags.IsFunctionEnabled("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && !Localizer.IsHidden(closeAllMenuItem.Tag.ToString()) && !Utils.IsViewOnly();
+            closeMenuItem.Available = !FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && !Localizer.IsHidden(closeMenuItem.Tag.ToString());
+            closeAllMenuItem.Available = !FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && !Localizer.IsHidden(closeAllMenuItem.Tag.ToString()) && !Utils.IsViewOnly();
             reverseMenuItem.Available = AccountFilterEvaluator.CheckGeneralTrading(true, true).IsAllowed && !Localizer.IsHidden(reverseMenuItem.Tag.ToString()) && !Utils.IsViewOnly();
             reverseAllMenuItem.Available = AccountFilterEvaluator.CheckGeneralTrading(true, true).IsAllowed && !Localizer.IsHidden(reverseAllMenuItem.Tag.ToString()) && !Utils.IsViewOnly();
-            closeMamMenuItem.Available = !FeatureToggles.FeatureFlags.IsFunctionEnabled("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && shareSecurityIds.Count > 0 && FeatureToggles.FeatureFlags.IsFunctionEnabled("FUNCTION_MAM", null)
+            closeMamMenuItem.Available = !FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && shareSecurityIds.Count > 0 && FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_MAM", null)
                 && !Utils.IsViewOnly();
             doubleMenuItem.Available = AccountFilterEvaluator.CheckGeneralTrading(true, true).IsAllowed && !Localizer.IsHidden(doubleMenuItem.Tag.ToString()) && !Utils.IsViewOnly();
             transferMenuItem.Available = isTransferAllowed && !Localizer.IsHidden(transferMenuItem.Tag.ToString());
-            mutualCloseMenuItem.Available = FeatureToggles.FeatureFlags.IsFunctionEnabled("FUNCTION_MUTUAL_CLOSE", null) && !Localizer.IsHidden(mutualCloseMenuItem.Tag.ToString()) && FeatureToggles.FeatureFlags.HasFunction("FUNCTION_MUTUAL_CLOSE");
+            mutualCloseMenuItem.Available = FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_MUTUAL_CLOSE", null) && !Localizer.IsHidden(mutualCloseMenuItem.Tag.ToString()) && FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_MUTUAL_CLOSE");
             // Partial close is hidden when FIFO positions apply. The toolbar block below reads
             // this same flag.
-            bool fifoPositions = FeatureToggles.FeatureFlags.HasFunction("FUNCTION_FIFO_POSITIONS");
-            closeByMenuItem.Available = !FeatureToggles.FeatureFlags.IsFunctionEnabled("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && !Localizer.IsHidden(closeByMenuItem.Tag.ToString());
-            partialCloseMenuItem.Available = !FeatureToggles.FeatureFlags.IsFunctionEnabled("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && !Localizer.IsHidden(partialCloseMenuItem.Tag.ToString()) && !Utils.IsViewOnly() && !fifoPositions;
+            bool fifoPositions = FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_FIFO_POSITIONS");
+            closeByMenuItem.Available = !FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && !Localizer.IsHidden(closeByMenuItem.Tag.ToString());
+            partialCloseMenuItem.Available = !FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", null) && !Localizer.IsHidden(partialCloseMenuItem.Tag.ToString()) && !Utils.IsViewOnly() && !fifoPositions;
             closeLongMenuItem.Available = AccountFilterEvaluator.CheckGeneralTrading(true, true).IsAllowed && !Localizer.IsHidden(closeLongMenuItem.Tag.ToString()) && !Utils.IsViewOnly();
             closeShortMenuItem.Available = AccountFilterEvaluator.CheckGeneralTrading(true, true).IsAllowed && !Localizer.IsHidden(closeShortMenuItem.Tag.ToString()) && !Utils.IsViewOnly();
-            closeNegativeMenuItem.Available = AccountFilterEvaluator.CheckGeneralTrading(true, true).IsAllowed && !FeatureToggles.FeatureFlags.IsFunctionEnabled("FUNCTION_CLOSE_POSITIONS_DISABLE", null)
+            closeNegativeMenuItem.Available = AccountFilterEvaluator.CheckGeneralTrading(true, true).IsAllowed && !FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", null)
                 && !Localizer.IsHidden(closeNegativeMenuItem.Tag.ToString()) && !Utils.IsViewOnly();
-            adminMenuItem.Visible = FeatureToggles.FeatureFlags.HasFunction("FUNCTION_POSITIONSADMIN") && !Localizer.IsHidden(adminMenuItem.Tag.ToString());
+            adminMenuItem.Visible = FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_POSITIONSADMIN") && !Localizer.IsHidden(adminMenuItem.Tag.ToString());
             exportMenuItem.Available = !Localizer.IsHidden(exportMenuItem.Tag.ToString());
             showTotalsMenuItem.Checked = PositionStore.ShowTotals;
             showToolBarMenuItem.Checked = ShowToolBar;
@@ -92,7 +92,7 @@ namespace Positions
             exerciseMenuItem.Available = CanExercisePositions(selectedPositions);
             // An empty selection hides this item. Otherwise every selected position must pass the
             // position filter.
-            closeSelectedMenuItem.Available = selectedPositions.Count > 0 && selectedPositions.All((IPosition pos) => AccountFilterEvaluator.EvaluatePosition(pos).Result);
+            closeSelectedMenuItem.Available = selectedPositions.Count > 0 && selectedPositions.All((IPosition pos) => AccountFilterEvaluator.EvaluatePosition(pos).TradingAllowed);
             // Without the toolbar buttons menu, only the context menu items are updated. The
             // toolbar part below runs only when that menu exists.
             if ((object)toolbarButtonsMenu == null)
@@ -134,7 +134,7 @@ namespace Positions
                     showClosePositiveButtonItem.Available = (showCloseNegativeButtonItem.Available = (showCloseByButtonItem.Available = (showPartialCloseButtonItem.Available = false)));
                 }
 
-                showSltpButtonItem.Available = FeatureToggles.FeatureFlags.IsFunctionEnabled("FUNCTION_SLTP", null) && !Localizer.IsHidden(quickSltpMenuItem.Tag.ToString());
+                showSltpButtonItem.Available = FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_SLTP", null) && !Localizer.IsHidden(quickSltpMenuItem.Tag.ToString());
                 // A button shows only when its entry is both checked by the user and available.
                 // Each button's state therefore depends on the passes above running first.
                 sltpButton.Visible = showSltpButtonItem.Checked && showSltpButtonItem.Available;
@@ -294,16 +294,16 @@ namespace Positions
 
                 if (importedCount == list.Count)
                 {
-                    AdvancedMessageBox.ShowWithFocus(Localizer.GetString("screen.ImportPositions.ImportSuccess"),
-                        Localizer.GetString("screen.ImportPositions.Title"), MessageBoxButtons.OK,
+                    AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("screen.ImportPositions.ImportSuccess"),
+                        Charting.Localization2.Translate("screen.ImportPositions.Title"), MessageBoxButtons.OK,
                         AdvancedMessageBoxIcon.Information, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
                 }
                 else
                 {
                     // For a partial import the message gives the counts. For example, 3 of 5 rows
                     // imported reads "3 <of> 5 <imported>".
-                    AdvancedMessageBox.ShowWithFocus($"{importedCount} {Localizer.GetString("screen.ImportPositions.ImportOf")} {list.Count} {Localizer.GetString("screen.ImportPositions.PositionImportedSuccess")}",
-                        Localizer.GetString("screen.ImportPositions.Title"), MessageBoxButtons.OK,
+                    AdvancedMessageBox.ShowWithFocus($"{importedCount} {Charting.Localization2.Translate("screen.ImportPositions.ImportOf")} {list.Count} {Charting.Localization2.Translate("screen.ImportPositions.PositionImportedSuccess")}",
+                        Charting.Localization2.Translate("screen.ImportPositions.Title"), MessageBoxButtons.OK,
                         AdvancedMessageBoxIcon.Information, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
                 }
             }
@@ -330,7 +330,7 @@ namespace Positions
             }
 
             if (AdvancedMessageBox.ShowOnUiThread(
-                    $"{Localizer.GetString("screen.exerciseOption.Confirmation.CancelExercise")} {position.FormattedShortName()}",
+                    $"{Charting.Localization2.Translate("screen.exerciseOption.Confirmation.CancelExercise")} {position.FormattedShortName()}",
                     string.Empty, MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Question) == DialogResult.Yes)
             {
                 // The request is sent off the UI thread after the user confirms. The click handler
@@ -381,15 +381,15 @@ namespace Positions
             {
                 // The filter suffix is empty when no filter is active, so the captions then show
                 // only the localized text.
-                filterSuffix = " " + Localizer.GetString("panels.positions.buttons.filtered");
+                filterSuffix = " " + Charting.Localization2.Translate("panels.positions.buttons.filtered");
             }
 
-            reverseAllButton.Text = Localizer.GetString("panels.positions.buttons.reverseAll") + filterSuffix;
-            closeAllButton.Text = Localizer.GetString("panels.positions.buttons.closeAll") + " " + filterSuffix;
-            closeNegativeButton.Text = Localizer.GetString("panels.positions.buttons.closeNegative") + " " + filterSuffix;
-            closePositiveButton.Text = Localizer.GetString("panels.positions.buttons.closePositive") + " " + filterSuffix;
-            closeShortButton.Text = Localizer.GetString("panels.positions.buttons.closeShort") + " " + filterSuffix;
-            closeLongButton.Text = Localizer.GetString("panels.positions.buttons.closeLong") + " " + filterSuffix;
+            reverseAllButton.Text = Charting.Localization2.Translate("panels.positions.buttons.reverseAll") + filterSuffix;
+            closeAllButton.Text = Charting.Localization2.Translate("panels.positions.buttons.closeAll") + " " + filterSuffix;
+            closeNegativeButton.Text = Charting.Localization2.Translate("panels.positions.buttons.closeNegative") + " " + filterSuffix;
+            closePositiveButton.Text = Charting.Localization2.Translate("panels.positions.buttons.closePositive") + " " + filterSuffix;
+            closeShortButton.Text = Charting.Localization2.Translate("panels.positions.buttons.closeShort") + " " + filterSuffix;
+            closeLongButton.Text = Charting.Localization2.Translate("panels.positions.buttons.closeLong") + " " + filterSuffix;
         }
     }
 }

@@ -32,8 +32,6 @@ namespace Positions
 		/// <summary>The best price of the table the price was clicked in (the market the click is measured against).</summary>
 		public double PrimaryValue { get; set; }
 
-		public double OppositePrice => PrimaryValue;
-
 		public ClickLocation Location { get; set; }
 
 		public ClickSide Side => Location == ClickLocation.Bids ? ClickSide.Buy : ClickSide.Sell;
@@ -42,9 +40,5 @@ namespace Positions
 		public double? UnspreadBid { get; set; }
 
 		public double? UnspreadAsk { get; set; }
-
-		public double? UnspreadSelectedPrice => UnspreadBid;
-
-		public double? UnspreadOppositePrice => UnspreadAsk;
 	}
 }

@@ -13,7 +13,7 @@ namespace Positions
             {
                 // SetInstrument returning false leads to a resize here, so the panel is
                 // re-measured for the new instrument; a true result skips it.
-                if (!presenter.SetInstrument(value))
+                if (!presenter.TryApplyInstrument(value))
                     UpdateSize();
                 // Visibility follows whether the presenter allows a data source for the instrument
                 // just set.

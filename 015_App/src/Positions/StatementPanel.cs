@@ -32,7 +32,7 @@ namespace Positions
         {
             get
             {
-                return Localizer.GetString("Externalpanels.StatementReportPanel.Header");
+                return Charting.Localization2.Translate("Externalpanels.StatementReportPanel.Header");
             }
         }
         #region Constructors and fields
@@ -85,10 +85,10 @@ namespace Positions
             UpdateRefreshButtonLocationOnNeed();
             ShowToolBar = true;
 
-            _viewMenu = new ToolStripMenuItem(Localizer.GetString("panel.positions.menu.View"));
+            _viewMenu = new ToolStripMenuItem(Charting.Localization2.Translate("panel.positions.menu.View"));
             _viewMenu.Tag = "panel.positions.menu.View";
             toolBar.Items.Add(_viewMenu);
-            _showTotalsMenu = new ToolStripMenuItem(Localizer.GetString("panel.positions.menu.ShowTotals"));
+            _showTotalsMenu = new ToolStripMenuItem(Charting.Localization2.Translate("panel.positions.menu.ShowTotals"));
             _showTotalsMenu.Tag = "panel.positions.menu.ShowTotals";
             _showTotalsMenu.Click += ClickShowTotalMenuPoint;
             _viewMenu.DropDownItems.Add(_showTotalsMenu);
@@ -113,15 +113,15 @@ namespace Positions
             if (_btnRefresh == null)
                 return;
 
-            int w1 = _searcher.StartEndSetupControl.Width;
+            int w1 = _searcher.ajss.Width;
             int w2 = _searcher.RangePicker.Width;
 
             // The button sits to the right of the start/end control. When the series control is
             // shown, the range picker width is added as well, for example 120 + 90 + 8 = 218.
-            if (!_searcher._SeriesControl.Visible)
-                _btnRefresh.Location = new Point(w1+4, _searcher.StartEndSetupControl.Location.Y);
+            if (!_searcher.ajst.Visible)
+                _btnRefresh.Location = new Point(w1+4, _searcher.ajss.Location.Y);
             else 
-                _btnRefresh.Location = new Point(w1 + w2+8, _searcher.StartEndSetupControl.Location.Y);
+                _btnRefresh.Location = new Point(w1 + w2+8, _searcher.ajss.Location.Y);
             
             _btnRefresh.BringToFront();
         }
@@ -176,10 +176,10 @@ namespace Positions
             _searcher?.RefreshCaptions();
             if (_btnRefresh != null)
             {
-                _btnRefresh.Tooltip= Localizer.GetString("Externalpanels.StatementReportPanel.Button.Refresh.Tooltip");
+                _btnRefresh.Tooltip= Charting.Localization2.Translate("Externalpanels.StatementReportPanel.Button.Refresh.Tooltip");
             }
 
-            noDataString = Localizer.GetString("Externalpanels.StatementReportPanel.Table.NoData");
+            noDataString = Charting.Localization2.Translate("Externalpanels.StatementReportPanel.Table.NoData");
         }
        
         public override void ReInitialize()
@@ -219,7 +219,7 @@ namespace Positions
         #region Events and delegates
         void UpdateInterval(DateRangeChangedArgs prms)
         {
-            UpdateInterval(prms._newStartTime, prms._newEndTime, prms.AllowCancel);
+            UpdateInterval(prms.StartTime, prms.EndTime, prms.CancelOnly);
         }
         void UpdateInterval(DateTime startTime, DateTime endTime,bool allowCancel)
         {

@@ -11,9 +11,6 @@ namespace Positions
 	/// </summary>
 	public partial class TimeSalesPanel
 	{
-		public event EventHandler RefreshRequested { add { DataLoadFinished += value; } remove { DataLoadFinished -= value; } }
-
-		public event RefreshHandler AutoScaleChanged { add { LoadingStateChanged += value; } remove { LoadingStateChanged -= value; } }
 
 		public bool IsAutoSelected { get; set; } = true;
 

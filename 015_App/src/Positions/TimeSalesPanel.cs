@@ -397,14 +397,14 @@ namespace Positions
             if (e.Data.GetDataPresent(typeof(string)))
             {
                 object data = e.Data.GetData(typeof(string));
-                if (data != null && AccessControl.awpm != null)
-                    AccessControl.awpm.aaco(this, new object[] { data });
+                if (data != null && AccessControl.Instance != null)
+                    AccessControl.Instance.attach(this, new object[] { data });
             }
             else if (e.Data.GetDataPresent(typeof(object[])))
             {
                 object[] data = (object[])e.Data.GetData(typeof(object[]));
-                if (data != null && AccessControl.awpm != null)
-                    AccessControl.awpm.aaco(this, data);
+                if (data != null && AccessControl.Instance != null)
+                    AccessControl.Instance.attach(this, data);
             }
         }
 
@@ -490,8 +490,8 @@ namespace Positions
             }
 
             var session = Core2.AppContext.AppSession();
-            DateTime from = session.CurrentSessionSettings.__nbadb628f5ede346e70c3451c(dt1, session.AccountData.DCache);
-            DateTime to = session.CurrentSessionSettings.__nbadb628f5ede346e70c3451c(dt2, session.AccountData.DCache);
+            DateTime from = session.CurrentSessionSettings.ToLocalTime(dt1, session.AccountData.DCache);
+            DateTime to = session.CurrentSessionSettings.ToLocalTime(dt2, session.AccountData.DCache);
 
             GetTicksDataInternal(from, to, brokerFilter, onlyMainSession);
             // Live messages in history mode are shown only when they fall inside the original
@@ -515,8 +515,8 @@ namespace Positions
             // time.
             CancelLoading();
             PositionStore.ResetRows();
-            PositionStore.qbt = loadingText;
-            loadThread = ThreadPool2.__n4743aa14774120655797f80f(new WaitCallback(GetTicksDataThread), new object[] { subscribedInstrument, dt1, dt2, brokerFilter, onlyMainSession });
+            PositionStore.EmptyText = loadingText;
+            loadThread = ThreadPool2.StartThread(new WaitCallback(GetTicksDataThread), new object[] { subscribedInstrument, dt1, dt2, brokerFilter, onlyMainSession });
 
             if (LoadingStateChanged != null)
                 LoadingStateChanged.Invoke();
@@ -576,7 +576,7 @@ namespace Positions
             try
             {
                 var session = Core2.AppContext.AppSession();
-                com.TalnoNor.Trading.cache.Account account = session.AccountData?.__n5de8853def396fb0010a140a()?.PrimaryAccount;
+                com.TalnoNor.Trading.cache.Account account = session.AccountData?.GetCurrentUser()?.Account;
                 // The bounds are converted back through session settings into tick counts. Later
                 // these ticks are compared directly with each tick's time field.
                 long dt12 = session.CurrentSessionSettings.__n7cad954dcbc1751a5356b189(dt1_, session.AccountData.DCache, false).Ticks;
@@ -584,11 +584,11 @@ namespace Positions
 
                 var data = new __na3352957f0d2c28d331a7c23();
                 data.__nd360cee2f8b0007b8f2174e1 = account != null ? account.AccountId : "";
-                data.__ne6a95b2dfb83932c8b6c33f1 = dt12;
-                data.__ne4c756715a583f9be3423b0d = dt22;
+                data.FromTicks = dt12;
+                data.ToTicks = dt22;
 
-                data.__n949b9edb151ff1edcb1908ff(newInstrument);
-                data.__n430307f5d973e7f5cd5f8bde(false);
+                data.SetInstrument(newInstrument);
+                data.SetIncremental(false);
                 data.__n2cb81ac73427a96581fc28e4(chartIntegrated);
                 data.__n899b3e39b712f549fc2ed9e0(new TimeFrame(
                     newInstrument.VolumeHistoryMode == __n5a36322f7bdc8d0fee8426fc.RealVolumeWSingleTick ? 4 : 1,
@@ -621,22 +621,22 @@ namespace Positions
                 if (tradeData != null && tradeData.Count > 0)
                 {
                     int arrCount = tradeData.Count;
-                    SeriesCacheEntry histBuffer = FeatureToggles.AccountData.DCache.__n9282b522de93359fd9027804(newInstrument);
+                    SeriesCacheEntry histBuffer = FeatureToggles.AccountData.DCache.GetSeriesEntry(newInstrument);
                     for (int i = 0; i < arrCount; i++)
                     {
                         // The range is half-open, from dt12 inclusive to dt22 exclusive, so a tick
                         // exactly at the end time is left out.
-                        if (tradeData.__n4f5d3598856347cabddc51eb()[i].__n84c7c2cddb5073fd3b82c64d >= dt12 && tradeData.__n4f5d3598856347cabddc51eb()[i].__n84c7c2cddb5073fd3b82c64d < dt22)
+                        if (tradeData.__n4f5d3598856347cabddc51eb()[i].Timestamp >= dt12 && tradeData.__n4f5d3598856347cabddc51eb()[i].Timestamp < dt22)
                         {
                             var tick = tradeData.__n4f5d3598856347cabddc51eb()[i];
                             // In RealVolumeWSingleTick mode the price comes from GetData(1) and
                             // the real size is used. In other modes each tick counts as size 1
                             // with price from GetData(0).
                             double Price = newInstrument.VolumeHistoryMode == __n5a36322f7bdc8d0fee8426fc.RealVolumeWSingleTick ? tick.GetData(1) : tick.GetData(0);
-                            double Size = newInstrument.VolumeHistoryMode == __n5a36322f7bdc8d0fee8426fc.RealVolumeWSingleTick ? tick.__n16f3f9e40e06fbc7392d3278 : 1d;
-                            Quote3Message.AgressorFlagType LType = tick.__n3c6011017c5155a3b425d6c4;
+                            double Size = newInstrument.VolumeHistoryMode == __n5a36322f7bdc8d0fee8426fc.RealVolumeWSingleTick ? tick.LongBuffer : 1d;
+                            Quote3Message.AgressorFlagType LType = tick.AggressorFlag;
 
-                            if (brokerFilter.IsAllowed(tick.__n25f64746292d4084b78479de))
+                            if (brokerFilter.IsAllowed(tick.Kind))
                             {
                                 // In this mode the aggressor is inferred from a tick test against
                                 // the previous tick's price, up for Buy and down for Sell. An
@@ -658,10 +658,10 @@ namespace Positions
                                 data_.Size = Size;
                                 data_.LType = LType;
                                 data_.cTime = tick.LeftTime;
-                                if (histBuffer != null && tick.__n25f64746292d4084b78479de.HasValue)
+                                if (histBuffer != null && tick.Kind.HasValue)
                                 {
-                                    data_.BuyerSource = histBuffer.__n637945b83de9d6b8a1176fc3(tick.__n25f64746292d4084b78479de.Value.__n5bce2150a0298dbcc26dd494);
-                                    data_.SellerSource = histBuffer.__n637945b83de9d6b8a1176fc3(tick.__n25f64746292d4084b78479de.Value.__nca73393de7e3a06129bdcd9c);
+                                    data_.BuyerSource = histBuffer.__n637945b83de9d6b8a1176fc3(tick.Kind.Value.__n5bce2150a0298dbcc26dd494);
+                                    data_.SellerSource = histBuffer.__n637945b83de9d6b8a1176fc3(tick.Kind.Value.__nca73393de7e3a06129bdcd9c);
                                 }
                                 AddTradeItem(data_, newInstrument);
                             }
@@ -698,7 +698,7 @@ namespace Positions
         /// <param name="isAborting">Загрузка была прервана</param>
         public void FinishLoading(bool isInfoPanelVisible, bool isAborting)
         {
-            PositionStore.qbt = noDataText;
+            PositionStore.EmptyText = noDataText;
 
             // An abort clears everything. If a newer load has already started (loadThread was
             // replaced), the "loading" text stays up and "no data" is not shown.
@@ -708,7 +708,7 @@ namespace Positions
                 cachedTrades.Clear();
 
                 if (IsLoading)
-                    PositionStore.qbt = loadingText;
+                    PositionStore.EmptyText = loadingText;
                 else
                     ShowNoDataInfo(isInfoPanelVisible);
             }
@@ -743,7 +743,7 @@ namespace Positions
         {
             if (isInfoPanelVisible)
             {
-                string text = Localizer.GetString("panel.timeSales.No data available");
+                string text = Localization2.Translate("panel.timeSales.No data available");
                 // Invoke marshals the change to the UI thread, because this is called from the
                 // loader thread.
                 noData.Invoke(new InfoPanelVisibilityAndSetTextDelegate(InfoPanelVisibilityAndSetText), new object[] { true, text });
@@ -795,16 +795,16 @@ namespace Positions
             if (symbolsLookup != null)
             {
                 symbolsLookup.Localize();
-                Controls2.ToolTipHelper.Current2().SetToolTip(symbolsLookup, Localizer.GetString("symbolsLookup.Tooltip.Text"), false, false);
+                Forms2.ToolTipService.Instance().SetToolTip(symbolsLookup, Localization2.Translate("symbolsLookup.Tooltip.Text"), false, false);
             }
             
             if (chartIntegrated)
             {
-                noDataText = Localizer.GetString("panel.timeSales.NoDataToDisplay");
-                loadingText = Localizer.GetString("panel.timeSales.LoadingData"); 
+                noDataText = Localization2.Translate("panel.timeSales.NoDataToDisplay");
+                loadingText = Localization2.Translate("panel.timeSales.LoadingData"); 
 
                 if (PositionStore != null)
-                    PositionStore.qbt = noDataText;
+                    PositionStore.EmptyText = noDataText;
             }
         }
 
@@ -929,7 +929,7 @@ namespace Positions
             base.SymbolLinking_In(symbol, app);
             if (symbol != null && symbolsLookup != null)
             {
-                var instrument = ((InstrumentCache)Core2.AppContext.AppSession().AccountData.__nd46f66c1183f27a705a3e7aa()).GetByDescription(symbol);
+                var instrument = ((InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache()).GetByDescription(symbol);
                 if (instrument == null)
                     return;
 
@@ -941,7 +941,7 @@ namespace Positions
             }
         }
 
-        public override string PanelHeader => Localizer.GetString("panel.timeSales");
+        public override string PanelHeader => Localization2.Translate("panel.timeSales");
 
 
         /// <summary>
@@ -986,7 +986,7 @@ namespace Positions
             // panel uses the object from the current cache.
             if (this.subscribedInstrument != null)
             {
-                subscribedInstrument = ((InstrumentCache)FeatureToggles.AccountData.__nd46f66c1183f27a705a3e7aa()).GetByDescription(subscribedInstrument?.InstrumentDescription);
+                subscribedInstrument = ((InstrumentCache)FeatureToggles.AccountData.GetInstrumentCache()).GetByDescription(subscribedInstrument?.InstrumentDescription);
             }
 
             ApplyColumnVisibility();
@@ -1039,7 +1039,7 @@ namespace Positions
         {
             try
             {
-                var instrument = await ((InstrumentCache)Core2.AppContext.AppSession().AccountData.__nd46f66c1183f27a705a3e7aa())
+                var instrument = await ((InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache())
                     .GetForLookupByDescriptionAsync(instrumentDescriptionToSelect);
 
                 symbolsLookup.SetInstrumentTypeFilter(InstrumentSortType.All);
@@ -1104,7 +1104,7 @@ namespace Positions
                         int correctAgressorFlag = -1; // - флаг, показывающий реальное состояние агрессора
 
                         TimeSalesItemType curType = GetAgressorItemType(mess, instrument, out correctAgressorFlag);
-                        TimeSalesItem tsqi = PositionStore.Rows.Count > 0 ? PositionStore.Rows[0].rjr as TimeSalesItem : null;
+                        TimeSalesItem tsqi = PositionStore.Rows.Count > 0 ? PositionStore.Rows[0].Item as TimeSalesItem : null;
                         // Aggregation folds this trade into the top row instead of adding a row,
                         // so Size grows and the row count stays the same. For example, two 5-lot
                         // prints at the same price and side show as one 10-lot row.
@@ -1339,24 +1339,24 @@ namespace Positions
         /// </summary>
         public override void jbInit()
         {
-            clearAllMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.timeSales.menu.ClearAll"));
+            clearAllMenuItem = new ToolStripMenuItem(Localization2.Translate("panel.timeSales.menu.ClearAll"));
             clearAllMenuItem.Tag = "panel.timeSales.menu.ClearAll";
             clearAllMenuItem.Click += clickClearall;
             toolBar.Items.Add(clearAllMenuItem);
-            Quote2SubscribeMenu = new ToolStripMenuItem(Localizer.GetString("panel.timeSales.menu.ShowAskBidInfo"));
+            Quote2SubscribeMenu = new ToolStripMenuItem(Localization2.Translate("panel.timeSales.menu.ShowAskBidInfo"));
             Quote2SubscribeMenu.Tag = "panel.timeSales.menu.ShowAskBidInfo";
             Quote2SubscribeMenu.Visible = true;
             Quote2SubscribeMenu.Click += Quote2SubscribeMenu_Click;
             toolBar.Items.Add(Quote2SubscribeMenu);
 
-            AggregationMenu = new ToolStripMenuItem(Localizer.GetString("panel.timeSales.menu.Aggregation"));
+            AggregationMenu = new ToolStripMenuItem(Localization2.Translate("panel.timeSales.menu.Aggregation"));
             AggregationMenu.Tag = "panel.timeSales.menu.Aggregation";
             // The aggregation item shares the click handler. Quote2SubscribeMenu_Click tells the
             // two items apart by sender.
             AggregationMenu.Click += Quote2SubscribeMenu_Click;
             toolBar.Items.Add(AggregationMenu);
 
-            scrollHideUnhideMenu = new ToolStripMenuItem(Localizer.GetString("panel.timeSales.menu.ShowAskBidInfo.ShowScrollbar"));
+            scrollHideUnhideMenu = new ToolStripMenuItem(Localization2.Translate("panel.timeSales.menu.ShowAskBidInfo.ShowScrollbar"));
             scrollHideUnhideMenu.Tag = "panel.timeSales.menu.ShowAskBidInfo.ShowScrollbar";
             scrollHideUnhideMenu.Click += new EventHandler(ScrollHideUnhideMenu_Click);
             scrollHideUnhideMenu.Checked = true;
@@ -1380,12 +1380,12 @@ namespace Positions
             PositionStore.disableColoringMode_columnProperty = true;
 
             this.Controls.Add(PositionStore);
-            PositionStore.qer = toolBar;
+            PositionStore.PopupMenu = toolBar;
             PositionStore.DraggableTypes.Add(typeof(WatchlistItem));
             PositionStore.ItemDropped += Table_ItemDropped;
-            PositionStore.tableColumns[6].avxx = DataGridViewContentAlignment.MiddleCenter;
-            PositionStore.tableColumns[7].avxx = DataGridViewContentAlignment.MiddleCenter;
-            PositionStore.tableColumns[8].avxx = DataGridViewContentAlignment.MiddleCenter;
+            PositionStore.tableColumns[6].CellAlignment = DataGridViewContentAlignment.MiddleCenter;
+            PositionStore.tableColumns[7].CellAlignment = DataGridViewContentAlignment.MiddleCenter;
+            PositionStore.tableColumns[8].CellAlignment = DataGridViewContentAlignment.MiddleCenter;
 
             PositionStore.AllowTotal = false;
 
@@ -1409,7 +1409,7 @@ namespace Positions
             noData.BringToFront();
 
             PositionStore.Controls.Add(noData);
-            zfk = HeaderButtonFlags.RealTime;
+            headerButtonFlags = HeaderButtonFlags.RealTime;
         }
 
         /// <summary>
@@ -1422,7 +1422,7 @@ namespace Positions
             {
                 if (symbolsLookup != null)
                 {
-                    symbolsLookup.SelectInstrumentInternalAsync(((InstrumentCache)Core2.AppContext.AppSession().AccountData.__nd46f66c1183f27a705a3e7aa()).GetByDescription(item.Description), false);
+                    symbolsLookup.SelectInstrumentInternalAsync(((InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache()).GetByDescription(item.Description), false);
                     return;
                 }
                 if (SymbolRequested != null)
@@ -1531,8 +1531,8 @@ namespace Positions
                 List<string> ids = new List<string>();
                 for (int i = 0; i < PositionStore.Rows.Count; i++)
                 {
-                    if (((TimeSalesItem)PositionStore.Rows[i].rjr).Highlighted)
-                        ids.Add(((TimeSalesItem)PositionStore.Rows[i].rjr).ItemId);
+                    if (((TimeSalesItem)PositionStore.Rows[i].Item).Highlighted)
+                        ids.Add(((TimeSalesItem)PositionStore.Rows[i].Item).ItemId);
                 }
                 for (int i = 0; i < ids.Count; i++)
                     PositionStore.RemoveRow(ids[i]);
@@ -1573,7 +1573,7 @@ namespace Positions
             {
                 base.CallbackColorProperties(properties);
                 //Обновление подсветки Uptick/Downtick
-                PropertyItem property = PropertyItem.__n15cc978ea4aca51199574e49(properties, "property.UpTick");
+                PropertyItem property = PropertyItem.Find(properties, "property.UpTick");
                 if (property != null && property.__n52a838dbc41e7db394fb808d() is ColorPair)
                 {
                     var colorProperty = (ColorPair)property.__n52a838dbc41e7db394fb808d();
@@ -1583,7 +1583,7 @@ namespace Positions
                         PositionStore.tableColumns[i].ValueUpBackColor = PickColor(PositionStore.tableColumns[i].ValueUpBackColor, colorProperty.__n66c702d7d4b7c4184dae33e2());
                     }
                 }
-                property = PropertyItem.__n15cc978ea4aca51199574e49(properties, "property.DownTick");
+                property = PropertyItem.Find(properties, "property.DownTick");
                 if (property != null && property.__n52a838dbc41e7db394fb808d() is ColorPair)
                 {
                     var colorProperty = (ColorPair)property.__n52a838dbc41e7db394fb808d();
@@ -1595,42 +1595,42 @@ namespace Positions
                 }
 
                 //Цвета сделок, пустые цвета не применяются
-                property = PropertyItem.__n15cc978ea4aca51199574e49(properties, "property.cMIDLO");
+                property = PropertyItem.Find(properties, "property.cMIDLO");
                 if (property != null && property.__n52a838dbc41e7db394fb808d() is ColorPair)
                 {
                     ColorPair colorProperty = (ColorPair)property.__n52a838dbc41e7db394fb808d();
                     cMIDLO = PickColor(cMIDLO, colorProperty.__nd33fa3850ca81cb4bd5079b6());
                     cMIDLOBackground = PickColor(cMIDLOBackground, colorProperty.__n66c702d7d4b7c4184dae33e2());
                 }
-                property = PropertyItem.__n15cc978ea4aca51199574e49(properties, "property.cBIDLO");
+                property = PropertyItem.Find(properties, "property.cBIDLO");
                 if (property != null && property.__n52a838dbc41e7db394fb808d() is ColorPair)
                 {
                     ColorPair colorProperty = (ColorPair)property.__n52a838dbc41e7db394fb808d();
                     cBIDLO = PickColor(cBIDLO, colorProperty.__nd33fa3850ca81cb4bd5079b6());
                     cBIDLObackground = PickColor(cBIDLObackground, colorProperty.__n66c702d7d4b7c4184dae33e2());
                 }
-                property = PropertyItem.__n15cc978ea4aca51199574e49(properties, "property.cBID");
+                property = PropertyItem.Find(properties, "property.cBID");
                 if (property != null && property.__n52a838dbc41e7db394fb808d() is ColorPair)
                 {
                     ColorPair colorProperty = (ColorPair)property.__n52a838dbc41e7db394fb808d();
                     cBID = PickColor(cBID, colorProperty.__nd33fa3850ca81cb4bd5079b6());
                     cBIDbackground = PickColor(cBIDbackground, colorProperty.__n66c702d7d4b7c4184dae33e2());
                 }
-                property = PropertyItem.__n15cc978ea4aca51199574e49(properties, "property.cASKHI");
+                property = PropertyItem.Find(properties, "property.cASKHI");
                 if (property != null && property.__n52a838dbc41e7db394fb808d() is ColorPair)
                 {
                     ColorPair colorProperty = (ColorPair)property.__n52a838dbc41e7db394fb808d();
                     cASKHI = PickColor(cASKHI, colorProperty.__nd33fa3850ca81cb4bd5079b6());
                     cASKHIbackground = PickColor(cASKHIbackground, colorProperty.__n66c702d7d4b7c4184dae33e2());
                 }
-                property = PropertyItem.__n15cc978ea4aca51199574e49(properties, "property.cASK");
+                property = PropertyItem.Find(properties, "property.cASK");
                 if (property != null && property.__n52a838dbc41e7db394fb808d() is ColorPair)
                 {
                     ColorPair colorProperty = (ColorPair)property.__n52a838dbc41e7db394fb808d();
                     cASK = PickColor(cASK, colorProperty.__nd33fa3850ca81cb4bd5079b6());
                     cASKbackground = PickColor(cASKbackground, colorProperty.__n66c702d7d4b7c4184dae33e2());
                 }
-                property = PropertyItem.__n15cc978ea4aca51199574e49(properties, "property.cQUOTE");
+                property = PropertyItem.Find(properties, "property.cQUOTE");
                 if (property != null && property.__n52a838dbc41e7db394fb808d() is ColorPair)
                 {
                     ColorPair colorProperty = (ColorPair)property.__n52a838dbc41e7db394fb808d();
@@ -1657,7 +1657,7 @@ namespace Positions
             for (int i = 0; i < PositionStore.Rows.Count; i++)
             {
                 TableRow row = PositionStore.Rows[i];
-                TimeSalesItem item = row.rjr as TimeSalesItem;
+                TimeSalesItem item = row.Item as TimeSalesItem;
                 if (item != null)
                 {
                     ColorPair itemColors = GetItemColors(item.Kind);
@@ -1946,12 +1946,12 @@ namespace Positions
                 case PriceDirection.Up:
                     // Column 7 shows the ask and column 6 the bid. Their tick colours come from
                     // column 0's up and down settings.
-                    tsq.rjl[7, true].ForeColor = PositionStore.tableColumns[0].ValueUpForeColor;
-                    tsq.rjl[7, true].BackColor = PositionStore.tableColumns[0].ValueUpBackColor;
+                    tsq.Cells[7, true].ForeColor = PositionStore.tableColumns[0].ValueUpForeColor;
+                    tsq.Cells[7, true].BackColor = PositionStore.tableColumns[0].ValueUpBackColor;
                     break;
                 case PriceDirection.Down:
-                    tsq.rjl[7, true].ForeColor = PositionStore.tableColumns[0].ValueDownForeColor;
-                    tsq.rjl[7, true].BackColor = PositionStore.tableColumns[0].ValueDownBackColor;
+                    tsq.Cells[7, true].ForeColor = PositionStore.tableColumns[0].ValueDownForeColor;
+                    tsq.Cells[7, true].BackColor = PositionStore.tableColumns[0].ValueDownBackColor;
                     break;
                 default:
                     break;
@@ -1960,12 +1960,12 @@ namespace Positions
             switch (item.aoxv)
             {
                 case PriceDirection.Up:
-                    tsq.rjl[6, true].ForeColor = PositionStore.tableColumns[0].ValueUpForeColor;
-                    tsq.rjl[6, true].BackColor = PositionStore.tableColumns[0].ValueUpBackColor;
+                    tsq.Cells[6, true].ForeColor = PositionStore.tableColumns[0].ValueUpForeColor;
+                    tsq.Cells[6, true].BackColor = PositionStore.tableColumns[0].ValueUpBackColor;
                     break;
                 case PriceDirection.Down:
-                    tsq.rjl[6, true].ForeColor = PositionStore.tableColumns[0].ValueDownForeColor;
-                    tsq.rjl[6, true].BackColor = PositionStore.tableColumns[0].ValueDownBackColor;
+                    tsq.Cells[6, true].ForeColor = PositionStore.tableColumns[0].ValueDownForeColor;
+                    tsq.Cells[6, true].BackColor = PositionStore.tableColumns[0].ValueDownBackColor;
                     break;
                 default:
                     break;
@@ -1994,19 +1994,19 @@ namespace Positions
                 if (!chartIntegrated)
                 {
                     property = new PropertyItem("property.MaxRowsTable", PositionStore.MaxRowCount, 0, "property.appearance");
-                    property.__nc75f4c28d7117cb51695ecb2 = -2;
+                    property.PropertyOrder = -2;
                     properties.Add(property);
                 }
 
                 property = new PropertyItem("LotsMode", (int)LotsMode, 185, "property.appearance");
-                property.__nc75f4c28d7117cb51695ecb2 = -1;
-                property.__n7f6eac47f3bdfcfe6f3a0c8a = new object[] { new Utils.ComboItem(Localizer.GetString("MDLotsMode.General", new string[] { Core.CurrentSessionSettings.__n2e956e9cfed586ad4f1a10a1() ? Localizer.GetString("MDLotsMode.General.lots") : Localizer.GetString("MDLotsMode.General.real size") }, null), 0),
-                    new Utils.ComboItem(Localizer.GetString("MDLotsMode.Lots"), 2),
-                    new Utils.ComboItem(Localizer.GetString("MDLotsMode.RealSize"), 1) };
+                property.PropertyOrder = -1;
+                property.ArgAsObject = new object[] { new Utils.ComboItem(Localizer.GetString("MDLotsMode.General", new string[] { Core.CurrentSessionSettings.__n2e956e9cfed586ad4f1a10a1() ? Localization2.Translate("MDLotsMode.General.lots") : Localization2.Translate("MDLotsMode.General.real size") }, null), 0),
+                    new Utils.ComboItem(Localization2.Translate("MDLotsMode.Lots"), 2),
+                    new Utils.ComboItem(Localization2.Translate("MDLotsMode.RealSize"), 1) };
                 properties.Add(property);
 
                 property = new PropertyItem("property.TimeSales.RoundedLotsPrecision", new RoundingSetting(showAsLots, RoundedLotsPrecision), 186, "property.appearance");
-                property.__nc75f4c28d7117cb51695ecb2 = 0;
+                property.PropertyOrder = 0;
                 property.__nfc7f216bed26945c690f11bb(1d);
                 property.__n6a3a39b0f7063eb8b5a13caa(0d);
                 property.__n31f7d6dbb5b94618597bff55(10d);
@@ -2014,31 +2014,31 @@ namespace Positions
                 properties.Add(property);
 
                 property = new PropertyItem("HideScrollBar", PositionStore.qiw, 4, "property.hidden");
-                property.__nc75f4c28d7117cb51695ecb2 = 10;
+                property.PropertyOrder = 10;
                 properties.Add(property);
 
                 if (!chartIntegrated)
                 {
                     property = new PropertyItem("property.IsShowAskBidInfo", IsAskBidInfoVisible, 4, drawAskBidForTrades ? "property.appearance" : "property.hidden");
-                    property.__n866206a12f8f714adbf577d7 = true;
-                    property.__nc75f4c28d7117cb51695ecb2 = 12;
+                    property.IsVisible = true;
+                    property.PropertyOrder = 12;
                     properties.Add(property);
                 }
 
                 property = new PropertyItem("property.IsAggregated", isQuoteLevel2, 4, "property.appearance");
-                property.__nc75f4c28d7117cb51695ecb2 = 13;
-                property.__n866206a12f8f714adbf577d7 = true;
+                property.PropertyOrder = 13;
+                property.IsVisible = true;
                 properties.Add(property);
 
                 property = new PropertyItem("property.Time format", timeFormat, 185, "property.appearance");
-                property.__nc75f4c28d7117cb51695ecb2 = -1;
-                property.__n7f6eac47f3bdfcfe6f3a0c8a = new object[] { new Utils.ComboItem(Localizer.GetString("panel.timeSales.TimeFormat.Miliseconsd"), m_ShortTimeFormat), new Utils.ComboItem(Localizer.GetString("panel.timeSales.TimeFormat.Seconds"), m_LongTimeFormat) };
+                property.PropertyOrder = -1;
+                property.ArgAsObject = new object[] { new Utils.ComboItem(Localization2.Translate("panel.timeSales.TimeFormat.Miliseconsd"), m_ShortTimeFormat), new Utils.ComboItem(Localization2.Translate("panel.timeSales.TimeFormat.Seconds"), m_LongTimeFormat) };
                 properties.Add(property);
 
                 if (!Localizer.IsHidden("property.ShowOnlyDifferentCounterparties") && Route.IsSeparatedSourceMode(subscribedInstrument))
                 {
                     property = new PropertyItem("property.ShowOnlyDifferentCounterparties", _showOnlyDifferentCounterparties, 4, "property.appearance");
-                    property.__nc75f4c28d7117cb51695ecb2 = 14;
+                    property.PropertyOrder = 14;
                     properties.Add(property);
                 }
 
@@ -2059,24 +2059,24 @@ namespace Positions
             base.callBack(properties);
             try
             {
-                PropertyItem prop = PropertyItem.__n15cc978ea4aca51199574e49(properties, "property.MaxRowsTable");
+                PropertyItem prop = PropertyItem.Find(properties, "property.MaxRowsTable");
                 if (prop != null)
                     PositionStore.MaxRowCount = (int)prop.__n52a838dbc41e7db394fb808d();
 
                 if (drawAskBidForTrades)
                 {
-                    prop = PropertyItem.__n15cc978ea4aca51199574e49(properties, "property.IsShowAskBidInfo");
+                    prop = PropertyItem.Find(properties, "property.IsShowAskBidInfo");
                     if (prop != null && prop.__n52a838dbc41e7db394fb808d() is bool)
                         this.IsAskBidInfoVisible = (bool)prop.__n52a838dbc41e7db394fb808d();
                 }
 
-                prop = PropertyItem.__n15cc978ea4aca51199574e49(properties, "property.IsAggregated");
+                prop = PropertyItem.Find(properties, "property.IsAggregated");
 
                 if (prop != null && prop.__n52a838dbc41e7db394fb808d() is bool)
                     this.isQuoteLevel2 = (bool)prop.__n52a838dbc41e7db394fb808d();
 
 
-                prop = PropertyItem.__n15cc978ea4aca51199574e49(properties, "HideScrollBar");
+                prop = PropertyItem.Find(properties, "HideScrollBar");
 
                 if (PositionStore != null && prop != null && prop.__n52a838dbc41e7db394fb808d() is bool)
                     PositionStore.qiw = (bool)prop.__n52a838dbc41e7db394fb808d();
@@ -2096,7 +2096,7 @@ namespace Positions
 
                 LotsMode = (LotsMode)lotsMode;
 
-                prop = PropertyItem.__n15cc978ea4aca51199574e49(properties, "property.TimeSales.RoundedLotsPrecision");
+                prop = PropertyItem.Find(properties, "property.TimeSales.RoundedLotsPrecision");
 
                 if (prop != null)
                 {
@@ -2104,7 +2104,7 @@ namespace Positions
                     RoundedLotsPrecision = (int)((RoundingSetting)prop.__n52a838dbc41e7db394fb808d()).Amount;
                 }
 
-                prop = PropertyItem.__n15cc978ea4aca51199574e49(properties, "property.Time format");
+                prop = PropertyItem.Find(properties, "property.Time format");
 
                 if (PositionStore != null && prop != null && prop.__n52a838dbc41e7db394fb808d() is string)
                 {
@@ -2112,10 +2112,10 @@ namespace Positions
                     // A new time format is also pushed into rows that already exist, so old and
                     // new rows look the same.
                     for (var i = 0; i < PositionStore.Rows.Count; i++)
-                        ((TimeSalesItem)PositionStore.Rows[i].rjr).aoxo = timeFormat;
+                        ((TimeSalesItem)PositionStore.Rows[i].Item).aoxo = timeFormat;
                 }
 
-                prop = PropertyItem.__n15cc978ea4aca51199574e49(properties, "symbol");
+                prop = PropertyItem.Find(properties, "symbol");
                 if (prop != null)
                 {
                     string descrToSelect = prop.__n52a838dbc41e7db394fb808d() as string;
@@ -2126,7 +2126,7 @@ namespace Positions
                         instrumentDescriptionToSelect = InstrumentFormatter.__n238dd3e5997a3a145657895e(descrToSelect);
                     }
                 }
-                prop = PropertyItem.__n15cc978ea4aca51199574e49(properties, "property.ShowOnlyDifferentCounterparties");
+                prop = PropertyItem.Find(properties, "property.ShowOnlyDifferentCounterparties");
 
                 // This cast throws if the value is not a bool. The catch below then logs the error
                 // and skips this setting.
@@ -2146,11 +2146,11 @@ namespace Positions
         public override void AfterAppluColumnPropertiesCallback(ArrayList properties)
         {
             ArrayList array = new ArrayList();
-            PropertyItem prop_up_tick = PropertyItem.__n15cc978ea4aca51199574e49(properties, "property.UpTick");
+            PropertyItem prop_up_tick = PropertyItem.Find(properties, "property.UpTick");
             if (prop_up_tick != null)
                 array.Add(prop_up_tick);
 
-            PropertyItem prop_down_tick = PropertyItem.__n15cc978ea4aca51199574e49(properties, "property.DownTick");
+            PropertyItem prop_down_tick = PropertyItem.Find(properties, "property.DownTick");
             if (prop_down_tick != null)
                 array.Add(prop_down_tick);
 
@@ -2165,49 +2165,49 @@ namespace Positions
             get
             {
                 ArrayList properties = new ArrayList();
-                string tableGroupKey = "#0#" + Localizer.GetString("tablesettings.tableGroup");
-                string printGroupKey = "#1#" + Localizer.GetString("tablesettings.printsGroup");
+                string tableGroupKey = "#0#" + Localization2.Translate("tablesettings.tableGroup");
+                string printGroupKey = "#1#" + Localization2.Translate("tablesettings.printsGroup");
                 ArrayList baseProperties = base.ColorProperties;
                 foreach (PropertyItem p in baseProperties)
-                    p.__n84ef154e96b40e15e710ae06 = tableGroupKey;
+                    p.ParentGroup = tableGroupKey;
                 properties.AddRange(baseProperties.ToArray());
                 PropertyItem property = new PropertyItem("property.UpTick", new ColorPair(
                     PositionStore.tableColumns[0].ValueUpForeColor, PositionStore.tableColumns[0].ValueUpBackColor),
                     183, "property.colors_param");
-                property.__n84ef154e96b40e15e710ae06 = tableGroupKey;
-                property.__nc75f4c28d7117cb51695ecb2 = -2;
+                property.ParentGroup = tableGroupKey;
+                property.PropertyOrder = -2;
                 properties.Add(property);
                 property = new PropertyItem("property.DownTick", new ColorPair(
                     PositionStore.tableColumns[0].ValueDownForeColor, PositionStore.tableColumns[0].ValueDownBackColor),
                     183, "property.colors_param");
-                property.__n84ef154e96b40e15e710ae06 = tableGroupKey;
-                property.__nc75f4c28d7117cb51695ecb2 = -1;
+                property.ParentGroup = tableGroupKey;
+                property.PropertyOrder = -1;
                 properties.Add(property);
 
                 var group = "property.colors_param";
                 property = new PropertyItem("property.cMIDLO", new ColorPair(cMIDLO, cMIDLOBackground), 183, group);
-                property.__n84ef154e96b40e15e710ae06 = printGroupKey;
-                property.__nc75f4c28d7117cb51695ecb2 = 5;
+                property.ParentGroup = printGroupKey;
+                property.PropertyOrder = 5;
                 properties.Add(property);
                 property = new PropertyItem("property.cBIDLO", new ColorPair(cBIDLO, cBIDLObackground), 183, group);
-                property.__n84ef154e96b40e15e710ae06 = printGroupKey;
-                property.__nc75f4c28d7117cb51695ecb2 = 4;
+                property.ParentGroup = printGroupKey;
+                property.PropertyOrder = 4;
                 properties.Add(property);
                 property = new PropertyItem("property.cBID", new ColorPair(cBID, cBIDbackground), 183, group);
-                property.__n84ef154e96b40e15e710ae06 = printGroupKey;
-                property.__nc75f4c28d7117cb51695ecb2 = 3;
+                property.ParentGroup = printGroupKey;
+                property.PropertyOrder = 3;
                 properties.Add(property);
                 property = new PropertyItem("property.cASKHI", new ColorPair(cASKHI, cASKHIbackground), 183, group);
-                property.__n84ef154e96b40e15e710ae06 = printGroupKey;
-                property.__nc75f4c28d7117cb51695ecb2 = 1;
+                property.ParentGroup = printGroupKey;
+                property.PropertyOrder = 1;
                 properties.Add(property);
                 property = new PropertyItem("property.cASK", new ColorPair(cASK, cASKbackground), 183, group);
-                property.__n84ef154e96b40e15e710ae06 = printGroupKey;
-                property.__nc75f4c28d7117cb51695ecb2 = 2;
+                property.ParentGroup = printGroupKey;
+                property.PropertyOrder = 2;
                 properties.Add(property);
                 property = new PropertyItem("property.cQUOTE", new ColorPair(cQUOTE, cQUOTEbackground), 183, group);
-                property.__n84ef154e96b40e15e710ae06 = printGroupKey;
-                property.__nc75f4c28d7117cb51695ecb2 = 6;
+                property.ParentGroup = printGroupKey;
+                property.PropertyOrder = 6;
                 properties.Add(property);
                 return properties;
             }

@@ -26,8 +26,6 @@ namespace Positions
 	/// </summary>
 	partial class WatchlistPanel
 	{
-		// The panel's context menu is the base's popup menu; the pieces name it toolBar.
-		private ChartActionToolStrip toolBar { get { return popupMenu; } }
 		private static event Action externalLinkChanged;
 		private List<InstrumentItem> _savedSymbolsBeforeSettingUp;
 		private string requestingInstr;

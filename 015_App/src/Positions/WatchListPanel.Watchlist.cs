@@ -52,7 +52,7 @@ namespace Positions
         /// Evaluated once when the type is initialised. Changing which localizer keys are hidden
         /// later does not change it.
         /// </summary>
-        private static bool useOrderColumns = !Localizer.IsKeyHidden("panel.watchlist.Order") || !Localizer.IsKeyHidden("panel.watchlist.MarketOrder");
+        private static bool useOrderColumns = !Localizer.IsHidden("panel.watchlist.Order") || !Localizer.IsHidden("panel.watchlist.MarketOrder");
 
         /// <summary>
         /// The link object and its change event are static and shared by every watchlist panel.
@@ -79,7 +79,7 @@ namespace Positions
             PositionOnOwner();
             HelpTopic = "watchlistPanel.helpIndex";
             // Removed again in destroy().
-            Core2.AppContext.AppSession().FeatureFlags.GetInstrumentsCache().AddTradableListener(TradableDone);
+            Core2.AppContext.AppSession().FeatureFlags.GetInstrumentCache().addInstrumentUpdatedEventHandler(TradableDone);
             // The list control has to exist before the search control is initialised with it on
             // the next line.
             InitializeWatchlistListCtrl();
@@ -97,13 +97,13 @@ namespace Positions
 
         private void InitMenu()
         {
-            var mi = new ToolStripMenuItem(Localizer.GetString("panel.watchlist.menu.AddSymbol"));
+            var mi = new ToolStripMenuItem(Charting.Localization2.Translate("panel.watchlist.menu.AddSymbol"));
             mi.Tag = "panel.watchlist.menu.AddSymbol";
             mi.Click += (obj, e) => AddInstrumentsButtonClick();
             toolBar.Items.Add(mi);
             AddSymbolInfoMenu(toolBar.Items);
 
-            mi = new ToolStripMenuItem(Localizer.GetString("panel.watchlist.menu.RemoveInstrument"));
+            mi = new ToolStripMenuItem(Charting.Localization2.Translate("panel.watchlist.menu.RemoveInstrument"));
             mi.Tag = "panel.watchlist.menu.RemoveInstrument";
             mi.Click += RemoveSelectedItems;
             toolBar.Items.Add(mi);
@@ -111,20 +111,20 @@ namespace Positions
             removeInstrumentMenuButton = mi;
 
 
-            clearAllButton = new ToolStripMenuItem(Localizer.GetString("panel.watchlist.menu.clearAll"));
+            clearAllButton = new ToolStripMenuItem(Charting.Localization2.Translate("panel.watchlist.menu.clearAll"));
             clearAllButton.Tag = "panel.watchlist.menu.clearAll";
             clearAllButton.Click += clearAll_Click;
             toolBar.Items.Add(clearAllButton);
             toolBar.Items.Add(new ToolStripSeparator());
-            instrumentListsMenuButton = new ToolStripMenuItem(Localizer.GetString("panel.watchlist.menu.InstrumentLists"));
+            instrumentListsMenuButton = new ToolStripMenuItem(Charting.Localization2.Translate("panel.watchlist.menu.InstrumentLists"));
             instrumentListsMenuButton.Tag = "panel.watchlist.menu.InstrumentLists";
             toolBar.Items.Add(instrumentListsMenuButton);
             toolBar.Items.Add(new ToolStripSeparator());
 
             //Chart
-            if (!Localizer.IsKeyHidden("panel.watchlist.showChartMI"))
+            if (!Localizer.IsHidden("panel.watchlist.showChartMI"))
             {
-                showChartPanel = new ToolStripMenuItem(Localizer.GetString("panel.watchlist.showChartMI"));
+                showChartPanel = new ToolStripMenuItem(Charting.Localization2.Translate("panel.watchlist.showChartMI"));
                 // This tag is the panel name passed to AccessControl.OpenPanelByName, not a
                 // localization key.
                 showChartPanel.Tag = "CHARTPANEL";
@@ -132,32 +132,32 @@ namespace Positions
                 toolBar.Items.Add(showChartPanel);
             }
             //MD
-            if (!Localizer.IsKeyHidden("panel.watchlist.showMDMI"))
+            if (!Localizer.IsHidden("panel.watchlist.showMDMI"))
             {
-                showMarketDepthPanel = new ToolStripMenuItem(Localizer.GetString("panel.watchlist.showMDMI"));
+                showMarketDepthPanel = new ToolStripMenuItem(Charting.Localization2.Translate("panel.watchlist.showMDMI"));
                 showMarketDepthPanel.Tag = "LEVEL2PANEL";
                 showMarketDepthPanel.Click += ShowPanel_Click;
                 toolBar.Items.Add(showMarketDepthPanel);
             }
             //TS
-            if (!Localizer.IsKeyHidden("panel.watchlist.showTSMI"))
+            if (!Localizer.IsHidden("panel.watchlist.showTSMI"))
             {
-                showTradesPanel = new ToolStripMenuItem(Localizer.GetString("panel.watchlist.showTSMI"));
+                showTradesPanel = new ToolStripMenuItem(Charting.Localization2.Translate("panel.watchlist.showTSMI"));
                 showTradesPanel.Tag = "TRADESPANEL";
                 showTradesPanel.Click += ShowPanel_Click;
                 toolBar.Items.Add(showTradesPanel);
             }
             //OE
-            if (!Localizer.IsKeyHidden("panel.watchlist.showOEMI"))
+            if (!Localizer.IsHidden("panel.watchlist.showOEMI"))
             {
-                showOrderEntryPanel = new ToolStripMenuItem(Localizer.GetString("panel.watchlist.showOEMI"));
+                showOrderEntryPanel = new ToolStripMenuItem(Charting.Localization2.Translate("panel.watchlist.showOEMI"));
                 showOrderEntryPanel.Tag = "NAME_ADVANCED_ORDER_ENTRY_PANEL";
                 showOrderEntryPanel.Click += ShowPanel_Click;
                 toolBar.Items.Add(showOrderEntryPanel);
             }
 
             toolBar.Items.Add(new ToolStripSeparator());
-            var b = new ToolStripMenuItem(Localizer.GetString("panel.watchlist.menu.ViewInstrument"));
+            var b = new ToolStripMenuItem(Charting.Localization2.Translate("panel.watchlist.menu.ViewInstrument"));
             b.Click += new EventHandler(OnViewInstrumentReport);
             b.Tag = "subscr.popup.viewInstrumentReport";
             toolBar.Items.Add(b);
@@ -222,7 +222,7 @@ namespace Positions
             PositionStore.BindTable(new WatchlistItem((SessionSettings)null), this);
             externalLinkChanged += OeActiveStateChanged;
             PositionStore.EnableDragDrop = true;
-            PositionStore.EnableReorder = true;
+            PositionStore.AllowRowDrag = true;
             PositionStore.Dock = DockStyle.Fill;
             PositionStore.KeyPress += WatchlistControl_KeyPress;
             PositionStore.KeyDown += WatchlistControl_KeyDown;
@@ -240,7 +240,7 @@ namespace Positions
             PositionStore.DraggableTypes.Add(typeof(WatchlistItem));
             PositionStore.ItemDropped += WatchlistControl_SymbolsDropped;
             PositionStore.MoveColumn(PositionStore.tableColumns[13], PositionStore.tableColumns[3], true);
-            PositionStore.tableColumns[(int)ColumnKind.DISPLAY_NAME].AllowEdit = true;
+            PositionStore.tableColumns[(int)ColumnKind.DISPLAY_NAME].IsEditable = true;
             var oeButton = PositionStore.tableColumns[(int)ColumnKind.OE_BUTTON];
             oeButton.ShowOnStart = false;
             oeButton.CanBeHidden = true;
@@ -260,13 +260,13 @@ namespace Positions
             PositionStore.SortColumns();
 
             ColumnFilter cv = new ColumnFilter(true);
-            PositionStore.tableColumns[(int)ColumnKind.SYMBOL].Filter = cv;
+            PositionStore.tableColumns[(int)ColumnKind.SYMBOL].CellHandler = cv;
             PositionStore.AfterButtonItem += ItChartAdvancedLinkSetClicked;
 
             PositionStore.CollectUpdateColumns();
             this.Controls.Add(PositionStore);
             PositionStore.PopupMenu = toolBar;
-            PositionStore.AmountTextProvider = SetAmountText;
+            PositionStore.AmountText = SetAmountText;
         }
 
         private void DestroyWatchlistControl()
@@ -413,19 +413,19 @@ namespace Positions
             // again for every row to reload the images from the current theme.
             if (row != null && !(row is GroupRow))
             {
-                var oeButtonStyle = row.tableCells[(int)ColumnKind.OE_BUTTON, true].Style;
-                oeButtonStyle.CellDecoratorImageDefault = resource.GetBitmap("common_icons.oe_button_default.png", ImageScale.Normal);
-                oeButtonStyle.CellDecoratorImageHover = resource.GetBitmap("common_icons.oe_button_hover.png", ImageScale.Normal);
+                var oeButtonStyle = row.Cells[(int)ColumnKind.OE_BUTTON, true].Style;
+                oeButtonStyle.Image = resource.GetBitmap("common_icons.oe_button_default.png", ImageScale.Normal);
+                oeButtonStyle.HoverImage = resource.GetBitmap("common_icons.oe_button_hover.png", ImageScale.Normal);
                 oeButtonStyle.CellDecoratorDisabledImageDefault = resource.GetBitmap("common_icons.oe_button_disabled_default.png", ImageScale.Normal);
                 oeButtonStyle.CellDecoratorDisabledImageHover = resource.GetBitmap("common_icons.oe_button_disabled_hover.png", ImageScale.Normal);
-                var marketOrderIcon = row.tableCells[(int)ColumnKind.MARKET_ORDER, true].Style;
-                marketOrderIcon.CellDecoratorImageDefault = resource.GetBitmap("common_icons.market_button_default.png", ImageScale.Normal);
-                marketOrderIcon.CellDecoratorImageHover = resource.GetBitmap("common_icons.market_button_hover.png", ImageScale.Normal);
+                var marketOrderIcon = row.Cells[(int)ColumnKind.MARKET_ORDER, true].Style;
+                marketOrderIcon.Image = resource.GetBitmap("common_icons.market_button_default.png", ImageScale.Normal);
+                marketOrderIcon.HoverImage = resource.GetBitmap("common_icons.market_button_hover.png", ImageScale.Normal);
                 marketOrderIcon.CellDecoratorDisabledImageDefault = resource.GetBitmap("common_icons.market_button_disabled_default.png", ImageScale.Normal);
                 marketOrderIcon.CellDecoratorDisabledImageHover = resource.GetBitmap("common_icons.market_button_disabled_hover.png", ImageScale.Normal);
-                var itChartAdvancedSetButton = row.tableCells[(int)ColumnKind.ITCHART_ADVANCED_SET_OPTION, true].Style;
-                itChartAdvancedSetButton.CellDecoratorImageDefault = resource.GetBitmap("common_icons.it_chart_advanced_button_default.png", ImageScale.Normal);
-                itChartAdvancedSetButton.CellDecoratorImageHover = resource.GetBitmap("common_icons.it_chart_advanced_button_hover.png", ImageScale.Normal);
+                var itChartAdvancedSetButton = row.Cells[(int)ColumnKind.ITCHART_ADVANCED_SET_OPTION, true].Style;
+                itChartAdvancedSetButton.Image = resource.GetBitmap("common_icons.it_chart_advanced_button_default.png", ImageScale.Normal);
+                itChartAdvancedSetButton.HoverImage = resource.GetBitmap("common_icons.it_chart_advanced_button_hover.png", ImageScale.Normal);
             }
         }
 
@@ -469,7 +469,7 @@ namespace Positions
                 case ColumnKind.ITCHART_ADVANCED_SET_OPTION:
                     // Sets the tradable id on the shared static link object before dispatching it.
                     ExternalLink.TradableId = row.Description.GetCorrectTradableId();
-                    ActionRegistry.ActionDispatcher.Dispatch("EXTERNAL_LINK", ExternalLink);
+                    ActionRegistry.ActionDispatcher.Execute("EXTERNAL_LINK", ExternalLink);
                     break;
             }
         }
@@ -477,7 +477,7 @@ namespace Positions
         private void OpenOrderEntryPanel(WatchlistItem row, OrderType orderType)
         {
             if (row == null) return;
-            var oePanel = (AccessControl.LinkManager.OpenOrderEntryPanel(true, true, false, Screen.FromControl(this), row.Instrument?.InstrumentDescription, false) as AdvancedOrderEntryPanel)?.OrderEntryControl;
+            var oePanel = (AccessControl.Instance.OpenOrderEntry(true, true, false, Screen.FromControl(this), row.Instrument?.InstrumentDescription, false) as AdvancedOrderEntryPanel)?.OrderEntryControl;
             if (oePanel != null)
             {
                 OrderParameters applyOrderTypeParams = new OrderParameters();
@@ -495,7 +495,7 @@ namespace Positions
 
         public override string PanelHeader
         {
-            get { return Localizer.GetString("panel.watchlist"); }
+            get { return Charting.Localization2.Translate("panel.watchlist"); }
         }
 
         public override string ToString()
@@ -513,7 +513,7 @@ namespace Positions
 
             DestroyWatchlistControl();
             SubscriptionsListCtrl();
-            Core2.AppContext.AppSession().FeatureFlags.GetInstrumentsCache().RemoveTradableListener(TradableDone);
+            Core2.AppContext.AppSession().FeatureFlags.GetInstrumentCache().removeInstrumentUpdatedEventHandler(TradableDone);
             instrumentListsMenuButton?.DropDownItems?.Clear();
             base.destroy();
             progressLitener?.Dispose();
@@ -725,7 +725,7 @@ namespace Positions
                 // re-validated, and the list submenu is rebuilt from the list control, each time
                 // the popup opens.
                 toolBar.Items[0].Enabled = true;
-                ValidationResult selection = PositionStore.SelectedRows.Count > 0 ? ValidationResult.Success() : ValidationResult.Fail("Watchlist has no selected symbol");
+                ValidationResult selection = PositionStore.SelectedRows.Count > 0 ? ValidationResult.CreateAllowed() : ValidationResult.Create("Watchlist has no selected symbol");
                 if (removeInstrumentMenuButton != null)
                 {
                     MenuHelper.ApplyValidation(removeInstrumentMenuButton, selection, null);
@@ -736,7 +736,7 @@ namespace Positions
                 }
                 if (clearAllButton != null)
                 {
-                    MenuHelper.ApplyValidation(clearAllButton, PositionStore.Rows.Count > 0 ? ValidationResult.Success() : ValidationResult.Fail("Watchlist is empty"), null);
+                    MenuHelper.ApplyValidation(clearAllButton, PositionStore.Rows.Count > 0 ? ValidationResult.CreateAllowed() : ValidationResult.Create("Watchlist is empty"), null);
                 }
                 if (instrumentListsMenuButton != null)
                 {
@@ -947,13 +947,13 @@ namespace Positions
             base.callBack(properties);
             PropertyItem temp;
 
-            if ((temp = PropertyItem.GetProperty(properties, "SelectedNameList")) != null)
+            if ((temp = PropertyItem.Find(properties, "SelectedNameList")) != null)
             {
                 // An empty saved name leaves the current list selection unchanged.
                 if (!string.IsNullOrEmpty(temp.GetValue().ToString()))
                     _watchlistListCtrl.SelectedListName = temp.GetValue().ToString();
             }
-            if ((temp = PropertyItem.GetProperty(properties, "symbols")) != null)
+            if ((temp = PropertyItem.Find(properties, "symbols")) != null)
             {
                 // A null result means the value is not in the serialized item format, so it is
                 // parsed as a plain symbol list, and those items carry no comments.
@@ -989,7 +989,7 @@ namespace Positions
                     if (ivh == null || ivh.Instrument == null || !Rules.isAllowedRule("FUNCTION_TRADES", null))
                         return;
 
-                    ApplicationPanelBase panel = AccessControl.LinkManager.OpenOrderEntryPanel(true, true, false, Screen.FromControl(this), ivh.Instrument?.InstrumentDescription, false);
+                    ApplicationPanelBase panel = AccessControl.Instance.OpenOrderEntry(true, true, false, Screen.FromControl(this), ivh.Instrument?.InstrumentDescription, false);
 
                     if (panel == null || !Core2.FeatureToggles.IsEnabled())
                         return;
@@ -1042,7 +1042,7 @@ namespace Positions
             }
             // The progress overlay reads this field through a lambda, so re-localizing changes the
             // loading text shown.
-            requestingInstr = Localizer.GetString("NonFixedList.Loading symbols");
+            requestingInstr = Charting.Localization2.Translate("NonFixedList.Loading symbols");
         }
 
         private void ProcessInstrumentUpdateEvent(TableRow row)
@@ -1059,24 +1059,24 @@ namespace Positions
                 {
                     case ColumnKind.OE_BUTTON:
                         state = new CellStyle();
-                        state.StateType = 174;
+                        state.Kind = 174;
                         state.enabled = true;
                         break;
 
                     case ColumnKind.MARKET_ORDER:
                         state = new CellStyle();
-                        state.StateType = 174;
+                        state.Kind = 174;
                         state.enabled = true;
                         break;
 
                     case ColumnKind.ITCHART_ADVANCED_SET_OPTION:
                         state = new CellStyle();
-                        state.StateType = 174;
+                        state.Kind = 174;
                         state.enabled = true;
                         break;
                     case ColumnKind.DISPLAY_NAME:
                         state = new CellStyle();
-                        state.StateType = 174;
+                        state.Kind = 174;
                         state.enabled = true;
                         break;
                 }
@@ -1087,7 +1087,7 @@ namespace Positions
                     // has to run afterwards, or the button images it sets on the old style would
                     // be lost.
                     row.Cells[i, true].Style = state;
-                    row.Cells[i, true].cellReadonly = false;
+                    row.Cells[i, true].ReadOnly = false;
                 }
             }
 
@@ -1151,7 +1151,7 @@ namespace Positions
         private void MoveToPopulatePosition()
         {
             // -1 means no populate anchor, and nothing is re-applied.
-            if (PositionStore != null && PositionStore.PopulateAnchorRow != -1)
+            if (PositionStore != null && PositionStore.currentPopulatedTableRow != -1)
             {
                 PositionStore.ReapplyColumnState();
                 PositionStore.RebuildGroups(null);
@@ -1204,7 +1204,7 @@ namespace Positions
                 }
 
                 // A limit of -1 means no row limit; the check below is skipped entirely.
-                int limit = Application2.GetRowLimit("INFORMERPANEL", Utils.ThrottlingControlType.ROWS);
+                int limit = Application2.GetThrottleLimit("INFORMERPANEL", Utils.ThrottlingControlType.ROWS);
                 // Rows already in the table count toward the limit, and the check runs before each
                 // item is handled. For example, with a limit of 100 and 98 rows present, the first
                 // two resolved additions pass (98 and 99 are below 100). On the third item 2 + 98
@@ -1305,7 +1305,7 @@ namespace Positions
                     PositionStore.currentPopulatedTableRow = pop;
                     PositionStore.RequestRepaint();
                     if (isException)
-                        AdvancedMessageBox.ShowErrorOnUiThread(Localizer.GetString("error.Throtling.Rows", new[] { Utils.GetPanelName("INFORMERPANEL") }, null), "Info");
+                        AdvancedMessageBox.ShowErrorOnUiThread(Localizer.GetString("error.Throtling.Rows", new[] { Utils.GetPanelTitle("INFORMERPANEL") }, null), "Info");
                 }
                 catch
                 {

@@ -32,9 +32,9 @@ namespace Positions
         {
 			this.orderGrid.Dock = DockStyle.Fill;
 			this.orderGrid.AllowMultiSelect = true;
-			this.orderGrid.AllowColumnSorting = true;
-			this.orderGrid.TableContextMenu = this.toolBar;
-			this.orderGrid.AmountTextProvider = this.SetAmountText;
+			this.orderGrid.AllowSorting = true;
+			this.orderGrid.PopupMenu = this.toolBar;
+			this.orderGrid.AmountText = this.SetAmountText;
 			this.orderGrid.RowDoubleClicked += this.OnOrderDoubleClick;
 			
             orderGrid.AfterButtonItem += HandleColumnEdit;
@@ -70,7 +70,7 @@ namespace Positions
             // Column 46 shows a button instead of a value. Its clicks arrive in HandleColumnEdit
             // as index 46.
             this.orderGrid.tableColumns[46].ShowValue = false;
-            this.orderGrid.tableColumns[46].IsButton = true;
+            this.orderGrid.tableColumns[46].IsButtonColumn = true;
 
             orderGrid.SortColumns();
 
@@ -84,33 +84,33 @@ namespace Positions
             //menu
             ToolStripMenuItem miOCO;
 			
-            miOCO = new ToolStripMenuItem(Localizer.GetString(@"panel.orders.menu.LinkAsOCO"));
+            miOCO = new ToolStripMenuItem(Charting.Localization2.Translate(@"panel.orders.menu.LinkAsOCO"));
             miOCO.Click += new System.EventHandler(this.OnModifySelectedClick);
             miOCO.Tag = @"panel.orders.menu.LinkAsOCO";
             this.toolBar.Items.Add(miOCO);
 
-            miOCO = new ToolStripMenuItem(Localizer.GetString(@"panel.orders.menu.UnLinkAsOCO"));
+            miOCO = new ToolStripMenuItem(Charting.Localization2.Translate(@"panel.orders.menu.UnLinkAsOCO"));
             miOCO.Click += new System.EventHandler(this.OnCancelBoundClick);
             miOCO.Tag = @"panel.orders.menu.UnLinkAsOCO";
             this.toolBar.Items.Add(miOCO);
             
 			// The separator before the modify items appears only when the SLTP feature is allowed.
-			if (FeatureToggles.FeatureFlags.IsAllowed("FUNCTION_SLTP", null) == true)
+			if (FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_SLTP", null) == true)
                 this.toolBar.Items.Add(new ToolStripSeparator());
 
-            ToolStripMenuItem miModifyOrder = new ToolStripMenuItem(Localizer.GetString(@"panel.orders.menu.ModifyOrder"));
+            ToolStripMenuItem miModifyOrder = new ToolStripMenuItem(Charting.Localization2.Translate(@"panel.orders.menu.ModifyOrder"));
             miModifyOrder.Click += new System.EventHandler(this.OnModifyClick);
             miModifyOrder.Tag = @"panel.orders.menu.ModifyOrder";
             this.toolBar.Items.Add(miModifyOrder);
             // MergeIndex values 29, 30 and 31 set where these items go when menus are merged. The
             // execute item and its selected child share 31.
             miModifyOrder.MergeIndex = 29;
-            ToolStripMenuItem miModifyGroup = new ToolStripMenuItem(Localizer.GetString(@"panel.orders.menu.ModifyGroup"));
+            ToolStripMenuItem miModifyGroup = new ToolStripMenuItem(Charting.Localization2.Translate(@"panel.orders.menu.ModifyGroup"));
             miModifyGroup.Click += new System.EventHandler(this.OnModifyClick);
             miModifyGroup.Tag = @"panel.orders.menu.ModifyGroup";
             this.toolBar.Items.Add(miModifyGroup);
             this.miModifyGroup = miModifyGroup;
-            this.dropDownMenu = new System.Windows.Forms.ToolStripMenuItem(Localizer.GetString(@"panel.orders.menu.Quick_SLTP"));
+            this.dropDownMenu = new System.Windows.Forms.ToolStripMenuItem(Charting.Localization2.Translate(@"panel.orders.menu.Quick_SLTP"));
             dropDownMenu.Tag = @"panel.orders.menu.Quick_SLTP";
             dropDownMenu.Name = @"quickSLTPItem";
             this.toolBar.Items.Add(dropDownMenu);
@@ -118,7 +118,7 @@ namespace Positions
             dropDownMenu.DropDownOpening += OnQuickSltpDropDownOpening;
             dropDownMenu.Visible = true;
 
-            this.miExecuteAsMarket = new ToolStripMenuItem(Localizer.GetString(@"panel.orders.menu.ExecuteAsMarket"));
+            this.miExecuteAsMarket = new ToolStripMenuItem(Charting.Localization2.Translate(@"panel.orders.menu.ExecuteAsMarket"));
             this.miExecuteAsMarket.Tag = @"panel.orders.menu.ExecuteAsMarket";
             this.miExecuteAsMarket.MergeIndex = 31;
             this.toolBar.Items.Add(miExecuteAsMarket);
@@ -128,23 +128,23 @@ namespace Positions
             if (Localizer.IsHidden("panel.orders.menu.ExecuteAsMarket") == true)
                 this.miExecuteAsMarket.Visible = false;
 
-            ToolStripMenuItem miExecuteAsMarketSelected = new ToolStripMenuItem(Localizer.GetString(@"panel.orders.menu.ExecuteAsMarket"));
+            ToolStripMenuItem miExecuteAsMarketSelected = new ToolStripMenuItem(Charting.Localization2.Translate(@"panel.orders.menu.ExecuteAsMarket"));
             miExecuteAsMarketSelected.Tag = @"panel.orders.menu.ExecuteAsMarket_selected";
             miExecuteAsMarketSelected.Click += new System.EventHandler(this.ExecuteAllOrders);
             this.miExecuteAsMarket.DropDownItems.Add(miExecuteAsMarketSelected);
             miExecuteAsMarketSelected.MergeIndex = 31;
             this.miExecuteAsMarket.DropDownItems.Add(new ToolStripSeparator());
 
-            ToolStripMenuItem miExecuteAsMarketByInstr = new ToolStripMenuItem(Localizer.GetString(@"panel.orders.menu.ExecuteAsMarketAllByGroup"));
+            ToolStripMenuItem miExecuteAsMarketByInstr = new ToolStripMenuItem(Charting.Localization2.Translate(@"panel.orders.menu.ExecuteAsMarketAllByGroup"));
             this.miExecuteAsMarketGroup = miExecuteAsMarketByInstr;
             miExecuteAsMarketByInstr.Click += new System.EventHandler(this.ExecuteSelectedOrders);
             this.miExecuteAsMarket.DropDownItems.Add(miExecuteAsMarketByInstr);
 
-            this.subDropDownMenu = new ToolStripMenuItem(Localizer.GetString(@"panel.orders.menu.Remove"));
+            this.subDropDownMenu = new ToolStripMenuItem(Charting.Localization2.Translate(@"panel.orders.menu.Remove"));
             this.subDropDownMenu.Tag = @"panel.orders.menu.Remove";
             this.toolBar.Items.Add(subDropDownMenu);
 
-            ToolStripMenuItem miCancelOrder = new ToolStripMenuItem(Localizer.GetString(@"panel.orders.menu.CancelOrder"));
+            ToolStripMenuItem miCancelOrder = new ToolStripMenuItem(Charting.Localization2.Translate(@"panel.orders.menu.CancelOrder"));
             miCancelOrder.Tag = @"panel.orders.menu.CancelOrder";
             miCancelOrder.Click += new System.EventHandler(this.OnCancelOrderClick);
             this.subDropDownMenu.DropDownItems.Add(miCancelOrder);
@@ -152,39 +152,39 @@ namespace Positions
 
             this.subDropDownMenu.DropDownItems.Add(new ToolStripSeparator());
 
-            ToolStripMenuItem miCancelAllByInstrument = new ToolStripMenuItem(Localizer.GetString(@"panel.orders.menu.CancelAllByInstrument"));
+            ToolStripMenuItem miCancelAllByInstrument = new ToolStripMenuItem(Charting.Localization2.Translate(@"panel.orders.menu.CancelAllByInstrument"));
             miCancelAllByInstrument.Tag = @"panel.orders.menu.CancelAllByInstrument";
             miCancelAllByInstrument.Click += new System.EventHandler(this.OnSetSlClick);
             this.subDropDownMenu.DropDownItems.Add(miCancelAllByInstrument);
 
-            ToolStripMenuItem miCancelAllForAccount = new ToolStripMenuItem(Localizer.GetString(@"panel.orders.menu.CancelAllForAccount"));
+            ToolStripMenuItem miCancelAllForAccount = new ToolStripMenuItem(Charting.Localization2.Translate(@"panel.orders.menu.CancelAllForAccount"));
             miCancelAllForAccount.Tag = @"panel.orders.menu.CancelAllForAccount";
             miCancelAllForAccount.Click += new System.EventHandler(this.OnSetTpClick);
             this.subDropDownMenu.DropDownItems.Add(miCancelAllForAccount);
 
-            ToolStripMenuItem miCancelAllByInstrGroup = new ToolStripMenuItem(Localizer.GetString(@"panel.orders.menu.CancelAllByGroup"));
+            ToolStripMenuItem miCancelAllByInstrGroup = new ToolStripMenuItem(Charting.Localization2.Translate(@"panel.orders.menu.CancelAllByGroup"));
             miCancelAllByInstrGroup.Tag = @"panel.orders.menu.CancelAllByGroup";
             miCancelAllByInstrGroup.Click += new System.EventHandler(this.CloseGroup);
             this.miCancelAllInstGroup = miCancelAllByInstrGroup;
             this.subDropDownMenu.DropDownItems.Add(miCancelAllByInstrGroup);
 
-            ToolStripMenuItem miCancelAll = new ToolStripMenuItem(Localizer.GetString(@"panel.orders.menu.CancelAllOrders"));
+            ToolStripMenuItem miCancelAll = new ToolStripMenuItem(Charting.Localization2.Translate(@"panel.orders.menu.CancelAllOrders"));
             miCancelAll.Tag = @"panel.orders.menu.CancelAllOrders";
             miCancelAll.Click += new EventHandler(CancelAll_Click);
             this.subDropDownMenu.DropDownItems.Add(miCancelAll);
             if (Localizer.IsHidden("panel.orders.menu.CancelAllOrders") == true)
                 miCancelAll.Visible = false;
 
-            this.miView = new ToolStripMenuItem(Localizer.GetString(@"panel.orders.menu.View"));
+            this.miView = new ToolStripMenuItem(Charting.Localization2.Translate(@"panel.orders.menu.View"));
             this.miView.Tag = @"panel.orders.menu.View";
             this.toolBar.Items.Add(miView);
 
-            this.miViewTotals       = new ToolStripMenuItem(Localizer.GetString(@"panel.orders.menu.ShowTotals"));
+            this.miViewTotals       = new ToolStripMenuItem(Charting.Localization2.Translate(@"panel.orders.menu.ShowTotals"));
             this.miViewTotals.Tag   = @"panel.orders.menu.ShowTotals";
             this.miViewTotals.Click += new System.EventHandler(this.miOrdersViewTotals_Click);
             this.miView.DropDownItems.Add(this.miViewTotals);
 
-            this.miViewToolbar      = new ToolStripMenuItem(Localizer.GetString(@"panel.orders.menu.ShowToolbar"));
+            this.miViewToolbar      = new ToolStripMenuItem(Charting.Localization2.Translate(@"panel.orders.menu.ShowToolbar"));
             this.miViewToolbar.Tag  = @"panel.orders.menu.ShowToolbar";
             this.miViewToolbar.Click += new System.EventHandler(this.OnShowToolBarClick);
             this.miView.DropDownItems.Add(this.miViewToolbar);
@@ -196,7 +196,7 @@ namespace Positions
 
             if (Localizer.IsHidden("panel.orders.showChartMI") == false)
             {
-                this.miChart = new ToolStripMenuItem(Localizer.GetString(@"panel.orders.showChartMI"));
+                this.miChart = new ToolStripMenuItem(Charting.Localization2.Translate(@"panel.orders.showChartMI"));
                 // These tags are panel identifiers. ExecuteMenuCommand passes them to
                 // AccessControl.OpenPanel.
                 this.miChart.Tag = @"CHARTPANEL";
@@ -205,21 +205,21 @@ namespace Positions
             }
             if (Localizer.IsHidden("panel.orders.showMDMI") == false)
             {
-                this.miLevel2 = new ToolStripMenuItem(Localizer.GetString(@"panel.orders.showMDMI"));
+                this.miLevel2 = new ToolStripMenuItem(Charting.Localization2.Translate(@"panel.orders.showMDMI"));
                 this.miLevel2.Tag = @"LEVEL2PANEL";
                 this.miLevel2.Click += new System.EventHandler(this.ExecuteMenuCommand);
                 this.toolBar.Items.Add(this.miLevel2);
             }
             if (Localizer.IsHidden("panel.orders.showTSMI") == false)
             {
-                this.miTrades = new ToolStripMenuItem(Localizer.GetString(@"panel.orders.showTSMI"));
+                this.miTrades = new ToolStripMenuItem(Charting.Localization2.Translate(@"panel.orders.showTSMI"));
                 this.miTrades.Tag = @"TRADESPANEL";
                 this.miTrades.Click += new System.EventHandler(this.ExecuteMenuCommand);
                 this.toolBar.Items.Add(this.miTrades);
             }
             if (Localizer.IsHidden("panel.orders.showOEMI") == false)
             {
-                this.miOrderEntry = new ToolStripMenuItem(Localizer.GetString(@"panel.orders.showOEMI"));
+                this.miOrderEntry = new ToolStripMenuItem(Charting.Localization2.Translate(@"panel.orders.showOEMI"));
                 this.miOrderEntry.Tag = @"NAME_ADVANCED_ORDER_ENTRY_PANEL";
                 this.miOrderEntry.Click += new System.EventHandler(this.ExecuteMenuCommand);
                 this.toolBar.Items.Add(this.miOrderEntry);
@@ -373,7 +373,7 @@ namespace Positions
             {
                 ToolStripMenuItem miQuickSLTP = GetMenuCommandById(@"panel.orders.menu.Show_SL/TP");
                 if (miQuickSLTP != null)
-                    miQuickSLTP.Visible = FeatureToggles.FeatureFlags.IsAllowed("FUNCTION_SLTP", null);
+                    miQuickSLTP.Visible = FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_SLTP", null);
 
                 if (this.contextMenu != null)
                 {
@@ -473,7 +473,7 @@ namespace Positions
                         else
                         {
                             this.orderGrid.ClearSelectedItems();                                
-                            this.orderGrid.SelectItem(portfItem.TableRow);
+                            this.orderGrid.SelectItem(portfItem.Row);
                             HandleDoubleClickAction();
                         }
 
@@ -562,7 +562,7 @@ namespace Positions
                                 }
                                 break;
                             case 5:
-                                if (OrderTypes.OrderExecutionHelper.IsTrailingType(order.GetOrderType()))
+                                if (OrderTypes.OrderStatusMapper.IsTrailingType(order.GetOrderType()))
                                 {
                                     IDs.Add(((TradeOrder)order).GetId());
                                 }
@@ -585,7 +585,7 @@ namespace Positions
 
                 // When the phone dealer function is enabled and users admin is allowed, the IDs
                 // are narrowed through the account filter before cancelling.
-                if (Core2.AppContext.AppSession().AccountData.IsEnabled(@"FUNCTION_PHONEDEALER") == true && Core2.AppContext.AppSession().AccountData.IsAllowed(@"FUNCTION_USERSADMIN", null) == true)
+                if (Core2.AppContext.AppSession().AccountData.IsFunctionAllowed(@"FUNCTION_PHONEDEALER") == true && Core2.AppContext.AppSession().AccountData.IsFunctionAllowed(@"FUNCTION_USERSADMIN", null) == true)
                     IDs = AccountFilter.FilterAccessibleItems(IDs);
 
                 // Cancellation runs on the thread pool, so the UI thread does not wait on the

@@ -21,7 +21,7 @@ namespace Preferences
             XmlDocument document = new XmlDocument();
             XmlElement element = document.CreateElement("DisplayPreferences");
             element.SetAttribute("theme", ((int)Core2.AppContext2.Current2().GetTheme()).ToString());
-            element.SetAttribute("language", Resources.Localizer.GetLanguage() ?? string.Empty);
+            element.SetAttribute("language", Resources.Localizer.GetCurrentLanguage() ?? string.Empty);
             return element;
         }
     }

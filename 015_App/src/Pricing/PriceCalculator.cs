@@ -119,16 +119,12 @@ namespace Pricing
             }
         }
 
-        public static OffsetModeView GetDefaultOffsetMode(IInstrument instrument) => GetDefaultMode(instrument);
-
-        public static OffsetModeView GetOffsetMode(IInstrument instrument) => GetDefaultMode(instrument);
-
         /// <summary>The mode the stop-loss of <paramref name="holder"/> is shown in; null when it holds a price.</summary>
         public static OffsetModeView? GetSlMode(IInstrument instrument, SlTpHolder holder)
         {
             if (holder == null || holder.IsSlEmpty())
                 return null;
-            return ModeOf(instrument, holder.SlType);
+            return ModeOf(instrument, holder.SlMode);
         }
 
         /// <summary>The mode the take-profit of <paramref name="holder"/> is shown in; null when it holds a price.</summary>
@@ -136,16 +132,8 @@ namespace Pricing
         {
             if (holder == null || holder.IsTpEmpty())
                 return null;
-            return ModeOf(instrument, holder.TpType);
+            return ModeOf(instrument, holder.TpMode);
         }
-
-        public static OffsetModeView? GetSlOffsetMode(IInstrument instrument, SlTpHolder holder) => GetSlMode(instrument, holder);
-
-        public static OffsetModeView? GetStopOffsetMode(IInstrument instrument, SlTpHolder holder) => GetSlMode(instrument, holder);
-
-        public static OffsetModeView? GetTakeProfitOffsetMode(IInstrument instrument, SlTpHolder holder) => GetTpMode(instrument, holder);
-
-        public static OffsetModeView? GetTpOffsetMode(IInstrument instrument, SlTpHolder holder) => GetTpMode(instrument, holder);
 
         /// <summary>
         /// A held kind as a shown mode: a price has none, a percent is a percent, a tick distance is
@@ -198,7 +186,7 @@ namespace Pricing
         public static string FormatValue(double value, IInstrument instrument, OffsetModeView? mode)
         {
             if (double.IsNaN(value))
-                return Localizer.GetString("general.N_A");
+                return Charting.Localization2.Translate("general.N_A");
             if (!mode.HasValue || mode.Value == OffsetModeView.Points)
                 return instrument != null ? instrument.formatPrice(value, true) : value.ToString(CultureInfo.CurrentCulture);
             if (mode.Value == OffsetModeView.Percent)
@@ -216,10 +204,6 @@ namespace Pricing
         /// </summary>
         public static string PriceToString(double value, IInstrument instrument, OffsetModeView? mode) => FormatValue(ExpandValue(value, instrument, mode), instrument, mode);
 
-        public static string ToDecimal(double value, IInstrument instrument, OffsetModeView? mode) => PriceToString(value, instrument, mode);
-
-        public static string GetOffsetName(OffsetModeView? mode) => GetOffsetModeSuffix(mode);
-
         /// <summary>The unit written after a value shown in <paramref name="mode"/> (none for a price).</summary>
         public static string GetOffsetModeSuffix(OffsetModeView? mode)
         {
@@ -230,9 +214,9 @@ namespace Pricing
                 case OffsetModeView.Percent:
                     return "%";
                 case OffsetModeView.Points:
-                    return Localizer.GetString("panel.positions.PL_ticks.points");
+                    return Charting.Localization2.Translate("panel.positions.PL_ticks.points");
                 default:
-                    return Localizer.GetString("panel.positions.PL_ticks.ticks");
+                    return Charting.Localization2.Translate("panel.positions.PL_ticks.ticks");
             }
         }
 
@@ -259,9 +243,6 @@ namespace Pricing
             double distance = trailingOffset > 0 ? trailingOffset : value;
             return CalculatePositionSlTp(instrument, isBuy, true, basePrice, distance, kind);
         }
-
-        public static double CalculateSlTpPrice(IInstrument instrument, bool isBuy, bool isSl, double basePrice, double value, OrderSide kind)
-            => CalculatePositionSlTp(instrument, isBuy, isSl, basePrice, value, kind);
 
         /// <summary>
         /// The price at which a new stop-loss activates: <paramref name="currentPrice"/> moved <paramref name="offset"/>
@@ -311,12 +292,6 @@ namespace Pricing
             return Round(instrument, basePrice + sign * minDelta);
         }
 
-        public static double CalculateTpPrice(IInstrument instrument, bool isBuy, bool isSl, double basePrice, double value, OrderSide kind)
-            => CalculatePositionSlTp(instrument, isBuy, isSl, basePrice, value, kind);
-
-        public static double GetAbsolutePrice(IInstrument instrument, bool isBuy, bool isSl, double basePrice, double value, OrderSide kind)
-            => CalculatePositionSlTp(instrument, isBuy, isSl, basePrice, value, kind);
-
         /// <summary>
         /// The limit price of a stop-limit stop-loss: the stop at <paramref name="slValue"/> from
         /// the base, moved on (away from the base) by <paramref name="limitOffset"/> of the same kind
@@ -333,9 +308,6 @@ namespace Pricing
             return MovePrice(instrument, stop, limitOffset * sign, kind);
         }
 
-        public static double CalculateStopLimitPrice(IInstrument instrument, bool isBuy, double basePrice, double slValue, double limitOffset, OrderSide kind)
-            => CalculateLimitPrice(instrument, isBuy, basePrice, slValue, limitOffset, kind);
-
         /// <summary>
         /// A value of kind <paramref name="kind"/> as a distance from <paramref name="basePrice"/>:
         /// a price becomes the number of ticks between it and the base; a distance stays as it is.
@@ -346,15 +318,6 @@ namespace Pricing
                 return value;
             return TicksBetween(instrument, basePrice, value);
         }
-
-        public static double ConvertToOffset(IInstrument instrument, double basePrice, double value, OrderSide kind)
-            => CalculatePriceDistance(instrument, basePrice, value, kind);
-
-        public static double GetOffsetValue(IInstrument instrument, double basePrice, double value, OrderSide kind)
-            => CalculatePriceDistance(instrument, basePrice, value, kind);
-
-        public static double GetDistance(IInstrument instrument, double basePrice, double value, OrderSide kind)
-            => CalculatePriceDistance(instrument, basePrice, value, kind);
 
         /// <summary>The price distance from <paramref name="basePrice"/> to a leg given as a distance of kind <paramref name="kind"/>.</summary>
         public static double GetOffsetDistance(IInstrument instrument, bool isBuy, bool isSl, double basePrice, double value, OrderSide kind)
@@ -372,8 +335,6 @@ namespace Pricing
             return (int)Math.Round(TicksBetween(instrument, basePrice, price));
         }
 
-        public static int GetPointsDistance(double basePrice, double price, IInstrument instrument) => CalculateTicks(basePrice, price, instrument);
-
         /// <summary>The distance between two prices in ticks of the instrument (the scalper's argument order).</summary>
         public static double TicksBetween(double basePrice, double price, IInstrument instrument) => TicksBetween(instrument, basePrice, price);
 
@@ -389,11 +350,6 @@ namespace Pricing
         /// take the percent mode from the user's offset setting as it is, so it is always available.
         /// </summary>
         public static bool IsPercentOffsetSupported() => true;
-
-        public static bool IsPercentOffsetAvailable() => IsPercentOffsetSupported();
-
-        /// <summary>The same answer under the name the scalper's settings ask it by before they offer the Percent open offset.</summary>
-        public static bool CanGetCurrencyOffsetBySymbol() => IsPercentOffsetSupported();
 
         /// <summary>A price distance in percent of <paramref name="price"/>.</summary>
         public static double CalculatePercent(double price, double offset)
@@ -461,8 +417,6 @@ namespace Pricing
             }
             return range;
         }
-
-        public static PriceRange GetOffsetRange(PriceRangeRequest request) => CalculateRange(request);
 
         private static decimal Step(IInstrument instrument)
         {

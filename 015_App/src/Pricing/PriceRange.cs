@@ -14,11 +14,5 @@ namespace Pricing
         public decimal RoundValue { get; set; }
 
         public int DecimalPlaces { get; set; }
-
-        public int Decimals => DecimalPlaces;
-
-        public decimal Step => RoundValue;
-
-        public decimal Max => Maximum;
     }
 }

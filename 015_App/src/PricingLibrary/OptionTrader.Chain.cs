@@ -43,12 +43,6 @@ namespace PricingLibrary
 			}
 		}
 
-		/// <summary>The trader's paper book (= PaperPositionCache).</summary>
-		public OptionPaperBook __n84678bd7f9e860ebdd277506
-		{
-			get { return PaperPositionCache; }
-		}
-
 		/// <summary>The underlier: the option root's base instrument (the root itself when it names none).</summary>
 		private IInstrument Underlier
 		{

@@ -7,11 +7,5 @@ namespace PricingLibrary
 		{
 			ShowLots = showLots;
 		}
-
-		/// <summary>The panel is being filled: the trader starts its updates and loads the chain (= StartUpdates).</summary>
-		public void Populate()
-		{
-			StartUpdates();
-		}
 	}
 }

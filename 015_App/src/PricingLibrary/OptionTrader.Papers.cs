@@ -24,26 +24,6 @@ namespace PricingLibrary
 			}
 		}
 
-		public OptionPaperBook DataCache
-		{
-			get { return PaperPositionCache; }
-		}
-
-		public OptionPaperBook PositionCache
-		{
-			get { return PaperPositionCache; }
-		}
-
-		public OptionPaperBook PaperPositions
-		{
-			get { return PaperPositionCache; }
-		}
-
-		public OptionPaperBook OptionsTraderManager
-		{
-			get { return PaperPositionCache; }
-		}
-
 		/// <summary>
 		/// A paper edited in a chain row goes to the book: a new one is added, a changed one is
 		/// re-announced, a removed one leaves the book.

@@ -243,11 +243,6 @@ namespace PricingLibrary
 			return underlying.DataCache?.Instruments.GetInstrumentByTradableIdRouteId(tradableId, underlying.RouteId);
 		}
 
-		public IInstrument GetInstrumentByTradableId(string tradableId)
-		{
-			return FindInstrument(tradableId);
-		}
-
 		public void SubscribeDateSettings(Action<InstrDateSettings> handler)
 		{
 			dateSettingsHandlers += handler;

@@ -55,7 +55,7 @@ namespace Products
         public Task<List<ProductSetting>> GetTypesAsync(int productId)
         {
             List<ProductSetting> types = new List<ProductSetting>();
-            EntitlementSubscriptions.ProductEntitlement product = products == null ? null : products.FindLimitedProductFirstID(productId);
+            EntitlementSubscriptions.ProductEntitlement product = products == null ? null : products.GetProduct(productId);
             if (product != null)
             {
                 bool active = product.IsSubscribed;

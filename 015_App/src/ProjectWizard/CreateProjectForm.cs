@@ -35,7 +35,7 @@ namespace ProjectWizard
             // The custom-column option and the panel-type combo are shown only when the
             // localization key is missing. The form height follows: 248 with them and 218 without.
             // The extra 30 px gives room for the custom-column row.
-            bool customcolumnVisible = !Localizer.SafeKeyExist("builder.createprojectform.Customcolumn");
+            bool customcolumnVisible = !Localizer.IsHidden("builder.createprojectform.Customcolumn");
             
             // clientHeight and propertiesPanelHeight must be set before InitializeComponent,
             // because it reads clientHeight for ClientSize.
@@ -114,15 +114,15 @@ namespace ProjectWizard
 
         public void ApplyLocalizedTexts()
         {
-            this.Text = Localizer.GetString("builder.createprojectform.Text");
-            this.butCreate.Text = Localizer.GetString("builder.createprojectform.butNext.Create");
-            this.cancelButton.Text = Localizer.GetString("builder.createprojectform.cancelButton");
-            this.labFundName.Text = Localizer.GetString("builder.createprojectform.labFundName");
-            this.labSaveTo.Text = Localizer.GetString("builder.createprojectform.labSaveTo");
+            this.Text = Charting.Localization2.Translate("builder.createprojectform.Text");
+            this.butCreate.Text = Charting.Localization2.Translate("builder.createprojectform.butNext.Create");
+            this.cancelButton.Text = Charting.Localization2.Translate("builder.createprojectform.cancelButton");
+            this.labFundName.Text = Charting.Localization2.Translate("builder.createprojectform.labFundName");
+            this.labSaveTo.Text = Charting.Localization2.Translate("builder.createprojectform.labSaveTo");
 
-            this.rbIndicator.Text = Localizer.GetString("builder.createprojectform.Indicator");
-            this.rbTradingSystem.Text = Localizer.GetString("builder.createprojectform.Trading System");
-            this.rbCustomColumn.Text = Localizer.GetString("builder.createprojectform.Customcolumn");
+            this.rbIndicator.Text = Charting.Localization2.Translate("builder.createprojectform.Indicator");
+            this.rbTradingSystem.Text = Charting.Localization2.Translate("builder.createprojectform.Trading System");
+            this.rbCustomColumn.Text = Charting.Localization2.Translate("builder.createprojectform.Customcolumn");
 
             // The hints are attached to the info icons rather than the radio buttons, so the
             // description appears when hovering the icon.
@@ -189,7 +189,7 @@ namespace ProjectWizard
 
         public DateTime DateOfCreation
         {
-            get { return com.TalnoNor.Trading.util.Utils.getDateTimeForVersion(); }
+            get { return com.TalnoNor.Trading.util.Utils.Now(); }
         }
 
         public DateTime ExpirationDate
@@ -229,20 +229,20 @@ namespace ProjectWizard
             switch (type)
             {
                 case ProjectType.Package:
-                    return Localizer.GetString("builder.createprojectform.Package.Descr");
+                    return Charting.Localization2.Translate("builder.createprojectform.Package.Descr");
                 case ProjectType.Indicator:
-                    return Localizer.GetString("builder.createprojectform.Indicator.Descr");
+                    return Charting.Localization2.Translate("builder.createprojectform.Indicator.Descr");
                 // The trading system ("Advisor") is the program's strategy type.
                 case ProjectType.Strategy:
-                    return Localizer.GetString("builder.createprojectform.TradingSystem.Descr");
+                    return Charting.Localization2.Translate("builder.createprojectform.TradingSystem.Descr");
                 case ProjectType.Autobroker:
-                    return Localizer.GetString("builder.createprojectform.Autobroker.Descr");
+                    return Charting.Localization2.Translate("builder.createprojectform.Autobroker.Descr");
                 case ProjectType.Macros:
-                    return Localizer.GetString("builder.createprojectform.Macros.Descr");
+                    return Charting.Localization2.Translate("builder.createprojectform.Macros.Descr");
                 case ProjectType.NinjaIndicator:
-                    return Localizer.GetString("builder.createprojectform.NinjaIndicator.Descr");
+                    return Charting.Localization2.Translate("builder.createprojectform.NinjaIndicator.Descr");
                 case ProjectType.CustomColumn:
-                    return Localizer.GetString("builder.createprojectform.Customcolumn.Descr");
+                    return Charting.Localization2.Translate("builder.createprojectform.Customcolumn.Descr");
                 default:
                     return "";
             }
@@ -351,7 +351,7 @@ namespace ProjectWizard
                         {
                             // The symbol list takes priority over the leading-digit message when
                             // both apply.
-                            AdvancedMessageBox.ShowErrorDialog(!string.IsNullOrEmpty(str1) ? Localizer.GetString("builder.createprojectform.ClassNameSymbols", new string[] { str1 }, null) : Localizer.GetString("builder.createprojectform.ClassName"), AppTitles.GetTitle());
+                            AdvancedMessageBox.ShowErrorDialog(!string.IsNullOrEmpty(str1) ? Localizer.GetString("builder.createprojectform.ClassNameSymbols", new string[] { str1 }, null) : Charting.Localization2.Translate("builder.createprojectform.ClassName"), AppTitles.GetTitle());
                             flag = true;
                             // The return leaves the method without reaching the DialogResult
                             // assignment, so the dialog stays open.
@@ -423,34 +423,34 @@ namespace ProjectWizard
 
         private void AddPanelTypeItems()
         {
-            Utils.ComboItem item = new Utils.ComboItem(Localizer.GetString("builder.createprojectform." + Runtime.Script.PanelType.Lower.ToString()), Runtime.Script.PanelType.Lower);
+            Utils.ComboItem item = new Utils.ComboItem(Charting.Localization2.Translate("builder.createprojectform." + Runtime.Script.PanelType.Lower.ToString()), Runtime.Script.PanelType.Lower);
             this.cbPanelType.Items.Add( item);
 
-            item = new Utils.ComboItem(Localizer.GetString("builder.createprojectform." + Runtime.Script.PanelType.Basic.ToString()), Runtime.Script.PanelType.Basic);
+            item = new Utils.ComboItem(Charting.Localization2.Translate("builder.createprojectform." + Runtime.Script.PanelType.Basic.ToString()), Runtime.Script.PanelType.Basic);
             this.cbPanelType.Items.Add(item);
 
-            item = new Utils.ComboItem(Localizer.GetString("builder.createprojectform." + Runtime.Script.PanelType.None.ToString()), Runtime.Script.PanelType.None);
+            item = new Utils.ComboItem(Charting.Localization2.Translate("builder.createprojectform." + Runtime.Script.PanelType.None.ToString()), Runtime.Script.PanelType.None);
             this.cbPanelType.Items.Add(item);
 
-            item = new Utils.ComboItem(Localizer.GetString("builder.createprojectform." + Runtime.Script.PanelType.Margin.ToString()), Runtime.Script.PanelType.Margin);
+            item = new Utils.ComboItem(Charting.Localization2.Translate("builder.createprojectform." + Runtime.Script.PanelType.Margin.ToString()), Runtime.Script.PanelType.Margin);
             this.cbPanelType.Items.Add(item);
 
-            item = new Utils.ComboItem(Localizer.GetString("builder.createprojectform." + Runtime.Script.PanelType.Medium.ToString()), Runtime.Script.PanelType.Medium);
+            item = new Utils.ComboItem(Charting.Localization2.Translate("builder.createprojectform." + Runtime.Script.PanelType.Medium.ToString()), Runtime.Script.PanelType.Medium);
             this.cbPanelType.Items.Add(item);
 
-            item = new Utils.ComboItem(Localizer.GetString("builder.createprojectform." + Runtime.Script.PanelType.Higher.ToString()), Runtime.Script.PanelType.Higher);
+            item = new Utils.ComboItem(Charting.Localization2.Translate("builder.createprojectform." + Runtime.Script.PanelType.Higher.ToString()), Runtime.Script.PanelType.Higher);
             this.cbPanelType.Items.Add(item);
 
-            item = new Utils.ComboItem(Localizer.GetString("builder.createprojectform." + Runtime.Script.PanelType.Extended.ToString()), Runtime.Script.PanelType.Extended);
+            item = new Utils.ComboItem(Charting.Localization2.Translate("builder.createprojectform." + Runtime.Script.PanelType.Extended.ToString()), Runtime.Script.PanelType.Extended);
             this.cbPanelType.Items.Add(item);
 
-            item = new Utils.ComboItem(Localizer.GetString("builder.createprojectform." + Runtime.Script.PanelType.NSystem.ToString()), Runtime.Script.PanelType.NSystem);
+            item = new Utils.ComboItem(Charting.Localization2.Translate("builder.createprojectform." + Runtime.Script.PanelType.NSystem.ToString()), Runtime.Script.PanelType.NSystem);
             this.cbPanelType.Items.Add(item);
 
-            item = new Utils.ComboItem(Localizer.GetString("builder.createprojectform." + Runtime.Script.PanelType.Detailed.ToString()), Runtime.Script.PanelType.Detailed);
+            item = new Utils.ComboItem(Charting.Localization2.Translate("builder.createprojectform." + Runtime.Script.PanelType.Detailed.ToString()), Runtime.Script.PanelType.Detailed);
             this.cbPanelType.Items.Add(item);
 
-            item = new Utils.ComboItem(Localizer.GetString("builder.createprojectform." + Runtime.Script.PanelType.Orders.ToString()), Runtime.Script.PanelType.Orders);
+            item = new Utils.ComboItem(Charting.Localization2.Translate("builder.createprojectform." + Runtime.Script.PanelType.Orders.ToString()), Runtime.Script.PanelType.Orders);
             this.cbPanelType.Items.Add(item);
 
             // The default selection is index 1, which is Basic, not the Lower fallback used by the

@@ -172,7 +172,7 @@ namespace ProjectWizard
 						return "";
 
 					case 3:
-						return Resources.Localizer.GetString( "ImportScriptScreen.Remove" );
+						return Charting.Localization2.Translate( "ImportScriptScreen.Remove" );
 
 					default:
 						return "";
@@ -210,7 +210,7 @@ namespace ProjectWizard
 		{
 			instanceCounter = 0;
 			dataTypes = new com.TalnoNor.Trading.util.QuickTableComparingType[] { com.TalnoNor.Trading.util.QuickTableComparingType.typeString, com.TalnoNor.Trading.util.QuickTableComparingType.typeString, com.TalnoNor.Trading.util.QuickTableComparingType.typeString, com.TalnoNor.Trading.util.QuickTableComparingType.typeString };
-			columns = new AccountSelection.ColumnParams[] { new AccountSelection.ColumnParams( Resources.Localizer.GetString( "ImportScriptScreen.File" ), 40, AccountSelection.ColumnAlignment.Left, false, true, false, false, false, 0.0, 30, AccountSelection.ColumnAlignment2.None, true), new AccountSelection.ColumnParams( Resources.Localizer.GetString( "ImportScriptScreen.Type" ), 40, AccountSelection.ColumnAlignment.Left, false, true, false, false, false, 0.0, 30, AccountSelection.ColumnAlignment2.None, true), new AccountSelection.ColumnParams( Resources.Localizer.GetString( "ImportScriptScreen.Destination" ), 70, AccountSelection.ColumnAlignment.Left, false, true, false, false, false, 0.0, 30, AccountSelection.ColumnAlignment2.None, true), new AccountSelection.ColumnParams( Resources.Localizer.GetString( "ImportScriptScreen.Remove" ), 15, AccountSelection.ColumnAlignment.Left, false, true, false, false, false, 0.0, 30, AccountSelection.ColumnAlignment2.None, true) };
+			columns = new AccountSelection.ColumnParams[] { new AccountSelection.ColumnParams( Charting.Localization2.Translate( "ImportScriptScreen.File" ), 40, AccountSelection.ColumnAlignment.Left, false, true, false, false, false, 0.0, 30, AccountSelection.ColumnAlignment2.None, true), new AccountSelection.ColumnParams( Charting.Localization2.Translate( "ImportScriptScreen.Type" ), 40, AccountSelection.ColumnAlignment.Left, false, true, false, false, false, 0.0, 30, AccountSelection.ColumnAlignment2.None, true), new AccountSelection.ColumnParams( Charting.Localization2.Translate( "ImportScriptScreen.Destination" ), 70, AccountSelection.ColumnAlignment.Left, false, true, false, false, false, 0.0, 30, AccountSelection.ColumnAlignment2.None, true), new AccountSelection.ColumnParams( Charting.Localization2.Translate( "ImportScriptScreen.Remove" ), 15, AccountSelection.ColumnAlignment.Left, false, true, false, false, false, 0.0, 30, AccountSelection.ColumnAlignment2.None, true) };
 		}
 	}
 	partial class OptimizerItem : Accounts.TableItemBase, ITableItem2.ITableItem
@@ -222,7 +222,7 @@ namespace ProjectWizard
 				return parameterRange;
 			}
 		}
-		internal OptimizerItem() : base( Core2.AppContext.AppSession().GetSessionSettings() )
+		internal OptimizerItem() : base( Core2.AppContext.AppSession().GetSettings() )
 		{
 			enabled = true;
 		}
@@ -436,7 +436,7 @@ namespace ProjectWizard
 		{
 			return dataTypes[columnIndex];
 		}
-		internal ConstraintItem() : base( Core2.AppContext.AppSession().GetSessionSettings() )
+		internal ConstraintItem() : base( Core2.AppContext.AppSession().GetSettings() )
 		{
 			constraint = new com.TalnoNor.Trading.controls.builder.cache.ValueConstration( com.TalnoNor.Trading.controls.builder.cache.Target.ProfitFactor, com.TalnoNor.Trading.controls.builder.cache.CompareMode.MoreOrEqual, 1.0 );
 			extraNames = new List<string>();
@@ -518,7 +518,7 @@ namespace ProjectWizard
 			{
 				// The target label is localized by the enum name. Values for columns 1 and 2 are
 				// shown raw.
-				return Resources.Localizer.GetString( "enum.Target." + value.ToString() );
+				return Charting.Localization2.Translate( "enum.Target." + value.ToString() );
 			}
 			return value.ToString();
 		}
@@ -567,7 +567,7 @@ namespace ProjectWizard
 				return target;
 			}
 		}
-		internal TargetRow() : base( Core2.AppContext.AppSession().GetSessionSettings() )
+		internal TargetRow() : base( Core2.AppContext.AppSession().GetSettings() )
 		{
 		}
 		internal TargetRow( OptTarget value ) : this()
@@ -656,9 +656,9 @@ namespace ProjectWizard
 		private string GetTargetName()
 		{
 			// Falls back to the raw enum name when no localized string exists.
-			if ( Resources.Localizer.HasString( "enum.Target." + target.TargetType.ToString() ) )
+			if ( Resources.Localizer.HasKey( "enum.Target." + target.TargetType.ToString() ) )
 			{
-				return Resources.Localizer.GetString( "enum.Target." + target.TargetType.ToString() );
+				return Charting.Localization2.Translate( "enum.Target." + target.TargetType.ToString() );
 			}
 			return target.TargetType.ToString();
 		}
@@ -799,14 +799,14 @@ namespace ProjectWizard
 				// name.
 				if ( File.Exists( text ) )
 				{
-					OrderEntry2.AdvancedMessageBox.ShowErrorDialog( "File with the same name already exists.", Resources.AppTitles.MainTitle() );
+					OrderEntry2.AdvancedMessageBox.ShowErrorDialog( "File with the same name already exists.", Resources.AppTitles.GetTitle() );
 					return false;
 				}
 				return true;
 			}
 			else
 			{
-				OrderEntry2.AdvancedMessageBox.ShowErrorDialog( "This name is reserved by the system.", Resources.AppTitles.MainTitle() );
+				OrderEntry2.AdvancedMessageBox.ShowErrorDialog( "This name is reserved by the system.", Resources.AppTitles.GetTitle() );
 				return false;
 			}
 		}

@@ -29,7 +29,7 @@ namespace ProjectWizard
             __table.BindTable(new ScriptAlertItem(), null);
             __table.Dock = DockStyle.Fill;
             __table.AllowProperties = false;
-            __table.AllowContextMenu = false;
+            __table.ShowContextMenu = false;
             __table.AutoItemAdding = true;
             __table.MaxRowCount = 1000;
             __table.ShowFocus = false; // the table hides its focus frame (the other rendering's HideFocus = YES)
@@ -98,13 +98,13 @@ namespace ProjectWizard
         public void Localize()
         {
             if (__showHistory)
-                advancedLink1.Text = Localizer.GetString("screen.ScriptAlertItem.HideHistory");
+                advancedLink1.Text = Charting.Localization2.Translate("screen.ScriptAlertItem.HideHistory");
             else
-                advancedLink1.Text = Localizer.GetString("screen.ScriptAlertItem.ShowHistory");
+                advancedLink1.Text = Charting.Localization2.Translate("screen.ScriptAlertItem.ShowHistory");
 
-            okButton.Text = Localizer.GetString("screen.ScriptAlertItem.OK");
-            clearButton.Text = Localizer.GetString("screen.ScriptAlertItem.ClearHistory");
-            this.Text = Localizer.GetString("screen.ScriptAlertItem.Alert");
+            okButton.Text = Charting.Localization2.Translate("screen.ScriptAlertItem.OK");
+            clearButton.Text = Charting.Localization2.Translate("screen.ScriptAlertItem.ClearHistory");
+            this.Text = Charting.Localization2.Translate("screen.ScriptAlertItem.Alert");
         }
 
         protected override void OnClosed(EventArgs e)
@@ -187,7 +187,7 @@ namespace ProjectWizard
 
         private void __Arrive(string name, string message)
         {
-            ScriptAlertItem item = new ScriptAlertItem(name, message, Core2.AppContext.AppSession().GetSessionSettings());
+            ScriptAlertItem item = new ScriptAlertItem(name, message, Core2.AppContext.AppSession().GetSettings());
             // Inserting at the front keeps the newest alert first. Past 1000 entries the oldest
             // are removed from the list, e.g. 1001 items drop index 1000. Rows already in the
             // table are not removed here; the table caps its own rows through MaxRowCount.
@@ -547,7 +547,7 @@ namespace ProjectWizard
 
         protected virtual string GetHeaderColumnLabel(int column)
         {
-            return Localizer.GetString(GetHeaderValue(column));
+            return Charting.Localization2.Translate(GetHeaderValue(column));
         }
 
 

@@ -125,10 +125,10 @@ namespace ProjectWizard
 
         public void Localize()
         {
-            this.cancelButton.Text = Resources.Localizer.GetString("ScriptConsoleVersion.Cancel");
-            this.okButton.Text = Resources.Localizer.GetString("ScriptConsoleVersion.Create");
-            this.outputPathLabel.Text = Resources.Localizer.GetString("ScriptConsoleVersion.OutputPath");
-            this.Text = Resources.Localizer.GetString("ScriptConsoleVersion.Header");
+            this.cancelButton.Text = Charting.Localization2.Translate("ScriptConsoleVersion.Cancel");
+            this.okButton.Text = Charting.Localization2.Translate("ScriptConsoleVersion.Create");
+            this.outputPathLabel.Text = Charting.Localization2.Translate("ScriptConsoleVersion.OutputPath");
+            this.Text = Charting.Localization2.Translate("ScriptConsoleVersion.Header");
         }
         /// <summary>
         /// Keeps a single open dialog: a second call only brings the existing one forward, and a
@@ -164,7 +164,7 @@ namespace ProjectWizard
             else
             {
                 AdvancedMessageBox.ShowWithFocus(error,
-                Resources.Localizer.GetString("ScriptConsoleVersion.Error"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Error,
+                Charting.Localization2.Translate("ScriptConsoleVersion.Error"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Error,
                 true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
             }
         }
@@ -187,8 +187,8 @@ namespace ProjectWizard
                 // export needs an existing folder.
                 if (!Directory.Exists(this.fileNameTextBox.Text))
                 {
-                    AdvancedMessageBox.ShowWithFocus(Resources.Localizer.GetString("ScriptConsoleVersion.Directory path is wrong"),
-                        Resources.Localizer.GetString("ScriptConsoleVersion.Error"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Error,
+                    AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("ScriptConsoleVersion.Directory path is wrong"),
+                        Charting.Localization2.Translate("ScriptConsoleVersion.Error"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Error,
                         true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
                     return;
                 }
@@ -200,8 +200,8 @@ namespace ProjectWizard
                 // existing files are overwritten by the copies below without asking.
                 if (File.Exists(folder + @"TradeLogic.dll") || File.Exists(folder + @"CSConsole.exe") || File.Exists(folder + @"run.bat"))
                 {
-                    if (AdvancedMessageBox.ShowWithFocus(Resources.Localizer.GetString("ScriptConsoleVersion.Directory alredy contains files. Do you want rewrite them?"),
-                        Resources.Localizer.GetString("ScriptConsoleVersion.Rewrite"), MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Question,
+                    if (AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("ScriptConsoleVersion.Directory alredy contains files. Do you want rewrite them?"),
+                        Charting.Localization2.Translate("ScriptConsoleVersion.Rewrite"), MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Question,
                         true, null, null, true, "", OrderEntry2.MessageBoxOptions.None) == DialogResult.No)
                     {
                         return;
@@ -280,16 +280,16 @@ namespace ProjectWizard
                 }
 
                 App.MutualClosing.MessageHelper.ShowInformationMessageBox(folder + @"run.bat",
-                    Text, Resources.Localizer.GetString(
+                    Text, Charting.Localization2.Translate(
                         "ScriptConsoleVersion.Console version successfully created.") + Environment.NewLine
-                        + Resources.Localizer.GetString("ScriptConsoleVersion.Copy folder to remote computer and execute 'run.bat'."));
+                        + Charting.Localization2.Translate("ScriptConsoleVersion.Copy folder to remote computer and execute 'run.bat'."));
 
                 this.Close();
             }
             catch
             {
-                AdvancedMessageBox.ShowWithFocus(Resources.Localizer.GetString("ScriptConsoleVersion.Saving console version failed"),
-                    Resources.Localizer.GetString("ScriptConsoleVersion.Error"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Error,
+                AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("ScriptConsoleVersion.Saving console version failed"),
+                    Charting.Localization2.Translate("ScriptConsoleVersion.Error"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Error,
                     true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
             }
         }

@@ -21,7 +21,7 @@ namespace PropertyXml
             {
                 // Every entry in Properties is cast to ConnectionField; an entry of another type
                 // becomes null and the call throws.
-                xmlRetProperties.AppendChild(AppPaths.XmlDocumentFactory.Document.ImportNode((arrayProps[i] as AppPaths.ConnectionField).ToXml(), true));
+                xmlRetProperties.AppendChild(AppPaths.XmlDocumentFactory.Document.ImportNode((arrayProps[i] as AppPaths.ConnectionField).ToXmlNode(), true));
             }
             return xmlRetProperties;
         }

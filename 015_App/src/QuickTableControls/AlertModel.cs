@@ -37,17 +37,6 @@ namespace QuickTableControls
             return Alerts[index];
         }
 
-        // The alerts that listen to the table's values (the same list).
-        public int GetListenerCount()
-        {
-            return GetAlertCount();
-        }
-
-        public Alert GetListener(int index)
-        {
-            return GetAlert(index);
-        }
-
         /// <summary>Some enabled filter hides rows.</summary>
         public bool HasFilters()
         {
@@ -72,12 +61,6 @@ namespace QuickTableControls
                 for (int j = 0; j < actions.Count; j++)
                     actions[j](item);
             }
-        }
-
-        /// <summary>Checks the alerts again for one item whose values changed.</summary>
-        public void CheckItem(object item)
-        {
-            Apply(item);
         }
 
         /// <summary>Forgets which items matched, so the next check runs every match's actions again.</summary>

@@ -40,60 +40,6 @@ namespace QuickTableControls
         /// <summary>The handler drew the cell; the table draws no text.</summary>
         public bool Handled { get; set; }
 
-        public bool IsHandled
-        {
-            get { return Handled; }
-            set { Handled = value; }
-        }
-
-        public bool IsDrawed
-        {
-            get { return Handled; }
-            set { Handled = value; }
-        }
-
-        public QuickTable Grid
-        {
-            get { return Table; }
-        }
-
-        public GridItem RowSource
-        {
-            get { return Item; }
-        }
-
-        // The lower-case names of the performance table's cell painter.
-        public int col
-        {
-            get { return ColumnIndex; }
-        }
-
-        public GridItem dataRow
-        {
-            get { return Item; }
-        }
-
-        public QuickTableCell cell
-        {
-            get { return Cell; }
-        }
-
-        public Font font
-        {
-            get { return Font; }
-        }
-
-        public StringFormat sf
-        {
-            get { return Format; }
-        }
-
-        public bool handled
-        {
-            get { return Handled; }
-            set { Handled = value; }
-        }
-
         public object Value
         {
             get { return Cell == null ? null : Cell.Value; }
@@ -104,24 +50,9 @@ namespace QuickTableControls
             get { return Cell == null ? null : Cell.Text; }
         }
 
-        public Font CellFont
-        {
-            get { return Font; }
-        }
-
         public Brush CellBrush
         {
             get { return Brush; }
-        }
-
-        public SolidBrush ForeBrush
-        {
-            get { return Brush; }
-        }
-
-        public StringFormat ContentFormat
-        {
-            get { return Format; }
         }
 
         /// <summary>The cell's bounds; a renderer that drew part of the cell narrows them for what is drawn after it.</summary>
@@ -129,17 +60,6 @@ namespace QuickTableControls
         {
             get { return Bounds; }
             set { Bounds = value; }
-        }
-
-        public Rectangle TextBounds
-        {
-            get { return Bounds; }
-        }
-
-        /// <summary>The cell being drawn, under the name the instrument details panel's painter uses.</summary>
-        public QuickTableCell Element
-        {
-            get { return Cell; }
         }
 
         /// <summary>The table style's drawing aids the cell painters use (the instrument details panel's divider pen).</summary>

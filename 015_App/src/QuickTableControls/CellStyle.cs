@@ -26,31 +26,7 @@ namespace QuickTableControls
 
         public int Kind { get; set; }
 
-        public int EditorType
-        {
-            get { return Kind; }
-            set { Kind = value; }
-        }
-
-        public int CellType
-        {
-            get { return Kind; }
-            set { Kind = value; }
-        }
-
-        public int IconIndex
-        {
-            get { return Kind; }
-            set { Kind = value; }
-        }
-
         public int Flags
-        {
-            get { return Kind; }
-            set { Kind = value; }
-        }
-
-        public int ButtonFlags
         {
             get { return Kind; }
             set { Kind = value; }
@@ -63,41 +39,8 @@ namespace QuickTableControls
             set { Kind = value; }
         }
 
-        /// <summary>The kind under the name the alert editors give it (174 a button, 27 a list, 3 text, 5 a number).</summary>
-        public int DataType
-        {
-            get { return Kind; }
-            set { Kind = value; }
-        }
-
-        /// <summary>The kind under the name the dividends calendar's exchange list gives it (4: a check box).</summary>
-        public int AlignmentIndex
-        {
-            get { return Kind; }
-            set { Kind = value; }
-        }
-
-        /// <summary>The kind under the name the orders panel's cells give it (174: a button cell).</summary>
-        public int Justify
-        {
-            get { return Kind; }
-            set { Kind = value; }
-        }
-
         /// <summary>A hotkey cell also takes keys such as Enter, Escape and the arrows.</summary>
         public bool AllowSpecialKeys { get; set; }
-
-        public int ImageOffset
-        {
-            get { return Kind; }
-            set { Kind = value; }
-        }
-
-        public int Alignment
-        {
-            get { return Kind; }
-            set { Kind = value; }
-        }
 
         /// <summary>The style applies (an inactive style leaves the cell plain).</summary>
         public bool IsActive { get; set; }
@@ -128,69 +71,6 @@ namespace QuickTableControls
 
         public Image HoverImage { get; set; }
 
-        public Image HotImage
-        {
-            get { return HoverImage; }
-            set { HoverImage = value; }
-        }
-
-        public Image ImageDefault
-        {
-            get { return Image; }
-            set { Image = value; }
-        }
-
-        public Image ImageHover
-        {
-            get { return HoverImage; }
-            set { HoverImage = value; }
-        }
-
-        public Image DefaultImage
-        {
-            get { return Image; }
-            set { Image = value; }
-        }
-
-        /// <summary>The same two images under the market maker accounts table's names (its remove buttons).</summary>
-        public Image Icon
-        {
-            get { return Image; }
-            set { Image = value; }
-        }
-
-        public Image HoverIcon
-        {
-            get { return HoverImage; }
-            set { HoverImage = value; }
-        }
-
-        /// <summary>A button cell's image and hover image under the watchlist's names (its order-entry, market-order and chart buttons).</summary>
-        public Image CellDecoratorImageDefault
-        {
-            get { return Image; }
-            set { Image = value; }
-        }
-
-        public Image CellDecoratorImageHover
-        {
-            get { return HoverImage; }
-            set { HoverImage = value; }
-        }
-
-        /// <summary>The button cell's image and its hover image under the orders panel's names.</summary>
-        public Image BackgroundImage
-        {
-            get { return Image; }
-            set { Image = value; }
-        }
-
-        public Image BackgroundImageHover
-        {
-            get { return HoverImage; }
-            set { HoverImage = value; }
-        }
-
         public Image AlternateImage { get; set; }
 
         public Image ActiveImage { get; set; }
@@ -216,19 +96,7 @@ namespace QuickTableControls
 
         public decimal Minimum { get; set; }
 
-        public decimal MinValue
-        {
-            get { return Minimum; }
-            set { Minimum = value; }
-        }
-
         public decimal Maximum { get; set; }
-
-        public decimal MaxValue
-        {
-            get { return Maximum; }
-            set { Maximum = value; }
-        }
 
         /// <summary>How the number is shown (0 plain, 1 as an offset).</summary>
         public int Format { get; set; }
@@ -242,25 +110,6 @@ namespace QuickTableControls
         /// a model id), not the pair.
         /// </summary>
         public List<object> ItemObjects { get; set; }
-
-        /// <summary>The same object choices under the portfolio groups panel's name.</summary>
-        public List<object> dataSet
-        {
-            get { return ItemObjects; }
-            set { ItemObjects = value; }
-        }
-
-        public List<string> ListValues
-        {
-            get { return Items; }
-            set { Items = value; }
-        }
-
-        public List<string> ComboItems
-        {
-            get { return Items; }
-            set { Items = value; }
-        }
 
         /// <summary>The parts of a two-part cell where it was drawn, by part index.</summary>
         public Dictionary<int, Rectangle> HitRegions { get; set; }
@@ -374,17 +223,6 @@ namespace QuickTableControls
         {
             editor.Dispose();
         }
-    
-        /// <summary>Draws the cell itself when set (e.Handled then skips the default text).</summary>
-        // The settings under the names the older panels' cell formats give them (Panels/SavedOrdersPanel,
-        // App/Trading/Ui/FibonacciManager, ChartControls/PointsManagerControl ...): cellType the kind,
-        // cellIncrement/step the step, cellMin/MaxValue the range, decimals the digits, descriptionData the
-        // list entries, cellImage1/NormalImage the button image and cellImage2 its hover image.
-        public int cellType
-        {
-            get { return Kind; }
-            set { Kind = value; }
-        }
 
         /// <summary>
         /// The cell is a link (kind 51: a click reports its value; the news and RSS panels' story links
@@ -394,96 +232,6 @@ namespace QuickTableControls
         {
             get { return Kind == 51; }
             set { if (value) Kind = 51; }
-        }
-
-        /// <summary>IsLink under the RSS panel's hashed name.</summary>
-        public bool rgy
-        {
-            get { return IsLink; }
-            set { IsLink = value; }
-        }
-
-        // The same settings under their hashed names (the portfolio order preview's number cells set kind,
-        // range, step, digits and the remove button's images in this order, as the saved orders panel sets
-        // cellType, cellMin/MaxValue, cellIncrement, decimals, cellImage1/2).
-        public int rgp
-        {
-            get { return Kind; }
-            set { Kind = value; }
-        }
-
-        public decimal rgt
-        {
-            get { return Minimum; }
-            set { Minimum = value; }
-        }
-
-        public decimal rgu
-        {
-            get { return Maximum; }
-            set { Maximum = value; }
-        }
-
-        public decimal rgv
-        {
-            get { return Increment; }
-            set { Increment = value; }
-        }
-
-        public int rgw
-        {
-            get { return DecimalPlaces; }
-            set { DecimalPlaces = value; }
-        }
-
-        public Image rhi
-        {
-            get { return Image; }
-            set { Image = value; }
-        }
-
-        public Image rhj
-        {
-            get { return HoverImage; }
-            set { HoverImage = value; }
-        }
-
-        // The points table's hashed names (ChartControls/PointsManagerControl.cs sets ViewMask, Minimum, Maximum,
-        // Decimals and Step in that order): tdc the kind, tdg/tdh the range, tdj the digits, tdi the step.
-        public int ViewMask
-        {
-            get { return Kind; }
-            set { Kind = value; }
-        }
-
-        public int tdc
-        {
-            get { return Kind; }
-            set { Kind = value; }
-        }
-
-        public decimal tdg
-        {
-            get { return Minimum; }
-            set { Minimum = value; }
-        }
-
-        public decimal tdh
-        {
-            get { return Maximum; }
-            set { Maximum = value; }
-        }
-
-        public int tdj
-        {
-            get { return DecimalPlaces; }
-            set { DecimalPlaces = value; }
-        }
-
-        public decimal tdi
-        {
-            get { return Increment; }
-            set { Increment = value; }
         }
 
         // The portfolio groups panel's names: the kind, and the remove button's image and hover image.
@@ -499,82 +247,16 @@ namespace QuickTableControls
             set { Kind = value; }
         }
 
-        public Image standartBmp
-        {
-            get { return Image; }
-            set { Image = value; }
-        }
-
-        public Image hoverBmp
-        {
-            get { return HoverImage; }
-            set { HoverImage = value; }
-        }
-
-        public int StateType
-        {
-            get { return Kind; }
-            set { Kind = value; }
-        }
-
-        public decimal cellIncrement
-        {
-            get { return Increment; }
-            set { Increment = value; }
-        }
-
-        public decimal step
-        {
-            get { return Increment; }
-            set { Increment = value; }
-        }
-
-        public decimal cellMinValue
-        {
-            get { return Minimum; }
-            set { Minimum = value; }
-        }
-
-        public decimal cellMaxValue
-        {
-            get { return Maximum; }
-            set { Maximum = value; }
-        }
-
-        public int decimals
-        {
-            get { return DecimalPlaces; }
-            set { DecimalPlaces = value; }
-        }
-
         public int Decimals
         {
             get { return DecimalPlaces; }
             set { DecimalPlaces = value; }
         }
 
-        public List<string> descriptionData
-        {
-            get { return Items; }
-            set { Items = value; }
-        }
-
-        public Image cellImage1
-        {
-            get { return Image; }
-            set { Image = value; }
-        }
-
         public Image NormalImage
         {
             get { return Image; }
             set { Image = value; }
-        }
-
-        public Image cellImage2
-        {
-            get { return HoverImage; }
-            set { HoverImage = value; }
         }
 
         public Action<Graphics, CellPaintEventArgs> Painter { get; set; }

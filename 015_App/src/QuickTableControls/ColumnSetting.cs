@@ -16,18 +16,5 @@ namespace QuickTableControls
 
         /// <summary>The text of the image's tooltip (the instrument details panel's fee hint).</summary>
         public string ToolTipText { get; set; }
-
-        /// <summary>The image and its hover image under the instrument details panel's names.</summary>
-        public Image Icon
-        {
-            get { return Image; }
-            set { Image = value; }
-        }
-
-        public Image HoverIcon
-        {
-            get { return HotImage; }
-            set { HotImage = value; }
-        }
     }
 }

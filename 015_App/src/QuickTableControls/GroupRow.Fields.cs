@@ -18,15 +18,5 @@ namespace QuickTableControls
         {
             get { return GroupName; }
         }
-
-        public string GroupId
-        {
-            get { return GroupName; }
-        }
-
-        public string GroupValue
-        {
-            get { return _groupKey; }
-        }
     }
 }

@@ -10,11 +10,5 @@ namespace QuickTableControls
                 return Area == HitArea.Header || Area == HitArea.HeaderButton || Area == HitArea.HeaderSplitter || Area == HitArea.TitleCheckBox;
             }
         }
-
-        /// <summary>The row under the point (-1 when none), under the IPO calendar's name.</summary>
-        public int rowIndex
-        {
-            get { return RowIndex; }
-        }
     }
 }

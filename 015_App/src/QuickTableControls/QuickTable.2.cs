@@ -50,7 +50,7 @@ namespace QuickTableControls
                             sideAlert = new TableAlert
                             {
                                 NameKey = "alert.ColorBySide1",
-                                Name = Resources.Localizer.GetString("alert.ColorBySide1"),
+                                Name = Charting.Localization2.Translate("alert.ColorBySide1"),
                                 IsBuiltIn = true,
                                 IsInternal = true
                             };
@@ -58,8 +58,8 @@ namespace QuickTableControls
                             // Two conditions cover both wordings of the buy side, the position
                             // text and the trading text. SetConditions is called with false for
                             // the AND flag, so either one matching colours the cell.
-                            sideAlert.ConditionGroups[0].Conditions.Add(new ColumnCondition(column.DisplayIndex, ConditionOperator.Equal, Resources.Localizer.GetString("general.trading.position.Buy")));
-                            sideAlert.ConditionGroups[0].Conditions.Add(new ColumnCondition(column.DisplayIndex, ConditionOperator.Equal, Resources.Localizer.GetString("general.trading.Buy")));
+                            sideAlert.ConditionGroups[0].Conditions.Add(new ColumnCondition(column.DisplayIndex, ConditionOperator.Equal, Charting.Localization2.Translate("general.trading.position.Buy")));
+                            sideAlert.ConditionGroups[0].Conditions.Add(new ColumnCondition(column.DisplayIndex, ConditionOperator.Equal, Charting.Localization2.Translate("general.trading.Buy")));
                             sideAlert.SetConditions(sideAlert.ConditionGroups[0].Conditions, false, false);
                             ColoringAlert buyColoring = new ColoringAlert(sideAlert);
                             buyColoring.ColorWholeRow = false;
@@ -89,13 +89,13 @@ namespace QuickTableControls
                             sideAlert = new TableAlert
                             {
                                 NameKey = "alert.ColorBySide2",
-                                Name = Resources.Localizer.GetString("alert.ColorBySide2"),
+                                Name = Charting.Localization2.Translate("alert.ColorBySide2"),
                                 IsBuiltIn = true,
                                 IsInternal = true
                             };
                             sideAlert.ConditionGroups.Add(new ConditionGroup());
-                            sideAlert.ConditionGroups[0].Conditions.Add(new ColumnCondition(column.DisplayIndex, ConditionOperator.Equal, Resources.Localizer.GetString("general.trading.position.Sell")));
-                            sideAlert.ConditionGroups[0].Conditions.Add(new ColumnCondition(column.DisplayIndex, ConditionOperator.Equal, Resources.Localizer.GetString("general.trading.Sell")));
+                            sideAlert.ConditionGroups[0].Conditions.Add(new ColumnCondition(column.DisplayIndex, ConditionOperator.Equal, Charting.Localization2.Translate("general.trading.position.Sell")));
+                            sideAlert.ConditionGroups[0].Conditions.Add(new ColumnCondition(column.DisplayIndex, ConditionOperator.Equal, Charting.Localization2.Translate("general.trading.Sell")));
                             sideAlert.SetConditions(sideAlert.ConditionGroups[0].Conditions, false, false);
                             ColoringAlert sellColoring = new ColoringAlert(sideAlert);
                             sellColoring.ColorWholeRow = false;
@@ -133,7 +133,7 @@ namespace QuickTableControls
                 TableAlert alert = filterModel.Alerts[i] as TableAlert;
                 if (alert != null && alert.IsBuiltIn && !string.IsNullOrEmpty(alert.NameKey))
                 {
-                    alert.Name = Resources.Localizer.GetString(alert.NameKey);
+                    alert.Name = Charting.Localization2.Translate(alert.NameKey);
                     // This only rewrites side alerts that have exactly three groups. The
                     // conditions are reached by fixed position, so that shape must hold. Side
                     // alerts created in SetColumnColouring have one group and only have their Name
@@ -142,24 +142,24 @@ namespace QuickTableControls
                     {
                         // Each operand is re-parsed after its Text changes, so matching uses the
                         // current language's Buy and Sell words.
-                        alert.ConditionGroups[0].Conditions[0].Value.Text = Resources.Localizer.GetString("general.trading.Buy");
+                        alert.ConditionGroups[0].Conditions[0].Value.Text = Charting.Localization2.Translate("general.trading.Buy");
                         alert.ConditionGroups[0].Conditions[0].Value.Parse();
-                        alert.ConditionGroups[0].Conditions[1].Value.Text = Resources.Localizer.GetString("general.trading.position.Buy");
+                        alert.ConditionGroups[0].Conditions[1].Value.Text = Charting.Localization2.Translate("general.trading.position.Buy");
                         alert.ConditionGroups[0].Conditions[1].Value.Parse();
-                        alert.ConditionGroups[1].Conditions[0].Value.Text = Resources.Localizer.GetString("general.trading.position.Buy");
+                        alert.ConditionGroups[1].Conditions[0].Value.Text = Charting.Localization2.Translate("general.trading.position.Buy");
                         alert.ConditionGroups[1].Conditions[0].Value.Parse();
-                        alert.ConditionGroups[2].Conditions[0].Value.Text = Resources.Localizer.GetString("general.trading.Buy");
+                        alert.ConditionGroups[2].Conditions[0].Value.Text = Charting.Localization2.Translate("general.trading.Buy");
                         alert.ConditionGroups[2].Conditions[0].Value.Parse();
                     }
                     else if (string.Equals(alert.NameKey, "alert.ColorBySide2") && alert.ConditionGroups.Count == 3)
                     {
-                        alert.ConditionGroups[0].Conditions[0].Value.Text = Resources.Localizer.GetString("general.trading.Sell");
+                        alert.ConditionGroups[0].Conditions[0].Value.Text = Charting.Localization2.Translate("general.trading.Sell");
                         alert.ConditionGroups[0].Conditions[0].Value.Parse();
-                        alert.ConditionGroups[0].Conditions[1].Value.Text = Resources.Localizer.GetString("general.trading.position.Sell");
+                        alert.ConditionGroups[0].Conditions[1].Value.Text = Charting.Localization2.Translate("general.trading.position.Sell");
                         alert.ConditionGroups[0].Conditions[1].Value.Parse();
-                        alert.ConditionGroups[1].Conditions[0].Value.Text = Resources.Localizer.GetString("general.trading.position.Sell");
+                        alert.ConditionGroups[1].Conditions[0].Value.Text = Charting.Localization2.Translate("general.trading.position.Sell");
                         alert.ConditionGroups[1].Conditions[0].Value.Parse();
-                        alert.ConditionGroups[2].Conditions[0].Value.Text = Resources.Localizer.GetString("general.trading.Sell");
+                        alert.ConditionGroups[2].Conditions[0].Value.Text = Charting.Localization2.Translate("general.trading.Sell");
                         alert.ConditionGroups[2].Conditions[0].Value.Parse();
                     }
 
@@ -249,7 +249,7 @@ namespace QuickTableControls
             Hashtable hashtable = new Hashtable();
             Hashtable visibleValues = GetVisibleValues(skipNotVisibleRows);
 
-            switch (column.ValuesNeededMode)
+            switch (column.ValuesMode)
             {
                 default:
                     // A column without a known ValuesNeededMode gets null, not an empty table.

@@ -61,12 +61,12 @@ namespace QuickTableControls
 				try
 				{
 					// For each formula column (they carry the value accessor)
-					for (int i = 0; i < customColumns.Count; i++)
+					for (int i = 0; i < ColumnList.Count; i++)
 					{
 						// Get the value
-						object obj = customColumns[i].ValueAccessor.GetValue((ITableItem)row.Item);
-						row.Cells[customColumns[i].Index, true].Value = obj;
-						row.Cells[customColumns[i].Index, true].Text = customColumns[i].ValueAccessor.FormatValue(obj, (ITableItem)row.Item);
+						object obj = ColumnList[i].ValueAccessor.GetValue((ITableItem)row.Item);
+						row.Cells[ColumnList[i].Index, true].Value = obj;
+						row.Cells[ColumnList[i].Index, true].Text = ColumnList[i].ValueAccessor.FormatValue(obj, (ITableItem)row.Item);
 					}
 				}
 				catch
@@ -74,7 +74,7 @@ namespace QuickTableControls
 				}
 				try
 				{
-					InitializeRowCells(row, customColumns);
+					InitializeRowCells(row, ColumnList);
 				}
 				catch
 				{
@@ -154,7 +154,7 @@ namespace QuickTableControls
 						// The search starts just past the header, so the child lands inside its
 						// group.
 						InsertRowSorted(row, rows.IndexOf((TableRow)group) + 1);
-						group.Children.Add(row);
+						group.ChildRows.Add(row);
 						row.ParentExpanded = group.IsExpanded;
 					}
 					else
@@ -171,7 +171,7 @@ namespace QuickTableControls
 						// directly below it.
 						int groupIndex = InsertRowSorted(group, 0);
 						rows.Insert(groupIndex + 1, row);
-						group.Children.Add(row);
+						group.ChildRows.Add(row);
 						row.ParentExpanded = group.IsExpanded;
 					}
 				}
@@ -272,8 +272,8 @@ namespace QuickTableControls
 						{
 							// An emptied group is dropped along with its header row, so no empty
 							// headers stay on screen.
-							group.Children.Remove(row);
-							if (group.Children.Count == 0)
+							group.ChildRows.Remove(row);
+							if (group.ChildRows.Count == 0)
 							{
 								rows.Remove(group);
 								visibleRows.Remove(groupKey);
@@ -404,12 +404,12 @@ namespace QuickTableControls
 		public SearchMatchResult FindAndSelect(string key)
 		{
 			searchText = key;
-			searchFilter.ConditionGroups.Clear();
-			searchFilter.SetConditions(new List<Condition2>
+			textFilter.ConditionGroups.Clear();
+			textFilter.SetConditions(new List<Condition2>
 			{
 				new TextCondition(key)
 			}, false, false);
-			searchFilter.Enabled2 = true;
+			textFilter.Enabled2 = true;
 			RefreshAlerts();
 			// Expansion reads IsMatch, so it has to follow RefreshAlerts.
 			ExpandMatchingGroups(key);
@@ -426,7 +426,7 @@ namespace QuickTableControls
 		{
 			if (!string.IsNullOrWhiteSpace(key))
 			{
-				foreach (KeyValuePair<string, GroupRow> item in visibleRows.Where((KeyValuePair<string, GroupRow> group) => group.Value.Children.Any((TableRow r) => r.IsMatch)))
+				foreach (KeyValuePair<string, GroupRow> item in visibleRows.Where((KeyValuePair<string, GroupRow> group) => group.Value.ChildRows.Any((TableRow r) => r.IsMatch)))
 				{
 					item.Value.Expand();
 				}
@@ -439,12 +439,12 @@ namespace QuickTableControls
 		public void ClearSearch()
 		{
 			searchText = string.Empty;
-			searchFilter.ConditionGroups.Clear();
+			textFilter.ConditionGroups.Clear();
 			foreach (TableRow item in rows.ToList())
 			{
 				item.IsMatch = true;
 			}
-			searchFilter.Enabled2 = false;
+			textFilter.Enabled2 = false;
 			RefreshAlerts();
 			if (SelectedTableRows != null && SelectedTableRows.Count >= 1)
 			{
@@ -567,7 +567,7 @@ namespace QuickTableControls
 			GdiNative.SelectObject(memoryDc, tableView.BitmapHandle);
 			// Copies the off-screen buffer to the screen in one step. Only bufferWidth by
 			// bufferHeight pixels are copied.
-			GdiNative.BitBlt(hdc, 0, 0, bufferWidth, bufferHeight, memoryDc, 0, 0, 0x00CC0020);
+			GdiNative.BitBlt(hdc, 0, 0, Width, Height, memoryDc, 0, 0, 0x00CC0020);
 			GdiNative.DeleteDC(memoryDc);
 			graphics.ReleaseHdc(hdc);
 		}
@@ -585,7 +585,7 @@ namespace QuickTableControls
 				return;
 			}
 			List<QuickTableColumn> list = new List<QuickTableColumn>();
-			list.AddRange(columnOrder.ToArray());
+			list.AddRange(displayColumns.ToArray());
 			// Removing first makes IndexOf(column2) refer to the list without column1. For
 			// example, in [A,B,C], moving A after C gives [B,C,A].
 			list.Remove(column1);

@@ -78,7 +78,7 @@ namespace QuickTableControls
 
                 for (int index1 = 0; index1 < columns.Count; ++index1)
                 {
-                    if (tableColumns[index1].IsIncluded && !columns[index1].Hidden)
+                    if (tableColumns[index1].Visible && !columns[index1].Hidden)
                     {
                         if (tableColumns[index1].IsFixedWidth)
                             num7 += columns[index1].ColumnWidth;
@@ -98,7 +98,7 @@ namespace QuickTableControls
             {
                 for (int index2 = 0; index2 < columns.Count; ++index2)
                 {
-                    if (tableColumns[index2].IsIncluded && !columns[index2].Hidden)
+                    if (tableColumns[index2].Visible && !columns[index2].Hidden)
                         totalColumnWidth += columns[index2].ColumnWidth;
                 }
             }
@@ -136,7 +136,7 @@ namespace QuickTableControls
 
                 // Header bounds are only updated for columns that are included and not hidden.
                 // Hidden columns keep whatever bounds they had from an earlier paint.
-                if (column.IsIncluded && !column.Hidden)
+                if (column.Visible && !column.Hidden)
                 {
                     lastColumn = column;
 
@@ -217,7 +217,7 @@ namespace QuickTableControls
                                 // The sort marker is drawn later, after the rows, into the
                                 // leftmost 16 pixels. Here the text is moved 15 pixels right so
                                 // the two do not overlap.
-                                if (sortMarkersEnabled && sortColumnIndex == column.Index)
+                                if (sortMarkersEnabled && SortColumnIndex == column.Index)
                                 {
                                     rectangle1.X += 15;
                                     rectangle1.Width -= 15;
@@ -302,7 +302,7 @@ namespace QuickTableControls
                     // Rows that are invisible, filtered out, collapsed under a parent, or ordinary
                     // rows with no item take no vertical space. Their width is set to 0 so hit
                     // tests miss them.
-                    if (!row.IsVisible || !row.MatchesFilter || ((row.Item == null && groupRow == null) || !row.IsParentExpanded))
+                    if (!row.IsVisible || !row.MatchesFilter || ((row.Item == null && groupRow == null) || !row.ParentExpanded))
                     {
                         row.Bounds.Width = 0;
                         row.IsShown = false;
@@ -341,7 +341,7 @@ namespace QuickTableControls
                                 solidBrush1 = selectionBackBrush;
                             else if (isHierarchical && row.HasChildren)
                                 solidBrush1 = parentRowBrush;
-                            else if (row.Bounds.Contains(mouseLocation) && row.IsHoverable)
+                            else if (row.Bounds.Contains(mouseLocation) && row.Selectable)
                             {
                                 rectangle3 = row.Bounds;
                                 solidBrush1 = hoverRowBrush;
@@ -361,7 +361,7 @@ namespace QuickTableControls
                             {
                                 QuickTableColumn tableColumn = displayColumns[index5];
 
-                                if (tableColumn != null && tableColumn.IsIncluded &&
+                                if (tableColumn != null && tableColumn.Visible &&
                                     !tableColumn.Hidden &&
                                     tableColumn.Index < row.Cells.Count)
                                 {
@@ -441,8 +441,8 @@ namespace QuickTableControls
                                     if (rectangle1.Width > 5)
                                     {
                                         StringFormat stringFormat = defaultFormat;
-                                        if (tableColumn.CellFormat != null)
-                                            stringFormat = tableColumn.CellFormat;
+                                        if (tableColumn.FooterFormat != null)
+                                            stringFormat = tableColumn.FooterFormat;
                                         else if (tableColumn.Alignment == AccountSelection.ColumnAlignment.Right)
                                             stringFormat = rightAlignedFormat;
 
@@ -569,7 +569,7 @@ namespace QuickTableControls
                                                 gr.DrawString(cell.Text, font3, solidBrush2,
                                                     rectangle1, stringFormat);
 
-                                                string s = Resources.Localizer.GetString("InstrumentDetailsPanel.YTM.RefreshLink");
+                                                string s = Charting.Localization2.Translate("InstrumentDetailsPanel.YTM.RefreshLink");
                                                 SizeF sizeF4 = gr.MeasureString(s, font3);
                                                 // The refresh link starts 10 pixels after the
                                                 // measured value text. Region 1 is the value and
@@ -614,8 +614,8 @@ namespace QuickTableControls
 
                                                     if (cell.IsEnabled && cell.IsCheckable)
                                                         image = flag5 ? cellStyle.ActiveHotImage : cellStyle.ActiveImage;
-                                                    else if (flag5 && cellStyle.HotImage != null)
-                                                        image = cellStyle.HotImage;
+                                                    else if (flag5 && cellStyle.HoverImage != null)
+                                                        image = cellStyle.HoverImage;
                                                     else
                                                         image = cellStyle.Image;
 
@@ -712,7 +712,7 @@ namespace QuickTableControls
                                                     gr.DrawString(cell.Text, font3, solidBrush2, rectangle1,
                                                         stringFormat);
                                                 else
-                                                    r = cellDrawInfo.TextBounds;
+                                                    r = cellDrawInfo.Bounds;
                                             }
                                             else if (!tableColumn.SkipDefaultText)
                                             {
@@ -773,7 +773,7 @@ namespace QuickTableControls
             {
                 QuickTableColumn column = displayColumns[index6];
 
-                if (column != null && column.IsIncluded && !column.Hidden)
+                if (column != null && column.Visible && !column.Hidden)
                 {
                     if (sortMarkersEnabled)
                     {
@@ -783,7 +783,7 @@ namespace QuickTableControls
                         column.SortMarkerBounds.Y = column.HeaderBounds.Top + 1;
                         column.SortMarkerBounds.Width = 16;
                         column.SortMarkerBounds.Height = column.HeaderBounds.Height - 2;
-                        if (!column.HasHeaderCheckBox && sortColumnIndex == column.Index)
+                        if (!column.HasHeaderCheckBox && SortColumnIndex == column.Index)
                         {
                             Bitmap bitmap;
 
@@ -875,7 +875,7 @@ namespace QuickTableControls
             // The hover outline is drawn last among the row visuals so that grid lines do not cut
             // through it.
             if (rectangle3 != Rectangle.Empty && hoverRowPen != null)
-                GraphicsHelper.DrawRectangle(gr, hoverRowPen, rectangle3, 0, 0, -1, 0);
+                Charting.DrawingHelper.DrawRectangle(gr, hoverRowPen, rectangle3, 0, 0, -1, 0);
 
             // groupButtonBounds is cleared and only set again if the mouse is over a group button
             // in this paint.
@@ -916,7 +916,7 @@ namespace QuickTableControls
                 }
 
                 gr.FillRectangle(solidBrush, rectangle12);
-                GraphicsHelper.DrawRectangle(gr, pen, rectangle12, 0, 0, -1, 0);
+                Charting.DrawingHelper.DrawRectangle(gr, pen, rectangle12, 0, 0, -1, 0);
 
                 Rectangle rectangle13 = group.Bounds;
                 rectangle13.Width = 10;
@@ -971,7 +971,7 @@ namespace QuickTableControls
                     if (index3 != firstColumnIndex)
                     {
                         QuickTableColumn column = columns[index3];
-                        if (column.IsIncluded)
+                        if (column.Visible)
                         {
                             Rectangle rectangle6 = new Rectangle(column.HeaderBounds.Left, group.Bounds.Y,
                                 column.HeaderBounds.Width, rowHeight);
@@ -1006,7 +1006,7 @@ namespace QuickTableControls
                 for (int index1 = 0; index1 < displayColumns.Count; ++index1)
                 {
                     QuickTableColumn column = displayColumns[index1];
-                    if (column.IsIncluded && !column.Hidden)
+                    if (column.Visible && !column.Hidden)
                     {
                         if (column.ShowFooter && column.HasFooter)
                         {
@@ -1135,7 +1135,7 @@ namespace QuickTableControls
                     int num13 = (int)((hoverRowPen != null) ? hoverRowPen.Width : 1f);
                     Rectangle rectangle11 = cell.Bounds;
                     rectangle11.Inflate(-num13, -num13);
-                    GraphicsHelper.DrawRectangle(gr, activeCellPen, rectangle11, 0, 0, 0, 0);
+                    Charting.DrawingHelper.DrawRectangle(gr, activeCellPen, rectangle11, 0, 0, 0, 0);
                 }
             }
 
@@ -1248,10 +1248,10 @@ namespace QuickTableControls
             }
 
             if (lastColumn != null)
-                lastColumnIndex = lastColumn.DataIndex;
+                lastColumnIndex = lastColumn.Index;
 
             if (firstColumn != null)
-                firstColumnIndex = firstColumn.DataIndex;
+                firstColumnIndex = firstColumn.Index;
 
             // cachedRows holds only the rows drawn in this paint, in drawing order, including
             // group rows.

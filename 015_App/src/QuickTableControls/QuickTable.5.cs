@@ -84,7 +84,7 @@ namespace QuickTableControls {
 				{ 
 					if (HU.Area == HitArea.Header || HU.Area == HitArea.HeaderButton)
 					{
-						if (allowColumnMenu)
+						if (ShowColumnMenu)
 						{
 							columnsMenu.Show(Cursor.Position);
 						}
@@ -159,7 +159,7 @@ namespace QuickTableControls {
 				{
 					// Moves by the distance from the thumb's right edge to the click, scaled into
 					// pixels, so the thumb jumps toward the clicked point.
-					ScrollHorizontal(e.Location.X - horizontalThumbRect.Right - (int)(horizontalOffset * horizontalScale));
+					ScrollHorizontal(e.Location.X - horizontalThumbHitRect.Right - (int)(horizontalOffset * horizontalScale));
 				}
 				else if (!isLocked && allowColumnResize
 					&& (HU.Area == HitArea.HeaderSplitter || columnSelectMode == ColumnSelectMode.ByBorder && HU.Area == HitArea.ColumnEdge)
@@ -200,7 +200,7 @@ namespace QuickTableControls {
 						if (HC != null && isGrouped)
 						{
 							ItemInfo pp;
-							if (groupLinkRect.Contains(mouseDownLocation) && ColumnSettingsByName.TryGetValue(HC.GroupId, out pp))
+							if (groupLinkRect.Contains(mouseDownLocation) && ColumnSettingsByName.TryGetValue(HC.GroupName, out pp))
 							{
 								OnGroupLinkClicked(pp.ProductId);
 							}
@@ -280,7 +280,7 @@ namespace QuickTableControls {
 											&& rows[ind1].Visible
 											&& rows[ind1].Selectable
 											&& rows[ind1].MatchesFilter
-											&& rows[ind1].Displayed)
+											&& rows[ind1].ParentExpanded)
 											{
 												selectedItemIds.Add(rows[ind1].Item.ItemId);
 											}
@@ -439,7 +439,7 @@ namespace QuickTableControls {
 						j += up ? -1 : 1;
 						while (up && j >= 0 || !up && j < rows.Count)
 						{
-							if (rows[j].Item != null && rows[j].Visible && rows[j].Selectable && rows[j].MatchesFilter && rows[j].Displayed)
+							if (rows[j].Item != null && rows[j].Visible && rows[j].Selectable && rows[j].MatchesFilter && rows[j].ParentExpanded)
 							{
 								if (Control.ModifierKeys != Keys.Shift)
 									selectedItemIds.Clear();
@@ -468,7 +468,7 @@ namespace QuickTableControls {
 				selectedItemIds.Clear();
 
 				for (int i = 0; i < rows.Count; i++)
-					if (!(rows[i] is GroupRow) && rows[i].Visible && rows[i].MatchesFilter && rows[i].Displayed)
+					if (!(rows[i] is GroupRow) && rows[i].Visible && rows[i].MatchesFilter && rows[i].ParentExpanded)
 						selectedItemIds.Add(rows[i].Item.ItemId);
 				RaiseSelectionChanged();
 				tableView.NeedsRepaint = true;
@@ -579,7 +579,7 @@ namespace QuickTableControls {
 						items.Add(columnItem);
 					}
 
-				if (tableSource is IItemFormatter && ((IItemFormatter)tableSource).NeedSortMenu)
+				if (Data is IItemFormatter && ((IItemFormatter)Data).NeedSortMenu)
 				{
 					items.Sort(new ColumnMenuComparer());
 				}
@@ -604,13 +604,13 @@ namespace QuickTableControls {
 				// is a QuickTableColumn.
 				columnsMenu.Items.Add(new ToolStripSeparator { Tag = "ResetToDefault.Separator" });
 				ToolStripMenuItem toDefaultItem = new ToolStripMenuItem();
-				toDefaultItem.Text = Localizer.GetString("panel.menu.resetToDefault");
+				toDefaultItem.Text = Charting.Localization2.Translate("panel.menu.resetToDefault");
 				toDefaultItem.Tag = "ResetToDefault.MI";
 				toDefaultItem.Click += OnResetMenuItemClick;
 				columnsMenu.Items.Add(toDefaultItem);
 
 				columnsManagerMenuItem = new ToolStripMenuItem();
-				columnsManagerMenuItem.Text = Localizer.GetString("panel.menu.ColumnsManager");
+				columnsManagerMenuItem.Text = Charting.Localization2.Translate("panel.menu.ColumnsManager");
 				columnsManagerMenuItem.Click += OnColumnsManagerClick;
 				columnsMenu.Items.Add(columnsManagerMenuItem);
 			}
@@ -792,7 +792,7 @@ namespace QuickTableControls {
 					// that contains the point wins.
 					for (int i = GetCurrentRowIndex(); i < rows.Count; i++)
 					{
-						if (rows[i].Visible && rows[i].MatchesFilter && rows[i].Displayed &&
+						if (rows[i].Visible && rows[i].MatchesFilter && rows[i].ParentExpanded &&
 							rows[i].Bounds.Contains(pt))
 						{
 							hideHS.RowIndex = i;
@@ -891,7 +891,7 @@ namespace QuickTableControls {
 					target.MinWidth = tblColumn.MinWidth;
 					target.MaxWidth = tblColumn.MaxWidth;
 					target.AllowSorting = tblColumn.AllowSorting;
-					target.ColouringMode = tblColumn.Colouring;
+					target.ColouringMode = tblColumn.ColouringMode;
 					target.SortOrder = tblColumn.SortOrder;
 					target.SortIndex = tblColumn.SortIndex;
 					target.TotalText = tblColumn.TotalLabel;
@@ -995,14 +995,14 @@ namespace QuickTableControls {
 		}
 		internal void ApplyColumnParams()
 		{
-			if (tableSource == null)
+			if (Data == null)
 			{
 				return;
 			}
 			for (int i = 0; i < tableColumns.Count; i++)
 			{
-				ColumnParams NColumns = tableSource.GetColumnParams(i);
-				tableColumns[i].Hidden = NColumns.IsHidden;
+				ColumnParams NColumns = Data.GetColumnParams(i);
+				tableColumns[i].Hidden = NColumns.Hidden;
 				tableColumns[i].ShowAggregated = NColumns.ShowAggregated;
 			}
 			CollectColoredColumns();
@@ -1057,7 +1057,7 @@ namespace QuickTableControls {
 					QuickTableColumn column = formulaColumns[i];
 					if (column != null)
 					{
-						var script = column.Script;
+						var script = column.ColumnScript;
 						if (script != null)
 						{
 							script.Reinitialize();
@@ -1084,7 +1084,7 @@ namespace QuickTableControls {
 					// Checkbox formula cells get a check style and IsEnabled false. Every other
 					// formula cell loses any style and is enabled.
 					row.Cells[j, true].Style = new CellStyle();
-					row.Cells[j, true].Style.IconIndex = 174;
+					row.Cells[j, true].Style.Kind = 174;
 					row.Cells[j, true].Style.IsCheckBox = true;
 					row.Cells[j, true].IsEnabled = false;
 				}
@@ -1098,7 +1098,7 @@ namespace QuickTableControls {
 		public QuickTableColumn CreateColumn(ColumnKind mode)
 		{
 			// New columns are right-aligned and not sortable until settings are applied.
-			return new QuickTableColumn(this) { Kind = mode, ValueAlignment = ColumnAlignment.Right, AllowSorting = false };
+			return new QuickTableColumn(this) { Kind = mode, Alignment = ColumnAlignment.Right, AllowSorting = false };
 		}
 		public void AddColumn(QuickTableColumn column)
 		{

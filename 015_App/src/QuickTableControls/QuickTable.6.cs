@@ -282,7 +282,7 @@ namespace QuickTableControls
                 {
                     // Convert.ToInt32 accepts the stored value whether it comes back as a number
                     // or as numeric text, before the cast to the enum.
-                    gridStyle = (CellBorderStyle2)Convert.ToInt32(prop.GetValue());
+                    CellBorder = (CellBorderStyle2)Convert.ToInt32(prop.GetValue());
                 }
 
                 prop = PropertyItem.Find(properties, "property.totalShow");
@@ -723,11 +723,11 @@ namespace QuickTableControls
                 // column key.
                 if (!tableColumns[i].IsFormulaColumn)
                 {
-                    this.columns[i].HeaderText = Localizer.GetString(tableColumns[i].Key);
+                    this.columns[i].HeaderText = Charting.Localization2.Translate(tableColumns[i].Key);
                 }
             }
 
-            QuickTableCell.EditableToolTip = Localizer.GetString("QuickTable.EditableCell.ToolTip");
+            QuickTableCell.EditableToolTip = Charting.Localization2.Translate("QuickTable.EditableCell.ToolTip");
             RefreshAlertGroups();
             RebuildColumnMenu();
 
@@ -823,7 +823,7 @@ namespace QuickTableControls
             {
                 root.SetAttribute("SortIndex", this.sortIndex.ToString());
                 root.SetAttribute("GroupIndex", this.scrollDirection.ToString());
-                root.SetAttribute("SortOrder", this.sortAscending.ToString());
+                root.SetAttribute("SortOrder", this.SortAscending.ToString());
             }
             XmlElement columns = SettingsXml.XmlDocumentProvider.CreateElement("columns");
             root.AppendChild(columns);
@@ -968,7 +968,7 @@ namespace QuickTableControls
 
                 root.SetAttribute("SortIndex", this.sortIndex.ToString());
                 root.SetAttribute("GroupIndex", this.scrollDirection.ToString());
-                root.SetAttribute("SortOrder", this.sortAscending.ToString());
+                root.SetAttribute("SortOrder", this.SortAscending.ToString());
 
                 XmlElement columns = SettingsXml.XmlDocumentProvider.CreateElement("columns");
                 root.AppendChild(columns);
@@ -1041,7 +1041,7 @@ namespace QuickTableControls
 
                     if ((attribute = (XmlAttribute)element.Attributes.GetNamedItem("SortOrder")) != null)
                     {
-                        this.sortAscending = bool.Parse(attribute.Value);
+                        this.SortAscending = bool.Parse(attribute.Value);
                     }
 
                     // Columns are read and inserted before the sort index is checked, so the check

@@ -305,7 +305,7 @@ namespace QuickTableControls
             {
                 if (!(array[i] is GroupRow))
                 {
-                    array[i].RefreshColumns(array[i].RowItem, new int[]
+                    array[i].RefreshColumns(array[i].Item, new int[]
                     {
                         index
                     }, checkAlert);
@@ -319,7 +319,7 @@ namespace QuickTableControls
             // call per column for each row.
             for (int i = 0; i < columns.Count; i++)
             {
-                row.RefreshColumns(row.RowItem, new int[]
+                row.RefreshColumns(row.Item, new int[]
                 {
                     i
                 }, true);
@@ -336,10 +336,10 @@ namespace QuickTableControls
                 {
                     if (!(rows[i] is GroupRow))
                     {
-                        rows[i].updateItem(rows[i].RowItem);
+                        rows[i].updateItem(rows[i].Item);
                         if (fullUpdate)
                         {
-                            rows[i].RefreshColumns(rows[i].RowItem);
+                            rows[i].RefreshColumns(rows[i].Item);
                         }
                     }
                 }
@@ -372,7 +372,7 @@ namespace QuickTableControls
             {
                 if (!(rows[i] is GroupRow))
                 {
-                    rows[i].RefreshColumns(rows[i].RowItem, array, true);
+                    rows[i].RefreshColumns(rows[i].Item, array, true);
                     rows[i].NeedsAlertCheck = false;
                 }
             }
@@ -459,7 +459,7 @@ namespace QuickTableControls
                 List<TableRow> list2 = new List<TableRow>();
                 Dictionary<string, GroupRow> dictionary = new Dictionary<string, GroupRow>();
                 string text = null;
-                bool flag2 = sortMode[scrollDirection] == QuickTableComparingType.Numeric;
+                bool flag2 = columnComparingTypes[scrollDirection] == QuickTableComparingType.Numeric;
                 for (int j = 0; j < list.Count; j++)
                 {
                     TableRow baseRow = list[j];
@@ -739,19 +739,19 @@ namespace QuickTableControls
             {
                 internalColumnIds.Add(scrollDirection);
             }
-            if (filterModel.GetListenerCount() > 0)
+            if (filterModel.GetAlertCount() > 0)
             {
-                for (int i = 0; i < filterModel.GetListenerCount(); i++)
+                for (int i = 0; i < filterModel.GetAlertCount(); i++)
                 {
-                    if (filterModel.GetListener(i).Enabled2)
+                    if (filterModel.GetAlert(i).Enabled2)
                     {
-                        for (int j = 0; j < filterModel.GetListener(i).ConditionGroups.Count; j++)
+                        for (int j = 0; j < filterModel.GetAlert(i).ConditionGroups.Count; j++)
                         {
-                            for (int k = 0; k < filterModel.GetListener(i).ConditionGroups[j].Conditions.Count; k++)
+                            for (int k = 0; k < filterModel.GetAlert(i).ConditionGroups[j].Conditions.Count; k++)
                             {
-                                if (filterModel.GetListener(i).ConditionGroups[j].Conditions[k] is ColumnCondition)
+                                if (filterModel.GetAlert(i).ConditionGroups[j].Conditions[k] is ColumnCondition)
                                 {
-                                    var num = ((ColumnCondition)filterModel.GetListener(i).ConditionGroups[j].Conditions[k]).ColumnIndex;
+                                    var num = ((ColumnCondition)filterModel.GetAlert(i).ConditionGroups[j].Conditions[k]).ColumnIndex;
                                     if (!internalColumnIds.Contains(num) && num < columns.Count)
                                     {
                                         internalColumnIds.Add(num);
@@ -783,7 +783,7 @@ namespace QuickTableControls
             extraColumnsForHighlight.Clear();
             for (int i = 0; i < columns.Count; i++)
             {
-                if (!tableColumns[i].Hidden && columns[i].ValueColouringMode == ColouringModes.Previous)
+                if (!tableColumns[i].Hidden && columns[i].ColouringMode == ColouringModes.Previous)
                 {
                     // Visible columns coloured against their previous value are tracked apart, so
                     // highlight code can compare them with older values.
@@ -863,7 +863,7 @@ namespace QuickTableControls
             {
                 if (!(row is GroupRow) && row.IsDirty)
                 {
-                    row.RefreshColumns(row.RowItem);
+                    row.RefreshColumns(row.Item);
                     row.IsDirty = false;
                     flag = true;
                 }
@@ -877,7 +877,7 @@ namespace QuickTableControls
                 {
                     if (!(row2 is GroupRow) && row2.NeedsAlertCheck)
                     {
-                        row2.RefreshColumns(row2.RowItem, array, true);
+                        row2.RefreshColumns(row2.Item, array, true);
                         row2.NeedsAlertCheck = false;
                     }
                 }

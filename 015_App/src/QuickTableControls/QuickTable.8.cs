@@ -103,16 +103,16 @@ namespace QuickTableControls
 				return null;
 			// Type 4 reports the inverted boolean value straight away; the cell value must be a
 			// bool or the cast throws.
-			if (info.EditorType == 4) {
+			if (info.Kind == 4) {
 				if (this.AfterEditItem != null)
 					this.AfterEditItem(this, row.Item, row.Cells.IndexOf(cell), !(bool)cell.Value, -1);
 				return null;
-			} else if ((info.EditorType == 51) || (info.EditorType == 208)) {
+			} else if ((info.Kind == 51) || (info.Kind == 208)) {
 				if (this.AfterEditItem != null)
 					this.AfterEditItem(this, row.Item, row.Cells.IndexOf(cell), cell.Value, -1);
 				this.editHandled = true;
 				return null;
-			} else if (info.EditorType == 174) {
+			} else if (info.Kind == 174) {
 				// The script check reads tableColumns, but the action runs from columns at the
 				// same index, so the two lists must stay index-aligned.
 				if ((object)this.tableColumns[row.Cells.IndexOf(cell)].ColumnScript != null)
@@ -332,7 +332,7 @@ namespace QuickTableControls
 				for (int i = 0; i < data.Length; i++) {
 					TableRow row = data[i] as TableRow;
 					if (row != null) {
-						if (((object)row.Owner != (object)this) && (row.Item != null)) {
+						if (((object)row.Table != (object)this) && (row.Item != null)) {
 							bool isDraggable = false;
 							foreach (System.Type t in this.DraggableTypes) {
 								if (((object)row.Item).GetType() == t) {
@@ -412,7 +412,7 @@ namespace QuickTableControls
 				for (int i = 0; i < data.Length; i++) {
 					TableRow row = data[i] as TableRow;
 					if (row != null) {
-						if (((object)row.Owner != (object)this) && (row.Item != null)) {
+						if (((object)row.Table != (object)this) && (row.Item != null)) {
 							bool flag = false;
 							foreach (System.Type t in this.DraggableTypes) {
 								if (((object)row.Item).GetType() == t) {
@@ -527,10 +527,10 @@ namespace QuickTableControls
 		{
 			bool render = false;
 			try {
-				if (this.scriptedColumns.Count > 0) {
+				if (this.ColumnList.Count > 0) {
 					bool o1 = false;
-					for (int i = 0; i < this.scriptedColumns.Count; i++) {
-						if (this.dirtyColumnIndexes.Contains(this.scriptedColumns[i].Index)) {
+					for (int i = 0; i < this.ColumnList.Count; i++) {
+						if (this.dirtyColumnIndexes.Contains(this.ColumnList[i].Index)) {
 							o1 = true;
 							break;
 						}
@@ -585,7 +585,7 @@ namespace QuickTableControls
 							continue;
 						col.RowCount++;
 						double value = 0;
-						if (col.Aggregation != AccountSelection.TotalAggregation.Count)
+						if (col.TotalType != AccountSelection.TotalAggregation.Count)
 						{
 							switch (this.comparingTypes[columnIndex])
 							{
@@ -669,8 +669,8 @@ namespace QuickTableControls
 		}
 		public void SaveToFile(string fileName)
 		{
-			for (int i = 0; i < this.scriptedColumns.Count; i++) {
-				this.scriptedColumns[i].LoadColumnScript(fileName);
+			for (int i = 0; i < this.ColumnList.Count; i++) {
+				this.ColumnList[i].LoadColumnScript(fileName);
 			}
 		}
 	}

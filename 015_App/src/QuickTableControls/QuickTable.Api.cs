@@ -65,17 +65,6 @@ namespace QuickTableControls
             set { sortAscendingOrder = value; }
         }
 
-        public int CompareColumnIndex
-        {
-            get { return SortColumnIndex; }
-        }
-
-        public bool CompareAscending
-        {
-            get { return SortAscending; }
-            set { SortAscending = value; }
-        }
-
         /// <summary>The order of the groups when the rows are grouped (SortColumnIndex2).</summary>
         public bool GroupAscending
         {
@@ -120,19 +109,6 @@ namespace QuickTableControls
         public List<int> AlwaysUpdatedColumns
         {
             get { return internalColumnIds; }
-        }
-
-        /// <summary>Checks the table's alerts and filters against a row.</summary>
-        public AlertModel AlertChecker
-        {
-            get { return filterModel; }
-        }
-
-        /// <summary>Told the row count text (" (12)") when it changes, with the filter state.</summary>
-        public AmountTextHandler AmountTextProvider
-        {
-            get { return countLabelChanged; }
-            set { countLabelChanged = value; }
         }
 
         public ContextMenuStrip ColumnsMenu

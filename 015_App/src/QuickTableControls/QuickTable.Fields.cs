@@ -62,7 +62,6 @@ namespace QuickTableControls
         private Rectangle verticalTrack;
         public TableSelectionMode selectionMode;
         private int horizontalOffset;
-        private List<QuickTableColumn> customColumns { get { return formulaColumns; } }
         private ChartActionToolStrip columnMenu;
         private Rectangle horizontalTrack;
         // The columns in display order (the table paints its headers and cells through them).
@@ -106,8 +105,6 @@ namespace QuickTableControls
         private ColumnMonitor columnMonitor;
         private int clientHeight;
         private int sortIndex { get { return SortColumnIndex; } set { SortColumnIndex = value; } }
-        private TableAlerts.TextFilterAlert searchFilter { get { return searchTrigger; } }
-        private List<QuickTableColumn> scriptedColumns { get { return formulaColumns; } }
         private StringFormat rightFormat;
         private List<IDisposable> pendingDisposables;
         private QuickTableMode mode;
@@ -121,7 +118,6 @@ namespace QuickTableControls
         private StringFormat wrapCenterFormat;
         private bool verticalScrollVisible;
         private SolidBrush textBrush;
-        private GridItem tableSource { get { return tableItem; } }
         private GridItem tableItem;
         private bool showGroupExpanders = true;
         private Color selectionBackColor;
@@ -133,12 +129,10 @@ namespace QuickTableControls
         private HitTestInfo2 editingRow;
         private Pen dropMarkerPen;
         private int dragColumnIndex = -1;
-        private List<QuickTableColumn> displayedColumns { get { return displayOrderColumns; } }
         private List<QuickTableColumn> displayOrderColumns;
         private Color totalRowBackColor;
         private int timerSortCount;
         private int spacingWidth;
-        private bool sortAscending { get { return CompareAscending; } set { CompareAscending = value; } }
         private Rectangle shownTooltipArea;
         private Color separatorColor;
         private Color selectionForeColor;
@@ -184,8 +178,7 @@ namespace QuickTableControls
         private int tickCount;
         private bool suppressFocus;
         private bool sortMarkersEnabled = true;
-        internal bool sortDescending { get { return !CompareAscending; } set { CompareAscending = !value; } }
-        private int sortColumnIndex { get { return SortColumnIndex; } }
+        internal bool sortDescending { get { return !SortAscending; } set { SortAscending = !value; } }
         private string shownTooltip;
         private int selectedColumnIndex = -1;
         private bool scrollBarsOverlay;
@@ -252,13 +245,11 @@ namespace QuickTableControls
         private List<int> updatedColumnIndices;
         private bool treeMode;
         private SolidBrush totalRowBackBrush;
-        private GridItem totalFormatItem { get { return tableItem; } }
         private TableAlerts.TextFilterAlert textFilter { get { return searchTrigger; } set { searchTrigger = value; } }
         private Brush tableBackBrush;
         private bool suppressSelectionEvents;
         private string statusText;
         private bool sortPending;
-        private QuickTableComparingType[] sortMode { get { return comparingTypes; } }
         private bool sortMarkerHoverEnabled;
         private bool sortLocked;
         private List<int> sortDirections;
@@ -316,7 +307,6 @@ namespace QuickTableControls
         private Brush hoverRowBrush;
         private Brush hoverButtonBrush;
         private SolidBrush hoverBackBrush;
-        private Rectangle horizontalThumbRect { get { return horizontalThumb; } }
         private Rectangle horizontalThumbHitRect { get { return horizontalThumb; } }
         private bool horizontalThumbDragging;
         private Rectangle horizontalScrollRect { get { return horizontalTrack; } }
@@ -343,12 +333,6 @@ namespace QuickTableControls
         private SolidBrush groupHeaderBackBrush;
         private bool groupByDate;
         private Brush groupBrush;
-        /// <summary>The grid style the saved settings load (property.gridShow): the style the table draws.</summary>
-        private CellBorderStyle2 gridStyle
-        {
-            get { return borderStyle; }
-            set { borderStyle = value; }
-        }
         private GridLineStyle gridLineStyle;
         private Color gridLineColor;
         private List<QuickTableColumn> frozenColumns;
@@ -387,7 +371,6 @@ namespace QuickTableControls
         private bool countLabelEnabled;
         private Brush cornerBrush;
         private double columnScale;
-        private List<QuickTableColumn> columnOrder { get { return displayOrderColumns; } }
         private SolidBrush colorLabelBrush;
         private static Bitmap collapsedImage;
         private static Bitmap collapsedHotImage;
@@ -399,8 +382,6 @@ namespace QuickTableControls
         private StringFormat centeredFormat { get { return centerFormat; } }
         private Brush buttonBrush;
         private Color buttonBorderColor;
-        private int bufferWidth { get { return Width; } }
-        private int bufferHeight { get { return Height; } }
         private bool autoSizeOnHeaderClick;
         private bool autoSizeColumns;
         private bool autoScroll;
@@ -423,7 +404,6 @@ namespace QuickTableControls
         private bool allowColumnResizing;
         private bool allowColumnReordering;
         private bool allowColumnMove;
-        private bool allowColumnMenu { get { return showColumnMenu; } set { showColumnMenu = value; } }
         private bool alertsEnabled = true;
         private bool alertPanelLocked;
         private Pen activeCellPen;

@@ -10,53 +10,6 @@ namespace QuickTableControls
     /// </summary>
     public partial class QuickTable
     {
-        /// <summary>Binds the table to the template item's columns (= BindTable).</summary>
-        public void Position(GridItem template, App.Panels.ApplicationPanelBase panel)
-        {
-            BindTable(template, panel);
-        }
-
-        /// <summary>The check run before the rows' menu opens (= ContextMenuOpening).</summary>
-        public System.ComponentModel.CancelEventHandler CheckCell
-        {
-            get { return ContextMenuOpening; }
-            set { ContextMenuOpening = value; }
-        }
-
-        public event EventHandler CurrentCellChanged
-        {
-            add { SelectionChanged += value; }
-            remove { SelectionChanged -= value; }
-        }
-
-        public Color DataGridView_SelectionForeColor
-        {
-            get { return SelectionForeColor; }
-            set { SelectionForeColor = value; }
-        }
-
-        public Color DataGridView_SelectionBackColor
-        {
-            get { return SelectionBackColor; }
-            set { SelectionBackColor = value; }
-        }
-
-        public string DataGridView_NoDataText
-        {
-            get { return NoDataText; }
-            set { NoDataText = value; }
-        }
-
-        /// <summary>The first shown row (= GetBorderWidth / ScrollToPosition).</summary>
-        public int GetScrollPosition()
-        {
-            return GetBorderWidth();
-        }
-
-        public void SetScrollPosition(int position)
-        {
-            ScrollToPosition(position);
-        }
 
         public IEnumerable<TableRow> GridRows
         {
@@ -98,20 +51,10 @@ namespace QuickTableControls
             SelectItem(row);
         }
 
-        public void SetSelectedRow(TableRow row)
-        {
-            SelectRow(row);
-        }
-
         /// <summary>The rows take their items' values again without re-sorting (= UpdateAllItems(false)).</summary>
         public void NotifyDataUpdatedNoRecalculation()
         {
             UpdateAllItems(false);
-        }
-
-        public void RefreshTable()
-        {
-            RefreshItems();
         }
 
         /// <summary>What a double / single click on a cell does (the consensus tables switch both off).</summary>

@@ -27,12 +27,6 @@ namespace QuickTableControls
             set { textFilter = value; }
         }
 
-        /// <summary>The row filter, when it is on the table's rows narrow to it.</summary>
-        public TableAlert Primary
-        {
-            get { return filterGroups; }
-        }
-
         /// <summary>The text filter, when it is on the table's rows narrow to it.</summary>
         public TextFilterAlert Secondary
         {
@@ -62,60 +56,14 @@ namespace QuickTableControls
             }
         }
 
-        public void SetFilter(List<Condition2> conditions, bool and, bool system)
-        {
-            ApplyFilter(conditions, and, system);
-        }
-
         /// <summary>Drops the filter of one column.</summary>
         public void ClearColumnFilter(int columnIndex, bool refresh)
         {
             textBoxColumn_FilterUpdated(columnIndex, null, false);
         }
 
-        /// <summary>The column the rows are grouped by (-1: none).</summary>
-        public int GroupedColumn
-        {
-            get { return SortColumnIndex2; }
-            set { SortColumnIndex2 = value; }
-        }
-
-        /// <summary>Groups the rows anew by the group column (a background job).</summary>
-        public void UpdateTable(object state)
-        {
-            RebuildGroups(state);
-        }
-
-        /// <summary>The panel menu offers grouping by a column.</summary>
-        public bool GroupingEnabled
-        {
-            get { return groupingEnabled; }
-            set { groupingEnabled = value; }
-        }
-
-        /// <summary>The columns can be filtered from their headers.</summary>
-        public bool FilteringAllowed
-        {
-            get { return allowFilter; }
-            set { allowFilter = value; }
-        }
-
         /// <summary>The panel menu offers the table's alerts.</summary>
         public bool CanShowExceptions { get; set; } = true;
-
-        /// <summary>The rows changed since the panel last wrote its count label.</summary>
-        public bool busy
-        {
-            get { return isDirty; }
-            set { isDirty = value; }
-        }
-
-        /// <summary>The settings screen offers auto-sizing the columns.</summary>
-        public bool AutoSizeAvailable
-        {
-            get { return autoSizeColumns; }
-            set { autoSizeColumns = value; }
-        }
 
         /// <summary>The settings screen offers auto-sorting.</summary>
         public bool AutoSortAvailable { get; set; } = true;
@@ -212,24 +160,6 @@ namespace QuickTableControls
         public void LoadLayoutFromXMLNode(XmlElement element, bool isDefault)
         {
             LoadXml(element);
-        }
-
-        /// <summary>After a default layout: the alerts of the layout take effect.</summary>
-        public void LoadDefaultOperations()
-        {
-            RefreshAlerts();
-        }
-
-        /// <summary>After a default layout: the colours and fonts of the layout take effect.</summary>
-        public void LoadDefaultPresentation()
-        {
-            Invalidate();
-        }
-
-        /// <summary>After a default layout: the rows are sorted by the layout's column.</summary>
-        public void LoadDefaultSorting()
-        {
-            SortRows();
         }
 
         /// <summary>After a default layout: the layout's columns are shown.</summary>

@@ -45,20 +45,6 @@ namespace QuickTableControls
             set { AddRowsOnTop = value == QuickTableMode.Descending; }
         }
 
-        /// <summary>Every second row's back colour (= AlternateRowBackColor).</summary>
-        public Color AlternateRowColor
-        {
-            get { return AlternateRowBackColor; }
-            set { AlternateRowBackColor = value; }
-        }
-
-        /// <summary>Lines between the rows (= ShowHorizontalGridLines).</summary>
-        public bool DrawGridLines
-        {
-            get { return ShowHorizontalGridLines; }
-            set { ShowHorizontalGridLines = value; }
-        }
-
         /// <summary>A row's cell was clicked (CellClicked with the row's item).</summary>
         public event RowSelectedHandler RowSelected
         {
@@ -115,15 +101,6 @@ namespace QuickTableControls
         }
 
         /// <summary>
-        /// The rows are checked against the table's filter conditions again (the omnibus panels call it after
-        /// their account list changed): the filter is applied through the table's alerts.
-        /// </summary>
-        public void SetFilterStrings()
-        {
-            RefreshAlerts();
-        }
-
-        /// <summary>
         /// The omnibus panels call these two right after switching their columns' visibility (the instrument
         /// and the sum columns among them): the table takes the new set of visible columns. Reading: nothing
         /// tells more of what "toggle" did; both lay the columns out again.
@@ -143,12 +120,6 @@ namespace QuickTableControls
             CollectUpdateColumns();
             SortColumns();
             Invalidate();
-        }
-
-        /// <summary>The row of that item leaves the table (= RemoveRow).</summary>
-        public void RemoveItem(string itemId)
-        {
-            RemoveRow(itemId);
         }
 
         /// <summary>The user may add rows to the table (the option analyzer's line list sets it); held - rows come

@@ -17,18 +17,6 @@ namespace QuickTableControls
         private GridCellEditors.GridFlags selectedActionType;
         private GridCellEditors.GridToggle toggleMode;
 
-        /// <summary>The columns are set from the row type (= BindTable).</summary>
-        public void CreateProvider(GridItem template, App.Panels.ApplicationPanelBase panel)
-        {
-            BindTable(template, panel);
-        }
-
-        /// <summary>The columns are set from the row type (= BindTable).</summary>
-        public void Initialize(GridItem template, App.Panels.ApplicationPanelBase panel)
-        {
-            BindTable(template, panel);
-        }
-
         /// <summary>What a click selects (rows or group rows); kept as set.</summary>
         public GridCellEditors.GridFlags SelectedActionType
         {
@@ -45,20 +33,6 @@ namespace QuickTableControls
                 toggleMode = value;
                 CheckOnClick = true;
             }
-        }
-
-        /// <summary>Raised after a row is painted, so the caller draws over it (= PaintRow).</summary>
-        public event Action<Graphics, TableRow> DrawCellBorder
-        {
-            add { PaintRow += value; }
-            remove { PaintRow -= value; }
-        }
-
-        /// <summary>A check cell's value was edited (= AfterEditItem).</summary>
-        public event AfterEditHandler CellValueChanged
-        {
-            add { AfterEditItem += value; }
-            remove { AfterEditItem -= value; }
         }
 
         /// <summary>A whole column's values changed: the check box of its header was clicked.</summary>
@@ -94,20 +68,6 @@ namespace QuickTableControls
         public Color GroupForeColor { get; set; }
 
         public Color SelectedGroupForeColor { get; set; }
-
-        /// <summary>The back colour of the odd rows (the rows' own back colour, = BackColor).</summary>
-        public Color OddRowColor
-        {
-            get { return BackColor; }
-            set { BackColor = value; }
-        }
-
-        /// <summary>The back colour of the even rows (= AlternateRowBackColor).</summary>
-        public Color EvenRowColor
-        {
-            get { return AlternateRowBackColor; }
-            set { AlternateRowBackColor = value; }
-        }
 
         /// <summary>Adds the item as a group row of the table (a row the list selects as a group).</summary>
         public TableRow AddGroup(GridItem item)
@@ -151,12 +111,6 @@ namespace QuickTableControls
         {
             tableView.NeedsRepaint = true;
             Invalidate();
-        }
-
-        /// <summary>The rows are sorted by the sorted column (= SortRows).</summary>
-        public void SortData()
-        {
-            SortRows();
         }
 
         /// <summary>The column's cells are drawn again (their items' values changed).</summary>

@@ -48,18 +48,6 @@ namespace QuickTableControls
 
         /// <summary>The table is drawn in the flat (material) style.</summary>
         public bool useMaterial { get; set; }
-            /// <summary>The same two settings under the names other panels use.</summary>
-        public int FrozenColumns
-        {
-            get { return FixedColumns; }
-            set { FixedColumns = value; }
-        }
-
-        public bool EnableDragColumns
-        {
-            get { return AllowColumnReorder; }
-            set { AllowColumnReorder = value; }
-        }
 
         // Switches the panels set once on their tables (the account details, full logs, news, high/low, IPO and
         // dividends calendars ...), written for a table with more options than this one; nothing of the table reads
@@ -133,36 +121,6 @@ namespace QuickTableControls
             set { selectionMode = value ? selectionMode | TableSelectionMode.KeepSelection : selectionMode & ~TableSelectionMode.KeepSelection; }
         }
 
-        public bool SelectWholeRow
-        {
-            get { return FullRowSelect; }
-            set { FullRowSelect = value; }
-        }
-
-        public bool IsMultiselect
-        {
-            get { return MultiSelect; }
-            set { MultiSelect = value; }
-        }
-
-        public bool IsShowHeader
-        {
-            get { return ShowHeaders; }
-            set { ShowHeaders = value; }
-        }
-
-        public bool IsShowTotal
-        {
-            get { return ShowTotalRow; }
-            set { ShowTotalRow = value; }
-        }
-
-        public bool IsColumnMoveEnable
-        {
-            get { return AllowColumnReorder; }
-            set { AllowColumnReorder = value; }
-        }
-
         // More switches of the same kind (the margin info, options, script data, MAM manager, watchlist, alert and
         // settings screens' tables); nothing of the table reads them.
         public bool AllowCellEdit { get; set; }
@@ -217,99 +175,15 @@ namespace QuickTableControls
         public bool StopMouseMove { get; set; }
         public bool TouchScrolling { get; set; }
         public bool UseFastRow { get; set; }
-            /// <summary>The batch flag (IsUpdating) under the script debugger's name: set while its rows are rebuilt.</summary>
-        public bool SuppressRefreshOnForm
-        {
-            get { return IsUpdating; }
-            set { IsUpdating = value; }
-        }
-
-        public bool HeaderResizeable
-        {
-            get { return AllowColumnResize; }
-            set { AllowColumnResize = value; }
-        }
-
-        public bool AutoColumnSize
-        {
-            get { return AutoSizeColumns; }
-            set { AutoSizeColumns = value; }
-        }
-
-        /// <summary>BindTable, RefreshItems and ResetRows under the script debugging forms' names.</summary>
-        public void AddColumn(GridItem item, App.Panels.ApplicationPanelBase panel)
-        {
-            BindTable(item, panel);
-        }
-
-        public void SetDefaultHeaders(GridItem item, App.Panels.ApplicationPanelBase panel)
-        {
-            BindTable(item, panel);
-        }
-
-        /// <summary>The columns are set from the item (= BindTable; the time zone selector binds so, with no panel).</summary>
-        public void InitializeColumns(GridItem item, App.Panels.ApplicationPanelBase panel)
-        {
-            BindTable(item, panel);
-        }
 
         public void RefreshList()
         {
             RefreshItems();
         }
-
-        public void RemoveAllRows()
-        {
-            ResetRows();
-        }
-        /// <summary>The table's autoScroll flag (the list follows its last row) under the script debugger's name.</summary>
-        public bool AutoScroll
-        {
-            get { return autoScroll; }
-            set { autoScroll = value; }
-        }
             /// <summary>The panel's tool strip shown with the table (the returns and groups panels hand it over); held.</summary>
         public System.Windows.Forms.ToolStrip LinkedToolBar { get; set; }
 
         public System.Windows.Forms.ToolStrip headertxt { get; set; }
-            /// <summary>The rows' menu under the profiler's name (= PopupMenu).</summary>
-        public System.Windows.Forms.ContextMenuStrip currentPopup
-        {
-            get { return PopupMenu; }
-        }
-
-        /// <summary>Applies the account filter conditions (= ApplyFilter: a null list clears the user or the system set).</summary>
-        public void ApplyAccountFilters(System.Collections.Generic.List<OrderTypes.Condition> conditions, bool and, bool system)
-        {
-            ApplyFilter(conditions, and, system);
-        }
-
-        /// <summary>The table repaints (the script data editor asks after colouring a cell).</summary>
-        public void UpdateView()
-        {
-            RequestRepaint();
-        }
-
-        /// <summary>The cells' colouring pass under the script data editor's name (= ColorColumns; once after its rows are loaded).</summary>
-        public void Colorize()
-        {
-            ColorColumns();
-        }
-
-        /// <summary>An image cell's click under the script data editor's name (= AfterButtonItem: the row's item and the cell's column).</summary>
-        public event AfterButtonHandler CellImageClick
-        {
-            add { AfterButtonItem += value; }
-            remove { AfterButtonItem -= value; }
-        }
-
-        /// <summary>The check run before the rows' menu opens, under the high/low list's name (= ContextMenuOpening:
-        /// its handler makes the table the one the menu's commands act on).</summary>
-        public System.ComponentModel.CancelEventHandler BeforeWriteXml
-        {
-            get { return ContextMenuOpening; }
-            set { ContextMenuOpening = value; }
-        }
 
         /// <summary>The rows' menu as the program's popup (= PopupMenu); the opening check set before it moves to it.</summary>
         public ChartTools.ChartActionToolStrip toolstrip
@@ -324,38 +198,12 @@ namespace QuickTableControls
             }
         }
 
-        /// <summary>The rows' menu under the order book panel's name (= PopupMenu: the panel hands the table its own menu
-        /// right after binding it, as the sibling panels do with PopupMenu / ToolBarMenu).</summary>
-        public System.Windows.Forms.ContextMenuStrip EnabledDynamicFormatting
-        {
-            get { return PopupMenu; }
-            set { PopupMenu = value; }
-        }
-
-        /// <summary>The rows the table holds (= RowCount; the chart panel asks whether a side panel shows anything).</summary>
-        public int ItemCount
-        {
-            get { return RowCount; }
-        }
-
-        /// <summary>The selected rows under their hashed name (= SelectedTableRows; the account operations panel reads it).</summary>
-        public System.Collections.Generic.List<TableRow> avvk
-        {
-            get { return SelectedTableRows; }
-        }
-
         /// <summary>Refreshes every column of the row with that item id (nothing when no row has it).</summary>
         public void UpdateRowAllColumns(string itemId)
         {
             TableRow row = FindRow(itemId);
             if (row != null)
                 UpdateRowAllColumns(row);
-        }
-
-        /// <summary>The table's row filter under the high/low list's name (= RowFilter).</summary>
-        public TableAlerts.TableAlert dataGridViewFilter
-        {
-            get { return RowFilter; }
         }
 
         /// <summary>The provider of a group row's totals (the filled orders panel's; null: the rows' own sums).</summary>
@@ -370,51 +218,12 @@ namespace QuickTableControls
 
         /// <summary>The watchlist's populate anchor (saved, cleared to -1 while rows are added, put back; -1: none).</summary>
         public int currentPopulatedTableRow { get; set; } = -1;
-
-        /// <summary>The same anchor under the name the watchlist tests it by (-1: none).</summary>
-        public int PopulateAnchorRow
-        {
-            get { return currentPopulatedTableRow; }
-            set { currentPopulatedTableRow = value; }
-        }
         /// <summary>The columns whose values the rows' hover tooltip shows (the IPO calendar's listed table lists them).</summary>
         public System.Collections.Generic.List<int> ShowedColumnsIndex { get; } = new System.Collections.Generic.List<int>();
-        /// <summary>The table's filter set (its condition groups) and its rules model (the alerts that colour or hide rows),
-        /// under the full logs panel's names: it sets its symbol / account / route conditions on the first and adds its
-        /// direction colouring rule to the second.</summary>
-        public TableAlerts.TableAlert HeaderMenu_DefaultFo
-        {
-            get { return filterGroups; }
-        }
-
-        public AlertModel HeaderMenu_RuleFo
-        {
-            get { return filterModel; }
-        }
-
-        /// <summary>The settings screen offers auto-sizing the columns, under the gainers / losers panel's name (= AutoSizeAvailable).</summary>
-        public bool VisibleAutoColumnsSize
-        {
-            get { return AutoSizeAvailable; }
-            set { AutoSizeAvailable = value; }
-        }
 
         /// <summary>A text for the table's hover tooltip in place of the cells' own (the instrument details panel sets
         /// it while a synthetic instrument is shown, null otherwise); held.</summary>
         public string CustomToolTip { get; set; }
-
-        /// <summary>The item of the first selected row, or null (= CurrentItem; the MAM account manager reads it).</summary>
-        public GridItem SelectedItem
-        {
-            get { return CurrentItem; }
-        }
-
-        /// <summary>The cells' hover tooltips are shown (= ShowToolTips; the option analyzer's line table turns them off).</summary>
-        public bool ShowCellToolTips
-        {
-            get { return ShowToolTips; }
-            set { ShowToolTips = value; }
-        }
 
         /// <summary>The rows take their items' current values again (= RefreshItems; the positions panel after applying settings).</summary>
         public void RefreshData()
@@ -422,73 +231,10 @@ namespace QuickTableControls
             RefreshItems();
         }
 
-        /// <summary>The selected row changed (= SelectionChanged; the properties form's group list).</summary>
-        public event System.EventHandler SelectedRowChanged
-        {
-            add { SelectionChanged += value; }
-            remove { SelectionChanged -= value; }
-        }
-
-        /// <summary>The provider of a column's total (= TotalFormatter, same signature; the option positions and orders
-        /// panels total their footer columns through it).</summary>
-        public ColumnTotalHandler FooterValueCallback
-        {
-            get { return TotalFormatter; }
-            set { TotalFormatter = value; }
-        }
-
-        /// <summary>The table's rows under the name the script debugger's tree grid reads them by (= Rows).</summary>
-        public System.Collections.Generic.List<TableRow> InternalTreeGridRows
-        {
-            get { return Rows; }
-        }
-
-        /// <summary>The count label handler under the portfolio groups panel's name (= AmountText; the panels hand it
-        /// their SetAmountText).</summary>
-        public AmountTextHandler OnSetAmount
-        {
-            get { return AmountText; }
-            set { AmountText = value; }
-        }
-
-        /// <summary>The row of the item, added when the table has none for it yet (= GetOrCreateRow; the positions panel adds its rows so).</summary>
-        public TableRow AddValue(GridItem item)
-        {
-            return GetOrCreateRow(item);
-        }
-
-        /// <summary>The table's rows under the positions panel's name (= Rows).</summary>
-        public System.Collections.Generic.List<TableRow> rowsCollection
-        {
-            get { return Rows; }
-        }
-
         /// <summary>The rows by item id under the positions panel's name (it asks whether any position row exists).</summary>
         public System.Collections.Generic.Dictionary<string, TableRow> positionsMap
         {
             get { return rowsByItemId; }
-        }
-
-        /// <summary>How the table limits its rows under the order book's name (= Mode).</summary>
-        public QuickTableMode RowLimitMode
-        {
-            get { return Mode; }
-            set { Mode = value; }
-        }
-
-        /// <summary>The selected row's background under the properties form's name (= SelectedRowBackColor).</summary>
-        public System.Drawing.Color SelectedRowColor
-        {
-            get { return SelectedRowBackColor; }
-            set { SelectedRowBackColor = value; }
-        }
-
-        /// <summary>The menu the table shows on a right click under the basket panel's name (= PopupMenu; the panel hands
-        /// the table its own popup menu).</summary>
-        public System.Windows.Forms.ContextMenuStrip PanelMenu
-        {
-            get { return PopupMenu; }
-            set { PopupMenu = value; }
         }
 
         /// <summary>
@@ -501,12 +247,6 @@ namespace QuickTableControls
             CollectUpdateColumns();
             SortColumns();
             RebuildColumnMenu();
-            RequestRepaint();
-        }
-
-        /// <summary>The header (with the table) is drawn again (= RequestRepaint).</summary>
-        public void RefreshHeader()
-        {
             RequestRepaint();
         }
 

@@ -268,7 +268,7 @@ namespace QuickTableControls
 		{
 			get
 			{
-				return coloringRows && !Localizer.IsFeatureDisabled("PanelSettingsScreen.Coloring rows") && !com.TalnoNor.Trading.util.Utils.IsLiteMode;
+				return coloringRows && !Localizer.IsHidden("PanelSettingsScreen.Coloring rows") && !com.TalnoNor.Trading.util.Utils.IsLiteMode;
 			}
 			set
 			{
@@ -595,7 +595,7 @@ namespace QuickTableControls
 			set
 			{
 				headerForeColor = value;
-				headerForeDrawColor = BrushFactory.ToColor(headerForeColor);
+				headerForeDrawColor = BrushFactory.CreateSolidBrush(headerForeColor);
 			}
 		}
 
@@ -1102,7 +1102,7 @@ namespace QuickTableControls
 			{
 				// This assumes tableItem is set and returns parameters for every column index. A
 				// null there throws, unlike RefreshColumns, which checks for null.
-				tableColumns[i].IsComparable = tableItem.GetColumnParams(i).IsComparable;
+				tableColumns[i].AllowSorting = tableItem.GetColumnParams(i).IsComparable;
 			}
 		}
 
@@ -1157,7 +1157,7 @@ namespace QuickTableControls
 			column.IsClickable = par.IsClickable;
 			column.IsShown = par.IsShown;
 			column.Hidden = par.Hidden;
-			column.IsComparable = par.IsComparable;
+			column.AllowSorting = par.IsComparable;
 			column.MinWidth = par.MinWidth;
 			column.MaxWidth = par.MaxWidth;
 			column.Weight = par.Weight;

@@ -53,26 +53,26 @@ namespace QuickTableControls
             object lastValue = null;
             string formatedLastValue = "";
 
-            for (int customColumnIndex = 0; customColumnIndex < customColumns.Count; customColumnIndex++)
+            for (int customColumnIndex = 0; customColumnIndex < ColumnList.Count; customColumnIndex++)
             {
-                if (customColumns[customColumnIndex].ColumnScript == null) continue;
-                if ((customColumns[customColumnIndex].ColumnScript.GetColumnType() != ColumnScriptKind.DoubleColumn)
-                    && (customColumns[customColumnIndex].ColumnScript.GetColumnType() != ColumnScriptKind.Int64Column)) continue;
-                int customColumnIndexInTable = customColumns[customColumnIndex].Index;
+                if (ColumnList[customColumnIndex].ColumnScript == null) continue;
+                if ((ColumnList[customColumnIndex].ColumnScript.GetColumnType() != ColumnScriptKind.DoubleColumn)
+                    && (ColumnList[customColumnIndex].ColumnScript.GetColumnType() != ColumnScriptKind.Int64Column)) continue;
+                int customColumnIndexInTable = ColumnList[customColumnIndex].Index;
 
                 // A reset column has its values replaced with "N/A" for this pass even when it has
                 // no value provider, and the flag is cleared so this happens once.
                 bool isFilterDeleted = false;
-                if (customColumns[customColumnIndex].CustomColumnReset)
+                if (ColumnList[customColumnIndex].CustomColumnReset)
                 {
                     isFilterDeleted = true;
-                    customColumns[customColumnIndex].CustomColumnReset = false;
+                    ColumnList[customColumnIndex].CustomColumnReset = false;
                 }
 
                 // A column with no provider is skipped unless a reset is pending.
-                if ((customColumns[customColumnIndex].CustomValueProvider == null) && !isFilterDeleted) continue;
+                if ((ColumnList[customColumnIndex].ValueAccessor == null) && !isFilterDeleted) continue;
                 
-                QuickTableComparingType filterComparingType = CreateComparer(customColumns[customColumnIndex]);
+                QuickTableComparingType filterComparingType = CreateComparer(ColumnList[customColumnIndex]);
                 // The column's comparer follows the script's current type, so sorting and
                 // colouring below use the new type.
                 if (filterComparingType != columnComparingTypes[customColumnIndexInTable])
@@ -94,19 +94,19 @@ namespace QuickTableControls
                         object obj = null;
                         try
                         {
-                            obj = customColumns[customColumnIndex].CustomValueProvider.GetValue(rows[rowIndex].Item);
+                            obj = ColumnList[customColumnIndex].ValueAccessor.GetValue(rows[rowIndex].Item);
                         }
                         catch (PropertyValueGettingException ex)
                         {
                             string errorMessage = ex.Message;
-                            rows[rowIndex].Cells[customColumnIndexInTable, true].RawValue = 0d;
+                            rows[rowIndex].Cells[customColumnIndexInTable, true].Value = 0d;
                             rows[rowIndex].Cells[customColumnIndexInTable, true].FormattedText = ex.Message;
-                            customColumns[customColumnIndex].ColumnScript = null;
-                            customColumns[customColumnIndex].CustomColumnReset = false;
+                            ColumnList[customColumnIndex].ColumnScript = null;
+                            ColumnList[customColumnIndex].CustomColumnReset = false;
 
                             for (int curRow = rowIndex; curRow < rows.Count; curRow++)
                             {
-                                rows[curRow].Cells[customColumnIndexInTable, true].RawValue = 0d;
+                                rows[curRow].Cells[customColumnIndexInTable, true].Value = 0d;
                                 rows[curRow].Cells[customColumnIndexInTable, true].FormattedText = errorMessage;
                             }
 
@@ -114,7 +114,7 @@ namespace QuickTableControls
                         }
 
                         lastValue = obj;
-                        formatedLastValue = customColumns[customColumnIndex].CustomValueProvider.FormatValue(obj, rows[rowIndex].Item);
+                        formatedLastValue = ColumnList[customColumnIndex].ValueAccessor.FormatValue(obj, rows[rowIndex].Item);
 
                         bool isError = false;
                         switch (filterComparingType)
@@ -141,21 +141,21 @@ namespace QuickTableControls
                         // its label is replaced by a localized type or null error.
                         if (isError && (obj != null))
                         {
-                            formatedLastValue = Localizer.GetString("QuickTable.CustomColumn.Error.CustomColumnType", new string[] { obj.ToString(), obj.GetType().ToString(), customColumns[customColumnIndex].ColumnScript.GetName().ToString() }, null);
+                            formatedLastValue = Localizer.GetString("QuickTable.CustomColumn.Error.CustomColumnType", new string[] { obj.ToString(), obj.GetType().ToString(), ColumnList[customColumnIndex].ColumnScript.GetName().ToString() }, null);
                         }
                         else if (isError && (obj == null))
                         {
-                            formatedLastValue = Localizer.GetString("QuickTable.CustomColumn.Error.ValueIsNull", new string[] { customColumns[customColumnIndex].ColumnScript.GetName().ToString() }, null);
+                            formatedLastValue = Localizer.GetString("QuickTable.CustomColumn.Error.ValueIsNull", new string[] { ColumnList[customColumnIndex].ColumnScript.GetName().ToString() }, null);
                         }
 
-                        row.CustomValues[customColumnIndexInTable] = obj;
-                        row.CustomLabels[customColumnIndexInTable] = formatedLastValue;
+                        row.ExtraValues[customColumnIndexInTable] = obj;
+                        row.ExtraLabels[customColumnIndexInTable] = formatedLastValue;
                     }
 
                     // The old raw value is read before the overwrite so that colouring can compare
                     // the new value against it.
-                    var oldvalue = rows[rowIndex].Cells[customColumnIndexInTable, true].RawValue;
-                    rows[rowIndex].Cells[customColumnIndexInTable, true].RawValue = lastValue;
+                    var oldvalue = rows[rowIndex].Cells[customColumnIndexInTable, true].Value;
+                    rows[rowIndex].Cells[customColumnIndexInTable, true].Value = lastValue;
                     rows[rowIndex].Cells[customColumnIndexInTable, true].FormattedText = formatedLastValue;
                     // Casts fail when the stored value does not match the comparing type, or is
                     // null. The empty catch then skips colouring for that cell.
@@ -206,7 +206,7 @@ namespace QuickTableControls
 
             string sTotalValue;
 
-            if (col.Aggregation == TotalAggregation.Sum)
+            if (col.TotalType == TotalAggregation.Sum)
                 {
                     // A Sum, AbsSum or Average over non-numeric values shows only the total label,
                     // with a value of zero.
@@ -220,7 +220,7 @@ namespace QuickTableControls
                 // The round trip through decimal keeps at most 15 significant digits and clears
                 // binary noise left by repeated double additions.
                 totalValue = Convert.ToDouble(Convert.ToDecimal(parTotalValue));
-                var row = totalFormatItem as TableItemBase;
+                var row = Data as TableItemBase;
                 if (row != null)
                 {
                     sTotalValue = row.FormatTotal(parTotalValue, col.Index);
@@ -235,7 +235,7 @@ namespace QuickTableControls
                     else
                         formatedTotalValue = col.TotalLabel + " " + sTotalValue;
             }
-                else if (col.Aggregation == TotalAggregation.AbsSum)
+                else if (col.TotalType == TotalAggregation.AbsSum)
                 {
                     if (col.ValuesMode != AccountSelection.ValuesNeededMode.Numeric)
                     {
@@ -257,12 +257,12 @@ namespace QuickTableControls
                     else
                         formatedTotalValue = col.TotalLabel + " " + sTotalValue;
                 }
-                else if (col.Aggregation == TotalAggregation.Count)
+                else if (col.TotalType == TotalAggregation.Count)
                 {
                 totalValue = Convert.ToDouble(parTotalCount);
                 formatedTotalValue = string.IsNullOrEmpty(col.TotalLabel) ? totalValue.ToString() : col.TotalLabel + " " + totalValue.ToString();
             }
-                else if (col.Aggregation == TotalAggregation.Average)
+                else if (col.TotalType == TotalAggregation.Average)
                 {
                     if (col.ValuesMode != AccountSelection.ValuesNeededMode.Numeric)
                     {
@@ -631,7 +631,7 @@ namespace QuickTableControls
                 {
                     // A sort mark is written only for a sorted column that has a sort sequence;
                     // other columns get an empty string so positions match the columns.
-                    if (tableColumns[visibleColumns[columnIndex]].Sorted && tableColumns[visibleColumns[columnIndex]].HasSortSequence)
+                    if (tableColumns[visibleColumns[columnIndex]].Sorted && tableColumns[visibleColumns[columnIndex]].AllowSorting)
                         sortList.Add(tableColumns[visibleColumns[columnIndex]].SortDirectionStr);
                     else
                         sortList.Add("");
@@ -646,8 +646,8 @@ namespace QuickTableControls
             List<int> result = new List<int>();
             // The indexes are returned in display order, each mapped back to its position in
             // tableColumns.
-            for (int q = 0; q < displayedColumns.Count; q++)
-                if (displayedColumns[q].Visible && !displayedColumns[q].Hidden) result.Add(tableColumns.IndexOf(displayedColumns[q]));
+            for (int q = 0; q < displayColumns.Count; q++)
+                if (displayColumns[q].Visible && !displayColumns[q].Hidden) result.Add(tableColumns.IndexOf(displayColumns[q]));
             return result;
         }
         #endregion
@@ -793,7 +793,7 @@ namespace QuickTableControls
         {
             get
             {
-                return RawValue == null ? null : RawValue.ToString();
+                return Value == null ? null : Value.ToString();
             }
         }
 

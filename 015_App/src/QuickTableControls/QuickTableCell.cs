@@ -31,12 +31,6 @@ namespace QuickTableControls
         /// <summary>The raw value the table sorts, filters and totals by.</summary>
         public object Value { get; set; }
 
-        public object RawValue
-        {
-            get { return Value; }
-            set { Value = value; }
-        }
-
         public string FormattedText
         {
             get { return DisplayValue ?? Text; }
@@ -64,30 +58,11 @@ namespace QuickTableControls
         /// <summary>How the cell is edited and drawn (button, check box, combo ...); null for plain text.</summary>
         public CellStyle Style { get; set; }
 
-        /// <summary>The style under the name the QuickTable2 rendering's rows give it.</summary>
-        public CellStyle Format
-        {
-            get { return Style; }
-            set { Style = value; }
-        }
-
-        /// <summary>The style under its hashed name (the time and sales rows set it).</summary>
-        public CellStyle qwy
-        {
-            get { return Style; }
-            set { Style = value; }
-        }
-
         // The lower-case names of the performance table's cell painter.
         public string text
         {
             get { return Text; }
             set { Text = value; }
-        }
-
-        public Rectangle bounds
-        {
-            get { return Bounds; }
         }
 
         /// <summary>Why the cell's action may not be used (e.g. an order the user may not place).</summary>

@@ -109,13 +109,6 @@ namespace QuickTableControls
             set { HeaderText = value; }
         }
 
-        /// <summary>The column's place among the shown columns (its DisplayIndex), as the column menus order by it.</summary>
-        public int DisplayOrder
-        {
-            get { return DisplayIndex; }
-            set { DisplayIndex = value; }
-        }
-
         public bool IsShown
         {
             get { return Visible; }
@@ -126,11 +119,6 @@ namespace QuickTableControls
         {
             get { return Visible; }
             set { Visible = value; }
-        }
-
-        public bool IsIncluded
-        {
-            get { return Visible; }
         }
 
         /// <summary>The column's caption (= HeaderText) and its visibility (= Visible) as the alerts' column list calls them.</summary>
@@ -178,12 +166,6 @@ namespace QuickTableControls
         /// <summary>The text alignment of the cells.</summary>
         public ColumnAlignment Alignment { get; set; }
 
-        public ColumnAlignment ValueAlignment
-        {
-            get { return Alignment; }
-            set { Alignment = value; }
-        }
-
         /// <summary>How the cells are coloured.</summary>
         public ColumnAlignment2 Kind
         {
@@ -196,12 +178,6 @@ namespace QuickTableControls
             get { return IsFormulaColumn ? QuickTableColumnType.formula : QuickTableColumnType.qcommon; }
         }
 
-        public TotalAggregation Aggregation
-        {
-            get { return TotalType; }
-            set { TotalType = value; }
-        }
-
         /// <summary>The fixed text of the total row (instead of a sum).</summary>
         public string TotalLabel { get; set; }
 
@@ -212,12 +188,6 @@ namespace QuickTableControls
         }
 
         public bool AllowSorting
-        {
-            get { return isSortable; }
-            set { isSortable = value; }
-        }
-
-        public bool IsComparable
         {
             get { return isSortable; }
             set { isSortable = value; }
@@ -258,12 +228,6 @@ namespace QuickTableControls
 
         public bool HasHeaderCheckBox { get; set; }
 
-        public bool ShowHeaderCheckBox
-        {
-            get { return HasHeaderCheckBox; }
-            set { HasHeaderCheckBox = value; }
-        }
-
         /// <summary>The column's cells are check boxes (the settings screens' on/off columns).</summary>
         public bool IsCheckBox { get; set; }
 
@@ -282,11 +246,6 @@ namespace QuickTableControls
                     Width = value;
                 }
             }
-        }
-
-        public int DataIndex
-        {
-            get { return Index; }
         }
 
         // Where the parts of the column were drawn last.
@@ -315,11 +274,6 @@ namespace QuickTableControls
             set { CellFont = value; }
         }
 
-        public StringFormat CellFormat
-        {
-            get { return cellStringFormat; }
-        }
-
         public StringFormat HeaderFormat
         {
             get { return headerStringFormat; }
@@ -336,40 +290,7 @@ namespace QuickTableControls
             set { ForeColor = value; }
         }
 
-        public Color DefaultForeColor
-        {
-            get { return ForeColor; }
-            set { ForeColor = value; }
-        }
-
-        /// <summary>The column's background colour, the pair of DefaultForeColor (the option chain's bid colours).</summary>
-        public Color DefaultBackgroundColor
-        {
-            get { return BackColor; }
-            set { BackColor = value; }
-        }
-
-        /// <summary>The colours a signed column gives its negative values (= DownBackColor / DownForeColor; the option
-        /// chain's ask colours beside its bid ones).</summary>
-        public Color DefaultSecondaryBackgroundColor
-        {
-            get { return DownBackColor; }
-            set { DownBackColor = value; }
-        }
-
-        public Color DefaultSecondaryForeColor
-        {
-            get { return DownForeColor; }
-            set { DownForeColor = value; }
-        }
-
         public Color TextColor
-        {
-            get { return ForeColor; }
-            set { ForeColor = value; }
-        }
-
-        public Color CellForeColor
         {
             get { return ForeColor; }
             set { ForeColor = value; }
@@ -383,36 +304,6 @@ namespace QuickTableControls
         public SolidBrush BackBrush
         {
             get { return backBrush; }
-        }
-
-        public Color UpForeColor
-        {
-            get { return ValueUpForeColor; }
-            set { ValueUpForeColor = value; }
-        }
-
-        public Color UpBackColor
-        {
-            get { return ValueUpBackColor; }
-            set { ValueUpBackColor = value; }
-        }
-
-        public Color DownForeColor
-        {
-            get { return ValueDownForeColor; }
-            set { ValueDownForeColor = value; }
-        }
-
-        public Color DownBackColor
-        {
-            get { return ValueDownBackColor; }
-            set { ValueDownBackColor = value; }
-        }
-
-        public CellStyle painter
-        {
-            get { return CellRenderer; }
-            set { CellRenderer = value; }
         }
 
         /// <summary>The text layout of a cell alignment.</summary>

@@ -19,41 +19,6 @@ namespace QuickTableControls
             ProcessCommand(com.TalnoNor.Trading.controls.QuickTableColumnCommand.SetFilter, parameters);
         }
 
-        /// <summary>The column can be sorted on (= AllowSorting), under the name the check-box list uses.</summary>
-        public bool AllowSort
-        {
-            get { return AllowSorting; }
-            set { AllowSorting = value; }
-        }
-
-        /// <summary>The same flag under the event log's name (= AllowSorting).</summary>
-        public bool Sortable
-        {
-            get { return AllowSorting; }
-            set { AllowSorting = value; }
-        }
-
-        /// <summary>The column's cells are buttons (= IsButtonColumn).</summary>
-        public bool HasButton
-        {
-            get { return IsButtonColumn; }
-            set { IsButtonColumn = value; }
-        }
-
-        /// <summary>The column's own renderer (CellRenderer) under the margin info block's name.</summary>
-        public CellStyle TextFormatSpec
-        {
-            get { return CellRenderer; }
-            set { CellRenderer = value; }
-        }
-
-        /// <summary>The column's own renderer (CellRenderer) under the option chain's name.</summary>
-        public CellStyle ram
-        {
-            get { return CellRenderer; }
-            set { CellRenderer = value; }
-        }
-
         /// <summary>
         /// The column's cell button (the time-frame list's remove-row button): drawn in the column's cells and
         /// given the mouse-downs on them, through the column's handler and renderer.
@@ -68,26 +33,6 @@ namespace QuickTableControls
             }
         }
 
-        /// <summary>The column's place among the columns (DisplayIndex), as the option chain copies it between its tables.</summary>
-        public int qyo
-        {
-            get { return DisplayIndex; }
-            set { DisplayIndex = value; }
-        }
-
-        /// <summary>The column's own renderer (CellRenderer) under the IPO calendar's name.</summary>
-        public CellStyle CustomPainter
-        {
-            get { return CellRenderer; }
-            set { CellRenderer = value; }
-        }
-
-        public bool IsButton
-        {
-            get { return IsButtonColumn; }
-            set { IsButtonColumn = value; }
-        }
-
         /// <summary>The column is hidden (= Hidden).</summary>
         public bool IsHidden
         {
@@ -95,48 +40,11 @@ namespace QuickTableControls
             set { Hidden = value; }
         }
 
-        /// <summary>The column's text colour under its hashed name (= ForeColor).</summary>
-        public Color avxu
-        {
-            get { return ForeColor; }
-            set { ForeColor = value; }
-        }
-
         /// <summary>The values are right-aligned (the older aggressor balance panel's RightAligned: Alignment Right).</summary>
         public bool qzx
         {
             get { return Alignment == AccountSelection.ColumnAlignment.Right; }
             set { Alignment = value ? AccountSelection.ColumnAlignment.Right : AccountSelection.ColumnAlignment.Left; }
-        }
-
-        /// <summary>The column is the check box column (the older rendering's CheckBoxColumn = IsCheckBox).</summary>
-        public bool qzb
-        {
-            get { return IsCheckBox; }
-            set { IsCheckBox = value; }
-        }
-
-        /// <summary>The alignment of the column's values (= CellAlignment; the option chain centres its strikes).</summary>
-        public System.Windows.Forms.DataGridViewContentAlignment avxx
-        {
-            get { return CellAlignment; }
-            set { CellAlignment = value; }
-        }
-
-        /// <summary>
-        /// The text colours of a value that went up / down (= ValueUpForeColor / ValueDownForeColor): the
-        /// time and sales rows give them to a cell beside the matching ValueUp/DownBackColor.
-        /// </summary>
-        public Color qxo
-        {
-            get { return ValueUpForeColor; }
-            set { ValueUpForeColor = value; }
-        }
-
-        public Color qxq
-        {
-            get { return ValueDownForeColor; }
-            set { ValueDownForeColor = value; }
         }
     }
 }

@@ -5,27 +5,7 @@ namespace QuickTableControls
     {
         private ColumnList list;
 
-        /// <summary>The column's own cell painter (= CellRenderer), under the orders panel's name.</summary>
-        public CellStyle Renderer
-        {
-            get { return CellRenderer; }
-            set { CellRenderer = value; }
-        }
-
-        /// <summary>The drop-down list the column's header offers (a filter or an editor); kept as set.</summary>
-        public ColumnList List
-        {
-            get { return list; }
-            set { list = value; }
-        }
-
         public ColumnList CellHandler
-        {
-            get { return list; }
-            set { list = value; }
-        }
-
-        public ColumnList Filter
         {
             get { return list; }
             set { list = value; }

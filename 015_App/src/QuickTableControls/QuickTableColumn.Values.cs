@@ -12,22 +12,11 @@ namespace QuickTableControls
         /// <summary>Computes the cells of a formula column (null for the columns of the rows).</summary>
         public IColumnValueAccessor ValueAccessor { get; set; }
 
-        public IColumnValueAccessor CustomValueProvider
-        {
-            get { return ValueAccessor; }
-            set { ValueAccessor = value; }
-        }
-
         /// <summary>Set when the formula column's values must be computed anew.</summary>
         public bool CustomColumnReset { get; set; }
 
         /// <summary>The action a button column runs on a row.</summary>
         public IColumnAction CompiledScript { get; set; }
-
-        public IColumnScript Script
-        {
-            get { return ColumnScript; }
-        }
 
         /// <summary>Takes the mouse over a column's cells before the table (check boxes, links ...).</summary>
         public ColumnHandler Handler { get; set; }
@@ -41,13 +30,6 @@ namespace QuickTableControls
         }
 
         public string Description { get; set; }
-
-        /// <summary>The column's description under the high/low list's name (it sets the localized ".descr" text).</summary>
-        public string TitleDescription
-        {
-            get { return Description; }
-            set { Description = value; }
-        }
 
         /// <summary>The header's key (Key), its tool tip (the description) and where the header was drawn last (HeaderBounds), under the client API's names.</summary>
         public string HeaderKey
@@ -67,17 +49,6 @@ namespace QuickTableControls
 
         public bool HeaderChanged { get; set; }
 
-        public com.TalnoNor.Trading.gui.element.ColouringModes Colouring
-        {
-            get { return ColouringMode; }
-            set { ColouringMode = value; }
-        }
-
-        public com.TalnoNor.Trading.gui.element.ColouringModes ValueColouringMode
-        {
-            get { return ColouringMode; }
-        }
-
         public int SortOrder { get; set; }
 
         /// <summary>The table is sorted by this column.</summary>
@@ -88,12 +59,6 @@ namespace QuickTableControls
                 QuickTable table = parentTable as QuickTable;
                 return table != null && table.SortColumnIndex == Index;
             }
-        }
-
-        /// <summary>The column takes part in sorting (an export marks its direction).</summary>
-        public bool HasSortSequence
-        {
-            get { return AllowSorting; }
         }
 
         /// <summary>ASC or DESC: the table's sort direction on this column.</summary>
@@ -113,13 +78,6 @@ namespace QuickTableControls
 
         public bool IsEditable { get; set; }
 
-        /// <summary>The column's cells may be edited (= IsEditable; the watchlist sets it on its display name column).</summary>
-        public bool AllowEdit
-        {
-            get { return IsEditable; }
-            set { IsEditable = value; }
-        }
-
         public bool IsActive
         {
             get { return Enabled; }
@@ -136,12 +94,6 @@ namespace QuickTableControls
 
         /// <summary>The column's total row keeps being highlighted while its totals change.</summary>
         public bool HighlightOnTotalKeys { get; set; }
-
-        public ValuesNeededMode ValuesNeededMode
-        {
-            get { return ValuesMode; }
-            set { ValuesMode = value; }
-        }
 
         /// <summary>Widens the column to its widest cell text.</summary>
         public void AutoResize()

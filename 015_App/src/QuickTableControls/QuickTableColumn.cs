@@ -546,7 +546,7 @@ namespace QuickTableControls {
                                 // An empty value or a single space gets a localized placeholder
                                 // label, so the item is not blank.
                                 if (string.IsNullOrEmpty(text) || text == " ")
-                                    text = Localizer.GetString("QuickTable.filterMenu.EmptyItem");
+                                    text = Charting.Localization2.Translate("QuickTable.filterMenu.EmptyItem");
                                 menuItem = new ToolStripMenuItem(text);
                                 menuItem.Tag = stringList[i];
                                 menuItem.CheckOnClick = true;
@@ -562,7 +562,7 @@ namespace QuickTableControls {
                             }
                             filterMenu.Items.Add(new ToolStripSeparator());
 
-                            menuItem = new ToolStripMenuItem(Localizer.GetString("panel.filterMenu.Clear"), null);
+                            menuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.filterMenu.Clear"), null);
                             menuItem.Click += new EventHandler(OnClearFilterClick);
                             filterMenu.Items.Add(menuItem);
                             break;
@@ -575,7 +575,7 @@ namespace QuickTableControls {
                             filterMenu.Size = new Size(199, 92);
                             filterMenu.Padding = new Padding(0);
 
-                            lessItem = new LabeledTextBoxItem(Localizer.GetString("panel.filterMenu.less"));
+                            lessItem = new LabeledTextBoxItem(Charting.Localization2.Translate("panel.filterMenu.less"));
                             lessItem.AutoSize = false;
                             lessItem.Size = new Size(167, 25);
                             lessItem.Margin = new Padding(-18, 15, -2, 8);
@@ -586,7 +586,7 @@ namespace QuickTableControls {
                             lessItem.AddKeyDownHandler(new KeyEventHandler(OnFilterKeyDown));
                             filterMenu.Items.Add(lessItem);
 
-                            moreItem = new LabeledTextBoxItem(Localizer.GetString("panel.filterMenu.more"));
+                            moreItem = new LabeledTextBoxItem(Charting.Localization2.Translate("panel.filterMenu.more"));
                             moreItem.AutoSize = false;
                             moreItem.Size = new Size(167, 25);
                             moreItem.Margin = new Padding(-18, 0, -2, 0);
@@ -622,7 +622,7 @@ namespace QuickTableControls {
                             filterMenu.Size = new Size(199, 92);
                             filterMenu.Padding = new Padding(0);
 
-                            lessItem = new LabeledTextBoxItem(Localizer.GetString("panel.filterMenu.before"));
+                            lessItem = new LabeledTextBoxItem(Charting.Localization2.Translate("panel.filterMenu.before"));
                             lessItem.AddKeyDownHandler(new KeyEventHandler(OnFilterKeyDown));
                             lessItem.AutoSize = false;
                             lessItem.Size = new Size(167, 25);
@@ -634,7 +634,7 @@ namespace QuickTableControls {
 
                             filterMenu.Items.Add(lessItem);
 
-                            moreItem = new LabeledTextBoxItem(Localizer.GetString("panel.filterMenu.after"));
+                            moreItem = new LabeledTextBoxItem(Charting.Localization2.Translate("panel.filterMenu.after"));
                             moreItem.AutoSize = false;
                             moreItem.Size = new Size(167, 25);
                             moreItem.Margin = new Padding(-18, 0, -2, 0);
@@ -687,8 +687,8 @@ namespace QuickTableControls {
                     // Filtering is suspended while the warning shows, so the menu closing under
                     // the message box does not apply a half-typed value.
                     filterEnabled = false;
-                    AdvancedMessageBox.ShowWithFocus(Localizer.GetString("table.QuickTableColumn.filter.NumericNeeded"),
-                            Localizer.GetString("table.QuickTableColumn.filter.ErrorMessageBoxHeader"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning,
+                    AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("table.QuickTableColumn.filter.NumericNeeded"),
+                            Charting.Localization2.Translate("table.QuickTableColumn.filter.ErrorMessageBoxHeader"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning,
                             true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
 
                     // The bad text is cleared and the menu is rebuilt for the same column, which
@@ -963,7 +963,7 @@ namespace QuickTableControls {
                         List<String> columnNames = new List<string>();
                         for (int i = 0; i < parentTable.tableColumns.Count; i++)
                         {
-                            columnNames.Add(Localizer.GetStringForLanguage(parentTable.tableColumns[i].name, "en"));
+                            columnNames.Add(Charting.Localization2.TranslateIn(parentTable.tableColumns[i].name, "en"));
                         }
                         ColumnScriptParameters setparams = columnScript.GetParameters() as ColumnScriptParameters;
                         // A project with no parameters gets fresh ones, so ColumnNames can always
@@ -1065,13 +1065,13 @@ namespace QuickTableControls {
                     return arr;
 
                 // The "#n#" prefix on the group text is kept as it is.
-                var generalSeparatorGroon = "#2#" + Localizer.GetString("table.QuickTableColumn.generalSeparatorGroup");
+                var generalSeparatorGroon = "#2#" + Charting.Localization2.Translate("table.QuickTableColumn.generalSeparatorGroup");
 
                 if (!hideColorProperties)
                 {
                     PropertyItem propertyInfo;
                     propertyInfo = new PropertyItem("columnColors", new ColorPair(BackColor, ForeColor), 183, "property.colors_param");
-                    propertyInfo.SeparatorGroup = generalSeparatorGroon;
+                    propertyInfo.ParentGroup = generalSeparatorGroon;
                     arr.Add(propertyInfo);
 
                     // Value-change colouring is offered only for comparison columns, and only when
@@ -1081,26 +1081,26 @@ namespace QuickTableControls {
                         propertyInfo = new PropertyItem("ColouringMode", (Int32)ColouringMode, 185, "property.appearance");
                         // The combo values 0, 1 and 2 are cast straight back to ColouringModes in
                         // callBack, so their order must match the enum.
-                        propertyInfo.ComboValues = new object[3] { 
-                        new Utils.ComboItem(Localizer.GetString("property.None"), 0),
-                        new Utils.ComboItem(Localizer.GetString("property.byDifference"), 1),
-                        new Utils.ComboItem(Localizer.GetString("property.bySign"), 2)};
-                        propertyInfo.SeparatorGroup = generalSeparatorGroon;
-                        propertyInfo.DependentProperties.AddRange(new string[] { "property.valueUpColors","property.valueDownColors" });
+                        propertyInfo.ArgAsObject = new object[3] { 
+                        new Utils.ComboItem(Charting.Localization2.Translate("property.None"), 0),
+                        new Utils.ComboItem(Charting.Localization2.Translate("property.byDifference"), 1),
+                        new Utils.ComboItem(Charting.Localization2.Translate("property.bySign"), 2)};
+                        propertyInfo.ParentGroup = generalSeparatorGroon;
+                        propertyInfo.LinkedProperties.AddRange(new string[] { "property.valueUpColors","property.valueDownColors" });
                         propertyInfo.HasDependents = true;
                         arr.Add(propertyInfo);
 
                         propertyInfo = new PropertyItem("property.valueUpColors", new ColorPair(ValueUpBackColor, ValueUpForeColor), 183, "property.colors_param");
-                        propertyInfo.SeparatorGroup = generalSeparatorGroon;
+                        propertyInfo.ParentGroup = generalSeparatorGroon;
                         propertyInfo.Tag = 0;
                         // The up and down colour editors are disabled while ColouringMode is 0.
-                        propertyInfo.IsEnabled = ColouringMode != 0;
+                        propertyInfo.Enabled = ColouringMode != 0;
                         arr.Add(propertyInfo);
 
                         propertyInfo = new PropertyItem("property.valueDownColors", new ColorPair(ValueDownBackColor, ValueDownForeColor), 183, "property.colors_param");
-                        propertyInfo.SeparatorGroup = generalSeparatorGroon;
+                        propertyInfo.ParentGroup = generalSeparatorGroon;
                         propertyInfo.Tag = 0;
-                        propertyInfo.IsEnabled = ColouringMode != 0;
+                        propertyInfo.Enabled = ColouringMode != 0;
                         arr.Add(propertyInfo);
                     }
                 }
@@ -1108,7 +1108,7 @@ namespace QuickTableControls {
                 // Totals are offered only for comparison columns that are not aggregated.
                 if (filterMode == ValuesNeededMode.ByComparison && !ShowAggregated)
                 {
-                    var totalSeparatorGroupName = "#3#" + Localizer.GetString("table.QuickTableColumn.totalSeparatorGroup");
+                    var totalSeparatorGroupName = "#3#" + Charting.Localization2.Translate("table.QuickTableColumn.totalSeparatorGroup");
 
                     PropertyItem propertyInfo;
 
@@ -1116,30 +1116,30 @@ namespace QuickTableControls {
                     // totals.
                     propertyInfo = new PropertyItem("ShowTotal", showTotal, 4, parentTable.AllowTotal && totalAllowed ? "property.appearance" : "property.hidden");
                     propertyInfo.EditorKind = ChartStyles.PropertyEditorKind.EnableDependents;
-                    propertyInfo.SeparatorGroup = totalSeparatorGroupName;
-                    propertyInfo.DependentProperties.AddRange(new string[] { "TotalType" });
+                    propertyInfo.ParentGroup = totalSeparatorGroupName;
+                    propertyInfo.LinkedProperties.AddRange(new string[] { "TotalType" });
                     arr.Add(propertyInfo);
 
                     // Quantity columns call the sum "net quantity". The stored value is still 0.
                     var summText = columnKind == ColumnKind.Quantity ? "property.NetQty" : "property.Sum";
                     propertyInfo = new PropertyItem("TotalType", (Int32)TotalType, 185, parentTable.AllowTotal && totalAllowed ? "property.appearance" : "property.hidden");
                     propertyInfo.IsEditable = showTotal;
-                    propertyInfo.SeparatorGroup = totalSeparatorGroupName;
+                    propertyInfo.ParentGroup = totalSeparatorGroupName;
                     // The combo values 0 to 3 are cast straight back to TotalAggregation in
                     // callBack.
-                    propertyInfo.ComboValues = new object[4] {
-                        new Utils.ComboItem(Localizer.GetString(summText), 0),
-                        new Utils.ComboItem(Localizer.GetString("property.Average"), 1),
-                        new Utils.ComboItem(Localizer.GetString("property.Number"), 2),
-                        new Utils.ComboItem(Localizer.GetString("property.AbsoluteSum"), 3)};
+                    propertyInfo.ArgAsObject = new object[4] {
+                        new Utils.ComboItem(Charting.Localization2.Translate(summText), 0),
+                        new Utils.ComboItem(Charting.Localization2.Translate("property.Average"), 1),
+                        new Utils.ComboItem(Charting.Localization2.Translate("property.Number"), 2),
+                        new Utils.ComboItem(Charting.Localization2.Translate("property.AbsoluteSum"), 3)};
                     arr.Add(propertyInfo);
                 }
                 if (ShowAggregated)
                 {
                     PropertyItem propertyInfo;
                     propertyInfo = new PropertyItem("panel.FilledOrders.Price.Property.Aggregated", AggregatedPrice, 4, "property.appearance");
-                    propertyInfo.SeparatorGroup = generalSeparatorGroon;
-                    propertyInfo.Description = Localizer.GetString("panel.FilledOrders.Price.Property.Aggregated.descr");
+                    propertyInfo.ParentGroup = generalSeparatorGroon;
+                    propertyInfo.Description = Charting.Localization2.Translate("panel.FilledOrders.Price.Property.Aggregated.descr");
                     arr.Add(propertyInfo);
                 }
 
@@ -1171,18 +1171,18 @@ namespace QuickTableControls {
                 {
                     prop.GroupKey = panelEditor.ToString();
                 }
-                prop.SeparatorGroup = "#0#" + Localizer.GetString("property.columnScriptSeparatorGroup");
+                prop.ParentGroup = "#0#" + Charting.Localization2.Translate("property.columnScriptSeparatorGroup");
                 prop.EditorKind = ChartStyles.PropertyEditorKind.ShowDependents;
                 // Changing the script refreshes these dependent properties in the editor.
-                prop.DependentProperties.AddRange(new string[] { "Font", "property.ContentAlignment",
+                prop.LinkedProperties.AddRange(new string[] { "Font", "property.ContentAlignment",
                                                                 "columnColors","ColouringMode",
                                                                 "property.valueUpColors","property.valueDownColors", "ShowTotal" });
                 arr.Add(prop);
 
 
-                var headertGroupName = "#1#" + Localizer.GetString("table.QuickTableColumn.headerSeparatorGroup");
+                var headertGroupName = "#1#" + Charting.Localization2.Translate("table.QuickTableColumn.headerSeparatorGroup");
                 prop = new PropertyItem("HeaderText", HeaderText, 3, "property.appearance");
-                prop.SeparatorGroup = headertGroupName;
+                prop.ParentGroup = headertGroupName;
                 arr.Add(prop);
 
                 return arr;
@@ -1358,10 +1358,10 @@ namespace QuickTableControls {
                     var filterName = (string)parameters[1];
                     var filterState = (string)parameters[2];
                     var items = filterMenu.Items.Cast<ToolStripItem>().ToList();
-                    if (filterName == Localizer.GetString("panel.filterMenu.less") ||
-                        filterName == Localizer.GetString("panel.filterMenu.more") ||
-                        filterName == Localizer.GetString("panel.filterMenu.before") ||
-                        filterName == Localizer.GetString("panel.filterMenu.after"))
+                    if (filterName == Charting.Localization2.Translate("panel.filterMenu.less") ||
+                        filterName == Charting.Localization2.Translate("panel.filterMenu.more") ||
+                        filterName == Charting.Localization2.Translate("panel.filterMenu.before") ||
+                        filterName == Charting.Localization2.Translate("panel.filterMenu.after"))
                     {
                         items.OfType<LabeledTextBoxItem>().First(i => i.Label == filterName).SetValue(filterState);
                         // A non-navigation key marks the filter as changed, so the Close below

@@ -9,8 +9,8 @@ namespace QuickTableControls
         {
             // The settings are copied when the comparer is built. A comparer built before the
             // table's sort settings change keeps the old order.
-            _sortColumn = table.CompareColumnIndex;
-            _sortAscending = table.CompareAscending;
+            _sortColumn = table.SortColumnIndex;
+            _sortAscending = table.SortAscending;
             _groupColumn = table.SortColumnIndex2;
             _groupAscending = table.GroupAscending;
             _groupByInt = _groupColumn != -1 && table.ColumnDataTypes[_groupColumn] == QuickTableComparingType.Int;

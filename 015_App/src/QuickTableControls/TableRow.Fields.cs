@@ -40,43 +40,10 @@ namespace QuickTableControls
             get { return _item; }
         }
 
-        public GridItem RowItem
-        {
-            get { return _item; }
-        }
-
-        public GridItem DataItem
-        {
-            get { return _item; }
-        }
-
-        /// <summary>The row's item and its cells under their hashed names (option chain, time and sales).</summary>
-        public GridItem rjr
-        {
-            get { return _item; }
-        }
-
-        public CellCollection rjl
-        {
-            get { return Cells; }
-        }
-
         /// <summary>The row's item under the lower-case name of the performance table and the check-box popup.</summary>
         public object data
         {
             get { return _item; }
-        }
-
-        /// <summary>The row's item under the name the IPO calendar's tables read it by.</summary>
-        public GridItem tableItem
-        {
-            get { return Item; }
-        }
-
-        /// <summary>The row's cells under the name the IPO calendar's tables use.</summary>
-        public CellCollection tableItemPartsColors
-        {
-            get { return Cells; }
         }
 
         public object Data
@@ -125,69 +92,13 @@ namespace QuickTableControls
             get { return _cells; }
         }
 
-        public CellCollection cells
-        {
-            get { return _cells; }
-        }
-
-        /// <summary>The row's cells under the positions panel's name.</summary>
-        public CellCollection CellMap
-        {
-            get { return _cells; }
-        }
-
         /// <summary>The row's cells under the positions buttons panel's name.</summary>
         public CellCollection Cell
         {
             get { return _cells; }
         }
 
-        public CellCollection tableCells
-        {
-            get { return _cells; }
-        }
-
-        /// <summary>The row's cells under the option panels' name (they read their trade rows' values there).</summary>
-        public CellCollection cellsSource
-        {
-            get { return _cells; }
-        }
-
-        /// <summary>The row's cells under the orders panel's name (it sets their formatted text there).</summary>
-        public CellCollection SubItems
-        {
-            get { return _cells; }
-        }
-
-        /// <summary>The row's cells under their hashed name (the points table's rows: ChartControls/PointsManagerControl
-        /// writes cells there).</summary>
-        public CellCollection tfs
-        {
-            get { return _cells; }
-        }
-
-        // The portfolio groups panel's names for the row's cells and its item.
-        public CellCollection entrys
-        {
-            get { return _cells; }
-        }
-
-        public GridItem entry
-        {
-            get { return _item; }
-        }
-
         public QuickTable Table
-        {
-            get { return _table; }
-        }
-
-        public QuickTable Owner
-        {
-            get { return _table; }
-        }
-
-        public QuickTable hostingTable
         {
             get { return _table; }
         }
@@ -196,11 +107,6 @@ namespace QuickTableControls
         public TableRow ParentRow
         {
             get { return _parent; }
-        }
-
-        public List<TableRow> Children
-        {
-            get { return _children; }
         }
 
         public List<TableRow> ChildRows
@@ -213,16 +119,6 @@ namespace QuickTableControls
         {
             get { return _isVisible; }
             set { _isVisible = value; }
-        }
-
-        public bool IsParentExpanded
-        {
-            get { return _isVisible; }
-        }
-
-        public bool Displayed
-        {
-            get { return _isVisible; }
         }
 
         /// <summary>The alerts allow the row and it matches the filters.</summary>
@@ -265,27 +161,6 @@ namespace QuickTableControls
             set { _valuesChanged = value; }
         }
 
-        // The older aggressor balance panel marks a row whose item got new data as row.Changed and
-        // row.NeedsRedraw, then lets the table process its updates: = NeedsAlertCheck and IsDirty.
-        public bool rjm
-        {
-            get { return _valuesChanged; }
-            set { _valuesChanged = value; }
-        }
-
-        public bool rjn
-        {
-            get { return _isDirty; }
-            set { _isDirty = value; }
-        }
-
-        /// <summary>The row is shown (passes the filters: = Visible), as the option chain counts its strike rows.</summary>
-        public bool rjf
-        {
-            get { return _filterState; }
-            set { _filterState = value; }
-        }
-
         /// <summary>Some child of this (group) row has an alert.</summary>
         public bool HasAlert { get; set; }
 
@@ -295,17 +170,6 @@ namespace QuickTableControls
         public bool IsSummary
         {
             get { return false; }
-        }
-
-        public bool IsHoverable
-        {
-            get { return _isSelectable; }
-        }
-
-        public bool IsSelectable
-        {
-            get { return _isSelectable; }
-            set { _isSelectable = value; }
         }
 
         /// <summary>The row shows no values yet (a placeholder line of a depth table).</summary>
@@ -357,16 +221,6 @@ namespace QuickTableControls
         {
             get { return ForeColor; }
             set { ForeColor = value; }
-        }
-
-        public SolidBrush CustomBackBrush
-        {
-            get { return _backBrush; }
-        }
-
-        public SolidBrush CustomForeBrush
-        {
-            get { return _foreBrush; }
         }
     }
 }

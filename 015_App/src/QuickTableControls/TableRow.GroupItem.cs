@@ -17,7 +17,7 @@ namespace QuickTableControls
         /// <summary>The row takes its item's values again and is drawn again (the item's cells changed).</summary>
         public void UpdateCell(CellCollection cells)
         {
-            RefreshItem(_item);
+            RefreshColumns(_item);
         }
     }
 }

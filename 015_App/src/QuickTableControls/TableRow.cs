@@ -259,13 +259,13 @@ namespace QuickTableControls
                 {
                     if (cell.ChangeDirection > 0)
                     {
-                        backColor = column.UpBackColor;
-                        foreColor = column.UpForeColor;
+                        backColor = column.ValueUpBackColor;
+                        foreColor = column.ValueUpForeColor;
                     }
                     else if (cell.ChangeDirection < 0)
                     {
-                        backColor = column.DownBackColor;
-                        foreColor = column.DownForeColor;
+                        backColor = column.ValueDownBackColor;
+                        foreColor = column.ValueDownForeColor;
                     }
                     else
                     {
@@ -276,13 +276,13 @@ namespace QuickTableControls
                 {
                     if (cell.ChangeDirection > 0)
                     {
-                        backColor = column.UpBackColor;
-                        foreColor = column.UpForeColor;
+                        backColor = column.ValueUpBackColor;
+                        foreColor = column.ValueUpForeColor;
                     }
                     else if (cell.ChangeDirection < 0)
                     {
-                        backColor = column.DownBackColor;
-                        foreColor = column.DownForeColor;
+                        backColor = column.ValueDownBackColor;
+                        foreColor = column.ValueDownForeColor;
                     }
                 }
             }
@@ -300,14 +300,14 @@ namespace QuickTableControls
                 {
                     if (value > prevValue)
                     {
-                        backColor = column.UpBackColor;
-                        foreColor = column.UpForeColor;
+                        backColor = column.ValueUpBackColor;
+                        foreColor = column.ValueUpForeColor;
                         cell.ChangeDirection = 1;
                     }
                     else if (value < prevValue)
                     {
-                        backColor = column.DownBackColor;
-                        foreColor = column.DownForeColor;
+                        backColor = column.ValueDownBackColor;
+                        foreColor = column.ValueDownForeColor;
                         cell.ChangeDirection = -1;
                     }
                 }
@@ -333,15 +333,15 @@ namespace QuickTableControls
             // clears the cell colours.
             if (column.Weight != value && value > 0d)
             {
-                newBackColor = column.UpBackColor;
-                newForeColor = column.UpForeColor;
+                newBackColor = column.ValueUpBackColor;
+                newForeColor = column.ValueUpForeColor;
                 cell.ChangeDirection = 1;
                 return;
             }
             if (column.Weight != value && value < 0d)
             {
-                newBackColor = column.DownBackColor;
-                newForeColor = column.DownForeColor;
+                newBackColor = column.ValueDownBackColor;
+                newForeColor = column.ValueDownForeColor;
                 cell.ChangeDirection = -1;
                 return;
             }
@@ -411,10 +411,10 @@ namespace QuickTableControls
 
             if (checkAlerts)
             {
-                _table.AlertChecker.CheckItem(item);
+                _table.AlertSettings.Apply(item);
                 TableItemBase tableItem = (TableItemBase)item;
-                bool isAllowed = tableItem.IsAllowed;
-                bool matchesFilter = tableItem.MatchesFilter;
+                bool isAllowed = tableItem.AlertVisible;
+                bool matchesFilter = tableItem.FilterVisible;
                 // The row passes only if it is allowed and also matches the filter. A change
                 // requests a refilter, except during live updates.
                 bool isVisible = isAllowed & matchesFilter;

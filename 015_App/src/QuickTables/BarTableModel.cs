@@ -100,7 +100,7 @@ namespace QuickTables
 			{
                 DateTime a = this.barData.Time;
 				// Shows the raw time followed by the DateFormatter description in parentheses.
-				return string.Format("{0} ({1})", this.barData.Time, DateFormatter.Describe(a));
+				return string.Format("{0} ({1})", this.barData.Time, DateFormatter.FormatDateTime(a));
 			}
 			case 7:
 				// Shows the numeric session type followed by its MainTypes name, e.g. "2 (name )".

@@ -88,7 +88,7 @@ namespace QuickTables
 			case 0:
 			{
                 DateTime a = this.quoteData.Time;
-				return string.Format("{0} ({1})", this.quoteData.Time, DateFormatter.Describe(a));
+				return string.Format("{0} ({1})", this.quoteData.Time, DateFormatter.FormatDateTime(a));
 			}
 			case 4:
 				// Shows the numeric session type followed by its MainTypes name.

@@ -96,7 +96,7 @@ namespace QuickTables
 			case 0:
 			{
                 DateTime a = this.tradeData.Time;
-				return string.Format("{0} ({1})", this.tradeData.Time, DateFormatter.Describe(a));
+				return string.Format("{0} ({1})", this.tradeData.Time, DateFormatter.FormatDateTime(a));
 			}
 			case 3:
 				// Shows the numeric aggressor flag followed by its AgressorFlagType name.

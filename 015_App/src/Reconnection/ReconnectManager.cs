@@ -116,7 +116,7 @@ namespace Reconnection
 						// Marked before the worker is queued: a worker that starts later than the next
 						// half-second check would otherwise be queued again and log in twice.
 						activeConnection.SetReconnectInProgress(true);
-						ThreadPoolRunner.QueueWork(new WaitCallback(this.ReconnectWorker), state);
+						ThreadPoolRunner.QueueUserWorkItem(new WaitCallback(this.ReconnectWorker), state);
 					}
 				}
 				else if (activeConnection.GetState() == ConnectionStatus.Connecting || activeConnection.IsReconnectInProgress())
@@ -199,7 +199,7 @@ namespace Reconnection
 					ConnectionError connectionError = state.Connection.GetLastConnectionError();
 					if (connectionError != null && connectionError.GetCode() == 214)
 					{
-						this.ShowErrorAndStop(state, AppPaths.Localizer.Translate("User is blocked. Please contact support."));
+						this.ShowErrorAndStop(state, Charting.Localization2.Translate("User is blocked. Please contact support."));
 						return;
 					}
 					// After a failed attempt, the next retry waits five seconds, which is ten
@@ -325,8 +325,8 @@ namespace Reconnection
 					info
 				});
 			}
-			string text = AppPaths.Localizer.Translate(error);
-			string title = AppPaths.Localizer.Translate("Error");
+			string text = Charting.Localization2.Translate(error);
+			string title = Charting.Localization2.Translate("Error");
 			// This runs on whichever thread called it, and that is the worker thread when
 			// ReconnectWorker calls it.
 			MessageBoxHelper.ShowWithFocus(text, title, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Error, true, null, null, true, "", DialogFlags.None);

@@ -21,14 +21,14 @@ namespace Reconnection
 				{
 					return string.Concat(new string[]
 					{
-						AppPaths.Localizer.Translate("screen.recconection.waiting"),
+						Charting.Localization2.Translate("screen.recconection.waiting"),
 						" ",
 						((int)this.CountdownSeconds).ToString(),
 						" ",
-						AppPaths.Localizer.Translate("screen.recconection.seconds")
+						Charting.Localization2.Translate("screen.recconection.seconds")
 					});
 				}
-				return AppPaths.Localizer.Translate("screen.recconection.reconnecting");
+				return Charting.Localization2.Translate("screen.recconection.reconnecting");
 			}
 		}
 

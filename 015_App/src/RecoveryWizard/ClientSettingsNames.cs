@@ -8,10 +8,6 @@ namespace RecoveryWizard
     {
         extension(TradeHistory.ClientSettings)
         {
-            public static bool ShowNewPasswordAllowedRecovery()
-            {
-                return Screens.PasswordSettings.IsShowPasswordEnabled();
-            }
         }
     }
 }

@@ -35,7 +35,7 @@ namespace RecoveryWizard
 		{
 			if (IsValidEmail(this.emailTextBox.Text))
 				return string.Empty;
-			return Localizer.GetString("screen.RecoveryPassForm.Step.EnterCredentials.Error.Invalid");
+			return Charting.Localization2.Translate("screen.RecoveryPassForm.Step.EnterCredentials.Error.Invalid");
 		}
 
 		public string LoginText
@@ -84,8 +84,8 @@ namespace RecoveryWizard
 
         public void Localize()
 		{
-			this.loginLabel.Text = Localizer.GetString("screen.RecoveryPassForm.Login");
-			this.emailLabel.Text = Localizer.GetString("screen.RecoveryPassForm.Email");
+			this.loginLabel.Text = Charting.Localization2.Translate("screen.RecoveryPassForm.Login");
+			this.emailLabel.Text = Charting.Localization2.Translate("screen.RecoveryPassForm.Email");
         }
 
 		#endregion

@@ -50,7 +50,7 @@ namespace RecoveryWizard
 			this.newPasswordPasswordBox.Name = "newPasswordPasswordBox";
 			this.newPasswordPasswordBox.TabIndex = 1;
 			this.newPasswordPasswordBox.PasswordChanged += new EventHandler(this.AnyPasswordBox_PasswordChanged);
-			this.newPasswordPasswordBox.ShowPasswordAllowed = ClientSettings.ShowNewPasswordAllowedRecovery();
+			this.newPasswordPasswordBox.ShowPasswordAllowed = Screens.PasswordSettings.IsShowPasswordEnabled();
 			//
 			// confirmNewPasswordPasswordBox
 			//
@@ -58,7 +58,7 @@ namespace RecoveryWizard
 			this.confirmNewPasswordPasswordBox.Name = "confirmNewPasswordPasswordBox";
 			this.confirmNewPasswordPasswordBox.TabIndex = 2;
 			this.confirmNewPasswordPasswordBox.PasswordChanged += new EventHandler(this.AnyPasswordBox_PasswordChanged);
-			this.confirmNewPasswordPasswordBox.ShowPasswordAllowed = ClientSettings.ShowNewPasswordAllowedRecovery();
+			this.confirmNewPasswordPasswordBox.ShowPasswordAllowed = Screens.PasswordSettings.IsShowPasswordEnabled();
 			//
 			// mainPanel
 			//

@@ -65,8 +65,8 @@ namespace RecoveryWizard
 
 		public void Localize()
 		{
-			this.newPasswordLabel.Text = Localizer.GetString("screen.RecoveryPassForm.New password");
-			this.confirmNewPasswordLabel.Text = Localizer.GetString("screen.changepass.confirm");
+			this.newPasswordLabel.Text = Charting.Localization2.Translate("screen.RecoveryPassForm.New password");
+			this.confirmNewPasswordLabel.Text = Charting.Localization2.Translate("screen.changepass.confirm");
 		}
 
 		#endregion

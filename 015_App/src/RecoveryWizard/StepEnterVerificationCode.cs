@@ -74,8 +74,8 @@ namespace RecoveryWizard
 
 		public void Localize()
 		{
-			this.verificationCodeLabel.Text = Localizer.GetString("screen.RecoveryPassForm.Key");
-			this.hintLabel.Text = Localizer.GetString("screen.RecoveryPassForm.Step.EnterVerificationCode.Hint");
+			this.verificationCodeLabel.Text = Charting.Localization2.Translate("screen.RecoveryPassForm.Key");
+			this.hintLabel.Text = Charting.Localization2.Translate("screen.RecoveryPassForm.Step.EnterVerificationCode.Hint");
 		}
 
 		/// <summary>

@@ -14,23 +14,10 @@ namespace RssManagement
 			get { return Screens.MainForm.HasInstance ? Screens.MainForm.Instance : null; }
 		}
 
-		public static Screens.MainForm mainForm
-		{
-			get { return MainWindow; }
-		}
-
 		/// <summary>The main window, as the status bar's notices ask the context for it.</summary>
 		public Screens.MainForm GetMainForm()
 		{
 			return MainWindow;
-		}
-
-		/// <summary>
-		/// The window the script IDE's panels are docked in: the main window's workspaces hold them.
-		/// </summary>
-		public static Screens.MainForm BuilderWindow
-		{
-			get { return MainWindow; }
 		}
 
 		/// <summary>

@@ -88,11 +88,6 @@ namespace RssManagement
 			get { return IsRunning; }
 		}
 
-		public bool PrepareToRun
-		{
-			get { return IsRunning; }
-		}
-
 		/// <summary>
 		/// An optimization is running: its settings tables are read-only meanwhile.
 		/// </summary>
@@ -154,17 +149,7 @@ namespace RssManagement
 		/// </summary>
 		public DockPanel MainDockPanel
 		{
-			get { return MainWindow != null && MainWindow.Docking != null ? MainWindow.Docking.ActiveDockPanel : null; }
-		}
-
-		public DockPanel EditorsDockPanel
-		{
-			get { return MainDockPanel; }
-		}
-
-		public DockPanel PanelManager
-		{
-			get { return MainDockPanel; }
+			get { return MainWindow != null && MainWindow.Docking != null ? MainWindow.Docking.ActiveWorkspace : null; }
 		}
 
 		/// <summary>
@@ -173,16 +158,6 @@ namespace RssManagement
 		public AdvancedTabStrip TabStrip
 		{
 			get { return MainWindow != null ? MainWindow.WorkspaceTabs : null; }
-		}
-
-		public AdvancedTabStrip DocumentTabs
-		{
-			get { return TabStrip; }
-		}
-
-		public AdvancedTabStrip EditorTabs
-		{
-			get { return TabStrip; }
 		}
 
 		/// <summary>
@@ -194,7 +169,7 @@ namespace RssManagement
 			List<ApplicationPanelBase> result = new List<ApplicationPanelBase>();
 			if (MainWindow == null || MainWindow.Docking == null)
 				return result;
-			List<DockPanel> places = searchAllWorkspaces ? MainWindow.Docking.DockPanels : new List<DockPanel> { MainWindow.Docking.ActiveDockPanel };
+			List<DockPanel> places = searchAllWorkspaces ? MainWindow.Docking.Workspaces : new List<DockPanel> { MainWindow.Docking.ActiveWorkspace };
 			foreach (DockPanel ws in places)
 			{
 				if (ws == null)
@@ -227,11 +202,6 @@ namespace RssManagement
 			get { return FirstPanel("BUILDERBACKTESTERPANEL") as BuilderBackTesterPanel; }
 		}
 
-		internal BuilderBackTesterPanel ChartBackTesterPanel
-		{
-			get { return BackTesterPanel; }
-		}
-
 		/// <summary>
 		/// Set while the back-tester's chart is not to jump to the trades picked in the trade lists.
 		/// </summary>
@@ -242,7 +212,7 @@ namespace RssManagement
 		/// </summary>
 		public EditorsPanel ActiveEditorsPanel
 		{
-			get { return EditorsDockPanel != null ? EditorsDockPanel.ActivePanel as EditorsPanel : null; }
+			get { return MainDockPanel != null ? MainDockPanel.ActivePanel as EditorsPanel : null; }
 		}
 
 		public EditorPanel Editor
@@ -286,20 +256,15 @@ namespace RssManagement
 			CloseEditor(ActiveEditorsPanel, discardChanges);
 		}
 
-		public void CloseActiveTab(bool discardChanges)
-		{
-			CloseActivePanel(discardChanges);
-		}
-
 		/// <summary>
 		/// Closes every editor of the IDE; changed modules are saved first unless discardChanges.
 		/// </summary>
 		public void CloseAllDocuments(bool discardChanges)
 		{
 			List<EditorsPanel> open = new List<EditorsPanel>(editors);
-			if (EditorsDockPanel != null)
+			if (MainDockPanel != null)
 			{
-				foreach (ApplicationPanelBase p in EditorsDockPanel.Panels)
+				foreach (ApplicationPanelBase p in MainDockPanel.Panels)
 				{
 					EditorsPanel editor = p as EditorsPanel;
 					if (editor != null && !open.Contains(editor))
@@ -374,24 +339,6 @@ namespace RssManagement
 		}
 
 		/// <summary>
-		/// The session settings the script data edit form builds its rows with (ProjectWizard.BackTestingDataItem takes
-		/// them, like every table row), under the name that form calls.
-		/// </summary>
-		public global::Session.SessionSettings GetIsOriginalScriptDataProvider()
-		{
-			return GetSettings();
-		}
-
-		/// <summary>
-		/// The session's reference data (its instrument cache among it) under the name the script data edit form
-		/// looks instruments up by: the session's AccountData.
-		/// </summary>
-		public Charting.UserSession Directories
-		{
-			get { return AccountData; }
-		}
-
-		/// <summary>
 		/// The most bars a chart shows, which a module opened in the IDE takes for its test chart: the bars a chart's
 		/// series holds at most (Charting3.ChartHost.MaxBarsCount).
 		/// </summary>
@@ -438,10 +385,10 @@ namespace RssManagement
 					chart.SetTestItem(item, true);
 					Builder.BuilderManager.Instance.UpdateChartForItem(item, true);
 				}
-				for (int i = 0; PanelManager != null && i < PanelManager.Panels.Count; i++)
+				for (int i = 0; MainDockPanel != null && i < MainDockPanel.Panels.Count; i++)
 				{
-					if (PanelManager.Panels[i] is IPanel)
-						((IPanel)PanelManager.Panels[i]).CurrentPerformItems = item.PerformItems;
+					if (MainDockPanel.Panels[i] is IPanel)
+						((IPanel)MainDockPanel.Panels[i]).CurrentPerformItems = item.PerformItems;
 				}
 				return;
 			}

@@ -83,16 +83,16 @@ namespace RssManagement {
 
         private void LocalizeTexts() 
         {
-            Text = Localizer.GetString("screen.email.title");
-            addressLabel.Text = Localizer.GetString("screen.email.address");
-            copyToLabel.Text = Localizer.GetString("screen.email.copy");
-            subjectLabel.Text = Localizer.GetString("screen.email.subject");
-            addressBox.WatermarkText = Localizer.GetString("screen.email.email.watermark");
-            copyToBox.WatermarkText = Localizer.GetString("screen.email.copy.watermark");
-            subjectBox.WatermarkText = Localizer.GetString("screen.email.subject.watermark");
-            sendButton.Text = Localizer.GetString("screen.email.send");
-            cancelButton.Text = Localizer.GetString("screen.email.cancel");
-            asFileCheckBox.Text = Localizer.GetString("screen.email.AsFile");
+            Text = Charting.Localization2.Translate("screen.email.title");
+            addressLabel.Text = Charting.Localization2.Translate("screen.email.address");
+            copyToLabel.Text = Charting.Localization2.Translate("screen.email.copy");
+            subjectLabel.Text = Charting.Localization2.Translate("screen.email.subject");
+            addressBox.WatermarkText = Charting.Localization2.Translate("screen.email.email.watermark");
+            copyToBox.WatermarkText = Charting.Localization2.Translate("screen.email.copy.watermark");
+            subjectBox.WatermarkText = Charting.Localization2.Translate("screen.email.subject.watermark");
+            sendButton.Text = Charting.Localization2.Translate("screen.email.send");
+            cancelButton.Text = Charting.Localization2.Translate("screen.email.cancel");
+            asFileCheckBox.Text = Charting.Localization2.Translate("screen.email.AsFile");
 
             // The input boxes start just past the widest label. This line must run after the
             // localized texts are set, because the auto-sized labels change width with their text.
@@ -172,8 +172,8 @@ namespace RssManagement {
             // Input is re-enabled before the message box, so after a failure the user can edit the
             // fields and send again.
             SetControlsEnabled(true);
-            if (ShowSendResult(table, Localizer.GetString("screen.email.success"),
-                Localizer.GetString("screen.email.info")))
+            if (ShowSendResult(table, Charting.Localization2.Translate("screen.email.success"),
+                Charting.Localization2.Translate("screen.email.info")))
                 Close();
         }
 
@@ -191,7 +191,7 @@ namespace RssManagement {
                     msg = (string) table["errorDescr"]; else 
                     if (table.Contains("result"))
                         msg = (string) table["result"]; else 
-                        msg = Localizer.GetString("screen.email.error");
+                        msg = Charting.Localization2.Translate("screen.email.error");
             } else if (table.Contains("errorDescr"))
                 msg = (string) table["errorDescr"]; else 
                 msg = okMessage;
@@ -207,7 +207,7 @@ namespace RssManagement {
             // Input stays disabled until OnSendCompleted runs, which stops a second send from
             // starting while one is pending.
             SetControlsEnabled(false);
-            Text = Localizer.GetString("screen.email.sending");
+            Text = Charting.Localization2.Translate("screen.email.sending");
 
             string[] arrayEmailCopy = addressBox.Text.Split(';');
             string[] arrayEmailCopyTo = copyToBox.Text.Split(';');
@@ -229,9 +229,9 @@ namespace RssManagement {
             eventArguments.Subject = subjectBox.Text;
             eventArguments.Body = bodyBox.Text;
             eventArguments.AsFile = asFileCheckBox.Checked;
-            eventArguments.Attachments = MailService.Current().PrepareAttachments(new Image[] { pictureBox.Image });
+            eventArguments.Attachments = MailService.Current().SaveImagesToTemp(new Image[] { pictureBox.Image });
             eventArguments.Callback = OnSendCompleted;
-            MailService.Current().SendMail(eventArguments);
+            MailService.Current().QueueMessage(eventArguments);
         }
 
         private void OnCancelClick(object sender, EventArgs e) 

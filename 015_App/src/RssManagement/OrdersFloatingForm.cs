@@ -14,7 +14,7 @@ namespace RssManagement
 
 		public void UpdateState()
 		{
-			Workspace?.UpdateState();
+			Workspace?.RecalculateTotals();
 		}
 
 		public void UpdateLists()

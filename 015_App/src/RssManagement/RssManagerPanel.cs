@@ -64,7 +64,7 @@ namespace RssManagement
             view.tableColumns[3].IsEditable = false;
             view.AfterEditItem += HandleCheckBoxEnabled;
             view.AfterButtonItem += HandleTableEditBegin;
-            view.NoDataText = Localizer.GetString(NO_RSS_FEEDS_TO_DISPLAY_TEXT);
+            view.NoDataText = Charting.Localization2.Translate(NO_RSS_FEEDS_TO_DISPLAY_TEXT);
         }
 
         private void HandleBtnAddClick(object sender, EventArgs e)
@@ -73,7 +73,7 @@ namespace RssManagement
             // "property.Rss" text followed by 3; removing rows can lead to repeated names.
             var rss = new FeedSourceInfo()
             {
-                NameLabel = Localizer.GetString("property.Rss") + (view.Rows.Count + 1),
+                NameLabel = Charting.Localization2.Translate("property.Rss") + (view.Rows.Count + 1),
                 Active = true
             };
             Sources.Add(rss);
@@ -146,34 +146,34 @@ namespace RssManagement
             const int active_column = 0;
             // Every cell is marked not editable here; the checkbox and remove cells act through
             // clicks, which reach the handlers above.
-            row.Cells[active_column, true].Displaying = new CellStyle
+            row.Cells[active_column, true].Style = new CellStyle
             {
                 Type = CellDisplayType.ClickableCheckBox    
             };
-            row.Cells[active_column, true].CellEditable = false;
+            row.Cells[active_column, true].IsEnabled = false;
 
             const int name_column = 1;
-            row.Cells[name_column, true].Displaying = new CellStyle
+            row.Cells[name_column, true].Style = new CellStyle
             {
                 Type = CellDisplayType.TextBox  
             };
-            row.Cells[name_column, true].CellEditable = false;
+            row.Cells[name_column, true].IsEnabled = false;
 
             const int url_type_column = 2;
-            row.Cells[url_type_column, true].Displaying = new CellStyle
+            row.Cells[url_type_column, true].Style = new CellStyle
             {
                 Type = CellDisplayType.TextBox
             };
-            row.Cells[url_type_column, true].CellEditable = false;
+            row.Cells[url_type_column, true].IsEnabled = false;
 
             const int clear_column = 3;
-            row.Cells[clear_column, true].Displaying = new CellStyle
+            row.Cells[clear_column, true].Style = new CellStyle
             {
                 Type = CellDisplayType.Image,
-                ImageDefault = _removeButtonDefault,
-                ImageHover = _removeButtonHover
+                Image = _removeButtonDefault,
+                HoverImage = _removeButtonHover
             };
-            row.Cells[clear_column, true].CellEditable = false;
+            row.Cells[clear_column, true].IsEnabled = false;
         }
 
         private void FillTable()

@@ -126,12 +126,12 @@ namespace RssManagement
         {
             base.OnActivated(e);
 
-            if (Application2.DockManager.FullscreenPanel != null)
+            if (Application2.Instance.FullscreenPanel != null)
             {
-                Application2.DockManager.FullscreenPanel.IsFullscreen = false;
+                Application2.Instance.FullscreenPanel.IsFullscreen = false;
             }
 
-            Application2.DockManager.SelectWorkspace(dockPanel, true);
+            Application2.Instance.SelectWorkspace(dockPanel, true);
             AdvancedForm.IAmActiveForm(this);
         }
 

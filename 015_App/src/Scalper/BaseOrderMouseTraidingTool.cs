@@ -37,7 +37,7 @@ namespace Scalper
                 if (position.GetInstrument().IsCurrencyPriced)
                 {
                     var asset = Core2.AppContext.AppSession()
-                        .AccountData.DCache.GetAsset(position.GetCurrency());
+                        .AccountData.DCache.FindAssetByName(position.GetCurrency());
                     if (asset == null)
                     {
                         return $"{price:N2} {position.GetCurrency()}";
@@ -524,13 +524,13 @@ namespace Scalper
                     string text = ToolInfoText;
                     if (!string.IsNullOrEmpty(text))
                     {
-                        var typingSize = gr.MeasureString(text, renderer.ToolFont);
+                        var typingSize = gr.MeasureString(text, renderer.TextFont);
                         if (typingSize.Width > toolInfoRect.Width && State == ToolState.Normal)
                         {
                             toolInfoRect.Width = cellRect.Width = cellRect.Width - (IconWidth + 1);
                         }
 
-                        gr.DrawString(text, renderer.ToolFont, textBrush, toolInfoRect, textFormat);
+                        gr.DrawString(text, renderer.TextFont, textBrush, toolInfoRect, textFormat);
                     
                 }
             }
@@ -627,13 +627,13 @@ namespace Scalper
                     {
                         var tpRect = new Rectangle(cellRect.X, cellRect.Y - cellRect.Height, 22, cellRect.Height);
                         gr.FillRectangle(slTpBrush, tpRect);
-                        gr.DrawString("TP", renderer.ToolFont, slTpTextBrush, tpRect, textFormat);
+                        gr.DrawString("TP", renderer.TextFont, slTpTextBrush, tpRect, textFormat);
                     }
                     if (!position.HasSL && AllowSL)
                     {
                         var slRect = new Rectangle(cellRect.X, cellRect.Y + cellRect.Height, 22, cellRect.Height);
                         gr.FillRectangle(slTpBrush, slRect);
-                        gr.DrawString("SL", renderer.ToolFont, slTpTextBrush, slRect, textFormat);
+                        gr.DrawString("SL", renderer.TextFont, slTpTextBrush, slRect, textFormat);
                     }
                 }
                 else
@@ -642,13 +642,13 @@ namespace Scalper
                     {
                         var tpRect = new Rectangle(cellRect.X, cellRect.Y + cellRect.Height, 22, cellRect.Height);
                         gr.FillRectangle(slTpBrush, tpRect);
-                        gr.DrawString("TP", renderer.ToolFont, slTpTextBrush, tpRect, textFormat);
+                        gr.DrawString("TP", renderer.TextFont, slTpTextBrush, tpRect, textFormat);
                     }
                     if (!position.HasSL && AllowSL)
                     {
                         var slRect = new Rectangle(cellRect.X, cellRect.Y - cellRect.Height, 22, cellRect.Height);
                         gr.FillRectangle(slTpBrush, slRect);
-                        gr.DrawString("SL", renderer.ToolFont, slTpTextBrush, slRect, textFormat);
+                        gr.DrawString("SL", renderer.TextFont, slTpTextBrush, slRect, textFormat);
                     }
                 }
             }
@@ -708,7 +708,7 @@ namespace Scalper
             {
                 linkedTools = new List<BaseTradingTool>()
                             {
-                                new StopLossOrderCell(null, ParentBaseOrderPosition, renderer.LinkedRenderer)
+                                new StopLossOrderCell(null, ParentBaseOrderPosition, renderer.TotalVolumeRenderer)
                             },
                 IsNew = true
             };
@@ -719,7 +719,7 @@ namespace Scalper
             {
                 linkedTools = new List<BaseTradingTool>()
                             {
-                                new TakeProfitTool(null, ParentBaseOrderPosition, renderer.LinkedRenderer)
+                                new TakeProfitTool(null, ParentBaseOrderPosition, renderer.TotalVolumeRenderer)
                             },
                 IsNew = true
             };
@@ -814,7 +814,7 @@ namespace Scalper
             var stringRect = new Rectangle(iconRect.X, iconRect.Y, iconRect.Width - 23, iconRect.Height);
             // The count is capped in text at "99+" so it fits the 40 px icon.
             var countString = Count <= 99 ? Count.ToString() : "99+";
-            gr.DrawString(countString, renderer.ToolFont, textBrush, stringRect, textFormat);
+            gr.DrawString(countString, renderer.TextFont, textBrush, stringRect, textFormat);
             var image = Image;
 
             if (image != null)
@@ -965,7 +965,7 @@ namespace Scalper
                     if (visualTradingController != null)
                     {
                         visualTradingController.VisualTrading(null, ChartStyles.VisualTradingAction.CloseAllPositions,
-                                new Resources.VisualTradingArgs { Positions = positions });
+                                new Resources.VisualTradingArgs { Items = positions });
                     }
                 }                
                 return true;

@@ -19,10 +19,5 @@ namespace Scalper
 			TradeHistory.TradingDataManager connection = cache?.TradeConnection ?? TradeHistory.TradeApplication.Instance?.TradeManager;
 			return connection?.GetLevel2Cash(instrument.InstrumentDescription);
 		}
-
-		public static Charting3.SpreadBook GetDepth(IInstrument instrument, Account account)
-		{
-			return GetMarketDepth(instrument, account);
-		}
 	}
 }

@@ -15,11 +15,5 @@ namespace Scalper
 			get { return DrawStyle; }
 			set { DrawStyle = value; }
 		}
-
-		public ToolDrawStyle toolTooltipRender
-		{
-			get { return DrawStyle; }
-			set { DrawStyle = value; }
-		}
 	}
 }

@@ -11,11 +11,5 @@ namespace Scalper
         public HitTestArea Area { get; set; }
         public double Price { get; set; }
         public bool IsLimitPart { get; set; }
-
-        /// <summary>The point is on the left half of the order column (its limit part).</summary>
-        public bool IsLeftSide
-        {
-            get { return IsLimitPart; }
-        }
     }
 }

@@ -32,11 +32,5 @@ namespace Scalper
         public Color ForeColor { get; set; }
         public double SizeChange { get; set; }
         public int HighlightTicks { get; set; }
-
-        /// <summary>The cumulative-volume bars' name of CumulativeRatio.</summary>
-        public double VolumeRatio
-        {
-            get { return CumulativeRatio; }
-        }
     }
 }

@@ -57,7 +57,7 @@ namespace Scalper
 		{
 			get
 			{
-				if (!Core2.AppContext.AppSession().GetSettings().ShowQuantityInLots)
+				if (!Core2.AppContext.AppSession().GetSettings().IsQuantityInLots)
 					return ((BaseOrderPosition)this.Order).GetQuantity() * ((BaseOrderPosition)this.Order).GetInstrument().LotSize;
 				else
 					return ((BaseOrderPosition)this.Order)?.GetQuantity() ?? 0;
@@ -277,21 +277,21 @@ namespace Scalper
 			if (Order == null)
 				return string.Empty;
 			string quantityInfo = PriceFormatter.FormatVolume(((BaseOrderPosition)this.Order).Instrument, OrderQty,
-				Core2.AppContext.AppSession().GetSettings().ShowQuantityInLots,
+				Core2.AppContext.AppSession().GetSettings().IsQuantityInLots,
 				((BaseOrderPosition)Order).QuantityFormat);
 			if (isAbbreviate)
 			{
 				quantityInfo = com.TalnoNor.Trading.util.Utils.truncateNumbers(OrderQty, quantityInfo, true);
 			}
 
-			string validityInfo = Resources.Localizer.GetString("property." + Resources.AppTitles.GetTimeInForceKey(Order.GetTimeInForce()));
+			string validityInfo = Charting.Localization2.Translate("property." + Charting.ActiveTradeManager.GetTifName(Order.GetTimeInForce()));
 			if (Order.GetTimeInForce() == TimeInForceGtd ||
 			    Order.GetTimeInForce() == TimeInForceGtt)
 			{
 				DateTime expDatetime = Core2.AppContext.AppSession().GetSettings().ConvertToAccountTime(Order.GetExpireTime(), ((BaseOrderPosition) Order).GetAccount());
 				// GTT expiry always shows the time. GTD shows the time only when the account has
 				// the matching function, and otherwise shows just the date.
-				string expDatetimeString = Core2.AppContext.AppSession().AccountData.HasFunction("FUNCTION_SHOW_TIME_FOR_GTD") || Order.GetTimeInForce() == TimeInForceGtt
+				string expDatetimeString = Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_SHOW_TIME_FOR_GTD") || Order.GetTimeInForce() == TimeInForceGtt
 					? expDatetime.ToString("dd.MM.yyyy HH:mm")
 					: expDatetime.ToShortDateString();
 				validityInfo += " (" + expDatetimeString + ")";

@@ -32,6 +32,5 @@ namespace Scalper
 			get { return parentOrder; }
 			set { parentOrder = value; }
 		}
-		protected Order stopOrder => Order;
 	}
 }

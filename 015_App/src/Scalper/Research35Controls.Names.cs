@@ -12,18 +12,6 @@ namespace Scalper
         public bool ShowQuotes { get { return enabled; } set { enabled = value; } }
         public bool Checked { get { return enabled; } set { enabled = value; } }
         public int QuoteShift { get { return pointSpacing; } set { pointSpacing = value; } }
-        public int quoteShift { get { return pointSpacing; } set { pointSpacing = value; } }
-        public Color AskTickColor { get { return AskColor; } set { AskColor = value; } }
-        public Color tickAskColor { get { return AskColor; } set { AskColor = value; } }
-        public int AskTickWidth { get { return AskLineWidth; } set { AskLineWidth = value; } }
-        public int tickAskWidth { get { return AskLineWidth; } set { AskLineWidth = value; } }
-        public Color BidTickColor { get { return BidColor; } set { BidColor = value; } }
-        public Color tickBidColor { get { return BidColor; } set { BidColor = value; } }
-        public int BidTickWidth { get { return BidLineWidth; } set { BidLineWidth = value; } }
-        public int tickBidWidth { get { return BidLineWidth; } set { BidLineWidth = value; } }
-
-        // The scalper's paint piece draws the strip as Draw(gr, side panel, quotes, ladder height).
-        public void Draw(Graphics gr, Rectangle rect, QuoteSnapshot[] items, int height) { DrawTicks(gr, rect, items, height); }
     }
 
     /// <summary>
@@ -37,22 +25,8 @@ namespace Scalper
         public Font TextFont { get { return font; } set { font = value; } }
         public int MinShownSize { get { return minLots; } set { minLots = value; } }
         public int MonitoredSize { get { return labelLotsThreshold; } set { labelLotsThreshold = value; } }
-        public Color TradeAskBackColor { get { return SellBackColor; } set { SellBackColor = value; } }
-        public Color TradeAskForeColor { get { return SellTextColor; } set { SellTextColor = value; } }
-        public Color TradeBidBackColor { get { return BuyBackColor; } set { BuyBackColor = value; } }
-        public Color TradeBidForeColor { get { return BuyTextColor; } set { BuyTextColor = value; } }
-
-        // callBack's names (ScalperTradingPanel): the same colours and size limits.
-        public Color BuyBackground { get { return BuyBackColor; } set { BuyBackColor = value; } }
-        public Color BuyForeground { get { return BuyTextColor; } set { BuyTextColor = value; } }
-        public Color SellBackground { get { return SellBackColor; } set { SellBackColor = value; } }
-        public Color SellForeground { get { return SellTextColor; } set { SellTextColor = value; } }
-        public Color SpreadBackground { get { return SpreadBackColor; } set { SpreadBackColor = value; } }
-        public Color SpreadForeground { get { return SpreadTextColor; } set { SpreadTextColor = value; } }
         public long TreshertMinOrderSize { get { return minLots; } set { minLots = (int)value; } }
         public long TreshertMaxOrderSize { get { return labelLotsThreshold; } set { labelLotsThreshold = (int)value; } }
-        public Color TradeSpreadBackColor { get { return SpreadBackColor; } set { SpreadBackColor = value; } }
-        public Color TradeSpreadForeColor { get { return SpreadTextColor; } set { SpreadTextColor = value; } }
     
         /// <summary>
         /// The paint piece's call: the trades whose price lies between the bottom and top prices the ladder shows,

@@ -52,8 +52,8 @@ namespace Scalper
                 {
                     this.GridColor = s.Color;
                     this.LevelSpacing = s.Width;
-                    this.BottomPadding = s.DashStyle;
-                    this.weakGridVisible = s.Enabled;
+                    this.BottomPadding = s.Style;
+                    this.weakGridVisible = s.Checked;
                 }
             }
             flag2 = PropertyItem.FindProperty(properties, "property.strongGrid");
@@ -64,8 +64,8 @@ namespace Scalper
                 {
                     this.TextColor = s.Color;
                     this.TopPadding = s.Width;
-                    this.LeftPadding = s.DashStyle;
-                    this.strongGridVisible = s.Enabled;
+                    this.LeftPadding = s.Style;
+                    this.strongGridVisible = s.Checked;
                 }
             }
             flag2 = PropertyItem.FindProperty(properties, "property.weakGridStep");
@@ -92,7 +92,7 @@ namespace Scalper
                 object obj3 = flag2.GetValue();
                 if (obj3 is bool)
                 {
-                    this.AutocenterState = (bool)obj3;
+                    this.AutoCenter = (bool)obj3;
                 }
             }
             flag2 = PropertyItem.FindProperty(properties, "property.AutocenterType");
@@ -107,58 +107,58 @@ namespace Scalper
 
             // Order-entry flags are applied only when order entry is shown and the order entry
             // exists. Otherwise these keys are ignored until the next callback.
-            if (this.showOrderEntry && this.pmMenuArm != null)
+            if (this.showOrderEntry && this.orderSettingsPanel != null)
             {
-                if (this.pmMenuArm != null)
+                if (this.orderSettingsPanel != null)
                 {
                     // Missing keys fall back to true rather than keeping the current value. The
                     // unboxing cast throws if the stored value is not a bool.
-                    this.pmMenuArm.IsAdvancedCommentVisible = (bool)PropertyItem.GetValueOrDefault(properties, "property.OE_ShowBuyMarketSellMarket", true);
+                    this.orderSettingsPanel.IsAdvancedCommentVisible = (bool)PropertyItem.GetValue(properties, "property.OE_ShowBuyMarketSellMarket", true);
                 }
-                if (this.pmMenuArm != null)
+                if (this.orderSettingsPanel != null)
                 {
-                    this.pmMenuArm.IsLimitButtonVisible = (bool)PropertyItem.GetValueOrDefault(properties, "property.OE_ShowSellBidBuyASk", true);
+                    this.orderSettingsPanel.IsLimitButtonVisible = (bool)PropertyItem.GetValue(properties, "property.OE_ShowSellBidBuyASk", true);
                 }
-                if (this.pmMenuArm != null)
+                if (this.orderSettingsPanel != null)
                 {
-                    this.pmMenuArm.IsMarketButtonVisible = (bool)PropertyItem.GetValueOrDefault(properties, "property.OE_AddBidAddAsk", true);
+                    this.orderSettingsPanel.IsMarketButtonVisible = (bool)PropertyItem.GetValue(properties, "property.OE_AddBidAddAsk", true);
                 }
 
                 // These keys have no "property." prefix, unlike most others. A key that is present
                 // but holds null is ignored.
                 flag2 = PropertyItem.FindProperty(properties, "OE_ClosePos");
-                if (this.pmMenuArm != null && flag2 != null && flag2.GetValue() != null)
+                if (this.orderSettingsPanel != null && flag2 != null && flag2.GetValue() != null)
                 {
-                    this.pmMenuArm.ClosePosButtonVisible = (bool)flag2.GetValue();
+                    this.orderSettingsPanel.ClosePosButtonVisible = (bool)flag2.GetValue();
                 }
 
                 flag2 = PropertyItem.FindProperty(properties, "OE_ReversePos");
-                if (this.pmMenuArm != null && flag2 != null && flag2.GetValue() != null)
+                if (this.orderSettingsPanel != null && flag2 != null && flag2.GetValue() != null)
                 {
-                    this.pmMenuArm.ReversePosButtonVisible = (bool)flag2.GetValue();
+                    this.orderSettingsPanel.ReversePosButtonVisible = (bool)flag2.GetValue();
                 }
 
                 flag2 = PropertyItem.FindProperty(properties, "OE_CancelBids");
-                if (this.pmMenuArm != null && flag2 != null && flag2.GetValue() != null)
+                if (this.orderSettingsPanel != null && flag2 != null && flag2.GetValue() != null)
                 {
-                    this.pmMenuArm.CancelBidsButtonVisible = (bool)flag2.GetValue();
+                    this.orderSettingsPanel.CancelBidsButtonVisible = (bool)flag2.GetValue();
                 }
 
                 flag2 = PropertyItem.FindProperty(properties, "OE_CancelAsks");
-                if (this.pmMenuArm != null && flag2 != null && (flag2.GetValue() != null))
+                if (this.orderSettingsPanel != null && flag2 != null && (flag2.GetValue() != null))
                 {
-                    this.pmMenuArm.CancelAsksButtonVisible = (bool)flag2.GetValue();
+                    this.orderSettingsPanel.CancelAsksButtonVisible = (bool)flag2.GetValue();
                 }
 
                 flag2 = PropertyItem.FindProperty(properties, "OE_CancelAll");
-                if (this.pmMenuArm != null && flag2 != null && (flag2.GetValue() != null))
+                if (this.orderSettingsPanel != null && flag2 != null && (flag2.GetValue() != null))
                 {
-                    this.pmMenuArm.CancelAllButtonVisible = (bool)flag2.GetValue();
+                    this.orderSettingsPanel.CancelAllButtonVisible = (bool)flag2.GetValue();
                 }
 
                 // Runs after all the flags are assigned, so the menu refreshes once with the
                 // complete set.
-                this.pmMenuArm.UpdateControls();
+                this.orderSettingsPanel.UpdateControls();
             }
 
             flag2 = PropertyItem.FindProperty(properties, "property.scalper.setup.comboCancelPopType");
@@ -360,7 +360,7 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is int i)
                 {
-                    this.quoteMode.quoteShift = i;
+                    this.quoteMode.QuoteShift = i;
                 }
             }
 
@@ -384,8 +384,8 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is ColorPair c)
                 {
-                    this.ScalperTradingPanel.BuyBackground = c.GetBackground();
-                    this.ScalperTradingPanel.BuyForeground = c.GetForeground();
+                    this.ScalperTradingPanel.BuyBackColor = c.GetBackground();
+                    this.ScalperTradingPanel.BuyTextColor = c.GetForeground();
                 }
             }
 
@@ -395,8 +395,8 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is ColorPair c)
                 {
-                    this.ScalperTradingPanel.SellBackground = c.GetBackground();
-                    this.ScalperTradingPanel.SellForeground = c.GetForeground();
+                    this.ScalperTradingPanel.SellBackColor = c.GetBackground();
+                    this.ScalperTradingPanel.SellTextColor = c.GetForeground();
                 }
             }
 
@@ -406,8 +406,8 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is ColorPair c)
                 {
-                    this.ScalperTradingPanel.SpreadBackground = c.GetBackground();
-                    this.ScalperTradingPanel.SpreadForeground = c.GetForeground();
+                    this.ScalperTradingPanel.SpreadBackColor = c.GetBackground();
+                    this.ScalperTradingPanel.SpreadTextColor = c.GetForeground();
                 }
             }
 
@@ -417,8 +417,8 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is PenSettings p)
                 {
-                    this.quoteMode.tickBidColor = p.Color;
-                    this.quoteMode.tickBidWidth = p.Width;
+                    this.quoteMode.BidColor = p.Color;
+                    this.quoteMode.BidLineWidth = p.Width;
                 }
             }
 
@@ -428,8 +428,8 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is PenSettings p)
                 {
-                    this.quoteMode.tickAskColor = p.Color;
-                    this.quoteMode.tickAskWidth = p.Width;
+                    this.quoteMode.AskColor = p.Color;
+                    this.quoteMode.AskLineWidth = p.Width;
                 }
             }
 
@@ -437,9 +437,9 @@ namespace Scalper
             // The font is rebuilt only when the size actually changes, which avoids creating a new
             // Font object on every callback. The size is compared as a whole number, e.g. a stored
             // 9 against a current 9.0f counts as equal and leaves the font in place.
-            if (flag2 != null && flag2.GetValue() is int && (int)flag2.GetValue() != this.depthChart.ChartFont.Size)
+            if (flag2 != null && flag2.GetValue() is int && (int)flag2.GetValue() != this.marketDepthRenderer.TextFont.Size)
             {
-                this.depthChart.ChartFont = new System.Drawing.Font(this.depthChart.ChartFont.FontFamily, (float)(int)flag2.GetValue());
+                this.marketDepthRenderer.TextFont = new System.Drawing.Font(this.marketDepthRenderer.TextFont.FontFamily, (float)(int)flag2.GetValue());
             }
 
             flag2 = PropertyItem.FindProperty(properties, "property.TickHeightPixel");
@@ -449,7 +449,7 @@ namespace Scalper
                 if (check is int i)
                 {
                     // The stored int is written to nbTicksPerOrder on the collapse-spread object.
-                    this.collapseSpread.nbTicksPerOrder = i;
+                    this.priceScale.RowHeight = i;
                 }
             }
 
@@ -458,7 +458,7 @@ namespace Scalper
             // an int before being cast to the enum.
             if (flag2 != null && (flag2.GetValue() is int || flag2.GetValue() is string))
             {
-                this.depthChart.MaxVolumeSizeMode = (VolumeColoringMode)((int)Convert.ToInt32(flag2.GetValue()));
+                this.marketDepthRenderer.VolumeColoring = (VolumeColoringMode)((int)Convert.ToInt32(flag2.GetValue()));
             }
 
             flag2 = PropertyItem.FindProperty(properties, "panel.scalper.marketDepthChartRender.CustomMaxVolumeSize");
@@ -467,7 +467,7 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is int i)
                 {
-                    this.depthChart.CustomMaxVolumeSize = i;
+                    this.marketDepthRenderer.CustomMaxVolumeSize = i;
                 }
             }
 
@@ -477,7 +477,7 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is bool b)
                 {
-                    this.depthChart.ShowGrid = b;
+                    this.marketDepthRenderer.ShowGridLines = b;
                 }
             }
 
@@ -487,7 +487,7 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is int i)
                 {
-                    this.depthChart.SizeValueUnit = (Positions.LotsMode)i;
+                    this.marketDepthRenderer.SizeUnit = (Positions.LotsMode)i;
                 }
             }
 
@@ -499,8 +499,8 @@ namespace Scalper
                 // truncated to an int for the digit count.
                 if (check is RoundingSetting v)
                 {
-                    this.depthChart.RoundSizeToPrecision = v.IsChecked;
-                    this.depthChart.RoundSizeToPrecisionDigits = (int)v.Amount;
+                    this.marketDepthRenderer.RoundSize = v.IsChecked;
+                    this.marketDepthRenderer.RoundSizeDigits = (int)v.Amount;
                 }
             }
 
@@ -510,8 +510,8 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is RoundingSetting v)
                 {
-                    this.depthChart.HighlightMyOrders = v.IsChecked;
-                    this.depthChart.HighlightMyOrdersThreshold = (int)v.Amount;
+                    this.marketDepthRenderer.HighlightOrders = v.IsChecked;
+                    this.marketDepthRenderer.HighlightOrdersThreshold = (int)v.Amount;
                 }
             }
 
@@ -521,7 +521,7 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is bool b)
                 {
-                    this.depthChart.ShowPricesInSpreadZone = b;
+                    this.marketDepthRenderer.PricesInSpread = b;
                 }
             }
 
@@ -531,7 +531,7 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is bool collapsespread)
                 {
-                    this.collapseSpread.collapseSpread = collapsespread;
+                    this.priceScale.CompactSpread = collapsespread;
                 }
             }
 
@@ -541,7 +541,7 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is bool b)
                 {
-                    this.depthChart.ReverseSizeBar = b;
+                    this.marketDepthRenderer.ReverseSizeBar = b;
                 }
             }
 
@@ -551,7 +551,7 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is bool b)
                 {
-                    this.volumeIndicator.Visible = b;
+                    this.cumulativeVolumeRenderer.Visible = b;
                 }
             }
 
@@ -561,7 +561,7 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is int i)
                 {
-                    this.volumeIndicator.WidthPercent = i;
+                    this.cumulativeVolumeRenderer.WidthPercent = i;
                 }
             }
 
@@ -571,7 +571,7 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is int argb)
                 {
-                    this.volumeIndicator.ColorBuy = Color.FromArgb((int)argb);
+                    this.cumulativeVolumeRenderer.BidBackgroundColor = Color.FromArgb((int)argb);
                 }
             }
 
@@ -581,7 +581,7 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is int argb)
                 {
-                    this.volumeIndicator.ColorSell = Color.FromArgb((int)argb);
+                    this.cumulativeVolumeRenderer.AskBackgroundColor = Color.FromArgb((int)argb);
                 }
             }
 
@@ -591,8 +591,8 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is ColorPair c)
                 {
-                    this.volumeIndicator.FsumBuyBackground = c.GetBackground();
-                    this.volumeIndicator.FsumBuyForeground = c.GetForeground();
+                    this.cumulativeVolumeRenderer.BidFullSumColor = c.GetBackground();
+                    this.cumulativeVolumeRenderer.BidTextColor = c.GetForeground();
                 }
             }
 
@@ -602,8 +602,8 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is ColorPair c)
                 {
-                    this.volumeIndicator.FsumSellBackground = c.GetBackground();
-                    this.volumeIndicator.FsumSellForeground = c.GetForeground();
+                    this.cumulativeVolumeRenderer.AskFullSumColor = c.GetBackground();
+                    this.cumulativeVolumeRenderer.AskTextColor = c.GetForeground();
                 }
             }
 
@@ -613,8 +613,8 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is ColorPair c)
                 {
-                    this.depthChart.ORDER_ASKS_BACK_COLOR = c.GetBackground();
-                    this.depthChart.ORDER_ASKS_FORE_COLOR = c.GetForeground();
+                    this.marketDepthRenderer.AskBackgroundColor = c.GetBackground();
+                    this.marketDepthRenderer.AskTextColor = c.GetForeground();
                 }
             }
 
@@ -624,8 +624,8 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is ColorPair c)
                 {
-                    this.depthChart.ORDER_BIDS_BACK_COLOR = c.GetBackground();
-                    this.depthChart.ORDER_BIDS_FORE_COLOR = c.GetForeground();
+                    this.marketDepthRenderer.BidBackgroundColor = c.GetBackground();
+                    this.marketDepthRenderer.BidTextColor = c.GetForeground();
                 }
             }
 
@@ -635,8 +635,8 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is ColorPair c)
                 {
-                    this.depthChart.ORDER_ASK1_BACK_COLOR = c.GetBackground();
-                    this.depthChart.ORDER_ASK1_FORE_COLOR = c.GetForeground();
+                    this.marketDepthRenderer.BestAskBackgroundColor = c.GetBackground();
+                    this.marketDepthRenderer.BestAskTextColor = c.GetForeground();
                 }
             }
 
@@ -646,8 +646,8 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is ColorPair c)
                 {
-                    this.depthChart.ORDER_BID1_BACK_COLOR = c.GetBackground();
-                    this.depthChart.ORDER_BID1_FORE_COLOR = c.GetForeground();
+                    this.marketDepthRenderer.BestBidBackgroundColor = c.GetBackground();
+                    this.marketDepthRenderer.BestBidTextColor = c.GetForeground();
                 }
             }
 
@@ -657,8 +657,8 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is ColorPair c)
                 {
-                    this.depthChart.SPREAD_AND_ORDERS_BACK_COLOR = c.GetBackground();
-                    this.depthChart.SPREAD_AND_ORDERS_FORE_COLOR = c.GetForeground();
+                    this.marketDepthRenderer.SpreadBackgroundColor = c.GetBackground();
+                    this.marketDepthRenderer.SpreadTextColor = c.GetForeground();
                 }
             }
 
@@ -668,9 +668,9 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is PenSettings p)
                 {
-                    this.depthChart.CHART_LINE_COLOR = p.Color;
-                    this.depthChart.CHART_LINE_WEIGHT = p.Width;
-                    this.depthChart.CHART_LINE_STYLE = p.DashStyle;
+                    this.marketDepthRenderer.HoverPenColor = p.Color;
+                    this.marketDepthRenderer.HoverPenWidth = p.Width;
+                    this.marketDepthRenderer.HoverPenStyle = p.Style;
                 }
             }
 
@@ -680,7 +680,7 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is int icolor)
                 {
-                    this.depthChart.CHART_GRID_COLOR = System.Drawing.Color.FromArgb((int)icolor);
+                    this.marketDepthRenderer.GridColor = System.Drawing.Color.FromArgb((int)icolor);
                 }
             }
 
@@ -692,8 +692,8 @@ namespace Scalper
                 {
                     // The background and foreground of this pair are assigned to the FORE and BACK
                     // members respectively.
-                    this.depthChart.MAX_VOLUME_ASK_FORE_COLOR = c.GetBackground();
-                    this.depthChart.MAX_VOLUME_ASK_BACK_COLOR = c.GetForeground();
+                    this.marketDepthRenderer.VolumeAskTextColor = c.GetBackground();
+                    this.marketDepthRenderer.VolumeAskBackgroundColor = c.GetForeground();
                 }
             }
 
@@ -703,8 +703,8 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is ColorPair c)
                 {
-                    this.depthChart.MAX_VOLUME_BID_FORE_COLOR = c.GetBackground();
-                    this.depthChart.MAX_VOLUME_BID_BACK_COLOR = c.GetForeground();
+                    this.marketDepthRenderer.VolumeBidTextColor = c.GetBackground();
+                    this.marketDepthRenderer.VolumeBidBackgroundColor = c.GetForeground();
                 }
             }
 
@@ -714,8 +714,8 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is ColorPair c)
                 {
-                    this.depthChart.CLUSTER_BUY_BACK = c.GetBackground();
-                    this.depthChart.CLUSTER_BUY_FORE = c.GetForeground();
+                    this.marketDepthRenderer.PlusOrderBackgroundColor = c.GetBackground();
+                    this.marketDepthRenderer.PlusOrderTextColor = c.GetForeground();
                 }
             }
 
@@ -725,8 +725,8 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is ColorPair c)
                 {
-                    this.depthChart.CLUSTER_SELL_BACK = c.GetBackground();
-                    this.depthChart.CLUSTER_SELL_FORE = c.GetForeground();
+                    this.marketDepthRenderer.MinusOrderBackgroundColor = c.GetBackground();
+                    this.marketDepthRenderer.MinusOrderTextColor = c.GetForeground();
                 }
             }
 
@@ -736,7 +736,7 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is int icolor)
                 {
-                    this.depthChart.MAX_VOLUME_ASK_COLOR = Color.FromArgb((int)icolor);
+                    this.marketDepthRenderer.MaxVolumeAskBackgroundColor = Color.FromArgb((int)icolor);
                 }
             }
 
@@ -746,7 +746,7 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is int icolor)
                 {
-                    this.depthChart.MAX_VOLUME_BID_COLOR = Color.FromArgb((int)icolor);
+                    this.marketDepthRenderer.MaxVolumeBidBackgroundColor = Color.FromArgb((int)icolor);
                 }
             }
 
@@ -802,9 +802,9 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is PenSettings p)
                 {
-                    this.depthChart.POSITION_LINE_VISIBLE = p.Enabled;
-                    this.depthChart.POSITION_LINE_PEN_WEIGHT = p.Width;
-                    this.depthChart.POSITION_LINE_PEN_STYLE = p.DashStyle;
+                    this.marketDepthRenderer.PositionLineVisible = p.Checked;
+                    this.marketDepthRenderer.PositionLinePenWidth = p.Width;
+                    this.marketDepthRenderer.PositionLinePenStyle = p.Style;
                 }
             }
 
@@ -814,17 +814,17 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is PenSettings p)
                 {
-                    this.depthChart.ORDER_LINE_VISIBLE = p.Enabled;
-                    this.depthChart.ORDER_LINE_PEN_WEIGHT = p.Width;
-                    this.depthChart.ORDER_LINE_PEN_STYLE = p.DashStyle;
+                    this.marketDepthRenderer.OrderLineVisible = p.Checked;
+                    this.marketDepthRenderer.OrderLinePenWidth = p.Width;
+                    this.marketDepthRenderer.OrderLinePenStyle = p.Style;
                 }
             }
 
             // The linked object receives the same full property list and applies its own keys from
             // it.
-            if (PreferencesLinkToObject != null)
+            if (orderSettingsPanel != null)
             {
-                PreferencesLinkToObject.callBack(properties);
+                orderSettingsPanel.callBack(properties);
             }
 
             isChanged = false;
@@ -836,7 +836,7 @@ namespace Scalper
                     var check = flag2.GetValue();
                     if (check is bool)
                     {
-                        this.barsIndicators[index].rectangeEditable = (bool)check;
+                        this.barsIndicators[index].Enabled = (bool)check;
                     }
                 }
 
@@ -911,7 +911,7 @@ namespace Scalper
                     // volume reset.
                     foreach (ImpulseIndicator panel in this.barsIndicators)
                     {
-                        panel.barHeightPercent = (int)check;
+                        panel.BarHeight = (int)check;
                     }
                 }
             }
@@ -987,7 +987,7 @@ namespace Scalper
                     var check = flag2.GetValue();
                     if (check is bool)
                     {
-                        this.overlayIndicators[index].beeps = (bool)check;
+                        this.overlayIndicators[index].Visible = (bool)check;
                     }
                 }
 
@@ -1022,7 +1022,7 @@ namespace Scalper
                     {
                         this.overlayIndicators[index].OverlayColor = style1.Color;
                         this.overlayIndicators[index].LineWidth = style1.Width;
-                        this.overlayIndicators[index].LineDash = style1.DashStyle;
+                        this.overlayIndicators[index].LineDash = style1.Style;
                     }
                 }
             }
@@ -1035,7 +1035,7 @@ namespace Scalper
                 {
                     foreach (ScalperOverlayIndicator panel in this.overlayIndicators)
                     {
-                        panel.cursorShift = (int)intVal;
+                        panel.Shift = (int)intVal;
                     }
                 }
             }
@@ -1048,7 +1048,7 @@ namespace Scalper
                 {
                     foreach (ScalperOverlayIndicator panel in this.overlayIndicators)
                     {
-                        panel.showPriceMarker = (bool)boolval;
+                        panel.PriceMarkerVisible = (bool)boolval;
                     }
                 }
             }
@@ -1061,7 +1061,7 @@ namespace Scalper
                 {
                     foreach (ScalperOverlayIndicator panel in this.overlayIndicators)
                     {
-                        panel.cursorShiftPercent = (int)intval;
+                        panel.RightMarginPercent = (int)intval;
                     }
                 }
             }

@@ -135,7 +135,7 @@ namespace Scalper
 			panelHost = new Core2.ChartPanelHost(this);
 			panelHost.PaintCallback = new Core2.PaintHandler(PaintContent);
 			panelHost.RefreshCallback = new RefreshHandler(RefreshOnUiThread);
-			Core2.ChartHostRegistry.Register(panelHost);
+			Core2.ChartPanelHost.Register(panelHost);
 			scalperRenderer = new ScalperRenderer(scaleSettings);
 			volumeBarPainter = new VolumeBarPainter(scaleSettings);
 			timeSalesRenderer = new TimeSalesRenderer(scaleSettings);
@@ -224,14 +224,14 @@ namespace Scalper
 			{
 				controlPanel.Localize();
 			}
-			quantity1Text = Resources.Localizer.GetString("ScalperControl.strQ1");
-			quantity2Text = Resources.Localizer.GetString("ScalperControl.strQ2");
-			quantity3Text = Resources.Localizer.GetString("ScalperControl.strQ3");
-			stopLossText = Resources.Localizer.GetString("ScalperControl.strSL");
-			takeProfitText = Resources.Localizer.GetString("ScalperControl.strTP");
-			ticksText = Resources.Localizer.GetString("ScalperControl.strTicks");
-			quantityHeaderText = Resources.Localizer.GetString("panel.Scalper.Qty");
-			priceHeaderText = Resources.Localizer.GetString("panel.Scalper.Price");
+			quantity1Text = Charting.Localization2.Translate("ScalperControl.strQ1");
+			quantity2Text = Charting.Localization2.Translate("ScalperControl.strQ2");
+			quantity3Text = Charting.Localization2.Translate("ScalperControl.strQ3");
+			stopLossText = Charting.Localization2.Translate("ScalperControl.strSL");
+			takeProfitText = Charting.Localization2.Translate("ScalperControl.strTP");
+			ticksText = Charting.Localization2.Translate("ScalperControl.strTicks");
+			quantityHeaderText = Charting.Localization2.Translate("panel.Scalper.Qty");
+			priceHeaderText = Charting.Localization2.Translate("panel.Scalper.Price");
 			if (scalperRenderer != null)
 			{
 				// Called after the quantity and price header texts are set, so the renderer picks
@@ -242,15 +242,15 @@ namespace Scalper
 			{
 				positionInfoPanel.Localize();
 			}
-			noDataText = Resources.Localizer.GetString("UserControl.ChartHistoryScrollBar.NoData");
-			loadingText = Resources.Localizer.GetString("panel.selector.loading_data");
-			buyStopText = Resources.Localizer.GetString("chart.quickTrading.Buy stop");
-			buyStopLimitText = Resources.Localizer.GetString("chart.quickTrading.Buy stop limit");
-			sellStopText = Resources.Localizer.GetString("chart.quickTrading.Sell stop");
-			sellStopLimitText = Resources.Localizer.GetString("chart.quickTrading.Sell stop limit");
-			buyLimitText = Resources.Localizer.GetString("chart.quickTrading.Buy limit");
-			sellLimitText = Resources.Localizer.GetString("chart.quickTrading.Sell limit");
-			titleText = Resources.Localizer.GetString("panel.scalper");
+			noDataText = Charting.Localization2.Translate("UserControl.ChartHistoryScrollBar.NoData");
+			loadingText = Charting.Localization2.Translate("panel.selector.loading_data");
+			buyStopText = Charting.Localization2.Translate("chart.quickTrading.Buy stop");
+			buyStopLimitText = Charting.Localization2.Translate("chart.quickTrading.Buy stop limit");
+			sellStopText = Charting.Localization2.Translate("chart.quickTrading.Sell stop");
+			sellStopLimitText = Charting.Localization2.Translate("chart.quickTrading.Sell stop limit");
+			buyLimitText = Charting.Localization2.Translate("chart.quickTrading.Buy limit");
+			sellLimitText = Charting.Localization2.Translate("chart.quickTrading.Sell limit");
+			titleText = Charting.Localization2.Translate("panel.scalper");
 			((Charting.IInstrumentView)infoPresenter).Localize();
 		}
 		
@@ -307,10 +307,10 @@ namespace Scalper
 				scalperRenderer.ThemeChanged();
 				// Assigned after the renderer's own ThemeChanged, so the renderer ends with these
 				// values whatever that call sets.
-				scalperRenderer.AskForeColor = Core2.AppContext2.Current2().ThemeColors.Colors.MostSaturatedAskForeColor;
-				scalperRenderer.AskBackColor = Core2.AppContext2.Current2().ThemeColors.Colors.MostSaturatedAskBackColor;
-				scalperRenderer.BidForeColor = Core2.AppContext2.Current2().ThemeColors.Colors.MostSaturatedBidForeColor;
-				scalperRenderer.BidBackColor = Core2.AppContext2.Current2().ThemeColors.Colors.MostSaturatedBidBackColor;
+				scalperRenderer.AskTextColor = Core2.AppContext2.Current2().ThemeColors.Colors.MostSaturatedAskForeColor;
+				scalperRenderer.MaxVolumeAskBackgroundColor = Core2.AppContext2.Current2().ThemeColors.Colors.MostSaturatedAskBackColor;
+				scalperRenderer.BidTextColor = Core2.AppContext2.Current2().ThemeColors.Colors.MostSaturatedBidForeColor;
+				scalperRenderer.MaxVolumeBidBackgroundColor = Core2.AppContext2.Current2().ThemeColors.Colors.MostSaturatedBidBackColor;
 			}
 			if (volumeBarPainter != null)
 			{
@@ -355,16 +355,16 @@ namespace Scalper
 		/// </summary>
 		public static void LoadCursorsAndBrushes()
 		{
-			stopLossCursor = Assets.ImageCache.CreateCursor("h_chart.cursors.SL_cursor.png", 0, 0);
-			takeProfitCursor = Assets.ImageCache.CreateCursor("h_chart.cursors.TP_cursor.png", 0, 0);
-			marketCursor = Assets.ImageCache.CreateCursor("h_chart.cursors.MKT_cursor.png", 0, 0);
-			closeCursor = Assets.ImageCache.CreateCursor("h_chart.cursors.close_cursor.png", 0, 0);
-			grabCursor = Assets.ImageCache.CreateCursor("h_chart.cursors.Grab_active_cursor.png", 0, 0);
-			groupActionCursor = Assets.ImageCache.CreateCursor("h_chart.cursors.Group_action_cursor.png", 0, 0);
-			ocoCursor = Assets.ImageCache.CreateCursor("h_chart.cursors.OCO_cursor.png", 0, 0);
+			stopLossCursor = Assets.ImageCache.yh("h_chart.cursors.SL_cursor.png", 0, 0);
+			takeProfitCursor = Assets.ImageCache.yh("h_chart.cursors.TP_cursor.png", 0, 0);
+			marketCursor = Assets.ImageCache.yh("h_chart.cursors.MKT_cursor.png", 0, 0);
+			closeCursor = Assets.ImageCache.yh("h_chart.cursors.close_cursor.png", 0, 0);
+			grabCursor = Assets.ImageCache.yh("h_chart.cursors.Grab_active_cursor.png", 0, 0);
+			groupActionCursor = Assets.ImageCache.yh("h_chart.cursors.Group_action_cursor.png", 0, 0);
+			ocoCursor = Assets.ImageCache.yh("h_chart.cursors.OCO_cursor.png", 0, 0);
 			smallFont = Core2.AppContext2.Current2().GetFonts().GetSmallFont();
-			buyActiveColor = BrushFactory.ToColor(Core2.AppContext2.Current2().ThemeColors.Colors.ChartVisualTrading_buyBackgroundActiveColor);
-			sellActiveColor = BrushFactory.ToColor(Core2.AppContext2.Current2().ThemeColors.Colors.ChartVisualTrading_sellBackgroundActiveColor);
+			buyActiveColor = BrushFactory.CreateSolidBrush(Core2.AppContext2.Current2().ThemeColors.Colors.ChartVisualTrading_buyBackgroundActiveColor);
+			sellActiveColor = BrushFactory.CreateSolidBrush(Core2.AppContext2.Current2().ThemeColors.Colors.ChartVisualTrading_sellBackgroundActiveColor);
 		}
 		
 		private void MarkRedrawNeeded(object sender, EventArgs e)
@@ -432,13 +432,13 @@ namespace Scalper
 				controlPanel.Tick();
 			}
 			canPlaceOrders = com.TalnoNor.Trading.util.Utils.CanPlaceOrders(Instrument, TradingAccount);
-			canModifyOrders = com.TalnoNor.Trading.util.Utils.CanModifyOrders(Instrument, TradingAccount);
-			canClosePositions = com.TalnoNor.Trading.util.Utils.CanClosePositions(Instrument, TradingAccount);
+			canModifyOrders = com.TalnoNor.Trading.util.Utils.CanPlaceOrders(Instrument, TradingAccount);
+			canClosePositions = com.TalnoNor.Trading.util.Utils.CanPlaceOrders(Instrument, TradingAccount);
 		}
 		
 		public void RefreshGraphics()
 		{
-			controlPanel?.UpdateGraphics();
+			controlPanel?.Invalidate();
 		}
 	}
 }

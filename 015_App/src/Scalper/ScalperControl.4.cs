@@ -23,8 +23,8 @@ namespace Scalper
 
             // The indicator bars are advanced before the trading-allowed check so they keep moving
             // even when trading is off.
-            foreach (var s in indicatorBars)
-                s.Tick(utcTicks);
+            foreach (var s in barsIndicators)
+                s.ResetIfExpired(utcTicks);
 
             if (!Core2.AppContext.AppSession().AccountData.IsTradingAllowed())
                 return;
@@ -55,7 +55,7 @@ namespace Scalper
                     CancelOrdersAfterClose();
                 else if (currentPosition != null && order != null && ((OrderBase)currentPosition).GetUniqueId() != ((OrderBase)order).GetUniqueId())
                 {
-                    if (cancelOrdersOnClose)
+                    if (CancewelroTofterClosing)
                     {
                         com.TalnoNor.Trading.util.Utils.LogUserAction("Cancel all orders",
                             new object[]
@@ -87,7 +87,7 @@ namespace Scalper
                 }
             }
 
-            orderSettingsPanel?.UpdateState();
+            orderSettingsPanel?.UpdateActionAvailability();
 
             // The position is recorded only at the end, so the branches above compare the new
             // order against the previous refresh.
@@ -145,13 +145,13 @@ namespace Scalper
             if (orderSettingsPanel != null)
             {
                 orderSettingsPanel.BeforeSubmitOrder -= OnOrderTypeChanged;
-                orderSettingsPanel.OrderChanged -= RefreshFromOrder;
+                orderSettingsPanel.UpdateOrderParams -= RefreshFromOrder;
                 orderSettingsPanel = null;
             }
 
             UnsubscribeQuotes();
             // Unregistered before disposal so the registry no longer holds a disposed host.
-            Core2.ChartHostRegistry.Unregister(chartHost);
+            Core2.ChartPanelHost.Unregister(chartHost);
 
             chartHost?.Dispose();
 
@@ -176,7 +176,7 @@ namespace Scalper
                 orderControlSeparatorHeightOffset = 0;
             }
 
-            int headerHeight = (priceScale != null) ? priceScale.LineHeight : 16;
+            int headerHeight = (priceScale != null) ? priceScale.RowHeight : 16;
 
             ladderRect.Y = isBookerMode ? headerHeight : 0;
             if (showSidePanel)
@@ -252,7 +252,7 @@ namespace Scalper
 
             // Strips are inset from the top and bottom by this amount, which is why their height
             // subtracts it twice.
-            int indicatorTop = priceScale.LineHeight + orderControlSeparatorHeightOffset + 3;
+            int indicatorTop = priceScale.RowHeight + orderControlSeparatorHeightOffset + 3;
             if (showSidePanel)
             {
                 indicatorRect0.X = sidePanelRect.X + priceFieldWidth;
@@ -287,7 +287,7 @@ namespace Scalper
                 return;
             // Negative delta because scrolling down moves the centre toward lower prices.
             var cp = priceScale.ShiftCenterPrice(priceScale.GetCenterPrice(), -deltaTicks, topPrice, bottomPrice, ladderRect.Height);
-            var minDelta = priceScale.GetTickSize(priceScale.GetCenterPrice(), Instruments2.PriceDirection.Up);
+            var minDelta = priceScale.GetPriceStep(priceScale.GetCenterPrice(), Instruments2.PriceDirection.Up);
             // Keeps the centre at least one tick from zero while keeping its sign, so a small
             // scroll cannot leave it at or near zero.
             if (Math.Abs(cp) < minDelta)
@@ -541,7 +541,7 @@ namespace Scalper
                 quotesChanged = true;
             }
 
-            ordersByPrice = GroupOrdersByPrice(account, instrument, GetOrderPrice, -1, ladderRenderer, SelectedProductType);
+            ordersByPrice = GroupOrdersByPrice(account, instrument, GetOrderPrice, -1, marketDepthRenderer, SelectedProductType);
 
             // Auto-centering runs only once per request and never while a queued move is still
             // playing out; a zero tick size, centre or top/bottom price would make the tick counts
@@ -627,36 +627,36 @@ namespace Scalper
             DrawTickGrid(gr); // Grid
 
             if (showSidePanel)
-                volumeProfile.Draw(gr, profileRect, dataCopy.ToArray(), maxBidVolume, maxAskVolume, ladderRenderer.BuyBrush, ladderRenderer.SellBrush, ladderRenderer.MainFont, instrument, ladderRenderer.BuyVolumeColor, ladderRenderer.SellVolumeColor);
+                cumulativeVolumeRenderer.Draw(gr, profileRect, dataCopy.ToArray(), maxBidVolume, maxAskVolume, marketDepthRenderer.BuyBrush, marketDepthRenderer.SellBrush, marketDepthRenderer.TextFont, instrument, marketDepthRenderer.MaxVolumeBidBackgroundColor, marketDepthRenderer.MaxVolumeAskBackgroundColor);
 
             if (showSidePanel)
             {
-                priceMarkers[0].Draw(gr, sidePanelRect, priceScale.LineHeight, ladderRect.Height);
-                priceMarkers[1].Draw(gr, sidePanelRect, priceScale.LineHeight, ladderRect.Height);
-                priceMarkers[2].Draw(gr, sidePanelRect, priceScale.LineHeight, ladderRect.Height);
+                overlays[0].Draw(gr, sidePanelRect, priceScale.RowHeight, ladderRect.Height);
+                overlays[1].Draw(gr, sidePanelRect, priceScale.RowHeight, ladderRect.Height);
+                overlays[2].Draw(gr, sidePanelRect, priceScale.RowHeight, ladderRect.Height);
             }
 
             if (showSidePanel)
             {
-                indicatorBars[0].Draw(gr, indicatorRect0);
-                indicatorBars[1].Draw(gr, indicatorRect1);
-                indicatorBars[2].Draw(gr, indicatorRect2);
+                barsIndicators[0].DrawImpulseBars(gr, indicatorRect0);
+                barsIndicators[1].DrawImpulseBars(gr, indicatorRect1);
+                barsIndicators[2].DrawImpulseBars(gr, indicatorRect2);
             }
 
             if (showSidePanel)
-                tradesStrip.Draw(gr, sidePanelRect, recentTrades.ToArray(), ladderRect.Height);
+                quoteMode.DrawTicks(gr, sidePanelRect, recentTrades.ToArray(), ladderRect.Height);
 
             List<IPosition> positions = null;
             if (isBookerMode && account != null)
                 positions = ((com.TalnoNor.Trading.cache.DataCacheBusinessObject)account).FDataCache?.GetPositions().GetPositions(instrument, account) ?? new List<IPosition>();
-            ladderRenderer.Draw(gr, ladderRect, instrument, account, topPrice, bottomPrice, dataCopy.ToArray(), showPosition ? currentPosition : null, hoverInfo, ordersByPrice, isMouseOver, IsOrderingEnabled, ShowLots ? highlightedPrice : -1, draggedOrders, headerRect, positions);
+            marketDepthRenderer.DrawMarketDepth(gr, ladderRect, instrument, account, topPrice, bottomPrice, dataCopy.ToArray(), showPosition ? currentPosition : null, hoverInfo, ordersByPrice, isMouseOver, IsOrderingEnabled, ShowLots ? highlightedPrice : -1, draggedOrders, headerRect, positions);
 
-            historyRenderer.Draw(gr, sidePanelRect, historyItems.ToArray(), topPrice, bottomPrice, instrument, ladderRenderer.MainFont, ladderRenderer.BuyBrush, ladderRenderer.SellBrush, ladderRect.Height);
+            ScalperTradingPanel.Draw(gr, sidePanelRect, historyItems.ToArray(), topPrice, bottomPrice, instrument, marketDepthRenderer.TextFont, marketDepthRenderer.BuyBrush, marketDepthRenderer.SellBrush, ladderRect.Height);
 
             overlayPanel.Draw(gr);
 
             var overlayRect = overlayPanel.Bounds;
-            gr.DrawLine(separatorPen, overlayRect.X - 1, overlayRect.Y, overlayRect.X - 1, overlayRect.Y + overlayRect.Height);
+            gr.DrawLine(borderPen, overlayRect.X - 1, overlayRect.Y, overlayRect.X - 1, overlayRect.Y + overlayRect.Height);
 
             DrawLadderCells(gr);
 
@@ -687,13 +687,13 @@ namespace Scalper
             int y;
             double price;
             // Grid lines are drawn half a row below each row's top.
-            var stepToTickOffset = (int)Math.Round(priceScale.LineHeight / 2d);
+            var stepToTickOffset = (int)Math.Round(priceScale.RowHeight / 2d);
             for (int i = 0; i < rowCount; ++i)
             {
-                y = sidePanelRect.Y + ladderRect.Y + i * priceScale.LineHeight;
+                y = sidePanelRect.Y + ladderRect.Y + i * priceScale.RowHeight;
                 price = (double)instrument.CalculatePrice(priceScale.GetCenterPrice(), -i, true);
 
-                var ticksize = priceScale.GetTickSize(price, 0);
+                var ticksize = priceScale.GetPriceStep(price, 0);
                 var largeStepInTick = RowHeight * ticksize;
                 var bigStepInTicks = ColumnWidth * ticksize;
 

@@ -70,12 +70,12 @@ namespace Scalper
             // Shares step by 1, while other instruments step by the current instrument's lot size.
             // Note that the type is read from the session's selected instrument and not from
             // currentInstrument.
-            int step = Core2.AppContext.AppSession().GetSelectedInstrument().IsShares() ? 1 : this.currentInstrument.LotSize;
+            int step = Core2.AppContext.AppSession().GetSelectedInstrument().IsShares() ? 1 : this.tradedInstrument.LotSize;
             double bestbid = PriceFormatter.GetMinLot(this.Instrument, this.TradingAccount, this.SelectedProductType);
             double bestask = PriceFormatter.GetMaxLot(this.Instrument, this.TradingAccount, this.SelectedProductType);
-            decimal tickSize = PriceFormatter.GetQuantityStep(this.TradingAccount, this.Instrument, this.SelectedProductType);
+            decimal tickSize = PriceFormatter.GetLotStep(this.TradingAccount, this.Instrument, this.SelectedProductType);
 
-            ThemeManager.DrawShadowedText(this.quantities[0].GetDisplayText(step), this.cellFont, gr, bidPen, countPen, this.quantityRect1, RenderResources.DefaultFormat, ImageAlignment.Default);
+            ThemeManager.DrawShadowedText(this.workingQuantities[0].GetDisplayText(step), this.cellFont, gr, bidPen, countPen, this.quantityRect1, RenderResources.DefaultFormat, ImageAlignment.Default);
             // The caption is drawn inside a 3-pixel inset so it does not touch the border. The
             // inset is undone right after, so the rect stays unchanged for the error bubble and
             // the border.
@@ -83,30 +83,30 @@ namespace Scalper
             ThemeManager.DrawShadowedText(this.quantityCaption1, this.cellFont, gr, askPen, countPen, this.quantityRect1, RenderResources.PriceCellFormat, ImageAlignment.Default);
             quantityRect1.Inflate(3, 0);
 
-            string error = this.ValidateLots(bestbid, bestask, tickSize, this.quantities[0]);
+            string error = this.ValidateLots(bestbid, bestask, tickSize, this.workingQuantities[0]);
             if (!string.IsNullOrEmpty(error))
             {
                 this.DrawErrorBubble(error, gr, this.quantityRect1, hitInfo.Area == HitTestArea.Quantity1);
             }
 
-            ThemeManager.DrawShadowedText(this.quantities[1].GetDisplayText(step), this.cellFont, gr, bidPen, countPen, this.quantityRect2, RenderResources.DefaultFormat, ImageAlignment.Default);
+            ThemeManager.DrawShadowedText(this.workingQuantities[1].GetDisplayText(step), this.cellFont, gr, bidPen, countPen, this.quantityRect2, RenderResources.DefaultFormat, ImageAlignment.Default);
             quantityRect2.Inflate(-3, 0);
             ThemeManager.DrawShadowedText(this.quantityCaption2, this.cellFont, gr, askPen, countPen, this.quantityRect2, RenderResources.PriceCellFormat, ImageAlignment.Default);
             quantityRect2.Inflate(3, 0);
 
 
-            string error2 = this.ValidateLots(bestbid, bestask, tickSize, this.quantities[1]);
+            string error2 = this.ValidateLots(bestbid, bestask, tickSize, this.workingQuantities[1]);
             if (!string.IsNullOrEmpty(error2))
             {
                 this.DrawErrorBubble(error2, gr, this.quantityRect2, hitInfo.Area == HitTestArea.Quantity2);
             }
 
-            ThemeManager.DrawShadowedText(this.quantities[2].GetDisplayText(step), this.cellFont, gr, bidPen, countPen, this.quantityRect3, RenderResources.DefaultFormat, ImageAlignment.Default);
+            ThemeManager.DrawShadowedText(this.workingQuantities[2].GetDisplayText(step), this.cellFont, gr, bidPen, countPen, this.quantityRect3, RenderResources.DefaultFormat, ImageAlignment.Default);
             quantityRect3.Inflate(-3, 0);
             ThemeManager.DrawShadowedText(this.quantityCaption3, this.cellFont, gr, askPen, countPen, this.quantityRect3, RenderResources.PriceCellFormat, ImageAlignment.Default);
             quantityRect3.Inflate(3, 0);
 
-            string error3 = this.ValidateLots(bestbid, bestask, tickSize, this.quantities[2]);
+            string error3 = this.ValidateLots(bestbid, bestask, tickSize, this.workingQuantities[2]);
             if (!string.IsNullOrEmpty(error3))
             {
                 this.DrawErrorBubble(error3, gr, this.quantityRect3, hitInfo.Area == HitTestArea.Quantity3);
@@ -139,11 +139,11 @@ namespace Scalper
                     // In Ticks mode the tick offset field is used, and in any other mode the price
                     // offset. Both go through ConvertOffset into the mode's unit before they are
                     // formatted.
-                    ThemeManager.DrawShadowedText(PriceCalculator.FormatOffset(PriceCalculator.ConvertOffset(this.stopLossOffsetMode == OffsetModeView.Ticks ? this.stopLossOffsetTicks : this.stopLossOffset, this.Instrument, this.stopLossOffsetMode), this.Instrument, this.stopLossOffsetMode), this.cellFont, gr, bidPen, countPen, this.stopLossRect, RenderResources.DefaultFormat, ImageAlignment.Default);
+                    ThemeManager.DrawShadowedText(PriceCalculator.FormatOffset(PriceCalculator.ConvertOffset(this.StopLossMode == OffsetModeView.Ticks ? this.stopLossTicks : this.stopLossOffset, this.Instrument, this.StopLossMode), this.Instrument, this.StopLossMode), this.cellFont, gr, bidPen, countPen, this.stopLossRect, RenderResources.DefaultFormat, ImageAlignment.Default);
                 }
                 if (showTakeProfit)
                 {
-                    ThemeManager.DrawShadowedText(PriceCalculator.FormatOffset(PriceCalculator.ConvertOffset(this.takeProfitOffsetMode == OffsetModeView.Ticks ? this.takeProfitOffsetTicks : this.takeProfitOffset, this.Instrument, this.takeProfitOffsetMode), this.Instrument, this.takeProfitOffsetMode), this.cellFont, gr, bidPen, countPen, this.takeProfitRect, RenderResources.DefaultFormat, ImageAlignment.Default);
+                    ThemeManager.DrawShadowedText(PriceCalculator.FormatOffset(PriceCalculator.ConvertOffset(this.TakeProfitMode == OffsetModeView.Ticks ? this.takeProfitTicks : this.takeProfitOffset, this.Instrument, this.TakeProfitMode), this.Instrument, this.TakeProfitMode), this.cellFont, gr, bidPen, countPen, this.takeProfitRect, RenderResources.DefaultFormat, ImageAlignment.Default);
                 }
             }
 
@@ -245,13 +245,13 @@ namespace Scalper
             if (!sellRect.IsEmpty)
             {
                 sellRect.Offset(offset, 0);
-                AppHost.AppContext2.DrawRoundRectangle(gr, sellHintBrush, Pens.Black, sellRect, null, AdvancedStyle.AdvancedButtonGroupLocation.First, true, 7);
+                AppHost.AppContext2.DrawButtonRect(gr, sellHintBrush, Pens.Black, sellRect, null, AdvancedStyle.AdvancedButtonGroupLocation.First, true, 7);
                 gr.DrawString(sellText, hintFont, Brushes.White, sellRect, RenderResources.DefaultFormat);
             }
             if (!buyRect.IsEmpty)
             {
                 buyRect.Offset(offset, 0);
-                AppHost.AppContext2.DrawRoundRectangle(gr, buyHintBrush, Pens.Black, buyRect, null, AdvancedStyle.AdvancedButtonGroupLocation.First, true, 7);
+                AppHost.AppContext2.DrawButtonRect(gr, buyHintBrush, Pens.Black, buyRect, null, AdvancedStyle.AdvancedButtonGroupLocation.First, true, 7);
                 gr.DrawString(buyText, hintFont, Brushes.White, buyRect, RenderResources.DefaultFormat);
             }
         }
@@ -335,7 +335,7 @@ namespace Scalper
             {
                 return list;
             }
-            MarketDepth2 depth = DepthProvider.GetMarketDepth(this.currentInstrument, this.TradingAccount);
+            MarketDepth2 depth = DepthProvider.GetMarketDepth(this.tradedInstrument, this.TradingAccount);
             if (depth == null)
             {
                 return list;
@@ -359,7 +359,7 @@ namespace Scalper
             // pushed up one price step so it sits above the bid.
             if (this.bestBid == this.bestAsk)
             {
-                this.bestAsk = (double)this.currentInstrument.CalculatePrice(this.bestAsk, 1m, true);
+                this.bestAsk = (double)this.tradedInstrument.CalculatePrice(this.bestAsk, 1m, true);
             }
             double bidSum = 0.0;
             double askSum = 0.0;
@@ -385,19 +385,19 @@ namespace Scalper
             // In the absolute coloring modes, a configured MaxVolume (given in lots) replaces the
             // observed maximum as the scale for size bars. For example, 50 lots with a lot size of
             // 100 gives a scale of 5000.
-            if (this.ladderSettings.VolumeColoring == VolumeColoringMode.AbsoluteValue || this.ladderSettings.VolumeColoring == VolumeColoringMode.AbsoluteAndPercentageValue)
+            if (this.marketDepthRenderer.VolumeColoring == VolumeColoringMode.AbsoluteValue || this.marketDepthRenderer.VolumeColoring == VolumeColoringMode.AbsoluteAndPercentageValue)
             {
-                if (this.ladderSettings.MaxVolume != 0.0)
+                if (this.marketDepthRenderer.MaxVolume != 0.0)
                 {
-                    maxSize = this.ladderSettings.MaxVolume * (double)this.currentInstrument.LotSize;
+                    maxSize = this.marketDepthRenderer.MaxVolume * (double)this.tradedInstrument.LotSize;
                 }
             }
             List<LadderItem> result = new List<LadderItem>();
             // Cumulative ratios share one scale for both sides, so bid and ask depth bars stay
             // comparable. If nothing is in range this is 0, and the ratios become NaN or infinity.
             double maxSumInRange = Math.Max(sumBidinRange, sumAskinRange);
-            double bid = this.currentInstrument.Level1.getBid(this.currentAccount);
-            double ask = this.currentInstrument.Level1.getAsk(this.currentAccount);
+            double bid = this.tradedInstrument.Level1.getBid(this.currentAccount);
+            double ask = this.tradedInstrument.Level1.getAsk(this.currentAccount);
             int index = 0;
             int count = askItems.Count;
             // Cumulative sizes start from the volume that lies between the ladder edge and the
@@ -435,8 +435,8 @@ namespace Scalper
                     cumulativeSize = askItem.CumulativeSize;
                     askItem.CumulativeRatio = askItem.CumulativeSize / maxSumInRange;
                     askItem.IsMaxSize = (askItem.Size >= maxSizeAsk);
-                    askItem.BackColor = Level2Panel.GetVolumeColor(this.ladderSettings.MinVolumeColor, this.ladderSettings.MaxVolumeColor, false, minSizeAsk, ((this.ladderSettings.VolumeColoring == VolumeColoringMode.AbsoluteAndPercentageValue) ? maxSize : maxSizeAsk) - minSizeAsk, askItem.Size);
-                    askItem.ForeColor = this.ladderSettings.AskForeColor;
+                    askItem.BackColor = Level2Panel.GetVolumeColor(this.marketDepthRenderer.MaxVolumeBidBackgroundColor, this.marketDepthRenderer.MaxVolumeAskBackgroundColor, false, minSizeAsk, ((this.marketDepthRenderer.VolumeColoring == VolumeColoringMode.AbsoluteAndPercentageValue) ? maxSize : maxSizeAsk) - minSizeAsk, askItem.Size);
+                    askItem.ForeColor = this.marketDepthRenderer.AskTextColor;
                 }
                 else
                 {
@@ -510,8 +510,8 @@ namespace Scalper
                     bidCumulativeSize = bidItem.CumulativeSize;
                     bidItem.CumulativeRatio = bidItem.CumulativeSize / maxSumInRange;
                     bidItem.IsMaxSize = (bidItem.Size >= maxSizeBid);
-                    bidItem.BackColor = Level2Panel.GetVolumeColor(this.ladderSettings.MinVolumeColor, this.ladderSettings.MaxVolumeColor, true, minSizeBid, ((this.ladderSettings.VolumeColoring == VolumeColoringMode.AbsoluteAndPercentageValue) ? maxSize : maxSizeBid) - minSizeBid, bidItem.Size);
-                    bidItem.ForeColor = this.ladderSettings.BidForeColor;
+                    bidItem.BackColor = Level2Panel.GetVolumeColor(this.marketDepthRenderer.MaxVolumeBidBackgroundColor, this.marketDepthRenderer.MaxVolumeAskBackgroundColor, true, minSizeBid, ((this.marketDepthRenderer.VolumeColoring == VolumeColoringMode.AbsoluteAndPercentageValue) ? maxSize : maxSizeBid) - minSizeBid, bidItem.Size);
+                    bidItem.ForeColor = this.marketDepthRenderer.BidTextColor;
                 }
                 else
                 {
@@ -630,7 +630,7 @@ namespace Scalper
                     else
                     {
                         sumInRange += size;
-                        string text = Level2QuoteItem.FormatVolume(size, this.ladderSettings.VolumeFormat, this.ladderSettings.ShowVolumeInLots, this.ladderSettings.VolumeDecimals, this.currentInstrument);
+                        string text = Level2QuoteItem.FormatVolume(size, this.marketDepthRenderer.SizeUnit, this.marketDepthRenderer.RoundSize, this.marketDepthRenderer.RoundSizeDigits, this.tradedInstrument);
                         list.Add(new LadderItem(price, size, text, 0.0, 0.0, bid));
                     }
                 }
@@ -653,7 +653,7 @@ namespace Scalper
                 }
                 this.DecayHighlights();
                 this.needsRebuild = false;
-                this.ladderView.NeedsRedraw = true;
+                this.chartHost.NeedsRedraw = true;
                 return;
             }
             this.DecayHighlights();

@@ -68,7 +68,7 @@ namespace Scalper
 
 			// When the account has FUNCTION_USERSADMIN, fromScreen is sent as null instead of an
 			// empty string.
-			if (AppContext.AppSession().AccountData.HasFunction("FUNCTION_USERSADMIN", null))
+			if (AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_USERSADMIN", null))
 				fromScreen = null;
 
 			OrderProcessor orderProcessor = ((OrderBase)position).GetDataCache().GetOrderProcessor();
@@ -182,7 +182,7 @@ namespace Scalper
 		{
 			base.OnMouseMove(e);
 
-			if (m_instrument == null)
+			if (tradedInstrument == null)
 				return;
 
 			// Any mouse move stops a running initial movement before the hit test.
@@ -228,8 +228,8 @@ namespace Scalper
 				if (m_movementSource == DragMode.Orders && Math.Abs(m_lastMovementInfo.Y - e.Y) >= 3)
 				{
 					List<PriceLevelInfo> info = GroupOrdersByPrice(
-								m_account,
-								m_instrument,
+								currentAccount,
+								tradedInstrument,
 								GetOrderPrice,
 								m_lastMovementInfo.Price, null, SelectedProductType);
 					m_movementSource = DragMode.None;
@@ -266,23 +266,23 @@ namespace Scalper
 					// The pixel offset is rounded to whole pips. For example, with a PipHeight of
 					// 4, a move of 10 pixels down gives round(2.5), which is 2 pips under banker's
 					// rounding.
-					int nrOfPipsFromSignal = (int)System.Math.Round(((double)((double)e.Y - m_lastMovementInfo.Y)) / m_pipsConverter.PipHeight);
+					int nrOfPipsFromSignal = (int)System.Math.Round(((double)((double)e.Y - m_lastMovementInfo.Y)) / priceScale.RowHeight);
 
-					double newEntryPrice = (double)m_instrument.CalculatePrice(m_entryStartDragPrice, nrOfPipsFromSignal, true);
-					double minEntryRate = m_pipsConverter.GetMinEntryPrice(m_entryStartDragPrice, nrOfPipsFromSignal > 0 ? PriceDirection.Down : PriceDirection.Up);
+					double newEntryPrice = (double)tradedInstrument.CalculatePrice(m_entryStartDragPrice, nrOfPipsFromSignal, true);
+					double minEntryRate = priceScale.GetPriceStep(m_entryStartDragPrice, nrOfPipsFromSignal > 0 ? PriceDirection.Down : PriceDirection.Up);
 					// The new entry price is never allowed to fall below the minimum for the drag
 					// direction.
 					if (newEntryPrice < minEntryRate) newEntryPrice = minEntryRate;
 
-					m_pipsConverter.SetEntryPrice(newEntryPrice);
+					priceScale.SetEntryPrice(newEntryPrice);
 				}
 			}
 
 			UpdateCursor();
 
-			if ((m_positionInfoControl != null) && (!m_panel.HitTestArrow(e.X, e.Y)))
+			if ((m_positionInfoControl != null) && (!infoOverlay.HitTestArrow(e.X, e.Y)))
 			{
-				PositionInfoControl.PositionInfoTypeEnum typeEnum = m_positionInfoControl.GetInfoType(e);
+				PositionInfoControl.PositionInfoTypeEnum typeEnum = m_positionInfoControl.HitTestItem(e);
 
 				if (typeEnum == PositionInfoControl.PositionInfoTypeEnum.None)
 				{
@@ -291,13 +291,13 @@ namespace Scalper
 				}
 				else
 				{
-					ToolTipManager.GetInstance().ShowToolTip(this, Localizer.GetString("PositionInfo." + typeEnum.ToString() + "ToolTip"), true, false);
+					ToolTipManager.GetInstance().SetToolTip(this, Localization2.Translate("PositionInfo." + typeEnum.ToString() + "ToolTip"), true, false);
 				}
 			}
 
-			((IInstrumentView)m_panel).MouseMove(e.X, e.Y);
+			((IInstrumentView)infoOverlay).MouseMove(e.X, e.Y);
 
-			m_repaintState.NeedsRepaint = true;
+			chartHost.NeedsRepaint = true;
 		}
 
 		private void UpdateCursor()
@@ -413,7 +413,7 @@ namespace Scalper
 					info.Area == HitTestArea.TPBarLeft)
 				{
 					bool result_succ = true;
-					double interval_price = m_pipsConverter.PriceFromY(info.Y,
+					double interval_price = priceScale.YToPrice(info.Y,
 						ladderRect.Y,
 						ladderRect.Height,
 						m_firstVisibleBar,
@@ -466,11 +466,11 @@ namespace Scalper
 		{
 			try
 			{
-				for (int i = 0; i < m_priceLevels.Count; i++)
+				for (int i = 0; i < ordersByPrice.Count; i++)
 				{
 					// This is an exact double comparison against the level prices. The empty catch
 					// makes any failure while reading the list count as no level.
-					if (m_priceLevels[i].Price == price)
+					if (ordersByPrice[i].Price == price)
 						return true;
 				}
 			}
@@ -508,8 +508,8 @@ namespace Scalper
 			else if (ladderRect.Contains(x, y))
 			{
 				int left = ladderRect.X;
-				int middle = ladderRect.Right - m_chartRenderer.OrderColumnWidth - m_chartRenderer.InfoColumnWidth;
-				int right = ladderRect.Right - m_chartRenderer.OrderColumnWidth;
+				int middle = ladderRect.Right - marketDepthRenderer.OrderColumnWidth - marketDepthRenderer.InfoColumnWidth;
+				int right = ladderRect.Right - marketDepthRenderer.OrderColumnWidth;
 
 				// The bounds are strict, so a point exactly on the left, middle or right boundary
 				// is not SL or TP. It falls to Line, or to no area if line orders are off.
@@ -525,7 +525,7 @@ namespace Scalper
 				{
 					info.Area = HitTestArea.Line;
 					// IsLimitPart is true for the left half of the order column.
-					info.IsLimitPart = right + m_chartRenderer.OrderColumnWidth / 2 >= x;
+					info.IsLimitPart = right + marketDepthRenderer.OrderColumnWidth / 2 >= x;
 				}
 			}
 			else if (m_buyArea.Contains(x, y))
@@ -554,7 +554,7 @@ namespace Scalper
 			}
 
 			// The price is computed for every point, even one outside the chart area.
-			info.Price = m_pipsConverter.PriceFromY(y, ladderRect.Y, ladderRect.Height, m_firstVisibleBar, m_lastVisibleBar);
+			info.Price = priceScale.YToPrice(y, ladderRect.Y, ladderRect.Height, m_firstVisibleBar, m_lastVisibleBar);
 			return info;
 		}
 
@@ -687,12 +687,12 @@ namespace Scalper
 		private static void AddSlTpOrders(Order mainOrder, Account account, List<Order> orders)
 		{
 			SlTpHolder slTpHolder = ((OrderBase)mainOrder).SlTpHolder;
-			if (!slTpHolder.IsStopLossEmpty())
+			if (!slTpHolder.IsSlEmpty())
 			{
 				Order sl = CreateSlTpOrder(mainOrder, account, true);
 				orders.Add(sl);
 			}
-			if (!slTpHolder.IsTakeProfitEmpty())
+			if (!slTpHolder.IsTpEmpty())
 			{
 				Order tp = CreateSlTpOrder(mainOrder, account, false);
 				orders.Add(tp);
@@ -713,11 +713,11 @@ namespace Scalper
 
 		private void HandleBaseOrderChanged(DataCache sender, OrderBase baseOrderPosition)
 		{
-			if (baseOrderPosition != null && InstrumentFormatter.AreSameInstrument(baseOrderPosition.Instrument, m_instrument))
+			if (baseOrderPosition != null && InstrumentFormatter.AreSameInstrument(baseOrderPosition.Instrument, tradedInstrument))
 			{
 				RemovePendingOrder(baseOrderPosition);
-				m_repaintState.NeedsRepaint = true;
-				m_chartRenderer.OrdersChanged = true;
+				chartHost.NeedsRepaint = true;
+				marketDepthRenderer.OrdersChanged = true;
 			}
 		}
 

@@ -34,7 +34,7 @@ namespace Scalper
         /// </summary>
         private void ParseOpenedOrderId(string obj)
         {
-            if (obj.Contains(Resources.Localizer.GetString("general.trading.openedSuccessfully")))
+            if (obj.Contains(Charting.Localization2.Translate("general.trading.openedSuccessfully")))
             {
                 var value = Regex.Match(obj, @"\d+")?.Value;
                 if (value != null)
@@ -50,9 +50,9 @@ namespace Scalper
         /// </summary>
         private void HandleOrderRemoved(DataCache sender, IPosition pos)
         {
-            if (pendingPositionIds.Contains(((BaseOrderPosition)pos).GetId()))
+            if (m_pendingOrderIds.Contains(((BaseOrderPosition)pos).GetId()))
             {
-                pendingPositionIds.Remove(((BaseOrderPosition)pos).GetId());
+                m_pendingOrderIds.Remove(((BaseOrderPosition)pos).GetId());
             }
         }
 
@@ -69,7 +69,7 @@ namespace Scalper
             // -1.0 is the "no first click" marker that OnMouseClick checks before it builds a
             // two-price order.
             firstClickPrice = -1.0;
-            renderState.NeedsRepaint = true;
+            chartHost.NeedsRepaint = true;
         }
 
         /// <summary>
@@ -148,7 +148,7 @@ namespace Scalper
                                 // Type 10076 with both a limit price and a stop price; PlaceOrder
                                 // treats it as a two-price order.
                                 int orderType = 10076;
-                                double quantity = CurrentModel.DefaultQuantity;
+                                double quantity = CurrentModel.Quantity;
                                 if (currentPosition != null && usePositionQuantity)
                                 {
                                     quantity = currentPosition.GetQuantity();
@@ -182,10 +182,10 @@ namespace Scalper
                                 }
                                 if (isStrategyMode)
                                 {
-                                    double slValue = (stopLossOffsetMode == OffsetModeView.Ticks) ? stopLossTicks : stopLossOffset;
-                                    OrderSide slType = (stopLossOffsetMode == OffsetModeView.Ticks) ? OrderSide.UsingTicks : OrderSide.Default;
-                                    double tpValue = (takeProfitOffsetMode == OffsetModeView.Ticks) ? takeProfitTicks : takeProfitOffset;
-                                    OrderSide tpType = (takeProfitOffsetMode == OffsetModeView.Ticks) ? OrderSide.UsingTicks : OrderSide.Default;
+                                    double slValue = (StopLossMode == OffsetModeView.Ticks) ? stopLossTicks : stopLossOffset;
+                                    OrderSide slType = (StopLossMode == OffsetModeView.Ticks) ? OrderSide.UsingTicks : OrderSide.Default;
+                                    double tpValue = (TakeProfitMode == OffsetModeView.Ticks) ? takeProfitTicks : takeProfitOffset;
+                                    OrderSide tpType = (TakeProfitMode == OffsetModeView.Ticks) ? OrderSide.UsingTicks : OrderSide.Default;
                                     orderBuilder.SetPlacedFrom(PlacedFrom.TRADINGSYSTEMLIST);
                                     orderBuilder.SetStrategyId(strategyPanel.StrategyId);
                                     orderBuilder.SetLeverage(Utils.GetLeverage(account, instrument));
@@ -256,7 +256,7 @@ namespace Scalper
                                     orderType = 10031;
                                     price = ((side == 10000) ? ask : bid);
                                 }
-                                double quantity = CurrentModel.DefaultQuantity;
+                                double quantity = CurrentModel.Quantity;
                                 if (currentPosition != null && usePositionQuantity)
                                 {
                                     quantity = currentPosition.GetQuantity();
@@ -267,10 +267,10 @@ namespace Scalper
                                 {
                                     return;
                                 }
-                                double slValue = (stopLossOffsetMode == OffsetModeView.Ticks) ? stopLossTicks : stopLossOffset;
-                                OrderSide slType = (stopLossOffsetMode == OffsetModeView.Ticks) ? OrderSide.UsingTicks : OrderSide.Default;
-                                double tpValue = (takeProfitOffsetMode == OffsetModeView.Ticks) ? takeProfitTicks : takeProfitOffset;
-                                OrderSide tpType = (takeProfitOffsetMode == OffsetModeView.Ticks) ? OrderSide.UsingTicks : OrderSide.Default;
+                                double slValue = (StopLossMode == OffsetModeView.Ticks) ? stopLossTicks : stopLossOffset;
+                                OrderSide slType = (StopLossMode == OffsetModeView.Ticks) ? OrderSide.UsingTicks : OrderSide.Default;
+                                double tpValue = (TakeProfitMode == OffsetModeView.Ticks) ? takeProfitTicks : takeProfitOffset;
+                                OrderSide tpType = (TakeProfitMode == OffsetModeView.Ticks) ? OrderSide.UsingTicks : OrderSide.Default;
                                 if (isStrategyMode)
                                 {
                                     if (!strategyPanel.ValidateInput(true, false, false, true))
@@ -304,7 +304,7 @@ namespace Scalper
                         {
                             return;
                         }
-                        List<Order> orders = GetOrdersForClick(levels[0], hit.IsLeftSide, PrimarySwitcher);
+                        List<Order> orders = GetOrdersForClick(levels[0], hit.IsLimitPart, PrimarySwitcher);
                         if (orders.Count > 0)
                         {
                             CancelOrders(orders);
@@ -389,7 +389,7 @@ namespace Scalper
                     {
                         orderEntryBase.GetExtension().StopTif = -1;
                         orderEntryBase.GetExtension().LimitTif = -1;
-                        orderEntryBase.GetExtension().StopOrderType = -1;
+                        orderEntryBase.GetExtension().OrderType = -1;
                         orderEntryBase.GetExtension().StopLimitOffset = -1.0;
                     }
                     if (expireTime != null)
@@ -427,7 +427,7 @@ namespace Scalper
                         }
                         if (UseStopLimitInsteadStop)
                         {
-                            orderEntryBase.GetExtension().StopOrderType = 10033;
+                            orderEntryBase.GetExtension().OrderType = 10033;
                             orderEntryBase.GetExtension().StopLimitOffset = StopLimitOffsetForOCO;
                         }
                         // A stopTif of -1 means the stop part uses the main order's time in force.
@@ -441,19 +441,19 @@ namespace Scalper
                         SlTpHolder value = new SlTpHolder();
                         if (Tp_Enabled)
                         {
-                            value.TakeProfitType = TP_Type;
-                            value.TakeProfitValue = Tp_Value;
+                            value.TpMode = TP_Type;
+                            value.TpValue = Tp_Value;
                         }
                         if (Sl_Enabled)
                         {
-                            value.StopLossType = (Sl_Trailing ? OrderSide.Trailing : SL_Type);
-                            value.StopLossValue = Sl_Value;
+                            value.SlMode = (Sl_Trailing ? OrderSide.Trailing : SL_Type);
+                            value.SlValue = Sl_Value;
                             // The stop-loss limit offset is used only for a non-trailing stop when
                             // stop-limit is enabled. Without a given value it falls back to the
                             // global StopLimitOffset.
                             if (!Sl_Trailing && Utils.UseStopLimit())
                             {
-                                value.StopLossLimitValue = (SLL_Value ?? Utils.StopLimitOffset);
+                                value.SlLimitValue = (SLL_Value ?? Utils.StopLimitOffset);
                             }
                         }
                         orderEntryBase.SetSlTp(value);
@@ -516,7 +516,7 @@ namespace Scalper
                     // may carry an empty list.
                     if (ordersToCancel.Count > 0)
                     {
-                        ThreadPool2.QueueWorkItem(new WaitCallback(CancelOrdersCallback), list);
+                        ThreadPool2.QueueUserWorkItem(new WaitCallback(CancelOrdersCallback), list);
                     }
                     if (ordersToModify.Count > 0)
                     {
@@ -552,7 +552,7 @@ namespace Scalper
             if (parameter == null || parameter.Message == null || parameter.Message.Contains("error"))
             {
                 modifyingOrders.Clear();
-                renderState.NeedsRepaint = true;
+                chartHost.NeedsRepaint = true;
             }
         }
 
@@ -612,11 +612,11 @@ namespace Scalper
         {
             get
             {
-                if (activeModelIndex >= 0 && activeModelIndex < models.Length)
+                if (activeModelIndex >= 0 && activeModelIndex < workingQuantities.Length)
                 {
-                    return models[activeModelIndex];
+                    return workingQuantities[activeModelIndex];
                 }
-                return models[0];
+                return workingQuantities[0];
             }
         }
 
@@ -627,7 +627,7 @@ namespace Scalper
         public void SetActivePreset(int index)
         {
             activeModelIndex = index;
-            renderState.NeedsRepaint = true;
+            chartHost.NeedsRepaint = true;
         }
 
         /// <summary>
@@ -708,7 +708,7 @@ namespace Scalper
                 }
                 // In limited mode the account must support type 10031, otherwise type 10030. The
                 // check uses the default product type, not the one selected in the panel.
-                int securityCode = (settings.ScalperTradingModelType == ScalperTradingModelType.Limit) ? 10031 : 10030;
+                int securityCode = (scalpMode_1.ScalperTradingModelType == ScalperTradingModelType.Limit) ? 10031 : 10030;
                 return AccountFilterEvaluator.Evaluate(new AccountFilter(new List<Account>
             {
                 account

@@ -94,7 +94,7 @@ namespace Scalper
             // Outside the limit, an order is still allowed if it shrinks the position. Example:
             // with a limit of 5 and a position of 8 on side 10000, selling 2 gives a total of 6.
             // That exceeds 5, but 8 > 6, so it passes. Buying 2 instead gives 10 and is refused.
-            if (Math.Abs(total) > positionLimit)
+            if (Math.Abs(total) > ClosePositionVolume)
             {
                 if (position != null && Math.Abs(((TradeItem)position).GetAmount()) > Math.Abs(total))
                 {
@@ -115,7 +115,7 @@ namespace Scalper
         {
             if (!canPlaceOrders || useTicketRules) return;
 
-            if (cancelAfterClose)
+            if (CancewelroTofterClosing)
             {
                 Utils.Log("Cancel all orders",
                     "Scalper: Cancel all orders after close position",
@@ -131,7 +131,7 @@ namespace Scalper
         {
             if (!canPlaceOrders || useTicketRules) return;
 
-            if (cancelBeforeOpen)
+            if (CancelOrderBeforeOpening)
             {
                 Utils.Log("Cancel all orders",
                     "Scalper: Cancel all orders before open position",
@@ -186,7 +186,7 @@ namespace Scalper
                 {
                     return 0;
                 }
-                MarketDepth2 depth = DepthProvider.GetDepth(Instrument, TradingAccount);
+                MarketDepth2 depth = DepthProvider.GetMarketDepth(Instrument, TradingAccount);
                 if (depth == null)
                 {
                     return 0;
@@ -383,7 +383,7 @@ namespace Scalper
                 double price = 0;
                 // The reversing order always takes the side opposite to the position.
                 int bidask = ((TradeItem)currentPosition).GetSide() == 10000 ? 10001 : 10000;
-                double amount = CurrentModel.ReverseQuantity;
+                double amount = CurrentModel.Quantity;
 
                 // The configured reverse quantity is capped at the position amount. Example: a
                 // reverse quantity of 10 against a position of 4 sends 4.
@@ -611,7 +611,7 @@ namespace Scalper
             {
                 // In the OffsetOnBQML mode the step count comes from the tradeable quote levels
                 // around the order price. Otherwise the fixed awayOffset is used.
-                double number = offsetMode == OffsetModeView.OffsetOnBQML ? PriceCalculator.GetQuoteTrueNthTradeable(((TradeItem)order).GetSide() == 10000, true, ((TradeItem)order).GetPrice(), awayLevelCount, ((TradeItem)order).GetPriceType()) : awayOffset;
+                double number = offsetMode == OffsetModeView.OffsetOnBQML ? PriceCalculator.GetQuoteTrueNthTradeable(((TradeItem)order).GetSide() == 10000, true, ((TradeItem)order).GetPrice(), awayLevelCount, ((TradeItem)order).GetOrderType()) : awayOffset;
                 // Moving away steps a side-10000 order down and any other side up. The count is
                 // truncated to an int. Example: an offset of 2.7 becomes 2 steps.
                 double price = (double)((TradeItem)order).Instrument.CalculatePrice(((TradeItem)order).GetPrice(), (int)((((TradeItem)order).GetSide() == 10000 ? -1 : 1) * number), true);
@@ -634,7 +634,7 @@ namespace Scalper
             IPosition order = FindOrder;
             if (order != null)
             {
-                double number = offsetMode == OffsetModeView.OffsetOnBQML ? PriceCalculator.GetQuoteTrueNthTradeable(((TradeItem)order).GetSide() == 10000, false, ((TradeItem)order).GetPrice(), closerLevelCount, ((TradeItem)order).GetPriceType()) : closerOffset;
+                double number = offsetMode == OffsetModeView.OffsetOnBQML ? PriceCalculator.GetQuoteTrueNthTradeable(((TradeItem)order).GetSide() == 10000, false, ((TradeItem)order).GetPrice(), closerLevelCount, ((TradeItem)order).GetOrderType()) : closerOffset;
                 // Moving closer uses the opposite sign from MoveOrderAway. Here side 10000 steps
                 // up.
                 double price = (double)((TradeItem)order).Instrument.CalculatePrice(((TradeItem)order).GetPrice(), (int)((((TradeItem)order).GetSide() == 10000 ? 1 : -1) * number), true);

@@ -42,11 +42,11 @@ namespace Scalper
 
 			// The placement source is stamped before the lot is adjusted and the order is sent, so
 			// the order carries the scalper or chart origin.
-			lastOrderInstrument.SetOrderPlacedFrom(isFutureScalper ? PlacedFrom.SCALPER : PlacedFrom.CHART_OE);
+			lastOrderInstrument.SetPlacedFrom(isFutureScalper ? PlacedFrom.SCALPER : PlacedFrom.CHART_OE);
 
 			lastOrderInstrument.ModifyEntryOrderLot(Utils.GetProperAmount(account, instrument));
 
-			PlaceOrder(lastOrderInstrument, instrument, account, 10030, orderPrice, 10000, quantity, Utils.GetDefaultTif(10030, instrument), SelectedProductType
+			PlaceOrder(lastOrderInstrument, instrument, account, 10030, m_lastVisibleBar, 10000, quantity, Utils.GetDefaultTif(10030, instrument), SelectedProductType
 				, 0d, false, false, 0d, OrderSide.Ticks, default(double?), false, 0d, OrderSide.Ticks, default(DateTime?), false, 0d, 0, true);
 		}
 
@@ -169,7 +169,7 @@ namespace Scalper
 		/// </summary>
 		private Control CreateOrderPanel()
 		{
-			tradeDetailsUc = new NewStyleOrderEntryPanel2(Core2.AppContext.AppSession().AccountData, Core2.AppContext.AppSession().UseRouting());
+			tradeDetailsUc = new NewStyleOrderEntryPanel2(Core2.AppContext.AppSession().AccountData, Core2.AppContext.AppSession().GetSettings());
 			tradeDetailsUc.Populate();
 			tradeDetailsUc.Dock = DockStyle.Fill;
 			var cotainedTradeDetailsControl = new OrderPanelHost
@@ -191,8 +191,8 @@ namespace Scalper
 		{
 			if (!isFutureScalper)
 			{
-				tradeDetailsUc.Duration = Utils.OrderDurationIndexToOrderDuration(OrderType, instrument);
-				tradeDetailsUc.ExpireTime = Utils.GetUiTimeOfDurationType(OrderType, Utils.ExpireOrderTime, Utils.SetOrderExpiryTime, Utils.ChangeOrderExpiryTime, instrument);
+				tradeDetailsUc.Duration = Utils.GetDefaultTif(OrderType, instrument);
+				tradeDetailsUc.ExpireTime = Utils.GetExpireTime(OrderType, Utils.ExpireOrderTime, Utils.SetOrderExpiryTime, Utils.ChangeOrderExpiryTime, instrument);
 			}
 		}
 
@@ -288,8 +288,8 @@ namespace Scalper
 		private string ValidateLots(double minLot, double maxLot, decimal lotStep, ScalperModel scalperWorkingSet)
 		{
 			// With quantities 2, 1 and 3, lowestLot is 1 and highestLot is 3.
-			double lowestLot = Math.Min(scalperWorkingSet.TpQuantity, Math.Min(scalperWorkingSet.Quantity, scalperWorkingSet.SlQuantity));
-			double highestLot = Math.Max(scalperWorkingSet.TpQuantity, Math.Max(scalperWorkingSet.Quantity, scalperWorkingSet.SlQuantity));
+			double lowestLot = Math.Min(scalperWorkingSet.Quantity, Math.Min(scalperWorkingSet.Quantity, scalperWorkingSet.Quantity));
+			double highestLot = Math.Max(scalperWorkingSet.Quantity, Math.Max(scalperWorkingSet.Quantity, scalperWorkingSet.Quantity));
 
 			if (minLot > 0 && minLot > lowestLot)
 			{
@@ -302,8 +302,8 @@ namespace Scalper
 			}
 
 			if (!PriceFormatter.IsMultipleOf((decimal)scalperWorkingSet.Quantity, lotStep)
-				|| !PriceFormatter.IsMultipleOf((decimal)scalperWorkingSet.SlQuantity, lotStep)
-				|| !PriceFormatter.IsMultipleOf((decimal)scalperWorkingSet.TpQuantity, lotStep))
+				|| !PriceFormatter.IsMultipleOf((decimal)scalperWorkingSet.Quantity, lotStep)
+				|| !PriceFormatter.IsMultipleOf((decimal)scalperWorkingSet.Quantity, lotStep))
 			{
 				return string.Format("{0} = {1}", PriceFormatter.WrongAmountMultiplicity, lotStep);
 			}

@@ -38,11 +38,6 @@ namespace Scalper
 		// The entry order types whose position the ladder lets the user protect with a stop-loss or take-profit
 		// (limit 10030, market 10031, stop-limit 10033 and 10077: the types the ladder itself places).
 		private readonly HashSet<int> allowedOrderTypes = new HashSet<int> { 10030, 10031, 10033, 10077 };
-
-		// The paint piece (.4) draws the cumulative volume bars the constructor creates as volumeProfile, and the
-		// time & sales column over the trades the quote piece keeps as historyRenderer / historyItems.
-		private VolumeBarPainter volumeProfile => volumeBarPainter;
-		private TimeSalesRenderer historyRenderer => timeSalesRenderer;
 		private List<Quote3Record> historyItems => tradeHistory;
 
 		// The instrument switch asks the ladder to be rebuilt (priceLadder.NeedsRebuild = needsRebuild, which the
@@ -51,22 +46,11 @@ namespace Scalper
 		private ScalperControl scalperLevelSettings => this;
 		private bool NeedsRebuild { get { return needsRebuild; } set { needsRebuild = value; } }
 		private bool Stopped { get { return scalperStopped; } set { scalperStopped = value; } }
-
-		// The trading model of opening orders, which HasAllowedAccount reads as the settings (limit model:
-		// the account must allow limit orders, else market orders).
-		private com.TalnoNor.Trading.util.ScalperTradingModel settings => openPositionModel;
-
-		// The mouse piece (.6) converts pixels to prices with the ladder's price scale, over the row range
-		// the scale lays out around the bid and ask (its m_firstVisibleBar / m_lastVisibleBar).
-		private ScalperScale.PriceScale m_pipsConverter => scaleSettings;
 		private double m_firstVisibleBar => bid;
 		private double m_lastVisibleBar => ask;
 		// The position whose SL/TP line is moved in the advanced mode: none in this layout (the cursor check
 		// that reads it is skipped while it is null).
 		private OrderTypes.PositionBase m_advancedMovementInfo;
-
-		// The side panel's one-click buy (.9 PlaceOrder) is a market order at the price a buyer pays.
-		private double orderPrice => ask;
 		// The close column of the side panel's order grid (BuildPanel makes it read-only, right-aligned).
 		private readonly LadderColumn TmpCloseColumn = new LadderColumn();
 		// The expiry the side panel's order request carries (RefreshFromOrder keeps it while the expiry label shows).

@@ -30,13 +30,6 @@ namespace Scalper
 			set { autoCenter = value; }
 		}
 
-		/// <summary>The settings' "property.Autocenter" (the same switch as AutoCenter).</summary>
-		public bool AutocenterState
-		{
-			get { return autoCenter; }
-			set { autoCenter = value; }
-		}
-
 		public bool ShowOrdersLine
 		{
 			get { return m_showOrderLine; }

@@ -17,11 +17,7 @@ namespace Scalper
 		// The pieces read the traded instrument and account under these names too (Instrument and
 		// TradingAccount set them).
 		private TradeInstrument tradedInstrument => instrument;
-		private TradeInstrument currentInstrument => instrument;
-		private TradeInstrument m_instrument => instrument;
-		private TradeInstrument currentSymbol => instrument;
 		private com.TalnoNor.Trading.cache.Account currentAccount => account;
-		private com.TalnoNor.Trading.cache.Account m_account => account;
 		private OrderTypes.Position2 currentPosition;
 		private com.TalnoNor.Trading.controls.element.Scalper.ScalperProductType productType;
 
@@ -44,8 +40,6 @@ namespace Scalper
 		private double totalBidVolume;
 		private double totalAskVolume;
 		private double limitPosition;
-		// The position limit the order check reads is the stored "property.LimitPosition".
-		private double positionLimit => limitPosition;
 		private double highlightedPrice; // the hovered price the ladder highlights, -1 when none
 		private Queue<double> centerQueue = new Queue<double>();
 
@@ -80,10 +74,6 @@ namespace Scalper
 		private com.TalnoNor.Trading.util.ScalperTradingModel scalpMode_2 { get => closePositionModel; set => closePositionModel = value; }
 		private com.TalnoNor.Trading.util.ScalperTradingModel scalpMode_alt1 { get => increasePositionModel; set => increasePositionModel = value; }
 		private com.TalnoNor.Trading.util.ScalperTradingModel scalpMode_alt2 { get => decreasePositionModel; set => decreasePositionModel = value; }
-		private com.TalnoNor.Trading.util.ScalperTradingModel tradingModel1 => openPositionModel;
-		private com.TalnoNor.Trading.util.ScalperTradingModel tradingModel2 => closePositionModel;
-		private com.TalnoNor.Trading.util.ScalperTradingModel tradingModel3 => increasePositionModel;
-		private com.TalnoNor.Trading.util.ScalperTradingModel tradingModel4 => decreasePositionModel;
 		private com.TalnoNor.Trading.util.ScalperTradingModel buyTradingModel;
 		private com.TalnoNor.Trading.util.ScalperTradingModel sellTradingModel;
 		private com.TalnoNor.Trading.util.ScalperTradingModel closeTradingModel;
@@ -96,8 +86,6 @@ namespace Scalper
 		// The quantity presets (the constructor makes three); the order pieces call them models, the
 		// preset cells quantities.
 		private ScalperModel[] quantityModels;
-		private ScalperModel[] models => quantityModels;
-		private ScalperModel[] quantities => quantityModels;
 		// The same presets as the settings list stores them (working quantity and its steps).
 		private ScalperModel[] workingQuantities => quantityModels;
 		private int activeModelIndex;
@@ -123,16 +111,8 @@ namespace Scalper
 		private bool showPositionLine;
 		private bool showLots;
 		private bool showOrderEntry;
-		// The embedded order entry (the .9 piece creates it as tradeDetailsUc); the settings pieces reach it
-		// as orderEntryPanel (reading its buttons' switches) and pmMenuArm (setting them from "OE_*").
-		private OrderEntry.NewStyleOrderEntryPanel2 orderEntryPanel => tradeDetailsUc;
-		private OrderEntry.NewStyleOrderEntryPanel2 pmMenuArm => tradeDetailsUc;
 		// The ladder piece (.4) refreshes, resets and fills it, and unwires its order events, as orderSettingsPanel.
 		private OrderEntry.NewStyleOrderEntryPanel2 orderSettingsPanel { get => tradeDetailsUc; set => tradeDetailsUc = value; }
-		// The settings pieces list its settings in the scalper's "Trading" group (orderSettings, Designer) and hand it the
-		// scalper's settings back (PreferencesLinkToObject.callBack, .2).
-		private OrderEntry.NewStyleOrderEntryPanel2 orderSettings => tradeDetailsUc;
-		private OrderEntry.NewStyleOrderEntryPanel2 PreferencesLinkToObject => tradeDetailsUc;
 		private bool showVolumes;
 		private bool showImpulse;
 		private bool showBuyLines;
@@ -169,11 +149,6 @@ namespace Scalper
 		private bool takeProfitAvailable;
 		private bool cancewelroTofterClosePos;
 		private bool cancelOrdersBeforeOpenPos;
-		// The order pieces read the two stored switches ("property.CancewelroTofterClosePos",
-		// "property.CancelOrdersBeforeOpenPos") under these names.
-		private bool cancelOrdersOnClose => cancewelroTofterClosePos;
-		private bool cancelAfterClose => cancewelroTofterClosePos;
-		private bool cancelBeforeOpen => cancelOrdersBeforeOpenPos;
 		private bool scalperStopped;
 		private OrderTypes.PositionBase selectedTrade;
 		private bool selectedTradeActive;
@@ -255,45 +230,24 @@ namespace Scalper
 		// The ladder's price scale, shared with the renderers; the layout and painting pieces call it priceScale.
 		private ScalperScale.PriceScale scaleSettings;
 		private ScalperScale.PriceScale priceScale => scaleSettings;
-		// The settings pieces reach the scale's row height and spread switch as the DOM view's settings.
-		private ScalperScale.PriceScale marketDepthView => scaleSettings;
-		private ScalperScale.PriceScale collapseSpread => scaleSettings;
 		private int centerLevel;
-		// The paint piece's (ladderRenderer) and the settings pieces' names of the market-depth renderer, and
-		// of the cumulative-volume bars.
-		private ScalperRenderer ladderRenderer => scalperRenderer;
 		private ScalperRenderer marketDepthRenderer => scalperRenderer;
-		private ScalperRenderer depthChart => scalperRenderer;
-		private ScalperRenderer ladderSettings => scalperRenderer;
-		// The order-event piece (.6) marks the renderer's order brushes stale through this name.
-		private ScalperRenderer m_chartRenderer => scalperRenderer;
 		private VolumeBarPainter cumulativeVolumeRenderer => volumeBarPainter;
 		// The panel's "show cumulative" menu item reads and toggles the cumulative-volume bars as Cumulative.Enabled.
 		public VolumeBarPainter Cumulative => volumeBarPainter;
-		private VolumeBarPainter volumeIndicator => volumeBarPainter;
 		private TickRenderer quoteMode => tickRenderer;
-		private TimeSalesRenderer timeSalesSettings => timeSalesRenderer;
 		private TimeSalesRenderer ScalperTradingPanel => timeSalesRenderer;
 		// The settings pieces name the indicator arrays the constructor creates so.
 		private ScalperOverlayIndicator[] overlays => overlayIndicators;
 		private ImpulseIndicator[] barsIndicators => impulseIndicators;
-		private ImpulseIndicator[] indicatorBars => impulseIndicators;
-		// The paint piece (.4) draws the three DOM overlay indicators as priceMarkers, and the tick strip (the bid/ask
-		// lines of the quotes the quote piece (.5) keeps in quoteHistory) as tradesStrip over recentTrades.
-		private ScalperOverlayIndicator[] priceMarkers => overlayIndicators;
-		private TickRenderer tradesStrip => tickRenderer;
 		private System.Collections.Generic.List<QuoteSnapshot> recentTrades => quoteHistory;
 		// The orders of the instrument grouped by price: the constructor piece (.3) creates the list, the paint piece (.4)
 		// refills it as ordersByPrice, the mouse piece (.6) looks a price up in it as m_priceLevels.
 		private List<PriceLevelInfo> priceLevels;
 		private List<PriceLevelInfo> ordersByPrice { get => priceLevels; set => priceLevels = value; }
-		private List<PriceLevelInfo> m_priceLevels => priceLevels;
 		// The paint host the constructor piece creates (panelHost); the layout and paint pieces read it as
 		// chartHost and renderState, the mouse piece as m_repaintState, the ladder builder (.5) as ladderView.
 		private Core2.ChartPanelHost chartHost => panelHost;
-		private Core2.ChartPanelHost ladderView => panelHost;
-		private Core2.ChartPanelHost renderState => panelHost;
-		private Core2.ChartPanelHost m_repaintState => panelHost;
 
 		// Colours, brushes, pens, fonts
 		private Color bidColor;
@@ -328,7 +282,6 @@ namespace Scalper
 		private Brush bubbleTitleBrush;
 		private Brush bubbleTextBrush;
 		private Pen borderPen => infoGridPen;
-		private Pen separatorPen => infoGridPen;
 		private Pen majorGridPen;
 		private Pen minorGridPen;
 		private Font cellFont => regularFont;
@@ -358,21 +311,13 @@ namespace Scalper
 		private Cursor m_movementLineCursor;
 		private Cursor m_movementSplitCursor;
 		private Cursor m_movingLimitOrderCursor;
-
-		// The same values as the pieces that set them name them (RefreshFromOrder: sl*/tp*, callBack:
-		// weakGridVisible/strongGridVisible, the constructor: autoCenter, Localize: the *Text captions).
-		private com.TalnoNor.Trading.util.OffsetModeView stopLossOffsetMode => slOffsetMode;
-		private com.TalnoNor.Trading.util.OffsetModeView takeProfitOffsetMode => tpOffsetMode;
 		private double stopLossOffset => slPointsOffset;
 		private double takeProfitOffset => tpPointsOffset;
-		private double stopLossOffsetTicks => slTicksOffset;
 		private double stopLossTicks { get => slTicksOffset; set => slTicksOffset = value; }
-		private double takeProfitOffsetTicks => tpTicksOffset;
 		private double takeProfitTicks { get => tpTicksOffset; set => tpTicksOffset = value; }
 		private bool stopLossTrailing => slTrailing;
 		private bool weakGridEnabled => weakGridVisible;
 		private bool strongGridEnabled => strongGridVisible;
-		private bool autocenterEnabled => autoCenter;
 		private string quantityCaption1 => quantity1Text;
 		private string quantityCaption2 => quantity2Text;
 		private string quantityCaption3 => quantity3Text;
@@ -423,13 +368,8 @@ namespace Scalper
 		private List<DraggingOrder> pendingModifications => modifyingOrders;
 		private List<LadderItem> ladderItems;
 		private HashSet<string> openedOrderIds = new HashSet<string>();
-		// The ids of the orders the scalper opened and waits on are only added under openedOrderIds (from the
-		// "opened successfully" messages); the order-event pieces drop them on removal (.7) and move them to the
-		// placed ids once the server id is known (.6) under these names.
-		private HashSet<string> pendingPositionIds => openedOrderIds;
 		// The mouse piece (.6) names the position strip and the data-source box so.
 		private PositionInfo.PositionInfoPanel m_positionInfoControl => positionInfoPanel;
-		private Charting.InfoPresenter m_panel => infoPresenter;
 		private HashSet<string> m_pendingOrderIds => openedOrderIds;
 		private HashSet<string> m_placedOrderIds = new HashSet<string>();
 	}

@@ -248,7 +248,7 @@ namespace Scalper
 				// Read again on every instrument change, so a flag altered during the session
 				// takes effect at the next switch.
 				copyLevel2Items = Core2.AppContext.AppSession().AccountData.
-					GetFunctionFlag("FUNCTION_NEED_COPY_LEVEL2ITEMS_IN_SCALPER", null);
+					IsFunctionAllowed("FUNCTION_NEED_COPY_LEVEL2ITEMS_IN_SCALPER", null);
 				StartCooldown();
 				UnsubscribeQuotes();
 				instrument = value;
@@ -268,9 +268,9 @@ namespace Scalper
 				{
 					detailsPanel.SetInstrument(instrument);
 				}
-				volumeProfile.SetInstrument(instrument);
+				cumulativeVolumeRenderer.SetInstrument(instrument);
 				priceLadder.NeedsRebuild = true;
-				renderState.NeedsRedraw = true;
+				chartHost.NeedsRedraw = true;
 			}
 		}
 		/// <summary>
@@ -339,7 +339,7 @@ namespace Scalper
 					detailsPanel.SetAccount(account);
 				}
 				UpdatePrices(instrument);
-				renderState.NeedsRedraw = true;
+				chartHost.NeedsRedraw = true;
 			}
 		}
 		/// <summary>

@@ -142,7 +142,7 @@ namespace Scalper
 			GraphicsBuffer.RefreshCallback = new RefreshHandler(RefreshSafe);
 			// The buffer is registered so that it can be repainted through PaintCallback when it is
 			// marked dirty; Dispose unregisters it.
-			Core2.ChartHostRegistry.Register(GraphicsBuffer);
+			Core2.ChartPanelHost.Register(GraphicsBuffer);
 			this.ScalperParam = new Scalper2.ScalperLadder();
 			VisualTradingController = visualTradingController;
 			InitRenderers();
@@ -169,7 +169,7 @@ namespace Scalper
 			ScalperBackColor = Core2.AppContext2.Current2().ThemeColors.Colors.ScalperControlBackGroundColor;
 			ColumnsRenderer.ThemeChanged();
 			if (ScalperParam != null)
-				ScalperParam.TopOffset = ColumnsRenderer.Header.Height + 8;
+				ScalperParam.TopOffset = ColumnsRenderer.PriceFont.Height + 8;
 			foreach (ScalperRenderers.RendererBase renderer in Renderers)
 			{
 				// One failing renderer does not stop the others from taking the new theme.
@@ -344,7 +344,7 @@ namespace Scalper
 		{
 			// Dispose(bool) frees only the graphics buffer. The quote subscription and the timer
 			// handler are released in the public Dispose.
-			Core2.ChartHostRegistry.Unregister(GraphicsBuffer);
+			Core2.ChartPanelHost.Unregister(GraphicsBuffer);
 			GraphicsBuffer?.Dispose();
 			base.Dispose(disposing);
 		}
@@ -576,8 +576,8 @@ namespace Scalper
 				// The colour is stored as an ARGB int; callBack reads it back only when the value
 				// is still an int.
 				sp = new PropertyItem("property.Scalper.Control.BackColor", ScalperBackColor.ToArgb(), 2, "property.colors_param");
-				sp.Order = 8;
-				sp.GroupName = "#1#" + Resources.Localizer.GetString("property.SeparatorGroup.TableColors");
+				sp.PropertyOrder = 8;
+				sp.GroupName = "#1#" + Charting.Localization2.Translate("property.SeparatorGroup.TableColors");
 				r.Add(sp);
 				return r;
 			}
@@ -596,7 +596,7 @@ namespace Scalper
 				ScalperParam.callBack(properties);
 				// ColumnsRenderer.callBack runs first, so the offset uses the header height that
 				// was just applied.
-				ScalperParam.TopOffset = ColumnsRenderer.Header.Height + 8;
+				ScalperParam.TopOffset = ColumnsRenderer.PriceFont.Height + 8;
 			}
 
 			// Устанавливаем параметры в каждом рендерере

@@ -131,36 +131,36 @@ namespace Scalper
 						{
 							if (modifyToPrice != 0d)
 							{
-								if (!request.SlTp.IsSlEmpty())
+								if (!request.SlTpHolder.IsSlEmpty())
 								{
-									if (request.SlTp.IsSlPriceMode())
+									if (request.SlTpHolder.IsSlPriceMode())
 									{
 										// In price mode the activation price moves by the same
 										// amount as the stop-loss, so their gap stays the same.
-										double slShift = (double)((decimal)modifyToPrice - (decimal)request.SlTp.SlValue);
-										request.SlTp.SlValue = modifyToPrice;
-										if (!request.SlTp.IsActivationEmpty())
+										double slShift = (double)((decimal)modifyToPrice - (decimal)request.SlTpHolder.SlValue);
+										request.SlTpHolder.SlValue = modifyToPrice;
+										if (!request.SlTpHolder.IsActivationEmpty())
 										{
-											request.SlTp.ActivationPrice = (double)((decimal)request.SlTp.ActivationPrice + (decimal)slShift);
+											request.SlTpHolder.ActivationPrice = (double)((decimal)request.SlTpHolder.ActivationPrice + (decimal)slShift);
 										}
 									}
 									else
 									{
-										request.SlTp.SlValue = request.SlTp.SlMode == OrderSide.Points
+										request.SlTpHolder.SlValue = request.SlTpHolder.SlMode == OrderSide.Points
 											? PriceCalculator.PointsBetween(currentPrice, modifyToPrice)
 											: PriceCalculator.TicksBetween(currentPrice, modifyToPrice, current.GetInstrument());
 									}
 								}
 								else
 								{
-									request.SlTp.SlValue = modifyToPrice;
-									request.SlTp.SlMode = OrderSide.Price;
+									request.SlTpHolder.SlValue = modifyToPrice;
+									request.SlTpHolder.SlMode = OrderSide.Price;
 									// A new stop-loss gets an activation price only when auto
 									// activation is on.
 									if (Utils.IsAutoActivationEnabled())
 									{
-										double distance = PriceCalculator.GetDistance(current.GetInstrument(), currentPrice, request.SlTp.SlValue, request.SlTp.SlMode);
-										request.SlTp.ActivationPrice = PriceCalculator.GetActivationPrice(current.GetInstrument(), current.GetSide() == 10000, currentPrice, distance, (double)Utils.DefaultActivationOffset, OrderSide.Ticks);
+										double distance = PriceCalculator.CalculatePriceDistance(current.GetInstrument(), currentPrice, request.SlTpHolder.SlValue, request.SlTpHolder.SlMode);
+										request.SlTpHolder.ActivationPrice = PriceCalculator.GetActivationPrice(current.GetInstrument(), current.GetSide() == 10000, currentPrice, distance, (double)Utils.DefaultActivationOffset, OrderSide.Ticks);
 									}
 								}
 							}
@@ -168,36 +168,36 @@ namespace Scalper
 							{
 								// A price of zero clears the stop-loss and its activation by
 								// setting both to NaN.
-								request.SlTp.SlValue = double.NaN;
-								request.SlTp.ActivationPrice = double.NaN;
+								request.SlTpHolder.SlValue = double.NaN;
+								request.SlTpHolder.ActivationPrice = double.NaN;
 							}
 						}
 						else if (isTp)
 						{
 							if (modifyToPrice != 0d)
 							{
-								if (!request.SlTp.IsTpEmpty())
+								if (!request.SlTpHolder.IsTpEmpty())
 								{
-									if (request.SlTp.IsTpPriceMode())
+									if (request.SlTpHolder.IsTpPriceMode())
 									{
-										request.SlTp.TpValue = modifyToPrice;
+										request.SlTpHolder.TpValue = modifyToPrice;
 									}
 									else
 									{
-										request.SlTp.TpValue = request.SlTp.TpMode == OrderSide.Points
+										request.SlTpHolder.TpValue = request.SlTpHolder.TpMode == OrderSide.Points
 											? PriceCalculator.PointsBetween(currentPrice, modifyToPrice)
 											: PriceCalculator.TicksBetween(currentPrice, modifyToPrice, current.GetInstrument());
 									}
 								}
 								else
 								{
-									request.SlTp.TpValue = modifyToPrice;
-									request.SlTp.TpMode = OrderSide.Price;
+									request.SlTpHolder.TpValue = modifyToPrice;
+									request.SlTpHolder.TpMode = OrderSide.Price;
 								}
 							}
 							else
 							{
-								request.SlTp.TpValue = double.NaN;
+								request.SlTpHolder.TpValue = double.NaN;
 							}
 						}
 
@@ -280,17 +280,17 @@ namespace Scalper
 					}
 					else if (order.IsSLOrder)
 					{
-						decimal activationShift = (decimal)newPrice - (decimal)modifyRequest.SlTp.SlValue;
-						modifyRequest.SlTp.SlValue = newPrice;
+						decimal activationShift = (decimal)newPrice - (decimal)modifyRequest.SlTpHolder.SlValue;
+						modifyRequest.SlTpHolder.SlValue = newPrice;
 						modifyRequest.SetModifyTarget(ModifyTarget.StopLoss);
-						if (!modifyRequest.SlTp.IsActivationEmpty())
+						if (!modifyRequest.SlTpHolder.IsActivationEmpty())
 						{
-							modifyRequest.SlTp.ActivationPrice = (double)((decimal)modifyRequest.SlTp.ActivationPrice + activationShift);
+							modifyRequest.SlTpHolder.ActivationPrice = (double)((decimal)modifyRequest.SlTpHolder.ActivationPrice + activationShift);
 						}
 					}
 					else if (order.IsTPOrder)
 					{
-						modifyRequest.SlTp.TpValue = newPrice;
+						modifyRequest.SlTpHolder.TpValue = newPrice;
 						modifyRequest.SetModifyTarget(ModifyTarget.TakeProfit);
 					}
 

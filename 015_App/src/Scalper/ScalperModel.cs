@@ -13,40 +13,9 @@ namespace Scalper
         public double BuyQuantity { get; set; }
         public double SellQuantity { get; set; }
 
-        public double DefaultQuantity
-        {
-            get { return Quantity; }
-        }
-
         public double CloseQuantity
         {
             get { return Quantity; }
-        }
-
-        public double ReverseQuantity
-        {
-            get { return Quantity; }
-        }
-
-        public double SlQuantity
-        {
-            get { return Quantity; }
-        }
-
-        public double TpQuantity
-        {
-            get { return Quantity; }
-        }
-
-        /// <summary>
-        /// The preset as the settings list stores it ("property.WorkingQty"/"IncreaseQty"/"DecreaseQty" + index):
-        /// its quantity and the steps by which it is raised and lowered (one lot until set); callBack restores
-        /// them from whole lots (the lotQty names).
-        /// </summary>
-        public double WorkingQty
-        {
-            get { return Quantity; }
-            set { Quantity = value; }
         }
 
         public double IncreaseQty { get; set; } = 1.0;

@@ -11,17 +11,11 @@ namespace Scalper
     public partial class ScalperOverlayIndicator
     {
         public bool Visible { get { return drawEnabled; } set { drawEnabled = value; } }
-        public bool beeps { get { return drawEnabled; } set { drawEnabled = value; } }
         public TradingInstrument Symbol { get { return Instrument; } set { Instrument = value; } }
-        public int DataType { get { return PriceSource; } set { PriceSource = value; } }
-        public Color LineColor { get { return OverlayColor; } set { OverlayColor = value; } }
         public int LineStyle { get { return LineDash; } set { LineDash = value; } }
         public int Shift { get { return pointSpacing; } set { pointSpacing = value; } }
-        public int cursorShift { get { return pointSpacing; } set { pointSpacing = value; } }
         public bool PriceMarkerVisible { get { return showChangeLabel; } set { showChangeLabel = value; } }
-        public bool showPriceMarker { get { return showChangeLabel; } set { showChangeLabel = value; } }
         public int RightMarginPercent { get { return rightMarginPercent; } set { rightMarginPercent = value; } }
-        public int cursorShiftPercent { get { return rightMarginPercent; } set { rightMarginPercent = value; } }
         public Font TextFont { get { return labelFont; } set { labelFont = value; } }
     }
 }

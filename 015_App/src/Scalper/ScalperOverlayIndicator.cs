@@ -161,7 +161,7 @@ namespace Scalper
         {
             try
             {
-                scale.TickHeight = scalperScale_TickHeight;
+                scale.RowHeight = scalperScale_TickHeight;
 
                 if (!drawEnabled)
                     return;
@@ -201,7 +201,7 @@ namespace Scalper
                         while (currentPrice < (decimal)visibleRange)
                         {
                             pendingCenters.Enqueue((double)currentPrice);
-                            currentPrice += (decimal)scale.GetTickStep((double)currentPrice, PriceDirection.Up);
+                            currentPrice += (decimal)scale.GetPriceStep((double)currentPrice, PriceDirection.Up);
                         }
                     }
                     else
@@ -217,7 +217,7 @@ namespace Scalper
                             while (currentPrice1 >= (decimal)visibleRange)
                             {
                                 pendingCenters.Enqueue((double)currentPrice1);
-                                currentPrice1 -= (decimal)scale.GetTickStep((double)currentPrice1, PriceDirection.Down);
+                                currentPrice1 -= (decimal)scale.GetPriceStep((double)currentPrice1, PriceDirection.Down);
                             }
                         }
                     }
@@ -230,7 +230,7 @@ namespace Scalper
                 {
                     var h = 12;
                     var w = (int)Math.Round(gr.MeasureString(changeLabel, labelFont).Width, 0) + 5;
-                    var y = scale.PriceToY(pts[pts.Length - 1].Price, rect.Y, height, lastBid, lastAsk) + scale.TickHeight / 2;
+                    var y = scale.PriceToY(pts[pts.Length - 1].Price, rect.Y, height, lastBid, lastAsk) + scale.RowHeight / 2;
                     var tickSizeRect = new Rectangle(r - w, y - h / 2, w, h);
                     gr.FillRectangle(labelBackBrush, tickSizeRect);
                     gr.DrawString(changeLabel, labelFont, labelTextBrush, tickSizeRect, RenderResources.CenterFormat);
@@ -246,7 +246,7 @@ namespace Scalper
 
                     var p =
                         scale.PriceToY(pts[i].Price, rect.Y, height, lastBid, lastAsk) +
-                        scale.TickHeight / 2;
+                        scale.RowHeight / 2;
                     points.Add(new Point(r, p));
                     r -= pointSpacing;
                     if (r < rect.Left)

@@ -497,7 +497,7 @@ namespace Scalper
             {
                 textAlignment = value;
                 // Vertical centring is forced on the format regardless of the alignment chosen.
-                textFormat = Core2.ChartHostRegistry.__nbab18994a7f5f9a359ab4d21(value);
+                textFormat = Assets.NativeGdi.GetStringFormat(value);
                 textFormat.LineAlignment = StringAlignment.Center;
             }
         }
@@ -741,9 +741,9 @@ namespace Scalper
 
         public void UpdateHeaderTexts()
         {
-            priceHeader = Resources.Localizer.GetString("panel.Scalper.MD.Price");
-            sizeHeader = Resources.Localizer.GetString("panel.Scalper.MD.Size");
-            ordersHeader = Resources.Localizer.GetString("panel.Scalper.MD.Orders");
+            priceHeader = Charting.Localization2.Translate("panel.Scalper.MD.Price");
+            sizeHeader = Charting.Localization2.Translate("panel.Scalper.MD.Size");
+            ordersHeader = Charting.Localization2.Translate("panel.Scalper.MD.Orders");
         }
 
         public void SetColorScheme(
@@ -1060,15 +1060,15 @@ namespace Scalper
 
                     Rectangle tRect = HeaderRect;
                     tRect.Width = column2_X - column1_X;
-                    gr.DrawString(sizeHeader, Core2.AppContext2.Current2().__nfaa755ef422f60b294179d41().__nc403a8e966852e95e9cf9045(), Core2.AppContext2.Current2().ThemeColors.Brushes.__n45acd3da8c3630800fa6b77f(), tRect, RenderResources.CenterFormat);
+                    gr.DrawString(sizeHeader, Core2.AppContext2.Current2().__nfaa755ef422f60b294179d41().HeaderFont(), Core2.AppContext2.Current2().ThemeColors.Brushes.__n45acd3da8c3630800fa6b77f(), tRect, RenderResources.CenterFormat);
 
                     tRect.X = column2_X;
                     tRect.Width = column3_X - column2_X;
-                    gr.DrawString(priceHeader, Core2.AppContext2.Current2().__nfaa755ef422f60b294179d41().__nc403a8e966852e95e9cf9045(), Core2.AppContext2.Current2().ThemeColors.Brushes.__n45acd3da8c3630800fa6b77f(), tRect, RenderResources.CenterFormat);
+                    gr.DrawString(priceHeader, Core2.AppContext2.Current2().__nfaa755ef422f60b294179d41().HeaderFont(), Core2.AppContext2.Current2().ThemeColors.Brushes.__n45acd3da8c3630800fa6b77f(), tRect, RenderResources.CenterFormat);
 
                     tRect.X = column3_X;
                     tRect.Width = column4_X - column3_X;
-                    gr.DrawString(ordersHeader, Core2.AppContext2.Current2().__nfaa755ef422f60b294179d41().__nc403a8e966852e95e9cf9045(), Core2.AppContext2.Current2().ThemeColors.Brushes.__n45acd3da8c3630800fa6b77f(), tRect, RenderResources.CenterFormat);
+                    gr.DrawString(ordersHeader, Core2.AppContext2.Current2().__nfaa755ef422f60b294179d41().HeaderFont(), Core2.AppContext2.Current2().ThemeColors.Brushes.__n45acd3da8c3630800fa6b77f(), tRect, RenderResources.CenterFormat);
                 }
 
                 // With nothing hovered and nothing being dragged, the method stops here, so no
@@ -1513,7 +1513,7 @@ namespace Scalper
         /// </summary>
         private string FormatAmount(GAIB ins, double amount)
         {
-            bool isLot = Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__n2e956e9cfed586ad4f1a10a1();
+            bool isLot = Core2.AppContext.AppSession().GetSettings().__n2e956e9cfed586ad4f1a10a1();
             if (lotsMode == LotsMode.Lots)
             {
                 isLot = true;

@@ -46,10 +46,5 @@ namespace Scalper
 		{
 			Invalidate();
 		}
-
-		public void UpdateGraphics()
-		{
-			Invalidate();
-		}
 	}
 }

@@ -51,7 +51,7 @@ namespace Scalper
             {
                 // A stop-limit cell with its own stop order gets a suffixed id so it does not
                 // share an id with the plain stop-loss cell of the same parent.
-                return (!this.isStopLimit || this.stopOrder == null) ? base.Id : base.Id + "-" + this.OrderTypeString;
+                return (!this.isStopLimit || this.order == null) ? base.Id : base.Id + "-" + this.OrderTypeString;
             }
         }
 
@@ -59,7 +59,7 @@ namespace Scalper
         {
             get
             {
-                return base.AllowDrag && Utils.IsSlAllowed(this.parentPosition.Symbol, this.parentPosition.GetAccount());
+                return base.AllowDrag && Utils.IsStopLossAllowed(this.parentPosition.Symbol, this.parentPosition.GetAccount());
             }
         }
 
@@ -69,7 +69,7 @@ namespace Scalper
             {
                 // Adding a stop-loss from this cell is offered only for orders, never for an open
                 // position, and only when stop-losses are allowed for the symbol and account.
-                return !(this.parentPosition is IPosition) && Utils.IsSlAllowed(this.parentPosition.Symbol, this.parentPosition.GetAccount());
+                return !(this.parentPosition is IPosition) && Utils.IsStopLossAllowed(this.parentPosition.Symbol, this.parentPosition.GetAccount());
             }
         }
 
@@ -79,7 +79,7 @@ namespace Scalper
             {
                 // A stop-limit cell can be cancelled only after its limit is activated; this cast
                 // assumes stopOrder is set whenever isStopLimit is true.
-                return  (!this.isStopLimit || ((BaseOrderPosition) this.stopOrder).IsActivatedLimit) && base.AllowClose;
+                return  (!this.isStopLimit || ((BaseOrderPosition) this.order).IsActivatedLimit) && base.AllowClose;
             }
         }
 
@@ -90,7 +90,7 @@ namespace Scalper
                 // Stop-limit shows the limit price; plain stop shows the stop price, or the
                 // activation price when the stop order type is 10033. Without a stop order, the
                 // parent order's price is used, and NaN when the parent is not an Order.
-                return this.isStopLimit ? ((this.stopOrder == null) ? (this.parentPosition as Order)?.GetStopLossLimitPrice() ?? double.NaN : this.stopOrder.GetPrice()) : ((this.stopOrder != null) ? ((this.stopOrder.GetOrderType() == 10033) ? this.stopOrder.GetStopPrice() : this.stopOrder.GetPrice()) : (this.parentPosition as Order)?.GetStopPrice() ?? double.NaN);
+                return this.isStopLimit ? ((this.order == null) ? (this.parentPosition as Order)?.GetStopLossLimitPrice() ?? double.NaN : this.order.GetPrice()) : ((this.order != null) ? ((this.order.GetOrderType() == 10033) ? this.order.GetStopPrice() : this.order.GetPrice()) : (this.parentPosition as Order)?.GetStopPrice() ?? double.NaN);
             }
         }
 
@@ -109,15 +109,15 @@ namespace Scalper
                     if (double.IsNaN(this.pendingPrice))
                     {
                         SlTpHolder slTpHolder = parentBaseOrderPosition.SlTpHolder;
-                        if (!slTpHolder.IsFixedPrice())
+                        if (!slTpHolder.IsSlPriceMode())
                         {
                             if (slTpHolder.IsPercentOffset())
                             {
-                                num2 = PriceCalculator.GetPercentOffsetPrice(parentBaseOrderPosition.GetInstrument(), parentBaseOrderPosition.GetSide() == 10000, true, num, slTpHolder.SL, slTpHolder.SLMinDelta);
+                                num2 = PriceCalculator.GetPercentOffsetPrice(parentBaseOrderPosition.GetInstrument(), parentBaseOrderPosition.GetSide() == 10000, true, num, slTpHolder.SlValue, slTpHolder.SLMinDelta);
                             }
                             else
                             {
-                                num2 = PriceCalculator.GetOffsetPrice(parentBaseOrderPosition.GetInstrument(), parentBaseOrderPosition.GetSide() == 10000, num, slTpHolder.SL, slTpHolder.SLSteps, slTpHolder.SLMinDelta);
+                                num2 = PriceCalculator.GetOffsetPrice(parentBaseOrderPosition.GetInstrument(), parentBaseOrderPosition.GetSide() == 10000, num, slTpHolder.SlValue, slTpHolder.SLSteps, slTpHolder.SLMinDelta);
                             }
                         }
                         else if (!double.IsNaN(this.ValidPrice))
@@ -135,7 +135,7 @@ namespace Scalper
                         // size so the tooltip matches what would be sent.
                         num2 = (double) parentBaseOrderPosition.GetInstrument().RoundPriceToNearestPointSize(this.pendingPrice);
                     }
-                    return ToolInfoFormatter.Format(parentBaseOrderPosition, num, num2, parentBaseOrderPosition.GetQuantity());
+                    return TradingChartTool.FormatProfitLoss(parentBaseOrderPosition, num, num2, parentBaseOrderPosition.GetQuantity());
                 }
                 return String.Empty;
             }
@@ -155,15 +155,15 @@ namespace Scalper
             {
                 // Toggling trailing needs the same activation rule as closing for stop-limit, plus
                 // an account filter check for action 10034 on this account and instrument.
-                return (!this.isStopLimit || this.stopOrder != null && ((BaseOrderPosition) this.stopOrder).IsActivatedLimit) && this.parentPosition != null && AccountFilterEvaluator.Evaluate(new AccountFilter(new List<Account> { this.parentPosition.GetAccount() }, this.parentPosition.GetInstrument(), 10034, this.parentPosition.ProductType)).IsAllowed;
+                return (!this.isStopLimit || this.order != null && ((BaseOrderPosition) this.order).IsActivatedLimit) && this.parentPosition != null && AccountFilterEvaluator.Evaluate(new AccountFilter(new List<Account> { this.parentPosition.GetAccount() }, this.parentPosition.GetInstrument(), 10034, this.parentPosition.ProductType)).IsAllowed;
             }
         }
 
         public StopLossOrderCell(Order order, BaseOrderPosition parent, MouseTradingRenderer traidingRenderer) : base(order, parent, traidingRenderer)
         {
-            if (this.stopOrder != null)
+            if (this.order != null)
             {
-                this.stopOrder.AddChangedHandler(new EventHandler(this.OnStopOrderChanged));
+                this.order.AddChangedHandler(new EventHandler(this.OnStopOrderChanged));
             }
             this.ThemeChanged();
         }
@@ -177,18 +177,18 @@ namespace Scalper
             if (this.IsTrailing)
             {
                 base.renderer.TryRemoveToolAt(double.NaN, this);
-                base.renderer.PlaceTool((double) ((BaseOrderPosition) this.stopOrder).GetInstrument().RoundPriceToNearestPointSize(((BaseOrderPosition) this.stopOrder).GetPrice()), this);
+                base.renderer.PlaceTool((double) ((BaseOrderPosition) this.order).GetInstrument().RoundPriceToNearestPointSize(((BaseOrderPosition) this.order).GetPrice()), this);
             }
         }
 
         public override void Dispose()
         {
             base.Dispose();
-            if (this.stopOrder != null)
+            if (this.order != null)
             {
                 // Passes a fresh delegate; removal relies on delegate equality by target and
                 // method, matching the one added in the constructor.
-                this.stopOrder.RemoveChangedHandler(new EventHandler(this.OnStopOrderChanged));
+                this.order.RemoveChangedHandler(new EventHandler(this.OnStopOrderChanged));
             }
         }
 
@@ -210,7 +210,7 @@ namespace Scalper
             this.isBusy = true;
             // A fixed-price SL is attached to the parent and modified as such; on success the
             // paired renderer's copy of the child tool at the new price is removed.
-            if (this.ParentBaseOrderPosition.SlTpHolder.IsFixedPrice())
+            if (this.ParentBaseOrderPosition.SlTpHolder.isSlCalcByPriceDistance())
             {
                 ChartStyles.UpdateCallback handler = delegate
                 {
@@ -218,7 +218,7 @@ namespace Scalper
                     {
                         if (this.childTools.Count > 0)
                         {
-                            base.renderer.PairedRenderer.TryRemoveToolAt(newPrice, this.childTools[0]);
+                            base.renderer.TotalVolumeRenderer.TryRemoveToolAt(newPrice, this.childTools[0]);
                         }
                     }
 
@@ -289,7 +289,7 @@ namespace Scalper
                 // Flips trailing mode while keeping the current stop price, so only the mode
                 // changes.
                 bool slMode = !this.IsTrailing;
-                double price = (this.stopOrder == null) ? (this.parentPosition as Order)?.GetStopPrice() ?? double.NaN : this.stopOrder.GetPrice();
+                double price = (this.order == null) ? (this.parentPosition as Order)?.GetStopPrice() ?? double.NaN : this.order.GetPrice();
                 visualTradingController.VisualTrading(this.parentPosition, VisualTradingAction.ModifyStopLoss, new VisualTradingArgs
                 {
                     Price = price,
@@ -361,7 +361,7 @@ namespace Scalper
         protected override void DrawButton(Graphics gr, Rectangle cellRect, SolidBrush backBrush, ref int restWidth, Image buttonImage)
         {
             // An inactive stop-limit cannot be cancelled, so no close button is drawn.
-            if (isStopLimit && (stopOrder == null || !((BaseOrderPosition)stopOrder).IsActivatedLimit))
+            if (isStopLimit && (order == null || !((BaseOrderPosition)order).IsActivatedLimit))
                 return;
             if (this.ShowTrailingButton && this.State != CellState.Hover)
             {
@@ -399,7 +399,7 @@ namespace Scalper
     {
         protected override string OrderTypeString => "STL";
 
-        public override double ValidPrice => ((BaseOrderPosition) this.stopOrder)?.GetPrice() ?? this.parentPosition.GetPrice();
+        public override double ValidPrice => ((BaseOrderPosition) this.order)?.GetPrice() ?? this.parentPosition.GetPrice();
 
         public override bool AllowClose
         {
@@ -418,14 +418,14 @@ namespace Scalper
                     return String.Empty;
                 }
                 String str = PriceFormatter.FormatVolume(this.ParentOrder.Symbol, this.OrderQty, Core2.AppContext.AppSession().GetSettings().IsQuantityInLots, this.ParentOrder.ProductType);
-                string key = "property." + AppTitles.GetTimeInForceKey(this.ParentOrder.GetTimeInForce());
-                string str2 = Localizer.GetString(key);
+                string key = "property." + ActiveTradeManager.GetTifName(this.ParentOrder.GetTimeInForce());
+                string str2 = Localization2.Translate(key);
                 // For TIF codes 11003 and 11005 the expiry is appended. Code 11005 always shows
                 // time; 11003 shows time only when the account has FUNCTION_SHOW_TIME_FOR_GTD.
                 if (this.ParentOrder.GetTimeInForce() == 11003 || this.ParentOrder.GetTimeInForce() == 11005)
                 {
-                    DateTime expiry = Core2.AppContext.AppSession().GetSettings().ToLocalDateTime(this.ParentOrder.GetExpireDate(), this.ParentOrder.GetDataCache());
-                    string str3 = !Core2.AppContext.AppSession().AccountData.HasFunction("FUNCTION_SHOW_TIME_FOR_GTD") && this.ParentOrder.GetTimeInForce() != 11005 ? expiry.ToShortDateString() : expiry.ToString("dd.MM.yyyy HH:mm");
+                    DateTime expiry = Core2.AppContext.AppSession().GetSettings().ToLocalTime(this.ParentOrder.GetExpireDate(), this.ParentOrder.GetDataCache());
+                    string str3 = !Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_SHOW_TIME_FOR_GTD") && this.ParentOrder.GetTimeInForce() != 11005 ? expiry.ToShortDateString() : expiry.ToString("dd.MM.yyyy HH:mm");
                     str2 = str2 + " (" + str3 + ")";
                 }
                 return str + " " + str2;

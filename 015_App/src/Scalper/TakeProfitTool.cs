@@ -21,7 +21,7 @@ namespace Scalper
                 {
                     // Beyond the base rule, take profit must also be allowed for the parent's
                     // instrument and account.
-                    return Utils.IsTpAllowed(parentOrder.InstrumentKey, parentOrder.GetAccountKey());
+                    return Utils.IsTakeProfitAllowed(parentOrder.InstrumentKey, parentOrder.GetAccountKey());
                 }
                 return false;
             }
@@ -36,7 +36,7 @@ namespace Scalper
                 {
                     return false;
                 }
-                return Utils.IsTpAllowed(parentOrder.InstrumentKey, parentOrder.GetAccountKey());
+                return Utils.IsTakeProfitAllowed(parentOrder.InstrumentKey, parentOrder.GetAccountKey());
             }
         }
 
@@ -75,9 +75,9 @@ namespace Scalper
                 if (double.IsNaN(pendingPrice))
                 {
                     SlTpHolder slTpHolder = parentBaseOrderPosition.SlTpHolder;
-                    if (!slTpHolder.HasTakeProfit())
+                    if (!slTpHolder.HasTp())
                     {
-                        price = PriceCalculator.CalculateTpPrice(instrument, parentBaseOrderPosition.GetSide() == 10000, false, openPrice, slTpHolder.TpOffset, slTpHolder.TpOffsetType);
+                        price = PriceCalculator.CalculatePositionSlTp(instrument, parentBaseOrderPosition.GetSide() == 10000, false, openPrice, slTpHolder.TpValue, slTpHolder.TpMode);
                     }
                     else if (!double.IsNaN(ValidPrice))
                     {
@@ -94,7 +94,7 @@ namespace Scalper
                     // shown.
                     price = (double)instrument.RoundPriceToNearestPointSize(pendingPrice);
                 }
-                return ToolInfoFormatter.Format(parentBaseOrderPosition, openPrice, price, parentBaseOrderPosition.GetQuantity());
+                return TradingChartTool.FormatProfitLoss(parentBaseOrderPosition, openPrice, price, parentBaseOrderPosition.GetQuantity());
             }
         }
 
@@ -126,7 +126,7 @@ namespace Scalper
                 {
                     if (linkedTools != null && linkedTools.Count > 0)
                     {
-                        renderer.CompanionRenderer.TryRemoveToolAt(newPrice, linkedTools[0]);
+                        renderer.TotalVolumeRenderer.TryRemoveToolAt(newPrice, linkedTools[0]);
                     }
                     pendingPrice = double.NaN;
                 };

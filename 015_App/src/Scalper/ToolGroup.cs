@@ -24,7 +24,7 @@ namespace Scalper
         {
             get
             {
-                return AccountFilterEvaluator.CanCancelOrders(tools.Select((OrderTool x) => x.orderItem).ToArray()).IsAllowed;
+                return AccountFilterEvaluator.CheckOrdersCancel(tools.Select((OrderTool x) => x.orderItem).ToArray()).IsAllowed;
             }
         }
 
@@ -183,7 +183,7 @@ namespace Scalper
             // Outside the Normal state, 30 pixels are reserved for buttons. If the full quantity
             // text plus 3 pixels of padding does not fit, the abbreviated form is used.
             int num = cellRect.Width - IconWidth - ((base.State != ToolState.Normal) ? 30 : 0);
-            int num2 = (int)Math.Floor((double)gr.MeasureString(FormatQuantity(false), renderer.ToolFont).Width) + 3;
+            int num2 = (int)Math.Floor((double)gr.MeasureString(FormatQuantity(false), renderer.TextFont).Width) + 3;
             isNarrow = num <= num2;
             base.Draw(gr, cellRect, advParam);
         }

@@ -9,14 +9,6 @@ namespace Scalper
 	/// </summary>
 	public static class ToolInfoFormatter
 	{
-		/// <summary>
-		/// The profit or loss of closing quantity of the order or position, opened at openPrice,
-		/// at price: the same figure and format as the chart's visual trading labels.
-		/// </summary>
-		public static string Format(BaseOrderPosition position, double openPrice, double price, double quantity)
-		{
-			return Charting.TradingChartTool.FormatProfitLoss(position, openPrice, price, quantity);
-		}
 
 		/// <summary>
 		/// The back of the popup note (for example the invalid-price note under the cursor),

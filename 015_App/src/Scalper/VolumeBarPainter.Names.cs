@@ -11,25 +11,9 @@ namespace Scalper
     public partial class VolumeBarPainter
     {
         public bool Visible { get { return visible; } set { visible = value; } }
-        // The scalper panel's menu switches the bars on and off under this name (= Visible).
-        public bool Enabled { get { return visible; } set { visible = value; } }
         public int WidthPercent { get { return barWidthPercent; } set { barWidthPercent = value; } }
         // The scalper hands the ladder's font to the bars (ScalperControl.3, on each theme/settings change); the sums are drawn in it.
         public Font TextFont { get { return valueFont; } set { valueFont = value; } }
-
-        public Color AsksColor { get { return AskBackgroundColor; } set { AskBackgroundColor = value; } }
-        public Color BidsColor { get { return BidBackgroundColor; } set { BidBackgroundColor = value; } }
-        public Color AskFullSumBackColor { get { return AskFullSumColor; } set { AskFullSumColor = value; } }
-        public Color AskFullSumForeColor { get { return AskTextColor; } set { AskTextColor = value; } }
-        public Color BidFullSumBackColor { get { return BidFullSumColor; } set { BidFullSumColor = value; } }
-        public Color BidFullSumForeColor { get { return BidTextColor; } set { BidTextColor = value; } }
-
-        public Color ColorBuy { get { return BidBackgroundColor; } set { BidBackgroundColor = value; } }
-        public Color ColorSell { get { return AskBackgroundColor; } set { AskBackgroundColor = value; } }
-        public Color FsumBuyBackground { get { return BidFullSumColor; } set { BidFullSumColor = value; } }
-        public Color FsumBuyForeground { get { return BidTextColor; } set { BidTextColor = value; } }
-        public Color FsumSellBackground { get { return AskFullSumColor; } set { AskFullSumColor = value; } }
-        public Color FsumSellForeground { get { return AskTextColor; } set { AskTextColor = value; } }
     
         /// <summary>The instrument whose sizes the bars show (the ladder hands it over on each switch).</summary>
         public GAIB Instrument { get; private set; }

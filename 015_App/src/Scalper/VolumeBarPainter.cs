@@ -139,7 +139,7 @@ namespace Scalper
 
                     // A negative VolumeRatio fills the full column width; otherwise the ratio
                     // scales the width, e.g. 0.4 of 200 px gives 80 px.
-                    int barw = item.VolumeRatio < 0 ? rect.Width : (int)(item.VolumeRatio * width);
+                    int barw = item.CumulativeRatio < 0 ? rect.Width : (int)(item.CumulativeRatio * width);
                     // barWidthPercent then caps every bar, so at 50 the 80 px bar becomes 40 px
                     // and a full-width row reaches only half the column.
                     barw = (int)((barWidthPercent / 100d) * barw);

@@ -18,10 +18,6 @@ namespace Scalper2
 
         public Font Font => textFont;
 
-        // The font of the column header (the header renderer draws its captions in the same default font): the control
-        // takes the header's height from it.
-        public Font Header => textFont;
-
         public SolidBrush HighPriceCellBrush => highBrush;
 
         public SolidBrush HighPriceFontBrush => highFontBrush;

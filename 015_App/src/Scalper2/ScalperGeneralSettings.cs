@@ -71,7 +71,7 @@ namespace Scalper2
         /// </summary>
         public void ThemeChanged()
         {
-            textFont = AppContext2.Current2().GetFontSettings().GetDefaultFont();
+            textFont = AppContext2.Current2().GetFonts().GetDefaultFont();
             var colors = AppContext2.Current2().ThemeColors.Colors;
             newOrderPen = new Pen(colors.ScalperGeneralSettingNewOrderPenColor, 2f);
             // Inset keeps the 2-pixel outline inside the order rectangle, so it does not bleed
@@ -94,9 +94,9 @@ namespace Scalper2
         {
             return new object[]
             {
-                new Utils.ComboItem(Localizer.GetString("property.scalper.setup.comboPopTypeItem.LIFO"), 0),
-                new Utils.ComboItem(Localizer.GetString("property.scalper.setup.comboPopTypeItem.FIFO"), 1),
-                new Utils.ComboItem(Localizer.GetString("property.scalper.setup.comboPopTypeItem.MaxVolume"), 2)
+                new Utils.ComboItem(Charting.Localization2.Translate("property.scalper.setup.comboPopTypeItem.LIFO"), 0),
+                new Utils.ComboItem(Charting.Localization2.Translate("property.scalper.setup.comboPopTypeItem.FIFO"), 1),
+                new Utils.ComboItem(Charting.Localization2.Translate("property.scalper.setup.comboPopTypeItem.MaxVolume"), 2)
             };
         }
 
@@ -107,23 +107,23 @@ namespace Scalper2
                 ArrayList properties = new ArrayList();
                 // The "#n#" prefix carries the group's sort position ahead of the localized
                 // caption.
-                string baseGroup = "#1#" + Localizer.GetString("property.SeparatorGroup.BaseSettings");
+                string baseGroup = "#1#" + Charting.Localization2.Translate("property.SeparatorGroup.BaseSettings");
 
                 properties.Add(new PropertyItem("property.scalper.setup.comboCancelPopType", (int)cancelPopType, 185, "property.appearance")
                 {
                     ValueType = 0,
-                    ComboItems = CreatePopTypeItems(),
-                    ToolTip = Localizer.GetString("property.scalper.setup.comboCancelPopType.tooltip"),
-                    Order = 55,
+                    ArgAsObject = CreatePopTypeItems(),
+                    ToolTip = Charting.Localization2.Translate("property.scalper.setup.comboCancelPopType.tooltip"),
+                    PropertyOrder = 55,
                     Group = baseGroup
                 });
 
                 properties.Add(new PropertyItem("property.scalper.setup.comboReplacePopType", (int)replacePopType, 185, "property.appearance")
                 {
                     ValueType = 0,
-                    ComboItems = CreatePopTypeItems(),
-                    ToolTip = Localizer.GetString("property.scalper.setup.comboReplacePopType.tooltip"),
-                    Order = 60,
+                    ArgAsObject = CreatePopTypeItems(),
+                    ToolTip = Charting.Localization2.Translate("property.scalper.setup.comboReplacePopType.tooltip"),
+                    PropertyOrder = 60,
                     Group = baseGroup
                 });
 
@@ -132,7 +132,7 @@ namespace Scalper2
                 fontProperty.SetMinimum(6d);
                 fontProperty.SetMaximum(32d);
                 fontProperty.SetIncrement(1d);
-                fontProperty.Order = 5;
+                fontProperty.PropertyOrder = 5;
                 fontProperty.Group = baseGroup;
                 properties.Add(fontProperty);
 
@@ -144,23 +144,23 @@ namespace Scalper2
                     187,
                     "property.colors_param")
                 {
-                    Order = 0,
-                    Group = "#4#" + Localizer.GetString("property.SeparatorGroup.MouseTrading")
+                    PropertyOrder = 0,
+                    Group = "#4#" + Charting.Localization2.Translate("property.SeparatorGroup.MouseTrading")
                 });
 
-                string extensionGroup = "#3#" + Localizer.GetString("property.SeparatorGroup.Extension");
+                string extensionGroup = "#3#" + Charting.Localization2.Translate("property.SeparatorGroup.Extension");
 
                 // Foreground goes first in the pair and background second, matching how callBack
                 // unpacks ForeColor and BackColor.
                 properties.Add(new PropertyItem("Scalper.ScalperGeneralSettings.HighColor", new ColorPair(HighFontColor, HighColor), 183, "property.colors_param")
                 {
-                    Order = 0,
+                    PropertyOrder = 0,
                     Group = extensionGroup
                 });
 
                 properties.Add(new PropertyItem("Scalper.ScalperGeneralSettings.LowColor", new ColorPair(LowFontColor, LowColor), 183, "property.colors_param")
                 {
-                    Order = 0,
+                    PropertyOrder = 0,
                     Group = extensionGroup
                 });
 
@@ -189,7 +189,7 @@ namespace Scalper2
                 newOrderPen.Color = penSettings.Color;
                 // SetDashStyle returns the pen it hands back, which replaces the field, so the
                 // alignment is set again afterwards on that result.
-                newOrderPen = Utils.SetDashStyle(newOrderPen, penSettings.DashStyle);
+                newOrderPen = Utils.SetDashStyle(newOrderPen, penSettings.Style);
                 newOrderPen.Width = penSettings.Width;
                 newOrderPen.Alignment = PenAlignment.Inset;
             }
@@ -197,14 +197,14 @@ namespace Scalper2
             property = PropertyItem.Find(properties, "Scalper.ScalperGeneralSettings.HighColor");
             if (property?.Value is ColorPair highPair)
             {
-                HighFontColor = highPair.ForeColor;
+                HighFontColor = highPair.FirstColor;
                 HighColor = highPair.BackColor;
             }
 
             property = PropertyItem.Find(properties, "Scalper.ScalperGeneralSettings.LowColor");
             if (property?.Value is ColorPair lowPair)
             {
-                LowFontColor = lowPair.ForeColor;
+                LowFontColor = lowPair.FirstColor;
                 LowColor = lowPair.BackColor;
             }
 

@@ -14,10 +14,6 @@ namespace Scalper2
             set { amhn = value; }
         }
 
-        // The control asks the ladder's instrument (as TechAgent) whether it takes new limit orders before it turns
-        // mouse trading on.
-        public Trading.Orders.IInstrument TechAgent => amhn;
-
         public com.TalnoNor.Trading.cache.Account Account
         {
             get { return amho; }
@@ -81,16 +77,6 @@ namespace Scalper2
         public List<Level2Item> Levels
         {
             get { return levels; }
-        }
-
-        // The mouse-trading renderer's names of the rows and of the top row's price (the highest price shown).
-        internal List<Level2Item> dataCollection => levels;
-
-        internal double maxVisiblePrice => topPrice;
-
-        public int LevelHeight
-        {
-            get { return rowHeight; }
         }
 
         // The control reads the autoscroll mode as ScrollState (it queues auto-centre steps or scrolls a row per tick).

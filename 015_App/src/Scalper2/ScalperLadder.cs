@@ -596,33 +596,33 @@ namespace Scalper2
         {
             get
             {
-                string group = "#1#" + Localizer.GetString("property.SeparatorGroup.BaseSettings");
+                string group = "#1#" + Charting.Localization2.Translate("property.SeparatorGroup.BaseSettings");
                 return new ArrayList()
                 {
                     new PropertyItem("property.Autocenter", (object) this.autocenter, 4, "property.appearance")
                     {
-                        __neced13011273044fe187d281 = Localizer.GetString("property.Autocenter.Tooltip"),
-                        __nc75f4c28d7117cb51695ecb2 = 30,
-                        __n6b4a744a55c73627b47ace93 = { "property.AutocenterType" },
-                        __n84ef154e96b40e15e710ae06 = group
+                        __neced13011273044fe187d281 = Charting.Localization2.Translate("property.Autocenter.Tooltip"),
+                        PropertyOrder = 30,
+                        LinkedProperties = { "property.AutocenterType" },
+                        ParentGroup = group
                     },
                     new PropertyItem("property.AutocenterType", (object) (int) this.autocenterType, 185, "property.appearance")
                     {
                         __nc886bc6262302a859163d5fb = 0,
-                        __n7f6eac47f3bdfcfe6f3a0c8a = new List<ComboItem>()
+                        ArgAsObject = new List<ComboItem>()
                         {
-                            new ComboItem(Localizer.GetString("panel.scalper.autocenterType.center"), (object) (int) AutocenterType.Center),
-                            new ComboItem(Localizer.GetString("panel.scalper.autocenterType.bid"), (object) (int) AutocenterType.Bid),
-                            new ComboItem(Localizer.GetString("panel.scalper.autocenterType.ask"), (object) (int) AutocenterType.Ask)
+                            new ComboItem(Charting.Localization2.Translate("panel.scalper.autocenterType.center"), (object) (int) AutocenterType.Center),
+                            new ComboItem(Charting.Localization2.Translate("panel.scalper.autocenterType.bid"), (object) (int) AutocenterType.Bid),
+                            new ComboItem(Charting.Localization2.Translate("panel.scalper.autocenterType.ask"), (object) (int) AutocenterType.Ask)
                         }.ToArray(),
-                        __nc75f4c28d7117cb51695ecb2 = 35,
-                        __n866206a12f8f714adbf577d7 = this.autocenter,
-                        __n84ef154e96b40e15e710ae06 = group
+                        PropertyOrder = 35,
+                        IsVisible = this.autocenter,
+                        ParentGroup = group
                     },
                     new PropertyItem("Scalper.CollapseSpread", (object) this.collapseSpread, 4, "property.appearance")
                     {
-                        __nc75f4c28d7117cb51695ecb2 = 40,
-                        __n84ef154e96b40e15e710ae06 = group
+                        PropertyOrder = 40,
+                        ParentGroup = group
                     }
                 };
             }
@@ -630,13 +630,13 @@ namespace Scalper2
 
         public void callBack(ArrayList properties)
         {
-            PropertyItem objByName1 = PropertyItem.__n15cc978ea4aca51199574e49(properties, "property.Autocenter");
+            PropertyItem objByName1 = PropertyItem.Find(properties, "property.Autocenter");
             if (objByName1 != null && objByName1.__n52a838dbc41e7db394fb808d() is bool)
                 this.autocenter = (bool)objByName1.__n52a838dbc41e7db394fb808d();
-            PropertyItem objByName2 = PropertyItem.__n15cc978ea4aca51199574e49(properties, "property.AutocenterType");
+            PropertyItem objByName2 = PropertyItem.Find(properties, "property.AutocenterType");
             if (objByName2 != null && objByName2.__n52a838dbc41e7db394fb808d() is int)
                 this.autocenterType = (AutocenterType)(int)objByName2.__n52a838dbc41e7db394fb808d();
-            PropertyItem objByName3 = PropertyItem.__n15cc978ea4aca51199574e49(properties, "Scalper.CollapseSpread");
+            PropertyItem objByName3 = PropertyItem.Find(properties, "Scalper.CollapseSpread");
             if (objByName3 == null)
                 return;
             // This cast throws if the collapse-spread value is not a bool. The other two settings

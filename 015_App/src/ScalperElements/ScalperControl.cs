@@ -154,7 +154,7 @@ namespace ScalperElements
             get => buyMouseTraidingRenderer.IsAdvancedMode && sellMouseTraidingRenderer.IsAdvancedMode;
             set
             {
-                if (value == IsMouseTradingEnabled || (value && !model.TechAgent.IsAllowOrderType(GuiOrderType.NewLimit)))
+                if (value == IsMouseTradingEnabled || (value && !ScalperParam.Instrument.IsAllowOrderType(GuiOrderType.NewLimit)))
                 {
                     return;
                 }
@@ -174,12 +174,12 @@ namespace ScalperElements
             base.InitRenderers();
             positionInfo = new PositionInfoPanel(null);
             overlayRenderer = new VisualTradingOverlay();
-            Renderers.Add(highLowRenderer = new HighLowRenderer(settings, model));
+            Renderers.Add(highLowRenderer = new HighLowRenderer(settings, ScalperParam));
             Renderers.Add(headerRenderer = new HeaderRenderer());
-            Renderers.Add(buyMouseTraidingRenderer = new MouseTradingRenderer(settings, model, MouseTraidingRendererType.Buy, visualTradingController, overlayRenderer));
-            Renderers.Add(priceRenderer = new ScalperPriceRenderer(settings, model));
-            Renderers.Add(sizeRenderer = new ScalperSizeRenderer(settings, model));
-            Renderers.Add(sellMouseTraidingRenderer = new MouseTradingRenderer(settings, model, MouseTraidingRendererType.Sell, visualTradingController, overlayRenderer));
+            Renderers.Add(buyMouseTraidingRenderer = new MouseTradingRenderer(settings, ScalperParam, MouseTraidingRendererType.Buy, visualTradingController, overlayRenderer));
+            Renderers.Add(priceRenderer = new ScalperPriceRenderer(settings, ScalperParam));
+            Renderers.Add(sizeRenderer = new ScalperSizeRenderer(settings, ScalperParam));
+            Renderers.Add(sellMouseTraidingRenderer = new MouseTradingRenderer(settings, ScalperParam, MouseTraidingRendererType.Sell, visualTradingController, overlayRenderer));
 
             // Order here is left-to-right layout order; the last column takes whatever width
             // remains.
@@ -208,14 +208,14 @@ namespace ScalperElements
             headerRenderer.ColumnsContainer.Add(sizeRenderer);
             headerRenderer.ColumnsContainer.Add(sellMouseTraidingRenderer);
 
-            Renderers.Add(gridRenderer = new LadderGridRenderer(model));
+            Renderers.Add(gridRenderer = new LadderGridRenderer(ScalperParam));
             gridRenderer.HighlightedColumns.Add(buyMouseTraidingRenderer);
             gridRenderer.HighlightedColumns.Add(priceRenderer);
             gridRenderer.HighlightedColumns.Add(sizeRenderer);
             // The overlay is added after the grid and columns so it paints above them.
             Renderers.Add(overlayRenderer);
 
-            tradeButtonsRenderer = new TradeButtonsRenderer(model, buyMouseTraidingRenderer, sellMouseTraidingRenderer);
+            tradeButtonsRenderer = new TradeButtonsRenderer(ScalperParam, buyMouseTraidingRenderer, sellMouseTraidingRenderer);
             Renderers.Add(tradeButtonsRenderer);
 
             newOrderRenderer = new OrderPanelRenderer(this);
@@ -270,7 +270,7 @@ namespace ScalperElements
             }
 
             // The model's viewport follows the price column height, which is the grid height.
-            model.ViewportHeight = priceRenderer.RenderArea.Height;
+            ScalperParam.ViewportHeight = priceRenderer.RenderArea.Height;
             overlayRenderer.RenderArea = ClientRectangle;
         }
 
@@ -371,23 +371,23 @@ namespace ScalperElements
                 if (type != PositionInfoControl.PositionInfoTypeEnum.None)
                 {
                     isMouseTraidingRendererHovered = true;
-                    ToolTipManager.Current2().ShowText(this, Localizer.GetString("PositionInfo." + type + "ToolTip"), true, false);
+                    ToolTipManager.Current().SetToolTip(this, Charting.Localization2.Translate("PositionInfo." + type + "ToolTip"), true, false);
                 }
                 else
                 {
                     isMouseTraidingRendererHovered = false;
-                    ToolTipManager.Current2().StopShowToolTip(this);
+                    ToolTipManager.Current().HideTooltip(this);
                 }
             }
             // Auto scroll is effectively disabled over the trading columns and runs with delay 5
             // elsewhere.
             autoScrollDelay = buyMouseTraidingRenderer.RenderArea.Contains(e.Location) ||
                               sellMouseTraidingRenderer.RenderArea.Contains(e.Location) ? int.MaxValue : 5;
-            if (model != null)
+            if (ScalperParam != null)
             {
                 // Keeps the screen bounds current for the cursor clip used while columns are
                 // resized.
-                model.BilletRectangle = RectangleToScreen(Bounds);
+                ScalperParam.BilletRectangle = RectangleToScreen(Bounds);
             }
         }
 
@@ -416,7 +416,7 @@ namespace ScalperElements
                     foreach (PropertyItem property in positionInfo.Properties)
                     {
                         // Position-bar settings are listed under separator group 5.
-                        string group = "#" + 5 + "#" + Localizer.GetString("property.SeparatorGroup.PositionBar");
+                        string group = "#" + 5 + "#" + Charting.Localization2.Translate("property.SeparatorGroup.PositionBar");
                         property.Group = group;
                         properties.Add(property);
                     }

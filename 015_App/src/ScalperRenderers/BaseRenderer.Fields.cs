@@ -4,14 +4,11 @@ namespace ScalperRenderers
 	abstract partial class ScalperRendererBase
 	{
 		public Scalper2.ScalperLadder Model { get; private set; }
-		protected Scalper2.ScalperLadder Ladder => Model;
-		protected Scalper2.ScalperLadder model => Model;
 	}
 
 	/// <summary>The general settings (fonts, bid/ask brushes) a settings renderer draws with.</summary>
 	abstract partial class SettingsRendererBase
 	{
 		public Scalper2.ScalperGeneralSettings Settings { get; private set; }
-		protected Scalper2.ScalperGeneralSettings settings => Settings;
 	}
 }

@@ -17,12 +17,5 @@ namespace ScalperRenderers
         public double SpaceCoefficient { get; set; }
 
         public bool SpaceCoefficientNeg { get; set; }
-
-        public bool Resizable => SpaceCoefficientNeg;
-
-        public string Caption => Title;
-
-        // The ladder under the name the resize and wheel code reads it by.
-        private Scalper2.ScalperLadder billetModel => Model;
     }
 }

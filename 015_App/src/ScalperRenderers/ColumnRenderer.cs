@@ -19,8 +19,8 @@ namespace ScalperRenderers
             set
             {
                 isResizing = value;
-                Rectangle clip = new Rectangle(billetModel.BilletRectangle.X, billetModel.BilletRectangle.Y,
-                    billetModel.BilletRectangle.Width - 3, billetModel.BilletRectangle.Height);
+                Rectangle clip = new Rectangle(Model.BilletRectangle.X, Model.BilletRectangle.Y,
+                    Model.BilletRectangle.Width - 3, Model.BilletRectangle.Height);
                 Cursor.Clip = value ? clip : Rectangle.Empty;
             }
         }
@@ -91,11 +91,11 @@ namespace ScalperRenderers
             int absDelata = Math.Abs(e.Delta / SystemInformation.MouseWheelScrollDelta);
             if (e.Delta < 0)
             {
-                billetModel.ScrollDown(absDelata);
+                Model.ScrollDown(absDelata);
             }
             else if (e.Delta > 0)
             {
-                billetModel.ScrollUp(absDelata);
+                Model.ScrollUp(absDelata);
             }
             return true;
         }

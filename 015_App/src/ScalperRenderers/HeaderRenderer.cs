@@ -25,10 +25,10 @@ namespace ScalperRenderers
 				// Columns with empty bounds get neither a caption nor a separator.
 				if (!sep.Bounds.IsEmpty)
 				{
-					if (!string.IsNullOrEmpty (sep.Caption))
+					if (!string.IsNullOrEmpty (sep.Title))
 					{
 						// The caption fills the column width and the full header height.
-						gr.DrawString (sep.Caption, this.headerFont, this.fontBrush, new global::System.Drawing.Rectangle (sep.Bounds.X, this.Bounds.Y, sep.Bounds.Width, this.Bounds.Height), this.headerFormat);
+						gr.DrawString (sep.Title, this.headerFont, this.fontBrush, new global::System.Drawing.Rectangle (sep.Bounds.X, this.Bounds.Y, sep.Bounds.Width, this.Bounds.Height), this.headerFormat);
 					}
 
 					if (this.separatorPen != null)
@@ -62,7 +62,7 @@ namespace ScalperRenderers
 				{
 					// The first matching column wins, so when two edges are near the cursor the
 					// leftmost in the list is taken.
-					if (sep.Resizable && !sep.ResizeTempDisabled && sep.IsNearRightEdge (e.X)){
+					if (sep.SpaceCoefficientNeg && !sep.ResizeTempDisabled && sep.IsNearRightEdge (e.X)){
 						this.resizedColumn = sep;
 						break;
 					}
@@ -141,7 +141,7 @@ namespace ScalperRenderers
 			// press would start a resize.
 			foreach (ColumnRenderer sep in this.columns)
 			{
-				if (sep.Resizable && !sep.ResizeTempDisabled && sep.IsNearRightEdge (location.X))
+				if (sep.SpaceCoefficientNeg && !sep.ResizeTempDisabled && sep.IsNearRightEdge (location.X))
 				{
 					split = sep;
 					break;

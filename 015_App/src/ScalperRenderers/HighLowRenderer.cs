@@ -132,8 +132,8 @@ namespace ScalperRenderers
 			{
 				ArrayList properties = base.Properties;
 				PropertyItem item = new PropertyItem("property.Scalper.ScalperHighLowRenderer.Visible", this.Visible, PropertyItem.PropertyType.CheckBoxType, "property.appearance");
-				item.Order = 45;
-				item.Group = "#1#" + Resources.Localizer.GetString("property.SeparatorGroup.BaseSettings");
+				item.PropertyOrder = 45;
+				item.Group = "#1#" + Charting.Localization2.Translate("property.SeparatorGroup.BaseSettings");
 				properties.Add(item);
 				return properties;
 			}

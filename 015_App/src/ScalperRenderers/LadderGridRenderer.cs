@@ -42,7 +42,7 @@ namespace ScalperRenderers
 				// e.g. 3 * 20 = 60 pixels down.
 				for (global::System.Int32 i = 0; i < this.Model.Levels.Count; i++)
 				{
-					global::System.Int32 y = this.Bounds.Y + i * this.Model.LevelHeight;
+					global::System.Int32 y = this.Bounds.Y + i * this.Model.RowHeight;
 					// This loop draws with gridPen without a null check, so GridColor must be set
 					// before a horizontal grid is drawn.
 					gr.DrawLine (this.gridPen, this.Bounds.Left, y, this.Bounds.Right, y);
@@ -64,16 +64,16 @@ namespace ScalperRenderers
 				// The key strings here must match those looked up in callBack, or edits are
 				// silently dropped.
 				PropertyItem p = new PropertyItem ("property.Scalper.LadderViewGridRenderer.GridColor", this.GridColor.ToArgb (), PropertyItem.PropertyType.ColorType, "property.colors_param");
-				p.Order = 8;
-				p.Group = "#1#" + Resources.Localizer.GetString ("property.SeparatorGroup.TableColors");
+				p.PropertyOrder = 8;
+				p.Group = "#1#" + Charting.Localization2.Translate ("property.SeparatorGroup.TableColors");
 				arr.Add(p);
 				p = new PropertyItem ("property.Scalper.LadderViewGridRenderer.GridType", (int)this.gridType, PropertyItem.PropertyType.ComboType, "property.appearance");
 				p.ValueType = 0;
 				// Combo values are the enum's int values; callBack casts them straight back to
 				// GridDrawType.
-				p.ComboItems = new object[]{new ComboItem (Resources.Localizer.GetString("property.Scalper.LadderViewGridRenderer.GridType.comboPopTypeItem.VerticalHorizontal"), (int)GridDrawType.VerticalHorizontal), new ComboItem (Resources.Localizer.GetString("property.Scalper.LadderViewGridRenderer.GridType.comboPopTypeItem.Horizontal"), (int)GridDrawType.Horizontal), new ComboItem (Resources.Localizer.GetString("property.Scalper.LadderViewGridRenderer.GridType.comboPopTypeItem.Vertical"), (int)GridDrawType.Vertical), new ComboItem (Resources.Localizer.GetString("property.Scalper.LadderViewGridRenderer.GridType.comboPopTypeItem.None"), (int)GridDrawType.None)};
-				p.Order = 10;
-				p.Group = "#1#" + Resources.Localizer.GetString ("property.SeparatorGroup.BaseSettings");
+				p.ArgAsObject = new object[]{new ComboItem (Charting.Localization2.Translate("property.Scalper.LadderViewGridRenderer.GridType.comboPopTypeItem.VerticalHorizontal"), (int)GridDrawType.VerticalHorizontal), new ComboItem (Charting.Localization2.Translate("property.Scalper.LadderViewGridRenderer.GridType.comboPopTypeItem.Horizontal"), (int)GridDrawType.Horizontal), new ComboItem (Charting.Localization2.Translate("property.Scalper.LadderViewGridRenderer.GridType.comboPopTypeItem.Vertical"), (int)GridDrawType.Vertical), new ComboItem (Charting.Localization2.Translate("property.Scalper.LadderViewGridRenderer.GridType.comboPopTypeItem.None"), (int)GridDrawType.None)};
+				p.PropertyOrder = 10;
+				p.Group = "#1#" + Charting.Localization2.Translate ("property.SeparatorGroup.BaseSettings");
 				arr.Add(p);
 
 				return arr;

@@ -19,8 +19,6 @@ namespace ScalperRenderers
             set { font = value; }
         }
 
-        public Font ToolFont => font;
-
         public Font Font => font;
 
         // The renderer of the opposite side (scalperRenderer): the control sets it as TotalVolumeRenderer, the tools
@@ -30,12 +28,6 @@ namespace ScalperRenderers
             get { return scalperRenderer; }
             set { scalperRenderer = value; }
         }
-
-        public MouseTradingRenderer LinkedRenderer => scalperRenderer;
-
-        public MouseTradingRenderer PairedRenderer => scalperRenderer;
-
-        public MouseTradingRenderer CompanionRenderer => scalperRenderer;
 
         // The overlay reads the column's visual trading controller under this name and hands it to the tools' button
         // clicks, where the column passes its visualTradingController.

@@ -86,7 +86,7 @@ namespace ScalperRenderers
         private String channelTag;
         private Brush visualTradingMessageBrush;
 
-        public Account Account => model.Account;
+        public Account Account => Model.Account;
 
         public MouseTraidingRendererType RendererType => rendType;
 
@@ -95,22 +95,22 @@ namespace ScalperRenderers
         public IComparer<BaseOrderPosition> GetPositionComparer()
         {
             // Null leaves the items in their unsorted order.
-            if( settings.PositionsSortType == PopUpType.Ascending )
+            if( Settings.PositionsSortType == PopUpType.Ascending )
                 return new AscendingKeyComparer();
-            if( settings.PositionsSortType == PopUpType.Descending )
+            if( Settings.PositionsSortType == PopUpType.Descending )
                 return new DescendingKeyComparer();
-            if( settings.PositionsSortType == PopUpType.ByTotal )
+            if( Settings.PositionsSortType == PopUpType.ByTotal )
                 return new DescendingTotalComparer();
             return null;
         }
 
         public IComparer<Order> GetOrderComparer()
         {
-            if( settings.OrdersSortType == PopUpType.Ascending )
+            if( Settings.OrdersSortType == PopUpType.Ascending )
                 return new AscendingKeyComparer();
-            if( settings.OrdersSortType == PopUpType.Descending )
+            if( Settings.OrdersSortType == PopUpType.Descending )
                 return new DescendingKeyComparer();
-            if( settings.OrdersSortType == PopUpType.ByTotal )
+            if( Settings.OrdersSortType == PopUpType.ByTotal )
                 return new DescendingTotalComparer();
             return null;
         }
@@ -134,7 +134,7 @@ namespace ScalperRenderers
             {
                 return AccountFilterEvaluator.Evaluate( new AccountFilter(
                     new List<Account>() { Account },
-                    model.Instrument,
+                    Model.Instrument,
                     LimitOrderCode,
                     Utils.DefaultProductType ) ).IsAllowed;
             }
@@ -146,13 +146,13 @@ namespace ScalperRenderers
             {
                 return AccountFilterEvaluator.Evaluate( new AccountFilter(
                     new List<Account>() { Account },
-                    model.Instrument,
+                    Model.Instrument,
                     StopOrderCode,
                     Utils.DefaultProductType ) ).IsAllowed;
             }
         }
 
-        public Boolean IsTradingEnabled => model.IsEnabled && ( IsStopEnabled || IsStopLimitEnabled );
+        public Boolean IsTradingEnabled => Model.IsEnabled && ( IsStopEnabled || IsStopLimitEnabled );
 
         public MouseTradingRenderer( ScalperGeneralSettings settings, ScalperLadder model, MouseTraidingRendererType rendType,
             VisualTradingController visualTradingController, VisualTradingOverlay toolTipRenderer ) : base( settings, model )
@@ -255,7 +255,7 @@ namespace ScalperRenderers
                 }
 
                 SlTpHolder holder = order.SlTpHolder;
-                if( !holder.IsTakeProfitEmpty() )
+                if( !holder.IsTpEmpty() )
                 {
                     BaseTradingTool takeBaseTool;
                     Double price;
@@ -302,7 +302,7 @@ namespace ScalperRenderers
                     }
                 }
 
-                if( !holder.IsStopLossEmpty() )
+                if( !holder.IsSlEmpty() )
                 {
                     BaseTradingTool stopBaseTool, stopLimitBaseTool;
                     Double price;
@@ -524,7 +524,7 @@ namespace ScalperRenderers
 
         public override void Draw( Graphics gr )
         {
-            gr.SetClip( controlRectangle );
+            gr.SetClip( Bounds );
             base.Draw( gr );
 
             Rectangle hoverRect = Rectangle.Empty;
@@ -532,20 +532,20 @@ namespace ScalperRenderers
 
             DrawOptions graphic = new DrawOptions
             {
-                toolTooltipRender = ToolDrawStyle.NoRender
+                DrawStyle = ToolDrawStyle.NoRender
             };
 
-            for( Int32 i = 0; i < model.dataCollection.Count; i++ )
+            for( Int32 i = 0; i < Model.Levels.Count; i++ )
             {
-                Level2Item data = model.dataCollection[i];
-                Int32 y = model.RowToPixel( controlRectangle.Top, i );
+                Level2Item data = Model.Levels[i];
+                Int32 y = Model.RowToPixel( Bounds.Top, i );
 
                 Boolean isSell = RendererType == MouseTraidingRendererType.Sell;
-                Rectangle rectangle = new Rectangle( isSell ? controlRectangle.X + 1 : controlRectangle.X, y + 1, isSell ? controlRectangle.Width - 1 : controlRectangle.Width, model.rowHeight - 1 );
-                Double price = model.GetPriceByRow( i );
+                Rectangle rectangle = new Rectangle( isSell ? Bounds.X + 1 : Bounds.X, y + 1, isSell ? Bounds.Width - 1 : Bounds.Width, Model.rowHeight - 1 );
+                Double price = Model.GetPriceByRow( i );
 
                 if( data.Kind == LevelKind.LastPrice )
-                    gr.FillRectangle( settings.scalperLastPriceBrush, rectangle );
+                    gr.FillRectangle( Settings.scalperLastPriceBrush, rectangle );
 
                 BaseTradingTool baseTool = null;
                 if( toolsCollection.TryGetValue( price, out baseTool ) )
@@ -578,14 +578,14 @@ namespace ScalperRenderers
 
             // The dragged tool is drawn only while its price is strictly inside the visible range.
             // Prices that have scrolled off are skipped.
-            if( draggingTool != null && draggingPrice < model.maxVisiblePrice && draggingPrice > model.ComputeBottomPrice() )
+            if( draggingTool != null && draggingPrice < Model.CurrentPrice && draggingPrice > Model.ComputeBottomPrice() )
             {
-                Rectangle rectangle = new Rectangle( controlRectangle.X, model.GetPixelByPrice( controlRectangle.Top, draggingPrice ), controlRectangle.Width, model.rowHeight );
+                Rectangle rectangle = new Rectangle( Bounds.X, Model.GetPixelByPrice( Bounds.Top, draggingPrice ), Bounds.Width, Model.rowHeight );
                 draggingTool.Draw( gr, rectangle, graphic );
             }
             if( !visualTradingHoverRect.IsEmpty )
             {
-                gr.DrawRectangle( settings.scalperSelectedToolPen, visualTradingHoverRect );
+                gr.DrawRectangle( Settings.scalperSelectedToolPen, visualTradingHoverRect );
             }
             gr.ResetClip();
         }
@@ -608,7 +608,7 @@ namespace ScalperRenderers
                 // The label sits 10 px right of the cursor on the Sell column and ends at the
                 // cursor on the Buy column, so it stays toward the inside of the ladder.
                 messageRectangle.Location = new Point( location.X + ( RendererType == MouseTraidingRendererType.Sell ? 10 : ( -messageRectangle.Width ) ), location.Y + 15 );
-                AppHost.AppContext2.DrawRoundedRectangle( gr, visualTradingMessageBrush, Pens.Black, messageRectangle, null, AdvancedButtonGroupLocation.None, true, 7 );
+                AppHost.AppContext2.DrawButtonRect( gr, visualTradingMessageBrush, Pens.Black, messageRectangle, null, AdvancedButtonGroupLocation.None, true, 7 );
                 gr.DrawString( message, font, Brushes.White, messageRectangle, stringFormatWithEllipsis );
             }
         }
@@ -619,7 +619,7 @@ namespace ScalperRenderers
             if( cursor != null )
                 return cursor;
 
-            if( !controlRectangle.Contains( location ) )
+            if( !Bounds.Contains( location ) )
                 return base.GetCursor( location );
 
             if( draggingTool != null )
@@ -651,10 +651,10 @@ namespace ScalperRenderers
         public override void Localize()
         {
             base.Localize();
-            tag = RendererType == MouseTraidingRendererType.Buy ? Localizer.GetString( "property.Buy" ) : Localizer.GetString( "property.Sell" );
-            tagStop = Localizer.GetString( "property.Stop" );
-            tagStop_Limit = Localizer.GetString( "property.Stop Limit" );
-            channelTag = Localizer.GetString( "property.Limit" );
+            tag = RendererType == MouseTraidingRendererType.Buy ? Charting.Localization2.Translate( "property.Buy" ) : Charting.Localization2.Translate( "property.Sell" );
+            tagStop = Charting.Localization2.Translate( "property.Stop" );
+            tagStop_Limit = Charting.Localization2.Translate( "property.Stop Limit" );
+            channelTag = Charting.Localization2.Translate( "property.Limit" );
         }
 
         public override void ThemeChanged()
@@ -662,16 +662,16 @@ namespace ScalperRenderers
             base.ThemeChanged();
 
             BackgroundColor = rendType == MouseTraidingRendererType.Buy ? AppContext2.Current2().ThemeColors.Colors.ScalperMouseTradingBuyBackColor : AppContext2.Current2().ThemeColors.Colors.ScalperMouseTradingSellBackColor;
-            dragCursor = CursorFactory.LoadCursor( "p_visual_trading.cursor-move.png", 0, 0 );
-            activeDraggingCursor = CursorFactory.LoadCursor( "p_visual_trading.cursor-move-active.png", 0, 0 );
+            dragCursor = Assets.ImageCache.yh( "p_visual_trading.cursor-move.png", 0, 0 );
+            activeDraggingCursor = Assets.ImageCache.yh( "p_visual_trading.cursor-move-active.png", 0, 0 );
             noHoverCursor = AppContext2.Current2().ThemeColors.GetCursor( AppContext2.Current2().ThemeColors.Chart_BilletHoverCursor );
 
             foreach( BaseTradingTool baseTool in toolsCollection.Values )
                 baseTool.ThemeChanged();
 
             font = AppContext2.Current2().GetFonts().GetDefaultFont();
-            visualTradingMessageBrush = rendType == MouseTraidingRendererType.Buy ? BrushFactory.ToColor( AppContext2.Current2().ThemeColors.Colors.ChartVisualTrading_buyBackgroundActiveColor ) :
-                BrushFactory.ToColor( AppContext2.Current2().ThemeColors.Colors.ChartVisualTrading_sellBackgroundActiveColor );
+            visualTradingMessageBrush = rendType == MouseTraidingRendererType.Buy ? BrushFactory.CreateSolidBrush( AppContext2.Current2().ThemeColors.Colors.ChartVisualTrading_buyBackgroundActiveColor ) :
+                BrushFactory.CreateSolidBrush( AppContext2.Current2().ThemeColors.Colors.ChartVisualTrading_sellBackgroundActiveColor );
         }
 
         public void ReloadTools()
@@ -682,13 +682,13 @@ namespace ScalperRenderers
             toolIdToToolCollection.Clear();
             toolIdToPriceCollection.Clear();
             FlushPendingTools( true );
-            foreach( Order order in Core2.AppContext.AppSession().AccountData.GetTradingCache().GetOrders( model.Instrument, model.Account, null, false, TradeHistory.OrderQueryMode.Active ) )
+            foreach( Order order in Core2.AppContext.AppSession().AccountData.GetTradingCache().GetOrders( Model.Instrument, Model.Account, null, false, TradeHistory.OrderQueryMode.Active ) )
             {
                 if( AppTitles.ActiveOrderStatuses.Contains( order.GetOrderType() ) )
                     PlaceOrderTool( order, null );
             }
 
-            foreach( IPosition position in Core2.AppContext.AppSession().AccountData.GetTradingCache().GetPositions( model.Instrument, model.Account ) )
+            foreach( IPosition position in Core2.AppContext.AppSession().AccountData.GetTradingCache().GetPositions( Model.Instrument, Model.Account ) )
             {
                 PlaceOrderTool( (BaseOrderPosition)position, null );
             }
@@ -696,7 +696,7 @@ namespace ScalperRenderers
 
         public void RebuildTools()
         {
-            foreach( Order order in Core2.AppContext.AppSession().AccountData.GetTradingCache().GetOrders( model.Instrument, model.Account, null, false, TradeHistory.OrderQueryMode.Active ) )
+            foreach( Order order in Core2.AppContext.AppSession().AccountData.GetTradingCache().GetOrders( Model.Instrument, Model.Account, null, false, TradeHistory.OrderQueryMode.Active ) )
             {
                 BaseTradingTool orderBaseTool;
                 if( AppTitles.ActiveOrderStatuses.Contains( order.GetOrderType() ) && scalperRenderer.toolIdToToolCollection.TryGetValue( order.GetId(), out orderBaseTool ) )
@@ -709,7 +709,7 @@ namespace ScalperRenderers
                     if( !MatchesRendererSide( order ) )
                     {
                         SlTpHolder holder = order.SlTpHolder;
-                        if( !holder.IsStopLossEmpty() )
+                        if( !holder.IsSlEmpty() )
                         {
                             TakeProfitTool takeBaseTool = new TakeProfitTool( null, order, this );
                             PlaceTool( order.TakeProfitPrice, takeBaseTool );
@@ -718,7 +718,7 @@ namespace ScalperRenderers
                             orderBaseTool.renderedOrders.Add( takeBaseTool );
                         }
 
-                        if( !holder.IsTakeProfitEmpty() )
+                        if( !holder.IsTpEmpty() )
                         {
                             StopLossOrderCell stopBaseTool = new StopLossOrderCell( null, order, this );
                             PlaceTool( order.StopLossPrice, stopBaseTool );
@@ -726,7 +726,7 @@ namespace ScalperRenderers
                                 orderBaseTool.renderedOrders = new List<BaseTradingTool>();
                             orderBaseTool.renderedOrders.Add( stopBaseTool );
 
-                            if( !holder.IsStopLimitEmpty() )
+                            if( !holder.IsSlLimitEmpty() )
                             {
                                 StopLossOrderCell stopLimitBaseTool = new StopLossOrderCell( null, order, this )
                                 {
@@ -744,7 +744,7 @@ namespace ScalperRenderers
                 }
             }
 
-            foreach( IPosition position in Core2.AppContext.AppSession().AccountData.GetTradingCache().GetPositions( model.Instrument, model.Account ) )
+            foreach( IPosition position in Core2.AppContext.AppSession().AccountData.GetTradingCache().GetPositions( Model.Instrument, Model.Account ) )
             {
                 BaseTradingTool positionBaseTool;
                 if( scalperRenderer.toolIdToToolCollection.TryGetValue( ( (BaseOrderPosition)position ).GetId(), out positionBaseTool ) )
@@ -774,10 +774,10 @@ namespace ScalperRenderers
         /// </summary>
         private BaseTradingTool PlaceOrderTool( BaseOrderPosition baseOrderPosition, BaseOrderPosition parent = null )
         {
-            if( model.Account != baseOrderPosition.GetAccount() )
+            if( Model.Account != baseOrderPosition.GetAccount() )
                 return null;
 
-            if( !InstrumentFormatter.AreSameInstrument( model.Instrument, baseOrderPosition.Instrument ) )
+            if( !InstrumentFormatter.AreSameInstrument( Model.Instrument, baseOrderPosition.Instrument ) )
                 return null;
 
             // When a position is on the other side, its stale tool is removed, because a position
@@ -877,7 +877,7 @@ namespace ScalperRenderers
                 Boolean isActivatedLimit = baseOrderPosition.IsActivatedLimit;
                 // Prices are snapped to the point size because rows are looked up by exact Double
                 // equality against ladder prices.
-                Double price = (Double)model.Instrument.RoundPriceToNearestPointSize( orderTmp.GetStopPrice() );
+                Double price = (Double)Model.Instrument.RoundPriceToNearestPointSize( orderTmp.GetStopPrice() );
 
                 if( !isActivatedLimit )
                 {
@@ -888,12 +888,12 @@ namespace ScalperRenderers
 
                 if( limitPriceOrder is StopLimitOrderCell stopLimitCell )
                     stopLimitCell.SetOrder( orderTmp );
-                price = (Double)model.Instrument.RoundPriceToNearestPointSize( baseOrderPosition.Price );
+                price = (Double)Model.Instrument.RoundPriceToNearestPointSize( baseOrderPosition.Price );
                 PlaceTool( price, limitPriceOrder );
             }
             else if( tool != null )
             {
-                Double price = (Double)model.Instrument.RoundPriceToNearestPointSize( baseOrderPosition.Price );
+                Double price = (Double)Model.Instrument.RoundPriceToNearestPointSize( baseOrderPosition.Price );
                 PlaceTool( price, tool );
             }
 
@@ -972,7 +972,7 @@ namespace ScalperRenderers
                 price = order.GetOrderType() != PendingStatus ? order.Price : order.GetStopPrice();
             }
 
-            price = (Double)model.Instrument.RoundPriceToNearestPointSize( price );
+            price = (Double)Model.Instrument.RoundPriceToNearestPointSize( price );
             TryRemoveToolAt( price, toolToRemvoe );
             // The tool is disposed after it leaves the maps, so it is never drawn once disposed.
             toolToRemvoe.Dispose();
@@ -1030,7 +1030,7 @@ namespace ScalperRenderers
             // pointer leaves the tool while not pressing.
             if( hoverTool != null && draggingInitialPrice == 0d )
             {
-                Rectangle rectangle = new Rectangle( controlRectangle.X, model.GetPixelByPrice( controlRectangle.Top, hoverCandidatePrice ), controlRectangle.Width, model.rowHeight );
+                Rectangle rectangle = new Rectangle( Bounds.X, Model.GetPixelByPrice( Bounds.Top, hoverCandidatePrice ), Bounds.Width, Model.rowHeight );
                 if( !hoverTool.StillHover( e.Location, rectangle ) )
                 {
                     hoverTool.State = ToolState.Normal;
@@ -1038,13 +1038,13 @@ namespace ScalperRenderers
                 }
             }
 
-            if( !controlRectangle.Contains( e.Location ) )
+            if( !Bounds.Contains( e.Location ) )
             {
                 currentMousePrice = Double.NaN;
                 return false;
             }
 
-            Double currentPrice = model.GetPriceByPixel( controlRectangle.Y, e.Y );
+            Double currentPrice = Model.GetPriceByPixel( Bounds.Y, e.Y );
 
             // A drag starts only once the pointer has moved to a different row from the one
             // pressed, so a plain click never lifts a tool.
@@ -1053,10 +1053,10 @@ namespace ScalperRenderers
                 BaseTradingTool candidate = null;
                 if( hoverTool != null )
                 {
-                    Rectangle rectangle = new Rectangle( controlRectangle.X, model.GetPixelByPrice( controlRectangle.Top, hoverCandidatePrice ), controlRectangle.Width, model.rowHeight );
+                    Rectangle rectangle = new Rectangle( Bounds.X, Model.GetPixelByPrice( Bounds.Top, hoverCandidatePrice ), Bounds.Width, Model.rowHeight );
                     // The hit point uses the pressed row's vertical centre, so the cell chosen is
                     // the one under the press rather than the current row.
-                    Point p = new Point( e.X, model.GetPixelByPrice( controlRectangle.Top, draggingInitialPrice ) + model.rowHeight / 2 );
+                    Point p = new Point( e.X, Model.GetPixelByPrice( Bounds.Top, draggingInitialPrice ) + Model.rowHeight / 2 );
                     candidate = hoverTool.GetDragTool( p, rectangle );
                     // GetDragTool's result is used without a null check, so it has to return a
                     // tool for any point inside the hovered cell.
@@ -1117,32 +1117,32 @@ namespace ScalperRenderers
 
                     // Autoscroll is triggered two rows beyond the visible edges. maxPrice is above
                     // the top of the view and minPrice is below the bottom.
-                    Int32 maxVisibleIndex = model.GetRowByPrice( model.maxVisiblePrice ) + 2;
-                    Double maxPrice = model.GetPriceByRow( maxVisibleIndex );
-                    Int32 minVisibleIndex = model.GetRowByPrice( model.ComputeBottomPrice() ) - 2;
-                    Double minPrice = model.GetPriceByRow( minVisibleIndex );
+                    Int32 maxVisibleIndex = Model.GetRowByPrice( Model.CurrentPrice ) + 2;
+                    Double maxPrice = Model.GetPriceByRow( maxVisibleIndex );
+                    Int32 minVisibleIndex = Model.GetRowByPrice( Model.ComputeBottomPrice() ) - 2;
+                    Double minPrice = Model.GetPriceByRow( minVisibleIndex );
                     if( draggingPrice >= maxPrice )
                     {
-                        model.autoscrollMode = AutoscrollMode.Down;
+                        Model.autoscrollMode = AutoscrollMode.Down;
                     }
                     else if( draggingPrice <= minPrice )
                     {
-                        model.autoscrollMode = AutoscrollMode.Up;
+                        Model.autoscrollMode = AutoscrollMode.Up;
                     }
                     else
                     {
-                        model.autoscrollMode = AutoscrollMode.None;
+                        Model.autoscrollMode = AutoscrollMode.None;
                     }
                 }
                 else
                 {
-                    model.autoscrollMode = AutoscrollMode.None;
+                    Model.autoscrollMode = AutoscrollMode.None;
                 }
             }
             else
             {
                 currentMousePrice = currentPrice;
-                model.autoscrollMode = AutoscrollMode.MouseHovering;
+                Model.autoscrollMode = AutoscrollMode.MouseHovering;
 
                 BaseTradingTool candidateTool = null;
                 // A new hover is taken only with no button pressed and no current hover, so hover
@@ -1163,10 +1163,10 @@ namespace ScalperRenderers
         {
             // When autoscroll is running, the dragged tool is moved to the row now under the last
             // pointer position, because the ladder moved under a still mouse.
-            Int32 rowIndex = model.PixelToRow( controlRectangle.Y, visualTradingMessageLocation.Y );
-            if( model.autoscrollMode == AutoscrollMode.Down || model.autoscrollMode == AutoscrollMode.Up )
+            Int32 rowIndex = Model.PixelToRow( Bounds.Y, visualTradingMessageLocation.Y );
+            if( Model.autoscrollMode == AutoscrollMode.Down || Model.autoscrollMode == AutoscrollMode.Up )
             {
-                Double rowPrice = model.GetPriceByRow( rowIndex );
+                Double rowPrice = Model.GetPriceByRow( rowIndex );
                 if( draggingTool != null && draggingTool.IsValidNewPrice( rowPrice ) )
                 {
                     Double deltaPrice = rowPrice - draggingPrice;
@@ -1199,7 +1199,7 @@ namespace ScalperRenderers
 
         public override Boolean ProcessMouseClick( MouseEventArgs e )
         {
-            if( !controlRectangle.Contains( e.Location ) )
+            if( !Bounds.Contains( e.Location ) )
                 return false;
 
             if( toolTipRenderer.IsTextBlockResizing )
@@ -1207,15 +1207,15 @@ namespace ScalperRenderers
 
             // When a hovered tool has enabled buttons, the click is resolved against the hovered
             // row rather than the row under the pointer.
-            Double currentPrice = hoverTool != null && hoverTool.State == ToolState.Active_ButtonEnable ? hoverCandidatePrice : model.GetPriceByPixel( controlRectangle.Y, e.Y );
+            Double currentPrice = hoverTool != null && hoverTool.State == ToolState.Active_ButtonEnable ? hoverCandidatePrice : Model.GetPriceByPixel( Bounds.Y, e.Y );
 
             if( toolsCollection.TryGetValue( currentPrice, out BaseTradingTool tool ) && tool.State == ToolState.Active_ButtonEnable )
             {
                 Point localPoint = getRendererPointByControlPoint( e.Location );
-                Rectangle rectangle = new Rectangle( 0, model.GetPixelByPrice( controlRectangle.Top, currentPrice ), controlRectangle.Width, model.rowHeight );
+                Rectangle rectangle = new Rectangle( 0, Model.GetPixelByPrice( Bounds.Top, currentPrice ), Bounds.Width, Model.rowHeight );
 
                 // The close button is checked first. If it handles the click, no order is placed.
-                if( tool.ProcessButtonXClick( localPoint, controlRectangle.Width, visualTradingController ) )
+                if( tool.ProcessButtonXClick( localPoint, Bounds.Width, visualTradingController ) )
                 {
                     return true;
                 }
@@ -1243,13 +1243,13 @@ namespace ScalperRenderers
                 OrderParameters order = new OrderParameters();
                 order.SetOrderType( IsAdvancedMode ? StopOrderCode : LimitOrderCode );
                 order.SetSide( RendererType == MouseTraidingRendererType.Buy ? BuySide : SellSide );
-                order.SetClientCode( Utils.GetClientCode( Account, model.Instrument ) );
+                order.SetClientCode( Utils.GetClientCode( Account, Model.Instrument ) );
                 if( IsAdvancedMode )
                     order.SetStopPrice( currentPrice );
                 else
                     order.SetPrice( currentPrice );
 
-                visualTradingController?.VisualTrading( null, VisualTradingAction.FromChartByMouse, new VisualTradingArgs() { Parameters = order } );
+                visualTradingController?.VisualTrading( null, VisualTradingAction.FromChartByMouse, new VisualTradingArgs() { Order = order } );
             }
             else
             {
@@ -1275,7 +1275,7 @@ namespace ScalperRenderers
             if( base.ProcessMouseDown( e ) )
                 return true;
 
-            if( !controlRectangle.Contains( e.Location ) )
+            if( !Bounds.Contains( e.Location ) )
                 return false;
 
             if( toolTipRenderer.IsTextBlockResizing )
@@ -1286,7 +1286,7 @@ namespace ScalperRenderers
 
             // The press row is recorded here and used by ProcessMouseMove to decide when a drag
             // begins. Returning false lets the click still be processed.
-            draggingInitialPrice = model.GetPriceByPixel( controlRectangle.Y, e.Y );
+            draggingInitialPrice = Model.GetPriceByPixel( Bounds.Y, e.Y );
             draggingInitialMousePoint = e.Location;
 
             return false;
@@ -1325,7 +1325,7 @@ namespace ScalperRenderers
                 {
                     // The tool is placed at the unrounded row price, while the move request uses
                     // the instrument-rounded price.
-                    Double validPrice = model.Instrument != null ? model.Instrument.roundPrice( newPrice ) : newPrice;
+                    Double validPrice = Model.Instrument != null ? Model.Instrument.roundPrice( newPrice ) : newPrice;
                     if( !alwaysDragWithStopLossTool )
                     {
                         PlaceTool( newPrice, draggingTool );
@@ -1349,7 +1349,7 @@ namespace ScalperRenderers
             draggingInitialPrice = 0d;
             draggingInitialMousePoint = Point.Empty;
             draggingTool = null;
-            model.autoscrollMode = AutoscrollMode.MouseHovering;
+            Model.autoscrollMode = AutoscrollMode.MouseHovering;
             return false;
         }
 
@@ -1415,7 +1415,7 @@ namespace ScalperRenderers
             draggingInitialPrice = 0d;
             draggingInitialMousePoint = Point.Empty;
             draggingTool = null;
-            model.autoscrollMode = AutoscrollMode.MouseHovering;
+            Model.autoscrollMode = AutoscrollMode.MouseHovering;
         }
 
         public override void Dispose()
@@ -1432,7 +1432,7 @@ namespace ScalperRenderers
             Core2.AppContext.AppSession().AccountData.GetTradingCache().RemoveStopLossRemovedHandler( new Action<DataCache, IPosition>( OnStopLossRemoved ) );
 
             scalperRenderer = null;
-            model.PriceScrolled -= OnPriceScrolled;
+            Model.PriceScrolled -= OnPriceScrolled;
         }
 
         public void StartDrag( BaseTradingTool toolToStartDrag )
@@ -1511,7 +1511,7 @@ namespace ScalperRenderers
                 // doubles gives 1.3000000000000003, which would miss the row keyed 1.3; in decimal
                 // it gives exactly 1.3.
                 Double key = (Double)( (Decimal)pair.Key + (Decimal)deltaPrice );
-                key = (Double)model.Instrument.RoundPriceToNearestPointSize( key );
+                key = (Double)Model.Instrument.RoundPriceToNearestPointSize( key );
                 newValue[key] = pair.Value;
                 PendingOrderTool pendingTool = pair.Value as PendingOrderTool;
                 // Only tools with no validated price follow the shift. A tool whose ValidPrice is
@@ -1529,7 +1529,7 @@ namespace ScalperRenderers
         {
             // X is made relative to the column's left edge. Y stays in control coordinates because
             // the button rectangles use control Y.
-            return new Point( point.X - controlRectangle.Left, point.Y );
+            return new Point( point.X - Bounds.Left, point.Y );
         }
 
         private Boolean MatchesRendererSide( BaseOrderPosition baseOrderPosition )

@@ -91,7 +91,7 @@ namespace ScalperRenderers
 
         public void SetInstrument(GAIB instrument)
         {
-            placeOrderRenderer.SetInstrument(instrument);
+            placeOrderRenderer.TryApplyInstrument(instrument);
         }
     }
 }

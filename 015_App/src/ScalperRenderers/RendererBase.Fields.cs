@@ -25,13 +25,6 @@ namespace ScalperRenderers
 			set { bounds = value; }
 		}
 
-		// The mouse-trading renderer's name of the same area.
-		protected Rectangle controlRectangle => bounds;
-
-		// The overlay's name of the same area (its own, to keep its list inside; the column's, to hand a dragged tool
-		// over to it).
-		public Rectangle ToolLocationOnScreenArea => bounds;
-
 		public string Title { get; set; }
 
 		// Whether it is shown (starts true); the high-low row reads it as Visible, the control as IsVisible.

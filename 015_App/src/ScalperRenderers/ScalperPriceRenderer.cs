@@ -152,15 +152,15 @@ namespace ScalperRenderers
 		public override void Draw(Graphics gr)
 		{
 			base.Draw(gr);
-			if (Ladder == null)
+			if (Model == null)
 			{
 				return;
 			}
-			for (int i = 0; i < Ladder.Levels.Count; i++)
+			for (int i = 0; i < Model.Levels.Count; i++)
 			{
-				Level2Item level = Ladder.Levels[i];
-				int num = bounds.Y + i * Ladder.RowHeight;
-				Rectangle rectangle = new Rectangle(bounds.X, num, bounds.Width, Ladder.RowHeight);
+				Level2Item level = Model.Levels[i];
+				int num = bounds.Y + i * Model.RowHeight;
+				Rectangle rectangle = new Rectangle(bounds.X, num, bounds.Width, Model.RowHeight);
 				Brush brush = priceFontBrush;
 				string text = string.Empty;
 				// Only one highlight is applied per row, in this order: best bid, best ask, high,
@@ -207,7 +207,7 @@ namespace ScalperRenderers
 					}
 					gr.FillRectangle(brush2, rectangle);
 				}
-				string text2 = Ladder.Instrument.formatPrice(level.Price, true);
+				string text2 = Model.Instrument.formatPrice(level.Price, true);
 				// The animation fill is drawn after the highlight and before the text, so it
 				// overlays the cell colour but not the price.
 				if (level.Kind == LevelKind.Animate)
@@ -255,7 +255,7 @@ namespace ScalperRenderers
 		public override void Localize()
 		{
 			base.Localize();
-			Title = Localizer.GetString("property.price");
+			Title = Charting.Localization2.Translate("property.price");
 		}
 
 		/// <summary>
@@ -267,8 +267,8 @@ namespace ScalperRenderers
 			get
 			{
 				ArrayList properties = base.Properties;
-				string text = "#1#" + Localizer.GetString("property.SeparatorGroup.BaseSettings");
-				string text2 = "#2#" + Localizer.GetString("property.SeparatorGroup.Level1Colors");
+				string text = "#1#" + Charting.Localization2.Translate("property.SeparatorGroup.BaseSettings");
+				string text2 = "#2#" + Charting.Localization2.Translate("property.SeparatorGroup.Level1Colors");
 				// The key strings here must match those looked up in callBack exactly; a mismatch
 				// makes that setting silently not apply.
 				PropertyItem item = new PropertyItem("property.Scalper.ScalperPriceRenderer.BestAskColor", new ColorPair(BestAskFontColor, BestAskCellColor), 183, "property.colors_param")
@@ -295,7 +295,7 @@ namespace ScalperRenderers
 					Group = text
 				};
 				properties.Add(item);
-				string text3 = "#3#" + Localizer.GetString("property.SeparatorGroup.Extension");
+				string text3 = "#3#" + Charting.Localization2.Translate("property.SeparatorGroup.Extension");
 				item = new PropertyItem("Scalper.ScalperPriceRenderer.SettlementPriceColor", new ColorPair(SettlementFontColor, SettlementCellColor), 183, "property.colors_param")
 				{
 					SortIndex = 1,

@@ -68,15 +68,15 @@ namespace ScalperRenderers
 		public override void Draw(Graphics gr)
 		{
 			base.Draw(gr);
-			if (Ladder == null)
+			if (Model == null)
 			{
 				return;
 			}
-			for (int i = 0; i < Ladder.Levels.Count; i++)
+			for (int i = 0; i < Model.Levels.Count; i++)
 			{
-				Level2Item level = Ladder.Levels[i];
-				int num = bounds.Y + i * Ladder.RowHeight;
-				Rectangle layoutRectangle = new Rectangle(bounds.X, num, bounds.Width, Ladder.RowHeight);
+				Level2Item level = Model.Levels[i];
+				int num = bounds.Y + i * Model.RowHeight;
+				Rectangle layoutRectangle = new Rectangle(bounds.X, num, bounds.Width, Model.RowHeight);
 				if (level.Kind == LevelKind.Animate)
 				{
 					gr.FillRectangle((Brush)Settings.AnimationBrush, layoutRectangle);
@@ -87,11 +87,11 @@ namespace ScalperRenderers
 				{
 					continue;
 				}
-				string text = Level2QuoteItem.FormatVolume(level.Size, default(LotsMode), false, 0, Ladder.Instrument);
+				string text = Level2QuoteItem.FormatVolume(level.Size, default(LotsMode), false, 0, Model.Instrument);
 				// In the max-volume mode the scale is the fixed maximum times the lot size, for
 				// example 1000 × 10 = 10000; a level of 2500 in a 200-pixel column then gets a
 				// 50-pixel bar. Other modes scale against the largest level in the ladder.
-				double num2 = ((sizeBarType == SizeBarType.VolumeUsingMaxVolumeSize) ? (customMaxVolume * Ladder.Instrument.LotSize) : Ladder.MaxLevelSize);
+				double num2 = ((sizeBarType == SizeBarType.VolumeUsingMaxVolumeSize) ? (customMaxVolume * Model.Instrument.LotSize) : Model.MaxLevelSize);
 				int width = (int)(level.Size / num2 * (double)bounds.Width);
 				// Sizes above the scale are capped at the full column width.
 				if (width > bounds.Width)
@@ -109,13 +109,13 @@ namespace ScalperRenderers
 					{
 						brush = bidFontBrush;
 						format = bidFormat;
-						layoutRectangle2 = new Rectangle(bounds.Left, num, width, Ladder.RowHeight);
+						layoutRectangle2 = new Rectangle(bounds.Left, num, width, Model.RowHeight);
 					}
 					else
 					{
 						brush = askFontBrush;
 						format = askFormat;
-						layoutRectangle2 = new Rectangle(bounds.Right - width, num, width, Ladder.RowHeight);
+						layoutRectangle2 = new Rectangle(bounds.Right - width, num, width, Model.RowHeight);
 					}
 				}
 				else if (fillMode == CellFillMode.FullCells)
@@ -124,20 +124,20 @@ namespace ScalperRenderers
 					{
 						brush = bidFontBrush;
 						format = bidFormat;
-						layoutRectangle2 = new Rectangle(bounds.Left, num, width, Ladder.RowHeight);
+						layoutRectangle2 = new Rectangle(bounds.Left, num, width, Model.RowHeight);
 					}
 					else
 					{
 						brush = askFontBrush;
 						format = askFormat;
-						layoutRectangle2 = new Rectangle(bounds.Right - width, num, width, Ladder.RowHeight);
+						layoutRectangle2 = new Rectangle(bounds.Right - width, num, width, Model.RowHeight);
 					}
 				}
 				else if (level.Kind == 0 || !antagonistic)
 				{
 					brush = bidFontBrush;
 					format = bidBarFormat;
-					layoutRectangle2 = new Rectangle(bounds.Left, num + Ladder.RowHeight - 4, width, 4);
+					layoutRectangle2 = new Rectangle(bounds.Left, num + Model.RowHeight - 4, width, 4);
 				}
 				else
 				{
@@ -179,7 +179,7 @@ namespace ScalperRenderers
 		public override void Localize()
 		{
 			base.Localize();
-			Title = (Title = Localizer.GetString("property.size"));
+			Title = (Title = Charting.Localization2.Translate("property.size"));
 		}
 
 		public override ArrayList Properties
@@ -187,7 +187,7 @@ namespace ScalperRenderers
 			get
 			{
 				ArrayList properties = base.Properties;
-				string text = "#1#" + Localizer.GetString("property.SeparatorGroup.BaseSettings");
+				string text = "#1#" + Charting.Localization2.Translate("property.SeparatorGroup.BaseSettings");
 				PropertyItem item = new PropertyItem("property.Scalper.ScalperSizeRenderer.FullCellsBars", fillMode == CellFillMode.FullCells, 4, "property.appearance")
 				{
 					SortIndex = 25,
@@ -200,7 +200,7 @@ namespace ScalperRenderers
 					Group = text
 				};
 				properties.Add(item);
-				text = "#6#" + Localizer.GetString("property.SeparatorGroup.SizeBarColors");
+				text = "#6#" + Charting.Localization2.Translate("property.SeparatorGroup.SizeBarColors");
 				// The combo offers values 1 and 2 only; the maximum volume field depends on this
 				// choice and is enabled only when value 2 is selected.
 				item = new PropertyItem("property.Scalper.ScalperSizeRenderer.SizeBarType", (int)sizeBarType, 185, "property.colors_param")
@@ -208,14 +208,14 @@ namespace ScalperRenderers
 					DefaultIndex = 0,
 					SortIndex = 1,
 					EditorKind = default(EditorKind),
-					DependentProperties = new List<string>
+					LinkedProperties = new List<string>
 					{
 						"property.Scalper.ScalperSizeRenderer.CustomMaxVolumeSize"
 					},
 					Items = new List<com.TalnoNor.Trading.util.Utils.ComboItem>
 					{
-						new com.TalnoNor.Trading.util.Utils.ComboItem(Localizer.GetString("property.enum.SizeRendererBarsType.RelativeByVolume"), 1),
-						new com.TalnoNor.Trading.util.Utils.ComboItem(Localizer.GetString("property.enum.SizeRendererBarsType.RelativeByMaxVolume"), 2)
+						new com.TalnoNor.Trading.util.Utils.ComboItem(Charting.Localization2.Translate("property.enum.SizeRendererBarsType.RelativeByVolume"), 1),
+						new com.TalnoNor.Trading.util.Utils.ComboItem(Charting.Localization2.Translate("property.enum.SizeRendererBarsType.RelativeByMaxVolume"), 2)
 					}.ToArray(),
 					Group = text
 				};
@@ -223,7 +223,7 @@ namespace ScalperRenderers
 				item = new PropertyItem("property.Scalper.ScalperSizeRenderer.CustomMaxVolumeSize", (int)customMaxVolume, 0, "property.colors_param")
 				{
 					SortIndex = 2,
-					DependsOnValue = new int[1] { 2 },
+					ConditionalPropObject = new int[1] { 2 },
 					Enabled = (sizeBarType == SizeBarType.VolumeUsingMaxVolumeSize),
 					Group = text
 				};

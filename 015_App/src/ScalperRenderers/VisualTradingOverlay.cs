@@ -77,7 +77,7 @@ namespace ScalperRenderers
             {
                 SizeF st = gr.MeasureString(invalidPriceText, messageFont);
                 Rectangle RectForString = new Rectangle(mouseLocation.X + 5, mouseLocation.Y + 5, (int)Math.Floor(st.Width) + 10, (int)Math.Floor(st.Height));
-                AppHost.AppContext2.DrawRoundedRectangle(gr, panelBackground, null, RectForString, null, AdvancedButtonGroupLocation.Left, true, 7);
+                AppHost.AppContext2.DrawButtonRect(gr, panelBackground, null, RectForString, null, AdvancedButtonGroupLocation.Left, true, 7);
                 gr.DrawString(invalidPriceText, messageFont, Brushes.White, RectForString, RenderResources.TopCenter);
             }
             if (!isActive)
@@ -105,13 +105,13 @@ namespace ScalperRenderers
             Rectangle rect = new Rectangle(toolRect.X, toolRect.Bottom, 200, heightTools);
             // The panel is 200 wide; if it would pass the right edge of the area it is aligned to
             // the tool's right side instead.
-            int X = activeToolGroup.ToolLocationOnScreen.X + 200 < ToolLocationOnScreenArea.Right ? activeToolGroup.ToolLocationOnScreen.X : activeToolGroup.ToolLocationOnScreen.Right - 200;
+            int X = activeToolGroup.ToolLocationOnScreen.X + 200 < Bounds.Right ? activeToolGroup.ToolLocationOnScreen.X : activeToolGroup.ToolLocationOnScreen.Right - 200;
             int Y;
             int arrowY;
             bool arrowUp;
             // Opens below the tool when the whole panel fits, otherwise above it, and the arrow
             // points the matching way.
-            if (activeToolGroup.ToolLocationOnScreen.Bottom + heightTools < ToolLocationOnScreenArea.Bottom)
+            if (activeToolGroup.ToolLocationOnScreen.Bottom + heightTools < Bounds.Bottom)
             {
                 Y = arrowY = activeToolGroup.ToolLocationOnScreen.Bottom + 6;
                 arrowUp = true;
@@ -143,13 +143,13 @@ namespace ScalperRenderers
             sellBrush = new SolidBrush(Color.FromArgb(250, 88, 88));
             panelBackground = ToolInfoFormatter.PopupLabelBackground;
             messageFont = AppContext2.Current2().GetFonts().GetListsBoldFont();
-            dragCursor = CursorFactory.GetCursor("p_visual_trading.cursor-move-active.png", 0, 0);
+            dragCursor = Assets.ImageCache.yh("p_visual_trading.cursor-move-active.png", 0, 0);
         }
 
         public override void Localize()
         {
             base.Localize();
-            invalidPriceText = Localizer.GetString("chart.visualTrading.Invalid price");
+            invalidPriceText = Localization2.Translate("chart.visualTrading.Invalid price");
         }
 
         public override bool ProcessMouseMove(MouseEventArgs e)
@@ -173,7 +173,7 @@ namespace ScalperRenderers
             }
             // Once a dragged tool reaches the chart's working area it is handed to the renderer
             // and the panel closes.
-            if (draggedTool != null && toolsRenderer.ToolLocationOnScreenArea.Contains(e.Location))
+            if (draggedTool != null && toolsRenderer.Bounds.Contains(e.Location))
             {
                 //переносим перетягиваемый элемент в рабочую область чарта
                 toolsRenderer.StartDrag(draggedTool);

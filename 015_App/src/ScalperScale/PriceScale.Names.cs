@@ -9,21 +9,9 @@ namespace ScalperScale
     /// </summary>
     public partial class PriceScale
     {
-        public int PipHeight { get { return RowHeight; } }
 
         /// <summary>The entry price the last drag of the entry line set.</summary>
         public double EntryPrice { get; private set; }
-
-        public double PriceFromY(int y, int top, int height, double bid, double ask)
-        {
-            return YToPrice(y, top, height, bid, ask);
-        }
-
-        /// <summary>The lowest entry price a drag may reach: one price step above zero.</summary>
-        public double GetMinEntryPrice(double price, PriceDirection direction)
-        {
-            return GetPriceStep(price, direction);
-        }
 
         public void SetEntryPrice(double price)
         {

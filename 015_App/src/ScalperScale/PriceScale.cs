@@ -27,19 +27,6 @@ namespace ScalperScale
         /// <summary>Height of one price row in pixels.</summary>
         public int RowHeight { get; set; }
 
-        /// <summary>Height of the header line above the ladder (as high as a price row).</summary>
-        public int LineHeight
-        {
-            get { return RowHeight; }
-        }
-
-        /// <summary>The strips' name of RowHeight.</summary>
-        public int TickHeight
-        {
-            get { return RowHeight; }
-            set { RowHeight = value; }
-        }
-
         /// <summary>The instrument's point size; 0 while no instrument is shown.</summary>
         public double PointSize { get; set; }
 
@@ -53,35 +40,6 @@ namespace ScalperScale
 
         /// <summary>The prices between the bid and the ask get no rows.</summary>
         public bool CompactSpread { get; set; }
-
-        /// <summary>
-        /// The settings' names of the row height and the spread switch ("property.TickHeightPixel",
-        /// "panel.scalper.marketDepthChartRender.CollapseSpread"), as the settings list reads them and as
-        /// callBack restores them.
-        /// </summary>
-        public int TickHeightPixel
-        {
-            get { return RowHeight; }
-            set { RowHeight = value; }
-        }
-
-        public int nbTicksPerOrder
-        {
-            get { return RowHeight; }
-            set { RowHeight = value; }
-        }
-
-        public bool CollapseSpread
-        {
-            get { return CompactSpread; }
-            set { CompactSpread = value; }
-        }
-
-        public bool collapseSpread
-        {
-            get { return CompactSpread; }
-            set { CompactSpread = value; }
-        }
 
         public double FontSize { get; private set; }
 
@@ -161,16 +119,6 @@ namespace ScalperScale
             if (!(step > 0))
                 step = PointSize;
             return step;
-        }
-
-        public double GetTickSize(double price, PriceDirection direction)
-        {
-            return GetPriceStep(price, direction);
-        }
-
-        public double GetTickStep(double price, PriceDirection direction)
-        {
-            return GetPriceStep(price, direction);
         }
 
         /// <summary>The price of the lowest row shown in the height.</summary>

@@ -52,7 +52,7 @@ namespace Screens
         private void LocalizeTexts()
         {
 
-            showNextTimeCheckBox.Text = Resources.Localizer.GetString("general.messageBox.showNextTime");
+            showNextTimeCheckBox.Text = Charting.Localization2.Translate("general.messageBox.showNextTime");
         }
 
         public override void ThemeChanged()

@@ -38,7 +38,7 @@ namespace Screens
 
 		public AdvancedMessageBoxWpf(string caption, string text)
 		{
-			Guid = GuidFactory.CreateGuid();
+			Guid = GuidFactory.NewGuid();
 
 			InitializeComponent();
 
@@ -79,7 +79,7 @@ namespace Screens
 			var theme = AppContext2.Current2().ThemeColors;
 
 			// register a re-skinnable set of resources with this window
-			this.Resources.MergedDictionaries.Add(ThemeResources.GetMergedDictionary(theme));
+			this.Resources.MergedDictionaries.Add(ThemeResources.GetCollectionColorFromTheme(theme));
 
 			// apply the themed warning icon
 			iconImage.Source = ThemeResources.GetBitmapSource(theme.GetBitmap("i_messagebox.32x32_icon_warning.png", false));
@@ -91,7 +91,7 @@ namespace Screens
 		public void Localize()
 		{
 			// update buttons
-			okButton.Content = Localizer.GetString("OkButton.Text");
+			okButton.Content = Charting.Localization2.Translate("OkButton.Text");
 		}
 
 		#endregion

@@ -62,10 +62,10 @@ namespace Screens
 
 		private void Localize()
 		{
-			caption.Text = Localizer.GetString("screen.Alerts.Label.AfterExecute");
+			caption.Text = Charting.Localization2.Translate("screen.Alerts.Label.AfterExecute");
 			afterExecute.Items.Clear();
-			afterExecute.Items.Add(Localizer.GetString("screen.Alerts.AfterExecute.Stop"));
-			afterExecute.Items.Add(Localizer.GetString("screen.Alerts.AfterExecute.Remove"));
+			afterExecute.Items.Add(Charting.Localization2.Translate("screen.Alerts.AfterExecute.Stop"));
+			afterExecute.Items.Add(Charting.Localization2.Translate("screen.Alerts.AfterExecute.Remove"));
 			afterExecute.Left = caption.Right + 6;
 		}
 

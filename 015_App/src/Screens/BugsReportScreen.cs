@@ -45,7 +45,7 @@ namespace Screens
             // Building it still consumes one value from the shared item id counter.
             attachmentsTable.BindTable(new AttachmentItem(null, null), null);
             attachmentsTable.Dock = System.Windows.Forms.DockStyle.Fill;
-            attachmentsTable.CellBorderStyle = QuickTableControls.CellBorderStyle2.None;
+            attachmentsTable.CellBorder = QuickTableControls.CellBorderStyle2.None;
             attachmentsTable.DisplayMode = QuickTableControls.TableSelectionMode.None;
             attachmentsTable.HeaderVisible = false;
             attachmentsTable.ShowRowBorders = false;
@@ -54,9 +54,9 @@ namespace Screens
             attachmentsTable.AfterButtonItem += new QuickTableControls.QuickTable.AfterButtonHandler(OnRemoveButtonClick);
             tablePanel.Controls.Add((System.Windows.Forms.Control)(object)attachmentsTable);
             ThemeChanged();
-            System.Windows.Forms.ToolStripMenuItem obje = new System.Windows.Forms.ToolStripMenuItem(Resources.Localizer.GetString("screen.bugreport.makeScrShot"));
+            System.Windows.Forms.ToolStripMenuItem obje = new System.Windows.Forms.ToolStripMenuItem(Charting.Localization2.Translate("screen.bugreport.makeScrShot"));
             obje.Click += new System.EventHandler(OnScreenshotClick);
-            System.Windows.Forms.ToolStripMenuItem cb = new System.Windows.Forms.ToolStripMenuItem(Resources.Localizer.GetString("screen.bugreport.attach"));
+            System.Windows.Forms.ToolStripMenuItem cb = new System.Windows.Forms.ToolStripMenuItem(Charting.Localization2.Translate("screen.bugreport.attach"));
             cb.Click += new System.EventHandler(OnAttachClick);
             loadButton.AutoExpandOnClick = false;
             ((System.Windows.Forms.Control)(object)loadButton).Click += new System.EventHandler(OnAttachClick);
@@ -66,33 +66,33 @@ namespace Screens
 
         public void Localize()
         {
-            commentText.WatermarkText = Resources.Localizer.GetString("screen.bugreport.<comments>");
+            commentText.WatermarkText = Charting.Localization2.Translate("screen.bugreport.<comments>");
             // Localize adds the three type entries every time it runs, so a second call would list
             // each type twice.
-            this.Text = Resources.Localizer.GetString("screen.bugreport.help_bug");
-            ((System.Collections.ArrayList)(object)typeComboBox.Items).Add((object)(new com.TalnoNor.Trading.util.Utils.ComboItem(Resources.Localizer.GetString("screen.bugreport.help_bug"), FeedbackType.Bug)));
-            ((System.Collections.ArrayList)(object)typeComboBox.Items).Add((object)(new com.TalnoNor.Trading.util.Utils.ComboItem(Resources.Localizer.GetString("screen.bugreport.help_request"), FeedbackType.Request)));
-            ((System.Collections.ArrayList)(object)typeComboBox.Items).Add((object)(new com.TalnoNor.Trading.util.Utils.ComboItem(Resources.Localizer.GetString("screen.bugreport.help_question"), FeedbackType.Question)));
+            this.Text = Charting.Localization2.Translate("screen.bugreport.help_bug");
+            ((System.Collections.ArrayList)(object)typeComboBox.Items).Add((object)(new com.TalnoNor.Trading.util.Utils.ComboItem(Charting.Localization2.Translate("screen.bugreport.help_bug"), FeedbackType.Bug)));
+            ((System.Collections.ArrayList)(object)typeComboBox.Items).Add((object)(new com.TalnoNor.Trading.util.Utils.ComboItem(Charting.Localization2.Translate("screen.bugreport.help_request"), FeedbackType.Request)));
+            ((System.Collections.ArrayList)(object)typeComboBox.Items).Add((object)(new com.TalnoNor.Trading.util.Utils.ComboItem(Charting.Localization2.Translate("screen.bugreport.help_question"), FeedbackType.Question)));
             typeComboBox.SelectedIndexChanged += new System.EventHandler(OnTypeSelectionChanged);
             // The handler is attached before the index is set, so OnTypeSelectionChanged runs at
             // once and sets Title for the first type.
             typeComboBox.SelectedIndex = 0;
-            ((System.Windows.Forms.Control)(object)okButton).Text = Resources.Localizer.GetString("screen.bugreport.ok");
-            ((System.Windows.Forms.Control)(object)cancelButton).Text = Resources.Localizer.GetString("screen.bugreport.cancel");
-            ((System.Windows.Forms.Control)(object)typeLabel).Text = Resources.Localizer.GetString("screen.bugreport.type");
-            ((System.Windows.Forms.Control)(object)commentLabel).Text = Resources.Localizer.GetString("screen.bugreport.comments");
-            ((System.Windows.Forms.Control)(object)loadButton).Text = Resources.Localizer.GetString("screen.bugreport.attach");
-            Controls2.ToolTipManager.Current2().SetToolTip((System.Windows.Forms.Control)(object)okButton, Resources.Localizer.GetString("screen.bugreport.clickToSendReport"), false, false);
-            Controls2.ToolTipManager.Current2().SetToolTip((System.Windows.Forms.Control)(object)commentText, Resources.Localizer.GetString("screen.bugreport.WriteCommentsToDecribeBug"), false, false);
+            ((System.Windows.Forms.Control)(object)okButton).Text = Charting.Localization2.Translate("screen.bugreport.ok");
+            ((System.Windows.Forms.Control)(object)cancelButton).Text = Charting.Localization2.Translate("screen.bugreport.cancel");
+            ((System.Windows.Forms.Control)(object)typeLabel).Text = Charting.Localization2.Translate("screen.bugreport.type");
+            ((System.Windows.Forms.Control)(object)commentLabel).Text = Charting.Localization2.Translate("screen.bugreport.comments");
+            ((System.Windows.Forms.Control)(object)loadButton).Text = Charting.Localization2.Translate("screen.bugreport.attach");
+            Controls2.ToolTipManager.Current().SetToolTip((System.Windows.Forms.Control)(object)okButton, Charting.Localization2.Translate("screen.bugreport.clickToSendReport"), false, false);
+            Controls2.ToolTipManager.Current().SetToolTip((System.Windows.Forms.Control)(object)commentText, Charting.Localization2.Translate("screen.bugreport.WriteCommentsToDecribeBug"), false, false);
         }
 
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            topSeparator.Painter.SetTopColor(Core2.AppContext2.Current2().ThemeColors.Colors.Window_SeparatorTopColor);
-            topSeparator.Painter.BottomColor = Core2.AppContext2.Current2().ThemeColors.Colors.Window_SeparatorBottomColor;
-            bottomSeparator.Painter.SetTopColor(Core2.AppContext2.Current2().ThemeColors.Colors.Window_SeparatorTopColor);
-            bottomSeparator.Painter.BottomColor = Core2.AppContext2.Current2().ThemeColors.Colors.Window_SeparatorBottomColor;
+            topSeparator.Borders.SetTopColor(Core2.AppContext2.Current2().ThemeColors.Colors.Window_SeparatorTopColor);
+            topSeparator.Borders.BottomColor = Core2.AppContext2.Current2().ThemeColors.Colors.Window_SeparatorBottomColor;
+            bottomSeparator.Borders.SetTopColor(Core2.AppContext2.Current2().ThemeColors.Colors.Window_SeparatorTopColor);
+            bottomSeparator.Borders.BottomColor = Core2.AppContext2.Current2().ThemeColors.Colors.Window_SeparatorBottomColor;
             this.BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
             System.Drawing.Image im = Core2.AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
             System.Drawing.Image im2 = Core2.AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
@@ -169,7 +169,7 @@ namespace Screens
 
                 // The image comes back through AddScreenshot rather than as a return value. If the
                 // capture call throws, the empty catch drops it and no attachment is added.
-                OrderEntry2.ScreenshotService.CaptureRegion(AddScreenshot, new System.Drawing.Rectangle(location.X, location.Y, base.Width + 100, base.Height + 100),
+                OrderEntry2.ScreenshotService.Capture(AddScreenshot, new System.Drawing.Rectangle(location.X, location.Y, base.Width + 100, base.Height + 100),
                     System.Drawing.Size.Empty, null);
             }
             catch
@@ -188,17 +188,17 @@ namespace Screens
             {
                 case FeedbackType.Bug:
                     {
-                        Title = Resources.Localizer.GetString("screen.bugreport.help_bug");
+                        Title = Charting.Localization2.Translate("screen.bugreport.help_bug");
                         break;
                     }
                 case FeedbackType.Request:
                     {
-                        Title = Resources.Localizer.GetString("screen.bugreport.help_request");
+                        Title = Charting.Localization2.Translate("screen.bugreport.help_request");
                         break;
                     }
                 case FeedbackType.Question:
                     {
-                        Title = Resources.Localizer.GetString("screen.bugreport.help_question");
+                        Title = Charting.Localization2.Translate("screen.bugreport.help_question");
                         break;
                     }
             }
@@ -207,13 +207,13 @@ namespace Screens
 
         private void OnOkClick(object sender, System.EventArgs e)
         {
-            Controls2.ToolTipManager.Current2().SetToolTip((System.Windows.Forms.Control)(object)okButton, "", false, false);
-            Controls2.ToolTipManager.Current2().SetToolTip((System.Windows.Forms.Control)(object)cancelButton, "", false, false);
+            Controls2.ToolTipManager.Current().SetToolTip((System.Windows.Forms.Control)(object)okButton, "", false, false);
+            Controls2.ToolTipManager.Current().SetToolTip((System.Windows.Forms.Control)(object)cancelButton, "", false, false);
             // Refuses to send only when the table has no rows and the comment is exactly empty. A
             // comment of whitespace alone still counts as content.
             if (attachmentsTable.Rows.Count == 0 && ((System.Windows.Forms.Control)(object)commentText).Text == "")
             {
-                OrderEntry2.AdvancedMessageBox.ShowWithFocus(Resources.Localizer.GetString("screen.bugreport.emptyreport"), this.Text, System.Windows.Forms.MessageBoxButtons.OK, com.TalnoNor.Trading.controls.element.AdvancedMessageBoxIcon.Warning, true, null, null, true, "", OrderEntry2.MessageBoxOptions.ConfimeationRegularSizeOne);
+                OrderEntry2.AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("screen.bugreport.emptyreport"), this.Text, System.Windows.Forms.MessageBoxButtons.OK, com.TalnoNor.Trading.controls.element.AdvancedMessageBoxIcon.Warning, true, null, null, true, "", OrderEntry2.MessageBoxOptions.ConfimeationRegularSizeOne);
                 commentText.Focus();
                 return;
             }
@@ -231,7 +231,7 @@ namespace Screens
             // The subject is the feedback type's value followed by the current date and time. It
             // assumes a type is selected, and Localize sets index 0, so SelectedItem is not null
             // here.
-            MailService.Current2().SendReport((typeComboBox.SelectedItem as com.TalnoNor.Trading.util.Utils.ComboItem).value?.ToString() + " " + com.TalnoNor.Trading.util.Utils.GetCurrentTime().ToShortDateString() + " " + com.TalnoNor.Trading.util.Utils.GetCurrentTime().ToShortTimeString(), commentText.Text, list.ToArray(),
+            MailService.Current2().SendSupportReport((typeComboBox.SelectedItem as com.TalnoNor.Trading.util.Utils.ComboItem).value?.ToString() + " " + com.TalnoNor.Trading.util.Utils.GetCurrentTime().ToShortDateString() + " " + com.TalnoNor.Trading.util.Utils.GetCurrentTime().ToShortTimeString(), commentText.Text, list.ToArray(),
                 new ReportSentHandler(OnReportSent));
             // The form closes right after SendReport returns, and the result comes back later
             // through OnReportSent.
@@ -249,13 +249,13 @@ namespace Screens
 				});
                 return;
             }
-            RssManagement.MessageDisplay.ShowSendResult(table, Resources.Localizer.GetString("screen.bugreport.thankYou"), Title);
+            RssManagement.MessageDisplay.ShowSendResult(table, Charting.Localization2.Translate("screen.bugreport.thankYou"), Title);
         }
 
         private void OnCancelClick(object sender, System.EventArgs e)
         {
-            Controls2.ToolTipManager.Current2().SetToolTip((System.Windows.Forms.Control)(object)okButton, "", false, false);
-            Controls2.ToolTipManager.Current2().SetToolTip((System.Windows.Forms.Control)(object)cancelButton, "", false, false);
+            Controls2.ToolTipManager.Current().SetToolTip((System.Windows.Forms.Control)(object)okButton, "", false, false);
+            Controls2.ToolTipManager.Current().SetToolTip((System.Windows.Forms.Control)(object)cancelButton, "", false, false);
             base.Close();
         }
 
@@ -275,7 +275,7 @@ namespace Screens
             style.HoverImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
             // Offset 174 places the remove icon within the cell's row, and the table's row layout
             // decides the final position.
-            style.ImageOffset = 174;
+            style.Kind = 174;
             row.Cells[1, true].Style = style;
             row.BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
 
@@ -293,7 +293,7 @@ namespace Screens
                     // Screenshot rows use the label "screenshot N" in FilePath instead of a path,
                     // so getValue shows that label. The number rises with each capture and is
                     // never reused after a row is removed.
-                    AttachmentItem item = new AttachmentItem(im, "" + Resources.Localizer.GetString("screen.bugreport.screenshot") + " " + screenshotNumber.ToString());
+                    AttachmentItem item = new AttachmentItem(im, "" + Charting.Localization2.Translate("screen.bugreport.screenshot") + " " + screenshotNumber.ToString());
                     ++screenshotNumber;
                     attachmentsTable.GetOrCreateRow(item);
                     SetupRemoveCell(item.Row);
@@ -326,7 +326,7 @@ namespace Screens
             BugReportForm form = new BugReportForm();
             // Selects the requested type. The selection-changed handler then updates Title to
             // match it.
-            Bindings2.ComboBoxHelper.SelectByValue(form.typeComboBox, screenTYpe);
+            Bindings2.ComboBoxHelper.SelectValue(form.typeComboBox, screenTYpe);
             form.Show();
             form.BringToFront();
         }
@@ -340,7 +340,7 @@ namespace Screens
             {
                 BugReportForm form = new BugReportForm();
 
-                Bindings2.ComboBoxHelper.SelectByValue(form.typeComboBox, FeedbackType.Bug);
+                Bindings2.ComboBoxHelper.SelectValue(form.typeComboBox, FeedbackType.Bug);
                 System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
 
                 for (int i = 0; i < events.Count; i++)
@@ -361,7 +361,7 @@ namespace Screens
                 form.commentText.SelectionStart = 0;
                 // The selection length is the length of the localized "comments" label. The text
                 // being selected is the event report itself.
-                form.commentText.SelectionLength = Resources.Localizer.GetString("screen.bugreport.comments").Length;
+                form.commentText.SelectionLength = Charting.Localization2.Translate("screen.bugreport.comments").Length;
             }
             catch
             {

@@ -66,8 +66,8 @@ namespace Screens
             columnParams = new ColumnParams[]
             {
                 new ColumnParams("", 110, ColumnAlignment.Left, false, true, false, false, false, 0.0, 30, ColumnAlignment2.Default, true),
-                new ColumnParams(Localizer.GetString("screen.OptionCalculator.Put"), 63, ColumnAlignment.Left, false, true, false, false, false, 0.0, 30, ColumnAlignment2.Default, true),
-                new ColumnParams(Localizer.GetString("screen.OptionCalculator.Call"), 63, ColumnAlignment.Left, false, true, false, false, false, 0.0, 30, ColumnAlignment2.Default, true),
+                new ColumnParams(Charting.Localization2.Translate("screen.OptionCalculator.Put"), 63, ColumnAlignment.Left, false, true, false, false, false, 0.0, 30, ColumnAlignment2.Default, true),
+                new ColumnParams(Charting.Localization2.Translate("screen.OptionCalculator.Call"), 63, ColumnAlignment.Left, false, true, false, false, false, 0.0, 30, ColumnAlignment2.Default, true),
                 new ColumnParams("SortIndex", 0, ColumnAlignment.Left, false, false, true, false, false, 0.0, 30, ColumnAlignment2.Default, true)
             };
         }
@@ -92,7 +92,7 @@ namespace Screens
                 switch (column)
                 {
                     case 0:
-                        return Localizer.GetString(localizationKey);
+                        return Charting.Localization2.Translate(localizationKey);
                     case 1:
                         return PutValue;
                     case 2:
@@ -158,7 +158,7 @@ namespace Screens
             // The sort column is always reported as hidden, whatever its stored parameters say.
             if (i == 3)
             {
-                result.IsHidden = true;
+                result.Hidden = true;
             }
             return result;
         }

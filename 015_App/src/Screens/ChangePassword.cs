@@ -77,19 +77,19 @@ namespace Screens
 			}
 			if (tbxOldpw.Text != passwordOnPropFile)
 			{
-				AdvancedMessageBox.ShowWithFocus(Localizer.GetString("screen.changepass.wrong_old"), Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, this, null, true, "", OrderEntry2.MessageBoxOptions.None);
+				AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("screen.changepass.wrong_old"), Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, this, null, true, "", OrderEntry2.MessageBoxOptions.None);
 				return;
 			}
 			if (tbxNewPw1.Text != tbxNewPw2.Text)
 			{
-				AdvancedMessageBox.ShowWithFocus(Localizer.GetString("screen.changepass.wrong_confirm"), Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, this, null, true, "", OrderEntry2.MessageBoxOptions.None);
+				AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("screen.changepass.wrong_confirm"), Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, this, null, true, "", OrderEntry2.MessageBoxOptions.None);
 				return;
 			}
 			// Trim makes a whitespace-only password count as empty, but the untrimmed text is what
 			// gets sent.
 			if (string.IsNullOrEmpty(tbxNewPw1.Text.Trim()))
 			{
-				AdvancedMessageBox.ShowWithFocus(Localizer.GetString("screen.changepass.wrong_confirm0smb"), Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, this, null, true, "", OrderEntry2.MessageBoxOptions.None);
+				AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("screen.changepass.wrong_confirm0smb"), Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, this, null, true, "", OrderEntry2.MessageBoxOptions.None);
 				return;
 			}
 			request.SetNewPassword(tbxNewPw1.Text);
@@ -103,7 +103,7 @@ namespace Screens
 				ChangeResult result = request.GetResult();
 				if (result == ChangeResult.Success)
 				{
-					AdvancedMessageBox.ShowWithFocus(Localizer.GetString(request.GetMessageKey()), Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, this, null, true, "", OrderEntry2.MessageBoxOptions.None);
+					AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate(request.GetMessageKey()), Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, this, null, true, "", OrderEntry2.MessageBoxOptions.None);
 					DialogResult = DialogResult.OK;
 					return;
 				}
@@ -117,20 +117,20 @@ namespace Screens
 						result = request.GetResult();
 						if (result == ChangeResult.Success)
 						{
-							AdvancedMessageBox.ShowWithFocus(Localizer.GetString(request.GetMessageKey()), Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, this, null, true, "", OrderEntry2.MessageBoxOptions.None);
+							AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate(request.GetMessageKey()), Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, this, null, true, "", OrderEntry2.MessageBoxOptions.None);
 							DialogResult = DialogResult.OK;
 							return;
 						}
-						string resultMsg = Localizer.GetString(request.GetMessageKey());
+						string resultMsg = Charting.Localization2.Translate(request.GetMessageKey());
 						// A value of -1 means the argument is absent; the first argument takes
 						// precedence and at most one is formatted into the message.
-						if (request.GetFirstMessageArgument() != -1)
+						if (request.GetErrorParameter() != -1)
 						{
-							resultMsg = string.Format(resultMsg, request.GetFirstMessageArgument());
+							resultMsg = string.Format(resultMsg, request.GetErrorParameter());
 						}
-						else if (request.GetSecondMessageArgument() != -1)
+						else if (request.GetAdditionalParameter() != -1)
 						{
-							resultMsg = string.Format(resultMsg, request.GetSecondMessageArgument());
+							resultMsg = string.Format(resultMsg, request.GetAdditionalParameter());
 						}
 						AdvancedMessageBox.ShowWithFocus(resultMsg, Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, this, null, true, "", OrderEntry2.MessageBoxOptions.None);
 						// The dialog closes after a lock; in every other failure case it stays
@@ -143,9 +143,9 @@ namespace Screens
 						tbxNewPw2.Text = "";
 						// Clearing the code stops a later attempt from resending a code that has
 						// already been used.
-						if (!string.IsNullOrEmpty(request.GetConfirmationCode()))
+						if (!string.IsNullOrEmpty(request.GetConfirmCode()))
 						{
-							request.SetConfirmationCode(null);
+							request.SetConfirmCode(null);
 							return;
 						}
 					}
@@ -162,21 +162,21 @@ namespace Screens
 				{
 					// The formatted text goes into the request, but the box below shows the
 					// unformatted localized key text.
-					if (request.GetFirstMessageArgument() != -1)
+					if (request.GetErrorParameter() != -1)
 					{
-						request.SetMessage(string.Format(Localizer.GetString(request.GetMessageKey()), request.GetFirstMessageArgument()));
+						request.SetResult(string.Format(Charting.Localization2.Translate(request.GetMessageKey()), request.GetErrorParameter()));
 					}
-					else if (request.GetSecondMessageArgument() != -1)
+					else if (request.GetAdditionalParameter() != -1)
 					{
-						request.SetMessage(string.Format(Localizer.GetString(request.GetMessageKey()), request.GetSecondMessageArgument()));
+						request.SetResult(string.Format(Charting.Localization2.Translate(request.GetMessageKey()), request.GetAdditionalParameter()));
 					}
-					AdvancedMessageBox.ShowWithFocus(Localizer.GetString(request.GetMessageKey()), Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, this, null, true, "", OrderEntry2.MessageBoxOptions.None);
+					AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate(request.GetMessageKey()), Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, this, null, true, "", OrderEntry2.MessageBoxOptions.None);
 					return;
 				}
 			}
 			else
 			{
-				AdvancedMessageBox.ShowWithFocus(Localizer.GetString("screen.changepass.not_changed"), Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, this, null, true, "", OrderEntry2.MessageBoxOptions.None);
+				AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("screen.changepass.not_changed"), Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, this, null, true, "", OrderEntry2.MessageBoxOptions.None);
 			}
 		}
 	}
@@ -198,7 +198,7 @@ namespace Screens
 			{
 				if (tbxNewPw1.Text != tbxNewPw2.Text)
 				{
-					AdvancedMessageBox.ShowWithFocus(Localizer.GetString("screen.changepass.wrong_confirm"), Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, this, null, true, "", OrderEntry2.MessageBoxOptions.None);
+					AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("screen.changepass.wrong_confirm"), Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, this, null, true, "", OrderEntry2.MessageBoxOptions.None);
 					tbxNewPw1.Text = "";
 					tbxNewPw2.Text = "";
 					tbxNewPw1.Focus();
@@ -206,7 +206,7 @@ namespace Screens
 				}
 				if (string.IsNullOrEmpty(tbxNewPw1.Text.Trim()))
 				{
-					AdvancedMessageBox.ShowWithFocus(Localizer.GetString("screen.changepass.wrong_confirm0smb"), Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, this, null, true, "", OrderEntry2.MessageBoxOptions.None);
+					AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("screen.changepass.wrong_confirm0smb"), Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, this, null, true, "", OrderEntry2.MessageBoxOptions.None);
 					tbxOldpw.Text = "";
 					tbxNewPw1.Text = "";
 					tbxNewPw2.Text = "";
@@ -217,7 +217,7 @@ namespace Screens
 				// checked against stored settings here.
 				if (tbxNewPw1.Text.Length > 255 || tbxOldpw.Text.Length > 255)
 				{
-					AdvancedMessageBox.ShowWithFocus(Localizer.GetString("screen.changepass.passwordIdIsTooLong"), Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, this, null, true, "", OrderEntry2.MessageBoxOptions.None);
+					AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("screen.changepass.passwordIdIsTooLong"), Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, this, null, true, "", OrderEntry2.MessageBoxOptions.None);
 					tbxNewPw1.Text = "";
 					tbxNewPw2.Text = "";
 					tbxNewPw1.Focus();
@@ -226,7 +226,7 @@ namespace Screens
 				// Save stays disabled so a second click cannot start a parallel request while one
 				// is in flight.
 				btnSave.Enabled = false;
-				threadChangePassword = Core2.ThreadPool2.Start(new WaitCallback(waitingRunnableChangePassword), null);
+				threadChangePassword = Core2.ThreadPool2.StartThread(new WaitCallback(waitingRunnableChangePassword), null);
 				threadChangePassword.Name = "threadChangePassword";
 			}
 			catch
@@ -257,14 +257,14 @@ namespace Screens
 			if (request.GetError() != null)
 			{
 				string text = request.GetError();
-				text = Localizer.Translate(text);
+				text = Charting.Localization2.Translate(text);
 				ShowResult(text);
 				return;
 			}
 			DialogResult = DialogResult.OK;
 			Invoke((Action)delegate
 			{
-				AdvancedMessageBox.ShowErrorDialog(Localizer.GetString("screen.changepass.changed"), Localizer.GetString("screen.changepass.title"));
+				AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("screen.changepass.changed"), Charting.Localization2.Translate("screen.changepass.title"));
 			});
 			Invoke((Action)delegate
 			{
@@ -275,7 +275,7 @@ namespace Screens
 		public override void Localize()
 		{
 			base.Localize();
-			Text = Localizer.GetString("screen.changepasstrading.title");
+			Text = Charting.Localization2.Translate("screen.changepasstrading.title");
 		}
 	}
 }

@@ -239,15 +239,15 @@ namespace Screens
 
 		public virtual void Localize()
 		{
-			this.Text = Localizer.GetString("screen.changepass.title");
-			((Control)oldPasswordLabel).Text = Localizer.GetString("screen.changepass.old");
-			((Control)newPasswordLabel).Text = Localizer.GetString("screen.changepass.new");
-			((Control)confirmPasswordLabel).Text = Localizer.GetString("screen.changepass.confirm");
-			((Control)okButton).Text = Localizer.GetString("screen.changepass.ok");
-			((Control)cancelButton).Text = Localizer.GetString("screen.changepass.cancel");
-			((AdvancedTextBox)oldPasswordTextBox).WatermarkText = Localizer.GetString("screen.changepass.watermark_old");
-			((AdvancedTextBox)newPasswordTextBox).WatermarkText = Localizer.GetString("screen.changepass.watermark_new");
-			((AdvancedTextBox)confirmPasswordTextBox).WatermarkText = Localizer.GetString("screen.changepass.watermark_confirm");
+			this.Text = Charting.Localization2.Translate("screen.changepass.title");
+			((Control)oldPasswordLabel).Text = Charting.Localization2.Translate("screen.changepass.old");
+			((Control)newPasswordLabel).Text = Charting.Localization2.Translate("screen.changepass.new");
+			((Control)confirmPasswordLabel).Text = Charting.Localization2.Translate("screen.changepass.confirm");
+			((Control)okButton).Text = Charting.Localization2.Translate("screen.changepass.ok");
+			((Control)cancelButton).Text = Charting.Localization2.Translate("screen.changepass.cancel");
+			((AdvancedTextBox)oldPasswordTextBox).WatermarkText = Charting.Localization2.Translate("screen.changepass.watermark_old");
+			((AdvancedTextBox)newPasswordTextBox).WatermarkText = Charting.Localization2.Translate("screen.changepass.watermark_new");
+			((AdvancedTextBox)confirmPasswordTextBox).WatermarkText = Charting.Localization2.Translate("screen.changepass.watermark_confirm");
 		}
 
 		/// <summary>
@@ -267,7 +267,7 @@ namespace Screens
 				string text2 = storedPassword == null ? null : SecureStringHelper.ToUnsecureString(storedPassword);
 				if (!string.Equals(text, text2))
 				{
-					AdvancedMessageBox.ShowWithFocus(Localizer.GetString("screen.changepass.wrong_old"), this.Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, this, null, true, "", OrderEntry2.MessageBoxOptions.None);
+					AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("screen.changepass.wrong_old"), this.Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, this, null, true, "", OrderEntry2.MessageBoxOptions.None);
 					((Control)oldPasswordTextBox).Text = "";
 					((Control)newPasswordTextBox).Text = "";
 					((Control)confirmPasswordTextBox).Text = "";
@@ -275,14 +275,14 @@ namespace Screens
 				}
 				else if (((Control)newPasswordTextBox).Text != ((Control)confirmPasswordTextBox).Text)
 				{
-					AdvancedMessageBox.ShowWithFocus(Localizer.GetString("screen.changepass.wrong_confirm"), this.Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, this, null, true, "", OrderEntry2.MessageBoxOptions.None);
+					AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("screen.changepass.wrong_confirm"), this.Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, this, null, true, "", OrderEntry2.MessageBoxOptions.None);
 					((Control)newPasswordTextBox).Text = "";
 					((Control)confirmPasswordTextBox).Text = "";
 					((Control)newPasswordTextBox).Focus();
 				}
 				else if (string.IsNullOrEmpty(((Control)newPasswordTextBox).Text.Trim()))
 				{
-					AdvancedMessageBox.ShowWithFocus(Localizer.GetString("screen.changepass.wrong_confirm0smb"), this.Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, this, null, true, "", OrderEntry2.MessageBoxOptions.None);
+					AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("screen.changepass.wrong_confirm0smb"), this.Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, this, null, true, "", OrderEntry2.MessageBoxOptions.None);
 					((Control)oldPasswordTextBox).Text = "";
 					((Control)newPasswordTextBox).Text = "";
 					((Control)confirmPasswordTextBox).Text = "";
@@ -290,7 +290,7 @@ namespace Screens
 				}
 				else if (((Control)newPasswordTextBox).Text.Length > 255 || ((Control)oldPasswordTextBox).Text.Length > 255)
 				{
-					AdvancedMessageBox.ShowWithFocus(Localizer.GetString("screen.changepass.passwordIdIsTooLong"), this.Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, this, null, true, "", OrderEntry2.MessageBoxOptions.None);
+					AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("screen.changepass.passwordIdIsTooLong"), this.Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, this, null, true, "", OrderEntry2.MessageBoxOptions.None);
 					((Control)newPasswordTextBox).Text = "";
 					((Control)confirmPasswordTextBox).Text = "";
 					((Control)newPasswordTextBox).Focus();
@@ -321,9 +321,9 @@ namespace Screens
 				PasswordChangeRequest changePasswordRequest = BuildChangeRequest(cache, ((Control)oldPasswordTextBox).Text, ((Control)newPasswordTextBox).Text);
 				ChangeResult err = changePasswordRequest.GetErr();
 				text = changePasswordRequest.GetResult();
-				if (Localizer.TranslationExists(text))
+				if (Localizer.HasKey(text))
 				{
-					text = Localizer.GetString(text);
+					text = Charting.Localization2.Translate(text);
 				}
 				if (err == ChangeResult.CHPWD_OK)
 				{
@@ -351,7 +351,7 @@ namespace Screens
 							}
 							else
 							{
-								text = Localizer.GetString(changePasswordRequest.GetResult());
+								text = Charting.Localization2.Translate(changePasswordRequest.GetResult());
 								if (string.IsNullOrEmpty(changePasswordRequest.GetConfirmCode()))
 								{
 									changePasswordRequest.SetConfirmCode(null);
@@ -375,7 +375,7 @@ namespace Screens
 			}
 			else
 			{
-				text = Localizer.GetString("screen.changepass.not_changed");
+				text = Charting.Localization2.Translate("screen.changepass.not_changed");
 			}
 			ShowResult(text);
 		}
@@ -435,7 +435,7 @@ namespace Screens
 			{
 				// A server result gets the "AdditionalProperty." prefix only if a translation
 				// exists under that key. Otherwise the raw text is kept.
-				if (Localizer.TranslationExists("AdditionalProperty." + result))
+				if (Localizer.HasKey("AdditionalProperty." + result))
 				{
 					changePasswordRequest.SetResult("AdditionalProperty." + result);
 				}
@@ -476,7 +476,7 @@ namespace Screens
 			{
 			}
 			base.DialogResult = DialogResult.OK;
-			base.Invoke(new Action(() => AdvancedMessageBox.ShowErrorDialog(message, Localizer.GetString("screen.changepass.title"))));
+			base.Invoke(new Action(() => AdvancedMessageBox.ShowErrorDialog(message, Charting.Localization2.Translate("screen.changepass.title"))));
 			base.Invoke(new Action(() => ((Form)this).Close()));
 		}
 
@@ -495,13 +495,13 @@ namespace Screens
 			// is allowed only when the account data contains ALLOW_CHANGE_PASSWORD.
 			if (Core2.AppContext.AppSession().GetVendorConnectionManager().Connections[0]
 				.GetTradeServerType() != TradeServerType.Single
-				|| Core2.AppContext.AppSession().AccountData.Exists("ALLOW_CHANGE_PASSWORD"))
+				|| Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("ALLOW_CHANGE_PASSWORD"))
 			{
 				changePwd(null);
 			}
 			else
 			{
-				AdvancedMessageBox.ShowWithFocus(Localizer.GetString("screen.changepass.notAvalible"), this.Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, this, null, true, "", OrderEntry2.MessageBoxOptions.None);
+				AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("screen.changepass.notAvalible"), this.Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, this, null, true, "", OrderEntry2.MessageBoxOptions.None);
 			}
 		}
 

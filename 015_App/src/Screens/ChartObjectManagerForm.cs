@@ -216,12 +216,12 @@ namespace Screens {
 		}
 		public void BuildContextMenu() {
 			this.contextMenu.Renderer = (System.Windows.Forms.ToolStripRenderer)Core2.ThemeRenderer.Current2();
-			ToolStripMenuItem menuItem = new System.Windows.Forms.ToolStripMenuItem(Localizer.GetString("chart.menu.ObjectManager.RemoveSelected"));
+			ToolStripMenuItem menuItem = new System.Windows.Forms.ToolStripMenuItem(Localization2.Translate("chart.menu.ObjectManager.RemoveSelected"));
 			menuItem.Tag = "chart.menu.ObjectManager.RemoveSelected";
 			menuItem.Visible = true;
 			this.contextMenu.Items.Add(menuItem);
 			
-			menuItem = new System.Windows.Forms.ToolStripMenuItem(Localizer.GetString("chart.menu.ObjectManager.RemoveAll"));
+			menuItem = new System.Windows.Forms.ToolStripMenuItem(Localization2.Translate("chart.menu.ObjectManager.RemoveAll"));
 			menuItem.Tag = "chart.menu.ObjectManager.RemoveAll";
 			menuItem.Visible = true;
 			this.contextMenu.Items.Add(menuItem);
@@ -229,7 +229,7 @@ namespace Screens {
 			this.contextMenu.ItemClicked+=new System.Windows.Forms.ToolStripItemClickedEventHandler(this.OnContextMenuItemClicked);
 			this.contextMenu.Opening+=new CancelEventHandler(this.OnContextMenuOpening);
 			
-			this.objectTable.TableContextMenu=(object)this.contextMenu as ChartActionToolStrip;
+			this.objectTable.PopupMenu=(object)this.contextMenu as ChartActionToolStrip;
 		}
 		private void OnContextMenuItemClicked(object sender, ToolStripItemClickedEventArgs e) {
 			if(e.ClickedItem.Tag!=null) {
@@ -358,7 +358,7 @@ namespace Screens {
 				default:
 					return;
 			}
-			this.chartPanel.Chart.Redraw();
+			this.chartPanel.Chart.RequestRedraw();
 			managerItem.Row.RefreshColumns(managerItem);
 		}
 		
@@ -376,23 +376,23 @@ namespace Screens {
 		/// </summary>
 		private void SetupRow(TableRow row){
 			row.Cells[2,true].Style=new CellStyle();
-			row.Cells[2,true].Style.CellType=4;
-			row.Cells[2,true].Editable=false;
+			row.Cells[2,true].Style.Kind=4;
+			row.Cells[2,true].IsEnabled=false;
 			row.Cells[3,true].Style=new CellStyle();
-			row.Cells[3,true].Style.CellType=174;
+			row.Cells[3,true].Style.Kind=174;
 			row.Cells[3,true].Style.Image=viewDefaultIcon;
 			row.Cells[3,true].Style.HoverImage=viewHoverIcon;
-			row.Cells[3,true].Editable=false;
+			row.Cells[3,true].IsEnabled=false;
 			row.Cells[4,true].Style=new CellStyle();
-			row.Cells[4,true].Style.CellType=174;
+			row.Cells[4,true].Style.Kind=174;
 			row.Cells[4,true].Style.Image=settingsDefaultIcon;
 			row.Cells[4,true].Style.HoverImage=settingsHoverIcon;
-			row.Cells[4,true].Editable=false;
+			row.Cells[4,true].IsEnabled=false;
 			row.Cells[5,true].Style=new CellStyle();
-			row.Cells[5,true].Style.CellType=174;
+			row.Cells[5,true].Style.Kind=174;
 			row.Cells[5,true].Style.Image=removeDefaultIcon;
 			row.Cells[5,true].Style.HoverImage=removeHoverIcon;
-			row.Cells[5,true].Editable=false;
+			row.Cells[5,true].IsEnabled=false;
 			this.UpdateRowActive(row);
 		}
 		
@@ -529,33 +529,33 @@ namespace Screens {
 		public void Localize() {
 
 			foreach(ToolStripMenuItem item in this.contextMenu.Items) {
-				item.Text = Localizer.GetString((string)item.Tag);
+				item.Text = Localization2.Translate((string)item.Tag);
 			}
 			
-			this.Text = Localizer.GetString("ChartObjectManager.Text");
-			this.indicatorsTab.Text = Localizer.GetString("ChartObjectManager.Indicators");
-			this.toolsTab.Text = Localizer.GetString("ChartObjectManager.Tools");
-			this.overlaysTab.Text = Localizer.GetString("ChartObjectManager.Overlays");
-			this.closeButton.Text = Localizer.GetString("ChartObjectManager.Close");
+			this.Text = Localization2.Translate("ChartObjectManager.Text");
+			this.indicatorsTab.Text = Localization2.Translate("ChartObjectManager.Indicators");
+			this.toolsTab.Text = Localization2.Translate("ChartObjectManager.Tools");
+			this.overlaysTab.Text = Localization2.Translate("ChartObjectManager.Overlays");
+			this.closeButton.Text = Localization2.Translate("ChartObjectManager.Close");
 			objectTable.Localize();
-			this.indicatorsTitle = Localizer.GetString("ChartObjectManager.Indicators");
-			this.toolsTitle = Localizer.GetString("ChartObjectManager.Tools");
-			this.overlaysTitle = Localizer.GetString("ChartObjectManager.Overlays");
+			this.indicatorsTitle = Localization2.Translate("ChartObjectManager.Indicators");
+			this.toolsTitle = Localization2.Translate("ChartObjectManager.Tools");
+			this.overlaysTitle = Localization2.Translate("ChartObjectManager.Overlays");
 			this.Refresh();
 		}
 
 		public override void ThemeChanged() {
 			base.ThemeChanged ();
-			this.bottomPanel.Separator.BottomColor = AppContext2.Current2().Theme.Colors.Window_SeparatorConfirmBottomColor;
-			this.bottomPanel.Separator.SetTopColor(AppContext2.Current2().Theme.Colors.Window_SeparatorConfirmTopColor);
-			this.bottomPanel.BackColor = AppContext2.Current2().Theme.Colors.Window_ConfirmAreaBackgroundColor;
+			this.bottomPanel.Separator.BottomColor = AppContext2.Current2().ThemeColors.Colors.Window_SeparatorConfirmBottomColor;
+			this.bottomPanel.Separator.SetTopColor(AppContext2.Current2().ThemeColors.Colors.Window_SeparatorConfirmTopColor);
+			this.bottomPanel.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_ConfirmAreaBackgroundColor;
 
-			this.settingsDefaultIcon = AppContext2.Current2().Theme.GetBitmap("common_icons.16x16_icon_settings_default.png", false);
-			this.settingsHoverIcon = AppContext2.Current2().Theme.GetBitmap("common_icons.16x16_icon_settings_hover.png", false);
-			this.viewDefaultIcon = AppContext2.Current2().Theme.GetBitmap("common_icons.16x16_icon_view_default.png", false);
-			this.viewHoverIcon = AppContext2.Current2().Theme.GetBitmap("common_icons.16x16_icon_view_hover.png", false);
-			this.removeDefaultIcon = AppContext2.Current2().Theme.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
-			this.removeHoverIcon = AppContext2.Current2().Theme.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
+			this.settingsDefaultIcon = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_settings_default.png", false);
+			this.settingsHoverIcon = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_settings_hover.png", false);
+			this.viewDefaultIcon = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_view_default.png", false);
+			this.viewHoverIcon = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_view_hover.png", false);
+			this.removeDefaultIcon = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
+			this.removeHoverIcon = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
 			this.objectTable.ThemeChanged();
 			foreach(TableRow row in this.objectTable.Rows){
 				row.Cells[3,true].Style.Image = viewDefaultIcon;
@@ -565,7 +565,7 @@ namespace Screens {
 				row.Cells[5,true].Style.Image = removeDefaultIcon;
 				row.Cells[5,true].Style.HoverImage = removeHoverIcon;
 			}
-			this.BackColor = AppContext2.Current2().Theme.Colors.Window_BackgroundColor;
+			this.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
 			this.Refresh();
 		}
 
@@ -645,7 +645,7 @@ namespace Screens {
 				this.Close();
 				return;
 			}
-			Screens.MainForm.ProcessHotkey(Screens.MainForm.Instance.Docking.MainDock,e,(ApplicationPanelBase)this.Owner);
+			Screens.MainForm.ProcessHotkey(Screens.MainForm.Instance.Docking.ActiveWorkspace,e,(ApplicationPanelBase)this.Owner);
 		}
 		#endregion
 		#region Windows Form Designer generated code
@@ -847,7 +847,7 @@ namespace Screens {
 							case ObjectManagerType.Indicators:
 								return ((IndicatorItem)Data).Indicator.Name;
 							case ObjectManagerType.DrawObjects:
-								return Localizer.GetString(((DrawingItem)Data).Name);
+								return Localization2.Translate(((DrawingItem)Data).Name);
 							case ObjectManagerType.Overlays:
 								return ((OverlayItem)Data).Info.ShortName;
 							default:
@@ -889,7 +889,7 @@ namespace Screens {
 				if(column == 1) {
 					// Column 1 always holds an int, as getValue returns a window number or -1.
 					int val = (int)o;
-	                return val == 0 ? Localizer.GetString("ChartObjectManager.mainWindow") : Localizer.GetString("ChartObjectManager.subWindow") + " " + val;
+	                return val == 0 ? Localization2.Translate("ChartObjectManager.mainWindow") : Localization2.Translate("ChartObjectManager.subWindow") + " " + val;
                 }
 				return o.ToString();
 			}
@@ -898,7 +898,7 @@ namespace Screens {
 			}
 
 			protected virtual string GetHeaderColumnLabel(int column) {
-				return Localizer.GetString(this.GetHeaderValue(column));
+				return Localization2.Translate(this.GetHeaderValue(column));
 			}
 
 			public bool IsSelected {

@@ -33,11 +33,11 @@ namespace Screens
 
             if (orders)
             {
-                Text = Localizer.GetString("screen.CloseAllPosition.CancelOrders.title");
+                Text = Charting.Localization2.Translate("screen.CloseAllPosition.CancelOrders.title");
             }
             else
             {
-                Text = Localizer.GetString("screen.CloseAllPosition.ClosePositions.title");
+                Text = Charting.Localization2.Translate("screen.CloseAllPosition.ClosePositions.title");
             }
 
             // A non-null selection overrides the titles set just above, even when the list is
@@ -46,11 +46,11 @@ namespace Screens
             {
                 if (orders)
                 {
-                    Text = Localizer.GetString("screen.CloseAllPosition.cancelOrder") + " " + Localizer.GetString("screen.CloseAllPosition.cancelSelected");
+                    Text = Charting.Localization2.Translate("screen.CloseAllPosition.cancelOrder") + " " + Charting.Localization2.Translate("screen.CloseAllPosition.cancelSelected");
                 }
                 else
                 {
-                    Text = Localizer.GetString("screen.CloseAllPosition.closePosition") + " " + Localizer.GetString("screen.CloseAllPosition.closeSelected");
+                    Text = Charting.Localization2.Translate("screen.CloseAllPosition.closePosition") + " " + Charting.Localization2.Translate("screen.CloseAllPosition.closeSelected");
                 }
             }
 
@@ -108,14 +108,14 @@ namespace Screens
         {
             if (!Core2.AppContext.AppSession().AccountData.IsConnected) // "disconnected mode": the session's cache is not logged in
             {
-                AdvancedMessageBox.ShowErrorDialog(Localizer.GetString("general.messageBox.Function is not allowed in disconnected mode!"), null);
+                AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("general.messageBox.Function is not allowed in disconnected mode!"), null);
                 return;
             }
 
             // Cancelling orders skips the disable-function check, so orders=true always opens past
             // the connection check. Closing positions opens only when the function is not reported
             // as enabled.
-            if (!Core2.AppContext.AppSession().AccountData.IsFunctionEnabled("FUNCTION_CLOSE_POSITIONS_DISABLE", null) || orders)
+            if (!Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", null) || orders)
             {
                 ClosePositionsForm ClosePosElem = new ClosePositionsForm(orders, selectedOrders);
                 // Null or empty lists leave the panel's own defaults in place; only a non-empty

@@ -8,10 +8,6 @@ namespace Screens
 	{
 		internal static class Session
 		{
-			public static void DebugLog(string text)
-			{
-				com.TalnoNor.Trading.util.Utils.DebugLog(text);
-			}
 		}
 	}
 }

@@ -9,7 +9,7 @@ namespace Screens
     {
         public static bool Confirm(PasswordChangeRequest request)
         {
-            string code = App.ConnectionSetup.RenameDialog.ShowRenameDialog(string.Empty, false, Resources.Localizer.GetString("screen.changepass.title"), Resources.Localizer.GetString("screen.changepass.needVerification"), null);
+            string code = App.ConnectionSetup.RenameDialog.ShowRenameDialog(string.Empty, false, Charting.Localization2.Translate("screen.changepass.title"), Charting.Localization2.Translate("screen.changepass.needVerification"), null);
             if (string.IsNullOrEmpty(code))
             {
                 return false;

@@ -33,11 +33,6 @@ namespace Screens
             set { errorSendingDelay = value; }
         }
 
-        public static int CycleLength
-        {
-            get { return errorSendingDelay; }
-        }
-
         private AdvancedNumeric errorSendingDelayNumeric;
         private Controls2.DoubleBufferedPanel notAllowedPanel;
         private AdvancedNumeric instrumentTimeoutNumeric;

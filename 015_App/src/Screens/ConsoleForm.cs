@@ -50,10 +50,10 @@ namespace Screens
 			((Control)this.saveKeysComboBox).Enabled = false;
 			((CheckBox)this.layoutManagerCheckBox).Checked = Utils.LayoutManagerEnabled;
 			((ArrayList)this.saveKeysComboBox.Items).Clear();
-			string[] array = Resources.Localizer.GetLanguages();
+			string[] array = Charting.Localization2.GetVisibleLocales();
 			for (int i = 0; i < array.Length; i++)
 			{
-				((ArrayList)this.saveKeysComboBox.Items).Add(new Utils.ComboItem(Resources.Localizer.GetString(Resources.Localizer.GetLanguageNameKey(array[i])), array[i]));
+				((ArrayList)this.saveKeysComboBox.Items).Add(new Utils.ComboItem(Charting.Localization2.Translate(Resources.Localizer.GetLanguageKey(array[i])), array[i]));
 			}
 			// Assumes at least one language is returned. Selecting index 0 of an empty list
 			// throws.
@@ -66,7 +66,7 @@ namespace Screens
 			AdvancedNumeric.SetNumericValue((NumericUpDown)this.pingTimeoutNumeric, Connections.PingMonitor.PingInterval);
 			AdvancedNumeric.SetNumericValue((NumericUpDown)this.pingPeriodNumeric, Connections.PingMonitor.PingPeriod);
 			((CheckBox)this.displayAllSymbolsCheckBox).Checked = Positions.WatchlistSettings.DisplayAllSymbols;
-			TooltipManager.Current().SetTooltip(this.displayAllSymbolsCheckBox, "Need relogin", false, false);
+			TooltipManager.Current().SetToolTip(this.displayAllSymbolsCheckBox, "Need relogin", false, false);
 			this.ThemeChanged();
 		}
 		private void OnErrorSendingDelayChanged(object sender, EventArgs e)
@@ -111,7 +111,7 @@ namespace Screens
 				Dictionary<string, string> dictionary = new Dictionary<string, string>(AccountFilterEvaluator.ReasonLog);
 				foreach (KeyValuePair<string, string> current in dictionary)
 				{
-					graphics.DrawString(current.Value, new Font(Core2.AppContext2.Current2().GetFontSettings().GetDefaultFont(), FontStyle.Regular), Brushes.Red, new Point(5, num));
+					graphics.DrawString(current.Value, new Font(Core2.AppContext2.Current2().GetFonts().GetDefaultFont(), FontStyle.Regular), Brushes.Red, new Point(5, num));
 					num += 10;
 				}
 			}
@@ -139,7 +139,7 @@ namespace Screens
 			Utils.LayoutManagerEnabled = ConsoleForm.instance.layoutManagerCheckBox.Checked;
 			// The current language is reapplied to whichever main window exists so the
 			// show-all-keys setting takes effect at once.
-			if (Utils.IsStandaloneMode)
+			if (Utils.IsBuilderApplication)
 			{
 				RssManagement.AppContext.MainWindow.ApplyLanguage(Resources.Localizer.GetCurrentLanguage());
 			}
@@ -158,7 +158,7 @@ namespace Screens
 				{
 					// The key list is built off the UI thread. The OK click awaits it before
 					// applying the remaining settings and closing.
-					List<string> array = await Task.Run<List<string>>(() => Resources.Localizer.GetAllKeys(((Utils.ComboItem)this.saveKeysComboBox.SelectedItem).value.ToString()));
+					List<string> array = await Task.Run<List<string>>(() => Charting.Localization2.MergeLocaleLines(((Utils.ComboItem)this.saveKeysComboBox.SelectedItem).value.ToString()));
 					List<string> list = array;
 					// A null key list writes no file, but the rest of the settings are still
 					// applied.
@@ -249,7 +249,7 @@ namespace Screens
 		{
 			try
 			{
-				if (Utils.IsStandaloneMode)
+				if (Utils.IsBuilderApplication)
 				{
 					RssManagement.AppContext.MainWindow.Save(false);
 				}
@@ -262,7 +262,7 @@ namespace Screens
 				XmlDocument xmlDocument = Resources.SettingsXml.Load(System.IO.Path.Combine(Resources.ProjectPaths.GetSettingsDirectory(), Core2.AppContext.AppSession().GetIniFileName()));
 				// Standalone mode only clears four path-like properties. The full client also
 				// strips logins, passwords, account data and caches.
-				if (Utils.IsStandaloneMode)
+				if (Utils.IsBuilderApplication)
 				{
 					ConsoleForm.ClearStandaloneIniData(xmlDocument);
 				}
@@ -273,7 +273,7 @@ namespace Screens
 				SaveFileDialog saveFileDialog = new SaveFileDialog();
 				saveFileDialog.Filter = "ini files | *.ini";
 				saveFileDialog.FileName = System.IO.Path.GetFileNameWithoutExtension(Core2.AppContext.AppSession().GetIniFileName());
-				saveFileDialog.InitialDirectory = Resources.ProjectPaths.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+				saveFileDialog.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
 				if (saveFileDialog.ShowDialog() == DialogResult.OK)
 				{
 					// Only the in-memory copy is modified and written to the chosen location. The
@@ -1301,7 +1301,7 @@ namespace Screens
 		}
 		private List<string> GetLocalizationKeys()
 		{
-			return Resources.Localizer.GetAllKeys(((Utils.ComboItem)this.saveKeysComboBox.SelectedItem).value.ToString());
+			return Charting.Localization2.MergeLocaleLines(((Utils.ComboItem)this.saveKeysComboBox.SelectedItem).value.ToString());
 		}
 	}
 }

@@ -39,7 +39,7 @@ namespace Screens
             using (var ok = new Button())
             using (var cancel = new Button())
             {
-                form.Text = Resources.Localizer.GetString("panel.detail.Customize");
+                form.Text = Charting.Localization2.Translate("panel.detail.Customize");
                 form.FormBorderStyle = FormBorderStyle.FixedDialog;
                 form.StartPosition = FormStartPosition.CenterParent;
                 form.MinimizeBox = false;
@@ -66,10 +66,10 @@ namespace Screens
                 down.Text = "\u25BC";
                 down.Click += (s, e) => Move(list, 1);
                 ok.SetBounds(230, 292, 80, 26);
-                ok.Text = Resources.Localizer.GetString("general.messageBox.ok");
+                ok.Text = Charting.Localization2.Translate("general.messageBox.ok");
                 ok.DialogResult = DialogResult.OK;
                 cancel.SetBounds(230, 324, 80, 26);
-                cancel.Text = Resources.Localizer.GetString("general.messageBox.cancel");
+                cancel.Text = Charting.Localization2.Translate("general.messageBox.cancel");
                 cancel.DialogResult = DialogResult.Cancel;
                 form.Controls.AddRange(new Control[] { list, up, down, ok, cancel });
                 form.AcceptButton = ok;

@@ -43,7 +43,7 @@ namespace Screens
             // the Apply button.
             if (listItems.Count == 0)
             {
-                this.quickTable.NoDataText = Localizer.GetString("screen.DetailQuoteDesign.NoAvalibleElements");
+                this.quickTable.NoDataText = Charting.Localization2.Translate("screen.DetailQuoteDesign.NoAvalibleElements");
                 this.advancedButton1.Enabled = false;
                 return;
             }
@@ -55,7 +55,7 @@ namespace Screens
             // The first item acts as the binding template, so this line needs at least one item.
             // The template row also takes an id from the shared counter.
             this.quickTable.BindTable(new DetailQuoteRowItem(Core2.AppContext.AppSession().SessionSettings(), listItems[0]), null);
-            this.quickTable.CellBorderStyle = CellBorderStyle2.None;
+            this.quickTable.CellBorder = CellBorderStyle2.None;
             this.quickTable.HeaderVisible = false;
             this.quickTable.DisplayMode = TableSelectionMode.FullRow;
             this.quickTable.TableFocusOnClick = true;
@@ -154,8 +154,8 @@ namespace Screens
         public override void Localize()
         {
             base.Localize();
-            this.cancelButton.Text = Localizer.GetString("DetailQuotePopupScreen.CancelButtonText");
-            this.advancedButton1.Text = Localizer.GetString("DetailQuotePopupScreen.ApplyButtonText");
+            this.cancelButton.Text = Charting.Localization2.Translate("DetailQuotePopupScreen.CancelButtonText");
+            this.advancedButton1.Text = Charting.Localization2.Translate("DetailQuotePopupScreen.ApplyButtonText");
         }
 
         #region Dispose
@@ -298,7 +298,7 @@ namespace Screens
             public string getColumnLabel(int column, out object value)
             {
                 value = getValue(column);
-                return Localizer.GetString(value.ToString());
+                return Charting.Localization2.Translate(value.ToString());
             }
 
             /// <summary>

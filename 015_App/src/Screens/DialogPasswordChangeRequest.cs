@@ -25,18 +25,5 @@ namespace Screens
 
         /// <summary>The text to show, a localization key or the server's text (= the base request's result text).</summary>
         public string GetMessageKey() { return base.GetResult(); }
-
-        /// <summary>The message's first count (= GetErrorParameter; -1: none).</summary>
-        public int GetFirstMessageArgument() { return GetErrorParameter(); }
-
-        /// <summary>The message's second count (= GetAdditionalParameter; -1: none).</summary>
-        public int GetSecondMessageArgument() { return GetAdditionalParameter(); }
-
-        public string GetConfirmationCode() { return GetConfirmCode(); }
-
-        public void SetConfirmationCode(string code) { SetConfirmCode(code); }
-
-        /// <summary>The text formatted with its count (= SetResult).</summary>
-        public void SetMessage(string text) { SetResult(text); }
     }
 }

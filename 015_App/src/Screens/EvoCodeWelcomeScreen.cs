@@ -54,7 +54,7 @@ namespace Screens
 
         static EvoCodeWelcomeScreen()
         {
-            showCustomColumn = !Localizer.IsMissing("builder.createprojectform.Customcolumn");
+            showCustomColumn = !Localizer.IsHidden("builder.createprojectform.Customcolumn");
         }
 
         public EvoCodeWelcomeScreen()
@@ -322,14 +322,14 @@ namespace Screens
             defaultImages[createIndicatorButton] = AppContext2.Current2().ThemeColors.GetBitmap("j_evocode.welcomeScreen.indicator_default.png", false);
             // The custom column images alone are scaled to 31 × 26 before use, both default and
             // hover, so the two states keep the same size.
-            defaultImages[createCustomColumnButton] = ImageScaler.Resize(AppContext2.Current2().ThemeColors.GetBitmap("j_evocode.welcomeScreen.custom_column_default.png", false), 31, 26);
+            defaultImages[createCustomColumnButton] = ImageScaler.ResizeImage(AppContext2.Current2().ThemeColors.GetBitmap("j_evocode.welcomeScreen.custom_column_default.png", false), 31, 26);
             defaultImages[backStepButton] = AppContext2.Current2().ThemeColors.GetBitmap("j_evocode.welcomeScreen.back_step_default.png", false);
 
             hoverImages[createModuleButton] = AppContext2.Current2().ThemeColors.GetBitmap("j_evocode.welcomeScreen.create_module_hover.png", false);
             hoverImages[loadModuleButton] = AppContext2.Current2().ThemeColors.GetBitmap("j_evocode.welcomeScreen.import_module_hover.png", false);
             hoverImages[createStrategyButton] = AppContext2.Current2().ThemeColors.GetBitmap("j_evocode.welcomeScreen.strategy_hover.png", false);
             hoverImages[createIndicatorButton] = AppContext2.Current2().ThemeColors.GetBitmap("j_evocode.welcomeScreen.indicator_hover.png", false);
-            hoverImages[createCustomColumnButton] = ImageScaler.Resize(AppContext2.Current2().ThemeColors.GetBitmap("j_evocode.welcomeScreen.custom_column_hover.png", false), 31, 26);
+            hoverImages[createCustomColumnButton] = ImageScaler.ResizeImage(AppContext2.Current2().ThemeColors.GetBitmap("j_evocode.welcomeScreen.custom_column_hover.png", false), 31, 26);
             hoverImages[backStepButton] = AppContext2.Current2().ThemeColors.GetBitmap("j_evocode.welcomeScreen.back_step_hover.png", false);
             // Resets every button to its default image, the resting grey and the button font,
             // which also undoes a hover state that was active when the theme changed.
@@ -346,14 +346,14 @@ namespace Screens
         /// </summary>
         public void Localize()
         {
-            createModuleButton.Text = Localizer.GetString("screen.EvoCodeWelcomeScreen.createModuleButton");
-            loadModuleButton.Text = Localizer.GetString("screen.EvoCodeWelcomeScreen.loadModuleButton");
-            createIndicatorButton.Text = Localizer.GetString("screen.EvoCodeWelcomeScreen.createIndicatorButton");
-            createStrategyButton.Text = Localizer.GetString("screen.EvoCodeWelcomeScreen.createStrategyButton");
+            createModuleButton.Text = Charting.Localization2.Translate("screen.EvoCodeWelcomeScreen.createModuleButton");
+            loadModuleButton.Text = Charting.Localization2.Translate("screen.EvoCodeWelcomeScreen.loadModuleButton");
+            createIndicatorButton.Text = Charting.Localization2.Translate("screen.EvoCodeWelcomeScreen.createIndicatorButton");
+            createStrategyButton.Text = Charting.Localization2.Translate("screen.EvoCodeWelcomeScreen.createStrategyButton");
             // Uses the same key the static constructor checks, so when this button is visible its
             // text is present.
-            createCustomColumnButton.Text = Localizer.GetString("builder.createprojectform.Customcolumn");
-            backStepButton.Text = Localizer.GetString("screen.EvoCodeWelcomeScreen.backStepButton");
+            createCustomColumnButton.Text = Charting.Localization2.Translate("builder.createprojectform.Customcolumn");
+            backStepButton.Text = Charting.Localization2.Translate("screen.EvoCodeWelcomeScreen.backStepButton");
 
             // The product name is not localized; it is used for the caption and for the centre of
             // the choose line.
@@ -364,11 +364,11 @@ namespace Screens
             // Reversed order puts "EvoCode!" on the right-aligned left label and the localized
             // greeting on the left-aligned right label, so the words meet in the middle either
             // way.
-            welcomeLeftLabel.Text = reversed ? evoCode + "!" : Localizer.GetString("screen.EvoCodeWelcomeScreen.welcomeTo");
-            welcomeRightLabel.Text = reversed ? Localizer.GetString("screen.EvoCodeWelcomeScreen.welcomeTo") : "EvoCode!";
+            welcomeLeftLabel.Text = reversed ? evoCode + "!" : Charting.Localization2.Translate("screen.EvoCodeWelcomeScreen.welcomeTo");
+            welcomeRightLabel.Text = reversed ? Charting.Localization2.Translate("screen.EvoCodeWelcomeScreen.welcomeTo") : "EvoCode!";
             // The choose line is swapped likewise around the fixed centre label.
-            chooseLeftLabel.Text = reversed ? Localizer.GetString("screen.EvoCodeWelcomeScreen.ModuleType") : Localizer.GetString("screen.EvoCodeWelcomeScreen.Choose");
-            chooseRightLabel.Text = reversed ? Localizer.GetString("screen.EvoCodeWelcomeScreen.Choose") : Localizer.GetString("screen.EvoCodeWelcomeScreen.ModuleType");
+            chooseLeftLabel.Text = reversed ? Charting.Localization2.Translate("screen.EvoCodeWelcomeScreen.ModuleType") : Charting.Localization2.Translate("screen.EvoCodeWelcomeScreen.Choose");
+            chooseRightLabel.Text = reversed ? Charting.Localization2.Translate("screen.EvoCodeWelcomeScreen.Choose") : Charting.Localization2.Translate("screen.EvoCodeWelcomeScreen.ModuleType");
             chooseCenterLabel.Text = evoCode;
         }
 

@@ -48,7 +48,7 @@ namespace Screens
 
             this.m_themeFactory.ExportTheme(this.m_exportThemeCtrl.ThemePath, this.m_exportThemeCtrl.ThemeName);
             // Shown only after ExportTheme returns normally. The window stays open afterwards.
-            OrderEntry2.AdvancedMessageBox.ShowWithFocus(Resources.Localizer.GetString("screen.ExportImportThemeScr.ExportSuccess"), this.Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Information, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
+            OrderEntry2.AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("screen.ExportImportThemeScr.ExportSuccess"), this.Text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Information, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
         }
 
         protected override void Dispose(bool disposing)

@@ -159,39 +159,39 @@ namespace Screens
         /// <summary>Sets all new texts for labels and buttons in the screen</summary>
         public void Localize()
         {
-            calculateButton.Text = Localizer.GetString("screen.futuresFairValue.calculate");
+            calculateButton.Text = Charting.Localization2.Translate("screen.futuresFairValue.calculate");
 
-            expirationLabel.Text = Localizer.GetString("screen.futuresFairValue.daysTillExpiration");
+            expirationLabel.Text = Charting.Localization2.Translate("screen.futuresFairValue.daysTillExpiration");
 
-            dividendYieldLabel.Text = Localizer.GetString("screen.futuresFairValue.dividendYeild");
+            dividendYieldLabel.Text = Charting.Localization2.Translate("screen.futuresFairValue.dividendYeild");
 
-            dividendsLabel.Text = Localizer.GetString("screen.futuresFairValue.dividends");
+            dividendsLabel.Text = Charting.Localization2.Translate("screen.futuresFairValue.dividends");
 
-            indexLabel.Text = Localizer.GetString("screen.futuresFairValue.indexPrice");
+            indexLabel.Text = Charting.Localization2.Translate("screen.futuresFairValue.indexPrice");
 
-            interestRateLabel.Text = Localizer.GetString("screen.futuresFairValue.interestRate");
+            interestRateLabel.Text = Charting.Localization2.Translate("screen.futuresFairValue.interestRate");
 
-            fairValueLabel.Text = Localizer.GetString("screen.futuresFairValue.fairValue");
+            fairValueLabel.Text = Charting.Localization2.Translate("screen.futuresFairValue.fairValue");
 
-            futuresLabel.Text = Localizer.GetString("screen.futuresFairValue.futuresPrice");
+            futuresLabel.Text = Charting.Localization2.Translate("screen.futuresFairValue.futuresPrice");
 
-            overUnderLabel.Text = Localizer.GetString("screen.futuresFairValue.overUnderPricing");
+            overUnderLabel.Text = Charting.Localization2.Translate("screen.futuresFairValue.overUnderPricing");
 
             resetButton.Text = "C";
 
-            Text = Localizer.GetString("screen.futuresFairValue.text");
+            Text = Charting.Localization2.Translate("screen.futuresFairValue.text");
 
-            TooltipManager.Current2().SetToolTip(dividendsNumeric, Localizer.GetString("screen.futuresFairValue.dividendsNumeric.ToolTip"), false, false);
+            TooltipManager.Current2().SetToolTip(dividendsNumeric, Charting.Localization2.Translate("screen.futuresFairValue.dividendsNumeric.ToolTip"), false, false);
 
-            TooltipManager.Current2().SetToolTip(dividendYieldNumeric, Localizer.GetString("screen.futuresFairValue.dividendYieldNumeric.ToolTip"), false, false);
+            TooltipManager.Current2().SetToolTip(dividendYieldNumeric, Charting.Localization2.Translate("screen.futuresFairValue.dividendYieldNumeric.ToolTip"), false, false);
 
-            TooltipManager.Current2().SetToolTip(futuresNumeric, Localizer.GetString("screen.futuresFairValue.futuresNumeric.ToolTip"), false, false);
+            TooltipManager.Current2().SetToolTip(futuresNumeric, Charting.Localization2.Translate("screen.futuresFairValue.futuresNumeric.ToolTip"), false, false);
 
-            TooltipManager.Current2().SetToolTip(indexNumeric, Localizer.GetString("screen.futuresFairValue.indexNumeric.ToolTip"), false, false);
+            TooltipManager.Current2().SetToolTip(indexNumeric, Charting.Localization2.Translate("screen.futuresFairValue.indexNumeric.ToolTip"), false, false);
 
-            TooltipManager.Current2().SetToolTip(interestRateNumeric, Localizer.GetString("screen.futuresFairValue.interestRateNumeric.ToolTip"), false, false);
+            TooltipManager.Current2().SetToolTip(interestRateNumeric, Charting.Localization2.Translate("screen.futuresFairValue.interestRateNumeric.ToolTip"), false, false);
 
-            TooltipManager.Current2().SetToolTip(expirationNumeric, Localizer.GetString("screen.futuresFairValue.daysTillExpirationNumeric.ToolTip"), false, false);
+            TooltipManager.Current2().SetToolTip(expirationNumeric, Charting.Localization2.Translate("screen.futuresFairValue.daysTillExpirationNumeric.ToolTip"), false, false);
         }
 
         /// <summary>Handles key down on the futures, index, interest rate and expiration numeric controls</summary>
@@ -277,13 +277,13 @@ namespace Screens
             // loop. Changes from any other sender do nothing until one of the two is active.
             if (activeDividendInput == null)
             {
-                if (sender == dividendsNumeric.TextBox && dividendsNumeric.Enabled)
+                if (sender == dividendsNumeric.InnerControl && dividendsNumeric.Enabled)
                 {
                     dividendYieldNumeric.ValueChangedHandler -= this.UpdateDividends;
                     dividendYieldNumeric.Enabled = false;
                     activeDividendInput = sender as AdvancedNumeric;
                 }
-                else if (sender == dividendYieldNumeric.TextBox && dividendYieldNumeric.Enabled)
+                else if (sender == dividendYieldNumeric.InnerControl && dividendYieldNumeric.Enabled)
                 {
                     dividendsNumeric.ValueChangedHandler -= this.UpdateDividends;
                     dividendsNumeric.Enabled = false;
@@ -304,7 +304,7 @@ namespace Screens
                     // activeDividendInput holds the sender from UpdateDividends, which is the
                     // inner TextBox, so it has to be compared with the TextBox and not with the
                     // NumericInput itself.
-                    if (activeDividendInput == dividendsNumeric.TextBox)
+                    if (activeDividendInput == dividendsNumeric.InnerControl)
                     {
                         // Converts a cash dividend amount into an annualized percent yield over a
                         // 360-day year. Example: dividends 10, index 4000, 90 days gives 10 /
@@ -383,7 +383,7 @@ namespace Screens
             // wired again before the active input is cleared.
             if(activeDividendInput != null)
             {
-                if(activeDividendInput == dividendsNumeric.TextBox)
+                if(activeDividendInput == dividendsNumeric.InnerControl)
                 {
                     dividendYieldNumeric.ValueChangedHandler += this.UpdateDividends;
                 }
@@ -591,18 +591,18 @@ namespace Screens
             // 
             // expirationNumeric
             // 
-            this.expirationNumeric.AllowTradingNumeric = true;
+            this.expirationNumeric.TradingNumeric = true;
             this.expirationNumeric.ArrowIncrement = 1M;
             this.expirationNumeric.BackColor = System.Drawing.Color.FromArgb(63, 75, 100);
             this.expirationNumeric.CtrlIncrement = 1M;
             this.expirationNumeric.Enabled_SetManually = true;
-            this.expirationNumeric.ShiftIncrement = 1M;
+            this.expirationNumeric.AltIncrement = 1M;
             this.expirationNumeric.CustomBorderColor = System.Drawing.Color.Empty;
             this.expirationNumeric.DecimalPlaces = 0;
             this.expirationNumeric.EvenOddMode = com.TalnoNor.Trading.controls.AdvancedStyle.EvenOddMode.None;
             this.expirationNumeric.Increment = 1M;
             this.expirationNumeric.Location = new System.Drawing.Point(238, 69);
-            this.expirationNumeric.ButtonGroupLocation = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonGroupLocation.None;
+            this.expirationNumeric.LocationStyle = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonGroupLocation.None;
             this.expirationNumeric.Margin = new System.Windows.Forms.Padding(0);
             this.expirationNumeric.MaximumLimit = 100M;
             this.expirationNumeric.MinimumLimit = 0M;
@@ -643,18 +643,18 @@ namespace Screens
             // 
             // futuresNumeric
             // 
-            this.futuresNumeric.AllowTradingNumeric = true;
+            this.futuresNumeric.TradingNumeric = true;
             this.futuresNumeric.ArrowIncrement = 1M;
             this.futuresNumeric.BackColor = System.Drawing.Color.FromArgb(63, 75, 100);
             this.futuresNumeric.CtrlIncrement = 1M;
             this.futuresNumeric.Enabled_SetManually = true;
-            this.futuresNumeric.ShiftIncrement = 1M;
+            this.futuresNumeric.AltIncrement = 1M;
             this.futuresNumeric.CustomBorderColor = System.Drawing.Color.Empty;
             this.futuresNumeric.DecimalPlaces = 0;
             this.futuresNumeric.EvenOddMode = com.TalnoNor.Trading.controls.AdvancedStyle.EvenOddMode.None;
             this.futuresNumeric.Increment = 1M;
             this.futuresNumeric.Location = new System.Drawing.Point(6, 19);
-            this.futuresNumeric.ButtonGroupLocation = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonGroupLocation.None;
+            this.futuresNumeric.LocationStyle = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonGroupLocation.None;
             this.futuresNumeric.Margin = new System.Windows.Forms.Padding(0);
             this.futuresNumeric.MaximumLimit = 100M;
             this.futuresNumeric.MinimumLimit = 0M;
@@ -669,18 +669,18 @@ namespace Screens
             // 
             // indexNumeric
             // 
-            this.indexNumeric.AllowTradingNumeric = true;
+            this.indexNumeric.TradingNumeric = true;
             this.indexNumeric.ArrowIncrement = 1M;
             this.indexNumeric.BackColor = System.Drawing.Color.FromArgb(63, 75, 100);
             this.indexNumeric.CtrlIncrement = 1M;
             this.indexNumeric.Enabled_SetManually = true;
-            this.indexNumeric.ShiftIncrement = 1M;
+            this.indexNumeric.AltIncrement = 1M;
             this.indexNumeric.CustomBorderColor = System.Drawing.Color.Empty;
             this.indexNumeric.DecimalPlaces = 0;
             this.indexNumeric.EvenOddMode = com.TalnoNor.Trading.controls.AdvancedStyle.EvenOddMode.None;
             this.indexNumeric.Increment = 1M;
             this.indexNumeric.Location = new System.Drawing.Point(122, 19);
-            this.indexNumeric.ButtonGroupLocation = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonGroupLocation.None;
+            this.indexNumeric.LocationStyle = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonGroupLocation.None;
             this.indexNumeric.Margin = new System.Windows.Forms.Padding(0);
             this.indexNumeric.MaximumLimit = 100M;
             this.indexNumeric.MinimumLimit = 0M;
@@ -695,18 +695,18 @@ namespace Screens
             // 
             // interestRateNumeric
             // 
-            this.interestRateNumeric.AllowTradingNumeric = true;
+            this.interestRateNumeric.TradingNumeric = true;
             this.interestRateNumeric.ArrowIncrement = 1M;
             this.interestRateNumeric.BackColor = System.Drawing.Color.FromArgb(63, 75, 100);
             this.interestRateNumeric.CtrlIncrement = 1M;
             this.interestRateNumeric.Enabled_SetManually = true;
-            this.interestRateNumeric.ShiftIncrement = 1M;
+            this.interestRateNumeric.AltIncrement = 1M;
             this.interestRateNumeric.CustomBorderColor = System.Drawing.Color.Empty;
             this.interestRateNumeric.DecimalPlaces = 0;
             this.interestRateNumeric.EvenOddMode = com.TalnoNor.Trading.controls.AdvancedStyle.EvenOddMode.None;
             this.interestRateNumeric.Increment = 1M;
             this.interestRateNumeric.Location = new System.Drawing.Point(238, 19);
-            this.interestRateNumeric.ButtonGroupLocation = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonGroupLocation.None;
+            this.interestRateNumeric.LocationStyle = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonGroupLocation.None;
             this.interestRateNumeric.Margin = new System.Windows.Forms.Padding(0);
             this.interestRateNumeric.MaximumLimit = 100M;
             this.interestRateNumeric.MinimumLimit = 0M;
@@ -721,18 +721,18 @@ namespace Screens
             // 
             // dividendsNumeric
             // 
-            this.dividendsNumeric.AllowTradingNumeric = true;
+            this.dividendsNumeric.TradingNumeric = true;
             this.dividendsNumeric.ArrowIncrement = 1M;
             this.dividendsNumeric.BackColor = System.Drawing.Color.FromArgb(63, 75, 100);
             this.dividendsNumeric.CtrlIncrement = 1M;
             this.dividendsNumeric.Enabled_SetManually = true;
-            this.dividendsNumeric.ShiftIncrement = 1M;
+            this.dividendsNumeric.AltIncrement = 1M;
             this.dividendsNumeric.CustomBorderColor = System.Drawing.Color.Empty;
             this.dividendsNumeric.DecimalPlaces = 0;
             this.dividendsNumeric.EvenOddMode = com.TalnoNor.Trading.controls.AdvancedStyle.EvenOddMode.None;
             this.dividendsNumeric.Increment = 1M;
             this.dividendsNumeric.Location = new System.Drawing.Point(122, 69);
-            this.dividendsNumeric.ButtonGroupLocation = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonGroupLocation.None;
+            this.dividendsNumeric.LocationStyle = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonGroupLocation.None;
             this.dividendsNumeric.Margin = new System.Windows.Forms.Padding(0);
             this.dividendsNumeric.MaximumLimit = 100M;
             this.dividendsNumeric.MinimumLimit = 0M;
@@ -763,18 +763,18 @@ namespace Screens
             // 
             // dividendYieldNumeric
             // 
-            this.dividendYieldNumeric.AllowTradingNumeric = true;
+            this.dividendYieldNumeric.TradingNumeric = true;
             this.dividendYieldNumeric.ArrowIncrement = 1M;
             this.dividendYieldNumeric.BackColor = System.Drawing.Color.FromArgb(63, 75, 100);
             this.dividendYieldNumeric.CtrlIncrement = 1M;
             this.dividendYieldNumeric.Enabled_SetManually = true;
-            this.dividendYieldNumeric.ShiftIncrement = 1M;
+            this.dividendYieldNumeric.AltIncrement = 1M;
             this.dividendYieldNumeric.CustomBorderColor = System.Drawing.Color.Empty;
             this.dividendYieldNumeric.DecimalPlaces = 0;
             this.dividendYieldNumeric.EvenOddMode = com.TalnoNor.Trading.controls.AdvancedStyle.EvenOddMode.None;
             this.dividendYieldNumeric.Increment = 1M;
             this.dividendYieldNumeric.Location = new System.Drawing.Point(6, 69);
-            this.dividendYieldNumeric.ButtonGroupLocation = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonGroupLocation.None;
+            this.dividendYieldNumeric.LocationStyle = com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonGroupLocation.None;
             this.dividendYieldNumeric.Margin = new System.Windows.Forms.Padding(0);
             this.dividendYieldNumeric.MaximumLimit = 100M;
             this.dividendYieldNumeric.MinimumLimit = 0M;

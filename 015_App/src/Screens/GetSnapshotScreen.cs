@@ -37,20 +37,20 @@ namespace Screens
             Font font;
             this.lblBidPrice.Font = (font = (this.lblAskPrice.Font = Core2.AppContext2.Current2().GetFonts().GetValueFont()));
             ((Control)obj).Font = font;
-            this.Text = (Resources.Localizer.GetString("Screen.GetSnapshot.Title"));
-            this.lblLast.Text = (Resources.Localizer.GetString("Screen.GetSnapshot.Lablel.Last"));
-            this.lblBid.Text = (Resources.Localizer.GetString("Screen.GetSnapshot.Lablel.Bid"));
-            this.lblAsk.Text = (Resources.Localizer.GetString("Screen.GetSnapshot.Lablel.Ask"));
-            this.lblPrice.Text = (Resources.Localizer.GetString("Screen.GetSnapshot.Lablel.Price"));
-            this.lblSize.Text = (Resources.Localizer.GetString("Screen.GetSnapshot.Lablel.Size"));
-            this.lblChange.Text = (Resources.Localizer.GetString("Screen.GetSnapshot.Lablel.Change"));
-            this.lblChangePercent.Text = (Resources.Localizer.GetString("Screen.GetSnapshot.Lablel.ChangePercent"));
-            this.lblTodayHigh.Text = (Resources.Localizer.GetString("Screen.GetSnapshot.Lablel.TodayHigh"));
-            this.lblTodayVolume.Text = (Resources.Localizer.GetString("Screen.GetSnapshot.Lablel.TodayVolume"));
-            this.lblTodayLow.Text = (Resources.Localizer.GetString("Screen.GetSnapshot.Lablel.TodayLow"));
-            this.btnGetSnapshot.Text = (this.getSnapshotText = Resources.Localizer.GetString("Screen.GetSnapshot.Button.GetSnapshot"));
-            this.btnCancel.Text = (Resources.Localizer.GetString("Screen.GetSnapshot.Button.Close"));
-            this.notAvailableText = Resources.Localizer.GetString("general.N_A");
+            this.Text = (Charting.Localization2.Translate("Screen.GetSnapshot.Title"));
+            this.lblLast.Text = (Charting.Localization2.Translate("Screen.GetSnapshot.Lablel.Last"));
+            this.lblBid.Text = (Charting.Localization2.Translate("Screen.GetSnapshot.Lablel.Bid"));
+            this.lblAsk.Text = (Charting.Localization2.Translate("Screen.GetSnapshot.Lablel.Ask"));
+            this.lblPrice.Text = (Charting.Localization2.Translate("Screen.GetSnapshot.Lablel.Price"));
+            this.lblSize.Text = (Charting.Localization2.Translate("Screen.GetSnapshot.Lablel.Size"));
+            this.lblChange.Text = (Charting.Localization2.Translate("Screen.GetSnapshot.Lablel.Change"));
+            this.lblChangePercent.Text = (Charting.Localization2.Translate("Screen.GetSnapshot.Lablel.ChangePercent"));
+            this.lblTodayHigh.Text = (Charting.Localization2.Translate("Screen.GetSnapshot.Lablel.TodayHigh"));
+            this.lblTodayVolume.Text = (Charting.Localization2.Translate("Screen.GetSnapshot.Lablel.TodayVolume"));
+            this.lblTodayLow.Text = (Charting.Localization2.Translate("Screen.GetSnapshot.Lablel.TodayLow"));
+            this.btnGetSnapshot.Text = (this.getSnapshotText = Charting.Localization2.Translate("Screen.GetSnapshot.Button.GetSnapshot"));
+            this.btnCancel.Text = (Charting.Localization2.Translate("Screen.GetSnapshot.Button.Close"));
+            this.notAvailableText = Charting.Localization2.Translate("general.N_A");
         }
 
         public override void ThemeChanged()
@@ -663,7 +663,7 @@ namespace Screens
             {
                 this.btnGetSnapshot.Text = (this.getSnapshotText);
                 this.btnGetSnapshot.SetEnabilityByIsAllowed(true, string.Empty);
-                this.btnGetSnapshot.Tooltip = (Resources.Localizer.GetString("panel.OrderEntry.OeSnapshot.RefreshSnapshot.Tooltip"));
+                this.btnGetSnapshot.Tooltip = (Charting.Localization2.Translate("panel.OrderEntry.OeSnapshot.RefreshSnapshot.Tooltip"));
                 return;
             }
             nullable1 = this.availableRequests;
@@ -671,12 +671,12 @@ namespace Screens
             if (nullable1.GetValueOrDefault() == num1 && nullable1.HasValue)
             {
                 this.btnGetSnapshot.Text = (this.getSnapshotText);
-                this.btnGetSnapshot.SetEnabilityByIsAllowed(false, (Resources.Localizer.GetString("Screen.GetSnapshot.Error.ToManyRequests")));
+                this.btnGetSnapshot.SetEnabilityByIsAllowed(false, (Charting.Localization2.Translate("Screen.GetSnapshot.Error.ToManyRequests")));
                 return;
             }
             this.btnGetSnapshot.Text = (string.Format("{0} ({1})", this.getSnapshotText, this.availableRequests));
             this.btnGetSnapshot.SetEnabilityByIsAllowed(true, string.Empty);
-            this.btnGetSnapshot.Tooltip = (Resources.Localizer.GetString("panel.OrderEntry.OeSnapshot.GetSnapshot.Tooltip"));
+            this.btnGetSnapshot.Tooltip = (Charting.Localization2.Translate("panel.OrderEntry.OeSnapshot.GetSnapshot.Tooltip"));
         }
 
         protected override void Dispose(bool disposing)
@@ -773,7 +773,7 @@ namespace Screens
             // With no session or settings, the size is shown in units, not lots.
             // (The session settings' IsVolumeInLots; volumes are formatted as the General product type, the
             // level-1 formatter's default.)
-            bool? nullable = Core2.AppContext.AppSession()?.GetSettings()?.IsVolumeInLots;
+            bool? nullable = Core2.AppContext.AppSession()?.GetSettings()?.IsQuantityInLots;
             flag = nullable.GetValueOrDefault();
             if (double.IsNaN(volume))
             {

@@ -197,7 +197,7 @@ namespace Screens
             addButton.DropDownItems.Add(instrumentFeaturesMenuItem);
 
             customizeMenuItem = new ToolStripMenuItem();
-            customizeMenuItem.Text = Localizer.GetString("screen.TimeZoneSelector.Customize");
+            customizeMenuItem.Text = Charting.Localization2.Translate("screen.TimeZoneSelector.Customize");
             customizeMenuItem.Click += CustomizeMenuItemClick;
 
             SetupToolStripMenuItemInfoFeatures();
@@ -227,7 +227,7 @@ namespace Screens
                 // A feature is offered if it is already checked or if its id is among the
                 // available features in the session cache. A checked feature therefore stays
                 // reachable so it can be unchecked.
-                tsmiInstrumentFeature.Available = option.IsChecked() || Core2.AppContext.AppSession().GetCache().AvailableFeatureIds.Contains(option.GetFeature().Id);
+                tsmiInstrumentFeature.Available = option.IsChecked() || Core2.AppContext.AppSession().GetSettings().AvailableFeatureIds.Contains(option.GetFeature().Id);
                 tsmiInstrumentFeature.Click += FeatureMenuItemClick;
                 instrumentFeaturesMenuItem.DropDownItems.Add(tsmiInstrumentFeature);
                 instrumentFeaturesMenuItem.DropDown.Closing += FeaturesDropDownClosing;
@@ -244,7 +244,7 @@ namespace Screens
                 return;
 
             tree.IsDrawingSuspended = true;
-            tree.Nodes.ClearNodes();
+            tree.Nodes.Clear();
 
             // Group numbers for entry nodes start at 1, and top-level nodes always get group 0.
             // TreeDropFeedback only allows a drop between nodes of the same group, so an entry can
@@ -325,10 +325,10 @@ namespace Screens
 
         private void TreeNodeDropped(object sender, NodeEventArgs2 e)
         {
-            if (e.Nodes != null)
-                for (var i = 0; i < e.Nodes.Count; ++i)
+            if (e.NewParent != null)
+                for (var i = 0; i < e.NewParent.Count; ++i)
                 {
-                    var tag = e.Nodes[i].Data as NodeTag;
+                    var tag = e.NewParent[i].Data as NodeTag;
                     if (tag != null)
                         tag.Item.SortIndex = i;
                 }
@@ -343,7 +343,7 @@ namespace Screens
         {
             // A drop is accepted only when the target has a tag and its group number equals the
             // source's. Everything else, including a drop on empty space, is cancelled.
-            if (e.Target != null && e.Target.Data != null && ((NodeTag)e.Target.Data).GroupIndex == ((NodeTag)e.Source.Data).GroupIndex)
+            if (e.TargetNode != null && e.TargetNode.Data != null && ((NodeTag)e.TargetNode.Data).GroupIndex == ((NodeTag)e.Source.Data).GroupIndex)
             {
                 e.Cancel = false;
                 return;
@@ -500,8 +500,8 @@ namespace Screens
         {
             node.ImageSet = new NodeImageSet()
             {
-                Normal = Core2.AppContext2.Current2().ThemeColors.GetBitmap("g_login.16x16_icon_connections_remove.png", false),
-                Hover = Core2.AppContext2.Current2().ThemeColors.GetBitmap("g_login.16x16_icon_connections_remove_hover.png", false),
+                Image = Core2.AppContext2.Current2().ThemeColors.GetBitmap("g_login.16x16_icon_connections_remove.png", false),
+                HoverImage = Core2.AppContext2.Current2().ThemeColors.GetBitmap("g_login.16x16_icon_connections_remove_hover.png", false),
                 Click = DeleteNodeClick
             };
         }
@@ -556,36 +556,36 @@ namespace Screens
                     // With no stored accounts, the editor starts with the accounts matching the
                     // default account.
                     if (accountInfoBar.GetAccounts() == null || !accountInfoBar.GetAccounts().Any())
-                        accounts = Core2.AppContext.AppSession().AccountData.GetAccountStore().FindAccounts(Utils.DefaultAccount).ToList();
+                        accounts = Core2.AppContext.AppSession().AccountData.GetAccountCache().FindAccounts(Utils.DefaultAccountLogin).ToList();
                     else
                         accounts = GetAccounts(accountInfoBar.GetAccounts());
 
                     // The account selector sits in a visible category only when the store has more
                     // than one account. With one account it is hidden, and ChangeInfoBarFieldData
                     // stores the default account instead.
-                    PropertyItem accountInfoBarProperty = new PropertyItem("Account", new AccountListValue(accounts, accountInfoBar.GetAggregate()), 206, Core2.AppContext.AppSession().AccountData.GetAccountStore().GetAccounts().Count > 1 ? "property.appearance" : "property.hidden")
+                    PropertyItem accountInfoBarProperty = new PropertyItem("Account", new AccountListValue(accounts, accountInfoBar.GetAggregate()), 206, Core2.AppContext.AppSession().AccountData.GetAccountCache().GetAccounts().Count > 1 ? "property.appearance" : "property.hidden")
                     {
-                        ReadOnly = true,
+                        IsReadOnly = true,
                         ControlIsBrowsable = true,
                         ShowInEndUserMode = true,
-                        ToolTip = Localizer.GetString("usersLookup.Tooltip.Text")
+                        ToolTip = Charting.Localization2.Translate("usersLookup.Tooltip.Text")
                     };
-                    accountInfoBarProperty.SetDisplayName(Localizer.GetString("property.routing.account"));
+                    accountInfoBarProperty.SetDisplayName(Charting.Localization2.Translate("property.routing.account"));
                     properties.Add(accountInfoBarProperty);
 
                     List<string> accountsInfoBarView = accountInfoBar.GetEntries().Select(d => ((InfoBarValue)d).GetKey()).ToList();
                     var groupedAccounts = new Dictionary<string, List<AccountFieldInfo>>();
 
-                    foreach (Account acc in Core2.AppContext.AppSession().AccountData.GetAccountStore().GetAccounts())
+                    foreach (Account acc in Core2.AppContext.AppSession().AccountData.GetAccountCache().GetAccounts())
                     {
-                        AccountRow balance = new AccountRow(acc, Core2.AppContext.AppSession().GetCache(), acc.assetBalanceDefault, acc.assetBalanceDefault.Asset);
+                        AccountRow balance = new AccountRow(acc, Core2.AppContext.AppSession().GetSettings(), acc.assetBalanceDefault, acc.assetBalanceDefault.Asset);
                         // Keys are grouped by header, and a key with an empty header is skipped.
                         // The same key can come from several accounts, so duplicates are removed
                         // below.
                         foreach (string accountKey in AccountDetailsPanel.GetVisibleItemKeys(balance, false))
                         {
                             string groupHeader = AccountDetailsPanel.GetHeaderGroup(balance, accountKey);
-                            if (Localizer.IsEmpty(groupHeader))
+                            if (Localizer.IsHidden(groupHeader))
                                 continue;
 
                             int accountOrder = AccountDetailsPanel.GetColumnSortIndex(balance, accountKey);
@@ -609,7 +609,7 @@ namespace Screens
                             // the type-4 properties that are true.
                             PropertyItem itemProperty = new PropertyItem(account.Key, accountsInfoBarView.Contains(account.Key), 4, "property.appearance")
                             {
-                                Category = group.Key,
+                                Group = group.Key,
                                 Index = account.Order
                             };
                             properties.Add(itemProperty);
@@ -631,7 +631,7 @@ namespace Screens
                     };
                     properties.Add(symbolsProperty);
 
-                    using (WatchlistItem watchlistItem = new WatchlistItem(Core2.AppContext.AppSession().GetCache()))
+                    using (WatchlistItem watchlistItem = new WatchlistItem(Core2.AppContext.AppSession().GetSettings()))
                     {
                         for (int column = 0; column < watchlistItem.ColumnCount(); column++)
                         {
@@ -701,7 +701,7 @@ namespace Screens
 
                         // The account selection is read only when the selector was visible,
                         // meaning more than one account. Otherwise the default account is stored.
-                        if (Core2.AppContext.AppSession().AccountData.GetAccountStore().GetAccounts().Count > 1)
+                        if (Core2.AppContext.AppSession().AccountData.GetAccountCache().GetAccounts().Count > 1)
                         {
                             PropertyItem accountProperty = PropertyItem.Find(properties, "Account");
                             if (accountProperty != null)
@@ -714,7 +714,7 @@ namespace Screens
                             }
                         }
                         else
-                            accountsItem.SetAccounts(new List<string> { Utils.DefaultAccount });
+                            accountsItem.SetAccounts(new List<string> { Utils.DefaultAccountLogin });
                     }
                     break;
 
@@ -726,9 +726,9 @@ namespace Screens
             switch (infoBarDataType)
             {
                 case InfoBarDataType.Account:
-                    return Localizer.GetString("InfoBar.SettingsScreen.AccountDetailsScreen.Title");
+                    return Charting.Localization2.Translate("InfoBar.SettingsScreen.AccountDetailsScreen.Title");
                 case InfoBarDataType.Symbols:
-                    return Localizer.GetString("InfoBar.SettingsScreen.SymbolDetailsScreen.Title");
+                    return Charting.Localization2.Translate("InfoBar.SettingsScreen.SymbolDetailsScreen.Title");
                 default:
                     // Types without an editor get an empty title.
                     return string.Empty;
@@ -779,15 +779,15 @@ namespace Screens
 
         public void Localize()
         {
-            Text = Localizer.GetString("InfoBar.SettingsScreen.Title");
-            tapeRollingCheckBox.Text = Localizer.GetString("InfoBar.SettingsScreen.TapeRolling");
-            deleteMenuItem.Text = Localizer.GetString("InfoBar.SettingsScreen.contextMenu.delete");
+            Text = Charting.Localization2.Translate("InfoBar.SettingsScreen.Title");
+            tapeRollingCheckBox.Text = Charting.Localization2.Translate("InfoBar.SettingsScreen.TapeRolling");
+            deleteMenuItem.Text = Charting.Localization2.Translate("InfoBar.SettingsScreen.contextMenu.delete");
 
-            expandAllButton.Tooltip = Localizer.GetString("InfoBar.SettingsScreen.expandAllButton.toolTip");
-            collapseAllButton.Tooltip = Localizer.GetString("InfoBar.SettingsScreen.collapseAllButton.toolTip");
-            addButton.Tooltip = Localizer.GetString("InfoBar.SettingsScreen.addNewItemButton.toolTip");
-            okButton.Text = Localizer.GetString("screen.properties.ok");
-            cancelButton.Text = Localizer.GetString("screen.properties.cancel");
+            expandAllButton.Tooltip = Charting.Localization2.Translate("InfoBar.SettingsScreen.expandAllButton.toolTip");
+            collapseAllButton.Tooltip = Charting.Localization2.Translate("InfoBar.SettingsScreen.collapseAllButton.toolTip");
+            addButton.Tooltip = Charting.Localization2.Translate("InfoBar.SettingsScreen.addNewItemButton.toolTip");
+            okButton.Text = Charting.Localization2.Translate("screen.properties.ok");
+            cancelButton.Text = Charting.Localization2.Translate("screen.properties.cancel");
         }
 
         #endregion

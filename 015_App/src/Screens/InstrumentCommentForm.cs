@@ -92,9 +92,9 @@ namespace Screens
 
 		public void Localize()
 		{
-			this.Text = Resources.Localizer.GetString("screen.InstrumentCommentScreen.ScreenTitle");
-			this.OkButton2.Text = Resources.Localizer.GetString("screen.InstrumentCommentScreen.OkButtonText");
-			this.CancelButton2.Text = Resources.Localizer.GetString("screen.InstrumentCommentScreen.CancelButtonText");
+			this.Text = Charting.Localization2.Translate("screen.InstrumentCommentScreen.ScreenTitle");
+			this.OkButton2.Text = Charting.Localization2.Translate("screen.InstrumentCommentScreen.OkButtonText");
+			this.CancelButton2.Text = Charting.Localization2.Translate("screen.InstrumentCommentScreen.CancelButtonText");
 		}
 
 		protected override void Dispose(bool disposing)

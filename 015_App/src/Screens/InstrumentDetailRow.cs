@@ -84,7 +84,7 @@ namespace Screens
             {
                 // Cell text is passed through the localizer as a key, so a value that matches a
                 // resource key is shown translated.
-                return Resources.Localizer.GetString(o.ToString());
+                return Charting.Localization2.Translate(o.ToString());
             }
             return "";
         }

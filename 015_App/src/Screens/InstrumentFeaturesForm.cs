@@ -12,7 +12,7 @@ namespace Screens
     {
         public InstrumentFeaturesForm()
         {
-            Text = Resources.Localizer.GetString("screen.TimeZoneSelector.Customize");
+            Text = Charting.Localization2.Translate("screen.TimeZoneSelector.Customize");
             FormBorderStyle = FormBorderStyle.FixedDialog;
             StartPosition = FormStartPosition.CenterParent;
             MinimizeBox = false;
@@ -21,7 +21,7 @@ namespace Screens
             ClientSize = new Size(260, 220);
 
             ListBox features = new ListBox { Dock = DockStyle.Fill };
-            Session.SessionSettings settings = Core2.AppContext.AppSession()?.GetCache();
+            Session.SessionSettings settings = Core2.AppContext.AppSession()?.GetSettings();
             if (settings != null)
             {
                 foreach (int id in settings.AvailableFeatureIds)

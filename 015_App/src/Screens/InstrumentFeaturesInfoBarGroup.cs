@@ -20,7 +20,7 @@ namespace Screens
 
         public override string Text
         {
-            get { return Resources.Localizer.GetString("InfoBar.SettingsScreen.Group.InstrumentFeatures"); }
+            get { return Charting.Localization2.Translate("InfoBar.SettingsScreen.Group.InstrumentFeatures"); }
         }
 
         protected override global::Trading.Orders.InfoBarGroup Clone

@@ -33,11 +33,11 @@ namespace Screens
 		/// </summary>
 		public static void RefreshPanels()
 		{
-			if (Application2.DockManager == null)
+			if (Application2.Instance == null)
 			{
 				return;
 			}
-			foreach (Workspace workspace in Application2.DockManager.Workspaces)
+			foreach (Workspace workspace in Application2.Instance.Workspaces)
 			{
 				workspace.UpdateSettings();
 			}

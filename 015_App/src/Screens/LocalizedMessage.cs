@@ -27,7 +27,7 @@ namespace Screens
         {
             if (translation == MessageTranslation.Localized)
             {
-                return Localizer.GetString(text);
+                return Charting.Localization2.Translate(text);
             }
             return text ?? string.Empty;
         }

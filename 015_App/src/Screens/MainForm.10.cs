@@ -217,26 +217,13 @@ namespace Screens
         /// The login screen loads the workspaces unless this is set.
         /// </summary>
         public bool SkipWorkspaceLoading { get; set; }
-
-        // The same controls under the names the pieces give them.
-        private AdvancedTabStrip workspaceTabs { get { return workspaceTabStrip; } }
-        private AdvancedToolStrip toolbar { get { return mainToolStrip; } }
         private AdvancedToolStrip toolStrip { get { return mainToolStrip; } }
-        private AdvancedToolStrip actionToolStrip { get { return mainToolStrip; } }
-        private AdvancedToolStrip commanderWindow { get { return mainToolStrip; } }
-        private InfoBarStrip infoToolStrip { get { return infoBar; } }
         private InfoBarStrip window { get { return infoBar; } }
         private StatusBarControl statusBar { get { return statusBarControl; } }
-        private AccountDetailsWidget centerControl { get { return accountDetailsWidget; } }
-        private GroupedMenuStrip advancedTabStrip1 { get { return menuStrip; } }
         private GroupedMenuStrip mainMenu { get { return menuStrip; } }
         private NotifyIcon trayIcon { get { return notifyIcon; } }
         private AdvancedPanel toolBar { get { return bottomWindowPanel; } }
-        private SidebarControl tsPanels { get { return sidebarControl; } }
         private SidebarControl sidePanel { get { return sidebarControl; } }
-        private InfoBarStrip adminPanel { get { return infoBar; } }
-        private AccountDetailsWidget accountToolbar { get { return accountDetailsWidget; } }
-        private SidebarControl connectionIndicator { get { return sidebarControl; } }
         private ConnectionStatusBox connectionStatusBox { get { return connectionPanel; } }
         private AdvancedPanel contentHost { get { return mainPanel; } }
         private AdvancedPanel sidebarHost { get { return centerPanel; } }
@@ -250,18 +237,10 @@ namespace Screens
         private int lh { get { return _mainFormPreheight; } set { _mainFormPreheight = value; } }
         private bool maximized { get { return maximizeOnLoad; } set { maximizeOnLoad = value; } }
 
-        // The status bar's deal-ticket queue takes the notices that are not shown as pop-ups.
-        private StatusBarControl notificationHost { get { return statusBarControl; } }
-
         // The window a toolbar button is being dragged as, while it is open.
         private FloatingWindow floatingWindow { get { return FloatingWindow.Current; } }
 
         // The session start's progress goes to the startup screen.
         private StartupScreen startupListener { get { return startupScreen; } }
-
-        // The workspace manager under the names the pieces give it.
-        private WorkspaceManager workspaceManager { get { return dockManager; } }
-        private WorkspaceManager dockApplication { get { return dockManager; } }
-        private WorkspaceManager tabbedMdi { get { return dockManager; } }
     }
 }

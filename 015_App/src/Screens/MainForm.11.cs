@@ -39,14 +39,6 @@ namespace Screens
             }
 
             /// <summary>
-            /// The dock panel of the workspace the window is shown in.
-            /// </summary>
-            public DockPanel DockArea
-            {
-                get { return DockPanel; }
-            }
-
-            /// <summary>
             /// The window while it is open, else null.
             /// </summary>
             internal static FloatingWindow Current
@@ -66,11 +58,6 @@ namespace Screens
                 }
                 mDockInfo = new Docking2.DockingPlacementInfo();
                 Show(dockPanel, bounds);
-            }
-
-            public void ShowPopup()
-            {
-                Activate();
             }
 
             /// <summary>

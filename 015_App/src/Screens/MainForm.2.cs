@@ -55,9 +55,9 @@ namespace Screens {
 			Resources.TextCache.ResetCache();
 			try
 			{
-				foreach (DockPanel mdiWindow in tabbedMdi.Windows)
+				foreach (DockPanel mdiWindow in Docking.Workspaces)
 				{
-					foreach (var element in mdiWindow.Elements)
+					foreach (var element in mdiWindow.PanelList)
 					{
 						if (element is ILocalizable)
 							((ILocalizable)element).Localize();
@@ -71,8 +71,8 @@ namespace Screens {
 			}
 
 			AdvancedChartContextMenu.Reset();
-			Instruments2.InstrumentTexts.ResetCache();
-			Instruments2.OrderExecutionHelper.ResetCache();
+			Trading.Orders.InstrumentQuoteState3.LoadNotAvailableText();
+			OrderTypes.OrderStatusMapper.LoadAdditionalPropertyLabels();
 
 			foreach (Form openForm in Application.OpenForms)
 			{
@@ -88,38 +88,38 @@ namespace Screens {
 				}
 			}
 
-			if (actionToolStrip != null)
+			if (toolStrip != null)
 			{
 				// Toolbar items carry their command in Tag; only items with a RibbonCommand get a
 				// new title, so separators and other items keep their text.
-				for (int i = 0; i < actionToolStrip.Items.Count; i++)
+				for (int i = 0; i < toolStrip.Items.Count; i++)
 				{
-					RibbonCommand tradeToolBarButton = actionToolStrip.Items[i].Tag as RibbonCommand;
+					RibbonCommand tradeToolBarButton = toolStrip.Items[i].Tag as RibbonCommand;
 					if (tradeToolBarButton != null)
-						actionToolStrip.Items[i].Text = Resources.Localizer.GetString(tradeToolBarButton.TitleKey);
+						toolStrip.Items[i].Text = Charting.Localization2.Translate(tradeToolBarButton.TitleKey);
 				}
 			}
 
 			if (toolbarContextMenu != null)
-				toolbarContextMenu.Items["it"].Text = Resources.Localizer.GetString("general.NewNetTrader.ToolStripMenuItem.it.Customize");
+				toolbarContextMenu.Items["it"].Text = Charting.Localization2.Translate("general.NewNetTrader.ToolStripMenuItem.it.Customize");
 
-			if (workspaceTabs != null)
+			if (WorkspaceTabs != null)
 			{
-				workspaceTabs.moreButton.Tooltip = Resources.Localizer.GetString("workspace.MoreButton.Tooltip");
-				workspaceTabs.AddButtonTooltip = Resources.Localizer.GetString("workspace.AddButton.Tooltip");
-				workspaceTabs.ActionButtonTooltip = Resources.Localizer.GetString("workspace.ActionButton.Tooltip");
-				workspaceTabs.ActionTabTooltip = Resources.Localizer.GetString("workspace.ActionTab.Tooltip");
-				workspaceTabs.CloseTabTooltip = Resources.Localizer.GetString("workspace.CloseTab.Tooltip");
-				workspaceTabs.MoreTabTooltip = Resources.Localizer.GetString("workspace.MoreTab.Tooltip");
-				workspaceTabs.Font = Core2.AppContext2.Current2().Fonts.DefaultFont;
-				workspaceTabs.OffsetBetweenTabs = 4;
-				workspaceTabs.UpdateTooltips();
+				WorkspaceTabs.moreButton.Tooltip = Charting.Localization2.Translate("workspace.MoreButton.Tooltip");
+				WorkspaceTabs.AddButtonTooltip = Charting.Localization2.Translate("workspace.AddButton.Tooltip");
+				WorkspaceTabs.ActionButtonTooltip = Charting.Localization2.Translate("workspace.ActionButton.Tooltip");
+				WorkspaceTabs.ActionTabTooltip = Charting.Localization2.Translate("workspace.ActionTab.Tooltip");
+				WorkspaceTabs.CloseTabTooltip = Charting.Localization2.Translate("workspace.CloseTab.Tooltip");
+				WorkspaceTabs.MoreTabTooltip = Charting.Localization2.Translate("workspace.MoreTab.Tooltip");
+				WorkspaceTabs.Font = Core2.AppContext2.Current2().Fonts.DefaultFont;
+				WorkspaceTabs.OffsetBetweenTabs = 4;
+				WorkspaceTabs.UpdateTooltips();
 			}
 
 
 			if (infoBar != null)
 				infoBar.Localize();
-			centerControl?.Localize();
+			AccountDetailsWidget?.Localize();
 			// Localized captions can change the centre control's width, so the caption controls
 			// are laid out again after the texts change.
 			ResizeCaptionControls();
@@ -128,7 +128,7 @@ namespace Screens {
 			AccountLookupComboBox<com.TalnoNor.Trading.cache.Account>.AccountLookupForm.Instance.Localize();
 			((PopupFormBase)Controls2.ShellServices.Current()).Localize();
 			com.TalnoNor.Trading.util.Utils.ResetCache();
-			ValidationResult.ResetCache();
+			ValidationResult.LoadReasonMessages();
 			ActionDispatcher.RelocalizeActions();
 			PanelTitles.Refresh();
 			Alerts.AlertCenter.LocalizeTexts();
@@ -139,31 +139,31 @@ namespace Screens {
 		protected override void ResizeCaptionControls()
 		{
 			base.ResizeCaptionControls();
-			if (centerControl != null)
+			if (AccountDetailsWidget != null)
 			{
 				// When the caption panel is no wider than the centre control there is no room to
 				// centre it, so it is pinned to the panel's left edge.
-				if (captionPanel.Width <= centerControl.Width)
-					centerControl.Left = 0;
+				if (captionPanel.Width <= AccountDetailsWidget.Width)
+					AccountDetailsWidget.Left = 0;
 				else
 				{
 					// Centres on the whole form rather than on the caption panel, then clamps into
 					// the panel. Example: form width 1000 and control width 200 give left 400;
 					// with the panel spanning 450 to 900 this is raised to 450 and stored as 0
 					// relative to the panel.
-					var left = (int)(this.Width / 2 - centerControl.Width / 2);
+					var left = (int)(this.Width / 2 - AccountDetailsWidget.Width / 2);
 					if (left > captionPanel.Right)
-						left = captionPanel.Right - centerControl.Width;
+						left = captionPanel.Right - AccountDetailsWidget.Width;
 					if (left <= captionPanel.Left)
 						left = captionPanel.Left;
 					// Left is computed in form coordinates, but the control sits inside
 					// captionPanel, so the panel's offset is subtracted.
-					centerControl.Left = left - captionPanel.Left;
+					AccountDetailsWidget.Left = left - captionPanel.Left;
 				}
 			}
 		}
 
-		protected override int CenterControlWidth => centerControl?.Width ?? 0;
+		protected override int CenterControlWidth => AccountDetailsWidget?.Width ?? 0;
 
 		public override void ThemeChanged() {
 			base.ThemeChanged();
@@ -176,8 +176,8 @@ namespace Screens {
 			// Accesses bottomWindowPanel and workspaceTabs without a null check, unlike the
 			// optional controls above, so ThemeChanged expects both to exist.
 			bottomWindowPanel.BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.NewNetTrader_BottomWindowPanel_BackColor;
-			workspaceTabs.ThemeChanged();
-			foreach (AdvancedTabItem advancedTabItem in workspaceTabs.TabItems)
+			WorkspaceTabs.ThemeChanged();
+			foreach (AdvancedTabItem advancedTabItem in WorkspaceTabs.TabItems)
 				Application2.ApplyTabTheme(advancedTabItem, (DockPanel)advancedTabItem.Tag);
 			toolStripContainer.TopToolStripPanel.BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.NewNetTrader_ToolStripContainer_TopToolStripPanel_BackColor;
 			toolStripContainer.ContentPanel.BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.NewNetTrader_ToolStripContainer_ContentPanel_BackColor;
@@ -202,11 +202,11 @@ namespace Screens {
 
 			RefreshPanelBounds();
 
-			foreach (DockPanel mdiWindow in tabbedMdi.Windows) {
+			foreach (DockPanel mdiWindow in Docking.Workspaces) {
 				// Only windows marked open are shown, but every window restores its layout.
 				if (mdiWindow.IsOpen) {
-					mdiWindow.Host.Show();
-					mdiWindow.Host.BringToFront();
+					mdiWindow.HostForm.Show();
+					mdiWindow.HostForm.BringToFront();
 
 					foreach (ApplicationPanelBase element in mdiWindow.Panels)
 						element.Visible = true;
@@ -274,7 +274,7 @@ namespace Screens {
 			finally
 			{
 				watch.Stop();
-				CommonGlobalData.Session.DebugLog($"Time -> {watch.ElapsedMilliseconds} ms");
+				Utils.DebugLog($"Time -> {watch.ElapsedMilliseconds} ms");
 			}
 		}
 
@@ -312,12 +312,12 @@ namespace Screens {
 			Activate();
 			if (WindowState == FormWindowState.Minimized)
 				WindowState = restoreWindowState;
-			Core2.ChartHostRegistry.ReleaseAll();
+			Core2.ChartPanelHost.UnregisterAll();
 
 			// BackTesting
 			try {
 				if (RssManagement.AppContext.BackTesting != null && RssManagement.AppContext.BackTesting.IsRunning) {
-					var dlgResult = OrderEntry2.AdvancedMessageBox.ShowWithFocus(Resources.Localizer.GetString(Resources.Localizer.GetString("general.youHaveActiveBackTesting") + "\n" + Resources.Localizer.GetString("general.areYouShureExit")), Charting.ActiveTradeManager.GetProductName(), MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
+					var dlgResult = OrderEntry2.AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate(Charting.Localization2.Translate("general.youHaveActiveBackTesting") + "\n" + Charting.Localization2.Translate("general.areYouShureExit")), Charting.ActiveTradeManager.GetProductName(), MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
 					// No or Cancel keeps the application open and skips all saving; only Yes stops
 					// the running back-test.
 					if (dlgResult == DialogResult.No || dlgResult == DialogResult.Cancel) {
@@ -360,7 +360,7 @@ namespace Screens {
 					// start has no connection to log in with.
 					Resources.SettingsXml.Add(TradeHistory.TradeApplication.Instance.Connections.ConnectionsNode);
 					Resources.SettingsXml.Add(WorkspaceState);
-					Resources.SettingsXml.Add(tabbedMdi.LayoutNode);
+					Resources.SettingsXml.Add(Docking.WorkspaceSettings);
 					var ofd = Core2.AppContext.AppSession().AccountData.SaveToXml();
 					if (ofd != null)
 						Resources.SettingsXml.Add(ofd);
@@ -368,15 +368,15 @@ namespace Screens {
 					Resources.SettingsXml.Add(Core2.AppContext.AppSession().UserSettings().ToXml());
 					Resources.SettingsXml.Add(AccountSelection.KeyGestureParser.Current().SettingsNode);
 
-					if (centerControl != null)
-						Resources.SettingsXml.Add(centerControl.SerializedState);
+					if (AccountDetailsWidget != null)
+						Resources.SettingsXml.Add(AccountDetailsWidget.SerializedState);
 
 					Resources.SettingsXml.Add(ApplicationPanelBase.SavedLinkedSymbols);
 
 					Resources.SettingsXml.Add(Preferences.DisplayPreferences.Current().ToXml());
 					Resources.SettingsXml.Add(Notifications.NotificationCenter.Current().Settings.ToXml());
 
-					return Resources.ProjectPaths.SaveWorkspace(show);
+					return Resources.ProjectPaths.SaveSettingsOnExit(show);
 				}
 				catch (Exception ex) {
 					Utils.Log($"Save::Exception {ex}");
@@ -391,7 +391,7 @@ namespace Screens {
 				bool forceSave = false;
 				// A window holding a trade grid forces the full save, including back-test state;
 				// otherwise only the windows are saved, and only when one is active.
-				foreach (DockPanel mdiWindow in tabbedMdi.Windows) {
+				foreach (DockPanel mdiWindow in Docking.Workspaces) {
 					if (mdiWindow.ContainsTradeGrid())
 					{
 						forceSave = true;
@@ -401,18 +401,18 @@ namespace Screens {
 
 				if (forceSave || forceSaveWorkspace) {
 					Cursor = Cursors.WaitCursor;
-					tabbedMdi.SaveAll(true);
+					Docking.SaveAll(true);
 					RssManagement.AppContext.BackTesting?.SaveState();
 					Cursor = Cursors.Default;
 				}
-				else if (tabbedMdi.ActiveWindow != null)
+				else if (Docking.ActiveWorkspace != null)
 				{
 					Cursor = Cursors.WaitCursor;
-					tabbedMdi.SaveAll(true);
+					Docking.SaveAll(true);
 					Cursor = Cursors.Default;
 				}
 
-				Utils.Log(Resources.Localizer.GetString("MainFrame.closeApplication")); // write for debug.
+				Utils.Log(Charting.Localization2.Translate("MainFrame.closeApplication")); // write for debug.
 
 				AccountPerformance.IAccountPerformItems.Flush();
 
@@ -424,7 +424,7 @@ namespace Screens {
 
 		protected override void OnActivated(EventArgs e)
 		{
-			if (Application2.DockManager.FullscreenPanel != null) Application2.DockManager.FullscreenPanel.IsFullscreen = false;
+			if (Application2.Instance.FullscreenPanel != null) Application2.Instance.FullscreenPanel.IsFullscreen = false;
 			AdvancedForm.IAmActiveForm(this);
 			base.OnActivated(e);
 		}
@@ -438,7 +438,7 @@ namespace Screens {
 			{
 			  com.TalnoNor.Trading.util.Utils.SetMainThread(true);
 			  Bindings2.ComboBoxHelper.UiThreadControl = this;
-			  if (tabbedMdi.ActiveWindow != null) tabbedMdi.ActiveWindow.ActivateWindow();
+			  if (Docking.ActiveWorkspace != null) Docking.ActiveWorkspace.ActivateWindow();
 			  Utils.Log(Utils.IsEvoCode ? "EvoCode started..." : "Application started...");
 			}
 		}
@@ -496,9 +496,9 @@ namespace Screens {
 		/// </summary>
 		public static string FormatTimeOffset(int milisecondtOffset) {
 			milisecondtOffset = Math.Abs(milisecondtOffset);
-			var str = milisecondtOffset / 1000 + " " + Resources.Localizer.GetString("TimeSynchronization.Tooltip.Second");
+			var str = milisecondtOffset / 1000 + " " + Charting.Localization2.Translate("TimeSynchronization.Tooltip.Second");
 			if (milisecondtOffset > 60000)
-				str = "> 1 " + Resources.Localizer.GetString("TimeSynchronization.Tooltip.Minute");
+				str = "> 1 " + Charting.Localization2.Translate("TimeSynchronization.Tooltip.Minute");
 
 			return str;
 		}
@@ -563,7 +563,7 @@ namespace Screens {
 
 			ToolStripMenuItem itCustomize = new ToolStripMenuItem();
 			itCustomize.Name = "it";
-			itCustomize.Text = Resources.Localizer.GetString("general.NewNetTrader.ToolStripMenuItem.it.Customize");
+			itCustomize.Text = Charting.Localization2.Translate("general.NewNetTrader.ToolStripMenuItem.it.Customize");
 			itCustomize.Click += CustomizeToolbar;
 
 			((ToolStrip)toolbarContextMenu).Items.Add(itCustomize);
@@ -580,18 +580,18 @@ namespace Screens {
 		void ShowActionPopup(RibbonCommand action)
 		{
 			FloatingWindow.Instance.Command = action;
-			FloatingWindow.Instance.Text = Resources.Localizer.GetString(action.TitleKey);
+			FloatingWindow.Instance.Text = Charting.Localization2.Translate(action.TitleKey);
 
 			// The popup opens as a small rectangle at the cursor, inside the active docked
 			// window's container, so ActiveWindow is expected to be set here.
-			FloatingWindow.Instance.ShowAt(Application2.DockManager.ActiveWindow.Host.DockContainer, new Rectangle(MousePosition.X, MousePosition.Y, 10, 10));
-			if (FloatingWindow.Instance.DockArea.ActiveContent != null && FloatingWindow.Instance.DockArea.ActiveContent.DockHandler != null)
+			FloatingWindow.Instance.ShowAt(Application2.Instance.ActiveWorkspace.HostForm.DockContainer, new Rectangle(MousePosition.X, MousePosition.Y, 10, 10));
+			if (FloatingWindow.Instance.DockPanel.ActiveContent != null && FloatingWindow.Instance.DockPanel.ActiveContent.DockHandler != null)
 			{
-				FloatingWindow.Instance.DockArea.ActiveContent.DockHandler.DockAreas = DockAreas.Float | DockAreas.DockLeft | DockAreas.DockRight | DockAreas.DockTop | 
+				FloatingWindow.Instance.DockPanel.ActiveContent.DockHandler.DockAreas = DockAreas.Float | DockAreas.DockLeft | DockAreas.DockRight | DockAreas.DockTop | 
 																DockAreas.DockBottom | DockAreas.Document;
 			}
-			FloatingWindow.Instance.DockArea.ActiveContent.DockHandler.DockState = DockState.Float;
-			FloatingWindow.Instance.ShowPopup();
+			FloatingWindow.Instance.DockPanel.ActiveContent.DockHandler.DockState = DockState.Float;
+			FloatingWindow.Instance.Activate();
 		}
 
 		private void CustomizeToolbar(object sender, EventArgs e)
@@ -620,7 +620,7 @@ namespace Screens {
 				var buttons = new List<string>();
 				for (int i = 0; i < tbButtons.Count; i++)
 				{
-					buttons.Add(tbButtons[i].Key);
+					buttons.Add(tbButtons[i].Id);
 				}
 
 				toolbarButtonKeys = buttons;

@@ -157,18 +157,18 @@ namespace Screens
 
             // The ribbon items must be assigned before FindItemById runs below, because the
             // lookups search these items.
-            advancedTabStrip1.Groups = ribbonTabStripItems;
-            advancedTabStrip1.ButtonClicked += new ActionEventHandler(ActionRegistry.ActionDispatcher.Execute);
+            mainMenu.Groups = ribbonTabStripItems;
+            mainMenu.ButtonClicked += new ActionEventHandler(ActionRegistry.ActionDispatcher.Execute);
 
 
             // FindItemById looks for these ids in the ribbon. "ACCOUNT_CLOSEALLPOS",
             // "ACCOUNT_CLOSEALLORDERS" and "PANELS_ASSET_BALANCES_PANEL" are not added by this
             // method, so they can only be found if they arrive from somewhere else, such as the
             // account widget items.
-            closeAllPositionsItem = advancedTabStrip1.FindItemById("ACCOUNT_CLOSEALLPOS");
-            closeAllOrdersItem = advancedTabStrip1.FindItemById("ACCOUNT_CLOSEALLORDERS");
-            strategyManagerItem = advancedTabStrip1.FindItemById("PANELS_NAMEMAMMANAGERPANEL");
-            assetBalancesItem = advancedTabStrip1.FindItemById("PANELS_ASSET_BALANCES_PANEL");
+            closeAllPositionsItem = mainMenu.FindItemById("ACCOUNT_CLOSEALLPOS");
+            closeAllOrdersItem = mainMenu.FindItemById("ACCOUNT_CLOSEALLORDERS");
+            strategyManagerItem = mainMenu.FindItemById("PANELS_NAMEMAMMANAGERPANEL");
+            assetBalancesItem = mainMenu.FindItemById("PANELS_ASSET_BALANCES_PANEL");
 
 
             ScriptMenu.ShowScripts();
@@ -224,7 +224,7 @@ namespace Screens
             // The add and action buttons are shown only when the terminal is visible and their
             // tooltip text has been localized. An empty localization string hides the button.
             workspaceTabStrip.addButton.Visible = !FeatureToggles.IsTerminalHidden() &&
-                                    !Localizer.IsEmpty("workspace.AddButton.Tooltip");
+                                    !Localizer.IsHidden("workspace.AddButton.Tooltip");
             UpdateBrandingLink();
             workspaceTabStrip.ShowTooltips = true;
             workspaceTabStrip.CanReorderTabs = true;
@@ -240,7 +240,7 @@ namespace Screens
             workspaceTabStrip.MouseDown += OnTabStripMouseDown;
 
             workspaceTabStrip.actionButton.Visible = !FeatureToggles.IsTerminalHidden() &&
-                                       !Localizer.IsEmpty("workspace.ActionButton.Tooltip");
+                                       !Localizer.IsHidden("workspace.ActionButton.Tooltip");
             workspaceTabStrip.AllowDrop = !FeatureToggles.IsTerminalHidden();
             workspaceTabStrip.MouseMove += (s, e) => { Cursor = Cursors.Default; };
             workspaceTabStrip.Dock = DockStyle.Left;
@@ -352,7 +352,7 @@ namespace Screens
             // the close callback to uncheck it.
             workspaceTabStrip.actionButton.Checked = true;
 
-            workspaceManager.ShowContextMenu(sender as Control, ResetActionButtonState);
+            Docking.ShowWorkspaceSelector(sender as Control, ResetActionButtonState);
         }
 
         private void ResetActionButtonState()
@@ -364,7 +364,7 @@ namespace Screens
         {
             if (tabItem != null && tabItem.Tag is DockPanel workspace)
             {
-                Application2.DockManager.RemoveWorkspace(workspace, false);
+                Application2.Instance.CloseWorkspace(workspace, false);
             }
         }
 
@@ -373,15 +373,15 @@ namespace Screens
             // A tab of another workspace switches to it; a tab without a workspace, or of the
             // current one, changes nothing.
             var lastWorkspace = e.RightTab?.Tag as DockPanel;
-            if (lastWorkspace != null && workspaceManager.CurrentWorkspace != lastWorkspace)
+            if (lastWorkspace != null && Docking.ActiveWorkspace != lastWorkspace)
             {
-                workspaceManager.SelectWorkspace(lastWorkspace, true);
+                Docking.SelectWorkspace(lastWorkspace, true);
             }
         }
 
         private void OnNewTabClicked(object sender, EventArgs e)
         {
-            workspaceManager.CreateWorkspace();
+            Docking.AddNewWorkspace();
         }
 
         /// <summary>
@@ -397,17 +397,17 @@ namespace Screens
 
             var actions = new List<RibbonCommand>();
 
-            if (!Localizer.IsEmpty("workspace.menu.Clone"))
+            if (!Localizer.IsHidden("workspace.menu.Clone"))
             {
                 actions.Add(RibbonCommand.commandsById["WORKSPACE_CLONE"]);
             }
 
-            if (!Localizer.IsEmpty("workspace.Rename"))
+            if (!Localizer.IsHidden("workspace.Rename"))
             {
                 actions.Add(RibbonCommand.commandsById["WORKSPACE_RENAME"]);
             }
 
-            if (!Localizer.IsEmpty("workspace.ResetToDefault"))
+            if (!Localizer.IsHidden("workspace.ResetToDefault"))
             {
                 actions.Add(RibbonCommand.commandsById["ENVIROMENT_WORKSPACE_RESET_TO_DEFAULT"]);
             }
@@ -448,20 +448,20 @@ namespace Screens
         /// </summary>
         private void OnTabContextMenuOpening(object sender, CancelEventArgs e)
         {
-            if (workspaceManager.CurrentWorkspace != null)
+            if (Docking.ActiveWorkspace != null)
             {
-                string toolTipReference = Localizer.GetString("workspace.menu.lockedToolTip");
+                string toolTipReference = Charting.Localization2.Translate("workspace.menu.lockedToolTip");
                 for (int itemIndex = 0; itemIndex < tabItemContextMenu.Items.Count; itemIndex++)
                 {
                     RibbonCommand stripaAction = tabItemContextMenu.Items[itemIndex].Tag as RibbonCommand;
                     if (stripaAction != null)
                     {
                         ToolStripMenuItem toolStripMenuItem = (ToolStripMenuItem)tabItemContextMenu.Items[itemIndex];
-                        var workspace = tabItemContextMenu.Tag as DockPanel ?? workspaceManager.CurrentWorkspace;
+                        var workspace = tabItemContextMenu.Tag as DockPanel ?? Docking.ActiveWorkspace;
                         switch (stripaAction.Id)
                         {
                             case "WORKSPACE_LOCK":
-                                toolStripMenuItem.Checked = workspaceManager.CurrentWorkspace.IsLocked;
+                                toolStripMenuItem.Checked = Docking.ActiveWorkspace.IsLocked;
                                 break;
                             case "WORKSPACE_CLOSE":
                             case "WORKSPACE_RENAME":
@@ -469,7 +469,7 @@ namespace Screens
                                 toolStripMenuItem.ToolTipText = workspace.IsLocked ? toolTipReference : null;
                                 break;
                             case "ENVIROMENT_WORKSPACE_RESET_TO_DEFAULT":
-                                var alloeReset = workspaceManager.CanResetToDefault(workspace);
+                                var alloeReset = Docking.CanResetToDefault(workspace);
                                 toolStripMenuItem.Available = alloeReset;
                                 break;
                         }
@@ -497,7 +497,7 @@ namespace Screens
                 }
 
                 T menuItem = (T)Activator.CreateInstance(typeof(T));
-                menuItem.Text = Localizer.GetString(advancedStripActions[itemIndex].NameKey);
+                menuItem.Text = Charting.Localization2.Translate(advancedStripActions[itemIndex].TitleKey);
                 menuItem.Image = advancedStripActions[itemIndex].MenuDefaultImage;
                 menuItem.Tag = advancedStripActions[itemIndex];
                 menuItem.Click += handler == null ? OnStaticMenuItemClick : handler;
@@ -562,12 +562,12 @@ namespace Screens
                 if (_timerCount > 6)
                 {
                     _timerCount = 0;
-                    var mainWorkspace = workspaceManager.CurrentWorkspace;
+                    var mainWorkspace = Docking.ActiveWorkspace;
                     if (mainWorkspace != null)
                     {
                         // The RSS update only runs while a current workspace exists. With no
                         // workspace, only the cache reload and the slower background event run.
-                        mainWorkspace.UpdateState();
+                        mainWorkspace.RecalculateTotals();
                         if (RssManagement.AppContext.Current != null)
                         {
                             RssManagement.AppContext.Current.Update();
@@ -596,7 +596,7 @@ namespace Screens
                     // failure added after the loop cannot be lost between the loop and the clear.
                     lock (_symbolsFailedToRequest)
                     {
-                        foreach (DockPanel desktop in workspaceManager.Workspaces)
+                        foreach (DockPanel desktop in Docking.Workspaces)
                         {
                             foreach (ApplicationPanelBase windw in desktop.Panels)
                             {
@@ -650,16 +650,16 @@ namespace Screens
         /// </summary>
         protected override void AutoSaveWorkspaces()
         {
-            Utils.Log(Localizer.GetString("workspace.autosave.start"));
+            Utils.Log(Charting.Localization2.Translate("workspace.autosave.start"));
             try
             {
-                workspaceManager.CurrentWorkspaceFileSave(false);
+                Docking.CurrentWorkspaceFileSave(false);
             }
             catch (Exception ex)
             {
                 Utils.Log(ex);
             }
-            Utils.Log(Localizer.GetString("workspace.autosave.finished"));
+            Utils.Log(Charting.Localization2.Translate("workspace.autosave.finished"));
         }
 
     }

@@ -51,7 +51,7 @@ namespace Screens
 				{
 					// Admin users have the queue cleared without seeing it, so their notifications
 					// are dropped rather than kept for later.
-					if (!Core2.AppContext.AppSession().AccountData.HasFunction("FUNCTION_USERSADMIN"))
+					if (!Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_USERSADMIN"))
 					{
 						list = new List<App.Alerts.OvernightMarginMessage>(Core2.AppContext.AppSession().AccountData.DCache.pendingChatMessages);
 					}
@@ -113,7 +113,7 @@ namespace Screens
 				}
 				foreach (DockPanel nTabStrip in dockManager.Workspaces)
 				{
-					foreach (ApplicationPanelBase extWindow in nTabStrip.ExtWindows)
+					foreach (ApplicationPanelBase extWindow in nTabStrip.ShownPanels)
 					{
 						if (extWindow.WindowState == FormWindowState.Maximized)
 						{
@@ -134,7 +134,7 @@ namespace Screens
 				cacheIterator = 0;
 				try
 				{
-					tsPanels?.UpdateConnectionStatus();
+					sidePanel?.UpdateConnectionStatus();
 					currentPanel.UpdateTotal();
 					if (workspace != null)
 					{
@@ -206,9 +206,9 @@ namespace Screens
 			{
 				RssManagement.AppContext.OrdersFloatingWindow.UpdateGraphics();
 			}
-			if (commanderWindow != null)
+			if (toolStrip != null)
 			{
-				commanderWindow.UpdateVisibility();
+				toolStrip.UpdateVisibility();
 			}
 		}
 
@@ -223,7 +223,7 @@ namespace Screens
 	        int min = 60;
 				        try
                         {
-                            if (iCycleWaiting == ConsoleForm.CycleLength * min || iCycleWaiting % (min * 60) == 0)
+                            if (iCycleWaiting == ConsoleForm.errorSendingMaxDelay * min || iCycleWaiting % (min * 60) == 0)
                             {
                                 result = true;
                             }
@@ -250,29 +250,29 @@ namespace Screens
 
             Account account = Core2.AppContext.AppSession().AccountData.GetAccountCache().GetByAccountLogin(msg.AccountId.ToString());
 
-            strings.Add(new string[] { Localizer.GetString("OvernightMarginNotificationMessage.Account:"), account != null ? account.AccountLogin : "" });
-            strings.Add(new string[] { Localizer.GetString("OvernightMarginNotificationMessage.Margin available:"), msg.CurrentMargin.ToString("f2") });
-            strings.Add(new string[] { Localizer.GetString("OvernightMarginNotificationMessage.Maintenance margin:"), msg.MarginRequirement.ToString("f2") });
+            strings.Add(new string[] { Charting.Localization2.Translate("OvernightMarginNotificationMessage.Account:"), account != null ? account.AccountLogin : "" });
+            strings.Add(new string[] { Charting.Localization2.Translate("OvernightMarginNotificationMessage.Margin available:"), msg.CurrentMargin.ToString("f2") });
+            strings.Add(new string[] { Charting.Localization2.Translate("OvernightMarginNotificationMessage.Maintenance margin:"), msg.MarginRequirement.ToString("f2") });
 
             // Sub-client accounts, and a balance of zero, fall back to the margin reported in the
             // message. For example, balance 1000 and maintenance 250 give 750.00.
             double bpar = account != null && account.AccountType != AccountType.SubClient ? account.BalancePlusAllRisks : 0;
             double ovmarginAv = (account != null && bpar != 0 ? bpar : msg.CurrentMargin) - msg.MarginRequirement;
-            strings.Add(new string[] { Localizer.GetString("OvernightMarginNotificationMessage.Overnight margin available:"), ovmarginAv.ToString("f2") });
+            strings.Add(new string[] { Charting.Localization2.Translate("OvernightMarginNotificationMessage.Overnight margin available:"), ovmarginAv.ToString("f2") });
 
             redText = string.Format(Localizer.GetString("OvernightMarginNotificationMessage.Warning",
                 new string[] { Core2.AppContext.AppSession().GetHolidays().GetLastTradingTime(msg.Date.AddYears(4), Core2.AppContext.AppSession().AccountData.DCache).ToShortTimeString() }, null));
 
-            caption = Localizer.GetString("OvernightMarginNotificationMessage.Overnight coeficient changing");
+            caption = Charting.Localization2.Translate("OvernightMarginNotificationMessage.Overnight coeficient changing");
             // A negative overnight margin picks the long message, and zero or more picks the short
             // one.
             if (ovmarginAv < 0)
             {
-                message = Localizer.GetString("OvernightMarginNotificationMessage.LongMessage");
+                message = Charting.Localization2.Translate("OvernightMarginNotificationMessage.LongMessage");
             }
             else
             {
-                message = Localizer.GetString("OvernightMarginNotificationMessage.ShortMessage");
+                message = Charting.Localization2.Translate("OvernightMarginNotificationMessage.ShortMessage");
             }
 
             return strings;
@@ -292,23 +292,23 @@ namespace Screens
 			}
 			Rectangle bounds = Bounds;
 			int num = 53;
-			if (window != null && window.Parent != null && commanderWindow != null && commanderWindow.Parent != null)
+			if (window != null && window.Parent != null && toolStrip != null && toolStrip.Parent != null)
 			{
 				if (window.Visible && window.Parent.Dock == DockStyle.Top && !window.InHeaderNow)
 				{
 					num += window.Height;
 				}
-				if (commanderWindow.Visible && commanderWindow.Parent.Dock == DockStyle.Top && !commanderWindow.InHeaderNow)
+				if (toolStrip.Visible && toolStrip.Parent.Dock == DockStyle.Top && !toolStrip.InHeaderNow)
 				{
-					num += commanderWindow.Height;
+					num += toolStrip.Height;
 				}
 				bounds.Y += num;
 				bounds.Height -= num;
 				bounds.Height -= (toolBar.Visible ? toolBar.Height : 0);
 				bounds.Height -= (window.Visible && window.Parent.Dock == DockStyle.Bottom ? window.Height : 0);
-				bounds.Height -= (commanderWindow.Visible && commanderWindow.Parent.Dock == DockStyle.Bottom ? commanderWindow.Height : 0);
+				bounds.Height -= (toolStrip.Visible && toolStrip.Parent.Dock == DockStyle.Bottom ? toolStrip.Height : 0);
 				int num2 = 1;
-				int num3 = num2 + tsPanels.Width;
+				int num3 = num2 + sidePanel.Width;
 				if (window.Parent != null)
 				{
 					if (window.Visible && window.Parent.Dock == DockStyle.Left)
@@ -326,9 +326,9 @@ namespace Screens
 				}
 				for (int i = 0; i < dockManager.Workspaces.Count; i++)
 				{
-					if (dockManager.Workspaces[i].MdiSynchronizer != null)
+					if (dockManager.Workspaces[i].HostForm != null)
 					{
-						dockManager.Workspaces[i].MdiSynchronizer.Bounds = bounds;
+						dockManager.Workspaces[i].HostForm.Bounds = bounds;
 					}
 				}
 			}
@@ -427,7 +427,7 @@ namespace Screens
 			get
 			{
 				ArrayList properties = base.Properties ?? new ArrayList();
-				string favorites = session?.TradingSystem()?.Favorites?.Serialize();
+				string favorites = session?.GetSession()?.Favorites?.Serialize();
 				PropertyItem saved = PropertyItem.Find(properties, "property.general.favoriteInstruments");
 				if (favorites != null && saved != null)
 				{

@@ -51,7 +51,7 @@ namespace Screens
       {
         this.inTray = value;
         this.trayIcon.Visible = this.inTray;
-        this.trayIcon.Text = Resources.Localizer.GetString("general.statusbar.clickToRestore") + " ";
+        this.trayIcon.Text = Charting.Localization2.Translate("general.statusbar.clickToRestore") + " ";
         this.Visible = !this.inTray;
         // changingWindowState is raised around the WindowState assignment, so handlers reacting to
         // that change can tell this restore apart from a user change.
@@ -59,7 +59,7 @@ namespace Screens
         if (!this.inTray)
           this.WindowState = this.windowStateBeforeTray;
         this.changingWindowState = false;
-        this.dockApplication.SetTrayMode(this.inTray);
+        this.Docking.SetTrayState(this.inTray);
         if (!this.inTray)
         {
           // Shrinking and regrowing by one pixel forces a resize pass, so docked content lays
@@ -67,7 +67,7 @@ namespace Screens
           this.Height--;
           this.Height++;
           // Assumes an active dock panel exists whenever the form leaves the tray.
-          this.dockApplication.ActiveDockPanel.HostForm.Activate();
+          this.Docking.ActiveWorkspace.HostForm.Activate();
         }
       }
     }
@@ -102,7 +102,7 @@ namespace Screens
     {
       // EvoCode starts only outside safe mode and only for accounts holding the script-builder
       // permission. Otherwise the call does nothing.
-      if (Utils.IsSafeMode || !Core2.AppContext.AppSession().AccountData.HasPermission("FUNCTION_SCRIPT_BUILDER"))
+      if (Utils.IsSafeMode || !Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_SCRIPT_BUILDER"))
         return;
       try
       {
@@ -125,7 +125,7 @@ namespace Screens
 
     public static void RunStartupTasks()
     {
-      Connection.TradingAccount.Initialize();
+      OrderTypes.PositionBase.InitializeLabels();
     }
 
     /// <summary>
@@ -196,7 +196,7 @@ namespace Screens
     protected override void OnKeyDown(KeyEventArgs e)
     {
       base.OnKeyDown(e);
-      DockPanel activeDockPanel = this.dockApplication.ActiveDockPanel;
+      DockPanel activeDockPanel = this.Docking.ActiveWorkspace;
       if (activeDockPanel == null)
         return;
       MainForm.ProcessHotkey(activeDockPanel, e);
@@ -316,7 +316,7 @@ namespace Screens
     public void ShowTooltip(Resources.ITooltip tooltip)
     {
       ReportMessageTooltip reportTooltip = tooltip as ReportMessageTooltip;
-      bool flag1 = Core2.AppContext.AppSession().AccountData.HasPermission("TERMINAL_HTML");
+      bool flag1 = Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("TERMINAL_HTML");
       // Triggered events follow the event-dialog setting. Every other notice, including ones that
       // are not report messages, follows the report-dialog setting.
       bool flag2 = reportTooltip != null && reportTooltip.ReportMessage.GetStatus() == Instruments2.EventStatus.Triggered ? NotificationSettings.ShowEventDialogs : NotificationSettings.ShowReportDialogs;
@@ -333,15 +333,15 @@ namespace Screens
         // missing host, go to the Tooltiper queue.
         if (!Core2.FeatureToggles.IsWebNotificationsEnabled() && !flag1 && reportTooltip != null)
         {
-          if (reportTooltip.ReportMessage.GetOrigin() == MessageOrigin.Default && this.notificationHost != null)
+          if (reportTooltip.ReportMessage.GetOrigin() == MessageOrigin.Default && this.statusBar != null)
           {
-            this.notificationHost.EnqueueTooltip(tooltip);
+            this.statusBar.EnqueueTooltip(tooltip);
             return;
           }
           Tooltiper.Instance.Enqueue(tooltip);
           return;
         }
-        this.notificationHost.EnqueueTooltip(tooltip);
+        this.statusBar.EnqueueTooltip(tooltip);
       }
     }
 
@@ -359,14 +359,14 @@ namespace Screens
       }
       else
       {
-        if (this.notificationHost == null || messageInfo == null)
+        if (this.statusBar == null || messageInfo == null)
           return;
         if (messageInfo.IsPopup)
         {
           // The popup is shown on the notification host's thread. The store is updated on the
           // calling thread whether or not a popup is shown.
-          if (this.notificationHost.InvokeRequired)
-            this.notificationHost.BeginInvoke((Delegate) new Action(() => MessageInfoDialog.Show(messageInfo)));
+          if (this.statusBar.InvokeRequired)
+            this.statusBar.BeginInvoke((Delegate) new Action(() => MessageInfoDialog.Show(messageInfo)));
           else
             MessageInfoDialog.Show(messageInfo);
         }
@@ -520,8 +520,8 @@ namespace Screens
               string toolTipText = ExternalComponentManager.Instance.GetHoverPicture(component);
               RibbonCommand command = new RibbonCommand(keyString, ExternalComponentManager.Instance.GetMenuItemKey(key), "", menuContext.group.Id, (string) null, (string) null, (string) null, name, toolTipText, 0, keyString);
               command.Enabled = !keyValuePair.Value;
-              command.IsVisible = Core2.FeatureToggles.IsExternalComponentsEnabled();
-              menuContext.group.Commands.Add(command);
+              command.Visible = Core2.FeatureToggles.IsExternalComponentsEnabled();
+              menuContext.group.Items.Add(command);
               key.Tag = (object) command;
               GroupedMenuStrip.LocalizeItem((ToolStripItem) key);
               // The insertion index comes from the first command that reports a slot. Start or
@@ -581,8 +581,8 @@ namespace Screens
               flag = true;
             RibbonCommand command = new RibbonCommand("ENVIROMENT_PROPANELS", ExternalComponentManager.Instance.GetMenuItemKey(keyValuePair.Key), "", "", (string) null, (string) null, (string) null, 0, keyValuePair.Key.ToString());
             command.Enabled = !keyValuePair.Value;
-            pluginsGroup.Commands.Add(command);
-            command.IsVisible = Core2.FeatureToggles.IsExternalComponentsEnabled();
+            pluginsGroup.Items.Add(command);
+            command.Visible = Core2.FeatureToggles.IsExternalComponentsEnabled();
           }
           try
           {
@@ -591,10 +591,10 @@ namespace Screens
           catch
           {
           }
-          pluginsGroup.IsVisible = true;
+          pluginsGroup.Visible = true;
           // Every path through this block, including an empty group, leaves the top-level loop, so
           // no menu after the tools menu is visited in this pass.
-          if (pluginsGroup.Commands.Count <= 0 || !pluginsGroup.IsVisible)
+          if (pluginsGroup.Items.Count <= 0 || !pluginsGroup.Visible)
             break;
           pluginsGroup.Enabled = !flag;
           toolStripMenuItem.DropDownItems.Add((ToolStripItem) GroupedMenuStrip.CreateGroupItem(pluginsGroup, new EventHandler(MainForm.Instance.mainMenu.OnItemClicked)));
@@ -603,9 +603,9 @@ namespace Screens
       }
       // The account toolbar repeats the main-menu steps, using only components placed under the
       // Account menu item.
-      if (MainForm.Instance.accountToolbar != null)
+      if (MainForm.Instance.AccountDetailsWidget != null)
       {
-        ChartActionToolStrip actionStrip = MainForm.Instance.accountToolbar.ActionStrip;
+        ChartActionToolStrip actionStrip = MainForm.Instance.AccountDetailsWidget.AccountsMenu;
         List<ToolStripItem> toolStripItemList = new List<ToolStripItem>();
         for (int index = 0; index < actionStrip.Items.Count; ++index)
         {
@@ -631,7 +631,7 @@ namespace Screens
             string toolTipText = ExternalComponentManager.Instance.GetHoverPicture(tag);
             RibbonCommand command = new RibbonCommand(keyString, ExternalComponentManager.Instance.GetMenuItemKey(key), "", "Account", (string) null, (string) null, (string) null, name, toolTipText, 0, keyString);
             command.Enabled = !keyValuePair.Value;
-            command.IsVisible = Core2.FeatureToggles.IsExternalComponentsEnabled();
+            command.Visible = Core2.FeatureToggles.IsExternalComponentsEnabled();
             key.Tag = (object) command;
             GroupedMenuStrip.LocalizeItem((ToolStripItem) key);
             int num = -1;
@@ -708,9 +708,9 @@ namespace Screens
     private static List<AdvancedChartPanel2> GetChartItems()
     {
       List<AdvancedChartPanel2> chartPanels = new List<AdvancedChartPanel2>();
-      chartPanels.AddRange((IEnumerable<AdvancedChartPanel2>) Application2.DockManager.GetPanels<AdvancedChartPanel2>());
-      chartPanels.AddRange(Application2.DockManager.GetPanels<GridPanel>().SelectMany<GridPanel, ApplicationPanelBase>((Func<GridPanel, IEnumerable<ApplicationPanelBase>>) (g => g.ChildPanels)).OfType<AdvancedChartPanel2>());
-      chartPanels.AddRange(Application2.DockManager.GetPanels<PanelGroup>().SelectMany<PanelGroup, ApplicationPanelBase>((Func<PanelGroup, IEnumerable<ApplicationPanelBase>>) (a => a.ChildPanels)).OfType<AdvancedChartPanel2>());
+      chartPanels.AddRange((IEnumerable<AdvancedChartPanel2>) Application2.Instance.GetPanels<AdvancedChartPanel2>());
+      chartPanels.AddRange(Application2.Instance.GetPanels<GridPanel>().SelectMany<GridPanel, ApplicationPanelBase>((Func<GridPanel, IEnumerable<ApplicationPanelBase>>) (g => g.ChildPanels)).OfType<AdvancedChartPanel2>());
+      chartPanels.AddRange(Application2.Instance.GetPanels<PanelGroup>().SelectMany<PanelGroup, ApplicationPanelBase>((Func<PanelGroup, IEnumerable<ApplicationPanelBase>>) (a => a.ChildPanels)).OfType<AdvancedChartPanel2>());
       return chartPanels;
     }
 

@@ -111,8 +111,8 @@ namespace Screens {
             /// fresh placement is made so the next drag starts clean.
             /// </summary>
             public void EndDragging() {
-                Application2.DockManager.General.mOldPlacement = this.mDockInfo;
-                ActionRegistry.ActionDispatcher.UpdateDockContainer(this.mDockChild);
+                Application2.Instance.ActiveWorkspace.mOldPlacement = this.mDockInfo;
+                ActionRegistry.ActionDispatcher.Execute(this.mDockChild);
                 this.mDockChild = null;
                 this.mDockInfo = new Docking2.DockingPlacementInfo();
             }
@@ -189,7 +189,7 @@ namespace Screens {
             DataCache dCache = this.session.AccountData.DCache;
             int userId;
             // A non-numeric primary account user ID skips both list loads.
-            if (!int.TryParse(dCache.GetAccountInfo().GetUser().PrimaryAccount.UserID, out userId)) {
+            if (!int.TryParse(dCache.GetAccountInfo().GetUser().Account.UserID, out userId)) {
                 return;
             }
             // Baskets load before watch lists, one at a time, because each call awaits its own
@@ -232,7 +232,7 @@ namespace Screens {
             // default basket is added instead and the method returns.
             if (listType == UserLists.UserListType.Basket && lists.Count > 1) {
                 Core2.AppContext.AppSession().GetUserLists().AddList(
-                    Localizer.GetString("Panels.BasketOrders.BasketList.Default"),
+                    Charting.Localization2.Translate("Panels.BasketOrders.BasketList.Default"),
                     new List<com.TalnoNor.Trading.cache.instruments.InstrumentItem>(),
                     UserLists.UserListType.Basket,
                     (com.TalnoNor.Trading.cache.instruments.LanguageAliases.InstrumentLanguageAliases)null,
@@ -257,7 +257,7 @@ namespace Screens {
             }
             // The current layout is saved before the theme switch, so docked panels keep their
             // placement when the scheme changes.
-            await Application2.DockManager.SaveLayoutAsync(false);
+            await Application2.Instance.CloseAllWorkspacesAsync(false);
             Core2.AppContext2.Current2().SetTheme(theme, false);
         }
 

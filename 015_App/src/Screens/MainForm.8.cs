@@ -53,7 +53,7 @@ namespace Screens
 					{
 						// Runs before any value is read; a failure here is swallowed so settings
 						// still load.
-						session.TradingSystem().SetSettingsState(1);
+						session.GetSession().SetSettingsState(1);
 					}
 					catch
 					{
@@ -98,7 +98,7 @@ namespace Screens
 					// The stored flag has the opposite meaning to warningIfTwoOrdersIsIdentical,
 					// so the current value is negated to form the default and the result is
 					// negated back. With the key missing the value stays as it was.
-					Utils.warningIfTwoOrdersIsIdentical = !(bool)PropertyItem.GetPropertyValue(properties, "general.WarnIfWrongOrderParam", !Utils.warningIfTwoOrdersIsIdentical);
+					Utils.warningIfTwoOrdersIsIdentical = !(bool)PropertyItem.GetValue(properties, "general.WarnIfWrongOrderParam", !Utils.warningIfTwoOrdersIsIdentical);
 					PropertyItem i = PropertyItem.Find(properties, "general.WarnIfTodayVolumeExeed");
 					if (i != null)
 					{
@@ -140,10 +140,10 @@ namespace Screens
 						Utils.permissibleManualPriceDeviation = (double)((RoundingSetting)i.GetValue()).Amount;
 					}
 					OrderTicketSettings.Load(properties);
-					Utils.overnightMargin_Notification = (bool)PropertyItem.GetPropertyValue(properties, "general.OvernightMarginNotificationMessage", Utils.overnightMargin_Notification);
-					Utils.showInstrumentHalt = (bool)PropertyItem.GetPropertyValue(properties, "general.ShowInstrumentHalt", Utils.showInstrumentHalt);
-					Utils.isShowConfirms = (bool)PropertyItem.GetPropertyValue(properties, "property.general.showConfirms", Utils.isShowConfirms);
-					session.TradingSystem().SetLotsVisible((bool)PropertyItem.GetPropertyValue(properties, "property.general.showLotsFX", session.TradingSystem().IsLotsVisible()));
+					Utils.overnightMargin_Notification = (bool)PropertyItem.GetValue(properties, "general.OvernightMarginNotificationMessage", Utils.overnightMargin_Notification);
+					Utils.showInstrumentHalt = (bool)PropertyItem.GetValue(properties, "general.ShowInstrumentHalt", Utils.showInstrumentHalt);
+					Utils.isShowConfirms = (bool)PropertyItem.GetValue(properties, "property.general.showConfirms", Utils.isShowConfirms);
+					session.GetSession().SetLotsVisible((bool)PropertyItem.GetValue(properties, "property.general.showLotsFX", session.GetSession().IsLotsVisible()));
 					i = PropertyItem.Find(properties, "property.general.defaultSymbol");
 					if (i != null && i.GetValue() is InstrumentDescription)
 					{
@@ -158,29 +158,29 @@ namespace Screens
 							PositionSizeCalculator.positionSizeInfoShown = (bool)value;
 						}
 					}
-					Utils.diskSpaceLimit = (string)PropertyItem.GetPropertyValue(properties, "property.general.DiskSpaceLimit", Utils.diskSpaceLimit);
+					Utils.diskSpaceLimit = (string)PropertyItem.GetValue(properties, "property.general.DiskSpaceLimit", Utils.diskSpaceLimit);
 					session.SetProjectPaths(ProjectPaths.Current());
-					Utils.SetSLTPOffsetMode((bool)PropertyItem.GetPropertyValue(properties, "property.sltpOffsetMode", Utils.GetSltpOffsetMode()));
+					Utils.SetSLTPOffsetMode((bool)PropertyItem.GetValue(properties, "property.sltpOffsetMode", Utils.GetSltpOffsetMode()));
 					// Convert.ToInt32 accepts an enum or a boxed number, so the default may be the
 					// current OffsetModeView. Percent falls back to Ticks whenever PriceCalculator
 					// reports percent offsets as unavailable.
-					OffsetModeView num = (OffsetModeView)Convert.ToInt32(PropertyItem.GetPropertyValue(properties, "property.OffsetMode", Utils.offsetModeView));
-					if (!PriceCalculator.IsPercentOffsetAvailable() && num == OffsetModeView.Percent)
+					OffsetModeView num = (OffsetModeView)Convert.ToInt32(PropertyItem.GetValue(properties, "property.OffsetMode", Utils.offsetModeView));
+					if (!PriceCalculator.IsPercentOffsetSupported() && num == OffsetModeView.Percent)
 					{
 						num = OffsetModeView.Ticks;
 					}
 					Utils.offsetModeView = num;
-					Utils.percentDefaultValue = (int)PropertyItem.GetPropertyValue(properties, "property.defaultValueSLTP", Utils.percentDefaultValue);
-					session.TradingSystem().ChangeTimeZone((string)PropertyItem.GetPropertyValue(properties, "CurrentTimeZone", session.TradingSystem().GetTimeZoneId()));
-					ScriptConsoleVersionForm.lastPath = (string)PropertyItem.GetPropertyValue(properties, "ScriptConsoleVersion.lastPath");
+					Utils.percentDefaultValue = (int)PropertyItem.GetValue(properties, "property.defaultValueSLTP", Utils.percentDefaultValue);
+					session.GetSession().ChangeTimeZone((string)PropertyItem.GetValue(properties, "CurrentTimeZone", session.GetSession().GetTimeZoneId()));
+					ScriptConsoleVersionForm.lastPath = (string)PropertyItem.GetValue(properties, "ScriptConsoleVersion.lastPath");
 					i = PropertyItem.Find(properties, "property.general.favoriteSymbols");
-					session.TradingSystem().SetFavoriteSymbols((i?.GetValue() != null) ? FavoritesList.Deserialize(i.GetValue().ToString()) : session.TradingSystem().GetFavoriteSymbols());
-					session.TradingSystem().SetFavoriteUsers((string)PropertyItem.GetPropertyValue(properties, "property.general.favoriteUsers", session.TradingSystem().GetFavoriteUsers()));
-					session.TradingSystem().SetFavoriteScripts((string)PropertyItem.GetPropertyValue(properties, "property.general.favoriteScripts", session.TradingSystem().GetFavoriteScripts()));
-					Utils.OERiskDefaultValues = (string)PropertyItem.GetPropertyValue(properties, "OERiskDefaultValues", Utils.OERiskDefaultValues);
+					session.GetSession().SetFavoriteSymbols((i?.GetValue() != null) ? FavoritesList.Deserialize(i.GetValue().ToString()) : session.GetSession().GetFavoriteSymbols());
+					session.GetSession().SetFavoriteUsers((string)PropertyItem.GetValue(properties, "property.general.favoriteUsers", session.GetSession().GetFavoriteUsers()));
+					session.GetSession().SetFavoriteScripts((string)PropertyItem.GetValue(properties, "property.general.favoriteScripts", session.GetSession().GetFavoriteScripts()));
+					Utils.OERiskDefaultValues = (string)PropertyItem.GetValue(properties, "OERiskDefaultValues", Utils.OERiskDefaultValues);
 					OrderEntry.RiskDefaults.Init(Utils.OERiskDefaultValues);
-					Utils.useStopLimitInsteadStop = (bool)PropertyItem.GetPropertyValue(properties, "property.useStopLimitInsteadStop", Utils.useStopLimitInsteadStop);
-					Utils.stopLimitOffset = (int)PropertyItem.GetPropertyValue(properties, "property.stopLimitOffset", Utils.stopLimitOffset);
+					Utils.useStopLimitInsteadStop = (bool)PropertyItem.GetValue(properties, "property.useStopLimitInsteadStop", Utils.useStopLimitInsteadStop);
+					Utils.stopLimitOffset = (int)PropertyItem.GetValue(properties, "property.stopLimitOffset", Utils.stopLimitOffset);
 					i = PropertyItem.Find(properties, "SLTPMappingMigrated");
 					if (i != null)
 					{
@@ -201,11 +201,11 @@ namespace Screens
 						// is forced to true at the end of this method, so settings loaded later
 						// are never migrated again.
 						migrateTriggers = !SLTPTriggerParameters.SLTPMappingMigrated;
-						SLTPTriggerParameters.TradingDefaultsTriggers.BuyTPTriggerNew = (TriggerPrice)Convert.ToInt32(PropertyItem.GetPropertyValue(properties, source[0], SLTPTriggerParameters.TradingDefaultsTriggers.BuyTPTriggerNew));
-						SLTPTriggerParameters.TradingDefaultsTriggers.SellTPTriggerNew = (TriggerPrice)Convert.ToInt32(PropertyItem.GetPropertyValue(properties, source[1], SLTPTriggerParameters.TradingDefaultsTriggers.SellTPTriggerNew));
-						SLTPTriggerParameters.TradingDefaultsTriggers.BuySLTriggerNew = (TriggerPrice)Convert.ToInt32(PropertyItem.GetPropertyValue(properties, source[2], SLTPTriggerParameters.TradingDefaultsTriggers.BuySLTriggerNew));
-						SLTPTriggerParameters.TradingDefaultsTriggers.SellSLTriggerNew = (TriggerPrice)Convert.ToInt32(PropertyItem.GetPropertyValue(properties, source[3], SLTPTriggerParameters.TradingDefaultsTriggers.SellSLTriggerNew));
-						SLTPTriggerParameters.IsVisibleInOE = (bool)PropertyItem.GetPropertyValue(properties, "property.sltpTriggerNew", SLTPTriggerParameters.IsVisibleInOE);
+						SLTPTriggerParameters.TradingDefaultsTriggers.BuyTPTriggerNew = (TriggerPrice)Convert.ToInt32(PropertyItem.GetValue(properties, source[0], SLTPTriggerParameters.TradingDefaultsTriggers.BuyTPTriggerNew));
+						SLTPTriggerParameters.TradingDefaultsTriggers.SellTPTriggerNew = (TriggerPrice)Convert.ToInt32(PropertyItem.GetValue(properties, source[1], SLTPTriggerParameters.TradingDefaultsTriggers.SellTPTriggerNew));
+						SLTPTriggerParameters.TradingDefaultsTriggers.BuySLTriggerNew = (TriggerPrice)Convert.ToInt32(PropertyItem.GetValue(properties, source[2], SLTPTriggerParameters.TradingDefaultsTriggers.BuySLTriggerNew));
+						SLTPTriggerParameters.TradingDefaultsTriggers.SellSLTriggerNew = (TriggerPrice)Convert.ToInt32(PropertyItem.GetValue(properties, source[3], SLTPTriggerParameters.TradingDefaultsTriggers.SellSLTriggerNew));
+						SLTPTriggerParameters.IsVisibleInOE = (bool)PropertyItem.GetValue(properties, "property.sltpTriggerNew", SLTPTriggerParameters.IsVisibleInOE);
 						if (migrateTriggers)
 						{
 							SLTPTriggerParameters.TradingDefaultsTriggers.Migrate();
@@ -215,47 +215,47 @@ namespace Screens
 					// stored date two days ago becomes today at midnight, and a future date is
 					// kept as it is.
 					DateTime dateTime = Utils.currentTime().Date;
-					ExpiryValue timeInForceWrapper = PropertyItem.GetPropertyValue(properties, "TIF") as ExpiryValue;
+					ExpiryValue timeInForceWrapper = PropertyItem.GetValue(properties, "TIF") as ExpiryValue;
 					if (timeInForceWrapper != null)
 					{
 						Utils.tif_Limit = timeInForceWrapper.timeInForce;
 						Utils.months56_Limit = ((timeInForceWrapper.expiresAt < dateTime) ? dateTime : timeInForceWrapper.expiresAt);
 					}
-					timeInForceWrapper = PropertyItem.GetPropertyValue(properties, "property.TIF_Limit_And_Stop_Limit") as ExpiryValue;
+					timeInForceWrapper = PropertyItem.GetValue(properties, "property.TIF_Limit_And_Stop_Limit") as ExpiryValue;
 					if (timeInForceWrapper != null)
 					{
 						Utils.tif_StopLimit = timeInForceWrapper.timeInForce;
 						Utils.months56_StopLimit = ((timeInForceWrapper.expiresAt < dateTime) ? dateTime : timeInForceWrapper.expiresAt);
 					}
-					timeInForceWrapper = PropertyItem.GetPropertyValue(properties, "property.TIF_Stop") as ExpiryValue;
+					timeInForceWrapper = PropertyItem.GetValue(properties, "property.TIF_Stop") as ExpiryValue;
 					if (timeInForceWrapper != null)
 					{
 						Utils.tif_Stop = timeInForceWrapper.timeInForce;
 						Utils.months56_Stop = ((timeInForceWrapper.expiresAt < dateTime) ? dateTime : timeInForceWrapper.expiresAt);
 					}
-					Utils.DefaultProductType = (ProductType)PropertyItem.GetPropertyValue(properties, "property.DefaultProductType", Utils.isMarginTrading ? ProductType.Margin : ProductType.Spot);
-					Utils.DefaultOvernightExecution = (bool)PropertyItem.GetPropertyValue(properties, "property.DefaultOvernightExecution", Utils.DefaultOvernightExecution);
-					Utils.bindOE((bool)PropertyItem.GetPropertyValue(properties, "property.layout.bindOE", Utils.bindOEDefaultState()));
-					Utils.useBindDetails = (bool)PropertyItem.GetPropertyValue(properties, "property.layout.useBindDetails", Utils.useBindDetails);
-					Utils.linking = (bool)PropertyItem.GetPropertyValue(properties, "property.layout.linking", Utils.linking);
-					Utils.specificWorkspace = (string)PropertyItem.GetPropertyValue(properties, "property.layout.specificWorkspace", Utils.specificWorkspace);
-					Utils.SilentConfirmation = (bool)PropertyItem.GetPropertyValue(properties, "property.oe.confirmOrderCreate", Utils.SilentConfirmation);
-					Utils.confirmOrderCancel = (bool)PropertyItem.GetPropertyValue(properties, "property.oe.confirmOrderCancel", Utils.confirmOrderCancel);
-					Utils.confirmOrderChange = (bool)PropertyItem.GetPropertyValue(properties, "property.oe.confirmOrderChange", Utils.confirmOrderChange);
-					Utils.confirmClosePosition = (bool)PropertyItem.GetPropertyValue(properties, "property.oe.confirmClosePosition", Utils.confirmClosePosition);
-					Utils.confirmReversePosition = (bool)PropertyItem.GetPropertyValue(properties, "property.oe.confirmReversePosition", Utils.confirmReversePosition);
-					Utils.confirmSendAlert = (bool)PropertyItem.GetPropertyValue(properties, "screen.Alerts.Confirmation.Property", Utils.confirmSendAlert);
-					Utils.ConfirmOrderDelete = (bool)PropertyItem.GetPropertyValue(properties, "oeIdeas.confirmOrderDelete", Utils.ConfirmOrderDelete);
-					Utils.ConfirmOrderPlacement = (bool)PropertyItem.GetPropertyValue(properties, "oeIdeas.confirmOrderPlacement", Utils.ConfirmOrderPlacement);
-					DealTickets.openOnWorkspace = (bool)PropertyItem.GetPropertyValue(properties, "property.dealTickets.openOnWorkspace", DealTickets.openOnWorkspace);
+					Utils.DefaultProductType = (ProductType)PropertyItem.GetValue(properties, "property.DefaultProductType", Utils.isMarginTrading ? ProductType.Margin : ProductType.Spot);
+					Utils.DefaultOvernightExecution = (bool)PropertyItem.GetValue(properties, "property.DefaultOvernightExecution", Utils.DefaultOvernightExecution);
+					Utils.bindOE((bool)PropertyItem.GetValue(properties, "property.layout.bindOE", Utils.bindOEDefaultState()));
+					Utils.useBindDetails = (bool)PropertyItem.GetValue(properties, "property.layout.useBindDetails", Utils.useBindDetails);
+					Utils.linking = (bool)PropertyItem.GetValue(properties, "property.layout.linking", Utils.linking);
+					Utils.specificWorkspace = (string)PropertyItem.GetValue(properties, "property.layout.specificWorkspace", Utils.specificWorkspace);
+					Utils.SilentConfirmation = (bool)PropertyItem.GetValue(properties, "property.oe.confirmOrderCreate", Utils.SilentConfirmation);
+					Utils.confirmOrderCancel = (bool)PropertyItem.GetValue(properties, "property.oe.confirmOrderCancel", Utils.confirmOrderCancel);
+					Utils.confirmOrderChange = (bool)PropertyItem.GetValue(properties, "property.oe.confirmOrderChange", Utils.confirmOrderChange);
+					Utils.confirmClosePosition = (bool)PropertyItem.GetValue(properties, "property.oe.confirmClosePosition", Utils.confirmClosePosition);
+					Utils.confirmReversePosition = (bool)PropertyItem.GetValue(properties, "property.oe.confirmReversePosition", Utils.confirmReversePosition);
+					Utils.confirmSendAlert = (bool)PropertyItem.GetValue(properties, "screen.Alerts.Confirmation.Property", Utils.confirmSendAlert);
+					Utils.ConfirmOrderDelete = (bool)PropertyItem.GetValue(properties, "oeIdeas.confirmOrderDelete", Utils.ConfirmOrderDelete);
+					Utils.ConfirmOrderPlacement = (bool)PropertyItem.GetValue(properties, "oeIdeas.confirmOrderPlacement", Utils.ConfirmOrderPlacement);
+					DealTickets.openOnWorkspace = (bool)PropertyItem.GetValue(properties, "property.dealTickets.openOnWorkspace", DealTickets.openOnWorkspace);
 					// When the localized default key exists, the margin ticket follows
 					// openOnWorkspace; otherwise it defaults to true.
 					bool flag = Localizer.HasKey("property.dealTickets.openMarginOnWorkspace.Default") ? DealTickets.openOnWorkspace : true;
-					DealTickets.openMarginOnWorkspace = (bool)PropertyItem.GetPropertyValue(properties, "property.dealTickets.openMarginOnWorkspace", flag);
-					Utils.showInApplicationTray = (bool)PropertyItem.GetPropertyValue(properties, "property.dealTickets.showInApplicationTray", Utils.showInApplicationTray);
-					ProductsPanel.showConfirmations = (bool)PropertyItem.GetPropertyValue(properties, "property.dealTickets.showInformationMessageSubscribeUnsubscribe", ProductsPanel.showConfirmations);
-					CopyTradingSettings.SetShowConfirmationLabel((bool)PropertyItem.GetPropertyValue(properties, "panel.CopyTrading.ShowConfirmationLabel", CopyTradingSettings.IsShowConfirmationLabel()));
-					object value3 = PropertyItem.GetPropertyValue(properties, "routing.account", Utils.routingAccount);
+					DealTickets.openMarginOnWorkspace = (bool)PropertyItem.GetValue(properties, "property.dealTickets.openMarginOnWorkspace", flag);
+					Utils.showInApplicationTray = (bool)PropertyItem.GetValue(properties, "property.dealTickets.showInApplicationTray", Utils.showInApplicationTray);
+					ProductsPanel.showConfirmations = (bool)PropertyItem.GetValue(properties, "property.dealTickets.showInformationMessageSubscribeUnsubscribe", ProductsPanel.showConfirmations);
+					CopyTradingSettings.SetShowConfirmationLabel((bool)PropertyItem.GetValue(properties, "panel.CopyTrading.ShowConfirmationLabel", CopyTradingSettings.IsShowConfirmationLabel()));
+					object value3 = PropertyItem.GetValue(properties, "routing.account", Utils.routingAccount);
 					// Older settings keep the routing account as a string, newer ones as a list of
 					// accounts. From a list only the first account's login is kept, and any other
 					// type leaves the value unchanged.
@@ -267,19 +267,19 @@ namespace Screens
 					{
 						Utils.routingAccount = Account.GetFirstAccount((List<Account>)value3).AccountLogin;
 					}
-					Utils.routingOrderType = (string)PropertyItem.GetPropertyValue(properties, "property.routing.orderType", Utils.routingOrderType);
-					Utils.routingExpiration = (string)PropertyItem.GetPropertyValue(properties, "routing.expiration", Utils.routingExpiration);
-					Utils.routingPlacement = (string)PropertyItem.GetPropertyValue(properties, "routing.placement", Utils.routingPlacement);
-					Utils.routingClosing = (string)PropertyItem.GetPropertyValue(properties, "routing.closing", Utils.routingClosing);
-					Utils.warnRunningStrategy = (bool)PropertyItem.GetPropertyValue(properties, "property.tsl.warnRunningStrategy", Utils.warnRunningStrategy);
-					Utils.warnIfQuantityToCloseMoreThanMaxLot = (bool)PropertyItem.GetPropertyValue(properties, "general.WarnIfQuantityToCloseMoreThanMaxLot", Utils.warnIfQuantityToCloseMoreThanMaxLot);
-					LeverageSettings.SetShowWarning((bool)PropertyItem.GetPropertyValue(properties, "general.WarnLeverageUsage", LeverageSettings.IsShowWarning()));
-					CopyTradingSettings.SetShowWarning((bool)PropertyItem.GetPropertyValue(properties, "panel.CopyTrading.Warning.Settings.Text", CopyTradingSettings.IsShowWarning()));
-					CopyTradingSettings.SetShowAfterReloginWarning((bool)PropertyItem.GetPropertyValue(properties, "panel.CopyTrading.Warning.AfterRelogin.Settings.Text", CopyTradingSettings.IsShowAfterReloginWarning()));
-					Core2.OffMarketWarning.SetNeedToShow((bool)PropertyItem.GetPropertyValue(properties, "settings.warning.offmarket.text", Core2.OffMarketWarning.IsNeedToShow()));
-					Utils.showFullMarginInOE = (bool)PropertyItem.GetPropertyValue(properties, "property.oe.showFullMarginInOE", Utils.showFullMarginInOE);
-					Utils.oneClickTrading = (bool)PropertyItem.GetPropertyValue(properties, "property.matrixOneClickTrading", Utils.oneClickTrading);
-					Utils.scrollToCenterByTrade = (bool)PropertyItem.GetPropertyValue(properties, "property.matrixScrollToCenterByTrade", Utils.scrollToCenterByTrade);
+					Utils.routingOrderType = (string)PropertyItem.GetValue(properties, "property.routing.orderType", Utils.routingOrderType);
+					Utils.routingExpiration = (string)PropertyItem.GetValue(properties, "routing.expiration", Utils.routingExpiration);
+					Utils.routingPlacement = (string)PropertyItem.GetValue(properties, "routing.placement", Utils.routingPlacement);
+					Utils.routingClosing = (string)PropertyItem.GetValue(properties, "routing.closing", Utils.routingClosing);
+					Utils.warnRunningStrategy = (bool)PropertyItem.GetValue(properties, "property.tsl.warnRunningStrategy", Utils.warnRunningStrategy);
+					Utils.warnIfQuantityToCloseMoreThanMaxLot = (bool)PropertyItem.GetValue(properties, "general.WarnIfQuantityToCloseMoreThanMaxLot", Utils.warnIfQuantityToCloseMoreThanMaxLot);
+					LeverageSettings.SetShowWarning((bool)PropertyItem.GetValue(properties, "general.WarnLeverageUsage", LeverageSettings.IsShowWarning()));
+					CopyTradingSettings.SetShowWarning((bool)PropertyItem.GetValue(properties, "panel.CopyTrading.Warning.Settings.Text", CopyTradingSettings.IsShowWarning()));
+					CopyTradingSettings.SetShowAfterReloginWarning((bool)PropertyItem.GetValue(properties, "panel.CopyTrading.Warning.AfterRelogin.Settings.Text", CopyTradingSettings.IsShowAfterReloginWarning()));
+					Core2.OffMarketWarning.SetNeedToShow((bool)PropertyItem.GetValue(properties, "settings.warning.offmarket.text", Core2.OffMarketWarning.IsNeedToShow()));
+					Utils.showFullMarginInOE = (bool)PropertyItem.GetValue(properties, "property.oe.showFullMarginInOE", Utils.showFullMarginInOE);
+					Utils.oneClickTrading = (bool)PropertyItem.GetValue(properties, "property.matrixOneClickTrading", Utils.oneClickTrading);
+					Utils.scrollToCenterByTrade = (bool)PropertyItem.GetValue(properties, "property.matrixScrollToCenterByTrade", Utils.scrollToCenterByTrade);
 					App.Sounds.SoundManager.ApplyOptions(properties);
 					// Under WOS the language may only change while WOS is offline. ApplyLanguage
 					// is called only when the saved language differs from the current one.
@@ -290,7 +290,7 @@ namespace Screens
 						ApplyLanguage(i.GetValue().ToString());
 					}
 					i = PropertyItem.Find(properties, "property.general.favoriteInstruments");
-					session.TradingSystem().Favorites = (i?.GetValue() != null) ? FavoritesList.Deserialize(i.GetValue().ToString()) : session.TradingSystem().Favorites; // (the client settings' favourites list)
+					session.GetSession().Favorites = (i?.GetValue() != null) ? FavoritesList.Deserialize(i.GetValue().ToString()) : session.GetSession().Favorites; // (the client settings' favourites list)
 					i = PropertyItem.Find(properties, "ribbon.enviroment.showToolbar");
 					if (i != null && i.GetValue() is bool)
 					{
@@ -306,11 +306,11 @@ namespace Screens
 					// The lock is toggled through the action dispatcher, not set directly, and
 					// only when the saved state differs from the current one. With the key missing
 					// the values compare equal and nothing runs.
-					if ((bool)PropertyItem.GetPropertyValue(properties, "general.lockTrading", Utils.isTradingLocked()) != Utils.isTradingLocked())
+					if ((bool)PropertyItem.GetValue(properties, "general.lockTrading", Utils.IsTradingLocked()) != Utils.IsTradingLocked())
 					{
 						await ActionRegistry.ActionDispatcher.Execute("ENVIROMENT_LOCKTRADING", "0");
 					}
-					_ = (string)PropertyItem.GetPropertyValue(properties, "style");
+					_ = (string)PropertyItem.GetValue(properties, "style");
 					i = PropertyItem.Find(properties, "AccountLinkingEnabled");
 					if (i != null && (bool)i.GetValue())
 					{
@@ -351,7 +351,7 @@ namespace Screens
 				}
 				catch (Exception ex2)
 				{
-					Utils.logError(ex2);
+					Utils.LogError(ex2);
 				}
 				try
 				{
@@ -359,7 +359,7 @@ namespace Screens
 					{
 						// The saved state is only used to mark the window as maximized; it never
 						// applies Minimized or Normal here.
-						FormWindowState formWindowState = (FormWindowState)PropertyItem.GetPropertyValue(properties, "property.windowState", WindowState);
+						FormWindowState formWindowState = (FormWindowState)PropertyItem.GetValue(properties, "property.windowState", WindowState);
 						if (formWindowState == FormWindowState.Maximized)
 						{
 							maximized = true;
@@ -368,10 +368,10 @@ namespace Screens
 					catch
 					{
 					}
-					int num2 = (int)PropertyItem.GetPropertyValue(properties, "x", Left);
-					int num3 = (int)PropertyItem.GetPropertyValue(properties, "y", Top);
-					int num4 = (int)PropertyItem.GetPropertyValue(properties, "w", Width);
-					int num5 = (int)PropertyItem.GetPropertyValue(properties, "h", Height);
+					int num2 = (int)PropertyItem.GetValue(properties, "x", Left);
+					int num3 = (int)PropertyItem.GetValue(properties, "y", Top);
+					int num4 = (int)PropertyItem.GetValue(properties, "w", Width);
+					int num5 = (int)PropertyItem.GetValue(properties, "h", Height);
 					int num6 = 0;
 					int num7 = 0;
 					int num8 = 0;
@@ -428,15 +428,15 @@ namespace Screens
 				}
 				try
 				{
-					Utils.saveloadOffline = (bool)PropertyItem.GetPropertyValue(properties, "property.saveloadOffline", Utils.saveloadOffline);
-					session.AccountData.AccountGroups.LoadSettings((string)PropertyItem.GetPropertyValue(properties, "property.general.accountgroups", session.AccountData.AccountGroups.SaveSettings()));
+					Utils.saveloadOffline = (bool)PropertyItem.GetValue(properties, "property.saveloadOffline", Utils.saveloadOffline);
+					session.AccountData.AccountGroups.LoadSettings((string)PropertyItem.GetValue(properties, "property.general.accountgroups", session.AccountData.AccountGroups.SaveSettings()));
 				}
 				catch (Exception)
 				{
 				}
 				try
 				{
-					object value5 = PropertyItem.GetPropertyValue(properties, "property.general.multiSymbols", session.AccountData.MultiSymbols().DefaultValue());
+					object value5 = PropertyItem.GetValue(properties, "property.general.multiSymbols", session.AccountData.MultiSymbols().DefaultValue());
 					List<MultiSymbolItem> list = null;
 					if (value5 is List<MultiSymbolItem>)
 					{
@@ -473,12 +473,12 @@ namespace Screens
 				}
 				try
 				{
-					Utils.isAbbreviateVolumes = (bool)PropertyItem.GetPropertyValue(properties, "property.isAbbreviateVolumes", Utils.isAbbreviateVolumes);
-					ToolTipSettings.showToolTips = (bool)PropertyItem.GetPropertyValue(properties, "property.isShowToolTips", ToolTipSettings.showToolTips);
-					Utils.RoundAvgPrice = (bool)PropertyItem.GetPropertyValue(properties, "property.IsRoundedAvgPrice", Utils.RoundAvgPrice);
-					Utils.showCommissionsOE = (bool)PropertyItem.GetPropertyValue(properties, "property.showCommissionsOE", Utils.showCommissionsOE);
-					Utils.showLevel2OE = (bool)PropertyItem.GetPropertyValue(properties, "property.showLevel2OE", Utils.showLevel2OE);
-					ChartProperties.rangeHeight = (int)PropertyItem.GetPropertyValue(properties, "property.chartProp.rangeHeight", ChartProperties.rangeHeight);
+					Utils.isAbbreviateVolumes = (bool)PropertyItem.GetValue(properties, "property.isAbbreviateVolumes", Utils.isAbbreviateVolumes);
+					ToolTipSettings.showToolTips = (bool)PropertyItem.GetValue(properties, "property.isShowToolTips", ToolTipSettings.showToolTips);
+					Utils.RoundAvgPrice = (bool)PropertyItem.GetValue(properties, "property.IsRoundedAvgPrice", Utils.RoundAvgPrice);
+					Utils.showCommissionsOE = (bool)PropertyItem.GetValue(properties, "property.showCommissionsOE", Utils.showCommissionsOE);
+					Utils.showLevel2OE = (bool)PropertyItem.GetValue(properties, "property.showLevel2OE", Utils.showLevel2OE);
+					ChartProperties.rangeHeight = (int)PropertyItem.GetValue(properties, "property.chartProp.rangeHeight", ChartProperties.rangeHeight);
 					PropertyItem properties2 = PropertyItem.Find(properties, "property.backgroundSymbolsOpacity");
 					if (properties2 != null)
 					{
@@ -497,24 +497,24 @@ namespace Screens
 				}
 				try
 				{
-					Utils.DefaultNumRowsInMarketDepth = (int)PropertyItem.GetPropertyValue(properties, "property.defRowsInMarketDepth", Utils.DefaultNumRowsInMarketDepth);
-					Utils.syncCrossHair = (bool)PropertyItem.GetPropertyValue(properties, "property.synhronizeCursor", Utils.syncCrossHair);
-					Utils.defaultPeriodControlValues = (string)PropertyItem.GetPropertyValue(properties, "property.chartPeriodDefaultValues", Utils.defaultPeriodControlValues);
+					Utils.DefaultNumRowsInMarketDepth = (int)PropertyItem.GetValue(properties, "property.defRowsInMarketDepth", Utils.DefaultNumRowsInMarketDepth);
+					Utils.syncCrossHair = (bool)PropertyItem.GetValue(properties, "property.synhronizeCursor", Utils.syncCrossHair);
+					Utils.defaultPeriodControlValues = (string)PropertyItem.GetValue(properties, "property.chartPeriodDefaultValues", Utils.defaultPeriodControlValues);
 					Charting.ChartPeriods.ParseDefaults(Utils.defaultPeriodControlValues);
 				}
 				catch (Exception)
 				{
 				}
-				Utils.useSellBuy = (bool)PropertyItem.GetPropertyValue(properties, "property.cellscin.useSellBuy", Utils.useSellBuy);
-				Utils.autoHideQuickOE = (bool)PropertyItem.GetPropertyValue(properties, "HideQuickOE", Utils.autoHideQuickOE);
-				Utils.login = (string)PropertyItem.GetPropertyValue(properties, "kbLogin", Utils.login);
-				Utils.password = (string)PropertyItem.GetPropertyValue(properties, "kbPassword", Utils.password);
-				Utils.SSPLogin = (string)PropertyItem.GetPropertyValue(properties, "property.ScriptServerLogin", Utils.SSPLogin);
-				Utils.SSPPassword = (string)PropertyItem.GetPropertyValue(properties, "property.ScriptServerPassword", Utils.SSPPassword);
-				SettingsSnapshot.isSent = (bool)PropertyItem.GetPropertyValue(properties, "IsSendedGeneralSettingsSnapshot", SettingsSnapshot.isSent);
+				Utils.useSellBuy = (bool)PropertyItem.GetValue(properties, "property.cellscin.useSellBuy", Utils.useSellBuy);
+				Utils.autoHideQuickOE = (bool)PropertyItem.GetValue(properties, "HideQuickOE", Utils.autoHideQuickOE);
+				Utils.login = (string)PropertyItem.GetValue(properties, "kbLogin", Utils.login);
+				Utils.password = (string)PropertyItem.GetValue(properties, "kbPassword", Utils.password);
+				Utils.SSPLogin = (string)PropertyItem.GetValue(properties, "property.ScriptServerLogin", Utils.SSPLogin);
+				Utils.SSPPassword = (string)PropertyItem.GetValue(properties, "property.ScriptServerPassword", Utils.SSPPassword);
+				SettingsSnapshot.isSent = (bool)PropertyItem.GetValue(properties, "IsSendedGeneralSettingsSnapshot", SettingsSnapshot.isSent);
 				// These run only when the main block did not throw, since an exception there jumps
 				// straight to the outer catch.
-				infoToolStrip?.callBack(properties);
+				window?.callBack(properties);
 				if (isExtended)
 				{
 					if (SettingsUpdated != null)
@@ -531,7 +531,7 @@ namespace Screens
 			}
 			catch (Exception ex3)
 			{
-				Utils.logError("Error NetTrder.callBack(main)" + ex3.Message);
+				Utils.LogError("Error NetTrder.callBack(main)" + ex3.Message);
 			}
 			PropertyItem properties3 = PropertyItem.Find(properties, "toolStrip.Parent.Dock");
 			if (properties3 != null && toolStrip != null && toolStrip.Parent != null)
@@ -560,19 +560,19 @@ namespace Screens
 				RefreshPanelBounds();
 			}
 			PropertyItem properties4 = PropertyItem.Find(properties, "infoToolStrip.Parent.Dock");
-			if (properties4 != null && infoToolStrip != null && infoToolStrip.Parent != null)
+			if (properties4 != null && window != null && window.Parent != null)
 			{
 				// The saved value is a DockStyle stored as an int. Anything other than Top puts
 				// the strip in the bottom panel.
 				DockStyle dockStyle = (DockStyle)(int)properties4.GetValue();
-				if (infoToolStrip.Parent.Dock != dockStyle)
+				if (window.Parent.Dock != dockStyle)
 				{
-					infoToolStrip.Parent.Controls.Remove(infoToolStrip);
-					((dockStyle == DockStyle.Top) ? toolStripContainer.TopToolStripPanel : toolStripContainer.BottomToolStripPanel).Controls.Add(infoToolStrip);
+					window.Parent.Controls.Remove(window);
+					((dockStyle == DockStyle.Top) ? toolStripContainer.TopToolStripPanel : toolStripContainer.BottomToolStripPanel).Controls.Add(window);
 					RefreshPanelBounds();
 				}
 			}
-			isAlgoTraderVisible = (bool)PropertyItem.GetPropertyValue(properties, "AlgoTraderVisible", false);
+			isAlgoTraderVisible = (bool)PropertyItem.GetValue(properties, "AlgoTraderVisible", false);
 			// The algo trader properties are captured only once per process, from the first
 			// settings list; later calls leave them as they are.
 			if (RssManagement.AppContext.algoTraderProperties == null)
@@ -603,13 +603,13 @@ namespace Screens
 			{
 				try
 				{
-					Core2.AppContext.AppSession().TradingSystem().SelectedTimeZoneIds.Clear();
+					Core2.AppContext.AppSession().GetSession().SelectedTimeZoneIds.Clear();
 					// The selection is replaced only when the key holds a string, with entries
 					// separated by ';'. For example, "UTC;;Tokyo" gives two ids.
 					string[] array2 = properties3.GetValue().ToString().Split(new char[1] { ';' }, StringSplitOptions.RemoveEmptyEntries);
 					foreach (string item2 in array2)
 					{
-						Core2.AppContext.AppSession().TradingSystem().SelectedTimeZoneIds.Add(item2);
+						Core2.AppContext.AppSession().GetSession().SelectedTimeZoneIds.Add(item2);
 					}
 				}
 				catch
@@ -620,12 +620,12 @@ namespace Screens
 			PropertyItem obj2 = PropertyItem.Find(properties, "instruments_defaults");
 			if (obj2 != null)
 			{
-				Core2.AppContext.AppSession().TradingSystem().InstrumentDefaults().Load(obj2.GetValue() as string, migrateTriggers);
+				Core2.AppContext.AppSession().GetSession().InstrumentDefaults().Load(obj2.GetValue() as string, migrateTriggers);
 			}
 			obj2 = PropertyItem.Find(properties, "rss_sources");
 			if (obj2 != null)
 			{
-				Core2.AppContext.AppSession().TradingSystem().RssSources().Load(obj2.GetValue() as string);
+				Core2.AppContext.AppSession().GetSession().RssSources().Load(obj2.GetValue() as string);
 			}
 			if (!Utils.isWebTerminal)
 			{
@@ -653,7 +653,7 @@ namespace Screens
 			{
 				Utils.showLanguageSelectorOnLogin = (bool)obj2.GetValue();
 			}
-			Utils.hideTradingIdeasPopup = (bool)PropertyItem.GetPropertyValue(properties, "hideTradingIdeasPopup", Utils.hideTradingIdeasPopup);
+			Utils.hideTradingIdeasPopup = (bool)PropertyItem.GetValue(properties, "hideTradingIdeasPopup", Utils.hideTradingIdeasPopup);
 			obj2 = PropertyItem.Find(properties, "AppInstallId");
 			if (obj2 != null)
 			{

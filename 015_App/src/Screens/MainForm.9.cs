@@ -44,14 +44,14 @@ namespace Screens
 				Account account = null;
 				if (!string.IsNullOrEmpty(Utils.CurrentAccountLogin))
 				{
-					account = AppContext.AppSession().AccountData.GetAccountProvider().FindByLogin(Utils.CurrentAccountLogin);
+					account = AppContext.AppSession().AccountData.GetAccountCache().FindByLogin(Utils.CurrentAccountLogin);
 				}
 
 				// With no stored login, or one that no longer matches, the first listed account
 				// becomes the current login.
 				if (account == null)
 				{
-					List<Account> accounts = await Task.Run(() => AppContext.AppSession().AccountData.GetAccountProvider().GetAccounts(true, true, false));
+					List<Account> accounts = await Task.Run(() => AppContext.AppSession().AccountData.GetAccountCache().GetAccounts(true, true, false));
 					if (accounts.Count > 0)
 					{
 						Utils.CurrentAccountLogin = accounts[0].AccountLogin;
@@ -68,9 +68,9 @@ namespace Screens
 				startupListener?.OnDataLoaded();
 				// When the instrument list is fixed and the default instrument is not found by
 				// description, the sorted list is built off the UI thread.
-				if (AppContext.AppSession().AccountData.DCache != null && !AppContext.AppSession().AccountData.DCache.Instruments.NonFixedList && (await AppContext.AppSession().AccountData.GetInstruments().GetForLookupByDescriptionAsync(InstrumentDescription.DefaultInstrumentDescription)) == null)
+				if (AppContext.AppSession().AccountData.DCache != null && !AppContext.AppSession().AccountData.DCache.Instruments.NonFixedList && (await AppContext.AppSession().AccountData.GetInstrumentCache().GetForLookupByDescriptionAsync(InstrumentDescription.DefaultInstrumentDescription)) == null)
 				{
-					await Task.Run(() => AppContext.AppSession().AccountData.GetInstruments().GetInstrumentsByType(default(InstrumentSortType)));
+					await Task.Run(() => AppContext.AppSession().AccountData.GetInstrumentCache().GetInstrumentsByType(default(InstrumentSortType)));
 				}
 
 				Reinitialize();
@@ -86,7 +86,7 @@ namespace Screens
 
 				Recovery.RecoveryService.StartRecovery();
 				TableItems.ProcedureRunner.Run();
-				if (FeatureToggles.IsOrderFilteringEnabled() && ActionGate.IsMultiAccountMode() && Positions.PositionsView.GetCurrent() == null)
+				if (ActionGate.IsMultiAccountMode() && ActionGate.IsMultiAccountMode() && Positions.PositionsView.GetCurrent() == null)
 				{
 					// The provider is read again for the mode below; only the cached field is
 					// null-checked.
@@ -134,7 +134,7 @@ namespace Screens
 		private async void RenameWorkspace(TabPage tabItem)
 		{
 			// The rename action runs only when the key is not disabled.
-			if (!Localizer.IsDisabled("workspace.Rename"))
+			if (!Localizer.IsHidden("workspace.Rename"))
 			{
 				await AccountLookup.ActionRegistry.ActionDispatcher.Execute("WORKSPACE_RENAME", tabItem.Tag);
 			}

@@ -49,9 +49,9 @@ namespace Screens
 				{
 					toolbarVisible = value;
 				}
-				if (toolbar != null)
+				if (toolStrip != null)
 				{
-					toolbar.Visible = toolbarVisible;
+					toolStrip.Visible = toolbarVisible;
 				}
 				// Every visibility change re-lays out the docked panels so they fill the space the
 				// bar gave up or now takes.
@@ -76,9 +76,9 @@ namespace Screens
 			// function is disabled the flag stays false even after the permission returns, until
 			// the property is set again.
 			adminPanelVisible = Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_USERSADMIN") && adminPanelVisible;
-			if (adminPanel != null)
+			if (window != null)
 			{
-				adminPanel.Visible = adminPanelVisible;
+				window.Visible = adminPanelVisible;
 			}
 			RefreshPanelBounds();
 		}
@@ -179,11 +179,11 @@ namespace Screens
 			statusBarVisible = true;
 			displayMode = 1;
 			session = Core2.AppContext.AppSession();
-			dockManager = Application2.DockManager;
+			dockManager = Application2.Instance;
 			loadedModuleFiles = new List<string>();
 			pendingMessages = new List<ReportMessage>();
 			InitializeComponent();
-			connectionStatusBox.ConnectionStatusChanged += connectionIndicator.SetConnectionStatus;
+			connectionStatusBox.ConnectionStatusChanged += sidePanel.SetConnectionStatus;
 			CloseOnEscape = false;
 			Closing += OnMainFormClosing;
 			BuildTabStrip();
@@ -241,7 +241,7 @@ namespace Screens
 				}
 				// Caption layout depends on the menu strip and toolbar built just above, so these
 				// calls must follow them.
-				RegisterCaptionHandlers(mainMenu, captionPanel, null, toolbar);
+				RegisterCaptionHandlers(mainMenu, captionPanel, null, toolStrip);
 				ResizeCaptionControls();
 				ThemeChanged();
 				StartTimers();
@@ -256,7 +256,7 @@ namespace Screens
 				Core2.AppContext2.Current2().AddThemeChangedHandler(ThemeChanged);
 				// "workspaseMgr" and "AccoutDetailsWidget" are the stored settings keys as
 				// written; renaming them would stop existing settings from loading.
-				dockManager.Settings = SettingsXml.GetNode("workspaseMgr");
+				dockManager.SavedSettings = SettingsXml.GetNode("workspaseMgr");
 				XmlNode xmlNode2 = SettingsXml.GetNode("BasketOrderSettings");
 				if (xmlNode2 != null)
 				{
@@ -286,7 +286,7 @@ namespace Screens
 				{
 				}
 				// Workspaces load only after the dock manager settings are assigned above.
-				dockManager.LoadWorkspaces();
+				dockManager.RestoreWorkspaces();
 				// This uses statusBar without the null check applied above, so a missing status
 				// bar fails here and lands in the catch.
 				Utils.PropertiesChanged = statusBar.OnPropertiesChanged;
@@ -294,7 +294,7 @@ namespace Screens
 				trayIcon.Icon = Localizer.GetIcon("resources.Icon.ico");
 				trayIcon.BalloonTipIcon = ToolTipIcon.Info;
 				trayIcon.BalloonTipText = Charting.ActiveTradeManager.GetProductName();
-				trayIcon.Text = Localizer.GetString("general.statusbar.clickToRestore") + " " + Charting.ActiveTradeManager.GetProductName();
+				trayIcon.Text = Charting.Localization2.Translate("general.statusbar.clickToRestore") + " " + Charting.ActiveTradeManager.GetProductName();
 				UpdateTitle();
 				Core2.AppContext.AppSession().AccountData.GetModuleLoader().AddModuleLoadedHandler(OnModuleLoaded);
 				Core2.AppContext.AppSession().AccountData.GetModuleLoader().AddModuleReloadedHandler(OnModuleLoaded);
@@ -309,7 +309,7 @@ namespace Screens
 				AccountAvailability.Register(TradeCallbacks.Instance.IsAccountAvailable);
 				ScreenshotProvider.Register(ScreenshotService.Capture);
 				Connection.LoginRequester.SetHandler(TradeCallbacks.Instance.RequestLogin);
-				PropertyItem.ValueApplier = ComboBoxHelper.ApplyValue;
+				PropertyItem.ValueApplier = ComboBoxHelper.setComboBox;
 				initializeCompleted?.Invoke();
 			}
 			catch (Exception exc)
@@ -406,7 +406,7 @@ namespace Screens
 				return;
 			}
 			Localizer.SetLanguage(name);
-			ApplyLanguage(Localizer.GetLanguage());
+			ApplyLanguage(Localizer.GetCurrentLanguage());
 		}
 		private void OnLoginCompleted(object sender, EventArgs e)
 		{
@@ -428,7 +428,7 @@ namespace Screens
 				runPending = true;
 			}
 			Utils.ReadFormat(session.AccountData.DCache.GetNumberFormat(), ref TableItemBase.DefaultFormat, "N");
-			if (session.AccountData.IsFunctionEnabled("CA_LOGIN_CHECK") && !session.GetLoginManager().IsLoginChecked())
+			if (session.AccountData.IsFunctionAllowed("CA_LOGIN_CHECK") && !session.GetLoginManager().IsLoginChecked())
 			{
 				// The login check runs on a worker thread; the hidden-start branch showing all
 				// forms is reached only when no check is needed.
@@ -498,7 +498,7 @@ namespace Screens
 			}
 			for (int i = 0; i < dockManager.Panels.Count; i++)
 			{
-				dockManager.Panels[i].UpdateTheme();
+				dockManager.Panels[i].ThemeChanged();
 			}
 			if (RssManagement.AppContext.MainPanel != null)
 			{
@@ -513,14 +513,14 @@ namespace Screens
 			// actions.
 			ActionRegistry.ActionDispatcher.ResetActions();
 			base.Reinitialize();
-			connectionIndicator?.Reset();
+			sidePanel?.Reset();
 			sidePanel?.UpdateVisibility();
 			statusBar.Clear();
 			statusBar.ShowSystemTooltip("dealTicket.messages.connectedSuccessfullyMessage");
-			adminPanel?.RefreshData();
+			window?.RefreshData();
 			Tooltiper.Instance.ClearQueue();
-			toolbar.Rebuild();
-			toolbar.Localize();
+			toolStrip.Rebuild();
+			toolStrip.Localize();
 			accountDetailsWidget?.RefreshAll();
 			Charting.ChartSettings.VolumeBarsDisabled = !Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_CHART_VOLUME_BARS");
 			ResizeCaptionControls();
@@ -573,7 +573,7 @@ namespace Screens
 			{
 				RePopulate(null, null);
 			}
-			dockManager.Repopulate(dataCache);
+			dockManager.RefreshData(dataCache);
 			if (RssManagement.AppContext.MainPanel != null)
 			{
 				RssManagement.AppContext.MainPanel.Repopulate();

@@ -168,7 +168,7 @@ namespace Screens
         /// </summary>
         protected virtual void AutoSaveProgramIni()
         {
-            com.TalnoNor.Trading.util.Utils.Log(Resources.Localizer.GetString("programini.autosave.start"));
+            com.TalnoNor.Trading.util.Utils.Log(Charting.Localization2.Translate("programini.autosave.start"));
             
             bool lockTaken = false;
             try
@@ -185,7 +185,7 @@ namespace Screens
                 if (lockTaken)
                     System.Threading.Monitor.Exit(syncRoot);
             }
-            com.TalnoNor.Trading.util.Utils.Log(Resources.Localizer.GetString("programini.autosave.finished"));
+            com.TalnoNor.Trading.util.Utils.Log(Charting.Localization2.Translate("programini.autosave.finished"));
         }
 
         public virtual bool Save(bool show)
@@ -530,8 +530,8 @@ namespace Screens
             minimizeButton.ApplyImages(minimizeButtonImage, Core2.AppContext2.Current2().ThemeColors.GetBitmap("a_header.win_ctrls_min_hover.png", false), minimizeButtonImage, minimizeButtonImage, null, null, false); ;
 
             var transparentBrush = System.Drawing.Brushes.Transparent;
-            var closeHoverBrush = BrushFactory.ToColor(colors.Window_HeaderCloseButtonHoverStateBackgroundColor);
-            var hoverBrush = BrushFactory.ToColor(colors.Window_HeaderButtonHoverStateBackgroundColor);
+            var closeHoverBrush = BrushFactory.CreateSolidBrush(colors.Window_HeaderCloseButtonHoverStateBackgroundColor);
+            var hoverBrush = BrushFactory.CreateSolidBrush(colors.Window_HeaderButtonHoverStateBackgroundColor);
             minimizeButton.ApplyCustomBackgroundStyle(transparentBrush, hoverBrush, transparentBrush, hoverBrush, null);
             maximizeButton.ApplyCustomBackgroundStyle(transparentBrush, hoverBrush, transparentBrush, hoverBrush, null);
             if (WindowState == FormWindowState.Maximized)
@@ -558,9 +558,9 @@ namespace Screens
         #region Localize
         public virtual void Localize()
         {
-            minimizeButton.Tooltip = Resources.Localizer.GetString("general.DotNetBar.Minimize");
-            maximizeButton.Tooltip = Resources.Localizer.GetString("general.DotNetBar.Maximize");
-            closeButton.Tooltip = Resources.Localizer.GetString("general.DotNetBar.Close");
+            minimizeButton.Tooltip = Charting.Localization2.Translate("general.DotNetBar.Minimize");
+            maximizeButton.Tooltip = Charting.Localization2.Translate("general.DotNetBar.Maximize");
+            closeButton.Tooltip = Charting.Localization2.Translate("general.DotNetBar.Close");
 
             if (connectionPanel != null)
                 connectionPanel.Localize();

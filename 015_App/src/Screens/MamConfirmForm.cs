@@ -31,9 +31,9 @@ namespace Screens
         {
             InitializeComponent();
 
-            this.Text = Localizer.GetString("mamConfirmScreen.Text");
-            advancedButton1.Text = Localizer.GetString("mamConfirmScreen.OK");
-            butCancel.Text = Localizer.GetString("mamConfirmScreen.Cancel");
+            this.Text = Charting.Localization2.Translate("mamConfirmScreen.Text");
+            advancedButton1.Text = Charting.Localization2.Translate("mamConfirmScreen.OK");
+            butCancel.Text = Charting.Localization2.Translate("mamConfirmScreen.Cancel");
 
             // All edits in this dialog go to the clone. The passed group is read again only for
             // its allocation type below.
@@ -70,9 +70,9 @@ namespace Screens
                     decimal max = 1000000000.0m;
                     decimal min = 0m;
                     decimal inc = 1.0m;
-                    int decimals = PriceFormatter.GetQuantityDecimals(mamGroup.GetPrimaryContract(), Core2.AppContext.AppSession().GetGeneralSettings().IsLotsMode(), mamGroup.Product, null);
+                    int decimals = PriceFormatter.GetQuantityDecimals(mamGroup.GetPrimaryContract(), Core2.AppContext.AppSession().GetSession().IsLotsMode(), mamGroup.Product, null);
 
-                    if (Core2.AppContext.AppSession().GetGeneralSettings().IsLotsMode())
+                    if (Core2.AppContext.AppSession().GetSession().IsLotsMode())
                     {
                         min = (decimal)PriceFormatter.GetMinOrderLots(mamGroup.GetPrimaryContract(), null, mamGroup.Product);
                         max = (decimal)PriceFormatter.GetMaxOrderLots(mamGroup.GetPrimaryContract(), null, mamGroup.Product);
@@ -100,11 +100,11 @@ namespace Screens
             cbAllocationType.DropDownStyle = ComboBoxStyle.DropDownList;
             cbAllocationType.DropDownWidth = 170;            
             cbAllocationType.Items.Clear(); 
-            cbAllocationType.Items.Add(new ComboItem(Localizer.GetString("panel.MamAccountMrg.AllocationType." + AllocationType.EQUAL_QUANTITY.ToString()), AllocationType.EQUAL_QUANTITY));
-            cbAllocationType.Items.Add(new ComboItem(Localizer.GetString("panel.MamAccountMrg.AllocationType." + AllocationType.EQUAL_WEIGHT.ToString()), AllocationType.EQUAL_WEIGHT));
-            cbAllocationType.Items.Add(new ComboItem(Localizer.GetString("panel.MamAccountMrg.AllocationType." + AllocationType.PRO_RATA.ToString()), AllocationType.PRO_RATA));
-            cbAllocationType.Items.Add(new ComboItem(Localizer.GetString("panel.MamAccountMrg.AllocationType." + AllocationType.WEIGHTED_BY_QUANTITY.ToString()), AllocationType.WEIGHTED_BY_QUANTITY));
-            labAllocationType.Text = Localizer.GetString("panel.MamAccountMrg.AllocationType");
+            cbAllocationType.Items.Add(new ComboItem(Charting.Localization2.Translate("panel.MamAccountMrg.AllocationType." + AllocationType.EQUAL_QUANTITY.ToString()), AllocationType.EQUAL_QUANTITY));
+            cbAllocationType.Items.Add(new ComboItem(Charting.Localization2.Translate("panel.MamAccountMrg.AllocationType." + AllocationType.EQUAL_WEIGHT.ToString()), AllocationType.EQUAL_WEIGHT));
+            cbAllocationType.Items.Add(new ComboItem(Charting.Localization2.Translate("panel.MamAccountMrg.AllocationType." + AllocationType.PRO_RATA.ToString()), AllocationType.PRO_RATA));
+            cbAllocationType.Items.Add(new ComboItem(Charting.Localization2.Translate("panel.MamAccountMrg.AllocationType." + AllocationType.WEIGHTED_BY_QUANTITY.ToString()), AllocationType.WEIGHTED_BY_QUANTITY));
+            labAllocationType.Text = Charting.Localization2.Translate("panel.MamAccountMrg.AllocationType");
 
             // Selecting the item raises cbAllocationType_SelectedIndexChanged, which writes the
             // same type back into the clone.
@@ -551,7 +551,7 @@ namespace Screens
                     // The group keeps quantity in lots. In units mode the value is divided by
                     // LotSize, so 250 units with LotSize 100 is stored as 2.5 lots.
                     mamGroup.SetQuantity(
-                        Core2.AppContext.AppSession().GetGeneralSettings().IsLotsMode() ? 
+                        Core2.AppContext.AppSession().GetSession().IsLotsMode() ? 
                         (double)this.numQuantity.Value : 
                         (double)this.numQuantity.Value / mamGroup.GetPrimaryContract().LotSize);
                 }
@@ -598,7 +598,7 @@ namespace Screens
                 }
 
                 //trading mode dependant
-                decimal quantity = Core2.AppContext.AppSession().GetGeneralSettings().IsLotsMode() ? 
+                decimal quantity = Core2.AppContext.AppSession().GetSession().IsLotsMode() ? 
                     (decimal)mamGroup.GetQuantity() : 
                     (decimal)mamGroup.GetQuantity() * (decimal)mamGroup.GetPrimaryContract().LotSize;
                 
@@ -678,7 +678,7 @@ namespace Screens
 
                 // OK is enabled only when no account is flagged incorrect and at least one account
                 // is valid. An empty group therefore keeps OK disabled.
-                advancedButton1.Enabled = (mamGroup.IncorrectAccountCount == 0) && (mamGroup.ValidAccountCount > 0);
+                advancedButton1.Enabled = (mamGroup.IncorrectAccountCount == 0) && (mamGroup.ValidAccountsCount > 0);
 
                 if (mamGroup.IncorrectAccountCount > 0)
                 {
@@ -686,11 +686,11 @@ namespace Screens
                     // match.
                     if (mamGroup.HasMixedTypes == true)
                     {
-                        errorLabel.Text = Localizer.GetString("panel.MamAccountMrg.Warning.MixingType");
+                        errorLabel.Text = Charting.Localization2.Translate("panel.MamAccountMrg.Warning.MixingType");
                     }
                     else
                     {
-                        errorLabel.Text = "(" + mamGroup.IncorrectAccountCount.ToString() + ") " + Localizer.GetString("panel.MamAccountMrg.Warning.NoMatchCondition");
+                        errorLabel.Text = "(" + mamGroup.IncorrectAccountCount.ToString() + ") " + Charting.Localization2.Translate("panel.MamAccountMrg.Warning.NoMatchCondition");
                     }
                     pictureBox1.Visible = true;
                 }
@@ -766,7 +766,7 @@ namespace Screens
                             // Only accounts that are checked, not excluded and given a positive
                             // quantity receive limits. All others have their description limits
                             // cleared, which drops them from the order.
-                            if (mamGroup.GetAccounts()[j].Checked && !mamGroup.GetAccounts()[j].Excluded && mamGroup.GetAccounts()[j].GetAllocatedQuantity() > 0.0)
+                            if (mamGroup.GetAccounts()[j].Checked && !mamGroup.GetAccounts()[j].IsExcluded && mamGroup.GetAccounts()[j].GetQuantity() > 0.0)
                             {
                                 // The keys are copied first so the loop does not enumerate
                                 // descLimits while AddDescriptionLimit writes into it.
@@ -777,7 +777,7 @@ namespace Screens
                                 {
                                     // Each existing description gets the allocated quantity as
                                     // both of its limits. No new descriptions are added.
-                                    accounts[i].AddDescriptionLimit(dscs[s], mamGroup.GetAccounts()[j].GetAllocatedQuantity(), mamGroup.GetAccounts()[j].GetAllocatedQuantity(), 1.0, null); 
+                                    accounts[i].AddDescriptionLimit(dscs[s], mamGroup.GetAccounts()[j].GetQuantity(), mamGroup.GetAccounts()[j].GetQuantity(), 1.0, null); 
                                 }                                
                             }
                             else

@@ -102,12 +102,8 @@ namespace Screens
 
         extension(TradeHistory.TradeAllowance)
         {
-            /// <summary>Whether the way the order was received (voice, e-mail ...) may be used (CheckReceivedBy).</summary>
-            public static TradeHistory.TradeAccessResult Validate(Trading.Orders.MessengerType receivedBy) => TradeHistory.TradeAllowance.CheckReceivedBy(receivedBy);
 
             public static bool CanModifyPosition(OrderTypes.Position2 position) => TradeHistory.TradeAllowance.CheckPositionModify(position).IsAllowed;
-
-            public static TradeHistory.TradeAccessResult ValidateOrder(OrderTypes.ProtectiveOrder order) => TradeHistory.TradeAllowance.CheckOrderModify(order);
         }
 
         /// <summary>The SL/TP rows: a price in price mode (as the instrument writes it), else the distance; a trailing stop as such.</summary>

@@ -113,7 +113,7 @@ namespace Screens
             }
             if (!Core2.AppContext.AppSession().GetConnection().IsConnected) // the connection is not up
             {
-                AdvancedMessageBox.ShowErrorDialog(Localizer.GetString("general.messageBox.Function is not allowed in disconnected mode!"), null);
+                AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("general.messageBox.Function is not allowed in disconnected mode!"), null);
                 return;
             }
             ModifyOrderScreen modifyOrderScreen = new ModifyOrderScreen(order, isByGroup);
@@ -215,7 +215,7 @@ namespace Screens
             {
                 return null;
             }
-            bool isSLTPExist = isSL ? slTpHolder.AnyStopLosses() : slTpHolder.AnyTakeProfits();
+            bool isSLTPExist = isSL ? slTpHolder.HasSl() : slTpHolder.HasTp();
             Order sLTPOrder = isSL ? position.GetStopLossOrder() : position.GetTakeProfitOrder();
             bool? effectiveValue;
             if (isSLTPExist)
@@ -247,21 +247,21 @@ namespace Screens
                 if (list.Count > 1)
                 {
                     string text;
-                    string str = Localizer.GetString("panel.newOrderEntry.stopLossCheckBox.offset");
-                    string str2 = Localizer.GetString("panel.newOrderEntry.takeProfitCheckBox.offset");
-                    string tooltip = Localizer.GetString("panels.orders.buttons.ModifyOrder.tooltip");
+                    string str = Charting.Localization2.Translate("panel.newOrderEntry.stopLossCheckBox.offset");
+                    string str2 = Charting.Localization2.Translate("panel.newOrderEntry.takeProfitCheckBox.offset");
+                    string tooltip = Charting.Localization2.Translate("panels.orders.buttons.ModifyOrder.tooltip");
                     // A positive offset means creating an SL or TP, and zero or a negative value
                     // means removing it. slSelected picks which of the two the text names.
                     if (offset > 0.0)
                     {
-                        text = Localizer.GetString("panels.positions.AdvancedMessageBox.Do you want to create") + " " +
+                        text = Charting.Localization2.Translate("panels.positions.AdvancedMessageBox.Do you want to create") + " " +
                         (slSelected ? str : str2) + " " + offset + "?";
                     }
                     else
                     {
-                        text = Localizer.GetString("panels.positions.AdvancedMessageBox.Do you want to remove") + " " +
-                        (slSelected ? Localizer.GetString("screen.modifyOrder.Remove SL") :
-                        Localizer.GetString("screen.modifyOrder.Remove TP")) + "?";
+                        text = Charting.Localization2.Translate("panels.positions.AdvancedMessageBox.Do you want to remove") + " " +
+                        (slSelected ? Charting.Localization2.Translate("screen.modifyOrder.Remove SL") :
+                        Charting.Localization2.Translate("screen.modifyOrder.Remove TP")) + "?";
                     }
                     // ShowWarningsSetting is passed by ref so that the dialog can turn off later
                     // warnings.
@@ -277,13 +277,13 @@ namespace Screens
                     string title2;
                     if (baseOrderPosition is IPosition)
                     {
-                        text2 = Localizer.GetString("screen.confirmation.ModifyPosition.Message");
-                        title2 = Localizer.GetString("screen.confirmation.ModifyPosition");
+                        text2 = Charting.Localization2.Translate("screen.confirmation.ModifyPosition.Message");
+                        title2 = Charting.Localization2.Translate("screen.confirmation.ModifyPosition");
                     }
                     else
                     {
-                        text2 = Localizer.GetString("screen.confirmation.ModifyOrder.Message");
-                        title2 = Localizer.GetString("screen.confirmation.ModifyOrder");
+                        text2 = Charting.Localization2.Translate("screen.confirmation.ModifyOrder.Message");
+                        title2 = Charting.Localization2.Translate("screen.confirmation.ModifyOrder");
                     }
                     flag = (ConfirmationDialog<OrderConfirmationParameter>.ShowConfirmation(actionData.GetConfirmationParameters(),
                     text2, title2, MessageBoxButtons.YesNo, ref Utils.ShowWarningsSetting, null, null, true, "", com.TalnoNor.Trading.controls.element.AdvancedMessageBoxIcon.Question,
@@ -378,8 +378,8 @@ namespace Screens
                 // both the error text and the button state.
                 if (receivedBy.HasValue)
                 {
-                    ValidationResult result = AccountFilterEvaluator.Validate(receivedBy.Value);
-                    if (!result.IsValid)
+                    ValidationResult result = TradeHistory.TradeAllowance.CheckReceivedBy(receivedBy.Value);
+                    if (!result.TradingAllowed)
                     {
                         errrr = result.GetErrorText();
                         isButtonEnabled = false;
@@ -422,12 +422,12 @@ namespace Screens
                 IPosition position = this.orderPosition as IPosition;
                 if (position != null)
                 {
-                    return AccountFilterEvaluator.CanModifyPosition(position) && !Localizer.IsKeyHidden("screen.modifyOrder.modifyPosition");
+                    return AccountFilterEvaluator.CanModifyPosition(position) && !Localizer.IsHidden("screen.modifyOrder.modifyPosition");
                 }
                 Order order = this.orderPosition as Order;
                 if (order != null)
                 {
-                    return AccountFilterEvaluator.ValidateOrder(order).IsValid;
+                    return TradeHistory.TradeAllowance.CheckOrderModify(order).TradingAllowed;
                 }
             }
             return false;
@@ -463,10 +463,10 @@ namespace Screens
             cancelRequested = true;
             if (cancelRequest.ConfirmDealActive())
             {
-                modifyBtn.Text = Localizer.GetString("Cancel Request");
+                modifyBtn.Text = Charting.Localization2.Translate("Cancel Request");
                 return;
             }
-            modifyBtn.Text = Localizer.GetString("screen.modifyOrder.modify");
+            modifyBtn.Text = Charting.Localization2.Translate("screen.modifyOrder.modify");
         }
         private void OnFormClosing(object sender, FormClosingEventArgs e)
         {
@@ -640,22 +640,22 @@ namespace Screens
                     }
                     if (modifyPanel is ModifyOrderPanel3)
                     {
-                        Text = Localizer.GetString((modifyPanel.IsByGroup) ? "screen.modifyOrder.modifyPositions" : "screen.modifyOrder.modifyPosition") + " (" + text + ")";
+                        Text = Charting.Localization2.Translate((modifyPanel.IsByGroup) ? "screen.modifyOrder.modifyPositions" : "screen.modifyOrder.modifyPosition") + " (" + text + ")";
                     }
                     else
                     {
-                        Text = ((modifyPanel.IsByGroup) ? (Localizer.GetString("screen.modifyOrder.Change orders") + " (" + text + ")") : Localizer.GetString("screen.modifyOrder.modify.title"));
+                        Text = ((modifyPanel.IsByGroup) ? (Charting.Localization2.Translate("screen.modifyOrder.Change orders") + " (" + text + ")") : Charting.Localization2.Translate("screen.modifyOrder.modify.title"));
                     }
                 }
             }
-            modifyBtn.Text = Localizer.GetString("screen.modifyOrder.modify");
-            CloseBtn.Text = Localizer.GetString("screen.modifyOrder.cancel");
+            modifyBtn.Text = Charting.Localization2.Translate("screen.modifyOrder.modify");
+            CloseBtn.Text = Charting.Localization2.Translate("screen.modifyOrder.cancel");
         }
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            this.additionalErrorPanel.PenStyle.SetTopColor(Core2.AppContext2.Current2().ThemeColors.Colors.Window_SeparatorTopColor);
-            this.additionalErrorPanel.PenStyle.BottomColor = Core2.AppContext2.Current2().ThemeColors.Colors.Window_SeparatorBottomColor;
+            this.additionalErrorPanel.Borders.SetTopColor(Core2.AppContext2.Current2().ThemeColors.Colors.Window_SeparatorTopColor);
+            this.additionalErrorPanel.Borders.BottomColor = Core2.AppContext2.Current2().ThemeColors.Colors.Window_SeparatorBottomColor;
             this.additionalErrorLabel.CustomForeColor = Core2.AppContext2.Current2().ThemeColors.Colors.TableValueDownForeColor;
             // The warning icon is reloaded from the current theme each time the theme changes.
             this.additionalErrorsPictureBox.Image = Core2.AppContext2.Current2().ThemeColors.GetBitmap("i_messagebox.32x32_icon_warning.png", false);

@@ -6,9 +6,5 @@ namespace Screens
     /// </summary>
     public static class NameInputDialog
     {
-        public static string uim(string oldName, bool allowEmptyName, string caption, string message, char[] forbiddenSymbol, App.ConnectionSetup.NameCheckHandler checkHandler, string nameToolTip = null)
-        {
-            return App.ConnectionSetup.RenameDialog.ShowRenameDialog(oldName, allowEmptyName, caption, message, forbiddenSymbol, checkHandler, nameToolTip);
-        }
     }
 }

@@ -59,7 +59,7 @@ namespace Screens
                     impliedVolatilityNumeric.ResetText();
                     impliedVolatilityNumeric.Enabled = false;
                     optionPriceNumeric.Enabled = true;
-                    calculationTypeLabel.Text = Localizer.GetString("screen.OptionCalculator.impliedVolatilitySelector");
+                    calculationTypeLabel.Text = Charting.Localization2.Translate("screen.OptionCalculator.impliedVolatilitySelector");
                 }
                 else
                 {
@@ -67,7 +67,7 @@ namespace Screens
                     optionPriceNumeric.ResetText();
                     impliedVolatilityNumeric.Enabled = true;
                     optionPriceNumeric.Enabled = false;
-                    calculationTypeLabel.Text = Localizer.GetString("screen.OptionCalculator.theoreticalOptionPrice");
+                    calculationTypeLabel.Text = Charting.Localization2.Translate("screen.OptionCalculator.theoreticalOptionPrice");
                 }
                 // The flag is stored only after the controls are updated. OnCalculateClick reads
                 // this flag to choose which model call to make.
@@ -136,12 +136,12 @@ namespace Screens
         private void SetupResultsTable()
         {
             resultsTable.AllowColumnResize = false;
-            resultsTable.AutoFitColumns = true;
+            resultsTable.AutoSizeColumns = true;
             resultsTable.AllowTotal = false;
             resultsTable.AllowSorting = false;
-            resultsTable.AllowColumnMove = false;
+            resultsTable.AllowColumnReorder = false;
             resultsTable.ColoringRowsEnabled = false;
-            resultsTable.AllowColumnHide = false;
+            resultsTable.ShowColumnMenu = false;
             resultsTable.ShowContextMenu = false;
             resultsTable.ShowScrollBar = false;
             resultsTable.AllowRowDrag = false;
@@ -153,7 +153,7 @@ namespace Screens
             resultsTable.AllowColumnSelection = false;
             resultsTable.DisplayMode = TableSelectionMode.None;
             resultsTable.CellBorder = CellBorderStyle2.Horizontal;
-            resultsTable.ShowFilter = false;
+            resultsTable.ShowFilterRow = false;
             // A placeholder row with order -1 binds the table's column layout before the real rows
             // are created.
             resultsTable.BindTable(new CalculatorRow(null, double.NaN, double.NaN, -1, 0, null), null);
@@ -236,25 +236,25 @@ namespace Screens
 
         public void Localize()
         {
-            Text = Localizer.GetString("screen.OptionCalculator.text");
-            inputHeaderLabel.Text = Localizer.GetString("screen.OptionCalculator.inputHeader");
-            outputHeaderLabel.Text = Localizer.GetString("screen.OptionCalculator.outputHeader");
-            strikePriceLabel.Text = Localizer.GetString("screen.OptionCalculator.strikePrice");
-            underlyingPriceLabel.Text = Localizer.GetString("screen.OptionCalculator.underlyingPrice");
-            impliedVolatilityLabel.Text = Localizer.GetString("screen.OptionCalculator.impliedVolatilityNumeric");
-            optionPriceLabel.Text = Localizer.GetString("screen.OptionCalculator.optionPrice");
-            interestRateLabel.Text = Localizer.GetString("screen.OptionCalculator.interestRate");
-            daysTillExpirationLabel.Text = Localizer.GetString("screen.OptionCalculator.daysTillExpiration");
-            calculateButton.Text = Localizer.GetString("screen.OptionCalculator.calculate");
-            ToolTipManager.Current2().SetToolTip(strikePriceNumeric, Localizer.GetString("screen.OptionCalculator.strikePrice.Tooltip"), false, false);
-            ToolTipManager.Current2().SetToolTip(underlyingPriceNumeric, Localizer.GetString("screen.OptionCalculator.underlyingPrice.Tooltip"), false, false);
-            ToolTipManager.Current2().SetToolTip(impliedVolatilityNumeric, Localizer.GetString("screen.OptionCalculator.impliedVolatilityText.Tooltip"), false, false);
-            ToolTipManager.Current2().SetToolTip(optionPriceNumeric, Localizer.GetString("screen.OptionCalculator.optionPrice.Tooltip"), false, false);
-            ToolTipManager.Current2().SetToolTip(interestRateNumeric, Localizer.GetString("screen.OptionCalculator.interestRate.Tooltip"), false, false);
-            ToolTipManager.Current2().SetToolTip(daysTillExpirationNumeric, Localizer.GetString("screen.OptionCalculator.daysTillExpiration.Tooltip"), false, false);
-            ToolTipManager.Current2().SetToolTip(resetButton, Localizer.GetString("screen.OptionCalculator.resetButton.Tooltip"), false, false);
-            ToolTipManager.Current2().SetToolTip(theoreticalOptionPriceButton, Localizer.GetString("screen.OptionCalculator.calculationType.Tooltip"), false, false);
-            ToolTipManager.Current2().SetToolTip(impliedVolatilityButton, Localizer.GetString("screen.OptionCalculator.calculationType.Tooltip"), false, false);
+            Text = Charting.Localization2.Translate("screen.OptionCalculator.text");
+            inputHeaderLabel.Text = Charting.Localization2.Translate("screen.OptionCalculator.inputHeader");
+            outputHeaderLabel.Text = Charting.Localization2.Translate("screen.OptionCalculator.outputHeader");
+            strikePriceLabel.Text = Charting.Localization2.Translate("screen.OptionCalculator.strikePrice");
+            underlyingPriceLabel.Text = Charting.Localization2.Translate("screen.OptionCalculator.underlyingPrice");
+            impliedVolatilityLabel.Text = Charting.Localization2.Translate("screen.OptionCalculator.impliedVolatilityNumeric");
+            optionPriceLabel.Text = Charting.Localization2.Translate("screen.OptionCalculator.optionPrice");
+            interestRateLabel.Text = Charting.Localization2.Translate("screen.OptionCalculator.interestRate");
+            daysTillExpirationLabel.Text = Charting.Localization2.Translate("screen.OptionCalculator.daysTillExpiration");
+            calculateButton.Text = Charting.Localization2.Translate("screen.OptionCalculator.calculate");
+            ToolTipManager.Current().SetToolTip(strikePriceNumeric, Charting.Localization2.Translate("screen.OptionCalculator.strikePrice.Tooltip"), false, false);
+            ToolTipManager.Current().SetToolTip(underlyingPriceNumeric, Charting.Localization2.Translate("screen.OptionCalculator.underlyingPrice.Tooltip"), false, false);
+            ToolTipManager.Current().SetToolTip(impliedVolatilityNumeric, Charting.Localization2.Translate("screen.OptionCalculator.impliedVolatilityText.Tooltip"), false, false);
+            ToolTipManager.Current().SetToolTip(optionPriceNumeric, Charting.Localization2.Translate("screen.OptionCalculator.optionPrice.Tooltip"), false, false);
+            ToolTipManager.Current().SetToolTip(interestRateNumeric, Charting.Localization2.Translate("screen.OptionCalculator.interestRate.Tooltip"), false, false);
+            ToolTipManager.Current().SetToolTip(daysTillExpirationNumeric, Charting.Localization2.Translate("screen.OptionCalculator.daysTillExpiration.Tooltip"), false, false);
+            ToolTipManager.Current().SetToolTip(resetButton, Charting.Localization2.Translate("screen.OptionCalculator.resetButton.Tooltip"), false, false);
+            ToolTipManager.Current().SetToolTip(theoreticalOptionPriceButton, Charting.Localization2.Translate("screen.OptionCalculator.calculationType.Tooltip"), false, false);
+            ToolTipManager.Current().SetToolTip(impliedVolatilityButton, Charting.Localization2.Translate("screen.OptionCalculator.calculationType.Tooltip"), false, false);
         }
 
         /// <summary>
@@ -653,7 +653,7 @@ namespace Screens
             daysTillExpirationNumeric.AltIncrement = new decimal(new int[] { 1, 0, 0, 0 });
             daysTillExpirationNumeric.CtrlIncrement = new decimal(new int[] { 1, 0, 0, 0 });
             daysTillExpirationNumeric.CustomIncrements = true;
-            daysTillExpirationNumeric.ShiftIncrement = new decimal(new int[] { 1, 0, 0, 0 });
+            daysTillExpirationNumeric.AltIncrement = new decimal(new int[] { 1, 0, 0, 0 });
             daysTillExpirationNumeric.CustomBorderColor = Color.Empty;
             daysTillExpirationNumeric.EvenOddMode = EvenOddMode.None;
             daysTillExpirationNumeric.Increment = new decimal(new int[] { 1, 0, 0, 0 });
@@ -672,7 +672,7 @@ namespace Screens
             interestRateNumeric.AltIncrement = new decimal(new int[] { 1, 0, 0, 0 });
             interestRateNumeric.CtrlIncrement = new decimal(new int[] { 1, 0, 0, 0 });
             interestRateNumeric.CustomIncrements = true;
-            interestRateNumeric.ShiftIncrement = new decimal(new int[] { 1, 0, 0, 0 });
+            interestRateNumeric.AltIncrement = new decimal(new int[] { 1, 0, 0, 0 });
             interestRateNumeric.CustomBorderColor = Color.Empty;
             interestRateNumeric.EvenOddMode = EvenOddMode.None;
             interestRateNumeric.Increment = new decimal(new int[] { 1, 0, 0, 0 });
@@ -691,7 +691,7 @@ namespace Screens
             optionPriceNumeric.AltIncrement = new decimal(new int[] { 1, 0, 0, 0 });
             optionPriceNumeric.CtrlIncrement = new decimal(new int[] { 1, 0, 0, 0 });
             optionPriceNumeric.CustomIncrements = true;
-            optionPriceNumeric.ShiftIncrement = new decimal(new int[] { 1, 0, 0, 0 });
+            optionPriceNumeric.AltIncrement = new decimal(new int[] { 1, 0, 0, 0 });
             optionPriceNumeric.CustomBorderColor = Color.Empty;
             optionPriceNumeric.EvenOddMode = EvenOddMode.None;
             optionPriceNumeric.Increment = new decimal(new int[] { 1, 0, 0, 0 });
@@ -710,7 +710,7 @@ namespace Screens
             impliedVolatilityNumeric.AltIncrement = new decimal(new int[] { 1, 0, 0, 0 });
             impliedVolatilityNumeric.CtrlIncrement = new decimal(new int[] { 1, 0, 0, 0 });
             impliedVolatilityNumeric.CustomIncrements = true;
-            impliedVolatilityNumeric.ShiftIncrement = new decimal(new int[] { 1, 0, 0, 0 });
+            impliedVolatilityNumeric.AltIncrement = new decimal(new int[] { 1, 0, 0, 0 });
             impliedVolatilityNumeric.CustomBorderColor = Color.Empty;
             impliedVolatilityNumeric.EvenOddMode = EvenOddMode.None;
             impliedVolatilityNumeric.Increment = new decimal(new int[] { 1, 0, 0, 0 });
@@ -729,7 +729,7 @@ namespace Screens
             underlyingPriceNumeric.AltIncrement = new decimal(new int[] { 1, 0, 0, 0 });
             underlyingPriceNumeric.CtrlIncrement = new decimal(new int[] { 1, 0, 0, 0 });
             underlyingPriceNumeric.CustomIncrements = true;
-            underlyingPriceNumeric.ShiftIncrement = new decimal(new int[] { 1, 0, 0, 0 });
+            underlyingPriceNumeric.AltIncrement = new decimal(new int[] { 1, 0, 0, 0 });
             underlyingPriceNumeric.CustomBorderColor = Color.Empty;
             underlyingPriceNumeric.EvenOddMode = EvenOddMode.None;
             underlyingPriceNumeric.Increment = new decimal(new int[] { 1, 0, 0, 0 });
@@ -748,7 +748,7 @@ namespace Screens
             strikePriceNumeric.AltIncrement = new decimal(new int[] { 1, 0, 0, 0 });
             strikePriceNumeric.CtrlIncrement = new decimal(new int[] { 1, 0, 0, 0 });
             strikePriceNumeric.CustomIncrements = true;
-            strikePriceNumeric.ShiftIncrement = new decimal(new int[] { 1, 0, 0, 0 });
+            strikePriceNumeric.AltIncrement = new decimal(new int[] { 1, 0, 0, 0 });
             strikePriceNumeric.CustomBorderColor = Color.Empty;
             strikePriceNumeric.EvenOddMode = EvenOddMode.None;
             strikePriceNumeric.Increment = new decimal(new int[] { 1, 0, 0, 0 });

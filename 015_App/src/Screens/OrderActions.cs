@@ -73,7 +73,7 @@ namespace Screens
                     tds.CancelConfirmed = false;
                     toCancelListener = tds;
                 }
-                __n5a075586583024f5c5aaf831 cancelOrderParams = __n9c7c7a9fe14cf7d7fffea94d.__na68c70cdea1ed6ca437883a9(tdt, new CloseCallback(OnCloseResult), toCancelListener, tdu);
+                __n5a075586583024f5c5aaf831 cancelOrderParams = __n9c7c7a9fe14cf7d7fffea94d.CreateCancelParams(tdt, new CloseCallback(OnCloseResult), toCancelListener, tdu);
                 // Sent on the thread pool so the UI thread is not blocked; any callback from it
                 // may arrive on another thread.
                 Task.Run(() => ((__na7f8801c06be0fead0fb6cf4)tdt).__ne4cfb5278dac8913346954f4.__ne21e858161918dd63e54476c().__na37de03d7d43de508c2dccfa(cancelOrderParams));
@@ -121,11 +121,11 @@ namespace Screens
             // flag; otherwise it stays disabled.
             if (tds.ConfirmDealActive())
             {
-                _okButton.Text = Localizer.GetString("screen.cancelOrder.cancelRequest");
+                _okButton.Text = Charting.Localization2.Translate("screen.cancelOrder.cancelRequest");
                 _okButton.Enabled = true;
                 return;
             }
-            _okButton.Text = Localizer.GetString("screen.cancelOrder.ok");
+            _okButton.Text = Charting.Localization2.Translate("screen.cancelOrder.ok");
             _okButton.Enabled = false;
         }
 
@@ -140,12 +140,12 @@ namespace Screens
                 string value2 = __nd2d3073a44198b19152b803b.__n03ae0d1db7e2b124834bbde7(parameter.Message, "position-closed", "account");
                 AdvancedMessageBox.ShowErrorDialog(string.Concat(new string[]
                 {
-                    Localizer.GetString("screen.closePosition.positionWasClose"),
+                    Charting.Localization2.Translate("screen.closePosition.positionWasClose"),
                     " ",
                     value,
                     " on ",
                     value2
-                }), Localizer.GetString("Confirmation"));
+                }), Charting.Localization2.Translate("Confirmation"));
                 return;
             }
             Utils.__nd0e018ec58899ee2e8c73d2a(parameter.Message);
@@ -171,12 +171,12 @@ namespace Screens
                 string value2 = __nd2d3073a44198b19152b803b.__n03ae0d1db7e2b124834bbde7(parameter.Message, "position-closed", "account");
                 AdvancedMessageBox.ShowErrorDialog(string.Concat(new string[]
                 {
-                    Localizer.GetString("screen.closePosition.positionWasClose"),
+                    Charting.Localization2.Translate("screen.closePosition.positionWasClose"),
                     " ",
                     value,
                     " on ",
                     value2
-                }), Localizer.GetString("Confirmation"));
+                }), Charting.Localization2.Translate("Confirmation"));
                 return;
             }
             Utils.__nd0e018ec58899ee2e8c73d2a(parameter.Message);
@@ -225,7 +225,7 @@ namespace Screens
             // Quantity is multiplied by 1 when the session flag is set, otherwise by the lot size,
             // e.g. 3 × 100 = 300. Type 10073 shows the same text as chars instead of a formatted
             // price.
-            return Utils.__n02f17d1735d8e6bace559bed(order.GetOrderType(), ((__na7f8801c06be0fead0fb6cf4)order).GetSide(), ((__na7f8801c06be0fead0fb6cf4)order).GetQuantity() * (Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__n2e956e9cfed586ad4f1a10a1() ? 1 : ((__na7f8801c06be0fead0fb6cf4)order).GetInstrument().LotSize), order.__n48c401d693ed44880c68e4fc(), chars, (order.GetOrderType() != 10073) ? ((__na7f8801c06be0fead0fb6cf4)order).GetInstrument().formatPrice(order.__ncd55bc2928ef6614e242b7d0(), true) : order.__nabe658e9c1994dc92172d4f1(), ((__na7f8801c06be0fead0fb6cf4)order).GetAccount().AccountLogin, ((__na7f8801c06be0fead0fb6cf4)order).GetInstrument(), ((__na7f8801c06be0fead0fb6cf4)order).__n94a81c7e9f8adf0c97a25d64, ((__na7f8801c06be0fead0fb6cf4)order).SlTpHolder, null, false, null, flag, null, ((__na7f8801c06be0fead0fb6cf4)order).__n50c0b9e3a622ecd0e471e551(), null, null, null, null, null, order.__n016f7fd394792cbbf002f2e4());
+            return Utils.__n02f17d1735d8e6bace559bed(order.GetOrderType(), ((__na7f8801c06be0fead0fb6cf4)order).GetSide(), ((__na7f8801c06be0fead0fb6cf4)order).GetQuantity() * (Core2.AppContext.AppSession().GetSettings().__n2e956e9cfed586ad4f1a10a1() ? 1 : ((__na7f8801c06be0fead0fb6cf4)order).GetInstrument().LotSize), order.__n48c401d693ed44880c68e4fc(), chars, (order.GetOrderType() != 10073) ? ((__na7f8801c06be0fead0fb6cf4)order).GetInstrument().formatPrice(order.__ncd55bc2928ef6614e242b7d0(), true) : order.__nabe658e9c1994dc92172d4f1(), ((__na7f8801c06be0fead0fb6cf4)order).GetAccount().AccountLogin, ((__na7f8801c06be0fead0fb6cf4)order).GetInstrument(), ((__na7f8801c06be0fead0fb6cf4)order).__n94a81c7e9f8adf0c97a25d64, ((__na7f8801c06be0fead0fb6cf4)order).SlTpHolder, null, false, null, flag, null, ((__na7f8801c06be0fead0fb6cf4)order).__n50c0b9e3a622ecd0e471e551(), null, null, null, null, null, order.__n016f7fd394792cbbf002f2e4());
         }
 
         // The default source is the chart's own trading (an order cancelled on the chart); the
@@ -254,7 +254,7 @@ namespace Screens
                 return;
             }
             // With no dialog to receive the result, the static handler reports it.
-            __n5a075586583024f5c5aaf831 cancelOrderParams = __n9c7c7a9fe14cf7d7fffea94d.__na68c70cdea1ed6ca437883a9(order, new CloseCallback(DispatchClosedPositionNotice), null, Placed_from);
+            __n5a075586583024f5c5aaf831 cancelOrderParams = __n9c7c7a9fe14cf7d7fffea94d.CreateCancelParams(order, new CloseCallback(DispatchClosedPositionNotice), null, Placed_from);
             Task.Run(() => ((__na7f8801c06be0fead0fb6cf4)order).__ne4cfb5278dac8913346954f4.__ne21e858161918dd63e54476c().__na37de03d7d43de508c2dccfa(cancelOrderParams));
         }
 
@@ -265,7 +265,7 @@ namespace Screens
             DialogResult dialogResult;
             // The using block disposes the dialog after ShowDialog returns; only the result is
             // kept.
-            using (OrderActions dialog = new OrderActions(order, confirmationParams, Localizer.GetString("screen.confirmation.CancelOrder.Message"), Localizer.GetString("screen.confirmation.CancelOrder"), MessageBoxButtons.YesNo))
+            using (OrderActions dialog = new OrderActions(order, confirmationParams, Charting.Localization2.Translate("screen.confirmation.CancelOrder.Message"), Charting.Localization2.Translate("screen.confirmation.CancelOrder"), MessageBoxButtons.YesNo))
             {
                 dialog.Icon = AdvancedMessageBoxIcon.Question;
                 dialog.Warnings = warningMessage;

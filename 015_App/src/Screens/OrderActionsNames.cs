@@ -14,11 +14,6 @@ namespace Screens
     {
         extension(OrderRequests.RequestFactory)
         {
-            /// <summary>The order's cancel message (= CreateCancelParams).</summary>
-            public static App.Messages.GroupedOrderMessage __na68c70cdea1ed6ca437883a9(OrderTypes.ProtectiveOrder order, Connections.ResultCallback callback, OrderEntry.CancelRequest cancelRequest, PlacedFrom placedFrom)
-            {
-                return OrderRequests.RequestFactory.CreateCancelParams(order, callback, cancelRequest, placedFrom);
-            }
         }
 
         extension(OrderTypes.PositionBase position)
@@ -112,7 +107,7 @@ namespace Screens
                 {
                     ids.Add(bound.GetId());
                 }
-                return string.Format(Resources.Localizer.GetString("general.trading.orderCanceling.Warning.boundedOrders"), string.Join(", ", ids));
+                return string.Format(Charting.Localization2.Translate("general.trading.orderCanceling.Warning.boundedOrders"), string.Join(", ", ids));
             }
 
             /// <summary>The order's confirmation (= GetActionData).</summary>

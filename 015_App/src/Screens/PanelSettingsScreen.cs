@@ -91,7 +91,7 @@ namespace Screens
 			InitializeComponent();
 			addCustomColumnButton.Text = "";
 			addCustomColumnButton.ImageAlign = ContentAlignment.MiddleCenter;
-			ToolTipManager.Current2().SetToolTip(addCustomColumnButton, Localizer.GetString("screen.columnsManager.AddCustom"), false, false);
+			ToolTipManager.Current().SetToolTip(addCustomColumnButton, Localization2.Translate("screen.columnsManager.AddCustom"), false, false);
 			tabStrip.addButton.Visible = false;
 			tabStrip.DrawBottomLine = true;
 			tabStrip.LeftPadding = 8;
@@ -145,24 +145,24 @@ namespace Screens
 			columnsGrid.Dock = DockStyle.Fill;
 			columnsGrid.BindTable(new QuickTableItem(null), null);
 			columnsGrid.ShowContextMenu = false;
-			columnsGrid.AllowFiltering = false;
+			columnsGrid.ShowFilterRow = false;
 			columnsGrid.AllowColumnResize = false;
-			columnsGrid.ShowGroupRows = false;
-			columnsGrid.AllowColumnsManager = false;
-			columnsGrid.AllowRowReorder = true;
+			columnsGrid.AllowGrouping = false;
+			columnsGrid.ShowColumnMenu = false;
+			columnsGrid.AllowRowDrag = true;
 			columnsGrid.ShowToolbar = false;
 			columnsGrid.AllowExport = false;
-			columnsGrid.ShowFooter = false;
+			columnsGrid.ShowTotals = false;
 			columnsGrid.AllowSettings = false;
 			columnsGrid.ScrollMode = TableScrollMode.Vertical;
 			columnsGrid.HeaderVisible = true;
-			columnsGrid.FitColumnsToWidth = true;
+			columnsGrid.AutoSizeColumns = true;
 			columnsGrid.tableColumns[1].IsCheckBox = true;
-			columnsGrid.tableColumns[1].ShowHeaderCheckBox = true;
+			columnsGrid.tableColumns[1].HasHeaderCheckBox = true;
 			columnsGrid.tableColumns[1].FixedWidth = 35;
 			columnsGrid.tableColumns[2].CellAlignment = DataGridViewContentAlignment.MiddleLeft;
 			columnsGrid.NoBorder = true;
-			columnsGrid.CellBorderStyle = CellBorderStyle2.Horizontal;
+			columnsGrid.CellBorder = CellBorderStyle2.Horizontal;
 			columnsGrid.ShowTotals = false;
 			columnsGrid.AfterEditItem += OnColumnEdited;
 			columnsGrid.SelectionChanged += OnColumnsSelectionChanged;
@@ -173,15 +173,15 @@ namespace Screens
 			propertyGrid = new QuickTable();
 			propertyGrid.Dock = DockStyle.Fill;
 			propertyGrid.BindTable(new DataItem(), null);
-			propertyGrid.AllowColumnsManager = false;
-			propertyGrid.AllowFiltering = false;
+			propertyGrid.ShowColumnMenu = false;
+			propertyGrid.ShowFilterRow = false;
 			propertyGrid.HeaderVisible = false;
-			propertyGrid.FitColumnsToWidth = true;
+			propertyGrid.AutoSizeColumns = true;
 			propertyGrid.NoBorder = true;
 			propertyGrid.IsSelectable = false;
 			propertyGrid.tableColumns[0].Visible = false;
 			propertyGrid.tableColumns[2].Visible = false;
-			propertyGrid.ShowHorizontalScroll = false;
+			propertyGrid.HorizontalScrollBar = false;
 			propertyGrid.AllowSettings = false;
 			propertyGrid.ShowContextMenu = false;
 			propertyGrid.DisplayMode = TableSelectionMode.SingleRow;
@@ -253,7 +253,7 @@ namespace Screens
 			coloringConditionsTable.QuickFiltersCaption = "propertyScreen.alerts.EmptyColoringConditions";
 			coloringConditionsTable.AddConditionsTooltip = "propertyScreen.ColoringCondition.addButton.tooltip";
 			coloringFillTopPanel.Controls.Add(coloringConditionsTable);
-			SessionSettings sessionSettings = Core2.AppContext.AppSession().GetSessionSettings();
+			SessionSettings sessionSettings = Core2.AppContext.AppSession().GetSettings();
 			propertyGrid.GetOrCreateRow(new DataItem("property.Data Style", "", sessionSettings, PropertyCategory.DataStyle));
 			propertyGrid.GetOrCreateRow(new DataItem("property.View", "", sessionSettings, PropertyCategory.View));
 			propertyGrid.GetOrCreateRow(new DataItem("property.Colors", "", sessionSettings, PropertyCategory.Colors));
@@ -277,45 +277,45 @@ namespace Screens
 			propertyGrid.GetOrCreateRow(new DataItem("property.Overlay indicator", "", sessionSettings, PropertyCategory.OverlayIndicator));
 			propertyGrid.GetOrCreateRow(new DataItem("property.Options", "", sessionSettings, PropertyCategory.Options));
 			propertyGrid.GetOrCreateRow(new DataItem("property.Option Chain", "", sessionSettings, PropertyCategory.OptionChain));
-			if (host.HasFunction("FUNCTION_OPTION_TRADER_ANALYZER"))
+			if (host.IsFunctionAllowed("FUNCTION_OPTION_TRADER_ANALYZER"))
 			{
         propertyGrid.GetOrCreateRow(new DataItem("property.Options analyzer", "", sessionSettings, PropertyCategory.OptionsAnalyzer));
         propertyGrid.GetOrCreateRow(new DataItem("property.Info Window", "", sessionSettings, PropertyCategory.InfoWindow)); 
       }
-			if (host.HasFunction("FUNCTION_OPTION_TRADER_VOLATILITY_LAB"))
+			if (host.IsFunctionAllowed("FUNCTION_OPTION_TRADER_VOLATILITY_LAB"))
 			{
 				propertyGrid.GetOrCreateRow(new DataItem("property.Volatility lab", "", sessionSettings, PropertyCategory.VolatilityLab));
 			}
 			// Separator rows have a blank label and cannot be selected. UpdateSeparators decides
 			// which of them stay visible, and OnCategoryRowPainted draws them as a line.
 			propertyGrid.GetOrCreateRow(new DataItem(" ", "", sessionSettings, PropertyCategory.Separator)).Selectable = false;
-			if (host.HasFunction("FUNCTION_CHART_PRICE_STATISTIC")) 
+			if (host.IsFunctionAllowed("FUNCTION_CHART_PRICE_STATISTIC")) 
       {
         propertyGrid.GetOrCreateRow(new DataItem("property.AllPrice", "", sessionSettings, PropertyCategory.AllPrice)); 
       }
-			if (host.HasFunction("FUNCTION_CHART_VOLUME_PROFILE")) 
+			if (host.IsFunctionAllowed("FUNCTION_CHART_VOLUME_PROFILE")) 
       {
         propertyGrid.GetOrCreateRow(new DataItem("property.VolumeProfile", "", sessionSettings, PropertyCategory.VolumeProfile)); 
       }
 			propertyGrid.GetOrCreateRow(new DataItem("property.Volume", "", sessionSettings, PropertyCategory.Volume));
-			if (host.HasFunction("FUNCTION_CHART_BAR_STATISTIC")) 
+			if (host.IsFunctionAllowed("FUNCTION_CHART_BAR_STATISTIC")) 
       {
         propertyGrid.GetOrCreateRow(new DataItem("property.BarStatistics", "", sessionSettings, PropertyCategory.BarStatistics)); 
       }
-			if (host.HasFunction("FUNCTION_CHART_TIME_AND_SALES")) 
+			if (host.IsFunctionAllowed("FUNCTION_CHART_TIME_AND_SALES")) 
       {
         propertyGrid.GetOrCreateRow(new DataItem("property.ChartTSGroup", "", sessionSettings, PropertyCategory.ChartTimeAndSales)); 
       }
-			if (host.HasFunction("FUNCTION_CHART_VWAP")) 
+			if (host.IsFunctionAllowed("FUNCTION_CHART_VWAP")) 
       {
         propertyGrid.GetOrCreateRow(new DataItem("property.VWAP", "", sessionSettings, PropertyCategory.VWAP)); 
       }
-			if (host.HasFunction("FUNCTION_CHART_VOLUME_DOTS")) 
+			if (host.IsFunctionAllowed("FUNCTION_CHART_VOLUME_DOTS")) 
       {
         propertyGrid.GetOrCreateRow(new DataItem("property.VolumeDots", "", sessionSettings, PropertyCategory.VolumeDots)); 
       }
 			propertyGrid.GetOrCreateRow(new DataItem(" ", "", sessionSettings, PropertyCategory.Separator)).Selectable = false;
-			if (host.HasFunction("FUNCTION_CHART_BAR_PATTERN")) 
+			if (host.IsFunctionAllowed("FUNCTION_CHART_BAR_PATTERN")) 
       {
         propertyGrid.GetOrCreateRow(new DataItem("property.BarPattern", "", sessionSettings, PropertyCategory.BarPattern)); 
       }
@@ -329,7 +329,7 @@ namespace Screens
       }
 			propertyGrid.GetOrCreateRow(new DataItem("panel.PortfolioManagement.ReturnsPanel.MenuItem.Returns", string.Empty, sessionSettings, PropertyCategory.Returns));
 			propertyGrid.GetOrCreateRow(new DataItem("panel.PortfolioManagement.ReturnsPanel.MenuItem.Assets", string.Empty, sessionSettings, PropertyCategory.Assets));
-			propertyGrid.RowPainted += OnCategoryRowPainted;
+			propertyGrid.PaintRow += OnCategoryRowPainted;
 
 			if (Utils.IsBuilderApplication)
 			{
@@ -396,33 +396,33 @@ namespace Screens
 				return;
 			}
 			// A count of 0 shows the bare caption. A count of 3 shows e.g. "Alerts (3)".
-			coloringTab.Text = Localizer.GetString("PanelSettingsScreen.Coloring rows") + (coloringCount > 0 ? " (" + coloringCount + ")" : "");
-			alertsTab.Text = Localizer.GetString("PanelSettingsScreen.Alerts") + (alertsCount > 0 ? " (" + alertsCount + ")" : "");
+			coloringTab.Text = Localization2.Translate("PanelSettingsScreen.Coloring rows") + (coloringCount > 0 ? " (" + coloringCount + ")" : "");
+			alertsTab.Text = Localization2.Translate("PanelSettingsScreen.Alerts") + (alertsCount > 0 ? " (" + alertsCount + ")" : "");
 			tabStrip.Refresh();
 		}
 
 		public void Localize()
 		{
-			Text = targetPanel != null && !string.IsNullOrEmpty(targetPanel.PanelHeader) ? targetPanel.PanelHeader + " " + Localizer.GetString("PanelSettingsScreen.TextSmall") : 
-				Localizer.GetString("PanelSettingsScreen.Text");
-			generalTab.Text = Localizer.GetString("PanelSettingsScreen.General");
-			columnsTab.Text = Localizer.GetString("PanelSettingsScreen.Columns");
-			coloringTab.Text = Localizer.GetString("PanelSettingsScreen.Coloring rows") + (coloringCount > 0 ? " (" + coloringCount + ")" : "");
-			alertsTab.Text = Localizer.GetString("PanelSettingsScreen.Alerts") + (alertsCount > 0 ? " (" + alertsCount + ")" : "");
-			applyButton.Text = Localizer.GetString("screen.PanelSettingsScreen.applyButton");
-			saveLayoutButton.Text = Localizer.GetString("screen.PanelSettingsScreen.saveLayoutButton");
-			applyToAllItem.Text = Localizer.GetString("screen.PanelSettingsScreen.applyToAllMenuItem");
-			applyToAllItem.ToolTipText = Localizer.GetString("screen.PanelSettingsScreen.applyToAllMenuItem.tooltip");
-			applyToWorkspaceItem.Text = Localizer.GetString("screen.PanelSettingsScreen.applyToWorkspaceMenuItem");
-			applyToWorkspaceItem.ToolTipText = Localizer.GetString("screen.PanelSettingsScreen.applyToWorkspaceMenuItem.tooltip");
-			applyToGridItem.Text = Localizer.GetString("screen.PanelSettingsScreen.applyToGridMenuItem");
-			applyToAllGridItem.Text = Localizer.GetString("screen.PanelSettingsScreen.applyToAllGridMenuItem");
-			setAsDefaultItem.Text = Localizer.GetString("screen.PanelSettingsScreen.moreActionsButton.setAsDefault");
-			setAsDefaultItem.ToolTipText = Localizer.GetString("screen.PanelSettingsScreen.moreActionsButton.setAsDefault.tooltip");
-			resetToDefaultItem.Text = Localizer.GetString("screen.PanelSettingsScreen.moreActionsButton.resetToDefault");
-			resetToDefaultItem.ToolTipText = Localizer.GetString("screen.PanelSettingsScreen.moreActionsButton.resetToDefault.tooltip");
-			resetToFactoryItem.Text = Localizer.GetString("screen.PanelSettingsScreen.moreActionsButton.resetToFactory");
-			resetToFactoryItem.ToolTipText = Localizer.GetString("screen.PanelSettingsScreen.moreActionsButton.resetToFactory.tooltip");
+			Text = targetPanel != null && !string.IsNullOrEmpty(targetPanel.PanelHeader) ? targetPanel.PanelHeader + " " + Localization2.Translate("PanelSettingsScreen.TextSmall") : 
+				Localization2.Translate("PanelSettingsScreen.Text");
+			generalTab.Text = Localization2.Translate("PanelSettingsScreen.General");
+			columnsTab.Text = Localization2.Translate("PanelSettingsScreen.Columns");
+			coloringTab.Text = Localization2.Translate("PanelSettingsScreen.Coloring rows") + (coloringCount > 0 ? " (" + coloringCount + ")" : "");
+			alertsTab.Text = Localization2.Translate("PanelSettingsScreen.Alerts") + (alertsCount > 0 ? " (" + alertsCount + ")" : "");
+			applyButton.Text = Localization2.Translate("screen.PanelSettingsScreen.applyButton");
+			saveLayoutButton.Text = Localization2.Translate("screen.PanelSettingsScreen.saveLayoutButton");
+			applyToAllItem.Text = Localization2.Translate("screen.PanelSettingsScreen.applyToAllMenuItem");
+			applyToAllItem.ToolTipText = Localization2.Translate("screen.PanelSettingsScreen.applyToAllMenuItem.tooltip");
+			applyToWorkspaceItem.Text = Localization2.Translate("screen.PanelSettingsScreen.applyToWorkspaceMenuItem");
+			applyToWorkspaceItem.ToolTipText = Localization2.Translate("screen.PanelSettingsScreen.applyToWorkspaceMenuItem.tooltip");
+			applyToGridItem.Text = Localization2.Translate("screen.PanelSettingsScreen.applyToGridMenuItem");
+			applyToAllGridItem.Text = Localization2.Translate("screen.PanelSettingsScreen.applyToAllGridMenuItem");
+			setAsDefaultItem.Text = Localization2.Translate("screen.PanelSettingsScreen.moreActionsButton.setAsDefault");
+			setAsDefaultItem.ToolTipText = Localization2.Translate("screen.PanelSettingsScreen.moreActionsButton.setAsDefault.tooltip");
+			resetToDefaultItem.Text = Localization2.Translate("screen.PanelSettingsScreen.moreActionsButton.resetToDefault");
+			resetToDefaultItem.ToolTipText = Localization2.Translate("screen.PanelSettingsScreen.moreActionsButton.resetToDefault.tooltip");
+			resetToFactoryItem.Text = Localization2.Translate("screen.PanelSettingsScreen.moreActionsButton.resetToFactory");
+			resetToFactoryItem.ToolTipText = Localization2.Translate("screen.PanelSettingsScreen.moreActionsButton.resetToFactory.tooltip");
 		}
 		void Initialize(ApplicationPanelBase panel, DefaultPage defaultpage = DefaultPage.General)
 		{
@@ -442,9 +442,9 @@ namespace Screens
 				{
 					Owner = RssManagement.AppContext.MainWindow;
 				}
-				else if (Application2.DockManager.ActiveWorkspace != null)
+				else if (Application2.Instance.ActiveWorkspace != null)
 				{
-					Owner = Application2.DockManager.ActiveWorkspace.HostForm;
+					Owner = Application2.Instance.ActiveWorkspace.HostForm;
 				}
 				else if (RssManagement.AppContext.MainWindow != null)
 				{
@@ -456,7 +456,7 @@ namespace Screens
 			// Property order here decides the order of editors in every category page, because
 			// ShowCategoryProperties preserves list order.
 			panelProperties.Sort(new ControlOrderComparer());
-			Text = targetPanel != null && !string.IsNullOrEmpty(targetPanel.PanelHeader) ? targetPanel.PanelHeader + " " + Localizer.GetString("PanelSettingsScreen.TextSmall") : Localizer.GetString("PanelSettingsScreen.Text");
+			Text = targetPanel != null && !string.IsNullOrEmpty(targetPanel.PanelHeader) ? targetPanel.PanelHeader + " " + Localization2.Translate("PanelSettingsScreen.TextSmall") : Localization2.Translate("PanelSettingsScreen.Text");
 			if (columns != null)
 			{
 				editableColumns = new List<ColumnDefinition>();
@@ -537,9 +537,9 @@ namespace Screens
 				alertFiltersTable.LoadAlert(primaryAlert, panel);
 				alertsCount = regularAlerts.Count;
 				coloringCount = coloringRules.Count;
-				coloringTab.Text = Localizer.GetString("PanelSettingsScreen.Coloring rows") + (coloringCount > 0 ? " (" + coloringCount + ")" : "");
-				alertsTab.Text = Localizer.GetString("PanelSettingsScreen.Alerts") + (alertsCount > 0 ? " (" + alertsCount + ")" : "");
-				SetCategoryVisible(PropertyCategory.Filters, dataGrid.AllowFiltering && FeatureToggles.IsTableAlertsEnabled());
+				coloringTab.Text = Localization2.Translate("PanelSettingsScreen.Coloring rows") + (coloringCount > 0 ? " (" + coloringCount + ")" : "");
+				alertsTab.Text = Localization2.Translate("PanelSettingsScreen.Alerts") + (alertsCount > 0 ? " (" + alertsCount + ")" : "");
+				SetCategoryVisible(PropertyCategory.Filters, dataGrid.ShowFilterRow && FeatureToggles.IsTableAlertsEnabled());
 				// With table alerts enabled, the Alerts tab is shown and the Coloring tab is
 				// hidden; with them disabled it is the reverse. Both tabs require
 				// ColoringRowsEnabled.
@@ -667,7 +667,7 @@ namespace Screens
 			LoadAlerts();
 			LoadColoringAlerts();
 			bool isCustomRowVisible = !Localizer.IsHidden("screen.columnsManager.AddCustom");
-			bool isAllowCreateCustomRow = Core2.AppContext.AppSession().AccountData.HasFunction("FUNCTION_SCRIPT_BUILDER") || Utils.IsBuilderApplication;
+			bool isAllowCreateCustomRow = Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_SCRIPT_BUILDER") || Utils.IsBuilderApplication;
 			// Custom columns need a position store that allows them. The add button additionally
 			// needs the script-builder function or the builder application.
 			if (panel.PositionStore == null || panel.PositionStore != null && !panel.PositionStore.AllowCustomColumns)
@@ -932,7 +932,7 @@ namespace Screens
         try
         {
           // The relayout callback rebuilds this same page through ShowCategoryProperties.
-          AdvancedLayoutHelper.BuildProperties(categoryScrollablePanel, items, () => { AdvancedLayoutHelper.Relayout(categoryScrollablePanel, ShowCategoryProperties); }, OnPropertyChanged, true, false, true, -1, null, 8, 15);
+          AdvancedLayoutHelper.BuildPropertyControls(categoryScrollablePanel, items, () => { AdvancedLayoutHelper.RefreshIfChanged(categoryScrollablePanel, ShowCategoryProperties); }, OnPropertyChanged, true, false, true, -1, null, 8, 15);
         }
         finally
         {
@@ -1017,7 +1017,7 @@ namespace Screens
 					List<ApplicationPanelBase> panels = new List<ApplicationPanelBase>();
 					if (applyMode == ApplyMode.AllGrid)
 					{
-						foreach (DockPanel ws in Application2.DockManager.Workspaces)
+						foreach (DockPanel ws in Application2.Instance.Workspaces)
 						{
 							foreach (ApplicationPanelBase p in ws.Panels)
 							{
@@ -1052,7 +1052,7 @@ namespace Screens
 					}
 					else
 					{
-						foreach (DockPanel ws in Application2.DockManager.Workspaces)
+						foreach (DockPanel ws in Application2.Instance.Workspaces)
 						{
 							if (applyMode != ApplyMode.Workspace || ws.IsActive)
 							{
@@ -1197,7 +1197,7 @@ namespace Screens
 				// The "enable" property is left out of the editor list.
 				PropertyItem.RemoveProperty(props, "enable"); // (DynProperty's: drops the property of that name)
 				coloringProperties = AdvancedLayoutHelper.GetPropertyValues(props);
-				AdvancedLayoutHelper.BuildProperties(coloringScrollablePanel, coloringProperties, null, OnPropertyChanged, true, false, true, -1, null, 8, 15);
+				AdvancedLayoutHelper.BuildPropertyControls(coloringScrollablePanel, coloringProperties, null, OnPropertyChanged, true, false, true, -1, null, 8, 15);
 			}
 			else
 			{
@@ -1292,7 +1292,7 @@ namespace Screens
 					remove_list = new Dictionary<string, bool>();
 					foreach (KeyValuePair<string, bool> row in disp_by_area)
 					{
-						cur_prop = PropertyItem.FindByName(comp_props, row.Key);
+						cur_prop = PropertyItem.Find(comp_props, row.Key);
 						if (cur_prop == null || cur_prop.TypeCode == 3 /* the type code that picks its editor */)
 						{
 							remove_list[row.Key] = true;
@@ -1323,9 +1323,9 @@ namespace Screens
 		{
 			if (selectedPanels != null && selectedPanels.Count > 0 && commonProperties != null)
 			{
-				AdvancedLayoutHelper.BuildProperties(columnsScrollablePanel, commonProperties, () =>
+				AdvancedLayoutHelper.BuildPropertyControls(columnsScrollablePanel, commonProperties, () =>
 				{
-					AdvancedLayoutHelper.Relayout(columnsScrollablePanel, ShowColumnProperties);
+					AdvancedLayoutHelper.RefreshIfChanged(columnsScrollablePanel, ShowColumnProperties);
 				}, OnPropertyChanged, true, false, true, -1, null, 8, 15);
 			}
 		}
@@ -1429,7 +1429,7 @@ namespace Screens
 		private Alert CreateAlert()
 		{
 			TableAlert bar_eq_props = new TableAlert();
-			bar_eq_props.Name = Localizer.GetString("property.Alert.Name");
+			bar_eq_props.Name = Localization2.Translate("property.Alert.Name");
 			bar_eq_props.IsColoring = false;
 			bar_eq_props.Enabled = true;
 			ConditionGroup ac = new ConditionGroup();
@@ -1443,7 +1443,7 @@ namespace Screens
 		private Alert CreateColoringAlert()
 		{
 			TableAlert bar_eq_props = new TableAlert();
-			bar_eq_props.Name = Localizer.GetString("property.ColoringAlert.Name");
+			bar_eq_props.Name = Localization2.Translate("property.ColoringAlert.Name");
 			bar_eq_props.IsColoring = true;
 			bar_eq_props.Enabled = true;
 			ConditionGroup ac = new ConditionGroup();
@@ -1502,11 +1502,11 @@ namespace Screens
 		{
 			row.Cells[1, true].IsEnabled = false;
 			row.Cells[1, true].Style = new CellStyle();
-			row.Cells[1, true].Style.Alignment = 4;
+			row.Cells[1, true].Style.Kind = 4;
 			if (((QuickTableItem)row.Item).Tag is QuickTableColumn && ((QuickTableColumn)((QuickTableItem)row.Item).Tag).IsFormulaColumn)
 			{
 				row.Cells[4, true].Style = new CellStyle();
-				row.Cells[4, true].Style.Alignment = 174;
+				row.Cells[4, true].Style.Kind = 174;
 				row.Cells[4, true].IsEnabled = false;
 				row.Cells[4, true].Style.Image = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
 				row.Cells[4, true].Style.HoverImage = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
@@ -1545,7 +1545,7 @@ namespace Screens
 			settingsScreen.Initialize(panel, defaultpage);
 			// The more-actions button is shown unless the layout is locked. Lots shown in amounts
 			// or a parent grid still show it.
-			settingsScreen.SaveLayoutButtonVisible = !panel.IsLayoutLocked || panel.ShowLotsInAmounts || panel.ParentGridInnerPanel != null;
+			settingsScreen.SaveLayoutButtonVisible = !panel.Locked || panel.ShowLotsInAmounts || panel.ParentGridInnerPanel != null;
 			IWin32Window owner = (panel.IsDetached ? panel : null);
 			// In this case the window is modal and is closed once the dialog returns.
 			if (panel.IsFilterDisabled)
@@ -1693,9 +1693,9 @@ namespace Screens
 			coloringScrollablePanel.SetBackColor(colors.PanelSettingsScreenBackColor);
 			categoryScrollablePanel.SetBackColor(colors.PanelSettingsScreenBackColor);
 			columnsScrollablePanel.SetBackColor(colors.PanelSettingsScreenBackColor);
-			AppContext2.ApplyTheme(columnsPanel);
-			AppContext2.ApplyTheme(categoryScrollablePanel);
-			AppContext2.ApplyTheme(coloringPanel);
+			App.Runtime.ThemeManager.ApplyThemeRecursive(columnsPanel);
+			App.Runtime.ThemeManager.ApplyThemeRecursive(categoryScrollablePanel);
+			App.Runtime.ThemeManager.ApplyThemeRecursive(coloringPanel);
 			tabStrip.ThemeChanged();
 			addCustomColumnButton.Image = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_add.png", false);
 			if (alertsTable != null) alertsTable.ThemeChanged();
@@ -1760,7 +1760,7 @@ namespace Screens
 		{
 			// Unapplied edits are applied first only if the user agrees. The template is saved
 			// from the panel's current settings either way.
-			if (hasPendingChanges && AdvancedMessageBox.ShowWithFocus(Localizer.GetString("screen.SaveLayoutScreen.Message.ApplyChanges"), Localizer.GetString("screen.SaveLayoutScreen.Message.ApplyChanges.Title"), MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Question, true, this, null, true, "", OrderEntry2.MessageBoxOptions.Default) == DialogResult.Yes)
+			if (hasPendingChanges && AdvancedMessageBox.ShowWithFocus(Localization2.Translate("screen.SaveLayoutScreen.Message.ApplyChanges"), Localization2.Translate("screen.SaveLayoutScreen.Message.ApplyChanges.Title"), MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Question, true, this, null, true, "", OrderEntry2.MessageBoxOptions.Default) == DialogResult.Yes)
 			{
 				ApplySettings(ApplyMode.Current);
 			}

@@ -11,10 +11,5 @@ namespace Screens
         {
             return true;
         }
-
-        public static bool IsShowPasswordAllowed()
-        {
-            return IsShowPasswordEnabled();
-        }
     }
 }

@@ -106,7 +106,7 @@ namespace Screens
                         // When quantity is shown in lots the raw amount is used, otherwise it is
                         // multiplied by the instrument lot size, e.g. amount 2 with lot size
                         // 100000 gives 200000.
-                        return (Calculations.IsQuantityInLots ? 1 : ((Position)tradePosition).GetInstrument().LotSize) * ((Position)tradePosition).GetAmount();
+                        return (SessionSettings.IsQuantityInLots ? 1 : ((Position)tradePosition).GetInstrument().LotSize) * ((Position)tradePosition).GetAmount();
                     case 2:
                         return closeQuantity;
                     case 3:

@@ -205,7 +205,7 @@ namespace Screens
             quickTable.GetOrCreateRow(item);
             item.Row.Cells[1, true].ReadOnly = false;
             item.Row.Cells[1, true].Style = new QuickTableControls.CellStyle();
-            item.Row.Cells[1, true].Style.EditorType = 4;
+            item.Row.Cells[1, true].Style.Kind = 4;
             return item;
         }
 

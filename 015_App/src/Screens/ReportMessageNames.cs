@@ -43,7 +43,7 @@ namespace Screens
         {
             public App.DataSource.InstrumentCache GetSubscribeResolver()
             {
-                return session.GetInstruments();
+                return session.GetInstrumentCache();
             }
         }
 

@@ -39,7 +39,7 @@ namespace Screens
         {
             string operationType = string.Empty;
             // The default order-type word, used when no type entry is found.
-            string sumText = Resources.Localizer.GetString("screen.ReportMessageTooltip.Market");
+            string sumText = Charting.Localization2.Translate("screen.ReportMessageTooltip.Market");
             string account = string.Empty;
             string instrumentType = string.Empty;
             string instrument = string.Empty;
@@ -50,7 +50,7 @@ namespace Screens
             string message = string.Empty;
             ProductType productType = default(ProductType);
 
-            string operationTranslation = Resources.Localizer.Translate(reportMessage.Name);
+            string operationTranslation = Charting.Localization2.Translate(reportMessage.Name);
 
             if (reportMessage.IsUrlLoginFailedTooltip)
             {
@@ -83,12 +83,12 @@ namespace Screens
                 || reportMessage.MessageType == (int)OffsetMode.JnMessageType.MaxPositionPerTradeHit
                 || reportMessage.MessageType == (int)OffsetMode.JnMessageType.margin_call)
             {
-                _header = Resources.Localizer.GetString("AdditionalProperty.RiskRuleWarning.Header");
+                _header = Charting.Localization2.Translate("AdditionalProperty.RiskRuleWarning.Header");
 
                 // Risk-rule messages are read by position: Data[0] holds the user, Data[1] the
                 // account, and Data[2] (used in GetTypeMessageAccordingTo) the rule detail.
-                _text += Resources.Localizer.GetString("AdditionalProperty.User") + ": " + reportMessage.Data[0][1] + "\n";
-                _text += Resources.Localizer.GetString("AdditionalProperty.Account") + ": " + reportMessage.Data[1][1] + "\n";
+                _text += Charting.Localization2.Translate("AdditionalProperty.User") + ": " + reportMessage.Data[0][1] + "\n";
+                _text += Charting.Localization2.Translate("AdditionalProperty.Account") + ": " + reportMessage.Data[1][1] + "\n";
 
                 var body = GetTypeMessageAccordingTo(reportMessage.MessageType);
                 _text += body;
@@ -104,12 +104,12 @@ namespace Screens
                     string statusMsg = FormatRuleName(reportMessage.Data[1][1]);
                     if (reportMessage.Data != null && reportMessage.Data.Length > 1)
                     {
-                        _text = string.Format("{0} {1}: {2}", status, Resources.Localizer.GetString("screen.ReportMessageTooltip.Account"), statusMsg);
+                        _text = string.Format("{0} {1}: {2}", status, Charting.Localization2.Translate("screen.ReportMessageTooltip.Account"), statusMsg);
                     }
                 }
                 catch
                 {
-                    _text = Resources.Localizer.GetString("screen.ReportMessageTooltip.MarginCall");
+                    _text = Charting.Localization2.Translate("screen.ReportMessageTooltip.MarginCall");
                 }
             }
             else if (reportMessage.Name.ToLower().Contains("account operation confirmation"))
@@ -135,7 +135,7 @@ namespace Screens
                 }
                 if (!string.IsNullOrEmpty(_time))
                 {
-                    _time = FormatDateTime(_time, Core2.AppContext.AppSession().GetTimeSessionService());
+                    _time = FormatDateTime(_time, Core2.AppContext.AppSession().GetSettings());
                 }
                 // The English word "at" is built in here rather than looked up from the localizer.
                 _text = operationType + " " + sumText + " " + account + " at " + _time;
@@ -160,11 +160,11 @@ namespace Screens
                 // translated as a normal header; the English delayed-data-charging name is kept
                 // whole because it is a header of its own.
                 if (tooltipHeader.StartsWith("Delayed") && tooltipHeader.Length > 8 &&
-                    tooltipHeader != Resources.Localizer.GetStringForLanguage("AdditionalProperty.DelayedDataCharging", "en"))
+                    tooltipHeader != Charting.Localization2.TranslateIn("AdditionalProperty.DelayedDataCharging", "en"))
                 {
                     tooltipHeader = tooltipHeader.Substring(8);
                 }
-                _header = Resources.Localizer.Translate(tooltipHeader);
+                _header = Charting.Localization2.Translate(tooltipHeader);
                 bool bRTTradeNotificationBodyCase = false;
 
                 for (int i = 0; i < reportMessage.Data.Length; i++)
@@ -252,7 +252,7 @@ namespace Screens
                 // The raw amount is taken as lots and multiplied by the instrument's LotSize; for
                 // example 3 lots with LotSize 100 show as 300. Account-operation amounts are
                 // already plain sums, so they skip this step.
-                if (!Core2.AppContext.AppSession().GetTimeSessionService().IsDCQ() && !bRTTradeNotificationBodyCase 
+                if (!Core2.AppContext.AppSession().GetSettings().IsDCQ() && !bRTTradeNotificationBodyCase 
                     && reportMessage.Instrument != null)
                 {
                     amount = PriceFormatter.FormatAmount(reportMessage.Instrument, Utils.ParseDouble(amount) * reportMessage.Instrument.LotSize, false, productType); // (the quantity text in units; the amount is the notice's number text)
@@ -268,16 +268,16 @@ namespace Screens
                 string timeStr = string.Empty;
                 if (!string.IsNullOrEmpty(_time))
                 {
-                    _time = FormatDateTime(_time, Core2.AppContext.AppSession().GetTimeSessionService());
-                    timeStr = Resources.Localizer.GetString("screen.ReportMessageTooltip.CreatedAt");
+                    _time = FormatDateTime(_time, Core2.AppContext.AppSession().GetSettings());
+                    timeStr = Charting.Localization2.Translate("screen.ReportMessageTooltip.CreatedAt");
                     if (reportMessage.Name.ToLower().Contains("modified"))
-                        timeStr = Resources.Localizer.GetString("screen.ReportMessageTooltip.ModifiedAt");
+                        timeStr = Charting.Localization2.Translate("screen.ReportMessageTooltip.ModifiedAt");
                     else if (reportMessage.Name.ToLower().Contains("removed"))
-                        timeStr = Resources.Localizer.GetString("screen.ReportMessageTooltip.RemovedAt");
+                        timeStr = Charting.Localization2.Translate("screen.ReportMessageTooltip.RemovedAt");
                     else if (reportMessage.Name.ToLower().Contains("executed"))
-                        timeStr = Resources.Localizer.GetString("screen.ReportMessageTooltip.FilledAt");
+                        timeStr = Charting.Localization2.Translate("screen.ReportMessageTooltip.FilledAt");
                     else if (bRTTradeNotificationBodyCase)
-                        timeStr = Resources.Localizer.GetString("general.trading.at");
+                        timeStr = Charting.Localization2.Translate("general.trading.at");
 
                     timeStr = " " + timeStr + " ";
                 }
@@ -307,7 +307,7 @@ namespace Screens
             }
             if (!string.IsNullOrEmpty(_time))
             {
-                _time = FormatDateTime(_time, Core2.AppContext.AppSession().GetTimeSessionService());
+                _time = FormatDateTime(_time, Core2.AppContext.AppSession().GetSettings());
             }
 
             _data = UpdateData(reportMessage.Data);
@@ -328,7 +328,7 @@ namespace Screens
                         int lossValue;
                         var profit = int.TryParse(loss[1], out lossValue) ? lossValue.ToString() : string.Empty;
 
-                        text = string.Format(Resources.Localizer.GetString("AdditionalProperty.Position closed because the loss limit was reached"),
+                        text = string.Format(Charting.Localization2.Translate("AdditionalProperty.Position closed because the loss limit was reached"),
                         profit);
                         break;
                     }
@@ -343,7 +343,7 @@ namespace Screens
                             // three captures (instrument, trade qty, stop loss price) are present.
                             if (match.Success && match.Groups.Count == 4) // 4 is overall string plus instr, tradeqty & sl
                             {
-                                text = string.Format(Resources.Localizer.GetString("AdditionalProperty.Loss limit per trade was reached"), match.Groups[1], match.Groups[2], match.Groups[3]);
+                                text = string.Format(Charting.Localization2.Translate("AdditionalProperty.Loss limit per trade was reached"), match.Groups[1], match.Groups[2], match.Groups[3]);
                             }
                         }
                         catch { }
@@ -359,7 +359,7 @@ namespace Screens
                     case (int)OffsetMode.JnMessageType.TradesLimitHit:
                     case (int)OffsetMode.JnMessageType.margin_call:
                     {
-                        text = Resources.Localizer.GetString(EnumHelper.EnumText.GetText((OffsetMode.JnMessageType)typeId));
+                        text = Charting.Localization2.Translate(EnumHelper.EnumText.GetText((OffsetMode.JnMessageType)typeId));
                         break;
                     }
             }
@@ -405,7 +405,7 @@ namespace Screens
 
             // Converts the UTC time into the session's display time before formatting. The result
             // has millisecond precision, for example "12:05:07.042".
-            fDate = sess.FormatTime(fDate, Core2.AppContext.AppSession().AccountData.DCache);
+            fDate = sess.ToLocalTime(fDate, Core2.AppContext.AppSession().AccountData.DCache);
             return fDate.ToShortDateString() + " " + fDate.ToString("HH:mm:ss.fff");
         }
 
@@ -414,8 +414,8 @@ namespace Screens
             // Looks up the value under the "AdditionalProperty." prefix first. If the localizer
             // echoes the key back, no prefixed entry exists and the bare value is looked up
             // instead.
-            string value = Resources.Localizer.GetString("AdditionalProperty." + stValue);
-            return (value != "AdditionalProperty." + stValue) ? value : Resources.Localizer.GetString(stValue);
+            string value = Charting.Localization2.Translate("AdditionalProperty." + stValue);
+            return (value != "AdditionalProperty." + stValue) ? value : Charting.Localization2.Translate(stValue);
         }
 
         public string GetTime()
@@ -439,7 +439,7 @@ namespace Screens
             {
                 // A header equal to the translated risk-rule header forces Warning, whichever
                 // branch produced it.
-                return (_header == Resources.Localizer.Translate("RiskRuleWarning.Header")) ? Resources.TooltipType.Warning : type;
+                return (_header == Charting.Localization2.Translate("RiskRuleWarning.Header")) ? Resources.TooltipType.Warning : type;
             }
         }
 

@@ -46,7 +46,7 @@ namespace Screens
             {
                 if (!item.IsTracked)
                     continue;
-                string caption = Localizer.GetString(item.Name);
+                string caption = Charting.Localization2.Translate(item.Name);
                 // FormatArgs hold what the entry is about and what happened to it
                 // (e.g. "FOREX", "changed").
                 if (item.FormatArgs != null && item.FormatArgs.Length > 0)

@@ -59,10 +59,10 @@ namespace Screens
 		public void Localize()
 		{
 			// An importer title takes precedence over the generic screen title.
-			Text = ((!string.IsNullOrEmpty(importer.Title)) ? importer.Title : Localizer.GetString("screen.ImportScreen.Title"));
+			Text = ((!string.IsNullOrEmpty(importer.Title)) ? importer.Title : Charting.Localization2.Translate("screen.ImportScreen.Title"));
 			quickTable.Localize();
-			okButton.Text = Localizer.GetString("screen.ImportAccountOperations.OKButton");
-			cancelButton.Text = Localizer.GetString("screen.ImportAccountOperations.CancelButton");
+			okButton.Text = Charting.Localization2.Translate("screen.ImportAccountOperations.OKButton");
+			cancelButton.Text = Charting.Localization2.Translate("screen.ImportAccountOperations.CancelButton");
 		}
 
 		protected override void OnResize(EventArgs e)
@@ -90,7 +90,7 @@ namespace Screens
 			}
 			catch (Exception ex)
 			{
-				AdvancedMessageBox.ShowWithFocus(ex.Message, Localizer.GetString("screen.ImportAccountOperations.OpenFailed"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
+				AdvancedMessageBox.ShowWithFocus(ex.Message, Charting.Localization2.Translate("screen.ImportAccountOperations.OpenFailed"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
 			}
 			return false;
 		}
@@ -191,7 +191,7 @@ namespace Screens
 					row.Cells[columnIndex, true].IsTemporaryValue = false;
 					row.Cells[columnIndex, true].TemporaryValueStyle = new CellStyle
 					{
-						ContentTypes = 3
+						Kind = 3
 					};
 				}
 				row.RefreshColumns(rowItem);

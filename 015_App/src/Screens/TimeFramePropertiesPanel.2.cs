@@ -88,7 +88,7 @@ namespace Screens
                 {
                     if (SelectedAggregationKey == "marketProfile")
                     {
-                        if (cb_profilebuildFrom.SelectedItem == null || cb_profilebasedOn.SelectedItem == null)
+                        if (marketProfilePeriodCombo.SelectedItem == null || marketProfileBarPeriodCombo.SelectedItem == null)
                         {
                             // With either period list still unselected there is nothing to
                             // compare, so the combination is treated as valid rather than blocking
@@ -97,10 +97,10 @@ namespace Screens
                         }
                         // The ComboItem value is cast straight to TimePeriods, so these lists must
                         // hold only TimePeriods values or this cast throws.
-                        TimePeriods profileBuildFromTimePeriod = (TimePeriods)((ComboItem)cb_profilebuildFrom.SelectedItem).value;
-                        int profileBuildFromInterval     = (int)profileBuildFromValue_numericInt.GetValue();
-                        TimePeriods profileBasedOnTimePeriod = (TimePeriods)((ComboItem)cb_profilebasedOn.SelectedItem).value;
-                        int profileBasedOnInterval = (int)profileBasedValue_numericInt.GetValue();
+                        TimePeriods profileBuildFromTimePeriod = (TimePeriods)((ComboItem)marketProfilePeriodCombo.SelectedItem).value;
+                        int profileBuildFromInterval     = (int)marketProfileCountInput.GetValue();
+                        TimePeriods profileBasedOnTimePeriod = (TimePeriods)((ComboItem)marketProfileBarPeriodCombo.SelectedItem).value;
+                        int profileBasedOnInterval = (int)marketProfileBarCountInput.GetValue();
                         // Seconds are turned into minutes here, so 90 seconds becomes 1.5 minutes
                         // and can be compared against minute-based periods. Math.Abs keeps a
                         // negative interval from flipping the comparison below.
@@ -131,112 +131,112 @@ namespace Screens
             // strings are measured with those wrap-up steps turned off.
             ApplyLabelAutoSizeFlags(this);
 
-            cl_clusterLbl1.Text = Localizer.GetString("chart.timeframeselector.cluster.BuildFrom");
-            numericIntType_valueLbl1.Text = Localizer.GetString("chart.timeframeselector.cluster.Value");
-            cl_clusterLbl2.Text = Localizer.GetString("chart.timeframeselector.cluster.DataType");
-            param1_cluster_valueLbl.Text = Localizer.GetString("chart.timeframeselector.cluster.Parameter1");
-            param2_cluster_valueLbl.Text = Localizer.GetString("chart.timeframeselector.cluster.Parameter2");
-            setPercentageLbl.Text = Localizer.GetString("chart.timeframeselector.cluster.SetPercentage");
-            chkMinDifferenceLbl.Text = Localizer.GetString("chart.timeframeselector.cluster.MinDifference");
-            buyersellerFilter_valueLbl.Text = Localizer.GetString("chart.timeframeselector.cluster.BuyerSellerFilter");
-            clusterSymbolLookup.AllScriptsLabel = Localizer.GetString("screen.lookup.scripts.all");
-            clusterSymbolLookup.NoItemsShowingLabel = Localizer.GetString("panel.AdvancedSymbolLookupDropDownForm.typeComboBox.No types");
-            clusterSymbolLookup.ItemsShowingLabel = Localizer.GetString("panel.AdvancedSymbolLookupDropDownForm.typeComboBox.types");
+            cl_clusterLbl1.Text = Charting.Localization2.Translate("chart.timeframeselector.cluster.BuildFrom");
+            numericIntType_valueLbl1.Text = Charting.Localization2.Translate("chart.timeframeselector.cluster.Value");
+            cl_clusterLbl2.Text = Charting.Localization2.Translate("chart.timeframeselector.cluster.DataType");
+            pairFirstModeLabel.Text = Charting.Localization2.Translate("chart.timeframeselector.cluster.Parameter1");
+            pairSecondModeLabel.Text = Charting.Localization2.Translate("chart.timeframeselector.cluster.Parameter2");
+            imbalanceRatioLabel.Text = Charting.Localization2.Translate("chart.timeframeselector.cluster.SetPercentage");
+            chkMinDifferenceLbl.Text = Charting.Localization2.Translate("chart.timeframeselector.cluster.MinDifference");
+            clusterGroupsLabel.Text = Charting.Localization2.Translate("chart.timeframeselector.cluster.BuyerSellerFilter");
+            clusterGroupsList.AllItemsText = Charting.Localization2.Translate("screen.lookup.scripts.all");
+            clusterGroupsList.NoItemsText = Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.typeComboBox.No types");
+            clusterGroupsList.ItemsCheckedText = Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.typeComboBox.types");
             // The lookup texts are assigned first and then its type label is refreshed, so it
             // shows the translated wording.
-            clusterSymbolLookup.UpdateTypeLabel();
+            clusterGroupsList.RefreshButtonText();
 
-            tl_mplbl1.Text = Localizer.GetString("chart.timeframeselector.marketProfile.ProfileBasedOn");
-            tl_mpcl1.Text = Localizer.GetString("chart.timeframeselector.marketProfile.ProfileBasedOn.Value");
-            tl_mplbl2.Text = Localizer.GetString("chart.timeframeselector.marketProfile.BuildFrom");
-            tl_mpcl2.Text = Localizer.GetString("chart.timeframeselector.marketProfile.BuildFrom.Value");
-            tl_tlbl1.Text = Localizer.GetString("chart.timeframeselector.tick_value_label");
-            tl_tlbl2.Text = Localizer.GetString("chart.timeframeselector.time_buildFrom_label");
-            tl_tlbl3.Text = Localizer.GetString("chart.timeframeselector.time_value_label");
-            haLbl1.Text = Localizer.GetString("chart.timeframeselector.HeikenAshi_numeric_label");
-            haLbl2.Text = Localizer.GetString("chart.timeframeselector.HeikenAshi_combobox_label");
-            tl_rlbl1.Text = Localizer.GetString("chart.timeframeselector.range_value_label");
-            tl_vrlbl1.Text = Localizer.GetString("chart.timeframeselector.volumeRange_value_label");
-            r_lbl1.Text = Localizer.GetString("chart.timeframeselector.renko_buildFrom_label");
-            r_lbl2.Text = Localizer.GetString("chart.timeframeselector.renko_value_label");
-            r_lbl3.Text = Localizer.GetString("chart.timeframeselector.renko_reversal_label");
-            r_lbl4.Text = Localizer.GetString("chart.timeframeselector.renko_style_label");
-            r_lbl5.Text = Localizer.GetString("chart.timeframeselector.renko_extension_label");
-            r_lbl6.Text = Localizer.GetString("chart.timeframeselector.renko_inversion_label");
-            k_lbl1.Text = Localizer.GetString("chart.timeframeselector.kagi_buildFrom_label");
-            k_lbl2.Text = Localizer.GetString("chart.timeframeselector.kagi_value_label");
-            k_lbl3.Text = Localizer.GetString("chart.timeframeselector.kagi_reversal_label");
-            pnf_lbl1.Text = Localizer.GetString("chart.timeframeselector.pnf_buildFrom_label");
-            pnf_lbl2.Text = Localizer.GetString("chart.timeframeselector.pnf_value_label");
-            pnf_lbl5.Text = Localizer.GetString("chart.timeframeselector.pnf_box_label");
-            pnf_lbl3.Text = Localizer.GetString("chart.timeframeselector.pnf_reversal_label");
-            pnf_lbl4.Text = Localizer.GetString("chart.timeframeselector.pnf_style_label");
-            lb_lbl1.Text = Localizer.GetString("chart.timeframeselector.lineBreak_buildFrom_label");
-            lb_lbl2.Text = Localizer.GetString("chart.timeframeselector.lineBreak_value_label");
-            lb_lbl3.Text = Localizer.GetString("chart.timeframeselector.lineBreak_lineBreaks_label");
-            volVbl2.Text = Localizer.GetString("chart.timeframeselector.volume_value_label");
-            marketData_valueLbl1.Text = Localizer.GetString("property.tickLevel2.ShowMarketData");
-            lbl_volumeDotsValue.Text = Localizer.GetString("chart.timeframeselector.VolumeDots");
-            renko_show_wicks_lbl.Text = Localizer.GetString("chart.timeframeselector.renko_show_wicks");
-            renko_build_uncompleted_bar_lbl.Text = Localizer.GetString("chart.timeframeselector.renko_build_uncompleted_bar");
-            renko_new_box_on_break_lbl.Text = Localizer.GetString("chart.timeframeselector.renko_new_box_on_break");
+            tl_mplbl1.Text = Charting.Localization2.Translate("chart.timeframeselector.marketProfile.ProfileBasedOn");
+            tl_mpcl1.Text = Charting.Localization2.Translate("chart.timeframeselector.marketProfile.ProfileBasedOn.Value");
+            tl_mplbl2.Text = Charting.Localization2.Translate("chart.timeframeselector.marketProfile.BuildFrom");
+            tl_mpcl2.Text = Charting.Localization2.Translate("chart.timeframeselector.marketProfile.BuildFrom.Value");
+            tl_tlbl1.Text = Charting.Localization2.Translate("chart.timeframeselector.tick_value_label");
+            tl_tlbl2.Text = Charting.Localization2.Translate("chart.timeframeselector.time_buildFrom_label");
+            tl_tlbl3.Text = Charting.Localization2.Translate("chart.timeframeselector.time_value_label");
+            haLbl1.Text = Charting.Localization2.Translate("chart.timeframeselector.HeikenAshi_numeric_label");
+            haLbl2.Text = Charting.Localization2.Translate("chart.timeframeselector.HeikenAshi_combobox_label");
+            tl_rlbl1.Text = Charting.Localization2.Translate("chart.timeframeselector.range_value_label");
+            tl_vrlbl1.Text = Charting.Localization2.Translate("chart.timeframeselector.volumeRange_value_label");
+            r_lbl1.Text = Charting.Localization2.Translate("chart.timeframeselector.renko_buildFrom_label");
+            r_lbl2.Text = Charting.Localization2.Translate("chart.timeframeselector.renko_value_label");
+            r_lbl3.Text = Charting.Localization2.Translate("chart.timeframeselector.renko_reversal_label");
+            r_lbl4.Text = Charting.Localization2.Translate("chart.timeframeselector.renko_style_label");
+            r_lbl5.Text = Charting.Localization2.Translate("chart.timeframeselector.renko_extension_label");
+            r_lbl6.Text = Charting.Localization2.Translate("chart.timeframeselector.renko_inversion_label");
+            k_lbl1.Text = Charting.Localization2.Translate("chart.timeframeselector.kagi_buildFrom_label");
+            k_lbl2.Text = Charting.Localization2.Translate("chart.timeframeselector.kagi_value_label");
+            k_lbl3.Text = Charting.Localization2.Translate("chart.timeframeselector.kagi_reversal_label");
+            pnf_lbl1.Text = Charting.Localization2.Translate("chart.timeframeselector.pnf_buildFrom_label");
+            pnf_lbl2.Text = Charting.Localization2.Translate("chart.timeframeselector.pnf_value_label");
+            pnf_lbl5.Text = Charting.Localization2.Translate("chart.timeframeselector.pnf_box_label");
+            pnf_lbl3.Text = Charting.Localization2.Translate("chart.timeframeselector.pnf_reversal_label");
+            pnf_lbl4.Text = Charting.Localization2.Translate("chart.timeframeselector.pnf_style_label");
+            lb_lbl1.Text = Charting.Localization2.Translate("chart.timeframeselector.lineBreak_buildFrom_label");
+            lb_lbl2.Text = Charting.Localization2.Translate("chart.timeframeselector.lineBreak_value_label");
+            lb_lbl3.Text = Charting.Localization2.Translate("chart.timeframeselector.lineBreak_lineBreaks_label");
+            volVbl2.Text = Charting.Localization2.Translate("chart.timeframeselector.volume_value_label");
+            chkShowLots.Text = Charting.Localization2.Translate("property.tickLevel2.ShowMarketData");
+            chkVolumesDots.Text = Charting.Localization2.Translate("chart.timeframeselector.VolumeDots");
+            renkoFirstCheckBox.Text = Charting.Localization2.Translate("chart.timeframeselector.renko_show_wicks");
+            renkoSecondCheckBox.Text = Charting.Localization2.Translate("chart.timeframeselector.renko_build_uncompleted_bar");
+            renkoNew_showOnly50Percent.Text = Charting.Localization2.Translate("chart.timeframeselector.renko_new_box_on_break");
 
-            tl_applylbl.Text = Localizer.GetString("ChartObjectTFTableItem.TFName");
+            tl_applylbl.Text = Charting.Localization2.Translate("ChartObjectTFTableItem.TFName");
 
             for (int i = 0; i < buildFromTimechartTimePeriods.Items.Count; i++)
             {
                 // List items are translated through their enum value, which gives keys of the form
                 // "enum.TimePeriods.<value>"; this needs every item to be a ComboItem.
                 string value = ((ComboItem)buildFromTimechartTimePeriods.Items[i]).value.ToString();
-                ((ComboItem)buildFromTimechartTimePeriods.Items[i]).Text = Localizer.GetString($"enum.TimePeriods.{value}");
+                ((ComboItem)buildFromTimechartTimePeriods.Items[i]).Text = Charting.Localization2.Translate($"enum.TimePeriods.{value}");
             }
 
             for (int i = 0; i < comboBoxtimePeriod_HeikenAshi.Items.Count; i++)
             {
                 string value = ((ComboItem)comboBoxtimePeriod_HeikenAshi.Items[i]).value.ToString();
-                ((ComboItem)comboBoxtimePeriod_HeikenAshi.Items[i]).Text = Localizer.GetString($"enum.TimePeriods.{value}");
+                ((ComboItem)comboBoxtimePeriod_HeikenAshi.Items[i]).Text = Charting.Localization2.Translate($"enum.TimePeriods.{value}");
             }
 
             // One index walks four build-from lists, so k_cb_BuildFrom, pnf_cb_BuildFrom and
             // lb_cb_BuildFrom must hold at least as many items as r_cb_buildfrom and in the same
             // order, otherwise they get the wrong text or the index runs past their end.
-            for (int i = 0; i < r_cb_buildfrom.Items.Count; i++)
+            for (int i = 0; i < renkoPeriodCombo.Items.Count; i++)
             {
-                string value = ((ComboItem)r_cb_buildfrom.Items[i]).value.ToString();
-                ((ComboItem)r_cb_buildfrom.Items[i]).Text = Localizer.GetString($"enum.TimePeriods.{value}");
-                ((ComboItem)k_cb_BuildFrom.Items[i]).Text = Localizer.GetString($"enum.TimePeriods.{value}");
-                ((ComboItem)pnf_cb_BuildFrom.Items[i]).Text = Localizer.GetString($"enum.TimePeriods.{value}");
-                ((ComboItem)lb_cb_BuildFrom.Items[i]).Text = Localizer.GetString($"enum.TimePeriods.{value}");
+                string value = ((ComboItem)renkoPeriodCombo.Items[i]).value.ToString();
+                ((ComboItem)renkoPeriodCombo.Items[i]).Text = Charting.Localization2.Translate($"enum.TimePeriods.{value}");
+                ((ComboItem)kagiPeriodCombo.Items[i]).Text = Charting.Localization2.Translate($"enum.TimePeriods.{value}");
+                ((ComboItem)pnfPeriodCombo.Items[i]).Text = Charting.Localization2.Translate($"enum.TimePeriods.{value}");
+                ((ComboItem)lineBreakPeriodCombo.Items[i]).Text = Charting.Localization2.Translate($"enum.TimePeriods.{value}");
             }
 
             for (int i = 0; i < pnf_cb_style.Items.Count; i++)
             {
                 string value = ((ComboItem)pnf_cb_style.Items[i]).value.ToString();
-                ((ComboItem)pnf_cb_style.Items[i]).Text = Localizer.GetString($"enum.PNFStyle.{value}");
+                ((ComboItem)pnf_cb_style.Items[i]).Text = Charting.Localization2.Translate($"enum.PNFStyle.{value}");
             }
 
-            ToolTipController.Current().SetToolTip(tickValue_numericInt, Localizer.GetString("chart.timeframeselector.tick_value.ToolTip"), false, false);
-            ToolTipController.Current().SetToolTip(customSecondTimeIntervalForTimeChart_textLbl, Localizer.GetString("chart.timeframeselector.time_value.ToolTip"), false, false);
-            ToolTipController.Current().SetToolTip(buildFromTimechartTimePeriods, Localizer.GetString("chart.timeframeselector.time_buildFrom.ToolTip"), false, false);
-            ToolTipController.Current().SetToolTip(numericinterval_HeikenAshi, Localizer.GetString("chart.timeframeselector.HeikenAshi_numeric.ToolTip"), false, false);
-            ToolTipController.Current().SetToolTip(comboBoxtimePeriod_HeikenAshi, Localizer.GetString("chart.timeframeselector.HeikenAshi_combobox.ToolTip"), false, false);
-            ToolTipController.Current().SetToolTip(range_valueLbl, Localizer.GetString("chart.timeframeselector.time_value.ToolTip"), false, false);
-            ToolTipController.Current().SetToolTip(volumeRange_valueLbl, Localizer.GetString("chart.timeframeselector.volumeRange_value_numeric.ToolTip"), false, false);
-            ToolTipController.Current().SetToolTip(r_cb_tlt, Localizer.GetString("chart.timeframeselector.renko_value.ToolTip"), false, false);
-            ToolTipController.Current().SetToolTip(r_cb_buildfrom, Localizer.GetString("chart.timeframeselector.renko_buildFrom.ToolTip"), false, false);
-            ToolTipController.Current().SetToolTip(r_cb_reversal, Localizer.GetString("chart.timeframeselector.renko_reversal.ToolTip"), false, false);
-            ToolTipController.Current().SetToolTip(renko_style, Localizer.GetString("chart.timeframeselector.renko_style.ToolTip"), false, false);
-            ToolTipController.Current().SetToolTip(k_cb_tlt, Localizer.GetString("chart.timeframeselector.kagi_value.ToolTip"), false, false);
-            ToolTipController.Current().SetToolTip(k_cb_BuildFrom, Localizer.GetString("chart.timeframeselector.kagi_buildFrom.ToolTip"), false, false);
-            ToolTipController.Current().SetToolTip(k_cb_Reversal, Localizer.GetString("chart.timeframeselector.kagi_reversal.ToolTip"), false, false);
-            ToolTipController.Current().SetToolTip(pnf_cb_tlt, Localizer.GetString("chart.timeframeselector.pnf_value.ToolTip"), false, false);
-            ToolTipController.Current().SetToolTip(pnf_cb_BuildFrom, Localizer.GetString("chart.timeframeselector.pnf_buildFrom.ToolTip"), false, false);
-            ToolTipController.Current().SetToolTip(pnf_cb_reversal, Localizer.GetString("chart.timeframeselector.pnf_reversal.ToolTip"), false, false);
-            ToolTipController.Current().SetToolTip(pnf_cb_style, Localizer.GetString("chart.timeframeselector.pnf_style.ToolTip"), false, false);
-            ToolTipController.Current().SetToolTip(pnf_cb_boxPeriods, Localizer.GetString("chart.timeframeselector.pnf_box.ToolTip"), false, false);
-            ToolTipController.Current().SetToolTip(lb_cb_tlt, Localizer.GetString("chart.timeframeselector.lineBreak_value.ToolTip"), false, false);
-            ToolTipController.Current().SetToolTip(lb_cb_BuildFrom, Localizer.GetString("chart.timeframeselector.lineBreak_buildFrom.ToolTip"), false, false);
-            ToolTipController.Current().SetToolTip(lb_cb_LineBreaks, Localizer.GetString("chart.timeframeselector.lineBreak_lineBreaks.ToolTip"), false, false);
+            ToolTipController.Current().SetToolTip(tickCount, Charting.Localization2.Translate("chart.timeframeselector.tick_value.ToolTip"), false, false);
+            ToolTipController.Current().SetToolTip(customSecondTimeIntervalForTimeChart_textLbl, Charting.Localization2.Translate("chart.timeframeselector.time_value.ToolTip"), false, false);
+            ToolTipController.Current().SetToolTip(buildFromTimechartTimePeriods, Charting.Localization2.Translate("chart.timeframeselector.time_buildFrom.ToolTip"), false, false);
+            ToolTipController.Current().SetToolTip(heiken_mod_multiplier, Charting.Localization2.Translate("chart.timeframeselector.HeikenAshi_numeric.ToolTip"), false, false);
+            ToolTipController.Current().SetToolTip(comboBoxtimePeriod_HeikenAshi, Charting.Localization2.Translate("chart.timeframeselector.HeikenAshi_combobox.ToolTip"), false, false);
+            ToolTipController.Current().SetToolTip(priceRange, Charting.Localization2.Translate("chart.timeframeselector.time_value.ToolTip"), false, false);
+            ToolTipController.Current().SetToolTip(volumeRangeBarSize, Charting.Localization2.Translate("chart.timeframeselector.volumeRange_value_numeric.ToolTip"), false, false);
+            ToolTipController.Current().SetToolTip(renkoCountInput, Charting.Localization2.Translate("chart.timeframeselector.renko_value.ToolTip"), false, false);
+            ToolTipController.Current().SetToolTip(renkoPeriodCombo, Charting.Localization2.Translate("chart.timeframeselector.renko_buildFrom.ToolTip"), false, false);
+            ToolTipController.Current().SetToolTip(renkoBrickSizeInput, Charting.Localization2.Translate("chart.timeframeselector.renko_reversal.ToolTip"), false, false);
+            ToolTipController.Current().SetToolTip(renko_style, Charting.Localization2.Translate("chart.timeframeselector.renko_style.ToolTip"), false, false);
+            ToolTipController.Current().SetToolTip(k_cb_tlt, Charting.Localization2.Translate("chart.timeframeselector.kagi_value.ToolTip"), false, false);
+            ToolTipController.Current().SetToolTip(kagiPeriodCombo, Charting.Localization2.Translate("chart.timeframeselector.kagi_buildFrom.ToolTip"), false, false);
+            ToolTipController.Current().SetToolTip(k_cb_Reversal, Charting.Localization2.Translate("chart.timeframeselector.kagi_reversal.ToolTip"), false, false);
+            ToolTipController.Current().SetToolTip(pnfCountInput, Charting.Localization2.Translate("chart.timeframeselector.pnf_value.ToolTip"), false, false);
+            ToolTipController.Current().SetToolTip(pnfPeriodCombo, Charting.Localization2.Translate("chart.timeframeselector.pnf_buildFrom.ToolTip"), false, false);
+            ToolTipController.Current().SetToolTip(pnfReversalInput, Charting.Localization2.Translate("chart.timeframeselector.pnf_reversal.ToolTip"), false, false);
+            ToolTipController.Current().SetToolTip(pnf_cb_style, Charting.Localization2.Translate("chart.timeframeselector.pnf_style.ToolTip"), false, false);
+            ToolTipController.Current().SetToolTip(pnfBoxSizeInput, Charting.Localization2.Translate("chart.timeframeselector.pnf_box.ToolTip"), false, false);
+            ToolTipController.Current().SetToolTip(lb_cb_tlt, Charting.Localization2.Translate("chart.timeframeselector.lineBreak_value.ToolTip"), false, false);
+            ToolTipController.Current().SetToolTip(lineBreakPeriodCombo, Charting.Localization2.Translate("chart.timeframeselector.lineBreak_buildFrom.ToolTip"), false, false);
+            ToolTipController.Current().SetToolTip(lb_cb_LineBreaks, Charting.Localization2.Translate("chart.timeframeselector.lineBreak_lineBreaks.ToolTip"), false, false);
         }
 
         /// <summary>
@@ -269,7 +269,7 @@ namespace Screens
             for (int i = 0; i < renko_style.Items.Count; i++)
             {
                 string value = ((ComboItem)renko_style.Items[i]).value.ToString();
-                ((ComboItem)renko_style.Items[i]).Text = Localizer.GetString($"enum.RenkoStyle.{value}");
+                ((ComboItem)renko_style.Items[i]).Text = Charting.Localization2.Translate($"enum.RenkoStyle.{value}");
             }
         }
 
@@ -291,27 +291,27 @@ namespace Screens
 
             // The numeric and text inputs are told about the change one by one; an input added to
             // the panel must be added here too, or it keeps the old theme.
-            tickValue_numericInt.ThemeChanged();
+            tickCount.ThemeChanged();
             customSecondTimeIntervalForTimeChart_textLbl.ThemeChanged();
-            numericinterval_HeikenAshi.ThemeChanged();
-            range_valueLbl.ThemeChanged();
-            volumeRange_valueLbl.ThemeChanged();
-            r_cb_tlt.ThemeChanged();
-            r_cb_reversal.ThemeChanged();
-            r_cb_inversion.ThemeChanged();
-            r_cb_extension.ThemeChanged();
+            heiken_mod_multiplier.ThemeChanged();
+            priceRange.ThemeChanged();
+            volumeRangeBarSize.ThemeChanged();
+            renkoCountInput.ThemeChanged();
+            renkoBrickSizeInput.ThemeChanged();
+            renko_noChangesColor.ThemeChanged();
+            renko_downColor.ThemeChanged();
             k_cb_tlt.ThemeChanged();
             k_cb_Reversal.ThemeChanged();
-            pnf_cb_tlt.ThemeChanged();
-            pnf_cb_reversal.ThemeChanged();
-            pnf_cb_boxPeriods.ThemeChanged();
+            pnfCountInput.ThemeChanged();
+            pnfReversalInput.ThemeChanged();
+            pnfBoxSizeInput.ThemeChanged();
             lb_cb_tlt.ThemeChanged();
             lb_cb_LineBreaks.ThemeChanged();
-            volumeValue_numericInt.ThemeChanged();
-            clusterValue_numericInt.ThemeChanged();
+            volumeRange.ThemeChanged();
+            clusterCountInput.ThemeChanged();
             marketProfileValue_numericInt.ThemeChanged();
-            profileBuildFromValue_numericInt.ThemeChanged();
-            profileBasedValue_numericInt.ThemeChanged();
+            marketProfileCountInput.ThemeChanged();
+            marketProfileBarCountInput.ThemeChanged();
         }
     }
 }

@@ -43,7 +43,7 @@ namespace Screens
                         tf._showVolumesDots = chkVolumesDots.Visible && chkVolumesDots.Checked;
                         break;
                     case "time":
-                        tf = new TimeFrame(TimeFrame.getModfactor((TimePeriods)((ComboItem)modfactor.SelectedItem).value, (int)mintuesMultiplier.getValue()), -1, IChartData.Create(ChartDataType.TICK_CHART, -1, ""), null, false);
+                        tf = new TimeFrame(TimeFrame.getModfactor((TimePeriods)((ComboItem)buildFromTimechartTimePeriods.SelectedItem).value, (int)customSecondTimeIntervalForTimeChart_textLbl.getValue()), -1, IChartData.Create(ChartDataType.TICK_CHART, -1, ""), null, false);
                         break;
                     case "priceRange":
                         // Price range frames are marked by the fixed range 2011; the setter checks
@@ -53,15 +53,15 @@ namespace Screens
                         break;
                     case "renkoNew":
                         RenkoStyle rstyle = (RenkoStyle)((ComboItem)renko_style.SelectedItem).value;
-                        int upBarsColor = (int)renko_upColor.getValue();
+                        int upBarsColor = (int)renkoBrickSizeInput.getValue();
                         int downBarsColor = (int)renko_downColor.getValue();
                         int noChangesBarsColor = (int)renko_noChangesColor.getValue();
-                        bool hideNoChangebars = renkoNew_HideNoChange.Checked;
-                        bool showPercent = renkoNew_ShowPercent.Checked;
+                        bool hideNoChangebars = renkoFirstCheckBox.Checked;
+                        bool showPercent = renkoSecondCheckBox.Checked;
                         bool renkoNew_OnlyShow50 = renkoNew_showOnly50Percent.Checked;
 
-                        TimePeriods mod = (TimePeriods)((ComboItem)renkoNew_mod.SelectedItem).value;
-                        int mod_InMinutesMultiplier = (int)renkoNew_mod_multiplier.getValue();
+                        TimePeriods mod = (TimePeriods)((ComboItem)renkoPeriodCombo.SelectedItem).value;
+                        int mod_InMinutesMultiplier = (int)renkoCountInput.getValue();
 
                         // Without wicks on a one-tick base, the current bar is always built
                         // whatever the check box says.
@@ -75,21 +75,21 @@ namespace Screens
                         tf = new TimeFrame(TimeFrame.getModfactor(mod, mod_InMinutesMultiplier), -1, renkoDaataType, null, false);
                         break;
                     case "kagi":
-                        tf = new TimeFrame(TimeFrame.getModfactor((TimePeriods)((ComboItem)kagi_mod.SelectedItem).value, (int)kagi_mod_multiplier.getValue()), -1,
-                            new KagiData((int)kagi_rangeValue.getValue()), null, false);
+                        tf = new TimeFrame(TimeFrame.getModfactor((TimePeriods)((ComboItem)kagiPeriodCombo.SelectedItem).value, (int)k_cb_tlt.getValue()), -1,
+                            new KagiData((int)k_cb_Reversal.getValue()), null, false);
                         break;
                     case "pnf":
-                        int range = (int)pnf_rangeValue.getValue();
-                        PNFStyle style = (PNFStyle)((ComboItem)pnfStyle.SelectedItem).value;
-                        int reversal = (int)pnf_reversalValue.getValue();
+                        int range = (int)pnfBoxSizeInput.getValue();
+                        PNFStyle style = (PNFStyle)((ComboItem)pnf_cb_style.SelectedItem).value;
+                        int reversal = (int)pnfReversalInput.getValue();
                         PointAndFigureData pnfType = new PointAndFigureData(range, style, reversal);
-                        tf = new TimeFrame(TimeFrame.getModfactor((TimePeriods)((ComboItem)pnf_mod.SelectedItem).value,
-                            (int)pnf_mod_multiplier.getValue()), -1, pnfType, null, false);
+                        tf = new TimeFrame(TimeFrame.getModfactor((TimePeriods)((ComboItem)pnfPeriodCombo.SelectedItem).value,
+                            (int)pnfCountInput.getValue()), -1, pnfType, null, false);
                         break;
                     case "lineBreak":
-                        LineBreakData lineBreakType = new LineBreakData((int)lineBreaksCount.getValue());
-                        tf = new TimeFrame(TimeFrame.getModfactor((TimePeriods)((ComboItem)linebreak_mod.SelectedItem).value,
-                            (int)linebreak_mod_multiplier.getValue()), -1, lineBreakType, null, false);
+                        LineBreakData lineBreakType = new LineBreakData((int)lb_cb_LineBreaks.getValue());
+                        tf = new TimeFrame(TimeFrame.getModfactor((TimePeriods)((ComboItem)lineBreakPeriodCombo.SelectedItem).value,
+                            (int)lb_cb_tlt.getValue()), -1, lineBreakType, null, false);
                         break;
                     case "volume":
                         // Volume frames carry the volume size directly as the range, not a
@@ -97,7 +97,7 @@ namespace Screens
                         tf = new TimeFrame((int)volumeRange.getValue(), -1, IChartData.Create(ChartDataType.TICK_CHART, -1, ""), null, false);
                         break;
                     case "cluster":
-                        VolumeMode vm = (VolumeMode)((ComboItem)cluster_type.SelectedItem).value;
+                        VolumeMode vm = (VolumeMode)((ComboItem)volumeModeCombo.SelectedItem).value;
                         VolumeProfileData clusterTypes = VolumeProfileData.Default;
                         // Without type filtering the default profile data is used and the check
                         // list is ignored.
@@ -105,10 +105,10 @@ namespace Screens
                         {
                             // When every type is checked, the profile data is built with its first
                             // argument false.
-                            bool allItemsChecked = cluster_showTypes.ClusterTypes.Count(item => item.Checked) == cluster_showTypes.ClusterTypes.Count;
+                            bool allItemsChecked = clusterGroupsList.Values.Count(item => item.Checked) == clusterGroupsList.Values.Count;
                             // Only checked items count; each item's Tag holds a list of type
                             // codes.
-                            IEnumerable<List<int>> items = cluster_showTypes.ClusterTypes.Where(item => item.Checked).Select(x => (List<int>)x.Tag);
+                            IEnumerable<List<int>> items = clusterGroupsList.Values.Where(item => item.Checked).Select(x => (List<int>)x.Tag);
                             List<int> notCheckedItems = new List<int>();
                             foreach (var currentItems in items)
                             {
@@ -125,7 +125,7 @@ namespace Screens
                                 // This mode needs two sub-modes, read from the two price type
                                 // combos in order; the setter restores them only when exactly two
                                 // are stored.
-                                volumeChartDataType = new ClusterData(vm, clusterTypes, new List<VolumeMode>() { (VolumeMode)((ComboItem)clusterPriceType_1.SelectedItem).value, (VolumeMode)((ComboItem)clusterPriceType_2.SelectedItem).value });
+                                volumeChartDataType = new ClusterData(vm, clusterTypes, new List<VolumeMode>() { (VolumeMode)((ComboItem)pairFirstModeCombo.SelectedItem).value, (VolumeMode)((ComboItem)pairSecondModeCombo.SelectedItem).value });
                                 break;
                             case VolumeMode.VolumeImbalance:
                                 // Imbalance always uses delta and bid/ask as sub-modes, plus the
@@ -136,21 +136,21 @@ namespace Screens
                                 volumeChartDataType = new ClusterData(vm, clusterTypes);
                                 break;
                         }
-                        tf = new TimeFrame(TimeFrame.getModfactor((TimePeriods)((ComboItem)cluster_mod.SelectedItem).value,
-                            (int)cluster_modMultiplier.getValue()), -1, volumeChartDataType, null, false);
+                        tf = new TimeFrame(TimeFrame.getModfactor((TimePeriods)((ComboItem)clusterPeriodCombo.SelectedItem).value,
+                            (int)clusterCountInput.getValue()), -1, volumeChartDataType, null, false);
                         break;
                     case "marketProfile":
-                        TimePeriods modmp = (TimePeriods)((ComboItem)marketProfile_mod.SelectedItem).value;
-                        int modmpm = (int)marketProfile_modMultiplier.getValue();
-                        TimePeriods modvp = (TimePeriods)((ComboItem)volumeProfile_mod.SelectedItem).value;
-                        int modvpm = (int)volumeProfile_modMultiplier.getValue();
+                        TimePeriods modmp = (TimePeriods)((ComboItem)marketProfilePeriodCombo.SelectedItem).value;
+                        int modmpm = (int)marketProfileCountInput.getValue();
+                        TimePeriods modvp = (TimePeriods)((ComboItem)marketProfileBarPeriodCombo.SelectedItem).value;
+                        int modvpm = (int)marketProfileBarCountInput.getValue();
                         // The volume profile period and multiplier go inside the data; the frame's
                         // own modfactor comes from the market profile controls.
                         MarketProfileData mpType = new MarketProfileData(modvp, modvpm);
                         tf = new TimeFrame(TimeFrame.getModfactor(modmp, modmpm), -1, mpType, null, false);
                         break;
                     case "HeikenAshi":
-                        tf = new TimeFrame(TimeFrame.getModfactor((TimePeriods)((ComboItem)heiken_mod.SelectedItem).value,
+                        tf = new TimeFrame(TimeFrame.getModfactor((TimePeriods)((ComboItem)comboBoxtimePeriod_HeikenAshi.SelectedItem).value,
                             (int)heiken_mod_multiplier.getValue()), -1, ChartDataType.HEKIN_ASHI, null, null);
                         break;
                     case "VolumeRange":
@@ -175,7 +175,7 @@ namespace Screens
                 // keep their old ones.
                 try
                 {
-                    TimePeriods mod = value.GetModfactor();
+                    TimePeriods mod = value.GetTimePeriod();
                     // The visibility rules are reapplied before the flags are restored.
                     UpdateOrderFlowVisibility();
                     chkShowLots.Checked = value._showLots;
@@ -190,21 +190,21 @@ namespace Screens
                             // before the range checks.
                             if (value.GetCompareType() == SeriesKind.Cluster)
                             {
-                                ComboBoxHelper.setComboBox(cluster_mod, mod);
+                                ComboBoxHelper.setComboBox(clusterPeriodCombo, mod);
                                 // The stored range is turned back into a multiplier for the given
                                 // period.
-                                cluster_modMultiplier.setValue(TimeFrame.getRange(value.GetRange(), mod));
+                                clusterCountInput.setValue(TimeFrame.getRange(value.GetRange(), mod));
 
                                 ClusterData vc = value.ChartData as ClusterData;
                                 if (vc != null)
                                 {
-                                    ComboBoxHelper.setComboBox(cluster_type, vc.GetVolumeMode());
+                                    ComboBoxHelper.setComboBox(volumeModeCombo, vc.GetVolumeMode());
                                     if (vc.GetVolumeMode() == VolumeMode.CustomPair)
                                     {
                                         if (vc.getSubModes().Count == 2)
                                         {
-                                            ComboBoxHelper.setComboBox(clusterPriceType_1, vc.getSubModes()[0]);
-                                            ComboBoxHelper.setComboBox(clusterPriceType_2, vc.getSubModes()[1]);
+                                            ComboBoxHelper.setComboBox(pairFirstModeCombo, vc.getSubModes()[0]);
+                                            ComboBoxHelper.setComboBox(pairSecondModeCombo, vc.getSubModes()[1]);
                                         }
                                     }
                                     else if (vc.GetVolumeMode() == VolumeMode.VolumeImbalance)
@@ -223,14 +223,14 @@ namespace Screens
                             }
                             else if (value.GetCompareType() == SeriesKind.MarketProfile)
                             {
-                                ComboBoxHelper.setComboBox(marketProfile_mod, mod);
-                                marketProfile_modMultiplier.setValue(TimeFrame.getRange(value.GetRange(), mod));
+                                ComboBoxHelper.setComboBox(marketProfilePeriodCombo, mod);
+                                marketProfileCountInput.setValue(TimeFrame.getRange(value.GetRange(), mod));
 
                                 MarketProfileData md = value.ChartData as MarketProfileData;
                                 if (md != null)
                                 {
-                                    ComboBoxHelper.setComboBox(volumeProfile_mod, md.VPModfactor);
-                                    volumeProfile_modMultiplier.setValue(md.VPModfactorMultiplier);
+                                    ComboBoxHelper.setComboBox(marketProfileBarPeriodCombo, md.VPModfactor);
+                                    marketProfileBarCountInput.setValue(md.VPModfactorMultiplier);
                                 }
                                 ComboBoxHelper.setComboBox(chartTypeCombo, "marketProfile");
                             }
@@ -247,54 +247,54 @@ namespace Screens
                             else
                             {
                                 ComboBoxHelper.setComboBox(chartTypeCombo, "time");
-                                ComboBoxHelper.setComboBox(modfactor, mod);
-                                mintuesMultiplier.setValue(TimeFrame.getRange(value.GetRange(), mod));
+                                ComboBoxHelper.setComboBox(buildFromTimechartTimePeriods, mod);
+                                customSecondTimeIntervalForTimeChart_textLbl.setValue(TimeFrame.getRange(value.GetRange(), mod));
                             }
                             break;
                         case ChartDataType.HEKIN_ASHI:
                             ComboBoxHelper.setComboBox(chartTypeCombo, "HeikenAshi");
-                            ComboBoxHelper.setComboBox(heiken_mod, mod);
+                            ComboBoxHelper.setComboBox(comboBoxtimePeriod_HeikenAshi, mod);
                             heiken_mod_multiplier.setValue(TimeFrame.getRange(value.GetRange(), mod));
                             break;
                         case ChartDataType.RENKO_CHART:
-                            ComboBoxHelper.setComboBox(renkoNew_mod, mod);
-                            renkoNew_mod_multiplier.setValue(TimeFrame.getRange(value.GetRange(), mod));
+                            ComboBoxHelper.setComboBox(renkoPeriodCombo, mod);
+                            renkoCountInput.setValue(TimeFrame.getRange(value.GetRange(), mod));
                             // Renko settings are rebuilt by parsing the frame's stored data
                             // string.
                             RenkoData renkoSettins = new RenkoData(value.GetOrignalData());
-                            renko_upColor.setValue(renkoSettins.getUpBarsColor());
+                            renkoBrickSizeInput.setValue(renkoSettins.getUpBarsColor());
                             ComboBoxHelper.setComboBox(renko_style, renkoSettins.getStyle());
                             renko_downColor.setValue(renkoSettins.getDownBarsColor());
                             renko_noChangesColor.setValue(renkoSettins.getNoChangesBarsColor());
 
-                            renkoNew_HideNoChange.Checked = renkoSettins.getHideNochange();
-                            renkoNew_ShowPercent.Checked = renkoSettins.getShowPercents();
+                            renkoFirstCheckBox.Checked = renkoSettins.getHideNochange();
+                            renkoSecondCheckBox.Checked = renkoSettins.getShowPercents();
                             renkoNew_showOnly50Percent.Checked = renkoSettins.getShowOnly50Percent();
 
                             ComboBoxHelper.setComboBox(chartTypeCombo, "renkoNew");
                             break;
                         case ChartDataType.KAGI_CHART:
-                            ComboBoxHelper.setComboBox(kagi_mod, mod);
-                            kagi_mod_multiplier.setValue(TimeFrame.getRange(value.GetRange(), mod));
+                            ComboBoxHelper.setComboBox(kagiPeriodCombo, mod);
+                            k_cb_tlt.setValue(TimeFrame.getRange(value.GetRange(), mod));
                             // The stored data is a '$'-separated string whose first field is the
                             // kagi range.
-                            kagi_rangeValue.setValue(Convert.ToInt32(value.GetOrignalData().Split('$')[0]));
+                            k_cb_Reversal.setValue(Convert.ToInt32(value.GetOrignalData().Split('$')[0]));
                             ComboBoxHelper.setComboBox(chartTypeCombo, "kagi");
                             break;
                         case ChartDataType.LINE_BREAK:
-                            ComboBoxHelper.setComboBox(linebreak_mod, mod);
-                            linebreak_mod_multiplier.setValue(TimeFrame.getRange(value.GetRange(), mod));
-                            lineBreaksCount.setValue(((LineBreakData)value.ChartData).getLineBreaks());
+                            ComboBoxHelper.setComboBox(lineBreakPeriodCombo, mod);
+                            lb_cb_tlt.setValue(TimeFrame.getRange(value.GetRange(), mod));
+                            lb_cb_LineBreaks.setValue(((LineBreakData)value.ChartData).getLineBreaks());
                             ComboBoxHelper.setComboBox(chartTypeCombo, "lineBreak");
                             break;
                         case ChartDataType.PNF:
-                            ComboBoxHelper.setComboBox(pnf_mod, mod);
-                            pnf_mod_multiplier.setValue(TimeFrame.getRange(value.GetRange(), mod));
+                            ComboBoxHelper.setComboBox(pnfPeriodCombo, mod);
+                            pnfCountInput.setValue(TimeFrame.getRange(value.GetRange(), mod));
                             // Point and figure fields are range, style and reversal, at positions
                             // 0, 1 and 2.
-                            pnf_reversalValue.setValue(Convert.ToInt32(value.GetOrignalData().Split('$')[2]));
-                            pnf_rangeValue.setValue(Convert.ToInt32(value.GetOrignalData().Split('$')[0]));
-                            ComboBoxHelper.setComboBox(pnfStyle, (RenkoStyle)Convert.ToInt32(value.GetOrignalData().Split('$')[1]));
+                            pnfReversalInput.setValue(Convert.ToInt32(value.GetOrignalData().Split('$')[2]));
+                            pnfBoxSizeInput.setValue(Convert.ToInt32(value.GetOrignalData().Split('$')[0]));
+                            ComboBoxHelper.setComboBox(pnf_cb_style, (RenkoStyle)Convert.ToInt32(value.GetOrignalData().Split('$')[1]));
                             ComboBoxHelper.setComboBox(chartTypeCombo, "pnf");
                             break;
                         case ChartDataType.VOLUME_RANGE:
@@ -331,13 +331,13 @@ namespace Screens
         private void UpdateOrderFlowVisibility()
         {
             // Shown only for one-tick charts when the account has the order flow function.
-            chkShowLots.Visible = tickCount.getValue() == 1 && Core2.AppContext.AppSession().AccountData.checkFunction("FUNCTION_CHART_ORDER_FLOW_SURFACE");
+            chkShowLots.Visible = tickCount.getValue() == 1 && Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_CHART_ORDER_FLOW_SURFACE");
         }
 
         private void UpdateVolumeDotsVisibility()
         {
             // Shown only for one-tick charts when the account has the volume dots function.
-            chkVolumesDots.Visible = tickCount.getValue() == 1 && Core2.AppContext.AppSession().AccountData.checkFunction("FUNCTION_CHART_VOLUME_DOTS");
+            chkVolumesDots.Visible = tickCount.getValue() == 1 && Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_CHART_VOLUME_DOTS");
         }
 
         private void HandleChartTypeChanged(object sender, EventArgs e)
@@ -383,8 +383,8 @@ namespace Screens
         {
             renko_downColor.Visible = show;
             renko_noChangesColor.Visible = show;
-            renko_noChangesColor_Label.Visible = show;
-            renko_downColor_Label.Visible = show;
+            r_lbl6.Visible = show;
+            r_lbl5.Visible = show;
         }
 
         /// <summary>
@@ -393,7 +393,7 @@ namespace Screens
         /// </summary>
         private void UpdateBrickSize(object sender, EventArgs e)
         {
-            if ((TimePeriods)((ComboItem)heiken_mod.SelectedItem).value == TimePeriods.Tick)
+            if ((TimePeriods)((ComboItem)comboBoxtimePeriod_HeikenAshi.SelectedItem).value == TimePeriods.Tick)
             {
                 heiken_mod_multiplier.setMinimum(2);
                 heiken_mod_multiplier.setValue(2);

@@ -255,11 +255,11 @@ namespace Screens
             // 
             // timeHeikenAshiNumeric
             // 
-            timeHeikenAshiNumeric.ButtonIncrement = 1M;
+            timeHeikenAshiNumeric.Increment = 1M;
             timeHeikenAshiNumeric.ShowControlButtons = true;
             timeHeikenAshiNumeric.WheelIncrement = 1M;
             timeHeikenAshiNumeric.CustomBorderColor = Color.Empty;
-            timeHeikenAshiNumeric.EvenOddStartRangeMode = EvenOddMode.OddMode;
+            timeHeikenAshiNumeric.EvenOddMode = EvenOddMode.OddMode;
             timeHeikenAshiNumeric.Increment = 1M;
             timeHeikenAshiNumeric.Location = new System.Drawing.Point(132, 36);
             timeHeikenAshiNumeric.NextConditionalValueLocation = AdvancedButtonGroupLocation.AtTop;
@@ -303,11 +303,11 @@ namespace Screens
             // 
             // tickValueNumeric
             // 
-            tickValueNumeric.ButtonIncrement = 1M;
+            tickValueNumeric.Increment = 1M;
             tickValueNumeric.ShowControlButtons = true;
             tickValueNumeric.WheelIncrement = 1M;
             tickValueNumeric.CustomBorderColor = Color.Empty;
-            tickValueNumeric.EvenOddStartRangeMode = EvenOddMode.OddMode;
+            tickValueNumeric.EvenOddMode = EvenOddMode.OddMode;
             tickValueNumeric.Increment = 1M;
             tickValueNumeric.Location = new System.Drawing.Point(132, 6);
             tickValueNumeric.NextConditionalValueLocation = AdvancedButtonGroupLocation.AtTop;
@@ -316,7 +316,7 @@ namespace Screens
             tickValueNumeric.Name = "tick_value_numeric";
             tickValueNumeric.Size = new System.Drawing.Size(98, 25);
             tickValueNumeric.TabIndex = 1;
-            tickValueNumeric.InnerNumericUpDown.ValueChanged += new EventHandler(HandleVisibilityChanged);
+            tickValueNumeric.InnerControl.ValueChanged += new EventHandler(HandleVisibilityChanged);
             // 
             // tickValueLabel
             // 
@@ -363,11 +363,11 @@ namespace Screens
             // 
             // timeValueNumeric
             // 
-            timeValueNumeric.ButtonIncrement = 1M;
+            timeValueNumeric.Increment = 1M;
             timeValueNumeric.ShowControlButtons = true;
             timeValueNumeric.WheelIncrement = 1M;
             timeValueNumeric.CustomBorderColor = Color.Empty;
-            timeValueNumeric.EvenOddStartRangeMode = EvenOddMode.OddMode;
+            timeValueNumeric.EvenOddMode = EvenOddMode.OddMode;
             timeValueNumeric.Increment = 1M;
             timeValueNumeric.Location = new System.Drawing.Point(132, 36);
             timeValueNumeric.NextConditionalValueLocation = AdvancedButtonGroupLocation.AtTop;
@@ -431,11 +431,11 @@ namespace Screens
             // 
             // volumeRangeValueNumeric
             // 
-            volumeRangeValueNumeric.ButtonIncrement = 1M;
+            volumeRangeValueNumeric.Increment = 1M;
             volumeRangeValueNumeric.ShowControlButtons = true;
             volumeRangeValueNumeric.WheelIncrement = 1M;
             volumeRangeValueNumeric.CustomBorderColor = Color.Empty;
-            volumeRangeValueNumeric.EvenOddStartRangeMode = EvenOddMode.OddMode;
+            volumeRangeValueNumeric.EvenOddMode = EvenOddMode.OddMode;
             volumeRangeValueNumeric.Increment = 1M;
             volumeRangeValueNumeric.Location = new System.Drawing.Point(132, 6);
             volumeRangeValueNumeric.NextConditionalValueLocation = AdvancedButtonGroupLocation.AtTop;
@@ -447,11 +447,11 @@ namespace Screens
             // 
             // rangeValueNumeric
             // 
-            rangeValueNumeric.ButtonIncrement = 1M;
+            rangeValueNumeric.Increment = 1M;
             rangeValueNumeric.ShowControlButtons = true;
             rangeValueNumeric.WheelIncrement = 1M;
             rangeValueNumeric.CustomBorderColor = Color.Empty;
-            rangeValueNumeric.EvenOddStartRangeMode = EvenOddMode.OddMode;
+            rangeValueNumeric.EvenOddMode = EvenOddMode.OddMode;
             rangeValueNumeric.Increment = 1M;
             rangeValueNumeric.Location = new System.Drawing.Point(132, 6);
             rangeValueNumeric.NextConditionalValueLocation = AdvancedButtonGroupLocation.AtTop;
@@ -550,11 +550,11 @@ namespace Screens
             // 
             // renkoReversalNumeric
             // 
-            renkoReversalNumeric.ButtonIncrement = 1M;
+            renkoReversalNumeric.Increment = 1M;
             renkoReversalNumeric.ShowControlButtons = true;
             renkoReversalNumeric.WheelIncrement = 1M;
             renkoReversalNumeric.CustomBorderColor = Color.Empty;
-            renkoReversalNumeric.EvenOddStartRangeMode = EvenOddMode.OddMode;
+            renkoReversalNumeric.EvenOddMode = EvenOddMode.OddMode;
             renkoReversalNumeric.Increment = 1M;
             renkoReversalNumeric.Location = new System.Drawing.Point(132, 66);
             renkoReversalNumeric.NextConditionalValueLocation = AdvancedButtonGroupLocation.AtTop;
@@ -566,11 +566,11 @@ namespace Screens
             // 
             // renkoValueNumeric
             // 
-            renkoValueNumeric.ButtonIncrement = 1M;
+            renkoValueNumeric.Increment = 1M;
             renkoValueNumeric.ShowControlButtons = true;
             renkoValueNumeric.WheelIncrement = 1M;
             renkoValueNumeric.CustomBorderColor = Color.Empty;
-            renkoValueNumeric.EvenOddStartRangeMode = EvenOddMode.OddMode;
+            renkoValueNumeric.EvenOddMode = EvenOddMode.OddMode;
             renkoValueNumeric.Increment = 1M;
             renkoValueNumeric.Location = new System.Drawing.Point(132, 36);
             renkoValueNumeric.NextConditionalValueLocation = AdvancedButtonGroupLocation.AtTop;
@@ -583,11 +583,11 @@ namespace Screens
             // 
             // renkoNewExtensionNumeric
             // 
-            renkoNewExtensionNumeric.ButtonIncrement = 1M;
+            renkoNewExtensionNumeric.Increment = 1M;
             renkoNewExtensionNumeric.ShowControlButtons = true;
             renkoNewExtensionNumeric.WheelIncrement = 1M;
             renkoNewExtensionNumeric.CustomBorderColor = Color.Empty;
-            renkoNewExtensionNumeric.EvenOddStartRangeMode = EvenOddMode.OddMode;
+            renkoNewExtensionNumeric.EvenOddMode = EvenOddMode.OddMode;
             renkoNewExtensionNumeric.Increment = 1M;
             renkoNewExtensionNumeric.Location = new System.Drawing.Point(132, 126);
             renkoNewExtensionNumeric.NextConditionalValueLocation = AdvancedButtonGroupLocation.AtTop;
@@ -599,11 +599,11 @@ namespace Screens
             // 
             // renkoExtensionNumeric
             // 
-            renkoExtensionNumeric.ButtonIncrement = 1M;
+            renkoExtensionNumeric.Increment = 1M;
             renkoExtensionNumeric.ShowControlButtons = true;
             renkoExtensionNumeric.WheelIncrement = 1M;
             renkoExtensionNumeric.CustomBorderColor = Color.Empty;
-            renkoExtensionNumeric.EvenOddStartRangeMode = EvenOddMode.OddMode;
+            renkoExtensionNumeric.EvenOddMode = EvenOddMode.OddMode;
             renkoExtensionNumeric.Increment = 1M;
             renkoExtensionNumeric.Location = new System.Drawing.Point(132, 135);
             renkoExtensionNumeric.NextConditionalValueLocation = AdvancedButtonGroupLocation.AtTop;
@@ -740,11 +740,11 @@ namespace Screens
             // 
             // kagiReversalNumeric
             // 
-            kagiReversalNumeric.ButtonIncrement = 1M;
+            kagiReversalNumeric.Increment = 1M;
             kagiReversalNumeric.ShowControlButtons = true;
             kagiReversalNumeric.WheelIncrement = 1M;
             kagiReversalNumeric.CustomBorderColor = Color.Empty;
-            kagiReversalNumeric.EvenOddStartRangeMode = EvenOddMode.OddMode;
+            kagiReversalNumeric.EvenOddMode = EvenOddMode.OddMode;
             kagiReversalNumeric.Increment = 1M;
             kagiReversalNumeric.Location = new System.Drawing.Point(132, 66);
             kagiReversalNumeric.NextConditionalValueLocation = AdvancedButtonGroupLocation.AtTop;
@@ -756,11 +756,11 @@ namespace Screens
             // 
             // kagiValueNumeric
             // 
-            kagiValueNumeric.ButtonIncrement = 1M;
+            kagiValueNumeric.Increment = 1M;
             kagiValueNumeric.ShowControlButtons = true;
             kagiValueNumeric.WheelIncrement = 1M;
             kagiValueNumeric.CustomBorderColor = Color.Empty;
-            kagiValueNumeric.EvenOddStartRangeMode = EvenOddMode.OddMode;
+            kagiValueNumeric.EvenOddMode = EvenOddMode.OddMode;
             kagiValueNumeric.Increment = 1M;
             kagiValueNumeric.Location = new System.Drawing.Point(132, 36);
             kagiValueNumeric.NextConditionalValueLocation = AdvancedButtonGroupLocation.AtTop;
@@ -868,11 +868,11 @@ namespace Screens
             // 
             // pnfReversalNumeric
             // 
-            pnfReversalNumeric.ButtonIncrement = 1M;
+            pnfReversalNumeric.Increment = 1M;
             pnfReversalNumeric.ShowControlButtons = true;
             pnfReversalNumeric.WheelIncrement = 1M;
             pnfReversalNumeric.CustomBorderColor = Color.Empty;
-            pnfReversalNumeric.EvenOddStartRangeMode = EvenOddMode.OddMode;
+            pnfReversalNumeric.EvenOddMode = EvenOddMode.OddMode;
             pnfReversalNumeric.Increment = 1M;
             pnfReversalNumeric.Location = new System.Drawing.Point(132, 96);
             pnfReversalNumeric.NextConditionalValueLocation = AdvancedButtonGroupLocation.AtTop;
@@ -884,11 +884,11 @@ namespace Screens
             // 
             // pnfValueNumeric
             // 
-            pnfValueNumeric.ButtonIncrement = 1M;
+            pnfValueNumeric.Increment = 1M;
             pnfValueNumeric.ShowControlButtons = true;
             pnfValueNumeric.WheelIncrement = 1M;
             pnfValueNumeric.CustomBorderColor = Color.Empty;
-            pnfValueNumeric.EvenOddStartRangeMode = EvenOddMode.OddMode;
+            pnfValueNumeric.EvenOddMode = EvenOddMode.OddMode;
             pnfValueNumeric.Increment = 1M;
             pnfValueNumeric.Location = new System.Drawing.Point(132, 36);
             pnfValueNumeric.NextConditionalValueLocation = AdvancedButtonGroupLocation.AtTop;
@@ -964,11 +964,11 @@ namespace Screens
             // 
             // pnfBoxNumeric
             // 
-            pnfBoxNumeric.ButtonIncrement = 1M;
+            pnfBoxNumeric.Increment = 1M;
             pnfBoxNumeric.ShowControlButtons = true;
             pnfBoxNumeric.WheelIncrement = 1M;
             pnfBoxNumeric.CustomBorderColor = Color.Empty;
-            pnfBoxNumeric.EvenOddStartRangeMode = EvenOddMode.OddMode;
+            pnfBoxNumeric.EvenOddMode = EvenOddMode.OddMode;
             pnfBoxNumeric.Increment = 1M;
             pnfBoxNumeric.Location = new System.Drawing.Point(132, 66);
             pnfBoxNumeric.NextConditionalValueLocation = AdvancedButtonGroupLocation.AtTop;
@@ -1025,11 +1025,11 @@ namespace Screens
             // 
             // lineBreakLinesNumeric
             // 
-            lineBreakLinesNumeric.ButtonIncrement = 1M;
+            lineBreakLinesNumeric.Increment = 1M;
             lineBreakLinesNumeric.ShowControlButtons = true;
             lineBreakLinesNumeric.WheelIncrement = 1M;
             lineBreakLinesNumeric.CustomBorderColor = Color.Empty;
-            lineBreakLinesNumeric.EvenOddStartRangeMode = EvenOddMode.OddMode;
+            lineBreakLinesNumeric.EvenOddMode = EvenOddMode.OddMode;
             lineBreakLinesNumeric.Increment = 1M;
             lineBreakLinesNumeric.Location = new System.Drawing.Point(132, 66);
             lineBreakLinesNumeric.NextConditionalValueLocation = AdvancedButtonGroupLocation.AtTop;
@@ -1041,11 +1041,11 @@ namespace Screens
             // 
             // lineBreakValueNumeric
             // 
-            lineBreakValueNumeric.ButtonIncrement = 1M;
+            lineBreakValueNumeric.Increment = 1M;
             lineBreakValueNumeric.ShowControlButtons = true;
             lineBreakValueNumeric.WheelIncrement = 1M;
             lineBreakValueNumeric.CustomBorderColor = Color.Empty;
-            lineBreakValueNumeric.EvenOddStartRangeMode = EvenOddMode.OddMode;
+            lineBreakValueNumeric.EvenOddMode = EvenOddMode.OddMode;
             lineBreakValueNumeric.Increment = 1M;
             lineBreakValueNumeric.Location = new System.Drawing.Point(132, 36);
             lineBreakValueNumeric.NextConditionalValueLocation = AdvancedButtonGroupLocation.AtTop;
@@ -1115,11 +1115,11 @@ namespace Screens
             // 
             // volumeValueNumeric
             // 
-            volumeValueNumeric.ButtonIncrement = 1M;
+            volumeValueNumeric.Increment = 1M;
             volumeValueNumeric.ShowControlButtons = true;
             volumeValueNumeric.WheelIncrement = 1M;
             volumeValueNumeric.CustomBorderColor = Color.Empty;
-            volumeValueNumeric.EvenOddStartRangeMode = EvenOddMode.OddMode;
+            volumeValueNumeric.EvenOddMode = EvenOddMode.OddMode;
             volumeValueNumeric.Increment = 1M;
             volumeValueNumeric.Location = new System.Drawing.Point(132, 9);
             volumeValueNumeric.NextConditionalValueLocation = AdvancedButtonGroupLocation.AtTop;
@@ -1250,7 +1250,7 @@ namespace Screens
             // clusterBuyerSellerSelector
             // 
             clusterBuyerSellerSelector.AllItemsText = "All";
-            clusterBuyerSellerSelector.AllowMultipleSelection = true;
+            clusterBuyerSellerSelector.AllowMultiSelect = true;
             clusterBuyerSellerSelector.BackColor = Color.Gray;
             clusterBuyerSellerSelector.Values = null;
             clusterBuyerSellerSelector.ItemsCheckedText = "Items Checked";
@@ -1334,11 +1334,11 @@ namespace Screens
             // 
             // clusterValueNumeric
             // 
-            clusterValueNumeric.ButtonIncrement = 1M;
+            clusterValueNumeric.Increment = 1M;
             clusterValueNumeric.ShowControlButtons = true;
             clusterValueNumeric.WheelIncrement = 1M;
             clusterValueNumeric.CustomBorderColor = Color.Empty;
-            clusterValueNumeric.EvenOddStartRangeMode = EvenOddMode.OddMode;
+            clusterValueNumeric.EvenOddMode = EvenOddMode.OddMode;
             clusterValueNumeric.Increment = 1M;
             clusterValueNumeric.Location = new System.Drawing.Point(132, 36);
             clusterValueNumeric.NextConditionalValueLocation = AdvancedButtonGroupLocation.AtTop;
@@ -1429,11 +1429,11 @@ namespace Screens
             // 
             // mpBuildFromValueNumeric
             // 
-            mpBuildFromValueNumeric.ButtonIncrement = 1M;
+            mpBuildFromValueNumeric.Increment = 1M;
             mpBuildFromValueNumeric.ShowControlButtons = true;
             mpBuildFromValueNumeric.WheelIncrement = 1M;
             mpBuildFromValueNumeric.CustomBorderColor = Color.Empty;
-            mpBuildFromValueNumeric.EvenOddStartRangeMode = EvenOddMode.OddMode;
+            mpBuildFromValueNumeric.EvenOddMode = EvenOddMode.OddMode;
             mpBuildFromValueNumeric.Increment = 1M;
             mpBuildFromValueNumeric.Location = new System.Drawing.Point(132, 96);
             mpBuildFromValueNumeric.NextConditionalValueLocation = AdvancedButtonGroupLocation.AtTop;
@@ -1476,11 +1476,11 @@ namespace Screens
             // 
             // mpBasedOnValueNumeric
             // 
-            mpBasedOnValueNumeric.ButtonIncrement = 1M;
+            mpBasedOnValueNumeric.Increment = 1M;
             mpBasedOnValueNumeric.ShowControlButtons = true;
             mpBasedOnValueNumeric.WheelIncrement = 1M;
             mpBasedOnValueNumeric.CustomBorderColor = Color.Empty;
-            mpBasedOnValueNumeric.EvenOddStartRangeMode = EvenOddMode.OddMode;
+            mpBasedOnValueNumeric.EvenOddMode = EvenOddMode.OddMode;
             mpBasedOnValueNumeric.Increment = 1M;
             mpBasedOnValueNumeric.Location = new System.Drawing.Point(132, 36);
             mpBasedOnValueNumeric.NextConditionalValueLocation = AdvancedButtonGroupLocation.AtTop;

@@ -8,19 +8,6 @@ namespace Screens
     /// </summary>
     partial class TimeFramePropertiesPanel
     {
-        /// <summary>The settings became valid or invalid (= ValidStateChanged).</summary>
-        public event Action<bool> arxp
-        {
-            add { ValidStateChanged += value; }
-            remove { ValidStateChanged -= value; }
-        }
-
-        /// <summary>The panel wants this height (= RecalculatePanelHeight).</summary>
-        public event Action<int> arxq
-        {
-            add { RecalculatePanelHeight += value; }
-            remove { RecalculatePanelHeight -= value; }
-        }
 
         /// <summary>
         /// The time frame the controls show (= Series). A time frame that is not a Parties.TimeFrame
@@ -48,29 +35,11 @@ namespace Screens
             LoadInstrumentPeriods(instrument);
         }
 
-        /// <summary>A market list is open: the one-instrument kinds are not offered (= SetMultiInstrumentMode).</summary>
-        public void uuh(bool isMarketList)
-        {
-            SetMultiInstrumentMode(isMarketList);
-        }
-
         /// <summary>The saved time frame can be shown here (= IsTimeFrameVisible).</summary>
         public bool uuj(Charting3.TimeFrameInfo info)
         {
             return IsTimeFrameVisible(info as Parties.TimeFrame
                 ?? new Parties.TimeFrame(info.Period, info.HistoryType, info.Mode, info.Plan, info.OnlyMainSession));
-        }
-
-        /// <summary>= LocalizeControls.</summary>
-        public void uuv()
-        {
-            LocalizeControls();
-        }
-
-        /// <summary>= ApplyTheme.</summary>
-        public void uux()
-        {
-            ApplyTheme();
         }
     }
 }

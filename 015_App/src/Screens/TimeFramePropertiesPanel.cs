@@ -45,9 +45,9 @@ namespace Screens
             foreach (com.TalnoNor.Trading.cash.PNFStyle value in Enum.GetValues(typeof(com.TalnoNor.Trading.cash.PNFStyle)))
             {
                 com.TalnoNor.Trading.util.Utils.ComboItem item = new com.TalnoNor.Trading.util.Utils.ComboItem("", value);
-                pnfStyleCombo.Items.Add(item);
+                pnf_cb_style.Items.Add(item);
             }
-            pnfStyleCombo.SelectedIndex = 0;
+            pnf_cb_style.SelectedIndex = 0;
             foreach (com.TalnoNor.Trading.cash.TimePeriods value2 in Enum.GetValues(typeof(com.TalnoNor.Trading.cash.TimePeriods)))
             {
                 // Tick and second periods are offered only when tick history is
@@ -66,11 +66,11 @@ namespace Screens
                 kagiPeriodCombo.Items.Add(item2);
                 pnfPeriodCombo.Items.Add(item2);
                 lineBreakPeriodCombo.Items.Add(item2);
-                heikenAshiPeriodCombo.Items.Add(item2);
+                comboBoxtimePeriod_HeikenAshi.Items.Add(item2);
                 // The time aggregation never gets Tick, even when tick history is enabled.
                 if (value2 != com.TalnoNor.Trading.cash.TimePeriods.Tick)
                 {
-                    timePeriodCombo.Items.Add(item2);
+                    buildFromTimechartTimePeriods.Items.Add(item2);
                 }
             }
             clusterPeriodCombo.SelectedIndex = 0;
@@ -78,30 +78,30 @@ namespace Screens
             // Tick and Second are left out when tick history is off. The time combo also never
             // holds Tick, so its index 1 points at a different period than index 1 in the other
             // combos.
-            timePeriodCombo.SelectedIndex = renkoPeriodCombo.SelectedIndex = kagiPeriodCombo.SelectedIndex = pnfPeriodCombo.SelectedIndex = lineBreakPeriodCombo.SelectedIndex = 1;
-            heikenAshiPeriodCombo.SelectedIndex = 2;
-            tickCountInput.Minimum = 1m;
-            timeCountInput.Minimum = 1m;
-            priceRangeSizeInput.Minimum = 1m;
+            buildFromTimechartTimePeriods.SelectedIndex = renkoPeriodCombo.SelectedIndex = kagiPeriodCombo.SelectedIndex = pnfPeriodCombo.SelectedIndex = lineBreakPeriodCombo.SelectedIndex = 1;
+            comboBoxtimePeriod_HeikenAshi.SelectedIndex = 2;
+            tickCount.Minimum = 1m;
+            customSecondTimeIntervalForTimeChart_textLbl.Minimum = 1m;
+            priceRange.Minimum = 1m;
             priceRangeCountInput.Minimum = 1m;
             renkoCountInput.Minimum = 1m;
             renkoBrickSizeInput.Minimum = 1m;
-            kagiCountInput.Minimum = 1m;
-            kagiReversalInput.Minimum = 1m;
+            k_cb_tlt.Minimum = 1m;
+            k_cb_Reversal.Minimum = 1m;
             pnfCountInput.Minimum = 1m;
             pnfBoxSizeInput.Minimum = 1m;
             // Point-and-figure reversal starts at 2 while every other count and size starts at 1.
             pnfReversalInput.Minimum = 2m;
-            lineBreakCountInput.Minimum = 1m;
-            lineBreakLinesInput.Minimum = 1m;
-            volumeSizeInput.Minimum = 1m;
+            lb_cb_tlt.Minimum = 1m;
+            lb_cb_LineBreaks.Minimum = 1m;
+            volumeRange.Minimum = 1m;
             clusterCountInput.Minimum = 1m;
             marketProfileCountInput.Minimum = 1m;
             marketProfileBarCountInput.Minimum = 1m;
-            heikenAshiCountInput.Minimum = 1m;
+            heiken_mod_multiplier.Minimum = 1m;
             // Subscribed before the defaults are applied, so later changes to the aggregation
             // combo refresh which parameter panel is shown.
-            aggregationTypeCombo.SelectedIndexChanged += OnAggregationChanged;
+            chartTypeCombo.SelectedIndexChanged += OnAggregationChanged;
             base.Width = 222;
             volumeModeCombo.SelectedValueChanged += OnVolumeModeChanged;
             FillVolumeModeItems();
@@ -130,9 +130,9 @@ namespace Screens
         private void AddTimeFrameItem(string itemName)
         {
             string text = "chart.timeframeselector." + itemName;
-            if (aggregationTypeCombo != null && !Resources.Localizer.IsHidden(text))
+            if (chartTypeCombo != null && !Resources.Localizer.IsHidden(text))
             {
-                aggregationTypeCombo.Items.Add(new com.TalnoNor.Trading.util.Utils.ComboItem(Resources.Localizer.GetString(text), itemName));
+                chartTypeCombo.Items.Add(new com.TalnoNor.Trading.util.Utils.ComboItem(Charting.Localization2.Translate(text), itemName));
             }
         }
 
@@ -144,19 +144,19 @@ namespace Screens
         private void FillVolumeModeItems()
         {
             List<com.TalnoNor.Trading.util.Utils.ComboItem> list = new List<com.TalnoNor.Trading.util.Utils.ComboItem>();
-            list.Add(new com.TalnoNor.Trading.util.Utils.ComboItem(Resources.Localizer.GetString("property.VolumeMode.ClusterVolume"), com.TalnoNor.Trading.cash.VolumeMode.TotalVolume));
-            list.Add(new com.TalnoNor.Trading.util.Utils.ComboItem(Resources.Localizer.GetString("property.VolumeMode.BuyVolume"), com.TalnoNor.Trading.cash.VolumeMode.BuyVolume));
-            list.Add(new com.TalnoNor.Trading.util.Utils.ComboItem(Resources.Localizer.GetString("property.VolumeMode.SellVolume"), com.TalnoNor.Trading.cash.VolumeMode.SellVolume));
-            list.Add(new com.TalnoNor.Trading.util.Utils.ComboItem(Resources.Localizer.GetString("property.VolumeMode.Delta"), com.TalnoNor.Trading.cash.VolumeMode.Delta));
-            list.Add(new com.TalnoNor.Trading.util.Utils.ComboItem(Resources.Localizer.GetString("property.VolumeMode.VolumePercents"), com.TalnoNor.Trading.cash.VolumeMode.LevelVolumePercent));
-            list.Add(new com.TalnoNor.Trading.util.Utils.ComboItem(Resources.Localizer.GetString("property.VolumeMode.DeltaPercents"), com.TalnoNor.Trading.cash.VolumeMode.DeltaPercent));
-            list.Add(new com.TalnoNor.Trading.util.Utils.ComboItem(Resources.Localizer.GetString("property.VolumeMode.MaxTickVolume"), com.TalnoNor.Trading.cash.VolumeMode.MaxTickVolume));
-            list.Add(new com.TalnoNor.Trading.util.Utils.ComboItem(Resources.Localizer.GetString("property.VolumeMode.DeltaDivVolume"), com.TalnoNor.Trading.cash.VolumeMode.DeltaRatio));
-            list.Add(new com.TalnoNor.Trading.util.Utils.ComboItem(Resources.Localizer.GetString("property.VolumeMode.Trades"), com.TalnoNor.Trading.cash.VolumeMode.Trades));
+            list.Add(new com.TalnoNor.Trading.util.Utils.ComboItem(Charting.Localization2.Translate("property.VolumeMode.ClusterVolume"), com.TalnoNor.Trading.cash.VolumeMode.TotalVolume));
+            list.Add(new com.TalnoNor.Trading.util.Utils.ComboItem(Charting.Localization2.Translate("property.VolumeMode.BuyVolume"), com.TalnoNor.Trading.cash.VolumeMode.BuyVolume));
+            list.Add(new com.TalnoNor.Trading.util.Utils.ComboItem(Charting.Localization2.Translate("property.VolumeMode.SellVolume"), com.TalnoNor.Trading.cash.VolumeMode.SellVolume));
+            list.Add(new com.TalnoNor.Trading.util.Utils.ComboItem(Charting.Localization2.Translate("property.VolumeMode.Delta"), com.TalnoNor.Trading.cash.VolumeMode.Delta));
+            list.Add(new com.TalnoNor.Trading.util.Utils.ComboItem(Charting.Localization2.Translate("property.VolumeMode.VolumePercents"), com.TalnoNor.Trading.cash.VolumeMode.LevelVolumePercent));
+            list.Add(new com.TalnoNor.Trading.util.Utils.ComboItem(Charting.Localization2.Translate("property.VolumeMode.DeltaPercents"), com.TalnoNor.Trading.cash.VolumeMode.DeltaPercent));
+            list.Add(new com.TalnoNor.Trading.util.Utils.ComboItem(Charting.Localization2.Translate("property.VolumeMode.MaxTickVolume"), com.TalnoNor.Trading.cash.VolumeMode.MaxTickVolume));
+            list.Add(new com.TalnoNor.Trading.util.Utils.ComboItem(Charting.Localization2.Translate("property.VolumeMode.DeltaDivVolume"), com.TalnoNor.Trading.cash.VolumeMode.DeltaRatio));
+            list.Add(new com.TalnoNor.Trading.util.Utils.ComboItem(Charting.Localization2.Translate("property.VolumeMode.Trades"), com.TalnoNor.Trading.cash.VolumeMode.Trades));
             pairFirstModeCombo.Items.AddRange(list);
             pairSecondModeCombo.Items.AddRange(list);
-            list.Add(new com.TalnoNor.Trading.util.Utils.ComboItem(Resources.Localizer.GetString("property.VolumeMode.CustomPair"), com.TalnoNor.Trading.cash.VolumeMode.CustomPair));
-            list.Add(new com.TalnoNor.Trading.util.Utils.ComboItem(Resources.Localizer.GetString("property.VolumeMode.VolumeImbalance"), com.TalnoNor.Trading.cash.VolumeMode.VolumeImbalance));
+            list.Add(new com.TalnoNor.Trading.util.Utils.ComboItem(Charting.Localization2.Translate("property.VolumeMode.CustomPair"), com.TalnoNor.Trading.cash.VolumeMode.CustomPair));
+            list.Add(new com.TalnoNor.Trading.util.Utils.ComboItem(Charting.Localization2.Translate("property.VolumeMode.VolumeImbalance"), com.TalnoNor.Trading.cash.VolumeMode.VolumeImbalance));
             volumeModeCombo.Items.AddRange(list);
         }
 
@@ -172,7 +172,7 @@ namespace Screens
             {
                 return;
             }
-            OffsetMode.SeriesCacheEntry seriesCache = Core2.AppContext.AppSession().AccountData.DCache.GetSeriesCache(instrument);
+            OffsetMode.SeriesCacheEntry seriesCache = Core2.AppContext.AppSession().AccountData.DCache.GetSeriesEntry(instrument);
             if (seriesCache == null)
             {
                 return;
@@ -201,7 +201,7 @@ namespace Screens
             {
                 list.Add(new com.TalnoNor.Trading.util.Utils.BoolValue(item.Key, true, item.Value, null));
             }
-            clusterGroupsList.CheckItems = list;
+            clusterGroupsList.Values = list;
             clusterGroupsList.RefreshList();
         }
 
@@ -259,22 +259,22 @@ namespace Screens
         public void SetMultiInstrumentMode(bool IsMultiInstrumentSelected)
         {
             isMultiInstrumentSelected = IsMultiInstrumentSelected;
-            renkoStyleCombo.Items.Clear();
+            renko_style.Items.Clear();
             foreach (com.TalnoNor.Trading.cash.RenkoStyle value in Enum.GetValues(typeof(com.TalnoNor.Trading.cash.RenkoStyle)))
             {
                 com.TalnoNor.Trading.util.Utils.ComboItem item = new com.TalnoNor.Trading.util.Utils.ComboItem("", value);
-                renkoStyleCombo.Items.Add(item);
+                renko_style.Items.Add(item);
             }
-            renkoStyleCombo.SelectedIndex = 0;
+            renko_style.SelectedIndex = 0;
             // Runs after the items exist, because the ComboItems are created with empty text.
             LocalizeRenkoStyleItems();
             RebuildTimeFrameItems();
-            aggregationTypeCombo.SelectedIndex = 0;
+            chartTypeCombo.SelectedIndex = 0;
         }
 
         private void RebuildTimeFrameItems()
         {
-            aggregationTypeCombo.Items.Clear();
+            chartTypeCombo.Items.Clear();
             // Tick and price-range aggregations need data capability 0 together with tick history;
             // Lite builds stop after time and tick.
             bool flag = Core2.AppContext.AppSession().AccountData.DCache.GetCapabilities().Supports(0) && com.TalnoNor.Trading.util.Utils.IsTickHistoryEnabled();
@@ -299,17 +299,17 @@ namespace Screens
             AddTimeFrameItem("pnf");
             AddTimeFrameItem("lineBreak");
             // Cluster and market profile also need the account function and a single instrument.
-            if (Core2.AppContext.AppSession().AccountData.HasFunction("FUNCTION_CHART_CLUSTER") && !isMultiInstrumentSelected)
+            if (Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_CHART_CLUSTER") && !isMultiInstrumentSelected)
             {
                 AddTimeFrameItem("cluster");
             }
-            if (Core2.AppContext.AppSession().AccountData.HasFunction("FUNCTION_CHART_MARKET_PROFILE") && !isMultiInstrumentSelected)
+            if (Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_CHART_MARKET_PROFILE") && !isMultiInstrumentSelected)
             {
                 AddTimeFrameItem("marketProfile");
             }
             AddTimeFrameItem("HeikenAshi");
             bool flag2 = Core2.AppContext.AppSession().AccountData.DCache.GetCapabilities().Supports(0);
-            int[] array = Core2.AppContext.AppSession().AccountData.DCache.GetDataKinds(0);
+            int[] array = Core2.AppContext.AppSession().AccountData.DCache.GetHistoryPeriods(0);
             // VolumeRange needs capability 0, data kind 4 among the kinds for 0, and a single
             // instrument; an empty kinds array excludes it.
             bool flag3 = array.Length != 0 && array.Contains(4);
@@ -343,11 +343,11 @@ namespace Screens
             }
             if (tFInfo.GetKind() == Parties.SeriesKind.Cluster)
             {
-                return Core2.AppContext.AppSession().AccountData.HasFunction("FUNCTION_CHART_CLUSTER") && !isMultiInstrumentSelected;
+                return Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_CHART_CLUSTER") && !isMultiInstrumentSelected;
             }
             if (tFInfo.GetKind() == Parties.SeriesKind.MarketProfile)
             {
-                return Core2.AppContext.AppSession().AccountData.HasFunction("FUNCTION_CHART_MARKET_PROFILE") && !isMultiInstrumentSelected;
+                return Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_CHART_MARKET_PROFILE") && !isMultiInstrumentSelected;
             }
             bool flag = Core2.AppContext.AppSession().AccountData.DCache.GetCapabilities().Supports(0);
             // Period values 0 and 2011 depend only on capability 0 outside Lite builds.
@@ -357,7 +357,7 @@ namespace Screens
             }
             if (tFInfo.GetDataType() == com.TalnoNor.Trading.cash.ChartDataType.VolumeRange)
             {
-                int[] array = Core2.AppContext.AppSession().AccountData.DCache.GetDataKinds(0);
+                int[] array = Core2.AppContext.AppSession().AccountData.DCache.GetHistoryPeriods(0);
                 bool flag2 = array.Length != 0 && array.Contains(4);
                 return flag && flag2 && !isMultiInstrumentSelected;
             }
@@ -382,26 +382,26 @@ namespace Screens
             renkoSecondCheckBox.Visible = !flag;
             int num = 5;
             int num2 = 1;
-            renkoPeriodLabel.Location = new System.Drawing.Point(7, num + 5);
+            r_lbl1.Location = new System.Drawing.Point(7, num + 5);
             renkoPeriodCombo.Location = new System.Drawing.Point(132, num2 + 5);
             num += 29;
             num2 += 30;
-            renkoCountLabel.Location = new System.Drawing.Point(7, num + 5);
+            r_lbl2.Location = new System.Drawing.Point(7, num + 5);
             renkoCountInput.Location = new System.Drawing.Point(132, num2 + 5);
             num += 29;
             num2 += 30;
-            renkoBrickSizeLabel.Location = new System.Drawing.Point(7, num + 5);
+            r_lbl3.Location = new System.Drawing.Point(7, num + 5);
             renkoBrickSizeInput.Location = new System.Drawing.Point(132, num2 + 5);
             num += 29;
             num2 += 30;
             renkoStyleLabel.Location = new System.Drawing.Point(7, num + 5);
-            renkoStyleCombo.Location = new System.Drawing.Point(132, num2 + 5);
+            renko_style.Location = new System.Drawing.Point(132, num2 + 5);
             // The two advanced styles add two input rows (extension, inversion); with those styles the checkboxes move
             // down two rows.
             bool flag2 = true;
-            if (renkoStyleCombo.SelectedItem != null)
+            if (renko_style.SelectedItem != null)
             {
-                com.TalnoNor.Trading.cash.RenkoStyle renkoStyle = (com.TalnoNor.Trading.cash.RenkoStyle)((com.TalnoNor.Trading.util.Utils.ComboItem)renkoStyleCombo.SelectedItem).value;
+                com.TalnoNor.Trading.cash.RenkoStyle renkoStyle = (com.TalnoNor.Trading.cash.RenkoStyle)((com.TalnoNor.Trading.util.Utils.ComboItem)renko_style.SelectedItem).value;
                 if (renkoStyle == com.TalnoNor.Trading.cash.RenkoStyle.AdvancedClassic || renkoStyle == com.TalnoNor.Trading.cash.RenkoStyle.AdvancedHighLow)
                 {
                     flag2 = false;
@@ -411,12 +411,12 @@ namespace Screens
             {
                 num += 29;
                 num2 += 30;
-                renkoFirstLabel.Location = new System.Drawing.Point(7, num + 5);
-                renkoFirstInput.Location = new System.Drawing.Point(132, num2 + 5);
+                r_lbl6.Location = new System.Drawing.Point(7, num + 5);
+                renko_noChangesColor.Location = new System.Drawing.Point(132, num2 + 5);
                 num += 29;
                 num2 += 30;
-                renkoSecondLabel.Location = new System.Drawing.Point(7, num + 5);
-                renkoSecondInput.Location = new System.Drawing.Point(132, num2 + 5);
+                r_lbl5.Location = new System.Drawing.Point(7, num + 5);
+                renko_downColor.Location = new System.Drawing.Point(132, num2 + 5);
             }
             num += 26;
             num2 += 26;
@@ -429,7 +429,7 @@ namespace Screens
             }
             num += 21;
             num2 += 21;
-            renkoThirdCheckBox.Location = new System.Drawing.Point(7, num + 5);
+            renkoNew_showOnly50Percent.Location = new System.Drawing.Point(7, num + 5);
             // Height is refitted only when the renko panel is showing, so a hidden panel never
             // changes the reported height.
             if (renkoPanel.Visible)
@@ -444,9 +444,9 @@ namespace Screens
             {
                 // Returns an empty string when nothing is selected; no panel is keyed by "", so
                 // every panel stays hidden.
-                if (aggregationTypeCombo != null && aggregationTypeCombo.SelectedItem != null && aggregationTypeCombo.SelectedItem is com.TalnoNor.Trading.util.Utils.ComboItem)
+                if (chartTypeCombo != null && chartTypeCombo.SelectedItem != null && chartTypeCombo.SelectedItem is com.TalnoNor.Trading.util.Utils.ComboItem)
                 {
-                    return ((com.TalnoNor.Trading.util.Utils.ComboItem)aggregationTypeCombo.SelectedItem).value.ToString();
+                    return ((com.TalnoNor.Trading.util.Utils.ComboItem)chartTypeCombo.SelectedItem).value.ToString();
                 }
                 return string.Empty;
             }
@@ -462,9 +462,9 @@ namespace Screens
             bool flag2 = pairFirstModeLabel.Visible = pairSecondModeLabel.Visible = (com.TalnoNor.Trading.cash.VolumeMode)comboItem.value == com.TalnoNor.Trading.cash.VolumeMode.CustomPair;
             advancedComboBox2.Visible = flag2;
             advancedComboBox.Visible = flag2;
-            NumericInput numericInput = imbalanceRatioInput;
-            NumericInput numericInput2 = imbalanceVolumeInput;
-            flag2 = imbalanceRatioLabel.Visible = imbalanceVolumeLabel.Visible = (com.TalnoNor.Trading.cash.VolumeMode)comboItem.value == com.TalnoNor.Trading.cash.VolumeMode.VolumeImbalance;
+            NumericInput numericInput = sat_rangeValue;
+            NumericInput numericInput2 = sat_percentValue;
+            flag2 = imbalanceRatioLabel.Visible = chkMinDifferenceLbl.Visible = (com.TalnoNor.Trading.cash.VolumeMode)comboItem.value == com.TalnoNor.Trading.cash.VolumeMode.VolumeImbalance;
             numericInput2.Visible = flag2;
             numericInput.Visible = flag2;
             LayoutVolumeSetting((com.TalnoNor.Trading.cash.VolumeMode)comboItem.value);
@@ -493,25 +493,25 @@ namespace Screens
             // Both branches give 1, so the renko count default is always 1.
             renkoCountInput.Value = ((!flag) ? 1 : 1);
             renkoBrickSizeInput.Value = 10m;
-            Bindings2.ComboBoxHelper.SetSelectedValue(renkoStyleCombo, com.TalnoNor.Trading.cash.RenkoStyle.Classic);
-            renkoSecondInput.Value = 50m;
-            renkoFirstInput.Value = 50m;
+            Bindings2.ComboBoxHelper.SetSelectedValue(renko_style, com.TalnoNor.Trading.cash.RenkoStyle.Classic);
+            renko_downColor.Value = 50m;
+            renko_noChangesColor.Value = 50m;
             renkoFirstCheckBox.Checked = false;
             renkoSecondCheckBox.Checked = true;
-            renkoThirdCheckBox.Checked = false;
+            renkoNew_showOnly50Percent.Checked = false;
             kagiPeriodCombo.SelectedIndex = ((!flag) ? 2 : 0);
-            kagiCountInput.Value = 1m;
-            kagiReversalInput.Value = 10m;
+            k_cb_tlt.Value = 1m;
+            k_cb_Reversal.Value = 10m;
             pnfPeriodCombo.SelectedIndex = ((!flag) ? 2 : 0);
             pnfCountInput.Value = 1m;
             pnfReversalInput.Value = 3m;
             pnfBoxSizeInput.Value = 5m;
             // The point-and-figure style combo holds PNFStyle items but is given a RenkoStyle
             // value, so the match relies on how SetSelectedValue compares them.
-            Bindings2.ComboBoxHelper.SetSelectedValue(pnfStyleCombo, com.TalnoNor.Trading.cash.RenkoStyle.Classic);
+            Bindings2.ComboBoxHelper.SetSelectedValue(pnf_cb_style, com.TalnoNor.Trading.cash.RenkoStyle.Classic);
             lineBreakPeriodCombo.SelectedIndex = 2;
-            lineBreakCountInput.Value = 1m;
-            lineBreakLinesInput.Value = 3m;
+            lb_cb_tlt.Value = 1m;
+            lb_cb_LineBreaks.Value = 3m;
             clusterPeriodCombo.SelectedIndex = 2;
             clusterCountInput.Value = 15m;
             marketProfilePeriodCombo.SelectedIndex = 3;

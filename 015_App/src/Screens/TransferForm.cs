@@ -129,8 +129,8 @@ namespace Screens
                                                                                       = Core2.AppContext2.Current2().ThemeColors.Colors.ContentColor;
 
             this.ButtonPanel.BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.Window_ConfirmAreaBackgroundColor;
-            this.ButtonPanel.Separator.SetTopColor(Core2.AppContext2.Current2().ThemeColors.Colors.Window_SeparatorConfirmTopColor);
-            this.ButtonPanel.Separator.BottomColor = Core2.AppContext2.Current2().ThemeColors.Colors.Window_SeparatorConfirmBottomColor;
+            this.ButtonPanel.Borders.SetTopColor(Core2.AppContext2.Current2().ThemeColors.Colors.Window_SeparatorConfirmTopColor);
+            this.ButtonPanel.Borders.BottomColor = Core2.AppContext2.Current2().ThemeColors.Colors.Window_SeparatorConfirmBottomColor;
 
             this.amountNumeric.ThemeChanged();
             this.fromAccountBox?.ThemeChanged();
@@ -139,29 +139,29 @@ namespace Screens
 
         public void Localize()
         {
-            this.CancelButton2.Text = Localizer.GetString("screen.transfer.cancel");
-            this.Text = Localizer.GetString("screen.transfer.title");
+            this.CancelButton2.Text = Charting.Localization2.Translate("screen.transfer.cancel");
+            this.Text = Charting.Localization2.Translate("screen.transfer.title");
 
-            this.ExecuteButton.Text = Localizer.GetString("screen.transfer.exchange");
+            this.ExecuteButton.Text = Charting.Localization2.Translate("screen.transfer.exchange");
             TooltipManager.Current2().ShowTooltipWhenOverflow(this.fromAccountBox,
-                                                                 Localizer.GetString("screen.transfer.usersLookup.ToolTip"), false, false);
+                                                                 Charting.Localization2.Translate("screen.transfer.usersLookup.ToolTip"), false, false);
             TooltipManager.Current2().ShowTooltipWhenOverflow(this.toAccountBox,
-                                                                 Localizer.GetString("screen.transfer.usersLookup2.ToolTip"), false, false);
+                                                                 Charting.Localization2.Translate("screen.transfer.usersLookup2.ToolTip"), false, false);
             TooltipManager.Current2().ShowTooltipWhenOverflow(this.toAccountBox,
-                                                                 Localizer.GetString("screen.transfer.usersLookup2.ToolTip"), false, false);
+                                                                 Charting.Localization2.Translate("screen.transfer.usersLookup2.ToolTip"), false, false);
 
             TooltipManager.Current2().ShowTooltipWhenOverflow(this.amountNumeric,
-                                                                 Localizer.GetString("screen.transfer.withdrawalNumeric.ToolTip"), false, false);
+                                                                 Charting.Localization2.Translate("screen.transfer.withdrawalNumeric.ToolTip"), false, false);
 
-            this.FromAccountLabel.Text = Localizer.GetString("screen.transfer.From account");
-            this.ToAccountLabel.Text = Localizer.GetString("screen.transfer.To account");
-            this.AvailableLabel.Text = Localizer.GetString("screen.transfer.Available");
-            this.AmountLabel.Text = Localizer.GetString("screen.transfer.Amount");
-            this.TransferFeeLabel.Text = Localizer.GetString("screen.transfer.Transfer fee");
-            this.RequiredAmountLabel.Text = Localizer.GetString("screen.transfer.Required amount");
-            this.TransferRateLabel.Text = Localizer.GetString("screen.transfer.Transfer rate");
-            this.ResultAmountLabel.Text = Localizer.GetString("screen.transfer.Result transfer");
-            this.toAssetLabel.Text = Localizer.GetString("screen.withdrawal.Asset");
+            this.FromAccountLabel.Text = Charting.Localization2.Translate("screen.transfer.From account");
+            this.ToAccountLabel.Text = Charting.Localization2.Translate("screen.transfer.To account");
+            this.AvailableLabel.Text = Charting.Localization2.Translate("screen.transfer.Available");
+            this.AmountLabel.Text = Charting.Localization2.Translate("screen.transfer.Amount");
+            this.TransferFeeLabel.Text = Charting.Localization2.Translate("screen.transfer.Transfer fee");
+            this.RequiredAmountLabel.Text = Charting.Localization2.Translate("screen.transfer.Required amount");
+            this.TransferRateLabel.Text = Charting.Localization2.Translate("screen.transfer.Transfer rate");
+            this.ResultAmountLabel.Text = Charting.Localization2.Translate("screen.transfer.Result transfer");
+            this.toAssetLabel.Text = Charting.Localization2.Translate("screen.withdrawal.Asset");
 
             this.fromAccountBox?.Localize();
             this.toAccountBox?.Localize();
@@ -303,10 +303,10 @@ namespace Screens
                 try
                 {
                     DataCache DCache = Core2.AppContext.AppSession().AccountData.DCache;
-                    User user = DCache.GetActiveUser().AsUser();
+                    User user = DCache.GetCurrentUser().AsUser();
                     // Users with the admin function see all available accounts. Other users see
                     // only their own accounts, sorted by ID.
-                    if (Core2.AppContext.AppSession().AccountData.HasUserGrant("FUNCTION_USERSADMIN", user))
+                    if (Core2.AppContext.AppSession().AccountData.IsAllowedForUser("FUNCTION_USERSADMIN", user))
                     {
                         if (DCache != null)
                         {
@@ -355,17 +355,17 @@ namespace Screens
             // The unknown-account message only shows when exactly one is null.
             if (this.fromAccount == this.toAccount)
             {
-                this.OperationTextLabel.Text = Localizer.GetString("screen.transfer.selectDifAccount");
+                this.OperationTextLabel.Text = Charting.Localization2.Translate("screen.transfer.selectDifAccount");
                 this.operationAllowed = false;
             }
             else if (this.fromAccount == null || this.toAccount == null)
             {
-                this.OperationTextLabel.Text = Localizer.GetString("screen.transfer.unavailableUnknownAccount");
+                this.OperationTextLabel.Text = Charting.Localization2.Translate("screen.transfer.unavailableUnknownAccount");
                 this.operationAllowed = false;
             }
             else if (!Core2.AppContext.AppSession().AccountData.IsConnected /* the session's cache is not logged in */)
             {
-                this.OperationTextLabel.Text = Localizer.GetString("screen.transfer.disconnected");
+                this.OperationTextLabel.Text = Charting.Localization2.Translate("screen.transfer.disconnected");
                 this.operationAllowed = false;
             }
             else
@@ -390,7 +390,7 @@ namespace Screens
                     fee = this.CalculateTransferFee();
                 }
 
-                double rate = Core2.AppContext.AppSession().AccountData.DCache.CrossPriceHandler.GetCrossPrice(this.fromBalance.Asset.Name, this.toBalance.Asset.Name, PriceSource2.Middle, RateMode.Default, null, null);
+                double rate = Core2.AppContext.AppSession().AccountData.DCache.CrossRates.GetCrossPrice(this.fromBalance.Asset.Name, this.toBalance.Asset.Name, PriceSource2.Middle, RateMode.Default, null, null);
 
                 // The plan's markup is subtracted from the mid cross price, so the displayed rate
                 // and result already include it.
@@ -411,7 +411,7 @@ namespace Screens
                 {
                     // The rate is rounded to 5 places for display only. The result amount below
                     // uses the unrounded rate.
-                    this.TransferRateValueLabel.Text = Math.Round(rate, 5).ToString() + " " + toAssetName + " " + Localizer.GetString("screen.transfer.per") + " " + fromAssetName;
+                    this.TransferRateValueLabel.Text = Math.Round(rate, 5).ToString() + " " + toAssetName + " " + Charting.Localization2.Translate("screen.transfer.per") + " " + fromAssetName;
                 }
                 else
                 {
@@ -426,7 +426,7 @@ namespace Screens
                 // operation even when the accounts differ and the session is connected.
                 if ((decimal)requiredAmount > this.amountNumeric.GetAvailableBalance())
                 {
-                    this.OperationTextLabel.Text = Localizer.GetString("screen.transfer.not enought for money");
+                    this.OperationTextLabel.Text = Charting.Localization2.Translate("screen.transfer.not enought for money");
                     this.OperationTextLabel.Visible = true;
                     operationAllowed = false;
                 }
@@ -548,14 +548,14 @@ namespace Screens
                     if (this.fromAccount.AccountType == AccountType.MultiAsset && this.toAccount.AccountType == AccountType.SingleCCY)
                     {
                         this.fromAssetBox.Enabled = false;
-                        ComboBoxHelper.SelectItemByValue(this.fromAssetBox, this.toAccount.assetBalanceDefault.Asset);
-                        ComboBoxHelper.SelectItemByValue(this.toAssetBox, this.toAccount.assetBalanceDefault.Asset);
+                        ComboBoxHelper.SelectValue(this.fromAssetBox, this.toAccount.assetBalanceDefault.Asset);
+                        ComboBoxHelper.SelectValue(this.toAssetBox, this.toAccount.assetBalanceDefault.Asset);
                     }
                     else if (this.fromAccount.AccountType == AccountType.SingleCCY && this.toAccount.AccountType == AccountType.MultiAsset)
                     {
                         this.toAssetBox.Enabled = false;
-                        ComboBoxHelper.SelectItemByValue(this.toAssetBox, this.fromAccount.assetBalanceDefault.Asset);
-                        ComboBoxHelper.SelectItemByValue(this.fromAssetBox, this.fromAccount.assetBalanceDefault.Asset);
+                        ComboBoxHelper.SelectValue(this.toAssetBox, this.fromAccount.assetBalanceDefault.Asset);
+                        ComboBoxHelper.SelectValue(this.fromAssetBox, this.fromAccount.assetBalanceDefault.Asset);
                     }
                     else if (this.fromAccount.AccountType == AccountType.MultiAsset && this.toAccount.AccountType == AccountType.MultiAsset)
                     {
@@ -660,12 +660,12 @@ namespace Screens
         /// </summary>
         private double CalculateTransferFee()
         {
-            com.TalnoNor.Trading.cache.Asset asset = this.fromAccount.DataCache?.GetAsset(this.fromAccount.CommissionPlan.TransferCurrencyId);
+            com.TalnoNor.Trading.cache.Asset asset = this.fromAccount.DataCache?.FindAsset(this.fromAccount.CommissionPlan.TransferCurrencyId);
 
             // The conversion rate falls back to 1.0 when the commission currency asset is unknown
             // or the account has no DataCache. The plan values are then used unconverted.
             double rate = asset != null
-                            ? this.fromAccount.DataCache?.CrossPriceHandler.GetCrossPrice(asset.Name, this.fromAccount.BaseCurrency, PriceSource2.Middle, RateMode.Default, null, null) ?? 1.0
+                            ? this.fromAccount.DataCache?.CrossRates.GetCrossPrice(asset.Name, this.fromAccount.Currency, PriceSource2.Middle, RateMode.Default, null, null) ?? 1.0
                             : 1.0;
 
             double fee = 0;
@@ -705,7 +705,7 @@ namespace Screens
             // still refreshed and activated while disconnected.
             if (!Core2.AppContext.AppSession().AccountData.IsConnected /* the session's cache is not logged in */ && activeInstance == null)
             {
-                AdvancedMessageBox.ShowErrorDialog(Localizer.GetString("screen.transfer.disconnected"), null);
+                AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("screen.transfer.disconnected"), null);
                 return;
             }
 
@@ -769,7 +769,7 @@ namespace Screens
             // The entered value is clamped into [minimum, maximum]. Writing the clamped value
             // raises this handler again, and only that second pass, with an in-range value, stores
             // transferAmount.
-            decimal amount = Utils.DMin(this.amountNumeric.GetValue(), this.amountNumeric.GetMaximum());
+            decimal amount = Math.Min(this.amountNumeric.GetValue(), this.amountNumeric.GetMaximum());
 
             if (amount < this.amountNumeric.GetMinimum())
             {
@@ -809,7 +809,7 @@ namespace Screens
             // The amount is negated before it is handed to the worker thread, so ExecuteTransfer
             // and PerformTransfer receive a negative value. A zero amount makes ExecuteTransfer
             // return without calling the transfer manager.
-            transferThread = ThreadPool2.CallMethodInBackground(new WaitCallback(ExecuteTransfer), -(double)this.amountNumeric.GetValue());
+            transferThread = ThreadPool2.StartThread(new WaitCallback(ExecuteTransfer), -(double)this.amountNumeric.GetValue());
         }
 
         public void ExecuteTransfer(object b)

@@ -107,9 +107,9 @@ namespace Screens {
             this.tableDefaultLots.ShowContextMenu = false;
             this.tableDefaultLots.AllowColumnResize = false;
             this.tableDefaultLots.AllowColumnReorder = false;
-            this.tableDefaultLots.ShowFilter = false;
+            this.tableDefaultLots.ShowFilterRow = false;
             this.tableDefaultLots.AfterEditItem += this.OnAfterEditItem;
-            this.tableDefaultLots.AutoFitColumns = true;
+            this.tableDefaultLots.AutoSizeColumns = true;
             this.tableDefaultLots.tableColumns[1].CellAlignment = DataGridViewContentAlignment.MiddleCenter;
 
             // Runs before SelectionChanged is subscribed, so filling the lookup does not reach
@@ -264,7 +264,7 @@ namespace Screens {
             @params[1] = action;
 
             if (item.Instrument != null) {
-                var instrument = Core2.AppContext.AppSession().AccountData.GetInstrumentsCache().GetInstrumentByTradableIdRouteId(item.Instrument.TradableId, item.Instrument.RouteId);
+                var instrument = Core2.AppContext.AppSession().AccountData.GetInstrumentCache().GetInstrumentByTradableIdRouteId(item.Instrument.TradableId, item.Instrument.RouteId);
 
                 if (instrument != null) {
                     @params[0] = instrument.DisplayName;
@@ -280,11 +280,11 @@ namespace Screens {
             }
 
             if (propertyType.HasFlag(SettingChangeFlags.SLPercent)) {
-                listeners.Add(new PropertyItem("TypesManagerScreen.NumericLabel.SL default offset, %", (double)item.GetSLPercent(), 1, "Types manager") { Minimum = 0.01, Increment = 0.01, FormatArgs = @params, IsTracked = true });
+                listeners.Add(new PropertyItem("TypesManagerScreen.NumericLabel.SL default offset, %", (double)item.GetSLPercent(), 1, "Types manager") { MinValue = 0.01, Increment = 0.01, FormatArgs = @params, IsTracked = true });
             }
 
             if (propertyType.HasFlag(SettingChangeFlags.TPPercent)) {
-                listeners.Add(new PropertyItem("TypesManagerScreen.NumericLabel.TP default offset, %", (double)item.GetTPPercent(), 1, "Types manager") { Minimum = 0.01, Increment = 0.01, FormatArgs = @params, IsTracked = true });
+                listeners.Add(new PropertyItem("TypesManagerScreen.NumericLabel.TP default offset, %", (double)item.GetTPPercent(), 1, "Types manager") { MinValue = 0.01, Increment = 0.01, FormatArgs = @params, IsTracked = true });
             }
 
             if (propertyType.HasFlag(SettingChangeFlags.QuantityCoefficient)) {
@@ -584,14 +584,14 @@ namespace Screens {
             var defLot = (row.SourceItem as QuickTableRow).Item;
 
             var checkWidget = new CellStyle();
-            checkWidget.EditorType = 4;
+            checkWidget.Kind = 4;
             row.Cells[0, true].Style = checkWidget;
 
             // (The cell's ReadOnly: cleared after its editor is set, so the table edits it.)
             row.Cells[0, true].ReadOnly = false;
 
             var decWidget = new CellStyle();
-            decWidget.EditorType = 1;
+            decWidget.Kind = 1;
             // Column 0 is the enable checkbox and column 1 the lot value, whose step is the lot's
             // minimum lot size.
             decWidget.OriginalValue = decWidget.Value = Convert.ToDecimal((row.SourceItem as QuickTableRow).Item.GetLot());
@@ -608,12 +608,12 @@ namespace Screens {
         /// </summary>
         private object[] GetTriggerItems() => new object[]
             {
-                new Utils.ComboItem(Localizer.GetString("property.Bid"), 2),
-                new Utils.ComboItem(Localizer.GetString("property.Ask"), 1)
+                new Utils.ComboItem(Charting.Localization2.Translate("property.Bid"), 2),
+                new Utils.ComboItem(Charting.Localization2.Translate("property.Ask"), 1)
             };
 
         private void UpdateOkButton() {
-            var accessResult = ValidationResult.Success();
+            var accessResult = ValidationResult.CreateAllowed();
 
             if (!SettingsAudit.CanEditTypesSettings()) {
                 accessResult = ValidationResult.Denied(IsAllowedResponceReason.NoPermission);
@@ -775,24 +775,24 @@ namespace Screens {
 
         public void Localize() {
             // Form
-            this.Text = Localizer.GetString("TypesManagerScreen.Types Manager");
+            this.Text = Charting.Localization2.Translate("TypesManagerScreen.Types Manager");
 
             // Labels
-            this.labDefLots.Text = Localizer.GetString("TypesManagerScreen.DefaultLotsSetup");
-            this.labSLDefOffset.Text = Localizer.GetString("TypesManagerScreen.NumericLabel.SL default offset, ticks");
-            this.labTPDefOffset.Text = Localizer.GetString("TypesManagerScreen.NumericLabel.TP default offset, ticks");
-            this.labSLDefPercent.Text = Localizer.GetString("TypesManagerScreen.NumericLabel.SL default offset, %");
-            this.labTPDefPercent.Text = Localizer.GetString("TypesManagerScreen.NumericLabel.TP default offset, %");
-            this.labUsrQuantityCoef.Text = Localizer.GetString("TypesManagerScreen.NumericLabel.User quantity coefficient");
-            this.labPriceIncr.Text = Localizer.GetString("TypesManagerScreen.NumericLabel.Price increment (arrow), ticks");
+            this.labDefLots.Text = Charting.Localization2.Translate("TypesManagerScreen.DefaultLotsSetup");
+            this.labSLDefOffset.Text = Charting.Localization2.Translate("TypesManagerScreen.NumericLabel.SL default offset, ticks");
+            this.labTPDefOffset.Text = Charting.Localization2.Translate("TypesManagerScreen.NumericLabel.TP default offset, ticks");
+            this.labSLDefPercent.Text = Charting.Localization2.Translate("TypesManagerScreen.NumericLabel.SL default offset, %");
+            this.labTPDefPercent.Text = Charting.Localization2.Translate("TypesManagerScreen.NumericLabel.TP default offset, %");
+            this.labUsrQuantityCoef.Text = Charting.Localization2.Translate("TypesManagerScreen.NumericLabel.User quantity coefficient");
+            this.labPriceIncr.Text = Charting.Localization2.Translate("TypesManagerScreen.NumericLabel.Price increment (arrow), ticks");
 
             // Buttons
-            this.btnOk.Text = Localizer.GetString("general.messageBox.ok");
-            this.btnCancel.Text = Localizer.GetString("general.messageBox.cancel");
-            this.labelSellTPTriggerPrice.Text = Localizer.GetString("property.sltpTriggerNew.SellTP");
-            this.labelBuyPTriggerPrice.Text = Localizer.GetString("property.sltpTriggerNew.BuyTP");
-            this.labelSellSLTriggerPrice.Text = Localizer.GetString("property.sltpTriggerNew.SellSL");
-            this.labelBuySLTriggerPrice.Text = Localizer.GetString("property.sltpTriggerNew.BuySL");
+            this.btnOk.Text = Charting.Localization2.Translate("general.messageBox.ok");
+            this.btnCancel.Text = Charting.Localization2.Translate("general.messageBox.cancel");
+            this.labelSellTPTriggerPrice.Text = Charting.Localization2.Translate("property.sltpTriggerNew.SellTP");
+            this.labelBuyPTriggerPrice.Text = Charting.Localization2.Translate("property.sltpTriggerNew.BuyTP");
+            this.labelSellSLTriggerPrice.Text = Charting.Localization2.Translate("property.sltpTriggerNew.SellSL");
+            this.labelBuySLTriggerPrice.Text = Charting.Localization2.Translate("property.sltpTriggerNew.BuySL");
         }
 
         protected override void Dispose(bool disposing) {
@@ -886,9 +886,9 @@ namespace Screens {
             // 
             // numSLOffset
             // 
-            this.numSLOffset.DefaultIncrement = 1;
+            this.numSLOffset.Increment = 1;
             this.numSLOffset.IsPlusMinusIncrementEnabled = true;
-            this.numSLOffset.LargeIncrement = 1;
+            this.numSLOffset.CtrlIncrement = 1;
             this.numSLOffset.Location = new Point(238, 9);
             this.numSLOffset.Maximum = 100;
             this.numSLOffset.Minimum = 0;
@@ -899,9 +899,9 @@ namespace Screens {
             // 
             // numTPOffset
             // 
-            this.numTPOffset.DefaultIncrement = 1;
+            this.numTPOffset.Increment = 1;
             this.numTPOffset.IsPlusMinusIncrementEnabled = true;
-            this.numTPOffset.LargeIncrement = 1;
+            this.numTPOffset.CtrlIncrement = 1;
             this.numTPOffset.Location = new Point(238, 36);
             this.numTPOffset.Maximum = 100;
             this.numTPOffset.Minimum = 0;
@@ -912,9 +912,9 @@ namespace Screens {
             // 
             // numSLPercent
             // 
-            this.numSLPercent.DefaultIncrement = 1;
+            this.numSLPercent.Increment = 1;
             this.numSLPercent.IsPlusMinusIncrementEnabled = true;
-            this.numSLPercent.LargeIncrement = 1;
+            this.numSLPercent.CtrlIncrement = 1;
             this.numSLPercent.Location = new Point(238, 9);
             this.numSLPercent.Maximum = 100;
             this.numSLPercent.Minimum = 0;
@@ -925,9 +925,9 @@ namespace Screens {
             // 
             // numTPPercent
             // 
-            this.numTPPercent.DefaultIncrement = 1;
+            this.numTPPercent.Increment = 1;
             this.numTPPercent.IsPlusMinusIncrementEnabled = true;
-            this.numTPPercent.LargeIncrement = 1;
+            this.numTPPercent.CtrlIncrement = 1;
             this.numTPPercent.Location = new Point(238, 36);
             this.numTPPercent.Maximum = 100;
             this.numTPPercent.Minimum = 0;
@@ -938,9 +938,9 @@ namespace Screens {
             // 
             // numUsrQuantityCoef
             // 
-            this.numUsrQuantityCoef.DefaultIncrement = 1;
+            this.numUsrQuantityCoef.Increment = 1;
             this.numUsrQuantityCoef.IsPlusMinusIncrementEnabled = true;
-            this.numUsrQuantityCoef.LargeIncrement = 1;
+            this.numUsrQuantityCoef.CtrlIncrement = 1;
             this.numUsrQuantityCoef.Location = new Point(238, 63);
             this.numUsrQuantityCoef.Maximum = 100;
             this.numUsrQuantityCoef.Minimum = 0;
@@ -951,9 +951,9 @@ namespace Screens {
             // 
             // numPriceIncr
             // 
-            this.numPriceIncr.DefaultIncrement = 1;
+            this.numPriceIncr.Increment = 1;
             this.numPriceIncr.IsPlusMinusIncrementEnabled = true;
-            this.numPriceIncr.LargeIncrement = 1;
+            this.numPriceIncr.CtrlIncrement = 1;
             this.numPriceIncr.Location = new Point(238, 90);
             this.numPriceIncr.Maximum = 100;
             this.numPriceIncr.Minimum = 0;

@@ -14,9 +14,9 @@ namespace Screens
         private UnexpectedErrorScreen()
         {
             InitializeComponent();
-            messageLabel.Text = Resources.Localizer.GetString("screen.error.unexpectedError");
+            messageLabel.Text = Charting.Localization2.Translate("screen.error.unexpectedError");
             ResizeRedraw = true;
-            Text = Resources.Localizer.GetString("screen.error.title");
+            Text = Charting.Localization2.Translate("screen.error.title");
             // Applies theme colors and the warning icon once at construction; later theme switches
             // arrive through the IThemeable override.
             ThemeChanged();

@@ -69,8 +69,8 @@ namespace Screens
             titleLabel = new AdvancedLabel();
             progressTitleLabel = new AdvancedLabel();
             progressBar = new ThemedProgressBar();
-            titleLabel.Location = new Point(16, 20); titleLabel.Size = new Size(161, 21); titleLabel.Text = Localizer.GetString("screen.UpdaterScreenNew.Title");
-            progressTitleLabel.Location = new Point(16, 71); progressTitleLabel.Size = new Size(270, 18); progressTitleLabel.Text = Localizer.GetString("screen.UpdaterScreenNew.ProgressBarTitle");
+            titleLabel.Location = new Point(16, 20); titleLabel.Size = new Size(161, 21); titleLabel.Text = Charting.Localization2.Translate("screen.UpdaterScreenNew.Title");
+            progressTitleLabel.Location = new Point(16, 71); progressTitleLabel.Size = new Size(270, 18); progressTitleLabel.Text = Charting.Localization2.Translate("screen.UpdaterScreenNew.ProgressBarTitle");
             ((ProgressTracker)progressBar).SetMaximum(100);
             base.Controls.Add(titleLabel); base.Controls.Add(progressTitleLabel); base.Controls.Add(progressBar);
         }

@@ -174,8 +174,8 @@ namespace Screens
             marginLabel.CustomForeColor = AppContext2.Current2().ThemeColors.Colors.ContentColor;
             BackColor = AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
             buttonsPanel.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_ConfirmAreaBackgroundColor;
-            buttonsPanel.Border.TopColor = AppContext2.Current2().ThemeColors.Colors.Window_SeparatorConfirmTopColor;
-            buttonsPanel.Border.BottomColor = AppContext2.Current2().ThemeColors.Colors.Window_SeparatorConfirmBottomColor;
+            buttonsPanel.Borders.TopColor = AppContext2.Current2().ThemeColors.Colors.Window_SeparatorConfirmTopColor;
+            buttonsPanel.Borders.BottomColor = AppContext2.Current2().ThemeColors.Colors.Window_SeparatorConfirmBottomColor;
 
             errorTextLabel.CustomForeColor = AppContext2.Current2().ThemeColors.Colors.TableValueDownForeColor;
 
@@ -190,22 +190,22 @@ namespace Screens
         /// </summary>
         public void Localize()
         {
-            accountLabel.Text = Localizer.GetString("screen.withdrawal.account");
-            marginTitleLabel.Text = Localizer.GetString("screen.withdrawal.Availible funds:");
-            amountLabel.Text = Localizer.GetString("screen.withdrawal.Withdraws");
-            avaliableLabel.Text = Localizer.GetString("screen.withdrawal.Remains");
-            executeButton.Text = Localizer.GetString("screen.withdrawal.Withdraw");
-            cancelButton.Text = Localizer.GetString("screen.withdrawal.Cancel");
-            Text = Localizer.GetString("screen.withdrawal.ReservedWithdrawal");
-            asset1Label.Text = Localizer.GetString("screen.withdrawal.Asset");
-            feeTitleLabel.Text = Localizer.GetString("screen.withdrawal.Fee");
-            requiredAmountTitleLabel.Text = Localizer.GetString("screen.withdrawal.RequiredAmount");
+            accountLabel.Text = Charting.Localization2.Translate("screen.withdrawal.account");
+            marginTitleLabel.Text = Charting.Localization2.Translate("screen.withdrawal.Availible funds:");
+            amountLabel.Text = Charting.Localization2.Translate("screen.withdrawal.Withdraws");
+            avaliableLabel.Text = Charting.Localization2.Translate("screen.withdrawal.Remains");
+            executeButton.Text = Charting.Localization2.Translate("screen.withdrawal.Withdraw");
+            cancelButton.Text = Charting.Localization2.Translate("screen.withdrawal.Cancel");
+            Text = Charting.Localization2.Translate("screen.withdrawal.ReservedWithdrawal");
+            asset1Label.Text = Charting.Localization2.Translate("screen.withdrawal.Asset");
+            feeTitleLabel.Text = Charting.Localization2.Translate("screen.withdrawal.Fee");
+            requiredAmountTitleLabel.Text = Charting.Localization2.Translate("screen.withdrawal.RequiredAmount");
             
             usersLookup?.Localize();
 
-            AdvancedToolTip.Current2().SetToolTip(usersLookup, Localizer.GetString("screen.withdrawal.usersLookup.ToolTip"), false, false);
-            AdvancedToolTip.Current2().SetToolTip(avaliableNumeric, Localizer.GetString("screen.withdrawal.avaliableNumeric.ToolTip"), false, false);
-            AdvancedToolTip.Current2().SetToolTip(withdrawalNumeric, Localizer.GetString("screen.withdrawal.withdrawalNumeric.ToolTip"), false, false);
+            Forms2.ToolTipService.Instance().SetToolTip(usersLookup, Charting.Localization2.Translate("screen.withdrawal.usersLookup.ToolTip"), false, false);
+            Forms2.ToolTipService.Instance().SetToolTip(avaliableNumeric, Charting.Localization2.Translate("screen.withdrawal.avaliableNumeric.ToolTip"), false, false);
+            Forms2.ToolTipService.Instance().SetToolTip(withdrawalNumeric, Charting.Localization2.Translate("screen.withdrawal.withdrawalNumeric.ToolTip"), false, false);
 
 
         }
@@ -217,7 +217,7 @@ namespace Screens
             // reused even while disconnected.
             if (AppContext.AppSession().ClientInformation.IsClientInDisconnectedMode() && instance == null)
             {
-                AdvancedMessageBox.ShowErrorDialog(Localizer.GetString("screen.transfer.disconnected"), null);
+                AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("screen.transfer.disconnected"), null);
                 return;
             }
 
@@ -262,7 +262,7 @@ namespace Screens
             bool assetSectionVisible = account != null && account.AccountType == AccountType.MultiAsset;
             // If the "en" value of this key names a known asset, that asset is fixed and the asset
             // combo is hidden.
-            var assetStr = assetSectionVisible && Localizer.HasValue("screen.withdrawal.SelectedAsset") ? Localizer.GetString("screen.withdrawal.SelectedAsset", "en") : null;
+            var assetStr = assetSectionVisible && Localizer.IsHidden("screen.withdrawal.SelectedAsset") ? Charting.Localization2.TranslateIn("screen.withdrawal.SelectedAsset", "en") : null;
             Asset assetToWithdraw = null;
             if (!string.IsNullOrEmpty(assetStr))
             {
@@ -441,7 +441,7 @@ namespace Screens
             // The error text depends only on whether finalSum exceeds the available funds. Whether
             // the button is enabled is decided separately above.
             if (cachedAvailable < finalSum)
-                errorTextLabel.Text = Localizer.GetString("screen.withdrawal.errorLabel");
+                errorTextLabel.Text = Charting.Localization2.Translate("screen.withdrawal.errorLabel");
             else
                 errorTextLabel.Text = string.Empty;
         }
@@ -528,9 +528,9 @@ namespace Screens
             if (cachedCommission.WithdrawalCommisionType == WithdrawalCommisionType.None)
                 return 0;
 
-            Asset accountCommissionAsset = account.DataCache?.GetAssetById(cachedCommission.WithdrawalCurrencyId);
+            Asset accountCommissionAsset = account.DataCache?.FindAsset(cachedCommission.WithdrawalCurrencyId);
             //Cross-rate for commission
-            double currencyRate = accountCommissionAsset == null ? 1 : account.DataCache?.MathCalculator.GetCrossPrice(accountCommissionAsset.Name, account.BaseCurrency, PriceSource2.Bid, RateMode.Default, null, null) ?? 1;
+            double currencyRate = accountCommissionAsset == null ? 1 : account.DataCache?.CrossRates.GetCrossPrice(accountCommissionAsset.Name, account.Currency, PriceSource2.Bid, RateMode.Default, null, null) ?? 1;
             
             double result = 0;
             if (cachedCommission.WithdrawalCommisionType == WithdrawalCommisionType.Fix)
@@ -564,9 +564,9 @@ namespace Screens
         {
             if (cachedCommission.WithdrawalCommisionType == WithdrawalCommisionType.None)
                 return 0;
-            Asset accountCommissionAsset = account.DataCache?.GetAssetById(cachedCommission.WithdrawalCurrencyId);
+            Asset accountCommissionAsset = account.DataCache?.FindAsset(cachedCommission.WithdrawalCurrencyId);
             //Cross-rate for commission
-            double currencyRate = accountCommissionAsset == null ? 1 : account.DataCache?.MathCalculator.GetCrossPrice(accountCommissionAsset.Name, account.BaseCurrency, PriceSource2.Bid, RateMode.Default, null, null) ?? 1;
+            double currencyRate = accountCommissionAsset == null ? 1 : account.DataCache?.CrossRates.GetCrossPrice(accountCommissionAsset.Name, account.Currency, PriceSource2.Bid, RateMode.Default, null, null) ?? 1;
             
             double result = 0;
             if (cachedCommission.WithdrawalCommisionType == WithdrawalCommisionType.Fix)
@@ -699,8 +699,8 @@ namespace Screens
                     withdroperation.TransferAmount = decimal.Zero - _sum;
                     // The note is always built from the "en" strings, whatever the UI language, so
                     // its text does not depend on the user's locale.
-                    withdroperation.Notes = Localizer.GetString("screen.withdrawal.Withdrawal", "en") + " " + (selectedAsset != null ? selectedAsset.formatTruncatePrice((double)_sum) : account.formatTruncatePrice((double)_sum))
-                      + " " + Localizer.GetString("screen.withdrawal.from", "en") + " " + account;
+                    withdroperation.Notes = Charting.Localization2.TranslateIn("screen.withdrawal.Withdrawal", "en") + " " + (selectedAsset != null ? selectedAsset.formatTruncatePrice((double)_sum) : account.formatTruncatePrice((double)_sum))
+                      + " " + Charting.Localization2.TranslateIn("screen.withdrawal.from", "en") + " " + account;
                     // An asset id is attached only for multicurrency accounts. Other accounts
                     // withdraw from their default balance.
                     if (selectedAsset != null && account.AccountType == AccountType.MultiAsset)
@@ -720,7 +720,7 @@ namespace Screens
 
                     // The request runs off the UI thread. The handle is kept so a later click can
                     // abort a request that is still running.
-                    backgroundCommandThread = ThreadPool2.Start(new WaitCallback(ExecuteOperation), withdroperation);
+                    backgroundCommandThread = ThreadPool2.StartThread(new WaitCallback(ExecuteOperation), withdroperation);
                 }
             }
             catch (Exception exc)
@@ -790,7 +790,7 @@ namespace Screens
                 {
                     // After acceptance, a background wait refreshes the button state once the
                     // amount is zero or the wait ends.
-                    ThreadPool2.PerforExecuteWorkItem(new WaitCallback(TimerShit), null);
+                    ThreadPool2.QueueUserWorkItem(new WaitCallback(TimerShit), null);
                     // The guard keeps the ValueChanged handlers from recomputing while the limits
                     // are refreshed. The entered amount is kept because false is passed.
                     recursion = true;
@@ -813,28 +813,28 @@ namespace Screens
             {
                 if (responce.Contains("wrong_sum"))
                 {
-                    AdvancedMessageBox.ShowWithFocus(Localizer.GetString("screen.withdrawal.error.WrongSum"), text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
+                    AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("screen.withdrawal.error.WrongSum"), text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
                     return;
                 }
                 if (responce.Contains("operation.not_enough_blocked"))
                 {
-                    AdvancedMessageBox.ShowWithFocus(Localizer.GetString("screen.withdrawal.error.not_enough_blocked"), text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
+                    AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("screen.withdrawal.error.not_enough_blocked"), text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
                     return;
                 }
                 if (responce.Contains("operation.not_enough_balance"))
                 {
-                    AdvancedMessageBox.ShowWithFocus(Localizer.GetString("screen.withdrawal.error.not_enough_balance"), text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
+                    AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("screen.withdrawal.error.not_enough_balance"), text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
                     return;
                 }
                 if (responce.Contains("operation.not_enough_margin"))
                 {
-                    AdvancedMessageBox.ShowWithFocus(Localizer.GetString("screen.withdrawal.error.not_enough_margin"), text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
+                    AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("screen.withdrawal.error.not_enough_margin"), text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
                     return;
                 }
 
                 if (responce.Contains("Account Operation with type Withdraw is not allowed for your user, please contact your broker"))
                 {
-                    AdvancedMessageBox.ShowWithFocus(Localizer.GetString("screen.withdrawal.error.not_allowed"), text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
+                    AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("screen.withdrawal.error.not_allowed"), text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
                     return;
                 }
                 var errorString = Utils.FormatServerMessage(responce);
@@ -848,7 +848,7 @@ namespace Screens
                 }
                 return;
             }
-            AdvancedMessageBox.ShowWithFocus(Localizer.GetString("screen.withdrawal.error.UnableToBlock"), text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
+            AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("screen.withdrawal.error.UnableToBlock"), text, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
         }
 
         private void TimerShit(object obj)
@@ -1058,7 +1058,7 @@ namespace Screens
             // 
             withdrawalNumeric.Increment = new decimal(new int[] { 1, 0, 0, 0 });
             withdrawalNumeric.ThousandsSeparator = true;
-            withdrawalNumeric.LargeIncrement = new decimal(new int[] { 1, 0, 0, 0 }); // (the multiplier step: NumericControl.SetMultiplier sets LargeIncrement)
+            withdrawalNumeric.CtrlIncrement = new decimal(new int[] { 1, 0, 0, 0 }); // (the multiplier step: NumericControl.SetMultiplier sets LargeIncrement)
             withdrawalNumeric.CustomBackColor = Color.Empty;
             withdrawalNumeric.Location = new Point(121, 33);
             withdrawalNumeric.Name = "withdrawalNumeric";
@@ -1070,7 +1070,7 @@ namespace Screens
             // 
             avaliableNumeric.Increment = new decimal(new int[] { 1, 0, 0, 0 });
             avaliableNumeric.ThousandsSeparator = true;
-            avaliableNumeric.LargeIncrement = new decimal(new int[] { 1, 0, 0, 0 }); // (the multiplier step: NumericControl.SetMultiplier sets LargeIncrement)
+            avaliableNumeric.CtrlIncrement = new decimal(new int[] { 1, 0, 0, 0 }); // (the multiplier step: NumericControl.SetMultiplier sets LargeIncrement)
             avaliableNumeric.CustomBackColor = Color.Empty;
             avaliableNumeric.Location = new Point(121, 66);
             avaliableNumeric.Name = "avaliableNumeric";

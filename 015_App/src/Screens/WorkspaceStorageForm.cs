@@ -28,8 +28,8 @@ namespace Screens
             // A template item with no values only supplies the column layout to the table.
             table.BindTable(new WorkspaceStorageItem(null, null, null), null);
             table.ShowHeaders = false;
-            table.AllowColumnMoving = false;
-            table.AllowColumnResizing = false;
+            table.AllowColumnReorder = false;
+            table.AllowColumnResize = false;
             table.ShowContextMenu = false;
             table.AllowSorting = false;
             table.ShowGridLines = false;

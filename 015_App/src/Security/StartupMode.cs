@@ -11,7 +11,7 @@ namespace Security
 		public static bool IsHiddenStart()
 		{
 			var session = Core2.AppContext.AppSession();
-			return session != null && session.AccountData != null && session.AccountData.IsFunctionEnabled("CA_LOGIN_CHECK");
+			return session != null && session.AccountData != null && session.AccountData.IsFunctionAllowed("CA_LOGIN_CHECK");
 		}
 	}
 }

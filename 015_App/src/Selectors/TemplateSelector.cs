@@ -21,13 +21,6 @@ namespace Selectors
 
 		public Brush TextBox_ForeColor { get; set; }
 
-		/// <summary>Raised with the template the user picks (the carousel's SelectionChanged).</summary>
-		public event Action<Items.IListItem<T>> AlgorithmTemplateSelectionChanged
-		{
-			add { SelectionChanged += value; }
-			remove { SelectionChanged -= value; }
-		}
-
 		/// <summary>The entry of the template with this id, or null.</summary>
 		public Items.IListItem<T> FindItem(long id)
 		{

@@ -42,12 +42,6 @@ namespace Session
 			return this.Client?.AlertSettings;
 		}
 
-		/// <summary>A server (UTC) time as the user sees it (ToLocalTime), as the report panel prints the reports' times.</summary>
-		public System.DateTime Format(System.DateTime utc, TradeHistory.DataCache2 dc)
-		{
-			return ToLocalTime(utc, dc);
-		}
-
 		/// <summary>A time as the user sees it (in the user's time zone), in UTC as the data keeps it (ToServerTime).</summary>
 		public System.DateTime FromDisplayToData(System.DateTime time, TradeHistory.DataCache2 dc, bool checkTimeForDayHighLight)
 		{
@@ -83,18 +77,6 @@ namespace Session
 		public void SaveFavorite(string name, List<InstrumentItem> instruments)
 		{
 			this.Client?.AppendFavoritesList(name, instruments);
-		}
-
-		/// <summary>The user's favourites lists (GetFavorites), by name, as the heat map's "add to watch list" reads them.</summary>
-		public LorbeVik.Cache.Instruments.FavoritesList FavoriteLists()
-		{
-			return GetFavorites();
-		}
-
-		/// <summary>SaveFavorite under the heat map's name.</summary>
-		public void AddFavorite(string name, List<InstrumentItem> instruments)
-		{
-			SaveFavorite(name, instruments);
 		}
 
 		private readonly global::FastTrading.FastTradingAmountSettings fastTradingAmounts = new global::FastTrading.FastTradingAmountSettings();

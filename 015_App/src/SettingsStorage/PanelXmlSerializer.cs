@@ -23,7 +23,7 @@ namespace SettingsStorage
                 {
                     if (item is ChartStyles.PropertyItem property)
                     {
-                        element.AppendChild(document.ImportNode(property.ToXml(), true));
+                        element.AppendChild(document.ImportNode(property.ToXmlNode(), true));
                     }
                 }
             }

@@ -21,13 +21,13 @@ namespace StepModels
         /// <summary>The step's name in the current language.</summary>
         public string GetStepName()
         {
-            return name ?? (name = global::Localization.Localizer.GetString(NameKey));
+            return name ?? (name = Charting.Localization2.Translate(NameKey));
         }
 
         /// <summary>The language changed: the name is read again in the new one.</summary>
         public void Localize()
         {
-            name = global::Localization.Localizer.GetString(NameKey);
+            name = Charting.Localization2.Translate(NameKey);
         }
     }
 }

@@ -70,7 +70,7 @@ namespace Strategies
             {
                 // The time zone is set first so that everything loaded or computed afterwards uses
                 // the caller's zone.
-                ApplicationContext.TerminalContext().__n8bcef8ae2f3158f43c5dc967().SetTimeZone(data.CurrentTimeZoneId);
+                ApplicationContext.TerminalContext().GetSettings().SetTimeZone(data.CurrentTimeZoneId);
 
                 if (!File.Exists(data.FileName))
                 {

@@ -44,11 +44,11 @@ namespace Subscription
         {
             var localizationKey = "tradingIdeas.SubscriptionScreen.Step3RiskDisclosureControl";
 
-            lblTitle.Text = Localizer.Get($"{localizationKey}.Title");
+            lblTitle.Text = Charting.Localization2.Translate($"{localizationKey}.Title");
 
-            cbAgreeFlag.Text = Localizer.Get($"{localizationKey}.AgreeCheckboxText");
+            cbAgreeFlag.Text = Charting.Localization2.Translate($"{localizationKey}.AgreeCheckboxText");
 
-            tbDisclosureText.Text = Localizer.Get($"{localizationKey}.RiskDisclosureText");
+            tbDisclosureText.Text = Charting.Localization2.Translate($"{localizationKey}.RiskDisclosureText");
         }
 
         #endregion

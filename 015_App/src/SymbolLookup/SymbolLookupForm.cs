@@ -221,13 +221,13 @@ namespace SymbolLookup
                                 // Expiry nodes are matched by the short date string, so two
                                 // expiries that format the same under the current culture share
                                 // one node.
-                                InstrumentTreeNode expParent = parent.Children.Find(a => a.DisplayName == strikeInstrumet.ExpDate.ToShortDateString());
+                                InstrumentTreeNode expParent = parent.Childs.Find(a => a.DisplayName == strikeInstrumet.ExpDate.ToShortDateString());
 
                                 if (expParent == null)
                                 {
                                     expParent = new InstrumentTreeNode(strikeInstrumet.ExpDate.ToShortDateString(), strikeInstrumet.SeriesDescription);
                                     expParent.FlagImage = flag;
-                                    parent.Children.Add(expParent);
+                                    parent.Childs.Add(expParent);
                                 }
 
                                 item = new InstrumentTreeNode(strikeInstrumet.DisplayName, strikeInstrumet.Description, strikeInstrumet.TradingExchange)
@@ -235,7 +235,7 @@ namespace SymbolLookup
                                     Data = strikeInstrumet
                                 };
                                 item.CategoryImages = InstrumentImageProvider.GetCategoryImageTypes(strikeInstrumet.CountryId, InstrumentImageSize.Small);
-                                expParent.Children.Add(item);
+                                expParent.Childs.Add(item);
 
                                 // A strike of -1 or 0 together with this Exp2 marker flags a
                                 // placeholder entry, and its expiry node is tagged so strikes can
@@ -245,7 +245,7 @@ namespace SymbolLookup
                                     strikeInstrumet.Exp2 == "fakeNonFixedInstrument"
                                     )
                                 {
-                                    expParent.LoadTag = "LazyLoadStrikeOnExpand";
+                                    expParent.Name = "LazyLoadStrikeOnExpand";
                                 }
 
                                 // The root's Data holds the last strike node added, which lets
@@ -261,7 +261,7 @@ namespace SymbolLookup
                                     item.FlagImage = flag;
                                     item.CategoryImages = InstrumentImageProvider.GetCategoryImageTypes(basCountryId, InstrumentImageSize.Small);
                                     item.Data = strikeInstrumet;
-                                    parent.Children.Add(item);
+                                    parent.Childs.Add(item);
 
                                     // In option-master mode the root is relabelled with the source
                                     // name of the futures base instrument.
@@ -343,7 +343,7 @@ namespace SymbolLookup
         public override void Localize()
         {
             base.Localize();
-            instrumentTree.PlaceholderText = string.Empty;
+            instrumentTree.EmptyTableText = string.Empty;
         }
 
         protected override void OnKeyDown(KeyEventArgs e)

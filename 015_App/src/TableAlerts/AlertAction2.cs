@@ -10,18 +10,18 @@ public abstract partial class AlertAction2 : OrderTypes.AlertAction2
 		switch (code)
 		{
 		case 2:
-			return Resources.Localizer.GetString("screen.tableAlerts.action.sound");
+			return Charting.Localization2.Translate("screen.tableAlerts.action.sound");
 		case 4:
-			return Resources.Localizer.GetString("screen.tableAlerts.action.coloring");
+			return Charting.Localization2.Translate("screen.tableAlerts.action.coloring");
 		case 5:
 			// Unlike the other labels, this one is not localized.
 			return "Hiding";
 		case 6:
-			return Resources.Localizer.GetString("screen.tableAlerts.action.placeOrder");
+			return Charting.Localization2.Translate("screen.tableAlerts.action.placeOrder");
 		case 7:
-			return Resources.Localizer.GetString("screen.tableAlerts.action.cancelOrder");
+			return Charting.Localization2.Translate("screen.tableAlerts.action.cancelOrder");
 		case 8:
-			return Resources.Localizer.GetString("screen.tableAlerts.action.closePosition");
+			return Charting.Localization2.Translate("screen.tableAlerts.action.closePosition");
 		default:
 			return string.Empty;
 		}

@@ -31,7 +31,7 @@ namespace TableAlerts {
 		
 		public CancewelroToction(Alert alert) : base(alert) {
 			orderIds = string.Empty;
-			ActionName = Localizer.GetString("screen.tableAlerts.action.cancelOrder");
+			ActionName = Charting.Localization2.Translate("screen.tableAlerts.action.cancelOrder");
 		}
 		
 		public override int GetActionCode()
@@ -104,10 +104,10 @@ namespace TableAlerts {
 				// Any reply containing "<error code" counts as a failure, and anything else counts
 				// as success.
 				if(parameter.Response.IndexOf("<error code") > -1){
-					this.ShowAlertMessage(Localizer.GetString("AdditionalProperty.Cancel order:")+
-						" "+Localizer.LocalizeError(Utils.GetXmlValue(parameter.Response,"error")));
+					this.ShowAlertMessage(Charting.Localization2.Translate("AdditionalProperty.Cancel order:")+
+						" "+Charting.Localization2.Translate(OrderTypes.MessageParser.GetValue(parameter.Response,"error")));
 				}else{
-					this.ShowAlertMessage(Localizer.GetString("AdditionalProperty.Order canceled successfully"));
+					this.ShowAlertMessage(Charting.Localization2.Translate("AdditionalProperty.Order canceled successfully"));
 				}
 			}
 		}

@@ -32,7 +32,7 @@ namespace TableAlerts {
         public ClosePositionAction(Alert alert) : base(alert)
         {
             positionIds = string.Empty;
-            ActionName = Localizer.GetString("screen.tableAlerts.action.closePosition");;
+            ActionName = Charting.Localization2.Translate("screen.tableAlerts.action.closePosition");;
         }
 
         public override int GetActionCode()
@@ -124,12 +124,12 @@ namespace TableAlerts {
 			}
 			
             if(parameter.Response.IndexOf("<error code") > -1){
-            	this.ShowAlertMessage(Localizer.GetString("AdditionalProperty.Close position:")+
-            	         " "+Localizer.LocalizeError(Utils.GetXmlValue(parameter.Response,"error")));
+            	this.ShowAlertMessage(Charting.Localization2.Translate("AdditionalProperty.Close position:")+
+            	         " "+Charting.Localization2.Translate(XmlParser.GetValue(parameter.Response,"error")));
             }else if(parameter.Response.Contains("order-id")){
-                this.ShowAlertMessage(Localizer.GetString("AdditionalProperty.Position: {1} closed successfully",new string[]{Utils.GetXmlValue(parameter.Response,"order-id")},null));
+                this.ShowAlertMessage(Localizer.GetString("AdditionalProperty.Position: {1} closed successfully",new string[]{XmlParser.GetValue(parameter.Response,"order-id")},null));
             }else{
-            	this.ShowAlertMessage(Localizer.GetString("AdditionalProperty.Position closed successfully"));
+            	this.ShowAlertMessage(Charting.Localization2.Translate("AdditionalProperty.Position closed successfully"));
             }
 
             // The check uses > 0, not > -1, so "symbol" found at index 0 does not count. When the
@@ -138,7 +138,7 @@ namespace TableAlerts {
             if(Utils.ShowCloseConfirmation && parameter.Response.IndexOf("symbol") > 0){
                 var symbol = XmlParser.GetAttribute(parameter.Response, "position-closed", "symbol");
                 var account = XmlParser.GetAttribute(parameter.Response, "position-closed", "account");
-                OrderEntry2.AdvancedMessageBox.ShowErrorDialog(Localizer.GetString("screen.closePosition.positionWasClose")+" "+symbol+" on "+account, Localizer.GetString("Confirmation"));
+                OrderEntry2.AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("screen.closePosition.positionWasClose")+" "+symbol+" on "+account, Charting.Localization2.Translate("Confirmation"));
             }else{
                 Utils.HandleServerMessage(parameter.Response);
             }

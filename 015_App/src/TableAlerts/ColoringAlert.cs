@@ -61,7 +61,7 @@ public partial class ColoringAlert : AlertAction2
 		cyp = Color.Yellow;
 		cyq = Color.Black;
 		cyr = new List<int>();
-		cya = Localizer.GetString("screen.tableAlerts.action.coloring");
+		cya = Charting.Localization2.Translate("screen.tableAlerts.action.coloring");
 		cyt = true;
 	}
 
@@ -232,7 +232,7 @@ public partial class ColoringAlert : AlertAction2
 		{
 			System.Collections.ArrayList properties = base.Properties;
 			// The base "disable after run" option is removed from the grid for this action.
-			PropertyItem obj = PropertyItem.__n15cc978ea4aca51199574e49(properties, "property.disableAfetrRun");
+			PropertyItem obj = PropertyItem.Find(properties, "property.disableAfetrRun");
 			if (obj != null)
 			{
 				properties.Remove(obj);
@@ -240,7 +240,7 @@ public partial class ColoringAlert : AlertAction2
 			ColorPair colors = new ColorPair(cyq, cyp);
 			obj = new PropertyItem("property.Coloring.Colors", colors, 183, "property.appearance")
 			{
-				__nc75f4c28d7117cb51695ecb2 = 0
+				PropertyOrder = 0
 			};
 			properties.Add(obj);
 			List<ComboItem> list = new List<ComboItem>();
@@ -263,8 +263,8 @@ public partial class ColoringAlert : AlertAction2
 			text = text.TrimEnd(',');
 			obj = new PropertyItem("columnIndex", text, 21, "property.appearance", list.ToArray())
 			{
-				__n84ef154e96b40e15e710ae06 = "#1#" + Localizer.GetString("Property.ColumnIndex"),
-				__nc75f4c28d7117cb51695ecb2 = 1
+				ParentGroup = "#1#" + Charting.Localization2.Translate("Property.ColumnIndex"),
+				PropertyOrder = 1
 			};
 			obj.__n65c267927cd92d4decd92b62(" ");
 			properties.Add(obj);
@@ -275,13 +275,13 @@ public partial class ColoringAlert : AlertAction2
 	public override void callBack(System.Collections.ArrayList v)
 	{
 		base.callBack(v);
-		PropertyItem obj = PropertyItem.__n15cc978ea4aca51199574e49(v, "property.Coloring.Colors");
+		PropertyItem obj = PropertyItem.Find(v, "property.Coloring.Colors");
 		if (obj != null && obj.__n52a838dbc41e7db394fb808d() is ColorPair colors)
 		{
 			ForeColor = colors.__nd33fa3850ca81cb4bd5079b6();
 			BackColor = colors.__n66c702d7d4b7c4184dae33e2();
 		}
-		obj = PropertyItem.__n15cc978ea4aca51199574e49(v, "columnIndex");
+		obj = PropertyItem.Find(v, "columnIndex");
 		if (obj == null)
 		{
 			return;

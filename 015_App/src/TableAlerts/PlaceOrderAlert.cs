@@ -19,7 +19,7 @@ public partial class PlaceOrderAlert : AlertAction2, IQuoteListener
 	public PlaceOrderAlert(Alert alert)
 		: base(alert)
 	{
-		cya = Localizer.GetString("screen.tableAlerts.action.placeOrder");
+		cya = Charting.Localization2.Translate("screen.tableAlerts.action.placeOrder");
 		// Each action owns an OrderBuilder and registers for account-data changes; Dispose removes
 		// both registrations.
 		OrderPlacer = new OrderBuilder(AppContext.AppSession().AccountData);
@@ -46,7 +46,7 @@ public partial class PlaceOrderAlert : AlertAction2, IQuoteListener
 			// Several fields are read with .Value, so missing values throw and are reported by the
 			// catch below instead of placing a partial order.
 			OrderPlacer.SetOperation(OrderParams.GetOperation().Value);
-			OrderPlacer.SetInstrument(((InstrumentCache)session.AccountData.__nd46f66c1183f27a705a3e7aa()).GetByDescription(OrderParams.GetInstrument()));
+			OrderPlacer.SetInstrument(((InstrumentCache)session.AccountData.GetInstrumentCache()).GetByDescription(OrderParams.GetInstrument()));
 			OrderPlacer.SetOrderType(OrderParams.GetOrderType().Value);
 			OrderPlacer.SetDuration(OrderParams.GetTif().Value);
 			OrderPlacer.SetPrice(OrderParams.GetPrice().Value);
@@ -69,7 +69,7 @@ public partial class PlaceOrderAlert : AlertAction2, IQuoteListener
 			}
 			// The order is sent only when this check passes; it is then marked as placed from an
 			// alert.
-			if (OrderPlacer.Validate(session.__nd5c86dd62025526d7412c49e(), true))
+			if (OrderPlacer.Validate(session.GetSettings(), true))
 			{
 				OrderPlacer.SetPlacedFrom(PlacedFrom.TABLE_ALERT);
 				OrderPlacer.Send(null, false, null);
@@ -155,7 +155,7 @@ public partial class PlaceOrderAlert : AlertAction2, IQuoteListener
 				return;
 			}
 			OrderParams = new OrderParameters();
-			OrderParams.SetAccount(AppContext.AppSession().AccountData.__n0b99000dc1daeae97c2eac74().lQwB(value.Attributes["Account"].Value));
+			OrderParams.SetAccount(AppContext.AppSession().AccountData.GetAccountCache().lQwB(value.Attributes["Account"].Value));
 			OrderParams.SetInstrument(InstrumentFormatter.__n238dd3e5997a3a145657895e(value.Attributes["Symbol"].Value));
 			// Operation, Duration, OrderType, Amount and Price are parsed without fallback, so a
 			// missing or malformed value throws out of the setter.
@@ -188,7 +188,7 @@ public partial class PlaceOrderAlert : AlertAction2, IQuoteListener
 		{
 			ArrayList properties = base.Properties;
 			PropertyItem obj = new PropertyItem("orderProps", OrderParams, 172, "property.appearance");
-			obj.__n65c267927cd92d4decd92b62(Localizer.GetString("screen.tableAlerts.action.properties"));
+			obj.__n65c267927cd92d4decd92b62(Charting.Localization2.Translate("screen.tableAlerts.action.properties"));
 			properties.Add(obj);
 			return properties;
 		}
@@ -197,7 +197,7 @@ public partial class PlaceOrderAlert : AlertAction2, IQuoteListener
 	public override void callBack(ArrayList v)
 	{
 		base.callBack(v);
-		PropertyItem obj = PropertyItem.__n15cc978ea4aca51199574e49(v, "orderProps");
+		PropertyItem obj = PropertyItem.Find(v, "orderProps");
 		if (obj != null)
 		{
 			// A grid value that is not an OrderParameters sets OrderParams to null, which makes
@@ -224,7 +224,7 @@ public partial class PlaceOrderAlert : AlertAction2, IQuoteListener
 	{
 		if (OrderParams != null)
 		{
-			InstrumentCache descriptionController = (InstrumentCache)AppContext.AppSession().AccountData.__nd46f66c1183f27a705a3e7aa();
+			InstrumentCache descriptionController = (InstrumentCache)AppContext.AppSession().AccountData.GetInstrumentCache();
 			GAIB instrument = await descriptionController.GetForLookupByDescriptionAsync(OrderParams.GetInstrument());
 			// Nothing happens when the instrument is not found or has no DataCache, for subscribe
 			// and unsubscribe alike.

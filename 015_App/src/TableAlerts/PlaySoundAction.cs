@@ -84,7 +84,7 @@ public partial class PlaySoundAction : AlertAction2
 		{
 			ArrayList properties = base.Properties;
 			PropertyItem pathProperty = new PropertyItem("path", (object)this.cym, 17, "property.appearance", new object[] { com.TalnoNor.Trading.util.FileTypesClassifier.ftSounds });
-			pathProperty.__n65c267927cd92d4decd92b62(Resources.Localizer.GetString("property.PathToFile"));
+			pathProperty.__n65c267927cd92d4decd92b62(Charting.Localization2.Translate("property.PathToFile"));
 			properties.Add(pathProperty);
 			return properties;
 		}
@@ -93,7 +93,7 @@ public partial class PlaySoundAction : AlertAction2
 	public override void callBack(ArrayList v)
 	{
 		base.callBack(v);
-		PropertyItem pathProperty = PropertyItem.__n15cc978ea4aca51199574e49(v, "path");
+		PropertyItem pathProperty = PropertyItem.Find(v, "path");
 		if (pathProperty != null)
 		{
 			// Only a property named "path" in the list is applied; without one the current path is

@@ -11,11 +11,5 @@ namespace TableAlerts
             get { return Enabled2; }
             set { Enabled2 = value; }
         }
-
-        /// <summary>The filter is on: the table's rows narrow to it.</summary>
-        public bool IsSet
-        {
-            get { return Enabled2; }
-        }
     }
 }

@@ -71,13 +71,6 @@ namespace TableItems
 			}
 		}
 
-		/// <summary>The market-depth entry's name of UpdateValueListControl.</summary>
-		public static void BuildPanel(AdvancedControls.AdvancedScrollablePanel panel, ArrayList properties, Action rebuild, Action<PropertyItem> onChanged,
-			bool readOnly, bool fitWidth, bool compact, int width, OrderEntry.AdvancedPanelSettings settings, int leftMargin, int rowGap)
-		{
-			UpdateValueListControl(panel, properties, rebuild, onChanged, readOnly, fitWidth, compact, width, settings, leftMargin, rowGap);
-		}
-
 		/// <summary>Runs the panel's fill with its layout suspended, so it is drawn once when the fill is done.</summary>
 		public static void FreezeRefreshList(Control panel, Action fill)
 		{
@@ -96,8 +89,6 @@ namespace TableItems
 				panel.ResumeLayout(true);
 			}
 		}
-
-		public static void Rebuild(Control panel, Action fill) => FreezeRefreshList(panel, fill);
 
 		/// <summary>Shows the parameter's value in its editor (nothing without an editor).</summary>
 		public static void SetMainControlValue(PropertyItem property, Control editor)
@@ -126,10 +117,6 @@ namespace TableItems
 				editor.Text = Convert.ToString(value, CultureInfo.CurrentCulture);
 			}
 		}
-
-		public static void ShowParameterValue(PropertyItem property, Control editor) => SetMainControlValue(property, editor);
-
-		public static void RefreshParamControl(PropertyItem property, Control editor) => SetMainControlValue(property, editor);
 
 		private static Control CreateEditor(PropertyItem property, bool readOnly, Action rebuild, Action<PropertyItem> onChanged)
 		{

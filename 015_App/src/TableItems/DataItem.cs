@@ -67,11 +67,11 @@ namespace TableItems
                         return _id;
                     case 1:
                         if (Localizer.HasKey(_name))
-                            return Localizer.GetString(_name);
+                            return Charting.Localization2.Translate(_name);
                         return _name;
                     case 2:
                         if (Localizer.HasKey(_group))
-                            return Localizer.GetString(_group);
+                            return Charting.Localization2.Translate(_group);
                         return _group;
                     default:
                         // Other columns, and any failure, yield an empty string so the cell still

@@ -23,11 +23,5 @@ namespace TerminalCore
 			global::Charting.UserSession session = global::Charting.UserSession.Current;
 			return session != null && session.IsConnected;
 		}
-
-		/// <summary>The same state under the name the session-configuration check asks it by (the client session runs).</summary>
-		public static bool IsRunning()
-		{
-			return IsTrading();
-		}
 	}
 }

@@ -96,8 +96,8 @@ namespace TimeSelection
 			SetStyle(ControlStyles.SupportsTransparentBackColor, true);
 			// The keys are resolved once here. Localize then looks each one up again, so tooltips
 			// follow a language change.
-			startToolTipKey = Resources.Localizer.GetString("timeSelector.startMarker.toolTip");
-			endToolTipKey = Resources.Localizer.GetString("timeSelector.endMarker.toolTip");
+			startToolTipKey = Charting.Localization2.Translate("timeSelector.startMarker.toolTip");
+			endToolTipKey = Charting.Localization2.Translate("timeSelector.endMarker.toolTip");
 			Localize();
 			ThemeChanged();
 		}
@@ -348,22 +348,22 @@ namespace TimeSelection
 				{
 					hoverState = HoverState.StartMarker;
 					Cursor = hoverCursor;
-					TooltipManager.Current2().ShowTooltip(this, startToolTip, TooltipDirection2.Bottom, RectangleToScreen(startMarkerRect));
+					TooltipManager.Current2().SetTooltip(this, startToolTip, TooltipDirection2.Bottom, RectangleToScreen(startMarkerRect));
 				}
 				else if (startBilletRect.Contains(e.Location) && !IsDragging(MarkerKind.Start))
 				{
-					TooltipManager.Current2().ShowTooltip(this, startToolTip, TooltipDirection2.Bottom, RectangleToScreen(startBilletRect));
+					TooltipManager.Current2().SetTooltip(this, startToolTip, TooltipDirection2.Bottom, RectangleToScreen(startBilletRect));
 					hoverState = HoverState.StartBillet;
 				}
 				else if (endMarkerRect.Contains(e.Location) && dragState != DragState.EndMarker && !IsDragging(MarkerKind.Start) && !singleMarker)
 				{
 					hoverState = HoverState.EndMarker;
 					Cursor = hoverCursor;
-					TooltipManager.Current2().ShowTooltip(this, endToolTip, TooltipDirection2.Bottom, RectangleToScreen(endMarkerRect));
+					TooltipManager.Current2().SetTooltip(this, endToolTip, TooltipDirection2.Bottom, RectangleToScreen(endMarkerRect));
 				}
 				else if (endBilletRect.Contains(e.Location) && dragState != DragState.EndBillet && !IsDragging(MarkerKind.Start) && !singleMarker)
 				{
-					TooltipManager.Current2().ShowTooltip(this, endToolTip, TooltipDirection2.Bottom, RectangleToScreen(endBilletRect));
+					TooltipManager.Current2().SetTooltip(this, endToolTip, TooltipDirection2.Bottom, RectangleToScreen(endBilletRect));
 					hoverState = HoverState.EndBillet;
 				}
 				else
@@ -377,23 +377,23 @@ namespace TimeSelection
 			{
 				hoverState = HoverState.EndMarker;
 				Cursor = hoverCursor;
-				TooltipManager.Current2().ShowTooltip(this, endToolTip, TooltipDirection2.Bottom, RectangleToScreen(endMarkerRect));
+				TooltipManager.Current2().SetTooltip(this, endToolTip, TooltipDirection2.Bottom, RectangleToScreen(endMarkerRect));
 			}
 			else if (endBilletRect.Contains(e.Location) && !IsDragging(MarkerKind.End) && !singleMarker)
 			{
-				TooltipManager.Current2().ShowTooltip(this, endToolTip, TooltipDirection2.Bottom, RectangleToScreen(endBilletRect));
+				TooltipManager.Current2().SetTooltip(this, endToolTip, TooltipDirection2.Bottom, RectangleToScreen(endBilletRect));
 				hoverState = HoverState.EndBillet;
 			}
 			else if (startBilletRect.Contains(e.Location) && !IsDragging(MarkerKind.End) && dragState != DragState.StartBillet)
 			{
-				TooltipManager.Current2().ShowTooltip(this, startToolTip, TooltipDirection2.Bottom, RectangleToScreen(startBilletRect));
+				TooltipManager.Current2().SetTooltip(this, startToolTip, TooltipDirection2.Bottom, RectangleToScreen(startBilletRect));
 				hoverState = HoverState.StartBillet;
 			}
 			else if (startMarkerRect.Contains(e.Location) && !IsDragging(MarkerKind.End) && dragState != DragState.StartMarker)
 			{
 				hoverState = HoverState.StartMarker;
 				Cursor = hoverCursor;
-				TooltipManager.Current2().ShowTooltip(this, startToolTip, TooltipDirection2.Bottom, RectangleToScreen(startMarkerRect));
+				TooltipManager.Current2().SetTooltip(this, startToolTip, TooltipDirection2.Bottom, RectangleToScreen(startMarkerRect));
 			}
 			else
 			{
@@ -517,14 +517,14 @@ namespace TimeSelection
 			billetFont = Core2.AppContext2.Current2().GetFonts().GetDefaultFont();
 			fontBrush = new SolidBrush(Core2.AppContext2.Current2().ThemeColors.Colors.TimeSelectorFontColor);
 			fontDisabledBrush = new SolidBrush(Core2.AppContext2.Current2().ThemeColors.Colors.TimeSelectorFontColorDisabled);
-			hoverCursor = Core2.CursorFactory.CreateCursor(Core2.AppContext2.Current2().ThemeColors.TimeSelectorHoverCursor, 0, 0);
-			grabCursor = Core2.CursorFactory.CreateCursor(Core2.AppContext2.Current2().ThemeColors.Chart_GrabCursor_TwoWay_Path, 0, 0);
+			hoverCursor = Assets.ImageCache.yh(Core2.AppContext2.Current2().ThemeColors.TimeSelectorHoverCursor, 0, 0);
+			grabCursor = Assets.ImageCache.yh(Core2.AppContext2.Current2().ThemeColors.Chart_GrabCursor_TwoWay_Path, 0, 0);
 		}
 
 		public void Localize()
 		{
-			startToolTip = Resources.Localizer.GetString(startToolTipKey);
-			endToolTip = Resources.Localizer.GetString(endToolTipKey);
+			startToolTip = Charting.Localization2.Translate(startToolTipKey);
+			endToolTip = Charting.Localization2.Translate(endToolTipKey);
 		}
 	}
 }

@@ -64,7 +64,7 @@ namespace TradingIdeas
         {
             base.ThemeChanged();
 
-            var theme = Core2.AppContext2.Current2().Theme;
+            var theme = Core2.AppContext2.Current2().ThemeColors;
             var colors = theme.Colors;
             BackColor = colors.AlertsManagerPanel_BackColor;
             _listControlUser?.ThemeChanged();
@@ -79,7 +79,7 @@ namespace TradingIdeas
             _listControlUser?.Localize();
             tradingIdeaDetachedControl?.Localize();
             if (tradingIdeasNoDataIcon != null)
-                tradingIdeasNoDataIcon.Text = Localizer.GetString("panel.tradingIdeasV2.NoData.Text");
+                tradingIdeasNoDataIcon.Text = Charting.Localization2.Translate("panel.tradingIdeasV2.NoData.Text");
         }
 
         protected override void OnClosed(EventArgs e)
@@ -99,7 +99,7 @@ namespace TradingIdeas
 
         public override string PanelHeader
         {
-            get { return Localizer.GetString("panel.tradingIdeasV2"); }
+            get { return Charting.Localization2.Translate("panel.tradingIdeasV2"); }
         }
         #endregion
 
@@ -134,7 +134,7 @@ namespace TradingIdeas
                 // Details are loaded one at a time in date order, so the list fills progressively
                 // and keeps the descending order.
                 if (tradingIdea.GetDetails() == null)
-                    await tradingIdea.LoadDetailsAsync();
+                    await tradingIdea.ResolveInstrument();
 
                 if (tradingIdea.GetDetails() != null)
                 {
@@ -238,19 +238,19 @@ namespace TradingIdeas
         {
             // Data-node updates are held off while the panel is set up, then released before
             // UpdateData runs.
-            Application2.DockManager.DoNotUpdateDataNodes = true;
+            Application2.Instance.IsLayoutSuspended = true;
             TradingIdeasPanelV2 panel = new TradingIdeasPanelV2(Core2.AppContext.AppSession());
             panel.ShowInTaskbar = false;
-            panel.loadedOnStart = true;
+            panel.IsInitializing = true;
             panel.SetPanelMode();
             panel.populate();
 
-            if (!panel.isConfigured)
+            if (!panel.HasSavedSettings)
             {
                 panel.SaveDeafaultSettings(true);
             }
 
-            panel.loadedOnStart = false;
+            panel.IsInitializing = false;
             panel.Location = new Point(workspaceFormBounds.X, workspaceFormBounds.Y);
             // The panel starts at zero width and may grow to 335, which matches CaptionWidth and
             // the list's minimum width.
@@ -258,8 +258,8 @@ namespace TradingIdeas
             panel.MinimumSize = new Size(0, workspaceFormBounds.Height);
             panel.MaximumSize = new Size(335, workspaceFormBounds.Height);
             panel.SetSizeLimited(0, workspaceFormBounds.Height);
-            Application2.DockManager.DoNotUpdateDataNodes = false;
-            panel.UpdateData();
+            Application2.Instance.IsLayoutSuspended = false;
+            panel.UpdateItems();
             panel.SetSizeLimited(0, workspaceFormBounds.Height);
             panel.Focus();
             // The static field is assigned only at the end. Until then, ShowPanel still sees no
@@ -329,7 +329,7 @@ namespace TradingIdeas
             if (signal == null || FeatureToggles == null)
                 return;
             if (signal.GetDetails() == null)
-                await signal.LoadDetailsAsync();
+                await signal.ResolveInstrument();
             if (signal.GetDetails() != null)
             {
                 RunOnUiThread(() =>

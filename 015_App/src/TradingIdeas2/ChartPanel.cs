@@ -76,7 +76,7 @@ namespace TradingIdeas2
         public ChartPanel()
             : base(Core2.AppContext.AppSession(), false, App.Panels.PanelKind.stocks)
         {
-            this.ShowHeader = false;
+            this.HasHeader = false;
             this.ShowToolBar = false;
             this.ReadOnlyMode = true;
             this.ShowLegend = false;
@@ -106,7 +106,7 @@ namespace TradingIdeas2
                 this.ChartView.ActionOverrides[aux] = null;
             }
 
-            this.ChartView.PriceLabel.Visible = false;
+            this.ChartView.priceIndicatorParams.Visible = false;
             this.ChartView.VolumeBars.Visible = false;
             this.ChartView.SessionBreaksWindow.Visible = false;
             this.ChartView.GetChartInfoPanel().Visible = false;

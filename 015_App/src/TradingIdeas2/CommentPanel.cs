@@ -77,7 +77,7 @@ namespace TradingIdeas2
             _frameDrawingHelper = new ChartPanelHost(this);
             _frameDrawingHelper.PaintCallback = PaintTo;
             _frameDrawingHelper.RefreshCallback = InvokeInvalidate;
-            ChartHostRegistry.Register(_frameDrawingHelper);
+            ChartPanelHost.Register(_frameDrawingHelper);
             Text = text;
         }
 
@@ -206,7 +206,7 @@ namespace TradingIdeas2
             int y = Height - PlusButtonOffset - 2;
 
             var choosedImage = _mouseOverPlusOrMinus ? overImage : needsImage;
-            var imageRect = AppContext2.AspectFit(new Rectangle(x, y, PlusButtonSize, PlusButtonOffset), choosedImage.Size);
+            var imageRect = AppContext2.ResizeImageForBox(new Rectangle(x, y, PlusButtonSize, PlusButtonOffset), choosedImage.Size);
 
             gr.DrawImageUnscaledAndClipped(choosedImage, imageRect);
         }
@@ -332,12 +332,12 @@ namespace TradingIdeas2
             _minusImageOpen = AppContext2.Current2().ThemeColors.GetBitmap(@"v_trading_ideas.show_comment_up_default.png", false);
             _minusImageOpenOver = AppContext2.Current2().ThemeColors.GetBitmap(@"v_trading_ideas.show_comment_up_hover.png", false);
 
-            _textBrush = BrushFactory.ToColor(AppContext2.Current2().ThemeColors.Colors.TradingIdeas_Comment_TextColor);
+            _textBrush = BrushFactory.CreateSolidBrush(AppContext2.Current2().ThemeColors.Colors.TradingIdeas_Comment_TextColor);
 
             _frameDrawingHelper.NeedsRedraw = true;
             // The font is set last. Its change can trigger layout and resize handling, which then
             // sees the new colours and images.
-            Font = AppContext2.Current2().GetButtonFont().GetRegularFontS2();
+            Font = AppContext2.Current2().GetFonts().GetRegularFontS2();
         }
 
         protected override void Dispose(bool disposing)
@@ -346,7 +346,7 @@ namespace TradingIdeas2
             {
                 // Unregistering first stops the registry from driving a host that is about to be
                 // disposed.
-                ChartHostRegistry.Unregister(_frameDrawingHelper);
+                ChartPanelHost.Unregister(_frameDrawingHelper);
                 _frameDrawingHelper?.Dispose();
             }
             catch

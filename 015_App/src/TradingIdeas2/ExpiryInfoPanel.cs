@@ -51,8 +51,6 @@ namespace TradingIdeas2
             }
         }
 
-        public bool HasContent => HasCustomExpiry;
-
         /// <summary>Puts the row at (left, top) across width and moves top below it.</summary>
         public void ArrangeBelow(int left, ref int top, int width)
         {
@@ -64,14 +62,9 @@ namespace TradingIdeas2
             top += RowHeight;
         }
 
-        public void ArrangeControls(int left, ref int top, int width)
-        {
-            ArrangeBelow(left, ref top, width);
-        }
-
         public void Localize()
         {
-            captionLabel.Text = Localizer.GetString("panel.tradingIdeasV2.AnalystOE.ExpirationDate");
+            captionLabel.Text = Charting.Localization2.Translate("panel.tradingIdeasV2.AnalystOE.ExpirationDate");
             UpdateValue();
         }
 

@@ -39,12 +39,6 @@ namespace TradingIdeas2
             }
         }
 
-        /// <summary>Draws the text again (after a language or font change).</summary>
-        public void UpdateText()
-        {
-            Invalidate();
-        }
-
         protected override void OnPaint(PaintEventArgs e)
         {
             base.OnPaint(e);

@@ -23,7 +23,7 @@ namespace TradingIdeas2
 			// are only made in OnBackColorChanged.
 			if (Image == null || fillBrush == null || outlinePen == null) return;
 
-			var center = AppContext2.PlacementForCenter(this.ClientRectangle, this.Size);
+			var center = App.Runtime.ThemeManager.CenterImageRect(this.ClientRectangle, this.Size);
 
 			pe.Graphics.DrawImageUnscaledAndClipped(Image, this.ClientRectangle);
 			using (var clip = new Region(this.ClientRectangle))

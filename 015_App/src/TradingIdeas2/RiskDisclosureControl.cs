@@ -30,7 +30,7 @@ namespace TradingIdeas2
         public string Guid => guid;
         public RiskDisclosureControl(Core2.AppContext app)
         {
-            guid = GuidFactory.GenerateGuidString();
+            guid = GuidFactory.NewGuid();
             appContext = app;
             Dock = DockStyle.Fill;
             panel = new AdvancedControlPanel();
@@ -60,7 +60,7 @@ namespace TradingIdeas2
 
         private void OnAgreeClick(object sender, EventArgs e)
         {
-            appContext.AccountData.DCache.HttpReq.discardStrategy(strategy);
+            appContext.AccountData.DCache.IdeasCache.SubscribeStrategy(strategy);
         }
 
         public void SetIdea(TradingStrategy stragegy)
@@ -135,7 +135,7 @@ namespace TradingIdeas2
         public void ThemeChanged()
         {
             if (agreeButton != null)
-                agreeButton.Font = AppContext2.Current2().GetFontSchema().AlertsManagerButton_RegularFont();
+                agreeButton.Font = AppContext2.Current2().GetFonts().AlertsManagerButton_RegularFont();
 
             if (panel != null)
                 panel.SetBackColor(AppContext2.Current2().ThemeColors.Colors.AlertsManagerPanel_BackColor);
@@ -144,10 +144,10 @@ namespace TradingIdeas2
         public void Localize()
         {
             if (titleLabel != null)
-                titleLabel.Text = Localizer.GetString("panel.tradingIdeasV2.RiscDisclosure.Title");
+                titleLabel.Text = Charting.Localization2.Translate("panel.tradingIdeasV2.RiscDisclosure.Title");
 
             if (agreeButton != null)
-                agreeButton.Text = Localizer.GetString("panel.tradingIdeasV2.RiscDisclosure.Iagree");
+                agreeButton.Text = Charting.Localization2.Translate("panel.tradingIdeasV2.RiscDisclosure.Iagree");
         }
     }
 }

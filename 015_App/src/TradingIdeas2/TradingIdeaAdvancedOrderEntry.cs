@@ -68,9 +68,9 @@ namespace TradingIdeas2
             currentProductType = OrderEntryState.GetSelectedProductType();
             if (!isReadOnly && productTypeEventsEnabled)
             {
-                string text = string.Format(Localizer.GetString("panel.tradingIdeasV2.ModifyProductType"), InstrumentFormatter.FormatProductType(TradingIdea.GetInstrument(), previousProductType), InstrumentFormatter.FormatProductType(TradingIdea.GetInstrument(), currentProductType));
+                string text = string.Format(Charting.Localization2.Translate("panel.tradingIdeasV2.ModifyProductType"), InstrumentFormatter.FormatProductType(TradingIdea.GetInstrument(), previousProductType), InstrumentFormatter.FormatProductType(TradingIdea.GetInstrument(), currentProductType));
                 TotalPanel.ShortcutsEnabled = false;
-                if (AdvancedMessageBox.ShowWithFocus(text, Localizer.GetString("general.confirmation"), MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Question, true, null, null, true, "", default(OrderEntry2.MessageBoxOptions)) != DialogResult.Yes)
+                if (AdvancedMessageBox.ShowWithFocus(text, Charting.Localization2.Translate("general.confirmation"), MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Question, true, null, null, true, "", default(OrderEntry2.MessageBoxOptions)) != DialogResult.Yes)
                 {
                     // Events are suppressed while reverting, otherwise setting the combo would
                     // re-enter this handler and ask again.
@@ -116,7 +116,7 @@ namespace TradingIdeas2
                 orderParameters.SetStopPrice(tradingIdea.StopPrice);
                 orderParameters.SetOrderType(tradingIdea.OrderType);
                 orderParameters.SetTimeInForce(tradingIdea.TimeInForce);
-                orderParameters.SetExpirationDate(tradingIdea.ExpirationDate);
+                orderParameters.SetExpirationDate(tradingIdea.ExpirationTime);
                 orderParameters.SetProductType(tradingIdea.ProductType);
                 ApplyParams(orderParameters);
             }
@@ -130,7 +130,7 @@ namespace TradingIdeas2
             // the base denial message takes precedence.
             if (result.IsAllowed && ideaWasRemoved)
             {
-                result = ValidationResult.Deny(Localizer.GetString("panel.tradingIdeasV2.AnalystOE.Errors.IdeaWasRemoved"));
+                result = ValidationResult.Create(Charting.Localization2.Translate("panel.tradingIdeasV2.AnalystOE.Errors.IdeaWasRemoved"));
             }
             if (btnBuySellOrder != null)
             {
@@ -152,7 +152,7 @@ namespace TradingIdeas2
             tradingIdea.SelectedProductType = OrderEntryState.GetSelectedProductType();
             if (leverageControl != null && HasLeverages)
             {
-                tradingIdea.SetLeverage(leverageControl.Leverage);
+                tradingIdea.SetLeverage(leverageControl.SelectedLeverage);
             }
             // Shortcuts are suspended while modal dialogs are open and restored afterwards. An
             // exception from the dialog would leave them disabled.
@@ -167,11 +167,11 @@ namespace TradingIdeas2
         {
             SlTpHolder slTp = CalculateSlTp();
             string text = global::TradingIdeas.SignalUtils.BuildConfirmationText(TradingIdea, action, slTp.ToTriggerState(), SelectedAccount);
-            string localizedTitle = Localizer.GetString(title);
+            string localizedTitle = Charting.Localization2.Translate(title);
             // The confirmation text is built before this point, so it still shows unchecked legs.
             // Only the request sent on has them cleared to NaN.
-            if (!slTpControl.IsSlEnabled) { slTp.SlPrice = slTp.SlLimitPrice = double.NaN; }
-            if (!slTpControl.IsTpEnabled) { slTp.TpPrice = double.NaN; }
+            if (!slTpControl.IsSlEnabled) { slTp.SlValue = slTp.SlLimitValue = double.NaN; }
+            if (!slTpControl.IsTpEnabled) { slTp.TpValue = double.NaN; }
             OrderRequest request = new OrderRequest();
             request.SetInstrument(SelectedSymbol);
             request.SetAccount(SelectedAccount);
@@ -189,7 +189,7 @@ namespace TradingIdeas2
             // confirmations from the dialog.
             if (showNext || !string.IsNullOrEmpty(warnings))
             {
-                string productName = Utils.GetProductName(tradingIdea.GetInstrument(), tradingIdea.OrderType);
+                string productName = Utils.GetUnspreadedPriceAttention(tradingIdea.GetInstrument(), tradingIdea.OrderType);
                 PopupManager.Current2().HideAll();
                 if (AdvancedMessageBox.ShowWithInstrumentAndWarnings(text, localizedTitle, MessageBoxButtons.YesNo, ref showNext, tradingIdea.GetInstrument(), tradingIdea.GetAccount(), this, warnings, showNext, productName) != DialogResult.Yes) { return; }
             }
@@ -226,11 +226,11 @@ namespace TradingIdeas2
             bool offsetView = Utils.IsOffsetModeEnabled() && Utils.OffsetViewMode != OffsetModeView.SPREAD;
             bool trailingStop = TradingIdea.StopLossOffsetType == OrderSide.TRAILING;
             SlTpHolder slTp = CalculateSlTp();
-            double slPrice = slTp.SlPrice;
-            double tpPrice = slTp.TpPrice;
-            double slLimitPrice = slTp.SlLimitPrice;
-            OrderSide slOffsetType = slTp.SlOffsetType;
-            OrderSide tpOffsetType = slTp.TpOffsetType;
+            double slPrice = slTp.SlValue;
+            double tpPrice = slTp.TpValue;
+            double slLimitPrice = slTp.SlLimitValue;
+            OrderSide slOffsetType = slTp.SlMode;
+            OrderSide tpOffsetType = slTp.TpMode;
             Instrument instrument = TradingIdea.GetInstrument();
             Account account = SelectedAccount;
             int orderType = 10030;
@@ -245,13 +245,13 @@ namespace TradingIdeas2
                 // For a stop-limit in offset form the limit is relative to the stop, so risk is
                 // computed on stop plus limit. For example, a stop offset 3 with limit offset 1
                 // gives a risk distance of 4. In price form the limit price itself is used.
-                slValue = ((slTp.SlOffsetType == OrderSide.OFFSET) ? (slPrice + slLimitPrice) : slLimitPrice);
+                slValue = ((slTp.SlMode == OrderSide.OFFSET) ? (slPrice + slLimitPrice) : slLimitPrice);
             }
             string slRiskText;
             string tpRiskText;
             // The quantity passed on is in units. When settings are in lots it is multiplied by
             // LotSize, for example 2 lots × 100000 = 200000.
-            Utils.CalculateSlTpRisks(true, true, orderType, side == 10000, offsetView || trailingStop, offsetView, (decimal)slValue, (decimal)tpPrice, instrument, account, GetAssetBalanceForOperation(account, instrument, side), price, stopPrice, Core2.AppContext.AppSession().GetSettings().IsInLots ? quantity * (decimal)instrument.LotSize : quantity, productType, out slRiskText, out tpRiskText, -1m, true, null, -1.0, true, null, default(double?), default(TriggerPrice?), default(TriggerPrice?));
+            Utils.CalculateSlTpRisks(true, true, orderType, side == 10000, offsetView || trailingStop, offsetView, (decimal)slValue, (decimal)tpPrice, instrument, account, GetAssetBalanceForOperation(account, instrument, side), price, stopPrice, Core2.AppContext.AppSession().GetSettings().IsQuantityInLots ? quantity * (decimal)instrument.LotSize : quantity, productType, out slRiskText, out tpRiskText, -1m, true, null, -1.0, true, null, default(double?), default(TriggerPrice?), default(TriggerPrice?));
             string text = (slOffsetType == OrderSide.PRICE) ? instrument.formatPrice(slPrice, true) : instrument.formatOffset(instrument.CaclulateTicks((double)price, (decimal)slPrice, true), true, false);
             if (!double.IsNaN(slLimitPrice))
             {
@@ -359,11 +359,11 @@ namespace TradingIdeas2
                 }
                 return new SlTpHolder
                 {
-                    SlOffsetType = offsetSlType,
-                    SlPrice = slPrice,
-                    SlLimitPrice = slLimitPrice,
-                    TpOffsetType = resultTpOffsetType,
-                    TpPrice = tpPrice
+                    SlMode = offsetSlType,
+                    SlValue = slPrice,
+                    SlLimitValue = slLimitPrice,
+                    TpMode = resultTpOffsetType,
+                    TpValue = tpPrice
                 };
             }
             if (!offsetView && slOffsetType == OrderSide.PRICE)
@@ -372,11 +372,11 @@ namespace TradingIdeas2
                 OrderSide priceSlType = OrderSide.PRICE;
                 return new SlTpHolder
                 {
-                    SlOffsetType = priceSlType,
-                    SlPrice = slPrice,
-                    SlLimitPrice = slLimitPrice,
-                    TpOffsetType = resultTpOffsetType,
-                    TpPrice = tpPrice
+                    SlMode = priceSlType,
+                    SlValue = slPrice,
+                    SlLimitValue = slLimitPrice,
+                    TpMode = resultTpOffsetType,
+                    TpValue = tpPrice
                 };
             }
             if (offsetView && slOffsetType == OrderSide.PRICE)
@@ -403,11 +403,11 @@ namespace TradingIdeas2
                 OrderSide convertedSlType = OrderSide.OFFSET;
                 return new SlTpHolder
                 {
-                    SlOffsetType = convertedSlType,
-                    SlPrice = slPrice,
-                    SlLimitPrice = slLimitPrice,
-                    TpOffsetType = resultTpOffsetType,
-                    TpPrice = tpPrice
+                    SlMode = convertedSlType,
+                    SlValue = slPrice,
+                    SlLimitValue = slLimitPrice,
+                    TpMode = resultTpOffsetType,
+                    TpValue = tpPrice
                 };
             }
             if (!offsetView && slOffsetType == OrderSide.OFFSET)
@@ -431,11 +431,11 @@ namespace TradingIdeas2
                 OrderSide absoluteSlType = OrderSide.PRICE;
                 return new SlTpHolder
                 {
-                    SlOffsetType = absoluteSlType,
-                    SlPrice = slPrice,
-                    SlLimitPrice = slLimitPrice,
-                    TpOffsetType = resultTpOffsetType,
-                    TpPrice = tpPrice
+                    SlMode = absoluteSlType,
+                    SlValue = slPrice,
+                    SlLimitValue = slLimitPrice,
+                    TpMode = resultTpOffsetType,
+                    TpValue = tpPrice
                 };
             }
             // Remaining combinations (for example other offset types) pass the stored stop loss
@@ -443,11 +443,11 @@ namespace TradingIdeas2
             slPrice = stopLoss;
             return new SlTpHolder
             {
-                SlOffsetType = slOffsetType,
-                SlPrice = slPrice,
-                SlLimitPrice = slLimitPrice,
-                TpOffsetType = resultTpOffsetType,
-                TpPrice = tpPrice
+                SlMode = slOffsetType,
+                SlValue = slPrice,
+                SlLimitValue = slLimitPrice,
+                TpMode = resultTpOffsetType,
+                TpValue = tpPrice
             };
         }
         
@@ -482,7 +482,7 @@ namespace TradingIdeas2
             sideLabel.Visible = false;
             sideSelector.Visible = false;
             productTypeLabel.Visible = (productTypeCombo.Visible = HasPendingOrders && !isReadOnly);
-            commentLabel.Visible = false;
+            CommentLabel.Visible = false;
             commentInput.Visible = false;
             advancedControlsPanel.Visible = false;
             if (marginInfoControl != null) { marginInfoControl.Visible = false; }
@@ -531,7 +531,7 @@ namespace TradingIdeas2
                 if (HasLeverages)
                 {
                     leverageControl.Bounds = new Rectangle(0, top, Width, 25);
-                    leverageControl.ArrangeColumns(left, inputWidth, inputLeft, inputWidth);
+                    leverageControl.LayoutControls(left, inputWidth, inputLeft, inputWidth);
                     leverageControl.Visible = true;
                     top += leverageControl.Height + 8;
                 }
@@ -564,12 +564,12 @@ namespace TradingIdeas2
         public override void Localize()
         {
             base.Localize(); if (TradingIdea == null) return;
-            if (btnBuySellOrder != null) { btnBuySellOrder.Text = TradingIdea.Side == 10000 ? Localizer.GetString("panel.tradingIdeasV2.SubscriberOE.PlaceBuyOrder") : Localizer.GetString("panel.tradingIdeasV2.SubscriberOE.PlaceSellOrder"); }
+            if (btnBuySellOrder != null) { btnBuySellOrder.Text = TradingIdea.Side == 10000 ? Charting.Localization2.Translate("panel.tradingIdeasV2.SubscriberOE.PlaceBuyOrder") : Charting.Localization2.Translate("panel.tradingIdeasV2.SubscriberOE.PlaceSellOrder"); }
             // The heading switches to the stop-limit text when the idea carries a stop-limit
             // value, one that is not NaN.
-            if (lblStopLoss != null) { lblStopLoss.Text = Localizer.GetString(double.IsNaN(TradingIdea.StopLossLimit) ? "panel.tradingIdeasV2.SubscriberOE.StopLoss" : "panel.tradingIdeasV2.SubscriberOE.StopLossLimit"); }
-            if (lblTakeProfit != null) { lblTakeProfit.Text = Localizer.GetString("panel.tradingIdeasV2.SubscriberOE.TakeProfit"); }
-            if (lblLimitPrice != null) { lblLimitPrice.Text = Localizer.GetString("panel.tradingIdeasV2.SubscriberOE.LimitPrice"); }
+            if (lblStopLoss != null) { lblStopLoss.Text = Charting.Localization2.Translate(double.IsNaN(TradingIdea.StopLossLimit) ? "panel.tradingIdeasV2.SubscriberOE.StopLoss" : "panel.tradingIdeasV2.SubscriberOE.StopLossLimit"); }
+            if (lblTakeProfit != null) { lblTakeProfit.Text = Charting.Localization2.Translate("panel.tradingIdeasV2.SubscriberOE.TakeProfit"); }
+            if (lblLimitPrice != null) { lblLimitPrice.Text = Charting.Localization2.Translate("panel.tradingIdeasV2.SubscriberOE.LimitPrice"); }
             // This appends to the existing text, so every Localize call adds another colon unless
             // base.Localize resets lotsLabel.
             if (lotsLabel != null) { lotsLabel.Text += ":"; }

@@ -13,14 +13,5 @@ namespace TradingIdeas2
         /// Raised with the path of the saved snapshot file, just before the panel closes.
         /// </summary>
         public event Action<string> FileSaved;
-
-        /// <summary>
-        /// The same event as the analyst order entry subscribes to it: the snapshot it attaches.
-        /// </summary>
-        public event Action<string> FileSelected
-        {
-            add { FileSaved += value; }
-            remove { FileSaved -= value; }
-        }
     }
 }

@@ -60,7 +60,7 @@ namespace TradingIdeas2
             var fileName = Path.ChangeExtension(Path.GetRandomFileName(), "jpg");
             var filePath = Path.Combine(tempPath, fileName);
 
-            OrderEntry2.ScreenshotService.ScreenCapture(new Action<Image, String>(this.ScreenCaptureCallBack), new Rectangle(pos.X, pos.Y, width, height), Size.Empty, filePath);
+            OrderEntry2.ScreenshotService.Capture(new Action<Image, String>(this.ScreenCaptureCallBack), new Rectangle(pos.X, pos.Y, width, height), Size.Empty, filePath);
         }
 
         /// <summary>
@@ -110,7 +110,7 @@ namespace TradingIdeas2
             {
                 // Any failure while saving or notifying shows a localized error and leaves the
                 // panel open.
-                OrderEntry2.AdvancedMessageBox.ShowErrorDialog(Resources.Localizer.GetString("file_store_error"), null);
+                OrderEntry2.AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("file_store_error"), null);
             }
         }
 
@@ -158,7 +158,7 @@ namespace TradingIdeas2
             base.Localize();
             if (this.snapshotButton != null)
             {
-                this.snapshotButton.Text = Resources.Localizer.GetString("panel.tradingIdeasV2.AnalystOE.TakeSnapShot");
+                this.snapshotButton.Text = Charting.Localization2.Translate("panel.tradingIdeasV2.AnalystOE.TakeSnapShot");
             }
         }
     }

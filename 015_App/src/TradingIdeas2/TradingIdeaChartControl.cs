@@ -79,7 +79,7 @@ namespace TradingIdeas2
             this.ComboPeriod = new com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedComboBox();
             this.ComboPeriod.Size = new Size(90, 25);
             this.ComboPeriod.SelectedIndexChanged += new EventHandler(this.ComboPeriod_SelectedIndexChanged);
-            this.ComboPeriod.ToolStripItemText = Resources.Localizer.GetString("chart.autoHideToolStripItem.dataPeriod");
+            this.ComboPeriod.ToolStripItemText = Charting.Localization2.Translate("chart.autoHideToolStripItem.dataPeriod");
             this.toolbar.Buttons.Add(this.ComboPeriod);
 
             this.chart = new ChartPanel();
@@ -92,8 +92,8 @@ namespace TradingIdeas2
 
             // In beta mode accounts and the default account come from the account store and
             // manager; otherwise they come from the legacy calls.
-            List<com.TalnoNor.Trading.cache.Account> accounts = betaVersionOn ? this.app.AccountData.GetAccountStore().GetAccounts() : this.app.AccountData.GetAccountManager().GetAccounts(false, true, false);
-            com.TalnoNor.Trading.cache.Account firstAccount = betaVersionOn ? Core2.AppContext.AppSession().AccountData.GetAccountManager().GetDefaultAccount() : com.TalnoNor.Trading.cache.Account.GetDefaultAccout();
+            List<com.TalnoNor.Trading.cache.Account> accounts = betaVersionOn ? this.app.AccountData.GetAccountCache().GetAccounts() : this.app.AccountData.GetAccountCache().GetAccounts(false, true, false);
+            com.TalnoNor.Trading.cache.Account firstAccount = betaVersionOn ? Core2.AppContext.AppSession().AccountData.GetAccountCache().GetDefaultAccount() : com.TalnoNor.Trading.cache.Account.GetDefaultAccout();
 
             List<com.TalnoNor.Trading.cache.Account> manualTradeAccounts = new List<com.TalnoNor.Trading.cache.Account>();
 
@@ -115,7 +115,7 @@ namespace TradingIdeas2
             {
                 // In beta mode the picker is enabled by the total account count, not by the number
                 // of manual accounts listed.
-                this.UserLookup.ShowEnabled = this.app.AccountData.GetAccountManager().AccountCount > 1;
+                this.UserLookup.ShowEnabled = this.app.AccountData.GetAccountCache().AccountCount > 1;
             }
             else
             {
@@ -222,15 +222,15 @@ namespace TradingIdeas2
         {
             if (this.UserLookup != null)
             {
-                TooltipManager.Current2().SetToolTip(this.UserLookup, Resources.Localizer.GetString("usersLookup.Tooltip.Text"), false, false);
-                this.UserLookup.ToolStripItemText = Resources.Localizer.GetString("autoHideToolStripItem.accountLookUp");
+                TooltipManager.Current2().SetToolTip(this.UserLookup, Charting.Localization2.Translate("usersLookup.Tooltip.Text"), false, false);
+                this.UserLookup.ToolStripItemText = Charting.Localization2.Translate("autoHideToolStripItem.accountLookUp");
             }
 
             this.chart?.Localize();
             // This overrides the tooltip and text set in the block above. It runs without a null
             // check, so UserLookup must exist here.
-            TooltipManager.Current2().SetToolTip(this.UserLookup, Resources.Localizer.GetString("chart.ChartPanel.accountLookup.ToolTip"), false, false);
-            this.UserLookup.ToolStripItemText = Resources.Localizer.GetString("autoHideToolStripItem.accountLookUp");
+            TooltipManager.Current2().SetToolTip(this.UserLookup, Charting.Localization2.Translate("chart.ChartPanel.accountLookup.ToolTip"), false, false);
+            this.UserLookup.ToolStripItemText = Charting.Localization2.Translate("autoHideToolStripItem.accountLookUp");
             this.UserLookup?.Localize();
         }
     }

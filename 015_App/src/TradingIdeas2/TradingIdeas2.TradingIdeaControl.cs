@@ -232,7 +232,7 @@ namespace TradingIdeas2
       this.DoubleBuffered = true;
       this.ResizeRedraw = true;
       appContext = app;
-      canRemoveExpanded = appContext.Session.HasFunction("FUNCTION_TRADING_IDEAS_ANALYST");
+      canRemoveExpanded = appContext.Session.IsFunctionAllowed("FUNCTION_TRADING_IDEAS_ANALYST");
       InitializeComponent();
       labelTitle.WordWrap = false;
       labelName.WordWrap = false;
@@ -293,7 +293,7 @@ namespace TradingIdeas2
         fileAttachment.LayoutControls(68, 20, 115, 19);
         fileAttachment.ButtonActivated += OnAttachmentActivated;
         fileAttachment.Location = new Point(num, (chartControl.Bottom - 30));
-        fileAttachment.Text = Localizer.GetString("panel.tradingIdeasV2.Attachment");
+        fileAttachment.Text = Charting.Localization2.Translate("panel.tradingIdeasV2.Attachment");
         fileAttachment.BackColor = backgroundColor;
         num = (fileAttachment.Right + 3);
         this.Controls.Add(fileAttachment);
@@ -314,7 +314,7 @@ namespace TradingIdeas2
         screenAttachment.ButtonActivated += OnScreenActivated;
         screenAttachment.BackColor = backgroundColor;
         screenAttachment.Location = new Point(num, (chartControl.Bottom - 30));
-        screenAttachment.Text = Localizer.GetString("panel.tradingIdeasV2.Screen");
+        screenAttachment.Text = Charting.Localization2.Translate("panel.tradingIdeasV2.Screen");
         this.Controls.Add(screenAttachment);
       }
       int num2 = (((fileAttachment != null) || (screenAttachment != null)) ? (chartControl.Bottom + 23) : chartControl.Bottom);
@@ -431,7 +431,7 @@ namespace TradingIdeas2
       if ((pen == null))
         return;
       
-      using (GraphicsPath graphicsPath = AppContext2.CreateRoundedPath(new Rectangle(1, 1, (Width - 2), (Height - 2)), (Radius - 5), RectangleCorners.All, false))
+      using (GraphicsPath graphicsPath = AppHost.AppContext2.CreateRoundedPath(new Rectangle(1, 1, (Width - 2), (Height - 2)), (Radius - 5), RectangleCorners.All, false))
       {
         pen.Alignment = PenAlignment.Inset;
         e.Graphics.DrawPath(pen, graphicsPath);
@@ -577,8 +577,8 @@ namespace TradingIdeas2
     {
       if (Utils.ConfirmIdeaDeletion)
       {
-        string text = Localizer.GetString("panel.tradingIdeasV2.Confirmation.WantToDelete");
-        string text2 = Localizer.GetString("oeIdeas.confirmOrderDelete");
+        string text = Charting.Localization2.Translate("panel.tradingIdeasV2.Confirmation.WantToDelete");
+        string text2 = Charting.Localization2.Translate("oeIdeas.confirmOrderDelete");
         if (AdvancedMessageBox.ShowMessage(text, text2, MessageBoxButtons.YesNo, ref Utils.ConfirmIdeaDeletion, AdvancedMessageBoxIcon.Question, null, true) != DialogResult.Yes)
           return;
         
@@ -831,17 +831,17 @@ namespace TradingIdeas2
     public void Localize()
     {
       chartControl?.Localize();
-      labelLifeTime?.UpdateText();
+      labelLifeTime?.Invalidate();
       commentControl?.Localize();
       orderEntry?.Localize();
       if ((screenAttachment != null))
-        screenAttachment.Text = Localizer.GetString("panel.tradingIdeasV2.Screen");
+        screenAttachment.Text = Charting.Localization2.Translate("panel.tradingIdeasV2.Screen");
       
       if ((fileAttachment != null))
-        fileAttachment.Text = Localizer.GetString("panel.tradingIdeasV2.Attachment");
+        fileAttachment.Text = Charting.Localization2.Translate("panel.tradingIdeasV2.Attachment");
       
       if ((btnRemoveIdea != null))
-        btnRemoveIdea.Text = Localizer.GetString("panel.tradingIdeasV2.DeleteIdea");
+        btnRemoveIdea.Text = Charting.Localization2.Translate("panel.tradingIdeasV2.DeleteIdea");
       
       layoutDirty = true;
     }
@@ -856,7 +856,7 @@ namespace TradingIdeas2
     
     private void UpdateRegion()
     {
-      using (GraphicsPath graphicsPath = AppContext2.CreateRoundedPath(ClientRectangle, Radius, RectangleCorners.All, false))
+      using (GraphicsPath graphicsPath = AppHost.AppContext2.CreateRoundedPath(ClientRectangle, Radius, RectangleCorners.All, false))
         this.Region = new Region(graphicsPath);
       
       Invalidate();

@@ -66,8 +66,8 @@ namespace TradingIdeas2
 
         public TradingIdeasListControl(Control parent)
         {
-            guid = GuidFactory.GenerateGuidString();
-            isAnalyst = Core2.AppContext.AppSession().AccountData.HasFunction("FUNCTION_TRADING_IDEAS_ANALYST");
+            guid = GuidFactory.NewGuid();
+            isAnalyst = Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_TRADING_IDEAS_ANALYST");
             parentControl = parent;
 
             InitializeComponent();
@@ -97,7 +97,7 @@ namespace TradingIdeas2
         /// than two entries. That means the "all" entry plus at least two types.
         /// </summary>
         private bool FilterVisible => 
-            !Localizer.GetBool("panel.tradingIdeasV2.CarouselControlVisibility") && carousel.ItemCount > 2;
+            !Localizer.GetBoolean("panel.tradingIdeasV2.CarouselControlVisibility") && carousel.ItemCount > 2;
 
         private bool MatchesFilter(T value)
         {
@@ -448,7 +448,7 @@ namespace TradingIdeas2
                     : AppContext2.Current2().ThemeColors.Colors.TradingIdeasCarouselBackColor_Client;
                 carousel.SelectedPen = AppContext2.Current2().ThemeColors.Brushes.TradingIdeasCarouselActiveBrush();
                 carousel.UnselectedPen = AppContext2.Current2().ThemeColors.Brushes.TradingIdeasCarouselBackBrush();
-                carousel.Font = AppContext2.Current2().GetFontSchema().RichTextBoxRegularFont();
+                carousel.Font = AppContext2.Current2().GetFonts().RichTextBoxRegularFont();
             }
 
             foreach (T control in items)

@@ -16,25 +16,17 @@ namespace VerticalPanelProviders
     public partial class VerticalPanelDataProvider2
     {
         public object Items { get => this.Value; set => this.Value = value; }
-        public object DataObject { get => this.Value; set => this.Value = value; }
-        public object DataContainer { get => this.Value; set => this.Value = value; }
-        public object MainDataProvider { get => this.Value; set => this.Value = value; }
         public object Symbol { get => this.Value; set => this.Value = value; }
-        public object Instrument { get => this.Value; set => this.Value = value; }
 
         /// <summary>The settings the values are formatted with.</summary>
         public ThemeSettings Settings { get; set; }
 
         /// <summary>The account the values are shown for, and its asset balance.</summary>
         public Account Account { get; set; }
-        public Account CurrentAccount { get => this.Account; set => this.Account = value; }
         public AssetBalance AssetBalance { get; set; }
-        public AssetBalance CurrentAssetBalance { get => this.AssetBalance; set => this.AssetBalance = value; }
 
         /// <summary>Every row the provider can show, in their order.</summary>
         public List<VerticalPanelDataProviderItem> AllItems { get; set; }
-        public List<VerticalPanelDataProviderItem> ProviderItems { get => this.AllItems; set => this.AllItems = value; }
-        public List<VerticalPanelDataProviderItem> ProviderDataItems { get => this.AllItems; set => this.AllItems = value; }
 
         /// <summary>The rows shown now, with their values (LoadVisibleItems fills them).</summary>
         public List<PanelItem> VisibleItems { get; set; }
@@ -57,7 +49,6 @@ namespace VerticalPanelProviders
         public Func<string, VerticalPanelDataProvider2, ThemeSettings, string> OnFormatValue { get => this.GetValueDelegate; set => this.GetValueDelegate = value; }
         public Func<VerticalPanelDataProvider2, ThemeSettings, List<string>> OnGetVisibleKeys { get => this.GetItemsDelegate; set => this.GetItemsDelegate = value; }
         public Func<VerticalPanelDataProvider2, ThemeSettings, List<VerticalPanelDataProviderItem>> OnBuildItems { get => this.GetPanelItemsDelegate; set => this.GetPanelItemsDelegate = value; }
-        public Action<VerticalPanelDataProvider2> OnDisposeItems { get => this.ConfigureDelegate; set => this.ConfigureDelegate = value; }
 
         public string GetItemValue(string id, VerticalPanelDataProvider2 provider, ThemeSettings sett)
         {
@@ -72,12 +63,6 @@ namespace VerticalPanelProviders
         public List<VerticalPanelDataProviderItem> GetExtraItems(VerticalPanelDataProvider2 provider, ThemeSettings sett)
         {
             return this.GetPanelItemsDelegate?.Invoke(provider, sett);
-        }
-
-        /// <summary>Rebuilds the shown rows (after the columns or the rows' settings changed).</summary>
-        public void RefreshColumns(VerticalPanelDataProvider2 provider, ThemeSettings sett)
-        {
-            this.LoadVisibleItems(provider, sett);
         }
     }
 }

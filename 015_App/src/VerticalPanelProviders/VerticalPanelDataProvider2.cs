@@ -141,7 +141,7 @@ namespace VerticalPanelProviders
             for (int i = 0; i < this.VisibleItems.Count; i++)
             {
                 // The prefix is always followed by a space, even when it is empty.
-                this.VisibleItems[i].Title = this.VisibleItems[i].HeaderPrefix + " " + this.VisibleItems[i].LocalizationKey.Localize();
+                this.VisibleItems[i].Title = this.VisibleItems[i].HeaderPrefix + " " + this.VisibleItems[i].NameKey.Localize();
             }
         }
     }

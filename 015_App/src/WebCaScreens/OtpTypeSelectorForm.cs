@@ -45,7 +45,7 @@ namespace WebCaScreens
         /// </summary>
         internal static OtpSourceType ShowOtpTypeSelector()
         {
-            Control owner = ComboBoxHelper.UiThreadControl ?? ComboBoxHelper.MainWindow;
+            Control owner = ComboBoxHelper.UiThreadControl ?? ComboBoxHelper.MainControl;
 
             if (owner.InvokeRequired)
             {
@@ -84,10 +84,10 @@ namespace WebCaScreens
 
         public void Localize()
         {
-            Text = Localizer.GetString("screen.WebCA.OtpTypeSelectorScreen.Text");
-            otpTypeLabel.Text = Localizer.GetString("screen.WebCA.OtpTypeSelectorScreen.Source.Text");
-            okButton.Text = Localizer.GetString("screen.WebCA.OkButton.Text");
-            cancelButton.Text = Localizer.GetString("screen.WebCA.ExtendCaRequestScreen.CancelButton.Text");
+            Text = Charting.Localization2.Translate("screen.WebCA.OtpTypeSelectorScreen.Text");
+            otpTypeLabel.Text = Charting.Localization2.Translate("screen.WebCA.OtpTypeSelectorScreen.Source.Text");
+            okButton.Text = Charting.Localization2.Translate("screen.WebCA.OkButton.Text");
+            cancelButton.Text = Charting.Localization2.Translate("screen.WebCA.ExtendCaRequestScreen.CancelButton.Text");
         }
 
         protected override void Dispose(bool disposing)

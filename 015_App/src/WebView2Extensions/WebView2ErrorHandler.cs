@@ -29,7 +29,7 @@ namespace WebView2Extensions
                         "https://developer.microsoft.com/en-us/microsoft-edge/webview2/";
 
                 // The localized message is followed by the runtime download URL on its own line.
-                String TEXT = $"{AppPaths.Localization.GetText("WebView2.InitializationError")}\n{runtimeDownloadUrl}";
+                String TEXT = $"{Charting.Localization2.Translate("WebView2.InitializationError")}\n{runtimeDownloadUrl}";
                 
                 // The link lets the user open the download page from the dialog; the dontShowAgain
                 // result is not used afterwards.

@@ -33,18 +33,6 @@ namespace WpfThemes
 			return dictionary;
 		}
 
-		/// <summary>The theme's colours as the message box merges them (GetCollectionColorFromTheme).</summary>
-		public static ResourceDictionary GetMergedDictionary(Theme theme)
-		{
-			return GetCollectionColorFromTheme(theme);
-		}
-
-		/// <summary>A theme picture for a WPF image, under the broker information screen's name (GetBitmapSource).</summary>
-		public static System.Windows.Media.Imaging.BitmapSource ToImageSource(System.Drawing.Bitmap image)
-		{
-			return GetBitmapSource(image);
-		}
-
 		/// <summary>A theme colour as a WPF colour (the same ARGB).</summary>
 		public static Color ToWpfColor(System.Drawing.Color color)
 		{

@@ -139,9 +139,9 @@ namespace dq
 
         public void Localize()
         {
-            _backButtonControl.Text = Localizer.GetString("EntitlementProgressBarControl.BackButtonText");
-            _nextButtonControlText = Localizer.GetString("EntitlementProgressBarControl.NextButtonText");
-            _doneButtonControlText = Localizer.GetString("EntitlementProgressBarControl.DoneButtonText");
+            _backButtonControl.Text = Charting.Localization2.Translate("EntitlementProgressBarControl.BackButtonText");
+            _nextButtonControlText = Charting.Localization2.Translate("EntitlementProgressBarControl.NextButtonText");
+            _doneButtonControlText = Charting.Localization2.Translate("EntitlementProgressBarControl.DoneButtonText");
             // SetNextError is called again with the stored key so the reason text is looked up in
             // the new language.
             UpdateNextButtonControl();
@@ -155,9 +155,9 @@ namespace dq
             {
                 _viewPointProgressBarControl.PointMarkerPen = _viewPointProgressBarControl.AfterPointMarkerPen = AppContext2.Current2().ThemeColors.Brushes.TransparentBrushGreen0;
                 _viewPointProgressBarControl.BackColor = AppContext2.Current2().ThemeColors.Colors.EntitlementProgressBarControl_ProgressControl_BackColor;
-                _viewPointProgressBarControl.LineFrontPen = _viewPointProgressBarControl.LineAfterPen = AppContext2.Current2().ThemeColors.Brushes.LineColorGreen400Normal;
+                _viewPointProgressBarControl.LineFrontPen = _viewPointProgressBarControl.LineAfterPen = AppContext2.Current2().ThemeColors.Brushes.EntitlementProgressBarFilledPen;
                 _viewPointProgressBarControl.PointPen = AppContext2.Current2().ThemeColors.Brushes.TextColorGrey4;
-                _viewPointProgressBarControl.CurrentPointMarkerPen = _viewPointProgressBarControl.AfterPointPen = AppContext2.Current2().ThemeColors.Brushes.PointColorGrey6;
+                _viewPointProgressBarControl.CurrentPointMarkerPen = _viewPointProgressBarControl.AfterPointPen = AppContext2.Current2().ThemeColors.Brushes.EntitlementProgressBarUnselectedBorderPen;
             }
             Bitmap button_bitmap = AppContext2.Current2().ThemeColors.GetBitmap("entitlementSystem.EntitlementProgressBarControl.back_button_arrow.png", false);
             _backButtonControl.Image = button_bitmap;
@@ -189,7 +189,7 @@ namespace dq
             if (!string.IsNullOrEmpty(nextButtonErrorLocKey))
             {
                 _nextButtonNotAllowedReason = nextButtonErrorLocKey;
-                _nextButtonControl.SetEnabilityByIsAllowed(false, Localizer.GetString(_nextButtonNotAllowedReason));
+                _nextButtonControl.SetEnabilityByIsAllowed(false, Charting.Localization2.Translate(_nextButtonNotAllowedReason));
             }
         }
 

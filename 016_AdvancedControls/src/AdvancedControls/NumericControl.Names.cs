@@ -78,9 +78,6 @@ namespace AdvancedControls
 		/// <summary>Whether the typed text is a number.</summary>
 		public bool HasValue => decimal.TryParse(InputText, NumberStyles.Number, CultureInfo.CurrentCulture, out _);
 
-		/// <summary>The inner numeric box the value is typed into (the sender of ValueChangedHandler).</summary>
-		public AdvancedNumeric TextBox => InnerNumeric;
-
 		/// <summary>Called on each key pressed in the box, with this control as sender (as KeyUpHandler).</summary>
 		public KeyEventHandler KeyDownHandler { get; set; }
 
@@ -97,13 +94,6 @@ namespace AdvancedControls
 
 		/// <summary>Whether the typed text is rewritten when the value changes.</summary>
 		public bool ResetTextOnValueChanged { get; set; }
-
-		/// <summary>The step with a modifier key held (AltIncrement).</summary>
-		public decimal ShiftIncrement
-		{
-			get => AltIncrement;
-			set => AltIncrement = value;
-		}
 
 		/// <summary>Steps taken with Ctrl held move by CtrlIncrement, with Alt or Shift by AltIncrement.</summary>
 		public bool CustomIncrements
@@ -122,38 +112,6 @@ namespace AdvancedControls
 		/// <summary>The step of the arrow keys as the forms set it.</summary>
 		public decimal ArrowIncrement { get; set; } = 1M;
 
-		public AdvancedButtonGroupLocation ButtonGroupLocation
-		{
-			get => LocationStyle;
-			set => LocationStyle = value;
-		}
-
-		public bool AllowTradingNumeric
-		{
-			get => TradingNumeric;
-			set => TradingNumeric = value;
-		}
-
-		/// <summary>The step of the up/down buttons (Increment).</summary>
-		public decimal ButtonIncrement
-		{
-			get => Increment;
-			set => Increment = value;
-		}
-
-		/// <summary>The plain step (Increment) and the bigger step taken with Ctrl held (CtrlIncrement).</summary>
-		public decimal DefaultIncrement
-		{
-			get => Increment;
-			set => Increment = value;
-		}
-
-		public decimal LargeIncrement
-		{
-			get => CtrlIncrement;
-			set => CtrlIncrement = value;
-		}
-
 		/// <summary>The step of the mouse wheel as the forms set it.</summary>
 		public decimal WheelIncrement { get; set; } = 1M;
 
@@ -171,20 +129,8 @@ namespace AdvancedControls
 			}
 		}
 
-		/// <summary>The even/odd rule the values start with (EvenOddMode).</summary>
-		public EvenOddMode EvenOddStartRangeMode
-		{
-			get => EvenOddMode;
-			set => EvenOddMode = value;
-		}
-
 		/// <summary>Where the next allowed value is shown.</summary>
 		public AdvancedButtonGroupLocation NextConditionalValueLocation { get; set; } = AdvancedButtonGroupLocation.None;
-
-		public AdvancedNumeric InnerNumericUpDown => InnerNumeric;
-
-		/// <summary>The inner numeric as the option analyzer hands it to AdvancedNumeric.SetNumericValue (InnerNumeric).</summary>
-		public AdvancedNumeric NumericUpDown => InnerNumeric;
 
 		/// <summary>The order entry's and alert screen's names of the bounds and the large step (Minimum, Maximum, LargeIncrement).</summary>
 		public void SetMinValue(decimal minimum) => Minimum = minimum;
@@ -193,7 +139,7 @@ namespace AdvancedControls
 
 		public decimal GetLowerBound() => Minimum;
 
-		public void SetLargeStep(decimal step) => LargeIncrement = step;
+		public void SetLargeStep(decimal step) => CtrlIncrement = step;
 
 		/// <summary>Method names of CustomBorderColor, DecimalPlaces and RoundToValue.</summary>
 		public void SetCustomBorderColor(Color color) => CustomBorderColor = color;
@@ -217,7 +163,7 @@ namespace AdvancedControls
 		/// <summary>Whether the value is correct (CorrectValue: in range, no error set).</summary>
 		public bool IsValid() => CorrectValue;
 
-		public void SetShiftIncrement(decimal increment) => ShiftIncrement = increment;
+		public void SetShiftIncrement(decimal increment) => AltIncrement = increment;
 
 		public void SetEvenOddMode(EvenOddMode mode) => EvenOddMode = mode;
 
@@ -278,27 +224,15 @@ namespace AdvancedControls
 
 		public void SetShowButtons(bool value) => ShowControlButtons = value;
 
-		public bool ShowButtons
-		{
-			get => ShowControlButtons;
-			set => ShowControlButtons = value;
-		}
-
 		public void SetCtrlInc(decimal increment) => CtrlIncrement = increment;
 
-		public void SetLargeIncrement(decimal increment) => LargeIncrement = increment;
+		public void SetLargeIncrement(decimal increment) => CtrlIncrement = increment;
 		// The quantity box's large step under the name the product-type control sets it by.
-		public void SetMultiplier(decimal step) => LargeIncrement = step;
+		public void SetMultiplier(decimal step) => CtrlIncrement = step;
 
 		public void SetBorderColor(Color color) => CustomBorderColor = color;
 
-		// The chart's inline order editor: its input box, the trading look (the error state shows while
-		// the value is not valid), a theme refresh and the value it starts with.
-		public AdvancedNumeric EditOrderPriceTextBox => InnerNumeric;
-
 		public void ChangeColorByTradingFlag(bool tradingNumeric) => TradingNumeric = tradingNumeric;
-
-		public void ChangeTheme() => ThemeChanged();
 
 		public void SetQuantity(decimal quantity) => Value = quantity;
 
@@ -310,27 +244,11 @@ namespace AdvancedControls
 
 		public int GetVisiblePrecision() => DecimalPlaces;
 
-		public EvenOddMode EvenOdd
-		{
-			get => EvenOddMode;
-			set => EvenOddMode = value;
-		}
-
 		public Color CustomBackColor
 		{
 			get => InnerNumeric.CustomBackColor;
 			set => InnerNumeric.CustomBackColor = value;
 		}
-
-		/// <summary>The inner input, which holds the custom error and shows its tip (SetCustomError,
-		/// ErrorText, RemoveCustomError, SetCustomErrorHeader).</summary>
-		public AdvancedNumeric ErrorTooltip => InnerNumeric;
-
-		public AdvancedNumeric Validator => InnerNumeric;
-
-		public AdvancedNumeric ValidationErrorProvider => InnerNumeric;
-
-		public AdvancedNumeric InputBox => InnerNumeric;
 
 		/// <summary>Whether an invalid value shows the error tip (on unless cleared).</summary>
 		public void SetHasErrorTooltip(bool hasErrorTooltip) => InnerNumeric.HasErrorTooltip = hasErrorTooltip;
@@ -340,17 +258,9 @@ namespace AdvancedControls
 		/// (its digits, = DecimalPlaces) and its change step (= Increment); the arrows' step (= ArrowIncrement).</summary>
 		public void SetShowSpinButtons(bool show) => ShowControlButtons = show;
 
-		public void SetValidationEnabled(bool enabled) => SetHasErrorTooltip(enabled);
-
 		public void SetPointStep(decimal step) => DecimalPlaces = (int)step;
 
 		public void SetChangeStep(decimal step) => Increment = step;
-
-		public decimal DeltaArrowLayout
-		{
-			get => ArrowIncrement;
-			set => ArrowIncrement = value;
-		}
 
 		/// <summary>What the box does with its value when it loses the focus (= LostFocusAction).</summary>
 		public void SetLostFocusAction(HitArea action) => LostFocusAction = action;
@@ -362,7 +272,7 @@ namespace AdvancedControls
 		public void SetLowerThreshold(decimal minimum) => Minimum = minimum;
 
 		/// <summary>The middle step, between the arrows' step and the Ctrl step (= ShiftIncrement).</summary>
-		public void SetMediumIncrement(decimal increment) => ShiftIncrement = increment;
+		public void SetMediumIncrement(decimal increment) => AltIncrement = increment;
 
 		private decimal defaultValue;
 		private bool resetOnDoubleClick;

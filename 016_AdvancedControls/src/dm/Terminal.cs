@@ -30,7 +30,7 @@ namespace dm
 
 		public string GetString(string key)
 		{
-			return Localization.Localizer.GetString(key);
+			return Charting.Localization2.Translate(key);
 		}
 
 		/// <summary>

@@ -20,10 +20,6 @@ namespace AdvancedCharts
         protected MainLayerOptions m_mainLayer => mainLayer ?? (mainLayer = new MainLayerOptions());
         private MainLayerOptions mainLayer;
 
-        protected AdvancedChartRenderer m_mainRenderer => this.CurrentSeriesRenderer;
-
-        protected AdvancedChartRenderer m_main => this.CurrentSeriesRenderer;
-
         protected ScaleView m_balanceChart => new ScaleView(this.PriceScaleSettings, scaleSwitches);
 
         protected ScaleView m_scaleX => new ScaleView(this.TimeScaleSettings, timeSwitches);
@@ -35,8 +31,6 @@ namespace AdvancedCharts
         private BoxSwitches growBox;
 
         protected CrossHairView m_crossHair => new CrossHairView(this.GridRenderer);
-
-        protected ChartCommandExecutor m_actionProcessor => this.CommandExecutor;
 
         /// <summary>The main layer's held switch (a line at the last item's value; this chart draws it with its level renderer).</summary>
         protected sealed class MainLayerOptions
@@ -65,8 +59,6 @@ namespace AdvancedCharts
             public bool ShowScaleX { get { return switches.ShowScaleX; } set { switches.ShowScaleX = value; } }
             public bool ShowScaleLabels { get { return switches.ShowScaleLabels; } set { switches.ShowScaleLabels = value; } }
             public bool ShowYLine { get { return switches.ShowYLine; } set { switches.ShowYLine = value; } }
-
-            public bool ShowGrid { get { return GridVisible; } set { GridVisible = value; } }
         }
 
         /// <summary>A box's held switches (shown, its button shown).</summary>
@@ -138,10 +130,6 @@ namespace AdvancedCharts
     /// <summary>The growth chart's "no data" note over an empty chart (the statistics charts' texts).</summary>
     public static class ChartNotificationDrawer
     {
-        public static void DrawNotification(Graphics gr, AdvancedChartControl chart, NoDataState state)
-        {
-            Charting2.ListHolder.DrawDepthNoData(gr, chart, state);
-        }
     }
 
     /// <summary>The renderer the charts' menus are drawn with (the program's themed menu renderer).</summary>

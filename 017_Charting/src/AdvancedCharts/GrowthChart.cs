@@ -32,7 +32,7 @@ namespace AdvancedCharts
                                                 "panel.PortfolioManagement.GrowthPanel.LastRenderer.Style",
                                                 "panel.PortfolioManagement.GrowthPanel.LastRenderer.Color");
             m_mainLayer.ShowYLineForLastItem = true;
-            m_mainRenderer.ChartStyle = AdvancedChartDrawingType.DotLine;
+            eiy.ChartStyle = AdvancedChartDrawingType.DotLine;
 
             m_balanceChart.ShowScaleX = false;
             m_scaleX.ShowScaleLabels = false;
@@ -96,7 +96,7 @@ namespace AdvancedCharts
             // After the loop prevClose holds the last balance, or null when the series is empty,
             // so the last-value line follows the newest point.
             m_lastRenderer.m_LineValue = prevClose;
-            RecalculateScales();
+            CalculateMinMax();
             MarkChartDirty();
             m_balance.Account = account;
             // Without an asset on the account's default balance, the minimum change and the
@@ -124,7 +124,7 @@ namespace AdvancedCharts
             // Localize is called by the base constructor path as well, when the watermark may not
             // be assigned yet.
             if (m_watermark != null)
-                m_watermark.SymbolText = Localizer.ApplyResourcesTo("panel.PortfolioManagement.GrowthPanel.Header").ToUpper();
+                m_watermark.SymbolText = Localization2.Translate("panel.PortfolioManagement.GrowthPanel.Header").ToUpper();
         }
 
         private void LocalizeChartMenuHelper(ToolStripItemCollection itemCollection)
@@ -138,7 +138,7 @@ namespace AdvancedCharts
                     var itemTag = item.Tag as string;
                     if (itemTag != null)
                     {
-                        item.Text = Localizer.ApplyResourcesTo(itemTag);
+                        item.Text = Localization2.Translate(itemTag);
                     }
 
                     if (item.HasDropDownItems)
@@ -157,7 +157,7 @@ namespace AdvancedCharts
 
         protected override void DrawNoData(System.Drawing.Graphics gr)
         {
-            ChartNotificationDrawer.DrawNotification(gr, this, noDataState);
+            Charting2.ListHolder.DrawDepthNoData(gr, this, noDataState);
         }
 
         public void SetNoDataState(NoDataState noDataState)
@@ -268,13 +268,13 @@ namespace AdvancedCharts
                             switch (id)
                             {
                                 case "chart.infoWindow.displayVariants.AttachedToCursor":
-                                    item.Checked = m_balance.StateInfoWindow == DataBoxWindow.DisplayVariant.AttachedToCursor;
+                                    item.Checked = m_balance.Variant == DataBoxWindow.DisplayVariant.AttachedToCursor;
                                     break;
                                 case "chart.infoWindow.displayVariants.SeparateWindow":
-                                    item.Checked = m_balance.StateInfoWindow == DataBoxWindow.DisplayVariant.SeparateWindow;
+                                    item.Checked = m_balance.Variant == DataBoxWindow.DisplayVariant.SeparateWindow;
                                     break;
                                 case "chart.infoWindow.displayVariants.Hidden":
-                                    item.Checked = m_balance.StateInfoWindow == DataBoxWindow.DisplayVariant.Hidden;
+                                    item.Checked = m_balance.Variant == DataBoxWindow.DisplayVariant.Hidden;
                                     break;
                                 case "chart.mainlayer.crosshair":
                                     // Crosshair visibility is read from its X line; the menu
@@ -285,10 +285,10 @@ namespace AdvancedCharts
                                     // This reads m_scaleX, while the click handler toggles the
                                     // active window's time scale; the check only matches when both
                                     // refer to the same scale.
-                                    item.Checked = m_scaleX.ShowGrid;
+                                    item.Checked = m_scaleX.GridVisible;
                                     break;
                                 case "chart.mainlayer.gridBalance":
-                                    item.Checked = m_balanceChart.ShowGrid;
+                                    item.Checked = m_balanceChart.GridVisible;
                                     break;
                                 case "chart.tool.line":
                                     item.Checked = ChartStyle == AdvancedChartDrawingType.Line;
@@ -318,22 +318,22 @@ namespace AdvancedCharts
             switch (id)
             {
                 case "chart.infoWindow.displayVariants.AttachedToCursor":
-                    m_balance.StateInfoWindow = DataBoxWindow.DisplayVariant.AttachedToCursor;
+                    m_balance.Variant = DataBoxWindow.DisplayVariant.AttachedToCursor;
                     break;
                 case "chart.infoWindow.displayVariants.SeparateWindow":
-                    m_balance.StateInfoWindow = DataBoxWindow.DisplayVariant.SeparateWindow;
+                    m_balance.Variant = DataBoxWindow.DisplayVariant.SeparateWindow;
                     break;
                 case "chart.infoWindow.displayVariants.Hidden":
-                    m_balance.StateInfoWindow = DataBoxWindow.DisplayVariant.Hidden;
+                    m_balance.Variant = DataBoxWindow.DisplayVariant.Hidden;
                     break;
                 case "chart.mainlayer.crosshair":
                     TrackCursorInvert();
                     break;
                 case "chart.mainlayer.gridTime":
-                    m_scaleX.ShowGrid = !m_scaleX.ShowGrid;
+                    m_scaleX.GridVisible = !m_scaleX.GridVisible;
                     break;
                 case "chart.mainlayer.gridBalance":
-                    m_balanceChart.ShowGrid = !m_balanceChart.ShowGrid;
+                    m_balanceChart.GridVisible = !m_balanceChart.GridVisible;
                     break;
                 case "chart.refresh":
                     // Reload and settings are left to subscribers; when nothing is subscribed,
@@ -346,19 +346,19 @@ namespace AdvancedCharts
                 case "chart.tool.line":
                     // Style changes go through the action processor as a settings command rather
                     // than setting ChartStyle directly.
-                    m_actionProcessor.ExecuteCommand(new ChartItemCommand(ExecutionObject.Settings), AdvancedChartDrawingType.Line);
+                    Commands.ExecuteCommand(new ChartItemCommand(ExecutionObject.Settings), AdvancedChartDrawingType.Line);
                     break;
                 case "chart.tool.dot":
-                    m_actionProcessor.ExecuteCommand(new ChartItemCommand(ExecutionObject.Settings), AdvancedChartDrawingType.Dot);
+                    Commands.ExecuteCommand(new ChartItemCommand(ExecutionObject.Settings), AdvancedChartDrawingType.Dot);
                     break;
                 case "chart.tool.dotline":
-                    m_actionProcessor.ExecuteCommand(new ChartItemCommand(ExecutionObject.Settings), AdvancedChartDrawingType.DotLine);
+                    Commands.ExecuteCommand(new ChartItemCommand(ExecutionObject.Settings), AdvancedChartDrawingType.DotLine);
                     break;
                 case "chart.tool.forest":
-                    m_actionProcessor.ExecuteCommand(new ChartItemCommand(ExecutionObject.Settings), AdvancedChartDrawingType.Forest);
+                    Commands.ExecuteCommand(new ChartItemCommand(ExecutionObject.Settings), AdvancedChartDrawingType.Forest);
                     break;
                 case "chart.tool.solid":
-                    m_actionProcessor.ExecuteCommand(new ChartItemCommand(ExecutionObject.Settings), AdvancedChartDrawingType.Solid);
+                    Commands.ExecuteCommand(new ChartItemCommand(ExecutionObject.Settings), AdvancedChartDrawingType.Solid);
                     break;
             }
         }
@@ -387,39 +387,39 @@ namespace AdvancedCharts
                         AdvancedChartDrawingType.Solid
                     };
 
-                propItem.values = new object[AdvancedChartDrawingTypes.Length];
+                propItem.ArgAsObject = new object[AdvancedChartDrawingTypes.Length];
                 for (int i = 0; i < AdvancedChartDrawingTypes.Length; i++)
                 {
-                    ((object[])propItem.values)[i] = new com.TalnoNor.Trading.util.Utils.ComboItem(Localizer.ApplyResourcesTo("chart.tool." + AdvancedChartDrawingTypes[i].ToString().ToLower()), (int)AdvancedChartDrawingTypes[i]);
+                    ((object[])propItem.ArgAsObject)[i] = new com.TalnoNor.Trading.util.Utils.ComboItem(Localization2.Translate("chart.tool." + AdvancedChartDrawingTypes[i].ToString().ToLower()), (int)AdvancedChartDrawingTypes[i]);
                 }
 
                 propItem.Flags = 0;
-                propItem.index = 0;
+                propItem.PropertyOrder = 0;
                 // Changing the drawing style marks these colour properties as changed as well, so
                 // the editor refreshes them.
                 propItem.allChanged.AddRange(new string[] { "property.bodyColor", "property.borderColor", "property.wickColor", "property.Doji", "property.barsHiLowColor", "property.solidPriceColor", "property.HistogramLineColor" });
                 propItem.EditorKind = PropertyEditorKind.ComboBox;
                 prop.Add(propItem);
 
-                prop.AddRange(m_main.Properties);
+                prop.AddRange(eiy.Properties);
                 // The #n# prefix of the header is followed by localized text; the same ID is
                 // applied to every item that comes after it in that group.
-                var SeparatorGroupID = "#-1#" + Localizer.ApplyResourcesTo("property.SeparatorGroup.WindowColors");
-                propItem = new PropertyItem("property.Backgr", ColorConverter.ToHtml(ChartBackgroundColor), 2, "property.appearance");
-                propItem.Separator = SeparatorGroupID;
+                var SeparatorGroupID = "#-1#" + Localization2.Translate("property.SeparatorGroup.WindowColors");
+                propItem = new PropertyItem("property.Backgr", ColorConverter.ToArgb(ChartBackgroundColor), 2, "property.appearance");
+                propItem.ParentGroup = SeparatorGroupID;
                 propItem.Flags = 0;
                 prop.Add(propItem);
 
                 prop.AddRange(m_crossHair.Properties);
 
-                SeparatorGroupID = "#1#" + Localizer.ApplyResourcesTo("property.SeparatorGroup.Zoom");
-                propItem = new PropertyItem("autoYScale", Convert.ToInt32(m_panels.AutoYScale), 188, "property.Price Scale");
-                propItem.values = new object[]
+                SeparatorGroupID = "#1#" + Localization2.Translate("property.SeparatorGroup.Zoom");
+                propItem = new PropertyItem("autoYScale", Convert.ToInt32(m_panels.AutoScale), 188, "property.Price Scale");
+                propItem.ArgAsObject = new object[]
                     {
-                        new com.TalnoNor.Trading.util.Utils.ComboItem(Localizer.ApplyResourcesTo("property.autoYScale.Auto"), 1),
-                        new com.TalnoNor.Trading.util.Utils.ComboItem(Localizer.ApplyResourcesTo("property.autoYScale.Manual"), 0)
+                        new com.TalnoNor.Trading.util.Utils.ComboItem(Localization2.Translate("property.autoYScale.Auto"), 1),
+                        new com.TalnoNor.Trading.util.Utils.ComboItem(Localization2.Translate("property.autoYScale.Manual"), 0)
                     };
-                propItem.Separator = SeparatorGroupID;
+                propItem.ParentGroup = SeparatorGroupID;
                 propItem.Flags = 0;
                 prop.Add(propItem);
 
@@ -430,7 +430,7 @@ namespace AdvancedCharts
                 var gridPriceItem = PropertyItem.Find(m_balanceChartProps, "GridPrice");
                 if (gridPriceItem != null)
                 {
-                    gridPriceItem.SetDisplayName(Localizer.ApplyResourcesTo("property.GridBalance"));
+                    gridPriceItem.SetDisplayName(Localization2.Translate("property.GridBalance"));
                 }
 
                 prop.AddRange(m_balanceChartProps);

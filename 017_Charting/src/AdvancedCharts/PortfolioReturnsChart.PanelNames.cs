@@ -51,12 +51,6 @@ namespace AdvancedCharts
             chartStateChanged?.Invoke((App.Portfolio.ChartRange)(int)aggregation);
         }
 
-        public event Action SettingsRequested
-        {
-            add { ShowSettings += value; }
-            remove { ShowSettings -= value; }
-        }
-
         public bool IsAutoScaled
         {
             get { return ReturnsVisible; }
@@ -64,7 +58,7 @@ namespace AdvancedCharts
             {
                 ReturnsVisible = value;
                 if (MainWindow != null)
-                    MainWindow.AutoYScale = value;
+                    MainWindow.AutoScale = value;
                 MarkChartDirty();
             }
         }
@@ -105,11 +99,6 @@ namespace AdvancedCharts
         {
             MarkChartDirty();
             RequestRedraw();
-        }
-
-        public void Cleanup()
-        {
-            ReleaseResources();
         }
     }
 }

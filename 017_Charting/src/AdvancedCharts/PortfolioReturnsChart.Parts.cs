@@ -44,12 +44,6 @@ namespace AdvancedCharts
 
         protected ChartIndicatorBase MainIndicator => this.CurrentSeriesRenderer;
 
-        protected AdvancedChartRenderer MainRenderer => this.CurrentSeriesRenderer;
-
-        protected ChartRenderState ChartState => this.RenderState;
-
-        protected void RecalculateLayout() { this.UpdateLayout(); }
-
         protected ChartScreens ScreenManager => new ChartScreens();
 
         protected sealed class ReturnsViewOptions
@@ -260,10 +254,6 @@ namespace AdvancedCharts
     /// <summary>The returns chart's "no data" note over an empty chart (the statistics charts' texts).</summary>
     public static class NoDataPainter
     {
-        public static void Draw(Graphics gr, AdvancedChartControl chart, NoDataState state)
-        {
-            Charting2.ListHolder.DrawDepthNoData(gr, chart, state);
-        }
     }
 
     /// <summary>The renderer the returns chart's menu is drawn with (the program's themed menu renderer).</summary>

@@ -116,11 +116,11 @@ namespace AdvancedCharts
 				// The current X scale's position is read before the zoom range changes, so the
 				// same step can be reapplied afterwards. An X scale not found in the list falls
 				// back to step 0.
-				int num = Math.Max(0, this.MainWindow.ZoomLevels.IndexOf((int)this.MainWindow.XScale));
+				int num = Math.Max(0, this.MainWindow.ZoomSteps.IndexOf((int)this.MainWindow.XScale));
 				// The upper zoom bound grows by 5 per level. For example, level 3 gives a range of
 				// 5 to 15.
 				this.MainWindow.SetZoomRange(5, this.ZoomLevel * 5);
-				this.MainWindow.SetXScale(this.MainWindow.ZoomLevels[num]);
+				this.MainWindow.SetXScale(this.MainWindow.ZoomSteps[num]);
 			}
 		}
 		public PortfolioReturnsChart(TradeLogic context, AppHost.AppContext app) : base(context, app)
@@ -152,17 +152,17 @@ namespace AdvancedCharts
 			this.ApplyCashItem(new CashItem(null, 2011, 4, null, true), false, null, false, true);
 			// Both indices are read before any insertion, so the renderers are placed relative to
 			// the indicators' original positions.
-			int newIndex = this.MainWindow.Indicators.IndexOf(this.MainIndicator);
-			int newIndex2 = this.MainWindow.Indicators.IndexOf(this.MainWindow.FindIndicator<LastPriceIndicator>());
+			int newIndex = this.MainWindow.Renderers.IndexOf(this.MainIndicator);
+			int newIndex2 = this.MainWindow.Renderers.IndexOf(this.MainWindow.FindIndicator<LastPriceIndicator>());
 			TimeToNextBarIndicator timeToNextBarIndicator = this.MainWindow.FindIndicator<TimeToNextBarIndicator>();
 			if (timeToNextBarIndicator != null)
 			{
 				timeToNextBarIndicator.Visible = false;
 			}
-			this.MainWindow.Indicators.Insert(newIndex, this.assetReturnsRenderer);
-			this.MainWindow.Indicators.Insert(newIndex2, this.lastValueRenderer);
-			this.MainWindow.Indicators.Add(this.priceLabelRenderer);
-			this.MainWindow.Indicators.Add(this.infoWindow);
+			this.MainWindow.Renderers.Insert(newIndex, this.assetReturnsRenderer);
+			this.MainWindow.Renderers.Insert(newIndex2, this.lastValueRenderer);
+			this.MainWindow.Renderers.Add(this.priceLabelRenderer);
+			this.MainWindow.Renderers.Add(this.infoWindow);
 			this.TimeScale.ShowScrollBar = false;
 			this.BuildContextMenu();
 			base.ThemeChanged();
@@ -508,7 +508,7 @@ namespace AdvancedCharts
 				ArrayList arrayList = new ArrayList();
 				PropertyItem item = new PropertyItem("ID", this.ChartID, 3, "property.hidden");
 				arrayList.Add(item);
-				string groupKey = "#" + 1 + "#" + Localizer.GetString("panel.PortfolioManagement.ReturnsPanel.SeparatorGroup.PortfolioReturn");
+				string groupKey = "#" + 1 + "#" + Localization2.Translate("panel.PortfolioManagement.ReturnsPanel.SeparatorGroup.PortfolioReturn");
 				PropertyItem propertyItem = new PropertyItem("property.gr_type", (int)this.ChartStyle, 185, "property.Data Style");
 				propertyItem.GroupKey = groupKey;
 				AdvancedChartDrawingType[] array = new AdvancedChartDrawingType[]
@@ -519,10 +519,10 @@ namespace AdvancedCharts
 					AdvancedChartDrawingType.Forest,
 					AdvancedChartDrawingType.Solid
 				};
-				propertyItem.DropBoxItems = new object[array.Length];
+				propertyItem.ArgAsObject = new object[array.Length];
 				for (int i = 0; i < array.Length; i++)
 				{
-					((object[])propertyItem.DropBoxItems)[i] = new Utils.ComboItem(Localizer.GetString("chart.tool." + array[i].ToString().ToLower()), (int)array[i]);
+					((object[])propertyItem.ArgAsObject)[i] = new Utils.ComboItem(Localization2.Translate("chart.tool." + array[i].ToString().ToLower()), (int)array[i]);
 				}
 				// Index 0 is both the selected and the greyed entry in the drawing-type list.
 				propertyItem.ListIndex = 0;
@@ -541,32 +541,32 @@ namespace AdvancedCharts
 				arrayList.Add(propertyItem);
 				// Main series properties are moved into the portfolio return group, so they appear
 				// under that heading instead of their own.
-				ArrayList mainSeriesProperties = this.MainRenderer.Properties;
+				ArrayList mainSeriesProperties = this.eiy.Properties;
 				(from x in mainSeriesProperties.OfType<PropertyItem>()
 				select x).ToList<PropertyItem>().ForEach(delegate(PropertyItem mainPriceProp)
 				{
 				    mainPriceProp.GroupKey = groupKey;
 				});
 				arrayList.AddRange(mainSeriesProperties);
-				groupKey = "#" + -1 + "#" + Localizer.GetString("property.SeparatorGroup.WindowColors");
-				PropertyItem item2 = new PropertyItem("property.Backgr", ChartStyles.ColorConverter.ToHtml(this.ChartBackgroundColor), 2, "property.appearance")
+				groupKey = "#" + -1 + "#" + Localization2.Translate("property.SeparatorGroup.WindowColors");
+				PropertyItem item2 = new PropertyItem("property.Backgr", ChartStyles.ColorConverter.ToArgb(this.ChartBackgroundColor), 2, "property.appearance")
 				{
 					GroupKey = groupKey,
 					ListIndex = 0
 				};
 				arrayList.Add(item2);
 				arrayList.AddRange(this.CrossHair.Properties);
-				groupKey = "#" + 1 + "#" + Localizer.GetString("property.SeparatorGroup.Zoom");
-				PropertyItem propertyItem2 = new PropertyItem("autoYScale", Convert.ToInt32(this.MainWindow.AutoYScale), 188, "property.Price Scale")
+				groupKey = "#" + 1 + "#" + Localization2.Translate("property.SeparatorGroup.Zoom");
+				PropertyItem propertyItem2 = new PropertyItem("autoYScale", Convert.ToInt32(this.MainWindow.AutoScale), 188, "property.Price Scale")
 				{
 					HiddenSubPropertyNameList = new List<string>
 					{
 						"panel.PortfolioManagement.ReturnsPanel.InstrumentRenderer.FitMinMax"
 					},
-					DropBoxItems = new object[]
+					ArgAsObject = new object[]
 					{
-						new Utils.ComboItem(Localizer.GetString("property.autoYScale.Auto"), 1),
-						new Utils.ComboItem(Localizer.GetString("property.autoYScale.Manual"), 0)
+						new Utils.ComboItem(Localization2.Translate("property.autoYScale.Auto"), 1),
+						new Utils.ComboItem(Localization2.Translate("property.autoYScale.Manual"), 0)
 					},
 					GroupKey = groupKey,
 					ListIndex = 0
@@ -576,26 +576,26 @@ namespace AdvancedCharts
 				propertyItem3.DefaultValue = Convert.ToInt32(true);
 				// The multiplier ties this option to the auto Y-scale choice, which is hidden from
 				// the price scale dropdown's sub-properties.
-				propertyItem3.Enabled = this.MainWindow.AutoYScale;
+				propertyItem3.Enabled = this.MainWindow.AutoScale;
 				propertyItem3.ListIndex = 1;
 				propertyItem3.GroupKey = groupKey;
 				arrayList.Add(propertyItem3);
 				ArrayList properties = this.PriceGrid.Properties;
-				PropertyItem propertyItem4 = PropertyItem.FindProperty1(properties, "GridPrice");
+				PropertyItem propertyItem4 = PropertyItem.Find(properties, "GridPrice");
 				if (propertyItem4 != null)
 				{
-					propertyItem4.SetDescription(Localizer.GetString("property.GridReturn"));
+					propertyItem4.SetDescription(Localization2.Translate("property.GridReturn"));
 				}
 				arrayList.AddRange(properties);
 				ArrayList properties2 = this.allPriceGroup.Properties;
-				PropertyItem propertyItem5 = PropertyItem.FindProperty1(properties2, "panel.AllPrice.Visible");
+				PropertyItem propertyItem5 = PropertyItem.Find(properties2, "panel.AllPrice.Visible");
 				if (propertyItem5 != null)
 				{
 					// Both all-price options are made conditional on the Returns menu item key.
 					propertyItem5.AddCond("panel.PortfolioManagement.ReturnsPanel.MenuItem.Returns");
 					arrayList.Add(propertyItem5);
 				}
-				propertyItem5 = PropertyItem.FindProperty1(properties2, "property.panel.AllPrice.Style");
+				propertyItem5 = PropertyItem.Find(properties2, "property.panel.AllPrice.Style");
 				if (propertyItem5 != null)
 				{
 					propertyItem5.AddCond("panel.PortfolioManagement.ReturnsPanel.MenuItem.Returns");
@@ -621,7 +621,7 @@ namespace AdvancedCharts
 			base.callBack(v);
 			this.allPriceGroup.callBack(v);
 			this.lastValueRenderer.callBack(v);
-			PropertyItem propertyItem = PropertyItem.FindProperty1(v, "panel.PortfolioManagement.ReturnsPanel.InstrumentRenderer.FitMinMax");
+			PropertyItem propertyItem = PropertyItem.Find(v, "panel.PortfolioManagement.ReturnsPanel.InstrumentRenderer.FitMinMax");
 			if (propertyItem != null)
 			{
 				object value = propertyItem.GetValue();
@@ -631,7 +631,7 @@ namespace AdvancedCharts
 					this.assetReturnsRenderer.UseInAutoscale = useInAutoscale;
 				}
 			}
-			propertyItem = PropertyItem.FindProperty1(v, "zoomValue");
+			propertyItem = PropertyItem.Find(v, "zoomValue");
 			if (propertyItem != null)
 			{
 				object value2 = propertyItem.GetValue();
@@ -723,10 +723,10 @@ namespace AdvancedCharts
 				// The lookup tries tradable id plus route id first. It then falls back to the
 				// first instrument with the same tradable id, and finally to one shared
 				// placeholder, so every entry still gets drawn.
-				GAIB gaib = ((CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetInstrumentSource()).GetNonFixedInstrumentByTradableIdRouteId(num, num2);
+				GAIB gaib = ((CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetInstrumentCache()).GetNonFixedInstrumentByTradableIdRouteId(num, num2);
 				if (gaib == null)
 				{
-					gaib = AppHost.AppContext.CurrentContext().DateCache.GetInstrumentSource().GetNonFixedInstrumentsByTradableID(num.ToString()).FirstOrDefault<GAIB>();
+					gaib = AppHost.AppContext.CurrentContext().DateCache.GetInstrumentCache().GetNonFixedInstrumentsByTradableID(num.ToString()).FirstOrDefault<GAIB>();
 				}
 				if (gaib == null)
 				{
@@ -761,7 +761,7 @@ namespace AdvancedCharts
 			// 1. It is also 1 when no dates are held, so the zoom range always stays at least 5
 			// wide.
 			this.ZoomLevel = ((this.returnsByDate.Values.Count > 0) ? Math.Max(1, this.returnsByDate.Values.Max((List<InstrumentInfo> instruments) => instruments.Count)) : 1);
-			this.ChartState.NeedsRedraw = true;
+			this.RenderState.NeedsRedraw = true;
 			if (list.Count > 0)
 			{
 				// Reports each unresolved tradable id only once, showing the route id of its first
@@ -788,7 +788,7 @@ namespace AdvancedCharts
 			this.ApplyCashItem(cashItem, false, null, false, true);
 			// As after a history load, the view moves to the newest return.
 			this.ScrollToEnd();
-			this.RecalculateLayout();
+			this.LayoutWindowsContainers();
 			// Applies the automatic scale once for new data, even when the Y scale is set to
 			// manual.
 			this.EnsureAutoScale();
@@ -805,7 +805,7 @@ namespace AdvancedCharts
 			this.assetReturnsRenderer.ClearSeries();
 			this.instrumentBrushes.Clear();
 			this.returnsByDate.Clear();
-			this.ChartState.NeedsRedraw = true;
+			this.RenderState.NeedsRedraw = true;
 		}
 		public void SetLevels(List<double> levels)
 		{
@@ -822,25 +822,25 @@ namespace AdvancedCharts
 				{
 					{
 						"message",
-						Localizer.GetString("chart.barStatitics.ErrorScreen.message")
+						Localization2.Translate("chart.barStatitics.ErrorScreen.message")
 					},
 					{
 						"caption",
-						Localizer.GetString("chart.barStatitics.ErrorScreen.caption")
+						Localization2.Translate("chart.barStatitics.ErrorScreen.caption")
 					},
 					{
 						"yesText",
-						Localizer.GetString("chart.barStatitics.ErrorScreen.yesText")
+						Localization2.Translate("chart.barStatitics.ErrorScreen.yesText")
 					},
 					{
 						"noText",
-						Localizer.GetString("chart.barStatitics.ErrorScreen.noText")
+						Localization2.Translate("chart.barStatitics.ErrorScreen.noText")
 					},
 					{
 						"action",
 						new Action(delegate()
 						{
-							this.MainWindow.SetXScale(this.MainWindow.ZoomLevels[this.MainWindow.ZoomLevels.Count - 1]);
+							this.MainWindow.SetXScale(this.MainWindow.ZoomSteps[this.MainWindow.ZoomSteps.Count - 1]);
 						})
 					}
 				});
@@ -869,7 +869,7 @@ namespace AdvancedCharts
 						string text = menuItem.Tag as string;
 						if (text != null)
 						{
-							menuItem.Text = Localizer.GetString(text);
+							menuItem.Text = Localization2.Translate(text);
 						}
 						if (menuItem.HasDropDownItems)
 						{
@@ -884,16 +884,16 @@ namespace AdvancedCharts
 			ChartWatermark watermark = this.MainWindow.FindIndicator<ChartWatermark>();
 			if (watermark != null && this.CurrentCashItem != null)
 			{
-				string text = Localizer.GetString("panel.PortfolioManagement.ReturnsPanel.Header").ToUpper();
+				string text = Localization2.Translate("panel.PortfolioManagement.ReturnsPanel.Header").ToUpper();
 				// The header depends on the period of the loaded cash item. Any other period
 				// clears the text.
 				switch (this.CurrentCashItem.GetPeriod())
 				{
 				case 1440:
-					watermark.SymbolText = Localizer.GetString("panel.PortfolioManagement.ReturnsPanel.Selector.Daily").ToUpper() + " " + text;
+					watermark.SymbolText = Localization2.Translate("panel.PortfolioManagement.ReturnsPanel.Selector.Daily").ToUpper() + " " + text;
 					return;
 				case 43200:
-					watermark.SymbolText = Localizer.GetString("panel.PortfolioManagement.ReturnsPanel.Selector.Monthly").ToUpper() + " " + text;
+					watermark.SymbolText = Localization2.Translate("panel.PortfolioManagement.ReturnsPanel.Selector.Monthly").ToUpper() + " " + text;
 					return;
 				default:
 					watermark.SymbolText = string.Empty;
@@ -915,18 +915,18 @@ namespace AdvancedCharts
 		}
 		protected override void DrawNoData(Graphics gr)
 		{
-            NoDataPainter.Draw(gr, this, this.noDataState);
+            Charting2.ListHolder.DrawDepthNoData(gr, this, this.noDataState);
 		}
 		public override LayoutInfo GetAdvancedChartPriceScaleLayoutInfo(Graphics gr)
 		{
 			LayoutInfo advancedChartPriceScaleLayoutInfo = base.GetAdvancedChartPriceScaleLayoutInfo(gr);
 			// The price scale width is fixed regardless of label length.
-			advancedChartPriceScaleLayoutInfo.ScaleWidth = 65;
+			advancedChartPriceScaleLayoutInfo.PriceAxisWidth = 65;
 			return advancedChartPriceScaleLayoutInfo;
 		}
 		private void EnsureAutoScale()
 		{
-			if (this.MainWindow != null && !this.MainWindow.AutoYScale)
+			if (this.MainWindow != null && !this.MainWindow.AutoScale)
 			{
 				this.MainWindow.ApplyAutoScale();
 			}

@@ -21,7 +21,7 @@ namespace AlertServices
         public bool IsVisualTradingVisible()
         {
             var session = AppHost.AppContext.CurrentContext()?.DateCache;
-            return session != null && session.IsAllowed(com.TalnoNor.Trading.RulesSet.FUNCTION_ALERTS);
+            return session != null && session.IsFunctionAllowed(com.TalnoNor.Trading.RulesSet.FUNCTION_ALERTS);
         }
 
         public void CreateVisualTradingPanel(InstrumentDescription instrument, Account account, AlertSettings settings, double price, AlertType alertType, AlertCondition condition)

@@ -37,8 +37,8 @@ namespace Analysis
           this.linePen.Dispose();
         // The previous pen is disposed before a new one is built, so each style change leaves a
         // single live pen.
-        this.linePen = new Pen(this.style.__n23678201ae93645cc0a9d6ca, (float) this.style.__n739f906d556e1f467ee202f8);
-        Utils.__n66fb7215b9c86894b0b5526a(this.linePen, this.style.__ne61631db7c874126156ed601);
+        this.linePen = new Pen(this.style.Color, (float) this.style.Width);
+        Utils.__n66fb7215b9c86894b0b5526a(this.linePen, this.style.Style);
       }
     }
 

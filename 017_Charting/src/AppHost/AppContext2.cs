@@ -48,9 +48,6 @@ namespace AppHost
             get { return App.Runtime.ThemeManager.Instance.ActiveTheme; }
         }
 
-        public Theme Theme { get { return AppTheme; } }
-        public Theme __nad44f279040a831499b25bdf { get { return AppTheme; } }
-
         public ThemeCode __nc0c339170ebaa2456c605a1a()
         {
             return App.Runtime.ThemeManager.Instance.ThemeCode;
@@ -58,14 +55,9 @@ namespace AppHost
 
         public AppContext2 GetThemeManager() { return this; }
 
-        /// <summary>
-        /// The code of the active theme (dark or light), for parts that draw differently per theme.
-        /// </summary>
-        public ThemeCode GetCurrentStyle() { return __nc0c339170ebaa2456c605a1a(); }
-
         public string GetText(string key)
         {
-            return Localization.Localizer.GetString(key);
+            return Charting.Localization2.Translate(key);
         }
 
         /// <summary>
@@ -102,33 +94,8 @@ namespace AppHost
         public FontSet ActiveLayout() { return fonts; }
         public FontSet FontList { get { return fonts; } }
         public FontSet __nfaa755ef422f60b294179d41() { return fonts; }
-
-        #endregion
-
-        #region Placing images
-
-        /// <summary>
-        /// The rectangle of the given size centred in the area.
-        /// </summary>
-        public static Rectangle GetCenteredRectangle(Rectangle area, Size size)
-        {
-            return App.Runtime.ThemeManager.CenterImageRect(area, size);
-        }
-
-        public static Rectangle CenterRectangle(Rectangle area, Size size) { return GetCenteredRectangle(area, size); }
-        public static Rectangle CenterRect(Rectangle area, Size size) { return GetCenteredRectangle(area, size); }
-        public static Rectangle MiddleInRectangle(Rectangle area, Size size) { return GetCenteredRectangle(area, size); }
-
-        /// <summary>
-        /// The top-left point where an image of the given size sits centred in the area.
-        /// </summary>
-        public static Point GetCenterImagePosition(Rectangle area, Size size)
-        {
-            return App.Runtime.ThemeManager.CenterImageOrigin(area, size);
-        }
-
-        public static Point GetCenterImageLocation(Rectangle area, Size size) { return GetCenterImagePosition(area, size); }
-        public static Point CenterPoint(Rectangle area, Size size) { return GetCenterImagePosition(area, size); }
+#endregion
+#region Placing images
 
         #endregion
 
@@ -162,16 +129,6 @@ namespace AppHost
             }
         }
 
-        public static void DrawPriceFlag(Graphics gr, Rectangle rect, int rad, string text, Brush br, Color textColor, Pen borderPen, bool showOutLine, StringFormat sf, Font font, TextAnchor anchor, Point textCoords, int yDelta, int xDelta)
-        {
-            DrawRoundedRectangle(gr, rect, rad, text, br, textColor, borderPen, showOutLine, sf, font, anchor, textCoords, yDelta, xDelta);
-        }
-
-        public static void DrawRoundRect(Graphics gr, Rectangle rect, int rad, string text, Brush br, Color textColor, Pen borderPen, bool showOutLine, StringFormat sf, Font font, TextAnchor anchor, Point textCoords, int yDelta, int xDelta)
-        {
-            DrawRoundedRectangle(gr, rect, rad, text, br, textColor, borderPen, showOutLine, sf, font, anchor, textCoords, yDelta, xDelta);
-        }
-
         /// <summary>
         /// A label whose background is a brush, or (with BackgroundIsColor) the solid colour of
         /// the brush; the text is centred when the anchor asks for it.
@@ -199,32 +156,14 @@ namespace AppHost
             gr.TextRenderingHint = previous;
         }
 
-        /// <summary>
-        /// A rounded box, all corners round unless one side is skipped.
-        /// </summary>
-        public static void DrawRoundedRectangle(Graphics gr, Rectangle rect, int rad, string text, Brush br, Color textColor, Pen borderPen, bool isHote, StringFormat sf, Font font, bool isHovered, bool isActive)
+        public static void __n853d04a1d6443ea5afe2f326(Graphics gr, Rectangle rect, int rad, string text, Brush br, Color textColor, Pen borderPen, bool isHote, StringFormat sf, Font font, bool isHovered, bool isActive)
         {
             App.Runtime.ThemeManager.DrawRoundedPanelCorners(gr, rect, rad, text, br, textColor, borderPen, isHote, sf, font, isHovered, isActive);
         }
 
-        public static void __n853d04a1d6443ea5afe2f326(Graphics gr, Rectangle rect, int rad, string text, Brush br, Color textColor, Pen borderPen, bool isHote, StringFormat sf, Font font, bool isHovered, bool isActive)
-        {
-            DrawRoundedRectangle(gr, rect, rad, text, br, textColor, borderPen, isHote, sf, font, isHovered, isActive);
-        }
-
-        public static void DrawRoundedLabel(Graphics gr, Rectangle rect, int rad, string text, Brush br, Color textColor, Pen borderPen, bool showOutLine, StringFormat sf, Font font, bool leftSkip, bool rightSkip)
-        {
-            DrawRoundedRectangle(gr, rect, rad, text, br, textColor, borderPen, showOutLine, sf, font, leftSkip, rightSkip);
-        }
-
-        public static void DrawRectangle(Graphics gr, Rectangle rect, int rad, string text, Brush br, Color textColor, Pen borderPen, bool showOutLine, StringFormat sf, Font font, bool leftSkip, bool rightSkip)
-        {
-            DrawRoundedRectangle(gr, rect, rad, text, br, textColor, borderPen, showOutLine, sf, font, leftSkip, rightSkip);
-        }
-
         public static void DrawLabel(Graphics gr, Rectangle rect, int rad, string text, Brush br, Color textColor, Pen borderPen, bool showOutLine, StringFormat sf, Font font)
         {
-            DrawRoundedRectangle(gr, rect, rad, text, br, textColor, borderPen, showOutLine, sf, font, false, false);
+            App.Runtime.ThemeManager.DrawRoundedPanelCorners(gr, rect, rad, text, br, textColor, borderPen, showOutLine, sf, font, false, false);
         }
 
         /// <summary>
@@ -235,11 +174,6 @@ namespace AppHost
             if (rect.Width <= 0 || rect.Height <= 0)
                 return;
             App.Runtime.ThemeManager.DrawGradientRoundedPanel(gr, rect, rad, text, color1, color2, textColor, borderPen, showOutLine, sf, font, leftSkip, rightSkip);
-        }
-
-        public static void __n853d04a1d6443ea5afe2f326(Graphics gr, Rectangle rect, int rad, string text, Color color1, Color color2, Color textColor, Pen borderPen, bool showOutLine, StringFormat sf, Font font, bool leftSkip, bool rightSkip)
-        {
-            DrawRoundedRectangle(gr, rect, rad, text, color1, color2, textColor, borderPen, showOutLine, sf, font, leftSkip, rightSkip);
         }
 
         public static GraphicsPath CreateRoundedPath(Rectangle rect, int rad, TextAnchor corners, bool isFill)
@@ -258,11 +192,6 @@ namespace AppHost
         {
             App.Runtime.ThemeManager.DrawButtonFrame(gr, background, border, rect, image, groupLocation, drawVerticalLines, rad);
         }
-
-        public static void DrawButton(Graphics gr, Brush background, Pen border, Rectangle rect, Image image, AdvancedButtonGroupLocation groupLocation, bool drawVerticalLines, int rad) { DrawButtonRect(gr, background, border, rect, image, groupLocation, drawVerticalLines, rad); }
-        public static void DrawRoundedRectangle(Graphics gr, Brush background, Pen border, Rectangle rect, Image image, AdvancedButtonGroupLocation groupLocation, bool drawVerticalLines, int rad) { DrawButtonRect(gr, background, border, rect, image, groupLocation, drawVerticalLines, rad); }
-        public static void FillRoundRect(Graphics gr, Brush background, Pen border, Rectangle rect, Image image, AdvancedButtonGroupLocation groupLocation, bool drawVerticalLines, int rad) { DrawButtonRect(gr, background, border, rect, image, groupLocation, drawVerticalLines, rad); }
-        public static void BlendingRectangle(Graphics gr, Brush background, Pen border, Rectangle rect, Image image, AdvancedButtonGroupLocation groupLocation, bool drawVerticalLines, int rad) { DrawButtonRect(gr, background, border, rect, image, groupLocation, drawVerticalLines, rad); }
 
         public static void DrawButtonBackground(Graphics gr, Image image, Rectangle rect, AdvancedButtonGroupLocation groupLocation, bool drawVerticalLines)
         {

@@ -48,17 +48,5 @@ namespace AppHost
                 fixedFont = new Font(FontFamily.GenericMonospace, 9f);
             return fixedFont;
         }
-
-        public Font GetFixedFont() { return GetMonospacedFont(); }
-
-        // hashed names: the data box value font, the label font, the small note font
-        public Font __n96d125b3837960c7ec6897b7() { return GetValueFont(); }
-        public Font __na32a24f50efae18f22a83863() { return GetLabelFont(); }
-        public Font __n6832f73a7ee28651a2aa7c1e() { return GetSmallFont(); }
-        // the column header font (the ladder's header row)
-        public Font __nc403a8e966852e95e9cf9045() { return HeaderFont(); }
-        // the caption font of an empty panel's placeholder (the side panels' no-data picture, the empty catalogue's text)
-        public Font __nbad16c99dd5ebfdb8bcc3bb3() { return GetLabelFont(); }
-        public Font __n90243ebdc96e19071518dc94() { return GetLabelFont(); }
     }
 }

@@ -18,12 +18,6 @@ namespace AppHost
             return thread;
         }
 
-        public static Thread Start(WaitCallback work, object state = null) { return Run(work, state); }
-        public static Thread StartThread(WaitCallback work, object state = null) { return Run(work, state); }
-        public static Thread AddWorkItem(WaitCallback work, object state = null) { return Run(work, state); }
-        public static Thread PoolTask(WaitCallback work, object state = null) { return Run(work, state); }
-        public static Thread CreateMustBeImplantThreadAddStart(WaitCallback work, object state = null) { return Run(work, state); }
-
         /// <summary>
         /// Waits until the condition holds, checking every interval ms for at most timeout ms;
         /// with doEvents the UI keeps handling its messages meanwhile. False when it timed out.

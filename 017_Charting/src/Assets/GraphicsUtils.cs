@@ -36,12 +36,6 @@ namespace Assets
             }
         }
 
-        /// <summary>The same outline under the name the colour pickers call it by.</summary>
-        public static void DrawPolygon(Graphics gr, Pen pen, Rectangle rect, int topLeft, int topRight, int bottomRight, int bottomLeft)
-        {
-            DrawRoundedRectangle(gr, pen, rect, topLeft, topRight, bottomRight, bottomLeft);
-        }
-
         private static void AddCorner(GraphicsPath path, int x, int y, int radius, float startAngle)
         {
             if (radius > 0)

@@ -64,7 +64,5 @@ namespace Assets
         {
             return App.Runtime.ThemeManager.Instance.ActiveTheme.GetCursor(path) ?? Cursors.Default;
         }
-
-        public static Cursor CreateCursor(string path, int hotX, int hotY) { return yh(path, hotX, hotY); }
     }
 }

@@ -118,12 +118,6 @@ namespace Assets
             }
         }
 
-        /// <summary>SelectObject under the name the instrument trees use for their back buffer.</summary>
-        public static IntPtr SetClientArea(IntPtr hdc, IntPtr picture)
-        {
-            return SelectObject(hdc, picture);
-        }
-
         /// <summary>
         /// A handle of the picture for a memory context (a GDI bitmap on Windows); DeleteObject
         /// frees it.

@@ -61,7 +61,7 @@ namespace ChartElements
         public void SetDefaultValues()
         {
             userSelected = false;
-            var window = chart?.Area;
+            var window = chart?.MainWindow2;
             if (window == null || !SelectVisible(window, VolumeMaxDefaultWidth, out DateTime start, out DateTime end))
             {
                 Range.Clear();
@@ -119,7 +119,7 @@ namespace ChartElements
         private int IndexOf(DateTime time)
         {
             var bars = Bars;
-            return bars == null ? -1 : bars.FindIndex(time.Ticks);
+            return bars == null ? -1 : bars.FindIntervalBE(time.Ticks);
         }
 
         private int IndexAt(ChartWindow window, int x)
@@ -211,7 +211,7 @@ namespace ChartElements
 
         private bool InStrip(ChartHitMouseEventArgs e)
         {
-            return e.Window != null && e.Window == chart?.Area && DateSelectBar.GetBounds(e.Window.PlotRectangle).Contains(e.Location);
+            return e.Window != null && e.Window == chart?.MainWindow2 && DateSelectBar.GetBounds(e.Window.PlotRectangle).Contains(e.Location);
         }
 
         public override bool ProcessMouseDown(ChartHitMouseEventArgs e)

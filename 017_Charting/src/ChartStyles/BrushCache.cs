@@ -17,8 +17,6 @@ namespace ChartStyles
             return brushes.GetOrAdd(color.ToArgb(), argb => new SolidBrush(Color.FromArgb(argb)));
         }
 
-        public static SolidBrush GetSolidBrush(Color color) { return GetBrush(color); }
-
         public static Pen GetPen(Color color)
         {
             return pens.GetOrAdd(color.ToArgb(), argb => new Pen(Color.FromArgb(argb)));

@@ -14,11 +14,6 @@ namespace ChartStyles
             return new SolidBrush(color);
         }
 
-        public static SolidBrush ToColor(Color color) { return CreateSolidBrush(color); }
-        public static SolidBrush FromColor(Color color) { return CreateSolidBrush(color); }
-        public static SolidBrush GetBrush(Color color) { return CreateSolidBrush(color); }
-        public static SolidBrush GetSolidBrush(Color color) { return CreateSolidBrush(color); }
-
         public static Pen CreatePen(Color color, float width = 1f)
         {
             return new Pen(color, width);

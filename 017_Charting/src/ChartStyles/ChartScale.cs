@@ -15,9 +15,6 @@ namespace ChartStyles
         public int Count { get; }
         public int Unit { get; }
 
-        /// <summary>The unit in minutes (the back tester's name for Unit).</summary>
-        public int UnitMinutes => Unit;
-
         public override bool Equals(object obj)
         {
             return obj is ChartScale other && other.Count == Count && other.Unit == Unit;

@@ -12,18 +12,5 @@ namespace ChartStyles
         {
             return color.ToArgb();
         }
-
-        public static int ToInt(Color color) { return ToArgb(color); }
-        public static int ToPropertyValue(Color color) { return ToArgb(color); }
-        public static int ToHtml(Color color) { return ToArgb(color); }
-        public static int ToString(Color color) { return ToArgb(color); }
-
-        public static Color FromArgb(int argb)
-        {
-            return Color.FromArgb(argb);
-        }
-
-        public static Color FromInt(int argb) { return FromArgb(argb); }
-        public static Color FromPropertyValue(int argb) { return FromArgb(argb); }
     }
 }

@@ -5,6 +5,5 @@ namespace ChartStyles
     /// </summary>
     public static class FormatUtils
     {
-        public static string GetFormat(int decimals, string kind) { return NumberFormats.GetFormat(decimals, kind); }
     }
 }

@@ -65,12 +65,6 @@ namespace ChartStyles
             set { Checked = value; }
         }
 
-        public int DashStyle
-        {
-            get { return Style; }
-            set { Style = value; }
-        }
-
         public new LineStyle Clone()
         {
             return (LineStyle)MemberwiseClone();
@@ -88,54 +82,17 @@ namespace ChartStyles
             Width = other.Width;
             Checked = other.Checked;
         }
-
-        /// <summary>
-        /// The value a setting stores: a copy, so later changes of this style don't reach it.
-        /// </summary>
-        public LineStyle Serialize()
-        {
-            return Clone();
-        }
-
-        #region The same colour, dash style and width under the names the callers use
-
-        protected internal Color __n23678201ae93645cc0a9d6ca { get { return Color; } set { Color = value; } }
-        protected internal Color color { get { return Color; } set { Color = value; } }
-        public Color LColor { get { return Color; } set { Color = value; } }
-        public Color StyleColor { get { return Color; } set { Color = value; } }
-        protected internal int __ne61631db7c874126156ed601 { get { return Style; } set { Style = value; } }
+#region The same colour, dash style and width under the names the callers use
         protected internal int style { get { return Style; } set { Style = value; } }
-        public int LineType { get { return Style; } set { Style = value; } }
-        public int LStyle { get { return Style; } set { Style = value; } }
-        /// <summary>The option analyzer's name of the pen's stroke (dash) style.</summary>
-        public int StrokeStyle { get { return Style; } set { Style = value; } }
-        public int StyleIndex { get { return Style; } set { Style = value; } }
-        public int StyleRay { get { return Style; } set { Style = value; } }
-        public int Dash { get { return Style; } set { Style = value; } }
-        public int __n739f906d556e1f467ee202f8 { get { return Width; } set { Width = value; } }
-        public int LWidth { get { return Width; } set { Width = value; } }
         protected internal float size { get { return Width; } set { Width = (int)value; } }
         public float StyleWidth { get { return Width; } set { Width = (int)value; } }
-        public bool IsVisible { get { return Checked; } set { Checked = value; } }
         public bool ShowOuterLines { get; set; }
 
         /// <summary>The editor hides the colour or the width (a ray's style sets only the dash).</summary>
         public bool HideColor { get { return !UseColor; } set { UseColor = !value; } }
         public bool HideWidth { get { return !width; } set { width = !value; } }
-        public bool __nc6b5c90404a17ff635bfdb32 { get { return HideColor; } set { HideColor = value; } }
-        public bool __n7719f9c3011a351bef916d1e { get { return HideWidth; } set { HideWidth = value; } }
-        public bool datacolor { get { return HideColor; } set { HideColor = value; } }
-        public bool widthptr { get { return HideWidth; } set { HideWidth = value; } }
-        /// <summary>The editor lets the dash style and the thickness be changed (the Fibonacci rays' names).</summary>
-        public bool dash { get { return changeLineDash; } set { changeLineDash = value; } }
         public bool Numered { get { return changeLineDash; } set { changeLineDash = value; } }
         public bool VisibleThicknessSelector { get { return width; } set { width = value; } }
-        /// <summary>The editor shows the on/off check box of the line.</summary>
-        public bool HasVisibility { get { return ShowCheckBox; } set { ShowCheckBox = value; } }
-
-        // The scalper's pen settings name the check state Enabled/_convertForeignValues and the check box IsEx.
-        public bool Enabled { get { return Checked; } set { Checked = value; } }
-        public bool _convertForeignValues { get { return Checked; } set { Checked = value; } }
         public bool IsEx { get { return ShowCheckBox; } set { ShowCheckBox = value; } }
         /// <summary>The scalper's pen settings: a pen shown as a child of its group (no check box of its own), and a pen whose switch applies as soon as it changes (held; nothing reads them yet).</summary>
         public bool _convertForeignWhenChild { get; set; }

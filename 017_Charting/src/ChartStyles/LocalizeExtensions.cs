@@ -7,7 +7,7 @@ namespace ChartStyles
     {
         public static string Localize(this string key)
         {
-            return Localizer.GetString(key);
+            return Charting.Localization2.Translate(key);
         }
 
         public static string Localized(this string key)

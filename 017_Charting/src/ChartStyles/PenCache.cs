@@ -7,7 +7,6 @@ namespace ChartStyles
     /// </summary>
     public static class PenCache
     {
-        public static Pen GetPen(Color color) { return BrushCache.GetPen(color); }
 
         private static readonly System.Collections.Concurrent.ConcurrentDictionary<(int, float), Pen> widePens = new System.Collections.Concurrent.ConcurrentDictionary<(int, float), Pen>();
 

@@ -80,25 +80,6 @@ namespace ChartStyles
         }
 
         public static new PropertyItem FindProperty(ArrayList properties, string name) { return Find(properties, name); }
-
-        public static PropertyItem getProperty(ArrayList properties, string name) { return Find(properties, name); }
-        public static PropertyItem GetProperty(ArrayList properties, string name) { return Find(properties, name); }
-        public static PropertyItem GetPropertyByName(ArrayList properties, string name) { return Find(properties, name); }
-        public static PropertyItem GetByName(ArrayList properties, string name) { return Find(properties, name); }
-        public static PropertyItem FindByKey(ArrayList properties, string name) { return Find(properties, name); }
-        public static PropertyItem FindByName(ArrayList properties, string name) { return Find(properties, name); }
-        public static PropertyItem FindProperty1(ArrayList properties, string name) { return Find(properties, name); }
-        public static PropertyItem getTypedProperty(ArrayList properties, string name) { return Find(properties, name); }
-        public static PropertyItem GetElement(ArrayList properties, string name) { return Find(properties, name); }
-        public static PropertyItem GetPropertyByInternalName(ArrayList properties, string name) { return Find(properties, name); }
-        public static PropertyItem GetFirstRecordByName(ArrayList properties, string name) { return Find(properties, name); }
-        public static PropertyItem RetrieveWith(ArrayList properties, string name) { return Find(properties, name); }
-        public static PropertyItem __n15cc978ea4aca51199574e49(ArrayList properties, string name) { return Find(properties, name); }
-        public static PropertyItem PropByName(ArrayList properties, string name) { return Find(properties, name); }
-        /// <summary>The setting of that name under the portfolio and IPO panels' names, and its value (the orders panel's).</summary>
-        public static PropertyItem getPropertyFromList(ArrayList properties, string name) { return Find(properties, name); }
-        public static PropertyItem GetChildItem(ArrayList properties, string name) { return Find(properties, name); }
-        public static object GetBoxValue(ArrayList properties, string name) { return GetValue(properties, name); }
         /// <summary>The setting must be filled in (DynProperty.IsRequired), under the order entry's name.</summary>
         public bool isMandatory { get { return IsRequired; } set { IsRequired = value; } }
 
@@ -112,23 +93,6 @@ namespace ChartStyles
             return item != null ? item.GetValue() : defaultValue;
         }
         public static new PropertyItem FindPropertyByName(ArrayList properties, string name) { return Find(properties, name); }
-
-        /// <summary>
-        /// The value of the setting of the given name, or the default when the list has none.
-        /// </summary>
-        public static object GetPropertyValue(ArrayList properties, string name, object defaultValue) { return GetValue(properties, name, defaultValue); }
-        public static object GetPropertyValue(ArrayList properties, string name) { return GetValue(properties, name); }
-        public static object GetObjectValue(ArrayList properties, string name, object defaultValue) { return GetValue(properties, name, defaultValue); }
-        public static object GetValueOrDefault(ArrayList properties, string name, object defaultValue) { return GetValue(properties, name, defaultValue); }
-        public static object GetPropertyValueByName(ArrayList properties, string name, object defaultValue) { return GetValue(properties, name, defaultValue); }
-        public static object GetValueByName(ArrayList properties, string name, object defaultValue) { return GetValue(properties, name, defaultValue); }
-        public static object FindValue(ArrayList properties, string name, object defaultValue) { return GetValue(properties, name, defaultValue); }
-        public static object FindValue(ArrayList properties, string name) { return GetValue(properties, name); }
-        public static object GetPropValue(ArrayList properties, string name) { return GetValue(properties, name); }
-        public static object GetPropValue(ArrayList properties, string name, object defaultValue) { return GetValue(properties, name, defaultValue); }
-        /// <summary>The setting of that name (the order entry's name of Find), or null.</summary>
-        public static PropertyItem GetParameter(ArrayList properties, string name) { return Find(properties, name); }
-        public static object PropValue(ArrayList properties, string name, object defaultValue) { return GetValue(properties, name, defaultValue); }
         public static object __nc7521206daa5857b3335b446(ArrayList properties, string name, object defaultValue = null) { return GetValue(properties, name, defaultValue); }
 
         /// <summary>
@@ -159,8 +123,6 @@ namespace ChartStyles
         public void SetValue(object value) { Value = value; }
         /// <summary>An offset setting's value (a Resources.NumericValue: ticks shown in the offset mode's unit).</summary>
         public void SetNumericValue(Resources.NumericValue value) { Value = value; }
-        /// <summary>The property's arguments (the "what" it was made with, e.g. the instrument an offset is for).</summary>
-        public object[] Args { get { return Items; } set { Items = value; } }
 
         public string GetName() { return Name; }
         public string GetKey() { return Name; }
@@ -172,7 +134,6 @@ namespace ChartStyles
         public void SetName(string name) { Name = name; }
         public void SetGroup(string group) { Group = group; }
         public void SetCategory(string group) { Group = group; }
-        public string Category { get { return Group; } set { Group = value; } }
         public string GetCategoryName() { return Group; }
         public void SetCategoryName(string group) { Group = group; }
 
@@ -194,8 +155,6 @@ namespace ChartStyles
         public string ToolTip { get { return Tooltip; } set { Tooltip = value; } }
         public string tooltip { get { return Tooltip; } set { Tooltip = value; } }
         public string __neced13011273044fe187d281 { get { return Tooltip; } set { Tooltip = value; } }
-
-        public XmlNode ToXml() { return ToXmlNode(); }
         /// <summary>The item's XML (an element; null for an item that is not serialized).</summary>
         public XmlElement ToXmlElement() { return ToXmlNode() as XmlElement; }
         /// <summary>The heatmap settings' name of the item's key.</summary>
@@ -206,7 +165,6 @@ namespace ChartStyles
         public int GetPropertyType() { return TypeCode; }
         /// <summary>Takes the named item out of the list (= RemoveProperty).</summary>
         public static void ClearProperty(ArrayList properties, string name) { RemoveProperty(properties, name); }
-        public XmlNode __nc47095a09e6208dafdcc3601() { return ToXmlNode(); }
 
         #endregion
 
@@ -232,28 +190,12 @@ namespace ChartStyles
         public bool CanUse => !IsHidden && !IsReadOnly;
         public bool Visible { get { return IsVisible; } set { IsVisible = value; } }
         public bool visible { get { return IsVisible; } set { IsVisible = value; } }
-        public bool Actual { get { return IsVisible; } set { IsVisible = value; } }
-        public bool visibleOnCondition { get { return IsVisible; } set { IsVisible = value; } }
-        public bool __n866206a12f8f714adbf577d7 { get { return IsVisible; } set { IsVisible = value; } }
-        // The chart panel's name: the property is offered only where the server allows its function.
-        public bool AvailableQS { get { return IsVisible; } set { IsVisible = value; } }
 
         /// <summary>
         /// The editor lets the setting be changed.
         /// </summary>
         public bool Enabled { get { return enabledValue; } set { enabledValue = value; IsEnabledFlag = value; } }
-        public bool IsEnabled { get { return Enabled; } set { Enabled = value; } }
-        public bool IsEnable { get { return Enabled; } set { Enabled = value; } }
         public bool enabled { get { return Enabled; } set { Enabled = value; } }
-        public bool linkedEnabled { get { return Enabled; } set { Enabled = value; } }
-        public bool Available { get { return Enabled; } set { Enabled = value; } }
-        public bool __n08068ad98770b287471f0e69 { get { return Enabled; } set { Enabled = value; } }
-
-        /// <summary>
-        /// Position of the setting in its group.
-        /// </summary>
-        public int Order { get { return SortIndex; } set { SortIndex = value; } }
-        public int SortOrder { get { return SortIndex; } set { SortIndex = value; } }
 
         /// <summary>
         /// What the order entries and panels keep with a setting: whether the user may configure it
@@ -264,7 +206,6 @@ namespace ChartStyles
         /// </summary>
         public bool IsConfigurable { get; set; } = true;
         public object Descriptor { get; set; }
-        public object SideData { get { return Descriptor; } set { Descriptor = value; } }
         public bool IsMutuallyExclusive { get; set; }
         public bool ShowInEndUserMode { get; set; }
         public bool ControlIsBrowsable { get; set; }
@@ -274,23 +215,7 @@ namespace ChartStyles
         /// <summary>The text the settings form shows for the value instead of the value itself (empty: nothing).</summary>
         public string DisplayValue { get; set; }
         public void SetDisplayValue(string text) { DisplayValue = text; }
-        public int sort { get { return SortIndex; } set { SortIndex = value; } }
-        public int sortKey { get { return SortIndex; } set { SortIndex = value; } }
-        public int order { get { return SortIndex; } set { SortIndex = value; } }
-        public int Position { get { return SortIndex; } set { SortIndex = value; } }
-        public int DisplayOrder { get { return SortIndex; } set { SortIndex = value; } }
-        public int SequenceOrder { get { return SortIndex; } set { SortIndex = value; } }
-        public int PropertyOrderInGroup { get { return SortIndex; } set { SortIndex = value; } }
         public int Index { get { return SortIndex; } set { SortIndex = value; } }
-        public int index { get { return SortIndex; } set { SortIndex = value; } }
-        public int __nc75f4c28d7117cb51695ecb2 { get { return SortIndex; } set { SortIndex = value; } }
-
-        /// <summary>
-        /// The separator (sub-group title) the setting is shown under.
-        /// </summary>
-        public string SeparatorGroup { get { return ParentGroup; } set { ParentGroup = value; } }
-        public string Separator { get { return ParentGroup; } set { ParentGroup = value; } }
-        public string __n84ef154e96b40e15e710ae06 { get { return ParentGroup; } set { ParentGroup = value; } }
         public string GroupKey { get; set; }
         public string FormattedCategory { get; set; }
 
@@ -338,15 +263,12 @@ namespace ChartStyles
         public PropertyEditorKind parentState { get; set; }
         public PropertyEditorKind __n3ffad11215161126a96a8f63 { get; set; }
         public int Indent { get; set; }
-        public int Level { get => Indent; set => Indent = value; }
         public int CategoryType { get; set; }
         public int ComboMode { get; set; }
         public int Flags { get; set; }
         public int JsonIndex { get; set; }
         public int HelpIndex { get; set; }
         public int GroupIndex { get; set; }
-        /// <summary>The order of the item's group in the editor (the drawings' name for GroupIndex).</summary>
-        public int GroupOrder { get => GroupIndex; set => GroupIndex = value; }
         public int DefaultIndex { get; set; }
         public int SelectedIndex { get; set; }
         public int ListIndex { get; set; }
@@ -368,7 +290,6 @@ namespace ChartStyles
         public bool EditorDesigner { get; set; }
         public double Multiplier { get; set; }
         public object Tag { get; set; }
-        public object tag { get { return Tag; } set { Tag = value; } }
         public string hasNotDefaultValue { get; set; }
         public List<string> actList { get; set; } = new List<string>();
         public List<string> allChanged { get; set; } = new List<string>();
@@ -391,12 +312,9 @@ namespace ChartStyles
         /// </summary>
         /// <summary>The properties whose editors this one links to / hides (by name).</summary>
         public List<string> linkIDs => DependentNames ?? (DependentNames = new List<string>());
-        public List<string> hiddenProperties => HiddenNames;
         public List<string> ActiveDependencies => DependentNames ?? (DependentNames = new List<string>());
         /// <summary>The names of the properties hidden while this one is set.</summary>
         public List<string> HiddenNames { get; } = new List<string>();
-        /// <summary>The parent's value, or values as int[], for which this setting is enabled (the trading panels' name of CompareValue).</summary>
-        public object DependsOnValue { get { return CompareValue; } set { CompareValue = value; } }
         /// <summary>The chart panel's names: the ids of the settings tied to this one (= DependentNames); the
         /// position in its group (= SortIndex: the order-entry options are numbered 0, 1, 2 ... in list order).</summary>
         public List<string> RelatedIds => DependentNames ?? (DependentNames = new List<string>());
@@ -421,47 +339,12 @@ namespace ChartStyles
         public int[] EnabledValueList { get; set; }
         /// <summary>Whether the property's editor starts switched on.</summary>
         public bool activated { get; set; } = true;
-        /// <summary>The values of a combo as text (the editor shows them).</summary>
-        public object[] PropertyValuesString { get { return Items; } set { Items = value; } }
         /// <summary>Which objects the setting applies to (0: this object).</summary>
         public int Scope { get; set; }
-        public List<string> DependentProperties { get { return DependentNames; } set { DependentNames = value; } }
-        public List<string> dependent { get { return DependentNames; } set { DependentNames = value; } }
-        public List<string> DependantProperties { get { return DependentNames; } set { DependentNames = value; } }
-        public List<string> PropertySubPropNames { get { return DependentNames; } set { DependentNames = value; } }
-        public List<string> RelatedKeys { get { return DependentNames; } set { DependentNames = value; } }
-        public List<string> __n6b4a744a55c73627b47ace93 { get { return DependentNames; } set { DependentNames = value; } }
-
-        /// <summary>
-        /// The value (or values) of this setting for which the dependent settings apply.
-        /// </summary>
-        public object DependencyValue { get { return CompareValue; } set { CompareValue = value; } }
-        public object EnableValues { get { return CompareValue; } set { CompareValue = value; } }
-        public object EnablingValue { get { return CompareValue; } set { CompareValue = value; } }
-        public object VisibleWhen { get { return CompareValue; } set { CompareValue = value; } }
-        public object VisibleForValues { get { return CompareValue; } set { CompareValue = value; } }
-        public object __nd608bf9d82fc7a01f64ebe2d { get { return CompareValue; } set { CompareValue = value; } }
         public object ConditionalPropObject { get { return CompareValue; } set { CompareValue = value; } }
-
-        #endregion
-
-        #region Choices and limits
-
-        public object[] ComboValues { get { return Items; } set { Items = value; } }
+#endregion
+#region Choices and limits
         public object Values { get { return Items; } set { Items = (object[])value; } }
-        public object[] ComboItems { get { return Items; } set { Items = value; } }
-        public object[] DropBoxItems { get { return Items; } set { Items = value; } }
-        public object[] values { get { return Items; } set { Items = value; } }
-        public object[] possibleValues { get { return Items; } set { Items = value; } }
-        public object[] variableValuesList { get { return Items; } set { Items = value; } }
-        public object[] __n7f6eac47f3bdfcfe6f3a0c8a { get { return Items; } set { Items = value; } }
-
-        /// <summary>The combo items (Items) under the list panels' and the heatmap settings' names.</summary>
-        public object[] ListName { get { return Items; } set { Items = value; } }
-        public object[] Enum { get { return Items; } set { Items = value; } }
-        /// <summary>The item's place in its category (= SortIndex).</summary>
-        public int CategoryOrder { get { return SortIndex; } set { SortIndex = value; } }
-        public double Minimum { get { return MinValue; } set { MinValue = value; } }
         /// <summary>
         /// For the settings change log (Screens/TypesManagerScreen): the arguments the item's
         /// localized caption is formatted with, and whether the item is written to the log.
@@ -499,27 +382,10 @@ namespace ChartStyles
         /// The number of decimals follows a scale's number of points (0: whole numbers).
         /// </summary>
         public void SetPointsCount(int count) { DecimalPlaces = count; }
-
-        // The scalper's settings list names the same members: its place in the group, the "#1#title" separator
-        // it is shown under, the parent switch state that enables it and the parent value it is enabled for,
-        // its default value, its combo items, the names of the settings that depend on it, and its decimals.
-        public int ValueGroup { get { return SortIndex; } set { SortIndex = value; } }
-        public string CategoryItemName { get { return ParentGroup; } set { ParentGroup = value; } }
-        // The heatmap settings (015 Heatmap2/HeatmapSettings.cs) name the same two: ObjectId the place in the group,
-        // GroupId the "#1#title" group; and they find a setting by its name with getElementByKey.
-        public int ObjectId { get { return SortIndex; } set { SortIndex = value; } }
-        public string GroupId { get { return ParentGroup; } set { ParentGroup = value; } }
-        // The ladder panel's names: GroupID the "#2#title" separator group, SetResKey the caption it is shown with.
-        public string GroupID { get { return ParentGroup; } set { ParentGroup = value; } }
         public void SetResKey(string text) { Caption = text; }
-        public static PropertyItem getElementByKey(ArrayList properties, string name) { return Find(properties, name); }
-        public bool _dependence { get { return Enabled; } set { Enabled = value; } }
-        public object defValue { get { return CompareValue; } set { CompareValue = value; } }
         public object DefValue { get { return DefaultValue; } set { DefaultValue = value; } }
-        public object[] Combo { get { return Items; } set { Items = value; } }
         public List<string> _fltr__filterForeignValues { get { return DependentNames ?? (DependentNames = new List<string>()); } set { DependentNames = value; } }
         public void SetPlaces(int value) { DecimalPlaces = value; }
-        public bool ReadOnly { get { return IsReadOnly; } set { IsReadOnly = value; } }
 
         #endregion
     }

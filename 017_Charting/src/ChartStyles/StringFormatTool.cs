@@ -5,6 +5,5 @@ namespace ChartStyles
     /// </summary>
     public static class StringFormatTool
     {
-        public static string Currency(int decimals, string kind) { return NumberFormats.GetFormat(decimals, kind); }
     }
 }

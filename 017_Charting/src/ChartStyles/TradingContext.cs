@@ -10,23 +10,18 @@ namespace ChartStyles
     {
         public double NewPrice { get; set; }
         public double Price { get => NewPrice; set => NewPrice = value; }
-        public double point { get => NewPrice; set => NewPrice = value; }
 
         public Charting.QuickOrderTicket QuickTradeConfig { get; set; }
 
         /// <summary>The order the panel's order entry places or fills in (a prepared bracket order, a quick trade).</summary>
         public Instruments2.OrderParameters Order { get; set; }
-        public Instruments2.OrderParameters OrderParams { get => Order; set => Order = value; }
 
         /// <summary>The order entry's name of the price (NewPrice).</summary>
         public double Value { get => NewPrice; set => NewPrice = value; }
 
         /// <summary>The orders or positions a group request acts on (close these positions, cancel these orders).</summary>
         public System.Collections.IEnumerable Items { get; set; }
-        public System.Collections.IEnumerable Positions { get => Items; set => Items = value; }
         public System.Collections.IEnumerable Orders { get => Items; set => Items = value; }
-        /// <summary>The scalper's name of the order (Order).</summary>
-        public Instruments2.OrderParameters Parameters { get => Order; set => Order = value; }
 
         /// <summary>The stop loss being set is a trailing stop.</summary>
         public bool IsTrailingStop { get; set; }
@@ -38,7 +33,6 @@ namespace ChartStyles
         public bool AllowOvernightTrading { get; set; }
 
         public UpdateCallback OnComplete { get; set; }
-        public UpdateCallback CompleteCallback { get => OnComplete; set => OnComplete = value; }
         /// <summary>
         /// The step to take once the request has gone through (move the line or cell to its new price), kept apart
         /// from OnComplete, which ends the drag whatever the answer: a caller may set both.
@@ -46,8 +40,6 @@ namespace ChartStyles
         public UpdateCallback OnSuccess { get; set; }
 
         public UpdateCallback OnCancel { get; set; }
-        public UpdateCallback CancelCallback { get => OnCancel; set => OnCancel = value; }
-        public UpdateCallback OnFailure { get => OnCancel; set => OnCancel = value; }
 
         /// <summary>
         /// The order entry's names of the two callbacks: ActionFinished when the request has been handled (OnSuccess,

@@ -11,11 +11,5 @@ namespace ChartStyles
         {
             return new SolidBrush(color);
         }
-
-        /// <summary>A pen of the colour (BrushFactory's hashed pen name).</summary>
-        public static Pen __n60f7f40d3deb6c735073f2e5(Color color)
-        {
-            return BrushFactory.__n60f7f40d3deb6c735073f2e5(color);
-        }
     }
 }

@@ -87,11 +87,6 @@ namespace ChartTools
                 lastVisible.Available = false;
         }
 
-        public static void HideSeparators(ToolStripItemCollection items)
-        {
-            UpdateSeparators(items);
-        }
-
         /// <summary>Items without a tooltip show their text as tooltip.</summary>
         public static void UpdateTooltips(ToolStripItemCollection items)
         {
@@ -109,7 +104,7 @@ namespace ChartTools
             {
                 string key = item.Tag as string;
                 if (!string.IsNullOrEmpty(key))
-                    item.Text = Localization.Localizer.GetString(key);
+                    item.Text = Charting.Localization2.Translate(key);
                 ToolStripMenuItem menuItem = item as ToolStripMenuItem;
                 if (menuItem != null && menuItem.HasDropDownItems)
                     LocalizeItems(menuItem.DropDownItems);

@@ -113,7 +113,7 @@ namespace ChartTools
             // When the instrument is not found, minDelta and minDeltaPrecision keep their previous
             // values. These are the step and precision used later for the Y price fields in
             // Properties.
-            var keyValuePair = await ((CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetInstrumentCatalog()).GetForLookupByDescriptionAsync(this.symbol);
+            var keyValuePair = await ((CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetInstrumentCache()).GetForLookupByDescriptionAsync(this.symbol);
             if (keyValuePair != null)
             {
                 this.minDelta = keyValuePair.MinDelta;
@@ -617,7 +617,7 @@ namespace ChartTools
 
                 //Menu - Stick To
                 property = new ToolProperty("property.Stick to", stickTo, (int)ToolProperty.ControlTypes.ComboBox, "property.hidden");
-                property.SetDescription(Localizer.GetState("property.chart.stickTo"));
+                property.SetDescription(Charting.Localization2.Translate("property.chart.stickTo"));
                 properties.Add(property);
 
                 property = new ToolProperty("CreationMode", (int)creationMode, 0, "property.hidden");
@@ -631,31 +631,31 @@ namespace ChartTools
                 //Background color filled
                 property = new ToolProperty("IsBackground", isBackgroundFilled, (int)ToolProperty.ControlTypes.CheckBox,
                     backColorEnable == true ? "property.appearance" : "property.hidden");
-                property.SubIndex = 1;
-                property.SetDescription(Localizer.GetState("property.chart.isBackground"));
+                property.PropertyOrder = 1;
+                property.SetDescription(Charting.Localization2.Translate("property.chart.isBackground"));
                 properties.Add(property);
 
                 //Lock of the location.
                 property = new ToolProperty("IsLockLocation", state == DrawingState.LockedLocation, (int)ToolProperty.ControlTypes.CheckBox,
                     "property.appearance");
-                property.SubIndex = 2;
-                property.ToolTip = Localizer.GetState("chart.tools.new_toolbar.buttons.remove.tooltip");
-                property.SetDescription(Localizer.GetState("property.chart.isLockLocation"));
+                property.PropertyOrder = 2;
+                property.ToolTip = Charting.Localization2.Translate("chart.tools.new_toolbar.buttons.remove.tooltip");
+                property.SetDescription(Charting.Localization2.Translate("property.chart.isLockLocation"));
                 properties.Add(property);
 
                 //Line color, style and thickness.
                 property = new ToolProperty("Line", new LineStyle(colorHighligth, styleId, fatLine), (int)(ToolProperty.TypeProperty.Color | ToolProperty.TypeProperty.Style |
                     ToolProperty.TypeProperty.Thickness), "property.appearance");
-                property.SubIndex = 30;
+                property.PropertyOrder = 30;
                 // The current width is appended so that it always appears among the choices, even
                 // when it is not one of the preset sizes.
                 property.Items = new object[] { 1, 2, 4, 6, 8, 10, fatLine };
-                property.SetDescription(Localizer.GetState("property.chart.line"));
+                property.SetDescription(Charting.Localization2.Translate("property.chart.line"));
                 properties.Add(property);
 
                 property = new ToolProperty("property.IsSyncActive", IsSyncActive, (int)ToolProperty.ControlTypes.CheckBox,
                         this.allowSynchronize && ToolManager.Instance.DrawingList.Contains(this) ? "property.appearance" : "property.hidden");
-                property.SubIndex = 0;
+                property.PropertyOrder = 0;
                 properties.Add(property);
 
                 property = new ToolProperty("ChartObjectTFList", visibilityList, (int)ToolProperty.TypeProperty.Visibility_TF, "property.Visibility");
@@ -773,18 +773,18 @@ namespace ChartTools
                 if (property.GetValue() is LineStyle)
                 {
                     LineStyle e = property.GetValue() as LineStyle;
-                    this.Color = e.LColor;
+                    this.Color = e.Color;
 
                     // Line style 1 coming from the panel is stored as 3. Every other style id is
                     // passed through unchanged.
-                    int style = e.LStyle;
+                    int style = e.Style;
                     if (style == 1)
                     {
                         style = 3;
                     }
                     this.Style = style;
 
-                    this.LineWidth = e.LWidth;
+                    this.LineWidth = e.Width;
                 }
             }
 
@@ -1263,7 +1263,7 @@ namespace ChartTools
 
                     // Any failure is logged and the element built so far is returned, so a
                     // template can end up incomplete rather than missing.
-                    Utils.ShowDebug(e);
+                    Utils.ExceptionLog(e);
                 }
 
                 return returnValue;
@@ -1297,7 +1297,7 @@ namespace ChartTools
                 catch (Exception e)
                 {
 
-                    Utils.ShowDebug(e);
+                    Utils.ExceptionLog(e);
                 }
             }
         }
@@ -1320,7 +1320,7 @@ namespace ChartTools
                 if (!SelectDrawingSchemeForm.SaveXml(XmlSettingsTemplate, file))
                 {
                     MessageWindow.ShowWindowForm(
-                                        Localizer.GetState("workspace.errorSavingFile"),
+                                        Charting.Localization2.Translate("workspace.errorSavingFile"),
                                         "Error",
                                         MessageIcons.None,
                                         MessageButtons.OK,
@@ -1334,8 +1334,8 @@ namespace ChartTools
                 }
 
                 MessageWindow.ShowWindowForm(
-                                        Localizer.GetState("panel.settings.saveDefault"),
-                                        Localizer.GetState("panel.settings.Information"),
+                                        Charting.Localization2.Translate("panel.settings.saveDefault"),
+                                        Charting.Localization2.Translate("panel.settings.Information"),
                                         MessageIcons.None,
                                         MessageButtons.OK,
                                         true,
@@ -1348,7 +1348,7 @@ namespace ChartTools
             catch (Exception e)
             {
 
-                Utils.ShowDebug(e);
+                Utils.ExceptionLog(e);
             }
         }
 
@@ -1369,7 +1369,7 @@ namespace ChartTools
                 }
 
                 XmlElement settings;
-                settings = (XmlElement)SelectDrawingSchemeForm.GetSetting("tool", file);
+                settings = (XmlElement)Charting.AppConfig.LoadSettingsNode("tool", file);
 
                 if (settings != null)
                 {
@@ -1379,7 +1379,7 @@ namespace ChartTools
             catch (Exception e)
             {
 
-                Utils.ShowDebug(e);
+                Utils.ExceptionLog(e);
             }
         }
 
@@ -1411,7 +1411,7 @@ namespace ChartTools
             catch (Exception e)
             {
 
-                Utils.ShowDebug(e);
+                Utils.ExceptionLog(e);
             }
 
             // Returned only when something above threw an exception. Callers must handle null.

@@ -55,54 +55,54 @@ namespace ChartTools
 				ArrayList arrayList = base.Properties;
 				arrayList.Add(new PropertyItem("property.Left ray", gcm == RayDirection.left || gcm == RayDirection.both, 4, "property.appearance")
 				{
-					__nc75f4c28d7117cb51695ecb2 = 4
+					PropertyOrder = 4
 				});
 				arrayList.Add(new PropertyItem("property.Right ray", gcm == RayDirection.right || gcm == RayDirection.both, 4, "property.appearance")
 				{
-					__nc75f4c28d7117cb51695ecb2 = 5
+					PropertyOrder = 5
 				});
 				arrayList.Add(new PropertyItem("property.Ray style", new LineStyle(Color.Empty, gdg, 1)
 				{
-					__nc6b5c90404a17ff635bfdb32 = true,
-					__n7719f9c3011a351bef916d1e = true
+					HideColor = true,
+					HideWidth = true
 				}, 187, "property.appearance")
 				{
-					__nc75f4c28d7117cb51695ecb2 = 6
+					PropertyOrder = 6
 				});
 				arrayList.Add(new PropertyItem("chart.drawing.font", gcs, 26, "property.appearance")
 				{
-					__nc75f4c28d7117cb51695ecb2 = 32
+					PropertyOrder = 32
 				});
 				PropertyItem labelColors = new PropertyItem("LableColors", new ColorPair(ForeColor, BackColor), 183, "property.appearance");
-				labelColors.__n65c267927cd92d4decd92b62(Localizer.__n26c95e9aacd01c8c413fba40("chart.tools.labelcolors"));
-				labelColors.__nc75f4c28d7117cb51695ecb2 = 32;
+				labelColors.__n65c267927cd92d4decd92b62(Charting.Localization2.Translate("chart.tools.labelcolors"));
+				labelColors.PropertyOrder = 32;
 				arrayList.Add(labelColors);
 				PropertyItem property = new PropertyItem("chart.tools.label.labelLocation", (int)labelLocation, 185, "property.appearance");
-				property.__n7f6eac47f3bdfcfe6f3a0c8a = new Utils.ComboItem[]
+				property.ArgAsObject = new Utils.ComboItem[]
 				{
-					new Utils.ComboItem(Localizer.__n26c95e9aacd01c8c413fba40("chart.tools.label.labelLocation.fixedLeft"), 0),
-					new Utils.ComboItem(Localizer.__n26c95e9aacd01c8c413fba40("chart.tools.label.labelLocation.fixedRight"), 1),
-					new Utils.ComboItem(Localizer.__n26c95e9aacd01c8c413fba40("chart.tools.label.labelLocation.floatingLeft"), 2),
-					new Utils.ComboItem(Localizer.__n26c95e9aacd01c8c413fba40("chart.tools.label.labelLocation.floatingRight"), 3)
+					new Utils.ComboItem(Charting.Localization2.Translate("chart.tools.label.labelLocation.fixedLeft"), 0),
+					new Utils.ComboItem(Charting.Localization2.Translate("chart.tools.label.labelLocation.fixedRight"), 1),
+					new Utils.ComboItem(Charting.Localization2.Translate("chart.tools.label.labelLocation.floatingLeft"), 2),
+					new Utils.ComboItem(Charting.Localization2.Translate("chart.tools.label.labelLocation.floatingRight"), 3)
 				};
 				// The label location combo is enabled only while a data format other than None is
 				// chosen, as set just below.
-				property.__nd608bf9d82fc7a01f64ebe2d = new int[] { 1 };
+				property.ConditionalPropObject = new int[] { 1 };
 				property.__nc886bc6262302a859163d5fb = 0;
-				property.__nc75f4c28d7117cb51695ecb2 = 31;
-				property.__n866206a12f8f714adbf577d7 = (dataFormat != LineDataFormat.None);
+				property.PropertyOrder = 31;
+				property.IsVisible = (dataFormat != LineDataFormat.None);
 				arrayList.Add(property);
 				property = new PropertyItem("chart.tools.Line.dataFormat", (int)dataFormat, 185, "property.appearance");
-				property.__n7f6eac47f3bdfcfe6f3a0c8a = new Utils.ComboItem[]
+				property.ArgAsObject = new Utils.ComboItem[]
 				{
-					new Utils.ComboItem(Localizer.__n26c95e9aacd01c8c413fba40("chart.tools.Line.dataFormat.none"), 0),
-					new Utils.ComboItem(Localizer.__n26c95e9aacd01c8c413fba40("chart.tools.Line.dataFormat.degree"), 1)
+					new Utils.ComboItem(Charting.Localization2.Translate("chart.tools.Line.dataFormat.none"), 0),
+					new Utils.ComboItem(Charting.Localization2.Translate("chart.tools.Line.dataFormat.degree"), 1)
 				};
 				property.__nc886bc6262302a859163d5fb = 0;
 				// Changing the data format refreshes the label location item, whose enabled state
 				// depends on it.
-				property.__n6b4a744a55c73627b47ace93.Add("chart.tools.label.labelLocation");
-				property.__nc75f4c28d7117cb51695ecb2 = 7;
+				property.LinkedProperties.Add("chart.tools.label.labelLocation");
+				property.PropertyOrder = 7;
 				arrayList.Add(property);
 				return arrayList;
 			}
@@ -115,27 +115,27 @@ namespace ChartTools
 		public override void callBack(ArrayList properties)
 		{
 			base.callBack(properties);
-			PropertyItem property = PropertyItem.__n15cc978ea4aca51199574e49(properties, "property.Ray style");
+			PropertyItem property = PropertyItem.Find(properties, "property.Ray style");
 			if (property != null)
 			{
 				// The ray style can come in as a LineStyle from the grid or as a plain int, so
 				// both are accepted.
 				if (property.__n52a838dbc41e7db394fb808d() is LineStyle)
 				{
-					this.StyleRay = ((LineStyle)property.__n52a838dbc41e7db394fb808d()).__ne61631db7c874126156ed601;
+					this.StyleRay = ((LineStyle)property.__n52a838dbc41e7db394fb808d()).Style;
 				}
 				if (property.__n52a838dbc41e7db394fb808d() is int)
 				{
 					this.StyleRay = (int)property.__n52a838dbc41e7db394fb808d();
 				}
 			}
-			property = PropertyItem.__n15cc978ea4aca51199574e49(properties, "chart.drawing.font");
+			property = PropertyItem.Find(properties, "chart.drawing.font");
 			if (property != null)
 			{
 				this.gcs = (Font)property.__n52a838dbc41e7db394fb808d();
 			}
 			this.gcm = DrawingTool.ParseRayMode(properties);
-			property = PropertyItem.__n15cc978ea4aca51199574e49(properties, "LableColors");
+			property = PropertyItem.Find(properties, "LableColors");
 			if (property != null && property.__n52a838dbc41e7db394fb808d() is ColorPair)
 			{
 				Color fontColor = ((ColorPair)property.__n52a838dbc41e7db394fb808d()).__nd33fa3850ca81cb4bd5079b6();
@@ -143,24 +143,24 @@ namespace ChartTools
 				this.ForeColor = fontColor;
 				this.BackColor = backColor;
 			}
-			property = PropertyItem.__n15cc978ea4aca51199574e49(properties, "chart.tools.label.labelLocation");
+			property = PropertyItem.Find(properties, "chart.tools.label.labelLocation");
 			if (property != null && property.__n52a838dbc41e7db394fb808d() is int)
 			{
 				this.labelLocation = (LabelLocation)(int)property.__n52a838dbc41e7db394fb808d();
 			}
-			property = PropertyItem.__n15cc978ea4aca51199574e49(properties, "chart.tools.Line.dataFormat");
+			property = PropertyItem.Find(properties, "chart.tools.Line.dataFormat");
 			if (property != null && property.__n52a838dbc41e7db394fb808d() is int)
 			{
 				this.dataFormat = (LineTool.LineDataFormat)(int)property.__n52a838dbc41e7db394fb808d();
 			}
 			// "chart.drawing.billet.backgr" and "chart.drawing.fontColor" are read after
 			// "LableColors", so when both kinds are present these ARGB ints win.
-			property = PropertyItem.__n15cc978ea4aca51199574e49(properties, "chart.drawing.billet.backgr");
+			property = PropertyItem.Find(properties, "chart.drawing.billet.backgr");
 			if (property != null)
 			{
 				this.BackColor = Color.FromArgb((int)property.__n52a838dbc41e7db394fb808d());
 			}
-			property = PropertyItem.__n15cc978ea4aca51199574e49(properties, "chart.drawing.fontColor");
+			property = PropertyItem.Find(properties, "chart.drawing.fontColor");
 			if (property != null)
 			{
 				this.ForeColor = Color.FromArgb((int)property.__n52a838dbc41e7db394fb808d());

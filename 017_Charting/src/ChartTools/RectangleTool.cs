@@ -67,7 +67,7 @@ namespace ChartTools
         /// </summary>
         public static bool HasPointChanges(ArrayList newProperties, ArrayList oldProperties, double[][] points, int maxPointsCount)
         {
-            var pointsLength = PropertyItem.__n15cc978ea4aca51199574e49(newProperties, "Points.Length")?.__n52a838dbc41e7db394fb808d();
+            var pointsLength = PropertyItem.Find(newProperties, "Points.Length")?.__n52a838dbc41e7db394fb808d();
             if (pointsLength == null)
             {
                 return false;
@@ -96,8 +96,8 @@ namespace ChartTools
         /// </summary>
         static bool ArePointsChanged(ArrayList newProperties, ArrayList oldProperties, string pointName)
         {
-            PropertyItem oldPoint = PropertyItem.__n15cc978ea4aca51199574e49(oldProperties, pointName);
-            PropertyItem newPoint = PropertyItem.__n15cc978ea4aca51199574e49(newProperties, pointName);
+            PropertyItem oldPoint = PropertyItem.Find(oldProperties, pointName);
+            PropertyItem newPoint = PropertyItem.Find(newProperties, pointName);
             if (newPoint != null && newPoint.__n52a838dbc41e7db394fb808d() is double &&
                 oldPoint != null && oldPoint.__n52a838dbc41e7db394fb808d() is double &&
                 (double)newPoint.__n52a838dbc41e7db394fb808d() != (double)oldPoint.__n52a838dbc41e7db394fb808d())

@@ -29,11 +29,5 @@ namespace ChartTools
         {
             return Charting.AppConfig.SaveSettingsNode(settings, file);
         }
-
-        /// <summary>The first element of that name in the scheme file, or null.</summary>
-        public static XmlNode GetSetting(string name, string file)
-        {
-            return Charting.AppConfig.LoadSettingsNode(name, file);
-        }
     }
 }

@@ -214,7 +214,7 @@ namespace ChartTools
 							toolElement = global::ChartStyles.__n6c23707a209ca83317c7d793.__n79f3a13074e1f39c99c3b034.CreateElement("tool");
 							foreach (PropertyItem property in tool.Properties)
 							{
-								toolElement.AppendChild(property.__nc47095a09e6208dafdcc3601());
+								toolElement.AppendChild(property.ToXmlNode());
 							}
 						}
 						catch (Exception exception)

@@ -55,15 +55,6 @@ namespace ChartTools
         }
 
         /// <summary>
-        /// Position of the setting on its page of the drawing's dialog.
-        /// </summary>
-        public int SubIndex
-        {
-            get { return SortIndex; }
-            set { SortIndex = value; }
-        }
-
-        /// <summary>
         /// The setting is shared by the synchronized copies of the drawing on other charts.
         /// </summary>
         public bool IsSynchro { get; set; }

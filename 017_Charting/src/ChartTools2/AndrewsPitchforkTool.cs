@@ -42,7 +42,7 @@ namespace ChartTools2 {
 					HideColor = true,
 					HideWidth = true
 				}, 187, "property.appearance") {
-					Order = 11
+					PropertyOrder = 11
 				};
 				rayStyleProperty.SetCaption("property.chart.rayStyle".Localize());
 				result.Add(rayStyleProperty);

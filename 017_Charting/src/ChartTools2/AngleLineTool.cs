@@ -54,7 +54,7 @@ namespace ChartTools2
         {
             // The current field is the fallback, so the cast to double relies on PropValue
             // returning a value when no angle is stored.
-            this.Angle = (double) PropertyItem.PropValue(prop, "Angle", this.angle);
+            this.Angle = (double) PropertyItem.GetValue(prop, "Angle", this.angle);
             base.callBack(prop);
         }
 

@@ -155,23 +155,23 @@ namespace ChartTools2
             {
                 ArrayList props = base.Properties;
                 PropertyItem prop = null;
-                prop = PropertyItem.GetPropertyByName(props, "Line");
+                prop = PropertyItem.Find(props, "Line");
                 if (prop != null)
                     prop.HelpIndex = 6;
 
                 prop = new PropertyItem("Font", Font, PropertyValueType.Font, "property.appearance");
-                prop.SetDisplayName(Localizer.GetString("property.chart.butterflyGartley.Font"));
+                prop.SetDisplayName(Charting.Localization2.Translate("property.chart.butterflyGartley.Font"));
                 prop.HelpIndex = 7;
                 props.Add(prop);
                 ArrayList properties = props;
                 var LableColors = new PropertyItem("LableColors", new ColorPair(ForeColor, BackColor), PropertyValueType.ColorsGroup, "property.appearance");
-                LableColors.SetDisplayName(Localizer.GetString("chart.tools.labelcolors"));
+                LableColors.SetDisplayName(Charting.Localization2.Translate("chart.tools.labelcolors"));
                 LableColors.HelpIndex = 8;
                 properties.Add(LableColors);
                 prop = new PropertyItem("FibonacciLines", new LineStyle(fibloColor.Color, fibloStyle, (int)fibloColor.Width)
                 { EnableOuterLines = true, ShowOuterLines = fibloInsideCloud }, PropertyValueType.FibonacciLinesStyle, "property.appearance");
                 prop.HelpIndex = 4;
-                prop.SetDisplayName(Localizer.GetString("property.chart.butterflyGartley.FibonacciLines"));
+                prop.SetDisplayName(Charting.Localization2.Translate("property.chart.butterflyGartley.FibonacciLines"));
                 // This value replaces the 4 set two lines up, so the Fibonacci lines take help
                 // slot 2.
                 prop.HelpIndex = 2;
@@ -180,17 +180,17 @@ namespace ChartTools2
                 // The stored values are the combo numbers, not positions in the list; callBack
                 // casts the chosen number straight to PatternType.
                 prop = new PropertyItem("PriceType", (int)priceType, PropertyValueType.ComboBox, "property.appearance",
-                    new Utils.ComboItem(Localizer.GetString("property.Open"), 1),
-                    new Utils.ComboItem(Localizer.GetString("property.Close"), 2),
-                    new Utils.ComboItem(Localizer.GetString("property.High"), 3),
-                    new Utils.ComboItem(Localizer.GetString("property.Low"), 4),
-                    new Utils.ComboItem(Localizer.GetString("property.Typical"), 9),
-                    new Utils.ComboItem(Localizer.GetString("property.Medium"), 8),
-                    new Utils.ComboItem(Localizer.GetString("property.Weighted"), 10),
-                    new Utils.ComboItem(Localizer.GetString("property.HightLow"), 83));
+                    new Utils.ComboItem(Charting.Localization2.Translate("property.Open"), 1),
+                    new Utils.ComboItem(Charting.Localization2.Translate("property.Close"), 2),
+                    new Utils.ComboItem(Charting.Localization2.Translate("property.High"), 3),
+                    new Utils.ComboItem(Charting.Localization2.Translate("property.Low"), 4),
+                    new Utils.ComboItem(Charting.Localization2.Translate("property.Typical"), 9),
+                    new Utils.ComboItem(Charting.Localization2.Translate("property.Medium"), 8),
+                    new Utils.ComboItem(Charting.Localization2.Translate("property.Weighted"), 10),
+                    new Utils.ComboItem(Charting.Localization2.Translate("property.HightLow"), 83));
                 prop.HelpIndex = 3;
                 prop.SelectedIndex = 0;
-                prop.SetDisplayName(Localizer.GetString("property.chart.butterflyGartley.PriceType"));
+                prop.SetDisplayName(Charting.Localization2.Translate("property.chart.butterflyGartley.PriceType"));
                 // This value replaces the 3 set above, so the help slot is 4.
                 prop.HelpIndex = 4;
                 props.Add(prop);
@@ -201,7 +201,7 @@ namespace ChartTools2
                 {
                     for (int i = 0; i < captions.Length; i++)
                     {
-                        prop = PropertyItem.GetPropertyByName(props, String.Format("Y{0}", i.ToString()));
+                        prop = PropertyItem.Find(props, String.Format("Y{0}", i.ToString()));
                         if (prop != null)
                         {
                             prop.Visible = prop.EditorDesigner = false;
@@ -213,7 +213,7 @@ namespace ChartTools2
                 {
                     HelpIndex = 3
                 };
-                prop.SetDisplayName(Localizer.GetString("property.chart.butterflyGartley.MinBarCount"));
+                prop.SetDisplayName(Charting.Localization2.Translate("property.chart.butterflyGartley.MinBarCount"));
                 prop.SetMinValue(1);
                 // Bar count is held to the range 1 to 50 in steps of one.
                 prop.SetMaxValue(50);
@@ -246,39 +246,39 @@ namespace ChartTools2
         {
             base.callBack(properties);
 
-            var prop = PropertyItem.GetPropertyByName(properties, "property.chart.butterflyGartley.Area.Up");
+            var prop = PropertyItem.Find(properties, "property.chart.butterflyGartley.Area.Up");
             if (prop != null)
                 TopAreaColor = System.Drawing.Color.FromArgb(((int)prop.GetValue()));
 
-            prop = PropertyItem.GetPropertyByName(properties, "property.chart.butterflyGartley.Area.Down");
+            prop = PropertyItem.Find(properties, "property.chart.butterflyGartley.Area.Down");
             if (prop != null)
                 BottomAreaColor = System.Drawing.Color.FromArgb(((int)prop.GetValue()));
 
-            prop = PropertyItem.GetPropertyByName(properties, "Font");
+            prop = PropertyItem.Find(properties, "Font");
             if (prop != null && prop.GetValue() is Font)
                 Font = (Font)prop.GetValue();
 
-            prop = PropertyItem.GetPropertyByName(properties, "FibonacciLines");
+            prop = PropertyItem.Find(properties, "FibonacciLines");
             if (prop != null && prop.GetValue() is LineStyle)
             {
                 var ch = prop.GetValue() as LineStyle;
                 fibloColor.Color = ch.Color;
                 fibloColor.Width = (float)ch.Width;
-                Utils.AppendDashStyle(fibloColor, ch.Dash);
+                Utils.AppendDashStyle(fibloColor, ch.Style);
                 // ShowOuterLines is kept as the inside-cloud flag.
                 fibloInsideCloud = ((LineStyle)prop.GetValue()).ShowOuterLines;
             }
 
-            prop = PropertyItem.GetPropertyByName(properties, "PriceType");
+            prop = PropertyItem.Find(properties, "PriceType");
             if (prop != null && prop != null && prop.GetValue() is int)
                 priceType = (PatternType)prop.GetValue();
-            prop = PropertyItem.GetPropertyByName(properties, "MinBarCount");
+            prop = PropertyItem.Find(properties, "MinBarCount");
             if (prop != null && prop != null && prop.GetValue() is int)
                 minBarCount = ((int)prop.GetValue());
             // Marks the tool as configured once any property set has been applied.
             created = true;
 
-            prop = PropertyItem.GetPropertyByName(properties, "LableColors");
+            prop = PropertyItem.Find(properties, "LableColors");
             if ((prop != null) && ((prop.GetValue()) is ColorPair))
             {
                 Color foreColor = ((ColorPair)prop.GetValue()).GetLineColor();
@@ -289,13 +289,13 @@ namespace ChartTools2
 
             // The FontColor and billet.backgr entries come after LableColors, so when present they
             // override the pair's colours.
-            prop = PropertyItem.GetPropertyByName(properties, "FontColor");
+            prop = PropertyItem.Find(properties, "FontColor");
             if (prop != null)
             {
                 ForeColor = System.Drawing.Color.FromArgb(((int)prop.GetValue()));
             }
 
-            prop = PropertyItem.GetPropertyByName(properties, "billet.backgr");
+            prop = PropertyItem.Find(properties, "billet.backgr");
             if (prop != null)
             {
                 BackColor = System.Drawing.Color.FromArgb(((int)prop.GetValue()));

@@ -58,7 +58,7 @@ namespace ChartTools2 {
                 ArrayList props = base.Properties;
 
                 LineStyle ct_backClr = new LineStyle(fillColor, 0, 0) { SupportSemitransparent = true, fill = fillEnabled, changeLineDash = true, width = true };
-                props.Add(new PropertyItem("property.chart.tools.back", ct_backClr, 187, "property.appearance") { sort = 4 });
+                props.Add(new PropertyItem("property.chart.tools.back", ct_backClr, 187, "property.appearance") { PropertyOrder = 4 });
                 return props;
             }
         }
@@ -70,11 +70,11 @@ namespace ChartTools2 {
         public override void callBack(ArrayList properties) {
             base.callBack(properties);
 
-            PropertyItem backProp = PropertyItem.FindByKey(properties, "property.chart.tools.back");
+            PropertyItem backProp = PropertyItem.Find(properties, "property.chart.tools.back");
             if (backProp != null && backProp.GetValue() is LineStyle) {
                 LineStyle borderclr = backProp.GetValue() as LineStyle;
                 // The colour is assigned through FillColor so the brush is rebuilt along with it.
-                FillColor = borderclr.color;
+                FillColor = borderclr.Color;
                 fillEnabled = ((LineStyle)backProp.GetValue()).fill;
             }
         }

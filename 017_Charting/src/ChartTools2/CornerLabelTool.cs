@@ -26,7 +26,7 @@ namespace ChartTools2
             get
             {
                 ArrayList res = base.Properties;
-                var stick = PropertyItem.GetByName(res, "property.Stick to");
+                var stick = PropertyItem.Find(res, "property.Stick to");
                 if (stick != null)
                 {
                     stick.SetGroup("property.hidden");
@@ -73,9 +73,9 @@ namespace ChartTools2
         /// </summary>
         public override void callBack(ArrayList prop)
         {
-            this.CornerNumber = (int) PropertyItem.PropValue(prop, "Corener num", this.cornerNum);
-            this.XDistance = (int) PropertyItem.PropValue(prop, "XDistance", this.xDistance);
-            this.YDistance = (int) PropertyItem.PropValue(prop, "YDistance", this.yDistance);
+            this.CornerNumber = (int) PropertyItem.GetValue(prop, "Corener num", this.cornerNum);
+            this.XDistance = (int) PropertyItem.GetValue(prop, "XDistance", this.xDistance);
+            this.YDistance = (int) PropertyItem.GetValue(prop, "YDistance", this.yDistance);
             base.callBack(prop);
         }
 

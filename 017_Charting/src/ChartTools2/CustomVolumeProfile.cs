@@ -227,8 +227,8 @@ namespace ChartTools2
             double leftDate = Math.Min(Math.Min(minX, minY), Math.Min(ma100X, maxY));
             double rightDate = Math.Max(Math.Max(minX, minY), Math.Max(ma100X, maxY));
 
-            int lefIndex = allCash.FindIndex((long)leftDate);
-            int rightIndex = allCash.FindIndex((long)rightDate);
+            int lefIndex = allCash.FindIntervalBE((long)leftDate);
+            int rightIndex = allCash.FindIntervalBE((long)rightDate);
 
             // A left edge that matches no bar stops the fit and leaves the flag set, so a later
             // call can retry; a right edge with no bar runs to the last bar.

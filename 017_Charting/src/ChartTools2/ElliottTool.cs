@@ -103,8 +103,8 @@ namespace ChartTools2
             gdp = toolType;
             TextFont = new Font(AppContext2.__n1726a305706235c2965a0b20().__nfaa755ef422f60b294179d41().__ndc8c91e615d59441d478f8bf(),
                     FontStyle.Regular);
-            LabelForeColor = AppContext2.__n1726a305706235c2965a0b20().__nad44f279040a831499b25bdf.Colors.Chart_BilletForeColor;
-            LabelBackColor = AppContext2.__n1726a305706235c2965a0b20().__nad44f279040a831499b25bdf.Colors.Chart_BilletBackColor;
+            LabelForeColor = AppContext2.__n1726a305706235c2965a0b20().AppTheme.Colors.Chart_BilletForeColor;
+            LabelBackColor = AppContext2.__n1726a305706235c2965a0b20().AppTheme.Colors.Chart_BilletBackColor;
 
             // Impulse, triangle and triple combo patterns take 6 points; correction and double
             // combo patterns take 4. Any other type allocates nothing here.
@@ -166,7 +166,7 @@ namespace ChartTools2
         {
             base.callBack(properties);
 
-            PropertyItem prop = PropertyItem.__n15cc978ea4aca51199574e49(properties, "chart.drawing.font");
+            PropertyItem prop = PropertyItem.Find(properties, "chart.drawing.font");
             if (prop != null)
             {
                 Font font = prop.__n52a838dbc41e7db394fb808d() as Font;
@@ -174,7 +174,7 @@ namespace ChartTools2
                     this.TextFont = font;
             }
 
-            prop = PropertyItem.__n15cc978ea4aca51199574e49(properties, "chart.tools.labelcolors");
+            prop = PropertyItem.Find(properties, "chart.tools.labelcolors");
             if (prop != null)
             {
                 ColorPair colors = prop.__n52a838dbc41e7db394fb808d() as ColorPair;

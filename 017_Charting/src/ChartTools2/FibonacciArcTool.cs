@@ -51,18 +51,18 @@ namespace ChartTools2
 
                 // The key is localized text, yet callBack looks up the fixed "Show Full Arc"; the
                 // two only match when the localizer returns the key unchanged.
-                var propShowFullArc = new ChartStyles.PropertyItem(ChartStyles.Localizer.GetString("Show Full Arc"), showFullArc, 4, "property.appearance")
+                var propShowFullArc = new ChartStyles.PropertyItem(Charting.Localization2.Translate("Show Full Arc"), showFullArc, 4, "property.appearance")
                 {
                     SortIndex = 1
                 };
                 // Changing this toggle refreshes the label location, which goes read-only while
                 // the full arc is shown.
-                propShowFullArc.DependentProperties.Add("chart.tools.label.labelLocation");
+                propShowFullArc.LinkedProperties.Add("chart.tools.label.labelLocation");
                 propShowFullArc.EditorKind = ChartStyles.PropertyEditorKind.Toggle;
-                propShowFullArc.SetDisplayName(ChartStyles.Localizer.GetString("property.ShowFullArc"));
+                propShowFullArc.SetDisplayName(Charting.Localization2.Translate("property.ShowFullArc"));
                 properties.Add(propShowFullArc);
                 // Added with a fixed false value and never read back in callBack.
-                var propEnableNegative = new ChartStyles.PropertyItem(ChartStyles.Localizer.GetString("EnableNegativeFibonacciValue"), false, 4, "property.Fibonacci");
+                var propEnableNegative = new ChartStyles.PropertyItem(Charting.Localization2.Translate("EnableNegativeFibonacciValue"), false, 4, "property.Fibonacci");
                 properties.Add(propEnableNegative);
                 properties.Add(new ChartStyles.PropertyItem("property.chart.tools.fibretr.font", this.font, 26, "property.appearance")
                 {
@@ -71,14 +71,14 @@ namespace ChartTools2
                 // Labels take their foreground and background from one ColorPair, written back in
                 // callBack.
                 var cp = new ChartStyles.PropertyItem("LableColors", new global::Charting.ColorPair(this.ForeColor, this.BackColor), 183, "property.appearance");
-                cp.SetDisplayName(ChartStyles.Localizer.GetString("chart.tools.labelcolors"));                cp.SortIndex = 33; properties.Add(cp);
+                cp.SetDisplayName(Charting.Localization2.Translate("chart.tools.labelcolors"));                cp.SortIndex = 33; properties.Add(cp);
                 var labelLocation = new ChartStyles.PropertyItem("chart.tools.label.labelLocation", (int) this.labelAlignment, 185, "property.appearance");
-                labelLocation.ComboItems = new Utils.ComboItem[]
+                labelLocation.ArgAsObject = new Utils.ComboItem[]
                 {
-                    new Utils.ComboItem(ChartStyles.Localizer.GetString("chart.tools.label.labelLocation.fixedTop"), (int) LabelAlignment.FixedTop),
-                    new Utils.ComboItem(ChartStyles.Localizer.GetString("chart.tools.label.labelLocation.fixedBottom"), (int) LabelAlignment.FixedBottom),
-                    new Utils.ComboItem(ChartStyles.Localizer.GetString("chart.tools.label.labelLocation.floatingTop"), (int) LabelAlignment.FloatingTop),
-                    new Utils.ComboItem(ChartStyles.Localizer.GetString("chart.tools.label.labelLocation.floatingBottom"), (int) LabelAlignment.FloatingBottom),
+                    new Utils.ComboItem(Charting.Localization2.Translate("chart.tools.label.labelLocation.fixedTop"), (int) LabelAlignment.FixedTop),
+                    new Utils.ComboItem(Charting.Localization2.Translate("chart.tools.label.labelLocation.fixedBottom"), (int) LabelAlignment.FixedBottom),
+                    new Utils.ComboItem(Charting.Localization2.Translate("chart.tools.label.labelLocation.floatingTop"), (int) LabelAlignment.FloatingTop),
+                    new Utils.ComboItem(Charting.Localization2.Translate("chart.tools.label.labelLocation.floatingBottom"), (int) LabelAlignment.FloatingBottom),
                 };
                 labelLocation.DefaultIndex = 0;
                 labelLocation.DisabledItems = new int[] { Convert.ToInt32(!showFullArc) };
@@ -88,19 +88,19 @@ namespace ChartTools2
                 labelLocation.IsReadOnly = this.showFullArc;
                 // Label location can be edited only when a data format other than None, the zero
                 // value, is chosen.
-                labelLocation.IsEnabled = (uint)this.labelDataFormat > 0;
+                labelLocation.Enabled = (uint)this.labelDataFormat > 0;
                 labelLocation.SortIndex = 31;
                 properties.Add(labelLocation);
                 var dataFormat = new ChartStyles.PropertyItem("chart.tools.FibArc.dataFormat", (int) this.labelDataFormat, 185, "property.appearance");
-                dataFormat.ComboItems = new Utils.ComboItem[]
+                dataFormat.ArgAsObject = new Utils.ComboItem[]
                 {
-                    new Utils.ComboItem(ChartStyles.Localizer.GetString("chart.tools.FibArc.dataFormat.None"), (int) FibArcDataFormat.None),
-                    new Utils.ComboItem(ChartStyles.Localizer.GetString("chart.tools.FibArc.dataFormat.percent"), (int) FibArcDataFormat.Percent)
+                    new Utils.ComboItem(Charting.Localization2.Translate("chart.tools.FibArc.dataFormat.None"), (int) FibArcDataFormat.None),
+                    new Utils.ComboItem(Charting.Localization2.Translate("chart.tools.FibArc.dataFormat.percent"), (int) FibArcDataFormat.Percent)
                 };
                 dataFormat.DefaultIndex = 0;
                 // Changing the data format refreshes the label location, whose enabled state
                 // depends on it.
-                dataFormat.DependentProperties.Add("chart.tools.label.labelLocation");
+                dataFormat.LinkedProperties.Add("chart.tools.label.labelLocation");
                 dataFormat.SortIndex = 7;
                 properties.Add(dataFormat);
                 return properties;

@@ -40,7 +40,7 @@ namespace ChartTools2
             {
                 ArrayList properties = base.Properties;
                 // Added with a fixed false value and never read back in callBack.
-                var propEnableNegative = new ChartStyles.PropertyItem(ChartStyles.Localizer.GetString("EnableNegativeFibonacciValue"), false, 4, "property.Fibonacci");
+                var propEnableNegative = new ChartStyles.PropertyItem(Charting.Localization2.Translate("EnableNegativeFibonacciValue"), false, 4, "property.Fibonacci");
                 properties.Add(propEnableNegative);
                 properties.Add(new ChartStyles.PropertyItem("property.chart.tools.fibretr.font", this.font, 26, "property.appearance")
                 {
@@ -49,32 +49,32 @@ namespace ChartTools2
                 // The same item is added a second time, so the list holds it twice.
                 properties.Add(propEnableNegative);
                 var cp = new ChartStyles.PropertyItem("LableColors", new global::Charting.ColorPair(this.ForeColor, this.BackColor), 183, "property.appearance");
-                cp.SetDisplayName(ChartStyles.Localizer.GetString("chart.tools.labelcolors"));
+                cp.SetDisplayName(Charting.Localization2.Translate("chart.tools.labelcolors"));
                 cp.SortIndex = 33;
                 properties.Add(cp);
                 var labelLocation = new ChartStyles.PropertyItem("chart.tools.label.labelLocation", (int) this.labelAlignment, 185, "property.appearance");
-                labelLocation.ComboItems = new Utils.ComboItem[]
+                labelLocation.ArgAsObject = new Utils.ComboItem[]
                 {
-                    new Utils.ComboItem(ChartStyles.Localizer.GetString("chart.tools.label.labelLocation.fixedTop"), (int) LabelAlignment.FixedTop),
-                    new Utils.ComboItem(ChartStyles.Localizer.GetString("chart.tools.label.labelLocation.fixedBottom"), (int) LabelAlignment.FixedBottom),
-                    new Utils.ComboItem(ChartStyles.Localizer.GetString("chart.tools.label.labelLocation.floatingTop"), (int) LabelAlignment.FloatingTop),
-                    new Utils.ComboItem(ChartStyles.Localizer.GetString("chart.tools.label.labelLocation.floatingBottom"), (int) LabelAlignment.FloatingBottom),
+                    new Utils.ComboItem(Charting.Localization2.Translate("chart.tools.label.labelLocation.fixedTop"), (int) LabelAlignment.FixedTop),
+                    new Utils.ComboItem(Charting.Localization2.Translate("chart.tools.label.labelLocation.fixedBottom"), (int) LabelAlignment.FixedBottom),
+                    new Utils.ComboItem(Charting.Localization2.Translate("chart.tools.label.labelLocation.floatingTop"), (int) LabelAlignment.FloatingTop),
+                    new Utils.ComboItem(Charting.Localization2.Translate("chart.tools.label.labelLocation.floatingBottom"), (int) LabelAlignment.FloatingBottom),
                 };
                 labelLocation.DefaultIndex = 0;
                 // Only item 1 (FixedBottom) is disabled, even though it is the default alignment.
                 labelLocation.DisabledItems = new int[] { 1 };
                 // Label location can be edited only when a data format other than None, the zero
                 // value, is chosen.
-                labelLocation.IsEnabled = (uint)this.labelDataFormat > 0;
+                labelLocation.Enabled = (uint)this.labelDataFormat > 0;
                 labelLocation.SortIndex = 31;
                 properties.Add(labelLocation);
                 var dataFormat = new ChartStyles.PropertyItem("chart.tools.FibEllipses.dataFormat", (int) this.labelDataFormat, 185, "property.appearance");
-                dataFormat.ComboItems = new Utils.ComboItem[]
+                dataFormat.ArgAsObject = new Utils.ComboItem[]
                 {
-                    new Utils.ComboItem(ChartStyles.Localizer.GetString("chart.tools.FibEllipses.dataFormat.none"), (int)FibEllipseDataFormat.None),
-                    new Utils.ComboItem(ChartStyles.Localizer.GetString("chart.tools.FibEllipses.dataFormat.percent"), (int)FibEllipseDataFormat.Percent)
+                    new Utils.ComboItem(Charting.Localization2.Translate("chart.tools.FibEllipses.dataFormat.none"), (int)FibEllipseDataFormat.None),
+                    new Utils.ComboItem(Charting.Localization2.Translate("chart.tools.FibEllipses.dataFormat.percent"), (int)FibEllipseDataFormat.Percent)
                 };
-                dataFormat.DependentProperties.Add("chart.tools.label.labelLocation");
+                dataFormat.LinkedProperties.Add("chart.tools.label.labelLocation");
                 dataFormat.DefaultIndex = 0;
                 dataFormat.SortIndex = 7;
                 properties.Add(dataFormat);

@@ -61,13 +61,13 @@ namespace ChartTools2
 
                 properties.Add(new PropertyItem("property.chart.tools.fibretr.font",
                     this.lFont,
-                    26, "property.appearance") { SortOrder = 31 });
+                    26, "property.appearance") { PropertyOrder = 31 });
 
                 var labelColorProperty = new PropertyItem("LableColors",
                     new ColorPair(ForeColor, BackColor),
                     183, "property.appearance");
                 labelColorProperty.Fill(Localizer.Language("chart.tools.labelcolors"));
-                labelColorProperty.SortOrder = 32 ;
+                labelColorProperty.PropertyOrder = 32 ;
 
                 properties.Add(labelColorProperty);
 
@@ -75,11 +75,11 @@ namespace ChartTools2
                 // must follow that enum's order.
                 properties.Add(new PropertyItem("chart.tools.FibFan.DataFormat", (int)FibanacciDataFormat, 185, "property.appearance")
                 {
-                    ComboItems = new ComboItem[] {
+                    ArgAsObject = new ComboItem[] {
                         new ComboItem(Localizer.Language("chart.tools.FibFan.DataFormat.None"), 0),
                         new ComboItem(Localizer.Language("chart.tools.FibFan.DataFormat.Percent"), 1)
                     },
-                    DefaultIndex = 0, SortOrder = 29
+                    DefaultIndex = 0, PropertyOrder = 29
                 });
 
                 return properties;
@@ -93,12 +93,12 @@ namespace ChartTools2
         {
             base.callBack(properties);
 
-            var property = PropertyItem.getProperty(properties, "property.chart.tools.fibretr.font");
+            var property = PropertyItem.Find(properties, "property.chart.tools.fibretr.font");
             if (property != null)
                 lFont = (Font)property.GetPropertyValue();
 
             // Цвет меток
-            property = PropertyItem.getProperty(properties, "LableColors");
+            property = PropertyItem.Find(properties, "LableColors");
             // The colour pair is applied before the single colour properties. If "fontcolor" or
             // "billet.backgr" is present, it overwrites the pair's result.
             if (property != null && property.GetPropertyValue() is ColorPair)
@@ -109,18 +109,18 @@ namespace ChartTools2
                 BackColor = alternative;
             }
 
-            property = PropertyItem.getProperty(properties, "chart.tools.FibFan.DataFormat");
+            property = PropertyItem.Find(properties, "chart.tools.FibFan.DataFormat");
             // Only an int value is accepted. Any other type keeps the current data format.
             if ((property != null) && (property.GetPropertyValue() is int))
                 FibanacciDataFormat = (FanDataFormat)((int)property.GetPropertyValue());
             // Цвет шрифта
-            property = PropertyItem.getProperty(properties, "property.chart.tools.fibretr.fontcolor");
+            property = PropertyItem.Find(properties, "property.chart.tools.fibretr.fontcolor");
             // This cast is unchecked, so "fontcolor" must carry an ARGB int when present.
             if (property != null)
                 ForeColor = Color.FromArgb((int)property.GetPropertyValue());
 
             // Цвет фона
-            property = PropertyItem.getProperty(properties, "billet.backgr");
+            property = PropertyItem.Find(properties, "billet.backgr");
             if (property != null)
                 BackColor = Color.FromArgb((int)property.GetPropertyValue());
         }

@@ -61,8 +61,8 @@ namespace ChartTools2
 
                 // Both checkboxes mirror RayMode, with Two turning both on. ParseRayMode combines
                 // them back into one value in callBack.
-                properties.Add(new PropertyItem("property.Left ray", RayMode == RayDirection.Left || RayMode == RayDirection.Two, 4, "property.appearance") { SortOrder = 3 });
-                properties.Add(new PropertyItem("property.Right ray", RayMode == RayDirection.Right || RayMode == RayDirection.Two, 4, "property.appearance") { SortOrder = 4 });
+                properties.Add(new PropertyItem("property.Left ray", RayMode == RayDirection.Left || RayMode == RayDirection.Two, 4, "property.appearance") { PropertyOrder = 3 });
+                properties.Add(new PropertyItem("property.Right ray", RayMode == RayDirection.Right || RayMode == RayDirection.Two, 4, "property.appearance") { PropertyOrder = 4 });
 
                 // Only the style and thickness are edited, so the colour is left empty. callBack
                 // keeps only .Style.
@@ -73,18 +73,18 @@ namespace ChartTools2
                     VisibleThicknessSelector = true
                 }, 187, "property.appearance")
                 {
-                    SortOrder = 5
+                    PropertyOrder = 5
                 });
 
                 properties.Add(new PropertyItem("property.chart.tools.fibretr.font",
                     lFont,
-                    26, "property.appearance") { SortOrder = 32 });
+                    26, "property.appearance") { PropertyOrder = 32 });
 
                 var labelColorProperty = new PropertyItem("LableColors",
                     new ColorPair(ForeColor, BackColor),
                     183, "property.appearance");
                 labelColorProperty.Fill(Localizer.Language("chart.tools.labelcolors"));
-                labelColorProperty.SortOrder = 33;
+                labelColorProperty.PropertyOrder = 33;
 
                 properties.Add(labelColorProperty);
 
@@ -92,14 +92,14 @@ namespace ChartTools2
                 // callBack, so 2 must stay the percent mode of that enum.
                 properties.Add(new PropertyItem("fib.display.variants", (int)LevelsDisplayVariant, 185, "property.appearance")
                 {
-                    ComboItems = new ComboItem[] {
+                    ArgAsObject = new ComboItem[] {
                         new ComboItem(Localizer.Language("fib.display.variants.none"), 0),
                         new ComboItem(Localizer.Language("fib.display.variants.percent"), 2)
                     },
                     DefaultIndex = 0,
-                    hiddenProperties =
+                    HiddenNames =
                         { "chart.tools.label.labelLocation" }
-                    , SortOrder = 6
+                    , PropertyOrder = 6
                 });
 
 
@@ -108,7 +108,7 @@ namespace ChartTools2
                 properties.Add(new PropertyItem("chart.tools.label.labelLocation",
                     (int)ToolLabelLocation, 185, "property.appearance")
                 {
-                    ComboItems = new ComboItem[]
+                    ArgAsObject = new ComboItem[]
                     {
                         new ComboItem(
                             Localizer.Language("chart.tools.label.labelLocation.fixedLeft"),
@@ -124,7 +124,7 @@ namespace ChartTools2
                             (int) LabelLocation.FloatingRight),
                     },
                     DefaultIndex = 0,
-                    SortOrder = 31,
+                    PropertyOrder = 31,
                     EnabledValueList = new int[] { 2 },
                     Enabled = LevelsDisplayVariant != LabelMode.FibDrawWithNone
                 });
@@ -142,7 +142,7 @@ namespace ChartTools2
             // field.
             base.callBack(properties);
 
-            PropertyItem property = PropertyItem.getProperty(properties, "property.Ray style");
+            PropertyItem property = PropertyItem.Find(properties, "property.Ray style");
             if (property != null)
             {
                 // Both a LineStyle and a plain int are accepted for the ray style. Any other type
@@ -157,7 +157,7 @@ namespace ChartTools2
                 }
             }
 
-            property = PropertyItem.getProperty(properties, "property.chart.tools.fibretr.font");
+            property = PropertyItem.Find(properties, "property.chart.tools.fibretr.font");
             // The value is cast to Font without a check, so a present font property must hold a
             // Font.
             if (property != null)
@@ -166,12 +166,12 @@ namespace ChartTools2
             // This runs unconditionally, so RayMode is always rebuilt from the ray checkboxes.
             RayMode = DrawingTool.ParseRayMode(properties);
 
-            property = PropertyItem.getProperty(properties, "fib.display.variants");
+            property = PropertyItem.Find(properties, "fib.display.variants");
             if ((property != null) && (property.GetPropertyValue() is int))
                 LevelsDisplayVariant = (LabelMode)((int)property.GetPropertyValue());
 
             // Цвет меток
-            property = PropertyItem.getProperty(properties, "LableColors");
+            property = PropertyItem.Find(properties, "LableColors");
             // The colour pair is set first. "billet.backgr" and "fontcolor" come later and win
             // when present.
             if (property != null && property.GetPropertyValue() is ColorPair)
@@ -183,15 +183,15 @@ namespace ChartTools2
             }
 
             // Цвет фона
-            property = PropertyItem.getProperty(properties, "billet.backgr");
+            property = PropertyItem.Find(properties, "billet.backgr");
             if (property != null)
                 BackColor = Color.FromArgb((int)property.GetPropertyValue());
             // Цвет шрифта
-            property = PropertyItem.getProperty(properties, "property.chart.tools.fibretr.fontcolor");
+            property = PropertyItem.Find(properties, "property.chart.tools.fibretr.fontcolor");
             if (property != null)
                 ForeColor = Color.FromArgb((int)property.GetPropertyValue());
 
-            property = PropertyItem.getProperty(properties, "chart.tools.label.labelLocation");
+            property = PropertyItem.Find(properties, "chart.tools.label.labelLocation");
             // The label location is read last. Only an int is taken, and it is cast to
             // LabelLocation without a range check.
             if (property != null && property.GetPropertyValue() is int)

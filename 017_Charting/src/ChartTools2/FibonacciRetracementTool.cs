@@ -89,8 +89,8 @@ namespace ChartTools2
 
                 // The two checkboxes come from a single RayMode. Two turns both on.
                 // DrawingTool.ParseRayMode in callBack combines them back into one value.
-                properties.Add(new PropertyItem("property.Left ray", RayMode == RayDirection.Left || RayMode == RayDirection.Two, 4, "property.appearance") { SortOrder = 10 });
-                properties.Add(new PropertyItem("property.Right ray", RayMode == RayDirection.Right || RayMode == RayDirection.Two, 4, "property.appearance") { SortOrder = 11 });
+                properties.Add(new PropertyItem("property.Left ray", RayMode == RayDirection.Left || RayMode == RayDirection.Two, 4, "property.appearance") { PropertyOrder = 10 });
+                properties.Add(new PropertyItem("property.Right ray", RayMode == RayDirection.Right || RayMode == RayDirection.Two, 4, "property.appearance") { PropertyOrder = 11 });
 
                 // The colour is Color.Empty because only the line style and thickness are edited
                 // here. callBack takes only .Style from it.
@@ -101,12 +101,12 @@ namespace ChartTools2
                     VisibleThicknessSelector = true
                 }, 187, "property.appearance")
                 {
-                    SortOrder = 12
+                    PropertyOrder = 12
                 });
 
                 properties.Add(new PropertyItem("property.chart.tools.fibretr.font",
                     lFont,
-                    26, "property.appearance") { SortOrder = 33 } );
+                    26, "property.appearance") { PropertyOrder = 33 } );
 
                 // Foreground and background are edited as one pair. In callBack the positive
                 // colour becomes ForeColor and the negative colour becomes BackColor.
@@ -114,7 +114,7 @@ namespace ChartTools2
                     new ColorPair(ForeColor, BackColor),
                     183, "property.appearance");
                 labelColorProperty.Fill(Localizer.Language("chart.tools.labelcolors"));
-                labelColorProperty.SortOrder = 34;
+                labelColorProperty.PropertyOrder = 34;
 
                 properties.Add(labelColorProperty);
 
@@ -123,16 +123,16 @@ namespace ChartTools2
                 // label location item.
                 properties.Add(new PropertyItem("fib.display.variants", (int)FibonacciLvlsDisplayVariant, 185, "property.appearance")
                 {
-                    ComboItems = new ComboItem[] {
+                    ArgAsObject = new ComboItem[] {
 					new ComboItem(Localizer.Language("fib.display.variants.none"), 0),
 					new ComboItem(Localizer.Language("fib.display.variants.price"), 1),
 					new ComboItem(Localizer.Language("fib.display.variants.percent"), 2),
 					new ComboItem(Localizer.Language("fib.display.variants.priceandpercent"), 3)
                     },
                     DefaultIndex = 0,
-                    hiddenProperties =
+                    HiddenNames =
                         { "chart.tools.label.labelLocation" }
-                    , SortOrder = 13
+                    , PropertyOrder = 13
                 });
 
 
@@ -141,7 +141,7 @@ namespace ChartTools2
                 properties.Add(new PropertyItem("chart.tools.label.labelLocation",
                     (int) FibonacciLvlsLabelLocation, 185, "property.appearance")
                 {
-                    ComboItems = new ComboItem[]
+                    ArgAsObject = new ComboItem[]
                     {
                         new ComboItem(
                             Localizer.Language("chart.tools.label.labelLocation.fixedLeft"),
@@ -157,7 +157,7 @@ namespace ChartTools2
                             (int) LabelLocation.FloatingRight),
                     },
                     DefaultIndex = 0,
-                    SortOrder = 31,
+                    PropertyOrder = 31,
                     EnabledValueList = new int[] {1, 2, 3},
                     Enabled = FibonacciLvlsDisplayVariant != LabelMode.FibDrawWithNone
                 });
@@ -175,11 +175,11 @@ namespace ChartTools2
             base.callBack(properties);
 
             // Цвет шрифта уровней фибоначчи
-            var property = PropertyItem.getProperty(properties, "property.chart.tools.fibretr.fontcolor");
+            var property = PropertyItem.Find(properties, "property.chart.tools.fibretr.fontcolor");
             if (property != null)
                 ForeColor = Color.FromArgb((int)property.GetPropertyValue());
             // Стиль луча
-            property = PropertyItem.getProperty(properties, "property.Ray style");
+            property = PropertyItem.Find(properties, "property.Ray style");
             if (property != null)
             {
                 // The ray style may come back either as a LineStyle or as a bare int, so both
@@ -200,25 +200,25 @@ namespace ChartTools2
             RayMode = DrawingTool.ParseRayMode(properties);
 
             // шрифт уровней
-            property = PropertyItem.getProperty(properties, "property.chart.tools.fibretr.font");
+            property = PropertyItem.Find(properties, "property.chart.tools.fibretr.font");
             // The value is cast without a type check, so this property must hold a Font if it is
             // present.
             if (property != null)
                 lFont = (Font)property.GetPropertyValue();
 
             // Цвет фона
-            property = PropertyItem.getProperty(properties, "billet.backgr");
+            property = PropertyItem.Find(properties, "billet.backgr");
             if (property != null)
                 BackColor = Color.FromArgb((int)property.GetPropertyValue());
 
-            property = PropertyItem.getProperty(properties, "fib.display.variants");
+            property = PropertyItem.Find(properties, "fib.display.variants");
             if ((property != null) && (property.GetPropertyValue() is int))
                 FibonacciLvlsDisplayVariant = (LabelMode)((int)property.GetPropertyValue());
 
             // The pair sets both colours. The "billet.backgr" and "fontcolor" reads after it run
             // again and take precedence when present, so the order of these blocks decides the
             // final colours.
-            property = PropertyItem.getProperty(properties, "LableColors");
+            property = PropertyItem.Find(properties, "LableColors");
             if ((property != null) && (property.GetPropertyValue() is ColorPair))
             {
                 Color regular = ((ColorPair)property.GetPropertyValue()).GetPositiveColor();
@@ -227,17 +227,17 @@ namespace ChartTools2
                 BackColor = alternative;
             }
 
-            property = PropertyItem.getProperty(properties, "chart.tools.label.labelLocation");
+            property = PropertyItem.Find(properties, "chart.tools.label.labelLocation");
             // An int outside the LabelLocation range is still cast and stored as is.
             if (property != null && property.GetPropertyValue() is int)
                 FibonacciLvlsLabelLocation = (LabelLocation)(int)property.GetPropertyValue();
 
             // Цвет фона
-            property = PropertyItem.getProperty(properties, "billet.backgr");
+            property = PropertyItem.Find(properties, "billet.backgr");
             if (property != null)
                 BackColor = Color.FromArgb((int)property.GetPropertyValue());
             // Цвет шрифта
-            property = PropertyItem.getProperty(properties, "property.chart.tools.fibretr.fontcolor");
+            property = PropertyItem.Find(properties, "property.chart.tools.fibretr.fontcolor");
             if (property != null)
                 ForeColor = Color.FromArgb((int)property.GetPropertyValue());
         }

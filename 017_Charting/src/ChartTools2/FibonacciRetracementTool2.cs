@@ -65,35 +65,35 @@ namespace ChartTools2 {
             get {
                 ArrayList props = base.Properties;
 
-                props.Add(new PropertyItem(Localizer.Translate("EnableNegativeFibonacciValue"), true, 4, "property.Fibonacci"));
+                props.Add(new PropertyItem(Charting.Localization2.Translate("EnableNegativeFibonacciValue"), true, 4, "property.Fibonacci"));
 
                 // A single RayDirection value holds both checkboxes. Ray means both sides, so each
                 // box is checked for its own side or for Ray.
-                props.Add(new PropertyItem("property.Left ray", rayType == RayDirection.RayLeft || rayType == RayDirection.Ray, 4, "property.appearance") {sort = 2});
-                props.Add(new PropertyItem("property.Right ray", rayType == RayDirection.RayRight || rayType == RayDirection.Ray, 4, "property.appearance") {sort = 3});
+                props.Add(new PropertyItem("property.Left ray", rayType == RayDirection.RayLeft || rayType == RayDirection.Ray, 4, "property.appearance") {PropertyOrder = 2});
+                props.Add(new PropertyItem("property.Right ray", rayType == RayDirection.RayRight || rayType == RayDirection.Ray, 4, "property.appearance") {PropertyOrder = 3});
                 props.Add(new PropertyItem("property.Ray style", new LineStyle(Color.Empty, rayStyle, 1) {
-                    dash = true, width = true
-                }, 187, "property.appearance") {sort = 4});
+                    Numered = true, width = true
+                }, 187, "property.appearance") {PropertyOrder = 4});
 
-                props.Add(new PropertyItem("property.chart.tools.fibretr.font", font, 26, "property.appearance") {sort = 32});
+                props.Add(new PropertyItem("property.chart.tools.fibretr.font", font, 26, "property.appearance") {PropertyOrder = 32});
 
                 PropertyItem labelColorsProperty = new PropertyItem("LableColors", new ColorPair(ForeColor, BackColor), 183, "property.appearance");
-                labelColorsProperty.SetDescription(Localizer.Translate("chart.tools.labelcolors"));
-                labelColorsProperty.sort = 33;
+                labelColorsProperty.SetDescription(Charting.Localization2.Translate("chart.tools.labelcolors"));
+                labelColorsProperty.PropertyOrder = 33;
                 props.Add(labelColorsProperty);
 
                 // The combo values 0 to 3 are cast straight to LabelMode in callBack, so their
                 // order has to match that enum.
                 PropertyItem stateProperty = new PropertyItem("fib.display.variants", (int)fiboDisplayVariants, 185, "property.appearance") {
                     attConvertValues = new[] {
-                        new ComboItem(Localizer.Translate("fib.display.variants.none"), 0),
-                        new ComboItem(Localizer.Translate("fib.display.variants.price"), 1),
-                        new ComboItem(Localizer.Translate("fib.display.variants.percent"), 2),
-                        new ComboItem(Localizer.Translate("fib.display.variants.priceandpercent"), 3)
+                        new ComboItem(Charting.Localization2.Translate("fib.display.variants.none"), 0),
+                        new ComboItem(Charting.Localization2.Translate("fib.display.variants.price"), 1),
+                        new ComboItem(Charting.Localization2.Translate("fib.display.variants.percent"), 2),
+                        new ComboItem(Charting.Localization2.Translate("fib.display.variants.priceandpercent"), 3)
                     },
                     linkIDs = { "chart.tools.label.labelLocation" },
                     backColorIndependentOfProperty = 0,
-                    sort = 5
+                    PropertyOrder = 5
                 };
                 props.Add(stateProperty);
 
@@ -101,15 +101,15 @@ namespace ChartTools2 {
                 // variants item lets the dialog refresh it when that choice changes.
                 stateProperty = new PropertyItem("chart.tools.label.labelLocation", (int)labelLocations, 185, "property.appearance") {
                     attConvertValues = new[] {
-                        new ComboItem(Localizer.Translate("chart.tools.label.labelLocation.fixedLeft"), 0),
-                        new ComboItem(Localizer.Translate("chart.tools.label.labelLocation.fixedRight"), 1),
-                        new ComboItem(Localizer.Translate("chart.tools.label.labelLocation.floatingLeft"), 2),
-                        new ComboItem(Localizer.Translate("chart.tools.label.labelLocation.floatingRight"), 3)
+                        new ComboItem(Charting.Localization2.Translate("chart.tools.label.labelLocation.fixedLeft"), 0),
+                        new ComboItem(Charting.Localization2.Translate("chart.tools.label.labelLocation.fixedRight"), 1),
+                        new ComboItem(Charting.Localization2.Translate("chart.tools.label.labelLocation.floatingLeft"), 2),
+                        new ComboItem(Charting.Localization2.Translate("chart.tools.label.labelLocation.floatingRight"), 3)
                     },
                     backColorIndependentOfProperty = 0,
                     includedValues = new[] { 1, 2, 3 },
-                    linkedEnabled = fiboDisplayVariants != LabelMode.Hide,
-                    sort = 31
+                    Enabled = fiboDisplayVariants != LabelMode.Hide,
+                    PropertyOrder = 31
                 };
                 props.Add(stateProperty);
 
@@ -123,11 +123,11 @@ namespace ChartTools2 {
         public override void callBack(ArrayList properties) {
             base.callBack(properties);
 
-            PropertyItem propertyBase = PropertyItem.FindByKey(properties, "property.chart.tools.fibretr.font");
+            PropertyItem propertyBase = PropertyItem.Find(properties, "property.chart.tools.fibretr.font");
             if (propertyBase != null)
                 font = (Font)propertyBase.GetValue();
 
-            propertyBase = PropertyItem.FindByKey(properties, "property.Ray style");
+            propertyBase = PropertyItem.Find(properties, "property.Ray style");
             if (propertyBase != null) {
                 // The ray style value may come back as a LineStyle or as a bare int, so both forms
                 // are accepted.
@@ -140,11 +140,11 @@ namespace ChartTools2 {
             // The ray mode is read from both ray checkboxes together, not from any single item.
             rayType = DrawingTool.ParseRayMode(properties);
 
-            propertyBase = PropertyItem.FindByKey(properties, "fib.display.variants");
+            propertyBase = PropertyItem.Find(properties, "fib.display.variants");
             if (propertyBase != null && propertyBase.GetValue() is int)
                 fiboDisplayVariants = (LabelMode)(int)propertyBase.GetValue();
 
-            propertyBase = PropertyItem.FindByKey(properties, "LableColors");
+            propertyBase = PropertyItem.Find(properties, "LableColors");
             if (propertyBase != null && propertyBase.GetValue() is ColorPair) {
                 Color fCLR = ((ColorPair)propertyBase.GetValue()).GetForeColor();
                 Color bCLR = ((ColorPair)propertyBase.GetValue()).GetBackColor();
@@ -152,17 +152,17 @@ namespace ChartTools2 {
                 BackColor = bCLR;
             }
 
-            propertyBase = PropertyItem.FindByKey(properties, "chart.tools.label.labelLocation");
+            propertyBase = PropertyItem.Find(properties, "chart.tools.label.labelLocation");
             if (propertyBase != null && propertyBase.GetValue() is int)
                 labelLocations = (LabelLocation)(int)propertyBase.GetValue();
 
             // Fixed colour keys are applied after the colour pair, so when both are present they
             // override it.
-            propertyBase = PropertyItem.FindByKey(properties, "chart.tools.fibretr.billet.backgr");
+            propertyBase = PropertyItem.Find(properties, "chart.tools.fibretr.billet.backgr");
             if (propertyBase != null)
                 BackColor = Color.FromArgb((int)propertyBase.GetValue());
 
-            propertyBase = PropertyItem.FindByKey(properties, "property.chart.tools.fibretr.fontcolor");
+            propertyBase = PropertyItem.Find(properties, "property.chart.tools.fibretr.fontcolor");
             if (propertyBase != null)
                 ForeColor = Color.FromArgb((int)propertyBase.GetValue());
         }

@@ -50,37 +50,37 @@ namespace ChartTools2 {
         public override ArrayList Properties {
             get {
                 ArrayList props = base.Properties;
-                PropertyItem negativeLevels = new PropertyItem(Localizer.Translate("EnableNegativeFibonacciValue"), true, 4, "property.Fibonacci");
+                PropertyItem negativeLevels = new PropertyItem(Charting.Localization2.Translate("EnableNegativeFibonacciValue"), true, 4, "property.Fibonacci");
                 props.Add(negativeLevels);
-                props.Add(new PropertyItem("property.chart.tools.fibretr.font", font, 26, "property.appearance") { sort = 32 });
+                props.Add(new PropertyItem("property.chart.tools.fibretr.font", font, 26, "property.appearance") { PropertyOrder = 32 });
                 PropertyItem labelColorsProperty = new PropertyItem("LableColors", new ColorPair(ForeColor, BackColor), 183, "property.appearance");
-                labelColorsProperty.SetDescription(Localizer.Translate("chart.tools.labelcolors"));
-                labelColorsProperty.sort = 33;
+                labelColorsProperty.SetDescription(Charting.Localization2.Translate("chart.tools.labelcolors"));
+                labelColorsProperty.PropertyOrder = 33;
                 props.Add(labelColorsProperty);
 
                 // Only fixed-left (0) and fixed-right (1) are offered here. The value stays
                 // enabled only while the data format is not none.
                 PropertyItem prop = new PropertyItem("chart.tools.label.labelLocation", (int)labelLocations, 185, "property.appearance") {
                     attConvertValues = new[] {
-                        new ComboItem(Localizer.Translate("chart.tools.label.labelLocation.fixedLeft"), 0),
-                        new ComboItem(Localizer.Translate("chart.tools.label.labelLocation.fixedRight"), 1)
+                        new ComboItem(Charting.Localization2.Translate("chart.tools.label.labelLocation.fixedLeft"), 0),
+                        new ComboItem(Charting.Localization2.Translate("chart.tools.label.labelLocation.fixedRight"), 1)
                     },
                     backColorIndependentOfProperty = 0,
                     includedValues = new[] { 1 },
-                    linkedEnabled = dataTgaFormat != FibArcDataFormat.none,
-                    sort = 31
+                    Enabled = dataTgaFormat != FibArcDataFormat.none,
+                    PropertyOrder = 31
                 };
                 props.Add(prop);
                 // Its linkIDs point to the label location item, so a change of format can enable
                 // or disable that item.
                 prop = new PropertyItem("chart.tools.FibTga.datatFormat", (int)dataTgaFormat, 185, "property.appearance") {
                     attConvertValues = new[] {
-                        new ComboItem(Localizer.Translate("chart.tools.FibTga.datatFormat.none"), 0),
-                        new ComboItem(Localizer.Translate("chart.tools.FibTga.datatFormat.percent"), 1)
+                        new ComboItem(Charting.Localization2.Translate("chart.tools.FibTga.datatFormat.none"), 0),
+                        new ComboItem(Charting.Localization2.Translate("chart.tools.FibTga.datatFormat.percent"), 1)
                     },
                     backColorIndependentOfProperty = 0,
                     linkIDs = { "chart.tools.label.labelLocation" },
-                    sort = 29
+                    PropertyOrder = 29
                 };
                 props.Add(prop);
                 return props;
@@ -92,11 +92,11 @@ namespace ChartTools2 {
         /// <param name="properties">List of the tool properties</param>
         public override void callBack(ArrayList properties) {
             base.callBack(properties);
-            PropertyItem propertyBase = PropertyItem.FindByKey(properties, "property.chart.tools.fibretr.font");
+            PropertyItem propertyBase = PropertyItem.Find(properties, "property.chart.tools.fibretr.font");
             if (propertyBase != null)
                 font = (Font)propertyBase.GetValue();
 
-            propertyBase = PropertyItem.FindByKey(properties, "LableColors");
+            propertyBase = PropertyItem.Find(properties, "LableColors");
             // The pair is applied before the separate colour keys below, so those keys win when
             // they are present.
             if (propertyBase != null && propertyBase.GetValue() is ColorPair) {
@@ -106,23 +106,23 @@ namespace ChartTools2 {
                 BackColor = bCLR;
             }
 
-            propertyBase = PropertyItem.FindByKey(properties, "chart.tools.label.labelLocation");
+            propertyBase = PropertyItem.Find(properties, "chart.tools.label.labelLocation");
             if (propertyBase != null && propertyBase.GetValue() is int)
                 labelLocations = (LabelLocation)(int)propertyBase.GetValue();
 
             // This tool reads the key "billet.backgr", while the retracement tool reads
             // "chart.tools.fibretr.billet.backgr".
-            propertyBase = PropertyItem.FindByKey(properties, "billet.backgr");
+            propertyBase = PropertyItem.Find(properties, "billet.backgr");
             if (propertyBase != null)
                 BackColor = Color.FromArgb((int)propertyBase.GetValue());
 
-            propertyBase = PropertyItem.FindByKey(properties, "property.chart.tools.fibretr.fontcolor");
+            propertyBase = PropertyItem.Find(properties, "property.chart.tools.fibretr.fontcolor");
             if (propertyBase != null)
                 ForeColor = Color.FromArgb((int)propertyBase.GetValue());
 
             // The format is read last, but only the stored value changes here. The linked enabling
             // is rebuilt the next time Properties is read.
-            propertyBase = PropertyItem.FindByKey(properties, "chart.tools.FibTga.datatFormat");
+            propertyBase = PropertyItem.Find(properties, "chart.tools.FibTga.datatFormat");
             if (propertyBase != null && propertyBase.GetValue() is int)
                 dataTgaFormat = (FibArcDataFormat)(int)propertyBase.GetValue();
 

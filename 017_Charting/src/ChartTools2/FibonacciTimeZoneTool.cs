@@ -47,10 +47,10 @@ namespace ChartTools2 {
                 // if it exists, is turned off in the dialog.
                 if (points != null) {
                     for (int i = 0; i < points.Length; i++) {
-                        showVar0 = PropertyItem.FindByKey(props, "Y" + i);
+                        showVar0 = PropertyItem.Find(props, "Y" + i);
                         if (showVar0 != null) {
                             // Both flags are set to false by this one assignment.
-                            showVar0.Visible = showVar0.linkedEnabled = false;
+                            showVar0.Visible = showVar0.Enabled = false;
                         }
                     }
                 }

@@ -123,7 +123,7 @@ namespace ChartTools2
                         // Names follow list order, Level0, Level1 and so on. callBack rebuilds by
                         // order, not by these names.
                         PropertyItem property = new PropertyItem($"Level{i.ToString()}", Levels[i], PropertyValueType.FibonacciLevel, "property.Fibonacci");
-                        property.SetDisplayName(Localizer.GetString("property.Level") + i.ToString());
+                        property.SetDisplayName(Charting.Localization2.Translate("property.Level") + i.ToString());
                         property.SetStep(0.01);
                         property.SetPrecision(2);
                         // Each level's help slot is ten times its index, for example level 3 maps
@@ -153,7 +153,7 @@ namespace ChartTools2
                 }
             }
 
-            if (levelsProperties.Count > 0 || PropertyItem.GetPropertyByName(properties, "IsFibbonacci") != null)
+            if (levelsProperties.Count > 0 || PropertyItem.Find(properties, "IsFibbonacci") != null)
             {
                 // Array length equals the count of level rows. A row holding neither a
                 // FibonacciLevel nor a double leaves a null entry at its position.

@@ -40,21 +40,21 @@ namespace ChartTools2 {
             get {
                 ArrayList props = base.Properties;
 
-                props.Add(new PropertyItem("chart.drawing.font", font, 26, "property.appearance") { sort = 31 });
+                props.Add(new PropertyItem("chart.drawing.font", font, 26, "property.appearance") { PropertyOrder = 31 });
                 PropertyItem labelColorsProperty = new PropertyItem("LableColors", new ColorPair(ForeColor, BackColor), 183, "property.appearance");
-                labelColorsProperty.SetDescription(Localizer.Translate("chart.tools.labelcolors"));
-                labelColorsProperty.sort = 32;
+                labelColorsProperty.SetDescription(Charting.Localization2.Translate("chart.tools.labelcolors"));
+                labelColorsProperty.PropertyOrder = 32;
                 props.Add(labelColorsProperty);
 
                 // The combo values are the enum's own integers, and callBack casts them straight
                 // back to GannFanDataFormat.
                 PropertyItem valuesFormat = new PropertyItem("chart.tools.GannFan.DataFormat", (int)dataMode, 185, "property.appearance") {
                     attConvertValues = new[] {
-                        new ComboItem(Localizer.Translate("chart.tools.GannFan.DataFormat.None"), (int)GannFanDataFormat.Hide),
-                        new ComboItem(Localizer.Translate("chart.tools.GannFan.DataFormat.Percents"), (int)GannFanDataFormat.Percents),
+                        new ComboItem(Charting.Localization2.Translate("chart.tools.GannFan.DataFormat.None"), (int)GannFanDataFormat.Hide),
+                        new ComboItem(Charting.Localization2.Translate("chart.tools.GannFan.DataFormat.Percents"), (int)GannFanDataFormat.Percents),
                     },
                     backColorIndependentOfProperty = 0,
-                    sort = 7
+                    PropertyOrder = 7
                 };
 
                 props.Add(valuesFormat);
@@ -69,13 +69,13 @@ namespace ChartTools2 {
         /// <param name="properties">List of the tool properties</param>
         public override void callBack(ArrayList properties) {
             base.callBack(properties);
-            PropertyItem propertyBase = PropertyItem.FindByKey(properties, "chart.drawing.font");
+            PropertyItem propertyBase = PropertyItem.Find(properties, "chart.drawing.font");
             if (propertyBase != null)
                 font = (Font)propertyBase.GetValue();
 
             // The colour pair is read first. The separate fontcolor and billet keys below override
             // it when present.
-            propertyBase = PropertyItem.FindByKey(properties, "LableColors");
+            propertyBase = PropertyItem.Find(properties, "LableColors");
             if (propertyBase != null && propertyBase.GetValue() is ColorPair) {
                 Color fCLR = ((ColorPair)propertyBase.GetValue()).GetForeColor();
                 Color bCLR = ((ColorPair)propertyBase.GetValue()).GetBackColor();
@@ -83,15 +83,15 @@ namespace ChartTools2 {
                 BackColor = bCLR;
             }
 
-            propertyBase = PropertyItem.FindByKey(properties, "chart.tools.GannFan.DataFormat");
+            propertyBase = PropertyItem.Find(properties, "chart.tools.GannFan.DataFormat");
             if (propertyBase != null && propertyBase.GetValue() is int)
                 dataMode = (GannFanDataFormat)(int)propertyBase.GetValue();
 
-            propertyBase = PropertyItem.FindByKey(properties, "property.chart.tools.fibretr.fontcolor");
+            propertyBase = PropertyItem.Find(properties, "property.chart.tools.fibretr.fontcolor");
             if (propertyBase != null)
                 ForeColor = Color.FromArgb((int)propertyBase.GetValue());
 
-            propertyBase = PropertyItem.FindByKey(properties, "billet.backgr");
+            propertyBase = PropertyItem.Find(properties, "billet.backgr");
             if (propertyBase != null)
                 BackColor = Color.FromArgb((int)propertyBase.GetValue());
         }

@@ -37,7 +37,7 @@ namespace ChartTools2 {
 
                 // The dialog value is cast to bool in callBack, so this item must keep a boolean
                 // value.
-                props.Add(new PropertyItem("chart.tools.mirrored", mirrored, 4, "property.appearance") { sort = 1 });
+                props.Add(new PropertyItem("chart.tools.mirrored", mirrored, 4, "property.appearance") { PropertyOrder = 1 });
 
                 return props;
             }
@@ -48,7 +48,7 @@ namespace ChartTools2 {
         /// <param name="properties">List of the tool properties</param>
         public override void callBack(ArrayList properties) {
             base.callBack(properties);
-            PropertyItem propertyBase = PropertyItem.FindByKey(properties, "chart.tools.mirrored");
+            PropertyItem propertyBase = PropertyItem.Find(properties, "chart.tools.mirrored");
             if (propertyBase != null) {
                 // The direct cast throws if this item ever returns a value that is not a bool.
                 mirrored = (bool)propertyBase.GetValue();

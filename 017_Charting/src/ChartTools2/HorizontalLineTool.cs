@@ -47,55 +47,55 @@ namespace ChartTools2
             {
                 ArrayList res = base.Properties;
                 PropertyItem leftRayProp = new PropertyItem("property.HorizontalLine.LeftRay", leftRay, 4,
-                    "property.appearance") { Order = 3 };
+                    "property.appearance") { PropertyOrder = 3 };
                 res.Add(leftRayProp);
-                res.Add(new PropertyItem("chart.drawing.font", Font, 26, "property.appearance") { Order = 32 });
+                res.Add(new PropertyItem("chart.drawing.font", Font, 26, "property.appearance") { PropertyOrder = 32 });
 
                 // Colour Empty with datacolor set, so only the ray style is edited here and the
                 // line keeps its own colour.
                 PropertyItem rayStyle = new PropertyItem("property.Ray style", new LineStyle(Color.Empty, styleRay, 1)
                 {
-                    datacolor = true,
-                    widthptr = true
+                    HideColor = true,
+                    HideWidth = true
                 }, 187, "property.appearance");
-                rayStyle.Order = 4;
+                rayStyle.PropertyOrder = 4;
                 res.Add(rayStyle);
 
                 PropertyItem colors = new PropertyItem("LableColors", new ColorPair(ForeColor, BackColor), 183,
                     "property.appearance");
-                colors.SetTooltip(Localizer.GetString("chart.tools.labelcolors"));
-                colors.Order = 32;
+                colors.SetTooltip(Charting.Localization2.Translate("chart.tools.labelcolors"));
+                colors.PropertyOrder = 32;
                 res.Add(colors);
 
                 PropertyItem location = new PropertyItem("chart.tools.label.labelLocation", (int)labelLocation, 185,
                     "property.appearance");
                 // Combo values 0 to 3 follow the LabelLocation order that callBack casts back from
                 // the stored int.
-                location.ComboValues = new object[]
+                location.ArgAsObject = new object[]
                 {
-                    new Utils.ComboItem(Localizer.GetString("chart.tools.label.labelLocation.fixedLeft"), 0),
-                    new Utils.ComboItem(Localizer.GetString("chart.tools.label.labelLocation.fixedRight"), 1),
-                    new Utils.ComboItem(Localizer.GetString("chart.tools.label.labelLocation.floatingLeft"), 2),
-                    new Utils.ComboItem(Localizer.GetString("chart.tools.label.labelLocation.floatingRight"), 3)
+                    new Utils.ComboItem(Charting.Localization2.Translate("chart.tools.label.labelLocation.fixedLeft"), 0),
+                    new Utils.ComboItem(Charting.Localization2.Translate("chart.tools.label.labelLocation.fixedRight"), 1),
+                    new Utils.ComboItem(Charting.Localization2.Translate("chart.tools.label.labelLocation.floatingLeft"), 2),
+                    new Utils.ComboItem(Charting.Localization2.Translate("chart.tools.label.labelLocation.floatingRight"), 3)
                 };
                 // Location shows only while the data format is not None; the format item lists it
                 // as dependent so the pair is re-evaluated together.
-                location.VisibleWhen = new int[] { 1 };
+                location.ConditionalPropObject = new int[] { 1 };
                 location.Visible = dataFormat != HorizontalLineDataFormat.None;
                 location.Indent = 0;
-                location.Order = 31;
+                location.PropertyOrder = 31;
                 res.Add(location);
 
                 PropertyItem format = new PropertyItem("property.HorizontalLine.DataFormat", (int)dataFormat, 185,
                     "property.appearance");
-                format.ComboValues = new object[]
+                format.ArgAsObject = new object[]
                 {
-                    new Utils.ComboItem(Localizer.GetString("property.HorizontalLine.DataFormat.None"), 0),
-                    new Utils.ComboItem(Localizer.GetString("property.HorizontalLine.DataFormat.Price"), 1)
+                    new Utils.ComboItem(Charting.Localization2.Translate("property.HorizontalLine.DataFormat.None"), 0),
+                    new Utils.ComboItem(Charting.Localization2.Translate("property.HorizontalLine.DataFormat.Price"), 1)
                 };
                 format.Indent = 0;
-                format.DependentProperties.Add("chart.tools.label.labelLocation");
-                format.Order = 5;
+                format.LinkedProperties.Add("chart.tools.label.labelLocation");
+                format.PropertyOrder = 5;
                 res.Add(format);
 
                 return res;
@@ -109,26 +109,26 @@ namespace ChartTools2
         public override void callBack(ArrayList properties)
         {
             base.callBack(properties);
-            PropertyItem prop = PropertyItem.GetByName(properties, "property.HorizontalLine.LeftRay");
+            PropertyItem prop = PropertyItem.Find(properties, "property.HorizontalLine.LeftRay");
             if (prop != null)
             {
                 leftRay = (bool)prop.GetValue();
             }
 
-            prop = PropertyItem.GetByName(properties, "chart.drawing.font");
+            prop = PropertyItem.Find(properties, "chart.drawing.font");
             if (prop != null)
             {
                 Font = (Font)prop.GetValue();
             }
 
-            prop = PropertyItem.GetByName(properties, "property.Ray style");
+            prop = PropertyItem.Find(properties, "property.Ray style");
             if (prop != null)
             {
                 // The ray style may come back as a LineStyle or as a plain int; both forms are
                 // accepted.
                 if (prop.GetValue() is LineStyle)
                 {
-                    StyleRay = ((LineStyle)prop.GetValue()).StyleRay;
+                    StyleRay = ((LineStyle)prop.GetValue()).Style;
                 }
 
                 if (prop.GetValue() is int)
@@ -137,7 +137,7 @@ namespace ChartTools2
                 }
             }
 
-            prop = PropertyItem.GetByName(properties, "LableColors");
+            prop = PropertyItem.Find(properties, "LableColors");
             if (prop != null && prop.GetValue() is ColorPair)
             {
                 Color font = ((ColorPair)prop.GetValue()).GetForeColor();
@@ -146,13 +146,13 @@ namespace ChartTools2
                 BackColor = back;
             }
 
-            prop = PropertyItem.GetByName(properties, "chart.tools.label.labelLocation");
+            prop = PropertyItem.Find(properties, "chart.tools.label.labelLocation");
             if (prop != null && prop.GetValue() is int)
             {
                 labelLocation = (LabelLocation)(int)prop.GetValue();
             }
 
-            prop = PropertyItem.GetByName(properties, "property.HorizontalLine.DataFormat");
+            prop = PropertyItem.Find(properties, "property.HorizontalLine.DataFormat");
             if (prop != null && prop.GetValue() is int)
             {
                 dataFormat = (HorizontalLineDataFormat)(int)prop.GetValue();
@@ -160,13 +160,13 @@ namespace ChartTools2
 
             // "billet.backgr" and "chart.drawing.fontColor" are read after "LableColors", so when
             // both are present these ARGB ints win.
-            prop = PropertyItem.GetByName(properties, "billet.backgr");
+            prop = PropertyItem.Find(properties, "billet.backgr");
             if (prop != null)
             {
                 BackColor = Color.FromArgb((int)prop.GetValue());
             }
 
-            prop = PropertyItem.GetByName(properties, "chart.drawing.fontColor");
+            prop = PropertyItem.Find(properties, "chart.drawing.fontColor");
             if (prop != null)
             {
                 ForeColor = Color.FromArgb((int)prop.GetValue());

@@ -106,13 +106,13 @@ namespace ChartTools2
         public override void callBack(ArrayList properties)
         {
             base.callBack(properties);
-            PropertyItem val = PropertyItem.GetByName(properties, "Font Color");
+            PropertyItem val = PropertyItem.Find(properties, "Font Color");
             if (val != null)
             {
                 ForeColor = Color.FromArgb((int)val.GetValue());
             }
 
-            val = PropertyItem.GetByName(properties, "Font");
+            val = PropertyItem.Find(properties, "Font");
             if (val != null)
             {
                 Font = (Font)val.GetValue();

@@ -139,9 +139,9 @@ namespace ChartTools2 {
 				// Changing the calculation mode re-evaluates Qty and RiskValue, which are listed
 				// as dependents. Combo value 0 means available funds and 1 means set quantity.
 				propertyList.Add(new PropertyItem("chart.tools.LongSortPositionTool.CalculateBy", (int)positionCalculator.GetCalculateBy(), 185, "property.appearance") {
-					DependentProperties = new List<string>() { "chart.tools.LongSortPositionTool.Qty", "chart.tools.LongSortPositionTool.RiskValue" },
-					Order = index++,
-					ComboItems = new List<ComboItem> { new ComboItem("chart.tools.LongSortPositionTool.CalculateBy.AvailableFunds".Localize(), 0), new ComboItem("chart.tools.LongSortPositionTool.CalculateBy.SetQty".Localize(), 1) }.ToArray()
+					LinkedProperties = new List<string>() { "chart.tools.LongSortPositionTool.Qty", "chart.tools.LongSortPositionTool.RiskValue" },
+					PropertyOrder = index++,
+					ArgAsObject = new List<ComboItem> { new ComboItem("chart.tools.LongSortPositionTool.CalculateBy.AvailableFunds".Localize(), 0), new ComboItem("chart.tools.LongSortPositionTool.CalculateBy.SetQty".Localize(), 1) }.ToArray()
 				});
 				PropertyItem qtyProperty = new PropertyItem("chart.tools.LongSortPositionTool.Qty", positionCalculator.GetQty(), 1, "property.appearance");
 				// Whole quantities only, from 1 up to int.MaxValue.
@@ -149,11 +149,11 @@ namespace ChartTools2 {
 				qtyProperty.SetMinimum(1.0);
 				qtyProperty.SetIncrement(1.0);
 				qtyProperty.SetMaximum(2147483647.0);
-				qtyProperty.Order = index++;
+				qtyProperty.PropertyOrder = index++;
 				// Enabled only while the mode is SetQty. EnablingValue lets the editor switch the
 				// field when the combo changes.
 				qtyProperty.Enabled = positionCalculator.GetCalculateBy() == PositionCalculator.CalculateBy.SetQty;
-				qtyProperty.EnablingValue = (int)PositionCalculator.CalculateBy.SetQty;
+				qtyProperty.ConditionalPropObject = (int)PositionCalculator.CalculateBy.SetQty;
 				propertyList.Add(qtyProperty);
 
 				PropertyItem riskValueProperty = new PropertyItem("chart.tools.LongSortPositionTool.RiskValue", positionCalculator.GetRiskValue(), 1, "property.appearance");
@@ -163,20 +163,20 @@ namespace ChartTools2 {
 				riskValueProperty.SetIncrement(1E-09);
 				riskValueProperty.SetMaximum(100);
 				riskValueProperty.Tooltip = "chart.tools.LongSortPositionTool.RiskValue.Tooltip".Localize();
-				riskValueProperty.Order = index++;
+				riskValueProperty.PropertyOrder = index++;
 				riskValueProperty.Enabled = positionCalculator.GetCalculateBy() == PositionCalculator.CalculateBy.AvailableFunds;
-				riskValueProperty.EnablingValue = (int)PositionCalculator.CalculateBy.AvailableFunds;
+				riskValueProperty.ConditionalPropObject = (int)PositionCalculator.CalculateBy.AvailableFunds;
 				propertyList.Add(riskValueProperty);
 
 				// Order takes index without incrementing it, because index is reset to 35 on the
 				// next line.
-				propertyList.Add(new PropertyItem("chart.tools.LongSortPositionTool.TPBackground", TakeProfitBrush.Color.ToArgb(), 2, "property.appearance") { Order = index });
+				propertyList.Add(new PropertyItem("chart.tools.LongSortPositionTool.TPBackground", TakeProfitBrush.Color.ToArgb(), 2, "property.appearance") { PropertyOrder = index });
 				index = 35;
-				propertyList.Add(new PropertyItem("chart.tools.LongSortPositionTool.SLBackground", StopLossBrush.Color.ToArgb(), 2, "property.appearance"){Order = index++});
-				propertyList.Add(new PropertyItem("chart.drawing.font", font, 26, "property.appearance") {Order = index++});
-				propertyList.Add(new PropertyItem("chart.tools.labelcolors", ForeColor.ToArgb(), 2, "property.appearance") {Order = index++});
-				propertyList.Add(new PropertyItem("chart.tools.LongSortPositionTool.ShowPlaceOrderButton", this.ShowPlaceOrderButton, 4, "property.appearance") {Order = index++});
-				propertyList.Add(new PropertyItem("chart.tools.LongSortPositionTool.ShowPricesOnPriceScale", this.ShowPricesOnPriceScale, 4, "property.appearance") {Order = index});
+				propertyList.Add(new PropertyItem("chart.tools.LongSortPositionTool.SLBackground", StopLossBrush.Color.ToArgb(), 2, "property.appearance"){PropertyOrder = index++});
+				propertyList.Add(new PropertyItem("chart.drawing.font", font, 26, "property.appearance") {PropertyOrder = index++});
+				propertyList.Add(new PropertyItem("chart.tools.labelcolors", ForeColor.ToArgb(), 2, "property.appearance") {PropertyOrder = index++});
+				propertyList.Add(new PropertyItem("chart.tools.LongSortPositionTool.ShowPlaceOrderButton", this.ShowPlaceOrderButton, 4, "property.appearance") {PropertyOrder = index++});
+				propertyList.Add(new PropertyItem("chart.tools.LongSortPositionTool.ShowPricesOnPriceScale", this.ShowPricesOnPriceScale, 4, "property.appearance") {PropertyOrder = index});
 				if (points != null) {
 					// Only X of points 0 and 2 and Y of points 0, 1 and 3 stay editable. Every
 					// other coordinate is disabled.

@@ -33,18 +33,18 @@ namespace ChartTools2
                 // The two ray checkboxes are both derived from one RayType: TwoRays ticks both.
                 res.Add(new PropertyItem("property.Left ray",
                     this.RayType == RayDirection.LeftRay || this.RayType == RayDirection.TwoRays ? true : false,
-                        4, "property.appearance") { Order = 10 });
+                        4, "property.appearance") { PropertyOrder = 10 });
                 res.Add(new PropertyItem("property.Right ray",
                     this.RayType == RayDirection.RightRay || this.RayType == RayDirection.TwoRays ? true : false,
-                        4, "property.appearance") { Order = 11 });
+                        4, "property.appearance") { PropertyOrder = 11 });
 
                 res.Add(new PropertyItem("property.Ray style", new LineStyle(Color.Empty, styleRay, 1)
                 {
-                    datacolor = true,
-                    widthptr = true
+                    HideColor = true,
+                    HideWidth = true
                 },
                     187,
-                        "property.appearance") { Order = 11 });
+                        "property.appearance") { PropertyOrder = 11 });
 
                 return res;
             }
@@ -53,12 +53,12 @@ namespace ChartTools2
         public override void callBack(ArrayList properties)
         {
             base.callBack(properties);
-            var prop = PropertyItem.GetByName(properties, "property.Ray style");
+            var prop = PropertyItem.Find(properties, "property.Ray style");
             if (prop != null)
             {
                 if (prop.GetValue() is LineStyle)
                 {
-                    StyleRay = ((LineStyle) prop.GetValue()).StyleRay;
+                    StyleRay = ((LineStyle) prop.GetValue()).Style;
                 }
 
                 if (prop.GetValue() is int)

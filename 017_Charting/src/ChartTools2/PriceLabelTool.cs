@@ -36,13 +36,13 @@ namespace ChartTools2
                 // Editor type codes: 2 is an ARGB color, 26 a font, 183 a color pair. Position
                 // orders the rows, so 30, 40, 50 keep border, font and colors in that sequence.
                 PropertyItem property = new PropertyItem("property.borderColor", Color.ToArgb(), 2, "property.appearance");
-                property.Position = 30;
+                property.PropertyOrder = 30;
                 result.Add(property);
                 property = new PropertyItem("Font", m_font, 26, "property.appearance");
-                property.Position = 40;
+                property.PropertyOrder = 40;
                 result.Add(property);
                 property = new PropertyItem("property.LabelColors", new ColorPair(ForeColor, FillColor), 183, "property.appearance");
-                property.Position = 50;
+                property.PropertyOrder = 50;
                 result.Add(property);
 
                 foreach (PropertyItem objectProperty in properties)
@@ -61,19 +61,19 @@ namespace ChartTools2
         public override void callBack(ArrayList properties)
         {
             base.callBack(properties);
-            PropertyItem property = PropertyItem.GetPropertyByName(properties, "property.borderColor");
+            PropertyItem property = PropertyItem.Find(properties, "property.borderColor");
             if (property != null && property.Value != null)
             {
                 // Null is checked because the cast to int would throw on a missing value.
                 Color = System.Drawing.Color.FromArgb((int)property.Value);
             }
-            property = PropertyItem.GetPropertyByName(properties, "Font");
+            property = PropertyItem.Find(properties, "Font");
             if (property != null)
             {
                 // A null font from the editor is accepted and stored as is.
                 m_font = (System.Drawing.Font)property.Value;
             }
-            property = PropertyItem.GetPropertyByName(properties, "property.LabelColors");
+            property = PropertyItem.Find(properties, "property.LabelColors");
             if (property != null && property.Value != null)
             {
                 ColorPair colors = (ColorPair)property.Value;

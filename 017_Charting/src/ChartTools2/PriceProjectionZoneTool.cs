@@ -95,69 +95,69 @@ namespace ChartTools2
                 // Height, response time and action value must be at least 1, control points at
                 // least 2 and fractal dimension at least 3.
                 prop = new PropertyItem("PPZHeight", pHeightZone, 0, "property.appearance");
-                prop.Order = 3;
+                prop.PropertyOrder = 3;
                 prop.SetMin(1d);
-                prop.SetTooltip(Localizer.GetString("property.chart.ppz.PPZHeight"));
+                prop.SetTooltip(Charting.Localization2.Translate("property.chart.ppz.PPZHeight"));
                 res.Add(prop);
 
                 prop = new PropertyItem("PriceResponseTime", pResponseTime, 0, "property.appearance");
-                prop.Order = 6;
+                prop.PropertyOrder = 6;
                 prop.SetMin(1d);
-                prop.SetTooltip(Localizer.GetString("property.chart.ppz.PriceResponseTime"));
+                prop.SetTooltip(Charting.Localization2.Translate("property.chart.ppz.PriceResponseTime"));
                 res.Add(prop);
 
                 prop = new PropertyItem("PriceActionValue", pActionValue, 0, "property.appearance");
-                prop.Order = 7;
+                prop.PropertyOrder = 7;
                 prop.SetMin(1d);
-                prop.SetTooltip(Localizer.GetString("property.chart.ppz.PriceActionValue"));
+                prop.SetTooltip(Charting.Localization2.Translate("property.chart.ppz.PriceActionValue"));
                 res.Add(prop);
 
                 prop = new PropertyItem("ControlPoints", pControlPoints, 0, "property.appearance");
-                prop.Order = 4;
+                prop.PropertyOrder = 4;
                 prop.SetMin(2d);
-                prop.SetTooltip(Localizer.GetString("property.chart.ppz.ControlPoints"));
+                prop.SetTooltip(Charting.Localization2.Translate("property.chart.ppz.ControlPoints"));
                 res.Add(prop);
 
                 prop = new PropertyItem("FractalDimension", pFractalDimension, 0, "property.appearance");
-                prop.Order = 5;
+                prop.PropertyOrder = 5;
                 prop.SetMin(3d);
-                prop.ComboValues = new object[]
+                prop.ArgAsObject = new object[]
                 {
                     // Even and odd numbers alike: the drawing lowers an even window by one.
                     AdvancedStyle.EvenOddMode.None
                 };
-                prop.SetTooltip(Localizer.GetString("property.chart.ppz.FractalDimension"));
+                prop.SetTooltip(Charting.Localization2.Translate("property.chart.ppz.FractalDimension"));
                 res.Add(prop);
 
                 prop = new PropertyItem("PriceType", (int)pType, 185, "property.appearance");
-                prop.ComboValues = new object[]
+                prop.ArgAsObject = new object[]
                 {
                     new Utils.ComboItem(
-                        Localizer.GetString(
+                        Charting.Localization2.Translate(
                                  "property.PPZPriceType.Close"),
                              (int) ZonePriceType.close),
                     new Utils.ComboItem(
-                        Localizer.GetString(
+                        Charting.Localization2.Translate(
                                  "property.PPZPriceType.HighLow"),
                              (int) ZonePriceType.profile)
                 };
-                prop.Order = 8;
-                prop.SetTooltip(Localizer.GetString("property.chart.ppz.PriceType"));
+                prop.PropertyOrder = 8;
+                prop.SetTooltip(Charting.Localization2.Translate("property.chart.ppz.PriceType"));
                 res.Add(prop);
                 
                 prop = new PropertyItem("FillColor", FillColor.ToArgb(), 2, "property.appearance");
-                prop.Order = 10;
-                prop.SetTooltip(Localizer.GetString("property.chart.ppz.PPZArea"));
+                prop.PropertyOrder = 10;
+                prop.SetTooltip(Charting.Localization2.Translate("property.chart.ppz.PPZArea"));
                 res.Add(prop);
 
                 prop = new PropertyItem("ShowControlPoints", this.showControlPointsWidgets, 4, "property.appearance");
-                prop.SetTooltip(Localizer.GetString("property.chart.ppz.ControlPounts"));
-                prop.Order = 2;
+                prop.SetTooltip(Charting.Localization2.Translate("property.chart.ppz.ControlPounts"));
+                prop.PropertyOrder = 2;
                 res.Add(prop);
 
                 // The line item and the per-point Y items stay in the list but are hidden from the
                 // editor.
-                prop = PropertyItem.GetByName(res, "Line");
+                prop = PropertyItem.Find(res, "Line");
                 if (prop != null)
                 {
                     prop.SetGroup("property.hidden");
@@ -167,18 +167,18 @@ namespace ChartTools2
                 {
                     for (var i = 0; i < _propArr.Length; i++)
                     {
-                        prop = PropertyItem.GetByName(res, $"Y{i}");
+                        prop = PropertyItem.Find(res, $"Y{i}");
                         if (prop != null)
                         {
-                            prop.VisibleWhen = prop.Visible = false;
+                            prop.ConditionalPropObject = prop.Visible = false;
                         }
                     }
                 }
 
                 ColorPair colors = new ColorPair(ForeColor, BackColor);
                 prop = new PropertyItem("LableColors", colors, 183, "property.appearance");
-                prop.SetTooltip(Localizer.GetString("chart.tools.labelcolors"));
-                prop.Order = 9;
+                prop.SetTooltip(Charting.Localization2.Translate("chart.tools.labelcolors"));
+                prop.PropertyOrder = 9;
                 res.Add(prop);
                 return res;
             }
@@ -187,56 +187,56 @@ namespace ChartTools2
         public override void callBack(ArrayList properties)
         {
             base.callBack(properties);
-            PropertyItem prop = PropertyItem.GetByName(properties, "PPZHeight");
+            PropertyItem prop = PropertyItem.Find(properties, "PPZHeight");
             if (prop != null)
             {
                 pHeightZone = (int) prop.GetValue();
             }
 
-            prop = PropertyItem.GetByName(properties, "PriceResponseTime");
+            prop = PropertyItem.Find(properties, "PriceResponseTime");
             if (prop != null)
             {
                 pResponseTime = (int) prop.GetValue();
             }
 
-            prop = PropertyItem.GetByName(properties, "PriceActionValue");
+            prop = PropertyItem.Find(properties, "PriceActionValue");
             if (prop != null)
             {
                 pActionValue = (int) prop.GetValue();
             }
 
-            prop = PropertyItem.GetByName(properties, "ControlPoints");
+            prop = PropertyItem.Find(properties, "ControlPoints");
             if (prop != null)
             {
                 pControlPoints = (int) prop.GetValue();
             }
 
-            prop = PropertyItem.GetByName(properties, "FractalDimension");
+            prop = PropertyItem.Find(properties, "FractalDimension");
             if (prop != null)
             {
                 pFractalDimension = (int) prop.GetValue();
             }
 
-            prop = PropertyItem.GetByName(properties, "PriceType");
+            prop = PropertyItem.Find(properties, "PriceType");
             if (prop != null)
             {
                 // Convert.ToInt32 accepts the combo value whatever numeric type it comes back as.
                 pType = (ZonePriceType) Convert.ToInt32(prop.GetValue());
             }
 
-            prop = PropertyItem.GetByName(properties, "FillColor");
+            prop = PropertyItem.Find(properties, "FillColor");
             if (prop != null)
             {
                 FillColor = Color.FromArgb((int) prop.GetValue());
             }
 
-            prop = PropertyItem.GetByName(properties, "ShowControlPoints");
+            prop = PropertyItem.Find(properties, "ShowControlPoints");
             if (prop != null)
             {
                 this.showControlPointsWidgets = (bool) prop.GetValue();
             }
 
-            prop = PropertyItem.GetByName(properties, "LableColors");
+            prop = PropertyItem.Find(properties, "LableColors");
             if (prop != null)
             {
                 if (prop.GetValue() is ColorPair)
@@ -250,7 +250,7 @@ namespace ChartTools2
             }
 
             // Read after "LableColors", so this background wins when both are present.
-            prop = PropertyItem.GetByName(properties, "billet.backgr");
+            prop = PropertyItem.Find(properties, "billet.backgr");
             if (prop != null)
             {
                 this.BackColor = Color.FromArgb((int) prop.GetValue());

@@ -154,60 +154,60 @@ namespace ChartTools2
 
                 // The inherited "Line" row is relabeled as the regression line. It shares Position
                 // 5 with "UpLine".
-                property = PropertyItem.GetPropertyByName(properties, "Line");
+                property = PropertyItem.Find(properties, "Line");
                 if (property != null)
                 {
-                    property.Description = Localizer.GetString("property.chart.regression.RegressionLine");
-                    property.Position = 5;
+                    property.Description = Charting.Localization2.Translate("property.chart.regression.RegressionLine");
+                    property.PropertyOrder = 5;
                 }
                 // Upper deviation is kept at 1 or more, lower deviation at -1 or less, so the two
                 // lines fall on opposite sides of the regression line.
                 property = new PropertyItem("UpperDeviation", this._lineWidth, 0, "property.appearance");
                 property.MinValue = 1;
-                property.Position = 2;
-                property.Description = Localizer.GetString("property.chart.regression.UpperDeviation");
+                property.PropertyOrder = 2;
+                property.Description = Charting.Localization2.Translate("property.chart.regression.UpperDeviation");
                 properties.Add(property);
                 property = new PropertyItem("LowerDeviation", this._lineType, 0, "property.appearance");
                 property.MaxValue = -1;
-                property.Position = 3;
-                property.Description = Localizer.GetString("property.chart.regression.LowerDeviation");
+                property.PropertyOrder = 3;
+                property.Description = Charting.Localization2.Translate("property.chart.regression.LowerDeviation");
                 properties.Add(property);
 
                 // Type code 185 is a combo box. Items carry the enum values, and callBack casts
                 // the chosen int straight back to PriceType.
                 property = new PropertyItem("PriceType", (int)_priceType, 185, "property.appearance"
-                    , new ComboItem(Localizer.GetString("property.Open"), (int)PriceType.Open)
-                    , new ComboItem(Localizer.GetString("property.Close"), (int)PriceType.Close)
-                    , new ComboItem(Localizer.GetString("property.High"), (int)PriceType.High)
-                    , new ComboItem(Localizer.GetString("property.Low"), (int)PriceType.Low)
-                    , new ComboItem(Localizer.GetString("property.Typical"), (int)PriceType.Typical)
-                    , new ComboItem(Localizer.GetString("property.Medium"), (int)PriceType.Medium)
-                    , new ComboItem(Localizer.GetString("property.Weighted"), (int)PriceType.Weihgted)
+                    , new ComboItem(Charting.Localization2.Translate("property.Open"), (int)PriceType.Open)
+                    , new ComboItem(Charting.Localization2.Translate("property.Close"), (int)PriceType.Close)
+                    , new ComboItem(Charting.Localization2.Translate("property.High"), (int)PriceType.High)
+                    , new ComboItem(Charting.Localization2.Translate("property.Low"), (int)PriceType.Low)
+                    , new ComboItem(Charting.Localization2.Translate("property.Typical"), (int)PriceType.Typical)
+                    , new ComboItem(Charting.Localization2.Translate("property.Medium"), (int)PriceType.Medium)
+                    , new ComboItem(Charting.Localization2.Translate("property.Weighted"), (int)PriceType.Weihgted)
                     );
 
-                property.Position = 4;
+                property.PropertyOrder = 4;
                 property.OptionalIndex = 0;
-                property.Description = Localizer.GetString("property.chart.regression.PriceType");
+                property.Description = Charting.Localization2.Translate("property.chart.regression.PriceType");
                 properties.Add(property);
                 // Line styles (type code 187) hold color, dash style and width. The width is cast
                 // to int, so fractional pen widths are truncated in the editor.
                 property = new PropertyItem("UpLine", new LineStyle(_penFirstPositiveDownDeviation.Color, (int)_penFirstPositiveDownDeviation.DashStyle
                     , (int)_penFirstPositiveDownDeviation.Width), 187, "property.appearance");
-                property.Position = 5;
-                property.Description = Localizer.GetString("property.chart.regression.UpLine");
+                property.PropertyOrder = 5;
+                property.Description = Charting.Localization2.Translate("property.chart.regression.UpLine");
                 properties.Add(property);
                 property = new PropertyItem("DownLine", new LineStyle(_penFirstPositiveUpDeviation.Color, (int)_penFirstPositiveUpDeviation.DashStyle
                     , (int)_penFirstPositiveUpDeviation.Width), 187, "property.appearance");
-                property.Position = 7;
-                property.Description = Localizer.GetString("property.chart.regression.DownLine");
+                property.PropertyOrder = 7;
+                property.Description = Charting.Localization2.Translate("property.chart.regression.DownLine");
                 properties.Add(property);
                 property = new PropertyItem("AreaTop", _TopColor.ToArgb(), 2, "property.appearance");
-                property.Description = Localizer.GetString("property.chart.regression.Area.Top");
-                property.Position = 8;
+                property.Description = Charting.Localization2.Translate("property.chart.regression.Area.Top");
+                property.PropertyOrder = 8;
                 properties.Add(property);
                 property = new PropertyItem("AreaBottom", _BottomColor.ToArgb(), 2, "property.appearance");
-                property.Description = Localizer.GetString("property.chart.regression.Area.Bottom");
-                property.Position = 9;
+                property.Description = Charting.Localization2.Translate("property.chart.regression.Area.Bottom");
+                property.PropertyOrder = 9;
                 properties.Add(property);
                 return properties;
             }
@@ -219,23 +219,23 @@ namespace ChartTools2
 
             base.callBack(properties);
 
-            property = PropertyItem.GetPropertyByName(properties, "UpperDeviation");
+            property = PropertyItem.Find(properties, "UpperDeviation");
             if (property != null)
             {
                 _lineWidth = (int)property.Value;
             }
-            property = PropertyItem.GetPropertyByName(properties, "LowerDeviation");
+            property = PropertyItem.Find(properties, "LowerDeviation");
             if (property != null)
             {
                 _lineType = (int)property.Value;
             }
-            property = PropertyItem.GetPropertyByName(properties, "PriceType");
+            property = PropertyItem.Find(properties, "PriceType");
             // The value is applied only when it is boxed as an int; any other type leaves the
             // price type unchanged.
             if (property != null && property.Value is int)
                 _priceType = (PriceType)property.Value;
 
-            property = PropertyItem.GetPropertyByName(properties, "UpLine");
+            property = PropertyItem.Find(properties, "UpLine");
             if (property != null)
             {
                 LineStyle style = property.Value as LineStyle;
@@ -246,7 +246,7 @@ namespace ChartTools2
                     Utils.SetDashStyle(_penFirstPositiveDownDeviation, style.style);
                 }
             }
-            property = PropertyItem.GetPropertyByName(properties, "DownLine");
+            property = PropertyItem.Find(properties, "DownLine");
             if (property != null)
             {
                 LineStyle style = property.Value as LineStyle;
@@ -257,12 +257,12 @@ namespace ChartTools2
                     Utils.SetDashStyle(_penFirstPositiveUpDeviation, style.style);
                 }
             }
-            property = PropertyItem.GetPropertyByName(properties, "AreaTop");
+            property = PropertyItem.Find(properties, "AreaTop");
             if (property != null)
             {
                 TopAreaColor = System.Drawing.Color.FromArgb((int)property.Value);
             }
-            property = PropertyItem.GetPropertyByName(properties, "AreaBottom");
+            property = PropertyItem.Find(properties, "AreaBottom");
             if (property != null)
             {
                 BottomAreaColor = System.Drawing.Color.FromArgb((int)property.Value);

@@ -76,13 +76,13 @@ namespace ChartTools2
         public override void callBack(ArrayList properties)
         {
             base.callBack(properties);
-            PropertyItem property = PropertyItem.GetPropertyByName(properties, "property.MarkIcon");
+            PropertyItem property = PropertyItem.Find(properties, "property.MarkIcon");
             if (property != null)
                 MarkIcon = Convert.ToInt32(property.Value);
 
             // A "Symbol" property, if present, is applied after "property.MarkIcon" and so
             // overrides it.
-            property = PropertyItem.GetPropertyByName(properties, "Symbol");
+            property = PropertyItem.Find(properties, "Symbol");
             if (property != null)
             {
                 MarkIcon = Convert.ToInt32(property.Value);
@@ -100,7 +100,7 @@ namespace ChartTools2
             {
                 if (_Bitmapidx == value) return;
                 _Bitmapidx = value;
-                _Bitmap = IconFactory.CreateBitmap(IconFactory.GetIconByIndex(_Bitmapidx));
+                _Bitmap = Controls.SymbolComboHelper.LoadSymbolBitmap(Controls.SymbolComboHelper.GetSymbolImageName(_Bitmapidx));
             }
             get
             {

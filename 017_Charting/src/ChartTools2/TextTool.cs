@@ -97,18 +97,18 @@ namespace ChartTools2
         public override void callBack(ArrayList properties)
         {
             base.callBack(properties);
-            PropertyItem property = PropertyItem.GetPropertyByName(properties, "Font");
+            PropertyItem property = PropertyItem.Find(properties, "Font");
             if (property != null)
             {
                 m_font = (System.Drawing.Font)property.Value;
             }
-            property = PropertyItem.GetPropertyByName(properties, "Font Color");
+            property = PropertyItem.Find(properties, "Font Color");
             if (property != null)
             {
                 // Goes through Color, so this ends up in ForeColor.
                 this.Color = System.Drawing.Color.FromArgb((int)property.Value);
             }
-            property = PropertyItem.GetPropertyByName(properties, "chart.tools.Text");
+            property = PropertyItem.Find(properties, "chart.tools.Text");
             if (property != null)
             {
                 // A null text value is stored unchanged.

@@ -97,14 +97,14 @@ namespace ChartTools2
             {
                 PropertyItem property = null;
                 ArrayList properties = base.Properties;
-                property = PropertyItem.GetPropertyByName(properties, "FillColor");
+                property = PropertyItem.Find(properties, "FillColor");
                 if (property != null)
                 {
                     // The base FillColor row is labeled as the top area, and FillTopColor as the
                     // bottom area, consistent with the aliases above.
-                    property.Description = Localizer.GetString("property.chart.ppz.TopArea");
+                    property.Description = Charting.Localization2.Translate("property.chart.ppz.TopArea");
                 }
-                property = PropertyItem.GetPropertyByName(properties, "PriceResponseTime");
+                property = PropertyItem.Find(properties, "PriceResponseTime");
                 if (property != null)
                 {
                     // Moved to the hidden group so the response-time setting is not offered for
@@ -112,7 +112,7 @@ namespace ChartTools2
                     property.Group = "property.hidden";
                 }
                 property = new PropertyItem("FillTopColor", FillTopColor.ToArgb(), 2, "property.appearance");
-                property.Description = Localizer.GetString("property.chart.ppz.BottomArea");
+                property.Description = Charting.Localization2.Translate("property.chart.ppz.BottomArea");
                 properties.Add(property);
                 return properties;
             }
@@ -126,7 +126,7 @@ namespace ChartTools2
 
             base.callBack(properties);
 
-            property = PropertyItem.GetPropertyByName(properties, "FillTopColor");
+            property = PropertyItem.Find(properties, "FillTopColor");
             if (property != null)
             {
                 FillTopColor = System.Drawing.Color.FromArgb((int)property.Value);

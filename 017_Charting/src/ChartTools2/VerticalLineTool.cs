@@ -48,10 +48,10 @@ namespace ChartTools2
                 if (points != null)
                     for (int i = 0; i < points.Length; i++)
                     {
-                        property = PropertyItem.GetPropertyByName(properties, "Y" + i.ToString());
+                        property = PropertyItem.Find(properties, "Y" + i.ToString());
                         if (property != null)
                         {
-                            property.IsEnable = false;
+                            property.Enabled = false;
                             property.IsVisible = false;
                         }
                     }

@@ -103,7 +103,7 @@ namespace ChartTools2 {
 			base.callBack(prop);
 			// Falls back to the current code when the property is absent, which still re-runs the
 			// setter.
-			ArrowCode = (int)(PropertyItem.GetValueOrDefault(prop, "ArrowCode", ArrowCode));
+			ArrowCode = (int)(PropertyItem.GetValue(prop, "ArrowCode", ArrowCode));
 		}
 		/// <summary>
 		/// Left empty so that theme changes do not alter the arrow.

@@ -222,12 +222,12 @@ namespace Charting
                 ChartStyles.PropertyItem businessProperty;
                 string itemName;
 
-                itemName = $"#-3#{ChartStyles.Localizer.GetString("property.SeparatorGroup.Grid")}";
+                itemName = $"#-3#{Localization2.Translate("property.SeparatorGroup.Grid")}";
 
                 var localizedTimeRuler = new ChartStyles.LineStyle(GridColor, GridLineStyle, GridWidth)
                 {
-                    HasVisibility = true,
-                    IsVisible = gridVisible
+                    IsEx = true,
+                    Checked = gridVisible
                 };
 
                 // The name passed here ("GridTime", "DaySeparatorsVisibility" and so on) is the
@@ -236,79 +236,79 @@ namespace Charting
                 {
                     GroupName = itemName,
                 };
-                businessProperty.Order = 1;
+                businessProperty.PropertyOrder = 1;
                 item.Add(businessProperty);
 
-                itemName = $"#2#{ChartStyles.Localizer.GetString("property.SeparatorGroup.Appearance")}";
+                itemName = $"#2#{Localization2.Translate("property.SeparatorGroup.Appearance")}";
 
                 // Colours are sent as ARGB ints, and callBack turns them back with Color.FromArgb.
                 businessProperty = new ChartStyles.PropertyItem("property.TimeScaleTextColor", PriceScaleTextColor.ToArgb(), 2, "property.Time Scale");
-                businessProperty.Order = 2;
+                businessProperty.PropertyOrder = 2;
                 businessProperty.GroupName = itemName;
                 item.Add(businessProperty);
 
                 businessProperty = new ChartStyles.PropertyItem("property.TimeScaleAxisColor", PriceScaleAxisColor.ToArgb(), 2, "property.Time Scale");
-                businessProperty.Order = 3;
+                businessProperty.PropertyOrder = 3;
                 businessProperty.GroupName = itemName;
                 item.Add(businessProperty);
 
                 businessProperty = new ChartStyles.PropertyItem("property.TimeScaleBackColor", PriceScaleBackColor.ToArgb(), 2, "property.Time Scale");
-                businessProperty.Order = 4;
+                businessProperty.PropertyOrder = 4;
                 businessProperty.GroupName = itemName;
                 item.Add(businessProperty);
 
-                itemName = $"#3#{ChartStyles.Localizer.GetString("property.SeparatorGroup.HighlightDate")}";
+                itemName = $"#3#{Localization2.Translate("property.SeparatorGroup.HighlightDate")}";
 
                 // Nap 
                 var daySeparatorsVisibility = new ChartStyles.LineStyle(dayPen.Color, daySeparatorWidth, (int)dayPen.Width)
                 {
-                    HasVisibility = true,
-                    IsVisible = showDaySeparators
+                    IsEx = true,
+                    Checked = showDaySeparators
                 };
 
                 // When day separators are not available, the entry is still added but marked
                 // hidden, so Order 0 stays in the group.
                 businessProperty = new ChartStyles.PropertyItem("DaySeparatorsVisibility", daySeparatorsVisibility, 187, DaySeparatorsVisible ? "property.Time Scale" : "property.hidden");
                 businessProperty.GroupName = itemName;
-                businessProperty.Order = 0;
+                businessProperty.PropertyOrder = 0;
 
                 item.Add(businessProperty);
 
                 // Hét 
                 var weekSeparatorsVisibility = new ChartStyles.LineStyle(weekPen.Color, weekSeparatorWidth, (int)weekPen.Width)
                 {
-                    HasVisibility = true,
-                    IsVisible = showWeekSeparators
+                    IsEx = true,
+                    Checked = showWeekSeparators
                 };
 
                 businessProperty = new ChartStyles.PropertyItem("WeekSeparatorsVisibility", weekSeparatorsVisibility, 187, "property.Time Scale");
                 businessProperty.GroupName = itemName;
-                businessProperty.Order = 1;
+                businessProperty.PropertyOrder = 1;
 
                 item.Add(businessProperty);
 
                 var monthSeparatorsVisibility = new ChartStyles.LineStyle(monthPen.Color, MonthSeparatorWidth, (int)monthPen.Width)
                 {
-                    HasVisibility = true,
-                    IsVisible = showMonthSeparators
+                    IsEx = true,
+                    Checked = showMonthSeparators
                 };
 
                 businessProperty = new ChartStyles.PropertyItem("MonthSeparatorsVisibility", monthSeparatorsVisibility, 187, "property.Time Scale");
                 businessProperty.GroupName = itemName;
-                businessProperty.Order = 2;
+                businessProperty.PropertyOrder = 2;
 
                 item.Add(businessProperty);
 
                 // Év 
                 var yearSeparatorsVisibility = new ChartStyles.LineStyle(yearPen.Color, yearSeparatorWidth, (int)yearPen.Width)
                 {
-                    HasVisibility = true,
-                    IsVisible = showYearSeparators
+                    IsEx = true,
+                    Checked = showYearSeparators
                 };
 
                 businessProperty = new ChartStyles.PropertyItem("YearSeparatorsVisibility", yearSeparatorsVisibility, 187, "property.Time Scale");
                 businessProperty.GroupName = itemName;
-                businessProperty.Order = 3;
+                businessProperty.PropertyOrder = 3;
 
                 item.Add(businessProperty);
 
@@ -324,15 +324,15 @@ namespace Charting
         {
             try
             {
-                ChartStyles.PropertyItem? gridBp = ChartStyles.PropertyItem.FindByName(properties, "GridTime");
+                ChartStyles.PropertyItem? gridBp = ChartStyles.PropertyItem.Find(properties, "GridTime");
 
                 // The grid is only updated when the entry exists and holds a LineStyle; otherwise
                 // the current grid settings are kept.
                 if (gridBp != null && gridBp.GetCurrentValue() is ChartStyles.LineStyle horzGrid)
                 {
                     GridColor = horzGrid.Color;
-                    GridLineStyle = horzGrid.LineType;
-                    gridVisible = horzGrid.IsVisible;
+                    GridLineStyle = horzGrid.Style;
+                    gridVisible = horzGrid.Checked;
                     GridWidth = horzGrid.Width;
                 }
 
@@ -342,7 +342,7 @@ namespace Charting
                 PriceScaleBackColor = Color.FromArgb((int)ChartStyles.PropertyItem.GetValue(properties, "property.TimeScaleBackColor", PriceScaleBackColor.ToArgb()));
                 PriceScaleTextColor = Color.FromArgb((int)ChartStyles.PropertyItem.GetValue(properties, "property.TimeScaleTextColor", PriceScaleTextColor.ToArgb()));
 
-                gridBp = ChartStyles.PropertyItem.FindByName(properties, "DaySeparatorsVisibility");
+                gridBp = ChartStyles.PropertyItem.Find(properties, "DaySeparatorsVisibility");
                 // The day entry is ignored while day separators are not available, which matches
                 // it being hidden in Properties.
                 if (gridBp != null && DaySeparatorsVisible)
@@ -357,18 +357,18 @@ namespace Charting
                     if (gridBp.GetCurrentValue() is ChartStyles.LineStyle)
                     {
                         var daySeparatorsVisibility = (ChartStyles.LineStyle)ChartStyles.PropertyItem.GetValue(properties, "DaySeparatorsVisibility");
-                        showDaySeparators = daySeparatorsVisibility.IsVisible;
+                        showDaySeparators = daySeparatorsVisibility.Checked;
 
                         dayPen.Color = daySeparatorsVisibility.Color;
                         // The pen width is set directly, and then the DaySeparatorWidth setter
                         // runs ApplyLineStyle on the pen. That order means the line type is
                         // applied last, to a pen that already has the new width.
                         dayPen.Width = daySeparatorsVisibility.Width;
-                        DaySeparatorWidth = daySeparatorsVisibility.LineType;
+                        DaySeparatorWidth = daySeparatorsVisibility.Style;
                     }
                 }
 
-                gridBp = ChartStyles.PropertyItem.FindByName(properties, "WeekSeparatorsVisibility");
+                gridBp = ChartStyles.PropertyItem.Find(properties, "WeekSeparatorsVisibility");
                 if (gridBp != null)
                 {
                     if (gridBp.GetCurrentValue() is bool)
@@ -379,15 +379,15 @@ namespace Charting
                     if (gridBp.GetCurrentValue() is ChartStyles.LineStyle)
                     {
                         var weekSeparatorsVisibility = (ChartStyles.LineStyle)ChartStyles.PropertyItem.GetValue(properties, "WeekSeparatorsVisibility");
-                        showWeekSeparators = weekSeparatorsVisibility.IsVisible;
+                        showWeekSeparators = weekSeparatorsVisibility.Checked;
 
                         weekPen.Color = weekSeparatorsVisibility.Color;
                         weekPen.Width = weekSeparatorsVisibility.Width;
-                        WeekSeparatorWidth = weekSeparatorsVisibility.LineType;
+                        WeekSeparatorWidth = weekSeparatorsVisibility.Style;
                     }
                 }
 
-                gridBp = ChartStyles.PropertyItem.FindByName(properties, "MonthSeparatorsVisibility");
+                gridBp = ChartStyles.PropertyItem.Find(properties, "MonthSeparatorsVisibility");
                 if (gridBp != null)
                 {
                     if (gridBp.GetCurrentValue() is bool)
@@ -398,15 +398,15 @@ namespace Charting
                     if (gridBp.GetCurrentValue() is ChartStyles.LineStyle)
                     {
                         var monthSeparatorsVisibility = (ChartStyles.LineStyle)ChartStyles.PropertyItem.GetValue(properties, "MonthSeparatorsVisibility");
-                        showMonthSeparators = monthSeparatorsVisibility.IsVisible;
+                        showMonthSeparators = monthSeparatorsVisibility.Checked;
 
                         monthPen.Color = monthSeparatorsVisibility.Color;
                         monthPen.Width = monthSeparatorsVisibility.Width;
-                        MonthSeparatorWidth = monthSeparatorsVisibility.LineType;
+                        MonthSeparatorWidth = monthSeparatorsVisibility.Style;
                     }
                 }
 
-                gridBp = ChartStyles.PropertyItem.FindByName(properties, "YearSeparatorsVisibility");
+                gridBp = ChartStyles.PropertyItem.Find(properties, "YearSeparatorsVisibility");
                 if (gridBp != null)
                 {
                     if (gridBp.GetCurrentValue() is bool)
@@ -417,11 +417,11 @@ namespace Charting
                     if (gridBp.GetCurrentValue() is ChartStyles.LineStyle)
                     {
                         var yearSeparatorsVisibility = (ChartStyles.LineStyle)ChartStyles.PropertyItem.GetValue(properties, "YearSeparatorsVisibility");
-                        showYearSeparators = yearSeparatorsVisibility.IsVisible;
+                        showYearSeparators = yearSeparatorsVisibility.Checked;
 
                         yearPen.Color = yearSeparatorsVisibility.Color;
                         yearPen.Width = yearSeparatorsVisibility.Width;
-                        YearSeparatorWidth = yearSeparatorsVisibility.LineType;
+                        YearSeparatorWidth = yearSeparatorsVisibility.Style;
                     }
                 }
             }

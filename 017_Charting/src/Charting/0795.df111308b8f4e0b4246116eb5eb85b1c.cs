@@ -40,7 +40,7 @@ namespace Charting
             }
 
             // Nothing is drawn without series data from a ChartSeries2.
-            if (bargraphParams.SeriesData == null || bargraphParams.SeriesData.Series is not ChartSeries2 dataSeeries)
+            if (bargraphParams.Series == null || bargraphParams.Series.Series is not ChartSeries2 dataSeeries)
                 return;
 
             if (Visible)
@@ -97,16 +97,16 @@ namespace Charting
 
                 // The properties appear only when the HideTimeToNextBar action state is visible;
                 // otherwise the list is empty.
-                if (chartControl.ActionStates.GetAdvancedChartActionState(ActionKeyFactory.Create(ChartActionType.HideTimeToNextBar, ActionId.Visibility, true)).IsVisible)
+                if (chartControl.ActionProcessor.GetAdvancedChartActionState(ActionKeyFactory.Create(ChartActionType.HideTimeToNextBar, ActionId.Visibility, true)).IsVisible)
                 {
-                    string itemName = $"#2#{ChartStyles.Localizer.GetString("property.SeparatorGroup.TimeToNextBar")}";
+                    string itemName = $"#2#{Localization2.Translate("property.SeparatorGroup.TimeToNextBar")}";
 
                     ChartStyles.PropertyItem businessProperty = new ChartStyles.PropertyItem("property.ShowTimeToNextBar", Visible, 4, "property.appearance");
                     businessProperty.GroupName = itemName;
                     // The colour entry depends on the show flag and is only enabled while the
                     // countdown is visible.
-                    businessProperty.DependentProperties = new System.Collections.Generic.List<string> { "property.TimeToNextBarColor" };
-                    businessProperty.Order = 0;
+                    businessProperty.LinkedProperties = new System.Collections.Generic.List<string> { "property.TimeToNextBarColor" };
+                    businessProperty.PropertyOrder = 0;
 
                     businessProperties.Add(businessProperty);
 
@@ -115,7 +115,7 @@ namespace Charting
                     {
                         businessProperty = new ChartStyles.PropertyItem("property.TimeToNextBarColor", timeBrush.Color.ToArgb(), 2, "property.appearance");
                         businessProperty.GroupName = itemName;
-                        businessProperty.Order = 2;
+                        businessProperty.PropertyOrder = 2;
                         businessProperty.Enabled = Visible;
                         businessProperties.Add(businessProperty);
                     }

@@ -22,10 +22,6 @@ namespace Charting
             return Math.Round(volume, decimals).ToString("N" + decimals, CultureInfo.CurrentCulture);
         }
 
-        public static string GetRoundVolume(IInstrument instrument, double volume, bool inLots, ProductType productType) { return GetVolumeUnit(instrument, volume, inLots, productType); }
-        public static string GetAmountDigits(IInstrument instrument, double volume, bool inLots, ProductType productType) { return GetVolumeUnit(instrument, volume, inLots, productType); }
-        public static string __ne993a624a5a629bd167f922b(IInstrument instrument, double volume, bool inLots, ProductType productType) { return GetVolumeUnit(instrument, volume, inLots, productType); }
-
         public static string FormatQuantity(IInstrument instrument, double quantity, bool inLots, Account account)
         {
             return GetVolumeUnit(instrument, quantity, inLots, ProductType.General);

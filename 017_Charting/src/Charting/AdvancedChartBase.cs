@@ -203,7 +203,7 @@ namespace Charting
                 Gr graphics = e.Graphics;
                 IntPtr hdc = graphics.GetHdc();
                 IntPtr memoryDc = Assets.NativeGdi.CreateCompatibleDC(hdc);
-                Win32.Gdi32.SelectObject(memoryDc, applicationClient.BitmapHandle);
+                Assets.NativeGdi.SelectObject(memoryDc, applicationClient.BitmapHandle);
                 // Copies the off-screen buffer kept by applicationClient onto the window, sized to
                 // the last size seen in OnResize. Price renderers are then drawn straight onto
                 // e.Graphics on top of it, so they are redrawn on every paint even when the buffer

@@ -57,10 +57,10 @@ namespace Charting
                 {
                     return false;
                 }
-                return _colorTradeChart.WindowManager.Windows[_line].ChartControl._useInAuto;
+                return _colorTradeChart.WindowManager.Windows[_line].AutoscaleOptions.FitIndicators;
             }
             // The setter does no bounds check and needs the window at _line to exist.
-            set { _colorTradeChart.WindowManager.Windows[_line].ChartControl._useInAuto = value; }
+            set { _colorTradeChart.WindowManager.Windows[_line].AutoscaleOptions.FitIndicators = value; }
         }
 
         public bool ShowPropertiesScreen(ChartStyles.ScreenContext context, AdvancedChartControl chart)
@@ -200,7 +200,7 @@ namespace Charting
                 else
                 {
                     var pen = new Pen(indicatorIsSelected ? AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_IndicatorLineHover : drawColor, width);
-                    Utils.SetTradeStyle(pen, chstyle);
+                    Utils.ApplyLineStyle(pen, chstyle);
                     if (UseRound)
                     {
                         pen.LineJoin = LineJoin.Round;
@@ -224,7 +224,7 @@ namespace Charting
         /// <param name="color">Цвет индикатора</param>
         protected void AddValuePlate(ChartWindow window, DrawParams p, global::TradeHistory.IDoubleVector vector, int color)
         {
-            var s = (ChartSeries2)p.ChartControl.Series;
+            var s = (ChartSeries2)p.Series.Series;
             // The plate shows the value at the last bar; no plate is added when that bar cannot be
             // found.
             int index = s.GetIndex(s.Count - 1, CompareMode.Exact);
@@ -234,13 +234,13 @@ namespace Charting
                 var str = "";
                 // In percent or points mode the raw value is turned back into that unit so it
                 // lines up with the scale.
-                switch (window.numbersPresentation && window.Owner.Settings.Prefs != null ? window.Owner.Settings.Prefs.mode : DataMode.DEFAULT)
+                switch (window.IsMainWindow && window.Owner.Settings.Prefs != null ? window.Owner.Settings.Prefs.mode : DataMode.DEFAULT)
                 {
                     case DataMode.PERCENTS:
-                        val = window.Owner.Settings.Prefs.percents.ConvertBack(val);
+                        val = window.Owner.Settings.Prefs.RelativeScale.ConvertBack(val);
                         break;
                     case DataMode.POINTS:
-                        val = window.Owner.Settings.Prefs.points.ConvertBack(val);
+                        val = window.Owner.Settings.Prefs.LogScale.ConvertBack(val);
                         break;
                 }
                 // The plate is added only when the value lies strictly inside the visible Y range.
@@ -250,7 +250,7 @@ namespace Charting
                     {
                         str = FormatPlateText(val, p, s.Scale.mode, window.ScaleRenderer);
                     }
-                    p.Plates.Add(new ChartDrawItem(MarkerKind.LeftPlate, val, new SolidBrush(Color.FromArgb(color)), str, null, null, null, -1));
+                    p.Markers.Add(new ChartDrawItem(MarkerKind.LeftPlate, val, new SolidBrush(Color.FromArgb(color)), str, null, null, null, -1));
                 }
             }
         }

@@ -14,9 +14,6 @@ namespace Charting
         public new ChartWindowManager Container => this.WindowsContainer;
 
         public ChartRenderState RenderState => new ChartRenderState(this);
-
-        /// <summary>Frees what the chart holds (its panel calls it when it closes): the chart is disposed.</summary>
-        public void ReleaseResources() { Dispose(); }
     }
 
     /// <summary>Whether the chart must draw again: setting Invalidated (NeedsRedraw) asks for a redraw.</summary>

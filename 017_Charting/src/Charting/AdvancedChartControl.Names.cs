@@ -25,12 +25,6 @@ namespace Charting
         /// </summary>
         public static bool IsViewOnly => com.TalnoNor.Trading.util.Utils.IsViewOnly();
 
-        /// <summary>
-        /// The window the chart panel's hot keys act on (its drawings, its time axis): the main price window - the
-        /// chart keeps no other notion of an active window.
-        /// </summary>
-        public ChartWindow ActiveWindow => this.mainWindow;
-
         /// <summary>A drawing tool stays armed after a drawing is finished.</summary>
         public bool StayInDrawingMode { get; set; }
 
@@ -59,17 +53,10 @@ namespace Charting
 
             public Dictionary<com.TalnoNor.Trading.cash.VolumeMode, Item> Modes { get; } = new Dictionary<com.TalnoNor.Trading.cash.VolumeMode, Item>();
         }
-
-        #endregion
-
-        #region model, time frame, instrument, settings
-
-        public ChartSettings DataSource => this.ChartModel;
-        public TimeFrameInfo TimeFrame => this.CurrentTimeFrame;
-        public IInstrument Instrument => this.CurrentInstrument;
+#endregion
+#region model, time frame, instrument, settings
         public TradableInstrument GetInstrument() { return this.CurrentInstrument; }
         public com.TalnoNor.Trading.cache.Account GetAccount() { return this.CurrentAccount; }
-        public ChartHost CashItem => this.CurrentCashItem;
         /// <summary>The main series' price scale settings (scale type: normal, logarithmic, percent; its converters).</summary>
         public CashItemSettings PriceScale => this.MainSeries?.Scale;
 
@@ -78,27 +65,12 @@ namespace Charting
         /// and profile options.
         /// </summary>
         public CashItemSettings Settings => this.ScaleSettings;
-        public CashItemSettings ScaleInfo => this.ScaleSettings;
-        public CashItemSettings Scaling => this.ScaleSettings;
-        public CashItemSettings Transformation => this.ScaleSettings;
-        public CashItemSettings Params => this.ScaleSettings;
-        /// <summary>The series' scale settings the overlays' windows follow (mode, tied axes).</summary>
-        public CashItemSettings AdvancedQuoteType => this.ScaleSettings;
-        public CashItemSettings CashItemSeriesSettings => this.ScaleSettings;
-        public CashItemSettings eki => this.ScaleSettings;
-        public CashItemSettings drawData => this.ScaleSettings;
-        public CashItemSettings CashSettings => this.ScaleSettings;
 
         #endregion
 
         #region panel, actions, commands
 
         public ChartStyles.ChartPanelContext Screens => this.TerminalScreens;
-        public ChartActionProcessor ActionManager => this.ActionProcessor;
-        public ChartActionProcessor ActionHandler => this.ActionProcessor;
-        public ChartActionProcessor ActionStates => this.ActionProcessor;
-        /// <summary>The action processor under the drawing toolbar items' name.</summary>
-        public ChartActionProcessor m_advancedChartEventHandlingManager => this.ActionProcessor;
         public ChartCommandExecutor Commands => this.CommandExecutor;
 
         /// <summary>
@@ -110,15 +82,6 @@ namespace Charting
         public AdvancedChartControl Panels => this;
         public DataBoxWindow DataBox => this.ChartSession;
         public AdvancedChartControl hzz => this;
-        /// <summary>The chart's actions switched off (the panels' name): a null value hides every variant of the action.</summary>
-        public System.Collections.Generic.Dictionary<ChartActionType, object> Plugins => this.DisabledActions;
-
-        public void Redraw() { this.RequestRedraw(); }
-        public void RedrawChart() { this.RequestRedraw(); }
-        public void RefreshChart() { this.RequestRedraw(); }
-        public void UpdateLayout() { this.LayoutWindowsContainers(); }
-        public void RecalculateScales() { this.CalculateMinMax(); }
-        public void ApplyTheme() { this.ThemeChanged(); }
         public void Reload(bool reload, bool quiteLoad, bool continueLoadingRequest) { this.ReloadChart(reload, quiteLoad, continueLoadingRequest); }
         public void RefreshCurrentChart(bool reload, bool quiteLoad, bool continueLoadingRequest) { this.ReloadChart(reload, quiteLoad, continueLoadingRequest); }
 
@@ -127,51 +90,27 @@ namespace Charting
         #region tools
 
         internal ChartToolController ToolManager => this.ToolCreator;
-        public List<ChartDrawing> SelectedTools => this.SelectedDrawingTools;
-        /// <summary>The selected drawings (the drawing toolbar edits the one selected drawing).</summary>
-        public List<ChartDrawing> ChartToolViews => this.SelectedDrawingTools;
         public bool SnapToCandle { get => this.SnapModeEnabled; set => this.SnapModeEnabled = value; }
         public DrawingBehavior ToolBehavior => this.SyncDrawingsMode;
-        public DrawingBehavior Behavior => this.SyncDrawingsMode;
-        /// <summary>The drawing behaviour the tool manager picks the instrument's drawings by (the chart's sync mode).</summary>
-        public DrawingBehavior aggregationPeriod => this.SyncDrawingsMode;
         public ZoomSelectionTool RectZoom => this.ZoomSelection;
         public App.CumulativeCharts.RectangleSelectTool Selection => this.ClickOverlay;
         public App.CumulativeCharts.EraserTool Eraser => this.InfoOverlay;
-        public InstrumentChartController ActiveOverlay { get => this.SelectedOverlay; set => this.SelectedOverlay = value; }
-        public InstrumentChartController ActivePanel => this.SelectedOverlay;
-        /// <summary>The other instruments drawn over the chart.</summary>
-        protected internal List<InstrumentChartController> eld => this.Overlays;
         /// <summary>The chart's state under the data box's and ruler's hashed names: the chart itself,
         /// its instrument, its history mode, its bar source and its data box.</summary>
         public AdvancedChartControl huk => this;
-        public TradableInstrument hwd => this.CurrentInstrument;
         public ChartSeriesKind hwi => this.ChartModel.hxy;
-        public Charting3.ChartHost hwf => this.CurrentCashItem;
-        public DataBoxWindow fab => this.ChartSession;
         /// <summary>The settings the price scales are made with.</summary>
         public CustomMarkingsIndicator ekj => this.PriceScaleSettings;
-
-        #endregion
-
-        #region renderers
-
-        public AdvancedChartRenderer TimeScaleEngine => this.CurrentSeriesRenderer;
-        public AdvancedChartRenderer Drawer => this.CurrentSeriesRenderer;
+#endregion
+#region renderers
         public CrossHairRenderer Crosshair => this.GridRenderer;
         public VwapRenderer Vwap => this.CrosshairRenderer;
         public SeasonalityRenderer Seasonality => this.ChangeSymbolRenderer;
         public App.CumulativeCharts.BarPatternRenderer BarPattern => this.DragRenderer;
         public VisualTradingChartTool TradingRenderer => this.OrdersRenderer;
-        /// <summary>The back tester's name for the trading-lines renderer.</summary>
-        public VisualTradingChartTool ToolsManager => this.OrdersRenderer;
         public VolumeIndicator VolumeBars => this.VolumeRenderer;
-        public BarStatisticsIndicator BarStatistics => this.JumpRenderer;
         internal DividendsInfoWindow Dividends => this.TimeLabelRenderer;
         public HighLowOverlay DayRange => this.HighLowRenderer;
-        public ChartWindowManager MainChart => this.WindowsContainer;
-        /// <summary>The chart's windows and their screen areas (the tool models place their points with them).</summary>
-        public ChartWindowManager ScreenSettings => this.WindowsContainer;
         /// <summary>The chart's range controls and magnifier as the cross-hair asks them (ChartRangeTools.cs: none is shown in this program).</summary>
         public ChartRangeTool PeriodRangeTool { get; } = new ChartRangeTool();
         public ChartRangeTool CompareRangeTool { get; } = new ChartRangeTool();
@@ -229,15 +168,12 @@ namespace Charting
 
         /// <summary>The last-price marker of the main window (the add-alert button shows while it does).</summary>
         public LastPriceIndicator priceIndicatorParams => this.MainWindow2?.FindRendererOfType<LastPriceIndicator>();
-        /// <summary>The last-price label under the idea card's name for it, and the chart's info panel (its data box).</summary>
-        public LastPriceIndicator PriceLabel => this.priceIndicatorParams;
         public DataBoxWindow GetChartInfoPanel() { return this.ChartSession; }
 
         public void UpdateChartStartDataInfo(CashItemSettings settings, System.Drawing.Graphics gr, Trading.Orders.IInstrument instrument)
         {
             TableLayout = this.GetAdvancedChartPriceScaleLayoutInfo(gr);
         }
-        public ChartWindowManager eir => this.WindowsContainer;
         /// <summary>The chart's own context menu (the panel's shared menu, or a chart's own), shown instead of the default one.</summary>
         public System.Windows.Forms.ContextMenuStrip ChartMenu { get { return this.ContextMenuOverride; } set { this.ContextMenuOverride = value; } }
         public ChartScrollBar Navigator => this.WindowsContainer?.Navigator;
@@ -250,7 +186,6 @@ namespace Charting
         public VolumeProfileRenderer SessionVolumeProfile => this.LeftVolumeProfile;
         public VolumeProfileRenderer VisibleVolumeProfile => this.RightVolumeProfile;
         public VolumeProfileIndicator PeriodVolumeProfile => this.FillVolumeProfile;
-        public bool VolumeProfileVisible { get => this.VolumeProfileActive; set => this.VolumeProfileActive = value; }
 
         #endregion
 
@@ -267,39 +202,11 @@ namespace Charting
 
         /// <summary>The actions a panel overrides (the back tester's name of DisabledActions): a null value switches the action off.</summary>
         public Dictionary<ChartActionType, object> ActionOverrides => this.DisabledActions;
-        /// <summary>The chart area the panel adds its elements to and sets their default range with (the main window, as the chart's own SetDeafaultRange calls pass).</summary>
-        public ChartWindow Area => this.MainWindow2;
-        public ChartWindow MainArea => this.MainWindow2;
-        /// <summary>The main series' renderer (the panel inserts its time-and-sales element before it).</summary>
-        public AdvancedChartRenderer MainSeriesElement => this.CurrentSeriesRenderer;
         public ChartSeries2 GetMainSeries() { return this.MainSeries; }
-        /// <summary>The action processor, where the panel's toolbars and its analysis menu send their actions and read their states.</summary>
-        public ChartActionProcessor SourceComboBoxes => this.ActionProcessor;
-        public ChartActionProcessor ActivePositionChartModel => this.ActionProcessor;
-
-        /// <summary>The studies the panel hides when their feature is not allowed.</summary>
-        public VwapRenderer VwapIndicator => this.CrosshairRenderer;
         public VolumeDotsRenderer VolumeDotsIndicator => this.MarkerRenderer;
-        public SeasonalityRenderer SeasonalityIndicator => this.ChangeSymbolRenderer;
-        public App.CumulativeCharts.BarPatternRenderer BarPatternIndicator => this.DragRenderer;
-        public VolumeProfileIndicator VolumeProfileIndicator => this.FillVolumeProfile;
-        public VolumeProfileRenderer SessionVolumeProfileIndicator => this.LeftVolumeProfile;
-        public VolumeProfileRenderer VisibleRangeVolumeProfileIndicator => this.RightVolumeProfile;
         public BarStatisticsIndicator GetBarStatisticIndicator() { return this.JumpRenderer; }
-
-        public void HandleModifierKey(System.Windows.Forms.Keys keysPressed, bool keyDown) { this.OnControlKeyState(keysPressed, keyDown); }
         public bool IsSnap2Candle() { return this.SnapModeEnabled; }
         public void SetSnapToCandle(bool snap) { this.SnapModeEnabled = snap; }
-        /// <summary>
-        /// What a volume profile is built with (the area profile passes them to the profile's
-        /// constructor in the order the chart passes its left and right profiles theirs): the
-        /// scale settings, the main window, the action processor.
-        /// </summary>
-        internal CashItemSettings RendererUpdater => this.ScaleSettings;
-        internal ChartWindow GraphicsUtil => this.MainWindow2;
-        internal ChartActionProcessor Themes => this.ActionProcessorField;
-
-        public void GetTimeRange(out System.DateTime begin, out System.DateTime end) { this.GetVisibleTimeRange(out begin, out end); }
         /// <summary>
         /// Scrolls the chart to show the time (the object manager's "show on chart"): the default
         /// alignment centres it, as EnsureTimeVisible's centre mode.
@@ -335,8 +242,8 @@ namespace Charting
         /// <summary>Recomputes the scales and repaints (after the back tester moved the view).</summary>
         public void RecalcView()
         {
-            this.RecalculateScales();
-            this.RefreshView();
+            this.CalculateMinMax();
+            this.RequestRedraw();
         }
 
         /// <summary>
@@ -349,14 +256,6 @@ namespace Charting
             this.GetVisibleTimeRange(out begin, out end);
             return new ChartStyles.ValueRange<double>(begin.Ticks, end.Ticks);
         }
-        public void RedrawCanvas() { this.RequestRedraw(); }
-        public void RefreshView() { this.RequestRedraw(); }
-        /// <summary>Scrolling the chart on and off (the navigator's scroll switch: DisableScrollLock / EnableScrollLock).</summary>
-        public void EnableNavigation() { this.DisableScrollLock(); }
-        public void DisableNavigation() { this.EnableScrollLock(); }
-        public void SetLoadingIndicator(bool loading) { this.SetLoading(loading); }
-        /// <summary>The chart's teardown before its control is disposed (its id released for another chart; DisposeChart).</summary>
-        public void destroy() { this.DisposeChart(); }
         /// <summary>The kind of chart the current time frame draws (the panel writes it after the instrument in its header).</summary>
         public Charting3.ChartMode GetChartMode() { return this.CurrentTimeFrame?.Mode; }
         /// <summary>The drawing type of the main series (candles, bars, line ...), as the panel's style combo shows it.</summary>
@@ -439,11 +338,6 @@ namespace Charting
             (this.VolumeRenderer != null && this.VolumeRenderer.Visible)
             || (this.JumpRenderer != null && this.JumpRenderer.Visible)
             || this.VolumeProfileActive;
-
-        /// <summary>
-        /// The main series loads the trades of its bars (ChartSeries2.ReloadVolumeData).
-        /// </summary>
-        public ChartSeries2 TradesLoader => this.CurrentSeries;
 
         /// <summary>
         /// No study needs the trades any more: the series stops loading them.

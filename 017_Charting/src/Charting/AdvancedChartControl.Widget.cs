@@ -17,9 +17,6 @@ namespace Charting
         private AdvancedControls.RefreshHandler refreshHandlers;
         private bool loadedNoticeHooked;
 
-        /// <summary>The chart's model (its settings: instrument, account, selection, drawing type), which tells its listeners what changed.</summary>
-        public ChartSettings Model => this.ChartModel;
-
         private ChartCommandProcessor commandProcessor;
         private ChartTimeFrameSelection selectedTimeFrameInfo;
 
@@ -129,12 +126,6 @@ namespace Charting
             }
         }
 
-        /// <summary>
-        /// The chart is still setting itself up with data (its history loads): the panel parks a symbol that arrives
-        /// meanwhile and applies it afterwards.
-        /// </summary>
-        public bool IsInitialized => this.IsLoading;
-
         /// <summary>The panel asks the chart for its data again (the lookup kinds name what the panel's lookup lists; the chart reloads its series).</summary>
         public System.Threading.Tasks.Task RequestAdvancedChartDataAsync(SymbolOptions.SymbolOptions2 lookupKinds)
         {
@@ -147,15 +138,6 @@ namespace Charting
         {
             this.ChartModel?.SetInstrument(instrument);
         }
-
-        /// <summary>The chart is drawn again after its properties were edited in the dialog.</summary>
-        public void RefreshAdvancedChartPanel()
-        {
-            this.RequestRedraw();
-        }
-
-        /// <summary>The action processor under the panel's name for its link to the chart (the panel's actions and refresh requests go through it).</summary>
-        public ChartActionProcessor Bridge => this.ActionProcessor;
 
         /// <summary>The hot key's reset of the view: the main window's zoom back to its default and its price scale to auto scale.</summary>
         public void ResetView()
@@ -183,11 +165,6 @@ namespace Charting
             var period = this.CurrentSeries?.CashItem?.TimeFrame;
             return period == null ? instrument.DisplayName : instrument.DisplayName + " " + period;
         }
-
-        /// <summary>The chart's elements (indicators, drawings, overlays) saved into / read from the panel's settings.</summary>
-        public void SaveElementSettings(System.Xml.XmlElement xml) { this.SaveSettings(xml); }
-
-        public void LoadElementSettings(System.Xml.XmlElement xml) { this.LoadSettings(xml); }
 
         /// <summary>The view built anew after a template was applied (the chart's reload, with the same three switches).</summary>
         public void CreateViewInfo(bool reload, bool quietLoad, bool continueLoadingRequest)

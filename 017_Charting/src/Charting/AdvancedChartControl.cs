@@ -198,7 +198,7 @@ namespace Charting
                 // CurrentTimeFrame is dereferenced here without a null check, even though the
                 // format arguments below use "?.". A null selection throws before the string is
                 // built.
-                PeriodHelper.Decompose(this.CurrentTimeFrame.GetPeriod(), ref period, ref order, null);
+                PeriodHelper.ResolvePeriod(this.CurrentTimeFrame.GetPeriod(), ref period, ref order, null);
                 return string.Format("{0}:{1}:{2}:{3}", this.CurrentInstrument?.TradableId, this.CurrentInstrument?.RouteId, this.CurrentTimeFrame?.PriceType, period);
             }
         }
@@ -593,7 +593,7 @@ namespace Charting
                 {
                     renderer.ThemeChanged();
                 }
-                Theme theme = AppHost.AppContext2.Current().Theme;
+                Theme theme = AppHost.AppContext2.Current().AppTheme;
                 ThemeColors colors = theme.Colors;
 
                 // A new Font is created on every theme change. The previous one is not disposed
@@ -621,8 +621,8 @@ namespace Charting
         public override void Localize()
         {
             base.Localize();
-            this.LoadingDataText = Localizer.Translate("chart.loadingTickData");
-            this.VwapCalculatingText = Localizer.Translate("chart.VWAPRenderer.CalculatingVWAP");
+            this.LoadingDataText = Localization2.Translate("chart.loadingTickData");
+            this.VwapCalculatingText = Localization2.Translate("chart.VWAPRenderer.CalculatingVWAP");
         }
 
         private void InitializeRenderers()
@@ -938,7 +938,7 @@ namespace Charting
                 {
                     if (this.Overlays[k].Renderer != null && this.Overlays[k].Renderer.Series != null && this.Overlays[k].IsActive)
                     {
-                        int num5 = this.Overlays[k].Window.OverlayPriceScale.MeasureLabelWidth(((ChartSeries2)this.Overlays[k].Renderer.Series)?.Settings, gr, this.Overlays[k].InstrumentItem);
+                        int num5 = this.Overlays[k].Window.LeftPriceScale.MeasureLabelWidth(((ChartSeries2)this.Overlays[k].Renderer.Series)?.Settings, gr, this.Overlays[k].InstrumentItem);
                         if (num < num5)
                         {
                             num = num5;
@@ -981,7 +981,7 @@ namespace Charting
                 {
                     return;
                 }
-                gr.Clear(AppHost.AppContext2.Current().Theme.Colors.Window_BackgroundColor);
+                gr.Clear(AppHost.AppContext2.Current().AppTheme.Colors.Window_BackgroundColor);
                 if (this.BackgroundTexture != null)
                 {
                     gr.FillRectangle(this.BackgroundTexture, this.Bounds);
@@ -1046,7 +1046,7 @@ namespace Charting
                     }
                     // The main overlay scale is shown only when no overlay is selected. Otherwise
                     // only the selected overlay shows its own scale.
-                    this.MainWindow2.OverlayPriceScale.Visible = this.SelectedOverlay == null;
+                    this.MainWindow2.LeftPriceScale.Visible = this.SelectedOverlay == null;
                     for (int i = 0; i < this.Overlays.Count; i++)
                     {
                         InstrumentChartController overlay = this.Overlays[i];
@@ -1078,7 +1078,7 @@ namespace Charting
                     SizeF sizeF = gr.MeasureString(this.DropMessage, AppHost.AppContext2.Current().GetFonts().GetDefaultFont());
                     Rectangle rectangle = new Rectangle(this.DropPoint.X + 15, this.DropPoint.Y, (int)sizeF.Width + 3, 21);
                     AppHost.AppContext2.DrawButtonBackground(gr, this.DragOverImage, rectangle, AdvancedButtonGroupLocation.Single, true);
-                    gr.DrawString(this.DropMessage, AppHost.AppContext2.Current().GetFonts().GetDefaultFont(), AppHost.AppContext2.Current().Theme.Brushes.ContentTextBrush, rectangle, StringFormats.Center);
+                    gr.DrawString(this.DropMessage, AppHost.AppContext2.Current().GetFonts().GetDefaultFont(), AppHost.AppContext2.Current().AppTheme.Brushes.ContentTextBrush, rectangle, StringFormats.Centered);
                 }
             }
             catch
@@ -1141,7 +1141,7 @@ namespace Charting
             {
                 rectangle.Size = new Size(num3, num2 * 2 + size.Height);
             }
-            AppHost.AppContext2.DrawRoundedLabel(gr, rectangle, 7, text, backBrush, foreColor, null, false, null, null, false, false);
+            App.Runtime.ThemeManager.DrawRoundedPanelCorners(gr, rectangle, 7, text, backBrush, foreColor, null, false, null, null, false, false);
             // tick comes from PulseTick, which cycles 0 to 3, giving 0 to 3 dots.
             string value = string.Empty.PadLeft(tick, '.');
             // The text and dots are centred as one block inside the box, and the dots sit 2 px
@@ -1369,11 +1369,11 @@ namespace Charting
             }
             else if (this.CurrentInstrument != null && this.CurrentTimeFrame != null)
             {
-                this.NoDataMessage = Localizer.Translate("chart.noAvailableData") + " " + this.CurrentInstrument.DisplayName + " " + this.CurrentTimeFrame.ToString() + " ...      ";
+                this.NoDataMessage = Localization2.Translate("chart.noAvailableData") + " " + this.CurrentInstrument.DisplayName + " " + this.CurrentTimeFrame.ToString() + " ...      ";
             }
             else
             {
-                this.NoDataMessage = this.NoDataText ?? Localizer.Translate("chart.noAvailableData");
+                this.NoDataMessage = this.NoDataText ?? Localization2.Translate("chart.noAvailableData");
             }
             base.DrawNoData(gr);
         }
@@ -1415,7 +1415,7 @@ namespace Charting
                 this.AbortHistoryLoading();
                 // The worker unpacks this array by position: description, selection, reload flag,
                 // token, quiet flag. Keep both sides in the same order.
-                this.LoadThread = ThreadPoolHost.Start(new WaitCallback(this.LoadHistoryWorker), new object[]
+                this.LoadThread = ThreadPoolHost.Run(new WaitCallback(this.LoadHistoryWorker), new object[]
                 {
                     instrDescription,
                     timeFrameInfo,
@@ -1457,7 +1457,7 @@ namespace Charting
                 // either side means that bound is open and is not checked.
                 if (request.FromTicks != -1L && request.ToTicks != -1L && request.FromTicks >= request.ToTicks)
                 {
-                    MessageBoxes.ShowError(Localizer.Translate("chart.incorrectRange"), Localizer.Translate("chart.rangeError"));
+                    MessageBoxes.ShowError(Localization2.Translate("chart.incorrectRange"), Localization2.Translate("chart.rangeError"));
                     if (!quiteLoad)
                     {
                         this.SetLoading(false);
@@ -1591,7 +1591,7 @@ namespace Charting
                 }
                 else
                 {
-                    ThreadPoolHost.Start(new WaitCallback(this.ChartActions.RaiseWatch), WatchEvent.AllLoadingFinished);
+                    ThreadPoolHost.Run(new WaitCallback(this.ChartActions.RaiseWatch), WatchEvent.AllLoadingFinished);
                 }
             }
             catch
@@ -1770,7 +1770,7 @@ namespace Charting
         internal HistoryRequest CreateHistoryParams()
         {
             HistoryRequest request = new HistoryRequest();
-            request.AccountId = this.DataCache?.GetUser()?.PrimaryAccount?.AccountId ?? string.Empty;
+            request.AccountId = this.DataCache?.GetUser()?.Account?.AccountId ?? string.Empty;
             request.SetAccount(this.CurrentAccount);
             request.SetInstrument(this.CurrentInstrument);
             request.SetSelection(this.CurrentTimeFrame.Copy());
@@ -1857,7 +1857,7 @@ namespace Charting
             overlay.DrawingType = style;
             // The overlay window is registered with the indicators renderer before the layout is
             // recalculated, so it gets space.
-            this.IndicatorsRenderer.OverlayWindows.Add(overlay.Window);
+            this.IndicatorsRenderer.AdvChartItems.Add(overlay.Window);
             this.Overlays.Add(overlay);
             this.UpdatePlates();
             this.LayoutWindowsContainers();
@@ -1884,7 +1884,7 @@ namespace Charting
             {
                 series.CashItem.Remove();
             }
-            this.IndicatorsRenderer.OverlayWindows.Remove(over != null ? over.Window : null);
+            this.IndicatorsRenderer.AdvChartItems.Remove(over != null ? over.Window : null);
             this.Overlays.Remove(over);
             this.UpdatePlates();
             over?.Dispose();
@@ -1925,7 +1925,7 @@ namespace Charting
                 }
                 // The timeframe is passed at start time, so a later change does not affect this
                 // run.
-                this.OverlayThread = ThreadPoolHost.Start(new WaitCallback(this.UpdateOverlaysWorker), this.CurrentTimeFrame);
+                this.OverlayThread = ThreadPoolHost.Run(new WaitCallback(this.UpdateOverlaysWorker), this.CurrentTimeFrame);
                 if (this.OverlayThread != null)
                 {
                     this.OverlayThread.Name = "ChartWrapper::UpdateOverlays()";
@@ -1947,7 +1947,7 @@ namespace Charting
                 {
                     InstrumentChartController overlay = this.Overlays[i];
                     HistoryRequest request = new HistoryRequest();
-                    Account account = this.DataCache?.GetUser()?.PrimaryAccount;
+                    Account account = this.DataCache?.GetUser()?.Account;
                     request.AccountId = (account != null) ? account.AccountId : "";
                     request.SetAccount(this.ChartModel.Account);
                     // Each overlay uses the chart's period, session and aggregation (the time
@@ -2255,8 +2255,8 @@ namespace Charting
         {
             if (this.CurrentSeriesRenderer != null && this.CurrentInstrument != null)
             {
-                this.CurrentSeriesRenderer.DayHigh = this.CurrentInstrument.InstrumentDayInfo.GetHigh(this.CurrentAccount, HistoryMapper.ToDataType(this.HistoryType, this.CurrentInstrument));
-                this.CurrentSeriesRenderer.DayLow = this.CurrentInstrument.InstrumentDayInfo.GetLow(this.CurrentAccount, HistoryMapper.ToDataType(this.HistoryType, this.CurrentInstrument));
+                this.CurrentSeriesRenderer.DayHigh = this.CurrentInstrument.InstrumentDayInfo.GetHigh(this.CurrentAccount, HistoryMapper.GetHistoryType(this.HistoryType, this.CurrentInstrument));
+                this.CurrentSeriesRenderer.DayLow = this.CurrentInstrument.InstrumentDayInfo.GetLow(this.CurrentAccount, HistoryMapper.GetHistoryType(this.HistoryType, this.CurrentInstrument));
             }
         }
 
@@ -2652,19 +2652,19 @@ namespace Charting
                 // keep the saved drawings linked.
                 PropertyItem item = new PropertyItem("ID", this.ChartID, 3, "property.hidden");
                 arrayList.Add(item);
-                string separator = "#-1#" + Localizer.Translate("property.SeparatorGroup.WindowColors");
+                string separator = "#-1#" + Localization2.Translate("property.SeparatorGroup.WindowColors");
                 item = new PropertyItem("property.Backgr", ChartStyles.ColorConverter.ToArgb(this.ChartBackgroundColor), 2, "property.appearance");
-                item.Separator = separator;
+                item.ParentGroup = separator;
                 item.SortIndex = 0;
                 arrayList.Add(item);
                 item = new PropertyItem("property.Backgr. Image", this.BackgroundImagePath, 56, "property.hidden");
-                item.Separator = separator;
+                item.ParentGroup = separator;
                 item.SortIndex = 2;
                 arrayList.Add(item);
-                separator = "#0#" + Localizer.Translate("property.SeparatorGroup.ScaleType");
+                separator = "#0#" + Localization2.Translate("property.SeparatorGroup.ScaleType");
                 item = new PropertyItem("property.ScaleType.IsInverted", this.MainWindow2.IsPlotEnabled, 4, "property.Price Scale");
                 item.SortIndex = 5;
-                item.Separator = separator;
+                item.ParentGroup = separator;
                 arrayList.Add(item);
                 // The scale type choice is offered only outside cluster and profile views, which
                 // ApplyCashItem forces to absolute.
@@ -2674,23 +2674,23 @@ namespace Charting
                     item.SortIndex = 10;
                     item.Items = new object[]
                     {
-                        new Utils.ComboItem(Localizer.Translate("property.GraphicType.Absolute"), 0),
-                        new Utils.ComboItem(Localizer.Translate("property.GraphicType.Relative"), 1),
-                        new Utils.ComboItem(Localizer.Translate("property.GraphicType.Log"), 2)
+                        new Utils.ComboItem(Localization2.Translate("property.GraphicType.Absolute"), 0),
+                        new Utils.ComboItem(Localization2.Translate("property.GraphicType.Relative"), 1),
+                        new Utils.ComboItem(Localization2.Translate("property.GraphicType.Log"), 2)
                     };
-                    item.DependentProperties.AddRange(new string[]
+                    item.LinkedProperties.AddRange(new string[]
                     {
                         "relativeCalcType",
                         "logBase"
                     });
-                    item.Separator = separator;
+                    item.ParentGroup = separator;
                     arrayList.Add(item);
                 }
                 item = new PropertyItem("relativeCalcType", (int)this.ScaleSettings.RelativeCalculation, 185, "property.Price Scale");
                 item.SortIndex = 20;
                 // EnableValues lists the scale type values (1 and 2) under which this item is
                 // enabled.
-                item.EnableValues = new int[]
+                item.ConditionalPropObject = new int[]
                 {
                     1,
                     2
@@ -2698,14 +2698,14 @@ namespace Charting
                 item.Enabled = (this.ScaleSettings.ScaleType == DataMode.Relative || this.ScaleSettings.ScaleType == DataMode.Logarithmic);
                 item.Items = new object[]
                 {
-                    new Utils.ComboItem(Localizer.Translate("property.RelativeCalculationType.BeginOfTheData"), 1),
-                    new Utils.ComboItem(Localizer.Translate("property.RelativeCalculationType.BeginOfTheDay"), 2),
-                    new Utils.ComboItem(Localizer.Translate("property.RelativeCalculationType.BeginOfTheScreen"), 0)
+                    new Utils.ComboItem(Localization2.Translate("property.RelativeCalculationType.BeginOfTheData"), 1),
+                    new Utils.ComboItem(Localization2.Translate("property.RelativeCalculationType.BeginOfTheDay"), 2),
+                    new Utils.ComboItem(Localization2.Translate("property.RelativeCalculationType.BeginOfTheScreen"), 0)
                 };
-                item.Separator = separator;
+                item.ParentGroup = separator;
                 arrayList.Add(item);
                 item = new PropertyItem("logBase", this.ScaleSettings.LogScale.LogBase, 1, "property.Price Scale");
-                item.EnableValues = new int[]
+                item.ConditionalPropObject = new int[]
                 {
                     2
                 };
@@ -2716,11 +2716,11 @@ namespace Charting
                 item.SetMaximum(100.0);
                 item.SetIncrement(0.01);
                 item.SetDecimals(2);
-                item.Separator = separator;
+                item.ParentGroup = separator;
                 arrayList.Add(item);
-                separator = "#1#" + Localizer.Translate("property.SeparatorGroup.Zoom");
+                separator = "#1#" + Localization2.Translate("property.SeparatorGroup.Zoom");
                 item = new PropertyItem("autoYScale", Convert.ToInt32(this.MainWindow2.AutoScale), 188, "property.Price Scale");
-                item.DependentProperties = new List<string>(new string[]
+                item.LinkedProperties = new List<string>(new string[]
                 {
                     "FitIndicator",
                     "FitOrders",
@@ -2731,10 +2731,10 @@ namespace Charting
                 });
                 item.Items = new object[]
                 {
-                    new Utils.ComboItem(Localizer.Translate("property.autoYScale.Auto"), 1),
-                    new Utils.ComboItem(Localizer.Translate("property.autoYScale.Manual"), 0)
+                    new Utils.ComboItem(Localization2.Translate("property.autoYScale.Auto"), 1),
+                    new Utils.ComboItem(Localization2.Translate("property.autoYScale.Manual"), 0)
                 };
-                item.Separator = separator;
+                item.ParentGroup = separator;
                 item.SortIndex = 0;
                 arrayList.Add(item);
                 item = new PropertyItem("xScale", this.MainWindow2.BarWidth, 1, "property.hidden");
@@ -2745,20 +2745,20 @@ namespace Charting
                 // enabled only under autoscale.
                 if (this.ActionProcessorField.GetAdvancedChartActionState(ContextMenuFactory.CreateActionMessage(MenuAction.FitIndicator, null, true)).Enabled)
                 {
-                    item = new PropertyItem("FitIndicator", this.MainWindow2.IndicatorsLayer.UseInAutoscale, 4, "property.Price Scale");
-                    item.EnableValues = Convert.ToInt32(true);
+                    item = new PropertyItem("FitIndicator", this.MainWindow2.AutoscaleOptions.FitIndicators, 4, "property.Price Scale");
+                    item.ConditionalPropObject = Convert.ToInt32(true);
                     item.Enabled = this.MainWindow2.AutoScale;
                     item.SortIndex = 1;
-                    item.Separator = separator;
+                    item.ParentGroup = separator;
                     arrayList.Add(item);
                 }
                 if (this.ActionProcessorField.GetAdvancedChartActionState(ContextMenuFactory.CreateActionMessage(MenuAction.FitOrders, null, true)).Enabled)
                 {
                     item = new PropertyItem("FitOrders", this.OrdersRenderer.AutoscalePositions, 4, "property.Price Scale");
-                    item.EnableValues = Convert.ToInt32(true);
+                    item.ConditionalPropObject = Convert.ToInt32(true);
                     item.Enabled = this.MainWindow2.AutoScale;
                     item.SortIndex = 2;
-                    item.Separator = separator;
+                    item.ParentGroup = separator;
                     arrayList.Add(item);
                 }
                 if (this.ActionProcessorField.GetAdvancedChartActionState(ContextMenuFactory.CreateActionMessage(MenuAction.FitHighLow, null, true)).Enabled)
@@ -2767,36 +2767,36 @@ namespace Charting
                     if (highLow != null)
                     {
                         item = new PropertyItem("FitHighLow", highLow.UseInAutoscale, 4, "property.Price Scale");
-                        item.EnableValues = Convert.ToInt32(true);
+                        item.ConditionalPropObject = Convert.ToInt32(true);
                         item.Enabled = this.MainWindow2.AutoScale;
                         item.SortIndex = 3;
-                        item.Separator = separator;
+                        item.ParentGroup = separator;
                         arrayList.Add(item);
                     }
                 }
                 item = new PropertyItem("FitDrawings", this.MainWindow2.Tools.UseInAutoscale, 4, "property.Price Scale");
-                item.EnableValues = Convert.ToInt32(true);
+                item.ConditionalPropObject = Convert.ToInt32(true);
                 item.Enabled = this.MainWindow2.AutoScale;
                 item.SortIndex = 4;
-                item.Separator = separator;
+                item.ParentGroup = separator;
                 arrayList.Add(item);
                 if (this.ActionProcessorField.GetAdvancedChartActionState(ContextMenuFactory.CreateActionMessage(MenuAction.FitAlerts, null, true)).Enabled && !Utils.AlertsDisabled && this.HasOrderAlerts)
                 {
                     item = new PropertyItem("FitAlerts", this.OrdersRenderer.AutoscaleOrders, 4, "property.Price Scale")
                     {
-                        EnableValues = Convert.ToInt32(true),
+                        ConditionalPropObject = Convert.ToInt32(true),
                         Enabled = this.MainWindow2.AutoScale,
                         SortIndex = 5,
-                        Separator = separator
+                        ParentGroup = separator
                     };
                     arrayList.Add(item);
                 }
                 // Recentring is the opposite case: it applies only with manual scale.
                 item = new PropertyItem("RecenterChart", this.MainWindow2.Recenter, 4, "property.Price Scale");
-                item.EnableValues = Convert.ToInt32(false);
+                item.ConditionalPropObject = Convert.ToInt32(false);
                 item.Enabled = !this.MainWindow2.AutoScale;
                 item.SortIndex = 5;
-                item.Separator = separator;
+                item.ParentGroup = separator;
                 arrayList.Add(item);
                 arrayList.AddRange(this.ChartModel.Properties);
                 foreach (ChartIndicatorBase renderer in this.Renderers)
@@ -2833,7 +2833,7 @@ namespace Charting
                 // The custom amount's decimals and step follow the instrument's volume precision.
                 PointerDrawer.GetVolumePrecision(this.CurrentAccount, this.CurrentInstrument, out numOfDecimalsToRoundTo, out stepSize, Utils.DefaultVolumeStep);
                 item = new PropertyItem("property.Volume.UseTicksData", this.ScaleSettings.UseTicksData, 4, AppHost.AppContext.CurrentContext().Cache.IsFunctionAllowed("FUNCTION_CHART_VOLUME_BARS") ? "property.Volume" : "property.hidden");
-                item.DependentProperties = new List<string>
+                item.LinkedProperties = new List<string>
                 {
                     "property.Volume.ResultType"
                 };
@@ -2846,28 +2846,28 @@ namespace Charting
                 item.SortIndex = 6;
                 item.Indent = 0;
                 item.EditorKind = PropertyEditorKind.Default;
-                item.DependentProperties = new List<string>
+                item.LinkedProperties = new List<string>
                 {
                     "property.Volume.CustomAmount"
                 };
                 item.Items = new object[]
                 {
-                    new Utils.ComboItem(Localizer.Translate("property.VolumeMode.Delta"), 0),
-                    new Utils.ComboItem(Localizer.Translate("property.VolumeMode.TotalVolume"), 2),
-                    new Utils.ComboItem(Localizer.Translate("property.VolumeMode.BuyVolume"), 3),
-                    new Utils.ComboItem(Localizer.Translate("property.VolumeMode.SellVolume"), 4),
-                    new Utils.ComboItem(Localizer.Translate("property.VolumeMode.AvgTotalSize"), 5),
-                    new Utils.ComboItem(Localizer.Translate("property.VolumeMode.AvgBuySize"), 6),
-                    new Utils.ComboItem(Localizer.Translate("property.VolumeMode.AvgSellSize"), 7),
-                    new Utils.ComboItem(Localizer.Translate("property.VolumeMode.CustomVolumeTrades"), 8),
-                    new Utils.ComboItem(Localizer.Translate("property.VolumeMode.CustomBuyVolumeTrades"), 9),
-                    new Utils.ComboItem(Localizer.Translate("property.VolumeMode.CustomSellVolumeTrades"), 10),
-                    new Utils.ComboItem(Localizer.Translate("property.VolumeMode.BuySell"), 19)
+                    new Utils.ComboItem(Localization2.Translate("property.VolumeMode.Delta"), 0),
+                    new Utils.ComboItem(Localization2.Translate("property.VolumeMode.TotalVolume"), 2),
+                    new Utils.ComboItem(Localization2.Translate("property.VolumeMode.BuyVolume"), 3),
+                    new Utils.ComboItem(Localization2.Translate("property.VolumeMode.SellVolume"), 4),
+                    new Utils.ComboItem(Localization2.Translate("property.VolumeMode.AvgTotalSize"), 5),
+                    new Utils.ComboItem(Localization2.Translate("property.VolumeMode.AvgBuySize"), 6),
+                    new Utils.ComboItem(Localization2.Translate("property.VolumeMode.AvgSellSize"), 7),
+                    new Utils.ComboItem(Localization2.Translate("property.VolumeMode.CustomVolumeTrades"), 8),
+                    new Utils.ComboItem(Localization2.Translate("property.VolumeMode.CustomBuyVolumeTrades"), 9),
+                    new Utils.ComboItem(Localization2.Translate("property.VolumeMode.CustomSellVolumeTrades"), 10),
+                    new Utils.ComboItem(Localization2.Translate("property.VolumeMode.BuySell"), 19)
                 };
                 arrayList.Add(item);
                 item = new PropertyItem("property.Volume.CustomAmount", customAmount, 1, AppHost.AppContext.CurrentContext().Cache.IsFunctionAllowed("FUNCTION_CHART_VOLUME_BARS") ? "property.Volume" : "property.hidden");
                 item.SortIndex = 7;
-                item.EnableValues = new int[]
+                item.ConditionalPropObject = new int[]
                 {
                     8,
                     9,
@@ -2885,7 +2885,7 @@ namespace Charting
                 item.SortIndex = 0;
                 item.Indent = 0;
                 item.EditorKind = PropertyEditorKind.ComboBox;
-                item.DependentProperties = new List<string>
+                item.LinkedProperties = new List<string>
                 {
                     "LeftVolumeProfile.Visible",
                     "RightVolumeProfile.Visible",
@@ -2893,16 +2893,16 @@ namespace Charting
                 };
                 item.Items = new object[]
                 {
-                    new Utils.ComboItem(Localizer.Translate("property.RightVolumeProfile.Separator"), 4),
-                    new Utils.ComboItem(Localizer.Translate("property.LeftVolumeProfile.Separator"), 3),
-                    new Utils.ComboItem(Localizer.Translate("property.FillVolumeProfile.Separator"), 5)
+                    new Utils.ComboItem(Localization2.Translate("property.RightVolumeProfile.Separator"), 4),
+                    new Utils.ComboItem(Localization2.Translate("property.LeftVolumeProfile.Separator"), 3),
+                    new Utils.ComboItem(Localization2.Translate("property.FillVolumeProfile.Separator"), 5)
                 };
                 arrayList.Add(item);
-                string text = "#3#" + Localizer.Translate("property.VolumeProfile.Appearance");
+                string text = "#3#" + Localization2.Translate("property.VolumeProfile.Appearance");
                 item = new PropertyItem("property.VolumeProfile.FontColor", this.LeftVolumeProfile.FontColor.ToArgb(), 2, "property.VolumeProfile");
                 item.Enabled = base.Visible;
                 item.SortIndex = 2;
-                item.Separator = text;
+                item.ParentGroup = text;
                 arrayList.Add(item);
                 return arrayList;
             }
@@ -2932,7 +2932,7 @@ namespace Charting
                 item = PropertyItem.Find(v, "property.Backgr");
                 if (item != null && item.GetValue() != null)
                 {
-                    this.ChartBackgroundColor = ChartStyles.ColorConverter.FromArgb((int)item.GetValue());
+                    this.ChartBackgroundColor = Color.FromArgb((int)item.GetValue());
                 }
                 item = PropertyItem.Find(v, "property.Backgr. Image");
                 if (item != null && item.GetValue() != null && item.GetValue().ToString() != string.Empty)
@@ -3003,7 +3003,7 @@ namespace Charting
                 item = PropertyItem.Find(v, "FitIndicator");
                 if (item != null && item.GetValue() != null)
                 {
-                    this.MainWindow2.IndicatorsLayer.UseInAutoscale = (bool)item.GetValue();
+                    this.MainWindow2.AutoscaleOptions.FitIndicators = (bool)item.GetValue();
                 }
                 item = PropertyItem.Find(v, "FitOrders");
                 if (item != null && item.GetValue() != null)
@@ -3429,7 +3429,7 @@ namespace Charting
                 xmlElement.Attributes["MarkerColor"].Value = overlay.LineColor.ToArgb().ToString();
                 foreach (PropertyItem item in overlay.Renderer.Properties)
                 {
-                    xmlElement.AppendChild(item.ToXml());
+                    xmlElement.AppendChild(item.ToXmlNode());
                 }
                 node.AppendChild(xmlElement);
             }
@@ -3458,7 +3458,7 @@ namespace Charting
                             bool visible = xmlNode.Attributes["ShowOnChart"] == null || bool.Parse(xmlNode.Attributes["ShowOnChart"].Value);
                             bool showMarker = xmlNode.Attributes["ShowMarker"] == null || bool.Parse(xmlNode.Attributes["ShowMarker"].Value);
                             bool separateScale = xmlNode.Attributes["SeparateScale"] == null || bool.Parse(xmlNode.Attributes["SeparateScale"].Value);
-                            Color markerColor = (xmlNode.Attributes["MarkerColor"] != null) ? Color.FromArgb(int.Parse(xmlNode.Attributes["MarkerColor"].Value)) : AppHost.AppContext2.Current().Theme.Colors.Chart_SolidPriceColor;
+                            Color markerColor = (xmlNode.Attributes["MarkerColor"] != null) ? Color.FromArgb(int.Parse(xmlNode.Attributes["MarkerColor"].Value)) : AppHost.AppContext2.Current().AppTheme.Colors.Chart_SolidPriceColor;
                             // false delays loading until all overlays are added; OnHistoryLoaded
                             // then loads them together.
                             InstrumentChartController overlay = this.AddOverlay(instrDescr, false, drawingType, historyType);
@@ -3494,7 +3494,7 @@ namespace Charting
                     PropertyItem item = list[i] as PropertyItem;
                     if (item != null)
                     {
-                        xml.AppendChild(item.ToXml());
+                        xml.AppendChild(item.ToXmlNode());
                     }
                 }
                 catch
@@ -3522,7 +3522,7 @@ namespace Charting
                 {
                     // The indicator is attached to the current cash item and refreshed there.
                     // Without a cash item, it is only redrawn.
-                    IndicatorBase indicator = this.CurrentCashItemRef.AttachIndicator((IndicatorBase)hashtable["ScriptIndicator"]);
+                    IndicatorBase indicator = this.CurrentCashItemRef.AddIndicator((IndicatorBase)hashtable["ScriptIndicator"]);
                     if (indicator != null)
                     {
                         indicator.Refresh(false);
@@ -3588,7 +3588,7 @@ namespace Charting
                 }
                 else
                 {
-                    ThreadPoolHost.Start(new WaitCallback(this.RefreshIndicator), hashtable);
+                    ThreadPoolHost.Run(new WaitCallback(this.RefreshIndicator), hashtable);
                 }
             }
             this.RebuildIndicatorWindows();
@@ -3670,7 +3670,7 @@ namespace Charting
                         this.RemoveIndicatorWorker(hashtable);
                         return;
                     }
-                    ThreadPoolHost.Start(new WaitCallback(this.RemoveIndicatorWorker), hashtable);
+                    ThreadPoolHost.Run(new WaitCallback(this.RemoveIndicatorWorker), hashtable);
                 }
             }
         }
@@ -3686,7 +3686,7 @@ namespace Charting
                 }
                 if (this.CurrentCashItemRef != null)
                 {
-                    this.CurrentCashItemRef.DetachIndicator((IndicatorBase)hashtable["ScriptIndicator"], (bool)hashtable["dispose"]);
+                    this.CurrentCashItemRef.RemoveIndicator((IndicatorBase)hashtable["ScriptIndicator"], (bool)hashtable["dispose"]);
                 }
                 this.MarkChartDirty();
             }
@@ -3799,7 +3799,7 @@ namespace Charting
                 {
                 }
             }
-            this.IndicatorThread = ThreadPoolHost.Start(new WaitCallback(this.LoadIndicatorsDataWorker), new object[]
+            this.IndicatorThread = ThreadPoolHost.Run(new WaitCallback(this.LoadIndicatorsDataWorker), new object[]
             {
                 forceReload,
                 indicatorFinishedEvent,
@@ -3927,11 +3927,11 @@ namespace Charting
                         newIndicator.MainChart = this;
                         // The new indicator is attached before the old one is detached, so the
                         // renderer always has a live indicator.
-                        newCashItem.AttachIndicator(newIndicator);
+                        newCashItem.AddIndicator(newIndicator);
                         renderer.ReplaceIndicator(newIndicator);
                         if (indicator.Parent != null)
                         {
-                            indicator.Parent.DetachIndicator(indicator, true);
+                            indicator.Parent.RemoveIndicator(indicator, true);
                         }
                         newIndicator.Refresh(false);
                         for (int j = 0; j < this.WindowsContainer.Windows2.Count; j++)
@@ -4235,7 +4235,7 @@ namespace Charting
 
         private void OnSelectedToolsChanged(List<ChartDrawing> obj)
         {
-            this.ActionProcessorField.RefreshToolsState();
+            this.ActionProcessorField.RaiseStateChanged();
         }
 
         public bool IsScrolledToEnd
@@ -4529,7 +4529,7 @@ namespace Charting
                     {
                         // This cast to InstrumentDescription throws if the string is not an
                         // InstrumentDescription. The exception is not caught here.
-                        dragInstrument = ((CalculatorCatalog)this.AppContext.Cache.GetCatalog()).GetByDescription((InstrumentDescription)array[0]);
+                        dragInstrument = ((CalculatorCatalog)this.AppContext.Cache.GetInstrumentCache()).GetByDescription((InstrumentDescription)array[0]);
                     }
                     this.RenderTimer.Invalidated = true;
                 }
@@ -4539,13 +4539,13 @@ namespace Charting
                 InstrumentDescription instrumentDescription = (InstrumentDescription)e.Data.GetData(typeof(InstrumentDescription));
                 if (instrumentDescription != null)
                 {
-                    dragInstrument = ((CalculatorCatalog)this.AppContext.Cache.GetCatalog()).GetByDescription(instrumentDescription);
+                    dragInstrument = ((CalculatorCatalog)this.AppContext.Cache.GetInstrumentCache()).GetByDescription(instrumentDescription);
                     this.RenderTimer.Invalidated = true;
                 }
             }
             if (dragInstrument != null)
             {
-                this.DropMessage = Localizer.Translate("chart.Change symbol") + " " + dragInstrument.DisplayName;
+                this.DropMessage = Localization2.Translate("chart.Change symbol") + " " + dragInstrument.DisplayName;
             }
             base.OnDragOver(e);
         }
@@ -4717,9 +4717,9 @@ namespace Charting
             {
                 this.MainWindow2.Renderers.Add(this.JumpRenderer);
             }
-            if (!this.MainWindow2.TopRenderers.Contains(this.JumpRenderer))
+            if (!this.MainWindow2.PriceRenderers.Contains(this.JumpRenderer))
             {
-                this.MainWindow2.TopRenderers.Add(this.JumpRenderer);
+                this.MainWindow2.PriceRenderers.Add(this.JumpRenderer);
             }
         }
 
@@ -4730,7 +4730,7 @@ namespace Charting
                 return;
             }
             this.MainWindow2.Renderers.Remove(this.JumpRenderer);
-            this.MainWindow2.TopRenderers.Remove(this.JumpRenderer);
+            this.MainWindow2.PriceRenderers.Remove(this.JumpRenderer);
         }
 
         public void RefreshWindowsDrawing()
@@ -4769,10 +4769,10 @@ namespace Charting
         {
             int period = 0;
             int order = 0;
-            PeriodHelper.Decompose(this.CurrentTimeFrame.GetPeriod(), ref period, ref order, null);
+            PeriodHelper.ResolvePeriod(this.CurrentTimeFrame.GetPeriod(), ref period, ref order, null);
             int responsePeriod = 0;
             int responseOrder = 0;
-            PeriodHelper.Decompose((int)historyReloadResponse.GetPeriod(), ref responsePeriod, ref responseOrder, null);
+            PeriodHelper.ResolvePeriod((int)historyReloadResponse.GetPeriod(), ref responsePeriod, ref responseOrder, null);
             // Reloads only when tradable id, route, price type and period all match the current
             // chart. The order part of the period is ignored.
             if (this.CurrentInstrument.TradableId == historyReloadResponse.GetTradableId().ToString() && this.CurrentInstrument.QuoteRouteId == historyReloadResponse.GetRouteId())
@@ -4849,7 +4849,7 @@ namespace Charting
         {
             get
             {
-                return this.ChartModel?.SymbolItem?.InstrumentDescription;
+                return this.ChartModel?.Instrument?.InstrumentDescription;
             }
         }
 

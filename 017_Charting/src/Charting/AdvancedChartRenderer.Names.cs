@@ -36,11 +36,6 @@ namespace Charting
         public System.Drawing.SolidBrush GetDownBodyBrush() { return DownBrush; }
         public System.Drawing.Pen UpBarPen => dotUpPen;
         public System.Drawing.Pen DownBarPen => dotDownPen;
-        public System.Drawing.Pen UpBorderPen => upBorderPen;
-        public System.Drawing.Pen DownBorderPen => downBorderPen;
-        public System.Drawing.Pen UpWickPen => wickUpPen;
-        public System.Drawing.Pen DownWickPen => wickDownPen;
-        public System.Drawing.Pen DojiPen => dojiPen;
         /// <summary>The candle pens under the script plate's names (it recolours a marked bar's candle):
         /// up outline, up wick, down wick, down outline, doji.</summary>
         public System.Drawing.Pen dhw { get { return upBorderPen; } set { upBorderPen = value; } }

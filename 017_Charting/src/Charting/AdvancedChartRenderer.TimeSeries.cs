@@ -11,7 +11,7 @@ namespace Charting
 
         public bool CheckInstrument()
         {
-            return SeriesBars?.Instrument != null;
+            return SeriesBars?.InstrumentDescription != null;
         }
 
         public bool CheckTimeFrame()

@@ -238,7 +238,7 @@ namespace Charting
             DrawParams addParams = (DrawParams)advParams;
             // Set before any drawing so the anchor mode is visible to everything drawn in this
             // pass.
-            addParams.Options[RenderKey.chart_AnghorToBar] = DrawMode.AnchorToBar;
+            addParams.RenderOptions[RenderKey.chart_AnghorToBar] = DrawMode.AnchorToBar;
             UpdateDrawContext(window, addParams);
 
             Rectangle clientRect = window.ClientRectangle;
@@ -345,7 +345,7 @@ namespace Charting
                 double openPrice = priceData[i].Open;
                 double highPrice = priceData[i].High;
                 double lowPrice = priceData[i].Low;
-                bool isSeriesKey = priceData[i].IsSeparator;
+                bool isSeriesKey = priceData[i].IsEmpty;
                 if (isSeriesKey)
                 {
                     curX -= scX;
@@ -674,7 +674,7 @@ namespace Charting
             bool isLastBarVisible = false;
             for (int i = priceData.Count - 1; i >= 0; i--)
             {
-                if (priceData[i].IsSeparator)
+                if (priceData[i].IsEmpty)
                 {
                     // A separator ends the current run. The collected points are drawn as their
                     // own curve so the line does not join across the gap.
@@ -696,8 +696,8 @@ namespace Charting
 
                 // && binds tighter than ||. A bar shows a line when its value is not NaN, or when
                 // the source is FakeByVolume and the bar is not a separator.
-                bool showMainLine = !double.IsNaN(closePrice) || cashItemSeries.Settings.SourceMode == DataMode.FakeByVolume && !priceData[i].IsSeparator;
-                bool showVolumeLine = !double.IsNaN(volume) || cashItemSeries.Settings.SourceMode == DataMode.FakeByVolume && !priceData[i].IsSeparator;
+                bool showMainLine = !double.IsNaN(closePrice) || cashItemSeries.Settings.SeriesDataType == DataMode.FakeByVolume && !priceData[i].IsEmpty;
+                bool showVolumeLine = !double.IsNaN(volume) || cashItemSeries.Settings.SeriesDataType == DataMode.FakeByVolume && !priceData[i].IsEmpty;
 
                 if (!showMainLine && !showVolumeLine)
                 {
@@ -1237,17 +1237,17 @@ namespace Charting
             for (int serieIndex = priceData.Count - 1; serieIndex >= 0; serieIndex--)
             {
                 var currentPoint = priceData[serieIndex];
-                if (currentPoint.IsSeparator)
+                if (currentPoint.IsEmpty)
                 {
                     curX -= scX;
                     continue;
                 }
                 // All four prices are snapped to the cluster price step so they line up with the
                 // row keys.
-                double v = BarStatisticsData.RoundToStep(currentPoint.Close, settings.PriceStep, BarStatisticsData.RoundingMode.Nearest, null);
-                double openPrice = BarStatisticsData.RoundToStep(currentPoint.Open, settings.PriceStep, BarStatisticsData.RoundingMode.Nearest, null);
-                double highPrice = BarStatisticsData.RoundToStep(isFakeChart ? v : currentPoint.High, settings.PriceStep, BarStatisticsData.RoundingMode.Nearest, null);
-                double lowPrice = BarStatisticsData.RoundToStep(isFakeChart ? v : currentPoint.Low, settings.PriceStep, BarStatisticsData.RoundingMode.Nearest, null);
+                double v = BarStatisticsData.RoundToStep(currentPoint.Close, settings.LastCalculatedProfilePipSize, BarStatisticsData.RoundingMode.Nearest, null);
+                double openPrice = BarStatisticsData.RoundToStep(currentPoint.Open, settings.LastCalculatedProfilePipSize, BarStatisticsData.RoundingMode.Nearest, null);
+                double highPrice = BarStatisticsData.RoundToStep(isFakeChart ? v : currentPoint.High, settings.LastCalculatedProfilePipSize, BarStatisticsData.RoundingMode.Nearest, null);
+                double lowPrice = BarStatisticsData.RoundToStep(isFakeChart ? v : currentPoint.Low, settings.LastCalculatedProfilePipSize, BarStatisticsData.RoundingMode.Nearest, null);
 
                 int closeY = (int)window.Scaler.PriceToY(v);
                 int openY = (int)window.Scaler.PriceToY(openPrice);
@@ -1262,7 +1262,7 @@ namespace Charting
 
                 // Pixel height of one price step. Higher prices map to smaller Y, so this is
                 // positive for a positive step.
-                float intervalHeight = (float)(window.Scaler.PriceToY(v) - window.Scaler.PriceToY(v + settings.PriceStep));
+                float intervalHeight = (float)(window.Scaler.PriceToY(v) - window.Scaler.PriceToY(v + settings.LastCalculatedProfilePipSize));
                 // Half a row plus one pixel, used to grow the box so the outer rows are fully
                 // enclosed.
                 int halfIntervalHeight = (int)Math.Round((double)(intervalHeight / 2)) + 1;
@@ -1436,7 +1436,7 @@ namespace Charting
 
             // The max-price highlight applies only when enabled and only to prices listed in
             // MaxPrices.
-            if (!this.highlightMax || !cluster.MaxPrices.Contains(price))
+            if (!this.highlightMax || !cluster.MaxLevels.Contains(price))
             {
                 return this.clusterFontBrush;
             }
@@ -1452,15 +1452,15 @@ namespace Charting
         {
             if (this.settings.VolumeOptions.GetMode() == VolumeMode.Delta)
             {
-                if (cluster.StrongBuyPrices != null && cluster.StrongBuyPrices.Contains(price))
+                if (cluster.GreenLevels != null && cluster.GreenLevels.Contains(price))
                 {
                     return this.strongBuyBrush;
                 }
-                else if (cluster.StrongSellPrices != null && cluster.StrongSellPrices.Contains(price))
+                else if (cluster.RedLevels != null && cluster.RedLevels.Contains(price))
                 {
                     return this.strongSellBrush;
                 }
-                else if (cluster.NeutralPrices != null && cluster.NeutralPrices.Contains(price))
+                else if (cluster.NoneLevels != null && cluster.NoneLevels.Contains(price))
                 {
                     return this.neutralBrush;
                 }
@@ -1468,7 +1468,7 @@ namespace Charting
                 return null;
             }
 
-            if (this.highlightMax && cluster.MaxPrices.Contains(price))
+            if (this.highlightMax && cluster.MaxLevels.Contains(price))
             {
                 return this.maxBackBrush;
             }
@@ -1481,7 +1481,7 @@ namespace Charting
             switch (colorScheme)
             {
                 case ClusterColorScheme.ByDelta:
-                    var dvd = cluster.DeltaCluster;
+                    var dvd = cluster.SummaryVolumeByVBidVolumeData;
                     if (dvd != null)
                     {
                         // Intensity is scaled against the largest delta on the same side of zero,
@@ -1489,7 +1489,7 @@ namespace Charting
                         delta = dvd.Values[price];
                         bool isPositiveDelt = delta >= 0;
                         maxVol = 0;
-                        buyVol = isPositiveDelt ? dvd.MaxValue : System.Math.Abs(dvd.MinValue);
+                        buyVol = isPositiveDelt ? dvd.Max : System.Math.Abs(dvd.Min);
                         if (delta > 0)
                         {
                             backColor = deltaBuyBrush.Color;
@@ -1507,23 +1507,23 @@ namespace Charting
 
                     break;
                 case ClusterColorScheme.BySelectedVolume:
-                    var dv = cluster.VolumeCluster;
+                    var dv = cluster.SummaryVolumeByHBidVolumeData;
                     if (dv != null)
                     {
                         delta = dv.Values[price];
-                        maxVol = dv.MinValue;
-                        buyVol = dv.MaxValue;
+                        maxVol = dv.Min;
+                        buyVol = dv.Max;
                         backColor = volumeSchemeBrush.Color;
                     }
 
                     break;
                 case ClusterColorScheme.ByTradesVolume:
-                    var iv = cluster.TradesCluster;
+                    var iv = cluster.SummaryVolumeByVerticalVolumeData;
                     if (iv != null)
                     {
                         delta = iv.Values[price];
-                        maxVol = iv.MinValue;
-                        buyVol = iv.MaxValue;
+                        maxVol = iv.Min;
+                        buyVol = iv.Max;
                         backColor = tradesSchemeBrush.Color;
                     }
 
@@ -1544,7 +1544,7 @@ namespace Charting
 
         private Pen GetBorderPen(BarData.PriceCluster cluster, double price)
         {
-            if (this.highlightMax && (this.settings.VolumeOptions.GetMode() == VolumeMode.Delta && cluster.MaxDeltaPrices != null && cluster.MaxDeltaPrices.Contains(price)))
+            if (this.highlightMax && (this.settings.VolumeOptions.GetMode() == VolumeMode.Delta && cluster.MaxBothLevels != null && cluster.MaxBothLevels.Contains(price)))
             {
                 return maxDeltaBorderPen;
             }
@@ -1579,7 +1579,7 @@ namespace Charting
             for (int i = priceData.Count - 1; i >= 0; i--)
             {
                 BarData priceElement = priceData[i];
-                if (priceElement.IsSeparator || priceElement.Profile == null)
+                if (priceElement.IsEmpty || priceElement.Profile == null)
                 {
                     curX -= scX;
                     continue;
@@ -2222,21 +2222,21 @@ namespace Charting
                     obj = new ChartStyles.PropertyItem("property.Cluster.ShowValueFilter", this.settings.ShowValueFilter, 4, type);
                     obj.CategoryType = 0;
                     obj.RefreshMode = ChartStyles.PropertyEditorKind.HideandShowProps;
-                    obj.PropertySubPropNames = new List<string> { "property.Cluster.Operator", "property.Cluster.FilterValue" };
+                    obj.LinkedProperties = new List<string> { "property.Cluster.Operator", "property.Cluster.FilterValue" };
                     properities.Add(obj);
 
                     obj = new ChartStyles.PropertyItem("property.Cluster.Operator", (int)this.settings.FilterOperator, 185, type);
                     obj.CategoryType = 2;
                     obj.ConditionalPropObject = true;
                     obj.VisibilityOpenRoot = 0;
-                    obj.ComboValues = new object[] { new Utils.ComboItem("=", 4), new Utils.ComboItem(">", 2), new Utils.ComboItem(">=", 3), new Utils.ComboItem("<", 0), new Utils.ComboItem("<=", 1) };
+                    obj.ArgAsObject = new object[] { new Utils.ComboItem("=", 4), new Utils.ComboItem(">", 2), new Utils.ComboItem(">=", 3), new Utils.ComboItem("<", 0), new Utils.ComboItem("<=", 1) };
                     obj.ConditionalProp = this.settings.ShowValueFilter;
                     properities.Add(obj);
 
                     int scale = 2;
                     double step = 0.01;
 
-                    PointerDrawer.FigureOutScaleAndStep(this.advancedChart.CurrentAccount, this.advancedChart.CurrentInstrument, out scale, out step, Utils.SimpleChart);
+                    PointerDrawer.GetVolumePrecision(this.advancedChart.CurrentAccount, this.advancedChart.CurrentInstrument, out scale, out step, Utils.SimpleChart);
 
                     obj = new ChartStyles.PropertyItem("property.Cluster.FilterValue", this.settings.FilterValue, 1, type);
                     obj.CategoryType = 3;
@@ -2276,7 +2276,7 @@ namespace Charting
 
                     if (this.settings.VolumeOptions != null)
                     {
-                        obj.PropertySubPropNames = new List<string> { this.settings.VolumeOptions.GetMode() == VolumeMode.Delta ? "property.Cluster.BorderBuySellMaxValue.Colors" : "property.Cluster.HighlightMax.Colors" };
+                        obj.LinkedProperties = new List<string> { this.settings.VolumeOptions.GetMode() == VolumeMode.Delta ? "property.Cluster.BorderBuySellMaxValue.Colors" : "property.Cluster.HighlightMax.Colors" };
                     }
 
                     properities.Add(obj);
@@ -2290,7 +2290,7 @@ namespace Charting
                     var rodName = "property.Cluster.BorderBuySellMaxValue.Colors";
                     var rodPair = new global::Charting.ColorPair(maxDeltaBorderPen.Color, Color.Empty);
                     rodPair.SetSecondAsCheckbox(true);
-                    rodPair.SetFirstText(ChartStyles.Localizer.Translate("property.borderColor"));
+                    rodPair.SetFirstText(Localization2.Translate("property.borderColor"));
                     obj = new ChartStyles.PropertyItem(rodName, rodPair, 183, type);
                     obj.CategoryType = 9;
                     obj.ConditionalPropObject = true;
@@ -2299,8 +2299,8 @@ namespace Charting
 
                     string clusterName = "property.Cluster.ClusterUpDownColors";
                     global::Charting.ColorPair clusterPair = new global::Charting.ColorPair(clusterUpPen.GetColor(), clusterDownPen.GetColor());
-                    clusterPair.SetFirstText(ChartStyles.Localizer.Translate("property.Cluster.Up"));
-                    clusterPair.SetSecondText(ChartStyles.Localizer.Translate("property.Cluster.Down"));
+                    clusterPair.SetFirstText(Localization2.Translate("property.Cluster.Up"));
+                    clusterPair.SetSecondText(Localization2.Translate("property.Cluster.Down"));
                     obj = new ChartStyles.PropertyItem(clusterName, clusterPair, 183, type);
                     obj.CategoryType = 10;
                     properities.Add(obj);
@@ -2316,21 +2316,21 @@ namespace Charting
                     obj = new ChartStyles.PropertyItem("property.Cluster.ColorScheme", (int)this.colorScheme, 185, type);
                     obj.CategoryType = 16;
                     obj.VisibilityOpenRoot = 0;
-                    obj.ComboValues = new object[] {
-                        new Utils.ComboItem(ChartStyles.Localizer.Translate("property.Cluster.ColorScheme.None"), 0),
-                        new Utils.ComboItem(ChartStyles.Localizer.Translate("property.Cluster.ColorScheme.ByVolume"), 1),
-                        new Utils.ComboItem(ChartStyles.Localizer.Translate("property.Cluster.ColorScheme.ByTrades"), 2),
-                        new Utils.ComboItem(ChartStyles.Localizer.Translate("property.Cluster.ColorScheme.ByDelta"), 3)
+                    obj.ArgAsObject = new object[] {
+                        new Utils.ComboItem(Localization2.Translate("property.Cluster.ColorScheme.None"), 0),
+                        new Utils.ComboItem(Localization2.Translate("property.Cluster.ColorScheme.ByVolume"), 1),
+                        new Utils.ComboItem(Localization2.Translate("property.Cluster.ColorScheme.ByTrades"), 2),
+                        new Utils.ComboItem(Localization2.Translate("property.Cluster.ColorScheme.ByDelta"), 3)
                     };
                     obj.RefreshMode = ChartStyles.PropertyEditorKind.HideandShowProps;
-                    obj.PropertySubPropNames = new List<string> { "property.Cluster.ColorScheme.Color", "property.Cluster.ColorScheme.ByDelta.Colors" };
+                    obj.LinkedProperties = new List<string> { "property.Cluster.ColorScheme.Color", "property.Cluster.ColorScheme.ByDelta.Colors" };
                     obj.Enabled = this.settings.VolumeOptions != null && this.settings.VolumeOptions.GetMode() != VolumeMode.Delta;
                     properities.Add(obj);
 
                     string colorComboName = "property.Cluster.ColorScheme.ByDelta.Colors";
                     global::Charting.ColorPair deltaPair = new global::Charting.ColorPair(deltaBuyBrush.Color, deltaSellBrush.Color);
-                    deltaPair.SetFirstText(ChartStyles.Localizer.Translate("property.Cluster.ColorScheme.ByDelta.Colors.BuyColor"));
-                    deltaPair.SetSecondText(ChartStyles.Localizer.Translate("property.Cluster.ColorScheme.ByDelta.Colors.SellColor"));
+                    deltaPair.SetFirstText(Localization2.Translate("property.Cluster.ColorScheme.ByDelta.Colors.BuyColor"));
+                    deltaPair.SetSecondText(Localization2.Translate("property.Cluster.ColorScheme.ByDelta.Colors.SellColor"));
                     obj = new ChartStyles.PropertyItem(colorComboName, deltaPair, 183, type);
                     obj.CategoryType = 18;
                     obj.ConditionalPropObject = 3;
@@ -2346,9 +2346,9 @@ namespace Charting
                     obj = new ChartStyles.PropertyItem("property.Cluster.PriceStep", (int)this.settings.StepMode, 185, type);
                     obj.CategoryType = 20;
                     obj.VisibilityOpenRoot = 0;
-                    obj.ComboValues = new object[] { new Utils.ComboItem(ChartStyles.Localizer.Translate("property.Cluster.PriceStep.MinTick"), 0), new Utils.ComboItem(ChartStyles.Localizer.Translate("property.Cluster.PriceStep.Custom"), 1) };
+                    obj.ArgAsObject = new object[] { new Utils.ComboItem(Localization2.Translate("property.Cluster.PriceStep.MinTick"), 0), new Utils.ComboItem(Localization2.Translate("property.Cluster.PriceStep.Custom"), 1) };
                     obj.RefreshMode = ChartStyles.PropertyEditorKind.None;
-                    obj.PropertySubPropNames = new List<string> { "property.Cluster.CustomStep" };
+                    obj.LinkedProperties = new List<string> { "property.Cluster.CustomStep" };
                     properities.Add(obj);
 
                     obj = new ChartStyles.PropertyItem("property.Cluster.CustomStep", this.settings.CustomStep, 1, type);
@@ -2359,7 +2359,7 @@ namespace Charting
                     obj.Enabled = this.settings.StepMode == PriceStepMode.StepType_Custom;
                     properities.Add(obj);
 
-                    useBodyColorText = ChartStyles.Localizer.Translate("PairColorSelector.SecondText");
+                    useBodyColorText = Localization2.Translate("PairColorSelector.SecondText");
 
                     string PairColorSelectName = "property.Cluster.StrongBuy.Colors";
                     var fromNow = new global::Charting.ColorPair(this.strongBuyBrush.GetColor(), Color.Empty);
@@ -2397,9 +2397,9 @@ namespace Charting
                     obj = new ChartStyles.PropertyItem("property.MarketProfile.PointOfControl", (int)this.settings.PointOfControl, 185, type);
                     obj.CategoryType = 6;
                     obj.VisibilityOpenRoot = 0;
-                    obj.ComboValues = new object[] { new Utils.ComboItem(ChartStyles.Localizer.Translate("property.POCTypes.None"), 0), new Utils.ComboItem(ChartStyles.Localizer.Translate("property.POCTypes.Marker"), 1), new Utils.ComboItem(ChartStyles.Localizer.Translate("property.POCTypes.Line"), 2) };
+                    obj.ArgAsObject = new object[] { new Utils.ComboItem(Localization2.Translate("property.POCTypes.None"), 0), new Utils.ComboItem(Localization2.Translate("property.POCTypes.Marker"), 1), new Utils.ComboItem(Localization2.Translate("property.POCTypes.Line"), 2) };
                     obj.RefreshMode = ChartStyles.PropertyEditorKind.HideandShowProps;
-                    obj.PropertySubPropNames = new List<string> { "property.MarketProfile.PointOfControlStyle" };
+                    obj.LinkedProperties = new List<string> { "property.MarketProfile.PointOfControlStyle" };
                     properities.Add(obj);
 
                     obj = new ChartStyles.PropertyItem("property.MarketProfile.PointOfControlStyle", new ChartStyles.LineStyle(pocPen.Color, (int)pocPen.DashStyle, (int)pocPen.Width), 187, type);
@@ -2411,9 +2411,9 @@ namespace Charting
                     obj = new ChartStyles.PropertyItem("property.MarketProfile.ValueArea", (int)this.settings.ValueArea, 185, type);
                     obj.CategoryType = 10;
                     obj.VisibilityOpenRoot = 0;
-                    obj.ComboValues = new object[] { new Utils.ComboItem(ChartStyles.Localizer.Translate("property.VATypes.None"), 0), new Utils.ComboItem(ChartStyles.Localizer.Translate("property.VATypes.Vertical"), 1), new Utils.ComboItem(ChartStyles.Localizer.Translate("property.VATypes.Horizontal"), 2), new Utils.ComboItem(ChartStyles.Localizer.Translate("property.VATypes.ToNextProfile"), 3) };
+                    obj.ArgAsObject = new object[] { new Utils.ComboItem(Localization2.Translate("property.VATypes.None"), 0), new Utils.ComboItem(Localization2.Translate("property.VATypes.Vertical"), 1), new Utils.ComboItem(Localization2.Translate("property.VATypes.Horizontal"), 2), new Utils.ComboItem(Localization2.Translate("property.VATypes.ToNextProfile"), 3) };
                     obj.RefreshMode = ChartStyles.PropertyEditorKind.HideandShowProps;
-                    obj.PropertySubPropNames = new List<string> { "property.MarketProfile.ValuePercents", "property.MarketProfile.ValueAreaStyleVertical", "property.MarketProfile.ValueAreaStyleHorisontal", "property.MarketProfile.ColorScheme.GradientColor" };
+                    obj.LinkedProperties = new List<string> { "property.MarketProfile.ValuePercents", "property.MarketProfile.ValueAreaStyleVertical", "property.MarketProfile.ValueAreaStyleHorisontal", "property.MarketProfile.ColorScheme.GradientColor" };
                     properities.Add(obj);
 
                     obj = new ChartStyles.PropertyItem("property.MarketProfile.ValuePercents", (double)this.settings.ValuePercent, 1, type);
@@ -2447,7 +2447,7 @@ namespace Charting
                     obj = new ChartStyles.PropertyItem("property.MarketProfile.ShowSingles", this.settings.ShowSingles, 4, type);
                     obj.CategoryType = 17;
                     obj.RefreshMode = ChartStyles.PropertyEditorKind.HideandShowProps;
-                    obj.PropertySubPropNames = new List<string> { "property.MarketProfile.SinglesStyle" };
+                    obj.LinkedProperties = new List<string> { "property.MarketProfile.SinglesStyle" };
                     properities.Add(obj);
 
                     obj = new ChartStyles.PropertyItem("property.MarketProfile.SinglesStyle", new ChartStyles.LineStyle(singlesPen.Color, (int)singlesPen.DashStyle, (int)singlesPen.Width), 187, type);
@@ -2459,18 +2459,18 @@ namespace Charting
                     obj = new ChartStyles.PropertyItem("property.MarketProfile.ColorScheme", (int)this.settings.ColoringType, 185, type);
                     obj.CategoryType = 20;
                     obj.VisibilityOpenRoot = 0;
-                    obj.ComboValues = new object[] {
-                        new Utils.ComboItem(ChartStyles.Localizer.Translate("property.ProfileColoringTypes.Single"), 0),
-                        new Utils.ComboItem(ChartStyles.Localizer.Translate("property.ProfileColoringTypes.DeltaProfile"), 1),
-                        new Utils.ComboItem(ChartStyles.Localizer.Translate("property.ProfileColoringTypes.DeltaPrice"), 2),
-                        new Utils.ComboItem(ChartStyles.Localizer.Translate("property.ProfileColoringTypes.DeltaBars"), 3),
-                        new Utils.ComboItem(ChartStyles.Localizer.Translate("property.ProfileColoringTypes.UpdownProfile"), 4),
-                        new Utils.ComboItem(ChartStyles.Localizer.Translate("property.ProfileColoringTypes.UpdownBars"), 5),
-                        new Utils.ComboItem(ChartStyles.Localizer.Translate("property.ProfileColoringTypes.VolumePrice"), 6),
-                        new Utils.ComboItem(ChartStyles.Localizer.Translate("property.ProfileColoringTypes.VolumeBars"), 7)
+                    obj.ArgAsObject = new object[] {
+                        new Utils.ComboItem(Localization2.Translate("property.ProfileColoringTypes.Single"), 0),
+                        new Utils.ComboItem(Localization2.Translate("property.ProfileColoringTypes.DeltaProfile"), 1),
+                        new Utils.ComboItem(Localization2.Translate("property.ProfileColoringTypes.DeltaPrice"), 2),
+                        new Utils.ComboItem(Localization2.Translate("property.ProfileColoringTypes.DeltaBars"), 3),
+                        new Utils.ComboItem(Localization2.Translate("property.ProfileColoringTypes.UpdownProfile"), 4),
+                        new Utils.ComboItem(Localization2.Translate("property.ProfileColoringTypes.UpdownBars"), 5),
+                        new Utils.ComboItem(Localization2.Translate("property.ProfileColoringTypes.VolumePrice"), 6),
+                        new Utils.ComboItem(Localization2.Translate("property.ProfileColoringTypes.VolumeBars"), 7)
                     };
                     obj.RefreshMode = ChartStyles.PropertyEditorKind.HideandShowProps;
-                    obj.PropertySubPropNames = new List<string> { "property.MarketProfile.ColorScheme.Color", "property.MarketProfile.ColorScheme.PairColor.Color", "property.MarketProfile.ColorScheme.VolumeColor" };
+                    obj.LinkedProperties = new List<string> { "property.MarketProfile.ColorScheme.Color", "property.MarketProfile.ColorScheme.PairColor.Color", "property.MarketProfile.ColorScheme.VolumeColor" };
                     properities.Add(obj);
 
                     obj = new ChartStyles.PropertyItem("property.MarketProfile.ColorScheme.Color", profileBrush.Color.ToArgb(), 2, type);
@@ -2487,8 +2487,8 @@ namespace Charting
 
                     string nameBPP = "property.MarketProfile.ColorScheme.PairColor.Color";
                     var pairColor = new global::Charting.ColorPair(positiveBrush.Color, negativeBrush.Color);
-                    pairColor.SetFirstText(ChartStyles.Localizer.Translate("propery.MainPriceRenderer.Positive"));
-                    pairColor.SetSecondText(ChartStyles.Localizer.Translate("propery.MainPriceRenderer.Negative"));
+                    pairColor.SetFirstText(Localization2.Translate("propery.MainPriceRenderer.Positive"));
+                    pairColor.SetSecondText(Localization2.Translate("propery.MainPriceRenderer.Negative"));
                     obj = new ChartStyles.PropertyItem(nameBPP, pairColor, 183, type);
                     obj.CategoryType = 24;
                     obj.ConditionalPropObject = new int[] { 1, 2, 3, 4, 5 };
@@ -2500,8 +2500,8 @@ namespace Charting
 
                 string name324 = "property.bodyColor";
                 var pair32 = new global::Charting.ColorPair(UpBrush.Color, DownBrush.Color);
-                pair32.SetFirstText(ChartStyles.Localizer.Translate("propery.MainPriceRenderer.Up"));
-                pair32.SetSecondText(ChartStyles.Localizer.Translate("propery.MainPriceRenderer.Down"));
+                pair32.SetFirstText(Localization2.Translate("propery.MainPriceRenderer.Up"));
+                pair32.SetSecondText(Localization2.Translate("propery.MainPriceRenderer.Down"));
                 obj = new ChartStyles.PropertyItem(name324, pair32, 183, type);
                 obj.CategoryType = 2;
                 int[] arrrr = GetVisibleDataStyles(advancedChart.CurrentTimeFrame, ChartPropertyKind.chart_barsColor);
@@ -2512,8 +2512,8 @@ namespace Charting
 
                 string name33 = "property.borderColor";
                 global::Charting.ColorPair pair33 = new global::Charting.ColorPair(upBorderPen.Color, downBorderPen.Color);
-                pair33.SetFirstText(ChartStyles.Localizer.Translate("propery.MainPriceRenderer.Up"));
-                pair33.SetSecondText(ChartStyles.Localizer.Translate("propery.MainPriceRenderer.Down"));
+                pair33.SetFirstText(Localization2.Translate("propery.MainPriceRenderer.Up"));
+                pair33.SetSecondText(Localization2.Translate("propery.MainPriceRenderer.Down"));
                 obj = new ChartStyles.PropertyItem(name33, pair33, 183, type);
                 obj.CategoryType = 3;
                 int[] arrr = GetVisibleDataStyles(advancedChart.CurrentTimeFrame, ChartPropertyKind.chart_wickColor);
@@ -2524,8 +2524,8 @@ namespace Charting
 
                 string name34 = "property.wickColor";
                 global::Charting.ColorPair pair34 = new global::Charting.ColorPair(wickUpPen.Color, wickDownPen.Color);
-                pair34.SetFirstText(ChartStyles.Localizer.Translate("propery.MainPriceRenderer.Up"));
-                pair34.SetSecondText(ChartStyles.Localizer.Translate("propery.MainPriceRenderer.Down"));
+                pair34.SetFirstText(Localization2.Translate("propery.MainPriceRenderer.Up"));
+                pair34.SetSecondText(Localization2.Translate("propery.MainPriceRenderer.Down"));
                 obj = new ChartStyles.PropertyItem(name34, pair34, 183, type);
                 obj.CategoryType = 4;
                 int[] arrr2 = GetVisibleDataStyles(advancedChart.CurrentTimeFrame, ChartPropertyKind.chart_bodyColor);
@@ -2717,7 +2717,7 @@ namespace Charting
                 pocPen.Color = x.Color;
                 // ApplyDashStyle's result replaces the field. The colour is set before the call
                 // and the width after it, so both end up on the pen that is kept.
-                pocPen = Utils.ApplyDashStyle(pocPen, x.DashStyle);
+                pocPen = Utils.ApplyDashStyle(pocPen, x.Style);
                 pocPen.Width = (float)x.Width;
             }
             obj = ChartStyles.PropertyItem.Find(properties, "property.MarketProfile.ValueArea");
@@ -2736,7 +2736,7 @@ namespace Charting
             {
                 ChartStyles.LineStyle x = (ChartStyles.LineStyle)obj.GetValue();
                 valueAreaVerticalPen.Color = x.Color;
-                valueAreaVerticalPen = Utils.ApplyDashStyle(valueAreaVerticalPen, x.DashStyle);
+                valueAreaVerticalPen = Utils.ApplyDashStyle(valueAreaVerticalPen, x.Style);
                 valueAreaVerticalPen.Width = (float)x.Width;
             }
 
@@ -2745,7 +2745,7 @@ namespace Charting
             {
                 ChartStyles.LineStyle x = (ChartStyles.LineStyle)obj.GetValue();
                 valueAreaHorizontalPen.Color = x.Color;
-                valueAreaHorizontalPen = Utils.ApplyDashStyle(valueAreaHorizontalPen, x.DashStyle);
+                valueAreaHorizontalPen = Utils.ApplyDashStyle(valueAreaHorizontalPen, x.Style);
                 valueAreaHorizontalPen.Width = (float)x.Width;
             }
 
@@ -2766,7 +2766,7 @@ namespace Charting
             {
                 ChartStyles.LineStyle x = (ChartStyles.LineStyle)obj.GetValue();
                 singlesPen.Color = x.Color;
-                singlesPen = Utils.ApplyDashStyle(singlesPen, x.DashStyle);
+                singlesPen = Utils.ApplyDashStyle(singlesPen, x.Style);
                 singlesPen.Width = (float)x.Width;
             }
 
@@ -2803,7 +2803,7 @@ namespace Charting
 
             // FindValue falls back to the theme colours when the property is absent, so the
             // brushes and the dot pens are then reset to theme values.
-            resultSmth1 = ChartStyles.PropertyItem.FindValue(properties, "property.bodyColor", new global::Charting.ColorPair(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BarsUpColor, AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BarsDownColor));
+            resultSmth1 = ChartStyles.PropertyItem.GetValue(properties, "property.bodyColor", new global::Charting.ColorPair(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BarsUpColor, AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BarsDownColor));
             if (resultSmth1 is global::Charting.ColorPair)
             {
                 UpBrush = new System.Drawing.SolidBrush(((global::Charting.ColorPair)resultSmth1).GetFirstColor());
@@ -2812,21 +2812,21 @@ namespace Charting
                 dotDownPen.Color = ((global::Charting.ColorPair)resultSmth1).GetSecondColor();
             }
 
-            resultSmth1 = ChartStyles.PropertyItem.FindValue(properties, "property.borderColor", new global::Charting.ColorPair(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BarsUpBorderColor, AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BarsDownBorderColor));
+            resultSmth1 = ChartStyles.PropertyItem.GetValue(properties, "property.borderColor", new global::Charting.ColorPair(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BarsUpBorderColor, AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_BarsDownBorderColor));
             if (resultSmth1 is global::Charting.ColorPair)
             {
                 upBorderPen = new System.Drawing.Pen(((global::Charting.ColorPair)resultSmth1).GetFirstColor());
                 downBorderPen = new System.Drawing.Pen(((global::Charting.ColorPair)resultSmth1).GetSecondColor());
             }
 
-            resultSmth1 = ChartStyles.PropertyItem.FindValue(properties, "property.wickColor", new global::Charting.ColorPair(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_WickUpBorderColor, AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_WickDownBorderColor));
+            resultSmth1 = ChartStyles.PropertyItem.GetValue(properties, "property.wickColor", new global::Charting.ColorPair(AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_WickUpBorderColor, AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_WickDownBorderColor));
             if (resultSmth1 is global::Charting.ColorPair)
             {
                 wickUpPen = new System.Drawing.Pen(((global::Charting.ColorPair)resultSmth1).GetFirstColor());
                 wickDownPen = new System.Drawing.Pen(((global::Charting.ColorPair)resultSmth1).GetSecondColor());
             }
 
-            resultSmth1 = ChartStyles.PropertyItem.FindValue(properties, "property.Doji");
+            resultSmth1 = ChartStyles.PropertyItem.GetValue(properties, "property.Doji");
             if (resultSmth1 is int)
             {
                 dojiPen.Color = System.Drawing.Color.FromArgb((int)resultSmth1);
@@ -2838,7 +2838,7 @@ namespace Charting
                 linePen = new System.Drawing.Pen(System.Drawing.Color.FromArgb((int)(obj.GetValue())), 2);
             }
 
-            resultSmth1 = ChartStyles.PropertyItem.FindValue(properties, "property.solidPriceColor", AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_SolidPriceColor.ToArgb());
+            resultSmth1 = ChartStyles.PropertyItem.GetValue(properties, "property.solidPriceColor", AppHost.AppContext2.GetInstance().AppTheme.Colors.Chart_SolidPriceColor.ToArgb());
             if (resultSmth1 is int)
             {
                 // Goes through the setter, so a picked colour fades to fully transparent, unlike

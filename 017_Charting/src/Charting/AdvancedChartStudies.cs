@@ -83,19 +83,19 @@ namespace Charting
         /// </summary>
         static PlateBase()
         {
-            DefaultBrush = new SolidBrush(ResourceProvider.GetInstance().Theme.Colors.Chart_DefaultPlateColor);
-            HoverBrush = new SolidBrush(ResourceProvider.GetInstance().Theme.Colors.Chart_HoverPlateColor);
-            SelectedBrush = new SolidBrush(ResourceProvider.GetInstance().Theme.Colors.Chart_SelectedPlateColor);
-            TextBrush = new SolidBrush(ResourceProvider.GetInstance().Theme.Colors.Button_Standard_ForegroundDefaultColor);
-            SelectedPen = new Pen(ResourceProvider.GetInstance().Theme.Colors.Chart_SelectedPlateColor);
-            SelectionHoverPen = new Pen(ResourceProvider.GetInstance().Theme.Colors.Chart_SelectionHoverPlateColor);
+            DefaultBrush = new SolidBrush(AppHost.AppContext2.GetUiContext().AppTheme.Colors.Chart_DefaultPlateColor);
+            HoverBrush = new SolidBrush(AppHost.AppContext2.GetUiContext().AppTheme.Colors.Chart_HoverPlateColor);
+            SelectedBrush = new SolidBrush(AppHost.AppContext2.GetUiContext().AppTheme.Colors.Chart_SelectedPlateColor);
+            TextBrush = new SolidBrush(AppHost.AppContext2.GetUiContext().AppTheme.Colors.Button_Standard_ForegroundDefaultColor);
+            SelectedPen = new Pen(AppHost.AppContext2.GetUiContext().AppTheme.Colors.Chart_SelectedPlateColor);
+            SelectionHoverPen = new Pen(AppHost.AppContext2.GetUiContext().AppTheme.Colors.Chart_SelectionHoverPlateColor);
             TextFormat = (StringFormat)Localization.TextFormats.LeftCenter.Clone();
             TextFormat.Trimming = StringTrimming.EllipsisCharacter;
             TextFormat.FormatFlags = StringFormatFlags.NoWrap;
             // Loads the fonts and images for the current scheme at once, then follows later scheme
             // changes.
             OnTQSchemeChanged();
-            ResourceProvider.GetInstance().AddSchemeChangedHandler(OnTQSchemeChanged);
+            AppHost.AppContext2.GetUiContext().AddThemeChangeListener(OnTQSchemeChanged);
         }
 
         /// <summary>
@@ -104,20 +104,20 @@ namespace Charting
         /// </summary>
         private static void OnTQSchemeChanged()
         {
-            TextFont = ResourceProvider.GetInstance().GetStandardFonts().Medium();
-            CloseImage = ResourceProvider.GetInstance().Theme.GetBitmap("h_chart.advanced_chart.14x14_chart_plate_close_default.png", false);
-            CloseHoverImage = ResourceProvider.GetInstance().Theme.GetBitmap("h_chart.advanced_chart.14x14_chart_plate_close_hover.png", false);
-            EditImage = ResourceProvider.GetInstance().Theme.GetBitmap("h_chart.advanced_chart.14x14_chart_plate_edit_default.png", false);
-            EditHoverImage = ResourceProvider.GetInstance().Theme.GetBitmap("h_chart.advanced_chart.14x14_chart_plate_edit_hover.png", false);
-            HiddenImage = ResourceProvider.GetInstance().Theme.GetBitmap("h_chart.advanced_chart.chart_plate_visibility_none_default.png", false);
-            HiddenHoverImage = ResourceProvider.GetInstance().Theme.GetBitmap("h_chart.advanced_chart.chart_plate_visibility_none_hover.png", false);
+            TextFont = AppHost.AppContext2.GetUiContext().Fonts().Medium();
+            CloseImage = AppHost.AppContext2.GetUiContext().AppTheme.GetBitmap("h_chart.advanced_chart.14x14_chart_plate_close_default.png", false);
+            CloseHoverImage = AppHost.AppContext2.GetUiContext().AppTheme.GetBitmap("h_chart.advanced_chart.14x14_chart_plate_close_hover.png", false);
+            EditImage = AppHost.AppContext2.GetUiContext().AppTheme.GetBitmap("h_chart.advanced_chart.14x14_chart_plate_edit_default.png", false);
+            EditHoverImage = AppHost.AppContext2.GetUiContext().AppTheme.GetBitmap("h_chart.advanced_chart.14x14_chart_plate_edit_hover.png", false);
+            HiddenImage = AppHost.AppContext2.GetUiContext().AppTheme.GetBitmap("h_chart.advanced_chart.chart_plate_visibility_none_default.png", false);
+            HiddenHoverImage = AppHost.AppContext2.GetUiContext().AppTheme.GetBitmap("h_chart.advanced_chart.chart_plate_visibility_none_hover.png", false);
 
-            HoverBrush.Color = ResourceProvider.GetInstance().Theme.Colors.Chart_HoverPlateColor;
-            SelectedBrush.Color = ResourceProvider.GetInstance().Theme.Colors.Chart_SelectedPlateColor;
-            TextBrush.Color = ResourceProvider.GetInstance().Theme.Colors.Button_Standard_ForegroundDefaultColor;
-            SelectedPen.Color = ResourceProvider.GetInstance().Theme.Colors.Chart_SelectedPlateColor;
-            SelectionHoverPen.Color = ResourceProvider.GetInstance().Theme.Colors.Chart_SelectionHoverPlateColor;
-            DefaultBrush.Color = ResourceProvider.GetInstance().Theme.Colors.Chart_DefaultPlateColor;
+            HoverBrush.Color = AppHost.AppContext2.GetUiContext().AppTheme.Colors.Chart_HoverPlateColor;
+            SelectedBrush.Color = AppHost.AppContext2.GetUiContext().AppTheme.Colors.Chart_SelectedPlateColor;
+            TextBrush.Color = AppHost.AppContext2.GetUiContext().AppTheme.Colors.Button_Standard_ForegroundDefaultColor;
+            SelectedPen.Color = AppHost.AppContext2.GetUiContext().AppTheme.Colors.Chart_SelectedPlateColor;
+            SelectionHoverPen.Color = AppHost.AppContext2.GetUiContext().AppTheme.Colors.Chart_SelectionHoverPlateColor;
+            DefaultBrush.Color = AppHost.AppContext2.GetUiContext().AppTheme.Colors.Chart_DefaultPlateColor;
         }
 
         #endregion
@@ -330,7 +330,7 @@ namespace Charting
                 var valueRect = new Rectangle(left, Bounds.Y + 2, linesMaxWidth, Bounds.Height - 5);
                 var brush = getBrush(i);
 
-                ResourceProvider.DrawRoundRectangle(gr, brush, null, valueRect, null, AdvancedButtonGroupLocation.Single, true, 7);
+                AppHost.AppContext2.DrawButtonRect(gr, brush, null, valueRect, null, AdvancedButtonGroupLocation.Single, true, 7);
 
                 // The text colour is derived from the box fill, so the line brush must be a
                 // SolidBrush.
@@ -370,8 +370,8 @@ namespace Charting
                     new Rectangle(Bounds.Left, Bounds.Y, 21, Bounds.Height) :
                     Rectangle.Empty;
 
-                gr.DrawImageUnscaledAndClipped(image, ResourceProvider.CorrectImageForRectangle(EditButtonBounds, image.Size));
-                gr.DrawImageUnscaledAndClipped(image2, ResourceProvider.CorrectImageForRectangle(CloseButtonBounds, image2.Size));
+                gr.DrawImageUnscaledAndClipped(image, App.Runtime.ThemeManager.CenterImageRect(EditButtonBounds, image.Size));
+                gr.DrawImageUnscaledAndClipped(image2, App.Runtime.ThemeManager.CenterImageRect(CloseButtonBounds, image2.Size));
             }
             else
                 VisibilityButtonBounds = EditButtonBounds = CloseButtonBounds = TextBounds = Rectangle.Empty;
@@ -462,7 +462,7 @@ namespace Charting
             set
             {
                 if (value && overlay?.Chart != null)
-                    overlay.Chart.ActiveOverlay = overlay.Chart.SelectedOverlay = overlay;
+                    overlay.Chart.SelectedOverlay = overlay.Chart.SelectedOverlay = overlay;
             }
         }
 

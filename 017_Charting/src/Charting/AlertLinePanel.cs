@@ -128,8 +128,8 @@ namespace Charting
         /// </summary>
         public override void Updated()
         {
-            toolData.Values[0][0] = DateTime.UtcNow.Ticks;
-            toolData.Values[0][1] = this.alert.Value;
+            toolData.Points[0][0] = DateTime.UtcNow.Ticks;
+            toolData.Points[0][1] = this.alert.Value;
             this.lastPrice = double.NaN;
         }
 
@@ -210,15 +210,15 @@ namespace Charting
             gr.FillRectangle(AlertLinePanel.separatorBrush, new Rectangle(this.grabHandle.X + 6, this.grabHandle.Y + 4, 1, buttonSize - 6));
             gr.FillRectangle(AlertLinePanel.separatorBrush, this.grabRect);
             gr.FillRectangle(p, this.bellRect);
-            gr.DrawImageUnscaledAndClipped(AlertLinePanel.bellImage, AppHost.AppContext2.CenterRectangle(this.bellRect, AlertLinePanel.bellImage.Size));
+            gr.DrawImageUnscaledAndClipped(AlertLinePanel.bellImage, App.Runtime.ThemeManager.CenterImageRect(this.bellRect, AlertLinePanel.bellImage.Size));
             if (hasButtons)
             {
                 gr.FillRectangle(AlertLinePanel.separatorBrush, this.editSeparatorRect);
                 gr.FillRectangle(this.GetButtonBrush(this.editRect, param), this.editRect);
                 gr.FillRectangle(AlertLinePanel.separatorBrush, this.separatorRect);
                 AppHost.AppContext2.DrawRoundedRectangle(gr, this.removeRect, 7, null, this.GetButtonBrush(this.removeRect, param), Color.Empty, null, false, null, null, AppHost.TextAnchor.Right, Point.Empty, 0, 0);
-                gr.DrawImageUnscaledAndClipped(AlertLinePanel.editImage, AppHost.AppContext2.CenterRectangle(this.editRect, AlertLinePanel.editImage.Size));
-                gr.DrawImageUnscaledAndClipped(AlertLinePanel.cancelImage, AppHost.AppContext2.CenterRectangle(this.removeRect, AlertLinePanel.cancelImage.Size));
+                gr.DrawImageUnscaledAndClipped(AlertLinePanel.editImage, App.Runtime.ThemeManager.CenterImageRect(this.editRect, AlertLinePanel.editImage.Size));
+                gr.DrawImageUnscaledAndClipped(AlertLinePanel.cancelImage, App.Runtime.ThemeManager.CenterImageRect(this.removeRect, AlertLinePanel.cancelImage.Size));
             }
             gr.DrawLine(this.GetLinePen(this.labelRect, param), this.labelRect.Right, lineY, right, lineY);
 
@@ -230,7 +230,7 @@ namespace Charting
             {
                 priceBrush = AppHost.AppContext2.GetInstance().AppTheme.Brushes.ChartAlertHoveredBrush;
             }
-            else if (this.grabHandle.Contains(param.MousePosition) || this.bellRect.Contains(param.MousePosition) || this.editRect.Contains(param.MousePosition) || this.removeRect.Contains(param.MousePosition))
+            else if (this.grabHandle.Contains(param.MousePoint) || this.bellRect.Contains(param.MousePoint) || this.editRect.Contains(param.MousePoint) || this.removeRect.Contains(param.MousePoint))
             {
                 priceBrush = this.GetHoverBrush();
             }
@@ -248,7 +248,7 @@ namespace Charting
             // params the price is treated as linear.
             // The label position is converted into the active scale's coordinates (none for a
             // linear scale).
-            var scaleConverter = ww.ToolManager.Chart.Scaling?.ActiveConverter;
+            var scaleConverter = ww.ToolManager.Chart.Settings?.ActiveConverter;
             if (scaleConverter != null)
             {
                 price = scaleConverter.ToScale(price);
@@ -380,13 +380,13 @@ namespace Charting
                 case AlertPart.Edit:
                     if (this.editRect != Rectangle.Empty)
                     {
-                        return new ChartTooltip(ChartStyles.Localizer.GetString("screen.Alerts.Action.Edit"), TooltipTypes.TooltipAlignment.BottomCenter, this.editRect);
+                        return new ChartTooltip(Localization2.Translate("screen.Alerts.Action.Edit"), TooltipTypes.TooltipAlignment.BottomCenter, this.editRect);
                     }
                     break;
                 case AlertPart.Remove:
                     if (this.removeRect != Rectangle.Empty)
                     {
-                        return new ChartTooltip(ChartStyles.Localizer.GetString("screen.Alerts.AfterExecute.Remove"), TooltipTypes.TooltipAlignment.BottomCenter, this.removeRect);
+                        return new ChartTooltip(Localization2.Translate("screen.Alerts.AfterExecute.Remove"), TooltipTypes.TooltipAlignment.BottomCenter, this.removeRect);
                     }
                     break;
             }
@@ -457,7 +457,7 @@ namespace Charting
             }
             else
             {
-                if (!rect.Contains(param.MousePosition))
+                if (!rect.Contains(param.MousePoint))
                 {
                     return this.GetNormalBrush();
                 }
@@ -471,7 +471,7 @@ namespace Charting
             {
                 return AlertLinePanel.linePen;
             }
-            bool hovered = rect.Contains(param.MousePosition);
+            bool hovered = rect.Contains(param.MousePoint);
             switch (this.alert.Settings.Importance)
             {
                 case AlertImportance.Low:

@@ -99,7 +99,7 @@ namespace Charting {
             // The top edge is tested with a segment at y = 0 and line points already shifted by
             // ClientRectangle.Y, so all edge tests here work in coordinates relative to the chart
             // area; line 148 shifts the result back only when some branch moved the label.
-            if (GeometryHelper.gac(rt, rb, fpt, fpu, out intersection) && billetCoords.Y <= clientRect.Top)
+            if (DistanceMath.TryGetIntersection(rt, rb, fpt, fpu, out intersection) && billetCoords.Y <= clientRect.Top)
             {
                 if(angle < 0 && billetLocation == ChartTools.LabelLocation.ROTATE_MODE_7) {
                     billetCoords.X = (int)intersection.X - billetrect.Width; 
@@ -121,7 +121,7 @@ namespace Charting {
             if (billetCoords.Y + billetrect.Height >= clientRect.Bottom)  //проверка вхождения в интвервал по высоте
             {
                 billetCoords.Y = clientRect.Bottom - billetrect.Height;
-                if (GeometryHelper.gac(lb2, rb2, fpt, fpu, out intersection))
+                if (DistanceMath.TryGetIntersection(lb2, rb2, fpt, fpu, out intersection))
                 {
                     billetCoords.Y = (int)intersection.Y - billetrect.Height;
                     if(billetLocation == ChartTools.LabelLocation.ROTATE_MODE_7 && angle > 0) {
@@ -136,7 +136,7 @@ namespace Charting {
             // For the left-anchored mode the left boundary is offset by the label width, so the
             // label stays fully visible beside the crossing point; when no crossing exists but the
             // end is within that margin, the last stored position fpv is reused.
-            if (GeometryHelper.gac(lt, lb, fpt, fpu, out intersection) && billetLocation == ChartTools.LabelLocation.ROTATE_MODE_7)
+            if (DistanceMath.TryGetIntersection(lt, lb, fpt, fpu, out intersection) && billetLocation == ChartTools.LabelLocation.ROTATE_MODE_7)
             {
                 billetCoords.X = (int)intersection.X - billetrect.Width;
                 if(angle > 0) {
@@ -154,7 +154,7 @@ namespace Charting {
             }
             // Mirrors the left-edge case: the right boundary is moved in by the label width plus
             // 8, and the label is placed 7 pixels right of the crossing.
-            if (GeometryHelper.gac(lt2, lb3, fpt, fpu, out intersection) && billetLocation == ChartTools.LabelLocation.ROTATE_MODE_8) {
+            if (DistanceMath.TryGetIntersection(lt2, lb3, fpt, fpu, out intersection) && billetLocation == ChartTools.LabelLocation.ROTATE_MODE_8) {
                 if(angle > 0) {
                     billetCoords.X = (int) intersection.X + 7;
                     billetCoords.Y = (int) intersection.Y;

@@ -15,7 +15,7 @@ namespace Charting
             public TradingServer GetTradingServer() { return new TradingServer(context.DateCache?.DCache); }
 
             /// <summary>The user's time settings (the session settings), which turn server times into the times the user sees.</summary>
-            public global::Session.SessionSettings GetTradingCalendar() { return context.GetTimeConverter(); }
+            public global::Session.SessionSettings GetTradingCalendar() { return context.GetSettings(); }
         }
 
         extension(global::Session.SessionSettings settings)
@@ -24,7 +24,7 @@ namespace Charting
             /// A UTC time as the user sees it (ToSessionTime); the flag, passed as false by the
             /// volume profile's period starts, asks for no day highlighting.
             /// </summary>
-            public System.DateTime UTCToHomeTime(System.DateTime utc, DataCache2 dc, bool checkTimeForDayHighLight) { return settings.ToSessionTime(utc, dc); }
+            public System.DateTime UTCToHomeTime(System.DateTime utc, DataCache2 dc, bool checkTimeForDayHighLight) { return settings.ToLocalTime(utc, dc); }
         }
 
         extension(DataCache2 cache)

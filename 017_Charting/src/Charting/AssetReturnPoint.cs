@@ -12,10 +12,5 @@ namespace Charting
         public GAIB Asset { get; }
 
         public double Return { get; }
-
-        /// <summary>The asset and its return under the returns info box's names.</summary>
-        public GAIB Instrument => Asset;
-
-        public double AccountNetPos => Return;
     }
 }

@@ -171,7 +171,7 @@ namespace Charting
 				PropertyItem value = new PropertyItem("panel.PortfolioManagement.ReturnsPanel.InstrumentRenderer.AssetReturnsVisible", AssetReturnsVisible, 4, "panel.PortfolioManagement.ReturnsPanel.MenuItem.Assets")
 				{
 					SortIndex = 0,
-					DependentProperties = 
+					LinkedProperties = 
 					{
 						"panel.PortfolioManagement.ReturnsPanel.InstrumentRenderer.GridColor", "panel.PortfolioManagement.ReturnsPanel.InstrumentRenderer.HeaderFontColor", "panel.PortfolioManagement.ReturnsPanel.InstrumentRenderer.HeaderGridColor", "panel.PortfolioManagement.ReturnsPanel.InstrumentRenderer.ReturnsColor"
 					}
@@ -196,22 +196,22 @@ namespace Charting
 				};
 				properties.Add(value);
 				ColorPair colorPair = new ColorPair(PositiveColor, NegativeColor);
-				colorPair.SetFirstLabel(Localizer.GetString("panel.PortfolioManagement.ReturnsPanel.InstrumentRenderer.ReturnsColor.Positive"));
-				colorPair.SetSecondLabel(Localizer.GetString("panel.PortfolioManagement.ReturnsPanel.InstrumentRenderer.ReturnsColor.Negative"));
+				colorPair.SetFirstLabel(Localization2.Translate("panel.PortfolioManagement.ReturnsPanel.InstrumentRenderer.ReturnsColor.Positive"));
+				colorPair.SetSecondLabel(Localization2.Translate("panel.PortfolioManagement.ReturnsPanel.InstrumentRenderer.ReturnsColor.Negative"));
 				ColorPair value2 = colorPair;
 				value = new PropertyItem("panel.PortfolioManagement.ReturnsPanel.InstrumentRenderer.ReturnsColor", value2, 183, "panel.PortfolioManagement.ReturnsPanel.MenuItem.Assets")
 				{
-					SeparatorGroup = Localizer.GetString("panel.PortfolioManagement.ReturnsPanel.InstrumentRenderer.ReturnsColor.SeparatorGroup"),
+					ParentGroup = Localization2.Translate("panel.PortfolioManagement.ReturnsPanel.InstrumentRenderer.ReturnsColor.SeparatorGroup"),
 					SortIndex = 20,
 					Enabled = Visible
 				};
 				properties.Add(value);
-				string text = "#2#" + Localizer.GetString("panel.PortfolioManagement.ReturnsPanel.SeparatorGroup.AssetReturn");
+				string text = "#2#" + Localization2.Translate("panel.PortfolioManagement.ReturnsPanel.SeparatorGroup.AssetReturn");
 				// The key is read back by callBack under the same spelling, so both must change
 				// together.
 				value = new PropertyItem("AssetRetursDrawingType", (int)drawingType, 185, "property.Data Style");
-				value.SetDisplayName(Localizer.GetString("property.gr_type"));
-				value.SeparatorGroup = text;
+				value.SetDisplayName(Localization2.Translate("property.gr_type"));
+				value.ParentGroup = text;
 				// Only these two styles are offered; Draw has no branch for any other value, which
 				// leaves columns undrawn.
 				AdvancedChartDrawingType[] value3 = new AdvancedChartDrawingType[2]
@@ -222,7 +222,7 @@ namespace Charting
 				value.Items = new object[value3.Length];
 				for (int i = 0; i < value3.Length; i++)
 				{
-					((object[])value.Items)[i] = new Utils.ComboItem(Localizer.GetString("chart.tool." + value3[i].ToString().ToLower()), (int)value3[i]);
+					((object[])value.Items)[i] = new Utils.ComboItem(Localization2.Translate("chart.tool." + value3[i].ToString().ToLower()), (int)value3[i]);
 				}
 				value.SortIndex = 0;
 				value.GroupIndex = 0;
@@ -255,11 +255,11 @@ namespace Charting
 			}
 			DrawParams drawParams = advParams as DrawParams;
 			// Nothing is drawn until SetSeries has supplied both the series and the legend.
-			if (drawParams == null || drawParams.Renderer == null || instrumentSeries == null || legendBrushes == null)
+			if (drawParams == null || drawParams.Series == null || instrumentSeries == null || legendBrushes == null)
 			{
 				return;
 			}
-			ChartSeries2 series = drawParams.Renderer.MainSeries;
+			ChartSeries2 series = drawParams.Series.MainSeries;
 			Rectangle clientRectangle = window.ClientRectangle;
 			List<BarInfo> bars = series.Bars;
 			gr.SetClip(clientRectangle);
@@ -435,7 +435,7 @@ namespace Charting
 		public override void Localize()
 		{
 			base.Localize();
-			headerText = Localizer.GetString("panel.PortfolioManagement.ReturnsPanel.InstrumentRenderer.ReturnsColor");
+			headerText = Localization2.Translate("panel.PortfolioManagement.ReturnsPanel.InstrumentRenderer.ReturnsColor");
 		}
 
 		public override void callBack(ArrayList v)
@@ -480,7 +480,7 @@ namespace Charting
 			// NaN shows as the localized "not available" text rather than "NaN%".
 			if (double.IsNaN(val))
 			{
-				return Localizer.GetString("general.N_A");
+				return Localization2.Translate("general.N_A");
 			}
 			return val.ToString("N2") + "%";
 		}

@@ -151,13 +151,13 @@ namespace Charting
         
         public override void Localize()
         {
-            this.titleText = ChartStyles.Localizer.GetString("builder.backtesting.ProcessQuickBacktesting");
+            this.titleText = Localization2.Translate("builder.backtesting.ProcessQuickBacktesting");
             // A colon is appended to each localized label.
-            this.processedBarsLabel = ChartStyles.Localizer.GetString("builder.Processed bars") + ":";
-            this.processingTimeLabel = ChartStyles.Localizer.GetString("builder.Processing time") + ":";
-            this.estTimeLabel = ChartStyles.Localizer.GetString("builder.Estimated time") + ":";
-            this.quotesPerSecondLabel = ChartStyles.Localizer.GetString("builder.Quotes per second") + ":";
-            this.tradesCountLabel = ChartStyles.Localizer.GetString("builder.Trades count") + ":";
+            this.processedBarsLabel = Localization2.Translate("builder.Processed bars") + ":";
+            this.processingTimeLabel = Localization2.Translate("builder.Processing time") + ":";
+            this.estTimeLabel = Localization2.Translate("builder.Estimated time") + ":";
+            this.quotesPerSecondLabel = Localization2.Translate("builder.Quotes per second") + ":";
+            this.tradesCountLabel = Localization2.Translate("builder.Trades count") + ":";
         }
     }
 }

@@ -49,7 +49,7 @@ namespace Charting
 			{
 				index = (int)series.TimeToIndex(chartWindow.Scaler.XToTime(cursorLocation.X), null);
 			}
-			items[InfoWindowItemType.Date].Text = ((index >= 0 && index < count) ? AppHost.AppContext.CurrentContext().TimeConverter().ConvertTime(new System.DateTime(series.GetTimeExact(index, 0)), AppHost.AppContext.CurrentContext().DateCache.DCache)
+			items[InfoWindowItemType.Date].Text = ((index >= 0 && index < count) ? AppHost.AppContext.CurrentContext().GetSettings().ToLocalTime(new System.DateTime(series.GetTimeExact(index, 0)), AppHost.AppContext.CurrentContext().DateCache.DCache)
 				.ToShortDateString() : "---");
 			AssetBalance assetBalanceDefault = Account?.assetBalanceDefault;
 			// NaN marks "no bar" and shows as "---".

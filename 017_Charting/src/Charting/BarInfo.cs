@@ -46,11 +46,6 @@ namespace Charting
         public bool IsDayLow { get; set; }
         public PeriodType Separator { get; set; }
 
-        /// <summary>
-        /// A bar that only holds a place (no data) is drawn as a gap.
-        /// </summary>
-        public bool IsSeparator => IsEmpty;
-
         #endregion
 
         #region other names
@@ -59,20 +54,9 @@ namespace Charting
         /// The names other parts read the same values under.
         /// </summary>
         public int Index => SourceIndex;
-        public int ItemIndex => SourceIndex;
         public int Id => SourceIndex;
-        public int efh => SourceIndex;
-        public long eel => Time;
-        public long Position => Time;
         public DateTime eev => new DateTime(OpenTime);
         public DateTime eew => new DateTime(CloseTime);
-        public PeriodType efg => Separator;
-        public double HighPrice => High;
-        public double LowPrice => Low;
-        public bool HasHighMark => IsDayHigh;
-        public bool HasLowMark => IsDayLow;
-        public double BuyVolume => AskVolume;
-        public double SellVolume => BidVolume;
         public bool AfterSession => !IsMainSession;
 
         #endregion
@@ -116,25 +100,11 @@ namespace Charting
             public HashSet<double> MaxLevels { get; }
             public double Min { get; }
             public double Max { get; }
-            public double MinValue => Min;
-            public double MaxValue => Max;
             public bool ShowCaption { get; }
             public HashSet<double> MaxBothLevels { get; }
             public HashSet<double> RedLevels { get; }
             public HashSet<double> GreenLevels { get; }
             public HashSet<double> NoneLevels { get; }
-
-            /// <summary>
-            /// The renderer's names for the level sets: the largest values, the imbalance levels
-            /// where buyers or sellers are strong and the neutral ones, the largest on both sides.
-            /// </summary>
-            /// <summary>The price levels of the study with their values (the bar selection reads the levels' range).</summary>
-            public Dictionary<double, double> Levels => Values;
-            public HashSet<double> MaxPrices => MaxLevels;
-            public HashSet<double> StrongBuyPrices => GreenLevels;
-            public HashSet<double> StrongSellPrices => RedLevels;
-            public HashSet<double> NeutralPrices => NoneLevels;
-            public HashSet<double> MaxDeltaPrices => MaxBothLevels;
 
             /// <summary>
             /// The cells are drawn as vertical bars rather than as text.
@@ -147,9 +117,6 @@ namespace Charting
             public PriceCluster SummaryVolumeByVerticalVolumeData { get; set; }
             public PriceCluster SummaryVolumeByHBidVolumeData { get; set; }
             public PriceCluster SummaryVolumeByVBidVolumeData { get; set; }
-            public PriceCluster TradesCluster => SummaryVolumeByVerticalVolumeData;
-            public PriceCluster VolumeCluster => SummaryVolumeByHBidVolumeData;
-            public PriceCluster DeltaCluster => SummaryVolumeByVBidVolumeData;
         }
 
         /// <summary>

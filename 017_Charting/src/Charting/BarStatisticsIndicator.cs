@@ -134,7 +134,7 @@ namespace Charting
                     CancelCalculation();
                 }
                 catch { }
-                if (BarStatisticsData.IsEmpty(cashItem, false))
+                if (Charting3.VolumeStatistics.IsValidForAggregation(cashItem, false))
                     calculatingTask = AppHost.ThreadPoolHost.Run(new WaitCallback(Calculate));
             }
 
@@ -168,7 +168,7 @@ namespace Charting
                     }
                     else
                     {
-                        tableSettings = ((CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetCatalog()).GetByDescription(cashItem.GetDescription());
+                        tableSettings = ((CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetInstrumentCache()).GetByDescription(cashItem.GetDescription());
                     }
                 }
             }
@@ -376,7 +376,7 @@ namespace Charting
             }
             catch (Exception ex)
             {
-                Utils.ShowMessageBoxError(ex);
+                Utils.ShowException(ex);
             }
 
             finally
@@ -387,7 +387,7 @@ namespace Charting
 
             // The header column sits to the right of the chart area. panelRect is kept so that
             // GetContextMenu can hit-test it.
-            panelWidthScreen = panelDrawParams.screenWidth.cashFieldWidth;
+            panelWidthScreen = panelDrawParams.screenWidth.PriceAxisWidth;
             panelRect = new Rectangle(clientRect.Right, clientRect.Top, (int)panelWidthScreen, clientRect.Height);
 
             DrawHeader(gr, clientRect.Right, clientRect.Top, clientRect.Bottom, panelWidthScreen, rowHeight);
@@ -416,7 +416,7 @@ namespace Charting
                     cellRect.Y = top + (rowDrawed * cellHeight);
                     gr.FillRectangle(headerBrush, cellRect.X, cellRect.Y, cellRect.Width, cellRect.Height);
                     gr.DrawRectangle(headerPen, cellRect.X, cellRect.Y, cellRect.Width, cellRect.Height);
-                    gr.DrawString(modeNames[m], font, headerFontBrush, cellRect, TextFormats.Center);
+                    gr.DrawString(modeNames[m], font, headerFontBrush, cellRect, TextFormats.Centered);
                     rowDrawed++;
                 }
             }
@@ -620,7 +620,7 @@ namespace Charting
             calculatedVolumeModes.Clear();
             for (int n = 0; n < ActiveSeries.IndicatorItems.Count; n++)
             {
-                int index = ActiveSeries.IndicatorItems[n].ItemIndex;
+                int index = ActiveSeries.IndicatorItems[n].SourceIndex;
                 Charting3.ChartHost item = cashItem;
                 if (index >= 0 && item != null)
                 {
@@ -702,7 +702,7 @@ namespace Charting
             if (cashItem == null) return;
             TimeIntervalUtils.CashCalculator tableCollection = GetTableFromInfo();
             if (tableCollection != null)
-                tableCollection.Calculate(cashItem, chart.CurrentAccount, cashItem.GetOpenTime(0), Utils.CurrentTime().Ticks, cancellationToken, false);
+                tableCollection.Calculate(cashItem, chart.CurrentAccount, cashItem.GetOpenTime(0), Utils.GetCurrentTime().Ticks, cancellationToken, false);
             calculatingTask = null;
         }
 
@@ -793,40 +793,40 @@ namespace Charting
                 PointerDrawer.GetPrecision(cashSettings.Instrument, tableSettings, out decimals, out increment, Utils.DefaultPrecision);
 
 
-                var visibleProp = new ChartStyles.PropertyItem("property.BarStatistics.Visible", Visible, 4, CatName) { SortOrder = 0 };
-                visibleProp.DependentProperties.AddRange(new string[] { "property.BarStatistics.CustomTotalAmount", "property.BarStatistics.CustomBuyAmount", "property.BarStatistics.CustomSellAmount", "property.BarStatistics.FontColor", "property.BarStatistics.GridColor", "property.BarStatistics.HeaderFontColor", "property.BarStatistics.HeaderGridColor" });
+                var visibleProp = new ChartStyles.PropertyItem("property.BarStatistics.Visible", Visible, 4, CatName) { PropertyOrder = 0 };
+                visibleProp.LinkedProperties.AddRange(new string[] { "property.BarStatistics.CustomTotalAmount", "property.BarStatistics.CustomBuyAmount", "property.BarStatistics.CustomSellAmount", "property.BarStatistics.FontColor", "property.BarStatistics.GridColor", "property.BarStatistics.HeaderFontColor", "property.BarStatistics.HeaderGridColor" });
                 parameters.Add(visibleProp);
 
-                ChartStyles.PropertyItem pt = new ChartStyles.PropertyItem("property.BarStatistics.CustomTotalAmount", cashSettings.CustomTotalAmount, 1, CatName) { activated = Visible, SortOrder = 1 };
+                ChartStyles.PropertyItem pt = new ChartStyles.PropertyItem("property.BarStatistics.CustomTotalAmount", cashSettings.CustomTotalAmount, 1, CatName) { activated = Visible, PropertyOrder = 1 };
                 pt.SetMinValue(0d);
                 pt.SetIncrement(increment);
                 pt.SetDecimals(decimals);
                 parameters.Add(pt);
-                pt = new ChartStyles.PropertyItem("property.BarStatistics.CustomBuyAmount", cashSettings.CustomBuyAmount, 1, CatName) { activated = Visible, SortOrder = 2 };
+                pt = new ChartStyles.PropertyItem("property.BarStatistics.CustomBuyAmount", cashSettings.CustomBuyAmount, 1, CatName) { activated = Visible, PropertyOrder = 2 };
                 pt.SetMinValue(0d);
                 pt.SetIncrement(increment);
                 pt.SetDecimals(decimals);
                 parameters.Add(pt);
-                pt = new ChartStyles.PropertyItem("property.BarStatistics.CustomSellAmount", cashSettings.CustomSellAmount, 1, CatName) { activated = Visible, SortOrder = 3 };
+                pt = new ChartStyles.PropertyItem("property.BarStatistics.CustomSellAmount", cashSettings.CustomSellAmount, 1, CatName) { activated = Visible, PropertyOrder = 3 };
                 pt.SetMinValue(0d);
                 pt.SetIncrement(increment);
                 pt.SetDecimals(decimals);
                 parameters.Add(pt);
 
 
-                pt = new ChartStyles.PropertyItem("property.BarStatistics.FontColor", fontColor.ToArgb(), 2, CatName) { activated = Visible, SortOrder = 6 };
+                pt = new ChartStyles.PropertyItem("property.BarStatistics.FontColor", fontColor.ToArgb(), 2, CatName) { activated = Visible, PropertyOrder = 6 };
                 parameters.Add(pt);
-                pt = new ChartStyles.PropertyItem("property.BarStatistics.GridColor", gridColor.ToArgb(), 2, CatName) { activated = Visible, SortOrder = 7 };
+                pt = new ChartStyles.PropertyItem("property.BarStatistics.GridColor", gridColor.ToArgb(), 2, CatName) { activated = Visible, PropertyOrder = 7 };
                 parameters.Add(pt);
-                pt = new ChartStyles.PropertyItem("property.BarStatistics.HeaderFontColor", headerFontColor.ToArgb(), 2, CatName) { activated = Visible, SortOrder = 8 };
+                pt = new ChartStyles.PropertyItem("property.BarStatistics.HeaderFontColor", headerFontColor.ToArgb(), 2, CatName) { activated = Visible, PropertyOrder = 8 };
                 parameters.Add(pt);
-                pt = new ChartStyles.PropertyItem("property.BarStatistics.HeaderGridColor", headerGridColor.ToArgb(), 2, CatName) { activated = Visible, SortOrder = 9 };
+                pt = new ChartStyles.PropertyItem("property.BarStatistics.HeaderGridColor", headerGridColor.ToArgb(), 2, CatName) { activated = Visible, PropertyOrder = 9 };
                 parameters.Add(pt);
 
                 // Colour properties are numbered from 20 so that they sort after the fixed
                 // settings, which use 0 to 9.
                 int counter = 20;
-                string catName = ChartStyles.Localizer.getText("property.BarStatistics.Colors");
+                string catName = Localization2.Translate("property.BarStatistics.Colors");
                 foreach (VolumeMode mode in Enum.GetValues(typeof(VolumeMode)))
                 {
                     if (!modeSettings.ContainsKey(mode))
@@ -834,14 +834,14 @@ namespace Charting
 
                     string name = $"property.BarStatistics.{mode}";
                     var val = new global::Charting.ColorPair(modeSettings[mode].PositiveColor, modeSettings[mode].NegativeColor);
-                    val.SetPositiveDescription(modeSettings[mode].HasPositiveNegative ? ChartStyles.Localizer.getText("property.BarStatistics.Positive") : "");
-                    val.SetNegativeDescription(modeSettings[mode].HasPositiveNegative ? ChartStyles.Localizer.getText("property.BarStatistics.Negative") : "");
+                    val.SetPositiveDescription(modeSettings[mode].HasPositiveNegative ? Localization2.Translate("property.BarStatistics.Positive") : "");
+                    val.SetNegativeDescription(modeSettings[mode].HasPositiveNegative ? Localization2.Translate("property.BarStatistics.Negative") : "");
                     // The colour picker's flag is set from the inverse of HasPositiveNegative, so
                     // signed modes show two descriptions and unsigned modes show none.
-                    val.SetHasNegative(!modeSettings[mode].HasPositiveNegative);
-                    pt = new ChartStyles.PropertyItem(name, val, 183, CatName) { activated = Visible, SortOrder = counter++, Category = catName };
+                    val.SetSingleColor(!modeSettings[mode].HasPositiveNegative);
+                    pt = new ChartStyles.PropertyItem(name, val, 183, CatName) { activated = Visible, PropertyOrder = counter++, Group = catName };
                     parameters.Add(pt);
-                    visibleProp.DependentProperties.Add(pt.GetName());
+                    visibleProp.LinkedProperties.Add(pt.GetName());
 
                     // Row visibility is exchanged through a property in the hidden category, which
                     // is how menu choices persist through callBack.
@@ -856,36 +856,36 @@ namespace Charting
         {
             base.callBack(v);
 
-            ChartStyles.PropertyItem pt = ChartStyles.PropertyItem.GetProperty(v, "property.BarStatistics.Visible");
+            ChartStyles.PropertyItem pt = ChartStyles.PropertyItem.Find(v, "property.BarStatistics.Visible");
             if (pt != null)
                 Visible = (bool)pt.getValueByType();
 
-            pt = ChartStyles.PropertyItem.GetProperty(v, "property.BarStatistics.CustomTotalAmount");
+            pt = ChartStyles.PropertyItem.Find(v, "property.BarStatistics.CustomTotalAmount");
             if (pt != null)
                 cashSettings.CustomTotalAmount = (double)pt.getValueByType();
 
-            pt = ChartStyles.PropertyItem.GetProperty(v, "property.BarStatistics.CustomBuyAmount");
+            pt = ChartStyles.PropertyItem.Find(v, "property.BarStatistics.CustomBuyAmount");
             if (pt != null)
                 cashSettings.CustomBuyAmount = (double)pt.getValueByType();
-            pt = ChartStyles.PropertyItem.GetProperty(v, "property.BarStatistics.CustomSellAmount");
+            pt = ChartStyles.PropertyItem.Find(v, "property.BarStatistics.CustomSellAmount");
             if (pt != null)
                 cashSettings.CustomSellAmount = (double)pt.getValueByType();
 
-            pt = ChartStyles.PropertyItem.GetProperty(v, "property.BarStatistics.FontColor");
+            pt = ChartStyles.PropertyItem.Find(v, "property.BarStatistics.FontColor");
             if (pt != null)
                 fontColor = Color.FromArgb((int)pt.getValueByType());
 
-            pt = ChartStyles.PropertyItem.GetProperty(v, "property.BarStatistics.GridColor");
+            pt = ChartStyles.PropertyItem.Find(v, "property.BarStatistics.GridColor");
             if (pt != null)
                 gridColor = Color.FromArgb((int)pt.getValueByType());
-            pt = ChartStyles.PropertyItem.GetProperty(v, "property.BarStatistics.HeaderFontColor");
+            pt = ChartStyles.PropertyItem.Find(v, "property.BarStatistics.HeaderFontColor");
             if (pt != null)
                 headerFontColor = Color.FromArgb((int)pt.getValueByType());
-            pt = ChartStyles.PropertyItem.GetProperty(v, "property.BarStatistics.HeaderGridColor");
+            pt = ChartStyles.PropertyItem.Find(v, "property.BarStatistics.HeaderGridColor");
             if (pt != null)
                 headerGridColor = Color.FromArgb((int)pt.getValueByType());
 
-            pt = ChartStyles.PropertyItem.GetProperty(v, "property.BarStatistics.HeaderGridColor");
+            pt = ChartStyles.PropertyItem.Find(v, "property.BarStatistics.HeaderGridColor");
             if (pt != null)
                 headerGridColor = Color.FromArgb((int)pt.getValueByType());
 
@@ -894,13 +894,13 @@ namespace Charting
                 if (!modeSettings.ContainsKey(mode))
                     continue;
 
-                pt = ChartStyles.PropertyItem.GetProperty(v, $"property.BarStatistics.{mode}");
+                pt = ChartStyles.PropertyItem.Find(v, $"property.BarStatistics.{mode}");
                 if (pt != null)
                 {
                     modeSettings[mode].PositiveColor = ((global::Charting.ColorPair)pt.getValueByType()).GetPositiveColor();
                     modeSettings[mode].NegativeColor = ((global::Charting.ColorPair)pt.getValueByType()).GetNegativeColor();
                 }
-                pt = ChartStyles.PropertyItem.GetProperty(v, $"property.BarStatistics.{mode}.Visability");
+                pt = ChartStyles.PropertyItem.Find(v, $"property.BarStatistics.{mode}.Visability");
                 if (pt != null)
                 {
                     modeSettings[mode].Visible = (bool)pt.getValueByType();
@@ -910,22 +910,22 @@ namespace Charting
 
         public override void Localize()
         {
-            this.modeNames[VolumeMode.trades] = ChartStyles.Localizer.getText("property.VolumeMode.Short.Trades");
-            this.modeNames[VolumeMode.totalVolume] = ChartStyles.Localizer.getText("property.VolumeMode.Short.TotalVolume");
-            this.modeNames[VolumeMode.buyVolume] = ChartStyles.Localizer.getText("property.VolumeMode.Short.BuyVolume");
-            this.modeNames[VolumeMode.sellVolume] = ChartStyles.Localizer.getText("property.VolumeMode.Short.SellVolume");
-            this.modeNames[VolumeMode.buyVolumePercent] = ChartStyles.Localizer.getText("property.VolumeMode.Short.BuyVolumePercent");
-            this.modeNames[VolumeMode.sellVolumePercent] = ChartStyles.Localizer.getText("property.VolumeMode.Short.SellVolumePercent");
-            this.modeNames[VolumeMode.delta] = ChartStyles.Localizer.getText("property.VolumeMode.Short.Delta");
-            this.modeNames[VolumeMode.deltaPercent] = ChartStyles.Localizer.getText("property.VolumeMode.Short.DeltaPercent");
-            this.modeNames[VolumeMode.averageTotalSize] = ChartStyles.Localizer.getText("property.VolumeMode.Short.AverageTotalSize");
-            this.modeNames[VolumeMode.averageBuySize] = ChartStyles.Localizer.getText("property.VolumeMode.Short.AverageBuySize");
-            this.modeNames[VolumeMode.averageSellSize] = ChartStyles.Localizer.getText("property.VolumeMode.Short.AverageSellSize");
-            this.modeNames[VolumeMode.customTotalVolumePercent] = ChartStyles.Localizer.getText("property.VolumeMode.Short.CustomTotalVolumePercent");
-            this.modeNames[VolumeMode.customBuytVolumePercent] = ChartStyles.Localizer.getText("property.VolumeMode.Short.CustomBuyVolumePercent");
-            this.modeNames[VolumeMode.customSellVolumePercent] = ChartStyles.Localizer.getText("property.VolumeMode.Short.CustomSellVolumePercent");
+            this.modeNames[VolumeMode.trades] = Localization2.Translate("property.VolumeMode.Short.Trades");
+            this.modeNames[VolumeMode.totalVolume] = Localization2.Translate("property.VolumeMode.Short.TotalVolume");
+            this.modeNames[VolumeMode.buyVolume] = Localization2.Translate("property.VolumeMode.Short.BuyVolume");
+            this.modeNames[VolumeMode.sellVolume] = Localization2.Translate("property.VolumeMode.Short.SellVolume");
+            this.modeNames[VolumeMode.buyVolumePercent] = Localization2.Translate("property.VolumeMode.Short.BuyVolumePercent");
+            this.modeNames[VolumeMode.sellVolumePercent] = Localization2.Translate("property.VolumeMode.Short.SellVolumePercent");
+            this.modeNames[VolumeMode.delta] = Localization2.Translate("property.VolumeMode.Short.Delta");
+            this.modeNames[VolumeMode.deltaPercent] = Localization2.Translate("property.VolumeMode.Short.DeltaPercent");
+            this.modeNames[VolumeMode.averageTotalSize] = Localization2.Translate("property.VolumeMode.Short.AverageTotalSize");
+            this.modeNames[VolumeMode.averageBuySize] = Localization2.Translate("property.VolumeMode.Short.AverageBuySize");
+            this.modeNames[VolumeMode.averageSellSize] = Localization2.Translate("property.VolumeMode.Short.AverageSellSize");
+            this.modeNames[VolumeMode.customTotalVolumePercent] = Localization2.Translate("property.VolumeMode.Short.CustomTotalVolumePercent");
+            this.modeNames[VolumeMode.customBuytVolumePercent] = Localization2.Translate("property.VolumeMode.Short.CustomBuyVolumePercent");
+            this.modeNames[VolumeMode.customSellVolumePercent] = Localization2.Translate("property.VolumeMode.Short.CustomSellVolumePercent");
 
-            cautionText = ChartStyles.Localizer.getText("chart.BarStatistics.Caution");
+            cautionText = Localization2.Translate("chart.BarStatistics.Caution");
             base.Localize();
         }
 
@@ -949,7 +949,7 @@ namespace Charting
                         if (modeSettings[m].Visible)
                         {
                             if ((e.Y > top) && (e.Y < bottom))
-                                return new ChartTooltip(ChartStyles.Localizer.getText("property.BarStatistics." + m), TooltipTypes.TooltipAlignment.Best, default(Rectangle));
+                                return new ChartTooltip(Localization2.Translate("property.BarStatistics." + m), TooltipTypes.TooltipAlignment.Best, default(Rectangle));
 
                             top = bottom;
                             bottom += rowHeight;

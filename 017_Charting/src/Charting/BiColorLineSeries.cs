@@ -34,7 +34,7 @@ namespace Charting {
                 return;
             Rectangle rect = window.ClientRectangle;
             gr.SetClip(rect);
-            System.Drawing.Pen p = new System.Drawing.Pen(s.GetColor(base.ColorIndex), 2);
+            System.Drawing.Pen p = new System.Drawing.Pen(s.GetColor(base.LineIndex), 2);
             PointF[] points = this.GetPoints(window);
             if (points.Length == 0)
                 return;

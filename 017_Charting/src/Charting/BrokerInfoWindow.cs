@@ -47,7 +47,7 @@ namespace Charting
             // The initial position sits one pixel right of the window origin and 15 pixels below
             // the top correction.
             csb.Location = new Point(window.fhe + 1, window.fhf + GetTopCorrection() + 15);
-            csa = (DataBoxWindow.ItemGroup)(-1);
+            group = (DataBoxWindow.ItemGroup)(-1);
         }
 
         protected override List<DataBoxWindow.InfoWindowItem> GetCandidatesToDraw()
@@ -87,7 +87,7 @@ namespace Charting
         /// </summary>
         private int GetDockedCorrection()
         {
-            DataBoxWindow dataBox = ctg.fih?.hzz?.fab;
+            DataBoxWindow dataBox = ctg.Host?.hzz?.DataBox;
             if (dataBox == null)
             {
                 return 1;
@@ -128,17 +128,17 @@ namespace Charting
             Color headerColor = Color.FromArgb(255, 179, 0);
             items[(InfoWindowItemType)text.GetHashCode()] = new DataBoxWindow.InfoWindowItem
             {
-                haa = text,
+                Label = text,
                 KeyBrush = headerColor,
-                hac = Font,
-                hab = ""
+                Font = Font,
+                Value = ""
             };
             // A blank spacer row sits between the header and the broker lines.
             items[(InfoWindowItemType)"empty".GetHashCode()] = new DataBoxWindow.InfoWindowItem
             {
-                haa = " ",
-                hac = Font,
-                hab = ""
+                Label = " ",
+                Font = Font,
+                Value = ""
             };
             Color itemColor = Color.FromArgb(228, 226, 226);
             string bullet = "●";
@@ -147,10 +147,10 @@ namespace Charting
                 string line = bullet + " " + item;
                 items[(InfoWindowItemType)item.GetHashCode()] = new DataBoxWindow.InfoWindowItem
                 {
-                    haa = line,
+                    Label = line,
                     KeyBrush = itemColor,
-                    hac = Font,
-                    hab = ""
+                    Font = Font,
+                    Value = ""
                 };
             }
             return items;
@@ -167,12 +167,12 @@ namespace Charting
         /// </summary>
         public override void callBack(ArrayList properties)
         {
-            ChartStyles.PropertyItem property = ChartStyles.PropertyItem.__n15cc978ea4aca51199574e49(properties, "broker_infowindow_fx");
+            ChartStyles.PropertyItem property = ChartStyles.PropertyItem.Find(properties, "broker_infowindow_fx");
             if (property != null)
             {
                 csb.X = (int)(object)property.__n52a838dbc41e7db394fb808d();
             }
-            property = ChartStyles.PropertyItem.__n15cc978ea4aca51199574e49(properties, "broker_infowindow_fy");
+            property = ChartStyles.PropertyItem.Find(properties, "broker_infowindow_fy");
             if (property != null)
             {
                 csb.Y = (int)(object)property.__n52a838dbc41e7db394fb808d();

@@ -106,14 +106,7 @@ namespace Charting
 
         public DataMode SeriesDataType { get; set; }
         public DataMode Mode { get => ScaleType; set => ScaleType = value; }
-        public DataMode PriceScaleMode { get => ScaleType; set => ScaleType = value; }
-        public DataMode PriceMode { get => ScaleType; set => ScaleType = value; }
         public DataMode mode { get => ScaleType; set => ScaleType = value; }
-        public DataMode DataMode { get => ScaleType; set => ScaleType = value; }
-        public DataMode DrawMode { get => ScaleType; set => ScaleType = value; }
-        public DataMode YAxisMode { get => ScaleType; set => ScaleType = value; }
-        public DataMode egw { get => ScaleType; set => ScaleType = value; }
-        public DataMode SourceMode { get => SeriesDataType; set => SeriesDataType = value; }
         public RelativeCalcType RelativeCalculation { get; set; }
 
         /// <summary>
@@ -122,10 +115,6 @@ namespace Charting
         /// </summary>
         public LogConverter LogScale { get; set; }
         public PercentConverter RelativeScale { get; set; }
-        /// <summary>The label line's names: the converter of the relative scale and what the labels show in it (percent in the relative scale, else the price).</summary>
-        public PercentConverter valuesConverter => RelativeScale;
-        /// <summary>The base price the relative scales measure from (the relative scale's converter and its Reference).</summary>
-        public PercentConverter BasePrice => RelativeScale;
         /// <summary>The converters of the multiplied and the divided display (ChartSettings.Mode): their Reference is the factor, 1 unless set.</summary>
         public MultiplyConverter MultiplyConverter { get; set; } = new MultiplyConverter();
         public DivideConverter DivideConverter { get; set; } = new DivideConverter();
@@ -147,58 +136,14 @@ namespace Charting
                 }
             }
         }
-
-        public ValueConverter Converter => ActiveConverter;
-        public ValueConverter hvr => ActiveConverter;
-
-        /// <summary>
-        /// The converters of the scale types under the names the drawings use (the second and
-        /// third scale, the frontend and parser calculators: logarithmic and relative).
-        /// </summary>
-        public LogConverter SecondScale => LogScale;
-        public PercentConverter ThirdScale => RelativeScale;
-        public LogConverter FrontendCalculator => LogScale;
         public CashItemSettings Converters => this;
         /// <summary>
         /// The scale's presentation as the indicator plates read it: its mode, and the converters of
         /// the percent and points presentations (relative and logarithmic).
         /// </summary>
         public CashItemSettings Prefs => this;
-        public PercentConverter percents => RelativeScale;
-        public LogConverter points => LogScale;
-        public PercentConverter PercentScale => RelativeScale;
-        public LogConverter logarithmic => LogScale;
-        public PercentConverter percent => RelativeScale;
-        public PercentConverter Percent => RelativeScale;
-        public LogConverter Logarithmic => LogScale;
-        public DataMode verticalAlign { get => ScaleType; set => ScaleType = value; }
-        public LogConverter YieldConverter => LogScale;
-        public PercentConverter SpreadConverter => RelativeScale;
-        public LogConverter lineScaler => LogScale;
-        public PercentConverter barScaler => RelativeScale;
-        public PercentConverter ParserCalculator => RelativeScale;
-        public LogConverter LogConverter => LogScale;
-        public LogConverter Log => LogScale;
-        public PercentConverter PercentScaler => RelativeScale;
-        public LogConverter BasisScaler => LogScale;
-        public LogConverter LogScaler => LogScale;
-        public InverseLogConverter InverseLog => InverseLogScale;
-        public PercentConverter ParaScale => RelativeScale;
         public CashItemSettings Scaling => this;
-        /// <summary>
-        /// The scale kind and its converters as the tool builder reads them (percent: relative,
-        /// logarithmic: log).
-        /// </summary>
-        public DataMode Kind { get => ScaleType; set => ScaleType = value; }
         public PercentConverter Ticks => RelativeScale;
-        public LogConverter Bars => LogScale;
-        /// <summary>The log and percent scales under the level drawings' names.</summary>
-        public LogConverter TickScale => LogScale;
-        public PercentConverter CustomScale => RelativeScale;
-        /// <summary>The seasonality's names: the scale's mode and its logarithmic and percent converters.</summary>
-        public DataMode RightSeriesType => ScaleType;
-        public LogConverter MinHigh => LogScale;
-        public PercentConverter MinLow => RelativeScale;
 
         /// <summary>
         /// The chart's performance mode (fewer buttons and labels on the trading lines): off unless
@@ -210,21 +155,6 @@ namespace Charting
         {
             public bool Enabled { get; set; }
         }
-        public LogConverter LogLinearScaling => LogScale;
-        public InverseLogConverter LogLogScaling => InverseLogScale;
-        public LogConverter egy => LogScale;
-        public InverseLogConverter egz => InverseLogScale;
-        public PercentConverter PercentConverter => RelativeScale;
-        public PercentConverter RelativeConverter => RelativeScale;
-        public PercentConverter PercentCalculator => RelativeScale;
-
-        public PercentConverter BidPriceToComplexProfile => RelativeScale;
-        public LogConverter AskBidMiddlePriceInProfile => LogScale;
-
-        /// <summary>
-        /// Which price the relative and logarithmic scales are measured from.
-        /// </summary>
-        public RelativeCalcType BidAskSelectModeInProfile { get => RelativeCalculation; set => RelativeCalculation = value; }
 
         #endregion
 
@@ -236,7 +166,6 @@ namespace Charting
         public bool DrawTicks { get; set; }
         public bool EnableVolHistDrawer { get; set; }
         public double CustomVolumeAmount { get; set; }
-        public double CurTick { get => CustomVolumeAmount; set => CustomVolumeAmount = value; }
         public double CustomBuyAmount { get; set; }
         public double CustomSellAmount { get; set; }
         public double CustomTotalAmount { get; set; }
@@ -257,7 +186,6 @@ namespace Charting
         /// unless turned off). fag is its hashed name.
         /// </summary>
         public bool RulerEnabled { get; set; } = true;
-        public bool fag => RulerEnabled;
         /// <summary>The overlays' scales are tied to this series' scale (handed to the overlays' windows; off unless set).</summary>
         public bool InterdependentAxisMode { get; set; }
         /// <summary>
@@ -288,10 +216,6 @@ namespace Charting
         public double TickSize => Instrument != null ? Instrument.PointSize : 0d;
         /// <summary>The Renko box in price: the brick size (ticks) of the chart's Renko time frame times the tick; 0 for other charts.</summary>
         public double BoxSize => (Model?.CurrentSelection?.Mode is Charting3.RenkoSettings renko) ? renko.BrickSize * TickSize : 0d;
-        public ClusterAnalysis CurrentProfileSettings => VolumeOptions;
-
-        /// <summary>The cluster rows' price step, as the cluster build last grouped the levels.</summary>
-        public double PriceStep { get => LastCalculatedProfilePipSize; set => LastCalculatedProfilePipSize = value; }
         public PriceStepMode StepMode { get; set; }
         public double CustomStep { get; set; }
         public bool ShowValueFilter { get; set; }
@@ -305,13 +229,10 @@ namespace Charting
         #region market profile
 
         public PointOfControlType PointOfControl { get; set; }
-        public PointOfControlType HighlightModeInLevel { get => PointOfControl; set => PointOfControl = value; }
         public ValueAreaType ValueArea { get; set; }
-        public ValueAreaType DOTModeInLevel { get => ValueArea; set => ValueArea = value; }
         public int ValuePercent { get; set; }
         public double DOTProfilePeriodsPercentageInLevel => ValuePercent;
         public ProfileColoringType ColoringType { get; set; }
-        public ProfileColoringType ProfileColoring { get => ColoringType; set => ColoringType = value; }
         public bool ShowLetters { get; set; }
         public bool ShowSingles { get; set; }
         public double ProfileRowPriceHeight { get; set; }
@@ -322,10 +243,6 @@ namespace Charting
         public bool GradientVerticalVolumesWithoutZeroCross { get; set; }
         public ProfilePipSizeModes ProfilePipSizeMode { get; set; }
         public double CustomPipSize { get; set; }
-        /// <summary>The profile's least row height in price: the span of one text line, as the renderer stores it at each draw.</summary>
-        public double ProfilePipSizeInCurrency { get => ProfileRowPriceHeight; set => ProfileRowPriceHeight = value; }
-        /// <summary>The cluster rows' least height in price: the span of one text line, as the renderer stores it at each draw.</summary>
-        public double CustomProfilePipSizeInCurrency { get => ClusterRowPriceHeight; set => ClusterRowPriceHeight = value; }
         public double LastCalculatedProfilePipSize { get; set; }
 
         #endregion

@@ -88,7 +88,7 @@ namespace Charting
                         return;
                     if (tick == null || tick.LeftTicks < fromTicks || tick.LeftTicks > toTicks)
                         continue;
-                    int index = cashItem.FindIndex(tick.LeftTicks);
+                    int index = cashItem.FindIntervalBE(tick.LeftTicks);
                     if (index < 0 || index >= bars.Count)
                         continue;
                     BaseInterval bar = bars[index];

@@ -99,7 +99,7 @@ namespace Charting
             // reloads it for the new instrument.
             set
             {
-                if (!InstrumentComparer.AreEqual(instrument, value))
+                if (!InstrumentComparer.Equals(instrument, value))
                     logo = null;
 
                 instrument = value;
@@ -121,7 +121,7 @@ namespace Charting
             if (!Visible || chartControl == null)
                 return;
 
-            if (WatermarkColor.IsEmpty || WatermarkColor.A == 0 || WatermarkColor == Color.Transparent || window.ChartRectangle.Height < 0)
+            if (WatermarkColor.IsEmpty || WatermarkColor.A == 0 || WatermarkColor == Color.Transparent || window.ClientRectangle.Height < 0)
                 return;
 
             switch (WatermarkMode)
@@ -176,13 +176,13 @@ namespace Charting
                 return;
 
             LayoutInfo chartLayout = chartControl.GetAdvancedChartPriceScaleLayoutInfo(gr);
-            Rectangle chartRect = window.ChartRectangle;
+            Rectangle chartRect = window.ClientRectangle;
             // If right and left price scales are dispayed, we get the whole width.
             chartRect.X += chartLayout.LeftScaleWidth;
             // Width is taken from both scales so the text is centred over the plot area alone.
             chartRect.Width -= chartLayout.LeftScaleWidth;
 
-            chartRect.Width -= chartLayout.RightScaleWidth;
+            chartRect.Width -= chartLayout.PriceAxisWidth;
 
             // Adjust font size.
             int charSize = Math.Min(141, chartRect.Height / 4);
@@ -339,46 +339,46 @@ namespace Charting
 
                 // The "#-1#" prefix on the group name is part of the separator-group string passed
                 // to the property grid.
-                String waterMarkGroup = "#-1#" + Localizer.GetString("property.SeparatorGroup.Watermark");
+                String waterMarkGroup = "#-1#" + Localization2.Translate("property.SeparatorGroup.Watermark");
                 var mode = new PropertyItem("property.WatermarkMode", (int) WatermarkMode, 185,
                     ShowWatermark ? "property.appearance" : "property.hidden")
                 {
-                    SeparatorGroup = waterMarkGroup,
-                    Order = 1
+                    ParentGroup = waterMarkGroup,
+                    PropertyOrder = 1
                 };
                 var comboboxItems = new List<object>()
                 {
-                    new Utils.ComboItem(Localizer.GetString("property.WatermarkMode.None"), (int) WatermarkMode.None),
-                    new Utils.ComboItem(Localizer.GetString("property.WatermarkMode.Symbol"), (int) WatermarkMode.Symbol),
-                    new Utils.ComboItem(Localizer.GetString("property.WatermarkMode.Description"), (int) WatermarkMode.Description),
-                    new Utils.ComboItem(Localizer.GetString("property.WatermarkMode.SymbolDescription"),
+                    new Utils.ComboItem(Localization2.Translate("property.WatermarkMode.None"), (int) WatermarkMode.None),
+                    new Utils.ComboItem(Localization2.Translate("property.WatermarkMode.Symbol"), (int) WatermarkMode.Symbol),
+                    new Utils.ComboItem(Localization2.Translate("property.WatermarkMode.Description"), (int) WatermarkMode.Description),
+                    new Utils.ComboItem(Localization2.Translate("property.WatermarkMode.SymbolDescription"),
                         (int) WatermarkMode.SymbolDescription)
                 };
 
                 // The logo mode is offered only when instrument logos are enabled.
                 if (Utils.ShowInstrumentLogos.HasValue && Utils.ShowInstrumentLogos.Value)
                 {
-                    comboboxItems.Add(new Utils.ComboItem(Localizer.GetString("property.WatermarkMode.SymbolLogo"),
+                    comboboxItems.Add(new Utils.ComboItem(Localization2.Translate("property.WatermarkMode.SymbolLogo"),
                         (int) WatermarkMode.SymbolLogo));
                 }
 
                 mode.Items = comboboxItems.ToArray();
 
-                mode.DependentProperties.AddRange(new[] {"property.WatermarkColor"});
+                mode.LinkedProperties.AddRange(new[] {"property.WatermarkColor"});
 
                 // The colour property depends on the mode; a mode value of 0 (None) is the
                 // dependency value.
-                mode.DependencyValue = 0;
+                mode.ConditionalPropObject = 0;
                 mode.EditorKind = PropertyEditorKind.Default;
 
                 collection.Add(mode);
 
-                var clrProperty = new PropertyItem("property.WatermarkColor", ChartStyles.ColorConverter.ToInt(WatermarkColor), 2, "property.appearance")
+                var clrProperty = new PropertyItem("property.WatermarkColor", ChartStyles.ColorConverter.ToArgb(WatermarkColor), 2, "property.appearance")
                 {
-                    SeparatorGroup = waterMarkGroup,
-                    Order = 2
+                    ParentGroup = waterMarkGroup,
+                    PropertyOrder = 2
                 };
-                clrProperty.VisibleForValues = new[] {(int) WatermarkMode.Symbol,
+                clrProperty.ConditionalPropObject = new[] {(int) WatermarkMode.Symbol,
                     (int) WatermarkMode.Description, (int) WatermarkMode.SymbolDescription, (int) WatermarkMode.SymbolLogo};
 
                 collection.Add(clrProperty);
@@ -394,7 +394,7 @@ namespace Charting
             var proclr = PropertyItem.Find(v, "property.WatermarkColor");
             if (proclr != null && proclr.GetValue() != null)
             {
-                WatermarkColor = ChartStyles.ColorConverter.FromInt((int) proclr.GetValue());
+                WatermarkColor = Color.FromArgb((int) proclr.GetValue());
             }
             var procVis = PropertyItem.Find(v, "property.WatermarkMode");
 
@@ -419,7 +419,7 @@ namespace Charting
             base.ThemeChanged();
             // A theme change overwrites any colour the user chose with the theme's watermark
             // colour.
-            WatermarkColor = AppContext2.GetInstance().AppTheme.Colors.Chart_Watermark_ForegroundColor;
+            WatermarkColor = AppContext2.GetInstance().ThemeColors.Colors.Chart_Watermark_ForegroundColor;
         }
 
         /// <summary>

@@ -61,7 +61,7 @@ private string activeLinkKey;
 /// Read once per process from the "en" resources. When it reads "true", Refresh reloads only the
 /// clicked chart and never walks the linked charts.
 /// </summary>
-private static bool disableRefreshAllCharts = Localizer.GetString("ChartPanel.DisableRefreshAllCharts", "en") == "true";
+private static bool disableRefreshAllCharts = Localization2.TranslateIn("ChartPanel.DisableRefreshAllCharts", "en") == "true";
 /// <summary>
 /// Shared by every processor in the process. Holds the link keys whose chain of reloads is still
 /// running, so a Refresh on any chart of the same link group does not start a second chain.
@@ -232,7 +232,7 @@ case ChartProperty.LockSelectedTools:
 // get state 1. Only when all are already locked do they all get state 0. Example: with three such
 // tools and two locked, all three get 1; a second click then sets all to 0. This matches the
 // checked state, which is shown only when every selected tool is locked.
-List<DrawingTool> tools = new List<DrawingTool>(chart.SelectedTools);
+List<DrawingTool> tools = new List<DrawingTool>(chart.SelectedDrawingTools);
 bool lockTools = tools.Any(t => !t.IsLocked);
 for (int i = 0; i < tools.Count; i++) {
 tools[i].Model.DrawingState = lockTools ? ChartTools.DrawingState.LockedLocation : ChartTools.DrawingState.UnlockedLocation;
@@ -261,7 +261,7 @@ case ChartProperty.ToolColor:
 // Details must hold a Color. Only selected tools that expose a "Color" property take it; the
 // others are skipped without notice.
 Color color = (Color)action.Details;
-foreach (DrawingTool selectedTool in chart.SelectedTools)
+foreach (DrawingTool selectedTool in chart.SelectedDrawingTools)
 {
 if (PropertyItem.Find(selectedTool.Properties, "Color") != null)
 selectedTool.Model.Color = color;
@@ -272,7 +272,7 @@ case ChartProperty.ToolWidth:
 {
 // Details must hold an int. It is applied only to selected tools that expose a "Width" property.
 int width = (int)action.Details;
-foreach (DrawingTool selectedTool in chart.SelectedTools)
+foreach (DrawingTool selectedTool in chart.SelectedDrawingTools)
 {
 if (PropertyItem.Find(selectedTool.Properties, "Width") != null)
 selectedTool.Model.LineWidth = width;
@@ -282,7 +282,7 @@ break;
 case ChartProperty.ToolProperties:
 // With no tool in Details, the first selected tool is used. With no selection, nothing opens.
 if (tool == null) {
-tool = chart.SelectedTools.FirstOrDefault();
+tool = chart.SelectedDrawingTools.FirstOrDefault();
 }
 if (tool != null)
 {
@@ -291,13 +291,13 @@ if (chart != null)
 {
 // Adds a ChartCurrentTF item that carries the chart's current time frame to the list handed to the
 // properties screen.
-PropertyItem tfi = new PropertyItem("ChartCurrentTF", chart.TimeFrame, 207, "property.Visibility");
+PropertyItem tfi = new PropertyItem("ChartCurrentTF", chart.CurrentTimeFrame, 207, "property.Visibility");
 properties.Add(tfi);
 }
 ht["Properties"] = properties;
 ht["caller"] = tool;
 // Lets the properties screen redraw the chart as values change.
-ht["refreshHandler"] = new RefreshHandler(chart.RefreshChart);
+ht["refreshHandler"] = new RefreshHandler(chart.RequestRedraw);
 ht["allowResetToDefault"] = true;
 chart.Screens.ShowScreen(ScreenType.Properties, ht);
 }
@@ -365,7 +365,7 @@ g.UpdateIndicatorProperties();
 ArrayList properties = g.Properties;
 if (chart != null)
 {
-PropertyItem tfi = new PropertyItem("ChartCurrentTF", chart.TimeFrame, 207, "property.Visibility");
+PropertyItem tfi = new PropertyItem("ChartCurrentTF", chart.CurrentTimeFrame, 207, "property.Visibility");
 properties.Add(tfi);
 }
 ht["Properties"] = properties;
@@ -373,7 +373,7 @@ ht["caller"] = g;
 ht["allowResetToDefault"] = true;
 chart.Screens.ShowScreen(ScreenType.Properties, ht);
 // Runs after the settings screen closes, so the layout reflects any edited properties.
-chart.UpdateLayout();
+chart.LayoutWindowsContainers();
 if (g.NeedRecalc)
 {
 ((PlateIndicatorHost)action.Details).Indicator.SetCalculated(false);
@@ -446,7 +446,7 @@ Charting3.TimeFrameInfo newTimeFrame = timeFrame;
 // The chosen time frame is not used as given. It is rebuilt through Derive on the chart's current
 // time frame: from period and range for data type 1, otherwise from period, data type and
 // parameter.
-newTimeFrame = chart.TimeFrame.CopyWith(timeFrame.GetPeriod(), timeFrame.GetDataType(), timeFrame.AdditionalKey);
+newTimeFrame = chart.CurrentTimeFrame.CopyWith(timeFrame.GetPeriod(), timeFrame.GetDataType(), timeFrame.AdditionalKey);
 chart.Commands.ExecuteCommand(new ChartItemCommand(ChartPropertyKey.Selection), newTimeFrame);
 }
 }
@@ -656,7 +656,7 @@ window.Maximum = ValueConverter.ChainConvert(window.Maximum, from, to);
 window.Minimum = ValueConverter.ChainConvert(window.Minimum, from, to);
 }
 if (chart != null) {
-chart.RecalculateScales();
+chart.CalculateMinMax();
 }
 }
 break;
@@ -674,7 +674,7 @@ case ChartProperty.SelectOverlay:
 ChartOverlay overlay = action.Details as ChartOverlay;
 if (overlay != null && chart != null) {
 // The overlay becomes active only when Details is a ChartOverlay and the chart exists.
-chart.ActiveOverlay = overlay;
+chart.SelectedOverlay = overlay;
 }
 }
 break;
@@ -713,15 +713,15 @@ break;
 case CursorMode.PreviousCloseLine:
 // First needs a PreviousCloseLine in the price window. Without one it throws, and the empty catch
 // swallows the error.
-chartObject = chart.Layout.MainWindow.Objects.First(x => x is PreviousCloseLine);
+chartObject = chart.Layout.MainWindow.Renderers.First(x => x is PreviousCloseLine);
 (chartObject as PreviousCloseLine).ShowPreviousClose = !(chartObject as PreviousCloseLine).ShowPreviousClose;
 break;
 case CursorMode.TimeToNextBar:
-chartObject = chart.Layout.MainWindow.Objects.First(x => x is TimeToNextBarLine);
+chartObject = chart.Layout.MainWindow.Renderers.First(x => x is TimeToNextBarLine);
 chartObject.Visible = !chartObject.Visible;
 break;
 case CursorMode.DayHighLow:
-chartObject = chart.Layout.MainWindow.Objects.First(x => x is PreviousCloseLine);
+chartObject = chart.Layout.MainWindow.Renderers.First(x => x is PreviousCloseLine);
 chartObject.Visible = !chartObject.Visible;
 break;
 case CursorMode.InfoWindow:
@@ -745,11 +745,11 @@ case CursorMode.Crosshair:
 chart.Crosshair.ShowHorizontal = chart.Crosshair.ShowVertical = !chart.Crosshair.ShowHorizontal;
 break;
 case CursorMode.SettlementPrice:
-chartObject = chart.Layout.MainWindow.Objects.First(x => x is PreviousCloseLine);
+chartObject = chart.Layout.MainWindow.Renderers.First(x => x is PreviousCloseLine);
 (chartObject as PreviousCloseLine).ShowSettlementPrice = !(chartObject as PreviousCloseLine).ShowSettlementPrice;
 break;
 case CursorMode.PrevSettlementPrice:
-chartObject = chart.Layout.MainWindow.Objects.First(x => x is PreviousCloseLine);
+chartObject = chart.Layout.MainWindow.Renderers.First(x => x is PreviousCloseLine);
 (chartObject as PreviousCloseLine).ShowPrevSettlementPrice = !(chartObject as PreviousCloseLine).ShowPrevSettlementPrice;
 break;
 case CursorMode.Dividends:
@@ -850,10 +850,10 @@ chart.Screens.ShowScreen(ScreenType.Toolbar, new Hashtable() { { "isSet", true }
 break;
 case ChartProperty.VolumeProfile:
 if (chart != null) {
-chart.VolumeProfileVisible = !chart.VolumeProfileVisible;
+chart.VolumeProfileActive = !chart.VolumeProfileActive;
 // When the profile is turned on with none of its three kinds visible, the visible-range profile is
 // shown so that something appears.
-if (chart.VolumeProfileVisible && !chart.SessionVolumeProfile.Visible && !chart.VisibleVolumeProfile.Visible && !chart.PeriodVolumeProfile.Visible) {
+if (chart.VolumeProfileActive && !chart.SessionVolumeProfile.Visible && !chart.VisibleVolumeProfile.Visible && !chart.PeriodVolumeProfile.Visible) {
 chart.VisibleVolumeProfile.Visible = true;
 }
 }
@@ -864,7 +864,7 @@ case ChartProperty.ExternalAction3:
 chart?.Screens?.ProcessAction((int)action.ActionType);
 break;
 case ChartProperty.ExportData:
-if (chart != null && chart.CashItem != null) {
+if (chart != null && chart.CurrentCashItem != null) {
 // The chart's bars in the range of its own history request go to a CSV file in the program's
 // export folder, with the program's export settings (made once, with every column).
 ExportDataSettings settings = Utils.ExportSettings;
@@ -876,7 +876,7 @@ settings.DirectoryName = AppConfig.ExportFolder;
 Directory.CreateDirectory(settings.DirectoryName);
 ExportService.Enabled = true;
 string error = null;
-anyAction = ExportService.ExportCashItem(chart.CashItem, chart.CreateHistoryParams(), settings, null, out int exported, ref error);
+anyAction = ExportService.ExportCashItem(chart.CurrentCashItem, chart.CreateHistoryParams(), settings, null, out int exported, ref error);
 if (!anyAction) {
 Utils.ShowError(error);
 }
@@ -892,7 +892,7 @@ if (!chart.HasAnalysisRenderers) {
 chart.OnAnalysisHidden();
 }
 if (!hadAnalysis && chart.HasAnalysisRenderers) {
-chart.TradesLoader.Request(false);
+chart.CurrentSeries.Request(false);
 }
 }
 break;
@@ -915,19 +915,19 @@ break;
 case ChartProperty.BarStatistics:
 if (chart != null) {
 bool hadAnalysis = chart.HasAnalysisRenderers;
-chart.BarStatistics.Visible = !chart.BarStatistics.Visible;
-if (chart.BarStatistics.Visible) {
-chart.BarStatistics.ScheduleCalculation();
+chart.OrderRenderer.Visible = !chart.OrderRenderer.Visible;
+if (chart.OrderRenderer.Visible) {
+chart.OrderRenderer.ScheduleCalculation();
 // When the statistics are wider than a bar, a confirmation offers to switch the main window to the
 // zoom level at index 9 of ZoomLevels.
-if (chart.BarStatistics.BarSize.Width > chart.MainWindow.BarWidth) {
-chart.Screens.ShowScreen(ScreenType.Confirmation, new Hashtable() { { "message", Localizer.GetString("chart.barStatitics.ErrorScreen.message") },
-{ "caption", Localizer.GetString("chart.barStatitics.ErrorScreen.caption") },
-{ "yesText", Localizer.GetString("chart.barStatitics.ErrorScreen.yesText") },
-{ "noText", Localizer.GetString("chart.barStatitics.ErrorScreen.noText") },
+if (chart.OrderRenderer.BarSize.Width > chart.MainWindow.BarWidth) {
+chart.Screens.ShowScreen(ScreenType.Confirmation, new Hashtable() { { "message", Localization2.Translate("chart.barStatitics.ErrorScreen.message") },
+{ "caption", Localization2.Translate("chart.barStatitics.ErrorScreen.caption") },
+{ "yesText", Localization2.Translate("chart.barStatitics.ErrorScreen.yesText") },
+{ "noText", Localization2.Translate("chart.barStatitics.ErrorScreen.noText") },
 { "action", new Action(() =>
 {
-chart.MainWindow.SetZoomLevel(chart.MainWindow.ZoomLevels[9]);
+chart.MainWindow.SetZoomScale(chart.MainWindow.ZoomSteps[9]);
 }) } });
 }
 }
@@ -935,7 +935,7 @@ if (!chart.HasAnalysisRenderers) {
 chart.OnAnalysisHidden();
 }
 if (!hadAnalysis && chart.HasAnalysisRenderers) {
-chart.TradesLoader.Request(false);
+chart.CurrentSeries.Request(false);
 }
 }
 break;
@@ -947,10 +947,10 @@ if (chart.Seasonality.Visible)
 {
 if (chart.Seasonality.Error == SesonalityErrorEnum.WrongAgregation || chart.Seasonality.Error == SesonalityErrorEnum.WrongPeriod)
 {
-chart.Screens.ShowScreen(ScreenType.Confirmation, new Hashtable() { { "message", Localizer.GetString("chart.sesonality.ErrorScreen.message") },
-{ "caption", Localizer.GetString("chart.sesonality.ErrorScreen.caption") },
-{ "yesText", Localizer.GetString("chart.sesonality.ErrorScreen.yesText") },
-{ "noText", Localizer.GetString("chart.sesonality.ErrorScreen.noText") },
+chart.Screens.ShowScreen(ScreenType.Confirmation, new Hashtable() { { "message", Localization2.Translate("chart.sesonality.ErrorScreen.message") },
+{ "caption", Localization2.Translate("chart.sesonality.ErrorScreen.caption") },
+{ "yesText", Localization2.Translate("chart.sesonality.ErrorScreen.yesText") },
+{ "noText", Localization2.Translate("chart.sesonality.ErrorScreen.noText") },
 { "action", new Action(() =>
 {
 // The time frame switch goes through the normal TimeFrame command with recursive = false, so the
@@ -970,10 +970,10 @@ chart.BarPattern.Visible = !chart.BarPattern.Visible;
 chart.BarPattern.CalculateData();
 if (chart.BarPattern.Visible && !chart.BarPattern.IsCalculated)
 {
-chart.Screens.ShowScreen(ScreenType.Confirmation, new Hashtable() { { "message", Localizer.GetString("chart.barPattern.ErrorScreen.message") },
-{ "caption", Localizer.GetString("chart.barPattern.ErrorScreen.caption") },
-{ "yesText", Localizer.GetString("chart.barPattern.ErrorScreen.yesText") },
-{ "noText", Localizer.GetString("chart.barPattern.ErrorScreen.noText") },
+chart.Screens.ShowScreen(ScreenType.Confirmation, new Hashtable() { { "message", Localization2.Translate("chart.barPattern.ErrorScreen.message") },
+{ "caption", Localization2.Translate("chart.barPattern.ErrorScreen.caption") },
+{ "yesText", Localization2.Translate("chart.barPattern.ErrorScreen.yesText") },
+{ "noText", Localization2.Translate("chart.barPattern.ErrorScreen.noText") },
 { "action", new Action(() =>
 {
 ProcessAdvancedChartAction(ChartAction.Create(ChartProperty.RecalculateBarPattern, null, true), false);
@@ -1068,7 +1068,7 @@ finally
 {
 // Runs on every exit, including the early returns. Only the outermost call raises StateChanged, so
 // a DefaultTool reset with its four nested calls notifies listeners once.
-chart?.RefreshChart();
+chart?.RequestRedraw();
 if (!recursive)
 RaiseStateChanged();
 }
@@ -1224,21 +1224,21 @@ advancedChartActionState.MenuKey = "chart.layerManager";
 break;
 case ChartProperty.DeleteTool:
 advancedChartActionState.MenuKey = "chart.tool.delete";
-advancedChartActionState.IsVisible = chart.SelectedTools.Count > 0;
+advancedChartActionState.IsVisible = chart.SelectedDrawingTools.Count > 0;
 break;
 case ChartProperty.DeleteSelectedTools:
 advancedChartActionState.MenuKey = "chart.tool.deleteSelected";
 // The selection count is passed as a format argument of the caption.
-advancedChartActionState.ItemKeys = new string[] { chart.SelectedTools.Count.ToString() };
-advancedChartActionState.IsVisible = chart.SelectedTools.Count > 0;
+advancedChartActionState.ItemKeys = new string[] { chart.SelectedDrawingTools.Count.ToString() };
+advancedChartActionState.IsVisible = chart.SelectedDrawingTools.Count > 0;
 break;
 case ChartProperty.LockSelectedTools:
 advancedChartActionState.MenuKey = "chart.tool.lockSelected";
-advancedChartActionState.ItemKeys = new string[] { chart.SelectedTools.Count.ToString() };
-advancedChartActionState.IsVisible = chart.SelectedTools.Count > 0;
+advancedChartActionState.ItemKeys = new string[] { chart.SelectedDrawingTools.Count.ToString() };
+advancedChartActionState.IsVisible = chart.SelectedDrawingTools.Count > 0;
 // Checked when no selected tool is unlocked. With an empty selection this is true, but the item is
 // hidden then.
-advancedChartActionState.IsChecked = !chart.SelectedTools.Any(tool => !tool.IsLocked);
+advancedChartActionState.IsChecked = !chart.SelectedDrawingTools.Any(tool => !tool.IsLocked);
 break;
 case ChartProperty.DeleteAllTools:
 if (chart != null)
@@ -1279,12 +1279,12 @@ advancedChartActionState.MenuKey = "chart.tool.clone";
 break;
 case ChartProperty.ToolProperties:
 advancedChartActionState.MenuKey = "chart.tool.properties";
-advancedChartActionState.IsVisible = chart.SelectedTools.Count > 0;
+advancedChartActionState.IsVisible = chart.SelectedDrawingTools.Count > 0;
 break;
 case ChartProperty.ToolColor:
 {
 advancedChartActionState.IsVisible = false;
-List<DrawingTool> selectedTools = chart.SelectedTools;
+List<DrawingTool> selectedTools = chart.SelectedDrawingTools;
 if (selectedTools.Count > 0)
 {
 // Only the first selected tool's property sets the payload and the visibility.
@@ -1301,7 +1301,7 @@ break;
 case ChartProperty.ToolWidth:
 {
 advancedChartActionState.IsVisible = false;
-List<DrawingTool> selectedTools = chart.SelectedTools;
+List<DrawingTool> selectedTools = chart.SelectedDrawingTools;
 if (selectedTools.Count > 0)
 {
 PropertyItem tfi = PropertyItem.Find(selectedTools[0].Properties, "Width");
@@ -1372,14 +1372,14 @@ advancedChartActionState.MenuKey = "chart.menu.PlateIndicatorSettings";
 break;
 case ChartProperty.CancelOrder:
 advancedChartActionState.MenuKey = "chart.menu.cancelOrder";
-advancedChartActionState.IsEnabled = TradingRules.CanCancelOrder(action.Details as Order, false, false, false).Allowed;
+advancedChartActionState.IsEnabled = OrderValidator.CheckCancel(action.Details as Order, false, false, false).Allowed;
 advancedChartActionState.IsVisible = true;
 break;
 case ChartProperty.CancelOrderItem:
 // MenuKey here holds finished display text, not a resource key.
-advancedChartActionState.MenuKey = Localizer.GetString("chart.menu.cancelOrder") + " " +
+advancedChartActionState.MenuKey = Localization2.Translate("chart.menu.cancelOrder") + " " +
 (action.Details is OrderTypes.PositionBase orderOrPosition ? orderOrPosition.GetDescription(false) : string.Empty);
-advancedChartActionState.IsEnabled = TradingRules.CanCancelOrder(action.Details as Order, false, false, false).Allowed;
+advancedChartActionState.IsEnabled = OrderValidator.CheckCancel(action.Details as Order, false, false, false).Allowed;
 advancedChartActionState.IsVisible = true;
 break;
 case ChartProperty.CancelByAccount:
@@ -1399,7 +1399,7 @@ advancedChartActionState.MenuKey = "chart.menu.breakevenPoint";
 advancedChartActionState.ButtonKey = allowed ? null : "breakeven.slModificationPriceWarning";
 advancedChartActionState.IsEnabled = allowed;
 advancedChartActionState.IsVisible = AppHost.AppContext.CurrentContext().Cache.IsFunctionAllowed("FUNCTION_SLTP") &&
-TradingRules.CanModifyOrder(position.GetStopLossOrder()).Allowed;
+OrderValidator.CheckModifyPrice(position.GetStopLossOrder()).Allowed;
 }
 else
 {
@@ -1432,7 +1432,7 @@ Position position = action.Details as Position;
 if (position != null)
 advancedChartActionState.IsEnabled = TradingRules.CanModifyPosition(position).Allowed;
 else
-advancedChartActionState.IsEnabled = TradingRules.CanModifyOrder((Order)action.Details).Allowed;
+advancedChartActionState.IsEnabled = OrderValidator.CheckModifyPrice((Order)action.Details).Allowed;
 advancedChartActionState.IsVisible = true;
 }
 break;
@@ -1446,7 +1446,7 @@ advancedChartActionState.IsVisible = true;
 break;
 case ChartProperty.ExecuteAsMarket:
 advancedChartActionState.MenuKey = "panel.orders.menu.ExecuteAsMarket";
-advancedChartActionState.IsEnabled = TradingRules.CanExecuteAsMarket((Order)action.Details).Allowed;
+advancedChartActionState.IsEnabled = OrderValidator.CheckChangeToMarket((Order)action.Details).Allowed;
 advancedChartActionState.IsVisible = true;
 break;
 case ChartProperty.ZoomByRect:
@@ -1729,20 +1729,20 @@ if (details is AdvancedChartDrawingType)
 {
 AdvancedChartDrawingType drawingType = (AdvancedChartDrawingType)details;
 advancedChartActionState.MenuKey = "chart.head.charttype." + drawingType;
-if (chart != null && chart.TimeFrame != null)
+if (chart != null && chart.CurrentTimeFrame != null)
 {
 // A drawing type is offered only if the data source supports it for the current time frame. The
 // head item is enabled only when there is more than one type to choose from.
-advancedChartActionState.IsVisible = chart.DataSource.GetAllowedDrawingTypes(chart.TimeFrame).Contains(drawingType);
+advancedChartActionState.IsVisible = chart.ViewSettings.GetAllowedDrawingTypes(chart.CurrentTimeFrame).Contains(drawingType);
 }
 advancedChartActionState.IsChecked = chart.ChartStyle == drawingType;
 }
 else
 {
 advancedChartActionState.MenuKey = "chart.head.charttype";
-if (chart != null && chart.TimeFrame != null)
+if (chart != null && chart.CurrentTimeFrame != null)
 {
-advancedChartActionState.IsEnabled = chart.DataSource.GetAllowedDrawingTypes(chart.TimeFrame).Count > 1;
+advancedChartActionState.IsEnabled = chart.ViewSettings.GetAllowedDrawingTypes(chart.CurrentTimeFrame).Count > 1;
 }
 }
 }
@@ -1751,7 +1751,7 @@ case ChartProperty.EditBars:
 if (action.Details is AdvancedChartEditBarsEnum)
 {
 AdvancedChartEditBarsEnum editBars = (AdvancedChartEditBarsEnum)action.Details;
-advancedChartActionState.MenuKey = Localizer.GetString("chart.head." + editBars.ToString());
+advancedChartActionState.MenuKey = Localization2.Translate("chart.head." + editBars.ToString());
 }
 else
 {
@@ -1793,11 +1793,11 @@ break;
 }
 break;
 case ChartProperty.HistorySource:
-if (action.Details is AvailabilityQuery && chart.Instrument != null && chart.TimeFrame != null) {
+if (action.Details is AvailabilityQuery && chart.CurrentInstrument != null && chart.CurrentTimeFrame != null) {
 advancedChartActionState = GetActionState(
 (AvailabilityQuery)action.Details,
-chart.TimeFrame.GetPeriod(),
-chart.Instrument, chart.HistoryType);
+chart.CurrentTimeFrame.GetPeriod(),
+chart.CurrentInstrument, chart.HistoryType);
 }
 else
 {
@@ -1806,9 +1806,9 @@ advancedChartActionState.MenuKey = "chart.view.source";
 // Overwrites any IsEnabled set by GetHistoryTelroNexte. Source choice is then disabled only for
 // tick time frames.
 advancedChartActionState.IsEnabled = true;
-if (chart != null && chart.DataSource != null && chart.DataSource.CurrentSelection != null)
+if (chart != null && chart.ViewSettings != null && chart.ViewSettings.CurrentSelection != null)
 {
-advancedChartActionState.IsEnabled = !(chart.DataSource.CurrentSelection.GetKind() == SelectionKind.TimeTick);
+advancedChartActionState.IsEnabled = !(chart.ViewSettings.CurrentSelection.GetKind() == SelectionKind.TimeTick);
 }
 break;
 case ChartProperty.Indicators:
@@ -1851,7 +1851,7 @@ break;
 case CursorMode.PreviousCloseLine:
 {
 advancedChartActionState.MenuKey = "chart.view.previousCloseLine";
-PreviousCloseLine previousClose = chart.Layout.MainWindow.Objects.First(x => x is PreviousCloseLine) as PreviousCloseLine;
+PreviousCloseLine previousClose = chart.Layout.MainWindow.Renderers.First(x => x is PreviousCloseLine) as PreviousCloseLine;
 if (previousClose == null)
 break;
 advancedChartActionState.IsEnabled = previousClose.IsAvailable;
@@ -1860,12 +1860,12 @@ advancedChartActionState.IsChecked = previousClose.ShowPreviousClose;
 break;
 case CursorMode.TimeToNextBar:
 advancedChartActionState.MenuKey = "chart.view.TimeToNextBar";
-advancedChartActionState.IsChecked = chart.Layout.MainWindow.Objects.First(x => x is TimeToNextBarLine).Visible;
+advancedChartActionState.IsChecked = chart.Layout.MainWindow.Renderers.First(x => x is TimeToNextBarLine).Visible;
 break;
 case CursorMode.DayHighLow:
 {
 advancedChartActionState.MenuKey = "chart.view.Day_HighLow";
-PreviousCloseLine previousClose = chart.Layout.MainWindow.Objects.First(x => x is PreviousCloseLine) as PreviousCloseLine;
+PreviousCloseLine previousClose = chart.Layout.MainWindow.Renderers.First(x => x is PreviousCloseLine) as PreviousCloseLine;
 if (previousClose == null)
 break;
 advancedChartActionState.IsEnabled = previousClose.IsAvailable;
@@ -1894,7 +1894,7 @@ break;
 case CursorMode.SettlementPrice:
 {
 advancedChartActionState.MenuKey = "chart.view.SettlementPriceLine";
-PreviousCloseLine previousClose = chart.Layout.MainWindow.Objects.First(x => x is PreviousCloseLine) as PreviousCloseLine;
+PreviousCloseLine previousClose = chart.Layout.MainWindow.Renderers.First(x => x is PreviousCloseLine) as PreviousCloseLine;
 if (previousClose == null)
 break;
 advancedChartActionState.IsEnabled = previousClose.IsAvailable;
@@ -1904,7 +1904,7 @@ break;
 case CursorMode.PrevSettlementPrice:
 {
 advancedChartActionState.MenuKey = "chart.view.PrevSettlementPriceLine";
-PreviousCloseLine previousClose = chart.Layout.MainWindow.Objects.First(x => x is PreviousCloseLine) as PreviousCloseLine;
+PreviousCloseLine previousClose = chart.Layout.MainWindow.Renderers.First(x => x is PreviousCloseLine) as PreviousCloseLine;
 if (previousClose == null)
 break;
 advancedChartActionState.IsEnabled = previousClose.IsAvailable;
@@ -1967,7 +1967,7 @@ break;
 case ChartProperty.ShowEmptyBars:
 if (chart != null) {
 // Disabled when the current time frame has data type 2.
-advancedChartActionState.IsEnabled = !(chart.TimeFrame.GetDataType() == (ChartDataType)2);
+advancedChartActionState.IsEnabled = !(chart.CurrentTimeFrame.GetDataType() == (ChartDataType)2);
 advancedChartActionState.IsChecked = chart.Settings.ShouldRecalc;
 }
 advancedChartActionState.MenuKey = "chart.timeScaleContextMenu.ShowEmptyBars";
@@ -2063,13 +2063,13 @@ advancedChartActionState.MenuKey = "property.GraphicType.Absolute";
 break;
 case DataMode.Relative:
 // Relative and logarithmic scales are disabled for tick and range time frames.
-advancedChartActionState.IsEnabled = chart.TimeFrame.GetKind() != SelectionKind.TimeTick &&
-!(chart.TimeFrame.GetKind() == SelectionKind.Range);
+advancedChartActionState.IsEnabled = chart.CurrentTimeFrame.GetKind() != SelectionKind.TimeTick &&
+!(chart.CurrentTimeFrame.GetKind() == SelectionKind.Range);
 advancedChartActionState.MenuKey = "property.GraphicType.Relative";
 break;
 case DataMode.Logarithmic:
-advancedChartActionState.IsEnabled = chart.TimeFrame.GetKind() != SelectionKind.TimeTick &&
-!(chart.TimeFrame.GetKind() == SelectionKind.Range);
+advancedChartActionState.IsEnabled = chart.CurrentTimeFrame.GetKind() != SelectionKind.TimeTick &&
+!(chart.CurrentTimeFrame.GetKind() == SelectionKind.Range);
 advancedChartActionState.MenuKey = "property.GraphicType.Log";
 break;
 }
@@ -2093,7 +2093,7 @@ case ChartProperty.SelectOverlay:
 {
 ChartOverlay overlay = action.Details as ChartOverlay;
 if (overlay != null && chart != null) {
-advancedChartActionState.IsChecked = chart.ActiveOverlay == overlay;
+advancedChartActionState.IsChecked = chart.SelectedOverlay == overlay;
 advancedChartActionState.MenuKey = overlay.Symbol != null ? overlay.Symbol.ShortName : string.Empty;
 }
 }
@@ -2215,7 +2215,7 @@ case ChartProperty.VolumeProfile:
 advancedChartActionState.MenuKey = "chart.volumeProfile.Name";
 advancedChartActionState.ButtonKey = "chart.volumeProfile.Tooltip";
 if (chart != null) {
-advancedChartActionState.IsChecked = chart.VolumeProfileVisible;
+advancedChartActionState.IsChecked = chart.VolumeProfileActive;
 }
 if (advancedChartActionState.IsChecked) {
 // Payload priority among the visible profiles: loading first, then a wrong period, then missing
@@ -2267,10 +2267,10 @@ case ChartProperty.BarStatistics:
 advancedChartActionState.MenuKey = "chart.barStatitics.Name";
 if (chart != null)
 {
-advancedChartActionState.IsChecked = chart.BarStatistics.Visible;
+advancedChartActionState.IsChecked = chart.OrderRenderer.Visible;
 if (advancedChartActionState.IsChecked)
 {
-if (chart.BarStatistics.BarSize.Width > chart.MainWindow.BarWidth)
+if (chart.OrderRenderer.BarSize.Width > chart.MainWindow.BarWidth)
 advancedChartActionState.Payload = "chart.BarStatistics.IncorrectZoom";
 }
 advancedChartActionState.ButtonKey = "chart.barStatitics.Tooltip";
@@ -2421,7 +2421,7 @@ break;
 if (advancedChartActionState.MenuKey == null)
 advancedChartActionState.MenuKey = "AdvancedChartActionEnum." + action.ActionType + (action.Details != null ? "." + action.Details : string.Empty);
 // Can only clear visibility, never set it. A menu key hidden by the localizer hides the item.
-advancedChartActionState.IsVisible &= !Localizer.IsKeyHidden(advancedChartActionState.MenuKey);
+advancedChartActionState.IsVisible &= !Localizer.IsHidden(advancedChartActionState.MenuKey);
 
 return advancedChartActionState;
 }
@@ -2461,7 +2461,7 @@ lastVisibleSeparator.Visible = false;
 /// </summary>
 public static string GetToolName(DataCacheToolToolType toolType)
 {
-return Localizer.GetString(GetToolTypeKey(toolType));
+return Localization2.Translate(GetToolTypeKey(toolType));
 }
 
 public static string GetToolTypeKey(DataCacheToolToolType toolType)
@@ -2711,11 +2711,11 @@ menuItems.Add(separator);
 else
 {
 // Uses the formatting overload only when ItemKeys supplies arguments.
-ToolStripMenuItem menuItem = new ToolStripMenuItem(state.ItemKeys == null ? Localizer.GetString(state.MenuKey) : Localizer.GetString(state.MenuKey, state.ItemKeys, null));
+ToolStripMenuItem menuItem = new ToolStripMenuItem(state.ItemKeys == null ? Localization2.Translate(state.MenuKey) : Localizer.GetString(state.MenuKey, state.ItemKeys, null));
 if (!string.IsNullOrEmpty(state.Caption))
 {
 // Caption holds an image resource name, not the item's text.
-menuItem.Image = ResourceProvider.GetInstance().Images.GetBitmap(state.Caption, false);
+menuItem.Image = AppHost.AppContext2.GetUiContext().AppTheme.GetBitmap(state.Caption, false);
 }
 menuItem.Tag = action;
 menuItem.Checked = state.IsChecked;
@@ -2723,7 +2723,7 @@ menuItem.Enabled = state.IsEnabled;
 menuItem.Visible = state.IsVisible;
 if (state.ButtonKey != null)
 {
-menuItem.ToolTipText = Localizer.GetString(state.ButtonKey);
+menuItem.ToolTipText = Localization2.Translate(state.ButtonKey);
 }
 menuItems.Add(menuItem);
 // Children are built before the handlers are attached, so the drop-down click handler is added

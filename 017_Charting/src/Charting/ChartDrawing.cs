@@ -126,11 +126,11 @@ namespace Charting
                         // Without scale info the y of this point is left as it was, while x has
                         // already been updated.
                         if (cashItemSeries?.ScaleInfo == null) continue;
-                        points[i][1] = (int)Math.Round(ww.Axes.PriceToY(cashItemSeries.ScaleInfo.SecondScale.ToScale(drawingTool.Points[i][1])));
+                        points[i][1] = (int)Math.Round(ww.Axes.PriceToY(cashItemSeries.ScaleInfo.LogScale.ToScale(drawingTool.Points[i][1])));
                         break;
                     case DataMode.strgBarPriceTypeThirdValue:
                         if (cashItemSeries?.ScaleInfo == null) continue;
-                        points[i][1] = (int)Math.Round(ww.Axes.PriceToY(cashItemSeries.ScaleInfo.ThirdScale.ToScale(drawingTool.Points[i][1])));
+                        points[i][1] = (int)Math.Round(ww.Axes.PriceToY(cashItemSeries.ScaleInfo.RelativeScale.ToScale(drawingTool.Points[i][1])));
                         break;
                 }
             }
@@ -165,10 +165,10 @@ namespace Charting
                 switch (chartType)
                 {
                     case DataMode.strgBarPriceTypeSecondValue:
-                        y = cashItemSeries.ScaleInfo.SecondScale.FromScale(ww.Axes.YToPrice(newY));
+                        y = cashItemSeries.ScaleInfo.LogScale.FromScale(ww.Axes.YToPrice(newY));
                         break;
                     case DataMode.strgBarPriceTypeThirdValue:
-                        y = cashItemSeries.ScaleInfo.ThirdScale.FromScale(ww.Axes.YToPrice(newY));
+                        y = cashItemSeries.ScaleInfo.RelativeScale.FromScale(ww.Axes.YToPrice(newY));
                         break;
                 }
 
@@ -608,7 +608,7 @@ namespace Charting
 
             // The segment is first extended by the ray type, so clicking on a drawn ray also
             // selects the tool.
-            return GeometryHelper.DistanceToSegment(new[] { start.X, start.Y }, new[] { end.X, end.Y }, x, y) <= drawingTool.HandleRadius;
+            return DistanceMath.DistanceToSegment(new[] { start.X, start.Y }, new[] { end.X, end.Y }, x, y) <= drawingTool.HandleRadius;
         }
 
         protected virtual void PostSelectAction(int x, int y, bool isSelect)
@@ -775,10 +775,10 @@ namespace Charting
                                 points[i][1] = window.Axes.PriceToY(drawingTool.Points[i][1]);
                                 break;
                             case DataMode.strgBarPriceTypeSecondValue:
-                                points[i][1] = window.Axes.PriceToY(cashItemSeries.ScaleInfo.SecondScale.ToScale(drawingTool.Points[i][1]));
+                                points[i][1] = window.Axes.PriceToY(cashItemSeries.ScaleInfo.LogScale.ToScale(drawingTool.Points[i][1]));
                                 break;
                             case DataMode.strgBarPriceTypeThirdValue:
-                                points[i][1] = window.Axes.PriceToY(cashItemSeries.ScaleInfo.ThirdScale.ToScale(drawingTool.Points[i][1]));
+                                points[i][1] = window.Axes.PriceToY(cashItemSeries.ScaleInfo.RelativeScale.ToScale(drawingTool.Points[i][1]));
                                 break;
                         }
                     }
@@ -871,7 +871,7 @@ namespace Charting
             // a ray is shown and the segment crosses the area.
             if (!ww.ClientRectangle.Contains(p1) && !ww.ClientRectangle.Contains(p2) && !IsPointOnRectangleBorder(p1, ww.ClientRectangle) &&
                     !IsPointOnRectangleBorder(p2, ww.ClientRectangle) &&
-                    (ray == ChartTools.RayDirection.NotShown || !GeometryHelper.SegmentIntersectsRectangle(p1, p2, ww.ClientRectangle)))
+                    (ray == ChartTools.RayDirection.NotShown || !DistanceMath.SegmentCrossesRectangle(p1, p2, ww.ClientRectangle)))
                 return;
 
             Point startPoint;

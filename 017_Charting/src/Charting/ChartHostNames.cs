@@ -18,7 +18,7 @@ namespace Charting
         {
             /// <summary>The bar snap's names: the bars held, and the index of the bar at a time (FindIndex).</summary>
             public int BarCount => c.Count;
-            public int GetBarIndexByTime(long ticks) { return c.FindIndex(ticks); }
+            public int GetBarIndexByTime(long ticks) { return c.FindIntervalBE(ticks); }
 
             /// <summary>The kind of data the series holds (hashed name of ChartDataType).</summary>
             public com.TalnoNor.Trading.cash.ChartDataType __ned2e5bf826dc9c5bc8f9f9c4 => c.ChartDataType;
@@ -52,8 +52,8 @@ namespace Charting
             #region symbol
 
             /// <summary>The quote cache the series is subscribed through (its owner, which feeds it quotes).</summary>
-            public TradeHistory.QuoteCache Source => c.QuoteCache;
-            public TradeHistory.QuoteCache Subscription => c.QuoteCache;
+            public TradeHistory.QuoteCache Source => c.Quotes;
+            public TradeHistory.QuoteCache Subscription => c.Quotes;
 
             public InstrumentDescription GetRoute() { return c.InstrumentDescription; }
             public InstrumentDescription GetInstrumentDescription() { return c.InstrumentDescription; }
@@ -71,7 +71,7 @@ namespace Charting
             public List<BaseInterval> GetTimes() { return c.GetItems(); }
             /// <summary>The length of the series' bars: its period (0: a tick series).</summary>
             public int GetLength() { return c.Period; }
-            public int FindIndexByTicks(long ticks) { return c.FindIndex(ticks); }
+            public int FindIndexByTicks(long ticks) { return c.FindIntervalBE(ticks); }
 
             /// <summary>
             /// Level 0 is the bar's open time; any other level its close time.
@@ -154,7 +154,7 @@ namespace Charting
             /// The session's quote cache: it subscribes the instruments the charts show and feeds
             /// their bar stores (null without a connection or when the quotes come from elsewhere).
             /// </summary>
-            public TradeHistory.QuoteCache GetSubscriptionService() { return s.DCache?.QuoteSource as TradeHistory.QuoteCache; }
+            public TradeHistory.QuoteCache GetSubscriptionService() { return s.DCache?.QuoteController as TradeHistory.QuoteCache; }
         }
 
         extension(TradeHistory.QuoteCache q)

@@ -210,7 +210,7 @@ namespace Charting {
 		}
 
 		public override void Draw(System.Drawing.Graphics gr, ChartWindow window, ChartWindowManager windowsContainer, object advParams = null) {
-			var cashItemSeries = ((DrawParams)advParams).DataSource.Series as ChartSeries2;
+			var cashItemSeries = ((DrawParams)advParams).Series.Series as ChartSeries2;
 			if (cashItemSeries == null || IsEmpty)
 				return;
 
@@ -516,23 +516,23 @@ namespace Charting {
 			for (int i = 0; i < allPlates.Count; i++) {
 				if (allPlates[i].Hover) {
 					if (allPlates[i].CloseBounds.Contains(e.Location)) {
-						return new ChartTooltip(ChartStyles.Localizer.GetString("chart.menu.PlateIndicatorOverlay.Close") + " " + allPlates[i].getTextName(), TooltipTypes.TooltipAlignment.Default, allPlates[i].CloseBounds);
+						return new ChartTooltip(Localization2.Translate("chart.menu.PlateIndicatorOverlay.Close") + " " + allPlates[i].getTextName(), TooltipTypes.TooltipAlignment.Default, allPlates[i].CloseBounds);
 					} else if (allPlates[i].VisibilityBounds.Contains(e.Location)) {
 						string label;
 						if (allPlates[i] is VwapPlate) {
-							label = ChartStyles.Localizer.GetString("chart.menu.PlateIndicatorOverlay.ViewHide.VWAP+");
+							label = Localization2.Translate("chart.menu.PlateIndicatorOverlay.ViewHide.VWAP+");
 						} else {
-							label = ChartStyles.Localizer.GetString("chart.menu.PlateIndicatorOverlay.ViewHide");
+							label = Localization2.Translate("chart.menu.PlateIndicatorOverlay.ViewHide");
 						}
 						return new ChartTooltip(label, TooltipTypes.TooltipAlignment.Default, allPlates[i].VisibilityBounds);
 
 					} else if (allPlates[i].SettingsBounds.Contains(e.Location)) {
-						return new ChartTooltip(ChartStyles.Localizer.GetString("chart.menu.PlateIndicatorOverlay.Settings") + " " + allPlates[i].getTextName(), TooltipTypes.TooltipAlignment.Default, allPlates[i].SettingsBounds);
+						return new ChartTooltip(Localization2.Translate("chart.menu.PlateIndicatorOverlay.Settings") + " " + allPlates[i].getTextName(), TooltipTypes.TooltipAlignment.Default, allPlates[i].SettingsBounds);
 					} else if (allPlates[i].SelectionBounds.Contains(e.Location)) {
-						return new ChartTooltip(ChartStyles.Localizer.GetString("chart.menu.PlateIndicatorOverlay.Selection"), TooltipTypes.TooltipAlignment.Default, allPlates[i].SelectionBounds);
+						return new ChartTooltip(Localization2.Translate("chart.menu.PlateIndicatorOverlay.Selection"), TooltipTypes.TooltipAlignment.Default, allPlates[i].SelectionBounds);
 					} else {
 						// Only indicator plates get the localized "Indicator" prefix.
-						return new ChartTooltip((((allPlates[i] as global::IndicatorPlate) != null) ? ChartStyles.Localizer.GetString("chart.menu.PlateIndicator.Indicator") + ": " : "") + allPlates[i].getTextName(), TooltipTypes.TooltipAlignment.Default, allPlates[i].Bounds);
+						return new ChartTooltip((((allPlates[i] as global::IndicatorPlate) != null) ? Localization2.Translate("chart.menu.PlateIndicator.Indicator") + ": " : "") + allPlates[i].getTextName(), TooltipTypes.TooltipAlignment.Default, allPlates[i].Bounds);
 					}
 				}
 			}
@@ -589,20 +589,20 @@ namespace Charting {
 
 			if (l.plate is global::IndicatorPlate) {
 				var a = ContextMenuFactory.Create(MenuAction.IndicatorVisibility, ((global::IndicatorPlate)l.plate).Renderer, true);
-				r.Add(new ToolStripMenuItem(ChartStyles.Localizer.GetString("chart.menu.PlateIndicatorVisible")) { Tag = a });
+				r.Add(new ToolStripMenuItem(Localization2.Translate("chart.menu.PlateIndicatorVisible")) { Tag = a });
 				a = ContextMenuFactory.Create(MenuAction.IndicatorSettings, ((global::IndicatorPlate)l.plate).Renderer, true);
-				r.Add(new ToolStripMenuItem(ChartStyles.Localizer.GetString("chart.menu.PlateIndicatorSettings")) { Tag = a });
+				r.Add(new ToolStripMenuItem(Localization2.Translate("chart.menu.PlateIndicatorSettings")) { Tag = a });
 				a = ContextMenuFactory.Create(MenuAction.IndicatorRemove, ((global::IndicatorPlate)l.plate).Renderer, true);
-				r.Add(new ToolStripMenuItem(ChartStyles.Localizer.GetString("chart.menu.PlateIndicatorRemove")) { Tag = a });
+				r.Add(new ToolStripMenuItem(Localization2.Translate("chart.menu.PlateIndicatorRemove")) { Tag = a });
 			} else if (l.plate is OverlayPlate) {
 				var a = ContextMenuFactory.Create(MenuAction.OverlayVisibility, ((OverlayPlate)l.plate).Overlay, true);
-				r.Add(new ToolStripMenuItem(ChartStyles.Localizer.GetString("chart.menu.PlateOverlayVisible")) { Tag = a });
+				r.Add(new ToolStripMenuItem(Localization2.Translate("chart.menu.PlateOverlayVisible")) { Tag = a });
 				a = ContextMenuFactory.Create(MenuAction.OverlaySettings, ((OverlayPlate)l.plate).Overlay, true);
-				r.Add(new ToolStripMenuItem(ChartStyles.Localizer.GetString("chart.menu.PlateOverlaySettings")) { Tag = a });
+				r.Add(new ToolStripMenuItem(Localization2.Translate("chart.menu.PlateOverlaySettings")) { Tag = a });
 				a = ContextMenuFactory.Create(MenuAction.OverlayRemove, ((OverlayPlate)l.plate).Overlay, true);
-				r.Add(new ToolStripMenuItem(ChartStyles.Localizer.GetString("chart.menu.PlateOverlayRemove")) { Tag = a });
+				r.Add(new ToolStripMenuItem(Localization2.Translate("chart.menu.PlateOverlayRemove")) { Tag = a });
 				// Only overlay plates get a selection toggle in the more menu.
-				r.Add(new ToolStripMenuItem(ChartStyles.Localizer.GetString("chart.menu.PlateIndicatorOverlay.Selection")) { Tag = new Action(l.ToggleSelection) });
+				r.Add(new ToolStripMenuItem(Localization2.Translate("chart.menu.PlateIndicatorOverlay.Selection")) { Tag = new Action(l.ToggleSelection) });
 			}
 
 			foreach (var m in r) {

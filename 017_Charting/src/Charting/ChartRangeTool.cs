@@ -12,6 +12,5 @@ namespace Charting
     public class ChartRangeTool
     {
         public ChartRangeRenderer Renderer { get; } = new ChartRangeRenderer();
-        public ChartRangeRenderer DateRenderer => Renderer;
     }
 }

@@ -8,13 +8,13 @@ namespace Charting
     {
         #region Data
 
-        private string axisFormatOne = ChartStyles.FormatUtils.GetFormat(4, "");
-        private string axisFormatTwo = ChartStyles.FormatUtils.GetFormat(4, "");
-        private string axisFormatFour = ChartStyles.FormatUtils.GetFormat(4, "");
+        private string axisFormatOne = ChartStyles.NumberFormats.GetFormat(4, "");
+        private string axisFormatTwo = ChartStyles.NumberFormats.GetFormat(4, "");
+        private string axisFormatFour = ChartStyles.NumberFormats.GetFormat(4, "");
         private Color gridPenColor = AppHost.AppContext2.GetDefault().AppTheme.Colors.Chart_GridPriceColor;
         private int gridPenWidth = 1;
         internal Pen gridPen = Utils.ConfigurePen(new Pen(AppHost.AppContext2.GetDefault().AppTheme.Colors.Chart_GridPriceColor), 1);
-        internal Font labelFont = new Font(AppHost.AppContext2.GetDefault().GetFontResource().GetFixedFont(), FontStyle.Regular);
+        internal Font labelFont = new Font(AppHost.AppContext2.GetDefault().GetFontResource().GetMonospacedFont(), FontStyle.Regular);
 
         #endregion
 
@@ -90,7 +90,7 @@ namespace Charting
 			GridLineColor = AppHost.AppContext2.GetDefault().AppTheme.Colors.Chart_GridPriceColor;            
             // A new Font is created on each theme change and the previous one is not disposed
             // here.
-            labelFont = new Font(AppHost.AppContext2.GetDefault().GetFontResource().GetFixedFont(), FontStyle.Regular);
+            labelFont = new Font(AppHost.AppContext2.GetDefault().GetFontResource().GetMonospacedFont(), FontStyle.Regular);
         }
 
         #region GridSettings override

@@ -2,10 +2,6 @@ namespace Charting
 {
     public partial class ChartSeries2
     {
-        /// <summary>The series' settings under the bar pattern study's name (its value converters).</summary>
-        public CashItemSettings Parameters => Settings;
-        /// <summary>The bars the series shows, as the bar snap reads them.</summary>
-        public Charting3.ChartHost CashItemsSeries => CashItem;
         /// <summary>How the series' values are drawn (the bar snap converts the bars' prices the same way).</summary>
         public SeriesValueFormat RealConFormat => new SeriesValueFormat(this);
 

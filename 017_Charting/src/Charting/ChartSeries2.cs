@@ -469,11 +469,11 @@ namespace Charting
                 {
                     if (this.CashItem_self.ProfileStorage.GetDataCache() != null)
                     {
-                        instrument = ((CalculatorCatalog)AppContext.CurrentContext().DateCache.GetInstruments()).GetByDescription(this.CashItem_self.GetRoute());
+                        instrument = ((CalculatorCatalog)AppContext.CurrentContext().DateCache.GetInstrumentCache()).GetByDescription(this.CashItem_self.GetRoute());
                     }
                     if (instrument == null)
                     {
-                        instrument = ((CalculatorCatalog)AppContext.CurrentContext().DateCache.GetInstruments()).GetByDescription(this.CashItem_self.GetRoute());
+                        instrument = ((CalculatorCatalog)AppContext.CurrentContext().DateCache.GetInstrumentCache()).GetByDescription(this.CashItem_self.GetRoute());
                     }
                 }
                 Utils.CorrectChartDataPeriod(ref ticks, ref ticks2, this.CashItem_self?.GetRoute(), this.CashItem_self, null, false, false);
@@ -561,13 +561,13 @@ namespace Charting
                     value = CashItem_self[index, level];
                     if (level != 5)
                     {
-                        switch (Settings.PriceScaleMode)
+                        switch (Settings.ScaleType)
                         {
                             case DataMode.RelativeToSelectedPrice:
-                                value = Settings.BidPriceToComplexProfile.Convert(value);
+                                value = Settings.RelativeScale.Convert(value);
                                 break;
                             case DataMode.RelativeToMiddlePrice:
-                                value = Settings.AskBidMiddlePriceInProfile.Convert(value);
+                                value = Settings.LogScale.Convert(value);
                                 break;
                         }
                     }
@@ -834,15 +834,15 @@ namespace Charting
                         {
                             double dayHigh = ins.InstrumentDayInfo.GetDayHigh(Settings.ArchiveInterval, CashItem_self.BarType);
                             double dayLow = ins.InstrumentDayInfo.GetDayLow(Settings.ArchiveInterval, CashItem_self.BarType);
-                            switch (settings.PriceScaleMode)
+                            switch (settings.ScaleType)
                             {
                                 case DataMode.RelativeToSelectedPrice:
-                                    dayHigh = settings.BidPriceToComplexProfile.Convert(dayHigh);
-                                    dayLow = settings.BidPriceToComplexProfile.Convert(dayLow);
+                                    dayHigh = settings.RelativeScale.Convert(dayHigh);
+                                    dayLow = settings.RelativeScale.Convert(dayLow);
                                     break;
                                 case DataMode.RelativeToMiddlePrice:
-                                    dayHigh = settings.AskBidMiddlePriceInProfile.Convert(dayHigh);
-                                    dayLow = settings.AskBidMiddlePriceInProfile.Convert(dayLow);
+                                    dayHigh = settings.LogScale.Convert(dayHigh);
+                                    dayLow = settings.LogScale.Convert(dayLow);
                                     break;
                             }
                             double sessionStart = ins.Session.SessionStartTimeInUtc.Ticks;
@@ -1292,7 +1292,7 @@ namespace Charting
             }
             double value = 0.0;
             int beginIndex = (barsIndices.Count > 0) ? barsIndices[0] : -1;
-            BidAskSelectModeInProfile bidAskSelectModeInProfile = Settings.BidAskSelectModeInProfile;
+            BidAskSelectModeInProfile bidAskSelectModeInProfile = Settings.RelativeCalculation;
             switch (bidAskSelectModeInProfile)
             {
                 case BidAskSelectModeInProfile.ByLeftBar:
@@ -1322,7 +1322,7 @@ namespace Charting
                     }
                     break;
             }
-            Settings.AskBidMiddlePriceInProfile.BidPrice = Settings.BidPriceToComplexProfile.SelectedPrice = value;
+            Settings.LogScale.BidPrice = Settings.RelativeScale.SelectedPrice = value;
         }
         private CashManager GetICashManagerCallback()
         {
@@ -1358,7 +1358,7 @@ namespace Charting
         /// </summary>
         private void UpdateCashItemVolumeData(CancellationToken token, bool forceReload = false)
         {
-            if (!BarStatisticsData.CanLoadVolumeData(CashItem_self, false))
+            if (!Charting3.VolumeStatistics.IsValidForAggregation(CashItem_self, false))
             {
                 return;
             }
@@ -1377,7 +1377,7 @@ namespace Charting
             catch
             {
             }
-            VolumeData_thread = AppHost.ThreadPoolHost.PoolTask(new WaitCallback(UpdateCashItemVolumeData), new object[]
+            VolumeData_thread = AppHost.ThreadPoolHost.Run(new WaitCallback(UpdateCashItemVolumeData), new object[]
                 {
                     token,
                     forceReload
@@ -1414,7 +1414,7 @@ namespace Charting
                 {
                     // In profile-load mode the load covers from the first bar to now instead of
                     // the chart range.
-                    manager.LoadVolumeHistoryPeriod(CashItem_self, Settings.ArchiveInterval, CashItem_self.GetOpenTime(0), Utils.UtcNowCached().Ticks, token, forceReload);
+                    manager.LoadVolumeHistoryPeriod(CashItem_self, Settings.ArchiveInterval, CashItem_self.GetOpenTime(0), Utils.GetUtcNow().Ticks, token, forceReload);
                 }
                 else
                 {
@@ -1576,9 +1576,9 @@ namespace Charting
             }
             // If the symbol or custom pip size is smaller than the currency setting, whole
             // multiples of the symbol pip size are added.
-            if (profilePipSize < Settings.CustomProfilePipSizeInCurrency)
+            if (profilePipSize < Settings.ClusterRowPriceHeight)
             {
-                int multiply = (int)((decimal)Settings.CustomProfilePipSizeInCurrency / instrument.MinimumPipsSize(false));
+                int multiply = (int)((decimal)Settings.ClusterRowPriceHeight / instrument.MinimumPipsSize(false));
                 profilePipSize += (double)(instrument.MinimumPipsSize(false) * multiply);
             }
             Settings.LastCalculatedProfilePipSize = profilePipSize;
@@ -1606,11 +1606,11 @@ namespace Charting
             bool showProfileCaption = false;
             if (Settings.ShowSummaryVolumeInProfile)
             {
-                IList<VolumeMode> list = Settings.CurrentProfileSettings.GetVolumeModes();
+                IList<VolumeMode> list = Settings.VolumeOptions.GetVolumeModes();
                 if (list == null)
                 {
                     list = new List<VolumeMode>();
-                    list.Add(Settings.CurrentProfileSettings.GetVolumeMode());
+                    list.Add(Settings.VolumeOptions.GetVolumeMode());
                 }
                 foreach (VolumeMode volumeMode in list)
                 {
@@ -1638,7 +1638,7 @@ namespace Charting
             HashSet<double> maxPriceLevels = (maxAbs > 0d) ? new HashSet<double>(from x in dictionary2
                                                                                  where Math.Abs(x.Value) == maxAbs
                                                                                  select x.Key) : new HashSet<double>();
-            ProfileSettings ps = Settings.CurrentProfileSettings;
+            ProfileSettings ps = Settings.VolumeOptions;
             if (ps.GetVolumeMode() == VolumeMode.VolumeImbalance)
             {
                 if (mode == VolumeMode.BuyVolume || mode == VolumeMode.SellVolume)
@@ -1761,11 +1761,11 @@ namespace Charting
             BarInfo.PriceCluster tradesCountData = this.ProfileHasMinMaxValues(info, VolumeMode.Trades, ins);
             BarInfo.PriceCluster volumeData = this.ProfileHasMinMaxValues(info, VolumeMode.TotalVolume, ins);
             BarInfo.PriceCluster deltaData = this.ProfileHasMinMaxValues(info, VolumeMode.Delta, ins);
-            IList<VolumeMode> list = Settings.CurrentProfileSettings.GetVolumeModes();
+            IList<VolumeMode> list = Settings.VolumeOptions.GetVolumeModes();
             if (list == null)
             {
                 list = new List<VolumeMode>();
-                list.Add(Settings.CurrentProfileSettings.GetVolumeMode());
+                list.Add(Settings.VolumeOptions.GetVolumeMode());
             }
             foreach (VolumeMode volumeMode in list)
             {
@@ -1801,7 +1801,7 @@ namespace Charting
         private bool CompareProfileCaptionValueWithSettings(Instrument instrument, double sum)
         {
             ComparingSymbols comparingSymbol = Settings.SumProfileCaptionComparingSymbol;
-            double value = PointerDrawer.GetValueBySymbol(instrument, Settings.SumProfileCaptionValue, false);
+            double value = PointerDrawer.ConvertAmount(instrument, Settings.SumProfileCaptionValue, false);
             return Utils.IsValueIsDesiredByComparingSymbols(sum, value, comparingSymbol, -1);
         }
         public double GetVolumeByMode(int index)
@@ -1866,11 +1866,11 @@ namespace Charting
             long openTime = CashItem_self.GetOpenTime(num);
             long barClose = CashItem_self.GetCloseTime(num);
             double num2 = ins.PointSize;
-            if (ins.PointSize < settings.ProfilePipSizeInCurrency)
+            if (ins.PointSize < settings.ProfileRowPriceHeight)
             {
                 // The tick size is rounded up to a whole multiple of PointSize. For example,
                 // PointSize 0.25 with 0.6 in currency gives 0.75.
-                num2 = (double)((decimal)Math.Ceiling(settings.ProfilePipSizeInCurrency / num2) * (decimal)num2);
+                num2 = (double)((decimal)Math.Ceiling(settings.ProfileRowPriceHeight / num2) * (decimal)num2);
             }
             decimal scale = (decimal)num2;
             int profilePeriods = 0;
@@ -1890,7 +1890,7 @@ namespace Charting
             double highPrice = BarStatisticsData.RoundToStep(Utils.trimDouble(cs.High, 0d), num2, BarStatisticsData.RoundingMode.Nearest, null);
 
             Dictionary<double, List<int>> cellDeltas = null;
-            CashItemSettings.ProfileColoringType mode = settings.ProfileColoring;
+            CashItemSettings.ProfileColoringType mode = settings.ColoringType;
             bool needReadDelta = settings.GetCellData;
             if (needReadDelta)
             {
@@ -1970,12 +1970,12 @@ namespace Charting
             double closestClosePrice = BarStatisticsData.RoundToStep(ProfileInfoList[subProfileIndex - 1, PriceType.Close], num2, BarStatisticsData.RoundingMode.Nearest, null);
             UpdateProfileHighlighting(closestOpenPrice, closestClosePrice, profile);
             double middlePriceValue = 0.0;
-            if (settings.HighlightModeInLevel != CashItemSettings.PointOfControlType.None || settings.DOTModeInLevel != CashItemSettings.ValueAreaType.None)
+            if (settings.PointOfControl != CashItemSettings.PointOfControlType.None || settings.ValueArea != CashItemSettings.ValueAreaType.None)
             {
                 middlePriceValue = ProfileMiddlePrice(BarStatisticsData.RoundToStep((cs.High + cs.Low) / 2d, num2, BarStatisticsData.RoundingMode.Nearest, null), profile);
                 profileLevel.middleLevelVolume = middlePriceValue;
             }
-            if (settings.DOTModeInLevel != CashItemSettings.ValueAreaType.None)
+            if (settings.ValueArea != CashItemSettings.ValueAreaType.None)
             {
                 double upper = middlePriceValue;
                 double lower = middlePriceValue;
@@ -2155,7 +2155,7 @@ namespace Charting
                 }
                 profileLevel.levelsReversalIndices = list;
             }
-            if (settings.HighlightModeInLevel != CashItemSettings.PointOfControlType.None && settings.HighlightModeInLevel == CashItemSettings.PointOfControlType.Marker)
+            if (settings.PointOfControl != CashItemSettings.PointOfControlType.None && settings.PointOfControl == CashItemSettings.PointOfControlType.Marker)
             {
                 // The marker adds one letter to the point-of-control level. Its last cell value is
                 // repeated so CellDeltas stays the same length as the string.
@@ -2390,7 +2390,7 @@ namespace Charting
                 CustomTimeFrame customTimeFrame = cashItem.CacheRoute.Mode as CustomTimeFrame;
                 if (customTimeFrame != null)
                 {
-                    periodInMinutes = ChartSelection.ToMinutes(customTimeFrame.Unit, customTimeFrame.Count);
+                    periodInMinutes = ChartSelection.GetPeriodMinutes(customTimeFrame.Unit, customTimeFrame.Count);
                 }
             }
             selection = cashItem.CacheRoute.WithTimeFrame(periodInMinutes);
@@ -2415,7 +2415,7 @@ namespace Charting
             }
             if (reload)
             {
-                ReloadIntervalInfoThread = AppHost.ThreadPoolHost.PoolTask(new WaitCallback(this.ReloadProfileIntervalInfo));
+                ReloadIntervalInfoThread = AppHost.ThreadPoolHost.Run(new WaitCallback(this.ReloadProfileIntervalInfo));
             }
         }
         /// <summary>
@@ -2437,14 +2437,14 @@ namespace Charting
                 // Reloading is skipped when the profile list is the chart's own item.
                 if (CashItem_self != ProfileInfoList)
                 {
-                    ProfileInfoList.ReloadMe(pIdFrom);
+                    ProfileInfoList.BeginReloadMe(pIdFrom);
                 }
                 if (!Disposed && ShouldInitializeWithoutFullReload(Settings))
                 {
                     CashManager manager = this.GetICashManagerCallback();
                     if (manager != null)
                     {
-                        manager.LoadVolumeHistoryPeriod(ProfileInfoList, Settings.ArchiveInterval, pIdFrom, Utils.UtcNowCached().Ticks, null, false);
+                        manager.LoadVolumeHistoryPeriod(ProfileInfoList, Settings.ArchiveInterval, pIdFrom, Utils.GetUtcNow().Ticks, null, false);
                     }
                 }
             }
@@ -2455,12 +2455,12 @@ namespace Charting
         }
         private static bool ShouldLoadMinMaxTime(CashItemSettings settings)
         {
-            CashItemSettings.ProfileColoringType coloring = settings.ProfileColoring;
+            CashItemSettings.ProfileColoringType coloring = settings.ColoringType;
             return coloring == CashItemSettings.ProfileColoringType.LevelDelta || coloring == CashItemSettings.ProfileColoringType.BarDelta || coloring == CashItemSettings.ProfileColoringType.LevelVolume;
         }
         private static bool ShouldInitializeWithoutFullReload(CashItemSettings settings)
         {
-            CashItemSettings.ProfileColoringType coloring = settings.ProfileColoring;
+            CashItemSettings.ProfileColoringType coloring = settings.ColoringType;
             return coloring == CashItemSettings.ProfileColoringType.CellDelta || coloring == CashItemSettings.ProfileColoringType.CellVolume;
         }
         void IQuoteListener.newQuote(QuoteMessage message)

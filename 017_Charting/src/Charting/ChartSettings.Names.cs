@@ -5,8 +5,6 @@ namespace Charting
     /// </summary>
     public partial class ChartSettings
     {
-        /// <summary>The chart's instrument.</summary>
-        public Trading.Orders.IInstrument SymbolItem => this.Instrument;
 
         /// <summary>
         /// How the chart shows its series' values: as they are (Regular), or multiplied or

@@ -141,7 +141,7 @@ namespace Charting
     {
       // The placeholder selection uses -1 for the history type and the data count. It is replaced
       // once an instrument is assigned through EnsureSelection.
-      this.selection = new ChartSelection(ChartSelection.GetPeriodCode(TimePeriods.Minute, 1), -1, Charting3.ChartMode.CreateMode(ChartDataType.Default, -1, ""), (SpreadPlan) null, false);
+      this.selection = new ChartSelection(ChartSelection.GetPeriodMinutes(TimePeriods.Minute, 1), -1, Charting3.ChartMode.CreateMode(ChartDataType.Default, -1, ""), (SpreadPlan) null, false);
       this.drawingType = AdvancedChartDrawingType.Candle;
       this.allowedDrawingTypes = new List<AdvancedChartDrawingType>();
       this.drawingTypeBySelection = new Dictionary<string, AdvancedChartDrawingType>();
@@ -495,10 +495,10 @@ namespace Charting
             List<AdvancedChartDrawingType> list1 = this.GetAllowedDrawingTypes(this.CurrentSelection);
             descriptor.Values = (object) new object[list1.Count];
             for (int index = 0; index < list1.Count; ++index)
-              ((object[]) descriptor.Values)[index] = (object) new Utils.ComboItem(Localizer.Get("chart.tool." + list1[index].ToString().ToLower()), (object) (int) list1[index]);
-            descriptor.Order = (byte) 0;
-            descriptor.Level = 0;
-            descriptor.RelatedKeys.AddRange((IEnumerable<string>) new string[7]
+              ((object[]) descriptor.Values)[index] = (object) new Utils.ComboItem(Localization2.Translate("chart.tool." + list1[index].ToString().ToLower()), (object) (int) list1[index]);
+            descriptor.PropertyOrder = (byte) 0;
+            descriptor.Indent = 0;
+            descriptor.LinkedProperties.AddRange((IEnumerable<string>) new string[7]
             {
               "property.bodyColor",
               "property.borderColor",
@@ -520,7 +520,7 @@ namespace Charting
             {
               ActionState et = DataProcessor.GetActionState(new AvailabilityQuery((ChartSeriesKind) values.GetValue(index)), this.selection.GetPeriod(), this.Instrument, this.HistoryMode);
               if (et.IsAvailable)
-                list2.Add((object) new Utils.ComboItem(Localizer.Get(et.TitleKey), (object) (int) (ChartSeriesKind) values.GetValue(index)));
+                list2.Add((object) new Utils.ComboItem(Localization2.Translate(et.TitleKey), (object) (int) (ChartSeriesKind) values.GetValue(index)));
             }
           }
           // If no history kind is available, the item is still added, but in the hidden group.
@@ -528,9 +528,9 @@ namespace Charting
             descriptor.Values = list2.ToArray();
           else
             descriptor.SetGroup("property.hidden");
-          descriptor.Order = (byte) 1;
-          descriptor.Level = 0;
-          descriptor.RelatedKeys.AddRange((IEnumerable<string>) new string[3]
+          descriptor.PropertyOrder = (byte) 1;
+          descriptor.Indent = 0;
+          descriptor.LinkedProperties.AddRange((IEnumerable<string>) new string[3]
           {
             "property.BidLineColor",
             "property.AskLineColor",
@@ -540,26 +540,26 @@ namespace Charting
           arrayList.Add((object) descriptor);
         }
         // The "#2#" prefix is part of the separator text shared by both Show options.
-        string str1 = "#2#" + Localizer.Get("property.SeparatorGroup.Show");
+        string str1 = "#2#" + Localization2.Translate("property.SeparatorGroup.Show");
         if (this.isChartAllowed == null || this.isChartAllowed(MenuAction.ShowEmptyBars))
         {
           descriptor = new PropertyItem("property.ShowEmptyBars", (object) this.ShowEmptyBars, (short) 4, "property.Time Scale");
-          descriptor.Separator = str1;
-          descriptor.Order = (byte) 1;
+          descriptor.ParentGroup = str1;
+          descriptor.PropertyOrder = (byte) 1;
           arrayList.Add((object) descriptor);
         }
         if (!Utils.ForceAllSessions)
         {
           descriptor = new PropertyItem("property.showAllSessions", (object) this.ShowAllSessions, (short) 4, "property.Time Scale");
-          descriptor.Separator = str1;
-          descriptor.Order = (byte) 2;
+          descriptor.ParentGroup = str1;
+          descriptor.PropertyOrder = (byte) 2;
           arrayList.Add((object) descriptor);
         }
         if (this.selection != null)
         {
           // The selection is passed through a hidden item as text and parsed back in callBack.
           descriptor = new PropertyItem("timeFrameInfo", (object) this.selection.ToInfoString(), (short) 3, "property.hidden");
-          descriptor.Order = (byte) 2;
+          descriptor.PropertyOrder = (byte) 2;
           arrayList.Add((object) descriptor);
         }
         if (this.currentInterval != (ChartScale) null)
@@ -598,7 +598,7 @@ namespace Charting
       PropertyItem descriptor4 = PropertyItem.Find(v, "timeFrameInfo");
       if (!Utils.IgnoreTimeFrameInfo && descriptor4 != null && descriptor4.GetValue() is string)
       {
-        ChartSelection descriptor5 = ChartSelection.Parse((string) descriptor4.GetValue());
+        ChartSelection descriptor5 = ChartSelection.FromXmlString((string) descriptor4.GetValue());
         SpreadPlan spreadPlan = this.account != null ? this.account.SpreadPlan : (SpreadPlan) null;
         this.CurrentSelection = descriptor5.CloneWith(descriptor5.HistoryType, spreadPlan, !this.showAllSessions);
         // Parsing timeFrameInfo already goes through the selection setter, so the extra re-run at

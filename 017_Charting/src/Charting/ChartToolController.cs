@@ -102,7 +102,7 @@ namespace Charting
             {
                 var mainChart = ToolWindow.Host?.Chart;
                 if (mainChart != null)
-                    toolControl.UpdateScreenPoints(ToolWindow, mainChart.ScreenSettings);
+                    toolControl.UpdateScreenPoints(ToolWindow, mainChart.WindowsContainer);
                 waitingForToolLoad = true;
                 toolCtrl.InitControl(mainChart, OnDrawToolLoaded);
             }
@@ -130,7 +130,7 @@ namespace Charting
         {
             EnsurePointCapacity(offset);
             var scaleType = window == chart.MainWindow
-                ? chart.SeriesSettings.Kind
+                ? chart.SeriesSettings.ScaleType
                 : DataMode.Normal;
 
             for (int i = offset; i < tool.PointsCount; i++)
@@ -147,7 +147,7 @@ namespace Charting
                         priceScreen = chart.SeriesSettings.Ticks.FromScale(priceScreen);
                         break;
                     case DataMode.Logarithmic:
-                        priceScreen = chart.SeriesSettings.Bars.FromScale(priceScreen);
+                        priceScreen = chart.SeriesSettings.LogScale.FromScale(priceScreen);
                         break;
                 }
 

@@ -321,7 +321,7 @@ namespace Charting
                 return;
             }
 
-            if (ToolManager.Instance.IsToolForInstrument(tool, instrument, chart.aggregationPeriod))
+            if (ToolManager.Instance.IsToolForInstrument(tool, instrument, chart.ToolBehavior))
             {
                 ChartDrawing item = ChartDrawing.CreateTool(tool, chartId, chart);
 
@@ -344,7 +344,7 @@ namespace Charting
 
         public virtual void RepopulateTools()
         {
-            List<DrawingTool> all_tools = ToolManager.Instance.GetToolsForInstrument(instrument, chart.aggregationPeriod);
+            List<DrawingTool> all_tools = ToolManager.Instance.GetToolsForInstrument(instrument, chart.ToolBehavior);
 
             List<ChartDrawing> newTools = new List<ChartDrawing>();
 
@@ -383,7 +383,7 @@ namespace Charting
         {
             DrawParams param = (DrawParams)advParams;
 
-            var Series = param.minuteSeriesData.Series;
+            var Series = param.Series.Series;
 
             if (useSmoothingMode)
                 gr.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
@@ -411,12 +411,12 @@ namespace Charting
         {
             DrawMode toolsVisibility = DrawMode.Invisible;
 
-            if (param.chartVisualProperties.ContainsKey(RenderKey.ToolsVisible))
+            if (param.RenderOptions.ContainsKey(RenderKey.ToolsVisible))
             {
-                toolsVisibility = (DrawMode)param.chartVisualProperties[RenderKey.ToolsVisible];
+                toolsVisibility = (DrawMode)param.RenderOptions[RenderKey.ToolsVisible];
             }
 
-            ChartSeries2 series = param.chartControl.CurrentSeries;
+            ChartSeries2 series = param.ChartInfo.CurrentSeries;
 
             for (int i = 0; i < tools.Count; i++)
             {
@@ -592,7 +592,7 @@ namespace Charting
 
                     // A press inside the area of the active mouse processor belongs to that
                     // processor and is not used for tool selection.
-                    if (chart.mouseProcessor != null && chart.mouseProcessor.ContainsPoint(e.Location))
+                    if (chart.mouseProcessor != null && chart.mouseProcessor.IsInteracting(e.Location))
                         return false;
 
                     // In creation mode a left click clones the first selected tool at the cursor.
@@ -905,7 +905,7 @@ namespace Charting
                 }
                 else if (!(hoveredTool is TradingChartTool))
                 {
-                    chart.ActionHandler.ProcessAdvancedChartAction(ContextMenuFactory.Create(MenuAction.ToolProperties, hoveredTool, true), false);
+                    chart.ActionProcessor.ProcessAdvancedChartAction(ContextMenuFactory.Create(MenuAction.ToolProperties, hoveredTool, true), false);
                 }
 
                 handled = true;
@@ -1050,7 +1050,7 @@ namespace Charting
                 if (!tool.TradeLogicTool.IsSyncActive && !DoChartIdMatch(tool))
                     continue;
 
-                ValueConverter converter = Chart.Settings.Converter;
+                ValueConverter converter = Chart.Settings.ActiveConverter;
                 double[][] points = tool.TradeLogicTool.Points;
 
                 for (int i = 0; i < points.Length; i++)
@@ -1110,10 +1110,10 @@ namespace Charting
                         value = price;
                         break;
                     case DataMode.Logarithmic:
-                        value = settings.LogConverter.FromLinear(price);
+                        value = settings.LogScale.FromLinear(price);
                         break;
                     case DataMode.Percent:
-                        value = settings.PercentConverter.FromLinear(price);
+                        value = settings.RelativeScale.FromLinear(price);
                         break;
                 }
 

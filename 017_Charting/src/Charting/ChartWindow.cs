@@ -17,7 +17,7 @@ namespace Charting
         /// <param name="color">Цвет рамки окна графика</param>
         public void SetBorderColor(Color color)
         {
-            borderPen = ChartStyles.PenCache.GetPen(color);
+            borderPen = ChartStyles.BrushCache.GetPen(color);
         }
 
         /// <summary>

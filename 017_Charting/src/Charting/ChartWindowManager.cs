@@ -76,7 +76,7 @@ namespace Charting
                             {
                                 img = windows[i].mgrCollapsed ? arrowUpDefaultImage : arrowDownDefaultImage;
                             }
-                            gr.DrawImage(img, AppHost.AppContext2.GetCenteredRectangle(rcExpBut, img.Size));
+                            gr.DrawImage(img, App.Runtime.ThemeManager.CenterImageRect(rcExpBut, img.Size));
                         }
                     }
                     windows[i].DrawWindow(gr, this, advParams);
@@ -632,10 +632,10 @@ namespace Charting
 
             // Header tooltip strings are read only here, so they follow the language only after
             // this is called.
-            clickToExpandTooltip = ChartStyles.Localizer.GetString("chart.chartWindowManager.clickToExpand.Tooltip");
-            clickToCollapseTooltip = ChartStyles.Localizer.GetString("chart.chartWindowManager.clickToCollapse.Tooltip");
-            expandOrResizeTooltip = ChartStyles.Localizer.GetString("chart.chartWindowManager.expandOrResize.Tooltip");
-            dragToResizeTooltip = ChartStyles.Localizer.GetString("chart.chartWindowManager.dragToResize.Tooltip");
+            clickToExpandTooltip = Localization2.Translate("chart.chartWindowManager.clickToExpand.Tooltip");
+            clickToCollapseTooltip = Localization2.Translate("chart.chartWindowManager.clickToCollapse.Tooltip");
+            expandOrResizeTooltip = Localization2.Translate("chart.chartWindowManager.expandOrResize.Tooltip");
+            dragToResizeTooltip = Localization2.Translate("chart.chartWindowManager.dragToResize.Tooltip");
         }
 
         // Axis related

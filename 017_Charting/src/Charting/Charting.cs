@@ -36,7 +36,7 @@ namespace Charting
                 // In FromPeriod mode the bounds are computed from the current time in the DCache
                 // zone each time this is read, so the result moves with the clock; only Custom
                 // returns the stored periodStart unchanged.
-                DateTime dcache = AppHost.AppContext.CurrentContext().GetTimeZoneConverter().ConvertToZone(com.TalnoNor.Trading.util.Utils.LocalNow, AppHost.AppContext.CurrentContext().DateCache.DCache);
+                DateTime dcache = AppHost.AppContext.CurrentContext().GetSettings().ToLocalTime(com.TalnoNor.Trading.util.Utils.LocalNow, AppHost.AppContext.CurrentContext().DateCache.DCache);
                 DateTime result = this.periodStart;
                 int dayOfWeek;
                 switch (this.calculatingPeriod)
@@ -84,7 +84,7 @@ namespace Charting
                         return this.periodStart;
                 }
                 // The bound is built in zone time and then converted back out of the DCache zone.
-                return AppHost.AppContext.CurrentContext().GetTimeZoneConverter().ConvertFromZone(result, AppHost.AppContext.CurrentContext().DateCache.DCache, false);
+                return AppHost.AppContext.CurrentContext().GetSettings().ConvertFromZone(result, AppHost.AppContext.CurrentContext().DateCache.DCache, false);
             }
             // The setter writes to one of two field pairs chosen by calculatingStyle. Switching
             // the style afterwards exposes the other pair, so set the style before the bounds.
@@ -106,7 +106,7 @@ namespace Charting
                 {
                     return this.priceRangeEnd;
                 }
-                DateTime dcache = AppHost.AppContext.CurrentContext().GetTimeZoneConverter().ConvertToZone(com.TalnoNor.Trading.util.Utils.LocalNow, AppHost.AppContext.CurrentContext().DateCache.DCache);
+                DateTime dcache = AppHost.AppContext.CurrentContext().GetSettings().ToLocalTime(com.TalnoNor.Trading.util.Utils.LocalNow, AppHost.AppContext.CurrentContext().DateCache.DCache);
                 DateTime dateTime = this.periodEnd;
                 switch (this.calculatingPeriod)
                 {
@@ -147,7 +147,7 @@ namespace Charting
                     case DateTimePeriodType.Custom:
                         return this.periodEnd;
                 }
-                return AppHost.AppContext.CurrentContext().GetTimeZoneConverter().ConvertFromZone(dateTime, AppHost.AppContext.CurrentContext().DateCache.DCache, false);
+                return AppHost.AppContext.CurrentContext().GetSettings().ConvertFromZone(dateTime, AppHost.AppContext.CurrentContext().DateCache.DCache, false);
             }
             set
             {
@@ -227,10 +227,10 @@ namespace Charting
                                 {
                                     IsVisible = this.visible,
                                     Scope = 0,
-                                    PropertyValuesString = new object[]
+                                    ArgAsObject = new object[]
 	{
-		new com.TalnoNor.Trading.util.Utils.ComboItem(Localizer.GetText("panel.AllPrice.Left"), (int)DockStyle.Left),
-		new com.TalnoNor.Trading.util.Utils.ComboItem(Localizer.GetText("panel.AllPrice.Right"), (int)DockStyle.Right)
+		new com.TalnoNor.Trading.util.Utils.ComboItem(Localization2.Translate("panel.AllPrice.Left"), (int)DockStyle.Left),
+		new com.TalnoNor.Trading.util.Utils.ComboItem(Localization2.Translate("panel.AllPrice.Right"), (int)DockStyle.Right)
 	},
                                     JsonIndex = 5
                                 };
@@ -243,12 +243,12 @@ namespace Charting
                                     Children = new ArrayList
 	{
 		"property.AllPrice.CalculatingPeriod",
-		this.dateRange.Directory + ".KeepRange"
+		this.dateRange.PropertyPrefix + ".KeepRange"
 	},
-                                    PropertyValuesString = new object[]
+                                    ArgAsObject = new object[]
 	{
-		new com.TalnoNor.Trading.util.Utils.ComboItem(Localizer.GetText("panel.AllPrice.FromPeriod"), 0),
-		new com.TalnoNor.Trading.util.Utils.ComboItem(Localizer.GetText("panel.AllPrice.PriceRange"), 1)
+		new com.TalnoNor.Trading.util.Utils.ComboItem(Localization2.Translate("panel.AllPrice.FromPeriod"), 0),
+		new com.TalnoNor.Trading.util.Utils.ComboItem(Localization2.Translate("panel.AllPrice.PriceRange"), 1)
 	},
                                     JsonIndex = 0
                                 };
@@ -257,7 +257,7 @@ namespace Charting
                 // The KeepRange item from the date-range settings is only shown in PriceRange
                 // mode. Its default and slot are set here, overriding whatever DateRangeSettings
                 // set.
-                item = PropertyItem.Find(properties, this.dateRange.Directory + ".KeepRange");
+                item = PropertyItem.Find(properties, this.dateRange.PropertyPrefix + ".KeepRange");
                 if (item != null)
                 {
                     item.IsVisible = (this.visible && this.calculatingStyle == CalculatingStyle.PriceRange);
@@ -281,15 +281,15 @@ namespace Charting
 	{
 		"property.AllPrice.RangeDate"
 	},
-                    PropertyValuesString = new object[]
+                    ArgAsObject = new object[]
 	{
-		new com.TalnoNor.Trading.util.Utils.ComboItem(Localizer.GetText("enum.DateTimePeriodType.Today"), 0),
-		new com.TalnoNor.Trading.util.Utils.ComboItem(Localizer.GetText("enum.DateTimePeriodType.Yesterday"), 1),
-		new com.TalnoNor.Trading.util.Utils.ComboItem(Localizer.GetText("enum.DateTimePeriodType.CurrentWeek"), 2),
-		new com.TalnoNor.Trading.util.Utils.ComboItem(Localizer.GetText("enum.DateTimePeriodType.LastWeek"), 3),
-		new com.TalnoNor.Trading.util.Utils.ComboItem(Localizer.GetText("enum.DateTimePeriodType.CurrentMonth"), 4),
-		new com.TalnoNor.Trading.util.Utils.ComboItem(Localizer.GetText("enum.DateTimePeriodType.LastMonth"), 5),
-		new com.TalnoNor.Trading.util.Utils.ComboItem(Localizer.GetText("enum.DateTimePeriodType.Custom"), 6)
+		new com.TalnoNor.Trading.util.Utils.ComboItem(Localization2.Translate("enum.DateTimePeriodType.Today"), 0),
+		new com.TalnoNor.Trading.util.Utils.ComboItem(Localization2.Translate("enum.DateTimePeriodType.Yesterday"), 1),
+		new com.TalnoNor.Trading.util.Utils.ComboItem(Localization2.Translate("enum.DateTimePeriodType.CurrentWeek"), 2),
+		new com.TalnoNor.Trading.util.Utils.ComboItem(Localization2.Translate("enum.DateTimePeriodType.LastWeek"), 3),
+		new com.TalnoNor.Trading.util.Utils.ComboItem(Localization2.Translate("enum.DateTimePeriodType.CurrentMonth"), 4),
+		new com.TalnoNor.Trading.util.Utils.ComboItem(Localization2.Translate("enum.DateTimePeriodType.LastMonth"), 5),
+		new com.TalnoNor.Trading.util.Utils.ComboItem(Localization2.Translate("enum.DateTimePeriodType.Custom"), 6)
 	}
                 };
                 arrayList.Add(item);
@@ -300,7 +300,7 @@ namespace Charting
                     JsonIndex = 2,
                     IsVisible = (this.visible && this.calculatingPeriod == DateTimePeriodType.Custom && this.calculatingStyle == CalculatingStyle.FromPeriod),
                     DefaultValue = 6,
-                    PropertyValuesString = new object[]
+                    ArgAsObject = new object[]
 	{
 		(DateTimePickerType)3
 	}
@@ -315,10 +315,10 @@ namespace Charting
 	{
 		"panel.AllPrice.CustomStep"
 	},
-                                    PropertyValuesString = new object[]
+                                    ArgAsObject = new object[]
 	{
-		new com.TalnoNor.Trading.util.Utils.ComboItem(Localizer.GetText("panel.AllPrice.PriceStep.MinTick"), 0),
-		new com.TalnoNor.Trading.util.Utils.ComboItem(Localizer.GetText("panel.AllPrice.PriceStep.Custom"), 1)
+		new com.TalnoNor.Trading.util.Utils.ComboItem(Localization2.Translate("panel.AllPrice.PriceStep.MinTick"), 0),
+		new com.TalnoNor.Trading.util.Utils.ComboItem(Localization2.Translate("panel.AllPrice.PriceStep.Custom"), 1)
 	},
                                     JsonIndex = 6
                                 };
@@ -352,7 +352,7 @@ namespace Charting
                 // The decimal places and increment for the three amount thresholds come from the
                 // account and instrument. The 2 and 0.01 above are the starting values for the out
                 // parameters.
-                PointerDrawer.GetDecimalPlacesAndPipsSize(this.chartSettings.Account, this.chartSettings.Instrument, out pipsNumbersAfterDecimal, out pipsSize, com.TalnoNor.Trading.util.Utils.EmptyArgs);
+                PointerDrawer.GetVolumePrecision(this.chartSettings.Account, this.chartSettings.Instrument, out pipsNumbersAfterDecimal, out pipsSize, com.TalnoNor.Trading.util.Utils.EmptyArgs);
                 item = new PropertyItem("panel.AllPrice.CustomTotalAmount", this.customTotalAmount, 1, text)
                                 {
                                     IsVisible = this.visible
@@ -382,7 +382,7 @@ namespace Charting
                 arrayList.Add(item);
                 // A copy is handed to the editor, so changes in the editor do not reach this.style
                 // until callBack copies them back field by field.
-                item = new PropertyItem("property.panel.AllPrice.Style", new LineStyle(this.style.Color, this.style.DashStyle, this.style.Width), 187, "property.AllPrice")
+                item = new PropertyItem("property.panel.AllPrice.Style", new LineStyle(this.style.Color, this.style.Style, this.style.Width), 187, "property.AllPrice")
                 {
                     IsVisible = this.visible,
                     JsonIndex = 15
@@ -467,7 +467,7 @@ namespace Charting
             {
                 LineStyle lineStyle = (LineStyle)item.GetValue();
                 this.style.Color = lineStyle.Color;
-                this.style.DashStyle = lineStyle.DashStyle;
+                this.style.Style = lineStyle.Style;
                 this.style.Width = lineStyle.Width;
             }
             if (this.dateRange != null)
@@ -562,10 +562,10 @@ namespace Charting
                                     IsVisible = this.visible,
                                     JsonIndex = 1,
                                     Scope = 0,
-				PropertyValuesString = new com.TalnoNor.Trading.util.Utils.ComboItem[]
+				ArgAsObject = new com.TalnoNor.Trading.util.Utils.ComboItem[]
 				{
-					new com.TalnoNor.Trading.util.Utils.ComboItem(Localizer.GetText("enum.TimeAndSalesMode.Single"), (int)TimeAndSalesMode.Single),
-					new com.TalnoNor.Trading.util.Utils.ComboItem(Localizer.GetText("enum.TimeAndSalesMode.PriceRange"), (int)TimeAndSalesMode.PriceRange)
+					new com.TalnoNor.Trading.util.Utils.ComboItem(Localization2.Translate("enum.TimeAndSalesMode.Single"), (int)TimeAndSalesMode.Single),
+					new com.TalnoNor.Trading.util.Utils.ComboItem(Localization2.Translate("enum.TimeAndSalesMode.PriceRange"), (int)TimeAndSalesMode.PriceRange)
 				},
                                     EditorKind = PropertyEditorKind.RadioButtons,
                                     Children = new ArrayList
@@ -574,7 +574,7 @@ namespace Charting
 					"property.chart.timeAndSalesBarAnalysis.barSelectionStyle",
 					"property.chart.timeAndSalesBarAnalysis.barSelectionStyle",
 					"property.chart.timeAndSalesBarAnalysis.barHoveringStyle",
-					this.dateRange.Directory + ".KeepRange"
+					this.dateRange.PropertyPrefix + ".KeepRange"
 				}
                 };
                 // This replaces the RadioButtons editor set in the initializer, so a combo box is
@@ -582,7 +582,7 @@ namespace Charting
                 item.EditorKind = PropertyEditorKind.ComboBox;
                 arrayList.Add(item);
                 ArrayList properties = this.dateRange.Properties;
-                item = PropertyItem.Find(properties, this.dateRange.Directory + ".KeepRange");
+                item = PropertyItem.Find(properties, this.dateRange.PropertyPrefix + ".KeepRange");
                 if (item != null)
                 {
                     // KeepRange is shown only in PriceRange mode, and it takes slot 2 in this
@@ -597,10 +597,10 @@ namespace Charting
                                     IsVisible = this.visible,
                                     JsonIndex = 5,
                                     Scope = 0,
-                                    PropertyValuesString = new object[]
+                                    ArgAsObject = new object[]
 	{
-		new com.TalnoNor.Trading.util.Utils.ComboItem(Localizer.GetText("property.DockStyle.Left"), (int)DockStyle.Left),
-		new com.TalnoNor.Trading.util.Utils.ComboItem(Localizer.GetText("property.DockStyle.Right"), (int)DockStyle.Right)
+		new com.TalnoNor.Trading.util.Utils.ComboItem(Localization2.Translate("property.DockStyle.Left"), (int)DockStyle.Left),
+		new com.TalnoNor.Trading.util.Utils.ComboItem(Localization2.Translate("property.DockStyle.Right"), (int)DockStyle.Right)
 	}
                 };
                 arrayList.Add(item);

@@ -51,16 +51,6 @@ namespace Charting
                 return new ClusterSelection(trades);
             }
 
-            /// <summary>The all-prices table's names of the same: its history load and its live trades.</summary>
-            public void LoadHistory(ChartHost cashItem, Account account, long fromTicks, long toTicks, CancellationToken? token, bool forceReload)
-            {
-                Load(cashItem, account, fromTicks, toTicks, token, forceReload);
-            }
-
-            public void AddQuoteListener(IQuoteListener listener, ChartHost cashItem) { Subscribe(listener, cashItem); }
-
-            public void RemoveQuoteListener(IQuoteListener listener, ChartHost cashItem) { Unsubscribe(listener, cashItem); }
-
             public void Subscribe(IQuoteListener listener, ChartHost cashItem)
             {
                 Subscriptions?.Subscribe(listener, cashItem);

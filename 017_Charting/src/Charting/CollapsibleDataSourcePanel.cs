@@ -397,7 +397,7 @@ namespace Charting
                 return;
             }
             // Если уходит hover
-            TooltipManager.GetInstance().SetPlacementString(parentControl, string.Empty, true, false);
+            TooltipManager.GetInstance().SetToolTip(parentControl, string.Empty, true, false);
         }
 
         /// <summary>

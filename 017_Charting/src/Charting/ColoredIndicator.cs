@@ -79,7 +79,7 @@ namespace Charting
                 return false;
             // Values are passed through the converter only in the price pane (cnd 0); in other
             // panes they stay raw.
-            ValueConverter converter = cnd == 0 ? priceSeries.ecc.hvr : null; //Если без преобразования, то не оборачиваем 
+            ValueConverter converter = cnd == 0 ? priceSeries.ecc.ActiveConverter : null; //Если без преобразования, то не оборачиваем 
             int lastIndex = window.fhi;
             // The scan runs from the last visible bar back over VisibleBarCount bars, inclusive at
             // both ends. With fhi 100 and 50 visible bars it covers bars 100 down to 50.
@@ -144,17 +144,17 @@ namespace Charting
 
                 PropertyItem windowProperty = new PropertyItem("property.Win num", cnd, 180, "property.Parameters");
                 windowProperty.__n6a3a39b0f7063eb8b5a13caa(0);
-                windowProperty.__n31f7d6dbb5b94618597bff55(cne.eir.gat.Count);
-                windowProperty.__nc75f4c28d7117cb51695ecb2 = 100000;
+                windowProperty.__n31f7d6dbb5b94618597bff55(cne.WindowsContainer.gat.Count);
+                windowProperty.PropertyOrder = 100000;
                 properties.Add(windowProperty);
 
                 int pos = 0;
                 for (int dataLineIndex = 0; dataLineIndex < cob.Data.Length; dataLineIndex++)
                 {
                     PropertyItem colorProp = new PropertyItem("Color " + dataLineIndex, coc[dataLineIndex], 2, "property.appearance");
-                    colorProp.__n65c267927cd92d4decd92b62(Localizer.__n26c95e9aacd01c8c413fba40("property.line.Color") + " " + (dataLineIndex + 1));
+                    colorProp.__n65c267927cd92d4decd92b62(Localization2.Translate("property.line.Color") + " " + (dataLineIndex + 1));
                     // pos gives the colour items their order, following the line order.
-                    colorProp.__nc75f4c28d7117cb51695ecb2 = pos++;
+                    colorProp.PropertyOrder = pos++;
                     properties.Add(colorProp);
                 }
 
@@ -164,12 +164,12 @@ namespace Charting
 
         public override void callBack(ArrayList properties)
         {
-            if(cne == null || cne.eir == null)
+            if(cne == null || cne.WindowsContainer == null)
                 return;
             int newWinNum = Convert.ToInt32(PropertyItem.__nc7521206daa5857b3335b446(properties, "property.Win num", 0));
             // Clamped so the pane number never exceeds the number of price charts. With 2 price
             // charts, an entered 5 becomes 2.
-            cnd = Math.Min(newWinNum, cne.eir.gat.Count); //cnd должно быть не больше, чем количество ценовых графиков
+            cnd = Math.Min(newWinNum, cne.WindowsContainer.gat.Count); //cnd должно быть не больше, чем количество ценовых графиков
 
             for (int dataLineIndex = 0; dataLineIndex < coc.Length; dataLineIndex++)
                 coc[dataLineIndex] = (int)PropertyItem.__nc7521206daa5857b3335b446(properties, "Color " + dataLineIndex);

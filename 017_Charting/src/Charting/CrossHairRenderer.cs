@@ -262,7 +262,7 @@ namespace Charting
 
             if (cashItemSeries != null)
             {
-                DataMode priceRepresentation = window.IsPriceWindow || window is SubWindow ? (DataMode)cashItemSeries.Settings.PriceMode : DataMode.StockPrice;
+                DataMode priceRepresentation = window.IsPriceWindow || window is SubWindow ? (DataMode)cashItemSeries.Settings.ScaleType : DataMode.StockPrice;
                 switch (priceRepresentation)
                 {
                     case DataMode.StockPrice:
@@ -276,7 +276,7 @@ namespace Charting
                         formattedValue = HoverWindowYValue.ToString("N2") + "%";
                         break;
                     case DataMode.StockPriceIncrement:
-                        formattedValue = instrument.formatPrice(instrument.roundPrice(cashItemSeries.Settings.BasePrice.ToIncrement(HoverWindowYValue)), true);
+                        formattedValue = instrument.formatPrice(instrument.roundPrice(cashItemSeries.Settings.RelativeScale.ToIncrement(HoverWindowYValue)), true);
                         break;
                 }
             }
@@ -340,7 +340,7 @@ namespace Charting
                     windowExtraHeightDelta = toolbar != null && toolbar.IsEmpty ? window.TitleArea.Bounds.Height : 0;
                 }
 
-                string formattedValue = priceFormatter != null ? priceFormatter(drawParams.HoverYValue) : FormatPrice(window, drawParams, instrument, drawParams.HoverYValue, (ChartSeries2)drawParams.SeriesItem.Series);
+                string formattedValue = priceFormatter != null ? priceFormatter(drawParams.HoverYValue) : FormatPrice(window, drawParams, instrument, drawParams.HoverYValue, (ChartSeries2)drawParams.Series.Series);
 
                 // The plate sits just right of the client area in the price axis, centred on the
                 // mouse Y: with a 12-pixel font its top is Y - 7.
@@ -362,7 +362,7 @@ namespace Charting
 
                 if (chart.SelectedOverlay != null && chart.SelectedOverlay.LegendArea != null && !chart.SelectedOverlay.LegendArea.Bounds.Contains(_clientMousePoint))
                 {
-                    string overlayValue = FormatPrice(chart.SelectedOverlay.Window, drawParams, chart.SelectedOverlay.Symbol, chart.SelectedOverlay.Window.Scaler.ScreenToWorldY(chart.MouseLocation.Y), (ChartSeries2)chart.SelectedOverlay.SeriesItem.Series);
+                    string overlayValue = FormatPrice(chart.SelectedOverlay.Window, drawParams, chart.SelectedOverlay.Symbol, chart.SelectedOverlay.Window.Scaler.ScreenToWorldY(chart.MouseLocation.Y), (ChartSeries2)chart.SelectedOverlay.Series.Series);
                     // The overlay label sits at X 0 on the left side, at the same height as the
                     // main price label.
                     Rectangle overlayPriceRect = new Rectangle(0,
@@ -376,7 +376,7 @@ namespace Charting
 
                 // Lines are drawn before these hover checks, so hovering a range control hides
                 // only the time label.
-                if (chart.PeriodRangeTool.Renderer.IsHovered || chart.CompareRangeTool.Renderer.IsHovered || chart.RangeToolbar.DateRenderer.IsHovered)
+                if (chart.PeriodRangeTool.Renderer.IsHovered || chart.CompareRangeTool.Renderer.IsHovered || chart.RangeToolbar.Renderer.IsHovered)
                     return;
 
                 foreach (ChartIndicatorBase renderer in chart.MainWindow.AllRenderers.Where(x => x is CumulativeDateRange))
@@ -500,7 +500,7 @@ namespace Charting
             get
             {
                 ArrayList properties = base.Properties;
-                string group = "#-2#" + ChartStyles.Localizer.GetString("property.SeparatorGroup.CrossHair");
+                string group = "#-2#" + Localization2.Translate("property.SeparatorGroup.CrossHair");
 
                 ChartStyles.LineStyle lineStyle = new ChartStyles.LineStyle(VerticalLineColor, VerticalLineStyle, VerticalLineWidth);
                 lineStyle.ShowCheckBox = true;
@@ -510,12 +510,12 @@ namespace Charting
 
                 ChartStyles.PropertyItem item = new ChartStyles.PropertyItem("property.trackShowCrossHair", lineStyle, 187, "property.appearance");
                 item.Group = group;
-                item.Order = 0;
+                item.PropertyOrder = 0;
                 properties.Add(item);
 
                 item = new ChartStyles.PropertyItem("property.crossHairFontColor", timeFontBrush.Color.ToArgb(), 2, "property.appearance");
                 item.Group = group;
-                item.Order = 1;
+                item.PropertyOrder = 1;
                 properties.Add(item);
 
                 return properties;
@@ -552,9 +552,9 @@ namespace Charting
             ThemeColors colors = AppHost.AppContext2.GetInstance().AppTheme.Colors;
             VerticalLineColor = colors.Chart_TrackCursorPriceColor;
             HorizontalLineColor = colors.Chart_TrackCursorTimeColor;
-            priceFontBrush = ChartStyles.BrushCache.GetSolidBrush(colors.Chart_TrackCursorPriceFontColor);
-            timeFontBrush = ChartStyles.BrushCache.GetSolidBrush(colors.Chart_TrackCursorTimeFontColor);
-            priceBackBrush = ChartStyles.BrushCache.GetSolidBrush(colors.Chart_PriceScalePlateBackgroundColor);
+            priceFontBrush = ChartStyles.BrushCache.GetBrush(colors.Chart_TrackCursorPriceFontColor);
+            timeFontBrush = ChartStyles.BrushCache.GetBrush(colors.Chart_TrackCursorTimeFontColor);
+            priceBackBrush = ChartStyles.BrushCache.GetBrush(colors.Chart_PriceScalePlateBackgroundColor);
             timePlateBackColor = colors.Chart_TimeScalePlateBackgroundColor;
             // Forces the cached images to rebuild with the new theme pens.
             cachedClientRect = Rectangle.Empty;

@@ -86,7 +86,7 @@ namespace Charting {
                 ArrayList pl = base.Properties;
 
                 ChartStyles.PropertyItem main;
-                var gridSep = "#-3#" + ChartStyles.Localizer.Translate("property.SeparatorGroup.Grid");
+                var gridSep = "#-3#" + Localization2.Translate("property.SeparatorGroup.Grid");
                 var gridPriceLineProp = new ChartStyles.LineStyle(
                     GridColor, GridLineStyle, GridWidth) {
                         ShowApply = true,
@@ -94,37 +94,37 @@ namespace Charting {
                     };
                 main = new ChartStyles.PropertyItem("GridPrice", gridPriceLineProp, 187, "property.appearance");
                 main.Tag = gridSep;
-                main.SortOrder = 0;
+                main.PropertyOrder = 0;
                 pl.Add(main);
 
-                string appearanceHeader = "#3#" + ChartStyles.Localizer.Translate("property.SeparatorGroup.Appearance");
+                string appearanceHeader = "#3#" + Localization2.Translate("property.SeparatorGroup.Appearance");
                 main = new ChartStyles.PropertyItem("property.PriceScaleTextColor", PriceScaleTextColor.ToArgb(), 2, "property.Price Scale");
-                main.SortOrder = 1;
+                main.PropertyOrder = 1;
                 main.Tag = appearanceHeader;
                 pl.Add(main);
                 main = new ChartStyles.PropertyItem("property.PriceScaleAxisColor", PriceScaleAxisColor.ToArgb(), 2, "property.Price Scale");
-                main.SortOrder = 2;
+                main.PropertyOrder = 2;
                 main.Tag = appearanceHeader;
                 pl.Add(main);
                 main = new ChartStyles.PropertyItem("property.PriceScaleBackColor", PriceScaleBackColor.ToArgb(), 2, "property.Price Scale");
-                main.SortOrder = 3;
+                main.PropertyOrder = 3;
                 main.Tag = appearanceHeader;
                 pl.Add(main);
 
                 // When the price scale is hidden, the marking items are filed under
                 // "property.hidden" rather than removed, so callBack still finds them by name.
                 string pscateg = ShowPriceScale ? "property.Price Scale" : "property.hidden";
-                string scaleMarkSep = "#2#" + ChartStyles.Localizer.Translate("property.SeparatorGroup.ScaleMarkings");
+                string scaleMarkSep = "#2#" + Localization2.Translate("property.SeparatorGroup.ScaleMarkings");
 
                 main = new ChartStyles.PropertyItem("property.UseCustomYMarkings", useCustomYMarkings, 4, pscateg);
-                main.SortOrder = 0;
+                main.PropertyOrder = 0;
                 main.Tag = scaleMarkSep;
                 // Lets the editor enable or disable the step value when the checkbox changes; the
                 // initial state comes from Enabled below.
-                main.DependantProperties.Add("property.CustomYMarkingValue");
+                main.LinkedProperties.Add("property.CustomYMarkingValue");
                 pl.Add(main);
                 main = new ChartStyles.PropertyItem("property.CustomYMarkingValue", customYMarkingValue, 1, pscateg);
-                main.SortOrder = 1;
+                main.PropertyOrder = 1;
                 main.Enabled = useCustomYMarkings;
                 main.SetMin(0);
                 main.SetDecimals(1);
@@ -133,13 +133,13 @@ namespace Charting {
                 pl.Add(main);
 
                 main = new ChartStyles.PropertyItem("property.HighlightMarkingsStep", new CheckedValue(highlightMarkingsEnabled, highlightMarkingsStep), 186, pscateg);
-                main.SortOrder = 2;
+                main.PropertyOrder = 2;
                 main.SetDecimals(0);
                 main.SetStep(1);
                 main.SetMin(0);
                 // The highlight line item depends on this one, because its Enabled flag follows
                 // highlightMarkingsEnabled.
-                main.DependantProperties.Add("GridPriceHighLight");
+                main.LinkedProperties.Add("GridPriceHighLight");
                 main.Tag = scaleMarkSep;
                 pl.Add(main);
 
@@ -152,7 +152,7 @@ namespace Charting {
                 main = new ChartStyles.PropertyItem("GridPriceHighLight", gridPriceHighlightLineProperty, 187, pscateg);
                 main.Tag = scaleMarkSep;
                 main.Enabled = highlightMarkingsEnabled;
-                main.SortOrder = 3;
+                main.PropertyOrder = 3;
                 pl.Add(main);
                 return pl;
             }
@@ -167,12 +167,12 @@ namespace Charting {
             try {
                 // The enum arrives boxed and may not be an int, so it is converted before the
                 // cast.
-                CalcType = (RelativeCalcType)Convert.ToInt32(ChartStyles.PropertyItem.GetPropertyValue(properties, "relativeCalcType", (int)calcType));
+                CalcType = (RelativeCalcType)Convert.ToInt32(ChartStyles.PropertyItem.GetValue(properties, "relativeCalcType", (int)calcType));
 
-                useCustomYMarkings = (bool)ChartStyles.PropertyItem.GetPropertyValue(properties, "property.UseCustomYMarkings", useCustomYMarkings);
-                useCustomXMarkings = (bool)ChartStyles.PropertyItem.GetPropertyValue(properties, "UseCustomXMarkings", useCustomXMarkings);
-                customYMarkingValue = (double)ChartStyles.PropertyItem.GetPropertyValue(properties, "property.CustomYMarkingValue", customYMarkingValue);
-                customXMarkingValue = (double)ChartStyles.PropertyItem.GetPropertyValue(properties, "CustomXMarkingValue", customXMarkingValue);
+                useCustomYMarkings = (bool)ChartStyles.PropertyItem.GetValue(properties, "property.UseCustomYMarkings", useCustomYMarkings);
+                useCustomXMarkings = (bool)ChartStyles.PropertyItem.GetValue(properties, "UseCustomXMarkings", useCustomXMarkings);
+                customYMarkingValue = (double)ChartStyles.PropertyItem.GetValue(properties, "property.CustomYMarkingValue", customYMarkingValue);
+                customXMarkingValue = (double)ChartStyles.PropertyItem.GetValue(properties, "CustomXMarkingValue", customXMarkingValue);
 
                 ChartStyles.PropertyItem prop = ChartStyles.PropertyItem.FindProperty(properties, "property.HighlightMarkingsStep");
                 if (prop != null) {
@@ -189,7 +189,7 @@ namespace Charting {
                     // and the setter also updates scaleFormat.
                     HighlightWidth = ((ChartStyles.LineStyle)prop.GetValue()).Style;
                 }
-                customYMarkingValue = (double)ChartStyles.PropertyItem.GetPropertyValue(properties, "property.CustomYMarkingValue", customYMarkingValue);
+                customYMarkingValue = (double)ChartStyles.PropertyItem.GetValue(properties, "property.CustomYMarkingValue", customYMarkingValue);
                 prop = ChartStyles.PropertyItem.FindProperty(properties, "GridPrice");
                 if (prop != null && prop.GetValue() != null) {
                     GridColor = ((ChartStyles.LineStyle)prop.GetValue()).Color;
@@ -199,9 +199,9 @@ namespace Charting {
                 }
 
                 // Colours travel as ARGB ints, so they are unboxed as int and rebuilt here.
-                PriceScaleAxisColor = Color.FromArgb((int)ChartStyles.PropertyItem.GetPropertyValue(properties, "property.PriceScaleAxisColor", PriceScaleAxisColor.ToArgb()));
-                PriceScaleBackColor = Color.FromArgb((int)ChartStyles.PropertyItem.GetPropertyValue(properties, "property.PriceScaleBackColor", PriceScaleBackColor.ToArgb()));
-                PriceScaleTextColor = Color.FromArgb((int)ChartStyles.PropertyItem.GetPropertyValue(properties, "property.PriceScaleTextColor", PriceScaleTextColor.ToArgb()));
+                PriceScaleAxisColor = Color.FromArgb((int)ChartStyles.PropertyItem.GetValue(properties, "property.PriceScaleAxisColor", PriceScaleAxisColor.ToArgb()));
+                PriceScaleBackColor = Color.FromArgb((int)ChartStyles.PropertyItem.GetValue(properties, "property.PriceScaleBackColor", PriceScaleBackColor.ToArgb()));
+                PriceScaleTextColor = Color.FromArgb((int)ChartStyles.PropertyItem.GetValue(properties, "property.PriceScaleTextColor", PriceScaleTextColor.ToArgb()));
             } catch {
             }
         }

@@ -5,6 +5,5 @@ namespace Charting
     {
         /// <summary>The chart and the window the profile draws in (the renderer's own chart and window).</summary>
         private AdvancedChartControl _chart { get { return chart; } set { chart = value; } }
-        private ChartWindow _window => window;
     }
 }

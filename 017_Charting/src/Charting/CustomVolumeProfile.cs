@@ -36,7 +36,7 @@ namespace Charting
         /// Subscribes to the chart's history event; Dispose must unsubscribe, or the chart keeps
         /// this instance alive.
         /// </summary>
-        public CustomVolumeProfile(AdvancedChartControl chart) : base(chart, null, chart.RendererUpdater, chart.GraphicsUtil, chart.Themes)
+        public CustomVolumeProfile(AdvancedChartControl chart) : base(chart, null, chart.Settings, chart.MainWindow2, chart.Host)
         {
             _protoBarWidth = 100;
             Visible = true;
@@ -57,8 +57,8 @@ namespace Charting
         /// </summary>
         public void UpdateTimeRange()
         {
-            var x1 = (long)_window.dateComparer.GetCursorTick(Rectangle.X);
-            var x2 = (long)_window.dateComparer.GetCursorTick(Rectangle.X + Rectangle.Width);
+            var x1 = (long)Window.Converter.GetCursorTick(Rectangle.X);
+            var x2 = (long)Window.Converter.GetCursorTick(Rectangle.X + Rectangle.Width);
 
             // A negative tick means the edge lies outside the time scale; the old dates and data
             // are kept rather than building a DateTime from it.
@@ -108,10 +108,10 @@ namespace Charting
             // parameters when flagged.
             if (needToCache)
             {
-                CacheData(advCore.dateComparer);
+                CacheData(advCore.esq);
             }
 
-            DrawBars(gr, window, Rectangle, _levelPrices, _levelVolumes, _cachedPoints.Count, _levelStep, advCore.dateComparer, _maxValue, _minValue);
+            DrawBars(gr, window, Rectangle, _levelPrices, _levelVolumes, _cachedPoints.Count, _levelStep, advCore.esq, _maxValue, _minValue);
         }
 
         public override void Dispose()
@@ -138,8 +138,8 @@ namespace Charting
                 // to DockStyle.
                 var p = new PropertyItem("property.CustomVolumeProfile.Position", (int)Docking, 185, "property.appearance")
                 {
-                    SortOrder = 17,
-                    GroupOrder = 0,
+                    PropertyOrder = 17,
+                    GroupIndex = 0,
                     Value = new object[]
                 {
                     new ComboItem("property.DockStyle.Left".Localized(), (int)DockStyle.Left),
@@ -152,14 +152,14 @@ namespace Charting
                 // UseCustomBars.
                 p = new PropertyItem("property.CustomVolumeProfile.IsDrawPOCRay", UseCustomBars, 4, "property.appearance")
                 {
-                    SortOrder = 18
+                    PropertyOrder = 18
                 };
                 properties.Add(p);
 
-                p = new PropertyItem("property.CustomVolumeProfile.Font", _fontCache, 26, "property.appearance") { SortOrder = 19 };
+                p = new PropertyItem("property.CustomVolumeProfile.Font", _fontCache, 26, "property.appearance") { PropertyOrder = 19 };
                 properties.Add(p);
 
-                p = new PropertyItem("property.CustomVolumeProfile.FontColor", FontColor.ToArgb(), 2, "property.appearance") { SortOrder = 21 };
+                p = new PropertyItem("property.CustomVolumeProfile.FontColor", FontColor.ToArgb(), 2, "property.appearance") { PropertyOrder = 21 };
                 properties.Add(p);
 
                 return properties;
@@ -168,25 +168,25 @@ namespace Charting
 
         public override void callBack(ArrayList properties)
         {
-            PropertyItem p = PropertyItem.GetElement(properties, "property.CustomVolumeProfile.Position");
+            PropertyItem p = PropertyItem.Find(properties, "property.CustomVolumeProfile.Position");
             if (p != null)
             {
                 Docking = (DockStyle)p.GetValue();
             }
 
-            p = PropertyItem.GetElement(properties, "property.CustomVolumeProfile.IsDrawPOCRay");
+            p = PropertyItem.Find(properties, "property.CustomVolumeProfile.IsDrawPOCRay");
             if (p != null)
             {
                 UseCustomBars = (bool)p.GetValue();
             }
 
-            p = PropertyItem.GetElement(properties, "property.CustomVolumeProfile.Font");
+            p = PropertyItem.Find(properties, "property.CustomVolumeProfile.Font");
             if (p != null)
             {
                 _fontCache = (Font)p.GetValue();
             }
 
-            p = PropertyItem.GetElement(properties, "property.CustomVolumeProfile.FontColor");
+            p = PropertyItem.Find(properties, "property.CustomVolumeProfile.FontColor");
             if (p != null)
             {
                 FontColor = Color.FromArgb((int)p.GetValue());
@@ -206,7 +206,7 @@ namespace Charting
         {
             // Data is cleared only when the period no longer matches; a load is requested either
             // way.
-            if (!BarStatisticsData.IsEqualPeriods(DataSource, true))
+            if (!Charting3.VolumeStatistics.IsValidForAggregation(DataSource, true))
             {
                 ClearData();
             }

@@ -30,7 +30,6 @@ namespace Charting
         protected internal DisplayVariant displayVariants;
 
         public DisplayVariant Variant { get => displayVariants; set => displayVariants = value; }
-        public DisplayVariant crx => displayVariants;
 
         public InfoWindowDisplayMode DisplayMode
         {
@@ -77,12 +76,9 @@ namespace Charting
         // The names the derived boxes use for the same members.
         protected Dictionary<InfoWindowItemType, InfoWindowItem> items => drawItems;
         protected ItemGroup group { get { return lastDataType; } set { lastDataType = value; } }
-        protected ItemGroup itemGroup { get { return lastDataType; } set { lastDataType = value; } }
-        protected ItemGroup _infoResultNumber { get { return lastDataType; } set { lastDataType = value; } }
         // The same members under the hashed names the broker box uses: its rows, the group shown,
         // its dock side, where it is drawn, and the window it belongs to.
         protected Dictionary<InfoWindowItemType, InfoWindowItem> cry { get { return drawItems; } set { drawItems = value; } }
-        protected ItemGroup csa { get { return lastDataType; } set { lastDataType = value; } }
         protected DockMode csj { get { return docked; } set { docked = value; } }
         protected internal ref Rectangle csb => ref bounds;
         protected ChartWindow ctg => chartWindow;
@@ -95,15 +91,9 @@ namespace Charting
         {
             /// <summary>The font of the row (the box sets it on a theme change).</summary>
             public Font Font { get; set; }
-            public Font titleFont { get { return Font; } set { Font = value; } }
             /// <summary>The row's value text, and its caption.</summary>
             public string Text { get { return Value; } set { Value = value; } }
             public string value { get { return Value; } set { Value = value; } }
-            public string itemText { get { return Label; } set { Label = value; } }
-            // The caption, the value and the font under the broker box's hashed names.
-            public string haa { get { return Label; } set { Label = value; } }
-            public string hab { get { return Value; } set { Value = value; } }
-            public Font hac { get { return Font; } set { Font = value; } }
         }
 
         protected partial class MultiLineItem

@@ -143,7 +143,7 @@ namespace Charting
 
             chartWindow = window;
 
-            Font = AppHost.AppContext2.__n1726a305706235c2965a0b20().__nfaa755ef422f60b294179d41().__n96d125b3837960c7ec6897b7();
+            Font = AppHost.AppContext2.__n1726a305706235c2965a0b20().__nfaa755ef422f60b294179d41().GetValueFont();
             sFormat = new StringFormat(StringFormatFlags.NoWrap);
             sFormat.Trimming = StringTrimming.EllipsisCharacter;
 
@@ -382,10 +382,10 @@ namespace Charting
         protected virtual void UpdateData(object obj)
         {
             // Nothing is updated until the chart has its data source.
-            if (chartWindow.fid.huk.hwd == null)
+            if (chartWindow.fid.huk.CurrentInstrument == null)
                 return;
 
-            ChartSeries2 cashItemSeries = ((DrawParams)obj).ess.Series as ChartSeries2;
+            ChartSeries2 cashItemSeries = ((DrawParams)obj).Series.Series as ChartSeries2;
             if (cashItemSeries == null) return;
 
             // The Close row becomes a settlement row only for whole-day bars (period divisible by
@@ -400,8 +400,8 @@ namespace Charting
             }
 
             ChartSeriesKind dataType = chartWindow.fid.huk.hwi;
-            int defaultChartType = chartWindow.fid.huk.hwd.DefaultChartHistoryType;
-            int chartRange = chartWindow.fid.huk.hwf.__nee2f52935c00479a74907091();
+            int defaultChartType = chartWindow.fid.huk.CurrentInstrument.DefaultChartHistoryType;
+            int chartRange = chartWindow.fid.huk.CurrentCashItem.__nee2f52935c00479a74907091();
 
             bool isBarCash = dataType == ChartSeriesKind.Cash || dataType == ChartSeriesKind.Undefined;
             bool isCashCandle = dataType == ChartSeriesKind.Default && (defaultChartType == 1
@@ -430,9 +430,9 @@ namespace Charting
         protected virtual void UpdateCloseLabel()
         {
             if (isCloseSettlement)
-                drawItems[InfoWindowItemType.Close].Label = ChartStyles.Localizer.__n26c95e9aacd01c8c413fba40("chart.infoWindow.Items.Settlement");
+                drawItems[InfoWindowItemType.Close].Label = Localization2.Translate("chart.infoWindow.Items.Settlement");
             else
-                drawItems[InfoWindowItemType.Close].Label = ChartStyles.Localizer.__n26c95e9aacd01c8c413fba40("chart.infoWindow.Items." + InfoWindowItemType.Close.ToString());
+                drawItems[InfoWindowItemType.Close].Label = Localization2.Translate("chart.infoWindow.Items." + InfoWindowItemType.Close.ToString());
         }
 
         private SolidBrush GetValueForeBrushByNumber(double? value)
@@ -458,7 +458,7 @@ namespace Charting
 
             if (cashItemSeries != null && instrument != null)
             {
-                DataMode priceState = cashItemSeries.ecc.egw;
+                DataMode priceState = cashItemSeries.ecc.ScaleType;
                 foreach (InfoWindowItemType item in InitDrawItems[lastDataType])
                 {
                     if (!drawItems[item].Visible) continue;
@@ -498,7 +498,7 @@ namespace Charting
                                 break;
                             }
 
-                            drawItems[item].Value = AppHost.AppContext.CurrentContext().__nd5c86dd62025526d7412c49e().__nbadb628f5ede346e70c3451c(new DateTime(val),
+                            drawItems[item].Value = AppHost.AppContext.CurrentContext().GetSettings().ToLocalTime(new DateTime(val),
                                 AppHost.AppContext.CurrentContext().DateCache.DCache).ToShortDateString();
                             break;
 
@@ -509,7 +509,7 @@ namespace Charting
                                 break;
                             }
 
-                            drawItems[item].Value = AppHost.AppContext.CurrentContext().__nd5c86dd62025526d7412c49e().__nbadb628f5ede346e70c3451c(new DateTime(cashItemSeries.GetTimeExact(barIndex, 0)),
+                            drawItems[item].Value = AppHost.AppContext.CurrentContext().GetSettings().ToLocalTime(new DateTime(cashItemSeries.GetTimeExact(barIndex, 0)),
                                 AppHost.AppContext.CurrentContext().DateCache.DCache).ToLongTimeString();
                             break;
 
@@ -556,7 +556,7 @@ namespace Charting
                                     text = instrument.formatPrice(cashItemSeries.ecc.LogScale.FromScale(value), true);
                                     break;
                                 case DataMode.Ticks:
-                                    text = instrument.formatPrice(instrument.roundPrice(cashItemSeries.ecc.egz.__n028eb6a04815935da14a7fbf(value)), true);
+                                    text = instrument.formatPrice(instrument.roundPrice(cashItemSeries.ecc.InverseLogScale.__n028eb6a04815935da14a7fbf(value)), true);
                                     break;
                             }
                             drawItems[item].Value = text;
@@ -575,8 +575,8 @@ namespace Charting
 
                                 if (priceState == DataMode.Ticks)
                                 {
-                                    open = cashItemSeries.ecc.egz.__n028eb6a04815935da14a7fbf(open);
-                                    close = cashItemSeries.ecc.egz.__n028eb6a04815935da14a7fbf(close);
+                                    open = cashItemSeries.ecc.InverseLogScale.__n028eb6a04815935da14a7fbf(open);
+                                    close = cashItemSeries.ecc.InverseLogScale.__n028eb6a04815935da14a7fbf(close);
                                 }
 
                                 // The percentage is taken against the absolute open so a negative
@@ -610,7 +610,7 @@ namespace Charting
 
                             if (item == InfoWindowItemType.Volume)
                             {
-                                drawItems[item].Value = vol.HasValue ? AccountMetrics.__ne993a624a5a629bd167f922b(this.instrument, vol.Value, false, com.TalnoNor.Trading.util.Utils.__n8ec8bb1b7a871e549e80d81c) : "---";
+                                drawItems[item].Value = vol.HasValue ? AccountMetrics.GetVolumeUnit(this.instrument, vol.Value, false, com.TalnoNor.Trading.util.Utils.__n8ec8bb1b7a871e549e80d81c) : "---";
                             }
                             else if (item == InfoWindowItemType.Ticks)
                             {
@@ -829,7 +829,7 @@ namespace Charting
 
         public bool IntersectsOtherWindow(System.Drawing.Rectangle rect)
         {
-            foreach (ChartIndicatorBase r in chartWindow.fhu.Where<ChartIndicatorBase>(IsOtherDataBox))
+            foreach (ChartIndicatorBase r in chartWindow.Renderers.Where<ChartIndicatorBase>(IsOtherDataBox))
             {
                 if (((DataBoxWindow)r).bounds.IntersectsWith(rect))
                     return true;
@@ -914,7 +914,7 @@ namespace Charting
                 }
                 else if (Docked == DockMode.Right && xDiff > 0)
                 {
-                    bounds.X = chartWindow.ClientRectangle.Right - chartWindow.fhg;
+                    bounds.X = chartWindow.ClientRectangle.Right - chartWindow.PriceAxisWidth;
                 }
                 else if (Docked != DockMode.None)
                 {
@@ -993,8 +993,8 @@ namespace Charting
                 String text = "chart.infoWindow.Items." + item.Key.ToString();
 
                 // A missing localization keeps any existing label, or falls back to the enum name.
-                if (ChartStyles.Localizer.__n5e80c65534a511a1be16e05f(text))
-                    item.Value.Label = ChartStyles.Localizer.__n26c95e9aacd01c8c413fba40(text);
+                if (ChartStyles.Localizer.IsHidden(text))
+                    item.Value.Label = Localization2.Translate(text);
                 else if (string.IsNullOrEmpty(item.Value.Label))
                     item.Value.Label = item.Key.ToString();
             }
@@ -1010,15 +1010,15 @@ namespace Charting
                 foreach (InfoWindowItem item in drawItems.Values)
                 {
                     // Above short names
-                    if (item.Label == ChartStyles.Localizer.__n26c95e9aacd01c8c413fba40("chart.infoWindow.Items.Change"))
+                    if (item.Label == Localization2.Translate("chart.infoWindow.Items.Change"))
                         item.Label = "%";
 
-                    if (item.Label == ChartStyles.Localizer.__n26c95e9aacd01c8c413fba40("chart.infoWindow.Items.DailyChange"))
-                        item.Label = ChartStyles.Localizer.__n26c95e9aacd01c8c413fba40("chart.infoWindow.Items.DailyChange.Short");
+                    if (item.Label == Localization2.Translate("chart.infoWindow.Items.DailyChange"))
+                        item.Label = Localization2.Translate("chart.infoWindow.Items.DailyChange.Short");
                     // Default
-                    else if (item.Label == ChartStyles.Localizer.__n26c95e9aacd01c8c413fba40("chart.infoWindow.Items.Bars"))
+                    else if (item.Label == Localization2.Translate("chart.infoWindow.Items.Bars"))
                         item.Label = item.Label.First(c => c != '#').ToString() + ":";
-                    else if (item.Label == ChartStyles.Localizer.__n26c95e9aacd01c8c413fba40("chart.infoWindow.Items.HighLow"))
+                    else if (item.Label == Localization2.Translate("chart.infoWindow.Items.HighLow"))
                         item.Label = string.Format("{0}-{1}:", item.Label.First(c => c != '#'), item.Label.Substring(item.Label.IndexOf("-") + 1).TrimStart().First());
                     else
                         item.Label = item.Label[0].ToString() + ":";
@@ -1086,7 +1086,7 @@ namespace Charting
             {
                 // Each saved property is optional; types are checked before casting, and any
                 // failure leaves the remaining settings unread.
-                ChartStyles.PropertyItem item = ChartStyles.PropertyItem.__n15cc978ea4aca51199574e49(properties, "property.infoWindow_fore_back_color");
+                ChartStyles.PropertyItem item = ChartStyles.PropertyItem.Find(properties, "property.infoWindow_fore_back_color");
                 if (item != null && item.__n52a838dbc41e7db394fb808d() is global::Charting.ColorPair)
                 {
                     global::Charting.ColorPair share_color = (global::Charting.ColorPair)item.__n52a838dbc41e7db394fb808d();
@@ -1096,51 +1096,51 @@ namespace Charting
 
                 object value;
 
-                item = ChartStyles.PropertyItem.__n15cc978ea4aca51199574e49(properties, "property.infoWindow_value_fore_color");
+                item = ChartStyles.PropertyItem.Find(properties, "property.infoWindow_value_fore_color");
                 if (item != null)
                 {
                     value = item.__n52a838dbc41e7db394fb808d();
                     if (value is int) ValueForeColor = Color.FromArgb((int)value);
                 }
 
-                item = ChartStyles.PropertyItem.__n15cc978ea4aca51199574e49(properties, "property.infoWindow_negative_value_fore_color");
+                item = ChartStyles.PropertyItem.Find(properties, "property.infoWindow_negative_value_fore_color");
                 if (item != null)
                 {
                     value = item.__n52a838dbc41e7db394fb808d();
                     if (value is int) NegativeValueBrush = ChartStyles.__ne4a08aaf792b9c56e27395d9.__nc53d3dd43ca0392f6d9472d7(Color.FromArgb((int)value));
                 }
 
-                item = ChartStyles.PropertyItem.__n15cc978ea4aca51199574e49(properties, "property.infoWindow_positive_value_fore_color");
+                item = ChartStyles.PropertyItem.Find(properties, "property.infoWindow_positive_value_fore_color");
                 if (item != null)
                 {
                     value = item.__n52a838dbc41e7db394fb808d();
                     if (value is int) PositiveValueBrush = ChartStyles.__ne4a08aaf792b9c56e27395d9.__nc53d3dd43ca0392f6d9472d7(Color.FromArgb((int)value));
                 }
 
-                item = ChartStyles.PropertyItem.__n15cc978ea4aca51199574e49(properties, "infowindow_Docked");
+                item = ChartStyles.PropertyItem.Find(properties, "infowindow_Docked");
                 if (item != null && item.__n52a838dbc41e7db394fb808d() is int)
                     Docked = (DockMode)(int)item.__n52a838dbc41e7db394fb808d();
 
-                item = ChartStyles.PropertyItem.__n15cc978ea4aca51199574e49(properties, "infowindow_fx");
+                item = ChartStyles.PropertyItem.Find(properties, "infowindow_fx");
                 if (item != null)
                     bounds.X = (int)item.__n52a838dbc41e7db394fb808d();
 
-                item = ChartStyles.PropertyItem.__n15cc978ea4aca51199574e49(properties, "infowindow_fy");
+                item = ChartStyles.PropertyItem.Find(properties, "infowindow_fy");
                 if (item != null)
                     bounds.Y = (int)item.__n52a838dbc41e7db394fb808d();
 
                 foreach (KeyValuePair<InfoWindowItemType, InfoWindowItem> pair in drawItems)
                 {
-                    item = ChartStyles.PropertyItem.__n15cc978ea4aca51199574e49(properties, "Is" + pair.Key.ToString() + "Visible");
+                    item = ChartStyles.PropertyItem.Find(properties, "Is" + pair.Key.ToString() + "Visible");
                     if (item != null && item.__n52a838dbc41e7db394fb808d() is bool)
                         pair.Value.Visible = (bool)item.__n52a838dbc41e7db394fb808d();
                 }
 
-                item = ChartStyles.PropertyItem.__n15cc978ea4aca51199574e49(properties, "chart.infoWindow.displayVariants");
+                item = ChartStyles.PropertyItem.Find(properties, "chart.infoWindow.displayVariants");
                 if (item != null && item.__n52a838dbc41e7db394fb808d() is int)
                     displayVariants = (DisplayVariant)(int)item.__n52a838dbc41e7db394fb808d();
 
-                item = ChartStyles.PropertyItem.__n15cc978ea4aca51199574e49(properties, "chart.infoWindow.shortMode");
+                item = ChartStyles.PropertyItem.Find(properties, "chart.infoWindow.shortMode");
                 if (item != null && item.__n52a838dbc41e7db394fb808d() is bool)
                     ShortMode = (bool)item.__n52a838dbc41e7db394fb808d();
             }
@@ -1158,9 +1158,9 @@ namespace Charting
             {
                 System.Collections.ArrayList result = new System.Collections.ArrayList();
                 result.AddRange(GetBaseProperties());
-                result.AddRange(GetVisibilityProperties("property.Data Box", "#0#" + ChartStyles.Localizer.__n26c95e9aacd01c8c413fba40("property.VisibilitySeparatorGroup")));
-                result.AddRange(GetViewProperties("property.Data Box", "#1#" + ChartStyles.Localizer.__n26c95e9aacd01c8c413fba40("property.ViewSeparatorGroup")));
-                result.AddRange(GetFontColorsProperties("property.Data Box", "#2#" + ChartStyles.Localizer.__n26c95e9aacd01c8c413fba40("property.ColorsSeparatorGroup")));
+                result.AddRange(GetVisibilityProperties("property.Data Box", "#0#" + Localization2.Translate("property.VisibilitySeparatorGroup")));
+                result.AddRange(GetViewProperties("property.Data Box", "#1#" + Localization2.Translate("property.ViewSeparatorGroup")));
+                result.AddRange(GetFontColorsProperties("property.Data Box", "#2#" + Localization2.Translate("property.ColorsSeparatorGroup")));
                 return result;
             }
         }
@@ -1183,39 +1183,39 @@ namespace Charting
             ArrayList result = new ArrayList();
 
             ChartStyles.PropertyItem comboProp = new ChartStyles.PropertyItem("chart.infoWindow.displayVariants", (int)this.displayVariants, 185, group);
-            comboProp.__n84ef154e96b40e15e710ae06 = separatorGroup;
-            comboProp.__nc75f4c28d7117cb51695ecb2 = 0;
+            comboProp.ParentGroup = separatorGroup;
+            comboProp.PropertyOrder = 0;
 
-            comboProp.__n7f6eac47f3bdfcfe6f3a0c8a = new com.TalnoNor.Trading.util.Utils.ComboItem[] {
-                new com.TalnoNor.Trading.util.Utils.ComboItem(ChartStyles.Localizer.__n26c95e9aacd01c8c413fba40("chart.infoWindow.displayVariants.SeparateWindow"), (int)DisplayVariant.SeparateWindow)
-                , new com.TalnoNor.Trading.util.Utils.ComboItem(ChartStyles.Localizer.__n26c95e9aacd01c8c413fba40("chart.infoWindow.displayVariants.AttachedToCursor"), (int)DisplayVariant.AttachedToCursor)
-                , new com.TalnoNor.Trading.util.Utils.ComboItem(ChartStyles.Localizer.__n26c95e9aacd01c8c413fba40("chart.infoWindow.displayVariants.Hidden"), (int)DisplayVariant.Hidden)
+            comboProp.ArgAsObject = new com.TalnoNor.Trading.util.Utils.ComboItem[] {
+                new com.TalnoNor.Trading.util.Utils.ComboItem(Localization2.Translate("chart.infoWindow.displayVariants.SeparateWindow"), (int)DisplayVariant.SeparateWindow)
+                , new com.TalnoNor.Trading.util.Utils.ComboItem(Localization2.Translate("chart.infoWindow.displayVariants.AttachedToCursor"), (int)DisplayVariant.AttachedToCursor)
+                , new com.TalnoNor.Trading.util.Utils.ComboItem(Localization2.Translate("chart.infoWindow.displayVariants.Hidden"), (int)DisplayVariant.Hidden)
             };
 
             /// short mode for items here
-            comboProp.__n6b4a744a55c73627b47ace93.AddRange(
+            comboProp.LinkedProperties.AddRange(
                 new string[] { "chart.infoWindow.shortMode", "property.infoWindow_fore_back_color" }
             );
 
             comboProp.__nc886bc6262302a859163d5fb = 0;
-            comboProp.__nc75f4c28d7117cb51695ecb2 = 0;
+            comboProp.PropertyOrder = 0;
 
             foreach (KeyValuePair<InfoWindowItemType, InfoWindowItem> pair in drawItems)
-                comboProp.__n6b4a744a55c73627b47ace93.Add("Is" + pair.Key.ToString() + "Visible");
+                comboProp.LinkedProperties.Add("Is" + pair.Key.ToString() + "Visible");
 
             result.Add(comboProp);
 
             ChartStyles.PropertyItem boolProp = new ChartStyles.PropertyItem("chart.infoWindow.shortMode", this.ShortMode, 4, group)
             {
-                __nc75f4c28d7117cb51695ecb2 = 1,
+                PropertyOrder = 1,
             };
-            boolProp.__nd608bf9d82fc7a01f64ebe2d = new int[]
+            boolProp.ConditionalPropObject = new int[]
             {
                 1
                 ,2
             };
 
-            boolProp.__n84ef154e96b40e15e710ae06 = separatorGroup;
+            boolProp.ParentGroup = separatorGroup;
             result.Add(boolProp);
 
             return result;
@@ -1241,18 +1241,18 @@ namespace Charting
 
                     // While Close shows settlement, its toggle is relabelled to match.
                     if (item.Key.ToString() == InfoWindowItemType.Close.ToString() && isCloseSettlement)
-                        boolProp.__n65c267927cd92d4decd92b62(ChartStyles.Localizer.__n26c95e9aacd01c8c413fba40("property.IsSettlementVisible"));
+                        boolProp.__n65c267927cd92d4decd92b62(Localization2.Translate("property.IsSettlementVisible"));
 
                     // Numbering starts at 2 so these toggles follow the entries placed before
                     // them.
-                    boolProp.__nc75f4c28d7117cb51695ecb2 = num++;
-                    boolProp.__n84ef154e96b40e15e710ae06 = separatorGroup;
-                    boolProp.__nd608bf9d82fc7a01f64ebe2d = new int[]
+                    boolProp.PropertyOrder = num++;
+                    boolProp.ParentGroup = separatorGroup;
+                    boolProp.ConditionalPropObject = new int[]
                     {
                         1
                        ,2
                     };
-                    boolProp.__n866206a12f8f714adbf577d7 = this.displayVariants != DisplayVariant.Hidden;
+                    boolProp.IsVisible = this.displayVariants != DisplayVariant.Hidden;
 
                     result.Add(boolProp);
                 }
@@ -1267,16 +1267,16 @@ namespace Charting
 
             ChartStyles.PropertyItem bp = new ChartStyles.PropertyItem("property.infoWindow_fore_back_color", new global::Charting.ColorPair(KeyForeColor, BackColor), 183, group)
             {
-                __nd608bf9d82fc7a01f64ebe2d = new int[]
+                ConditionalPropObject = new int[]
                     {
                         1
                         ,2
                     },
 
-                __nc75f4c28d7117cb51695ecb2 = 1,
-                __neced13011273044fe187d281 = ChartStyles.Localizer.__n26c95e9aacd01c8c413fba40("property.infoWindow_fore_back_color.tooltip"),
-                __n84ef154e96b40e15e710ae06 = separatorGroup,
-                __n866206a12f8f714adbf577d7 = displayVariants != DisplayVariant.Hidden
+                PropertyOrder = 1,
+                __neced13011273044fe187d281 = Localization2.Translate("property.infoWindow_fore_back_color.tooltip"),
+                ParentGroup = separatorGroup,
+                IsVisible = displayVariants != DisplayVariant.Hidden
             };
 
             result.Add(bp);
@@ -1287,15 +1287,15 @@ namespace Charting
                         2,
                         group)
             {
-                __nd608bf9d82fc7a01f64ebe2d = new int[]
+                ConditionalPropObject = new int[]
                     {
                         1
                         ,2
                     },
 
-                __nc75f4c28d7117cb51695ecb2 = 4,
-                __n84ef154e96b40e15e710ae06 = separatorGroup,
-                __n866206a12f8f714adbf577d7 = displayVariants != DisplayVariant.Hidden
+                PropertyOrder = 4,
+                ParentGroup = separatorGroup,
+                IsVisible = displayVariants != DisplayVariant.Hidden
             });
 
             result.Add(new ChartStyles.PropertyItem(
@@ -1304,15 +1304,15 @@ namespace Charting
                         2,
                         group)
             {
-                __nd608bf9d82fc7a01f64ebe2d = new int[]
+                ConditionalPropObject = new int[]
                     {
                         1
                         ,2
                     },
 
-                __nc75f4c28d7117cb51695ecb2 = 5,
-                __n84ef154e96b40e15e710ae06 = separatorGroup,
-                __n866206a12f8f714adbf577d7 = displayVariants != DisplayVariant.Hidden
+                PropertyOrder = 5,
+                ParentGroup = separatorGroup,
+                IsVisible = displayVariants != DisplayVariant.Hidden
             });
 
             result.Add(new ChartStyles.PropertyItem(
@@ -1321,15 +1321,15 @@ namespace Charting
                         2,
                         group)
             {
-                __nd608bf9d82fc7a01f64ebe2d = new int[]
+                ConditionalPropObject = new int[]
                     {
                         1
                         ,2
                     },
 
-                __nc75f4c28d7117cb51695ecb2 = 6,
-                __n84ef154e96b40e15e710ae06 = separatorGroup,
-                __n866206a12f8f714adbf577d7 = displayVariants != DisplayVariant.Hidden
+                PropertyOrder = 6,
+                ParentGroup = separatorGroup,
+                IsVisible = displayVariants != DisplayVariant.Hidden
             });
 
             return result;

@@ -57,7 +57,7 @@ namespace Charting
         {
             // Clicks without a hit target, or while hidden, go to the base class. Otherwise the
             // panel toggles and reports whether it handled the click.
-            if (!Visible || e?.fas == null)
+            if (!Visible || e?.CursorInObject == null)
             {
                 return base.ProcessMouseDown(e);
             }
@@ -66,7 +66,7 @@ namespace Charting
 
         public override bool ProcessMouseMove(ChartHitMouseEventArgs e)
         {
-            if (Visible && e?.fas != null)
+            if (Visible && e?.CursorInObject != null)
             {
                 bkl.MouseMove(e.X, e.Y);
                 // Reports the move as handled only while the pointer is over the arrow.

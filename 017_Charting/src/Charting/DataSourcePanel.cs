@@ -332,7 +332,7 @@ namespace Charting
             }
 
             // Если уходит hover
-            TooltipManager.GetInstance().SetPlacementString(parentControl, string.Empty, true, false);
+            TooltipManager.GetInstance().SetToolTip(parentControl, string.Empty, true, false);
         }
 
         /// <summary>

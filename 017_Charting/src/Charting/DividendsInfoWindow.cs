@@ -105,23 +105,23 @@ namespace Charting
                 }
                 // The screen bar is matched on its index plus one, taken from the series index
                 // found for the dividend's date ticks.
-                BarInfo bar = series.ecb.FirstOrDefault((BarInfo screenData) => screenData.efh == barIndex + 1);
+                BarInfo bar = series.ecb.FirstOrDefault((BarInfo screenData) => screenData.SourceIndex == barIndex + 1);
                 if (bar != null)
                 {
                     int barWidth;
                     int barOffset;
                     AdvancedChartRenderer.CalculateBarMetrics(window, out barWidth, out barOffset);
-                    int x = (int)(window.fie.__n84cfae9b5d274466348d3427(bar.eel) + barWidth / 2 + barOffset);
+                    int x = (int)(window.fie.__n84cfae9b5d274466348d3427(bar.Time) + barWidth / 2 + barOffset);
                     Rectangle iconRectangle = new Rectangle(x - 9, clientRectangle.Bottom - 19, 18, 18);
                     bool isHovered = iconRectangle.Contains(bjw);
                     // A bar counts as selected if this frame's click hit its icon. With no click
                     // pending, the bar selected last frame stays selected.
-                    bool isSelected = iconRectangle.Contains(bjx) || (bjx == Point.Empty && bka == bar.eel);
+                    bool isSelected = iconRectangle.Contains(bjx) || (bjx == Point.Empty && bka == bar.Time);
                     DrawIcon(gr, iconRectangle, clientRectangle, isHovered);
                     if (isSelected)
                     {
                         Rectangle infoWindowClientRectangle = new Rectangle(x, clientRectangle.Top, clientRectangle.Right - x, iconRectangle.Top);
-                        bka = bar.eel;
+                        bka = bar.Time;
                         DrawInfoWindow(gr, infoWindowClientRectangle, entry.Value);
                         noneSelected = false;
                     }
@@ -152,8 +152,8 @@ namespace Charting
         {
             base.ThemeChanged();
             ThemeColors colors = AppHost.AppContext2.__n1726a305706235c2965a0b20().AppTheme.Colors;
-            bju = ChartStyles.__ne4a08aaf792b9c56e27395d9.__n60f7f40d3deb6c735073f2e5(colors.DividendsClendarPanel_Renderer_DividendsIconDefault);
-            bjv = ChartStyles.__ne4a08aaf792b9c56e27395d9.__n60f7f40d3deb6c735073f2e5(colors.DividendsClendarPanel_Renderer_DividendsIconDefault);
+            bju = ChartStyles.BrushFactory.__n60f7f40d3deb6c735073f2e5(colors.DividendsClendarPanel_Renderer_DividendsIconDefault);
+            bjv = ChartStyles.BrushFactory.__n60f7f40d3deb6c735073f2e5(colors.DividendsClendarPanel_Renderer_DividendsIconDefault);
             bjv.DashStyle = DashStyle.Dash;
             bjs = ChartStyles.__ne4a08aaf792b9c56e27395d9.__nc53d3dd43ca0392f6d9472d7(colors.DividendsClendarPanel_Renderer_DividendsIconDefault);
             bjt = ChartStyles.__ne4a08aaf792b9c56e27395d9.__nc53d3dd43ca0392f6d9472d7(colors.DividendsClendarPanel_Renderer_DividendsIconHover);
@@ -166,17 +166,17 @@ namespace Charting
         public override void Localize()
         {
             base.Localize();
-            bjh = ChartStyles.Localizer.__n26c95e9aacd01c8c413fba40("panel.DividendsCalendar.AdvancedChartDividendsRenderer.D");
-            bji = ChartStyles.Localizer.__n26c95e9aacd01c8c413fba40("panel.DividendsCalendar.DividendsTableItem.Dividends");
-            bjj = ChartStyles.Localizer.__n26c95e9aacd01c8c413fba40("panel.DividendsCalendar.DividendsTableItem.EXDate");
-            bjk = ChartStyles.Localizer.__n26c95e9aacd01c8c413fba40("panel.DividendsCalendar.AdvancedChartDividendsRenderer.Amount");
-            bjl = ChartStyles.Localizer.__n26c95e9aacd01c8c413fba40("panel.DividendsCalendar.DividendsTableItem.PaymentDate");
+            bjh = Localization2.Translate("panel.DividendsCalendar.AdvancedChartDividendsRenderer.D");
+            bji = Localization2.Translate("panel.DividendsCalendar.DividendsTableItem.Dividends");
+            bjj = Localization2.Translate("panel.DividendsCalendar.DividendsTableItem.EXDate");
+            bjk = Localization2.Translate("panel.DividendsCalendar.AdvancedChartDividendsRenderer.Amount");
+            bjl = Localization2.Translate("panel.DividendsCalendar.DividendsTableItem.PaymentDate");
         }
 
         public override void callBack(ArrayList v)
         {
             base.callBack(v);
-            ChartStyles.PropertyItem property = ChartStyles.PropertyItem.__n15cc978ea4aca51199574e49(v, "IsVisibleDividendsInfoWindow");
+            ChartStyles.PropertyItem property = ChartStyles.PropertyItem.Find(v, "IsVisibleDividendsInfoWindow");
             if (property != null)
             {
                 object value = property.__n52a838dbc41e7db394fb808d();
@@ -184,7 +184,7 @@ namespace Charting
                 {
                     // The window is only shown when the saved flag is true and the dividends
                     // function is available.
-                    Visible = (flag && bjy.__n9d581b699a5ab479f645985c("FUNCTION_DIVIDENDS"));
+                    Visible = (flag && bjy.IsFunctionAllowed("FUNCTION_DIVIDENDS"));
                 }
             }
         }
@@ -239,7 +239,7 @@ namespace Charting
                 iconRectangle.Inflate(1, 1);
             }
             iconRectangle.Y--;
-            Font font = AppHost.AppContext2.__n1726a305706235c2965a0b20().__nfaa755ef422f60b294179d41().__na32a24f50efae18f22a83863();
+            Font font = AppHost.AppContext2.__n1726a305706235c2965a0b20().__nfaa755ef422f60b294179d41().GetLabelFont();
             Brush brush = isHovered ? bjt : bjs;
             gr.DrawString(bjh, font, brush, iconRectangle, bjm);
             int lineX = iconRectangle.X + iconRectangle.Width / 2;
@@ -299,7 +299,7 @@ namespace Charting
 
         private void DrawHeader(Graphics gr, Rectangle headerRectangle)
         {
-            Font font = AppHost.AppContext2.__n1726a305706235c2965a0b20().__nfaa755ef422f60b294179d41().__n96d125b3837960c7ec6897b7();
+            Font font = AppHost.AppContext2.__n1726a305706235c2965a0b20().__nfaa755ef422f60b294179d41().GetValueFont();
             headerRectangle.Inflate(-6, 0);
             headerRectangle.Y += 6;
             headerRectangle.Height -= 6;
@@ -308,7 +308,7 @@ namespace Charting
 
         private void DrawDividendsItem(Graphics gr, Rectangle dividendsItemItemRectangle, DividendsItem dividendsItem)
         {
-            Font font = AppHost.AppContext2.__n1726a305706235c2965a0b20().__nfaa755ef422f60b294179d41().__n6832f73a7ee28651a2aa7c1e();
+            Font font = AppHost.AppContext2.__n1726a305706235c2965a0b20().__nfaa755ef422f60b294179d41().GetSmallFont();
             // Each cell holds three 12 px lines: labels in the left half, values in the right
             // half.
             dividendsItemItemRectangle.Inflate(-6, -6);

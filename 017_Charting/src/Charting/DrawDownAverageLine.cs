@@ -11,7 +11,7 @@ namespace Charting {
             this.PercentBrush = new SolidBrush(Color.Gray);
             this.AverageLabelBrush = new SolidBrush(Color.Orange);
             this.LinePen = new Pen(Color.Orange, 2F);
-            this.AverageLabel = ChartStyles.Localizer.GetString("panel.PerformanceInfoCtrl.chartPnL.Average");
+            this.AverageLabel = Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Average");
         }
         //***********************************************
         //***********************************************

@@ -13,7 +13,7 @@ namespace Charting {
             this.MaximalLabelBrush = new SolidBrush(Color.Green);
             this.LinePen = new Pen(Color.Green, 2F);
             this.PointBrush = new SolidBrush(Color.Green);
-            this.MaximalLabel = ChartStyles.Localizer.GetString("panel.PerformanceInfoCtrl.chartPnL.Maximal");
+            this.MaximalLabel = Localization2.Translate("panel.PerformanceInfoCtrl.chartPnL.Maximal");
         }
         //***********************************************
         //***********************************************

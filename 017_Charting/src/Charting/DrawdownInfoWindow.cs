@@ -53,7 +53,7 @@ namespace Charting
 			{
 				index = (int)series.TimeToIndex(chartWindow.Scaler.XToTime(cursorLocation.X), null);
 			}
-			items[InfoWindowItemType.Date].Text = ((index >= 0 && index < count) ? AppHost.AppContext.CurrentContext().TimeConverter().ConvertTime(new System.DateTime(series.GetTimeExact(index, 0)), AppHost.AppContext.CurrentContext().DateCache.DCache)
+			items[InfoWindowItemType.Date].Text = ((index >= 0 && index < count) ? AppHost.AppContext.CurrentContext().GetSettings().ToLocalTime(new System.DateTime(series.GetTimeExact(index, 0)), AppHost.AppContext.CurrentContext().DateCache.DCache)
 				.ToShortDateString() : "---");
 			// Drawdown is read from value field 3 of the series and printed as a percent.
 			items[InfoWindowItemType.Drawdown].Text = ((index >= 0 && index < count) ? (series.GetValue(index, 3).ToString("N2") + "%") : "---");

@@ -101,7 +101,7 @@ namespace Charting
 
             // The toolbar is confined to the plot area between the price scales and above the time
             // scale.
-            _drawingRectangle = new Rectangle(advChartPriceScaleLayout.rightPriceScaleWidth, windowsContainer.chartRectangle.Location.X, windowsContainer.chartRectangle.Width - advChartPriceScaleLayout.leftPriceScaleWidth - advChartPriceScaleLayout.rightPriceScaleWidth, xAxisHeight);
+            _drawingRectangle = new Rectangle(advChartPriceScaleLayout.PriceAxisWidth, windowsContainer.chartRectangle.Location.X, windowsContainer.chartRectangle.Width - advChartPriceScaleLayout.LeftScaleWidth - advChartPriceScaleLayout.PriceAxisWidth, xAxisHeight);
 
             // Cleared before the inactive check so a hidden toolbar leaves no stale hit areas.
             _availableButtons.Clear();
@@ -407,10 +407,10 @@ namespace Charting
             _drawerIconToolbar = theme.GetBitmap("b_toolbar.dragger_vertical.png", false);
             _menuTriangle = theme.GetBitmap("h_chart.new_toolbar.menu_triangle.png", false);
 
-            _activeHoverBrush = BrushCache.GetSolidBrush(color.DrawingToolBar_ActiveHoverButtonBackgroundColor);
-            _activeDefaultBrush = BrushCache.GetSolidBrush(color.DrawingToolBar_ActiveDefaultButtonBackgroundColor);
-            _hoverBrush = BrushCache.GetSolidBrush(color.DrawingToolBar_HoverButtonBackgroundColor);
-            _defaultBrush = BrushCache.GetSolidBrush(color.DrawingToolBar_DefaultButtonBackgroundColor);
+            _activeHoverBrush = BrushCache.GetBrush(color.DrawingToolBar_ActiveHoverButtonBackgroundColor);
+            _activeDefaultBrush = BrushCache.GetBrush(color.DrawingToolBar_ActiveDefaultButtonBackgroundColor);
+            _hoverBrush = BrushCache.GetBrush(color.DrawingToolBar_HoverButtonBackgroundColor);
+            _defaultBrush = BrushCache.GetBrush(color.DrawingToolBar_DefaultButtonBackgroundColor);
 
             foreach (var drawingToolbarButton in _buttons)
             {
@@ -460,13 +460,13 @@ namespace Charting
         /// </summary>
         public override void callBack(ArrayList v)
         {
-            PropertyItem p = PropertyItem.GetElement(v, "DrawingToolBar.XCoord");
+            PropertyItem p = PropertyItem.Find(v, "DrawingToolBar.XCoord");
             if (p?.GetValue() != null)
             {
                 _currentMenuButtonX = (int)p.GetValue();
             }
 
-            p = PropertyItem.GetElement(v, "DrawingToolBar.YCoord");
+            p = PropertyItem.Find(v, "DrawingToolBar.YCoord");
             if (p?.GetValue() != null)
             {
                 _currentMenuButtonY = (int)p.GetValue();
@@ -545,7 +545,7 @@ namespace Charting
 
         protected virtual void UpdateTools()
         {
-            UpdateSelectedTool(_chart?.ChartToolViews);
+            UpdateSelectedTool(_chart?.SelectedDrawingTools);
         }
 
         private DrawingToolbarButton GetButton(Point location)

@@ -40,7 +40,7 @@ namespace Charting
                 if (Chart.Plot is FilledPlot)
                     return ((Chart.Plot as FilledPlot)).FillColor;
                 if (Chart.Plot is TradeLevelLine)
-                    return (Chart.Plot as TradeLevelLine).StopZoneColor;
+                    return (Chart.Plot as TradeLevelLine).FillColor;
                 // A plot that is neither type gets default(Color), which is an empty colour, not
                 // black.
                 return default(System.Drawing.Color);
@@ -52,7 +52,7 @@ namespace Charting
                 if (Chart.Plot is FilledPlot)
                     (Chart.Plot as FilledPlot).FillColor = (value);
                 if (Chart.Plot is TradeLevelLine)
-                    (Chart.Plot as TradeLevelLine).StopZoneColor = (value);
+                    (Chart.Plot as TradeLevelLine).FillColor = (value);
             }
         }
 

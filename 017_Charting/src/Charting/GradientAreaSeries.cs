@@ -21,7 +21,7 @@ namespace Charting {
             if (s == null || s.Count == 0 || window.XScale == 0 || window.YScale == 0)
                 return;
             gr.SetClip(window.ClientRectangle);
-            System.Drawing.Pen p = new System.Drawing.Pen(s.GetColor(base.ColorIndex), 2);
+            System.Drawing.Pen p = new System.Drawing.Pen(s.GetColor(base.LineIndex), 2);
             PointF[] points = this.GetPoints(window);
             if (points.Length == 1) {
                 gr.DrawLine(p, points[0], points[0]);

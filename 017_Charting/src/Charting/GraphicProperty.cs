@@ -70,7 +70,7 @@ namespace Charting
                 UnsubscribeFromHistory(); //проверяем наличие подписки
 
                 //подписываемся на новый инструмент
-                instrumentCache = ( (CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.__nd46f66c1183f27a705a3e7aa() ).GetByDescription( value );
+                instrumentCache = ( (CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetInstrumentCache() ).GetByDescription( value );
 
                 // If no cache entry is found, value itself is kept, so the description may still
                 // be non-null while instrumentCache is null and nothing is subscribed.
@@ -175,7 +175,7 @@ namespace Charting
             seriesHost = new SubWindow( null, null, dataSource );
             seriesHost.fkb = this;
             seriesHost.fie = new SeriesPanel( seriesHost, chart.eiy.Series as ChartSeries2 );
-            seriesHost.fhv.Add( drawing );
+            seriesHost.Renderers.Add( drawing );
 
             dataSource.dnt = seriesHost;
 
@@ -318,7 +318,7 @@ namespace Charting
         public void callBack( System.Collections.ArrayList properties )
         {
             // KeepRange is changed only when the stored value is a bool.
-            ChartStyles.PropertyItem prop = ChartStyles.PropertyItem.__n15cc978ea4aca51199574e49( properties, namePrefix + ".KeepRange" );
+            ChartStyles.PropertyItem prop = ChartStyles.PropertyItem.Find( properties, namePrefix + ".KeepRange" );
             if ( prop != null && prop.__n52a838dbc41e7db394fb808d() is bool )
                 keepRange = (bool)prop.__n52a838dbc41e7db394fb808d();
 
@@ -327,7 +327,7 @@ namespace Charting
             bool firstLoad = dateRangeSticks.Count == 0;//первая загрузка
             for ( int i = 0; i < ( firstLoad == true ? 2 : dateRangeSticks.Count ); i++ )
             {
-                prop = ChartStyles.PropertyItem.__n15cc978ea4aca51199574e49( properties, namePrefix + ".dateRangeStick_" + i );
+                prop = ChartStyles.PropertyItem.Find( properties, namePrefix + ".dateRangeStick_" + i );
                 if ( prop != null )
                 {
                     DateRangeStick value = SettingsSerializer.Deserialize<DateRangeStick>( prop.__n52a838dbc41e7db394fb808d().ToString() );

@@ -139,11 +139,11 @@ namespace Charting {
         ///     本地化是国际化 (i18n) 的内部过程，它将内容调整为特定的语言或区域性，以便软件可在不同的地区使用。
         /// </summary>
         public override void Localize() {
-            this.highCaption = Localizer.GetString("chart.ShowHighLow.High");
-            this.lowCaption = Localizer.GetString("chart.ShowHighLow.Low");
-            this.prevCloseCaption = Localizer.GetString("chart.ShowHighLow.Close");
-            this.settlementCaption = Localizer.GetString("chart.ShowHighLow.Settlement");
-            this.prevSettlementCaption = Localizer.GetString("chart.ShowHighLow.PrevSettlement");
+            this.highCaption = Localization2.Translate("chart.ShowHighLow.High");
+            this.lowCaption = Localization2.Translate("chart.ShowHighLow.Low");
+            this.prevCloseCaption = Localization2.Translate("chart.ShowHighLow.Close");
+            this.settlementCaption = Localization2.Translate("chart.ShowHighLow.Settlement");
+            this.prevSettlementCaption = Localization2.Translate("chart.ShowHighLow.PrevSettlement");
         }
         /// <summary>
         ///     当换肤时，部分所用样式发生改变，需要重设，以适应新皮肤。
@@ -188,7 +188,7 @@ namespace Charting {
         private void ConvertPrice(ChartSeries2 cashItemSeries, ref double price, out string priceStr) {
             // Converts a raw price into the chart's current axis mode. An unknown mode leaves the
             // price unchanged and yields an empty string.
-            switch (this.chart.ScaleInfo.Mode) {
+            switch (this.chart.Settings.Mode) {
                 case DataMode.Price: {
                     // 不进行转换
                     price = Math.Round(price, this.chart.CurrentInstrument.getPrecision());
@@ -196,17 +196,17 @@ namespace Charting {
                     break;
                 }
                 case DataMode.Percentage: {
-                    price = cashItemSeries.ScaleInfo.PercentScaler.Transform(price);
+                    price = cashItemSeries.ScaleInfo.RelativeScale.Transform(price);
                     // Percentage text uses two decimals, so a transformed value of 1.2345 reads
                     // "1.23%".
                     priceStr = price.ToString("N2") + "%";
                     break;
                 }
                 case DataMode.Basis: {
-                    price = cashItemSeries.ScaleInfo.BasisScaler.Transform(price);
+                    price = cashItemSeries.ScaleInfo.LogScale.Transform(price);
                     // In Basis mode the returned number is in basis units, but the text is the
                     // reverted price, so the label shows a real price.
-                    priceStr = this.chart.CurrentInstrument.formatPrice(cashItemSeries.ScaleInfo.BasisScaler.Revert(price), true);
+                    priceStr = this.chart.CurrentInstrument.formatPrice(cashItemSeries.ScaleInfo.LogScale.Revert(price), true);
                     break;
                 }
                 default: {
@@ -270,7 +270,7 @@ namespace Charting {
             // through HitTest.
             this.isOverHighLabel = false;
             this.isOverLowLabel = false;
-            AdvancedChartRenderer core = mqParams.Renderer;
+            AdvancedChartRenderer core = mqParams.Series;
             ChartSeries2 series = this.chart.CurrentSeries;
             if (core != null && mqParams.Instrument != null && series != null) {
                 // 确认绘制范围
@@ -338,8 +338,8 @@ namespace Charting {
                     // 开始绘制各K线的最高/最低价标签
                     for (int axisIndex = axises.Count - 1; axisIndex >= 0; axisIndex--) {
                         // 最高价坐标
-                        if (axises[axisIndex].HasHighMark) {
-                            double price = axises[axisIndex].HighPrice;
+                        if (axises[axisIndex].IsDayHigh) {
+                            double price = axises[axisIndex].High;
                             string milliText = this.FormatLabel(LabelType.High, price, series);
                             Size milliSize = this.MeasureLabel(milliText, mqParams.LabelFont, gr);
                             // The label starts half a bar plus num pixels right of the bar's time
@@ -351,8 +351,8 @@ namespace Charting {
                             });
                         }
                         // 最低价坐标
-                        if (axises[axisIndex].HasLowMark) {
-                            double price = axises[axisIndex].LowPrice;
+                        if (axises[axisIndex].IsDayLow) {
+                            double price = axises[axisIndex].Low;
                             string milliText = this.FormatLabel(LabelType.Low, price, series);
                             Size milliSize = this.MeasureLabel(milliText, mqParams.LabelFont, gr);
                             int milliTextX = (int)window.PriceScaler.TimeToX(axises[axisIndex].Time, null) + oneUpy / 2 + num;
@@ -458,8 +458,8 @@ namespace Charting {
             // In Basis mode the label shows the reverted real price. Reference types get no
             // caption here, since DrawReferenceLine adds its own.
             string text = this.chart.CurrentInstrument.formatPrice(price, true);
-            if (this.chart.ScaleInfo.Mode == DataMode.Basis) {
-                text = this.chart.CurrentInstrument.formatPrice(cashItemSeries.ScaleInfo.BasisScaler.Revert(price), true);
+            if (this.chart.Settings.Mode == DataMode.Basis) {
+                text = this.chart.CurrentInstrument.formatPrice(cashItemSeries.ScaleInfo.LogScale.Revert(price), true);
             }
             switch (type) {
                 case LabelType.High: {
@@ -620,27 +620,27 @@ namespace Charting {
                     // High and reference labels sit above their Y and low labels below it. Each
                     // rectangle is 6 px wider than the measured text.
                     Rectangle priceRect = new Rectangle(item.Left, item.Y - item.Height - item.Offset, item.Right - item.Left + 6, item.Height);
-                    AppContext2.DrawPriceFlag(gr, priceRect, 5, item.Text, this.highLowBrush, Color.White, null, false, format, font, TextAnchor.PointerBottom, Point.Empty, 1, 0);
+                    AppContext2.DrawRoundedRectangle(gr, priceRect, 5, item.Text, this.highLowBrush, Color.White, null, false, format, font, TextAnchor.PointerBottom, Point.Empty, 1, 0);
                     break;
                 }
                 case LabelType.Low: {
                     Rectangle priceRect = new Rectangle(item.Left, item.Y + item.Offset, item.Right - item.Left + 6, item.Height);
-                    AppContext2.DrawPriceFlag(gr, priceRect, 5, item.Text, this.highLowBrush, Color.White, null, false, format, font, TextAnchor.PointerTop, Point.Empty, 1, 0);
+                    AppContext2.DrawRoundedRectangle(gr, priceRect, 5, item.Text, this.highLowBrush, Color.White, null, false, format, font, TextAnchor.PointerTop, Point.Empty, 1, 0);
                     break;
                 }
                 case LabelType.PrevClose: {
                     Rectangle priceRect = new Rectangle(item.Left, item.Y - item.Height - item.Offset, item.Right - item.Left + 6, item.Height);
-                    AppContext2.DrawPriceFlag(gr, priceRect, 5, item.Text, this.prevCloseBrush, Color.White, null, false, format, font, TextAnchor.NoPointer, Point.Empty, 0, 0);
+                    AppContext2.DrawRoundedRectangle(gr, priceRect, 5, item.Text, this.prevCloseBrush, Color.White, null, false, format, font, TextAnchor.NoPointer, Point.Empty, 0, 0);
                     break;
                 }
                 case LabelType.Settlement: {
                     Rectangle priceRect = new Rectangle(item.Left, item.Y - item.Height - item.Offset, item.Right - item.Left + 6, item.Height);
-                    AppContext2.DrawPriceFlag(gr, priceRect, 5, item.Text, this.settlementBrush, Color.White, null, false, format, font, TextAnchor.NoPointer, Point.Empty, 0, 0);
+                    AppContext2.DrawRoundedRectangle(gr, priceRect, 5, item.Text, this.settlementBrush, Color.White, null, false, format, font, TextAnchor.NoPointer, Point.Empty, 0, 0);
                     break;
                 }
                 case LabelType.PrevSettlement: {
                     Rectangle priceRect = new Rectangle(item.Left, item.Y - item.Height - item.Offset, item.Right - item.Left + 6, item.Height);
-                    AppContext2.DrawPriceFlag(gr, priceRect, 5, item.Text, this.prevSettlementBrush, Color.White, null, false, format, font, TextAnchor.NoPointer, Point.Empty, 0, 0);
+                    AppContext2.DrawRoundedRectangle(gr, priceRect, 5, item.Text, this.prevSettlementBrush, Color.White, null, false, format, font, TextAnchor.NoPointer, Point.Empty, 0, 0);
                     break;
                 }
             }
@@ -684,20 +684,20 @@ namespace Charting {
         public override bool FindMinMax(out double min, out double max, ChartWindow window) {
             // Returns the renderer's price range in the current axis units. It always reports
             // success, even when the range is the -1 or NaN sentinel.
-            switch (this.chart.ScaleInfo.Mode) {
+            switch (this.chart.Settings.Mode) {
                 case DataMode.Price: {
                     min = this.chart.Renderer.MinPrice;
                     max = this.chart.Renderer.MaxPrice;
                     break;
                 }
                 case DataMode.Percentage: {
-                    min = this.chart.ScaleInfo.PercentScaler.Transform(this.chart.Renderer.MinPrice);
-                    max = this.chart.ScaleInfo.PercentScaler.Transform(this.chart.Renderer.MaxPrice);
+                    min = this.chart.Settings.RelativeScale.Transform(this.chart.Renderer.MinPrice);
+                    max = this.chart.Settings.RelativeScale.Transform(this.chart.Renderer.MaxPrice);
                     break;
                 }
                 case DataMode.Basis: {
-                    min = this.chart.ScaleInfo.BasisScaler.Transform(this.chart.Renderer.MinPrice);
-                    max = this.chart.ScaleInfo.BasisScaler.Transform(this.chart.Renderer.MaxPrice);
+                    min = this.chart.Settings.LogScale.Transform(this.chart.Renderer.MinPrice);
+                    max = this.chart.Settings.LogScale.Transform(this.chart.Renderer.MaxPrice);
                     break;
                 }
                 default: {
@@ -724,11 +724,11 @@ namespace Charting {
             get {
                 #region 创建并初始化相关面板实例
                 ArrayList arrayList = base.Properties;
-                ActionState advancedChartActionState = this.chart.ActionManager.GetAdvancedChartActionState(ContextMenuFactory.CreateActionKey(MenuAction.PriceLines, ActionId.ShowHighLow, true));
+                ActionState advancedChartActionState = this.chart.ActionProcessor.GetAdvancedChartActionState(ContextMenuFactory.CreateActionKey(MenuAction.PriceLines, ActionId.ShowHighLow, true));
                 #region 初始化最高/低价
                 if (advancedChartActionState.IsAvailable) {
                     // 创建最高价颜色和线宽面板。
-                    string highTittle = "#4#" + Localizer.GetString("property.SeparatorGroup.HighlightPrices");
+                    string highTittle = "#4#" + Localization2.Translate("property.SeparatorGroup.HighlightPrices");
                     LineStyle penAndlineWidthValue = new LineStyle(this.highLowPen.Color, this.highLowDashStyle, this.highLowLineWidth);
                     penAndlineWidthValue.ShowCheckBox = true;
                     // This reads the Visible property, so the box appears unchecked when there is
@@ -739,58 +739,58 @@ namespace Charting {
                     PropertyItem highPriceProperty = new PropertyItem("ShowHighLow", penAndlineWidthValue, 187, "property.Price Scale");
                     highPriceProperty.Enabled = advancedChartActionState.IsEnabled;
                     highPriceProperty.Group = highTittle;
-                    highPriceProperty.Order = 60;
+                    highPriceProperty.PropertyOrder = 60;
                     // 添加到属性面板。
                     arrayList.Add(highPriceProperty);
                 }
                 #endregion
 
                 #region 初始化昨收价
-                ActionState chartActionState = this.chart.ActionManager.GetAdvancedChartActionState(ContextMenuFactory.CreateActionKey(MenuAction.PriceLines, ActionId.ShowPrevCloseLine, true));
+                ActionState chartActionState = this.chart.ActionProcessor.GetAdvancedChartActionState(ContextMenuFactory.CreateActionKey(MenuAction.PriceLines, ActionId.ShowPrevCloseLine, true));
                 if (chartActionState.IsAvailable) {
                     // 创建昨收价颜色和线宽面板。
-                    string prevCloseTittle = "#4#" + Localizer.GetString("property.SeparatorGroup.HighlightPrices");
+                    string prevCloseTittle = "#4#" + Localization2.Translate("property.SeparatorGroup.HighlightPrices");
                     LineStyle penAndlineWidthValue = new LineStyle(this.prevClosePen.Color, this.prevCloseDashStyle, this.prevCloseLineWidth);
                     penAndlineWidthValue.ShowCheckBox = true;
                     penAndlineWidthValue.Checked = chartActionState.IsChecked;
                     PropertyItem prevcloselineProperty = new PropertyItem("ShowPrevCloseLine", penAndlineWidthValue, 187, "property.Price Scale");
                     prevcloselineProperty.Enabled = chartActionState.IsEnabled;
                     prevcloselineProperty.Group = prevCloseTittle;
-                    prevcloselineProperty.Order = 50;
+                    prevcloselineProperty.PropertyOrder = 50;
                     // 添加到属性面板。
                     arrayList.Add(prevcloselineProperty);
                 }
                 #endregion
 
                 #region 初始化结算价
-                ActionState featureActionState = this.chart.ActionManager.GetAdvancedChartActionState(ContextMenuFactory.CreateActionKey(MenuAction.PriceLines, ActionId.ShowSettlementPrice, true));
+                ActionState featureActionState = this.chart.ActionProcessor.GetAdvancedChartActionState(ContextMenuFactory.CreateActionKey(MenuAction.PriceLines, ActionId.ShowSettlementPrice, true));
                 if (featureActionState.IsAvailable) {
                     // 创建结算价颜色和线宽面板。
-                    string prevCloseTittle = "#4#" + Localizer.GetString("property.SeparatorGroup.HighlightPrices");
+                    string prevCloseTittle = "#4#" + Localization2.Translate("property.SeparatorGroup.HighlightPrices");
                     LineStyle penAndlineWidthValue = new LineStyle(this.settlementPen.Color, this.settlementDashStyle, this.settlementLineWidth);
                     penAndlineWidthValue.ShowCheckBox = true;
                     penAndlineWidthValue.Checked = featureActionState.IsChecked;
                     PropertyItem prevcloselineProperty = new PropertyItem("ShowSettlementPrice", penAndlineWidthValue, 187, "property.Price Scale");
                     prevcloselineProperty.Enabled = featureActionState.IsEnabled;
                     prevcloselineProperty.Group = prevCloseTittle;
-                    prevcloselineProperty.Order = 70;
+                    prevcloselineProperty.PropertyOrder = 70;
                     // 添加到属性面板。
                     arrayList.Add(prevcloselineProperty);
                 }
                 #endregion
 
                 #region 初始化昨结价
-                ActionState prevSettlementActionState = this.chart.ActionManager.GetAdvancedChartActionState(ContextMenuFactory.CreateActionKey(MenuAction.PriceLines, ActionId.ShowPrevSettlementPrice, true));
+                ActionState prevSettlementActionState = this.chart.ActionProcessor.GetAdvancedChartActionState(ContextMenuFactory.CreateActionKey(MenuAction.PriceLines, ActionId.ShowPrevSettlementPrice, true));
                 if (prevSettlementActionState.IsAvailable) {
                     // 创建昨结价颜色和线宽面板。
-                    string prevCloseTittle = "#4#" + Localizer.GetString("property.SeparatorGroup.HighlightPrices");
+                    string prevCloseTittle = "#4#" + Localization2.Translate("property.SeparatorGroup.HighlightPrices");
                     LineStyle penAndlineWidthValue = new LineStyle(this.prevSettlementPen.Color, this.prevSettlementDashStyle, this.prevSettlementLineWidth);
                     penAndlineWidthValue.ShowCheckBox = true;
                     penAndlineWidthValue.Checked = prevSettlementActionState.IsChecked;
                     PropertyItem prevcloselineProperty = new PropertyItem("ShowPrevSettlementPrice", penAndlineWidthValue, 187, "property.Price Scale");
                     prevcloselineProperty.Enabled = prevSettlementActionState.IsEnabled;
                     prevcloselineProperty.Group = prevCloseTittle;
-                    prevcloselineProperty.Order = 80;
+                    prevcloselineProperty.PropertyOrder = 80;
                     // 添加到属性面板。
                     arrayList.Add(prevcloselineProperty);
                 }
@@ -809,7 +809,7 @@ namespace Charting {
             PropertyItem property = PropertyItem.Find(properties, "ShowHighLow");
             if (property != null && property.GetValue() is LineStyle) {
                 this.highLowBrush = new SolidBrush(((LineStyle)property.GetValue()).Color);
-                this.highLowDashStyle = ((LineStyle)property.GetValue()).DashStyle;
+                this.highLowDashStyle = ((LineStyle)property.GetValue()).Style;
                 this.highLowLineWidth = ((LineStyle)property.GetValue()).Width;
                 // The pen is rebuilt from colour, width and dash code, so the width chosen here
                 // applies to the drawn line.
@@ -822,7 +822,7 @@ namespace Charting {
             property = PropertyItem.Find(properties, "ShowPrevCloseLine");
             if (property != null && property.GetValue() is LineStyle) {
                 this.prevCloseBrush = new SolidBrush(((LineStyle)property.GetValue()).Color);
-                this.prevCloseDashStyle = ((LineStyle)property.GetValue()).DashStyle;
+                this.prevCloseDashStyle = ((LineStyle)property.GetValue()).Style;
                 this.prevCloseLineWidth = ((LineStyle)property.GetValue()).Width;
                 this.prevClosePen = Utils.SetDashedStyle(new Pen(((LineStyle)property.GetValue()).Color, this.prevCloseLineWidth), this.prevCloseDashStyle);
                 this.ShowPrevCloseLine = ((LineStyle)property.GetValue()).Checked;
@@ -833,7 +833,7 @@ namespace Charting {
             property = PropertyItem.Find(properties, "ShowSettlementPrice");
             if (property != null && property.GetValue() is LineStyle) {
                 this.settlementBrush = new SolidBrush(((LineStyle)property.GetValue()).Color);
-                this.settlementDashStyle = ((LineStyle)property.GetValue()).DashStyle;
+                this.settlementDashStyle = ((LineStyle)property.GetValue()).Style;
                 this.settlementLineWidth = ((LineStyle)property.GetValue()).Width;
                 this.settlementPen = Utils.SetDashedStyle(new Pen(((LineStyle)property.GetValue()).Color, this.settlementLineWidth), this.settlementDashStyle);
                 // The field is written directly, so the setting is stored even while there is no
@@ -846,7 +846,7 @@ namespace Charting {
             property = PropertyItem.Find(properties, "ShowPrevSettlementPrice");
             if (property != null && property.GetValue() is LineStyle) {
                 this.prevSettlementBrush = new SolidBrush(((LineStyle)property.GetValue()).Color);
-                this.prevSettlementDashStyle = ((LineStyle)property.GetValue()).DashStyle;
+                this.prevSettlementDashStyle = ((LineStyle)property.GetValue()).Style;
                 this.prevSettlementLineWidth = ((LineStyle)property.GetValue()).Width;
                 this.prevSettlementPen = Utils.SetDashedStyle(new Pen(((LineStyle)property.GetValue()).Color, this.prevSettlementLineWidth), this.prevSettlementDashStyle);
                 this.showPrevSettlementPrice = ((LineStyle)property.GetValue()).Checked;

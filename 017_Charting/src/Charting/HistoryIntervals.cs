@@ -14,9 +14,6 @@ namespace Charting
         private const int Months = 43200;
         private const int Years = 525960;
 
-        /// <summary>The back tester's name for GetIntervals.</summary>
-        public static List<ChartScale> GetRanges(int periodMinutes) => GetIntervals(periodMinutes);
-
         public static List<ChartScale> GetIntervals(int periodMinutes)
         {
             if (periodMinutes <= 0)

@@ -34,20 +34,6 @@ namespace Charting
         }
 
         /// <summary>
-        /// The price a visual order or alert placed on the chart refers to: the chart's history
-        /// type (InstrumentAlert reads 1 as the bid, 1000 as the ask, any other as the last price).
-        /// </summary>
-        public static int GetVisualTradingType(ChartSeriesKind mode, IInstrument instrument)
-        {
-            return GetHistoryType(mode, instrument);
-        }
-
-        public static int ToDataType(ChartSeriesKind mode, IInstrument instrument)
-        {
-            return GetHistoryType(mode, instrument);
-        }
-
-        /// <summary>
         /// The history mode of a history type; other types keep the given mode.
         /// </summary>
         public static ChartSeriesKind FromInt(ChartSeriesKind fallback, int historyType)

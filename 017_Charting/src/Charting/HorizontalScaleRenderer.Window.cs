@@ -4,7 +4,6 @@ namespace Charting
     {
         /// <summary>The window whose time axis the scale shows and zooms (drag and wheel); null: none is zoomed.</summary>
         public ChartWindow TargetWindow { get; set; }
-        protected ChartWindow _window => TargetWindow;
         /// <summary>The scale's colours and font (as VerticalScaleRenderer's).</summary>
         protected ChartScaleSettings Style => Settings;
     }

@@ -147,7 +147,7 @@ namespace Charting
 
         public override bool ProcessMouseMove(ChartHitMouseEventArgs e)
         {
-            if (_window != null)
+            if (TargetWindow != null)
             {
                 if (_cursorMode == MouseMode.ZOOM)
                 {
@@ -155,7 +155,7 @@ namespace Charting
                     {
                         // Dragging right zooms in along X by the drag distance as a fraction of
                         // the axis width.
-                        _window.ZoomX((double)-(e.Location.X - _oldMouseLocation.X) / Rectangle.Width);
+                        TargetWindow.ZoomX((double)-(e.Location.X - _oldMouseLocation.X) / Rectangle.Width);
                         e.UpdateCrossHair = true;
                     }
                 }
@@ -166,12 +166,12 @@ namespace Charting
 
         public override bool ProcessMouseWheel(MouseEventArgs e)
         {
-            if (_window != null)
+            if (TargetWindow != null)
             {
                 if (Rectangle.Contains(e.Location))
                 {
                     // One notch of 120 on an axis 600 px wide zooms by -0.2.
-                    _window.ZoomX(-(double)e.Delta / Rectangle.Width);
+                    TargetWindow.ZoomX(-(double)e.Delta / Rectangle.Width);
                     return true;
                 }
             }

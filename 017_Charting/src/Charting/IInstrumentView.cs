@@ -15,12 +15,6 @@ namespace Charting
         {
         }
 
-        /// <summary>The tooltip of the expand/collapse button (GetAllowedStateText).</summary>
-        public string GetTooltipText(bool collapsed) { return GetAllowedStateText(collapsed); }
-
-        /// <summary>The brush of the quote values (SetTextBrush).</summary>
-        public void SetValueBrush(Brush valueBrush) { SetTextBrush(valueBrush); }
-
         public Font GetFont() { return Font; }
 
         public void SetFont(Font font) { Font = font; }

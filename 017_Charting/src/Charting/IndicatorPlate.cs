@@ -64,7 +64,7 @@ namespace Charting {
             // Clipping keeps lines and marks that are projected outside this window from painting
             // over neighbouring panes. The clip is cleared at the end of Draw.
             gr.SetClip(window.ClientRectangle);
-            ChartSeries2 cashItemSeries = (ChartSeries2)mqWindowParams.ess.Series;
+            ChartSeries2 cashItemSeries = (ChartSeries2)mqWindowParams.Series.Series;
             // The value converter applies only in the main window, where cnd is 0. Sub-windows
             // plot raw indicator values.
             ValueConverter converter = cnd == 0 ? mqWindowParams.Settings?.ActiveConverter : null;
@@ -92,12 +92,12 @@ namespace Charting {
                 // Bars are walked right to left, from the newest visible bar back VisibleBarCount
                 // bars. This gives VisibleBarCount + 1 iterations.
                 int min = (int)(window.fhi - window.VisibleBarCount);
-                double xFirst = window.ClientRectangle.Right - window.fhk;
-                double halfTickSize = window.fhk / 2;
+                double xFirst = window.ClientRectangle.Right - window.BarSpacing;
+                double halfTickSize = window.BarSpacing / 2;
                 for (int i = max; i >= min; i--) {
                     // The step happens before drawing, so the first bar's x is the right edge
                     // minus two bar widths. Its previous point sits one bar to the left.
-                    xFirst -= window.fhk;
+                    xFirst -= window.BarSpacing;
                     int index = cashItemSeries.GetIndex(i - indicatorDeltaIndex, CompareMode.Exact) +
                                 indicatorDeltaIndex;
                     double currentVal = shadow[0][index] + shadowShift;
@@ -127,7 +127,7 @@ namespace Charting {
                         }
                         // The segment runs from the centre of the previous bar (rightSide2) to the
                         // centre of the current bar (rightSide), one bar width apart.
-                        double rightSide = xFirst + halfTickSize + window.fhk;
+                        double rightSide = xFirst + halfTickSize + window.BarSpacing;
                         double left = window.fie.__n79042287831d5148e29f7352(currentVal2);
                         double rightSide2 = xFirst + halfTickSize;
                         double left2 = window.fie.__n79042287831d5148e29f7352(prevVal2);
@@ -158,9 +158,9 @@ namespace Charting {
                     double emptyValue = indicatorModule.EmptyIndicatorValue[i];
                     switch (lineType) {
                         case 7: {
-                            int tickSize = (int) window.fhk;
+                            int tickSize = (int) window.BarSpacing;
                             Color color = cnf
-                                              ? AppHost.AppContext2.__n1726a305706235c2965a0b20().__nad44f279040a831499b25bdf.Colors.
+                                              ? AppHost.AppContext2.__n1726a305706235c2965a0b20().AppTheme.Colors.
                                                   Chart_IndicatorLineHover
                                               : Color.FromArgb(indicatorModule.LineColors[i]);
                             // Bar width is capped at the bar spacing so neighbouring bars never
@@ -172,8 +172,8 @@ namespace Charting {
                                 new LineMarkerColors(indicatorModule.Lines[i]);
                             int max = window.fhi;
                             int min = (int) (window.fhi - window.VisibleBarCount);
-                            double xFirst = window.ClientRectangle.Right - window.fhk;
-                            double halfTickSize = window.fhk / 2;
+                            double xFirst = window.ClientRectangle.Right - window.BarSpacing;
+                            double halfTickSize = window.BarSpacing / 2;
                             for (int i1 = max; i1 >= min; i1--) {
                                 int lootX = (int) (xFirst + halfTickSize);
                                 int index = cashItemSeries.GetIndex(i1 - baseItemsDeltaIndex, CompareMode.Exact);
@@ -186,14 +186,14 @@ namespace Charting {
                                 if (index < startIndex ||
                                     (y == 0 && cnd == 0) ||
                                     (Math.Abs(y) == Int32.MaxValue || y == emptyValue)) {
-                                    xFirst -= window.fhk;
+                                    xFirst -= window.BarSpacing;
                                     continue;
                                 }
                                 double yPrev = 0;
                                 // The bar is drawn only if the paired buffer supplies the other
                                 // end. See TryGetBuddyPrice.
                                 if (TryGetBuddyPrice(i, index, out yPrev) == false) {
-                                    xFirst -= window.fhk;
+                                    xFirst -= window.BarSpacing;
                                     continue;
                                 }
                                 if (converter != null) {
@@ -218,7 +218,7 @@ namespace Charting {
                                 // Draws a vertical bar at the bar centre between this buffer's
                                 // value and its partner's.
                                 gr.DrawLine(pen, lootX, y1, lootX, y2);
-                                xFirst -= window.fhk;
+                                xFirst -= window.BarSpacing;
                             }
                             if (indicatorModule.__ncdedaf6b3e5e4e5865db343e[i]) {
                                 AddValuePlate(window, mqWindowParams, newsItemsArray, indicatorModule.LineColors[i]);
@@ -239,7 +239,7 @@ namespace Charting {
                             // shift, so no arrow is placed past the series end.
                             int max = Math.Min(window.fhi, cashItemSeries.Count + baseItemsDeltaIndex - 1);
                             int min = (int) (window.fhi - window.VisibleBarCount);
-                            double halfTickSize = window.fhk / 2;
+                            double halfTickSize = window.BarSpacing / 2;
                             CommonVectorStorage barsColorGradientProc =
                                 new LineMarkerColors(indicatorModule.Lines[i]);
                             for (int i1 = max; i1 >= min; i1--) {
@@ -275,19 +275,19 @@ namespace Charting {
                             width += cnf ? 2 : 0;
                             Pen linePen = new Pen(cnf
                                                       ? AppHost.AppContext2.__n1726a305706235c2965a0b20()
-                                                            .__nad44f279040a831499b25bdf.Colors.Chart_IndicatorLineHover
+                                                            .AppTheme.Colors.Chart_IndicatorLineHover
                                                       : Color.FromArgb(indicatorModule.LineColors[i]), width);
-                            int tickSize = (int) window.fhk;
+                            int tickSize = (int) window.BarSpacing;
                             int max = window.fhi;
                             int min = (int) (window.fhi - window.VisibleBarCount);
-                            double xFirst = window.ClientRectangle.Right - window.fhk;
+                            double xFirst = window.ClientRectangle.Right - window.BarSpacing;
                             for (int i1 = max; i1 >= min; i1--) {
                                 int index = cashItemSeries.GetIndex(i1 - baseItemsDeltaIndex, CompareMode.Exact);
                                 double y = newsItemsArray[index];
                                 if (index < startIndex ||
                                     (y == 0 && cnd == 0) ||
                                     (Math.Abs(y) == Int32.MaxValue || y == emptyValue || double.IsNaN(y))) {
-                                    xFirst -= window.fhk;
+                                    xFirst -= window.BarSpacing;
                                     continue;
                                 }
                                 if (converter != null) {
@@ -314,7 +314,7 @@ namespace Charting {
                                         gr.DrawLine(linePen, (int) (xFirst), pY, (int) (xFirst), y1);
                                     }
                                 }
-                                xFirst -= window.fhk;
+                                xFirst -= window.BarSpacing;
                             }
                             if (indicatorModule.__ncdedaf6b3e5e4e5865db343e[i]) {
                                 AddValuePlate(window, mqWindowParams, newsItemsArray, indicatorModule.LineColors[i]);
@@ -352,8 +352,8 @@ namespace Charting {
             // edge, moved back one bar width after each bar.
             int max = window.fhi;
             int min = (int) (window.fhi - window.VisibleBarCount);
-            double halfTickSize = window.fhk / 2;
-            double xFirst = window.ClientRectangle.Right - window.fhk;
+            double halfTickSize = window.BarSpacing / 2;
+            double xFirst = window.ClientRectangle.Right - window.BarSpacing;
             for (int i = max; i >= min; i--) {
                 // Every mark list is looked up by the series index of the bar. Marks set on bars
                 // missing from this timeframe are not found.
@@ -495,7 +495,7 @@ namespace Charting {
                             int dx = (int) textSize.Width + 3;
                             Brush bgBrush = new SolidBrush(bgColor);
                             Rectangle textRectangle = new Rectangle((int) x, (int) nY - dy, dx, dy);
-                            AppHost.AppContext2.__n853d04a1d6443ea5afe2f326(gr, textRectangle, 5,
+                            AppHost.AppContext2.GradientRectWithText(gr, textRectangle, 5,
                                                                             text, bgBrush,
                                                                             fgColor, null, false,
                                                                             new StringFormat(),
@@ -526,7 +526,7 @@ namespace Charting {
                         }
                     }
                 }
-                xFirst -= window.fhk;
+                xFirst -= window.BarSpacing;
             }
         }
 
@@ -561,7 +561,7 @@ namespace Charting {
             bool isSuccess = false;
             // The conversion rule matches Draw, so the autoscale range lines up with what is
             // plotted.
-            ValueConverter converter = cnd == 0 ? cashItemSeries.ecc.hvr : null; 
+            ValueConverter converter = cnd == 0 ? cashItemSeries.ecc.ActiveConverter : null; 
             for (int i = 0; i < indicatorModule.LinesCount; i++) {
                 if (indicatorModule[i] == null || indicatorModule.ShowLines[i] == false) {
                     continue;
@@ -827,13 +827,13 @@ namespace Charting {
                 ChartStyles.PropertyItem pty = new ChartStyles.PropertyItem("property.Win num", cnd, 180,
                                        "property.Parameters");
                 pty.__n6a3a39b0f7063eb8b5a13caa(0);
-                pty.__n31f7d6dbb5b94618597bff55(cne.eir.gat.Count);
-                pty.__nc75f4c28d7117cb51695ecb2 = 100000;
+                pty.__n31f7d6dbb5b94618597bff55(cne.WindowsContainer.gat.Count);
+                pty.PropertyOrder = 100000;
                 props.Add(pty);
                 // The OnTop flag is read back in callBack as cng. The older "IsBackground" key,
                 // when present, is applied inverted.
                 pty = new ChartStyles.PropertyItem("OnTop", cng, 4, "property.Parameters");
-                pty.__nc75f4c28d7117cb51695ecb2 = -100000;
+                pty.PropertyOrder = -100000;
                 props.Add(pty);
                 pty = new ChartStyles.PropertyItem("indicator.visible", Visible, 4,
                                     "property.hidden");
@@ -844,12 +844,12 @@ namespace Charting {
 
         public override void callBack(ArrayList props) {
             ChartStyles.PropertyItem plate =
-                ChartStyles.PropertyItem.__n15cc978ea4aca51199574e49(props, "property.Win num");
+                ChartStyles.PropertyItem.Find(props, "property.Win num");
             if (plate != null) {
                 cnd = Convert.ToInt32(plate.__n52a838dbc41e7db394fb808d());
             }
             plate =
-                ChartStyles.PropertyItem.__n15cc978ea4aca51199574e49(props,
+                ChartStyles.PropertyItem.Find(props,
                                                 "IsBackground");
             // "IsBackground" takes precedence. OnTop is read only when that key is absent.
             if (plate != null) {
@@ -857,7 +857,7 @@ namespace Charting {
             }
             else {
                 plate =
-                    ChartStyles.PropertyItem.__n15cc978ea4aca51199574e49(props,
+                    ChartStyles.PropertyItem.Find(props,
                                                     "OnTop");
                 if (plate != null) {
                     object tag = plate.__n52a838dbc41e7db394fb808d();
@@ -871,7 +871,7 @@ namespace Charting {
             if (indicatorModule != null) {
                 indicatorModule.callBack(props);
             }
-            plate = ChartStyles.PropertyItem.__n15cc978ea4aca51199574e49(props,
+            plate = ChartStyles.PropertyItem.Find(props,
                                                     "indicator.visible");
             if (plate != null && plate.__n52a838dbc41e7db394fb808d() != null) {
                 Visible = (bool) (plate.__n52a838dbc41e7db394fb808d());
@@ -897,7 +897,7 @@ namespace Charting {
                         tmp.AppendChild(
                             ChartStyles.__n6c23707a209ca83317c7d793.__n79f3a13074e1f39c99c3b034.
                                                                ImportNode((props[i] as ChartStyles.PropertyItem).
-                                                                              __nc47095a09e6208dafdcc3601(), true));
+                                                                              ToXmlNode(), true));
                     }
                 }
                 catch (Exception ex) {
@@ -940,7 +940,7 @@ namespace Charting {
                                                 (XmlSettingsTemplate,
                                                  fileName) == false) {
                     Dialogs.MessageBoxes.ShowMessage(
-                        ChartStyles.Localizer.__n26c95e9aacd01c8c413fba40("workspace.errorSavingFile"),
+                        Localization2.Translate("workspace.errorSavingFile"),
                         "Error",
                         Dialogs.PromptButtons.OK,
                         Dialogs.PromptIcon.None,
@@ -949,8 +949,8 @@ namespace Charting {
                 else {
 
                     Dialogs.MessageBoxes.ShowMessage(
-                        ChartStyles.Localizer.__n26c95e9aacd01c8c413fba40("panel.settings.saveDefault"),
-                        ChartStyles.Localizer.__n26c95e9aacd01c8c413fba40(
+                        Localization2.Translate("panel.settings.saveDefault"),
+                        Localization2.Translate(
                             "panel.settings.Information"),
                         Dialogs.PromptButtons.OK,
                         Dialogs.PromptIcon.None,

@@ -14,9 +14,6 @@ namespace Charting
         {
         }
 
-        /// <summary>Applies the instrument (TryApplyInstrument); false collapses the box.</summary>
-        public bool SetInstrument(InstrumentDefinition instrument) { return TryApplyInstrument(instrument); }
-
         /// <summary>The box's rectangles, collapsed first (SetRectangles takes the expanded one first).</summary>
         public void SetBounds(Rectangle collapsedRectangle, Rectangle expandedRectangle) { SetRectangles(expandedRectangle, collapsedRectangle); }
 

@@ -11,10 +11,6 @@ namespace Charting
     /// </summary>
     public static class InstrumentComparer
     {
-        public static bool AreEqual(object first, object second)
-        {
-            return Equals(first, second);
-        }
 
         public static string Serialize(InstrumentDescription description)
         {

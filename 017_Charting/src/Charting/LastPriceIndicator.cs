@@ -154,7 +154,7 @@ namespace Charting
 			{
 				return;
 			}
-			DataMode dataMode = this.advancedChart.Settings.DataMode;
+			DataMode dataMode = this.advancedChart.Settings.ScaleType;
 			Rectangle containerRect = windowsContainer.LayoutRect;
 			Rectangle windowRect = window.ClientRectangle;
 			ChartSeries2 series = (ChartSeries2)drawParams.Chart.Series;
@@ -223,11 +223,11 @@ namespace Charting
 			// ValueToY, so the markers sit on the transformed axis. From this point bid, ask and
 			// last hold scale values, not prices.
 			case DataMode.Percent:
-				bid = series.Transforms.Percent.ToScale(bid);
-				ask = series.Transforms.Percent.ToScale(ask);
+				bid = series.Transforms.RelativeScale.ToScale(bid);
+				ask = series.Transforms.RelativeScale.ToScale(ask);
 				bidY = window.PriceScaler.ValueToY(bid);
 				askY = window.PriceScaler.ValueToY(ask);
-				last = series.Transforms.Percent.ToScale(last);
+				last = series.Transforms.RelativeScale.ToScale(last);
 				lastY = window.PriceScaler.ValueToY(last);
 				// The percent text always uses two decimals, for example 1.2345 is shown as
 				// "1.23%", whatever the instrument's price precision.
@@ -238,19 +238,19 @@ namespace Charting
 				secondaryText = secondaryPrice.ToString("N2") + "%";
 				break;
 			case DataMode.Logarithmic:
-				bid = series.Transforms.Logarithmic.ToScale(bid);
-				ask = series.Transforms.Logarithmic.ToScale(ask);
+				bid = series.Transforms.LogScale.ToScale(bid);
+				ask = series.Transforms.LogScale.ToScale(ask);
 				bidY = window.PriceScaler.ValueToY(bid);
 				askY = window.PriceScaler.ValueToY(ask);
-				last = series.Transforms.Logarithmic.ToScale(last);
+				last = series.Transforms.LogScale.ToScale(last);
 				lastY = window.PriceScaler.ValueToY(last);
 				// The log value is turned back with FromScale, so the label shows a real price and
 				// not the log of it.
-				lastText = instrument.formatPrice(series.Transforms.Logarithmic.FromScale(last), true);
+				lastText = instrument.formatPrice(series.Transforms.LogScale.FromScale(last), true);
 				primaryPrice = (bidIsPrimary ? bid : ask);
 				secondaryPrice = (bidIsPrimary ? ask : bid);
-				primaryText = instrument.formatPrice(series.Transforms.Logarithmic.FromScale(primaryPrice), true);
-				secondaryText = instrument.formatPrice(series.Transforms.Logarithmic.FromScale(secondaryPrice), true);
+				primaryText = instrument.formatPrice(series.Transforms.LogScale.FromScale(primaryPrice), true);
+				secondaryText = instrument.formatPrice(series.Transforms.LogScale.FromScale(secondaryPrice), true);
 				break;
 			}
 			if (showLast && double.IsNaN(last))
@@ -395,34 +395,34 @@ namespace Charting
 				ArrayList properties = base.Properties;
 				// The price-highlighting properties are listed only while the HighlightPrices
 				// action is enabled. Otherwise the base properties are returned unchanged.
-				if (this.advancedChart.ActionManager.GetAdvancedChartActionState(ContextMenuFactory.CreateAction(MenuAction.HighlightPrices, null, true)).Enabled)
+				if (this.advancedChart.ActionProcessor.GetAdvancedChartActionState(ContextMenuFactory.CreateAction(MenuAction.HighlightPrices, null, true)).Enabled)
 				{
-					string group = "#4#" + Localizer.GetString("property.SeparatorGroup.HighlightPrices");
+					string group = "#4#" + Localization2.Translate("property.SeparatorGroup.HighlightPrices");
 					PropertyItem item = new PropertyItem("property.PriceIndicatorDrawingType", (int)this.drawingType, 185, "property.Price Scale");
 					item.SortIndex = 10;
 					// The combo values are the integers callBack casts back to
 					// PriceIndicatorDrawingType, so they must match that enum.
 					item.Items = new object[]
 					{
-						new Utils.ComboItem(Localizer.GetString("property.PriceIndicatorDrawingType.ScaleMarker"), 0),
-						new Utils.ComboItem(Localizer.GetString("property.PriceIndicatorDrawingType.ScaleMarkerWithLine"), 1),
-						new Utils.ComboItem(Localizer.GetString("property.PriceIndicatorDrawingType.None"), 2)
+						new Utils.ComboItem(Localization2.Translate("property.PriceIndicatorDrawingType.ScaleMarker"), 0),
+						new Utils.ComboItem(Localization2.Translate("property.PriceIndicatorDrawingType.ScaleMarkerWithLine"), 1),
+						new Utils.ComboItem(Localization2.Translate("property.PriceIndicatorDrawingType.None"), 2)
 					};
 					item.Group = group;
 					properties.Add(item);
-					item = new PropertyItem("property.lastPrice_BidIndicatorColor", ChartStyles.ColorConverter.ToPropertyValue(this.BidIndicatorColor), 2, "property.Price Scale");
+					item = new PropertyItem("property.lastPrice_BidIndicatorColor", ChartStyles.ColorConverter.ToArgb(this.BidIndicatorColor), 2, "property.Price Scale");
 					item.Group = group;
 					item.SortIndex = 40;
 					properties.Add(item);
-					item = new PropertyItem("property.lastPrice_AskIndicatorColor", ChartStyles.ColorConverter.ToPropertyValue(this.AskIndicatorColor), 2, "property.Price Scale");
+					item = new PropertyItem("property.lastPrice_AskIndicatorColor", ChartStyles.ColorConverter.ToArgb(this.AskIndicatorColor), 2, "property.Price Scale");
 					item.Group = group;
 					item.SortIndex = 20;
 					properties.Add(item);
-					item = new PropertyItem("property.lastPrice_LastIndicatorColor", ChartStyles.ColorConverter.ToPropertyValue(this.LastIndicatorColor), 2, "property.Price Scale");
+					item = new PropertyItem("property.lastPrice_LastIndicatorColor", ChartStyles.ColorConverter.ToArgb(this.LastIndicatorColor), 2, "property.Price Scale");
 					item.Group = group;
 					item.SortIndex = 30;
 					properties.Add(item);
-					item = new PropertyItem("property.lastPrice_SpreadIndicatorColor", ChartStyles.ColorConverter.ToPropertyValue(this.SpreadIndicatorColor), 2, "property.Price Scale");
+					item = new PropertyItem("property.lastPrice_SpreadIndicatorColor", ChartStyles.ColorConverter.ToArgb(this.SpreadIndicatorColor), 2, "property.Price Scale");
 					item.Group = group;
 					// The spread colour is disabled while the spread type is None. SpreadType
 					// lists it as a dependent so it is refreshed when the type changes.
@@ -433,7 +433,7 @@ namespace Charting
 					item = new PropertyItem("property.SpreadType", (int)this.spreadType, 185, "property.Price Scale");
 					item.SortIndex = 42;
 					item.HasDependents = true;
-					item.DependentProperties.AddRange(new string[]
+					item.LinkedProperties.AddRange(new string[]
 					{
 						"property.lastPrice_SpreadIndicatorColor"
 					});
@@ -441,11 +441,11 @@ namespace Charting
 					// as 4 and is placed first in the list.
 					item.Items = new object[]
 					{
-						new Utils.ComboItem(Localizer.GetString("property.SpreadType.None"), 4),
-						new Utils.ComboItem(Localizer.GetString("property.SpreadType.Area"), 0),
-						new Utils.ComboItem(Localizer.GetString("property.SpreadType.Line"), 1),
-						new Utils.ComboItem(Localizer.GetString("property.SpreadType.LineWithLabel"), 2),
-						new Utils.ComboItem(Localizer.GetString("property.SpreadType.Label"), 3)
+						new Utils.ComboItem(Localization2.Translate("property.SpreadType.None"), 4),
+						new Utils.ComboItem(Localization2.Translate("property.SpreadType.Area"), 0),
+						new Utils.ComboItem(Localization2.Translate("property.SpreadType.Line"), 1),
+						new Utils.ComboItem(Localization2.Translate("property.SpreadType.LineWithLabel"), 2),
+						new Utils.ComboItem(Localization2.Translate("property.SpreadType.Label"), 3)
 					};
 					item.Group = group;
 					properties.Add(item);
@@ -462,9 +462,9 @@ namespace Charting
 		{
 			this.drawingType = (PriceIndicatorDrawingType)Convert.ToInt32(PropertyItem.GetValue(properties, "property.PriceIndicatorDrawingType", (int)this.drawingType));
 			this.spreadType = (SpreadType)Convert.ToInt32(PropertyItem.GetValue(properties, "property.SpreadType", (int)this.spreadType));
-			this.BidIndicatorColor = ChartStyles.ColorConverter.FromPropertyValue((int)PropertyItem.GetValue(properties, "property.lastPrice_BidIndicatorColor", this.bidColor.ToArgb()));
-			this.AskIndicatorColor = ChartStyles.ColorConverter.FromPropertyValue((int)PropertyItem.GetValue(properties, "property.lastPrice_AskIndicatorColor", this.askColor.ToArgb()));
-			this.LastIndicatorColor = ChartStyles.ColorConverter.FromPropertyValue((int)PropertyItem.GetValue(properties, "property.lastPrice_LastIndicatorColor", this.lastColor.ToArgb()));
+			this.BidIndicatorColor = Color.FromArgb((int)PropertyItem.GetValue(properties, "property.lastPrice_BidIndicatorColor", this.bidColor.ToArgb()));
+			this.AskIndicatorColor = Color.FromArgb((int)PropertyItem.GetValue(properties, "property.lastPrice_AskIndicatorColor", this.askColor.ToArgb()));
+			this.LastIndicatorColor = Color.FromArgb((int)PropertyItem.GetValue(properties, "property.lastPrice_LastIndicatorColor", this.lastColor.ToArgb()));
 			// The spread colour is read as a raw ARGB integer, while the other colours go through
 			// ColorConverter.
 			this.SpreadIndicatorColor = Color.FromArgb((int)PropertyItem.GetValue(properties, "property.lastPrice_SpreadIndicatorColor", this.spreadColor.ToArgb()));

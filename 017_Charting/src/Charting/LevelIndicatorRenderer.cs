@@ -69,25 +69,25 @@ namespace Charting
 			{
 				ArrayList properties = base.Properties;
 				// The "#4#" prefix is part of the separator group name passed to the property UI.
-				string categoryName = "#4#" + Localizer.GetString(groupKey);
+				string categoryName = "#4#" + Localization2.Translate(groupKey);
 				// Values 0, 1 and 2 are cast straight to the drawing type in callBack, so order
 				// must match the enum.
 				object[] value2 = new object[3]
 				{
-					new Utils.ComboItem(Localizer.GetString("property.PriceIndicatorDrawingType.ScaleMarker"), 0),
-					new Utils.ComboItem(Localizer.GetString("property.PriceIndicatorDrawingType.ScaleMarkerWithLine"), 1),
-					new Utils.ComboItem(Localizer.GetString("property.PriceIndicatorDrawingType.None"), 2)
+					new Utils.ComboItem(Localization2.Translate("property.PriceIndicatorDrawingType.ScaleMarker"), 0),
+					new Utils.ComboItem(Localization2.Translate("property.PriceIndicatorDrawingType.ScaleMarkerWithLine"), 1),
+					new Utils.ComboItem(Localization2.Translate("property.PriceIndicatorDrawingType.None"), 2)
 				};
 				PropertyItem propertyItem = new PropertyItem(styleKey, (int)drawingType, 185, "property.Price Scale")
 				{
 					SortIndex = 10,
 					Items = value2,
-					SeparatorGroup = categoryName
+					ParentGroup = categoryName
 				};
 				properties.Add(propertyItem);
 				propertyItem = new PropertyItem(colorKey, ChartStyles.ColorConverter.ToArgb(IndicatorColor), 2, "property.Price Scale")
 				{
-					SeparatorGroup = categoryName,
+					ParentGroup = categoryName,
 					SortIndex = 30
 				};
 				properties.Add(propertyItem);

@@ -15,7 +15,5 @@ namespace Charting
 
         public Point StartPoint { get; }
         public Point EndPoint { get; }
-        public Point p1 => StartPoint;
-        public Point p2 => EndPoint;
     }
 }

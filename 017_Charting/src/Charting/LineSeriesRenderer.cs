@@ -96,7 +96,7 @@ namespace Charting
             var lineSeries = this.LineSeriesData;
             // A zero bar width or value scale would put every point at the same pixel, so nothing
             // is drawn.
-            if (lineSeries == null || lineSeries.Count == 0 || window.BarWidth == 0 || window.ValueScale == 0)
+            if (lineSeries == null || lineSeries.Count == 0 || window.BarWidth == 0 || window.YScale == 0)
             {
                 return;
             }

@@ -73,7 +73,7 @@ namespace Charting
 
 		public override void Localize()
 		{
-			labelText = Localizer.GetString("panel.PortfolioManagement.DrawDownsPanel.Chart.Max");
+			labelText = Localization2.Translate("panel.PortfolioManagement.DrawDownsPanel.Chart.Max");
 		}
 
 		public override void ThemeChanged()

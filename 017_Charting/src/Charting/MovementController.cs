@@ -25,14 +25,11 @@ namespace Charting
         public int fss { get { return StartY; } set { StartY = value; } }
         /// <summary>The handle being moved (-1: none), the point it started from, and whether the move is over.</summary>
         public int PointIndex { get { return MovingPointIndex; } set { MovingPointIndex = value; } }
-        public int pointIndex { get { return MovingPointIndex; } set { MovingPointIndex = value; } }
         public double[] CurrentPoint;
         public double[] StartPoint { get { return CurrentPoint; } set { CurrentPoint = value; } }
         public bool IsCompleted { get { return !IsMoving; } set { IsMoving = !value; } }
         /// <summary>Where the mouse last went down or moved over the drawing (the position drawing's click point).</summary>
         public Point ClickPoint => LastMouseLocation;
-        /// <summary>The whole drawing is being dragged (the position drawing's name).</summary>
-        public bool IsMovingAll => IsMovingWhole;
         /// <summary>A layout of the drawing's points waits for the next paint.</summary>
         public bool IsLayoutPending;
 

@@ -226,7 +226,7 @@ namespace Charting
 			else
 			{
 				indices = new List<int>(parentSeries.barsIndices.ToArray());
-				int cnt = CashItem_self.FindIndex(parentSeries.BarsMinTime);
+				int cnt = CashItem_self.FindIntervalBE(parentSeries.BarsMinTime);
 				if (cnt < 0)
 				{
 					cnt = 0;

@@ -167,7 +167,7 @@ namespace Charting
                 {
                     Trade trades = ParentOrder.SlTpHolder;
 
-                    if (!trades.isSlTradeEmpty())
+                    if (!trades.IsNoStopLoss())
                     {
                         TradingChartTool slTool = renderer.FindTool(order.getId() + "-SL", typeof(SlTpOrderTool));
 
@@ -176,7 +176,7 @@ namespace Charting
                             slTool.Collapsed = isToolCollapsed;
                         }
                     }
-                    if (!trades.isTpTradeEmpty())
+                    if (!trades.IsNoTakeProfit())
                     {
                         TradingChartTool tpTool = renderer.FindTool(order.getId() + "-TP", typeof(SlTpOrderTool));
 
@@ -207,14 +207,14 @@ namespace Charting
                     base.Hovered = value;
                     Trade trades = order.SlTpHolder;
 
-                    if (!trades.isSlTradeEmpty())
+                    if (!trades.IsNoStopLoss())
                     {
                         // When the holder is not a position, or has no stop-loss order, the id
                         // falls back to the suffixed form used for plain orders.
                         string toolId = PositionHolder?.getSlOrder()?.getId() ?? order.getId() + "-SL";
                         renderer.FindTool(toolId, typeof(SlTpOrderTool)).Hovered = base.Hovered;
                     }
-                    if (!trades.isTpTradeEmpty())
+                    if (!trades.IsNoTakeProfit())
                     {
                         string toolId = PositionHolder?.getTpOrder()?.getId() ?? order.getId() + "-TP";
                         renderer.FindTool(toolId, typeof(SlTpOrderTool)).Hovered = base.Hovered;
@@ -293,10 +293,10 @@ namespace Charting
             {
                 return;
             }
-            toolData.Values[0][0] = order.getTime().Ticks;
-            toolData.Values[0][1] = Price;
+            toolData.Points[0][0] = order.getTime().Ticks;
+            toolData.Points[0][1] = Price;
 
-            if (!mouseState.IsMoving)
+            if (!MovingState.IsMoving)
             {
                 CancelMoving();
             }
@@ -488,7 +488,7 @@ namespace Charting
 
                     if (order.getLeverage().HasValue)
                     {
-                        string leverageTxt = string.Format(ChartStyles.Localizer.Get("controls.LeverageListControl.LeverageFormat"), order.getLeverage().Value);
+                        string leverageTxt = string.Format(Localization2.Translate("controls.LeverageListControl.LeverageFormat"), order.getLeverage().Value);
                         leverageRect = new Rectangle(qtyRect.Right, qtyRect.Top,
                         (int)gr.MeasureString(leverageTxt, LabelFont).Width + 10, qtyRect.Height);
 
@@ -520,7 +520,7 @@ namespace Charting
                         gr.DrawLine(separatorPen, overnightRejectionTxtRect.Left - 1, overnightRejectionTxtRect.Top + 1
                             , overnightRejectionTxtRect.Left - 1, overnightRejectionTxtRect.Bottom - 1);
                         gr.DrawImageUnscaled(ChangeToMarketImage,
-                            AppHost.AppContext2.GetCenterImagePosition(overnightRejectionTxtRect, ChangeToMarketImage.Size));
+                            App.Runtime.ThemeManager.CenterImageOrigin(overnightRejectionTxtRect, ChangeToMarketImage.Size));
 
                         closeOrderRect = AdvancedButtonGroupLocation.LeftBottom;
                         rightBound = overnightRejectionTxtRect.Right + 3;
@@ -551,7 +551,7 @@ namespace Charting
                                 }
 
                                 gr.DrawImageUnscaled(CloseOrderImage,
-                                    AppHost.AppContext2.GetCenterImagePosition(closeOrderImageRect, CloseOrderImage.Size));
+                                    App.Runtime.ThemeManager.CenterImageOrigin(closeOrderImageRect, CloseOrderImage.Size));
                                 rightBound = closeOrderImageRect.Right;
                             }
                             else
@@ -628,7 +628,7 @@ namespace Charting
                 gr.FillRectangle(backgroundBrush, arrowRect);
                 gr.DrawLine(separatorPen, arrowRect.Right - 1, arrowRect.Top, arrowRect.Right - 1, arrowRect.Bottom - 1);
                 gr.DrawImageUnscaledAndClipped(orderImage, new Rectangle(
-                    AppHost.AppContext2.GetCenterImagePosition(new Rectangle(arrowRect.Location,
+                    App.Runtime.ThemeManager.CenterImageOrigin(new Rectangle(arrowRect.Location,
                         new Size(20, arrowRect.Height)), orderImage.Size), orderImage.Size));
 
                 if (ParentOrder != null)
@@ -641,8 +641,7 @@ namespace Charting
                 if (overnightRect.Width != 0)
                 {
                     gr.FillRectangle(backgroundBrush, overnightRect);
-                    gr.DrawImage(overnightImage, AppHost.AppContext2
-                        .GetCenterImageLocation(overnightRect, overnightImage.Size));
+                    gr.DrawImage(overnightImage, App.Runtime.ThemeManager.CenterImageOrigin(overnightRect, overnightImage.Size));
                     gr.DrawLine(separatorPen, overnightRect.Right - 1, overnightRect.Top,
                         overnightRect.Right - 1, overnightRect.Bottom - 1);
                 }
@@ -691,8 +690,8 @@ namespace Charting
                     double yPriceLine = priceSl;
                     double nPriceLine = priceTp;
 
-                    DataMode scaleMode = window.ToolManager.Chart.Scaling != null
-                        ? (DataMode)window.ToolManager.Chart.Scaling.Mode : DataMode.Linear;
+                    DataMode scaleMode = window.ToolManager.Chart.Settings != null
+                        ? (DataMode)window.ToolManager.Chart.Settings.Mode : DataMode.Linear;
 
                     // Axis labels are placed in scaled coordinates, so each price goes through the
                     // chart's log or inverse-log transform. A -1 placeholder is left as is and not
@@ -700,43 +699,43 @@ namespace Charting
                     switch (scaleMode)
                     {
                         case DataMode.Logarithmic:
-                            yPrice = window.ToolManager.Chart.Scaling.Log.ToScale(yPrice);
+                            yPrice = window.ToolManager.Chart.Settings.LogScale.ToScale(yPrice);
                             if (yPriceLine != -1)
                             {
-                                yPriceLine = window.ToolManager.Chart.Scaling.Log.ToScale(yPriceLine);
+                                yPriceLine = window.ToolManager.Chart.Settings.LogScale.ToScale(yPriceLine);
                             }
                             if (nPriceLine != -1)
                             {
-                                nPriceLine = window.ToolManager.Chart.Scaling.Log.ToScale(nPriceLine);
+                                nPriceLine = window.ToolManager.Chart.Settings.LogScale.ToScale(nPriceLine);
                             }
                             break;
                         case DataMode.InverseLogarithmic:
-                            yPrice = window.ToolManager.Chart.Scaling.InverseLog.ToScale(yPrice);
+                            yPrice = window.ToolManager.Chart.Settings.InverseLogScale.ToScale(yPrice);
                             if (yPriceLine != -1)
                             {
-                                yPriceLine = window.ToolManager.Chart.Scaling.InverseLog.ToScale(yPriceLine);
+                                yPriceLine = window.ToolManager.Chart.Settings.InverseLogScale.ToScale(yPriceLine);
                             }
                             if (nPriceLine != -1)
                             {
-                                nPriceLine = window.ToolManager.Chart.Scaling.InverseLog.ToScale(nPriceLine);
+                                nPriceLine = window.ToolManager.Chart.Settings.InverseLogScale.ToScale(nPriceLine);
                             }
                             break;
                         case DataMode.Linear:
                             break;
                     }
 
-                    param.PriceLabels.Add(new ChartDrawItem(MarkerKind.Order, yPrice,
+                    param.Markers.Add(new ChartDrawItem(MarkerKind.Order, yPrice,
                            dragPointColor, yText, null, null, null, -1));
 
                     if (priceSl != -1)
                     {
-                        param.PriceLabels.Add(new ChartDrawItem(MarkerKind.Order, yPriceLine,
+                        param.Markers.Add(new ChartDrawItem(MarkerKind.Order, yPriceLine,
                             NeutralBackground, order.Instrument.formatPrice(priceSl, true),
                             null, null, null, -1));
                     }
                     if (priceTp != -1)
                     {
-                        param.PriceLabels.Add(new ChartDrawItem(MarkerKind.Order, nPriceLine,
+                        param.Markers.Add(new ChartDrawItem(MarkerKind.Order, nPriceLine,
                             NeutralBackground, order.Instrument.formatPrice(priceTp, true),
                             null, null, null, -1));
                     }
@@ -836,7 +835,7 @@ namespace Charting
                 || selectionMode == HitArea.TpRect && CanModifyTakeProfit;
 
             return !Utils.isPriceSelectionMode() && (isMovingPendingOrder || isModifyingSlOrTp)
-                && Math.Abs(mouseState.StartY - y) >= MinDistanceForStartMoving;
+                && Math.Abs(MovingState.StartY - y) >= MinDistanceForStartMoving;
         }
 
         /// <summary>
@@ -848,7 +847,7 @@ namespace Charting
         {
             base.ProcessMoveStart(x, y);
             Trade slTpHolder = order.SlTpHolder;
-            if (!slTpHolder.isSlTradeEmpty())
+            if (!slTpHolder.IsNoStopLoss())
             {
                 PositionItem position = order as PositionItem;
                 string key = position != null ? position.getSlOrder().getId()
@@ -860,7 +859,7 @@ namespace Charting
             {
                 slTool = slTpLine = null;
             }
-            if (!slTpHolder.isTpTradeEmpty())
+            if (!slTpHolder.IsNoTakeProfit())
             {
                 PositionItem position = order as PositionItem;
                 string key = position != null ? position.getTpOrder().getId()
@@ -897,13 +896,13 @@ namespace Charting
                 case DataMode.Logarithmic:
                     if (cashItemSeries?.Scaling != null)
                     {
-                        newP = cashItemSeries.Scaling.Log.FromScale(window.PointsConverter.YToPrice(y));
+                        newP = cashItemSeries.Scaling.LogScale.FromScale(window.PointsConverter.YToPrice(y));
                     }
                     break;
                 case DataMode.InverseLogarithmic:
                     if (cashItemSeries?.Scaling != null)
                     {
-                        newP = cashItemSeries.Scaling.InverseLog.FromScale(window.PointsConverter.YToPrice(y));
+                        newP = cashItemSeries.Scaling.InverseLogScale.FromScale(window.PointsConverter.YToPrice(y));
                     }
                     break;
             }
@@ -1051,12 +1050,12 @@ namespace Charting
                     }
                 case DataMode.Logarithmic:
                     {
-                        trade.stopYTarget = (int)Math.Round(window.PointsConverter.PriceToY(cashItemSeries.Scaling.Log.ToScale(trade.stopPrice)), 0);
+                        trade.stopYTarget = (int)Math.Round(window.PointsConverter.PriceToY(cashItemSeries.Scaling.LogScale.ToScale(trade.stopPrice)), 0);
                         break;
                     }
                 case DataMode.InverseLogarithmic:
                     {
-                        trade.stopYTarget = (int)Math.Round(window.PointsConverter.PriceToY(cashItemSeries.Scaling.InverseLog.ToScale(trade.stopPrice)), 0);
+                        trade.stopYTarget = (int)Math.Round(window.PointsConverter.PriceToY(cashItemSeries.Scaling.InverseLogScale.ToScale(trade.stopPrice)), 0);
                         break;
                     }
             }
@@ -1345,7 +1344,7 @@ namespace Charting
                     {
                         return null;
                     }
-                    return !mouseState.IsMoving ? MoveCursor : MovingCursor;
+                    return !MovingState.IsMoving ? MoveCursor : MovingCursor;
                 case HitArea.QuantityRect:
                     if (!AllowModify)
                     {
@@ -1359,7 +1358,7 @@ namespace Charting
                     }
                     // While a stop-loss or take-profit drag is on an invalid side, the cursor
                     // shows "not allowed".
-                    return !isNewPosOutOfGraph ? (!mouseState.IsMoving ? MoveCursor : MovingCursor)
+                    return !isNewPosOutOfGraph ? (!MovingState.IsMoving ? MoveCursor : MovingCursor)
                         : Cursors.No;
 
                 case HitArea.TpRect:
@@ -1367,7 +1366,7 @@ namespace Charting
                     {
                         return null;
                     }
-                    return !isNewPosOutOfGraph ? (!mouseState.IsMoving ? MoveCursor : MovingCursor)
+                    return !isNewPosOutOfGraph ? (!MovingState.IsMoving ? MoveCursor : MovingCursor)
                         : Cursors.No;
                 default:
                     return null;
@@ -1380,19 +1379,19 @@ namespace Charting
             switch (((SelectionState)selection).HoverArea)
             {
                 case HitArea.RejectTypeIcon:
-                    tooltip = ChartStyles.Localizer.Get("TradeTool.Order");
+                    tooltip = Localization2.Translate("TradeTool.Order");
                     break;
                 case HitArea.QuantityRect:
-                    tooltip = ChartStyles.Localizer.Get("TradeTool.Amount of order");
+                    tooltip = Localization2.Translate("TradeTool.Amount of order");
                     break;
                 case HitArea.CancelOrderIcon:
-                    tooltip = ChartStyles.Localizer.Get("TradeTool.Cancel order");
+                    tooltip = Localization2.Translate("TradeTool.Cancel order");
                     break;
                 case HitArea.ChangeToMarket:
-                    tooltip = ChartStyles.Localizer.Get("TradeTool.ChangeToMarket");
+                    tooltip = Localization2.Translate("TradeTool.ChangeToMarket");
                     break;
                 case HitArea.Leverage:
-                    tooltip = ChartStyles.Localizer.Get("AdditionalProperty.Leverage");
+                    tooltip = Localization2.Translate("AdditionalProperty.Leverage");
                     break;
                 default:
                     tooltip = null;
@@ -1526,7 +1525,7 @@ namespace Charting
                 if (isNewPosOutOfGraph)
                 {
                     priceStr = "";
-                    priceValueStr = ChartStyles.Localizer.Get("chart.visualTrading.Invalid price");
+                    priceValueStr = Localization2.Translate("chart.visualTrading.Invalid price");
                 }
 
                 int priceWidth = (int)gr.MeasureString(priceValueStr, LabelFont).Width + 10;
@@ -1561,7 +1560,7 @@ namespace Charting
 
             if (isAllowOTHTrading)
             {
-                Assets.Shapes.FillRoundRect(gr, background, sltpRect, 10);
+                Assets.GraphicsUtils.FillRoundedRectangle(gr, background, sltpRect, 10);
                 sltpRect.X += 2;
                 sltpRect.Width -= 2;
 
@@ -1571,7 +1570,7 @@ namespace Charting
                 gr.DrawString(text, LabelFont, Brushes.White, textRect, TextFormats.CenterCenter);
                 gr.DrawLine(NeutralSeparatorPen, textRect.Right - (int)NeutralSeparatorPen.Width, textRect.Top,
                     textRect.Right - (int)NeutralSeparatorPen.Width, textRect.Bottom);
-                gr.DrawImage(OvernightImage, AppHost.AppContext2.GetCenterImageLocation(logoRect, OvernightImage.Size));
+                gr.DrawImage(OvernightImage, App.Runtime.ThemeManager.CenterImageOrigin(logoRect, OvernightImage.Size));
             }
             else
             {

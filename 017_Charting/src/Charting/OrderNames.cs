@@ -136,14 +136,11 @@ namespace Charting
         public bool IsNoStopLoss() => owner == null || !owner.HasSL;
         public bool IsNoTakeProfit() => owner == null || !owner.HasTP;
         public bool IsNoStopLossLimit() => owner == null || !owner.HasStopLossLimit;
-        public bool isSlTradeEmpty() => IsNoStopLoss();
-        public bool isTpTradeEmpty() => IsNoTakeProfit();
         public bool IsNoTrailingStop() => owner == null || !owner.HasSlTrailingStop;
         /// <summary>The scalper tools' reads: a take profit is set, the stop loss trails, the stop loss is kept as a price.</summary>
         public bool HasTakeProfit() => !IsNoTakeProfit();
         public bool HasStopLoss() => !IsNoStopLoss();
         public bool IsTrailing() => !IsNoTrailingStop();
-        public bool IsFixedPrice() => isSlCalcByPriceDistance();
 
         /// <summary>The stop-loss sits at the open price.</summary>
         public bool IsSlBreakeven() => owner != null && owner.HasSL && owner.StopLoss == BasePrice;
@@ -174,8 +171,6 @@ namespace Charting
 
         public SlTpValueType slValueType => SlTpValueType.Price;
         public SlTpValueType tsValueType => SlTpValueType.Price;
-        public double slPips => SlOffset;
-        public double tpPips => TpOffset;
         /// <summary>The trailing offset (a price distance).</summary>
         public double tsPips => Order != null ? Order.GetTrailingOffset() : 0d;
 

@@ -8,10 +8,6 @@ namespace Charting
     {
         extension(Charting3.PeriodHelper)
         {
-            public static bool Decompose(int period, ref int basePeriod, ref int barsCount, Charting4.ChartPeriods supportedPeriods)
-            {
-                return Charting3.PeriodHelper.ResolvePeriod(period, ref basePeriod, ref barsCount, supportedPeriods);
-            }
         }
     }
 }

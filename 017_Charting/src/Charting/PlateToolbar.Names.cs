@@ -11,6 +11,5 @@ namespace Charting
     {
         public PlateToolbar container => this;
         public bool indicator_collection_vis => !IsEmpty;
-        public Rectangle paintRect => Bounds;
     }
 }

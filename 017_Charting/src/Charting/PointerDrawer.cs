@@ -54,8 +54,6 @@ namespace Charting
             return Rectangle.FromLTRB(Math.Min(r.Left, r.Right), Math.Min(r.Top, r.Bottom), Math.Max(r.Left, r.Right), Math.Max(r.Top, r.Bottom));
         }
 
-        public static Rectangle NormalizeRect(Rectangle r) { return Normalize(r); }
-
         /// <summary>
         /// A cluster cell's colour: green where buyers dominate, red where sellers do, its
         /// opacity growing with the cell's share of the largest volume from minAlpha to opaque;
@@ -85,9 +83,6 @@ namespace Charting
 
         /// <summary>The volume precision the bar statistics show amounts with: that of the instrument, else of the series' instrument.</summary>
         public static void GetPrecision(IInstrument seriesInstrument, IInstrument instrument, out int decimals, out double step, ProductType productType) { GetVolumePrecision(null, instrument ?? seriesInstrument, out decimals, out step, productType); }
-        public static void GetAmountPrecision(Account account, IInstrument instrument, out int decimals, out double step, ProductType productType) { GetVolumePrecision(account, instrument, out decimals, out step, productType); }
-        public static void FigureOutScaleAndStep(Account account, IInstrument instrument, out int decimals, out double step, ProductType productType) { GetVolumePrecision(account, instrument, out decimals, out step, productType); }
-        public static void GetDecimalPlacesAndPipsSize(Account account, IInstrument instrument, out int decimals, out double step, ProductType productType) { GetVolumePrecision(account, instrument, out decimals, out step, productType); }
 
         /// <summary>
         /// An amount given in lots as a number of units (the amount itself without an instrument
@@ -99,12 +94,6 @@ namespace Charting
                 return amount;
             return amount * instrument.LotSize;
         }
-
-        /// <summary>An amount in lots as units, under the all-prices table's name (= ConvertAmount).</summary>
-        public static double ToVolume(IInstrument instrument, double amount, bool inUnits) { return ConvertAmount(instrument, amount, inUnits); }
-
-        public static double FindRealInstrument(IInstrument instrument, double amount, bool inUnits) { return ConvertAmount(instrument, amount, inUnits); }
-        public static double GetValueBySymbol(IInstrument instrument, double amount, bool inUnits) { return ConvertAmount(instrument, amount, inUnits); }
 
         #endregion
     }

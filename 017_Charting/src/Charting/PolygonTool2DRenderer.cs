@@ -81,7 +81,7 @@ namespace Charting
             {
                 int i2 = i + 1 < this.ScreenPoints.Length ? i + 1 : 0;
 
-                if (GeometryHelper.DistanceToSegment(this.ScreenPoints[i], ScreenPoints[i2], x, y) <= this.Tool.HandleRadius)
+                if (DistanceMath.DistanceToSegment(this.ScreenPoints[i], ScreenPoints[i2], x, y) <= this.Tool.HandleRadius)
                 {
                     return true;
                 }

@@ -53,12 +53,12 @@ namespace Charting
 
                     case ScaleMode.FRONTEND_WITH_SUPPRESSION_CALCULATION:
                         if(cashItemSeries?.Transformation != null)
-                            y = (float)ww.PointsConverter.ValueToY(cashItemSeries.Transformation.FrontendCalculator.CalculatePhantomFrontedValue(Tool.Points[i][1]));
+                            y = (float)ww.PointsConverter.ValueToY(cashItemSeries.Transformation.LogScale.CalculatePhantomFrontedValue(Tool.Points[i][1]));
                         break;
 
                     case ScaleMode.PARSER_WITH_SUPPRESSION_CALCULATION:
                         if (cashItemSeries?.Transformation != null)
-                            y = (float)ww.PointsConverter.ValueToY(cashItemSeries.Transformation.ParserCalculator.CalculatePhantomFrontedValue(Tool.Points[i][1]));
+                            y = (float)ww.PointsConverter.ValueToY(cashItemSeries.Transformation.RelativeScale.CalculatePhantomFrontedValue(Tool.Points[i][1]));
                         break;
                 }
                 

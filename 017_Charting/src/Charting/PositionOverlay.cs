@@ -112,11 +112,11 @@ namespace Charting
 
         public override bool CheckMinDistanceForStartMoving(int x, int y)
         {
-            HitArea sh = DragMouse.LastHitProperties;
+            HitArea sh = MovingState.CurrentStart;
             // Dragging starts only from the SL or TP hot spots, and only once the pointer has
             // moved vertically at least MinDistanceForStartMoving pixels from where it was
             // pressed.
-            return (sh == HitArea.HotSpotSLTrigger || sh == HitArea.HotSpotTPTrigger) && Math.Abs(dragMouse.StartY - y) >= MinDistanceForStartMoving;
+            return (sh == HitArea.HotSpotSLTrigger || sh == HitArea.HotSpotTPTrigger) && Math.Abs(MovingState.StartY - y) >= MinDistanceForStartMoving;
         }
 
         public override void ProcessClick()
@@ -124,7 +124,7 @@ namespace Charting
             // A click that ends a drag must not also toggle the label or close the position.
             if (IsDraggableStarted) return;
 
-            var sh = DragMouse.LastHitProperties;
+            var sh = MovingState.CurrentStart;
             switch (sh)
             {
                 case HitArea.LineOnly:
@@ -163,7 +163,7 @@ namespace Charting
         {
             // The hit from the last press wins; the hover hit is used only when no press is
             // recorded.
-            switch (DragMouse.LastHitProperties == HitArea.None ? DragMouse.HitPropertiesByMouseAt : DragMouse.LastHitProperties)
+            switch (MovingState.CurrentStart == HitArea.None ? MovingState.MouseDownOverPortion : MovingState.CurrentStart)
             {
                 case HitArea.HotSpotSLTrigger:
                     // A locked line shows the "No" cursor instead of the vertical-move cursor;
@@ -197,16 +197,16 @@ namespace Charting
         internal override ChartTooltip GetTooltip(ChartHitMouseEventArgs e)
         {
             var tt = String.Empty;
-            switch (DragMouse.HitPropertiesByMouseAt)
+            switch (MovingState.MouseDownOverPortion)
             {
                 case HitArea.Id:
-                    tt = ChartStyles.Localizer.GetMessage("TradeTool.Position");
+                    tt = Localization2.Translate("TradeTool.Position");
                     break;
                 case HitArea.ButtonsOnly:
-                    tt = ChartStyles.Localizer.GetMessage("TradeTool.Position P/L");
+                    tt = Localization2.Translate("TradeTool.Position P/L");
                     break;
                 case HitArea.ButtonClose:
-                    tt = ChartStyles.Localizer.GetMessage("TradeTool.Close position");
+                    tt = Localization2.Translate("TradeTool.Close position");
                     break;
                 default:
                     tt = null;

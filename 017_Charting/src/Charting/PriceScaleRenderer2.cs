@@ -90,7 +90,7 @@ namespace Charting
                 {
                     if (advancedChart == null)
                         return assignedSettings;
-                    return advancedChart.CashItemSeriesSettings;
+                    return advancedChart.Settings;
                 }
             }
 
@@ -190,7 +190,7 @@ namespace Charting
                     // the scale height. Each label gets the font size plus 30 pixels.
                     double step = CalcStep(maxV, minV, scaleTop, scaleBottom, fntheight + 18 + 12);
 
-                    Instrument instrument = param.YAxisInstrument;
+                    Instrument instrument = param.esq;
                     // Minumum of interval between ticks.
                     double minPointSize = instrument != null ? (double) instrument.MinimumPipsSize(true) : pipFallback;
 
@@ -199,8 +199,8 @@ namespace Charting
                     {
                         case WindowType.ChartWindow:
                         case WindowType.IndicatorWindow:
-                            _seriesDataType = param.indicatorSerie != null && param.indicatorSerie.Series != null
-                                                  ? ((ChartSeries2) param.indicatorSerie.Series).Settings.ScaleType
+                            _seriesDataType = param.Series != null && param.Series.Series != null
+                                                  ? ((ChartSeries2) param.Series.Series).Settings.ScaleType
                                                   : DataMode.PRICES;
                             break;
                         case WindowType.NetMonitorWindow:
@@ -354,7 +354,7 @@ namespace Charting
         /// </summary>
         public static string FormatScaleLabel(double vi, DrawParams advParamsObj, DataMode seriesDataType, PriceScaleRenderer2 scaleRenderer)
         {
-            Instrument instrument = advParamsObj.YAxisInstrument;
+            Instrument instrument = advParamsObj.esq;
 
 			string labelMarkString = string.Empty;
             if (scaleRenderer.formatter != null)
@@ -381,7 +381,7 @@ namespace Charting
 			{
 				// Points mode assumes indicatorSerie is set; the scale's log value is converted
 				// back to the price before formatting.
-				double value = ((ChartSeries2)advParamsObj.indicatorSerie.Series).Settings.LogScale.FromScale(vi);
+				double value = ((ChartSeries2)advParamsObj.Series.Series).Settings.LogScale.FromScale(vi);
 				if (instrument != null)
 					labelMarkString = instrument.formatPrice(value, false);
 			}
@@ -768,12 +768,12 @@ namespace Charting
 
 			// The tooltip label comes from the action state matching the current Auto or Manual
 			// mode.
-			ActionState state = advancedChart.ActionHandler.GetAdvancedChartActionState(
+			ActionState state = advancedChart.ActionProcessor.GetAdvancedChartActionState(
 				ContextMenuFactory.CreateAction(parentWindow.Auto ? MenuAction.ScaleAuto : MenuAction.ScaleManual, null, true));
 			if (switchRect.Contains(e.Location) || buttonRect.Contains(e.Location))
 			{
 				bool isConcurrent = scaleMode == ScaleMode.Concurrent;
-				return new ChartTooltip(Localizer.GetString(state.MenuKey), isConcurrent ? TooltipAlignment.Right : TooltipAlignment.Default, buttonRect);
+				return new ChartTooltip(Localization2.Translate(state.MenuKey), isConcurrent ? TooltipAlignment.Right : TooltipAlignment.Default, buttonRect);
 			}
 			return null;
 		}
@@ -782,8 +782,8 @@ namespace Charting
 		public override void Localize()
 		{
 			base.Localize();
-			autoText = Localizer.GetString("Chart.chartWindow.auto");
-			manualText = Localizer.GetString("Chart.chartWindow.manual");
+			autoText = Localization2.Translate("Chart.chartWindow.auto");
+			manualText = Localization2.Translate("Chart.chartWindow.manual");
 		}
 		#endregion
 

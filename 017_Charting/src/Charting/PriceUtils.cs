@@ -58,12 +58,12 @@ namespace Charting
         /// </summary>
         public static OffsetModeView? GetStopLossOffsetMode(IInstrument instrument, Execution.SlTpHolder holder)
         {
-            return holder == null ? (OffsetModeView?)null : ToOffsetMode(holder.SlType);
+            return holder == null ? (OffsetModeView?)null : ToOffsetMode(holder.SlMode);
         }
 
         public static OffsetModeView? GetTakeProfitOffsetMode(IInstrument instrument, Execution.SlTpHolder holder)
         {
-            return holder == null ? (OffsetModeView?)null : ToOffsetMode(holder.TpType);
+            return holder == null ? (OffsetModeView?)null : ToOffsetMode(holder.TpMode);
         }
 
         private static OffsetModeView? ToOffsetMode(App.Alerts.OffsetType kind)
@@ -112,8 +112,6 @@ namespace Charting
     /// <summary>The same arithmetic under the names the SL/TP tool uses (SlTpOrderTool).</summary>
     public static class OffsetModeUtils
     {
-        public static double CalculatePrice(IInstrument instrument, bool buyTrade, bool isSl, double orderPoint, double offset, SlTpValueType kind)
-            => PriceUtils.CalculateSlTpPrice(instrument, buyTrade, isSl, orderPoint, offset, kind);
 
         /// <summary>The take-profit price at <paramref name="tpOffset"/> from the order's price.</summary>
         public static double CalculateTakeProfitPrice(IInstrument instrument, bool buyTrade, double orderPoint, double slOffset, double tpOffset, SlTpValueType kind)
@@ -121,17 +119,5 @@ namespace Charting
 
         /// <summary>The price distance between two prices.</summary>
         public static double Difference(double basePrice, double price) => Math.Abs(price - basePrice);
-
-        /// <summary>The tick distance between two prices.</summary>
-        public static decimal Difference(double basePrice, double price, IInstrument instrument)
-            => PriceUtils.GetTickDistance(basePrice, price, instrument);
-
-        public static OffsetModeView GetOffsetMode(IInstrument instrument) => PriceUtils.GetOffsetMode(instrument);
-
-        public static double ConvertDouble(double ticks, IInstrument instrument, OffsetModeView mode) => PriceUtils.ConvertOffset(ticks, instrument, mode);
-
-        public static string FormatValue(double value, IInstrument instrument, OffsetModeView mode) => PriceUtils.FormatOffset(value, instrument, mode);
-
-        public static string Postfix(OffsetModeView mode) => PriceUtils.GetOffsetSuffix(mode);
     }
 }

@@ -10,10 +10,5 @@ namespace Charting
         public ProgressElement(AdvancedChartControl chart) : base(chart)
         {
         }
-
-        public void SetProgress(com.TalnoNor.Trading.BackTestingProgressInfo info)
-        {
-            SetProgressInfo(info);
-        }
     }
 }

@@ -82,7 +82,7 @@ namespace Charting
             {
                 int i2 = i + 1 < this.screenCorners.Length ? i + 1 : 0;
 
-                if (GeometryHelper.DistanceToSegment(this.screenCorners[i], this.screenCorners[i2], x, y) <= this.Tool.HandleRadius)
+                if (DistanceMath.DistanceToSegment(this.screenCorners[i], this.screenCorners[i2], x, y) <= this.Tool.HandleRadius)
                 {
                     return true;
                 }

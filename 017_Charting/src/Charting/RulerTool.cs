@@ -20,13 +20,13 @@ namespace Charting
             // Drawing needs a start point, a symbol, the right button still held and the tool not
             // suppressed; a released button or a cleared start point hides the ruler.
             if (czt != Point.Empty && !IsSuppressed && drawParams != null && drawParams.esq != null &&
-                drawParams.esx.fag && IsRightButtonPressed)
+                drawParams.Settings.RulerEnabled && IsRightButtonPressed)
             {
                 //if we have just a big release mouse up, we don't want to display anything
                 if (Math.Abs(czt.X - czu.X) > 5 || Math.Abs(czt.Y - czu.Y) > 5)
                 {
-                    Font font = AppHost.AppContext2.__n1726a305706235c2965a0b20().__nfaa755ef422f60b294179d41().__na32a24f50efae18f22a83863();
-                    ChartSeries2 series = drawParams.ess.Series as ChartSeries2;
+                    Font font = AppHost.AppContext2.__n1726a305706235c2965a0b20().__nfaa755ef422f60b294179d41().GetLabelFont();
+                    ChartSeries2 series = drawParams.Series.Series as ChartSeries2;
                     if (ww.ClientRectangle.Contains(czt))
                         if (ww.ClientRectangle.Contains(czu) && series != null)
                         {
@@ -44,7 +44,7 @@ namespace Charting
 
                             string startPriceText = string.Empty, endPriceText = string.Empty;
 
-                            switch (series.ecc.egw)
+                            switch (series.ecc.ScaleType)
                             {
                                 case DataMode.Price:
                                     startPriceText = drawParams.esq.formatPrice(startPrice, true);
@@ -57,14 +57,14 @@ namespace Charting
                                     // text is taken before the value is converted back to a price;
                                     // reordering these lines would label the converted price with
                                     // a "%" sign.
-                                    startPrice = series.ecc.egy.__n028eb6a04815935da14a7fbf(startPrice);
-                                    endPrice = series.ecc.egy.__n028eb6a04815935da14a7fbf(endPrice);
+                                    startPrice = series.ecc.LogScale.__n028eb6a04815935da14a7fbf(startPrice);
+                                    endPrice = series.ecc.LogScale.__n028eb6a04815935da14a7fbf(endPrice);
                                     break;
                                 case DataMode.Logarithmic:
                                     // In logarithmic mode the conversion happens first, so the
                                     // label shows the real price rather than the axis value.
-                                    startPrice = series.ecc.egz.__n028eb6a04815935da14a7fbf(startPrice);
-                                    endPrice = series.ecc.egz.__n028eb6a04815935da14a7fbf(endPrice);
+                                    startPrice = series.ecc.InverseLogScale.__n028eb6a04815935da14a7fbf(startPrice);
+                                    endPrice = series.ecc.InverseLogScale.__n028eb6a04815935da14a7fbf(endPrice);
                                     startPriceText = drawParams.esq.formatPrice(startPrice, true);
                                     endPriceText = drawParams.esq.formatPrice(endPrice, true);
                                     break;
@@ -76,25 +76,25 @@ namespace Charting
                             startPrice = drawParams.esq.roundPrice(startPrice);
                             endPrice = drawParams.esq.roundPrice(endPrice);
 
-                            DataBoxWindow infoWindow = ww.fid.huk.fab;
+                            DataBoxWindow infoWindow = ww.fid.huk.DataBox;
 
                             Point labelLocation = new Point(czt.X + 5, czt.Y - 6);
                             SizeF textSize = gr.MeasureString(startPriceText, font);
                             Rectangle rect = new Rectangle(labelLocation, textSize.ToSize());
 
-                            rect.Location = FitLocation(rect, ww, infoWindow.csb, infoWindow.crx == DataBoxWindow.DisplayVariant.Floating, 15);
+                            rect.Location = FitLocation(rect, ww, infoWindow.csb, infoWindow.Variant == DataBoxWindow.DisplayVariant.Floating, 15);
 
                             gr.FillRectangle(czo, rect);
                             gr.DrawString(startPriceText, font, czp, rect.Location);
 
-                            string barsLabel = ChartStyles.Localizer.__n26c95e9aacd01c8c413fba40("Chart.Ruler.Bars:");
+                            string barsLabel = Localization2.Translate("Chart.Ruler.Bars:");
                             string barsText = "";
-                            string timeLabel = "Δ" + ChartStyles.Localizer.__n26c95e9aacd01c8c413fba40("Chart.Ruler.Time:");
+                            string timeLabel = "Δ" + Localization2.Translate("Chart.Ruler.Time:");
                             string timeText = "";
-                            string priceLabel = "Δ" + ChartStyles.Localizer.__n26c95e9aacd01c8c413fba40("Chart.Ruler.Price:");
-                            string ticksLabel = ChartStyles.Localizer.__n26c95e9aacd01c8c413fba40("Chart.Ruler.Ticks:");
+                            string priceLabel = "Δ" + Localization2.Translate("Chart.Ruler.Price:");
+                            string ticksLabel = Localization2.Translate("Chart.Ruler.Ticks:");
                             string ticksText = "";
-                            string profitLabel = ChartStyles.Localizer.__n26c95e9aacd01c8c413fba40("Chart.Ruler.Profit:");
+                            string profitLabel = Localization2.Translate("Chart.Ruler.Profit:");
                             string profitText = "";
 
                             string priceDiffText = drawParams.esq.formatPrice(Math.Abs(endPrice - startPrice), true);
@@ -110,7 +110,7 @@ namespace Charting
                             // With no account the cross price is 1.0; with an account but no data
                             // cache it also falls back to 1.0 through the null-conditional and
                             // null-coalescing operators.
-                            decimal crossPrice = account == null ? 1.0m : (decimal)(account.FDataCache?.CrossRates.GetCrossPriceForPositionType(symbol, account.BaseCurrency, 10000, account) ?? 1.0);
+                            decimal crossPrice = account == null ? 1.0m : (decimal)(account.FDataCache?.CrossRates.GetCrossPriceForPositionType(symbol, account.Currency, 10000, account) ?? 1.0);
                             // Profit is computed for a fixed quantity of 10000 at volume 1.0,
                             // entering at the start price and exiting at the end price; only Item2
                             // of the result is used, and its sign is dropped below.
@@ -157,7 +157,7 @@ namespace Charting
                             rect = new Rectangle(boxX, boxY - 0,
                                 (int)(textSize = gr.MeasureString(labelColumn + valueColumn, font)).Width + 10, rowCount * font.Height);
 
-                            rect.Location = FitLocation(rect, ww, infoWindow.csb, infoWindow.crx == DataBoxWindow.DisplayVariant.Floating, 15);
+                            rect.Location = FitLocation(rect, ww, infoWindow.csb, infoWindow.Variant == DataBoxWindow.DisplayVariant.Floating, 15);
 
                             // Column positions are recomputed after FitLocation, because the box
                             // may have been moved left or up.
@@ -333,7 +333,7 @@ namespace Charting
         public override void callBack(ArrayList v)
         {
             base.callBack(v);
-            ChartStyles.PropertyItem property = ChartStyles.PropertyItem.__n15cc978ea4aca51199574e49(v,
+            ChartStyles.PropertyItem property = ChartStyles.PropertyItem.Find(v,
                 "property.infoWindow_fore_back_color");
             if (property != null && property.__n52a838dbc41e7db394fb808d() is global::Charting.ColorPair)
             {

@@ -111,9 +111,9 @@ namespace Charting
             max = Double.MinValue;
             if (!Visible)
                 return false;
-            var cashItemSeries = m_Chart.TimeScaleEngine.Series as ChartSeries2;
+            var cashItemSeries = m_Chart.eiy.Series as ChartSeries2;
 
-            DataMode dataType = (ww.RightWindow && cashItemSeries != null ? cashItemSeries.SeriesColors.RightSeriesType : DataMode.Open);
+            DataMode dataType = (ww.IsMainWindow && cashItemSeries != null ? cashItemSeries.SeriesColors.ScaleType : DataMode.Open);
             if (cashItemSeries == null || cashItemSeries.List == null || cashItemSeries.List.Count == 0 ||
                 SeasonalityError != SesonalityErrorEnum.None || cashItemSeries.CashItem.GetPeriodMinutes() < 60)
                 return false;
@@ -134,9 +134,9 @@ namespace Charting
                         {
                             case DataMode.Open: value = settings.Values[xDate];
                                 break;
-                            case DataMode.High: value = cashItemSeries.SeriesColors.MinHigh.SeriesValue(settings.Values[xDate]);
+                            case DataMode.High: value = cashItemSeries.SeriesColors.LogScale.SeriesValue(settings.Values[xDate]);
                                 break;
-                            case DataMode.Low: value = cashItemSeries.SeriesColors.MinLow.SeriesValue(settings.Values[xDate]);
+                            case DataMode.Low: value = cashItemSeries.SeriesColors.RelativeScale.SeriesValue(settings.Values[xDate]);
                                 break;
                         }
                         if (value > max) max = value;
@@ -156,7 +156,7 @@ namespace Charting
                     return;
 
                 m_SeasoalityError = value;
-                m_Chart.Panel.RedrawChart();
+                m_Chart.Panel.RequestRedraw();
             }
         }
 
@@ -197,8 +197,8 @@ namespace Charting
         {
             if (!Visible)
                 return;
-            if (!AppHost.AppContext.CurrentContext().DateCache.HasHistoryDataRights() || m_Chart.CashItem == null ||
-                m_Chart.CurrentTimeFrame == null || m_Chart.CashItem.Instrument == null)
+            if (!AppHost.AppContext.CurrentContext().DateCache.HasHistoryDataRights() || m_Chart.CurrentCashItem == null ||
+                m_Chart.CurrentTimeFrame == null || m_Chart.CurrentCashItem.InstrumentDescription == null)
                 return;
             try
             {
@@ -230,7 +230,7 @@ namespace Charting
                     return;
                 }
 
-                m_LoadThread = AppHost.ThreadPoolHost.CreateMustBeImplantThreadAddStart(new WaitCallback(LoadHistoryThreadNew), null);
+                m_LoadThread = AppHost.ThreadPoolHost.Run(new WaitCallback(LoadHistoryThreadNew), null);
                 m_LoadThread.Name = "AdvancedChartSesonalityRenderer::LoadHistoryNew()";
             }
             catch { }
@@ -247,7 +247,7 @@ namespace Charting
                 m_HistoryParams = m_Chart.CreateHistoryParams();
                 m_HistoryParams.DateFrom = new DateTime(1972, 1, 1).Ticks;
                 m_HistoryParams.DateTo = new DateTime(Utils.AdjustedNow().Year - 1, 12, 31).Ticks;
-                Charting3.ChartHost item = AppHost.AppContext.CurrentContext().DateCache.GetCashItem(m_Chart.CashItem.Instrument, m_Chart.CashItem.TimeFrame.GetPeriodMinutes(), 0, null, false, m_HistoryParams);
+                Charting3.ChartHost item = AppHost.AppContext.CurrentContext().DateCache.GetCashItem(m_Chart.CurrentCashItem.InstrumentDescription, m_Chart.CurrentCashItem.TimeFrame.GetPeriodMinutes(), 0, null, false, m_HistoryParams);
                 SetNewCashItem(item);
             }
             catch { }
@@ -423,8 +423,8 @@ namespace Charting
                 {
                     try
                     {
-                        if(m_Chart.TimeScaleEngine.Series != null)
-                            daysInYear = (int)(seasonalityDate - m_Chart.CashItem.EndOfHistory).TotalDays;
+                        if(m_Chart.eiy.Series != null)
+                            daysInYear = (int)(seasonalityDate - m_Chart.CurrentCashItem.EndOfHistory).TotalDays;
                     }
                     catch { }
                 }
@@ -485,14 +485,14 @@ namespace Charting
         /// </summary>
         public override void Draw(Graphics gr, ChartWindow window, ChartWindowManager windowsContainer, object advParams = null)
         {
-            var cashItemSeries = ((DrawParams)advParams).TimeScaleEngine.Series as ChartSeries2;
+            var cashItemSeries = ((DrawParams)advParams).Series.Series as ChartSeries2;
             if (!Visible || cashItemSeries == null || cashItemSeries.CashItem == null || SeasonalityError != SesonalityErrorEnum.None)
                 return;
 
             try
             {
                 gr.SetClip(window.ClientRectangle);
-                DataMode dataType = (window.RightWindow && cashItemSeries != null ? cashItemSeries.SeriesColors.RightSeriesType : DataMode.Open);
+                DataMode dataType = (window.IsMainWindow && cashItemSeries != null ? cashItemSeries.SeriesColors.ScaleType : DataMode.Open);
                 var anyDayInNextYear = DateTime.MaxValue;
                 if (cashItemSeries.CashItem.Count > 0)
                     anyDayInNextYear = cashItemSeries.CashItem.GetItems()[cashItemSeries.CashItem.Count-1].RightTime;
@@ -621,8 +621,8 @@ namespace Charting
             switch (dataType)
             {
                 case DataMode.Open: py = (int)(window.Scale.ValueToScreen(value)); break;
-                case DataMode.High: py = (int)Math.Round(window.Scale.ValueToScreen(cashItemSeries.SeriesColors.MinHigh.SeriesValue(value)), 0); break;
-                case DataMode.Low: py = (int)Math.Round(window.Scale.ValueToScreen(cashItemSeries.SeriesColors.MinLow.SeriesValue(value)), 0); break;
+                case DataMode.High: py = (int)Math.Round(window.Scale.ValueToScreen(cashItemSeries.SeriesColors.LogScale.SeriesValue(value)), 0); break;
+                case DataMode.Low: py = (int)Math.Round(window.Scale.ValueToScreen(cashItemSeries.SeriesColors.RelativeScale.SeriesValue(value)), 0); break;
             }
             // A previous point at screen 0 on either axis counts as none, so a point exactly on
             // the edge starts a new segment.
@@ -640,7 +640,7 @@ namespace Charting
         {
             try
             {
-                if(m_Chart != null && m_Chart.CashItem != null)
+                if(m_Chart != null && m_Chart.CurrentCashItem != null)
                     m_Chart.LoadHistoryNewFinished -= Chart_DataReceived;
             }
             catch

@@ -8,7 +8,6 @@ namespace Charting
     /// </summary>
     partial class SeriesInfoWindow
     {
-        private Point cursor => cursorLocation;
 
         private StringFormat stringFormat => valueStringFormat;
 

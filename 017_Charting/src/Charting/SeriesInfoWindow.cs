@@ -28,8 +28,8 @@ namespace Charting
 
         public SeriesInfoWindow(ChartWindow window) : base(window)
         {
-            _infoResultNumber = ItemGroup.None;
-            valueStringFormat = (StringFormat)TextFormats.CenteredFormat.Clone();
+            group = ItemGroup.None;
+            valueStringFormat = (StringFormat)TextFormats.Centered.Clone();
         }
         #endregion
 
@@ -39,7 +39,7 @@ namespace Charting
             DrawParams mouseEventArgsWrap = obj as DrawParams;
             if (mouseEventArgsWrap != null)
             {
-                ChartSeries2 ser = mouseEventArgsWrap.ChartArea.Series as ChartSeries2;
+                ChartSeries2 ser = mouseEventArgsWrap.Series.Series as ChartSeries2;
                 if (ser != null)
                 {
                     // By default the last bar is used. When IsLast is false, the bar under the
@@ -47,7 +47,7 @@ namespace Charting
                     int nItem = ser.Count - 1;
                     if (!IsLast)
                     {
-                        nItem = (int)ser.TimeToIndex(TimeConverter.ToDecimal(cursor.X), null);
+                        nItem = (int)ser.TimeToIndex(TimeConverter.ToDecimal(cursorLocation.X), null);
                     }
                     decimal barStart = Decimal.Zero;
                     decimal barEnd = Decimal.Zero;
@@ -72,13 +72,13 @@ namespace Charting
                 {
                     var chartInfoSample = new InfoWindowItem
                     {
-                        itemText = item.Instrument?.DisplayName ?? Localizer.GetText("general.N_A"),
-                        value = AssetReturnsRenderer.FormatPercent(item.AccountNetPos),
-                        titleFont = AppContext2.GetInstance().GetAppearance().GetAppFont()
+                        Label = item.Asset?.DisplayName ?? Localization2.Translate("general.N_A"),
+                        value = AssetReturnsRenderer.FormatPercent(item.Return),
+                        Font = AppContext2.GetInstance().GetAppearance().GetAppFont()
                     };
                     // The Instrument can be null here, but Dictionary.TryGetValue throws on a null
                     // key.
-                    if (legendBrushes.TryGetValue(item.Instrument, out var foregroundBrush))
+                    if (legendBrushes.TryGetValue(item.Asset, out var foregroundBrush))
                     {
                         // Works with solid brush only
                         chartInfoSample.valueForeground = (SolidBrush) foregroundBrush;
@@ -95,18 +95,18 @@ namespace Charting
             // Every value box is sized for the widest expected percentage text, so the boxes line
             // up whatever the value.
             var valueSize = gr
-                .MeasureString("-000.00%", item.titleFont, rect.Size, stringFormat).ToSize();
+                .MeasureString("-000.00%", item.Font, rect.Size, stringFormat).ToSize();
             valueSize.Width += 4;
 
             Rectangle valueRect = new Rectangle(rect.Location, valueSize);
-            AppContext2.DrawRoundedRectangle(gr, valueRect, 7, 
+            App.Runtime.ThemeManager.DrawRoundedPanelCorners(gr, valueRect, 7, 
                 null, item.valueForeground, Color.Empty, null, false, null, null, false, false);
 
             // The text colour is derived from the box's fill colour through Utils.ToGrayscale, so
             // the text follows each instrument's legend colour.
             using (SolidBrush blackShadowBrush = new SolidBrush(Utils.ToGrayscale(item.valueForeground.Color, true)))
             {
-                gr.DrawString(item.value, item.titleFont, blackShadowBrush, valueRect, valueStringFormat);
+                gr.DrawString(item.value, item.Font, blackShadowBrush, valueRect, valueStringFormat);
             }
 
             curX += item.ValueWidth;
@@ -126,7 +126,7 @@ namespace Charting
         {
             System.Collections.ArrayList arrayList = base.GetVisibilityProperties(group, separatorGroup);
             // remove shortMode
-            var shortMode = PropertyItem.GetFirstRecordByName(arrayList, "chart.infoWindow.shortMode");
+            var shortMode = PropertyItem.Find(arrayList, "chart.infoWindow.shortMode");
             // The short mode option is removed from the visibility settings for this window.
             if(shortMode != null)
                 arrayList.Remove(shortMode);

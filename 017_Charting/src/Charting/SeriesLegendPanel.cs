@@ -208,7 +208,7 @@ namespace Charting
                 return;
             }
             Image image = this.prevArrowRect.Contains(this.lastMouse) ? this.prevArrowHover : this.prevArrowImage;
-            Rectangle rectangle = AppHost.AppContext2.CenterRectangle(this.prevArrowRect, image.Size);
+            Rectangle rectangle = App.Runtime.ThemeManager.CenterImageRect(this.prevArrowRect, image.Size);
             gr.DrawImageUnscaledAndClipped(image, rectangle);
         }
 
@@ -225,7 +225,7 @@ namespace Charting
                 return;
             }
             Image image = this.nextArrowRect.Contains(this.lastMouse) ? this.nextArrowHover : this.nextArrowImage;
-            Rectangle rectangle = AppHost.AppContext2.CenterRectangle(this.nextArrowRect, image.Size);
+            Rectangle rectangle = App.Runtime.ThemeManager.CenterImageRect(this.nextArrowRect, image.Size);
             gr.DrawImageUnscaledAndClipped(image, rectangle);
         }
         

@@ -138,7 +138,7 @@ namespace Charting
             {
                 System.Collections.ArrayList properties = base.Properties;
                 ChartStyles.PropertyItem itemProp;
-                string s = "#2#" + ChartStyles.Localizer.GetText("property.SeparatorGroup.Show");
+                string s = "#2#" + Localization2.Translate("property.SeparatorGroup.Show");
                 // The colour property is offered only when UseUiColor is false.
                 if (!com.TalnoNor.Trading.util.Utils.UseUiColor)
                 {
@@ -158,7 +158,7 @@ namespace Charting
         /// <param name="properties">Property items with updated properties.</param>
         public override void callBack(System.Collections.ArrayList properties)
         {
-            ChartStyles.PropertyItem itemProp = ChartStyles.PropertyItem.GetPropertyByInternalName(properties, "property.HighLightSessionColor");
+            ChartStyles.PropertyItem itemProp = ChartStyles.PropertyItem.Find(properties, "property.HighLightSessionColor");
             if (itemProp != null)
             {
                 // The stored value is the Argb integer written in Properties, so the colour

@@ -11,7 +11,7 @@ namespace Charting
             /// <summary>The currency amounts are shown in: the current account's currency (null without an account).</summary>
             public string GetCurrencyCode()
             {
-                return settings.CurAccount?.BaseCurrency;
+                return settings.CurAccount?.Currency;
             }
 
             public bool GetDaylightSaving()

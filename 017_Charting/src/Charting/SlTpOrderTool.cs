@@ -90,7 +90,7 @@ namespace Charting
                 return trade != null
                    && !Utils.IsRetail()
                    && fte.IsSLOrder
-                   && AppContext.CurrentContext().DateCache.IsFunctional("FUNCTION_SLTP")
+                   && AppContext.CurrentContext().DateCache.IsFunctionAllowed("FUNCTION_SLTP")
                    && Utils.IsFlowSource(trade)
                    && OrderValidator.isOCO(fte).Allowed
                    && Utils.IsOneOf(fte.OrderType, 10073, 10030);
@@ -189,19 +189,19 @@ namespace Charting
 
                         // With no attached order, the price comes from the parent's price and
                         // stored offsets.
-                        return OffsetModeUtils.CalculatePrice(fxInstrument, buyTrade, ftk == SLTPOrder.SL, orderPoint, slTpHolder.slPips, slTpHolder.slValueType);
+                        return PriceUtils.CalculateSlTpPrice(fxInstrument, buyTrade, ftk == SLTPOrder.SL, orderPoint, slTpHolder.SlOffset, slTpHolder.slValueType);
 
                     case SLTPOrder.SLL:
                               if (fte != null)
                                 return ((FXOrder)fte).GetOrderPoint();
 
-                        return OffsetModeUtils.CalculatePrice(fxInstrument, buyTrade, ftk == SLTPOrder.SL, orderPoint, slTpHolder.tsPips, slTpHolder.tsValueType);
+                        return PriceUtils.CalculateSlTpPrice(fxInstrument, buyTrade, ftk == SLTPOrder.SL, orderPoint, slTpHolder.tsPips, slTpHolder.tsValueType);
 
                     case SLTPOrder.TP:
                              if (fte != null)
                                 return ((FXOrder)fte).GetOrderPoint();
 
-                        return OffsetModeUtils.CalculateTakeProfitPrice(fxInstrument, buyTrade, orderPoint, slTpHolder.slPips, slTpHolder.tpPips, slTpHolder.slValueType);
+                        return OffsetModeUtils.CalculateTakeProfitPrice(fxInstrument, buyTrade, orderPoint, slTpHolder.SlOffset, slTpHolder.TpOffset, slTpHolder.slValueType);
                      }
                 return -1;
             }
@@ -215,10 +215,10 @@ namespace Charting
                 switch (ftk)
                 {
                     case SLTPOrder.SL:
-                        return slTpHolder.slValueType != SlTpValueType.PriceIncrement ? OffsetModeUtils.Difference(ftd.GetOrderPoint(), Price) : slTpHolder.slPips;
+                        return slTpHolder.slValueType != SlTpValueType.PriceIncrement ? OffsetModeUtils.Difference(ftd.GetOrderPoint(), Price) : slTpHolder.SlOffset;
                        
                     case SLTPOrder.TP:
-                        return slTpHolder.slValueType != SlTpValueType.PriceIncrement ? OffsetModeUtils.Difference(ftd.GetOrderPoint(), Price) : slTpHolder.tpPips;
+                        return slTpHolder.slValueType != SlTpValueType.PriceIncrement ? OffsetModeUtils.Difference(ftd.GetOrderPoint(), Price) : slTpHolder.TpOffset;
 
                     case SLTPOrder.SLL:
                         return slTpHolder.tsValueType != SlTpValueType.PriceIncrement ? OffsetModeUtils.Difference(ftd.GetOrderPoint(), Price) : slTpHolder.tsPips;
@@ -337,8 +337,8 @@ namespace Charting
 
 			// Slot zero holds the anchor: time from the parent's order time and price from Price,
 			// so moving the parent or its offsets moves the marker.
-			toolData.Values[0][0] = ftd.getOrderTime().Ticks;
-			toolData.Values[0][1] = Price;
+			toolData.Points[0][0] = ftd.getOrderTime().Ticks;
+			toolData.Points[0][1] = Price;
 
             // Drag state is cleared only when no drag is in progress and no dropped price is
             // waiting for confirmation; otherwise an update arriving mid-drag would snap the
@@ -440,9 +440,9 @@ namespace Charting
                     }
 
                     int size = 0;
-                    AppContext2.DrawRoundedRectangle(gr, b, null, new Rectangle(fwq.X, fwq.Y - 1, fwq.Width, fwq.Height + 1), null, AdvancedButtonGroupLocation.None, true, 7);
+                    AppContext2.DrawButtonRect(gr, b, null, new Rectangle(fwq.X, fwq.Y - 1, fwq.Width, fwq.Height + 1), null, AdvancedButtonGroupLocation.None, true, 7);
                     gr.DrawLine(lp, fwq.Right - 1, fwq.Top, fwq.Right - 1, fwq.Bottom - 1);
-                    gr.DrawString(ftk.ToString(), fva, Brushes.White, fwq, StringFormats.Center);
+                    gr.DrawString(ftk.ToString(), fva, Brushes.White, fwq, StringFormats.Centered);
                     
                     // The extra-hours icon is 23 pixels wide only when the order allows trading
                     // outside regular hours; otherwise its width is zero and it takes no space.
@@ -509,7 +509,7 @@ namespace Charting
                                 fto.Y -= 1;
                                 fto.X = startX;
 
-                                AppContext2.DrawRoundedRectangle(gr, breakevenBrush, null, fto, null, AdvancedButtonGroupLocation.Last, true, 7);
+                                AppContext2.DrawButtonRect(gr, breakevenBrush, null, fto, null, AdvancedButtonGroupLocation.Last, true, 7);
                                 gr.DrawLine(lp, fto.Left - 1, fto.Top + 1, fto.Left - 1, fto.Bottom - 1);
                                 gr.DrawImageUnscaled(fvk, fto.AlignPositionToSize(fvk.Size));
                                 // After the breakeven button, the cancel button is drawn without
@@ -526,7 +526,7 @@ namespace Charting
                                 fwu.Y -= 1;
                                 fwu.X = startX;
 
-                                AppContext2.DrawRoundedRectangle(gr, b, null, fwu, null, fwv, true, 7);
+                                AppContext2.DrawButtonRect(gr, b, null, fwu, null, fwv, true, 7);
 
                                 if (fwv != AdvancedButtonGroupLocation.None)
                                     gr.DrawLine(lp, fwu.Left - 1, fwu.Top + 1, fwu.Left - 1, fwu.Bottom - 1);
@@ -582,19 +582,19 @@ namespace Charting
 
 						string s = ftd.FXInstrument.formatPrice(moveP, true);
 
-						DataMode scaleType = window.fid.Chart.eki != null ? (DataMode)window.fid.Chart.eki.egw : DataMode.Regular;
+						DataMode scaleType = window.fid.Chart.Settings != null ? (DataMode)window.fid.Chart.Settings.ScaleType : DataMode.Regular;
 						switch (scaleType)
 						{
 							case DataMode.Percent:
-								moveP = window.fid.Chart.eki.egy.ConvertTo(moveP);
+								moveP = window.fid.Chart.Settings.LogScale.ConvertTo(moveP);
 								break;
 
 							case DataMode.Relative:
-								moveP = window.fid.Chart.eki.egz.ConvertTo(moveP);
+								moveP = window.fid.Chart.Settings.InverseLogScale.ConvertTo(moveP);
 								break;
 						}
 
-						param.esz.Add(new ChartDrawItem(MarkerKind.StopEntry, moveP, b1, s, null, null, null, -1));
+						param.Markers.Add(new ChartDrawItem(MarkerKind.StopEntry, moveP, b1, s, null, null, null, -1));
 					}
                 }
 
@@ -629,7 +629,7 @@ namespace Charting
 			// tracking its leader keeps the overridden anchor.
 			if(ftd!=null && fta==-1 && ftb==-1)
 			{
-				DataMode scaleType = window.fid.Chart.eki != null ? (DataMode)window.fid.Chart.eki.egw : DataMode.Regular;
+				DataMode scaleType = window.fid.Chart.Settings != null ? (DataMode)window.fid.Chart.Settings.ScaleType : DataMode.Regular;
 				switch (scaleType)
 				{
 					case DataMode.Regular:
@@ -642,7 +642,7 @@ namespace Charting
 					case DataMode.Percent:
 						{
 							double price = ftd.GetOrderPoint();
-							price = window.fid.Chart.eki.egy.ConvertTo(price);
+							price = window.fid.Chart.Settings.LogScale.ConvertTo(price);
 							fsz = (int)Math.Round((double)window.fie.PriceToY(price), 0);
 						}
 						break;
@@ -650,7 +650,7 @@ namespace Charting
 					case DataMode.Relative:
 						{
 							double price = ftd.GetOrderPoint();
-							price = window.fid.Chart.eki.egz.ConvertTo(price);
+							price = window.fid.Chart.Settings.InverseLogScale.ConvertTo(price);
 							fsz = (int)Math.Round((double)window.fie.PriceToY(price), 0);
 						}
 						break;
@@ -713,7 +713,7 @@ namespace Charting
                 base.ProcessNewPosition(window, x, y, cashItemSeries);
                 // Screen Y is turned into a price in the chart's own scale, then mapped back to
                 // the original price for percent or relative series.
-                DataMode scaleType = cashItemSeries?.ecc != null ? (DataMode)cashItemSeries.ecc.egw : DataMode.Regular;
+                DataMode scaleType = cashItemSeries?.ecc != null ? (DataMode)cashItemSeries.ecc.ScaleType : DataMode.Regular;
                 switch (scaleType)
                 {
                     case DataMode.Regular:
@@ -722,12 +722,12 @@ namespace Charting
 
                     case DataMode.Percent:
                         if (cashItemSeries?.ecc != null)
-                            fth = cashItemSeries.ecc.egy.CalculateOrig(window.fie.YToPrice(y));
+                            fth = cashItemSeries.ecc.LogScale.CalculateOrig(window.fie.YToPrice(y));
                         break;
 
                     case DataMode.Relative:
                         if(cashItemSeries?.ecc != null)
-                            fth = cashItemSeries.ecc.egz.CalculateOrig(window.fie.YToPrice(y));
+                            fth = cashItemSeries.ecc.InverseLogScale.CalculateOrig(window.fie.YToPrice(y));
                         break;
                 }
                 fti = y;
@@ -801,10 +801,10 @@ namespace Charting
                             ftl.fti = (int)Math.Round((double)window.fie.PriceToY(ftl.fth), 0);
                             break;
                         case DataMode.Percent:
-                            ftl.fti = (int)Math.Round((double)window.fie.PriceToY(cashItemSeries.ecc.egy.ConvertTo(ftl.fth)), 0);
+                            ftl.fti = (int)Math.Round((double)window.fie.PriceToY(cashItemSeries.ecc.LogScale.ConvertTo(ftl.fth)), 0);
                             break;
                         case DataMode.Relative:
-                            ftl.fti = (int)Math.Round((double)window.fie.PriceToY(cashItemSeries.ecc.egz.ConvertTo(ftl.fth)), 0);
+                            ftl.fti = (int)Math.Round((double)window.fie.PriceToY(cashItemSeries.ecc.InverseLogScale.ConvertTo(ftl.fth)), 0);
                             break;
                     }
                 }
@@ -838,7 +838,7 @@ namespace Charting
                     else
                         action = VisualTradingAction.changeTakeProfit;
 
-                    ((IVisualTradingHost)ftj).VisualTrading(ftd, action, new TradingContext { point = price, SquareUp = IsBreakeven, OnSuccess = new UpdateCallback(Updated), OnFailure = new UpdateCallback(ResetDragState) });
+                    ((IVisualTradingHost)ftj).VisualTrading(ftd, action, new TradingContext { NewPrice = price, SquareUp = IsBreakeven, OnSuccess = new UpdateCallback(Updated), OnCancel = new UpdateCallback(ResetDragState) });
                 }
             }
             catch
@@ -873,7 +873,7 @@ namespace Charting
                         if (Utils.IsRetail())
                             break;
 
-                        ((IVisualTradingHost)ftj).VisualTrading(ftd, VisualTradingAction.changeStopLoss, new TradingContext { point = Price, SquareUp = !IsBreakeven });
+                        ((IVisualTradingHost)ftj).VisualTrading(ftd, VisualTradingAction.changeStopLoss, new TradingContext { NewPrice = Price, SquareUp = !IsBreakeven });
                         break;
 
                     case HitArea.Breakeven:
@@ -928,16 +928,16 @@ namespace Charting
             switch (((SelectionState)fqv).hjc)
             {
                 case HitArea.EffectiveTime:
-                    msg = Localizer.ApplyLanguageSatellite("TradeTool.Order");
+                    msg = Localization2.Translate("TradeTool.Order");
                     break;
                 case HitArea.StopLoss:
-                    msg = Localizer.ApplyLanguageSatellite("TradeTool.Tick and P/L");
+                    msg = Localization2.Translate("TradeTool.Tick and P/L");
                     break;
                 case HitArea.CloseAll:
-                    msg = Localizer.ApplyLanguageSatellite("TradeTool.Cancel order");
+                    msg = Localization2.Translate("TradeTool.Cancel order");
                     break;
                 case HitArea.Breakeven:
-                    msg = Localizer.ApplyLanguageSatellite("TradeTool.Breakeven");
+                    msg = Localization2.Translate("TradeTool.Breakeven");
                     break;
 
 
@@ -991,7 +991,7 @@ namespace Charting
         {
             // The invalid-price message takes priority over offsets while a drag is out of range.
             if (ftf)
-                return Localizer.ApplyLanguageSatellite("chart.visualTrading.Invalid price");
+                return Localization2.Translate("chart.visualTrading.Invalid price");
 
             // A marker with a linked follower shows no description.
             if (ftl != null)
@@ -1029,16 +1029,16 @@ namespace Charting
                 newPrice = assetClass.roundPrice(newPrice);
             }
 
-            var offsetMode = OffsetModeUtils.GetOffsetMode(assetClass);
+            var offsetMode = PriceUtils.GetOffsetMode(assetClass);
 
-            double convertedDiff = OffsetModeUtils.ConvertDouble((double)OffsetModeUtils.Difference(basePrice, newPrice, assetClass), assetClass, offsetMode);
+            double convertedDiff = PriceUtils.ConvertOffset((double)PriceUtils.GetTickDistance(basePrice, newPrice, assetClass), assetClass, offsetMode);
             double amount = (fte != null) ? ((FXOrder)fte).GetAmount() : ftd.GetAmount();
             string ticksDiffStr = FormatProfitLoss(ftd, basePrice, newPrice, amount);
-            string ticksPLStr = OffsetModeUtils.FormatValue(convertedDiff, assetClass, offsetMode) + OffsetModeUtils.Postfix(offsetMode);
+            string ticksPLStr = PriceUtils.FormatOffset(convertedDiff, assetClass, offsetMode) + PriceUtils.GetOffsetSuffix(offsetMode);
             // While moving, the tick count is the raw distance to the new price; otherwise it is
             // ResolvedPrice, which shows the stored offset directly when the stored value type is
             // PriceIncrement.
-            string ticksFromCPStr = OffsetModeUtils.FormatValue(isChangingSLTP ? OffsetModeUtils.Difference(basePrice, newPrice) : this.ResolvedPrice, assetClass, OffsetModeView.Ticks) + OffsetModeUtils.Postfix(OffsetModeView.Ticks);
+            string ticksFromCPStr = PriceUtils.FormatOffset(isChangingSLTP ? OffsetModeUtils.Difference(basePrice, newPrice) : this.ResolvedPrice, assetClass, OffsetModeView.Ticks) + PriceUtils.GetOffsetSuffix(OffsetModeView.Ticks);
 
             return ticksDiffStr + " " + ticksPLStr + " " + ticksFromCPStr;
         }

@@ -47,7 +47,7 @@ namespace Charting
                 return false;
             }
 
-            CashItemList cashItemsSeries = series.CashItemsSeries;
+            CashItemList cashItemsSeries = series.CashItem;
             ICoordinateMapper pointsConverter = window.PointsConverter;
             if (cashItemsSeries.BarCount == 0)
             {

@@ -9,15 +9,10 @@ namespace Charting
         /// <summary>The other instrument drawn in this window (an overlay sets itself here), its renderers,
         /// and its value range, which a new instrument resets.</summary>
         public InstrumentChartController fkb { get; set; }
-        public InstrumentChartController MainItem => fkb;
-        /// <summary>The overlay that owns the window, under the window's own name for it: its left
-        /// scale shows while the overlay is the chart's selected, active one.</summary>
-        public InstrumentChartController tradePanel { get { return fkb; } set { fkb = value; } }
-        public System.Collections.Generic.List<ChartIndicatorBase> fhv => Renderers;
         public double fhn { get { return cMaxFloatY; } set { cMaxFloatY = value; } }
         public double fhm { get { return cMinFloatY; } set { cMinFloatY = value; } }
         /// <summary>The settings of the series the window's scale shows (the chart's series settings).</summary>
-        public CashItemSettings CashItemSeriesSettings => Chart?.CashItemSeriesSettings;
+        public CashItemSettings CashItemSeriesSettings => Chart?.Settings;
 
         /// <summary>
         /// The scale mode of the overlay the window shows (its series settings' scale type) and

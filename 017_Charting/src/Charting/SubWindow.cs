@@ -15,7 +15,7 @@ namespace Charting
 
         public override void Dispose()
         {
-            tradePanel = null;
+            fkb = null;
             base.Dispose();
         }
 
@@ -28,7 +28,7 @@ namespace Charting
             {
                 // The left axis of a sub-window shows only while its trade panel is active;
                 // tradePanel must be set when layout info arrives.
-                if (this.tradePanel.Owner.ActivePanel == tradePanel && this.tradePanel.ShowLeftScale)
+                if (this.fkb.Chart.SelectedOverlay == fkb && this.fkb.IsActive)
                 {
                     Rectangle rectValue = this.ClientRectangle;
                     leftPriceScale.Visible = true;
@@ -48,7 +48,7 @@ namespace Charting
             base.ThemeChanged();
             // The trade panel may be null during base construction, when ThemeChanged is first
             // called.
-            tradePanel?.ApplyTheme();
+            fkb?.ApplyTheme();
         }
     }
 }

@@ -125,10 +125,6 @@ namespace Charting
             /// </summary>
             public static bool NotSetFilter(TimeFrameInfo filter, TimeFrameInfo fallback) { return filter == null && fallback == null; }
 
-            public static int ToMinutes(TimePeriods unit, int count) { return TimeFrameInfo.GetPeriodMinutes(unit, count); }
-            public static int GetPeriodCode(TimePeriods unit, int count) { return TimeFrameInfo.GetPeriodMinutes(unit, count); }
-            public static TimeFrameInfo Parse(string xml) { return TimeFrameInfo.FromXmlString(xml); }
-
             /// <summary>
             /// The length in seconds of count units of a time period (the volume profile compares
             /// its period with the chart's bars by it); ticks have none.

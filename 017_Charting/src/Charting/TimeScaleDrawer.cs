@@ -83,14 +83,14 @@ namespace Charting {
                 BarInfo bar = bars[j];
                 DateTime startTime = bars[j].eev;
                 DateTime endTime = bars[j].eew;
-                bool isBoundary = bar.efg != PeriodType.Intraday;
+                bool isBoundary = bar.Separator != PeriodType.Intraday;
                 int x = (int) Math.Floor(window.PointsConverter.BarIndexToPixel(bar.Index)) - this.ScaleRegion.X;
                 // Too close to the previous label: normally skipped, but a higher boundary (e.g. a
                 // month after a day) replaces the label just placed at lastX, so coarser periods
                 // win crowding.
                 if (Math.Abs(x - lastX) < minLabelSpacing) {
-                    if (isBoundary && ((lastBar != null) && (bar.efg > lastBar.efg))) {
-                        int type = (int) this.NormalizePeriod(lastBar.efg);
+                    if (isBoundary && ((lastBar != null) && (bar.Separator > lastBar.Separator))) {
+                        int type = (int) this.NormalizePeriod(lastBar.Separator);
                         List<LabelItem> previousList = lists[type];
                         // Only remove the previous entry if it is the one at lastX; it may have
                         // gone to another list.
@@ -118,7 +118,7 @@ namespace Charting {
                     string text = string.Empty;
                     Font font = this.drx.dck;
                     List<LabelItem> targetList = lists[0];
-                    PeriodType period = bar.efg;
+                    PeriodType period = bar.Separator;
                     // Disabled separator levels fold into lower ones, so the period picks both the
                     // text style and the list used.
                     period = this.NormalizePeriod(period);
@@ -270,7 +270,7 @@ namespace Charting {
                                 gr.DrawLine(separatePen, items[n].dsl, windowsContainer.Windows[w].ClientRectangle.Y, items[n].dsl, windowsContainer.Windows[w].ClientRectangle.Bottom);
                             }
                             Rectangle rect = new Rectangle(items[n].dsl - (markerWidth / 2), this.ScaleRegion.Y + 1, markerWidth, this.ScaleRegion.Height - 2);
-                            AppHost.AppContext2.__n853d04a1d6443ea5afe2f326(gr, rect, 4, "", color, color, this.drx.dth, tickPen, false, (StringFormat) null, (Font) null, false, false);
+                            AppHost.AppContext2.DrawRoundedRectangle(gr, rect, 4, "", color, color, this.drx.dth, tickPen, false, (StringFormat) null, (Font) null, false, false);
                             gr.DrawString(labelText, this.drx.dck, new SolidBrush(this.drx.dth), rect, Localization.TextFormats.CenterCenter);
                         }
                     }

@@ -21,29 +21,29 @@ namespace Charting
 
                 // The name "GridTime" must match the lookup in callBack.
                 PropertyItem gridTime = new PropertyItem("GridTime", pattern, 187, "property.appearance");
-                gridTime.LabelText = "#-3#" + Localizer.GetString("property.SeparatorGroup.Grid");
-                gridTime.PropertyOrderInGroup = 1;
+                gridTime.LabelText = "#-3#" + Localization2.Translate("property.SeparatorGroup.Grid");
+                gridTime.PropertyOrder = 1;
                 properties.Add(gridTime);
 
                 //TimeScaleTextColor
                 PropertyItem timeScaleFrontColor = new PropertyItem("property.TimeScaleTextColor",
                                                             PriceScaleTextColor.ToArgb(), 2,
                                                             "property.Time Scale");
-                timeScaleFrontColor.PropertyOrderInGroup = 2;
+                timeScaleFrontColor.PropertyOrder = 2;
                 properties.Add(timeScaleFrontColor);
 
                 //TimeScaleAxisColor
                 PropertyItem timeScaleBrdColor = new PropertyItem("property.TimeScaleAxisColor",
                                                             PriceScaleAxisColor.ToArgb(), 2,
                                                             "property.Time Scale");
-                timeScaleBrdColor.PropertyOrderInGroup = 3;
+                timeScaleBrdColor.PropertyOrder = 3;
                 properties.Add(timeScaleBrdColor);
 
                 //TimeScaleBackColor
                 PropertyItem timeScaleBgColor = new PropertyItem("property.TimeScaleBackColor",
                                                             PriceScaleBackColor.ToArgb(), 2,
                                                             "property.Time Scale");
-                timeScaleBgColor.PropertyOrderInGroup = 4;
+                timeScaleBgColor.PropertyOrder = 4;
                 properties.Add(timeScaleBgColor);
 
                 return properties;
@@ -53,7 +53,7 @@ namespace Charting
         public override void callBack(ArrayList props)
         {
             //GridTime
-            PropertyItem prop = PropertyItem.GetPropertyByName(props, "GridTime");
+            PropertyItem prop = PropertyItem.Find(props, "GridTime");
             if (prop != null && prop.GetValue() is LineStyle)
             {
                 GridColor = ((LineStyle)prop.GetValue()).Color;
@@ -64,9 +64,9 @@ namespace Charting
 
             // Keys must match those used in Properties; if a key is absent, the current colour is
             // kept as the default.
-            PriceScaleAxisColor = Color.FromArgb((int)PropertyItem.GetPropertyValueByName(props, "property.TimeScaleAxisColor", PriceScaleAxisColor.ToArgb()));
-            PriceScaleBackColor = Color.FromArgb((int)PropertyItem.GetPropertyValueByName(props, "property.TimeScaleBackColor", PriceScaleBackColor.ToArgb()));
-            PriceScaleTextColor = Color.FromArgb((int)PropertyItem.GetPropertyValueByName(props, "property.TimeScaleTextColor", PriceScaleTextColor.ToArgb()));
+            PriceScaleAxisColor = Color.FromArgb((int)PropertyItem.GetValue(props, "property.TimeScaleAxisColor", PriceScaleAxisColor.ToArgb()));
+            PriceScaleBackColor = Color.FromArgb((int)PropertyItem.GetValue(props, "property.TimeScaleBackColor", PriceScaleBackColor.ToArgb()));
+            PriceScaleTextColor = Color.FromArgb((int)PropertyItem.GetValue(props, "property.TimeScaleTextColor", PriceScaleTextColor.ToArgb()));
         }
 
         #region Fields

@@ -72,7 +72,7 @@ namespace Charting
                 return;
 
             DrawParams lParam = (DrawParams) advParams;
-            ChartSeries2 currentCashItemSeries = lParam.TimeScaleEngine.Series as ChartSeries2;
+            ChartSeries2 currentCashItemSeries = lParam.Series.Series as ChartSeries2;
 
             if (currentCashItemSeries == null)
                 return;
@@ -93,7 +93,7 @@ namespace Charting
                 lock (Strategy)
                 {
                     // The main series belongs to the chart's main window; other windows get none.
-                    m_PointDrawerToolProperties.UpdateScreenPoints(window, (lParam.Chart?.MainChart?.CurrentWindow == window) ? currentCashItemSeries : null);
+                    m_PointDrawerToolProperties.UpdateScreenPoints(window, (lParam.Chart?.WindowsContainer?.CurrentWindow == window) ? currentCashItemSeries : null);
 
                     // Draws only when the first point has finite coordinates inside ±1e9 and the
                     // tool's first point is positive, which keeps unset points off the screen.

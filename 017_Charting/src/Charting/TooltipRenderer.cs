@@ -46,8 +46,8 @@ namespace Charting
         public virtual void ThemeChanged()
         {
             string toolKey = ImageKey ?? string.Empty;
-            DefaultImage = ResourceProvider.GetInstance().CurrentTheme.GetBitmap("h_chart.new_toolbar." + toolKey + ".png", false);
-            CheckedImage = ResourceProvider.GetInstance().CurrentTheme.GetBitmap("h_chart.new_toolbar." + toolKey + "_checked.png", false);
+            DefaultImage = AppHost.AppContext2.GetUiContext().AppTheme.GetBitmap("h_chart.new_toolbar." + toolKey + ".png", false);
+            CheckedImage = AppHost.AppContext2.GetUiContext().AppTheme.GetBitmap("h_chart.new_toolbar." + toolKey + "_checked.png", false);
         }
 
         /// <summary>
@@ -56,7 +56,7 @@ namespace Charting
         /// </summary>
         public virtual void Localize()
         {
-            ToolTip = Localizer.Translate("chart.tools.new_toolbar.buttons." + TooltipKey);
+            ToolTip = Localization2.Translate("chart.tools.new_toolbar.buttons." + TooltipKey);
         }
     }
 
@@ -72,7 +72,7 @@ namespace Charting
         {
             AdvancedControls.ColorChangedHandler callback = HandleSelectedColor;
             var selectorSize = ((System.Windows.Forms.Form)AdvancedControls.PickerHost.Instance).Size;
-            var showLocation = renderer.GetLastLocation(selectorSize);
+            var showLocation = renderer.GetMenuScreenPosition(selectorSize);
             AdvancedControls.PickerHost.Instance.ShowForm(showLocation, new AdvancedControls.ColorEntry
             {
                 SampledColor = Color,

@@ -135,7 +135,7 @@ namespace Charting
                 // Centres the label on the 14 px icon: with a 60 px label, X shifts left by 23.
                 descriptionPoint.X -= (descriptionPoint.Width - 14) / 2;
 
-				AppContext2.FillRoundRect(gr, isBuyTrade ? TradingChartTool.BuyLabelBrush : TradingChartTool.SellLabelBrush, null,  descriptionPoint, null, com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonGroupLocation.None, true, 7);
+				AppContext2.DrawButtonRect(gr, isBuyTrade ? TradingChartTool.BuyLabelBrush : TradingChartTool.SellLabelBrush, null,  descriptionPoint, null, com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedButtonGroupLocation.None, true, 7);
 				
 				gr.DrawString(this.DescriptionText(), TradingChartTool.LabelFont, System.Drawing.Brushes.White, descriptionPoint, Localization.TextFormats.CenterCenter);
             }
@@ -230,7 +230,7 @@ namespace Charting
             this.arrowTipX = (int)window.PointsConverter.TimeToX((decimal)time, null) + addPixels;
 
             // The price is placed on the chart's active scale (none for a linear scale).
-            var scaleConverter = window.ToolManager.Chart.Scaling?.ActiveConverter;
+            var scaleConverter = window.ToolManager.Chart.Settings?.ActiveConverter;
             this.arrowTipY = (int)window.PointsConverter.ValueToY(scaleConverter != null ? scaleConverter.ToScale(this.trade.Price) : this.trade.Price);
 
             int w1, w2;

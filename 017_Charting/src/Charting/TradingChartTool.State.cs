@@ -22,18 +22,8 @@ namespace Charting
         /// <summary>The line's anchor: Values[0] = { time (ticks), price }.</summary>
         protected internal TradingLineData toolData => (TradingLineData)drawingTool;
 
-        /// <summary>The screen points of the line (Points[0] = { x, y }).</summary>
-        public int[][] Points => ScreenPoints;
-
         private readonly TradeDragState dragState;
-
-        /// <summary>The drag state (the moving flag and start Y are the base movement's).</summary>
-        protected internal TradeDragState MoveState => dragState;
-        protected internal TradeDragState mouseState => dragState;
         protected internal TradeDragState MovingState => dragState;
-        protected internal TradeDragState DragState => dragState;
-        protected internal TradeDragState DragMouse => dragState;
-        protected internal TradeDragState dragMouse => dragState;
 
         /// <summary>The chart's trading layer the line belongs to (VisualTradingChartTool), when known.</summary>
         protected internal VisualTradingChartTool VisualTradingSelector { get; set; }
@@ -224,12 +214,6 @@ namespace Charting
             set { if (owner.MouseState != null) owner.MouseState.IsMoving = value; }
         }
 
-        public bool InProgress
-        {
-            get => IsMoving;
-            set => IsMoving = value;
-        }
-
         public int StartY
         {
             get => owner.MouseState != null ? owner.MouseState.StartY : 0;
@@ -240,8 +224,6 @@ namespace Charting
         public HitArea CurrentStart { get; set; }
         /// <summary>The part under the mouse when it was pressed.</summary>
         public HitArea MouseDownOverPortion { get; set; }
-        public HitArea LastHitProperties { get => CurrentStart; set => CurrentStart = value; }
-        public HitArea HitPropertiesByMouseAt { get => MouseDownOverPortion; set => MouseDownOverPortion = value; }
         /// <summary>Draw in the futures style (price/quantity boxes) rather than the CFD style.</summary>
         public bool IsFuturesStyle { get; set; }
 
@@ -260,8 +242,5 @@ namespace Charting
         {
             AllocatePoints(1);
         }
-
-        public double[][] Values => Points;
-        public double[][] gcq => Points;
     }
 }

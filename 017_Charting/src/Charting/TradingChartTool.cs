@@ -45,7 +45,7 @@ namespace Charting
         /// </summary>
         static TradingChartTool()
         {
-            themeStyle = AppHost.AppContext2.GetUiContext().GetThemeManager().GetCurrentStyle();
+            themeStyle = AppHost.AppContext2.GetUiContext().GetThemeManager().__nc0c339170ebaa2456c605a1a();
             InitializeResources();
             AppHost.AppContext2.GetUiContext().AddThemeChangeListener(InitializeResources);
         }
@@ -192,7 +192,7 @@ namespace Charting
             if(base.ProcessActivate(x, y, screenRect))
             {
                 ((SelectionState)Selection).ActiveArea = GetCurrentSelection(x, y);
-                MoveState.StartY = y;
+                MovingState.StartY = y;
                 return true;
             }
             return false;
@@ -247,11 +247,11 @@ namespace Charting
             switch(((SelectionState)Selection).HoverPoint)
             {
                 case HitArea.TrailingStop:
-                    return new ChartTooltip(ChartStyles.Localizer.Translate("TradeTool.Trailing Stop"), TooltipTypes.TooltipAlignment.Top, new Rectangle());
+                    return new ChartTooltip(Localization2.Translate("TradeTool.Trailing Stop"), TooltipTypes.TooltipAlignment.Top, new Rectangle());
                 case HitArea.StopLoss:
-                    return new ChartTooltip(IsAllowOTHTradingSL.GetValueOrDefault() ? ChartStyles.Localizer.Translate("TradeTool.Drag to set SL overnight order") : ChartStyles.Localizer.Translate("TradeTool.Drag to set SL order"), TooltipTypes.TooltipAlignment.Top, new Rectangle());
+                    return new ChartTooltip(IsAllowOTHTradingSL.GetValueOrDefault() ? Localization2.Translate("TradeTool.Drag to set SL overnight order") : Localization2.Translate("TradeTool.Drag to set SL order"), TooltipTypes.TooltipAlignment.Top, new Rectangle());
                 case HitArea.TakeProfit:
-                    return new ChartTooltip(IsAllowOTHTradingTP.GetValueOrDefault() ? ChartStyles.Localizer.Translate("TradeTool.Drag to set TP overnight order") : ChartStyles.Localizer.Translate("TradeTool.Drag to set TP order"), TooltipTypes.TooltipAlignment.Top, new Rectangle());
+                    return new ChartTooltip(IsAllowOTHTradingTP.GetValueOrDefault() ? Localization2.Translate("TradeTool.Drag to set TP overnight order") : Localization2.Translate("TradeTool.Drag to set TP order"), TooltipTypes.TooltipAlignment.Top, new Rectangle());
             }
             return null;
         }

@@ -92,7 +92,7 @@ namespace Charting
                 {
                     // With no scale info the mode falls back to 0, taken as DataMode.Value. Log
                     // and Para prices must go through Forward before PriceToY.
-                    switch ((DataMode)(window.ToolManager.Chart.ScaleInfo != null ? (int)window.ToolManager.Chart.ScaleInfo.Mode : 0))
+                    switch ((DataMode)(window.ToolManager.Chart.Settings != null ? (int)window.ToolManager.Chart.Settings.Mode : 0))
                     {
                         case DataMode.Value:
                             _entryPriceY = (int)Math.Round(window.PriceArea.PriceToY(price), 0);
@@ -100,13 +100,13 @@ namespace Charting
                         case DataMode.Log:
                             _entryPriceY =
                                 (int)Math.Round(
-                                    window.PriceArea.PriceToY(window.ToolManager.Chart.ScaleInfo.LogScale.Forward(price)),
+                                    window.PriceArea.PriceToY(window.ToolManager.Chart.Settings.LogScale.Forward(price)),
                                     0);
                             break;
                         case DataMode.Para:
                             _entryPriceY =
                                 (int)Math.Round(
-                                    window.PriceArea.PriceToY(window.ToolManager.Chart.ScaleInfo.ParaScale.Forward(price)),
+                                    window.PriceArea.PriceToY(window.ToolManager.Chart.Settings.RelativeScale.Forward(price)),
                                     0);
                             break;
                     }
@@ -206,14 +206,14 @@ namespace Charting
 
                 // draw icon.
                 gr.DrawImageUnscaledAndClipped(orderImage,
-                    new Rectangle(AppContext2.CenterPoint(new Rectangle(m_entryCashItemRectangle.Location, new Size(20, m_entryCashItemRectangle.Height)), orderImage.Size), orderImage.Size));
+                    new Rectangle(App.Runtime.ThemeManager.CenterImageOrigin(new Rectangle(m_entryCashItemRectangle.Location, new Size(20, m_entryCashItemRectangle.Height)), orderImage.Size), orderImage.Size));
                 gr.DrawString("LMT", TradingChartTool.OrderFont, fontBrush, new Rectangle(m_entryCashItemRectangle.X + 20, m_entryCashItemRectangle.Y, m_entryCashItemRectangle.Width - 20, m_entryCashItemRectangle.Height), StringFormats.Centered);
 
                 // draw overnight mark.
                 if (m_OvernightRectangle.Width > 0)
                 {
                     gr.FillRectangle(bgBrush, m_OvernightRectangle);
-                    gr.DrawImage(overnightImage, AppContext2.CenterRect(m_OvernightRectangle, overnightImage.Size));
+                    gr.DrawImage(overnightImage, App.Runtime.ThemeManager.CenterImageRect(m_OvernightRectangle, overnightImage.Size));
                     gr.DrawLine(separatorPen, m_OvernightRectangle.Right - 1, m_OvernightRectangle.Top,
                         m_OvernightRectangle.Right - 1, m_OvernightRectangle.Bottom - 1);
                 }
@@ -283,9 +283,9 @@ namespace Charting
                         m_CloseRectangle.Height += 1;
                         m_CloseRectangle.Y -= 1;
                         m_CloseRectangle.X = m_InfoRectangle.Right;
-                        AppContext2.DrawButton(gr, bgBrush, null, m_CloseRectangle, null,
+                        AppContext2.DrawButtonRect(gr, bgBrush, null, m_CloseRectangle, null,
                             AdvancedButtonGroupLocation.SmallRight, true, 7);
-                        gr.DrawImageUnscaled(closeImage, AppContext2.CenterPoint(m_CloseRectangle, closeImage.Size));
+                        gr.DrawImageUnscaled(closeImage, App.Runtime.ThemeManager.CenterImageOrigin(m_CloseRectangle, closeImage.Size));
                     }
                     else
                     {
@@ -348,13 +348,13 @@ namespace Charting
                         ? m_LimitPriceAtMove
                         : PendingLimitPrice != -1 ? PendingLimitPrice : CurrentPrice;
                     var labelText = m_Order.Instrument.formatPrice(labelPrice, true);
-                    switch ((DataMode)(window.ToolManager.Chart.ScaleInfo != null ? (int)window.ToolManager.Chart.ScaleInfo.Mode : 0))
+                    switch ((DataMode)(window.ToolManager.Chart.Settings != null ? (int)window.ToolManager.Chart.Settings.Mode : 0))
                     {
                         case DataMode.Log:
-                            labelPrice = window.ToolManager.Chart.ScaleInfo.LogScale.Forward(labelPrice);
+                            labelPrice = window.ToolManager.Chart.Settings.LogScale.Forward(labelPrice);
                             break;
                         case DataMode.Para:
-                            labelPrice = window.ToolManager.Chart.ScaleInfo.ParaScale.Forward(labelPrice);
+                            labelPrice = window.ToolManager.Chart.Settings.RelativeScale.Forward(labelPrice);
                             break;
                     }
                     param.Labels.Add(new ChartDrawItem(MarkerKind.PriceLabel, labelPrice, labelBrush, labelText, null, null, null, -1));
@@ -431,7 +431,7 @@ namespace Charting
                         break;
                     case DataMode.Para:
                         if (cashItemSeries?.ScaleInfo != null)
-                            price = cashItemSeries.ScaleInfo.ParaScale.Back(window.PriceArea.YToPrice(y));
+                            price = cashItemSeries.ScaleInfo.RelativeScale.Back(window.PriceArea.YToPrice(y));
                         break;
                 }
 
@@ -453,13 +453,13 @@ namespace Charting
                         case DataMode.Log:
                             _entryPriceY = (int)Math.Round(
                                 window.PriceArea.PriceToY(
-                                    window.ToolManager.Chart.ScaleInfo.LogScale.Forward(m_LimitPriceAtMove)), 0);
+                                    window.ToolManager.Chart.Settings.LogScale.Forward(m_LimitPriceAtMove)), 0);
                             break;
 
                         case DataMode.Para:
                             _entryPriceY = (int)Math.Round(
                                 window.PriceArea.PriceToY(
-                                    window.ToolManager.Chart.ScaleInfo.ParaScale.Forward(m_LimitPriceAtMove)), 0);
+                                    window.ToolManager.Chart.Settings.RelativeScale.Forward(m_LimitPriceAtMove)), 0);
                             break;
                     }
                 }
@@ -487,8 +487,8 @@ namespace Charting
             m_LimitPriceAtMove = PriceAtDragMove != -1 ? PriceAtDragMove - (ParentOrder.GetPrice() - CurrentPrice) : CurrentPrice;
             m_LimitPriceAtMove = (double)m_Order.Instrument.RoundPriceToNearestPointSize(m_LimitPriceAtMove);
 
-            switch ((DataMode)(window.ToolManager.Chart.ScaleInfo != null
-                ? (int)window.ToolManager.Chart.ScaleInfo.Mode
+            switch ((DataMode)(window.ToolManager.Chart.Settings != null
+                ? (int)window.ToolManager.Chart.Settings.Mode
                 : 0))
             {
                 case DataMode.Value:
@@ -498,13 +498,13 @@ namespace Charting
                 case DataMode.Log:
                     _entryPriceY = (int)Math.Round(
                         window.PriceArea.PriceToY(
-                            window.ToolManager.Chart.ScaleInfo.LogScale.Forward(m_LimitPriceAtMove)), 0);
+                            window.ToolManager.Chart.Settings.LogScale.Forward(m_LimitPriceAtMove)), 0);
                     break;
 
                 case DataMode.Para:
                     _entryPriceY = (int)Math.Round(
                         window.PriceArea.PriceToY(
-                            window.ToolManager.Chart.ScaleInfo.ParaScale.Forward(m_LimitPriceAtMove)), 0);
+                            window.ToolManager.Chart.Settings.RelativeScale.Forward(m_LimitPriceAtMove)), 0);
                     break;
             }
         }
@@ -524,7 +524,7 @@ namespace Charting
                     // refreshed with no request sent.
                     if (m_alertCannotMove)
                     {
-                        DragState.InProgress = false;
+                        MovingState.IsMoving = false;
                         m_isResetMouse = false;
                         m_isMoveStarted = false;
                         m_isMovingLimit = false;
@@ -547,7 +547,7 @@ namespace Charting
                         // handles it.
                         m_requestedLimitPrice = num;
                         ((IVisualTradingHost)context).VisualTrading(m_Order, VisualTradingAction.ModifyLimitPrice,
-                            new TradingContext { Price = num, CancelCallback = cancelCallback, CompleteCallback = callback });
+                            new TradingContext { Price = num, OnCancel = cancelCallback, OnComplete = callback });
                     }
                 }
                 else
@@ -560,7 +560,7 @@ namespace Charting
                 // Any failure drops the tool prices and ends the drag so the chart is not left
                 // mid-move.
                 ClearToolPrices();
-                DragState.InProgress = false;
+                MovingState.IsMoving = false;
             }
         }
 
@@ -586,7 +586,7 @@ namespace Charting
                 case HitArea.LimitInfoRectangle:
                     if (!AllowModify)
                         return null;
-                    return !DragState.InProgress ? TradingChartTool.OpenHandCursor : TradingChartTool.ClosedHandCursor;
+                    return !MovingState.IsMoving ? TradingChartTool.OpenHandCursor : TradingChartTool.ClosedHandCursor;
 
                 case HitArea.LimitQuantityRectangle:
                     if (!AllowModify)
@@ -598,7 +598,7 @@ namespace Charting
                     if (!CanModifyStopLoss)
                         return null;
                     if (!m_alertCannotMove)
-                        return !DragState.InProgress ? TradingChartTool.OpenHandCursor : TradingChartTool.ClosedHandCursor;
+                        return !MovingState.IsMoving ? TradingChartTool.OpenHandCursor : TradingChartTool.ClosedHandCursor;
 
                     // Shown when the bracket move was flagged invalid.
                     return Cursors.No;
@@ -607,7 +607,7 @@ namespace Charting
                     if (!CanModifyTakeProfit)
                         return null;
                     if (!m_alertCannotMove)
-                        return !DragState.InProgress ? TradingChartTool.OpenHandCursor : TradingChartTool.ClosedHandCursor;
+                        return !MovingState.IsMoving ? TradingChartTool.OpenHandCursor : TradingChartTool.ClosedHandCursor;
                     return Cursors.No;
             }
 
@@ -692,7 +692,7 @@ namespace Charting
                 AllowModify)
             {
                 // Only vertical travel counts, since a limit drag changes price only.
-                return Math.Abs(DragState.StartY - y) >= MinDistanceForStartMoving;
+                return Math.Abs(MovingState.StartY - y) >= MinDistanceForStartMoving;
             }
             return base.CheckMinDistanceForStartMoving(x, y);
         }
@@ -750,13 +750,13 @@ namespace Charting
                 ? TradingChartTool.FuturesStyleBrush
                 : TradingChartTool.CfdStyleBrush;
 
-            AppContext2.DrawButton(gr, backBrush, null, linkRectangle, null,
+            AppContext2.DrawButtonRect(gr, backBrush, null, linkRectangle, null,
                 AdvancedButtonGroupLocation.LargeLeft, true, 7);
 
             gr.DrawImageUnscaledAndClipped(
                 TradingChartTool.OrderImageSmall,
                 new Rectangle(
-                    AppContext2.CenterPoint(
+                    App.Runtime.ThemeManager.CenterImageOrigin(
                         new Rectangle(
                             linkRectangle.Location,
                             new Size(20, linkRectangle.Height)),
@@ -814,7 +814,7 @@ namespace Charting
         {
             base.Localize();
             // Loaded here, so the text stays empty until Localize has run.
-            m_invalidPriceText = Localizer.GetString("chart.visualTrading.Invalid price");
+            m_invalidPriceText = Localization2.Translate("chart.visualTrading.Invalid price");
         }
 
         #region Fields

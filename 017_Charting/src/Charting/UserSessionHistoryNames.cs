@@ -25,7 +25,7 @@ namespace Charting
             /// <summary>The user may get chart history (the chart function is allowed).</summary>
             public bool HasHistoryDataRights()
             {
-                return s.IsAllowed(com.TalnoNor.Trading.RulesSet.FUNCTION_CHART);
+                return s.IsFunctionAllowed(com.TalnoNor.Trading.RulesSet.FUNCTION_CHART);
             }
 
             /// <summary>

@@ -34,9 +34,6 @@ namespace Charting
             #region time
 
             public static long ticksPerSecond => TimeSpan.TicksPerSecond;
-            public static DateTime UtcNowCached() { return Utils.GetUtcNow(); }
-            public static DateTime getCurrentTime() { return Utils.GetCurrentTime(); }
-            public static DateTime CurrentTime() { return Utils.GetCurrentTime(); }
 
             /// <summary>
             /// A bar's time (UTC ticks) in the chart's time zone.
@@ -134,28 +131,16 @@ namespace Charting
             public static bool UseUiColor => false;
             /// <summary>A chart template is being applied (the template menu applies one without such a phase): false.</summary>
             public static bool IsTemplateLoading => false;
-
-            #endregion
-
-            #region values
-
-            /// <summary>Gives the pen the dash style of the given index (Utils.ApplyDashStyle).</summary>
-            public static Pen AppendDashStyle(Pen pen, int style) { return Utils.ApplyDashStyle(pen, style); }
+#endregion
+#region values
             /// <summary>A new pen of the colour and width, with the dash style of the given index (ApplyLineStyle).</summary>
             public static Pen CreatePen(Color color, int width, int style) { return Utils.ApplyLineStyle(new Pen(color, width), style); }
-            /// <summary>The line style's dash pattern set on the pen (the indicator curves' name for ApplyLineStyle).</summary>
-            public static Pen SetTradeStyle(Pen pen, int style) { return Utils.ApplyLineStyle(pen, style); }
-            /// <summary>An error shown to the user (the statistics table's name for ShowException).</summary>
-            public static void ShowMessageBoxError(Exception e) { Utils.ShowException(e); }
             /// <summary>Gives the pen the width and returns it.</summary>
             public static Pen ConfigurePen(Pen pen, int width) { pen.Width = width; return pen; }
             /// <summary>Whether the grid's highlight lines are drawn after their width changed: a width above 0 draws them.</summary>
             public static bool UpdateFormat(bool highlighted, int width) { return width > 0; }
             /// <summary>A new pen of the colour, width and dash style.</summary>
             public static Pen __nd5d0586ef2c3e1634970f54e(Color color, int width, System.Drawing.Drawing2D.DashStyle dashStyle) { return new Pen(color, width) { DashStyle = dashStyle }; }
-
-            /// <summary>The least-squares line through the points {x, y, ...}; null for fewer than two.</summary>
-            public static LinearRegression linearRegressionLine(double[][] points) { return LinearRegression.Fit(points); }
 
             /// <summary>
             /// A value that is not a number or infinite gives the fallback.
@@ -206,14 +191,8 @@ namespace Charting
             /// </summary>
             public static string RoundTick(double volume, string text, bool? abbreviate) { return Utils.FormatVolume(volume, text, abbreviate); }
             public static string formatAmountDouble(double volume, string text, bool? abbreviate) { return Utils.FormatVolume(volume, text, abbreviate); }
-
-            #endregion
-
-            #region log
-
-            public static void ShowDebug(Exception e) { Utils.ExceptionLog(e); }
-            public static void WriteErrLog(Exception e) { Utils.ExceptionLog(e); }
-            public static void GenerateException(Exception e) { Utils.ExceptionLog(e); }
+#endregion
+#region log
             /// <summary>Writes the exception to the given stream (the drawing code passes Console.Error).</summary>
             public static void PrintToErrorStream(Exception e, System.IO.TextWriter stream) { stream.WriteLine(e); }
             public static void ShowDebug(string format, params object[] args) { Utils.LogDebug(args == null || args.Length == 0 ? format : string.Format(format, args)); }

@@ -31,7 +31,7 @@ namespace Charting
                 }
                 // The instrument is resolved before the checks, because Subscribe and the line
                 // refreshes depend on the flags those checks set.
-                instrument = ((CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetCatalog()).GetByDescription(ChartSeries.CashItem.GetDescription());
+                instrument = ((CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetInstrumentCache()).GetByDescription(ChartSeries.CashItem.GetDescription());
                 CheckAggregationSupport();
                 CheckInstrument();
                 Subscribe();
@@ -132,7 +132,7 @@ namespace Charting
         public VwapRenderer(AdvancedChartControl chart, Action toogleVWAPPlate)
         {
             showLines = true;
-            timeZone = AppHost.AppContext.CurrentContext().getSettings().getTimeZoneInfo();
+            timeZone = AppHost.AppContext.CurrentContext().GetSettings().GetTimeZone();
             this.chart = chart;
             toggleVwapPlate = toogleVWAPPlate;
             lines = new List<VwapLineRenderer>();
@@ -274,7 +274,7 @@ namespace Charting
                 ChartStyles.PropertyItem historicalProperty = new ChartStyles.PropertyItem("VWAPRenderer.IsHistoricalMode", isHistoricalMode, 4, "property.VWAP")
                 {
                     id = 30,
-                    tooltip = ChartStyles.Localizer.GetString("VWAPRenderer.IsHistoricalMode.Tooltip")
+                    tooltip = Localization2.Translate("VWAPRenderer.IsHistoricalMode.Tooltip")
                 };
                 properties.Add(historicalProperty);
                 ChartStyles.PropertyItem hiddenLinesProperty = new ChartStyles.PropertyItem("WAPRenderer.IsVisibleLines", ShowLines, 4, "property.hidden");
@@ -294,17 +294,17 @@ namespace Charting
             // historical mode and account. Comparing its settings before and after tells every
             // line whether the parent changed.
             VwapData.VWAPSettings oldSettings = lines[0].GetVWAPSettings();
-            ChartStyles.PropertyItem property = ChartStyles.PropertyItem.getProperty(properties, "VWAPRenderer.Visible");
+            ChartStyles.PropertyItem property = ChartStyles.PropertyItem.Find(properties, "VWAPRenderer.Visible");
             if (property != null)
             {
                 Visible = (bool)property.getValue();
             }
-            property = ChartStyles.PropertyItem.getProperty(properties, "VWAPRenderer.IsHistoricalMode");
+            property = ChartStyles.PropertyItem.Find(properties, "VWAPRenderer.IsHistoricalMode");
             if (property != null)
             {
                 isHistoricalMode = (bool)property.getValue();
             }
-            property = ChartStyles.PropertyItem.getProperty(properties, "WAPRenderer.IsVisibleLines");
+            property = ChartStyles.PropertyItem.Find(properties, "WAPRenderer.IsVisibleLines");
             if (property != null)
             {
                 object val = property.getValue();
@@ -328,7 +328,7 @@ namespace Charting
 
         public void RefreshTimeZone()
         {
-            TimeZoneInfo current = AppHost.AppContext.CurrentContext().getSettings().getTimeZoneInfo();
+            TimeZoneInfo current = AppHost.AppContext.CurrentContext().GetSettings().GetTimeZone();
             if (timeZone != current)
             {
                 timeZone = current;
@@ -439,10 +439,10 @@ namespace Charting
             Dictionary<VWAPCalculationCycle, string> cycles = new Dictionary<VWAPCalculationCycle, string>();
             foreach (VWAPCalculationCycle value in Enum.GetValues(typeof(VWAPCalculationCycle)))
             {
-                cycles.Add(value, ChartStyles.Localizer.GetString($"VWAPRenderer.Plate.CalculationCycle.{value.ToString()}"));
+                cycles.Add(value, Localization2.Translate($"VWAPRenderer.Plate.CalculationCycle.{value.ToString()}"));
             }
             cycleNames = cycles;
-            LayerTitle = ChartStyles.Localizer.GetString("chart.mainlayer.vwap");
+            LayerTitle = Localization2.Translate("chart.mainlayer.vwap");
         }
 
         /// <summary>
@@ -580,7 +580,7 @@ namespace Charting
                     if (items.TryGetValue(part.OpenTime, out VwapData.VWAPDataItem item) && item.GetValue() != 0.0)
                     {
                         Point newPoint = default(Point);
-                        newPoint.X = (int)window.Scaler.TimeToX((decimal)part.Position, null) + indentBetweenCandles + candleWidth / 2;
+                        newPoint.X = (int)window.Scaler.TimeToX((decimal)part.Time, null) + indentBetweenCandles + candleWidth / 2;
                         newPoint.Y = (int)window.Scaler.PriceToY(owner.ConvertValue(item.GetValue()));
                         // A new cycle start closes the current polyline. A finished polyline is
                         // kept only if it has at least two points, except for a one-minute
@@ -886,7 +886,7 @@ namespace Charting
                             }
                             if (!string.IsNullOrEmpty(info.GetErrorKey()))
                             {
-                                owner.StatusText = ChartStyles.Localizer.GetString(info.GetErrorKey());
+                                owner.StatusText = Localization2.Translate(info.GetErrorKey());
                             }
                             isLoading = false;
                         }
@@ -925,51 +925,51 @@ namespace Charting
                 {
                     ArrayList plot = new ArrayList();
                     string prefix = GetPropertyPrefix();
-                    string plotName = $"#{number}#{ChartStyles.Localizer.GetString("VWAPLineRenderer.Line")} #{number}";
+                    string plotName = $"#{number}#{Localization2.Translate("VWAPLineRenderer.Line")} #{number}";
                     ChartStyles.PropertyItem visible = new ChartStyles.PropertyItem($"{prefix}Visible", isVisible, 4, "property.VWAP")
                     {
                         id = 10
                     };
-                    visible.setDescription(ChartStyles.Localizer.GetString("VWAPLineRenderer.Visible"));
+                    visible.setDescription(Localization2.Translate("VWAPLineRenderer.Visible"));
                     visible.hasNotDefaultValue = plotName;
                     plot.Add(visible);
                     ChartStyles.PropertyItem cycle = new ChartStyles.PropertyItem($"{prefix}CalculationCycle", (int)calculationCycle, 185, "property.VWAP")
                     {
                         id = 20
                     };
-                    cycle.setDescription(ChartStyles.Localizer.GetString("VWAPLineRenderer.CalculationCycle"));
-                    cycle.tooltip = ChartStyles.Localizer.GetString("VWAPLineRenderer.CalculationCycle.Tooltip");
-                    cycle.order = 0;
+                    cycle.setDescription(Localization2.Translate("VWAPLineRenderer.CalculationCycle"));
+                    cycle.tooltip = Localization2.Translate("VWAPLineRenderer.CalculationCycle.Tooltip");
+                    cycle.PropertyOrder = 0;
                     cycle.hasNotDefaultValue = plotName;
                     List<object> lineCycles = new List<object>();
                     foreach (VWAPCalculationCycle type in Enum.GetValues(typeof(VWAPCalculationCycle)))
                     {
-                        lineCycles.Add(new Utils.ComboItem(ChartStyles.Localizer.GetString($"VWAPLineRenderer.CalculationCycle.{type.ToString()}"), (int)type));
+                        lineCycles.Add(new Utils.ComboItem(Localization2.Translate($"VWAPLineRenderer.CalculationCycle.{type.ToString()}"), (int)type));
                     }
-                    cycle.variableValuesList = lineCycles.ToArray();
+                    cycle.ArgAsObject = lineCycles.ToArray();
                     // These names point to the dependent fields that the cycle combo shows or
                     // hides.
-                    cycle.possibleValues = new object[] { $"{prefix}IntradayCycle", $"{prefix}CustomCycle" };
+                    cycle.ArgAsObject = new object[] { $"{prefix}IntradayCycle", $"{prefix}CustomCycle" };
                     plot.Add(cycle);
                     ChartStyles.PropertyItem customCycle = new ChartStyles.PropertyItem($"{prefix}CustomCycle", CustomCycleLength, 0, "property.VWAP")
                     {
                         id = 25
                     };
-                    customCycle.setDescription(ChartStyles.Localizer.GetString("VWAPLineRenderer.CustomCycle"));
+                    customCycle.setDescription(Localization2.Translate("VWAPLineRenderer.CustomCycle"));
                     // Custom cycles are limited to 1 to 30 days, and intraday cycles to 1 to 1440
                     // minutes.
                     customCycle.setMinimum(1);
                     customCycle.setMaximum(30);
                     customCycle.condition = calculationCycle == VWAPCalculationCycle.Custom;
                     customCycle.conditionedPropertyTabIndex = 0;
-                    customCycle.tooltip = ChartStyles.Localizer.GetString("VWAPLineRenderer.CustomCycle.Tooltip");
+                    customCycle.tooltip = Localization2.Translate("VWAPLineRenderer.CustomCycle.Tooltip");
                     customCycle.hasNotDefaultValue = plotName;
                     plot.Add(customCycle);
                     ChartStyles.PropertyItem timeIntervalProperty = new ChartStyles.PropertyItem($"{prefix}TimeInterval", timeInterval, 212, "property.VWAP")
                     {
                         id = 30
                     };
-                    timeIntervalProperty.setDescription(ChartStyles.Localizer.GetString("VWAPLineRenderer.TimeInterval"));
+                    timeIntervalProperty.setDescription(Localization2.Translate("VWAPLineRenderer.TimeInterval"));
                     timeIntervalProperty.hasNotDefaultValue = plotName;
                     plot.Add(timeIntervalProperty);
                     ChartStyles.PropertyItem intradayCycleThreshold = new ChartStyles.PropertyItem($"{prefix}IntradayCycle", intradayCycle, 0, "property.VWAP")
@@ -980,15 +980,15 @@ namespace Charting
                     intradayCycleThreshold.setMaximum(1440);
                     intradayCycleThreshold.condition = calculationCycle == VWAPCalculationCycle.Intraday;
                     intradayCycleThreshold.conditionedPropertyTabIndex = 1;
-                    intradayCycleThreshold.setDescription(ChartStyles.Localizer.GetString("VWAPLineRenderer.IntradayCycle"));
-                    intradayCycleThreshold.tooltip = ChartStyles.Localizer.GetString("VWAPLineRenderer.IntradayCycle.Tooltip");
+                    intradayCycleThreshold.setDescription(Localization2.Translate("VWAPLineRenderer.IntradayCycle"));
+                    intradayCycleThreshold.tooltip = Localization2.Translate("VWAPLineRenderer.IntradayCycle.Tooltip");
                     intradayCycleThreshold.hasNotDefaultValue = plotName;
                     plot.Add(intradayCycleThreshold);
                     ChartStyles.PropertyItem penStyle = new ChartStyles.PropertyItem($"{prefix}LineSettings", Appearance.Clone(), 187, "property.VWAP")
                     {
                         id = 50
                     };
-                    penStyle.setDescription(ChartStyles.Localizer.GetString("VWAPLineRenderer.LineSettings"));
+                    penStyle.setDescription(Localization2.Translate("VWAPLineRenderer.LineSettings"));
                     penStyle.hasNotDefaultValue = plotName;
                     plot.Add(penStyle);
                     return plot;
@@ -1003,14 +1003,14 @@ namespace Charting
                 VwapData.VWAPSettings oldSettings = GetVWAPSettings();
                 bool needsUpdate = false;
                 string prefix = GetPropertyPrefix();
-                ChartStyles.PropertyItem property = ChartStyles.PropertyItem.getProperty(properties, $"{prefix}Visible");
+                ChartStyles.PropertyItem property = ChartStyles.PropertyItem.Find(properties, $"{prefix}Visible");
                 if (property != null)
                 {
                     bool visible = (bool)property.getValue();
                     needsUpdate = isVisible != visible;
                     isVisible = visible;
                 }
-                property = ChartStyles.PropertyItem.getProperty(properties, $"{prefix}CalculationCycle");
+                property = ChartStyles.PropertyItem.Find(properties, $"{prefix}CalculationCycle");
                 if (property != null)
                 {
                     object val = property.getValue();
@@ -1023,22 +1023,22 @@ namespace Charting
                         calculationCycle = (VWAPCalculationCycle)calcCycleType;
                     }
                 }
-                property = ChartStyles.PropertyItem.getProperty(properties, $"{prefix}IntradayCycle");
+                property = ChartStyles.PropertyItem.Find(properties, $"{prefix}IntradayCycle");
                 if (property != null)
                 {
                     intradayCycle = (int)property.getValue();
                 }
-                property = ChartStyles.PropertyItem.getProperty(properties, $"{prefix}CustomCycle");
+                property = ChartStyles.PropertyItem.Find(properties, $"{prefix}CustomCycle");
                 if (property != null)
                 {
                     CustomCycleLength = (int)property.getValue();
                 }
-                property = ChartStyles.PropertyItem.getProperty(properties, $"{prefix}TimeInterval");
+                property = ChartStyles.PropertyItem.Find(properties, $"{prefix}TimeInterval");
                 if (property != null)
                 {
                     timeInterval = (ChartStyles.ValueRange<TimeSpan>)property.getValue();
                 }
-                property = ChartStyles.PropertyItem.getProperty(properties, $"{prefix}LineSettings");
+                property = ChartStyles.PropertyItem.Find(properties, $"{prefix}LineSettings");
                 if (property != null)
                 {
                     Appearance = ((ChartStyles.LineStyle)property.getValue()).Clone();

@@ -98,7 +98,7 @@ namespace Charting
                             {
                                 // When lines are not drawn on the left side, a tool whose first
                                 // anchor lies right of the window is left out of the range.
-                                if (item.Points[0][0] > window.ClientRectangle.Right)
+                                if (item.ScreenPoints[0][0] > window.ClientRectangle.Right)
                                     continue;
                             }
                             bool isAlertItem = item is AlertLinePanel;
@@ -132,15 +132,15 @@ namespace Charting
 
             // Prices are collected in price units and only converted here, once, into the axis
             // space of log modes. Normal mode needs no conversion.
-            switch (Chart.Settings.YAxisMode)
+            switch (Chart.Settings.ScaleType)
             {
                 case DataMode.LogLinear:
-                    min = Chart.Settings.LogLinearScaling.Convert(min);
-                    max = Chart.Settings.LogLinearScaling.Convert(max);
+                    min = Chart.Settings.LogScale.Convert(min);
+                    max = Chart.Settings.LogScale.Convert(max);
                     break;
                 case DataMode.LogLog:
-                    min = Chart.Settings.LogLogScaling.Convert(min);
-                    max = Chart.Settings.LogLogScaling.Convert(max);
+                    min = Chart.Settings.InverseLogScale.Convert(min);
+                    max = Chart.Settings.InverseLogScale.Convert(max);
                     break;
             }
             return true;
@@ -554,7 +554,7 @@ namespace Charting
             DrawParams dp = (DrawParams)advParams;
 
             //run only on current instrument
-            if (!(dp.DrawingAreaContext.Series is ChartSeries2))
+            if (!(dp.Series.Series is ChartSeries2))
                 return;
 
             // The shared trade dictionaries are rebuilt by the markers during base.Draw, so they
@@ -662,17 +662,17 @@ namespace Charting
                         // The mouse Y is turned back into a price for the current axis mode and
                         // rounded to the instrument's tick, the same way ProcessMouseClick does.
                         // The hint then matches the order a click would place.
-                        var axisStyle = window.ToolManager.Chart.Settings != null ? window.ToolManager.Chart.Settings.YAxisMode : DataMode.Normal;
+                        var axisStyle = window.ToolManager.Chart.Settings != null ? window.ToolManager.Chart.Settings.ScaleType : DataMode.Normal;
                         switch (axisStyle)
                         {
                             case DataMode.Normal:
                                 price = Instrument.roundPrice(window.YAxis.UnConvert(_mouseLocation.Y));
                                 break;
                             case DataMode.LogLinear:
-                                price = Instrument.roundPrice(window.ToolManager.Chart.Settings.LogLinearScaling.ConvertBack(window.YAxis.UnConvert(_mouseLocation.Y)));
+                                price = Instrument.roundPrice(window.ToolManager.Chart.Settings.LogScale.ConvertBack(window.YAxis.UnConvert(_mouseLocation.Y)));
                                 break;
                             case DataMode.LogLog:
-                                price = Instrument.roundPrice(window.ToolManager.Chart.Settings.LogLogScaling.ConvertBack(window.YAxis.UnConvert(_mouseLocation.Y)));
+                                price = Instrument.roundPrice(window.ToolManager.Chart.Settings.InverseLogScale.ConvertBack(window.YAxis.UnConvert(_mouseLocation.Y)));
                                 break;
                         }
 
@@ -703,7 +703,7 @@ namespace Charting
                             // measuring 20 px gives 50 px.
                             int hwidth = (int)Math.Max(gr.MeasureString(buytxt, TradingChartTool.LabelFont).Width + 10, 50);
                             labelrect = new Rectangle(window.ClientRectangle.Right - hwidth - 3, lineY - 18, hwidth, 16);
-                            AppHost.AppContext2.BlendingRectangle(gr, _quickTradeInfo.Side == SideBuy ? TradingChartTool.BuyLineBrush : TradingChartTool.SellLineBrush, null, labelrect, null, AdvancedButtonGroupLocation.Center, true, 7);
+                            AppHost.AppContext2.DrawButtonRect(gr, _quickTradeInfo.Side == SideBuy ? TradingChartTool.BuyLineBrush : TradingChartTool.SellLineBrush, null, labelrect, null, AdvancedButtonGroupLocation.Center, true, 7);
                             gr.DrawString(Instrument.formatPrice(_quickTransactionValue, true), TradingChartTool.LabelFont, Brushes.White, labelrect, StringFormats.Centered);
                         }
                         // The left button maps to the buy hint and the right button to the sell
@@ -737,14 +737,14 @@ namespace Charting
                         {
                             int hwidth = (int)Math.Max(gr.MeasureString(buytxt, TradingChartTool.LabelFont).Width + 10, 50);
                             labelrect = new Rectangle(_mouseLocation.X - hwidth - 10, _mouseLocation.Y - 24, hwidth, 16);
-                            AppHost.AppContext2.BlendingRectangle(gr, buybrush, null, labelrect, null, AdvancedButtonGroupLocation.Center, true, 7);
+                            AppHost.AppContext2.DrawButtonRect(gr, buybrush, null, labelrect, null, AdvancedButtonGroupLocation.Center, true, 7);
                             gr.DrawString(buytxt, TradingChartTool.LabelFont, Brushes.White, labelrect, StringFormats.Centered);
                         }
                         if (sellbrush != null)
                         {
                             int hwidth = (int)Math.Max(gr.MeasureString(selltxt, TradingChartTool.LabelFont).Width + 10, 50);
                             labelrect = new Rectangle(_mouseLocation.X + 10, _mouseLocation.Y - 24, hwidth, 16);
-                            AppHost.AppContext2.BlendingRectangle(gr, sellbrush, null, labelrect, null, AdvancedButtonGroupLocation.Center, true, 7);
+                            AppHost.AppContext2.DrawButtonRect(gr, sellbrush, null, labelrect, null, AdvancedButtonGroupLocation.Center, true, 7);
                             gr.DrawString(selltxt, TradingChartTool.LabelFont, Brushes.White, labelrect, StringFormats.Centered);
                         }
                         // In drag-trade mode a step counter is shown below the cursor: 1/2 before
@@ -759,7 +759,7 @@ namespace Charting
                             if (!string.IsNullOrEmpty(selltxt))
                             {
                                 labelrect = new Rectangle(_mouseLocation.X + 10, _mouseLocation.Y + 12, 50, 16);
-                                AppHost.AppContext2.BlendingRectangle(gr, TradingChartTool.MultiplierBackgroundBrush, null, labelrect, null, AdvancedButtonGroupLocation.Center, true, 7);
+                                AppHost.AppContext2.DrawButtonRect(gr, TradingChartTool.MultiplierBackgroundBrush, null, labelrect, null, AdvancedButtonGroupLocation.Center, true, 7);
                                 gr.DrawString(selltxt, TradingChartTool.LabelFont, Brushes.White, labelrect, StringFormats.Centered);
                             }
                         }
@@ -950,7 +950,7 @@ namespace Charting
                 str = Utils.IsMwstActive() ? "chart.quickTrading.Sell stop limit" : "chart.quickTrading.Sell stop";
             }
 
-            return ChartStyles.Localizer.Get(str);
+            return Localization2.Translate(str);
         }
         #endregion
 
@@ -1076,14 +1076,14 @@ namespace Charting
                                 //get calculated price according to the Y position
                                 double price = e.Window.YAxis.UnConvert(e.Y);
                                 //get correct price from selected style
-                                DataMode axisStyle = Chart.Settings != null ? Chart.Settings.YAxisMode : DataMode.Normal;
+                                DataMode axisStyle = Chart.Settings != null ? Chart.Settings.ScaleType : DataMode.Normal;
                                 switch (axisStyle)
                                 {
                                     case DataMode.LogLinear:
-                                        price = Chart.Settings.LogLinearScaling.ConvertBack(price);
+                                        price = Chart.Settings.LogScale.ConvertBack(price);
                                         break;
                                     case DataMode.LogLog:
-                                        price = Chart.Settings.LogLogScaling.ConvertBack(price);
+                                        price = Chart.Settings.InverseLogScale.ConvertBack(price);
                                         break;
                                 }
                                 //round calculated price to nearest valid according to instrument description
@@ -1269,75 +1269,75 @@ namespace Charting
                 {
                     ChartStyles.PropertyItem prProp;
                     string tooltip;
-                    tooltip = $"#0#{ChartStyles.Localizer.Get("property.SeparatorGroup.OpenPositions")}";
+                    tooltip = $"#0#{Localization2.Translate("property.SeparatorGroup.OpenPositions")}";
                     prProp = new ChartStyles.PropertyItem("property.showPositions", _showPositions, 4, "property.Visual Trading");
                     prProp.ToolTip = tooltip;
-                    prProp.RelatedKeys.AddRange(new string[] { "PositionBuyStyleWidth", "property.PositionSellStyleWidth" });
-                    prProp.SortOrder = 0;
+                    prProp.LinkedProperties.AddRange(new string[] { "PositionBuyStyleWidth", "property.PositionSellStyleWidth" });
+                    prProp.PropertyOrder = 0;
                     arrayList.Add(prProp);
 
                     ChartStyles.LineStyle styleHolder = new ChartStyles.LineStyle(_positionBuyStylePen.Color, PositionBuyStyleWidth, (int)_positionBuyStylePen.Width);
                     prProp = new ChartStyles.PropertyItem("PositionBuyStyleWidth", styleHolder, 187, "property.Visual Trading");
                     prProp.ToolTip = tooltip;
                     prProp.Visible = _showPositions;
-                    prProp.SortOrder = 1;
+                    prProp.PropertyOrder = 1;
                     arrayList.Add(prProp);
 
                     styleHolder = new ChartStyles.LineStyle(_positionSellStylePen.Color, PositionSellStyleWidth, (int)_positionSellStylePen.Width);
                     prProp = new ChartStyles.PropertyItem("property.PositionSellStyleWidth", styleHolder, 187, "property.Visual Trading");
                     prProp.ToolTip = tooltip;
                     prProp.Visible = _showPositions;
-                    prProp.SortOrder = 2;
+                    prProp.PropertyOrder = 2;
                     arrayList.Add(prProp);
 
-                    tooltip = $"#1#{ChartStyles.Localizer.Get("property.SeparatorGroup.ActiveOrders")}";
+                    tooltip = $"#1#{Localization2.Translate("property.SeparatorGroup.ActiveOrders")}";
                     prProp = new ChartStyles.PropertyItem("property.showOrders", _showOrders, 4, "property.Visual Trading");
                     prProp.ToolTip = tooltip;
-                    prProp.RelatedKeys.AddRange(new string[] {
+                    prProp.LinkedProperties.AddRange(new string[] {
                         "property.OrderBuyStyleWidth",
                         "property.OrderSellStyleWidth",
                     });
-                    prProp.SortOrder = 3;
+                    prProp.PropertyOrder = 3;
                     arrayList.Add(prProp);
 
                     styleHolder = new ChartStyles.LineStyle(_orderBuyStylePen.Color, OrderBuyStyleWidth, (int)_orderBuyStylePen.Width);
                     prProp = new ChartStyles.PropertyItem("property.OrderBuyStyleWidth", styleHolder, 187, "property.Visual Trading");
                     prProp.ToolTip = tooltip;
                     prProp.Visible = _showOrders;
-                    prProp.SortOrder = 4;
+                    prProp.PropertyOrder = 4;
                     arrayList.Add(prProp);
 
                     styleHolder = new ChartStyles.LineStyle(_orderSellStylePen.Color, OrderSellStyleWidth, (int)_orderSellStylePen.Width);
                     prProp = new ChartStyles.PropertyItem("property.OrderSellStyleWidth", styleHolder, 187, "property.Visual Trading");
                     prProp.ToolTip = tooltip;
                     prProp.Visible = _showOrders;
-                    prProp.SortOrder = 5;
+                    prProp.PropertyOrder = 5;
                     arrayList.Add(prProp);
 
-                    tooltip = $"#2#{ChartStyles.Localizer.Get("property.SeparatorGroup.ExecutedOrders")}";
+                    tooltip = $"#2#{Localization2.Translate("property.SeparatorGroup.ExecutedOrders")}";
                     prProp = new ChartStyles.PropertyItem("property.showEvents", ShowEvents, 4, "property.Visual Trading");
                     prProp.ToolTip = tooltip;
-                    prProp.SortOrder = 10;
+                    prProp.PropertyOrder = 10;
                     arrayList.Add(prProp);
 
-                    tooltip = $"#3#{ChartStyles.Localizer.Get("property.SeparatorGroup.additional")}";
+                    tooltip = $"#3#{Localization2.Translate("property.SeparatorGroup.additional")}";
                     prProp = new ChartStyles.PropertyItem("ShowVisualTradingOnLeftSide", _showOnLeftSide, 4, "property.Visual Trading");
                     prProp.ToolTip = tooltip;
-                    prProp.SortOrder = 20;
+                    prProp.PropertyOrder = 20;
                     arrayList.Add(prProp);
 
                     //Show or hide VT OEP
                     prProp = new ChartStyles.PropertyItem("property.ShowVisualTradingOePanel", _isTradePanelEnabled, 4, "property.Visual Trading");
-                    prProp.Description = ChartStyles.Localizer.Get("property.ShowVisualTradingOePanel.Tooltip");
+                    prProp.Description = Localization2.Translate("property.ShowVisualTradingOePanel.Tooltip");
                     prProp.ToolTip = tooltip;
-                    prProp.SortOrder = 21;
-                    prProp.Available = !_isReadOnly && !AdvancedChartControl.TradingLimitingEnabled;
+                    prProp.PropertyOrder = 21;
+                    prProp.Enabled = !_isReadOnly && !AdvancedChartControl.TradingLimitingEnabled;
                     arrayList.Add(prProp);
 
                     prProp = new ChartStyles.PropertyItem("property.ShowAlerts", ShowAlerts, 4, "property.Alerts");
-                    prProp.Description = ChartStyles.Localizer.Get("property.ShowAlerts");
-                    prProp.SortOrder = 100;
-                    prProp.Available = !_isReadOnly;
+                    prProp.Description = Localization2.Translate("property.ShowAlerts");
+                    prProp.PropertyOrder = 100;
+                    prProp.Enabled = !_isReadOnly;
                     arrayList.Add(prProp);
                 }
                 catch (Exception)
@@ -1355,50 +1355,50 @@ namespace Charting
             try
             {
                 //events
-                ShowEvents = (bool)ChartStyles.PropertyItem.GetObjectValue(properties, "property.showEvents", ShowEvents);
+                ShowEvents = (bool)ChartStyles.PropertyItem.GetValue(properties, "property.showEvents", ShowEvents);
                 //orders
-                _showOrders = (bool)ChartStyles.PropertyItem.GetObjectValue(properties, "property.showOrders", _showOrders);
-                _showOnLeftSide = (bool)ChartStyles.PropertyItem.GetObjectValue(properties, "ShowVisualTradingOnLeftSide", _showOnLeftSide);
+                _showOrders = (bool)ChartStyles.PropertyItem.GetValue(properties, "property.showOrders", _showOrders);
+                _showOnLeftSide = (bool)ChartStyles.PropertyItem.GetValue(properties, "ShowVisualTradingOnLeftSide", _showOnLeftSide);
                 //alerts
-                ShowAlerts = (bool)ChartStyles.PropertyItem.GetObjectValue(properties, "property.ShowAlerts", ShowAlerts) && AlertManagement.AlertManager.Instance.IsEnabled;
+                ShowAlerts = (bool)ChartStyles.PropertyItem.GetValue(properties, "property.ShowAlerts", ShowAlerts) && AlertManagement.AlertManager.Instance.IsEnabled;
                 //positions
-                _showPositions = (bool)ChartStyles.PropertyItem.GetObjectValue(properties, "property.showPositions", _showPositions);
+                _showPositions = (bool)ChartStyles.PropertyItem.GetValue(properties, "property.showPositions", _showPositions);
 
                 //Show or hide VT OEP
-                bool? isTradePanelEnabled = (bool?)ChartStyles.PropertyItem.GetObjectValue(properties, "property.ShowVisualTradingOePanel", null);
+                bool? isTradePanelEnabled = (bool?)ChartStyles.PropertyItem.GetValue(properties, "property.ShowVisualTradingOePanel", null);
                 if (isTradePanelEnabled.HasValue)
                     _isTradePanelEnabled = isTradePanelEnabled.Value;
 
                 ChartStyles.LineStyle styleProperty;
-                styleProperty = (ChartStyles.LineStyle)ChartStyles.PropertyItem.GetObjectValue(properties, "property.PositionSellStyleWidth", null);
+                styleProperty = (ChartStyles.LineStyle)ChartStyles.PropertyItem.GetValue(properties, "property.PositionSellStyleWidth", null);
                 if (styleProperty != null)
                 {
                     // The style index goes through the property setter, so the dash pattern is
                     // applied before width and colour are set.
-                    PositionSellStyleWidth = styleProperty.StyleIndex;
+                    PositionSellStyleWidth = styleProperty.Style;
                     _positionSellStylePen.Width = styleProperty.StyleWidth;
-                    _positionSellStylePen.Color = styleProperty.StyleColor;
+                    _positionSellStylePen.Color = styleProperty.Color;
                 }
-                styleProperty = (ChartStyles.LineStyle)ChartStyles.PropertyItem.GetObjectValue(properties, "PositionBuyStyleWidth", null);
+                styleProperty = (ChartStyles.LineStyle)ChartStyles.PropertyItem.GetValue(properties, "PositionBuyStyleWidth", null);
                 if (styleProperty != null)
                 {
-                    PositionBuyStyleWidth = styleProperty.StyleIndex;
+                    PositionBuyStyleWidth = styleProperty.Style;
                     _positionBuyStylePen.Width = styleProperty.StyleWidth;
-                    _positionBuyStylePen.Color = styleProperty.StyleColor;
+                    _positionBuyStylePen.Color = styleProperty.Color;
                 }
-                styleProperty = (ChartStyles.LineStyle)ChartStyles.PropertyItem.GetObjectValue(properties, "property.OrderSellStyleWidth", null);
+                styleProperty = (ChartStyles.LineStyle)ChartStyles.PropertyItem.GetValue(properties, "property.OrderSellStyleWidth", null);
                 if (styleProperty != null)
                 {
-                    OrderSellStyleWidth = styleProperty.StyleIndex;
+                    OrderSellStyleWidth = styleProperty.Style;
                     _orderSellStylePen.Width = styleProperty.StyleWidth;
-                    _orderSellStylePen.Color = styleProperty.StyleColor;
+                    _orderSellStylePen.Color = styleProperty.Color;
                 }
-                styleProperty = (ChartStyles.LineStyle)ChartStyles.PropertyItem.GetObjectValue(properties, "property.OrderBuyStyleWidth", null);
+                styleProperty = (ChartStyles.LineStyle)ChartStyles.PropertyItem.GetValue(properties, "property.OrderBuyStyleWidth", null);
                 if (styleProperty != null)
                 {
-                    OrderBuyStyleWidth = styleProperty.StyleIndex;
+                    OrderBuyStyleWidth = styleProperty.Style;
                     _orderBuyStylePen.Width = styleProperty.StyleWidth;
-                    _orderBuyStylePen.Color = styleProperty.StyleColor;
+                    _orderBuyStylePen.Color = styleProperty.Color;
                 }
             }
             catch { }

@@ -247,27 +247,27 @@ namespace Charting
                     new Utils.ComboItem(ChartStyles.Localizer.Text("property.VolumeDots.AggregationSchemes.ByTime"), (int)AggregationScheme.ByTime),
                     new Utils.ComboItem(ChartStyles.Localizer.Text("property.VolumeDots.AggregationSchemes.ByVolume"), (int)AggregationScheme.ByVolume),
                     new Utils.ComboItem(ChartStyles.Localizer.Text("property.VolumeDots.AggregationSchemes.ByPrice"), (int)AggregationScheme.ByPrice));
-                item.Order = order++;
-                item.DependentProperties = new List<string> { "VolumeDots.TimeRange", "VolumeDots.MaxVolume" };
+                item.PropertyOrder = order++;
+                item.LinkedProperties = new List<string> { "VolumeDots.TimeRange", "VolumeDots.MaxVolume" };
                 result.Add(item);
 
                 // The time range is edited in whole minutes and shown only for grouping by time.
                 item = new ChartStyles.PropertyItem("VolumeDots.TimeRange", (int)timeRange.TotalMinutes, 0, "property.VolumeDots");
                 item.SetMinimum(0);
-                item.Order = order++;
-                item.VisibleForValues = new int[] { (int)AggregationScheme.ByTime };
+                item.PropertyOrder = order++;
+                item.ConditionalPropObject = new int[] { (int)AggregationScheme.ByTime };
                 item.IsVisible = aggregation == AggregationScheme.ByTime;
                 result.Add(item);
 
                 item = new ChartStyles.PropertyItem("VolumeDots.MaxVolume", maxDotVolume, 0, "property.VolumeDots");
                 item.SetMinimum(0);
-                item.Order = order++;
-                item.VisibleForValues = new int[] { (int)AggregationScheme.ByVolume };
+                item.PropertyOrder = order++;
+                item.ConditionalPropObject = new int[] { (int)AggregationScheme.ByVolume };
                 item.IsVisible = aggregation == AggregationScheme.ByVolume;
                 result.Add(item);
 
                 item = new ChartStyles.PropertyItem("property.VolumeDots.IgnoreAuctionTrades", ignoreAuctionTrades, 4, "property.VolumeDots");
-                item.Order = order++;
+                item.PropertyOrder = order++;
                 item.Tooltip = ChartStyles.Localizer.Text("property.VolumeDots.IgnoreAuctionTrades.Tooltip");
                 result.Add(item);
                 return result;

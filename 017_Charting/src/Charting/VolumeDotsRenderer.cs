@@ -206,27 +206,27 @@ namespace Charting
 				ArrayList result = base.Properties;
 				ChartStyles.PropertyItem editorItem = new ChartStyles.PropertyItem("property.VolumeDots.MinDisplayedVolume", this.minDisplayedVolume, 0, "property.VolumeDots");
 				editorItem.limitMin(0.0);
-				editorItem.DisplayOrder = 50;
+				editorItem.PropertyOrder = 50;
 				editorItem.Tooltip = ChartStyles.Localizer.Text("property.VolumeDots.MinDisplayedVolume.Tooltip");
 				result.Add(editorItem);
 				global::Charting.ColorPair sellColor = new global::Charting.ColorPair(this.sellBrush.Color, Color.Empty);
 				sellColor.SetEnabled(true);
 				sellColor.SetText(string.Empty);
 				editorItem = new ChartStyles.PropertyItem("property.VolumeDots.SellColor", sellColor, 183, "property.VolumeDots");
-				editorItem.DisplayOrder = 60;
+				editorItem.PropertyOrder = 60;
 				editorItem.Tooltip = ChartStyles.Localizer.Text("property.VolumeDots.SellColor.Tooltip");
 				result.Add(editorItem);
 				global::Charting.ColorPair buyColor = new global::Charting.ColorPair(this.buyBrush.Color, Color.Empty);
 				buyColor.SetEnabled(true);
 				buyColor.SetText(string.Empty);
 				editorItem = new ChartStyles.PropertyItem("property.VolumeDots.BuyColor", buyColor, 183, "property.VolumeDots");
-				editorItem.DisplayOrder = 70;
+				editorItem.PropertyOrder = 70;
 				editorItem.Tooltip = ChartStyles.Localizer.Text("property.VolumeDots.BuyColor.Tooltip");
 				result.Add(editorItem);
 				// The scale is edited as a whole number equal to ten times the factor, in the
 				// range 1–40, so 0.1x to 4x.
 				editorItem = new ChartStyles.PropertyItem("property.VolumeDots.ScaleFactor", (int)(this.scaleFactor * 10f), 218, "property.VolumeDots");
-				editorItem.DisplayOrder = 80;
+				editorItem.PropertyOrder = 80;
 				editorItem.limitMin(1.0);
 				editorItem.limitMax(40.0);
 				result.Add(editorItem);
@@ -241,12 +241,12 @@ namespace Charting
 		public override void callBack(ArrayList v)
 		{
 			base.callBack(v);
-			ChartStyles.PropertyItem editorItem = ChartStyles.PropertyItem.RetrieveWith(v, "property.VolumeDots.MinDisplayedVolume");
+			ChartStyles.PropertyItem editorItem = ChartStyles.PropertyItem.Find(v, "property.VolumeDots.MinDisplayedVolume");
 			if (editorItem != null)
 			{
 				this.minDisplayedVolume = (int)editorItem.GetValue();
 			}
-			editorItem = ChartStyles.PropertyItem.RetrieveWith(v, "property.VolumeDots.SellColor");
+			editorItem = ChartStyles.PropertyItem.Find(v, "property.VolumeDots.SellColor");
 			global::Charting.ColorPair colorPair;
 			if (editorItem != null)
 			{
@@ -257,7 +257,7 @@ namespace Charting
 					this.sellHoverBrush.Color = VolumeDotsRenderer.Desaturate(this.sellBrush.Color, 50);
 				}
 			}
-			editorItem = ChartStyles.PropertyItem.RetrieveWith(v, "property.VolumeDots.BuyColor");
+			editorItem = ChartStyles.PropertyItem.Find(v, "property.VolumeDots.BuyColor");
 			if (editorItem != null)
 			{
 				colorPair = (editorItem.GetValue() as global::Charting.ColorPair);
@@ -267,7 +267,7 @@ namespace Charting
 					this.buyHoverBrush.Color = VolumeDotsRenderer.Desaturate(this.buyBrush.Color, 50);
 				}
 			}
-			editorItem = ChartStyles.PropertyItem.RetrieveWith(v, "property.VolumeDots.ScaleFactor");
+			editorItem = ChartStyles.PropertyItem.Find(v, "property.VolumeDots.ScaleFactor");
 			int scale;
 			if (editorItem != null && editorItem.GetValue() != null && int.TryParse(editorItem.GetValue().ToString(), out scale))
 			{

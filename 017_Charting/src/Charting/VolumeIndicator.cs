@@ -63,7 +63,7 @@ namespace Charting
                 {
                     value.CashItem.AddLengthChangedHandler(IntervalChanged);
                     value.CashItem.QuoteReceived += QuoteReceived;
-                    instrument = ((CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetInstrumentService()).GetByDescription(value.CashItem.GetInstrumentName());
+                    instrument = ((CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetInstrumentCache()).GetByDescription(value.CashItem.GetInstrumentName());
                 }
             }
         }
@@ -99,7 +99,7 @@ namespace Charting
 
                 movingAverageLineStyle.Set(value);
                 movingAveragePen = new Pen(movingAverageLineStyle.Color, (float)movingAverageLineStyle.Width);
-                Utils.SetDashStyle(movingAveragePen, movingAverageLine.DashStyle);
+                Utils.SetDashStyle(movingAveragePen, movingAverageLine.Style);
             }
         }
 
@@ -136,7 +136,7 @@ namespace Charting
                     if (advType == AdvancedChartDrawingType.LinesBreak || advType == AdvancedChartDrawingType.Kagi)
                         return;
 
-                    ChartSeries2 cashSeries = CashSeries ?? curAdvParams.MainSeries?.Series as ChartSeries2;
+                    ChartSeries2 cashSeries = CashSeries ?? curAdvParams.Series?.Series as ChartSeries2;
                     if (cashSeries == null)
                         return;
 
@@ -186,7 +186,7 @@ namespace Charting
                         int lastIndex = cashSeries.Count - 1;
                         double currentVolume = cashSeries.GetVolumeValue(lastIndex);
                         int itemId = cashSeries.GetIndex(lastIndex, CompareMode.Exact);
-                        ModifyDataBySettingsFilter(ref currentVolume, itemId, curAdvParams.instrument, cashSeries);
+                        ModifyDataBySettingsFilter(ref currentVolume, itemId, curAdvParams.esq, cashSeries);
                         // Refreshes the newest bar's average from the running sum before drawing,
                         // so the line and the colouring reflect the current volume even between
                         // quotes.
@@ -209,7 +209,7 @@ namespace Charting
 
                         // Calculate heights
                         nextGraphVolume = items[i].Volume;
-                        ModifyDataBySettingsFilter(ref nextGraphVolume, items[i].Id, curAdvParams.instrument, cashSeries);
+                        ModifyDataBySettingsFilter(ref nextGraphVolume, items[i].Id, curAdvParams.esq, cashSeries);
                         if (i > 0)
                             currentGraphVolume = items[i - 1].Volume;
                         else
@@ -218,7 +218,7 @@ namespace Charting
                         int currentGraphVolumeHeight = (int)((wnd.Bottom - Math.Abs(nextGraphVolume) * heightScale));
                         // Filtered after the height has been computed, so only the colouring
                         // comparison uses the filtered predecessor volume.
-                        ModifyDataBySettingsFilter(ref currentGraphVolume, items[i].Id - 1, curAdvParams.instrument, cashSeries);
+                        ModifyDataBySettingsFilter(ref currentGraphVolume, items[i].Id - 1, curAdvParams.esq, cashSeries);
 
                         double ma;
                         if (drawMovingAverageMarker && items[i].Id != -1 && movingAverageCache.TryGetValue(items[i].Id, out ma) && !double.IsNaN(ma))
@@ -240,15 +240,15 @@ namespace Charting
                         {
                             // Delta mode stacks the buy volume from the bottom and then the sell
                             // volume on top of it, each with its own brush and label.
-                            currentGraphVolumeHeight = (int)(wnd.Bottom - Math.Abs(items[i].BuyVolume) * heightScale);
+                            currentGraphVolumeHeight = (int)(wnd.Bottom - Math.Abs(items[i].AskVolume) * heightScale);
                             Rectangle buyRect = new Rectangle(curX - deltaPixels, currentGraphVolumeHeight, pixelsInLine, wnd.Bottom - currentGraphVolumeHeight);
                             gr.FillRectangle(upBrush, buyRect);
-                            DrawVolumeText(gr, buyRect, items[i].BuyVolume, curAdvParams);
+                            DrawVolumeText(gr, buyRect, items[i].AskVolume, curAdvParams);
 
-                            currentGraphVolumeHeight = (int)(buyRect.Y - Math.Abs(items[i].SellVolume) * heightScale);
+                            currentGraphVolumeHeight = (int)(buyRect.Y - Math.Abs(items[i].BidVolume) * heightScale);
                             Rectangle sellRect = new Rectangle(curX - deltaPixels, currentGraphVolumeHeight, pixelsInLine, buyRect.Y - currentGraphVolumeHeight);
                             gr.FillRectangle(downBrush, sellRect);
-                            DrawVolumeText(gr, sellRect, items[i].SellVolume, curAdvParams);
+                            DrawVolumeText(gr, sellRect, items[i].BidVolume, curAdvParams);
                         }
                         else
                         {
@@ -266,10 +266,10 @@ namespace Charting
                         currentGraphVolume = curIndex != 0 ? cashSeries.GetVolumeValue(curIndex - 1) : 0;
                         if (curAdvParams != null)
                         {
-                            ModifyDataBySettingsFilter(ref currentVolume, curIndex, curAdvParams.instrument, cashSeries);
+                            ModifyDataBySettingsFilter(ref currentVolume, curIndex, curAdvParams.esq, cashSeries);
                             string volumeText = CashItemSettings.isOptionEnabled && cashSettings.DrawTicks ?
-                                ChartSeries2.FormatVolume(currentVolume, cashSettings.RawVolumeColoringMode, curAdvParams.instrument) :
-                                Utils.RoundTick(currentVolume, AccountMetrics.GetRoundVolume(curAdvParams.instrument, currentVolume, true, Utils.DefaultRounding), null);
+                                ChartSeries2.FormatVolume(currentVolume, cashSettings.RawVolumeColoringMode, curAdvParams.esq) :
+                                Utils.RoundTick(currentVolume, AccountMetrics.GetVolumeUnit(curAdvParams.esq, currentVolume, true, Utils.DefaultRounding), null);
 
                             int height = (int)(wnd.Bottom - Math.Abs(currentVolume) * heightScale);
                             // Keeps the latest-bar marker at least 6 px above the bottom, so a
@@ -316,8 +316,8 @@ namespace Charting
         {
             if (barRect.Width > 10)
             {
-                string volumeText = CashItemSettings.isOptionEnabled && cashSettings.DrawTicks ? ChartSeries2.FormatVolume(currentVolume, cashSettings.RawVolumeColoringMode, param != null ? param.instrument : null) : 
-                    Utils.RoundTick(currentVolume, param != null ? AccountMetrics.GetRoundVolume(param.instrument, currentVolume, true, Utils.DefaultRounding) : null, null);
+                string volumeText = CashItemSettings.isOptionEnabled && cashSettings.DrawTicks ? ChartSeries2.FormatVolume(currentVolume, cashSettings.RawVolumeColoringMode, param != null ? param.esq : null) : 
+                    Utils.RoundTick(currentVolume, param != null ? AccountMetrics.GetVolumeUnit(param.esq, currentVolume, true, Utils.DefaultRounding) : null, null);
                 SizeF measuredText = gr.MeasureString(volumeText, textFont);
                 // The label is drawn only when it fits with a 4 px margin on each side. Bars 10 px
                 // wide or narrower are never labelled.
@@ -352,7 +352,7 @@ namespace Charting
                 return;
 
             ChartSeries2 cashItemSeries = CashSeries;
-            IInstrument instrument = ((CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetInstrumentService()).GetByDescription(cashItemSeries.CashItem.GetInstrumentName());
+            IInstrument instrument = ((CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetInstrumentCache()).GetByDescription(cashItemSeries.CashItem.GetInstrumentName());
 
             if (instrument == null || movingAverageCache.ContainsKey(newLength - 1))
                 return;
@@ -380,7 +380,7 @@ namespace Charting
                 return;
 
             ChartSeries2 cashItemSeries = CashSeries;
-            IInstrument instrument = ((CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetInstrumentService()).GetByDescription(cashItemSeries.CashItem.GetInstrumentName());
+            IInstrument instrument = ((CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetInstrumentCache()).GetByDescription(cashItemSeries.CashItem.GetInstrumentName());
             int curIndex = cashItemSeries.Count - 1;
 
             // Returns until IntervalChanged has seeded the entry for the last index. Without that
@@ -421,7 +421,7 @@ namespace Charting
             if (!Visible || (!drawMovingAverageMarker && volumeColoringMode != VolumeColoringMode.ByMovingAverage))
                 return;
 
-            movingAverageWorkerThread = AppHost.ThreadPoolHost.AddWorkItem(new System.Threading.WaitCallback(RecalcMovingAverage));
+            movingAverageWorkerThread = AppHost.ThreadPoolHost.Run(new System.Threading.WaitCallback(RecalcMovingAverage));
         }
 
         void RecalcMovingAverage(object state = null)
@@ -430,7 +430,7 @@ namespace Charting
                 return;
 
             ChartSeries2 cashItemSeries = CashSeries;
-            IInstrument instrument = ((CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetInstrumentService()).GetByDescription(cashItemSeries.CashItem.GetInstrumentName());
+            IInstrument instrument = ((CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetInstrumentCache()).GetByDescription(cashItemSeries.CashItem.GetInstrumentName());
 
             // A period equal to or larger than the bar count cannot fill a single window, so the
             // old cache is kept unchanged.
@@ -579,7 +579,7 @@ namespace Charting
                 ArrayList properties = base.Properties;
 
                 ChartStyles.PropertyItem prop = new ChartStyles.PropertyItem("property.showVolume", Visible, 4, "property.Volume");
-                prop.sortKey = 0;
+                prop.PropertyOrder = 0;
 
                 prop.actList.AddRange(new String[]
                     {
@@ -598,7 +598,7 @@ namespace Charting
 
                 prop = new ChartStyles.PropertyItem("property.VolumeBars.Filter.Active", filterActive, 4, "property.Volume");
                 prop.enabled = Visible;
-                prop.sortKey = 2;
+                prop.PropertyOrder = 2;
                 prop.actList = new List<String>() {
                         "property.VolumeBars.Filter.Operator",
                         "property.VolumeBars.Filter.Value",
@@ -607,9 +607,9 @@ namespace Charting
                 properties.Add(prop);
 
                 prop = new ChartStyles.PropertyItem("property.VolumeBars.Filter.Operator", (int)filterOperator, 185, "property.Volume");
-                prop.sortKey = 3;
+                prop.PropertyOrder = 3;
                 prop.actIndex = 0;
-                prop.values = new object[]
+                prop.ArgAsObject = new object[]
                     {
                         new Utils.ComboItem("=", (int)ComparingSymbols.Equal),
                         new Utils.ComboItem(">", (int)ComparingSymbols.More),
@@ -621,13 +621,13 @@ namespace Charting
                 properties.Add(prop);
 
                 prop = new ChartStyles.PropertyItem("property.VolumeBars.Filter.Value", filterValue, 0, "property.Volume");
-                prop.sortKey = 4;
+                prop.PropertyOrder = 4;
                 prop.visible = filterActive;
                 prop.SetMin(0);
                 properties.Add(prop);
 
                 prop = new ChartStyles.PropertyItem("property.VolumeHeightPercent", volumeHeightPercent, 0, "property.Volume");
-                prop.sortKey = 5;
+                prop.PropertyOrder = 5;
                 prop.SetMax(100);
                 prop.enabled = Visible;
                 prop.SetMin(0);
@@ -635,14 +635,14 @@ namespace Charting
                 properties.Add(prop);
 
                 prop = new ChartStyles.PropertyItem("property.VolumeColoringMode", (int)volumeColoringMode, 185, "property.Volume");
-                prop.values = new object[]
+                prop.ArgAsObject = new object[]
                     {
-                        new Utils.ComboItem(ChartStyles.Localizer.Localize("chart.volumeColoringMode.ByBar"), (int)VolumeColoringMode.ByBar),
-                        new Utils.ComboItem(ChartStyles.Localizer.Localize("chart.volumeColoringMode.ByDifference"), (int)VolumeColoringMode.ByDifference),
-                        new Utils.ComboItem(ChartStyles.Localizer.Localize("chart.volumeColoringMode.Fixed"), (int)VolumeColoringMode.Fixed),
-                        new Utils.ComboItem(ChartStyles.Localizer.Localize("chart.volumeColoringMode.ByMovingAverage"), (int)VolumeColoringMode.ByMovingAverage),
+                        new Utils.ComboItem(Localization2.Translate("chart.volumeColoringMode.ByBar"), (int)VolumeColoringMode.ByBar),
+                        new Utils.ComboItem(Localization2.Translate("chart.volumeColoringMode.ByDifference"), (int)VolumeColoringMode.ByDifference),
+                        new Utils.ComboItem(Localization2.Translate("chart.volumeColoringMode.Fixed"), (int)VolumeColoringMode.Fixed),
+                        new Utils.ComboItem(Localization2.Translate("chart.volumeColoringMode.ByMovingAverage"), (int)VolumeColoringMode.ByMovingAverage),
                     };
-                prop.sortKey = 8;
+                prop.PropertyOrder = 8;
                 // Colouring mode is disabled in VolumeDelta, where GetCurrentBrush always returns
                 // the fixed brush.
                 prop.enabled = Visible && cashSettings != null && cashSettings.RawVolumeColoringMode != VolumeMode.Delta;
@@ -650,17 +650,17 @@ namespace Charting
                 properties.Add(prop);
 
                 prop = new ChartStyles.PropertyItem("property.VolumeFixedColor", fixedColorBrush.Color.ToArgb(), 2, "property.Volume");
-                prop.sortKey = 9;
+                prop.PropertyOrder = 9;
                 prop.enabled = Visible;
                 properties.Add(prop);
 
                 prop = new ChartStyles.PropertyItem("property.VolumeUpColor", upBrush.Color.ToArgb(), 2, "property.Volume");
-                prop.sortKey = 10;
+                prop.PropertyOrder = 10;
                 prop.enabled = Visible;
                 properties.Add(prop);
 
                 prop = new ChartStyles.PropertyItem("property.VolumeDownColor", downBrush.Color.ToArgb(), 2, "property.Volume");
-                prop.sortKey = 11;
+                prop.PropertyOrder = 11;
                 prop.enabled = Visible;
                 properties.Add(prop);
 
@@ -670,30 +670,30 @@ namespace Charting
                 {
                     prop = new ChartStyles.PropertyItem("property.Volume.FontColor", textColor.ToArgb(), 2, "property.Volume");
                     prop.enabled = Visible;
-                    prop.sortKey = 13;
+                    prop.PropertyOrder = 13;
                     properties.Add(prop);
 
                     prop = new ChartStyles.PropertyItem("property.showVolumeMarker", showVolumeMarker, 4, "property.Volume");
-                    prop.sortKey = 20;
+                    prop.PropertyOrder = 20;
                     prop.enabled = Visible;
                     properties.Add(prop);
                 }
 
                 prop = new ChartStyles.PropertyItem("property.VolumeBars.MovingAverage.Active", drawMovingAverageMarker, 4, "property.Volume");
-                prop.sortKey = 15;
+                prop.PropertyOrder = 15;
                 prop.indent = ChartStyles.PropertyEditorKind.Indented;
                 prop.actList = new List<String>() {
                     "property.VolumeBars.MovingAverage.Line",
                 };
                 properties.Add(prop);
 
-                prop = new ChartStyles.PropertyItem("property.VolumeBars.MovingAverage.Line", movingAverageLineStyle.Serialize(), 187, "property.Volume");
+                prop = new ChartStyles.PropertyItem("property.VolumeBars.MovingAverage.Line", movingAverageLineStyle.Clone(), 187, "property.Volume");
                 prop.visible = drawMovingAverageMarker;
-                prop.sortKey = 16;
+                prop.PropertyOrder = 16;
                 properties.Add(prop);
 
                 prop = new ChartStyles.PropertyItem("property.VolumeBars.MovingAverage.Period", movingAveragePeriod, 0, "property.Volume");
-                prop.sortKey = 17;
+                prop.PropertyOrder = 17;
                 // The period must be at least 1, because it divides the moving average.
                 prop.SetMin(1);
                 properties.Add(prop);
@@ -708,61 +708,61 @@ namespace Charting
 
             ChartStyles.PropertyItem prop;
 
-            prop = ChartStyles.PropertyItem.getProperty(properties, "property.showVolume");
+            prop = ChartStyles.PropertyItem.Find(properties, "property.showVolume");
             if (prop != null)
                 Visible = (Boolean)prop.getValue();
 
-            prop = ChartStyles.PropertyItem.getProperty(properties, "property.VolumeBars.Filter.Active");
+            prop = ChartStyles.PropertyItem.Find(properties, "property.VolumeBars.Filter.Active");
             if (prop != null)
                 filterActive = (Boolean)prop.getValue();
 
-            prop = ChartStyles.PropertyItem.getProperty(properties, "property.VolumeBars.Filter.Operator");
+            prop = ChartStyles.PropertyItem.Find(properties, "property.VolumeBars.Filter.Operator");
             if (prop != null)
                 filterOperator = (ComparingSymbols)(Int32)prop.getValue();
 
-            prop = ChartStyles.PropertyItem.getProperty(properties, "property.VolumeBars.Filter.Value");
+            prop = ChartStyles.PropertyItem.Find(properties, "property.VolumeBars.Filter.Value");
             if (prop != null)
                 filterValue = (Int32)prop.getValue();
 
-            prop = ChartStyles.PropertyItem.getProperty(properties, "property.VolumeHeightPercent");
+            prop = ChartStyles.PropertyItem.Find(properties, "property.VolumeHeightPercent");
             if (prop != null)
                 volumeHeightPercent = (Int32)prop.getValue();
 
-            prop = ChartStyles.PropertyItem.getProperty(properties, "property.VolumeFixedColor");
+            prop = ChartStyles.PropertyItem.Find(properties, "property.VolumeFixedColor");
             if (prop != null)
                 fixedColorBrush.Color = Color.FromArgb((int)prop.getValue());
 
-            prop = ChartStyles.PropertyItem.getProperty(properties, "property.VolumeUpColor");
+            prop = ChartStyles.PropertyItem.Find(properties, "property.VolumeUpColor");
             // Reads the value through GetPropValue with the current colour as default, unlike the
             // other colour properties.
             if (prop != null)
-                upBrush.Color = Color.FromArgb((int)ChartStyles.PropertyItem.GetPropValue(properties, "property.VolumeUpColor", upBrush.Color.ToArgb()));
+                upBrush.Color = Color.FromArgb((int)ChartStyles.PropertyItem.GetValue(properties, "property.VolumeUpColor", upBrush.Color.ToArgb()));
 
-            prop = ChartStyles.PropertyItem.getProperty(properties, "property.VolumeDownColor");
+            prop = ChartStyles.PropertyItem.Find(properties, "property.VolumeDownColor");
             if (prop != null)
                 downBrush.Color = Color.FromArgb((int)prop.getValue());
 
-            prop = ChartStyles.PropertyItem.getProperty(properties, "property.VolumeColoringMode");
+            prop = ChartStyles.PropertyItem.Find(properties, "property.VolumeColoringMode");
             if (prop != null)
                 volumeColoringMode = (VolumeColoringMode)Convert.ToInt32(prop.getValue());
 
-            prop = ChartStyles.PropertyItem.getProperty(properties, "property.showVolumeMarker");
+            prop = ChartStyles.PropertyItem.Find(properties, "property.showVolumeMarker");
             if (prop != null)
                 showVolumeMarker = (Boolean)prop.getValue();
 
-            prop = ChartStyles.PropertyItem.getProperty(properties, "property.Volume.FontColor");
+            prop = ChartStyles.PropertyItem.Find(properties, "property.Volume.FontColor");
             if (prop != null)
                 textColor = Color.FromArgb((int)prop.getValue());
 
-            prop = ChartStyles.PropertyItem.getProperty(properties, "property.VolumeBars.MovingAverage.Active");
+            prop = ChartStyles.PropertyItem.Find(properties, "property.VolumeBars.MovingAverage.Active");
             if (prop != null)
                 drawMovingAverageMarker = (Boolean)prop.getValue();
 
-            prop = ChartStyles.PropertyItem.getProperty(properties, "property.VolumeBars.MovingAverage.Period");
+            prop = ChartStyles.PropertyItem.Find(properties, "property.VolumeBars.MovingAverage.Period");
             if (prop != null)
                 movingAveragePeriod = (int)prop.getValue();
 
-            prop = ChartStyles.PropertyItem.getProperty(properties, "property.VolumeBars.MovingAverage.Line");
+            prop = ChartStyles.PropertyItem.Find(properties, "property.VolumeBars.MovingAverage.Line");
             if (prop != null)
                 movingAverageLine = (ChartStyles.LineStyle)prop.getValue();
 

@@ -32,7 +32,7 @@ namespace Charting
 			}
 			set
 			{
-				if (!BarStatisticsData.IsValid(value, true))
+				if (!Charting3.VolumeStatistics.IsValidForAggregation(value, true))
 				{
 					ClearData();
 					return;
@@ -52,7 +52,7 @@ namespace Charting
 		/// </summary>
 		public void RequestLoad()
 		{
-			if (!BarStatisticsData.IsValid(dataSource, true) || !Visible || inCallback || !IsProfileAllowed)
+			if (!Charting3.VolumeStatistics.IsValidForAggregation(dataSource, true) || !Visible || inCallback || !IsProfileAllowed)
 			{
 				ClearData();
 				return;
@@ -70,7 +70,7 @@ namespace Charting
 			{
 			}
 			IsLoading = true;
-			loadThread = AppHost.ThreadPoolHost.Start(new WaitCallback(LoadData));
+			loadThread = AppHost.ThreadPoolHost.Run(new WaitCallback(LoadData));
 		}
 		/// <summary>
 		/// Aborts the loader thread. LoadData swallows the ThreadAbortException.
@@ -118,7 +118,7 @@ namespace Charting
 				{
 					return customStartDate;
 				}
-				DateTime now = AppHost.AppContext.CurrentContext().GetRegionalSettings().ToDisplayTime(Utils.GetExchangeTime(), AppHost.AppContext.CurrentContext().DateCache.DCache);
+				DateTime now = AppHost.AppContext.CurrentContext().GetSettings().ToLocalTime(Utils.GetExchangeTime(), AppHost.AppContext.CurrentContext().DateCache.DCache);
 				DateTime start = startDate;
 				switch (calculatingPeriod)
 				{
@@ -165,7 +165,7 @@ namespace Charting
 				case ChartStyles.DateTimePeriodType.CustomRange:
 					return startDate;
 				}
-				return AppHost.AppContext.CurrentContext().GetRegionalSettings().ToServerTime(start, AppHost.AppContext.CurrentContext().DateCache.DCache, false);
+				return AppHost.AppContext.CurrentContext().GetSettings().ToServerTime(start, AppHost.AppContext.CurrentContext().DateCache.DCache, false);
 			}
 			set
 			{
@@ -185,7 +185,7 @@ namespace Charting
 				{
 					return customEndDate;
 				}
-				DateTime now = AppHost.AppContext.CurrentContext().GetRegionalSettings().ToDisplayTime(Utils.GetExchangeTime(), AppHost.AppContext.CurrentContext().DateCache.DCache);
+				DateTime now = AppHost.AppContext.CurrentContext().GetSettings().ToLocalTime(Utils.GetExchangeTime(), AppHost.AppContext.CurrentContext().DateCache.DCache);
 				DateTime endOfDay = new DateTime(now.Year, now.Month, now.Day, 23, 59, 59);
 				DateTime dateTime = endDate;
 				switch (calculatingPeriod)
@@ -225,7 +225,7 @@ namespace Charting
 				case ChartStyles.DateTimePeriodType.CustomRange:
 					return endDate;
 				}
-				return AppHost.AppContext.CurrentContext().GetRegionalSettings().ToServerTime(dateTime, AppHost.AppContext.CurrentContext().DateCache.DCache, false);
+				return AppHost.AppContext.CurrentContext().GetSettings().ToServerTime(dateTime, AppHost.AppContext.CurrentContext().DateCache.DCache, false);
 			}
 			set
 			{
@@ -354,7 +354,7 @@ namespace Charting
 					return;
 				}
 				isLoading = value;
-				dataProcessor.Invalidate();
+				dataProcessor.RaiseStateChanged();
 			}
 		}
 		protected virtual bool IsCustomVolumeProfileRenderer
@@ -413,8 +413,8 @@ namespace Charting
 				}
 				// Bar times are converted to server time to compare them with StartDate and
 				// EndDate.
-				DateTime firstTime = AppHost.AppContext.CurrentContext().GetRegionalSettings().ToServerTime(new DateTime(bars.First().Time), AppHost.AppContext.CurrentContext().DateCache.DCache, false);
-				DateTime lastTime = AppHost.AppContext.CurrentContext().GetRegionalSettings().ToServerTime(new DateTime(bars.Last().Time), AppHost.AppContext.CurrentContext().DateCache.DCache, false);
+				DateTime firstTime = AppHost.AppContext.CurrentContext().GetSettings().ToServerTime(new DateTime(bars.First().Time), AppHost.AppContext.CurrentContext().DateCache.DCache, false);
+				DateTime lastTime = AppHost.AppContext.CurrentContext().GetSettings().ToServerTime(new DateTime(bars.Last().Time), AppHost.AppContext.CurrentContext().DateCache.DCache, false);
 				return StartDate > lastTime || EndDate < firstTime;
 			}
 		}
@@ -593,7 +593,7 @@ namespace Charting
 				// bars that are skipped below.
 				total += volume;
 				Brush brush;
-				if (cashItemSettings.DataMode == DataMode.Spread)
+				if (cashItemSettings.ScaleType == DataMode.Spread)
 				{
 					GetBarScreenBounds(window, price, out barTop, out barBottom);
 					// In spread mode a bar is drawn only if both of its edges fall inside the
@@ -715,7 +715,7 @@ namespace Charting
 					// skipped ones. For example, a sum of 90 over 3 levels shows 30.
 					total /= (double)prices.Count();
 				}
-				string text = "Total: " + AccountMetrics.FormatMoney(instrument, total, AppHost.AppContext.CurrentContext().GetRegionalSettings().GetCurrencyCode(), Utils.NumberFormat);
+				string text = "Total: " + AccountMetrics.FormatMoney(instrument, total, AppHost.AppContext.CurrentContext().GetSettings().GetCurrencyCode(), Utils.NumberFormat);
 				// The text lines up with the last bar that was handled, and sits 1 px below the
 				// lowest label position.
 				int textX = (int)barRect.Left;
@@ -830,12 +830,12 @@ namespace Charting
 		/// </summary>
 		public double TransformValue(double absDataY)
 		{
-			switch (cashItemSettings.DataMode)
+			switch (cashItemSettings.ScaleType)
 			{
 			case DataMode.Yield:
-				return cashItemSettings.YieldConverter.Convert(absDataY);
+				return cashItemSettings.LogScale.Convert(absDataY);
 			case DataMode.Spread:
-				return cashItemSettings.SpreadConverter.Convert(absDataY);
+				return cashItemSettings.RelativeScale.Convert(absDataY);
 			default:
 				return absDataY;
 			}
@@ -1085,7 +1085,7 @@ namespace Charting
 				TradeHistory.QuoteCache subscription = DataSource.Subscription;
 				if (((subscription != null) ? subscription.GetDataCache() : null) != null)
 				{
-					result = ((CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetCatalog()).GetByDescription(DataSource.GetDescription());
+					result = ((CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetInstrumentCache()).GetByDescription(DataSource.GetDescription());
 				}
 			}
 			return result;
@@ -1113,17 +1113,17 @@ namespace Charting
 				GetPropertiesSettings(ref group, ref separatorGroup, ref prefix, ref visible);
 				ChartStyles.PropertyItem item = new ChartStyles.PropertyItem(prefix + "VolumeProfile.Visible", Visible, 4, ShowProperties ? group : "property.hidden");
 				item.IsVisible = visible;
-				item.Order = 0;
-				item.SeparatorGroup = separatorGroup;
-				item.DependencyValue = (int)Docking;
-				item.DependentProperties.AddRange(AssignedPropertyForVisible(prefix));
+				item.PropertyOrder = 0;
+				item.ParentGroup = separatorGroup;
+				item.ConditionalPropObject = (int)Docking;
+				item.LinkedProperties.AddRange(AssignedPropertyForVisible(prefix));
 				arrayList.Add(item);
 				item = new ChartStyles.PropertyItem(prefix + "VolumeProfile.Filter.Active", filterActive, 4, group);
 				item.IsVisible = visible;
-				item.IsEnabled = Visible;
-				item.Order = 1;
-				item.SeparatorGroup = separatorGroup;
-				item.DependentProperties = new System.Collections.Generic.List<string>
+				item.Enabled = Visible;
+				item.PropertyOrder = 1;
+				item.ParentGroup = separatorGroup;
+				item.LinkedProperties = new System.Collections.Generic.List<string>
 				{
 					prefix + "VolumeProfile.Filter.Operator",
 					prefix + "VolumeProfile.Filter.Value"
@@ -1132,8 +1132,8 @@ namespace Charting
 				arrayList.Add(item);
 				item = new ChartStyles.PropertyItem(prefix + "VolumeProfile.Filter.Operator", (int)filterOperator, 185, group);
 				item.IsVisible = (visible && filterActive);
-				item.Order = 2;
-				item.SeparatorGroup = separatorGroup;
+				item.PropertyOrder = 2;
+				item.ParentGroup = separatorGroup;
 				item.ComboMode = 0;
 				item.Items = new object[]
 				{
@@ -1146,8 +1146,8 @@ namespace Charting
 				arrayList.Add(item);
 				item = new ChartStyles.PropertyItem(prefix + "VolumeProfile.Filter.Value", filterValue, 1, group);
 				item.IsVisible = (visible && filterActive);
-				item.Order = 3;
-				item.SeparatorGroup = separatorGroup;
+				item.PropertyOrder = 3;
+				item.ParentGroup = separatorGroup;
 				item.SetMinimum(0.0);
 				item.SetIncrement(1.0);
 				item.SetDecimals(0);
@@ -1155,30 +1155,30 @@ namespace Charting
 				arrayList.Add(item);
 				item = new ChartStyles.PropertyItem(prefix + "VolumeProfile.ResultType", (int)volumeMode, 185, group);
 				item.IsVisible = visible;
-				item.IsEnabled = Visible;
-				item.Order = 5;
-				item.SeparatorGroup = separatorGroup;
+				item.Enabled = Visible;
+				item.PropertyOrder = 5;
+				item.ParentGroup = separatorGroup;
 				item.ComboMode = 0;
 				item.DependencyKind = ChartStyles.PropertyEditorKind.Hidden;
-				item.DependentProperties = new System.Collections.Generic.List<string>
+				item.LinkedProperties = new System.Collections.Generic.List<string>
 				{
 					prefix + "VolumeProfile.CustomAmount",
 					prefix + "VolumeProfile.ShowTotals"
 				};
 				item.Items = new object[]
 				{
-					new Utils.ComboItem(ChartStyles.Localizer.Translate("property.VolumeMode.Delta"), 0),
-					new Utils.ComboItem(ChartStyles.Localizer.Translate("property.VolumeMode.TotalVolume"), 2),
-					new Utils.ComboItem(ChartStyles.Localizer.Translate("property.VolumeMode.BuyVolume"), 3),
-					new Utils.ComboItem(ChartStyles.Localizer.Translate("property.VolumeMode.SellVolume"), 4),
-					new Utils.ComboItem(ChartStyles.Localizer.Translate("property.VolumeMode.AvgTotalSize"), 5),
-					new Utils.ComboItem(ChartStyles.Localizer.Translate("property.VolumeMode.AvgBuySize"), 6),
-					new Utils.ComboItem(ChartStyles.Localizer.Translate("property.VolumeMode.AvgSellSize"), 7),
-					new Utils.ComboItem(ChartStyles.Localizer.Translate("property.VolumeMode.CustomVolumeTrades"), 8),
-					new Utils.ComboItem(ChartStyles.Localizer.Translate("property.VolumeMode.CustomBuyVolumeTrades"), 9),
-					new Utils.ComboItem(ChartStyles.Localizer.Translate("property.VolumeMode.CustomSellVolumeTrades"), 10),
-					new Utils.ComboItem(ChartStyles.Localizer.Translate("property.VolumeMode.Trades"), 11),
-					new Utils.ComboItem(ChartStyles.Localizer.Translate("property.VolumeMode.BuySell"), 19)
+					new Utils.ComboItem(Localization2.Translate("property.VolumeMode.Delta"), 0),
+					new Utils.ComboItem(Localization2.Translate("property.VolumeMode.TotalVolume"), 2),
+					new Utils.ComboItem(Localization2.Translate("property.VolumeMode.BuyVolume"), 3),
+					new Utils.ComboItem(Localization2.Translate("property.VolumeMode.SellVolume"), 4),
+					new Utils.ComboItem(Localization2.Translate("property.VolumeMode.AvgTotalSize"), 5),
+					new Utils.ComboItem(Localization2.Translate("property.VolumeMode.AvgBuySize"), 6),
+					new Utils.ComboItem(Localization2.Translate("property.VolumeMode.AvgSellSize"), 7),
+					new Utils.ComboItem(Localization2.Translate("property.VolumeMode.CustomVolumeTrades"), 8),
+					new Utils.ComboItem(Localization2.Translate("property.VolumeMode.CustomBuyVolumeTrades"), 9),
+					new Utils.ComboItem(Localization2.Translate("property.VolumeMode.CustomSellVolumeTrades"), 10),
+					new Utils.ComboItem(Localization2.Translate("property.VolumeMode.Trades"), 11),
+					new Utils.ComboItem(Localization2.Translate("property.VolumeMode.BuySell"), 19)
 				};
 				arrayList.Add(item);
 				// Result types for which totals make sense, as ResultType combo values. The
@@ -1199,48 +1199,48 @@ namespace Charting
 				// item arrives disabled.
 				item = new ChartStyles.PropertyItem(prefix + "VolumeProfile.ShowTotals", showTotals, 4, group);
 				item.IsVisible = visible;
-				item.IsEnabled = (Visible && totalsModes.Contains((int)volumeMode));
-				item.Order = 7;
-				item.DependencyValue = totalsModes;
-				item.SeparatorGroup = separatorGroup;
+				item.Enabled = (Visible && totalsModes.Contains((int)volumeMode));
+				item.PropertyOrder = 7;
+				item.ConditionalPropObject = totalsModes;
+				item.ParentGroup = separatorGroup;
 				arrayList.Add(item);
 				int decimalsCount = 2;
 				double minimalNonZeroAmountFraction = 0.01;
 				if (chart != null)
 				{
-					PointerDrawer.GetAmountPrecision(chart.CurrentAccount, chart.CurrentInstrument, out decimalsCount, out minimalNonZeroAmountFraction, Utils.NumberFormat);
+					PointerDrawer.GetVolumePrecision(chart.CurrentAccount, chart.CurrentInstrument, out decimalsCount, out minimalNonZeroAmountFraction, Utils.NumberFormat);
 				}
 				item = new ChartStyles.PropertyItem(prefix + "VolumeProfile.CustomAmount", customAmount, 1, group);
 				item.IsVisible = visible;
-				item.Order = 6;
-				item.SeparatorGroup = separatorGroup;
+				item.PropertyOrder = 6;
+				item.ParentGroup = separatorGroup;
 				// Shown only for the custom-amount result types.
-				item.DependencyValue = new int[]
+				item.ConditionalPropObject = new int[]
 				{
 					8,
 					9,
 					10
 				};
-				item.IsEnabled = (volumeMode == VolumeMode.customVolume || volumeMode == VolumeMode.customVolumeBuy || volumeMode == VolumeMode.customVolumeSell);
+				item.Enabled = (volumeMode == VolumeMode.customVolume || volumeMode == VolumeMode.customVolumeBuy || volumeMode == VolumeMode.customVolumeSell);
 				item.SetMinimum(0.0);
 				item.SetDecimals(decimalsCount);
 				item.SetIncrement(minimalNonZeroAmountFraction);
 				arrayList.Add(item);
 				item = new ChartStyles.PropertyItem(prefix + "VolumeProfile.PriceStep", (int)priceStep, 185, group);
 				item.IsVisible = visible;
-				item.IsEnabled = Visible;
-				item.Order = 12;
-				item.SeparatorGroup = separatorGroup;
+				item.Enabled = Visible;
+				item.PropertyOrder = 12;
+				item.ParentGroup = separatorGroup;
 				item.ComboMode = 0;
 				item.DependencyKind = ChartStyles.PropertyEditorKind.Hidden;
-				item.DependentProperties = new System.Collections.Generic.List<string>
+				item.LinkedProperties = new System.Collections.Generic.List<string>
 				{
 					prefix + "VolumeProfile.CustomStep"
 				};
 				item.Items = new object[]
 				{
-					new Utils.ComboItem(ChartStyles.Localizer.Translate("property.VolumeProfile.PriceStep.MinTick"), 0),
-					new Utils.ComboItem(ChartStyles.Localizer.Translate("property.VolumeProfile.PriceStep.Custom"), 1)
+					new Utils.ComboItem(Localization2.Translate("property.VolumeProfile.PriceStep.MinTick"), 0),
+					new Utils.ComboItem(Localization2.Translate("property.VolumeProfile.PriceStep.Custom"), 1)
 				};
 				arrayList.Add(item);
 				GAIB instrument = GetInstrument();
@@ -1252,15 +1252,15 @@ namespace Charting
 				}
 				item = new ChartStyles.PropertyItem(prefix + "VolumeProfile.CustomStep", step, 1, group);
 				item.IsVisible = visible;
-				item.IsEnabled = Visible;
-				item.Order = 13;
-				item.SeparatorGroup = separatorGroup;
+				item.Enabled = Visible;
+				item.PropertyOrder = 13;
+				item.ParentGroup = separatorGroup;
 				GetInstrument();
 				item.SetMinimum(1E-05);
 				item.SetDecimals(5);
 				item.SetMaximum(999999999.0);
-				item.IsEnabled = (priceStep == PriceStepMode.Custom);
-				item.DependencyValue = 1;
+				item.Enabled = (priceStep == PriceStepMode.Custom);
+				item.ConditionalPropObject = 1;
 				if (instrument != null)
 				{
 					double minStep;
@@ -1271,33 +1271,33 @@ namespace Charting
 				arrayList.Add(item);
 				item = new ChartStyles.PropertyItem(prefix + "VolumeProfile.HistogramColor.Positive", PositiveColor.ToArgb(), 2, group);
 				item.IsVisible = visible;
-				item.IsEnabled = Visible;
-				item.Order = 14;
-				item.SeparatorGroup = separatorGroup;
+				item.Enabled = Visible;
+				item.PropertyOrder = 14;
+				item.ParentGroup = separatorGroup;
 				arrayList.Add(item);
 				item = new ChartStyles.PropertyItem(prefix + "VolumeProfile.HistogramColor.Negative", NegativeColor.ToArgb(), 2, group);
 				item.IsVisible = visible;
-				item.IsEnabled = Visible;
-				item.Order = 15;
-				item.SeparatorGroup = separatorGroup;
+				item.Enabled = Visible;
+				item.PropertyOrder = 15;
+				item.ParentGroup = separatorGroup;
 				arrayList.Add(item);
 				item = new ChartStyles.PropertyItem(prefix + "VolumeProfile.HistogramColor.MaxValue", MaxValueColor.ToArgb(), 2, group);
 				item.IsVisible = visible;
-				item.IsEnabled = Visible;
-				item.Order = 16;
-				item.SeparatorGroup = separatorGroup;
+				item.Enabled = Visible;
+				item.PropertyOrder = 16;
+				item.ParentGroup = separatorGroup;
 				arrayList.Add(item);
 				item = new ChartStyles.PropertyItem(prefix + "VolumeProfile.LabelVisibility", (int)labelVisibility, 185, group);
 				item.IsVisible = visible;
-				item.IsEnabled = Visible;
-				item.Order = 20;
-				item.SeparatorGroup = separatorGroup;
+				item.Enabled = Visible;
+				item.PropertyOrder = 20;
+				item.ParentGroup = separatorGroup;
 				item.ComboMode = 0;
 				item.Items = new object[]
 				{
-					new Utils.ComboItem(ChartStyles.Localizer.Translate("property.LabelVisibility.None"), 0),
-					new Utils.ComboItem(ChartStyles.Localizer.Translate("property.LabelVisibility.Left"), 1),
-					new Utils.ComboItem(ChartStyles.Localizer.Translate("property.LabelVisibility.Right"), 2)
+					new Utils.ComboItem(Localization2.Translate("property.LabelVisibility.None"), 0),
+					new Utils.ComboItem(Localization2.Translate("property.LabelVisibility.Left"), 1),
+					new Utils.ComboItem(Localization2.Translate("property.LabelVisibility.Right"), 2)
 				};
 				arrayList.Add(item);
 				arrayList.AddRange(AdditionalProperties(prefix, separatorGroup, group, visible));
@@ -1309,29 +1309,29 @@ namespace Charting
 			System.Collections.ArrayList result = new System.Collections.ArrayList();
 			ChartStyles.PropertyItem item = new ChartStyles.PropertyItem(prefix + "VolumeProfile.Width", width, 0, group);
 			item.IsVisible = visible;
-			item.IsEnabled = Visible;
-			item.Order = 4;
-			item.SeparatorGroup = separatorGroup;
+			item.Enabled = Visible;
+			item.PropertyOrder = 4;
+			item.ParentGroup = separatorGroup;
 			item.SetMinimum(0.0);
 			item.SetIncrement(1.0);
 			item.SetMaximum(100.0);
 			result.Add(item);
 			item = new ChartStyles.PropertyItem(prefix + "VolumeProfile.CalculatingStyle", (int)calculatingStyle, 185, group);
 			item.IsVisible = visible;
-			item.IsEnabled = Visible;
-			item.Order = 7;
-			item.SeparatorGroup = separatorGroup;
+			item.Enabled = Visible;
+			item.PropertyOrder = 7;
+			item.ParentGroup = separatorGroup;
 			item.ComboMode = 0;
 			item.DependencyKind = ChartStyles.PropertyEditorKind.Hidden;
-			item.DependentProperties = new System.Collections.Generic.List<string>
+			item.LinkedProperties = new System.Collections.Generic.List<string>
 			{
 				prefix + "VolumeProfile.CalculatingPeriod",
 				dateRangeRenderer?.RangeSeries?.PropertyPrefix + ".KeepRange"
 			};
 			item.Items = new object[]
 			{
-				new Utils.ComboItem(ChartStyles.Localizer.Translate("property.VolumeProfile.FromPeriod"), 0),
-				new Utils.ComboItem(ChartStyles.Localizer.Translate("property.VolumeProfile.PriceRange"), 1)
+				new Utils.ComboItem(Localization2.Translate("property.VolumeProfile.FromPeriod"), 0),
+				new Utils.ComboItem(Localization2.Translate("property.VolumeProfile.PriceRange"), 1)
 			};
 			result.Add(item);
 			if (dateRangeRenderer != null && dateRangeRenderer.RangeSeries != null)
@@ -1341,42 +1341,42 @@ namespace Charting
 				if (item != null)
 				{
 					item.IsVisible = visible;
-					item.IsEnabled = (Visible && calculatingStyle == ChartStyles.VolumeProfileCalculatingStyle.CashDataRange);
-					item.DependencyValue = 1;
-					item.Order = 8;
-					item.SeparatorGroup = separatorGroup;
+					item.Enabled = (Visible && calculatingStyle == ChartStyles.VolumeProfileCalculatingStyle.CashDataRange);
+					item.ConditionalPropObject = 1;
+					item.PropertyOrder = 8;
+					item.ParentGroup = separatorGroup;
 				}
 				result.AddRange(properties);
 			}
 			item = new ChartStyles.PropertyItem(prefix + "VolumeProfile.CalculatingPeriod", (int)calculatingPeriod, 185, group);
 			item.IsVisible = visible;
-			item.IsEnabled = (Visible && calculatingStyle == ChartStyles.VolumeProfileCalculatingStyle.FromPeriod);
-			item.DependencyValue = 0;
-			item.Order = 9;
-			item.SeparatorGroup = separatorGroup;
+			item.Enabled = (Visible && calculatingStyle == ChartStyles.VolumeProfileCalculatingStyle.FromPeriod);
+			item.ConditionalPropObject = 0;
+			item.PropertyOrder = 9;
+			item.ParentGroup = separatorGroup;
 			item.ComboMode = 0;
 			item.DependencyKind = ChartStyles.PropertyEditorKind.Hidden;
-			item.DependentProperties = new System.Collections.Generic.List<string>
+			item.LinkedProperties = new System.Collections.Generic.List<string>
 			{
 				prefix + "VolumeProfile.RangeDate"
 			};
 			item.Items = new object[]
 			{
-				new Utils.ComboItem(ChartStyles.Localizer.Translate("enum.DateTimePeriodType.Today"), 0),
-				new Utils.ComboItem(ChartStyles.Localizer.Translate("enum.DateTimePeriodType.Yesterday"), 1),
-				new Utils.ComboItem(ChartStyles.Localizer.Translate("enum.DateTimePeriodType.CurrentWeek"), 2),
-				new Utils.ComboItem(ChartStyles.Localizer.Translate("enum.DateTimePeriodType.LastWeek"), 3),
-				new Utils.ComboItem(ChartStyles.Localizer.Translate("enum.DateTimePeriodType.CurrentMonth"), 4),
-				new Utils.ComboItem(ChartStyles.Localizer.Translate("enum.DateTimePeriodType.LastMonth"), 5),
-				new Utils.ComboItem(ChartStyles.Localizer.Translate("enum.DateTimePeriodType.Custom"), 6)
+				new Utils.ComboItem(Localization2.Translate("enum.DateTimePeriodType.Today"), 0),
+				new Utils.ComboItem(Localization2.Translate("enum.DateTimePeriodType.Yesterday"), 1),
+				new Utils.ComboItem(Localization2.Translate("enum.DateTimePeriodType.CurrentWeek"), 2),
+				new Utils.ComboItem(Localization2.Translate("enum.DateTimePeriodType.LastWeek"), 3),
+				new Utils.ComboItem(Localization2.Translate("enum.DateTimePeriodType.CurrentMonth"), 4),
+				new Utils.ComboItem(Localization2.Translate("enum.DateTimePeriodType.LastMonth"), 5),
+				new Utils.ComboItem(Localization2.Translate("enum.DateTimePeriodType.Custom"), 6)
 			};
 			result.Add(item);
 			item = new ChartStyles.PropertyItem(prefix + "VolumeProfile.RangeDate", new Tuple<DateTime, DateTime>(startDate, endDate), 5, group);
 			item.IsVisible = visible;
-			item.Order = 10;
-			item.SeparatorGroup = separatorGroup;
-			item.IsEnabled = (Visible && calculatingPeriod == ChartStyles.DateTimePeriodType.CustomRange && calculatingStyle == ChartStyles.VolumeProfileCalculatingStyle.FromPeriod);
-			item.DependencyValue = 6;
+			item.PropertyOrder = 10;
+			item.ParentGroup = separatorGroup;
+			item.Enabled = (Visible && calculatingPeriod == ChartStyles.DateTimePeriodType.CustomRange && calculatingStyle == ChartStyles.VolumeProfileCalculatingStyle.FromPeriod);
+			item.ConditionalPropObject = 6;
 			item.Items = new object[]
 			{
 				DateTimePickerType.KeepDateRange
@@ -1435,7 +1435,7 @@ namespace Charting
 				if (item != null)
 				{
 					// A disabled totals item always turns totals off, whatever value it holds.
-					if (item.IsEnabled)
+					if (item.Enabled)
 					{
 						showTotals = (bool)item.GetValue();
 					}
@@ -1566,7 +1566,7 @@ namespace Charting
 			font = AppHost.AppContext2.Current().GetFonts().GetChartFont();
 			if (dateRangeRenderer != null)
 			{
-				dateRangeRenderer.RangeSeries.RangeColor = ((Docking == DockStyle.Right) ? AppHost.AppContext2.Current().AppTheme.Colors.Chart_RightVolumeProfileDateRangeColor : AppHost.AppContext2.Current().AppTheme.Colors.Chart_LeftVolumeProfileDateRangeColor);
+				dateRangeRenderer.RangeSeries.Color = ((Docking == DockStyle.Right) ? AppHost.AppContext2.Current().AppTheme.Colors.Chart_RightVolumeProfileDateRangeColor : AppHost.AppContext2.Current().AppTheme.Colors.Chart_LeftVolumeProfileDateRangeColor);
 			}
 		}
 		public override void Localize()
@@ -1574,7 +1574,7 @@ namespace Charting
 			base.Localize();
 			if (dateRangeRenderer != null)
 			{
-				dateRangeRenderer.Title = ChartStyles.Localizer.Translate("chart.volumeProfile.Name");
+				dateRangeRenderer.Title = Localization2.Translate("chart.volumeProfile.Name");
 			}
 		}
 		/// <summary>

@@ -118,9 +118,6 @@ namespace Charting
             public static double GetPriceStep(double price, double step, VolumeStatistics.RoundingMode mode, double? max) { return VolumeStatistics.RoundPrice(price, step, mode, max); }
             public static Dictionary<double, VolumeStatistics> GroupLevels(VolumeStatistics total, double step, VolumeStatistics.RoundingMode mode, double? max) { return VolumeStatistics.BuildProfile(total, step, mode, max); }
 
-            /// <summary>The statistics of each price level (rounded to the step) over the bars of the time range (the all-prices table).</summary>
-            public static Dictionary<double, VolumeStatistics> CollectPrices(IBarCollection data, System.DateTime fromTime, System.DateTime toTime, double step) { return VolumeStatistics.BuildProfile(data, fromTime, toTime, step); }
-
             /// <summary>
             /// The profile of the bars of the time range by price level (rounded to the step), with
             /// the highest and lowest traded price of the range (BuildProfileWithRange; NaN when
@@ -138,14 +135,6 @@ namespace Charting
             {
                 return VolumeStatistics.BuildProfileWithRange(data, fromTime, toTime, step, out min, out max);
             }
-
-            /// <summary>
-            /// Whether a bar store can carry volume statistics (what IsValidForAggregation tells).
-            /// </summary>
-            public static bool CanLoadVolumeData(ChartHost cashItem, bool allowOnOneTick) { return VolumeStatistics.IsValidForAggregation(cashItem, allowOnOneTick); }
-            public static bool IsValid(ChartHost cashItem, bool allowOnOneTick) { return VolumeStatistics.IsValidForAggregation(cashItem, allowOnOneTick); }
-            public static bool IsEmpty(ChartHost cashItem, bool allowOnOneTick) { return VolumeStatistics.IsValidForAggregation(cashItem, allowOnOneTick); }
-            public static bool IsEqualPeriods(ChartHost cashItem, bool allowOnOneTick) { return VolumeStatistics.IsValidForAggregation(cashItem, allowOnOneTick); }
         }
 
         private static double MaxKey(Dictionary<double, int> sizes)

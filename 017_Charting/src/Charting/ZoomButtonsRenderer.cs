@@ -137,7 +137,7 @@ namespace Charting
 
 				if (borderPen != null)
 				{
-					Assets.GraphicsHelper.DrawRectangle(gr, borderPen, _plusButtonRect, 0, 0, 0, 0);
+					DrawingHelper.DrawRectangle(gr, borderPen, _plusButtonRect, 0, 0, 0, 0);
 				}
 
 				// Icons are drawn at native size and clipped to the 24x24 rectangle.
@@ -198,7 +198,7 @@ namespace Charting
 
 				if (borderPen != null)
 				{
-					Assets.GraphicsHelper.DrawRectangle(gr, borderPen, _zoomButtonRect, 0, 0, 0, 0);
+					DrawingHelper.DrawRectangle(gr, borderPen, _zoomButtonRect, 0, 0, 0, 0);
 				}
 
 				gr.DrawImageUnscaledAndClipped(customImage, _zoomButtonRect);
@@ -523,7 +523,7 @@ namespace Charting
 						break;
 				}
 				
-				return new ChartTooltip(ChartStyles.Localizer.Localize(state.Tooltip), TooltipTypes.TooltipAlignment.LeftTopAlign, tooltipBounds);
+				return new ChartTooltip(Localization2.Translate(state.Tooltip), TooltipTypes.TooltipAlignment.LeftTopAlign, tooltipBounds);
 			}
 			return null;
 		}

@@ -43,20 +43,12 @@ namespace Charting
     /// </summary>
     public static class TradingRules
     {
-        public static TradeHistory.TradeAccessResult CanCancelOrder(OrderTypes.ProtectiveOrder order, bool ignoreLockTrading, bool ignoreCheckByAccount, bool ignoreCheckBySymbol)
-            => OrderValidator.CheckCancel(order, ignoreLockTrading, ignoreCheckByAccount, ignoreCheckBySymbol);
-
-        public static TradeHistory.TradeAccessResult CanModifyOrder(OrderTypes.ProtectiveOrder order)
-            => OrderValidator.CheckModifyPrice(order);
 
         public static TradeHistory.TradeAccessResult CanModifyPosition(OrderTypes.Position2 position)
             => position == null ? TradeHistory.TradeAccessResult.Create() : TradeHistory.TradeAllowance.CheckPositionModify(position);
 
         public static TradeHistory.TradeAccessResult CanClosePosition(OrderTypes.Position2 position, bool ignoreLockTrading, bool ignorePositionAdmin, bool ignoreLockTradingByPassword)
             => position == null ? TradeHistory.TradeAccessResult.Create() : TradeHistory.TradeAllowance.CheckPositionClose(position, ignoreLockTrading, ignorePositionAdmin, ignoreLockTradingByPassword);
-
-        public static TradeHistory.TradeAccessResult CanExecuteAsMarket(OrderTypes.ProtectiveOrder order)
-            => OrderValidator.CheckChangeToMarket(order);
 
         /// <summary>Whether orders (or positions) may be cancelled/closed in bulk: general trading is allowed.</summary>
         public static TradeHistory.TradeAccessResult CanCancelAll(bool isPosition, bool isUseLockTrading)

@@ -45,50 +45,50 @@ namespace Charting
             {
                 // Tooltip items keep their own scale; only docked sub-windows follow the main
                 // chart's visible range and data mode.
-                if (!AdvChartItems[i].MainItem.IsToolTip)
+                if (!AdvChartItems[i].fkb.IsToolTip)
                 {
                     AdvChartItems[i].SetMinMaxScale(chartWindow.MaxVisibleQuoteType, chartWindow.MinVisibleQuoteType, null, false);
-                    AdvChartItems[i].MainItem.Container.DataMode = chart.AdvancedQuoteType.DataMode;
+                    AdvChartItems[i].fkb.Container.DataMode = chart.Settings.ScaleType;
                 }
 
-                AdvChartItems[i].MainItem.Container.InterdependentAxisMode = chart.AdvancedQuoteType.InterdependentAxisMode;
+                AdvChartItems[i].fkb.Container.InterdependentAxisMode = chart.Settings.InterdependentAxisMode;
 
                 // Each sub-window gets a cloned DrawParams, so its own Instrument and Series do
                 // not leak into the next item or the caller.
                 DrawParams newParams = (DrawParams)par.Clone();
-                newParams.Instrument = AdvChartItems[i].MainItem.Symbol;
-                newParams.Series = AdvChartItems[i].MainItem.Series;
+                newParams.Instrument = AdvChartItems[i].fkb.Symbol;
+                newParams.Series = AdvChartItems[i].fkb.Series;
 
-                if (AdvChartItems[i].MainItem.ShowPriceLabel && newParams.Instrument != null)
+                if (AdvChartItems[i].fkb.ShowPriceLabel && newParams.Instrument != null)
                 {
-                    if (AdvChartItems[i].MainItem == AdvChartItems[i].MainItem.Chart.SelectedOverlay || !AdvChartItems[i].MainItem.IsToolTip)
+                    if (AdvChartItems[i].fkb == AdvChartItems[i].fkb.Chart.SelectedOverlay || !AdvChartItems[i].fkb.IsToolTip)
                     {
                         if (newParams.Instrument.LastQuote != null)
                         {
                             // Bid is the default; PriceType 4 switches to last and 1000 switches
                             // to ask.
                             double price = newParams.Instrument.LastQuote.BidSpread(newParams.Account, newParams.Instrument);
-                            int priceType = AdvChartItems[i].MainItem.PriceType;
+                            int priceType = AdvChartItems[i].fkb.PriceType;
                             if (priceType == 4)
                                 price = newParams.Instrument.LastQuote.LastSpread(newParams.Account, newParams.Instrument);
                             else if (priceType == 1000)
                                 price = newParams.Instrument.LastQuote.AskSpread(newParams.Account, newParams.Instrument);
 
                             string priceText = newParams.Instrument.formatPrice(price, true);
-                            ChartSeries2 series = AdvChartItems[i].MainItem.Series.Series as ChartSeries2;
+                            ChartSeries2 series = AdvChartItems[i].fkb.Series.Series as ChartSeries2;
                             if (series != null)
                             {
                                 // In percent mode the label text is replaced with the converted
                                 // value to 2 decimals. In relative mode only the position changes
                                 // and the text keeps the formatted price.
-                                switch (series.Settings.DataMode)
+                                switch (series.Settings.ScaleType)
                                 {
                                     case DataMode.Percent:
-                                        price = series.Settings.PercentConverter.Convert(price);
+                                        price = series.Settings.RelativeScale.Convert(price);
                                         priceText = price.ToString("N2") + "%";
                                         break;
                                     case DataMode.Relative:
-                                        price = series.Settings.RelativeConverter.Convert(price);
+                                        price = series.Settings.RelativeScale.Convert(price);
                                         break;
                                 }
                             }
@@ -96,13 +96,13 @@ namespace Charting
                             // Tooltip labels go on the clone and are drawn with that sub-window.
                             // Docked labels go on the caller's list, so they are drawn with the
                             // main chart's labels.
-                            if (AdvChartItems[i].MainItem.IsToolTip)
+                            if (AdvChartItems[i].fkb.IsToolTip)
                             {
-                                newParams.Labels.Add(new ChartDrawItem(MarkerKind.Price, price, AdvChartItems[i].MainItem.LabelColor, priceText, null, null, null, -1));
+                                newParams.Labels.Add(new ChartDrawItem(MarkerKind.Price, price, AdvChartItems[i].fkb.LabelColor, priceText, null, null, null, -1));
                             }
                             else if (advParams is DrawParams)
                             {
-                                ((DrawParams)advParams).Labels.Add(new ChartDrawItem(MarkerKind.Price, price, AdvChartItems[i].MainItem.LabelColor, priceText, null, null, null, -1));
+                                ((DrawParams)advParams).Labels.Add(new ChartDrawItem(MarkerKind.Price, price, AdvChartItems[i].fkb.LabelColor, priceText, null, null, null, -1));
                             }
                         }
                     }
@@ -154,10 +154,10 @@ namespace Charting
 
             foreach (SubWindow chartItem in AdvChartItems)
             {
-                if (!chartItem.MainItem.IsToolTip
-                    && chartItem.MainItem.Series.Visible)
+                if (!chartItem.fkb.IsToolTip
+                    && chartItem.fkb.Series.Visible)
                 {
-                    AdvancedChartRenderer series = chartItem.MainItem.Series;
+                    AdvancedChartRenderer series = chartItem.fkb.Series;
                     double m;
                     double m2;
                     if (series.UseInAutoscale && series.FindMinMax(out m, out m2, chartItem))
@@ -182,9 +182,9 @@ namespace Charting
             {
                 for (int i = 0; i < AdvChartItems.Count; i++)
                 {
-                    for (int j = 0; j < AdvChartItems[i].ItemList.Count; j++)
+                    for (int j = 0; j < AdvChartItems[i].Renderers.Count; j++)
                     {
-                        result = AdvChartItems[i].ItemList[j].ProcessMouseMove(e);
+                        result = AdvChartItems[i].Renderers[j].ProcessMouseMove(e);
                         if (result) return result;
                     }
                 }
@@ -199,9 +199,9 @@ namespace Charting
             {
                 for (int i = 0; i < AdvChartItems.Count; i++)
                 {
-                    for (int j = 0; j < AdvChartItems[i].ItemList.Count; j++)
+                    for (int j = 0; j < AdvChartItems[i].Renderers.Count; j++)
                     {
-                        result = AdvChartItems[i].ItemList[j].ProcessMouseDown(e);
+                        result = AdvChartItems[i].Renderers[j].ProcessMouseDown(e);
                         if (result) return result;
                     }
                 }
@@ -216,9 +216,9 @@ namespace Charting
             {
                 for (int i = 0; i < AdvChartItems.Count; i++)
                 {
-                    for (int j = 0; j < AdvChartItems[i].ItemList.Count; j++)
+                    for (int j = 0; j < AdvChartItems[i].Renderers.Count; j++)
                     {
-                        result = AdvChartItems[i].ItemList[j].ProcessMouseUp(e);
+                        result = AdvChartItems[i].Renderers[j].ProcessMouseUp(e);
                         if (result) return result;
                     }
                 }
@@ -231,9 +231,9 @@ namespace Charting
             base.ProcessMouseEnter(e);
             for (int i = 0; i < AdvChartItems.Count; i++)
             {
-                for (int j = 0; j < AdvChartItems[i].ItemList.Count; j++)
+                for (int j = 0; j < AdvChartItems[i].Renderers.Count; j++)
                 {
-                    AdvChartItems[i].ItemList[j].ProcessMouseEnter(e);
+                    AdvChartItems[i].Renderers[j].ProcessMouseEnter(e);
                 }
             }
         }
@@ -243,9 +243,9 @@ namespace Charting
             base.ProcessMouseLeave(e);
             for (int i = 0; i < AdvChartItems.Count; i++)
             {
-                for (int j = 0; j < AdvChartItems[i].ItemList.Count; j++)
+                for (int j = 0; j < AdvChartItems[i].Renderers.Count; j++)
                 {
-                    AdvChartItems[i].ItemList[j].ProcessMouseLeave(e);
+                    AdvChartItems[i].Renderers[j].ProcessMouseLeave(e);
                 }
             }
         }
@@ -260,9 +260,9 @@ namespace Charting
             {
                 for (int i = 0; i < AdvChartItems.Count; i++)
                 {
-                    for (int j = 0; j < AdvChartItems[i].ItemList.Count; j++)
+                    for (int j = 0; j < AdvChartItems[i].Renderers.Count; j++)
                     {
-                        cms = AdvChartItems[i].ItemList[j].GetContextMenu(e, chart);
+                        cms = AdvChartItems[i].Renderers[j].GetContextMenu(e, chart);
                         if (cms != null) return cms;
                     }
                 }
@@ -329,7 +329,7 @@ namespace Charting
             tooltipContainer = new PreviewPanel(null, null, null);
             tooltipContainer.PlotInfo = chart.PlotInfo;
             tooltipContainer.Bounds = tooltipBounds;
-            tooltipContainer.ItemList.Add(InfoItem);
+            tooltipContainer.Renderers.Add(InfoItem);
 
             formatStr = new StringFormat();
             formatStr.Alignment = StringAlignment.Center;
@@ -368,11 +368,11 @@ namespace Charting
 
                 // Centres the preview on the cursor but keeps it inside the window: at X 30 with
                 // width 150 it is pinned to 0.
-                if ((par.MouseCoordinate.X - tooltipBounds.Width / 2) < 0)
+                if ((par.MousePoint.X - tooltipBounds.Width / 2) < 0)
                     xPos = 0;
-                else if ((par.MouseCoordinate.X + tooltipBounds.Width / 2) >= (window.Bounds.Width - 1))
+                else if ((par.MousePoint.X + tooltipBounds.Width / 2) >= (window.Bounds.Width - 1))
                     xPos = window.Bounds.Width - tooltipBounds.Width - 1;
-                else xPos = (par.MouseCoordinate.X - tooltipBounds.Width / 2);
+                else xPos = (par.MousePoint.X - tooltipBounds.Width / 2);
 
                 // The preview sits directly above the vertical pointer position set through
                 // PointerY.
@@ -404,19 +404,19 @@ namespace Charting
 
                 // The background is filled before the chart is drawn and the border is drawn after
                 // it, so the border stays on top.
-                AppHost.AppContext2.DrawRectangle(gr, containerBounds, 8, "", hashbrush, Color.Empty, null, false, null, null, false, false);
+                App.Runtime.ThemeManager.DrawRoundedPanelCorners(gr, containerBounds, 8, "", hashbrush, Color.Empty, null, false, null, null, false, false);
 
-                Point pathPosition = new Point(par.MouseCoordinate.X, mouseCoordinate);
+                Point pathPosition = new Point(par.MousePoint.X, mouseCoordinate);
                 // A small 4 px arrow points from the preview down to the cursor position.
-                Point pathPositionLeftPoint = new Point(par.MouseCoordinate.X + 4, mouseCoordinate - 4);
-                Point pathPositionRightPoint = new Point(par.MouseCoordinate.X - 4, mouseCoordinate - 4);
+                Point pathPositionLeftPoint = new Point(par.MousePoint.X + 4, mouseCoordinate - 4);
+                Point pathPositionRightPoint = new Point(par.MousePoint.X - 4, mouseCoordinate - 4);
 
                 gr.FillPolygon(hashbrush, new Point[] { pathPosition, pathPositionLeftPoint, pathPositionRightPoint });
                 gr.DrawLines(tooltipBorderPen, new Point[] { pathPositionRightPoint, pathPosition, pathPositionLeftPoint });
 
                 tooltipContainer.DrawWindow(gr, windowsContainer, par);
 
-                AppHost.AppContext2.DrawRectangle(gr, containerBounds, 8, "", null, Color.Empty, tooltipBorderPen, false, null, null, false, false);
+                App.Runtime.ThemeManager.DrawRoundedPanelCorners(gr, containerBounds, 8, "", null, Color.Empty, tooltipBorderPen, false, null, null, false, false);
 
                 DateTime dateOfCurrentValue = new DateTime(par.Chart.CurrentSeries.GetTimeExact(tooltipContainer.EndPosition, 0), DateTimeKind.Utc);
                 // Year 1 means the time lookup gave no date, so a dash is shown instead.
@@ -450,9 +450,9 @@ namespace Charting
 
                 string subCategory = "#3#" + Localizer.Message("property.SeparatorGroup.Additional");
                 PropertyItem pp = new PropertyItem("property.TimelinePreview", timelinePreview, 4, "property.appearance");
-                pp.SeparatorGroup = subCategory;
-                pp.Actual = true;
-                pp.SequenceOrder = 4;
+                pp.ParentGroup = subCategory;
+                pp.IsVisible = true;
+                pp.PropertyOrder = 4;
                 series.Add(pp);
 
                 return series;
@@ -460,7 +460,7 @@ namespace Charting
         }
         public override void callBack(ArrayList properties)
         {
-            PropertyItem pp = PropertyItem.GetPropertyByName(properties, "property.TimelinePreview");
+            PropertyItem pp = PropertyItem.Find(properties, "property.TimelinePreview");
             if (pp != null && pp.GetPropertyValue() != null)
                 timelinePreview = (bool)pp.GetPropertyValue();
             InfoItem.callBack(properties);
@@ -931,9 +931,9 @@ namespace Charting
             ArrayList results = new ArrayList();
             PropertyItem pp = new PropertyItem(prefix + "VolumeProfile.CalculatingPeriod", (int)calcPeriod, 185, group);
             pp.Visible = visible;
-            pp.Actual = Visible;
-            pp.SequenceOrder = 7;
-            pp.SeparatorGroup = separatorGroup;
+            pp.IsVisible = Visible;
+            pp.PropertyOrder = 7;
+            pp.ParentGroup = separatorGroup;
             pp.DecimalPlaces = 0;
             pp.EditorKind = PropertyEditorKind.ComboBox;
             pp.Items = new object[] { new Utils.ComboItem(Localizer.Message("enum.DateTimeStepPeriodType.Minute"), 2),
@@ -944,9 +944,9 @@ namespace Charting
 
             pp = new PropertyItem(prefix + "VolumeProfile.StepValue", stepVal, 0, group);
             pp.Visible = visible;
-            pp.Actual = Visible;
-            pp.SequenceOrder = 8;
-            pp.SeparatorGroup = separatorGroup;
+            pp.IsVisible = Visible;
+            pp.PropertyOrder = 8;
+            pp.ParentGroup = separatorGroup;
             pp.SetMinValue(1d);
 
             results.Add(pp);
@@ -956,11 +956,11 @@ namespace Charting
 
         protected override void AdditionalCallback(ArrayList properties, string prefix)
         {
-            PropertyItem pp = PropertyItem.GetPropertyByName(properties, prefix + "VolumeProfile.CalculatingPeriod");
+            PropertyItem pp = PropertyItem.Find(properties, prefix + "VolumeProfile.CalculatingPeriod");
             if (pp != null && pp.GetPropertyValue() is int)
                 calcPeriod = (TimePeriods)(int)pp.GetPropertyValue();
 
-            pp = PropertyItem.GetPropertyByName(properties, prefix + "VolumeProfile.StepValue");
+            pp = PropertyItem.Find(properties, prefix + "VolumeProfile.StepValue");
             if (pp != null && pp.GetPropertyValue() is int)
                 stepVal = (int)pp.GetPropertyValue();
 

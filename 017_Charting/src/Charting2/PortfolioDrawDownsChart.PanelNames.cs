@@ -19,18 +19,6 @@ namespace Charting2
         {
         }
 
-        public event Action ThemeLoadedAction
-        {
-            add { ShowSettingsRequested += value; }
-            remove { ShowSettingsRequested -= value; }
-        }
-
-        public event Action LocalizeAct
-        {
-            add { ReloadDataRequested += value; }
-            remove { ReloadDataRequested -= value; }
-        }
-
         public void SetDrawDownsSeries(List<App.PortfolioDrawDowns.BalanceSeriesResult> series)
         {
             SetBalanceSeries((series ?? new List<App.PortfolioDrawDowns.BalanceSeriesResult>())
@@ -51,11 +39,6 @@ namespace Charting2
                     SetNoDataState(NoDataState.NoData);
                     break;
             }
-        }
-
-        public void onDispose()
-        {
-            Dispose();
         }
     }
 }

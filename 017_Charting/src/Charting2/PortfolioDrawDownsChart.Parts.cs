@@ -22,8 +22,6 @@ namespace Charting2
 
         protected ChartViewOptions ViewOptions => new ChartViewOptions(this);
 
-        protected AdvancedChartRenderer SeriesRenderer => this.CurrentSeriesRenderer;
-
         protected ScaleOptions PercentScale => new ScaleOptions(this.PriceScaleSettings, null);
 
         protected ScaleOptions TimeScale => new ScaleOptions(this.TimeScaleSettings, this.WindowsContainer?.Navigator);
@@ -37,9 +35,6 @@ namespace Charting2
         protected CrossHairOptions CrossHair => new CrossHairOptions(this.GridRenderer);
 
         protected StyleOptions StyleSettings => new StyleOptions(this.CurrentSeriesRenderer);
-
-        /// <summary>The chart's command executor (a chart type command sets the model's drawing type).</summary>
-        protected ChartCommandExecutor ChartItem => this.CommandExecutor;
 
         /// <summary>The chart's view lock: a locked view is not scrolled by the user (the navigator's scroll lock).</summary>
         protected sealed class ChartViewOptions
@@ -232,8 +227,8 @@ namespace Charting2
         /// <summary>Takes the texts again in the current language.</summary>
         public static void Reload()
         {
-            loadingText = Localizer.Translate("panel.PortfolioManagement.Chart.LoadingData");
-            noDataText = Localizer.Translate("panel.PortfolioManagement.Chart.NoData");
+            loadingText = Localization2.Translate("panel.PortfolioManagement.Chart.LoadingData");
+            noDataText = Localization2.Translate("panel.PortfolioManagement.Chart.NoData");
         }
 
         /// <summary>The state's text centred over the chart (nothing while the data is ready).</summary>

@@ -45,7 +45,7 @@ namespace Charting2
 				"panel.PortfolioManagement.DrawDownsPanel.LastRenderer.Style",
 				"panel.PortfolioManagement.DrawDownsPanel.LastRenderer.Color");
 			ViewOptions.IsLocked = true;
-			SeriesRenderer.DrawingType = AdvancedChartDrawingType.DotLine;
+			eiy.DrawingType = AdvancedChartDrawingType.DotLine;
 			ChartWindow.RightOffset = 8;
 			PercentScale.ShowTitle = false;
 			TimeScale.ShowSessions = false;
@@ -130,7 +130,7 @@ namespace Charting2
 
             // An empty list leaves the level as null.
             levelRenderer.Level = balanceSeries.LastOrDefault()?.Value;
-            RecalculateScales();
+            CalculateMinMax();
             MarkChartDirty();
         }
 
@@ -146,7 +146,7 @@ namespace Charting2
 
             if (watermark != null)
             {
-                watermark.SymbolText = Localizer.Translate("panel.PortfolioManagement.DrawDownsPanel.Header").ToUpper();
+                watermark.SymbolText = Localization2.Translate("panel.PortfolioManagement.DrawDownsPanel.Header").ToUpper();
             }
         }
 
@@ -165,7 +165,7 @@ namespace Charting2
                     string id = item.Tag as string;
                     if (id != null)
                     {
-                        item.Text = Localizer.Translate(id);
+                        item.Text = Localization2.Translate(id);
                     }
 
                     if (item.HasDropDownItems)
@@ -493,19 +493,19 @@ namespace Charting2
                     ShowSettingsRequested?.Invoke();
                     break;
                 case "chart.tool.line":
-                    ChartItem.ExecuteCommand(new ChartItemCommand(ChartItemCommandKind.ChartType), AdvancedChartDrawingType.Line);
+                    Commands.ExecuteCommand(new ChartItemCommand(ChartItemCommandKind.ChartType), AdvancedChartDrawingType.Line);
                     break;
                 case "chart.tool.dot":
-                    ChartItem.ExecuteCommand(new ChartItemCommand(ChartItemCommandKind.ChartType), AdvancedChartDrawingType.Dot);
+                    Commands.ExecuteCommand(new ChartItemCommand(ChartItemCommandKind.ChartType), AdvancedChartDrawingType.Dot);
                     break;
                 case "chart.tool.dotline":
-                    ChartItem.ExecuteCommand(new ChartItemCommand(ChartItemCommandKind.ChartType), AdvancedChartDrawingType.DotLine);
+                    Commands.ExecuteCommand(new ChartItemCommand(ChartItemCommandKind.ChartType), AdvancedChartDrawingType.DotLine);
                     break;
                 case "chart.tool.forest":
-                    ChartItem.ExecuteCommand(new ChartItemCommand(ChartItemCommandKind.ChartType), AdvancedChartDrawingType.Forest);
+                    Commands.ExecuteCommand(new ChartItemCommand(ChartItemCommandKind.ChartType), AdvancedChartDrawingType.Forest);
                     break;
                 case "chart.tool.solid":
-                    ChartItem.ExecuteCommand(new ChartItemCommand(ChartItemCommandKind.ChartType), AdvancedChartDrawingType.Solid);
+                    Commands.ExecuteCommand(new ChartItemCommand(ChartItemCommandKind.ChartType), AdvancedChartDrawingType.Solid);
                     break;
             } // switch (id)
         } // ExecuteCommand(string id)
@@ -536,17 +536,17 @@ namespace Charting2
                     AdvancedChartDrawingType.Solid
                 };
 
-                prop.ComboValues = new object[styleVariants.Length];
+                prop.ArgAsObject = new object[styleVariants.Length];
                 for (int i = 0; i < styleVariants.Length; i++)
                 {
-                    ((object[])prop.ComboValues)[i] = new ComboItem(Localizer.Translate("chart.tool." + styleVariants[i].ToString().ToLower()),
+                    ((object[])prop.ArgAsObject)[i] = new ComboItem(Localization2.Translate("chart.tool." + styleVariants[i].ToString().ToLower()),
                         (int)styleVariants[i]);
                 }
 
                 prop.Flags = 0;
                 prop.SelectedIndex = 0;
                 // Доp. свойства
-                prop.DependentProperties.AddRange(new[] {
+                prop.LinkedProperties.AddRange(new[] {
                     "property.bodyColor",
                     "property.borderColor",
                     "property.wickColor",
@@ -562,23 +562,23 @@ namespace Charting2
 
                 // The "#-1#" and "#1#" prefixes are part of the separator strings the property
                 // editor receives. Keep them as they are.
-                sep = @"#-1#" + Localizer.Translate("property.SeparatorGroup.WindowColors");
-                prop = new PropertyItem("property.Backgr", ChartStyles.ColorConverter.ToString(ChartBackgroundColor), 2, "property.appearance");
-                prop.Separator = sep;
+                sep = @"#-1#" + Localization2.Translate("property.SeparatorGroup.WindowColors");
+                prop = new PropertyItem("property.Backgr", ChartStyles.ColorConverter.ToArgb(ChartBackgroundColor), 2, "property.appearance");
+                prop.ParentGroup = sep;
                 prop.Flags = 0;
                 p.Add(prop);
                 p.AddRange(CrossHair.Properties);
 
 
-				sep = @"#1#" + Localizer.Translate("property.SeparatorGroup.Zoom");
+				sep = @"#1#" + Localization2.Translate("property.SeparatorGroup.Zoom");
 
                 prop = new PropertyItem("autoYScale", Convert.ToInt32(ChartWindow.AutoScale), 188, "property.Price Scale");
-				prop.ComboValues = new object[]
+				prop.ArgAsObject = new object[]
 				{
-					new ComboItem(Localizer.Translate("property.autoYScale.Auto"), 1),
-					new ComboItem(Localizer.Translate("property.autoYScale.Manual"), 0)
+					new ComboItem(Localization2.Translate("property.autoYScale.Auto"), 1),
+					new ComboItem(Localization2.Translate("property.autoYScale.Manual"), 0)
 				};
-				prop.Separator = sep;
+				prop.ParentGroup = sep;
 				prop.Flags = 0;
 				p.Add(prop);
 
@@ -588,7 +588,7 @@ namespace Charting2
                 var prop2 = PropertyItem.Find(list, "GridPrice");
                 if (prop2 != null)
                 {
-                    prop2.SetCaption(Localizer.Translate("property.GridPercent"));
+                    prop2.SetCaption(Localization2.Translate("property.GridPercent"));
                 }
                 p.AddRange(list);
 

@@ -13,8 +13,6 @@ namespace Resources
 
         /// <summary>The program's title (its product name), as message boxes and windows show it.</summary>
         public static string GetTitle() { return global::Charting.ActiveTradeManager.GetProductName(); }
-        public static string GetApplicationTitle() { return GetTitle(); }
-        public static string MainTitle() { return GetTitle(); }
         public static string GetProductName() { return GetTitle(); }
 
         /// <summary>
@@ -55,9 +53,6 @@ namespace Resources
         /// <summary>Every order kind the exchange takes (limit, market, stop, stop-limit, OCO, trailing stop).</summary>
         public static System.Collections.Generic.IEnumerable<int> AllOrderTypes => global::Charting.ActiveTradeManager.ExchangeOrderKinds;
         public static string[] TifTypeNames => global::Charting.ActiveTradeManager.TifNames;
-        public static string GetTifName(int tif) { return global::Charting.ActiveTradeManager.GetTifName(tif); }
-        /// <summary>The TIF's name, which "property." + name makes the TIF's text key (as ActiveTradeManager reads them back).</summary>
-        public static string GetTimeInForceKey(int tif) { return global::Charting.ActiveTradeManager.GetTifName(tif); }
         /// <summary>The broker's withdrawal page (its branding rule; empty when the broker has none).</summary>
         public static string WithdrawalUrl() { return global::Charting.ActiveTradeManager.WithdrawUrl; }
 

@@ -8,14 +8,5 @@ namespace Resources
     /// </summary>
     public static class IconFactory
     {
-        public static string GetIconByIndex(int index)
-        {
-            return Controls.SymbolComboHelper.GetSymbolImageName(index);
-        }
-
-        public static Bitmap CreateBitmap(string iconName)
-        {
-            return Controls.SymbolComboHelper.LoadSymbolBitmap(iconName);
-        }
     }
 }

@@ -18,11 +18,6 @@ namespace Resources
 
         public void SetOffset(double ticks) { Ticks = ticks; }
 
-        /// <summary>The offset in the mode's unit, as the numeric box shows it.</summary>
-        public decimal GetDisplayValue() { return GetPriceOffset(); }
-
-        public void SetDisplayValue(decimal value) { SetFromPrice(value); }
-
         /// <summary>The stored value as a number (the offset in ticks).</summary>
         public double ToNumber() { return Ticks; }
     }

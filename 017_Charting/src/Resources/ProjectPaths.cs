@@ -90,12 +90,6 @@ namespace Resources
             return MyScriptsStrategiesFolder;
         }
 
-        /// <summary>A system folder (Environment.GetFolderPath).</summary>
-        public static string GetFolderPath(System.Environment.SpecialFolder folder)
-        {
-            return System.Environment.GetFolderPath(folder);
-        }
-
         #endregion
 
         #region The panels' dialogs and the report's files
@@ -131,12 +125,6 @@ namespace Resources
             return lastReportExportDir ?? ExportFolder;
         }
 
-        /// <summary>Where a report's save dialog starts (the account performance panel's HTML export): the report export folder.</summary>
-        public static string GetReportsDirectory()
-        {
-            return GetLastReportExportDir();
-        }
-
         /// <summary>Remembers the folder of the report export for the next export.</summary>
         public static void RememberDir(string folder)
         {
@@ -153,20 +141,8 @@ namespace Resources
         {
             return System.IO.Path.Combine(GetBrokerInfoImageDirectory(), "brokerinfo.png");
         }
-
-        #endregion
-
-        #region The workspace
-
-        /// <summary>
-        /// Writes the settings collected in SettingsXml to the settings file (the main window's
-        /// Save); with show the user is asked first (Cancel: false, nothing written). It is
-        /// AppConfig.SaveSettingsOnExit.
-        /// </summary>
-        public static bool SaveWorkspace(bool show)
-        {
-            return SaveSettingsOnExit(show);
-        }
+#endregion
+#region The workspace
 
         #endregion
 

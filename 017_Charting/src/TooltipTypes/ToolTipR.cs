@@ -49,16 +49,6 @@ namespace TooltipTypes
             ToolTipForm.Instance.ShowTipDirected(control, caption, TooltipPlacement.Auto, screenArea, showImmediate, forceShow);
         }
 
-        public void ShowTooltip(Control control, string title, string text, Rectangle screenArea, bool showImmediate, bool forceShow)
-        {
-            Show(control, title, text, screenArea, showImmediate, forceShow);
-        }
-
-        public void SetPlacementString(Control control, string text, bool showImmediate, bool forceShow)
-        {
-            SetToolTip(control, text, showImmediate, forceShow);
-        }
-
         /// <summary>
         /// The tooltip opens by the screen area on the side the alignment names; alignments without
         /// a side (Default, Auto, Best, Mouse, ...) let the tooltip pick one.
@@ -99,16 +89,6 @@ namespace TooltipTypes
             SetToolTip(control, text, false, false);
         }
 
-        public void SetTooltip(Control control, string text, bool showImmediate, bool forceShow)
-        {
-            SetToolTip(control, text, showImmediate, forceShow);
-        }
-
-        public void ShowToolTip(Control control, string text, bool showImmediate, bool forceShow)
-        {
-            SetToolTip(control, text, showImmediate, forceShow);
-        }
-
         /// <summary>The tooltip opens on the given side of the screen area (Rectangle.Empty: of the control).</summary>
         public void SetTooltip(Control control, string text, TooltipPlacement placement, Rectangle screenArea, bool showImmediate = false, bool forceShow = false)
         {
@@ -118,11 +98,6 @@ namespace TooltipTypes
                 return;
             }
             ToolTipForm.Instance.ShowTipDirected(control, text, placement, screenArea, showImmediate, forceShow);
-        }
-
-        public void ShowTooltip(Control control, string text, TooltipPlacement placement, Rectangle screenArea, bool showImmediate = false, bool forceShow = false)
-        {
-            SetTooltip(control, text, placement, screenArea, showImmediate, forceShow);
         }
 
         /// <summary>The order entry's name of SetTooltip with the side the tip opens on.</summary>
@@ -167,20 +142,9 @@ namespace TooltipTypes
             ToolTipForm.Instance.RemoveTip(control);
         }
 
-        public void RemoveToolTip(Control control)
-        {
-            RemoveTooltip(control);
-        }
-
         public void HideTooltip(Control control)
         {
             ToolTipForm.Instance.HideTip();
-        }
-
-        /// <summary>The ladder's name of HideTooltip: the tip shown for the control stops showing.</summary>
-        public void StopShowToolTip(Control control)
-        {
-            HideTooltip(control);
         }
 
         /// <summary>Drops a tooltip waiting to appear (and the one shown).</summary>
@@ -189,25 +153,9 @@ namespace TooltipTypes
             ToolTipForm.Instance.HideTip();
         }
 
-        public void ShowText(Control control, string text, bool showImmediate, bool forceShow)
-        {
-            SetToolTip(control, text, showImmediate, forceShow);
-        }
-
-        public void ClearText(Control control)
-        {
-            RemoveTooltip(control);
-        }
-
         public void Hide()
         {
             ClearPending();
-        }
-
-        /// <summary>The panels' names of SetToolTip: the control's tooltip text from now on.</summary>
-        public void RegisterToolTip(Control control, string text, bool showImmediate, bool forceShow)
-        {
-            SetToolTip(control, text, showImmediate, forceShow);
         }
 
         public void AddTooltip(Control control, string text)
@@ -224,11 +172,6 @@ namespace TooltipTypes
         public string Text(Control control)
         {
             return GetToolTip(control);
-        }
-
-        public void ResetToolTip()
-        {
-            ClearPending();
         }
 
         #endregion

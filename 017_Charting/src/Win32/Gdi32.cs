@@ -7,9 +7,5 @@ namespace Win32
     /// </summary>
     public static class Gdi32
     {
-        public static IntPtr SelectObject(IntPtr hdc, IntPtr gdiObject)
-        {
-            return Assets.NativeGdi.SelectObject(hdc, gdiObject);
-        }
     }
 }

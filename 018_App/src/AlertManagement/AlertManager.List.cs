@@ -13,39 +13,11 @@ namespace AlertManagement
     {
         public static AlertManager GetInstance() { return Instance; }
 
-        public List<InstrumentAlert> ActiveAlerts => Alerts;
-
-        public event Action<InstrumentAlert> OnAlert
-        {
-            add { AlertCreated += value; }
-            remove { AlertCreated -= value; }
-        }
-
-        public event Action<InstrumentAlert> OnAlertRemoved
-        {
-            add { AlertDeleted += value; }
-            remove { AlertDeleted -= value; }
-        }
-
-        public event Action<InstrumentAlert> OnAlertUpdated
-        {
-            add { AlertModified += value; }
-            remove { AlertModified -= value; }
-        }
-
-        public event Action<InstrumentAlert> OnAlertImportance
-        {
-            add { AlertExecuted += value; }
-            remove { AlertExecuted -= value; }
-        }
-
         public void SendCommand(long alertId, AlertCommand command)
         {
             alerts.TryGetValue(alertId, out InstrumentAlert alert);
             SendCommand(alertId, alert?.AccountId, command);
         }
-
-        public InstrumentAlert GetAlertBuilder() { return CreateDefaultAlert(); }
 
         public AlertSettings.InstrumentAlertSettings Settings => DefaultSettings;
     }

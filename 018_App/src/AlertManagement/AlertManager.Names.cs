@@ -9,9 +9,5 @@ namespace AlertManagement
     public partial class AlertManager
     {
         public static AlertManager Current2() { return Instance; }
-
-        public void AddAlert(InstrumentAlert alert) { SendCreateRequest(alert); }
-
-        public void UpdateAlert(InstrumentAlert alert) { SendModifyRequest(alert); }
     }
 }

@@ -190,7 +190,7 @@ namespace AlertManagement
         {
             get
             {
-                return !bq.Localizer.IsKeyHidden("screen.Alerts") && global::com.TalnoNor.Trading.cache.Rules.isAllowedRule("FUNCTION_ALERTS", null);
+                return !bq.Localizer.IsHidden("screen.Alerts") && global::com.TalnoNor.Trading.cache.Rules.isAllowedRule("FUNCTION_ALERTS", null);
             }
         }
 
@@ -259,7 +259,7 @@ namespace AlertManagement
                     Interlocked.Increment(ref alertCount);
                     if (instrumentAlert.State == AlertState.Active)
                         Interlocked.Increment(ref activeAlertCount);
-                    text = string.Format(Localizer.GetString("screen.Alerts.Log.Create"), instrumentAlert.AlertID, instrumentAlert.DefaultMessage);
+                    text = string.Format(Charting.Localization2.Translate("screen.Alerts.Log.Create"), instrumentAlert.AlertID, instrumentAlert.DefaultMessage);
                 }
                 else
                 {
@@ -295,7 +295,7 @@ namespace AlertManagement
                 bool flag3 = instrumentAlert.State == AlertState.NotActive && alertMessage.State == AlertState.Active;
                 if (flag2)
                 {
-                    text = string.Format(Localizer.GetString("screen.Alerts.Log.Stop"), instrumentAlert.AlertID, instrumentAlert.DefaultMessage);
+                    text = string.Format(Charting.Localization2.Translate("screen.Alerts.Log.Stop"), instrumentAlert.AlertID, instrumentAlert.DefaultMessage);
                     Interlocked.Decrement(ref activeAlertCount);
                 }
                 else if (flag3)
@@ -303,7 +303,7 @@ namespace AlertManagement
 
                 instrumentAlert.UpdateByMessage(alertMessage);
                 if (alertModified != null) alertModified(instrumentAlert);
-                message = string.Format(Localizer.GetString("screen.Alerts.Log.Modify"), instrumentAlert.AlertID, instrumentAlert.DefaultMessage);
+                message = string.Format(Charting.Localization2.Translate("screen.Alerts.Log.Modify"), instrumentAlert.AlertID, instrumentAlert.DefaultMessage);
             }
             else
             {
@@ -332,7 +332,7 @@ namespace AlertManagement
                 Interlocked.Increment(ref activeAlertCount);
                 instrumentAlert.UpdateByMessage(alertMessage);
                 if (alertModified != null) alertModified(instrumentAlert);
-                message = string.Format(Localizer.GetString("screen.Alerts.Log.Restart"), instrumentAlert.AlertID, instrumentAlert.DefaultMessage);
+                message = string.Format(Charting.Localization2.Translate("screen.Alerts.Log.Restart"), instrumentAlert.AlertID, instrumentAlert.DefaultMessage);
             }
             else
             {
@@ -357,7 +357,7 @@ namespace AlertManagement
                 if (instrumentAlert.State == AlertState.Active)
                     Interlocked.Decrement(ref activeAlertCount);
                 if (alertDeleted != null) alertDeleted(instrumentAlert);
-                message = string.Format(Localizer.GetString("screen.Alerts.Log.Delete"), instrumentAlert.AlertID, instrumentAlert.DefaultMessage);
+                message = string.Format(Charting.Localization2.Translate("screen.Alerts.Log.Delete"), instrumentAlert.AlertID, instrumentAlert.DefaultMessage);
             }
             else
             {
@@ -379,7 +379,7 @@ namespace AlertManagement
             if (this.alerts.TryGetValue(alertId, out instrumentAlert))
             {
                 if (alertExecuted != null) alertExecuted(instrumentAlert);
-                message = string.Format(Localizer.GetString("screen.Alerts.Log.Execute"), instrumentAlert.AlertID, instrumentAlert.DefaultMessage);
+                message = string.Format(Charting.Localization2.Translate("screen.Alerts.Log.Execute"), instrumentAlert.AlertID, instrumentAlert.DefaultMessage);
             }
             else
             {
@@ -400,7 +400,7 @@ namespace AlertManagement
             InstrumentAlert instrumentAlert;
             if (this.alerts.TryGetValue(alertId, out instrumentAlert))
             {
-                message = string.Format(Localizer.GetString("screen.Alerts.Log.Expire"), instrumentAlert.AlertID, instrumentAlert.DefaultMessage);
+                message = string.Format(Charting.Localization2.Translate("screen.Alerts.Log.Expire"), instrumentAlert.AlertID, instrumentAlert.DefaultMessage);
             }
             else
             {

@@ -8,14 +8,9 @@ namespace AlgorithmSettings
     /// </summary>
     public partial class GainersLosersParameters
     {
-        public double ParameterValue => Threshold;
 
         public double? Volume => Depth == 0 ? (double?)null : Depth;
 
         public int InstrumentId => (int)AlgorithmId;
-
-        public int ExchangeCode => Interval;
-
-        public bool DataValidation => IsEnabled;
     }
 }

@@ -70,7 +70,5 @@ namespace Charting
 				return false;
 			return this.excludedAccounts.ContainsValue(account);
 		}
-
-		public bool IsHidden(Account account, bool refresh) => IsFiltered(account, refresh);
 	}
 }

@@ -191,11 +191,6 @@ namespace Charting
 		/// The user's session settings of the application (quantity in lots, time zone, favorites).
 		/// </summary>
 		public ClientSettings GetSession() { return TradeApplication.Instance?.Session; }
-		public ClientSettings GetTradingSettings() { return this.GetSession(); }
-		public ClientSettings GetTerminal() { return this.GetSession(); }
-		public ClientSettings TradingSystem() { return this.GetSession(); }
-		public ClientSettings GetChartSettings() { return this.GetSession(); }
-		public ClientSettings Favorites() { return this.GetSession(); }
 
 		public global::Session.SessionSettings GetSettings()
 		{
@@ -220,37 +215,13 @@ namespace Charting
 		public void RefreshSettings()
 		{
 		}
-
-		public global::Session.SessionSettings GetSessionSettings() { return this.GetSettings(); }
-		/// <summary>The session settings under the alert screen's name (its server-time conversions).</summary>
-		public global::Session.SessionSettings GetServerInfo() { return this.GetSettings(); }
-		public global::Session.SessionSettings getSessionSettings() { return this.GetSettings(); }
-		public global::Session.SessionSettings __ne4c9b87fb64783130bfcac02() { return this.GetSettings(); }
-		public global::Session.SessionSettings __nd5c86dd62025526d7412c49e() { return this.GetSettings(); }
-		// The session settings under the hashed name the time-frame editor's rows, the level-2 rows and the strategy runner read.
-		public global::Session.SessionSettings __n8bcef8ae2f3158f43c5dc967() { return this.GetSettings(); }
 		public global::Session.SessionSettings CurrentSessionSettings { get { return this.GetSettings(); } }
 		public global::Session.SessionSettings ListService { get { return this.GetSettings(); } }
 		public global::Session.SessionSettings TimeSettings { get { return this.GetSettings(); } }
 		public global::Session.SessionSettings CurrentSettings { get { return this.GetSettings(); } }
 		public global::Session.SessionSettings Timezones { get { return this.GetSettings(); } }
 		public global::Session.SessionSettings TimeManager { get { return this.GetSettings(); } }
-		public global::Session.SessionSettings GetTimeConverter() { return this.GetSettings(); }
-		public global::Session.SessionSettings GetTimeZoneConverter() { return this.GetSettings(); }
-		public global::Session.SessionSettings GetRegionalSettings() { return this.GetSettings(); }
-		public global::Session.SessionSettings GetAccountSettings() { return this.GetSettings(); }
-		public global::Session.SessionSettings getSettings() { return this.GetSettings(); }
-		/// <summary>The settings the table rows (Accounts.TableItemBase) are built with, under the chart tables' names.</summary>
-		public global::Session.SessionSettings GetTextHandler() { return this.GetSettings(); }
-		public global::Session.SessionSettings GetTableSettings() { return this.GetSettings(); }
-		/// <summary>GetController, GetTableContext, GetInstanceId: more names the table rows (TableItemBase, whose only constructors take the session settings) are built with.</summary>
-		public global::Session.SessionSettings GetController() { return this.GetSettings(); }
-		public global::Session.SessionSettings GetTableContext() { return this.GetSettings(); }
-		public global::Session.SessionSettings GetInstanceId() { return this.GetSettings(); }
-		/// <summary>The user's session settings (lots mode, time zone ...) under the order entries' name.</summary>
-		public global::Session.SessionSettings GetUserSettings() { return this.GetSettings(); }
 		public global::Session.SessionSettings TradingSettings { get { return this.GetSettings(); } }
-		public global::Session.SessionSettings TimeConverter() { return this.GetSettings(); }
 
 		/// <summary>
 		/// The user's time zone.
@@ -269,14 +240,6 @@ namespace Charting
 		public static XmlDocument TempDoc { get { return SettingsXmlStore.Document; } }
 		public static XmlDocument ConfigDocument { get { return SettingsXmlStore.Document; } }
 		public static XmlDocument XmlConfigDoc { get { return SettingsXmlStore.Document; } }
-
-		public static XmlNode yzl(string name) { return SettingsXmlStore.GetNode(name); }
-		public static XmlDocument yzp(string path) { return SettingsXmlStore.LoadDocument(path); }
-		public static bool yzr(XmlDocument doc, string path) { return SettingsXmlStore.SaveDocument(doc, path); }
-		public static XmlDocument loadXmlWithDecrypt(string path) { return SettingsXmlStore.LoadDocument(path); }
-		public static bool saveXmlWithEncrypt(XmlDocument doc, string path) { return SettingsXmlStore.SaveEncrypted(doc, path); }
-		public static string GetTemplate(SettingsTemplate kind) { return SettingsXmlStore.GetTemplate(kind); }
-		public static string yzg(SettingsTemplate kind) { return SettingsXmlStore.GetTemplate(kind); }
 
 		/// <summary>
 		/// The settings file as it is on disk (path null: the file the settings were loaded from).

@@ -11,15 +11,6 @@ namespace Charting
 	/// </summary>
 	public static class ByteCodec
 	{
-		public static int ReadInt32(byte[] bytes, int offset)
-		{
-			return BitConverter.ToInt32(bytes, offset);
-		}
-
-		public static long ReadInt64(byte[] bytes, int offset)
-		{
-			return BitConverter.ToInt64(bytes, offset);
-		}
 
 		public static string ReadString(byte[] bytes, int offset, int length)
 		{

@@ -17,15 +17,9 @@ namespace Charting
         // The scalper's pairs are (background, foreground).
         public Color GetBackground() { return FirstColor; }
         public Color GetForeground() { return SecondColor; }
-
-        // The scalper's general settings make their pairs as (font colour, cell colour).
-        public Color ForeColor => FirstColor;
         public Color BackColor => SecondColor;
         public string GetFirstText() { return Title; }
         public string GetSecondText() { return Subtitle; }
-
-        /// <summary>The bar statistics' name for SetSingleColor: a mode without positive/negative values edits one colour.</summary>
-        public void SetHasNegative(bool value) { SetSingleColor(value); }
 
         bool foregroundOnly;
         /// <summary>

@@ -21,9 +21,6 @@ namespace Charting
             return JsonConvert.SerializeObject(value, settings);
         }
 
-        /// <summary>The hashed name the details panels' base calls Deserialize by.</summary>
-        public static object __n7cfd756c4b083def7b3c863e(string text) => Deserialize(text);
-
         /// <summary>
         /// Empty or unreadable text gives null.
         /// </summary>

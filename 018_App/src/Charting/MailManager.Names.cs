@@ -10,13 +10,6 @@ namespace Charting
         public static SmtpMailer Current() { return Instance; }
 
         public static SmtpMailer Current2() { return Instance; }
-
-        /// <summary>The images saved to temporary files, their paths (SaveImagesToTemp).</summary>
-        public string[] PrepareAttachments(Image[] images) { return SaveImagesToTemp(images); }
-
-        public void SendMail(EmailMessage message) { QueueMessage(message); }
-
-        public void SendReport(string header, string comments, Image[] images, MailSenderCallback callback) { SendSupportReport(header, comments, images, callback); }
     }
 
     public partial class EmailMessage

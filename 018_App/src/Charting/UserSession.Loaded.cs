@@ -36,8 +36,5 @@ namespace Charting
 
 		/// <summary>The session's settings for the level-1 figures (the account they are computed for).</summary>
 		public SessionQuoteSettings GetSettings() { return this.quoteSettings; }
-
-		/// <summary>The MAM group settings (= GetGroupManager()).</summary>
-		public global::OrderTypes.AccountGroupManager GetGroupSettings() { return this.GetGroupManager(); }
 	}
 }

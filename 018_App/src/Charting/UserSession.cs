@@ -76,8 +76,6 @@ namespace Charting
 			return this.Manager?.GetDataCache(vendorName);
 		}
 
-		public DataCache2 FindDataCache(string vendorName) { return this.GetDataCache(vendorName); }
-
 		/// <summary>
 		/// The data caches of all the user's connections.
 		/// </summary>
@@ -122,85 +120,30 @@ namespace Charting
 			TradingDataManager manager = this.Manager;
 			return manager != null && manager.IsFunctionAllowed(name, account);
 		}
-
-		public bool HasFunction(string name) { return this.IsFunctionAllowed(name); }
-		public bool HasFunction(string name, Account account) { return this.IsFunctionAllowed(name, account); }
-		public bool IsAllowed(string name) { return this.IsFunctionAllowed(name); }
-		public bool IsAllowed(string name, Account account) { return this.IsFunctionAllowed(name, account); }
-		public bool HasFunctionRights(string name, Account account) { return this.IsFunctionAllowed(name, account); }
-		public bool checkFunction(string name) { return this.IsFunctionAllowed(name); }
 		/// <summary>The user logged in on the active connection.</summary>
 		public User GetActiveUser() { return this.DCache?.GetCurrentUser(); }
-		public bool IsFunctionAllowedForAccount(string name, Account account) { return this.IsFunctionAllowed(name, account); }
-		// A switch the server's rules give the user (a function or a flag such as TERMINAL_HTML).
-		public bool GetSetting(string name) { return this.IsFunctionAllowed(name); }
-		public bool GetBoolProperty(string name) { return this.IsFunctionAllowed(name); }
 		// The text of a server parameter (rule value) for the account.
 		public string GetSetting(string name, Account account) { return this.DCache?.Rules?.GetRuleValue(name, account); }
 
 		// Commission plan changes (TradingDataManager.CommissionPlanChanged).
 		public void AddCommissionPlanListener(System.Action<com.TalnoNor.Trading.cache.Comissions.CommissionPlan> handler) { if (this.Manager != null) this.Manager.CommissionPlanChanged += handler; }
 		public void RemoveCommissionPlanListener(System.Action<com.TalnoNor.Trading.cache.Comissions.CommissionPlan> handler) { if (this.Manager != null) this.Manager.CommissionPlanChanged -= handler; }
-		public bool HasPermission(string name) { return this.IsFunctionAllowed(name); }
-		public bool HasPermission(string name, Account account) { return this.IsFunctionAllowed(name, account); }
-		public bool IsFunctionEnabled(string name) { return this.IsFunctionAllowed(name); }
-		public bool IsFunctionEnabled(string name, Account account) { return this.IsFunctionAllowed(name, account); }
-		public bool IsFunctionAvailable(string name) { return this.IsFunctionAllowed(name); }
-		public bool IsFunctionAvailable(string name, Account account) { return this.IsFunctionAllowed(name, account); }
-		public bool HasAccountFunction(string name, Account account) { return this.IsFunctionAllowed(name, account); }
-		public bool IsEnabled(string name, Account account) { return this.IsFunctionAllowed(name, account); }
-		public bool IsEnabled(string name) { return this.IsFunctionAllowed(name); }
 		public bool IsForbidden(string name, Account account) { return !this.IsFunctionAllowed(name, account); }
-		public bool AreFunctionsEnabled(string name) { return this.IsFunctionAllowed(name); }
-		public bool IsOptionEnabled(string name) { return this.IsFunctionAllowed(name); }
-		public bool IsFunctional(string name) { return this.IsFunctionAllowed(name); }
 		public bool isGranted(string name, object account) { return this.IsFunctionAllowed(name, account as Account); }
-		public bool IsEntitled(string name, Account account) { return this.IsFunctionAllowed(name, account); }
-		public bool isFunctionAllowed(string name) { return this.IsFunctionAllowed(name); }
-		public bool isFunctionAllowed(string name, Account account) { return this.IsFunctionAllowed(name, account); }
-		public bool IsGranted(string name) { return this.IsFunctionAllowed(name); }
-		public bool IsFlagSet(string name) { return this.IsFunctionAllowed(name); }
-		public bool IsFunctionActive(string name) { return this.IsFunctionAllowed(name); }
-		public bool IsServerFunctionAllowed(string name) { return this.IsFunctionAllowed(name); }
-		public bool IsServerOptionEnabled(string name) { return this.IsFunctionAllowed(name); }
-		public bool CheckAccess(string name) { return this.IsFunctionAllowed(name); }
-		public bool CheckAccountAccess(string name, Account account) { return this.IsFunctionAllowed(name, account); }
-		public bool UserInfo(string name) { return this.IsFunctionAllowed(name); }
-		public bool Exists(string name) { return this.IsFunctionAllowed(name); }
-		public bool SupportDependencyFunction(string name, Account account) { return this.IsFunctionAllowed(name, account); }
-		public bool GetFunctionFlag(string name, Account account) { return this.IsFunctionAllowed(name, account); }
-		public bool __n9d581b699a5ab479f645985c(string name) { return this.IsFunctionAllowed(name); }
-		/// <summary>A company rule that switches something off (e.g. FUNCTION_CLOSE_POSITIONS_DISABLE) is set.</summary>
-		public bool isCompanyFunctionDisable(string name, Account account) { return this.IsFunctionAllowed(name, account); }
-		public bool IsModuleForbidden(string name, Account account) { return this.IsFunctionAllowed(name, account); }
-		public bool IsRightForProduct(string name) { return this.IsFunctionAllowed(name); }
-		public bool IsFunctionExists(string name, Account account) { return this.IsFunctionAllowed(name, account); }
-		public bool IsGroupAllowed(string name) { return this.IsFunctionAllowed(name); }
-		public bool HasGrant(string name, Account account) { return this.IsFunctionAllowed(name, account); }
 		/// <summary>The rule (e.g. PROTECTIVE_ORDERS) is not on for the user.</summary>
 		public bool IsFeatureRestricted(string name) { return !this.IsFunctionAllowed(name); }
 		public bool IsRestricted(string name) { return !this.IsFunctionAllowed(name); }
 		public bool IsFunctionRestricted(string name) { return !this.IsFunctionAllowed(name); }
-		/// <summary>The rule for the account (for the user's rule when account is null).</summary>
-		public bool CheckAction(string name, Account account) { return this.IsFunctionAllowed(name, account); }
-		public bool IsAllowedAction(string name, Account account) { return this.IsFunctionAllowed(name, account); }
 		/// <summary>The user may trade (the FUNCTION_TRADING rule).</summary>
 		public bool IsTradingAllowed() { return this.IsFunctionAllowed("FUNCTION_TRADING"); }
 		/// <summary>A rule for another user: allowed when one of his accounts has it (Rules.isAllowedForUser).</summary>
 		public bool IsAllowedForUser(string name, User user) { return this.DCache?.Rules?.isAllowedForUser(name, user) ?? false; }
-		public bool HasUserGrant(string name, User user) { return this.IsAllowedForUser(name, user); }
-		/// <summary>A panel the user may open (its FUNCTION_ right).</summary>
-		public bool hasRightPanel(string name, Account account) { return this.IsFunctionAllowed(name, account); }
-		/// <summary>A module the server enables for the user (its feature flag).</summary>
-		public bool hasModule(string name) { return this.HasFeatureFlag(name); }
 
 		public bool HasFeatureFlag(string name)
 		{
 			TradingDataManager manager = this.Manager;
 			return manager != null && manager.HasFeatureFlag(name);
 		}
-
-		public bool vnx(string name) { return this.HasFeatureFlag(name); }
 
 		/// <summary>
 		/// A feature the server does not allow the user.
@@ -225,8 +168,6 @@ namespace Charting
 			return manager != null ? manager.GetRuleDoubleForAccount(name, account) : 0d;
 		}
 
-		public double GetValue(string name, Account account) { return this.GetRuleValue(name, account); }
-
 		/// <summary>
 		/// A right of the user for the account (State("FUNCTION_TRADING", account)).
 		/// </summary>
@@ -244,8 +185,6 @@ namespace Charting
 			}
 		}
 
-		public bool ShowInAssetCurrency { get { return this.ShowInAccountCurrency; } }
-
 		public bool IsSingleAccount
 		{
 			get
@@ -260,22 +199,12 @@ namespace Charting
 		#region the caches of the active connection
 
 		public App.DataSource.InstrumentCache GetInstrumentCache() { return this.DCache?.Instruments; }
-		public App.DataSource.InstrumentCache GetInstrumentsCache() { return this.GetInstrumentCache(); }
-		public App.DataSource.InstrumentCache InstrumentsCache() { return this.GetInstrumentCache(); }
-		public App.DataSource.InstrumentCache GetInstruments() { return this.GetInstrumentCache(); }
 		public App.DataSource.InstrumentCache Instruments { get { return this.GetInstrumentCache(); } }
 		public App.DataSource.InstrumentCache InstrumentCache { get { return this.GetInstrumentCache(); } }
 		public App.DataSource.InstrumentCache instrumentCache { get { return this.GetInstrumentCache(); } }
-		public App.DataSource.InstrumentCache GetInstrumentService() { return this.GetInstrumentCache(); }
 		public App.DataSource.InstrumentCache InstrumentService { get { return this.GetInstrumentCache(); } }
 		public App.DataSource.InstrumentCache axsq { get { return this.GetInstrumentCache(); } }
-		public App.DataSource.InstrumentCache GetInstrumentCatalog() { return this.GetInstrumentCache(); }
-		public App.DataSource.InstrumentCache GetDataProvider() { return this.GetInstrumentCache(); }
 		public App.DataSource.InstrumentCache CacheProvider { get { return this.GetInstrumentCache(); } }
-		public App.DataSource.InstrumentCache GetInstrumentSource() { return this.GetInstrumentCache(); }
-		public App.DataSource.InstrumentCache GetInstrumentStorage() { return this.GetInstrumentCache(); }
-		public App.DataSource.InstrumentCache GetCatalog() { return this.GetInstrumentCache(); }
-		public App.DataSource.InstrumentCache __nd46f66c1183f27a705a3e7aa() { return this.GetInstrumentCache(); }
 
 		/// <summary>
 		/// A price on the instrument's tick grid.
@@ -297,33 +226,15 @@ namespace Charting
 		}
 
 		public IOrderBook GetTradingCache() { return this.DCache?.OpenOrdersCache; }
-		public IOrderBook GetOrderCache() { return this.GetTradingCache(); }
-		public IOrderBook GetPositionCache() { return this.GetTradingCache(); }
-		public IOrderBook GetPositionManager() { return this.GetTradingCache(); }
-		public IOrderBook GetTradeCache() { return this.GetTradingCache(); }
-		public IOrderBook GetPositions() { return this.GetTradingCache(); }
-		public IOrderBook GetPositionsCache() { return this.GetTradingCache(); }
 
 		public Accounts2.IAccountRepository GetAccountCache() { return this.DCache?.AccountCache; }
-		public Accounts2.IAccountRepository GetAccountsCache() { return this.GetAccountCache(); }
-		public Accounts2.IAccountRepository __n0b99000dc1daeae97c2eac74() { return this.GetAccountCache(); }
-		public Accounts2.IAccountRepository GetAccountsRegister() { return this.GetAccountCache(); }
-		public Accounts2.IAccountRepository GetAccountStore() { return this.GetAccountCache(); }
-		public Accounts2.IAccountRepository GetUsers() { return this.GetAccountCache(); }
-		public Accounts2.IAccountRepository GetAccountList() { return this.GetAccountCache(); }
 		/// <summary>The exchanges of the session's instruments (DataCache2.GetExchanges).</summary>
 		public List<string> GetExchanges() { return this.DCache?.GetExchanges() ?? new List<string>(); }
 		public Accounts2.IAccountRepository Accounts { get { return this.GetAccountCache(); } }
 		public Accounts2.IAccountRepository axsl { get { return this.GetAccountCache(); } }
-		public Accounts2.IAccountRepository GetAccountManager() { return this.GetAccountCache(); }
-		public Accounts2.IAccountRepository GetAccountsDataCache() { return this.GetAccountCache(); }
 		public Accounts2.IAccountRepository AccountManager { get { return this.GetAccountCache(); } }
-		/// <summary>The main window's name of the account store (its account of the saved login: FindByLogin).</summary>
-		public Accounts2.IAccountRepository GetAccountProvider() { return this.GetAccountCache(); }
 
 		public User GetUserByLogin(string login) { return this.DCache?.AccountCache?.FindUserByLogin(login); }
-
-		public IOrderBook GetOrders() { return this.GetTradingCache(); }
 
 		/// <summary>
 		/// The accounts of the logged-in user by account name.
@@ -342,10 +253,6 @@ namespace Charting
 		public App.DataSource.InstrumentCache NonFixedInstruments { get { return this.GetInstrumentCache(); } }
 
 		public global::OrderTypes.OrderTypeCollection OrderTypes { get { return this.Manager?.sessionCalendar; } }
-		public global::OrderTypes.OrderTypeCollection OrderTypeRegistry { get { return this.OrderTypes; } }
-		public global::OrderTypes.OrderTypeCollection OrderTypesAll { get { return this.OrderTypes; } }
-		public global::OrderTypes.OrderTypeCollection OrderTypeChecks { get { return this.OrderTypes; } }
-		public global::OrderTypes.OrderTypeCollection ActionManager { get { return this.OrderTypes; } }
 
 		public global::OrderTypes.AccountGroupManager AccountGroups { get { return this.Manager?.AccountGroups; } }
 		public global::OrderTypes.AccountGroupManager GetGroupManager() { return this.AccountGroups; }
@@ -354,11 +261,6 @@ namespace Charting
 
 		public User GetCurrentUser() { return this.Manager?.CurrentUser; }
 		public User User { get { return this.GetCurrentUser(); } }
-		public User getUser() { return this.GetCurrentUser(); }
-		/// <summary>The logged-in user (his PrimaryAccount and Accounts), as the positions and copy-trading panels reach him.</summary>
-		public User __n5de8853def396fb0010a140a() { return this.GetCurrentUser(); }
-		/// <summary>The client's accounts (the logged-in user's Accounts).</summary>
-		public User GetClientAccounts() { return this.GetCurrentUser(); }
 		/// <summary>The account data is ready (IsReady): the panels load nothing before.</summary>
 		public bool __nc5ef53ce921c47719b9780a4() { return this.IsReady; }
 		public bool IsInitializationCompleted() { return this.IsReady; }
@@ -369,12 +271,6 @@ namespace Charting
 		public bool IsMultiAccount { get { return (this.GetAccountCache()?.AccountCount ?? 0) > 1; } }
 		/// <summary>The connection's base currency (DataCache2.BaseCurrency).</summary>
 		public string BaseCurrency { get { return this.DCache?.BaseCurrency; } }
-
-		/// <summary>
-		/// The manager raises the session's events (orders, accounts, messages).
-		/// </summary>
-		public TradingDataManager Hub { get { return this.Manager; } }
-		public TradingDataManager Events { get { return this.Manager; } }
 		public TradingDataManager GetEventHub() { return this.Manager; }
 		public TradingDataManager GetEvents() { return this.Manager; }
 		public TradingDataManager GetOrderEvents() { return this.Manager; }

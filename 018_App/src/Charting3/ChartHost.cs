@@ -80,8 +80,6 @@ namespace Charting3
 
         public InstrumentDescription InstrumentDescription => instrumentDescription;
 
-        public InstrumentDescription Instrument => instrumentDescription;
-
         /// <summary>
         /// The quote cache that holds the series.
         /// </summary>
@@ -92,16 +90,10 @@ namespace Charting3
         /// </summary>
         public string Symbol => instrumentDescription != null ? instrumentDescription.InstrumentName : null;
 
-        public string InstrumentName => Symbol;
-
         /// <summary>
         /// The quote cache the bars come from.
         /// </summary>
         public QuoteCache Quotes => parentCache;
-
-        public QuoteCache QuoteCache => parentCache;
-
-        protected QuoteCache parent => parentCache;
 
         public TimeFrameInfo TimeFrame => timeFrameInfo;
 
@@ -413,11 +405,6 @@ namespace Charting3
             return index >= 0 && bars[index].LeftTicks <= ticks && (ticks < bars[index].RightTicks || index == barsCount - 1 || bars[index].LeftTicks == ticks) ? index : -1;
         }
 
-        public int FindIndex(long ticks)
-        {
-            return FindIntervalBE(ticks);
-        }
-
         /// <summary>
         /// The last bar that opens at or before the time, -1 when the time is before every bar.
         /// </summary>
@@ -521,16 +508,6 @@ namespace Charting3
             return new VectorBase();
         }
 
-        public static VectorBase CreateVector(ChartHost host)
-        {
-            return CreateDataVector(host);
-        }
-
-        public static VectorBase CreateSeries(ChartHost host)
-        {
-            return CreateDataVector(host);
-        }
-
         #endregion
 
         #region Indicators
@@ -567,11 +544,6 @@ namespace Charting3
             return indicator;
         }
 
-        public IScriptItem AttachIndicator(IScriptItem indicator)
-        {
-            return AddIndicator(indicator);
-        }
-
         /// <summary>
         /// Detaches the indicator; with dispose its Complete runs and it is disposed.
         /// </summary>
@@ -587,11 +559,6 @@ namespace Charting3
                 indicator.Dispose();
             }
             return indicator;
-        }
-
-        public IScriptItem DetachIndicator(IScriptItem indicator, bool dispose)
-        {
-            return RemoveIndicator(indicator, dispose);
         }
 
         /// <summary>
@@ -618,11 +585,6 @@ namespace Charting3
         {
             foreach (var indicator in listeners.ToArray())
                 indicator.Refresh(false);
-        }
-
-        protected void ReLoadIndicators()
-        {
-            RefreshIndicators();
         }
 
         /// <summary>
@@ -713,14 +675,6 @@ namespace Charting3
         {
             callBack?.Invoke(this, EventArgs.Empty);
             return true;
-        }
-
-        /// <summary>
-        /// Loads the history from the time on, in the background.
-        /// </summary>
-        public bool ReloadMe(long fromTicks)
-        {
-            return BeginReloadMe(fromTicks);
         }
 
         public bool BeginReloadMe(long fromTicks)

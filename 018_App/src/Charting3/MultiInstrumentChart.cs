@@ -114,7 +114,7 @@ namespace Charting3
             if (!this.allowRefreshMultiCashItemHimself) return;
 
             this.CalculationData();
-            this.ReLoadIndicators();
+            this.RefreshIndicators();
         }
 
         /// <summary>
@@ -165,7 +165,7 @@ namespace Charting3
         /// </summary>
         private bool AddCashItemToCashItemSource(InstrumentDescription symbol, TimeFrameInfo tfInfo)
         {
-            var cashItem = ChartHost.CreateCashItem(symbol, tfInfo, this.parent, this.period >= 0, true, false);
+            var cashItem = ChartHost.CreateCashItem(symbol, tfInfo, this.Quotes, this.period >= 0, true, false);
             if (cashItem == null || cashItem.InstrumentDescription == null || (cashItem.Period != this.period && !(cashItem is MultiInstrumentChart))) return false;
             if (cashItem == this) return false;
 
@@ -378,7 +378,7 @@ namespace Charting3
             {
                 CalculationData();
 
-                ReLoadIndicators();
+                RefreshIndicators();
 
                 if (reloadHistoryParamsQueue.Count > 0)
                 {
@@ -397,7 +397,7 @@ namespace Charting3
             if (mutiCashItemContainer.InstrumentCount == 0) return new BaseInterval();
 
             // The synthetic bar takes its left time from the first component bar in the container.
-            BaseInterval result = new BaseInterval(mutiCashItemContainer.GetFirstBar().LeftTime, this.period, this.parent.ServerTimeZone, false);
+            BaseInterval result = new BaseInterval(mutiCashItemContainer.GetFirstBar().LeftTime, this.period, this.Quotes.ServerTimeZone, false);
             return CalcBar(result, mutiCashItemContainer);
         }
 

@@ -27,12 +27,5 @@ namespace Connections
         public string GetError() => error;
 
         public void SetError(string value) => error = value;
-
-        // The connection manager's names of the same members.
-        public void __n6dc8bdde8d1def6e17ba025a(ArrayList value) => SetParameters(value);
-
-        public bool __n240b918b626f3b3ccdfd7579() => IsSuccess();
-
-        public string __n731647ac045da70b135d057e() => GetError();
     }
 }

@@ -33,9 +33,6 @@ namespace EntitlementSubscriptions
 
         public string GetCategory() => Exchange;
 
-        /// <summary>The dividends calendar's region of the product's exchanges (= GetCategory).</summary>
-        public string GetRegion() => GetCategory();
-
         /// <summary>The exchanges the product's price levels name, each once.</summary>
         public List<string> GetExchanges()
         {
@@ -70,9 +67,6 @@ namespace EntitlementSubscriptions
 
         /// <summary>The catalogue's product id.</summary>
         public int __nb4423d8dd23c9c5c8b2fce91() => ProductId;
-
-        /// <summary>The catalogue's category of the product (= GetCategory).</summary>
-        public string __nfe834e97d85ee31435028c0c() => GetCategory();
 
         /// <summary>"Rented but expired": the user's unsubscription of it went through, so it may be rented again.</summary>
         public bool __n85ff1bc212ffb37eb6d0ed08() => !IsSubscribed && RequestType == com.TalnoNor.Trading.commons.cache.EntitlementSystem.EntitlementProductRequestType.Unsubscribe && Status == EntitlementStatus.Approved;

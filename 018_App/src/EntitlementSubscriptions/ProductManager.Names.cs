@@ -16,22 +16,7 @@ namespace EntitlementSubscriptions
         /// <summary>Raised after an entitlement answer changed a product's request state.</summary>
         public event Action<ProductEntitlement> ProductStatusChanged;
 
-        public event Action<ProductEntitlement, EntitlementResponseMessage> RequestResponseReceived
-        {
-            add { ProductMessageReceived += value; }
-            remove { ProductMessageReceived -= value; }
-        }
-
-        public event Action ProductsReloaded
-        {
-            add { Cleared += value; }
-            remove { Cleared -= value; }
-        }
-
         public List<ProductEntitlement> GetProducts() => Products;
-
-        /// <summary>The product of that id (= GetProduct), as the notifications panel looks a message's product up.</summary>
-        public ProductEntitlement FindLimitedProductFirstID(int productId) => GetProduct(productId);
 
         /// <summary>
         /// The user's products entitle him to the instrument's gainers / losers data (delayed or live) on the
@@ -47,9 +32,5 @@ namespace EntitlementSubscriptions
         {
             Task.Run(() => UnsubscribeAsync(productId));
         }
-
-        public Task<bool> CancelRequestAsync(int productId) => CancelAsync(productId);
-
-        public Task<List<EntitlementRequest>> GetHistoryAsync(DateTime fromTimeUtc, DateTime toTimeUtc) => GetTradeHistoryAsync(fromTimeUtc, toTimeUtc);
     }
 }

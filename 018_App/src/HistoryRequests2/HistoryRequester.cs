@@ -32,7 +32,7 @@ namespace HistoryRequests2
       int historyType = item.HistoryType;
       // The instrument in the request comes from the chart item, while the instrument parameter
       // goes into the message.
-      HistoryRequest historyParams = CreateHistoryRequest(item.GetInstrument(), item.QuoteCache, from, to,
+      HistoryRequest historyParams = CreateHistoryRequest(item.GetInstrument(), item.Quotes, from, to,
           historyType);
       historyParams.Options.Period = item.Period;
       SendHistoryRequest(data, instrument, historyParams);

@@ -296,11 +296,11 @@ namespace Indicators
 					if (host != null)
 					{
 						host.TradeManager.RemoveListener(this);
-						host.TradeManager.HistoryStore.OrderHistoryAdded -= new OrderHistoryEventHandler(OnOrderHistory);
+						host.TradeManager.HistoryStore.OnUpdateOrderHistory -= new OrderHistoryEventHandler(OnOrderHistory);
 					}
 					host = app;
 					host.TradeManager.AddListener(this);
-					host.TradeManager.HistoryStore.OrderHistoryAdded += new OrderHistoryEventHandler(OnOrderHistory);
+					host.TradeManager.HistoryStore.OnUpdateOrderHistory += new OrderHistoryEventHandler(OnOrderHistory);
 				}
 			}
 		}
@@ -337,7 +337,7 @@ namespace Indicators
 					if (app != null && app.Session != null && TimeFrameInfo.SpreadPlan != app.Session.SpreadPlan && CurrentMode == WatchKind.RealTime)
 					{
 						long minTime = Period > 0 ? Utils.ServerUtcTime.Ticks - 10 * Period * Utils.LastSequenceNumber : Utils.ServerUtcTime.Ticks - 600L * Utils.LastMessageId;
-						RealParent.ReloadMe(minTime);
+						RealParent.BeginReloadMe(minTime);
 					}
 
 					base.InstrumentDescription = newSymbol;
@@ -1127,7 +1127,7 @@ namespace Indicators
 			}
 			else if (RealParent != null)
 			{
-				if (newSymbol != RealParent.Instrument ||
+				if (newSymbol != RealParent.InstrumentDescription ||
 					newPeriod != RealParent.PeriodValue ||
 					!RealParent.ContainsIndicator(this))
 				{
@@ -1451,7 +1451,7 @@ namespace Indicators
 			calculationWatch = new Stopwatch();
 			subIndicatorsWatch = new Stopwatch();
 			LinesCount = 1;
-			Series[0] = new EmptySeries(0, DefaultStyle, DefaultWidth);
+			Series[0] = new EmptySeries(0, LineDisplayTimeFrame, LineShiftValue);
 			InitLines();
 			LineColors[0] = System.Drawing.Color.White.ToArgb();
 			LineVisible[0] = false;
@@ -1513,7 +1513,7 @@ namespace Indicators
 				{
 					bool initialized = IsInitialized;
 					RealParent.Remove();
-					RealParent.DetachIndicator(this, false);
+					RealParent.RemoveIndicator(this, false);
 
 					if (!initialized)
 					{
@@ -1551,7 +1551,7 @@ namespace Indicators
 				host.TradeManager != null)
 			{
 				host.TradeManager.RemoveListener(this);
-				host.TradeManager.HistoryStore.OrderHistoryAdded -= new OrderHistoryEventHandler(OnOrderHistory);
+				host.TradeManager.HistoryStore.OnUpdateOrderHistory -= new OrderHistoryEventHandler(OnOrderHistory);
 			}
 
 			Subscribe(InstrumentDescription, false);
@@ -2014,7 +2014,7 @@ namespace Indicators
 			if (RealParent == null)
 				return;
 
-			if (ProcessedCount != RealParent.Count)
+			if (BarCount != RealParent.Count)
 			{
 				ClearValues();
 				for (int i = 0; i < RealParent.Count; i++)
@@ -2042,7 +2042,7 @@ namespace Indicators
 					Script.ScriptCache.RefreshBarCount();
 				}
 
-				if (ProcessedCount < ci.Count)
+				if (BarCount < ci.Count)
 				{
 					if (SubIndicators.Count > 0)
 					{
@@ -2051,11 +2051,11 @@ namespace Indicators
 
 					if (mode == ModeOff)
 					{
-						CalcBar(false, isHistory);
+						NextBar(false, isHistory);
 					}
 					else
 					{
-						CalcBar(callbound, isHistory);
+						NextBar(callbound, isHistory);
 					}
 				}
 
@@ -3123,7 +3123,7 @@ namespace Indicators
 			if (cache == null)
 				cache = strategy.Host.TradeManager.ActiveCache;
 
-			ChartHost.GetOrCreate(strategy.InstrumentDescription, strategy.TimeFrameInfo, cache, true, true, false).AttachIndicator(strategy);
+			ChartHost.GetOrCreate(strategy.InstrumentDescription, strategy.TimeFrameInfo, cache, true, true, false).AddIndicator(strategy);
 		}
 	}
 }

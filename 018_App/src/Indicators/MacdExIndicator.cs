@@ -75,7 +75,7 @@ namespace Indicators {
             macdValues.Dispose();
             fastMa.Dispose();
             slowMa.Dispose();
-            macdValues = Charting3.ChartHost.CreateVector(Source);
+            macdValues = Charting3.ChartHost.CreateDataVector(Source);
             fastMa = new MovingAverageEx(fastPeriod, 1, 0, priceType);
             slowMa = new MovingAverageEx(slowPeriod, 1, 0, priceType);
             fastMa.Parent = Parent;

@@ -34,8 +34,8 @@ namespace Indicators {
         public override void Refresh(int count, bool newThread) {
             positiveFlow.Dispose();
             negativeFlow.Dispose();
-            positiveFlow = Charting3.ChartHost.CreateVector(Source);
-            negativeFlow = Charting3.ChartHost.CreateVector(Source);
+            positiveFlow = Charting3.ChartHost.CreateDataVector(Source);
+            negativeFlow = Charting3.ChartHost.CreateDataVector(Source);
             base.Refresh(count, newThread);
         }
         public override void NextBar(bool callBound, bool isHistory) {

@@ -155,16 +155,11 @@ namespace Indicators
             if (index >= 0 && index < lineWidths.Length)
                 lineWidths[index] = width;
         }
-
-        // The line settings under the names IndicatorManager.LoadIndicatorSettings uses.
-        internal int[] akbq => LineStyles;
         internal int[] __naf4717f091e39be7f6adf56c => LineStyles;
         internal bool[] akbu => ShowLines;
         internal int[] akcd => LineArrowCode;
         internal bool akca { get { return SeparateWindow; } set { SeparateWindow = value; } }
         internal ICSharpScript akaw => Script;
-        internal void akem(int index, int color) => SetLineColor(index, color);
-        internal void akel(int index, int width) => SetLineWidth(index, width);
 
         private string shortName;
 
@@ -316,8 +311,6 @@ namespace Indicators
         /// </summary>
         public new CSharpScript Script => IScript as CSharpScript;
 
-        public ProjectType ScriptType => ProjectType;
-
         /// <summary>
         /// How the script runs (live, debugged, in a backtest).
         /// </summary>
@@ -337,14 +330,6 @@ namespace Indicators
         {
             return 0;
         }
-
-        public int InputParametersCount => InputCount;
-
-        /// <summary>
-        /// The platform functions of a script that is not a C# script, called by their built names
-        /// (platform.SetLevelValue.Int.Double, ...).
-        /// </summary>
-        public DateEncoding.ScriptFunctionLibrary NativeUtil => Platform;
 
         /// <summary>
         /// The vendor's data cache the series' quotes come from (its RouteName names the route).
@@ -730,13 +715,6 @@ namespace Indicators
         /// </summary>
         protected IVectorCollection Series => this;
 
-        /// <summary>
-        /// Per line time shifts and value multipliers a line series is built with.
-        /// </summary>
-        protected List<int> DefaultStyle => FirstBar;
-
-        protected List<double> DefaultWidth => LastBar;
-
         protected bool[] LineVisible => ShowLines;
 
         /// <summary>
@@ -746,11 +724,6 @@ namespace Indicators
         {
             LinesCount = linesCount;
         }
-
-        /// <summary>
-        /// Bars computed so far.
-        /// </summary>
-        protected int ProcessedCount => BarCount;
 
         /// <summary>
         /// Empties the lines, the clouds and the bar stamps.
@@ -820,16 +793,8 @@ namespace Indicators
         /// </summary>
         protected void UpdateFrom(Charting3.ChartHost ci)
         {
-            while (ci != null && ProcessedCount < ci.Count)
-                CalcBar(true, true);
-        }
-
-        /// <summary>
-        /// Computes one new bar.
-        /// </summary>
-        protected void CalcBar(bool callBound, bool isHistory)
-        {
-            NextBar(callBound, isHistory);
+            while (ci != null && BarCount < ci.Count)
+                NextBar(true, true);
         }
 
         /// <summary>
@@ -900,7 +865,7 @@ namespace Indicators
             var item = FromScript(script);
             if (item == null || source == null)
                 return null;
-            for (int i = 0; args != null && i < args.Length && i < item.InputParametersCount; i++)
+            for (int i = 0; args != null && i < args.Length && i < item.InputCount; i++)
                 item.SetInputValue(item.GetInputParameter(i).Address, args[i]);
             Bind(item, source);
             item.Init(false);

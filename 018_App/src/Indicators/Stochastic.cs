@@ -89,9 +89,9 @@ namespace Indicators
             low.Dispose();
             kTriger.Dispose();
 
-            high = ChartHost.CreateSeries(Source);
-            low = ChartHost.CreateSeries(Source);
-            kTriger = ChartHost.CreateSeries(Source);
+            high = ChartHost.CreateDataVector(Source);
+            low = ChartHost.CreateDataVector(Source);
+            kTriger = ChartHost.CreateDataVector(Source);
 
             base.Refresh(count, newThread);
         }

@@ -216,7 +216,7 @@ namespace InstrumentLimits {
     }
 
     private string GetNoneText() {
-      return Localizer.aaqt("InstrumentDetailsPanel.None");
+      return Charting.Localization2.Translate("InstrumentDetailsPanel.None");
     }
 
     public string FormatUpperLimit() {

@@ -52,7 +52,7 @@ namespace MamAllocation
                 // Group properties depend on the mode so the editor refreshes their read-only
                 // state when it changes.
                 modeProperty.DependentNames.AddRange((from g in groups select GroupPrefix + g.Name).ToList());
-                modeProperty.Items = Enum.GetValues(typeof(MamAllocationMode)).Cast<MamAllocationMode>().Select(e => new Utils.ComboItem(Resources.Localizer.GetString(Core.Enums.EnumDescriptionExtensions.GetDescription<MamAllocationMode>(e)), (int)e)).ToArray();
+                modeProperty.Items = Enum.GetValues(typeof(MamAllocationMode)).Cast<MamAllocationMode>().Select(e => new Utils.ComboItem(Localization2.Translate(Core.Enums.EnumDescriptionExtensions.GetDescription<MamAllocationMode>(e)), (int)e)).ToArray();
                 propertySpecs.Add(modeProperty);
 
                 bool modeIsManual = MamSettingsProvider.AutoAllocateMode == MamAllocationMode.SpecificAccounts;

@@ -15,9 +15,9 @@ namespace OrderEditing
 
 		private bool isChecked;
 
-		public string Text => ResourceTranslator.aajr(textKey);
+		public string Text => Charting.Localization2.Translate(textKey);
 
-		public string ToolTip => ResourceTranslator.aajr(toolTipKey);
+		public string ToolTip => Charting.Localization2.Translate(toolTipKey);
 
 		public double Weight
 		{

@@ -57,8 +57,6 @@ namespace OrderTypes
         /// <summary>The MAM confirmation's names: the group's instrument, and its members passing / failing the check.</summary>
         public IInstrument GetPrimaryContract() => Instrument;
 
-        public int ValidAccountCount => ValidAccountsCount;
-
         public int IncorrectAccountCount => Accounts.Count(a => a != null && a.IsActive && a.HasError);
 
         public double GetMinLot() => Minimum;
@@ -70,7 +68,5 @@ namespace OrderTypes
         public void RefreshMargin() => Recalculate();
 
         public void UpdateEverything(bool needRecalculate) => Recalculate(needRecalculate);
-
-        public void UpdateAccountsCollection() => RaiseRecalculated();
     }
 }

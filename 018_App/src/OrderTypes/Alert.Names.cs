@@ -30,11 +30,5 @@ namespace OrderTypes
 			get { return ColoringAlert; }
 			set { ColoringAlert = value; }
 		}
-
-		/// <summary>The condition group whose Id is id, or null (= FindConditionGroup).</summary>
-		public ConditionGroup FindGroup(int id)
-		{
-			return FindConditionGroup(id);
-		}
 	}
 }

@@ -1020,18 +1020,18 @@ namespace OrderTypes
             try
             {
                 LogEntry ev = new LogEntry();
-                var data = MessageParser.GetTagValue(text, "mes");
+                var data = MessageParser.GetValue(text, "mes");
                 ev.SetProperties(data);
 
-                var act = MessageParser.GetTagValue(text, "act");
+                var act = MessageParser.GetValue(text, "act");
 
                 string TM_act_str = Localization2.Translate("AdditionalProperty." + act);
                 ev.action = TM_act_str != "AdditionalProperty." + act ? TM_act_str : act;
 
                 // IndexOf returns -1 for an unknown or missing tag, and the cast then gives the
                 // enum value -1 rather than throwing, so such entries keep an out-of-range type.
-                ev.eventType = (QuoteField2)EventTypeNames.IndexOf(MessageParser.GetTagValue(text, "typ"));
-                ev.src = (QuoteField)s_eventSources.IndexOf(MessageParser.GetTagValue(text, "src"));
+                ev.eventType = (QuoteField2)EventTypeNames.IndexOf(MessageParser.GetValue(text, "typ"));
+                ev.src = (QuoteField)s_eventSources.IndexOf(MessageParser.GetValue(text, "src"));
                 //parsing dateTime using known provider 
                 if (!DateTime.TryParseExact(text.Substring(2, 23), TimestampFormat, DateFormatInfo, System.Globalization.DateTimeStyles.None, out ev.dateTime))
                 {

@@ -17,9 +17,6 @@ namespace OrderTypes
 
         public DateTime Date { get; }
 
-        /// <summary>The series' expiration day (= Date), as the option chain reads it.</summary>
-        public DateTime ExpirationDate => Date;
-
         public string SeriesGroupName { get; }
 
         /// <summary>The series' name as the expiry lists show it before the date (= SeriesGroupName, e.g. "Weekly").</summary>

@@ -24,7 +24,7 @@ namespace OrderTypes
         {
             com.TalnoNor.Trading.cache.Asset asset = TradeApplication.Instance.TradeManager.DCache.FindAssetByName(AssetName);
             double price = asset?.Instrument != null ? asset.Instrument.Level1.getLastPrice(account) : Double.NaN;
-            double crossPrice = asset?.Instrument != null ? asset.Instrument.DataCache.CrossPrices.GetCrossPrice(asset.Instrument.Exp2, account.BaseCurrency, AlertLevel.LAST) : Double.NaN;
+            double crossPrice = asset?.Instrument != null ? asset.Instrument.DataCache.CrossPrices.GetCrossPrice(asset.Instrument.Exp2, account.Currency, AlertLevel.LAST) : Double.NaN;
             if (double.IsNaN(price) || double.IsNaN(crossPrice))
             {
                 return -1;

@@ -20,17 +20,5 @@ namespace OrderTypes
         {
             FormatConfirmationData(data, sesSettings?.Client, reportIns);
         }
-
-        /// <summary>The instrument the rows name by tradable id and route id (= FindInstrument).</summary>
-        public static IInstrument GetVariables(string[][] data)
-        {
-            return FindInstrument(data);
-        }
-
-        /// <summary>The caption and value shown for one row (= FormatRow).</summary>
-        public static IList<string> GetFilteredConfirmationData(string[] row, IInstrument instrument)
-        {
-            return FormatRow(row, instrument);
-        }
     }
 }

@@ -56,14 +56,6 @@ namespace OrderTypes
         /// <summary>The member's available funds after the trade (the manager warns when below zero).</summary>
         public double AfterTradeFunds;
 
-        /// <summary>The manager panel's names of the same figures: the margin the part needs (= InitialMargin), the
-        /// margin it releases, the funds after the trade (= AfterTradeFunds) and the change of funds (= ImpactOnPortfolio).</summary>
-        public double MarginRequired
-        {
-            get => InitialMargin;
-            set => InitialMargin = value;
-        }
-
         public double MarginReleased;
 
         public double FundsAfterTrade
@@ -106,8 +98,6 @@ namespace OrderTypes
             set => IsSelected = value;
         }
 
-        public double GetAllocatedQuantity() => GetQuantity();
-
         /// <summary>The member's own warning the manager shows under its table: the error text while the check failed.</summary>
         public string WarningText => HasError ? ErrorText : null;
 
@@ -127,12 +117,6 @@ namespace OrderTypes
 
         /// <summary>The member is left out of the group's orders (the MAM confirmation's "exclude" button).</summary>
         public bool IsExcluded { get; set; }
-
-        public bool Excluded
-        {
-            get => IsExcluded;
-            set => IsExcluded = value;
-        }
 
         public void AddChangedListener(EventHandler listener) => Changed += listener;
 

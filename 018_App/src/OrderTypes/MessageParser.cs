@@ -22,11 +22,6 @@ namespace OrderTypes
 			return match.Success ? match.Groups["value"].Value : string.Empty;
 		}
 
-		public static string GetTagValue(string text, string tag)
-		{
-			return GetValue(text, tag);
-		}
-
 		/// <summary>
 		/// The value of an attribute of the first element with the given name; an empty element
 		/// name takes the first element that has the attribute.

@@ -10,22 +10,9 @@ namespace OrderTypes
 	/// </summary>
 	public partial class OrderTicket
 	{
-		public string GroupNames { get => GroupName; set => GroupName = value; }
-
-		public System.DateTime ExpiryDate { get => ExpireDate; set => ExpireDate = value; }
-
-		/// <summary>The market order's allowed slippage (Spread: 0 takes the account's spread price).</summary>
-		public double Slippage { get => Spread; set => Spread = value; }
-
-		public ProductType ProductKind { get => ProductType; set => ProductType = value; }
 
 		/// <summary>The stop loss and take profit sent with the order.</summary>
 		public OrderTriggerState Mode { get => BracketSettings; set => BracketSettings = value; }
-
-		/// <summary>The OCO legs' settings.</summary>
-		public ConditionSet Conditions { get => Modifier; set => Modifier = value; }
-
-		public long OrderId { get => ClientNumber; set => ClientNumber = value; }
 
 		/// <summary>
 		/// A paper's cash amount and its permission to trade the instrument outside the trading hours;

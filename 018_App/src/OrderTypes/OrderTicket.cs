@@ -1030,7 +1030,7 @@ namespace OrderTypes
 			try
 			{
 				IInstrument instrument = Instrument;
-				bool isIndex = dataManager.PortfolioSummary.IsIndex(instrument?.InstrumentDescription);
+				bool isIndex = dataManager.PortfolioSummary.IsPortfolioInstrument(instrument?.InstrumentDescription);
 
 				if (!isIndex)
 				{
@@ -1576,7 +1576,7 @@ namespace OrderTypes
 			// zero, and the instrument is not an index.
 			if ((priceRequired && OrderType == 10031)
 				&& Spread == 0
-				&& !dataManager.PortfolioSummary.IsIndex(instrument.InstrumentDescription)
+				&& !dataManager.PortfolioSummary.IsPortfolioInstrument(instrument.InstrumentDescription)
 				&& double.IsNaN(Price))
 				return false;
 
@@ -1747,7 +1747,7 @@ namespace OrderTypes
 			if (instrument == null) return false;
 			if (m_lOrdType == 0) return false;
 			DataCache2 cache = instrument.DataCache;
-			bool isIndex = cache.TradeConnection.PortfolioSummary.IsIndex(instrument.InstrumentDescription);
+			bool isIndex = cache.TradeConnection.PortfolioSummary.IsPortfolioInstrument(instrument.InstrumentDescription);
 
 			// For an index the TIF must be allowed by every distinct route of its member
 			// instruments. An index with no members gives false, and a member route that is not

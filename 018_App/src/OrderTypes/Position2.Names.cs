@@ -14,30 +14,15 @@ namespace OrderTypes
 		/// <summary>The instrument's lot size; 1 without an instrument or a lot size.</summary>
 		public static int GetLotSize(Trading.Orders.IInstrument instrument) => instrument == null || instrument.LotSize <= 0 ? 1 : instrument.LotSize;
 
-		/// <summary>The value of one price unit per unit of quantity (= GetContractFactor: tick cost / pip size x multiplier, or the multiplier).</summary>
-		public static double GetPointCost(Trading.Orders.IInstrument instrument) => GetContractFactor(instrument);
-
 		/// <summary>The id shown for the position (its PositionId).</summary>
 		public string GetDisplayId() => PositionId;
 
 		/// <summary>The side word (buy/sell, or long/short), with the option's expiry and strike when asked (= GetDescription).</summary>
 		public string GetSideText(bool showExpStrike, bool isPositionShortLongWords, ClientSettings sett) => GetDescription(showExpStrike, isPositionShortLongWords, sett);
 
-		/// <summary>The instrument, as the quantity formatter takes it.</summary>
-		public IInstrument Descriptor => Instrument;
-
-		/// <summary>The instrument (the mutual close form reads its LotSize).</summary>
-		public IInstrument SymbolInfo => Instrument;
-
 		public ProductType GetProductType() => ProductType;
 
-		/// <summary>The position's open profit or loss (GetProfit), in the account's currency when asked.</summary>
-		public double GetProfitLoss(bool useAccountCurr) => GetProfit(useAccountCurr);
-
 		public com.TalnoNor.Trading.cache.Positions.OptionExerciseStatus? GetExerciseStatus() => ExerciseStatus;
-
-		/// <summary>The back test's name of RefreshQuoteValues: re-prices the position from its instrument's quotes.</summary>
-		public double UpdateFromQuote() => RefreshQuoteValues();
 
 		/// <summary>The order that opened the position (OpenOrderId) while the book still holds it; null once it is gone.</summary>
 		public ProtectiveOrder GetOrder() => string.IsNullOrEmpty(OpenOrderId) ? null : DataCache?.OpenOrdersCache?.GetOrderById(OpenOrderId);
@@ -53,8 +38,6 @@ namespace OrderTypes
 
 		/// <summary>The modify panel's names: the position's instrument as a cached instrument (its lot size and price format), and its connection's data cache.</summary>
 		public global::Trading.Orders.CachedInstrument GetTrader() => Instrument as global::Trading.Orders.CachedInstrument;
-
-		public DataCache2 GetServer() => GetOwnerCache();
 
 		/// <summary>
 		/// A leg of a net position whose net (super) position the book no longer holds; false for a position

@@ -43,8 +43,6 @@ namespace OrderTypes
 
 		public global::Trading.Orders.IInstrument getOrder() => Instrument;
 
-		public int getAccountId() => GetSide();
-
 		/// <summary>The scale of an instrument's amount in the exposure (no instrument here scales it: 1).</summary>
 		public static double GetSlideCoefficient(global::Trading.Orders.IInstrument instrument) => 1.0;
 

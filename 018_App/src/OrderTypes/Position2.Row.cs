@@ -22,14 +22,7 @@ namespace OrderTypes
 			return Instrument.ExpDate.Year > 2000;
 		}
 
-		/// <summary>The position's open value: open price x amount x contract size (the risk base), in the account's
-		/// currency when asked.</summary>
-		public double GetCostBase(bool inBaseCurrency) => GetRiskBase(inBaseCurrency);
-
 		/// <summary>The interest accrued on the position (a bond's); null: the position message carries none.</summary>
 		public double? GetAccruedInterest() => null;
-
-		/// <summary>The instrument's quantity rules (lot size, step, limits): the instrument, once it is known.</summary>
-		public IInstrument QuantitySettings => Instrument;
 	}
 }

@@ -855,7 +855,7 @@ namespace OrderTypes
 		/// </summary>
 		public double GetMarkupAmount()
 		{
-			double crossPrice = DataCache.crossRatesCache.GetCrossPrice(this.instrument.Exp2, Account.BaseCurrency);
+			double crossPrice = DataCache.crossRatesCache.GetCrossPrice(this.instrument.Exp2, Account.Currency);
 			if (Account.AccountType == com.TalnoNor.Trading.cache.AccountType.MultiAsset)
 			{
 				crossPrice = 1.0;
@@ -863,7 +863,7 @@ namespace OrderTypes
 			double result = 0.0;
 			if (Account != null && Account.CrossratesPlan != null)
 			{
-				result = Account.CrossratesPlan.GetMarkup(this.instrument.Exp2, Account.BaseCurrency, crossPrice, this.instrument, Operation == 10000, out _);
+				result = Account.CrossratesPlan.GetMarkup(this.instrument.Exp2, Account.Currency, crossPrice, this.instrument, Operation == 10000, out _);
 			}
 			return result;
 		}
@@ -919,7 +919,7 @@ namespace OrderTypes
 			double instrumentCrossPrice;
 			if (com.TalnoNor.Trading.cache.RiskPlan.GetUseSameCrossPriceForOpenClose(Account, this.instrument, ProductCategory) || openCrossPrice == 0.0)
 			{
-				double crossPrice = this.dataCache.crossRatesCache.GetCrossPrice(this.instrument.Exp2, Account.BaseCurrency);
+				double crossPrice = this.dataCache.crossRatesCache.GetCrossPrice(this.instrument.Exp2, Account.Currency);
 				if (Account.AccountType == com.TalnoNor.Trading.cache.AccountType.MultiAsset)
 				{
 					crossPrice = 1.0;

@@ -13,18 +13,13 @@ namespace OrderTypes
 
 		public double Transfer => GetCurrentPrice();
 
-		public int mTransferMode => this.Operation;
-
 		/// <summary>
 		/// The order type code: an order's own type (ProtectiveOrder), a position's opening order's type
 		/// (Position2); 0 for anything else.
 		/// </summary>
 		public virtual int GetOrderType() => 0;
 
-		/// <summary>The kind of price the order is placed at, as the ladder's price calculator takes it: its order type code.</summary>
-		public int GetPriceType() => GetOrderType();
-
-		public int PriceType => GetPriceType();
+		public int PriceType => GetOrderType();
 
 		/// <summary>The order's action and state flags (what may be done with it, its state); no message of this server carries them: 0.</summary>
 		public int GetActionFlags() => 0;

@@ -6,9 +6,6 @@ namespace OrderTypes
         /// "CareComment" column).</summary>
         public string GetCareComment() => Comment;
 
-        /// <summary>The orders panel's name of the same cell's text (= GetCareComment).</summary>
-        public string GetStopLimitError() => GetCareComment();
-
         /// <summary>The scalper's name of the expiry (= GetExpirationDate, the ExpireTime).</summary>
         public System.DateTime GetExpireDate() => ExpireTime;
 
@@ -30,12 +27,6 @@ namespace OrderTypes
         {
             return Charting.Localization2.Translate("general.trading." + Charting.ActiveTradeManager.GetOrderSideName(Operation));
         }
-
-        /// <summary>
-        /// Where the orders panel reads how positions are kept for the order (its TradingPositionType): the
-        /// order's instrument, which carries that setting here.
-        /// </summary>
-        public global::Trading.Orders.IInstrument AccountSettings => Instrument;
 
         /// <summary>The order or position this order is bound to (its BoundOrderId) while the book holds it; null for none.</summary>
         public PositionBase GetParent()

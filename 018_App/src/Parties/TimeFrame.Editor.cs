@@ -39,12 +39,6 @@ namespace Parties
 			return Period;
 		}
 
-		/// <summary>The time unit of the period (GetTimePeriod).</summary>
-		public TimePeriods GetModfactor()
-		{
-			return GetTimePeriod();
-		}
-
 		/// <summary>The chart mode's key (renko "size$style$...", kagi reversal, point and figure "box$style$reversal" ...).</summary>
 		public string GetOrignalData()
 		{

@@ -16,32 +16,12 @@ namespace Parties
             set { InstrumentsAccount = value; }
         }
 
-        public long __ne6a95b2dfb83932c8b6c33f1
-        {
-            get { return StartTicks; }
-            set { StartTicks = value; }
-        }
-
-        public long __ne4c756715a583f9be3423b0d
-        {
-            get { return EndTicks; }
-            set { EndTicks = value; }
-        }
-
         /// <summary>The panel showing the data sits in a chart.</summary>
         public bool ChartIntegrated { get; private set; }
-
-        public void __n949b9edb151ff1edcb1908ff(global::Trading.Orders.IInstrument instrument) { SetInstrument(instrument); }
 
         public void __n899b3e39b712f549fc2ed9e0(TimeFrameInfo timeFrame) { Options = timeFrame; }
 
         public TimeFrameInfo __nd62cb066ff6dada05bf6fe2d() { return Options; }
-
-        public void __nd5d0586ef2c3e1634970f54e(bool forceReload) { SetAlreadySubscribed(forceReload); }
-
-        public void __n34ee25e2d26be83cfe596b16(bool tradesHistory) { SetTradesHistory(tradesHistory); }
-
-        public void __n430307f5d973e7f5cd5f8bde(bool incremental) { SetIncremental(incremental); }
 
         public void __n2cb81ac73427a96581fc28e4(bool chartIntegrated) { ChartIntegrated = chartIntegrated; }
 

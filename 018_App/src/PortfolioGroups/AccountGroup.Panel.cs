@@ -17,10 +17,5 @@ namespace PortfolioGroups
 
         /// <summary>The group's name, as the accounts table's group column shows it.</summary>
         public string GetGroupName() => Name;
-
-        public void close()
-        {
-            RemoveAllAccounts();
-        }
     }
 }

@@ -31,11 +31,6 @@ namespace Rendering
             return (int)Math.Round(lineSpacing / 2f - ascent + capHeight / 2f);
         }
 
-        public static int GetTextHeight(Font font, string text)
-        {
-            return GetTopOffset(font, text);
-        }
-
         /// <summary>The ink height of a capital letter at that size.</summary>
         private static float GetCapitalHeight(FontFamily family, FontStyle style, float emSize)
         {

@@ -213,7 +213,7 @@ namespace ScriptEngine
 
         public void RefreshBarCount()
         {
-            if (Indicator.ScriptType == ProjectType.Indicator)
+            if (Indicator.Type == ProjectType.Indicator)
                 LocalCurrentBar = Indicator.BarCount;
             else
             if (Series != null)
@@ -257,7 +257,7 @@ namespace ScriptEngine
         {
             // The indicator's own main series reports the indicator's bar count, which can differ
             // from the series count.
-            if (Indicator.ScriptType == ProjectType.Indicator && ci == Indicator.MainSeries)
+            if (Indicator.Type == ProjectType.Indicator && ci == Indicator.MainSeries)
             {
                 return Indicator.BarCount;
             }

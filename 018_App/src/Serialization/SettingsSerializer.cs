@@ -19,9 +19,6 @@ namespace Serialization
             return string.IsNullOrEmpty(json) ? default(T) : JsonConvert.DeserializeObject<T>(json);
         }
 
-        // Serialize / Deserialize under the hashed names the panels' settings call them by.
-        public static string __n6a96c914c131c9342113c71d(object value) => Serialize(value);
-
         public static T __nd764f84be93c8b7a75fc7d42<T>(string json) => Deserialize<T>(json);
     }
 }

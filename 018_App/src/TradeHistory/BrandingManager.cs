@@ -425,11 +425,11 @@ namespace TradeHistory
 				{
 					copyNeeded = true;
 				}
-				if (fileProvider.FileExists(targetPath) && fileProvider.ReadFile(targetPath).OuterXml.Replace("\r\n", "").Trim() == Charting.AppContext.yzg(bln.program_ini).Trim())
+				if (fileProvider.FileExists(targetPath) && fileProvider.ReadFile(targetPath).OuterXml.Replace("\r\n", "").Trim() == SettingsXmlStore.GetTemplate(bln.program_ini).Trim())
 				{
 					copyNeeded = true;
 				}
-				if (fileProvider.FileExists(backupPath) && fileProvider.ReadFile(backupPath).OuterXml.Replace("\r\n", "").Trim() == Charting.AppContext.yzg(bln.program_ini).Trim())
+				if (fileProvider.FileExists(backupPath) && fileProvider.ReadFile(backupPath).OuterXml.Replace("\r\n", "").Trim() == SettingsXmlStore.GetTemplate(bln.program_ini).Trim())
 				{
 					copyNeeded = true;
 				}
@@ -498,7 +498,7 @@ namespace TradeHistory
 					return;
 				}
 				BrandingManager.CopyConnectionNode(downloadedNode, programNode);
-				Charting.AppContext.yzr(programDocument, AppConfig.ProgramIniPath);
+				SettingsXmlStore.SaveDocument(programDocument, AppConfig.ProgramIniPath);
 			}
 			catch (Exception ex)
 			{
@@ -521,7 +521,7 @@ namespace TradeHistory
 				{
 					return new ValueTuple<XmlDocument, XmlNode>(null, null);
 				}
-				XmlDocument xmlDocument = Charting.AppContext.yzp(programIniFile);
+				XmlDocument xmlDocument = SettingsXmlStore.LoadDocument(programIniFile);
 				XmlNodeList elementsByTagName = xmlDocument.GetElementsByTagName("connectionList");
 				return new ValueTuple<XmlDocument, XmlNode>(xmlDocument, (elementsByTagName != null && elementsByTagName.Count > 0) ? elementsByTagName[0] : null);
 			}

@@ -12,9 +12,7 @@ namespace TradeHistory
 	/// </summary>
 	public partial class ClientSettings
 	{
-		#region quantity in lots
-
-		public bool IsQuantityInLots { get { return IsEnabled; } set { IsEnabled = value; } }
+#region quantity in lots
 		public bool ShowAmountInLots() { return IsEnabled; }
 		public bool IsQuantityMode() { return IsEnabled; }
 		public bool IsAmountInLots() { return IsEnabled; }
@@ -53,8 +51,6 @@ namespace TradeHistory
 		public void RemoveChangedHandler(SettingsChangedHandler handler) { FavoritesChanged -= handler; }
 		public void AddRenamedHandler(Action<string, string> handler) { ListRenamed += handler; }
 		public void RemoveRenamedHandler(Action<string, string> handler) { ListRenamed -= handler; }
-		public void Rename(string oldName, string newName) { RenameFavoritesList(oldName, newName); }
-		public string GetNewListName() { return CreateUniqueListName(); }
 
 		/// <summary>The favourite symbol lists (Favorites), and the favourite users and scripts the settings keep as the
 		/// texts they were saved as (property.general.favoriteUsers / favoriteScripts).</summary>

@@ -12,17 +12,5 @@ namespace TradeHistory
 		{
 			return new DataCapabilities(AllowedPeriods);
 		}
-
-		/// <summary>The history types served for a period (GetHistoryPeriods: for ticks the quote type and trades, 4).</summary>
-		public int[] GetDataKinds(int period)
-		{
-			return GetHistoryPeriods(period);
-		}
-
-		/// <summary>The instrument route's broker list (GetSeriesEntry), whose brokers the cluster filter offers as groups.</summary>
-		public SeriesCacheEntry GetSeriesCache(global::Trading.Orders.IInstrument instrument)
-		{
-			return GetSeriesEntry(instrument);
-		}
 	}
 }

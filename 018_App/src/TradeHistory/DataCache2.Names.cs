@@ -17,7 +17,6 @@ namespace TradeHistory
 		public com.TalnoNor.Trading.cache.Rules GetRulesManager() { return Rules; }
 		public com.TalnoNor.Trading.cache.Rules GetAccessRules() { return Rules; }
 		public com.TalnoNor.Trading.cache.Rules getAccessManager() { return Rules; }
-		public com.TalnoNor.Trading.cache.Rules SecureFunctions { get { return Rules; } }
 		public com.TalnoNor.Trading.cache.Rules __nfe0dab164762fa59bab76427() { return Rules; }
 		public com.TalnoNor.Trading.cache.Rules GetCachedWarehouseData() { return Rules; }
 		public com.TalnoNor.Trading.cache.Rules GetFunctionControl() { return Rules; }
@@ -25,28 +24,10 @@ namespace TradeHistory
 
 		/// <summary>The server's number format (its DOUBLE_FORMAT rule, the one Utils.ResolveDoubleFormat applies); null when unset.</summary>
 		public string GetNumberFormat() { return Rules?.GetRuleValue("DOUBLE_FORMAT", null); }
-
-		/// <summary>The connection's base currency under the names the panels read it by (BaseCurrency).</summary>
-		public string DefaultCurrency { get { return BaseCurrency; } }
-		public string MAIN_CURRENCY { get { return BaseCurrency; } }
-		public string Currency { get { return BaseCurrency; } }
 		public string DefaultAssetName { get { return BaseCurrency; } }
 
 		/// <summary>The connection's assets (GetAssets).</summary>
 		public Asset[] Assets { get { return GetAssets(); } }
-
-		public Asset GetAssetByName(string name) { return FindAssetByName(name); }
-		public Asset AssetByName(string name) { return FindAssetByName(name); }
-		public Asset GetAsset(string name) { return FindAssetByName(name); }
-		public Asset GetAssetById(int id) { return FindAsset(id); }
-		public Asset GetAsset(int id) { return FindAsset(id); }
-		public Asset GetRegisteredAsset(int id) { return FindAsset(id); }
-
-		/// <summary>
-		/// The asset of the connection's base currency (the one cross prices convert to).
-		/// </summary>
-		public Asset GetDefaultAsset() { return GetBaseAsset(); }
-		public Asset GetBaseCurrency() { return GetBaseAsset(); }
 
 		public IOrderBook GetOrders() { return OpenOrdersCache; }
 		public IOrderBook RequestTable() { return OpenOrdersCache; }
@@ -62,20 +43,8 @@ namespace TradeHistory
 		/// <summary>The connection's working order of that id (null when there is none).</summary>
 		public OrderTypes.ProtectiveOrder FindOrder(string orderId) { return OpenOrdersCache?.FindOrder(orderId); }
 
-		/// <summary>
-		/// The connection's users as the account rows reach them: GetUsers().GetCurrentUser() is the
-		/// user logged in on this connection.
-		/// </summary>
-		public CrossRatesCache CrossRateProvider { get { return CrossRates; } }
-		/// <summary>The session's live cross rates, under the name the trades table reads them by.</summary>
-		public CrossRatesCache Session { get { return CrossRates; } }
-		public CrossRatesCache CrossPriceHandler { get { return CrossRates; } }
-		public CrossRatesCache MathCalculator { get { return CrossRates; } }
-		public CrossRatesCache CrossPriceCache { get { return CrossRates; } }
-
 		/// <summary>The connection's algorithm store (market consensus, heatmap, high/low lists).</summary>
 		public Algorithms.AlgorithmCache AlgorithmCache { get { return marketDepthCache; } }
-		public Algorithms.AlgorithmCache AlgorithmsCache { get { return marketDepthCache; } }
 
 		/// <summary>The connection's news feeds (subscriptions, feed names, history).</summary>
 		public NewsSubscriptions News { get { return tradeSessionManager; } }
@@ -103,12 +72,6 @@ namespace TradeHistory
 
 		/// <summary>The connection's trading ideas (strategies and their signals).</summary>
 		public TradingIdeas.TradingIdeaCache IdeasCache { get { return quoteCache; } }
-		/// <summary>The ideas panel's name of the ideas cache (its strategy subscription requests).</summary>
-		public TradingIdeas.TradingIdeaCache HttpReq { get { return IdeasCache; } }
-		public TradingIdeas.TradingIdeaCache TradingIdeas { get { return quoteCache; } }
-
-		/// <summary>The connection's quote source (its quote cache for an online connection).</summary>
-		public App.Alerts.QuoteController QuoteSource { get { return quoteController; } }
 		/// <summary>The connection's quote cache (the quote controller as a QuoteCache, as PortfolioInstrument reads it); null for another controller.</summary>
 		public QuoteCache ReturnQuoteCache() { return quoteController as QuoteCache; }
 		/// <summary>The connection's level-2 books (its one book, the quote cache, id 0); null without a quote cache.</summary>
@@ -120,7 +83,6 @@ namespace TradeHistory
 		public DataCache2 GetUsers() { return this; }
 		public DataCache2 GetUserManager() { return this; }
 		public User GetCurrentUser() { return LoginInfo?.CurrentUser; }
-		public User CurrentUser() { return GetCurrentUser(); }
 
 		/// <summary>The connection's login session (who is logged in).</summary>
 		public OrderTypes.LoginSession GetCurrentSession() { return LoginInfo; }
@@ -140,9 +102,6 @@ namespace TradeHistory
 		public RouteCaches.IRouteLookup GetRouteCache() { return RouteCache; }
 		public RouteCaches.IRouteLookup Routes() { return RouteCache; }
 		public RouteCaches.IRouteLookup GetRoutesCache() { return RouteCache; }
-
-		/// <summary>The user logged in on this connection (= GetCurrentUser) and an account of the connection by its id.</summary>
-		public User GetActiveUser() { return GetCurrentUser(); }
 		public com.TalnoNor.Trading.cache.Account FindAccount(string id) { return AccountCache?.FindAccount(id); }
 
 		/// <summary>The connection's portfolio manager: its portfolio-management cache (= DepthCache).</summary>
@@ -155,9 +114,6 @@ namespace TradeHistory
 		public Reports.ReportCache GetReportManager() { return reportService; }
 		public Reports.ReportCache Allowed() { return reportService; }
 		public Reports.ReportCache GetReportsCache() { return reportService; }
-		/// <summary>The report panel's names: the allowed reports (= GetReportsCache()), the connection (the cache is its
-		/// connection) and the session that serves reports (GetReport(ReportDefinition) returns the report's tables).</summary>
-		public Reports.ReportCache Reports() { return GetReportsCache(); }
 		public DataCache2 Connection() { return this; }
 		public TradeSession ReportsService() { return VendorStream; }
 
@@ -174,15 +130,9 @@ namespace TradeHistory
 		public DataCache2 GetTradingStore() { return this; }
 		/// <summary>The exchanges' list settings the high / low list reads (none come from the server: the defaults).</summary>
 		public Algorithms.ExchangeConfig GetExchangeConfig() { return new Algorithms.ExchangeConfig(); }
-		/// <summary>A request sent and answered synchronously (= SendToVendor: it returns once the reply sequence is in, the answer filling the request), under the portfolio panels' names.</summary>
-		public void ProcessRequest(Connections.TerminalMessage request) { SendToVendor(request); }
-		public void processRequest(Connections.TerminalMessage request) { SendToVendor(request); }
-		public void process(Connections.TerminalMessage request) { SendToVendor(request); }
 		/// <summary>The connection's notification messages (their counter and requests) and its products (the entitlements), as the notifications panel names them.</summary>
 		public NotificationsModule.NotificationCounter GetMessageCache() { return EventCache; }
 		public EntitlementSubscriptions.ProductManager GetProductCache() { return TradeRiskCache; }
-		/// <summary>The connection's product entitlements, as the gainers / losers list checks an instrument's data against them.</summary>
-		public EntitlementSubscriptions.ProductManager InstrumentDescriptionsCache { get { return TradeRiskCache; } }
 		/// <summary>The same product entitlements under the names the calendars and lists take them by (the user's entitled products and exchanges).</summary>
 		public EntitlementSubscriptions.ProductManager GetInstrumentFilter() { return TradeRiskCache; }
 		public EntitlementSubscriptions.ProductManager GetUserCache() { return TradeRiskCache; }

@@ -19,8 +19,5 @@ namespace TradeHistory
 				? new SeriesCacheEntry(brokers)
 				: null;
 		}
-
-		/// <summary>The time and sales / aggressor panels' hashed name of GetSeriesEntry.</summary>
-		public SeriesCacheEntry __n9282b522de93359fd9027804(global::Trading.Orders.IInstrument instrument) => GetSeriesEntry(instrument);
 	}
 }

@@ -7,8 +7,5 @@ namespace TradeHistory
 		public PriceTypeInfo GetSessionInfo() => SessionTotals.Info();
 
 		public TotalsSettings GetSettings() => SessionTotals.Settings();
-
-		/// <summary>The server's currency the totals fall back to (BaseCurrency).</summary>
-		public string DefaultSessionName => BaseCurrency;
 	}
 }

@@ -70,17 +70,17 @@ namespace TradeHistory
                     obj = ProjectRegistry.GetXmlValue(xmlDoc, "line" + i.ToString() + ".Color", true);
                     if (obj != null)
                     {
-                        scriptIndicator.akem(i - 1, int.Parse((string)obj));
+                        scriptIndicator.SetLineColor(i - 1, int.Parse((string)obj));
                     }
                     obj = ProjectRegistry.GetXmlValue(xmlDoc, "line" + i.ToString() + ".Style", true);
                     if (obj != null)
                     {
-                        scriptIndicator.akbq[i - 1] = int.Parse((string)obj);
+                        scriptIndicator.__naf4717f091e39be7f6adf56c[i - 1] = int.Parse((string)obj);
                     }
                     obj = ProjectRegistry.GetXmlValue(xmlDoc, "line" + i.ToString() + ".Width", true);
                     if (obj != null)
                     {
-                        scriptIndicator.akel(i - 1, int.Parse((string)obj));
+                        scriptIndicator.SetLineWidth(i - 1, int.Parse((string)obj));
                     }
                     obj = ProjectRegistry.GetXmlValue(xmlDoc, "line" + i.ToString() + ".Symbol", true);
                     if (obj != null)

@@ -11,12 +11,7 @@ namespace TradeHistory
     /// </summary>
     public partial class NewsSubscriptions
     {
-        public void AddListener(INewsListener listener) => SubscribeAll(listener);
-
-        public void RemoveListener(INewsListener listener) => UnsubscribeAll(listener);
 
         public Dictionary<int, string> GetRoutes() => RouteNames;
-
-        public List<NewsItem> LoadNews(DateTime from, DateTime to, int routeId, int limit, CancellationToken token) => LoadHistory(from, to, routeId, limit, token);
     }
 }

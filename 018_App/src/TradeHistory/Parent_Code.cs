@@ -110,7 +110,7 @@ namespace TradeHistory
             ThreadRunner.StartBackground(LoadScriptFolders);
 
             // init gateway interfaces
-            LoadConnections(Charting.AppContext.yzl("connectionList"));
+            LoadConnections(Charting.SettingsXmlStore.GetNode("connectionList"));
 
             // DataPath must be set before the event log is opened, because the log path is built
             // from dataPath and the setter creates the folder.

@@ -363,7 +363,7 @@ namespace TradeHistory
           // account sum into NaN.
           if (RiskPlan.GetCalculateMarginType(position.Account, position.Symbol, position.ProductCategory) == MarginTypes.MARGIN_STOCK && position.Operation != 10001)
           {
-            double crossPrice = this.dataCache.crossRatesCache.GetCrossPrice(position.Symbol.Exp2, position.Account.BaseCurrency, AlertLevel.None);
+            double crossPrice = this.dataCache.crossRatesCache.GetCrossPrice(position.Symbol.Exp2, position.Account.Currency, AlertLevel.None);
             if (!double.IsNaN(position.AveragePrice))
               totals.StockValue += position.AveragePrice * position.Amount * position.Symbol.LotSize * (crossPrice - Math.Abs(position.GetCrossPriceAdjustment()));
           }

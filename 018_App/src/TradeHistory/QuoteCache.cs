@@ -278,7 +278,7 @@ namespace TradeHistory
                 for (int i = 0; i < list.Count; i++)
                 {
                     var ci = list[i];
-                    if (ci.Instrument.Equals(instrumentDescription) && TimeFrameInfo.AreEqual(ci.TimeFrame, timeFrameInfo))
+                    if (ci.InstrumentDescription.Equals(instrumentDescription) && TimeFrameInfo.AreEqual(ci.TimeFrame, timeFrameInfo))
                     {
                         if (ci.DataKind == 1)
                         {
@@ -384,7 +384,7 @@ namespace TradeHistory
                     baseIndicator.RuntimeMode = runtimeMode;
 
                     for (int i = 0; i < args.Length + offset
-                            && i < baseIndicator.InputParametersCount; i++)
+                            && i < baseIndicator.InputCount; i++)
                     {
                         var parameter = baseIndicator.GetInputParameter(i);
                         baseIndicator.SetInputValue(parameter.Address, args[i]);

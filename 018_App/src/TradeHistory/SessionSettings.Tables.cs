@@ -9,8 +9,5 @@ namespace TradeHistory
 
 		/// <summary>A time as the details pages and caches keep it (UTC as it is).</summary>
 		public DateTime CorrectTimeForPageAndCache(DateTime utc, DataCache2 dc) => utc;
-
-		/// <summary>The date in the exchange's time (the basket's counterpart of ToLocalDateTime: the same conversion).</summary>
-		public DateTime ToExchangeDate(DateTime utc, DataCache2 dc) => ToLocalDateTime(utc, dc);
 	}
 }

@@ -68,20 +68,6 @@ namespace TradeHistory
 				this.quantityInLots = value;
 			}
 		}
-
-		public bool IsAmountInLots { get { return this.IsQuantityInLots; } set { this.IsQuantityInLots = value; } }
-		public bool IsLotMode { get { return this.IsQuantityInLots; } }
-		public bool IsLotsMode { get { return this.IsQuantityInLots; } }
-		public bool UseLots { get { return this.IsQuantityInLots; } }
-		public bool ShowInLots { get { return this.IsQuantityInLots; } }
-		public bool ShowLots { get { return this.IsQuantityInLots; } }
-		public bool IsShowLots { get { return this.IsQuantityInLots; } }
-		public bool IsVolumeInLots { get { return this.IsQuantityInLots; } }
-		public bool QuantityInLots { get { return this.IsQuantityInLots; } }
-		public bool ShowQuantityInLots { get { return this.IsQuantityInLots; } }
-		public bool PanelShowAsLots { get { return this.IsQuantityInLots; } }
-		public bool IsInLots { get { return this.IsQuantityInLots; } }
-		public bool axxc { get { return this.IsQuantityInLots; } }
 		public bool GetShowLots() { return this.IsQuantityInLots; }
 		public bool ShowVolumeInLots() { return this.IsQuantityInLots; }
 		/// <summary>The size format the level 1 sizes are read with: in lots.</summary>
@@ -113,8 +99,6 @@ namespace TradeHistory
 			}
 		}
 
-		public Account QuoteLevel { get { return this.CurAccount; } }
-
 		#endregion
 
 		#region times in the user's time zone
@@ -123,14 +107,6 @@ namespace TradeHistory
 		{
 			return this.Client?.ActiveTimeZone ?? TimeZoneInfo.Local;
 		}
-
-		public TimeZoneInfo getTimeZoneInfo() { return this.GetTimeZone(); }
-
-		/// <summary>
-		/// The status-bar clock's names: the time in the user's zone (ToLocalTime), the zone it shows ("local",
-		/// "server" or a zone id: the client settings' TimeZoneId) and the zones its list offers.
-		/// </summary>
-		public DateTime GetTime(DateTime utc, DataCache2 dc) { return this.ToLocalTime(utc, dc); }
 
 		public void SetTimeZone(string timeZoneId)
 		{
@@ -173,32 +149,13 @@ namespace TradeHistory
 			ClientSettings client = this.Client;
 			return client != null ? client.ToUtcTime(time, dc, checkTimeForDayHighLight) : time.ToUniversalTime();
 		}
-
-		public DateTime ConvertToLocalTime(DateTime utc, DataCache2 dc) { return this.ToLocalTime(utc, dc); }
-		public DateTime FromUTCToClientTime(DateTime utc, DataCache2 dc) { return this.ToLocalTime(utc, dc); }
-		public DateTime ToUserTime(DateTime utc, DataCache2 dc) { return this.ToLocalTime(utc, dc); }
-		public DateTime ConvertUtcToLocal(DateTime utc, DataCache2 dc) { return this.ToLocalTime(utc, dc); }
-		public DateTime ToLocalDateTime(DateTime utc, DataCache2 dc) { return this.ToLocalTime(utc, dc); }
-		public DateTime ServerTimeToTerminalTime(DateTime utc, DataCache2 dc) { return this.ToLocalTime(utc, dc); }
 		public DateTime ConvertLocalToUtc(DateTime time, DataCache2 dc) { return this.ToServerTime(time, dc); }
-		public DateTime wxt(DateTime utc, DataCache2 dc) { return this.ToLocalTime(utc, dc); }
-		public DateTime ConvertToZone(DateTime utc, DataCache2 dc) { return this.ToLocalTime(utc, dc); }
-		public DateTime ToDisplayTime(DateTime utc, DataCache2 dc) { return this.ToLocalTime(utc, dc); }
-		public DateTime ToTerminalTime(DateTime utc, DataCache2 dc) { return this.ToLocalTime(utc, dc); }
-		/// <summary>A server (UTC) time as the user sees it, under the account operations', report tooltip's and trading central's names (ToLocalTime).</summary>
-		public DateTime ToSessionTime(DateTime utc, DataCache2 dc) { return this.ToLocalTime(utc, dc); }
 		/// <summary>A server (UTC) time as the user sees it for that account's connection (an order's expiry in the ladder).</summary>
 		public DateTime ConvertToAccountTime(DateTime utc, Account account) { return this.ToLocalTime(utc, account?.DataCache); }
-		public DateTime FormatTime(DateTime utc, DataCache2 dc) { return this.ToLocalTime(utc, dc); }
-		public DateTime ConvertFromServer(DateTime utc, DataCache2 dc) { return this.ToLocalTime(utc, dc); }
 		// Hashed names the 015 panels call these by (the lots switch; a user time to UTC with the flag).
 		public bool __n2e956e9cfed586ad4f1a10a1() { return this.IsQuantityInLots; }
 		public DateTime __n7cad954dcbc1751a5356b189(DateTime time, DataCache2 dc, bool checkTimeForDayHighLight) { return this.ToServerTime(time, dc, checkTimeForDayHighLight); }
-		public DateTime ConvertFromUtc(DateTime utc, DataCache2 dc) { return this.ToLocalTime(utc, dc); }
-		public DateTime FromTerminalTime(DateTime time, DataCache2 dc, bool checkTimeForDayHighLight = false) { return this.ToServerTime(time, dc, checkTimeForDayHighLight); }
-		public DateTime ConvertTime(DateTime utc, DataCache2 dc) { return this.ToLocalTime(utc, dc); }
 		public DateTime ConvertFromZone(DateTime time, DataCache2 dc, bool checkTimeForDayHighLight) { return this.ToServerTime(time, dc, checkTimeForDayHighLight); }
-		public DateTime __nbadb628f5ede346e70c3451c(DateTime utc, DataCache2 dc) { return this.ToLocalTime(utc, dc); }
 
 		/// <summary>
 		/// Milliseconds since 1970-01-01 UTC as the user sees them.
@@ -207,9 +164,6 @@ namespace TradeHistory
 		{
 			return this.ToLocalTime(new DateTime(com.TalnoNor.Trading.util.Utils.tomilliseconds(unixMilliseconds), DateTimeKind.Utc), dc);
 		}
-
-		/// <summary>A UTC time the model already holds as a DateTime, as the user sees it (= ToLocalTime).</summary>
-		public DateTime FromUnixTime(DateTime utc, DataCache2 dc) { return this.ToLocalTime(utc, dc); }
 
 		#endregion
 

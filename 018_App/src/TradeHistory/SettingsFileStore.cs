@@ -21,7 +21,7 @@ namespace TradeHistory
 
         public XmlDocument ReadFile(string filePath)
         {
-            return AppContext.loadXmlWithDecrypt(filePath);
+            return SettingsXmlStore.LoadDocument(filePath);
         }
 
         /// <summary>
@@ -29,7 +29,7 @@ namespace TradeHistory
         /// </summary>
         public bool WriteFile(XmlDocument file, string filePath = null)
         {
-            return AppContext.saveXmlWithEncrypt(file, filePath);
+            return SettingsXmlStore.SaveEncrypted(file, filePath);
         }
     }
 }

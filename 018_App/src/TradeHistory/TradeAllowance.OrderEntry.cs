@@ -17,11 +17,6 @@ namespace TradeHistory
             return TradeAccessResult.CreateAllowed();
         }
 
-        public static TradeAccessResult AllowedResponseOnGeneral(AccountFilter filter)
-        {
-            return Evaluate(filter);
-        }
-
         public static bool IsProxyInstrument(IInstrument instrument, Account account)
         {
             return false;
@@ -62,18 +57,6 @@ namespace TradeHistory
         public static bool IsMarketOpen(IInstrument instrument, Account account)
         {
             return instrument != null && global::Trading.Orders.CachedInstrument.GetTradableSessions(instrument).Count > 0;
-        }
-
-        /// <summary>The positions may be traded (reversed) on their instruments (= CanReversePositions), as the reverse buttons ask.</summary>
-        public static TradeAccessResultSet IsInstrumentForTrading(OrderTypes.Position2[] positions, bool all)
-        {
-            return CanReversePositions(positions, all);
-        }
-
-        /// <summary>The position may be traded (reversed) (= CanReverse).</summary>
-        public static TradeAccessResult IsPositionAllowed(OrderTypes.Position2 position, bool ignoreLockTrading, bool atMarket)
-        {
-            return CanReverse(position, ignoreLockTrading, atMarket);
         }
 
         /// <summary>An order of the account on the instrument may be bound to another order or position (wherever both are known).</summary>

@@ -10,10 +10,6 @@ namespace TradeHistory
             return CheckNewOrder(filter.Accounts, filter.Instrument, filter.OrderType, filter.ProductType);
         }
 
-        /// <summary>The same question under the name the orders menu asks it (its group-cancel rights, with a
-        /// Core2.AccountFilter, which is a filter of this kind): the new-order check of the request.</summary>
-        public static TradeAccessResult CheckFilter(AccountFilter filter) => Evaluate(filter);
-
         /// <summary>
         /// Whether the instrument's route takes the time in force for the order type (the order
         /// ticket's TIF check).
@@ -53,36 +49,12 @@ namespace TradeHistory
             return atMarket ? CheckPositionsClose(positions) : CheckPositionsCloseAdvanced(positions);
         }
 
-        /// <summary>The market consensus table's names for the visibility checks: the route, the market (instrument group) and the instrument for the account.</summary>
-        public static bool IsRouteAllowed(int routeId, com.TalnoNor.Trading.cache.Account account) { return IsRouteVisibleToAccount(routeId, account); }
-
-        public static bool IsMarketAllowed(int marketId, com.TalnoNor.Trading.cache.Account account) { return IsInstrumentGroupVisibleToAccount(marketId, account); }
-
-        public static bool IsInstrumentAllowed(com.TalnoNor.Trading.cache.Account account, Trading.Orders.IInstrument instrument) { return IsAccountInstrumentVisible(account, instrument); }
-
         /// <summary>The most-traded list's check of an entry's tradable: the account sees one of the instruments of that
         /// tradable (their route and group rules); a tradable its instrument cache does not hold is not hidden.</summary>
         public static bool IsTradableAllowed(long tradableId, com.TalnoNor.Trading.cache.Account account)
         {
             var instruments = account?.DataCache?.Instruments?.GetInstrumentsByTradableId(tradableId.ToString());
             return instruments == null || instruments.Count == 0 || instruments.Exists(instrument => IsAccountInstrumentVisible(account, instrument));
-        }
-
-        public static TradeAccessResultSet CanCancelOrders(OrderTypes.ProtectiveOrder[] orders)
-        {
-            return CheckOrdersCancel(orders);
-        }
-
-        /// <summary>The orders panel's "cancel by instrument" buttons: shown enabled when at least one of the orders may be cancelled.</summary>
-        public static TradeAccessResultSet DisplayCancelByInstrumentButton(OrderTypes.ProtectiveOrder[] orders)
-        {
-            return CheckOrdersCancel(orders);
-        }
-
-        /// <summary>The orders panel's "to market" button: every one of the orders may be executed at market (none for an empty list).</summary>
-        public static TradeAccessResultSet CanConvertToMarket(OrderTypes.ProtectiveOrder[] orders)
-        {
-            return CheckOrdersExecuteAtMarket(orders);
         }
 
         /// <summary>The orders panel's double-click / modify check of one order (= CheckOrderModify); the flags tell the

@@ -48,9 +48,6 @@ namespace TradeHistory
         public void RemoveChangedHandler(Charting.BasketListHandler handler) { this.BasketUpdated -= handler; }
         public List<string> GetListNames() { return this.BasketNames; }
         public Dictionary<string, List<OrderTypes.BasketOrder>> GetLists() { return this.BasketLists; }
-        public void SaveList(string name, List<OrderTypes.BasketOrder> list) { this.SetBasket(name, list); }
-        public void RemoveList(string name) { this.DeleteBasket(name); }
-        public void Rename(string newName, string oldName) { this.RenameBasket(newName, oldName); }
 
         #endregion
     }

@@ -768,7 +768,7 @@ namespace TradeHistory
                     return;
                 }
                 XmlDocument xmlDocument = new XmlDocument();
-                xmlDocument.LoadXml(Charting.AppContext.GetTemplate(Charting.SettingsTemplate.Scripts));
+                xmlDocument.LoadXml(Charting.SettingsXmlStore.GetTemplate(Charting.SettingsTemplate.Scripts));
                 XmlNode xmlNode = xmlDocument.GetElementsByTagName("settings")[0];
                 XmlElement xmlElement = xmlDocument.CreateElement("GlobalDataStorage");
                 xmlElement.SetAttribute("Data", Charting.JsonFallbackParser.Serialize(ScriptEngine.ScriptContext.GlobalValues));
@@ -2098,7 +2098,7 @@ namespace TradeHistory
 
         public Indicators.IScriptItem RemoveIndicator(Indicators.IScriptItem indicator, bool dispose)
         {
-            QuoteCache quoteCache = indicator.Parent != null ? indicator.Parent.QuoteCache : null;
+            QuoteCache quoteCache = indicator.Parent != null ? indicator.Parent.Quotes : null;
             if (quoteCache == null)
             {
                 return null;

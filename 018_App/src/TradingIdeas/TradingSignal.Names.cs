@@ -19,8 +19,6 @@ namespace TradingIdeas
         /// </summary>
         public GAIB GetDetails() { return Instrument; }
 
-        public System.Threading.Tasks.Task LoadDetailsAsync() { return ResolveInstrument(); }
-
         public double TakeProfit => TakeProfitPrice;
 
         // The wire's stop-loss price is StopPrice (SlPrice); StopLossPrice holds its limit (SlLimitPrice, NaN when absent).
@@ -71,8 +69,6 @@ namespace TradingIdeas
             get { return expirationTime ?? SignalTime.AddMinutes(LifetimeMinutes); }
             set { expirationTime = value; }
         }
-
-        public DateTime ExpirationDate => ExpirationTime;
 
         public Account GetAccount() { return Account; }
 

@@ -33,7 +33,7 @@ namespace TradingIdeas
         /// <summary>
         /// Разрешен ли аналитикам писать идеи
         /// </summary>
-        public static bool IsTradingIdeasAnalystEnabled => hv.AppContext.axjs.ugo.vnx("FUNCTION_TRADING_IDEAS_ANALYST");
+        public static bool IsTradingIdeasAnalystEnabled => hv.AppContext.axjs.ugo.HasFeatureFlag("FUNCTION_TRADING_IDEAS_ANALYST");
 
         /// <summary>
         /// Проверяет, есть ли расширение переданного пути в списке поддерживаемых UGO расширений файлов
@@ -98,12 +98,12 @@ namespace TradingIdeas
             // size of 10 give 20.
             string confirmation = com.TalnoNor.Trading.util.Utils.CreateConfirmation(signal.VolumeType, signal.Side,
                                                                     (signal.QuantityMultiplier.HasValue ? signal.QuantityMultiplier.Value : 1.0) *
-                                                                    (hv.AppContext.axjs.ListService.axxc ? 1 : signal.Instrument.LotSize),
+                                                                    (hv.AppContext.axjs.ListService.IsQuantityInLots ? 1 : signal.Instrument.LotSize),
                                                                     signal.TimeInForce, priceText, // цена
                                                                     priceText, // трейлинг стоп
                                                                     account != null
                                                                         ? account.AccountLogin
-                                                                        : hv.AppContext.axjs.ugo.User.PrimaryAccount
+                                                                        : hv.AppContext.axjs.ugo.User.Account
                                                                             .AccountLogin, signal.Instrument,
                                                                     signal.ProductTypeOverride.HasValue
                                                                         ? signal.ProductTypeOverride.Value
@@ -115,7 +115,7 @@ namespace TradingIdeas
 
             // The result is the localized title, the signal id, then the confirmation in
             // parentheses followed by a question mark on the next line.
-            return $"{bq.Localizer.aaqt(titleKey)} {signal.Id.ToString()}\n\r({confirmation}) ?";
+            return $"{Charting.Localization2.Translate(titleKey)} {signal.Id.ToString()}\n\r({confirmation}) ?";
         }
 
         public static byte[] ToPngBytes(Image img)
@@ -769,7 +769,7 @@ namespace TradingIdeas
                 if (table.HasColumn("order_book_tif"))
                 {
                     var tifStr = table.GetCell("order_book_tif", rowIndex).Text;
-                    tifId = BindingRules.ParseTifWithExpiry(Localizer.aaqn(
+                    tifId = BindingRules.ParseTifWithExpiry(Charting.Localization2.Translate(
                                          tifStr)).Item1;
                 }
 

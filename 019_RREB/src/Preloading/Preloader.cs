@@ -7,9 +7,5 @@ namespace Preloading
     /// </summary>
     public static class Preloader
     {
-        public static void Initialize()
-        {
-            App.Sounds.SoundManager.InitializeSoundFiles();
-        }
     }
 }

@@ -136,7 +136,7 @@ namespace RREB
                 TradeServices.AppInfo.LogPaths(TradeHistory.TradeApplication.Instance);
                 TradeHistory.TradeApplication.Instance.CheckTransferSettings();
 
-                Preloading.Preloader.Initialize();
+                App.Sounds.SoundManager.InitializeSoundFiles();
 
                 Screens.MainForm mainForm = Screens.MainForm.Instance;
 

@@ -696,7 +696,7 @@ namespace App.Commands
             if (groupRow != null)
             {
                 // Group rows export only their group value and no cells.
-                rowData.GroupValue = groupRow.GroupValue;
+                rowData.GroupValue = groupRow.GroupKey;
                 return rowData;
             }
             for (int i = 0; i < row.Cells.GetCount(); i++)
@@ -721,7 +721,7 @@ namespace App.Commands
             {
                 GUID = cell.Guid,
                 Value = GetCellValue(cell),
-                ReadOnly = ((cell.CanSetValue != null) ? cell.CanSetValue() : cell.ReadOnly),
+                ReadOnly = ((cell.ReadOnlyCondition != null) ? cell.ReadOnlyCondition() : cell.ReadOnly),
                 ToolTip = cell.ToolTip,
                 DisplayRectangle = cell.Rectangle
             };

@@ -148,7 +148,7 @@ namespace App.IxmevoHistory
             // Balance updates begin paused, and a Disconnect message pauses them again.
             pauseUpdateBalance = true;
             cancelDayOrdersTime = new TimeSpan(16, 0, 0);
-            failReason = global::Localization.Localizer.GetString("connect.connection.ok");
+            failReason = Charting.Localization2.Translate("connect.connection.ok");
             pin = "0";
             sessionId = "0";
             user = Environment.UserName;
@@ -1009,7 +1009,7 @@ namespace App.IxmevoHistory
                     expireTime = placeOrderMessage.ValidFrom.Value;
                     break;
                 case TifOnOpen:
-                    throw new NotSupportedException($"{(global::Localization.Localizer.GetString("IsAllowedResponceReason.NotSupportedTIF"))} in VelnoNix");
+                    throw new NotSupportedException($"{(Charting.Localization2.Translate("IsAllowedResponceReason.NotSupportedTIF"))} in VelnoNix");
                 default:
                     break;
             }
@@ -1988,7 +1988,7 @@ namespace App.IxmevoHistory
                 // kept.
                 TimeSpan time = prop.Value is TimeSpan ? (TimeSpan)prop.Value : new TimeSpan((long)(double)prop.Value);
                 var now = util.Utils.GetCurrentTime();
-                var expireTime = global::Charting.AppContext.Instance.GetTimeConverter().ToServerTime(new DateTime(now.Year, now.Month, now.Day, time.Hours, time.Minutes, time.Seconds), TradeApplication.Instance.TradeManager.DCache, false);
+                var expireTime = global::Charting.AppContext.Instance.GetSettings().ToServerTime(new DateTime(now.Year, now.Month, now.Day, time.Hours, time.Minutes, time.Seconds), TradeApplication.Instance.TradeManager.DCache, false);
                 cancelDayOrdersTime = new TimeSpan(expireTime.Hour, expireTime.Minute, expireTime.Second);
             }
 

@@ -491,10 +491,10 @@ internal partial class MessageProcessor : IDisposable
 
                 if (loginReject == ConnectResultCode.WrongLogin
                     || loginReject == ConnectResultCode.WrongPassword
-                    ) dataText = Localization.Localizer.GetString("general.connection.Login/password combination is not valid.");
+                    ) dataText = Charting.Localization2.Translate("general.connection.Login/password combination is not valid.");
                 else if (loginReject == ConnectResultCode.ApplicationNotAllowed)
-                    dataText = Localization.Localizer.GetString("AdditionalProperty.ApplicationNotAllowedForUser");
-                connectionResult.FailReason = Charting.Localization2.HasKey("AdditionalProperty." + dataText) ? Localization.Localizer.GetString("AdditionalProperty." + dataText) : dataText;
+                    dataText = Charting.Localization2.Translate("AdditionalProperty.ApplicationNotAllowedForUser");
+                connectionResult.FailReason = Charting.Localization2.HasKey("AdditionalProperty." + dataText) ? Charting.Localization2.Translate("AdditionalProperty." + dataText) : dataText;
             }
             else
             {
@@ -840,7 +840,7 @@ internal partial class MessageProcessor : IDisposable
     {
         try
         {
-            string externalRecourceID = Localization.Localizer.GetString("general.ExternalResourceID"); // Getting ExternalResourceID from resource file
+            string externalRecourceID = Charting.Localization2.Translate("general.ExternalResourceID"); // Getting ExternalResourceID from resource file
             byte res_id = 0;
             if (!string.IsNullOrEmpty(externalRecourceID) && Byte.TryParse(externalRecourceID, out res_id))
             {

@@ -67,7 +67,7 @@ internal partial class SocketConnector {
 			if (Utils.IsDebug == true && Utils.IsLoggedMessageType(fields.GetShort(this.FieldIds.MsgType))) {
 				Utils.DebugPrint(" out: " + fields);
 			}
-			if (FullLogSettings.Listener != null) {
+			if (FullLogSettings.Arrival != null) {
 				this.owner.RaiseFullLog(fields, fields.GetShort(this.FieldIds.MsgType), true, buffer.Length);
 			}
 			int length = buffer.Length;
@@ -136,7 +136,7 @@ internal partial class SocketConnector {
 			bf.Items = list;
 			bf.IsConfirmed = flag;
 			if (flag == true && isClosed == false) {
-				Utils.DebugPrint(Localization.Localizer.GetString("general.HistoryLoadError"), Localization.Localizer.GetString("general.HistoryLoadError.LimitReached"),
+				Utils.DebugPrint(Charting.Localization2.Translate("general.HistoryLoadError"), Charting.Localization2.Translate("general.HistoryLoadError.LimitReached"),
 					NoticeLevel.Warning);
 			}
 		}

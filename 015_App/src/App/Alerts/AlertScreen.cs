@@ -98,7 +98,7 @@ namespace App.Alerts
             AllowCloseButton = false;
             AllowMove = allowMove;
             FormBorderStyle = FormBorderStyle.FixedSingle;
-            cancelButton.Text = Localizer.GetString("general.messageBox.cancel");
+            cancelButton.Text = Charting.Localization2.Translate("general.messageBox.cancel");
             StartPosition = FormStartPosition.Manual;
 
             // A fixed dialog is 58 px narrower, has no padding and is centred on the owner's form.
@@ -113,7 +113,7 @@ namespace App.Alerts
 
                 if (mainForm != null)
                 {
-                    Location = AppContext2.CenterInBounds(mainForm.Bounds, Size).Location;
+                    Location = Runtime.ThemeManager.CenterImageRect(mainForm.Bounds, Size).Location;
                 }
             }
 
@@ -265,7 +265,7 @@ namespace App.Alerts
             {
                 if (alert.Settings.GetAlertType() == AlertType.Volume && alert.Instrument != null)
                 {
-                    if (AppContext.AppSession()?.GetServerInfo()?.IsCfdTrading() ?? false)
+                    if (AppContext.AppSession()?.GetSettings()?.IsCfdTrading() ?? false)
                     {
                         alert.Value = (double)(valueNumeric.GetValue() * (decimal)alert.Instrument.LotSize);
                     }
@@ -338,11 +338,11 @@ namespace App.Alerts
 
             if (isEdit)
             {
-                Task.Run(() => AlertManager.Current2().UpdateAlert(alert));
+                Task.Run(() => AlertManager.Current2().SendModifyRequest(alert));
             }
             else
             {
-                AlertManager.Current2().AddAlert(alert);
+                AlertManager.Current2().SendCreateRequest(alert);
             }
             Close();
         }
@@ -406,7 +406,7 @@ namespace App.Alerts
         /// </summary>
         private void OnExpirationChanged()
         {
-            alert.Expiration = AppContext.AppSession().GetServerInfo().ToServerTime(expirationPicker.ToValue, AppContext.AppSession().AccountData.DCache, false);
+            alert.Expiration = AppContext.AppSession().GetSettings().ToServerTime(expirationPicker.ToValue, AppContext.AppSession().AccountData.DCache, false);
             ValidateAlert();
         }
 
@@ -453,47 +453,47 @@ namespace App.Alerts
 
             if (isEdit)
             {
-                Text = Localizer.GetString("screen.Alerts.Header.Edit");
-                applyButton.Text = Localizer.GetString("screen.PanelSettingsScreen.applyButton");
+                Text = Charting.Localization2.Translate("screen.Alerts.Header.Edit");
+                applyButton.Text = Charting.Localization2.Translate("screen.PanelSettingsScreen.applyButton");
             }
             else
             {
-                Text = Localizer.GetString("screen.Alerts.Header.Create");
-                applyButton.Text = Localizer.GetString("screen.Alerts.Button.Create");
-                applyButton.Tooltip = Localizer.GetString("screen.Alerts.AddAlert.Tooltip");
+                Text = Charting.Localization2.Translate("screen.Alerts.Header.Create");
+                applyButton.Text = Charting.Localization2.Translate("screen.Alerts.Button.Create");
+                applyButton.Tooltip = Charting.Localization2.Translate("screen.Alerts.AddAlert.Tooltip");
             }
 
-            notAvailableText = Localizer.GetString("panel.watchlist.NA");
-            string caption = Localizer.GetString("panel.watchlist.Bid");
+            notAvailableText = Charting.Localization2.Translate("panel.watchlist.NA");
+            string caption = Charting.Localization2.Translate("panel.watchlist.Bid");
             bidLabelControl.SetCaption(caption);
             bidLabelControl.SetCaptionToolTip(caption);
-            bidLabelControl.SetValueText(notAvailableText);
-            caption = Localizer.GetString("panel.watchlist.Ask");
+            bidLabelControl.SetValue(notAvailableText);
+            caption = Charting.Localization2.Translate("panel.watchlist.Ask");
             askLabelControl.SetCaption(caption);
             askLabelControl.SetCaptionToolTip(caption);
-            askLabelControl.SetValueText(notAvailableText);
-            caption = Localizer.GetString("panel.watchlist.Last");
+            askLabelControl.SetValue(notAvailableText);
+            caption = Charting.Localization2.Translate("panel.watchlist.Last");
             lastLabelControl.SetCaption(caption);
             lastLabelControl.SetCaptionToolTip(caption);
-            lastLabelControl.SetValueText(notAvailableText);
-            caption = Localizer.GetString("panel.watchlist.ChangePr");
+            lastLabelControl.SetValue(notAvailableText);
+            caption = Charting.Localization2.Translate("panel.watchlist.ChangePr");
             changeLabelControl.SetCaption(caption);
             changeLabelControl.SetCaptionToolTip(caption);
-            changeLabelControl.SetValueText(notAvailableText);
-            caption = Localizer.GetString("panel.watchlist.Volume");
+            changeLabelControl.SetValue(notAvailableText);
+            caption = Charting.Localization2.Translate("panel.watchlist.Volume");
             volumeLabelControl.SetCaption(caption);
             volumeLabelControl.SetCaptionToolTip(caption);
-            volumeLabelControl.SetValueText(notAvailableText);
-            ToolTipManager.Current2().SetToolTip(alertTypeCombobox, Localizer.GetString("screen.Alerts.Label.AlertType.Tooltip"), false, false);
-            ToolTipManager.Current2().SetToolTip(conditionCombobox, Localizer.GetString("screen.Alerts.Label.Condition.Tooltip"), false, false);
-            ToolTipManager.Current2().SetToolTip(afterExecuteCombobox, Localizer.GetString("screen.Alerts.Label.AfterExecute.Tooltip"), false, false);
-            ToolTipManager.Current2().SetToolTip(expirationPicker, Localizer.GetString("screen.Alerts.Label.Expiration.Tooltip"), false, false);
-            expirationInfoControl.InfoText = Localizer.GetString("screen.Alerts.Label.Expiration.Info");
-            notificationCombobox.AllItemsText = Localizer.GetString("screen.Alerts.NotificationsAll");
+            volumeLabelControl.SetValue(notAvailableText);
+            ToolTipManager.Current().SetToolTip(alertTypeCombobox, Charting.Localization2.Translate("screen.Alerts.Label.AlertType.Tooltip"), false, false);
+            ToolTipManager.Current().SetToolTip(conditionCombobox, Charting.Localization2.Translate("screen.Alerts.Label.Condition.Tooltip"), false, false);
+            ToolTipManager.Current().SetToolTip(afterExecuteCombobox, Charting.Localization2.Translate("screen.Alerts.Label.AfterExecute.Tooltip"), false, false);
+            ToolTipManager.Current().SetToolTip(expirationPicker, Charting.Localization2.Translate("screen.Alerts.Label.Expiration.Tooltip"), false, false);
+            expirationInfoControl.InfoText = Charting.Localization2.Translate("screen.Alerts.Label.Expiration.Info");
+            notificationCombobox.AllItemsText = Charting.Localization2.Translate("screen.Alerts.NotificationsAll");
             accountsLookup?.Localize();
-            overnightExecutionControl.Text = Localizer.GetString("screen.Alerts.OvernightProcessing");
-            overnightExecutionControl.ActiveInfoText = Localizer.GetString("screen.Alerts.OvernightProcessing.Info.Active");
-            overnightExecutionControl.InactiveInfoText = Localizer.GetString("screen.Alerts.OvernightProcessing.Info.InActive");
+            overnightExecutionControl.Text = Charting.Localization2.Translate("screen.Alerts.OvernightProcessing");
+            overnightExecutionControl.ActiveInfoText = Charting.Localization2.Translate("screen.Alerts.OvernightProcessing.Info.Active");
+            overnightExecutionControl.InactiveInfoText = Charting.Localization2.Translate("screen.Alerts.OvernightProcessing.Info.InActive");
         }
 
         /// <summary>
@@ -518,29 +518,29 @@ namespace App.Alerts
 
             applyButton.ApplyCustomBackgroundStyle(importance switch
             {
-                AlertImportance.High => BrushFactory.ToColor(colors.AlertScreen_ImportanceHigh_DefaultColor),
-                AlertImportance.Low => BrushFactory.ToColor(colors.AlertScreen_ImportanceLow_DefaultColor),
-                _ => BrushFactory.ToColor(colors.AlertScreen_ImportanceMedium_DefaultColor)
+                AlertImportance.High => BrushFactory.CreateSolidBrush(colors.AlertScreen_ImportanceHigh_DefaultColor),
+                AlertImportance.Low => BrushFactory.CreateSolidBrush(colors.AlertScreen_ImportanceLow_DefaultColor),
+                _ => BrushFactory.CreateSolidBrush(colors.AlertScreen_ImportanceMedium_DefaultColor)
             }, importance switch
             {
-                AlertImportance.High => BrushFactory.ToColor(colors.AlertScreen_ImportanceHigh_HoverColor),
-                AlertImportance.Low => BrushFactory.ToColor(colors.AlertScreen_ImportanceLow_HoverColor),
-                _ => BrushFactory.ToColor(colors.AlertScreen_ImportanceMedium_HoverColor)
+                AlertImportance.High => BrushFactory.CreateSolidBrush(colors.AlertScreen_ImportanceHigh_HoverColor),
+                AlertImportance.Low => BrushFactory.CreateSolidBrush(colors.AlertScreen_ImportanceLow_HoverColor),
+                _ => BrushFactory.CreateSolidBrush(colors.AlertScreen_ImportanceMedium_HoverColor)
             }, importance switch
             {
-                AlertImportance.High => BrushFactory.ToColor(colors.AlertScreen_ImportanceHigh_DisabledColor),
-                AlertImportance.Low => BrushFactory.ToColor(colors.AlertScreen_ImportanceLow_DisabledColor),
-                _ => BrushFactory.ToColor(colors.AlertScreen_ImportanceMedium_DisabledColor)
+                AlertImportance.High => BrushFactory.CreateSolidBrush(colors.AlertScreen_ImportanceHigh_DisabledColor),
+                AlertImportance.Low => BrushFactory.CreateSolidBrush(colors.AlertScreen_ImportanceLow_DisabledColor),
+                _ => BrushFactory.CreateSolidBrush(colors.AlertScreen_ImportanceMedium_DisabledColor)
             }, importance switch
             {
-                AlertImportance.High => BrushFactory.ToColor(colors.AlertScreen_ImportanceHigh_HoverColor),
-                AlertImportance.Low => BrushFactory.ToColor(colors.AlertScreen_ImportanceLow_HoverColor),
-                _ => BrushFactory.ToColor(colors.AlertScreen_ImportanceMedium_HoverColor)
+                AlertImportance.High => BrushFactory.CreateSolidBrush(colors.AlertScreen_ImportanceHigh_HoverColor),
+                AlertImportance.Low => BrushFactory.CreateSolidBrush(colors.AlertScreen_ImportanceLow_HoverColor),
+                _ => BrushFactory.CreateSolidBrush(colors.AlertScreen_ImportanceMedium_HoverColor)
             }, importance switch
             {
-                AlertImportance.High => BrushFactory.ToColor(colors.AlertScreen_ImportanceHigh_HoverColor),
-                AlertImportance.Low => BrushFactory.ToColor(colors.AlertScreen_ImportanceLow_HoverColor),
-                _ => BrushFactory.ToColor(colors.AlertScreen_ImportanceMedium_HoverColor)
+                AlertImportance.High => BrushFactory.CreateSolidBrush(colors.AlertScreen_ImportanceHigh_HoverColor),
+                AlertImportance.Low => BrushFactory.CreateSolidBrush(colors.AlertScreen_ImportanceLow_HoverColor),
+                _ => BrushFactory.CreateSolidBrush(colors.AlertScreen_ImportanceMedium_HoverColor)
             });
 
             applyButton.Refresh();
@@ -555,14 +555,14 @@ namespace App.Alerts
         {
             isLoading = true;
 
-            accountLabel.Text = Localizer.GetString("AdditionalProperty.Account");
+            accountLabel.Text = Charting.Localization2.Translate("AdditionalProperty.Account");
             LoadAccounts();
 
-            symbolLabel.Text = Localizer.GetString("screen.Alerts.Label.Symbol");
+            symbolLabel.Text = Charting.Localization2.Translate("screen.Alerts.Label.Symbol");
             symbolLookup.SymbolChanged += OnSymbolChanged;
             symbolLookup.ResetLookup(alert.Instrument, false);
 
-            actionLabel.Text = Localizer.GetString("screen.Alerts.Label.Action");
+            actionLabel.Text = Charting.Localization2.Translate("screen.Alerts.Label.Action");
             ComboBoxHelper.FillEnum<AlertAction>(actionCombobox, InstrumentAlert.GetAlertActionStr);
 
             // If the stored action is not in the list, the alert falls back to Notify.
@@ -573,7 +573,7 @@ namespace App.Alerts
 
             actionCombobox.SelectedIndexChanged += OnActionChanged;
 
-            notificationLabel.Text = Localizer.GetString("screen.Alerts.Notification");
+            notificationLabel.Text = Charting.Localization2.Translate("screen.Alerts.Notification");
 
             List<BoolValue> notifications = new();
 
@@ -592,23 +592,23 @@ namespace App.Alerts
             notificationCombobox.RefreshButtonText();
             notificationCombobox.ValueSelectionChanged += OnNotificationsChanged;
 
-            orderParamsLabel.Text = Localizer.GetString("screen.Alerts.OrderParams");
+            orderParamsLabel.Text = Charting.Localization2.Translate("screen.Alerts.OrderParams");
 
-            orderEntryButton.Text = Localizer.GetString("screen.Alerts.OrderEntryButton");
-            orderEntryButton.Tooltip = Localizer.GetString("screen.Alerts.OrderEntryButton.Tooltip");
+            orderEntryButton.Text = Charting.Localization2.Translate("screen.Alerts.OrderEntryButton");
+            orderEntryButton.Tooltip = Charting.Localization2.Translate("screen.Alerts.OrderEntryButton.Tooltip");
             orderEntryButton.Click += OnOrderEntryClick;
 
-            alertTypeLabel.Text = Localizer.GetString("screen.Alerts.Label.AlertType");
+            alertTypeLabel.Text = Charting.Localization2.Translate("screen.Alerts.Label.AlertType");
             ComboBoxHelper.FillEnum<AlertType>(alertTypeCombobox, InstrumentAlert.GetTypeStr);
             ComboBoxHelper.SelectValue(alertTypeCombobox, alert.Settings.GetAlertType());
             alertTypeCombobox.SelectedIndexChanged += OnAlertTypeChanged;
 
-            conditionLabel.Text = Localizer.GetString("screen.Alerts.Label.Condition");
+            conditionLabel.Text = Charting.Localization2.Translate("screen.Alerts.Label.Condition");
             ComboBoxHelper.FillEnum<AlertCondition>(conditionCombobox, InstrumentAlert.GetConditionStr);
             ComboBoxHelper.SelectValue(conditionCombobox, alert.Settings.GetCondition());
             conditionCombobox.SelectedIndexChanged += OnConditionChanged;
 
-            valueLabel.Text = Localizer.GetString("screen.Alerts.Label.Value");
+            valueLabel.Text = Charting.Localization2.Translate("screen.Alerts.Label.Value");
             // A new alert gets a default value derived from the market. An edited alert keeps its
             // stored value.
             UpdateValueSettings(!isEdit);
@@ -618,7 +618,7 @@ namespace App.Alerts
             // Example: 200 units with LotSize 100 shows 2.
             if (double.IsNaN(alert.Value) == false)
             {
-                if (alert.Settings.GetAlertType() == AlertType.Volume && (AppContext.AppSession()?.GetServerInfo()?.IsCfdTrading() ?? false) &&
+                if (alert.Settings.GetAlertType() == AlertType.Volume && (AppContext.AppSession()?.GetSettings()?.IsCfdTrading() ?? false) &&
                     alert.Instrument != null)
                 {
                     valueNumeric.SetValue((decimal)(alert.Value / alert.Instrument.LotSize));
@@ -637,16 +637,16 @@ namespace App.Alerts
             // OnValueChanged or ResetMessage.
             valueNumeric.SetValueChanged((EventHandler)Delegate.Combine(valueNumeric.GetValueChanged(), new EventHandler(OnValueChanged)));
 
-            importanceLabel.Text = Localizer.GetString("screen.Alerts.Label.Importance");
+            importanceLabel.Text = Charting.Localization2.Translate("screen.Alerts.Label.Importance");
             ComboBoxHelper.FillEnum<AlertImportance>(importanceCombobox, InstrumentAlert.GetImportanceStr);
             ComboBoxHelper.SelectValue(importanceCombobox, ((PropertyBag)alert.Settings).GetImportance());
             importanceCombobox.SelectedIndexChanged += OnImportanceChanged;
 
-            expirationLabel.Text = Localizer.GetString("screen.Alerts.Label.Expiration");
+            expirationLabel.Text = Charting.Localization2.Translate("screen.Alerts.Label.Expiration");
             expirationPicker.MinDate = expirationPicker.ToMinDate = Utils.GetMinDate();
-            expirationPicker.ToValue = AppContext.AppSession().GetServerInfo().ToLocalTime(alert.Expiration, AppContext.AppSession().AccountData.DCache);
+            expirationPicker.ToValue = AppContext.AppSession().GetSettings().ToLocalTime(alert.Expiration, AppContext.AppSession().AccountData.DCache);
 
-            afterExecuteLabel.Text = Localizer.GetString("screen.Alerts.Label.AfterExecute");
+            afterExecuteLabel.Text = Charting.Localization2.Translate("screen.Alerts.Label.AfterExecute");
             ComboBoxHelper.FillEnum<AlertAfterExecuteAction>(afterExecuteCombobox, InstrumentAlert.GetAfterExecutionStr);
             ComboBoxHelper.SelectValue(afterExecuteCombobox, ((PropertyBag)alert.Settings).GetAfterExecuteAction());
             afterExecuteCombobox.SelectedIndexChanged += OnAfterExecuteChanged;
@@ -655,7 +655,7 @@ namespace App.Alerts
             overnightExecutionControl.IsChecked = alert.IsAllowOTHTrading ?? Utils.DefaultAllowOthTrading;
             overnightExecutionControl.CheckedChanged += OnOvernightExecutionChanged;
 
-            messageLabel.Text = Localizer.GetString("screen.Alerts.Message");
+            messageLabel.Text = Charting.Localization2.Translate("screen.Alerts.Message");
             messageTextBox.Text = alert.MessageText;
             isLoading = false;
         }
@@ -672,7 +672,7 @@ namespace App.Alerts
                 return;
             }
 
-            AccountsCache accountsCache = AppContext.AppSession().AccountData.GetAccountsCache();
+            AccountsCache accountsCache = AppContext.AppSession().AccountData.GetAccountCache();
             bool isEnabled = AccountLinking.IsEnabled();
             Account alertAccount = null;
 
@@ -728,7 +728,7 @@ namespace App.Alerts
             }
             else if (AccountLinking.IsEnabled())
             {
-                someAccounts = AppContext.AppSession().AccountData.GetAccountsCache().GetAccountCount() > 1;
+                someAccounts = AppContext.AppSession().AccountData.GetAccountCache().GetAccountCount() > 1;
             }
             else
             {
@@ -966,32 +966,32 @@ namespace App.Alerts
         private void ValidateAlert()
         {
             bool isValid = true;
-            string applyAlertTooltip = Localizer.GetString("screen.Alerts.AddAlert.Tooltip");
+            string applyAlertTooltip = Charting.Localization2.Translate("screen.Alerts.AddAlert.Tooltip");
 
             if (alert.Action == AlertAction.PlaceOrderAndNotify && alert.BasketOrder == null)
             {
                 isValid = false;
-                applyAlertTooltip = Localizer.GetString("screen.Alerts.AddAlert.PlaceOrderError.Tooltip");
+                applyAlertTooltip = Charting.Localization2.Translate("screen.Alerts.AddAlert.PlaceOrderError.Tooltip");
             }
             else if (alert.Settings.GetAlertType() == AlertType.Volume && alert.Instrument.InstrType == InstrumentTypeEnum.FOREX)
             {
                 isValid = false;
-                applyAlertTooltip = Localizer.GetString("screen.Alerts.AddAlert.InstrumentTypeError.Tooltip");
+                applyAlertTooltip = Charting.Localization2.Translate("screen.Alerts.AddAlert.InstrumentTypeError.Tooltip");
             }
             else if (messageTextBox.State == AdvancedTextBoxState.Error)
             {
                 isValid = false;
-                applyAlertTooltip = Localizer.GetString("screen.Alerts.AddAlert.MessageError.Tooltip");
+                applyAlertTooltip = Charting.Localization2.Translate("screen.Alerts.AddAlert.MessageError.Tooltip");
             }
             else if (alert.Expiration < Utils.GetServerNow())
             {
                 isValid = false;
-                applyAlertTooltip = Localizer.GetString("screen.Alerts.AddAlert.ExpirationError.Tooltip");
+                applyAlertTooltip = Charting.Localization2.Translate("screen.Alerts.AddAlert.ExpirationError.Tooltip");
             }
             else if (alert.Instrument == null || alert.Instrument.InstrType == InstrumentTypeEnum.PORTFOLIO)
             {
                 isValid = false;
-                applyAlertTooltip = Localizer.GetString("screen.Alerts.AddAlert.SyntheticInstrumentError.Tooltip");
+                applyAlertTooltip = Charting.Localization2.Translate("screen.Alerts.AddAlert.SyntheticInstrumentError.Tooltip");
             }
 
             applyButton.Enabled = isValid;
@@ -1019,13 +1019,13 @@ namespace App.Alerts
                         decimal pointSize;
                         valueNumeric.SetIncrement(pointSize = (decimal)alert.Instrument.PointSize);
                         valueNumeric.SetShiftIncrement(pointSize);
-                        ComboBoxHelper.ApplyInstrumentSettings(valueNumeric.InnerControl, alert.Instrument);
+                        ControlLayout.UiHelper.ApplyNumericIntervals(valueNumeric.InnerControl, alert.Instrument);
                         valueNumeric.SetMinimum(decimal.MinValue);
 
                         if (isSetValue)
                         {
-                            AccountsCache accountsCache = AppContext.AppSession().AccountData.GetAccountsCache();
-                            Account account = accountsCache.GetAccountById(alert.AccountId) ?? AppContext.AppSession().AccountData.GetAccountsCache().GetDefaultAccount();
+                            AccountsCache accountsCache = AppContext.AppSession().AccountData.GetAccountCache();
+                            Account account = accountsCache.GetAccountById(alert.AccountId) ?? AppContext.AppSession().AccountData.GetAccountCache().GetDefaultAccount();
                             double value = InstrumentAlert.GetValueByType(alert.Instrument, account, alert.Settings.GetAlertType());
 
                             if (value != (double)valueNumeric.GetValue())
@@ -1070,7 +1070,7 @@ namespace App.Alerts
                 // quantity; a missing volume counts as 0.
                 case AlertType.Volume:
                 {
-                    ComboBoxHelper.ApplyQuantitySettings(valueNumeric.InnerControl, alert.Instrument, AppContext.AppSession().GetServerInfo(), GetAccount());
+                    ComboBoxHelper.ApplyQuantitySettings(valueNumeric.InnerControl, alert.Instrument, AppContext.AppSession().GetSettings(), GetAccount());
 
                     valueNumeric.SetMinimum(valueNumeric.GetLowerBound());
                     valueNumeric.SetMaximum(new decimal(-1, -1, -1, false, (byte)0));
@@ -1110,10 +1110,10 @@ namespace App.Alerts
         /// </summary>
         protected override void OnClosed(EventArgs e)
         {
-            ToolTipManager.Current2().RemoveToolTip(alertTypeCombobox);
-            ToolTipManager.Current2().RemoveToolTip(conditionCombobox);
-            ToolTipManager.Current2().RemoveToolTip(afterExecuteCombobox);
-            ToolTipManager.Current2().RemoveToolTip(expirationPicker);
+            ToolTipManager.Current().RemoveTooltip(alertTypeCombobox);
+            ToolTipManager.Current().RemoveTooltip(conditionCombobox);
+            ToolTipManager.Current().RemoveTooltip(afterExecuteCombobox);
+            ToolTipManager.Current().RemoveTooltip(expirationPicker);
 
             Form owner = base.Owner;
             MainForm.Instance.GuiTick6 -= OnGuiTick6;
@@ -1260,7 +1260,7 @@ namespace App.Alerts
         {
             // Requires strictly less than the label width; text exactly as wide counts as not
             // fitting.
-            return TextRenderer.MeasureText(control.GetValueText(), font).Width < control.Width;
+            return TextRenderer.MeasureText(control.GetValue(), font).Width < control.Width;
         }
 
         /// <summary>
@@ -1282,7 +1282,7 @@ namespace App.Alerts
                 control.SetCaptionColor(color);
             }
 
-            control.SetValueText(string.IsNullOrEmpty(newValueStr) == false ? newValueStr : notAvailableText);
+            control.SetValue(string.IsNullOrEmpty(newValueStr) == false ? newValueStr : notAvailableText);
         }
 
         /// <summary>
@@ -1803,7 +1803,7 @@ namespace App.Alerts
             actionCombobox.UseVisualStyleBackColor = true;
 
             notificationCombobox.ShowSelectAll = false;
-            notificationCombobox.ShowFilter = false;
+            notificationCombobox.ShowSearchBox = false;
             notificationCombobox.BackColor = Color.Gray;
             notificationCombobox.Values = null;
             notificationCombobox.ItemsCheckedText = "Items Checked";

@@ -56,11 +56,6 @@ namespace App.Alerts
 
         extension(Bindings2.ComboBoxHelper)
         {
-            /// <summary>The value box takes the instrument's price steps (its variable tick intervals; UiHelper).</summary>
-            public static void ApplyInstrumentSettings(com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedNumeric numeric, global::Trading.Orders.IInstrument instrument)
-            {
-                ControlLayout.UiHelper.ApplyNumericIntervals(numeric, instrument);
-            }
 
             /// <summary>The value box takes the instrument's quantity rules for the account (precision, step, range; UiHelper).</summary>
             public static void ApplyQuantitySettings(com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedNumeric numeric, global::Trading.Orders.IInstrument instrument, TradeHistory.SessionSettings settings, com.TalnoNor.Trading.cache.Account account)

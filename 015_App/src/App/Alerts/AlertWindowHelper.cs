@@ -10,11 +10,5 @@ namespace App.Alerts
     {
         /// <summary>An alert editor is open.</summary>
         public static bool IsEditorOpen => AlertScreen.IsOpen;
-
-        /// <summary>Opens the editor on the alert: editing it (isEdit) or making a new one from it; allowMove centres a movable editor.</summary>
-        public static void ShowAlertEditor(bool isEdit, bool allowMove, InstrumentAlert alert, Form owner)
-        {
-            AlertScreen.ShowAlert(isEdit, allowMove, alert, owner);
-        }
     }
 }

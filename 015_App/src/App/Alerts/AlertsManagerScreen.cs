@@ -62,13 +62,13 @@ namespace App.Alerts
             InitializeTable();
             // Existing alerts are loaded before the events are hooked. This runs after
             // ApplyLocalization because each added row rewrites the title from screenTitle.
-            foreach (InstrumentAlert item in AlertsManager.GetInstance().ActiveAlerts)
+            foreach (InstrumentAlert item in AlertsManager.GetInstance().Alerts)
             {
                 HandleAlertAdded(item);
             }
-            AlertsManager.GetInstance().OnAlert += HandleAlertAdded;
-            AlertsManager.GetInstance().OnAlertRemoved += HandleAlertRemoved;
-            AlertsManager.GetInstance().OnAlertUpdated += HandleAlertUpdated;
+            AlertsManager.GetInstance().AlertCreated += HandleAlertAdded;
+            AlertsManager.GetInstance().AlertDeleted += HandleAlertRemoved;
+            AlertsManager.GetInstance().AlertModified += HandleAlertUpdated;
         }
 
         string removeAlertMessage;
@@ -96,24 +96,24 @@ namespace App.Alerts
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            quickTable.AlternateRowColor = ThemeManager.GetInstance().CurrentTheme.Colors.TableAlternativeBackgroundColor;
-            quickTable.DrawGridLines = false;
+            quickTable.AlternateRowBackColor = ThemeManager.GetInstance().CurrentTheme.Colors.TableAlternativeBackgroundColor;
+            quickTable.ShowHorizontalGridLines = false;
             Image img_add = ThemeManager.GetInstance().CurrentTheme.GetBitmap("common_icons.bell.png", false);
             addAlertButton.ApplyImages(img_add, img_add, img_add, img_add, img_add, null, false);
-            addAlertButton.ApplyCustomBackgroundStyle(BrushFactory.GetBrush(ThemeManager.GetInstance().CurrentTheme.Colors.Button_Standard_BackgroundDefaultColor), BrushFactory.GetBrush(ThemeManager.GetInstance().CurrentTheme.Colors.Button_Standard_BackgroundHoverColor), BrushFactory.GetBrush(ThemeManager.GetInstance().CurrentTheme.Colors.Button_Standard_BackgroundDisabledColor), BrushFactory.GetBrush(ThemeManager.GetInstance().CurrentTheme.Colors.Button_Standard_BackgroundPressedColor), BrushFactory.GetBrush(ThemeManager.GetInstance().CurrentTheme.Colors.Button_Standard_BackgroundHoverColor));
+            addAlertButton.ApplyCustomBackgroundStyle(BrushFactory.CreateSolidBrush(ThemeManager.GetInstance().CurrentTheme.Colors.Button_Standard_BackgroundDefaultColor), BrushFactory.CreateSolidBrush(ThemeManager.GetInstance().CurrentTheme.Colors.Button_Standard_BackgroundHoverColor), BrushFactory.CreateSolidBrush(ThemeManager.GetInstance().CurrentTheme.Colors.Button_Standard_BackgroundDisabledColor), BrushFactory.CreateSolidBrush(ThemeManager.GetInstance().CurrentTheme.Colors.Button_Standard_BackgroundPressedColor), BrushFactory.CreateSolidBrush(ThemeManager.GetInstance().CurrentTheme.Colors.Button_Standard_BackgroundHoverColor));
             addAlertButton.BackColor = Color.Transparent;
         }
 
         void ApplyLocalization()
         {
-            addAlertButton.Text = Localizer.Translate("screen.Alerts.AddAlert");
-            addAlertButton.Tooltip = Localizer.Translate("screen.Alerts.AddAlert.Tooltip");
-            removeAlertMessage = Localizer.Translate("screen.Alerts.RemoveAlertMessage");
-            screenTitle = Localizer.Translate("screen.Alerts");
+            addAlertButton.Text = Charting.Localization2.Translate("screen.Alerts.AddAlert");
+            addAlertButton.Tooltip = Charting.Localization2.Translate("screen.Alerts.AddAlert.Tooltip");
+            removeAlertMessage = Charting.Localization2.Translate("screen.Alerts.RemoveAlertMessage");
+            screenTitle = Charting.Localization2.Translate("screen.Alerts");
             // The count starts at zero, and each added or removed row rewrites it with the current
             // row count.
             Text = screenTitle + " (0)";
-            columnsManagerMenuItem.Text = Localizer.Translate("panel.menu.ColumnsManager");
+            columnsManagerMenuItem.Text = Charting.Localization2.Translate("panel.menu.ColumnsManager");
         }
         protected override void OnDeactivate(EventArgs e)
         {
@@ -129,9 +129,9 @@ namespace App.Alerts
         {
             // The manager is a shared singleton, so these handlers must be removed here. Otherwise
             // it would keep calling into a closed form and keep that form reachable.
-            AlertsManager.GetInstance().OnAlert -= HandleAlertAdded;
-            AlertsManager.GetInstance().OnAlertRemoved -= HandleAlertRemoved;
-            AlertsManager.GetInstance().OnAlertUpdated -= HandleAlertUpdated;
+            AlertsManager.GetInstance().AlertCreated -= HandleAlertAdded;
+            AlertsManager.GetInstance().AlertDeleted -= HandleAlertRemoved;
+            AlertsManager.GetInstance().AlertModified -= HandleAlertUpdated;
             quickTable.RowSelected -= HandleTableRowSelected;
             columnsManagerMenuItem.Click -= HandleColumnsManagerClick;
             addAlertButton.Click -= HandleAddAlertClick;
@@ -198,13 +198,13 @@ namespace App.Alerts
                                     {
                                         img.ImageNormal = theme.GetBitmap("common_icons.16x16_icon_stop_default.png", IconKind.PreserveImgWidth);
                                         img.ImageHover = theme.GetBitmap("common_icons.16x16_icon_stop_hover.png", IconKind.PreserveImgWidth);
-                                        row.Cells[j, true].Tooltip = Localizer.Translate("screen.Alerts.AfterExecute.Stop");
+                                        row.Cells[j, true].TooltipText = Charting.Localization2.Translate("screen.Alerts.AfterExecute.Stop");
                                     }
                                     else
                                     {
                                         img.ImageNormal = theme.GetBitmap("common_icons.16x16_icon_start_default.png", false);
                                         img.ImageHover = theme.GetBitmap("common_icons.16x16_icon_start_hover.png", false);
-                                        row.Cells[j, true].Tooltip = Localizer.Translate("screen.Alerts.Action.Start");
+                                        row.Cells[j, true].TooltipText = Charting.Localization2.Translate("screen.Alerts.Action.Start");
                                     }
                                     break;
 
@@ -214,7 +214,7 @@ namespace App.Alerts
                                     img.ImageNormal = theme.GetBitmap("common_icons.16x16_icon_edit_default.png", IconKind.PreserveImgWidth);
                                     img.ImageHover = theme.GetBitmap("common_icons.16x16_icon_edit_hover.png", IconKind.PreserveImgWidth);
                                     withoutBackground = true;
-                                    row.Cells[j, true].Tooltip = Localizer.Translate("screen.Alerts.Action.Edit");
+                                    row.Cells[j, true].TooltipText = Charting.Localization2.Translate("screen.Alerts.Action.Edit");
                                     break;
 
                                 case 4:
@@ -223,7 +223,7 @@ namespace App.Alerts
                                     withoutBackground = true;
                                     img.ImageNormal = theme.GetBitmap("common_icons.16x16_icon_remove_default.png", IconKind.PreserveImgWidth);
                                     img.ImageHover = theme.GetBitmap("common_icons.16x16_icon_remove_hover.png", IconKind.PreserveImgWidth);
-                                    row.Cells[j, true].Tooltip = Localizer.Translate("screen.Alerts.AfterExecute.Remove");
+                                    row.Cells[j, true].TooltipText = Charting.Localization2.Translate("screen.Alerts.AfterExecute.Remove");
                                     break;
                             }
 
@@ -250,20 +250,20 @@ namespace App.Alerts
                         if (alert.Alert.State == AlertState.Waiting)
                         {
                             AlertsManager.GetInstance().SendCommand(alert.AlertId, AlertCommand.Stop);
-                            img.ImageNormal = ThemeManager.GetInstance().CurrentTheme.GetBitmap("common_icons.16x16_icon_start_default.png", false);
-                            img.ImageHover = ThemeManager.GetInstance().CurrentTheme.GetBitmap("common_icons.16x16_icon_start_hover.png", false);
+                            img.Image = ThemeManager.GetInstance().CurrentTheme.GetBitmap("common_icons.16x16_icon_start_default.png", false);
+                            img.HoverImage = ThemeManager.GetInstance().CurrentTheme.GetBitmap("common_icons.16x16_icon_start_hover.png", false);
                         }
                         else
                         {
                             AlertsManager.GetInstance().SendCommand(alert.AlertId, AlertCommand.Activate);
-                            img.ImageNormal = ThemeManager.GetInstance().CurrentTheme.GetBitmap("common_icons.16x16_icon_stop_default.png", false);
-                            img.ImageHover = ThemeManager.GetInstance().CurrentTheme.GetBitmap("common_icons.16x16_icon_stop_hover.png", false);
+                            img.Image = ThemeManager.GetInstance().CurrentTheme.GetBitmap("common_icons.16x16_icon_stop_default.png", false);
+                            img.HoverImage = ThemeManager.GetInstance().CurrentTheme.GetBitmap("common_icons.16x16_icon_stop_hover.png", false);
                         }
                         alert.Row.Update(alert);
                         break;
 
                     case 3:
-                        AlertWindowHelper.ShowAlertEditor(true, false, alert.Alert, this);
+                        AlertScreen.ShowAlert(true, false, alert.Alert, this);
                         break;
                     case 4:
 
@@ -271,7 +271,7 @@ namespace App.Alerts
                         // flag keeps this window from closing under the dialog, and it is set back
                         // once the answer is in.
                         closeOnDeactivate = false;
-                        if (!Utils.AskConfirmations || MessageBoxHelper.ShowWithFocus(removeAlertMessage, Localizer.Translate("screen.Alerts.Alert"), MessageBoxButtons.OKCancel, AdvancedMessageBoxIcon.Question) == DialogResult.OK)
+                        if (!Utils.AskConfirmations || MessageBoxHelper.ShowWithFocus(removeAlertMessage, Charting.Localization2.Translate("screen.Alerts.Alert"), MessageBoxButtons.OKCancel, AdvancedMessageBoxIcon.Question) == DialogResult.OK)
                         {
                             AlertsManager.GetInstance().SendCommand(alert.AlertId, AlertCommand.Remove);
                         }
@@ -285,7 +285,7 @@ namespace App.Alerts
 
         void HandleAddAlertClick(object sender, EventArgs e)
         {
-            AlertWindowHelper.ShowAlertEditor(false, false, AlertsManager.GetInstance().GetAlertBuilder(), this);
+            AlertScreen.ShowAlert(false, false, AlertsManager.GetInstance().CreateDefaultAlert(), this);
         }
 
         void HandleColumnsManagerClick(object sender, EventArgs e)
@@ -320,7 +320,7 @@ namespace App.Alerts
             }
 
             InstrumentAlertRow trigger = new InstrumentAlertRow(alert, TerminalUi.ApplicationContext.TerminalContext().Provider);
-            GridRow row = quickTable.AddItem(trigger);
+            GridRow row = quickTable.GetOrCreateRow(trigger);
             UpdateRowImages(row);
             quickTable.Redraw();
             Text = string.Format("{0} ({1})", screenTitle, quickTable.Rows.Count);
@@ -342,7 +342,7 @@ namespace App.Alerts
                 // the removal, so the changed row collection is not enumerated further.
                 if (trigger != null && trigger.Alert == alert)
                 {
-                    quickTable.RemoveItem(trigger.ItemId);
+                    quickTable.RemoveRow(trigger.ItemId);
                     Text = string.Format("{0} ({1})", screenTitle, quickTable.Rows.Count);
                     Refresh();
                     break;
@@ -374,7 +374,7 @@ namespace App.Alerts
         {
             if (!subscribed)
             {
-                AlertsManager.GetInstance().OnAlertImportance += HandleAlertImportance;
+                AlertsManager.GetInstance().AlertExecuted += HandleAlertImportance;
                 subscribed = true;
             }
         }
@@ -405,14 +405,14 @@ namespace App.Alerts
             if (alert.Settings.Notification.HasFlag(AlertNotification.Window))
             {
                 string text = alert.MessageText;
-                string caption = Localizer.Translate("screen.Alerts.Alert");
+                string caption = Charting.Localization2.Translate("screen.Alerts.Alert");
                 OrderRequest request = SavedOrderController.BuildOrderRequest(alert.BasketOrder);
                 // An alert carrying a basket order always shows the sent-order confirmation.
                 // Without one, only informative alerts show a message box.
                 if (alert.BasketOrder != null)
                 {
                     bool dontAskAgain = false;
-                    string orderSend = text + "\n" + Localizer.Translate("screen.Alerts.Notification.TheOrderHasBeenSend");
+                    string orderSend = text + "\n" + Charting.Localization2.Translate("screen.Alerts.Notification.TheOrderHasBeenSend");
                     OrderConfirmationDialog.Show(request.ToOrder(), orderSend, caption, OrderDialogResult.Yes, ref dontAskAgain,
                     null, null, true, "", icon);
 

@@ -218,7 +218,7 @@ namespace App.AutoTrading
 						{
 							backtesterPanel.Chart.AddIndicator(info.Indicator as Indicators.ScriptIndicator, false, true, true, true);
 							((SettingsRenderer)backtesterPanel.Chart.IndicatorRenderers.Last()).callBack(info.Properties);
-							backtesterPanel.Chart.UpdateLayout();
+							backtesterPanel.Chart.LayoutWindowsContainers();
 						}
 					}
 
@@ -281,7 +281,7 @@ namespace App.AutoTrading
 			UpdatePanelName();
 			Localize();
 			themeSubPanels = false;
-			IsLoading = false;
+			IsInitializing = false;
 			ThemeChanged();
 			themeSubPanels = true;
 
@@ -464,25 +464,25 @@ namespace App.AutoTrading
 				subPanels[i].Localize();
 
 			if (fullscreenButton != null)
-				fullscreenButton.Text = Resources.Translate("panels.AutoTradingPanel.fullscreen");
+				fullscreenButton.Text = Localization2.Translate("panels.AutoTradingPanel.fullscreen");
 
 			if (editMenuItem != null)
-				editMenuItem.Text = Resources.Translate("panel.AutoTradingItem.edit");
+				editMenuItem.Text = Localization2.Translate("panel.AutoTradingItem.edit");
 
 			if (updateMenuItem != null)
-				updateMenuItem.Text = Resources.Translate("panel.AutoTradingItem.update");
+				updateMenuItem.Text = Localization2.Translate("panel.AutoTradingItem.update");
 
 			if (clearStatsMenuItem != null)
-				clearStatsMenuItem.Text = Resources.Translate("panel.AutoTrading.clearStatsHistory");
+				clearStatsMenuItem.Text = Localization2.Translate("panel.AutoTrading.clearStatsHistory");
 
 			if (importMenuItem != null)
-				importMenuItem.Text = Resources.Translate("builder.ribbon.enviroment.Import");
+				importMenuItem.Text = Localization2.Translate("builder.ribbon.enviroment.Import");
 
 			if (exportMenuItem != null)
-				exportMenuItem.Text = Resources.Translate("builder.ribbon.enviroment.Export");
+				exportMenuItem.Text = Localization2.Translate("builder.ribbon.enviroment.Export");
 
 			if (consoleMenuItem != null)
-				consoleMenuItem.Text = Resources.Translate("panel.AutoTrading.Console");
+				consoleMenuItem.Text = Localization2.Translate("panel.AutoTrading.Console");
 		}
 
 		public override void ThemeChanged()
@@ -523,7 +523,7 @@ namespace App.AutoTrading
 			if (strategiesTable == null) return;
 
 			strategiesTable.ThemeChanged();
-			strategiesTable.AlternateRowColor = theme.Colors.TableAlternativeBackgroundColor;
+			strategiesTable.AlternateRowBackColor = theme.Colors.TableAlternativeBackgroundColor;
 
 			foreach (TableRow row in strategiesTable.Rows)
 			{
@@ -559,7 +559,7 @@ namespace App.AutoTrading
 
 		public override string PanelHeader
 		{
-			get { return Resources.Translate("panel.AutoTrading.Title"); }
+			get { return Localization2.Translate("panel.AutoTrading.Title"); }
 		}
 
 		public override void populate()
@@ -574,7 +574,7 @@ namespace App.AutoTrading
 			// so the selection event runs against a finished table.
 			strategiesTable.IsUpdating = true;
 
-			strategiesTable.ClearRows();
+			strategiesTable.ResetRows();
 
 			if (backtesterPanel != null)
 				backtesterPanel.populate();
@@ -598,7 +598,7 @@ namespace App.AutoTrading
 					if (backtesterPanel != null)
 						strategy.MainChart = backtesterPanel.Chart;
 
-					TableRow row = strategiesTable.AddItem(item);
+					TableRow row = strategiesTable.GetOrCreateRow(item);
 					if (row != null)
 						SetupRowButtons(row);
 				}
@@ -607,7 +607,7 @@ namespace App.AutoTrading
 			strategiesTable.IsUpdating = false;
 			// Selecting the first row raises SelectionChanged, which already updates visibility.
 			// That is why the method returns early in that case.
-			if (strategiesTable.SelectedItems.Count == 0 && strategiesTable.Rows.Count > 0)
+			if (strategiesTable.SelectedRows.Count == 0 && strategiesTable.Rows.Count > 0)
 			{
 				strategiesTable.SelectRow(strategiesTable.Rows[0]);
 				return;
@@ -633,7 +633,7 @@ namespace App.AutoTrading
 			if (backtesterPanel != null)
 			{
 				backtesterPanel.MaximizedChanged -= new EventHandler(OnBacktesterMaximizedChanged);
-				backtesterPanel.Chart.Model.ModelItemChanged -= new ChartItems.ItemChangedHandler<ChartChangeType>(OnChartModelChanged);
+				backtesterPanel.Chart.ViewSettings.ModelItemChanged -= new ChartItems.ItemChangedHandler<ChartChangeType>(OnChartModelChanged);
 				backtesterPanel.Chart.IndicatorsOverlaysChanged -= new Action(OnChartRenderersChanged);
 				backtesterPanel.Chart.AddIndicatorRenderer -= new Action<IndicatorRenderer>(OnIndicatorAdded);
 				backtesterPanel.Chart.RemoveIndicatorRenderer -= new Action<IndicatorRenderer>(OnIndicatorRemoved);
@@ -715,7 +715,7 @@ namespace App.AutoTrading
 			base.UpdatePadding();
 			// The horizontal content padding is forced to zero; the base top and bottom padding
 			// are kept.
-			SetContentPadding(new Padding(0, ContentPadding.Top, 0, ContentPadding.Bottom));
+			SetPanelPadding(new Padding(0, ContentPadding.Top, 0, ContentPadding.Bottom));
 		}
 
 		public override void UpdateTotal()
@@ -814,7 +814,7 @@ namespace App.AutoTrading
 			strategiesTable = new TableControl();
 			// The prototype item has no provider and no strategy. It only defines the table
 			// columns.
-			strategiesTable.Initialize(new AutoTradeItem(null, null), this);
+			strategiesTable.BindTable(new AutoTradeItem(null, null), this);
 
 			strategiesTable.Name = "strategiesTable";
 			strategiesTable.AutoSizeRows = true;
@@ -823,9 +823,9 @@ namespace App.AutoTrading
 			strategiesTable.FullRowSelect = true;
 			strategiesTable.MultiSelect = false;
 			strategiesTable.AllowSorting = false;
-			strategiesTable.AllowColumnMenu = false;
+			strategiesTable.ShowColumnMenu = false;
 			strategiesTable.AllowTotal = false;
-			strategiesTable.ShowCellToolTips = true;
+			strategiesTable.ShowToolTips = true;
 			strategiesTable.HighlightHoveredRow = true;
 
 			strategiesTable.CellClicked += new QuickTableControls.CellClickEventHandler(OnCellClick);
@@ -859,7 +859,7 @@ namespace App.AutoTrading
 			strategiesTable.tableColumns[3].IsButtonColumn = true;
 			strategiesTable.tableColumns[4].IsButtonColumn = true;
 
-			strategiesTable.RefreshTable();
+			strategiesTable.RefreshItems();
 			strategiesTable.Dock = DockStyle.Fill;
 			strategiesTable.SendToBack();
 			MainTable = strategiesTable;
@@ -916,7 +916,7 @@ namespace App.AutoTrading
 			logPanel.FormBorderStyle = FormBorderStyle.None;
 			layout.LogContainer.Controls.Add(logPanel);
 			logPanel.Visible = true;
-			logPanel.ShowHeader = false;
+			logPanel.HasHeader = false;
 			logPanel.showCloseButton = false;
 			logPanel.IsSplitted = false;
 			logPanel.ShowMenu = false;
@@ -933,7 +933,7 @@ namespace App.AutoTrading
 			tradeHistoryPanel.ViewOnChartRequested += new TradeSelectedHandler(OnTradeSelected);
 			layout.TradeHistoryContainer.Controls.Add(tradeHistoryPanel);
 			tradeHistoryPanel.Visible = true;
-			tradeHistoryPanel.ShowHeader = false;
+			tradeHistoryPanel.HasHeader = false;
 			tradeHistoryPanel.IsLinkedToStrategy = true;
 			tradeHistoryPanel.showCloseButton = false;
 			tradeHistoryPanel.IsSplitted = false;
@@ -951,7 +951,7 @@ namespace App.AutoTrading
 			orderBookPanel.FormBorderStyle = FormBorderStyle.None;
 			layout.OrderBookContainer.Controls.Add(orderBookPanel);
 			orderBookPanel.Visible = true;
-			orderBookPanel.ShowHeader = false;
+			orderBookPanel.HasHeader = false;
 			orderBookPanel.IsLinkedToStrategy = true;
 			orderBookPanel.showCloseButton = false;
 			orderBookPanel.IsSplitted = false;
@@ -968,7 +968,7 @@ namespace App.AutoTrading
 			statisticsPanel.FormBorderStyle = FormBorderStyle.None;
 			layout.StatisticsContainer.Controls.Add(statisticsPanel);
 			statisticsPanel.Visible = true;
-			statisticsPanel.ShowHeader = false;
+			statisticsPanel.HasHeader = false;
 			statisticsPanel.showCloseButton = false;
 			statisticsPanel.IsSplitted = false;
 			statisticsPanel.ShowMenu = false;
@@ -984,12 +984,12 @@ namespace App.AutoTrading
 			backtesterPanel.Chart.RemoveIndicatorRenderer += new Action<IndicatorRenderer>(OnIndicatorRemoved);
 			backtesterPanel.FormBorderStyle = FormBorderStyle.None;
 			layout.PerformanceContainer.Controls.Add(backtesterPanel);
-			backtesterPanel.ShowHeader = false;
+			backtesterPanel.HasHeader = false;
 			backtesterPanel.showCloseButton = false;
 			backtesterPanel.IsSplitted = false;
 			backtesterPanel.ShowMenu = false;
 			backtesterPanel.HeaderStyle = PanelHeaderStyle.Compact;
-			backtesterPanel.Chart.Model.ModelItemChanged += new ChartItems.ItemChangedHandler<ChartChangeType>(OnChartModelChanged);
+			backtesterPanel.Chart.ViewSettings.ModelItemChanged += new ChartItems.ItemChangedHandler<ChartChangeType>(OnChartModelChanged);
 			backtesterPanel.Chart.IndicatorsOverlaysChanged += new Action(OnChartRenderersChanged);
 			backtesterPanel.SaveDeafaultSettings(true);
 
@@ -1066,7 +1066,7 @@ namespace App.AutoTrading
 			// LoadStrategyChart has the chart suspended are ignored, so loading a chart does not
 			// overwrite the strategy's saved range.
 			if (item.GetKey() == ChartChangeType.Interval && CurrentStrategy != null && !backtesterPanel.Chart.Settings.SuspendRefresh)
-				CurrentStrategy.ChartRange = backtesterPanel.Chart.Model.CurrentInterval;
+				CurrentStrategy.ChartRange = backtesterPanel.Chart.ViewSettings.CurrentInterval;
 		}
 
 		private void OnPerformanceTabAction(AdvancedTabItem tabItem)
@@ -1150,15 +1150,15 @@ namespace App.AutoTrading
 				// clearStats is bound to the dialog's check box, which starts checked.
 				bool clearStats = true;
 				if (AdvancedMessageBox.ShowWithButtonTexts(
-						Resources.Translate("panels.AutoTradingPanel.Strategy \"{1}\" has been modified. Do you want to reload it?", new string[] { CurrentStrategy.Name }, null),
-						Resources.Translate("panels.AutoTradingPanel.update strategy"),
+						Resources.GetString("panels.AutoTradingPanel.Strategy \"{1}\" has been modified. Do you want to reload it?", new string[] { CurrentStrategy.Name }, null),
+						Localization2.Translate("panels.AutoTradingPanel.update strategy"),
 						MessageBoxButtons.OKCancel,
-						new List<string> { Resources.Translate("panels.AutoTradingPanel.Apply"), Resources.Translate("panels.AutoTradingPanel.Cancel") },
+						new List<string> { Localization2.Translate("panels.AutoTradingPanel.Apply"), Localization2.Translate("panels.AutoTradingPanel.Cancel") },
 						ref clearStats,
 						AdvancedMessageBoxIcon.Question,
 						true,
 						true,
-						Resources.Translate("panels.AutoTradingPanel.Clear stats"),
+						Localization2.Translate("panels.AutoTradingPanel.Clear stats"),
 						null) == DialogResult.Cancel)
 					return;
 
@@ -1216,7 +1216,7 @@ namespace App.AutoTrading
 
 						manager.ChangeStrategy(updatedStrategy, ModelAction.Update, ModelChangeType.Status);
 						LoadStrategyChart(currentStrategy);
-						updatedStrategy.PrintMessage(Resources.Translate("panels.AutoTradingPanel.Strategy updated succesfully"), false);
+						updatedStrategy.PrintMessage(Localization2.Translate("panels.AutoTradingPanel.Strategy updated succesfully"), false);
 					}
 					finally
 					{
@@ -1233,7 +1233,7 @@ namespace App.AutoTrading
 			{
 				StrategyParamsScreen screen = new StrategyParamsScreen(null, backtesterPanel.Chart);
 				screen.OwnerPanel = UseAsDialogOwner ? this : null;
-				screen.Text = Resources.Translate("screen.StrategyParamsScreen.AddItem");
+				screen.Text = Localization2.Translate("screen.StrategyParamsScreen.AddItem");
 				screen.ShowDialog(screen.OwnerPanel);
 
 				if (screen.DialogResult == DialogResult.OK)
@@ -1292,8 +1292,8 @@ namespace App.AutoTrading
 			}
 
 			Strategy selected = null;
-			if (strategiesTable.SelectedItems.Count > 0)
-				selected = ((AutoTradeItem)strategiesTable.SelectedItems[0]).Strategy;
+			if (strategiesTable.SelectedRows.Count > 0)
+				selected = ((AutoTradeItem)strategiesTable.SelectedRows[0]).Strategy;
 
 			CurrentStrategy = selected;
 			UpdatePerformanceVisibility();
@@ -1306,12 +1306,12 @@ namespace App.AutoTrading
 				{
 					string[] lines = new string[]
 					{
-						Resources.Translate("property.Name") + ": " + CurrentStrategy.Name,
-						Resources.Translate("property.Comments") + ": " + CurrentStrategy.DisplayComments,
-						Resources.Translate("property.Copyrights") + ": " + CurrentStrategy.Copyrights,
-						Resources.Translate("property.Company") + ": " + CurrentStrategy.Company,
-						Resources.Translate("property.Author") + ": " + CurrentStrategy.Author,
-						Resources.Translate("builder.mainform.version") + ": " + CurrentStrategy.Version
+						Localization2.Translate("property.Name") + ": " + CurrentStrategy.Name,
+						Localization2.Translate("property.Comments") + ": " + CurrentStrategy.DisplayComments,
+						Localization2.Translate("property.Copyrights") + ": " + CurrentStrategy.Copyrights,
+						Localization2.Translate("property.Company") + ": " + CurrentStrategy.Company,
+						Localization2.Translate("property.Author") + ": " + CurrentStrategy.Author,
+						Localization2.Translate("builder.mainform.version") + ": " + CurrentStrategy.Version
 					};
 					infoIcon.ToolTipText = string.Join(Environment.NewLine, lines);
 				}
@@ -1336,11 +1336,11 @@ namespace App.AutoTrading
 				backtesterPanel.Chart.Settings.SuspendRefresh = true;
 				try
 				{
-					backtesterPanel.Chart.Model.SetInstrument(instrument);
-					backtesterPanel.Chart.Model.SetTimeFrame(new Parties.TimeFrame(strat.Period, instrument.DefaultChartHistoryType));
+					backtesterPanel.Chart.ViewSettings.SetInstrument(instrument);
+					backtesterPanel.Chart.ViewSettings.SetTimeFrame(new Parties.TimeFrame(strat.Period, instrument.DefaultChartHistoryType));
 					// A strategy with no saved range falls back to a range derived from the time
 					// frame's period.
-					backtesterPanel.Chart.Model.SetRange(strat.ChartRange ?? global::Charting.HistoryIntervals.GetDefaultInterval(backtesterPanel.Chart.Model.CurrentSelection.GetPeriod()));
+					backtesterPanel.Chart.ViewSettings.SetRange(strat.ChartRange ?? global::Charting.HistoryIntervals.GetDefaultInterval(backtesterPanel.Chart.ViewSettings.CurrentSelection.GetPeriod()));
 				}
 				catch
 				{
@@ -1384,7 +1384,7 @@ namespace App.AutoTrading
 				autoTradeItem.IsStopRequested = false;
 				TryRunStrategy(autoTradeItem);
 			}
-			autoTradeItem.Row.RefreshItem(autoTradeItem);
+			autoTradeItem.Row.RefreshColumns(autoTradeItem);
 		}
 
 		/// <summary>
@@ -1398,8 +1398,8 @@ namespace App.AutoTrading
 				TryStartStrategy(autoTradeItem);
 				autoTradeItem.IsStopRequested = true;
 			}
-			autoTradeItem.Row.RefreshItem(autoTradeItem);
-			autoTradeItem.Row.RefreshItem(autoTradeItem);
+			autoTradeItem.Row.RefreshColumns(autoTradeItem);
+			autoTradeItem.Row.RefreshColumns(autoTradeItem);
 		}
 
 		public void OnRemoveStrategyClick()
@@ -1409,7 +1409,7 @@ namespace App.AutoTrading
 				if (strategiesTable != null)
 				{
 					DialogResult result = AdvancedMessageBox.ShowWithFocus(
-						Resources.Translate("panel.AutoTrading.AdvancedMessageBox.RemoveAssurance") + " \"" + CurrentStrategy.Name + "\"?\n" + Resources.Translate("panel.AutoTrading.AdvancedMessageBox.RemoveAssurance.DataLost") + "!",
+						Localization2.Translate("panel.AutoTrading.AdvancedMessageBox.RemoveAssurance") + " \"" + CurrentStrategy.Name + "\"?\n" + Localization2.Translate("panel.AutoTrading.AdvancedMessageBox.RemoveAssurance.DataLost") + "!",
 						"Confirmation",
 						MessageBoxButtons.YesNo,
 						AdvancedMessageBoxIcon.None,
@@ -1451,7 +1451,7 @@ namespace App.AutoTrading
 					case ModelAction.Add:
 						item = new AutoTradeItem(FeatureToggles.CurrentSessionSettings, strategy);
 
-						TableRow row = strategiesTable.AddItem(item);
+						TableRow row = strategiesTable.GetOrCreateRow(item);
 						if (row != null)
 							SetupRowButtons(row);
 
@@ -1772,11 +1772,11 @@ namespace App.AutoTrading
 			{
 				// The tab positions 0 to 4 are fixed to positions, trades, orders, order book and
 				// logs. Any failure here is ignored so that the periodic refresh keeps going.
-				layout.BottomTabs.TabItems[0].Text = Resources.Translate("panel.positions") + positionsPanel.MainTable.CountText;
-				layout.BottomTabs.TabItems[1].Text = Resources.Translate("Panels.BackTester.tradesTabItem") + tradeHistoryPanel.MainTable.CountText;
-				layout.BottomTabs.TabItems[2].Text = Resources.Translate("panel.orders") + ordersPanel.MainTable.CountText;
-				layout.BottomTabs.TabItems[3].Text = Resources.Translate("Panels.BackTester.ordersTabItem") + orderBookPanel.MainTable.CountText;
-				layout.BottomTabs.TabItems[4].Text = Resources.Translate("Panels.BackTester.logsTabItem") + logPanel.MainTable.CountText;
+				layout.BottomTabs.TabItems[0].Text = Localization2.Translate("panel.positions") + positionsPanel.MainTable.CountText;
+				layout.BottomTabs.TabItems[1].Text = Localization2.Translate("Panels.BackTester.tradesTabItem") + tradeHistoryPanel.MainTable.CountText;
+				layout.BottomTabs.TabItems[2].Text = Localization2.Translate("panel.orders") + ordersPanel.MainTable.CountText;
+				layout.BottomTabs.TabItems[3].Text = Localization2.Translate("Panels.BackTester.ordersTabItem") + orderBookPanel.MainTable.CountText;
+				layout.BottomTabs.TabItems[4].Text = Localization2.Translate("Panels.BackTester.logsTabItem") + logPanel.MainTable.CountText;
 				layout.BottomTabs.Refresh();
 			}
 			catch
@@ -1807,7 +1807,7 @@ namespace App.AutoTrading
 				}
 
 				for (int i = 0; i < itemsToRemove.Count; i++)
-					strategiesTable.RemoveItem(itemsToRemove[i].ItemId);
+					strategiesTable.RemoveRow(itemsToRemove[i].ItemId);
 
 				// Marks the removal so that the next visibility update un-maximizes the
 				// backtester.
@@ -1842,7 +1842,7 @@ namespace App.AutoTrading
 				}
 
 				if (hasRunningStrategy && AdvancedMessageBox.ShowMessage(
-						Resources.Translate("panels.AutoTradingPanel.warnRunningStrategy"),
+						Localization2.Translate("panels.AutoTradingPanel.warnRunningStrategy"),
 						Text,
 						MessageBoxButtons.OKCancel,
 						ref Utils.ConfirmCloseWithRunningStrategies,
@@ -2010,7 +2010,7 @@ namespace App.AutoTrading
 				if (property.Name == "Account")
 				{
 					property.Group = "6_main_params";
-					property.Caption = Resources.Contains("property." + property.Name) ? Resources.Translate("property." + property.Name) : property.Name;
+					property.Caption = Resources.IsHidden("property." + property.Name) ? Localization2.Translate("property." + property.Name) : property.Name;
 
 					if (property.Name == "Account" && (Resources.IsHidden("builder.panel.properties.Account") || TradeHistory.TradeApplication.Instance.TradeManager.IsOfflineMode))
 						property.Enabled = false;
@@ -2022,7 +2022,7 @@ namespace App.AutoTrading
 					// Symbol gets an empty list of possible values.
 					IEnumerable<string> values = new List<string>();
 					property.Items = values.ToArray();
-					property.Caption = Resources.Contains("property." + property.Name) ? Resources.Translate("property." + property.Name) : property.Name;
+					property.Caption = Resources.IsHidden("property." + property.Name) ? Localization2.Translate("property." + property.Name) : property.Name;
 				}
 
 				exposedProperties.Add(property);
@@ -2032,7 +2032,7 @@ namespace App.AutoTrading
 			// The time frame goes out as a single TFInfo item. ApplyStrategyProperties splits it
 			// back into separate properties.
 			item = new PropertyItem("TFInfo", strat.TimeFrameInfo, 175, "property.General");
-			item.Caption = Resources.Translate("property.Time Frame");
+			item.Caption = Localization2.Translate("property.Time Frame");
 			item.SortIndex = 10;
 			timeFrameProperties.Add(item);
 
@@ -2074,7 +2074,7 @@ namespace App.AutoTrading
 		{
 			// The default-strategy switch is read once from the resources. It is on only when the
 			// text is exactly true.
-			addDefaultStrategy = Resources.Translate("panels.AutoTradingPanel.IsAddDefaultStrategy") == "true";
+			addDefaultStrategy = Localization2.Translate("panels.AutoTradingPanel.IsAddDefaultStrategy") == "true";
 		}
 
 		private static bool addDefaultStrategy;

@@ -46,12 +46,6 @@ namespace App.Binding
 
         public bool Checked { get; set; }
 
-        /// <summary>The list row that shows the choice.</summary>
-        public QuickTableControls.TableRow Owner
-        {
-            get { return Row; }
-        }
-
         public override CheckState CheckedState
         {
             get { return Checked ? CheckState.Checked : CheckState.Unchecked; }

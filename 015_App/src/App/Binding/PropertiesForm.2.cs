@@ -35,19 +35,19 @@ namespace App.Binding
 					}
 					AdvancedNumeric advancedNumeric = control is App.Trading.Ui.NumericEditor ? ((App.Trading.Ui.NumericEditor)control).Numeric : (control is Forms2.NumericWrapper ? ((Forms2.NumericWrapper)control).Numeric : (AdvancedNumeric)control);
 					AdvancedNumeric.SetNumericValue(advancedNumeric, Convert.ToDouble(prop.GetValue()));
-					if (prop.GetFieldType() == AppPaths.FieldType.Numeric && prop.Options != null)
+					if (prop.GetFieldType() == AppPaths.FieldType.Numeric && prop.ArgAsObject != null)
 					{
 						// The trading mode is only ever switched on from Options[0], never turned
 						// off.
-						if (prop.Options.Length != 0 && !advancedNumeric.TradingNumeric && prop.Options[0] is bool)
+						if (prop.ArgAsObject.Length != 0 && !advancedNumeric.TradingNumeric && prop.ArgAsObject[0] is bool)
 						{
-							advancedNumeric.TradingNumeric = (bool)prop.Options[0];
+							advancedNumeric.TradingNumeric = (bool)prop.ArgAsObject[0];
 						}
 						// Options[1], when a string, becomes the error text shown by the numeric
 						// box.
-						if (prop.Options.Length != 0 && prop.Options.Length > 1 && prop.Options[1] is string)
+						if (prop.ArgAsObject.Length != 0 && prop.ArgAsObject.Length > 1 && prop.ArgAsObject[1] is string)
 						{
-							advancedNumeric.SetCustomError(prop.Options[1] as string);
+							advancedNumeric.SetCustomError(prop.ArgAsObject[1] as string);
 						}
 					}
 					break;
@@ -105,8 +105,8 @@ namespace App.Binding
 					AdvancedDateTimePicker obj = (AdvancedDateTimePicker)control;
 					// The saved value holds the tick count as a double and is cast back to ticks.
 					DateTime dateTime = new DateTime((long)(double)prop.GetValue());
-					var timeService = global::TerminalCore.ApplicationContext.TerminalContext().GetTimeService();
-					obj.Value = timeService.ConvertTime(dateTime, global::TerminalCore.ApplicationContext.TerminalContext().Settings.DCache);
+					var timeService = global::TerminalCore.ApplicationContext.TerminalContext().GetSettings();
+					obj.Value = timeService.ToLocalTime(dateTime, global::TerminalCore.ApplicationContext.TerminalContext().Settings.DCache);
 				}
 				catch (Exception ex4)
 				{

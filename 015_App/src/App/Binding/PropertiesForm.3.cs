@@ -78,13 +78,13 @@ namespace App.Binding
 				control = new AdvancedTextBox();
 				control.Text = ((obj != null) ? obj.ToString() : string.Empty);
 				control.Font = ThemeManager.GetInstance().GetFonts().GetTextFont();
-				if (Localization.Contains(prop.GetName() + ".watermark"))
+				if (Localization.IsHidden(prop.GetName() + ".watermark"))
 				{
-					((AdvancedTextBox)control).WatermarkText = Localization.Get(prop.GetName() + ".watermark");
+					((AdvancedTextBox)control).WatermarkText = Charting.Localization2.Translate(prop.GetName() + ".watermark");
 				}
-				else if (!string.IsNullOrEmpty(prop.GetTitle()) && Localization.Contains(prop.GetTitle() + ".watermark"))
+				else if (!string.IsNullOrEmpty(prop.GetTitle()) && Localization.IsHidden(prop.GetTitle() + ".watermark"))
 				{
-					((AdvancedTextBox)control).WatermarkText = Localization.Get(prop.GetTitle() + ".watermark");
+					((AdvancedTextBox)control).WatermarkText = Charting.Localization2.Translate(prop.GetTitle() + ".watermark");
 				}
 				// This number marks no maximum; only a real limit becomes MaxLength. For example,
 				// a maximum of 64 allows 64 characters. A fractional maximum is truncated by the
@@ -103,13 +103,13 @@ namespace App.Binding
 					control.Text = obj.ToString();
 				}
 				control.Font = ThemeManager.GetInstance().GetFonts().GetTextFont();
-				if (Localization.Contains(prop.GetName() + ".watermark"))
+				if (Localization.IsHidden(prop.GetName() + ".watermark"))
 				{
-					((AdvancedTextBox)control).WatermarkText = Localization.Get(prop.GetName() + ".watermark");
+					((AdvancedTextBox)control).WatermarkText = Charting.Localization2.Translate(prop.GetName() + ".watermark");
 				}
-				else if (!string.IsNullOrEmpty(prop.GetTitle()) && Localization.Contains(prop.GetTitle() + ".watermark"))
+				else if (!string.IsNullOrEmpty(prop.GetTitle()) && Localization.IsHidden(prop.GetTitle() + ".watermark"))
 				{
-					((AdvancedTextBox)control).WatermarkText = Localization.Get(prop.GetTitle() + ".watermark");
+					((AdvancedTextBox)control).WatermarkText = Charting.Localization2.Translate(prop.GetTitle() + ".watermark");
 				}
 				((AdvancedTextBox)control).TextChanged += new EventHandler(HandleTextValidating);
 				break;
@@ -117,17 +117,17 @@ namespace App.Binding
 			{
 				NumericEditorHost numericHost = new NumericEditorHost();
 				control = numericHost;
-				numericHost.Numeric.Minimum = (decimal)prop.GetMinimum();
-				numericHost.Numeric.Maximum = (decimal)prop.GetMaximum();
-				numericHost.Numeric.DecimalPlaces = prop.GetDecimalPlaces();
-				numericHost.Numeric.Increment = (decimal)prop.GetIncrement();
-				numericHost.Numeric.AllowMinus = prop.AllowMinus;
-				ToolTipService.GetInstance().SetToolTip(numericHost.Numeric, prop.ToolTip, false, false);
+				numericHost.NumericBox.Minimum = (decimal)prop.GetMinimum();
+				numericHost.NumericBox.Maximum = (decimal)prop.GetMaximum();
+				numericHost.NumericBox.DecimalPlaces = prop.GetDecimalPlaces();
+				numericHost.NumericBox.Increment = (decimal)prop.GetIncrement();
+				numericHost.NumericBox.AllowMinus = prop.AllowMinus;
+				ToolTipService.GetInstance().SetToolTip(numericHost.NumericBox, prop.ToolTip, false, false);
 				// Only a Func<decimal> in the first option is used, as the host's value provider;
 				// other option types are ignored.
-				if (prop.Options != null && prop.Options.Length != 0)
+				if (prop.ArgAsObject != null && prop.ArgAsObject.Length != 0)
 				{
-					object obj2 = prop.Options[0];
+					object obj2 = prop.ArgAsObject[0];
 					Func<decimal> func = obj2 as Func<decimal>;
 					if (func != null)
 					{
@@ -138,14 +138,14 @@ namespace App.Binding
 				// default. The editor is still returned.
 				try
 				{
-					AdvancedNumeric.SetNumericValue(numericHost.Numeric, Convert.ToDecimal(prop.GetValue()));
+					AdvancedNumeric.SetNumericValue(numericHost.NumericBox, Convert.ToDecimal(prop.GetValue()));
 				}
 				catch (Exception ex)
 				{
 					Utils.LogException(ex);
 				}
 				control.Font = ThemeManager.GetInstance().GetFonts().GetTextFont();
-				numericHost.Numeric.ValueChanged += new EventHandler(HandleNumericValueChanged);
+				numericHost.NumericBox.ValueChanged += new EventHandler(HandleNumericValueChanged);
 				break;
 			}
 			case 1:
@@ -156,12 +156,12 @@ namespace App.Binding
 				AdvancedNumeric number = null;
 				// Type 190 with options becomes a numeric with preset buttons. Every option must
 				// be convertible to decimal, or Convert.ToDecimal throws and the dialog fails.
-				if (prop.GetFieldType() == 190 && prop.Options != null && prop.Options.Length != 0)
+				if (prop.GetFieldType() == 190 && prop.ArgAsObject != null && prop.ArgAsObject.Length != 0)
 				{
 					NumericEditor numericEditor = new NumericEditor();
 					number = numericEditor.Numeric;
-					numericEditor.PresetCount = prop.Options.Length;
-					foreach (object obj3 in prop.Options)
+					numericEditor.PresetCount = prop.ArgAsObject.Length;
+					foreach (object obj3 in prop.ArgAsObject)
 					{
 						numericEditor.AddPreset(Convert.ToDecimal(obj3));
 					}
@@ -171,7 +171,7 @@ namespace App.Binding
 				{
 					ToggleHost toggleHost = new ToggleHost();
 					number = new AdvancedNumeric();
-					number.Tag = new BindingRelation(prop, properties, updateRelationFunc, valueChangedFunc, prop.RelatedFields);
+					number.Tag = new BindingRelation(prop, properties, updateRelationFunc, valueChangedFunc, prop.LinkedProperties);
 					toggleHost.NumericHost = new NumericWrapper(number);
 					// The toggle writes straight into the DoubleValue. The value must be a
 					// DoubleValue, or this handler throws a NullReferenceException when it is
@@ -182,12 +182,12 @@ namespace App.Binding
 					};
 					control = toggleHost;
 				}
-				else if (prop.GetFieldType() == 203 && prop.Options != null && prop.Options.Length != 0)
+				else if (prop.GetFieldType() == 203 && prop.ArgAsObject != null && prop.ArgAsObject.Length != 0)
 				{
 					MenuControl menuControl = new MenuControl();
 					control = menuControl;
 					number = menuControl.GetNumeric();
-					number.Tag = new BindingRelation(prop, properties, updateRelationFunc, valueChangedFunc, prop.RelatedFields);
+					number.Tag = new BindingRelation(prop, properties, updateRelationFunc, valueChangedFunc, prop.LinkedProperties);
 					menuControl.AddMenuItemClickHandler(new EventHandler(HandleMenuItemClick));
 					menuControl.SetAutoExpand(true);
 					menuControl.GetMenuButton().DontDrawAutoExpandArrow = true;
@@ -199,17 +199,17 @@ namespace App.Binding
 					// A single true bool option turns on trading-numeric behaviour. A string at
 					// index 1 sets the custom error text. An InstrumentStep as the last of two or
 					// more options sets the step intervals.
-					if (prop.Options != null && prop.Options.Length == 1 && prop.Options[0] is bool && (bool)prop.Options[0])
+					if (prop.ArgAsObject != null && prop.ArgAsObject.Length == 1 && prop.ArgAsObject[0] is bool && (bool)prop.ArgAsObject[0])
 					{
 						number.TradingNumeric = true;
 					}
-					if (prop.Options != null && prop.Options.Length > 1 && prop.Options[1] is string)
+					if (prop.ArgAsObject != null && prop.ArgAsObject.Length > 1 && prop.ArgAsObject[1] is string)
 					{
-						number.SetCustomError((string)prop.Options[1]);
+						number.SetCustomError((string)prop.ArgAsObject[1]);
 					}
-					if (prop.Options != null && prop.Options.Length > 1)
+					if (prop.ArgAsObject != null && prop.ArgAsObject.Length > 1)
 					{
-						InstrumentStep instrumentStep = prop.Options[prop.Options.Length - 1] as InstrumentStep;
+						InstrumentStep instrumentStep = prop.ArgAsObject[prop.ArgAsObject.Length - 1] as InstrumentStep;
 						if (instrumentStep != null)
 						{
 							UiHelper.ApplyNumericIntervals(number, UiHelper.BuildNumericIntervals(instrumentStep.Instrument, instrumentStep.Step));
@@ -300,10 +300,10 @@ namespace App.Binding
 				{
 					advancedNumeric2.Increment = decimal.One;
 				}
-				if (prop.Options != null)
+				if (prop.ArgAsObject != null)
 				{
 					// Only the first EvenOddMode in the options is used.
-					foreach (object obj4 in prop.Options)
+					foreach (object obj4 in prop.ArgAsObject)
 					{
 						if (obj4 is EvenOddMode)
 						{
@@ -360,18 +360,18 @@ namespace App.Binding
 						((AdvancedDateTimePicker)control).CustomFormat = Utils.GetDateTimeFormat(DateTimeFormatKind.Date);
 						// Options[0] is read after only a null check on the array. With an empty
 						// options array this throws IndexOutOfRangeException.
-						if (prop.Options != null && prop.Options[0] != null && (prop.Options[0] is DateTimePickerType || prop.Options[0] is DatePickerKind))
+						if (prop.ArgAsObject != null && prop.ArgAsObject[0] != null && (prop.ArgAsObject[0] is DateTimePickerType || prop.ArgAsObject[0] is DatePickerKind))
 						{
-							((AdvancedDateTimePicker)control).DateTimePickerType = (DateTimePickerType)prop.Options[0];
+							((AdvancedDateTimePicker)control).DateTimePickerType = (DateTimePickerType)prop.ArgAsObject[0];
 							((AdvancedDateTimePicker)control).ThemeChanged();
 						}
-						if (prop.Options != null && prop.Options.Length >= 2 && prop.Options[1] is DateTimeFormatKind)
+						if (prop.ArgAsObject != null && prop.ArgAsObject.Length >= 2 && prop.ArgAsObject[1] is DateTimeFormatKind)
 						{
-							((AdvancedDateTimePicker)control).CustomFormat = Utils.GetDateTimeFormat((DateTimeFormatKind)prop.Options[1]);
+							((AdvancedDateTimePicker)control).CustomFormat = Utils.GetDateTimeFormat((DateTimeFormatKind)prop.ArgAsObject[1]);
 						}
-						if (prop.Options != null && prop.Options.Length >= 3 && prop.Options[2] is bool)
+						if (prop.ArgAsObject != null && prop.ArgAsObject.Length >= 3 && prop.ArgAsObject[2] is bool)
 						{
-							((AdvancedDateTimePicker)control).CorrectMinMax = (bool)prop.Options[2];
+							((AdvancedDateTimePicker)control).CorrectMinMax = (bool)prop.ArgAsObject[2];
 						}
 					}
 				}
@@ -389,7 +389,7 @@ namespace App.Binding
 				}
 				else
 				{
-					((AdvancedDateTimePicker)control).Value = __nace610bb5dc23c8bbc321a66.ApplicationContext.GetCurrent().GetTimeService().ToLocalTime(new DateTime((long)((double)prop.GetValue())), __nace610bb5dc23c8bbc321a66.ApplicationContext.GetCurrent().Cache.DCache);
+					((AdvancedDateTimePicker)control).Value = __nace610bb5dc23c8bbc321a66.ApplicationContext.GetCurrent().GetSettings().ToLocalTime(new DateTime((long)((double)prop.GetValue())), __nace610bb5dc23c8bbc321a66.ApplicationContext.GetCurrent().Cache.DCache);
 				}
 				control.Font = ThemeManager.GetInstance().GetFonts().GetControlFont();
 				((AdvancedDateTimePicker)control).ValueChanged += new EventHandler(HandleDateRangeChanged);
@@ -427,11 +427,11 @@ namespace App.Binding
 					// equal the entry from GetPeriodNames exactly.
 					if (Localization.IsHidden("chart.tic.second.name"))
 					{
-						list.Remove(Localization.Get("chart.tic.second.name"));
+						list.Remove(Charting.Localization2.Translate("chart.tic.second.name"));
 					}
 					if (Localization.IsHidden("chart.tic.range.name"))
 					{
-						list.Remove(Localization.Get("chart.tic.range.name"));
+						list.Remove(Charting.Localization2.Translate("chart.tic.range.name"));
 					}
 					array = list.ToArray();
 					obj = ValueConverter.GetPeriodName((int)obj);
@@ -473,11 +473,11 @@ namespace App.Binding
 				if (prop.GetFieldType() == 11)
 				{
 					UiHelper.ChartStyleSettings = UiHelper.CreateChartStyleSettings(prop.GetParams() != null);
-					array = new object[UiHelper.ChartStyleSettings.LineStyles.Length];
+					array = new object[UiHelper.ChartStyleSettings.DashStyles.Length];
 					((AdvancedComboBox)control).DropDownStyle = ComboBoxStyle.DropDownList;
-					for (int l = 0; l < UiHelper.ChartStyleSettings.LineStyles.Length; l++)
+					for (int l = 0; l < UiHelper.ChartStyleSettings.DashStyles.Length; l++)
 					{
-						array[l] = UiHelper.ChartStyleSettings.StyleItems[l];
+						array[l] = UiHelper.ChartStyleSettings.Indices[l];
 					}
 					((AdvancedComboBox)control).DrawItem += new DrawItemEventHandler(NativeGdi.DrawStyleItem);
 				}
@@ -535,9 +535,9 @@ namespace App.Binding
 				{
 					((AdvancedComboBox)control).DropDownStyle = ComboBoxStyle.DropDownList;
 				}
-				if (prop.Options != null)
+				if (prop.ArgAsObject != null)
 				{
-					((ArrayList)((AdvancedComboBox)control).Items).AddRange(prop.Options);
+					((ArrayList)((AdvancedComboBox)control).Items).AddRange(prop.ArgAsObject);
 				}
 				UiHelper.SelectComboItem((AdvancedComboBox)control, obj);
 				((AdvancedComboBox)control).SelectedValueChanged += new EventHandler(HandleComboSelectionChanged);
@@ -546,19 +546,19 @@ namespace App.Binding
 				break;
 			case 188:
 			case 225:
-				control = new AtgvEditor(prop.Options, (int)obj);
-				((AtgvEditor)control).ValueChanged += new EventHandler(HandleAtgvChanged);
+				control = new AtgvEditor(prop.ArgAsObject, (int)obj);
+				((AtgvEditor)control).SelectionChanged += new EventHandler(HandleAtgvChanged);
 				break;
 			case 128:
 				control = new ObjectEditor();
-				((ObjectEditor)control).SetItems(array);
-				((ObjectEditor)control).SelectedText = prop.GetValue().ToString();
-				((ObjectEditor)control).ValueChanged += new EventHandler(HandleObjectValueChanged);
+				((ObjectEditor)control).SetVariants(array);
+				((ObjectEditor)control).SelectedVariants = prop.GetValue().ToString();
+				((ObjectEditor)control).VariantsChanged += new EventHandler(HandleObjectValueChanged);
 				break;
 			case 60:
 				control = new ColorTextBox();
-				((ColorTextBox)control).OnText = Localization.Get((string)prop.GetParams()[0]);
-				((ColorTextBox)control).OffText = Localization.Get((string)prop.GetParams()[1]);
+				((ColorTextBox)control).OnText = Charting.Localization2.Translate((string)prop.GetParams()[0]);
+				((ColorTextBox)control).OffText = Charting.Localization2.Translate((string)prop.GetParams()[1]);
 				((ColorTextBox)control).Checked = (bool)prop.GetValue();
 				((ColorTextBox)control).CheckedChanged += new EventHandler(HandleOpValueChanged);
 				control.Margin = new Padding(0, 3, 3, 3);
@@ -573,11 +573,11 @@ namespace App.Binding
 				FileBrowser fileBrowser = null;
 				if (prop.GetFieldType() == 56)
 				{
-					fileBrowser = new FileBrowser(prop.GetTitle(), prop.GetValue().ToString(), prop.FileDialogMode);
+					fileBrowser = new FileBrowser(prop.GetTitle(), prop.GetValue().ToString(), prop.Filter);
 				}
 				else
 				{
-					fileBrowser = new FileBrowser(prop.GetValue().ToString(), prop.FileDialogMode);
+					fileBrowser = new FileBrowser(prop.GetValue().ToString(), prop.Filter);
 				}
 				fileBrowser.InitialFolder = prop.FileFolder;
 				if (prop.GetValue() != null)
@@ -594,9 +594,9 @@ namespace App.Binding
 					{
 						fileBrowser.Filter = "Zip files (*.zip)|*.zip";
 						// The first option, if any, is the default archive file name.
-						if (prop.Options != null && prop.Options.Length != 0)
+						if (prop.ArgAsObject != null && prop.ArgAsObject.Length != 0)
 						{
-							fileBrowser.DefaultFileName = prop.Options[0].ToString();
+							fileBrowser.DefaultFileName = prop.ArgAsObject[0].ToString();
 						}
 					}
 				}
@@ -614,7 +614,7 @@ namespace App.Binding
 				control = new AtgoEditor();
 				((AtgoEditor)control).Value = (AtgoValue)prop.GetValue();
 				((AtgoEditor)control).ToolTipText = prop.ToolTip;
-				((AtgoEditor)control).ValueChanged += new EventHandler(HandleAtgoChanged);
+				((AtgoEditor)control).ColorsChanged += new EventHandler(HandleAtgoChanged);
 				break;
 			case 186:
 				control = new AiczEditor(prop);
@@ -622,7 +622,7 @@ namespace App.Binding
 				break;
 			case 191:
 				control = new StateEditorValue(prop);
-				((StateEditorValue)control).ValueChanged += new EventHandler(HandleStateValueChanged);
+				((StateEditorValue)control).Changed += new EventHandler(HandleStateValueChanged);
 				break;
 			case 26:
 				if (prop.GetParams() != null)
@@ -655,7 +655,7 @@ namespace App.Binding
 					instrument = ((IInstrumentCache)__nace610bb5dc23c8bbc321a66.ApplicationContext.GetCurrent().Cache.GetInstrumentCache()).FindInstrument(description);
 				}
 				flag = instrument == null;
-				((InstrumentPicker)control).SetInstrument(instrument, false);
+				((InstrumentPicker)control).SelectInstrument(instrument, false);
 				((InstrumentPicker)control).InstrumentsChanged += new InstrumentsChangedHandler(HandleInstrumentsChanged);
 				break;
 			}
@@ -665,7 +665,7 @@ namespace App.Binding
 				{
 					MultiSelect = true
 				};
-				instrumentPicker.SetInstrument(null, false);
+				instrumentPicker.SelectInstrument(null, false);
 				List<Instrument> instruments = new List<Instrument>();
 				List<InstrumentDescription> descriptions = prop.GetValue() as List<InstrumentDescription>;
 				if (descriptions != null)
@@ -693,7 +693,7 @@ namespace App.Binding
 				MultiSelectBox multiSelectBox = new MultiSelectBox
 				{
 					AllowAll = prop.AllowAll,
-					AllowNone = prop.AllowNone
+					AllowEmptySelection = prop.AllowNone
 				};
 				Account account = null;
 				string accountId = prop.GetValue() as string;
@@ -703,7 +703,7 @@ namespace App.Binding
 					account = cache.GetAccounts().FindAccount(prop.GetValue().ToString());
 				}
 				multiSelectBox.Fill(cache.GetAccounts().GetAccountList(true, true, false), false, account);
-				multiSelectBox.SelectionChanged += new EventHandler(HandleSelectionChanged);
+				multiSelectBox.StandardSelectedItemsChanged += new EventHandler(HandleSelectionChanged);
 				control = multiSelectBox;
 				break;
 			}
@@ -737,13 +737,13 @@ namespace App.Binding
 				control = new AdvancedTextBox();
 				control.Text = ((obj != null) ? obj.ToString() : string.Empty);
 				control.Font = ThemeManager.GetInstance().GetFonts().GetTextFont();
-				if (Localization.Contains(prop.GetName() + ".watermark"))
+				if (Localization.IsHidden(prop.GetName() + ".watermark"))
 				{
-					((AdvancedTextBox)control).WatermarkText = Localization.Get(prop.GetName() + ".watermark");
+					((AdvancedTextBox)control).WatermarkText = Charting.Localization2.Translate(prop.GetName() + ".watermark");
 				}
-				else if (!string.IsNullOrEmpty(prop.GetTitle()) && Localization.Contains(prop.GetTitle() + ".watermark"))
+				else if (!string.IsNullOrEmpty(prop.GetTitle()) && Localization.IsHidden(prop.GetTitle() + ".watermark"))
 				{
-					((AdvancedTextBox)control).WatermarkText = Localization.Get(prop.GetTitle() + ".watermark");
+					((AdvancedTextBox)control).WatermarkText = Charting.Localization2.Translate(prop.GetTitle() + ".watermark");
 				}
 				((AdvancedTextBox)control).Multiline = true;
 				((AdvancedTextBox)control).Height = 120;
@@ -751,7 +751,7 @@ namespace App.Binding
 				break;
 			case 172:
 				control = new ActionButtonEditor();
-				((ActionButtonEditor)control).Button.Text = Localization.Get("property.actions.neworder");
+				((ActionButtonEditor)control).Button.Text = Charting.Localization2.Translate("property.actions.neworder");
 				((ActionButtonEditor)control).SetDescription(ParamTableFormatter.DescribeParams(obj as OrderParamTable));
 				control.Margin = new Padding(3, 2, 3, 1);
 				((ActionButtonEditor)control).Button.Font = ThemeManager.GetInstance().GetFonts().GetTextFont();
@@ -761,13 +761,13 @@ namespace App.Binding
 				control = new AdvancedTextBox();
 				control.Text = ((obj != null) ? obj.ToString() : string.Empty);
 				control.Font = ThemeManager.GetInstance().GetFonts().GetTextFont();
-				if (Localization.Contains(prop.GetName() + ".watermark"))
+				if (Localization.IsHidden(prop.GetName() + ".watermark"))
 				{
-					((AdvancedTextBox)control).WatermarkText = Localization.Get(prop.GetName() + ".watermark");
+					((AdvancedTextBox)control).WatermarkText = Charting.Localization2.Translate(prop.GetName() + ".watermark");
 				}
-				else if (!string.IsNullOrEmpty(prop.GetTitle()) && Localization.Contains(prop.GetTitle() + ".watermark"))
+				else if (!string.IsNullOrEmpty(prop.GetTitle()) && Localization.IsHidden(prop.GetTitle() + ".watermark"))
 				{
-					((AdvancedTextBox)control).WatermarkText = Localization.Get(prop.GetTitle() + ".watermark");
+					((AdvancedTextBox)control).WatermarkText = Charting.Localization2.Translate(prop.GetTitle() + ".watermark");
 				}
 				((AdvancedTextBox)control).TextChanged += new EventHandler(HandleTextChanged);
 				((AdvancedTextBox)control).Multiline = true;
@@ -777,7 +777,7 @@ namespace App.Binding
 			{
 				control = new QuickTable();
 				QuickTable quickTable = control as QuickTable;
-				quickTable.Initialize(new GridCell(null), null);
+				quickTable.BindTable(new GridCell(null), null);
 				quickTable.AllowSorting = false;
 				quickTable.AllowColumnReorder = false;
 				quickTable.AllowColumnResize = false; // (the table's column resizing)
@@ -796,15 +796,15 @@ namespace App.Binding
 				quickTable.columns[2].Alignment = AccountSelection.ColumnAlignment.Left; // (the table's own alignment kinds)
 				quickTable.ShowFocus = false;
 				quickTable.AutoSizeColumns = true;
-				quickTable.FitColumnsToWidth = true; // (the columns fill the table: GridAlignment.Fill)
+				quickTable.AutoSizeColumns = true; // (the columns fill the table: GridAlignment.Fill)
 				// (The table's edit handler shape, AfterEditHandler, is also its RowCheckChanged event's.)
-				quickTable.CellValueChanged += new QuickTable.AfterEditHandler(HandleCellValueChanged);
+				quickTable.AfterEditItem += new QuickTable.AfterEditHandler(HandleCellValueChanged);
 				quickTable.ColumnChanged += new QuickTable.ColumnChangedHandler(HandleColumnChanged);
 				quickTable.AlternateRowBackColor = ThemeManager.GetInstance().ThemeBrushes.Colors.TableAlternativeBackgroundColor;
 				quickTable.Height = 170;
 				quickTable.Name = "quickTable";
 				quickTable.FillEmptySpace = true;
-				object options = prop.Options;
+				object options = prop.ArgAsObject;
 				if (options is Utils.ComboItem[])
 				{
 					Utils.ComboItem[] comboItems = (Utils.ComboItem[])options;
@@ -870,9 +870,9 @@ namespace App.Binding
 			case 201:
 			{
 				LoginTestOptions loginTestOptions = null;
-				if (prop.Options != null && prop.Options[0] != null && prop.Options[0] is LoginTestOptions)
+				if (prop.ArgAsObject != null && prop.ArgAsObject[0] != null && prop.ArgAsObject[0] is LoginTestOptions)
 				{
-					loginTestOptions = (prop.Options[0] as LoginTestOptions);
+					loginTestOptions = (prop.ArgAsObject[0] as LoginTestOptions);
 				}
 				control = new LoginTestEditor(loginTestOptions);
 				if (obj != null)
@@ -880,8 +880,8 @@ namespace App.Binding
 					((LoginTestEditor)control).ConnectionStringBox.Text = obj.ToString();
 				}
 				((LoginTestEditor)control).ConnectionStringBox.TextChanged += new EventHandler(HandleTextValidating);
-				((LoginTestEditor)control).ConnectionStringBox.Tag = new BindingRelation(prop, properties, updateRelationFunc, valueChangedFunc, prop.RelatedFields);
-				((LoginTestEditor)control).TestButton.Text = Localization.Get("screen.LoginScreen.Settings.TestButton");
+				((LoginTestEditor)control).ConnectionStringBox.Tag = new BindingRelation(prop, properties, updateRelationFunc, valueChangedFunc, prop.LinkedProperties);
+				((LoginTestEditor)control).TestButton.Text = Charting.Localization2.Translate("screen.LoginScreen.Settings.TestButton");
 				((LoginTestEditor)control).TestButton.Style = AdvancedButtonStyle.Standard;
 				break;
 			}
@@ -954,7 +954,7 @@ namespace App.Binding
 				multiSelectList.SelectionChanged = (Action<MultiSelectList, List<ListEntry>>)Delegate.Combine(multiSelectList.SelectionChanged, new Action<MultiSelectList, List<ListEntry>>(HandleListChanged));
 				// Only ListEntry items from the first option are listed; nulls and other types are
 				// skipped.
-				IEnumerable enumerable = (prop.Options != null && prop.Options.Length != 0) ? (prop.Options[0] as IEnumerable) : null;
+				IEnumerable enumerable = (prop.ArgAsObject != null && prop.ArgAsObject.Length != 0) ? (prop.ArgAsObject[0] as IEnumerable) : null;
 				List<ListEntry> list = new List<ListEntry>();
 				if (enumerable != null)
 				{
@@ -976,9 +976,9 @@ namespace App.Binding
 				{
 					TimeFrame = (TimeFrameInfo)prop.GetValue()
 				};
-				if (prop.Options != null && prop.Options.Length != 0)
+				if (prop.ArgAsObject != null && prop.ArgAsObject.Length != 0)
 				{
-					object obj6 = prop.Options[0];
+					object obj6 = prop.ArgAsObject[0];
 					if (obj6 is bool)
 					{
 						bool flag2 = (bool)obj6;
@@ -1075,7 +1075,7 @@ namespace App.Binding
 			// The change handlers find the setting through this Tag. It overwrites any Tag a case
 			// set on the outer control; the inner numeric and text box Tags set in cases 223, 203
 			// and 201 are separate objects and stay.
-			control.Tag = new BindingRelation(prop, properties, updateRelationFunc, valueChangedFunc, prop.RelatedFields);
+			control.Tag = new BindingRelation(prop, properties, updateRelationFunc, valueChangedFunc, prop.LinkedProperties);
 			control.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
 			control.ForeColor = ThemeManager.GetInstance().ThemeBrushes.Colors.LabelForeColor;
 			ToolTipService.GetInstance().SetToolTip(control, prop.ToolTip, false, false);
@@ -1106,7 +1106,7 @@ namespace App.Binding
 				// The cast assumes options are present. The 203 case above only builds a
 				// MenuControl when options exist; without options the later MenuControl cast also
 				// fails.
-				foreach (object obj8 in (object[])prop.Options)
+				foreach (object obj8 in (object[])prop.ArgAsObject)
 				{
 					try
 					{

@@ -231,7 +231,7 @@ namespace App.Binding
             {
                 var cell = (GridCell)(object)item;
                 cell.Checked = (bool)value;
-                cell.Owner.RefreshItem(item);
+                cell.Row.RefreshColumns(item);
             }
 
             UpdateCheckedItems(quickTable);
@@ -342,7 +342,7 @@ namespace App.Binding
 
             var relation = (BindingRelation)control.Tag;
 
-            if (control.IsMultiSelect)
+            if (control.IsListModeEnabled)
             {
                 // Multi-select pickers store a list of descriptions. Single-select pickers store
                 // one description.
@@ -670,7 +670,7 @@ namespace App.Binding
             // value.
             if (relation.Field.GetFieldType() == 180)
             {
-                relation.Field.SetValue(control.IsChecked);
+                relation.Field.SetValue(control.Value);
             }
             RaiseRelation(relation);
         }
@@ -712,7 +712,7 @@ namespace App.Binding
             }
             else
             {
-                ((BindingRelation)control.Tag).Field.SetValue((Double)ApplicationContext.TerminalContext().GetTimeConverter().ToServerTime(control.Value, ApplicationContext.TerminalContext().Settings.DCache /* the session's cache; the picker's time back to UTC, the reverse of PropertiesForm.2's ConvertTime */, false).Ticks);
+                ((BindingRelation)control.Tag).Field.SetValue((Double)ApplicationContext.TerminalContext().GetSettings().ToServerTime(control.Value, ApplicationContext.TerminalContext().Settings.DCache /* the session's cache; the picker's time back to UTC, the reverse of PropertiesForm.2's ConvertTime */, false).Ticks);
             }
 
             RaiseRelation(((BindingRelation)control.Tag));
@@ -726,7 +726,7 @@ namespace App.Binding
                 return;
             }
             var relation = (BindingRelation)control.Tag;
-            relation.Field.SetValue(control.ColorText);
+            relation.Field.SetValue(control.Checked);
             RaiseRelation(relation);
         }
 
@@ -756,7 +756,7 @@ namespace App.Binding
                 return;
             }
             var relation = (BindingRelation)control.Tag;
-            object value = control.EditedValue;
+            object value = control.SelectedValue;
             relation.Field.SetValue(value);
             RaiseRelation(relation);
         }
@@ -903,7 +903,7 @@ namespace App.Binding
                 return;
             }
             var relation = (BindingRelation)control.Tag;
-            relation.Field.SetValue(control.SelectedValue);
+            relation.Field.SetValue(control.Value);
             RaiseRelation(relation);
         }
 
@@ -996,7 +996,7 @@ namespace App.Binding
                 return;
             // The Committed callback runs only when the field has listeners, a target is set and
             // ConnectionField.ShouldNotify agrees. ValueChanged above runs even without a target.
-            if (relation.Field.Listeners.Count > 0 && relation.Target != null && ConnectionField.ShouldNotify(relation.Target, relation.Field, null) && (relation.Committed != null))
+            if (relation.Field.LinkedProperties.Count > 0 && relation.Target != null && ConnectionField.ShouldNotify(relation.Target, relation.Field, null) && (relation.Committed != null))
             {
                 relation.Committed();
             }

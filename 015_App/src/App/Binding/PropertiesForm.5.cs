@@ -50,7 +50,7 @@ namespace App.Binding {
 
                 if ((tDefinit.GetCategory() != "property.hidden")
                     && !string.IsNullOrEmpty(tDefinit.GetName())
-                    && (AppPaths.LocalizedStrings.LocalizeFor(tDefinit.GetName(), "en") != "#hidden#")
+                    && (Charting.Localization2.TranslateIn(tDefinit.GetName(), "en") != "#hidden#")
                     && tDefinit.IsVisible)
                 {
                     if (tDefinit.GetName() == "HeaderText") {
@@ -73,7 +73,7 @@ namespace App.Binding {
                 // its name is empty, or its English text is "#hidden#".
                 if ((tDefinit.GetCategory() != "property.hidden")
                     && !string.IsNullOrEmpty(tDefinit.GetName())
-                    && (AppPaths.LocalizedStrings.LocalizeFor(tDefinit.GetName(), "en") != "#hidden#"))
+                    && (Charting.Localization2.TranslateIn(tDefinit.GetName(), "en") != "#hidden#"))
                 {
                     AdvancedLabel label = null;
                     Control c = null;
@@ -100,7 +100,7 @@ namespace App.Binding {
                         // The name is localized only when a key exists, so a plain group name is
                         // shown unchanged rather than as a missing-key marker.
                         if (AppPaths.LocalizedStrings.HasKey(localizedSeparatorText)) {
-                            localizedSeparatorText = AppPaths.LocalizedStrings.Localize(localizedSeparatorText);
+                            localizedSeparatorText = Charting.Localization2.Translate(localizedSeparatorText);
                         }
 
                         Forms2.GroupHeaderLabel t4;
@@ -214,7 +214,7 @@ namespace App.Binding {
                             label = new AdvancedLabel();
                             label.Text = !String.IsNullOrEmpty(tDefinit.GetLocalizedName())
                                 ? tDefinit.GetLocalizedName()
-                                : AppPaths.LocalizedStrings.Localize(tDefinit.GetName());
+                                : Charting.Localization2.Translate(tDefinit.GetName());
                             label.Name = tDefinit.GetName() + ".label";
                             label.Font = ThemeManager.GetCurrent().GetFonts()
                                 .GetLabelFont();
@@ -345,7 +345,7 @@ namespace App.Binding {
         }
 
         private void ReloadProperties() {
-            RefreshIfChanged(propertiesPanel, RepopulateProperties);
+            RefreshIfChanged(propertiesPanel, UpdateContent);
         }
 
         /// <summary>
@@ -359,7 +359,7 @@ namespace App.Binding {
             {
                 if (settingsTable.GetControls()[i].Tag is BindingRelation) {
                     var data = (BindingRelation) settingsTable.GetControls()[i].Tag;
-                    settingsTable.GetControls()[i].Enabled = data.Property.IsEnabled;
+                    settingsTable.GetControls()[i].Enabled = data.Property.Enabled;
 
                     if (data.WasVisible != data.Property.IsVisible || data.Property.NeedsRefresh) {
                         propListChanged = true;
@@ -418,8 +418,8 @@ namespace App.Binding {
         }
 
         protected override void Dispose(bool disposing) {
-            if (Utils.IsWorkspaceMode) {
-                TalnoNor.Workspaces.WorkspaceManager.Current.SettingsChanged -= OnWorkspaceSettingsChanged;
+            if (Utils.IsKpcEnabled) {
+                TalnoNor.Workspaces.WorkspaceManager.Instance.SettingsChanged -= OnWorkspaceSettingsChanged;
             }
             else {
                 MainForm.Instance.SettingsChanged -= OnMainFormSettingsChanged;
@@ -427,13 +427,13 @@ namespace App.Binding {
 
             // Clearing callbacks and the property list makes sure that properties outliving the
             // form no longer call back into it.
-            propertiesOwner = null;
+            SettingsSource = null;
             foreach (AppPaths.ConnectionField prop in properties) {
                 prop.ChangedCallback = null;
             }
 
             properties.Clear();
-            propertiesOwner = null;
+            SettingsSource = null;
             selectedScheme = null;
 
             if (disposing && components != null) components.Dispose();
@@ -470,8 +470,8 @@ namespace App.Binding {
                 extraChangeApplier.ApplyChanges();
             }
 
-            if (propertiesOwner != null) {
-                propertiesOwner.callBack(GetPropertiesCopy() as System.Collections.ArrayList);
+            if (SettingsSource != null) {
+                SettingsSource.callBack(GetPropertiesCopy() as System.Collections.ArrayList);
             }
 
             if (appliedCallback != null) {
@@ -486,7 +486,7 @@ namespace App.Binding {
         }
 
         private void OnSetDefaultClicked(object sender, EventArgs e) {
-            if (propertiesOwner is SchemePropertiesOwner) {
+            if (SettingsSource is SchemePropertiesOwner) {
                 for (int j = 0; j < settingsPages.Count; j++) {
                     if (settingsPages[j] is bj.IPropertiesApplier) {
                         (settingsPages[j] as bj.IPropertiesApplier).ApplyProperties(properties);
@@ -501,18 +501,18 @@ namespace App.Binding {
 
                 ArrayList resultArr = GetPropertiesCopy() as System.Collections.ArrayList;
 
-                ((SchemePropertiesOwner) propertiesOwner).TemplateMode = true;
-                propertiesOwner.callBack(resultArr);
-                ((SchemePropertiesOwner) propertiesOwner).TemplateMode = false;
-                ((SchemePropertiesOwner) propertiesOwner).SaveSchemeDefault();
+                ((SchemePropertiesOwner) SettingsSource).TemplateMode = true;
+                SettingsSource.callBack(resultArr);
+                ((SchemePropertiesOwner) SettingsSource).TemplateMode = false;
+                ((SchemePropertiesOwner) SettingsSource).SaveSchemeDefault();
             }
         }
 
         private void OnResetToMyClicked(object sender, EventArgs e) {
             try {
-                if (propertiesOwner is SchemePropertiesOwner) {
-                    ((SchemePropertiesOwner) propertiesOwner).LoadSchemeMyProperties();
-                    ArrayList props = propertiesOwner.Properties;
+                if (SettingsSource is SchemePropertiesOwner) {
+                    ((SchemePropertiesOwner) SettingsSource).LoadSchemeMyProperties();
+                    ArrayList props = SettingsSource.Properties;
 
                     // Personal values are loaded without setting HasChanges, so Apply stays in its
                     // previous state.
@@ -539,9 +539,9 @@ namespace App.Binding {
         /// </summary>
         private void OnResetToFactoryClicked(object sender, EventArgs e) {
             try {
-                if (propertiesOwner is SchemePropertiesOwner) {
-                    ArrayList props = ((SchemePropertiesOwner) propertiesOwner).LoadSchemeDefaultProperties();
-                    ArrayList mpro = propertiesOwner.Properties;
+                if (SettingsSource is SchemePropertiesOwner) {
+                    ArrayList props = ((SchemePropertiesOwner) SettingsSource).LoadSchemeDefaultProperties();
+                    ArrayList mpro = SettingsSource.Properties;
 
                     AppPaths.ConnectionField.CopyValues(mpro, props);
                     UpdateControls(mpro);
@@ -566,24 +566,24 @@ namespace App.Binding {
             // A fixed title is kept; otherwise a named scheme gets its localized name followed by
             // the common suffix.
             if (!titleFixed) {
-                if (propertiesOwner is NamedScheme) {
-                    Text = AppPaths.LocalizedStrings.Localize(((NamedScheme) propertiesOwner).Name) + " " +
-                           AppPaths.LocalizedStrings.Localize("screen.properties.common");
+                if (SettingsSource is NamedScheme) {
+                    Text = Charting.Localization2.Translate(((NamedScheme) SettingsSource).Name) + " " +
+                           Charting.Localization2.Translate("screen.properties.common");
                 }
                 else {
-                    Text = AppPaths.LocalizedStrings.Localize("screen.properties.title");
+                    Text = Charting.Localization2.Translate("screen.properties.title");
                 }
             }
 
-            applyToAllMenuItem.Text = AppPaths.LocalizedStrings.Localize("screen.properties.applyToAll");
-            applyMenuItem.Text = AppPaths.LocalizedStrings.Localize("screen.properties.apply");
-            okButton.Text = AppPaths.LocalizedStrings.Localize("screen.properties.ok");
-            cancelButton.Text = AppPaths.LocalizedStrings.Localize("screen.properties.cancel");
-            applyButton.Text = AppPaths.LocalizedStrings.Localize("screen.properties.apply");
-            setDefaultButton.Text = AppPaths.LocalizedStrings.Localize("screen.properties.butLayoutSetDef");
-            loadDefaultButton.Text = AppPaths.LocalizedStrings.Localize("screen.properties.butLayoutLoadDef");
-            resetToMyItem.Text = AppPaths.LocalizedStrings.Localize("screen.properties.butResetToMy");
-            resetToFactoryItem.Text = AppPaths.LocalizedStrings.Localize("screen.properties.butResetToFactory");
+            applyToAllMenuItem.Text = Charting.Localization2.Translate("screen.properties.applyToAll");
+            applyMenuItem.Text = Charting.Localization2.Translate("screen.properties.apply");
+            okButton.Text = Charting.Localization2.Translate("screen.properties.ok");
+            cancelButton.Text = Charting.Localization2.Translate("screen.properties.cancel");
+            applyButton.Text = Charting.Localization2.Translate("screen.properties.apply");
+            setDefaultButton.Text = Charting.Localization2.Translate("screen.properties.butLayoutSetDef");
+            loadDefaultButton.Text = Charting.Localization2.Translate("screen.properties.butLayoutLoadDef");
+            resetToMyItem.Text = Charting.Localization2.Translate("screen.properties.butResetToMy");
+            resetToFactoryItem.Text = Charting.Localization2.Translate("screen.properties.butResetToFactory");
         }
 
         private void OnOkClicked(object sender, EventArgs e) {
@@ -616,8 +616,8 @@ namespace App.Binding {
                     }
                 }
 
-                if (propertiesOwner != null) {
-                    propertiesOwner.callBack(GetPropertiesCopy() as System.Collections.ArrayList);
+                if (SettingsSource != null) {
+                    SettingsSource.callBack(GetPropertiesCopy() as System.Collections.ArrayList);
                 }
 
                 DialogResult = DialogResult.OK;
@@ -631,7 +631,7 @@ namespace App.Binding {
             if (hasChanges) {
                 if (!applied) {
                     if (promptOnClose) {
-                        DialogResult dr = MessageBoxHelper.ShowWithFocus(AppPaths.LocalizedStrings.Localize("screen.properties.unsavedChanges"),
+                        DialogResult dr = MessageBoxHelper.ShowWithFocus(Charting.Localization2.Translate("screen.properties.unsavedChanges"),
                             Text,
                             MessageBoxButtons.YesNo,
                             com.TalnoNor.Trading.controls.element.AdvancedMessageBoxIcon.Question, true, this,
@@ -649,7 +649,7 @@ namespace App.Binding {
         private void OnCancelClicked(object sender, EventArgs e) {
             if (formMode == ControlLayout.FormMode.Normal || formMode == ControlLayout.FormMode.Preview) {
                 if (hasChanges && promptOnClose) {
-                    DialogResult dr = MessageBoxHelper.ShowWithFocus(AppPaths.LocalizedStrings.Localize("screen.properties.unsavedChanges"),
+                    DialogResult dr = MessageBoxHelper.ShowWithFocus(Charting.Localization2.Translate("screen.properties.unsavedChanges"),
                         Text,
                         MessageBoxButtons.YesNo,
                         com.TalnoNor.Trading.controls.element.AdvancedMessageBoxIcon.Question, true, this,

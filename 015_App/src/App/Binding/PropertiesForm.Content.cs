@@ -16,11 +16,6 @@ namespace App.Binding
             get { return contentPanel; }
         }
 
-        private void RepopulateProperties()
-        {
-            UpdateContent();
-        }
-
         /// <summary>A settings page reports a change of its own settings: the form has changes to apply.</summary>
         private void OnSettingsPageChanged(object sender, System.EventArgs e)
         {

@@ -122,15 +122,15 @@ namespace App.Binding
             this.resetButton.ShowSubItems = true;
             this.resetButton.AutoExpandOnClick = true;
             this.resetToMyItem = new ToolStripMenuItem();
-            this.resetToMyItem.Text = TextResources.Translate("screen.properties.butResetToMy");
+            this.resetToMyItem.Text = Charting.Localization2.Translate("screen.properties.butResetToMy");
             this.resetToMyItem.Click += this.OnResetToMyClicked;
             this.resetButton.DropDownItems.Add(this.resetToMyItem);
             this.resetToFactoryItem = new ToolStripMenuItem();
-            this.resetToFactoryItem.Text = TextResources.Translate("screen.properties.butResetToFactory");
+            this.resetToFactoryItem.Text = Charting.Localization2.Translate("screen.properties.butResetToFactory");
             this.resetToFactoryItem.Click += this.OnResetToFactoryClicked;
             this.resetButton.DropDownItems.Add(this.resetToFactoryItem);
             this.groupTable = new QuickTable();
-            this.groupTable.CreateProvider(new GroupRow(), null);
+            this.groupTable.BindTable(new GroupRow(), null);
             this.groupTable.DrawBorders = false;
             this.groupTable.IsEditable = false;
             this.groupTable.RedrawList = false;
@@ -143,8 +143,8 @@ namespace App.Binding
             this.groupTable.ShowGridLines = false;
             this.groupTable.SelectedActionType = GridFlags.SAT_GROUP;
             this.groupTable.RowHeight = 21;
-            this.groupTable.SelectedRowChanged += this.OnSelectedGroupChanged;
-            this.groupTable.DrawCellBorder += this.DrawGroupSeparator;
+            this.groupTable.SelectionChanged += this.OnSelectedGroupChanged;
+            this.groupTable.PaintRow += this.DrawGroupSeparator;
             this.groupTable.Dock = DockStyle.Fill;
             this.categoriesPanel.Controls.Add(this.groupTable);
             ToolStripRenderer renderer = MenuRenderer.Instance();
@@ -216,7 +216,7 @@ namespace App.Binding
                 PropertyValue uiProperty = field.GetUiProperty();
                 if (uiProperty != null)
                 {
-                    field.IsEnabled = enabled;
+                    field.Enabled = enabled;
                     object obj = field.GetValue();
                     field.SetValue(uiProperty.GetValue());
                     uiProperty.SetValue(obj);
@@ -256,10 +256,10 @@ namespace App.Binding
                 this.groupTable.ThemeChanged();
                 this.groupTable.GroupForeColor = ThemeManager.Instance.ThemeBrushes.Colors.TableSettingsCategoriesForeColor;
                 this.groupTable.GroupBackColor = ThemeManager.Instance.ThemeBrushes.Colors.TableSettingsCategoriesColor;
-                this.groupTable.OddRowColor = ThemeManager.Instance.ThemeBrushes.Colors.TableSettingsCategoriesColor;
-                this.groupTable.EvenRowColor = ThemeManager.Instance.ThemeBrushes.Colors.TableSettingsCategoriesColor;
+                this.groupTable.BackColor = ThemeManager.Instance.ThemeBrushes.Colors.TableSettingsCategoriesColor;
+                this.groupTable.AlternateRowBackColor = ThemeManager.Instance.ThemeBrushes.Colors.TableSettingsCategoriesColor;
                 this.groupTable.SelectedGroupForeColor = ThemeManager.Instance.ThemeBrushes.Colors.TableSettingsCategoriesSelectedForeColor;
-                this.groupTable.SelectedRowColor = ThemeManager.Instance.ThemeBrushes.Colors.TableSettingsSelectedCategoriesColor;
+                this.groupTable.SelectedRowBackColor = ThemeManager.Instance.ThemeBrushes.Colors.TableSettingsSelectedCategoriesColor;
             }
             this.BackColor = ThemeManager.Instance.ThemeBrushes.Colors.PropertySetupScreen_BackColor;
             this.contentPanel.SetBackColor(ThemeManager.Instance.ThemeBrushes.Colors.PanelSettingsScreenBackColor);
@@ -267,11 +267,11 @@ namespace App.Binding
 
         private void OnSelectedGroupChanged(object sender, EventArgs e)
         {
-            if (this.groupTable.SelectedItems.Count > 0)
+            if (this.groupTable.SelectedRows.Count > 0)
             {
                 // A fresh scheme is built for each selection. An empty selection leaves the
                 // current scheme and content as they are.
-                this.currentScheme = new SettingsScheme(((GroupRow)this.groupTable.SelectedItems[0]).Category);
+                this.currentScheme = new SettingsScheme(((GroupRow)this.groupTable.SelectedRows[0]).Category);
                 this.UpdateContent();
                 this.Update();
             }
@@ -284,7 +284,7 @@ namespace App.Binding
                 this.Text = parameter.HeaderText;
                 this.hasCustomTitle = true;
             }
-            this.Icon = TextResources.LoadIcon("resources.main.settings.ico");
+            this.Icon = TextResources.GetIcon("resources.main.settings.ico");
             this.SettingsSource = parameter.Source;
             this.owner = parameter.Owner;
             this.DefaultButtonsVisible = parameter.ShowHeader;
@@ -352,7 +352,7 @@ namespace App.Binding
                 return;
             }
             this.groupTable.BeginUpdate();
-            this.groupTable.SortedColumnIndex = -1;
+            this.groupTable.SortColumnIndex = -1;
             this.groupTable.ArraySorted = true;
             // Sorting first gives the fields a stable order before groups are collected.
             this.properties.Sort(new PropertyComparer());
@@ -409,9 +409,9 @@ namespace App.Binding
             // section keeps insertion order.
             if (dictionary.Count > 1)
             {
-                this.groupTable.SortedColumnIndex = 2;
+                this.groupTable.SortColumnIndex = 2;
                 this.groupTable.UpdateSortImages(null);
-                this.groupTable.SortData();
+                this.groupTable.SortRows();
             }
             this.SelectGroup(null);
         }
@@ -478,7 +478,7 @@ namespace App.Binding
                 for (int i = 0; i < this.properties.Count; i++)
                 {
                     ConnectionField field = (ConnectionField)this.properties[i];
-                    if (field.Dependencies.Count > 0)
+                    if (field.LinkedProperties.Count > 0)
                     {
                         flag |= ConnectionField.ApplyDependencies(this.properties, field, null);
                     }
@@ -530,7 +530,7 @@ namespace App.Binding
             }
             ArrayList arrayList = new ArrayList();
             arrayList = PropertiesForm.GetPropertyValues(settingsGroup.Properties, hashSet);
-            if (!TextResources.IsRestricted("property.Hotkeys") && !ModeChecks.IsHotkeysDisabled())
+            if (!TextResources.IsHidden("property.Hotkeys") && !ModeChecks.IsHotkeysDisabled())
             {
                 // Hotkeys are not stored in the settings group and are appended as their own
                 // field, unless restricted or disabled.
@@ -553,17 +553,17 @@ namespace App.Binding
                 advancedButton.ShowSubItems = true;
                 advancedButton.AutoExpandOnClick = false;
                 advancedButton.Click += PropertiesForm.OnResetClicked;
-                advancedButton.Text = TextResources.Translate("screen.properties.butResetAll");
+                advancedButton.Text = Charting.Localization2.Translate("screen.properties.butResetAll");
                 advancedButton.Tag = 0;
                 advancedButton.Size = new Size(100, 25);
                 advancedButton.Style = AdvancedButtonStyle.Standard;
                 ToolStripMenuItem toolStripMenuItem = new ToolStripMenuItem();
-                toolStripMenuItem.Text = TextResources.Translate("screen.properties.butResetAll");
+                toolStripMenuItem.Text = Charting.Localization2.Translate("screen.properties.butResetAll");
                 toolStripMenuItem.Tag = 0;
                 toolStripMenuItem.Click += PropertiesForm.OnResetClicked;
                 advancedButton.DropDownItems.Add(toolStripMenuItem);
                 ToolStripMenuItem toolStripMenuItem2 = new ToolStripMenuItem();
-                toolStripMenuItem2.Text = TextResources.Translate("screen.properties.butResetCurrent");
+                toolStripMenuItem2.Text = Charting.Localization2.Translate("screen.properties.butResetCurrent");
                 toolStripMenuItem2.Click += PropertiesForm.OnResetClicked;
                 toolStripMenuItem2.Tag = 1;
                 advancedButton.DropDownItems.Add(toolStripMenuItem2);
@@ -612,7 +612,7 @@ namespace App.Binding
                         num = (int)toolStripMenuItem.Tag;
                     }
                 }
-                DialogResult dialogResult = MessageBoxHelper.ShowWithFocus((num == 0) ? TextResources.Translate("screen.properties.resetAll_Confirm") : TextResources.Translate("screen.properties.resetCurrent_Confirm"), form.Text, MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Question, true, form, null, true, "", DialogFlags.None);
+                DialogResult dialogResult = MessageBoxHelper.ShowWithFocus((num == 0) ? Charting.Localization2.Translate("screen.properties.resetAll_Confirm") : Charting.Localization2.Translate("screen.properties.resetCurrent_Confirm"), form.Text, MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Question, true, form, null, true, "", DialogFlags.None);
                 // Both Cancel and No abort before the defaults file is read.
                 if (dialogResult == DialogResult.Cancel || dialogResult == DialogResult.No)
                 {
@@ -632,7 +632,7 @@ namespace App.Binding
                     for (int i = 0; i < arrayList.Count; i++)
                     {
                         ConnectionField field = arrayList[i] as ConnectionField;
-                        if (field != null && field.GetCategory() != "property.hidden" && !TextResources.IsRestricted(field.GetName()))
+                        if (field != null && field.GetCategory() != "property.hidden" && !TextResources.IsHidden(field.GetName()))
                         {
                             arrayList2.Add(field);
                         }
@@ -651,7 +651,7 @@ namespace App.Binding
                             // logs.
                             if (field.GetCategory() == form.currentScheme.Category || field.GetSection() == form.currentScheme.Category)
                             {
-                                if (!TextResources.IsRestricted(field.GetName()))
+                                if (!TextResources.IsHidden(field.GetName()))
                                 {
                                     arrayList2.Add(field);
                                 }

@@ -45,7 +45,7 @@ namespace App.Binding
                         if (item != null && !names.ContainsKey(item))
                         {
                             names[item] = !string.IsNullOrEmpty(item.LocalizationKey)
-                                ? Resources.Localizer.GetString(item.LocalizationKey)
+                                ? Charting.Localization2.Translate(item.LocalizationKey)
                                 : item.Value?.ToString() ?? string.Empty;
                         }
                     }

@@ -25,7 +25,7 @@ namespace App.Binding
             aggregateBox = new CheckBox();
             aggregateBox.Dock = DockStyle.Bottom;
             aggregateBox.Height = 22;
-            aggregateBox.Text = global::Localization.Localizer.Translate("property.infoBar.aggregate");
+            aggregateBox.Text = Charting.Localization2.Translate("property.infoBar.aggregate");
             aggregateBox.CheckedChanged += OnChanged;
             accountList = new CheckedListBox();
             accountList.Dock = DockStyle.Fill;
@@ -110,7 +110,7 @@ namespace App.Binding
             try
             {
                 accountList.Items.Clear();
-                foreach (Account account in Core2.AppContext.AppSession().AccountData.GetAccountStore().GetAccounts())
+                foreach (Account account in Core2.AppContext.AppSession().AccountData.GetAccountCache().GetAccounts())
                 {
                     accountList.Items.Add(account);
                 }

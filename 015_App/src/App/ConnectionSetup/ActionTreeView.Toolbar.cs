@@ -11,16 +11,6 @@ namespace App.ConnectionSetup
     /// </summary>
     internal partial class ActionTreeView
     {
-        public bool DragReorder
-        {
-            get { return AllowNodeReorder; }
-            set { AllowNodeReorder = value; }
-        }
-
-        public List<FunctionNode> SelectedItems
-        {
-            get { return SelectedNodes; }
-        }
 
         public void Rebuild()
         {

@@ -137,7 +137,7 @@ namespace App.ConnectionSetup
 
             // Here the owner is set after Show, whereas ShowMessage sets it before Show; both
             // leave the popup owned by the active workspace form so it stays above it.
-            scr.Owner = WorkspaceManager.Instance.ActiveWorkspace.OwnerForm;
+            scr.Owner = WorkspaceManager.Instance.ActiveWorkspace.HostForm;
         }
 
 
@@ -222,7 +222,7 @@ namespace App.ConnectionSetup
 
             scr.FormClosed += new FormClosedEventHandler(OnScreenClosed);
 
-            scr.Owner = WorkspaceManager.Instance.ActiveWorkspace.OwnerForm;
+            scr.Owner = WorkspaceManager.Instance.ActiveWorkspace.HostForm;
             scr.Show();
             scr.BringToFront();
 
@@ -251,7 +251,7 @@ namespace App.ConnectionSetup
             screenData = data;
 
             this.FormBorderStyle = FormBorderStyle.FixedSingle;
-            this.Text = LabelUtil.GetLabel(title);
+            this.Text = Charting.Localization2.Translate(title);
 
             controlsTable.SuspendLayout();
             controlsTable.Controls.Clear();
@@ -291,13 +291,13 @@ namespace App.ConnectionSetup
             {
                 try
                 {
-                    Instrument engine = EventAndPropHelper.GetVariables(data);
+                    Instrument engine = EventAndPropHelper.FindInstrument(data);
 
                     for (int countOne = 0; countOne < data.Length; countOne++)
                     {
                         // A property whose English label is "#hidden#" or that LabelUtil reports
                         // as hidden gets no row style, so hidden entries take up no space.
-                        if (LabelUtil.GetString("AdditionalProperty." + data[countOne][0], "en") == "#hidden#")
+                        if (Charting.Localization2.TranslateIn("AdditionalProperty." + data[countOne][0], "en") == "#hidden#")
                             continue;
 
                         if (LabelUtil.IsHidden(data[countOne][0]))
@@ -311,7 +311,7 @@ namespace App.ConnectionSetup
                         else
                             controlsTable.RowStyles.Add(new RowStyle(SizeType.AutoSize, this.Font.Height));
 
-                        IList<string> dataFilter = EventAndPropHelper.GetFilteredConfirmationData(data[countOne], engine);
+                        IList<string> dataFilter = EventAndPropHelper.FormatRow(data[countOne], engine);
 
                         if (dataFilter.Count == 0)
                             continue;
@@ -392,7 +392,7 @@ namespace App.ConnectionSetup
         {
             // Message mode hides and detaches the table, so ThemeChanged and the layout only act
             // on the message label from here on.
-            title = LabelUtil.GetLabel(title);
+            title = Charting.Localization2.Translate(title);
 
             this.Text = title;
 
@@ -424,7 +424,7 @@ namespace App.ConnectionSetup
 
             ThemeColors _tec = ThemeManager.GetInstance().CurrentTheme.Colors;
 
-            CustomForgroundBrush = BrushLibrary.GetSolidBrush(_tec.ConfirmationScreen_HeaderForegroundColor);
+            CustomForgroundBrush = BrushLibrary.GetBrush(_tec.ConfirmationScreen_HeaderForegroundColor);
             captionSeparatorPen = BrushLibrary.GetPen(_tec.ConfirmationScreen_HeaderForegroundColor);
 
             Color shared = _tec.ConfirmationScreen_BackgroundColor;
@@ -539,7 +539,7 @@ namespace App.ConnectionSetup
             {
                 if (OpenScreens[i].Visible == true)
                 {
-                    OpenScreens[i].Owner = WorkspaceManager.Instance.ActiveWorkspace.OwnerForm;
+                    OpenScreens[i].Owner = WorkspaceManager.Instance.ActiveWorkspace.HostForm;
                     OpenScreens[i].BringToFront();
                 }
             }

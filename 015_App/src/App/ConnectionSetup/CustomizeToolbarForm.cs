@@ -77,12 +77,12 @@ namespace App.ConnectionSetup
 			addButton.Style = removeButton.Style = AdvancedButtonStyle.Standard;
 
 			treeViewCurrent.AllowDrop = true;
-			treeViewCurrent.DragReorder = true;
+			treeViewCurrent.AllowNodeReorder = true;
 			treeViewCurrent.DragGroups = true;
 			treeViewCurrent.BuiltinDropDownHeight = 26;
 
 			treeViewAvailable.AllowDrop = true;
-			treeViewAvailable.DragReorder = true;
+			treeViewAvailable.AllowNodeReorder = true;
 			treeViewAvailable.DragGroups = false;
 			treeViewAvailable.BuiltinDropDownHeight = 26;
 			treeViewAvailable.BuiltinDropDownAllowInput = true;
@@ -104,15 +104,15 @@ namespace App.ConnectionSetup
 
 		public void UpdateTexts()
 		{
-			Text = AppPaths.Localization.GetText("screen.customizeToolbarScreen.title");
+			Text = Charting.Localization2.Translate("screen.customizeToolbarScreen.title");
 
-			labAvailable.Text = AppPaths.Localization.GetText("screen.customizeToolbarScreen.labAvailable.Text");
-			labCurrent.Text = AppPaths.Localization.GetText("screen.customizeToolbarScreen.labCurrent.Text");
+			labAvailable.Text = Charting.Localization2.Translate("screen.customizeToolbarScreen.labAvailable.Text");
+			labCurrent.Text = Charting.Localization2.Translate("screen.customizeToolbarScreen.labCurrent.Text");
 
-			addButton.Text =  AppPaths.Localization.GetText("screen.customizeToolbarScreen.addButton.Text");
-			removeButton.Text =  AppPaths.Localization.GetText("screen.customizeToolbarScreen.removeButton.Text");
+			addButton.Text =  Charting.Localization2.Translate("screen.customizeToolbarScreen.addButton.Text");
+			removeButton.Text =  Charting.Localization2.Translate("screen.customizeToolbarScreen.removeButton.Text");
 
-			CancelButton2.Text =AppPaths.Localization.GetText("screen.customizeToolbarScreen.CancelButton2.Text");
+			CancelButton2.Text =Charting.Localization2.Translate("screen.customizeToolbarScreen.CancelButton2.Text");
 		}
 
 		private void treeViewCurrent_KeyDown(object sender, KeyEventArgs e)
@@ -314,7 +314,7 @@ namespace App.ConnectionSetup
 					AvailableActions.TryGetValue(groups[i], out l);
 
 
-					var group = new ConnectionNode(AppPaths.Localization.GetText("screen.customizeToolbarScreen." + groups[i]));
+					var group = new ConnectionNode(Charting.Localization2.Translate("screen.customizeToolbarScreen." + groups[i]));
 
 					group.Tag = groups[i];
 					treeViewAvailable.Nodes.Add(group);
@@ -322,13 +322,13 @@ namespace App.ConnectionSetup
 					{
 						foreach (ActionItem it in l)
 						{
-							ConnectionNode nodeA = new ConnectionNode(StripShortcut(AppPaths.Localization.GetText(it.TitleKey)));
+							ConnectionNode nodeA = new ConnectionNode(StripShortcut(Charting.Localization2.Translate(it.TitleKey)));
 
 							if (additionalNames != null)
 							{
 								if (additionalNames.ContainsKey(it.Name))
 								{
-									nodeA.Text += " (" + AppPaths.Localization.GetText(additionalNames[it.Name]) + ")";
+									nodeA.Text += " (" + Charting.Localization2.Translate(additionalNames[it.Name]) + ")";
 								}
 							}
 
@@ -336,7 +336,7 @@ namespace App.ConnectionSetup
 							nodeA.Preview = it.Preview;
 							nodeA.Image = it.Image;
 							nodeA.SelectedImage = it.SelectedImage;
-							group.Nodes.Add(nodeA);
+							group.Children.Add(nodeA);
 						}
 					}
 				}
@@ -351,13 +351,13 @@ namespace App.ConnectionSetup
 
 				for (int i = 0; i < current.Count; i++)
 				{
-					ConnectionNode nodeA = new ConnectionNode(StripShortcut(AppPaths.Localization.GetText(current[i].TitleKey)));
+					ConnectionNode nodeA = new ConnectionNode(StripShortcut(Charting.Localization2.Translate(current[i].TitleKey)));
 
 					if (additionalNames != null)
 					{
 						if (additionalNames.ContainsKey(current[i].Name))
 						{
-							nodeA.Text += " (" + AppPaths.Localization.GetText(additionalNames[current[i].Name]) + ")";
+							nodeA.Text += " (" + Charting.Localization2.Translate(additionalNames[current[i].Name]) + ")";
 						}
 					}
 
@@ -401,10 +401,10 @@ namespace App.ConnectionSetup
 		{
 			// IsUpdating is set around the batch so the trees are not refreshed for each node
 			// moved. It is not reset if something outside the per-node try throws.
-			treeViewAvailable.IsUpdating = true;
-			treeViewCurrent.IsUpdating = true;
+			treeViewAvailable.IsDrawingSuspended = true;
+			treeViewCurrent.IsDrawingSuspended = true;
 
-			List<ConnectionNode> list = treeViewAvailable.SelectedItems;
+			List<ConnectionNode> list = treeViewAvailable.SelectedNodes;
 			for (int i = 0; i < list.Count; i++)
 			{
 				try
@@ -441,8 +441,8 @@ namespace App.ConnectionSetup
 			}
 
 
-			treeViewAvailable.IsUpdating = false;
-			treeViewCurrent.IsUpdating = false;
+			treeViewAvailable.IsDrawingSuspended = false;
+			treeViewCurrent.IsDrawingSuspended = false;
 		}
 
 		/// <summary>
@@ -452,8 +452,8 @@ namespace App.ConnectionSetup
 		/// <param name="e"></param>
 		private void removeButton_Click(object sender, EventArgs e)
 		{
-			treeViewAvailable.IsUpdating = true;
-			treeViewCurrent.IsUpdating = true;
+			treeViewAvailable.IsDrawingSuspended = true;
+			treeViewCurrent.IsDrawingSuspended = true;
 
 			List<ConnectionNode> copyList = new List<ConnectionNode>();
 
@@ -499,7 +499,7 @@ namespace App.ConnectionSetup
 
 						if (groupNode != null)
 						{
-							groupNode.Nodes.Add(node);
+							groupNode.Children.Add(node);
 						}
 					}
 				}
@@ -516,15 +516,15 @@ namespace App.ConnectionSetup
 			}
 
 
-			treeViewAvailable.IsUpdating = false;
-			treeViewCurrent.IsUpdating = false;
+			treeViewAvailable.IsDrawingSuspended = false;
+			treeViewCurrent.IsDrawingSuspended = false;
 		}
 
 
 		private ConnectionNode CreateSeparatorNode()
 		{
 			SeparatorAction def = new SeparatorAction();
-			return new ConnectionNode(AppPaths.Localization.GetText(def.TitleKey))
+			return new ConnectionNode(Charting.Localization2.Translate(def.TitleKey))
 			{
 				Tag = def,
 				Preview = true,

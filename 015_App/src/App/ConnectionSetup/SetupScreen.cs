@@ -68,8 +68,8 @@ namespace App.ConnectionSetup
 				// Before the grid switches to another connection, the node last shown is given the
 				// connection's current name value, so a name changed in the grid also shows in the
 				// tree.
-				if (_gridCon != null && _gridCon.fqr != null)
-					_gridCon.Text = ((ClientConnection)_gridCon.fqr).Name;
+				if (_gridCon != null && _gridCon.Tag != null)
+					_gridCon.Text = ((ClientConnection)_gridCon.Tag).Name;
 
 				// The node is remembered here so the next switch can update its text.
 				_gridCon = _conntable.SelectedNode;
@@ -183,7 +183,7 @@ namespace App.ConnectionSetup
 
             // Any node below the root level is replaced by its parent, so the menu state follows
             // the top-level connection.
-            if (currNode.fra != _rootDepth)
+            if (currNode.Level != _rootDepth)
                 currNode = _conntable.FindParentNode(currNode, null);
 
             foreach (var item in _newConlabel.DropDownItems)
@@ -194,7 +194,7 @@ namespace App.ConnectionSetup
                 {
                     // Sub connections can be added only under a connection without the flag; with
                     // no parent found the item is disabled.
-                    menuItem.Enabled = (currNode != null && !(currNode.fqr as ClientConnection).isDefaultConnection);
+                    menuItem.Enabled = (currNode != null && !(currNode.Tag as ClientConnection).isDefaultConnection);
                 }
 
             }
@@ -209,9 +209,9 @@ namespace App.ConnectionSetup
 		/// <param name="ev"></param>
         void oTable_RowAfterCheck(object sender, NodeEventArgs ev)
         {
-            if (ev.Node != null && ev.Node.fqr != null && ev.Node.fqr is ClientConnection)
+            if (ev.Node != null && ev.Node.Tag != null && ev.Node.Tag is ClientConnection)
             {
-                (ev.Node.fqr as ClientConnection).isChecked = ev.Node.aqfj;
+                (ev.Node.Tag as ClientConnection).isChecked = ev.Node.IsChecked;
             }
         }
 
@@ -252,8 +252,8 @@ namespace App.ConnectionSetup
         {
             ClientConnection userSetting = null;
 
-            if (_conntable.SelectedNode != null && _conntable.SelectedNode.fqr != null)
-                userSetting = _conntable.SelectedNode.fqr as ClientConnection;
+            if (_conntable.SelectedNode != null && _conntable.SelectedNode.Tag != null)
+                userSetting = _conntable.SelectedNode.Tag as ClientConnection;
 
             if (userSetting == null)
             {
@@ -315,7 +315,7 @@ namespace App.ConnectionSetup
                 var parentCollection = findCollectionByConName(_connsToShow[0]);
                 for (int i = 0; i < parentCollection.Count; i++)
                 {
-                    if (parentCollection[i].fqr != null && (parentCollection[i].fqr as ClientConnection).Name == _connsToShow[0].Name)
+                    if (parentCollection[i].Tag != null && (parentCollection[i].Tag as ClientConnection).Name == _connsToShow[0].Name)
 					{
                         selectConnection(parentCollection[i], true);
                         selected = true;
@@ -329,7 +329,7 @@ namespace App.ConnectionSetup
                 {
                     for (int i = 0; i < _conntable.Nodes.Count; i++)
                     {
-                        if ((_conntable.Nodes[i].fqr as ClientConnection).Name == _connsToShow[0].Name)
+                        if ((_conntable.Nodes[i].Tag as ClientConnection).Name == _connsToShow[0].Name)
                         {
                             selectConnection(_conntable.Nodes[i], true);
                             selected = true;
@@ -344,9 +344,9 @@ namespace App.ConnectionSetup
                     // 0 of a group found at the top is safe here.
                     ConnectionNode node = _conntable.Nodes[0];
                     if (_conntable.Nodes[0] == _connectionsRoot)
-                        node = _connectionsRoot.fqm[0];
+                        node = _connectionsRoot.Children[0];
                     else if (_conntable.Nodes[0] == _subConnectionsRoot)
-                        node = _subConnectionsRoot.fqm[0];
+                        node = _subConnectionsRoot.Children[0];
 
                     selectConnection(node, true);
                 }
@@ -438,19 +438,19 @@ namespace App.ConnectionSetup
             //check if there is at least 1 connection
             if (!isChecked)
             {
-                MessageBoxHelper.ShowWithFocus(AppPaths.Localizer.GetString("screen.SetupScreen.NoConnections"),
-                        AppPaths.Localizer.GetString("screen.SetupScreen.NoConnections.Caption"), MessageBoxButtons.OK,
+                MessageBoxHelper.ShowWithFocus(Charting.Localization2.Translate("screen.SetupScreen.NoConnections"),
+                        Charting.Localization2.Translate("screen.SetupScreen.NoConnections.Caption"), MessageBoxButtons.OK,
                         AdvancedMessageBoxIcon.Information, true, (IWin32Window)null, (string)null, true, "", DialogFlags.None);
                 return;
             }
 
-            if (_conntable.SelectedNode != null && _conntable.SelectedNode.fqr != null)
+            if (_conntable.SelectedNode != null && _conntable.SelectedNode.Tag != null)
             {
                 // The selected connection replaces the remembered one, so it is the one stored as
                 // the choice.
                 _connsToShow.Clear();
 
-                _connsToShow.Add((ClientConnection)_conntable.SelectedNode.fqr);
+                _connsToShow.Add((ClientConnection)_conntable.SelectedNode.Tag);
             }
 
             // Only the connection shown in the grid is validated, against the full list for
@@ -477,13 +477,13 @@ namespace App.ConnectionSetup
         {
             foreach (var node in nodes)
             {
-                if (node.fqr != null && node.aqfj && node.fqr is ClientConnection)
+                if (node.Tag != null && node.IsChecked && node.Tag is ClientConnection)
                 {
                     isChecked = true;
                     return;
                 }
                 else
-                    isConnectionChecked(node.fqm, ref isChecked);
+                    isConnectionChecked(node.Children, ref isChecked);
             }
         }
 
@@ -498,12 +498,12 @@ namespace App.ConnectionSetup
 
             foreach(var node in nodes)
             {
-                if (node.fqr != null && node.fqr is ClientConnection)
+                if (node.Tag != null && node.Tag is ClientConnection)
                 {
-                    (node.fqr as ClientConnection).isChecked = node.aqfj;
-                    (node.fqr as ClientConnection).connectionSortIndex = sortIndex++;
+                    (node.Tag as ClientConnection).isChecked = node.IsChecked;
+                    (node.Tag as ClientConnection).connectionSortIndex = sortIndex++;
                 }
-                setConnectionsOrder(node.fqm, ref sortIndex);
+                setConnectionsOrder(node.Children, ref sortIndex);
             }
         }
 
@@ -546,7 +546,7 @@ namespace App.ConnectionSetup
 			{
 			}
 
-            if (_conntable.SelectedNode != null && _conntable.SelectedNode.fqr != null)
+            if (_conntable.SelectedNode != null && _conntable.SelectedNode.Tag != null)
             {
                 selectConnection(_conntable.SelectedNode, false);
             }
@@ -554,7 +554,7 @@ namespace App.ConnectionSetup
 
 		private void newButton_Click(object sender, System.EventArgs e)
         {
-            if (_conntable.SelectedNode == null || _conntable.SelectedNode.fqr == null)
+            if (_conntable.SelectedNode == null || _conntable.SelectedNode.Tag == null)
                 return;
 
             _validateValuePropertyGrid.Enabled = false;
@@ -569,10 +569,10 @@ namespace App.ConnectionSetup
             _conntable.Nodes.Clear();
 
             if (_connectionsRoot != null)
-                _connectionsRoot.fqm.Clear();
+                _connectionsRoot.Children.Clear();
 
             if (_subConnectionsRoot != null)
-                _subConnectionsRoot.fqm.Clear();
+                _subConnectionsRoot.Children.Clear();
 
             if (cList != null && cList.Count > 0)
             {
@@ -581,24 +581,24 @@ namespace App.ConnectionSetup
             }
 
             // A group node is shown only when it has children.
-            if (_connectionsRoot != null && _connectionsRoot.fqm.Count > 0)
+            if (_connectionsRoot != null && _connectionsRoot.Children.Count > 0)
                 _conntable.Nodes.Add(_connectionsRoot);
 
-            if (_subConnectionsRoot != null && _subConnectionsRoot.fqm.Count > 0)
+            if (_subConnectionsRoot != null && _subConnectionsRoot.Children.Count > 0)
             {
                 // When there are no regular connections, sub connections are shown at the top
                 // level without their group node, and the group list is emptied so the nodes are
                 // not held in two places.
-                if (_connectionsRoot != null && _connectionsRoot.fqm.Count > 0)
+                if (_connectionsRoot != null && _connectionsRoot.Children.Count > 0)
                 {
                     _conntable.Nodes.Add(_subConnectionsRoot);
                 }
                 else
                 {
-                    foreach (ConnectionNode node in _subConnectionsRoot.fqm)
+                    foreach (ConnectionNode node in _subConnectionsRoot.Children)
                         _conntable.Nodes.Add(node);
 
-                    _subConnectionsRoot.fqm.Clear();
+                    _subConnectionsRoot.Children.Clear();
                 }
             }
 
@@ -613,9 +613,9 @@ namespace App.ConnectionSetup
             // Flagged connections go into the sub connections group and the others into the
             // connections group; when that group does not exist the top-level list is used.
             if (connection.isDefaultConnection && _subConnectionsRoot != null)
-                collection = _subConnectionsRoot.fqm;
+                collection = _subConnectionsRoot.Children;
             else if (!connection.isDefaultConnection && _connectionsRoot != null)
-                collection = _connectionsRoot.fqm;
+                collection = _connectionsRoot.Children;
 
             return collection;
         }
@@ -623,9 +623,9 @@ namespace App.ConnectionSetup
         private void addConnectionNode(ClientConnection connection)
         {
             ConnectionNode node = new ConnectionNode(connection.Name);
-            node.fqr = connection;
+            node.Tag = connection;
             node.Checkable = true;
-            node.aqfj = connection.isChecked;
+            node.IsChecked = connection.isChecked;
             node.Editable = true;
 
             // Only connections without the flag get the inline remove button.
@@ -645,12 +645,12 @@ namespace App.ConnectionSetup
         private ConnectionNode createChildConnection(ConnectionNode connectionNode, ClientConnection childConnection)
         {
             ConnectionNode node = new ConnectionNode(childConnection.Name);
-            node.fqr = childConnection;
+            node.Tag = childConnection;
             node.Image = ThemeManager.Current().ThemeBrushes.GetBitmap("g_login.16x16_icon_connections_subelem_binder.png", false);
             node.Editable = true;
 
             // A child gets the remove button only when its parent is not flagged.
-            if (connectionNode.fqr != null && !((ClientConnection)connectionNode.fqr).isDefaultConnection)
+            if (connectionNode.Tag != null && !((ClientConnection)connectionNode.Tag).isDefaultConnection)
             {
                 node.Button = new __nb14a31754cb0a1fda3aa24c4()
                 {
@@ -660,13 +660,13 @@ namespace App.ConnectionSetup
                 };
             }
 
-            connectionNode.fqm.Add(node);
+            connectionNode.Children.Add(node);
             return node;
         }
 
         private void selectConnection(ConnectionNode node, bool selectInTable = true)
         {
-            ClientConnection connection = node.fqr as ClientConnection;
+            ClientConnection connection = node.Tag as ClientConnection;
 
             if (connection == null)
                 return;
@@ -696,18 +696,18 @@ namespace App.ConnectionSetup
 
             // A sub-level node is replaced by its top-level parent, since sub connections hang
             // only under root connections.
-            if (currNode.fra != _rootDepth)
+            if (currNode.Level != _rootDepth)
                 currNode = _conntable.FindParentNode(currNode, null);
 
             if (currNode != null)
             {
-                if ((currNode.fqr as ClientConnection).isDefaultConnection)
+                if ((currNode.Tag as ClientConnection).isDefaultConnection)
                     return;
 
 				//create new sub connection
                 int counter = 1;
 				
-				string newConnectionName = AppPaths.Localizer.GetString("screen.LoginScreen.Settings.NewConnection") + " " + counter;
+				string newConnectionName = Charting.Localization2.Translate("screen.LoginScreen.Settings.NewConnection") + " " + counter;
 
 				ClientConnection newConnection = ClientConnection.Create(newConnectionName, _cmp != null ? _cmp.VendorName : null);
                 newConnection.__nfb7e70d50a46ad459e137087(true);
@@ -730,7 +730,7 @@ namespace App.ConnectionSetup
 	            finded = true;
 	            for (int i = 0; i < _conns.Count; i++)
 	            {
-					string newtext = AppPaths.Localizer.GetString("screen.LoginScreen.Settings.NewConnection") + " " + counter;
+					string newtext = Charting.Localization2.Translate("screen.LoginScreen.Settings.NewConnection") + " " + counter;
 
 					if (_conns[i].Name == newtext)
 		            {
@@ -741,7 +741,7 @@ namespace App.ConnectionSetup
 	            }
 	        }
 
-			string newConnectionName = AppPaths.Localizer.GetString("screen.LoginScreen.Settings.NewConnection") + " " + counter;
+			string newConnectionName = Charting.Localization2.Translate("screen.LoginScreen.Settings.NewConnection") + " " + counter;
 			
 	        ClientConnection newConnection = ClientConnection.Create(newConnectionName, _cmp != null ? _cmp.VendorName : null);
 	        newConnection.__nfb7e70d50a46ad459e137087(false);
@@ -754,19 +754,19 @@ namespace App.ConnectionSetup
 	        if (_connectionsRoot == null)
 	            selectConnection(_conntable.Nodes[_conntable.Nodes.Count - 1], true);
 	        else
-	            selectConnection(_connectionsRoot.fqm[_connectionsRoot.fqm.Count - 1], true);
+	            selectConnection(_connectionsRoot.Children[_connectionsRoot.Children.Count - 1], true);
 		}
 
 		private void _removeConnButton_Click(object sender, System.EventArgs e)
         {
-            if (_conntable.SelectedNodes == null || _conntable.SelectedNode.fqr == null)
+            if (_conntable.SelectedNodes == null || _conntable.SelectedNode.Tag == null)
                 return;
 
             bool removable = false;
             // Removal goes ahead only when at least one selected node is not flagged.
             foreach (ConnectionNode node in _conntable.SelectedNodes)
             {
-                if (node.fqr != null && !((ClientConnection)node.fqr).isDefaultConnection)
+                if (node.Tag != null && !((ClientConnection)node.Tag).isDefaultConnection)
                 {
                     removable = true;
                     break;
@@ -776,7 +776,7 @@ namespace App.ConnectionSetup
             if (!removable)
                 return;
 
-            if (MessageBoxHelper.ShowWithFocus(AppPaths.Localizer.GetString("screen.LoginScreen.Settings.removeconnection"), AppPaths.Localizer.GetString("screen.LoginScreen.Settings.RemoveButton"), MessageBoxButtons.OKCancel, AdvancedMessageBoxIcon.Information, true, (IWin32Window)null, (string)null, true, "", DialogFlags.None) == DialogResult.Cancel)
+            if (MessageBoxHelper.ShowWithFocus(Charting.Localization2.Translate("screen.LoginScreen.Settings.removeconnection"), Charting.Localization2.Translate("screen.LoginScreen.Settings.RemoveButton"), MessageBoxButtons.OKCancel, AdvancedMessageBoxIcon.Information, true, (IWin32Window)null, (string)null, true, "", DialogFlags.None) == DialogResult.Cancel)
                 return;
 
             if (_conntable.SelectedNodes.Count > 0)
@@ -799,19 +799,19 @@ namespace App.ConnectionSetup
 
 			// A node that is neither top-level nor has a parent in the tree has already been
 			// removed and is skipped.
-			if (args == null || args.Node == null || args.Node.fqr == null || !_conntable.Nodes.Contains(args.Node) && _conntable.FindParentNode(args.Node, null) == null)
+			if (args == null || args.Node == null || args.Node.Tag == null || !_conntable.Nodes.Contains(args.Node) && _conntable.FindParentNode(args.Node, null) == null)
 				return;
 
-            if (args.Confirm && MessageBoxHelper.ShowWithFocus(AppPaths.Localizer.GetString("screen.LoginScreen.Settings.removeconnection"), AppPaths.Localizer.GetString("screen.LoginScreen.Settings.RemoveButton"), MessageBoxButtons.OKCancel, AdvancedMessageBoxIcon.Information, true, (IWin32Window)null, (string)null, true, "", DialogFlags.None) == DialogResult.Cancel)
+            if (args.Confirm && MessageBoxHelper.ShowWithFocus(Charting.Localization2.Translate("screen.LoginScreen.Settings.removeconnection"), Charting.Localization2.Translate("screen.LoginScreen.Settings.RemoveButton"), MessageBoxButtons.OKCancel, AdvancedMessageBoxIcon.Information, true, (IWin32Window)null, (string)null, true, "", DialogFlags.None) == DialogResult.Cancel)
                 return;
 
-            ClientConnection uc = (ClientConnection)args.Node.fqr;
+            ClientConnection uc = (ClientConnection)args.Node.Tag;
 
             if (uc.isDefaultConnection)
                 return;
 
             // Only top-level nodes are removed from _conns; a child node leaves the tree only.
-            if (args.Node.fra == _rootDepth)
+            if (args.Node.Level == _rootDepth)
                 _conns.Remove(uc);
 
             // Removing the remembered connection clears it, so no removed connection is stored as
@@ -848,7 +848,7 @@ namespace App.ConnectionSetup
             {
             }
 
-            _thConnect = ThreadPoolRunner.Start(new WaitCallback(getConnection), parameter);
+            _thConnect = ThreadPoolRunner.StartThread(new WaitCallback(getConnection), parameter);
         }
 
         /// <summary>
@@ -880,14 +880,14 @@ namespace App.ConnectionSetup
         private void doConnect()
         {
             __ndd858741fde661494cb5aa66 usmReq = new __ndd858741fde661494cb5aa66();
-            usmReq.__n6dc8bdde8d1def6e17ba025a(_Props);
+            usmReq.SetParameters(_Props);
 
             __n8ee01950138e3b9de8a995f9 usSelviFen = com.TalnoNor.Trading.VendorServices.GetOrderStream("SelviFen");
             try
             {
                 ((ServerConnection)usSelviFen).SendMessageToVendor(usmReq);
                 ((IDisposable)usSelviFen).Dispose();
-                _connect_result = usmReq.__n240b918b626f3b3ccdfd7579();
+                _connect_result = usmReq.IsSuccess();
                 // This default message is kept only when neither a "failReason" field nor a
                 // message from the request is found.
                 _err_Msg = "Unexpected error during connect";
@@ -896,8 +896,8 @@ namespace App.ConnectionSetup
 
                 if (connect_result != null)
                     _err_Msg = (string)connect_result.Value;
-                else if (!string.IsNullOrEmpty(usmReq.__n731647ac045da70b135d057e()) == true)
-                    _err_Msg = usmReq.__n731647ac045da70b135d057e();
+                else if (!string.IsNullOrEmpty(usmReq.GetError()) == true)
+                    _err_Msg = usmReq.GetError();
             }
             catch (Exception exception)
             {
@@ -931,13 +931,13 @@ namespace App.ConnectionSetup
                 if(node.OnResult != null)
                     node.OnResult(AdvancedTextBoxState.Error);
 
-                string msg = AppPaths.Localizer.GetString("screen.editConnection.connectProblemToServer");
+                string msg = Charting.Localization2.Translate("screen.editConnection.connectProblemToServer");
 
                 if (!string.IsNullOrEmpty(hostName))
                     msg += ": " + hostName;
 
-                msg += "\n" + AppPaths.Localizer.GetString("screen.editConnection.connectError") +
-                            " " + AppPaths.Localizer.GetString(_err_Msg);
+                msg += "\n" + Charting.Localization2.Translate("screen.editConnection.connectError") +
+                            " " + Charting.Localization2.Translate(_err_Msg);
 
                 MessageBoxHelper.ShowWithFocus(msg, (string)null);
             }
@@ -1000,7 +1000,7 @@ namespace App.ConnectionSetup
                 }
                 else
                 {
-                    MessageBoxHelper.ShowWithFocus(AppPaths.Localizer.GetString("screen.editConnection.exist_connection"), (string)null);
+                    MessageBoxHelper.ShowWithFocus(Charting.Localization2.Translate("screen.editConnection.exist_connection"), (string)null);
                     return false;
                 }
             }
@@ -1011,7 +1011,7 @@ namespace App.ConnectionSetup
 
             if (emptyConName)
             {
-                MessageBoxHelper.ShowWithFocus(AppPaths.Localizer.GetString("screen.editConnection.empty_connection_name"), (string)null);
+                MessageBoxHelper.ShowWithFocus(Charting.Localization2.Translate("screen.editConnection.empty_connection_name"), (string)null);
                 return false;
             }
 
@@ -1027,7 +1027,7 @@ namespace App.ConnectionSetup
 
             if (emptyConName)
             {
-                MessageBoxHelper.ShowWithFocus(AppPaths.Localizer.GetString("screen.editConnection.empty_host_name"), (string)null);
+                MessageBoxHelper.ShowWithFocus(Charting.Localization2.Translate("screen.editConnection.empty_host_name"), (string)null);
                 return false;
             }
             return true;
@@ -1057,10 +1057,10 @@ namespace App.ConnectionSetup
         public void ApplyLocalizedText()
         {
             _conntable.Font = Font = ThemeManager.Current().GetFonts().GetRegularFont();
-            Text = AppPaths.Localizer.GetString("screen.LoginScreen.Settings.FormCaption");
-            _newConlabel.Text = AppPaths.Localizer.GetString("screen.LoginScreen.Settings.AddNewButton");
-            _acceptButton.Text = AppPaths.Localizer.GetString("screen.LoginScreen.Settings.OKButton");
-            _cancelButton.Text = AppPaths.Localizer.GetString("screen.LoginScreen.Settings.CancelButton");
+            Text = Charting.Localization2.Translate("screen.LoginScreen.Settings.FormCaption");
+            _newConlabel.Text = Charting.Localization2.Translate("screen.LoginScreen.Settings.AddNewButton");
+            _acceptButton.Text = Charting.Localization2.Translate("screen.LoginScreen.Settings.OKButton");
+            _cancelButton.Text = Charting.Localization2.Translate("screen.LoginScreen.Settings.CancelButton");
         }
 
         protected override void Dispose(bool disposing)

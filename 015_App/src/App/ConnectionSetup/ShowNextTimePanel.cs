@@ -54,7 +54,7 @@ namespace App.ConnectionSetup
                 Checked = ShowNextTime,
                 AutoCheck = false,
                 Visible=true,
-                Text = Language.t("general.messageBox.showNextTime"),
+                Text = Charting.Localization2.Translate("general.messageBox.showNextTime"),
 
             };
             showNextTimeCheckBox.Click += OnCheckBoxClick;

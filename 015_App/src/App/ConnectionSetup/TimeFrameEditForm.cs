@@ -86,7 +86,7 @@ namespace App.ConnectionSetup
             ThemeChanged();
             timeFramePropertiesPanel.uuf(instrument);
             var isMarketList = instrument?.InstrType == InstrumentTypeEnum.MARKET_LIST;
-            timeFramePropertiesPanel.uuh(isMarketList);
+            timeFramePropertiesPanel.SetMultiInstrumentMode(isMarketList);
             FillFavoritesTable(savedTFInfoItems);
             // Keeps clones, not references, so the items as they were on opening stay unchanged
             // when rows are edited or removed.
@@ -95,7 +95,7 @@ namespace App.ConnectionSetup
             {
                 initialItems.Add(savedTFInfoItems[i].Clone() as TimeFrameInfo);
             }
-            timeFramePropertiesPanel.arxp += new System.Action<bool>(OnPropertiesValidityChanged);
+            timeFramePropertiesPanel.ValidStateChanged += new System.Action<bool>(OnPropertiesValidityChanged);
 
             // Setting the property, not the field, applies the narrow closed-mode width and hides
             // the properties panel.
@@ -120,8 +120,8 @@ namespace App.ConnectionSetup
         {
             // Invalid settings disable both Apply and Add to favourites and show the reason as
             // tooltip.
-            this.applyButton.SetEnabilityByIsAllowed(state, state ? AppPaths.Localizer.GetString("TimeFrameEditScreen.Apply.Tooltip") : AppPaths.Localizer.GetString("chart.timeframeselector.marketProfile.IncorrectSettings"));
-            this.addToFavoritesButton.SetEnabilityByIsAllowed(state, state ? AppPaths.Localizer.GetString("TimeFrameEditScreen.Apply.Tooltip") : AppPaths.Localizer.GetString("chart.timeframeselector.marketProfile.IncorrectSettings"));
+            this.applyButton.SetEnabilityByIsAllowed(state, state ? Charting.Localization2.Translate("TimeFrameEditScreen.Apply.Tooltip") : Charting.Localization2.Translate("chart.timeframeselector.marketProfile.IncorrectSettings"));
+            this.addToFavoritesButton.SetEnabilityByIsAllowed(state, state ? Charting.Localization2.Translate("TimeFrameEditScreen.Apply.Tooltip") : Charting.Localization2.Translate("chart.timeframeselector.marketProfile.IncorrectSettings"));
         }
 
         /// <summary>
@@ -165,7 +165,7 @@ namespace App.ConnectionSetup
 
             this.favoritesTable = new QuickTable();
             this.favoritesTable.qwv = GridAlignment.Stretch;
-            this.favoritesTable.BindTable(new TimeFrameRow(null, ApplicationContext.TerminalContext().__n8bcef8ae2f3158f43c5dc967()), null);
+            this.favoritesTable.BindTable(new TimeFrameRow(null, ApplicationContext.TerminalContext().GetSettings()), null);
             this.favoritesTable.rde = true;
             this.favoritesTable.qwl = false;
             this.favoritesTable.qwj = false;
@@ -189,11 +189,11 @@ namespace App.ConnectionSetup
         {
             if (row != null && row.Item != null)
             {
-                this.favoritesTable.RemoveItem(row.Item.ItemId);
+                this.favoritesTable.RemoveRow(row.Item.ItemId);
                 if (this.favoritesTable.Rows.Count == 0)
                 {
                     var tf = new TimeFrameInfo(5, -1, ChartDataType.Default, string.Empty);
-                    this.favoritesTable.AddItem(new TimeFrameRow(tf, null));
+                    this.favoritesTable.GetOrCreateRow(new TimeFrameRow(tf, null));
                     this.onSelectedTimeFrameChanged?.Invoke(tf);
                     this.Close();
                 }
@@ -227,7 +227,7 @@ namespace App.ConnectionSetup
 
             if (addNew)
             {
-                this.favoritesTable.AddItem(new TimeFrameRow(this.timeFramePropertiesPanel.arxn, null));
+                this.favoritesTable.GetOrCreateRow(new TimeFrameRow(this.timeFramePropertiesPanel.arxn, null));
             }
         }
 
@@ -242,9 +242,9 @@ namespace App.ConnectionSetup
         /// </summary>
         private void FavoritesTable_Click(object sender, EventArgs e)
         {
-            if (this.favoritesTable.SelectedItems.Count > 0 && this.favoritesTable.arrl == GridSortOrder.Service)
+            if (this.favoritesTable.SelectedRows.Count > 0 && this.favoritesTable.arrl == GridSortOrder.Service)
             {
-                var rowData = this.favoritesTable.SelectedItems[0] as TimeFrameRow;
+                var rowData = this.favoritesTable.SelectedRows[0] as TimeFrameRow;
                 if (rowData != null)
                 {
                     this.onSelectedTimeFrameChanged?.Invoke(rowData.atvk);
@@ -262,11 +262,11 @@ namespace App.ConnectionSetup
             this.favoritesTable.Clear();
             for (var i = 0; i < savedTFInfoItems.Count; i++)
             {
-                var rowData = new TimeFrameRow(savedTFInfoItems[i], ApplicationContext.TerminalContext().__n8bcef8ae2f3158f43c5dc967())
+                var rowData = new TimeFrameRow(savedTFInfoItems[i], ApplicationContext.TerminalContext().GetSettings())
                 {
                     akve = this.timeFramePropertiesPanel.uuj(savedTFInfoItems[i]),
                 };
-                this.favoritesTable.AddItem(rowData);
+                this.favoritesTable.GetOrCreateRow(rowData);
             }
         }
 
@@ -317,30 +317,30 @@ namespace App.ConnectionSetup
             }
 
             this.removeButtonPainter.AdditionClicked -= this.OnRemoveRowClicked;
-            this.timeFramePropertiesPanel.arxq -= new System.Action<int>(this.OnPropertiesHeightChanged);
+            this.timeFramePropertiesPanel.RecalculatePanelHeight -= new System.Action<int>(this.OnPropertiesHeightChanged);
             base.OnClosed(e);
             instance = null;
         }
 
         public void ApplyLocalizedTexts()
         {
-            this.Text = AppPaths.Localizer.GetString("screen.AggregationSettings");
-            this.timeFramePropertiesPanel.uuv();
-            this.applyButton.Text = AppPaths.Localizer.GetString("TimeFrameEditScreen.Apply");
-            this.applyButton.Tooltip = AppPaths.Localizer.GetString("TimeFrameEditScreen.Apply.Tooltip");
-            this.addToFavoritesButton.Text = AppPaths.Localizer.GetString("TimeFrameEditScreen.AddToFavorites");
-            this.addToFavoritesButton.Tooltip = AppPaths.Localizer.GetString("TimeFrameEditScreen.AddToFavorites.Tooltip");
-            this.editModeButton.Text = AppPaths.Localizer.GetString("TimeFrameEditScreen.Edit");
-            this.editModeButton.Tooltip = AppPaths.Localizer.GetString("TimeFrameEditScreen.Edit.Tooltip");
-            this.editModeLabel.Text = AppPaths.Localizer.GetString("TimeFrameEditScreen.EditMode");
-            this.listOfFavoritesLabel.Text = AppPaths.Localizer.GetString("TimeFrameEditScreen.ListOfFavorites");
-            this.removeButtonPainter.ToolTipText = AppPaths.Localizer.GetString("TimeFrameEditScreen.Remove.Tooltip");
+            this.Text = Charting.Localization2.Translate("screen.AggregationSettings");
+            this.timeFramePropertiesPanel.LocalizeControls();
+            this.applyButton.Text = Charting.Localization2.Translate("TimeFrameEditScreen.Apply");
+            this.applyButton.Tooltip = Charting.Localization2.Translate("TimeFrameEditScreen.Apply.Tooltip");
+            this.addToFavoritesButton.Text = Charting.Localization2.Translate("TimeFrameEditScreen.AddToFavorites");
+            this.addToFavoritesButton.Tooltip = Charting.Localization2.Translate("TimeFrameEditScreen.AddToFavorites.Tooltip");
+            this.editModeButton.Text = Charting.Localization2.Translate("TimeFrameEditScreen.Edit");
+            this.editModeButton.Tooltip = Charting.Localization2.Translate("TimeFrameEditScreen.Edit.Tooltip");
+            this.editModeLabel.Text = Charting.Localization2.Translate("TimeFrameEditScreen.EditMode");
+            this.listOfFavoritesLabel.Text = Charting.Localization2.Translate("TimeFrameEditScreen.ListOfFavorites");
+            this.removeButtonPainter.ToolTipText = Charting.Localization2.Translate("TimeFrameEditScreen.Remove.Tooltip");
         }
 
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            timeFramePropertiesPanel.uux();
+            timeFramePropertiesPanel.ApplyTheme();
             var themeColors = ThemeManager.Current().ThemeBrushes.Colors;
             favoritesTable.BackColor = favoritesTable.arqn = tableButtonPanel.BackColor = leftPanel.BackColor = propertiesPanel.BackColor = themeColors.ContentBackGroundColor;
             favoritesTable.arqo = themeColors.TimeFrameEditForm_TableRow_BackgroudDefaultColor;
@@ -414,7 +414,7 @@ namespace App.ConnectionSetup
             this.timeFramePropertiesPanel.Size = new System.Drawing.Size(223, 285);
             this.timeFramePropertiesPanel.TabIndex = 2;
             this.timeFramePropertiesPanel.Text = "TimeFramePopupForm";
-            this.timeFramePropertiesPanel.arxq += new System.Action<int>(this.OnPropertiesHeightChanged);
+            this.timeFramePropertiesPanel.RecalculatePanelHeight += new System.Action<int>(this.OnPropertiesHeightChanged);
 
             this.editModeHeaderPanel.Controls.Add(this.editModeLabel);
             this.editModeHeaderPanel.Dock = System.Windows.Forms.DockStyle.Top;

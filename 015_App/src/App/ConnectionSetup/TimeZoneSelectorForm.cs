@@ -54,23 +54,23 @@ namespace App.ConnectionSetup {
         }
 
         private void ApplyLocalization() {
-            okButton.Text = AppPaths.Localization.GetString("screen.TimeZoneSelector.butOK");
-            cancelButton.Text = AppPaths.Localization.GetString("screen.TimeZoneSelector.butCancel");
-            resetButton.Text = AppPaths.Localization.GetString("screen.TimeZoneSelector.butResetToDefault");
-            resetButton.Tooltip = AppPaths.Localization.GetString("screen.TimeZoneSelector.butResetToDefault.ToolTip");
-            Text = AppPaths.Localization.GetString("screen.TimeZoneSelector.title");
+            okButton.Text = Charting.Localization2.Translate("screen.TimeZoneSelector.butOK");
+            cancelButton.Text = Charting.Localization2.Translate("screen.TimeZoneSelector.butCancel");
+            resetButton.Text = Charting.Localization2.Translate("screen.TimeZoneSelector.butResetToDefault");
+            resetButton.Tooltip = Charting.Localization2.Translate("screen.TimeZoneSelector.butResetToDefault.ToolTip");
+            Text = Charting.Localization2.Translate("screen.TimeZoneSelector.title");
         }
 
         private void CreateGrid() {
             timeZoneGrid = new QuickTableControls.QuickTable();
-            timeZoneGrid.InitializeColumns(new TimeZoneItem(), null);
+            timeZoneGrid.BindTable(new TimeZoneItem(), null);
             Controls.Add(timeZoneGrid);
             // Sized from the form so it fills the area above the button row and grows with the
             // anchors.
             timeZoneGrid.Size = new System.Drawing.Size(Width - 16, Height - 87);
             timeZoneGrid.Location = new System.Drawing.Point(8, 30);
             timeZoneGrid.Anchor = (((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) | System.Windows.Forms.AnchorStyles.Left) | System.Windows.Forms.AnchorStyles.Right);
-            timeZoneGrid.AllowColumnSorting = false;
+            timeZoneGrid.AllowSorting = false;
             timeZoneGrid.AllowColumnReorder = false;
             timeZoneGrid.AllowColumnResize = false;
             timeZoneGrid.AllowDrop = false;
@@ -81,32 +81,32 @@ namespace App.ConnectionSetup {
             timeZoneGrid.ItemSorter = new QuickTableControls.DefaultItemSorter();
             timeZoneGrid.ShowRowNumbers = false;
             timeZoneGrid.CheckOnClick = true;
-            timeZoneGrid.RowCheckChanged += TimeZoneGrid_RowCheckChanged;
+            timeZoneGrid.AfterEditItem += TimeZoneGrid_RowCheckChanged;
         }
 
         private void LoadTimeZones() {
-            timeZoneGrid.ClearRows();
+            timeZoneGrid.ResetRows();
             timeZoneGrid.IsUpdating = true;
             // Works on a copy, so unchecked edits do not touch chart settings until OK.
-            string[] array = new string[ApplicationContext.TerminalContext().GetChartSettings().TimeZoneIds.Count];
-            ApplicationContext.TerminalContext().GetChartSettings().TimeZoneIds.CopyTo(array);
+            string[] array = new string[ApplicationContext.TerminalContext().GetSession().TimeZoneIds.Count];
+            ApplicationContext.TerminalContext().GetSession().TimeZoneIds.CopyTo(array);
             SelectedZoneIds = new System.Collections.Generic.List<string>(array);
             System.Collections.Generic.List<System.TimeZoneInfo> list = new System.Collections.Generic.List<System.TimeZoneInfo>(System.TimeZoneInfo.GetSystemTimeZones());
             // Zones are listed by base UTC offset, then by display name.
             list.Sort(new TimeZoneInfoComparer());
             foreach (System.TimeZoneInfo timeZone in list) {
                 TimeZoneItem item = new TimeZoneItem(timeZone);
-                timeZoneGrid.AddRow(item);
+                timeZoneGrid.GetOrCreateRow(item);
                 GridCellEditors.CellEditorFactory editor = new GridCellEditors.CellEditorFactory();
                 // Only the terminal's own time zone is pre-checked, not the stored selection; with
                 // no terminal zone nothing is checked.
-                item.Row.Cells[0, true].Checked = ((ApplicationContext.TerminalContext().GetChartSettings().GetTerminalTimeZone() != null) ? (ApplicationContext.TerminalContext().GetChartSettings().GetTerminalTimeZone().Id == timeZone.Id) : false);
+                item.Row.Cells[0, true].Checked = ((ApplicationContext.TerminalContext().GetSession().GetTerminalTimeZone() != null) ? (ApplicationContext.TerminalContext().GetSession().GetTerminalTimeZone().Id == timeZone.Id) : false);
                 if (item.Row.Cells[0, true].Checked) {
                     item.Row.Cells[0, true].Text = "";
                 }
 
                 item.Row.Cells[0, true].Editor = editor;
-                item.Row.Cells[0, true].Editor.EditorKind = 4;
+                item.Row.Cells[0, true].Editor.Kind = 4;
             }
 
             timeZoneGrid.IsUpdating = false;
@@ -128,8 +128,8 @@ namespace App.ConnectionSetup {
 
         private void OkButton_Click(object sender, System.EventArgs e) {
             // Replaces the stored list with the selection only on OK; Cancel discards it.
-            ApplicationContext.TerminalContext().GetChartSettings().TimeZoneIds.Clear();
-            ApplicationContext.TerminalContext().GetChartSettings().TimeZoneIds.AddRange(SelectedZoneIds);
+            ApplicationContext.TerminalContext().GetSession().TimeZoneIds.Clear();
+            ApplicationContext.TerminalContext().GetSession().TimeZoneIds.AddRange(SelectedZoneIds);
             Close();
         }
 
@@ -138,13 +138,13 @@ namespace App.ConnectionSetup {
         }
 
         private void ResetButton_Click(object sender, System.EventArgs e) {
-            ApplicationContext.TerminalContext().GetChartSettings().TimeZoneIds.Clear();
+            ApplicationContext.TerminalContext().GetSession().TimeZoneIds.Clear();
             // Reset writes to settings at once, without waiting for OK.
-            ApplicationContext.TerminalContext().GetChartSettings().TimeZoneIds.AddRange(ApplicationContext.TerminalContext().GetChartSettings().DefaultTimeZoneIds);
+            ApplicationContext.TerminalContext().GetSession().TimeZoneIds.AddRange(ApplicationContext.TerminalContext().GetSession().DefaultTimeZoneIds);
             // The terminal time zone is always kept in the reset list even when the defaults omit
             // it.
-            if (ApplicationContext.TerminalContext().GetChartSettings().GetTerminalTimeZone() != null && !ApplicationContext.TerminalContext().GetChartSettings().TimeZoneIds.Contains(ApplicationContext.TerminalContext().GetChartSettings().GetTerminalTimeZone().Id)) {
-                ApplicationContext.TerminalContext().GetChartSettings().TimeZoneIds.Add(ApplicationContext.TerminalContext().GetChartSettings().GetTerminalTimeZone().Id);
+            if (ApplicationContext.TerminalContext().GetSession().GetTerminalTimeZone() != null && !ApplicationContext.TerminalContext().GetSession().TimeZoneIds.Contains(ApplicationContext.TerminalContext().GetSession().GetTerminalTimeZone().Id)) {
+                ApplicationContext.TerminalContext().GetSession().TimeZoneIds.Add(ApplicationContext.TerminalContext().GetSession().GetTerminalTimeZone().Id);
             }
 
             // Reload rebuilds the grid and the working copy from the just-reset settings.

@@ -27,7 +27,7 @@ namespace App.DividendsCalendar
 
         private static string NameOf(TableRow row)
         {
-            QuickTableCell cell = row?.CellMap?[NameColumn, true];
+            QuickTableCell cell = row?.Cells?[NameColumn, true];
             if (cell == null)
             {
                 return null;

@@ -176,7 +176,7 @@ namespace App.DividendsCalendar
 				DisplayMode = TableSelectionMode.None,
 				UseCustomSort = true,
 				ShowTotals = true,
-				EnableReOrder = false,
+				AllowRowDrag = false,
 				ShowCopyHeader = false
 			};
 			// A row with index -1 and no week item only defines the columns; real rows are added
@@ -201,12 +201,12 @@ namespace App.DividendsCalendar
 				ColoringRowsEnabled = false
 			};
 			dividendsTable.BindTable(new DividendsRow(null, null, sessionSettings), applicationPanel);
-			dividendsTable.RowContextMenu = new ChartActionToolStrip
+			dividendsTable.PopupMenu = new ChartActionToolStrip
 			{
 				Renderer = (ToolStripRenderer)ThemeRenderer.Current2()
 			};
-			((ToolStrip)dividendsTable.RowContextMenu).Items.AddRange(new ToolStripItem[3] { findMenuItem, symbolInfoMenuItem, columnsManagerMenuItem });
-			dividendsTable.RowContextMenuOpening = OnDividendsMenuOpening;
+			((ToolStrip)dividendsTable.PopupMenu).Items.AddRange(new ToolStripItem[3] { findMenuItem, symbolInfoMenuItem, columnsManagerMenuItem });
+			dividendsTable.ContextMenuOpening = OnDividendsMenuOpening;
 			dividendsTablePanel.Controls.Add(dividendsTable);
 		}
 
@@ -216,14 +216,14 @@ namespace App.DividendsCalendar
 			{
 				Name = "exchangesQuickTable",
 				Dock = DockStyle.Fill,
-				EnableReOrder = false,
+				AllowRowDrag = false,
 				ShowCopyHeader = false,
 				AllowTotal = false,
 				UseCustomSort = true,
 				EnableCheckBoxes = true,
 				HeaderVisible = true,
-				EnableSort = false,
-				EnableColumnResize = false
+				AllowSorting = false,
+				AllowColumnResize = false
 			};
 			exchangesTable.BindTable(new ExchangeItemRow(null, sessionSettings), applicationPanel);
 			exchangesTable.AfterEditItem += OnExchangeEdited;
@@ -327,8 +327,8 @@ namespace App.DividendsCalendar
 				isRepopulating = true;
 				weekTable.ResetRows();
 				isRepopulating = false;
-				weekItems.ApplyExchangeFilter(exchangeFilter);
-				int num = weekItems.WeekCount();
+				weekItems.ApplyFilter(exchangeFilter);
+				int num = weekItems.GetDataCount();
 				for (int num2 = 0; num2 < num; num2++)
 				{
 					weekTable.GetOrCreateRow(new IpoWeekRow(num2, weekItems, sessionSettings));
@@ -358,8 +358,8 @@ namespace App.DividendsCalendar
 			}
 			if (!response.IsSuccess && response.ErrorCode == 445)
 			{
-				string message = Localizer.GetString($"BusinessRejectMessage.{response.ErrorCode}");
-				string caption = Localizer.GetString("panel.DividendsCalendar");
+				string message = Charting.Localization2.Translate($"BusinessRejectMessage.{response.ErrorCode}");
+				string caption = Charting.Localization2.Translate("panel.DividendsCalendar");
 				AdvancedMessageBox.ShowWithFocus(message, caption, MessageBoxButtons.OK, AdvancedMessageBoxIcon.None, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
 			}
 			// The cached list is kept so a day type change can regroup the week without requesting
@@ -398,11 +398,11 @@ namespace App.DividendsCalendar
 			{
 				foreach (string item2 in item.GetExchanges())
 				{
-					ExchangeItemRow exchangeRow = new ExchangeItemRow(new ExchangeItem(item2, item.GetRegion()), sessionSettings);
+					ExchangeItemRow exchangeRow = new ExchangeItemRow(new ExchangeItem(item2, item.GetCategory()), sessionSettings);
 					TableRow row = exchangesTable.GetOrCreateRow(exchangeRow);
-					row.Cells[0, true].Styles = new CellStyle
+					row.Cells[0, true].Style = new CellStyle
 					{
-						AlignmentIndex = 4
+						Kind = 4
 					};
 					row.Cells[0, true].EnableButton = false;
 					// A null filter means nothing was saved or applied yet, so every exchange
@@ -448,19 +448,19 @@ namespace App.DividendsCalendar
 
 		public void RefreshDirtyTables()
 		{
-			if (exchangesTable.IsCountDirty)
+			if (exchangesTable.IsDirty)
 			{
-				exchangesTable.IsCountDirty = false;
+				exchangesTable.IsDirty = false;
 				exchangesTable.UpdateCountLabel();
 			}
-			if (dividendsTable.IsCountDirty)
+			if (dividendsTable.IsDirty)
 			{
-				dividendsTable.IsCountDirty = false;
+				dividendsTable.IsDirty = false;
 				dividendsTable.UpdateCountLabel();
 			}
-			if (weekTable.IsCountDirty)
+			if (weekTable.IsDirty)
 			{
-				weekTable.IsCountDirty = false;
+				weekTable.IsDirty = false;
 				weekTable.UpdateCountLabel();
 			}
 		}
@@ -474,13 +474,13 @@ namespace App.DividendsCalendar
 			exchangesTable.Localize();
 			foreach (ComboItem item in dayTypeComboBox.Items.OfType<ComboItem>())
 			{
-				item.Text = Localizer.GetString(EnumText.GetLocalizationKey<DividendsDayType>((DividendsDayType)item.value));
+				item.Text = Charting.Localization2.Translate(EnumText.GetLocalizationKey<DividendsDayType>((DividendsDayType)item.value));
 			}
-			findMenuItem.Text = Localizer.GetString("panel.menu.filter.Find");
-			symbolInfoMenuItem.Text = Localizer.GetString("panel.menu.SymbolInfo");
-			columnsManagerMenuItem.Text = Localizer.GetString("panel.menu.ColumnsManager");
-			waitingForDataText = Localizer.GetString("general.WaitingForData");
-			noResultsText = Localizer.GetString("general.NoResultsForSearchCriteria");
+			findMenuItem.Text = Charting.Localization2.Translate("panel.menu.filter.Find");
+			symbolInfoMenuItem.Text = Charting.Localization2.Translate("panel.menu.SymbolInfo");
+			columnsManagerMenuItem.Text = Charting.Localization2.Translate("panel.menu.ColumnsManager");
+			waitingForDataText = Charting.Localization2.Translate("general.WaitingForData");
+			noResultsText = Charting.Localization2.Translate("general.NoResultsForSearchCriteria");
 		}
 
 		public void ThemeChanged()
@@ -517,7 +517,7 @@ namespace App.DividendsCalendar
 
 		public void LoadCustomProperties(ArrayList properties)
 		{
-			PropertyItem property = PropertyItem.GetProperty(properties, "ExchangeFilter");
+			PropertyItem property = PropertyItem.Find(properties, "ExchangeFilter");
 			if (property != null && property.GetValue() is string text)
 			{
 				// The restored list is only read when exchanges are loaded, where it decides which
@@ -618,7 +618,7 @@ namespace App.DividendsCalendar
 				if (item.Item is IpoWeekRow weekRow && weekRow.WeekItem != null)
 				{
 					DayOfWeek day = IpoWeekRow.ColumnDayOfWeek(column.Index);
-					num = weekRow.WeekItem.GetItems(day).Count;
+					num = weekRow.WeekItem.getIpoItemsForDay(day).Count;
 					break;
 				}
 			}
@@ -783,13 +783,13 @@ namespace App.DividendsCalendar
 		{
 			if (isLoading)
 			{
-				dividendsTable.StateOrErrorText = (weekTable.StateOrErrorText = waitingForDataText);
+				dividendsTable.EmptyText = (weekTable.EmptyText = waitingForDataText);
 			}
 			else
 			{
 				// After loading, the tables show the no-results text only when the response held
 				// no dividends; otherwise the text is cleared.
-				dividendsTable.StateOrErrorText = (weekTable.StateOrErrorText = ((loadedDividends.Count != 0) ? null : noResultsText));
+				dividendsTable.EmptyText = (weekTable.EmptyText = ((loadedDividends.Count != 0) ? null : noResultsText));
 			}
 		}
 	}

@@ -31,14 +31,14 @@ namespace App.GainersLosers
         /// The row's instrument as the panel links and reselects it: the record's tradable id, the route
         /// (exchange code) it trades on and its symbol.
         /// </summary>
-        public GainersLosersTradable Tradable => new GainersLosersTradable(entry.InstrumentId, entry.ExchangeCode, entry.Name);
+        public GainersLosersTradable Tradable => new GainersLosersTradable(entry.InstrumentId, entry.Interval, entry.Name);
 
         public object getValue(int column)
         {
             switch (column)
             {
                 case 0: return entry.Name;
-                case 1: return entry.ParameterValue;
+                case 1: return entry.Threshold;
                 // Missing volume and last price become NaN so the column still holds a double; the
                 // label turns NaN into N/A.
                 case 2: return entry.Volume.GetValueOrDefault(double.NaN);
@@ -56,12 +56,12 @@ namespace App.GainersLosers
                 case 2:
                     if (!double.IsNaN((double)value))
                         return ((double)value).ToString("N");
-                    return Resources.Localizer.GetString("general.N_A");
+                    return Charting.Localization2.Translate("general.N_A");
 
                 case 4:
                     if(!double.IsNaN((double)value))
                         return value.ToString();
-                    return Resources.Localizer.GetString("general.N_A");
+                    return Charting.Localization2.Translate("general.N_A");
 
                 // Columns 0, 1 and 3 call ToString directly, so a null value here throws.
                 default: return value.ToString();

@@ -45,7 +45,7 @@ namespace App.HighLowList
                     if (!String.IsNullOrEmpty(highLow.GetSymbol()))
                         return highLow.GetSymbol();
                     if (fallbackInstrument == null)
-                        return Localizer.GetString("general.N_A");
+                        return Charting.Localization2.Translate("general.N_A");
                     return fallbackInstrument.DisplayName;
 
                 case 1: return highLow.GetChange();
@@ -76,7 +76,7 @@ namespace App.HighLowList
                     // conversion applied below.
                     if (SessionSettings is null)
                         return highLow.GetTime().TimeOfDay.ToString();
-                    return SessionSettings.__nbadb628f5ede346e70c3451c(highLow.GetTime(), Core2.AppContext.AppSession()?.AccountData?.DCache).ToString();
+                    return SessionSettings.ToLocalTime(highLow.GetTime(), Core2.AppContext.AppSession()?.AccountData?.DCache).ToString();
 
                 case 5: return Utils.FormatVolume((double)value, value.ToString(), com.TalnoNor.Trading.util.Utils.AbbreviateVolumes);
 

@@ -8,32 +8,11 @@ namespace App.LiveStreams
 	/// </summary>
 	internal partial class LiveStreamsPanel
 	{
-		/// <summary>Set while the panel is created, populated and given its default settings (IsInitializing).</summary>
-		private bool shouldSaveSettingsAfterSizeChanged
-		{
-			get { return IsInitializing; }
-			set { IsInitializing = value; }
-		}
-
-		/// <summary>The panel was restored from saved settings (HasSavedSettings); else its defaults are saved.</summary>
-		private bool isLoadedDefaultSettings
-		{
-			get { return HasSavedSettings; }
-		}
 
 		/// <summary>The panel's size when it is not docked (the base's detached size, SetDetachedSize).</summary>
 		internal System.Drawing.Size PopupSize
 		{
 			set { SetDetachedSize(value); }
-		}
-
-		/// <summary>
-		/// Reads the panel's items once the dock manager's layout is let go (the pass the workspace
-		/// manager skips while the layout is suspended): the base's UpdateItems.
-		/// </summary>
-		internal void AfterWorkspaceFormPopupResize()
-		{
-			UpdateItems();
 		}
 	}
 }

@@ -43,7 +43,7 @@ namespace App.LiveStreams
 		{
 			get
 			{
-				return AppContext.AppSession().AccountData.GetSetting("FUNCTION_VIDEO");
+				return AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_VIDEO");
 			}
 		}
 
@@ -55,7 +55,7 @@ namespace App.LiveStreams
 		/// True when any cached entry reports that it is live now.
 		/// </summary>
 		public static bool HasActiveStreamInfo() => liveStreamInfoCache.Any(
-			ci => ci.Value.IsLiveNow);
+			ci => ci.Value.IsLive);
 
 		public static List<LiveStreamExternalLink> LiveStreams
 		{
@@ -127,20 +127,20 @@ namespace App.LiveStreams
 
 			if (loadingDataLabel != null)
 			{
-				loadingDataLabel.Text = Localizer.GetString("accountDetailsWidget.LiveStream.LoadingData");
+				loadingDataLabel.Text = Charting.Localization2.Translate("accountDetailsWidget.LiveStream.LoadingData");
 				loadingDataLabel.Font = AppContext2.Current2().GetFonts().Font9Bold;
 			}
 
 			if (noDataLabel != null)
 			{
-				noDataLabel.Text = Localizer.GetString("accountDetailsWidget.LiveStream.NoData");
+				noDataLabel.Text = Charting.Localization2.Translate("accountDetailsWidget.LiveStream.NoData");
 			}
 
 			LiveStreamCard.LoadLiveNowText();
 		}
 
 		/// <inheritdoc />
-		public override string PanelHeader => Localizer.GetString("accountDetailsWidget.LiveStream");
+		public override string PanelHeader => Charting.Localization2.Translate("accountDetailsWidget.LiveStream");
 
 		/// <summary>
 		/// Only one panel may be open; later calls do nothing until OnClosed clears instance.
@@ -412,12 +412,12 @@ namespace App.LiveStreams
 		{
 			// LockUi is held only while the panel is sized and placed. It is released before the
 			// post-resize step.
-			Application2.DockManager.LockUi = true;
+			Application2.Instance.IsLayoutSuspended = true;
 
 			LiveStreamsPanel panel = new LiveStreamsPanel(AppContext.AppSession())
 			{
 				ShowInTaskbar = false,
-				shouldSaveSettingsAfterSizeChanged = true
+				IsInitializing = true
 			};
 
 			panel.SetPanelMode(IsVideoFunctionEnabled ? PanelState.FramelessDark : PanelState.FramelessLight);
@@ -426,12 +426,12 @@ namespace App.LiveStreams
 
 			// Default settings are saved only on first use, while
 			// shouldSaveSettingsAfterSizeChanged is still true.
-			if (!panel.isLoadedDefaultSettings)
+			if (!panel.HasSavedSettings)
 			{
 				panel.SaveDeafaultSettings(true);
 			}
 
-			panel.shouldSaveSettingsAfterSizeChanged = false;
+			panel.IsInitializing = false;
 
 			panel.Location = new Point(workspaceFormBounds.X, workspaceFormBounds.Y);
 
@@ -444,9 +444,9 @@ namespace App.LiveStreams
 			// The panel starts at zero width. MaximumSize caps it at CaptionWidth, which is 336.
 			panel.SetSizeLimited(0, workspaceFormBounds.Height);
 
-			Application2.DockManager.LockUi = false;
+			Application2.Instance.IsLayoutSuspended = false;
 
-			panel.AfterWorkspaceFormPopupResize();
+			panel.UpdateItems();
 			// The size is applied again after AfterWorkspaceFormPopupResize.
 			panel.SetSizeLimited(0, workspaceFormBounds.Height);
 			panel.Focus();
@@ -456,7 +456,7 @@ namespace App.LiveStreams
 
 		private async void LiveStreamButton_Click(object sender, EventArgs e)
 		{
-			await ActionRegistry.ActionDispatcher.Dispatch("EXTERNAL_LINK", ((Control)sender).Tag);
+			await ActionRegistry.ActionDispatcher.Execute("EXTERNAL_LINK", ((Control)sender).Tag);
 		}
 
 		private static bool removeExpiredStreams()

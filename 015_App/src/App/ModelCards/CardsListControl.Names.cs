@@ -15,31 +15,5 @@ namespace App.ModelCards {
             get { return isSuspended; }
             set { isSuspended = value; }
         }
-
-        /// <summary>
-        /// Click on the "Add new card" button (AddButtonClicked).
-        /// </summary>
-        public event System.Action OnClickHandler
-        {
-            add { AddButtonClicked += value; }
-            remove { AddButtonClicked -= value; }
-        }
-
-        /// <summary>
-        /// A card's remove button was pressed (RemoveCardRequested).
-        /// </summary>
-        public event System.Action<Model> MenuButtonPressed
-        {
-            add { RemoveCardRequested += value; }
-            remove { RemoveCardRequested -= value; }
-        }
-
-        /// <summary>
-        /// Adds one card for the model (AddModel).
-        /// </summary>
-        public void AddCard(Model model)
-        {
-            AddModel(model);
-        }
     }
 }

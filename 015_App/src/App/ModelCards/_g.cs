@@ -237,7 +237,7 @@ namespace App.ModelCards {
             this.BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.ModelCardList_BackgroundColor;
 
             addCardButton.BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.ModelCardList_AddItemButtonBackgroundDefaultColor;
-            addCardButton.__n5223a1c315a81375840a0ae5(Core2.AppContext2.Current2().ThemeColors.Colors.ModelCardList_AddItemButtonBorderDefaultColor, System.Drawing.Color.Empty);
+            addCardButton.SetBorderColors(Core2.AppContext2.Current2().ThemeColors.Colors.ModelCardList_AddItemButtonBorderDefaultColor, System.Drawing.Color.Empty);
             addCardButton.BackgroundImage = (System.Drawing.Image)Core2.AppContext2.Current2().ThemeColors.GetBitmap(@"common_icons.add_item.png", false);
 
             cardsPanel.Controls.OfType<Resources.IThemeable>().ToList().ForEach(modelCardControl => modelCardControl.ThemeChanged());
@@ -525,10 +525,10 @@ namespace App.ModelCards {
             Localize();
 
             // subscribe to any model changes
-            if (zju != null)
+            if (Core != null)
             {
-                zju.FeatureFlags.__n107683b3f1dcc97a8d824810().__ned3808d3b4579f9134904df3(OnModelRemoved); // model removed
-                zju.FeatureFlags.__n107683b3f1dcc97a8d824810().__n93847a626f94f2c209cb058b(OnModelAddedOrUpdated); // model added or updated
+                Core.FeatureFlags.__n107683b3f1dcc97a8d824810().__ned3808d3b4579f9134904df3(OnModelRemoved); // model removed
+                Core.FeatureFlags.__n107683b3f1dcc97a8d824810().__n93847a626f94f2c209cb058b(OnModelAddedOrUpdated); // model added or updated
             }
         }
 
@@ -561,7 +561,7 @@ namespace App.ModelCards {
             if (string.IsNullOrEmpty(name))
                 return;
 
-            var portfolioSystemId = this.zju.FeatureFlags.DCache?.__n107683b3f1dcc97a8d824810().__n90233044a0bd76b370cfea8f();
+            var portfolioSystemId = this.Core.FeatureFlags.DCache?.__n107683b3f1dcc97a8d824810().__n90233044a0bd76b370cfea8f();
             if (!portfolioSystemId.HasValue)
             {
                 OrderEntry2.AdvancedMessageBox.ShowErrorDialog("Can't create model. Reason: can't find assigned portfolio system", null);
@@ -573,7 +573,7 @@ namespace App.ModelCards {
             await
                 System.Threading.Tasks.Task.Run(() =>
                 {
-                    this.zju.FeatureFlags.DCache?.__n8cbe0d8a635fd93d84e78380(createNewModelRequest);
+                    this.Core.FeatureFlags.DCache?.__n8cbe0d8a635fd93d84e78380(createNewModelRequest);
                 }).ConfigureAwait(true);
 
             if (!((Connection.IBrokerResponseCase)createNewModelRequest).__n7a594db07c72151fd93b0730())
@@ -587,7 +587,7 @@ namespace App.ModelCards {
             if (!((cardModel as CardModel)?.awqv is GroupAccount modelCard))
                 return;
 
-            global::PortfolioManagement.ModelNavigator.aaww(this.zju, modelCard.__naf3d6d7629e37433abd1ccf2());
+            global::PortfolioManagement.ModelNavigator.aaww(this.Core, modelCard.__naf3d6d7629e37433abd1ccf2());
         }
 
         private void OnRemoveModelRequested(ModelInfo cardModel)
@@ -595,11 +595,11 @@ namespace App.ModelCards {
             if (!((cardModel as CardModel)?.awqv is GroupAccount modelCard))
                 return;
 
-            var portfolioSystemId = zju.FeatureFlags.DCache.__n107683b3f1dcc97a8d824810().__n90233044a0bd76b370cfea8f();
+            var portfolioSystemId = Core.FeatureFlags.DCache.__n107683b3f1dcc97a8d824810().__n90233044a0bd76b370cfea8f();
             if (!portfolioSystemId.HasValue)
                 return;
             var deleteModelRequest = new Connection.ModelSelectionRequest(portfolioSystemId.Value, modelCard.__n3e72e8acaacf59214beeaaaf());
-            zju.FeatureFlags.DCache?.__n8cbe0d8a635fd93d84e78380(deleteModelRequest);
+            Core.FeatureFlags.DCache?.__n8cbe0d8a635fd93d84e78380(deleteModelRequest);
         }
 
         public override void ThemeChanged()
@@ -630,7 +630,7 @@ namespace App.ModelCards {
         public override void populate()
         {
             base.populate();
-            var dCache = this.zju.FeatureFlags.DCache;
+            var dCache = this.Core.FeatureFlags.DCache;
             if (dCache is null)
                 return;
 
@@ -654,10 +654,10 @@ namespace App.ModelCards {
         protected override void Dispose(bool disposing)
         {
             // unsubscribe from all subscriptions
-            if (zju != null)
+            if (Core != null)
             {
-                zju.FeatureFlags.__n107683b3f1dcc97a8d824810().__nad271863b0b65b6fc888cd20(OnModelRemoved);
-                zju.FeatureFlags.__n107683b3f1dcc97a8d824810().__n8f8a211f80986938d211263e(OnModelAddedOrUpdated);
+                Core.FeatureFlags.__n107683b3f1dcc97a8d824810().__nad271863b0b65b6fc888cd20(OnModelRemoved);
+                Core.FeatureFlags.__n107683b3f1dcc97a8d824810().__n8f8a211f80986938d211263e(OnModelAddedOrUpdated);
             }
             if (this.cardsListControl != null)
             {

@@ -29,7 +29,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 	/// <summary>
 	/// The save-password option counts as allowed unless its localisation key is hidden.
 	/// </summary>
-	private bool IsSavePasswordAllowed => !Resources.Localizer.IsKeyHidden("screen.LoginScreen.SavePassCheckBox");
+	private bool IsSavePasswordAllowed => !Resources.Localizer.IsHidden("screen.LoginScreen.SavePassCheckBox");
 
 	protected virtual Point BackgroundImageOffsetPosition
 	{
@@ -288,13 +288,13 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 		guidePictureBox.Image = (Image)Core2.AppContext2.Current2().ThemeColors.GetBitmap("g_login.guide.png", false);
 		savePasswordCheckBox.Font = Core2.AppContext2.Current2().GetFonts().DefaultFont;
 		savePasswordCheckBox.RenderingHint = TextRenderingHint.SingleBitPerPixelGridFit;
-		loadingInstrumentsText = Resources.Localizer.GetString("screen.LoginScreen.LoadingInstruments");
-		loadingAccountsText = Resources.Localizer.GetString("screen.LoginScreen.LoadingAccounts");
-		loadingRulesText = Resources.Localizer.GetString("screen.LoginScreen.LoadingRules");
-		loadingRoutesText = Resources.Localizer.GetString("screen.LoginScreen.LoadingRoutes");
-		loadingPositionsText = Resources.Localizer.GetString("screen.LoginScreen.LoadingPositions");
-		loadingOrdersText = Resources.Localizer.GetString("screen.LoginScreen.LoadingOrders");
-		loadingReportsText = Resources.Localizer.GetString("screen.LoginScreen.LoadingReports");
+		loadingInstrumentsText = Charting.Localization2.Translate("screen.LoginScreen.LoadingInstruments");
+		loadingAccountsText = Charting.Localization2.Translate("screen.LoginScreen.LoadingAccounts");
+		loadingRulesText = Charting.Localization2.Translate("screen.LoginScreen.LoadingRules");
+		loadingRoutesText = Charting.Localization2.Translate("screen.LoginScreen.LoadingRoutes");
+		loadingPositionsText = Charting.Localization2.Translate("screen.LoginScreen.LoadingPositions");
+		loadingOrdersText = Charting.Localization2.Translate("screen.LoginScreen.LoadingOrders");
+		loadingReportsText = Charting.Localization2.Translate("screen.LoginScreen.LoadingReports");
 	}
 
 	protected override void OnMouseDown(MouseEventArgs e)
@@ -359,13 +359,13 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 	private void FillLanguages()
 	{
 		languageComboBox.Items.Clear();
-		string[] languages = Resources.Localizer.GetLanguages();
+		string[] languages = Charting.Localization2.GetVisibleLocales();
 		Utils.ComboItem[] items = new Utils.ComboItem[languages.Length];
 		Utils.ComboItem selectedItem = null;
 		for (int i = 0; i < languages.Length; i++)
 		{
 			string key = Resources.Localizer.GetLanguageKey(languages[i]);
-			items[i] = new Utils.ComboItem(Resources.Localizer.GetString(key), languages[i]);
+			items[i] = new Utils.ComboItem(Charting.Localization2.Translate(key), languages[i]);
 			if (languages[i] == Resources.Localizer.GetCurrentLanguage())
 			{
 				selectedItem = items[i];
@@ -381,7 +381,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 	{
 		// The link is hidden when the server value is "-1" or the localisation hides its key. The
 		// server check is only made once appContext is set.
-		if ((appContext != null && global::TradeHistory.BrandingManager.FindRuleText("BRANDING_FORGOTPWD_URL") == "-1") || Resources.Localizer.IsKeyHidden("screen.LoginScreen.ForgotLinkLabel"))
+		if ((appContext != null && global::TradeHistory.BrandingManager.FindRuleText("BRANDING_FORGOTPWD_URL") == "-1") || Resources.Localizer.IsHidden("screen.LoginScreen.ForgotLinkLabel"))
 		{
 			forgotLinkLabel.Visible = false;
 		}
@@ -760,7 +760,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 			object value = fields[i].GetValue(lastMessage);
 			text = text + fields[i].Name + " = " + ((value != null) ? value.ToString() : "null") + "; ";
 		}
-		Utils.Log(Resources.Localizer.GetString("general.connection.CancelConnectRequested"), Resources.Localizer.GetString("general.connection.lastMessage") + ": " + lastMessage.ToString() + ". " + Resources.Localizer.GetString("general.connection.fullInfo") + ": " + text, OrderTypes.QuoteField2.Warning);
+		Utils.Log(Charting.Localization2.Translate("general.connection.CancelConnectRequested"), Charting.Localization2.Translate("general.connection.lastMessage") + ": " + lastMessage.ToString() + ". " + Charting.Localization2.Translate("general.connection.fullInfo") + ": " + text, OrderTypes.QuoteField2.Warning);
 	}
 
 	private LoginErrorResponce ParseLoginError(string reason)
@@ -789,7 +789,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 	protected async Task ConnectAsync()
 	{
 		SetStatus(LoginStatus.Connecting);
-		SetStatusText(Resources.Localizer.GetString("screen.LoginScreen.Connecting"));
+		SetStatusText(Charting.Localization2.Translate("screen.LoginScreen.Connecting"));
 		// A second login click cancels the previous attempt first. Its registered callback then
 		// calls DisconnectAll before a new token source replaces it.
 		connectCancellation?.Cancel();
@@ -861,19 +861,19 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 				{
 					WaitForDataLoaded(activeConnection);
 				});
-				SetStatusText(Resources.Localizer.GetString("screen.LoginScreen.ReceivingDataFinished"));
+				SetStatusText(Charting.Localization2.Translate("screen.LoginScreen.ReceivingDataFinished"));
 				cancelButton.Enabled = false;
 				if (!relogin)
 				{
 					if (!Screens.MainForm.Instance.SkipWorkspaceLoading)
 					{
-						SetStatusText(Resources.Localizer.GetString("screen.LoginScreen.LoadingWorkspace"));
+						SetStatusText(Charting.Localization2.Translate("screen.LoginScreen.LoadingWorkspace"));
 						// The DoEvents calls let the status text repaint between long synchronous
 						// steps on the UI thread, so the form does not freeze silently.
 						Application.DoEvents();
-						Application2.DockManager.LoadWorkspace();
+						Application2.Instance.LoadWorkspace();
 						Application.DoEvents();
-						SetStatusText(Resources.Localizer.GetString("screen.LoginScreen.Populating"));
+						SetStatusText(Charting.Localization2.Translate("screen.LoginScreen.Populating"));
 						if (Screens.MainForm.Instance.AutoRun)
 						{
 							Screens.MainForm.Instance.StartSession();
@@ -901,10 +901,10 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 				switch (loginError.Code)
 				{
 				case 195:
-					reason = Resources.Localizer.GetString("User is locked after brute force!");
+					reason = Charting.Localization2.Translate("User is locked after brute force!");
 					break;
 				case 214:
-					reason = Resources.Localizer.GetString("User is blocked. Please contact support.");
+					reason = Charting.Localization2.Translate("User is blocked. Please contact support.");
 					break;
 				case 215:
 					// Only code 215 carries Minutes. Both the login and the minutes are passed in
@@ -921,14 +921,14 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 			// also be replaced here if it contains the phrase.
 			if (reason.ToLower().Contains("terminal type error"))
 			{
-				reason = Resources.Localizer.GetString("screen.login.wrong_terminal");
+				reason = Charting.Localization2.Translate("screen.login.wrong_terminal");
 			}
 			reason = Utils.NormalizeErrorMessage(reason);
 			// This literal is compared after NormalizeErrorMessage, so normalisation must keep it
 			// unchanged for the change-password dialog to open.
 			if (reason == "password.expired")
 			{
-				ShowError(Resources.Localizer.GetString("screen.login.change_pass"));
+				ShowError(Charting.Localization2.Translate("screen.login.change_pass"));
 				// The dialog changes the password of the active connection (one connection carries
 				// both the trading and the quote stream here).
 				using (Screens.ChangePasswordDialog dialog = new Screens.ChangePasswordDialog(activeConnection))
@@ -941,12 +941,12 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 			}
 			else
 			{
-				string message = Resources.Localizer.GetString((!string.IsNullOrEmpty(reason)) ? reason : "Unknown Reason");
+				string message = Charting.Localization2.Translate((!string.IsNullOrEmpty(reason)) ? reason : "Unknown Reason");
 				// Any reason containing "User not found" is shown with the combined
 				// wrong-user-or-password text.
 				if (reason != null && reason.IndexOf("User not found") > -1)
 				{
-					message = Resources.Localizer.GetString("User not found or invalid password");
+					message = Charting.Localization2.Translate("User not found or invalid password");
 				}
 				ShowError(message);
 			}
@@ -1002,7 +1002,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 		SetStatus(LoginStatus.Disconnected);
 		// The disconnect is queued to the thread pool, so the calling thread, which may be the UI
 		// thread, does not block on it.
-		Core2.ThreadPool2.QueueWork(DisconnectIfConnected);
+		Core2.ThreadPool2.QueueUserWorkItem(DisconnectIfConnected);
 	}
 
 	private void OnLoginIdChanged(object sender, EventArgs e)
@@ -1284,29 +1284,29 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 
 	public void RefreshWatermarks()
 	{
-		customerNoTextBox.WatermarkText = Resources.Localizer.GetString("screen.LoginScreen.CustomerNo");
-		loginIdTextBox.WatermarkText = Resources.Localizer.GetString("screen.LoginScreen.LoginIDLabel");
-		passwordTextBox.WatermarkText = Resources.Localizer.GetString("screen.LoginScreen.PasswordLabel");
-		languageComboBox.WatermarkText = Resources.Localizer.GetString("property.Language");
-		tokenTextBox.WatermarkText = Resources.Localizer.GetString("screen.LoginScreen.TokenLabel");
-		registrationLinkLabel.Text = Resources.Localizer.GetString("screen.LoginScreen.DemoRegistrationLinkLabel");
-		forgotLinkLabel.Text = Resources.Localizer.GetString("screen.LoginScreen.ForgotLinkLabel");
-		loginButton.Text = Resources.Localizer.GetString("screen.LoginScreen.LoginButtonText");
-		loginButton.Tooltip = Resources.Localizer.GetString("screen.LoginScreen.LoginButtonTooltip");
-		cancelButton.Text = Resources.Localizer.GetString("screen.LoginScreen.CancelButtonText");
-		cancelButton.Tooltip = Resources.Localizer.GetString("screen.LoginScreen.CancelButtonTooltip");
-		disconnectButton.Text = Resources.Localizer.GetString("screen.LoginScreen.DisconnectButtonText");
-		disconnectButton.Tooltip = Resources.Localizer.GetString("screen.LoginScreen.DisconnectButtonTooltip");
-		helpButton.Tooltip = Resources.Localizer.GetString("screen.LoginScreen.helpButtonTooltip");
-		closeButton.Tooltip = Resources.Localizer.GetString("screen.LoginScreen.closeButton.Tooltip");
-		Controls2.ToolTipManager.Current2().SetToolTip(customerNoTextBox, Resources.Localizer.GetString("screen.LoginScreen.CustomerNo"), showImmediate: false, forceShow: false);
-		Controls2.ToolTipManager.Current2().SetToolTip(loginIdTextBox, Resources.Localizer.GetString("screen.LoginScreen.LoginIDTextBox.ToolTip"), showImmediate: false, forceShow: false);
-		Controls2.ToolTipManager.Current2().SetToolTip(passwordTextBox, Resources.Localizer.GetString("screen.LoginScreen.PasswordTextBox.ToolTip"), showImmediate: false, forceShow: false);
-		Controls2.ToolTipManager.Current2().SetToolTip(forgotLinkLabel, Resources.Localizer.GetString("screen.LoginScreen.ForgotLinkLabel.ToolTip"), showImmediate: false, forceShow: false);
-		Controls2.ToolTipManager.Current2().SetToolTip(tokenTextBox, Resources.Localizer.GetString("screen.LoginScreen.TokenLabel.ToolTip"), showImmediate: false, forceShow: false);
-		Controls2.ToolTipManager.Current2().SetToolTip(guidePictureBox, Resources.Localizer.GetString("screen.LoginScreen.errolConnectionText"), showImmediate: false, forceShow: false);
-		Controls2.ToolTipManager.Current2().SetToolTip(languageComboBox, Resources.Localizer.GetString("property.general.ChoosingLanguage.ToolTip"), showImmediate: false, forceShow: false);
-		savePasswordCheckBox.Text = Resources.Localizer.GetString("screen.LoginScreen.SavePassCheckBox");
+		customerNoTextBox.WatermarkText = Charting.Localization2.Translate("screen.LoginScreen.CustomerNo");
+		loginIdTextBox.WatermarkText = Charting.Localization2.Translate("screen.LoginScreen.LoginIDLabel");
+		passwordTextBox.WatermarkText = Charting.Localization2.Translate("screen.LoginScreen.PasswordLabel");
+		languageComboBox.WatermarkText = Charting.Localization2.Translate("property.Language");
+		tokenTextBox.WatermarkText = Charting.Localization2.Translate("screen.LoginScreen.TokenLabel");
+		registrationLinkLabel.Text = Charting.Localization2.Translate("screen.LoginScreen.DemoRegistrationLinkLabel");
+		forgotLinkLabel.Text = Charting.Localization2.Translate("screen.LoginScreen.ForgotLinkLabel");
+		loginButton.Text = Charting.Localization2.Translate("screen.LoginScreen.LoginButtonText");
+		loginButton.Tooltip = Charting.Localization2.Translate("screen.LoginScreen.LoginButtonTooltip");
+		cancelButton.Text = Charting.Localization2.Translate("screen.LoginScreen.CancelButtonText");
+		cancelButton.Tooltip = Charting.Localization2.Translate("screen.LoginScreen.CancelButtonTooltip");
+		disconnectButton.Text = Charting.Localization2.Translate("screen.LoginScreen.DisconnectButtonText");
+		disconnectButton.Tooltip = Charting.Localization2.Translate("screen.LoginScreen.DisconnectButtonTooltip");
+		helpButton.Tooltip = Charting.Localization2.Translate("screen.LoginScreen.helpButtonTooltip");
+		closeButton.Tooltip = Charting.Localization2.Translate("screen.LoginScreen.closeButton.Tooltip");
+		Controls2.ToolTipManager.Current().SetToolTip(customerNoTextBox, Charting.Localization2.Translate("screen.LoginScreen.CustomerNo"), showImmediate: false, forceShow: false);
+		Controls2.ToolTipManager.Current().SetToolTip(loginIdTextBox, Charting.Localization2.Translate("screen.LoginScreen.LoginIDTextBox.ToolTip"), showImmediate: false, forceShow: false);
+		Controls2.ToolTipManager.Current().SetToolTip(passwordTextBox, Charting.Localization2.Translate("screen.LoginScreen.PasswordTextBox.ToolTip"), showImmediate: false, forceShow: false);
+		Controls2.ToolTipManager.Current().SetToolTip(forgotLinkLabel, Charting.Localization2.Translate("screen.LoginScreen.ForgotLinkLabel.ToolTip"), showImmediate: false, forceShow: false);
+		Controls2.ToolTipManager.Current().SetToolTip(tokenTextBox, Charting.Localization2.Translate("screen.LoginScreen.TokenLabel.ToolTip"), showImmediate: false, forceShow: false);
+		Controls2.ToolTipManager.Current().SetToolTip(guidePictureBox, Charting.Localization2.Translate("screen.LoginScreen.errolConnectionText"), showImmediate: false, forceShow: false);
+		Controls2.ToolTipManager.Current().SetToolTip(languageComboBox, Charting.Localization2.Translate("property.general.ChoosingLanguage.ToolTip"), showImmediate: false, forceShow: false);
+		savePasswordCheckBox.Text = Charting.Localization2.Translate("screen.LoginScreen.SavePassCheckBox");
 	}
 
 	private void OnHelpClicked(object sender, EventArgs e)
@@ -1340,7 +1340,7 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 		AdvancedLabel label = errorLabel;
 		label.Text = string.Empty;
 		label.ForeColor = Core2.AppContext2.Current2().ThemeColors.Colors.LabelForeColor;
-		Controls2.ToolTipManager.Current2().SetToolTip(label, null, false, false);
+		Controls2.ToolTipManager.Current().SetToolTip(label, null, false, false);
 		guidePictureBox.Visible = false;
 	}
 
@@ -1640,21 +1640,21 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 		// without them.
 		if (loginIdTextBox.Visible && string.IsNullOrEmpty(loginIdTextBox.Text))
 		{
-			ShowLoginIdError(Resources.Localizer.GetString("screen.LoginScreen.Error.loginIdIsEmpty"));
+			ShowLoginIdError(Charting.Localization2.Translate("screen.LoginScreen.Error.loginIdIsEmpty"));
 			return false;
 		}
 		if (passwordTextBox.Visible)
 		{
 			if (string.IsNullOrEmpty(passwordTextBox.Text))
 			{
-				ShowPasswordError(Resources.Localizer.GetString("screen.LoginScreen.Error.passwordIdIsEmpty"));
+				ShowPasswordError(Charting.Localization2.Translate("screen.LoginScreen.Error.passwordIdIsEmpty"));
 				return false;
 			}
 			// The limit of 255 characters applies to the password and the token alike. Each check
 			// is skipped while its field is hidden.
 			if (passwordTextBox.Text.Length > 255)
 			{
-				ShowPasswordError(Resources.Localizer.GetString("screen.LoginScreen.Error.passwordIdIsTooLong"));
+				ShowPasswordError(Charting.Localization2.Translate("screen.LoginScreen.Error.passwordIdIsTooLong"));
 				return false;
 			}
 		}
@@ -1662,12 +1662,12 @@ public partial class LoginScreen : LoginForm, Resources.IThemeable
 		{
 			if (string.IsNullOrEmpty(tokenTextBox.Text))
 			{
-				tokenTextBox.SetTextBoxState(AdvancedTextBoxState.Error, Resources.Localizer.GetString("screen.LoginScreen.Error.TokenIsEmpty"));
+				tokenTextBox.SetTextBoxState(AdvancedTextBoxState.Error, Charting.Localization2.Translate("screen.LoginScreen.Error.TokenIsEmpty"));
 				return false;
 			}
 			if (tokenTextBox.Text.Length > 255)
 			{
-				tokenTextBox.SetTextBoxState(AdvancedTextBoxState.Error, Resources.Localizer.GetString("screen.LoginScreen.Error.TokenTooLong"));
+				tokenTextBox.SetTextBoxState(AdvancedTextBoxState.Error, Charting.Localization2.Translate("screen.LoginScreen.Error.TokenTooLong"));
 				return false;
 			}
 		}

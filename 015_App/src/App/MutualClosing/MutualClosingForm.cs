@@ -31,10 +31,10 @@ namespace App.MutualClosing
 			/// </summary>
 			public void OpenIfPermitted()
 			{
-				bool hh = Core2.AppContext.AppSession().AccountData.IsAllowed("FUNCTION_TRADING", (Account)null);
+				bool hh = Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_TRADING", (Account)null);
 				if (hh == false)
 				{
-					OrderEntry2.AdvancedMessageBox.ShowWithFocus(Resources.Localizer.GetString("Trade operations is not allowed for your account"), "Authentication error", MessageBoxButtons.OK, AdvancedMessageBoxIcon.Error, true, this, null, true, "", OrderEntry2.MessageBoxOptions.None);
+					OrderEntry2.AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("Trade operations is not allowed for your account"), "Authentication error", MessageBoxButtons.OK, AdvancedMessageBoxIcon.Error, true, this, null, true, "", OrderEntry2.MessageBoxOptions.None);
 					return;
 				}
 				Show();
@@ -134,11 +134,11 @@ namespace App.MutualClosing
 						// 100 in units mode give 200 - 100 = 100.
 						if (((Position)element).GetSide() == 10000)
 						{
-							total += (decimal)(Core2.AppContext.AppSession().GetSettings().IsQuantityInLots ? ((Position)element).GetAmount() : ((Position)element).GetAmount() * ((Position)element).SymbolInfo.LotSize);
+							total += (decimal)(Core2.AppContext.AppSession().GetSettings().IsQuantityInLots ? ((Position)element).GetAmount() : ((Position)element).GetAmount() * ((Position)element).Instrument.LotSize);
 						}
 						else
 						{
-							total -= (decimal)(Core2.AppContext.AppSession().GetSettings().IsQuantityInLots ? ((Position)element).GetAmount() : ((Position)element).GetAmount() * ((Position)element).SymbolInfo.LotSize);
+							total -= (decimal)(Core2.AppContext.AppSession().GetSettings().IsQuantityInLots ? ((Position)element).GetAmount() : ((Position)element).GetAmount() * ((Position)element).Instrument.LotSize);
 						}
 					}
 				}
@@ -158,11 +158,11 @@ namespace App.MutualClosing
 				// amount is always shown as its absolute value.
 				if (total > 0)
 				{
-					side = Resources.Localizer.GetString("general.trading.position.Buy");
+					side = Charting.Localization2.Translate("general.trading.position.Buy");
 				}
 				else if (total < 0)
 				{
-					side = Resources.Localizer.GetString("general.trading.position.Sell");
+					side = Charting.Localization2.Translate("general.trading.position.Sell");
 				}
 
 				if (Core2.AppContext.AppSession().GetSettings().IsQuantityInLots)
@@ -294,7 +294,7 @@ namespace App.MutualClosing
 
 				// Only the first position's account is checked for the permission. The loop above
 				// has already confirmed that both positions share that account id.
-				if (Core2.AppContext.AppSession().AccountData.IsAllowed("FUNCTION_PARTIAL_CLOSE", ((Position)list[0]).GetAccount()))
+				if (Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_PARTIAL_CLOSE", ((Position)list[0]).GetAccount()))
 				{
 					return buy && sell;
 				}
@@ -673,17 +673,17 @@ namespace App.MutualClosing
 
 			private void createTexts()
 			{
-				this.Text = Resources.Localizer.GetString("screen.mutual.title");
+				this.Text = Charting.Localization2.Translate("screen.mutual.title");
 
-				nameInstrumentLabel.Text = Resources.Localizer.GetString("screen.mutual.instrument");
-				nameTotalLabel.Text = Resources.Localizer.GetString("screen.mutual.total");
-				closeButton.Text = Resources.Localizer.GetString("screen.mutual.ok");
-				cancelButton.Text = Resources.Localizer.GetString("screen.mutual.cancel");
-				powerOfAttorneyLabel.Text = Resources.Localizer.GetString("screen.mutual.powerOfAttorney");
-				receivedByLabel.Text = Resources.Localizer.GetString("screen.mutual.ReceivedBy");
+				nameInstrumentLabel.Text = Charting.Localization2.Translate("screen.mutual.instrument");
+				nameTotalLabel.Text = Charting.Localization2.Translate("screen.mutual.total");
+				closeButton.Text = Charting.Localization2.Translate("screen.mutual.ok");
+				cancelButton.Text = Charting.Localization2.Translate("screen.mutual.cancel");
+				powerOfAttorneyLabel.Text = Charting.Localization2.Translate("screen.mutual.powerOfAttorney");
+				receivedByLabel.Text = Charting.Localization2.Translate("screen.mutual.ReceivedBy");
 				
-				TooltipManager.Instance().SetTooltip(comboPowerOfAttorney, Resources.Localizer.GetString("screen.mutual.powerOfAttorney.Tooltip"), false, false);
-				TooltipManager.Instance().SetTooltip(receivedByList, Resources.Localizer.GetString("screen.mutual.ReceivedBy.Tooltip"), false, false);
+				TooltipManager.Instance().SetToolTip(comboPowerOfAttorney, Charting.Localization2.Translate("screen.mutual.powerOfAttorney.Tooltip"), false, false);
+				TooltipManager.Instance().SetToolTip(receivedByList, Charting.Localization2.Translate("screen.mutual.ReceivedBy.Tooltip"), false, false);
 
 				this.HelpRequested += MutualClosingScr_HelpRequested;
 			}

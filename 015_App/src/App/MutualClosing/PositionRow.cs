@@ -78,7 +78,7 @@ namespace App.MutualClosing
         /// </summary>
         /// <param name="position">Position to be used</param>
         public PositionRow(IPosition position)
-            : base(Core2.AppContext.AppSession().GetController())
+            : base(Core2.AppContext.AppSession().GetSettings())
         {
             // Each new row takes the next counter value as its id, so the first row built gets "1"
             // and the next "2". Ids are never reused when rows are disposed.
@@ -150,7 +150,7 @@ namespace App.MutualClosing
                 case ColumnIdx.Quantity:
                     if (position == null)
                         return 0.0;
-                    else if (!Calculations.ShowQuantityInLots)
+                    else if (!SessionSettings.IsQuantityInLots)
                         return ((Position)position).GetQuantity() * ((Position)position).GetInstrument().LotSize;
                     else
                         return ((Position)position).GetQuantity();
@@ -180,8 +180,8 @@ namespace App.MutualClosing
                 // The (double) unboxing requires getValue to return a boxed double for the
                 // quantity column.
                 if (position != null)
-                    return PriceFormatter.FormatQuantity(((Position)position).Descriptor, (double)o, Calculations.ShowQuantityInLots, ((Position)position).QuantityFormat);
-                else if (Calculations.ShowQuantityInLots)
+                    return PriceFormatter.FormatQuantity(((Position)position).Instrument, (double)o, SessionSettings.IsQuantityInLots, ((Position)position).QuantityFormat);
+                else if (SessionSettings.IsQuantityInLots)
                     return ((double)o).ToString();
                 else
                     return ((double)o).ToString("N0");

@@ -69,7 +69,7 @@ namespace App.PanelAccess
 				// Beyond the accounts rule, these panels need more than one account or a super
 				// role, and both are read from the current session's user and role, not from the
 				// user argument.
-				return ((Rules.isAllowedRule("FUNCTION_ACCOUNTS", user) && (ApplicationContext.TerminalContext().Session.getUser().Accounts.Count > 1 || ApplicationContext.TerminalContext().Session.getUser().IsRoleBroker())) ? PanelMode.Allowed : PanelMode.Denied);
+				return ((Rules.isAllowedRule("FUNCTION_ACCOUNTS", user) && (ApplicationContext.TerminalContext().Session.GetCurrentUser().Accounts.Count > 1 || ApplicationContext.TerminalContext().Session.GetCurrentUser().IsRoleBroker())) ? PanelMode.Allowed : PanelMode.Denied);
 			case "ASSET_BALANCES_PANEL":
 				return (Rules.isAllowedRule("FUNCTION_ACCOUNTS", user) ? PanelMode.Allowed : PanelMode.Denied);
 			case "CHARTPANEL":

@@ -16,24 +16,6 @@ namespace App.Panels
             return OpenPanel("NAME_ADVANCED_ORDER_ENTRY_PANEL");
         }
 
-        /// <summary>The same under the orders panel's name ("new order": it links the panel to the selected order).</summary>
-        public ApplicationPanelBase AddSectionAsTab(bool flag1, bool flag2, bool flag3, Screen screen, object owner, bool flag4)
-        {
-            return OpenOrderEntry(flag1, flag2, flag3, screen, owner, flag4);
-        }
-
-        /// <summary>The same under the watchlist's name (the instrument description is its owner argument).</summary>
-        public ApplicationPanelBase OpenOrderEntryPanel(bool flag1, bool flag2, bool flag3, Screen screen, object owner, bool flag4)
-        {
-            return OpenOrderEntry(flag1, flag2, flag3, screen, owner, flag4);
-        }
-
-        /// <summary>The access control under the watchlist's name (= Instance).</summary>
-        public static AccessControl LinkManager
-        {
-            get { return Instance; }
-        }
-
         /// <summary>
         /// Opens a new order entry for a panel's request (the assets panel's asset sale) and links the request's account and
         /// instrument to it, as a linked panel would; null when it may not be opened. Side, product type and quantity stay on
@@ -55,12 +37,6 @@ namespace App.Panels
                 panel.SymbolLinking_In(request.Instrument.InstrumentDescription, sender);
             }
             return panel;
-        }
-
-        /// <summary>The same under the positions panel's name.</summary>
-        public ApplicationPanelBase OpenAdvancedOrderEntry(bool flag1, bool flag2, bool flag3, Screen screen, object owner, bool flag4)
-        {
-            return OpenOrderEntry(flag1, flag2, flag3, screen, owner, flag4);
         }
     }
 }

@@ -10,7 +10,7 @@ namespace App.Panels
         /// account selector is laid out by jbInit, as the instrument details panel does it.
         /// </summary>
         public AccountDetailsPanel(Core2.AppContext app)
-            : base(app, app.GetSessionSettings())
+            : base(app, app.GetSettings())
         {
             InitializeComponent();
             jbInit();

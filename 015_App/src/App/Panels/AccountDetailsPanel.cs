@@ -138,7 +138,7 @@ namespace App.Panels {
                 {
                     // A row whose key localizes to empty counts as hidden. It never fills the
                     // fallback slots.
-                    bool isHidden = Localizer.IsEmpty(column.Key);
+                    bool isHidden = Localizer.IsHidden(column.NameKey);
                     if (firstVisibleColumn == null && !isHidden)
                     {
                         firstVisibleColumn = column;
@@ -152,15 +152,15 @@ namespace App.Panels {
                         thirdVisibleColumn = column;
                     }
 
-                    if (column.Key.Equals(leftItemKey))
+                    if (column.NameKey.Equals(leftItemKey))
                     {
                         leftColumn = column;
                     }
-                    if (column.Key.Equals(centerItemKey))
+                    if (column.NameKey.Equals(centerItemKey))
                     {
                         centerColumn = column;
                     }
-                    if (column.Key.Equals(rightItemKey))
+                    if (column.NameKey.Equals(rightItemKey))
                     {
                         rightColumn = column;
                     }
@@ -173,18 +173,18 @@ namespace App.Panels {
                 }
             }
 
-            if (leftColumn == null || Localizer.IsEmpty(leftColumn.Key))
+            if (leftColumn == null || Localizer.IsHidden(leftColumn.NameKey))
             {
                 leftColumn = firstVisibleColumn;
             }
 
-            if (centerColumn == null || Localizer.IsEmpty(centerColumn.Key))
+            if (centerColumn == null || Localizer.IsHidden(centerColumn.NameKey))
             {
                 // Center falls back to the second visible row, then the first, so that it is never
                 // null while any row is visible.
                 centerColumn = secondVisibleColumn ?? firstVisibleColumn;
             }
-            if (rightColumn == null || Localizer.IsEmpty(rightColumn.Key))
+            if (rightColumn == null || Localizer.IsHidden(rightColumn.NameKey))
             {
                 rightColumn = thirdVisibleColumn ?? secondVisibleColumn ?? firstVisibleColumn;
             }
@@ -579,7 +579,7 @@ namespace App.Panels {
                         if (acc != null && acc.assetBalanceDefault != null)
                         {
                             var assetBalanceItem = new AccountRow(acc, sett, acc.assetBalanceDefault, acc.assetBalanceDefault.Asset);
-                            if (assetBalanceItem != null && assetBalanceItem.currentAccount != null)
+                            if (assetBalanceItem != null && assetBalanceItem.Account != null)
                             {
                                 info.Add(assetBalanceItem);
                             }
@@ -593,7 +593,7 @@ namespace App.Panels {
                         if (acc.assetBalanceDefault != null)
                         {
                             var assetBalanceItem = new AccountRow(acc,sett, acc.assetBalanceDefault, acc.assetBalanceDefault.Asset);
-                            if (assetBalanceItem.currentAccount != null)
+                            if (assetBalanceItem.Account != null)
                             {
                                 info.Add(assetBalanceItem);
                             }
@@ -610,7 +610,7 @@ namespace App.Panels {
                     if (acc != null && acc.assetBalanceDefault != null)
                     {
                         var assetBalanceItem = new AccountRow(acc, sett, acc.assetBalanceDefault, acc.assetBalanceDefault.Asset);
-                        if (assetBalanceItem != null && assetBalanceItem.currentAccount != null)
+                        if (assetBalanceItem != null && assetBalanceItem.Account != null)
                         {
                             info.Add(assetBalanceItem);
                         }
@@ -736,7 +736,7 @@ namespace App.Panels {
                     // asset balance.
                     if (assetBalanceItems.Count == 1)
                     {
-                        if (assetBalanceItems[0].currentAccount.assetBalances.Count > 1)
+                        if (assetBalanceItems[0].Account.assetBalances.Count > 1)
                         {
                             isShowComboBoxData = true;
                         }
@@ -760,7 +760,7 @@ namespace App.Panels {
                 {
                     ShowToolBar = toolStripComboBoxAsset.Visible = true;
                     toolStripComboBoxAsset.Items.Clear();
-                    List<AssetBalance> assetBalance = new List<AssetBalance>(((List<AccountRow>)mVerticalPanelDataProvider.Items)[0].currentAccount.GetAssetBalances());
+                    List<AssetBalance> assetBalance = new List<AssetBalance>(((List<AccountRow>)mVerticalPanelDataProvider.Items)[0].Account.GetAssetBalances());
                     assetBalance.Sort((a, b) => a.Asset.Name.CompareTo(b.Asset.Name));
                     foreach (AssetBalance asset in assetBalance)
                     {
@@ -777,7 +777,7 @@ namespace App.Panels {
 
                 // An empty name still goes through GetAsset. Whatever comes back, including null,
                 // is handled by the SelectedAsset setter.
-                SelectedAsset = AppContext.AppSession().FeatureFlags.DCache.GetAsset(nameAsset);
+                SelectedAsset = AppContext.AppSession().FeatureFlags.DCache.FindAssetByName(nameAsset);
 
                 if (isShowComboBoxData || selectAccount != null)
                 {
@@ -838,9 +838,9 @@ namespace App.Panels {
                     {
                         // Only multi-asset accounts switch to another asset's balance. Other accounts
                         // keep their current balance.
-                        if (assetBalanceItem.currentAccount.AccountType == AccountType.MultiAsset)
+                        if (assetBalanceItem.Account.AccountType == AccountType.MultiAsset)
                         {
-                            AssetBalance assetBalance = asset != null && assetBalanceItem.currentAccount.AccountType == AccountType.MultiAsset ? assetBalanceItem.currentAccount.GetAssetBalanceByName(asset.Name) : assetBalanceItem.currentAssetBalance;
+                            AssetBalance assetBalance = asset != null && assetBalanceItem.Account.AccountType == AccountType.MultiAsset ? assetBalanceItem.Account.GetAssetBalanceByName(asset.Name) : assetBalanceItem.currentAssetBalance;
                             assetBalanceItem.currentAssetBalance = assetBalance;
                             assetBalanceItem.currentAsset = assetBalance.Asset;
                         }
@@ -853,7 +853,7 @@ namespace App.Panels {
                     // prevents a setter loop.
                     isPopulateToolBar = true;
                     string name = asset?.Name;
-                    ComboBoxHelper.SetSelectedComboItem(toolStripComboBoxAsset, name);
+                    ComboBoxHelper.setComboText(toolStripComboBoxAsset, name);
                     // If the asset is not in the combo, the first entry is selected instead.
                     if (toolStripComboBoxAsset.SelectedIndex == -1)
                     {
@@ -889,10 +889,10 @@ namespace App.Panels {
         public override void InitializeDataProvider()
         {
             mVerticalPanelDataProvider = new VerticalPanelDataProvider2(mQuoteSettings);
-            mVerticalPanelDataProvider.ProviderItems = CreateProviderItems(mVerticalPanelDataProvider, mQuoteSettings);
+            mVerticalPanelDataProvider.AllItems = CreateProviderItems(mVerticalPanelDataProvider, mQuoteSettings);
             mVerticalPanelDataProvider.OnFormatValue = GetDisplayValue;
             mVerticalPanelDataProvider.OnGetVisibleKeys = GetVisibleKeys;
-            mVerticalPanelDataProvider.OnDisposeItems = DisposeAssetItems;
+            mVerticalPanelDataProvider.ConfigureDelegate = DisposeAssetItems;
             mVerticalPanelDataProvider.OnBuildItems = GetProviderItems;
             isAccountsInfoBlockVisible = IsAccountsInfoBlockVisible;
         }
@@ -905,9 +905,9 @@ namespace App.Panels {
             for (int i = 0; i < tempInfo.ColumnCount(); i++) {
                 // Reuses the colours and visibility from an earlier build of the same id, so a
                 // rebuild keeps what the user set.
-                VerticalPanelDataProviderItem item = (VerticalPanelDataProvider.ProviderItems == null || VerticalPanelDataProvider.ProviderItems.Count==0) ? null : VerticalPanelDataProvider.ProviderItems.Find(m => m.Id == i.ToString());
+                VerticalPanelDataProviderItem item = (VerticalPanelDataProvider.AllItems == null || VerticalPanelDataProvider.AllItems.Count==0) ? null : VerticalPanelDataProvider.AllItems.Find(m => m.Id == i.ToString());
                 ColumnParams colParams = tempInfo.GetColumnParams(i);
-                string key = GetHeaderGroup(colParams.headerKey);
+                string key = GetHeaderGroup(colParams.HeaderKey);
 
                 if ((VerticalPanelDataProvider.Items is List<com.TalnoNor.Trading.cache.Account>)
                         && ((List<com.TalnoNor.Trading.cache.Account>)VerticalPanelDataProvider.Items).Count > 1
@@ -927,8 +927,8 @@ namespace App.Panels {
                         visible = !colParams.hidden &&
                         (IsDefaultVisibleColumn(i.ToString()) ||
                             (item==null || item.visible)),
-                        localizationKey = colParams.headerKey,
-                        tooltipKey = Utils.GetTooltipKey(colParams.headerKey, null),
+                        localizationKey = colParams.HeaderKey,
+                        tooltipKey = Utils.GetTooltipKey(colParams.HeaderKey, null),
                         Group = key,
                         SortIndex = GetColumnSortIndex(i),
                         ValueBackColor = item==null?Color.Empty:item.ValueBackColor,
@@ -965,7 +965,7 @@ namespace App.Panels {
 
             // Dynamic fields and buying-power breakdowns exist only for a single account with a
             // balance.
-            if (accInfo.Count == 1 && accInfo[0].currentAccount != null && accInfo[0].currentAssetBalance != null) {
+            if (accInfo.Count == 1 && accInfo[0].Account != null && accInfo[0].currentAssetBalance != null) {
                 if (accInfo[0].currentAssetBalance.AssetAdditionalInfo != null) {
                     foreach (var field in accInfo[0].currentAssetBalance?.AssetAdditionalInfo.Values) {
                         var item = ConvertAccountDynamicFieldToGridDataProviderItem(field, accountDinamicProperties);
@@ -978,7 +978,7 @@ namespace App.Panels {
 
                 // An empty template row gives the header key of the BuyingPower column, so the
                 // breakdown rows share its group and sort position.
-                string BuyingPowerAvailables = new AccountRow((SessionSettings)null).GetColumnParams((int)AccountValueId.BuyingPower).headerKey;
+                string BuyingPowerAvailables = new AccountRow((SessionSettings)null).GetColumnParams((int)AccountValueId.BuyingPower).HeaderKey;
                 foreach (var BuyingPowerField in accInfo[0].currentAssetBalance.BuyingPowerAvailableFundsItems) {
                     var item = new VerticalPanelDataProviderItem {
                         Group = GetHeaderGroup(BuyingPowerAvailables),
@@ -994,7 +994,7 @@ namespace App.Panels {
             // Risk-plan and volume-limit rows are numbered from 600 up, in the order they are
             // built. Each call to the helpers advances the shared counter.
             var sortIndex = 600;
-            var instGrpsRPs = GroupRiskPlanHelper.GetGroupRiskPlans(VerticalPanelDataProvider.CurrentAccount.RiskPlan, MarginTypes.PositionValue);
+            var instGrpsRPs = GroupRiskPlanHelper.GetGroupRiskPlans(VerticalPanelDataProvider.Account.RiskPlan, MarginTypes.PositionValue);
 
             if(instGrpsRPs.Count > 0)
             {
@@ -1004,7 +1004,7 @@ namespace App.Panels {
             }
 
 
-            var instrumentTypes = VerticalPanelDataProvider.CurrentAccount.InstrumentTypeVolumeLimit?.GetAllVolumeLimitsInstrumentTypes();
+            var instrumentTypes = VerticalPanelDataProvider.Account.InstrumentTypeVolumeLimit?.GetAllVolumeLimitsInstrumentTypes();
 
             ColumnRule accessibleRule = default;
             // Volume-limit rows are left out when a column rule exists for the column and does not
@@ -1039,7 +1039,7 @@ namespace App.Panels {
 
                         var productType = riskPlanItem.Key;
                         var headerPrefix = AppContext.AppSession().FeatureFlags.DCache.GetInstrumentGroupCache().GetRow(instrumentGroupRiskPlanItem.GetInstrumentGroupId())?.Name;
-                        var headerPostfix = productType != UnknownProductType ? Localizer.GetString("ProductType." + productType.ToString()) : null;
+                        var headerPostfix = productType != UnknownProductType ? Charting.Localization2.Translate("ProductType." + productType.ToString()) : null;
 
                         items.Add(new VerticalPanelDataProviderItem
                         {
@@ -1167,9 +1167,9 @@ namespace App.Panels {
                     // When the current user may not see results but the account allows the
                     // display-results function, dynamic and buying-power fields show N/A. Fixed
                     // numeric columns were already returned above, so this does not affect them.
-                    if (!Utils.IsPrivilegedUser(AppContext.AppSession().FeatureFlags.DCache.GetUserManager().GetCurrentUser()) && AppContext.AppSession().FeatureFlags.DCache.GetRules().IsAllowed("FUNCTION_DISPLAY_RESULTS", accInfo[0].currentAccount) /* the data cache's rules (AccountFees in the other rendering) */)
+                    if (!Utils.IsPrivilegedUser(AppContext.AppSession().FeatureFlags.DCache.GetUserManager().GetCurrentUser()) && AppContext.AppSession().FeatureFlags.DCache.GetRules().IsAllowed("FUNCTION_DISPLAY_RESULTS", accInfo[0].Account) /* the data cache's rules (AccountFees in the other rendering) */)
                     {
-                        return Localizer.GetString("general.N_A");
+                        return Charting.Localization2.Translate("general.N_A");
                     }
                     var addInfo = GetAccountDynamicField(key, assetBalanceItem);
                     if (addInfo != null)
@@ -1194,13 +1194,13 @@ namespace App.Panels {
                         double mlp = 0;
                         foreach (AccountRow account in accInfo)
                         {
-                            if (account != null && account.currentAccount != null && account.currentAssetBalance != null)
+                            if (account != null && account.Account != null && account.currentAssetBalance != null)
                             {
-                                total += account.currentAccount.CurrentBalanceCrossPrice;
+                                total += account.Account.CurrentBalanceCrossPrice;
                                 totalMaint += account.currentAssetBalance.MaintMarginForPositionCrossPrice;
                                 // This is the base of the stop-out ratio: balance plus all risks,
                                 // minus the funds blocked by orders, summed over the accounts.
-                                mlp += account.currentAccount.BalancePlusAllRisksCrossPrice - account.currentAssetBalance.BlockedForOrdersCrossPrice;
+                                mlp += account.Account.BalancePlusAllRisksCrossPrice - account.currentAssetBalance.BlockedForOrdersCrossPrice;
 
                             }
                         }
@@ -1220,7 +1220,7 @@ namespace App.Panels {
                                 // total leaves 0 and avoids a division by zero.
                                 percentMarjinRequirement = TotalMarginRequirement / total * 100;
                             }
-                            return needFormat ? Utils.GetPriceFormatter().AmountFormat(percentMarjinRequirement) + " %" : (object)percentMarjinRequirement;
+                            return needFormat ? Utils.GetNumberFormatter().FormatNumber(percentMarjinRequirement) + " %" : (object)percentMarjinRequirement;
                         }
                         if (columnIndex == (int)AccountValueId.StopOutValue)
                         {
@@ -1234,7 +1234,7 @@ namespace App.Panels {
                                 totalOnCashCrossPrice = Math.Min(totalMaint * 100 / mlp, 100);
                             }
 
-                            return needFormat ? Utils.GetPriceFormatter().AmountFormat(totalOnCashCrossPrice) + " %" : (object)totalOnCashCrossPrice;
+                            return needFormat ? Utils.GetNumberFormatter().FormatNumber(totalOnCashCrossPrice) + " %" : (object)totalOnCashCrossPrice;
                         }
                         if (columnIndex == (int)AccountValueId.CurrentMargin)
                         {
@@ -1248,7 +1248,7 @@ namespace App.Panels {
                             {
                                 percentMarjin = totalMargin / total * 100;
                             }
-                            return needFormat ? Utils.GetPriceFormatter().AmountFormat(percentMarjin) + " %" : (object)percentMarjin;
+                            return needFormat ? Utils.GetNumberFormatter().FormatNumber(percentMarjin) + " %" : (object)percentMarjin;
                         }
                     }
 
@@ -1287,7 +1287,7 @@ namespace App.Panels {
                         return accInfo[0].FormatTotal(totalAmount, columnIndex);
                     }
 
-                    return Utils.GetPriceFormatter().AmountFormat(totalAmount);
+                    return Utils.GetNumberFormatter().FormatNumber(totalAmount);
                 }
             }
             catch (Exception ex)
@@ -1403,8 +1403,8 @@ namespace App.Panels {
 
             if (parsedKey.key == "panel.accounts.MaxPositionValuePerSymbol")
             {
-                var maxPosValue = GroupRiskPlanHelper.GetRiskPlanItem(VerticalPanelDataProvider.CurrentAccount.RiskPlan, MarginTypes.PositionValue, parsedKey.routeId, parsedKey.instrumentGroupId, parsedKey.productType);
-                var currentAccountPositionVal = VerticalPanelDataProvider.CurrentAssetBalance.GetPositionValue(parsedKey.routeId, parsedKey.instrumentGroupId, parsedKey.productType);
+                var maxPosValue = GroupRiskPlanHelper.GetRiskPlanItem(VerticalPanelDataProvider.Account.RiskPlan, MarginTypes.PositionValue, parsedKey.routeId, parsedKey.instrumentGroupId, parsedKey.productType);
+                var currentAccountPositionVal = VerticalPanelDataProvider.AssetBalance.GetPositionValue(parsedKey.routeId, parsedKey.instrumentGroupId, parsedKey.productType);
                 Asset asset = null;
 
                 // Both sides start at 0, so a missing position value or plan item shows as 0
@@ -1429,13 +1429,13 @@ namespace App.Panels {
                     // Otherwise they use the asset of the current balance.
                     if (maxPosValue.PositionValueCurrencyId.HasValue)
                     {
-                        asset = AppContext.AppSession().FeatureFlags.DCache.GetAssetById(maxPosValue.PositionValueCurrencyId.Value);
+                        asset = AppContext.AppSession().FeatureFlags.DCache.FindAsset(maxPosValue.PositionValueCurrencyId.Value);
                     }
                 }
 
                 if (asset == null)
                 {
-                    asset = VerticalPanelDataProvider.CurrentAssetBalance.Asset;
+                    asset = VerticalPanelDataProvider.AssetBalance.Asset;
                 }
 
                 string TPVStr = asset.formatPrice(TPVval);
@@ -1471,14 +1471,14 @@ namespace App.Panels {
                 // formatted request only needs the joined text.
                 if (!needFormat)
                 {
-                    var limits = InstrumentTypeVolumeLimit.GetLimitValues(VerticalPanelDataProvider.CurrentAccount, VerticalPanelDataProvider.CurrentAssetBalance, parsedKey.instrumentType);
-                    var limitsStr = InstrumentTypeVolumeLimit.GetLimitValuesStr(VerticalPanelDataProvider.CurrentAccount, VerticalPanelDataProvider.CurrentAssetBalance, parsedKey.instrumentType);
+                    var limits = InstrumentTypeVolumeLimit.GetLimitValues(VerticalPanelDataProvider.Account, VerticalPanelDataProvider.AssetBalance, parsedKey.instrumentType);
+                    var limitsStr = InstrumentTypeVolumeLimit.GetLimitValuesStr(VerticalPanelDataProvider.Account, VerticalPanelDataProvider.AssetBalance, parsedKey.instrumentType);
 
                     return new ColoredValue<double>(limits.Item1, limits.Item2, limitsStr.Item1, limitsStr.Item2);
                 }
                 else
                 {
-                    var limitsStr = InstrumentTypeVolumeLimit.GetLimitValuesStr(VerticalPanelDataProvider.CurrentAccount, VerticalPanelDataProvider.CurrentAssetBalance, parsedKey.instrumentType);
+                    var limitsStr = InstrumentTypeVolumeLimit.GetLimitValuesStr(VerticalPanelDataProvider.Account, VerticalPanelDataProvider.AssetBalance, parsedKey.instrumentType);
                     return InstrumentTypeVolumeLimit.ConcatLimitValuesStr(limitsStr.Item1, limitsStr.Item2);
                 }
             }
@@ -1506,7 +1506,7 @@ namespace App.Panels {
             List<string> columns = new List<string>();
             if (accInfo != null && accInfo.Count == 1)
             {
-                if (accInfo[0].currentAccount == null)
+                if (accInfo[0].Account == null)
                 {
                     return columns;
                 }
@@ -1618,23 +1618,23 @@ namespace App.Panels {
 
                         if (ind == AccountValueId.TransactionMinAmount)
                         {
-                            if (!assetItem.currentAccount.MaxOrderCapital.HasValue)
+                            if (!assetItem.Account.MaxOrderCapital.HasValue)
                             {
                                 continue;
                             }
 
-                            if (assetItem.currentAccount.MaxOrderCapital.Value == -1)
+                            if (assetItem.Account.MaxOrderCapital.Value == -1)
                             {
                                 continue;
                             }
                         }
                         
-                        if (ind == AccountValueId.MinAmount && assetItem.currentAccount.MaxDailyLossLimit == -1)
+                        if (ind == AccountValueId.MinAmount && assetItem.Account.MaxDailyLossLimit == -1)
                         {
                             continue;
                         }
 
-                        if (ind == AccountValueId.MarginDeficiency && assetItem.currentAccount.AccountType != AccountType.MultiAsset)
+                        if (ind == AccountValueId.MarginDeficiency && assetItem.Account.AccountType != AccountType.MultiAsset)
                         {
                             continue;
                         }
@@ -1649,22 +1649,22 @@ namespace App.Panels {
                             continue;
                         }
 
-                        if (ind == AccountValueId.MaxPendingOrders && assetItem.currentAccount.MaxDailyLossLimit == -1)
+                        if (ind == AccountValueId.MaxPendingOrders && assetItem.Account.MaxDailyLossLimit == -1)
                         {
                             continue;
                         }
 
-                        if (ind == AccountValueId.MaxDailyProfit && assetItem.currentAccount.TrailingDrawdownLevel == -1)
+                        if (ind == AccountValueId.MaxDailyProfit && assetItem.Account.TrailingDrawdownLevel == -1)
                         {
                             continue;
                         }
 
-                        if ((ind == AccountValueId.MaxPendingOrdersValue || ind == AccountValueId.MinMargin) && assetItem.currentAccount.MaxWeeklyLossLimit == -1)
+                        if ((ind == AccountValueId.MaxPendingOrdersValue || ind == AccountValueId.MinMargin) && assetItem.Account.MaxWeeklyLossLimit == -1)
                         {
                             continue;
                         }
 
-                        if ((ind == AccountValueId.UnrealizedLossLimit || ind == AccountValueId.UnrealizedLossLimitPercent) && assetItem.currentAccount.MaxUrealizedLossLimit == -1)
+                        if ((ind == AccountValueId.UnrealizedLossLimit || ind == AccountValueId.UnrealizedLossLimitPercent) && assetItem.Account.MaxUrealizedLossLimit == -1)
                         {
                             continue;
                         }
@@ -1700,13 +1700,13 @@ namespace App.Panels {
 
                         if (ind == AccountValueId.MaxRelativeDailyLossLimit)
                         {
-                            if (!assetItem.currentAccount.MaxDrawDownLevel.HasValue)
+                            if (!assetItem.Account.MaxDrawDownLevel.HasValue)
                             {
                                 continue;
                             }
 
                             // A NaN drawdown is treated the same as no value.
-                            if (double.IsNaN(assetItem.currentAccount.MaxDrawDownLevel.Value))
+                            if (double.IsNaN(assetItem.Account.MaxDrawDownLevel.Value))
                             {
                                 continue;
                             }
@@ -1714,28 +1714,28 @@ namespace App.Panels {
 
                         if (ind == AccountValueId.MaxRelativeDrawDownLevel)
                         {
-                            if (!assetItem.currentAccount.MaxRelativeDrawDownLevel.HasValue)
+                            if (!assetItem.Account.MaxRelativeDrawDownLevel.HasValue)
                             {
                                 continue;
                             }
 
-                            if (assetItem.currentAccount.MaxRelativeDrawDownLevel.Value == -1)
+                            if (assetItem.Account.MaxRelativeDrawDownLevel.Value == -1)
                             {
                                 continue;
                             }
                         }
 
-                        if (ind == AccountValueId.BaseMarkupSum2 && assetItem.currentAccount.assetBalances.Count > 1)
+                        if (ind == AccountValueId.BaseMarkupSum2 && assetItem.Account.assetBalances.Count > 1)
                         {
                             continue;
                         }
 
-                        if (ind == AccountValueId.LossLimitPerTrade && !assetItem.currentAccount.LossLimitPerTrade.HasValue)
+                        if (ind == AccountValueId.LossLimitPerTrade && !assetItem.Account.LossLimitPerTrade.HasValue)
                         {
                             continue;
                         }
 
-                        if (ind == AccountValueId.FreeCommissionLimit && assetItem.currentAccount.FreeCommission == -1)
+                        if (ind == AccountValueId.FreeCommissionLimit && assetItem.Account.FreeCommission == -1)
                         {
                             continue;
                         }
@@ -1773,8 +1773,8 @@ namespace App.Panels {
             var columnIndexes = GetVisibleColumns(assetItem, hideInfoBlock);
             foreach (var colIndex in columnIndexes)
             {
-                string key = assetItem.GetColumnParams(colIndex).headerKey;
-                if (!Localizer.IsEmpty(key))
+                string key = assetItem.GetColumnParams(colIndex).HeaderKey;
+                if (!Localizer.IsHidden(key))
                 {
                     columns.Add(key);
                 }
@@ -1784,7 +1784,7 @@ namespace App.Panels {
             {
                 foreach (var columnGroup in assetItem.currentAssetBalance?.AssetAdditionalInfo)
                 {
-                    if (columnGroup.Value.Visible && !Localizer.IsEmpty(columnGroup.Key))
+                    if (columnGroup.Value.Visible && !Localizer.IsHidden(columnGroup.Key))
                     {
                         columns.Add(columnGroup.Key);
                     }
@@ -1821,7 +1821,7 @@ namespace App.Panels {
             List<AccountRow> accInfo = mVerticalPanelDataProvider.Items as List<AccountRow>;
             if (accInfo != null && accInfo.Count > 0)
             {
-                return accInfo[0].currentAccount;
+                return accInfo[0].Account;
             }
             return null;
         }
@@ -1893,15 +1893,15 @@ namespace App.Panels {
             // they were last built.
             if (isAccountsInfoBlockVisible != _isAccountsInfoBlockVisible)
             {
-                mVerticalPanelDataProvider.ProviderItems = CreateProviderItems(mVerticalPanelDataProvider, mQuoteSettings);
+                mVerticalPanelDataProvider.AllItems = CreateProviderItems(mVerticalPanelDataProvider, mQuoteSettings);
                 isAccountsInfoBlockVisible = _isAccountsInfoBlockVisible;
             }
 
-            mVerticalPanelDataProvider.RefreshColumns(mVerticalPanelDataProvider, mQuoteSettings);
+            mVerticalPanelDataProvider.LoadVisibleItems(mVerticalPanelDataProvider, mQuoteSettings);
 
             if (panelLink != null && FeatureToggles != null)
             {
-                accountInfoBar.Visible = panelLink.CheckVisible = FeatureToggles.FeatureFlags.CheckAccess("FUNCTION_PHONEDEALER") && FeatureToggles.FeatureFlags.CheckAccountAccess("FUNCTION_USERSADMIN", null);
+                accountInfoBar.Visible = panelLink.CheckVisible = FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_PHONEDEALER") && FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_USERSADMIN", null);
                 accountInfoBar.SendToBack();
             }
 
@@ -1917,15 +1917,15 @@ namespace App.Panels {
                     selectAccount.Location = new Point(3, 5);
                     selectAccount.AccountLookup.AllowMultySelect = false;
                     selectAccount.AccountLookup.ForceShow = true;
-                    selectAccount.AllSelectBox.UseAllItem = false;
+                    selectAccount.AccountLookup.UseAllItem = false;
                     selectAccount.UserChanged += OnSelectedAccountChanged;
 
                     selectAccount.RefreshTooltip();
 
-                    var primaryAccount = AppContext.AppSession().FeatureFlags.DCache.GetUserManager().GetCurrentUser().PrimaryAccount; // the session user's primary account
+                    var primaryAccount = AppContext.AppSession().FeatureFlags.DCache.GetUserManager().GetCurrentUser().Account; // the session user's primary account
                     selectAccount.PopulateUsers(primaryAccount.AccountLogin, true);
                     AccountListBoxes.Clear();
-                    AccountListBoxes.Add(selectAccount.AllSelectBox);
+                    AccountListBoxes.Add(selectAccount.AccountLookup);
                 }
 
                 linkButton.Visible = true;
@@ -1981,7 +1981,7 @@ namespace App.Panels {
 
             if (linkButton != null)
             {
-                linkButton.Tooltip = Localizer.GetString("panel.AccountDetailsPanel.LinkButton.Tooltip");
+                linkButton.Tooltip = Charting.Localization2.Translate("panel.AccountDetailsPanel.LinkButton.Tooltip");
             }
         }
 
@@ -2033,22 +2033,22 @@ namespace App.Panels {
             PositionStore.AutoCheckBoxVisible = false;
             PositionStore.EnableMouseDownEvent = true;
             PositionStore.EnableDrawLine = true;
-            PositionStore.EnableDragItems = true;
-            PositionStore.ToolBar = toolBar;
+            PositionStore.AllowRowDrag = true;
+            PositionStore.PopupMenu = toolBar;
             PositionStore.EnableThemeColors = true;
             PositionStore.HeaderVisible = false;
             PositionStore.EnableSaveOrder = false;
             PositionStore.EnableDataProvider = false;
             PositionStore.ColoringRowsEnabled = false;
             PositionStore.AllowColumnResize = false;
-            PositionStore.AllowColumnMove = false;
+            PositionStore.AllowColumnReorder = false;
             PositionStore.SortColumnIndex2 = 2;
             PositionStore.SortColumnIndex = 3;
             PositionStore.AllowTotal = false;
             PositionStore.AllowHotkeys = true;
-            PositionStore.EnableDragColumns = true;
+            PositionStore.AllowColumnReorder = true;
             PositionStore.ColumnSelectMode = ColumnSelectMode.Single;
-            PositionStore.GetGroupValueToStringFunc = AccountDetailsPanel_OnLocalizeGroup;
+            PositionStore.GroupTextProvider = AccountDetailsPanel_OnLocalizeGroup;
             PositionStore.MouseLeave += MainPanelGrid_MouseLeave;
 
             #endregion
@@ -2064,7 +2064,7 @@ namespace App.Panels {
             accountInfoBar.Controls.Add(panelLink);
             if (FeatureToggles != null)
             {
-                accountInfoBar.Visible = panelLink.CheckVisible = FeatureToggles.FeatureFlags.CheckAccess("FUNCTION_PHONEDEALER") && FeatureToggles.FeatureFlags.CheckAccountAccess("FUNCTION_USERSADMIN", null);
+                accountInfoBar.Visible = panelLink.CheckVisible = FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_PHONEDEALER") && FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_USERSADMIN", null);
             }
             BuildPopupMenu(false);
             SetSizeLimited(410, 450);
@@ -2090,14 +2090,14 @@ namespace App.Panels {
 
         private string AccountDetailsPanel_OnLocalizeGroup(string groupValue)
         {
-            return Localizer.GetString(groupValue);
+            return Charting.Localization2.Translate(groupValue);
         }
 
         private void AssetComboBox_SelectedIndexChanged(object sender, EventArgs e)
         {
             if (!isPopulateToolBar && toolStripComboBoxAsset.SelectedItem is Utils.ComboItem && ((Utils.ComboItem)toolStripComboBoxAsset.SelectedItem).value is string)
             {
-                SelectedAsset = AppContext.AppSession().FeatureFlags.DCache.GetAsset((string)((Utils.ComboItem)toolStripComboBoxAsset.SelectedItem).value);
+                SelectedAsset = AppContext.AppSession().FeatureFlags.DCache.FindAssetByName((string)((Utils.ComboItem)toolStripComboBoxAsset.SelectedItem).value);
             }
         }
 
@@ -2125,8 +2125,8 @@ namespace App.Panels {
             // Collects the panels in the docked windows and the registered main-form items, then
             // refreshes the account menu of every panel that is linked.
             var totalForms = new List<ApplicationPanelBase>();
-            foreach (DockPanel windowsPanel in Application2.DockManager.DockPanels) {
-                foreach (ApplicationPanelBase form in windowsPanel.Forms) {
+            foreach (DockPanel windowsPanel in Application2.Instance.Workspaces) {
+                foreach (ApplicationPanelBase form in windowsPanel.Panels) {
                     totalForms.Add(form);
                 }
             }
@@ -2185,13 +2185,13 @@ namespace App.Panels {
             }
         }
 
-        public override string PanelHeader => Localizer.GetString("panel.AccountDetailsPanel");
+        public override string PanelHeader => Charting.Localization2.Translate("panel.AccountDetailsPanel");
 
         public override void populate() {
             base.populate();
 
             // Account and toolbar work runs only once the panel is loaded.
-            if (LoadingState != PanelState.Loaded) {
+            if (zdd != PanelState.Loaded) {
                 return;
             }
             if (selectAccount != null)
@@ -2333,7 +2333,7 @@ namespace App.Panels {
 
         protected override void ShowExportScreen(object sender, System.EventArgs e)      
         {
-            App.MutualClosing.ExportHelper.ShowExportDialog(App.MutualClosing.ExportStructureType.csv, PositionStore, VisName, this, MainForm.Instance, !Localizer.IsEmpty("panel.menu.Print") && AllowPrintMenuPoint);
+            App.MutualClosing.ExportHelper.ShowExportDialog(App.MutualClosing.ExportStructureType.csv, PositionStore, VisName, this, MainForm.Instance, !Localizer.IsHidden("panel.menu.Print") && AllowPrintMenuPoint);
         }
 
         public override bool CanClose()

@@ -20,7 +20,7 @@ namespace App.Panels
         #region Constructors
         public AccountOperationPanel(Core2.AppContext FApp) : base(Core2.AppContext.AppSession())
         {
-            zju = FApp;
+            Core = FApp;
 
             zdk = false;
             zcg = true;
@@ -63,7 +63,7 @@ namespace App.Panels
         {
             get
             {
-                return Resources.Localizer.GetString("panel.AccountOperationPanel");
+                return Charting.Localization2.Translate("panel.AccountOperationPanel");
             }
         }
 
@@ -87,16 +87,16 @@ namespace App.Panels
         #region Misc functions
         public void OnAccountSelectionClick(object sender, MouseEventArgs e)
         {
-            if (Instruments2.ActionGate.SAEB())
+            if (Instruments2.ActionGate.IsEnabled())
                 return;
             Account rczj = null;
             // Only the first entry of avvk is read; with one or more rows present, that row alone
             // decides which account is linked out.
-            if (xpa.ahxf.avvk.Count > 0)
+            if (xpa.ahxf.SelectedTableRows.Count > 0)
             {
-                AccountOperationRow row = xpa.ahxf.avvk[0].rjr as AccountOperationRow;
+                AccountOperationRow row = xpa.ahxf.SelectedTableRows[0].Item as AccountOperationRow;
                 if (row != null && row.Account != null)
-                    rczj = (xpa.ahxf.avvk[0].rjr as AccountOperationRow).Account;
+                    rczj = (xpa.ahxf.SelectedTableRows[0].Item as AccountOperationRow).Account;
 
                 // A first row without an AccountOperationRow or without an account sends nothing
                 // to the linked panels.

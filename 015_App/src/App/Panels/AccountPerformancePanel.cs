@@ -216,9 +216,9 @@ namespace App.Panels
             tradeSelectornew.Dock = System.Windows.Forms.DockStyle.Top;
             tradeSelectornew.Location = new System.Drawing.Point(155, 0);
             tradeSelectornew.Size = new System.Drawing.Size(587, 25);
-            tradeSelectornew.StartPicker.Width = 150;
+            tradeSelectornew.RangePicker.Width = 150;
             tradeSelectornew.RangePicker.Width = 200;
-            tradeSelectornew.StartPicker.Location = new Point(0, 0);
+            tradeSelectornew.RangePicker.Location = new Point(0, 0);
             tradeSelectornew.RangePicker.Location = new Point(0, 0);
             tradeSelectornew.RangePicker.Format = DateTimePickerFormat.Short;
 
@@ -305,14 +305,14 @@ namespace App.Panels
                 // Shows .html in the description, but the pattern itself matches *.htm.
                 dialog.Filter = "Html (*.html)|*.htm";
 
-                string reportName = Localizer.GetString("panel.strategy");
+                string reportName = Charting.Localization2.Translate("panel.strategy");
                 if (accountsData.ItemKind == PerformanceReportType.TradePerformance)
                 {
-                    reportName = Localizer.GetString("panel.TradePerformance");
+                    reportName = Charting.Localization2.Translate("panel.TradePerformance");
                 }
 
                 dialog.FileName = Path.GetFileName(ReportFileHelper.MakeFileName(reportName, ".html"));
-                dialog.InitialDirectory = ProjectPaths.GetReportsDirectory();
+                dialog.InitialDirectory = ProjectPaths.GetLastReportExportDir();
 
                 if (dialog.ShowDialog() == DialogResult.OK)
                 {
@@ -368,13 +368,13 @@ namespace App.Panels
                 html.Append("<td style='width: 50%;' >");
                 html.Append("<table style='border: 0px currentColor; background-color: transparent; width: 50%;'  >");
                 html.Append("<tr align='top' > <td style='width: 75%;'>");
-                html.Append("<div class='panel'  style='width: 100%; margin-left: -3px;' ><div class='panel-frame'><div class='panel-title' style='text-align: center;'>" + Localizer.GetString("panel.AccountPerformance.Report.TableHeader.Summary") + "</div><div class='panel-content'>");
+                html.Append("<div class='panel'  style='width: 100%; margin-left: -3px;' ><div class='panel-frame'><div class='panel-title' style='text-align: center;'>" + Charting.Localization2.Translate("panel.AccountPerformance.Report.TableHeader.Summary") + "</div><div class='panel-content'>");
                 html.Append("<table  width='100%' class ='table' >");
                 AppendHeaderRow(html,
-                    Localizer.GetString("panel.AccountPerformance.Report.Column.Parameter"),
-                    Localizer.GetString("panel.AccountPerformance.Report.Column.Value"),
-                    Localizer.GetString("panel.AccountPerformance.Report.Column.Parameter"),
-                    Localizer.GetString("panel.AccountPerformance.Report.Column.Value"));
+                    Charting.Localization2.Translate("panel.AccountPerformance.Report.Column.Parameter"),
+                    Charting.Localization2.Translate("panel.AccountPerformance.Report.Column.Value"),
+                    Charting.Localization2.Translate("panel.AccountPerformance.Report.Column.Parameter"),
+                    Charting.Localization2.Translate("panel.AccountPerformance.Report.Column.Value"));
 
                 // An early return here still runs the finally block. Because success is set to
                 // false first, the "saved" notice is suppressed and no file is written.
@@ -420,31 +420,31 @@ namespace App.Panels
                 // row is dropped, so the four-column layout never gets a half-filled row.
                 if (!Localizer.IsHidden("panel.AccountPerformance.Report.StartCapital") && !Localizer.IsHidden("panel.AccountPerformance.Report.AbsoluteDrawdown"))
                 {
-                    AppendRow(html, Localizer.GetString("panel.AccountPerformance.Report.StartCapital"),
+                    AppendRow(html, Charting.Localization2.Translate("panel.AccountPerformance.Report.StartCapital"),
                         string.Format("{0:F2}", startCapital),
-                        Localizer.GetString("panel.AccountPerformance.Report.AbsoluteDrawdown"),
+                        Charting.Localization2.Translate("panel.AccountPerformance.Report.AbsoluteDrawdown"),
                         string.Format("{0:F2}", absoluteDrawdown));
                 }
 
                 if (!Localizer.IsHidden("panel.AccountPerformance.Report.FinalCapital") && !Localizer.IsHidden("panel.AccountPerformance.Report.MaximalDrawdown"))
                 {
-                    AppendRow(html, Localizer.GetString("panel.AccountPerformance.Report.FinalCapital"),
+                    AppendRow(html, Charting.Localization2.Translate("panel.AccountPerformance.Report.FinalCapital"),
                         string.Format("{0:F2}", finalCapital),
-                        Localizer.GetString("panel.AccountPerformance.Report.MaximalDrawdown"),
+                        Charting.Localization2.Translate("panel.AccountPerformance.Report.MaximalDrawdown"),
                         FormatWithPercent(maxDrawdown, maxDrawdownPercent));
                 }
 
                 if (!Localizer.IsHidden("panel.AccountPerformance.Report.DepositAmount") && !Localizer.IsHidden("panel.AccountPerformance.Report.AverageDrawdown"))
                 {
-                    AppendRow(html, Localizer.GetString("panel.AccountPerformance.Report.DepositAmount"),
+                    AppendRow(html, Charting.Localization2.Translate("panel.AccountPerformance.Report.DepositAmount"),
                         context.Deposit.ToString(),
-                        Localizer.GetString("panel.AccountPerformance.Report.AverageDrawdown"),
+                        Charting.Localization2.Translate("panel.AccountPerformance.Report.AverageDrawdown"),
                         double.IsNaN(averageDrawdown) ? "N/A" : FormatWithPercent(averageDrawdown, averageDrawdownPercent));
                 }
 
                 if (!Localizer.IsHidden("panel.AccountPerformance.Report.WithdrawalAmount"))
                 {
-                    AppendRow(html, Localizer.GetString("panel.AccountPerformance.Report.WithdrawalAmount"),
+                    AppendRow(html, Charting.Localization2.Translate("panel.AccountPerformance.Report.WithdrawalAmount"),
                         context.Withdrawal.ToString(), " ", " ");
                 }
                 html.Append("</table>");
@@ -452,15 +452,15 @@ namespace App.Panels
                 html.Append("</div></div></div>");
                 html.Append("</td>");
                 html.Append("<td style='width: 25%; vertical-align: top;'>");
-                html.Append("<div class='panel' style='width: 100%;'><div class='panel-frame'><div class='panel-title' style='text-align: center;'>" + Localizer.GetString("panel.AccountPerformance.Report.TableHeader.ReportInfo") + "</div><div class='panel-content'>");
+                html.Append("<div class='panel' style='width: 100%;'><div class='panel-frame'><div class='panel-title' style='text-align: center;'>" + Charting.Localization2.Translate("panel.AccountPerformance.Report.TableHeader.ReportInfo") + "</div><div class='panel-content'>");
 
                 // Reads the first selected account. SelectedAccounts is null when "all accounts"
                 // is chosen, and it may be empty.
                 Account account = SelectedAccounts[0];
                 html.Append("<table  width='100%' class ='table' >");
-                html.Append("<tr><td>" + Localizer.GetString("panel.AutoTrading.Account") + "</td><td>&nbsp;" + account.AccountLogin + "</td></tr>");
-                html.Append("<tr><td>" + Localizer.GetString("panel.AutoTrading.From") + "</td><td>&nbsp;" + FormatReportTime(context.StartDate) + "</td></tr>");
-                html.Append("<tr><td>" + Localizer.GetString("panel.AutoTrading.To") + "</td><td>&nbsp;" + FormatReportTime(context.EndDate) + "</td></tr>");
+                html.Append("<tr><td>" + Charting.Localization2.Translate("panel.AutoTrading.Account") + "</td><td>&nbsp;" + account.AccountLogin + "</td></tr>");
+                html.Append("<tr><td>" + Charting.Localization2.Translate("panel.AutoTrading.From") + "</td><td>&nbsp;" + FormatReportTime(context.StartDate) + "</td></tr>");
+                html.Append("<tr><td>" + Charting.Localization2.Translate("panel.AutoTrading.To") + "</td><td>&nbsp;" + FormatReportTime(context.EndDate) + "</td></tr>");
                 html.Append("</table>");
                 html.Append("</div></div></div>");
                 html.Append("</td> </tr> </table> ");
@@ -468,13 +468,13 @@ namespace App.Panels
                 html.Append("<tr  align='center'  >");
                 html.Append("<td style='width: 50%;' >");
                 html.Append("</br>");
-                html.Append("<div class='panel'><div class='panel-frame'><div class='panel-title'>" + Localizer.GetString("panel.AccountPerformance.Report.TableHeader.AdditionalInfo") + "</div><div class='panel-content'>");
+                html.Append("<div class='panel'><div class='panel-frame'><div class='panel-title'>" + Charting.Localization2.Translate("panel.AccountPerformance.Report.TableHeader.AdditionalInfo") + "</div><div class='panel-content'>");
                 html.Append("<table width='100%' class ='table' >");
                 AppendHeaderRow(html,
-                    Localizer.GetString("panel.AccountPerformance.Report.Column.Parameter"),
-                    Localizer.GetString("panel.AccountPerformance.Report.Column.Total"),
-                    Localizer.GetString("panel.AccountPerformance.Report.Column.Buy"),
-                    Localizer.GetString("panel.AccountPerformance.Report.Column.Sell"));
+                    Charting.Localization2.Translate("panel.AccountPerformance.Report.Column.Parameter"),
+                    Charting.Localization2.Translate("panel.AccountPerformance.Report.Column.Total"),
+                    Charting.Localization2.Translate("panel.AccountPerformance.Report.Column.Buy"),
+                    Charting.Localization2.Translate("panel.AccountPerformance.Report.Column.Sell"));
 
                 // Прибыль и комиссии
                 int rowCount = 0;
@@ -592,9 +592,9 @@ namespace App.Panels
                     FormatValue(maxDrawDown != 0d ? report.GrossProfit.Sell / maxDrawDown : 0d));
 
                 AppendReportRow(html, "panel.AccountPerformance.Report.ExpectedPayoff",
-                    FormatValue(report.ExpectedPayoff.Total),
-                    FormatValue(report.ExpectedPayoff.Buy),
-                    FormatValue(report.ExpectedPayoff.Sell));
+                    FormatValue(report.AverageProfit.Total),
+                    FormatValue(report.AverageProfit.Buy),
+                    FormatValue(report.AverageProfit.Sell));
 
                 AppendReportRow(html, "panel.AccountPerformance.Report.SharpeRatio",
                     FormatValue(report.SharpeRatio.Total),
@@ -628,7 +628,7 @@ namespace App.Panels
                 {
                     if (success)
                     {
-                        ReportFileHelper.ShowFileSaved(fileName, Localizer.GetString("screen.reports.reports.ExpingToHTML"), null);
+                        ReportFileHelper.ShowFileSaved(fileName, Charting.Localization2.Translate("screen.reports.reports.ExpingToHTML"), null);
                     }
                 }));
             }
@@ -638,7 +638,7 @@ namespace App.Panels
         {
             // Converts the report time to local time through the session settings. It runs on the
             // export worker thread.
-            return Core2.AppContext.AppSession().GetSettings().ConvertToLocalTime(time, Core2.AppContext.AppSession().AccountData.DCache).ToString();
+            return Core2.AppContext.AppSession().GetSettings().ToLocalTime(time, Core2.AppContext.AppSession().AccountData.DCache).ToString();
         }
 
         private static string FormatValue(double value)
@@ -691,7 +691,7 @@ namespace App.Panels
                 return false;
             }
 
-            AppendRow(html, Localizer.GetString(key), values);
+            AppendRow(html, Charting.Localization2.Translate(key), values);
             return true;
         }
 
@@ -782,7 +782,7 @@ namespace App.Panels
                     }
                 }
 
-                if (!ActionGate.IsActive())
+                if (!ActionGate.IsEnabled())
                 {
                     this.AccountLinking_Out(SelectedAccounts);
                 }
@@ -829,7 +829,7 @@ namespace App.Panels
 
         private void updateData_Event(DateRangeChangedArgs prms)
         {
-            UpdateData(prms.StartTime, prms.EndTime, prms.AllowCancel, true);
+            UpdateData(prms.StartTime, prms.EndTime, prms.CancelOnly, true);
         }
 
         private void UpdateData(DateTime startTime, DateTime endTime, bool allowCancel, bool reload)
@@ -978,7 +978,7 @@ namespace App.Panels
         /// Заголовок панели.
         /// Выводится в список открытых происков
         /// </summary>
-        public override string PanelHeader { get { return Localizer.GetString("panel.NewTradePerformance"); } }
+        public override string PanelHeader { get { return Charting.Localization2.Translate("panel.NewTradePerformance"); } }
 
         /// <summary>
         /// Перевод элементов интерфейса
@@ -999,10 +999,10 @@ namespace App.Panels
 
             if (button != null)
             {
-                button.Tooltip = Localizer.GetString("panel.AccountPerformance.ExportData.Tooltip");
+                button.Tooltip = Charting.Localization2.Translate("panel.AccountPerformance.ExportData.Tooltip");
             }
 
-            ToolTipManager.Current2().SetToolTip(RefreshControl, Localizer.GetString("panel.AccountPerformance.RefreshControl.descr"), false, false);
+            ToolTipManager.Current().SetToolTip(RefreshControl, Charting.Localization2.Translate("panel.AccountPerformance.RefreshControl.descr"), false, false);
         }
 
         public override void destroy()
@@ -1104,15 +1104,15 @@ namespace App.Panels
                         accountsList.Dock = DockStyle.Left;
                         accountsList.SendToBack();
                         accountsList.Width = 103;
-                        accountsList.LookupBox.Width = 98;
-                        accountsList.LookupBox.AutoWidth = false;
-                        accountsList.LookupBox.AllowMultySelect = false;
+                        accountsList.AccountLookup.Width = 98;
+                        accountsList.AccountLookup.AutoWidth = false;
+                        accountsList.AccountLookup.AllowMultySelect = false;
                         accountsList.UserChanged += new EventHandler(accountsList_UserChanged);
                         accountsList.RefreshTooltip();
-                        accountsList.LookupBox.Top = 0;
+                        accountsList.AccountLookup.Top = 0;
                         topPanel.Controls.Add(accountsList);
                         AccountListBoxes.Clear();
-                        AccountListBoxes.Add(accountsList.LookupBox);
+                        AccountListBoxes.Add(accountsList.AccountLookup);
                     }
 
                     // The account selector is shown only when the cache holds more than one
@@ -1221,7 +1221,7 @@ namespace App.Panels
         {
             // The saved period index is re-wrapped as an integer property before it is applied to
             // the selector.
-            PropertyItem period = PropertyItem.GetProperty(properties, "NewTradeSelector.periodSelIndex");
+            PropertyItem period = PropertyItem.Find(properties, "NewTradeSelector.periodSelIndex");
             if (period != null)
             {
                 ArrayList properties2 = new ArrayList();
@@ -1229,7 +1229,7 @@ namespace App.Panels
                 tradeSelectornew.ApplyProperties(properties2);
             }
 
-            PropertyItem selectedAccount = PropertyItem.GetProperty(properties, "userSelector.SelectedUser");
+            PropertyItem selectedAccount = PropertyItem.Find(properties, "userSelector.SelectedUser");
             if (selectedAccount != null && selectedAccount.GetValue() != null)
             {
                 SetSelectedAccount(selectedAccount.GetValue().ToString());

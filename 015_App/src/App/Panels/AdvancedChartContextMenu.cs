@@ -317,7 +317,7 @@ namespace App.Panels
                             // When a text argument is present, it is formatted into the localized
                             // string, for example to show the current symbol or timeframe.
                             // Otherwise the key is localized on its own.
-                            menuItem.Text = state.TextArgument == null ? Localizer.GetString(state.TextKey) : Localizer.GetString(state.TextKey, state.TextArgument, null);
+                            menuItem.Text = state.TextArgument == null ? Localization2.Translate(state.TextKey) : Localizer.GetString(state.TextKey, state.TextArgument, null);
                             menuItem.Enabled = state.Enabled;
                             menuItem.Visible = state.Visible;
                             menuItem.Checked = state.Checked;

@@ -53,7 +53,7 @@ namespace App.Panels
                     _orderEntry.RefreshSlTp();
                     _orderEntry.UpdateLots(showLots);
                 }
-                _chart?.UpdateSettings();
+                chart?.UpdateSettings();
             }
             catch (Exception e)
             {
@@ -83,9 +83,9 @@ namespace App.Panels
 
                 string chartModeText = string.Empty;
 
-                if (_chart != null && _chart.GetChartMode() != null)
+                if (chart != null && chart.GetChartMode() != null)
                 {
-                    chartModeText = $" {_chart.GetChartMode().ToString()}";
+                    chartModeText = $" {chart.GetChartMode().ToString()}";
                 }
 
                 // Example: header "Chart", instrument "EURUSD", mode "Candles" gives "Chart EURUSD
@@ -137,14 +137,14 @@ namespace App.Panels
                 // echoing the same symbol back cause no reload.
                 if (Instrument == null || !symbol.Equals(Instrument?.InstrumentDescription))
                 {
-                    if (_symbolSelector != null)
+                    if (_instrLookup != null)
                     {
-                        if (_symbolSelector.IsBusy)
+                        if (_instrLookup.IsBusy)
                         {
                             // While the symbol selector is busy, only the latest incoming symbol
                             // is kept and later ones replace it, so a burst of link events ends on
                             // the last symbol.
-                            _pendingSymbol = symbol;
+                            pendingInstrumentDescription = symbol;
                             return;
                         }
 
@@ -156,7 +156,7 @@ namespace App.Panels
                             {
                                 // The second argument is false; the selector's handling of the
                                 // chosen instrument follows from there.
-                                _symbolSelector.SelectInstrument(instrument, false);
+                                _instrLookup.SelectInstrument(instrument, false);
                             }
                         }
                     }
@@ -212,9 +212,9 @@ namespace App.Panels
 
                     // Bottom containers belonging to this chart are cloned onto the copy's chart
                     // ID, so the copy gets the same lower panes.
-                    if (container.GetParentDisplayerId() == _chart.ChartID)
+                    if (container.GetParentDisplayerId() == chart.ChartID)
                     {
-                        BottomContainer bob = container.CloneAs(chartPanel._chart.ChartID);
+                        BottomContainer bob = container.CloneAs(chartPanel.chart.ChartID);
                         list.Add(bob);
                     }
                 }
@@ -238,17 +238,17 @@ namespace App.Panels
         {
             get
             {
-                if (_chart == null)
+                if (chart == null)
                     return false;
 
-                return _chart.IsOrderEntryVisible();
+                return chart.IsOrderEntryVisible();
             }
             set
             {
-                if (_chart == null)
+                if (chart == null)
                     return;
 
-                _chart.SetOrderEntryVisible(value);
+                chart.SetOrderEntryVisible(value);
                 // Pushing the value through the permission check here keeps the toggle button and
                 // side panel in step with what was really allowed.
                 UpdateOrderEntryVisibility();
@@ -257,23 +257,23 @@ namespace App.Panels
 
         private void UpdateOrderEntryVisibility()
         {
-            if (_chart == null)
+            if (chart == null)
                 return;
 
             // Trading permission, embedded mode or the protective orders option each force order
             // entry off, whatever the user or saved settings asked for.
-            if (!Core2.AppContext.AppSession().AccountData.IsServerFunctionAllowed("FUNCTION_TRADING")
+            if (!Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_TRADING")
                 || AdvancedChart.IsEmbeddedMode
-                || Core2.AppContext.AppSession().AccountData.IsServerOptionEnabled("PROTECTIVE_ORDERS"))
+                || Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("PROTECTIVE_ORDERS"))
             {
-                _chart.SetOrderEntryVisible(false);
+                chart.SetOrderEntryVisible(false);
             }
 
             if (_orderEntry != null)
             {
                 // Visibility is read back from the chart, not from the requested value, so the
                 // check above wins over the ShowOrderEntry setter.
-                _orderEntry.Visible = _chart.IsOrderEntryVisible();
+                _orderEntry.Visible = chart.IsOrderEntryVisible();
 
                 if (_orderEntry.Visible)
                 {
@@ -282,10 +282,10 @@ namespace App.Panels
                 }
             }
 
-            if (_orderEntryToggle != null)
+            if (_orderEntryBtn != null)
             {
-                _orderEntryToggle.Checked = _chart.IsOrderEntryVisible();
-                _orderEntryToggle.Invalidate();
+                _orderEntryBtn.Checked = chart.IsOrderEntryVisible();
+                _orderEntryBtn.Invalidate();
             }
         }
 
@@ -304,7 +304,7 @@ namespace App.Panels
 
             _orderEntry.MinimumSize = new Size(0, 0);
             _orderEntry.Width = 126;
-            _chartContainer.Controls.Add(_orderEntry);
+            _toolStripContainer.Controls.Add(_orderEntry);
             _orderEntry.UpdateControls();
             _orderEntry.ThemeChanged();
 
@@ -323,7 +323,7 @@ namespace App.Panels
 
         private void InitializeBindedOrders()
         {
-            _quantityBar = new ChartQuantityBarControl(_chart);
+            _quantityBar = new ChartQuantityBarControl(chart);
             _orderEntry?.AttachQuantityBar(_quantityBar);
             _toolStripContainer.ContentPanel.Controls.Add(_quantityBar);
         }
@@ -334,11 +334,11 @@ namespace App.Panels
             {
                 // Both checks are taken against the current instrument and the chart's account, so
                 // they are run again whenever the account or symbol changes.
-                OrderParams quAction = Core2.AppContext.AppSession().AccountData.ActionManager.GetActionById(10076);
+                OrderParams quAction = Core2.AppContext.AppSession().AccountData.OrderTypes.GetActionById(10076);
                 var isAllowed = false;
                 if (quAction != null)
                     isAllowed = quAction.FirewallIsAllowed(new OrderValidationContext
-                        { FInstrument = Instrument, FAccount = _chart?.GetAccount() });
+                        { Instrument = Instrument, Account = chart?.GetAccount() });
 
                 // Order buttons on the quantity bar need both the account's binded orders
                 // permission and the firewall check on the action above to pass.
@@ -351,14 +351,14 @@ namespace App.Panels
 
         public void OnOrderEntryRefresh()
         {
-            if (_chart == null)
+            if (chart == null)
                 return;
 
             try
             {
                 // The chart's OCO mode follows the side panel on every order-parameter change.
-                _chart.SetOcoMode(_orderEntry.IsOcoModeActive);
-                ((ChartHost)_chart).RefreshChart();
+                chart.SetOcoMode(_orderEntry.IsOcoModeActive);
+                ((ChartHost)chart).RequestRedraw();
             }
             catch
             {
@@ -395,22 +395,22 @@ namespace App.Panels
             get
             {
                     var arrayList = base.Properties;
-                    if (_chart != null)
-                        arrayList.AddRange(_chart.Properties);
+                    if (chart != null)
+                        arrayList.AddRange(chart.Properties);
 
                     PropertyItem property2;
-                    var GroupDrawingTools = "#3#" + Localizer.GetString("property.SeparatorGroup.Additional");
+                    var GroupDrawingTools = "#3#" + Localization2.Translate("property.SeparatorGroup.Additional");
                     property2 = new PropertyItem("property.ChartDrawingToolsToolBar", IsRefreshEnabled, 4, "property.appearance");
-                    property2.SeparatorGroup = GroupDrawingTools;
+                    property2.ParentGroup = GroupDrawingTools;
                     property2.Type = 1;
                     arrayList.Add(property2);
 
-                    property2 = PropertyItem.FindByKey(arrayList, "panel.caption.showHideToolbar");
+                    property2 = PropertyItem.Find(arrayList, "panel.caption.showHideToolbar");
                     // The toolbar show/hide option is listed only when the chart allows that
                     // action; otherwise it is moved to the hidden group.
-                    if (_chart.ActivePositionChartModel.GetAdvancedChartActionState(ChartAction.Create(ChartActionType.ShowHideToolbar, ToolBarType.Main, true)).isVisible)
+                    if (chart.ActionProcessor.GetAdvancedChartActionState(ChartAction.Create(ChartActionType.ShowHideToolbar, ToolBarType.Main, true)).isVisible)
                     {
-                        property2.SeparatorGroup = GroupDrawingTools;
+                        property2.ParentGroup = GroupDrawingTools;
                     }
                     else
                     {
@@ -420,13 +420,13 @@ namespace App.Panels
                     // Order-entry options are left out when there is no side panel or the
                     // protective orders option is on, the same case that keeps the panel hidden.
                     if (_orderEntry != null)
-                        if (!Core2.AppContext.AppSession().AccountData.IsServerOptionEnabled("PROTECTIVE_ORDERS"))
+                        if (!Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("PROTECTIVE_ORDERS"))
                         {
-                            var separatorVisibility = "#0#" + Localizer.GetString("property.VisibilitySeparatorGroup");
+                            var separatorVisibility = "#0#" + Localization2.Translate("property.VisibilitySeparatorGroup");
 
                             property2 = new PropertyItem("property.chart.showingOE", ShowOrderEntry, 4, "property.Chart OE");
                             property2.Type = 0;
-                            property2.SeparatorGroup = separatorVisibility;
+                            property2.ParentGroup = separatorVisibility;
                             // These IDs are the options tied to the show order entry switch, so
                             // the editor can link them to it.
                             property2.RelatedIds.AddRange(new string[9]
@@ -443,89 +443,89 @@ namespace App.Panels
                             });
                             arrayList.Add(property2);
 
-                            var groupQuickTrading = "#2#" + Localizer.GetString("property.SeparatorGroup.QuickTrading");
+                            var groupQuickTrading = "#2#" + Localization2.Translate("property.SeparatorGroup.QuickTrading");
 
                             property2 = new PropertyItem("property.OE_ShowBuyMarketSellMarket", _orderEntry.IsAdvancedCommentVisible, 4, "property.Chart OE");
                             property2.Type = 1;
-                            property2.SeparatorGroup = groupQuickTrading;
+                            property2.ParentGroup = groupQuickTrading;
                             // The quick trading options are read-only while the side panel is
                             // shown.
-                            property2.ReadOnly = ShowOrderEntry;
+                            property2.IsReadOnly = ShowOrderEntry;
                             arrayList.Add(property2);
 
-                            if (AdvancedOrderEntry.OneClickTradingEnabled)
+                            if (AdvancedOrderEntry.CanChangeCloseReverseOrder)
                             {
                                 property2 = new PropertyItem("property.OE_ShowSellBidBuyASk", _orderEntry.IsLimitButtonVisible, 4, "property.Chart OE");
                                 property2.Type = 2;
-                                property2.SeparatorGroup = groupQuickTrading;
-                                property2.ReadOnly = ShowOrderEntry;
+                                property2.ParentGroup = groupQuickTrading;
+                                property2.IsReadOnly = ShowOrderEntry;
                                 arrayList.Add(property2);
 
                                 property2 = new PropertyItem("property.OE_AddBidAddAsk", _orderEntry.IsMarketButtonVisible, 4, "property.Chart OE");
                                 property2.Type = 3;
-                                property2.SeparatorGroup = groupQuickTrading;
-                                property2.ReadOnly = ShowOrderEntry;
+                                property2.ParentGroup = groupQuickTrading;
+                                property2.IsReadOnly = ShowOrderEntry;
                                 arrayList.Add(property2);
                             }
 
-                            var groupViewButtons = "#3#" + Localizer.GetString("property.SeparatorViewButtons");
+                            var groupViewButtons = "#3#" + Localization2.Translate("property.SeparatorViewButtons");
 
                             // A button option is offered only when the skin does not hide that
                             // button.
-                            if (!Localizer.HideSkinPart("panel.newOrderEntry.closePosButton"))
+                            if (!Localizer.IsHidden("panel.newOrderEntry.closePosButton"))
                             {
-                                property2 = new PropertyItem("OE_ClosePos", _orderEntry.ClosePos, 4, "property.Chart OE");
+                                property2 = new PropertyItem("OE_ClosePos", _orderEntry.ClosePosButtonVisible, 4, "property.Chart OE");
                                 property2.Type = 6;
-                                property2.AddValue(Localizer.GetString("panel.newOrderEntry.closePosButton"));
-                                property2.SeparatorGroup = groupViewButtons;
+                                property2.AddValue(Localization2.Translate("panel.newOrderEntry.closePosButton"));
+                                property2.ParentGroup = groupViewButtons;
                                 arrayList.Add(property2);
                             }
 
-                            if (!Localizer.HideSkinPart("panel.newOrderEntry.reversePosButton"))
+                            if (!Localizer.IsHidden("panel.newOrderEntry.reversePosButton"))
                             {
-                                property2 = new PropertyItem("OE_ReversePos", _orderEntry.ReversePos, 4, "property.Chart OE");
-                                property2.AddValue(Localizer.GetString("panel.newOrderEntry.reversePosButton"));
+                                property2 = new PropertyItem("OE_ReversePos", _orderEntry.ReversePosButtonVisible, 4, "property.Chart OE");
+                                property2.AddValue(Localization2.Translate("panel.newOrderEntry.reversePosButton"));
                                 property2.Type = 7;
-                                property2.SeparatorGroup = groupViewButtons;
+                                property2.ParentGroup = groupViewButtons;
                                 arrayList.Add(property2);
                             }
 
-                            if (!Localizer.HideSkinPart("panel.newOrderEntry.cancelBidsButton"))
+                            if (!Localizer.IsHidden("panel.newOrderEntry.cancelBidsButton"))
                             {
-                                property2 = new PropertyItem("OE_CancelBids", _orderEntry.CancelBids, 4, "property.Chart OE");
-                                property2.AddValue(Localizer.GetString("panel.newOrderEntry.cancelBidsButton"));
+                                property2 = new PropertyItem("OE_CancelBids", _orderEntry.CancelBidsButtonVisible, 4, "property.Chart OE");
+                                property2.AddValue(Localization2.Translate("panel.newOrderEntry.cancelBidsButton"));
                                 property2.Type = 9;
-                                property2.SeparatorGroup = groupViewButtons;
+                                property2.ParentGroup = groupViewButtons;
                                 arrayList.Add(property2);
                             }
 
-                            if (!Localizer.HideSkinPart("panel.newOrderEntry.cancelAsksButton"))
+                            if (!Localizer.IsHidden("panel.newOrderEntry.cancelAsksButton"))
                             {
-                                property2 = new PropertyItem("OE_CancelAsks", _orderEntry.CancelAsks, 4, "property.Chart OE");
-                                property2.AddValue(Localizer.GetString("panel.newOrderEntry.cancelAsksButton"));
+                                property2 = new PropertyItem("OE_CancelAsks", _orderEntry.CancelAsksButtonVisible, 4, "property.Chart OE");
+                                property2.AddValue(Localization2.Translate("panel.newOrderEntry.cancelAsksButton"));
                                 property2.Type = 10;
-                                property2.SeparatorGroup = groupViewButtons;
+                                property2.ParentGroup = groupViewButtons;
                                 arrayList.Add(property2);
                             }
 
-                            if (!Localizer.HideSkinPart("panel.newOrderEntry.cancelAllButton"))
+                            if (!Localizer.IsHidden("panel.newOrderEntry.cancelAllButton"))
                             {
-                                property2 = new PropertyItem("OE_CancelAll", _orderEntry.CancelAll, 4, "property.Chart OE");
-                                property2.AddValue(Localizer.GetString("panel.newOrderEntry.cancelAllButton"));
+                                property2 = new PropertyItem("OE_CancelAll", _orderEntry.CancelAllButtonVisible, 4, "property.Chart OE");
+                                property2.AddValue(Localization2.Translate("panel.newOrderEntry.cancelAllButton"));
                                 property2.Type = 11;
-                                property2.SeparatorGroup = groupViewButtons;
+                                property2.ParentGroup = groupViewButtons;
                                 arrayList.Add(property2);
                             }
 
-                            var groupWidth = "#1#" + Localizer.GetString("property.SeparatorGroup.SeparatorOEWidth");
+                            var groupWidth = "#1#" + Localization2.Translate("property.SeparatorGroup.SeparatorOEWidth");
 
                             property2 = new PropertyItem("OE_ShowSLTP", _orderEntry.IsCareModeEnabled, 4, "property.Chart OE");
                             property2.Type = 5;
-                            property2.SeparatorGroup = groupWidth;
-                            property2.ReadOnly = ShowOrderEntry;
+                            property2.ParentGroup = groupWidth;
+                            property2.IsReadOnly = ShowOrderEntry;
                             // The stop-loss/take-profit option is offered only when the server
                             // allows that function.
-                            property2.AvailableQS = Core2.AppContext.AppSession().AccountData.IsServerFunctionAllowed("FUNCTION_SLTP");
+                            property2.IsVisible = Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_SLTP");
                             arrayList.Add(property2);
                         }
 
@@ -536,25 +536,25 @@ namespace App.Panels
 
                         arrayList.AddRange(_toolsToolStrip.Properties);
                     }
-                    if (_chart.GetInstrument() != null)
+                    if (chart.GetInstrument() != null)
                     {
                         // Symbol, account, snap and tools panel values go in the hidden group:
                         // they are saved with the layout but not shown as options.
-                        arrayList.Add(new PropertyItem("symbol", _chart.GetInstrument().InstrumentDescription.Serialize(), 3, "property.hidden"));
+                        arrayList.Add(new PropertyItem("symbol", chart.GetInstrument().InstrumentDescription.Serialize(), 3, "property.hidden"));
                     }
 
-                    if (_chart.GetAccount() != null)
+                    if (chart.GetAccount() != null)
                     {
-                        arrayList.Add(new PropertyItem("account", _chart.GetAccount().AccountLogin, 3, "property.hidden"));
+                        arrayList.Add(new PropertyItem("account", chart.GetAccount().AccountLogin, 3, "property.hidden"));
                     }
 
-                    arrayList.Add(new PropertyItem("SnapToCandle", _chart.IsSnap2Candle(), 4, "property.hidden"));
+                    arrayList.Add(new PropertyItem("SnapToCandle", chart.IsSnap2Candle(), 4, "property.hidden"));
 
                     arrayList.Add(new PropertyItem("ShowToolsPanel", IsRefreshEnabled, 4, "property.hidden"));
 
                     // Toolbar settings are saved only while the chart reports the visibility
                     // action as visible.
-                    if (_chart.ActivePositionChartModel.
+                    if (chart.ActionProcessor.
                         GetAdvancedChartActionState(ChartAction.Create(ChartActionType.Visibility, null, true)).isVisible)
                     {
                         arrayList.AddRange(_primaryToolbar.Properties);
@@ -570,7 +570,7 @@ namespace App.Panels
 
         public override void callBack(ArrayList properties)
         {
-            PropertyItem property = PropertyItem.FindByKey(properties, "property.ChartDrawingToolsToolBar");
+            PropertyItem property = PropertyItem.Find(properties, "property.ChartDrawingToolsToolBar");
 
             // A missing key or null value leaves the current setting unchanged; the order-entry
             // keys below follow the same rule.
@@ -581,7 +581,7 @@ namespace App.Panels
 
             if (_orderEntry != null)
             {
-                property = PropertyItem.FindByKey(properties, "property.chart.showingOE");
+                property = PropertyItem.Find(properties, "property.chart.showingOE");
                 if (property != null && property.GetValue() != null)
                 {
                     // ShowOrderEntry goes through the permission check, so a saved true can still
@@ -589,58 +589,58 @@ namespace App.Panels
                     ShowOrderEntry = (bool)property.GetValue();
                 }
 
-                property = PropertyItem.FindByKey(properties, "OE_ShowSLTP");
+                property = PropertyItem.Find(properties, "OE_ShowSLTP");
                 if (property != null && property.GetValue() != null)
                 {
                     _orderEntry.IsCareModeEnabled = (bool)property.GetValue();
                 }
 
-                property = PropertyItem.FindByKey(properties, "property.OE_ShowBuyMarketSellMarket");
+                property = PropertyItem.Find(properties, "property.OE_ShowBuyMarketSellMarket");
                 if (property != null && property.GetValue() != null)
                 {
                     _orderEntry.IsAdvancedCommentVisible = (bool)property.GetValue();
                 }
 
-                property = PropertyItem.FindByKey(properties, "property.OE_ShowSellBidBuyASk");
+                property = PropertyItem.Find(properties, "property.OE_ShowSellBidBuyASk");
                 if (property != null && property.GetValue() != null)
                 {
                     _orderEntry.IsLimitButtonVisible = (bool)property.GetValue();
                 }
 
-                property = PropertyItem.FindByKey(properties, "property.OE_AddBidAddAsk");
+                property = PropertyItem.Find(properties, "property.OE_AddBidAddAsk");
                 if (property != null && property.GetValue() != null)
                 {
                     _orderEntry.IsMarketButtonVisible = (bool)property.GetValue();
                 }
 
-                property = PropertyItem.FindByKey(properties, "OE_ClosePos");
+                property = PropertyItem.Find(properties, "OE_ClosePos");
                 if (property != null && property.GetValue() != null)
                 {
-                    _orderEntry.ClosePos = (bool)property.GetValue();
+                    _orderEntry.ClosePosButtonVisible = (bool)property.GetValue();
                 }
 
-                property = PropertyItem.FindByKey(properties, "OE_ReversePos");
+                property = PropertyItem.Find(properties, "OE_ReversePos");
                 if (property != null && property.GetValue() != null)
                 {
-                    _orderEntry.ReversePos = (bool)property.GetValue();
+                    _orderEntry.ReversePosButtonVisible = (bool)property.GetValue();
                 }
 
-                property = PropertyItem.FindByKey(properties, "OE_CancelBids");
+                property = PropertyItem.Find(properties, "OE_CancelBids");
                 if (property != null && property.GetValue() != null)
                 {
-                    _orderEntry.CancelBids = (bool)property.GetValue();
+                    _orderEntry.CancelBidsButtonVisible = (bool)property.GetValue();
                 }
 
-                property = PropertyItem.FindByKey(properties, "OE_CancelAsks");
+                property = PropertyItem.Find(properties, "OE_CancelAsks");
                 if (property != null && property.GetValue() != null)
                 {
-                    _orderEntry.CancelAsks = (bool)property.GetValue();
+                    _orderEntry.CancelAsksButtonVisible = (bool)property.GetValue();
                 }
 
-                property = PropertyItem.FindByKey(properties, "OE_CancelAll");
+                property = PropertyItem.Find(properties, "OE_CancelAll");
                 if (property != null && property.GetValue() != null)
                 {
-                    _orderEntry.CancelAll = (bool)property.GetValue();
+                    _orderEntry.CancelAllButtonVisible = (bool)property.GetValue();
                 }
 
                 // After the side panel's buttons are set, its width is reset so the layout fits
@@ -648,22 +648,22 @@ namespace App.Panels
                 RefreshOrderEntryWidth();
             }
 
-            if (_chart != null)
+            if (chart != null)
             {
                 // The chart reads its own keys from the same list, after the panel's order-entry
                 // settings are in place.
-                _chart.callBack(properties);
+                chart.callBack(properties);
             }
 
-            property = PropertyItem.FindByKey(properties, "symbol");
+            property = PropertyItem.Find(properties, "symbol");
             if (property != null)
             {
                 // The saved symbol is only parked here, not applied, so the chart can pick it up
                 // later once it is ready to take a symbol.
-                _pendingSymbol = InstrumentFormatter.Deserialize(property.GetValue().ToString());
+                pendingInstrumentDescription = InstrumentFormatter.Deserialize(property.GetValue().ToString());
             }
 
-            property = PropertyItem.FindByKey(properties, "account");
+            property = PropertyItem.Find(properties, "account");
             if (property != null)
             {
                 // The account is kept as a login string; the matching Account object is looked up
@@ -671,16 +671,16 @@ namespace App.Panels
                 _pendingAccountLogin = property.GetValue().ToString();
             }
 
-            property = PropertyItem.FindByKey(properties, "ShowToolsPanel");
+            property = PropertyItem.Find(properties, "ShowToolsPanel");
             if (property != null)
             {
                 IsRefreshEnabled = (bool)property.GetValue();
             }
 
-            property = PropertyItem.FindByKey(properties, "SnapToCandle");
+            property = PropertyItem.Find(properties, "SnapToCandle");
             if (property != null)
             {
-                _chart.SetSnapToCandle((bool)property.GetValue());
+                chart.SetSnapToCandle((bool)property.GetValue());
             }
 
             _primaryToolbar.callBack(properties);
@@ -689,7 +689,7 @@ namespace App.Panels
             if (_toolsToolStrip != null)
                 _toolsToolStrip.callBack(properties);
             DockStyle dockStyle = DockStyle.Left;
-            property = PropertyItem.FindByKey(properties, "ToolsToolStripDockPosition");
+            property = PropertyItem.Find(properties, "ToolsToolStripDockPosition");
             // The dock side is applied only when stored as an int; otherwise the strip stays where
             // it is.
             if (property != null && property.GetValue() != null && property.GetValue() is int)
@@ -706,7 +706,7 @@ namespace App.Panels
 
             UpdateToolbarVisibility();
 
-            _chart.ActivePositionChartModel.BringAdvancedChartViewsActive();
+            chart.ActionProcessor.BringAdvancedChartViewsActive();
         }
 
         private void SetToolStripDock(DockStyle style)

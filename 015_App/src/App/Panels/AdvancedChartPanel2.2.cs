@@ -63,12 +63,12 @@ namespace App.Panels
 
             ichartVM.Dock = DockStyle.Fill;
 
-            ichartVM.Model.ModelItemChanged += new ChartItems.ItemChangedHandler<ChartPropertyKey>(MVCModelItemChanged);
+            ichartVM.ViewSettings.ModelItemChanged += new ChartItems.ItemChangedHandler<ChartPropertyKey>(MVCModelItemChanged);
 
             ichartVM.DataCallBack(new Action<ChartDataCollection>(ApplyCashUpdate));
             ichartVM.RefreshCallBack(new RefreshHandler(InvokePopulateCallback));
             ichartVM.ResizeCallBack(new EventHandler(OnContentPanelResized));
-            this._remoteModel = new ChartViewModel(ichartVM.Model);
+            this._remoteModel = new ChartViewModel(ichartVM.ViewSettings);
             this.accountService = new AccountProvider();
             ichartVM.ChartMenu = AdvancedChartContextMenu.GetInstance(ichartVM);
 
@@ -132,7 +132,7 @@ namespace App.Panels
                 symbolLookup.SymbolChanged += symbolLookup_SelectedItemsChange;
                 symbolLookup.TabStop = false;
                 toolStrip.TopToolbar.Add(symbolLookup);
-                LookupControl = symbolLookup;
+                _instrLookup = symbolLookup;
             }
 
             if (!ignoreList.Contains(AdvancedChartToolbarButtonsType.AccountLookup))
@@ -209,7 +209,7 @@ namespace App.Panels
                 lastDateSelector.ShowSubItems = true;
 
                 ToolStripItem tsItem = new ToolStripMenuItem(
-                    Localizer.GetString("chart.timeframeselector.Last"))
+                    Localization2.Translate("chart.timeframeselector.Last"))
                 {
                     Tag = "chart.timeframeselector.Last"
                 };
@@ -219,13 +219,13 @@ namespace App.Panels
                 lastDateSelector.DropDownItems.Add(tsItem);
 
                 tsItem = new ToolStripMenuItem(
-                    Localizer.GetString("chart.timeframeselector.Specify"))
+                    Localization2.Translate("chart.timeframeselector.Specify"))
                 {
                     Tag = "chart.timeframeselector.Specify"
                 };
                 tsItem.Click += lastDateSelector_SelectedIndexChanged;
                 // The button opens showing the "Last" caption, matching the first menu item.
-                lastDateSelector.Text = Localizer.GetString("chart.timeframeselector.Last");
+                lastDateSelector.Text = Localization2.Translate("chart.timeframeselector.Last");
                 lastDateSelector.DropDownItems.Add(tsItem);
                 lastDateSelector.TabStop = false;
                 toolStrip.TopToolbar.Add(lastDateSelector);
@@ -239,7 +239,7 @@ namespace App.Panels
                     ImageAlign = ContentAlignment.MiddleCenter,
                     Name = "AdvancedChartPanel.toolsButton",
                     Size = new Size(25, 25),
-                    Tooltip = Localizer.GetString("chart.ChartSymbolSelector.drawingButton.ToolTip"),
+                    Tooltip = Localization2.Translate("chart.ChartSymbolSelector.drawingButton.ToolTip"),
                     ToolStripItemGroupIndex = 0
                 };
                 toolsButton.Click += OnOptionOneToggled;
@@ -257,7 +257,7 @@ namespace App.Panels
                     ImageAlign = ContentAlignment.MiddleCenter,
                     Name = "AdvancedChartPanel.analyseToolsButton",
                     Size = new Size(25, 25),
-                    Tooltip = Localizer.GetString("chart.ChartSymbolSelector.AnalyseToolsButton.ToolTip"),
+                    Tooltip = Localization2.Translate("chart.ChartSymbolSelector.AnalyseToolsButton.ToolTip"),
                     Visible = analyseToolsVisible,
                     ToolStripItemGroupIndex = 0
                 };
@@ -275,7 +275,7 @@ namespace App.Panels
                     ImageAlign = ContentAlignment.MiddleCenter,
                     Name = "AdvancedChartPanel.indicatorButton",
                     Size = new Size(25, 25),
-                    Tooltip = Localizer.GetString("chart.ChartSymbolSelector.addIndicator.ButtonToolTip"),
+                    Tooltip = Localization2.Translate("chart.ChartSymbolSelector.addIndicator.ButtonToolTip"),
                     ToolStripItemGroupIndex = 0
                 };
                 addIndicatorButton.Click += OnChartActionClicked;
@@ -290,7 +290,7 @@ namespace App.Panels
                     ImageAlign = ContentAlignment.MiddleCenter,
                     Name = "AdvancedChartPanel.objectManagerButton",
                     Size = new Size(25, 25),
-                    Tooltip = Localizer.GetString("chart.ChartSymbolSelector.objectManager.ButtonToolTip"),
+                    Tooltip = Localization2.Translate("chart.ChartSymbolSelector.objectManager.ButtonToolTip"),
                     ToolStripItemGroupIndex = 0
                 };
                 objectManagerButton.Click += OnShowScreenClicked;
@@ -308,7 +308,7 @@ namespace App.Panels
                         ImageAlign = ContentAlignment.MiddleCenter,
                         Name = "AdvancedChartPanel.templateListButton",
                         Size = new Size(25, 25),
-                        Tooltip = Localizer.GetString("chart.TemplateList.CreateTemplate.Tooltip"),
+                        Tooltip = Localization2.Translate("chart.TemplateList.CreateTemplate.Tooltip"),
                         ToolStripItemGroupIndex = 0
                     };
 
@@ -328,7 +328,7 @@ namespace App.Panels
                 {
                     MainButtonGroupLocation = AdvancedButtonGroupLocation.None,
                     ImageAlign = ContentAlignment.MiddleCenter,
-                    Tooltip = Localizer.GetString("chart.ChartSymbolSelector.mouseTradeButton.ToolTip"),
+                    Tooltip = Localization2.Translate("chart.ChartSymbolSelector.mouseTradeButton.ToolTip"),
                     Name = "AdvancedChartPanel.mouseTradeButton",
                     Size = new Size(25, 25),
                     ToolStripItemGroupIndex = 0
@@ -339,7 +339,7 @@ namespace App.Panels
                 mouseTradeButton.CheckedChanged += SyncMouseTradeChecked;
                 // Right alignment places the mouse-trade and order-entry buttons at the far end of
                 // the strip, apart from the other tools.
-                ButtonPanel.SetToolStripItemAlignment(mouseTradeButton, AutoHideToolstripPanelAlignment.Right);
+                ButtonPanel.SetToolbarPanelAlignment(mouseTradeButton, AutoHideToolstripPanelAlignment.Right);
                 toolStrip.TopToolbar.Add(mouseTradeButton);
             }
 
@@ -355,7 +355,7 @@ namespace App.Panels
                     MainButtonGroupLocation = AdvancedButtonGroupLocation.None,
                     ImageAlign = ContentAlignment.MiddleCenter,
                     Tag = "OrderEntry",
-                    Tooltip = Localizer.GetString("chart.ChartSymbolSelector.oeButton.ToolTip"),
+                    Tooltip = Localization2.Translate("chart.ChartSymbolSelector.oeButton.ToolTip"),
                     Name = "AdvancedChartPanel.oeButton",
                     Size = new Size(25, 25),
                     ToolStripItemGroupIndex = 0
@@ -363,7 +363,7 @@ namespace App.Panels
 
                 oeButton.Click += OnOptionTwoToggled;
 
-                ButtonPanel.SetToolStripItemAlignment(oeButton, AutoHideToolstripPanelAlignment.Right);
+                ButtonPanel.SetToolbarPanelAlignment(oeButton, AutoHideToolstripPanelAlignment.Right);
 
                 toolStrip.TopToolbar.Add(oeButton);
             }

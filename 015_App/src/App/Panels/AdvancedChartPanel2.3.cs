@@ -74,18 +74,18 @@ namespace App.Panels
         {
             // The drop-down menu is built only when advancedChart exists. If it does not,
             // toolboxPanel stays unset and OnCustomItemClicked must not reach ShowDropDown.
-            if (advancedChart != null)
+            if (chart != null)
             {
-                toolboxPanel = new AnalyseToolsMenu(chart.SourceComboBoxes);
+                toolboxPanel = new AnalyseToolsMenu(chart.ActionProcessor);
                 toolboxPanel.MenuVisibleChanged += OnToolBarCheckedChanged;
-                advancedChart.GetCustomToolstripItem = toolboxPanel.GetToolstripItem;
+                chart.GetCustomToolstripItem = toolboxPanel.GetToolstripItem;
             }
         }
         private void OnComboSelectionChanged(object sender, EventArgs e)
         {
             // This assumes that the selected item is always a Utils.ComboItem; if nothing is
             // selected, it throws. Items whose value is not an IndicatorInfo are ignored.
-            IndicatorInfo indicator = ((Utils.ComboItem)imperialComboBox2.SelectedItem).value as IndicatorInfo;
+            IndicatorInfo indicator = ((Utils.ComboItem)_rangeCombo.SelectedItem).value as IndicatorInfo;
             if (indicator != null)
             {
                 ((ICommandExecutor<ChartCommandType>)chart.CommandProcessor).ExecuteCommand(new ChartCommand(ChartCommandType.RequestRunIndicator), indicator);
@@ -102,8 +102,8 @@ namespace App.Panels
                 var date1 = Utils.GetCurrentTime();
                 date = date1;
                 chart.SelectedTimeFrameInfo.setLastDate(date.Value);
-                chart.SelectedTimeFrameInfo.SetInterval(WatchListUtils.FromMinutesToInterval(chart.CurrentTimeFrame.Group_SubGrp()));
-                _timeframeComboBox.Text = Localizer.GetString("chart.timeframeselector.Last");
+                chart.SelectedTimeFrameInfo.SetInterval(HistoryIntervals.GetDefaultInterval(chart.CurrentTimeFrame.Group_SubGrp()));
+                _timeframeComboBox.Text = Localization2.Translate("chart.timeframeselector.Last");
                 chart.SelectedTimeFrameInfo.Mode = TimeFrameMode.LastCandles;
             }
             else
@@ -120,14 +120,14 @@ namespace App.Panels
                 else if (datepicker)
                 {
                     // The program's date dialog (null when cancelled), with the time of day.
-                    date = global::Trading.Orders2.GtdDateSelectorForm.ShowDateDialog(chart.SelectedTimeFrameInfo.GetDate(), false, Localizer.GetString("screen.DaySelector.SpecifyDate"), Localizer.GetString("screen.DaySelector.Date"), true, this, false);
+                    date = global::Trading.Orders2.GtdDateSelectorForm.ShowDateDialog(chart.SelectedTimeFrameInfo.GetDate(), false, Localization2.Translate("screen.DaySelector.SpecifyDate"), Localization2.Translate("screen.DaySelector.Date"), true, this, false);
                     if (date != null)
                         date = new DateTime(date.Value.Year, date.Value.Month, date.Value.Day, date.Value.Hour, date.Value.Minute, 59);
                 }
                 else
                 {
                     // The program's date dialog (null when cancelled), the date only.
-                    date = global::Trading.Orders2.GtdDateSelectorForm.ShowDateDialog(chart.SelectedTimeFrameInfo.GetDate(), false, Localizer.GetString("screen.DaySelector.SpecifyDate"), Localizer.GetString("screen.DaySelector.Date"), false, this, false);
+                    date = global::Trading.Orders2.GtdDateSelectorForm.ShowDateDialog(chart.SelectedTimeFrameInfo.GetDate(), false, Localization2.Translate("screen.DaySelector.SpecifyDate"), Localization2.Translate("screen.DaySelector.Date"), false, this, false);
                     if (date != null)
                         date = new DateTime(date.Value.Year, date.Value.Month, date.Value.Day, 23, 59, 59);
                 }
@@ -138,7 +138,7 @@ namespace App.Panels
                     // The dialog works in display time, but the chart works in data time, so the
                     // value is converted before setLastDate; the label below still shows the
                     // display value.
-                    var selDate = Core2.AppContext.AppSession().GetTimeZoneHelper().FromDisplayToData(date.Value, Core2.AppContext.AppSession().AccountData.DCache, false);
+                    var selDate = Core2.AppContext.AppSession().GetSettings().FromDisplayToData(date.Value, Core2.AppContext.AppSession().AccountData.DCache, false);
                     chart.SelectedTimeFrameInfo.setLastDate(selDate);
                     _timeframeComboBox.Text = date.Value.ToShortDateString() + (datepicker ? (" " + date.Value.ToString("HH:mm")) : "");
                     // Updates are switched off here, just as RefreshContent leaves them off at its
@@ -157,7 +157,7 @@ namespace App.Panels
                 // The interval is set again here so that every branch leaves it matching the
                 // current timeframe before the range reset. If CurrentTimeFrame is null at this
                 // point, this line throws.
-                chart.SelectedTimeFrameInfo.SetInterval(WatchListUtils.FromMinutesToInterval(chart.CurrentTimeFrame.Group_SubGrp()));
+                chart.SelectedTimeFrameInfo.SetInterval(HistoryIntervals.GetDefaultInterval(chart.CurrentTimeFrame.Group_SubGrp()));
                 ((ICommandExecutor<ChartCommandType>)chart.CommandProcessor).ExecuteCommand(new ChartCommand(ChartCommandType.RequestResetCalendarRange), date.Value);
             }
         }
@@ -178,7 +178,7 @@ namespace App.Panels
         }
         private void OnChartActionClicked(object sender, EventArgs e)
         {
-            chart.SourceComboBoxes.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.ScreenCommand, ScreenAction.ShowHideOrders, true), false);
+            chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.ScreenCommand, ScreenAction.ShowHideOrders, true), false);
         }
         private void OnShowScreenClicked(object sender, EventArgs e)
         {
@@ -192,19 +192,19 @@ namespace App.Panels
         {
             // The template menu may call back from another thread, so the update is moved onto the
             // UI thread.
-            if (chartTemplateToolstripBtn.InvokeRequired)
+            if (_templateBtn.InvokeRequired)
             {
                 Invoke(new Action(UncheckButton));
                 return;
             }
-            chartTemplateToolstripBtn.Checked = false;
+            _templateBtn.Checked = false;
         }
         private void OnDrawingTypeChanged(object sender, EventArgs e)
         {
-            var drawingType = imperialComboBox.SelectedItem as Utils.ComboItem;
+            var drawingType = drawingTypeComboBox.SelectedItem as Utils.ComboItem;
             // Filling the combo from the model selects the chart's own style again: only another
             // style is a request (the model's change would fill the combo anew).
-            if (drawingType != null && !Equals(drawingType.value, advancedChart.GetDrawingType()))
+            if (drawingType != null && !Equals(drawingType.value, chart.GetDrawingType()))
             {
                 ((ICommandExecutor<ChartCommandType>)chart.CommandProcessor).ExecuteCommand(new ChartCommand(ChartCommandType.RequestDrawingType), (AdvancedChartDrawingType)drawingType.value);
             }
@@ -227,7 +227,7 @@ namespace App.Panels
         }
         private void OnSecondaryChartActionClicked(object sender, EventArgs e)
         {
-            chart.SourceComboBoxes.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.SymbolScreenCommand, ScreenAction.RelativeVolumeSymbols, true), false);
+            chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.SymbolScreenCommand, ScreenAction.RelativeVolumeSymbols, true), false);
         }
         protected virtual void symbolLookup_SelectedItemsChange(object sender)
         {
@@ -239,7 +239,7 @@ namespace App.Panels
         }
         private void OnAccountListChanged(List<Account> accounts)
         {
-            Account = accountComboBox.SelectedItem as Account;
+            Account = _accountSelector.SelectedItem as Account;
         }
         public override void populate()
         {
@@ -259,7 +259,7 @@ namespace App.Panels
                 {
                     chart.CommandProcessor.DoUpdate = true;
                 }
-                if (accountComboBox != null)
+                if (_accountSelector != null)
                 {
                     RefreshAccounts();
                 }
@@ -273,18 +273,18 @@ namespace App.Panels
                             // Each provider's instrument is looked up again by its description in
                             // the current cache, so the chart points to the refreshed instrument
                             // objects rather than old ones.
-                            if (indicatorProvider.IndicatorOrDrawing != null)
-                                indicatorProvider.IndicatorOrDrawing = Core2.AppContext.AppSession().AccountData.GetInstrumentCache().GetByDescription(indicatorProvider.IndicatorOrDrawing?.InstrumentDescription);
+                            if (indicatorProvider.InstrumentItem != null)
+                                indicatorProvider.InstrumentItem = Core2.AppContext.AppSession().AccountData.GetInstrumentCache().GetByDescription(indicatorProvider.InstrumentItem?.InstrumentDescription);
                         }
                     }
                 }
-                if (forecastWindowComboBox != null)
+                if (_orderEntryPanel != null)
                 {
-                    forecastWindowComboBox.Populate();
+                    _orderEntryPanel.Populate();
                     // The side order entry is filled first (its accounts), then set to the symbol
                     // that is already selected.
                     if (symbolLookup != null)
-                        forecastWindowComboBox.SetSymbol(symbolLookup.SelectedInstrument);
+                        _orderEntryPanel.SetSymbol(symbolLookup.SelectedInstrument);
                 }
                 base.populate();
                 if (timeFrameToolStripMenu != null)

@@ -36,11 +36,11 @@ namespace App.Panels{
 		public override void destroy(){
 			try{
 				Instrument=null;
-				if(_accLookup!=null){_accLookup.Dispose();_accLookup=null;
+				if(_accountSelector!=null){_accountSelector.Dispose();_accountSelector=null;
 				}
-				if(_instrLookup!=null){_instrLookup.SelectedItemsChange-=symbolLookup_SelectedItemsChange;_instrLookup.Dispose();_instrLookup=null;
+				if(_instrLookup!=null){_instrLookup.SymbolChanged-=symbolLookup_SelectedItemsChange;_instrLookup.Dispose();_instrLookup=null;
 				}
-				if(_dragSymbol!=null){_dragSymbol.BeginDrag-=OnToolbarBeginDrag;_dragSymbol.EndDrag-=OnToolbarEndDrag;_dragSymbol.Dispose();_dragSymbol=null;
+				if(_toolsToolStrip!=null){_toolsToolStrip.BeginDrag-=OnToolbarBeginDrag;_toolsToolStrip.EndDrag-=OnToolbarEndDrag;_toolsToolStrip.Dispose();_toolsToolStrip=null;
 				}
 				if(_orderEntryPanel!=null){
 					_orderEntryPanel.UpdateOrderParams-=OnOrderEntryRefresh;_orderEntryPanel.AccountSelected-=OnAccountSelected;_orderEntryPanel.SymbolSelected-=OnSymbolSelected;_orderEntryPanel.Dispose();_orderEntryPanel=null;
@@ -53,7 +53,7 @@ namespace App.Panels{
 				// This has to run before the _priceChart block further down. It unhooks
 				// _priceChart.ApplyRange, and _priceChart is still set at this point.
 				if(_allPriceAnalysis!=null){
-					((IAnalysisChart)_allPriceAnalysis).RemoveRangeChangedHandler(new Action<double,double>(_priceChart.ApplyRange));
+					((IAnalysisChart)_allPriceAnalysis).RemoveRangeChangedHandler(new Action<double,double>(_priceChart.SetTimeRange));
 					((ChartElement)_allPriceAnalysis).Dispose();_allPriceAnalysis=null;
 				}
 				if(widget!=null){
@@ -62,10 +62,10 @@ namespace App.Panels{
 					widget.RemoveChartEventHandler(new Action<ChartDataCollection>(ApplyCashUpdate));
 					widget.RemoveRefreshHandler(new RefreshHandler(InvokePopulateCallback));
 					widget.RemoveResizeHandler(new EventHandler(OnContentPanelResized));
-					if(widget.Model!=null)widget.Model.ModelItemChanged-=MVCModelItemChanged;
+					if(widget.ViewSettings!=null)widget.ViewSettings.ModelItemChanged-=MVCModelItemChanged;
 					widget.Release();widget=null;
 				}
-				if(chart!=null){chart.destroy();chart.Dispose();chart=null;
+				if(chart!=null){chart.DisposeChart();chart.Dispose();chart=null;
 				}
 				if(_toolBar!=null){_toolBar.CheckedChanged-=OnToolBarCheckedChanged;
 				}
@@ -74,12 +74,12 @@ namespace App.Panels{
 				// base class cleans up.
 				base.destroy();
 				if(_priceChart!=null){
-					_priceChart.PriceSeriesChanged-=SetPriceSeries;_priceChart.PriceMarkersChanged-=AddPriceMarkers;_priceChart.RefreshRequested-=OnChartRefreshRequested;_priceChart.AutoScaleChanged-=OnChartAutoScaleChanged;
+					_priceChart.PricesSelectionChanged-=SetPriceSeries;_priceChart.PricesAccepted-=AddPriceMarkers;_priceChart.DataLoadFinished-=OnChartRefreshRequested;_priceChart.LoadingStateChanged-=OnChartAutoScaleChanged;
 					_priceChart.destroy();_priceChart.Dispose();_priceChart=null;
 				}
 			}catch(Exception ex){Utils.HandleException(ex);
 			}
-			if(panelBidAskInfo!=null){panelBidAskInfo.RefreshRequested-=OnChartRefreshRequested;panelBidAskInfo.AutoScaleChanged-=OnChartAutoScaleChanged;
+			if(panelBidAskInfo!=null){panelBidAskInfo.DataLoadFinished-=OnChartRefreshRequested;panelBidAskInfo.LoadingStateChanged-=OnChartAutoScaleChanged;
 				panelBidAskInfo.destroy();panelBidAskInfo.Dispose();panelBidAskInfo=null;
 			}
 			if(_dateRangeBar!=null){
@@ -98,7 +98,7 @@ namespace App.Panels{
 		/// </summary>
 		public override string ToString(){return"NAME_TERCERACHART_PANEL";
 		}
-		public override string PanelHeader{get{return Localizer.GetString("panel.advancedChart");}
+		public override string PanelHeader{get{return Localization2.Translate("panel.advancedChart");}
 		}
 		/// <summary>
 		/// Besides recalculating every sub-part, this is where the one-time loaded notification is
@@ -137,7 +137,7 @@ namespace App.Panels{
 			}
 			if(widget!=null){((ChartHost)widget).ThemeChanged();}
 			if(_orderEntryPanel!=null){_orderEntryPanel.ThemeChanged();}
-			if(_dragSymbol!=null){_dragSymbol.ThemeChanged();}
+			if(_toolsToolStrip!=null){_toolsToolStrip.ThemeChanged();}
 			if(_accountSelector!=null){_accountSelector.ThemeChanged();}
 			Theme theme=Core2.AppContext2.Current2().ThemeColors;
 			if(toolBtnCP!=null){
@@ -193,20 +193,20 @@ namespace App.Panels{
 			}
 			// The colours are read from the current theme each time, so the selector bar follows a
 			// theme switch without being rebuilt.
-			if(chart_time_sales!=null){chart_time_sales.DateSelectBarStyle.SelectionBrush.Color=Core2.AppContext2.Current2().ThemeColors.Colors.Chart_TimeSalesBarSelectorSelectionColor;
-				chart_time_sales.DateSelectBarStyle.HoverBrush.Color=Core2.AppContext2.Current2().ThemeColors.Colors.Chart_TimeSalesBarSelectorHoverColor;
-				chart_time_sales.DateSelectBarStyle.SmallSelectionBrush.Color=Core2.AppContext2.Current2().ThemeColors.Colors.Chart_TimeSalesBarSmallSizeSelectorSelectionColor;
-				chart_time_sales.DateSelectBarStyle.SmallHoverBrush.Color=Core2.AppContext2.Current2().ThemeColors.Colors.Chart_TimeSalesBarSmallSizeSelectorHoverColor;
-				chart_time_sales.DateSelectBarStyle.SelectionPen.Color=Core2.AppContext2.Current2().ThemeColors.Colors.Chart_TimeSalesBarSelectionPenColor;
-				chart_time_sales.DateSelectBarStyle.SmallSelectionPen.Color=Core2.AppContext2.Current2().ThemeColors.Colors.Chart_TimeSalesBarSelectionPenColor;
-				chart_time_sales.DateSelectBar.SetForeColor(Core2.AppContext2.Current2().ThemeColors.Colors.Chart_TimeSalesDateRangeColor);
+			if(_timeSalesAnalysis!=null){_timeSalesAnalysis.DateSelectBarStyle.SelectionBrush.Color=Core2.AppContext2.Current2().ThemeColors.Colors.Chart_TimeSalesBarSelectorSelectionColor;
+				_timeSalesAnalysis.DateSelectBarStyle.HoverBrush.Color=Core2.AppContext2.Current2().ThemeColors.Colors.Chart_TimeSalesBarSelectorHoverColor;
+				_timeSalesAnalysis.DateSelectBarStyle.SmallSelectionBrush.Color=Core2.AppContext2.Current2().ThemeColors.Colors.Chart_TimeSalesBarSmallSizeSelectorSelectionColor;
+				_timeSalesAnalysis.DateSelectBarStyle.SmallHoverBrush.Color=Core2.AppContext2.Current2().ThemeColors.Colors.Chart_TimeSalesBarSmallSizeSelectorHoverColor;
+				_timeSalesAnalysis.DateSelectBarStyle.SelectionPen.Color=Core2.AppContext2.Current2().ThemeColors.Colors.Chart_TimeSalesBarSelectionPenColor;
+				_timeSalesAnalysis.DateSelectBarStyle.SmallSelectionPen.Color=Core2.AppContext2.Current2().ThemeColors.Colors.Chart_TimeSalesBarSelectionPenColor;
+				_timeSalesAnalysis.DateSelectBar.SetForeColor(Core2.AppContext2.Current2().ThemeColors.Colors.Chart_TimeSalesDateRangeColor);
 			}
-			if(all_price!=null){all_price.DateSelectBar.SetForeColor(Core2.AppContext2.Current2().ThemeColors.Colors.Chart_AllPriceDateRangeColor);
+			if(_allPriceAnalysis!=null){_allPriceAnalysis.DateSelectBar.SetForeColor(Core2.AppContext2.Current2().ThemeColors.Colors.Chart_AllPriceDateRangeColor);
 			}
 			if(_toolBar!=null){_toolBar.ThemeChanged();
 			}
 			if(_instrumentInfoCP!=null) _instrumentInfoCP.ThemeChanged();
-			_accLookup?.ThemeChanged();
+			_accountSelector?.ThemeChanged();
 			_diagramStrip?.ThemeChanged();
 			_techIndicatorsStrip?.ThemeChanged();
 		}
@@ -219,45 +219,45 @@ namespace App.Panels{
 			if(_orderEntryPanel!=null){_orderEntryPanel.Localize();
 			}
 			if(_priceChart!=null){_priceChart.Localize();}
-			if(_allPriceAnalysis!=null){((IAnalysisChart)_allPriceAnalysis).Caption=Localizer.GetString("panel.AllPrice.Name");
+			if(_allPriceAnalysis!=null){((IAnalysisChart)_allPriceAnalysis).Caption=Localization2.Translate("panel.AllPrice.Name");
 			}
 			if(panelBidAskInfo!=null){panelBidAskInfo.Localize();
 			}
-			if(_timeSalesAnalysis!=null){((IAnalysisChart)_timeSalesAnalysis).Caption=Localizer.GetString("chart.timeAndSalesBarAnalysis.Name");
+			if(_timeSalesAnalysis!=null){((IAnalysisChart)_timeSalesAnalysis).Caption=Localization2.Translate("chart.timeAndSalesBarAnalysis.Name");
 			}
-			if(toolBtnCP!=null){toolBtnCP.Tooltip=Localizer.GetString("chart.ChartSymbolSelector.OverlayTooltip");}
-			if(_dragSymbol!=null){_dragSymbol.Localize();}
+			if(toolBtnCP!=null){toolBtnCP.Tooltip=Localization2.Translate("chart.ChartSymbolSelector.OverlayTooltip");}
+			if(_toolsToolStrip!=null){_toolsToolStrip.Localize();}
 			if(_toolBar!=null){_toolBar.Localize();}
 			// The first two drop-down items keep their resource key in Tag, so the menu needs at
 			// least two items. A Tag that is not a string passes null to the lookup.
-			if(dateCBCP!=null){dateCBCP.DropDownItems[0].Text=Localizer.GetString(dateCBCP.DropDownItems[0].Tag as string);
-				dateCBCP.DropDownItems[1].Text=Localizer.GetString(dateCBCP.DropDownItems[1].Tag as string);dateCBCP.Tooltip=Localizer.GetString("chart.timeframeselector.rangeDateButton.ToolTip");
+			if(dateCBCP!=null){dateCBCP.DropDownItems[0].Text=Localization2.Translate(dateCBCP.DropDownItems[0].Tag as string);
+				dateCBCP.DropDownItems[1].Text=Localization2.Translate(dateCBCP.DropDownItems[1].Tag as string);dateCBCP.Tooltip=Localization2.Translate("chart.timeframeselector.rangeDateButton.ToolTip");
 			}
-			if(_drawingBtn!=null){_drawingBtn.Tooltip=Localizer.GetString("chart.ChartSymbolSelector.drawingButton.ToolTip");
-				_drawingBtn.ToolStripItemText=Localizer.GetString("chart.autoHideToolStripItem.drawingTool");}
-			if(_analyticsBtn!=null){_analyticsBtn.Tooltip=Localizer.GetString("chart.ChartSymbolSelector.AnalyseToolsButton.ToolTip");_analyticsBtn.ToolStripItemText=Localizer.GetString("chart.autoHideToolStripItem.analyseTools");
+			if(_drawingBtn!=null){_drawingBtn.Tooltip=Localization2.Translate("chart.ChartSymbolSelector.drawingButton.ToolTip");
+				_drawingBtn.ToolStripItemText=Localization2.Translate("chart.autoHideToolStripItem.drawingTool");}
+			if(_analyticsBtn!=null){_analyticsBtn.Tooltip=Localization2.Translate("chart.ChartSymbolSelector.AnalyseToolsButton.ToolTip");_analyticsBtn.ToolStripItemText=Localization2.Translate("chart.autoHideToolStripItem.analyseTools");
 			}
-			if(TradingOnBtnCP!=null){TradingOnBtnCP.Tooltip=Localizer.GetString("chart.ChartSymbolSelector.mouseTradeButton.ToolTip");
+			if(TradingOnBtnCP!=null){TradingOnBtnCP.Tooltip=Localization2.Translate("chart.ChartSymbolSelector.mouseTradeButton.ToolTip");
 			}
-			if(_orderEntryBtn!=null){_orderEntryBtn.Tooltip=Localizer.GetString("chart.ChartSymbolSelector.oeButton.ToolTip");
+			if(_orderEntryBtn!=null){_orderEntryBtn.Tooltip=Localization2.Translate("chart.ChartSymbolSelector.oeButton.ToolTip");
 			}
-			if(newBtnCP!=null){newBtnCP.Tooltip=Localizer.GetString("chart.ChartSymbolSelector.addIndicator.ButtonToolTip");
+			if(newBtnCP!=null){newBtnCP.Tooltip=Localization2.Translate("chart.ChartSymbolSelector.addIndicator.ButtonToolTip");
 			}
-			if(_objectManagerBtn!=null){_objectManagerBtn.Tooltip=Localizer.GetString("chart.ChartSymbolSelector.objectManager.ButtonToolTip");
+			if(_objectManagerBtn!=null){_objectManagerBtn.Tooltip=Localization2.Translate("chart.ChartSymbolSelector.objectManager.ButtonToolTip");
 			}
-			if(_templateBtn!=null){_templateBtn.Tooltip=Localizer.GetString("chart.TemplateList.TemplateButton.Tooltip");}
+			if(_templateBtn!=null){_templateBtn.Tooltip=Localization2.Translate("chart.TemplateList.TemplateButton.Tooltip");}
 			if(_instrLookup!=null){_instrLookup.Localize();
 			}
-			if(_accountSelector!=null){ToolTipManager.Current().RegisterToolTip((Control)_accountSelector,Localizer.GetString("chart.ChartPanel.accountLookup.ToolTip"),false,false);
+			if(_accountSelector!=null){ToolTipManager.Current().SetToolTip((Control)_accountSelector,Localization2.Translate("chart.ChartPanel.accountLookup.ToolTip"),false,false);
 			}
-			if(_accLookup!=null){_accLookup.UpdateTexts();}
+			if(_accountSelector!=null){_accountSelector.UpdateTexts();}
 			// Period items are translated through the key "chart.tool." plus the lowercased item
 			// value. For example, a value of Line looks up "chart.tool.line".
-			if(_lookupPeriodCombo!=null){foreach(Utils.ComboItem t in _lookupPeriodCombo.Items){t.Text=Localizer.GetString("chart.tool."+t.value.ToString().ToLower());
-				}ToolTipManager.Current().RegisterToolTip((Control)_lookupPeriodCombo,Localizer.GetString("chart.StyleButton.ToolTip"),false,false);_lookupPeriodCombo.ToolStripItemText=Localizer.GetString("chart.autoHideToolStripItem.drawingStyle");}
+			if(drawingTypeComboBox!=null){foreach(Utils.ComboItem t in drawingTypeComboBox.Items){t.Text=Localization2.Translate("chart.tool."+t.value.ToString().ToLower());
+				}ToolTipManager.Current().SetToolTip((Control)drawingTypeComboBox,Localization2.Translate("chart.StyleButton.ToolTip"),false,false);drawingTypeComboBox.ToolStripItemText=Localization2.Translate("chart.autoHideToolStripItem.drawingStyle");}
 			// Range items use their value text directly as the resource key.
-			if(_rangeCombo!=null){foreach(Utils.ComboItem t in _rangeCombo.Items){t.Text=Localizer.GetString(t.value.ToString());
-				}ToolTipManager.Current().RegisterToolTip((Control)_rangeCombo,Localizer.GetString("chart.timeframeselector.rangeButton.ToolTip"),false,false);_rangeCombo.ToolStripItemText=Localizer.GetString("chart.autoHideToolStripItem.dataPeriod");
+			if(_rangeCombo!=null){foreach(Utils.ComboItem t in _rangeCombo.Items){t.Text=Localization2.Translate(t.value.ToString());
+				}ToolTipManager.Current().SetToolTip((Control)_rangeCombo,Localization2.Translate("chart.timeframeselector.rangeButton.ToolTip"),false,false);_rangeCombo.ToolStripItemText=Localization2.Translate("chart.autoHideToolStripItem.dataPeriod");
 			}
 			if(widget!=null)((ChartHost)widget).Localize();
 			if(_instrumentInfoCP!=null){_instrumentInfoCP.Localize();}
@@ -283,10 +283,10 @@ namespace App.Panels{
 			bool is_trading_activity=_orderEntryAllowed && !_dataContext.FeatureFlags.IsHidden("PROTECTIVE_ORDERS");
 			// Permissions are checked only when the host has a data cache. Without one, enable
 			// keeps the value from the view-only and instrument test.
-			if(widget!=null && widget.Model.GetDataCache()!=null){
+			if(widget!=null && widget.ViewSettings.GetDataCache()!=null){
 				// A missing FDataCache counts as not permitted because of the ?? false. Trading
 				// also has to be enabled in the session's account data.
-				enable&=(((DataCacheBusinessObject)widget.Model.GetDataCache()).FDataCache?.GetPermissions().IsAllowed("FUNCTION_TRADING",widget.Model.GetDataCache())??false) && Core2.AppContext.AppSession().AccountData.TradingStatus.IsEnabled();
+				enable&=(((DataCacheBusinessObject)widget.ViewSettings.GetDataCache()).FDataCache?.GetPermissions().IsAllowed("FUNCTION_TRADING",widget.ViewSettings.GetDataCache())??false) && Core2.AppContext.AppSession().AccountData.TradingStatus.IsEnabled();
 			}
 			// The button is touched only when its state actually differs. This keeps
 			// RefreshCursorState from running on every tick. View-only is applied again, so the

@@ -23,7 +23,7 @@ namespace App.Panels
 		{
 			get {
 				XmlElement root = base.XmlSettings;
-				chart.SaveElementSettings(root);
+				chart.SaveSettings(root);
 				if (allPricePanel != null)
 				{
 					XmlElement allPriceElement = Resources.SettingsXml.XmlDocumentProvider.CreateElement("allPricePanel");
@@ -39,7 +39,7 @@ namespace App.Panels
 				return root;
 			}
 			set {
-				chart.LoadElementSettings(value);
+				chart.LoadSettings(value);
 				base.XmlSettings=value;
 				
 				// Only a leading "properties" node is scanned for the saved instrument. Each child
@@ -49,7 +49,7 @@ namespace App.Panels
 					for(int k=0;k<child.ChildNodes.Count;k++)
 						if(child.ChildNodes[k].Attributes["name"].Value=="instrument")
 						{
-							savedInstrument = InstrumentFormatter.FromString(child.ChildNodes[k].Attributes["value"].Value);
+							pendingInstrumentDescription = InstrumentFormatter.FromString(child.ChildNodes[k].Attributes["value"].Value);
 							break;
 						}
 				// Sub-panel settings are only stored here and are applied when the sub-panels
@@ -153,7 +153,7 @@ namespace App.Panels
 			{
 				case VisualTradingAction.PrepareBo:
 					{
-						var placeOrderParams = (AdvancedChartTradingOperationValues == null) ? null : AdvancedChartTradingOperationValues.OrderParams;
+						var placeOrderParams = (AdvancedChartTradingOperationValues == null) ? null : AdvancedChartTradingOperationValues.Order;
 						if (placeOrderParams == null)
 							return;
 						// Decided before the order type is overwritten below, so the ticket choice
@@ -161,21 +161,21 @@ namespace App.Panels
 						// 10076 never opens the ticket.
 						bool isTicket=chart.Options.UseOrderTicket? (placeOrderParams.GetOrderType()!=10076):false;
 						if(!isTicket)
-							placeOrderParams.SetPlacedFrom(orderEntryPanel.VisualPlacedFrom);
+							placeOrderParams.SetPlacedFrom(_orderEntryPanel.VisualPlacedFrom);
 						placeOrderParams.SetOrderType(tradingSettings.OrderType);
 						placeOrderParams.SetTimeInForce(tradingSettings.TimeInForce);
 						
 						// Runs after SetOrderType, so the check sees the configured default type
 						// rather than the one the chart supplied.
-						if (com.TalnoNor.Trading.util.Utils.UseStopLimitForStops() &&
+						if (com.TalnoNor.Trading.util.Utils.UseStopLimit() &&
 							(placeOrderParams.GetOrderType() == 10073 || placeOrderParams.GetOrderType() == 10033))
 						{
 							// The conversion happens only when the account filter allows type
 							// 10033 for the selected account, instrument and product type;
 							// otherwise the order keeps its plain stop type.
 							var checkResult = AccountFilterEvaluator.Evaluate(new TradeHistory.AccountFilter(
-								new List<com.TalnoNor.Trading.cache.Account>(){orderEntryPanel.SelectedAccount},
-								Instrument, 10033, orderEntryPanel.ProductType));
+								new List<com.TalnoNor.Trading.cache.Account>(){_orderEntryPanel.SelectedAccount},
+								Instrument, 10033, _orderEntryPanel.ProductType));
 							if(checkResult.IsAllowed)
 							{
 								placeOrderParams.SetExecutionType(10033);
@@ -196,22 +196,22 @@ namespace App.Panels
 
 						// Uses AdvancedChartTradingOperationValues directly; it is non-null here
 						// because a null value already returned above with placeOrderParams null.
-						if (AdvancedChartTradingOperationValues.OrderParams.GetExtension() != null)
+						if (AdvancedChartTradingOperationValues.Order.GetExtension() != null)
 						{
-							var holdData = AdvancedChartTradingOperationValues.OrderParams.GetExtension();
-							holdData.Offset = com.TalnoNor.Trading.util.Utils.StopLimitOffset;
-							AdvancedChartTradingOperationValues.OrderParams.SetOrderType(tradingSettings.OrderType);
+							var holdData = AdvancedChartTradingOperationValues.Order.GetExtension();
+							holdData.StopLimitOffset = com.TalnoNor.Trading.util.Utils.StopLimitOffset;
+							AdvancedChartTradingOperationValues.Order.SetOrderType(tradingSettings.OrderType);
 							holdData.OrderType = tradingSettings.OrderType;
 						}
-						if (orderEntryPanel.Visible)
-							orderEntryPanel.UpdateParams(AdvancedChartTradingOperationValues.OrderParams);
+						if (_orderEntryPanel.Visible)
+							_orderEntryPanel.ApplyParams(AdvancedChartTradingOperationValues.Order);
 						// Only one path runs: the separate ticket form or the embedded order entry
 						// panel. Both are still refreshed with UpdateParams above when the panel
 						// is visible.
 						if (isTicket)
-							TradeViaOe(AdvancedChartTradingOperationValues.OrderParams);
+							TradeViaOe(AdvancedChartTradingOperationValues.Order);
 						else
-							orderEntryPanel.ApplyParams(AdvancedChartTradingOperationValues.OrderParams);
+							_orderEntryPanel.ApplyParams(AdvancedChartTradingOperationValues.Order);
 						return;
 					}
 				case VisualTradingAction.SetRightScale:
@@ -241,7 +241,7 @@ namespace App.Panels
 						return;
 					}
 				default:
-					orderEntryPanel.VisualTrading(parentBaseOrderPosition, AdvancedChartTradingOperation, AdvancedChartTradingOperationValues);
+					_orderEntryPanel.VisualTrading(parentBaseOrderPosition, AdvancedChartTradingOperation, AdvancedChartTradingOperationValues);
 					return;
 			}
 		}
@@ -257,8 +257,8 @@ namespace App.Panels
 				case ChartAlertsOperation.RemoveAlert:
 					// With ConfirmActions off, the alert is deleted without asking.
 					if (!com.TalnoNor.Trading.util.Utils.ConfirmActions ||
-						DialogResult.OK == OrderEntry2.AdvancedMessageBox.ShowOnUiThread(Resources.Localizer.GetString("screen.Alerts.RemoveAlertMessage"), 
-						Resources.Localizer.GetString("screen.Alerts.Alert"),
+						DialogResult.OK == OrderEntry2.AdvancedMessageBox.ShowOnUiThread(Charting.Localization2.Translate("screen.Alerts.RemoveAlertMessage"), 
+						Charting.Localization2.Translate("screen.Alerts.Alert"),
 						MessageBoxButtons.OKCancel, com.TalnoNor.Trading.controls.element.AdvancedMessageBoxIcon.Question))
 					{
 						AlertManagement.AlertManager.Instance.SendCommand(instrumentAlert.AlertID,
@@ -308,7 +308,7 @@ namespace App.Panels
 					placeOrderParams.SetInstrumentDescription(Instrument?.InstrumentDescription);
 				if (placeOrderParams.GetProductType() == null)
 				{
-					var productType = orderEntryPanel.ProductType;
+					var productType = _orderEntryPanel.ProductType;
 					placeOrderParams.SetProductType(productType);
 				}
 				if (placeOrderParams.GetQuantity() == null)
@@ -341,47 +341,47 @@ namespace App.Panels
 					newCommand.CopyFrom(parentOrder);
 					// The sides are set to Price because the copied values are absolute prices
 					// now, not offsets.
-					newCommand.StopLossSide = global::App.Alerts.OffsetType.Price;
-					newCommand.TakeProfitSide = global::App.Alerts.OffsetType.Price;
+					newCommand.SlMode = global::App.Alerts.OffsetType.Price;
+					newCommand.TpMode = global::App.Alerts.OffsetType.Price;
 
-					if (!parentOrder.IsStopLossEmpty())
+					if (!parentOrder.IsSlEmpty())
 					{
-						newCommand.StopLoss = global::Pricing.PriceCalculator.CalculatePositionSlTp(Instrument,belongByOco,
-							true, price, parentOrder.StopLoss, parentOrder.StopLossSide);
+						newCommand.SlValue = global::Pricing.PriceCalculator.CalculatePositionSlTp(Instrument,belongByOco,
+							true, price, parentOrder.SlValue, parentOrder.SlMode);
 					}
-					if (!parentOrder.IsStopLimitEmpty())
+					if (!parentOrder.IsSlLimitEmpty())
 					{
-						newCommand.StopLimit = global::Pricing.PriceCalculator.CalculateStopLimitPrice(Instrument,belongByOco,
-							price, parentOrder.StopLoss, parentOrder.StopLimit, parentOrder.StopLossSide);
+						newCommand.SlLimitValue = global::Pricing.PriceCalculator.CalculateLimitPrice(Instrument,belongByOco,
+							price, parentOrder.SlValue, parentOrder.SlLimitValue, parentOrder.SlMode);
 					}
-					if (!parentOrder.IsTakeProfitEmpty())
+					if (!parentOrder.IsTpEmpty())
 					{
-						newCommand.TakeProfit = global::Pricing.PriceCalculator.CalculatePositionSlTp(Instrument, belongByOco,
-							false, price, parentOrder.TakeProfit, parentOrder.TakeProfitSide);
+						newCommand.TpValue = global::Pricing.PriceCalculator.CalculatePositionSlTp(Instrument, belongByOco,
+							false, price, parentOrder.TpValue, parentOrder.TpMode);
 					}
 					placeOrderParams.SetSlTp(newCommand);
 				}
 
 				// Only one ticket is kept. An open one is reused and refilled, and a new one is
 				// built only when none exists or its OrderEntry is gone.
-				if (orderEntryForm==null || orderEntryForm.OrderEntry==null)
+				if (orderEntryForm==null || orderEntryForm.OrderEntryControl==null)
 				{
 					orderEntryForm = new AdvancedOrderEntryPanel(Core2.AppContext.AppSession(), null, false, false);
 					if (!orderEntryForm.HasSavedSettings)
 						orderEntryForm.SaveDeafaultSettings(true);
 					orderEntryForm.StartPosition = FormStartPosition.CenterScreen;
 					orderEntryForm.populate();
-					orderEntryForm.OrderEntry.ApplyParams(placeOrderParams);
+					orderEntryForm.OrderEntryControl.ApplyParams(placeOrderParams);
 					// The handler is detached again in OnOeFormClosed, so the closed form does not
 					// keep this panel referenced.
-					orderEntryForm.OrderEntry.CancelRequested+=OnOeFormClosed;
+					orderEntryForm.OrderEntryControl.CancelRequested+=OnOeFormClosed;
 					orderEntryForm.CanDock=orderEntryForm.CanFloat=orderEntryForm.IsInitialized=false;
 					orderEntryForm.IsTicket = true;
 					orderEntryForm.Owner = this;
-					Application2.DockManager.ShowForm(orderEntryForm, true, true);
+					Application2.Instance.ShowForm(orderEntryForm, true, true);
 				}
 				else
-					orderEntryForm.OrderEntry.ApplyParams(placeOrderParams);
+					orderEntryForm.OrderEntryControl.ApplyParams(placeOrderParams);
 			}
 			catch (Exception sdw) {
 				com.TalnoNor.Trading.util.Utils.LogException(sdw, "AdvancedChartPanel::TradeViaOe");
@@ -392,7 +392,7 @@ namespace App.Panels
 		/// Clearing orderEntryForm makes the next TradeViaOe build a fresh ticket.
 		/// </summary>
 		void OnOeFormClosed() {
-			orderEntryForm.OrderEntry.CancelRequested -= OnOeFormClosed;
+			orderEntryForm.OrderEntryControl.CancelRequested -= OnOeFormClosed;
 			orderEntryForm.destroy();
 			orderEntryForm.Close();
 			orderEntryForm = null;

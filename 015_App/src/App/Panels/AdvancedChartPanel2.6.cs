@@ -85,13 +85,13 @@ namespace App.Panels
 					// The property dialog is modal, so the chart refresh below runs after it
 					// closes, whatever the dialog result.
 					bool result = App.Binding.PropertiesForm.ShowModal(new ControlLayout.ButtonBarInfo(propertiesOnly, new EditedSettings(propertiesOnly, callerOnly, null), ControlLayout.FormMode.OkCancel));
-					((ChartHost)graphPanelControl).RefreshAdvancedChartPanel();
+					((ChartHost)chart).RequestRedraw();
 					return result;
 				case ScreenAction.GetSubscribedSymbols:
 					// Only the first selected instrument is applied to the chart, but the whole
 					// selection is returned to the caller. An empty selection returns null and
 					// leaves the chart unchanged.
-					List<InstrumentDescription> instrumentDescriptions = AdvancedSymbolLookupDropDownForm.SelectInstruments(chartSymbol.SymbolsText, this, false, null, false, true, SymbolLookupMode.Default);
+					List<InstrumentDescription> instrumentDescriptions = AdvancedSymbolLookupDropDownForm.SelectInstruments(_instrLookup.DataProvider, this, false, null, false, true, SymbolLookupMode.Default);
 					if (instrumentDescriptions.Count == 0)
 					{
 						return null;
@@ -100,11 +100,11 @@ namespace App.Panels
 					// current instrument but the descriptions are still returned.
 					var instrumentObject = ((InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache()).GetByDescription(instrumentDescriptions[0]);
 					if (instrumentObject != null)
-						chartSymbol.SetInstrument(instrumentObject, false);
+						_instrLookup.SelectInstrument(instrumentObject, false);
 					return instrumentDescriptions;
 				case ScreenAction.TogglePeriodOptions:
-					btnObjectManager.Checked = true;
-					((Control)btnObjectManager).Invalidate();
+					_objectManagerBtn.Checked = true;
+					((Control)_objectManagerBtn).Invalidate();
 					if (parameters != null && parameters["objectManagerType"] is ObjectManagerType)
 					{
 						ChartObjectManagerForm.ShowForPanel(this, (ObjectManagerType)parameters["objectManagerType"]);
@@ -131,10 +131,10 @@ namespace App.Panels
 							showOrder(null, EventArgs.Empty);
 							break;
 						case "LEVEL2PANEL":
-							PanelManager.PanelFactory.CopyFromLevel2Panel(this);
+							PanelManager.Instance.CopyFromLevel2Panel(this);
 							break;
 						case "NEWTRADESPANEL":
-							PanelManager.PanelFactory.CopyFromTimesSalesPanel(this);
+							PanelManager.Instance.CopyFromTimesSalesPanel(this);
 							break;
 					}
 					return null;
@@ -144,15 +144,15 @@ namespace App.Panels
 					{
 						// The toggle is shown as checked only while the script picker is open. It
 						// is reset afterwards whatever the picker returns.
-						btnScriptLookup.Checked = true;
-						((Control)btnScriptLookup).Invalidate();
+						newBtnCP.Checked = true;
+						((Control)newBtnCP).Invalidate();
 						scriptLookup = ScriptsLookupScreen.ShowScriptPicker((ScriptLookupMode)parameters["ScriptLookupMode"]);
-						btnScriptLookup.Checked = false;
-						((Control)btnScriptLookup).Invalidate();
+						newBtnCP.Checked = false;
+						((Control)newBtnCP).Invalidate();
 					}
 					return scriptLookup;
 				case ScreenAction.AddOverlayFromScript:
-					OverlayScreen.EditOverlay(graphPanelControl, (IOverlay)parameters["overlay"]);
+					OverlayScreen.EditOverlay(chart, (IOverlay)parameters["overlay"]);
 					return null;
 				case ScreenAction.OpenScript:
 					ScriptsLookupScreen.OpenScript((string)parameters["fileName"], false);
@@ -185,7 +185,7 @@ namespace App.Panels
 							// Returns three flags: whether the side panel is shown, whether the
 							// shown panel holds data, and whether the analysis element is usable
 							// for the current instrument and time frame.
-							return new object[] { allPriceSettings.IsVisible, (allPriceSettings.IsVisible && allPricePanel != null && allPricePanel.DataStore.ItemCount > 0), (allPriceAnalysis != null && allPriceAnalysis.CheckInstrument() && allPriceAnalysis.CheckTimeFrame()) };
+							return new object[] { allPriceSettings.IsVisible, (allPriceSettings.IsVisible && allPricePanel != null && allPricePanel.DataStore.RowCount > 0), (allPriceAnalysis != null && allPriceAnalysis.CheckInstrument() && allPriceAnalysis.CheckTimeFrame()) };
 						case ToolBarType.TimeSalesAnalysis:
 							if (isSet)
 							{
@@ -194,27 +194,27 @@ namespace App.Panels
 							}
 							// Same three flags as the all-price case, except the usability flag
 							// also requires bar analysis mode.
-							return new object[] { timeSalesSettings.IsVisible, (timeSalesSettings.IsVisible && timeSalesPanel?.DataStore != null && timeSalesPanel.DataStore.ItemCount > 0), (timeSalesSettings.AnalysisMode == AnalysisDisplayMode.BarAnalysis && timeSalesAnalysis != null && timeSalesAnalysis.CheckInstrument() && timeSalesAnalysis.CheckTimeFrame()) };
+							return new object[] { timeSalesSettings.IsVisible, (timeSalesSettings.IsVisible && timeSalesPanel?.DataStore != null && timeSalesPanel.DataStore.RowCount > 0), (timeSalesSettings.AnalysisMode == AnalysisDisplayMode.BarAnalysis && timeSalesAnalysis != null && timeSalesAnalysis.CheckInstrument() && timeSalesAnalysis.CheckTimeFrame()) };
 					}
 					break;
 				case ScreenAction.ShowNewOverlay:
 					btnTransfer.Checked = true;
 					((Control)btnTransfer).Invalidate();
-					if (graphPanelControl != null)
+					if (chart != null)
 					{
-						OverlayScreen.ShowNewOverlayDialog(graphPanelControl);
+						OverlayScreen.ShowNewOverlayDialog(chart);
 					}
 					btnTransfer.Checked = false;
 					((Control)btnTransfer).Invalidate();
 					return null;
 				case ScreenAction.OpenPanels:
-					if (PanelManager.PanelFactory != null)
+					if (PanelManager.Instance != null)
 					{
-						PanelManager.PanelFactory.OpenPanels(this, (object[])parameters["objectArray"]);
+						PanelManager.Instance.OpenPanels(this, (object[])parameters["objectArray"]);
 					}
 					break;
 				case ScreenAction.ShowChartProperties:
-					chartPropertiesForm.Chart = graphPanelControl;
+					chartPropertiesForm.Chart = chart;
 					chartPropertiesForm.ShowFor(this.FindForm());
 					break;
 				case ScreenAction.ShowAdvancedMessageBox:
@@ -249,7 +249,7 @@ namespace App.Panels
 					break;
 				case ScreenAction.IsTradingFlag:
 					return !Utils.SingleOrderMode && !Core2.FeatureToggles.IsViewerMode() && RssManagement.AppContext.ScriptFoundry != null &&
-					       Core2.AppContext.AppSession().AccountData.IsFunctionEnabled("FUNCTION_SCRIPT_BUILDER");
+					       Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_SCRIPT_BUILDER");
 				case ScreenAction.ShowEditOrderHandler:
 					var order = parameters["order"] as Order;
 					var rectArea = parameters["rectArea"] as Rectangle?;
@@ -261,30 +261,30 @@ namespace App.Panels
 						{
 							editFastOrderBarPanel = new NumericInput();
 							editFastOrderBarPanel.ChangeColorByTradingFlag(true);
-							editFastOrderBarPanel.ChangeTheme();
-							((Control)editFastOrderBarPanel.EditOrderPriceTextBox).KeyDown += OnInlineEditorKey;
-							((Control)editFastOrderBarPanel.EditOrderPriceTextBox).LostFocus += OnContentPanelLayout;
+							editFastOrderBarPanel.ThemeChanged();
+							((Control)editFastOrderBarPanel.InnerControl).KeyDown += OnInlineEditorKey;
+							((Control)editFastOrderBarPanel.InnerControl).LostFocus += OnContentPanelLayout;
 						}
 						((Control)editFastOrderBarPanel).Location = rectArea.Value.Location;
 						((Control)editFastOrderBarPanel).Size = rectArea.Value.Size;
-						((Control)editFastOrderBarPanel.EditOrderPriceTextBox).Tag = order;
+						((Control)editFastOrderBarPanel.InnerControl).Tag = order;
 						// The price editor is re-bound for every edit because the order held in
 						// Tag and the instrument may have changed.
-						ComboBoxHelper.BindOrderPriceEditor(editFastOrderBarPanel.EditOrderPriceTextBox, getInstrument(), Core.GetSettings(), GetAccount());
+						ComboBoxHelper.BindOrderPriceEditor(editFastOrderBarPanel.InnerControl, getInstrument(), Core.GetSettings(), GetAccount());
 
 						// Converts the order quantity into the unit shown in the editor. In lots
 						// mode the raw quantity is used as it is; otherwise it is multiplied by
 						// the instrument lot size. Example: a quantity of 2 with a lot size of 100
 						// shows as 200.
-						var lotSize = Core2.AppContext.AppSession().GetSettings().ShowInLots ? ((InstrumentOrderBase)order).GetQuantity() : ((InstrumentOrderBase)order).GetQuantity() * ((InstrumentOrderBase)order).GetInstrument().LotSize;
+						var lotSize = Core2.AppContext.AppSession().GetSettings().IsQuantityInLots ? ((InstrumentOrderBase)order).GetQuantity() : ((InstrumentOrderBase)order).GetQuantity() * ((InstrumentOrderBase)order).GetInstrument().LotSize;
 						editFastOrderBarPanel.SetQuantity((decimal)lotSize);
 
 						// Adding the editor again each time is harmless: a control that is already
 						// in the collection stays where it is, and BringToFront keeps it above the
 						// chart.
-						chartContainer.ContentPanel.Controls.Add(editFastOrderBarPanel);
+						_toolStripContainer.ContentPanel.Controls.Add(editFastOrderBarPanel);
 						((Control)editFastOrderBarPanel).BringToFront();
-						((Control)editFastOrderBarPanel.EditOrderPriceTextBox).Focus();
+						((Control)editFastOrderBarPanel.InnerControl).Focus();
 					}
 					break;
 				case ScreenAction.ShowCancelAllFastOrdersHandler:
@@ -305,15 +305,15 @@ namespace App.Panels
 			{
 				case ChartActionType.ZoomToFitAllData:
 					List<IAdvancedChartTimeSeriesDrawings> timeSeriesList = new List<IAdvancedChartTimeSeriesDrawings>();
-					timeSeriesList.Add(graphPanelControl.CandleStickTimeSeries);
-					timeSeriesList.Add(graphPanelControl.BarTimeSeries);
+					timeSeriesList.Add(chart.CandleStickTimeSeries);
+					timeSeriesList.Add(chart.BarTimeSeries);
 					foreach (IAdvancedChartTimeSeriesDrawings timeSeries in timeSeriesList)
 					{
 						if (((ChartElement)timeSeries).Visible && timeSeries.CheckInstrument() && timeSeries.CheckTimeFrame())
 						{
 							// Only visible series that pass the instrument and time frame checks
 							// are reset, so a hidden series keeps its zoom.
-							timeSeries.SetDeafaultRange(graphPanelControl.Area, true);
+							timeSeries.SetDeafaultRange(chart.MainWindow2, true);
 							timeSeries.ResumeAutoPaning();
 						}
 					}
@@ -322,10 +322,10 @@ namespace App.Panels
 					// These two actions assume the side analysis elements already exist; until
 					// EnsureMainChart or EnsureSecondaryChart has created them, the field is null
 					// here.
-					this.allPriceAnalysis.SetDeafaultRange(graphPanelControl.Area, true);
+					this.allPriceAnalysis.SetDeafaultRange(chart.MainWindow2, true);
 					break;
 				case ChartActionType.ZoomInXAxisOnlyForImpliedVolumePanel:
-					this.timeSalesAnalysis.SetDeafaultRange(graphPanelControl.Area, true);
+					this.timeSalesAnalysis.SetDeafaultRange(chart.MainWindow2, true);
 					break;
 			}
 		}
@@ -350,11 +350,11 @@ namespace App.Panels
 			try
 			{
 				if (!Utils.SyncCharts) return;
-				foreach (ApplicationPanelBase panel in Application2.DockManager.Workspace.Panels)
+				foreach (ApplicationPanelBase panel in Application2.Instance.ActiveWorkspace.Panels)
 				{
 					if (panel is AdvancedChartPanel2 chartPanel && panel != this)
 					{
-						chartPanel.graphPanelControl.ScrollTo(time, price);
+						chartPanel.chart.ScrollTo(time, price);
 					}
 					else if (panel is GridPanel group && panel != this)
 					{
@@ -363,7 +363,7 @@ namespace App.Panels
 						// remaining panels are then not scrolled.
 						foreach (ApplicationPanelBase child in group.ChildPanels)
 						{
-							((AdvancedChartPanel2)child).graphPanelControl.ScrollTo(time, price);
+							((AdvancedChartPanel2)child).chart.ScrollTo(time, price);
 						}
 					}
 				}
@@ -379,7 +379,7 @@ namespace App.Panels
 		/// </summary>
 		private void EnsureMainChart()
 		{
-			if (graphPanelControl == null) return;
+			if (chart == null) return;
 
 			if (allPricePanel == null)
 			{
@@ -391,7 +391,7 @@ namespace App.Panels
 				((Control)allPriceSplitter).Visible = false;
 				sidePanelHost.Controls.Add(allPriceSplitter);
 
-				allPricePanel = new AllPricePanel(PanelContext, allPriceSettings);
+				allPricePanel = new AllPricePanel(Core, allPriceSettings);
 				allPricePanel.TopLevel = false;
 				allPricePanel.FormBorderStyle = FormBorderStyle.None;
 				allPricePanel.IsEmbedded = true;
@@ -420,12 +420,12 @@ namespace App.Panels
 
 			if (allPriceAnalysis == null)
 			{
-				allPriceAnalysis = new BarAnalysisElement((ChartHost)graphPanelControl, allPriceSettings.Position);
+				allPriceAnalysis = new BarAnalysisElement((ChartHost)chart, allPriceSettings.Dock);
 				allPriceAnalysis.FollowsChart = true;
 				((AnalysisElementBase)allPriceAnalysis).Priority = 15;
-				((AnalysisElementBase)allPriceAnalysis).Title = Localizer.GetString("panel.AllPrice.Name");
+				((AnalysisElementBase)allPriceAnalysis).Title = Localization2.Translate("panel.AllPrice.Name");
 				((ChartElement)allPriceAnalysis).Visible = false;
-				graphPanelControl.Area.Elements.Add(allPriceAnalysis);
+				chart.MainWindow2.Renderers.Add(allPriceAnalysis);
 				((AnalysisElementBase)allPriceAnalysis).SubscribeRangeChanged(allPricePanel.SetTimeRange);
 			}
 
@@ -433,10 +433,10 @@ namespace App.Panels
 			{
 				allPriceMarkers = new PriceMarkersElement(allPriceSettings);
 				((ChartElement)allPriceMarkers).Visible = allPriceSettings.ShowMarkers;
-				graphPanelControl.Area.Elements.Add(allPriceMarkers);
+				chart.MainWindow2.Renderers.Add(allPriceMarkers);
 			}
 
-			var series = graphPanelControl.CurrentSeries;
+			var series = chart.CurrentSeries;
 			// The cash item goes to the panel on every call, not just when the panel is first
 			// created, so it follows the current chart data.
 			if (series != null && series.GetCashItem() != null)
@@ -447,10 +447,10 @@ namespace App.Panels
 
 		private void OnChartAutoScaleChanged()
 		{
-			if (graphPanelControl == null) return;
+			if (chart == null) return;
 			// The all-price panel's loading state takes precedence whenever that panel exists; the
 			// time-and-sales state is used only when it does not.
-			graphPanelControl.SetLoadingIndicator(allPricePanel != null ? allPricePanel.IsLoading : timeSalesPanel != null ? timeSalesPanel.IsLoading : false);
+			chart.SetLoading(allPricePanel != null ? allPricePanel.IsLoading : timeSalesPanel != null ? timeSalesPanel.IsLoading : false);
 		}
 
 		/// <summary>
@@ -459,7 +459,7 @@ namespace App.Panels
 		/// </summary>
 		private void EnsureSecondaryChart()
 		{
-			if (graphPanelControl == null || graphPanelControl.Area == null || graphPanelControl.Area.Elements == null) return;
+			if (chart == null || chart.MainWindow2 == null || chart.MainWindow2.Renderers == null) return;
 
 			if (timeSalesPanel == null)
 			{
@@ -469,7 +469,7 @@ namespace App.Panels
 				((Control)timeSalesSplitter).Visible = false;
 				sidePanelHost.Controls.Add(timeSalesSplitter);
 
-				timeSalesPanel = new TimeSalesPanel(PanelContext, false, false, false, true, true);
+				timeSalesPanel = new TimeSalesPanel(Core, false, false, false, true, true);
 				timeSalesPanel.TopLevel = false;
 				timeSalesPanel.FormBorderStyle = FormBorderStyle.None;
 				timeSalesPanel.Dock = timeSalesSettings.GetDock();
@@ -496,31 +496,31 @@ namespace App.Panels
 
 			if (timeSalesAnalysis == null)
 			{
-				timeSalesAnalysis = new BarAnalysisElement((ChartHost)graphPanelControl, timeSalesSettings.Position);
+				timeSalesAnalysis = new BarAnalysisElement((ChartHost)chart, timeSalesSettings.Dock);
 				((ChartElement)timeSalesAnalysis).Visible = false;
-				((AnalysisElementBase)timeSalesAnalysis).Title = Localizer.GetString("chart.timeAndSalesBarAnalysis.Name");
+				((AnalysisElementBase)timeSalesAnalysis).Title = Localization2.Translate("chart.timeAndSalesBarAnalysis.Name");
 				((AnalysisElementBase)timeSalesAnalysis).Priority = 20;
 				timeSalesAnalysis.VolumeMaxWidth = 1000;
 				timeSalesAnalysis.VolumeMaxDefaultWidth = 10000;
-				graphPanelControl.Area.Elements.Add(timeSalesAnalysis);
+				chart.MainWindow2.Renderers.Add(timeSalesAnalysis);
 				((AnalysisElementBase)timeSalesAnalysis).SubscribeRangeChanged(RequestDataRangeFromTicks);
 			}
 
 			if (timeSalesIndicator == null)
 			{
 				timeSalesIndicator = new TimeSalesIndicator(timeSalesSettings.IndicatorSettings);
-				((ChartElement)timeSalesIndicator).Series = (BarSeries)graphPanelControl.CurrentSeries;
+				((ChartElement)timeSalesIndicator).Series = (BarSeries)chart.CurrentSeries;
 				// Inserts the indicator just before the element preceding the main series element,
 				// so it draws behind the main series. If the main series element is not in the
 				// list, IndexOf returns -1 and the index becomes -2, which makes Insert throw.
-				graphPanelControl.Area.Elements.Insert(graphPanelControl.Area.Elements.IndexOf((ChartElement)graphPanelControl.MainSeriesElement) - 1, timeSalesIndicator);
+				chart.MainWindow2.Renderers.Insert(chart.MainWindow2.Renderers.IndexOf((ChartElement)chart.eiy) - 1, timeSalesIndicator);
 				timeSalesIndicator.SubscribeTimeRangeChanged(RequestDataRange);
 			}
 		}
 
 		private void OnChartRefreshRequested(object sender, EventArgs e)
 		{
-			graphPanelControl.Bridge.RequestRefresh();
+			chart.ActionProcessor.RequestRefresh();
 		}
 
 		protected override void OnLayout(LayoutEventArgs levent)
@@ -554,9 +554,9 @@ namespace App.Panels
 			// only the toggle buttons above are refreshed before that.
 			if (!isLayoutReady) return;
 
-			if (drawingToolBar != null)
+			if (_toolsToolStrip != null)
 			{
-				drawingToolBar.UpdateLayout();
+				_toolsToolStrip.UpdateLayout();
 			}
 			if (refreshPanel != null)
 			{
@@ -594,7 +594,7 @@ namespace App.Panels
 				// every refresh.
 				var isVisible = ((ChartElement)allPriceAnalysis).Visible;
 				((ChartElement)allPriceAnalysis).Visible = allPriceSettings.IsVisible && allPriceSettings.SeriesMode == SeriesDisplayMode.BarAnalysis;
-				if (((ChartHost)graphPanelControl).HasCorrectData)
+				if (((ChartHost)chart).HasCorrectData)
 				{
 					if (!allPriceSettings.IsVisible)
 					{
@@ -635,7 +635,7 @@ namespace App.Panels
 				bool wasIndicatorVisible = ((ChartElement)timeSalesIndicator).Visible;
 				((ChartElement)timeSalesIndicator).Visible = timeSalesSettings.IsVisible && timeSalesSettings.AnalysisMode == AnalysisDisplayMode.Indicator;
 				((ChartElement)timeSalesAnalysis).Visible = timeSalesSettings.IsVisible && timeSalesSettings.AnalysisMode == AnalysisDisplayMode.BarAnalysis;
-				if (((ChartElement)timeSalesAnalysis).Visible && wasAnalysisVisible != ((ChartElement)timeSalesAnalysis).Visible && ((ChartHost)graphPanelControl).HasCorrectData)
+				if (((ChartElement)timeSalesAnalysis).Visible && wasAnalysisVisible != ((ChartElement)timeSalesAnalysis).Visible && ((ChartHost)chart).HasCorrectData)
 				{
 					timeSalesAnalysis.SetDefaultValues();
 					if (((AnalysisElementBase)timeSalesAnalysis).Range.IsValid)
@@ -644,7 +644,7 @@ namespace App.Panels
 						RequestDataRange(timeSalesAnalysis.GetRangeStart(), timeSalesAnalysis.GetRangeEnd());
 					}
 				}
-				if (((ChartElement)timeSalesIndicator).Visible && !wasIndicatorVisible && ((ChartHost)graphPanelControl).HasCorrectData)
+				if (((ChartElement)timeSalesIndicator).Visible && !wasIndicatorVisible && ((ChartHost)chart).HasCorrectData)
 				{
 					timeSalesIndicator.Reload();
 				}
@@ -657,8 +657,8 @@ namespace App.Panels
 
 		public void ResetObjectManagerToggle()
 		{
-			btnObjectManager.Checked = false;
-			((Control)btnObjectManager).Invalidate();
+			_objectManagerBtn.Checked = false;
+			((Control)_objectManagerBtn).Invalidate();
 		}
 
 		private void OnToolBarCheckedChanged(object sender, bool visible)
@@ -682,11 +682,11 @@ namespace App.Panels
 
 		public void CycleDrawingType()
 		{
-			List<AdvancedChartDrawingType> drawingClasses = graphPanelControl.AnalysisModeDrawingTypeProvider.GetTypesListWithUpdatedShowModeStatus(graphPanelControl.GetInstrument());
+			List<AdvancedChartDrawingType> drawingClasses = chart.AnalysisModeDrawingTypeProvider.GetTypesListWithUpdatedShowModeStatus(chart.GetInstrument());
 			// IndexOf returns -1 when the current drawing type is not in the list, so the +1
 			// starts the cycle at the first entry. Example: with 3 types and the current one at
 			// index 2, the next index is 3, which wraps to 0.
-			int newIndexOfDrawingClasses = drawingClasses.IndexOf(graphPanelControl.MainSeriesElement.DrawingType) + 1;
+			int newIndexOfDrawingClasses = drawingClasses.IndexOf(chart.eiy.DrawingType) + 1;
 			if (newIndexOfDrawingClasses >= drawingClasses.Count)
 			{
 				newIndexOfDrawingClasses = 0;
@@ -694,7 +694,7 @@ namespace App.Panels
 
 			// The final flag selects the drawing type whose index was computed above, wrapping at
 			// the end of the list.
-			graphPanelControl.Bridge.ProcessAdvancedChartAction(ChartAction.GetNumericCode(ChartActionType.CheckOrUnCheckAnalysisModeButton, drawingClasses[newIndexOfDrawingClasses], true), false);
+			chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.GetNumericCode(ChartActionType.CheckOrUnCheckAnalysisModeButton, drawingClasses[newIndexOfDrawingClasses], true), false);
 		}
 
 		#endregion

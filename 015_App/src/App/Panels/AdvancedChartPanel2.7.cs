@@ -26,7 +26,7 @@ namespace App.Panels
             // the active window. Detached windows are never included.
             foreach (var container in this.chartControl.Containers)
                 foreach (var window in container.Windows)
-                    if (window.IsDetached == false && this.chartControl.ActiveWindow.IsAlternatePlan != window.IsAlternatePlan)
+                    if (window.IsDetached == false && this.chartControl.MainWindow.IsAlternatePlan != window.IsAlternatePlan)
                         linkedWindows.Add(window);
 
             // With at least one such window, each one is reopened on its own plan. With none,
@@ -43,7 +43,7 @@ namespace App.Panels
             {
                 // The plan is read once before the loop, so every window gets the same action even
                 // if opening a plan changes which window is active.
-                Charting.ChartActionType planAction = this.chartControl.ActiveWindow.IsAlternatePlan ? Charting.ChartActionType.OPEN_PLAN2 : Charting.ChartActionType.OPEN_PLAN1;
+                Charting.ChartActionType planAction = this.chartControl.MainWindow.IsAlternatePlan ? Charting.ChartActionType.OPEN_PLAN2 : Charting.ChartActionType.OPEN_PLAN1;
                 foreach (var container in this.chartControl.Containers)
                     foreach (var window in container.Windows)
                         this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(planAction, window, true), false);
@@ -173,7 +173,7 @@ namespace App.Panels
                     // on the active window's tool set. Dropping either step may leave drawings
                     // behind on one side.
                     this.chartControl.ActionProcessor.ProcessAdvancedChartAction(Charting.ChartAction.Create(Charting.ChartActionType.REMOVE_ALL_TOOLS, null, true), false);
-                    this.chartControl.ActiveWindow.Tools.RemoveAllTools();
+                    this.chartControl.MainWindow.Tools.RemoveAllTools();
                     break;
                 case 123:
                     this.chartControl.ResetView();
@@ -220,7 +220,7 @@ namespace App.Panels
                     break;
 
                 case 187:
-                    this.orderEntry.ApplyPositionQuantity();
+                    this._orderEntryPanel.ApplyPositionQuantity();
                     break;
 
                 case 206:
@@ -319,7 +319,7 @@ namespace App.Panels
                 // active window's plot area, converted to a time value. For example, with a right
                 // edge at 800 px the marker gets the time value found at 790 px. The anchor
                 // depends on the current scroll and zoom.
-                marker.Points[0][0] = this.chartControl.ActiveWindow.TimeAxis.PixelToValue(this.chartControl.ActiveWindow.GetPlotBounds().Right - 10);
+                marker.Points[0][0] = this.chartControl.MainWindow.TimeAxis.PixelToValue(this.chartControl.MainWindow.GetPlotBounds().Right - 10);
                 // The price sets the marker's vertical level, and Points[0] is its only anchor
                 // point here.
                 marker.Points[0][1] = price;
@@ -335,15 +335,15 @@ namespace App.Panels
         private bool HasChartFunctionEnabled()
         {
             // The checks stop at the first enabled flag, so the remaining flags are not queried.
-            if (!FeatureToggles.FeatureFlags.IsEnabled("FUNCTION_CHART_BAR_PATTERN") &&
-                !FeatureToggles.FeatureFlags.IsEnabled("FUNCTION_CHART_BAR_STATISTIC") &&
-                !FeatureToggles.FeatureFlags.IsEnabled("FUNCTION_CHART_PRICE_STATISTIC") &&
-                !FeatureToggles.FeatureFlags.IsEnabled("FUNCTION_CHART_SEASONALITY") &&
-                !FeatureToggles.FeatureFlags.IsEnabled("FUNCTION_CHART_TIME_AND_SALES") &&
-                !FeatureToggles.FeatureFlags.IsEnabled("FUNCTION_CHART_VOLUME_BARS") &&
-                !FeatureToggles.FeatureFlags.IsEnabled("FUNCTION_CHART_VOLUME_PROFILE") &&
-                !FeatureToggles.FeatureFlags.IsEnabled("FUNCTION_CHART_VWAP") &&
-                !FeatureToggles.FeatureFlags.IsEnabled("FUNCTION_CHART_VOLUME_DOTS"))
+            if (!FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_CHART_BAR_PATTERN") &&
+                !FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_CHART_BAR_STATISTIC") &&
+                !FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_CHART_PRICE_STATISTIC") &&
+                !FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_CHART_SEASONALITY") &&
+                !FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_CHART_TIME_AND_SALES") &&
+                !FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_CHART_VOLUME_BARS") &&
+                !FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_CHART_VOLUME_PROFILE") &&
+                !FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_CHART_VWAP") &&
+                !FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_CHART_VOLUME_DOTS"))
                 return false;
             return true;
         }

@@ -81,38 +81,38 @@ namespace App.Panels
 					((Control)analyseToolsButton).Visible = analyseToolsVisible;
 				}
 				UpdateToolBarLayout();
-				if (advancedChart == null)
+				if (chart == null)
 				{
 					return;
 				}
 				// Each indicator follows the same rule: hide it when its flag is off or the
 				// instrument is an index. A missing indicator is skipped.
-				if (advancedChart.BarPatternIndicator != null && (!FeatureFlags.IsEnabled("FUNCTION_CHART_BAR_PATTERN") || featuresUnavailable))
+				if (chart.BarPattern != null && (!FeatureFlags.IsEnabled("FUNCTION_CHART_BAR_PATTERN") || featuresUnavailable))
 				{
-					((ChartElement)advancedChart.BarPatternIndicator).Visible = false;
+					((ChartElement)chart.BarPattern).Visible = false;
 				}
 				if (!FeatureFlags.IsEnabled("FUNCTION_CHART_VOLUME_PROFILE") || featuresUnavailable)
 				{
-					if (advancedChart.VolumeProfileIndicator != null)
+					if (chart.PeriodVolumeProfile != null)
 					{
-						((ChartElement)advancedChart.VolumeProfileIndicator).Visible = false;
+						((ChartElement)chart.PeriodVolumeProfile).Visible = false;
 					}
-					if (advancedChart.SessionVolumeProfileIndicator != null)
+					if (chart.SessionVolumeProfile != null)
 					{
-						((ChartElement)advancedChart.SessionVolumeProfileIndicator).Visible = false;
+						((ChartElement)chart.SessionVolumeProfile).Visible = false;
 					}
-					if (advancedChart.VisibleRangeVolumeProfileIndicator != null)
+					if (chart.VisibleVolumeProfile != null)
 					{
-						((ChartElement)advancedChart.VisibleRangeVolumeProfileIndicator).Visible = false;
+						((ChartElement)chart.VisibleVolumeProfile).Visible = false;
 					}
 				}
-				if (advancedChart.GetBarStatisticIndicator() != null && (!FeatureFlags.IsEnabled("FUNCTION_CHART_BAR_STATISTIC") || featuresUnavailable))
+				if (chart.GetBarStatisticIndicator() != null && (!FeatureFlags.IsEnabled("FUNCTION_CHART_BAR_STATISTIC") || featuresUnavailable))
 				{
-					((ChartElement)advancedChart.GetBarStatisticIndicator()).Visible = false;
+					((ChartElement)chart.GetBarStatisticIndicator()).Visible = false;
 				}
-				if (advancedChart.SeasonalityIndicator != null && (!FeatureFlags.IsEnabled("FUNCTION_CHART_SEASONALITY") || featuresUnavailable))
+				if (chart.Seasonality != null && (!FeatureFlags.IsEnabled("FUNCTION_CHART_SEASONALITY") || featuresUnavailable))
 				{
-					((ChartElement)advancedChart.SeasonalityIndicator).Visible = false;
+					((ChartElement)chart.Seasonality).Visible = false;
 				}
 				// These two entries are marked as not allowed instead of hidden. ApplyCashUpdate
 				// reads priceStatisticItem.Allowed.
@@ -124,13 +124,13 @@ namespace App.Panels
 				{
 					timeAndSalesItem.Allowed = false;
 				}
-				if (advancedChart.VwapIndicator != null && (!FeatureFlags.IsEnabled("FUNCTION_CHART_VWAP") || featuresUnavailable))
+				if (chart.Vwap != null && (!FeatureFlags.IsEnabled("FUNCTION_CHART_VWAP") || featuresUnavailable))
 				{
-					((ChartElement)advancedChart.VwapIndicator).Visible = false;
+					((ChartElement)chart.Vwap).Visible = false;
 				}
-				if (advancedChart.VolumeDotsIndicator != null && (!FeatureFlags.IsEnabled("FUNCTION_CHART_VOLUME_DOTS") || featuresUnavailable))
+				if (chart.VolumeDotsIndicator != null && (!FeatureFlags.IsEnabled("FUNCTION_CHART_VOLUME_DOTS") || featuresUnavailable))
 				{
-					((ChartElement)advancedChart.VolumeDotsIndicator).Visible = false;
+					((ChartElement)chart.VolumeDotsIndicator).Visible = false;
 				}
 				UpdateChartVisibility();
 			}
@@ -144,9 +144,9 @@ namespace App.Panels
 			}
 			bool value;
 			// A missing chart, data or source counts as not historical.
-			bool? isHistorical = advancedChart?.GetChartData()?.Source?.IsHistorical();
+			bool? isHistorical = chart?.GetChartData()?.Source?.IsHistorical();
 			value = isHistorical.GetValueOrDefault();
-			timeAndSalesController.LoadData(Instrument, leftUTC, rightUTC, advancedChart?.GetChartData()?.GetPeriod(), value);
+			timeAndSalesController.LoadData(Instrument, leftUTC, rightUTC, chart?.GetChartData()?.GetPeriod(), value);
 		}
 
 		private void RequestDataRangeFromTicks(double leftUTC, double rightUTC)
@@ -162,14 +162,14 @@ namespace App.Panels
 			// forwarded only while this panel holds focus.
 			if (!(keyDown && !((Control)this).ContainsFocus))
 			{
-				advancedChart.HandleModifierKey(KeysPressed, keyDown);
+				chart.OnControlKeyState(KeysPressed, keyDown);
 				RefreshCursorState();
 			}
 		}
 
 		public virtual void MVCModelItemChanged(ChartItems.IChartItem<AdvancedChartModelItem> item)
 		{
-			if (advancedChart == null)
+			if (chart == null)
 			{
 				return;
 			}
@@ -183,7 +183,7 @@ namespace App.Panels
 				case AdvancedChartModelItem.Title:
 					if (panelHeader != null)
 					{
-						panelHeader.Title = advancedChart.GetTitle();
+						panelHeader.Title = chart.GetTitle();
 					}
 					// UpdatePanelName must run on the thread that owns
 					// ComboBoxHelper.UiThreadControl.
@@ -200,12 +200,12 @@ namespace App.Panels
 					if (drawingTypeComboBox != null)
 					{
 						((ArrayList)drawingTypeComboBox.Items).Clear();
-						List<AdvancedChartDrawingType> drawingTypes = advancedChart.DataSource.AvailableDrawingTypes;
+						List<AdvancedChartDrawingType> drawingTypes = chart.ViewSettings.AvailableDrawingTypes;
 						foreach (AdvancedChartDrawingType drawingType in drawingTypes)
 						{
-							((ArrayList)drawingTypeComboBox.Items).Add((object)new Utils.ComboItem(Localizer.GetString("chart.tool." + drawingType.ToString().ToLower()), (object)drawingType));
+							((ArrayList)drawingTypeComboBox.Items).Add((object)new Utils.ComboItem(Localization2.Translate("chart.tool." + drawingType.ToString().ToLower()), (object)drawingType));
 						}
-						ComboBoxHelper.SelectValue(drawingTypeComboBox, (object)advancedChart.GetDrawingType());
+						ComboBoxHelper.SelectValue(drawingTypeComboBox, (object)chart.GetDrawingType());
 						((Control)drawingTypeComboBox).Enabled = drawingTypes.Count > 1;
 					}
 					break;
@@ -213,11 +213,11 @@ namespace App.Panels
 					if (periodComboBox != null)
 					{
 						((ArrayList)periodComboBox.Items).Clear();
-						foreach (ChartPeriod period in advancedChart.Model.AvailablePeriods)
+						foreach (ChartPeriod period in chart.ViewSettings.AvailablePeriods)
 						{
 							((ArrayList)periodComboBox.Items).Add((object)new Utils.ComboItem(((object)period).ToString(), (object)period));
 						}
-						ComboBoxHelper.SelectValue(periodComboBox, (object)advancedChart.GetSelectedPeriod());
+						ComboBoxHelper.SelectValue(periodComboBox, (object)chart.GetSelectedPeriod());
 						// If the selected period is not in the new list, the first period is
 						// selected, so the combo never stays blank while it has items.
 						if (periodComboBox.Items != null && ((ArrayList)periodComboBox.Items).Count > 0 && periodComboBox.SelectedIndex == -1)
@@ -233,9 +233,9 @@ namespace App.Panels
 			};
 			// Once the chart has a handle, the update runs synchronously on its thread. Before
 			// that, it runs directly on the caller's thread.
-			if (((Control)advancedChart).Created)
+			if (((Control)chart).Created)
 			{
-				((Control)advancedChart).Invoke((Delegate)update);
+				((Control)chart).Invoke((Delegate)update);
 			}
 			else
 			{
@@ -264,7 +264,7 @@ namespace App.Panels
 			timeAndSalesController?.LoadData(Instrument, timeAndSalesItem, cashItem?.GetPeriod(), value);
 			if (seriesLegend != null)
 			{
-				((ChartElement)seriesLegend).Series = (ChartSeries)advancedChart.GetMainSeries();
+				((ChartElement)seriesLegend).Series = (ChartSeries)chart.GetMainSeries();
 				seriesLegend.RefreshLayout(-1);
 			}
 		}
@@ -277,7 +277,7 @@ namespace App.Panels
 				// This must be worked out before OnInlineEditorKey runs. Escape first cancels the
 				// current chart action. The panel closes only when nothing was cancelled and the
 				// panel, or its grid parent, is detached. The parent is closed before this panel.
-				bool closePanel = !((ChartHost)advancedChart).CancelAction(ChartCancelType.Current) && (IsDetached || (ParentGridInnerPanel != null && ParentGridInnerPanel.IsDetached));
+				bool closePanel = !((ChartHost)chart).CancelAction(ChartCancelType.Current) && (IsDetached || (ParentGridInnerPanel != null && ParentGridInnerPanel.IsDetached));
 				OnInlineEditorKey(this, e);
 				e.Handled = true;
 				if (closePanel)
@@ -293,8 +293,8 @@ namespace App.Panels
 			// Typed characters open the instrument add screen only when the search box is hidden (or
 			// not made, as on the back tester's chart), an order entry panel exists and does not have
 			// focus, and no hotkey is being edited. Otherwise the key goes to the base handler.
-			bool handled = instrumentSearchBox == null || !instrumentSearchBox.Visible;
-			handled = handled && orderEntryPanel != null && !((Control)orderEntryPanel).ContainsFocus;
+			bool handled = _instrLookup == null || !_instrLookup.Visible;
+			handled = handled && _orderEntryPanel != null && !((Control)_orderEntryPanel).ContainsFocus;
 			handled = handled && !HotkeyManager.IsEditing();
 			if (handled)
 			{
@@ -313,7 +313,7 @@ namespace App.Panels
 			List<InstrumentDescription> instr = InstrumentAddScreen.Instance.SelectedInstruments;
 			Instrument = await ((InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache()).GetForLookupByDescriptionAsync(instr[0]);
 			UpdatePanelName();
-			instrumentTextBox.Text = Instrument.DisplayName;
+			_instrLookup.Text = Instrument.DisplayName;
 		}
 
 		internal void OpenScreen()
@@ -378,7 +378,7 @@ namespace App.Panels
 			if (inlineQuantityEditor != null && ((Control)inlineQuantityEditor).Visible)
 			{
 				((Control)inlineQuantityEditor.Editor).Tag = null;
-				toolStripContainer.ContentPanel.Controls.Remove((Control)(object)inlineQuantityEditor);
+				_toolStripContainer.ContentPanel.Controls.Remove((Control)(object)inlineQuantityEditor);
 			}
 		}
 
@@ -406,7 +406,7 @@ namespace App.Panels
 				decimal quantity = inlineQuantityEditor.GetEnteredQuantity();
 				// When quantities are not entered in lots, units are turned into lots. For
 				// example, 500 entered with a LotSize of 100 gives 5.
-				quantity = (Core2.AppContext.AppSession().GetUserSettings().IsQuantityInLots ? quantity : (quantity / (decimal)((OrderBase)order).GetInstrument().LotSize));
+				quantity = (Core2.AppContext.AppSession().GetSettings().IsQuantityInLots ? quantity : (quantity / (decimal)((OrderBase)order).GetInstrument().LotSize));
 				request.SetQuantity((double)quantity);
 				// Both the quantity and the initial quantity are set to the new value.
 				request.SetInitialQuantity((double)quantity);
@@ -455,7 +455,7 @@ namespace App.Panels
 				operation = ChartsAnalyseToolsExecutorCommand.ClickOnTool;
 				break;
 			}
-			analyseToolsPanel.ProcessCommand(operation, new object[1] { parameters[1] });
+			_toolBar.ProcessCommand(operation, new object[1] { parameters[1] });
 		}
 
 		public void ProcessCommand(string command, params object[] parameters)

@@ -32,23 +32,23 @@ namespace App.Panels
             {
                 // && binds tighter than ||, so this returns when the symbol already matches the
                 // current instrument or when there is no chart.
-                if (Instrument != null && symbol.Equals(Instrument?.InstrumentDescription) || _chart == null) return;
+                if (Instrument != null && symbol.Equals(Instrument?.InstrumentDescription) || chart == null) return;
 
                 // While IsInitialized is true the request is parked; only the latest symbol is
                 // kept and ResolveInstrumentAsync applies it.
-                if (_chart.IsInitialized)
+                if (chart.IsLoading)
                 {
                     _wastakenInstrumentId = symbol;
                     return;
                 }
 
-                if (_appSession == null || _appSession.AccountData == null) return;
+                if (Core == null || Core.AccountData == null) return;
 
-                var inst = await ((InstrumentCache)_appSession.AccountData.GetDataProvider()).GetForLookupByDescriptionAsync(symbol);
+                var inst = await ((InstrumentCache)Core.AccountData.GetInstrumentCache()).GetForLookupByDescriptionAsync(symbol);
                 if (inst != null)
                 {
                     // The chart model takes the instrument (as the panel's Instrument setter hands it over).
-                    _chart.DataSource.SetInstrument(inst);
+                    chart.ViewSettings.SetInstrument(inst);
                 }
             }
             catch { }
@@ -56,19 +56,19 @@ namespace App.Panels
 
         private async Task ResolveInstrumentAsync()
         {
-            if (_chart == null) return;
+            if (chart == null) return;
 
             InstrumentInfo inst = null;
             if (_wastakenInstrumentId != null)
             {
-                inst = await ((InstrumentCache)Core2.AppContext.AppSession().AccountData.GetDataProvider()).GetForLookupByDescriptionAsync(_wastakenInstrumentId);
+                inst = await ((InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache()).GetForLookupByDescriptionAsync(_wastakenInstrumentId);
                 // Cleared after the lookup so a parked symbol is applied at most once.
                 _wastakenInstrumentId = null;
             }
 
-            _chart?.RequestAdvancedChartDataAsync(InstrumentSortType.Lookup);
+            chart?.RequestAdvancedChartDataAsync(InstrumentSortType.Lookup);
             // With nothing parked, inst stays null and null is passed to SetInstrument.
-            _chart?.SetInstrument(inst, false);
+            chart?.SetInstrument(inst, false);
         }
     }
 }

@@ -18,8 +18,5 @@ namespace App.Panels
         private readonly ChartClientSettings clientSettings = new ChartClientSettings();
 
         private readonly List<global::AccountSelection.ActionInfo> advancedChartPanelActions = new List<global::AccountSelection.ActionInfo>();
-
-        /// <summary>The chart's side order entry, which the panel's refresh fills (its accounts) and sets to the chart's symbol.</summary>
-        private OrderEntry.NewStyleOrderEntryPanel forecastWindowComboBox => _orderEntry;
     }
 }

@@ -36,12 +36,6 @@ namespace App.Panels
 
         internal AdvancedChart chartControl { get { return ichartVM; } set { ichartVM = value; } }
 
-        private AdvancedChart _chart { get { return ichartVM; } set { ichartVM = value; } }
-
-        private AdvancedChart advancedChart { get { return ichartVM; } set { ichartVM = value; } }
-
-        private AdvancedChart graphPanelControl { get { return ichartVM; } set { ichartVM = value; } }
-
         /// <summary>The panel's chart, as the object manager, the back-tester panel and the client API reach it.</summary>
         public AdvancedChart Chart { get { return ichartVM; } }
         /// <summary>The chart's model (its settings: instrument, selection, the actions it allows), as the panel settings screen reads it.</summary>
@@ -52,16 +46,11 @@ namespace App.Panels
 
         internal static Color[] SmileLineColors;
 
-        /// <summary>The session the panel was opened for (the base keeps it as application).</summary>
-        private Core2.AppContext _appSession { get { return application; } }
-
         /// <summary>A symbol that arrived while the chart was initializing; applied once it is ready.</summary>
         private LorbeVik.Cache.Instruments.InstrumentDescription _wastakenInstrumentId;
         /// <summary>The parked symbol under the other pieces' names (read from the saved settings, or arrived while the symbol
         /// lookup was busy).</summary>
         private LorbeVik.Cache.Instruments.InstrumentDescription pendingInstrumentDescription { get { return _wastakenInstrumentId; } set { _wastakenInstrumentId = value; } }
-        private LorbeVik.Cache.Instruments.InstrumentDescription _pendingSymbol { get { return _wastakenInstrumentId; } set { _wastakenInstrumentId = value; } }
-        private LorbeVik.Cache.Instruments.InstrumentDescription savedInstrument { get { return _wastakenInstrumentId; } set { _wastakenInstrumentId = value; } }
 
         /// <summary>The account login read from the saved settings, applied once the account lookup is filled.</summary>
         private string pendingAccountLogin;
@@ -95,7 +84,6 @@ namespace App.Panels
         /// are the same; the toolbar is the base's.
         /// </summary>
         protected global::Positions.ButtonPanel MainToolStrip => toolStrip;
-        protected global::Positions.ButtonPanel ExtraToolStrip => toolStrip;
         protected Control ToolbarPanel => toolBar;
         private Panel panel1;
         /// <summary>The panel that fills the chart's part (jbInit makes it as mainChartPanelFiller, on top in panel1); the layout piece puts the tool strip container with the chart in it.</summary>
@@ -106,10 +94,7 @@ namespace App.Panels
         private ToolStripContainer customToolStripContainer1;
 
         private global::OrderEntry.NewStyleOrderEntryPanel _orderEntry;
-        /// <summary>The chart's order entry under the names the other pieces use.</summary>
-        private global::OrderEntry.NewStyleOrderEntryPanel orderEntryPanel { get { return _orderEntry; } set { _orderEntry = value; } }
         private global::OrderEntry.NewStyleOrderEntryPanel _orderEntryPanel { get { return _orderEntry; } set { _orderEntry = value; } }
-        private global::OrderEntry.NewStyleOrderEntryPanel orderEntry { get { return _orderEntry; } set { _orderEntry = value; } }
         private AdvancedOrderEntryPanel orderEntryForm;
         private AllPricePanel allPricePanel;
         private global::Positions.TimeSalesPanel timeSalesPanel;
@@ -119,8 +104,6 @@ namespace App.Panels
         /// <summary>The drawing tools' strip (.3 builds it as chartToolBar) under the other pieces' names: the settings piece saves
         /// and moves its dock side, the layout piece lays it out, ToolBarPanel hands it out.</summary>
         private global::OrderEntry2.DrawingToolbar _toolsToolStrip { get { return chartToolBar; } set { chartToolBar = value; } }
-        private global::OrderEntry2.DrawingToolbar drawingToolbar { get { return chartToolBar; } set { chartToolBar = value; } }
-        private global::OrderEntry2.DrawingToolbar drawingToolBar { get { return chartToolBar; } set { chartToolBar = value; } }
         private global::OrderEntry2.TimeFrameSelector styleControl;
         private AnalyseToolsMenu toolboxPanel;
         private global::AccountLookup.AdvancedSymbolLookup symbolLookup;
@@ -155,16 +138,9 @@ namespace App.Panels
         private AdvancedButton _objectManagerBtn { get { return objectManagerButton; } }
         private AdvancedButton _templateBtn { get { return templateListButton; } }
         private AdvancedButton dateCBCP { get { return lastDateSelector; } }
-        private AdvancedButton _orderEntryToggle { get { return oeButton; } }
-        private AdvancedButton scaleButton { get { return mouseTradeButton; } }
         private AdvancedButton btnTimeSales;
-        private AdvancedButton btnObjectManager { get { return objectManagerButton; } }
-        private AdvancedButton btnScriptLookup { get { return addIndicatorButton; } }
         private AdvancedButton btnTransfer;
         private AdvancedButton btnAllPrice;
-
-        /// <summary>The drawing style and the range combo boxes (.2 makes them) under the .4 piece's names.</summary>
-        private AdvancedComboBox _lookupPeriodCombo { get { return drawingStyleCombobox; } }
         private AdvancedComboBox _rangeCombo { get { return styleTypeCombobox; } }
         private AdvancedComboBox _timeframeComboBox;
         private AdvancedComboBox periodComboBox;
@@ -175,15 +151,12 @@ namespace App.Panels
         /// side) under the other pieces' names: the settings piece re-docks the strip in it, the quantity bar and the inline
         /// quantity editor go into its content panel.</summary>
         private ToolStripContainer _toolStripContainer { get { return customToolStripContainer1; } set { customToolStripContainer1 = value; } }
-        private ToolStripContainer toolStripContainer { get { return customToolStripContainer1; } set { customToolStripContainer1 = value; } }
 
         /// <summary>
         /// The tool bar's symbol and account lookups (.2 makes them) under the other pieces' names: the
         /// teardown, theme and texts piece and the account/symbol linking code (.4, .UI) reach them so.
         /// </summary>
         private global::AccountLookup.AdvancedSymbolLookup _instrLookup { get { return symbolLookup; } set { symbolLookup = value; } }
-        private global::AccountLookup.AdvancedSymbolLookup _symbolSelector { get { return symbolLookup; } set { symbolLookup = value; } }
-        private global::AccountLookup.AccountLookup2 _accLookup { get { return accountLookup; } set { accountLookup = value; } }
         private global::AccountLookup.AccountLookup2 _accountSelector { get { return accountLookup; } set { accountLookup = value; } }
 
         /// <summary>What PopulateWaitFinish was handed: run once, after the chart has been populated.</summary>

@@ -15,9 +15,6 @@ namespace App.Panels
         private bool widgetReleased;
         private AdvancedChart widget { get { return widgetReleased ? null : ichartVM; } set { widgetReleased = value == null; } }
 
-        /// <summary>The drawing tool strip (.3 hooks its drag start and end).</summary>
-        private global::OrderEntry2.DrawingToolbar _dragSymbol { get { return chartToolBar; } set { chartToolBar = value; } }
-
         /// <summary>The analysis tools menu (.3 hooks its shown / hidden notice).</summary>
         private AnalyseToolsMenu _toolBar { get { return toolboxPanel; } set { toolboxPanel = value; } }
 
@@ -29,10 +26,6 @@ namespace App.Panels
 
         /// <summary>The time-and-sales indicator, whose selected time range the panel requests data for.</summary>
         private TimeSalesIndicator _dateRangeBar { get { return timeSalesIndicator; } set { timeSalesIndicator = value; } }
-
-        /// <summary>The two analysis bars over the chart (time and sales, all prices) whose date selection bars follow the theme.</summary>
-        private BarAnalysisElement chart_time_sales { get { return timeSalesAnalysis; } }
-        private BarAnalysisElement all_price { get { return allPriceAnalysis; } }
 
         /// <summary>
         /// Parts of the panel's header that restyle and relabel themselves: the instrument info, the chart style strip and
@@ -86,7 +79,7 @@ namespace App.Panels
             /// buttons, as it keeps the order entry off).</summary>
             public bool IsHidden(string option)
             {
-                return Core2.AppContext.AppSession().AccountData.IsServerOptionEnabled(option);
+                return Core2.AppContext.AppSession().AccountData.IsFunctionAllowed(option);
             }
 
             public ChartDataContext GetChartData() => this;

@@ -11,25 +11,6 @@ namespace App.Panels
     /// </summary>
     partial class AdvancedChartPanel2
     {
-        /// <summary>The account lookup (.2 makes it) under the account pieces' names.</summary>
-        private global::AccountLookup.AccountLookup2 accountComboBox { get { return accountLookup; } }
-        private global::AccountLookup.AccountLookup2 accountSelector { get { return accountLookup; } }
-
-        /// <summary>The symbol lookup (.2 makes it) under the symbol pieces' names: the selector the symbols are put in,
-        /// the search box typed characters go to, the box showing the instrument's name, the chart's symbol field.</summary>
-        private global::AccountLookup.AdvancedSymbolLookup symbolSelector { get { return symbolLookup; } }
-        private global::AccountLookup.AdvancedSymbolLookup instrumentSearchBox { get { return symbolLookup; } }
-        private global::AccountLookup.AdvancedSymbolLookup instrumentTextBox { get { return symbolLookup; } }
-        private global::AccountLookup.AdvancedSymbolLookup chartSymbol { get { return symbolLookup; } }
-        /// <summary>The lookup the panel focuses (jbInit sets it to the symbol lookup it made).</summary>
-        private global::AccountLookup.AdvancedSymbolLookup LookupControl { get { return symbolLookup; } set { symbolLookup = value; } }
-
-        /// <summary>The template list button (its menu unchecks it when it closes).</summary>
-        private AdvancedButton chartTemplateToolstripBtn { get { return templateListButton; } }
-
-        /// <summary>The drawing style combo (its handler reads the drawing type) and the range combo.</summary>
-        private AdvancedComboBox imperialComboBox { get { return drawingStyleCombobox; } }
-        private AdvancedComboBox imperialComboBox2 { get { return styleTypeCombobox; } }
 
         /// <summary>The time frame selector of the tool strip (populate shows the chart's time frame in it).</summary>
         private TimeFrameSelectorOfChart timeFrameToolStripMenu { get { return styleControl != null ? new TimeFrameSelectorOfChart(styleControl) : null; } }
@@ -56,16 +37,6 @@ namespace App.Panels
             }
         }
 
-        /// <summary>The analysis tools menu under the command piece's name.</summary>
-        private AnalyseToolsMenu analyseToolsPanel { get { return toolboxPanel; } }
-
-        /// <summary>The container around the chart (its content panel holds the chart and the editors laid over it).</summary>
-        private ToolStripContainer chartContainer { get { return customToolStripContainer1; } }
-        private ToolStripContainer _chartContainer { get { return customToolStripContainer1; } }
-
-        /// <summary>The session context the side panels are made for (the base's application).</summary>
-        private Core2.AppContext PanelContext { get { return application; } }
-
         /// <summary>The side panels' width: the splitter position the panel starts with.</summary>
         private int sidePanelWidth { get { return splitterPosition; } }
 
@@ -75,13 +46,8 @@ namespace App.Panels
         /// <summary>The server allows the chart's time-and-sales function.</summary>
         private bool isTimeSalesAvailable
         {
-            get { return global::FeatureToggles.FeatureFlags != null && global::FeatureToggles.FeatureFlags.IsEnabled("FUNCTION_CHART_TIME_AND_SALES"); }
+            get { return global::FeatureToggles.FeatureFlags != null && global::FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_CHART_TIME_AND_SALES"); }
         }
-
-        /// <summary>The side panels under the settings pieces' names: the saved "allPricePanel" settings go to the
-        /// all-prices panel (the panel's settings control), the "tsPanel" ones to the time-and-sales panel (its secondary panel).</summary>
-        private AllPricePanel chartSettingsControl { get { return allPricePanel; } }
-        private global::Positions.TimeSalesPanel secondaryPanel { get { return timeSalesPanel; } }
 
         /// <summary>The symbol the panel last took from a linked panel.</summary>
         private string linkedSymbol;

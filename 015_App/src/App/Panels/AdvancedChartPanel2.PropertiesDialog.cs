@@ -24,7 +24,7 @@ namespace App.Panels
                     return;
                 ArrayList properties = Chart.Properties;
                 AdvancedChart chart = Chart;
-                App.Binding.PropertiesForm.ShowModal(new ControlLayout.ButtonBarInfo(properties, new EditedSettings(properties, this, () => chart.RefreshAdvancedChartPanel()), ControlLayout.FormMode.OkCancel));
+                App.Binding.PropertiesForm.ShowModal(new ControlLayout.ButtonBarInfo(properties, new EditedSettings(properties, this, () => chart.RequestRedraw()), ControlLayout.FormMode.OkCancel));
             }
         }
 

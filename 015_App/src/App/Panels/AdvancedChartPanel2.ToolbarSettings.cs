@@ -44,7 +44,7 @@ namespace App.Panels
 
             public void callBack(ArrayList properties)
             {
-                PropertyItem property = PropertyItem.FindByKey(properties, key);
+                PropertyItem property = PropertyItem.Find(properties, key);
                 if (property != null && property.GetValue() is bool shown)
                     write(shown);
             }

@@ -12,7 +12,6 @@ namespace App.Panels
     {
         extension(Utils)
         {
-            public static bool UseStopLimitForStops() { return Utils.UseStopLimit(); }
 
             public static bool ConfirmActions => Utils.isShowConfirms;
 

@@ -60,9 +60,9 @@ namespace App.Panels
             set
             {
                 panelXmlSettings = value;
-                if (chartSettingsControl != null)
+                if (_priceChart != null)
                 {
-                    chartSettingsControl.XmlSettings = panelXmlSettings;
+                    _priceChart.XmlSettings = panelXmlSettings;
                 }
             }
         }
@@ -77,9 +77,9 @@ namespace App.Panels
             set
             {
                 secondaryXmlSettings = value;
-                if (secondaryPanel != null)
+                if (panelBidAskInfo != null)
                 {
-                    secondaryPanel.XmlSettings = secondaryXmlSettings;
+                    panelBidAskInfo.XmlSettings = secondaryXmlSettings;
                 }
             }
         }
@@ -112,9 +112,9 @@ namespace App.Panels
                     chartToolBar.Visible = false;
                 }
 
-                if (drawingToolbar != null)
+                if (_toolsToolStrip != null)
                 {
-                    drawingToolbar.Visible = false;
+                    _toolsToolStrip.Visible = false;
                 }
 
                 toolStripPanel.Visible = false;
@@ -175,7 +175,7 @@ namespace App.Panels
                     // The side order entry trades the chart's instrument.
                     if (_orderEntry != null) _orderEntry.SetSymbol(value);
                     SymbolLinking_Out(value != null ? value.InstrumentDescription : null);
-                    if (secondaryPanel != null && secondaryPanel.SymbolView != null) secondaryPanel.SymbolView.Reset();
+                    if (panelBidAskInfo != null && panelBidAskInfo.SymbolView != null) panelBidAskInfo.SymbolView.Reset();
                 }
             }
         }
@@ -239,15 +239,15 @@ namespace App.Panels
         /// </summary>
         private void RefreshCursorState()
         {
-            if (scaleButton != null)
+            if (TradingOnBtnCP != null)
             {
-                scaleButton.Checked = IsLogScaleEnabled || IsAutoScaleEnabled;
-                if (chartToolBar != null) chartToolBar.ScaleModeActive = scaleButton.Checked;
+                TradingOnBtnCP.Checked = IsLogScaleEnabled || IsAutoScaleEnabled;
+                if (chartToolBar != null) chartToolBar.ScaleModeActive = TradingOnBtnCP.Checked;
                 chart.UpdateCursor(null);
-                scaleButton.Invalidate();
+                TradingOnBtnCP.Invalidate();
             }
 
-            if (priceScaleToolbar != null) priceScaleToolbar.ControlVisible = scaleButton != null && scaleButton.Checked && scaleButton.Enabled;
+            if (priceScaleToolbar != null) priceScaleToolbar.ControlVisible = TradingOnBtnCP != null && TradingOnBtnCP.Checked && TradingOnBtnCP.Enabled;
         }
 
         public string LinkedSymbol
@@ -265,7 +265,7 @@ namespace App.Panels
         {
             ChartTemplates.ChartTemplateMenu.Placeholder();
             LoadChartIcons();
-            Core2.AppContext2.Current2().AddThemeChangedListener(new Core2.ThemeChangedCallback(LoadChartIcons));
+            Core2.AppContext2.Current2().AddThemeChangedHandler(new Core2.ThemeChangedCallback(LoadChartIcons));
         }
 
         /// <summary>
@@ -329,8 +329,8 @@ namespace App.Panels
             chart.SubscribeLoaded(HandleLoaded);
             chart.SubscribeChartEvent(HandleChartEvent);
             UpdatePanelName();
-            SymbolLinkingEnabled = true;
-            AccountLinkingEnabled = true;
+            SymbolLinkEnabled = true;
+            AccountLinkEnabled = true;
             HelpTopic = "chartPanel.helpIndex";
             // Only a default floating panel is sized and centred on its owner; docked and other
             // kinds keep their host's layout.
@@ -376,7 +376,7 @@ namespace App.Panels
         /// </summary>
         protected virtual async void PopulateSymbols()
         {
-            if (symbolSelector == null)
+            if (_instrLookup == null)
             {
                 return;
             }
@@ -388,13 +388,13 @@ namespace App.Panels
                 pendingInstrumentDescription = null;
             }
 
-            symbolSelector?.SetSortType(Data2.InstrumentSortType.Alphabetical);
-            symbolSelector?.SelectInstrument(a, false);
+            _instrLookup?.SetSortType(Data2.InstrumentSortType.Alphabetical);
+            _instrLookup?.SelectInstrument(a, false);
         }
 
         protected void RefreshAccounts()
         {
-            if (accountSelector == null)
+            if (_accountSelector == null)
             {
                 return;
             }
@@ -427,7 +427,7 @@ namespace App.Panels
             }
 
             System.Collections.Generic.List<com.TalnoNor.Trading.cache.Account> c = FeatureToggles.FeatureFlags.GetAccountCache().GetAccounts(false, true, false);
-            accountSelector.Populate(c, true, b, true);
+            _accountSelector.AddItems(c, true, b, true);
         }
 
         private void ReloadChartsByFile(Resources.ScriptLookupMode mode, string fileName, string moduleName)
@@ -505,7 +505,7 @@ namespace App.Panels
 
         public OrderEntry2.DrawingToolbar ToolBarPanel
         {
-            get { return drawingToolbar; }
+            get { return _toolsToolStrip; }
         }
     }
 }

@@ -25,10 +25,6 @@ namespace App.Panels
 
         extension(ButtonPanel)
         {
-            public static void SetToolStripItemAlignment(Control control, AutoHideToolstripPanelAlignment alignment)
-            {
-                ButtonPanel.SetToolbarPanelAlignment(control, alignment);
-            }
         }
     }
 }

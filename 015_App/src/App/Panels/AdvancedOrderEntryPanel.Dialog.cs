@@ -8,15 +8,6 @@ namespace App.Panels
     /// </summary>
     public partial class AdvancedOrderEntryPanel
     {
-        public global::OrderEntry.AdvancedOrderEntry Panel => advancedOE;
-
-        public global::OrderEntry.AdvancedOrderEntry xbq => advancedOE;
-
-        public event System.Action<System.Drawing.Size> PreferredSizeChanged
-        {
-            add { HeightChanged += value; }
-            remove { HeightChanged -= value; }
-        }
 
         /// <summary>The window keeps its place between shows (held: a dialog is placed by its caller).</summary>
         public bool RememberPosition { get; set; } = true;

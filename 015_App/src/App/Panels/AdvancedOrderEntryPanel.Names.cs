@@ -8,10 +8,6 @@ namespace App.Panels
     {
         public global::OrderEntry.AdvancedOrderEntry OrderEntryControl => advancedOE;
 
-        public global::OrderEntry.AdvancedOrderEntry OrderEntry => advancedOE;
-
-        public global::OrderEntry.AdvancedOrderEntry Entry => advancedOE;
-
         /// <summary>The panel was opened by the chart as a ticket for one order (not from the panel list).</summary>
         public bool IsTicket { get; set; }
 

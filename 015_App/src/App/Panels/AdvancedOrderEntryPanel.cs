@@ -40,7 +40,7 @@ namespace App.Panels
         /// </summary>
         public override string PanelHeader
         {
-            get { return Resources.Localizer.GetString("panel.neworder"); }
+            get { return Charting.Localization2.Translate("panel.neworder"); }
         }
 
         #endregion
@@ -68,9 +68,9 @@ namespace App.Panels
 
             UpdatePanelName();
 
-            PanelIcon = Resources.Localizer.__n57aeb9a157de4d3752983c14("resources.Panels.orderEntryPanel.ico");
-            InactiveImage = Resources.Localizer.__n1ed0f16f00521603aaeee192("resources.Panels.orderEntryPanel.ico");
-            ActiveImage = Resources.Localizer.__n1ed0f16f00521603aaeee192("resources.Panels.Inverse.orderEntryPanel.png");
+            PanelIcon = Resources.Localizer.GetIcon("resources.Panels.orderEntryPanel.ico");
+            InactiveImage = Resources.Localizer.GetImage("resources.Panels.orderEntryPanel.ico");
+            ActiveImage = Resources.Localizer.GetImage("resources.Panels.Inverse.orderEntryPanel.png");
 
             controlPanel.Size = new System.Drawing.Size(10, 10);
 
@@ -113,7 +113,7 @@ namespace App.Panels
             {
                 panel.IsFullscreen = false;
             }
-            AdvancedOrderEntryPanel newPanel = PanelManager.PanelFactory.CreatePanel("NAME_ADVANCED_ORDER_ENTRY_PANEL", true, true, true) as AdvancedOrderEntryPanel;
+            AdvancedOrderEntryPanel newPanel = PanelManager.Instance.CreatePanel("NAME_ADVANCED_ORDER_ENTRY_PANEL", true, true, true) as AdvancedOrderEntryPanel;
             // The copy receives this panel's combined properties, so it starts with the same panel
             // and order entry settings.
             newPanel.callBack(Properties);
@@ -144,7 +144,7 @@ namespace App.Panels
             var oldHistLookup = advancedOE;
             // On the first call advancedOE is still null, so previousOE and oldHistLookup are both
             // null and nothing is carried over or removed.
-            advancedOE = CreateAdvancedOE(appContext.AccountData, appContext.__nd5c86dd62025526d7412c49e(), useDefaultSymbolLookupSelection);
+            advancedOE = CreateAdvancedOE(appContext.AccountData, appContext.GetSettings(), useDefaultSymbolLookupSelection);
 
             if (advancedOE.AccountList != null)
             {
@@ -543,9 +543,9 @@ namespace App.Panels
             // A standalone panel handles them itself.
             if (parentCompositePanel != null)
             {
-                if (PanelManager.PanelFactory != null)
+                if (PanelManager.Instance != null)
                 {
-                    PanelManager.PanelFactory.HandleDroppedItems(parentCompositePanel, droppedItems);
+                    PanelManager.Instance.HandleDroppedItems(parentCompositePanel, droppedItems);
                 }
             }
             else
@@ -586,9 +586,9 @@ namespace App.Panels
                 return;
             }
 
-            if (PanelManager.PanelFactory != null)
+            if (PanelManager.Instance != null)
             {
-                PanelManager.PanelFactory.HandleDragEnter(this, e);
+                PanelManager.Instance.HandleDragEnter(this, e);
             }
         }
 
@@ -697,7 +697,7 @@ namespace App.Panels
         {
             // Null accounts are not sent to linked panels, and neither is anything while
             // ActionGate.SAEB() returns true.
-            if (account == null || Instruments2.ActionGate.SAEB())
+            if (account == null || Instruments2.ActionGate.IsEnabled())
             {
                 return;
             }
@@ -747,8 +747,8 @@ namespace App.Panels
         {
             base.ThemeChanged();
             ///Reset Icons.
-            PanelIcon = Resources.Localizer.__n57aeb9a157de4d3752983c14("resources.Panels.orderEntryPanel.ico");
-            InactiveImage = Resources.Localizer.__n1ed0f16f00521603aaeee192("resources.Panels.orderEntryPanel.ico");
+            PanelIcon = Resources.Localizer.GetIcon("resources.Panels.orderEntryPanel.ico");
+            InactiveImage = Resources.Localizer.GetImage("resources.Panels.orderEntryPanel.ico");
             controlPanel.__na2947e4386b7e5b26af900c4(Core2.AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor);
             advancedOE?.ThemeChanged();
         }

@@ -21,7 +21,7 @@ namespace App.Panels
         /// <summary>
         /// Takes info as given; a null info makes getValue fail for every column except 0.
         /// </summary>
-        public AllPriceItem(double price, PriceLevelInfo info) : base(Core2.AppContext.AppSession().GetTableSettings())
+        public AllPriceItem(double price, PriceLevelInfo info) : base(Core2.AppContext.AppSession().GetSettings())
         {
             this.price = price;
             this.info = info;
@@ -88,7 +88,7 @@ namespace App.Panels
                         {
                             return value.ToString();
                         }
-                        return PriceFormatter.FormatVolume(this.symbolInfo, (double)value, Calculations.IsLotMode, Utils.VolumeFormat);
+                        return PriceFormatter.FormatVolume(this.symbolInfo, (double)value, SessionSettings.IsQuantityInLots, Utils.VolumeFormat);
                     }
                 case 6:
                 case 7:
@@ -117,7 +117,7 @@ namespace App.Panels
             {
                 return (double)value;
             }
-            return Calculations.IsLotMode ? ((double)value / this.symbolInfo.LotSize) : ((double)value);
+            return SessionSettings.IsQuantityInLots ? ((double)value / this.symbolInfo.LotSize) : ((double)value);
         }
 
 
@@ -146,11 +146,11 @@ namespace App.Panels
                 case 9:
                     return ConvertVolume(this.info.GetAverageSize());
                 case 10:
-                    return this.info.GetBigTotalVolumePercent(VolumeUnits.ToVolume(this.symbolInfo, this.rangeFrom, false));
+                    return this.info.GetBigTotalVolumePercent(VolumeUnits.ConvertAmount(this.symbolInfo, this.rangeFrom, false));
                 case 11:
-                    return this.info.GetBigSellVolumePercent(VolumeUnits.ToVolume(this.symbolInfo, this.rangeTo, false));
+                    return this.info.GetBigSellVolumePercent(VolumeUnits.ConvertAmount(this.symbolInfo, this.rangeTo, false));
                 case 12:
-                    return this.info.GetBigBuyVolumePercent(VolumeUnits.ToVolume(this.symbolInfo, this.sessionFilter, false));
+                    return this.info.GetBigBuyVolumePercent(VolumeUnits.ConvertAmount(this.symbolInfo, this.sessionFilter, false));
                 case 13:
                     return this.info.OpenInterest;
                 // Unknown columns yield 0.0 rather than throwing.

@@ -12,19 +12,6 @@ namespace App.Panels
     /// </summary>
     public partial class AllPricePanel
     {
-        public event Action<List<double>> PriceSeriesChanged { add { PricesSelectionChanged += value; } remove { PricesSelectionChanged -= value; } }
-
-        public event Action<List<double>> PriceMarkersChanged { add { PricesAccepted += value; } remove { PricesAccepted -= value; } }
-
-        public event EventHandler RefreshRequested { add { DataLoadFinished += value; } remove { DataLoadFinished -= value; } }
-
-        public event RefreshHandler AutoScaleChanged { add { LoadingStateChanged += value; } remove { LoadingStateChanged -= value; } }
-
-        /// <summary>The range the chart's analysis bar selected (DateTime binary values as doubles, as SetTimeRange takes them).</summary>
-        public void ApplyRange(double fromUTC, double toUTC)
-        {
-            SetTimeRange(fromUTC, toUTC);
-        }
 
         /// <summary>The chart's series has its first data: the prices are loaded for it when the panel is shown.</summary>
         public void OnDataLoaded()

@@ -157,11 +157,11 @@ namespace App.Panels
                 PositionStore.EmptyText = loadingText;
                 if (FeatureToggles != null && FeatureToggles.FeatureFlags != null)
                 {
-                    FeatureToggles.FeatureFlags.GetQuoteFeed().LoadHistory(cashItem, GetAccount(), settings.GetFromTime().Ticks, settings.GetToTime().Ticks, null, false);
+                    FeatureToggles.FeatureFlags.GetQuoteFeed().Load(cashItem, GetAccount(), settings.GetFromTime().Ticks, settings.GetToTime().Ticks, null, false);
                 }
                 // Rows are grouped with PipSize, so a step change in the settings only takes
                 // effect after a reload.
-                Dictionary<double, PriceLevelInfo> allPrices = PriceLevelInfo.CollectPrices((HistoryData)cashItem, settings.GetFromTime(), settings.GetToTime(), PipSize);
+                Dictionary<double, PriceLevelInfo> allPrices = PriceLevelInfo.BuildProfile((HistoryData)cashItem, settings.GetFromTime(), settings.GetToTime(), PipSize);
                 FillTable(allPrices);
                 // Switched only after FillTable, so an empty result shows the no-data text rather
                 // than the loading text.
@@ -229,7 +229,7 @@ namespace App.Panels
                 for (int i = 0; i < rows.Count; i++)
                 {
                     // The cast gives null for foreign row items, and ApplySettings ignores null.
-                    ApplySettings(rows[i].RowItem as AllPriceItem);
+                    ApplySettings(rows[i].Item as AllPriceItem);
                 }
                 PositionStore.UpdateAllItems(true);
             }
@@ -266,7 +266,7 @@ namespace App.Panels
         {
             if (FeatureToggles != null && FeatureToggles.FeatureFlags != null)
             {
-                FeatureToggles.FeatureFlags.GetQuoteFeed().AddQuoteListener(this, cashItem);
+                FeatureToggles.FeatureFlags.GetQuoteFeed().Subscribe(this, cashItem);
             }
         }
 
@@ -274,7 +274,7 @@ namespace App.Panels
         {
             if (FeatureToggles != null && FeatureToggles.FeatureFlags != null)
             {
-                FeatureToggles.FeatureFlags.GetQuoteFeed().RemoveQuoteListener(this, cashItem);
+                FeatureToggles.FeatureFlags.GetQuoteFeed().Unsubscribe(this, cashItem);
             }
         }
 
@@ -322,7 +322,7 @@ namespace App.Panels
                 AddQuotePrice(num, quote3Message);
                 return;
             }
-            AllPriceItem item = row.RowItem as AllPriceItem;
+            AllPriceItem item = row.Item as AllPriceItem;
             if (item == null)
             {
                 return;
@@ -367,7 +367,7 @@ namespace App.Panels
             this.PositionStore.SelectionChanged += new EventHandler(this.Table_SelectionChanged);
             this.PositionStore.RowDoubleClicked += new GridRowEventHandler(this.Table_RowDoubleClicked);
             // Sorted by default on column 2 (total volume), largest first.
-            this.PositionStore.SortColumn = 2;
+            this.PositionStore.SortColumnIndex = 2;
             this.PositionStore.SortAscending = false;
             this.PositionStore.AllowMultiSelect = true;
             this.PositionStore.ShowRowHeaders = false;
@@ -376,7 +376,7 @@ namespace App.Panels
 
         private void CreateMenu()
         {
-            addLineMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.AllPrice.AddLine"));
+            addLineMenuItem = new ToolStripMenuItem(Localization2.Translate("panel.AllPrice.AddLine"));
             addLineMenuItem.Image = (Image)AppContext2.Current2().ThemeColors.GetBitmap("h_chart.tools.16x16_icon_horizontal_default.png", false);
             addLineMenuItem.Click += new EventHandler(this.AddLineMenuItem_Click);
             toolBar.Items.Add(addLineMenuItem);
@@ -424,7 +424,7 @@ namespace App.Panels
             {
             }
             // The handle is stored before the event fires, so handlers see IsLoading as true.
-            loadingTask = ThreadPool2.QueueTask(new WaitCallback(this.LoadPrices));
+            loadingTask = ThreadPool2.StartThread(new WaitCallback(this.LoadPrices));
             LoadingStateChanged?.Invoke();
         }
 
@@ -455,7 +455,7 @@ namespace App.Panels
             // receive.
             this.SelectedPrices = PositionStore.SelectedTableRows.Select(delegate(TableRow row)
             {
-                AllPriceItem item = row.RowItem as AllPriceItem;
+                AllPriceItem item = row.Item as AllPriceItem;
                 return (double)item.getValue(0);
             }).ToList<double>();
         }
@@ -506,8 +506,8 @@ namespace App.Panels
         public override void Localize()
         {
             base.Localize();
-            loadingText = Localizer.GetString("panel.selector.loading_data");
-            noDataText = Localizer.GetString("panel.AllPrice.NoData");
+            loadingText = Localization2.Translate("panel.selector.loading_data");
+            noDataText = Localization2.Translate("panel.AllPrice.NoData");
             if (PositionStore != null)
             {
                 this.PositionStore.EmptyText = this.noDataText;
@@ -522,7 +522,7 @@ namespace App.Panels
             base.destroy();
         }
 
-        public override string PanelHeader => Localizer.GetString("panel.AllPrice.Name");
+        public override string PanelHeader => Localization2.Translate("panel.AllPrice.Name");
 
         public override void ClosePanel(CloseReason reason = CloseReason.app)
         {

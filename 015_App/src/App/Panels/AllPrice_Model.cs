@@ -32,7 +32,6 @@ namespace App.Panels
 
         /// <summary>How the chart shows the figures (its bar analysis unless set), and the side it shows them on (the panel's dock side).</summary>
         public SeriesDisplayMode SeriesMode { get; set; } = SeriesDisplayMode.BarAnalysis;
-        public DockStyle Position => Dock;
 
         public DockStyle GetDock() { return Dock; }
         public DockStyle GetDockStyle() { return Dock; }

@@ -116,14 +116,14 @@ namespace App.Panels
                     ChartActionState advancedChartActionState = chartProcessor.GetAdvancedChartActionState(advancedChartActionType);
                     ((ToolStripItem)item).Enabled = advancedChartActionState.Enabled;
                     ((ToolStripMenuItem)item).Checked = advancedChartActionState.Checked;
-                    ((ToolStripItem)item).Text = (string.IsNullOrEmpty(advancedChartActionState.ImageName) ? Localizer.GetString(advancedChartActionState.Name) : null);
+                    ((ToolStripItem)item).Text = (string.IsNullOrEmpty(advancedChartActionState.ImageName) ? Localization2.Translate(advancedChartActionState.Name) : null);
                     ((ToolStripItem)item).Visible = advancedChartActionState.Visible;
                     // Any non-string warning is treated as no warning.
                     string text = advancedChartActionState.Warning as string;
                     if (text != null)
                     {
                         ((ToolStripItem)item).Text += "   ";
-                        ((ToolStripItem)item).ToolTipText = Localizer.GetString(text);
+                        ((ToolStripItem)item).ToolTipText = Localization2.Translate(text);
                         item.ShowIcon = true;
                         // Only this warning gets warningIcon, and OnIconRectClick relies on that
                         // to offer a refresh. Every other warning shows normalIcon, which does
@@ -139,7 +139,7 @@ namespace App.Panels
                     }
                     else
                     {
-                        ((ToolStripItem)item).ToolTipText = Localizer.GetString(advancedChartActionState.ToolTip);
+                        ((ToolStripItem)item).ToolTipText = Localization2.Translate(advancedChartActionState.ToolTip);
                         item.ShowIcon = false;
                         ((ToolStripItem)item).Image = null;
                     }
@@ -149,7 +149,7 @@ namespace App.Panels
                         // The settings tooltip is read from the settings action's own state, not
                         // from the toggle action.
                         advancedChartActionState = chartProcessor.GetAdvancedChartActionState(advancedChartActionType2);
-                        item.SettingsIconToolTip = Localizer.GetString(advancedChartActionState.ToolTip);
+                        item.SettingsIconToolTip = Localization2.Translate(advancedChartActionState.ToolTip);
                     }
                 }
             }
@@ -175,9 +175,9 @@ namespace App.Panels
             // Only the plain volume profile entry gets the extra right-hand icon, which toggles
             // the value-chart data tool.
             bool flag = actionPair.Key.ActionType == ChartActionType.VolumeProfile;
-            ChartActionMenuItem tooltipToolStripMenuItem = new ChartActionMenuItem(Localizer.GetString(advancedChartActionState.Name), hasSettings ? "components.buttons.04_toolbar_settings_button_default.png" : null, hasSettings ? "components.buttons.04_toolbar_settings_button_hover.png" : null, flag ? advancedChartActionState3.ImageName : null, flag ? advancedChartActionState3.HoverImageName : null);
+            ChartActionMenuItem tooltipToolStripMenuItem = new ChartActionMenuItem(Localization2.Translate(advancedChartActionState.Name), hasSettings ? "components.buttons.04_toolbar_settings_button_default.png" : null, hasSettings ? "components.buttons.04_toolbar_settings_button_hover.png" : null, flag ? advancedChartActionState3.ImageName : null, flag ? advancedChartActionState3.HoverImageName : null);
             tooltipToolStripMenuItem.UseCustomToolTip = true;
-            ((ToolStripItem)tooltipToolStripMenuItem).ToolTipText = Localizer.GetString(advancedChartActionState.ToolTip);
+            ((ToolStripItem)tooltipToolStripMenuItem).ToolTipText = Localization2.Translate(advancedChartActionState.ToolTip);
             ((ToolStripItem)tooltipToolStripMenuItem).Enabled = advancedChartActionState.Enabled;
             ((ToolStripItem)tooltipToolStripMenuItem).Tag = actionPair;
             ((ToolStripMenuItem)tooltipToolStripMenuItem).Checked = advancedChartActionState.Checked;
@@ -187,13 +187,13 @@ namespace App.Panels
             if (hasSettings)
             {
                 tooltipToolStripMenuItem.IconRectClick(OnSettingsIconClick);
-                tooltipToolStripMenuItem.SettingsIconToolTip = Localizer.GetString(advancedChartActionState2.ToolTip);
+                tooltipToolStripMenuItem.SettingsIconToolTip = Localization2.Translate(advancedChartActionState2.ToolTip);
             }
 
             if (flag)
             {
                 tooltipToolStripMenuItem.RightIconClick(OnRightIconClick);
-                tooltipToolStripMenuItem.RightIconToolTip = Localizer.GetString(advancedChartActionState3.ToolTip);
+                tooltipToolStripMenuItem.RightIconToolTip = Localization2.Translate(advancedChartActionState3.ToolTip);
             }
 
             return tooltipToolStripMenuItem;
@@ -312,7 +312,7 @@ namespace App.Panels
         {
             RefreshItems();
             // Items are refreshed first; then the label used for the parent toolbar item is set.
-            ToolStripItemText = Localizer.GetString("chart.autoHideToolStripItem.analyseTools");
+            ToolStripItemText = Localization2.Translate("chart.autoHideToolStripItem.analyseTools");
         }
 
         public void ShowDropDown(global::System.Windows.Forms.Control control)

@@ -47,27 +47,27 @@ namespace App.Panels
                 Rectangle currentBounds = refreshControl.DisplayRectangle;
                 switch (t) {
                     case HeaderButton.HitInCloseButton:
-                        toolTipText = Localizer.GetString("panel.Close.ToolTip");
+                        toolTipText = Charting.Localization2.Translate("panel.Close.ToolTip");
                         currentBounds = app.closeButtonRect;
                         break;
                     case HeaderButton.HitInMinimizeButton:
-                        toolTipText = Localizer.GetString("panel.Minimize.ToolTip");
+                        toolTipText = Charting.Localization2.Translate("panel.Minimize.ToolTip");
                         currentBounds = app.closeZone;
                         break;
                     case HeaderButton.HitInMaximizeButton:
                         if (app.WindowState == FormWindowState.Maximized) {
-                            toolTipText = Localizer.GetString("panel.Restore.ToolTip");
+                            toolTipText = Charting.Localization2.Translate("panel.Restore.ToolTip");
                         } else {
-                            toolTipText = Localizer.GetString("panel.Maximize.ToolTip");
+                            toolTipText = Charting.Localization2.Translate("panel.Maximize.ToolTip");
                         }
                         currentBounds = app.maximizeButtonRect;
                         break;
                     case HeaderButton.HitInExpandButton:
-                        toolTipText = Localizer.GetString("panel.caption.fullscreen.toolTip");
+                        toolTipText = Charting.Localization2.Translate("panel.caption.fullscreen.toolTip");
                         currentBounds = app.dockZone;
                         break;
                     case HeaderButton.HitInMenuButton:
-                        toolTipText = Utils.ShowHelpButton ? Localizer.GetString("panel.caption.Help") : Localizer.GetString("panel.MoreActions.ToolTip");
+                        toolTipText = Utils.ShowHelpButton ? Charting.Localization2.Translate("panel.caption.Help") : Charting.Localization2.Translate("panel.MoreActions.ToolTip");
                         currentBounds = app.helpButtonRect;
                         break;
                     case HeaderButton.HitIAccountLinkButton:
@@ -76,17 +76,17 @@ namespace App.Panels
                         // account link and shows the hint text rather than account names.
                         if (accountsLink == null || !ActionGate.IsValidAccount(accountsLink.FirstOrDefault()))
                         {
-                            toolTipText = app is TradeManagerPanel ? Localizer.GetString("panel.AccountLink.Enabled.ToolTip") : Localizer.GetString("panel.AccountLink.Filter.ToolTip");
+                            toolTipText = app is TradeManagerPanel ? Charting.Localization2.Translate("panel.AccountLink.Enabled.ToolTip") : Charting.Localization2.Translate("panel.AccountLink.Filter.ToolTip");
                         }
                         else
                         {
-                            toolTipText = Localizer.GetString("panel.AccountLink.ToolTip") + ": " + Account.GetAccountsNames(accountsLink);
+                            toolTipText = Charting.Localization2.Translate("panel.AccountLink.ToolTip") + ": " + Account.GetAccountsNames(accountsLink);
                         }
                         currentBounds = app.accountLinkButtonRect;
                         break;
                     case HeaderButton.HitIAccountLinkText:
                         var symbolLink = app.GetLinkingSymbol();
-                        toolTipText = Localizer.GetString("panel.AccountLink.SymbolLink.ToolTip") + (symbolLink != null && !string.IsNullOrEmpty(symbolLink.ShortName) ? ": " + symbolLink.DisplayName : "");
+                        toolTipText = Charting.Localization2.Translate("panel.AccountLink.SymbolLink.ToolTip") + (symbolLink != null && !string.IsNullOrEmpty(symbolLink.ShortName) ? ": " + symbolLink.DisplayName : "");
                         currentBounds = app.lockZone;
                         break;
                     case HeaderButton.HitInHeaderText:
@@ -96,7 +96,7 @@ namespace App.Panels
                     case HeaderButton.HitInShowInFullSize:
                         // This reads ParentGridInnerPanel without a null check, so this case
                         // expects the panel to sit inside a grid.
-                        toolTipText = Localizer.GetString(app.ParentGridInnerPanel.SelectedPanel == app ? "panel.caption.exitfullsize.toolTip" : "panel.caption.fullsize.toolTip");
+                        toolTipText = Charting.Localization2.Translate(app.ParentGridInnerPanel.SelectedPanel == app ? "panel.caption.exitfullsize.toolTip" : "panel.caption.fullsize.toolTip");
                         currentBounds = app.fullsizeButtonRect;
                         break;
                 }
@@ -194,7 +194,7 @@ namespace App.Panels
             {
                 app.CurrentHitArea = HeaderButton.HitInVoid;
                 refreshControl.Invalidate(new Rectangle(0, 0, refreshControl.Width, 30));
-                ToolTipService.Instance().ShowToolTip(refreshControl, "", false, false);
+                ToolTipService.Instance().SetToolTip(refreshControl, "", false, false);
             }
         }
 		/// <summary>
@@ -320,7 +320,7 @@ namespace App.Panels
             }
             var accesssssPanels = new List<ApplicationPanelBase>();
 
-            foreach (var item in Application2.DockManager.DockPanels)
+            foreach (var item in Application2.Instance.Workspaces)
             {
                 foreach (var item1 in item.Panels)
                 {
@@ -371,7 +371,7 @@ namespace App.Panels
 
             var accesssssPanels = new List<ApplicationPanelBase>();
 
-            foreach (var item in Application2.DockManager.DockPanels)
+            foreach (var item in Application2.Instance.Workspaces)
             {
                 foreach (var item1 in item.Panels)
                 {
@@ -466,7 +466,7 @@ namespace App.Panels
         private static bool IsColorLinkedElsewhere(ApplicationPanelBase panel, ButtonState color) {
             var accesssssPanels = new List<ApplicationPanelBase>();
 
-			foreach (var item in Application2.DockManager.DockPanels)
+			foreach (var item in Application2.Instance.Workspaces)
             {
                 foreach (var item1 in item.Panels)
                 {
@@ -494,7 +494,7 @@ namespace App.Panels
         public virtual void DisableAccountLinking() {
             if (accountLinkFilter != null && accountLinkFilter.HasFilter)
             {
-                accountLinkFilter.SetFilter(null, false, true);
+                accountLinkFilter.ApplyFilter(null, false, true);
             }
         }
         public virtual void DisableSymbolLinking() {
@@ -561,7 +561,7 @@ namespace App.Panels
             // The all-accounts lookup maps to the configured primary account, and any other list
             // maps to its first entry. In multi-account mode, more than one account means there is
             // no single primary account.
-            var primaryAccount = Account.IsAllLookupAccount(accounts) ? Core2.AppContext.AppSession().AccountData.GetCurrentUser()?.PrimaryAccount : accounts.FirstOrDefault();
+            var primaryAccount = Account.IsAllLookupAccount(accounts) ? Core2.AppContext.AppSession().AccountData.GetCurrentUser()?.Account : accounts.FirstOrDefault();
             
             if (ActionGate.IsMultiAccountMode() && accounts.Count > 1){
                 primaryAccount = null;
@@ -606,7 +606,7 @@ namespace App.Panels
 
             // Symbol changes made while a layout is loading are not broadcast, so panels restoring
             // their own symbols do not overwrite one another.
-            if (Application2.DockManager.IsLayoutLoading)
+            if (Application2.Instance.IsLayoutLoading)
             {
                 return;
             }
@@ -681,49 +681,49 @@ namespace App.Panels
             activeMenu.Opening += new CancelEventHandler(OnMenuDropDownChanged);
             activeMenu.Closed += new ToolStripDropDownClosedEventHandler(OnMenuDropDownChanged);
             ChartActionToolStrip linkingMenu = activeMenu;
-            ToolStripMenuItem toolStripMenuItem = new ToolStripMenuItem(Localizer.GetString("ribbon.linking.linkEmpty"));
+            ToolStripMenuItem toolStripMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("ribbon.linking.linkEmpty"));
 	        toolStripMenuItem.Click += new EventHandler(LinkMenuItem_Click);
 	        toolStripMenuItem.Tag = ButtonState.None;
 	        toolStripMenuItem.Image = emptyLinkImage;
 			linkEmptyMenuItem = toolStripMenuItem;
 	        toolStripMenuItem.ImageScaling = ToolStripItemImageScaling.None;
             linkingMenu.Items.Add(toolStripMenuItem);
-	        toolStripMenuItem = new ToolStripMenuItem(Localizer.GetString("ribbon.linking.linkYellow"));
+	        toolStripMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("ribbon.linking.linkYellow"));
 	        toolStripMenuItem.Click += new EventHandler(LinkMenuItem_Click);
 	        toolStripMenuItem.Tag = ButtonState.Yellow;
 	        toolStripMenuItem.Image = yellowLinkImage;
 	        toolStripMenuItem.ImageScaling = ToolStripItemImageScaling.None;
             linkYellowMenuItem = toolStripMenuItem;
             linkingMenu.Items.Add(toolStripMenuItem);
-	        toolStripMenuItem = new ToolStripMenuItem(Localizer.GetString("ribbon.linking.linkRed"));
+	        toolStripMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("ribbon.linking.linkRed"));
 	        toolStripMenuItem.Click += new EventHandler(LinkMenuItem_Click);
 	        toolStripMenuItem.Tag = ButtonState.Red;
 	        toolStripMenuItem.Image = redLinkImage;
 	        toolStripMenuItem.ImageScaling = ToolStripItemImageScaling.None;
             linkRedMenuItem = toolStripMenuItem;
             linkingMenu.Items.Add(toolStripMenuItem);
-	        toolStripMenuItem = new ToolStripMenuItem(Localizer.GetString("ribbon.linking.linkGreen"));
+	        toolStripMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("ribbon.linking.linkGreen"));
 	        toolStripMenuItem.Click += new EventHandler(LinkMenuItem_Click);
 	        toolStripMenuItem.Tag = ButtonState.Green;
 	        toolStripMenuItem.Image = greenLinkImage;
 	        toolStripMenuItem.ImageScaling = ToolStripItemImageScaling.None;
             linkGreenMenuItem = toolStripMenuItem;
             linkingMenu.Items.Add(toolStripMenuItem);
-	        toolStripMenuItem = new ToolStripMenuItem(Localizer.GetString("ribbon.linking.linkOrange"));
+	        toolStripMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("ribbon.linking.linkOrange"));
 	        toolStripMenuItem.Click += new EventHandler(LinkMenuItem_Click);
 	        toolStripMenuItem.Tag = ButtonState.Orange;
 	        toolStripMenuItem.Image = orangeLinkImage;
 	        toolStripMenuItem.ImageScaling = ToolStripItemImageScaling.None;
             linkOrangeMenuItem = toolStripMenuItem;
             linkingMenu.Items.Add(toolStripMenuItem);
-	        toolStripMenuItem = new ToolStripMenuItem(Localizer.GetString("ribbon.linking.linkBlue"));
+	        toolStripMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("ribbon.linking.linkBlue"));
 	        toolStripMenuItem.Click += new EventHandler(LinkMenuItem_Click);
 	        toolStripMenuItem.Tag = ButtonState.Blue;
 	        toolStripMenuItem.Image = blueLinkImage;
 	        toolStripMenuItem.ImageScaling = ToolStripItemImageScaling.None;
             linkBlueMenuItem = toolStripMenuItem;
             linkingMenu.Items.Add(toolStripMenuItem);
-	        toolStripMenuItem = new ToolStripMenuItem(Localizer.GetString("ribbon.linking.linkPurple"));
+	        toolStripMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("ribbon.linking.linkPurple"));
 	        toolStripMenuItem.Click += new EventHandler(LinkMenuItem_Click);
 	        toolStripMenuItem.Tag = ButtonState.Purple;
 	        toolStripMenuItem.Image = purpleLinkImage;

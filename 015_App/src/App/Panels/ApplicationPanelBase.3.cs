@@ -102,21 +102,21 @@ namespace App.Panels
 			switch (ValueIn)
 			{
 				case PanelCommand.Help:
-					return Localizer.GetString("panel.caption.Help");
+					return Charting.Localization2.Translate("panel.caption.Help");
 				case PanelCommand.Autohide:
-					return Localizer.GetString("panel.caption.Autohide");
+					return Charting.Localization2.Translate("panel.caption.Autohide");
 				case PanelCommand.Detach:
-					return Localizer.GetString("panel.caption.Detach");
+					return Charting.Localization2.Translate("panel.caption.Detach");
 				case PanelCommand.Attach:
-					return Localizer.GetString("panel.caption.Attach");
+					return Charting.Localization2.Translate("panel.caption.Attach");
 				case PanelCommand.TopMost:
-					return Localizer.GetString("panel.caption.TopMost");
+					return Charting.Localization2.Translate("panel.caption.TopMost");
 				case PanelCommand.FullScreen:
-					return Localizer.GetString("panel.caption.fullscreen");
+					return Charting.Localization2.Translate("panel.caption.fullscreen");
 				case PanelCommand.CopyPanel:
-					return Localizer.GetString("panel.caption.copypanel");
+					return Charting.Localization2.Translate("panel.caption.copypanel");
 				case PanelCommand.ShowToolBar:
-					return Localizer.GetString("panel.caption.showHideToolbar");
+					return Charting.Localization2.Translate("panel.caption.showHideToolbar");
 				// Commands without a caption, such as Separator, get an empty string.
 				default:
 					return "";
@@ -135,7 +135,7 @@ namespace App.Panels
 			switch(value)
 			{
 				case PanelCommand.Help:
-					ComboBoxHelper.ShowHelp(panel.HelpTopic);
+					ComboBoxHelper.OpenUrl(panel.HelpTopic);
 					break;
 				case PanelCommand.Attach:
 					panel.IsDetached = false;					
@@ -146,10 +146,10 @@ namespace App.Panels
 				case PanelCommand.Autohide:
                     // After toggling, return when the panel is no longer auto-hidden. Only the
                     // entry into auto-hide clears the active tab and redocks the window.
-                    panel.PanelWindow.DockState = DockStateHelper.GetAutoHidden(panel.PanelWindow.DockState);
-                    if (!DockStateHelper.IsAutoHidden(panel.PanelWindow.DockState)) { return; }
+                    panel.PanelWindow.DockState = DockHelper.ToggleAutoHideState(panel.PanelWindow.DockState);
+                    if (!DockHelper.IsDockStateAutoHide(panel.PanelWindow.DockState)) { return; }
                     panel.PanelWindow.Pane.ActiveContent = null;
-                    panel.PanelWindow.Manager.Layout.Redock(panel.PanelWindow);
+                    panel.PanelWindow.Manager.ActiveWorkspace.Redock(panel.PanelWindow);
 					break;
 				case PanelCommand.TopMost:
 					// Keep on top only has an effect on detached panels; otherwise the click is
@@ -181,13 +181,13 @@ namespace App.Panels
                 }
                 else
                 {
-                    Application2.DockManager.ActivateMainForm(this);
+                    Application2.Instance.ActivateMainForm(this);
                     TopMost = false;
                 }
                 this.isFloating = value;
 
                 // Assigning Visible to itself is skipped while the dock manager is activating.
-                if (!value && !Application2.DockManager.IsActivating) 
+                if (!value && !Application2.Instance.IsActivating) 
                     this.Visible = this.Visible;
             }
         }
@@ -243,7 +243,7 @@ namespace App.Panels
 						case PanelCommand.Attach:
                             // Attach stays hidden while the main form is closing, so a panel is
                             // never docked into a window that is going away.
-                            element.Available = this.IsLinkingEnabled && isResizable && (Application2.DockManager.MainUIForm == null || Application2.DockManager.MainUIForm.ClosingInProgress == false);
+                            element.Available = this.IsLinkingEnabled && isResizable && (Application2.Instance.MainUIForm == null || Application2.Instance.MainUIForm.ClosingInProgress == false);
 							break;
 						case PanelCommand.TopMost:
                             element.Available = this.IsLinkingEnabled && !this.hideAutoHide && IsHiddenByUser;
@@ -372,7 +372,7 @@ namespace App.Panels
 			get { return notAllowedCaptionKey; } 
 			// The localized text is cached when the key is set. UpdatePanelDisplayMode shows this
 			// text in mini mode.
-			set { notAllowedCaptionKey=value; notAllowedText=Localizer.GetString(this.CaptionKey); }
+			set { notAllowedCaptionKey=value; notAllowedText=Charting.Localization2.Translate(this.CaptionKey); }
 		}
 		
 		public virtual void SetPanelMode(PanelState? dispMode = null)
@@ -430,7 +430,7 @@ namespace App.Panels
 					overlayPanel.BringToFront();
 					// The message is passed as a delegate, so the overlay reads loadingText when
 					// it needs it.
-					overlayHelper.SetMessage(() => { return loadingText; });
+					overlayHelper.SetTextProvider(() => { return loadingText; });
 			});
 
 			// Both overlay methods marshal onto the UI thread, so they may be called from worker
@@ -534,7 +534,7 @@ namespace App.Panels
 			//selected account icon
 			AccountMenuDefault = AppContext2.Current2().ThemeColors.GetBitmap("components.window_header.account_checked.png", false);
 			AccountMenu_0 = AppContext2.Current2().ThemeColors.GetBitmap("components.window_header.account_default.png", false);
-			AccountColor = BrushFactory.ToColor(AppContext2.Current2().ThemeColors.Colors.Button_Toolbar_BackgroundHoverColor);
+			AccountColor = BrushFactory.CreateSolidBrush(AppContext2.Current2().ThemeColors.Colors.Button_Toolbar_BackgroundHoverColor);
 
 			redLinkImage = AppContext2.Current2().ThemeColors.GetBitmap("components.link_menu.16_16_red_reg.png", false);
 			orangeLinkImage = AppContext2.Current2().ThemeColors.GetBitmap("components.link_menu.16_16_orange_reg.png", false);

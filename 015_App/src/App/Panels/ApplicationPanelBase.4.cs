@@ -174,9 +174,9 @@ namespace App.Panels
 				accountLinkFilter.LoadLayoutFromXMLNode(elAuto, true);
 			if (el != null || elAuto != null)
 			{
-				accountLinkFilter.LoadDefaultOperations();
-				accountLinkFilter.LoadDefaultPresentation();
-				accountLinkFilter.LoadDefaultSorting();
+				accountLinkFilter.RefreshAlerts();
+				accountLinkFilter.Invalidate();
+				accountLinkFilter.SortRows();
 				accountLinkFilter.LoadDefaultVisibility();
 			}
 		}
@@ -199,7 +199,7 @@ namespace App.Panels
             isPopupSuppressed = false;
 
             LoadThemeResources();
-            AppContext2.Current2().AddThemeListener(new AppHost.ThemeChangedHandler(LoadThemeResources));
+            AppContext2.Current2().AddThemeChangedHandler(new AppHost.ThemeChangedHandler(LoadThemeResources));
         }
         
 
@@ -401,7 +401,7 @@ namespace App.Panels
 			if (popupMenu.Items.Count > 0)
 				toolStripItems.Add(new ToolStripSeparator());
 
-			settingsMenuItem = new ChartMenuItem(Localizer.GetString("panel.menu.view.layout.Settings"));
+			settingsMenuItem = new ChartMenuItem(Charting.Localization2.Translate("panel.menu.view.layout.Settings"));
             settingsMenuItem.SetShowShortcutKeys(false);
 			settingsMenuItem.Click += clickProperties;
 			settingsMenuItem.Tag = "panel.menu.view.layout.Settings";
@@ -409,7 +409,7 @@ namespace App.Panels
 
             if (FeatureToggles.IsAdvancedGridEnabled())
             {
-                filterManagerMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.menu.filter.Manager"));
+                filterManagerMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.menu.filter.Manager"));
                 filterManagerMenuItem.Click += clickFilter;
                 filterManagerMenuItem.Tag = "panel.menu.filter.Manager";
                 filterManagerMenuItem.MergeIndex = 6;
@@ -420,7 +420,7 @@ namespace App.Panels
             {
                 AddSymbolInfoMenu(toolStripItems);
             }
-            findMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.menu.filter.Find"), null, clickFind)
+            findMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.menu.filter.Find"), null, clickFind)
 			{
 				Tag = "panel.menu.filter.Find"
 			};
@@ -428,7 +428,7 @@ namespace App.Panels
 
             if (!Localizer.IsHidden("panel.menu.export"))
 			{
-				exportMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.menu.export"), null)
+				exportMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.menu.export"), null)
 				{
 					Tag = "panel.menu.export"
 				};
@@ -439,7 +439,7 @@ namespace App.Panels
 				toolStripItems.Add(exportMenuItem);
             }
 
-            groupByMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.menu.GroupBy"));
+            groupByMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.menu.GroupBy"));
 			groupByMenuItem.Tag = "panel.menu.GroupBy";
 			groupByMenuItem.DropDownOpening += OnGroupByOpening;
 			groupByMenuItem.DropDownItemClicked += OnGroupByItemClicked;
@@ -447,10 +447,10 @@ namespace App.Panels
 
 			// The language-independent "en" string decides whether Group By is hidden, regardless
 			// of the current UI language.
-			if (Localizer.GetStringForLanguage("panel.menu.GroupBy", "en") == "#hidden#")
+			if (Charting.Localization2.TranslateIn("panel.menu.GroupBy", "en") == "#hidden#")
 				groupByMenuItem.Visible = false;
 
-			ToolStripMenuItem miNone = new ToolStripMenuItem(Localizer.GetString("panel.menu.GroupBy.None"));
+			ToolStripMenuItem miNone = new ToolStripMenuItem(Charting.Localization2.Translate("panel.menu.GroupBy.None"));
 			miNone.CheckOnClick = true;
 			// Column index -1 in this tag stands for no grouping, matching the value written to
 			// GroupedColumn when grouping is cleared.
@@ -458,13 +458,13 @@ namespace App.Panels
 			groupByMenuItem.DropDownItems.Add(miNone);
 
 
-			alertsMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.menu.TableAlerts"));
+			alertsMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.menu.TableAlerts"));
 			alertsMenuItem.Click += clickAlertsManager;
 			alertsMenuItem.Tag = "panel.menu.TableAlerts";
 			alertsMenuItem.Available = FeatureToggles.IsAdvancedGridEnabled();
 			toolStripItems.Add(alertsMenuItem);
 
-			columnsMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.menu.ColumnsManager"));
+			columnsMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.menu.ColumnsManager"));
 			columnsMenuItem.Click += clickColumnManager;
 			columnsMenuItem.Tag = "panel.menu.ColumnsManager";
 			toolStripItems.Add(columnsMenuItem);
@@ -491,7 +491,7 @@ namespace App.Panels
 				{
 					if (symbolInfoMenuItem == null)
 					{
-						symbolInfoMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.menu.SymbolInfo"), null, OpenSymbolInfo);
+						symbolInfoMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.menu.SymbolInfo"), null, OpenSymbolInfo);
 						symbolInfoMenuItem.Tag = "panel.menu.SymbolInfo";
 					}
 
@@ -504,7 +504,7 @@ namespace App.Panels
 		{
 			if (accountLinkFilter?.SelectedRows == null || accountLinkFilter.SelectedRows.Count == 0)
 			{
-				MenuHelper.SetAvailability(symbolInfoMenuItem, ValidationResult.Create(GetNoSelectionReason()), null);
+				MenuHelper.ApplyValidation(symbolInfoMenuItem, ValidationResult.Create(GetNoSelectionReason()), null);
 				return;
 			}
 
@@ -518,7 +518,7 @@ namespace App.Panels
 				// after a non-null one also counts as a mismatch.
 				if (prevDescription != null && row != null && currDescription != prevDescription)
 				{
-					MenuHelper.SetAvailability(symbolInfoMenuItem, ValidationResult.Create(GetMultipleSelectionReason()), null);
+					MenuHelper.ApplyValidation(symbolInfoMenuItem, ValidationResult.Create(GetMultipleSelectionReason()), null);
 					return;
 				}
 
@@ -530,11 +530,11 @@ namespace App.Panels
 			// seen in the loop, which at this point equals every other non-null row's description.
 			if (Core.AccountData.GetInstrumentCache().MultiInstruments.Contains(prevDescription))
 			{
-				MenuHelper.SetAvailability(symbolInfoMenuItem, ValidationResult.Create(Localizer.GetString("IsAllowedResponceReason.NotAllowedForSynthetic")), null);
+				MenuHelper.ApplyValidation(symbolInfoMenuItem, ValidationResult.Create(Charting.Localization2.Translate("IsAllowedResponceReason.NotAllowedForSynthetic")), null);
 				return;
 			}
 
-			MenuHelper.SetAvailability(symbolInfoMenuItem, ValidationResult.CreateAllowed(), null);
+			MenuHelper.ApplyValidation(symbolInfoMenuItem, ValidationResult.CreateAllowed(), null);
 		}
         
 		private string GetNoSelectionReason()
@@ -542,14 +542,14 @@ namespace App.Panels
 			switch (selectionKind)
 			{
 				case SelectionKind.Watchlist:
-					return Localizer.GetString("IsAllowedResponceReason.WatchlistHasNoSelectedSymbol");
+					return Charting.Localization2.Translate("IsAllowedResponceReason.WatchlistHasNoSelectedSymbol");
 				case SelectionKind.Position:
-					return Localizer.GetString("IsAllowedResponceReason.NoPositionsSelected");
+					return Charting.Localization2.Translate("IsAllowedResponceReason.NoPositionsSelected");
 				case SelectionKind.Order:
-					return Localizer.GetString("IsAllowedResponceReason.NoOrdersSelected");
+					return Charting.Localization2.Translate("IsAllowedResponceReason.NoOrdersSelected");
 			}
 
-			return Localizer.GetString("IsAllowedResponceReason.WatchlistHasNoSelectedSymbol");
+			return Charting.Localization2.Translate("IsAllowedResponceReason.WatchlistHasNoSelectedSymbol");
 
 		}
 
@@ -558,14 +558,14 @@ namespace App.Panels
 			switch (selectionKind)
 			{
 				case SelectionKind.Watchlist:
-					return Localizer.GetString("IsAllowedResponceReason.MoreThanOneInstrumentSelected");
+					return Charting.Localization2.Translate("IsAllowedResponceReason.MoreThanOneInstrumentSelected");
 				case SelectionKind.Position:
-					return Localizer.GetString("IsAllowedResponceReason.MoreThanOnePositionsSelected");
+					return Charting.Localization2.Translate("IsAllowedResponceReason.MoreThanOnePositionsSelected");
 				case SelectionKind.Order:
-					return Localizer.GetString("IsAllowedResponceReason.MoreThanOneOrdersSelected");
+					return Charting.Localization2.Translate("IsAllowedResponceReason.MoreThanOneOrdersSelected");
 			}
 
-			return Localizer.GetString("IsAllowedResponceReason.MoreThanOneInstrumentSelected");
+			return Charting.Localization2.Translate("IsAllowedResponceReason.MoreThanOneInstrumentSelected");
 		}
 		protected virtual void OpenSymbolInfo(object sender, EventArgs e)
 		{
@@ -586,7 +586,7 @@ namespace App.Panels
 
 		public ToolStripMenuItem CreateExportMenuItem(bool addHootkey)
 		{
-			exportHotkeyMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.menu.export"), null, ShowExportScreen)
+			exportHotkeyMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.menu.export"), null, ShowExportScreen)
 			{
 				Tag = "panel.menu.export"
 			};
@@ -610,13 +610,13 @@ namespace App.Panels
 			if (IsLinked)
 			{
 				filterManagerMenuItem.Visible = false;
-				lockMenuItem.Text = Localizer.GetString("panel.menu.filter.Unlock");
+				lockMenuItem.Text = Charting.Localization2.Translate("panel.menu.filter.Unlock");
 				unlockMenuItem.Visible = true;
 			}
 			else
 			{
 				filterManagerMenuItem.Visible = true;
-				lockMenuItem.Text = Localizer.GetString("panel.menu.filter.Lock");
+				lockMenuItem.Text = Charting.Localization2.Translate("panel.menu.filter.Lock");
 				unlockMenuItem.Visible = false;
 			}
 		}
@@ -649,7 +649,7 @@ namespace App.Panels
 			{
                 if (groupByMenuItem != null)
                 {
-					if (accountLinkFilter.GroupingEnabled)
+					if (accountLinkFilter.AllowGrouping)
 					{
 						int visibleGroupColumnCount = 0;
 						for (int i = 0; i < accountLinkFilter.tableColumns.Count; i++)
@@ -666,7 +666,7 @@ namespace App.Panels
 						if (visibleGroupColumnCount == 0 && groupByMenuItem != null)
                             groupByMenuItem.Visible = false;
 						else
-							groupByMenuItem.Visible = Localizer.GetStringForLanguage("panel.menu.GroupBy", "en") != "#hidden#";
+							groupByMenuItem.Visible = Charting.Localization2.TranslateIn("panel.menu.GroupBy", "en") != "#hidden#";
 					}
 					else
 					{
@@ -686,7 +686,7 @@ namespace App.Panels
             {
                 if (accountLinkFilter != null)
                 {
-                    TSmnFilter.Visible = accountLinkFilter.FilteringAllowed;
+                    TSmnFilter.Visible = accountLinkFilter.ShowFilterRow;
                 }
                 else
                 {
@@ -748,11 +748,11 @@ namespace App.Panels
 			// Clicking the column that is already grouped toggles grouping off by setting -1. The
 			// table is then refreshed on a background job, and exceptions from it are logged
 			// rather than thrown to the UI thread.
-			if (accountLinkFilter.GroupedColumn == tag.ColumnIndex)
-				accountLinkFilter.GroupedColumn = -1;
+			if (accountLinkFilter.SortColumnIndex2 == tag.ColumnIndex)
+				accountLinkFilter.SortColumnIndex2 = -1;
 			else
-				accountLinkFilter.GroupedColumn = tag.ColumnIndex;
-            Utils.StartAsyncAnonymousMethodAndLogExceptions(new BackgroundJob(new WaitCallback(accountLinkFilter.UpdateTable), null));
+				accountLinkFilter.SortColumnIndex2 = tag.ColumnIndex;
+            Utils.QueueJob(new BackgroundJob(new WaitCallback(accountLinkFilter.RebuildGroups), null));
 		}
 
         public void InvalidateGroupByMenu()
@@ -809,7 +809,7 @@ namespace App.Panels
                         // The check compares GroupedColumn with the loop position i, while the tag
                         // stores prop.Index. Both match only when each column's Index equals its
                         // position in tableColumns.
-                        mi.Checked = (accountLinkFilter.GroupedColumn == i);
+                        mi.Checked = (accountLinkFilter.SortColumnIndex2 == i);
 
                     }
                 }

@@ -362,7 +362,7 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
             {
                 return;
             }
-            Application2.DockManager.MainDock.ActivePanel = this;
+            Application2.Instance.ActiveWorkspace.ActivePanel = this;
             this.Focus();
         }
         #endregion
@@ -389,7 +389,7 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
             base.OnKeyDown(e);
             if (IsLinkingEnabled || isHotkeyTarget || isHotkeyHost)
             {
-                MainForm.ProcessHotkey(MainForm.Instance.Docking.MainDock, e, this);
+                MainForm.ProcessHotkey(MainForm.Instance.Docking.ActiveWorkspace, e, this);
             }
 
             // Escape closes a detached panel only if it agrees through CanClose. The panel whose
@@ -438,10 +438,10 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
 
             // Candidates are tried in a fixed order: builder window, this panel, the parent grid
             // panel, the dock's active panel, the dock's default panel, and finally the main form.
-            if ((RssManagement.AppContext.BuilderWindow != null) &&
+            if ((RssManagement.AppContext.MainWindow != null) &&
                 BuilderManager.Instance.IsBuilderPanelName(this.ToString()))
             {
-                control = RssManagement.AppContext.BuilderWindow.ActiveControl;
+                control = RssManagement.AppContext.MainWindow.ActiveControl;
             }
             else if (IsLinkingEnabled)
             {
@@ -451,14 +451,14 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
             {
                 control = ParentGridInnerPanel.ActiveControl;
             }
-            else if ((Application2.DockManager.MainDock != null) &&
-                (Application2.DockManager.MainDock.ActivePanel != null))
+            else if ((Application2.Instance.ActiveWorkspace != null) &&
+                (Application2.Instance.ActiveWorkspace.ActivePanel != null))
             {
-                control = Application2.DockManager.MainDock.ActivePanel.ActiveControl;
+                control = Application2.Instance.ActiveWorkspace.ActivePanel.ActiveControl;
             }
-            else if ((Application2.DockManager.MainDock != null))
+            else if ((Application2.Instance.ActiveWorkspace != null))
             {
-                control = Application2.DockManager.MainDock.DefaultPanel.ActiveControl;
+                control = Application2.Instance.ActiveWorkspace.DefaultPanel.ActiveControl;
             }
             else
             {
@@ -586,7 +586,7 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                             {
                                 root.ChildNodes[i].AppendChild(
                                     SettingsXml.XmlDocumentProvider.ImportNode(
-                                        prop.ToXml(),
+                                        prop.ToXmlNode(),
                                         true));
                             }
                         }
@@ -720,7 +720,7 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                 {
                     result.AppendChild(
                         SettingsXml.XmlDocumentProvider.ImportNode(
-                            (colorProperties[i] as PropertyItem).ToXml(),
+                            (colorProperties[i] as PropertyItem).ToXmlNode(),
                             true));
                 }
             }
@@ -803,9 +803,9 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
             {
                 // Autosize is always added but goes to the hidden category when the table cannot
                 // autosize, so it is kept in saves but not shown.
-                legacyItems.Add(new PropertyItem("property.autosize", accountLinkFilter.IsInteractive, 4, accountLinkFilter.AutoSizeAvailable ? "property.appearance" : "property.hidden")
+                legacyItems.Add(new PropertyItem("property.autosize", accountLinkFilter.IsInteractive, 4, accountLinkFilter.AutoSizeColumns ? "property.appearance" : "property.hidden")
                 {
-                    Order = 1
+                    PropertyOrder = 1
                 });
 
                 // AutoSort is shown only when a sort exists, either a default one or a chosen
@@ -813,7 +813,7 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                 bool avail = accountLinkFilter.AutoSortAvailable && (accountLinkFilter.HasDefaultSort || accountLinkFilter.SortColumnIndex != -1);
                 legacyItems.Add(new PropertyItem("property.AutoSort", accountLinkFilter.AutoSort, 4, avail ? "property.appearance" : "property.hidden")
                 {
-                    Order = 2
+                    PropertyOrder = 2
                 });
 
                 // The combo labels map to stored grid-line values out of order: none is 3, all is
@@ -821,32 +821,32 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                 legacyItems.Add(new PropertyItem("property.gridShow", (int)accountLinkFilter.GridLines, 185, "property.appearance")
                     {
                         Items = new object[4]{
-                    new com.TalnoNor.Trading.util.Utils.ComboItem(Localizer.GetString("property.gridType.none"), 3),
-                    new com.TalnoNor.Trading.util.Utils.ComboItem(Localizer.GetString("property.gridType.all"), 2),
-                    new com.TalnoNor.Trading.util.Utils.ComboItem(Localizer.GetString("property.gridType.vertical"), 
+                    new com.TalnoNor.Trading.util.Utils.ComboItem(Charting.Localization2.Translate("property.gridType.none"), 3),
+                    new com.TalnoNor.Trading.util.Utils.ComboItem(Charting.Localization2.Translate("property.gridType.all"), 2),
+                    new com.TalnoNor.Trading.util.Utils.ComboItem(Charting.Localization2.Translate("property.gridType.vertical"), 
                     0),
-                    new com.TalnoNor.Trading.util.Utils.ComboItem(Localizer.GetString("property.gridType.horisontal"), 
+                    new com.TalnoNor.Trading.util.Utils.ComboItem(Charting.Localization2.Translate("property.gridType.horisontal"), 
                     1)},
-                    Order = -10
+                    PropertyOrder = -10
                     });
                 // The total-row option exists only for tables that allow a total row.
                 if (accountLinkFilter.AllowTotal)
                 {
                     legacyItems.Add(new PropertyItem("property.totalShow", accountLinkFilter.AllowReorder, 4, "property.appearance")
                     {
-                        Order = 4
+                        PropertyOrder = 4
                     });
 
                 }
 
                 legacyItems.Add(new PropertyItem("Font", accountLinkFilter.Font, 26, "property.appearance")
                 {
-                    Order = -15
+                    PropertyOrder = -15
                 });
 
                 legacyItems.Add(new PropertyItem("sortLocked", accountLinkFilter.SortLocked, 4, "property.hidden")
                 {
-                    Order = 3
+                    PropertyOrder = 3
                 });
 
                 // The table's saved state is added last, after the named properties.
@@ -881,7 +881,7 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                         "property.backgroundColors", 
                         colorProperties, 183, "property.colors_param")
                     {
-                        Order = i++
+                        PropertyOrder = i++
                     };
                     list.Add(prop);
 
@@ -892,7 +892,7 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                         "property.gridColors", 
                         colorProperties, 183, "property.colors_param")
                     {
-                        Order = i++
+                        PropertyOrder = i++
                     };
                     list.Add(prop);
 
@@ -904,7 +904,7 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                             "parentRowColors", 
                             colorProperties, 183, "property.colors_param")
                         {
-                            Order = i++
+                            PropertyOrder = i++
                         };
                         list.Add(prop);
                     }
@@ -916,7 +916,7 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                         new ColorPair(color01, color00), 183, 
                         "property.colors_param")
                     {
-                        Order = i++
+                        PropertyOrder = i++
                     };
                     list.Add(prop);
 
@@ -928,7 +928,7 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                         183, 
                         accountLinkFilter.AlternateRowsEnabled ? "property.colors_param" : "property.hidden")
                         {
-                            Order = i++
+                            PropertyOrder = i++
                         };
                     // This tag lets an empty fore colour be written back on apply. Without it, an
                     // empty value leaves the current colour unchanged.
@@ -943,7 +943,7 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                         183,
                         (int)accountLinkFilter.DisplayMode == 0 ? "property.hidden" : "property.colors_param")
                         {
-                            Order = i++
+                            PropertyOrder = i++
                         };
                     
                     list.Add(prop);
@@ -956,7 +956,7 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                         183, 
                         accountLinkFilter.HeaderVisible ? "property.colors_param" : "property.hidden")
                         {
-                            Order = i++
+                            PropertyOrder = i++
                         };
                     list.Add(prop);
 
@@ -968,7 +968,7 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
                         183, 
                         accountLinkFilter.AllowTotal ? "property.colors_param" : "property.hidden")
                         {
-                            Order = i++
+                            PropertyOrder = i++
                         };
 
                     list.Add(prop);

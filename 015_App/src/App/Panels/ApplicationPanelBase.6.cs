@@ -135,7 +135,7 @@ namespace App.Panels
                             description = newPanel.getInstrument()?.InstrumentDescription;
                         }
 
-                        var ins = Core2.AppContext.AppSession().Services.GetInstruments().FindInstrument(description);
+                        var ins = Core2.AppContext.AppSession().Services.GetInstrumentCache().FindInstrument(description);
                         // The symbol link is applied only when the description resolves to an
                         // instrument in the cache.
                         if (ins != null)
@@ -318,9 +318,9 @@ namespace App.Panels
         {
             this.destroyed = true;
 
-            if (this.IsLinkingEnabled && RssManagement.AppContext.mainForm != null && RssManagement.AppContext.mainForm.apps.Contains(this))
+            if (this.IsLinkingEnabled && RssManagement.AppContext.MainWindow != null && RssManagement.AppContext.MainWindow.apps.Contains(this))
             {
-                RssManagement.AppContext.mainForm.apps.Remove(this);
+                RssManagement.AppContext.MainWindow.apps.Remove(this);
             }
 
             // Account event handlers come off before the menus and lists are cleared, so a queued
@@ -510,8 +510,8 @@ namespace App.Panels
             // nor disposed.
             if (this.application != null && !this.destroyed && !this.isDisposed)
             {
-                this.application.Services.GetAccountStore().AccountAdded += this.OnAccountOpened;
-                this.application.Services.GetAccountStore().AccountRemoved += this.OnAccountClosed;
+                this.application.Services.GetAccountCache().AccountAdded += this.OnAccountOpened;
+                this.application.Services.GetAccountCache().AccountRemoved += this.OnAccountClosed;
                 this.application.Services.GetGroupManager().GroupRenamed += this.OnItemRenamed;
             }
         }
@@ -522,8 +522,8 @@ namespace App.Panels
             {
                 // Removal uses new delegates for the same instance methods, which matches the
                 // delegates added in OnConnectToCore by target and method.
-                this.application.Services.GetAccountStore().AccountAdded -= this.OnAccountOpened;
-                this.application.Services.GetAccountStore().AccountRemoved -= this.OnAccountClosed;
+                this.application.Services.GetAccountCache().AccountAdded -= this.OnAccountOpened;
+                this.application.Services.GetAccountCache().AccountRemoved -= this.OnAccountClosed;
                 this.application.Services.GetGroupManager().GroupRenamed -= this.OnItemRenamed;
             }
         }
@@ -700,9 +700,9 @@ namespace App.Panels
         {
             if (accountLinkFilter != null)
             {
-                if (accountLinkFilter.busy)
+                if (accountLinkFilter.IsDirty)
                 {
-                    accountLinkFilter.busy = false;
+                    accountLinkFilter.IsDirty = false;
                     accountLinkFilter.UpdateCountLabel();
                 }
             }
@@ -776,14 +776,14 @@ namespace App.Panels
         {
             try
             {
-                var element = TemplateStore.Layouts.getProperty(this.ToString(), false);
+                var element = TemplateStore.Instance.getProperty(this.ToString(), false);
                 // The properties template is applied before the columns template; empty or missing
                 // templates are skipped.
                 if (element != null && element.HasChildNodes)
                 {
                     this.SetXmlSettings((XmlElement)element);
                 }
-                var element2 = TemplateStore.Layouts.getColumnsProperty(this.ToString(), false);
+                var element2 = TemplateStore.Instance.getColumnsProperty(this.ToString(), false);
                 if (element2 != null && element2.HasChildNodes)
                 {
                     this.SetXmlSettings((XmlElement)element2);
@@ -804,14 +804,14 @@ namespace App.Panels
 
         public void LoadDefaultTemplates()
         {
-            var element = TemplateStore.Layouts.getColumnsProperty(this.ToString(), false);
+            var element = TemplateStore.Instance.getColumnsProperty(this.ToString(), false);
             if (element != null && element.HasChildNodes)
             {
                 // This applies the columns template first and passes only the first child of each
                 // template element, unlike loadshemdef, which passes the whole element.
                 this.SetXmlSettings((XmlElement)element.FirstChild);
             }
-            var element2 = TemplateStore.Layouts.getProperty(this.ToString(), false);
+            var element2 = TemplateStore.Instance.getProperty(this.ToString(), false);
             if (element2 != null && element2.HasChildNodes)
             {
                 this.SetXmlSettings((XmlElement)element2.FirstChild);
@@ -924,13 +924,13 @@ namespace App.Panels
 
                 // A null value is ignored. An all-spaces value clears the help link; any other
                 // value is stored as localized text.
-                if (Localizer.IsAllSpaces(value))
+                if (Localizer.IsHidden(value))
                 {
                     this.helpFileLink = null;
                 }
                 else
                 {
-                    this.helpFileLink = Localizer.GetString(value);
+                    this.helpFileLink = Charting.Localization2.Translate(value);
                 }
             }
         }
@@ -950,7 +950,7 @@ namespace App.Panels
 
         public void SetCustomColor(System.Drawing.Color color)
         {
-            this.customColor = BrushFactory.ToColor(color);
+            this.customColor = BrushFactory.CreateSolidBrush(color);
         }
 
         public virtual void CheckFormulaWorker(string fileName)
@@ -1074,7 +1074,7 @@ namespace App.Panels
         public virtual bool IsOnActiveWorkspace()
         {
             // Returns false when there is no dock manager or no workspace is selected.
-            return Application2.DockManager?.SelectedWorkspace?.Items.Contains(this) ?? false;
+            return Application2.Instance?.ActiveWorkspace?.Items.Contains(this) ?? false;
         }
 
         private void ShowPendingPanel()

@@ -121,9 +121,9 @@ namespace App.Panels {
       ProcessHotkeysMenu();
       // Added and updated positions share one handler; removals use their own handler so they can
       // drop empty buckets.
-      Core2.AppContext.AppSession().AccountData.GetPositionCache().PositionOpened += UpdateForeignExchangePositions;
-      Core2.AppContext.AppSession().AccountData.GetPositionCache().PositionUpdated += UpdateForeignExchangePositions;
-      Core2.AppContext.AppSession().AccountData.GetPositionCache().PositionClosed += NormolizePositionMessage;
+      Core2.AppContext.AppSession().AccountData.GetTradingCache().PositionOpened += UpdateForeignExchangePositions;
+      Core2.AppContext.AppSession().AccountData.GetTradingCache().PositionUpdated += UpdateForeignExchangePositions;
+      Core2.AppContext.AppSession().AccountData.GetTradingCache().PositionClosed += NormolizePositionMessage;
       HelpTopic = "exposurePanel.helpIndex";
       
       UpdatePanelName();
@@ -197,7 +197,7 @@ namespace App.Panels {
       {
         if (selectedAccountLogins == null)
           selectedAccountLogins = new List<string>() { name };
-        Account acc = application.FeatureFlags.GetAccountStore().FindAccountByFullName(name);
+        Account acc = application.FeatureFlags.GetAccountCache().FindAccountByFullName(name);
         if (acc != null) 
         {
           // Uses the field directly, so this throws if jbInit has not created the selector yet.
@@ -233,7 +233,7 @@ namespace App.Panels {
     {
       base.ThemeChanged();
       PanelIcon = Localizer.GetIcon("resources.Panels.exposurePanel.ico");
-      InactiveImage = Localizer.GetIconDisabled("resources.Panels.exposurePanel.ico");
+      InactiveImage = Localizer.GetImage("resources.Panels.exposurePanel.ico");
       if (accountSelector != null)
         accountSelector.ThemeChanged();
     }
@@ -245,7 +245,7 @@ namespace App.Panels {
     /// </summary>
     public override String PanelHeader 
     {
-      get { return Localizer.GetString("panel.exposition"); }
+      get { return Charting.Localization2.Translate("panel.exposition"); }
     }
 
     /// <summary>
@@ -340,11 +340,11 @@ namespace App.Panels {
         // all accounts while "EUR$840" keeps one row per billing currency.
         string bommitingKey = mappingExp1
                           + spliter
-                          + (aggregateByCurrency ? "" : ((Position)position).GetAccount().BaseCurrency); 
+                          + (aggregateByCurrency ? "" : ((Position)position).GetAccount().Currency); 
         string mappingExp2 = ((Position)position).GetInstrument().Exp2;
         string commmittingVal = mappingExp2
                                 + spliter
-                                + (aggregateByCurrency ? "" : ((Position)position).GetAccount().BaseCurrency);
+                                + (aggregateByCurrency ? "" : ((Position)position).GetAccount().Currency);
         if (((Position)position).GetInstrument().isForexSymbol()) {
           // ContainsKey and the indexer run outside the lock, so a bucket removed in between makes
           // the indexer throw; only the insert below is locked.
@@ -356,7 +356,7 @@ namespace App.Panels {
           else {
             CurrencyExposure item = new CurrencyExposure(exp1, 
                                              application?.CurrentSessionSettings,
-                                             ((Position)position).GetAccount().BaseCurrency,
+                                             ((Position)position).GetAccount().Currency,
                                              aggregateByCurrency);
             item.addPosition(position);
             lock (lockObject) 
@@ -377,7 +377,7 @@ namespace App.Panels {
         else {
           CurrencyExposure fxItem = new CurrencyExposure(exp2,
                                              application?.CurrentSessionSettings,
-                                             ((Position)position).GetAccount().BaseCurrency,
+                                             ((Position)position).GetAccount().Currency,
                                              aggregateByCurrency);
           fxItem.addPosition(position);
           lock (lockObject) {
@@ -409,9 +409,9 @@ namespace App.Panels {
       }
       // Each removal passes a new delegate; removal by delegate equality matches on target and
       // method, so this depends on the cache comparing handlers that way.
-      Core2.AppContext.AppSession().AccountData.GetPositionCache().PositionOpened -= UpdateForeignExchangePositions;
-      Core2.AppContext.AppSession().AccountData.GetPositionCache().PositionUpdated -= UpdateForeignExchangePositions;
-      Core2.AppContext.AppSession().AccountData.GetPositionCache().PositionClosed -= NormolizePositionMessage;
+      Core2.AppContext.AppSession().AccountData.GetTradingCache().PositionOpened -= UpdateForeignExchangePositions;
+      Core2.AppContext.AppSession().AccountData.GetTradingCache().PositionUpdated -= UpdateForeignExchangePositions;
+      Core2.AppContext.AppSession().AccountData.GetTradingCache().PositionClosed -= NormolizePositionMessage;
       foreach (CurrencyExposure item in exposureBuckets.Values) 
       {
         item.ClearPositions();
@@ -539,7 +539,7 @@ namespace App.Panels {
       accountSelector = new UserSelector(application.FeatureFlags);
       accountSelector.Dock = DockStyle.Fill;
       if (canLoadAccounts)
-        accountSelector.PopulateUsers(Utils.layoutDirPath, true);
+        accountSelector.PopulateUsers(Utils.DefaultAccountLogin, true);
       accountSelector.SelectAllAccounts();
       accountSelector.UserChanged += filterChanged;
       accountSelector.RefreshTooltip();
@@ -570,7 +570,7 @@ namespace App.Panels {
     {
       get 
       {
-        return application != null && application.FeatureFlags.GetAccountStore().AccountCount > 0
+        return application != null && application.FeatureFlags.GetAccountCache().AccountCount > 0
                && !FeatureToggles.IsDeveloper();
       }
     }
@@ -601,7 +601,7 @@ namespace App.Panels {
       exposureGrid.IsLiveUpdating = true;
 
     
-      List<IPosition> orderedPQS = application.FeatureFlags.GetPositionCache().Positions;
+      List<IPosition> orderedPQS = application.FeatureFlags.GetTradingCache().Positions;
 
       foreach (IPosition position in orderedPQS) 
       {
@@ -609,7 +609,7 @@ namespace App.Panels {
 
         // Leaves as soon as the panel is being destroyed; isIdle then stays false and no later
         // tick rebuilds.
-        if (isDestroing) 
+        if (IsDestroyed) 
         {
           return;
         }

@@ -95,17 +95,6 @@ namespace App.Panels
 
         public event Action alertsManagerClicked;
 
-        /// <summary>Reads the panel's items again.</summary>
-        private void Reload()
-        {
-            UpdateItems();
-        }
-
-        private void ActivateContent()
-        {
-            Activate();
-        }
-
         private QuickTable accountLinkFilter { get { return PositionStore; } set { PositionStore = value; } }
         protected SearchControl findTarget;
         protected ChartActionToolStrip popupMenu;
@@ -178,7 +167,7 @@ namespace App.Panels
         public ApplicationPanelBase PanelWindow { get { return this; } }
 
         /// <summary>The workspace manager that docks the panel (its Layout is the active workspace).</summary>
-        public Application2 Manager { get { return Application2.DockManager; } }
+        public Application2 Manager { get { return Application2.Instance; } }
         private static Brush pressedButtonBrush { get { return Core2.AppContext2.Current2().ThemeColors.Brushes.WindowHeaderButtonHoverBackBrush; } }
         private ToolStripMenuItem lockMenuItem;
         protected ToolStripMenuItem findMenuItem;
@@ -245,12 +234,6 @@ namespace App.Panels
         private int detachW;
         private int detachH;
         private bool destroyed;
-
-        /// <summary>The panel is being destroyed (destroy() ran): background work of a panel stops.</summary>
-        protected bool isDestroing
-        {
-            get { return destroyed; }
-        }
         private static Image defaultLinkImage;
         private ToolStripMenuItem columnsMenu;
         private bool columnManagerAvailable;
@@ -312,26 +295,6 @@ namespace App.Panels
         {
             get { return headerButtons; }
             set { headerButtons = value; }
-        }
-
-        protected HeaderButtonFlags _headerButtons
-        {
-            get { return headerButtons; }
-            set { headerButtons = value; }
-        }
-
-        protected HeaderButtonFlags zfk
-        {
-            get { return headerButtons; }
-            set { headerButtons = value; }
-        }
-
-        /// <summary>The panel's place in its workspace's saved dock layout (-1: none): PersistId, which the workspace
-        /// sets before it writes the layout and finds the docked panels by on load.</summary>
-        public int asgy
-        {
-            get { return PersistId; }
-            set { PersistId = value; }
         }
 
         /// <summary>The panel opens docked by default rather than floating (the workspace reads it).</summary>

@@ -66,17 +66,6 @@ namespace App.Panels
         public virtual bool ShowThemeUnderline { get; set; } = true;
         public virtual bool ConfigButtonVisible { get; set; } = true;
 
-        // Two of them under their hashed names (the details popup's ctor runs the same steps as the notifications
-        // panel's CreatePanel: initializing on, populate, save defaults unless there are saved settings, initializing off).
-        protected bool zjz { get { return IsInitializing; } set { IsInitializing = value; } }
-        protected bool zjt { get { return HasSavedSettings; } }
-
-        // The same two under the names the popup panels use (TotalPanel's constructor takes the same steps).
-        protected bool IsLoading { get { return IsInitializing; } set { IsInitializing = value; } }
-        protected bool HasDefaultSettings { get { return HasSavedSettings; } }
-        /// <summary>The same flag under the name the account details widget sets around its popup's first populate.</summary>
-        public bool IsLoadingSettings { get { return IsInitializing; } set { IsInitializing = value; } }
-
         /// <summary>The header's buttons under the names the popup panels use (= the Allow flags the header reads).</summary>
         public virtual bool MaximizeButtonVisible { get { return AllowMaximize; } set { AllowMaximize = value; } }
         public virtual bool MinimizeButtonVisible { get { return AllowMinimize; } set { AllowMinimize = value; } }

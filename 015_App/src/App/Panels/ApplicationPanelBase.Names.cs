@@ -38,48 +38,14 @@ namespace App.Panels
         /// <summary>The dialog the panel is shown in (set by the hosting dialog; held).</summary>
         public System.Windows.Forms.Form zap;
 
-        /// <summary>The panel's application context under its hashed name (= application; the operation panel sets it to the one it is given).</summary>
-        protected Core2.AppContext zju
-        {
-            get { return application; }
-            set { application = value; }
-        }
-
         /// <summary>Key presses in the panel go on to the hotkeys (= isHotkeyTarget, which OnKeyDown / OnKeyUp read; the time and
         /// sales panel sets it from its sendKeyDownToHotkey argument under this hashed name).</summary>
         protected bool zjc { get { return isHotkeyTarget; } set { isHotkeyTarget = value; } }
-
-        /// <summary>The panel's place in the layout is locked (= Locked, the dock lock CanClose reads; the settings
-        /// screen hides its save-layout button then).</summary>
-        public bool IsLayoutLocked
-        {
-            get { return Locked; }
-        }
-
-        /// <summary>The panel floats in its own window under the name the report panel reads in OnDetachedChanged (= IsDetached).</summary>
-        protected bool m_detached
-        {
-            get { return IsDetached; }
-        }
-
-        /// <summary>The panel's symbol link colour under the name the gainers / losers panel reads (= linkColor; None: not linked).</summary>
-        protected ButtonState linkGroup
-        {
-            get { return linkColor; }
-            set { linkColor = value; }
-        }
 
         /// <summary>The panel's settings-screen properties under the name the gainers / losers panel adds its table items to (= legacyItems).</summary>
         protected System.Collections.ArrayList tableProperties
         {
             get { return legacyItems; }
-        }
-
-        /// <summary>The panel's search box under the name the list panels use (= findTarget).</summary>
-        protected SearchControl _searchControl
-        {
-            get { return findTarget; }
-            set { findTarget = value; }
         }
 
         /// <summary>
@@ -107,23 +73,11 @@ namespace App.Panels
             get { return destroyed; }
         }
 
-        protected bool IsDestroying
-        {
-            get { return destroyed; }
-        }
-
         /// <summary>The panel may be resized (isResizable: the header's help and linking items need it); the market maker panel sets it.</summary>
         public bool IsResizable
         {
             get { return isResizable; }
             set { isResizable = value; }
-        }
-
-        /// <summary>The panel's header is shown (HasHeader) under the name the embedded panels set.</summary>
-        public bool ShowHeader
-        {
-            get { return HasHeader; }
-            set { HasHeader = value; }
         }
 
         /// <summary>The panel's symbol lookup (the one typed letters go to) under its hashed name.</summary>
@@ -133,42 +87,10 @@ namespace App.Panels
             set { lookupControl = value; }
         }
 
-        /// <summary>The panel follows the account link (isAccountLinkable) under the names the panels set.</summary>
-        public bool IsAccountLinkable
-        {
-            get { return isAccountLinkable; }
-            set { isAccountLinkable = value; }
-        }
-
-        public bool CanLinkAccount
-        {
-            get { return isAccountLinkable; }
-            set { isAccountLinkable = value; }
-        }
-
         public bool AllowAccountLinking
         {
             get { return isAccountLinkable; }
             set { isAccountLinkable = value; }
-        }
-
-        /// <summary>The panel follows the symbol link (SymbolLinkEnabled) under the names the panels set.</summary>
-        public bool IsSymbolLinkable
-        {
-            get { return SymbolLinkEnabled; }
-            set { SymbolLinkEnabled = value; }
-        }
-
-        public bool CanLinkSymbol
-        {
-            get { return SymbolLinkEnabled; }
-            set { SymbolLinkEnabled = value; }
-        }
-
-        public bool AllowSymbolLinking
-        {
-            get { return SymbolLinkEnabled; }
-            set { SymbolLinkEnabled = value; }
         }
 
         protected FormActivation.PanelState zdd
@@ -183,30 +105,9 @@ namespace App.Panels
             get { return statusKind; }
         }
 
-        protected FormActivation.PanelState panelState
-        {
-            get { return statusKind; }
-        }
-
         protected FormActivation.PanelState Status
         {
             get { return statusKind; }
-        }
-
-        protected FormActivation.PanelState LoadingState
-        {
-            get { return statusKind; }
-        }
-
-        protected FormActivation.PanelState marketState
-        {
-            get { return statusKind; }
-        }
-
-        /// <summary>The application context the panel was made with (the embedded panels are made with the same one).</summary>
-        protected Core2.AppContext TradingApplication
-        {
-            get { return application; }
         }
 
         /// <summary>The panel menu's "copy panel" command is offered (the flag that command's availability reads).</summary>
@@ -237,38 +138,11 @@ namespace App.Panels
             set { headerButtons = value ? headerButtons | HeaderButtonFlags.Linking : headerButtons & ~HeaderButtonFlags.Linking; }
         }
 
-        /// <summary>The panel offers its settings (= ShowSettingsButton, the header's settings button; the omnibus blotter switches it off for its embedded panels).</summary>
-        public bool AllowSettings
-        {
-            get { return ShowSettingsButton; }
-            set { ShowSettingsButton = value; }
-        }
-
         /// <summary>The header shows its menu button (an embedded chart cell's header has none).</summary>
         public bool m_showHdrMenu
         {
             get { return isMenuButtonVisible; }
             set { isMenuButtonVisible = value; }
-        }
-
-        /// <summary>SaveAsDefaultVisible and IsSaveable under the names the portfolio drawdown panels set.</summary>
-        public bool ShowSaveDefault
-        {
-            get { return SaveAsDefaultVisible; }
-            set { SaveAsDefaultVisible = value; }
-        }
-
-        public bool CanBeSaved
-        {
-            get { return IsSaveable; }
-            set { IsSaveable = value; }
-        }
-
-        /// <summary>ShowToolBar under the name the embedded portfolio panels set.</summary>
-        public bool ToolbarIsVisible
-        {
-            get { return ShowToolBar; }
-            set { ShowToolBar = value; }
         }
 
         /// <summary>The form paints through a double buffer (DoubleBuffered).</summary>
@@ -282,24 +156,6 @@ namespace App.Panels
         protected bool IsClosing
         {
             get { return isClosing; }
-        }
-
-        /// <summary>The padding the base lays the panel out with (its header's height at the top).</summary>
-        protected System.Windows.Forms.Padding CaptionPadding
-        {
-            get { return Padding; }
-        }
-
-        /// <summary>SetPanelPadding under the name the notifications and auto-trading panels use.</summary>
-        protected void SetContentPadding(System.Windows.Forms.Padding padding)
-        {
-            SetPanelPadding(padding);
-        }
-
-        /// <summary>The panel takes the new theme (the main window calls it on each docked panel: = ThemeChanged).</summary>
-        public void UpdateTheme()
-        {
-            ThemeChanged();
         }
 
         /// <summary>
@@ -352,32 +208,8 @@ namespace App.Panels
         /// </summary>
         protected bool LayoutChanged
         {
-            get { return Application2.DockManager.LayoutChanged; }
-            set { Application2.DockManager.LayoutChanged = value; }
-        }
-
-        /// <summary>The older panels' names for the window's first size (= SetSizeLimited, as the newer renderings of the
-        /// same panels call it with the same sizes), its centring on the owner window, its icon image (= InactiveImage: the
-        /// plain icon, the inverse one being ActiveImage) and its display state (= statusKind).</summary>
-        protected void ResizePanel(int width, int height)
-        {
-            SetSizeLimited(width, height);
-        }
-
-        protected void CenterOnOwner()
-        {
-            CenterToParent();
-        }
-
-        protected System.Drawing.Bitmap PrimaryBitmap
-        {
-            get { return InactiveImage; }
-            set { InactiveImage = value; }
-        }
-
-        protected FormActivation.PanelState panelMode
-        {
-            get { return statusKind; }
+            get { return Application2.Instance.LayoutChanged; }
+            set { Application2.Instance.LayoutChanged = value; }
         }
 
         /// <summary>The display state (= statusKind) under the name the grid panel sets on its embedded chart cells.</summary>
@@ -389,12 +221,5 @@ namespace App.Panels
 
         /// <summary>The header's workspace-manager button; held (null: the grid's embedded cells show none).</summary>
         public System.Windows.Forms.Control m_managerButton;
-
-        /// <summary>The smallest size the panel's window takes (= MinimumSize; the portfolio instruments panel sets it).</summary>
-        protected System.Drawing.Size minSize
-        {
-            get { return MinimumSize; }
-            set { MinimumSize = value; }
-        }
     }
 }

@@ -4,11 +4,6 @@ namespace App.Panels
 {
     public abstract partial class ApplicationPanelBase
     {
-        /// <summary>Shows a panel that is already open in front again, instead of opening a second copy.</summary>
-        public void BringPanelToFront()
-        {
-            Activate();
-        }
 
         /// <summary>
         /// Places a new panel on the screen of the panel it is opened from: a panel that does not lie

@@ -2,13 +2,6 @@ namespace App.Panels
 {
     public abstract partial class ApplicationPanelBase
     {
-        // Switches the panels set on themselves once, in their constructors (the omnibus blotter's panels, the
-        // portfolio, report, news, gainers/losers and high/low panels, the option positions panel ...), written for
-        // a panel base with more header, tab and toolbar options than this one. Nothing of this base reads them;
-        // they hold what the panels set. The two with a readable counterpart here are that counterpart under
-        // the panels' names.
-        protected bool allowSettings { get { return AllowSettings; } set { AllowSettings = value; } }
-        protected bool showMaximizeButton { get { return MaximizeButtonVisible; } set { MaximizeButtonVisible = value; } }
 
         public bool allowAddTabs { get; set; }
         public bool allowCloseTabs { get; set; }
@@ -96,13 +89,6 @@ namespace App.Panels
         public bool ToolBarAllowMoving { get; set; }
         public bool topToolStrip { get; set; }
         public bool useFilterBox { get; set; }
-            // Under other owners' panels' names: the link, settings-button and header switches this base has.
-        public bool AccountLinkingEnabled { get { return AccountLinkEnabled; } set { AccountLinkEnabled = value; } }
-        public bool SymbolLinkingEnabled { get { return SymbolLinkEnabled; } set { SymbolLinkEnabled = value; } }
-        public bool SupportsSymbolLinking { get { return AllowSymbolLinking; } set { AllowSymbolLinking = value; } }
-        public bool ShowLinking { get { return ShowLinkButton; } set { ShowLinkButton = value; } }
-        public bool HasSettingsButton { get { return ShowSettingsButton; } set { ShowSettingsButton = value; } }
-        public bool ShowInstrumentInName { get { return ShowInstrumentInHeader; } set { ShowInstrumentInHeader = value; } }
         public bool IsBorderless { get { return !ShowBorder; } set { ShowBorder = !value; } }
 
         // The same kind of set-once switches on the chart, ladder, market depth, positions, orders, trading
@@ -129,11 +115,6 @@ namespace App.Panels
         public bool ShowTradeButtons { get; set; }
         public bool SupportResizeNoData { get; set; }
         public bool SupportsTemplates { get; set; }
-
-        // The portfolio model accounts panel's names: its load flag and resize switch are this base's
-        // (IsLoading, isResizable); the others are set-once switches as above.
-        protected bool isLoading { get { return IsLoading; } set { IsLoading = value; } }
-        protected bool allowResize { get { return isResizable; } set { isResizable = value; } }
         public bool isReadOnly { get; set; }
         public bool isDirty { get; set; }
         public bool isVisibleInitially { get; set; }

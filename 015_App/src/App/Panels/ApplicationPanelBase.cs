@@ -181,7 +181,7 @@ namespace App.Panels
 			base.OnControlAdded(e);
 			e.Control.Enter += (sender, args) =>
 			{
-				if (Application2.DockManager.MainDock != null)
+				if (Application2.Instance.ActiveWorkspace != null)
 					DoActivate();
 			};
 		}
@@ -209,7 +209,7 @@ namespace App.Panels
 				var isStripAccountValue = app.isAccountLinkable
 											 && MultiBrokerManager.IsMultiBrokerModeOn();
 				if (app.accountLinkFilter is { IsEnabled: true }
-					&& app.accountLinkFilter.Primary.IsSet
+					&& app.accountLinkFilter.RowFilter.IsSet
 					&& !isStripAccountValue)
 				{
 					displayedText += app.selectedKey;
@@ -512,7 +512,7 @@ namespace App.Panels
 				// This test also accepts a set Secondary account. MeasureHeaderWidth checks only
 				// Primary, so the measured width and the drawn text can differ.
 				if (app.accountLinkFilter != null && app.accountLinkFilter.IsEnabled
-					&& (app.accountLinkFilter.Primary.IsSet || app.accountLinkFilter.Secondary.IsSet)
+					&& (app.accountLinkFilter.RowFilter.IsSet || app.accountLinkFilter.Secondary.IsActive)
 					&& app.isCloseable && !isStripAccountValue
 				)
 				{
@@ -543,7 +543,7 @@ namespace App.Panels
 			app.headerRect = textRectangle;
 			if (textRectangle.Width != 0)
 			{
-				using var brush = BrushFactory.ToColor(active
+				using var brush = BrushFactory.CreateSolidBrush(active
 					? AppContext2.Current2().ThemeColors.Colors.ApplicationPanelNew_ActiveHeaderTextColor
 					: AppContext2.Current2().ThemeColors.Colors.ApplcationPanelNew_HeaderTextColor);
 				ComboBoxHelper.DrawString(gr, text, app.HeaderFont, brush, textRectangle, TextFormat);

@@ -50,7 +50,7 @@ namespace App.Panels
             {
                 foreach (var an in account.AssetSharesNames)
                 {
-                    var asset = Core2.AppContext.AppSession().FeatureFlags.DCache.GetAsset(an);
+                    var asset = Core2.AppContext.AppSession().FeatureFlags.DCache.FindAssetByName(an);
 
                     if (asset != null)
                     {
@@ -117,7 +117,7 @@ namespace App.Panels
 
         public override string PanelHeader
         {
-            get { return Resources.Localizer.GetString("panel.assets"); }
+            get { return Charting.Localization2.Translate("panel.assets"); }
         }
 
         public override bool ShowToolBar
@@ -269,7 +269,7 @@ namespace App.Panels
 
             // The account is linked out only when the action gate is not blocked. The symbol is
             // linked out regardless.
-            if (!Instruments2.ActionGate.IsBlocked())
+            if (!Instruments2.ActionGate.IsEnabled())
             {
                 var account = assetsItem.Account;
                 if (account != null)
@@ -381,7 +381,7 @@ namespace App.Panels
                 {
                     var exchangeItem = new ToolStripMenuItem
                     {
-                        Text = Resources.Localizer.GetString("panel.Assets.Menu.SellAssetOn") + " " + exchange,
+                        Text = Charting.Localization2.Translate("panel.Assets.Menu.SellAssetOn") + " " + exchange,
                         Tag = "Exchange:" + exchange
                     };
                     exchangeItem.Click += new EventHandler(_miChangeLot_Click);
@@ -394,7 +394,7 @@ namespace App.Panels
                 // attaches the denial reason to it.
                 var sellItem = new ToolStripMenuItem
                 {
-                    Text = Resources.Localizer.GetString("panel.Assets.Menu.SellAsset"),
+                    Text = Charting.Localization2.Translate("panel.Assets.Menu.SellAsset"),
                     Tag = "Exchange:"
                 };
                 Core2.MenuHelper.ApplyValidation(sellItem, canSell, null);
@@ -518,7 +518,7 @@ namespace App.Panels
             {
                 // The wait indicator gets a delegate, so the loading text it shows is the current
                 // localized string.
-                waitIndicator.Show(() => _waitText);
+                waitIndicator.ShowLoading(() => _waitText);
 
                 // This lock serializes concurrent populate runs. The accounts are queued before
                 // the table is reset, and then the queue is drained on this task instead of
@@ -542,7 +542,7 @@ namespace App.Panels
 
             // When the "all accounts" item is selected, it is expanded into the account manager's
             // list. Otherwise the selected accounts are returned as they are.
-            return Account.IsAllLookupAccount(accountLinkingEditor.SelectedAccounts) ? FeatureToggles.FeatureFlags.GetAccountManager().GetAccounts(false, true, false)
+            return Account.IsAllLookupAccount(accountLinkingEditor.SelectedAccounts) ? FeatureToggles.FeatureFlags.GetAccountCache().GetAccounts(false, true, false)
                                                                     : accountLinkingEditor?.SelectedAccounts;
         }
 
@@ -568,10 +568,10 @@ namespace App.Panels
         {
             base.Localize();
 
-            _lockByExchangeReason = Resources.Localizer.GetString("panel.Assets.QuickTable.Column.SellAsset.lockByExchange");
-            _waitText = Resources.Localizer.GetString("panel.Assets.LoadingAssets");
-            _noAssetsSelectedReason = Resources.Localizer.GetString("IsAllowedResponceReason.NoAssetsSelected");
-            _moreThanOneAssetIsSelectedReason = Resources.Localizer.GetString("IsAllowedResponceReason.MoreThanOneAssetIsSelected");
+            _lockByExchangeReason = Charting.Localization2.Translate("panel.Assets.QuickTable.Column.SellAsset.lockByExchange");
+            _waitText = Charting.Localization2.Translate("panel.Assets.LoadingAssets");
+            _noAssetsSelectedReason = Charting.Localization2.Translate("IsAllowedResponceReason.NoAssetsSelected");
+            _moreThanOneAssetIsSelectedReason = Charting.Localization2.Translate("IsAllowedResponceReason.MoreThanOneAssetIsSelected");
 
             accountLinkingEditor?.RefreshTooltip();
             ColorBlockAllRows();
@@ -604,7 +604,7 @@ namespace App.Panels
 
             PositionStore.AllowSorting = true;
             PositionStore.AllowColumnReorder = true;
-            PositionStore.FrozenColumns = 0;
+            PositionStore.FixedColumns = 0;
             PositionStore.MultiSelect = false;
             PositionStore.ShowGridLines = true;
             PositionStore.AllowEditing = false;
@@ -615,7 +615,7 @@ namespace App.Panels
 
             PositionStore.AfterButtonItem += new QuickTableControls.QuickTable.AfterButtonHandler(_assetsDataGrid_AfterButtonItem);
             PositionStore.PopupMenu = toolBar;
-            PositionStore.AmountTextProvider = new QuickTableControls.QuickTable.AmountTextHandler(SetAmountText);
+            PositionStore.AmountText = new QuickTableControls.QuickTable.AmountTextHandler(SetAmountText);
 
             // Display indexes go up in steps of ten. Column 14, the exchange column, is placed
             // between columns 10 and 11, so the exchange is chosen just before the sell button.
@@ -639,7 +639,7 @@ namespace App.Panels
 
             // Column 11 is the sell button. Its clicks arrive through AfterButtonItem with index
             // 11.
-            PositionStore.tableColumns[11].IsButton = true;
+            PositionStore.tableColumns[11].IsButtonColumn = true;
 
             PositionStore.AfterEditItem += new QuickTableControls.QuickTable.AfterEditHandler(_assetsDataGrid_AfterEditItem);
         }
@@ -703,29 +703,29 @@ namespace App.Panels
         {
             // The account selector bar is shown only for multi-account users. The same flag
             // decides whether ShowToolBar may toggle it.
-            hotkeysPanel.Visible = showHideMenu = FeatureToggles != null && FeatureToggles.FeatureFlags.GetAccountManager().IsMultiAccount();
+            hotkeysPanel.Visible = showHideMenu = FeatureToggles != null && FeatureToggles.FeatureFlags.GetAccountCache().IsMultiAccount();
         }
 
         private ValidationResult CanSellAsset()
         {
             if (Utils.IsLockedByPassword())
             {
-                return ValidationResult.Denied(IsAllowedResponceReason.LockTradingByPassword.ToString());
+                return ValidationResult.Create(IsAllowedResponceReason.LockTradingByPassword.ToString());
             }
 
             if (Utils.IsReadOnlyMode)
             {
-                return ValidationResult.Denied(IsAllowedResponceReason.ReadOnlyMode.ToString());
+                return ValidationResult.Create(IsAllowedResponceReason.ReadOnlyMode.ToString());
             }
 
             if (PositionStore.SelectedTableRows.Count == 0)
             {
-                return ValidationResult.Denied(_noAssetsSelectedReason);
+                return ValidationResult.Create(_noAssetsSelectedReason);
             }
 
             if (PositionStore.SelectedTableRows.Count > 1)
             {
-                return ValidationResult.Denied(_moreThanOneAssetIsSelectedReason);
+                return ValidationResult.Create(_moreThanOneAssetIsSelectedReason);
             }
 
             var ai = PositionStore.SelectedTableRows[0].Item as MarketDepth.AssetItem;
@@ -734,7 +734,7 @@ namespace App.Panels
             // AssetItem passes this check.
             if (ai != null && string.IsNullOrEmpty(ai.ExchangeName))
             {
-                return ValidationResult.Denied(_lockByExchangeReason);
+                return ValidationResult.Create(_lockByExchangeReason);
             }
 
             return ValidationResult.CreateAllowed();
@@ -820,7 +820,7 @@ namespace App.Panels
 
                     // moreMsg holds a localization key, not display text. It is resolved here into
                     // the tooltip.
-                    row.Cells[columnIndex, true].ToolTipText = Resources.Localizer.GetString(moreMsg);
+                    row.Cells[columnIndex, true].ToolTipText = Charting.Localization2.Translate(moreMsg);
                     break;
                 case 14:    // Exchange Cell
                     cellParams = new QuickTableControls.CellStyle();
@@ -829,7 +829,7 @@ namespace App.Panels
                     var assetItem = row.Item as MarketDepth.AssetItem;
                     // The exchange combo offers the asset's sell exchanges.
                     if (assetItem != null)
-                        cellParams.ComboItems = assetItem.Asset.SellExchanges;
+                        cellParams.Items = assetItem.Asset.SellExchanges;
 
                     break;
             }
@@ -837,7 +837,7 @@ namespace App.Panels
             if (cellParams == null)
                 return;
 
-            row.Cells[columnIndex, true].UseRowStyle = false;
+            row.Cells[columnIndex, true].IsEnabled = false;
             row.Cells[columnIndex, true].Style = cellParams;
         }
 
@@ -845,9 +845,9 @@ namespace App.Panels
         {
             if (FeatureToggles != null)
             {
-                FeatureToggles.FeatureFlags.GetTradeCache().AddTradeListener(new Core2.TradeEventHandler(OnTradeUpdated));
+                FeatureToggles.FeatureFlags.GetTradingCache().AddTradeListener(new Core2.TradeEventHandler(OnTradeUpdated));
                 FeatureToggles.FeatureFlags.AddAssetListener(new Core2.AssetEventHandler(OnAssetUpdated));
-                FeatureToggles.FeatureFlags.GetAccountManager().AddAccountUpdated(new AccountManager.AccountUpdatedHandler(OnAccountUpdated));
+                FeatureToggles.FeatureFlags.GetAccountCache().AddAccountUpdated(new AccountManager.AccountUpdatedHandler(OnAccountUpdated));
             }
 
             base.OnConnectToCore();
@@ -859,9 +859,9 @@ namespace App.Panels
             {
                 // New delegate instances are passed to the removal calls. A delegate made from the
                 // same target and method compares equal to the one that was added.
-                FeatureToggles.FeatureFlags.GetTradeCache().RemoveTradeListener(new Core2.TradeEventHandler(OnTradeUpdated));
+                FeatureToggles.FeatureFlags.GetTradingCache().RemoveTradeListener(new Core2.TradeEventHandler(OnTradeUpdated));
                 FeatureToggles.FeatureFlags.RemoveAssetListener(new Core2.AssetEventHandler(OnAssetUpdated));
-                FeatureToggles.FeatureFlags.GetAccountManager().RemoveAccountUpdated(new AccountManager.AccountUpdatedHandler(OnAccountUpdated));
+                FeatureToggles.FeatureFlags.GetAccountCache().RemoveAccountUpdated(new AccountManager.AccountUpdatedHandler(OnAccountUpdated));
             }
 
             base.OnDisconnectFromCore();
@@ -889,7 +889,7 @@ namespace App.Panels
             base.callBack(properties);
 
             var accountNameProperty =
-                PropertyItem.FindByName(properties, "accountName");
+                PropertyItem.Find(properties, "accountName");
             if (accountNameProperty?.GetValue() is string)
             {
                 _accountNames = (string)accountNameProperty.GetValue();
@@ -908,7 +908,7 @@ namespace App.Panels
             // back to the default selection.
             if (_accountNames != null)
             {
-                var acc = FeatureToggles.FeatureFlags.GetAccountManager().FindAccount(_accountNames);
+                var acc = FeatureToggles.FeatureFlags.GetAccountCache().FindAccount(_accountNames);
                 if (acc != null)
                     accountLinkingEditor.SelectedAccounts = acc.ToList();
 

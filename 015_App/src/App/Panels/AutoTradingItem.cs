@@ -97,13 +97,13 @@ namespace App.Panels
                 // Settings and remove are locked while the strategy's state is non-zero, so they
                 // are usable only when State is 0.
                 case 4:// Delete
-                    Row.Cells[column, true].Disabled = !isEnabled || script.State != 0;
-                    return columns[column].Caption;
+                    Row.Cells[column, true].IsEnabled = !isEnabled || script.State != 0;
+                    return columns[column].HeaderKey;
                 case 2:// Stop, Start
-                    Row.Cells[column, true].Disabled = !isEnabled;
+                    Row.Cells[column, true].IsEnabled = !isEnabled;
                     // The same cell toggles: it shows the stop caption while the state is non-zero
                     // and the start caption otherwise.
-                    return script.State != 0 ? Localizer.GetString("panel.AutoTradingItem.stop.descr") : columns[column].Caption;
+                    return script.State != 0 ? Charting.Localization2.Translate("panel.AutoTradingItem.stop.descr") : columns[column].HeaderKey;
                 case 3:// More Actions
                     // The edit cell changes its enabled state only when its project exists and is
                     // unlocked; otherwise the previous Disabled value stays.
@@ -115,14 +115,14 @@ namespace App.Panels
                         {
                             // Editing needs a state of 0, the script builder function and a row
                             // still in the table.
-                            if ((script.State == 0 && AppContext.AppSession().FeatureFlags.HasFunction("FUNCTION_SCRIPT_BUILDER")) && isEnabled)
-                                Row.Cells[3, true].Disabled = false;
+                            if ((script.State == 0 && AppContext.AppSession().FeatureFlags.IsFunctionAllowed("FUNCTION_SCRIPT_BUILDER")) && isEnabled)
+                                Row.Cells[3, true].IsEnabled = false;
                             else
-                                Row.Cells[3, true].Disabled = true;
+                                Row.Cells[3, true].IsEnabled = true;
                         }
                     }
 
-                    return Localizer.GetString("panel.MoreActions.ToolTip");
+                    return Charting.Localization2.Translate("panel.MoreActions.ToolTip");
                 default:
                     return null;
             }

@@ -106,10 +106,10 @@ namespace App.Panels
             // enough to know the rest exist.
             if (_editSymbol != null && _removeSymbol != null)
             {
-                _editSymbol.Text = Localizer.GetString("panel.BasketOrder.menu.EditOrder");
-                _removeSymbol.Text = Localizer.GetString("panel.BasketOrder.menu.RemoveBasket");
-                _removeAllSymbols.Text = Localizer.GetString("panel.BasketOrder.menu.RemoveAllBasket");
-                _addSymbol.Text = Localizer.GetString("panel.BasketOrder.menu.AddBasket");
+                _editSymbol.Text = Charting.Localization2.Translate("panel.BasketOrder.menu.EditOrder");
+                _removeSymbol.Text = Charting.Localization2.Translate("panel.BasketOrder.menu.RemoveBasket");
+                _removeAllSymbols.Text = Charting.Localization2.Translate("panel.BasketOrder.menu.RemoveAllBasket");
+                _addSymbol.Text = Charting.Localization2.Translate("panel.BasketOrder.menu.AddBasket");
             }
 
             UpdatePanelName();
@@ -197,9 +197,9 @@ namespace App.Panels
             _app = app;
             IsSymbolInfoEnabled = true;
             ViewMode = PanelViewMode.Table;
-            _app.FeatureFlags.Events.AddOrderListener(new Action<DataCache, Order>(OnOrderUpdated));
-            _app.FeatureFlags.Events.AddPositionListener(new AccountChangedHandler(OnPositionUpdated));
-            _app.FeatureFlags.Events.AddPositionClosedListener(new AccountChangedHandler(OnPositionUpdated));
+            _app.FeatureFlags.Manager.AddOrderListener(new Action<DataCache, Order>(OnOrderUpdated));
+            _app.FeatureFlags.Manager.AddPositionListener(new AccountChangedHandler(OnPositionUpdated));
+            _app.FeatureFlags.Manager.AddPositionClosedListener(new AccountChangedHandler(OnPositionUpdated));
             _app.FeatureFlags.AddSymbolUpdateListener(new SymbolUpdatedHandler(OnUpdateSymbol));
             _submitPanel = new BasketGroupPanel
                            {
@@ -209,14 +209,14 @@ namespace App.Panels
             _submitPanel.PlaceAllRequested += SubmitBasketOrders;
             _submitPanel.ViewNextClicked += OnViewNextClicked;
             PanelIcon = Localizer.GetIcon("resources.Panels.basketPanel.ico");
-            InactiveImage = Localizer.GetBitmap("resources.Panels.basketPanel.ico");
-            ActiveImage = Localizer.GetBitmap("resources.Panels.Inverse.basketPanel.png");
-            AllowSymbolLinking = true;
+            InactiveImage = Localizer.GetImage("resources.Panels.basketPanel.ico");
+            ActiveImage = Localizer.GetImage("resources.Panels.Inverse.basketPanel.png");
+            SymbolLinkEnabled = true;
             AllowAccountLinking = true;
             // jbInit creates _tradeList2 and the menu items, so everything below that touches the
             // table must come after this call.
             jbInit();
-            Name = Localizer.GetString("panel.basket");
+            Name = Charting.Localization2.Translate("panel.basket");
             _searchBar = new OrderBasketList
                          {
                              PlaceAllVisible = true
@@ -298,7 +298,7 @@ namespace App.Panels
                 var item = row.Data as BasketOrderItem;
                 if (item != null && item.Order.OrderNumbers().Contains(orderHistory.OrderNumber))
                 {
-                    item.Order.SetComment(Localizer.GetString("Error") + ": " + orderHistory.Comment);
+                    item.Order.SetComment(Charting.Localization2.Translate("Error") + ": " + orderHistory.Message);
                 }
             }
         }
@@ -306,7 +306,7 @@ namespace App.Panels
         /// <summary>
         /// Header comes from the same resource key used for Name in the constructor.
         /// </summary>
-        public override string PanelHeader => Localizer.GetString("panel.basket");
+        public override string PanelHeader => Charting.Localization2.Translate("panel.basket");
 
         private void OnPositionUpdated(DataCache sender, IPosition position)
         {
@@ -423,12 +423,12 @@ namespace App.Panels
                         if (item != null && item.Order.RequestTag == position.GetComment().Trim())
                         {
                             item.Order.SetComment((position is IPosition
-                                                       ? Localizer.GetString("panel.BasketOrder.position")
-                                                       : Localizer.GetString("panel.BasketOrder.order"))
+                                                       ? Charting.Localization2.Translate("panel.BasketOrder.position")
+                                                       : Charting.Localization2.Translate("panel.BasketOrder.order"))
                                                   + " "
                                                   + position.GetOrderNumber()
                                                   + " "
-                                                  + Localizer.GetString("panel.BasketOrder.openedSucessfully"));
+                                                  + Charting.Localization2.Translate("panel.BasketOrder.openedSucessfully"));
                             item.fireUpdate();
                             return;
                         }
@@ -518,7 +518,7 @@ namespace App.Panels
                 }
 
                 if (Utils.IsBasketConfirmationRequired() &&
-                    AdvancedMessageBox.ShowWithFocus(Localizer.GetString("panel.BasketOrder.submitall"), AppTitles.GetTitle(),
+                    AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("panel.BasketOrder.submitall"), AppTitles.GetTitle(),
                                                      MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Question, true, null, null, true, "",
                                                      OrderEntry2.MessageBoxOptions.None) != DialogResult.Yes)
                 {
@@ -606,7 +606,7 @@ namespace App.Panels
                 }
                 else
                 {
-                    AdvancedMessageBox.ShowErrorDialog(Localizer.GetString("panel.BasketOrder.NoSelected"), AppTitles.GetTitle());
+                    AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("panel.BasketOrder.NoSelected"), AppTitles.GetTitle());
                 }
             }
             catch (Exception exc)
@@ -822,7 +822,7 @@ namespace App.Panels
         {
             if (_placingItem != null && _placingItem.Order != null && _placingItem.Row != null)
             {
-                _placingItem.Order.SetComment(Localizer.GetString("panel.BasketOrder.preparingParams"));
+                _placingItem.Order.SetComment(Charting.Localization2.Translate("panel.BasketOrder.preparingParams"));
                 _placingItem.Row.updateItem(_placingItem);
             }
         }
@@ -852,7 +852,7 @@ namespace App.Panels
             {
                 if (block)
                 {
-                    _placingItem.Order.SetComment(Localizer.GetString("panel.BasketOrder.placingOrder"));
+                    _placingItem.Order.SetComment(Charting.Localization2.Translate("panel.BasketOrder.placingOrder"));
                     _placingItem.fireUpdate();
                 }
                 else
@@ -906,51 +906,51 @@ namespace App.Panels
         /// </summary>
         public override void jbInit()
         {
-            _addSymbol = new ToolStripMenuItem(Localizer.GetString("panel.BasketOrder.menu.AddBasket"))
+            _addSymbol = new ToolStripMenuItem(Charting.Localization2.Translate("panel.BasketOrder.menu.AddBasket"))
                          {
                              Tag = "panel.BasketOrder.menu.AddBasket"
                          };
             _addSymbol.Click += OnAddButtonClick;
-            PanelMenu.Items.Add(_addSymbol);
-            _editSymbol = new ToolStripMenuItem(Localizer.GetString("panel.BasketOrder.menu.EditOrder"))
+            toolBar.Items.Add(_addSymbol);
+            _editSymbol = new ToolStripMenuItem(Charting.Localization2.Translate("panel.BasketOrder.menu.EditOrder"))
                           {
                               Tag = "panel.BasketOrder.menu.EditOrder"
                           };
             _editSymbol.Click += EditSelectedOrder;
-            PanelMenu.Items.Add(_editSymbol);
-            _importOrders = new ToolStripMenuItem(Localizer.GetString("panel.BasketOrder.menu.ImportOrdersItem"))
+            toolBar.Items.Add(_editSymbol);
+            _importOrders = new ToolStripMenuItem(Charting.Localization2.Translate("panel.BasketOrder.menu.ImportOrdersItem"))
                             {
                                 Tag = "panel.BasketOrder.menu.ImportOrdersItem"
                             };
             _importOrders.Click += ImportOrders;
-            PanelMenu.Items.Add(_importOrders);
-            _removeSymbol = new ToolStripMenuItem(Localizer.GetString("panel.BasketOrder.menu.RemoveBasket"))
+            toolBar.Items.Add(_importOrders);
+            _removeSymbol = new ToolStripMenuItem(Charting.Localization2.Translate("panel.BasketOrder.menu.RemoveBasket"))
                             {
                                 Tag = "panel.BasketOrder.menu.RemoveBasket"
                             };
             _removeSymbol.Click += removeSymbol;
-            PanelMenu.Items.Add(_removeSymbol);
-            _removeAllSymbols = new ToolStripMenuItem(Localizer.GetString("panel.BasketOrder.menu.RemoveAllBasket"))
+            toolBar.Items.Add(_removeSymbol);
+            _removeAllSymbols = new ToolStripMenuItem(Charting.Localization2.Translate("panel.BasketOrder.menu.RemoveAllBasket"))
                                 {
                                     Tag = "panel.BasketOrder.menu.RemoveAllBasket"
                                 };
             _removeAllSymbols.Click += removeAllSymbol;
-            PanelMenu.Items.Add(_removeAllSymbols);
-            PanelMenu.Items.Add(new ToolStripSeparator());
-            _listManager = new ToolStripMenuItem(Localizer.GetString("panel.BasketOrder.menu.ListManager"));
-            PanelMenu.Items.Add(_listManager);
-            PanelMenu.Items.Add(new ToolStripSeparator());
+            toolBar.Items.Add(_removeAllSymbols);
+            toolBar.Items.Add(new ToolStripSeparator());
+            _listManager = new ToolStripMenuItem(Charting.Localization2.Translate("panel.BasketOrder.menu.ListManager"));
+            toolBar.Items.Add(_listManager);
+            toolBar.Items.Add(new ToolStripSeparator());
             BuildPopupMenu(true);
             _tradeList2 = new QuickTable();
             // A BasketOrderItem with no order serves as the column template for binding.
             _tradeList2.BindTable(new BasketOrderItem(null, null, null), this);
-            _tradeList2.PanelMenu = PanelMenu;
+            _tradeList2.PopupMenu = toolBar;
             _tradeList2.AllowMultiSelect = true;
             _tradeList2.AllowCellEdit = true;
-            _tradeList2.ShowFooter = false;
+            _tradeList2.ShowTotals = false;
             _tradeList2.KeyDown += OnTableKeyDown;
             _tradeList2.tableColumns[2].Extension = new ColumnFilter(false);
-            _tradeList2.tableColumns[29].Hidden = Localizer.IsHiddenKey(_tradeList2.tableColumns[29].LocalizationKey);
+            _tradeList2.tableColumns[29].Hidden = Localizer.IsHidden(_tradeList2.tableColumns[29].LocalizationKey);
             _tradeList2.tableColumns[30].Extension = new ColumnEditor();
             _tradeList2.tableColumns[32].Extension = new ColumnEditor();
             _tradeList2.tableColumns[5].Extension = new ColumnRenderer();
@@ -1049,7 +1049,7 @@ namespace App.Panels
                         }
 
                         var children = node.ChildNodes;
-                        var rowLimit = Application2.GetRowLimit(ToString(), Utils.ThrottlingControlType.ROWS);
+                        var rowLimit = Application2.GetThrottleLimit(ToString(), Utils.ThrottlingControlType.ROWS);
                         // A limit of -1 means unlimited. A list over the row limit is not loaded
                         // at all, not even in part; only a message is shown.
                         if (rowLimit == -1 || children.Count <= rowLimit)
@@ -1088,9 +1088,9 @@ namespace App.Panels
         {
             if (_app != null)
             {
-                _app.FeatureFlags.Events.RemoveOrderListener(new Action<DataCache, Order>(OnOrderUpdated));
-                _app.FeatureFlags.Events.RemovePositionListener(new AccountChangedHandler(OnPositionUpdated));
-                _app.FeatureFlags.Events.RemovePositionClosedListener(new AccountChangedHandler(OnPositionUpdated));
+                _app.FeatureFlags.Manager.RemoveOrderListener(new Action<DataCache, Order>(OnOrderUpdated));
+                _app.FeatureFlags.Manager.RemovePositionListener(new AccountChangedHandler(OnPositionUpdated));
+                _app.FeatureFlags.Manager.RemovePositionClosedListener(new AccountChangedHandler(OnPositionUpdated));
                 _app.FeatureFlags.RemoveSymbolUpdateListener(new SymbolUpdatedHandler(OnUpdateSymbol));
             }
 
@@ -1325,8 +1325,8 @@ namespace App.Panels
                 {
                     quantityValid = true;
                     if (error.Contains(PriceFormatter.GetCashForbiddenText()) ||
-                        error.Contains(Localizer.GetString("general.trading.cashIsForbidden")) ||
-                        error.Contains(Localizer.GetString("general.trading.cashIsForbiddenForOrderType")))
+                        error.Contains(Charting.Localization2.Translate("general.trading.cashIsForbidden")) ||
+                        error.Contains(Charting.Localization2.Translate("general.trading.cashIsForbiddenForOrderType")))
                     {
                         SetCellError(row, 41, error);
                         continue;
@@ -1336,8 +1336,8 @@ namespace App.Panels
                 }
                 else
                 {
-                    var notMoreMax = !error.Contains(Localizer.GetString("general.trading.qtyMoreMaxQty"));
-                    var notLessMin = !error.Contains(Localizer.GetString("general.trading.qtyLessMinQty"));
+                    var notMoreMax = !error.Contains(Charting.Localization2.Translate("general.trading.qtyMoreMaxQty"));
+                    var notLessMin = !error.Contains(Charting.Localization2.Translate("general.trading.qtyLessMinQty"));
                     var stepValid = !error.Contains(PriceFormatter.GetQuantityStepErrorText());
                     quantityValid = notMoreMax && notLessMin && stepValid;
                 }
@@ -1351,12 +1351,12 @@ namespace App.Panels
                 }
 
                 ClearCellErrors(row, 10);
-                if (error.Contains(Localizer.GetString("general.trading.slMoreOpenPrice")) ||
-                    error.Contains(Localizer.GetString("general.trading.slLessOpenPrice")))
+                if (error.Contains(Charting.Localization2.Translate("general.trading.slMoreOpenPrice")) ||
+                    error.Contains(Charting.Localization2.Translate("general.trading.slLessOpenPrice")))
                 {
                     SetCellError(row, 30, error);
                 }
-                else if (error.Contains(Localizer.GetString("general.trading.Stop.NotAllowed.ByTradingSession")))
+                else if (error.Contains(Charting.Localization2.Translate("general.trading.Stop.NotAllowed.ByTradingSession")))
                 {
                     SetCellError(row, 30, error);
                     SetCellError(row, 32, error);
@@ -1367,12 +1367,12 @@ namespace App.Panels
                     ClearCellErrors(row, 32);
                 }
 
-                if (error.Contains(Localizer.GetString("general.trading.tpLessOpenPrice")) ||
-                    error.Contains(Localizer.GetString("general.trading.tpMoreOpenPrice")))
+                if (error.Contains(Charting.Localization2.Translate("general.trading.tpLessOpenPrice")) ||
+                    error.Contains(Charting.Localization2.Translate("general.trading.tpMoreOpenPrice")))
                 {
                     SetCellError(row, 31, error);
                 }
-                else if (error.Contains(Localizer.GetString("general.trading.Limit.NotAllowed.ByTradingSession")))
+                else if (error.Contains(Charting.Localization2.Translate("general.trading.Limit.NotAllowed.ByTradingSession")))
                 {
                     SetCellError(row, 31, error);
                     SetCellError(row, 33, error);
@@ -1386,11 +1386,11 @@ namespace App.Panels
                 var orderType = item.Order.GetOrderType();
                 // Symbol and account errors are compared by exact equality, not by substring like
                 // the other checks.
-                if (error == Localizer.GetString("general.trading.Symbol is unknown."))
+                if (error == Charting.Localization2.Translate("general.trading.Symbol is unknown."))
                 {
                     SetCellError(row, 2, error);
                 }
-                else if (error == Localizer.GetString("general.trading.Account is unknown."))
+                else if (error == Charting.Localization2.Translate("general.trading.Account is unknown."))
                 {
                     SetCellError(row, 1, error);
                 }
@@ -1404,8 +1404,8 @@ namespace App.Panels
                 }
                 else if (orderType == 10076)
                 {
-                    if (error.Contains(Localizer.GetString("general.trading.limitSellMoreBid")) ||
-                        error.Contains(Localizer.GetString("general.trading.limitBuyLessAsk")))
+                    if (error.Contains(Charting.Localization2.Translate("general.trading.limitSellMoreBid")) ||
+                        error.Contains(Charting.Localization2.Translate("general.trading.limitBuyLessAsk")))
                     {
                         SetCellError(row, 6, error);
                     }
@@ -1414,8 +1414,8 @@ namespace App.Panels
                         ClearCellErrors(row, 6);
                     }
 
-                    if (error.Contains(Localizer.GetString("general.trading.stopBuyMoreAsk")) ||
-                        error.Contains(Localizer.GetString("general.trading.stopSellLessBid")))
+                    if (error.Contains(Charting.Localization2.Translate("general.trading.stopBuyMoreAsk")) ||
+                        error.Contains(Charting.Localization2.Translate("general.trading.stopSellLessBid")))
                     {
                         SetCellError(row, 17, error);
                     }
@@ -1440,8 +1440,8 @@ namespace App.Panels
             {
                 _submitPanel.ErrorText = selectedError;
                 _submitPanel.ViewNextText = errorCount > 1
-                                                ? Localizer.GetString("panel.basketPanel.Next")
-                                                : Localizer.GetString("panel.basketPanel.View");
+                                                ? Charting.Localization2.Translate("panel.basketPanel.Next")
+                                                : Charting.Localization2.Translate("panel.basketPanel.View");
                 return;
             }
 
@@ -1456,7 +1456,7 @@ namespace App.Panels
                 _submitPanel.ErrorText = null;
             }
 
-            _submitPanel.ViewNextText = Localizer.GetString("panel.basketPanel.View");
+            _submitPanel.ViewNextText = Charting.Localization2.Translate("panel.basketPanel.View");
             _tradeList2.RequestRepaint();
         }
 
@@ -1490,7 +1490,7 @@ namespace App.Panels
         public override void ReInitialize()
         {
             base.ReInitialize();
-            var rowLimit = Application2.GetRowLimit(ToString(), Utils.ThrottlingControlType.ROWS);
+            var rowLimit = Application2.GetThrottleLimit(ToString(), Utils.ThrottlingControlType.ROWS);
             if (rowLimit == -1 || _tradeList2.RowCount <= rowLimit)
             {
                 foreach (QuickTableControls.TableRow row in _tradeList2.Rows)
@@ -1534,7 +1534,7 @@ namespace App.Panels
             try
             {
                 _basketService?.RecalculateDialogTotal();
-                if (_tradeList2 == null || _tradeList2.Rows == null || IsLoading || IsClosing)
+                if (_tradeList2 == null || _tradeList2.Rows == null || IsInitializing || IsClosing)
                 {
                     return;
                 }
@@ -2009,8 +2009,8 @@ namespace App.Panels
                             style = new CellStyle {Format = 27};
                             strItems = new[]
                                        {
-                                           Localizer.GetString("general.trading." + global::Charting.ActiveTradeManager.GetOperationName(10000)),
-                                           Localizer.GetString("general.trading." + global::Charting.ActiveTradeManager.GetOperationName(10001))
+                                           Charting.Localization2.Translate("general.trading." + global::Charting.ActiveTradeManager.GetOperationName(10000)),
+                                           Charting.Localization2.Translate("general.trading." + global::Charting.ActiveTradeManager.GetOperationName(10001))
                                        };
                             style.Items = new List<string>(strItems);
                             break;
@@ -2019,8 +2019,8 @@ namespace App.Panels
                             style = new CellStyle
                                     {
                                         Format = 1,
-                                        MaxValue = 1000000000.0M,
-                                        MinValue = 0.0M,
+                                        Maximum = 1000000000.0M,
+                                        Minimum = 0.0M,
                                         DecimalPlaces = 2,
                                         Step = 0.01M
                                     };
@@ -2046,7 +2046,7 @@ namespace App.Panels
                                     var names = new List<string>();
                                     for (var k = 0; k < types.Count; k++)
                                     {
-                                        names.Add(OrderTypeText.GetName(types[k], null));
+                                        names.Add(OrderTypeText.GetText(types[k], null));
                                     }
 
                                     strItems = names.ToArray();
@@ -2070,8 +2070,8 @@ namespace App.Panels
                             style = new CellStyle
                                     {
                                         Format = 1,
-                                        MaxValue = 1000000000.0M,
-                                        MinValue = 0.0M
+                                        Maximum = 1000000000.0M,
+                                        Minimum = 0.0M
                                     };
                             // Type 10070 and missing instruments fall back to default decimals.
                             // Type 10034 gets no price formatter because its price cell holds a
@@ -2081,11 +2081,11 @@ namespace App.Panels
                                 var instrument = order.GetInstrument();
                                 Utils.GetPriceFormat(instrument, out var decimals, out var step, order.GetOrderType() == 10034,
                                                      order.GetStrikePrice(), instrument.ExpDate.Month, instrument.ExpDate.Year,
-                                                     instrument.ExpDate.Day, (double) order.GetUnderlyingPrice(), order.GetOptionKind(), null);
+                                                     instrument.ExpDate.Day, (double) order.GetUnderlyingPrice(), order.GetOptionType(), null);
                                 style.DecimalPlaces = decimals;
                                 style.Step = step;
                                 style.ValueFormatter = order.GetOrderType() != 10034
-                                                           ? ComboBoxHelper.CreatePriceFormatter(instrument, style.MaxValue)
+                                                           ? ComboBoxHelper.CreatePriceFormatter(instrument, style.Maximum)
                                                            : null;
                             }
                             else
@@ -2120,8 +2120,8 @@ namespace App.Panels
                                 style = new CellStyle
                                         {
                                             Format = 1,
-                                            MaxValue = 1000000000.0M,
-                                            MinValue = 0M
+                                            Maximum = 1000000000.0M,
+                                            Minimum = 0M
                                         };
                                 if (order.GetInstrument() != null)
                                 {
@@ -2138,8 +2138,8 @@ namespace App.Panels
                                         style.Step *= (decimal) order.GetInstrument().LotSize;
                                     }
 
-                                    style.MinValue = instrumentLot;
-                                    style.MaxValue = instrumentSize;
+                                    style.Minimum = instrumentLot;
+                                    style.Maximum = instrumentSize;
                                 }
                             }
 
@@ -2154,7 +2154,7 @@ namespace App.Panels
                                 var names = new string[tifs.Count];
                                 for (var k = 0; k < tifs.Count; k++)
                                 {
-                                    names[k] = Localizer.GetString("property." + global::Charting.ActiveTradeManager.GetTifName(tifs[k]));
+                                    names[k] = Charting.Localization2.Translate("property." + global::Charting.ActiveTradeManager.GetTifName(tifs[k]));
                                     if (currentTif == tifs[k])
                                     {
                                         tifFound = true;
@@ -2206,19 +2206,19 @@ namespace App.Panels
                             style = new CellStyle
                                     {
                                         Format = 1,
-                                        MinValue = 0.0M,
-                                        MaxValue = 1000000000.0M
+                                        Minimum = 0.0M,
+                                        Maximum = 1000000000.0M
                                     };
                             if (order.GetInstrument() != null)
                             {
                                 var instrument = order.GetInstrument();
                                 Utils.GetPriceFormat(instrument, out var decimals, out var step, order.GetOrderType() == 10034,
                                                      order.GetStrikePrice(), instrument.ExpDate.Month, instrument.ExpDate.Year,
-                                                     instrument.ExpDate.Day, (double) order.GetUnderlyingPrice(), order.GetOptionKind(), null);
+                                                     instrument.ExpDate.Day, (double) order.GetUnderlyingPrice(), order.GetOptionType(), null);
                                 style.DecimalPlaces = decimals;
                                 style.Step = step;
                                 style.ValueFormatter = order.GetOrderType() != 10034
-                                                           ? ComboBoxHelper.CreatePriceFormatter(instrument, style.MaxValue)
+                                                           ? ComboBoxHelper.CreatePriceFormatter(instrument, style.Maximum)
                                                            : null;
                             }
                             else
@@ -2239,16 +2239,16 @@ namespace App.Panels
                                 style.Format = 1;
                                 Utils.GetPriceFormat(order.GetInstrument(), out var decimals, out var step, true, -1d, -1, -1, -1, -1d, -1, null);
                                 style.Step = step;
-                                style.MinValue = step;
-                                style.MaxValue = 9999999M;
+                                style.Minimum = step;
+                                style.Maximum = 9999999M;
                                 style.DecimalPlaces = decimals;
                             }
                             else
                             {
                                 style.Format = 0;
                                 style.Step = 1M;
-                                style.MinValue = 0M;
-                                style.MaxValue = 9999999M;
+                                style.Minimum = 0M;
+                                style.Maximum = 9999999M;
                             }
 
                             break;
@@ -2271,9 +2271,9 @@ namespace App.Panels
                                 for (var k = 0; k < order.PriceModes.Length; k++)
                                 {
                                     var key = "property." + order.PriceModes[k];
-                                    if (!Localizer.IsHiddenKey(key))
+                                    if (!Localizer.IsHidden(key))
                                     {
-                                        values.Add(Localizer.GetString(key));
+                                        values.Add(Charting.Localization2.Translate(key));
                                     }
                                 }
 
@@ -2307,8 +2307,8 @@ namespace App.Panels
                                 style = new CellStyle
                                         {
                                             Format = 1,
-                                            MinValue = -1000000000.0M,
-                                            MaxValue = 1000000000.0M,
+                                            Minimum = -1000000000.0M,
+                                            Maximum = 1000000000.0M,
                                             Step = step,
                                             DecimalPlaces = decimals
                                         };
@@ -2332,8 +2332,8 @@ namespace App.Panels
                             style = new CellStyle
                                     {
                                         Format = 1,
-                                        MaxValue = 1000000000.0M,
-                                        MinValue = 0M
+                                        Maximum = 1000000000.0M,
+                                        Minimum = 0M
                                     };
                             if (order.GetInstrument() != null)
                             {
@@ -2353,8 +2353,8 @@ namespace App.Panels
                                     style.Step *= (decimal) order.GetInstrument().LotSize;
                                 }
 
-                                style.MinValue = minQuantity;
-                                style.MaxValue = maxQuantity;
+                                style.Minimum = minQuantity;
+                                style.Maximum = maxQuantity;
                             }
 
                             break;
@@ -2364,20 +2364,20 @@ namespace App.Panels
                             style = new CellStyle
                                     {
                                         Format = 1,
-                                        MinValue = 0.0M
+                                        Minimum = 0.0M
                                     };
                             if (order.GetInstrument() != null)
                             {
                                 var range = PriceCalculator.GetPriceRange(order.GetInstrument());
-                                style.DecimalPlaces = range.Decimals;
-                                style.Step = range.Step;
-                                style.MaxValue = range.Max;
+                                style.DecimalPlaces = range.DecimalPlaces;
+                                style.Step = range.RoundValue;
+                                style.Maximum = range.Maximum;
                             }
                             else
                             {
                                 style.DecimalPlaces = 5;
                                 style.Step = 0.0001M;
-                                style.MaxValue = 1000000000.0M;
+                                style.Maximum = 1000000000.0M;
                             }
 
                             // Price stops (30, 31, 38) are editable only when offset stops are
@@ -2391,31 +2391,31 @@ namespace App.Panels
                             style = new CellStyle
                                     {
                                         Format = 1,
-                                        MinValue = i == 39 ? decimal.MinValue : 0.0M
+                                        Minimum = i == 39 ? decimal.MinValue : 0.0M
                                     };
                             if (order.GetInstrument() != null)
                             {
-                                var defaultMode = PriceCalculator.GetDefaultOffsetMode(order.GetInstrument());
+                                var defaultMode = PriceCalculator.GetDefaultMode(order.GetInstrument());
                                 OffsetModeView offsetMode;
                                 if (i != 33)
                                 {
-                                    offsetMode = PriceCalculator.GetSlOffsetMode(order.GetInstrument(), order.StopsSettings).GetValueOrDefault(defaultMode);
+                                    offsetMode = PriceCalculator.GetSlMode(order.GetInstrument(), order.StopsSettings).GetValueOrDefault(defaultMode);
                                 }
                                 else
                                 {
-                                    offsetMode = PriceCalculator.GetTpOffsetMode(order.GetInstrument(), order.StopsSettings).GetValueOrDefault(defaultMode);
+                                    offsetMode = PriceCalculator.GetTpMode(order.GetInstrument(), order.StopsSettings).GetValueOrDefault(defaultMode);
                                 }
 
-                                var range = PriceCalculator.GetOffsetRange(new PriceRangeRequest(order.GetInstrument(), offsetMode, null, null, null));
-                                style.DecimalPlaces = range.Decimals;
-                                style.Step = range.Step;
-                                style.MaxValue = range.Max;
+                                var range = PriceCalculator.CalculateRange(new PriceRangeRequest(order.GetInstrument(), offsetMode, null, null, null));
+                                style.DecimalPlaces = range.DecimalPlaces;
+                                style.Step = range.RoundValue;
+                                style.Maximum = range.Maximum;
                             }
                             else
                             {
                                 style.DecimalPlaces = 0;
                                 style.Step = 0M;
-                                style.MaxValue = 9999999M;
+                                style.Maximum = 9999999M;
                             }
 
                             enabled = Utils.UseOffsetStops();
@@ -2450,7 +2450,7 @@ namespace App.Panels
                                 foreach (var leverage in leverages)
                                 {
                                     style.ItemObjects.Add(new Utils.ComboItem(
-                                                                              string.Format(Localizer.GetString("controls.LeverageListControl.LeverageFormat"),
+                                                                              string.Format(Charting.Localization2.Translate("controls.LeverageListControl.LeverageFormat"),
                                                                                             leverage), leverage));
                                 }
 
@@ -2469,7 +2469,7 @@ namespace App.Panels
                                     var step = (decimal) asset.MinChange;
                                     style.DecimalPlaces = asset.Point;
                                     style.Step = step;
-                                    style.MinValue = step;
+                                    style.Minimum = step;
                                 }
                             }
 
@@ -2671,7 +2671,7 @@ namespace App.Panels
                 else
                 {
                     // With no account-level permissions, the session-wide flag decides.
-                    trailingAllowed = session.FeatureFlags.IsAllowed("FUNCTION_TRAILING_STOP", null);
+                    trailingAllowed = session.FeatureFlags.IsFunctionAllowed("FUNCTION_TRAILING_STOP", null);
                 }
 
                 var isEditable = (isForOrderType && solvedOrderType) || (!isForOrderType && trailingAllowed);
@@ -2714,7 +2714,7 @@ namespace App.Panels
                     var optionInstrument = order.GetInstrument();
                     var expDate = optionInstrument.ExpDate;
                     Utils.UpdateOptionChain(optionInstrument, order.GetStrikePrice(), expDate.Month, expDate.Year, expDate.Day,
-                                            (double) order.GetUnderlyingPrice(), order.GetOptionKind());
+                                            (double) order.GetUnderlyingPrice(), order.GetOptionType());
                 }
 
                 switch (index)
@@ -2810,9 +2810,9 @@ namespace App.Panels
                         // UpdateGridViewRow offers only the first two.
                         var sides = new List<Utils.ComboItem>
                                     {
-                                        new Utils.ComboItem(Localizer.GetString("general.trading." + global::Charting.ActiveTradeManager.GetOperationName(10000)), 10000),
-                                        new Utils.ComboItem(Localizer.GetString("general.trading." + global::Charting.ActiveTradeManager.GetOperationName(10001)), 10001),
-                                        new Utils.ComboItem(Localizer.GetString("general.trading." + global::Charting.ActiveTradeManager.GetOperationName(10002)), 10002)
+                                        new Utils.ComboItem(Charting.Localization2.Translate("general.trading." + global::Charting.ActiveTradeManager.GetOperationName(10000)), 10000),
+                                        new Utils.ComboItem(Charting.Localization2.Translate("general.trading." + global::Charting.ActiveTradeManager.GetOperationName(10001)), 10001),
+                                        new Utils.ComboItem(Charting.Localization2.Translate("general.trading." + global::Charting.ActiveTradeManager.GetOperationName(10002)), 10002)
                                     };
                         if (value != null && value is string)
                         {
@@ -2837,7 +2837,7 @@ namespace App.Panels
                                                                                      OrderEntryPanelKind.Default);
                         for (var i = 0; i < orderTypes.Count; i++)
                         {
-                            comboItems.Add(new Utils.ComboItem(OrderTypeText.GetName(orderTypes[i], null), orderTypes[i]));
+                            comboItems.Add(new Utils.ComboItem(OrderTypeText.GetText(orderTypes[i], null), orderTypes[i]));
                         }
 
                         for (var i = 0; i < comboItems.Count; i++)
@@ -2862,7 +2862,7 @@ namespace App.Panels
                             }
                             else if (order.GetOrderType() == 10034)
                             {
-                                order.SetPrice(PriceCalculator.GetDefaultOffsetMode(order.GetInstrument()) == OffsetModeView.Points ? 0.1 : 1d);
+                                order.SetPrice(PriceCalculator.GetDefaultMode(order.GetInstrument()) == OffsetModeView.Points ? 0.1 : 1d);
                             }
                         }
                         else
@@ -2899,8 +2899,8 @@ namespace App.Panels
                                                   : (double) value);
                             order.SetMaxQuantity(order.GetQuantity());
                             var quantityStyle = basketItem.Row.Cells[29, true].Style;
-                            quantityStyle.MaxValue = (decimal) order.GetQuantity();
-                            quantityStyle.MinValue = Math.Ceiling((decimal) order.GetQuantity() * 0.1M / quantityStyle.Step) * quantityStyle.Step;
+                            quantityStyle.Maximum = (decimal) order.GetQuantity();
+                            quantityStyle.Minimum = Math.Ceiling((decimal) order.GetQuantity() * 0.1M / quantityStyle.Step) * quantityStyle.Step;
                         }
 
                         break;
@@ -2910,7 +2910,7 @@ namespace App.Panels
                             var tifItems = new List<Utils.ComboItem>();
                             for (var i = 0; i < global::Charting.ActiveTradeManager.TifValues.Length; i++)
                             {
-                                tifItems.Add(new Utils.ComboItem(Localizer.GetString("property." + global::Charting.ActiveTradeManager.GetTifName(global::Charting.ActiveTradeManager.TifValues[i])),
+                                tifItems.Add(new Utils.ComboItem(Charting.Localization2.Translate("property." + global::Charting.ActiveTradeManager.GetTifName(global::Charting.ActiveTradeManager.TifValues[i])),
                                                                  global::Charting.ActiveTradeManager.TifValues[i]));
                             }
 
@@ -2926,14 +2926,14 @@ namespace App.Panels
                             // value, and reading .Value then throws.
                             if (order.GetTif() == 11003 || order.GetTif() == 11005)
                             {
-                                var showTime = Core2.AppContext.AppSession().FeatureFlags.IsAllowed("FUNCTION_SHOW_TIME_FOR_GTD", null) ||
+                                var showTime = Core2.AppContext.AppSession().FeatureFlags.IsFunctionAllowed("FUNCTION_SHOW_TIME_FOR_GTD", null) ||
                                                order.GetTif() == 11005;
                                 var selectedDate = order.GetExpireTime() != DateTime.MinValue
                                                        ? order.GetExpireTime()
                                                        : Utils.GetServerNow();
                                 var enabled = true;
-                                var info = Localizer.GetString("screen.DaySelector.SpecifyDate");
-                                var caption = Localizer.GetString("screen.DaySelector.GTDDate");
+                                var info = Charting.Localization2.Translate("screen.DaySelector.SpecifyDate");
+                                var caption = Charting.Localization2.Translate("screen.DaySelector.GTDDate");
                                 var isShowIcon = true;
                                 var date = global::Trading.Orders2.GtdDateSelectorForm.ShowDateDialog(selectedDate, enabled, info, caption, null, isShowIcon, null, showTime);
                                 order.SetExpireTime(date.Value);
@@ -2955,7 +2955,7 @@ namespace App.Panels
                                     s = " " + order.GetExpireTime();
                                 }
 
-                                strItems[k] = Localizer.GetString("property." + global::Charting.ActiveTradeManager.GetTifName(tifs[k])) + s;
+                                strItems[k] = Charting.Localization2.Translate("property." + global::Charting.ActiveTradeManager.GetTifName(tifs[k])) + s;
                             }
 
                             basketItem.Row.Cells[11, true].Style.Items = new List<string>(strItems);
@@ -2971,7 +2971,7 @@ namespace App.Panels
                             // Turning trailing on, or having no current stop, resets the stop loss
                             // to a default offset. Otherwise the existing kind is kept: a default
                             // price stop, or a default offset when offset stops are on.
-                            if (!order.IsTrailingStop() && (order.StopsSettings.IsOffsetMode() || order.StopsSettings.IsPriceMode()))
+                            if (!order.IsTrailingStop() && (order.StopsSettings.IsOffsetMode() || order.StopsSettings.IsSlPriceMode()))
                             {
                                 useOffset = order.StopsSettings.IsOffsetMode() && Utils.UseOffsetStops();
                             }
@@ -3058,9 +3058,9 @@ namespace App.Panels
                             for (var k = 0; k < order.PriceModes.Length; k++)
                             {
                                 var key = "property." + order.PriceModes[k];
-                                if (!Localizer.IsHiddenKey(key))
+                                if (!Localizer.IsHidden(key))
                                 {
-                                    modeItems.Add(new Utils.ComboItem(Localizer.GetString(key), order.PriceModes[k]));
+                                    modeItems.Add(new Utils.ComboItem(Charting.Localization2.Translate(key), order.PriceModes[k]));
                                 }
                             }
 
@@ -3114,14 +3114,14 @@ namespace App.Panels
                         {
                             if (!order.StopsSettings.IsStopLimit())
                             {
-                                order.StopsSettings.StopLimitValue = order.GetDefaultSlLimit();
+                                order.StopsSettings.SlLimitValue = order.GetDefaultSlLimit();
                             }
 
                             order.StopsSettings.SlMode = OrderSide.Price;
                             order.StopsSettings.SlValue = stopLoss;
                             if (Utils.IsStopLimitEnabled() && order.StopsSettings.IsStopLimit())
                             {
-                                order.StopsSettings.StopLimitValue = PriceCalculator.CalculateStopLimitPrice(order.GetInstrument(), order.GetSide() == 10000,
+                                order.StopsSettings.SlLimitValue = PriceCalculator.CalculateLimitPrice(order.GetInstrument(), order.GetSide() == 10000,
                                                                                                              order.GetOpenPrice(), order.GetDefaultSlOffset(),
                                                                                                              (double) Utils.DefaultStopLimitOffset,
                                                                                                              OrderSide.Offset);
@@ -3130,7 +3130,7 @@ namespace App.Panels
                         else
                         {
                             order.StopsSettings.SlMode = OrderSide.Price;
-                            order.StopsSettings.SlValue = order.StopsSettings.StopLimitValue = double.NaN;
+                            order.StopsSettings.SlValue = order.StopsSettings.SlLimitValue = double.NaN;
                         }
 
                         if (!order.StopsSettings.IsStopLimit())
@@ -3148,14 +3148,14 @@ namespace App.Panels
                         // trailing order, or with 0, it clears both instead.
                         if ((double) value != 0d && !order.IsTrailingStop())
                         {
-                            order.StopsSettings.StopLimitValue = (double) value;
+                            order.StopsSettings.SlLimitValue = (double) value;
                             order.StopsSettings.SlValue = order.GetDefaultSlPrice();
                             order.StopsSettings.SlMode = OrderSide.Price;
                         }
                         else
                         {
                             order.StopsSettings.SlMode = OrderSide.Price;
-                            order.StopsSettings.SlValue = order.StopsSettings.StopLimitValue = double.NaN;
+                            order.StopsSettings.SlValue = order.StopsSettings.SlLimitValue = double.NaN;
                         }
 
                         UpdateGridViewRow(30, basketItem.Row);
@@ -3178,20 +3178,20 @@ namespace App.Panels
                         // orders get a Trailing mode and no stop limit.
                         if (stopLossOffset != 0d)
                         {
-                            order.StopsSettings.StopLimitValue = order.IsTrailingStop() ? double.NaN : order.GetDefaultSlLimitOffset();
-                            var defaultMode = PriceCalculator.GetDefaultOffsetMode(order.GetInstrument());
-                            var offsetMode = PriceCalculator.GetSlOffsetMode(order.GetInstrument(), order.StopsSettings).GetValueOrDefault(defaultMode);
+                            order.StopsSettings.SlLimitValue = order.IsTrailingStop() ? double.NaN : order.GetDefaultSlLimitOffset();
+                            var defaultMode = PriceCalculator.GetDefaultMode(order.GetInstrument());
+                            var offsetMode = PriceCalculator.GetSlMode(order.GetInstrument(), order.StopsSettings).GetValueOrDefault(defaultMode);
                             order.StopsSettings.SlMode = order.IsTrailingStop() ? OrderSide.Trailing : PriceCalculator.ToStopMode(offsetMode);
                             order.StopsSettings.SlValue = PriceCalculator.ToOffsetValue(stopLossOffset, order.GetInstrument(), offsetMode);
                             if (Utils.IsStopLimitEnabled() && order.StopsSettings.IsStopLimit() && !order.IsTrailingStop())
                             {
-                                order.StopsSettings.StopLimitValue = Utils.DefaultStopLimitOffset;
+                                order.StopsSettings.SlLimitValue = Utils.DefaultStopLimitOffset;
                             }
                         }
                         else
                         {
                             order.StopsSettings.SlMode = OrderSide.Price;
-                            order.StopsSettings.SlValue = order.StopsSettings.StopLimitValue = double.NaN;
+                            order.StopsSettings.SlValue = order.StopsSettings.SlLimitValue = double.NaN;
                         }
 
                         UpdateGridViewRow(30, basketItem.Row);
@@ -3205,10 +3205,10 @@ namespace App.Panels
                         // offset.
                         order.StopsSettings.SlValue = order.GetDefaultSlOffset();
                         var stopLimitOffset = (double) value;
-                        var defaultStopMode = PriceCalculator.GetDefaultOffsetMode(order.GetInstrument());
-                        var stopOffsetMode = PriceCalculator.GetSlOffsetMode(order.GetInstrument(), order.StopsSettings).GetValueOrDefault(defaultStopMode);
+                        var defaultStopMode = PriceCalculator.GetDefaultMode(order.GetInstrument());
+                        var stopOffsetMode = PriceCalculator.GetSlMode(order.GetInstrument(), order.StopsSettings).GetValueOrDefault(defaultStopMode);
                         order.StopsSettings.SlMode = order.IsTrailingStop() ? OrderSide.Trailing : PriceCalculator.ToStopMode(stopOffsetMode);
-                        order.StopsSettings.StopLimitValue = order.IsTrailingStop()
+                        order.StopsSettings.SlLimitValue = order.IsTrailingStop()
                                                                  ? double.NaN
                                                                  : PriceCalculator.ToOffsetValue(stopLimitOffset, order.GetInstrument(), stopOffsetMode);
                         UpdateGridViewRow(30, basketItem.Row);
@@ -3221,8 +3221,8 @@ namespace App.Panels
                         var takeProfitOffset = (double) value;
                         if (takeProfitOffset != 0d)
                         {
-                            var defaultMode = PriceCalculator.GetDefaultOffsetMode(order.GetInstrument());
-                            var offsetMode = PriceCalculator.GetTpOffsetMode(order.GetInstrument(), order.StopsSettings).GetValueOrDefault(defaultMode);
+                            var defaultMode = PriceCalculator.GetDefaultMode(order.GetInstrument());
+                            var offsetMode = PriceCalculator.GetTpMode(order.GetInstrument(), order.StopsSettings).GetValueOrDefault(defaultMode);
                             order.StopsSettings.TpMode = PriceCalculator.ToStopMode(offsetMode);
                             order.StopsSettings.TpValue = PriceCalculator.ToOffsetValue(takeProfitOffset, order.GetInstrument(), offsetMode);
                         }

@@ -36,7 +36,7 @@ namespace App.Panels
         {
             get
             {
-                return Localizer.GetString("panel.browser");
+                return Charting.Localization2.Translate("panel.browser");
             }
         }
 
@@ -50,7 +50,7 @@ namespace App.Panels
             isDetachedChanged = false;
             IsColumnManagerAvailable = false;
 
-            ToolStripMenuItem mi = new ToolStripMenuItem(Localizer.GetString("panel.browser.menu.refresh"));
+            ToolStripMenuItem mi = new ToolStripMenuItem(Charting.Localization2.Translate("panel.browser.menu.refresh"));
             mi.Click += new EventHandler(mi_Click);
 
             webBrowser.CoreWebView2InitializationCompleted += BrowserEvents.OnInitializationCompleted;
@@ -204,7 +204,7 @@ namespace App.Panels
             {
                 // Also the theme is reapplied for content that is not shown as-is? No, only as-is
                 // content is redrawn here; other content keeps its page and only gets new colours.
-                await BrowserHost.NavigateToString(webBrowser, _content.Theme(_isDarkTheme));
+                await BrowserHost.NavigateToHtmlAsync(webBrowser, _content.Theme(_isDarkTheme));
 
 
             }
@@ -215,8 +215,8 @@ namespace App.Panels
         }
         private async Task ApplyColors()
         {
-            await BrowserHost.SetBackgroundColor(webBrowser, System.Drawing.ColorTranslator.ToHtml(Core2.AppContext2.Current2().ThemeColors.Colors.BrowserPanelBackgroundColor));
-            await BrowserHost.SetForeColor(webBrowser, System.Drawing.ColorTranslator.ToHtml(Core2.AppContext2.Current2().ThemeColors.Colors.BrowserPanelForeColor));
+            await BrowserHost.SetBackgroundColorAsync(webBrowser, System.Drawing.ColorTranslator.ToHtml(Core2.AppContext2.Current2().ThemeColors.Colors.BrowserPanelBackgroundColor));
+            await BrowserHost.SetTextColorAsync(webBrowser, System.Drawing.ColorTranslator.ToHtml(Core2.AppContext2.Current2().ThemeColors.Colors.BrowserPanelForeColor));
         }
 
         public override ArrayList Properties
@@ -466,11 +466,11 @@ namespace App.Panels
 
         private static void OpenInInternalBrowser(string url)
         {
-            if (PanelManager.PanelFactory != null)
+            if (PanelManager.Instance != null)
             {
                 // The factory may be null, in which case nothing opens but the event is still
                 // logged.
-                BrowserPanel p = PanelManager.PanelFactory.AddEmptyBrowserPanel(true, true);
+                BrowserPanel p = PanelManager.Instance.CreateBrowserPanel(true, true);
                 p.Locked = false;
                 p.PositionOnOwner();
                 p.LoadUrl(url, true);
@@ -485,7 +485,7 @@ namespace App.Panels
             {
                 return;
             }
-            BrowserHost.NavigateToString(webBrowser, _content.Theme(_isDarkTheme));
+            BrowserHost.NavigateToHtmlAsync(webBrowser, _content.Theme(_isDarkTheme));
 
 
         }
@@ -512,7 +512,7 @@ namespace App.Panels
         public void UpdateHeader(ExternalLinkBase externalLink)
         {
             string resName = "ExternalLinkResources.ToolName." + externalLink.Name;
-            string localized = Localizer.GetString(resName);
+            string localized = Charting.Localization2.Translate(resName);
             // When the resource is missing the localizer returns the key itself, which is detected
             // here so the default header is used instead.
             PanelName2 = localized != resName ? localized : PanelHeader;

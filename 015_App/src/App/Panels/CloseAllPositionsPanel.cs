@@ -129,9 +129,9 @@ namespace App.Panels
                         // the one taken.
                         return item != null
                                    ? PriceFormatter.FormatQuantity(
-                                       item.Instrument, (double)_, Calculations.UseLots,
+                                       item.Instrument, (double)_, SessionSettings.IsQuantityInLots,
                                        item.ProductType)
-                                   : (Calculations.UseLots
+                                   : (SessionSettings.IsQuantityInLots
                                           ? ((double)_).ToString()
                                           : ((double)_).ToString("N0"));
 
@@ -146,14 +146,14 @@ namespace App.Panels
                         // the general one, so the two wordings can differ.
                         if (!isOrder) resStr += "position.";
                         return
-                            Resources.Localizer.GetString(resStr +
+                            Charting.Localization2.Translate(resStr +
                                 Resources.AppTitles.GetSideKey(
                                     item.GetSide()));
                     case 7:
                         return getValue(column).ToString();
                     case 8:
                         // Only positions have profit or loss; order rows leave this cell blank.
-                        return item is IPosition ? item.GetAccount().formatTruncatePrice(((IPosition)item).GetProfitLoss(true)) : "";
+                        return item is IPosition ? item.GetAccount().formatTruncatePrice(((IPosition)item).GetProfit(true)) : "";
                     case 9:
                         {
                             // Bound stop-loss and take-profit labels are only resolved when the
@@ -241,7 +241,7 @@ namespace App.Panels
                     case 3:
                         // The quantity is in lots when lots are used, otherwise lots times the
                         // instrument's lot size.
-                        return !Calculations.UseLots ? item.GetQuantity() * item.GetInstrumentInfo().LotSize : item.GetQuantity();
+                        return !SessionSettings.IsQuantityInLots ? item.GetQuantity() * item.GetInstrumentInfo().LotSize : item.GetQuantity();
                     case 4:
                         return item.GetOpenPrice();
                     case 5:
@@ -252,13 +252,13 @@ namespace App.Panels
                     case 7:
                         // The open time is converted with the item's connection before it is
                         // returned.
-                        return SessionSettings.ConvertTime(item.GetOpenTime(), item.GetConnection());
+                        return SessionSettings.ToLocalTime(item.GetOpenTime(), item.GetConnection());
                     case 8:
                         {
                             var ipp = item as IPosition;
                             // Display follows the account-currency setting, so totals in this
                             // column match the currency suffix added by FormatTotal.
-                            if (ipp != null) return ipp.GetProfitLoss(Core2.AppContext.AppSession().AccountData.ShowInAccountCurrency);
+                            if (ipp != null) return ipp.GetProfit(Core2.AppContext.AppSession().AccountData.ShowInAccountCurrency);
                         }
                         // Non-positions count as zero, so they do not change the profit or loss
                         // total.
@@ -311,8 +311,8 @@ namespace App.Panels
                     // account in the list, so an empty account list would throw.
                     return resultString + ' ' + (settings.ShowInAccountCurrency
                                ? settings.DCache.GetAccountCache().GetAccounts(true, true, false)[0]
-                                     .BaseCurrency
-                               : settings.DCache.DefaultCurrency);
+                                     .Currency
+                               : settings.DCache.DefaultAssetName);
                 }
                 return resultString;
 

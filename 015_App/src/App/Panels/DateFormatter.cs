@@ -10,11 +10,5 @@ namespace App.Panels
         {
             return value.ToString(Utils.getDateTimeFormat());
         }
-
-        /// <summary>The time as the user reads it (FormatDateTime), shown beside a raw stored time.</summary>
-        public static string Describe(DateTime value)
-        {
-            return FormatDateTime(value);
-        }
     }
 }

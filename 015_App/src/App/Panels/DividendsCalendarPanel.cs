@@ -27,7 +27,7 @@ namespace App.Panels
         {
             InitializeComponent();
             _dividendsCalendarControl = new DividendsCalendarControl(this,
-                app.GetQuoteService(),
+                app.GetSettings(),
                 app.AccountData.DCache.GetCalendarCache(),
                 app.AccountData.DCache.GetInstrumentFilter(),
                 app.AccountData.GetInstrumentCache())
@@ -40,7 +40,7 @@ namespace App.Panels
             Localize();
         }
 
-        public override string PanelHeader { get { return Localizer.GetString("panel.DividendsCalendar"); } }
+        public override string PanelHeader { get { return Charting.Localization2.Translate("panel.DividendsCalendar"); } }
 
         public override string ToString()
         {
@@ -139,10 +139,10 @@ namespace App.Panels
         {
             // The search control is created once. Later requests only retarget it to the
             // requesting table.
-            if (_searchControl == null)
+            if (searchControl == null)
             {
                 InitializeSearchControl(setupTable, null);
-                _searchControl.OnSearchTextComboBoxChanged += (obj, e) => _searchControl.GetSelectedRows();
+                searchControl.SearchTriggered += (obj, e) => searchControl.GetSelectedRows();
             }
             else
             {

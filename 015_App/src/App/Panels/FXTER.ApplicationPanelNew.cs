@@ -17,25 +17,25 @@ namespace App.Panels {
 	public abstract partial class ApplicationPanelBase : FormBase, Resources.IPropertyProvider, IDockable, IQuoteListener, IPanelProvider, ILocalizable, IDetailsPanelProvider {
 		public virtual void Localize() {
 			try {
-				notAllowedText = Resources.Localizer.GetString(CaptionKey);
-				loadingText = Resources.Localizer.GetString("panel.selector.loading_data");
+				notAllowedText = Charting.Localization2.Translate(CaptionKey);
+				loadingText = Charting.Localization2.Translate("panel.selector.loading_data");
 				if (accountLinkFilter != null) {
 					accountLinkFilter.Localize();
 				}
 				if (linkEmptyMenuItem != null) {
-					linkEmptyMenuItem.Text = Resources.Localizer.GetString("ribbon.linking.linkEmpty");
-					linkRedMenuItem.Text = Resources.Localizer.GetString("ribbon.linking.linkRed");
-					linkYellowMenuItem.Text = Resources.Localizer.GetString("ribbon.linking.linkYellow");
-					linkGreenMenuItem.Text = Resources.Localizer.GetString("ribbon.linking.linkGreen");
-					linkOrangeMenuItem.Text = Resources.Localizer.GetString("ribbon.linking.linkOrange");
-					linkBlueMenuItem.Text = Resources.Localizer.GetString("ribbon.linking.linkBlue");
-					linkPurpleMenuItem.Text = Resources.Localizer.GetString("ribbon.linking.linkPurple");
+					linkEmptyMenuItem.Text = Charting.Localization2.Translate("ribbon.linking.linkEmpty");
+					linkRedMenuItem.Text = Charting.Localization2.Translate("ribbon.linking.linkRed");
+					linkYellowMenuItem.Text = Charting.Localization2.Translate("ribbon.linking.linkYellow");
+					linkGreenMenuItem.Text = Charting.Localization2.Translate("ribbon.linking.linkGreen");
+					linkOrangeMenuItem.Text = Charting.Localization2.Translate("ribbon.linking.linkOrange");
+					linkBlueMenuItem.Text = Charting.Localization2.Translate("ribbon.linking.linkBlue");
+					linkPurpleMenuItem.Text = Charting.Localization2.Translate("ribbon.linking.linkPurple");
 				}
 				// The tab strip exists only while the panel is in a pane, so the tooltip for the
 				// window list is set only in that case.
 				Control a = Pane == null ? null : Pane.TabStripControl;
 				if (a != null) {
-					Controls2.ToolTipManager.Current().SetToolTip(a, Resources.Localizer.GetString("general.VS2005DockPaneStrip.m_buttonWindowList.Tooltip"), false, false);
+					Controls2.ToolTipManager.Current().SetToolTip(a, Charting.Localization2.Translate("general.VS2005DockPaneStrip.m_buttonWindowList.Tooltip"), false, false);
 				}
 				LocalizeMenuStrip();
 				UpdatePanelName();
@@ -47,7 +47,7 @@ namespace App.Panels {
 					UpdateMenuItemTexts();
 				}
 				if (quitFullscreenLabel != null) {
-					Controls2.ToolTipManager.Current().SetToolTip((Control)quitFullscreenLabel, Resources.Localizer.GetString("panels.ApplicationPanelNew.ExitFullscreen.Tooltip"), false, false);
+					Controls2.ToolTipManager.Current().SetToolTip((Control)quitFullscreenLabel, Charting.Localization2.Translate("panels.ApplicationPanelNew.ExitFullscreen.Tooltip"), false, false);
 				}
 			} catch (Exception c) {
 				Utils.LogError(c);
@@ -69,7 +69,7 @@ namespace App.Panels {
 				// Items whose Tag begins with "#" keep their current text. Submenus are translated
 				// before their parent item.
 				if (items[a].Tag is string && !((string)items[a].Tag).StartsWith("#")) {
-					items[a].Text = Resources.Localizer.GetString(items[a].Tag.ToString());
+					items[a].Text = Charting.Localization2.Translate(items[a].Tag.ToString());
 				}
 			}
 		}
@@ -172,7 +172,7 @@ namespace App.Panels {
 			}
 		}
 		public void RefreshPanel() {
-			Reload();
+			UpdateItems();
 		}
 		public void LoadIcons() {
 			alertsIcon = Resources.Localizer.GetImage("resources.Panels.tableAlerts.ico");
@@ -354,7 +354,7 @@ namespace App.Panels {
 					// and also refused when the panel sits inside a grid; in both cases the flag
 					// stays unchanged.
 					if (IsLinkingEnabled != value) {
-						if (!value && Application2.DockManager.Layout.IsLoading) {
+						if (!value && Application2.Instance.ActiveWorkspace.IsLoading) {
 							return;
 						}
 						if (value && ParentGridInnerPanel != null) {
@@ -409,10 +409,10 @@ namespace App.Panels {
 						if (isFullscreen) {
 							// Only one panel may be fullscreen: the current one is switched off
 							// first, which restores its parent before this panel takes over.
-							if (Application2.DockManager.FullscreenPanel != null) {
-								Application2.DockManager.FullscreenPanel.IsFullscreen = false;
+							if (Application2.Instance.FullscreenPanel != null) {
+								Application2.Instance.FullscreenPanel.IsFullscreen = false;
 							}
-							Application2.DockManager.FullscreenPanel = this;
+							Application2.Instance.FullscreenPanel = this;
 							Screen a = Screen.FromControl(this);
 							// The dock parent is saved so that leaving fullscreen can put the
 							// panel back where it was.
@@ -428,11 +428,11 @@ namespace App.Panels {
 								DockHandler.AllowEndUserDocking = false;
 							}
 							BringToFront();
-							ActivateContent();
+							Activate();
 							CreateQuitFullscreenControl();
 						} else {
-							if (Application2.DockManager.FullscreenPanel == this) {
-								Application2.DockManager.FullscreenPanel = null;
+							if (Application2.Instance.FullscreenPanel == this) {
+								Application2.Instance.FullscreenPanel = null;
 							}
 							if (DockHandler != null) {
 								DockHandler.AllowEndUserDocking = true;
@@ -476,14 +476,14 @@ namespace App.Panels {
 				quitFullscreenLabel.Height = 17;
 				quitFullscreenLabel.TextAlign = ContentAlignment.TopCenter;
 				quitFullscreenLabel.Font = Core2.AppContext2.Current2().GetFonts().Font9;
-				quitFullscreenLabel.Text = Resources.Localizer.GetString("panels.ApplicationPanelNew.ExitFullscreen");
+				quitFullscreenLabel.Text = Charting.Localization2.Translate("panels.ApplicationPanelNew.ExitFullscreen");
 				quitFullscreenLabel.CustomBackColor = Core2.AppContext2.Current2().ThemeColors.Colors.ExitFullScreen_BackgroundDefaultColor;
 				quitFullscreenLabel.CustomForeColor = Core2.AppContext2.Current2().ThemeColors.Colors.ExitFullScreen_ForegroundColor;
 				quitFullscreenLabel.Click += new EventHandler(OnExitButtonClick);
 				quitFullscreenLabel.MouseEnter += new EventHandler(OnExitButtonMouseEnter);
 				quitFullscreenLabel.MouseLeave += new EventHandler(OnExitButtonMouseLeave);
 				Controls.Add(quitFullscreenLabel);
-				Controls2.ToolTipManager.Current().SetToolTip(quitFullscreenLabel, Resources.Localizer.GetString("panels.ApplicationPanelNew.ExitFullscreen.Tooltip"), false, false);
+				Controls2.ToolTipManager.Current().SetToolTip(quitFullscreenLabel, Charting.Localization2.Translate("panels.ApplicationPanelNew.ExitFullscreen.Tooltip"), false, false);
 			}
 		}
 		private void OnExitButtonMouseLeave(object sender, EventArgs e) {
@@ -599,7 +599,7 @@ namespace App.Panels {
 			bool e = Utils.UseAlternateShell ? RssManagement.AppContext.MainWindow.IsShown : MainForm.Instance.IsShown;
 			// The window stays hidden while the manager is hiding panels or while the main window
 			// is not shown.
-			Visible = (Application2.DockManager.IsHidingPanels || !e ? 0 : 1) != 0;
+			Visible = (Application2.Instance.IsTrayMode || !e ? 0 : 1) != 0;
 			MinimumSize = defaultSize;
 			WindowState = detachedWindowState;
 		}
@@ -643,7 +643,7 @@ namespace App.Panels {
 			suppressLayout = true;
 			// isReattaching is true only for the duration of the AttachPanel call.
 			isReattaching = true;
-			Application2.DockManager.Layout.AttachPanel(this, true, false);
+			Application2.Instance.ActiveWorkspace.AttachPanel(this, true, false);
 			isReattaching = false;
 			suppressLayout = f;
 			ShowInTaskbar = false;

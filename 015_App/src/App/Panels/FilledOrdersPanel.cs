@@ -42,7 +42,7 @@ namespace App.Panels
         {
             get
             {
-                Accounts.TradeRow totalItem = this.PositionStore?.TotalItem as Accounts.TradeRow;
+                Accounts.TradeRow totalItem = this.PositionStore?.Data as Accounts.TradeRow;
 
                 return totalItem != null && (totalItem).UseRawPrice;
             }
@@ -60,7 +60,7 @@ namespace App.Panels
 
             if (loadingIndicator != null)
             {
-                loadingIndicator.ApplyTheme();
+                loadingIndicator.ThemeChanged();
             }
         }
 
@@ -86,7 +86,7 @@ namespace App.Panels
             return new Accounts.TradeRow(sessionSettings, trade);
         }
 
-        public override string PanelHeader => Resources.Localizer.GetString("panel.trades");
+        public override string PanelHeader => Charting.Localization2.Translate("panel.trades");
 
         public override void Localize()
         {
@@ -133,19 +133,19 @@ namespace App.Panels
             this.SetSizeLimited(794, 350);
             this.PositionOnOwner();
 
-            this.PositionStore.SuspendUpdates = false;
+            this.PositionStore.IsUpdating = false;
             this.PositionStore.Dock = DockStyle.Fill;
             this.PositionStore.AllowGrouping = true;
 
             this.PositionStore.Click += this.OnTableClick;
             this.Controls.Add(this.PositionStore);
 
-            this.PositionStore.ToolBar = this.toolBar;
-            this.PositionStore.AmountTextCallback = this.SetAmountText;
+            this.PositionStore.PopupMenu = this.toolBar;
+            this.PositionStore.AmountText = this.SetAmountText;
             this.PositionStore.AllowReorder = true;
             this.PositionStore.FilterUpdated += this.OnFilterUpdated;
             this.PositionStore.VisibleColumnIndexes.Add(2);
-            if (Resources.Localizer.GetBool("property.orders.rowlimit"))
+            if (Resources.Localizer.GetBoolean("property.orders.rowlimit"))
             {
                 this.PositionStore.Mode = QuickTableControls.QuickTableMode.RowLimit;
                 this.PositionStore.MaxRowCount = 10000;
@@ -202,7 +202,7 @@ namespace App.Panels
 
             if (this.toolBar != null)
             {
-                var clearAllMenuPoint = new ToolStripMenuItem(Resources.Localizer.GetString("popup.clearall"))
+                var clearAllMenuPoint = new ToolStripMenuItem(Charting.Localization2.Translate("popup.clearall"))
                     {Tag = "popup.clearall"};
                 clearAllMenuPoint.Click += clickClearall;
             }
@@ -314,7 +314,7 @@ namespace App.Panels
             // load starts.
             if (loadingThread != null)
             {
-                loadingIndicator.StopLoading();
+                loadingIndicator.Stop();
 
                 loadingThread.Abort();
                 loadingThread = null;
@@ -325,7 +325,7 @@ namespace App.Panels
                 }
             }
 
-            loadingIndicator.StartLoading();
+            loadingIndicator.Start();
             // Group expansion is saved before the table is cleared so the rebuild after loading
             // can restore it.
             PositionStore.SaveGroupExpansion();
@@ -348,7 +348,7 @@ namespace App.Panels
             if (this.smartLoadingEnabled)
             {
                 FeatureToggles.FeatureFlags.GetReportManager().RequestTrades(
-                    request.From, request.To,
+                    request.StartTime, request.EndTime,
                     ApplyLoadedTrades);
             }
             else
@@ -474,7 +474,7 @@ namespace App.Panels
                     this.PositionStore.RebuildGroups(null);
                 }
 
-                loadingIndicator.StopLoading();
+                loadingIndicator.Stop();
 
                 return;
             }
@@ -483,7 +483,7 @@ namespace App.Panels
             // pass starts.
             if (filledOrders.Count == 0)
             {
-                loadingIndicator.StopLoading();
+                loadingIndicator.Stop();
                 return;
             }
 
@@ -493,19 +493,19 @@ namespace App.Panels
             this.PositionStore.IsLiveUpdating = true;
             for (int i = 0; i < filledOrders.Count; i++)
             {
-                this.PositionStore.SuspendUpdates =
+                this.PositionStore.IsUpdating =
                     true;
                 // Reuses the live new-trade path, so loaded trades get the same account filter,
                 // duplicate check by TradeId and tooltip as trades pushed by the cache.
                 this.MultiDataCache_AddNewTradeEvent(
                     ((DataCacheBusinessObject) filledOrders[i]).DataCache, filledOrders[i]);
-                this.PositionStore.SuspendUpdates =
+                this.PositionStore.IsUpdating =
                     false;
             }
 
             this.PositionStore.IsLiveUpdating = false;
             this.PositionStore.RequestRepaint();
-            loadingIndicator.StopLoading();
+            loadingIndicator.Stop();
         }
 
         private void OnTableClick(object sender, EventArgs e)
@@ -521,7 +521,7 @@ namespace App.Panels
         {
             // In account-selector mode with the gate enabled, linked accounts go to the selector,
             // not to a table filter.
-            if (Core2.FeatureToggles.IsAccountSelectorMode() && ActionGate.IsEnabled())
+            if (ActionGate.IsMultiAccountMode() && ActionGate.IsEnabled())
             {
                 tradeSelector.RefreshSelection();
                 return;
@@ -541,7 +541,7 @@ namespace App.Panels
 
         protected override void ProcessSymbolLinkingOutError()
         {
-            OrderEntry2.AdvancedMessageBox.ShowErrorOnUiThread(Resources.Localizer.GetString("general.InstrumentIsNotAvailableNow"),
+            OrderEntry2.AdvancedMessageBox.ShowErrorOnUiThread(Charting.Localization2.Translate("general.InstrumentIsNotAvailableNow"),
                 (string) null);
         }
 
@@ -606,7 +606,7 @@ namespace App.Panels
             if (this.PositionStore != null)
             {
                 this.PositionStore.Click -= this.OnTableClick;
-                this.PositionStore.AmountTextCallback = null;
+                this.PositionStore.AmountText = null;
             }
 
             loadingIndicator?.Dispose();
@@ -700,7 +700,7 @@ namespace App.Panels
         public override void populate()
         {
             // Only an active, connected panel repopulates; totals are marked dirty afterwards.
-            if (this.panelState != FormActivation.PanelState.Active)
+            if (this.zdd != FormActivation.PanelState.Active)
                 return;
 
             if (!Core2.AppContext.AppSession().FeatureFlags.IsConnected)
@@ -736,7 +736,7 @@ namespace App.Panels
         {
             bool useAccountCurrency = true;
             Asset currentCurrency = null;
-            Accounts.TradeRow total = this.PositionStore.TotalItem as Accounts.TradeRow;
+            Accounts.TradeRow total = this.PositionStore.Data as Accounts.TradeRow;
             var visibleItems =
                 this.PositionStore.Rows.ToList().Where(row => row.IsVisible)
                     .ToList();
@@ -760,7 +760,7 @@ namespace App.Panels
                             useAccountCurrency = false;
 
                             currentCurrency =
-                                Core.FeatureFlags.DCache.GetDefaultAsset();
+                                Core.FeatureFlags.DCache.GetBaseAsset();
                         }
                     }
                 }

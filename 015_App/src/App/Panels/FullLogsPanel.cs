@@ -79,7 +79,7 @@ namespace App.Panels
 
 		public override string PanelHeader
 		{
-			get { return Localizer.GetString("ribbon.tools.full_logs"); }
+			get { return Charting.Localization2.Translate("ribbon.tools.full_logs"); }
 		}
 		public override string ToString()
 		{
@@ -117,28 +117,28 @@ namespace App.Panels
 		public override void jbInit()
 		{
 			//if ui widget is not present
-			if (!Localizer.IsPresent("FullLogs.ViewSelectedMessages"))
+			if (!Localizer.IsHidden("FullLogs.ViewSelectedMessages"))
 			{
 				//add full logs message view
-				var tsItem = new ToolStripMenuItem(Localizer.GetString("FullLogs.ViewSelectedMessages"));
+				var tsItem = new ToolStripMenuItem(Charting.Localization2.Translate("FullLogs.ViewSelectedMessages"));
 				tsItem.Click += (obj, e) => viewSelectedMessages(obj, e);
 				this.menuToolStrip.Items.Add(tsItem);
 			}
 
 			//if ui widget is not present
-			if (!Localizer.IsPresent("FullLogs.ImportFromJson"))
+			if (!Localizer.IsHidden("FullLogs.ImportFromJson"))
 			{
 				//add json import widget
-				var tsItemImportFromJSON = new ToolStripMenuItem(Localizer.GetString("FullLogs.ImportFromJson"));
+				var tsItemImportFromJSON = new ToolStripMenuItem(Charting.Localization2.Translate("FullLogs.ImportFromJson"));
 				tsItemImportFromJSON.Click += (obj, e) => importFromJson();
 				this.menuToolStrip.Items.Add(tsItemImportFromJSON);
 			}
 
 			//if ui widget is not present
-			if (!Localizer.IsPresent("FullLogs.ImportFromServer"))
+			if (!Localizer.IsHidden("FullLogs.ImportFromServer"))
 			{
 				//add import from server UI widget
-				var tsItemImportFromJSON = new ToolStripMenuItem(Localizer.GetString("FullLogs.ImportFromServer"));
+				var tsItemImportFromJSON = new ToolStripMenuItem(Charting.Localization2.Translate("FullLogs.ImportFromServer"));
 				tsItemImportFromJSON.Click += (obj, e) => importFromServer();
 				this.menuToolStrip.Items.Add(tsItemImportFromJSON);
 			}
@@ -234,7 +234,7 @@ namespace App.Panels
 			this.useSymbolFilterCheck.Size = new Size(18, 18);
 			this.useSymbolFilterCheck.Location = new Point(leftPos, 4);
 			this.useSymbolFilterCheck.CheckedChanged += this.symbolFilterChanged;
-			ToolTipController.Current2().SetToolTip(this.useSymbolFilterCheck, Localizer.GetString("FullLogs.UseSymbolFilter.Tooltip"), false, false);
+			ToolTipController.Current2().SetToolTip(this.useSymbolFilterCheck, Charting.Localization2.Translate("FullLogs.UseSymbolFilter.Tooltip"), false, false);
 			toolbarPanel.Controls.Add(this.useSymbolFilterCheck);
 			leftPos += this.useSymbolFilterCheck.Width + 6;
 
@@ -250,7 +250,7 @@ namespace App.Panels
 			this.useRouteFilterCheck.Size = new Size(18, 18);
 			this.useRouteFilterCheck.Location = new Point(leftPos, 4);
 			this.useRouteFilterCheck.CheckedChanged += this.symbolFilterChanged;
-			ToolTipController.Current2().SetToolTip(this.useRouteFilterCheck, Localizer.GetString("FullLogs.UseRouteFilter.Tooltip"), false, false);
+			ToolTipController.Current2().SetToolTip(this.useRouteFilterCheck, Charting.Localization2.Translate("FullLogs.UseRouteFilter.Tooltip"), false, false);
 			toolbarPanel.Controls.Add(this.useRouteFilterCheck);
 			leftPos += this.useRouteFilterCheck.Width + 6;
 
@@ -268,7 +268,7 @@ namespace App.Panels
 			this.useUserFilterCheck.Size = new Size(18, 18);
 			this.useUserFilterCheck.Location = new Point(leftPos, 4);
 			this.useUserFilterCheck.CheckedChanged += this.symbolFilterChanged;
-			ToolTipController.Current2().SetToolTip(this.useUserFilterCheck, Localizer.GetString("FullLogs.UseUserFilter.Tooltip"), false, false);
+			ToolTipController.Current2().SetToolTip(this.useUserFilterCheck, Charting.Localization2.Translate("FullLogs.UseUserFilter.Tooltip"), false, false);
 			toolbarPanel.Controls.Add(this.useUserFilterCheck);
 
 			//gap reset
@@ -419,7 +419,7 @@ namespace App.Panels
 		private void symbolFilterChanged(object sender, EventArgs e)
 		{
 			TableAlert currentFilterSet = null;
-			currentFilterSet = this.logGrid.HeaderMenu_DefaultFo;
+			currentFilterSet = this.logGrid.RowFilter;
 			ArrayList contarr = new ArrayList();
 			if (this.useSymbolFilterCheck.Checked)
 				contarr.Add(new ColumnCondition(2, ConditionOperator.Present, "655" + "=" + this.symbolFilterBox.SelectedInstrument.TradableId));
@@ -457,7 +457,7 @@ namespace App.Panels
 				comp.ColumnIndexes.Add(2);
 				fo.AddAction(comp);
 				fo.UseFilter = true;
-				this.logGrid.HeaderMenu_RuleFo.Alerts.Add(fo);
+				this.logGrid.AlertSettings.Alerts.Add(fo);
 				this.logGrid.CollectUpdateColumns();
 
 			}
@@ -711,7 +711,7 @@ namespace App.Panels
 					|| messageId == (FulLogMessagesType)FulLogMessagesType.ClockSyncRequestTime
 					)
 				{
-					msg.MessageReceiveTimeString = Utils.GetStandartTime();
+					msg.MessageReceiveTimeString = Utils.GetCurrentTimeStr();
 					this.logGrid.GetOrCreateRow(new FullLogRow(msg));
 
 					// Only incoming messages are counted. The first message of a type creates an
@@ -825,7 +825,7 @@ namespace App.Panels
 
 			foreach (string l in File.ReadAllLines(file))
 			{
-				RawMessage r = JsonLogRecord.Parse(l).ToRawMessage();
+				RawMessage r = JsonLogRecord.FromJson(l).ToMessageRecord();
 				this.logGrid.GetOrCreateRow(new FullLogRow(r));
 			}
 		}

@@ -71,14 +71,14 @@ namespace App.Panels
         private bool selectedRangeChanged;
         private IContainer components;
 
-        public override string PanelHeader => Localizer.GetString("Externalpanels.GainersLosersList.Header");
+        public override string PanelHeader => Charting.Localization2.Translate("Externalpanels.GainersLosersList.Header");
 
         public GainersLosersListPanel(Core2.AppContext app) : base(app)
         {
             InitializeComponent();
             this.HeaderButtons = HeaderButtonFlags.Link;
             this.allowDetach = true;
-            this.allowSettings = true;
+            this.ShowSettingsButton = true;
 
             this.jbInit();
             this.ThemeChanged();
@@ -388,17 +388,17 @@ namespace App.Panels
         private void SetupTableControl(QuickTable table)
         {
             table.Dock = DockStyle.Fill;
-            table.ShowTableHeader = true;
-            table.TotalRowVisible = false;
-            table.TotalVisible = false;
+            table.HeaderVisible = true;
+            table.AllowTotal = false;
+            table.AllowTotal = false;
             table.NeedSaveState = false;
             table.DisableEventFiltering = false;
             table.DisplayMode = TableSelectionMode.RowSelect;
             table.SelectionChanged += this.Table_SelectionChanged;
             table.SortColumnIndex = 1;
             // Only the losers table shows the plus/minus icon.
-            table.PlusMinusIcon = table == tableControlLosers;
-            table.HostToolBar = this.toolBar;
+            table.CollapsibleGroups = table == tableControlLosers;
+            table.PopupMenu = this.toolBar;
             table.BindTable(new GainersLosersItem(null), this);
         }
 
@@ -596,7 +596,7 @@ namespace App.Panels
                 GainersLosersItem capitalMarketData = tableControl.SelectedTableRows[0].DataSource as GainersLosersItem;
                 if (capitalMarketData != null)
                 {
-                    if (this.linkGroup == SymbolLinkGroup.None)
+                    if (this.m_linking == SymbolLinkGroup.None)
                     {
                         return;
                     }
@@ -644,21 +644,21 @@ namespace App.Panels
         protected override void AddQuickTableProperties()
         {
             base.AddQuickTableProperties();
-            var gridShow = new PropertyItem("property.gridShow", (int)tableControlGainers.GridShow, 185, "property.appearance")
+            var gridShow = new PropertyItem("property.gridShow", (int)tableControlGainers.CellBorder, 185, "property.appearance")
             {
-                ListName = new object[4]{
-                                                      new ComboItem(Localizer.GetString ("property.gridType.none"),3),
-                                                      new ComboItem(Localizer.GetString ("property.gridType.all"),2),
-                                                      new ComboItem(Localizer.GetString ("property.gridType.vertical"),0),
-                                                      new ComboItem(Localizer.GetString ("property.gridType.horisontal"),1)
+                ArgAsObject = new object[4]{
+                                                      new ComboItem(Charting.Localization2.Translate ("property.gridType.none"),3),
+                                                      new ComboItem(Charting.Localization2.Translate ("property.gridType.all"),2),
+                                                      new ComboItem(Charting.Localization2.Translate ("property.gridType.vertical"),0),
+                                                      new ComboItem(Charting.Localization2.Translate ("property.gridType.horisontal"),1)
                                               },
-                CategoryOrder = 0
+                PropertyOrder = 0
             };
             this.tableProperties.Add(gridShow);
 
-            gridShow = new PropertyItem("property.autosize", tableControlGainers.IsInteractive, 4, tableControlGainers.VisibleAutoColumnsSize ? "property.appearance" : "property.hidden")
+            gridShow = new PropertyItem("property.autosize", tableControlGainers.IsInteractive, 4, tableControlGainers.AutoSizeColumns ? "property.appearance" : "property.hidden")
             {
-                CategoryOrder = 1
+                PropertyOrder = 1
             };
             this.tableProperties.Add(gridShow);
         }
@@ -671,7 +671,7 @@ namespace App.Panels
         public override void callBack(ArrayList properties)
         {
             base.callBack(properties);
-            PropertyItem gridShow = PropertyItem.FindByName(properties, "property.autosize"); //find by our defined name
+            PropertyItem gridShow = PropertyItem.Find(properties, "property.autosize"); //find by our defined name
             if (gridShow != null)
             {
                 // The grid and autosize settings are read from the gainers table and applied to
@@ -679,13 +679,13 @@ namespace App.Panels
                 tableControlGainers.IsInteractive = tableControlLosers.IsInteractive = (bool)gridShow.Value;
             }
 
-            gridShow = PropertyItem.FindByName(properties, "property.gridShow"); //find by our defined name
+            gridShow = PropertyItem.Find(properties, "property.gridShow"); //find by our defined name
             if (gridShow != null)
             {
-                tableControlGainers.GridShow = tableControlLosers.GridShow = (CellBorderStyle2)Convert.ToInt32(gridShow.Value);
+                tableControlGainers.CellBorder = tableControlLosers.CellBorder = (CellBorderStyle2)Convert.ToInt32(gridShow.Value);
             }
 
-            gridShow = PropertyItem.FindByName(properties, "SelectedExchanges");
+            gridShow = PropertyItem.Find(properties, "SelectedExchanges");
             if (gridShow != null)
             {
                 if (gridShow.Value is string savedJsonData)
@@ -694,7 +694,7 @@ namespace App.Panels
                 }
             }
 
-            gridShow = PropertyItem.FindByName(properties, "SelectedExchangesState");
+            gridShow = PropertyItem.Find(properties, "SelectedExchangesState");
             if (gridShow != null)
             {
                 if (gridShow.Value is string savedJsonData)
@@ -705,7 +705,7 @@ namespace App.Panels
                 }
             }
 
-            gridShow = PropertyItem.FindByName(properties, "SelectedAlgorithm");
+            gridShow = PropertyItem.Find(properties, "SelectedAlgorithm");
             if (gridShow != null)
             {
                 if (gridShow.Value is string savedJsonData)
@@ -717,7 +717,7 @@ namespace App.Panels
                 }
             }
 
-            gridShow = PropertyItem.FindByName(properties, "SelectedRange");
+            gridShow = PropertyItem.Find(properties, "SelectedRange");
             if (gridShow != null)
             {
                 if (gridShow.Value is string savedJsonData)
@@ -747,13 +747,13 @@ namespace App.Panels
                 Color fontColor = tableControlGainers.tableColumns[0].FontColor;
                 colorOption = new ColorPair(tableControlGainers.tableColumns[0].BackColor, fontColor);
                 property = new PropertyItem("Externalpanels.GainersLosersList.Property.GainersColor", colorOption, 183, "property.colors_param");
-                property.CategoryOrder = order++;
+                property.PropertyOrder = order++;
                 arrayList.Add(property);
 
                 fontColor = tableControlLosers.tableColumns[0].FontColor;
                 colorOption = new ColorPair(tableControlLosers.tableColumns[0].BackColor, fontColor);
                 property = new PropertyItem("Externalpanels.GainersLosersList.Property.LosersColor", colorOption, 183, "property.colors_param");
-                property.CategoryOrder = order;
+                property.PropertyOrder = order;
                 arrayList.Add(property);
 
                 return arrayList;
@@ -762,14 +762,14 @@ namespace App.Panels
 
         public override void CallbackColorProperties(ArrayList properties)
         {
-            PropertyItem property = PropertyItem.FindByName(properties, "Externalpanels.GainersLosersList.Property.GainersColor");
+            PropertyItem property = PropertyItem.Find(properties, "Externalpanels.GainersLosersList.Property.GainersColor");
             if (property != null && property.Value is ColorPair)
             {
                 ColorPair colorOption = (ColorPair)property.Value;
                 tableControlGainers.tableColumns[0].BackColor = colorOption.GetBackground();
                 tableControlGainers.tableColumns[0].FontColor = colorOption.GetForeground();
             }
-            property = PropertyItem.FindByName(properties, "Externalpanels.GainersLosersList.Property.LosersColor");
+            property = PropertyItem.Find(properties, "Externalpanels.GainersLosersList.Property.LosersColor");
             if (property != null && property.Value is ColorPair)
             {
                 ColorPair colorOption = (ColorPair)property.Value;
@@ -810,44 +810,44 @@ namespace App.Panels
             
             if (tableControlGainers != null)
             {
-                tableControlGainers.NoDataString = Localizer.GetString("general.WaitingForData");
-                tableControlGainers.tableColumns[0].Header = Localizer.GetString("Externalpanels.GainersLosersList.Item.GainersSymbols.descr");
-                tableControlGainers.tableColumns[1].Header = Localizer.GetString("Externalpanels.GainersLosersList.Item.ChangeGainers.descr");
+                tableControlGainers.EmptyText = Charting.Localization2.Translate("general.WaitingForData");
+                tableControlGainers.tableColumns[0].Header = Charting.Localization2.Translate("Externalpanels.GainersLosersList.Item.GainersSymbols.descr");
+                tableControlGainers.tableColumns[1].Header = Charting.Localization2.Translate("Externalpanels.GainersLosersList.Item.ChangeGainers.descr");
             }
 
             if (tableControlLosers != null)
             {
-                tableControlLosers.NoDataString = Localizer.GetString("general.WaitingForData");
-                tableControlLosers.tableColumns[0].Header = Localizer.GetString("Externalpanels.GainersLosersList.Item.LosersSymbols.descr");
-                tableControlLosers.tableColumns[1].Header = Localizer.GetString("Externalpanels.GainersLosersList.Item.ChangeLosers.descr");
+                tableControlLosers.EmptyText = Charting.Localization2.Translate("general.WaitingForData");
+                tableControlLosers.tableColumns[0].Header = Charting.Localization2.Translate("Externalpanels.GainersLosersList.Item.LosersSymbols.descr");
+                tableControlLosers.tableColumns[1].Header = Charting.Localization2.Translate("Externalpanels.GainersLosersList.Item.ChangeLosers.descr");
             }
             if (this.groupingByMenu != null)
             {
-                groupingByMenu.Text = Localizer.GetString("panel.menu.GroupBy");
+                groupingByMenu.Text = Charting.Localization2.Translate("panel.menu.GroupBy");
             }
             if (this.groupByExchangeToggle != null)
             {
-                groupByExchangeToggle.Text = Localizer.GetString("AdditionalProperty.Exchange");
+                groupByExchangeToggle.Text = Charting.Localization2.Translate("AdditionalProperty.Exchange");
             }
 
             if (this.exchangeComboBox != null)
             {
-                exchangeComboBox.AllItemsText = Localizer.GetString("panel.AdvancedSymbolLookupDropDownForm.exchangeComboBox.All exchanges");
+                exchangeComboBox.AllItemsText = Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.exchangeComboBox.All exchanges");
 
-                exchangeComboBox.NoItemsText = Localizer.GetString("panel.AdvancedSymbolLookupDropDownForm.exchangeComboBox.No exchanges");
-                exchangeComboBox.ItemsCheckedText = Localizer.GetString("panel.AdvancedSymbolLookupDropDownForm.exchangeComboBox.exchanges");
+                exchangeComboBox.NoItemsText = Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.exchangeComboBox.No exchanges");
+                exchangeComboBox.ItemsCheckedText = Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.exchangeComboBox.exchanges");
 
                 exchangeComboBox.RefreshButtonText();
             }
 
             if (gainersLabel != null)
             {
-                gainersLabel.Text = Localizer.GetString("Externalpanels.GainersLosersList.Item.GainersSymbols");
+                gainersLabel.Text = Charting.Localization2.Translate("Externalpanels.GainersLosersList.Item.GainersSymbols");
             }
 
             if (losersLabel != null)
             {
-                losersLabel.Text = Localizer.GetString("Externalpanels.GainersLosersList.Item.LosersSymbols");
+                losersLabel.Text = Charting.Localization2.Translate("Externalpanels.GainersLosersList.Item.LosersSymbols");
             }
         }
 
@@ -1027,7 +1027,7 @@ namespace App.Panels
             for (int i = 0; i < table.Rows.Count; i++)
             {
                 GroupRow row = table.Rows[i] as GroupRow;
-                if (row != null && expandCollapseState.TryGetValue(row.GroupValue, out bool myValue))
+                if (row != null && expandCollapseState.TryGetValue(row.GroupKey, out bool myValue))
                 {
                     if (myValue)
                     {
@@ -1105,7 +1105,7 @@ namespace App.Panels
                 GroupRow row = table.Rows[i] as GroupRow;
                 if (row != null)
                 {
-                    result.Add(row.GroupValue, row.IsExpanded);
+                    result.Add(row.GroupKey, row.IsExpanded);
                 }
             }
             return result;
@@ -1146,10 +1146,10 @@ namespace App.Panels
 
             if (behavior == Behavior.Winning)
             {
-                filteredData = filteredData.OrderByDescending(item => item.ParameterValue).ThenBy(item => item.Exchange);
+                filteredData = filteredData.OrderByDescending(item => item.Threshold).ThenBy(item => item.Exchange);
             } else
             {
-                filteredData = filteredData.OrderBy(item => item.ParameterValue).ThenBy(item => item.Exchange);
+                filteredData = filteredData.OrderBy(item => item.Threshold).ThenBy(item => item.Exchange);
             }
 
             // Take tolerates a count larger than the list, so fewer items simply produce fewer
@@ -1163,14 +1163,14 @@ namespace App.Panels
         private bool CanShowItem(GainersLosersData gainerLoserData)
         {
             // The exchange code is used here, while filtering and grouping use item.Exchange.
-            var instrumentDescriptionsCache = Core2.AppContext.AppSession().AccountData.DCache.InstrumentDescriptionsCache;
-            string exchange = gainerLoserData.ExchangeCode.ToString();
+            var instrumentDescriptionsCache = Core2.AppContext.AppSession().AccountData.DCache.TradeRiskCache;
+            string exchange = gainerLoserData.Interval.ToString();
             int instrumentId = gainerLoserData.InstrumentId;
             string curreancy = gainerLoserData.Currency;
             // When DataValidation is set, the item is shown only if the instrument data exists
             // with the true flag and does not exist with the false flag. Otherwise it needs the
             // data with the false flag.
-            if (gainerLoserData.DataValidation)
+            if (gainerLoserData.IsEnabled)
             {
                 return !instrumentDescriptionsCache.IsExistGainersAndLosersData(false, exchange, instrumentId, curreancy) && instrumentDescriptionsCache.IsExistGainersAndLosersData(true, exchange, instrumentId, curreancy);
             }
@@ -1188,7 +1188,7 @@ namespace App.Panels
             algorithmsCombobox.SelectedIndex = -1;
             algorithmsCombobox.Items.Clear();
             int selectedIndex = 0;
-            AlgorithmCache algorithmsCache = this.Core?.AccountData?.DCache?.AlgorithmsCache;
+            AlgorithmCache algorithmsCache = this.Core?.AccountData?.DCache?.AlgorithmCache;
             if (algorithmsCache != null)
             {
                 List<Algorithm2> instances = algorithmsCache.GetAllAlgorithmObjects(AlgorithmType.Gainers);
@@ -1230,7 +1230,7 @@ namespace App.Panels
         /// </summary>
         private void AlgorithmsCombobox_SelectedIndexChanged(object sender, EventArgs e)
         {
-            AlgorithmCache algorithmsCache = this.Core?.AccountData?.DCache?.AlgorithmsCache;
+            AlgorithmCache algorithmsCache = this.Core?.AccountData?.DCache?.AlgorithmCache;
             if (this.selectedAlgorithmId != -1)
             {
                 algorithmsCache?.DetachAlgorithmMessageProcessor(this, this.selectedAlgorithmId);

@@ -212,7 +212,7 @@ namespace App.Panels
 
 		public void RebuildGrid()
 		{
-			if(DisplayModeResolver.Resolve("NAME_TERCERACHART_PANEL", null) == PanelState.Disabled || Localizer.IsRestricted("panel.advancedChart"))
+			if(DisplayModeResolver.Resolve("NAME_TERCERACHART_PANEL", null) == PanelState.Disabled || Localizer.IsHidden("panel.advancedChart"))
 				return;
 			SetPanelMode();
 
@@ -245,7 +245,7 @@ namespace App.Panels
 			}
 			// Flag is raised only while new chart panels are constructed and cleared before
 			// SetDimension.
-			Application2.DockManager.IsCreatingPanels = true;
+			Application2.Instance.IsLayoutSuspended = true;
 			//add new
 			for(int i = alist.Count; i < size; i++)
 			{
@@ -278,7 +278,7 @@ namespace App.Panels
 				alist.Add(panel);
 			}
 
-			Application2.DockManager.IsCreatingPanels = false;
+			Application2.Instance.IsLayoutSuspended = false;
 
 			m_panel.SetDimension(rowQty, colQty, alist.ToArray());
 			mi_recreatePanel.Enabled = m_panel.CanRecreate();
@@ -294,7 +294,7 @@ namespace App.Panels
 			this.Refresh();
 			m_panel.Visible = true;
 			CollectGarbageAsync();
-			Application2.DockManager.LayoutChanged = true;
+			Application2.Instance.LayoutChanged = true;
 			// New children start unlocked, so the grid's current lock state is pushed down after
 			// every rebuild.
 			SetPanelsLock(Locked);
@@ -360,15 +360,15 @@ namespace App.Panels
 			base.Localize();
 			if(m_certainButton != null)
 			{
-				m_certainButton.Tooltip = Localizer.GetString("panel.GridPanel.recreateButton.ToolTip");
+				m_certainButton.Tooltip = Charting.Localization2.Translate("panel.GridPanel.recreateButton.ToolTip");
 			}
 			if(mi_recreatePanel != null)
 			{
-				mi_recreatePanel.Text = Localizer.GetString("panel.GridPanel.resetMI.Text");
+				mi_recreatePanel.Text = Charting.Localization2.Translate("panel.GridPanel.resetMI.Text");
 			}
 			if(m_refreshButton != null)
 			{
-				m_refreshButton.Tooltip = Localizer.GetString("panel.GridPanel.refreshAllCharts.ToolTip");
+				m_refreshButton.Tooltip = Charting.Localization2.Translate("panel.GridPanel.refreshAllCharts.ToolTip");
 			}
 			try
 			{
@@ -383,19 +383,19 @@ namespace App.Panels
 			catch { }
 			if(m_loadingLabel != null)
 			{
-				m_loadingLabel.Text = Localizer.GetString("panel.GridPanel.loadingLabel");
+				m_loadingLabel.Text = Charting.Localization2.Translate("panel.GridPanel.loadingLabel");
 			}
 		}
 
 		public override string PanelHeader
 		{
-			get { return Localizer.GetString("ribbon.tools.grid"); }
+			get { return Charting.Localization2.Translate("ribbon.tools.grid"); }
 		}
 
 		public override void ThemeChanged()
 		{
 			if(m_loadingLabel != null)
-				m_loadingLabel.Font = AppContext2.Current2().GetPanelHeadersFont().GetFont();
+				m_loadingLabel.Font = AppContext2.Current2().GetFonts().GetFont();
 			base.ThemeChanged();
 			Theme theme = AppContext2.Current2().ThemeColors;
 

@@ -233,13 +233,13 @@ namespace App.Panels
         {
             get
             {
-                return Localizer.GetString("panel.Heatmap");
+                return Charting.Localization2.Translate("panel.Heatmap");
             }
         }
 
         public override string GetHeaderTooltip()
         {
-            return Localizer.GetString("panel.Heatmap.Tooltip");
+            return Charting.Localization2.Translate("panel.Heatmap.Tooltip");
         }
         #endregion
 
@@ -453,17 +453,17 @@ namespace App.Panels
             toolBar.Opening += control_menu_Opening;
 
             ToolStripMenuItem item;
-            item = new ToolStripMenuItem(Localizer.GetString("panel.menu.SymbolInfo"));
+            item = new ToolStripMenuItem(Charting.Localization2.Translate("panel.menu.SymbolInfo"));
             item.Tag = "panel.menu.SymbolInfo";
             item.Click += control_menu_Click;
             toolBar.Items.Add(item);
 
-            item = new ToolStripMenuItem(Localizer.GetString("panel.neworder"));
+            item = new ToolStripMenuItem(Charting.Localization2.Translate("panel.neworder"));
             item.Tag = "panel.neworder";
             item.Click += control_menu_Click;
             toolBar.Items.Add(item);
 
-            item = new ToolStripMenuItem(Localizer.GetString("panel.chart"));
+            item = new ToolStripMenuItem(Charting.Localization2.Translate("panel.chart"));
             item.Tag = "panel.chart";
             item.Click += control_menu_Click;
             toolBar.Items.Add(item);
@@ -473,7 +473,7 @@ namespace App.Panels
 
             // This item has no Click handler. Its submenu is filled with watchlists each time the
             // menu opens, and those entries are handled by watchListMenuClick.
-            item = new ToolStripMenuItem(Localizer.GetString("OptionTraderPanel.ContextMenu.AddToWatchlist"));
+            item = new ToolStripMenuItem(Charting.Localization2.Translate("OptionTraderPanel.ContextMenu.AddToWatchlist"));
             item.Tag = "OptionTraderPanel.ContextMenu.AddToWatchlist";
 
             toolBar.Items.Add(item);
@@ -525,7 +525,7 @@ namespace App.Panels
             // FavoriteLists.
             string watchlistName = item.Tag as string;
             if (watchlistName == null) return;
-            Favorite favorite = AppContext.AppSession().UserDataLists().FavoriteLists()[watchlistName];
+            Favorite favorite = AppContext.AppSession().GetSettings().GetFavorites()[watchlistName];
             if (favorite == null) return;
             // проверка есть ли уже
             if (favorite.Instruments.Any(instument => instument.InstrumentDescription == instDescr))
@@ -535,7 +535,7 @@ namespace App.Panels
             // The instrument is added to the watchlist's own Instruments collection and then saved
             // again under the same name.
             list.Add(new InstrumentItem(instDescr, null));
-            AppContext.AppSession().UserDataLists().AddFavorite(watchlistName, list);
+            AppContext.AppSession().GetSettings().SaveFavorite(watchlistName, list);
         }
 
         private void control_menu_Click(object sender, EventArgs e)
@@ -556,10 +556,10 @@ namespace App.Panels
                 case "panel.neworder":
                     // The order entry window on the heatmap's screen, without the symbol dialog (the instrument is
                     // linked below) and without the panel count check (the creator does none).
-                    window = PanelManager.PanelFactory.CreateOrderEntryPanel(false, true, false, Screen.FromControl(this), null);
+                    window = PanelManager.Instance.CreateOrderEntryPanel(false, true, false, Screen.FromControl(this), null);
                     break;
                 case "panel.chart":
-                    window = PanelManager.PanelFactory.DocumentWindow_Add("CHARTPANEL", false, true, true);
+                    window = PanelManager.Instance.DocumentWindow_Add("CHARTPANEL", false, true, true);
                     break;
                 case "panel.menu.SymbolInfo":
                     // Symbol details opens its own panel and returns, so the heatmap is not hidden

@@ -163,7 +163,7 @@ namespace App.Panels
             }
         }
 
-        public override string PanelHeader => Localizer.GetString("Externalpanels.HighLowList.Header");
+        public override string PanelHeader => Charting.Localization2.Translate("Externalpanels.HighLowList.Header");
 
         /// <summary>
         /// Runs only after lastTotalCalcDateTime has moved off MinDate. Resetting it first means
@@ -624,14 +624,14 @@ namespace App.Panels
                 lowLabel.CustomForeColor = AppContext2.Current2().ThemeColors.Colors.TableHeaderForeColor;
                 lowLabel.CustomBackColor = AppContext2.Current2().ThemeColors.Colors.TableHeaderBackColor;
             }
-            if (tableHigh?.dataGridViewFilter != null)
+            if (tableHigh?.RowFilter != null)
             {
                 tableHigh.ThemeChanged();
                 // Column 3 takes the up color in the high table and the down color in the low
                 // table. This assumes each table has at least four columns once it is bound.
                 tableHigh.tableColumns[3].TextColor = AppContext2.Current2().ThemeColors.Colors.TableValueUpForeColor;
             }
-            if (tableLow?.dataGridViewFilter != null)
+            if (tableLow?.RowFilter != null)
             {
                 tableLow.ThemeChanged();
                 tableLow.tableColumns[3].TextColor = AppContext2.Current2().ThemeColors.Colors.TableValueDownForeColor;
@@ -648,39 +648,39 @@ namespace App.Panels
             base.Localize();
             if (highLabel != null)
             {
-                highLabel.Text = Localizer.GetString("panel.watchlist.High");
+                highLabel.Text = Charting.Localization2.Translate("panel.watchlist.High");
             }
             if (lowLabel != null)
             {
-                lowLabel.Text = Localizer.GetString("panel.watchlist.Low");
+                lowLabel.Text = Charting.Localization2.Translate("panel.watchlist.Low");
             }
-            if (tableHigh?.dataGridViewFilter != null)
+            if (tableHigh?.RowFilter != null)
             {
-                tableHigh.EmptyDataText = Localizer.GetString("general.WaitingForData");
-                tableHigh.tableColumns[3].TitleDescription = Localizer.GetString("Externalpanels.HighLowList.Item.PriceHigh.descr");
+                tableHigh.EmptyText = Charting.Localization2.Translate("general.WaitingForData");
+                tableHigh.tableColumns[3].Description = Charting.Localization2.Translate("Externalpanels.HighLowList.Item.PriceHigh.descr");
             }
-            if (tableLow?.dataGridViewFilter != null)
+            if (tableLow?.RowFilter != null)
             {
-                tableLow.EmptyDataText = Localizer.GetString("general.WaitingForData");
-                tableLow.tableColumns[3].TitleDescription = Localizer.GetString("Externalpanels.HighLowList.Item.PriceLow.descr");
+                tableLow.EmptyText = Charting.Localization2.Translate("general.WaitingForData");
+                tableLow.tableColumns[3].Description = Charting.Localization2.Translate("Externalpanels.HighLowList.Item.PriceLow.descr");
             }
             if (clearAll != null)
             {
-                clearAll.Text = Localizer.GetString("panel.watchlist.menu.clearAll");
+                clearAll.Text = Charting.Localization2.Translate("panel.watchlist.menu.clearAll");
             }
             if (sep4 != null)
             {
-                sep4.Text = Localizer.GetString("panel.menu.filter.Find");
+                sep4.Text = Charting.Localization2.Translate("panel.menu.filter.Find");
             }
             if (colmng != null)
             {
-                colmng.Text = Localizer.GetString("panel.menu.ColumnsManager");
+                colmng.Text = Charting.Localization2.Translate("panel.menu.ColumnsManager");
             }
             if (exchangeComboBox != null)
             {
-                exchangeComboBox.AllItemsText = Localizer.GetString("panel.AdvancedSymbolLookupDropDownForm.exchangeComboBox.All exchanges");
-                exchangeComboBox.NoItemsText = Localizer.GetString("panel.AdvancedSymbolLookupDropDownForm.exchangeComboBox.No exchanges");
-                exchangeComboBox.ItemsCheckedText = Localizer.GetString("panel.AdvancedSymbolLookupDropDownForm.exchangeComboBox.exchanges");
+                exchangeComboBox.AllItemsText = Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.exchangeComboBox.All exchanges");
+                exchangeComboBox.NoItemsText = Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.exchangeComboBox.No exchanges");
+                exchangeComboBox.ItemsCheckedText = Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.exchangeComboBox.exchanges");
                 exchangeComboBox.RefreshButtonText();
             }
         }
@@ -964,7 +964,7 @@ namespace App.Panels
             table.MaxRowCount = 100;
             table.Mode = QuickTableMode.Simple;
             table.ShowMenuButton = true;
-            table.BeforeWriteXml = new CancelEventHandler(CurrentColumns_beforeWriteXml);
+            table.ContextMenuOpening = new CancelEventHandler(CurrentColumns_beforeWriteXml);
             table.toolstrip = new ChartActionToolStrip();
             table.toolstrip.Renderer = (ToolStripRenderer)ThemeRenderer.Current();
             table.toolstrip.Shown += new EventHandler(HighLow_Shown);

@@ -14,7 +14,7 @@ namespace App.Panels
     [ScreenName("IPOCalendarPanel")]
     public class IpoCalendarPanel : ApplicationPanelBase
     {
-        public override string PanelHeader => Localizer.GetString("panel.IPOCalendar");
+        public override string PanelHeader => Charting.Localization2.Translate("panel.IPOCalendar");
         
         public override string ToString()
         {
@@ -189,7 +189,7 @@ namespace App.Panels
         {
             if (instrumentDescription != null)
             {
-                ApplicationPanelBase front = PanelManager.PanelFactory.CreateChartPanel(true, true);
+                ApplicationPanelBase front = PanelManager.Instance.CreateChartPanel(true, true);
                 if (front != null)
                     front.SymbolLinking_In(instrumentDescription, null);
             }

@@ -250,7 +250,6 @@ namespace App.Panels
 	{
 		extension(global::Resources.Localizer)
 		{
-			public static string GetFeePlanCurrency() => global::Localization.Localizer.GetFeePlanCurrency();
 		}
 	}
 }

@@ -25,7 +25,7 @@ namespace App.Panels
 		private InstrumentDetailsPanel(AppContext app, Account account) : base(app, false, account)
 		{
 			IsHiddenByUser = false;
-			zjz = true;
+			IsInitializing = true;
 			zcg = true;
 			IsInitialized = false;
 			IsFloating = true;
@@ -36,12 +36,12 @@ namespace App.Panels
 			ShowInTaskbar = true;
 			SetPanelMode(null);
 			populate();
-			if (!zjt)
+			if (!HasSavedSettings)
 			{
 				SaveDeafaultSettings(true);
 			}
-			zjz = false;
-			yan.DataProvider.aeyi = false;
+			IsInitializing = false;
+			yan.DataProvider.UseDefaultSelection = false;
 			yan.Visible = false;
 			yao.Size = new Size(0, 0);
 			IsInitialized = true;
@@ -52,7 +52,7 @@ namespace App.Panels
 
 		public static void OpenInstrumentDetailsPanel(InstrumentDescription instrumentName, Control parent, Account account = null)
 		{
-			Application2.DockManager.avjt = true;
+			Application2.Instance.IsLayoutSuspended = true;
 			InstrumentDetailsPanel panel = new InstrumentDetailsPanel(AppContext.AppSession(), account);
 			panel.SymbolLinking_In(instrumentName, null);
             Form form = GetParentForm(parent);
@@ -60,8 +60,8 @@ namespace App.Panels
 			// constructor, e.g. a 1000x600 form at (100,50) with a 400x300 panel places it at
 			// (400,200).
 			panel.Location = new Point(form.Location.X + (form.Width - panel.Width) / 2, form.Location.Y + (form.Height - panel.Height) / 2);
-			Application2.DockManager.avjt = false;
-			Application2.DockManager.avjq.mmb(panel, false, false);
+			Application2.Instance.IsLayoutSuspended = false;
+			Application2.Instance.ActiveWorkspace.mmb(panel, false, false);
 			bool showAsDialog = false;
 			AdvancedSymbolLookup symbolLookup = parent as AdvancedSymbolLookup;
 			if (symbolLookup != null)
@@ -77,7 +77,7 @@ namespace App.Panels
 				panel.ShowDialog(form);
 				return;
 			}
-			panel.Show(Application2.DockManager.avjq.mkr);
+			panel.Show(Application2.Instance.ActiveWorkspace.HostForm);
 			ApplicationPanelBase parentPanel = form as ApplicationPanelBase;
 			if (parentPanel != null)
 			{

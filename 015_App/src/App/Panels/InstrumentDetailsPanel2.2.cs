@@ -19,7 +19,7 @@ namespace App.Panels {
 		/// reverse of that order.
 		/// </summary>
 		private static ValueTuple<Dictionary<string, VerticalPanelDataProviderItem>, Dictionary<string, VerticalPanelDataProviderItem>, Dictionary<string, VerticalPanelDataProviderItem>, Dictionary<string, VerticalPanelDataProviderItem>, Dictionary<string, VerticalPanelDataProviderItem>, Dictionary<string, VerticalPanelDataProviderItem>> BuildPanelItemGroups() {
-			var group = SinceTimeGroup;
+			var group = GroupSchedule;
 			var sinceTimeMap = new Dictionary<string, VerticalPanelDataProviderItem>();
 			// Covers only DayPeriods values 0 to 2, which become SortIndex 180 to 182, after every
 			// other group.
@@ -39,7 +39,7 @@ namespace App.Panels {
 			// range at 90.
 			for (int i = 0; i < AllCategories.Length; i++) {
 				generalMap[AllCategories[i]] = new VerticalPanelDataProviderItem() {
-					group = GeneralGroup,
+					group = generalGroup,
 					SortIndex = 70 + i,
 					localizationKey = AllCategories[i],
 					id = AllCategories[i]
@@ -83,7 +83,7 @@ namespace App.Panels {
 			var chargesMap = new Dictionary<string, VerticalPanelDataProviderItem>();
 			for (int i = 0; i < Charges.Length; i++) {
 				chargesMap[Charges[i]] = new VerticalPanelDataProviderItem() {
-					group = ChargesGroup,
+					group = FeesGroup,
 					SortIndex = 120 + i,
 					localizationKey = Charges[i],
 					id = Charges[i]
@@ -94,7 +94,7 @@ namespace App.Panels {
 				// Other charges are placed in ChargesGroup, not a group of their own, at SortIndex
 				// 140 and up. That puts them after the rebate rows, which start at 130.
 				otherChargesMap[OtherCharges[i]] = new VerticalPanelDataProviderItem() {
-					group = ChargesGroup,
+					group = FeesGroup,
 					SortIndex = 140 + i,
 					localizationKey = OtherCharges[i],
 					id = OtherCharges[i]

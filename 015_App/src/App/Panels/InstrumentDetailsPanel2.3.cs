@@ -26,7 +26,7 @@ namespace App.Panels
 			{
 				// The three group names are read once and reused for every row, so all rows of one
 				// group share the same value.
-				var text = GroupGeneral;
+				var text = generalGroup;
 				var text2 = GroupTrading;
 				var text3 = GroupSchedule;
 				// One counter numbers every row across all groups. Groups do not restart at zero,
@@ -38,155 +38,155 @@ namespace App.Panels
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = GeneralKey01,
-					Id = GeneralKey01
+					LocalizationKey = Ticker,
+					Id = Ticker
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = GeneralKey02,
-					Id = GeneralKey02
+					LocalizationKey = Description,
+					Id = Description
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = GeneralKey03,
-					Id = GeneralKey03
+					LocalizationKey = IssuerName,
+					Id = IssuerName
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = GeneralKey04,
-					Id = GeneralKey04
+					LocalizationKey = Exchange,
+					Id = Exchange
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = GeneralKey05,
-					Id = GeneralKey05
+					LocalizationKey = KeyMarketDataExchange,
+					Id = KeyMarketDataExchange
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = GeneralKey06,
-					Id = GeneralKey06
+					LocalizationKey = InstrumentType,
+					Id = InstrumentType
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = GeneralKey07,
-					Id = GeneralKey07
+					LocalizationKey = KeyBondType,
+					Id = KeyBondType
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = GeneralKey08,
-					Id = GeneralKey08
+					LocalizationKey = KeyBondSubType,
+					Id = KeyBondSubType
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = GeneralKey09,
-					Id = GeneralKey09
+					LocalizationKey = KeyFractionalTypes,
+					Id = KeyFractionalTypes
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = GeneralKey10,
-					Id = GeneralKey10
+					LocalizationKey = UnderlyingInstrument,
+					Id = UnderlyingInstrument
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = GeneralKey11,
-					Id = GeneralKey11
+					LocalizationKey = KeyDeliveryMethod,
+					Id = KeyDeliveryMethod
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = GeneralKey12,
-					Id = GeneralKey12
+					LocalizationKey = KeyContractMonthDate,
+					Id = KeyContractMonthDate
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = GeneralKey13,
-					Id = GeneralKey13
+					LocalizationKey = KeyFirstTradeDate,
+					Id = KeyFirstTradeDate
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = GeneralKey14,
-					Id = GeneralKey14
+					LocalizationKey = KeyLastTradeDate,
+					Id = KeyLastTradeDate
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = GeneralKey15,
-					Id = GeneralKey15
+					LocalizationKey = KeyNoticeDate,
+					Id = KeyNoticeDate
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = GeneralKey16,
-					Id = GeneralKey16
+					LocalizationKey = KeySettlementDate,
+					Id = KeySettlementDate
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = GeneralKey17,
-					Id = GeneralKey17
+					LocalizationKey = KeyStrikePrice,
+					Id = KeyStrikePrice
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = GeneralKey18,
-					Id = GeneralKey18
+					LocalizationKey = KeyTradingBalance,
+					Id = KeyTradingBalance
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = GeneralKey19,
-					Id = GeneralKey19
+					LocalizationKey = MaturityDate,
+					Id = MaturityDate
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = GeneralKey20,
-					Id = GeneralKey20
+					LocalizationKey = Nominal,
+					Id = Nominal
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = GeneralKey21,
-					Id = GeneralKey21
+					LocalizationKey = KeyCouponRate,
+					Id = KeyCouponRate
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = GeneralKey22,
-					Id = GeneralKey22
+					LocalizationKey = KeyCouponCycle,
+					Id = KeyCouponCycle
 				});
 				// Only a few rows set DynPropertyControltype; every other row keeps the default
 				// from VerticalPanelDataProviderItem. This value is repeated on GeneralKey24 and
@@ -195,88 +195,88 @@ namespace App.Panels
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = GeneralKey23,
-					Id = GeneralKey23,
+					LocalizationKey = KeyYieldRate,
+					Id = KeyYieldRate,
 					DynPropertyControltype = 208
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = GeneralKey24,
-					Id = GeneralKey24,
+					LocalizationKey = KeyAccruedInterest,
+					Id = KeyAccruedInterest,
 					DynPropertyControltype = 208
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = GeneralKey25,
-					Id = GeneralKey25
+					LocalizationKey = KeyPreviousCouponDate,
+					Id = KeyPreviousCouponDate
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = GeneralKey26,
-					Id = GeneralKey26
+					LocalizationKey = KeyNextCouponDate,
+					Id = KeyNextCouponDate
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = GeneralKey27,
-					Id = GeneralKey27
+					LocalizationKey = KeyCurrency,
+					Id = KeyCurrency
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = GeneralKey28,
-					Id = GeneralKey28,
+					LocalizationKey = KeyYield,
+					Id = KeyYield,
 					DynPropertyControltype = 208
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = GeneralKey29,
-					Id = GeneralKey29
+					LocalizationKey = Isin,
+					Id = Isin
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = GeneralKey30,
-					Id = GeneralKey30
+					LocalizationKey = KeySubCategory,
+					Id = KeySubCategory
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = GeneralKey31,
-					Id = GeneralKey31
+					LocalizationKey = KeyCategory,
+					Id = KeyCategory
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = GeneralKey32,
-					Id = GeneralKey32
+					LocalizationKey = KeyExerciseStyle,
+					Id = KeyExerciseStyle
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = GeneralKey33,
-					Id = GeneralKey33
+					LocalizationKey = KeyDaysPerMonth,
+					Id = KeyDaysPerMonth
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text,
 					SortIndex = num++,
-					LocalizationKey = GeneralKey34,
-					Id = GeneralKey34
+					LocalizationKey = KeyDaysPerYear,
+					Id = KeyDaysPerYear
 				});
 				// From here on, rows belong to the trading group. Their SortIndex carries on from
 				// the last general row and does not restart.
@@ -284,57 +284,57 @@ namespace App.Panels
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = TradingKey01,
-					Id = TradingKey01
+					LocalizationKey = KeySessionInfo,
+					Id = KeySessionInfo
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = TradingKey02,
-					Id = TradingKey02
+					LocalizationKey = KeyAllowedOperations,
+					Id = KeyAllowedOperations
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = TradingKey03,
-					Id = TradingKey03
+					LocalizationKey = KeyAllowedOrderTypes,
+					Id = KeyAllowedOrderTypes
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = TradingKey04,
-					Id = TradingKey04
+					LocalizationKey = KeyTradingType,
+					Id = KeyTradingType
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = TradingKey05,
-					Id = TradingKey05
+					LocalizationKey = KeyDeliveryStatus,
+					Id = KeyDeliveryStatus
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = TradingKey06,
-					Id = TradingKey06
+					LocalizationKey = KeyExchangeSession,
+					Id = KeyExchangeSession
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = TradingKey07,
-					Id = TradingKey07
+					LocalizationKey = KeyTradingStatus,
+					Id = KeyTradingStatus
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = TradingKey08,
-					Id = TradingKey08
+					LocalizationKey = KeyTradingHalted,
+					Id = KeyTradingHalted
 				});
 				// This is the only trading row with its own DynPropertyControltype, and its value
 				// differs from the one used on the general rows.
@@ -342,44 +342,44 @@ namespace App.Panels
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = TradingKey09,
-					Id = TradingKey09,
+					LocalizationKey = KeyNextHoliday,
+					Id = KeyNextHoliday,
 					DynPropertyControltype = 51
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = TradingKey10,
-					Id = TradingKey10
+					LocalizationKey = KeyQuoteCurrency,
+					Id = KeyQuoteCurrency
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = TradingKey11,
-					Id = TradingKey11
+					LocalizationKey = Lot,
+					Id = Lot
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = TradingKey12,
-					Id = TradingKey12
+					LocalizationKey = KeyTickCost,
+					Id = KeyTickCost
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = TradingKey13,
-					Id = TradingKey13
+					LocalizationKey = KeyContractMultiplier,
+					Id = KeyContractMultiplier
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = TradingKey14,
-					Id = TradingKey14
+					LocalizationKey = PointSize,
+					Id = PointSize
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
@@ -392,8 +392,8 @@ namespace App.Panels
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = TradingKey16,
-					Id = TradingKey16
+					LocalizationKey = KeyMaxOrderQty,
+					Id = KeyMaxOrderQty
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
@@ -406,22 +406,22 @@ namespace App.Panels
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = TradingKey18,
-					Id = TradingKey18
+					LocalizationKey = MaxLotInCash,
+					Id = MaxLotInCash
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = TradingKey19,
-					Id = TradingKey19
+					LocalizationKey = KeyMaxPositionQtyPerSymbol,
+					Id = KeyMaxPositionQtyPerSymbol
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = TradingKey20,
-					Id = TradingKey20
+					LocalizationKey = KeyMaxPositionValuePerSymbol,
+					Id = KeyMaxPositionValuePerSymbol
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
@@ -441,15 +441,15 @@ namespace App.Panels
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = TradingKey23,
-					Id = TradingKey23
+					LocalizationKey = KeyLowLimit,
+					Id = KeyLowLimit
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = TradingKey24,
-					Id = TradingKey24
+					LocalizationKey = KeyHighLimit,
+					Id = KeyHighLimit
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
@@ -507,71 +507,71 @@ namespace App.Panels
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = TradingKey30,
-					Id = TradingKey30
+					LocalizationKey = KeyTradingSessionName,
+					Id = KeyTradingSessionName
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = TradingKey31,
-					Id = TradingKey31
+					LocalizationKey = KeyNormalMarketSize,
+					Id = KeyNormalMarketSize
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = TradingKey32,
-					Id = TradingKey32
+					LocalizationKey = KeyAllowOvernight,
+					Id = KeyAllowOvernight
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = TradingKey33,
-					Id = TradingKey33
+					LocalizationKey = KeyEtb,
+					Id = KeyEtb
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = TradingKey34,
-					Id = TradingKey34
+					LocalizationKey = KeyDeliveryUnit,
+					Id = KeyDeliveryUnit
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = TradingKey35,
-					Id = TradingKey35
+					LocalizationKey = KeyLevel1LotSize,
+					Id = KeyLevel1LotSize
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = TradingKey36,
-					Id = TradingKey36
+					LocalizationKey = KeyPriceQuoteUnit,
+					Id = KeyPriceQuoteUnit
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = TradingKey37,
-					Id = TradingKey37
+					LocalizationKey = KeyTenderPeriodEndDate,
+					Id = KeyTenderPeriodEndDate
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = TradingKey38,
-					Id = TradingKey38
+					LocalizationKey = KeyTenderPeriodStartDate,
+					Id = KeyTenderPeriodStartDate
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{
 					Group = text2,
 					SortIndex = num++,
-					LocalizationKey = TradingKey39,
-					Id = TradingKey39
+					LocalizationKey = KeyTradingUnit,
+					Id = KeyTradingUnit
 				});
 				list.Add(new VerticalPanelDataProviderItem
 				{

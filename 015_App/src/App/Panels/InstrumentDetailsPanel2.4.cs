@@ -28,9 +28,9 @@ namespace App.Panels
 		/// applied over the new row; any dictionary may be null, in which case rows keep their
 		/// defaults. Returns an empty list when the symbol is not an Instrument.
 		/// </summary>
-		public List<VerticalPanelDataProviderItem> GetPanelItems(VerticalPanelDataProvider2 VerticalPanelDataProvider, SessionSettings sett) => BuildPanelItems(VerticalPanelDataProvider, sett, sessionTypesItem, marginTypesItem, feeTypesItem, tickSizeCostTypesItem, dynamicTypesItem, rebateTypesItem, limitWorningsTypesItem); public static List<VerticalPanelDataProviderItem> BuildPanelItems(VerticalPanelDataProvider2 VerticalPanelDataProvider, SessionSettings sett, Dictionary<string, VerticalPanelDataProviderItem> sessionTypesItem, Dictionary<string, VerticalPanelDataProviderItem> marginTypesItem, Dictionary<string, VerticalPanelDataProviderItem> feeTypesItem, Dictionary<string, VerticalPanelDataProviderItem> tickSizeCostTypesItem, Dictionary<string, VerticalPanelDataProviderItem> dynamicTypesItem, Dictionary<string, VerticalPanelDataProviderItem> rebateTypesItem, Dictionary<string, VerticalPanelDataProviderItem> limitWorningsTypesItem)
+		public List<VerticalPanelDataProviderItem> GetPanelItems(VerticalPanelDataProvider2 VerticalPanelDataProvider, SessionSettings sett) => BuildPanelItems(VerticalPanelDataProvider, sett, VerticalProviderDataProviderDictionary, marginTypesItem, Commission, tickSizeCostTypesItem, dynamicTypesItem, Settings, limitWorningsTypesItem); public static List<VerticalPanelDataProviderItem> BuildPanelItems(VerticalPanelDataProvider2 VerticalPanelDataProvider, SessionSettings sett, Dictionary<string, VerticalPanelDataProviderItem> sessionTypesItem, Dictionary<string, VerticalPanelDataProviderItem> marginTypesItem, Dictionary<string, VerticalPanelDataProviderItem> feeTypesItem, Dictionary<string, VerticalPanelDataProviderItem> tickSizeCostTypesItem, Dictionary<string, VerticalPanelDataProviderItem> dynamicTypesItem, Dictionary<string, VerticalPanelDataProviderItem> rebateTypesItem, Dictionary<string, VerticalPanelDataProviderItem> limitWorningsTypesItem)
         {
-            string sessionItemsGroup = sessionTypesGroup;
+            string sessionItemsGroup = GroupSchedule;
 
 
             List<VerticalPanelDataProviderItem> res = new List<VerticalPanelDataProviderItem>();
@@ -118,7 +118,7 @@ namespace App.Panels
                                 // non-empty part after it.
                                 var val = instr_type.Split(new string[] { seperatorSpecialName }, StringSplitOptions.RemoveEmptyEntries);
                                 string sp = val[1]; //spectial name
-                                string prefix = string.Concat(Localizer.GetString("InstrumentDetailsPanel.TierMargin"), " ", sp);
+                                string prefix = string.Concat(Charting.Localization2.Translate("InstrumentDetailsPanel.TierMargin"), " ", sp);
                                 string pstfix = productType != ProductType.None ? productType.ToString() : string.Empty;
                                 string dotPstfix = productType != ProductType.None ? "." : string.Empty;
 
@@ -158,7 +158,7 @@ namespace App.Panels
                                 {
                                     locKey += string.Concat(dotPstfix, pstfix);
                                 }
-                                AddMarginItem(locKey, string.Concat(Localizer.GetString(singleRiskPlan ? prefix : instrumentTypesList[i2]), specialStart), string.Empty, marginTypesItem, res, i2 + 70);
+                                AddMarginItem(locKey, string.Concat(Charting.Localization2.Translate(singleRiskPlan ? prefix : instrumentTypesList[i2]), specialStart), string.Empty, marginTypesItem, res, i2 + 70);
                             }
                         }
                     }
@@ -203,7 +203,7 @@ namespace App.Panels
 
                     var item = new VerticalPanelDataProviderItem
                     {
-                        Group = feeTypesGroup,
+                        Group = FeesGroup,
                         SortIndex = i2 + 90,
                         LocalizationKey = locKey,
                         Id = feeTypes[i2],
@@ -240,7 +240,7 @@ namespace App.Panels
                     string locKey = name;
                     var item = new VerticalPanelDataProviderItem
                     {
-                        Group = rebateTypesGroup,
+                        Group = RebateGroup,
                         SortIndex = i2 + 120,
                         LocalizationKey = locKey,
                         Id = rebateTypes[i2]
@@ -301,7 +301,7 @@ namespace App.Panels
                 // Risk rows follow the provider's limit-types item when it exists. Otherwise they
                 // start at 250.
                 int generalStartingOrder = 250;
-                var ri = VerticalPanelDataProvider.AllItems.FirstOrDefault(x => x.Id == limitTypesKey);
+                var ri = VerticalPanelDataProvider.AllItems.FirstOrDefault(x => x.Id == dailyLimitsKey);
                 if (ri != null)
                     generalStartingOrder = ri.SortIndex;
                 for (int i2 = 0; i2 < allLimitWorningsList.Count; i2++)
@@ -393,7 +393,7 @@ namespace App.Panels
                     List<string> keys = instrument.SMFlags.Flags.Keys.ToList();
                     var item = new VerticalPanelDataProviderItem
                     {
-                        Group = visiblePropertyBlock
+                        Group = GroupTrading
                     };
                     // Flag rows are placed after the provider's last existing item, one slot
                     // apart. When the provider has no items, the null result falls through to
@@ -468,7 +468,7 @@ namespace App.Panels
             }
 
             List<ProductType> availableProductTypes = RiskPlan.GetAvailableProductTypes(VerticalPanelDataProvider.Account, (Instrument)VerticalPanelDataProvider.Symbol);
-            if (availableProductTypes.Count == 1 || key == sessionTypeKey)
+            if (availableProductTypes.Count == 1 || key == KeyExchangeSession)
                 return GetDetailValue(key, VerticalPanelDataProvider, sett, availableProductTypes[0]);
             return GetDetailValue(key, VerticalPanelDataProvider, sett, ProductType.None);
         }
@@ -480,7 +480,7 @@ namespace App.Panels
         private static string GetShortTradeDate(DateTime dateTime, Instrument instrument, SessionDirection sessionDirection, SessionSettings sett)
         {
             var correctDateTimeUTC = instrument.Session.GetTradeDateCorrectedTimeUTC(dateTime, sessionDirection);
-            correctDateTimeUTC = sett.CorrectTimeForPageAndCache(correctDateTimeUTC, instrument.DataCache);
+            correctDateTimeUTC = sett.ToLocalTime(correctDateTimeUTC, instrument.DataCache);
             DateTime sessDateTime;
             InstrumentFormatter.GetSessionDate(instrument, correctDateTimeUTC.Day, correctDateTimeUTC.Month, correctDateTimeUTC.Year, out sessDateTime);
             return sessDateTime.ToShortDateString();

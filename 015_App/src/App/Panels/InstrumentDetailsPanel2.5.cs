@@ -47,35 +47,35 @@ namespace App.Panels
         {
             try
             {
-                var instrument = VerticalPanelDataProvider.DataObject as TradingInstrument;
+                var instrument = VerticalPanelDataProvider.Value as TradingInstrument;
                 var account = VerticalPanelDataProvider.Account;
                 if (instrument == null)
                     return string.Empty;
 
-                if (key == KeySymbol)
+                if (key == Ticker)
                     return instrument.DisplayName;
-                if (key == KeyDescription)
+                if (key == Description)
                     return instrument.Description ?? string.Empty;
-                else if (key == KeyIssuer)
+                else if (key == IssuerName)
                     return instrument.Issuer;
                 else if (key == KeySourceSymbol)//SourceSymbolName
                     return instrument.SourceName;
-                else if (key == KeyTradingExchange)
+                else if (key == Exchange)
                     return instrument.TradingExchange;
                 else if (key == KeyMarketDataExchange)//MarketDataExchangeName
                     return instrument.MarketDataExchange;
-                else if (key == KeyInstrumentType)
+                else if (key == InstrumentType)
                     return Utils.GetInstrumentTypeName(instrument);
                 else if (key == KeyBondType)
                     return InstrumentFormatter.GetBondTypeText(instrument.BondType);
                 else if (key == KeyBondSubType)//BondSubType
                     return InstrumentFormatter.GetBondTypeText(instrument.BondSubType);
                 else if (key == KeyFractionalTypes)//FractionalTypes
-                    return Localizer.GetString(EnumText.GetTextKey(instrument.FractionalTypes.GetValueOrDefault()));
-                else if (key == KeyBaseInstrument)//BaseInstrument
+                    return Charting.Localization2.Translate(EnumText.GetTextKey(instrument.FractionalTypes.GetValueOrDefault()));
+                else if (key == UnderlyingInstrument)//BaseInstrument
                     return instrument.ForwardBaseInstrument != null ? instrument.ForwardBaseInstrument.ShortName : "";
                 else if (key == KeyDeliveryMethod)//DeliveryMethod
-                    return instrument.DeliveryMethod == DeliveryMethodType.Physically ? Localizer.GetString("InstrumentDetailsPanel.Physically") : Localizer.GetString("InstrumentDetailsPanel.Cash");
+                    return instrument.DeliveryMethod == DeliveryMethodType.Physically ? Charting.Localization2.Translate("InstrumentDetailsPanel.Physically") : Charting.Localization2.Translate("InstrumentDetailsPanel.Cash");
                 else if (key == KeyContractMonthDate)//ContractMonthDate
                     return GetShortTradeDate(instrument.ContractMonthDate, instrument, SessionDirection.UTC, sett);
                 else if (key == KeyFirstTradeDate)//FirstTradeDate
@@ -94,13 +94,13 @@ namespace App.Panels
                 else if (key == KeyStrikePrice)//StrikePrice
                     return instrument.StrikePrice.ToString();
                 else if (key == KeyTradingBalance)//TradingBalance
-                    return instrument.TradingBalance == 254 ? Localizer.GetString("InstrumentDetailsPanel.immediate") :
-                        instrument.TradingBalance == 255 ? Localizer.GetString("InstrumentDetailsPanel.T+0") :
+                    return instrument.TradingBalance == 254 ? Charting.Localization2.Translate("InstrumentDetailsPanel.immediate") :
+                        instrument.TradingBalance == 255 ? Charting.Localization2.Translate("InstrumentDetailsPanel.T+0") :
                         "T + " + instrument.TradingBalance;
-                else if (key == KeyMaturityDate)//MaturityDate
+                else if (key == MaturityDate)//MaturityDate
                     return instrument.MaturityDate != default 
                         ? GetShortTradeDate(instrument.MaturityDate, instrument, SessionDirection.UTC, sett) : "---";
-                else if (key == KeyFaceValue)
+                else if (key == Nominal)
                     return instrument.FaceValue.ToString();
                 else if (key == KeyCouponRate)//CouponRate
                     return instrument.CouponRate.ToString() + " %";
@@ -114,36 +114,36 @@ namespace App.Panels
                     return instrument.formatPrice(instrument.AccruedInterest, includeSign: true) +
                         " " + instrument.Exp2;
                 else if (key == KeyDaysPerMonth)
-                    return Localizer.GetString(EnumText.GetTextKey(instrument.DaysPerMonth));
+                    return Charting.Localization2.Translate(EnumText.GetTextKey(instrument.DaysPerMonth));
                 else if (key == KeyDaysPerYear)
-                    return Localizer.GetString(EnumText.GetTextKey(instrument.DaysPerYear));
+                    return Charting.Localization2.Translate(EnumText.GetTextKey(instrument.DaysPerYear));
                 else if (key == KeyPreviousCouponDate)
-                    return instrument.CouponDatePrevUTC != default ? sett.ConvertFromUtc(instrument.CouponDatePrevUTC, ((CachedInstrument)instrument).DataCache).ToShortDateString() : "---";
+                    return instrument.CouponDatePrevUTC != default ? sett.ToLocalTime(instrument.CouponDatePrevUTC, ((CachedInstrument)instrument).DataCache).ToShortDateString() : "---";
                 else if (key == KeyNextCouponDate)
-                    return instrument.CouponDateNextUTC != default ? sett.ConvertFromUtc(instrument.CouponDateNextUTC, ((CachedInstrument)instrument).DataCache).ToShortDateString() : "---";
+                    return instrument.CouponDateNextUTC != default ? sett.ToLocalTime(instrument.CouponDateNextUTC, ((CachedInstrument)instrument).DataCache).ToShortDateString() : "---";
                 else if (key == KeyCurrency)
                     return instrument.Exp1;
                 else if (key == KeyYield)//Yield
                     return instrument.YieldRate.ToString() + " %";
-                else if (key == KeyIsin)
+                else if (key == Isin)
                     return instrument.ISIN;
                 else if (key == KeyCategory)
                     return InstrumentList.GetCategoryText(instrument);
                 else if (key == KeySubCategory)
                     return InstrumentList.GetSubCategoryText(instrument);
                 else if (key == KeyExerciseStyle)
-                    return Localizer.GetString(EnumText.GetTextKey(instrument.ExerciseStyle.Value));
+                    return Charting.Localization2.Translate(EnumText.GetTextKey(instrument.ExerciseStyle.Value));
                 else if (key == KeySessionInfo)
                     return InstrumentFormatter.GetSessionInfoText(instrument, sett);
                 else if (key == KeyAllowedOperations)
                 {
                     string centers = GetAllowedOperationsText(instrument, sett);
-                    return !string.IsNullOrEmpty(centers) ? centers : Localizer.GetString("panel.watchlist.cell.Not allow");
+                    return !string.IsNullOrEmpty(centers) ? centers : Charting.Localization2.Translate("panel.watchlist.cell.Not allow");
                 }
                 else if (key == KeyAllowedOrderTypes)
                 {
                     string centers = GetAllowedOrderTypesText(instrument, sett);
-                    return !string.IsNullOrEmpty(centers) ? centers : Localizer.GetString("panel.watchlist.cell.Not allow");
+                    return !string.IsNullOrEmpty(centers) ? centers : Charting.Localization2.Translate("panel.watchlist.cell.Not allow");
                 }
                 else if (key == KeyTradingType) // TradingType
                 {
@@ -169,13 +169,13 @@ namespace App.Panels
                         return Core2.AppContext.AppSession().AccountData.DCache.GetTradeSessionStatus(instrument.TradeSessionStatusId)?.Name;
                     else
                         return instrument.Session.BlockTrading || instrument.Session.CurrentSessionPeriod == null
-                            ? Localizer.GetString("InstrumentDetailsPanel.Close") : Localizer.GetString("InstrumentDetailsPanel.Open");
+                            ? Charting.Localization2.Translate("InstrumentDetailsPanel.Close") : Charting.Localization2.Translate("InstrumentDetailsPanel.Open");
                 }
                 else if (key == KeyTradingHalted)
                 {
                     return (instrument.Session.BlockTrading || instrument.Session.CurrentSessionPeriod == null)
-                            ? Localizer.GetString("InstrumentDetailsPanel.Yes")
-                            : Localizer.GetString("InstrumentDetailsPanel.No");
+                            ? Charting.Localization2.Translate("InstrumentDetailsPanel.Yes")
+                            : Charting.Localization2.Translate("InstrumentDetailsPanel.No");
                 }
                 else if (key == KeyNextHoliday)
                 {
@@ -202,7 +202,7 @@ namespace App.Panels
                 }
                 else if (key == KeyQuoteCurrency)
                     return instrument.Exp2;
-                else if (key == KeyLotSize || key.Contains(KeyTickCost))
+                else if (key == Lot || key.Contains(KeyTickCost))
                 {
                     // For equity, futures and commodity CFDs, and for tick cost on index futures,
                     // the value comes from this branch and never reaches the generic lot size code
@@ -232,7 +232,7 @@ namespace App.Panels
                             else
                                 return tickCost.ToString();
                         }
-                        else if (key == KeyLotSize)
+                        else if (key == Lot)
                         {
                             if (instrument.QuotingType == QuotingType.Qty)
                                 return instrument.LotSize.ToString() + (instrument.InstrType == InstrumentTypeEnum.VT_Equity ? " " + instrument.Exp2 : string.Empty);
@@ -245,7 +245,7 @@ namespace App.Panels
                     string lotSizeString = instrument.LotSize.ToString();
                     if (instrument.isForexSymbol())
                         lotSizeString += " " + instrument.Exp1;
-                    if (key == KeyLotSize)
+                    if (key == Lot)
                         return lotSizeString;
 
                     // contract multiplier == tickCost
@@ -258,7 +258,7 @@ namespace App.Panels
                     var contractMultiplier = instrument.ContractMultiplier;
                     return contractMultiplier.ToString() + " " + instrument.Exp1;
                 }
-                else if (key.Contains(KeyTickSize))
+                else if (key.Contains(PointSize))
                 {
                     // Tick size keys use the same 6-part fee layout as tick cost. Otherwise only
                     // the point size is shown.
@@ -285,14 +285,14 @@ namespace App.Panels
                     if (maxQty != int.MaxValue)
                         return maxQty.ToString();
                     else
-                        return Localizer.GetString("InstrumentDetailsPanel.None");
+                        return Charting.Localization2.Translate("InstrumentDetailsPanel.None");
                 }
-                else if (key == KeyMaxLotInCash)
+                else if (key == MaxLotInCash)
                 {
                     var flv = instrument.MaxLotInCash;
                     // A null value or -1 means no limit is set. Otherwise the number is shown with
                     // the quote currency appended and no space between them.
-                    var strValue = (flv.HasValue && flv.Value != -1) ? $"{flv}{instrument.Exp2}" : Localizer.GetString("InstrumentDetailsPanel.None");
+                    var strValue = (flv.HasValue && flv.Value != -1) ? $"{flv}{instrument.Exp2}" : Charting.Localization2.Translate("InstrumentDetailsPanel.None");
 
                     return strValue;
                 }
@@ -304,7 +304,7 @@ namespace App.Panels
                     if (maxLot.HasValue && maxLot.Value != -1)
                         return maxLot.Value.ToString();
                     else
-                        return Localizer.GetString("InstrumentDetailsPanel.None");
+                        return Charting.Localization2.Translate("InstrumentDetailsPanel.None");
                 }
                 else if (key == KeyMaxPositionValuePerSymbol)
                 {
@@ -314,7 +314,7 @@ namespace App.Panels
                         var currencyId = RiskPlan.GetPositionValueCurrencyId(account, instrument, productType);
                         // The position value currency falls back to the account's default balance
                         // asset. If that is null too, the raw number is shown.
-                        var currency = currencyId != null ? Core2.AppContext.AppSession().AccountData.DCache.GetAsset(currencyId.Value) : null;
+                        var currency = currencyId != null ? Core2.AppContext.AppSession().AccountData.DCache.FindAsset(currencyId.Value) : null;
 
                         // if currency is null calculate it
                         if (currency is null)
@@ -323,7 +323,7 @@ namespace App.Panels
                         return currency is null ? maxValue.Value.ToString() : currency.formatPrice(maxValue.Value);
                     }
                     else
-                        return Localizer.GetString("InstrumentDetailsPanel.None");
+                        return Charting.Localization2.Translate("InstrumentDetailsPanel.None");
                 }
                 else if (key == KeyQtyPerOrder)
                 {
@@ -341,7 +341,7 @@ namespace App.Panels
                     // When both swap rates are zero, no swap applies in either direction, so both
                     // rows show None.
                     if (instrument.SwapBuy == 0 && instrument.SwapSell == 0)
-                        return Localizer.GetString("InstrumentDetailsPanel.None");
+                        return Charting.Localization2.Translate("InstrumentDetailsPanel.None");
 
                     return (key == CommissionItem.KEY_SwapBuy)
                         ? FormatSwapPrice(instrument.SwapBuy, instrument.SwapType)
@@ -359,7 +359,7 @@ namespace App.Panels
                 {
                     var overnight = RiskPlan.AllowOvernightTradingNullable(account, instrument, productType);
                     // A null overnight setting is shown as Disabled.
-                    return (overnight != null && overnight.Value) ? Localizer.GetString("panel.accounts.accountDetails.RiskManagement.Trading.State.Enabled") : Localizer.GetString("panel.accounts.accountDetails.RiskManagement.Trading.State.Disabled");
+                    return (overnight != null && overnight.Value) ? Charting.Localization2.Translate("panel.accounts.accountDetails.RiskManagement.Trading.State.Enabled") : Charting.Localization2.Translate("panel.accounts.accountDetails.RiskManagement.Trading.State.Disabled");
                 }
                 else if (key == KeyEtb)
                     return instrument.Level1.GetETB();
@@ -376,13 +376,13 @@ namespace App.Panels
                 else if (key == KeyTradingUnit)
                     return instrument.Level1.GetTradingUnit();
                 else if (instrument.SMFlags.products.ContainsKey(key))
-                    return Localizer.GetString(instrument.SMFlags.products[key]);
+                    return Charting.Localization2.Translate(instrument.SMFlags.products[key]);
                 // Calculate special key
                 var marginMultipliers = RiskPlan.GetMargin(account, instrument, productType);
                 var overnightMarginMultipliers = RiskPlan.GetOvernightMargin(account, instrument, productType);
                 var shortMarginMultipliers = RiskPlan.GetShortMargin(account, instrument, productType);
                 var overnightShortMarginMultipliers = RiskPlan.GetOvernightShortMargin(account, instrument, productType);
-                var graphInstr = VerticalPanelDataProvider.DataObject as TradingInstrument;
+                var graphInstr = VerticalPanelDataProvider.Value as TradingInstrument;
 
                 // Is variation margin calculate
                 var IsCalculateVarMargin = RiskPlan.GetCalculateMarginTypeNullable(account, instrument, productType);
@@ -393,7 +393,7 @@ namespace App.Panels
                 // The margin info row is just a heading text. Its values come from the prefixed
                 // margin keys below.
                 if (key == KeyMarginInfo)
-                    return Localizer.GetString("InstrumentDetailsPanel.Depend from account");
+                    return Charting.Localization2.Translate("InstrumentDetailsPanel.Depend from account");
 
                 // Margin multipliers overnight
                 if (key.StartsWith(KeyOvernightMarginPrefix))
@@ -412,9 +412,9 @@ namespace App.Panels
                         mValue.getMarginDescription(account, graphInstr, IsCalculateVarMargin, MarginDisplayMode.NotZero(), useVarOnlyIntraday[id], varCoeffsApply[id], varCoeffs[id], productType, olVariant: true);
                 }
                 // Margin multipliers
-                if (key.StartsWith(KeyMarginPrefix))
+                if (key.StartsWith(MarginTypeKey))
                 {
-                    int id = ParseCommissionIndex(key, KeyMarginPrefix);
+                    int id = ParseCommissionIndex(key, MarginTypeKey);
                     var mValue = marginMultipliers[id];
                     return mValue.getMarginDescription(account, graphInstr, IsCalculateVarMargin, MarginDisplayMode.NotZero(), useVarOnlyIntraday[id], varCoeffsApply[id], varCoeffs[id], productType);
                 }
@@ -466,15 +466,15 @@ namespace App.Panels
                     var mValue = marginMultipliers[id];
                     return mValue.getMarginDescription(account, graphInstr, IsCalculateVarMargin, MarginDisplayMode.NotZero(), useVarOnlyIntraday[id], varCoeffsApply[id], varCoeffs[id], productType);
                 }
-                if (key == KeyInitMargin)
+                if (key == MarginTypeKey)
                 {
-                    var currency = account.BaseCurrency;
+                    var currency = account.Currency;
                     return RiskPlan.GetInitMargin(account, instrument, productType) + " " + currency;
                 }
                 if (key.StartsWith(KeyLeveragePrefix))
                 {
                     int id = ParseCommissionIndex(key, KeyLeveragePrefix);
-                    var format = Localizer.GetString("controls.LeverageListControl.LeverageFormat");
+                    var format = Charting.Localization2.Translate("controls.LeverageListControl.LeverageFormat");
                     var value = RiskPlan.GetLeverages(account, instrument, productType)[id];
                     return string.Format(format, value.ToString());
                 }

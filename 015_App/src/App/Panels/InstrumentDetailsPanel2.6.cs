@@ -53,7 +53,7 @@ namespace App.Panels
             // This is a hard cast, so a data container that is not an InstrumentBase throws
             // InvalidCastException before the null check below. A null container still passes the
             // cast and returns the empty list.
-            InstrumentBase instrument = (InstrumentBase)VerticalPanelDataProvider.DataContainer;
+            InstrumentBase instrument = (InstrumentBase)VerticalPanelDataProvider.Value;
             var account = VerticalPanelDataProvider.Account;
             
             if (instrument == null)
@@ -80,7 +80,7 @@ namespace App.Panels
                         InstrumentId,
                         IssuerName,
                         IssueCountry,
-                        StrikePrice,
+                        KeyStrikePrice,
                         SettlementType,
                         TradingCurrency,
                         QuotingTypeKey,
@@ -186,7 +186,7 @@ namespace App.Panels
                 };
                 if (!string.IsNullOrEmpty(instrument.ISIN)) itemsForTable.Add(Isin);
                 // Of all the branches, only FundsETF shows ExerciseStyle, and only when it is set.
-                if (instrument.ExerciseStyle != null) itemsForTable.Add(ExerciseStyle);
+                if (instrument.ExerciseStyle != null) itemsForTable.Add(KeyExerciseStyle);
                 AddProductTypeKeys(IssueSize, account, instrument, itemsForTable);
                 AddProductTypeKeys(Nominal, account, instrument, itemsForTable);
                 if (instrument.MaxLotInCash != null && instrument.MaxLotInCash != -1)
@@ -208,7 +208,7 @@ namespace App.Panels
                 {
                     Ticker,
                     ExchangeTicker,
-                    BondType,
+                    KeyBondType,
                     Description,
                     ShortName,
                     Section,
@@ -234,14 +234,14 @@ namespace App.Panels
                     ExpirationDate,
                     IssueDate,
                     OfferDate,
-                    NextCouponDate,
+                    KeyNextCouponDate,
                     CouponPeriod,
                 };
                 // Zero-coupon bonds get no coupon rate or accrued coupon rows.
                 if (instrument.CouponCycle != BondCouponCycleEnum.Zerro)
                 {
-                    itemsForTable.Add(CouponRate);
-                    itemsForTable.Add(AccruedCoupon);
+                    itemsForTable.Add(KeyCouponRate);
+                    itemsForTable.Add(KeyAccruedInterest);
                 }
                 // These rows are added after the coupon rows so they always come after them,
                 // whether or not the coupon rows are present.
@@ -459,7 +459,7 @@ namespace App.Panels
                     if (pointCostIndex >= 0)
                     {
                         itemsForTable.RemoveAt(pointCostIndex);
-                        itemsForTable.Insert(pointCostIndex, TickCost);
+                        itemsForTable.Insert(pointCostIndex, KeyTickCost);
                     }
                 }
                 if (instrumentType == InstrumentTypeEnum.INDICES)
@@ -522,17 +522,17 @@ namespace App.Panels
             }
             // The ETB value is compared with the localized N/A string, so this row depends on the
             // current UI language's text for N/A.
-            if (instrument.Level1.GetETB() != Localizer.GetString("general.N_A")) itemsForTable.Add(etb);
+            if (instrument.Level1.GetETB() != Charting.Localization2.Translate("general.N_A")) itemsForTable.Add(KeyEtb);
 
-            if (!string.IsNullOrEmpty(instrument.Level1.GetTradingUnit())) itemsForTable.Add(tradingUnit);
-            if (!string.IsNullOrEmpty(instrument.Level1.GetPriceQuoteUnit())) itemsForTable.Add(priceQuoteUnit);
-            if (!string.IsNullOrEmpty(instrument.Level1.GetDeliveryUnit())) itemsForTable.Add(deliveryUnit);
-            if (!string.IsNullOrEmpty(instrument.Level1.GetLotSize())) itemsForTable.Add(lotSizeText);
+            if (!string.IsNullOrEmpty(instrument.Level1.GetTradingUnit())) itemsForTable.Add(KeyTradingUnit);
+            if (!string.IsNullOrEmpty(instrument.Level1.GetPriceQuoteUnit())) itemsForTable.Add(KeyPriceQuoteUnit);
+            if (!string.IsNullOrEmpty(instrument.Level1.GetDeliveryUnit())) itemsForTable.Add(KeyDeliveryUnit);
+            if (!string.IsNullOrEmpty(instrument.Level1.GetLotSize())) itemsForTable.Add(KeyLevel1LotSize);
 
             if (!string.IsNullOrEmpty(instrument.Level1.GetTenderPeriodStartDate()))
-                itemsForTable.Add(allocationPeriodStartDate);
+                itemsForTable.Add(KeyTenderPeriodStartDate);
             if (!string.IsNullOrEmpty(instrument.Level1.GetTenderPeriodEndDate()))
-                itemsForTable.Add(allocationPeriodEndDate);
+                itemsForTable.Add(KeyTenderPeriodEndDate);
 
             AddPretradeRiskRows(PretradeRiskRow1, itemsForTable, VerticalPanelDataProvider, sett);
             AddPretradeRiskRows(PretradeRiskRow2, itemsForTable, VerticalPanelDataProvider, sett);
@@ -578,7 +578,7 @@ namespace App.Panels
         /// </summary>
         private static void AddDayPeriodItems(List<string> itemsForTable, VerticalPanelDataProvider2 VerticalPanelDataProvider, SessionSettings sett)
         {
-            var timezones = ((InstrumentBase)VerticalPanelDataProvider.DataContainer).Session.GetTodayDayPeriods();
+            var timezones = ((InstrumentBase)VerticalPanelDataProvider.Value).Session.GetTodayDayPeriods();
             for (int i = 0; i < timezones.Count; i++)
             {
                 var tzName = GetDayPeriodText(timezones[i]);
@@ -591,7 +591,7 @@ namespace App.Panels
         /// </summary>
         private static void AddMarginItems(List<string> itemsForTable, VerticalPanelDataProvider2 VerticalPanelDataProvider, SessionSettings sett)
         {
-            var instrument = (InstrumentBase)VerticalPanelDataProvider.DataContainer;
+            var instrument = (InstrumentBase)VerticalPanelDataProvider.Value;
             var account = VerticalPanelDataProvider.Account;
 
             var availableProductTypes = RiskPlan.GetAvailableProductTypes(account, instrument);
@@ -656,12 +656,12 @@ namespace App.Panels
 
                 if(accounts.Count > 1)
                 {
-                    string currency = accounts[0].BaseCurrency;
+                    string currency = accounts[0].Currency;
                     // The loop starts at 0 and compares the first account with itself, which is
                     // harmless. A single mismatch makes the flag false for good.
                     for (int i = 0; i < accounts.Count; i++)
                     {
-                        haveSameCurrency &= currency == accounts[i].BaseCurrency;
+                        haveSameCurrency &= currency == accounts[i].Currency;
                     }
                 }
                 
@@ -712,13 +712,13 @@ namespace App.Panels
         {
             // The container is cast to InstrumentFormatter here, while other methods cast it to
             // InstrumentBase, so the same object has to satisfy both casts.
-            var instrument = (InstrumentFormatter)VerticalPanelDataProvider.DataContainer;
+            var instrument = (InstrumentFormatter)VerticalPanelDataProvider.Value;
 
 
             if (instrument.VariableTickList == null || instrument.VariableTickList.Count <= 1)
             {
                 if (instrument.QuotingType == QuotingType.Percentage)
-                    itemsForTable.Add(TickCost);
+                    itemsForTable.Add(KeyTickCost);
                 itemsForTable.Add(PointSize);
             }
             else
@@ -727,7 +727,7 @@ namespace App.Panels
                 // sizes plus the single DefaultPointCost row below.
                 if (instrument.QuotingType != QuotingType.Points)
                 {
-                    AddVariableTickItems(itemsForTable, instrument, TickCost);
+                    AddVariableTickItems(itemsForTable, instrument, KeyTickCost);
                 }
                 AddVariableTickItems(itemsForTable, instrument, PointSize);
             }
@@ -749,7 +749,7 @@ namespace App.Panels
         private static void AddVariableTickItems(List<string> itemsForTable, InstrumentFormatter instrument, string key)
         {
             // Tick cost per band is listed only for futures and options.
-            if(key == TickCost && instrument.isFutureOrOption())//не выводим для не фьюч/опционов
+            if(key == KeyTickCost && instrument.isFutureOrOption())//не выводим для не фьюч/опционов
             {
                 for (int i = 1; i < instrument.VariableTickList.Count; i++)
                 {
@@ -832,7 +832,7 @@ namespace App.Panels
             //комиссии и свопы
             if (itemsForTable == null || VerticalPanelDataProvider == null || sett == null) return;
             var account = VerticalPanelDataProvider.Account;
-            var instrument = ((InstrumentBase)VerticalPanelDataProvider.DataContainer);
+            var instrument = ((InstrumentBase)VerticalPanelDataProvider.Value);
             if (IsTradableInstrumentFromProvider(VerticalPanelDataProvider) == false && account != null)
             {
                 // A short commission summary, when present, replaces the full per-plan commission
@@ -891,7 +891,7 @@ namespace App.Panels
         {
             if (itemsForTable == null || VerticalPanelDataProvider == null || sett == null) return;
             var account = VerticalPanelDataProvider.Account;
-            var instrument = (InstrumentBase)VerticalPanelDataProvider.DataContainer;
+            var instrument = (InstrumentBase)VerticalPanelDataProvider.Value;
             if (account == null) return;
 
             var tables = new List<string>();
@@ -914,7 +914,7 @@ namespace App.Panels
             //плечо
             if (itemsForTable == null || VerticalPanelDataProvider == null || sett == null) return;
             var key = LeverageTable;
-            var instrument = (InstrumentFormatter)VerticalPanelDataProvider.DataContainer;
+            var instrument = (InstrumentFormatter)VerticalPanelDataProvider.Value;
             var account = VerticalPanelDataProvider.Account;
 
             var availableProductTypes = RiskPlan.GetAvailableProductTypes(account, instrument);

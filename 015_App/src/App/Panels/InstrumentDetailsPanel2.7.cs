@@ -41,7 +41,7 @@ namespace App.Panels
         /// </summary>
         private static List<string> RemoveForbiddenItems(List<string> list, VerticalPanelDataProvider2 VerticalPanelDataProvider)
         {
-            Instrument currentInstrument = (Instrument)VerticalPanelDataProvider.Instrument;
+            Instrument currentInstrument = (Instrument)VerticalPanelDataProvider.Value;
             Account account = VerticalPanelDataProvider.Account;
             var forbidden = new List<string>();
             // Instruments reported by this check hide every trading-limit, margin and swap row at
@@ -51,43 +51,43 @@ namespace App.Panels
                 forbidden.AddRange(
                     new string[]
                     {
-                        InstrumentDetailsPanel2.TradingItemKey1,
-                        InstrumentDetailsPanel2.TradingItemKey2,
+                        InstrumentDetailsPanel2.KeyAllowedOperations,
+                        InstrumentDetailsPanel2.KeyAllowedOrderTypes,
                         InstrumentDetailsPanel2.ChangeMarginModesKey,
-                        InstrumentDetailsPanel2.TradingItemKey3,
-                        InstrumentDetailsPanel2.TradingItemKey4,
-                        InstrumentDetailsPanel2.TradingItemKey5,
-                        InstrumentDetailsPanel2.TradingItemKey6,
+                        InstrumentDetailsPanel2.KeyDeliveryStatus,
+                        InstrumentDetailsPanel2.KeyNextHoliday,
+                        InstrumentDetailsPanel2.KeyTickCost,
+                        InstrumentDetailsPanel2.TradingKey15,
                         InstrumentDetailsPanel2.TradingItemKey7,
                         InstrumentDetailsPanel2.TradingItemKey8,
                         InstrumentDetailsPanel2.MarginAvailableKey,
-                        InstrumentDetailsPanel2.TradingItemKey9,
+                        InstrumentDetailsPanel2.KeyMaxOrderQty,
                         InstrumentDetailsPanel2.TradingItemKey10,
                         InstrumentDetailsPanel2.TradingItemKey11,
-                        InstrumentDetailsPanel2.MaxPositionQtyKey,
+                        InstrumentDetailsPanel2.KeyMaxPositionQtyPerSymbol,
                         InstrumentDetailsPanel2.TradingItemKey12,
                         InstrumentDetailsPanel2.TradingItemKey13,
-                        InstrumentDetailsPanel2.MaxPositionValueKey,
+                        InstrumentDetailsPanel2.KeyMaxPositionValuePerSymbol,
                         InstrumentDetailsPanel2.TradingItemKey14,
                         InstrumentDetailsPanel2.TradingItemKey15,
-                        InstrumentDetailsPanel2.TradingItemKey16,
+                        InstrumentDetailsPanel2.TradingKey22,
                         InstrumentDetailsPanel2.SkipStopAndProfitKey,
                         InstrumentDetailsPanel2.SkipEntryRateKey,
                         CommissionItem.KEY_ShortSwapInfo,
                         CommissionItem.KEY_SwapBuy,
                         CommissionItem.KEY_SwapSell,
                         "InstrumentDetailsPanel.AllowShortPositions",
-                        InstrumentDetailsPanel2.TradingItemKey17,
-                        InstrumentDetailsPanel2.TradingItemKey18,
+                        InstrumentDetailsPanel2.TradingKey28,
+                        InstrumentDetailsPanel2.TradingKey29,
                         InstrumentDetailsPanel2.MarginTypeKey,
-                        InstrumentDetailsPanel2.MarginItemKey1,
-                        InstrumentDetailsPanel2.MarginItemKey2,
+                        InstrumentDetailsPanel2.KeyOvernightMarginPrefix,
+                        InstrumentDetailsPanel2.KeyIntradayMarginPrefix,
                         InstrumentDetailsPanel2.MarginItemKey3,
-                        InstrumentDetailsPanel2.MarginItemKey4,
+                        InstrumentDetailsPanel2.KeyShortMarginPrefix,
                         InstrumentDetailsPanel2.MarginItemKey5,
                         InstrumentDetailsPanel2.MarginItemKey6,
                         InstrumentDetailsPanel2.MarginItemKey7,
-                        InstrumentDetailsPanel2.MarginItemKey8,
+                        InstrumentDetailsPanel2.KeyOvernightShortMarginPrefix,
                         InstrumentDetailsPanel2.MarginItemKey9,
                         InstrumentDetailsPanel2.MarginItemKey10,
                         InstrumentDetailsPanel2.MarginItemKey11,
@@ -113,14 +113,14 @@ namespace App.Panels
                 forbidden.AddRange(new string[]
                 {
                     InstrumentDetailsPanel2.MarginTypeKey,
-                    InstrumentDetailsPanel2.MarginItemKey1,
-                    InstrumentDetailsPanel2.MarginItemKey2,
+                    InstrumentDetailsPanel2.KeyOvernightMarginPrefix,
+                    InstrumentDetailsPanel2.KeyIntradayMarginPrefix,
                     InstrumentDetailsPanel2.MarginItemKey3,
-                    InstrumentDetailsPanel2.MarginItemKey4,
+                    InstrumentDetailsPanel2.KeyShortMarginPrefix,
                     InstrumentDetailsPanel2.MarginItemKey5,
                     InstrumentDetailsPanel2.MarginItemKey6,
                     InstrumentDetailsPanel2.MarginItemKey7,
-                    InstrumentDetailsPanel2.MarginItemKey8,
+                    InstrumentDetailsPanel2.KeyOvernightShortMarginPrefix,
                     InstrumentDetailsPanel2.MarginItemKey9,
                     InstrumentDetailsPanel2.MarginItemKey10,
                     InstrumentDetailsPanel2.MarginItemKey11,
@@ -175,7 +175,7 @@ namespace App.Panels
             // DateTime.MinValue marks an instrument with no settlement date, so the row is hidden.
             if (currentInstrument.SettlementDate == DateTime.MinValue)
             {
-                forbidden.Add(InstrumentDetailsPanel2.SettlementDateKey);
+                forbidden.Add(InstrumentDetailsPanel2.KeySettlementDate);
             }
 
             // All() returns true on an empty sequence, so an account with no available product
@@ -232,7 +232,7 @@ namespace App.Panels
                 // rather than shown with a sentinel value.
                 if (!num2.HasValue || num2.Value == -1)
                 {
-                    list.Add(MaxPositionQtyKey);
+                    list.Add(KeyMaxPositionQtyPerSymbol);
                 }
 
                 double? valueOrDefault = RiskPlan.GetMaxPositionValuePerSymbol(account, instrument, productType);
@@ -241,7 +241,7 @@ namespace App.Panels
                 // hidden.
                 if (!valueOrDefault.HasValue || valueOrDefault.Value == -1.0)
                 {
-                    list.Add(MaxPositionValueKey);
+                    list.Add(KeyMaxPositionValuePerSymbol);
                 }
 
                 // Per-product keys get a product suffix only when more than one product type is
@@ -275,7 +275,7 @@ namespace App.Panels
                 {
                     return;
                 }
-                this.instrumentsLookup.SetAvailableTypes(AvailableInstrumentTypes);
+                this.instrumentsLookup.SetInstrumentTypeFilter(AvailableInstrumentTypes);
                 this.instrumentsLookup.ResetInstrument(null, false);
             }
             catch (Exception ex)
@@ -306,7 +306,7 @@ namespace App.Panels
             this.instrumentsLookup.Size = new Size(200, 25);
             this.instrumentsLookup.Padding = new Padding(0);
             this.instrumentsLookup.TabIndex = 0;
-            this.instrumentsLookup.SelectedInstrumentChanged += this.OnInstrumentChanged;
+            this.instrumentsLookup.SymbolChanged += this.OnInstrumentChanged;
             this.instrumentsLookup.Visible = true;
 
             this.headerPanel.Location = new Point(0, 0);
@@ -322,7 +322,7 @@ namespace App.Panels
             this.PositionStore.Location = new Point(10, 26);
             this.PositionStore.Dock = DockStyle.Fill;
             this.PositionStore.ShowGridLines = false;
-            this.PositionStore.AllowColumnMove = false;
+            this.PositionStore.AllowColumnReorder = false;
             this.PositionStore.ColoringRowsEnabled = false;
             this.PositionStore.FullRowSelect = true;
             this.PositionStore.HeaderVisible = false;
@@ -331,13 +331,13 @@ namespace App.Panels
             this.PositionStore.SortColumnIndex = 3;
             this.PositionStore.AutoSizeRows = true;
             this.PositionStore.AllowTotal = false;
-            this.PositionStore.ToolBar = this.toolBar;
-            this.PositionStore.ShowGroups = true;
+            this.PositionStore.PopupMenu = this.toolBar;
+            this.PositionStore.AllowGrouping = true;
             this.PositionStore.CollapsibleGroups = true;
-            this.PositionStore.SelectMode = ColumnSelectMode.Left;
+            this.PositionStore.ColumnSelectMode = ColumnSelectMode.Left;
             this.PositionStore.DrawCell += this.DrawTwoColumnText;
             this.PositionStore.GroupTextProvider = this.GetGroupDisplayText;
-            this.PositionStore.DropEnabled = true;
+            this.PositionStore.AllowDrop = true;
             this.PositionStore.DragEnter += this.OnDragEnter;
             this.PositionStore.DragDrop += this.OnDragDrop;
             // Column 2 is the secondary sort column set above; it is kept for ordering but not
@@ -359,12 +359,12 @@ namespace App.Panels
 
         private string GetGroupDisplayText(string groupValue)
         {
-            if (groupValue == InstrumentDetailsPanel2.FeesGroupKey)
+            if (groupValue == InstrumentDetailsPanel2.FeesGroup)
             {
-                return GetSessionDateText(this.dataProvider);
+                return GetSessionDateText(this.mVerticalPanelDataProvider);
             }
 
-            return Localizer.GetString(groupValue);
+            return Charting.Localization2.Translate(groupValue);
         }
 
         public override void preparePopup()
@@ -380,7 +380,7 @@ namespace App.Panels
         {
             get
             {
-                return Localizer.GetString("panel.instrumentsInfo");
+                return Charting.Localization2.Translate("panel.instrumentsInfo");
             }
         }
 
@@ -389,7 +389,7 @@ namespace App.Panels
             if (this.instrumentsLookup != null)
             {
                 this.instrumentsLookup.Localize();
-                string advancedSymbolLookupTooltipMessage = Localizer.GetString("symbolsLookup.Tooltip.Text");
+                string advancedSymbolLookupTooltipMessage = Charting.Localization2.Translate("symbolsLookup.Tooltip.Text");
 
                 TooltipManager.Current2().SetToolTip(this.instrumentsLookup, advancedSymbolLookupTooltipMessage, false, false);
             }
@@ -406,10 +406,10 @@ namespace App.Panels
             {
                 try
                 {
-                    if (this.dataProvider.Instrument != null)
+                    if (this.mVerticalPanelDataProvider.Value != null)
                     {
                         XmlElement xmlElement = SettingsXml.XmlDocumentProvider.CreateElement("Instrument");
-                        xmlElement.SetAttribute("Name", InstrumentFormatter.FormatName((Instrument)this.dataProvider.Instrument));
+                        xmlElement.SetAttribute("Name", InstrumentFormatter.FormatName((Instrument)this.mVerticalPanelDataProvider.Value));
                         XmlElement xmlSettings = base.XmlSettings;
                         xmlSettings.AppendChild(xmlElement);
                         return xmlSettings;
@@ -462,10 +462,10 @@ namespace App.Panels
         {
             try
             {
-                this.UnsubscribeInstrumentUpdates(this.dataProvider);
+                this.UnsubscribeInstrumentUpdates(this.mVerticalPanelDataProvider);
                 if (this.instrumentsLookup != null)
                 {
-                    this.instrumentsLookup.SelectedInstrumentChanged -= this.OnInstrumentChanged;
+                    this.instrumentsLookup.SymbolChanged -= this.OnInstrumentChanged;
                     this.instrumentsLookup.Dispose();
                     this.instrumentsLookup = null;
                 }
@@ -527,7 +527,7 @@ namespace App.Panels
 
             try
             {
-                Instrument instrument = (Instrument)this.dataProvider.Instrument;
+                Instrument instrument = (Instrument)this.mVerticalPanelDataProvider.Value;
 
                 // Skips the cache lookup when the requested symbol is already shown, avoiding a
                 // redundant reselect and relink loop.
@@ -680,9 +680,9 @@ namespace App.Panels
         {
             base.ReInitialize();
             Instrument instrument = this.instrumentsLookup.SelectedInstrument;
-            this.UnsubscribeInstrumentUpdates(this.dataProvider);
-            this.dataProvider.Instrument = instrument;
-            this.SubscribeInstrumentUpdates(this.dataProvider);
+            this.UnsubscribeInstrumentUpdates(this.mVerticalPanelDataProvider);
+            this.mVerticalPanelDataProvider.Value = instrument;
+            this.SubscribeInstrumentUpdates(this.mVerticalPanelDataProvider);
             this.PopulateTable();
         }
 
@@ -730,7 +730,7 @@ namespace App.Panels
                 {
                     return null;
                 }
-                account = user.PrimaryAccount;
+                account = user.Account;
             }
 
             return account;
@@ -743,10 +743,10 @@ namespace App.Panels
         private void OnInstrumentChanged(object sender)
         {
             Instrument instrument = this.instrumentsLookup.SelectedInstrument;
-            this.PositionStore.CustomToolTip = (instrument is SyntheticInstrument) ? Localizer.GetString("IsAllowedResponceReason.NotAllowedForSynthetic") : (string)null;
-            this.UnsubscribeInstrumentUpdates(this.dataProvider);
-            this.dataProvider.Instrument = instrument;
-            this.SubscribeInstrumentUpdates(this.dataProvider);
+            this.PositionStore.CustomToolTip = (instrument is SyntheticInstrument) ? Charting.Localization2.Translate("IsAllowedResponceReason.NotAllowedForSynthetic") : (string)null;
+            this.UnsubscribeInstrumentUpdates(this.mVerticalPanelDataProvider);
+            this.mVerticalPanelDataProvider.Value = instrument;
+            this.SubscribeInstrumentUpdates(this.mVerticalPanelDataProvider);
             this.PopulateTable();
             if (instrument != null)
             {
@@ -765,7 +765,7 @@ namespace App.Panels
             bool hasFeesTableValue = Core2.AppContext.AppSession().AccountData.DCache.GetAccountCache().HasFeesTableValue();
             if (!hasFeesTableValue && this.linkedAccount == null && !AccountDetailsPanel.IsAccountLinking)
             {
-                string text = string.Format(Localizer.GetString("InstrumentDetailsPanel.Fees.Tooltip"), Core2.AppContext.AppSession().AccountData.GetAccountCache().GetCurrentAccount());
+                string text = string.Format(Charting.Localization2.Translate("InstrumentDetailsPanel.Fees.Tooltip"), Core2.AppContext.AppSession().AccountData.GetAccountCache().GetCurrentAccount());
                 if (this.PositionStore == null)
                 {
                     return;
@@ -775,17 +775,17 @@ namespace App.Panels
                 this.PositionStore.ColumnSettingsByName.Add("InstrumentDetailsPanel.4.Fees", new ItemInfo
                 {
                     ToolTipText = text,
-                    Icon = InstrumentDetailsPanel2.infoIconDefault,
-                    HoverIcon = InstrumentDetailsPanel2.infoIconHover
+                    Image = InstrumentDetailsPanel2.infoIconDefault,
+                    HotImage = InstrumentDetailsPanel2.infoIconHover
                 });
             }
         }
 
         private void UnsubscribeInstrumentUpdates(VerticalPanelDataProvider2 VerticalPanelDataProvider)
         {
-            if (VerticalPanelDataProvider != null && VerticalPanelDataProvider.Instrument is Instrument)
+            if (VerticalPanelDataProvider != null && VerticalPanelDataProvider.Value is Instrument)
             {
-                (VerticalPanelDataProvider.Instrument as Instrument).UnsubscribeListener(this, ChartPane.IndexValue, QuoteSubscriptionMode.Default);
+                (VerticalPanelDataProvider.Value as Instrument).UnsubscribeListener(this, ChartPane.IndexValue, QuoteSubscriptionMode.Default);
             }
         }
 
@@ -795,9 +795,9 @@ namespace App.Panels
 
         private void SubscribeInstrumentUpdates(VerticalPanelDataProvider2 VerticalPanelDataProvider)
         {
-            if (VerticalPanelDataProvider != null && VerticalPanelDataProvider.Instrument is Instrument)
+            if (VerticalPanelDataProvider != null && VerticalPanelDataProvider.Value is Instrument)
             {
-                (VerticalPanelDataProvider.Instrument as Instrument).SubscribeListener(this, ChartPane.IndexValue, QuoteSubscriptionMode.Default, true);
+                (VerticalPanelDataProvider.Value as Instrument).SubscribeListener(this, ChartPane.IndexValue, QuoteSubscriptionMode.Default, true);
             }
         }
 
@@ -828,9 +828,9 @@ namespace App.Panels
 
         private void OnDragEnter(object sender, DragEventArgs e)
         {
-            if (PanelManager.PanelFactory != null)
+            if (PanelManager.Instance != null)
             {
-                PanelManager.PanelFactory.DoDragDrop(this, e);
+                PanelManager.Instance.HandleDragEnter(this, e);
             }
         }
     }

@@ -15,7 +15,7 @@ namespace App.Panels
         /// commission plan changes, drag and drop of a symbol), as the older rendering's constructor made them.
         /// </summary>
         public InstrumentDetailsPanel2(Core2.AppContext app, bool hideTopPanel = false, Account account = null)
-            : base(app, app.GetSessionSettings())
+            : base(app, app.GetSettings())
         {
             linkedAccount = account;
             instrumentsLookup = new AdvancedSymbolLookup(app.AccountData);

@@ -40,21 +40,9 @@ namespace App.Panels
         private Dictionary<string, VerticalPanelDataProviderItem> ExchangeCommission;
         private Dictionary<string, VerticalPanelDataProviderItem> Settings { get => rebateItems; set => rebateItems = value; }
         private Dictionary<string, VerticalPanelDataProviderItem> Extension;
-
-        // The same maps under the names GetPanelItems (.4) passes to BuildPanelItems, plus the two it alone keeps.
-        private Dictionary<string, VerticalPanelDataProviderItem> sessionTypesItem => dayPeriodItems;
         private Dictionary<string, VerticalPanelDataProviderItem> marginTypesItem => marginItems;
-        private Dictionary<string, VerticalPanelDataProviderItem> feeTypesItem => feeItems;
-        private Dictionary<string, VerticalPanelDataProviderItem> rebateTypesItem => rebateItems;
         private Dictionary<string, VerticalPanelDataProviderItem> limitWorningsTypesItem => limitItems;
         private Dictionary<string, VerticalPanelDataProviderItem> tickSizeCostTypesItem = new Dictionary<string, VerticalPanelDataProviderItem>();
         private Dictionary<string, VerticalPanelDataProviderItem> dynamicTypesItem = new Dictionary<string, VerticalPanelDataProviderItem>();
-
-        /// <summary>The panel's data provider (the .7 piece names it so).</summary>
-        private VerticalPanelDataProvider2 dataProvider
-        {
-            get { return DataProvider; }
-            set { DataProvider = value; }
-        }
     }
 }

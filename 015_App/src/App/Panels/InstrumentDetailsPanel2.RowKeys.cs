@@ -12,27 +12,13 @@ namespace App.Panels
         private static string InstrumentType => _ASSET_CLASS;
         private static string Exchange => _EXCHANGE_TRADING;
         private static string IssuerName => _ISSUER;
-        private static string StrikePrice => _STRIKE_PRICE;
         private static string Lot => _LOT_SIZE_CONTRACT_MULTIPLIER;
         private static string Isin => _ISIN;
         private static string Nominal => _FACE_VALUE;
         private static string MaxLotInCash => _MAX_LOT_IN_CASH;
         private static string MaturityDate => _MATURITY_DATE;
-        private static string CouponRate => _COUPON_RATE;
-        private static string TickCost => _TICK_COST;
         private static string PointSize => _TICK_SIZE;
-        private static string BondType => _BOND_TYPE;
-        private static string ExerciseStyle => _OPTION_EXERCISE_STYLE;
-        private static string NextCouponDate => _NEXT_PAYMENT_DATE;
-        private static string AccruedCoupon => _ACCRUED_INTEREST;
         private static string UnderlyingInstrument => _UNDERLIER;
-        private static string etb => _ETB;
-        private static string tradingUnit => _TRADING_UNIT;
-        private static string priceQuoteUnit => _PRICE_QUOTE_UNIT;
-        private static string deliveryUnit => _DELIVERY_UNIT;
-        private static string lotSizeText => _LOT_SIZE;
-        private static string allocationPeriodStartDate => _TENDER_PERIOD_START_DATE;
-        private static string allocationPeriodEndDate => _TENDER_PERIOD_END_DATE;
         private const string ExchangeTicker = "InstrumentDetailsPanel.ExchangeTicker";
         private const string ShortName = "InstrumentDetailsPanel.ShortName";
         private const string Section = "InstrumentDetailsPanel.Section";
@@ -93,27 +79,14 @@ namespace App.Panels
         // The group (category) of the rows under the names the pieces use, and the separators and pre-trade
         // risk keys .4 reads under its own names: the category keys of InstrumentDetailsPanel2.cs and the keys above.
         private static string generalGroup => SYMBOL_CATEGORY_GENERAL_INFO;
-        private static string GeneralGroup => SYMBOL_CATEGORY_GENERAL_INFO;
-        private static string GroupGeneral => SYMBOL_CATEGORY_GENERAL_INFO;
         private static string GroupTrading => SYMBOL_CATEGORY_TRADING_INFO;
-        private static string sessionTypesGroup => SYMBOL_CATEGORY_SESSION_INFO;
-        private static string SinceTimeGroup => SYMBOL_CATEGORY_SESSION_INFO;
         private static string GroupSchedule => SYMBOL_CATEGORY_SESSION_INFO;
-        private static string feeTypesGroup => SYMBOL_CATEGORY_FEES;
         private static string FeesGroup => SYMBOL_CATEGORY_FEES;
-        private static string ChargesGroup => SYMBOL_CATEGORY_FEES;
-        private static string rebateTypesGroup => SYMBOL_CATEGORY_REBATES;
         private static string RebateGroup => SYMBOL_CATEGORY_REBATES;
         private static string marginTypesGroup => SYMBOL_CATEGORY_MARGIN_REG;
         private static string seperatorSpecialName => GuiSeparator;
         private static string dailyLimitsKey => PretradeRiskRow1;
         private static string pretradeWarningsKey => PretradeRiskRow2;
-
-        // The keys RemoveForbiddenItems and GetGroupDisplayText (.7) name on the class: the .cs rows where it has them.
-        private static string SettlementDateKey => _SETTLEMENT_DATE;
-        private static string MaxPositionQtyKey => _MAX_POSITION_QTY_PER_SYMBOL;
-        private static string MaxPositionValueKey => _MAX_POSITION_VALUE_PER_SYMBOL;
-        private static string FeesGroupKey => SYMBOL_CATEGORY_FEES;
         private const string MarginAvailableKey = "InstrumentDetailsPanel.MarginAvailable";
         // The margin row: hidden for a flat-rate margin, per product as key + "." + suffix (= _MARGIN_CFD ...).
         private static string MarginTypeKey => _MARGIN;
@@ -163,18 +136,13 @@ namespace App.Panels
             "InstrumentDetailsPanel.OrderVolume"
         };
 
-        // The block the instrument's flag rows (SMFlags) go to (.4): the trading information, where the .cs rows of
-        // what the instrument allows stand.
-        private static string visiblePropertyBlock => SYMBOL_CATEGORY_TRADING_INFO;
-
         // The postfixes of a row key's intraday (short day) and overnight (long day) variants, which
         // ResolveProductTypeKey (.4) strips before it reads the value, and the session row it reads for the first
         // product type available (the .cs trading-session row). No key list names them; spelled from the names.
         private const string dayShortPostfix = ".DayShort";
         private const string dayLongPostfix = ".DayLong";
-        private static string sessionTypeKey => _CURRENT_SESSION;
 
         /// <summary>The keys whose rows repeat per price band of a variable tick size.</summary>
-        private static string[] VariableTickProperties => new[] { TickCost, PointSize };
+        private static string[] VariableTickProperties => new[] { KeyTickCost, PointSize };
     }
 }

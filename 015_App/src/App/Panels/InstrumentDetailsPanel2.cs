@@ -286,7 +286,7 @@ namespace App.Panels
         {
             try
             {
-                TradingInstrument instrument = (TradingInstrument)DataProvider.MainDataProvider;
+                TradingInstrument instrument = (TradingInstrument)mVerticalPanelDataProvider.Value;
                 if (commissionPlan.GetCommissionItem(instrument) != null)
                     PopulateTable();
             }
@@ -301,7 +301,7 @@ namespace App.Panels
         /// </summary>
         private void OnInstrumentChanged(DataCache sender, TradingInstrument instr)
         {
-            if ((object)instr != DataProvider.MainDataProvider)
+            if ((object)instr != mVerticalPanelDataProvider.Value)
                 return;
 
             _session_changed = true;
@@ -328,7 +328,7 @@ namespace App.Panels
 
             _session_changed = false;
 
-            if (DataProvider?.MainDataProvider != null && DataProvider.ProviderDataItems.Count > 0)
+            if (mVerticalPanelDataProvider?.Value != null && mVerticalPanelDataProvider.AllItems.Count > 0)
             {
                 OnInstrumentChanged(null);
             }
@@ -402,11 +402,11 @@ namespace App.Panels
             switch (status)
             {
                 case 0:
-                    return Localizer.GetString("InstrumentDetailsPanel.WaitForPrice");
+                    return Charting.Localization2.Translate("InstrumentDetailsPanel.WaitForPrice");
                 case 1:
-                    return Localizer.GetString("InstrumentDetailsPanel.Delivered");
+                    return Charting.Localization2.Translate("InstrumentDetailsPanel.Delivered");
                 case 2:
-                    return Localizer.GetString("InstrumentDetailsPanel.Ready");
+                    return Charting.Localization2.Translate("InstrumentDetailsPanel.Ready");
             }
 
             return "";
@@ -420,7 +420,7 @@ namespace App.Panels
         /// </summary>
         private static string GetSessionPeriodTime(string key, VerticalPanelDataProvider2 VerticalPanelDataProvider, SessionSettings sett, bool showSessionTime, bool showSessionName)
         {
-            TradingInstrument instr = (TradingInstrument)VerticalPanelDataProvider.MainDataProvider;
+            TradingInstrument instr = (TradingInstrument)VerticalPanelDataProvider.Value;
             int periodIndex = -1;
             int parsedIndex;
             if (key.Contains('.') && int.TryParse(key.Split('.')[0], out parsedIndex))
@@ -449,21 +449,21 @@ namespace App.Panels
                 // Sending is listed only when at least one order type is also allowed, so the
                 // panel never claims sending with nothing to send.
                 if (so.HasFlag(SessionOpeartions.Open) && !string.IsNullOrEmpty(GetAllowedOrderTypesText(currentInstrument, sett)))
-                    str += Localizer.GetString("panel.watchlist.cell.sending") + ", ";
+                    str += Charting.Localization2.Translate("panel.watchlist.cell.sending") + ", ";
 
                 if (so.HasFlag(SessionOpeartions.Modify))
-                    str += Localizer.GetString("panel.watchlist.cell.modify") + ", ";
+                    str += Charting.Localization2.Translate("panel.watchlist.cell.modify") + ", ";
 
                 if (so.HasFlag(SessionOpeartions.Cancel))
-                    str += Localizer.GetString("panel.watchlist.cell.cancel") + ", ";
+                    str += Charting.Localization2.Translate("panel.watchlist.cell.cancel") + ", ";
                 
                 if (onlyCloseOrder)
-                    str += Localizer.GetString("InstrumentDetailsPanel.onlyCloseOrders") + ", ";
+                    str += Charting.Localization2.Translate("InstrumentDetailsPanel.onlyCloseOrders") + ", ";
             }
             else if (currentInstrument.TradingMode == TradingMode.RFQ_ONLY)
             {
                 // RFQ_ONLY replaces the list with cancel only.
-                str = Localizer.GetString("panel.watchlist.cell.cancel");
+                str = Charting.Localization2.Translate("panel.watchlist.cell.cancel");
             }
 
             // TrimEnd takes a character set, so it strips every trailing comma and space, e.g.
@@ -488,11 +488,11 @@ namespace App.Panels
                 // instrument, so the result does not depend on side, quantity or account.
                 OrderValidationContext par = new OrderValidationContext();
                 par.Instrument = currentInstrument;
-                foreach (KeyValuePair<string, OrderParams> item in Core2.AppContext.AppSession().AccountData.OrderTypeChecks.GetItems())
+                foreach (KeyValuePair<string, OrderParams> item in Core2.AppContext.AppSession().AccountData.OrderTypes.GetItems())
                 {
                     if (item.Value.IsAvailable(par))
                     {
-                        res += Localizer.GetString(item.Key) + ", ";
+                        res += Charting.Localization2.Translate(item.Key) + ", ";
                     }
                 }
             }
@@ -511,11 +511,11 @@ namespace App.Panels
             switch (swapType)
             {
                 case SwapType.SWAP_IN_CURRENCY:
-                    return main + " " + Core2.AppContext.AppSession().AccountData.DCache.MAIN_CURRENCY;
+                    return main + " " + Core2.AppContext.AppSession().AccountData.DCache.DefaultAssetName;
                 case SwapType.SWAP_IN_PERCENT:
                     return main + " %";
                 case SwapType.SWAP_IN_PIPS:
-                    return main + " " + Localizer.GetString("general.trading.pips");
+                    return main + " " + Charting.Localization2.Translate("general.trading.pips");
             }
 
             return "";
@@ -528,31 +528,31 @@ namespace App.Panels
         /// </summary>
         private static string GetSessionDateText(VerticalPanelDataProvider2 VerticalPanelDataProvider)
         {
-            TradingInstrument instr = VerticalPanelDataProvider.MainDataProvider as TradingInstrument;
+            TradingInstrument instr = VerticalPanelDataProvider.Value as TradingInstrument;
 
             string worktime = "";
 
             DateTime firstEx = instr.Session.ServerStartTimeInSession;
 
-            worktime = " - " + Localizer.GetString("general." + firstEx.DayOfWeek) + " " + firstEx.Day;
+            worktime = " - " + Charting.Localization2.Translate("general." + firstEx.DayOfWeek) + " " + firstEx.Day;
             HolidayDescription holidayDesc = instr.Session.GetTodayHoliday();
             if (holidayDesc != null)
             {
                 if (holidayDesc.HolidayType == DayType.NOT_WORKING)
                 {
-                    worktime += " (" + Localizer.GetString("InstrumentDetailsPanel.non trading day") + ")";
+                    worktime += " (" + Charting.Localization2.Translate("InstrumentDetailsPanel.non trading day") + ")";
                 }
                 else if (holidayDesc.HolidayType == DayType.SHORTED)
                 {
-                    worktime += " (" + Localizer.GetString("InstrumentDetailsPanel.shortened") + ")";
+                    worktime += " (" + Charting.Localization2.Translate("InstrumentDetailsPanel.shortened") + ")";
                 }
                 else
                 {
-                    worktime += " (" + Localizer.GetString("InstrumentDetailsPanel.working") + ")";
+                    worktime += " (" + Charting.Localization2.Translate("InstrumentDetailsPanel.working") + ")";
                 }
             }
 
-            return Localizer.GetString(SYMBOL_CATEGORY_SESSION_INFO) + worktime;
+            return Charting.Localization2.Translate(SYMBOL_CATEGORY_SESSION_INFO) + worktime;
         }
 
         /// <summary>
@@ -563,15 +563,15 @@ namespace App.Panels
             switch (cycle)
             {
                 case CouponCycle.ZERO:
-                    return Localizer.GetString("bonds.couponCycle.zero");
+                    return Charting.Localization2.Translate("bonds.couponCycle.zero");
                 case CouponCycle.M1:
-                    return Localizer.GetString("bonds.couponCycle.1m");
+                    return Charting.Localization2.Translate("bonds.couponCycle.1m");
                 case CouponCycle.M3:
-                    return Localizer.GetString("bonds.couponCycle.3m");
+                    return Charting.Localization2.Translate("bonds.couponCycle.3m");
                 case CouponCycle.M6:
-                    return Localizer.GetString("bonds.couponCycle.6m");
+                    return Charting.Localization2.Translate("bonds.couponCycle.6m");
                 case CouponCycle.Y1:
-                    return Localizer.GetString("bonds.couponCycle.1y");
+                    return Charting.Localization2.Translate("bonds.couponCycle.1y");
             }
 
             return string.Empty;
@@ -592,15 +592,15 @@ namespace App.Panels
         /// </summary>
         public void DrawTwoColumnText(Graphics gr, CellPaintEventArgs ev)
         {
-            if (ev.Element.AdditionalData.Contains(comissionSplitter))
+            if (ev.Cell.AdditionalData.Contains(comissionSplitter))
             {
                 // Splitting drops empty entries, so both halves must be non-empty; otherwise index
                 // 1 does not exist.
-                string[] firstAndSecondComissions = ev.Element.AdditionalData.Split(CommissionItem.CommisionSplitterArr, StringSplitOptions.RemoveEmptyEntries);
+                string[] firstAndSecondComissions = ev.Cell.AdditionalData.Split(CommissionItem.CommisionSplitterArr, StringSplitOptions.RemoveEmptyEntries);
                 SizeF firstSize = gr.MeasureString(firstAndSecondComissions[0], ev.Font);
                 SizeF secondSize = gr.MeasureString(firstAndSecondComissions[1], ev.Font);
-                float firstComisionWidth = ev.Element.DrawRectangle.Width / 2f;
-                float secondComissionWidth = ev.Element.DrawRectangle.Width / 2f;
+                float firstComisionWidth = ev.Cell.Bounds.Width / 2f;
+                float secondComissionWidth = ev.Cell.Bounds.Width / 2f;
 
                 // These widest-seen widths are static. They only ever grow and are shared by every
                 // cell and every panel instance, so the divider sits at the same x for all
@@ -612,47 +612,47 @@ namespace App.Panels
                 // text on either side overflows half and both widest texts still fit with the 3 px
                 // gap. Example: cell width 200, widest left 120, widest right 60. Since 120 > 100
                 // and 120 + 60 + 3 < 200, left gets 120 and right gets 80.
-                if (Math.Max(maxLeftComissionWidth, mexLetRightComission) > ev.Element.DrawRectangle.Width / 2 && maxLeftComissionWidth + mexLetRightComission + 3 < ev.Element.DrawRectangle.Width)
+                if (Math.Max(maxLeftComissionWidth, mexLetRightComission) > ev.Cell.Bounds.Width / 2 && maxLeftComissionWidth + mexLetRightComission + 3 < ev.Cell.Bounds.Width)
                 {
                     // The wider side keeps its full measured width and the other side gets the
                     // remainder.
                     firstComisionWidth = maxLeftComissionWidth > mexLetRightComission ?
-                        maxLeftComissionWidth : ev.Element.DrawRectangle.Width - mexLetRightComission;
+                        maxLeftComissionWidth : ev.Cell.Bounds.Width - mexLetRightComission;
 
                     secondComissionWidth = maxLeftComissionWidth > mexLetRightComission ?
-                        ev.Element.DrawRectangle.Width - maxLeftComissionWidth : mexLetRightComission;
+                        ev.Cell.Bounds.Width - maxLeftComissionWidth : mexLetRightComission;
                 }
 
                 // Text starts 3 px past the column edge so it does not touch the border or the
                 // divider.
                 gr.DrawString(firstAndSecondComissions[0],
                     ev.Font,
-                    ev.ForeBrush,
-                    new RectangleF(ev.Element.DrawRectangle.X + 3, ev.Element.DrawRectangle.Y, firstComisionWidth,
-                    ev.Element.DrawRectangle.Height),
+                    ev.Brush,
+                    new RectangleF(ev.Cell.Bounds.X + 3, ev.Cell.Bounds.Y, firstComisionWidth,
+                    ev.Cell.Bounds.Height),
                     ev.Format);
                 gr.DrawLine(ev.styleInfo.thinDotPen,
-                    ev.Element.DrawRectangle.X + firstComisionWidth, ev.Element.DrawRectangle.Y,
-                    ev.Element.DrawRectangle.X + firstComisionWidth, ev.Element.DrawRectangle.Y + ev.Element.DrawRectangle.Height);
+                    ev.Cell.Bounds.X + firstComisionWidth, ev.Cell.Bounds.Y,
+                    ev.Cell.Bounds.X + firstComisionWidth, ev.Cell.Bounds.Y + ev.Cell.Bounds.Height);
                 gr.DrawString(firstAndSecondComissions[1],
                     ev.Font,
-                    ev.ForeBrush,
-                    new RectangleF(ev.Element.DrawRectangle.X + firstComisionWidth + 3, ev.Element.DrawRectangle.Y, secondComissionWidth,
-                    ev.Element.DrawRectangle.Height),
+                    ev.Brush,
+                    new RectangleF(ev.Cell.Bounds.X + firstComisionWidth + 3, ev.Cell.Bounds.Y, secondComissionWidth,
+                    ev.Cell.Bounds.Height),
                     ev.Format);
                 // Marks the cell as already painted by this handler.
-                ev.IsDrawed = true;
+                ev.Handled = true;
             }
         }
 
         private static bool IsTradableInstrumentFromProvider(VerticalPanelDataProvider2 VerticalPanelDataProvider)
         {
-            return IsTradableInstrument((TradingInstrument)VerticalPanelDataProvider.MainDataProvider);
+            return IsTradableInstrument((TradingInstrument)VerticalPanelDataProvider.Value);
         }
 
         internal static bool IsTradableInstrument(TradingInstrument instrument)
         {
-            Route route = instrument == null ? null : Core2.AppContext.AppSession().AccountData.GetTradeCache().GetRoute(instrument.RouteName);
+            Route route = instrument == null ? null : Core2.AppContext.AppSession().AccountData.GetTradingCache().GetRoute(instrument.RouteName);
 
             if (route == null || !route.IsTradable || instrument.InstrType == InstrumentTypeEnum.INDICES)
                 return true;
@@ -669,18 +669,18 @@ namespace App.Panels
         {
             if (!RiskPlan.IsShortable(account, instrument, productType))
             {
-                return Localizer.GetString("InstrumentDetailsPanel.Not allow short positions");
+                return Charting.Localization2.Translate("InstrumentDetailsPanel.Not allow short positions");
             }
             if (instrument == null || !instrument.DailyAvailableForShort.HasValue ||
                 double.IsNaN(instrument.DailyAvailableForShort.Value))
             {
-                return Localizer.GetString("InstrumentDetailsPanel.Allow short positions");
+                return Charting.Localization2.Translate("InstrumentDetailsPanel.Allow short positions");
             }
             if (instrument.DailyAvailableForShort.Value > 0)
             {
-                return Localizer.GetString("InstrumentDetailsPanel.Allow short positions");
+                return Charting.Localization2.Translate("InstrumentDetailsPanel.Allow short positions");
             }
-            return Localizer.GetString("InstrumentDetailsPanel.Not allow short positions");
+            return Charting.Localization2.Translate("InstrumentDetailsPanel.Not allow short positions");
         }
 
         /// <summary>
@@ -689,7 +689,7 @@ namespace App.Panels
         /// </summary>
         public override void InitializeDataProvider()
         {
-            DataProvider = new VerticalPanelDataProvider2(DefInstrument)
+            mVerticalPanelDataProvider = new VerticalPanelDataProvider2(DefInstrument)
             {
                 Account = CurrentAccount,
                 AssetBalance = CurrentAccount?.assetBalanceDefault
@@ -697,14 +697,14 @@ namespace App.Panels
 
             List<VerticalPanelDataProviderItem> vpdpis = GetPanelItems();
 
-            DataProvider.ProviderDataItems = vpdpis;
+            mVerticalPanelDataProvider.AllItems = vpdpis;
 
             (VerticalProviderDataProviderDictionary, Bonds, Commission, ExchangeCommission, Settings, Extension) = BuildPanelItemGroups();
 
-            DataProvider.GetValueDelegate = ResolveProductTypeKey;
-            DataProvider.GetItemsDelegate = GetInstrumentItems;
-            DataProvider.GetPanelItemsDelegate = GetPanelItems;
-            DataProvider.ConfigureDelegate = ConfigureDataProvider;
+            mVerticalPanelDataProvider.GetValueDelegate = ResolveProductTypeKey;
+            mVerticalPanelDataProvider.GetItemsDelegate = GetInstrumentItems;
+            mVerticalPanelDataProvider.GetPanelItemsDelegate = GetPanelItems;
+            mVerticalPanelDataProvider.ConfigureDelegate = ConfigureDataProvider;
         }
 
         #endregion

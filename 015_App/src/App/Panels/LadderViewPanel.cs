@@ -51,7 +51,7 @@ namespace App.Panels
         /// </summary>
         public override string PanelHeader
         {
-            get { return Localizer.GetString("panel.LadderViewPanel"); }
+            get { return Charting.Localization2.Translate("panel.LadderViewPanel"); }
         }
 
         protected override int RightButtonsWidth
@@ -113,7 +113,7 @@ namespace App.Panels
         {
             // The order-entry panel must exist before ScalperControl is built, because the ladder
             // receives it in its constructor.
-            advancedOrderEntryPanel = new PortfolioOrderEntryPanel(Core2.AppContext.AppSession().AccountData, Core2.AppContext.AppSession().GetUserInterfaceManager());
+            advancedOrderEntryPanel = new PortfolioOrderEntryPanel(Core2.AppContext.AppSession().AccountData, Core2.AppContext.AppSession().GetSettings());
             advancedOrderEntryPanel.ToolTipMode = true;
             advancedOrderEntryPanel.PlacedFrom = PlacedFrom.LADDER_VIEW;
             advancedOrderEntryPanel.Populate();
@@ -132,8 +132,8 @@ namespace App.Panels
             // accountSelector and symbolSelector are used here.
             base.jbInit();
 
-            accountSelector.AccountsChangedEvent += advancedOrderEntryPanel_OnSelectAccount;
-            symbolSelector.SymbolChangedEvent += symbolSelector_OnSymbolChanged;
+            accountSelector.SelectedItemsChanged += advancedOrderEntryPanel_OnSelectAccount;
+            symbolSelector.SymbolChanged += symbolSelector_OnSymbolChanged;
         }
 
         private void advancedOrderEntryPanel_OnSelectAccount(List<Account> accounts)
@@ -338,12 +338,12 @@ namespace App.Panels
 
             if (compressSpreadButton != null)
             {
-                compressSpreadButton.Tooltip = Localizer.GetString("Scalper.collapseSpreadButton.tooltip");
+                compressSpreadButton.Tooltip = Charting.Localization2.Translate("Scalper.collapseSpreadButton.tooltip");
             }
 
             if (buttonOrderEntry != null)
             {
-                buttonOrderEntry.Tooltip = Localizer.GetString("panel.MDTopPanel.orderEntryButton.ToolTip");
+                buttonOrderEntry.Tooltip = Charting.Localization2.Translate("panel.MDTopPanel.orderEntryButton.ToolTip");
             }
         }
 
@@ -374,7 +374,7 @@ namespace App.Panels
                 AutoCheckOnClick = true
             };
 
-            ButtonPanel.AddToToolStripPanel(compressSpreadButton, AutoHideToolstripPanelAlignment.Right);
+            ButtonPanel.SetToolbarPanelAlignment(compressSpreadButton, AutoHideToolstripPanelAlignment.Right);
 
             // The handler is attached before Checked is set. If setting Checked raises
             // CheckedChanged, the initial state reaches ShowOrders through RotatePressed.
@@ -393,7 +393,7 @@ namespace App.Panels
                 IsTradingButton = true
             };
 
-            ButtonPanel.AddToToolStripPanel(buttonOrderEntry, AutoHideToolstripPanelAlignment.Right);
+            ButtonPanel.SetToolbarPanelAlignment(buttonOrderEntry, AutoHideToolstripPanelAlignment.Right);
 
             // As with the spread button, the handler is attached first, so the initial Checked
             // value can set the order panel's visibility.
@@ -411,7 +411,7 @@ namespace App.Panels
         {
             toolBar.Items.Clear();
 
-            compressSpread = new ToolStripMenuItem(Localizer.GetString("Scalper.menu.CompressSpread"));
+            compressSpread = new ToolStripMenuItem(Charting.Localization2.Translate("Scalper.menu.CompressSpread"));
             compressSpread.Tag = "Scalper.menu.CompressSpread";
             // The menu item flips the toolbar button rather than the ladder directly. The button's
             // CheckedChanged handler then applies the change, so the button and the ladder stay in
@@ -419,43 +419,43 @@ namespace App.Panels
             compressSpread.Click += (object obj, EventArgs sender) => compressSpreadButton.Checked = !compressSpreadButton.Checked;
             toolBar.Items.Add(compressSpread);
 
-            autoCenterPopup = new ToolStripMenuItem(Localizer.GetString("Scalper.menu.AutoCenter"));
+            autoCenterPopup = new ToolStripMenuItem(Charting.Localization2.Translate("Scalper.menu.AutoCenter"));
             autoCenterPopup.Tag = ("Scalper.menu.AutoCenter");
             autoCenterPopup.Click += OnAutoCenterClicked;
             toolBar.Items.Add(autoCenterPopup);
 
             toolBar.Items.Add(new ToolStripSeparator());
 
-            dayHighLowPopup = new ToolStripMenuItem(Localizer.GetString("Scalper.menu.DayHighLow"));
+            dayHighLowPopup = new ToolStripMenuItem(Charting.Localization2.Translate("Scalper.menu.DayHighLow"));
             dayHighLowPopup.Tag = "Scalper.menu.DayHighLow";
             dayHighLowPopup.Click += DayHighLowPopupClick;
             toolBar.Items.Add(dayHighLowPopup);
 
-            settlementPricePopup = new ToolStripMenuItem(Localizer.GetString("Scalper.menu.SettlementPrice"));
+            settlementPricePopup = new ToolStripMenuItem(Charting.Localization2.Translate("Scalper.menu.SettlementPrice"));
             settlementPricePopup.Tag = "Scalper.menu.SettlementPrice";
             settlementPricePopup.Click += SettlementPricePopupClick;
             toolBar.Items.Add(settlementPricePopup);
 
-            prevSettlementPricePopup = new ToolStripMenuItem(Localizer.GetString("Scalper.menu.PrevSettlementPrice"));
+            prevSettlementPricePopup = new ToolStripMenuItem(Charting.Localization2.Translate("Scalper.menu.PrevSettlementPrice"));
             prevSettlementPricePopup.Tag = "Scalper.menu.PrevSettlementPrice";
             prevSettlementPricePopup.Click += PrevSettlementPricePopupClick;
             toolBar.Items.Add(prevSettlementPricePopup);
 
             toolBar.Items.Add(new ToolStripSeparator());
 
-            antagonisticSizeBars = new ToolStripMenuItem(Localizer.GetString("Scalper.menu.AntagonisticSizeBars"));
+            antagonisticSizeBars = new ToolStripMenuItem(Charting.Localization2.Translate("Scalper.menu.AntagonisticSizeBars"));
             antagonisticSizeBars.Tag = ("Scalper.menu.AntagonisticSizeBars");
             antagonisticSizeBars.Click += antagonisticSizeBarsClick;
             toolBar.Items.Add(antagonisticSizeBars);
 
-            fullCellBars = new ToolStripMenuItem(Localizer.GetString("Scalper.menu.FullCellsBars"));
+            fullCellBars = new ToolStripMenuItem(Charting.Localization2.Translate("Scalper.menu.FullCellsBars"));
             fullCellBars.Tag = "Scalper.menu.FullCellsBars";
             fullCellBars.Click += fullCellBarsClick;
             toolBar.Items.Add(fullCellBars);
 
             toolBar.Items.Add(new ToolStripSeparator());
 
-            columnManager = new ChartMenuItem(Localizer.GetString("panel.menu.ColumnsManager"));
+            columnManager = new ChartMenuItem(Charting.Localization2.Translate("panel.menu.ColumnsManager"));
             columnManager.AllowImageInvert(false);
             columnManager.Tag = "panel.menu.ColumnsManager";
             columnManager.Click += clickColumnManager;
@@ -519,7 +519,7 @@ namespace App.Panels
             // Only the part after the last '+' is matched, so "CTRL+F" becomes "F" and modifiers
             // are ignored when looking up an action. A bare modifier such as "CTRL" has no '+' and
             // stays whole.
-            var combinedKey = KeyGestureParser.Current().ConvertVirtualKeyToHotkeyString(e);
+            var combinedKey = KeyGestureParser.Current().GetKeyString(e);
 
             if (string.IsNullOrEmpty(combinedKey) || GetActions == null) return;
 
@@ -550,7 +550,7 @@ namespace App.Panels
             if (action == null)
                 return;
 
-            switch (action.GetActionType())
+            switch (action.GetID())
             {
                 case DisableMouseTradingAction:
 
@@ -589,76 +589,76 @@ namespace App.Panels
                 ArrayList l = base.Properties;
                 // The group id is a numbered prefix plus the localized group title. All items that
                 // share this string are shown in one group, ordered by Order.
-                string sep = $"#2#{Localizer.GetString("property.SeparatorGroup.QuickTrading")}";
+                string sep = $"#2#{Charting.Localization2.Translate("property.SeparatorGroup.QuickTrading")}";
                 PropertyItem p = new PropertyItem("property.OE_ShowBuyMarketSellMarket", (object)advancedOrderEntryPanel.IsAdvancedCommentVisible, BooleanPropertyType, "property.appearance")
                 {
-                    Order = 0,
-                    GroupID = sep
+                    PropertyOrder = 0,
+                    ParentGroup = sep
                 };
                 l.Add(p);
                 // The limit and market button settings are offered only in default click mode.
                 // When they are absent, callBack keeps the panel's current values through the
                 // PropVal fallback.
-                if (AdvancedOrderEntry.DefaultClickMode)
+                if (AdvancedOrderEntry.CanChangeCloseReverseOrder)
                 {
                     p = new PropertyItem("property.OE_ShowSellBidBuyASk", (object)advancedOrderEntryPanel.IsLimitButtonVisible, BooleanPropertyType, "property.appearance")
                     {
-                        Order = 1,
-                        GroupID = sep
+                        PropertyOrder = 1,
+                        ParentGroup = sep
                     };
                     l.Add(p);
                     p = new PropertyItem("property.OE_AddBidAddAsk", (object)advancedOrderEntryPanel.IsMarketButtonVisible, BooleanPropertyType, "property.appearance")
                     {
-                        Order = 2,
-                        GroupID = sep
+                        PropertyOrder = 2,
+                        ParentGroup = sep
                     };
                     l.Add(p);
                 }
 
-                sep = $"#3#{Localizer.GetString("property.SeparatorViewButtons")}";
+                sep = $"#3#{Charting.Localization2.Translate("property.SeparatorViewButtons")}";
 
                 // Buttons hidden by localization get no property. callBack checks PropByName for
                 // null, so their current values stay unchanged.
-                if (!Localizer.HideControlBooleanValue("panel.newOrderEntry.closePosButton"))
+                if (!Localizer.IsHidden("panel.newOrderEntry.closePosButton"))
                 {
-                    p = new PropertyItem("OE_ClosePos", (object)advancedOrderEntryPanel.ClosePos, BooleanPropertyType, "property.appearance");
-                    p.SetResKey(Localizer.GetString("panel.newOrderEntry.closePosButton"));
-                    p.Order = 0;
-                    p.GroupID = sep;
+                    p = new PropertyItem("OE_ClosePos", (object)advancedOrderEntryPanel.ClosePosButtonVisible, BooleanPropertyType, "property.appearance");
+                    p.SetResKey(Charting.Localization2.Translate("panel.newOrderEntry.closePosButton"));
+                    p.PropertyOrder = 0;
+                    p.ParentGroup = sep;
                     l.Add(p);
                 }
 
-                if (!Localizer.HideControlBooleanValue("panel.newOrderEntry.reversePosButton"))
+                if (!Localizer.IsHidden("panel.newOrderEntry.reversePosButton"))
                 {
-                    p = new PropertyItem("OE_ReversePos", (object)advancedOrderEntryPanel.ReversePos, BooleanPropertyType, "property.appearance");
-                    p.SetResKey(Localizer.GetString("panel.newOrderEntry.reversePosButton"));
-                    p.Order = 1;
-                    p.GroupID = sep;
+                    p = new PropertyItem("OE_ReversePos", (object)advancedOrderEntryPanel.ReversePosButtonVisible, BooleanPropertyType, "property.appearance");
+                    p.SetResKey(Charting.Localization2.Translate("panel.newOrderEntry.reversePosButton"));
+                    p.PropertyOrder = 1;
+                    p.ParentGroup = sep;
                     l.Add(p);
                 }
 
-                if (!Localizer.HideControlBooleanValue("panel.newOrderEntry.cancelBidsButton"))
+                if (!Localizer.IsHidden("panel.newOrderEntry.cancelBidsButton"))
                 {
-                    p = new PropertyItem("OE_CancelBids", (object)advancedOrderEntryPanel.CancelBids, BooleanPropertyType, "property.appearance");
-                    p.SetResKey(Localizer.GetString("panel.newOrderEntry.cancelBidsButton"));
-                    p.Order = 2;
-                    p.GroupID = sep;
+                    p = new PropertyItem("OE_CancelBids", (object)advancedOrderEntryPanel.CancelBidsButtonVisible, BooleanPropertyType, "property.appearance");
+                    p.SetResKey(Charting.Localization2.Translate("panel.newOrderEntry.cancelBidsButton"));
+                    p.PropertyOrder = 2;
+                    p.ParentGroup = sep;
                     l.Add(p);
                 }
-                if (!Localizer.HideControlBooleanValue("panel.newOrderEntry.cancelAsksButton"))
+                if (!Localizer.IsHidden("panel.newOrderEntry.cancelAsksButton"))
                 {
-                    p = new PropertyItem("OE_CancelAsks", (object)advancedOrderEntryPanel.CancelAsks, BooleanPropertyType, "property.appearance");
-                    p.SetResKey(Localizer.GetString("panel.newOrderEntry.cancelAsksButton"));
-                    p.Order = 3;
-                    p.GroupID = sep;
+                    p = new PropertyItem("OE_CancelAsks", (object)advancedOrderEntryPanel.CancelAsksButtonVisible, BooleanPropertyType, "property.appearance");
+                    p.SetResKey(Charting.Localization2.Translate("panel.newOrderEntry.cancelAsksButton"));
+                    p.PropertyOrder = 3;
+                    p.ParentGroup = sep;
                     l.Add(p);
                 }
-                if (!Localizer.HideControlBooleanValue("panel.newOrderEntry.cancelAllButton"))
+                if (!Localizer.IsHidden("panel.newOrderEntry.cancelAllButton"))
                 {
-                    p = new PropertyItem("OE_CancelAll", (object)advancedOrderEntryPanel.CancelAll, BooleanPropertyType, "property.appearance");
-                    p.SetResKey(Localizer.GetString("panel.newOrderEntry.cancelAllButton"));
-                    p.Order = 4;
-                    p.GroupID = sep;
+                    p = new PropertyItem("OE_CancelAll", (object)advancedOrderEntryPanel.CancelAllButtonVisible, BooleanPropertyType, "property.appearance");
+                    p.SetResKey(Charting.Localization2.Translate("panel.newOrderEntry.cancelAllButton"));
+                    p.PropertyOrder = 4;
+                    p.ParentGroup = sep;
                     l.Add(p);
                 }
 
@@ -683,24 +683,24 @@ namespace App.Panels
             advancedOrderEntryPanel.IsLimitButtonVisible = (bool)PropertyItem.PropVal(properties, "property.OE_ShowSellBidBuyASk", (object)advancedOrderEntryPanel.IsLimitButtonVisible);
             advancedOrderEntryPanel.IsMarketButtonVisible = (bool)PropertyItem.PropVal(properties, "property.OE_AddBidAddAsk", (object)advancedOrderEntryPanel.IsMarketButtonVisible);
 
-            PropertyItem p = PropertyItem.PropByName(properties, "OE_ClosePos");
+            PropertyItem p = PropertyItem.Find(properties, "OE_ClosePos");
             // A missing property or a null value leaves the flag unchanged.
             if (p != null && p.GetValue() != null)
-                advancedOrderEntryPanel.ClosePos = (bool)p.GetValue();
-            p = PropertyItem.PropByName(properties, "OE_ReversePos");
+                advancedOrderEntryPanel.ClosePosButtonVisible = (bool)p.GetValue();
+            p = PropertyItem.Find(properties, "OE_ReversePos");
             if (p != null && p.GetValue() != null)
-                advancedOrderEntryPanel.ReversePos = (bool)p.GetValue();
-            p = PropertyItem.PropByName(properties, "OE_CancelBids");
+                advancedOrderEntryPanel.ReversePosButtonVisible = (bool)p.GetValue();
+            p = PropertyItem.Find(properties, "OE_CancelBids");
             if (p != null && p.GetValue() != null)
-                advancedOrderEntryPanel.CancelBids = (bool)p.GetValue();
-            p = PropertyItem.PropByName(properties, "OE_CancelAsks");
+                advancedOrderEntryPanel.CancelBidsButtonVisible = (bool)p.GetValue();
+            p = PropertyItem.Find(properties, "OE_CancelAsks");
             if (p != null && p.GetValue() != null)
-                advancedOrderEntryPanel.CancelAsks = (bool)p.GetValue();
-            p = PropertyItem.PropByName(properties, "OE_CancelAll");
+                advancedOrderEntryPanel.CancelAsksButtonVisible = (bool)p.GetValue();
+            p = PropertyItem.Find(properties, "OE_CancelAll");
             if (p != null && p.GetValue() != null)
-                advancedOrderEntryPanel.CancelAll = (bool)p.GetValue();
+                advancedOrderEntryPanel.CancelAllButtonVisible = (bool)p.GetValue();
 
-            p = PropertyItem.PropByName(properties, "ShowOe");
+            p = PropertyItem.Find(properties, "ShowOe");
             if (p != null)
             {
                 object show = p.GetValue();

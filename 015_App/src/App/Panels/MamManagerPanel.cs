@@ -68,8 +68,8 @@ namespace App.Panels
             // function; with no symbol selector this whole step is skipped.
             if (managerControl.SymbolSelector != null)
             {
-                if (Core2.AppContext.AppSession().AccountData.HasFunction("FUNCTION_TRADING") ||
-                    Core2.AppContext.AppSession().AccountData.HasFunction("FUNCTION_POSITIONSADMIN"))
+                if (Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_TRADING") ||
+                    Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN"))
                 {
                     managerControl.ShowOrderEntry();
                 }
@@ -110,7 +110,7 @@ namespace App.Panels
         {
             get
             {
-                return Resources.Localizer.GetString("panel.MamManagerPanel");
+                return Charting.Localization2.Translate("panel.MamManagerPanel");
             }
         }
 
@@ -119,7 +119,7 @@ namespace App.Panels
             base.populate();
             // Account groups reload only once the base populate has reached the Populated state;
             // an earlier call returns without loading.
-            if (panelState != FormActivation.PanelState.Populated) { return; }
+            if (zdd != FormActivation.PanelState.Populated) { return; }
 
             if (managerControl != null)
             {

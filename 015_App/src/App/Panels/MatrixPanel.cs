@@ -37,7 +37,7 @@ namespace App.Panels
         {
             get
             {
-                return Resources.Localizer.GetString("panel.newMatrix");
+                return Charting.Localization2.Translate("panel.newMatrix");
             }
         }
 
@@ -208,11 +208,11 @@ namespace App.Panels
             base.Localize();
             if (settingsButton != null)
             {
-                settingsButton.Tooltip = Resources.Localizer.GetString("panel.matrix.menu.settings.Tooltip");
+                settingsButton.Tooltip = Charting.Localization2.Translate("panel.matrix.menu.settings.Tooltip");
             }
             if (orderEntryButton != null)
             {
-                orderEntryButton.Tooltip = Resources.Localizer.GetString("panel.MDTopPanel.orderEntryButton.ToolTip");
+                orderEntryButton.Tooltip = Charting.Localization2.Translate("panel.MDTopPanel.orderEntryButton.ToolTip");
             }
         }
     }

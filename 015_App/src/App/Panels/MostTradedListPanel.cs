@@ -69,7 +69,7 @@ namespace App.Panels
         /// </summary>
         private ConcurrentDictionary<long, ExchangeState> _exchangeStates;
 
-        public override string PanelHeader => Localizer.GetString("panel.Algorithm.MostTraded");
+        public override string PanelHeader => Charting.Localization2.Translate("panel.Algorithm.MostTraded");
         public override bool ShowToolBar { get => base.ShowToolBar; set => toolbarPanel.Visible = base.ShowToolBar = value; }
 
         public MostTradedListPanel(Core2.AppContext app) : base(app)
@@ -78,7 +78,7 @@ namespace App.Panels
             _orderLock = new object();
             _orderList = new List<MostTradedData>();
             _exchangeStates = new ConcurrentDictionary<long, ExchangeState>();
-            _headerButtons = HeaderButtonFlags.Default;
+            headerButtonFlags = HeaderButtonFlags.Default;
             _celval = true;
             _HasForm = true;
             IsSymbolInfoEnabled = true;
@@ -98,7 +98,7 @@ namespace App.Panels
             _lTbl.BindTable(new MostTradedItem(null, null), this);
             _lTbl.Dock = DockStyle.Fill;
             _lTbl.DisplayMode = TableSelectionMode.Grouped;
-            _lTbl.HostToolBar = toolBar;
+            _lTbl.PopupMenu = toolBar;
             // Column 1 is sorted by default.
             _lTbl.SortColumnIndex = 1;
             _lTbl.AutoItemAdding = false;
@@ -176,18 +176,18 @@ namespace App.Panels
         {
             base.Localize();
             if (this._lTbl != null)
-                this._lTbl.EmptyDataText = Localizer.GetString("general.WaitingForData");
+                this._lTbl.EmptyText = Charting.Localization2.Translate("general.WaitingForData");
             if (exchangesCombobox != null)
             {
-                exchangesCombobox.AllItemsText = Localizer.GetString("panel.AdvancedSymbolLookupDropDownForm.exchangeComboBox.All exchanges");
-                exchangesCombobox.NoItemsText = Localizer.GetString("panel.AdvancedSymbolLookupDropDownForm.exchangeComboBox.No exchanges");
-                exchangesCombobox.ItemsCheckedText = Localizer.GetString("panel.AdvancedSymbolLookupDropDownForm.exchangeComboBox.exchanges");
+                exchangesCombobox.AllItemsText = Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.exchangeComboBox.All exchanges");
+                exchangesCombobox.NoItemsText = Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.exchangeComboBox.No exchanges");
+                exchangesCombobox.ItemsCheckedText = Charting.Localization2.Translate("panel.AdvancedSymbolLookupDropDownForm.exchangeComboBox.exchanges");
                 exchangesCombobox.RefreshButtonText();
             }
             if (OrderEntryMenu != null)
-                OrderEntryMenu.Text = Localizer.GetString("panel.neworder");
+                OrderEntryMenu.Text = Charting.Localization2.Translate("panel.neworder");
             if (ChartMenu != null)
-                ChartMenu.Text = Localizer.GetString("panel.advancedChart");
+                ChartMenu.Text = Charting.Localization2.Translate("panel.advancedChart");
         }
 
         public override void destroy()
@@ -226,7 +226,7 @@ namespace App.Panels
         {
             base.callBack(properties);
 
-            PropertyItem pr = PropertyItem.GetProperty(properties, "SelectedExchangesState");
+            PropertyItem pr = PropertyItem.Find(properties, "SelectedExchangesState");
             if (pr != null)
             {
                 var serializedExchangesState = pr.GetValue() as string;
@@ -238,7 +238,7 @@ namespace App.Panels
                 }
             }
 
-            pr = PropertyItem.GetProperty(properties, "SelectedAlgorithm");
+            pr = PropertyItem.Find(properties, "SelectedAlgorithm");
             if (pr != null)
             {
                 var serializedAlgorithm = pr.GetValue() as string;
@@ -270,7 +270,7 @@ namespace App.Panels
 
         private void RegisterChangeListenerAlgorithm()
         {
-            AlgorithmCache algCache = Core?.AccountData?.DCache?.AlgorithmsCache;
+            AlgorithmCache algCache = Core?.AccountData?.DCache?.AlgorithmCache;
             if (algCache != null && _lastAlgorithm != -1)
             {
                 algCache.Subscribe(this, _lastAlgorithm);
@@ -279,7 +279,7 @@ namespace App.Panels
 
         private void UnregisterChangeListenerAlgorithm()
         {
-            AlgorithmCache algCache = Core?.AccountData?.DCache?.AlgorithmsCache;
+            AlgorithmCache algCache = Core?.AccountData?.DCache?.AlgorithmCache;
             if (algCache != null && _lastAlgorithm != -1)
             {
                 algCache.Unsubscribe(this, _lastAlgorithm);
@@ -294,7 +294,7 @@ namespace App.Panels
             algorithmComboBox.Items.Clear();
             var newIndex = 0;
 
-            AlgorithmCache algCache = Core?.AccountData?.DCache?.AlgorithmsCache;
+            AlgorithmCache algCache = Core?.AccountData?.DCache?.AlgorithmCache;
             if (algCache != null)
             {
                 // Only rules of the system most-traded type are offered. They are sorted by name
@@ -324,11 +324,11 @@ namespace App.Panels
         {
             var newExchanges = new List<string>();
             var newOrderList = new List<MostTradedData>();
-            var account = Core.AccountData.GetAccountManager().GetSelectedAccount();
+            var account = Core.AccountData.GetAccountCache().GetSelectedAccount();
             foreach (var updatedItem in message.GetItems())
             {
                 if (IsAllowedInAlgorithm(updatedItem) &&
-                    AccountFilterEvaluator.IsRouteAllowed(updatedItem.GetRouteId(), account) &&
+                    AccountFilterEvaluator.IsRouteVisibleToAccount(updatedItem.GetRouteId(), account) &&
                     AccountFilterEvaluator.IsTradableAllowed(updatedItem.GetTradableId(), account))
                 {
                     if (!newExchanges.Contains(updatedItem.GetExchange()))
@@ -441,7 +441,7 @@ namespace App.Panels
             _lTbl.ResetRows();
             foreach (var item in GetTop(_lastTopOrders, selectedExchanges))
             {
-                _lTbl.GetOrCreateRow(new MostTradedItem(Core.GetQuoteService(), item));
+                _lTbl.GetOrCreateRow(new MostTradedItem(Core.GetSettings(), item));
             }
 
             ApplyExpandCollapseState(expandCollapseState, symbol, scroll);

@@ -98,7 +98,7 @@ namespace App.Panels
 			}
 		}
 
-		public override string PanelHeader => Localizer.GetString("panel.news");
+		public override string PanelHeader => Charting.Localization2.Translate("panel.news");
 
 		private int SelectedRouteId
 		{
@@ -131,7 +131,7 @@ namespace App.Panels
 		static NewsPanel()
 		{
 			ApplicationPanelBase.LoadThemeResources();
-			Core2.AppContext2.Current2().AddThemeListener(
+			Core2.AppContext2.Current2().AddThemeChangedHandler(
 				new Core2.ThemeChangedHandler(ApplicationPanelBase.LoadThemeResources));
 		}
 
@@ -141,14 +141,14 @@ namespace App.Panels
 
 			if (labelFeed != null)
 			{
-				labelFeed.Text = Localizer.GetString("panel.News.labelFeed");
+				labelFeed.Text = Charting.Localization2.Translate("panel.News.labelFeed");
 			}
 
 			panel1?.RefreshCaptions();
 
 			if (comboBoxRoute != null)
 			{
-				ToolTipManager.Current2().SetToolTip(comboBoxRoute, Localizer.GetString("panel.News.comboBoxRoute.ToolTip"),
+				ToolTipManager.Current().SetToolTip(comboBoxRoute, Charting.Localization2.Translate("panel.News.comboBoxRoute.ToolTip"),
 					false, false);
 			}
 		}
@@ -168,7 +168,7 @@ namespace App.Panels
 				PositionStore.MouseDoubleClick -= OnNewsDoubleClick;
 				PositionStore.AfterButtonItem -= OnAfterButtonItem;
 				PositionStore.CellClicked -= OnCellClicked;
-				PositionStore.AmountTextCallback = null;
+				PositionStore.AmountText = null;
 			}
 
 			UnsubscribeNews();
@@ -183,12 +183,12 @@ namespace App.Panels
 
 		private void SubscribeNews()
 		{
-			Core2.AppContext.AppSession().AccountData.DCache.News.AddListener(this);
+			Core2.AppContext.AppSession().AccountData.DCache.News.SubscribeAll(this);
 		}
 
 		private void UnsubscribeNews()
 		{
-			Core2.AppContext.AppSession().AccountData.DCache.News.RemoveListener(this);
+			Core2.AppContext.AppSession().AccountData.DCache.News.UnsubscribeAll(this);
 		}
 
 		public void OnAddNews(NewsRecord news)
@@ -245,7 +245,7 @@ namespace App.Panels
 					// Column 7 holds the links. It is styled as a link, and OnCellClicked opens
 					// the links from that column.
 					tableRow.Cells[7, true].Style = style;
-					tableRow.Cells[7, true].AutoFormat = false;
+					tableRow.Cells[7, true].IsEnabled = false;
 				}
 			}
 
@@ -549,7 +549,7 @@ namespace App.Panels
 			// The pending route is used once, then cleared.
 			pendingRouteId = null;
 			comboBoxRoute.Items.Clear();
-			comboBoxRoute.Items.Add(new Utils.ComboItem(Localizer.GetString("panel.News.ROUTE_ALL"), -1));
+			comboBoxRoute.Items.Add(new Utils.ComboItem(Charting.Localization2.Translate("panel.News.ROUTE_ALL"), -1));
 
 			foreach (var route in allRoutes)
 			{
@@ -572,17 +572,17 @@ namespace App.Panels
 
 		public override void jbInit()
 		{
-			ToolStripMenuItem toolStripMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.News.menu.view"));
+			ToolStripMenuItem toolStripMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.News.menu.view"));
 			toolStripMenuItem.Click += OnViewClick;
 			toolStripMenuItem.Name = "panel.News.menu.view";
 			toolStripMenuItem.Tag = "panel.News.menu.view";
 			toolBar.Items.Add(toolStripMenuItem);
-			toolStripMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.News.menu.remove"));
+			toolStripMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.News.menu.remove"));
 			toolStripMenuItem.Name = "panel.News.menu.remove";
 			toolStripMenuItem.Tag = "panel.News.menu.remove";
 			toolStripMenuItem.Click += removeSelected;
 			toolBar.Items.Add(toolStripMenuItem);
-			toolStripMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.News.menu.ClearAll"));
+			toolStripMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.News.menu.ClearAll"));
 			toolStripMenuItem.Name = "panel.News.menu.ClearAll";
 			toolStripMenuItem.Tag = "panel.News.menu.ClearAll";
 			toolStripMenuItem.Click += clickClearall;
@@ -593,9 +593,9 @@ namespace App.Panels
 			PositionStore.Dock = DockStyle.Fill;
 			PositionStore.ColumnResizeAvailableMode = QuickTableMode.ONLY_INNERS_WIDTH;
 			PositionStore.UpdatingRows = true;
-			PositionStore.BorderType = 0;
+			PositionStore.CellBorder = 0;
 			PositionStore.BottomMarginShown = false;
-			PositionStore.AllowFiltering = true;
+			PositionStore.ShowFilterRow = true;
 			PositionStore.AllowUnhideColumns = false;
 			PositionStore.AllowIncreasingRowsSelection = true;
 			PositionStore.AllowReorder = false;
@@ -603,14 +603,14 @@ namespace App.Panels
 			PositionStore.AllowEquallyReSizingRows = true;
 			PositionStore.AllowTotal = false;
 			// The handler is set again further down. Dispose clears it.
-			PositionStore.AmountTextCallback = SetAmountText;
+			PositionStore.AmountText = SetAmountText;
 			Controls.Add(PositionStore);
 			SetSizeLimited(794, 350);
 			PositionOnOwner();
 			ProcessHotkeysMenu();
 			PositionStore.MouseDoubleClick += OnNewsDoubleClick;
 			PositionStore.AfterButtonItem += OnAfterButtonItem;
-			PositionStore.AmountTextCallback = SetAmountText;
+			PositionStore.AmountText = SetAmountText;
 			PositionStore.CellClicked += OnCellClicked;
 			PositionStore.BringToFront();
 			InitializeSearchControl(null, panelTop);
@@ -639,7 +639,7 @@ namespace App.Panels
 		private static void OpenNews(NewsItemRow item)
 		{
 			ShowNews(item.Source);
-			Core2.ReadNewsStore.MarkAsRead(item.Source);
+			TradeHistory.NewsSubscriptions.MarkRead(item.Source);
 			item.ApplyReadState(true, true, true);
 		}
 
@@ -652,7 +652,7 @@ namespace App.Panels
 					BrowserPanel.OpenUrl(NormalizeUrl(link));
 				}
 
-				Core2.ReadNewsStore.MarkAsRead(item.Source);
+				TradeHistory.NewsSubscriptions.MarkRead(item.Source);
 				item.ApplyReadState(true, true, true);
 			}
 		}
@@ -806,8 +806,8 @@ namespace App.Panels
 
 			searchCancellation = new CancellationTokenSource();
 			filterType = prms.Mode;
-			filterStartDate = prms.FilterStartDate;
-			filterEndDate = prms.FilterEndDate;
+			filterStartDate = prms.StartTime;
+			filterEndDate = prms.EndTime;
 
 			Task.Run(() =>
 			{
@@ -823,7 +823,7 @@ namespace App.Panels
 				int displaylimit = currentRouteId == -1 ? (comboBoxRoute.Items.Count - 1) * limit : limit;
 				PositionStore.MaxRowCount = displaylimit;
 
-				foreach (NewsRecord news in Core2.AppContext.AppSession().AccountData.DCache.News.LoadNews(filterStartDate, filterEndDate, currentRouteId, limit, token.Token))
+				foreach (NewsRecord news in Core2.AppContext.AppSession().AccountData.DCache.News.LoadHistory(filterStartDate, filterEndDate, currentRouteId, limit, token.Token))
 				{
 					if (token.IsCancellationRequested)
 					{

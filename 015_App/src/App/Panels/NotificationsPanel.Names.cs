@@ -15,16 +15,6 @@ namespace App.Panels
             set { SetDetachedSize(value); }
         }
 
-        /// <summary>
-        /// Reads the panel's items once the dock manager's layout is let go (the pass the workspace
-        /// manager skips while the layout is suspended): the base's UpdateItems, as the trading ideas
-        /// panel does after the same hold.
-        /// </summary>
-        internal void LayoutDockedPanels()
-        {
-            UpdateItems();
-        }
-
         /// <summary>Draws the panel's top, bottom and right edges in this colour from now on.</summary>
         protected void SetBorderColor(Color color)
         {

@@ -47,8 +47,8 @@ namespace App.Panels
             UpdateEmptyState();
 
             HelpTopic = "panel.Notifications.helpindex";
-            Context.MessageHub.SubscribeNotifications(OnNotificationReceived);
-            Context.MessageHub.SubscribeNotificationRead(OnNotificationMarkedRead);
+            Core.MessageHub.SubscribeNotifications(OnNotificationReceived);
+            Core.MessageHub.SubscribeNotificationRead(OnNotificationMarkedRead);
             ThemeChanged();
             Localize();
         }
@@ -81,7 +81,7 @@ namespace App.Panels
 
         private static void CreatePanel(Rectangle workspaceFormBounds)
         {
-            Application2.DockManager.IsLayoutSuspended = true;
+            Application2.Instance.IsLayoutSuspended = true;
             NotificationsPanel panel = new NotificationsPanel(Core2.AppContext.AppSession());
             panel.ShowInTaskbar = false;
 
@@ -98,20 +98,20 @@ namespace App.Panels
             panel.MinimumSize = new Size(0, workspaceFormBounds.Height);
             // 850 matches the CaptionWidth used outside the empty state.
             panel.MaximumSize = new Size(850, workspaceFormBounds.Height);
-            panel.ResizePanel(0, workspaceFormBounds.Height);
+            panel.SetSizeLimited(0, workspaceFormBounds.Height);
 
-            Application2.DockManager.IsLayoutSuspended = false;
-            panel.LayoutDockedPanels();
+            Application2.Instance.IsLayoutSuspended = false;
+            panel.UpdateItems();
 
             // Repeated after layout resumes, so the size still holds once the docked panels have
             // been laid out.
-            panel.ResizePanel(0, workspaceFormBounds.Height);
+            panel.SetSizeLimited(0, workspaceFormBounds.Height);
             panel.Focus();
             openPanel = panel;
         }
 
         public override string ToString() { return ("NAME_NOTIFICATIONS_PANEL"); }
-        public override string PanelHeader { get { return Localizer.GetString("panel.Notifications"); } }
+        public override string PanelHeader { get { return Charting.Localization2.Translate("panel.Notifications"); } }
 
         public override async void populate()
         {
@@ -127,11 +127,11 @@ namespace App.Panels
                 
                 notificationList.Clear2();
 
-                DataCache dataCache = Context.MessageHub.DCache;
+                DataCache dataCache = Core.MessageHub.DCache;
                 string userID = dataCache.GetCache().GetActiveUser().Pin;
                 // The return value is unused. Loaded messages reach the panel only through
                 // OnNotificationReceived, which fills pendingNotifications.
-                await Task.Run(() => { dataCache.GetMessageCache().GetNotifications(userID); });
+                await Task.Run(() => { dataCache.GetMessageCache().LoadUserNotifications(userID); });
                 while (isDataLoading) await Task.Delay(50);
                 foreach (NotificationInfo notificationInfo in pendingNotifications) notificationList.UpdateNotification(notificationInfo, false);
                 notificationList.EnsureProductSelected();
@@ -155,13 +155,13 @@ namespace App.Panels
         {
             base.Localize();
             notificationList?.Localize();
-            if (noDataPicture != null) noDataPicture.Text = Localizer.GetString("panel.Notifications.NoData");
+            if (noDataPicture != null) noDataPicture.Text = Charting.Localization2.Translate("panel.Notifications.NoData");
         }
 
         internal override void UpdatePadding()
         {
             base.UpdatePadding();
-            SetContentPadding(new Padding(0, CaptionPadding.Top - 1, 1, 1));
+            SetPanelPadding(new Padding(0, Padding.Top - 1, 1, 1));
         }
 
         protected override void OnClosed(EventArgs e)
@@ -174,12 +174,12 @@ namespace App.Panels
         public override void destroy()
         {
             // Guards against unsubscribing twice when destroy runs more than once.
-            if (IsDestroyed || IsDestroying) return;
+            if (IsDestroyed || IsDestroyed) return;
             notificationList.NotificationRead -= OnNotificationRead;
             notificationList.NotificationSelected -= OnNotificationSelected;
             // Unsubscribing stops the hub from calling into a destroyed panel.
-            Context.MessageHub.UnsubscribeNotifications(OnNotificationReceived);
-            Context.MessageHub.UnsubscribeNotificationRead(OnNotificationMarkedRead);
+            Core.MessageHub.UnsubscribeNotifications(OnNotificationReceived);
+            Core.MessageHub.UnsubscribeNotificationRead(OnNotificationMarkedRead);
 
             base.destroy();
         }
@@ -187,7 +187,7 @@ namespace App.Panels
         private void OnNotificationReceived(BrokerMessageInfo messageInfo)
         {
             Product product = null;
-            if (messageInfo.ProductId != null) product = Context.MessageHub.DCache.GetProductCache().FindLimitedProductFirstID(messageInfo.ProductId.Value);
+            if (messageInfo.ProductId != null) product = Core.MessageHub.DCache.GetProductCache().GetProduct(messageInfo.ProductId.Value);
             NotificationInfo notificationInfo = new NotificationInfo(messageInfo, product);
             // During a populate, messages are buffered and replayed once loading ends. Otherwise
             // the call is marshalled to the UI thread with BeginInvoke.
@@ -224,7 +224,7 @@ namespace App.Panels
         {
             Task.Run(() =>
             {
-                Context.MessageHub.DCache.GetMessageCache().MarkNotificationReading(messageID, false);
+                Core.MessageHub.DCache.GetMessageCache().MarkRead(messageID, false);
             });
         }
 

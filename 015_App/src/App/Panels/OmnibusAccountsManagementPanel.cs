@@ -39,12 +39,12 @@ namespace App.Panels
 
         private void InitializeControls()
         {
-            xeh = new OmnibusTopControl(zju);
+            xeh = new OmnibusTopControl(Core);
 
             // The accounts control is given this panel as well as the shared context, unlike the
             // other two children.
-            xei = new OmnibusAccountsControl(zju, this);  
-            xej = new OmnibusBlotterControl(zju);
+            xei = new OmnibusAccountsControl(Core, this);  
+            xej = new OmnibusBlotterControl(Core);
 
             xek = new AdvancedSplitter();
             xek.Dock = DockStyle.Bottom;
@@ -200,7 +200,7 @@ namespace App.Panels
         {
             get
             {
-                return Localizer.GetString("panel.OmnubusAccountManagementPanel");
+                return Charting.Localization2.Translate("panel.OmnubusAccountManagementPanel");
             }
         }
 

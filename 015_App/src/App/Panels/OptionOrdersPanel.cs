@@ -33,13 +33,13 @@ namespace App.Panels
         {
             this._optionTrader = optionTrader;
             // Any external update to the trader's cache triggers a full repopulate.
-            _optionTrader.DataCache.addExternalUpdateEventHandler(new RefreshHandler(populate));
-            _optionTrader.DataCache.addOrderCreatedEventHandler(new Action<DataCache, Order>(_optionTrader_OrderCreated));
-            _optionTrader.DataCache.addOrderRemovedEventHandler(new DataEventHandler(_optionTrader_OrderRemoved));
-            _optionTrader.DataCache.addStopOrderAddedEventHandler(new Action<DataCache, IPosition>(_optionTrader_StopOrderAdded));
-            _optionTrader.DataCache.addTakeOrderAddedEventHandler(new Action<DataCache, IPosition>(_optionTrader_TakeOrderAdded));
-            _optionTrader.DataCache.addTakeOrderRemovedEventHandler(new Action<DataCache, IPosition>(_optionTrader_TakeOrderRemoved));
-            _optionTrader.DataCache.addStopOrderRemovedEventHandler(new Action<DataCache, IPosition>(_optionTrader_StopOrderRemoved));
+            _optionTrader.PaperPositionCache.addExternalUpdateEventHandler(new RefreshHandler(populate));
+            _optionTrader.PaperPositionCache.addOrderCreatedEventHandler(new Action<DataCache, Order>(_optionTrader_OrderCreated));
+            _optionTrader.PaperPositionCache.addOrderRemovedEventHandler(new DataEventHandler(_optionTrader_OrderRemoved));
+            _optionTrader.PaperPositionCache.addStopOrderAddedEventHandler(new Action<DataCache, IPosition>(_optionTrader_StopOrderAdded));
+            _optionTrader.PaperPositionCache.addTakeOrderAddedEventHandler(new Action<DataCache, IPosition>(_optionTrader_TakeOrderAdded));
+            _optionTrader.PaperPositionCache.addTakeOrderRemovedEventHandler(new Action<DataCache, IPosition>(_optionTrader_TakeOrderRemoved));
+            _optionTrader.PaperPositionCache.addStopOrderRemovedEventHandler(new Action<DataCache, IPosition>(_optionTrader_StopOrderRemoved));
 
             IsShouldAutoSelectNextRow = false;
 
@@ -60,7 +60,7 @@ namespace App.Panels
             }
             // Set once here, unlike the positions panel, which reassigns its footer callback on
             // every populate.
-            tableTrades.FooterValueCallback = CellValueCallback;
+            tableTrades.TotalFormatter = CellValueCallback;
             tableTrades.AllowReorder = true;
 
             // Column 6 is one of the two footer columns CellValueCallback totals.
@@ -68,16 +68,16 @@ namespace App.Panels
         }
         public override void destroy()
         {
-            if (_optionTrader?.DataCache != null)
+            if (_optionTrader?.PaperPositionCache != null)
             {
                 // Must mirror the subscriptions in the constructor one for one.
-                _optionTrader.DataCache.removeExternalUpdateEventHandler(new RefreshHandler(populate));
-                _optionTrader.DataCache.removeOrderCreatedEventHandler(new Action<DataCache, Order>(_optionTrader_OrderCreated));
-                _optionTrader.DataCache.removeOrderRemovedEventHandler(new DataEventHandler(_optionTrader_OrderRemoved));
-                _optionTrader.DataCache.removeStopOrderAddedEventHandler(new Action<DataCache, IPosition>(_optionTrader_StopOrderAdded));
-                _optionTrader.DataCache.removeTakeOrderAddedEventHandler(new Action<DataCache, IPosition>(_optionTrader_TakeOrderAdded));
-                _optionTrader.DataCache.removeTakeOrderRemovedEventHandler(new Action<DataCache, IPosition>(_optionTrader_TakeOrderRemoved));
-                _optionTrader.DataCache.removeStopOrderRemovedEventHandler(new Action<DataCache, IPosition>(_optionTrader_StopOrderRemoved));
+                _optionTrader.PaperPositionCache.removeExternalUpdateEventHandler(new RefreshHandler(populate));
+                _optionTrader.PaperPositionCache.removeOrderCreatedEventHandler(new Action<DataCache, Order>(_optionTrader_OrderCreated));
+                _optionTrader.PaperPositionCache.removeOrderRemovedEventHandler(new DataEventHandler(_optionTrader_OrderRemoved));
+                _optionTrader.PaperPositionCache.removeStopOrderAddedEventHandler(new Action<DataCache, IPosition>(_optionTrader_StopOrderAdded));
+                _optionTrader.PaperPositionCache.removeTakeOrderAddedEventHandler(new Action<DataCache, IPosition>(_optionTrader_TakeOrderAdded));
+                _optionTrader.PaperPositionCache.removeTakeOrderRemovedEventHandler(new Action<DataCache, IPosition>(_optionTrader_TakeOrderRemoved));
+                _optionTrader.PaperPositionCache.removeStopOrderRemovedEventHandler(new Action<DataCache, IPosition>(_optionTrader_StopOrderRemoved));
                 _optionTrader = null;
             }
             base.destroy();
@@ -117,12 +117,12 @@ namespace App.Panels
         {
             // No null-conditional here, so after destroy has cleared _optionTrader this line
             // throws instead of returning an empty list.
-            if (_optionTrader.DataCache == null)
+            if (_optionTrader.PaperPositionCache == null)
             {
                 return new List<Order>();
             }
             List<Order> list = new List<Order>();
-            foreach (Order order in _optionTrader.DataCache.GetOrderList())
+            foreach (Order order in _optionTrader.PaperPositionCache.GetOrderList())
             {
                 if (activeOnly || (!order.IsSLOrder && !order.IsTPOrder))
                 {
@@ -194,8 +194,8 @@ namespace App.Panels
                     // notional, e.g. 12.6 -> 13.
                     total += OptionTraderPanel.SignedNotional(
                         Utils.Round(price, 0),
-                        (double)tableTrades.Rows[i].cellsSource[5, true].Value,
-                        ((TradeItem)rowOrder.CurrentOrder).mTransferMode);
+                        (double)tableTrades.Rows[i].Cells[5, true].Value,
+                        ((TradeItem)rowOrder.CurrentOrder).Operation);
 
                     precCount = Math.Max(((TradeItem)rowOrder.CurrentOrder).UnderlyingInstrumentInfo.getPrecision(), precCount);
                 }

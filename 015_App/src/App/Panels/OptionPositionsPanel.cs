@@ -37,10 +37,10 @@ namespace App.Panels
         public OptionPositionsPanel(OptionTrader optionTrader) : base(Core2.AppContext.AppSession(), true)
         {
             this._optionTrader = optionTrader;
-            _optionTrader.DataCache.addPaperCreatedEventHandler(new PaperPositionHandler(_optionTrader_PaperCreated));
-            _optionTrader.DataCache.addPaperRemovedEventHandler(new PaperPositionHandler(_optionTrader_PaperRemoved));
-            _optionTrader.DataCache.addPaperChangedEventHandler(new PaperChangedHandler(_optionTrader_PaperChanged));
-            _optionTrader.DataCache.addPopulatedEventHandler(new RefreshHandler(_optionTrader_PaperPopulated));
+            _optionTrader.PaperPositionCache.addPaperCreatedEventHandler(new PaperPositionHandler(_optionTrader_PaperCreated));
+            _optionTrader.PaperPositionCache.addPaperRemovedEventHandler(new PaperPositionHandler(_optionTrader_PaperRemoved));
+            _optionTrader.PaperPositionCache.addPaperChangedEventHandler(new PaperChangedHandler(_optionTrader_PaperChanged));
+            _optionTrader.PaperPositionCache.addPopulatedEventHandler(new RefreshHandler(_optionTrader_PaperPopulated));
 
             IsShouldAutoSelectNextRow = false;
 
@@ -68,12 +68,12 @@ namespace App.Panels
         {
             // The null-conditional check lets destroy run more than once. Later calls skip
             // unsubscribing because _optionTrader has been cleared.
-            if (_optionTrader?.DataCache != null)
+            if (_optionTrader?.PaperPositionCache != null)
             {
-                _optionTrader.DataCache.removePaperCreatedEventHandler(new PaperPositionHandler(_optionTrader_PaperCreated));
-                _optionTrader.DataCache.removePaperRemovedEventHandler(new PaperPositionHandler(_optionTrader_PaperRemoved));
-                _optionTrader.DataCache.removePaperChangedEventHandler(new PaperChangedHandler(_optionTrader_PaperChanged));
-                _optionTrader.DataCache.removePopulatedEventHandler(new RefreshHandler(_optionTrader_PaperPopulated));
+                _optionTrader.PaperPositionCache.removePaperCreatedEventHandler(new PaperPositionHandler(_optionTrader_PaperCreated));
+                _optionTrader.PaperPositionCache.removePaperRemovedEventHandler(new PaperPositionHandler(_optionTrader_PaperRemoved));
+                _optionTrader.PaperPositionCache.removePaperChangedEventHandler(new PaperChangedHandler(_optionTrader_PaperChanged));
+                _optionTrader.PaperPositionCache.removePopulatedEventHandler(new RefreshHandler(_optionTrader_PaperPopulated));
                 _optionTrader = null;
             }
             base.destroy();
@@ -122,7 +122,7 @@ namespace App.Panels
         {
             base.populate();
             // Reassigned on every populate so the footer keeps using this panel's totals.
-            tableTrades.FooterValueCallback = CellValueCallback;
+            tableTrades.TotalFormatter = CellValueCallback;
         }
         protected override void OnPopulateFinished()
         {
@@ -134,11 +134,11 @@ namespace App.Panels
         {
             // Once destroy has cleared _optionTrader, an empty list comes back instead of a null
             // dereference.
-            if (_optionTrader?.DataCache == null)
+            if (_optionTrader?.PaperPositionCache == null)
             {
                 return new List<IPosition>();
             }
-            List<Paper> paperList = _optionTrader.DataCache.getPaperList();
+            List<Paper> paperList = _optionTrader.PaperPositionCache.getPaperList();
             List<IPosition> list = new List<IPosition>();
             foreach (Paper paper in paperList)
             {
@@ -225,8 +225,8 @@ namespace App.Panels
 
                 total += OptionTraderPanel.SignedNotional(
                     ((TradeItem)rowPosition.Position).Transfer,
-                    (double)tableTrades.Rows[i].cellsSource[2, true].Value,
-                    ((TradeItem)rowPosition.Position).mTransferMode);
+                    (double)tableTrades.Rows[i].Cells[2, true].Value,
+                    ((TradeItem)rowPosition.Position).Operation);
 
                 precCount = Math.Max(((TradeItem)rowPosition.Position).UnderlyingInstrumentInfo.getPrecision(), precCount);
             }

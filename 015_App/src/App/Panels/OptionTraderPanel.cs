@@ -117,7 +117,7 @@ namespace App.Panels
 		{
 			get
 			{
-				return Localizer.GetString( "panel.OptionTrader" );
+				return Localization2.Translate( "panel.OptionTrader" );
 			}
 		}
 
@@ -234,9 +234,9 @@ namespace App.Panels
 			panelOption.Controls.Add( volatilitySmilePanel );
 			// The tab Tag carries the OptionTab value. ShowOptionTab, Localize and UpdateTotal
 			// cast Tag back to OptionTab, so every tab must be created through CreateTab.
-			analyzerTab = CreateTab( Localizer.GetString( "OptionTraderPanel.Tab.Analyzer" ), OptionTab.VolatilityAnalyzerTab, analyzerControl );
-			volatilityTab = CreateTab( Localizer.GetString( "OptionTraderPanel.Tab.Volatility smile" ), OptionTab.VolatilityTab, volatilitySmilePanel );
-			chainTab = CreateTab( Localizer.GetString( "OptionTraderPanel.Tab.Option chain" ), OptionTab.Chain, chainTable );
+			analyzerTab = CreateTab( Localization2.Translate( "OptionTraderPanel.Tab.Analyzer" ), OptionTab.VolatilityAnalyzerTab, analyzerControl );
+			volatilityTab = CreateTab( Localization2.Translate( "OptionTraderPanel.Tab.Volatility smile" ), OptionTab.VolatilityTab, volatilitySmilePanel );
+			chainTab = CreateTab( Localization2.Translate( "OptionTraderPanel.Tab.Option chain" ), OptionTab.Chain, chainTable );
 			tabStripOption.TabItems.AddTab( chainTab );
 			tabStripOption.TabItems.AddTab( analyzerTab );
 			tabStripOption.TabItems.AddTab( volatilityTab );
@@ -252,11 +252,11 @@ namespace App.Panels
 			// The order tabs start with the analyzer caption and the analyzer control. Their
 			// captions are replaced in Localize and UpdateTotal, and the panel to show is chosen
 			// by Tag in OnOrderTabChanged.
-			positionsTab = CreateTab( Localizer.GetString( "OptionTraderPanel.Tab.Analyzer" ), OptionTab.Positions, analyzerControl );
+			positionsTab = CreateTab( Localization2.Translate( "OptionTraderPanel.Tab.Analyzer" ), OptionTab.Positions, analyzerControl );
 			tabStripOrder.TabItems.AddTab( positionsTab );
-			ordersTab = CreateTab( Localizer.GetString( "OptionTraderPanel.Tab.Analyzer" ), OptionTab.Orders, analyzerControl );
+			ordersTab = CreateTab( Localization2.Translate( "OptionTraderPanel.Tab.Analyzer" ), OptionTab.Orders, analyzerControl );
 			tabStripOrder.TabItems.AddTab( ordersTab );
-			testOnPaperTab = CreateTab( Localizer.GetString( "OptionTraderPanel.Tab.Analyzer" ), OptionTab.TestOnPaper, analyzerControl );
+			testOnPaperTab = CreateTab( Localization2.Translate( "OptionTraderPanel.Tab.Analyzer" ), OptionTab.TestOnPaper, analyzerControl );
 			tabStripOrder.TabItems.AddTab( testOnPaperTab );
 			tabStripOrder.SelectedTabChanged += delegate (TabChangedEventArgs ev)
 			{
@@ -324,7 +324,7 @@ namespace App.Panels
 			try
 			{
 				topPanel.SymbolsLookup.SelectIndex( 0 );
-				InstrumentFormatter formatter = topPanel.SymbolsLookup.SelectedItem as InstrumentFormatter;
+				InstrumentFormatter formatter = topPanel.SymbolsLookup.SelectedInstrument as InstrumentFormatter;
 				if ( formatter != null )
 				{
 					optionTrader.SetInstrument( formatter );
@@ -453,7 +453,7 @@ namespace App.Panels
 		/// </summary>
 		private Control EmbedPanel( string panelId, ApplicationPanelBase app )
 		{
-			Application2.DockManager.ForceSingleSkinLoad = true;
+			Application2.Instance.IsLayoutSuspended = true;
 			app.ParentPanel = null;
 			app.ShowInTaskbar = true;
 			app.TopLevel = false;
@@ -470,7 +470,7 @@ namespace App.Panels
 			app.UpdatePadding();
 			app.IsChildPanel = true;
 			app.SaveDeafaultSettings( true );
-			Application2.DockManager.ForceSingleSkinLoad = false;
+			Application2.Instance.IsLayoutSuspended = false;
 			app.populate();
 			app.Visible = false;
 			panelOrder.Controls.Add( app );
@@ -591,7 +591,7 @@ namespace App.Panels
 			positionsPanel?.UpdateTotal();
 			ordersPanel?.UpdateTotal();
 			analyzerControl?.OnLayoutComplete();
-			volatilitySmilePanel?.UpdateView();
+			volatilitySmilePanel?.Invalidate();
 			testOnPaperPanel?.UpdateTotal();
 			infoControl?.UpdatePortfolioDisplay();
 			if ( tabStripOrder != null )
@@ -670,11 +670,11 @@ namespace App.Panels
 		public override void populate()
 		{
 			base.populate();
-			optionTrader?.Populate();
+			optionTrader?.StartUpdates();
 			UpdateTradingTabs();
-			if ( !( topPanel.SymbolsLookup.DataSource is SymbolSource ) )
+			if ( !( topPanel.SymbolsLookup.DataProvider is SymbolSource ) )
 			{
-				topPanel.SymbolsLookup.SetDataSource( new SymbolSource() );
+				topPanel.SymbolsLookup.SetLookupDataProvider( new SymbolSource() );
 			}
 			if ( topPanel != null )
 			{
@@ -697,7 +697,7 @@ namespace App.Panels
 			Rules rules = Core2.AppContext.AppSession().AccountData.DCache.GetRules();
 			// The info strip is turned off unless the user may trade and the tooltip key is not
 			// defined in the localizer.
-			if ( !( rules.isAllowedForMyUser( "FUNCTION_TRADING" ) && !Localizer.IsDefined( "panel.MDTopPanel.optionInfoButton.ToolTip" ) ) && OptionInfoVisible )
+			if ( !( rules.isAllowedForMyUser( "FUNCTION_TRADING" ) && !Localizer.IsHidden( "panel.MDTopPanel.optionInfoButton.ToolTip" ) ) && OptionInfoVisible )
 			{
 				OptionInfoVisible = false;
 			}
@@ -750,15 +750,15 @@ namespace App.Panels
 				{
 					similarProperty.SetCategory( ShowPanelName ? "property.Options" : "property.hidden" );
 				}
-				if ( topPanel.SymbolsLookup.SelectedItem != null )
+				if ( topPanel.SymbolsLookup.SelectedInstrument != null )
 				{
-					similarProperty = new PropertyItem( "MDTopPanel.symbolsLookup.SelectedItems", InstrumentFormatter.ToSettingsString( topPanel.SymbolsLookup.SelectedItem ), 3, "property.hidden" );
+					similarProperty = new PropertyItem( "MDTopPanel.symbolsLookup.SelectedItems", InstrumentFormatter.ToSettingsString( topPanel.SymbolsLookup.SelectedInstrument ), 3, "property.hidden" );
 					arrayList.Add( similarProperty );
 				}
 				similarProperty = new PropertyItem( "OptionsTrader.OptionInfoVisible", OptionInfoVisible, 4, "property.hidden" );
 				arrayList.Add( similarProperty );
 				similarProperty = new PropertyItem( "OptionTraderPanel.ShowToolBar", ShowToolBar, 4, "property.Options" );
-				similarProperty.Separator = "#0#property.OptionsTrader.Separator.Calculation";
+				similarProperty.ParentGroup = "#0#property.OptionsTrader.Separator.Calculation";
 				arrayList.Add( similarProperty );
 				arrayList.AddRange( optionTrader.Properties );
 				arrayList.AddRange( analyzerControl.Properties );
@@ -884,7 +884,7 @@ namespace App.Panels
 				{
 					if ( value.ChildNodes[ i ].NodeType == XmlNodeType.Element && value.ChildNodes[ i ].Name == "DetailQuoteItems" && ( value.ChildNodes[ i ] as XmlElement ).ChildNodes.Count > 0 && topPanel != null )
 					{
-						topPanel.DetailQuoteItems.XmlSettings = (value.ChildNodes[ i ] as XmlElement);
+						topPanel.QuotePanel.XmlSettings = (value.ChildNodes[ i ] as XmlElement);
 					}
 				}
 				base.XmlSettings = value;
@@ -930,13 +930,13 @@ namespace App.Panels
 					switch ( (OptionTab)tabItem.Tag )
 					{
 					case OptionTab.VolatilityTab:
-						tabItem.Text = Localizer.GetString( "OptionTraderPanel.Tab.Volatility smile" );
+						tabItem.Text = Localization2.Translate( "OptionTraderPanel.Tab.Volatility smile" );
 						break;
 					case OptionTab.VolatilityAnalyzerTab:
-						tabItem.Text = Localizer.GetString( "OptionTraderPanel.Tab.Analyzer" );
+						tabItem.Text = Localization2.Translate( "OptionTraderPanel.Tab.Analyzer" );
 						break;
 					case OptionTab.Chain:
-						tabItem.Text = Localizer.GetString( "OptionTraderPanel.Tab.Option chain" );
+						tabItem.Text = Localization2.Translate( "OptionTraderPanel.Tab.Option chain" );
 						break;
 					}
 				}
@@ -959,13 +959,13 @@ namespace App.Panels
 					switch ( (OptionTab)tabItem2.Tag )
 					{
 					case OptionTab.Positions:
-						tabItem2.Text = Localizer.GetString( "OptionTraderPanel.Tab.Positions" );
+						tabItem2.Text = Localization2.Translate( "OptionTraderPanel.Tab.Positions" );
 						break;
 					case OptionTab.Orders:
-						tabItem2.Text = Localizer.GetString( "OptionTraderPanel.Tab.Orders" );
+						tabItem2.Text = Localization2.Translate( "OptionTraderPanel.Tab.Orders" );
 						break;
 					case OptionTab.TestOnPaper:
-						tabItem2.Text = Localizer.GetString( "OptionTraderPanel.Tab.Test on paper" );
+						tabItem2.Text = Localization2.Translate( "OptionTraderPanel.Tab.Test on paper" );
 						break;
 					}
 				}
@@ -1038,21 +1038,21 @@ namespace App.Panels
 		{
 			ChartActionToolStrip globalContextMenu = new ChartActionToolStrip();
 			globalContextMenu.Renderer = (ToolStripRenderer)Core2.RendererProvider.Current2();
-			ToolStripMenuItem toolStripMenuItem = new ToolStripMenuItem( Localizer.GetString( "panel.neworder" ) );
+			ToolStripMenuItem toolStripMenuItem = new ToolStripMenuItem( Localization2.Translate( "panel.neworder" ) );
 			toolStripMenuItem.Tag = "panel.neworder";
 			globalContextMenu.Items.Add( toolStripMenuItem );
-			toolStripMenuItem = new ToolStripMenuItem( Localizer.GetString( "panel.chart" ) );
+			toolStripMenuItem = new ToolStripMenuItem( Localization2.Translate( "panel.chart" ) );
 			toolStripMenuItem.Tag = "panel.chart";
 			globalContextMenu.Items.Add( toolStripMenuItem );
-			toolStripMenuItem = new ToolStripMenuItem( Localizer.GetString( "panel.LadderViewPanel" ) );
+			toolStripMenuItem = new ToolStripMenuItem( Localization2.Translate( "panel.LadderViewPanel" ) );
 			toolStripMenuItem.Tag = "panel.LadderViewPanel";
 			globalContextMenu.Items.Add( toolStripMenuItem );
-			toolStripMenuItem = new ToolStripMenuItem( Localizer.GetString( "panel.level2" ) );
+			toolStripMenuItem = new ToolStripMenuItem( Localization2.Translate( "panel.level2" ) );
 			toolStripMenuItem.Tag = "panel.level2";
 			globalContextMenu.Items.Add( toolStripMenuItem );
 			ToolStripSeparator item = new ToolStripSeparator();
 			globalContextMenu.Items.Add( item );
-			toolStripMenuItem = new ToolStripMenuItem( Localizer.GetString( "OptionTraderPanel.ContextMenu.AddToWatchlist" ) );
+			toolStripMenuItem = new ToolStripMenuItem( Localization2.Translate( "OptionTraderPanel.ContextMenu.AddToWatchlist" ) );
 			toolStripMenuItem.Tag = "OptionTraderPanel.ContextMenu.AddToWatchlist";
 			globalContextMenu.Items.Add( toolStripMenuItem );
 			return globalContextMenu;

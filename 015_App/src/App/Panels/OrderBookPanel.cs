@@ -72,7 +72,7 @@ namespace App.Panels
         {
             if (loadThread != null)
             {
-                loadingIndicator.RestartParentNotification();
+                loadingIndicator.Stop();
                 loadThread.Abort();
                 loadThread = null;
 
@@ -83,13 +83,13 @@ namespace App.Panels
 
                 // A stop request only cancels the running load; when no load is running it falls
                 // through and starts a fresh one.
-                if (prms.StopRequested)
+                if (prms.CancelOnly)
                 {
                     return;
                 }
             }
 
-            loadingIndicator.Activate();
+            loadingIndicator.Start();
             // Group expansion is saved before the rows are cleared so the rebuild after loading
             // can restore it.
             PositionStore.SaveGroupExpansion();
@@ -131,7 +131,7 @@ namespace App.Panels
             if (PositionStore != null)
             {
                 PositionStore.SelectionChanged -= OnTableSelectionChanged;
-                PositionStore.AmountTextCallback = null;
+                PositionStore.AmountText = null;
                 PositionStore.Dispose();
             }
 
@@ -144,7 +144,7 @@ namespace App.Panels
 
         public void LoadOrderHistoryFromCache(object obj)
         {
-            if (!FeatureToggles.FeatureFlags.IsRightForProduct("FUNCTION_ORDER_BOOK"))
+            if (!FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_ORDER_BOOK"))
             {
                 return;
             }
@@ -154,7 +154,7 @@ namespace App.Panels
             // fills the table, possibly on another thread.
             if (smartLoadingEnabled)
             {
-                FeatureToggles.FeatureFlags.Allowed().LoadOrderHistory(prms.StartDate, prms.EndDate,
+                FeatureToggles.FeatureFlags.Allowed().LoadOrderHistory(prms.StartTime, prms.EndTime,
                 (x) =>
                 {
                     PopulateOrderBook(x);
@@ -215,7 +215,7 @@ namespace App.Panels
                     PositionStore.RebuildGroups(null);
                 }
 
-                loadingIndicator.RestartParentNotification();
+                loadingIndicator.Stop();
                 return;
             }
 
@@ -227,11 +227,11 @@ namespace App.Panels
             {
                 // The bulk flag is set around each single add rather than the whole loop, so it is
                 // false between items.
-                PositionStore.IsBulkAdding = true;
+                PositionStore.IsUpdating = true;
                 // Assumes every OrderHistory is a DataCacheBusinessObject; any other type throws
                 // here.
                 BaseDataCache_AddOrderHistoryEvent(((DataCacheBusinessObject)objList[i]).DataCache, objList[i]);
-                PositionStore.IsBulkAdding = false;
+                PositionStore.IsUpdating = false;
             }
 
 
@@ -243,7 +243,7 @@ namespace App.Panels
             PositionStore.RequestRepaint();
 
 
-            loadingIndicator.RestartParentNotification();
+            loadingIndicator.Stop();
         }
 
         public OrderBookPanel(Core2.AppContext application)
@@ -268,7 +268,7 @@ namespace App.Panels
 
         public override string PanelHeader
         {
-            get { return Localizer.GetString("panel.orderHistory"); }
+            get { return Charting.Localization2.Translate("panel.orderHistory"); }
         }
 
         public override List<Account> GetLinkingAccount()
@@ -278,7 +278,7 @@ namespace App.Panels
 
         protected override void ProcessSymbolLinkingOutError()
         {
-            AdvancedMessageBox.ShowErrorOnUiThread(Localizer.GetString("general.InstrumentIsNotAvailableNow"), null);
+            AdvancedMessageBox.ShowErrorOnUiThread(Charting.Localization2.Translate("general.InstrumentIsNotAvailableNow"), null);
         }
 
         public override TradingInstrument GetLinkingSymbol()
@@ -318,11 +318,11 @@ namespace App.Panels
 
             PositionStore = new QuickTable();
             PositionStore.BindTable(CreateOrderBookItem(FeatureToggles.FeatureFlags, null, FeatureToggles.CurrentSessionSettings), this);
-            PositionStore.IsBulkAdding = false;
+            PositionStore.IsUpdating = false;
             PositionStore.KeepSelection = true;
             // The table takes the panel's toolbar as its menu.
-            PositionStore.EnabledDynamicFormatting = toolBar;
-            PositionStore.AmountTextCallback = SetAmountText;
+            PositionStore.PopupMenu = toolBar;
+            PositionStore.AmountText = SetAmountText;
             PositionStore.SelectionChanged += OnTableSelectionChanged;
             // Column 12 is the default sort key, descending, so the newest entries come first if
             // it holds the order time.
@@ -331,7 +331,7 @@ namespace App.Panels
 
             if (Localizer.GetBoolean("property.orders.rowlimit"))
             {
-                PositionStore.RowLimitMode = QuickTableMode.RowLimit;
+                PositionStore.Mode = QuickTableMode.RowLimit;
                 // With the row limit property set, the table keeps at most 10000 rows.
                 PositionStore.MaxRowCount = 10000;
             }
@@ -387,7 +387,7 @@ namespace App.Panels
         {
             // Changing the period only shows the indicator; the load itself starts from
             // ReloadRequested.
-            loadingIndicator.Activate();
+            loadingIndicator.Start();
         }
 
 
@@ -513,7 +513,7 @@ namespace App.Panels
         {
             // With server filtering and an active gate, linked accounts are left to the server:
             // the bar reloads instead of filtering locally.
-            if (Core2.FeatureToggles.IsServerFilteringEnabled() && ActionGate.IsActive())
+            if (Core2.FeatureToggles.IsServerFilteringEnabled() && ActionGate.IsEnabled())
             {
 
                 searchBar.RefreshSelection();
@@ -628,7 +628,7 @@ namespace App.Panels
             }
             ActionGate gate = FeatureToggles.FeatureFlags.GetActionGate();
             // Orders whose account the gate hides are dropped before a row is made.
-            if (gate != null && gate.IsHidden(orderHistory.Account, false))
+            if (gate != null && gate.IsHiddenByMode(orderHistory.Account, false))
             {
                 return;
             }
@@ -651,7 +651,7 @@ namespace App.Panels
         {
             // Inactive or disconnected panels skip the refresh; it runs again once both conditions
             // hold.
-            if (panelState != PanelState.Active)
+            if (zdd != PanelState.Active)
             {
                 return;
             }

@@ -38,7 +38,7 @@ namespace App.Panels
         public OrdersPanel()
             : base(AppContext.AppSession())
         {
-            ShowHeader = (ShowToolBar = false);
+            HasHeader = (ShowToolBar = false);
             AllowLinking = false;
             AllowCopy = false;
             AllowPrint = false;
@@ -98,7 +98,7 @@ namespace App.Panels
                 if (menuItem != null)
                 {
                     menuItem.Visible = false;
-                    ChartActionToolStrip.HideSeparators(menuItem.DropDownItems);
+                    ChartActionToolStrip.UpdateSeparators(menuItem.DropDownItems);
                 }
             }
         }

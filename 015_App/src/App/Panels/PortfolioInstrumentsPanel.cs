@@ -47,7 +47,7 @@ namespace App.Panels
 
             UpdatePanelName();
             HelpTopic = "portfolioPanel.helpIndex";
-            minSize = new Size(200, 150);
+            MinimumSize = new Size(200, 150);
             isCollapsable = true;
         }
         
@@ -113,13 +113,13 @@ namespace App.Panels
         }
         public override string PanelHeader
         {
-            get { return Localizer.GetString("panel.portfolioInstruments"); }
+            get { return Charting.Localization2.Translate("panel.portfolioInstruments"); }
         }
         public override void populate()
         {
             base.populate();
             // Only an opened panel refills the control, though base.populate always runs.
-            if (marketState != FormActivation.PanelState.Opened)
+            if (zdd != FormActivation.PanelState.Opened)
                 return;
 
             if (portfolioInstrumentsControl != null)

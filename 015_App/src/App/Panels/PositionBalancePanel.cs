@@ -32,8 +32,8 @@ namespace App.Panels
       ViewMode = PanelViewMode.HideOptions;
       InitializeComponent();
       balanceRows = new Dictionary<BalanceKey, PositionBalanceRow>();
-      IsAccountLinkable = true;
-      IsSymbolLinkable = true;
+      AllowAccountLinking = true;
+      SymbolLinkEnabled = true;
 
       CreateMenuItems();
       PositionStore = new QuickTable();
@@ -43,36 +43,36 @@ namespace App.Panels
       PositionStore.RowDoubleClicked += new GridRowEventHandler(OnRowDoubleClicked);
 
       PositionStore.SelectionChanged += new EventHandler(OnSelectionChanged);
-      PositionStore.ShowPopupMenu = true;
+      PositionStore.ShowContextMenu = true;
       PositionStore.PopupMenu = toolBar;
-      PositionStore.AmountTextCallback = SetAmountText;
+      PositionStore.AmountText = SetAmountText;
       Controls.Add(PositionStore);
       PositionStore.BringToFront();
 
       SetSizeLimited(794, 350);
       PositionOnOwner();
-      PositionStore.tableColumns[0].Filter = new ColumnFilter(false);
+      PositionStore.tableColumns[0].CellHandler = new ColumnFilter(false);
       ProcessHotkeysMenu();
       jbInit();
       // Every handler and listener added here is removed in destroy; both lists must stay in step,
       // or a closed panel will keep getting position events.
-      Core2.AppContext.AppSession().AccountData.GetPositionManager().AddAccountImbalanceEventHandler(OnPositionUpdated);
-      Core2.AppContext.AppSession().AccountData.GetPositionManager().AddAccountChangedHandler(OnPositionUpdated);
-      Core2.AppContext.AppSession().AccountData.GetPositionManager().RegisterAccountImbalanceListener(OnPositionUpdated);
-      Core2.AppContext.AppSession().AccountData.GetPositionManager().RegisterAccountChangedListener(OnPositionUpdated);
-      Core2.AppContext.AppSession().AccountData.GetPositionManager().AddPositionEventHandler(OnPositionRemoved);
-      Core2.AppContext.AppSession().AccountData.GetPositionManager().RegisterPositionUpdateListener(OnPositionRemoved);
+      Core2.AppContext.AppSession().AccountData.GetTradingCache().AddAccountImbalanceEventHandler(OnPositionUpdated);
+      Core2.AppContext.AppSession().AccountData.GetTradingCache().AddAccountChangedHandler(OnPositionUpdated);
+      Core2.AppContext.AppSession().AccountData.GetTradingCache().RegisterAccountImbalanceListener(OnPositionUpdated);
+      Core2.AppContext.AppSession().AccountData.GetTradingCache().RegisterAccountChangedListener(OnPositionUpdated);
+      Core2.AppContext.AppSession().AccountData.GetTradingCache().AddPositionEventHandler(OnPositionRemoved);
+      Core2.AppContext.AppSession().AccountData.GetTradingCache().RegisterPositionUpdateListener(OnPositionRemoved);
       HelpTopic = "balancePanel.helpIndex";
       UpdatePanelName();
     }
 
     private void CreateMenuItems()
     {
-      ToolStripMenuItem CloseAllPositionsMI = new ToolStripMenuItem(Localizer.GetString("panel.PositionBalance.menu.CloseAllPositions"));//menu item "Close all positions"
+      ToolStripMenuItem CloseAllPositionsMI = new ToolStripMenuItem(Charting.Localization2.Translate("panel.PositionBalance.menu.CloseAllPositions"));//menu item "Close all positions"
       CloseAllPositionsMI.Click += CloseAllPositions;
       CloseAllPositionsMI.Tag = "panel.PositionBalance.menu.CloseAllPositions";
       toolBar.Items.Add(CloseAllPositionsMI);
-      CloseAllPositionsMI.Visible = !FeatureToggles.FeatureFlags.isCompanyFunctionDisable("FUNCTION_CLOSE_POSITIONS_DISABLE", null);
+      CloseAllPositionsMI.Visible = !FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", null);
 
       if (!Localizer.IsHidden("panel.PositionBalance.showChartMI") || !Localizer.IsHidden("panel.PositionBalance.showMDMI") || !Localizer.IsHidden("panel.PositionBalance.showTSMI") || !Localizer.IsHidden("panel.PositionBalance.showOEMI"))
       {
@@ -81,7 +81,7 @@ namespace App.Panels
 
       if (!Localizer.IsHidden("panel.PositionBalance.showChartMI"))
       {
-        chartMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.PositionBalance.showChartMI"));//menu item "Create panel "Chart"
+        chartMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.PositionBalance.showChartMI"));//menu item "Create panel "Chart"
         chartMenuItem.Tag = "CHARTPANEL";
         chartMenuItem.Click += OnCreatePanelClick;
         toolBar.Items.Add(chartMenuItem);
@@ -89,7 +89,7 @@ namespace App.Panels
 
       if (!Localizer.IsHidden("panel.PositionBalance.showMDMI"))
       {
-        level2MenuItem = new ToolStripMenuItem(Localizer.GetString("panel.PositionBalance.showMDMI"));//menu item "Create panel "Market Depth L2"
+        level2MenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.PositionBalance.showMDMI"));//menu item "Create panel "Market Depth L2"
         level2MenuItem.Tag = "LEVEL2PANEL";
         level2MenuItem.Click += OnCreatePanelClick;
         toolBar.Items.Add(level2MenuItem);
@@ -97,7 +97,7 @@ namespace App.Panels
 
       if (!Localizer.IsHidden("panel.PositionBalance.showTSMI"))
       {
-        tradesMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.PositionBalance.showTSMI"));//menu item "Create panel "Times & Sales"
+        tradesMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.PositionBalance.showTSMI"));//menu item "Create panel "Times & Sales"
         tradesMenuItem.Tag = "TRADESPANEL";
         tradesMenuItem.Click += OnCreatePanelClick;
         toolBar.Items.Add(tradesMenuItem);
@@ -105,7 +105,7 @@ namespace App.Panels
 
       if (!Localizer.IsHidden("panel.PositionBalance.showOEMI"))
       {
-        orderEntryMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.PositionBalance.showOEMI"));
+        orderEntryMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.PositionBalance.showOEMI"));
         orderEntryMenuItem.Tag = "NAME_ADVANCED_ORDER_ENTRY_PANEL";
         orderEntryMenuItem.Click += OnCreatePanelClick;
         toolBar.Items.Add(orderEntryMenuItem);
@@ -119,7 +119,7 @@ namespace App.Panels
       // A double-click opens the close-positions dialog, and only when the account filter allows
       // it and FIFO positions are not enabled, matching the rule used for the popup menu item.
       if (AccountFilterEvaluator.CheckGeneralTrading(true, true).IsAllowed &&
-            !FeatureToggles.FeatureFlags.UserInfo("FUNCTION_FIFO_POSITIONS"))
+            !FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_FIFO_POSITIONS"))
       {
         CloseAllPositions(null, null);
       }
@@ -160,35 +160,35 @@ namespace App.Panels
         {
           // This visibility replaces the one set when the menu was built, and is checked again on
           // each popup opening.
-          MI.Visible = !FeatureToggles.FeatureFlags.UserInfo("FUNCTION_FIFO_POSITIONS") &&
+          MI.Visible = !FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_FIFO_POSITIONS") &&
                        AccountFilterEvaluator.CheckGeneralTrading(true, true).IsAllowed &&
                        !Localizer.IsHidden("panel.PositionBalance.menu.CloseAllPositions");
         }
 
         // The chart, depth, trades and order-entry items need a selected row; with none, they are
         // given a failed result carrying the no-selection reason.
-        var reason = PositionStore.SelectedRows.Count > 0 ? ValidationResult.Successfully() : ValidationResult.Failed(Localizer.GetString("IsAllowedResponceReason.NoRowsSelected"));
+        var reason = PositionStore.SelectedRows.Count > 0 ? ValidationResult.CreateAllowed() : ValidationResult.Create(Charting.Localization2.Translate("IsAllowedResponceReason.NoRowsSelected"));
 
         //disable options based on permissions and the state of the selected position
         ToolStripMenuItem MI1 = chartMenuItem;
         if (MI1 != null)
         {
-          MenuHelper.checkMenuPermissionsPopUp(MI1, reason, null);
+          MenuHelper.ApplyValidation(MI1, reason, null);
         }
 
         ToolStripMenuItem MI2 = level2MenuItem;
         if (MI2 != null)
         {
-          MenuHelper.checkMenuPermissionsPopUp(MI2, reason, null);
+          MenuHelper.ApplyValidation(MI2, reason, null);
         }
 
         ToolStripMenuItem MI3 = tradesMenuItem;
         if (MI3 != null)
-          MenuHelper.checkMenuPermissionsPopUp(MI3, reason, null);
+          MenuHelper.ApplyValidation(MI3, reason, null);
 
         ToolStripMenuItem MI4 = orderEntryMenuItem;
         if (MI4 != null)
-          MenuHelper.checkMenuPermissionsPopUp(MI4, reason, null);
+          MenuHelper.ApplyValidation(MI4, reason, null);
       }
       catch (Exception exc5)
       {
@@ -441,7 +441,7 @@ namespace App.Panels
       StartPosition = FormStartPosition.Manual;
     }
 
-    public override string PanelHeader => Localizer.GetString("panel.balance");
+    public override string PanelHeader => Charting.Localization2.Translate("panel.balance");
 
     public override void jbInit()
     {
@@ -469,7 +469,7 @@ namespace App.Panels
       InitializeSearchControl(null, null);
       SetUpSearchControl(null, !Core2.FeatureToggles.IsRestrictedMode() ? accountPanel : null, false);
       AccountListBoxes.Clear();
-      AccountListBoxes.Add(userSelector.AccountListBox);
+      AccountListBoxes.Add(userSelector.AccountLookup);
     }
 
     private void UpdateAccountSelectorVisibility()
@@ -509,7 +509,7 @@ namespace App.Panels
       {
         // The open orders are loaded once and handed to every row, and any failure is ignored so
         // the base totals are still recalculated.
-        var orders = (Core2.AppContext.AppSession().AccountData.GetPositionManager() as TotalsCalculator).GetOpenOrders(true);
+        var orders = (Core2.AppContext.AppSession().AccountData.GetTradingCache() as TotalsCalculator).GetOpenOrders(true);
         foreach (PositionBalanceRow balanceItem in balanceRows.Values)
         {
           balanceItem.SetOrders(orders);
@@ -536,7 +536,7 @@ namespace App.Panels
       {
         try
         {
-          bool TERMINAL_HTML = Core2.AppContext.AppSession().AccountData.isCompanyFunctionDisable("TERMINAL_HTML", null);
+          bool TERMINAL_HTML = Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("TERMINAL_HTML", null);
 
           ArrayList res = base.Properties;
           if (TERMINAL_HTML)
@@ -563,7 +563,7 @@ namespace App.Panels
       base.callBack(properties);
       try
       {
-        bool TERMINAL_HTML = Core2.AppContext.AppSession().AccountData.isCompanyFunctionDisable("TERMINAL_HTML", null);
+        bool TERMINAL_HTML = Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("TERMINAL_HTML", null);
         var AggregateBySymbol_Property = PropertyItem.Find(properties, "property.aggregateBySymbol");
 
         // The aggregate option is read only when TERMINAL_HTML applies; otherwise aggregation is
@@ -575,7 +575,7 @@ namespace App.Panels
           // first load has finished.
           if (isLoaded)
           {
-            Utils.AddTask(new BackgroundJob(ReloadPositions, null));
+            Utils.QueueJob(new BackgroundJob(ReloadPositions, null));
           }
         }
         else
@@ -614,7 +614,7 @@ namespace App.Panels
       ApplyAccountFilter(userSelector.SelectedAccounts);
       // The filter is always applied locally, while sending the accounts to linked panels can be
       // suppressed by the shared action gate.
-      if (!ActionGate.IsLinkingSuppressed())
+      if (!ActionGate.IsEnabled())
       {
         AccountLinking_Out(userSelector.SelectedAccounts);
       }
@@ -656,7 +656,7 @@ namespace App.Panels
       // does not start a reload too early.
       if (IsPopulated)
       {
-        Utils.AddTask(new BackgroundJob(ReloadPositions, null));
+        Utils.QueueJob(new BackgroundJob(ReloadPositions, null));
       }
     }
 
@@ -670,12 +670,12 @@ namespace App.Panels
         userSelector.UserChanged -= OnUserChanged;
       if (PositionStore != null)
         PositionStore.RowDoubleClicked -= new GridRowEventHandler(OnRowDoubleClicked);
-      Core2.AppContext.AppSession().AccountData.GetPositionManager().RemoveAccountImbalanceEventHandler(OnPositionUpdated);
-      Core2.AppContext.AppSession().AccountData.GetPositionManager().RemoveAccountChangedHandler(OnPositionUpdated);
-      Core2.AppContext.AppSession().AccountData.GetPositionManager().RemovePositionEventHandler(OnPositionRemoved);
-      Core2.AppContext.AppSession().AccountData.GetPositionManager().UnregisterPositionUpdateListener(OnPositionRemoved);
-      Core2.AppContext.AppSession().AccountData.GetPositionManager().UnregisterAccountImbalanceListener(OnPositionUpdated);
-      Core2.AppContext.AppSession().AccountData.GetPositionManager().UnregisterAccountChangedListener(OnPositionUpdated);
+      Core2.AppContext.AppSession().AccountData.GetTradingCache().RemoveAccountImbalanceEventHandler(OnPositionUpdated);
+      Core2.AppContext.AppSession().AccountData.GetTradingCache().RemoveAccountChangedHandler(OnPositionUpdated);
+      Core2.AppContext.AppSession().AccountData.GetTradingCache().RemovePositionEventHandler(OnPositionRemoved);
+      Core2.AppContext.AppSession().AccountData.GetTradingCache().UnregisterPositionUpdateListener(OnPositionRemoved);
+      Core2.AppContext.AppSession().AccountData.GetTradingCache().UnregisterAccountImbalanceListener(OnPositionUpdated);
+      Core2.AppContext.AppSession().AccountData.GetTradingCache().UnregisterAccountChangedListener(OnPositionUpdated);
       base.destroy();
     }
 
@@ -715,7 +715,7 @@ namespace App.Panels
     {
       // Population runs only in the client loading state and once the data cache is ready;
       // otherwise the panel stays empty until it is populated again.
-      if (LoadingState != LoadState.Client)
+      if (zdd != LoadState.Client)
       {
         return;
       }
@@ -726,7 +726,7 @@ namespace App.Panels
       }
 
       PopulateUserSelector();
-      Utils.AddTask(new BackgroundJob(ReloadPositions, null));
+      Utils.QueueJob(new BackgroundJob(ReloadPositions, null));
       base.populate();
     }
 
@@ -740,7 +740,7 @@ namespace App.Panels
           // The first linked login, if there is one, is the user to preselect; with no filter,
           // null is passed.
           userSelector.PopulateUsers(linkedAccountLogins == null || linkedAccountLogins.Count == 0 ? null : linkedAccountLogins[0], true);
-          if (userSelector.AccountListBox.AllowMultySelect)
+          if (userSelector.AccountLookup.AllowMultySelect)
           {
             // The linked logins are looked up in the session's account cache (logins it does not
             // know are left out).
@@ -775,10 +775,10 @@ namespace App.Panels
       // Live-update mode is held for the whole replay and only turned off after the loop, so the
       // table repaints once rather than per position.
       PositionStore.IsLiveUpdating = true;
-      List<IPosition> positions = FeatureToggles.FeatureFlags.GetPositionManager().GetAllPositions();
+      List<IPosition> positions = FeatureToggles.FeatureFlags.GetTradingCache().GetAllPositions();
       // Aggregated positions are appended to the plain ones, and both go through the same update
       // path, so their rows share the key scheme set by aggregateBySymbol.
-      positions.AddRange(FeatureToggles.FeatureFlags.GetPositionManager().GetAggregatedPositions());
+      positions.AddRange(FeatureToggles.FeatureFlags.GetTradingCache().GetAggregatedPositions());
 
       foreach (IPosition position in positions)
       {
@@ -812,7 +812,7 @@ namespace App.Panels
     public override Account GetAccount()
     {
       // With more than one account selected, no single account is returned.
-      return userSelector != null && userSelector.AccountListBox.SelectedItems.Count <= 1 ? userSelector.AccountListBox.SelectedItem as Account : null;
+      return userSelector != null && userSelector.AccountLookup.SelectedItems.Count <= 1 ? userSelector.AccountLookup.SelectedItem as Account : null;
     }
 
     // panel settings
@@ -827,7 +827,7 @@ namespace App.Panels
           XmlElement acc = SettingsXml.XmlDocumentProvider.CreateElement("account");
           // Selected account names are saved in one Name attribute, and the attribute is left out
           // when nothing is selected.
-          string accounts = userSelector != null ? Account.GetAccountsNames(userSelector.AccountListBox.SelectedItems) : null;
+          string accounts = userSelector != null ? Account.GetAccountsNames(userSelector.AccountLookup.SelectedItems) : null;
           if (!string.IsNullOrEmpty(accounts))
             acc.SetAttribute("Name", accounts);
           result.AppendChild(acc);

@@ -58,7 +58,7 @@ namespace App.Panels
         public PositionsPanel()
             : base(AppContext.AppSession(), true)
         {
-            ShowHeader = (ShowToolBar = false);
+            HasHeader = (ShowToolBar = false);
             AllowLinking = false;
             AllowCopy = false;
             AllowPrint = false;
@@ -100,7 +100,7 @@ namespace App.Panels
                 if (menuItem != null)
                 {
                     menuItem.Visible = false;
-                    ChartActionToolStrip.HideSeparators(menuItem.DropDownItems);
+                    ChartActionToolStrip.UpdateSeparators(menuItem.DropDownItems);
                 }
             }
         }

@@ -120,7 +120,7 @@ namespace App.Panels
             scrollablePanel.__na2947e4386b7e5b26af900c4(backColor = AppContext2.Current2().ThemeColors.Colors.ProductsCatalougeBackgroundColor);
             BackColor = backColor;
             topPanel.BackColor = AppContext2.Current2().ThemeColors.Colors.ProductsCatalougeHeaderBackgroundColor;
-            topPanel.__n8dd2cb621a06dbc3dee22405.__nfc1d8b21400e86e10f31e64b = AppContext2.Current2().ThemeColors.Colors.ProductsCatalougeBackgroundColor;
+            topPanel.BottomSeparator.__nfc1d8b21400e86e10f31e64b = AppContext2.Current2().ThemeColors.Colors.ProductsCatalougeBackgroundColor;
 
             infoIcon = AppContext2.Current2().ThemeColors.GetBitmap("i_messagebox.32x32_icon_info.png");
             textBrush = new System.Drawing.SolidBrush(AppContext2.Current2().ThemeColors.Colors.TableForeColor);
@@ -133,14 +133,14 @@ namespace App.Panels
 
         public void Localize()
         {
-            emptyText = Resources.Localizer.GetString("panel.Products.EmptyCatalougePlaceholder");
-            emptyFont = AppContext2.Current2().__nfaa755ef422f60b294179d41().__n90243ebdc96e19071518dc94();
+            emptyText = Charting.Localization2.Translate("panel.Products.EmptyCatalougePlaceholder");
+            emptyFont = AppContext2.Current2().__nfaa755ef422f60b294179d41().GetLabelFont();
 
             for (int i = 0; i < filterComboBox.Items.Count; i++)
             {
                 var item = (com.TalnoNor.Trading.util.Utils.ComboItem)filterComboBox.Items[i];
                 var enumName = EnumHelper.EnumText.GetTextKey<CatalougeOperationType>((CatalougeOperationType)item.value);
-                item.Text = Resources.Localizer.GetString(enumName);
+                item.Text = Charting.Localization2.Translate(enumName);
             }
 
             foreach (var localizableControl in scrollablePanel.__nab27e84bbbcaf8d9dd31c134().Controls.OfType<global::Charting.ILocalizable>())
@@ -183,10 +183,10 @@ namespace App.Panels
                 return;
             }
 
-            var categoryControl = scrollablePanel.__nab27e84bbbcaf8d9dd31c134().Controls.OfType<CategoryControl>().FirstOrDefault(control => control.Category == product.__nfe834e97d85ee31435028c0c());
+            var categoryControl = scrollablePanel.__nab27e84bbbcaf8d9dd31c134().Controls.OfType<CategoryControl>().FirstOrDefault(control => control.Category == product.GetCategory());
             if (categoryControl == null)
             {
-                categoryControl = new CategoryControl(product.__nfe834e97d85ee31435028c0c()) { Dock = System.Windows.Forms.DockStyle.Top};
+                categoryControl = new CategoryControl(product.GetCategory()) { Dock = System.Windows.Forms.DockStyle.Top};
                 categoryControl.ProductActionClick += ProductActionButtonClick;
                 categoryControl.CollapsedChanged += CategoryExpandedStateChanged;
 
@@ -207,7 +207,7 @@ namespace App.Panels
             {
                 // If the product's category changed, it is moved. The old category control is
                 // removed once it becomes empty, so no empty headers stay behind.
-                if (categoryControl.Category != product.__nfe834e97d85ee31435028c0c())
+                if (categoryControl.Category != product.GetCategory())
                 {
                     categoryControl.RemoveProduct(product.__nb4423d8dd23c9c5c8b2fce91());
                     if (categoryControl.ProductCount == 0)
@@ -309,7 +309,7 @@ namespace App.Panels
         {
             filterComboBox.Items.Clear();
             Bindings2.ComboBoxHelper.gfr<CatalougeOperationType>(filterComboBox);
-            Bindings2.ComboBoxHelper.gfp(filterComboBox, CatalougeOperationType.DISPLAY_ALL);
+            Bindings2.ComboBoxHelper.SelectItem(filterComboBox, CatalougeOperationType.DISPLAY_ALL);
         }
 
         private bool ProductMatchesFilter(Product entitlementProduct)

@@ -56,7 +56,7 @@ internal partial class ProductRequestsPanel : ApplicationPanelBase
 		};
 		gridPanel.Controls.Add(quickTable);
 		quickTable.BindTable(new ProductRequestTableModel(FeatureToggles.CurrentSessionSettings, null), this);
-		quickTable.AutoResizeColumns = true;
+		quickTable.AutoSizeColumns = true;
 		quickTable.Dock = DockStyle.Fill;
 		quickTable.AfterButtonItem += OnCellButtonClick;
 		// Default sort is column 3.
@@ -163,7 +163,7 @@ internal partial class ProductRequestsPanel : ApplicationPanelBase
 			if (i == 4)
 			{
 				style = new CellStyle();
-				style.ButtonFlags = 174;
+				style.Kind = 174;
 				style.Image = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
 				style.HoverImage = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
 				// The remove button is enabled only on the row matching the product's current
@@ -173,7 +173,7 @@ internal partial class ProductRequestsPanel : ApplicationPanelBase
 			}
 			if (style != null)
 			{
-				row.Cells[i, true].IsDisabled = !flag;
+				row.Cells[i, true].IsEnabled = !flag;
 				row.Cells[i, true].Style = style;
 			}
 		}
@@ -213,7 +213,7 @@ internal partial class ProductRequestsPanel : ApplicationPanelBase
 		{
 			return;
 		}
-		foreach (ProductHistoryItem item in await dCache.GetHistoryAsync(from, to))
+		foreach (ProductHistoryItem item in await dCache.GetTradeHistoryAsync(from, to))
 		{
 			AddHistoryItem(item);
 		}
@@ -224,7 +224,7 @@ internal partial class ProductRequestsPanel : ApplicationPanelBase
 		EntitlementCache dCache = Core?.AccountData?.DCache?.GetEntitlementCache();
 		if (dCache != null)
 		{
-			return dCache.CancelRequestAsync(productId);
+			return dCache.CancelAsync(productId);
 		}
 		return Task.CompletedTask;
 	}
@@ -242,7 +242,7 @@ internal partial class ProductRequestsPanel : ApplicationPanelBase
 	private void OnDateRangeChanged(DateRangeChangedArgs prms)
 	{
 		quickTable.ResetRows();
-		LoadHistoryAsync(prms.From, prms.To);
+		LoadHistoryAsync(prms.StartTime, prms.EndTime);
 	}
 
 	/// <summary>
@@ -258,8 +258,8 @@ internal partial class ProductRequestsPanel : ApplicationPanelBase
 		if (model != null)
 		{
 			string text = $"{DateFormatter.FormatDateTime(model.DateTime)} {model.Status} {model.Name}";
-			string text2 = Localizer.GetString("panel.Products.Request.CancelRequest");
-			if (AdvancedMessageBox.ShowWithFocus(string.Format(Localizer.GetString("panel.Products.Request.CancelRequest.Message"), text), text2, MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Question, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None) == DialogResult.Yes)
+			string text2 = Charting.Localization2.Translate("panel.Products.Request.CancelRequest");
+			if (AdvancedMessageBox.ShowWithFocus(string.Format(Charting.Localization2.Translate("panel.Products.Request.CancelRequest.Message"), text), text2, MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Question, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None) == DialogResult.Yes)
 			{
 				CancelRequestAsync(model.Number);
 			}

@@ -81,8 +81,8 @@ public partial class ProductsPanel : ApplicationPanelBase
 		{
 			dCache.ProductStatusChanged += UpdateProductView;
 			dCache.ProductUpdated += UpdateProductView;
-			dCache.RequestResponseReceived += OnRequestResponse;
-			dCache.ProductsReloaded += ReloadAll;
+			dCache.ProductMessageReceived += OnRequestResponse;
+			dCache.Cleared += ReloadAll;
 		}
 		ThemeChanged();
 		Localize();
@@ -154,8 +154,8 @@ public partial class ProductsPanel : ApplicationPanelBase
 		{
 			dCache.ProductStatusChanged -= UpdateProductView;
 			dCache.ProductUpdated -= UpdateProductView;
-			dCache.RequestResponseReceived -= OnRequestResponse;
-			dCache.ProductsReloaded -= ReloadAll;
+			dCache.ProductMessageReceived -= OnRequestResponse;
+			dCache.Cleared -= ReloadAll;
 		}
 		base.destroy();
 	}
@@ -165,7 +165,7 @@ public partial class ProductsPanel : ApplicationPanelBase
 		return "NAME_PRODUCTS_PANEL";
 	}
 
-	public override string PanelHeader => Localizer.GetString("panel.Products");
+	public override string PanelHeader => Charting.Localization2.Translate("panel.Products");
 
 	/// <summary>
 	/// Cache events can arrive off the UI thread, so this marshals synchronously with Invoke before
@@ -270,8 +270,8 @@ public partial class ProductsPanel : ApplicationPanelBase
 		// prompts in every instance of this panel.
 		if (showConfirmations)
 		{
-			string text = Localizer.GetString("panel.Products.Unsubscribe.PopupMessageCaption");
-			if (AdvancedMessageBox.ShowWithInstrumentAndWarnings(string.Format(Localizer.GetString("panel.Products.Unsubscribe.PopupMessage"), product.GetProductName()), text, MessageBoxButtons.YesNo, ref showConfirmations, null, null, null, null, true, Localizer.GetString("panel.Products.Unsubscribe.WarningMessage")) != DialogResult.Yes)
+			string text = Charting.Localization2.Translate("panel.Products.Unsubscribe.PopupMessageCaption");
+			if (AdvancedMessageBox.ShowWithInstrumentAndWarnings(string.Format(Charting.Localization2.Translate("panel.Products.Unsubscribe.PopupMessage"), product.GetProductName()), text, MessageBoxButtons.YesNo, ref showConfirmations, null, null, null, null, true, Charting.Localization2.Translate("panel.Products.Unsubscribe.WarningMessage")) != DialogResult.Yes)
 			{
 				return;
 			}
@@ -283,8 +283,8 @@ public partial class ProductsPanel : ApplicationPanelBase
 	{
 		if (showConfirmations)
 		{
-			string caption = Localizer.GetString("panel.Products.Subscribe.PopupMessageCaption");
-			if (AdvancedMessageBox.ShowMessage(Localizer.GetString("panel.Products.Subscribe.PopupMessage"), caption, MessageBoxButtons.OK, ref showConfirmations, AdvancedMessageBoxIcon.Information, null, true) != DialogResult.OK)
+			string caption = Charting.Localization2.Translate("panel.Products.Subscribe.PopupMessageCaption");
+			if (AdvancedMessageBox.ShowMessage(Charting.Localization2.Translate("panel.Products.Subscribe.PopupMessage"), caption, MessageBoxButtons.OK, ref showConfirmations, AdvancedMessageBoxIcon.Information, null, true) != DialogResult.OK)
 			{
 				return;
 			}
@@ -314,12 +314,12 @@ public partial class ProductsPanel : ApplicationPanelBase
 	private Task CancelRequestAsync(EntitlementCache entitlementSystemCache, Product product)
 	{
 		string text = $"{product.GetRequestDate()} {product.GetRequestType()} {product.GetProductName()}";
-		string text2 = Localizer.GetString("panel.Products.Request.CancelRequest");
-		if (AdvancedMessageBox.ShowWithFocus(string.Format(Localizer.GetString("panel.Products.Request.CancelRequest.Message"), text), text2, MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Question, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None) != DialogResult.Yes)
+		string text2 = Charting.Localization2.Translate("panel.Products.Request.CancelRequest");
+		if (AdvancedMessageBox.ShowWithFocus(string.Format(Charting.Localization2.Translate("panel.Products.Request.CancelRequest.Message"), text), text2, MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Question, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None) != DialogResult.Yes)
 		{
 			return Task.FromResult(result: false);
 		}
-		return entitlementSystemCache.CancelRequestAsync(product.GetProductId());
+		return entitlementSystemCache.CancelAsync(product.GetProductId());
 	}
 
 	private void UpdateSubscriptionsTabText()
@@ -329,7 +329,7 @@ public partial class ProductsPanel : ApplicationPanelBase
 		if (tabHost?.TabStrip.TabItems.Count > 0)
 		{
 			// For example, 5 categories gives "Subscriptions (5)" with the localized label.
-			string text = $"{Localizer.GetString("panel.Products.Tab.Subscriptions")} ({subscriptionsPanel.CategoryCount})";
+			string text = $"{Charting.Localization2.Translate("panel.Products.Tab.Subscriptions")} ({subscriptionsPanel.CategoryCount})";
 			tabHost.TabStrip.TabItems[0].Text = text;
 			tabHost.TabStrip.Invalidate();
 		}

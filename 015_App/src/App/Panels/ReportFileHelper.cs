@@ -20,7 +20,7 @@ namespace App.Panels
                 name = name.Replace(c, '_');
             }
             string fileName = name + " " + DateTime.Now.ToString("yyyy-MM-dd HH-mm-ss") + (extension ?? string.Empty);
-            return Path.Combine(global::Resources.ProjectPaths.GetReportsDirectory(), fileName);
+            return Path.Combine(global::Resources.ProjectPaths.GetLastReportExportDir(), fileName);
         }
 
         /// <summary>Tells the user the report was saved and where (the caption names what was saved).</summary>

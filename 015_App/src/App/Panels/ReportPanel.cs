@@ -106,7 +106,7 @@ namespace App.Panels
 			// panels.
 			if (FeatureToggles.MultiToolsGUI())
 				return;
-			if (ActionGate.IsLocked())
+			if (ActionGate.IsEnabled())
 				return;
 			if (sender.IgnoreAccountLinkedWorkspace && sender.IsDisabledByAccountLinkedWorkspace)
 				return;
@@ -133,7 +133,7 @@ namespace App.Panels
 				m_newReportsControl.Localize();
 
 			HelpTopic = "NewReport.helpIndex";
-			prvStatus.Description = Localizer.GetString("screen.reports.reports.info");
+			prvStatus.Description = Charting.Localization2.Translate("screen.reports.reports.info");
 		}
 
 		public override void populate()
@@ -154,7 +154,7 @@ namespace App.Panels
 		{
 			get
 			{
-				return Localizer.GetString("ribbon.tools.reports");
+				return Charting.Localization2.Translate("ribbon.tools.reports");
 			}
 
 		}
@@ -180,13 +180,13 @@ namespace App.Panels
 		{
 			base.OnDetachedChanged();
 			// This reads the selector without a null check, so it must not run after destroy.
-			m_newReportsControl.LayoutEnabled = m_detached;
+			m_newReportsControl.LayoutEnabled = IsDetached;
 		}
 
 		void m_newReportsControl_StartExporting(bool preview)
 		{
 			prvStatus.StatusType = StatusType.proceeding;
-			prvStatus.Description = Localizer.GetString("screen.reports.reports.loading");
+			prvStatus.Description = Charting.Localization2.Translate("screen.reports.reports.loading");
 			m_bottomInfo.Text = string.Empty;
 			m_bottomInfo.Visible = false;
 			OnResize(EventArgs.Empty);
@@ -201,7 +201,7 @@ namespace App.Panels
 			if (pTable == null && report == null)
 			{
 				prvStatus.StatusType = StatusType.error;
-				prvStatus.Description = Localizer.GetString("screen.reports.reports.Canceled");
+				prvStatus.Description = Charting.Localization2.Translate("screen.reports.reports.Canceled");
 				FinishDownloadingReport(prvStatus.Description);
 				return;
 			}
@@ -209,7 +209,7 @@ namespace App.Panels
 			else if (report == null || report.m_Tables.Count == 0 || report.m_Tables[0].Rows.Count == 0)
 			{
 				prvStatus.StatusType = StatusType.error;
-				prvStatus.Description = Localizer.GetString("screen.reports.reports.noData");
+				prvStatus.Description = Charting.Localization2.Translate("screen.reports.reports.noData");
 				FinishDownloadingReport(prvStatus.Description);
 				// When the report reports a status, the server's error text replaces the "no data"
 				// message through FinishHTMLVizualization.
@@ -236,21 +236,21 @@ namespace App.Panels
 				case ExportType.Excel:
 					{
 						prvStatus.StatusType = StatusType.proceeding;
-						prvStatus.Description = Localizer.GetString("screen.reports.reports.ExpingToExcel");
+						prvStatus.Description = Charting.Localization2.Translate("screen.reports.reports.ExpingToExcel");
 						VizualizeExcelReport(report, pTable);
 						break;
 					}
 				case ExportType.Html:
 					{
 						prvStatus.StatusType = StatusType.proceeding;
-						prvStatus.Description = Localizer.GetString("screen.reports.reports.ExpingToHTML");
+						prvStatus.Description = Charting.Localization2.Translate("screen.reports.reports.ExpingToHTML");
 						exportedFilePath = ExportToHtml(report, pTable, true, new VizualizationCallback(VizualizeHTMLReport_finish));
 						break;
 					}
 				case ExportType.Csv:
 					{
 						prvStatus.StatusType = StatusType.proceeding;
-						prvStatus.Description = Localizer.GetString("screen.reports.reports.ExpingToCSV");
+						prvStatus.Description = Charting.Localization2.Translate("screen.reports.reports.ExpingToCSV");
 						exportedFilePath = VizualizeCSVReport(report, pTable);
 						break;
 					}
@@ -290,7 +290,7 @@ namespace App.Panels
 
 			if (execelType == null)
 			{
-				AdvancedMessageBox.ShowWithFocus(Localizer.GetString("screen.exportTable.InstallExcelfirstPlease"), Localizer.GetString("screen.exportTable.Warning"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Exclamation, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
+				AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("screen.exportTable.InstallExcelfirstPlease"), Charting.Localization2.Translate("screen.exportTable.Warning"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Exclamation, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
 				FinishExcelVizualization(false);
 				return;
 			}
@@ -332,10 +332,10 @@ namespace App.Panels
 				//Add sheets, table by table included
 				foreach (ReportTable tbl in lastReport.m_Tables)
 				{
-					string tableName = Localizer.Translate(tbl.TableType);
+					string tableName = Charting.Localization2.Translate(tbl.TableType);
 					if (!string.IsNullOrEmpty(tbl.Filter))
 					{
-						tableName += " (" + Localizer.GetString(tbl.Filter) + ")";
+						tableName += " (" + Charting.Localization2.Translate(tbl.Filter) + ")";
 					}
 
 					_excel.FillRow(new string[] { tableName }, row, 1, new bool[] { true });
@@ -408,7 +408,7 @@ namespace App.Panels
 							// an empty string. Other values go through the session's date
 							// formatter.
 							if (tbl.Columns[j].ComparingType == QuickTableComparingType.Time)
-								valToPrint = (DateTime)tbl.Rows[i].Cells[j].DateTimeValue != DateTime.MinValue ? (object)AppContext.AppSession().GetDateTimeFormatter().Format((DateTime)tbl.Rows[i].Cells[j].DateTimeValue, AppContext.AppSession().AccountData.DCache) : string.Empty;
+								valToPrint = (DateTime)tbl.Rows[i].Cells[j].DateTimeValue != DateTime.MinValue ? (object)AppContext.AppSession().GetSettings().ToLocalTime((DateTime)tbl.Rows[i].Cells[j].DateTimeValue, AppContext.AppSession().AccountData.DCache) : string.Empty;
 
 							cells[j] = valToPrint;
 							visible[j] = !hiddenColumns.Contains(j);
@@ -451,7 +451,7 @@ namespace App.Panels
 			else
 			{
 				prvStatus.StatusType = StatusType.error;
-				prvStatus.Description = Localizer.GetString("screen.reports.reports.ExpToExcelErr");
+				prvStatus.Description = Charting.Localization2.Translate("screen.reports.reports.ExpToExcelErr");
 			}
 			FinishDownloadingReport(prvStatus.Description);
 		}
@@ -470,12 +470,12 @@ namespace App.Panels
 			else if (result == "ERROR")
 			{
 				prvStatus.StatusType = StatusType.error;
-				prvStatus.Description = Localizer.GetString("screen.reports.reports.ExpToPDFErr");
+				prvStatus.Description = Charting.Localization2.Translate("screen.reports.reports.ExpToPDFErr");
 			}
 			else
 			{
 				prvStatus.StatusType = StatusType.error;
-				prvStatus.Description = Localizer.GetString("screen.reports.reports.Canceled");
+				prvStatus.Description = Charting.Localization2.Translate("screen.reports.reports.Canceled");
 			}
 			FinishDownloadingReport(prvStatus.Description);
 		}
@@ -488,7 +488,7 @@ namespace App.Panels
 		{
 			// set file name
 			repName = !string.IsNullOrEmpty(repParams.ReportName) ? repParams.ReportName : "";
-			repName = Localizer.Translate(repName);
+			repName = Charting.Localization2.Translate(repName);
 			countRecords = -1;
 			if (report.m_Tables.Count > 0)
 			{
@@ -588,7 +588,7 @@ namespace App.Panels
 				// Placeholders such as {3.1} and {3.2} are label and value pairs; both are filled
 				// or both are blanked so that no label appears without its value.
 				header = header.Replace("{3.2}", param.ClientParams.When().ToString());
-				header = header.Replace("{3.1}", Localizer.GetString("screen.reports.reportHeaders.date"));
+				header = header.Replace("{3.1}", Charting.Localization2.Translate("screen.reports.reportHeaders.date"));
 			}
 			else
 			{
@@ -606,7 +606,7 @@ namespace App.Panels
 			if (acNo.ToLower() != "all users" && !string.IsNullOrEmpty(acNo)) // "all users" is the texts (From BOE)
 			{
 				header = header.Replace("{5.2}", acNo);
-				header = header.Replace("{5.1}", Localizer.GetString("screen.reports.reportHeaders.account"));
+				header = header.Replace("{5.1}", Charting.Localization2.Translate("screen.reports.reportHeaders.account"));
 			}
 			else
 			{
@@ -619,7 +619,7 @@ namespace App.Panels
 			{
 				owner = param.ClientParams.Owner();
 				header = header.Replace("{7.2}", owner);
-				header = header.Replace("{7.1}", Localizer.GetString("screen.reports.reportHeaders.owner"));
+				header = header.Replace("{7.1}", Charting.Localization2.Translate("screen.reports.reportHeaders.owner"));
 			}
 			else
 			{
@@ -632,7 +632,7 @@ namespace App.Panels
 			{
 				currency = param.ClientParams.Currency();
 				header = header.Replace("{9.2}", currency);
-				header = header.Replace("{9.1}", Localizer.GetString("screen.reports.reportHeaders.currancy"));
+				header = header.Replace("{9.1}", Charting.Localization2.Translate("screen.reports.reportHeaders.currancy"));
 			}
 			else
 			{
@@ -646,11 +646,11 @@ namespace App.Panels
 			{
 				string fromDate = param.ClientParams.Period().From().ToString();
 				header = header.Replace("{11.2}", fromDate);
-				header = header.Replace("{11.1}", Localizer.GetString("screen.reports.reportHeaders.from"));
+				header = header.Replace("{11.1}", Charting.Localization2.Translate("screen.reports.reportHeaders.from"));
 
 				string toDate = param.ClientParams.Period().To().ToString();
 				header = header.Replace("{13.2}", toDate);
-				header = header.Replace("{13.1}", Localizer.GetString("screen.reports.reportHeaders.to"));
+				header = header.Replace("{13.1}", Charting.Localization2.Translate("screen.reports.reportHeaders.to"));
 			}
 			else
 			{
@@ -725,20 +725,20 @@ namespace App.Panels
 							 // so only the name is kept.
 							 if (!Localizer.HasKey("AdditionalProperty.customReport"))
 							 {
-								 tableName = Localizer.GetString("AdditionalProperty.customReport") + " ";
+								 tableName = Charting.Localization2.Translate("AdditionalProperty.customReport") + " ";
 							 }
 							 else
 								 tableName = "";
 
-							 tableName = Localizer.Translate(repNameCut);
+							 tableName = Charting.Localization2.Translate(repNameCut);
 						 }
 						 else
-							 tableName = Localizer.Translate(tableName);
+							 tableName = Charting.Localization2.Translate(tableName);
 					 }
 
 					 if (!string.IsNullOrEmpty(tbl.Filter))
 					 {
-						 tableName = tableName + " (" + Localizer.GetString(tbl.Filter) + ")";
+						 tableName = tableName + " (" + Charting.Localization2.Translate(tbl.Filter) + ")";
 					 }
 				}
 				catch(Exception )
@@ -793,7 +793,7 @@ namespace App.Panels
 					// An empty table gets a single row spanning every column, including hidden
 					// columns.
 					sb.Append("<td class='string_cell' style='text-align:center;' colspan='" + tbl.Columns.Count + "'>");
-					sb.Append(Localizer.GetString("screen.reports.reports.noItemAvailable"));
+					sb.Append(Charting.Localization2.Translate("screen.reports.reports.noItemAvailable"));
 					sb.Append("</td>");
 					sb.Append("</tr>");
 				}
@@ -817,9 +817,9 @@ namespace App.Panels
 						// Single-column tables translate each cell as a key, and other tables use
 						// the default-prefix lookup.
 						if(oneColumnTable)
-							cellVal = Localizer.GetString(cellVal);
+							cellVal = Charting.Localization2.Translate(cellVal);
 						else
-							cellVal = Localizer.GetStringWithDefaultPrefix(cellVal);
+							cellVal = Charting.Localization2.ExpandDollarKeys(cellVal);
 
 						if (!oneColumnTable)
 						{
@@ -830,7 +830,7 @@ namespace App.Panels
 
 							// For time columns the formatted date replaces the translated value.
 							if (tbl.Columns[j].ComparingType == QuickTableComparingType.Time)
-								cellVal = (DateTime)tbl.Rows[i].Cells[j].DateTimeValue != DateTime.MinValue ? AppContext.AppSession().GetDateTimeFormatter().Format((DateTime)tbl.Rows[i].Cells[j].DateTimeValue, AppContext.AppSession().AccountData.DCache).ToString() : string.Empty;
+								cellVal = (DateTime)tbl.Rows[i].Cells[j].DateTimeValue != DateTime.MinValue ? AppContext.AppSession().GetSettings().ToLocalTime((DateTime)tbl.Rows[i].Cells[j].DateTimeValue, AppContext.AppSession().AccountData.DCache).ToString() : string.Empty;
 
 							sb.Append(cellVal);
 							sb.Append("</td>");
@@ -927,12 +927,12 @@ namespace App.Panels
 			{
 				if (errMess == "cancel")
 				{
-					prvStatus.Description = Localizer.GetString("screen.reports.reports.Canceled");
+					prvStatus.Description = Charting.Localization2.Translate("screen.reports.reports.Canceled");
 					prvStatus.StatusType = StatusType.error;
 				}
 				else
 				{
-					prvStatus.Description = Localizer.GetString("screen.reports.reports.ExpToHTMLErr");
+					prvStatus.Description = Charting.Localization2.Translate("screen.reports.reports.ExpToHTMLErr");
 					prvStatus.StatusType = StatusType.error;
 				}
 			}
@@ -984,14 +984,14 @@ namespace App.Panels
 				foreach (var rep in report.m_Tables)
 				{
 					string tableName;
-					var langResult = Localizer.ContainsKey("AdditionalProperty." + rep.TableType);
+					var langResult = Localizer.HasKey("AdditionalProperty." + rep.TableType);
 					if (langResult)
-						tableName = Localizer.GetString("AdditionalProperty." + rep.TableType);
+						tableName = Charting.Localization2.Translate("AdditionalProperty." + rep.TableType);
 					else
-						tableName = Localizer.GetString(rep.TableType);
+						tableName = Charting.Localization2.Translate(rep.TableType);
 					if (!string.IsNullOrEmpty(rep.Filter))
 					{
-						tableName = tableName + " (" + Localizer.GetString(rep.Filter) + ")";
+						tableName = tableName + " (" + Charting.Localization2.Translate(rep.Filter) + ")";
 					}
 
 					ExportInfo exportInfo = new ExportInfo(rep);
@@ -1037,12 +1037,12 @@ namespace App.Panels
 			else if (result == "ERROR")
 			{
 				prvStatus.StatusType = StatusType.error;
-				prvStatus.Description = Localizer.GetString("screen.reports.reports.ExpToCSVErr");
+				prvStatus.Description = Charting.Localization2.Translate("screen.reports.reports.ExpToCSVErr");
 			}
 			else
 			{
 				prvStatus.StatusType = StatusType.error;
-				prvStatus.Description = Localizer.GetString("screen.reports.reports.Canceled");
+				prvStatus.Description = Charting.Localization2.Translate("screen.reports.reports.Canceled");
 			}
 			FinishDownloadingReport(prvStatus.Description);
 		}
@@ -1054,7 +1054,7 @@ namespace App.Panels
 		/// </summary>
 		public static void OpenReport(ExportType reportType, Report report, ReportGenerationParams pTable, ReportPanel parent)
 		{
-			ReportPanel rep = (ReportPanel)PanelManager.PanelFactory.GetSingleInstancePanel("NEWREPORTSPANEL", true, true, true);
+			ReportPanel rep = (ReportPanel)PanelManager.Instance.GetSingleInstancePanel("NEWREPORTSPANEL", true, true, true);
 
 			if (rep == null)
 				return;
@@ -1098,12 +1098,12 @@ namespace App.Panels
 
 			// pTable is dereferenced here without a null check.
 			if (!string.IsNullOrEmpty(pTable.ReportName))
-				Text = Localizer.GetString(pTable.ReportName);
+				Text = Charting.Localization2.Translate(pTable.ReportName);
 		}
 
 		public static void ShowReportForUser(com.TalnoNor.Trading.AllowedReport report, string user)
 		{
-			ReportPanel rep = (ReportPanel)PanelManager.PanelFactory.GetSingleInstancePanel("NEWREPORTSPANEL", true, true, true);
+			ReportPanel rep = (ReportPanel)PanelManager.Instance.GetSingleInstancePanel("NEWREPORTSPANEL", true, true, true);
 			if (rep == null)
 				return;
 
@@ -1122,7 +1122,7 @@ namespace App.Panels
 
 			// Loading goes through the dock manager before the panel is populated, so the report
 			// types load into a docked control.
-			Application2.DockManager.LoadPanelIfNotExists(rep, true, false);
+			Application2.Instance.LoadPanelIfNotExists(rep, true, false);
 			if (rep != null)
 			{
 				rep.SetPanelMode();
@@ -1152,7 +1152,7 @@ namespace App.Panels
 				DataCache dCache = ((CachedInstrument)AppContext.AppSession().AccountData.InstrumentService.GetInstrumentByTradableIdRouteId(ins[0].TradableId, ins[0].RouteId)).DataCache;
 				// A null cache or a missing report title ends the call quietly; the lookup is by
 				// the exact title string.
-				AllowedReport rep = dCache?.Reports().GetFromTitle("_REPORTKEY_Contract Specification Report");
+				AllowedReport rep = dCache?.GetReportsCache().GetFromTitle("_REPORTKEY_Contract Specification Report");
 				if (rep == null)
 					return;
 

@@ -139,10 +139,10 @@ namespace App.Panels
 			this.Controls.Add(this.PositionStore);
 
 			this.PositionStore.qdv = true;
-			this.PositionStore.qeb = true;
+			this.PositionStore.AllowSorting = true;
 			this.PositionStore.qjw = true;
 			this.PositionStore.qiq = 0;
-			this.PositionStore.qir = false;
+			this.PositionStore.ShowFilterRow = false;
 			this.PositionStore.qhw = true;
 			this.PositionStore.qdn = true;
 			this.PositionStore.AllowTotal = false;
@@ -150,15 +150,15 @@ namespace App.Panels
 			this.PositionStore.MouseDoubleClick += new MouseEventHandler(this.Table_MouseDoubleClick);
 			this.PositionStore.CellClicked += new CellClickEventHandler(Table_CellClicked);
 
-			this.PositionStore.qdi = new QuickTable.AmountTextHandler(
+			this.PositionStore.AmountText = new QuickTable.AmountTextHandler(
 				 this.SetAmountText);
 
-			PositionStore.qer = toolBar;
+			PositionStore.PopupMenu = toolBar;
 		}
 
 		private void InitializeMenu()
 		{
-			System.Windows.Forms.ToolStripMenuItem openResources = new ToolStripMenuItem(Localizer.GetString("panel.News.menu.view"));
+			System.Windows.Forms.ToolStripMenuItem openResources = new ToolStripMenuItem(Charting.Localization2.Translate("panel.News.menu.view"));
 			openResources.Click += new System.EventHandler(this.ViewMenuItem_Click);
 			openResources.Name = "panel.News.menu.view";
 			openResources.Tag = "panel.News.menu.view";
@@ -196,7 +196,7 @@ namespace App.Panels
 			if (columnIndex != 6) { return; } // работаем только с ссылкой
 			try
 			{
-				RssItemRow rq = table.Rows[rowIndex].rjr as RssItemRow;
+				RssItemRow rq = table.Rows[rowIndex].Item as RssItemRow;
 				if (rq != null && columnIndex == 6)
 				{
 					object val;
@@ -220,7 +220,7 @@ namespace App.Panels
 
 		private void ApplyCellStyles(int indexColumn, TableRow row)
 		{
-			if (PositionStore == null || row == null || !(row.rjr is RssItemRow))
+			if (PositionStore == null || row == null || !(row.Item is RssItemRow))
 			{
 				return;
 			}
@@ -240,14 +240,14 @@ namespace App.Panels
 				if (i == 6)
 				{
 					data = new CellStyle();
-					data.rgp = 51;
-					data.rgy = true;
+					data.Kind = 51;
+					data.IsLink = true;
 					isUnderline = true;
 				}
 				if (data != null)
 				{
-					row.rjl[i, true].avxf = !isUnderline;
-					row.rjl[i, true].qwy = data;
+					row.Cells[i, true].IsEnabled = !isUnderline;
+					row.Cells[i, true].Style = data;
 				}
 			}
 		}
@@ -266,7 +266,7 @@ namespace App.Panels
 
 			if (qtis == null || qtis.Count == 0) { return; }
 			// Only the first selected row is used, even when several are selected.
-			Collection<SyndicationLink> links = (qtis[0].rjr as RssItemRow).SyndicationItem.Links;
+			Collection<SyndicationLink> links = (qtis[0].Item as RssItemRow).SyndicationItem.Links;
 
 			if (links != null)
 			{
@@ -335,7 +335,7 @@ namespace App.Panels
 				// The list is rebuilt in place; every enabled source comes back checked, so
 				// earlier unchecks are lost until saved settings are applied again.
 				chosenSources.Clear();
-				foreach (FeedSourceInfo sfd in Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__nb114205cc8c35d47aedcd293().igcB())
+				foreach (FeedSourceInfo sfd in Core2.AppContext.AppSession().GetSettings().__nb114205cc8c35d47aedcd293().igcB())
 				{
 					if (sfd.__n5be5bd3448e8684eae2515dc())
 					{
@@ -413,14 +413,14 @@ namespace App.Panels
 						}
 						else
 						{
-							RssItemRow rqi = key.rjr as RssItemRow;
+							RssItemRow rqi = key.Item as RssItemRow;
 							// A row found again was already shown once; it is greyed only the
 							// first time, so repeated reloads do not repaint it.
 							if (!rqi.IsHighlighted)
 							{
 								rqi.IsHighlighted = true;
 								key.BackColor = this.oldItemBackColor;
-								key.RefreshColumns(key.rjr);
+								key.RefreshColumns(key.Item);
 							}
 						}
 					}
@@ -465,10 +465,10 @@ namespace App.Panels
 				themeChanged = false;
 				foreach (TableRow rowChange in PositionStore.Rows)
 				{
-					if ((rowChange.rjr as RssItemRow).IsHighlighted)
+					if ((rowChange.Item as RssItemRow).IsHighlighted)
 					{
 						rowChange.BackColor = oldItemBackColor;
-						rowChange.RefreshColumns(rowChange.rjr);
+						rowChange.RefreshColumns(rowChange.Item);
 					}
 				}
 				PositionStore.RequestRepaint();
@@ -505,12 +505,12 @@ namespace App.Panels
 
 			if (sourceSelector == null) { return; }
 
-			this.sourceSelector.AllItemsText = Localizer.GetString("panel.Rss.AllSources");
-			this.sourceSelector.NoItemsText = Localizer.GetString("panel.Rss.NoneSources");
-			this.sourceSelector.ItemsCheckedText = Localizer.GetString("panel.Rss.FeedsChecked");
+			this.sourceSelector.AllItemsText = Charting.Localization2.Translate("panel.Rss.AllSources");
+			this.sourceSelector.NoItemsText = Charting.Localization2.Translate("panel.Rss.NoneSources");
+			this.sourceSelector.ItemsCheckedText = Charting.Localization2.Translate("panel.Rss.FeedsChecked");
 			this.sourceSelector.RefreshButtonText();
 
-			this.PositionStore.qbt = Localizer.GetString("panel.Rss.NoDataToDisplay");
+			this.PositionStore.EmptyText = Charting.Localization2.Translate("panel.Rss.NoDataToDisplay");
 		}
 
 		public override void ThemeChanged()
@@ -527,7 +527,7 @@ namespace App.Panels
 		{
 			get
 			{
-				return Localizer.GetString("panel.Rss");
+				return Charting.Localization2.Translate("panel.Rss");
 			}
 		}
 
@@ -570,7 +570,7 @@ namespace App.Panels
 				ArrayList arrayList = base.Properties;
 				// Only the checked tags are saved; names come back from the configured sources
 				// when reloaded.
-				arrayList.Add(new PropertyItem("defaultRssSourcesToCheck", SettingsSerializer.__n6a96c914c131c9342113c71d(this.CheckedSourceTags), 3, "property.hidden"));
+				arrayList.Add(new PropertyItem("defaultRssSourcesToCheck", SettingsSerializer.Serialize(this.CheckedSourceTags), 3, "property.hidden"));
 				return arrayList;
 			}
 		}
@@ -579,7 +579,7 @@ namespace App.Panels
 		{
 			base.callBack(properties);
 
-			PropertyItem qTableColumn = PropertyItem.__n15cc978ea4aca51199574e49(properties, "defaultRssSourcesToCheck");
+			PropertyItem qTableColumn = PropertyItem.Find(properties, "defaultRssSourcesToCheck");
 			if (qTableColumn != null)
 			{
 				this.CheckedSourceTags = SettingsSerializer.__nd764f84be93c8b7a75fc7d42<HashSet<String>>((string)qTableColumn.__n52a838dbc41e7db394fb808d());
@@ -603,7 +603,7 @@ namespace App.Panels
 			}
 
 			// подчищаем NEWS источники 
-			Core2.AppContext.AppSession().__nd5c86dd62025526d7412c49e().__nb114205cc8c35d47aedcd293().hgcB(new RefreshHandler(this.ReloadSources));
+			Core2.AppContext.AppSession().GetSettings().__nb114205cc8c35d47aedcd293().hgcB(new RefreshHandler(this.ReloadSources));
 
 			this.sourceSelector.ValueSelectionChanged -= new EventHandler(this.Selector_ValueSelectionChanged);
 
@@ -611,8 +611,8 @@ namespace App.Panels
 
 
 			PositionStore.MouseDoubleClick -= new MouseEventHandler(this.Table_MouseDoubleClick);
-			this.PositionStore.qdi = null;
-			this.PositionStore.qer = null;
+			this.PositionStore.AmountText = null;
+			this.PositionStore.PopupMenu = null;
 
 			base.Dispose(disposing);
 		}

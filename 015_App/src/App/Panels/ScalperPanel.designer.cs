@@ -108,23 +108,23 @@ namespace App.Panels
         public override void Localize()
         {
             base.Localize();
-			ToolTipHelper.Current().SetToolTip( dynamicCompression, Localizer.GetString( "Scalper.collapseSpreadButton.tooltip" ), false, false );
-			ToolTipHelper.Current().SetToolTip( autoCenter, Localizer.GetString( "Scalper.autoCenterButton.tooltip" ), false, false );
-            ToolTipHelper.Current().SetToolTip(autoTrading, Localizer.GetString("Scalper.autoTradingButton.tooltip"), false, false);
-            ToolTipHelper.Current().SetToolTip( mouseTrading, Localizer.GetString( "Scalper.mouseTradingButton.tooltip" ), false, false );
-			ToolTipHelper.Current().SetToolTip(menuButton, Localizer.GetString("Scalper.menuButton.tooltip"), false, false);
+			ToolTipHelper.Current().SetToolTip( dynamicCompression, Charting.Localization2.Translate( "Scalper.collapseSpreadButton.tooltip" ), false, false );
+			ToolTipHelper.Current().SetToolTip( autoCenter, Charting.Localization2.Translate( "Scalper.autoCenterButton.tooltip" ), false, false );
+            ToolTipHelper.Current().SetToolTip(autoTrading, Charting.Localization2.Translate("Scalper.autoTradingButton.tooltip"), false, false);
+            ToolTipHelper.Current().SetToolTip( mouseTrading, Charting.Localization2.Translate( "Scalper.mouseTradingButton.tooltip" ), false, false );
+			ToolTipHelper.Current().SetToolTip(menuButton, Charting.Localization2.Translate("Scalper.menuButton.tooltip"), false, false);
 			if (symbolLookup != null) symbolLookup.Localize();
-			ToolTipHelper.Current().SetToolTip(usersLookup, Localizer.GetString("Scalper.usersLookup.tooltip"), false, false);
+			ToolTipHelper.Current().SetToolTip(usersLookup, Charting.Localization2.Translate("Scalper.usersLookup.tooltip"), false, false);
 			if (miShowCumulative != null)
 			{
-				miCollapseSpread.Text = Localizer.GetString("panel.scalper.marketDepthChartRender.CollapseSpread");
-				miShowClusters.Text = Localizer.GetString("Scalper.ShowClusterMI");
-				miShowImpuleIndicators.Text = Localizer.GetString("Scalper.ShowImpulseIndicatorMI") + " 1";
-				miShowImpuleIndicators2.Text = Localizer.GetString("Scalper.ShowImpulseIndicatorMI") + " 2";
-				miShowImpuleIndicators3.Text = Localizer.GetString("Scalper.ShowImpulseIndicatorMI") + " 3";
-				miShowCumulative.Text = Localizer.GetString("Scalper.ShowCumulativeMI");
-				miShowSizeChanges.Text = Localizer.GetString("Scalper.ShowSizeChangesMI");
-				miSettings.Text = Localizer.GetString("Scalper.SettingsMI");
+				miCollapseSpread.Text = Charting.Localization2.Translate("panel.scalper.marketDepthChartRender.CollapseSpread");
+				miShowClusters.Text = Charting.Localization2.Translate("Scalper.ShowClusterMI");
+				miShowImpuleIndicators.Text = Charting.Localization2.Translate("Scalper.ShowImpulseIndicatorMI") + " 1";
+				miShowImpuleIndicators2.Text = Charting.Localization2.Translate("Scalper.ShowImpulseIndicatorMI") + " 2";
+				miShowImpuleIndicators3.Text = Charting.Localization2.Translate("Scalper.ShowImpulseIndicatorMI") + " 3";
+				miShowCumulative.Text = Charting.Localization2.Translate("Scalper.ShowCumulativeMI");
+				miShowSizeChanges.Text = Charting.Localization2.Translate("Scalper.ShowSizeChangesMI");
+				miSettings.Text = Charting.Localization2.Translate("Scalper.SettingsMI");
 			}
 
 			if (scalperControl != null) scalperControl.Localize();
@@ -229,7 +229,7 @@ namespace App.Panels
 		{
 			get
 			{
-				return Localizer.GetString("panel.scalper");
+				return Charting.Localization2.Translate("panel.scalper");
 			}
 		}
 
@@ -355,7 +355,7 @@ namespace App.Panels
 			toolBar.Items.Add(miShowSizeChanges);
 			toolBar.Items.Add(new ToolStripSeparator());
 
-			miSettings = new ToolStripMenuItem(Localizer.GetString("panel.menu.ColumnsManager"));
+			miSettings = new ToolStripMenuItem(Charting.Localization2.Translate("panel.menu.ColumnsManager"));
 			miSettings.Tag = "panel.menu.ColumnsManager";
 			miSettings.Click += clickColumnManager;
 			miSettings.MergeIndex = 7;
@@ -450,7 +450,7 @@ namespace App.Panels
 			miShowImpuleIndicators.Checked = scalperControl.ImpulseIndicators[0].Enabled;
 			miShowImpuleIndicators2.Checked = scalperControl.ImpulseIndicators[1].Enabled;
 			miShowImpuleIndicators3.Checked = scalperControl.ImpulseIndicators[2].Enabled;
-			miShowCumulative.Checked = scalperControl.Cumulative.Enabled;
+			miShowCumulative.Checked = scalperControl.Cumulative.Visible;
 			miShowSizeChanges.Checked = scalperControl.SizeChanges.Enabled;
 		}
 
@@ -515,7 +515,7 @@ namespace App.Panels
         }
         void mi_ShowCumulative(object sender, EventArgs e)
         {
-			scalperControl.Cumulative.Enabled = !scalperControl.Cumulative.Enabled;
+			scalperControl.Cumulative.Visible = !scalperControl.Cumulative.Visible;
 
         }
 		void mi_ShowClusters(object sender, EventArgs e)
@@ -649,7 +649,7 @@ namespace App.Panels
 				scalperControl.PopulateLadder();
 			}
 
-			List<Account> accounts = accountData.GetAccountsDataCache().GetAccounts(false, true, false);
+			List<Account> accounts = accountData.GetAccountCache().GetAccounts(false, true, false);
 			LoadLadder(accounts);
 
 			isPopulating = false;
@@ -677,22 +677,22 @@ namespace App.Panels
 
 				if (!string.IsNullOrEmpty(scalperControl.PendingAccountLogin))
 				{
-					firstAccount = accountData.GetAccountsDataCache().GetAccountByLogin(scalperControl.PendingAccountLogin);
+					firstAccount = accountData.GetAccountCache().GetAccountByLogin(scalperControl.PendingAccountLogin);
 					scalperControl.PendingAccountLogin = null;
 				}
 
 				if (firstAccount == null && scalperControl.TradingAccount != null)
 				{
-					firstAccount = accountData.GetAccountsDataCache().GetAccountByLogin(scalperControl.TradingAccount.ToString());
+					firstAccount = accountData.GetAccountCache().GetAccountByLogin(scalperControl.TradingAccount.ToString());
 				}
 				
-				if (firstAccount == null && !string.IsNullOrEmpty(Utils.DefaultAccountId))
+				if (firstAccount == null && !string.IsNullOrEmpty(Utils.DefaultAccountLogin))
 				{
-					firstAccount = accountData.GetAccountsDataCache().GetAccountByLogin(Utils.DefaultAccountId);
+					firstAccount = accountData.GetAccountCache().GetAccountByLogin(Utils.DefaultAccountLogin);
 				}
 				if (firstAccount == null && accountData.IsAdministrator())
 				{
-					firstAccount = accountData.GetAccountsDataCache().GetNullAccount();
+					firstAccount = accountData.GetAccountCache().GetNullAccount();
 				}
 				usersLookup.AddItems(arAccounts, true, firstAccount, true);
 				usersLookup.ShowEnabled = HasMultipleAccounts();
@@ -801,7 +801,7 @@ namespace App.Panels
 		protected override void OnKeyUp(KeyEventArgs e)
 		{
 			base.OnKeyUp(e);
-			var hotkey = KeyGestureParser.GetInstance().Serialize(e);
+			var hotkey = KeyGestureParser.GetInstance().GetKeyString(e);
 			if (string.IsNullOrEmpty(hotkey) || GetActions == null) return;
 			var lastIndex = hotkey.LastIndexOf('+');
 			if (lastIndex != -1)
@@ -819,7 +819,7 @@ namespace App.Panels
 			}
 			if (actionsHook == null)
 				return;
-			switch (actionsHook.GetActionType())
+			switch (actionsHook.GetID())
 			{
 				case TActions.panelCloseOrdersClick:
 				case TActions.ClosePositionMarket:

@@ -49,7 +49,7 @@ namespace App.Panels
 		{
 			get
 			{
-				return this.xfq?.axxd ?? false;
+				return this.xfq?.IsActive ?? false;
 			}
 			set
 			{
@@ -57,7 +57,7 @@ namespace App.Panels
 				{
 					return;
 				}
-				this.xfq.axxd = value;
+				this.xfq.IsActive = value;
 			}
 		}
 
@@ -65,7 +65,7 @@ namespace App.Panels
 		{
 			get
 			{
-				return this.xfq?.axxb ?? false;
+				return this.xfq?.HoverEnabled ?? false;
 			}
 			set
 			{
@@ -73,7 +73,7 @@ namespace App.Panels
 				{
 					return;
 				}
-				this.xfq.axxb = value;
+				this.xfq.HoverEnabled = value;
 			}
 		}
 
@@ -116,7 +116,7 @@ namespace App.Panels
 			// The symbol picker must exist before GetTopPanelButtons runs, because the buttons are
 			// added to the toolbar after both pickers.
 			this.xfs = new AccountLookup.AdvancedSymbolLookup(null, (ChartPane)33, this);
-			this.xfs.SetInstrumentTypeFilter(this.xfs.DataProvider.aeyg);
+			this.xfs.SetInstrumentTypeFilter(this.xfs.DataProvider.InstrumentTypeMask);
 			this.xfs.Size = new Size(200, 25);
 			ButtonPanel.SetToolbarPanelAlignment(this.xfs, AutoHideToolstripPanelAlignment.Left);
 			this.xfs.SymbolChanged += this.OnSymbolChanged;
@@ -138,7 +138,7 @@ namespace App.Panels
 			// fills the space below it.
 			this.xfr.SendToBack();
 			// The header shows the panel's symbol and account, as the depth panel's does.
-			this.zfk = HeaderButtonFlags.SymbolAndAccount;
+			this.headerButtonFlags = HeaderButtonFlags.SymbolAndAccount;
 			this.PopulateContextMenu();
 			this.DragEnter += new DragEventHandler(this.OnPanelDragEnter);
 			this.DragDrop += new DragEventHandler(this.OnPanelDragDrop);
@@ -208,9 +208,9 @@ namespace App.Panels
 			base.Localize();
 			// xfw and xfx are only assigned by GetTopPanelButtons. An override that skips them
 			// passes null here.
-			Controls2.ToolTipHelper.Current2().SetToolTip(this.xft, Localizer.GetString("Scalper.usersLookup.tooltip"), false, false);
-			Controls2.ToolTipHelper.Current2().SetToolTip(this.xfw, Localizer.GetString("Scalper.autoCenterButton.tooltip"), false, false);
-			Controls2.ToolTipHelper.Current2().SetToolTip(this.xfx, Localizer.GetString("Scalper.mouseTradingButton.tooltip"), false, false);
+			Forms2.ToolTipService.Instance().SetToolTip(this.xft, Charting.Localization2.Translate("Scalper.usersLookup.tooltip"), false, false);
+			Forms2.ToolTipService.Instance().SetToolTip(this.xfw, Charting.Localization2.Translate("Scalper.autoCenterButton.tooltip"), false, false);
+			Forms2.ToolTipService.Instance().SetToolTip(this.xfx, Charting.Localization2.Translate("Scalper.mouseTradingButton.tooltip"), false, false);
 			AccountLookup.AdvancedSymbolLookup symbolLookup = this.xfs;
 			if (symbolLookup != null)
 			{
@@ -250,7 +250,7 @@ namespace App.Panels
 			base.SymbolLinking_In(newName, app);
 			// Resolves the linked description through the session instrument cache. When no match
 			// is found, the current symbol is kept.
-			GAIB gaib = ((InstrumentCache)Core2.AppContext.AppSession().AccountData.__nd46f66c1183f27a705a3e7aa()).GetByDescription(newName);
+			GAIB gaib = ((InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache()).GetByDescription(newName);
 			// Skips reselecting the same instrument, which would raise SymbolChanged and echo the
 			// link straight back out.
 			if (gaib != null && this.xfs.SelectedInstrument != gaib)
@@ -363,8 +363,8 @@ namespace App.Panels
 				text2 = Utils.CurrentAccountLogin;
 			}
 			ApplicationHost host = Core2.AppContext.AppSession().AccountData;
-			List<Account> list = host.__n0b99000dc1daeae97c2eac74().oAwB(false, true, false);
-			Account account = host.__n0b99000dc1daeae97c2eac74().lQwB(text2);
+			List<Account> list = host.GetAccountCache().oAwB(false, true, false);
+			Account account = host.GetAccountCache().lQwB(text2);
 			this.xft.AddItems(list, true, account, true);
 			// The picker is enabled only when there is a real choice. With 0 or 1 accounts it
 			// stays disabled.
@@ -384,7 +384,7 @@ namespace App.Panels
 			{
 				// This is a continuation: xfs, which was checked before the await, is used again
 				// after it.
-				gaib = await ((InstrumentCache)Core2.AppContext.AppSession().AccountData.__nd46f66c1183f27a705a3e7aa()).GetForLookupByDescriptionAsync(this.xfv);
+				gaib = await ((InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache()).GetForLookupByDescriptionAsync(this.xfv);
 				this.xfv = null;
 			}
 			this.xfs.ResetLookup(gaib, false);
@@ -470,7 +470,7 @@ namespace App.Panels
 			this.xfw.Checked = this.AutoCenter;
 			this.xfx.Refresh();
 			this.xfw.Refresh();
-			this.xfq.alad();
+			this.xfq.MarkDirty();
 		}
 
 		private void OnPanelDragEnter(object sender, DragEventArgs e)
@@ -519,7 +519,7 @@ namespace App.Panels
 					{
 						// The "#1#" prefix is kept in front of the localized group name, and the
 						// base-settings label is swapped in.
-						item.__n84ef154e96b40e15e710ae06 = "#1#" + Localizer.GetString("property.SeparatorGroup.BaseSettings");
+						item.ParentGroup = "#1#" + Charting.Localization2.Translate("property.SeparatorGroup.BaseSettings");
 					}
 				}
 				// Account and symbol are saved as hidden properties (type 3). callBack reads them
@@ -539,12 +539,12 @@ namespace App.Panels
 		public override void callBack(ArrayList properties)
 		{
 			base.callBack(properties);
-			PropertyItem item = PropertyItem.__n15cc978ea4aca51199574e49(properties, "account");
+			PropertyItem item = PropertyItem.Find(properties, "account");
 			if (item != null)
 			{
 				this.xfu = item.__n52a838dbc41e7db394fb808d().ToString();
 			}
-			item = PropertyItem.__n15cc978ea4aca51199574e49(properties, "symbol");
+			item = PropertyItem.Find(properties, "symbol");
 			if (item != null)
 			{
 				// Only the parsed description is stored here. The instrument is looked up

@@ -61,12 +61,6 @@ namespace App.Panels
             return files.ToArray();
         }
 
-        /// <summary>A value of a script's description (an attribute of its projectType element when special, else an element's text).</summary>
-        public static object GetXmlFieldValue(XmlDocument description, string name, bool isSpecial)
-        {
-            return ProjectRegistry.GetXmlValue(description, name, isSpecial);
-        }
-
         private static Resources.ScriptLookupMode ToLookupMode(global::Charting.ModuleMode mode)
         {
             switch (mode)

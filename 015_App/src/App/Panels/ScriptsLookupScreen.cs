@@ -104,7 +104,7 @@ namespace App.Panels
             importButton.Visible = !Localizer.IsHidden("screen.lookup.scripts.Import");
             StartPosition = FormStartPosition.CenterScreen;
             Font = AppContext2.Current2().GetFonts().GetRegularFont();
-            Icon = Localizer.LoadIcon("resources.Panels.scriptsLookupPanel.ico");
+            Icon = Localizer.GetIcon("resources.Panels.scriptsLookupPanel.ico");
 
             LoadModulesList();
             AppContext.AppSession().AccountData.GetScriptManager().AddScriptRemovedListener(new ScriptChangedHandler(this.OnScriptDeleted));
@@ -132,24 +132,24 @@ namespace App.Panels
             treeView.ContextMenuStrip = _contextMenu;
             treeView.ExpandMemory = ExpandMemoryMode.Remember;
             treeView.SelectionMode = App.Trees.SelectionMode.Single;
-            createNewScriptItem = new ToolStripMenuItem(Localizer.GetString(mode == ScriptLookupMode.Indicator ? "screen.lookup.scripts.createNewScript.indicator" : "screen.lookup.scripts.createNewScript.strategy"));
+            createNewScriptItem = new ToolStripMenuItem(Charting.Localization2.Translate(mode == ScriptLookupMode.Indicator ? "screen.lookup.scripts.createNewScript.indicator" : "screen.lookup.scripts.createNewScript.strategy"));
             createNewScriptItem.Click += new EventHandler(CreateNewScriptItem_Click);
             _contextMenu.Items.Add(createNewScriptItem);
-            editScriptItem = new ToolStripMenuItem(Localizer.GetString("screen.lookup.scripts.editScript"));
+            editScriptItem = new ToolStripMenuItem(Charting.Localization2.Translate("screen.lookup.scripts.editScript"));
             editScriptItem.Click += new EventHandler(EditScriptItem_Click);
             editScriptItem.Enabled = false;
             _contextMenu.Items.Add(editScriptItem);
-            deleteScriptItem = new ToolStripMenuItem(Localizer.GetString("screen.lookup.scripts.deleteScript"));
+            deleteScriptItem = new ToolStripMenuItem(Charting.Localization2.Translate("screen.lookup.scripts.deleteScript"));
             deleteScriptItem.Click += new EventHandler(DeleteScriptItem_Click);
             deleteScriptItem.Enabled = false;
             _contextMenu.Items.Add(deleteScriptItem);
             separatorItem = new ToolStripSeparator();
             _contextMenu.Items.Add(separatorItem);
 
-            expandAllItem = new ToolStripMenuItem(Localizer.GetString("screen.lookup.scripts.expandAll"));
+            expandAllItem = new ToolStripMenuItem(Charting.Localization2.Translate("screen.lookup.scripts.expandAll"));
             expandAllItem.Click += new EventHandler(MenuItem_Click);
             _contextMenu.Items.Add(expandAllItem);
-            collapseAllItem = new ToolStripMenuItem(Localizer.GetString("screen.lookup.scripts.collapseAll"));
+            collapseAllItem = new ToolStripMenuItem(Charting.Localization2.Translate("screen.lookup.scripts.collapseAll"));
             collapseAllItem.Click += new EventHandler(MenuItem_Click);
             _contextMenu.Items.Add(collapseAllItem);
             btnExpandAll.Click += new EventHandler(MenuItem_Click);
@@ -173,7 +173,7 @@ namespace App.Panels
         /// </summary>
         private void HandleInfoFunction()
         {
-            var isInfoDisplay = AppContext.AppSession().AccountData.HasFunction("FUNCTION_INDICATOR_IMPORT");
+            var isInfoDisplay = AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_INDICATOR_IMPORT");
             importButton.Enabled = isInfoDisplay;
             importButton.Tooltip = isInfoDisplay ? null : disabledTooltip;
         }
@@ -261,8 +261,8 @@ namespace App.Panels
             scriptTypeCombo.Items.Clear();
 
             scriptTypeCombo.Items.AddRange(new object[] {
-                                                              Localizer.GetString("screen.lookup.scripts.all"),
-                                                              Localizer.GetString("panel.indicators") });
+                                                              Charting.Localization2.Translate("screen.lookup.scripts.all"),
+                                                              Charting.Localization2.Translate("panel.indicators") });
 
             // Strategies need FUNCTION_BUILDER, and auto-brokers also need
             // FUNCTION_POSITIONSADMIN. That is why the combo has 2, 3 or 4 items.
@@ -271,13 +271,13 @@ namespace App.Panels
                 if (AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN", null))
                 {
                     scriptTypeCombo.Items.AddRange(new object[] {
-                                                              Localizer.GetString("panel.strategies"),
-                                                              Localizer.GetString("panel.autobrokers")});
+                                                              Charting.Localization2.Translate("panel.strategies"),
+                                                              Charting.Localization2.Translate("panel.autobrokers")});
                 }                
                 else
                 {
                     scriptTypeCombo.Items.AddRange(new object[] {
-                                                              Localizer.GetString("panel.strategies")});
+                                                              Charting.Localization2.Translate("panel.strategies")});
                 }
 
             }
@@ -424,7 +424,7 @@ namespace App.Panels
                 {
                     if (((RunningScript)AppContext.AppSession().AccountData.GetRunningScripts()[i]).GetName() == curScript.GetName())
                     {
-                        AdvancedMessageBox.ShowErrorDialog(Localizer.GetString("screen.lookup.scripts.CannotDeleteSelectedScript") + " " + curScriptName, AppTitles.GetProductName());
+                        AdvancedMessageBox.ShowErrorDialog(Charting.Localization2.Translate("screen.lookup.scripts.CannotDeleteSelectedScript") + " " + curScriptName, AppTitles.GetProductName());
                         return;
                     }
                 }
@@ -472,27 +472,27 @@ namespace App.Panels
         {
             if (Mode == ScriptLookupMode.Indicator)
             {
-                this.Text = Localizer.GetString("screen.lookup.scripts.title.indicators");
-                createNewScriptItem.Text = Localizer.GetString("screen.lookup.scripts.createNewScript.indicator");
+                this.Text = Charting.Localization2.Translate("screen.lookup.scripts.title.indicators");
+                createNewScriptItem.Text = Charting.Localization2.Translate("screen.lookup.scripts.createNewScript.indicator");
             }
             else
             {
-                this.Text = Localizer.GetString("screen.lookup.scripts.title.strategy");
-                createNewScriptItem.Text = Localizer.GetString("screen.lookup.scripts.createNewScript.strategy");
+                this.Text = Charting.Localization2.Translate("screen.lookup.scripts.title.strategy");
+                createNewScriptItem.Text = Charting.Localization2.Translate("screen.lookup.scripts.createNewScript.strategy");
             }
 
-            filterTextBox.WatermarkText = Localizer.GetString("screen.lookup.scripts.watermark");
-            okButton.Text = Localizer.GetString("screen.lookup.scripts.ok");
-            cancelButton.Text = Localizer.GetString("screen.lookup.scripts.cancel");
-            importButton.Text = Localizer.GetString("screen.lookup.scripts.Import");
-            editScriptItem.Text = Localizer.GetString("screen.lookup.scripts.editScript");
-            deleteScriptItem.Text = Localizer.GetString("screen.lookup.scripts.deleteScript");
-            expandAllItem.Text = Localizer.GetString("screen.lookup.scripts.expandAll");
-            collapseAllItem.Text = Localizer.GetString("screen.lookup.scripts.collapseAll");
-            btnExpandAll.Tooltip = Localizer.GetString("panel.ScriptsLookupScreen.expandAllButton");
-            btnCollapseAll.Tooltip = Localizer.GetString("panel.ScriptsLookupScreen.collapseAllButton");
-            TooltipManager.Current2().SetTooltip(this.filterTextBox, Localizer.GetString("screen.lookup.scripts.SelectScript"), false, false);
-            disabledTooltip = Localizer.GetString("screen.lookup.scripts.Import.disabled");
+            filterTextBox.WatermarkText = Charting.Localization2.Translate("screen.lookup.scripts.watermark");
+            okButton.Text = Charting.Localization2.Translate("screen.lookup.scripts.ok");
+            cancelButton.Text = Charting.Localization2.Translate("screen.lookup.scripts.cancel");
+            importButton.Text = Charting.Localization2.Translate("screen.lookup.scripts.Import");
+            editScriptItem.Text = Charting.Localization2.Translate("screen.lookup.scripts.editScript");
+            deleteScriptItem.Text = Charting.Localization2.Translate("screen.lookup.scripts.deleteScript");
+            expandAllItem.Text = Charting.Localization2.Translate("screen.lookup.scripts.expandAll");
+            collapseAllItem.Text = Charting.Localization2.Translate("screen.lookup.scripts.collapseAll");
+            btnExpandAll.Tooltip = Charting.Localization2.Translate("panel.ScriptsLookupScreen.expandAllButton");
+            btnCollapseAll.Tooltip = Charting.Localization2.Translate("panel.ScriptsLookupScreen.collapseAllButton");
+            TooltipManager.Current2().SetToolTip(this.filterTextBox, Charting.Localization2.Translate("screen.lookup.scripts.SelectScript"), false, false);
+            disabledTooltip = Charting.Localization2.Translate("screen.lookup.scripts.Import.disabled");
         }
 
         /// <summary>
@@ -501,7 +501,7 @@ namespace App.Panels
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            Theme curTheme = AppContext2.Current2().CurrentTheme;
+            Theme curTheme = AppContext2.Current2().ThemeColors;
             com.TalnoNor.Trading.ThemeColors cols = curTheme.Colors;
 
             // Set colors
@@ -625,8 +625,8 @@ namespace App.Panels
             if (node.Checked)
                 checkeNodes.Add(node);
 
-            for (int i = 0; i < node.Nodes.Count; i++)
-                CollectCheckedNodes(node.Nodes[i], checkeNodes);
+            for (int i = 0; i < node.Children.Count; i++)
+                CollectCheckedNodes(node.Children[i], checkeNodes);
         }
 
         public override string ToString()
@@ -638,7 +638,7 @@ namespace App.Panels
         {
             if (filtered == 0)
             {
-                StatusLabel.Text = Localizer.GetString("screen.lookup.scripts.noitems");
+                StatusLabel.Text = Charting.Localization2.Translate("screen.lookup.scripts.noitems");
             }
             else if (filtered == total)
             {
@@ -717,10 +717,10 @@ namespace App.Panels
             FunctionNode groupNode;
             if ((Mode & ScriptLookupMode.Indicator) == ScriptLookupMode.Indicator)
             {
-                groupNode = new FunctionNode(Localizer.GetString("panel.indicators"));
+                groupNode = new FunctionNode(Charting.Localization2.Translate("panel.indicators"));
                 groupNode.Key = groupNode.Text;
                 LoadScriptsLib(ProjectType.Indicator, groupNode, filter, orSearch);
-                if (groupNode.Nodes.Count > 0)
+                if (groupNode.Children.Count > 0)
                     treeView.Nodes.Add(groupNode);
             }
             // Strategies appear with FUNCTION_BUILDER, or when a caller forces them through
@@ -729,27 +729,27 @@ namespace App.Panels
             {
                 if ((Mode & ScriptLookupMode.Strategy) == ScriptLookupMode.Strategy)
                 {
-                    groupNode = new FunctionNode(Localizer.GetString("panel.strategies"));
+                    groupNode = new FunctionNode(Charting.Localization2.Translate("panel.strategies"));
                     groupNode.Key = groupNode.Text;
                     LoadScriptsLib(ProjectType.Strategy, groupNode, filter, orSearch);
-                    if (groupNode.Nodes.Count > 0)
+                    if (groupNode.Children.Count > 0)
                         treeView.Nodes.Add(groupNode);
                 }
             }
             if (AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN", null) && (Mode & ScriptLookupMode.AutoBroker) == ScriptLookupMode.AutoBroker)
             {
-                groupNode = new FunctionNode(Localizer.GetString("panel.autobrokers"));
+                groupNode = new FunctionNode(Charting.Localization2.Translate("panel.autobrokers"));
                 groupNode.Key = groupNode.Text;
                 LoadScriptsLib(ProjectType.Autobroker, groupNode, filter, orSearch);
-                if (groupNode.Nodes.Count > 0)
+                if (groupNode.Children.Count > 0)
                     treeView.Nodes.Add(groupNode);
             }
             if (AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_BUILDER", null) && (Mode & ScriptLookupMode.Macro) == ScriptLookupMode.Macro)
             {
-                groupNode = new FunctionNode(Localizer.GetString("panel.macroses"));
+                groupNode = new FunctionNode(Charting.Localization2.Translate("panel.macroses"));
                 groupNode.Key = groupNode.Text;
                 LoadScriptsLib(ProjectType.Macros, groupNode, filter, orSearch);
-                if (groupNode.Nodes.Count > 0)
+                if (groupNode.Children.Count > 0)
                     treeView.Nodes.Add(groupNode);
             }
 
@@ -775,8 +775,8 @@ namespace App.Panels
                 // The children are copied into a separate list first, so the source node's
                 // collection is not enumerated while its items are re-parented.
                 List<FunctionNode> temp2 = new List<FunctionNode>();
-                for (int i = 0; i < node.Nodes.Count; i++)
-                    temp2.Add(node.Nodes[i]);
+                for (int i = 0; i < node.Children.Count; i++)
+                    temp2.Add(node.Children[i]);
 
                 treeView.Nodes.AddRange(temp2.ToArray());
                 node = null;
@@ -797,7 +797,7 @@ namespace App.Panels
             string[] titles = text.Split(new string[] { "\n\n", "\n" }, StringSplitOptions.RemoveEmptyEntries);
             string[] items = values.Split(new string[] { "\n\n", "\n" }, StringSplitOptions.RemoveEmptyEntries);
             StringBuilder description = new StringBuilder();
-            description.AppendLine(Localizer.GetString("builder.projectexplorerform.name") + ": " + caption);
+            description.AppendLine(Charting.Localization2.Translate("builder.projectexplorerform.name") + ": " + caption);
             for (int i = 0; i < titles.Length; i++)
             {
                 // This keeps the pairing in range when the values list is shorter than the titles
@@ -881,7 +881,7 @@ namespace App.Panels
             System.Text.StringBuilder toolTipHeader = new System.Text.StringBuilder();
             System.Text.StringBuilder toolTipInfo = new System.Text.StringBuilder();
             string header = GetXmlValue(xmlDoc, "comments");
-            string headerParam = Localizer.GetString("builder.projectexplorerform.comments") + ": ";
+            string headerParam = Charting.Localization2.Translate("builder.projectexplorerform.comments") + ": ";
             if (!string.IsNullOrEmpty(header))
             {
                 toolTipHeader.Append(headerParam + "\n");
@@ -890,21 +890,21 @@ namespace App.Panels
             if (!isSystemScript)
             {
                 header = GetXmlValue(xmlDoc, "author");
-                headerParam = Localizer.GetString("builder.projectexplorerform.author") + ": ";
+                headerParam = Charting.Localization2.Translate("builder.projectexplorerform.author") + ": ";
                 if (!string.IsNullOrEmpty(header))
                 {
                     toolTipHeader.Append(headerParam + "\n");
                     toolTipInfo.Append(header + "\n");
                 }
                 header = GetXmlValue(xmlDoc, "copyrights");
-                headerParam = Localizer.GetString("builder.projectexplorerform.copyrights") + ":";
+                headerParam = Charting.Localization2.Translate("builder.projectexplorerform.copyrights") + ":";
                 if (!string.IsNullOrEmpty(header))
                 {
                     toolTipHeader.Append(headerParam + "\n");
                     toolTipInfo.Append(header + "\n");
                 }
                 header = GetXmlValue(xmlDoc, "company");
-                headerParam = Localizer.GetString("builder.projectexplorerform.company") + ":";
+                headerParam = Charting.Localization2.Translate("builder.projectexplorerform.company") + ":";
                 if (!string.IsNullOrEmpty(header))
                 {
                     toolTipHeader.Append(headerParam + "\n");
@@ -919,7 +919,7 @@ namespace App.Panels
                 {
                     dateTime = Utils.FormatLongDateTime(new DateTime(date));
                 }
-                headerParam = Localizer.GetString("builder.projectexplorerform.creadate") + ": ";
+                headerParam = Charting.Localization2.Translate("builder.projectexplorerform.creadate") + ": ";
                 if (!string.IsNullOrEmpty(header))
                 {
                     toolTipHeader.Append(headerParam + "\n");
@@ -931,7 +931,7 @@ namespace App.Panels
 
         public static String GetXmlValue(XmlDocument strat, String paramName)
         {
-            return (String)ScriptManager.GetXmlFieldValue(strat, paramName, false);
+            return (String)ProjectModel.ProjectRegistry.GetXmlValue(strat, paramName, false);
         }
 
         #region Static methods
@@ -1138,7 +1138,7 @@ namespace App.Panels
             Array.Sort(filesList);
 
             // clear current structure
-            node.Nodes.Clear();
+            node.Children.Clear();
 
             // Every type except strategies uses the indicators folder as its root for relative
             // paths and sorting.
@@ -1242,16 +1242,16 @@ namespace App.Panels
                                 // A folder segment with a localization key
                                 // "screen.lookup.scripts.<segment>" is shown translated. Otherwise
                                 // the raw segment is shown.
-                                if (!Localizer.ContainsKey("screen.lookup.scripts." + pathItems[pi]))
+                                if (!Localizer.HasKey("screen.lookup.scripts." + pathItems[pi]))
                                     f_name = pathItems[pi];
                                 else
-                                    f_name = Localizer.GetString("screen.lookup.scripts." + pathItems[pi]);
+                                    f_name = Charting.Localization2.Translate("screen.lookup.scripts." + pathItems[pi]);
 
-                                for (int k = 0; k < folderNode.Nodes.Count; k++)
+                                for (int k = 0; k < folderNode.Children.Count; k++)
                                 {
-                                    if (folderNode.Nodes[k].Text == f_name)
+                                    if (folderNode.Children[k].Text == f_name)
                                     {
-                                        subFolderNode = folderNode.Nodes[k];
+                                        subFolderNode = folderNode.Children[k];
                                         // The key is the script name, lowercased, up to its last
                                         // backslash. If the name has no backslash, Substring(0,
                                         // -1) throws, and the surrounding catch drops this script
@@ -1274,15 +1274,15 @@ namespace App.Panels
                                     subFolderNode.IsFolder = true;
                                     if (script.IsSystem)
                                     {
-                                        subFolderNode.Image = Localizer.LoadBitmap("resources.main.folder.png");
-                                        subFolderNode.ImageSelected = Localizer.LoadBitmap("resources.main.folderOpen.png");
+                                        subFolderNode.Image = Localizer.GetImage("resources.main.folder.png");
+                                        subFolderNode.SelectedImage = Localizer.GetImage("resources.main.folderOpen.png");
                                     }
                                     else
                                     {
-                                        subFolderNode.Image = Localizer.LoadBitmap("resources.main.folderCustom.png");
-                                        subFolderNode.ImageSelected = Localizer.LoadBitmap("resources.main.folderOpenCustom.png");
+                                        subFolderNode.Image = Localizer.GetImage("resources.main.folderCustom.png");
+                                        subFolderNode.SelectedImage = Localizer.GetImage("resources.main.folderOpenCustom.png");
                                     }
-                                    folderNode.Nodes.Add(subFolderNode);
+                                    folderNode.Children.Add(subFolderNode);
                                 }
 
                                 folderNode = subFolderNode;
@@ -1294,9 +1294,9 @@ namespace App.Panels
                         // The display text is "description (version)". It is also the text that
                         // saved expand state and tooltip captions use.
                         FunctionNode scriptNode = new FunctionNode(script.GetDescription() + " (" + script.GetVersion() + ")");
-                        scriptNode.InfoImages = new NodeImageSet() { Image = infoImageNormal, HoverImage = infoImageHover, ClickHandler = new Action<object>(this.ImageClick) };
+                        scriptNode.InfoImages = new NodeImageSet() { Image = infoImageNormal, HoverImage = infoImageHover, Click = new Action<object>(this.ImageClick) };
                         if (_useCheckBoxes)
-                            scriptNode.ShowCheckBox = true;
+                            scriptNode.Checkable = true;
                         scriptNode.Value = new ScriptTreeItem(script, script.ClassName);
                         string[] scriptDetails = GetScriptDetails(script.Description, script.IsSystem);
                         ScriptTreeItem scriptItem = (ScriptTreeItem)scriptNode.Value;
@@ -1311,7 +1311,7 @@ namespace App.Panels
                         // this gives the script's name.
                         scriptNode.Key = scriptNode.Key ?? script.GetName();
 
-                        node.Nodes.Add(scriptNode);
+                        node.Children.Add(scriptNode);
 
                         _filteredNodesCount++;
 
@@ -1338,7 +1338,7 @@ namespace App.Panels
             string[] details = (string[])((ScriptTreeItem)((NodeImageClickArgs)arg).Node.Value).Description;
             // The caption is taken from the tree's selected node, not from the clicked node.
             string toolTipText = BuildScriptDescription(details[0], details[1], treeView.SelectedNode.Text);
-            TooltipManager.Current2().SetTooltip(this, toolTipText, true, true);        
+            TooltipManager.Current2().SetToolTip(this, toolTipText, true, true);        
         }     
 
         /// <summary>
@@ -1350,14 +1350,14 @@ namespace App.Panels
         {
             int weight = 0;
 
-            foreach (FunctionNode childNode in node.Nodes)
+            foreach (FunctionNode childNode in node.Children)
                 weight += UpdateWeight(childNode);
 
             // A node whose children add up to zero falls back to its direct child count. Since
             // every child returns at least 1, this only affects nodes with no children, which then
             // get 1 below.
             if (weight == 0)
-                weight += node.Nodes.Count;
+                weight += node.Children.Count;
 
             if (weight == 0)
                 weight += 1;
@@ -1473,11 +1473,11 @@ namespace App.Panels
                 // A node is recorded as expanded when it is not collapsed. Children are saved
                 // recursively whether or not they are expanded.
                 SavableNode parentNode = new SavableNode(treeNode.Text, !treeNode.IsCollapsed);
-                if (treeNode.Nodes.Count > 0)
+                if (treeNode.Children.Count > 0)
                 {
-                    for (int i = 0; i < treeNode.Nodes.Count; i++)
+                    for (int i = 0; i < treeNode.Children.Count; i++)
                     {
-                        SavableNode childNode = CreateSavableNode(treeNode.Nodes[i]);
+                        SavableNode childNode = CreateSavableNode(treeNode.Children[i]);
                         if (childNode != null)
                         {
                             parentNode.AddChildNode(childNode);
@@ -1522,9 +1522,9 @@ namespace App.Panels
                     if (savedNodesList[i].Node == treeNode.Text)
                     {
                         treeNode.IsCollapsed = !savedNodesList[i].Expanded;
-                        for (int j = 0; j < treeNode.Nodes.Count; j++)
+                        for (int j = 0; j < treeNode.Children.Count; j++)
                         {
-                            LoadAllNodes(treeNode.Nodes[j], savedNodesList[i].Children);
+                            LoadAllNodes(treeNode.Children[j], savedNodesList[i].Children);
                         }
 
                         return;
@@ -1851,7 +1851,7 @@ namespace App.Panels
             }
 
             public ScriptInfoRow(string header, string text)
-                : base(AppContext.AppSession().GetInstanceId())
+                : base(AppContext.AppSession().GetSettings())
             {
                 // The counter is static, so each row created in the process gets a new increasing
                 // id.

@@ -44,13 +44,6 @@ namespace App.Panels
         /// <summary>A search for the typed text has run.</summary>
         public event EventHandler SearchTriggered;
 
-        /// <summary>The calendar panels' name for SearchTriggered.</summary>
-        public event EventHandler OnSearchTextComboBoxChanged
-        {
-            add { SearchTriggered += value; }
-            remove { SearchTriggered -= value; }
-        }
-
         public SearchControl()
         {
             textBox = new TextBox { Width = 140, Dock = DockStyle.Left };

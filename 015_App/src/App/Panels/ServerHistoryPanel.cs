@@ -49,7 +49,7 @@ namespace App.Panels
 			zeo.qjw = true;
 			zeo.qdv = true;
 			zeo.qkx = true;
-			zeo.qdi = SetAmountText;
+			zeo.AmountText = SetAmountText;
 			base.Controls.Add(zeo);
 		}
 

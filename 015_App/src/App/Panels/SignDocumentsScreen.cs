@@ -101,7 +101,7 @@ namespace App.Panels
 		public void Localize()
 		{
 			nameLabel.Font = AppContext2.Current2().GetFonts().GetLabelFontBold();
-			baseTitle = Localizer.GetString("screen.SignDocuments");
+			baseTitle = Charting.Localization2.Translate("screen.SignDocuments");
 			documentPager.Localize();
 		}
 

@@ -80,7 +80,7 @@ namespace App.Panels
         /// </summary>
         static SlidingPanel()
         {
-            AppContext2.Current2().__n4c12a0aeaf298c198a002a0f(OnAppThemeChanged);
+            AppContext2.Current2().RegisterPalette(OnAppThemeChanged);
             OnAppThemeChanged();
         }
 
@@ -271,7 +271,7 @@ namespace App.Panels
 
             if (noDataPictureBox != null)
             {
-                noDataPictureBox.Font = AppContext2.Current2().__nfaa755ef422f60b294179d41().__nbad16c99dd5ebfdb8bcc3bb3();
+                noDataPictureBox.Font = AppContext2.Current2().__nfaa755ef422f60b294179d41().GetLabelFont();
                 noDataPictureBox.Text = "No data";
             }
         }

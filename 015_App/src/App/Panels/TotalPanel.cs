@@ -16,7 +16,7 @@ public partial class TotalPanel : PanelFormBase // 汇总信息弹出窗口
 
     private TotalPanel(Core2.AppContext FApp) : base(FApp)
     {
-        IsLoading = true;
+        IsInitializing = true;
         MinimizeBox = false;
         MaximizeBox = false;
         SaveAsDefaultVisible = false;
@@ -28,10 +28,10 @@ public partial class TotalPanel : PanelFormBase // 汇总信息弹出窗口
         PinAtMaximizePosition = true;
         SetPanelMode(null);  // 将面板模式设置为null
         populate(); // 填充数据
-        if (!HasDefaultSettings) { SaveDeafaultSettings(true); }
+        if (!HasSavedSettings) { SaveDeafaultSettings(true); }
         IsPinned = false;
         ShowInTaskbar = false;
-        IsLoading = false;
+        IsInitializing = false;
         Width = 446;
     }
 
@@ -43,7 +43,7 @@ public partial class TotalPanel : PanelFormBase // 汇总信息弹出窗口
         if (instance != null) { instance.ClosePanel(CloseReason.None); } // 调用 ClosePanel 方法关闭之前的面板         
 
         // The dock manager treats panel creation between these two settings as a local change.
-        Application2.DockManager.IsLayoutSuspended = true;  //设置为本地操作
+        Application2.Instance.IsLayoutSuspended = true;  //设置为本地操作
 
         instance = new TotalPanel(Core2.AppContext.AppSession());    //创建一个新的实例
 
@@ -51,7 +51,7 @@ public partial class TotalPanel : PanelFormBase // 汇总信息弹出窗口
 
         MainForm.Instance.GuiTick6 += RefreshTotal;
 
-        Application2.DockManager.IsLayoutSuspended = false; // 取消本地变化状态
+        Application2.Instance.IsLayoutSuspended = false; // 取消本地变化状态
         instance.Location = location; // 设置新面板的位置  用户打开的窗口会更加靠近用户的光标location位置
         instance.Show(owner);         // 显示新面板，并传递所有者窗口
     }

@@ -8,11 +8,5 @@ namespace App.Panels
 
     public partial class TradingCentralLevelsRenderer
     {
-        /// <summary>The levels shown (the Trading Central panel's name for Levels).</summary>
-        public com.TalnoNor.Trading.TradingCentral.ChartLevels ChartLevels
-        {
-            get { return Levels; }
-            set { Levels = value; }
-        }
     }
 }

@@ -70,21 +70,21 @@ namespace App.Panels
             ac.ExternalHandler = null;
             ac.Options.SimpleMode = true;
             ac.DataManager.EnableChartDataStore = false;
-            ac.Plugins[ChartActionType.InsiderOverlay] = null;
-            ac.Plugins[ChartActionType.PlaceAndUpdateAlert] = null;
-            ac.Plugins[ChartActionType.ActiveSymbols] = null;
-            ac.Plugins[ChartActionType.QuoteCell] = null;
-            ac.Plugins[ChartActionType.FavoriteTools] = null;
-            ac.Plugins[ChartActionType.DrawingsManager] = null;
-            ac.Plugins[ChartActionType.Footprint] = null;
-            ac.Plugins[ChartActionType.WindowTrading] = null;
-            ac.Plugins[ChartActionType.SymbolLookup] = null;
-            ac.Plugins[ChartActionType.MouseTrade] = null;
+            ac.ActionOverrides[ChartActionType.InsiderOverlay] = null;
+            ac.ActionOverrides[ChartActionType.PlaceAndUpdateAlert] = null;
+            ac.ActionOverrides[ChartActionType.ActiveSymbols] = null;
+            ac.ActionOverrides[ChartActionType.QuoteCell] = null;
+            ac.ActionOverrides[ChartActionType.FavoriteTools] = null;
+            ac.ActionOverrides[ChartActionType.DrawingsManager] = null;
+            ac.ActionOverrides[ChartActionType.Footprint] = null;
+            ac.ActionOverrides[ChartActionType.WindowTrading] = null;
+            ac.ActionOverrides[ChartActionType.SymbolLookup] = null;
+            ac.ActionOverrides[ChartActionType.MouseTrade] = null;
 
             // The renderer belongs to the main window's element list, which draws it and asks it
             // for autoscale ranges.
             tclp = new TradingCentralLevelsRenderer(ac);
-            ac.MainWindow.Elements.Add(tclp);
+            ac.MainWindow.Renderers.Add(tclp);
 
         }
         #endregion
@@ -220,7 +220,7 @@ namespace App.Panels
             // The price-scale plate of the level (ChartDrawItem: kind, price, background, text,
             // foreground, border, font, height), exactly as the indicator renderer adds its values'
             // plates (AdvancedChartBaseIndicatorRenderer: MarkerKind.LeftPlate, value, brush, text).
-            drawingAdvancedParams.Plates.Add(new ChartDrawItem(MarkerKind.LeftPlate, lValue, brush, lValue.ToString(), null, null, null, -1));
+            drawingAdvancedParams.Markers.Add(new ChartDrawItem(MarkerKind.LeftPlate, lValue, brush, lValue.ToString(), null, null, null, -1));
 
         }
         #endregion
@@ -233,7 +233,7 @@ namespace App.Panels
         public override void ThemeChanged()
         {
             base.ThemeChanged();
-            _textFont = AppContext2.Current2().GetFontSettings().GetDefaultFont();
+            _textFont = AppContext2.Current2().GetFonts().GetDefaultFont();
             _resistancePen.Color = _resistanceFontBrush.Color = AppContext2.Current2().ThemeColors.Colors.TradingCentral_ResistanceColor;
             _supportPen.Color = _supportFontBrush.Color = AppContext2.Current2().ThemeColors.Colors.TradingCentral_SupportColor;
             _pivotPen.Color = _pivotFontBrush.Color = AppContext2.Current2().ThemeColors.Colors.TradingCentral_PivotColor;

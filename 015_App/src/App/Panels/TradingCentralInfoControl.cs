@@ -112,7 +112,7 @@ namespace App.Panels
                 label.Dock = DockStyle.Top;
                 label.Padding = new Padding(6);
 
-                label.Update(Localizer.GetString(labelParam.Title));
+                label.Update(Charting.Localization2.Translate(labelParam.Title));
                 label.SetValue(labelParam.Value);
 
                 ApplyLabelTheme(label);
@@ -298,8 +298,8 @@ namespace App.Panels
             : base(application, isSatelite)
         {
             ShowToolBar = false;
-            HasSettingsButton = false;
-            SupportsSymbolLinking = true;
+            ShowSettingsButton = false;
+            SymbolLinkEnabled = true;
             SupportsTemplates = true;
             // The language at creation time is kept so UpdateSettings can tell whether it really
             // changed.
@@ -324,7 +324,7 @@ namespace App.Panels
         {
             get
             {
-                return Localizer.GetString("panel.tradingCentral");
+                return Charting.Localization2.Translate("panel.tradingCentral");
             }
         }
 

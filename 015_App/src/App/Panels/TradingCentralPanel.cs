@@ -83,7 +83,7 @@ namespace App.Panels
 
             var showViewButtons = !Localizer.IsHidden("panel.tradingCentral.ScreenButton");
 
-            columnsManagerMenuItem = new ToolStripMenuItem(Localizer.GetString("panel.menu.ColumnsManager"), null, OnColumnsManagerClick);
+            columnsManagerMenuItem = new ToolStripMenuItem(Localization2.Translate("panel.menu.ColumnsManager"), null, OnColumnsManagerClick);
             contextMenu = new ChartActionToolStrip { Renderer = MenuRenderer.Current2() };
             contextMenu.Items.Add(columnsManagerMenuItem);
 
@@ -154,10 +154,10 @@ namespace App.Panels
 
         public void Localize()
         {
-            columnsManagerMenuItem.Text = Localizer.GetString("panel.menu.ColumnsManager");
-            screenButton.Text = Localizer.GetString("panel.tradingCentral.ScreenButton");
-            chartButton.Text = Localizer.GetString("panel.advancedChart");
-            noDataText = Localizer.GetString("Chart.No data to display!");
+            columnsManagerMenuItem.Text = Localization2.Translate("panel.menu.ColumnsManager");
+            screenButton.Text = Localization2.Translate("panel.tradingCentral.ScreenButton");
+            chartButton.Text = Localization2.Translate("panel.advancedChart");
+            noDataText = Localization2.Translate("Chart.No data to display!");
             blotterControl.Localize();
             placeholderPanel?.Localize();
             dailyInfoControl?.Localize();
@@ -192,10 +192,10 @@ namespace App.Panels
                     {
                         Items = new Utils.ComboItem[]
                         {
-                            new Utils.ComboItem(Localizer.GetString("panel.tradingCentral.Term.All"), Term.All),
-                            new Utils.ComboItem(Localizer.GetString("panel.tradingCentral.Term.Intraday"), Term.Intraday),
-                            new Utils.ComboItem(Localizer.GetString("panel.tradingCentral.Term.ST"), Term.ShortTerm),
-                            new Utils.ComboItem(Localizer.GetString("panel.tradingCentral.Term.MT"), Term.MiddleTerm)
+                            new Utils.ComboItem(Localization2.Translate("panel.tradingCentral.Term.All"), Term.All),
+                            new Utils.ComboItem(Localization2.Translate("panel.tradingCentral.Term.Intraday"), Term.Intraday),
+                            new Utils.ComboItem(Localization2.Translate("panel.tradingCentral.Term.ST"), Term.ShortTerm),
+                            new Utils.ComboItem(Localization2.Translate("panel.tradingCentral.Term.MT"), Term.MiddleTerm)
                         }
                     });
 
@@ -331,14 +331,14 @@ namespace App.Panels
             if (dailyData.TryGetValue(dateTime, out var data))
             {
                 pictureBox.LoadAsync(data.ImageLink);
-                chartPanel.LevelsIndicator.ChartLevels = data.ChartLevels;
+                chartPanel.LevelsIndicator.Levels = data.ChartLevels;
                 ApplyTerm(data.Term);
             }
             else
             {
                 pictureBox.Image = null;
                 chartPanel.Chart.NoDataText = noDataText;
-                chartPanel.LevelsIndicator.ChartLevels = null;
+                chartPanel.LevelsIndicator.Levels = null;
             }
         }
 
@@ -480,33 +480,33 @@ namespace App.Panels
 
                     // Paragraphs are matched by the localized prefix, so a report in another
                     // language than the UI finds nothing and the row is skipped.
-                    var ourPreference = FindParagraph(Localizer.GetString("panel.tradingCentral.Info.OurPreference"), report.Analysis.Content.Story.Paragraph);
+                    var ourPreference = FindParagraph(Localization2.Translate("panel.tradingCentral.Info.OurPreference"), report.Analysis.Content.Story.Paragraph);
                     if (!String.IsNullOrEmpty(ourPreference)) recoDailyList.Add(new LabelParams("panel.tradingCentral.Info.OurPreference", ourPreference));
 
-                    var alternateScenario = FindParagraph(Localizer.GetString("panel.tradingCentral.Info.AltScenario"), report.Analysis.Content.Story.Paragraph);
+                    var alternateScenario = FindParagraph(Localization2.Translate("panel.tradingCentral.Info.AltScenario"), report.Analysis.Content.Story.Paragraph);
                     if (!String.IsNullOrEmpty(alternateScenario)) recoDailyList.Add(new LabelParams("panel.tradingCentral.Info.AltScenario", alternateScenario));
 
-                    var comment = FindParagraph(Localizer.GetString("panel.tradingCentral.Info.Comment"), report.Analysis.Content.Story.Paragraph);
+                    var comment = FindParagraph(Localization2.Translate("panel.tradingCentral.Info.Comment"), report.Analysis.Content.Story.Paragraph);
                     if (!String.IsNullOrEmpty(comment)) recoDailyList.Add(new LabelParams("panel.tradingCentral.Info.Comment", comment));
 
-                    var longTermTrend = FindParagraph(Localizer.GetString("panel.tradingCentral.Info.Trend"), report.Analysis.Content.Story.Paragraph);
+                    var longTermTrend = FindParagraph(Localization2.Translate("panel.tradingCentral.Info.Trend"), report.Analysis.Content.Story.Paragraph);
                     if (!String.IsNullOrEmpty(longTermTrend)) recoDailyList.Add(new LabelParams("panel.tradingCentral.Info.Trend", longTermTrend));
 
                     recoDailyList.Add(new LabelParams("panel.tradingCentral.Info.Pivot", chartLevels.Pivot.ToString()));
                     recoDailyList.Add(new LabelParams("panel.tradingCentral.Info.Last", chartLevels.Last.ToString()));
 
-                    var expectedMovePr = Localizer.GetString("panel.tradingCentral.Info.ExpectedMovePr");
+                    var expectedMovePr = Localization2.Translate("panel.tradingCentral.Info.ExpectedMovePr");
                     if (option.ExpectedMove1_Percent.HasValue)
                         recoDailyList.Add(new LabelParams(String.Format(expectedMovePr, 1), $"{option.ExpectedMove1_Percent}%"));
                     if (option.ExpectedMove2_Percent.HasValue)
                         recoDailyList.Add(new LabelParams(String.Format(expectedMovePr, 2), $"{option.ExpectedMove2_Percent}%"));
 
-                    var resistances = Localizer.GetString("panel.tradingCentral.Info.Resistances");
+                    var resistances = Localization2.Translate("panel.tradingCentral.Info.Resistances");
                     recoDailyList.Add(new LabelParams(String.Format(resistances, 1), chartLevels.Resistance1.ToString()));
                     recoDailyList.Add(new LabelParams(String.Format(resistances, 2), chartLevels.Resistance2.ToString()));
                     recoDailyList.Add(new LabelParams(String.Format(resistances, 3), chartLevels.Resistance3.ToString()));
 
-                    var supports = Localizer.GetString("panel.tradingCentral.Info.Supports");
+                    var supports = Localization2.Translate("panel.tradingCentral.Info.Supports");
                     recoDailyList.Add(new LabelParams(String.Format(supports, 1), chartLevels.Support1.ToString()));
                     recoDailyList.Add(new LabelParams(String.Format(supports, 2), chartLevels.Support2.ToString()));
                     recoDailyList.Add(new LabelParams(String.Format(supports, 3), chartLevels.Support3.ToString()));
@@ -594,8 +594,8 @@ namespace App.Panels
             }
             if (current != null && newPeriod != current.GetPeriod())
             {
-                chart.DataSource.CurrentSelection = current.CloneWith(newPeriod, current.HistoryType);
-                chart.DataSource.SetRange(newFrequency);
+                chart.ViewSettings.CurrentSelection = current.CloneWith(newPeriod, current.HistoryType);
+                chart.ViewSettings.SetRange(newFrequency);
             }
         }
 
@@ -636,7 +636,7 @@ namespace App.Panels
         private static DateTime ParseDate(String date, String time)
         {
             if (DateTime.TryParseExact(String.Concat(date, " ", time), "yyyyMMdd HH:mm", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out var dateTime))
-                return Core2.AppContext.AppSession().TimeConverter().ConvertFromServer(dateTime, Core2.AppContext.AppSession().AccountData.DCache);
+                return Core2.AppContext.AppSession().GetSettings().ToLocalTime(dateTime, Core2.AppContext.AppSession().AccountData.DCache);
             return DateTime.MinValue;
         }
 
@@ -681,7 +681,7 @@ namespace App.Panels
         /// </summary>
         private void ResetScreen(Boolean isNoDataMode)
         {
-            chartPanel.LevelsIndicator.ChartLevels = null;
+            chartPanel.LevelsIndicator.Levels = null;
             if (pictureBox.Image is not null)
             {
                 var image = pictureBox.Image;

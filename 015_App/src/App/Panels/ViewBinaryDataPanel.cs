@@ -107,11 +107,11 @@ namespace App.Panels
 				zeo.BindTable(new BarTableModel(), this);
 			}
 			Parties.__na3352957f0d2c28d331a7c23 request = new Parties.__na3352957f0d2c28d331a7c23();
-			request.__n949b9edb151ff1edcb1908ff(instrument);
+			request.SetInstrument(instrument);
 			request.__n899b3e39b712f549fc2ed9e0(new Parties.TimeFrame(period, historyType));
 			// The picker values are sent as raw DateTime ticks with no time zone conversion.
-			request.__ne6a95b2dfb83932c8b6c33f1 = wvi.Value.Ticks;
-			request.__ne4c756715a583f9be3423b0d = wvi.ToValue.Ticks;
+			request.FromTicks = wvi.Value.Ticks;
+			request.ToTicks = wvi.ToValue.Ticks;
 			foreach (Parties.__na8d1d99ed35773c2630e31ed item in Core2.__ndedc5a2273d8f4a8068139f1.__n512f9b27a7439f3bfa36efd1().__n5b5c7bac50107a9dff4f4a2a(request).__ncba34405cb8d4589c33b8d85)
 			{
 				// The casts below depend on the returned items matching the branch picked above; a

@@ -52,7 +52,7 @@ namespace App.Portfolio {
             }
         }
 
-        public override string PanelHeader => Localizer.GetString("panel.PortfolioManagement.ReturnsPanel.Header");
+        public override string PanelHeader => Charting.Localization2.Translate("panel.PortfolioManagement.ReturnsPanel.Header");
         public PortfolioReturnsPanel(Core2.AppContext app) : base(app) {
             topPanel = new Panel();
             contentPanel = new Panel();
@@ -133,7 +133,7 @@ namespace App.Portfolio {
             rangeSelector.Size = new Size(86, 25);
             rangeSelector.Location = new Point(0, 0);
             foreach (ChartRange value in Enum.GetValues(typeof(ChartRange))) {
-                var text = Localizer.GetString(EnumText.GetTextKey<ChartRange>(value));
+                var text = Charting.Localization2.Translate(EnumText.GetTextKey<ChartRange>(value));
                 rangeSelector.Items.Add(new ComboItem(text, value));
             }
 
@@ -253,16 +253,16 @@ namespace App.Portfolio {
             // The base constructor localizes the panel before this one has created its controls.
             if (rangeSelector == null)
                 return;
-            portfolioReturnsStatistics.Text = Localizer.GetString("panel.PortfolioManagement.ReturnsPanel.MenuItem.Returns");
-            assetReturnsStatistics.Text = Localizer.GetString("panel.PortfolioManagement.ReturnsPanel.MenuItem.Assets");
+            portfolioReturnsStatistics.Text = Charting.Localization2.Translate("panel.PortfolioManagement.ReturnsPanel.MenuItem.Returns");
+            assetReturnsStatistics.Text = Charting.Localization2.Translate("panel.PortfolioManagement.ReturnsPanel.MenuItem.Assets");
             // Existing combo items are re-texted in place rather than rebuilt, which keeps the
             // current selection.
             foreach (ComboItem item in rangeSelector.Items.OfType<ComboItem>()) {
                 var textId = EnumText.GetTextKey<ChartRange>((ChartRange)item.value);
-                item.Text = Localizer.GetString(textId);
+                item.Text = Charting.Localization2.Translate(textId);
             }
 
-            assetsWarningText = Localizer.GetString("panel.PortfolioManagement.ReturnsPanel.MenuItem.Assets.Error");
+            assetsWarningText = Charting.Localization2.Translate("panel.PortfolioManagement.ReturnsPanel.MenuItem.Assets.Error");
         }
 
         private void OnChartStateChanged(ChartRange type) {
@@ -402,12 +402,12 @@ namespace App.Portfolio {
 
                     var message = new PortfolioStatisticsMessage(accountId, statisticsType);
                     var infoMessage = new PortfolioStatisticsMessage(accountId, infoDetails);
-                    Core2.AppContext.AppSession().AccountData.DCache.ProcessRequest(message);
+                    Core2.AppContext.AppSession().AccountData.DCache.SendToVendor(message);
                     // portfolioInfoDetails is set only for the Portfolio range, so the Assets
                     // range sends two requests and the Portfolio range sends three.
                     if (portfolioInfoDetails.HasValue) {
                         var portfolioInfoMessage = new PortfolioStatisticsMessage(accountId, portfolioInfoDetails.Value);
-                        Core2.AppContext.AppSession().AccountData.DCache.ProcessRequest(portfolioInfoMessage);
+                        Core2.AppContext.AppSession().AccountData.DCache.SendToVendor(portfolioInfoMessage);
                         // The returns request carries only the portfolio series, so its data is
                         // swapped for a two-element array: portfolio returns first, benchmark
                         // returns second. The ReturnsWithStat branch of ProcessStatisticsMessage
@@ -416,7 +416,7 @@ namespace App.Portfolio {
                         message.SetData(value);
                     }
 
-                    Core2.AppContext.AppSession().AccountData.DCache.ProcessRequest(infoMessage);
+                    Core2.AppContext.AppSession().AccountData.DCache.SendToVendor(infoMessage);
                     // The returns message is processed before the details message, so the table
                     // rows and daily series are in place before the details ranges are passed to
                     // the chart.

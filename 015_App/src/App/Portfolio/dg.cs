@@ -79,7 +79,7 @@ namespace App.Portfolio
             set => portfolioReturnsChart.ChartMode = value;
         }
 
-        public override string PanelHeader => Localizer.GetString("panel.PortfolioManagement.ReturnsPanel.Header");
+        public override string PanelHeader => Localization2.Translate("panel.PortfolioManagement.ReturnsPanel.Header");
 
         public PortfolioReturnsChartPanel(Core2.AppContext app) : base(app)
         {
@@ -88,7 +88,7 @@ namespace App.Portfolio
             TopLevel = false;
             Dock = DockStyle.Fill;
             ShowExpandButton = ShowSettingsButton = false;
-            ShowHeader = false;
+            HasHeader = false;
             IsInitialized = false;
             Visible = true;
             IsHideSwitchingMenu = true;
@@ -98,7 +98,7 @@ namespace App.Portfolio
             DrawingNameChangingOn = false;
             FormBorderStyle = FormBorderStyle.None;
             ToolBarAllowClosing = false;
-            ToolbarIsVisible = false;
+            ShowToolBar = false;
             ToolBarAllowMoving = false;
             ToolBarAllowFloating = false;
             ShowToolBar = false;
@@ -112,7 +112,7 @@ namespace App.Portfolio
             };
             // The chart's settings button opens this panel's settings screen, since the panel's
             // own settings button is hidden.
-            portfolioReturnsChart.SettingsRequested += ShowSettings;
+            portfolioReturnsChart.ShowSettings += ShowSettings;
 
             Controls.Add(portfolioReturnsChart);
 
@@ -225,9 +225,9 @@ namespace App.Portfolio
             {
                 // Unsubscribed before cleanup so the chart cannot call back into a panel that is
                 // being disposed.
-                portfolioReturnsChart.SettingsRequested -= ShowSettings;
+                portfolioReturnsChart.ShowSettings -= ShowSettings;
 
-                portfolioReturnsChart.Cleanup();
+                portfolioReturnsChart.Dispose();
             }
             base.Dispose(disposing);
         }
@@ -254,7 +254,7 @@ namespace App.Portfolio
             // Only simple message boxes are handled, and none are shown in read-only mode. The
             // table must hold the message, caption, yes and no texts and an Action under "action";
             // that action runs only on Yes.
-            if (type == ScreenAction.MESSAGE_BOX_SIMPLE && !Application2.DockManager.GlobalSettings.Instance.IsReadOnlyMode)
+            if (type == ScreenAction.MESSAGE_BOX_SIMPLE && !Application2.Instance.GlobalSettings.Instance.IsReadOnlyMode)
             {
                 bool showInFuture = false;
                 if (AdvancedMessageBox.ShowWithButtonTexts((string)parameters["message"],
@@ -379,7 +379,7 @@ namespace App.Portfolio
             switch (column)
             {
                 case 0:
-                    return Core2.AppContext.AppSession().GetTimeService().GetTime(_date, Core2.AppContext.AppSession().AccountData.DCache);
+                    return Core2.AppContext.AppSession().GetSettings().ToLocalTime(_date, Core2.AppContext.AppSession().AccountData.DCache);
                 case 1:
                     return _percent;
                 case 2:
@@ -439,7 +439,7 @@ namespace App.Portfolio
                             {
                                 // Without a default asset balance the raw number is joined
                                 // straight to the currency code with no separator or rounding.
-                                return string.Format("{0}{1}", _amount, _account.BaseCurrency);
+                                return string.Format("{0}{1}", _amount, _account.Currency);
                             }
                         }
                         break;

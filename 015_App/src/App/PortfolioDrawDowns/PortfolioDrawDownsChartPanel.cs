@@ -48,8 +48,8 @@ namespace App.PortfolioDrawDowns
 
 			FormBorderStyle = FormBorderStyle.None;
 
-			ShowSaveDefault = false;
-			CanBeSaved = false;
+			SaveAsDefaultVisible = false;
+			IsSaveable = false;
 			LoadFromCabinet = false;
 			IsProductPanel = false;
 			ShowToolBar = false;
@@ -67,7 +67,7 @@ namespace App.PortfolioDrawDowns
 			this.portfolioDrawDownsChart = portfolioDrawDownsChart;
 			// When the chart reports that its theme has loaded, the panel settings screen opens;
 			// Dispose unhooks this handler.
-			this.portfolioDrawDownsChart.ThemeLoadedAction += Action;
+			this.portfolioDrawDownsChart.ShowSettingsRequested += Action;
 
 			Controls.Add(this.portfolioDrawDownsChart);
 
@@ -80,7 +80,7 @@ namespace App.PortfolioDrawDowns
 
 		public override string PanelHeader
 		{
-			get => Localizer.GetString("panel.PortfolioManagement.DrawDownsPanel.Header");
+			get => Localization2.Translate("panel.PortfolioManagement.DrawDownsPanel.Header");
 		}
 
 		#endregion
@@ -95,11 +95,11 @@ namespace App.PortfolioDrawDowns
 		{
 			add
 			{
-				portfolioDrawDownsChart.LocalizeAct += value;
+				portfolioDrawDownsChart.ReloadDataRequested += value;
 			}
 			remove
 			{
-				portfolioDrawDownsChart.LocalizeAct -= value;
+				portfolioDrawDownsChart.ReloadDataRequested -= value;
 			}
 		}
 
@@ -183,8 +183,8 @@ namespace App.PortfolioDrawDowns
 			// event cannot open settings for a disposed panel.
 			if (portfolioDrawDownsChart != null)
 			{
-				portfolioDrawDownsChart.ThemeLoadedAction -= Action;
-				portfolioDrawDownsChart.onDispose();
+				portfolioDrawDownsChart.ShowSettingsRequested -= Action;
+				portfolioDrawDownsChart.Dispose();
 			}
 
 			base.Dispose(disposing);

@@ -122,10 +122,10 @@ namespace App.PortfolioDrawDowns
 				// With no Calculations the date is shown unconverted; otherwise it is first mapped
 				// through the data cache's date/time setting.
 				case 0:
-					if(Calculations == null)
+					if(SessionSettings == null)
 						return percentDayResult.Date.ToShortDateString();
 					
-					return Calculations.ToLocalTime(percentDayResult.Date, dataCache).ToShortDateString();
+					return SessionSettings.ToLocalTime(percentDayResult.Date, dataCache).ToShortDateString();
 					
 				case 1:
 					// Two decimals followed by a percent sign, so a value of -3.456 is shown as

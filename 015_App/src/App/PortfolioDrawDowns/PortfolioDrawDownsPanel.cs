@@ -56,7 +56,7 @@ namespace App.PortfolioDrawDowns
 
 		public override string PanelHeader
 		{
-			get => Localizer.GetString("panel.PortfolioManagement.DrawDownsPanel.Header");
+			get => Localization2.Translate("panel.PortfolioManagement.DrawDownsPanel.Header");
 		}
 
 		public PortfolioDrawDownsPanel(Core2.AppContext app)
@@ -90,8 +90,8 @@ namespace App.PortfolioDrawDowns
 
 			ColorScheme = true;
 
-			ShowSaveDefault = false;
-			CanBeSaved = false;
+			SaveAsDefaultVisible = false;
+			IsSaveable = false;
 			LoadFromCabinet = false;
 			IsProductPanel = false;
 
@@ -137,7 +137,7 @@ namespace App.PortfolioDrawDowns
 			PositionStore.Dock       = DockStyle.Fill;
 			PositionStore.BindTable(new PortfolioDrawDownsItem(), this);
 			PositionStore.ShowFilterRow = false;
-			PositionStore.ToolBar    = toolBar;
+			PositionStore.PopupMenu    = toolBar;
 
 			datePeriodSelector.Dock                             = DockStyle.Fill;
 			datePeriodSelector.ReloadRequested                 += datePeriodSelector_PeriodChanged;
@@ -217,7 +217,7 @@ namespace App.PortfolioDrawDowns
 		{
 			// The returned task is not awaited, so this handler returns at once and the load
 			// continues in the background.
-			drawDownsSeries(prms.StartDate, prms.EndDate);
+			drawDownsSeries(prms.StartTime, prms.EndTime);
 		}
 
 		private async Task drawDownsSeries(DateTime startTime, DateTime endTime)
@@ -237,7 +237,7 @@ namespace App.PortfolioDrawDowns
 			
 			// The cache request runs on a thread-pool thread so the UI stays responsive, and
 			// execution then resumes on the UI context.
-			await Task.Run(() => Core.AccountData.DCache.process(message));
+			await Task.Run(() => Core.AccountData.DCache.SendToVendor(message));
 			
 			// If the result is missing or not a list of series, the chart and table keep their
 			// previous contents, but the loading state is still cleared below.
@@ -270,7 +270,7 @@ namespace App.PortfolioDrawDowns
 			PositionStore.IsLiveUpdating = true;
 			foreach (BalanceSeriesResult drawDownResult in balanceSeries)
 			{
-				PositionStore.GetOrCreateRow(new PortfolioDrawDownsItem(drawDownResult, Core?.AccountData.DCache, Core?.getSessionSettings()));
+				PositionStore.GetOrCreateRow(new PortfolioDrawDownsItem(drawDownResult, Core?.AccountData.DCache, Core?.GetSettings()));
 			}
 			PositionStore.IsLiveUpdating = false;
 		}

@@ -36,7 +36,7 @@ namespace App.PortfolioManagement
             ColumnParams original = columnParams[i];
             if (i == 111 || i == 112)
             {
-                original.IsSortable = false;
+                original.IsComparable = false;
             }
             else if (i == 2)
             {
@@ -95,11 +95,11 @@ namespace App.PortfolioManagement
                 {
                     case 111:
                         style = new CellStyle();
-                        style.EditorType = 4;
+                        style.Kind = 4;
                         break;
                     case 112:
                         style = new CellStyle();
-                        style.EditorType = 174;
+                        style.Kind = 174;
                         style.Image = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
                         style.HoverImage = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
                         break;
@@ -108,7 +108,7 @@ namespace App.PortfolioManagement
                 {
                     // The default style must be turned off, or the row-specific style would be
                     // ignored.
-                    row.Cells[i, true].UseDefaultStyle = false;
+                    row.Cells[i, true].IsEnabled = false;
                     row.Cells[i, true].Style = style;
                 }
             }

@@ -49,7 +49,7 @@ namespace App.PortfolioManagement
             ShowStatusBar = false;
             IsEmbedded = true;
             FormBorderStyle = FormBorderStyle.None;
-            ShowHeader = false;
+            HasHeader = false;
             allowDetach = false;
             ShowLinkButton = false;
             ShowSettingsButton = false;
@@ -215,7 +215,7 @@ namespace App.PortfolioManagement
                 // balance data.
                 if (r.Account != null)
                 {
-                    AccountRow accountRow = new AccountRow(r.Account, session?.GetSessionSettings(), r.Account.assetBalanceDefault,
+                    AccountRow accountRow = new AccountRow(r.Account, session?.GetSettings(), r.Account.assetBalanceDefault,
                         r.Account.assetBalanceDefault.Asset) { PortfolioAccount = r };
                     TableRow row = table.GetOrCreateRow(accountRow);
                     SetupRowColors(row);
@@ -276,7 +276,7 @@ namespace App.PortfolioManagement
 
         public override void Localize()
         {
-            Controls2.ToolTipManager.Current2().SetToolTip(addButton, Localizer.GetString("panel.PortfolioManagement.AccountsPanel.AddButton.Tooltip"), false, false);
+            Controls2.ToolTipManager.Current().SetToolTip(addButton, Charting.Localization2.Translate("panel.PortfolioManagement.AccountsPanel.AddButton.Tooltip"), false, false);
             base.Localize();
         }
 

@@ -73,7 +73,7 @@ namespace App.PortfolioManagement
             PositionStore.haveheader = true;
             PositionStore.headertxt = toolBar;
             PositionStore.Dock = DockStyle.Fill;
-            PositionStore.OnSetAmount = SetAmountText;
+            PositionStore.AmountText = SetAmountText;
             PositionStore.AfterEditItem += SearchControlOnOnTotalChanged;
             PositionStore.SelectionChanged += SearchControlOnSelectionChanged;
             PositionStore.KeyDown += SearchControlOnKeyDown;
@@ -248,13 +248,13 @@ namespace App.PortfolioManagement
                 // by whether a model is assigned (-1 means none), and then resets the cell's style
                 // and row colour.
                 case 0:
-                    if (row.Model.ModelId == -1) AdvancedMessageBox.ShowWithFocus(Localizer.GetString("panel.PortfolioManagement.GroupsPanel.Confiramtion.Rebalancing.NoModelAssignment"), null, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
-                    else AdvancedMessageBox.ShowWithFocus(Localizer.GetString("panel.PortfolioManagement.GroupsPanel.Confiramtion.Rebalancing.RequiredChangeModel"), null, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
+                    if (row.Model.ModelId == -1) AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("panel.PortfolioManagement.GroupsPanel.Confiramtion.Rebalancing.NoModelAssignment"), null, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
+                    else AdvancedMessageBox.ShowWithFocus(Charting.Localization2.Translate("panel.PortfolioManagement.GroupsPanel.Confiramtion.Rebalancing.RequiredChangeModel"), null, MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None);
                     
                     RevertGroupData();
                     return;
                 case 3:
-                    if (AdvancedMessageBox.ShowWithFocus($"{Localizer.GetString("panel.PortfolioManagement.GroupsPanel.Confiramtion.DeleteGroup.Text")} ({row.Model.Name})", Localizer.GetString("panel.PortfolioManagement.GroupsPanel.Confiramtion.DeleteGroup.Header"), MessageBoxButtons.OKCancel, AdvancedMessageBoxIcon.Question, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None) ==
+                    if (AdvancedMessageBox.ShowWithFocus($"{Charting.Localization2.Translate("panel.PortfolioManagement.GroupsPanel.Confiramtion.DeleteGroup.Text")} ({row.Model.Name})", Charting.Localization2.Translate("panel.PortfolioManagement.GroupsPanel.Confiramtion.DeleteGroup.Header"), MessageBoxButtons.OKCancel, AdvancedMessageBoxIcon.Question, true, null, null, true, "", OrderEntry2.MessageBoxOptions.None) ==
                         DialogResult.OK)
                     {
                         var manager = GroupManager;
@@ -263,7 +263,7 @@ namespace App.PortfolioManagement
                             // The group is closed before it is removed from the manager. The row
                             // is removed by the group's id, so it must match the key
                             // GetOrCreateRow used.
-                            row.Model.close();
+                            row.Model.RemoveAllAccounts();
                             manager.removeGroup(row.Model);
                             
                             PositionStore.RemoveRow(row.Model.Id.ToString());
@@ -347,7 +347,7 @@ namespace App.PortfolioManagement
         /// </summary>
         private void InitTableRow(TableRow row)
         {
-            if ((row?.entry as GroupTableItem)?.Model == null) return;
+            if ((row?.Item as GroupTableItem)?.Model == null) return;
             
             for (var i = 0; i < PositionStore.tableColumns.Count; i++)
             {
@@ -371,32 +371,32 @@ namespace App.PortfolioManagement
                         col = new CellStyle
                         {
                             type = 27,
-                            dataSet = new List<object>()
+                            ItemObjects = new List<object>()
                         };
                         // The first combo entry, "None", carries id -1, the same value the code
                         // treats as "no model assigned".
-                        col.dataSet.Add(new ComboItem(Localizer.GetString("AdditionalProperty.None"), -1));
+                        col.ItemObjects.Add(new ComboItem(Charting.Localization2.Translate("AdditionalProperty.None"), -1));
                         // The model list is read again on every call, so restyling rows after a
                         // model event picks up new or renamed models.
                         foreach (var model in PmGroup.GetAllModels())
                         {
-                            col.dataSet.Add(new ComboItem(model.Name, model.PortfolioId));
+                            col.ItemObjects.Add(new ComboItem(model.Name, model.PortfolioId));
                         }
                         break;
                     case 3:
                         col = new CellStyle
                         {
                             type = 174,
-                            standartBmp = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false),
-                            hoverBmp = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false)
+                            Image = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false),
+                            HoverImage = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false)
                         };
                         break;
                 }
 
                 // The cell's style and editability come from the last call to this method, so
                 // later calls overwrite earlier styling.
-                row.entrys[i, true].readOnly = false;
-				row.entrys[i, true].QuickCol = col;
+                row.Cells[i, true].ReadOnly = false;
+				row.Cells[i, true].Style = col;
             }
         }
 
@@ -412,8 +412,8 @@ namespace App.PortfolioManagement
 
             // Puts column 0 back to a plain toggle and clears the warning colour that
             // ModelHasBeenChanged sets.
-            row.entrys[0, true].readOnly = false;
-            row.entrys[0, true].QuickCol = col;
+            row.Cells[0, true].ReadOnly = false;
+            row.Cells[0, true].Style = col;
             row.BackColor = Color.Empty;
         }
 
@@ -425,12 +425,12 @@ namespace App.PortfolioManagement
             var col = new CellStyle
             {
                 type = 174,
-                standartBmp = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_attention_default.png", false),
-                hoverBmp = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_attention_hover.png", false)
+                Image = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_attention_default.png", false),
+                HoverImage = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_attention_hover.png", false)
             };
 
-            row.entrys[0, true].readOnly = false;
-            row.entrys[0, true].QuickCol = col;
+            row.Cells[0, true].ReadOnly = false;
+            row.Cells[0, true].Style = col;
             // The orange background and attention icon mark that the group's model changed and a
             // rebalance is needed. The cell's button press then leads to the warning in
             // SearchControlOnOnItemChanged.
@@ -478,8 +478,8 @@ namespace App.PortfolioManagement
                 {
                     // This assumes every row already has a column 3 style from InitTableRow,
                     // otherwise QuickCol is null here.
-                    row.entrys[3, true].QuickCol.standartBmp = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
-                    row.entrys[3, true].QuickCol.hoverBmp = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
+                    row.Cells[3, true].Style.Image = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_default.png", false);
+                    row.Cells[3, true].Style.HoverImage = AppContext2.Current2().ThemeColors.GetBitmap("common_icons.16x16_icon_remove_hover.png", false);
                 }
             }
         }
@@ -488,18 +488,18 @@ namespace App.PortfolioManagement
         {
             base.Localize();
             
-            TooltipController.Current2().SetToolTip(AddButton, Localizer.GetString("panel.PortfolioManagement.GroupsPanel.AddButton.Tooltip"), false, false);
-            TooltipController.Current2().SetToolTip(GenerateOrdersButton, Localizer.GetString("panel.PortfolioManagement.GroupsPanel.GenerateOrdersButton.Tooltip"), false, false);
-            TooltipController.Current2().SetToolTip(RebalanceButton, Localizer.GetString("panel.PortfolioManagement.GroupsPanel.RebalanceButton.Tooltip"), false, false);
-            TooltipController.Current2().SetToolTip(ReportButton, Localizer.GetString("panel.PortfolioManagement.GroupsPanel.ReportsButton.Tooltip"), false, false);
+            TooltipController.Current2().SetToolTip(AddButton, Charting.Localization2.Translate("panel.PortfolioManagement.GroupsPanel.AddButton.Tooltip"), false, false);
+            TooltipController.Current2().SetToolTip(GenerateOrdersButton, Charting.Localization2.Translate("panel.PortfolioManagement.GroupsPanel.GenerateOrdersButton.Tooltip"), false, false);
+            TooltipController.Current2().SetToolTip(RebalanceButton, Charting.Localization2.Translate("panel.PortfolioManagement.GroupsPanel.RebalanceButton.Tooltip"), false, false);
+            TooltipController.Current2().SetToolTip(ReportButton, Charting.Localization2.Translate("panel.PortfolioManagement.GroupsPanel.ReportsButton.Tooltip"), false, false);
 
             if (PositionStore != null)
             {
-                PositionStore.emptyText = Localizer.GetString("panel.PortfolioManagement.GroupsPanel.QuickTable.EmptyTableText");
+                PositionStore.emptyText = Charting.Localization2.Translate("panel.PortfolioManagement.GroupsPanel.QuickTable.EmptyTableText");
             }
         }
 
-        public override string PanelHeader => Localizer.GetString("panel.PortfolioManagement.GroupsPanel.Header");
+        public override string PanelHeader => Charting.Localization2.Translate("panel.PortfolioManagement.GroupsPanel.Header");
 
         public override string ToString()
         {
@@ -545,7 +545,7 @@ namespace App.PortfolioManagement
         {
             base.callBack(properties);
 
-            Object val = PropertyItem.getPropertyFromList(properties, "GroupsPanelWidth")?.getValue();
+            Object val = PropertyItem.Find(properties, "GroupsPanelWidth")?.getValue();
 
             // A missing value, or one that is not a boxed int, keeps the current width.
             if (val is int)
@@ -567,11 +567,11 @@ namespace App.PortfolioManagement
         {
             foreach (var row in PositionStore.Rows)
             {
-                if ((row?.entry as GroupTableItem)?.Model == null) continue;
+                if ((row?.Item as GroupTableItem)?.Model == null) continue;
                 InitTableRow(row);
                 // A group whose model changed has its selection reset to -1 ("None"). The -1
                 // differs from any real id, so the early return for "same model" does not apply.
-                if ((row.entry as GroupTableItem).Model.ModelId == model.PortfolioId) SearchControlOnOnTotalChanged(null, row.entry, 2, -1, -1);
+                if ((row.Item as GroupTableItem).Model.ModelId == model.PortfolioId) SearchControlOnOnTotalChanged(null, row.Item, 2, -1, -1);
             }
         }
 
@@ -583,9 +583,9 @@ namespace App.PortfolioManagement
                 // Every row is restyled, so the model combo lists stay in step with the current
                 // models. Only rows that use the updated model are refreshed.
                 InitTableRow(row);
-                if ((row.entry as GroupTableItem)?.Model != null && (row.entry as GroupTableItem).Model.ModelId == model.PortfolioId)
+                if ((row.Item as GroupTableItem)?.Model != null && (row.Item as GroupTableItem).Model.ModelId == model.PortfolioId)
                 {
-                    row.RefreshColumns(row.entry);
+                    row.RefreshColumns(row.Item);
                     needRefresh = true;
                 }
             }

@@ -87,7 +87,7 @@ namespace App.Products
             // Avoids flicker from the Invalidate calls made on every hover change.
             DoubleBuffered = true;
             // Generated once per instance and exposed read-only through Guid.
-            _Guid = GuidFactory.GenerateUniqueCode();
+            _Guid = GuidFactory.NewGuid();
             ThemeChanged();
         }
 
@@ -101,10 +101,10 @@ namespace App.Products
             img_closed_category = theme.GetBitmap("components.tables.16x16_icon_group_closed.png", BitmapScale.Normal);
             img_open_category = theme.GetBitmap("components.tables.16x16_icon_group_open.png", BitmapScale.Normal);
             var colors = theme.Colors;
-            bkg_color_default = BrushFactory.ToColor(colors.ProductsCategoryBackgroundDefaultColor);
-            bkg_color_hover = BrushFactory.ToColor(colors.ProductsCategoryBackgroundHoverColor);
-            text_color_collapsed = BrushFactory.ToColor(colors.ProductsCategoryForegroundCollapsedColor);
-            text_color_expanded = BrushFactory.ToColor(colors.ProductsCategoryForegroundExpandedColor);
+            bkg_color_default = BrushFactory.CreateSolidBrush(colors.ProductsCategoryBackgroundDefaultColor);
+            bkg_color_hover = BrushFactory.CreateSolidBrush(colors.ProductsCategoryBackgroundHoverColor);
+            text_color_collapsed = BrushFactory.CreateSolidBrush(colors.ProductsCategoryForegroundCollapsedColor);
+            text_color_expanded = BrushFactory.CreateSolidBrush(colors.ProductsCategoryForegroundExpandedColor);
             border_color_default = BrushFactory.ToPen(colors.ProductsCategoryBorderDefaultColor);
             border_color_hover = BrushFactory.ToPen(colors.ProductsCategoryBorderHoverColor);
         }
@@ -165,7 +165,7 @@ namespace App.Products
             Image iconImage = IsCollapsed ? img_closed_category : img_open_category;
             // The icon is centred in an 18-pixel-wide strip of full height at the left edge.
             // Example: with Width 200 the text then gets x 18 to 200, a width of 182.
-            var iconRect = AppHost.AppContext2.GetCenteredRectangle(new Rectangle(img_padding_left, img_padding_top, icon_text_spacing, Height), iconImage.Size);
+            var iconRect = Runtime.ThemeManager.CenterImageRect(new Rectangle(img_padding_left, img_padding_top, icon_text_spacing, Height), iconImage.Size);
             e.Graphics.DrawImageUnscaledAndClipped(iconImage, iconRect);
             
             // Draw text

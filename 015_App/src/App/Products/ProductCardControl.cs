@@ -78,11 +78,11 @@ namespace App.Products
         {
             nameLabel.Font = AppContext2.Current2().Fonts.ProductNameFont();
             priceLabel.Font = AppContext2.Current2().Fonts.ProductPriceFont();
-            subscribeLabel = Localizer.GetString("AdditionalProperty.Subscribe");
-            subscribedLabel = Localizer.GetString("AdditionalProperty.Subscribed");
-            unsubscribeLabel = Localizer.GetString("AdditionalProperty.Unsubscribe");
-            cancelLabel = Localizer.GetString("panel.Products.Request.CancelRequest");
-            cancelLabelTooltip = Localizer.GetString("panel.Products.Request.CancelRequest.Tooltip");
+            subscribeLabel = Charting.Localization2.Translate("AdditionalProperty.Subscribe");
+            subscribedLabel = Charting.Localization2.Translate("AdditionalProperty.Subscribed");
+            unsubscribeLabel = Charting.Localization2.Translate("AdditionalProperty.Unsubscribe");
+            cancelLabel = Charting.Localization2.Translate("panel.Products.Request.CancelRequest");
+            cancelLabelTooltip = Charting.Localization2.Translate("panel.Products.Request.CancelRequest.Tooltip");
             UpdateActionButton();
             UpdateProductPrice();
         }
@@ -130,7 +130,7 @@ namespace App.Products
             if (!String.IsNullOrEmpty(product.GetDescription()))
             {
                 infoPictureBox.Visible = true;
-                TooltipManager.Instance().SetTooltip(infoPictureBox, product.GetDescription(), false, false);
+                TooltipManager.Instance().SetToolTip(infoPictureBox, product.GetDescription(), false, false);
             }
             else
             {
@@ -174,7 +174,7 @@ namespace App.Products
             // logoPictureBox.Image.
             UpdateShadowImages();
 
-            priceObject = new ProductPrices(product.GetProPrice(), product.GetNonProPrice(), cache?.GetAsset(product.GetCurrency()));
+            priceObject = new ProductPrices(product.GetProPrice(), product.GetNonProPrice(), cache?.FindAssetByName(product.GetCurrency()));
 
             UpdateProductPriceBrush();
 
@@ -200,7 +200,7 @@ namespace App.Products
         private void UpdateShadowImages()
         {
             List<Image> _shadowImages;
-            if (AppContext2.Current2().GetThemeCode() != ThemeCode.Dark || !vectorImagedSuccessfully)
+            if (AppContext2.Current2().GetTheme() != ThemeCode.Dark || !vectorImagedSuccessfully)
             {
                 _shadowImages = null;
             }
@@ -384,7 +384,7 @@ namespace App.Products
         /// </summary>
         SubscriberStatus GetCurrentSubscriberStatus()
         {
-            switch ((int)Core2.AppContext.AppSession().AccountData.GetValue("VALUE_MARKET_DATA_SUBSCRIBER_STATUS", null))
+            switch ((int)Core2.AppContext.AppSession().AccountData.GetRuleValue("VALUE_MARKET_DATA_SUBSCRIBER_STATUS", null))
             {
                 case 0: return SubscriberStatus.NOT_SELECTED;
                 case 1: return SubscriberStatus.PRO;
@@ -416,7 +416,7 @@ namespace App.Products
         protected override void OnSizeChanged(EventArgs e)
         {
             base.OnSizeChanged(e);
-            GraphicsPath path = AppContext2.GetRoundedRectanglePath(this.ClientRectangle, 7, RoundedCorners.All, true);
+            GraphicsPath path = AppHost.AppContext2.CreateRoundedPath(this.ClientRectangle, 7, RoundedCorners.All, true);
             this.Region = new Region(path);
         }
 

@@ -50,12 +50,12 @@ public class SoundManager
 			AppPaths.ConnectionField item = new AppPaths.ConnectionField("property.Enable Sounds", SoundsEnabled, 4, "property.Options")
 			{
 				Visible = true,
-				Order = 55
+				PropertyOrder = 55
 			};
-			item.DependentFields.AddRange(SoundKeys);
+			item.ActiveDependencies.AddRange(SoundKeys);
             if (!AppPaths.Localizer.IsHidden("property.DisableStartEndSounds"))
             {
-                item.DependentFields.Add("property.DisableStartEndSounds");
+                item.ActiveDependencies.Add("property.DisableStartEndSounds");
             }
             list.Add(item);
             if (!AppPaths.Localizer.IsHidden("property.DisableStartEndSounds"))
@@ -63,7 +63,7 @@ public class SoundManager
                 item = new AppPaths.ConnectionField("property.DisableStartEndSounds", DisableStartEndSounds, 4, "property.Options")
                 {
                     Visible = true,
-                    Order = 56
+                    PropertyOrder = 56
                 };
                 list.Add(item);
             }
@@ -132,7 +132,7 @@ public class SoundManager
 		// life of the process; later calls only set the pending path.
 		if (SoundManager.playbackThread == null)
 		{
-            SoundManager.playbackThread = ThreadPoolRunner.Start(PlaybackLoop, "");
+            SoundManager.playbackThread = ThreadPoolRunner.StartThread(PlaybackLoop, "");
 			if (SoundManager.playbackThread != null)
 			{
 				SoundManager.playbackThread.Name = "Playing sounds";
@@ -232,7 +232,7 @@ public class SoundManager
 		catch (InvalidOperationException e)
 		{
 			com.TalnoNor.Trading.util.Utils.LogException(e);
-			MessageBoxHelper.ShowWithFocus(AppPaths.Localizer.GetString("Properties.soundManager.SoundFileError.Message"), AppPaths.Localizer.GetString("Properties.soundManager.SoundFileError.Caption"));
+			MessageBoxHelper.ShowWithFocus(Charting.Localization2.Translate("Properties.soundManager.SoundFileError.Message"), Charting.Localization2.Translate("Properties.soundManager.SoundFileError.Caption"));
 		}
 		catch (Exception e2)
 		{

@@ -129,18 +129,18 @@ namespace App.StrategyParams
             this.FormBorderStyle = FormBorderStyle.FixedSingle;
             this.MaximizeBox = false;
             funcPanel.BackColor = Color.Transparent;
-            StratAmountButton.Image = (Image)Localizer.GetEmbeddedImage("resources.Settings.scripts.png");
+            StratAmountButton.Image = (Image)Localizer.GetImage("resources.Settings.scripts.png");
             instrumentsLookup.SetInstrumentTypeFilter(InstrumentSortType.All);
             instrumentsLookup.ResetLookup(null, false);
 
             strategyParams.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
             scrollablePanelNew2.SetBackColor(AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor);
             strategyParamsPanel.Dock = DockStyle.Fill;
-            periodCombo.Items.AddRange(TimeFrameHelper.GetTimeFrames());
+            periodCombo.Items.AddRange(TimeFrameHelper.GetPeriodStrings());
             // These two time frames are taken out of the period list, so they cannot be chosen
             // here.
-            periodCombo.Items.Remove(TimeFrameHelper.FromPeriod(2011));
-            periodCombo.Items.Remove(TimeFrameHelper.FromPeriod(10093));
+            periodCombo.Items.Remove(TimeFrameHelper.PeriodToString(2011));
+            periodCombo.Items.Remove(TimeFrameHelper.PeriodToString(10093));
 
             // Index 1 is the default period; the check avoids an out-of-range index when the list
             // holds fewer than two items.
@@ -157,19 +157,19 @@ namespace App.StrategyParams
 
         private void RefreshGuiLang()
         {
-            tabAddStrat.Text = Localizer.GetString("screen.StrategyParams.AddStrategy");
+            tabAddStrat.Text = Localization2.Translate("screen.StrategyParams.AddStrategy");
 
-            groupPanel1.Text = Localizer.GetString("screen.StrategyParams.SpecifyStrategy");
-            groupPanel2.Text = Localizer.GetString("screen.StrategyParams.StrategyOptions");
-            instrumentLabel.Text = Localizer.GetString("screen.StrategyParams.Instrument");
-            labelX2.Text = Localizer.GetString("screen.StrategyParams.Period");
-            labIsRemoteHost.Text = Localizer.GetString("screen.StrategyParams.IsRemoteHosting");
-            labStrategyAccount.Text = Localizer.GetString("screen.StrategyParams.StrategyAccount");
-            okButton.Text = Localizer.GetString("screen.StrategyParams.OK");
-            cancelButton.Text = Localizer.GetString("screen.StrategyParams.Cancel");
-            butDefineStrategy.Text = Localizer.GetString("screen.StrategyParams.DefineStrategy");
-            butStoreStrategy.Text = Localizer.GetString("screen.StrategyParams.Store");
-            labStrategy.Text = Localizer.GetString("screen.StrategyParams.YouNeedDefine");
+            groupPanel1.Text = Localization2.Translate("screen.StrategyParams.SpecifyStrategy");
+            groupPanel2.Text = Localization2.Translate("screen.StrategyParams.StrategyOptions");
+            instrumentLabel.Text = Localization2.Translate("screen.StrategyParams.Instrument");
+            labelX2.Text = Localization2.Translate("screen.StrategyParams.Period");
+            labIsRemoteHost.Text = Localization2.Translate("screen.StrategyParams.IsRemoteHosting");
+            labStrategyAccount.Text = Localization2.Translate("screen.StrategyParams.StrategyAccount");
+            okButton.Text = Localization2.Translate("screen.StrategyParams.OK");
+            cancelButton.Text = Localization2.Translate("screen.StrategyParams.Cancel");
+            butDefineStrategy.Text = Localization2.Translate("screen.StrategyParams.DefineStrategy");
+            butStoreStrategy.Text = Localization2.Translate("screen.StrategyParams.Store");
+            labStrategy.Text = Localization2.Translate("screen.StrategyParams.YouNeedDefine");
             strategyLookup?.Localize();
         }
 
@@ -218,7 +218,7 @@ namespace App.StrategyParams
             {
                 // The strategy's stored period is mapped back to a combo item; a value not in the
                 // list leaves the selection unchanged.
-                periodCombo.SelectedItem = TimeFrameHelper.FromPeriod(((PropertyHelper)strat).Period);
+                periodCombo.SelectedItem = TimeFrameHelper.PeriodToString(((PropertyHelper)strat).Period);
 
                 // The instrument is selected asynchronously, so it may show in the lookup after
                 // the constructor returns.
@@ -283,8 +283,8 @@ namespace App.StrategyParams
                 {
                     if (strat == null)
                     {
-                        OrderEntry2.AdvancedMessageBox.ShowWithFocus(Localizer.GetString("screen.StrategyParams.YouNeedDefine") +
-                       "!", Localizer.GetString("screen.StrategyParams.AddStrategy"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Error,
+                        OrderEntry2.AdvancedMessageBox.ShowWithFocus(Localization2.Translate("screen.StrategyParams.YouNeedDefine") +
+                       "!", Localization2.Translate("screen.StrategyParams.AddStrategy"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Error,
                        true, null, null, true, "", OrderEntry2.MessageBoxOptions.Default);
                         // The OK button carries DialogResult.OK, so the result is reset here to
                         // keep the dialog open until a strategy is defined.
@@ -296,7 +296,7 @@ namespace App.StrategyParams
 
                     // The account chosen in the lookup is written first; extension parameters with
                     // the same name are then matched by name and overwrite the stored values.
-                    var account = PropertyItem.GetPropertyByName(props, "Account");
+                    var account = PropertyItem.Find(props, "Account");
                     if (account != null)
                     {
                         account.SetValue(strategyLookup.SelectedItems);
@@ -306,7 +306,7 @@ namespace App.StrategyParams
                     // without an editor keep their current values.
                     foreach (PropertyItem prop in GetExtensionParameters())
                     {
-                        account = PropertyItem.GetPropertyByName(props, prop.GetName());
+                        account = PropertyItem.Find(props, prop.GetName());
                         if (account != null)
                         {
                             account.SetValue(prop.GetValue());

@@ -20,8 +20,6 @@ namespace App.Tables
 
         public string Name { get; }
 
-        public string FullName => Name;
-
         public int Width { get; }
 
         public bool Visible { get; }

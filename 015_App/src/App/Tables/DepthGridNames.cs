@@ -77,8 +77,6 @@ namespace App.Tables
 
         extension(Utils)
         {
-            /// <summary>Quick trading from the grid is blocked while the terminal's trading is locked.</summary>
-            public static bool IsQuickTradingBlocked() => Utils.IsTradingLocked();
         }
     }
 }

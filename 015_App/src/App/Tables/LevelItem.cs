@@ -35,9 +35,6 @@ namespace App.Tables
 
         public new double Price => quote?.Price ?? 0d;
 
-        /// <summary>The level's price (the grid's primary value; NaN-free 0 without a quote).</summary>
-        public double PriceRaw => Price;
-
         /// <summary>The level's price, null without a quote.</summary>
         public double? PriceDecimal => quote != null ? quote.Price : (double?)null;
 

@@ -165,7 +165,7 @@ namespace App.Tables
         {
             // This takes the first LevelItem among the levels and throws when there is none.
             // PrimaryValueOrNull below also throws in that case, rather than returning null.
-            get { return ((LevelItem)_level2Levels.First(item => item is LevelItem)).PriceRaw; }
+            get { return ((LevelItem)_level2Levels.First(item => item is LevelItem)).Price; }
         }
 
         /// <summary>
@@ -272,7 +272,7 @@ namespace App.Tables
                         var name = xmlChildNode.GetAttribute("Name");
                         // Saved columns are matched by descriptor full name. Unknown names are
                         // ignored and columns absent from the XML keep their current settings.
-                        var column = _columns.FirstOrDefault(column1 => EnumHelper.EnumText.GetDescriptor<LevelItemColumn, ColumnDescriptor>(column1.Type).FullName == name);
+                        var column = _columns.FirstOrDefault(column1 => EnumHelper.EnumText.GetDescriptor<LevelItemColumn, ColumnDescriptor>(column1.Type).Name == name);
                         if (column != null)
                         {
                             column.Element = xmlChildNode;
@@ -349,7 +349,7 @@ namespace App.Tables
             _timer = new ChartPanelHost(this);
             _timer.PaintCallback = new PaintHandler(RedrawPanel);
             _timer.RefreshCallback = new RefreshHandler(RequestRefresh);
-            JalleTor.Register(_timer);
+            ChartPanelHost.Register(_timer);
         }
 
         #endregion
@@ -379,12 +379,12 @@ namespace App.Tables
 
         public void Localize()
         {
-            _strBuyStop = Localizer.GetString("chart.quickTrading.Buy stop");
-            _strBuyStopLimit = Localizer.GetString("chart.quickTrading.Buy stop limit");
-            _strSellStop = Localizer.GetString("chart.quickTrading.Sell stop");
-            _strSellStopLimit = Localizer.GetString("chart.quickTrading.Sell stop limit");
-            _strBuyLimit = Localizer.GetString("chart.quickTrading.Buy limit");
-            _strSellLimit = Localizer.GetString("chart.quickTrading.Sell limit");
+            _strBuyStop = Charting.Localization2.Translate("chart.quickTrading.Buy stop");
+            _strBuyStopLimit = Charting.Localization2.Translate("chart.quickTrading.Buy stop limit");
+            _strSellStop = Charting.Localization2.Translate("chart.quickTrading.Sell stop");
+            _strSellStopLimit = Charting.Localization2.Translate("chart.quickTrading.Sell stop limit");
+            _strBuyLimit = Charting.Localization2.Translate("chart.quickTrading.Buy limit");
+            _strSellLimit = Charting.Localization2.Translate("chart.quickTrading.Sell limit");
 
             foreach (var column in _columns)
             {
@@ -401,8 +401,8 @@ namespace App.Tables
                 }
             }
 
-            _resetToDefaultMenuItem.Text = Localizer.GetString("panel.menu.resetToDefault");
-            _columnSettingsMenuItem.Text = Localizer.GetString("panel.menu.ColumnsManager");
+            _resetToDefaultMenuItem.Text = Charting.Localization2.Translate("panel.menu.resetToDefault");
+            _columnSettingsMenuItem.Text = Charting.Localization2.Translate("panel.menu.ColumnsManager");
         }
 
         #endregion
@@ -662,7 +662,7 @@ namespace App.Tables
 
             if (_timer != null)
             {
-                JalleTor.Unregister(_timer);
+                ChartPanelHost.Unregister(_timer);
                 _timer.Dispose();
             }
 
@@ -890,7 +890,7 @@ namespace App.Tables
 
                     // A CellPainting handler that sets IsProccessedByHandler replaces the default
                     // text, but the fill, highlight and grid are still drawn.
-                    if (!cellEventArgs.IsProccessedByHandler && textBrush != null)
+                    if (!cellEventArgs.Handled && textBrush != null)
                     {
                         ComboBoxHelper.DrawString(graphics,
                             itemText, Font, textBrush,
@@ -966,7 +966,7 @@ namespace App.Tables
 
         private void RedrawQuickTradingButton(Graphics graphics)
         {
-            if (!Level2Enabled || Utils.IsQuickTradingBlocked())
+            if (!Level2Enabled || Utils.IsTradingLocked())
             {
                 return;
             }

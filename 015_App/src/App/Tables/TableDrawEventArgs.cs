@@ -29,12 +29,5 @@ namespace App.Tables
         public string Text { get; }
         public StringFormat Alignment { get; }
         public bool Handled { get; set; }
-
-        /// <summary>Handled under the grid's name: a handler painted the cell's text itself.</summary>
-        public bool IsProccessedByHandler
-        {
-            get { return Handled; }
-            set { Handled = value; }
-        }
     }
 }

@@ -47,24 +47,9 @@ namespace App.Trees
 
         public NodeCollection<FunctionNode> Children { get; private set; }
 
-        public NodeCollection<FunctionNode> Nodes
-        {
-            get { return Children; }
-        }
-
-        public NodeCollection<FunctionNode> childNodes
-        {
-            get { return Children; }
-        }
-
         public bool HasChildren
         {
             get { return Children.Count > 0; }
-        }
-
-        public bool IsParentNode
-        {
-            get { return HasChildren; }
         }
 
         /// <summary>Some child is shown (the tree works it out as it flattens the nodes).</summary>
@@ -92,12 +77,6 @@ namespace App.Trees
         /// <summary>The node has a check box.</summary>
         public bool Checkable { get; set; }
 
-        public bool CanCheck
-        {
-            get { return Checkable; }
-            set { Checkable = value; }
-        }
-
         public CheckState CheckState { get; set; }
 
         public bool IsChecked
@@ -116,18 +95,6 @@ namespace App.Trees
 
         /// <summary>The node is shown with its picture (the toolbar customizer sets it for commands that have one); held - the tree draws a node's Image whenever it has one.</summary>
         public bool Preview { get; set; }
-
-        public Image Icon
-        {
-            get { return Image; }
-            set { Image = value; }
-        }
-
-        public Image SelectedIcon
-        {
-            get { return SelectedImage; }
-            set { SelectedImage = value; }
-        }
 
         /// <summary>The node shows a count after its text.</summary>
         public bool ShowItemCount { get; set; }
@@ -175,16 +142,6 @@ namespace App.Trees
             set { Object = value; }
         }
 
-        public string LocalizedTextRepresentation
-        {
-            get { return Text; }
-        }
-
-        public Rectangle TreeView_Rectangle
-        {
-            get { return Bounds; }
-        }
-
         public Rectangle NodeBounds
         {
             get { return Bounds; }
@@ -199,20 +156,8 @@ namespace App.Trees
             set { IsChecked = value; }
         }
 
-        public bool ShowCheckBox
-        {
-            get { return Checkable; }
-            set { Checkable = value; }
-        }
-
         /// <summary>The image drawn for the node while it is checked (Image while it is not).</summary>
         public Image CheckedImage { get; set; }
-
-        public Image ImageSelected
-        {
-            get { return SelectedImage; }
-            set { SelectedImage = value; }
-        }
 
         /// <summary>A second icon after the text (e.g. the logged-in user's mark) and its colour.</summary>
         public Image IconAlt { get; set; }
@@ -242,35 +187,6 @@ namespace App.Trees
 
         /// <summary>The user may rename the node.</summary>
         public bool Editable { get; set; }
-
-        public NodeCollection<FunctionNode> ChildEntries
-        {
-            get { return Children; }
-        }
-
-        // The node's members under the hashed names some trees call them by.
-        public object fqr
-        {
-            get { return Tag; }
-            set { Tag = value; }
-        }
-
-        public NodeCollection<FunctionNode> fqm
-        {
-            get { return Children; }
-        }
-
-        public bool aqfj
-        {
-            get { return IsChecked; }
-            set { IsChecked = value; }
-        }
-
-        public int fra
-        {
-            get { return Level; }
-            set { Level = value; }
-        }
 
         public override string ToString()
         {

@@ -38,9 +38,9 @@ namespace App.Trees
         {
             if (node.IsChecked)
                 checkeNodes.Add(node);
-            for (int i = 0; i < node.nodes.Count; i++)
+            for (int i = 0; i < node.Childs.Count; i++)
             {
-                CollectCheckedNodes(node.nodes[i], checkeNodes);
+                CollectCheckedNodes(node.Childs[i], checkeNodes);
             }
         }
 

@@ -94,23 +94,6 @@ namespace App.Trees
 
         public List<InstrumentTreeNode> Childs { get; private set; }
 
-        public List<InstrumentTreeNode> Children
-        {
-            get { return Childs; }
-        }
-
-        /// <summary>The node's children, tag and drawn level under the hashed names of the instrument defaults lookup.</summary>
-        public List<InstrumentTreeNode> fss
-        {
-            get { return Childs; }
-        }
-
-        public object fsw
-        {
-            get { return Tag; }
-            set { Tag = value; }
-        }
-
         public int ftg
         {
             get { return realLevel; }
@@ -135,16 +118,6 @@ namespace App.Trees
                 button.Click += (sender, args) => value.Click?.Invoke(args);
                 MenuButton = button;
             }
-        }
-
-        public List<InstrumentTreeNode> Nodes
-        {
-            get { return Childs; }
-        }
-
-        public List<InstrumentTreeNode> nodes
-        {
-            get { return Childs; }
         }
 
         public bool HasChildNodes
@@ -197,39 +170,14 @@ namespace App.Trees
             set { Title = value; }
         }
 
-        public string Text_Description
-        {
-            get { return Description; }
-            set { Description = value; }
-        }
-
         public string TradingExchange
         {
             get { return Exchange; }
             set { Exchange = value; }
         }
 
-        public string Tag_Name
-        {
-            get { return Name; }
-            set { Name = value; }
-        }
-
-        /// <summary>The marker of what loads when the node is expanded (the lookup's Name).</summary>
-        public string LoadTag
-        {
-            get { return Name; }
-            set { Name = value; }
-        }
-
         /// <summary>The name of the underlying (base) instrument a group node stands for.</summary>
         public string BaseName { get; set; }
-
-        public Image Tag_Bitmap
-        {
-            get { return auxiliaryItemImage; }
-            set { auxiliaryItemImage = value; }
-        }
 
         /// <summary>The flag of the instrument's country, drawn with the node.</summary>
         public Image FlagImage { get; set; }
@@ -237,18 +185,6 @@ namespace App.Trees
         /// <summary>The small pictures of the instrument's categories by its country (the symbol lookup sets them beside
         /// FlagImage); held with the node.</summary>
         public System.Collections.Generic.List<Image> CategoryImages { get; set; }
-
-        public Image Tag_Flag
-        {
-            get { return FlagImage; }
-            set { FlagImage = value; }
-        }
-
-        public bool ShowCheckBox
-        {
-            get { return HasCheckbox; }
-            set { HasCheckbox = value; }
-        }
 
         public bool Checked
         {

@@ -42,12 +42,6 @@ namespace App.Trees
             IsHovered = false;
         }
 
-        /// <summary>The mouse left the button (its node is no longer hovered).</summary>
-        public void RaiseLeave()
-        {
-            ResetHover();
-        }
-
         public event EventHandler<NodeButtonEventArgs> Click;
 
         public void Draw(Graphics gr)
@@ -62,11 +56,6 @@ namespace App.Trees
         public void PerformClick(NodeButtonEventArgs args)
         {
             Click?.Invoke(this, args);
-        }
-
-        public void Raise(NodeButtonEventArgs args)
-        {
-            PerformClick(args);
         }
     }
 }

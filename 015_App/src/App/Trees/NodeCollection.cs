@@ -18,10 +18,5 @@ namespace App.Trees
         {
             Clear();
         }
-
-        public void ClearNodes()
-        {
-            Clear();
-        }
     }
 }

@@ -27,17 +27,5 @@ namespace App.Trees
             get { return DraggedNode; }
             set { DraggedNode = value; }
         }
-
-        public FunctionNode Target
-        {
-            get { return TargetNode; }
-            set { TargetNode = value; }
-        }
-
-        public List<FunctionNode> Nodes
-        {
-            get { return NewParent; }
-            set { NewParent = value; }
-        }
     }
 }

@@ -15,43 +15,5 @@ namespace App.Trees
         public Image HoverImage { get; set; }
 
         public Action<object> Click { get; set; }
-
-        /// <summary>The click action under the script lookup's name (= Click).</summary>
-        public Action<object> ClickHandler
-        {
-            get { return Click; }
-            set { Click = value; }
-        }
-
-        /// <summary>The image and the hover image under the names the info bar settings tree sets them by.</summary>
-        public Image Normal
-        {
-            get { return Image; }
-            set { Image = value; }
-        }
-
-        public Image Hover
-        {
-            get { return HoverImage; }
-            set { HoverImage = value; }
-        }
-
-        public Image __n4387f171d0ef93f071ff12c6
-        {
-            get { return Image; }
-            set { Image = value; }
-        }
-
-        public Image __n642e2bb33c7248e171c9877f
-        {
-            get { return HoverImage; }
-            set { HoverImage = value; }
-        }
-
-        public Action<object> __n9c7f29816ed8c7568ad47761
-        {
-            get { return Click; }
-            set { Click = value; }
-        }
     }
 }

@@ -1884,22 +1884,22 @@ namespace App.Trees
       var theme = AppContext2.Current2().ThemeColors;
       var c = theme.Colors;
 
-      BackgroundBrush = BrushFactory.ToColor(c.QuickTree_BackgroundColor);
+      BackgroundBrush = BrushFactory.CreateSolidBrush(c.QuickTree_BackgroundColor);
 
-      SelectedBackgroundBrush = BrushFactory.ToColor(c.QuickTree_Node_BackgroundSelectedColor);
+      SelectedBackgroundBrush = BrushFactory.CreateSolidBrush(c.QuickTree_Node_BackgroundSelectedColor);
 
-      ForegroundBrush = BrushFactory.ToColor(c.QuickTree_Node_ForegroundDefaultColor);
-      SelectedForegroundBrush = BrushFactory.ToColor(c.QuickTree_Node_ForegroundSelectedColor);
+      ForegroundBrush = BrushFactory.CreateSolidBrush(c.QuickTree_Node_ForegroundDefaultColor);
+      SelectedForegroundBrush = BrushFactory.CreateSolidBrush(c.QuickTree_Node_ForegroundSelectedColor);
 
-      CollapsedForegroundBrush = BrushFactory.ToColor(c.QuickTree_Node_Collapsed_ForegroundDefaultColor);
-      CollapsedHoverBrush = BrushFactory.ToColor(c.QuickTree_Node_Collapsed_ForegroundHoverColor);
-      CollapsedSelectedBrush = BrushFactory.ToColor(c.QuickTree_Node_Collapsed_ForegroundSelectedDefaultColor);
-      CollapsedSelectedHoverBrush = BrushFactory.ToColor(c.QuickTree_Node_Collapsed_ForegroundSelectedHoverColor);
+      CollapsedForegroundBrush = BrushFactory.CreateSolidBrush(c.QuickTree_Node_Collapsed_ForegroundDefaultColor);
+      CollapsedHoverBrush = BrushFactory.CreateSolidBrush(c.QuickTree_Node_Collapsed_ForegroundHoverColor);
+      CollapsedSelectedBrush = BrushFactory.CreateSolidBrush(c.QuickTree_Node_Collapsed_ForegroundSelectedDefaultColor);
+      CollapsedSelectedHoverBrush = BrushFactory.CreateSolidBrush(c.QuickTree_Node_Collapsed_ForegroundSelectedHoverColor);
 
-      ExpandedForegroundBrush = BrushFactory.ToColor(c.QuickTree_Node_Expanded_ForegroundDefaultColor);
-      ExpandedHoverBrush = BrushFactory.ToColor(c.QuickTree_Node_Expanded_ForegroundHoverColor);
-      ExpandedSelectedBrush = BrushFactory.ToColor(c.QuickTree_Node_Expanded_ForegroundSelectedDefaultColor);
-      ExpandedSelectedHoverBrush = BrushFactory.ToColor(c.QuickTree_Node_Expanded_ForegroundSelectedHoverColor);
+      ExpandedForegroundBrush = BrushFactory.CreateSolidBrush(c.QuickTree_Node_Expanded_ForegroundDefaultColor);
+      ExpandedHoverBrush = BrushFactory.CreateSolidBrush(c.QuickTree_Node_Expanded_ForegroundHoverColor);
+      ExpandedSelectedBrush = BrushFactory.CreateSolidBrush(c.QuickTree_Node_Expanded_ForegroundSelectedDefaultColor);
+      ExpandedSelectedHoverBrush = BrushFactory.CreateSolidBrush(c.QuickTree_Node_Expanded_ForegroundSelectedHoverColor);
 
       DragDropLinePen = BrushFactory.ToPen(c.QuickTree_Node_DragDropLineColor);
 

@@ -11,13 +11,6 @@ namespace App.Trees
         /// <summary>A switch the instrument defaults lookup sets on its tree (hashed name); kept as set.</summary>
         public bool flb { get; set; }
 
-        /// <summary>The name filter whose matches the nodes show highlighted (= searchText), under the lookups' names.</summary>
-        public string CurrentFilter
-        {
-            get { return searchText; }
-            set { searchText = value; }
-        }
-
         public string FilterText
         {
             get { return searchText; }
@@ -26,12 +19,6 @@ namespace App.Trees
 
         /// <summary>The text drawn when no node shows (= localizedEmptyTreeMessage).</summary>
         public string EmptyTableText
-        {
-            get { return localizedEmptyTreeMessage; }
-            set { localizedEmptyTreeMessage = value; }
-        }
-
-        public string PlaceholderText
         {
             get { return localizedEmptyTreeMessage; }
             set { localizedEmptyTreeMessage = value; }

@@ -156,7 +156,7 @@ namespace App.Trees
                     // Resuming paint always forces a rebuild of the visible list and a clamped
                     // scroll after the next paint, because the node lists may have changed while
                     // painting was off.
-                    levelGraphics.PostPaintAction = new RefreshHandler(ClampScrollAndRefresh);
+                    levelGraphics.AfterRefresh = new RefreshHandler(ClampScrollAndRefresh);
                     levelGraphics.NeedsRedraw = true;
                 }
             }
@@ -439,10 +439,10 @@ namespace App.Trees
             this.DoubleBuffered = true;
 
             levelGraphics = new ChartPanelHost(this);
-            levelGraphics.DrawContent = DrawTree;
+            levelGraphics.PaintCallback = DrawTree;
 
-            levelGraphics.OnLayoutComplete = RefreshThreadSafe;
-            JalleTor.Register(levelGraphics);
+            levelGraphics.RefreshCallback = RefreshThreadSafe;
+            ChartPanelHost.Register(levelGraphics);
 
             Localize();
             ThemeChanged();
@@ -460,10 +460,10 @@ namespace App.Trees
             // released before Graphics draws again. The drag insertion marker is drawn after the
             // copy so it sits on top of the cached image and needs no full redraw.
             IntPtr dc = gr.GetHdc();
-            IntPtr drawingContext = JalleTor.BeginPlatformPaint(dc);
-            GdiNative.SetClientArea(drawingContext, levelGraphics.Rectangle);
+            IntPtr drawingContext = JalleTor.CreateCompatibleDC(dc);
+            GdiNative.SelectObject(drawingContext, levelGraphics.Rectangle);
             JalleTor.BitBlt(dc, 0, 0, backBitmapWidth, backBitmapHeight, drawingContext, 0, 0, JalleTor.TernaryRasterOperations.SRCCOPY);
-            JalleTor.EndPlatformPaint(drawingContext);
+            JalleTor.DeleteDC(drawingContext);
             gr.ReleaseHdc(dc);
 
             // The marker is a 100 px line with a small arrowhead at its left end. It is drawn only
@@ -767,10 +767,10 @@ namespace App.Trees
 
             if (node.StatusImage != null && node.r_expandCollapseImageButtonArea != Rectangle.Empty)
             {
-                Rectangle imageRect = AppContext2.CenterRectangle(node.r_expandCollapseImageButtonArea, node.StatusImage.Size);
+                Rectangle imageRect = Runtime.ThemeManager.CenterImageRect(node.r_expandCollapseImageButtonArea, node.StatusImage.Size);
                 // Only in the dark theme is a shadow image drawn 1 px up and left behind the
                 // status icon.
-                if (AppContext2.Current2().GetThemeCode() == ThemeCode.Dark)
+                if (AppContext2.Current2().GetTheme() == ThemeCode.Dark)
                     gr.DrawImageUnscaled(InstrumentTreeNode.StatusImageShadow, imageRect.Location.X - 1, imageRect.Location.Y - 1);
                 gr.DrawImageUnscaledAndClipped(node.StatusImage, imageRect);
             }
@@ -1114,7 +1114,7 @@ namespace App.Trees
                     break;
                 case HitArea.MenuManagerButton:
                     if (!menuButtonOnHover && hoverHitInfo != null && hoverHitInfo.Node != null && hoverHitInfo.Node.MenuButton != null && hoverHitInfo.Node.MenuButton.Bounds.Contains(e.X, e.Y))
-                        hoverHitInfo.Node.MenuButton.Raise(new NodeButtonEventArgs(hoverHitInfo.Node));
+                        hoverHitInfo.Node.MenuButton.PerformClick(new NodeButtonEventArgs(hoverHitInfo.Node));
                     break;
                 case HitArea.Item:
                     if (this.AllowDrop || insertModeEnabled)
@@ -1225,7 +1225,7 @@ namespace App.Trees
                 // With menuButtonOnHover the button fires on entering it rather than on click. The
                 // click path above checks the opposite flag, so it never fires twice.
                 if (menuButtonOnHover && newHit != null && newHit.Node != null && newHit.Node.MenuButton != null && newHit.Part == HitArea.MenuManagerButton)
-                    newHit.Node.MenuButton.Raise(new NodeButtonEventArgs(newHit.Node));
+                    newHit.Node.MenuButton.PerformClick(new NodeButtonEventArgs(newHit.Node));
             }
             hoverHitInfo = newHit;
 
@@ -1576,7 +1576,7 @@ namespace App.Trees
 
             var hitTestInfo = hoverHitInfo;
             if (hitTestInfo != null)
-                hitTestInfo.Node?.MenuButton?.RaiseLeave();
+                hitTestInfo.Node?.MenuButton?.ResetHover();
 
             hoverHitInfo = null;
             levelGraphics.NeedsRedraw = true;
@@ -2039,7 +2039,7 @@ namespace App.Trees
                 // positive sizes.
                 if (backBitmapWidth > 0 && backBitmapHeight > 0)
                 {
-                    levelGraphics.RecreateBackBuffer(backBitmapWidth, backBitmapHeight);
+                    levelGraphics.SetSize(backBitmapWidth, backBitmapHeight);
                     levelGraphics.NeedsRedraw = true;
                 }
 
@@ -2225,7 +2225,7 @@ namespace App.Trees
         {
             // The host is unregistered before it is disposed, so the registry never holds a
             // disposed host.
-            JalleTor.Unregister(levelGraphics);
+            ChartPanelHost.Unregister(levelGraphics);
             ScrollPainter.SharedTimer.Current2().Tick -= new EventHandler(timerTick);
             if (levelGraphics != null)
                 levelGraphics.Dispose();
@@ -2247,7 +2247,7 @@ namespace App.Trees
 
         public void RequestFullRepaint()
         {
-            levelGraphics.UpdateCachedBackBuffer = true;
+            levelGraphics.NeedsRedraw = true;
         }
 
         public void ThemeChanged()
@@ -2255,44 +2255,44 @@ namespace App.Trees
             Theme theme = AppContext2.Current2().ThemeColors;
 
             ThemeColors m = theme.Colors;
-            BackgroundBrush = BrushFactory.ToColor(m.QuickTree_BackgroundColor);
-            SelectedBackgroundBrush = BrushFactory.ToColor(m.QuickTree_Node_BackgroundSelectedColor);
-            SmallSelectedBack_BrushGT = BrushFactory.ToColor(m.QuickTree_NodeSmall_BackgroundSelectedColor);
+            BackgroundBrush = BrushFactory.CreateSolidBrush(m.QuickTree_BackgroundColor);
+            SelectedBackgroundBrush = BrushFactory.CreateSolidBrush(m.QuickTree_Node_BackgroundSelectedColor);
+            SmallSelectedBack_BrushGT = BrushFactory.CreateSolidBrush(m.QuickTree_NodeSmall_BackgroundSelectedColor);
 
-            ForegroundBrush = BrushFactory.ToColor(m.QuickTree_Node_ForegroundDefaultColor);
-            SelectedForegroundBrush = BrushFactory.ToColor(m.QuickTree_Node_ForegroundSelectedColor);
-            Fore_SmallSelected_BrushGT = BrushFactory.ToColor(m.QuickTree_NodeSmall_ForegroundSelectedColor);
-            Fore_Default_Collapse_BrushGT = BrushFactory.ToColor(m.QuickTree_Node_Collapsed_ForegroundDefaultColor);
-            Fore_Hover_Collapse_BrushGT = BrushFactory.ToColor(m.QuickTree_Node_Collapsed_ForegroundHoverColor);
-            Fore_Selected_Default_Collapse_BrushGT = BrushFactory.ToColor(m.QuickTree_Node_Collapsed_ForegroundSelectedDefaultColor);
-            Fore_Selected_Hover_Collapse_BrushGT = BrushFactory.ToColor(m.QuickTree_Node_Collapsed_ForegroundSelectedHoverColor);
-            Fore_Default_Expand_BrushGT = BrushFactory.ToColor(m.QuickTree_Node_Expanded_ForegroundDefaultColor);
-            Fore_Hover_Expand_BrushGT = BrushFactory.ToColor(m.QuickTree_Node_Expanded_ForegroundHoverColor);
-            Fore_Selected_Default_Expand_BrushGT = BrushFactory.ToColor(m.QuickTree_Node_Expanded_ForegroundSelectedDefaultColor);
-            Fore_Selected_Hover_Expand_BrushGT = BrushFactory.ToColor(m.QuickTree_Node_Expanded_ForegroundSelectedHoverColor);
-            Fore_SmallSelected_Hover_Collapse_BrushGT = BrushFactory.ToColor(m.QuickTree_NodeSmall_Collapsed_ForegroundSelectedHoverColor);
-            Fore_Small_Hover_Collapse_BrushGT = BrushFactory.ToColor(m.QuickTree_NodeSmall_Collapsed_ForegroundHoverColor);
-            Fore_SmallSelected_Default_Collapse_BrushGT = BrushFactory.ToColor(m.QuickTree_NodeSmall_Collapsed_ForegroundSelectedDefaultColor);
-            Fore_Small_Default_Collapse_BrushGT = BrushFactory.ToColor(m.QuickTree_NodeSmall_Collapsed_ForegroundDefaultColor);
-            Fore_SmallSelected_Hover_Expand_BrushGT = BrushFactory.ToColor(m.QuickTree_NodeSmall_Expanded_ForegroundSelectedHoverColor);
-            Fore_Small_Hover_Expand_BrushGT = BrushFactory.ToColor(m.QuickTree_NodeSmall_Expanded_ForegroundHoverColor);
-            Fore_SmallSelected_Default_Expand_BrushGT = BrushFactory.ToColor(m.QuickTree_NodeSmall_Expanded_ForegroundSelectedDefaultColor);
-            Fore_Small_Default_Expand_BrushGT = BrushFactory.ToColor(m.QuickTree_NodeSmall_Expanded_ForegroundDefaultColor);
+            ForegroundBrush = BrushFactory.CreateSolidBrush(m.QuickTree_Node_ForegroundDefaultColor);
+            SelectedForegroundBrush = BrushFactory.CreateSolidBrush(m.QuickTree_Node_ForegroundSelectedColor);
+            Fore_SmallSelected_BrushGT = BrushFactory.CreateSolidBrush(m.QuickTree_NodeSmall_ForegroundSelectedColor);
+            Fore_Default_Collapse_BrushGT = BrushFactory.CreateSolidBrush(m.QuickTree_Node_Collapsed_ForegroundDefaultColor);
+            Fore_Hover_Collapse_BrushGT = BrushFactory.CreateSolidBrush(m.QuickTree_Node_Collapsed_ForegroundHoverColor);
+            Fore_Selected_Default_Collapse_BrushGT = BrushFactory.CreateSolidBrush(m.QuickTree_Node_Collapsed_ForegroundSelectedDefaultColor);
+            Fore_Selected_Hover_Collapse_BrushGT = BrushFactory.CreateSolidBrush(m.QuickTree_Node_Collapsed_ForegroundSelectedHoverColor);
+            Fore_Default_Expand_BrushGT = BrushFactory.CreateSolidBrush(m.QuickTree_Node_Expanded_ForegroundDefaultColor);
+            Fore_Hover_Expand_BrushGT = BrushFactory.CreateSolidBrush(m.QuickTree_Node_Expanded_ForegroundHoverColor);
+            Fore_Selected_Default_Expand_BrushGT = BrushFactory.CreateSolidBrush(m.QuickTree_Node_Expanded_ForegroundSelectedDefaultColor);
+            Fore_Selected_Hover_Expand_BrushGT = BrushFactory.CreateSolidBrush(m.QuickTree_Node_Expanded_ForegroundSelectedHoverColor);
+            Fore_SmallSelected_Hover_Collapse_BrushGT = BrushFactory.CreateSolidBrush(m.QuickTree_NodeSmall_Collapsed_ForegroundSelectedHoverColor);
+            Fore_Small_Hover_Collapse_BrushGT = BrushFactory.CreateSolidBrush(m.QuickTree_NodeSmall_Collapsed_ForegroundHoverColor);
+            Fore_SmallSelected_Default_Collapse_BrushGT = BrushFactory.CreateSolidBrush(m.QuickTree_NodeSmall_Collapsed_ForegroundSelectedDefaultColor);
+            Fore_Small_Default_Collapse_BrushGT = BrushFactory.CreateSolidBrush(m.QuickTree_NodeSmall_Collapsed_ForegroundDefaultColor);
+            Fore_SmallSelected_Hover_Expand_BrushGT = BrushFactory.CreateSolidBrush(m.QuickTree_NodeSmall_Expanded_ForegroundSelectedHoverColor);
+            Fore_Small_Hover_Expand_BrushGT = BrushFactory.CreateSolidBrush(m.QuickTree_NodeSmall_Expanded_ForegroundHoverColor);
+            Fore_SmallSelected_Default_Expand_BrushGT = BrushFactory.CreateSolidBrush(m.QuickTree_NodeSmall_Expanded_ForegroundSelectedDefaultColor);
+            Fore_Small_Default_Expand_BrushGT = BrushFactory.CreateSolidBrush(m.QuickTree_NodeSmall_Expanded_ForegroundDefaultColor);
 
-            DescriptionBrush = BrushFactory.ToColor(m.QuickTree_Node_DescriptionForegroundDefaultColor);
-            SelectedDescriptionBrush = BrushFactory.ToColor(m.QuickTree_Node_DescriptionForegroundSelectedColor);
-            DescriptionSmallFore_Selected_BrushGT = BrushFactory.ToColor(m.QuickTree_NodeSmall_DescriptionForegroundSelectedColor);
+            DescriptionBrush = BrushFactory.CreateSolidBrush(m.QuickTree_Node_DescriptionForegroundDefaultColor);
+            SelectedDescriptionBrush = BrushFactory.CreateSolidBrush(m.QuickTree_Node_DescriptionForegroundSelectedColor);
+            DescriptionSmallFore_Selected_BrushGT = BrushFactory.CreateSolidBrush(m.QuickTree_NodeSmall_DescriptionForegroundSelectedColor);
 
-            DescriptionFore_Default_Collapse_Expand_BrushGT = BrushFactory.ToColor(m.QuickTree_Node_DescriptionCollapseExpandDefaultForegroundColor);
-            DescriptionFore_Selected_Collapse_Expand_BrushGT = BrushFactory.ToColor(m.QuickTree_Node_DescriptionCollapseExpandSelectedForegroundColor);
+            DescriptionFore_Default_Collapse_Expand_BrushGT = BrushFactory.CreateSolidBrush(m.QuickTree_Node_DescriptionCollapseExpandDefaultForegroundColor);
+            DescriptionFore_Selected_Collapse_Expand_BrushGT = BrushFactory.CreateSolidBrush(m.QuickTree_Node_DescriptionCollapseExpandSelectedForegroundColor);
 
-            ExchangeBrush = BrushFactory.ToColor(m.QuickTree_Node_ExchangeForegroundDefaultColor);
-            SelectedExchangeBrush = BrushFactory.ToColor(m.QuickTree_Node_ExchangeForegroundSelectedColor);
-            ExchangeSmallFore_Selected_BrushGT = BrushFactory.ToColor(m.QuickTree_NodeSmall_ExchangeForegroundSelectedColor);
-            ExchangeSmallFore_Default_BrushGT = BrushFactory.ToColor(m.QuickTree_NodeSmall_ExchangeForegroundDefaultColor);
-            EditListSmallFore_Selected_BrushGT = BrushFactory.ToColor(m.QuickTree_NodeSmall_DescriptionCollapseExpandSelectedForegroundColor);
-            EditListSmallFore_Default_BrushGT = BrushFactory.ToColor(m.QuickTree_NodeSmall_DescriptionCollapseExpandDefaultForegroundColor);
-            SearchMatchBrush = BrushFactory.ToColor(m.QuickTree_Node_SearchMatchForegroundColor);
+            ExchangeBrush = BrushFactory.CreateSolidBrush(m.QuickTree_Node_ExchangeForegroundDefaultColor);
+            SelectedExchangeBrush = BrushFactory.CreateSolidBrush(m.QuickTree_Node_ExchangeForegroundSelectedColor);
+            ExchangeSmallFore_Selected_BrushGT = BrushFactory.CreateSolidBrush(m.QuickTree_NodeSmall_ExchangeForegroundSelectedColor);
+            ExchangeSmallFore_Default_BrushGT = BrushFactory.CreateSolidBrush(m.QuickTree_NodeSmall_ExchangeForegroundDefaultColor);
+            EditListSmallFore_Selected_BrushGT = BrushFactory.CreateSolidBrush(m.QuickTree_NodeSmall_DescriptionCollapseExpandSelectedForegroundColor);
+            EditListSmallFore_Default_BrushGT = BrushFactory.CreateSolidBrush(m.QuickTree_NodeSmall_DescriptionCollapseExpandDefaultForegroundColor);
+            SearchMatchBrush = BrushFactory.CreateSolidBrush(m.QuickTree_Node_SearchMatchForegroundColor);
 
             SelectedBorderPen = BrushFactory.ToPen(m.QuickTree_Node_BorderSelectedColor);
             DragLinePen = BrushFactory.ToPen(m.QuickTree_Node_DragDropLineColor);

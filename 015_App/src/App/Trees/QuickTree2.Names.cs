@@ -4,15 +4,6 @@ namespace App.Trees
 {
     public partial class QuickTree2
     {
-        /// <summary>
-        /// Set around a batch of node changes: the tree skips its redraws meanwhile and redraws
-        /// once when it is cleared (= IsDrawingSuspended).
-        /// </summary>
-        public bool IsUpdating
-        {
-            get { return IsDrawingSuspended; }
-            set { IsDrawingSuspended = value; }
-        }
 
         private bool showCheckBoxes;
 
@@ -38,9 +29,9 @@ namespace App.Trees
         private static void MarkCheckable(TreeNode node, bool value)
         {
             node.Checkable = value;
-            for (int i = 0; i < node.childNodes.Count; i++)
+            for (int i = 0; i < node.Children.Count; i++)
             {
-                MarkCheckable(node.childNodes[i], value);
+                MarkCheckable(node.Children[i], value);
             }
         }
     }

@@ -42,9 +42,9 @@ namespace App.Trees
                 checkeNodes.Add(node);
             }
 
-            for (int i = 0; i < node.childNodes.Count; i++)
+            for (int i = 0; i < node.Children.Count; i++)
             {
-                CollectChecked(node.childNodes[i], checkeNodes);
+                CollectChecked(node.Children[i], checkeNodes);
             }
         }
 

@@ -157,12 +157,12 @@ namespace Builder.Panels
 			dragPending = false;
 			// The node is found from the press point rather than the current pointer, because the
 			// pointer has already moved by the time the drag begins.
-			FunctionNode node = functionsTree.FlattenedNodes.FirstOrDefault((FunctionNode n) => n.TreeView_Rectangle.Contains(dragStartPoint));
+			FunctionNode node = functionsTree.FlattenedNodes.FirstOrDefault((FunctionNode n) => n.NodeBounds.Contains(dragStartPoint));
 			if (node != null)
 			{
 				// A trailing parenthesised parameter list, together with the whitespace before it,
 				// is stripped, so "Foo (int a)" is dropped into the editor as "Foo".
-				string text = Regex.Replace(node.LocalizedTextRepresentation, "\\s+\\(.*\\)$", string.Empty);
+				string text = Regex.Replace(node.Text, "\\s+\\(.*\\)$", string.Empty);
 				DoDragDrop(text, DragDropEffects.Copy);
 			}
 		}
@@ -194,7 +194,7 @@ namespace Builder.Panels
 			UpdateDescriptionPanel(scrollToStart: true);
 			// For a parent node, its children are listed under the description, and the list fills
 			// the rest of the panel height.
-			if (functionsTree.SelectedNode != null && functionsTree.SelectedNode.IsParentNode)
+			if (functionsTree.SelectedNode != null && functionsTree.SelectedNode.HasChildren)
 			{
 				FillAutoCompleteTree(functionsTree.SelectedNode);
 				childTree.Top = descriptionLabel.Bottom + 3;
@@ -211,8 +211,8 @@ namespace Builder.Panels
 		{
 			// Copies are made because a node already placed in the main tree is not reused in the
 			// child tree; only the text and Tag are carried over.
-			List<FunctionNode> list = (from x in selectedNode.Nodes
-				select new FunctionNode(x.LocalizedTextRepresentation)
+			List<FunctionNode> list = (from x in selectedNode.Children
+				select new FunctionNode(x.Text)
 				{
 					Tag = x.Tag
 				}).ToList();
@@ -229,7 +229,7 @@ namespace Builder.Panels
 			}
 			// The match is by display text only, so with duplicate names the first node in
 			// flattened order is selected.
-			FunctionNode target = functionsTree.FlattenedNodes.FirstOrDefault((FunctionNode x) => x.LocalizedTextRepresentation == childTree.SelectedNode.LocalizedTextRepresentation);
+			FunctionNode target = functionsTree.FlattenedNodes.FirstOrDefault((FunctionNode x) => x.Text == childTree.SelectedNode.Text);
 			if (target != null)
 			{
 				// The current parent is collapsed before moving the selection, so that only the
@@ -268,7 +268,7 @@ namespace Builder.Panels
 			base.Localize();
 			if (searchBox != null)
 			{
-				searchBox.WatermarkText = Localizer.GetString("builder.dictionaryNew.ui.search");
+				searchBox.WatermarkText = Charting.Localization2.Translate("builder.dictionaryNew.ui.search");
 			}
 			UpdateDescriptionPanel(scrollToStart: false);
 		}
@@ -341,7 +341,7 @@ namespace Builder.Panels
 			}
 		}
 
-		public override string PanelHeader => Localizer.GetString("builder.dictionaryNew.caption");
+		public override string PanelHeader => Charting.Localization2.Translate("builder.dictionaryNew.caption");
 
 		public override string ToString()
 		{

@@ -60,11 +60,11 @@ namespace GoogleAuth.Setup
                 case "svg":
                     Bitmap svgBitmap = ComboBoxHelper.LoadSvgBitmap(byteArray, new Size(80, 80));
                     // When the SVG loader returns null the previous QR image stays as it is.
-                    if (svgBitmap != null) qrCodePictureBox.Image = ImageScaler.Scale(RecolorBitmap(svgBitmap), 80, 80);
+                    if (svgBitmap != null) qrCodePictureBox.Image = ImageScaler.ResizeImage(RecolorBitmap(svgBitmap), 80, 80);
                     break;
                 case "png":
                 default:
-                    qrCodePictureBox.Image = ImageScaler.Scale(LoadImageFromBytes(byteArray), 80, 80);
+                    qrCodePictureBox.Image = ImageScaler.ResizeImage(LoadImageFromBytes(byteArray), 80, 80);
                     break;
             }
         }
@@ -94,7 +94,7 @@ namespace GoogleAuth.Setup
         {
             // Dark theme paints the QR modules white, light theme paints them black, so the code
             // contrasts with the background in either theme.
-            Color adjustColor = AppContext2.Current2().GetThemeCode() == ThemeCode.Dark ?
+            Color adjustColor = AppContext2.Current2().GetTheme() == ThemeCode.Dark ?
                 Color.FromArgb(255, 255, 255, 255) : Color.FromArgb(255, 0, 0, 0);
             bool hasBlack = false;
             for (int y = 0; y < originalImg.Height; y++)
@@ -172,9 +172,9 @@ namespace GoogleAuth.Setup
             AppContext2 context = AppContext2.Current2();
             keyLabel.Font = context.GetFonts().GetHeaderFont();
             stepInstructionLabel.Font = context.GetFonts().GetHeaderFont();
-            showPasswordOffTooltip = Localizer.GetString("AdvancedPasswordBoxWPF.showPasswordOff.ToolTip");
-            showPasswordOnTooltip = Localizer.GetString("AdvancedPasswordBoxWPF.showPasswordOn.ToolTip");
-            stepInstructionLabel.Text = Localizer.GetString("GoogleAuth.ConfigureVerificationScreen.Step.Copy.Text");
+            showPasswordOffTooltip = Charting.Localization2.Translate("AdvancedPasswordBoxWPF.showPasswordOff.ToolTip");
+            showPasswordOnTooltip = Charting.Localization2.Translate("AdvancedPasswordBoxWPF.showPasswordOn.ToolTip");
+            stepInstructionLabel.Text = Charting.Localization2.Translate("GoogleAuth.ConfigureVerificationScreen.Step.Copy.Text");
         }
 
         public void ThemeChanged()

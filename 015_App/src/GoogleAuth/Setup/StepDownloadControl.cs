@@ -26,7 +26,7 @@ namespace GoogleAuth.Setup
         public void Localize()
         {
             downloadInstructionLabel.Font = AppContext2.Current2().GetFonts().GetHeaderFont();
-            downloadInstructionLabel.Text = Localizer.GetString("GoogleAuth.ConfigureVerificationScreen.Step.Download.Text");
+            downloadInstructionLabel.Text = Charting.Localization2.Translate("GoogleAuth.ConfigureVerificationScreen.Step.Download.Text");
         }
 
         /// <summary>

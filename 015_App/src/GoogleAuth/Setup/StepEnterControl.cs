@@ -66,8 +66,8 @@ namespace GoogleAuth.Setup
             passwordBoxErrorLabel.Font = context.GetFonts().GetErrorFont();
             stepInstructionLabel.Font = context.GetFonts().GetHeaderFont();
 
-            passwordBoxLabel.Text = Localizer.GetString("GoogleAuth.ConfigureVerificationScreen.Step.Enter.PB.Label");
-            stepInstructionLabel.Text = Localizer.GetString("GoogleAuth.ConfigureVerificationScreen.Step.Enter.Text");
+            passwordBoxLabel.Text = Charting.Localization2.Translate("GoogleAuth.ConfigureVerificationScreen.Step.Enter.PB.Label");
+            stepInstructionLabel.Text = Charting.Localization2.Translate("GoogleAuth.ConfigureVerificationScreen.Step.Enter.Text");
         }
 
         public void ThemeChanged()

@@ -64,7 +64,7 @@ application.AccountData);
             foreach (var omnibusAccountsDatum in omnibusAccountsData) {
                 accountsDataGridPanel
 .GetOrCreateRow(
-new MarketDepth.AccountItem(omnibusAccountsDatum, _appLink?.GetMarketData()));
+new MarketDepth.AccountItem(omnibusAccountsDatum, _appLink?.GetSettings()));
             }
         }
 
@@ -83,7 +83,7 @@ new MarketDepth.AccountItem(omnibusAccountsDatum, _appLink?.GetMarketData()));
             accountsDataGridPanel
 .AllowSorting = true;
             accountsDataGridPanel
-.AllowColumnsReorder = true;
+.AllowColumnReorder = true;
             accountsDataGridPanel
 .ShowFilterRow = false;
             accountsDataGridPanel

@@ -64,7 +64,7 @@ namespace Omnibus.Blotter
             assetsPanel.IsEmbedded = true;
             assetsPanel.FormBorderStyle = System.Windows.Forms.FormBorderStyle.None;
             assetsPanel.TopLevel = false;
-            assetsPanel.ShowHeader = assetsPanel.ShowToolBar = false;
+            assetsPanel.HasHeader = assetsPanel.ShowToolBar = false;
             assetsPanel.AllowClose = false;
             assetsPanel.AllowDocking = false;
             assetsPanel.AllowFloating = false;
@@ -77,7 +77,7 @@ namespace Omnibus.Blotter
             // Stored default settings are taken after the embedded flags above, so they capture
             // the embedded layout; moving this call earlier would record the standalone defaults.
             assetsPanel.SaveDeafaultSettings(true);
-            assetsPanel.AllowSettings = false;
+            assetsPanel.ShowSettingsButton = false;
 
             assetBalancesPanel = new OmnibusPanels.OmnibusAssetBalancesPanel(application);
 
@@ -85,7 +85,7 @@ namespace Omnibus.Blotter
             assetBalancesPanel.IsEmbedded = true;
             assetBalancesPanel.FormBorderStyle = System.Windows.Forms.FormBorderStyle.None;
             assetBalancesPanel.TopLevel = false;
-            assetBalancesPanel.ShowHeader = assetBalancesPanel.ShowToolBar = false;
+            assetBalancesPanel.HasHeader = assetBalancesPanel.ShowToolBar = false;
             assetBalancesPanel.AllowClose = false;
             assetBalancesPanel.AllowDocking = false;
             assetBalancesPanel.AllowFloating = false;
@@ -96,7 +96,7 @@ namespace Omnibus.Blotter
             assetBalancesPanel.FormBorderStyle = System.Windows.Forms.FormBorderStyle.None;
             assetBalancesPanel.IsChildPanel = true;
             assetBalancesPanel.SaveDeafaultSettings(true);
-            assetBalancesPanel.AllowSettings = false;
+            assetBalancesPanel.ShowSettingsButton = false;
 
             // Tabs are added in this order, which sets their display order: positions, orders,
             // filled orders, order book, assets, asset balances.

@@ -150,8 +150,7 @@ MainButtonGroupLocation = AdvancedStyle.AdvancedButtonGroupLocation.Right;
         public void Localize() {
             if (refreshAllChartsButton != null){
                 refreshAllChartsButton.Tooltip =
-Resources.Localizer.
-GetString("panel.OmnubusAccountManagementPanel.TopPanel.RefreshData");
+Charting.Localization2.Translate("panel.OmnubusAccountManagementPanel.TopPanel.RefreshData");
             }
             if (usersLookup != null)
             {

@@ -24,33 +24,6 @@ namespace TalnoNor.Workspaces
             set { lkc = value; }
         }
 
-        public WorkspaceForm Host
-        {
-            get { return lkc; }
-        }
-
-        /// <summary>The window of the workspace, under the name the side bar uses for its bounds.</summary>
-        public WorkspaceForm Form
-        {
-            get { return lkc; }
-        }
-
-        /// <summary>
-        /// The form that owns the workspace's dialogs and floating windows.
-        /// </summary>
-        public WorkspaceForm OwnerForm
-        {
-            get { return lkc; }
-        }
-
-        /// <summary>
-        /// The form that takes the main window's content area (RefreshPanelBounds sets its bounds).
-        /// </summary>
-        public WorkspaceForm MdiSynchronizer
-        {
-            get { return lkc; }
-        }
-
         public List<TradePanel> Panels
         {
             get { return panels.Cast<TradePanel>().ToList(); }
@@ -62,14 +35,6 @@ namespace TalnoNor.Workspaces
         public ArrayList Items
         {
             get { return panels; }
-        }
-
-        /// <summary>
-        /// The panels docked in the workspace, as the account details panel walks them (Panels).
-        /// </summary>
-        public List<TradePanel> Forms
-        {
-            get { return Panels; }
         }
 
         /// <summary>
@@ -127,19 +92,6 @@ namespace TalnoNor.Workspaces
             }
         }
 
-        public ArrayList Elements
-        {
-            get { return panels; }
-        }
-
-        /// <summary>
-        /// The panels of the workspace under the name the panel factory (AccountPerformance.PanelManager) reads them by.
-        /// </summary>
-        public ArrayList controlList
-        {
-            get { return panels; }
-        }
-
         /// <summary>
         /// AddPanel under the names the panel factory and the quick tree view form call it by.
         /// </summary>
@@ -153,25 +105,9 @@ namespace TalnoNor.Workspaces
             AddPanel(panel, show, blotterPartPanel);
         }
 
-        /// <summary>
-        /// The panels that float in windows of their own.
-        /// </summary>
-        public List<TradePanel> ExtWindows
-        {
-            get { return ShownPanels; }
-        }
-
         public bool IsOpen
         {
             get { return IsVisible; }
-        }
-
-        /// <summary>
-        /// The background timer's slow tick: the panels recalculate their totals (the GUI timer shows them).
-        /// </summary>
-        public void UpdateState()
-        {
-            RecalculateTotals();
         }
 
         /// <summary>

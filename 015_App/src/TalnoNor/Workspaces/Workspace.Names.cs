@@ -10,11 +10,5 @@ namespace TalnoNor.Workspaces
         {
             AddPanel(panel, show, blotterPartPanel);
         }
-
-        /// <summary>The workspace's window (HostForm), the owner of the pop-up panels shown over it.</summary>
-        public WorkspaceForm mkr
-        {
-            get { return HostForm; }
-        }
     }
 }

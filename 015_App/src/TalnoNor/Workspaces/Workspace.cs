@@ -707,7 +707,7 @@ namespace TalnoNor.Workspaces
 		{
 			for (int i = 0; i < panels.Count; i++)
 			{
-				if (((TradePanel)panels[i]).asgy.ToString() == persistString)
+				if (((TradePanel)panels[i]).PersistId.ToString() == persistString)
 				{
 					return (TradePanel)panels[i];
 				}
@@ -726,7 +726,7 @@ namespace TalnoNor.Workspaces
 			for (int i = 0; i < panels.Count; i++)
 			{
 				TradePanel val = (TradePanel)panels[i];
-				if (val.ToString() == "BUILDEREDITORSPANEL" || val.IsFloating || attachedPanelsGUIDs.Contains(val.asgy.ToString()))
+				if (val.ToString() == "BUILDEREDITORSPANEL" || val.IsFloating || attachedPanelsGUIDs.Contains(val.PersistId.ToString()))
 				{
 					continue;
 				}
@@ -795,7 +795,7 @@ namespace TalnoNor.Workspaces
 			// load.
 			for (int i = 0; i < panels.Count; i++)
 			{
-				((TradePanel)panels[i]).asgy = -1;
+				((TradePanel)panels[i]).PersistId = -1;
 			}
 			if (lkc != null)
 			{
@@ -1082,7 +1082,7 @@ namespace TalnoNor.Workspaces
 			{
                 if (IsLocked)
 				{
-					MessageBoxHelper.ShowWithFocus(LanguageManager.GetTranslation("workspace.At first you should unlock workspace to rename it"), LanguageManager.GetTranslation("workspace.newWorkspaceName"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Information);
+					MessageBoxHelper.ShowWithFocus(Charting.Localization2.Translate("workspace.At first you should unlock workspace to rename it"), Charting.Localization2.Translate("workspace.newWorkspaceName"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Information);
 					return;
 				}
 				AdvancedTabItem val = null;
@@ -1098,7 +1098,7 @@ namespace TalnoNor.Workspaces
 				{
 					// The new name in the rename dialog; a name another workspace file has already
 					// is refused (the file would be overwritten).
-					string newName = App.ConnectionSetup.RenameDialog.ShowRenameDialog(Name, false, LanguageManager.GetTranslation("workspace.Rename"), LanguageManager.GetTranslation("workspace.newWorkspaceName"), Path.GetInvalidFileNameChars(), Screens.MainForm.Instance);
+					string newName = App.ConnectionSetup.RenameDialog.ShowRenameDialog(Name, false, Charting.Localization2.Translate("workspace.Rename"), Charting.Localization2.Translate("workspace.newWorkspaceName"), Path.GetInvalidFileNameChars(), Screens.MainForm.Instance);
 					if (string.IsNullOrEmpty(newName) || newName == Name)
 					{
 						return;
@@ -1107,7 +1107,7 @@ namespace TalnoNor.Workspaces
 					{
 						if (string.Equals(Path.GetFileNameWithoutExtension(used), newName, StringComparison.OrdinalIgnoreCase))
 						{
-							MessageBoxHelper.ShowWithFocus(LanguageManager.GetTranslation("workspace.newWorkspaceName"), LanguageManager.GetTranslation("workspace.Rename"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning);
+							MessageBoxHelper.ShowWithFocus(Charting.Localization2.Translate("workspace.newWorkspaceName"), Charting.Localization2.Translate("workspace.Rename"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Warning);
 							return;
 						}
 					}
@@ -1229,7 +1229,7 @@ namespace TalnoNor.Workspaces
 			{
 				if (FindXmlNode(xmlDoc, "dotnetbarlayout") != null)
 				{
-					PreviousFormatMessage = LanguageManager.GetTranslation("wrk.previousFormat");
+					PreviousFormatMessage = Charting.Localization2.Translate("wrk.previousFormat");
 					return false;
 				}
 				panelsNode = FindXmlNode(xmlDoc, "panels");
@@ -1466,7 +1466,7 @@ namespace TalnoNor.Workspaces
 				// when no exception occurs first.
 				for (int i = 0; i < panels.Count; i++)
 				{
-					((TradePanel)panels[i]).asgy = i;
+					((TradePanel)panels[i]).PersistId = i;
 				}
 				XmlNode newChild = BuildPanelsNode(xmlDocument);
 				xmlNode.AppendChild(xmlDocument.ImportNode(newChild, deep: true));
@@ -1494,7 +1494,7 @@ namespace TalnoNor.Workspaces
 				}
 				for (int j = 0; j < panels.Count; j++)
 				{
-					((TradePanel)panels[j]).asgy = -1;
+					((TradePanel)panels[j]).PersistId = -1;
 				}
 				return xmlDocument;
 			}
@@ -1521,7 +1521,7 @@ namespace TalnoNor.Workspaces
 			}
 			catch (Exception ex)
 			{
-				Utils.Log(string.Format(LanguageManager.GetTranslation("workspace.errorSave"), Name), ex.Message, MessageSeverity.Error);
+				Utils.Log(string.Format(Charting.Localization2.Translate("workspace.errorSave"), Name), ex.Message, MessageSeverity.Error);
 				return false;
 			}
 		}

@@ -19,51 +19,9 @@ namespace TalnoNor.Workspaces
         private TradePanel currentPanel;
         private FileWatcher workspaceWatcher;
 
-        public static WorkspaceManager DockManager
-        {
-            get { return Instance; }
-        }
-
-        /// <summary>
-        /// The saved "workspaseMgr" node of program.ini; LoadWorkspaces applies it.
-        /// </summary>
-        public XmlNode Settings
-        {
-            get { return SavedSettings; }
-            set { SavedSettings = value; }
-        }
-
-        /// <summary>
-        /// The "workspaseMgr" node to save into program.ini.
-        /// </summary>
-        public XmlNode LayoutNode
-        {
-            get { return WorkspaceSettings; }
-        }
-
         public bool IsLoaded
         {
             get { return IsInitialized; }
-        }
-
-        public Workspace CurrentWorkspace
-        {
-            get { return ActiveWorkspace; }
-        }
-
-        public Workspace ActiveWindow
-        {
-            get { return ActiveWorkspace; }
-        }
-
-        public Workspace ActiveDockPanel
-        {
-            get { return ActiveWorkspace; }
-        }
-
-        public List<Workspace> Windows
-        {
-            get { return Workspaces; }
         }
 
         /// <summary>
@@ -85,61 +43,12 @@ namespace TalnoNor.Workspaces
         }
 
         /// <summary>
-        /// The workspaces, each with its panels (the panel base walks them all to link accounts and
-        /// symbols).
-        /// </summary>
-        public List<Workspace> DockPanels
-        {
-            get { return Workspaces; }
-        }
-
-        /// <summary>
-        /// The workspace the panels dock into and take the keys of: the active one.
-        /// </summary>
-        public Workspace MainDock
-        {
-            get { return ActiveWorkspace; }
-        }
-
-        public Workspace SelectedWorkspace
-        {
-            get { return ActiveWorkspace; }
-        }
-
-        /// <summary>The main window's workspace the side bar places its panels over (the active one).</summary>
-        public Workspace MainWorkspace
-        {
-            get { return ActiveWorkspace; }
-        }
-
-        public Workspace Layout
-        {
-            get { return ActiveWorkspace; }
-        }
-
-        /// <summary>
-        /// The workspace that takes the placement of a dragged toolbar button.
-        /// </summary>
-        public Workspace General
-        {
-            get { return ActiveWorkspace; }
-        }
-
-        /// <summary>
         /// The workspaces of program.ini or a workspace's layout are being loaded: panels that restore
         /// their own symbols meanwhile don't pass them on.
         /// </summary>
         public bool IsLayoutLoading
         {
             get { return isLoadingSettings || (ActiveWorkspace != null && ActiveWorkspace.IsLoading); }
-        }
-
-        /// <summary>
-        /// The panels are hidden with the main window in the tray.
-        /// </summary>
-        public bool IsHidingPanels
-        {
-            get { return IsTrayMode; }
         }
 
         public Screens.MainForm MainUIForm
@@ -183,11 +92,6 @@ namespace TalnoNor.Workspaces
             }
         }
 
-        public void LoadWorkspaces()
-        {
-            RestoreWorkspaces();
-        }
-
         /// <summary>
         /// After the login the workspaces are there: loaded here only when nothing loaded them yet.
         /// </summary>
@@ -199,24 +103,9 @@ namespace TalnoNor.Workspaces
             }
         }
 
-        public void Repopulate(DataCache dataCache)
-        {
-            RefreshData(dataCache);
-        }
-
         public void SelectWorkspace(Workspace workspace, bool activate)
         {
             ActiveWorkspace = workspace;
-        }
-
-        public void CreateWorkspace()
-        {
-            AddNewWorkspace();
-        }
-
-        public void RemoveWorkspace(Workspace workspace, bool isExit)
-        {
-            CloseWorkspace(workspace, isExit);
         }
 
         /// <summary>
@@ -226,11 +115,6 @@ namespace TalnoNor.Workspaces
         public bool CanResetToDefault(Workspace workspace)
         {
             return workspace != null && HasSavedFile(workspace);
-        }
-
-        public void ShowContextMenu(Control parent, Action onClose)
-        {
-            ShowWorkspaceSelector(parent, onClose);
         }
 
         public bool CurrentWorkspaceFileSave(bool quietMode)
@@ -246,23 +130,9 @@ namespace TalnoNor.Workspaces
             }
         }
 
-        /// <summary>
-        /// Saves every workspace's layout (CloseAllWorkspaces closes only empty ones, and only on
-        /// exit).
-        /// </summary>
-        public Task SaveLayoutAsync(bool isExit)
-        {
-            return CloseAllWorkspacesAsync(isExit);
-        }
-
         public List<T> GetPanels<T>()
         {
             return GetItemsOfType<T>();
-        }
-
-        public void SetTrayMode(bool state)
-        {
-            SetTrayState(state);
         }
 
         /// <summary>

@@ -15,47 +15,5 @@ namespace TalnoNor.Workspaces
             get { return layoutSuspended; }
             set { layoutSuspended = value; }
         }
-
-        /// <summary>The same hold under the trading ideas panel's name.</summary>
-        public bool DoNotUpdateDataNodes
-        {
-            get { return IsLayoutSuspended; }
-            set { IsLayoutSuspended = value; }
-        }
-
-        /// <summary>The same hold under the live streams panel's name.</summary>
-        public bool LockUi
-        {
-            get { return IsLayoutSuspended; }
-            set { IsLayoutSuspended = value; }
-        }
-
-        /// <summary>The same hold under the events toolbar's name (held while it makes its pop-up outside the workspaces).</summary>
-        public bool isInternalEvent
-        {
-            get { return IsLayoutSuspended; }
-            set { IsLayoutSuspended = value; }
-        }
-
-        /// <summary>The same hold under the grid panel's name (held while it builds its child panels).</summary>
-        public bool IsCreatingPanels
-        {
-            get { return IsLayoutSuspended; }
-            set { IsLayoutSuspended = value; }
-        }
-
-        /// <summary>The same hold under the option trader's name (held while it embeds its child panels).</summary>
-        public bool ForceSingleSkinLoad
-        {
-            get { return IsLayoutSuspended; }
-            set { IsLayoutSuspended = value; }
-        }
-
-        /// <summary>The same hold under the instrument details pop-up's name (held while it makes the panel).</summary>
-        public bool avjt
-        {
-            get { return IsLayoutSuspended; }
-            set { IsLayoutSuspended = value; }
-        }
     }
 }

@@ -4,11 +4,6 @@ namespace TalnoNor.Workspaces
 {
     public partial class WorkspaceManager
     {
-        /// <summary>The workspace manager of the running program (= Instance).</summary>
-        public static WorkspaceManager Current
-        {
-            get { return Instance; }
-        }
 
         /// <summary>
         /// The workspace's settings were applied. The workspaces keep no settings of their own, so these are the

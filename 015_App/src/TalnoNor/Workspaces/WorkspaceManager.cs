@@ -371,8 +371,8 @@ namespace TalnoNor.Workspaces
                 if (string.IsNullOrEmpty(ws.FilePath))
                 {
                     var result = MessageBoxHelper.ShowWithFocus(
-                        LanguageManager.GetTranslation("workspace.save_ask", new string[] { ws.Name }, null),
-                        LanguageManager.GetTranslation("workspace.close_wsp"), MessageBoxButtons.YesNoCancel, AdvancedMessageBoxIcon.Question);
+                        LanguageManager.GetString("workspace.save_ask", new string[] { ws.Name }, null),
+                        Charting.Localization2.Translate("workspace.close_wsp"), MessageBoxButtons.YesNoCancel, AdvancedMessageBoxIcon.Question);
 
                     if (result == DialogResult.Yes)
                         SaveWorkspace(ws, false);
@@ -443,9 +443,9 @@ namespace TalnoNor.Workspaces
 
             if (File.Exists(Path.Combine(LanguageManager.GetDefaultWorkspacePath(), targetLocation)))
             {
-                var message = LanguageManager.GetTranslation("workspace.ResetToDefault");
+                var message = Charting.Localization2.Translate("workspace.ResetToDefault");
 
-                if (MessageBoxHelper.ShowWithFocus(LanguageManager.GetTranslation("workspace.ResetToDefault.Confirmation"), message, MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Question) != DialogResult.Yes)
+                if (MessageBoxHelper.ShowWithFocus(Charting.Localization2.Translate("workspace.ResetToDefault.Confirmation"), message, MessageBoxButtons.YesNo, AdvancedMessageBoxIcon.Question) != DialogResult.Yes)
                     return;
 
                 // if ok then reset and reload
@@ -582,8 +582,8 @@ namespace TalnoNor.Workspaces
             Screens.WorkspaceStorageForm.ShowAt(parent, wrkFiles, (object sender, string workspaceFileName) =>
             {
                 var result = MessageBoxHelper.ShowWithFocus(
-                                LanguageManager.GetTranslation("workspace.deleteConfirmation"),
-                                LanguageManager.GetTranslation("workspace.information"), MessageBoxButtons.OKCancel);
+                                Charting.Localization2.Translate("workspace.deleteConfirmation"),
+                                Charting.Localization2.Translate("workspace.information"), MessageBoxButtons.OKCancel);
 
                 if (result != DialogResult.OK)
                     return;
@@ -641,7 +641,7 @@ namespace TalnoNor.Workspaces
             if (string.IsNullOrEmpty(wrkFileName))
             {
                 List<string> usedNames = WorkspaceFileNames;
-                string defaultName = LanguageManager.GetTranslation("workspace.DefaultNameSpace");
+                string defaultName = Charting.Localization2.Translate("workspace.DefaultNameSpace");
                 for (; usedNames.Contains(string.Format("{0}{1}", defaultName, j)); j++) ;
 
                 wrk.Name = string.Format("{0}{1}", defaultName, j);
@@ -750,9 +750,9 @@ namespace TalnoNor.Workspaces
                     else
                     {
                         string message = currentWRK.PreviousFormatMessage;
-                        if (message == null) message = string.Format(LanguageManager.GetTranslation("workspace.errorLoad"), currentWRK.Name);
+                        if (message == null) message = string.Format(Charting.Localization2.Translate("workspace.errorLoad"), currentWRK.Name);
                         DeleteWorkspace(currentWRK);
-                        MessageBoxHelper.ShowWithFocus(message, LanguageManager.GetTranslation("general.MessageBox.error"), MessageBoxButtons.OK);
+                        MessageBoxHelper.ShowWithFocus(message, Charting.Localization2.Translate("general.MessageBox.error"), MessageBoxButtons.OK);
                     }
                     AdvancedTabItem wsTab = FindTabItem(currentWRK);
 
@@ -818,7 +818,7 @@ namespace TalnoNor.Workspaces
             {
                 if (!quietMode)
                 {
-                    MessageBoxHelper.ShowWithFocus(LanguageManager.GetTranslation("workspace.errorSavingFile"), LanguageManager.GetTranslation("Error"), MessageBoxButtons.OK);
+                    MessageBoxHelper.ShowWithFocus(Charting.Localization2.Translate("workspace.errorSavingFile"), Charting.Localization2.Translate("Error"), MessageBoxButtons.OK);
                 }
                 return false;
             }
@@ -839,8 +839,8 @@ namespace TalnoNor.Workspaces
 
         private void ShowWorkspaceLimitMessage()
         {
-            MessageBoxHelper.ShowWithFocus(LanguageManager.GetTranslation("workspace.numberOfWorkspace")
-                                , LanguageManager.GetTranslation("workspace.information"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Information);
+            MessageBoxHelper.ShowWithFocus(Charting.Localization2.Translate("workspace.numberOfWorkspace")
+                                , Charting.Localization2.Translate("workspace.information"), MessageBoxButtons.OK, AdvancedMessageBoxIcon.Information);
         }
 
         private void UpdateItems()
@@ -867,7 +867,7 @@ namespace TalnoNor.Workspaces
             int curPanelSaveCount = GetThrottleLimit(panelName, Utils.ThrottlingControlType.ROWS);
             if (curPanelSaveCount != -1 && curPanelSaveCount <= quickTable.RowCount)
             {
-                MessageBoxHelper.ShowWithFocus(LanguageManager.GetTranslation("error.Throtling.Rows", new string[] { PanelDisplayName(panelName) }, null), "Info", MessageBoxButtons.OK, AdvancedMessageBoxIcon.Information);
+                MessageBoxHelper.ShowWithFocus(LanguageManager.GetString("error.Throtling.Rows", new string[] { PanelDisplayName(panelName) }, null), "Info", MessageBoxButtons.OK, AdvancedMessageBoxIcon.Information);
                 return false;
             }
             return true;

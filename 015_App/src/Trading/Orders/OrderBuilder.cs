@@ -78,7 +78,6 @@ namespace Trading.Orders
         public void SetOperation(int side) { Side = side; }
         public int GetSide() => Side;
         public int GetOperation() => Side;
-        public int DefaultSide { get { return Side; } set { Side = value; } }
 
         // ---- order type ----
 
@@ -132,7 +131,6 @@ namespace Trading.Orders
 
         /// <summary>The cash amount of the order; 0 leaves the size to the quantity.</summary>
         public void SetAmount(double amount) { CashQuantity = amount == 0 ? (double?)null : amount; }
-        public void SetLotAmount(double amount) { SetAmount(amount); }
 
         /// <summary>The quantity came from a quick-lot button.</summary>
         public void SetQuickLot(bool value) { quickLot = value; }
@@ -177,14 +175,8 @@ namespace Trading.Orders
             ParentOrder = ToSpreadSettings(spread);
         }
 
-        public void SetManualSpread(ManualSpread spread) { SetSpread(spread); }
-
         /// <summary>The advanced order-type properties sent with the order.</summary>
         public void SetAdvancedParams(ArrayList properties) { Legs = properties; }
-
-        /// <summary>The positions import's names: the row's received-by column (SetReceivedBy) and its order-type properties (SetAdvancedParams).</summary>
-        public void SetExecutionAlgorithm(int? receivedBy) { SetReceivedBy(receivedBy); }
-        public void SetExtraParameters(ArrayList properties) { SetAdvancedParams(properties); }
 
         public void SetSilentMode(bool silent) { SilentGroupOrder = silent; }
 
@@ -195,11 +187,7 @@ namespace Trading.Orders
 
         /// <summary>Where the order is placed from (both enums hold the same fixed numbers).</summary>
         public void SetPlacedFrom(PlacedFrom placedFrom) { Origin = (ActiveTradeManager.PlacedFrom)(int)placedFrom; }
-        public void SetOrigin(PlacedFrom placedFrom) { SetPlacedFrom(placedFrom); }
-        public void SetOrderSource(PlacedFrom placedFrom) { SetPlacedFrom(placedFrom); }
-        public void SetOrderPlacedFrom(PlacedFrom placedFrom) { SetPlacedFrom(placedFrom); }
         public PlacedFrom GetPlacedFrom() => (PlacedFrom)(int)Origin;
-        public PlacedFrom GetOrigin() => GetPlacedFrom();
 
         // ---- kept beside the ticket ----
 
@@ -288,9 +276,6 @@ namespace Trading.Orders
         public void SetSltpMode(OrderEntry2.SltpMode? mode) { sltpMode = mode; }
         public OrderEntry2.SltpMode? GetSltpMode() => sltpMode;
 
-        /// <summary>The order as it will be placed, as order parameters (CreateOrderParameters).</summary>
-        public Instruments2.OrderParameters GetSettings() => CreateOrderParameters();
-
         public Instruments2.OrderParameters CreateOrderParameters()
         {
             var parameters = new Instruments2.OrderParameters();
@@ -314,9 +299,6 @@ namespace Trading.Orders
         /// <summary>The price a market order of that side gets now (ask for buys, bid for sells, with the account's spread); NaN without a quote.</summary>
         public static double GetMarketPrice(IInstrument instrument, int side, Account account, QuoteValid quoteValid) => GetSpreadPrice(instrument, side, account, quoteValid);
         public static double GetPrice(IInstrument instrument, int side, Account account, QuoteValid quoteValid) => GetSpreadPrice(instrument, side, account, quoteValid);
-
-        /// <summary>Whether the instrument's route allows the validity for the order type.</summary>
-        public static bool HasSuitableTif(IInstrument instrument, int tif, int orderType) => IsTifAllowed(instrument, tif, orderType);
 
         private static global::OrderTypes.SpreadSettings ToSpreadSettings(ManualSpread spread)
         {

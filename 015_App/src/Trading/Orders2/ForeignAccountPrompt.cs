@@ -10,7 +10,7 @@ namespace Trading.Orders2
     {
         public static DialogResult Show(string login)
         {
-            string text = string.Format(Localizer.GetString("screen.ForeignAccount.Confirm"), login);
+            string text = string.Format(Charting.Localization2.Translate("screen.ForeignAccount.Confirm"), login);
             return OrderEntry2.AdvancedMessageBox.ShowWithFocus(text, "Confirmation", MessageBoxButtons.YesNo);
         }
     }

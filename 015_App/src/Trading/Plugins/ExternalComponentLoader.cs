@@ -169,7 +169,7 @@ namespace Trading.Plugins
                     Utils.Log(e.Message);
                     if (!suppressNotification)
                     {
-                        MessageBoxHelper.ShowWithFocus(Translator.GetString("ExternalComponents.plugin.install.fail") + " " + Path.GetFileName(fileNames[i]), Translator.GetString("ExternalComponents.infomessagebox.error.caption"));
+                        MessageBoxHelper.ShowWithFocus(Charting.Localization2.Translate("ExternalComponents.plugin.install.fail") + " " + Path.GetFileName(fileNames[i]), Charting.Localization2.Translate("ExternalComponents.infomessagebox.error.caption"));
                     }
                     continue;
                 }
@@ -228,7 +228,7 @@ namespace Trading.Plugins
                                 {
                                     if (!suppressNotification)
                                     {
-                                        MessageBoxHelper.ShowWithFocus(Translator.GetString("ExternalComponents.plugin.install.fail") + " " + t.Name + e.Message, Translator.GetString("ExternalComponents.infomessagebox.error.caption"));                                      
+                                        MessageBoxHelper.ShowWithFocus(Charting.Localization2.Translate("ExternalComponents.plugin.install.fail") + " " + t.Name + e.Message, Charting.Localization2.Translate("ExternalComponents.infomessagebox.error.caption"));                                      
                                     }
                                     Utils.Log(e.Message);
                                 }
@@ -247,7 +247,7 @@ namespace Trading.Plugins
             if (!suppressNotification)
             {
                 if (!success)
-                    MessageBoxHelper.ShowWithFocus(Translator.GetString("ExternalComponents.infomessagebox.error.interfacenotimplemented"), Translator.GetString("ExternalComponents.infomessagebox.error.caption"));
+                    MessageBoxHelper.ShowWithFocus(Charting.Localization2.Translate("ExternalComponents.infomessagebox.error.interfacenotimplemented"), Charting.Localization2.Translate("ExternalComponents.infomessagebox.error.caption"));
             }
 
             return result.ToArray();
@@ -255,7 +255,7 @@ namespace Trading.Plugins
 
         private static void ShowExtensionLoadingError(string fileName, string mess)
         {
-            MessageBoxHelper.ShowWithFocus(Translator.GetString("ExternalComponents.plugin.install.fail") + " " + Path.GetFileName(fileName) + " , " + mess, Translator.GetString("ExternalComponents.infomessagebox.error.caption"));
+            MessageBoxHelper.ShowWithFocus(Charting.Localization2.Translate("ExternalComponents.plugin.install.fail") + " " + Path.GetFileName(fileName) + " , " + mess, Charting.Localization2.Translate("ExternalComponents.infomessagebox.error.caption"));
         }
 
         private void SubscribeOnFileChangedEvents(string folder)
@@ -449,11 +449,11 @@ namespace Trading.Plugins
             {
                 case MainMenuPosition.StartPositionn: return MainMenuSlot.Start;
                 case MainMenuPosition.AfterTransfer:
-                    return tsa.Key == "ACCOUNT_TRANSFER" ? MainMenuSlot.AfterTransfer : MainMenuSlot.Other;
+                    return tsa.Id == "ACCOUNT_TRANSFER" ? MainMenuSlot.AfterTransfer : MainMenuSlot.Other;
                 case MainMenuPosition.BeforeTransfer:
-                    return tsa.Key == "ACCOUNT_TRANSFER" ? MainMenuSlot.BeforeTransfer : MainMenuSlot.Other;
+                    return tsa.Id == "ACCOUNT_TRANSFER" ? MainMenuSlot.BeforeTransfer : MainMenuSlot.Other;
                 case MainMenuPosition.News:
-                    return tsa.Key == "PANELS_NEWS_BLOTTER_PANEL" ? MainMenuSlot.BeforeTransfer : MainMenuSlot.Other;
+                    return tsa.Id == "PANELS_NEWS_BLOTTER_PANEL" ? MainMenuSlot.BeforeTransfer : MainMenuSlot.Other;
                 default: return MainMenuSlot.Default;
             }
         }
@@ -499,12 +499,12 @@ namespace Trading.Plugins
                             }
                             catch
                             {
-                                MessageBoxHelper.ShowWithFocus(Translator.GetString("ExternalComponents.archiveextraction.fail") + " " + sourceFiles[i], Translator.GetString("ExternalComponents.infomessagebox.error.caption"));
+                                MessageBoxHelper.ShowWithFocus(Charting.Localization2.Translate("ExternalComponents.archiveextraction.fail") + " " + sourceFiles[i], Charting.Localization2.Translate("ExternalComponents.infomessagebox.error.caption"));
                             }
                             var deepFolder = Path.Combine(tempFolder, "bin", UiHelper.Is64Bit ? "x64" : "x86");
                             if (!Directory.Exists(deepFolder) || Directory.GetFiles(deepFolder).Count() == 0)
                             {        
-                                MessageBoxHelper.ShowWithFocus(Translator.GetString("ExternalComponents.archiveextraction.fail.structure") + " " + sourceFiles[i], Translator.GetString("ExternalComponents.infomessagebox.error.caption"));
+                                MessageBoxHelper.ShowWithFocus(Charting.Localization2.Translate("ExternalComponents.archiveextraction.fail.structure") + " " + sourceFiles[i], Charting.Localization2.Translate("ExternalComponents.infomessagebox.error.caption"));
                                 continue;
                             }
                             sourceFiles.RemoveAt(i);
@@ -540,7 +540,7 @@ namespace Trading.Plugins
             }
             else if (componentClicked.Tag is ActionItem tsa)
             {
-                panelName = tsa.Key;
+                panelName = tsa.Id;
             }
 
             if (string.IsNullOrEmpty(panelName))

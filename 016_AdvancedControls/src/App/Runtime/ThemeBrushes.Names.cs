@@ -170,17 +170,8 @@ namespace App.Runtime {
         public SolidBrush MarketConsensusPanel_FilterPanel_TextBoxBackground() { return TextBoxBackgroundBrush; }
 
         public SolidBrush MarketConsensusPanel_FilterPanel_TextBoxForeground() { return TextBoxForegroundBrush; }
-
-        /// <summary>
-        /// The step strip of the sign-documents wizard under the names it reads, over the theme's own progress-bar
-        /// slots: the line of the steps done (the filled colour), the ring round a step done (the same colour,
-        /// fully transparent), a step reached (the disabled-text grey) and the current step's ring and the steps
-        /// after it (the unselected border colour).
-        /// </summary>
-        public Pen LineColorGreen400Normal => EntitlementProgressBarFilledPen;
         public Pen TransparentBrushGreen0 => new Pen(Color.FromArgb(0, EntitlementProgressBarFilledPen.Color));
         public Pen TextColorGrey4 => new Pen(TextBoxForegroundDisabledBrush.Color);
-        public Pen PointColorGrey6 => EntitlementProgressBarUnselectedBorderPen;
 
         /// <summary>The trading idea's lifetime bar: a progress bar (its background and fill).</summary>
         public System.Drawing.Brush LifeTimeBackgroundBrush() { return ProgressBarBackgroundBrush; }

@@ -182,16 +182,16 @@ namespace App.ChartButtons
             switch (_hoverOperation)
             {
                 case ButtonKind.Days:
-                    tooltip = ChartStyles.Localizer.GetTranslation("panel.AccountPerformance.groupButtons.Days.Tooltip");
+                    tooltip = Localization2.Translate("panel.AccountPerformance.groupButtons.Days.Tooltip");
                     break;
                 case ButtonKind.Hours:
-                    tooltip = ChartStyles.Localizer.GetTranslation("panel.AccountPerformance.groupButtons.Hours.Tooltip");
+                    tooltip = Localization2.Translate("panel.AccountPerformance.groupButtons.Hours.Tooltip");
                     break;
                 case ButtonKind.Month:
-                    tooltip = ChartStyles.Localizer.GetTranslation("panel.AccountPerformance.groupButtons.Month.Tooltip");
+                    tooltip = Localization2.Translate("panel.AccountPerformance.groupButtons.Month.Tooltip");
                     break;
                 case ButtonKind.Localize:
-                    tooltip = ChartStyles.Localizer.GetTranslation("panel.AccountPerformance.groupButtons.Trades.Tooltip");
+                    tooltip = Localization2.Translate("panel.AccountPerformance.groupButtons.Trades.Tooltip");
                     break;
                 default:
                     break;

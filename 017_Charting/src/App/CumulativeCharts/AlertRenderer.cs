@@ -15,7 +15,7 @@ namespace App.CumulativeCharts
 	internal partial class NewAlertRenderer : ChartIndicatorBase, IChartElement2
 	{
 		/// <summary> Проверка: нет графика или нет цены для визуальной торговли </summary>
-		private bool IsRendererInited => advancedChart == null || double.IsNaN(InstrumentAlert.GetPriceByHistoryType(HistoryServices.HistoryMapper.GetVisualTradingType(advancedChart.HistoryType, advancedChart.CurrentInstrument), advancedChart.CurrentInstrument, advancedChart.CurrentAccount));
+		private bool IsRendererInited => advancedChart == null || double.IsNaN(InstrumentAlert.GetPriceByHistoryType(HistoryServices.HistoryMapper.GetHistoryType(advancedChart.HistoryType, advancedChart.CurrentInstrument), advancedChart.CurrentInstrument, advancedChart.CurrentAccount));
 
 		public override bool Visible
 		{
@@ -48,7 +48,7 @@ namespace App.CumulativeCharts
 				visibleForAccount = value;
 				// The account check is made once, when the account is assigned; later changes to
 				// the client's account list are not seen until it is set again.
-				accessAccountCheck = visibleForAccount != null && AppHost.AppContext.CurrentContext().DateCache.GetClientAccounts().Accounts.Contains(visibleForAccount);
+				accessAccountCheck = visibleForAccount != null && AppHost.AppContext.CurrentContext().DateCache.GetCurrentUser().Accounts.Contains(visibleForAccount);
 			}
 		}
 
@@ -69,7 +69,7 @@ namespace App.CumulativeCharts
 			// The pressed-style brush marks the state where no price is available; otherwise the
 			// hover brush is used under the mouse.
 			Brush brush = IsRendererInited ? crossROBrush : isMouseOver ? crossOverBrush : crossHistoryBrush;
-			AppHost.AppContext2.DrawRoundRect(gr, addNewAlertRect, 7, null, brush, Color.Empty, null, false, null, null, AppHost.TextAnchor.None, Point.Empty, 0, 0);
+			AppHost.AppContext2.DrawRoundedRectangle(gr, addNewAlertRect, 7, null, brush, Color.Empty, null, false, null, null, AppHost.TextAnchor.None, Point.Empty, 0, 0);
 			gr.DrawImage(addNewAlertIconBmp, addNewAlertIconRect);
 		}
 
@@ -78,7 +78,7 @@ namespace App.CumulativeCharts
 			if (!Visible || e?.Window == null || !isMouseOver || advancedChart.CurrentInstrument == null || !e.Window.DrawCrossHair)
 				return base.ProcessMouseDown(e);
 
-			int visualTradingType = HistoryServices.HistoryMapper.GetVisualTradingType(advancedChart.HistoryType, advancedChart.CurrentInstrument);
+			int visualTradingType = HistoryServices.HistoryMapper.GetHistoryType(advancedChart.HistoryType, advancedChart.CurrentInstrument);
 			AlertCondition? condition = InstrumentAlert.GetConditionByCurrentPriceAndAlertPrice
 				(
 					InstrumentAlert.GetPriceByHistoryType(visualTradingType, advancedChart.CurrentInstrument, advancedChart.CurrentAccount), 
@@ -112,7 +112,7 @@ namespace App.CumulativeCharts
 			// When the indicator panel is shown, the strip is shortened by the panel height plus
 			// half the button size so the button never covers the panel.
 			if (advancedChart.indicatorPanel.Visible && advancedChart.indicatorPanel.container != null && (advancedChart.indicatorPanel.container.indicator_collection_vis))
-				addAlertToolTipRect.Height -= (int)(advancedChart.indicatorPanel.paintRect.Height + (width / 2));
+				addAlertToolTipRect.Height -= (int)(advancedChart.indicatorPanel.Bounds.Height + (width / 2));
 			if (addAlertToolTipRect.Contains(e.Location))
 			{
 				visibleCross = true;
@@ -156,9 +156,9 @@ namespace App.CumulativeCharts
 			{
 				string text;
 				if (advancedChart.CurrentInstrument == null || double.IsNaN(hoverPlotValue) || IsRendererInited)
-					text = ChartStyles.Localizer.GetString("screen.Alerts.VisualTrading.NoPrice");
+					text = Localization2.Translate("screen.Alerts.VisualTrading.NoPrice");
 				else
-					text = ChartStyles.Localizer.GetString("chart.NewAlertRenderer.ClickToCreate");
+					text = Localization2.Translate("chart.NewAlertRenderer.ClickToCreate");
 				return new ChartTooltip(text, TooltipTypes.TooltipAlignment.Sign, addNewAlertRect);
 			}
 			return base.GetTooltip(e);
@@ -187,16 +187,16 @@ namespace App.CumulativeCharts
 			{
 				// A window without crosshair drawing that is not a sub window is read as a plain
 				// price scale.
-				switch (window.DrawCrossHair || window is SubWindow ? cashItemSeries.drawData.verticalAlign : DataMode.month)
+				switch (window.DrawCrossHair || window is SubWindow ? cashItemSeries.drawData.ScaleType : DataMode.month)
 				{
 					case DataMode.month:
 						// In linear mode the price is rounded to the nearest tick; in log and
 						// percent modes it is first mapped back to price.
 						return (double)instrument.RoundPriceToNearestPointSize(hoverWindowYValue);
 					case DataMode.log:
-						return instrument.roundPrice(cashItemSeries.drawData.logarithmic.Value(hoverWindowYValue));
+						return instrument.roundPrice(cashItemSeries.drawData.LogScale.Value(hoverWindowYValue));
 					case DataMode.percent:
-						return instrument.roundPrice(cashItemSeries.drawData.percent.Value(hoverWindowYValue));
+						return instrument.roundPrice(cashItemSeries.drawData.RelativeScale.Value(hoverWindowYValue));
 				}
 			}
 			return double.NaN;

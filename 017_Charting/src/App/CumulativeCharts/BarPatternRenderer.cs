@@ -188,7 +188,7 @@ namespace App.CumulativeCharts
                     double whole = 100 - samePerCent;
                     double wholeMove = moves[0].Count == 0 ? 0 : moves[0].Average();
 
-                    var instrument = ((CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetInstrumentStorage()).GetByDescription(barData.GetInstrumentDescription());
+                    var instrument = ((CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetInstrumentCache()).GetByDescription(barData.GetInstrumentDescription());
                     if (instrument == null)
                         return;
 
@@ -201,8 +201,8 @@ namespace App.CumulativeCharts
                     int sameLow = (int)window.Scale.GetScreenY(TransformValue(pattern.Last() - wholeMove * instrument.PointSize));
 
                     // Average moves are rounded up for display, so 14.2 points shows as 15.
-                    string sameStr = samePerCent.ToString("N2") + "%    " + Math.Ceiling(sameMove) + ChartStyles.Localizer.GetString("chart.barPattern.Pips");
-                    string wholeStr = whole.ToString("N2") + "%    " + Math.Ceiling(wholeMove) + ChartStyles.Localizer.GetString("chart.barPattern.Pips");
+                    string sameStr = samePerCent.ToString("N2") + "%    " + Math.Ceiling(sameMove) + Localization2.Translate("chart.barPattern.Pips");
+                    string wholeStr = whole.ToString("N2") + "%    " + Math.Ceiling(wholeMove) + Localization2.Translate("chart.barPattern.Pips");
                     int widthStr = (int)Math.Max(gr.MeasureString(sameStr, font).Width, gr.MeasureString(wholeStr, font).Width) + 10;
                     int selectHeight = font.Height + 4;
 
@@ -220,13 +220,13 @@ namespace App.CumulativeCharts
                     gr.DrawLine(downPen, x, sameLow, window.ClientRectangle.Width, sameLow);
                     gr.FillRectangle(upBrush, new Rectangle(x, sameUp - selectHeight, upButtonRect.Right - x, selectHeight));
                     gr.DrawImageUnscaled(arrowUpBitmap, x + selectHeight / 2 - arrowUpBitmap.Width / 2, sameUp - selectHeight / 2 - arrowUpBitmap.Height / 2);
-                    gr.DrawString(sameStr, font, textBrush, sameTextRect, GraphicsTools.TextFormats.CenterFormat);
+                    gr.DrawString(sameStr, font, textBrush, sameTextRect, GraphicsTools.TextFormats.Centered);
                     gr.DrawLine(separatorPen, upButtonRect.Left - 1, upButtonRect.Top + 1, upButtonRect.Left - 1, upButtonRect.Bottom - 2);
                     gr.DrawImageUnscaled(addLineBitmap, upButtonRect.Left + upButtonRect.Width / 2 - addLineBitmap.Width / 2, upButtonRect.Top + upButtonRect.Height / 2 - addLineBitmap.Height / 2);
 
                     gr.FillRectangle(downBrush, new Rectangle(x, sameLow, downButtonRect.Right - x, selectHeight));
                     gr.DrawImageUnscaled(arrowDownBitmap, x + selectHeight / 2 - arrowUpBitmap.Width / 2, sameLow + selectHeight / 2 - arrowUpBitmap.Height / 2);
-                    gr.DrawString(wholeStr, font, textBrush, wholeTextRect, GraphicsTools.TextFormats.CenterFormat);
+                    gr.DrawString(wholeStr, font, textBrush, wholeTextRect, GraphicsTools.TextFormats.Centered);
                     gr.DrawLine(separatorPen, downButtonRect.Left - 1, downButtonRect.Top + 1, downButtonRect.Left - 1, downButtonRect.Bottom - 2);
                     gr.DrawImageUnscaled(addLineBitmap, downButtonRect.Left + downButtonRect.Width / 2 - addLineBitmap.Width / 2, downButtonRect.Top + downButtonRect.Height / 2 - addLineBitmap.Height / 2);
 
@@ -247,10 +247,10 @@ namespace App.CumulativeCharts
             switch (chartControl.ViewSettings.Mode)
             {
                 case DataMode.Multiply:
-                    value = chartControl.CurrentSeries.Parameters.MultiplyConverter.Convert(value);
+                    value = chartControl.CurrentSeries.Settings.MultiplyConverter.Convert(value);
                     break;
                 case DataMode.Divide:
-                    value = chartControl.CurrentSeries.Parameters.DivideConverter.Convert(value);
+                    value = chartControl.CurrentSeries.Settings.DivideConverter.Convert(value);
                     break;
             }
 
@@ -283,9 +283,9 @@ namespace App.CumulativeCharts
                 for (int i = startIndex; i < endIndex; i++)
                     pattern[i - startIndex] = barData[i, 2];
                 calculated = false;
-                chartControl.ChartView.Redraw();
+                chartControl.ChartView.RequestRedraw();
 
-                calculationThread = AppHost.ThreadPoolHost.StartThread(new System.Threading.WaitCallback(CalculateDataThread), null);
+                calculationThread = AppHost.ThreadPoolHost.Run(new System.Threading.WaitCallback(CalculateDataThread), null);
                 calculationThread.Name = "AdvancedChartBarPatternRenderer::CalculateData()";
             }
             catch
@@ -317,7 +317,7 @@ namespace App.CumulativeCharts
                 calculationThread = null;
                 calculated = true;
 
-                chartControl.ChartView.Redraw();
+                chartControl.ChartView.RequestRedraw();
             }
             catch
             {
@@ -410,11 +410,11 @@ namespace App.CumulativeCharts
         }
         internal override ChartTooltip GetTooltip(ChartHitMouseEventArgs e)
         {
-            if(e.HitWindow == null || !e.HitWindow.ShowTooltips || !Visible)
+            if(e.CursorInObject == null || !e.CursorInObject.ShowTooltips || !Visible)
                 return base.GetTooltip(e);
 
             if (upButtonRect.Contains(e.Location) || downButtonRect.Contains(e.Location))
-                return new ChartTooltip(ChartStyles.Localizer.GetString("chart.BarPaternRenderer.AddLine"), TooltipTypes.TooltipAlignment.Bottom, new Rectangle());
+                return new ChartTooltip(Localization2.Translate("chart.BarPaternRenderer.AddLine"), TooltipTypes.TooltipAlignment.Bottom, new Rectangle());
 
             return dateRange != null ? dateRange.GetTooltip(e) : base.GetTooltip(e);
         }
@@ -429,7 +429,7 @@ namespace App.CumulativeCharts
                 return;
 
             rangeStart = (long)from;
-            startIndex = barData.FindIndex((long)from);
+            startIndex = barData.FindIntervalBE((long)from);
 
             CalculateData();
         }
@@ -438,7 +438,7 @@ namespace App.CumulativeCharts
         {
             base.Localize();
 
-            dateRange.Header = ChartStyles.Localizer.GetString("chart.barPattern.Name");
+            dateRange.Header = Localization2.Translate("chart.barPattern.Name");
         }
         public override void ThemeChanged()
         {
@@ -483,7 +483,7 @@ namespace App.CumulativeCharts
 
                 properties.SortIndex = 0;
                 // These properties are enabled in the editor only while Visible is on.
-                properties.DependentProperties.AddRange(new string[] { "property.BarPattern.Correlation", "property.BarPattern.PredictionBars", "property.BarPattern.ExamplesCount", "property.BarPattern.UpLine", "property.BarPattern.DownLine" });
+                properties.LinkedProperties.AddRange(new string[] { "property.BarPattern.Correlation", "property.BarPattern.PredictionBars", "property.BarPattern.ExamplesCount", "property.BarPattern.UpLine", "property.BarPattern.DownLine" });
 
                 p.Add(properties);
 
@@ -521,7 +521,7 @@ namespace App.CumulativeCharts
 
                 properties.Enabled = Visible;
                 properties.SortIndex = 4;
-                properties.SetLabel(ChartStyles.Localizer.GetString("property.BarPattern.UpLine"));
+                properties.SetLabel(Localization2.Translate("property.BarPattern.UpLine"));
 
                 p.Add(properties);
 
@@ -529,7 +529,7 @@ namespace App.CumulativeCharts
 
                 properties.Enabled = Visible;
                 properties.SortIndex = 5;
-                properties.SetLabel(ChartStyles.Localizer.GetString("property.BarPattern.DownLine"));
+                properties.SetLabel(Localization2.Translate("property.BarPattern.DownLine"));
 
                 p.Add(properties);
 
@@ -570,7 +570,7 @@ namespace App.CumulativeCharts
                     {
                         UpColor = value.Color;
                         upPen.Width = (float)value.Width;
-                        Utils.SetDashStyle(upPen, value.DashStyle);
+                        Utils.SetDashStyle(upPen, value.Style);
                     }
                 }
 
@@ -582,7 +582,7 @@ namespace App.CumulativeCharts
                     {
                         DownColor = value.Color;
                         downPen.Width = (float)value.Width;
-                        Utils.SetDashStyle(downPen, value.DashStyle);
+                        Utils.SetDashStyle(downPen, value.Style);
                     }
                 }
 

@@ -150,7 +150,7 @@ namespace App.CumulativeCharts
             // example, with box 10, low 100 and high 120, the bounds become 105 and 110.
             if (cashItemSeries.CashItem.Selection.GetKind() == TimeIntervalUtils.SelectionKind.Renko)
             {
-                double idx = cashItemSeries.Parameters.BoxSize;
+                double idx = cashItemSeries.Settings.BoxSize;
                 lChart += idx / 2;
                 hChart -= idx;
             }
@@ -170,8 +170,8 @@ namespace App.CumulativeCharts
                     lowY = -1d;
                     return;
                 }
-                List<double> keys = new List<double>(bar.Clusters[0].Levels.Keys);
-                int halfCandleWidth = (int)Math.Round((float)(pc.GetScreenY(bar.Open) - pc.GetScreenY(bar.Open + cashItemSeries.Parameters.TickSize)) / 2);
+                List<double> keys = new List<double>(bar.Clusters[0].Values.Keys);
+                int halfCandleWidth = (int)Math.Round((float)(pc.GetScreenY(bar.Open) - pc.GetScreenY(bar.Open + cashItemSeries.Settings.TickSize)) / 2);
 
                 if (keys.Count > 0)
                 {
@@ -199,25 +199,25 @@ namespace App.CumulativeCharts
             if (!Visible)
                 return base.ProcessMouseMove(e);
 
-            if (e.HitWindow == null || e.HitWindow.Scale == null)
+            if (e.CursorInObject == null || e.CursorInObject.Scale == null)
             {
                 hoverBar = -1;
                 return base.ProcessMouseMove(e);
             }
 
-            hoverBar = GetBarAt(e.HitWindow.Scale, CashSeries, e.X, e.Y, maxBarTimeToSelect);
+            hoverBar = GetBarAt(e.CursorInObject.Scale, CashSeries, e.X, e.Y, maxBarTimeToSelect);
             e.NeedRedraw = true;
 
             return base.ProcessMouseMove(e);
         }
         public override bool ProcessMouseDown(ChartHitMouseEventArgs e)
         {
-            if (!Visible || e.HitWindow == null || e.HitWindow.Scale == null || !e.HitWindow.ClientRectangle.Contains(e.X, e.Y))
+            if (!Visible || e.CursorInObject == null || e.CursorInObject.Scale == null || !e.CursorInObject.ClientRectangle.Contains(e.X, e.Y))
                 return base.ProcessMouseMove(e);
 
             // A miss returns -1, which the SelectedBar setter ignores, so the previous selection
             // stays.
-            SelectedBar = GetBarAt(e.HitWindow.Scale, CashSeries, e.X, e.Y, maxBarTimeToSelect);
+            SelectedBar = GetBarAt(e.CursorInObject.Scale, CashSeries, e.X, e.Y, maxBarTimeToSelect);
             return base.ProcessMouseDown(e);
         }
         public override void Draw(Graphics gr, ChartWindow window, ChartWindowManager windowsContainer, object advParams = null)

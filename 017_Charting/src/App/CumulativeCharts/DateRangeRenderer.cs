@@ -361,7 +361,7 @@ namespace App.CumulativeCharts {
                 {
                     if (stick.CollapserRect.Contains(e.Location))
                     {
-                        return new ChartTooltip(collapsed ? ChartStyles.Localizer.__n26c95e9aacd01c8c413fba40("chart.DateRangeRenderer.UnCollapse") : ChartStyles.Localizer.__n26c95e9aacd01c8c413fba40("chart.DateRangeRenderer.Collapse"), TooltipTypes.TooltipAlignment.DateRange, stick.CollapserRect);
+                        return new ChartTooltip(collapsed ? Localization2.Translate("chart.DateRangeRenderer.UnCollapse") : Localization2.Translate("chart.DateRangeRenderer.Collapse"), TooltipTypes.TooltipAlignment.DateRange, stick.CollapserRect);
                     }
                 }
             }
@@ -397,7 +397,7 @@ namespace App.CumulativeCharts {
             // labelFont is assigned twice; the second assignment is the one that stays.
             labelFont = AppHost.AppContext2.GetUiContext().Fonts().GetDefaultFont();
             selectionPen.Color = AppHost.AppContext2.__n1726a305706235c2965a0b20().AppTheme.Colors.Chart_ToolsSelectionColor;
-            labelFont = AppHost.AppContext2.__n1726a305706235c2965a0b20().__nfaa755ef422f60b294179d41().__na32a24f50efae18f22a83863();
+            labelFont = AppHost.AppContext2.__n1726a305706235c2965a0b20().__nfaa755ef422f60b294179d41().GetLabelFont();
         }
         /// <summary>
         /// Arrow images are static and shared by all instances; registering LoadThemeImages keeps

@@ -65,7 +65,7 @@ namespace App.CumulativeCharts
         {
             if (_enableSettings)
             {
-                foreach (ChartWindow w in _chart.MainChart.Windows)
+                foreach (ChartWindow w in _chart.WindowsContainer.Windows)
                 {
                     if (w.ClientRectangle.Contains(e.Location))
                     {

@@ -68,8 +68,8 @@ namespace App.CumulativeCharts
                 {
                     // A custom format function takes precedence over the panel calculator. Without
                     // either one, the value is skipped.
-                    DataMode ps = p.Info.Settings.Mode;
-                    CashItemSettings m = p.Info.Settings;
+                    DataMode ps = p.Series.Settings.Mode;
+                    CashItemSettings m = p.Series.Settings;
 
                     string formatString = string.Empty;
                     double valueY = item;
@@ -82,25 +82,25 @@ namespace App.CumulativeCharts
 
                         formatString = _priceFormatFunc(valueY);
                     }
-                    else if (p.PanelCalculator != null)
+                    else if (p.esq != null)
                     {
                         switch (ps)
                         {
                             case DataMode.Price:
-                                formatString = p.PanelCalculator.formatPrice(item, true);
+                                formatString = p.esq.formatPrice(item, true);
                                 break;
                             case DataMode.Percent:
                                 {
                                     // In Percent and Profit modes the value is converted first,
                                     // and the line is drawn at the converted Y.
-                                    valueY = m.PercentCalculator.Convert(item);
+                                    valueY = m.RelativeScale.Convert(item);
                                     formatString = valueY.ToString("N2") + "%";
                                     break;
                                 }
                             case DataMode.Profit:
                                 {
                                     valueY = m.ProfitCalcuator.Convert(item);
-                                    formatString = p.PanelCalculator.formatPrice(m.ProfitCalcuator.BackConvert(valueY), true);
+                                    formatString = p.esq.formatPrice(m.ProfitCalcuator.BackConvert(valueY), true);
                                     break;
                                 }
                         }

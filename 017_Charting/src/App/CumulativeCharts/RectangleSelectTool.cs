@@ -36,7 +36,7 @@ namespace App.CumulativeCharts
             {
                 // _bordRect stores a start point and a signed size, so it is normalized before hit
                 // testing.
-                _zoomer.Tools.SelectToolsInRect(ChartDrawingUtils.NormalizeRect(_bordRect));
+                _zoomer.Tools.SelectToolsInRect(ChartDrawingUtils.Normalize(_bordRect));
             }
         }
 
@@ -96,7 +96,7 @@ namespace App.CumulativeCharts
                 // The rubber band is clipped to the window where the drag began.
                 gr.SetClip(_zoomer.ClientRectangle);
 
-                Rectangle r = ChartDrawingUtils.NormalizeRect(_bordRect);
+                Rectangle r = ChartDrawingUtils.Normalize(_bordRect);
 
                 gr.DrawRectangle(_borderPen, r);
                 gr.FillRectangle(_borderFill, r);
@@ -125,7 +125,7 @@ namespace App.CumulativeCharts
         {
             if (_enableSettings)
             {
-                foreach (ChartWindow w in _chart.MainChart.Windows)
+                foreach (ChartWindow w in _chart.WindowsContainer.Windows)
                 {
                     if (w.ClientRectangle.Contains(e.Location))
                     {

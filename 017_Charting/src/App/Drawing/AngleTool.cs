@@ -235,14 +235,14 @@ namespace App.Drawing
 			out_intersectionPoint = Point.Empty;
 			// The left edge applies only when the caption's previous rectangle already reached the
 			// client's left side.
-			if (GeometryHelper.TryGetIntersection(leftBorderTop, leftBorderBottom, left, right, out intersection) && billetLocation == LabelLocation.LeftEdge && billetrect.Left <= clientRect.Left)
+			if (DistanceMath.TryGetIntersection(leftBorderTop, leftBorderBottom, left, right, out intersection) && billetLocation == LabelLocation.LeftEdge && billetrect.Left <= clientRect.Left)
 			{
 				out_intersectionPoint = intersection;
 				billetCoords = Point.Round(intersection);
 				billetCoords.X -= billetrect.Width;
 				billetCoords.Y = (int)intersection.Y - billetrect.Height;
 			}
-			if (GeometryHelper.TryGetIntersection(rightBorderTop, rightBorderBottom, left, right, out intersection) && billetLocation == LabelLocation.RightEdge && billetrect.Right >= clientRect.Right)
+			if (DistanceMath.TryGetIntersection(rightBorderTop, rightBorderBottom, left, right, out intersection) && billetLocation == LabelLocation.RightEdge && billetrect.Right >= clientRect.Right)
 			{
 				out_intersectionPoint = intersection;
 				billetCoords = Point.Round(intersection);
@@ -250,7 +250,7 @@ namespace App.Drawing
 			}
 			// The top and bottom checks apply to either location and test the caption position
 			// built so far.
-			if (GeometryHelper.TryGetIntersection(topBorderLeft, topBorderRight, left, right, out intersection) && billetCoords.Y - billetrect.Height <= clientRect.Top)
+			if (DistanceMath.TryGetIntersection(topBorderLeft, topBorderRight, left, right, out intersection) && billetCoords.Y - billetrect.Height <= clientRect.Top)
 			{
 				out_intersectionPoint = intersection;
 				billetCoords = Point.Round(intersection);
@@ -260,7 +260,7 @@ namespace App.Drawing
 					billetCoords.X -= billetrect.Width;
 				}
 			}
-			if (GeometryHelper.TryGetIntersection(bottomBorderLeft, bottomBorderRight, left, right, out intersection) && billetCoords.Y + billetrect.Height >= clientRect.Bottom)
+			if (DistanceMath.TryGetIntersection(bottomBorderLeft, bottomBorderRight, left, right, out intersection) && billetCoords.Y + billetrect.Height >= clientRect.Bottom)
 			{
 				out_intersectionPoint = intersection;
 				billetCoords = Point.Round(intersection);

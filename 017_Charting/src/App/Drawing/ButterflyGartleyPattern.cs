@@ -35,7 +35,7 @@ namespace App.Drawing
 			// An even LineCount is reduced by one, so margin is always odd; for example 4 gives 3
 			// and 5 stays 5.
 			int margin = ((tool.LineCount % 2) == 0) ? tool.LineCount - 1 : tool.LineCount;
-			ChartSeries2 series = (ChartSeries2)param.mainItem.Series;
+			ChartSeries2 series = (ChartSeries2)param.Series.Series;
 			
 			if (tool.HarmonicType == PatternType.mixed)
             {
@@ -248,8 +248,8 @@ namespace App.Drawing
                     // ChangePointsArtLaw stays set.
                     if (drawTool.LineGroups[i][drawTool.LineGroups[i].Length - 1].getNo() - drawTool.LineGroups[i][0].getNo() >= drawTool.MinLength)
                     {
-                        ChartSeries2 series = (ChartSeries2)param.mainItem.Series;
-                        DataMode chartType = param.mainSeries.settings.mode;
+                        ChartSeries2 series = (ChartSeries2)param.Series.Series;
+                        DataMode chartType = param.Series.settings.mode;
                         // The five points are drawn as two triangles: points 0 to 2 and points 2
                         // to 4, sharing the middle point.
                         SD.Point[] points1 = new SD.Point[3];
@@ -274,20 +274,20 @@ namespace App.Drawing
                                 {
 									
                                     points1[p] = new SD.Point((int)ww.valueConvert.barToPixel((decimal)drawTool.LineGroups[i][p].getPosition() + (decimal)halfBarWidth, null),
-                                        (int)ww.valueConvert.priceToPixel(series.settings.lineScaler.toScale(drawTool.LineGroups[i][p].getVal())));
+                                        (int)ww.valueConvert.priceToPixel(series.settings.LogScale.toScale(drawTool.LineGroups[i][p].getVal())));
 									
                                     points2[p] = new SD.Point((int)ww.valueConvert.barToPixel((decimal)drawTool.LineGroups[i][p + 2].getPosition() + (decimal)halfBarWidth, null),
-                                        (int)ww.valueConvert.priceToPixel(series.settings.lineScaler.toScale(drawTool.LineGroups[i][p + 2].getVal())));
+                                        (int)ww.valueConvert.priceToPixel(series.settings.LogScale.toScale(drawTool.LineGroups[i][p + 2].getVal())));
                                 }
                                 break;
                             case DataMode.lineBar:
                                 for (int p = 0; p < 3; p++)
                                 {
 									points1[p] = new SD.Point((int)ww.valueConvert.barToPixel((decimal)drawTool.LineGroups[i][p].getPosition() + (decimal)halfBarWidth, null), 
-										(int)ww.valueConvert.priceToPixel(series.settings.barScaler.toScale(drawTool.LineGroups[i][p].getVal())));
+										(int)ww.valueConvert.priceToPixel(series.settings.RelativeScale.toScale(drawTool.LineGroups[i][p].getVal())));
 									
                                     points2[p] = new SD.Point((int)ww.valueConvert.barToPixel((decimal)drawTool.LineGroups[i][p + 2].getPosition() + (decimal)halfBarWidth, null), 
-										(int)ww.valueConvert.priceToPixel(series.settings.barScaler.toScale(drawTool.LineGroups[i][p + 2].getVal())));
+										(int)ww.valueConvert.priceToPixel(series.settings.RelativeScale.toScale(drawTool.LineGroups[i][p + 2].getVal())));
                                 }
                                 break;
                             default:
@@ -352,7 +352,7 @@ namespace App.Drawing
         public override void Localize()
         {
             base.Localize();
-			_notFoundText = ChartStyles.Localizer.GetString("chart.noButterflyGartley");
+			_notFoundText = Localization2.Translate("chart.noButterflyGartley");
 		}
 
         public override void ProcessMoveFinish()

@@ -161,13 +161,13 @@ namespace App.Drawing
 			switch ((param.Settings.Converters == null) ? DataMode.Price : param.Settings.Converters.Mode)
 			{
 			case DataMode.Yield:
-				num = param.Settings.Converters.YieldConverter.FromPrice(num);
+				num = param.Settings.Converters.LogScale.FromPrice(num);
 				break;
 			case DataMode.Spread:
-				num = param.Settings.Converters.SpreadConverter.FromPrice(num);
+				num = param.Settings.Converters.RelativeScale.FromPrice(num);
 				break;
 			}
-			return param.Formatter.formatPrice(num, false);
+			return param.esq.formatPrice(num, false);
 		}
 		
 		private void AdjustLabelPoint(ChartWindow ww, int x, int y)

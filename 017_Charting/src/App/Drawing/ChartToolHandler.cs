@@ -182,10 +182,10 @@ namespace App.Drawing
 			}
 			profileTool.UpdateProfileBounds(chart.CurrentSeries, volumeProfile);
 			double[][] points = drawingTool.ClonePoints();
-			int value = (int)volumeProfile.Window.CoordinatesConverter.ToPixelX((decimal)points[0][0], null);
-			int value2 = (int)volumeProfile.Window.CoordinatesConverter.ToPixelX((decimal)points[1][0], null);
-			int num = (int)volumeProfile.Window.CoordinatesConverter.ToPixelY(ConvertToScreenY(points[0][1]));
-			int num2 = (int)volumeProfile.Window.CoordinatesConverter.ToPixelY(ConvertToScreenY(points[1][1]));
+			int value = (int)volumeProfile.Window.Converter.ToPixelX((decimal)points[0][0], null);
+			int value2 = (int)volumeProfile.Window.Converter.ToPixelX((decimal)points[1][0], null);
+			int num = (int)volumeProfile.Window.Converter.ToPixelY(ConvertToScreenY(points[0][1]));
+			int num2 = (int)volumeProfile.Window.Converter.ToPixelY(ConvertToScreenY(points[1][1]));
 			int num3 = Math.Min(value, value2);
 			int num4 = Math.Max(value, value2);
 			int num5 = Math.Min(num, num2);
@@ -207,7 +207,7 @@ namespace App.Drawing
 		{
 			// Y is converted to the chart's percent or log scale before pixel conversion. Without
 			// cash settings the raw value is used.
-			CashItemSettings settings = chart?.CashSettings;
+			CashItemSettings settings = chart?.Settings;
 			if (settings == null)
 			{
 				return absDataY;
@@ -215,9 +215,9 @@ namespace App.Drawing
 			switch (settings.Mode)
 			{
 			case DataMode.Percent:
-				return settings.PercentConverter.Convert(absDataY);
+				return settings.RelativeScale.Convert(absDataY);
 			case DataMode.Logarithmic:
-				return settings.LogConverter.Convert(absDataY);
+				return settings.LogScale.Convert(absDataY);
 			default:
 				return absDataY;
 			}

@@ -48,7 +48,7 @@ namespace App.Drawing
 			if (curvePoints == null) return;
             // While a handle is being moved and the left button is no longer held, an exact
             // ellipse is drawn from the two screen points.
-            if (moveState.pointIndex >= 0 && Control.MouseButtons != MouseButtons.Left)
+            if (moveState.PointIndex >= 0 && Control.MouseButtons != MouseButtons.Left)
             {
                 int cx, cy, x1, y1, radius;
                 getSizes(out cx, out cy, out x1, out y1, out radius);
@@ -123,11 +123,11 @@ namespace App.Drawing
                 // point matches its unscaled value.
                 if (cashItemSeries != null && cashItemSeries.settings.mode == DataMode.charLine)
                 {
-                    additionalPoints.Add(new double[] { ww.valueConvert.pixelToBar(x + cx), cashItemSeries.settings.lineScaler.fromScale(ww.valueConvert.pixelToPrice(y + cy)) });
+                    additionalPoints.Add(new double[] { ww.valueConvert.pixelToBar(x + cx), cashItemSeries.settings.LogScale.fromScale(ww.valueConvert.pixelToPrice(y + cy)) });
                 }
                 else if (cashItemSeries != null && cashItemSeries.settings.mode == DataMode.lineBar)
                 {
-                    additionalPoints.Add(new double[] { ww.valueConvert.pixelToBar(x + cx), cashItemSeries.settings.barScaler.fromScale(ww.valueConvert.pixelToPrice(y + cy)) }); 
+                    additionalPoints.Add(new double[] { ww.valueConvert.pixelToBar(x + cx), cashItemSeries.settings.RelativeScale.fromScale(ww.valueConvert.pixelToPrice(y + cy)) }); 
                 }
                 else
                     additionalPoints.Add(new double[] { ww.valueConvert.pixelToBar(x + cx), ww.valueConvert.pixelToPrice(y + cy) }); 
@@ -165,7 +165,7 @@ namespace App.Drawing
             circleY = screenPoints[1][1];
             // The radius is the pixel distance from the center to the second point, cut down to a
             // whole pixel.
-            radius = (int)GeometryHelper.distance(new Point(centerX, centerY), new Point(circleX, circleY));
+            radius = (int)DistanceMath.Distance(new Point(centerX, centerY), new Point(circleX, circleY));
         }
 #endregion  
     }

@@ -26,7 +26,7 @@ namespace App.Drawing
         {
             // Below one pixel the third anchor lies on the line through the first two, so the
             // minor axis is near zero and only the axis line is drawn.
-            if (Charting.GeometryHelper.fzu( fqo[0], fqo[1], fqo[2][0], fqo[2][1])<1d)
+            if (DistanceMath.DistanceToSegment( fqo[0], fqo[1], fqo[2][0], fqo[2][1])<1d)
             {
                 gr.DrawLine(fqr.BorderPen, fqo[0][0], fqo[0][1], fqo[1][0], fqo[1][1]);
             }
@@ -269,19 +269,19 @@ namespace App.Drawing
 
                     // ckx and gre series hold prices in their own scale, so the screen value is
                     // passed through the series' egy or egz converter before it is stored.
-                    if (cashItemSeries != null && cashItemSeries.ecc.egw == Charting.DataMode.ckx)
+                    if (cashItemSeries != null && cashItemSeries.ecc.ScaleType == Charting.DataMode.ckx)
                         returnValues.Add(new[]
                         {
                             (double)ww.fie.__nfeeee86dc05033041960e662(x+midPointX),
-                            (double)cashItemSeries.ecc.egy
+                            (double)cashItemSeries.ecc.LogScale
                                 .__n028eb6a04815935da14a7fbf(ww.fie.__n0e31020071a17ae5a6ab2d78(midPointY+y))
                         });
                     else
-                        if (cashItemSeries != null && cashItemSeries.ecc.egw == Charting.DataMode.gre)
+                        if (cashItemSeries != null && cashItemSeries.ecc.ScaleType == Charting.DataMode.gre)
                         returnValues.Add(new[]
                         {
                             (double)ww.fie.__nfeeee86dc05033041960e662(x+midPointX),
-                            (double)cashItemSeries.ecc.egz
+                            (double)cashItemSeries.ecc.InverseLogScale
                                 .__n028eb6a04815935da14a7fbf(ww.fie.__n0e31020071a17ae5a6ab2d78(midPointY+y))
                         });
                     else
@@ -313,19 +313,19 @@ namespace App.Drawing
                 a * Math.Cos(delta) * Math.Sin(alpha);
             point2[0] = (double)ww.fie.__nfeeee86dc05033041960e662(startPointX);
             point3[0] = (double)ww.fie.__nfeeee86dc05033041960e662(startPointX + (midPointX - startPointX) * 2);
-            if (cashItemSeries != null && cashItemSeries.ecc.egw == Charting.DataMode.ckx)
+            if (cashItemSeries != null && cashItemSeries.ecc.ScaleType == Charting.DataMode.ckx)
             {
-                point2[1] = cashItemSeries.ecc.egy
+                point2[1] = cashItemSeries.ecc.LogScale
                     .__n028eb6a04815935da14a7fbf(ww.fie.__n0e31020071a17ae5a6ab2d78(startPointY));
-                point3[1] = cashItemSeries.ecc.egy
+                point3[1] = cashItemSeries.ecc.LogScale
                     .__n028eb6a04815935da14a7fbf(ww.fie.__n0e31020071a17ae5a6ab2d78(startPointY + (midPointY - startPointY) * 2));
             }
             else
-            if (cashItemSeries != null && cashItemSeries.ecc.egw == Charting.DataMode.gre)
+            if (cashItemSeries != null && cashItemSeries.ecc.ScaleType == Charting.DataMode.gre)
             {
-                point2[1] = cashItemSeries.ecc.egz
+                point2[1] = cashItemSeries.ecc.InverseLogScale
                     .__n028eb6a04815935da14a7fbf(ww.fie.__n0e31020071a17ae5a6ab2d78(startPointY));
-                point3[1] = cashItemSeries.ecc.egz
+                point3[1] = cashItemSeries.ecc.InverseLogScale
                     .__n028eb6a04815935da14a7fbf(ww.fie.__n0e31020071a17ae5a6ab2d78(startPointY + (midPointY - startPointY) * 2));
             }
             else

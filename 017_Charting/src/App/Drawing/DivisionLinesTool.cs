@@ -87,7 +87,7 @@ namespace App.Drawing
 			FibonacciLevel[] levels = (Tool as FibonacciTimeGoalTool).Levels;
 			foreach (FibonacciLevel level in levels)
 			{
-				if (level.GetScreenCoords() != null && GeometryHelper.DistanceToSegment(new int[2] { level.GetScreenCoords()[0], level.GetScreenCoords()[1] }, new int[2] { level.GetScreenCoords()[2], level.GetScreenCoords()[3] }, x, y) <= Tool.HandleRadius)
+				if (level.GetScreenCoords() != null && DistanceMath.DistanceToSegment(new int[2] { level.GetScreenCoords()[0], level.GetScreenCoords()[1] }, new int[2] { level.GetScreenCoords()[2], level.GetScreenCoords()[3] }, x, y) <= Tool.HandleRadius)
 				{
 					return true;
 				}

@@ -217,7 +217,7 @@ namespace App.Drawing
 			bool hasPicnhed = false;
 
 			PointF[] pin1 = // left border region
-				GeometryHelper.GetIntersections(	rect,
+				DistanceMath.IntersectLineWithEllipse(	rect,
 						leftRegionLeft,
 						leftRegionRight,
 						true);
@@ -248,7 +248,7 @@ namespace App.Drawing
 			// Edges are tested left, bottom, top, right; a later match overwrites an earlier one,
 			// so the right edge wins.
 			pin1 = // lower region
-				GeometryHelper.GetIntersections(rect, topLimit, botLimit, true);
+				DistanceMath.IntersectLineWithEllipse(rect, topLimit, botLimit, true);
 			if (pin1.Length != 0)
 			{
 				if (location == LabelAlignment.tlOutBottom)
@@ -269,7 +269,7 @@ namespace App.Drawing
 			}
 
 			pin1 = // upper region
-				GeometryHelper.GetIntersections(	rect,
+				DistanceMath.IntersectLineWithEllipse(	rect,
 						topLeftRegionLeft,
 						topLeftRegionRight,
 						true);
@@ -290,7 +290,7 @@ namespace App.Drawing
 			}
 
 			pin1 = // right border region
-				GeometryHelper.GetIntersections(rect, topRegion, botRegion, true);
+				DistanceMath.IntersectLineWithEllipse(rect, topRegion, botRegion, true);
 			if (pin1.Length != 0)
 			{
 				if (coords.X + billetrect.Width >= ww.ClientRectangle.Right)

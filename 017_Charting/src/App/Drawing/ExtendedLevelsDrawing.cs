@@ -44,8 +44,8 @@ namespace App.Drawing {
 
 
 			DataMode fmt =
-				ww.ChartActiveObjectsStrict && ww.ChartData.Series.PriceScale != null
-					? (DataMode)ww.ChartData.Series.PriceScale.Mode
+				ww.HasMainSeries && ww.Chart.Series.PriceScale != null
+					? (DataMode)ww.Chart.Series.PriceScale.Mode
 					: DataMode.irfDefault;
 
 			for (int i = 0; i < genLines.Length; i++)
@@ -70,10 +70,10 @@ namespace App.Drawing {
 						y2 = ww.ValueAxis.ToScreen(y2);
 						break;
 					case DataMode.irfTick:
-						y2 = ww.ValueAxis.ToScreen(ww.ChartData.Series.PriceScale.TickScale.Transform(y2));
+						y2 = ww.ValueAxis.ToScreen(ww.Chart.Series.PriceScale.LogScale.Transform(y2));
 						break;
 					case DataMode.irfScale:
-						y2 = ww.ValueAxis.ToScreen(ww.ChartData.Series.PriceScale.CustomScale.Transform(y2));
+						y2 = ww.ValueAxis.ToScreen(ww.Chart.Series.PriceScale.RelativeScale.Transform(y2));
 						break;
 				}
 

@@ -99,7 +99,7 @@ namespace App.Drawing
             {
                 if (this.screenPolyline == null)
                     return;
-                var length = (double)Charting.GeometryHelper.fzy(new Point(fqo[1][0], fqo[1][1]),
+                var length = (double)DistanceMath.Distance(new Point(fqo[1][0], fqo[1][1]),
                             new Point(fqo[0][0], fqo[0][1]));
 
 
@@ -295,7 +295,7 @@ namespace App.Drawing
             var isCorner = false;
 
             //right
-            var intersections = Charting.GeometryHelper.fzz(
+            var intersections = DistanceMath.IntersectLineWithEllipse(
                 rect, topRect, rightRect, true);
 
             if (intersections.Length != 0)
@@ -327,7 +327,7 @@ namespace App.Drawing
             }
 
             //bottom
-            intersections = Charting.GeometryHelper.fzz(
+            intersections = DistanceMath.IntersectLineWithEllipse(
                 rect, botLeftRect, botRect, true);
 
             if (intersections.Length != 0)
@@ -362,7 +362,7 @@ namespace App.Drawing
             }
 
             //top
-            intersections = Charting.GeometryHelper.fzz(
+            intersections = DistanceMath.IntersectLineWithEllipse(
                 rect, topLeftRect, topRightRect, true);
 
             if (intersections.Length != 0 && (location == Charting.LabelAlignment.TopFit && (isVertical || showFullArc) ||
@@ -378,7 +378,7 @@ namespace App.Drawing
             }
 
             //left
-            intersections = Charting.GeometryHelper.fzz(
+            intersections = DistanceMath.IntersectLineWithEllipse(
                 rect, leftTopRect, leftBotRect, true);
 
             if (intersections.Length != 0)
@@ -458,7 +458,7 @@ namespace App.Drawing
             var arcTool = fqr as ChartTools2.FibonacciArcTool;
             // asy records the length these samples were built for, and DrawArcs compares against
             // it.
-            asy = (double)Charting.GeometryHelper.fzy(new Point(fqo[1][0], fqo[1][1]),
+            asy = (double)DistanceMath.Distance(new Point(fqo[1][0], fqo[1][1]),
                        new Point(fqo[0][0], fqo[0][1]));
             var length = asy;
 
@@ -479,19 +479,19 @@ namespace App.Drawing
                     var y = height * Math.Cos(startAngle) * Math.Sin(delta) +
                             item * Math.Cos(delta) * Math.Sin(startAngle);
                   
-                    if (cashItemSeries != null && cashItemSeries.ecc.egw == Charting.DataMode.ckx)
+                    if (cashItemSeries != null && cashItemSeries.ecc.ScaleType == Charting.DataMode.ckx)
                         returnValues.Add(new[]
                         {
                             (double)ww.fie.__nfeeee86dc05033041960e662(x + startPointX),
-                            cashItemSeries.ecc.egy.__n028eb6a04815935da14a7fbf(ww.fie
+                            cashItemSeries.ecc.LogScale.__n028eb6a04815935da14a7fbf(ww.fie
                                     .__n0e31020071a17ae5a6ab2d78( y + startPointY))
                         });
                     else
-                    if (cashItemSeries != null && cashItemSeries.ecc.egw == Charting.DataMode.gre)
+                    if (cashItemSeries != null && cashItemSeries.ecc.ScaleType == Charting.DataMode.gre)
                         returnValues.Add(new[]
                         {
                             (double)ww.fie.__nfeeee86dc05033041960e662(x + startPointX),
-                            cashItemSeries.ecc.egz.__n028eb6a04815935da14a7fbf(ww.fie
+                            cashItemSeries.ecc.InverseLogScale.__n028eb6a04815935da14a7fbf(ww.fie
                                     .__n0e31020071a17ae5a6ab2d78( y + startPointY))
                         });
                     else

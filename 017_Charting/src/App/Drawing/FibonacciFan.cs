@@ -47,7 +47,7 @@ namespace App.Drawing
 
             foreach (var np in pairs)
             {
-                if (IsPointNearSegment(np.p1, np.p2, screenRect, x, y))
+                if (IsPointNearSegment(np.StartPoint, np.EndPoint, screenRect, x, y))
                     return true;
             }
             return false;

@@ -30,7 +30,7 @@ namespace App.Drawing
 
 		public override void Draw(Graphics gr, ChartWindow ww, DrawParams param)
 		{
-			series = param.Context.Series as ChartSeries2;
+			series = param.Series.Series as ChartSeries2;
 			DrawSpiral(gr, ww, false);
 			base.Draw(gr, ww, param);
 		}
@@ -323,7 +323,7 @@ namespace App.Drawing
 					list.Add(new double[2]
 					{
 						(double)ww.Mapper.XToTime(offsetX + centerX),
-						cashItemSeries.Scale.PercentScale.InverseTransform(ww.Mapper.YToPrice(centerY + offsetY))
+						cashItemSeries.Scale.RelativeScale.InverseTransform(ww.Mapper.YToPrice(centerY + offsetY))
 					});
 				}
 				else

@@ -46,7 +46,7 @@ namespace App.Drawing
                     text = AppHost.AppContext.CurrentContext().DateCache.ToScreen(DCTool.fields[0][1], DCTool.Instrument);
                     break;
                 case DataMode.percent:
-                    text = string.Format("{0}%", ww.mainItemDiffSelected.curMainItemForDiffPosDataSelected.diffSettings.valuesConverter.valuesToPercent(DCTool.fields[0][1]).ToString("N2"));
+                    text = string.Format("{0}%", ww.mainItemDiffSelected.curMainItemForDiffPosDataSelected.diffSettings.RelativeScale.valuesToPercent(DCTool.fields[0][1]).ToString("N2"));
                     break;
                 case DataMode.absolute_percent:
                     text = AppHost.AppContext.CurrentContext().DateCache.ToScreen(DCTool.fields[0][1], DCTool.Instrument);

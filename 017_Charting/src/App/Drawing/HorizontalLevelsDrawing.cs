@@ -49,8 +49,8 @@ namespace App.Drawing {
 			// The price scale's mode is used only when strict active objects are on and a scale
 			// exists; otherwise plain price mapping is used.
 			var fmt =
-				ww.ChartActiveObjectsStrict && ww.ChartData.Series.PriceScale != null
-					? (DataMode)ww.ChartData.Series.PriceScale.Mode
+				ww.HasMainSeries && ww.Chart.Series.PriceScale != null
+					? (DataMode)ww.Chart.Series.PriceScale.Mode
 					: DataMode.irfDefault;
 
 			for (int i = 0; i < genLines.Length; i++)
@@ -68,10 +68,10 @@ namespace App.Drawing {
 						spid = (int)ww.ValueAxis.ToScreen(tangecs);
 						break;
 					case DataMode.irfTick:
-						spid = (int)ww.ValueAxis.ToScreen(ww.ChartData.Series.PriceScale.TickScale.Transform(tangecs));
+						spid = (int)ww.ValueAxis.ToScreen(ww.Chart.Series.PriceScale.LogScale.Transform(tangecs));
 						break;
 					case DataMode.irfScale:
-						spid = (int)ww.ValueAxis.ToScreen(ww.ChartData.Series.PriceScale.CustomScale.Transform(tangecs));
+						spid = (int)ww.ValueAxis.ToScreen(ww.Chart.Series.PriceScale.RelativeScale.Transform(tangecs));
 						break;
 				}
 

@@ -25,7 +25,7 @@ namespace App.Drawing
 			}
 			// The diagonal between the two anchors can also select the drawing, within the handle
 			// radius.
-			if (GeometryHelper.DistanceToLine(ScreenPoints[0], ScreenPoints[1], x, y) <= Tool.HandleRadius)
+			if (DistanceMath.DistanceToLine(ScreenPoints[0], ScreenPoints[1], x, y) <= Tool.HandleRadius)
 			{
 				return true;
 			}
@@ -68,7 +68,7 @@ namespace App.Drawing
 						levelY = (int)ww.Mapper.PriceToY(ww.Chart.MainSeries.Scale.LogScale.Transform(price));
 						break;
 					case DataMode.Percent:
-						levelY = (int)ww.Mapper.PriceToY(ww.Chart.MainSeries.Scale.PercentScale.Transform(price));
+						levelY = (int)ww.Mapper.PriceToY(ww.Chart.MainSeries.Scale.RelativeScale.Transform(price));
 						break;
 					}
 					LevelStyle style = tool.GetLevelStyle(highlight, levels, i);

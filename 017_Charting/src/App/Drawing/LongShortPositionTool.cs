@@ -64,7 +64,7 @@ namespace App.Drawing
             riskRewardLabel = string.Empty;
             // The shared center format is cloned so this instance owns its own copy and does not
             // hold the shared object.
-            textFormat = TextStyles.StringFormats.CenterFormat.Clone() as StringFormat;
+            textFormat = TextStyles.StringFormats.Center.Clone() as StringFormat;
             this.chart = chart;
             placeOrderButton = new HitTester();
         }
@@ -107,12 +107,12 @@ namespace App.Drawing
         public override void Localize()
         {
             base.Localize();
-            this.profitLabel = ChartStyles.Localizer.GetString("AdditionalProperty.profit");
-            this.stopLabel = ChartStyles.Localizer.GetString("property.Stop");
-            this.amountLabel = ChartStyles.Localizer.GetString("AdditionalProperty.AccountOperationAmount");
-            this.pnlLabel = ChartStyles.Localizer.GetString("AdditionalProperty.pnl");
-            this.quantityLabel = ChartStyles.Localizer.GetString("AdditionalProperty.qty");
-            this.riskRewardLabel = ChartStyles.Localizer.GetString("AdditionalProperty.RiskRewardRatio");
+            this.profitLabel = Localization2.Translate("AdditionalProperty.profit");
+            this.stopLabel = Localization2.Translate("property.Stop");
+            this.amountLabel = Localization2.Translate("AdditionalProperty.AccountOperationAmount");
+            this.pnlLabel = Localization2.Translate("AdditionalProperty.pnl");
+            this.quantityLabel = Localization2.Translate("AdditionalProperty.qty");
+            this.riskRewardLabel = Localization2.Translate("AdditionalProperty.RiskRewardRatio");
         }
         public override void Draw(Graphics gr, ChartWindow ww, DrawParams param)
         {
@@ -312,7 +312,7 @@ namespace App.Drawing
         {
             // The button needs edit mode, the tool's own setting, and trading permission for the
             // current context.
-            if (this.State.Mode != ChartMode.Editing || !longShortPositionDataCacheTool.ShowPlaceOrderButton || !AppHost.AppContext.CurrentContext().DateCache.IsAllowed("FUNCTION_TRADING", null))
+            if (this.State.Mode != ChartMode.Editing || !longShortPositionDataCacheTool.ShowPlaceOrderButton || !AppHost.AppContext.CurrentContext().DateCache.IsFunctionAllowed("FUNCTION_TRADING", null))
             {
                 return;
             }
@@ -349,7 +349,7 @@ namespace App.Drawing
         {
             // When the whole tool is dragged, no per-point constraints apply and every point moves
             // freely.
-            if (!this.Interaction.IsMovingAll)
+            if (!this.Interaction.BodyDragged)
             {
                 switch (pointNo)
                 {
@@ -614,7 +614,7 @@ namespace App.Drawing
             profitPrice = (double)instrument.RoundPriceToNearestPointSize(profitPrice);
             PositionCalculator calculator = ((ChartTools2.LongShortPositionTool)this.Tool).Calculator;
             AssetBalance assetBalance = GetAssetBalance(account, instrument, this.IsLong);
-            Asset asset = ((CacheInstrument)instrument).DataCache?.GetAssetByName(instrument.Exp2);
+            Asset asset = ((CacheInstrument)instrument).DataCache?.FindAssetByName(instrument.Exp2);
             // Without the instrument's Exp2 asset, the calculator keeps its previous values, and
             // labels may show stale figures.
             if (asset == null)
@@ -793,7 +793,7 @@ namespace App.Drawing
             {
                 return account.GetAssetBalanceByName((isLong || instrument.isFutureOrOption()) ? instrument.Exp2 : instrument.Exp1);
             }
-            return account.GetAssetBalanceByName(account.BaseCurrency);
+            return account.GetAssetBalanceByName(account.Currency);
         }
 
         #region Fields

@@ -34,7 +34,7 @@ namespace App.Drawing
 			// An odd swing window keeps a centre bar with equal bars on each side; an even value
 			// is lowered by one, so 4 becomes 3.
 			int num4 = ((tool.SwingWindow % 2 != 0) ? tool.SwingWindow : (tool.SwingWindow - 1));
-			ChartSeries2 mainCashItemSeries = (ChartSeries2)param.MainSeries.Series;
+			ChartSeries2 mainCashItemSeries = (ChartSeries2)param.Series.Series;
 			List<ChartPoint> list = new List<ChartPoint>();
 			
 			if (tool.PriceType == ZonePriceType.Close)
@@ -199,10 +199,10 @@ namespace App.Drawing
 					num6 = mainCashItemSeries.GetValue(num5, num4) - controlPoints.Points[i].GetPrice();
 					break;
 				case DataMode.Yield:
-					num6 = mainCashItemSeries.Converters.YieldConverter.FromPrice(mainCashItemSeries.GetValue(num5, num4)) - controlPoints.Points[i].GetPrice();
+					num6 = mainCashItemSeries.Converters.LogScale.FromPrice(mainCashItemSeries.GetValue(num5, num4)) - controlPoints.Points[i].GetPrice();
 					break;
 				case DataMode.Spread:
-					num6 = mainCashItemSeries.Converters.SpreadConverter.FromPrice(mainCashItemSeries.GetValue(num5, num4)) - controlPoints.Points[i].GetPrice();
+					num6 = mainCashItemSeries.Converters.RelativeScale.FromPrice(mainCashItemSeries.GetValue(num5, num4)) - controlPoints.Points[i].GetPrice();
 					break;
 				}
 				
@@ -216,10 +216,10 @@ namespace App.Drawing
 						num6 = mainCashItemSeries.GetValue(num5, num4) - controlPoints.Points[i].GetPrice();
 						break;
 					case DataMode.Yield:
-						num6 = mainCashItemSeries.Converters.YieldConverter.FromPrice(mainCashItemSeries.GetValue(num5, num4)) - controlPoints.Points[i].GetPrice();
+						num6 = mainCashItemSeries.Converters.LogScale.FromPrice(mainCashItemSeries.GetValue(num5, num4)) - controlPoints.Points[i].GetPrice();
 						break;
 					case DataMode.Spread:
-						num6 = mainCashItemSeries.Converters.SpreadConverter.FromPrice(mainCashItemSeries.GetValue(num5, num4)) - controlPoints.Points[i].GetPrice();
+						num6 = mainCashItemSeries.Converters.RelativeScale.FromPrice(mainCashItemSeries.GetValue(num5, num4)) - controlPoints.Points[i].GetPrice();
 						break;
 					}
 					
@@ -247,10 +247,10 @@ namespace App.Drawing
 						num8 = mainCashItemSeries.GetValue(num5, num4);
 						break;
 					case DataMode.Yield:
-						num8 = mainCashItemSeries.Converters.YieldConverter.FromPrice(mainCashItemSeries.GetValue(num5, num4));
+						num8 = mainCashItemSeries.Converters.LogScale.FromPrice(mainCashItemSeries.GetValue(num5, num4));
 						break;
 					case DataMode.Spread:
-						num8 = mainCashItemSeries.Converters.SpreadConverter.FromPrice(mainCashItemSeries.GetValue(num5, num4));
+						num8 = mainCashItemSeries.Converters.RelativeScale.FromPrice(mainCashItemSeries.GetValue(num5, num4));
 						break;
 					}
 					
@@ -262,10 +262,10 @@ namespace App.Drawing
 							num8 = mainCashItemSeries.GetValue(num5, num4);
 							break;
 						case DataMode.Yield:
-							num8 = mainCashItemSeries.Converters.YieldConverter.FromPrice(mainCashItemSeries.GetValue(num5, num4));
+							num8 = mainCashItemSeries.Converters.LogScale.FromPrice(mainCashItemSeries.GetValue(num5, num4));
 							break;
 						case DataMode.Spread:
-							num8 = mainCashItemSeries.Converters.SpreadConverter.FromPrice(mainCashItemSeries.GetValue(num5, num4));
+							num8 = mainCashItemSeries.Converters.RelativeScale.FromPrice(mainCashItemSeries.GetValue(num5, num4));
 							break;
 						}
 						
@@ -291,10 +291,10 @@ namespace App.Drawing
 						num9 = mainCashItemSeries.GetValue(num5, num4);
 						break;
 					case DataMode.Yield:
-						num9 = mainCashItemSeries.Converters.YieldConverter.FromPrice(mainCashItemSeries.GetValue(num5, num4));
+						num9 = mainCashItemSeries.Converters.LogScale.FromPrice(mainCashItemSeries.GetValue(num5, num4));
 						break;
 					case DataMode.Spread:
-						num9 = mainCashItemSeries.Converters.SpreadConverter.FromPrice(mainCashItemSeries.GetValue(num5, num4));
+						num9 = mainCashItemSeries.Converters.RelativeScale.FromPrice(mainCashItemSeries.GetValue(num5, num4));
 						break;
 					}
 					
@@ -306,10 +306,10 @@ namespace App.Drawing
 							num9 = mainCashItemSeries.GetValue(num5, num4);
 							break;
 						case DataMode.Yield:
-							num9 = mainCashItemSeries.Converters.YieldConverter.FromPrice(mainCashItemSeries.GetValue(num5, num4));
+							num9 = mainCashItemSeries.Converters.LogScale.FromPrice(mainCashItemSeries.GetValue(num5, num4));
 							break;
 						case DataMode.Spread:
-							num9 = mainCashItemSeries.Converters.SpreadConverter.FromPrice(mainCashItemSeries.GetValue(num5, num4));
+							num9 = mainCashItemSeries.Converters.RelativeScale.FromPrice(mainCashItemSeries.GetValue(num5, num4));
 							break;
 						}
 						
@@ -385,7 +385,7 @@ namespace App.Drawing
 		{
 			try{
 			PriceProjectionZoneTool tool = Tool as PriceProjectionZoneTool;
-			GAIB byDescription = ((CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetCatalog()).GetByDescription(Tool.Instrument);
+			GAIB byDescription = ((CalculatorCatalog)AppHost.AppContext.CurrentContext().DateCache.GetInstrumentCache()).GetByDescription(Tool.Instrument);
 			
 			if (tool == null || byDescription == null)
 			{
@@ -399,7 +399,7 @@ namespace App.Drawing
 				CalculateZones(gr, ww, param, tool, byDescription);
 			}
 			
-			ChartSeries2 mainCashItemSeries = (ChartSeries2)param.MainSeries.Series;
+			ChartSeries2 mainCashItemSeries = (ChartSeries2)param.Series.Series;
 			
 			if (tool.Zones == null)
 			{
@@ -423,7 +423,7 @@ namespace App.Drawing
 				int num4 = 0;
 				int num5 = 0;
 				
-				ChartSeries2 mainSeries = (ChartSeries2)param.MainSeries.Series;
+				ChartSeries2 mainSeries = (ChartSeries2)param.Series.Series;
 				DataMode chartPointType = param.Settings.Converters.Mode;
 				
 				switch (chartPointType)
@@ -433,12 +433,12 @@ namespace App.Drawing
 					num5 = (int)ww.Scale.PriceToY(num3 - tool.ZoneHeight * byDescription.PointSize / 2.0);
 					break;
 				case DataMode.Yield:
-					num4 = (int)ww.Scale.PriceToY(mainSeries.Converters.YieldConverter.ToPrice(num3 + tool.ZoneHeight * byDescription.PointSize / 2.0));
-					num5 = (int)ww.Scale.PriceToY(mainSeries.Converters.YieldConverter.ToPrice(num3 - tool.ZoneHeight * byDescription.PointSize / 2.0));
+					num4 = (int)ww.Scale.PriceToY(mainSeries.Converters.LogScale.ToPrice(num3 + tool.ZoneHeight * byDescription.PointSize / 2.0));
+					num5 = (int)ww.Scale.PriceToY(mainSeries.Converters.LogScale.ToPrice(num3 - tool.ZoneHeight * byDescription.PointSize / 2.0));
 					break;
 				case DataMode.Spread:
-					num4 = (int)ww.Scale.PriceToY(mainSeries.Converters.SpreadConverter.ToPrice(num3 + tool.ZoneHeight * byDescription.PointSize / 2.0));
-					num5 = (int)ww.Scale.PriceToY(mainSeries.Converters.SpreadConverter.ToPrice(num3 - tool.ZoneHeight * byDescription.PointSize / 2.0));
+					num4 = (int)ww.Scale.PriceToY(mainSeries.Converters.RelativeScale.ToPrice(num3 + tool.ZoneHeight * byDescription.PointSize / 2.0));
+					num5 = (int)ww.Scale.PriceToY(mainSeries.Converters.RelativeScale.ToPrice(num3 - tool.ZoneHeight * byDescription.PointSize / 2.0));
 					break;
 				}
 				
@@ -464,10 +464,10 @@ namespace App.Drawing
 							num6 = tool.Zones[i].Points[j].GetPrice();
 							break;
 						case DataMode.Yield:
-							num6 = mainSeries.Converters.YieldConverter.ToPrice(tool.Zones[i].Points[j].GetPrice());
+							num6 = mainSeries.Converters.LogScale.ToPrice(tool.Zones[i].Points[j].GetPrice());
 							break;
 						case DataMode.Spread:
-							num6 = mainSeries.Converters.SpreadConverter.ToPrice(tool.Zones[i].Points[j].GetPrice());
+							num6 = mainSeries.Converters.RelativeScale.ToPrice(tool.Zones[i].Points[j].GetPrice());
 							break;
 						}
 						
@@ -519,8 +519,8 @@ namespace App.Drawing
 		public override void Localize()
 		{
 			base.Localize();
-			incorrectDataText = Localizer.GetString("chart.ppz.incorrectData");
-			noZonesText = Localizer.GetString("chart.ppz.noPPZ");
+			incorrectDataText = Localization2.Translate("chart.ppz.incorrectData");
+			noZonesText = Localization2.Translate("chart.ppz.noPPZ");
 		}
 
         #region Fields

@@ -32,9 +32,9 @@ namespace App.Drawing
 		{
             // Hit test on the segment from point 2 to the derived point 3 and on both level lines,
             // which run from point 1's X to LevelEnd.
-            if (GeometryHelper.DistanceToSegment(new int[2] { DrawPoints[2].X, DrawPoints[2].Y }, new int[2] { DrawPoints[3].X, DrawPoints[3].Y }, x, y) <= Tool.HandleRadius
-                || GeometryHelper.DistanceToSegment(new int[2] { DrawPoints[1].X, DrawPoints[3].Y }, new int[2] { LevelEnd, DrawPoints[3].Y }, x, y) <= Tool.HandleRadius
-                || GeometryHelper.DistanceToSegment(new int[2] { DrawPoints[1].X, DrawPoints[2].Y }, new int[2] { LevelEnd, DrawPoints[2].Y }, x, y) <= Tool.HandleRadius)
+            if (DistanceMath.DistanceToSegment(new int[2] { DrawPoints[2].X, DrawPoints[2].Y }, new int[2] { DrawPoints[3].X, DrawPoints[3].Y }, x, y) <= Tool.HandleRadius
+                || DistanceMath.DistanceToSegment(new int[2] { DrawPoints[1].X, DrawPoints[3].Y }, new int[2] { LevelEnd, DrawPoints[3].Y }, x, y) <= Tool.HandleRadius
+                || DistanceMath.DistanceToSegment(new int[2] { DrawPoints[1].X, DrawPoints[2].Y }, new int[2] { LevelEnd, DrawPoints[2].Y }, x, y) <= Tool.HandleRadius)
             {
                 return true;
             }
@@ -44,7 +44,7 @@ namespace App.Drawing
 			for(int i=0;i<Tool.BasePointsCount-1;i++)
 			{
 				int j = i + 1 < Tool.BasePointsCount ? i + 1 : 0;
-				if(GeometryHelper.DistanceToSegment(new int[2] { ScreenPoints[i][0], ScreenPoints[i][1] }, new int[2] { ScreenPoints[j][0], ScreenPoints[j][1] }, x, y) <= Tool.HandleRadius)
+				if(DistanceMath.DistanceToSegment(new int[2] { ScreenPoints[i][0], ScreenPoints[i][1] }, new int[2] { ScreenPoints[j][0], ScreenPoints[j][1] }, x, y) <= Tool.HandleRadius)
 					return true;
 			}
 			return false;
@@ -108,7 +108,7 @@ namespace App.Drawing
                     Tool.DataPoints[1][0] = (double)ww.Converter.XToTime(ScreenPoints[1][0]);
                     Tool.DataPoints[2][0] = (double)ww.Converter.XToTime(ScreenPoints[2][0]);
 
-                    switch (param.ChartInfo.PriceScale.DataMode)
+                    switch (param.ChartInfo.PriceScale.ScaleType)
                     {
                         case DataMode.Normal:
                             // Synchronize normal coords with array
@@ -118,14 +118,14 @@ namespace App.Drawing
                             break;
                         case DataMode.Logarithmic:
                             // Synchronize normal coords with array
-                            Tool.DataPoints[0][1] = param.MainData.Series.Scales.LogScale.ToPrice(ww.Converter.YToPrice(ScreenPoints[0][1]));
-                            Tool.DataPoints[1][1] = param.MainData.Series.Scales.LogScale.ToPrice(ww.Converter.YToPrice(ScreenPoints[1][1]));
-                            Tool.DataPoints[2][1] = param.MainData.Series.Scales.LogScale.ToPrice(ww.Converter.YToPrice(ScreenPoints[2][1]));
+                            Tool.DataPoints[0][1] = param.Series.Series.Scales.LogScale.ToPrice(ww.Converter.YToPrice(ScreenPoints[0][1]));
+                            Tool.DataPoints[1][1] = param.Series.Series.Scales.LogScale.ToPrice(ww.Converter.YToPrice(ScreenPoints[1][1]));
+                            Tool.DataPoints[2][1] = param.Series.Series.Scales.LogScale.ToPrice(ww.Converter.YToPrice(ScreenPoints[2][1]));
                             break;
                         case DataMode.Percent:
-                            Tool.DataPoints[0][1] = param.MainData.Series.Scales.PercentScale.ToPrice(ww.Converter.YToPrice(ScreenPoints[0][1]));
-                            Tool.DataPoints[1][1] = param.MainData.Series.Scales.PercentScale.ToPrice(ww.Converter.YToPrice(ScreenPoints[1][1]));
-                            Tool.DataPoints[2][1] = param.MainData.Series.Scales.PercentScale.ToPrice(ww.Converter.YToPrice(ScreenPoints[2][1]));
+                            Tool.DataPoints[0][1] = param.Series.Series.Scales.RelativeScale.ToPrice(ww.Converter.YToPrice(ScreenPoints[0][1]));
+                            Tool.DataPoints[1][1] = param.Series.Series.Scales.RelativeScale.ToPrice(ww.Converter.YToPrice(ScreenPoints[1][1]));
+                            Tool.DataPoints[2][1] = param.Series.Series.Scales.RelativeScale.ToPrice(ww.Converter.YToPrice(ScreenPoints[2][1]));
                             break;
                     }
 
@@ -198,7 +198,7 @@ namespace App.Drawing
                 // Sub-windows use the raw converter value.
                 if (ww.IsMainWindow)
                 {
-                    switch (param.ChartInfo.PriceScale.DataMode)
+                    switch (param.ChartInfo.PriceScale.ScaleType)
                     {
                         case DataMode.Normal:
                             price1 = ww.Converter.YToPrice(DrawPoints[2].Y);
@@ -209,8 +209,8 @@ namespace App.Drawing
                             price2 = ww.Converter.YToPrice(DrawPoints[3].Y);
                             break;
                         case DataMode.Percent:
-                            price1 = param.MainData.Series.Scales.PercentScale.ToPrice(ww.Converter.YToPrice(DrawPoints[2].Y));
-                            price2 = param.MainData.Series.Scales.PercentScale.ToPrice(ww.Converter.YToPrice(DrawPoints[3].Y));
+                            price1 = param.Series.Series.Scales.RelativeScale.ToPrice(ww.Converter.YToPrice(DrawPoints[2].Y));
+                            price2 = param.Series.Series.Scales.RelativeScale.ToPrice(ww.Converter.YToPrice(DrawPoints[3].Y));
                             break;
                     }
                 }

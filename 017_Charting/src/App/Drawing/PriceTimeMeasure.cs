@@ -112,7 +112,7 @@ namespace App.Drawing
 
             ractTr.X += (int)centerPoint[0];
             ractTr.Y += (int)centerPoint[1];
-            AppHost.AppContext2.DrawRoundedLabel(gr, ractTr, 5, "", (this.DCTool as InfoLineTool).BackgroundBrush, this.DCTool.ForeColor, new Pen(Color.Empty), false, null, null, false, false);
+            Runtime.ThemeManager.DrawRoundedPanelCorners(gr, ractTr, 5, "", (this.DCTool as InfoLineTool).BackgroundBrush, this.DCTool.ForeColor, new Pen(Color.Empty), false, null, null, false, false);
 
             RectangleF prefixRect = new RectangleF(ractTr.X + 1, ractTr.Y + 1, prefixSize.Width, prefixSize.Height);
             RectangleF valueRect = new RectangleF(ractTr.X + prefixSize.Width, ractTr.Y + 1, valueSize.Width, valueSize.Height);
@@ -220,14 +220,14 @@ namespace App.Drawing
         public override void Localize()
         {
             base.Localize();
-            DateDays = ChartStyles.Localizer.GetString("chart.Infoline.days");
-            DateHours = ChartStyles.Localizer.GetString("chart.Infoline.hours");
-            DateMinutes = ChartStyles.Localizer.GetString("chart.Infoline.min");
-            DateSeconds = ChartStyles.Localizer.GetString("chart.Infoline.sec");
+            DateDays = Localization2.Translate("chart.Infoline.days");
+            DateHours = Localization2.Translate("chart.Infoline.hours");
+            DateMinutes = Localization2.Translate("chart.Infoline.min");
+            DateSeconds = Localization2.Translate("chart.Infoline.sec");
             // The Δ prefix marks these labels as differences. Their widths are measured every
             // frame in DrawInfoRect.
-            percentPrefix = "Δ " + ChartStyles.Localizer.GetString("chart.Infoline.price");
-            timePrefix = "Δ " + ChartStyles.Localizer.GetString("chart.Infoline.time");
+            percentPrefix = "Δ " + Localization2.Translate("chart.Infoline.price");
+            timePrefix = "Δ " + Localization2.Translate("chart.Infoline.time");
         }
 
         public static string FormatPercentChange(double startPrice, double endPrice)

@@ -37,7 +37,7 @@ namespace App.Drawing
 			int ind_end = (int)Math.Floor(ww.scaler.DataFromPixel((decimal)minValue));
 
 			List<double[]> selPoints = new List<double[]>();
-			ChartSeries2 advChartSer = (ChartSeries2)param.seriesItem.Series;
+			ChartSeries2 advChartSer = (ChartSeries2)param.Series.Series;
 			int curr = 0;
 
 			for (int x = ind_start; x <= ind_end; x++)
@@ -51,11 +51,11 @@ namespace App.Drawing
 					// three bars give x = 1, 2, 3.
 					currPoint[0] = curr + 1;
 
-					switch (param.chart.drawData.verticalAlign)
+					switch (param.ChartInfo.Settings.ScaleType)
 					{
 						case DataMode.month: currPoint[1] = advChartSer.GetValue(x, sp.PriceTypeCode); break;
-						case DataMode.log: currPoint[1] = advChartSer.drawData.logarithmic.Value(advChartSer.GetValue(x, sp.PriceTypeCode)); break;
-						case DataMode.percent: currPoint[1] = advChartSer.drawData.percent.Value(advChartSer.GetValue(x, sp.PriceTypeCode)); break;
+						case DataMode.log: currPoint[1] = advChartSer.drawData.LogScale.Value(advChartSer.GetValue(x, sp.PriceTypeCode)); break;
+						case DataMode.percent: currPoint[1] = advChartSer.drawData.RelativeScale.Value(advChartSer.GetValue(x, sp.PriceTypeCode)); break;
 						// Any other vertical mode leaves currPoint[1] at zero, so the fit would
 						// run on zeros.
 						default: break;
@@ -70,7 +70,7 @@ namespace App.Drawing
 				}
 			}
 
-			sp.slope = Utils.linearRegressionLine(selPoints.ToArray());
+			sp.slope = LinearRegression.Fit(selPoints.ToArray());
 
 			if (sp.slope != null)
 			{
@@ -110,17 +110,17 @@ namespace App.Drawing
 				if (sp.slope != null)
 				{
 					System.Drawing.Point[] pp = new System.Drawing.Point[6];
-					ChartSeries2 series = (ChartSeries2)param.seriesItem.Series;
+					ChartSeries2 series = (ChartSeries2)param.Series.Series;
 
 					// Перевод значения канала из шкалы регрессии в цену.
 					Func<double, double> toPrice = null;
-					switch (param.chart.drawData.verticalAlign)
+					switch (param.ChartInfo.Settings.ScaleType)
 					{
 						// In this mode regression values are already prices, so no conversion is
 						// needed.
 						case DataMode.month: toPrice = v => v; break;
-						case DataMode.log: toPrice = v => series.drawData.logarithmic.Reverse(v); break;
-						case DataMode.percent: toPrice = v => series.drawData.percent.Reverse(v); break;
+						case DataMode.log: toPrice = v => series.drawData.LogScale.Reverse(v); break;
+						case DataMode.percent: toPrice = v => series.drawData.RelativeScale.Reverse(v); break;
 					}
 
 					// For any other vertical mode the six points stay at (0,0) and the lines and

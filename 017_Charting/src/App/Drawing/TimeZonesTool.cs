@@ -14,7 +14,7 @@ namespace App.Drawing
 			for (int i = 0; i < lineSegments.Count; i++)
 			{
 				int[] segment = lineSegments[i];
-				if (GeometryHelper.DistanceToSegment(new int[2] { segment[0], segment[1] }, new int[2] { segment[2], segment[3] }, x, y) <= Tool.HandleRadius)
+				if (DistanceMath.DistanceToSegment(new int[2] { segment[0], segment[1] }, new int[2] { segment[2], segment[3] }, x, y) <= Tool.HandleRadius)
 				{
 					return true;
 				}

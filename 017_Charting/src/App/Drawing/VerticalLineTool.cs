@@ -25,7 +25,7 @@ namespace App.Drawing
 		{
 			// The hit test treats the line as spanning the full height of the drawing field at the
 			// anchor's x.
-			return GeometryHelper.PointLineDistance(
+			return DistanceMath.DistanceToLine(
 				new int[] { screenPoints[0][0], 0 },
 				new int[] { screenPoints[0][0], screenRect.Height },
 				x, y) <= dc.HandleRadius;

@@ -111,7 +111,7 @@ namespace App.Drawing
         /// </summary>
         public List<ChartStyles.ChartPoint> FindSwingPoints(int indexBegin, int indexEnd, int factorialDimension, ChartSeries2 mainCashItemSeries, int priceIndex, DrawParams param)
         {
-            DataMode dataMode = param.ChartInfo.PriceScale.DataMode;
+            DataMode dataMode = param.ChartInfo.PriceScale.ScaleType;
 
             List<ChartStyles.ChartPoint> ticks = new List<ChartStyles.ChartPoint>();
 
@@ -179,7 +179,7 @@ namespace App.Drawing
                                 price = mainCashItemSeries.Scales.LogScale.ToPrice(mainCashItemSeries.GetValue(i, priceIndex));
                                 break;
                             case DataMode.Percent:
-                                price = mainCashItemSeries.Scales.PercentScale.ToPrice(mainCashItemSeries.GetValue(i, priceIndex));
+                                price = mainCashItemSeries.Scales.RelativeScale.ToPrice(mainCashItemSeries.GetValue(i, priceIndex));
                                 break;
                         }
 

@@ -12,10 +12,6 @@ namespace App.Rendering
     {
         extension(ChartLogger)
         {
-            public static void RegisterProvider(Action<string> write, Func<bool> enabled, Func<List<string>> lines)
-            {
-                ChartLogger.Initialize(write, enabled, lines);
-            }
         }
     }
 }

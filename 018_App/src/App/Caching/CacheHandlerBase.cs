@@ -14,11 +14,5 @@ namespace App.Caching
         public abstract event OrderHistoryEventHandler OnUpdateOrderHistory;
 
         public abstract event OrderNumberEventHandler OnHistoryRemoved;
-
-        public event OrderHistoryEventHandler OrderHistoryAdded
-        {
-            add { OnUpdateOrderHistory += value; }
-            remove { OnUpdateOrderHistory -= value; }
-        }
     }
 }

@@ -49,8 +49,6 @@ namespace App.Calendar
 
         public long GetTradableId() => Identifier;
 
-        public static string FormatDividends(double? amount, string unit) => FormatAmount(amount, unit);
-
         public string GetExchange() => Remarks;
     }
 }

@@ -10,12 +10,5 @@ namespace App.Content2
             get => ContentCreated;
             set => ContentCreated = value;
         }
-
-        /// <summary>The connection's name of ContentCreated (it hands each logged message on).</summary>
-        public static Action<MessageRecord> Listener
-        {
-            get => ContentCreated;
-            set => ContentCreated = value;
-        }
     }
 }

@@ -53,11 +53,6 @@ namespace App.DataSource
 
         public void addInstrumentDeletedEventHandler(Action<InstrumentDescription> handler) => InstrumentDeleted += handler;
 
-        /// <summary>The watchlist waits for tradable instruments to load: an instrument arrived or updated (= addInstrumentUpdatedEventHandler).</summary>
-        public void AddTradableListener(Action<InstrumentDescription> handler) => addInstrumentUpdatedEventHandler(handler);
-
-        public void RemoveTradableListener(Action<InstrumentDescription> handler) => removeInstrumentUpdatedEventHandler(handler);
-
         public void removeInstrumentDeletedEventHandler(Action<InstrumentDescription> handler) => InstrumentDeleted -= handler;
 
         private Delegate TakeWrapper(Delegate handler)

@@ -141,10 +141,6 @@ namespace App.DataSource
 
         public MultiInstrument CreatePortfolio(bool isHidden) { return this.CreateInstrument(isHidden); }
 
-        public void RemovePortfolio(MultiInstrument portfolio) { this.Unregister(portfolio); }
-
-        public Task<string> RenameAsync(MultiInstrument portfolio, string newName) { return this.RenameInstrument(portfolio, newName); }
-
         public MultiInstrument FindInstrument(string name)
         {
             if (name == null)
@@ -249,7 +245,7 @@ namespace App.DataSource
             IInstrument existing = await this.lookup.GetInstrumentAsync(oldDescription.ChangeName(newName));
             if (existing != null || this.ContainsId(newName))
             {
-                return Localization.Localizer.Localize("panel.PortfolioInstruments.NameIsUsed");
+                return Charting.Localization2.Translate("panel.PortfolioInstruments.NameIsUsed");
             }
             if (newName.IndexOfAny(ForbiddenNameChars) != -1)
             {
@@ -258,7 +254,7 @@ namespace App.DataSource
                 {
                     symbols.Append("'" + c + "', ");
                 }
-                return Localization.Localizer.Localize("panel.PortfolioInstruments.ForbiddenSymbols") + symbols.ToString().TrimEnd(' ', ',');
+                return Charting.Localization2.Translate("panel.PortfolioInstruments.ForbiddenSymbols") + symbols.ToString().TrimEnd(' ', ',');
             }
             if (newName.Trim() == string.Empty)
             {

@@ -24,11 +24,6 @@ namespace App.DataSource
                 && instruments.LocalInstruments != null && instruments.LocalInstruments.Contains(description);
         }
 
-        public bool IsIndex(InstrumentDescription description)
-        {
-            return IsPortfolioInstrument(description);
-        }
-
         /// <summary>
         /// The portfolio instrument (its legs in Instruments), or null.
         /// </summary>

@@ -281,11 +281,11 @@ public static class HistoryFiles
             }
 
             int num = 0;
-            info.Depth = ByteCodec.ReadInt32(bytes, num);
+            info.Depth = BitConverter.ToInt32(bytes, num);
             num += 4;
-            DateTime dateTime = new DateTime(Utils.FromStoredTime(ByteCodec.ReadInt64(bytes, num)));
+            DateTime dateTime = new DateTime(Utils.FromStoredTime(BitConverter.ToInt64(bytes, num)));
             num += 8;
-            DateTime dateTime2 = new DateTime(Utils.FromStoredTime(ByteCodec.ReadInt64(bytes, num)));
+            DateTime dateTime2 = new DateTime(Utils.FromStoredTime(BitConverter.ToInt64(bytes, num)));
             num += 8;
             // Rejects headers whose times fall outside 1970 to 2500, which covers garbage or
             // truncated headers.

@@ -17,7 +17,7 @@ namespace App.MarketHistory
                 return null;
             }
  
-            return GetFormat(ByteCodec.ReadInt32(bytes, 0));
+            return GetFormat(BitConverter.ToInt32(bytes, 0));
         }
 
         /// <summary>
@@ -66,7 +66,7 @@ namespace App.MarketHistory
             if (bytes == null || bytes.Length < 4) {
                 return null;
             }
-            return GetChartSeries(ByteCodec.ReadInt32(bytes, 0), chartDataType);
+            return GetChartSeries(BitConverter.ToInt32(bytes, 0), chartDataType);
         }
 
         /// <summary>

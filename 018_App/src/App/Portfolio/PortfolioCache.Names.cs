@@ -34,12 +34,6 @@ namespace App.Portfolio
             return this;
         }
 
-        /// <summary>The target allocation of the instrument in the account's model (= GetInstrumentMetrics).</summary>
-        public Allocation Find(IInstrument instrument, Account account)
-        {
-            return GetInstrumentMetrics(instrument, account);
-        }
-
         /// <summary>
         /// Calls the handler whenever the target allocations may have changed: a model came or
         /// changed, or the group's accounts (and so the account's model) changed.

@@ -26,8 +26,6 @@ namespace App.Portfolio
         /// <summary>The overview's names: the model's cash share (= CashBalance) and its instrument allocations (= GetAllocations()).</summary>
         public double GetCashPercentage() => CashBalance;
 
-        public System.Collections.Generic.List<Allocation> GetModelInstructions() => GetAllocations();
-
         // The model's edit view writes the same fields back.
         public void SetName(string name) => Name = name;
 
@@ -36,8 +34,5 @@ namespace App.Portfolio
         public void SetTolerance(double percent) => RebalanceThreshold = percent;
 
         public void SetCashAllocation(double percent) => CashBalance = percent;
-
-        /// <summary>The instruments the model's allocations hold (= GetInstruments).</summary>
-        public List<GAIB> GetInstrumentsInUse() => GetInstruments();
     }
 }

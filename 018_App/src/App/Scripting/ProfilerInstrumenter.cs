@@ -158,7 +158,7 @@ namespace App.Scripting
                         ifElseStatement.FalseStatement[0] = MethodBlockEmbededStatement(ifElseStatement.FalseStatement[0], signature);
                     }
 
-                    if (ifElseStatement.HasElseIf)
+                    if (ifElseStatement.HasElseIfSections)
                     {
                         for (int i = 0; i < ifElseStatement.ElseIfSections.Count; i++)
                         {
@@ -228,7 +228,7 @@ namespace App.Scripting
             BlockStatement getStatement = new BlockStatement();
             getStatement.Children.Add(returnStatement);
             AccessorDeclaration getAccessor = new AccessorDeclaration();
-            getAccessor.Block = getStatement;
+            getAccessor.Body = getStatement;
 
             ExpressionStatement assignStatement = new ExpressionStatement(new AssignmentExpression(new Identifier(localVarName), VisualStyleA.Assign, new SetterValue(localVarType, new Identifier("__value"), VisualModeA.SafeIgnoreError)));
             BlockStatement setStatement = new BlockStatement();
@@ -240,7 +240,7 @@ namespace App.Scripting
             }
             AccessorDeclaration setAccessor = new AccessorDeclaration();
             setAccessor.Parameters.Add(new ParameterDeclaration(new TypeReference("object", "System.Object"), "__value"));
-            setAccessor.Block = setStatement;
+            setAccessor.Body = setStatement;
 
             ExpressionStatement res = new ExpressionStatement(new InvocationExpression(expr, new List<Expression>() { new PrimitiveExpression(localVarName), getAccessor, setAccessor, new PrimitiveExpression(signature) }));
             return res;
@@ -258,11 +258,11 @@ namespace App.Scripting
                 for (int i = 0; i < methodDeclaration.Parameters.Count; i++)
                 {
                     ParameterDeclaration p = methodDeclaration.Parameters[i];
-                    if (p.Modifier == VisualOptions.Ref)
+                    if (p.ParamModifier == VisualOptions.Ref)
                     {
                         signature.Append("ref");
                     }
-                    else if (p.Modifier == VisualOptions.Out)
+                    else if (p.ParamModifier == VisualOptions.Out)
                     {
                         signature.Append("out");
                     }

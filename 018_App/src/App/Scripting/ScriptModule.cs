@@ -360,13 +360,13 @@ namespace App.Scripting
 
             // Only the first base type is checked. An unknown base type leaves projectType
             // unchanged, so the method returns false.
-            if (types2[0].TypeName == "NETIndicator")
+            if (types2[0].Type == "NETIndicator")
                 projectType = Runtime.Shared.ProjectType.Indicator;
 
-            if (types2[0].TypeName == "NETStrategy")
+            if (types2[0].Type == "NETStrategy")
                 projectType = Runtime.Shared.ProjectType.Strategy;
 
-            if (types2[0].TypeName == "NETColumn")
+            if (types2[0].Type == "NETColumn")
                 projectType = Runtime.Shared.ProjectType.CustomColumn;
 
             return oldType != projectType;

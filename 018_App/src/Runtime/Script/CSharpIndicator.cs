@@ -177,9 +177,9 @@ namespace Runtime.Script
                 }
                 else
                 {
-                    target.NativeUtil.Invoke(target, "platform.SetLevelValue.Int.Double",
+                    target.PlatformExecutor.Invoke(target, "platform.SetLevelValue.Int.Double",
                         new object[] { levelLine.LineNumber, levelLine.LevelValue });
-                    target.NativeUtil.Invoke(target, "platform.SetLevelStyle.Int.Int.Int.Color",
+                    target.PlatformExecutor.Invoke(target, "platform.SetLevelStyle.Int.Int.Int.Color",
                         new object[] { levelLine.LineNumber, levelLine.Style, levelLine.Width, levelLine.ColorArgb });
                 }
 

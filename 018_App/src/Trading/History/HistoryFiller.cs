@@ -108,7 +108,7 @@ namespace Trading.History
                 int hit = lastHit;
 
                 if (hit == -1 || data.Count <= hit || data[hit].LeftTime.Ticks != volumeInfoCopies[i].StartTicks)
-                    hit = chartHost.FindIndex(volumeInfoCopies[i].StartTicks);
+                    hit = chartHost.FindIntervalBE(volumeInfoCopies[i].StartTicks);
 
                 if (hit < 0)
                     continue;
@@ -137,8 +137,8 @@ namespace Trading.History
 
                 HistoryRequest rg = new HistoryRequest(hp2);
                 rg.ToTicks--;
-                int l = chartHost.FindIndex(rg.FromTicks);
-                int r = chartHost.FindIndex(rg.ToTicks);
+                int l = chartHost.FindIntervalBE(rg.FromTicks);
+                int r = chartHost.FindIntervalBE(rg.ToTicks);
 
                 for (int i = l; i <= r; i++)
                 {

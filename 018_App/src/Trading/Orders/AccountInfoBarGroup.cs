@@ -18,7 +18,7 @@ namespace Trading.Orders
 		private string asset;
 
 		public override InfoBarDataType Type { get { return InfoBarDataType.Account; } }
-		public override string Text { get { return Localizer.aaqt("InfoBar.SettingsScreen.Group.Account"); } }
+		public override string Text { get { return Charting.Localization2.Translate("InfoBar.SettingsScreen.Group.Account"); } }
 		protected override InfoBarGroup Clone
 		{
 			get

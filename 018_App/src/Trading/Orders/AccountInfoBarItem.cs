@@ -33,7 +33,7 @@ namespace Trading.Orders
 		public override void Update()
 		{
 			// Empty or null keys display "N/A" instead of being localised.
-			DisplayText = string.IsNullOrEmpty(HeaderKey) ? "N/A" : Localizer.aaqt(HeaderKey);
+			DisplayText = string.IsNullOrEmpty(HeaderKey) ? "N/A" : Charting.Localization2.Translate(HeaderKey);
 		}
 	}
 }

@@ -73,7 +73,7 @@ namespace Trading.Orders
 			}
 		}
 
-		private string NotAvailableText => Localizer.aaqt("general.N_A");
+		private string NotAvailableText => Charting.Localization2.Translate("general.N_A");
 
 		public AccountRow(MultiDataCache multiDataCache)
 		{

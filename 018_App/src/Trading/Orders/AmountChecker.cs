@@ -12,10 +12,10 @@ namespace Trading.Orders
     /// </summary>
     public static partial class LotLimits
     {
-        public static string WrongMinValue { get { return bq.Localizer.aaqt("general.trading.qtyLessMinValue"); } }
-        public static string QtyMoreMaxValueMessage { get { return bq.Localizer.aaqt("general.trading.qtyMoreMaxValue"); } }
-        public static string WrongAmountMultiplicity { get { return bq.Localizer.aaqt("general.trading.qtyNotMultiple"); } }
-        public static string CashNotMultipleMessage { get { return bq.Localizer.aaqt("general.trading.cashNotMultiple"); } }
+        public static string WrongMinValue { get { return Charting.Localization2.Translate("general.trading.qtyLessMinValue"); } }
+        public static string QtyMoreMaxValueMessage { get { return Charting.Localization2.Translate("general.trading.qtyMoreMaxValue"); } }
+        public static string WrongAmountMultiplicity { get { return Charting.Localization2.Translate("general.trading.qtyNotMultiple"); } }
+        public static string CashNotMultipleMessage { get { return Charting.Localization2.Translate("general.trading.cashNotMultiple"); } }
 
         /// <summary>
         /// Minimum lot takes the risk plan value only when it is positive, then the instrument's
@@ -124,7 +124,7 @@ namespace Trading.Orders
         /// </summary>
         public static double AmountInCash(double amount, GAIB inst, hv.SessionSettings settings)
         {
-            if (settings.axxc)
+            if (settings.IsQuantityInLots)
             {
                 return amount;
             }
@@ -157,7 +157,7 @@ namespace Trading.Orders
         {
             if (double.IsNaN(volume))
             {
-                return bq.Localizer.aaqt("general.N_A");
+                return Charting.Localization2.Translate("general.N_A");
             }
 
             double result;

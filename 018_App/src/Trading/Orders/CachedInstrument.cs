@@ -480,8 +480,8 @@ namespace Trading.Orders
         public static string FormatPriceRange(IInstrument instrument)
         {
             return string.Format("{0} - {1}",
-                !double.IsNaN(instrument.Limits.LowerLimit) ? instrument.formatPrice(instrument.Limits.LowerLimit, true) : Localizer.GetString("panel.watchlist.NA"),
-                !double.IsNaN(instrument.Limits.UpperLimit) ? instrument.formatPrice(instrument.Limits.UpperLimit, true) : Localizer.GetString("panel.watchlist.NA"));
+                !double.IsNaN(instrument.Limits.LowerLimit) ? instrument.formatPrice(instrument.Limits.LowerLimit, true) : Localization2.Translate("panel.watchlist.NA"),
+                !double.IsNaN(instrument.Limits.UpperLimit) ? instrument.formatPrice(instrument.Limits.UpperLimit, true) : Localization2.Translate("panel.watchlist.NA"));
         }
 
         /// <summary>
@@ -967,7 +967,7 @@ namespace Trading.Orders
         {
             if (Double.IsNaN(price))
             {
-                return Localizer.GetString("general.N_A");
+                return Localization2.Translate("general.N_A");
             }
 
             return PriceFormatting.ToPriceString(price, point);
@@ -977,7 +977,7 @@ namespace Trading.Orders
         {
             if (Double.IsNaN(price))
             {
-                return Localizer.GetString("general.N_A");
+                return Localization2.Translate("general.N_A");
             }
 
             return PriceFormatting.ToPriceString(price, point);
@@ -1070,7 +1070,7 @@ namespace Trading.Orders
         {
             if (Double.IsNaN(price))
             {
-                return Localizer.GetString("general.N_A");
+                return Localization2.Translate("general.N_A");
             }
             // Under variable tick size, the decimals follow the band of this price rather than the
             // instrument precision.
@@ -1084,7 +1084,7 @@ namespace Trading.Orders
         /// </summary>
         public string formatPricePrecision(double price)
         {
-            if (Double.IsInfinity(price) || Double.IsNaN(price)) return Localizer.GetString("general.N_A");
+            if (Double.IsInfinity(price) || Double.IsNaN(price)) return Localization2.Translate("general.N_A");
 
             if (Utils.UseInstrumentPrecision)
                 return formatPrice(price);
@@ -2530,23 +2530,23 @@ namespace Trading.Orders
             // Forwards, and options under the last-business-day rule, also show the last business
             // day and move dateTime to it.
             if (InstrType == LorbeVik.Cache.Instruments.InstrumentTypeEnum.FUTURES)
-                return ExpDay + " " + Localizer.GetString(("general.month." + ExpMonth)) + " " + ExpYear;
+                return ExpDay + " " + Localization2.Translate(("general.month." + ExpMonth)) + " " + ExpYear;
 
             if (InstrType == LorbeVik.Cache.Instruments.InstrumentTypeEnum.FORWARD)
             {
                 var lastBusinessDay = BindingRules.GetLastBusinessDay(ExpYear, ExpMonth, ExpDay);
                 dateTime = new DateTime(ExpYear, ExpMonth, lastBusinessDay);
-                return ExpDay + " " + lastBusinessDay + " " + Localizer.GetString(("general.month." + ExpMonth)) + " " + ExpYear;
+                return ExpDay + " " + lastBusinessDay + " " + Localization2.Translate(("general.month." + ExpMonth)) + " " + ExpYear;
             }
 
             if (InstrType == LorbeVik.Cache.Instruments.InstrumentTypeEnum.OPTIONS && BindingRules.UseLastBusinessDayForOptions())
             {
                 var lastWorkDay = BindingRules.GetLastBusinessDay(ExpYear, ExpMonth, ExpDay);
                 dateTime = new DateTime(ExpYear, ExpMonth, lastWorkDay);
-                return ExpDay + " " + lastWorkDay + " " + Localizer.GetString(("general.month." + ExpMonth)) + " " + ExpYear;
+                return ExpDay + " " + lastWorkDay + " " + Localization2.Translate(("general.month." + ExpMonth)) + " " + ExpYear;
             }
 
-            return ExpDay + " " + Localizer.GetString(("general.month." + ExpMonth)) + " " + ExpYear;
+            return ExpDay + " " + Localization2.Translate(("general.month." + ExpMonth)) + " " + ExpYear;
         }
 
         public List<StrikePriceSettings> GetAllStrikePricesSettings(ExpDateSerieInfo expDateSerieInfo)
@@ -3383,9 +3383,9 @@ namespace Trading.Orders
         public static string GetProductTypeName(IInstrument instrument, ProductType productType)
         {
             if (instrument != null && productType == ProductType.Delivery && instrument.isFutureOrOption())
-                return Localizer.GetString(("ProductType.CarryForward"));
+                return Localization2.Translate(("ProductType.CarryForward"));
 
-            return Localizer.GetString(("ProductType." + productType));
+            return Localization2.Translate(("ProductType." + productType));
         }
 
         public static string FormatProductType(IInstrument instrument, ProductType productType) => GetProductTypeName(instrument, productType);
@@ -3548,7 +3548,7 @@ namespace Trading.Orders
         public static string GetInstrumentStatusText(IInstrument instrument, SessionSettings sett)
         {
             if (instrument == null)
-                return Localizer.GetString("general.N_A");
+                return Localization2.Translate("general.N_A");
 
             string openLowerCase = Localizer.CurrentLanguage;
 
@@ -3558,28 +3558,28 @@ namespace Trading.Orders
             // trading mode.
             if (instrumentRoute != null && !instrumentRoute.IsTradable || instrumentRoute == null)
             {
-                status = Localizer.GetString("InstrumentDetailsPanel.Closed", openLowerCase) + " " +
-                    Localizer.GetString("InstrumentDetailsPanel.(Indicative symbol)", openLowerCase);
+                status = Localization2.TranslateIn("InstrumentDetailsPanel.Closed", openLowerCase) + " " +
+                    Localization2.TranslateIn("InstrumentDetailsPanel.(Indicative symbol)", openLowerCase);
             }
             else
             {
                 switch (instrument.TradingMode)
                 {
                     case TradingMode.FullyOpen:
-                        status = Localizer.GetString("InstrumentDetailsPanel.Open", openLowerCase) +
-                                       (instrument.InstrType == LorbeVik.Cache.Instruments.InstrumentTypeEnum.INDICES ? " " + Localizer.GetString("InstrumentDetailsPanel.(Indicative symbol)") : "");
+                        status = Localization2.TranslateIn("InstrumentDetailsPanel.Open", openLowerCase) +
+                                       (instrument.InstrType == LorbeVik.Cache.Instruments.InstrumentTypeEnum.INDICES ? " " + Localization2.Translate("InstrumentDetailsPanel.(Indicative symbol)") : "");
                         break;
                     case TradingMode.TradingHalt:
-                        status = Localizer.GetString("InstrumentDetailsPanel.TradingHalt", openLowerCase);
+                        status = Localization2.TranslateIn("InstrumentDetailsPanel.TradingHalt", openLowerCase);
                         break;
                     case TradingMode.LiquidationOnly:
-                        status = Localizer.GetString("InstrumentDetailsPanel.LiquidationOnly", openLowerCase);
+                        status = Localization2.TranslateIn("InstrumentDetailsPanel.LiquidationOnly", openLowerCase);
                         break;
                     case TradingMode.CAMaintenance:
-                        status=Localizer.GetString("InstrumentDetailsPanel.CAMaintenance", openLowerCase);
+                        status=Localization2.TranslateIn("InstrumentDetailsPanel.CAMaintenance", openLowerCase);
                         break;
                     default:
-                        status = Localizer.GetString("InstrumentDetailsPanel.Closed", openLowerCase);
+                        status = Localization2.TranslateIn("InstrumentDetailsPanel.Closed", openLowerCase);
                         break;
                 }
             }
@@ -3880,7 +3880,7 @@ namespace Trading.Orders
         {
             get
             {
-                return Localizer.GetStringForLanguage("panel.AdvancedSymbolLookupDropDownForm.Spot", "en") == "Futures";
+                return Localization2.TranslateIn("panel.AdvancedSymbolLookupDropDownForm.Spot", "en") == "Futures";
             }
         }
 
@@ -3889,7 +3889,7 @@ namespace Trading.Orders
             if (string.IsNullOrEmpty(bondType))
                 return string.Empty;
 
-            return Localizer.ContainsKey(bondType) ? Localizer.GetString(bondType) : bondType.Replace("Key.", "");
+            return Localizer.HasKey(bondType) ? Localization2.Translate(bondType) : bondType.Replace("Key.", "");
         }
 
         private InstrumentQuoteState2 CreateDataSourceCalculator()

@@ -15,7 +15,7 @@ namespace Trading.Orders
 	public class ClockInfoBarGroup : InfoBarGroup
 	{
 		public override InfoBarDataType Type { get { return InfoBarDataType.Clock; } }
-		public override string Text { get { return Localizer.aaqt("InfoBar.SettingsScreen.Group.Clock"); } }
+		public override string Text { get { return Charting.Localization2.Translate("InfoBar.SettingsScreen.Group.Clock"); } }
 		protected override InfoBarGroup Clone { get { return new ClockInfoBarGroup(SortIndex) { Visible = Visible }; } }
 
 		private static List<TimeZoneInfo> clockZones;

@@ -16,9 +16,9 @@ namespace Trading.Orders
 
         private bool isFixed;
 
-        public string ButtonText => Localizer.Translate(buttonTextKey);
+        public string ButtonText => Charting.Localization2.Translate(buttonTextKey);
 
-        public string ButtonToolTip => Localizer.Translate(buttonToolTipKey);
+        public string ButtonToolTip => Charting.Localization2.Translate(buttonToolTipKey);
 
         /// <summary>
         /// Set to 0 when no account or cross price is available.

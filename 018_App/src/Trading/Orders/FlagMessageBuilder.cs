@@ -33,7 +33,7 @@ namespace Trading.Orders
             }
             // Flags.Values hold language-file keys. Each is translated and joined with ", " into
             // the FlagSM.Message template.
-            return string.Format(Localizer.Translate("FlagSM.Message"), string.Join(", ", Flags.Values.Select(Localizer.Translate)));
+            return string.Format(Charting.Localization2.Translate("FlagSM.Message"), string.Join(", ", Flags.Values.Select(Charting.Localization2.Translate)));
         }
 
         internal void LoadFlags(Dictionary<string, string> additionalFields)

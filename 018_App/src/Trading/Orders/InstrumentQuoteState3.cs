@@ -938,7 +938,7 @@ public partial class InstrumentQuoteState3
 	}
 	public static void LoadNotAvailableText()
 	{
-		notAvailableText = Localizer.aaqt("general.N_A");
+		notAvailableText = Charting.Localization2.Translate("general.N_A");
 	}
 	/// <summary>
 	/// NaN prices, meaning no value received yet, show as the not-available text.

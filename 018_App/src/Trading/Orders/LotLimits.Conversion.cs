@@ -17,7 +17,7 @@ namespace Trading.Orders
             double price = instrument.Level1 != null ? instrument.Level1.getLastPrice(account) : double.NaN;
             if (double.IsNaN(price))
                 return double.NaN;
-            double crossPrice = account?.DataCache?.CrossPrices.GetCrossPrice(instrument.Exp2, account.BaseCurrency) ?? 1.0;
+            double crossPrice = account?.DataCache?.CrossPrices.GetCrossPrice(instrument.Exp2, account.Currency) ?? 1.0;
             return price * (double)instrument.LotSize * OrderTypes.Position2.GetContractFactor(instrument) * instrument.FaceValueMultiplier * crossPrice;
         }
     }

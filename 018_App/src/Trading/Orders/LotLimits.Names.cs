@@ -28,8 +28,6 @@ namespace Trading.Orders
 
         /// <summary>The lot step (= GetLotStepDouble / GetLotStep).</summary>
         public static double GetQuantityStep(GAIB ins, ProductType productType, Account account) { return GetLotStepDouble(ins, productType, account); }
-        public static decimal GetQuantityStep(Account account, GAIB instrument, ProductType productType) { return GetLotStep(account, instrument, productType); }
-        public static decimal GetQuantityIncrement(Account account, GAIB instrument, ProductType productType) { return GetLotStep(account, instrument, productType); }
 
         /// <summary>A quantity as shown (= FormatVolume).</summary>
         public static string FormatQuantity(GAIB instr, double volume, bool showLots, ProductType productType) { return FormatVolume(instr, volume, showLots, productType); }
@@ -57,11 +55,6 @@ namespace Trading.Orders
         /// currency exchange: the plain market and limit orders (10031, 10030).
         /// </summary>
         public static bool SupportsCash(int orderTypeId) { return orderTypeId == 10031 || orderTypeId == 10030; }
-
-        public static bool IsCrossCurrencyOrder(int orderType) { return SupportsCash(orderType); }
-
-        /// <summary>An amount may be entered in cash for the order type (= SupportsCash: market and limit).</summary>
-        public static bool IsCashAllowedForOrderType(int orderType) { return SupportsCash(orderType); }
 
         /// <summary>The instrument's quantity format: "N" with its amount decimals (the culture writes the separators).</summary>
         public static string GetNumberFormat(GAIB instrument, double value, bool showLots, System.Globalization.CultureInfo culture) { return "N" + GetRoundedLotAmount(instrument, showLots, ProductType.General); }

@@ -141,18 +141,18 @@ namespace Trading.Orders
 			this.optionTrader.Quote3Received += this.OnQuote3Received;
 			this.optionTrader.PaperStateChanged += this.OnPaperStateChanged;
 			this.optionTrader.ParametersChanged += this.OnParametersChanged;
-			hv.AppContext.Current.Session.Hub.PositionAdded += this.HandleNewPosition;
-			hv.AppContext.Current.Session.Hub.PositionLoaded += this.HandleNewPosition;
-			hv.AppContext.Current.Session.Hub.PositionFilled += this.HandleNewPosition;
-			hv.AppContext.Current.Session.Hub.PositionRestored += this.HandleNewPosition;
-			hv.AppContext.Current.Session.Hub.PositionRemoved += this.HandlePositionRemoved;
-			hv.AppContext.Current.Session.Hub.PositionDeleted += this.HandlePositionRemoved;
-			hv.AppContext.Current.Session.Hub.StopLossChanged += this.HandleStopLossSet;
-			hv.AppContext.Current.Session.Hub.TakeProfitChanged += this.HandleTakeProfitSet;
-			hv.AppContext.Current.Session.Hub.PositionOpened += this.HandlePositionOpened;
-			hv.AppContext.Current.Session.Hub.PositionClosed += this.HandlePositionClosed;
-			hv.AppContext.Current.Session.Hub.OrderPlaced += this.HandleOrderPlaced;
-			hv.AppContext.Current.Session.Hub.OrderCancelled += this.HandleOrderCancelled;
+			hv.AppContext.Current.Session.Manager.PositionAdded += this.HandleNewPosition;
+			hv.AppContext.Current.Session.Manager.PositionLoaded += this.HandleNewPosition;
+			hv.AppContext.Current.Session.Manager.PositionFilled += this.HandleNewPosition;
+			hv.AppContext.Current.Session.Manager.PositionRestored += this.HandleNewPosition;
+			hv.AppContext.Current.Session.Manager.PositionRemoved += this.HandlePositionRemoved;
+			hv.AppContext.Current.Session.Manager.PositionDeleted += this.HandlePositionRemoved;
+			hv.AppContext.Current.Session.Manager.StopLossChanged += this.HandleStopLossSet;
+			hv.AppContext.Current.Session.Manager.TakeProfitChanged += this.HandleTakeProfitSet;
+			hv.AppContext.Current.Session.Manager.PositionOpened += this.HandlePositionOpened;
+			hv.AppContext.Current.Session.Manager.PositionClosed += this.HandlePositionClosed;
+			hv.AppContext.Current.Session.Manager.OrderPlaced += this.HandleOrderPlaced;
+			hv.AppContext.Current.Session.Manager.OrderCancelled += this.HandleOrderCancelled;
 		}
 
 		private void OnParametersChanged()
@@ -224,18 +224,18 @@ namespace Trading.Orders
 			this.underlier = null;
 			this.OptionSeries = null;
 			this.account = null;
-			hv.AppContext.Current.Session.Hub.PositionAdded -= this.HandleNewPosition;
-			hv.AppContext.Current.Session.Hub.PositionLoaded -= this.HandleNewPosition;
-			hv.AppContext.Current.Session.Hub.PositionFilled -= this.HandleNewPosition;
-			hv.AppContext.Current.Session.Hub.PositionRestored -= this.HandleNewPosition;
-			hv.AppContext.Current.Session.Hub.PositionRemoved -= this.HandlePositionRemoved;
-			hv.AppContext.Current.Session.Hub.PositionDeleted -= this.HandlePositionRemoved;
-			hv.AppContext.Current.Session.Hub.StopLossChanged -= this.HandleStopLossSet;
-			hv.AppContext.Current.Session.Hub.TakeProfitChanged -= this.HandleTakeProfitSet;
-			hv.AppContext.Current.Session.Hub.PositionOpened -= this.HandlePositionOpened;
-			hv.AppContext.Current.Session.Hub.PositionClosed -= this.HandlePositionClosed;
-			hv.AppContext.Current.Session.Hub.OrderPlaced -= this.HandleOrderPlaced;
-			hv.AppContext.Current.Session.Hub.OrderCancelled -= this.HandleOrderCancelled;
+			hv.AppContext.Current.Session.Manager.PositionAdded -= this.HandleNewPosition;
+			hv.AppContext.Current.Session.Manager.PositionLoaded -= this.HandleNewPosition;
+			hv.AppContext.Current.Session.Manager.PositionFilled -= this.HandleNewPosition;
+			hv.AppContext.Current.Session.Manager.PositionRestored -= this.HandleNewPosition;
+			hv.AppContext.Current.Session.Manager.PositionRemoved -= this.HandlePositionRemoved;
+			hv.AppContext.Current.Session.Manager.PositionDeleted -= this.HandlePositionRemoved;
+			hv.AppContext.Current.Session.Manager.StopLossChanged -= this.HandleStopLossSet;
+			hv.AppContext.Current.Session.Manager.TakeProfitChanged -= this.HandleTakeProfitSet;
+			hv.AppContext.Current.Session.Manager.PositionOpened -= this.HandlePositionOpened;
+			hv.AppContext.Current.Session.Manager.PositionClosed -= this.HandlePositionClosed;
+			hv.AppContext.Current.Session.Manager.OrderPlaced -= this.HandleOrderPlaced;
+			hv.AppContext.Current.Session.Manager.OrderCancelled -= this.HandleOrderCancelled;
 		}
 
 		protected void HandleNewPosition(DataCache2 sender, OpenPosition position)
@@ -399,7 +399,7 @@ namespace Trading.Orders
 				// CachedInstrument throws here while the orders lock is held.
 				list = (this.underlier as CachedInstrument).GetExpDates(this.OptionSeries);
 				ArrayList arrayList = new ArrayList();
-				foreach (ProtectiveOrder order in hv.AppContext.Current.Session.Hub.GetOrders(this.underlier, this.account, null, true, TradeHistory.PositionSearchMode.ByAccount))
+				foreach (ProtectiveOrder order in hv.AppContext.Current.Session.Manager.GetOrders(this.underlier, this.account, null, true, TradeHistory.PositionSearchMode.ByAccount))
 				{
 					foreach (ExpirySeries expiry in list)
 					{
@@ -412,7 +412,7 @@ namespace Trading.Orders
 						}
 					}
 				}
-				arrayList.AddRange(hv.AppContext.Current.Session.Hub.GetOrders(this.OptionSeries, this.account, null, true, TradeHistory.PositionSearchMode.ByTradableId));
+				arrayList.AddRange(hv.AppContext.Current.Session.Manager.GetOrders(this.OptionSeries, this.account, null, true, TradeHistory.PositionSearchMode.ByTradableId));
 				for (int i = 0; i < arrayList.Count; i++)
 				{
 					// Stop-loss and take-profit orders are kept even when not active, so reloaded
@@ -462,7 +462,7 @@ namespace Trading.Orders
 					// A non-cached underlier yields an empty expiry list, so no forward positions
 					// pass the filter below, but series positions are still loaded.
 					List<ExpirySeries> list = (this.underlier as CachedInstrument)?.GetExpDates(this.OptionSeries) ?? new List<ExpirySeries>();
-					OrderHub hub = hv.AppContext.Current.Session.Hub;
+					OrderHub hub = hv.AppContext.Current.Session.Manager;
 					// Forward positions on the underlier are kept only when their expiry date and
 					// series group match one of the series expiries, so other expiries of the same
 					// underlier stay out of the book.
@@ -592,7 +592,7 @@ namespace Trading.Orders
 						orderEntryBase.CashQuantity = paper.CashQuantity;
 						orderEntryBase.Side = paper.BuySell;
 						orderEntryBase.AccountName = this.account.AccountLogin;
-						orderEntryBase.GroupNames = orderEntryBase.AccountName;
+						orderEntryBase.GroupName = orderEntryBase.AccountName;
 						orderEntryBase.OrderType = paper.OrderType;
 						Quote1Message quote1Message = null;
 						switch (orderEntryBase.OrderType)
@@ -602,7 +602,7 @@ namespace Trading.Orders
 						// exists. With no data source the price is left unchanged.
 						case 10031:
 						{
-							MarketDataSource dataSource = ((fakeOption != null) ? fakeOption.DataCache : null)?.QuoteSource as MarketDataSource;
+							MarketDataSource dataSource = ((fakeOption != null) ? fakeOption.DataCache : null)?.QuoteController as MarketDataSource;
 							if (dataSource != null)
 							{
 								quote1Message = dataSource.GetLastQuote(paper.RealInstrument?.InstrumentDescription);
@@ -631,22 +631,22 @@ namespace Trading.Orders
 							break;
 						}
 						orderEntryBase.TimeInForce = paper.TIF;
-						orderEntryBase.ExpiryDate = paper.ExpirationTime;
+						orderEntryBase.ExpireDate = paper.GtdExpireTime;
 						// The strike price is placed in the Slippage field.
-						orderEntryBase.Slippage = paper.StrikePrice;
-						orderEntryBase.ProductKind = paper.ProductType;
+						orderEntryBase.Spread = paper.StrikePrice;
+						orderEntryBase.ProductType = paper.ProductType;
 						orderEntryBase.Mode = paper.SlTpSettings;
-						orderEntryBase.Conditions = paper.ModifiedOrder;
+						orderEntryBase.Modifier = paper.ModifiedOrder;
 						if (paper.OrderType == 10070)
 						{
 							// For type 10070 the order id carries MinimumDate as UTC ticks; every
 							// other type resets it to 0 so no id carries over from an earlier
 							// paper.
-							orderEntryBase.OrderId = paper.MinimumDate.ToUniversalTime().Ticks;
+							orderEntryBase.ClientNumber = paper.MinimumDate.ToUniversalTime().Ticks;
 						}
 						else
 						{
-							orderEntryBase.OrderId = 0L;
+							orderEntryBase.ClientNumber = 0L;
 						}
 						orderEntryBase.ExtraFlag = paper.IsAllowOTHTrading;
 						// Only papers whose request prepares successfully are queued for removal

@@ -22,6 +22,5 @@ namespace Trading.Orders
         // The order terms under the order ticket's names: the time in force (TIF) and the expiry of a
         // good-till-date order (GtdExpireTime).
         public int TimeInForce { get => TIF; set => TIF = value; }
-        public DateTime ExpirationTime => GtdExpireTime;
     }
 }

@@ -79,12 +79,12 @@ namespace Trading.Orders
 			int side = inputParams.Side;
 			// Multi-asset accounts and a missing account always use a cross price of 1; a missing
 			// data cache also falls back to 1.
-			double crossPriceValue = (account == null || account.AccountType == AccountType.MultiAsset) ? 1.0 : (account.DataCache?.CrossPrices.GetCrossPrice(instrument.Exp2, account.BaseCurrency) ?? 1.0);
+			double crossPriceValue = (account == null || account.AccountType == AccountType.MultiAsset) ? 1.0 : (account.DataCache?.CrossPrices.GetCrossPrice(instrument.Exp2, account.Currency) ?? 1.0);
 			decimal crossPrice = (decimal)crossPriceValue;
 			decimal openCrossPrice = inputParams.OpenCrossPrice;
 			// This call reads account.DataCache and instrument without null checks, so a non-null
 			// account needs both present.
-			decimal accountCrossPrice = ((account != null) ? ((decimal)account.DataCache.CrossPrices.GetCrossPrice(instrument.CrossRateKey.Exp2, account.BaseCurrency)) : decimal.One);
+			decimal accountCrossPrice = ((account != null) ? ((decimal)account.DataCache.CrossPrices.GetCrossPrice(instrument.CrossRateKey.Exp2, account.Currency)) : decimal.One);
 			decimal closeCrossPrice = ((instrument != null) ? ((decimal)(instrument.DataCache?.CrossPrices.GetCrossPrice(instrument) ?? 1.0)) : decimal.One);
 			decimal contractValue = (decimal)OrderTypes.Position2.GetContractFactor(instrument);
 			decimal amount = inputParams.Amount;
@@ -92,7 +92,7 @@ namespace Trading.Orders
 			decimal openingValue = OpeningValue(side, amount, lotSize, inputParams.OpenPrice);
 			decimal marketValue = MarketValue(instrument, side, amount, inputParams.ClosePrice);
 			MarkupFormula markupFormula = MarkupFormula.None;
-			decimal markup = ((account != null && account.CrossratesPlan != null && instrument != null) ? ((decimal)account.CrossratesPlan.GetMarkup(instrument.Exp2, account.BaseCurrency, crossPriceValue, instrument, side == 10000, out markupFormula)) : decimal.Zero);
+			decimal markup = ((account != null && account.CrossratesPlan != null && instrument != null) ? ((decimal)account.CrossratesPlan.GetMarkup(instrument.Exp2, account.Currency, crossPriceValue, instrument, side == 10000, out markupFormula)) : decimal.Zero);
 			decimal grossPL;
 			decimal commissionsAndSwaps;
 			// A zero open cross price means none was stored, so the close cross price is applied

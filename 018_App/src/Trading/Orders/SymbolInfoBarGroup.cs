@@ -16,7 +16,7 @@ namespace Trading.Orders
 	public class SymbolInfoBarGroup : InfoBarGroup
 	{
 		public override InfoBarDataType Type { get { return InfoBarDataType.Symbol; } }
-		public override string Text { get { return Localizer.aaqt("InfoBar.SettingsScreen.Group.Symbol"); } }
+		public override string Text { get { return Charting.Localization2.Translate("InfoBar.SettingsScreen.Group.Symbol"); } }
 		protected override InfoBarGroup Clone
 		{
 			get

@@ -39,9 +39,6 @@ namespace Trading.Orders
         /// <summary>The fill's money value (Exposure), which the table uses when the trade has no instrument.</summary>
         public double PurchaseValue => Exposure;
 
-        /// <summary>The fill's security id (its TradableId).</summary>
-        public string SecurityId => TradableId;
-
         public double GetStrikePrice() => StrikePrice;
 
         public double? GetSoldAmount() => SoldAmount;

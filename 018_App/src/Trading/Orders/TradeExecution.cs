@@ -55,7 +55,7 @@ namespace Trading.Orders
         {
             get
             { return string.IsNullOrEmpty(venue)
-                    ? bq.Localizer.aaqt("panel.NewTrades.ExecutionVenue.Default")
+                    ? Charting.Localization2.Translate("panel.NewTrades.ExecutionVenue.Default")
                     : venue; }
             set { venue = value; }
         }

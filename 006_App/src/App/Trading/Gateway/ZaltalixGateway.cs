@@ -745,7 +745,7 @@ namespace App.Trading.Gateway
                         : null;
                     Utils.Log("panel.EventLog.eventType.disconnect", state.Symbol, QuoteField2.Disconnect);
                     if (state.ErrorCode == ConnectionErrorCode.MultiPolicyLastIsValid)
-                        state.Symbol = Localization.Localizer.GetString("logoutMessage.MultiPolicy.LastIsValid");
+                        state.Symbol = Charting.Localization2.Translate("logoutMessage.MultiPolicy.LastIsValid");
 
                     byte? reconnectFlag = logout.GetStatusCode();
                     // Reconnecting is allowed only when the flag is exactly 1. A missing flag
@@ -784,11 +784,11 @@ namespace App.Trading.Gateway
                         return;
                     GatewayRejectMessage rm = message as GatewayRejectMessage;
                     if ((short)rm.GetRejectReason() == 191) return;
-                    string msgIdCaption = Localization.Localizer.GetString("AdditionalProperty.messageid");
-                    string msgTxtCaption = Localization.Localizer.GetString("AdditionalProperty.message");
+                    string msgIdCaption = Charting.Localization2.Translate("AdditionalProperty.messageid");
+                    string msgTxtCaption = Charting.Localization2.Translate("AdditionalProperty.message");
                     string discription = string.Format("{0}: {1}; {2}: {3}", msgIdCaption, rm.GetMessageId(), msgTxtCaption, rm.GetComment());
                     Utils.Log(
-                        Localization.Localizer.GetString(@"AdditionalProperty.Rejected"),
+                        Charting.Localization2.Translate(@"AdditionalProperty.Rejected"),
                         discription,
                         QuoteField2.Journal,
                         QuoteField.Refused, false);

@@ -78,7 +78,7 @@ namespace App.Omnibus.Panels
 
         public void RefreshAssetBalancesGrid()
         {
-            PositionStore.SetFilterStrings();
+            PositionStore.RefreshAlerts();
         }
         /// <summary>
         /// Accounts added to the cache are ignored unless they are in the chosen list.
@@ -145,7 +145,7 @@ namespace App.Omnibus.Panels
 
         public void RefreshAssetsGrid()
         {
-            PositionStore.SetFilterStrings();
+            PositionStore.RefreshAlerts();
         }
 
         /// <summary>
@@ -203,7 +203,7 @@ namespace App.Omnibus.Panels
 
         public void RefreshFilledOrdersGrid()
         {
-            PositionStore.SetFilterStrings();
+            PositionStore.RefreshAlerts();
         }
 
         /// <summary>
@@ -269,7 +269,7 @@ namespace App.Omnibus.Panels
 
         public void RefreshOrderBookGrid()
         {
-            PositionStore.SetFilterStrings();
+            PositionStore.RefreshAlerts();
         }
     }
 
@@ -310,7 +310,7 @@ namespace App.Omnibus.Panels
 
         public void RefreshOrdersGrid()
         {
-            PositionStore.SetFilterStrings();
+            PositionStore.RefreshAlerts();
         }
 
         /// <summary>
@@ -380,7 +380,7 @@ namespace App.Omnibus.Panels
 
         public void RefreshPositionsGrid()
         {
-            PositionStore.SetFilterStrings();
+            PositionStore.RefreshAlerts();
         }
 
         /// <summary>

@@ -66,7 +66,7 @@ namespace App.PortfolioManagement.AccountItems
 
                 case 3:
                     return (account as DataCacheBusinessObject)?.DataCache?.accounts().GetGlobalContext().getCallingCtxGroup().getUserContext(account)?.GetGroupName()
-                           ?? Localizer.GetString("general.N_A");
+                           ?? Charting.Localization2.Translate("general.N_A");
 
                 case 4:
                     object rets = value; ;
@@ -98,7 +98,7 @@ namespace App.PortfolioManagement.AccountItems
                 case 3:
                     return (account as DataCacheBusinessObject)?.DataCache
                         .accountGroups().getGroup(account.User.GroupId)?.GetName()
-                           ?? Localizer.GetString("general.N_A");
+                           ?? Charting.Localization2.Translate("general.N_A");
 
                 case 4:
                     // NaN stands for an unknown return when the account is not bound to a data

@@ -25,7 +25,7 @@ namespace App.PortfolioManagement.Accounts
             TopLevel = false;
             Dock = DockStyle.Fill;
             isReadOnly = false;
-            isLoading = false;
+            IsInitializing = false;
             isDirty = false;
             showTotals = false;
             Visible = true;
@@ -37,12 +37,12 @@ namespace App.PortfolioManagement.Accounts
             allowEditing = false;
             showFooter = false;
             showHeader = false;
-            allowResize = false;
+            IsResizable = false;
 
             accountsGrid = new QuickTable();
             accountsGrid.Dock = DockStyle.Fill;
             accountsGrid.BindTable(new AccountTableItem(), null);
-            accountsGrid.supportSorting = true;
+            accountsGrid.AllowSorting = true;
             accountsGrid.simpleColoring = true;
             accountsGrid.AllowTotal = true;
             accountsGrid.AllowReorder = true;
@@ -68,7 +68,7 @@ namespace App.PortfolioManagement.Accounts
             accountsGrid.IsLiveUpdating = true;
             foreach (Account account in group.getAccountsInModel(model.GetModelId()))
             {
-                TableRow row = accountsGrid.GetOrCreateRow(new AccountTableItem(account, app?.GetSessionSettings()));
+                TableRow row = accountsGrid.GetOrCreateRow(new AccountTableItem(account, app?.GetSettings()));
                 // Each new row gets the theme colour for the owner column, because the grid does
                 // not apply it by itself.
                 AdjustOwnerColumnColorForTheme(row);
@@ -83,7 +83,7 @@ namespace App.PortfolioManagement.Accounts
         {
             // Column index 2 is Owner in the AccountTableItem column order; reordering those
             // columns has to update this index.
-            row.cells[2, true].backColor = Core2.AppContext2.Current2().ThemeColors.Colors.PortfolioManagementOwnerColumnColor;
+            row.Cells[2, true].BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.PortfolioManagementOwnerColumnColor;
         }
 
         public override void ThemeChanged()

@@ -44,19 +44,6 @@ namespace App.PortfolioManagement.Charts
             get { return chart; }
         }
 
-        /// <summary>The colour the chart is cleared with before drawing.</summary>
-        public Color ClearColor
-        {
-            get { return BackColor; }
-            set { BackColor = value; }
-        }
-
-        /// <summary>The model's slices changed: drawn again.</summary>
-        public void ModelChanged()
-        {
-            Invalidate();
-        }
-
         /// <summary>The texts are the owner's (the description) and the slices' names: drawn again.</summary>
         public void Localize()
         {

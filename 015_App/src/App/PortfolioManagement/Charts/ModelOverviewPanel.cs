@@ -64,12 +64,12 @@ namespace App.PortfolioManagement.Charts
         {
             chartModel.GetSeries().Clear();
             chartModel.GetSeries().AddRange(series);
-            chartHost.ModelChanged();
+            chartHost.Invalidate();
         }
 
         public void Localize()
         {
-            chartHost.Chart.SetDescription(Localizer.GetString(descriptionKey));
+            chartHost.Chart.SetDescription(Localization2.Translate(descriptionKey));
             chartHost?.Localize();
         }
 
@@ -82,8 +82,8 @@ namespace App.PortfolioManagement.Charts
 
             // Panel and chart clear colour share one theme colour so the doughnut has no visible
             // box around it.
-            this.BackColor = chartHost.ClearColor = AppContext2.Current2().ThemeColors.Colors.ModelCardList_BackgroundColor;
-            chartHost.ModelChanged();
+            this.BackColor = chartHost.BackColor = AppContext2.Current2().ThemeColors.Colors.ModelCardList_BackgroundColor;
+            chartHost.Invalidate();
         }
     }
 
@@ -157,8 +157,8 @@ namespace App.PortfolioManagement.Charts
 
         public void Localize()
         {
-            cashLabel = Localizer.GetString("screen.PortfolioManagement.ModelDetails.Cash");
-            naLabel = Localizer.GetString("general.N_A");
+            cashLabel = Localization2.Translate("screen.PortfolioManagement.ModelDetails.Cash");
+            naLabel = Localization2.Translate("general.N_A");
 
             instrumentChart.Localize();
             instrumentTypeChart.Localize();
@@ -203,7 +203,7 @@ namespace App.PortfolioManagement.Charts
         {
             List<ChartDataPoint> chartData = new List<ChartDataPoint>();
             chartData.Add(new ChartDataPoint(cashLabel, model.GetCashPercentage()));
-            model.GetModelInstructions().ForEach(x => chartData.Add(new ChartDataPoint(x.GetData().DisplayName, x.GetPercentage())));
+            model.GetAllocations().ForEach(x => chartData.Add(new ChartDataPoint(x.GetData().DisplayName, x.GetPercentage())));
             return chartData;
         }
 
@@ -213,7 +213,7 @@ namespace App.PortfolioManagement.Charts
             chartData.Add(new ChartDataPoint(cashLabel, model.GetCashPercentage()));
 
             var result = new Dictionary<InstrumentTypeEnum, double>();
-            foreach (var x in model.GetModelInstructions())
+            foreach (var x in model.GetAllocations())
             {
                 // CFDs are counted under Other whatever their own instrument type is.
                 var key = x.GetData().CFD ? InstrumentTypeEnum.Other : x.GetData().InstrType;
@@ -232,7 +232,7 @@ namespace App.PortfolioManagement.Charts
 
             foreach (var group in result)
             {
-                chartData.Add(new ChartDataPoint(Utils.GetInstrumentTypeName(group.Key, false), group.Value));
+                chartData.Add(new ChartDataPoint(Utils.GetInstrumentCategory(group.Key, false), group.Value));
             }
 
             return chartData;
@@ -243,7 +243,7 @@ namespace App.PortfolioManagement.Charts
             List<ChartDataPoint> chartData = new List<ChartDataPoint>();
             chartData.Add(new ChartDataPoint(cashLabel, model.GetCashPercentage()));
 
-            var result = model.GetModelInstructions()
+            var result = model.GetAllocations()
                 .GroupBy(x => x.GetData().CountryId)
                 .Select(c => new ChartDataPoint(InstrumentImageProvider.GetCountryName(c.Key) ?? naLabel, c.Sum(x => x.GetPercentage()))).ToList();
             chartData.AddRange(result);
@@ -256,7 +256,7 @@ namespace App.PortfolioManagement.Charts
             List<ChartDataPoint> chartData = new List<ChartDataPoint>();
             chartData.Add(new ChartDataPoint(cashLabel, model.GetCashPercentage()));
 
-            var result = model.GetModelInstructions()
+            var result = model.GetAllocations()
                 .GroupBy(x => InstrumentList.GetSectorName(x.GetData()))
                 .Select(c => new ChartDataPoint(c.Key ?? naLabel, c.Sum(x => x.GetPercentage()))).ToList();
 
@@ -270,7 +270,7 @@ namespace App.PortfolioManagement.Charts
             List<ChartDataPoint> chartData = new List<ChartDataPoint>();
             chartData.Add(new ChartDataPoint(cashLabel, model.GetCashPercentage()));
 
-            var result = model.GetModelInstructions()
+            var result = model.GetAllocations()
                 .GroupBy(x => InstrumentList.GetIndustryName(x.GetData()))
                 .Select(c => new ChartDataPoint(c.Key ?? naLabel, c.Sum(x => x.GetPercentage()))).ToList();
             chartData.AddRange(result);
@@ -283,7 +283,7 @@ namespace App.PortfolioManagement.Charts
             List<ChartDataPoint> chartData = new List<ChartDataPoint>();
             chartData.Add(new ChartDataPoint(cashLabel, model.GetCashPercentage()));
 
-            var result = model.GetModelInstructions()
+            var result = model.GetAllocations()
                 .GroupBy(x => x.GetData().Exp2)
                 .Select(c => new ChartDataPoint(c.Key, c.Sum(x => x.GetPercentage()))).ToList();
             chartData.AddRange(result);

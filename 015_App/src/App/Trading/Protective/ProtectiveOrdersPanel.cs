@@ -28,7 +28,7 @@ namespace App.Trading.Protective
             commonParamsControl = new ProtectiveSlTpCommonParamsControl(sessionSettings, ((ProtectiveSlTpControl)slTpControl).Calculator);
             Controls.Add(commonParamsControl);
             commonParamsControl.BringToFront();
-            AccountList.AccountsChanged += OnAccountsChanged;
+            AccountList.SelectedItemsChanged += OnAccountsChanged;
             ThemeChanged();
             Localize();
         }
@@ -47,7 +47,7 @@ namespace App.Trading.Protective
             slTpControl = new ProtectiveSlTpControl(ProtectiveOrdersMode.RiskCalculator, mode);
             slTpControl.Operation = Operation;
             slTpControl.OrderParamsChanged += RaiseUpdateOrderParams;
-            slTpControl.UpdateLayoutAction = UpdateControls;
+            slTpControl.LayoutChanged = UpdateControls;
             Controls.Add(slTpControl);
         }
 
@@ -81,13 +81,13 @@ namespace App.Trading.Protective
         protected override AdvancedPanelSettings GetAdvancedPanelSettings()
         {
             AdvancedPanelSettings advancedPanelSettings = base.GetAdvancedPanelSettings();
-            advancedPanelSettings.LeftColumnWidth = 120;
+            advancedPanelSettings.LeftControlWidth = 120;
             return advancedPanelSettings;
         }
 
         private void OnAccountsChanged(List<Account> accounts)
         {
-            commonParamsControl.UpdateAccounts();
+            commonParamsControl.Invalidate();
         }
 
         public void RefreshAdvancedPanel()

@@ -61,12 +61,6 @@ namespace App.Trading.Protective
             Invalidate();
         }
 
-        /// <summary>The account changed: the calculator was reloaded with its rules, so the rows are redrawn.</summary>
-        public void UpdateAccounts()
-        {
-            Invalidate();
-        }
-
         /// <summary>The risk amounts follow the account's balance: redrawn from the calculator.</summary>
         public void RefreshValues()
         {
@@ -86,9 +80,9 @@ namespace App.Trading.Protective
 
         public void Localize()
         {
-            offsetHeader = Localizer.GetString("panel.RiskCalculator.RiskRuleItem.StopLossOffsetPercent");
-            riskHeader = Localizer.GetString("panel.RiskCalculator.RiskRuleItem.MaxRiskPerTrade");
-            noRulesText = Localizer.GetString("general.N_A");
+            offsetHeader = Charting.Localization2.Translate("panel.RiskCalculator.RiskRuleItem.StopLossOffsetPercent");
+            riskHeader = Charting.Localization2.Translate("panel.RiskCalculator.RiskRuleItem.MaxRiskPerTrade");
+            noRulesText = Charting.Localization2.Translate("general.N_A");
             Invalidate();
         }
 

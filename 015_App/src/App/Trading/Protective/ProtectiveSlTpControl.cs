@@ -56,9 +56,9 @@ namespace App.Trading.Protective
         public override void Localize()
         {
             base.Localize();
-            ((Control)calculationModeLabel).Text = Localizer.GetString("panel.RiskCalculator.OrderEntry.CalculationMode");
-            ((Control)quantityLabel).Text = Localizer.GetString("panel.RiskCalculator.OrderEntry.Quantity");
-            ((Control)maxRiskLabel).Text = Localizer.GetString("panel.RiskCalculator.OrderEntry.MaxRiskPerTrade");
+            ((Control)calculationModeLabel).Text = Charting.Localization2.Translate("panel.RiskCalculator.OrderEntry.CalculationMode");
+            ((Control)quantityLabel).Text = Charting.Localization2.Translate("panel.RiskCalculator.OrderEntry.Quantity");
+            ((Control)maxRiskLabel).Text = Charting.Localization2.Translate("panel.RiskCalculator.OrderEntry.MaxRiskPerTrade");
             // The combo items hold localized text, so they are rebuilt on every language change;
             // the selected index is kept.
             UpdateCalculationModeItems();
@@ -72,8 +72,8 @@ namespace App.Trading.Protective
             UpdateMaxRiskInput();
             if (controlsParams.TryGetValue("Quantity", out var value))
             {
-                quantityInput.SetMinimum(value.Minimum);
-                quantityInput.SetMaximum(value.Maximum);
+                quantityInput.SetMinimum(value.MinValue);
+                quantityInput.SetMaximum(value.MaxValue);
                 quantityInput.SetIncrement(value.Increment);
                 quantityInput.SetDecimalPlaces(value.DecimalPlaces);
             }
@@ -95,7 +95,7 @@ namespace App.Trading.Protective
                 base.Account = value;
                 // The calculator keeps its own snapshot of the account, so every account change is
                 // passed on to it.
-                calculator.SetAccount(new AccountInfo(Account));
+                calculator.Load(new AccountInfo(Account));
             }
         }
 
@@ -152,7 +152,7 @@ namespace App.Trading.Protective
                 {
                     return 1.0;
                 }
-                return account.DataCache.CrossRates.GetCrossPrice(instrument.Exp2, account.BaseCurrency);
+                return account.DataCache.CrossRates.GetCrossPrice(instrument.Exp2, account.Currency);
             }
         }
         public double MaxRiskByUser => (double)maxRiskByUser;
@@ -203,7 +203,7 @@ namespace App.Trading.Protective
             double num = CalculateQuantity();
             if (double.IsNaN(num))
             {
-                return Localizer.GetString("panel.OE.IncorrectAmount");
+                return Charting.Localization2.Translate("panel.OE.IncorrectAmount");
             }
             // The max-risk field error is set in ProcessCustomErrors; it only blocks the order in
             // ByMaxRisk mode.
@@ -328,14 +328,14 @@ namespace App.Trading.Protective
             if (calculationMode == CalculationMode.ByMaxRisk)
             {
                 flag = true;
-                value = calculator.CalculateStopLossPrice();
+                value = calculator.GetRiskTargetPrice();
             }
             return new SlTpHolder
             {
-                StopLoss = (flag ? value : double.NaN),
-                StopLossMode = OrderSide.Price,
-                TakeProfit = (IsTpEnabled ? num2 : double.NaN),
-                TakeProfitMode = OrderSide.Price
+                SlValue = (flag ? value : double.NaN),
+                SlMode = OrderSide.Price,
+                TpValue = (IsTpEnabled ? num2 : double.NaN),
+                TpMode = OrderSide.Price
             };
         }
 
@@ -356,11 +356,11 @@ namespace App.Trading.Protective
             }
             else if (maxRiskByUser > maxRiskMax)
             {
-                numeric.SetCustomError($"{Localizer.GetString("UserControl.AdvancedNumeric.ValueGreaterMax")}{maxRiskMax:0.###############}");
+                numeric.SetCustomError($"{Charting.Localization2.Translate("UserControl.AdvancedNumeric.ValueGreaterMax")}{maxRiskMax:0.###############}");
             }
             else if (maxRiskByUser < maxRiskMin)
             {
-                numeric.SetCustomError($"{Localizer.GetString("UserControl.AdvancedNumeric.ValueLessMin")}{maxRiskMin:0.###############}");
+                numeric.SetCustomError($"{Charting.Localization2.Translate("UserControl.AdvancedNumeric.ValueLessMin")}{maxRiskMin:0.###############}");
             }
             else if (SlPriceMax < SlPrice)
             {
@@ -387,8 +387,8 @@ namespace App.Trading.Protective
         protected override void UpdateNumericsMinMax()
         {
             base.UpdateNumericsMinMax();
-            double num = calculator.GetMinRisk();
-            double num2 = calculator.GetMaxRisk();
+            double num = calculator.GetFirstRowRisk();
+            double num2 = calculator.GetLastRowRisk();
             // When the calculator cannot give a limit, 0 is used so the decimal conversion never
             // sees NaN.
             maxRiskMin = ((!double.IsNaN(num)) ? ((decimal)num) : 0m);
@@ -404,8 +404,8 @@ namespace App.Trading.Protective
             {
                 return;
             }
-            string text = Localizer.GetString("panel.RiskCalculator.OrderEntry.CalculationMode.ByStopLossPrice");
-            string text2 = Localizer.GetString("panel.RiskCalculator.OrderEntry.CalculationMode.ByMaxRisk");
+            string text = Charting.Localization2.Translate("panel.RiskCalculator.OrderEntry.CalculationMode.ByStopLossPrice");
+            string text2 = Charting.Localization2.Translate("panel.RiskCalculator.OrderEntry.CalculationMode.ByMaxRisk");
             int selectedIndex = calculationModeComboBox.SelectedIndex;
             calculationModeComboBox.Items.Clear();
             calculationModeComboBox.Items.Add(new Utils.ComboItem(text, CalculationMode.ByStopLossPrice));
@@ -431,7 +431,7 @@ namespace App.Trading.Protective
         /// Возвращает double.Nan в случае невозможности рассчитать значение. </summary>
         public double CalculateQuantity()
         {
-            double num = ((calculationMode == CalculationMode.ByStopLossPrice) ? calculator.CalculateAmountByStopLoss() : calculator.CalculateAmountByMaxRisk());
+            double num = ((calculationMode == CalculationMode.ByStopLossPrice) ? calculator.GetStopLossRisk() : calculator.GetMaxUserRisk());
             if (double.IsNaN(num) || CurrentOrder == null)
             {
                 return double.NaN;
@@ -479,7 +479,7 @@ namespace App.Trading.Protective
                 maxRiskInput.SetDecimalPlaces(asset.Point);
                 maxRiskInput.SetIncrement((decimal)asset.MinChange);
                 maxRiskInput.SetRoundingStep((decimal)asset.MinChange);
-                double num = calculator.GetMinRisk();
+                double num = calculator.GetFirstRowRisk();
                 // The field is reset to the minimum risk, or 0 when that is unknown.
                 AdvancedNumeric.SetNumericValue(maxRiskInput.Numeric, (!double.IsNaN(num)) ? ((decimal)num) : 0m);
             }
@@ -494,7 +494,7 @@ namespace App.Trading.Protective
             {
                 return;
             }
-            double num = calculator.CalculateStopLossPrice();
+            double num = calculator.GetRiskTargetPrice();
             // The SL field is written only on a real change, so repeated ticks do not fire
             // needless change events.
             if (!double.IsNaN(num) && !(SlPrice == (decimal)num))

@@ -38,12 +38,6 @@ namespace App.Trading.Ui
             get { return numeric; }
         }
 
-        /// <summary>The amount box (= Numeric), under the name the amount set-up uses.</summary>
-        public AdvancedNumeric num_volume
-        {
-            get { return numeric; }
-        }
-
         /// <summary>The amount the box starts with once it is set up (null: it keeps its value).</summary>
         public decimal? init_value;
 

@@ -9,12 +9,9 @@ namespace com.TalnoNor.Trading;
 /// </summary>
 public partial class ThemeColors
 {
-    public Color HeatmapPanelSymbolMinColor { get => HeatmapPanelSymbolDecreaseColor; set => HeatmapPanelSymbolDecreaseColor = value; }
 
     private Color? _heatmapPanelSymbolMidColor;
     public Color HeatmapPanelSymbolMidColor { get => _heatmapPanelSymbolMidColor ?? HeatmapPanelIndustryLevelBackgroundColor; set => _heatmapPanelSymbolMidColor = value; }
-
-    public Color HeatmapPanelSymbolMaxColor { get => HeatmapPanelSymbolIncreaseColor; set => HeatmapPanelSymbolIncreaseColor = value; }
 
     // Until a theme sets them: the caption labels of the heatmap's info window (the IPO header's
     // last/change/market-cap captions) use the labels' secondary font colour, and a gradation-scale

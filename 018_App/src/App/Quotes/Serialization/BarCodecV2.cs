@@ -105,7 +105,7 @@ namespace App.Quotes.Serialization {
                 byte contractType;
                 int index1 = position;
                 while (index1 < bytes.Length) {
-                    long date = global::Charting.ByteCodec.ReadInt64(bytes, index1);
+                    long date = System.BitConverter.ToInt64(bytes, index1);
                     index1 = index1 + 8;
                     date = com.TalnoNor.Trading.util.Utils.FromStoredTime(date);
                     // A time outside this range skips only the 8 time bytes, not the record body.

@@ -73,7 +73,7 @@ namespace App.Quotes.Serialization
 				// Each record begins with an 8-byte tick timestamp; the payload that follows
 				// depends on period (0 means ticks) and on the trade flag read from the header.
 				for (int i = startPos; i < bytes.Length; ) {
-					long ticks = ByteCodec.ReadInt64(bytes, i);
+					long ticks = BitConverter.ToInt64(bytes, i);
 					i = (i + (TimestampSize));
 					// Records whose timestamp falls outside the accepted tick range are skipped
 					// without advancing past their payload, so the next read starts at what was

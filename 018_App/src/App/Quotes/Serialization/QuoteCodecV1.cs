@@ -83,7 +83,7 @@ namespace App.Quotes.Serialization
                 int offset = b;
                 while (offset < bytes.Length)
                 {
-                    long nowtime = ByteCodec.ReadInt64(bytes, offset);
+                    long nowtime = BitConverter.ToInt64(bytes, offset);
                     offset += 8;
                     nowtime = Utils.FromStorageTime(nowtime);
 

@@ -133,7 +133,7 @@ namespace App.Quotes.Serialization
                 int openinterest = 0;
                 while (offset < bytes.Length)
                 {
-                    long nowtime = ByteCodec.ReadInt64(bytes, offset);
+                    long nowtime = BitConverter.ToInt64(bytes, offset);
                     offset += 8;
                     nowtime = Utils.FromStorageTime(nowtime);
                     if (nowtime < new DateTime(1980, 1, 1).Ticks || nowtime > new DateTime(2100, 1, 1).Ticks)

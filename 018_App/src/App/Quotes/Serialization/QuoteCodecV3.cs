@@ -124,7 +124,7 @@ namespace App.Quotes.Serialization
                 int openinterest = 0;
                 while (offset < bytes.Length)
                 {
-                    long nowtime = ByteCodec.ReadInt64(bytes, offset);
+                    long nowtime = BitConverter.ToInt64(bytes, offset);
                     offset += 8;
                     nowtime = Utils.FromStorageTime(nowtime);
                     // A timestamp outside 1980 to 2100 skips only its 8 bytes, leaving the rest of

@@ -62,11 +62,7 @@ namespace LorbeVik.Cache.Instruments
 
         public string InstrumentId => instrumentId;
 
-        public string instrId => instrumentId;
-
         public string InstrumentName => instrumentName;
-
-        public string DisplayName => instrumentName;
 
         public string TradableId => tradableId;
 

@@ -19,16 +19,6 @@ namespace com.TalnoNor.Trading.util
         public static bool LayoutManagerEnabled;
 
         /// <summary>
-        /// The script IDE runs on its own (its application is the code trade application, with no
-        /// terminal main window): the login screen does not start the main window then, and the
-        /// console exports the IDE's own settings.
-        /// </summary>
-        public static bool IsStandaloneMode
-        {
-            get { return IsBuilderApplication; }
-        }
-
-        /// <summary>
         /// A local path as it may leave the machine (the console's settings export): the drive and
         /// the file name stay, the folders between them are hidden.
         /// </summary>

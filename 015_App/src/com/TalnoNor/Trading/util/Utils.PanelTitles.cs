@@ -14,14 +14,9 @@ namespace com.TalnoNor.Trading.util
             RibbonCommand command;
             if (!string.IsNullOrEmpty(panelId) && RibbonCommand.commandsById.TryGetValue("PANELS_" + panelId, out command) && !string.IsNullOrEmpty(command.TitleKey))
             {
-                return global::Localization.Localizer.GetString(command.TitleKey);
+                return Charting.Localization2.Translate(command.TitleKey);
             }
             return panelId;
-        }
-
-        public static string GetPanelName(string panelId)
-        {
-            return GetPanelTitle(panelId);
         }
     }
 }

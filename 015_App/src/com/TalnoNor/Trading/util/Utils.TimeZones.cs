@@ -16,7 +16,7 @@ namespace com.TalnoNor.Trading.util
                 return string.Empty;
             }
             string key = "screen.TimeZoneSelector.ZoneId." + zone.Id;
-            string text = global::Localization.Localizer.GetText(key, new string[] { GetTimeZoneOffsetLabel(zone) }, language);
+            string text = global::Localization.Localizer.GetString(key, new string[] { GetTimeZoneOffsetLabel(zone) }, language);
             return text == key ? zone.DisplayName : text;
         }
 

@@ -181,8 +181,6 @@ namespace com.TalnoNor.Trading.cache
 
         public virtual bool HaveDifferentCurrencies => false;
 
-        public string BaseCurrency => Currency;
-
         /// <summary>
         /// Decimal places of the account currency.
         /// </summary>

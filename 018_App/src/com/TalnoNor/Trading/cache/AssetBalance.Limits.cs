@@ -10,13 +10,6 @@ namespace com.TalnoNor.Trading.cache {
         public System.Collections.Generic.Dictionary<string, double> BuyingPowerAvailableFundsItems { get; } = new System.Collections.Generic.Dictionary<string, double>();
 
         /// <summary>
-        /// The funds available for new trades: the available margin (as Account.AvailableFunds).
-        /// </summary>
-        public double AvailableFunds {
-            get { return AvailableMargin; }
-        }
-
-        /// <summary>
         /// The daily loss limit relative to the day's opening balance; NaN while none is set.
         /// </summary>
         public double MaxRelativeDailyLossLimit = double.NaN;

@@ -32,7 +32,7 @@ namespace com.TalnoNor.Trading.cache
         internal static PriceTypeInfo Info()
         {
             bool inAccountCurrency = TradeApplication.Instance?.TradeManager?.ShowInAccountCurrency ?? false;
-            string currency = TradeApplication.Instance?.Session?.SelectedAccount?.BaseCurrency;
+            string currency = TradeApplication.Instance?.Session?.SelectedAccount?.Currency;
             bool active = inAccountCurrency && !string.IsNullOrEmpty(currency);
             return new PriceTypeInfo { IsActive = active, Names = active ? new[] { currency } : new string[0] };
         }

@@ -74,8 +74,6 @@ namespace com.TalnoNor.Trading.cache
         /// </summary>
         public Account Account => accounts.FirstOrDefault();
 
-        public Account PrimaryAccount => Account;
-
         public bool IsRoleBroker()
         {
             return PermissionLevel <= BrokerPermissionLevel;

@@ -29,7 +29,7 @@ namespace com.TalnoNor.Trading.util
         {
             if (Period == 1)
             {
-                return Koef + " " + (Koef == 1 ? Localizer.Translate("period.Min") : Localizer.Translate("period.Mins"));
+                return Koef + " " + (Koef == 1 ? Charting.Localization2.Translate("period.Min") : Charting.Localization2.Translate("period.Mins"));
             }
             if (Period == 1440)
             {
@@ -37,30 +37,30 @@ namespace com.TalnoNor.Trading.util
                 // gives 2 months.
                 if (Koef < 30 || Koef % 30 != 0)
                 {
-                    return Koef + " " + (Koef == 1 ? Localizer.Translate("period.Day") : Localizer.Translate("period.Days"));
+                    return Koef + " " + (Koef == 1 ? Charting.Localization2.Translate("period.Day") : Charting.Localization2.Translate("period.Days"));
                 }
             }
             // Multiples of 30 from 360 up match no branch and yield an empty caption.
             if (Period == 1440 && Koef >= 30 && Koef < 360)
             {
                 int months = Koef / 30;
-                return months + " " + (months == 1 ? Localizer.Translate("period.Month") : Localizer.Translate("period.Months"));
+                return months + " " + (months == 1 ? Charting.Localization2.Translate("period.Month") : Charting.Localization2.Translate("period.Months"));
             }
             if (Period == 43200)
             {
-                return Koef + " " + (Koef == 1 ? Localizer.Translate("period.Month") : Localizer.Translate("period.Months"));
+                return Koef + " " + (Koef == 1 ? Charting.Localization2.Translate("period.Month") : Charting.Localization2.Translate("period.Months"));
             }
             if (Period == 525960)
             {
-                return Koef + " " + (Koef == 1 ? Localizer.Translate("period.Year") : Localizer.Translate("period.Years"));
+                return Koef + " " + (Koef == 1 ? Charting.Localization2.Translate("period.Year") : Charting.Localization2.Translate("period.Years"));
             }
             if (Period == 60)
             {
-                return Koef + " " + (Koef == 1 ? Localizer.Translate("period.Hour") : Localizer.Translate("period.Hours"));
+                return Koef + " " + (Koef == 1 ? Charting.Localization2.Translate("period.Hour") : Charting.Localization2.Translate("period.Hours"));
             }
             if (Period == 10080)
             {
-                return Koef + " " + (Koef == 1 ? Localizer.Translate("period.Week") : Localizer.Translate("period.Weeks"));
+                return Koef + " " + (Koef == 1 ? Charting.Localization2.Translate("period.Week") : Charting.Localization2.Translate("period.Weeks"));
             }
             // Unknown units produce an empty caption.
             return "";

@@ -32,16 +32,8 @@ namespace com.TalnoNor.Trading.util
         /// <summary>The lowest the balance fell to.</summary>
         public double minBalance => lowestBalance;
 
-        /// <summary>The largest fall of the balance from a peak (MaximalDrawdown).</summary>
-        public double MaxDrawdown => MaximalDrawdown;
-
         /// <summary>The largest fall of the balance from a peak, in percent of that peak.</summary>
         public double RelativeDrawdown { get; private set; }
-
-        public double RelDrawdown => RelativeDrawdown;
-
-        /// <summary>The average win over the average loss (WinLossRatio).</summary>
-        public StatisticValue PayoffRatio => WinLossRatio;
 
         /// <summary>
         /// The mean net profit of the closed trades over their standard deviation; 0 with fewer

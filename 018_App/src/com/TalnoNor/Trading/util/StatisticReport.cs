@@ -100,9 +100,6 @@ namespace com.TalnoNor.Trading.util
         /// <summary>Net profit per trade.</summary>
         public StatisticValue AverageProfit { get { return Ratio(NetProfit, NumberOfTrades); } }
 
-        /// <summary>What a trade is expected to earn: the net profit per trade.</summary>
-        public StatisticValue ExpectedPayoff { get { return AverageProfit; } }
-
         public StatisticValue AverageWinProfit { get { return Ratio(WinsPnl, WinsCount); } }
 
         public StatisticValue AverageLossProfit { get { return Ratio(LossesPnl, LossesCount); } }

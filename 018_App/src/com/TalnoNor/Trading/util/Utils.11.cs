@@ -34,9 +34,6 @@ namespace com.TalnoNor.Trading.util
         public static bool IsLite() { return Utils.IsReadOnlyMode; }
         public static bool IsTradingDisabled() { return Utils.IsReadOnlyMode; }
         public static bool IsTradingRestricted() { return Utils.IsReadOnlyMode; }
-
-        /// <summary>The program's product name (the source shown on its own event-journal lines) = ActiveTradeManager.GetProductName().</summary>
-        public static string GetApplicationName() { return global::Charting.ActiveTradeManager.GetProductName(); }
         public static bool IsLiteMode { get { return Utils.IsReadOnlyMode; } }
 
         #endregion

@@ -608,7 +608,7 @@ namespace com.TalnoNor.Trading.util
                             // barsMinutes stays -1 unless ResolvePeriod sets it. The store lookup
                             // and the period-mode choice below both depend on that value.
                             PeriodHelper.ResolvePeriod(descData.Period, ref barsMinutes, ref index2, AllowedPeriods);
-                            ChartHost baseData = (TradeApplication.Instance.TradeManager.DCache?.QuoteController as QuoteCache)?[descData.Instrument, barsMinutes, descData.DataType];
+                            ChartHost baseData = (TradeApplication.Instance.TradeManager.DCache?.QuoteController as QuoteCache)?[descData.InstrumentDescription, barsMinutes, descData.DataType];
                             time = (baseData != null && baseData.Count > 0) ? baseData.GetOpenTime(0) : 0L;
                             if (time == 0L)
                             {

@@ -54,7 +54,7 @@ namespace com.TalnoNor.Trading.util
         {
             try
             {
-                MessageBoxes.ShowMessageThreadSafe(global::Localization.Localizer.GetString(text), global::Localization.Localizer.GetString("general.MessageBox.error"));
+                MessageBoxes.ShowMessageThreadSafe(Charting.Localization2.Translate(text), Charting.Localization2.Translate("general.MessageBox.error"));
             }
             catch (Exception e)
             {

@@ -105,12 +105,6 @@ namespace com.TalnoNor.Trading.util
             }
         }
 
-        /// <summary>The smaller of two amounts (Math.Min).</summary>
-        public static decimal DMin(decimal a, decimal b)
-        {
-            return Math.Min(a, b);
-        }
-
         private static decimal Pow10(int digits)
         {
             decimal result = 1m;

@@ -179,9 +179,6 @@ namespace com.TalnoNor.Trading.util
 			return numberFormatter ?? (numberFormatter = new TradeHistory.NumberFormatter());
 		}
 
-		/// <summary>The same formatter as the account details panel names it (its AmountFormat: amounts and percentages).</summary>
-		public static TradeHistory.NumberFormatter GetPriceFormatter() => GetNumberFormatter();
-
 		/// <summary>The shared number formatter (= GetNumberFormatter()), as the time and sales rows name it.</summary>
 		public static TradeHistory.NumberFormatter NumberFormatter => GetNumberFormatter();
 

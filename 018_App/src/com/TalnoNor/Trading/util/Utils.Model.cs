@@ -60,7 +60,7 @@ namespace com.TalnoNor.Trading.util
             decimal move = (closePrice - (decimal)price) * side;
             if (!(crossPrice > 0.0))
             {
-                string currency = assetBalance?.Asset?.Name ?? account.BaseCurrency;
+                string currency = assetBalance?.Asset?.Name ?? account.Currency;
                 crossPrice = (account.AccountType == AccountType.MultiAsset && assetBalance == null) ? 1.0
                     : (account.DataCache?.CrossPrices.GetCrossPrice(instrument.Exp2, currency) ?? 1.0);
             }
@@ -97,11 +97,6 @@ namespace com.TalnoNor.Trading.util
                 default: return "General";
             }
         }
-
-        // The same name under the lookup's and the trade rows' names.
-        public static string InstrumentTypeToString(InstrumentTypeEnum type, bool isCfd) { return GetInstrumentCategory(type, isCfd); }
-
-        public static string GetInstrumentTypeName(InstrumentTypeEnum type, bool isCfd) { return GetInstrumentCategory(type, isCfd); }
 
         /// <summary>
         /// The label of a comparing symbol in a condition table: the operator sign for the

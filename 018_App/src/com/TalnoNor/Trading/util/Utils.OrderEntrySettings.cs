@@ -21,11 +21,5 @@ namespace com.TalnoNor.Trading.util
             get => IsReversedButtonsOrder;
             set => IsReversedButtonsOrder = value;
         }
-
-        public static bool invertMarketOrderButtonPosition
-        {
-            get => IsReversedButtonsOrder;
-            set => IsReversedButtonsOrder = value;
-        }
     }
 }

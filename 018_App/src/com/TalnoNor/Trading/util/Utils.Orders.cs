@@ -20,20 +20,6 @@ namespace com.TalnoNor.Trading.util
         public static bool UseInstrumentPrecision;
 
         /// <summary>
-        /// Whether stop-loss / take-profit orders are allowed for the instrument and account, under the names
-        /// the modify-order form and the scalper's markers ask (IsStopLossAllowed / IsTakeProfitAllowed).
-        /// </summary>
-        public static bool IsSlAllowed(IInstrument symbol, Account account) => IsStopLossAllowed(symbol, account);
-
-        public static bool IsTpAllowed(IInstrument symbol, Account account) => IsTakeProfitAllowed(symbol, account);
-
-        /// <summary>
-        /// The instrument notice a confirmation shows last (the trading idea card's name for
-        /// GetUnspreadedPriceAttention: the non-spread price notice, empty when none applies).
-        /// </summary>
-        public static string GetProductName(IInstrument instrument, int orderType) => GetUnspreadedPriceAttention(instrument, orderType);
-
-        /// <summary>
         /// The order tables' price columns (ResolveOrderPrice by the order type): the order's price (NaN
         /// for a stop-type order, which has no limit price) and its stop price.
         /// </summary>
@@ -67,11 +53,6 @@ namespace com.TalnoNor.Trading.util
         public static double GetStopPrice(int orderType, double price, double stopPrice)
         {
             return ResolveOrderPrice(price, stopPrice, OrderPriceKind.STOP, orderType, true);
-        }
-
-        public static double GetOrderStopPrice(int orderType, double price, double stopPrice)
-        {
-            return GetStopPrice(orderType, price, stopPrice);
         }
 
         /// <summary>

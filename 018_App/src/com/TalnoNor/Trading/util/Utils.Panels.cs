@@ -114,9 +114,6 @@ namespace com.TalnoNor.Trading.util
 
         public static string GetToolTipFor(string key) { return Utils.GetDescriptionKey(key); }
 
-        /// <summary>The text inside a tag of a server answer, e.g. its &lt;error&gt; (OrderTypes.MessageParser.GetValue).</summary>
-        public static string GetXmlValue(string text, string tag) { return global::OrderTypes.MessageParser.GetValue(text, tag); }
-
         public static void DebugLog(string text) { Utils.DebugPrint(text); }
 
         public static void ProcessErrors(Exception e) { Utils.LogException(e); }

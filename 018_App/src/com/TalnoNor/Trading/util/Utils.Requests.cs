@@ -113,29 +113,8 @@ namespace com.TalnoNor.Trading.util
         public static string SSPPassword = string.Empty;
         public static string CurrentAccountLogin = string.Empty;
 
-        /// <summary>
-        /// The login the user lists start from (UserSelector.PopulateUsers): the account last used.
-        /// </summary>
-        public static string layoutDirPath
-        {
-            get { return CurrentAccountLogin; }
-            set { CurrentAccountLogin = value; }
-        }
-
         /// <summary>The default account's login as the panels name it (CurrentAccountLogin).</summary>
         public static string DefaultAccountLogin
-        {
-            get { return CurrentAccountLogin; }
-            set { CurrentAccountLogin = value; }
-        }
-
-        public static string DefaultAccountId
-        {
-            get { return CurrentAccountLogin; }
-            set { CurrentAccountLogin = value; }
-        }
-
-        public static string DefaultAccount
         {
             get { return CurrentAccountLogin; }
             set { CurrentAccountLogin = value; }
@@ -152,13 +131,7 @@ namespace com.TalnoNor.Trading.util
         public static bool isLoggingMode;
         public static bool isWebTerminal;
 
-        public static void logError(Exception e) { LogError(e); }
-
-        public static void logError(string text) { LogError(text); }
-
         public static DateTime currentTime() { return ServerTime; }
-
-        public static bool isTradingLocked() { return IsTradingLocked(); }
 
         /// <summary>
         /// The web order system is online: the terminal then runs inside it and the language
@@ -203,11 +176,6 @@ namespace com.TalnoNor.Trading.util
         /// </summary>
         public static bool IsTestLic;
 
-        public static bool AnalyticsIsRunning
-        {
-            get { return IsAnalyticsEnabled; }
-        }
-
         // The same switch under the browser panel's name (the analytics of the pages it opens).
         public static bool GAEnabled
         {
@@ -226,10 +194,6 @@ namespace com.TalnoNor.Trading.util
         /// The characters besides letters the symbol lookup's filter box accepts.
         /// </summary>
         public static string GetAllowedSymbolChars() { return "0123456789./-_#"; }
-
-        public static void StartAsyncAnonymousMethodAndLogExceptions(global::Charting.WorkItem job) { QueueJob(job); }
-
-        public static void AddTask(global::Charting.WorkItem job) { QueueJob(job); }
 
         /// <summary>
         /// The number format the server sets (rule DOUBLE_FORMAT) when it gives one, else the default.

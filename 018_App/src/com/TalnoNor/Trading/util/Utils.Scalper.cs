@@ -23,18 +23,6 @@ namespace com.TalnoNor.Trading.util
         public static DateTime SetOrderExpiryTime = DateTime.MinValue;
         public static DateTime ChangeOrderExpiryTime = DateTime.MinValue;
 
-        /// <summary>The expiry the order gets (= GetExpireTime).</summary>
-        public static DateTime GetUiTimeOfDurationType(int orderType, DateTime expireDate, DateTime expireTime, DateTime defaultExpire, IInstrument instrument)
-        {
-            return GetExpireTime(orderType, expireDate, expireTime, defaultExpire, instrument);
-        }
-
-        /// <summary>The time in force the order gets (= GetDefaultTif).</summary>
-        public static int OrderDurationIndexToOrderDuration(int orderType, IInstrument instrument)
-        {
-            return GetDefaultTif(orderType, instrument);
-        }
-
         public static bool HasExpiryLabel = false;
 
         public static int DefaultActivationOffset = 0;
@@ -60,10 +48,6 @@ namespace com.TalnoNor.Trading.util
                 return false;
             return TradeHistory.TradeAllowance.IsAccountTradingAllowed(account) && TradeHistory.TradeAllowance.CheckInstrumentAccess(instrument, null).IsAllowed;
         }
-
-        public static bool CanModifyOrders(IInstrument instrument, Account account) => CanPlaceOrders(instrument, account);
-
-        public static bool CanClosePositions(IInstrument instrument, Account account) => CanPlaceOrders(instrument, account);
 
         /// <summary>A line in the log: the user's action and its details.</summary>
         public static void LogUserAction(string action, object[] details)
@@ -117,7 +101,7 @@ namespace com.TalnoNor.Trading.util
                 return 0m;
             double cross = 1.0;
             string asset = assetBalance?.Asset?.Name;
-            var rates = account?.DataCache?.CrossRateProvider;
+            var rates = account?.DataCache?.CrossRates;
             if (rates != null && !string.IsNullOrEmpty(asset) && !string.IsNullOrEmpty(instrument.Exp2) && instrument.Exp2 != asset)
                 cross = rates.GetCrossPrice(instrument.Exp2, asset);
             double tick = instrument.MinDeltaOption(price) * OrderTypes.Position2.GetContractFactor(instrument) * cross;
@@ -172,7 +156,7 @@ namespace com.TalnoNor.Trading.util
                 return 0m;
             double cross = 1.0;
             string asset = baseBalance?.Asset?.Name;
-            var rates = account?.DataCache?.CrossRateProvider;
+            var rates = account?.DataCache?.CrossRates;
             if (inBaseCurrency && rates != null && !string.IsNullOrEmpty(asset) && !string.IsNullOrEmpty(instrument.Exp2) && instrument.Exp2 != asset)
                 cross = rates.GetCrossPrice(instrument.Exp2, asset);
             double factor = OrderTypes.Position2.GetContractFactor(instrument) * cross;

@@ -145,7 +145,7 @@ namespace com.TalnoNor.Trading.util
         public static decimal convertCurrency(string currency, Account account, int side, decimal amount, bool useCrossRate)
         {
             string accountCurrency = account?.assetBalanceDefault?.Asset?.Name;
-            CrossRatesCache rates = account?.DataCache?.CrossRateProvider;
+            CrossRatesCache rates = account?.DataCache?.CrossRates;
             if (rates == null || string.IsNullOrEmpty(currency) || string.IsNullOrEmpty(accountCurrency) || currency == accountCurrency)
                 return amount;
             double rate = rates.GetCrossPrice(currency, accountCurrency, side);

@@ -23,12 +23,6 @@ namespace com.TalnoNor.Trading.util
             return units.Length > 0 ? units + " " + fraction : fraction;
         }
 
-        /// <summary>The date a new script project records as its creation (the current time).</summary>
-        public static DateTime getDateTimeForVersion()
-        {
-            return Now();
-        }
-
         /// <summary>Set while the program runs as the console compiler (RREB.exe /compile): files open without the conversion checks.</summary>
         public static bool isRunFromConsole;
 
@@ -36,12 +30,6 @@ namespace com.TalnoNor.Trading.util
         public static string GetCurrentTimeStr()
         {
             return Now().ToString(GetDateTimeFormat(PropertyKindB.DATE_TIME_LONG), Culture);
-        }
-
-        /// <summary>The current time as the full log shows a record's receive time (= GetCurrentTimeStr).</summary>
-        public static string GetStandartTime()
-        {
-            return GetCurrentTimeStr();
         }
     }
 }

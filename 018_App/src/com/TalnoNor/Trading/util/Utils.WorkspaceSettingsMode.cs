@@ -10,11 +10,5 @@ namespace com.TalnoNor.Trading.util
         {
             get { return false; }
         }
-
-        /// <summary>The same mode under the name the settings form's other piece reads it by.</summary>
-        public static bool IsWorkspaceMode
-        {
-            get { return IsKpcEnabled; }
-        }
     }
 }

@@ -51,12 +51,12 @@ namespace com.TalnoNor.Trading.controls.cache
                 b = new PropertyItem("visible", visible, 4, "property.hidden");
                 res.Add(b);
                 b = new PropertyItem("HeaderColors", new ColorPair(HeaderForeColor, HeaderBackColor), 183, "property.colors_param");
-                b.__n65c267927cd92d4decd92b62(Localizer.GetString("property.LabelColors"));
+                b.__n65c267927cd92d4decd92b62(Charting.Localization2.Translate("property.LabelColors"));
                 res.Add(b);
                 // The value colours are stored under the key "property.ValueColors" while header
                 // colours use "HeaderColors"; callBack reads them back with these same keys.
                 b = new PropertyItem("property.ValueColors", new ColorPair(ValueForeColor, ValueBackColor), 183, "property.colors_param");
-                b.__n65c267927cd92d4decd92b62(Localizer.GetString("property.ValueColors"));
+                b.__n65c267927cd92d4decd92b62(Charting.Localization2.Translate("property.ValueColors"));
                 res.Add(b);
                 return res;
             }
@@ -66,19 +66,19 @@ namespace com.TalnoNor.Trading.controls.cache
         {
             // Each entry is optional and applied only if its value has the expected type; anything
             // missing or mistyped leaves the field unchanged.
-            PropertyItem a = PropertyItem.__n15cc978ea4aca51199574e49(v, "Id");
+            PropertyItem a = PropertyItem.Find(v, "Id");
             if (a != null)
             {
                 if (a.__n52a838dbc41e7db394fb808d() is string)
                     this.Id = (string)a.__n52a838dbc41e7db394fb808d();
             }
-            a = PropertyItem.__n15cc978ea4aca51199574e49(v, "visible");
+            a = PropertyItem.Find(v, "visible");
             if (a != null)
             {
                 if (a.__n52a838dbc41e7db394fb808d() is bool)
                     this.visible = (bool)a.__n52a838dbc41e7db394fb808d();
             }
-            a = PropertyItem.__n15cc978ea4aca51199574e49(v, "HeaderColors");
+            a = PropertyItem.Find(v, "HeaderColors");
             if (a != null)
                 if (a.__n52a838dbc41e7db394fb808d() is ColorPair)
                 {
@@ -89,7 +89,7 @@ namespace com.TalnoNor.Trading.controls.cache
                     HeaderBackColor = color.__n66c702d7d4b7c4184dae33e2();
                 }
 
-            a = PropertyItem.__n15cc978ea4aca51199574e49(v, "property.ValueColors");
+            a = PropertyItem.Find(v, "property.ValueColors");
             if (a != null)
                 if (a.__n52a838dbc41e7db394fb808d() is ColorPair)
                 {

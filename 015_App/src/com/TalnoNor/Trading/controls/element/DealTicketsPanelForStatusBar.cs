@@ -170,7 +170,7 @@ namespace com.TalnoNor.Trading.controls.element
 
                 gr.DrawImageUnscaledAndClipped(_printedContent, allIntersection);
                 ToolTipText = _currenlyDisplayedTooltiper.GetText();
-                RefreshToolTip();
+                RefreshTooltip();
                 _previouslyHovered = hovered;
                 // This is cleared after every frame, so a mouse enter only speeds up the next
                 // dequeue and does not keep forcing later ones.
@@ -246,7 +246,7 @@ namespace com.TalnoNor.Trading.controls.element
                 {
                     // The message text takes the active colour only when the panel is hovered and
                     // not scrolling, which matches GetIcon and GetTextBrush.
-                    var messageColor = !IsScrolling && _parentItem.CurrentItemHovered == this ? StatusBar.activeTextBrush : StatusBar.inactiveTextBrush;
+                    var messageColor = !IsScrolling && _parentItem.CurrentItemHovered == this ? StatusBar.HoverTextBrush : StatusBar.TextBrush;
                     var messageStr = ticket.GetText();
                     // The text is cut to 700 characters before drawing. Only one trimmed line is
                     // visible anyway, and this keeps layout cost bounded.

@@ -49,8 +49,8 @@ namespace com.TalnoNor.Trading.controls.element
 
 		public void Localize()
 		{
-			header = Resources.Localizer.GetString(headerKey ?? string.Empty);
-			text = Resources.Localizer.GetString(textKey ?? string.Empty);
+			header = Charting.Localization2.Translate(headerKey ?? string.Empty);
+			text = Charting.Localization2.Translate(textKey ?? string.Empty);
 		}
 	}
 }

@@ -65,9 +65,9 @@ namespace com.TalnoNor.Trading.controls.element
         {
             // Texts are read from the localizer on each RefreshLocalization call, so they follow
             // language changes.
-            _licenseNotSignedText = Localizer.GetString("screen.licensing.statusBarTooltips.unlogged");
-            _licenseCorrectText = Localizer.GetString("screen.licensing.statusBarTooltips.logged");
-            _licenseHasProblemsText = Localizer.GetString("screen.licensing.statusBarTooltips.hasProblems");
+            _licenseNotSignedText = Charting.Localization2.Translate("screen.licensing.statusBarTooltips.unlogged");
+            _licenseCorrectText = Charting.Localization2.Translate("screen.licensing.statusBarTooltips.logged");
+            _licenseHasProblemsText = Charting.Localization2.Translate("screen.licensing.statusBarTooltips.hasProblems");
         }
 
         public override void Default()

@@ -35,21 +35,11 @@ namespace com.TalnoNor.Trading.controls.element
             get { return _parent; }
         }
 
-        protected StatusBarControl _statusBar
-        {
-            get { return _parent; }
-        }
-
         /// <summary>The panel's width on the bar (the bar reads PanelWidth; panels set ItemWidth or _width).</summary>
         public int ItemWidth
         {
             get { return _width; }
             set { _width = value; }
-        }
-
-        public int PanelWidth
-        {
-            get { return _width; }
         }
 
         /// <summary>Where the bar drew the panel last.</summary>
@@ -59,29 +49,11 @@ namespace com.TalnoNor.Trading.controls.element
             set { _panelRect = value; }
         }
 
-        /// <summary>The panel's slot on the bar (Bounds, which the bar sets before it draws the panel).</summary>
-        protected Rectangle itemBorders
-        {
-            get { return Bounds; }
-        }
-
         /// <summary>The panel's tooltip text.</summary>
         public string ToolTipText
         {
             get { return _toolTip; }
             set { _toolTip = value; }
-        }
-
-        protected string _tooltip
-        {
-            get { return _toolTip; }
-            set { _toolTip = value; }
-        }
-
-        /// <summary>ToolTipText under the name the bar reads it by when the mouse is over the panel.</summary>
-        public string Tooltip
-        {
-            get { return _toolTip; }
         }
 
         /// <summary>The user shows the panel (the bar's context menu switches it).</summary>
@@ -134,19 +106,6 @@ namespace com.TalnoNor.Trading.controls.element
             set { PanelState = value; }
         }
 
-        /// <summary>SavedState under the name the bar saves and restores its panels by.</summary>
-        public XmlElement XmlState
-        {
-            get { return SavedState; }
-            set { SavedState = value; }
-        }
-
-        /// <summary>Draws the panel with its right edge at leftBorder; true when the bar draws a separator after it.</summary>
-        public bool Draw(Graphics graphics, int leftBorder, bool layoutChanged)
-        {
-            return DrawPanel(graphics, leftBorder, layoutChanged);
-        }
-
         public virtual bool DrawPanel(Graphics gr, int leftBorder, bool shouldUpdateLocations)
         {
             bool icon = DrawIcon(gr, leftBorder, shouldUpdateLocations);
@@ -181,11 +140,6 @@ namespace com.TalnoNor.Trading.controls.element
 
         public virtual void RefreshTooltip()
         {
-        }
-
-        public void RefreshToolTip()
-        {
-            RefreshTooltip();
         }
 
         public virtual Cursor GetCursor()
@@ -262,28 +216,10 @@ namespace com.TalnoNor.Trading.controls.element
             set { SavedState = value; }
         }
 
-        /// <summary>BlocksContextMenu under the new status bar's name.</summary>
-        public bool SuppressContextMenu
-        {
-            get { return BlocksContextMenu; }
-        }
-
-        /// <summary>CanDraw under the new status bar's name (it draws a panel that is shown and available).</summary>
-        public bool IsAvailable
-        {
-            get { return CanDraw; }
-        }
-
         /// <summary>The bar the panel sits on (refreshed when the user switches the panel on or off).</summary>
         public StatusBarControl Owner
         {
             get { return _parent; }
-        }
-
-        /// <summary>OnInvalidated under the new status bar's name (its tick invalidates every panel, then calls this).</summary>
-        public void UpdateState()
-        {
-            OnInvalidated();
         }
     }
 }

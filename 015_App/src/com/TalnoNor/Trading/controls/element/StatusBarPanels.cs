@@ -34,7 +34,7 @@ namespace com.TalnoNor.Trading.controls.element
 			ZoneComboBox = new AdvancedComboBox();
 			ZoneComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
 			ZoneComboBox.MinDropDownWidth = _width;
-			ZoneComboBox.Size = new Size(0, StatusBar.PanelHeight);
+			ZoneComboBox.Size = new Size(0, StatusBar.mineHeight);
 			ZoneComboBox.DrawAsDisabled = true;
 			ZoneComboBox.SelectedValueChanged += CmbTimeZone_Changed;
 			// Also handled when the current item is picked again, so choosing the customize entry
@@ -46,7 +46,7 @@ namespace com.TalnoNor.Trading.controls.element
 
 		public override void LoadTooltip()
 		{
-			_toolTipPattern = AppPaths.Localization.GetText("NewStatusBar.DateTimePanelForStatusBar.tooltip");
+			_toolTipPattern = Charting.Localization2.Translate("NewStatusBar.DateTimePanelForStatusBar.tooltip");
 		}
 
 		public override string ToString()
@@ -59,7 +59,7 @@ namespace com.TalnoNor.Trading.controls.element
 		{
 			// The date tooltip is refreshed on every mouse move over the bar, not just over this
 			// panel, so the date stays current between redraws.
-			var serverTime = ApplicationContext.getInstance().GetTimeSettings().GetTime(Utils.ServerUtcTime /* now, in UTC, which GetTime converts */, ApplicationContext.getInstance().IceConnection.DCache);
+			var serverTime = ApplicationContext.getInstance().GetSettings().ToLocalTime(Utils.ServerUtcTime /* now, in UTC, which GetTime converts */, ApplicationContext.getInstance().IceConnection.DCache);
 			SetTooltip(serverTime);
 		}
 
@@ -71,7 +71,7 @@ namespace com.TalnoNor.Trading.controls.element
 				TimeZoneSelectorForm.Instance.Show();
 			else
 			{
-				ApplicationContext.getInstance().GetTimeSettings().SetTimeZone(((Utils.ComboItem)ZoneComboBox.SelectedItem).value.ToString());
+				ApplicationContext.getInstance().GetSettings().SetTimeZone(((Utils.ComboItem)ZoneComboBox.SelectedItem).value.ToString());
 				WorkspaceManager.Instance.UpdateAllSettings();
 
 				// Focus goes back to the status bar so the drop-down list closes and stops taking
@@ -81,17 +81,17 @@ namespace com.TalnoNor.Trading.controls.element
 					ZoneComboBox.Parent.Focus();
 				}
 
-				_parent.UpdatePanel();
+				_parent.Invalidate();
 			}
 
 		}
 
 		public override bool DrawPanel(Graphics gr, int leftBorder, bool shouldUpdateLocations)
 		{
-			var serverTime = ApplicationContext.getInstance().GetTimeSettings().GetTime(Utils.ServerUtcTime /* now, in UTC, which GetTime converts */, ApplicationContext.getInstance().IceConnection.DCache);
+			var serverTime = ApplicationContext.getInstance().GetSettings().ToLocalTime(Utils.ServerUtcTime /* now, in UTC, which GetTime converts */, ApplicationContext.getInstance().IceConnection.DCache);
 			SetTooltip(serverTime);
 			// The label is the time plus the zone prefix, for example "14:05:09 (UTC+01:00)".
-			var time = String.Concat(serverTime.ToString("HH:mm:ss"), GetTimeZoneLabel(ApplicationContext.getInstance().GetTimeSettings().GetTimeZone()));
+			var time = String.Concat(serverTime.ToString("HH:mm:ss"), GetTimeZoneLabel(ApplicationContext.getInstance().GetSettings().GetTimeZone()));
 			SizeF size = gr.MeasureString(time, _parent.Font);
 			// Centers the text in the 128 px panel: text 100 px wide gives an offset of 14.
 			var leftOffset = (_width - size.Width) / 2;
@@ -103,7 +103,7 @@ namespace com.TalnoNor.Trading.controls.element
 				ZoneComboBox.Location = new Point((int)(leftBorder - _width + leftOffset), StatusBar.TextTopPadding);
 			}
 
-			var brush = _parent._selectedPanel == this ? StatusBar.HoverTextBrush : StatusBar.TextBrush;
+			var brush = _parent.CurrentItemHovered == this ? StatusBar.HoverTextBrush : StatusBar.TextBrush;
 			// The theme's text drawing at a point with no shadow brush: the text alone, at (x, y).
 			ThemeManager.DrawShadowedTextAt(time, _parent.Font, gr, brush, null, leftBorder - _width + leftOffset, StatusBar.TextTopPadding, null);
 			return true;
@@ -127,7 +127,7 @@ namespace com.TalnoNor.Trading.controls.element
 				ZoneComboBox.Items.Add(info);
 			}
 
-			UiHelper.SelectComboItem(ZoneComboBox, ApplicationContext.getInstance().GetTimeSettings().GetTimeZoneId());
+			UiHelper.SelectComboItem(ZoneComboBox, ApplicationContext.getInstance().GetSettings().GetTimeZoneId());
 
 			ZoneComboBox.DroppedDown = true;
 			ZoneComboBox.Focus();
@@ -140,11 +140,11 @@ namespace com.TalnoNor.Trading.controls.element
 		public static List<Utils.ComboItem> BuildZoneItems()
 		{
 			var items = new List<Utils.ComboItem>();
-			items.Add(new Utils.ComboItem(AppPaths.Localization.GetText("screen.TimeZoneSelector.TIMEZONE_LOCAL") + GetTimeZoneLabel(TimeZoneInfo.Local), "local"));
-			items.Add(new Utils.ComboItem(AppPaths.Localization.GetText("screen.TimeZoneSelector.TIMEZONE_SERVER"), "server"));
+			items.Add(new Utils.ComboItem(Charting.Localization2.Translate("screen.TimeZoneSelector.TIMEZONE_LOCAL") + GetTimeZoneLabel(TimeZoneInfo.Local), "local"));
+			items.Add(new Utils.ComboItem(Charting.Localization2.Translate("screen.TimeZoneSelector.TIMEZONE_SERVER"), "server"));
 			var tzInfo = new List<TimeZoneInfo>();
 
-			foreach (var id in ApplicationContext.getInstance().GetTimeSettings().TimeZonesIds)
+			foreach (var id in ApplicationContext.getInstance().GetSettings().TimeZonesIds)
 			{
 				// FindSystemTimeZoneById throws for an id that is not known on this machine, so a
 				// single unknown configured id stops the list from being built.
@@ -163,14 +163,14 @@ namespace com.TalnoNor.Trading.controls.element
 
 			foreach (var info in tzInfo)
 			{
-				var id = AppPaths.Localization.GetText("screen.TimeZoneSelector.ZoneId." + info.Id, new string[] { GetTimeZoneLabel(info) }, null);
+				var id = AppPaths.Localization.GetString("screen.TimeZoneSelector.ZoneId." + info.Id, new string[] { GetTimeZoneLabel(info) }, null);
 				// When the lookup returns the key itself, there is no localized name, so the
 				// system display name is used instead.
 				id = id == ("screen.TimeZoneSelector.ZoneId." + info.Id) ? info.DisplayName : id;
 				items.Add(new Utils.ComboItem(id, info.Id));
 			}
 
-			items.Add(new Utils.ComboItem(AppPaths.Localization.GetText("screen.TimeZoneSelector.Customize"), DateTimePanelForStatusBar.Others));
+			items.Add(new Utils.ComboItem(Charting.Localization2.Translate("screen.TimeZoneSelector.Customize"), DateTimePanelForStatusBar.Others));
 			return items;
 		}
 
@@ -311,7 +311,7 @@ namespace com.TalnoNor.Trading.controls.element
 
 		public override bool DrawPanel(Graphics gr, int leftBorder, bool shouldUpdateLocations)
 		{
-			var isHover = _parent._selectedPanel == this;
+			var isHover = _parent.CurrentItemHovered == this;
 
 			Image image;
 			Brush brush;
@@ -359,8 +359,8 @@ namespace com.TalnoNor.Trading.controls.element
 
 		public override void LoadTooltip()
 		{
-			_themeLockTooltip = AppPaths.Localization.GetText("NewStatusBar.TradingLockPanelForStatusBar.LockTooltip");
-			_themeNormalTooltip = AppPaths.Localization.GetText("NewStatusBar.TradingLockPanelForStatusBar.UnlockTooltip");
+			_themeLockTooltip = Charting.Localization2.Translate("NewStatusBar.TradingLockPanelForStatusBar.LockTooltip");
+			_themeNormalTooltip = Charting.Localization2.Translate("NewStatusBar.TradingLockPanelForStatusBar.UnlockTooltip");
 			UpdateTooltip();
 		}
 
@@ -376,10 +376,10 @@ namespace com.TalnoNor.Trading.controls.element
 			_lockTradingImage = OrBlank(theme.GetBitmap("f_statusbar.terminal_lock_default.png", false));
 			_lockTradingHoverImage = OrBlank(theme.GetBitmap("f_statusbar.terminal_lock_hover.png", false));
 			var colors = theme.Colors;
-			_normalTradingBrush = AppPaths.Themer.GetBrushFromString(colors.StatusBar_LockTrading_Button_BackgroundLockedDefaultColor);
-			_hoverTradingBrush = AppPaths.Themer.GetBrushFromString(colors.StatusBar_LockTrading_Button_BackgroundLockedHoverColor);
-			_normalEnvironmentBrush = AppPaths.Themer.GetBrushFromString(colors.StatusBar_LockTrading_Button_BackgroundUnlockedDefaultColor);
-			_hoverEnvironmentBrush = AppPaths.Themer.GetBrushFromString(colors.StatusBar_LockTrading_Button_BackgroundUnlockedHoverColor);
+			_normalTradingBrush = ChartStyles.BrushCache.GetBrush(colors.StatusBar_LockTrading_Button_BackgroundLockedDefaultColor);
+			_hoverTradingBrush = ChartStyles.BrushCache.GetBrush(colors.StatusBar_LockTrading_Button_BackgroundLockedHoverColor);
+			_normalEnvironmentBrush = ChartStyles.BrushCache.GetBrush(colors.StatusBar_LockTrading_Button_BackgroundUnlockedDefaultColor);
+			_hoverEnvironmentBrush = ChartStyles.BrushCache.GetBrush(colors.StatusBar_LockTrading_Button_BackgroundUnlockedHoverColor);
 		}
 
 		private void UpdateTooltip()
@@ -396,8 +396,8 @@ namespace com.TalnoNor.Trading.controls.element
 			// The panel counts as shown only when the localization key is absent and the
 			// FUNCTION_TRADING action is allowed.
 			TradingLockForStatusBarIsVisible
-				= !AppPaths.Localization.KeyExists("newStatusBar.lockTradingPanel")
-				  && ApplicationContext.getInstance().IceConnection.CheckAction("FUNCTION_TRADING", null);
+				= !AppPaths.Localization.HasKey("newStatusBar.lockTradingPanel")
+				  && ApplicationContext.getInstance().IceConnection.IsFunctionAllowed("FUNCTION_TRADING", null);
 			// The lock is re-applied only in the Trading state and only after the last dialog
 			// result was true.
 			if (_connectionState == BrokerResponses.ConnectionState.Trading && _ignoreDialogAutoDockPnlStatusChange)
@@ -440,12 +440,12 @@ namespace com.TalnoNor.Trading.controls.element
 		{
 			_normalImage = ThemeManager.GetInstance().CurrentTheme.GetBitmap("f_statusbar.event_log.png", false);
 			_hoverImage = ThemeManager.GetInstance().CurrentTheme.GetBitmap("f_statusbar.event_log_hover.png", false);
-			_hoverBrush = AppPaths.Themer.GetBrushFromString(ThemeManager.GetInstance().CurrentTheme.Colors.Button_Toolbar_BackgroundHoverColor);
+			_hoverBrush = ChartStyles.BrushCache.GetBrush(ThemeManager.GetInstance().CurrentTheme.Colors.Button_Toolbar_BackgroundHoverColor);
 		}
 
 		public override void LoadTooltip()
 		{
-			_toolTip = AppPaths.Localization.GetText("NewStatusBar.EventLogPanelForStatusBar.tooltip");
+			_toolTip = Charting.Localization2.Translate("NewStatusBar.EventLogPanelForStatusBar.tooltip");
 		}
 
 		public override void AfterLastClientDetached()
@@ -463,7 +463,7 @@ namespace com.TalnoNor.Trading.controls.element
 		{
 			// The icon stays highlighted while the event log window is open, even when the pointer
 			// is elsewhere.
-			var isHover = _parent._selectedPanel == this || EventLogWindow.IsOpen;
+			var isHover = _parent.CurrentItemHovered == this || EventLogWindow.IsOpen;
 			Image image = isHover
 				? _hoverImage
 				: _normalImage;

@@ -14,8 +14,8 @@ namespace com.TalnoNor.Trading.controls.element
 	{
 		public static bool? ShowDialogScreen(Rectangle buttonBounds)
 		{
-			string lockText = AppPaths.Localization.GetText("NewStatusBar.TradingLockPanelForStatusBar.LockTooltip");
-			string unlockText = AppPaths.Localization.GetText("NewStatusBar.TradingLockPanelForStatusBar.UnlockTooltip");
+			string lockText = Charting.Localization2.Translate("NewStatusBar.TradingLockPanelForStatusBar.LockTooltip");
+			string unlockText = Charting.Localization2.Translate("NewStatusBar.TradingLockPanelForStatusBar.UnlockTooltip");
 			if (Utils.IsEnabled)
 			{
 				MessageBox.Show(unlockText, global::Resources.AppTitles.GetTitle(), MessageBoxButtons.OK, MessageBoxIcon.Information);

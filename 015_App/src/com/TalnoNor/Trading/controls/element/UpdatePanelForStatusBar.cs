@@ -82,7 +82,7 @@ namespace com.TalnoNor.Trading.controls.element
             }
 
             // Calculate current button bounds
-            var target = itemBorders;
+            var target = Bounds;
             target.Inflate(-ELEMENTS_PADDING, -ELEMENTS_PADDING);
 
             // Update location of button by parent position
@@ -190,7 +190,7 @@ namespace com.TalnoNor.Trading.controls.element
         {
             // The status bar's own font (12px regular), the one the other status-bar panels draw with.
             _font = _parent.Font;
-            _notificationText = Localizer.GetString("NewStatusBar.Update");
+            _notificationText = Charting.Localization2.Translate("NewStatusBar.Update");
             // The width depends on the localized text and font, so it is measured again after they
             // change.
             SetIconWidth();

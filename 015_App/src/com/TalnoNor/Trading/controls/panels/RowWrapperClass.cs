@@ -26,19 +26,19 @@ namespace com.TalnoNor.Trading.controls.panels
                 // Color1 carries the increment colour and Color2 the decrement colour; callBack
                 // reads them back in the same order.
                 PairColor pairColorLp = new PairColor(ImpactIncrementColor, ImpactDecrementColor);
-                pairColorLp.ColorText1 = Localizer.Get("PairColorSelector.Increment");
-                pairColorLp.ColorText2 = Localizer.Get("PairColorSelector.Decrement");
+                pairColorLp.ColorText1 = Charting.Localization2.Translate("PairColorSelector.Increment");
+                pairColorLp.ColorText2 = Charting.Localization2.Translate("PairColorSelector.Decrement");
                 DynProperty dynPropertyLP = new DynProperty("property.ImpactColors", pairColorLp, 183, "property.colors_param");
-                dynPropertyLP.PropertyComment = Localizer.Get("property.ImpactColors");
+                dynPropertyLP.PropertyComment = Charting.Localization2.Translate("property.ImpactColors");
                 vector.Add(dynPropertyLP);
 
                 PairColor pairColorCol = new PairColor(AfterTradeIncrementColor, AfterTradeDecrementColor);
-                pairColorCol.ColorText1 = Localizer.Get("PairColorSelector.Increment");
-                pairColorCol.ColorText2 = Localizer.Get("PairColorSelector.Decrement");
+                pairColorCol.ColorText1 = Charting.Localization2.Translate("PairColorSelector.Increment");
+                pairColorCol.ColorText2 = Charting.Localization2.Translate("PairColorSelector.Decrement");
                 // Shares the group key and type code of the impact entry, so both pairs are listed
                 // together.
                 dynPropertyLP = new DynProperty("property.AfterTradeColors", pairColorCol, 183, "property.colors_param");
-                dynPropertyLP.PropertyComment = Localizer.Get("property.AfterTradeColors");
+                dynPropertyLP.PropertyComment = Charting.Localization2.Translate("property.AfterTradeColors");
                 vector.Add(dynPropertyLP);
 
                 return vector;

@@ -94,9 +94,9 @@ namespace com.TalnoNor.Trading.controls.screen
 
         public void Localize()
         {
-            FontFamily = AppContext2.Current2().GetFontManager().MediaFontFamily;
+            FontFamily = AppContext2.Current2().GetFonts().MediaFontFamily;
             // When this key is enabled, the logo and all label texts are left unset.
-            if (Localizer.IsEnabled("AboutScr.PanelBody"))
+            if (Localizer.IsHidden("AboutScr.PanelBody"))
                 return;
 
             LogoImage = ThemeResources.GetBitmapSource(AppContext2.Current2().ThemeColors.GetBitmap(
@@ -104,24 +104,24 @@ namespace com.TalnoNor.Trading.controls.screen
 
             string GetLabelText(string key, string value)
             {
-                if (Localizer.IsRightToLeftLang())
+                if (Localizer.IsRightToLeft())
                     return $"{value} \u200F{key}\u200F";
                 return $"{key} {value}";
             }
 
-            ProductVersion = GetLabelText(Localizer.GetString("AboutScr.ProductVersion"), Utils.GetVersionLabel());
-            InstallerVersion = GetLabelText(Localizer.GetString(("AboutScr.Version")), UiHelper.GetApplicationVersion());
-            ReleaseLab = GetLabelText(Localizer.GetString(("screen.about.dateBuild")), Utils.GetRuntimeExecuteFileEditingTime().ToShortDateString());
-            Build = GetLabelText(Localizer.GetString(("AboutScr.Architecture")), UiHelper.Is64Bit ? "x64" : "x86");
+            ProductVersion = GetLabelText(Charting.Localization2.Translate("AboutScr.ProductVersion"), Utils.GetVersionLabel());
+            InstallerVersion = GetLabelText(Charting.Localization2.Translate(("AboutScr.Version")), UiHelper.GetApplicationVersion());
+            ReleaseLab = GetLabelText(Charting.Localization2.Translate(("screen.about.dateBuild")), Utils.GetRuntimeExecuteFileEditingTime().ToShortDateString());
+            Build = GetLabelText(Charting.Localization2.Translate(("AboutScr.Architecture")), UiHelper.Is64Bit ? "x64" : "x86");
             {
                 Trademarks = "© 2017-2026 VeldeLix Global LTD.";
                 // Each line is shown only while its key is not enabled. Hidden still reserves the
                 // line's space in the layout.
-                TrademarksVisibility = Localizer.IsEnabled("screen.about.copyright")
+                TrademarksVisibility = Localizer.IsHidden("screen.about.copyright")
                     ? Visibility.Hidden
                     : Visibility.Visible;
-                Copyrights = Localizer.GetString("screen.about.copyrightLinkLabel");
-                CopyrightsVisibility = Localizer.IsEnabled("screen.about.copyrightLinkLabel")
+                Copyrights = Charting.Localization2.Translate("screen.about.copyrightLinkLabel");
+                CopyrightsVisibility = Localizer.IsHidden("screen.about.copyrightLinkLabel")
                     ? Visibility.Hidden
                     : Visibility.Visible;
             }
@@ -130,7 +130,7 @@ namespace com.TalnoNor.Trading.controls.screen
         public static void ShowDialog(String appName)
         {
             // The localized caption takes appName as its {0} argument.
-            var dlg = new AboutSceenWPF(String.Format(Localizer.GetString("AboutScr.About"), appName));
+            var dlg = new AboutSceenWPF(String.Format(Charting.Localization2.Translate("AboutScr.About"), appName));
             dlg.ShowDialog();
         }
 

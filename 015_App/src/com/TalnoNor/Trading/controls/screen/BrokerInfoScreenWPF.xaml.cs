@@ -63,12 +63,12 @@ namespace com.TalnoNor.Trading.controls.screen
         {
             Theme themeManager = AppContext2.Current2().ThemeColors;
             this.Resources.MergedDictionaries.Add(ThemeResources.GetCollectionColorFromTheme(themeManager));
-            LogoImage.Source = ThemeResources.ToImageSource(themeManager.GetBitmap("g_login.login_branding.png", false));
+            LogoImage.Source = ThemeResources.GetBitmapSource(themeManager.GetBitmap("g_login.login_branding.png", false));
         }
 
         public void Localize()
         {
-            Caption.Text = Localizer.GetString("screen.brokerinformation");
+            Caption.Text = Charting.Localization2.Translate("screen.brokerinformation");
         }
 
         protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
@@ -134,7 +134,7 @@ namespace com.TalnoNor.Trading.controls.screen
                         Foreground = new SolidColorBrush(fontColor),
                         HorizontalContentAlignment = System.Windows.HorizontalAlignment.Center,
                         VerticalContentAlignment = System.Windows.VerticalAlignment.Center,
-                        FontFamily = AppContext2.Current2().GetFontManager().MediaFontFamily,
+                        FontFamily = AppContext2.Current2().GetFonts().MediaFontFamily,
                         FontSize = 12,
                         FontWeight = System.Windows.FontWeights.Bold
                     };

@@ -31,17 +31,17 @@ namespace com.TalnoNor.Trading.controls.builder.screens
                 for (int i = 0; i < item.ColumnCount(); i++)
                 {
                     ColumnParams colParam = item.GetColumnParams(i);
-                    if (!colParam.IsHidden && !AppPaths.GenericHelper.IsIgnoredColumn(colParam.SystemName))
+                    if (!colParam.Hidden && !AppPaths.GenericHelper.IsIgnoredColumn(colParam.HeaderKey))
                     {
                         // Indexes 0 to 9 get one extra space so names line up with two-digit
                         // indexes, e.g. "[3]" and "[12]" both end in the same column.
                         string s = string.Format("        /// [{0}]        {1}", i, (i > 9 ? "" : " "));
-                        s += AppPaths.GenericHelper.GetOriginColumnName(colParam.SystemName, "en");
+                        s += Charting.Localization2.TranslateIn(colParam.HeaderKey, "en");
                         // Pads the English name out to column 52 and the localized name to column
                         // 81; a longer value is left as is and pushes later columns right.
                         if (s.Length < 52)
                             s = s.PadRight(52);
-                        s += AppPaths.GenericHelper.GetColumnName(colParam.SystemName);
+                        s += Charting.Localization2.Translate(colParam.HeaderKey);
                         if (s.Length < 81)
                             s = s.PadRight(81);
                         

@@ -324,7 +324,7 @@ namespace com.TalnoNor.Trading.controls.element.OnBoarding
                     // When this flag is set, a ".Validity" variant is tried first, and the plain
                     // path is the fallback if no variant exists. For example, "step.png" becomes
                     // "step.Validity.png", without its folder.
-                    if (!Localizer.GetFlag("AdditionalProperty.ChangeValidityToTIF"))
+                    if (!Localizer.GetBoolean("AdditionalProperty.ChangeValidityToTIF"))
                         bitmap = AppContext2.Current2().ThemeColors.GetBitmap(Items[index].Path(), false);
                     else
                         bitmap = AppContext2.Current2().ThemeColors.GetBitmap($"{imageName}.Validity{extension}", false) ?? AppContext2.Current2().ThemeColors.GetBitmap(Items[index].Path(), false);
@@ -383,7 +383,7 @@ namespace com.TalnoNor.Trading.controls.element.OnBoarding
             CloseButton.Margin = new Thickness(0, 51 + (PictureCanvas.ActualHeight - actualMaxImageHeight) / 2, (PictureCanvas.ActualWidth - actualMaxImageWidth) / 2 + 1, 0);
 
             Brush color = item.IsUnderlined() ? AppContext2.Current2().ThemeColors.Brushes.Opal1() : AppContext2.Current2().ThemeColors.Brushes.Onyx();
-            string text = Localizer.GetString(item.LocalizationKey());
+            string text = Charting.Localization2.Translate(item.LocalizationKey());
 
             double canvasLeft = 0f;
             // canvasTop is only a marker and is never used as a position. It becomes positive only
@@ -478,7 +478,7 @@ namespace com.TalnoNor.Trading.controls.element.OnBoarding
             // does nothing, because ShowWindow sets _window only after construction.
             if (_window != null)
             {
-                StartButtonText = Localizer.GetString("onBoardingWindow.startButton");
+                StartButtonText = Charting.Localization2.Translate("onBoardingWindow.startButton");
                 _window.PagingControl.Localize();
                 _window.UpdatePictureCanvas();
             }
@@ -530,7 +530,7 @@ namespace com.TalnoNor.Trading.controls.element.OnBoarding
             label.SetValue(HorizontalAlignmentProperty, HorizontalAlignment.Center);
             label.SetValue(MarginProperty, new Thickness(0, 5, 0, 0));
             label.SetValue(Grid.RowProperty, 1);
-            label.Content = Localizer.GetString(text.LocalizationKey());
+            label.Content = Charting.Localization2.Translate(text.LocalizationKey());
 
             grid.Children.Add(label);
 

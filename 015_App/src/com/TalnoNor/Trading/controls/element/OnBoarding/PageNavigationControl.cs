@@ -65,8 +65,8 @@ namespace com.TalnoNor.Trading.controls.element.OnBoarding
 
         public void Localize()
         {
-            BackText = global::Localization.Localizer.GetString("ContextPageNavigationControl.Back");
-            NextText = global::Localization.Localizer.GetString("ContextPageNavigationControl.Next");
+            BackText = Charting.Localization2.Translate("ContextPageNavigationControl.Back");
+            NextText = Charting.Localization2.Translate("ContextPageNavigationControl.Next");
         }
     }
 }
