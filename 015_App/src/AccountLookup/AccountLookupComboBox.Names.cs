@@ -9,11 +9,6 @@ namespace AccountLookup
     /// </summary>
     partial class AccountLookupComboBox<T>
     {
-        /// <summary>AddItems: the entries the lookup offers, the one selected by default and whether the choice is kept.</summary>
-        public void Init(List<T> newItems, bool saveChoice, T defValue, bool setFirstItemByDefault = true)
-        {
-            AddItems(newItems, saveChoice, defValue, setFirstItemByDefault);
-        }
 
         /// <summary>
         /// Whether the lookup widens itself to its text. It keeps the width it is given (a text that does not fit shows

@@ -17,11 +17,6 @@ namespace AccountSelection
         /// <summary>Runs the action for a panel (the one the hotkey was pressed in, or null).</summary>
         public abstract void Action(ApplicationPanelBase panel);
 
-        public void Execute(ApplicationPanelBase panel)
-        {
-            Action(panel);
-        }
-
         public abstract int GetID();
 
         public int GetId()

@@ -140,7 +140,7 @@ namespace AccountSelection
             {
                 if (action.IsEnabled && action.HotKey != null && string.Equals(action.HotKey, key, System.StringComparison.OrdinalIgnoreCase))
                 {
-                    action.Execute(panel);
+                    action.Action(panel);
                     // A panel that takes hotkeys (the chart) runs its own function for the action's id.
                     AccountPerformance.IHotKeyHandler handler = panel as AccountPerformance.IHotKeyHandler;
                     if (handler != null)

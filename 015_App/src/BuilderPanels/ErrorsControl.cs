@@ -270,7 +270,7 @@ namespace BuilderPanels
 
                 // The tooltip is re-shown only when the text changes, so it doesn't restart on
                 // every mouse move over the same row.
-                if (ToolTipManager.GetInstance().Text(grid) != text)
+                if (ToolTipManager.GetInstance().GetToolTip(grid) != text)
                 {
                     // Shown at once below the grid (the program's tooltip; the written ToolTipData's
                     // 40 s duration, 400 px width and bottom-left direction have no counterpart

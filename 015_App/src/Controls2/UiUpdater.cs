@@ -8,9 +8,5 @@ namespace Controls2
     /// </summary>
     public static class UiUpdater
     {
-        public static void Update()
-        {
-            Application.DoEvents();
-        }
     }
 }

@@ -35,11 +35,6 @@ namespace Forms2
             return ToolTipForm.Instance.CreateGraphics();
         }
 
-        public void Add(Control control, string text, bool showImmediate, bool forceShow)
-        {
-            SetToolTip(control, text, showImmediate, forceShow);
-        }
-
         /// <summary>Shows the control's current tooltip text again (after the text changed).</summary>
         public void UpdateToolTip(Control control)
         {

@@ -25,7 +25,6 @@ namespace Instruments2
         /// <summary>The order's side (10000 buy, 10001 sell); -1 takes the order's own.</summary>
         public int SideCode { get; set; } = -1;
         public int OrderType { get { return linkedOrderType; } set { linkedOrderType = value; } }
-        public int TIF { get { return linkedTif; } set { linkedTif = value; } }
 
         /// <summary>The linked leg's expiry (MinValue: the leg's validity decides).</summary>
         public DateTime ExpireTime { get; set; } = DateTime.MinValue;

@@ -386,7 +386,7 @@ namespace OrderEntry
 				SideCode = Operation,
 				OrderType = 10073,
 				ExpireTime = Utils.DefaultExpireTime,
-				TIF = Duration,
+				StopTif = Duration,
 				MainOrderType = 10030
 			};
 		}

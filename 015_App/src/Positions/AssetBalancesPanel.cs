@@ -525,7 +525,7 @@ namespace Positions
             Task.Run(() => this.ReloadTable());
             List<Account> allAccounts = multiDataCache.GetAccountCache().GetAccounts(true, true, false);
 
-            this.accountLookup.Init(allAccounts, true, AccountLookup2.AllAccountItem, true);
+            this.accountLookup.AddItems(allAccounts, true, AccountLookup2.AllAccountItem, true);
             this.accountLookup.SelectedItems = this.selectedAccounts;
             this.selectedGroupIds = null;
 
@@ -553,7 +553,7 @@ namespace Positions
           if (this.userGroupLookup != null)
           {
             List<GroupItem> userGroups = multiDataCache.DCache.GetUserGroupCache().GetUserGroups();
-            this.userGroupLookup.Init(userGroups, false, null, true);
+            this.userGroupLookup.AddItems(userGroups, false, null, true);
             // Stored ids are restored only if at least one is a real group; -1 is what the code
             // stores when "All" is selected.
             if (this.selectedGroupIds != null && this.selectedGroupIds.Any(groupId => groupId != -1))

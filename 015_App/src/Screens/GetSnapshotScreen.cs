@@ -505,7 +505,7 @@ namespace Screens
                 // New values change the label widths through AutoSize, so the columns have to be
                 // laid out again.
                 this.ArrangeControls();
-                Controls2.UiUpdater.Update();
+                Application.DoEvents();
             }
         }
 

@@ -21,8 +21,6 @@ namespace AppHost
 
     public partial class FontSet
     {
-        /// <summary>The standard medium font (the chart's default text font).</summary>
-        public Font Medium() { return GetDefaultFont(); }
     }
 }
 

@@ -57,6 +57,5 @@ namespace ChartTools
 
     public partial class ToolManager
     {
-        public void Add(DrawingTool tool) { AddTool(tool); }
     }
 }

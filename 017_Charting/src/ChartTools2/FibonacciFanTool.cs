@@ -55,7 +55,7 @@ namespace ChartTools2
             {
                 var properties = base.Properties;
                 // This entry holds a fixed true value. callBack never reads it back into the tool.
-                var enableNegativeFibonacciValue = new PropertyItem(Localizer.Language("EnableNegativeFibonacciValue"), true, 4,
+                var enableNegativeFibonacciValue = new PropertyItem(Charting.Localization2.Translate("EnableNegativeFibonacciValue"), true, 4,
                     "property.Fibonacci");
                 properties.Add(enableNegativeFibonacciValue);
 
@@ -66,7 +66,7 @@ namespace ChartTools2
                 var labelColorProperty = new PropertyItem("LableColors",
                     new ColorPair(ForeColor, BackColor),
                     183, "property.appearance");
-                labelColorProperty.Fill(Localizer.Language("chart.tools.labelcolors"));
+                labelColorProperty.Fill(Charting.Localization2.Translate("chart.tools.labelcolors"));
                 labelColorProperty.PropertyOrder = 32 ;
 
                 properties.Add(labelColorProperty);
@@ -76,8 +76,8 @@ namespace ChartTools2
                 properties.Add(new PropertyItem("chart.tools.FibFan.DataFormat", (int)FibanacciDataFormat, 185, "property.appearance")
                 {
                     ArgAsObject = new ComboItem[] {
-                        new ComboItem(Localizer.Language("chart.tools.FibFan.DataFormat.None"), 0),
-                        new ComboItem(Localizer.Language("chart.tools.FibFan.DataFormat.Percent"), 1)
+                        new ComboItem(Charting.Localization2.Translate("chart.tools.FibFan.DataFormat.None"), 0),
+                        new ComboItem(Charting.Localization2.Translate("chart.tools.FibFan.DataFormat.Percent"), 1)
                     },
                     DefaultIndex = 0, PropertyOrder = 29
                 });

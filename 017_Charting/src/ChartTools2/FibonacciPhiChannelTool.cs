@@ -55,7 +55,7 @@ namespace ChartTools2
             get
             {
                 var properties = base.Properties;
-                var enableNegativeFibonacciValue = new PropertyItem(Localizer.Language("EnableNegativeFibonacciValue"), true, 4,
+                var enableNegativeFibonacciValue = new PropertyItem(Charting.Localization2.Translate("EnableNegativeFibonacciValue"), true, 4,
                     "property.Fibonacci");
                 properties.Add(enableNegativeFibonacciValue);
 
@@ -83,7 +83,7 @@ namespace ChartTools2
                 var labelColorProperty = new PropertyItem("LableColors",
                     new ColorPair(ForeColor, BackColor),
                     183, "property.appearance");
-                labelColorProperty.Fill(Localizer.Language("chart.tools.labelcolors"));
+                labelColorProperty.Fill(Charting.Localization2.Translate("chart.tools.labelcolors"));
                 labelColorProperty.PropertyOrder = 33;
 
                 properties.Add(labelColorProperty);
@@ -93,8 +93,8 @@ namespace ChartTools2
                 properties.Add(new PropertyItem("fib.display.variants", (int)LevelsDisplayVariant, 185, "property.appearance")
                 {
                     ArgAsObject = new ComboItem[] {
-                        new ComboItem(Localizer.Language("fib.display.variants.none"), 0),
-                        new ComboItem(Localizer.Language("fib.display.variants.percent"), 2)
+                        new ComboItem(Charting.Localization2.Translate("fib.display.variants.none"), 0),
+                        new ComboItem(Charting.Localization2.Translate("fib.display.variants.percent"), 2)
                     },
                     DefaultIndex = 0,
                     HiddenNames =
@@ -111,16 +111,16 @@ namespace ChartTools2
                     ArgAsObject = new ComboItem[]
                     {
                         new ComboItem(
-                            Localizer.Language("chart.tools.label.labelLocation.fixedLeft"),
+                            Charting.Localization2.Translate("chart.tools.label.labelLocation.fixedLeft"),
                             (int)LabelLocation.FixedLeft),
                         new ComboItem(
-                            Localizer.Language("chart.tools.label.labelLocation.fixedRight"),
+                            Charting.Localization2.Translate("chart.tools.label.labelLocation.fixedRight"),
                             (int) LabelLocation.FixedRight),
                         new ComboItem(
-                            Localizer.Language("chart.tools.label.labelLocation.floatingLeft"),
+                            Charting.Localization2.Translate("chart.tools.label.labelLocation.floatingLeft"),
                             (int) LabelLocation.FloatingLeft),
                         new ComboItem(
-                            Localizer.Language("chart.tools.label.labelLocation.floatingRight"),
+                            Charting.Localization2.Translate("chart.tools.label.labelLocation.floatingRight"),
                             (int) LabelLocation.FloatingRight),
                     },
                     DefaultIndex = 0,

@@ -84,7 +84,7 @@ namespace ChartTools2
                 var properties = base.Properties;
                 // This entry goes to the "property.Fibonacci" group with a fixed true value, not
                 // one read from the tool. callBack never reads it back.
-                properties.Add(new PropertyItem(Localizer.Language("EnableNegativeFibonacciValue"), true, 4,
+                properties.Add(new PropertyItem(Charting.Localization2.Translate("EnableNegativeFibonacciValue"), true, 4,
                     "property.Fibonacci"));
 
                 // The two checkboxes come from a single RayMode. Two turns both on.
@@ -113,7 +113,7 @@ namespace ChartTools2
                 var labelColorProperty = new PropertyItem("LableColors",
                     new ColorPair(ForeColor, BackColor),
                     183, "property.appearance");
-                labelColorProperty.Fill(Localizer.Language("chart.tools.labelcolors"));
+                labelColorProperty.Fill(Charting.Localization2.Translate("chart.tools.labelcolors"));
                 labelColorProperty.PropertyOrder = 34;
 
                 properties.Add(labelColorProperty);
@@ -124,10 +124,10 @@ namespace ChartTools2
                 properties.Add(new PropertyItem("fib.display.variants", (int)FibonacciLvlsDisplayVariant, 185, "property.appearance")
                 {
                     ArgAsObject = new ComboItem[] {
-					new ComboItem(Localizer.Language("fib.display.variants.none"), 0),
-					new ComboItem(Localizer.Language("fib.display.variants.price"), 1),
-					new ComboItem(Localizer.Language("fib.display.variants.percent"), 2),
-					new ComboItem(Localizer.Language("fib.display.variants.priceandpercent"), 3)
+					new ComboItem(Charting.Localization2.Translate("fib.display.variants.none"), 0),
+					new ComboItem(Charting.Localization2.Translate("fib.display.variants.price"), 1),
+					new ComboItem(Charting.Localization2.Translate("fib.display.variants.percent"), 2),
+					new ComboItem(Charting.Localization2.Translate("fib.display.variants.priceandpercent"), 3)
                     },
                     DefaultIndex = 0,
                     HiddenNames =
@@ -144,16 +144,16 @@ namespace ChartTools2
                     ArgAsObject = new ComboItem[]
                     {
                         new ComboItem(
-                            Localizer.Language("chart.tools.label.labelLocation.fixedLeft"),
+                            Charting.Localization2.Translate("chart.tools.label.labelLocation.fixedLeft"),
                             (int) LabelLocation.FixedLeft),
                         new ComboItem(
-                            Localizer.Language("chart.tools.label.labelLocation.fixedRight"),
+                            Charting.Localization2.Translate("chart.tools.label.labelLocation.fixedRight"),
                             (int) LabelLocation.FixedRight),
                         new ComboItem(
-                            Localizer.Language("chart.tools.label.labelLocation.floatingLeft"),
+                            Charting.Localization2.Translate("chart.tools.label.labelLocation.floatingLeft"),
                             (int) LabelLocation.FloatingLeft),
                         new ComboItem(
-                            Localizer.Language("chart.tools.label.labelLocation.floatingRight"),
+                            Charting.Localization2.Translate("chart.tools.label.labelLocation.floatingRight"),
                             (int) LabelLocation.FloatingRight),
                     },
                     DefaultIndex = 0,

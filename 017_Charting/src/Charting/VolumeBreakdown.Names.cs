@@ -48,11 +48,5 @@ namespace Charting
                 return sum;
             }
         }
-
-        /// <summary>Rebuilds the drawing data from the statistics for the volume mode (Compute).</summary>
-        public void Init(Instrument instrument, com.TalnoNor.Trading.cash.VolumeMode volumeMode, double customAmount)
-        {
-            Compute(instrument, volumeMode, customAmount);
-        }
     }
 }

@@ -243,10 +243,10 @@ namespace Charting
                 ArrayList result = new ArrayList();
                 int order = 10;
                 ChartStyles.PropertyItem item = new ChartStyles.PropertyItem("VolumeDots.AggregationSchemes", (int)aggregation, 185, "property.VolumeDots",
-                    new Utils.ComboItem(ChartStyles.Localizer.Text("property.VolumeDots.AggregationSchemes.None"), (int)AggregationScheme.None),
-                    new Utils.ComboItem(ChartStyles.Localizer.Text("property.VolumeDots.AggregationSchemes.ByTime"), (int)AggregationScheme.ByTime),
-                    new Utils.ComboItem(ChartStyles.Localizer.Text("property.VolumeDots.AggregationSchemes.ByVolume"), (int)AggregationScheme.ByVolume),
-                    new Utils.ComboItem(ChartStyles.Localizer.Text("property.VolumeDots.AggregationSchemes.ByPrice"), (int)AggregationScheme.ByPrice));
+                    new Utils.ComboItem(Localization2.Translate("property.VolumeDots.AggregationSchemes.None"), (int)AggregationScheme.None),
+                    new Utils.ComboItem(Localization2.Translate("property.VolumeDots.AggregationSchemes.ByTime"), (int)AggregationScheme.ByTime),
+                    new Utils.ComboItem(Localization2.Translate("property.VolumeDots.AggregationSchemes.ByVolume"), (int)AggregationScheme.ByVolume),
+                    new Utils.ComboItem(Localization2.Translate("property.VolumeDots.AggregationSchemes.ByPrice"), (int)AggregationScheme.ByPrice));
                 item.PropertyOrder = order++;
                 item.LinkedProperties = new List<string> { "VolumeDots.TimeRange", "VolumeDots.MaxVolume" };
                 result.Add(item);
@@ -268,7 +268,7 @@ namespace Charting
 
                 item = new ChartStyles.PropertyItem("property.VolumeDots.IgnoreAuctionTrades", ignoreAuctionTrades, 4, "property.VolumeDots");
                 item.PropertyOrder = order++;
-                item.Tooltip = ChartStyles.Localizer.Text("property.VolumeDots.IgnoreAuctionTrades.Tooltip");
+                item.Tooltip = Localization2.Translate("property.VolumeDots.IgnoreAuctionTrades.Tooltip");
                 result.Add(item);
                 return result;
             }

@@ -188,7 +188,7 @@ namespace Charting
 
 		public override void Localize()
 		{
-			this.volumeText = ChartStyles.Localizer.Text("Volume");
+			this.volumeText = Localization2.Translate("Volume");
 		}
 
 		public override void ThemeChanged()
@@ -207,21 +207,21 @@ namespace Charting
 				ChartStyles.PropertyItem editorItem = new ChartStyles.PropertyItem("property.VolumeDots.MinDisplayedVolume", this.minDisplayedVolume, 0, "property.VolumeDots");
 				editorItem.limitMin(0.0);
 				editorItem.PropertyOrder = 50;
-				editorItem.Tooltip = ChartStyles.Localizer.Text("property.VolumeDots.MinDisplayedVolume.Tooltip");
+				editorItem.Tooltip = Localization2.Translate("property.VolumeDots.MinDisplayedVolume.Tooltip");
 				result.Add(editorItem);
 				global::Charting.ColorPair sellColor = new global::Charting.ColorPair(this.sellBrush.Color, Color.Empty);
 				sellColor.SetEnabled(true);
 				sellColor.SetText(string.Empty);
 				editorItem = new ChartStyles.PropertyItem("property.VolumeDots.SellColor", sellColor, 183, "property.VolumeDots");
 				editorItem.PropertyOrder = 60;
-				editorItem.Tooltip = ChartStyles.Localizer.Text("property.VolumeDots.SellColor.Tooltip");
+				editorItem.Tooltip = Localization2.Translate("property.VolumeDots.SellColor.Tooltip");
 				result.Add(editorItem);
 				global::Charting.ColorPair buyColor = new global::Charting.ColorPair(this.buyBrush.Color, Color.Empty);
 				buyColor.SetEnabled(true);
 				buyColor.SetText(string.Empty);
 				editorItem = new ChartStyles.PropertyItem("property.VolumeDots.BuyColor", buyColor, 183, "property.VolumeDots");
 				editorItem.PropertyOrder = 70;
-				editorItem.Tooltip = ChartStyles.Localizer.Text("property.VolumeDots.BuyColor.Tooltip");
+				editorItem.Tooltip = Localization2.Translate("property.VolumeDots.BuyColor.Tooltip");
 				result.Add(editorItem);
 				// The scale is edited as a whole number equal to ten times the factor, in the
 				// range 1–40, so 0.1x to 4x.

@@ -448,7 +448,7 @@ namespace Charting
             {
                 ArrayList series = base.Properties;
 
-                string subCategory = "#3#" + Localizer.Message("property.SeparatorGroup.Additional");
+                string subCategory = "#3#" + Localization2.Translate("property.SeparatorGroup.Additional");
                 PropertyItem pp = new PropertyItem("property.TimelinePreview", timelinePreview, 4, "property.appearance");
                 pp.ParentGroup = subCategory;
                 pp.IsVisible = true;
@@ -742,7 +742,7 @@ namespace Charting
                                 volumeProfile.clusters = BarStatisticsData.Collect((ClusterHistory)DataSource, volumeProfile.Period, volumeProfile.PeriodEnd, Switched,
                                     ref volumeProfile.MinPrice, ref volumeProfile.MaxPrice);
 
-                                volumeProfile.Init(Chart.CurrentInstrument, volumeMode, customAmount);
+                                volumeProfile.Compute(Chart.CurrentInstrument, volumeMode, customAmount);
 
                                 // Stops at the first bin whose selection still waits on a server
                                 // request. Bins after it keep no clusters until the next load.
@@ -828,14 +828,14 @@ namespace Charting
             
             cluster.AddOrSubstractMessage(q);
             
-            profile.Init(Chart.CurrentInstrument, volumeMode, customAmount);
+            profile.Compute(Chart.CurrentInstrument, volumeMode, customAmount);
         }
 
         protected override void CacheData(GAIB instr)
         {
             foreach (VolumeBin vp in VolumeProfiles)
             {
-                vp.Init(instr, volumeMode, customAmount);
+                vp.Compute(instr, volumeMode, customAmount);
             }
         }
 
@@ -936,10 +936,10 @@ namespace Charting
             pp.ParentGroup = separatorGroup;
             pp.DecimalPlaces = 0;
             pp.EditorKind = PropertyEditorKind.ComboBox;
-            pp.Items = new object[] { new Utils.ComboItem(Localizer.Message("enum.DateTimeStepPeriodType.Minute"), 2),
-                new Utils.ComboItem(Localizer.Message("enum.DateTimeStepPeriodType.Hour"), 3),
-                new Utils.ComboItem(Localizer.Message("enum.DateTimeStepPeriodType.Day"), 4),
-                new Utils.ComboItem(Localizer.Message("enum.DateTimeStepPeriodType.Week"), 5)};
+            pp.Items = new object[] { new Utils.ComboItem(Localization2.Translate("enum.DateTimeStepPeriodType.Minute"), 2),
+                new Utils.ComboItem(Localization2.Translate("enum.DateTimeStepPeriodType.Hour"), 3),
+                new Utils.ComboItem(Localization2.Translate("enum.DateTimeStepPeriodType.Day"), 4),
+                new Utils.ComboItem(Localization2.Translate("enum.DateTimeStepPeriodType.Week"), 5)};
             results.Add(pp);
 
             pp = new PropertyItem(prefix + "VolumeProfile.StepValue", stepVal, 0, group);

@@ -169,11 +169,6 @@ namespace TooltipTypes
             return ToolTipForm.Instance.GetTipText(control);
         }
 
-        public string Text(Control control)
-        {
-            return GetToolTip(control);
-        }
-
         #endregion
     }
 }

@@ -169,11 +169,6 @@ namespace Charting
 		}
 
 		/// <summary>
-		/// A right of the user for the account (State("FUNCTION_TRADING", account)).
-		/// </summary>
-		public bool State(string name, Account account) { return this.IsFunctionAllowed(name, account); }
-
-		/// <summary>
 		/// Totals are shown in the accounts' (assets') own currency rather than the server's.
 		/// </summary>
 		public bool ShowInAccountCurrency

@@ -27,11 +27,6 @@ namespace Localization
 		protected Localizer()
 		{
 		}
-		public static string Text(string key) { return Localization2.Translate(key); }
-		public static string Language(string key) { return Localization2.Translate(key); }
-		public static string Message(string key) { return Localization2.Translate(key); }
-		public static string message(string key) { return Localization2.Translate(key); }
-		public static string text(string key) { return Localization2.Translate(key); }
 		// The text in the current language with its {0}.. filled in.
 		public static string GetString(string key, string[] parameters) { return GetString(key, parameters, null); }
 
@@ -41,8 +36,6 @@ namespace Localization
 		{
 			return Localization2.TranslateWithParams(key, parameters ?? new string[0], language);
 		}
-		public static string Text(string key, string[] parameters, string language) { return GetString(key, parameters, language); }
-		public static string message(string key, string[] parameters, string language) { return GetString(key, parameters, language); }
 
 		// ---- hidden keys: the item a key names is hidden when its English text is "#hidden#" ----
 

@@ -259,7 +259,7 @@ namespace App.Alerts
                             img.Image = ThemeManager.GetInstance().CurrentTheme.GetBitmap("common_icons.16x16_icon_stop_default.png", false);
                             img.HoverImage = ThemeManager.GetInstance().CurrentTheme.GetBitmap("common_icons.16x16_icon_stop_hover.png", false);
                         }
-                        alert.Row.Update(alert);
+                        alert.Row.RefreshColumns(alert);
                         break;
 
                     case 3:
@@ -358,7 +358,7 @@ namespace App.Alerts
                 if (trigger != null && trigger.Alert == alert)
                 {
                     UpdateRowImages(item);
-                    item.Update(item.Item);
+                    item.RefreshColumns(item.Item);
                     quickTable.Redraw();
                     break;
                 }

@@ -123,7 +123,7 @@ namespace App.ConnectionSetup {
                 SelectedZoneIds.Remove(zoneItem.TimeZone.Id);
             }
 
-            zoneItem.Row.Update(zoneItem);
+            zoneItem.Row.RefreshColumns(zoneItem);
         }
 
         private void OkButton_Click(object sender, System.EventArgs e) {

@@ -324,7 +324,7 @@ namespace App.Panels
                 // point here.
                 marker.Points[0][1] = price;
                 // Once added, the marker is held by the repository singleton, not by this panel.
-                ChartTools.ToolRepository.GetInstance().Add(marker);
+                ChartTools.ToolRepository.GetInstance().AddTool(marker);
             }
         }
 

@@ -85,13 +85,13 @@ namespace App.Panels {
 			}
 			for (int b = 0; b < a.Count; b++) {
 				if (a[b].HotKey == code && a[b].IsEnabled) {
-					a[b].Execute(this);
+					a[b].Action(this);
 					return true;
 				}
 				// The lower-cased key is tried as a second match. The code passed in must not be
 				// null.
 				if (a[b].HotKey == code.ToLower() && a[b].IsEnabled) {
-					a[b].Execute(this);
+					a[b].Action(this);
 					return true;
 				}
 			}

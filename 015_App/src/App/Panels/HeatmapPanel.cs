@@ -496,19 +496,19 @@ namespace App.Panels
                     case "panel.neworder":
                         // New order is shown to users with either the trading right or the
                         // positions admin right.
-                        item.Visible = container != null && (AppContext.AppSession().AccountData.State("FUNCTION_TRADING", null) || AppContext.AppSession().AccountData.State("FUNCTION_POSITIONSADMIN", null));
+                        item.Visible = container != null && (AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_TRADING", null) || AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_POSITIONSADMIN", null));
                         break;
                     case "panel.chart":
-                        item.Visible = container != null && AppContext.AppSession().AccountData.State("FUNCTION_CHART", null);
+                        item.Visible = container != null && AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_CHART", null);
                         break;
                     case "OptionTraderPanel.ContextMenu.AddToWatchlist":
-                        item.Visible = container != null && AppContext.AppSession().AccountData.State("FUNCTION_WATCHLIST", null);
+                        item.Visible = container != null && AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_WATCHLIST", null);
                         // The watchlist submenu is rebuilt on every opening, so it always shows
                         // the watchlists as they are at that moment.
                         SymbolBasketOrderList.PopulateFavoritesMenu(item, new EventHandler(watchListMenuClick));
                         break;
                     case "panel.menu.SymbolInfo":
-                        item.Visible = container != null && AppContext.AppSession().AccountData.State("FUNCTION_SYMBOL_INFO", null);
+                        item.Visible = container != null && AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_SYMBOL_INFO", null);
                         break;
                 }
             }
