@@ -84,6 +84,12 @@ namespace Tests.Panels015
             // The user's order confirmation is off, as a strategy that trades on its own runs.
             bool confirm = com.TalnoNor.Trading.util.Utils.SilentConfirmation;
             com.TalnoNor.Trading.util.Utils.SilentConfirmation = false;
+            // The control the program's UI work goes to (the main window, in the program): one of this thread, whose
+            // messages the waits below handle.
+            System.Windows.Forms.Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            System.Windows.Forms.Control uiThread = new System.Windows.Forms.Control();
+            uiThread.CreateControl();
+            Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
             try
             {
                 strategy.Mode = Indicators.CustomColumnFactory.ModeOff;
@@ -93,7 +99,7 @@ namespace Tests.Panels015
                 Assert.True(manager.AttachStrategy(strategy, strategy.InstrumentDescription, strategy.Period, strategy.TimeFrameInfo.HistoryType));
 
                 App.AutoTrading.AutoTradingPanel.RunStrategy(strategy);
-                Assert.True(Tests.Core018.PositionTests.WaitFor(() => OwnTrading(cache, strategy, 1)), "no own order and position of 1: " + State(strategy));
+                Assert.True(Tests.Core018.PositionTests.WaitFor(() => { System.Windows.Forms.Application.DoEvents(); return OwnTrading(cache, strategy, 1); }), "no own order and position of 1: " + State(strategy));
 
                 App.AutoTrading.AutoTradingPanel.StartStrategy(strategy);
                 Assert.Equal(Indicators.CustomColumnFactory.ModeOff, strategy.Mode);
@@ -101,7 +107,7 @@ namespace Tests.Panels015
                 properties.OfType<DynProperty>().Single(p => p.Name.EndsWith("Amount")).Value = 3;
                 App.AutoTrading.AutoTradingPanel.ApplyStrategyProperties(strategy, properties);
                 App.AutoTrading.AutoTradingPanel.RunStrategy(strategy);
-                Assert.True(Tests.Core018.PositionTests.WaitFor(() => OwnTrading(cache, strategy, 3)), "no own order of 3 after the change: " + State(strategy));
+                Assert.True(Tests.Core018.PositionTests.WaitFor(() => { System.Windows.Forms.Application.DoEvents(); return OwnTrading(cache, strategy, 3); }), "no own order of 3 after the change: " + State(strategy));
             }
             finally
             {
@@ -115,6 +121,8 @@ namespace Tests.Panels015
                 App.ConnectionSetup.ConfirmationScreen.OpenScreens.Clear();
                 if (workspace != null)
                     workspaces.CloseWorkspace(workspace, false);
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
+                uiThread.Dispose();
                 TradeApplication.Instance.Connections.DisconnectAll();
             }
         }

@@ -48,7 +48,7 @@ namespace Tests.ScriptAgent013
                 Assert.True(AgentClient.Instance.fwf(strategy, null, lastHour, result, out id, out agent, strategy), "first task");
                 BackTestingResultInfo info = null;
                 bool progressSeen = false;
-                Assert.True(ThreadRunner.PollUntil(200, 600, () =>
+                Assert.True(ThreadRunner.PollUntil(20, 6000, () =>
                 {
                     info = AgentClient.Instance.fwh(id, agent);
                     progressSeen |= info != null && info.progressInfo != null;
