@@ -1440,7 +1440,7 @@ namespace OrderEntry
                _ = AdvancedChartChangeParentOrder((Order)parentBaseOrderPosition,
                   AdvancedChartTradingOperationValues);
                break;
-            case VisualTradingAction.CancelOrder:
+            case VisualTradingAction.ORDER_CANCEL:
                {
                   if (Utils.AlwaysShowCloseDialog ||
                       OrderEligibility.IsDialogRequired((IPosition)parentBaseOrderPosition))

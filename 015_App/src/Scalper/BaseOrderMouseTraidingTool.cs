@@ -135,7 +135,7 @@ namespace Scalper
             {
                 if (this.AllowClose && visualTradingController != null)
                 {
-                    visualTradingController.VisualTrading(position, ChartStyles.VisualTradingAction.ClosePosition, null);
+                    visualTradingController.VisualTrading(position, ChartStyles.VisualTradingAction.PositionClose, null);
                 }                
                 return true;
             }

@@ -258,7 +258,7 @@ namespace Scalper
 			{
 				if (AllowClose && visualTradingController != null)
 				{
-					visualTradingController.VisualTrading(Order, ChartStyles.VisualTradingAction.Cancel, null);
+					visualTradingController.VisualTrading(Order, ChartStyles.VisualTradingAction.TrailingStopOnPosition, null);
 				}
 				return true;
 			}

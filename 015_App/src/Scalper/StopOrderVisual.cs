@@ -476,7 +476,7 @@ namespace Scalper
             }
             if (this.AllowClose && visualTradingController != null)
             {
-                visualTradingController.VisualTrading(this.parentPosition, VisualTradingAction.CancelOrder, null);
+                visualTradingController.VisualTrading(this.parentPosition, VisualTradingAction.ORDER_CANCEL, null);
             }
             return true;
         }

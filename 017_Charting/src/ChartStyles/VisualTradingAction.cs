@@ -63,18 +63,5 @@ namespace ChartStyles
         MoveTakeProfit = 53,
         PlaceTakeProfit = 54,
         RemoveTakeProfit = 55,
-        // Other names of the requests above.
-        CancelOrder = ORDER_CANCEL,
-        ClosePosition = PositionClose,
-        ExecuteAsMarket = ORDER_MOBILE_TO_MARKET,
-        Modify = ORDER_PENDING_PRICE_MODIFY,
-        changeStopLoss = ORDER_SL,
-        changeTakeProfit = ORDER_TP,
-        cancelStopLimitOrder = CancelStopLoss,
-        // The scalper's trade from a mouse click (the order entry places the order it carries), its cancel of the
-        // orders of a ladder row (the order entry cancels the orders it carries) and of one order (its close button).
-        FromChartByMouse = TrailingStop,
-        CloseOrders = ChangeQuantity,
-        Cancel = TrailingStopOnPosition,
     }
 }

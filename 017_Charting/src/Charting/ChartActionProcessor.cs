@@ -382,7 +382,7 @@ ThreadPool.QueueUserWorkItem(new WaitCallback(ExportService.CompleteAndRefresh),
 }
 break;
 case ChartProperty.CancelOrderItem:
-((ChartStyles.IVisualTradingHost)chart.Screens).VisualTrading((Order)action.Details, VisualTradingAction.CancelOrder, null);
+((ChartStyles.IVisualTradingHost)chart.Screens).VisualTrading((Order)action.Details, VisualTradingAction.ORDER_CANCEL, null);
 break;
 case ChartProperty.CancelByAccount:
 ((ChartStyles.IVisualTradingHost)chart.Screens).VisualTrading((Order)action.Details, VisualTradingAction.CancelByAccount, null);
@@ -394,7 +394,7 @@ case ChartProperty.CancelByInstrument:
 ((ChartStyles.IVisualTradingHost)chart.Screens).VisualTrading((Order)action.Details, VisualTradingAction.CancelByInstrument, null);
 break;
 case ChartProperty.ClosePosition:
-((ChartStyles.IVisualTradingHost)chart.Screens).VisualTrading((Order)action.Details, VisualTradingAction.ClosePosition, null);
+((ChartStyles.IVisualTradingHost)chart.Screens).VisualTrading((Order)action.Details, VisualTradingAction.PositionClose, null);
 break;
 case ChartProperty.CloseAll:
 ((ChartStyles.IVisualTradingHost)chart.Screens).VisualTrading((Order)action.Details, VisualTradingAction.CloseAll, null);
@@ -402,10 +402,10 @@ break;
 // Both modify commands send the same Modify request with Details read as an Order.
 case ChartProperty.ModifyOrder:
 case ChartProperty.ModifyPosition:
-((ChartStyles.IVisualTradingHost)chart.Screens).VisualTrading((Order)action.Details, VisualTradingAction.Modify, null);
+((ChartStyles.IVisualTradingHost)chart.Screens).VisualTrading((Order)action.Details, VisualTradingAction.ORDER_PENDING_PRICE_MODIFY, null);
 break;
 case ChartProperty.ExecuteAsMarket:
-((ChartStyles.IVisualTradingHost)chart.Screens).VisualTrading((Order)action.Details, VisualTradingAction.ExecuteAsMarket, null);
+((ChartStyles.IVisualTradingHost)chart.Screens).VisualTrading((Order)action.Details, VisualTradingAction.ORDER_MOBILE_TO_MARKET, null);
 break;
 case ChartProperty.ZoomByRect:
 // Same force-or-flip rule as the eraser. Setting the value it already has reports no change.

@@ -832,11 +832,11 @@ namespace Charting
                     double price = ftd.FXInstrument != null ? ftd.FXInstrument.roundPrice(fth) : fth;
                     VisualTradingAction action;
                     if (ftk == SLTPOrder.SL)
-                        action = VisualTradingAction.changeStopLoss;
+                        action = VisualTradingAction.ORDER_SL;
                     else if (ftk == SLTPOrder.SLL)
                         action = VisualTradingAction.changeTrailingStop;
                     else
-                        action = VisualTradingAction.changeTakeProfit;
+                        action = VisualTradingAction.ORDER_TP;
 
                     ((IVisualTradingHost)ftj).VisualTrading(ftd, action, new TradingContext { NewPrice = price, SquareUp = IsBreakeven, OnSuccess = new UpdateCallback(Updated), OnCancel = new UpdateCallback(ResetDragState) });
                 }
@@ -866,14 +866,14 @@ namespace Charting
                         if (Utils.IsRetail())
                             break;
 
-                        ((IVisualTradingHost)ftj).VisualTrading(ftd, (this.ftk == SLTPOrder.SL || this.ftk == SLTPOrder.TP) ? VisualTradingAction.cancelStopLimitOrder : VisualTradingAction.cancelTrailingStopOrder, null);
+                        ((IVisualTradingHost)ftj).VisualTrading(ftd, (this.ftk == SLTPOrder.SL || this.ftk == SLTPOrder.TP) ? VisualTradingAction.CancelStopLoss : VisualTradingAction.cancelTrailingStopOrder, null);
 						break;
 
                     case HitArea.TrailingStop:
                         if (Utils.IsRetail())
                             break;
 
-                        ((IVisualTradingHost)ftj).VisualTrading(ftd, VisualTradingAction.changeStopLoss, new TradingContext { NewPrice = Price, SquareUp = !IsBreakeven });
+                        ((IVisualTradingHost)ftj).VisualTrading(ftd, VisualTradingAction.ORDER_SL, new TradingContext { NewPrice = Price, SquareUp = !IsBreakeven });
                         break;
 
                     case HitArea.Breakeven:

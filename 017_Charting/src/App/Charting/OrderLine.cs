@@ -991,7 +991,7 @@ namespace App.Charting
                         break;
                     case HitArea.Cancel:
                         if (!Utils.IsReadOnlyMode())
-                            context.ChartVisualTrading(SourceOrder, VisualTradingAction.CancelOrder, null);
+                            context.ChartVisualTrading(SourceOrder, VisualTradingAction.ORDER_CANCEL, null);
                         break;
                     case HitArea.LinkedLabel:
                         MoveDoneClientInfo extendedAs = new MoveDoneClientInfo { screenPosition = BasePrice };
