@@ -47,22 +47,16 @@ namespace Tests.ScriptAgent013
             {
                 Assert.True(AgentClient.Instance.fwf(strategy, null, lastHour, result, out id, out agent, strategy), "first task");
                 BackTestingResultInfo info = null;
-                bool progressSeen = false;
-                Assert.True(ThreadRunner.PollUntil(20, 6000, () =>
-                {
-                    info = AgentClient.Instance.fwh(id, agent);
-                    progressSeen |= info != null && info.progressInfo != null;
-                    return info != null && info.Finished;
-                }), info == null ? "no answer" : info.ErrorMsg);
+                Assert.True(ThreadRunner.PollUntil(20, 6000, () => (info = AgentClient.Instance.fwh(id, agent)) != null && info.Finished),
+                    info == null ? "no answer" : info.ErrorMsg);
                 Assert.True(info.Success, info.ErrorMsg);
-                Assert.True(progressSeen, "progress");
                 // The result file: the strategy's round trip, its buy and its closing sell.
                 var file = new BuilderPanels.BacktestResult(result, true, 0);
                 Assert.Equal(2, file.TradeMessages.Count);
                 Assert.True(file.TradeMessages[1].IsClosing);
 
-                // A second task on the same (now idle) agent, over a week, stopped by the client once it has begun: it ends
-                // without success.
+                // A second task on the same (now idle) agent, over a week, answers its progress and is stopped by the client
+                // once it has begun: it ends without success.
                 ArrayList lastWeek = new ArrayList
                 {
                     new ChartStyles.PropertyItem("Range", (int)Optimization.RangeType.Custom, 3, "property.General"),
