@@ -133,11 +133,12 @@ namespace Tests.Panels015
             return "mode " + strategy.Mode + ", account " + strategy.Account?.AccountId + ", orders sent " + strategy.OrdersSent + ", last error '" + strategy.ErrorDescription + "', quotes " + strategy.QuotesProcessed;
         }
 
-        // Whether the strategy owns a working limit order and a position of that amount in the cache's book.
+        // Whether the strategy owns a working limit order and a position opened by its order in the cache's book (the
+        // position's own id counts only once its message is bound to the strategy, which may come after the fill).
         private static bool OwnTrading(DataCache2 cache, Indicators.CustomColumnFactory strategy, double amount)
         {
             return cache.OpenOrdersCache.GetOrders(false).Any(o => o.Amount == amount && o.OrderType == 10030 && strategy.IsOwnOrder(o.PositionId))
-                && cache.OpenOrdersCache.ActivePositions.Any(p => strategy.IsOwnOrder(p.PositionId));
+                && cache.OpenOrdersCache.ActivePositions.Any(p => strategy.IsOwnOrder(p.OpenOrderId));
         }
 
         // The strategy below compiled by the program's compiler against TradeApi.dll (on a worker thread); the library.
