@@ -52,6 +52,41 @@ namespace Tests.Panels015
         [Fact]
         public void FocusEnteringAPanelMakesItTheActivePanel()
         {
+            AssertMakesTheSecondPanelActive(second =>
+            {
+                TextBox box = new TextBox();
+                second.Controls.Add(box);
+                return () => box.Focus();
+            });
+        }
+
+        /// <summary>
+        /// A press on a label, which takes no focus, reaches the panel as the window system hands a
+        /// child's press to its parents (WM_PARENTNOTIFY), and makes the panel the active one.
+        /// </summary>
+        [Fact]
+        public void PressOnALabelMakesItsPanelTheActivePanel()
+        {
+            AssertMakesTheSecondPanelActive(second =>
+            {
+                Label label = new Label { Text = "label" };
+                second.Controls.Add(label);
+                return () =>
+                {
+                    System.Reflection.FieldInfo driver = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUI").GetField("driver", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+                    object windowSystem = driver.GetValue(null);
+                    windowSystem.GetType().GetMethod("SendParentNotify", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                        .Invoke(windowSystem, new object[] { label.Handle, System.Enum.ToObject(typeof(Control).Assembly.GetType("System.Windows.Forms.Msg"), 0x201), 2, 2 });
+                };
+            });
+        }
+
+        /// <summary>
+        /// Opens two chart panels in the active workspace with the first active, lets prepare add a
+        /// control to the second and runs the user's action it returns.
+        /// </summary>
+        private void AssertMakesTheSecondPanelActive(System.Func<AdvancedChartPanel2, System.Action> prepare)
+        {
             Tests.Core018.PositionTests.Connect(server.Address);
             TalnoNor.Workspaces.WorkspaceManager workspaces = Screens.MainForm.Instance.Docking;
             TalnoNor.Workspaces.Workspace added = null;
@@ -71,14 +106,14 @@ namespace Tests.Panels015
             {
                 first = new AdvancedChartPanel2(Trading.Core.AppContext.TerminalContext(), false) { TopLevel = false, Dock = DockStyle.Left, Width = 300 };
                 second = new AdvancedChartPanel2(Trading.Core.AppContext.TerminalContext(), false) { TopLevel = false, Dock = DockStyle.Right, Width = 300 };
-                TextBox box = new TextBox();
-                second.Controls.Add(box);
+                System.Action userAction = prepare(second);
                 form.Controls.Add(first);
                 form.Controls.Add(second);
                 first.Show();
                 second.Show();
+                Application.DoEvents();
                 workspace.ActivePanel = first;
-                box.Focus();
+                userAction();
                 Application.DoEvents();
 
                 Assert.Same(second, workspace.ActivePanel);

@@ -171,6 +171,20 @@ namespace App.Panels
 		}
 
 		/// <summary>
+		/// A mouse button pressed on the panel or on one of its controls, one that takes no focus too
+		/// (a label, the chart), makes it the workspace's active panel. The dock library activates the
+		/// pane on WM_MOUSEACTIVATE, which Mono does not send: it hands a child's press to the parents
+		/// as WM_PARENTNOTIFY (the chart panel already takes focus on it).
+		/// </summary>
+		protected override void WndProc(ref Message m)
+		{
+			int press = m.Msg == 0x210 ? m.WParam.ToInt32() & 0xFFFF : m.Msg;
+			if ((press == 0x201 || press == 0x204 || press == 0x207) && Application2.Instance.ActiveWorkspace != null && Application2.Instance.ActiveWorkspace.ActivePanel != this)
+				DoActivate();
+			base.WndProc(ref m);
+		}
+
+		/// <summary>
 		/// Focus entering the panel (a click into one of its controls) makes it the workspace's active
 		/// panel, which takes the keys. The Enter is raised on the panel's own controls: the panel is a
 		/// form, and under Mono focus moving between forms' controls raises no Enter on the form. A panel
