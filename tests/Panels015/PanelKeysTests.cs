@@ -1,3 +1,4 @@
+using System.Reflection;
 using System.Windows.Forms;
 using AccountSelection;
 using App.Panels;
@@ -6,9 +7,9 @@ using Xunit;
 namespace Tests.Panels015
 {
     /// <summary>
-    /// The keys reach the panel the user works in: focus entering a panel's control makes it the
-    /// workspace's active panel, and a hotkey pressed in the chart runs the chart's function for
-    /// the bound action.
+    /// The keys reach the panel the user works in: focus entering a panel's control, or a press on
+    /// the panel or its header, makes it the workspace's active panel, and a hotkey pressed in the
+    /// chart runs the chart's function for the bound action.
     /// </summary>
     public class PanelKeysTests : IClassFixture<Tests.Connect006.StandInServer>
     {
@@ -52,10 +53,11 @@ namespace Tests.Panels015
         [Fact]
         public void FocusEnteringAPanelMakesItTheActivePanel()
         {
-            AssertMakesTheSecondPanelActive(second =>
+            AssertMakesTheSecondPanelActive((form, first, second) =>
             {
                 TextBox box = new TextBox();
                 second.Controls.Add(box);
+                SideBySide(form, first, second);
                 return () => box.Focus();
             });
         }
@@ -67,25 +69,59 @@ namespace Tests.Panels015
         [Fact]
         public void PressOnALabelMakesItsPanelTheActivePanel()
         {
-            AssertMakesTheSecondPanelActive(second =>
+            AssertMakesTheSecondPanelActive((form, first, second) =>
             {
                 Label label = new Label { Text = "label" };
                 second.Controls.Add(label);
+                SideBySide(form, first, second);
                 return () =>
                 {
-                    System.Reflection.FieldInfo driver = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUI").GetField("driver", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
-                    object windowSystem = driver.GetValue(null);
-                    windowSystem.GetType().GetMethod("SendParentNotify", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    object windowSystem = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUI").GetField("driver", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                    windowSystem.GetType().GetMethod("SendParentNotify", BindingFlags.NonPublic | BindingFlags.Instance)
                         .Invoke(windowSystem, new object[] { label.Handle, System.Enum.ToObject(typeof(Control).Assembly.GetType("System.Windows.Forms.Msg"), 0x201), 2, 2 });
                 };
             });
         }
 
         /// <summary>
-        /// Opens two chart panels in the active workspace with the first active, lets prepare add a
-        /// control to the second and runs the user's action it returns.
+        /// A press on the header of a docked panel, its tab in the pane's strip, makes it the active one.
         /// </summary>
-        private void AssertMakesTheSecondPanelActive(System.Func<AdvancedChartPanel2, System.Action> prepare)
+        [Fact]
+        public void PressOnAPanelsHeaderMakesItTheActivePanel()
+        {
+            AssertMakesTheSecondPanelActive((form, first, second) =>
+            {
+                Docking2.ChartEventSource dock = new Docking2.ChartEventSource { Dock = DockStyle.Fill };
+                form.Controls.Add(dock);
+                dock.BringToFront();
+                first.Show(dock, WeifenLuo.WinFormsUI.Docking.DockState.DockLeft);
+                second.Show(dock, WeifenLuo.WinFormsUI.Docking.DockState.DockRight);
+                return () =>
+                {
+                    Control strip = second.Pane.TabStripControl;
+                    typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance)
+                        .Invoke(strip, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 5, strip.Height / 2, 0) });
+                };
+            });
+        }
+
+        private static void SideBySide(Form form, AdvancedChartPanel2 first, AdvancedChartPanel2 second)
+        {
+            first.TopLevel = second.TopLevel = false;
+            first.Dock = DockStyle.Left;
+            second.Dock = DockStyle.Right;
+            first.Width = second.Width = 300;
+            form.Controls.Add(first);
+            form.Controls.Add(second);
+            first.Show();
+            second.Show();
+        }
+
+        /// <summary>
+        /// Opens two chart panels in the active workspace, placed on a form by place, makes the first
+        /// active and runs the user's action that place returns.
+        /// </summary>
+        private void AssertMakesTheSecondPanelActive(System.Func<Form, AdvancedChartPanel2, AdvancedChartPanel2, System.Action> place)
         {
             Tests.Core018.PositionTests.Connect(server.Address);
             TalnoNor.Workspaces.WorkspaceManager workspaces = Screens.MainForm.Instance.Docking;
@@ -104,13 +140,9 @@ namespace Tests.Panels015
             AdvancedChartPanel2 first = null, second = null;
             try
             {
-                first = new AdvancedChartPanel2(Trading.Core.AppContext.TerminalContext(), false) { TopLevel = false, Dock = DockStyle.Left, Width = 300 };
-                second = new AdvancedChartPanel2(Trading.Core.AppContext.TerminalContext(), false) { TopLevel = false, Dock = DockStyle.Right, Width = 300 };
-                System.Action userAction = prepare(second);
-                form.Controls.Add(first);
-                form.Controls.Add(second);
-                first.Show();
-                second.Show();
+                first = new AdvancedChartPanel2(Trading.Core.AppContext.TerminalContext(), false);
+                second = new AdvancedChartPanel2(Trading.Core.AppContext.TerminalContext(), false);
+                System.Action userAction = place(form, first, second);
                 Application.DoEvents();
                 workspace.ActivePanel = first;
                 userAction();

@@ -102,7 +102,10 @@ namespace Docking2
             return path;
         }
 
-        /// <summary>A press on the active panel's header buttons runs the button; elsewhere it picks the tab.</summary>
+        /// <summary>
+        /// A press on the active panel's header buttons runs the button; elsewhere it picks the tab, whose
+        /// panel becomes the workspace's active panel, as a press in the panel makes it.
+        /// </summary>
         protected override void OnMouseDown(MouseEventArgs e)
         {
             if (e.Button == MouseButtons.Left && DockPane.ActiveContent is ApplicationPanelBase panel
@@ -111,6 +114,8 @@ namespace Docking2
                 return;
             }
             base.OnMouseDown(e);
+            if (DockPane.ActiveContent is ApplicationPanelBase picked && Application2.Instance.ActiveWorkspace != null)
+                picked.DoActivate();
             Invalidate();
         }
 

@@ -354,7 +354,7 @@ using ColumnDefinition = QuickTableControls.QuickTableColumn;
         /// <summary>
         /// does some operation, if panel will be activated make panel sctive
         /// </summary>
-        protected virtual void DoActivate()
+        protected internal virtual void DoActivate()
         {
             // While activation is locked, the panel neither becomes the dock's active panel nor
             // takes focus.
