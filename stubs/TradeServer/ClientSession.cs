@@ -693,10 +693,17 @@ namespace TradeServer
                 DateTime to = request.HasField(f.EndTime) ? request.GetDateTime(f.EndTime) : DateTime.UtcNow;
                 DateTime from = request.HasField(f.StartTime) ? request.GetDateTime(f.StartTime) : to.AddDays(-1);
                 int minutes = request.HasField(f.HistoryPerionType) ? request.GetShort(f.HistoryPerionType) : 1;
+                int count = 0;
                 if (minutes == 0)
                     Ticks(answer, instrument, from, to, request.HasField(f.BarsType) && request.GetByte(f.BarsType) == ServerTradesType);
-                else foreach (Market.Bar bar in market.Bars(instrument, from, to, TimeSpan.FromMinutes(Math.Max(1, minutes)), 5000))
+                else foreach (Market.Bar bar in market.Bars(instrument, from, to, TimeSpan.FromMinutes(Math.Max(1, minutes))))
                 {
+                    // The whole asked range, in answers of at most 5000 bars each.
+                    if (++count > 5000 && count % 5000 == 1)
+                    {
+                        Send(answer);
+                        answer = TradingAccount.Message(404, requestId);
+                    }
                     FieldSet tick = new FieldSet(23);
                     tick.SetDateTime(f.Timestamp, bar.Time);
                     tick.SetDouble(f.Open, bar.Open);
@@ -707,7 +714,7 @@ namespace TradeServer
                     answer.AddGroup(tick);
                 }
             }
-            // One answer holds all the bars: it is the last of the request.
+            // The last answer ends the request.
             answer.SetBool(f.ResponceEnd, true);
             Send(answer);
         }

@@ -118,16 +118,12 @@ namespace TradeServer
         /// Bars of the walk's bid from one time to another, one per period; each bar samples at most
         /// 64 steps of the walk, so long ranges stay cheap.
         /// </summary>
-        public List<Bar> Bars(StandInInstrument instrument, DateTime from, DateTime to, TimeSpan period, int maxBars)
+        public List<Bar> Bars(StandInInstrument instrument, DateTime from, DateTime to, TimeSpan period)
         {
             List<Bar> bars = new List<Bar>();
             DateTime last = to < DateTime.UtcNow ? to : DateTime.UtcNow;
             long periodTicks = Math.Max(period.Ticks, TimeSpan.TicksPerMillisecond * interval);
             DateTime open = new DateTime(from.Ticks - from.Ticks % periodTicks, DateTimeKind.Utc);
-            // Only the latest bars are kept when the range holds more than asked.
-            long count = (last.Ticks - open.Ticks) / periodTicks + 1;
-            if (count > maxBars)
-                open = open.AddTicks((count - maxBars) * periodTicks);
             for (; open <= last; open = open.AddTicks(periodTicks))
             {
                 long first = StepAt(open);

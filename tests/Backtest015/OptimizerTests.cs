@@ -224,10 +224,10 @@ namespace Tests.Backtest015
                     Assert.Equal(3, Convert.ToInt32(optimized[i].Values[17]));
                     Assert.Equal(Convert.ToDouble(optimized[i].Values[17]), optimized[i].ResultValue, 6);
                     Assert.Equal(optimized[i].ParameterValues[0], retested[i].ParameterValues[0]);
+                    // The re-test on the window's check days (the first window's too, at the start of the loaded
+                    // history) replays them to the strategy with the best inputs: its 3 round trips.
+                    Assert.Equal(3, Convert.ToInt32(retested[i].Values[17]));
                 }
-                // The re-test on the last window's check days (the latest history) replays them to the strategy with
-                // the best inputs: its 3 round trips.
-                Assert.Equal(3, Convert.ToInt32(retested[retested.Count - 1].Values[17]));
                 Assert.NotEmpty(Tests.ScriptAgent013.AgentRoundTripTests.RunningAgents().Except(agentsBefore));
             }
             finally

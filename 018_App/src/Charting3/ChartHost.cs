@@ -19,9 +19,10 @@ namespace Charting3
     public abstract class ChartHost : IBarCollection
     {
         /// <summary>
-        /// Most bars one history request asks the server for.
+        /// Most bars one history request asks the server for: the console's least and first value of
+        /// its max bars in a history request.
         /// </summary>
-        public const int MaxBarsCount = 5000;
+        public const int MaxBarsCount = 100000;
 
         /// <summary>
         /// The bars one history request asks for, as set in the console (MaxBarsCount until set).
