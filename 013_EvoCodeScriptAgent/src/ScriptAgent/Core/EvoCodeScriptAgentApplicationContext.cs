@@ -418,6 +418,12 @@ namespace ScriptAgent.Core {
 
             // The builder: its runner and back tester run the agent's back tests.
             Builder.BuilderManager.Startup();
+
+            System.Xml.XmlNode n = Charting.SettingsXmlStore.GetNode("properties");
+            System.Collections.ArrayList properties = Screens.MainFormBase.ParseProperties(n);
+            ((Screens.MainFormBase)Screens.MainForm.Instance)
+                .callBack(properties);
+
             // The agent's session: logged in with the saved connection, its data cache is the back tests' data.
             TradeHistory.TradeApplication.Instance.Connections.ReconnectActive();
 
