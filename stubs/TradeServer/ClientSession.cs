@@ -297,6 +297,19 @@ namespace TradeServer
                 asset.SetString(f.Description, "US Dollar");
                 asset.SetDouble(f.MinChange, 0.01);
                 Send(asset);
+                // Each equity's shares as an asset (type 1), traded by the equity.
+                foreach (StandInInstrument equity in market.Instruments.FindAll(x => x.Type == 2))
+                {
+                    FieldSet share = TradingAccount.Message(414, -1);
+                    share.SetLong(f.Id, 1 + equity.InstrumentId);
+                    share.SetByte(f.Type, 1);
+                    share.SetString(f.Name, equity.Name);
+                    share.SetString(f.Description, equity.Description);
+                    share.SetDouble(f.MinChange, 0.01);
+                    share.SetLong(f.TradableInstrumentId, equity.TradableId);
+                    share.SetInt(f.RouteId, Market.RouteId);
+                    Send(share);
+                }
                 // The account's commission plan (409, id 1, which the account names): no fees.
                 FieldSet plan = TradingAccount.Message(409, -1);
                 plan.SetInt(f.CommisionPlanId, 1);

@@ -389,6 +389,36 @@ namespace TradeServer
             asset.SetDouble(f.AvailableMargin, Balance);
             asset.SetDouble(f.UsedMargin, 0);
             m.AddGroup(asset);
+            // The equities' shares it has traded (named in 596, a group 58 each): the quantity held at the
+            // start of the day (UTC), also as the quantity margin may use, and the quantity traded today.
+            List<string> shares = new List<string>();
+            foreach (StandInInstrument instrument in market.Instruments.FindAll(x => x.Type == 2))
+            {
+                List<FillRecord> traded = fills.FindAll(x => x.Instrument == instrument.Name);
+                if (traded.Count == 0)
+                    continue;
+                double startOfDay = 0, today = 0;
+                foreach (FillRecord fill in traded)
+                {
+                    double quantity = (fill.Side == Buy ? fill.Amount : -fill.Amount) * instrument.LotSize;
+                    if (fill.Time < DateTime.UtcNow.Date)
+                        startOfDay += quantity;
+                    else
+                        today += quantity;
+                }
+                shares.Add(instrument.Name);
+                FieldSet share = new FieldSet(58);
+                share.SetString(f.Name, instrument.Name);
+                share.SetDouble(f.TotalQuantity, startOfDay);
+                share.SetDouble(f.TotalQuantityForMarginAvailable, startOfDay);
+                share.SetDouble(f.TodayTradedQty, today);
+                share.SetByte(f.CalculationMethod, 0);
+                // Trades of every product type count (ViewMode.All).
+                share.SetByte(f.AssetTradingMode, 2);
+                m.AddGroup(share);
+            }
+            if (shares.Count > 0)
+                m.SetString(f.AssetSharesNames, string.Join(",", shares));
             return m;
         }
 

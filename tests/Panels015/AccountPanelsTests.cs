@@ -68,6 +68,41 @@ namespace Tests.Panels015
         }
 
         /// <summary>
+        /// The Assets panel (ASSETS_PANEL, as the panel factory makes it) lists the shares the account holds: after a
+        /// buy of 2 XYZ its row for the XYZ asset shows none at the start of the day, 2 traded today and 2 held now.
+        /// </summary>
+        [Fact]
+        public void AssetsPanelListsTheHeldShares()
+        {
+            App.Panels.AssetsPanel panel = null;
+            try
+            {
+                DataCache2 cache = PositionTests.Connect(server.Address);
+                Account account = cache.AccountCache.FindUserByLogin("demo").Accounts.Single();
+                Trading.Orders.IInstrument xyz = cache.Instruments.GetInstrumentByTradableIdRouteId("1004", 1);
+                Assert.True(cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, xyz, PositionTests.Buy, account)).Success);
+                Assert.True(PositionTests.WaitFor(() => account.GetAssetDataInfoByName("XYZ")?.GetTotalAmount() == 2), "the account holds no XYZ shares");
+                panel = new App.Panels.AssetsPanel(Trading.Core.AppContext.TerminalContext()) { Size = new System.Drawing.Size(800, 300) };
+                panel.SetPanelMode(null);
+                panel.populate();
+                string[] row = null;
+                Assert.True(PositionTests.WaitFor(() =>
+                {
+                    Application.DoEvents();
+                    Tick(panel);
+                    row = panel.QuickTable.Rows.ToArray().Select(r => r.Cells.Select(cell => cell.Text).ToArray()).FirstOrDefault(cells => cells.Contains("XYZ"));
+                    return row != null && row[12] == "2";
+                }), "the panel lists no XYZ holding: " + string.Join("|", row ?? new string[0]));
+                Assert.Equal(new[] { "0", "2" }, new[] { row[4], row[7] });
+            }
+            finally
+            {
+                panel?.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
         /// The account widget's withdrawal (ACCOUNT_WITHDRAWAL, through the program's action registry) opens its form for
         /// the account, whose commission plan the server sends; the products panel (NAME_PRODUCTS_PANEL) is the user's
         /// to open (the server grants the products right) and builds, though its constructor localizes it before its tabs

@@ -401,9 +401,11 @@ namespace com.TalnoNor.Trading.cache
                         continue;
                     if (!exposures.TryGetValue(item.Label, out ExposureEntry entry))
                         exposures[item.Label] = entry = new ExposureEntry { AssetName = item.Label };
-                    entry.Amount = item.FirstValue;
-                    entry.Threshold = item.SecondValue;
-                    entry.Adjustment = item.ThirdValue;
+                    // The decoder's values are the share's today traded quantity (FirstValue), its quantity at
+                    // the start of the day (SecondValue) and the start-of-day quantity margin may use (ThirdValue).
+                    entry.Amount = item.SecondValue;
+                    entry.Threshold = item.ThirdValue;
+                    entry.Adjustment = item.FirstValue;
                     entry.SwitchMode = item.Category;
                     entry.ViewMode = item.Kind;
                 }
