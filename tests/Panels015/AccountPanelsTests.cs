@@ -69,7 +69,8 @@ namespace Tests.Panels015
 
         /// <summary>
         /// The Assets panel (ASSETS_PANEL, as the panel factory makes it) lists the shares the account holds: after a
-        /// buy of 2 XYZ its row for the XYZ asset shows none at the start of the day, 2 traded today and 2 held now.
+        /// buy of 2 XYZ its row for the XYZ asset shows none at the start of the day, 2 traded today and 2 held now;
+        /// the open panel follows their sale on the main window's timer ticks.
         /// </summary>
         [Fact]
         public void AssetsPanelListsTheHeldShares()
@@ -94,6 +95,15 @@ namespace Tests.Panels015
                     return row != null && row[12] == "2";
                 }), "the panel lists no XYZ holding: " + string.Join("|", row ?? new string[0]));
                 Assert.Equal(new[] { "0", "2" }, new[] { row[4], row[7] });
+                Assert.True(cache.ConnectionManager.PlaceOrder(PositionTests.MarketOrder(cache, xyz, PositionTests.Sell, account)).Success);
+                Assert.True(PositionTests.WaitFor(() => account.GetAssetDataInfoByName("XYZ")?.GetTotalAmount() == 0), "the account still holds XYZ shares");
+                Assert.True(PositionTests.WaitFor(() =>
+                {
+                    Application.DoEvents();
+                    Tick(panel);
+                    row = panel.QuickTable.Rows.ToArray().Select(r => r.Cells.Select(cell => cell.Text).ToArray()).FirstOrDefault(cells => cells.Contains("XYZ"));
+                    return row != null && row[12] == "0";
+                }), "the panel keeps the old holding: " + string.Join("|", row ?? new string[0]));
             }
             finally
             {

@@ -314,6 +314,15 @@ namespace App.Panels
             base.UpdateTotal();
         }
 
+        /// <summary>
+        /// The main window's item timer: the rows marked changed (by an account's or a quote's update, or the
+        /// totals tick) take their values again.
+        /// </summary>
+        public override void UpdateItems()
+        {
+            PositionStore?.ProcessUpdates();
+        }
+
         private void OnUpdateTimer(object state)
         {
             // A tick that arrives while a drain is still running skips its turn rather than
