@@ -173,6 +173,30 @@ namespace Tests.Panels015
             new OrderEntry2.ProbabilityAnalyzer().callBack(read);
         }
 
+        /// <summary>
+        /// The market depth's top bar shows the detail quote with the panels' default entries (last, open, high,
+        /// low, change, volume) and its Customize command, the layout a workspace keeps.
+        /// </summary>
+        [Fact]
+        public void MarketDepthTopBarShowsTheDefaultDetailQuote()
+        {
+            Initialize();
+            _ = Screens.MainForm.Instance.Handle;
+            var topPanel = new OrderEntry2.TopPanel(false, -1, -1);
+            try
+            {
+                OrderEntry2.DetailQuoteDesign quote = Descendants(topPanel).OfType<OrderEntry2.DetailQuoteDesign>().Single();
+                Assert.Equal("panel.detail.Customize", quote.ContextMenuStrip.Items[0].Text);
+                Assert.Equal(new[] { "panel.detail.last", "panel.detail.high", "panel.detail.low", "panel.detail.open", "panel.detail.changePr", "panel.detail.volume" },
+                    topPanel.XmlSettings.ChildNodes.Cast<XmlElement>().Where(e => e.GetAttribute("visible") == "True").Select(e => e.GetAttribute("name")));
+            }
+            finally
+            {
+                topPanel.ReleaseResources();
+                topPanel.Dispose();
+            }
+        }
+
         private static IEnumerable<Control> Descendants(Control control)
         {
             foreach (Control child in control.Controls)

@@ -64,11 +64,12 @@ namespace OrderEntry2
 		private DetailQuote selectedItem;
 
 		/// <summary>
-		/// Which set of entries the control starts with.
+		/// Which set of entries the control starts with: optionsDetailQuoteDesign the panels' default
+		/// entries (the market depth's, or their options variant in options mode),
+		/// optionsDetailQuoteDesignIC the compact two-column set.
 		/// </summary>
 		public enum DetailLayout
 		{
-			MarketDepth,
 			optionsDetailQuoteDesign,
 			optionsDetailQuoteDesignIC
 		}

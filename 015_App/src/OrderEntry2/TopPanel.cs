@@ -256,7 +256,7 @@ namespace OrderEntry2
             InitializeComponent();
             BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
             mUserData = Core2.AppContext.AppSession().AccountData;
-            mQuoteDesign = new DetailQuoteDesign(DetailQuoteDesign.DetailLayout.MarketDepth, maxColumn, maxRow, OptionsMode);
+            mQuoteDesign = new DetailQuoteDesign(DetailQuoteDesign.DetailLayout.optionsDetailQuoteDesign, maxColumn, maxRow, OptionsMode);
             mQuoteDesign.TabStop = false;
 
 
