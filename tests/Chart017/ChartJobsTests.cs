@@ -4,6 +4,8 @@ using System.Drawing;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using System.Xml;
+using App.Panels;
 using Charting;
 using com.TalnoNor.Trading.cache.Tools;
 using com.TalnoNor.Trading.AdvancedChartNamespace;
@@ -97,6 +99,52 @@ namespace Tests.Chart017
             finally
             {
                 form?.Close();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
+        /// The volume profile shown on a chart panel comes back, with the profile of the visible bars, in the
+        /// panel opened from its saved settings (as the workspace saves and reads them at a restart).
+        /// </summary>
+        [Fact]
+        public void VolumeProfileComesBackWithTheSavedPanel()
+        {
+            Form form;
+            ChartTests.OpenChart(out form).Dispose();
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Bindings2.ComboBoxHelper.UiThreadControl = form;
+            AdvancedChartPanel2 panel = null;
+            try
+            {
+                DataCache2 cache = Tests.Core018.PositionTests.Connect(server.Address);
+                Func<XmlElement[], AdvancedChartPanel2> open = saved =>
+                {
+                    var opened = new AdvancedChartPanel2(Trading.Core.AppContext.TerminalContext(), false) { TopLevel = false, Dock = DockStyle.Fill };
+                    form.Controls.Add(opened);
+                    opened.Show();
+                    Array.ForEach(saved, opened.SetXmlSettings);
+                    opened.Chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), Core2.AppContext.AppSession().AccountData.GetCurrentUser().Account);
+                    opened.Chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetInstrument), cache.Instruments.GetInstrumentByName("EUR/USD"));
+                    Assert.True(Pumped(() => opened.Chart.CurrentSeries != null && opened.Chart.CurrentSeries.Count > 50 && !opened.Chart.IsLoading), "no bars reached the chart");
+                    return opened;
+                };
+                panel = open(new XmlElement[0]);
+                panel.Chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.Tools, DataCacheToolToolType.VolumeProfile, true));
+                Assert.True(Pumped(() => panel.Chart.VisibleVolumeProfile.HasData));
+                XmlElement[] settings = { panel.GetXmlSettings(true, true, false), panel.GetXmlSettings(false, true, false) };
+                ChartMenuTests.ClosePanel(panel);
+
+                panel = open(settings);
+                VolumeProfileRenderer profile = panel.Chart.VisibleVolumeProfile;
+                Assert.True(Pumped(() => panel.Chart.VolumeProfileActive && profile.Visible && profile.HasData && !profile.IsLoading), "the profile did not come back");
+                Assert.True(profile.EndDate - profile.StartDate > TimeSpan.FromMinutes(10), "the profile's range is " + profile.StartDate + " - " + profile.EndDate);
+            }
+            finally
+            {
+                ChartMenuTests.ClosePanel(panel);
+                form.Close();
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
                 TradeApplication.Instance.Connections.DisconnectAll();
             }
         }

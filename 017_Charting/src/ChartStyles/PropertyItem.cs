@@ -262,7 +262,6 @@ namespace ChartStyles
         public PropertyEditorKind indent { get; set; }
         public PropertyEditorKind parentState { get; set; }
         public PropertyEditorKind __n3ffad11215161126a96a8f63 { get; set; }
-        public int Indent { get; set; }
         public int CategoryType { get; set; }
         public int ComboMode { get; set; }
         public int Flags { get; set; }

@@ -82,7 +82,7 @@ namespace ChartTools2
                 // as dependent so the pair is re-evaluated together.
                 location.ConditionalPropObject = new int[] { 1 };
                 location.Visible = dataFormat != HorizontalLineDataFormat.None;
-                location.Indent = 0;
+                location.ValueType = 0;
                 location.PropertyOrder = 31;
                 res.Add(location);
 
@@ -93,7 +93,7 @@ namespace ChartTools2
                     new Utils.ComboItem(Charting.Localization2.Translate("property.HorizontalLine.DataFormat.None"), 0),
                     new Utils.ComboItem(Charting.Localization2.Translate("property.HorizontalLine.DataFormat.Price"), 1)
                 };
-                format.Indent = 0;
+                format.ValueType = 0;
                 format.LinkedProperties.Add("chart.tools.label.labelLocation");
                 format.PropertyOrder = 5;
                 res.Add(format);

@@ -2844,7 +2844,7 @@ namespace Charting
                 item = new PropertyItem("property.Volume.ResultType", (int)volumeMode, 185, AppHost.AppContext.CurrentContext().Cache.IsFunctionAllowed("FUNCTION_CHART_VOLUME_BARS") ? "property.Volume" : "property.hidden");
                 item.Enabled = (this.VolumeRenderer.Visible && this.ScaleSettings.UseTicksData);
                 item.SortIndex = 6;
-                item.Indent = 0;
+                item.ValueType = 0;
                 item.EditorKind = PropertyEditorKind.Default;
                 item.LinkedProperties = new List<string>
                 {
@@ -2883,7 +2883,7 @@ namespace Charting
                 arrayList.Add(item);
                 item = new PropertyItem("property.VolumeProfile.DockingSelector", (int)this.VolumeProfileDocking, 185, "property.VolumeProfile");
                 item.SortIndex = 0;
-                item.Indent = 0;
+                item.ValueType = 0;
                 item.EditorKind = PropertyEditorKind.ComboBox;
                 item.LinkedProperties = new List<string>
                 {

@@ -497,7 +497,7 @@ namespace Charting
             for (int index = 0; index < list1.Count; ++index)
               ((object[]) descriptor.Values)[index] = (object) new Utils.ComboItem(Localization2.Translate("chart.tool." + list1[index].ToString().ToLower()), (object) (int) list1[index]);
             descriptor.PropertyOrder = (byte) 0;
-            descriptor.Indent = 0;
+            descriptor.ValueType = 0;
             descriptor.LinkedProperties.AddRange((IEnumerable<string>) new string[7]
             {
               "property.bodyColor",
@@ -529,7 +529,7 @@ namespace Charting
           else
             descriptor.SetGroup("property.hidden");
           descriptor.PropertyOrder = (byte) 1;
-          descriptor.Indent = 0;
+          descriptor.ValueType = 0;
           descriptor.LinkedProperties.AddRange((IEnumerable<string>) new string[3]
           {
             "property.BidLineColor",

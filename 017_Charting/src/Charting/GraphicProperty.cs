@@ -352,8 +352,8 @@ namespace Charting
         protected internal bool fff;
         /// <summary>The range's sticks (start and end).</summary>
         public System.Collections.Generic.List<DateRangeStick> Sticks { get => dateRangeSticks; set => dateRangeSticks = value; }
-        /// <summary>The range was never set by the user (its sticks stand at their start places).</summary>
-        public bool IsDefault => dateRangeSticks.Count < 2 || dateRangeSticks[0].Data == 0 || dateRangeSticks[1].Data == 0;
+        /// <summary>The range is set: both its sticks stand at a time (a range not set yet gets the default one).</summary>
+        public bool IsDefault => dateRangeSticks.Count == 2 && dateRangeSticks[0].Data != 0 && dateRangeSticks[1].Data != 0;
         protected internal bool keepRange;
         protected internal string namePrefix;
         /// <summary>The range is kept when the chart changes (its KeepRange setting), and the prefix of its settings' names.</summary>

@@ -78,7 +78,7 @@ namespace App.CumulativeCharts
         /// <summary>
         /// Places the range between SPACE_PART percent insets from each side of the window.
         /// Example: a 1000 px width with SPACE_PART 10 gives sw = 100, so the range covers pixels
-        /// 100 to 900. A range that is already default is kept unless forceSet.
+        /// 100 to 900. A range that is already set is kept unless forceSet.
         /// </summary>
         public void SetDeafaultRange(ChartWindow ww, bool forceSet = false)
         {
@@ -94,8 +94,7 @@ namespace App.CumulativeCharts
 
         public void ApplyDefaultRangeIfUnset()
         {
-            // A zero start means no range has been set yet; a non-default range is also reset
-            // here.
+            // A zero start or a range not set yet gets the default range.
             if (RangeStart == DateTime.MinValue || !RangeData.IsDefault)
             {
                 SetDeafaultRange(prChart.MainWindow, true);
