@@ -4,6 +4,8 @@ using System.Drawing;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using System.Xml;
+using App.Panels;
 using Charting;
 using com.TalnoNor.Trading.cache.Tools;
 using com.TalnoNor.Trading.AdvancedChartNamespace;
@@ -84,6 +86,10 @@ namespace Tests.Chart017
                 // Its levels come from the prices of the ticks of the visible bars, not from one or two empty ones.
                 int levels = ((System.Collections.IDictionary)typeof(VolumeProfileRenderer).GetField("volumeData", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(chart.VisibleVolumeProfile)).Count;
                 Assert.True(levels > 10, "the profile has " + levels + " price levels");
+                // It covers the whole period it asks for (the visible bars, longer than the stand-in's latest 5000 ticks), back to the period's first bar.
+                VolumeProfileRenderer profile = chart.VisibleVolumeProfile;
+                List<Charting3.BaseInterval> period = chart.CurrentSeries.CashItem.GetItems().FindAll(bar => bar.LeftTicks >= profile.StartDate.Ticks && bar.LeftTicks < profile.EndDate.Ticks);
+                Assert.True(period.Count > 10 && period.TrueForAll(bar => bar.Info != null), "the profile's period has bars without their trades");
                 Assert.True(added(ChartTests.Paint(chart)) > 1000);
 
                 // Hidden, its colours are gone (a live bar may still bring a few pixels of a new shade).
@@ -93,6 +99,52 @@ namespace Tests.Chart017
             finally
             {
                 form?.Close();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
+        /// <summary>
+        /// The volume profile shown on a chart panel comes back, with the profile of the visible bars, in the
+        /// panel opened from its saved settings (as the workspace saves and reads them at a restart).
+        /// </summary>
+        [Fact]
+        public void VolumeProfileComesBackWithTheSavedPanel()
+        {
+            Form form;
+            ChartTests.OpenChart(out form).Dispose();
+            Control previous = Bindings2.ComboBoxHelper.UiThreadControl;
+            Bindings2.ComboBoxHelper.UiThreadControl = form;
+            AdvancedChartPanel2 panel = null;
+            try
+            {
+                DataCache2 cache = Tests.Core018.PositionTests.Connect(server.Address);
+                Func<XmlElement[], AdvancedChartPanel2> open = saved =>
+                {
+                    var opened = new AdvancedChartPanel2(Trading.Core.AppContext.TerminalContext(), false) { TopLevel = false, Dock = DockStyle.Fill };
+                    form.Controls.Add(opened);
+                    opened.Show();
+                    Array.ForEach(saved, opened.SetXmlSettings);
+                    opened.Chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetAccount), Core2.AppContext.AppSession().AccountData.GetCurrentUser().Account);
+                    opened.Chart.CommandExecutor.ExecuteCommand(new ChartCommand(ChartCommandType.SetInstrument), cache.Instruments.GetInstrumentByName("EUR/USD"));
+                    Assert.True(Pumped(() => opened.Chart.CurrentSeries != null && opened.Chart.CurrentSeries.Count > 50 && !opened.Chart.IsLoading), "no bars reached the chart");
+                    return opened;
+                };
+                panel = open(new XmlElement[0]);
+                panel.Chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.Tools, DataCacheToolToolType.VolumeProfile, true));
+                Assert.True(Pumped(() => panel.Chart.VisibleVolumeProfile.HasData));
+                XmlElement[] settings = { panel.GetXmlSettings(true, true, false), panel.GetXmlSettings(false, true, false) };
+                ChartMenuTests.ClosePanel(panel);
+
+                panel = open(settings);
+                VolumeProfileRenderer profile = panel.Chart.VisibleVolumeProfile;
+                Assert.True(Pumped(() => panel.Chart.VolumeProfileActive && profile.Visible && profile.HasData && !profile.IsLoading), "the profile did not come back");
+                Assert.True(profile.EndDate - profile.StartDate > TimeSpan.FromMinutes(10), "the profile's range is " + profile.StartDate + " - " + profile.EndDate);
+            }
+            finally
+            {
+                ChartMenuTests.ClosePanel(panel);
+                form.Close();
+                Bindings2.ComboBoxHelper.UiThreadControl = previous;
                 TradeApplication.Instance.Connections.DisconnectAll();
             }
         }
