@@ -127,6 +127,46 @@ namespace Tests.Panels015
             }
         }
 
+        /// <summary>
+        /// Reload of a changed strategy: when the library of a listed strategy changes in the strategies folder, the
+        /// trade manager marks the strategy for reload (which enables the panel's update entry).
+        /// </summary>
+        [Fact]
+        public void AStrategyWhoseLibraryChangesIsMarkedForReload()
+        {
+            string library = CompileLiveStrategy();
+            Tests.Core018.PositionTests.Connect(server.Address);
+            TradingDataManager manager = TradeApplication.Instance.TradeManager;
+            System.IO.Directory.CreateDirectory(AppConfig.MyScriptsStrategiesFolder);
+            string path = System.IO.Path.Combine(AppConfig.MyScriptsStrategiesFolder, "Reload" + Guid.NewGuid().ToString("N") + ".dll");
+            System.IO.File.Copy(library, path);
+            Indicators.CustomColumnFactory strategy = null;
+            try
+            {
+                manager.ModuleStore.LoadFile(path, false);
+                ProjectModel.ProjectEntry entry = manager.ModuleStore.FindByKey(path, Runtime.Shared.ProjectType.Strategy);
+                strategy = Indicators.CustomColumnFactory.Load(entry.FileName, entry.Document);
+                // The events of the copy above pass before the strategy is listed.
+                System.Threading.Thread.Sleep(1000);
+                manager.ChangeStrategy(strategy, ItemAction.Add, ChangeType.All);
+                Assert.False(strategy.NeedsReload);
+
+                System.IO.File.Copy(library, path, true);
+                Assert.True(Tests.Core018.PositionTests.WaitFor(() => strategy.NeedsReload), "not marked for reload");
+            }
+            finally
+            {
+                if (strategy != null)
+                {
+                    manager.skipRemoveConfirm = true;
+                    manager.ChangeStrategy(strategy, ItemAction.Remove, ChangeType.All);
+                    manager.skipRemoveConfirm = false;
+                }
+                System.IO.File.Delete(path);
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
         // What the strategy did, for a failure's message.
         private static string State(Indicators.CustomColumnFactory strategy)
         {

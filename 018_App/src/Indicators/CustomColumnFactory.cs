@@ -1483,6 +1483,9 @@ namespace Indicators
 
 			if (result == ConnectionMode.Success)
 			{
+				// The store's key of the module, by which the data manager marks the strategy
+				// for reload when its file changes.
+				strategy.ModuleName = fileName;
 				return strategy;
 			}
 
