@@ -1184,8 +1184,7 @@ namespace App.AutoTrading
 
 						manager.RemoveStrategy(strategy);
 
-						Strategy updatedStrategy = Strategy.Load(project.FileName, project.Document);
-						manager.AttachStrategy(updatedStrategy, strategy.InstrumentDescription, strategy.Period, strategy.TimeFrameInfo.HistoryType);
+						Strategy updatedStrategy = manager.StartStrategy(project.FileName, strategy.InstrumentDescription, strategy.Period, strategy.TimeFrameInfo.HistoryType);
 						ArrayList newProperties = updatedStrategy.Properties;
 
 						// Mode is never carried over. Hash-prefixed properties are kept only when
