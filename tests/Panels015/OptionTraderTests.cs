@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using AccountLookup;
 using OptionCharts;
@@ -111,6 +112,64 @@ namespace Tests.Panels015
             }
         }
 
+        /// <summary>
+        /// An option trader panel on XYZ, opened into a workspace as the menu opens it, shows the chain's quotes
+        /// once the workspaces have started (WorkspaceManager.RestoreWorkspaces, as the main window's start runs
+        /// it): the workspaces' update thread has the chain's tables take the values of the drawn rows that the
+        /// quotes marked changed.
+        /// </summary>
+        [Fact]
+        public void ChainFollowsQuotesOnceTheWorkspacesStart()
+        {
+            ChartScriptTests.Connect(server);
+            CachedInstrument root = FindRoot();
+            // The UI thread's control (the main window's, in the program), that the panel's account events go through.
+            if (Bindings2.ComboBoxHelper.UiThreadControl == null || Bindings2.ComboBoxHelper.UiThreadControl.InvokeRequired)
+            {
+                Control uiThread = new Control();
+                uiThread.CreateControl();
+                Bindings2.ComboBoxHelper.UiThreadControl = uiThread;
+            }
+            TalnoNor.Workspaces.WorkspaceManager workspaces = TalnoNor.Workspaces.WorkspaceManager.Instance;
+            AppPaths.AppPaths.EnsureDirectory(AppPaths.AppPaths.GetWorkspaceFolder());
+            workspaces.AddNewWorkspace();
+            TalnoNor.Workspaces.Workspace workspace = workspaces.ActiveWorkspace;
+            App.Panels.ApplicationPanelBase panel = null;
+            try
+            {
+                // As the menu opens it (ActionRegistry: PANELS_OPTIONTRADERPANEL).
+                panel = new App.Panels.AccessControl(null).OpenPanel("OPTIONTRADERPANEL");
+                Assert.NotNull(panel);
+                OptionTrader trader = (OptionTrader)typeof(App.Panels.OptionTraderPanel).GetField("optionTrader", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(panel);
+                // As the panel's symbol box hands the root on (OnSymbolChanged).
+                trader.SetInstrument(root);
+                trader.Reload(true);
+                OptionChainTable chain = (OptionChainTable)typeof(App.Panels.OptionTraderPanel).GetField("chainTable", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(panel);
+                QuickTableControls.QuickTable calls = Descendants(chain).OfType<OptionChainControl>().Select(c => c.agvq).First(t => (int)t.Tag == 0);
+                Assert.True(ChartScriptTests.WaitFor(() => calls.rows.Count > 0), "the chain has no calls");
+                // The table draws its rows (the rows it refreshes are those it drew).
+                using (Bitmap bitmap = new Bitmap(800, 300))
+                using (Graphics graphics = Graphics.FromImage(bitmap))
+                {
+                    typeof(Control).GetMethod("OnPaint", BindingFlags.Instance | BindingFlags.NonPublic)
+                        .Invoke(calls, new object[] { new PaintEventArgs(graphics, new Rectangle(0, 0, 800, 300)) });
+                }
+                QuickTableControls.TableRow row = ((List<QuickTableControls.TableRow>)typeof(QuickTableControls.QuickTable).GetField("cachedRows", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(calls)).First();
+                Func<string> shown = () => string.Join("|", Enumerable.Range(0, calls.tableColumns.Count).Select(i => row.Cells[i, true]?.FormattedValue));
+                string first = shown();
+
+                workspaces.RestoreWorkspaces();
+
+                Assert.True(ChartScriptTests.WaitFor(() => shown() != first), "the chain's first call still shows " + first);
+            }
+            finally
+            {
+                workspaces.CloseWorkspace(workspace, true);
+                panel?.Dispose();
+                TradeApplication.Instance.Connections.DisconnectAll();
+            }
+        }
+
         private static IEnumerable<Control> Descendants(Control control)
         {
             foreach (Control child in control.Controls)
@@ -130,18 +189,24 @@ namespace Tests.Panels015
             return -1;
         }
 
-        /// <summary>The trader as the panel joins it: the option master lookup finds XYZ's option root by its underlier's name.</summary>
+        /// <summary>The trader as the panel joins it, on XYZ's option root, its updates started.</summary>
         private static OptionTrader OpenTrader()
+        {
+            OptionTrader trader = new OptionTrader();
+            trader.SetInstrument(FindRoot());
+            trader.StartUpdates();
+            return trader;
+        }
+
+        /// <summary>The option master lookup finds XYZ's option root by its underlier's name.</summary>
+        private static CachedInstrument FindRoot()
         {
             OptionLookupDataProvider lookup = new OptionLookupDataProvider();
             lookup.SearchAsync("XYZ", null, null, true, false, default(LookupInstrumentType)).Wait();
             CachedInstrument root = lookup.LookupInstruments.OfType<CachedInstrument>().FirstOrDefault();
             Assert.NotNull(root);
             Assert.Equal("XYZ", root.ForwardBaseInstrument?.ShortName);
-            OptionTrader trader = new OptionTrader();
-            trader.SetInstrument(root);
-            trader.StartUpdates();
-            return trader;
+            return root;
         }
 
         private static int Count(Bitmap bitmap, Color color)

@@ -429,6 +429,7 @@ namespace TalnoNor.Workspaces
             }
 
             IsInitialized = true;
+            StartUpdateThread();
         }
 
         public bool HasSavedFile(Workspace workSpace)
