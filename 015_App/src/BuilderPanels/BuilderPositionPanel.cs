@@ -124,7 +124,7 @@ BuilderPositionPanel : App.Panels.ApplicationPanelBase
         PositionStore.BindTable(new Accounts.PositionRow(null, null), this);
         PositionStore.Dock = System.Windows.Forms.DockStyle.Fill;
         PositionStore.AmountText = new QuickTableControls.QuickTable.AmountTextHandler(SetAmountText);
-        PositionStore.PopupMenu = toolBar;
+        PositionStore.PopupMenu = PopupMenu;
         PositionStore.FullRowSelect = true;
         PositionStore.ShowFilterRow = false;
         this.Controls.Add(PositionStore);

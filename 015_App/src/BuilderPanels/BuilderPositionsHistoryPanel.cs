@@ -147,7 +147,7 @@ BuilderPositionsHistoryPanel : App.Panels.ApplicationPanelBase
         PositionStore.BindTable(new Accounts.ClosedPositionModel(Core2.AppContext.AppSession().CurrentSessionSettings, null), this);
         PositionStore.Dock = System.Windows.Forms.DockStyle.Fill;
         PositionStore.AmountText = new QuickTableControls.QuickTable.AmountTextHandler(SetAmountText);
-        PositionStore.PopupMenu = toolBar;
+        PositionStore.PopupMenu = PopupMenu;
         PositionStore.FullRowSelect = true;
         PositionStore.ShowFilterRow = false;
         this.Controls.Add(PositionStore);
@@ -156,7 +156,7 @@ BuilderPositionsHistoryPanel : App.Panels.ApplicationPanelBase
 
         clearMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("builder.positionHistoryPanel.menu.clear"));
         clearMenuItem.Click += new EventHandler(OnClearClick);
-        toolBar.Items.Add(clearMenuItem);
+        PopupMenu.Items.Add(clearMenuItem);
         BuildPopupMenu(false);
         PanelIcon = Resources.Localizer.GetIcon("resources.Builder.Panels.outputPanel.ico");
         InactiveImage = Resources.Localizer.GetImage("resources.Builder.Panels.outputPanel.ico");

@@ -131,7 +131,7 @@ BuilderTradesHistoryPanel : App.Panels.ApplicationPanelBase
         PositionStore = new QuickTableControls.QuickTable();
         PositionStore.BindTable(new Accounts.TradeRow(Core2.AppContext.AppSession().CurrentSessionSettings, null), this);
         PositionStore.AmountText = new QuickTableControls.QuickTable.AmountTextHandler(SetAmountText);
-        PositionStore.PopupMenu = toolBar;
+        PositionStore.PopupMenu = PopupMenu;
         PositionStore.RowDoubleClicked += new QuickTableControls.GridRowEventHandler(OnRowDoubleClicked);
         PositionStore.Dock = System.Windows.Forms.DockStyle.Fill;
         PositionStore.FullRowSelect = true;
@@ -152,12 +152,12 @@ BuilderTradesHistoryPanel : App.Panels.ApplicationPanelBase
 
         clearMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("builder.tradesPanel.menu.clear"));
         clearMenuItem.Click += new EventHandler(OnClearClick);
-        toolBar.Items.Add(clearMenuItem);
+        PopupMenu.Items.Add(clearMenuItem);
         viewOnChartMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("Panels.BackTester.viewOnChart"));
         viewOnChartMenuItem.Click += new EventHandler(OnViewOnChartClick);
         viewOnChartMenuItem.Name = "Panels.BackTester.viewOnChart";
         viewOnChartMenuItem.Tag = "Panels.BackTester.viewOnChart";
-        toolBar.Items.Add(viewOnChartMenuItem);
+        PopupMenu.Items.Add(viewOnChartMenuItem);
         BuildPopupMenu(false);
         HelpTopic = "outputPanel.helpIndex";
         IsUndockable = false;

@@ -42,7 +42,7 @@ namespace BuilderPanels
 			}
 
 			autoAddedVariables = new List<string>();
-			((ToolStripDropDown)toolBar).Opening += new System.ComponentModel.CancelEventHandler(OnMenuOpening);
+			((ToolStripDropDown)PopupMenu).Opening += new System.ComponentModel.CancelEventHandler(OnMenuOpening);
 			addMenuItem = new ToolStripMenuItem();
 			addMenuItem.Click += new System.EventHandler(OnAddClick);
 			deleteMenuItem = new ToolStripMenuItem();
@@ -50,7 +50,7 @@ namespace BuilderPanels
 			deleteMenuItem.Click += new System.EventHandler(OnDeleteClick);
 			clearMenuItem = new ToolStripMenuItem();
 			clearMenuItem.Click += new System.EventHandler(OnClearClick);
-			((ToolStrip)toolBar).Items.AddRange(new ToolStripItem[] { addMenuItem, deleteMenuItem, new System.Windows.Forms.ToolStripSeparator(), clearMenuItem });
+			((ToolStrip)PopupMenu).Items.AddRange(new ToolStripItem[] { addMenuItem, deleteMenuItem, new System.Windows.Forms.ToolStripSeparator(), clearMenuItem });
 			addBottomMenu();
 			dataGrid.NewRowRequested += new AccountSelection.GroupedDataGridView.NewRowRequestedHandler(OnNewRowRequested);
 			dataGrid.CellEndEdit += new System.Windows.Forms.DataGridViewCellEventHandler(OnCellEndEdit);
@@ -186,9 +186,9 @@ namespace BuilderPanels
 				Builder.BuilderManager.Instance.Runner.Paused -= new Optimization.RunnerPausedHandler(OnRunnerPaused);
 				Builder.BuilderManager.Instance.Runner.Finished -= new System.EventHandler(OnRunnerFinished);
 			}
-			if (toolBar != null)
+			if (PopupMenu != null)
 			{
-				((ToolStripDropDown)toolBar).Opening -= new System.ComponentModel.CancelEventHandler(OnMenuOpening);
+				((ToolStripDropDown)PopupMenu).Opening -= new System.ComponentModel.CancelEventHandler(OnMenuOpening);
 			}
 			if (addMenuItem != null)
 			{

@@ -161,8 +161,8 @@ namespace BuilderPanels
 
             initialized = true;
 
-            toolBar.Opening += toolBar_Opening;
-            ContextMenuStrip = toolBar;
+            PopupMenu.Opening += toolBar_Opening;
+            ContextMenuStrip = PopupMenu;
 
             List<string> encodings = BuilderManager.Instance.BuilderSettings.GetEncodingNames();
 
@@ -191,7 +191,7 @@ namespace BuilderPanels
                 var file = new System.IO.FileInfo(fileName);
                 VisName = file.Name;
 
-                toolBar.Items.AddRange(new ToolStripItem[]
+                PopupMenu.Items.AddRange(new ToolStripItem[]
                 {
                     saveMenuItem,
                     toolStripMenuItem1,
@@ -229,7 +229,7 @@ namespace BuilderPanels
                 errorsControl.SendToBack();
                 BottomPanelVisible = false;
 
-                this.toolBar.Items.AddRange(new ToolStripItem[] {
+                this.PopupMenu.Items.AddRange(new ToolStripItem[] {
             this.compileToolStripMenuItem,
             this.buildToolStripMenuItem,
             this.runToolStripMenuItem,
@@ -795,8 +795,8 @@ namespace BuilderPanels
                 scriptModule = null;
             }
 
-            if (toolBar != null)
-                toolBar.Opening -= toolBar_Opening;
+            if (PopupMenu != null)
+                PopupMenu.Opening -= toolBar_Opening;
 
             compileToolStripMenuItem.Click -= OnCompileModuleClick;
             addWatchMenuItem.Click -= addWatchItem_Click;

@@ -59,7 +59,7 @@ namespace BuilderPanels
 			PositionOnOwner();
 			extensions = new Dictionary<string, bool>();
 			extensions[".cs"] = true;
-			toolBar.Items.AddRange(new ToolStripItem[9]
+			PopupMenu.Items.AddRange(new ToolStripItem[9]
 			{
 				cutMenuItem, copyMenuItem, pasteMenuItem, separator2, deleteMenuItem, renameMenuItem, separator3, openInExplorerMenuItem,
 				refreshMenuItem

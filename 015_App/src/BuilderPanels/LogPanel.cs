@@ -124,8 +124,8 @@ namespace BuilderPanels
             copyMenuItem.Click += new EventHandler(Copy_Click);
             copyMenuItem.Tag = "panel.menu.export";
             copyMenuItem.ShortcutKeys = Keys.Control | Keys.C;
-            toolBar.Items.AddRange(new ToolStripItem[] { clearMenuItem, copyMenuItem, findMenuItem });
-            toolBar.Items.Add(CreateExportMenuItem(false));
+            PopupMenu.Items.AddRange(new ToolStripItem[] { clearMenuItem, copyMenuItem, findMenuItem });
+            PopupMenu.Items.Add(CreateExportMenuItem(false));
 
             OutputTable outputTable = new OutputTable();
             outputTable.BindTable(new OutputMessage(), null);
@@ -139,7 +139,7 @@ namespace BuilderPanels
             outputTable.selectionMode = TableSelectionMode.SingleSelect;
             outputTable.useMaterial = false;
             outputTable.Dock = DockStyle.Fill;
-            outputTable.ContextMenuStrip = toolBar;
+            outputTable.ContextMenuStrip = PopupMenu;
 
             this.Controls.Add(outputTable);
             PositionStore = outputTable;

@@ -13,7 +13,7 @@ namespace BuilderPanels
         {
             get
             {
-                foreach (ToolStripItem item in toolBar.Items)
+                foreach (ToolStripItem item in PopupMenu.Items)
                 {
                     if (item is ToolStripSeparator)
                         return item;

@@ -65,7 +65,7 @@ namespace BuilderPanels
 		
 		public override void jbInit()
 		{
-			optimizerControl = new OptimizerPanel(toolBar, this);
+			optimizerControl = new OptimizerPanel(PopupMenu, this);
 			optimizerControl.Dock = DockStyle.Fill;
 			this.Controls.Add(optimizerControl);
 
@@ -74,17 +74,17 @@ namespace BuilderPanels
 			viewOnBacktestingMenuItem.Click += new EventHandler(optimizerControl.ApplyOptimizationResult);
 			// An item is hidden when its English text is the "#hidden#" marker.
 			viewOnBacktestingMenuItem.Visible = Charting.Localization2.TranslateIn("panel.menu.viewOnBacktesting", "en") != "#hidden#";
-			toolBar.Items.Add(viewOnBacktestingMenuItem);
+			PopupMenu.Items.Add(viewOnBacktestingMenuItem);
 
 			removeMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.menu.Remove"));
 			removeMenuItem.Tag = "panel.menu.Remove";
 			removeMenuItem.Click += new EventHandler(optimizerControl.DeleteSelectedResults);
 			removeMenuItem.Visible = Charting.Localization2.TranslateIn("panel.menu.Remove", "en") != "#hidden#";
-			toolBar.Items.Add(removeMenuItem);
+			PopupMenu.Items.Add(removeMenuItem);
 
 			resultsMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.ObbemexOptimizerPanel.menu.Results"));
 			resultsMenuItem.Tag = "panel.ObbemexOptimizerPanel.menu.Results";
-			toolBar.Items.Add(resultsMenuItem);
+			PopupMenu.Items.Add(resultsMenuItem);
 			
 			exportInputsMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.ObbemexOptimizerPanel.menu.ExportInputs"));
 			exportInputsMenuItem.Tag = "panel.ObbemexOptimizerPanel.menu.ExportInputs";
@@ -106,7 +106,7 @@ namespace BuilderPanels
 			clearAllMenuItem.Tag = "panel.menu.ClearAll";
 			clearAllMenuItem.Click += new EventHandler(optimizerControl.ResetResults);
 			clearAllMenuItem.Visible = Charting.Localization2.TranslateIn("panel.menu.ClearAll", "en") != "#hidden#";
-			toolBar.Items.Add(clearAllMenuItem);
+			PopupMenu.Items.Add(clearAllMenuItem);
 
 			BuildPopupMenu(false);
             // Search starts on the input table.

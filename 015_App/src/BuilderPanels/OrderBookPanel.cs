@@ -114,7 +114,7 @@ namespace BuilderPanels
 			// carries no data.
 			PositionStore.BindTable(new OrderBookRow(AppContext.AppSession().FeatureFlags, (OrderHistory)null, AppContext.AppSession().CurrentSessionSettings), this);
 			PositionStore.AmountText = new QuickTable.AmountTextHandler(SetAmountText);
-			PositionStore.PopupMenu = toolBar;
+			PositionStore.PopupMenu = PopupMenu;
 			PositionStore.Dock = DockStyle.Fill;
 			PositionStore.SearchControlShowHideEnable = true;
 			PositionStore.ShowTableDataLoadIndicator = false;
@@ -155,7 +155,7 @@ namespace BuilderPanels
 
 			clearMI = new ToolStripMenuItem(Charting.Localization2.Translate("builder.orderHistoryPanel.menu.Clear"));
 			clearMI.Click += new EventHandler(this.clear_Click);
-			toolBar.Items.Add(clearMI);
+			PopupMenu.Items.Add(clearMI);
 			BuildPopupMenu(false);
 			HelpTopic = "outputPanel.helpIndex";
 			CanAutoHide = false;

@@ -142,7 +142,7 @@ namespace BuilderPanels
 			PositionStore.BindTable(new OrderTableModel(AppContext.AppSession().FeatureFlags, (Order)null, (SessionSettings)null), this);
 			PositionStore.Dock = DockStyle.Fill;
 			PositionStore.AmountText = new QuickTable.AmountTextHandler(SetAmountText);
-			PositionStore.PopupMenu = toolBar;
+			PositionStore.PopupMenu = PopupMenu;
 			PositionStore.SearchControlShowHideEnable = true;
 			this.Controls.Add(PositionStore);
 
@@ -155,7 +155,7 @@ namespace BuilderPanels
 			ToolStripMenuItem showSLTPMI = new ToolStripMenuItem(Charting.Localization2.Translate("panel.orders.menu.Show_SL/TP"));
 			showSLTPMI.Click += new EventHandler(this.OnShowSlTpToggled);
 			showSLTPMI.Tag = "panel.orders.menu.Show_SL/TP";
-			toolBar.Items.Add(showSLTPMI);
+			PopupMenu.Items.Add(showSLTPMI);
 			// The SL/TP toggle is shown only when the feature flag supports FUNCTION_SLTP;
 			// ShowSlTpOrders also checks that flag, so a hidden item never enables SL/TP rows.
 			showSLTPMI.Visible = FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_SLTP", (Account)null);

@@ -68,7 +68,7 @@ namespace BuilderPanels
 
         public override void jbInit()
         {
-            ((ToolStripDropDown)toolBar).Opening += OnContextMenuOpening;
+            ((ToolStripDropDown)PopupMenu).Opening += OnContextMenuOpening;
             clearMenuItem = new ToolStripMenuItem();
             clearMenuItem.Click += OnClearClick;
             clearMenuItem.ShortcutKeys = (Keys.X | Keys.Control);
@@ -79,8 +79,8 @@ namespace BuilderPanels
             copyMenuItem.Text = Charting.Localization2.Translate("panel.strategy.Copy");
             copyMenuItem.Click += OnCopyClick;
             copyMenuItem.ShortcutKeys = (Keys.C | Keys.Control);
-            ((ToolStrip)toolBar).Items.AddRange(new ToolStripItem[] { clearMenuItem, copyMenuItem, findMenuItem });
-            ((ToolStrip)toolBar).Items.Add(CreateExportMenuItem(false));
+            ((ToolStrip)PopupMenu).Items.AddRange(new ToolStripItem[] { clearMenuItem, copyMenuItem, findMenuItem });
+            ((ToolStrip)PopupMenu).Items.Add(CreateExportMenuItem(false));
 
             outputTable = new OutputTable();
             outputTable.BindTable(new OutputMessage(), null);
@@ -92,7 +92,7 @@ namespace BuilderPanels
             outputTable.Mode = QuickTableMode.ReadOnly;
             outputTable.ShowGridLines = (false);
             outputTable.Dock = System.Windows.Forms.DockStyle.Fill;
-            outputTable.ContextMenuStrip = (System.Windows.Forms.ContextMenuStrip)toolBar;
+            outputTable.ContextMenuStrip = (System.Windows.Forms.ContextMenuStrip)PopupMenu;
             this.Controls.Add(outputTable);
             // The output table is the position store, which ties the search control set up below
             // to this table.
@@ -128,9 +128,9 @@ namespace BuilderPanels
                 Indicators.VendorScriptProxy.StrategyMessage -= OnScriptMessage;
                 Indicators.VendorScriptProxy.GlobalMessage -= OnScriptError;
             }
-            if (toolBar != null)
+            if (PopupMenu != null)
             {
-                ((ToolStripDropDown)toolBar).Opening -= OnContextMenuOpening;
+                ((ToolStripDropDown)PopupMenu).Opening -= OnContextMenuOpening;
             }
             if (clearMenuItem != null)
             {

@@ -105,7 +105,7 @@ namespace BuilderPanels
             PositionStore.createWidthMenu = true;
             PositionStore.SortColumnIndex2 = 4;
             PositionStore.ColoringRowsEnabled = false;
-            PositionStore.PopupMenu = toolBar;
+            PositionStore.PopupMenu = PopupMenu;
             PositionStore.ShowContextMenu = false;
             PositionStore.AllowReorder = true;
             // Only the percent column shows a total; FormatWorkingTimeTotal supplies the

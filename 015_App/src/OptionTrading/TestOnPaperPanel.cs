@@ -27,7 +27,7 @@ namespace OptionTrading
 			panel.Dock = DockStyle.Fill;
 			base.Controls.Add(panel);
 			PositionStore = panel.optionTable;
-			PositionStore.PopupMenu = toolBar;
+			PositionStore.PopupMenu = PopupMenu;
 			ProcessHotkeysMenu();
 			UpdatePanelName();
 			InitializeSearchControl(null, null);
@@ -86,7 +86,7 @@ namespace OptionTrading
 		public override void populate()
 		{
 			base.populate();
-			if (zdd == PanelState.Net)
+			if (m_panelMode == PanelState.Net)
 			{
 				panel.SetOptionTableStyleByNetColumn();
 			}

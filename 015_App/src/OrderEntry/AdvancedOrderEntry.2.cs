@@ -102,9 +102,9 @@ namespace OrderEntry
             this.lotsInput.InputValidated += this.OnSubmitStateChanged;
             this.lotsInput.TypeChanged += this.QtyControl_QuantityTypeChanged;
             this.lotsInput.TypeChanged += this.HandleAccountErrorState;
-            this.lotAmountInput.SetHasErrorTooltip(true);
-            this.lotAmountInput.SetShowSpinButtons(false);
-            NumericInput input = this.lotAmountInput;
+            this.disclosedCombobox.SetHasErrorTooltip(true);
+            this.disclosedCombobox.SetShowSpinButtons(false);
+            NumericInput input = this.disclosedCombobox;
             // The handler is appended to the existing delegate rather than replacing it, so
             // earlier subscribers keep receiving changes.
             input.SetValueChangedHandler((EventHandler)Delegate.Combine(input.GetValueChangedHandler(), new EventHandler(this.OnLotAmountChanged)));

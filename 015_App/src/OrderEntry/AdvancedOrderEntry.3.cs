@@ -65,7 +65,7 @@ namespace OrderEntry
             mp.SetSymbol(symbol);
             // When quantity is shown in units rather than lots, it is divided by the lot size;
             // with a lot size of 100, 500 units become 5 lots.
-            mp.SetQuantity((double)(!orderSettings.IsQuantityInLots ? StopLossValue / (decimal)PriceFormatter.GetLotSize(SelectedSymbol) : StopLossValue));
+            mp.SetQuantity((double)(!currentSessionSettings.IsQuantityInLots ? StopLossValue / (decimal)PriceFormatter.GetLotSize(SelectedSymbol) : StopLossValue));
             mp.SetOperation(OrderEntryState.GetOperation());
             mp.SetExecutionPrice(adjusted_exec_price);
             mp.SetPrice((double)raw_price);
@@ -87,7 +87,7 @@ namespace OrderEntry
         {
             // Without a symbol, order state or settings there is nothing to build margin
             // parameters from.
-            if (SelectedSymbol == null || OrderEntryState == null || orderSettings == null)
+            if (SelectedSymbol == null || OrderEntryState == null || currentSessionSettings == null)
                 return;
 
             recalculationRequested = true;
@@ -173,7 +173,7 @@ namespace OrderEntry
         /// </summary>
         public void RefreshMargin()
         {
-            if (SelectedSymbol == null || OrderEntryState == null || orderSettings == null)
+            if (SelectedSymbol == null || OrderEntryState == null || currentSessionSettings == null)
                 return;
 
             var marginParameters = BuildMarginParameters();
@@ -556,7 +556,7 @@ namespace OrderEntry
 
         protected virtual void InitializeMarginInfoControl()
         {
-            marginInfoControl = new MarginInfoControl(orderSettings, OrderEntryState);
+            marginInfoControl = new MarginInfoControl(currentSessionSettings, OrderEntryState);
             marginInfoControl.RefreshRequested += RequestRecalculation;
             this.Controls.Add(marginInfoControl);
         }

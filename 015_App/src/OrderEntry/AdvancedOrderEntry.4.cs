@@ -75,14 +75,14 @@ namespace OrderEntry
                 // A Tif already selected in the combo wins over both, so repopulating after an
                 // instrument or order type change keeps the user's choice when it is still
                 // offered.
-                if (_tifCombo.SelectedItem != null)
+                if (tifComboBox.SelectedItem != null)
                 {
-                    currentTifValue = (int)((Utils.ComboItem)_tifCombo.SelectedItem).value;
+                    currentTifValue = (int)((Utils.ComboItem)tifComboBox.SelectedItem).value;
                 }
 
                 // Clearing must follow reading the selection, since Items.Clear drops
                 // SelectedItem.
-                _tifCombo.Items.Clear();
+                tifComboBox.Items.Clear();
 
                 OrderParams ot = Core2.AppContext.AppSession().AccountData.OrderTypes.GetOrderTypeById(orderType);
                 // When the order type is unknown or cannot run for this instrument, account and
@@ -98,23 +98,23 @@ namespace OrderEntry
                     // same index, so the two arrays must stay aligned.
                     if (OrderBuilder.IsTifAllowed(instrument, Tif, orderType))
                     {
-                        _tifCombo.Items.Add(new Utils.ComboItem(Charting.Localization2.Translate(AppTitles.TifNames[z]), Tif));
+                        tifComboBox.Items.Add(new Utils.ComboItem(Charting.Localization2.Translate(AppTitles.TifNames[z]), Tif));
                     }
                 }
                 // If the remembered Tif is not among the offered ones, the first offered item is
                 // taken; with an empty list nothing is selected.
-                if (!ComboBoxHelper.SelectValue(_tifCombo, currentTifValue) && _tifCombo.Items.Count > 0)
+                if (!ComboBoxHelper.SelectValue(tifComboBox, currentTifValue) && tifComboBox.Items.Count > 0)
                 {
-                    _tifCombo.SelectedIndex = 0;
+                    tifComboBox.SelectedIndex = 0;
                 }
 
                 // Expiry time is recomputed only for Good Till Date and End Of Week, so an order
                 // being edited keeps its expiry when just the Tif changes.
                 if (setExpireTime)
                 {
-                    if (_tifCombo.SelectedItem != null && (
-                  (int)((Utils.ComboItem)_tifCombo.SelectedItem).value == TifGoodTillDate ||
-                  (int)((Utils.ComboItem)_tifCombo.SelectedItem).value == TifEndOfWeek))
+                    if (tifComboBox.SelectedItem != null && (
+                  (int)((Utils.ComboItem)tifComboBox.SelectedItem).value == TifGoodTillDate ||
+                  (int)((Utils.ComboItem)tifComboBox.SelectedItem).value == TifEndOfWeek))
                     {
                         ExpireTime = Utils.GetExpireTime(orderType, Utils.CutExpireTimeAtHourEnd, Utils.CutExpireTimeAtEvening, Utils.CutExpireTimeAtMorning, instrument);
                     }
@@ -123,10 +123,10 @@ namespace OrderEntry
             finally
             {
                 _updatingTifButtons = false;
-                AppendTifDatesToCombo(ExpireTime, _tifCombo);
+                AppendTifDatesToCombo(ExpireTime, tifComboBox);
             }
 
-            _tifCombo.Refresh();
+            tifComboBox.Refresh();
         }
 
         /// <summary>
@@ -390,18 +390,18 @@ namespace OrderEntry
             var instrument = SelectedSymbol;
             bool disclosedQtyEnabled = controlsParams["DisclosedQty"].IsEnabled;
 
-            _disclosedQtyControls.Enabled = disclosedQtyEnabled;
-            _disclosedQtyControls.SetPointStep(controlsParams["Quantity"].PointValue);
-            _disclosedQtyControls.SetChangeStep(controlsParams["Quantity"].ChangeValue);
-            _disclosedQtyControls.SetStep(CalculateQuantityStep());
+            disclosedCombobox.Enabled = disclosedQtyEnabled;
+            disclosedCombobox.SetPointStep(controlsParams["Quantity"].PointValue);
+            disclosedCombobox.SetChangeStep(controlsParams["Quantity"].ChangeValue);
+            disclosedCombobox.SetStep(CalculateQuantityStep());
             if (instrument != null)
             {
-                _disclosedQtyControls.SetMinValue(controlsParams["Quantity"].MinValue);
-                _disclosedQtyControls.SetMaxValue(controlsParams["Quantity"].MaxValue);
+                disclosedCombobox.SetMinValue(controlsParams["Quantity"].MinValue);
+                disclosedCombobox.SetMaxValue(controlsParams["Quantity"].MaxValue);
             }
 
             if ((updateToDefaultValue & DefaultValueUpdate.UPDATE_QUANTITY) == DefaultValueUpdate.UPDATE_QUANTITY)
-                AdvancedNumeric.SetNumericValue(_disclosedQtyControls.Numeric, (double)controlsParams["Quantity"].CurrentValue);
+                AdvancedNumeric.SetNumericValue(disclosedCombobox.Numeric, (double)controlsParams["Quantity"].CurrentValue);
 
             if (_slTpPanel != null && _slTpPanel.IsAllowUpdateSLTP)
                 _slTpPanel.ApplyControlsParamsTable(controlsParams, _slTpPanel.GetSlTpHolder());
@@ -456,7 +456,7 @@ namespace OrderEntry
                 // Amount is reset so only the quantity set below defines order size.
                 OrderEntryState.SetAmount(0);
                 double quantityBase = (double)lotsInput.Quantity;
-                double quantityMarket = (double)_disclosedQtyControls.GetValue();
+                double quantityMarket = (double)disclosedCombobox.GetValue();
 
                 // если квантити контрол показывает не единицы а лоты , то конвертируем лоты в ед.
                 if (!IsAccountTradable)
@@ -539,7 +539,7 @@ namespace OrderEntry
                 if (np?.GetValue() != null)
                     OrderEntryState.SetComment(np.GetValue().ToString());
                 // With no Tif selected, Day is used.
-                Duration = _tifCombo.SelectedItem != null ? (int)((Utils.ComboItem)_tifCombo.SelectedItem).value : TifDay;
+                Duration = tifComboBox.SelectedItem != null ? (int)((Utils.ComboItem)tifComboBox.SelectedItem).value : TifDay;
 
                 if (advancedOrderType != null)
                     OrderEntryState.SetOrderType(advancedOrderType.GetOrderType());
@@ -632,9 +632,9 @@ namespace OrderEntry
                 CancelRequestObject.RemoveRefreshHandler(RefreshControlsSafely);
                 CancelRequestObject = null;
             }
-            if (_tifCombo != null)
+            if (tifComboBox != null)
             {
-                _tifCombo.OnSameItemSelected -= tiffButtonList_OnSameItemSelected;
+                tifComboBox.OnSameItemSelected -= tiffButtonList_OnSameItemSelected;
             }
             // The handler is only attached after initialization, so it is only removed then.
             if (IsInitialized)

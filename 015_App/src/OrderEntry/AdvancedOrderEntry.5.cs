@@ -260,7 +260,7 @@ namespace OrderEntry
                 isAllowedResponce = AccountFilterEvaluator.Evaluate(info);
                 // A non-empty SL/TP error overrides the general result even when that result
                 // allowed the order.
-                string tpslErrorMessage = sltpPanel.CheckSLTPOrderParams();
+                string tpslErrorMessage = slTpControl.CheckSLTPOrderParams();
                 if (!string.IsNullOrEmpty(tpslErrorMessage))
                 {
                     isAllowedResponce = ValidationResult.Create(tpslErrorMessage);
@@ -299,7 +299,7 @@ namespace OrderEntry
 
             submitButton.SetEnabilityByIsAllowed(isAllowedResponce.IsAllowed, isAllowedResponce.GetMessage());
 
-            sltpPanel?.ProcessCustomErrors();
+            slTpControl?.ProcessCustomErrors();
         }
 
         /// <summary>
@@ -368,8 +368,8 @@ namespace OrderEntry
 
         protected void ApplyOperation()
         {
-            if (sltpPanel != null)
-                sltpPanel.Operation = Operation;
+            if (slTpControl != null)
+                slTpControl.Operation = Operation;
         }
 
         protected void SetLoadingState(bool isLoading)
@@ -386,13 +386,13 @@ namespace OrderEntry
             RequestRecalculation(true);
 
             CommitAndHideEditor();
-            if (sltpPanel != null)
+            if (slTpControl != null)
             {
-                sltpPanel.AssetBalance = operationAssetBalance;
+                slTpControl.AssetBalance = operationAssetBalance;
                 // The SL/TP rows take the account and instrument, as the modify panel hands them its order's:
                 // their steps, decimals and limits are the instrument's.
-                sltpPanel.Account = SelectedAccount;
-                sltpPanel.CurrentOrder = SelectedSymbol;
+                slTpControl.Account = SelectedAccount;
+                slTpControl.CurrentOrder = SelectedSymbol;
             }
             if (lotsInput != null)
                 lotsInput.AssetBalance = operationAssetBalance;
@@ -472,7 +472,7 @@ namespace OrderEntry
             // 30 give 100/30 = 3.33, ceiling 4, shown as 120.
             if (minRatio.HasValue && TakeProfitValue < minRatio.Value * StopLossValue)
             {
-                decimal increment = disclosedBox.GetIncrement();
+                decimal increment = disclosedCombobox.GetIncrement();
                 double minValue = 0;
                 // A zero increment would divide by zero, so the message shows 0 instead.
                 if (increment != 0)
@@ -486,21 +486,21 @@ namespace OrderEntry
 
             if (message != null)
             {
-                disclosedBox.InnerControl.SetCustomError(message);
+                disclosedCombobox.InnerControl.SetCustomError(message);
                 if (lotsInput.Visible)
                     lotsInput.Refresh();
             }
             else
             {
                 message = Charting.Localization2.Translate("panel.newOrderEntry.disclosedPanel.descr");
-                disclosedBox.InnerControl.RemoveCustomError();
+                disclosedCombobox.InnerControl.RemoveCustomError();
                 // The box is not repainted while the user is editing it, so typing is not
                 // disturbed.
-                if (!disclosedBox.IsEditing())
-                    ((Control)disclosedBox).Refresh();
+                if (!disclosedCombobox.IsEditing())
+                    ((Control)disclosedCombobox).Refresh();
             }
             // The tooltip always shows either the error text or the normal description.
-            TooltipManager.GetInstance().SetToolTip((Control)disclosedBox, message, false, false);
+            TooltipManager.GetInstance().SetToolTip((Control)disclosedCombobox, message, false, false);
         }
 
         public virtual void Populate()
@@ -527,8 +527,8 @@ namespace OrderEntry
                 newQuoteAction(pendingQuote);
                 pendingQuote = null;
             }
-            if (sltpPanel != null)
-                sltpPanel.Tick();
+            if (slTpControl != null)
+                slTpControl.Tick();
             if (lotsInput != null && lotsInput.IsCalculatorEnabled)
                 RecalculatePositionSize();
             UpdateDisclosedValidation();

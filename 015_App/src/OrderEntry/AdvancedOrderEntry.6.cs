@@ -169,12 +169,12 @@ namespace OrderEntry
             yPos += height + num6;
             typePanelLabel.Visible = (cboOrderTypes.Visible = true);
             bool visible = true;
-            tifPanelCombobox.Visible = visible;
+            tifComboBox.Visible = visible;
             tifPanelLabel.Visible = visible;
             if (visible)
             {
                 tifPanelLabel.Bounds = new Rectangle(x, yPos, num, 21);
-                tifPanelCombobox.Bounds = new Rectangle(num5, yPos, num4, 21);
+                tifComboBox.Bounds = new Rectangle(num5, yPos, num4, 21);
                 yPos += height + num6;
             }
             if (HasPendingOrders)
@@ -219,9 +219,9 @@ namespace OrderEntry
                 accountRiskLabel.Bounds = new Rectangle(x, yPos, num, 21);
                 riskNumericGroup.Bounds = new Rectangle(num5, yPos, num4, 21);
                 yPos += height + num6;
-                riskAmountLabel.Visible = (riskAmountInput.Visible = true);
-                riskAmountLabel.Bounds = new Rectangle(x, yPos, num, 21);
-                riskAmountInput.Bounds = new Rectangle(num5, yPos, num4, 21);
+                riskTypeLabel.Visible = (riskResultLabel.Visible = true);
+                riskTypeLabel.Bounds = new Rectangle(x, yPos, num, 21);
+                riskResultLabel.Bounds = new Rectangle(num5, yPos, num4, 21);
                 yPos += height + num6;
             }
             else
@@ -230,7 +230,7 @@ namespace OrderEntry
                 AdvancedLabel label = accountRiskLabel;
                 AdvancedNumericGroup input = riskNumericGroup;
                 bool hidden;
-                riskAmountLabel.Visible = hidden = (riskAmountInput.Visible = false);
+                riskTypeLabel.Visible = hidden = (riskResultLabel.Visible = false);
                 label.Visible = input.Visible = hidden;
             }
             UpdatePriceLabelColors();
@@ -248,22 +248,22 @@ namespace OrderEntry
                 }
             }
 
-            if (stopLossPanel != null)
+            if (slTpControl != null)
             {
                 // As with lotsInput, the height comes from UpdateControls. The stop-loss panel
                 // must be arranged before yPos reads its Height.
-                stopLossPanel.Bounds = new Rectangle(0, yPos, num8, 0);
-                stopLossPanel.UpdateControls(orderSettings, IsCareModeEnabled, IsStopLossEnabled, IsTakeProfitEnabled, x, num, num5, num4, height, num6);
+                slTpControl.Bounds = new Rectangle(0, yPos, num8, 0);
+                slTpControl.UpdateControls(currentSessionSettings, IsCareModeEnabled, IsStopLossEnabled, IsTakeProfitEnabled, x, num, num5, num4, height, num6);
                 // lotsInput is dereferenced here without the null check used above, so this block
                 // relies on lotsInput being set whenever stopLossPanel is.
-                stopLossPanel.SL_ShowActivatingButton = !lotsInput.IsCalculatorEnabled;
-                yPos += stopLossPanel.Height;
+                slTpControl.SL_ShowActivatingButton = !lotsInput.IsCalculatorEnabled;
+                yPos += slTpControl.Height;
             }
-            CommentLabel.Visible = (CommentTextBox.Visible = IsCareCommentVisible);
+            CommentLabel.Visible = (careCommentControl.Visible = IsCareCommentVisible);
             if (IsCareCommentVisible)
             {
                 CommentLabel.Bounds = new Rectangle(x, yPos, num, 21);
-                CommentTextBox.Bounds = new Rectangle(num5, yPos, num4, 21);
+                careCommentControl.Bounds = new Rectangle(num5, yPos, num4, 21);
                 yPos += height + num6;
             }
             if (riskInfoPanel != null)
@@ -383,9 +383,9 @@ namespace OrderEntry
 			if (message is Quote1Message)
 			{
 				lastQuote = (Quote1Message)message;
-				if (stopLossPanel != null)
+				if (slTpControl != null)
 				{
-					stopLossPanel.MarkDirty();
+					slTpControl.MarkDirty();
 				}
 				// A quote request is answered only if its reply arrives within 1 second
 				// (10,000,000 ticks). Later replies are ignored.
@@ -461,9 +461,9 @@ namespace OrderEntry
                     UpdateControls();
                 }
 
-                if (stopLossPanel != null)
+                if (slTpControl != null)
                 {
-                    stopLossPanel.MarkDirty();
+                    slTpControl.MarkDirty();
                 }
             }
             catch { }
@@ -596,9 +596,9 @@ namespace OrderEntry
 			symbolSelector.ApplyTheme();
 			AccountList.ThemeChanged();
 			disclosedCombobox.ThemeChanged();
-			if (stopLossPanel != null)
+			if (slTpControl != null)
 			{
-				stopLossPanel.ThemeChanged();
+				slTpControl.ThemeChanged();
 			}
 			lotsInput.ThemeChanged();
 			BackColor = Core2.AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
@@ -657,9 +657,9 @@ namespace OrderEntry
 				overnightExecutionCheckBox.ActiveInfoText = Charting.Localization2.Translate("panel.newOrderEntry.OvernightExecution.Info.Active");
 				overnightExecutionCheckBox.InactiveInfoText = Charting.Localization2.Translate("panel.newOrderEntry.OvernightExecution.Info.InActive");
 			}
-			if (stopLossPanel != null)
+			if (slTpControl != null)
 			{
-				stopLossPanel.Localize();
+				slTpControl.Localize();
 			}
 			lotsInput?.Localize();
 			leverageControl?.Localize();
@@ -679,12 +679,12 @@ namespace OrderEntry
 			TooltipManager.Instance().SetToolTip(this.cboOrderTypes, Charting.Localization2.Translate("panel.newOrderEntry.typePanel.descr"), false, false);
 			TooltipManager.Instance().SetToolTip(powerOfAttorneyComboBox, Charting.Localization2.Translate("panel.newOrderEntry.PowerOfAttorney.descr"), false, false);
 			TooltipManager.Instance().SetToolTip(powerOfAttorneyLabel, Charting.Localization2.Translate("panel.newOrderEntry.PowerOfAttorney.Tooltip"), TooltipDirection2.LeftCenter, Rectangle.Empty, false, false);
-			TooltipManager.Instance().SetToolTip(this.tifPanelCombobox, Charting.Localization2.Translate("panel.newOrderEntry.tifPanel.descr"), false, false);
+			TooltipManager.Instance().SetToolTip(this.tifComboBox, Charting.Localization2.Translate("panel.newOrderEntry.tifPanel.descr"), false, false);
 			TooltipManager.Instance().SetToolTip(this.productTypeCombo, Charting.Localization2.Translate("panel.newOrderEntry.ProductType.descr"), false, false);
 			TooltipManager.Instance().SetToolTip(this.disclosedCombobox, Charting.Localization2.Translate("panel.newOrderEntry.disclosedPanel.descr"), false, false);
 			TooltipManager.Instance().SetToolTip(this.submitButton, Charting.Localization2.Translate("panel.newOrderEntry.placeOrderButton.descr"), false, false);
 			TooltipManager.Instance().SetToolTip(this.positiveReqButton, Charting.Localization2.Translate("panel.newOrderEntry.cancelButton.descr"), false, false);
-			TooltipManager.Instance().SetToolTip(this.CommentTextBox, Charting.Localization2.Translate("panel.newOrderEntry.careCommentTextboxTooltip"), TooltipDirection2.Default, Rectangle.Empty, false, false);
+			TooltipManager.Instance().SetToolTip(this.careCommentControl, Charting.Localization2.Translate("panel.newOrderEntry.careCommentTextboxTooltip"), TooltipDirection2.Default, Rectangle.Empty, false, false);
 		}
     }
 }

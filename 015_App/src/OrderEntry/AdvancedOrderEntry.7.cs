@@ -226,7 +226,7 @@ namespace OrderEntry
 					// The flag stays set only while the combo selection changes, so its change
 					// handler can tell a programmatic change from a user one.
 					isSilentExpireTimeChange = true;
-					ComboBoxHelper.SelectValue(cboExpTime, exp);
+					ComboBoxHelper.SelectValue(tifComboBox, exp);
 					isSilentExpireTimeChange = false;
 
 					if (param.GetExpireTime() != null)
@@ -236,8 +236,8 @@ namespace OrderEntry
 						if (exp == 11003 || exp == 11005)
 						{
 							ExpireTime = (DateTime)param.GetExpireTime();
-							AppendTifDatesToCombo(ExpireTime, this.cboExpTime);
-							cboExpTime.Refresh();
+							AppendTifDatesToCombo(ExpireTime, this.tifComboBox);
+							tifComboBox.Refresh();
 						}
 					}
 				}
@@ -275,7 +275,7 @@ namespace OrderEntry
 						if (!IsAccountTradable)
 							q = q * (decimal)SelectedSymbol.LotSize;
 
-						discQuantity.SetValue(q);
+						disclosedCombobox.SetValue(q);
 					}
 				}
 
@@ -300,7 +300,7 @@ namespace OrderEntry
 				if (!string.IsNullOrWhiteSpace(param.GetComment()))
 				{
 					if (IsCareCommentVisible)
-						tbComment.Text = param.GetComment();
+						careCommentControl.Text = param.GetComment();
 				}
 
 				if (loaSwitch != null)
@@ -541,9 +541,9 @@ namespace OrderEntry
 			if (checkDisclosedQty)
 			{
 				// A disclosed quantity is only rejected when its control is visible.
-				if (!discQuantity.IsValid() && discQuantity.Visible)
+				if (!disclosedCombobox.IsValid() && disclosedCombobox.Visible)
 				{
-					var errorString = discQuantity.InnerControl.ErrorText;
+					var errorString = disclosedCombobox.InnerControl.ErrorText;
 					AdvancedMessageBox.ShowErrorDialog(String.IsNullOrEmpty(errorString) ? Charting.Localization2.Translate("panel.OE.IncorrectAmount") : errorString, null);
 					return false;
 				}

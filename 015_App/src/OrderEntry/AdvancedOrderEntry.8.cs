@@ -250,7 +250,7 @@ namespace OrderEntry
 			{
 				marginCalculator.Parameters.Lots = StopLossValue;
 			}
-			AdvancedNumeric.SetNumericValue(lotAmountInput.InnerNumeric, StopLossValue);
+			AdvancedNumeric.SetNumericValue(disclosedCombobox.InnerNumeric, StopLossValue);
 			UpdateDependentParams(null);
 			if (SelectedSymbol != null)
 			{
@@ -269,7 +269,7 @@ namespace OrderEntry
 		}
       private void OnLotAmountChanged(object sender, EventArgs e)
 		{
-			double num = (double)lotAmountInput.GetValue();
+			double num = (double)disclosedCombobox.GetValue();
 			// When the account is not tradable, the input is divided by the instrument lot size
 			// before it is stored. For example, 500 with LotSize 100 stores 5. TakeProfitValue
 			// keeps the undivided 500.
@@ -278,7 +278,7 @@ namespace OrderEntry
 				num /= OrderEntryState.GetInstrument().LotSize;
 			}
 			OrderEntryState.SetAmount(num);
-			TakeProfitValue = lotAmountInput.GetValue();
+			TakeProfitValue = disclosedCombobox.GetValue();
 		}
       private void OnProductTypeChanged(object sender, EventArgs e)
 		{
@@ -478,7 +478,7 @@ namespace OrderEntry
 		}
       private void OnRiskAmountChanged(object sender, EventArgs e)
 		{
-			positionSizeCalculator.SetRiskAmount(riskAmountInput.GetValue());
+			positionSizeCalculator.SetRiskAmount(riskResultLabel.GetValue());
 		}
       protected virtual void tiffButtonList_OnSameItemSelected(object sender, EventArgs e)
 		{

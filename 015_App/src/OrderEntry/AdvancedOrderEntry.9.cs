@@ -39,7 +39,7 @@ namespace OrderEntry
 			((System.ComponentModel.ISupportInitialize)cancelButton).BeginInit();
 			((System.Windows.Forms.Control)(object)cancelPanel).SuspendLayout();
 			buttonsPanel.SuspendLayout();
-			((System.ComponentModel.ISupportInitialize)auxControl8).BeginInit();
+			((System.ComponentModel.ISupportInitialize)disclosedCombobox).BeginInit();
 			SuspendLayout();
 			((com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedComboBox)(object)orderTypeCombo).DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
 			((com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedComboBox)(object)orderTypeCombo).DroppedDown = false;
@@ -225,15 +225,15 @@ namespace OrderEntry
 			Controls.Add((System.Windows.Forms.Control)(object)buySideCheckBox);
 			Controls.Add((System.Windows.Forms.Control)(object)sellSideCheckBox);
 			Controls.Add((System.Windows.Forms.Control)(object)riskDetailsPanel);
-			Controls.Add((System.Windows.Forms.Control)(object)auxControl8);
+			Controls.Add((System.Windows.Forms.Control)(object)disclosedCombobox);
 			Controls.Add((System.Windows.Forms.Control)(object)auxControl9);
 			Controls.Add((System.Windows.Forms.Control)(object)powerOfAttorneyList);
-			Controls.Add((System.Windows.Forms.Control)(object)auxControl5);
+			Controls.Add((System.Windows.Forms.Control)(object)tifPanelLabel);
 			Controls.Add((System.Windows.Forms.Control)(object)auxControl10);
-			Controls.Add((System.Windows.Forms.Control)(object)auxControl12);
+			Controls.Add((System.Windows.Forms.Control)(object)riskTypeLabel);
 			Controls.Add((System.Windows.Forms.Control)(object)accountRiskLabel);
 			Controls.Add((System.Windows.Forms.Control)(object)riskNumericGroup);
-			Controls.Add((System.Windows.Forms.Control)(object)auxControl14);
+			Controls.Add((System.Windows.Forms.Control)(object)riskResultLabel);
 			Controls.Add((System.Windows.Forms.Control)(object)CommentLabel);
 			MinimumSize = new System.Drawing.Size(235, 200);
 			Name = "NewStyleOE";
@@ -244,7 +244,7 @@ namespace OrderEntry
 			((System.ComponentModel.ISupportInitialize)cancelButton).EndInit();
 			((System.Windows.Forms.Control)(object)cancelPanel).ResumeLayout(false);
 			buttonsPanel.ResumeLayout(false);
-			((System.ComponentModel.ISupportInitialize)auxControl8).EndInit();
+			((System.ComponentModel.ISupportInitialize)disclosedCombobox).EndInit();
 			ResumeLayout(false);
 		}
 	}

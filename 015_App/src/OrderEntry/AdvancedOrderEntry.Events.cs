@@ -27,18 +27,9 @@ namespace OrderEntry
         private Action OnOrderTypeChanged => OrderTypeChanged;
         // Listeners of the order parameters are told of a change (RaiseUpdateOrderParams).
         private Action OnUpdateOrderParams => UpdateOrderParams;
-        // The validity combo, where a good-till-date's date is appended (AppendTifDatesToCombo).
-        private AdvancedComboBox cboExpTime => tiffButtonList;
-        protected AdvancedTextBox commentTextBox => careCommentTextBox;
         private protected AccountLookup.AccountLookup2 accountComboBox => accountList;
         private AssetBalance selectedAssetBalance => operationAssetBalance;
         private AssetBalance counterAssetBalance => accountAssetBalance;
-
-        // The session and settings the entry was created with, under the names the pieces read
-        // them by: the order settings (quantity in lots, the margin info's settings) are the
-        // session settings; the session is the command cache (its data caches, the disposal
-        // clears it), the account source (its account manager) and the cache accessor.
-        private SessionSettings orderSettings => sessionSettings;
         private Charting.UserSession commandCache
         {
             get { return app; }

@@ -45,14 +45,6 @@ namespace OrderEntry
 			get { return advancedConditionsControl; }
 		}
 
-		// The disclosed-quantity input the designer piece creates as disclosedQtyNumeric: the handlers
-		// that name it lotAmountInput store its value as the order's lot amount and as TakeProfitValue,
-		// which the disclosed-quantity check compares with the quantity (AdvancedOrderEntry.5).
-		protected NumericInput lotAmountInput
-		{
-			get { return disclosedQtyNumeric; }
-		}
-
 		// The symbol and account of the previous pass (ApplySymbolChange / ApplyAccountChange update them
 		// after the order types are refreshed), under the names the parameter restore compares them by.
 		protected global::Trading.Orders.IInstrument LatestSymb
@@ -72,12 +64,8 @@ namespace OrderEntry
 			get { return storedOrderTypeProperties; }
 		}
 		protected AdvancedLabel auxControl3 => powerOfAttorneyLabel;
-		protected AdvancedLabel auxControl5 => tifLabel;
-		protected NumericInput auxControl8 => disclosedQtyNumeric;
 		protected AdvancedLabel auxControl9 => disclosedLabel;
 		protected AdvancedLabel auxControl10 => instrumentLabel;
-		protected AdvancedLabel auxControl12 => secondaryPositionSizingRiskLabel;
-		protected AdvancedLabel auxControl14 => secondaryPositionSizingRiskResultLabel;
 
 		// The place-order button the designer piece creates as placeOrderButton.
 		protected AdvancedButton submitButton
@@ -97,19 +85,9 @@ namespace OrderEntry
 			get { return labelProductType; }
 		}
 
-		protected AdvancedComboBox validityCombo
-		{
-			get { return tiffButtonList; }
-		}
-
 		protected AdvancedLabel lotsLabel
 		{
 			get { return amountLabel; }
-		}
-
-		protected AdvancedTextBox commentInput
-		{
-			get { return careCommentTextBox; }
 		}
 
 		// The same rows as the layout piece names them: the time-in-force row ("tifPanel"), the
@@ -120,19 +98,9 @@ namespace OrderEntry
 			get { return tifLabel; }
 		}
 
-		protected AdvancedComboBox tifPanelCombobox
-		{
-			get { return tiffButtonList; }
-		}
-
 		protected AdvancedLabel CommentLabel
 		{
 			get { return careCommentLabel; }
-		}
-
-		protected AdvancedTextBox CommentTextBox
-		{
-			get { return careCommentTextBox; }
 		}
 
 		protected AdvancedLabel accountRiskLabel
@@ -151,20 +119,10 @@ namespace OrderEntry
 			get { return secondaryPositionSizingRiskResultLabel; }
 		}
 
-		protected AdvancedTextBox tbComment
-		{
-			get { return careCommentTextBox; }
-		}
-
 		// The care-order comment box the designer piece creates as careCommentTextBox.
 		protected AdvancedTextBox careCommentControl
 		{
 			get { return careCommentTextBox; }
-		}
-
-		protected AdvancedComboBox _tifCombo
-		{
-			get { return tiffButtonList; }
 		}
 
 		protected AdvancedComboBox tifComboBox
@@ -180,11 +138,6 @@ namespace OrderEntry
 			get { return orderTypeComboBox; }
 		}
 
-		protected OrderEntry2.SlTpControl sltpPanel
-		{
-			get { return _slTpPanel; }
-		}
-
 		protected OrderEntry2.SlTpControl slTpControl
 		{
 			get { return _slTpPanel; }
@@ -197,22 +150,7 @@ namespace OrderEntry
 			get { return positionSizingRiskNumeric; }
 		}
 
-		protected NumericInput disclosedBox
-		{
-			get { return disclosedQtyNumeric; }
-		}
-
 		protected NumericInput disclosedCombobox
-		{
-			get { return disclosedQtyNumeric; }
-		}
-
-		protected NumericInput discQuantity
-		{
-			get { return disclosedQtyNumeric; }
-		}
-
-		protected NumericInput _disclosedQtyControls
 		{
 			get { return disclosedQtyNumeric; }
 		}
@@ -230,11 +168,6 @@ namespace OrderEntry
 			get { return sideLabel; }
 		}
 
-		protected AdvancedTextBox commentBox
-		{
-			get { return careCommentTextBox; }
-		}
-
 		/// <summary>The session settings the entry was created with (its constructor's argument).</summary>
 		protected SessionSettings currentSessionSettings
 		{
@@ -249,11 +182,6 @@ namespace OrderEntry
 		protected AdvancedButton positiveReqButton => cancelButton;
 		protected AdvancedLabel negativeRequestLabel => labCancelInfo;
 		protected Controls2.CustomPanel progressBarPanel => cancelPanel;
-
-		// The SL/TP control under the layout piece's name: laid out at the SL/TP row with the same
-		// ten-argument UpdateControls call as in the chart and compact entries, its activating button
-		// switched with the position-size calculator, themed and localized with the entry.
-		protected OrderEntry2.SlTpControl stopLossPanel => _slTpPanel;
 
 		/// <summary>
 		/// The order is being sent: the builder's busy state (its BusyChanged, which SetControlsBlocked

@@ -14,11 +14,6 @@ namespace OrderEntry
 		// strip has a localized label).
 		private Controls2.CustomPanel slideLimitRiskDetailsControl => riskDetailsPanel;
 
-		// The second sizing row, under the calculator's account-risk row: the other risk measure's
-		// caption and its derived value (riskTypeLabel / riskResultLabel in the entry's names).
-		private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel riskAmountLabel => secondaryPositionSizingRiskLabel;
-		private com.TalnoNor.Trading.controls.AdvancedStyle.AdvancedLabel riskAmountInput => secondaryPositionSizingRiskResultLabel;
-
 		// The toolbar the other rendering docks at the entry's side (with its side panel): this
 		// entry builds none, so it stays null and the layout gives it no width.
 		private System.Windows.Forms.Control sideToolbar;

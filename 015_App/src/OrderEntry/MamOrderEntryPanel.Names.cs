@@ -9,21 +9,9 @@ namespace OrderEntry
 	/// </summary>
 	public partial class MamOrderEntryPanel
 	{
-		private OrderEntry2.SlTpControl stopLossTakeProfitControl => _slTpPanel;
-		private NumericInput disclosedQuantityInput => disclosedQtyNumeric;
-		private AdvancedLabel disclosedQuantityLabel => disclosedLabel;
-		private AdvancedComboBox timeInForceComboBox => tiffButtonList;
-		private AdvancedLabel timeInForceLabel => tifLabel;
-
-		// The row under the account row, disabled unless IsAdvancedDurationVisible: the base's layout
-		// (AdvancedOrderEntry.UpdateControls) puts the instrument label and lookup there, under the
-		// same switch; this rendering calls them the duration row.
-		private AdvancedLabel durationLabel => instrumentLabel;
 
 		private System.Windows.Forms.Panel submitButtonPanel => buttonsPanel;
 		private new AdvancedButton cancelRequestButton => cancelButton;
-		private Controls2.CustomPanel cancelRequestPanel => cancelPanel;
-		private AdvancedLabel cancelRequestLabel => labCancelInfo;
 
 		// The other MAM rendering's own rows that this entry hides: a caption over the entry (the
 		// group lookup names the group instead), the quantity-type selector and its caption (a

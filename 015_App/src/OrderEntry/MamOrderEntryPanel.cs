@@ -145,8 +145,8 @@ namespace OrderEntry
             IsAdvancedQuantityVisible = false;
             IsOrderTypeEnabled = false;
 
-            if (stopLossTakeProfitControl != null)
-                stopLossTakeProfitControl.SlTrailingStopAllowed = false;
+            if (slTpControl != null)
+                slTpControl.SlTrailingStopAllowed = false;
 
             // Any change of group selection applies an empty account list; the group's own account
             // is picked through the overridden getter.
@@ -211,11 +211,11 @@ namespace OrderEntry
             headerLabel.Bounds = new Rectangle(BorderOffset + 1, Top - 22, InputWidth + InversedInputWidth, 15);
             accountLabel.Visible = AccountList.IsShown = false;
 
-            durationLabel.Bounds = new Rectangle(BorderOffset, Top, InversedInputWidth, Height);
+            auxControl10.Bounds = new Rectangle(BorderOffset, Top, InversedInputWidth, Height);
             symbolSelector.Bounds = new Rectangle(InputLeft, Top, InputWidth, Height);
 
             Top += Height + VerticalGap;
-            durationLabel.Visible = symbolSelector.Visible = true;
+            auxControl10.Visible = symbolSelector.Visible = true;
             if (IsAdvancedDurationVisible == false)
             {
                 symbolSelector.Enabled = false;
@@ -242,18 +242,18 @@ namespace OrderEntry
             }
 
             disclosedHintLabel.Visible = false;
-            if (!Localizer.IsHidden("panel.newOrderEntry.disclosedLabel") && disclosedQuantityInput.Enabled && !IsPositionOpen)
+            if (!Localizer.IsHidden("panel.newOrderEntry.disclosedLabel") && disclosedCombobox.Enabled && !IsPositionOpen)
             {
-                disclosedQuantityLabel.Visible = disclosedQuantityInput.Visible = true;
+                auxControl9.Visible = disclosedCombobox.Visible = true;
 
-                disclosedQuantityLabel.Bounds = new Rectangle(BorderOffset, Top, InversedInputWidth, Height);
-                disclosedQuantityInput.Bounds = new Rectangle(InputLeft, Top, InputWidth, Height);
+                auxControl9.Bounds = new Rectangle(BorderOffset, Top, InversedInputWidth, Height);
+                disclosedCombobox.Bounds = new Rectangle(InputLeft, Top, InputWidth, Height);
 
                 Top += Height + VerticalGap;
             }
             else
             {
-                disclosedQuantityLabel.Visible = disclosedQuantityInput.Visible = false;
+                auxControl9.Visible = disclosedCombobox.Visible = false;
 
             }
 
@@ -267,13 +267,13 @@ namespace OrderEntry
 
             b1 = true;
 
-            timeInForceComboBox.Visible = b1;
-            timeInForceLabel.Visible = b1;
+            tifComboBox.Visible = b1;
+            tifPanelLabel.Visible = b1;
 
             if(b1)
             {
-                timeInForceLabel.Bounds = new Rectangle(BorderOffset, Top , InversedInputWidth, Height);
-                timeInForceComboBox.Bounds = new Rectangle(InputLeft, Top, InputWidth, Height);
+                tifPanelLabel.Bounds = new Rectangle(BorderOffset, Top , InversedInputWidth, Height);
+                tifComboBox.Bounds = new Rectangle(InputLeft, Top, InputWidth, Height);
                 Top += Height + VerticalGap;
             }
 
@@ -315,15 +315,15 @@ namespace OrderEntry
                 }
             }
 
-            if (stopLossTakeProfitControl != null)
+            if (slTpControl != null)
             {
-                stopLossTakeProfitControl.Bounds = new Rectangle(0, Top, this.Width, 0);
+                slTpControl.Bounds = new Rectangle(0, Top, this.Width, 0);
                 // The SL/TP rows are always laid out in the group entry; trailing stops as the account
                 // allows them (isAllowTS), SL and TP as switched on. The stop limits come from the
                 // order type's parameters (ApplyControlsParamsTable), not from the layout call.
-                stopLossTakeProfitControl.UpdateControls(isAllowTS, true, IsStopLossEnabled, IsTakeProfitEnabled, BorderOffset, InversedInputWidth, InputLeft, InputWidth, Height, VerticalGap);
+                slTpControl.UpdateControls(isAllowTS, true, IsStopLossEnabled, IsTakeProfitEnabled, BorderOffset, InversedInputWidth, InputLeft, InputWidth, Height, VerticalGap);
 
-                Top += stopLossTakeProfitControl.Height;
+                Top += slTpControl.Height;
             }
             #region Size Management
 
@@ -367,21 +367,21 @@ namespace OrderEntry
             {
                 if (!IsInitialized)
                 {
-                    cancelRequestLabel.Text = Charting.Localization2.Translate("Panels.NewStyleOE.CanCancelRequest");
+                    negativeRequestLabel.Text = Charting.Localization2.Translate("Panels.NewStyleOE.CanCancelRequest");
                 }
-                cancelRequestLabel.Bounds = new Rectangle(BorderOffset, 0, InversedInputWidth + InputWidth, 25);
+                negativeRequestLabel.Bounds = new Rectangle(BorderOffset, 0, InversedInputWidth + InputWidth, 25);
                 int controlWidth = (InputWidth + InversedInputWidth) / 2;
                 cancelRequestButton.Bounds = new Rectangle(BorderOffset + controlWidth + 2, 0, controlWidth - 4, 26);
                 cancelRequestButton.Visible = true;
-                cancelRequestPanel.Bounds = submitButtonPanel.Bounds;
-                cancelRequestPanel.Visible = !IsInitialized;
+                progressBarPanel.Bounds = submitButtonPanel.Bounds;
+                progressBarPanel.Visible = !IsInitialized;
 
                 Top += !IsInitialized ? Height + VerticalGap : 0;
 
             }
             else
             {
-                cancelRequestPanel.Visible = false;
+                progressBarPanel.Visible = false;
                 cancelRequestButton.Visible = false;
             }
 
@@ -516,8 +516,8 @@ namespace OrderEntry
                 t.Account = onOrderAccount;
             }
 
-            if (stopLossTakeProfitControl != null)
-                stopLossTakeProfitControl.Account = onOrderAccount;
+            if (slTpControl != null)
+                slTpControl.Account = onOrderAccount;
 
             UpdateIsAllowTS();
 

@@ -77,19 +77,5 @@ namespace OrderEntry
 		protected AdvancedCheckBox checkBoxDisplayQuantity = new AdvancedCheckBox();
 		protected AdvancedLabel powerOfAttorneyLbl = new AdvancedLabel();
 		protected AdvancedComboBox powerOfAttorney = new AdvancedComboBox();
-
-		/// <summary>
-		/// The SL/TP control is the order entry's (_slTpPanel), which InitializeSLTPControl creates.
-		/// </summary>
-		protected SlTpControl sltpControl
-		{
-			get { return _slTpPanel; }
-			set { _slTpPanel = value; }
-		}
-
-		protected AdvancedTextBox acsAccComment
-		{
-			get { return careCommentTextBox; }
-		}
 	}
 }

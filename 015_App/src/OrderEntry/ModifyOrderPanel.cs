@@ -118,12 +118,12 @@ namespace OrderEntry
 			{
 				// A managed order's protective orders are not edited here (the control shows nothing for it).
 				ProtectiveOrdersMode orderMode = order.IsManaged ? ProtectiveOrdersMode.Hidden : ProtectiveOrdersMode.SlTpOnly;
-				sltpControl = new ProtectiveSlTpControl(orderMode, mode);
-				sltpControl.SL_ShowActivatingButton = false;
-				sltpControl.Operation = Operation;
-				sltpControl.OrderParamsChanged += RaiseUpdateOrderParams;
-				sltpControl.LayoutChanged = UpdateControls;
-				Controls.Add(sltpControl);
+				slTpControl = new ProtectiveSlTpControl(orderMode, mode);
+				slTpControl.SL_ShowActivatingButton = false;
+				slTpControl.Operation = Operation;
+				slTpControl.OrderParamsChanged += RaiseUpdateOrderParams;
+				slTpControl.LayoutChanged = UpdateControls;
+				Controls.Add(slTpControl);
 			}
 			else
 			{
@@ -133,9 +133,9 @@ namespace OrderEntry
 		
 		protected async Task SendModifyOrderAsync(OrderModifyRequest data, bool showConfirm = true)
 		{
-			data.SlTpHolder = sltpControl.GetSlTpHolder();
-			data.SetSlOvernightExecution(sltpControl.SlOvernightExecution);
-			data.SetTpOvernightExecution(sltpControl.TpOvernightExecution);
+			data.SlTpHolder = slTpControl.GetSlTpHolder();
+			data.SetSlOvernightExecution(slTpControl.SlOvernightExecution);
+			data.SetTpOvernightExecution(slTpControl.TpOvernightExecution);
 			data.SetShowConfirmation(showConfirm);
 			data.BlockHandler = SetBlocked;
 			data.SetQuickSlTpParams(requestState);
@@ -297,25 +297,25 @@ namespace OrderEntry
 			isTpAllowed = Utils.IsTakeProfitAllowed(orderPosition.InstrumentRoute, orderPosition.GetAccount());
 			IsCareModeEnabled = Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("FUNCTION_SLTP", (object)orderPosition != null && orderPosition.GetAccount() != null ? orderPosition.GetAccount() : null);
 			
-			if (sltpControl != null)
+			if (slTpControl != null)
 			{
-				sltpControl.Account = orderPosition.GetAccount();
-				sltpControl.CurrentOrder = orderPosition.GetInstrument();
+				slTpControl.Account = orderPosition.GetAccount();
+				slTpControl.CurrentOrder = orderPosition.GetInstrument();
 				// As in the line that picks the order type, positions use 10031 in place of an
 				// order type.
-				sltpControl.PriceType = !isPosition ? order.GetOrderType() : 10031;
-				sltpControl.Quantity = (decimal)orderPosition.GetQuantity();
-				sltpControl.SlValue = (decimal)Utils.ValueOrDefault(orderPosition.GetPrice(), 0d);
-				sltpControl.TpValue = (decimal)Utils.ValueOrDefault(orderPosition.GetPrice(), 0d);
-				sltpControl.OrderPosition = orderPosition;
+				slTpControl.PriceType = !isPosition ? order.GetOrderType() : 10031;
+				slTpControl.Quantity = (decimal)orderPosition.GetQuantity();
+				slTpControl.SlValue = (decimal)Utils.ValueOrDefault(orderPosition.GetPrice(), 0d);
+				slTpControl.TpValue = (decimal)Utils.ValueOrDefault(orderPosition.GetPrice(), 0d);
+				slTpControl.OrderPosition = orderPosition;
 
 				if (isPosition)
 				{
-					sltpControl.IsBreakevenVisible = !Localizer.IsHidden("panel.newOrderEntry.breakeven");
-					sltpControl.BreakevenPrice = Utils.GetBreakevenPrice((IPosition)(object)orderPosition);
+					slTpControl.IsBreakevenVisible = !Localizer.IsHidden("panel.newOrderEntry.breakeven");
+					slTpControl.BreakevenPrice = Utils.GetBreakevenPrice((IPosition)(object)orderPosition);
 				}
 
-				sltpControl.SlTpState = orderPosition.SlTpHolder;
+				slTpControl.SlTpState = orderPosition.SlTpHolder;
 			}
 			
 			// For a position the side is flipped, because closing it trades the opposite way; the
@@ -358,11 +358,11 @@ namespace OrderEntry
 		
 		void RefreshPositionPrice()
 		{
-			if (sltpControl == null) return;
+			if (slTpControl == null) return;
 			if (!isPosition) return;
 			// Only positions refresh their SL value from the current price; order panels keep the
 			// value set during Populate.
-			sltpControl.SlValue = (decimal)Utils.ValueOrDefault(orderPosition.GetPrice(), 0.0);
+			slTpControl.SlValue = (decimal)Utils.ValueOrDefault(orderPosition.GetPrice(), 0.0);
 		}
 
 		protected override void UpdateInterface(DefaultValueUpdate updateToDefaultValue)
@@ -564,22 +564,22 @@ namespace OrderEntry
 				powerOfAttorneyPanel.Visible = false;
 			}
 			
-			if(sltpControl != null)
+			if(slTpControl != null)
 			{
 				// The SL/TP control is given zero height and sizes itself in UpdateControls; its
 				// resulting height is then added to the running top.
-				sltpControl.Bounds = new Rectangle(0, top, Width, 0);
-				sltpControl.UpdateControls(isSltpEditable, IsCareModeEnabled, isSlAllowed, isTpAllowed, 9, controlValueXloc - 9 - 3, controlValueXloc - 3, 200, 25, 8);
-				top += sltpControl.Height;	
+				slTpControl.Bounds = new Rectangle(0, top, Width, 0);
+				slTpControl.UpdateControls(isSltpEditable, IsCareModeEnabled, isSlAllowed, isTpAllowed, 9, controlValueXloc - 9 - 3, controlValueXloc - 3, 200, 25, 8);
+				top += slTpControl.Height;	
 			}
 			
-			CommentLabel.Visible = acsAccComment.Visible = IsCareCommentVisible;
+			CommentLabel.Visible = careCommentControl.Visible = IsCareCommentVisible;
 			
 			if(IsCareCommentVisible)
 			{
 				top += 8;
 				CommentLabel.Bounds = new Rectangle(9, top, 98, 25);
-				acsAccComment.Bounds = new Rectangle(controlXloc, top, 200, 25);
+				careCommentControl.Bounds = new Rectangle(controlXloc, top, 200, 25);
 				top += 33;
 			}
 			
@@ -603,9 +603,9 @@ namespace OrderEntry
 			// ModifyOrderPanel3 shows this label inside its own panel without a trailing colon.
 			powerOfAttorneyLbl.Text = Charting.Localization2.Translate("panel.newOrderEntry.PowerOfAttorney") + (this is ModifyOrderPanel3 ? "" : ":");
 			
-			if (sltpControl != null)
+			if (slTpControl != null)
 			{
-				sltpControl.Localize();
+				slTpControl.Localize();
 			}
 
 			modifyProductTypeControl?.Localize();
@@ -614,7 +614,7 @@ namespace OrderEntry
 		
 		public override void Tick()
 		{
-			if (sltpControl != null) sltpControl.Tick();
+			if (slTpControl != null) slTpControl.Tick();
 			if (quoteChanged)
 			{
 				RefreshPositionPrice();
@@ -626,11 +626,11 @@ namespace OrderEntry
 		
 		public string ValidateSltpParams()
 		{
-			if(sltpControl != null)
+			if(slTpControl != null)
 			{
 				if(isSlAllowed || isTpAllowed || isSltpEditable)
 				{
-					return sltpControl.CheckSLTPOrderParams();
+					return slTpControl.CheckSLTPOrderParams();
 				}
 			}
 			
@@ -653,7 +653,7 @@ namespace OrderEntry
 					UpdateDisclosedValidation();
 				}
 			}
-			bool result = lotsInput != null && lotsInput.IsValid && (disclosedBox.IsValid() || !flag);
+			bool result = lotsInput != null && lotsInput.IsValid && (disclosedCombobox.IsValid() || !flag);
 
 			IPosition position = orderPosition as IPosition;
 			if (position != null && ProductTypeAllowed && AccountFilterEvaluator.GetProductTypeModifyState(position).IsAllowed)
@@ -661,17 +661,17 @@ namespace OrderEntry
 				result = result && modifyProductTypeControl.IsNumericEnabled;
 			}
 
-			if (sltpControl == null)
+			if (slTpControl == null)
 			{
 				return result;
 			}
 
 			// A required comment must not be empty, and an enabled SL or TP must hold a correct
 			// value; a disabled one is not checked.
-			return (!IsCareCommentVisible || acsAccComment.Text.Length != 0)
+			return (!IsCareCommentVisible || careCommentControl.Text.Length != 0)
 				&& ((result
-						 && (!sltpControl.IsSlEnabled || sltpControl.IsSlCorrectValue)
-						 && (!sltpControl.IsTpEnabled || sltpControl.IsTpCorrectValue)
+						 && (!slTpControl.IsSlEnabled || slTpControl.IsSlCorrectValue)
+						 && (!slTpControl.IsTpEnabled || slTpControl.IsTpCorrectValue)
 					 )
 					);
 		}
@@ -681,13 +681,13 @@ namespace OrderEntry
 			// BuildSltpParams changes the holder of the order or position in place, and that same
 			// object is applied to the control.
 			SlTpHolder slTp = BuildSltpParams(orderPosition, isQuickSLTPParams.IsSlSelected(), isQuickSLTPParams.IsTpSelected(), offset);
-			sltpControl.ApplyHolder(slTp);
+			slTpControl.ApplyHolder(slTp);
 			var position = orderPosition as IPosition;
 
 			if (position != null)
 			{
-				sltpControl.SlOvernightExecution = ModifyOrderScreen.GetSltpAllowed(true, position, slTp);
-				sltpControl.TpOvernightExecution = ModifyOrderScreen.GetSltpAllowed(false, position, slTp);
+				slTpControl.SlOvernightExecution = ModifyOrderScreen.GetSltpAllowed(true, position, slTp);
+				slTpControl.TpOvernightExecution = ModifyOrderScreen.GetSltpAllowed(false, position, slTp);
 			}
 			
 			// The change is sent without confirmation only when SL or TP is selected.
@@ -854,9 +854,9 @@ namespace OrderEntry
 			leverageLabel = new AdvancedLabel();
 			orderAmountValue = new AdvancedLabel();
 			InitializeSLTPControl(SLTPMode);
-			((UserControl)acsAccComment).TextChanged += OnCareCommentTextChanged;
+			((UserControl)careCommentControl).TextChanged += OnCareCommentTextChanged;
 			Controls.Add(CommentLabel);
-			Controls.Add(acsAccComment);
+			Controls.Add(careCommentControl);
 		}
 		
 		protected virtual void AddStaticControls()
@@ -962,7 +962,7 @@ namespace OrderEntry
 			
 			isBlocked = block;
 			mainGroupBox.Enabled = !block;
-			sltpControl.Enabled = !block;
+			slTpControl.Enabled = !block;
 		}
 		
 		protected void UnblockAndClose()
@@ -1014,9 +1014,9 @@ namespace OrderEntry
 			leverageLabelLbl.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_InfoAreaColor;
 			leverageLabel.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_InfoAreaColor;
 			
-			if (sltpControl != null)
+			if (slTpControl != null)
 			{
-				sltpControl.ThemeChanged();
+				slTpControl.ThemeChanged();
 			}
 			
 			modifyProductTypeControl?.ThemeChanged();
@@ -1025,15 +1025,15 @@ namespace OrderEntry
 
 		private void OnCareCommentTextChanged(object sender, EventArgs e)
 		{
-			if(acsAccComment.Text.Length == 0)
+			if(careCommentControl.Text.Length == 0)
 			{
-				acsAccComment.SetTextBoxState(AdvancedTextBoxState.Error, null, false);
-				ErrorTipManager.SetError(acsAccComment, AppContext2.Current2().GetString("screen.error.title"), Charting.Localization2.Translate("panel.newOrderEntry.careCommentTextboxError"), ErrorTipIcon.Error, true);
+				careCommentControl.SetTextBoxState(AdvancedTextBoxState.Error, null, false);
+				ErrorTipManager.SetError(careCommentControl, AppContext2.Current2().GetString("screen.error.title"), Charting.Localization2.Translate("panel.newOrderEntry.careCommentTextboxError"), ErrorTipIcon.Error, true);
 			}
 			else
 			{
-				ErrorTipManager.ClearError(acsAccComment);
-				acsAccComment.ResetState();
+				ErrorTipManager.ClearError(careCommentControl);
+				careCommentControl.ResetState();
 			}
 		}
 		

@@ -19,13 +19,7 @@ namespace OrderEntry
         private bool canModifyQuantity => allowModifyAmount;
         private bool canModifyDuration => allowModifyTif;
         private bool canSetMarketPrice => allowModifyPrice;
-        // The duration row's caption is the order entry's time-in-force label (tifLabel), beside its
-        // time-in-force combo; the disclosed-quantity caption is its disclosedLabel.
-        private AdvancedLabel durationLabel => tifLabel;
-        private AdvancedLabel disclosedQtyLabel => disclosedLabel;
         private AdvancedLabel bindToLabel;
-        // The disclosed-quantity input is the order entry's disclosedQtyNumeric.
-        private NumericInput disclosedQtyInput => disclosedQtyNumeric;
         // Without quantity permission the amount is shown read-only in the base panel's amount
         // value label; the order type row (text key panel.newOrderEntry.typePanel) is the order
         // entry's order-type combo.

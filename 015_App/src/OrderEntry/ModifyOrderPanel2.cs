@@ -122,7 +122,7 @@ namespace OrderEntry
                 }
 
                 modifyParam.SetBindTo(bindTo);
-                modifyParam.SetComment(commentTextBox.Text);
+                modifyParam.SetComment(careCommentControl.Text);
                 modifyParam.SetOvernight(_modifyOrder.IsOvernight());
                 SendModifyOrderAsync(modifyParam, showConfirm);
             }
@@ -277,32 +277,32 @@ namespace OrderEntry
                 lotsInput.SetDefaultValue(_modifyOrder.GetInstrument(), (decimal)idealQty);
             }
 
-            disclosedQtyInput.SetDigits(digits);
-            disclosedQtyInput.SetStepAmount(stepAmount);
-            disclosedQtyInput.SetMaximumValue(disclosedMaxAmount);
-            disclosedQtyInput.SetMinimumValue(disclosedMinAmount);
+            disclosedCombobox.SetDigits(digits);
+            disclosedCombobox.SetStepAmount(stepAmount);
+            disclosedCombobox.SetMaximumValue(disclosedMaxAmount);
+            disclosedCombobox.SetMinimumValue(disclosedMinAmount);
 
             if (!offsetMode.IsQuantityInLots)
             {
                 AdvancedNumeric.SetNumericValue(lotsInput.GetNumeric(), _minAmount * lotSize);
-                AdvancedNumeric.SetNumericValue(disclosedQtyInput.Numeric, _disclosedQty * lotSize);
+                AdvancedNumeric.SetNumericValue(disclosedCombobox.Numeric, _disclosedQty * lotSize);
             }
             else
             {
                 AdvancedNumeric.SetNumericValue(lotsInput.GetNumeric(), _minAmount);
-                AdvancedNumeric.SetNumericValue(disclosedQtyInput.Numeric, _disclosedQty);
+                AdvancedNumeric.SetNumericValue(disclosedCombobox.Numeric, _disclosedQty);
             }
 
             // The backing values are seeded from the inputs. ModifyOrder then sends the populated
             // quantities even if the user edits nothing.
             StopLossValue = lotsInput.Value;
-            TakeProfitValue = disclosedQtyInput.GetValue();
+            TakeProfitValue = disclosedCombobox.GetValue();
 
             lotsInput.Enabled = canModifyQuantity;
             // The disclosed-quantity rule (018's TradeAllowance.IsDurationAllowed): market or limit orders with a GTC
             // duration, not on options, futures or CFDs outside MCX.
-            disclosedQtyInput.Enabled = canModifyQuantity && _modifyOrder != null && AccountFilterEvaluator.IsDurationAllowed(_modifyOrder.GetOrderType(), Duration, _modifyOrder.GetInstrument());
-            commentTextBox.Text = _modifyOrder?.GetComment() ?? string.Empty;
+            disclosedCombobox.Enabled = canModifyQuantity && _modifyOrder != null && AccountFilterEvaluator.IsDurationAllowed(_modifyOrder.GetOrderType(), Duration, _modifyOrder.GetInstrument());
+            careCommentControl.Text = _modifyOrder?.GetComment() ?? string.Empty;
         }
 
         protected override void jbInit()
@@ -396,7 +396,7 @@ namespace OrderEntry
             setMarketPriceButton.Click += SetMarketPriceButton_Click;
 
             lotsInput.InputValidated += LotsInput_ValueChanged;
-            disclosedQtyInput.ValueChangedHandler += OnDisclosedQtyChanged;
+            disclosedCombobox.ValueChangedHandler += OnDisclosedQtyChanged;
         }
 
         protected override void AddStaticControls()
@@ -411,7 +411,7 @@ namespace OrderEntry
             // without its row keeps its designer location.
             rowPositions.Add(OrderPanelRow.MarketPrice, 0);
 
-            mainPanel.Controls.Add(durationLabel);
+            mainPanel.Controls.Add(tifPanelLabel);
             mainPanel.Controls.Add(tifComboBox);
             rowPositions.Add(OrderPanelRow.Duration, 0);
 
@@ -441,7 +441,7 @@ namespace OrderEntry
                 // "disclosedQty" key.
                 if (!Localizer.HasKey("screen.modifyOrder.disclosedQty"))
                 {
-                    mainPanel.Controls.Add(disclosedQtyInput);
+                    mainPanel.Controls.Add(disclosedCombobox);
                 }
             }
 
@@ -459,7 +459,7 @@ namespace OrderEntry
             base.Localize();
 
             orderNumberLabel.Text = Charting.Localization2.Translate(IsByGroup ? "screen.modifyOrder.MAM Group ID" : "screen.modifyOrder.orderNumber");
-            durationLabel.Text = Charting.Localization2.Translate("screen.modifyOrder.duration");
+            tifPanelLabel.Text = Charting.Localization2.Translate("screen.modifyOrder.duration");
             bindToLabel.Text = Charting.Localization2.Translate("screen.modifyOrder.bind_to");
             orderTypeLabel.Text = Charting.Localization2.Translate("screen.modifyOrder.ordertype");
 
@@ -467,7 +467,7 @@ namespace OrderEntry
             TooltipManager.Instance().SetToolTip(tifComboBox, Charting.Localization2.Translate("screen.modifyOrder.durationNumeric.ToolTip"), false, false);
             TooltipManager.Instance().SetToolTip(bindToComboBox, Charting.Localization2.Translate("screen.modifyOrder.bindToNumeric.ToolTip"), false, false);
             TooltipManager.Instance().SetToolTip(setMarketPriceButton, Charting.Localization2.Translate("screen.modifyOrder.setMarketPriceTooltip"), false, false);
-            TooltipManager.Instance().SetToolTip(disclosedQtyInput, Charting.Localization2.Translate("screen.modifyOrder.DisclosedQtyNumeric.ToolTip"), false, false);
+            TooltipManager.Instance().SetToolTip(disclosedCombobox, Charting.Localization2.Translate("screen.modifyOrder.DisclosedQtyNumeric.ToolTip"), false, false);
             TooltipManager.Instance().SetToolTip(cboOrderTypes, Charting.Localization2.Translate("panel.newOrderEntry.typePanel.descr"), false, false);
             TooltipManager.Instance().SetToolTip(tifComboBox, Charting.Localization2.Translate("panel.newOrderEntry.tifPanel.descr"), false, false);
 
@@ -481,7 +481,7 @@ namespace OrderEntry
             mainPanel.BackColor = AppContext2.Current2().ThemeColors.Colors.Window_BackgroundColor;
 
             lotsInput.ThemeChanged();
-            disclosedQtyInput.ThemeChanged();
+            disclosedCombobox.ThemeChanged();
 
             orderTypeValueLabel.CustomForeColor = AppContext2.Current2().ThemeColors.Colors.ContentColor;
             orderTypeValueLabel.CustomShadowColor = AppContext2.Current2().ThemeColors.Colors.ContentShadowColor;
@@ -525,15 +525,15 @@ namespace OrderEntry
             }
             // The disclosed quantity is shown only when its row exists, the input is enabled and
             // no position is open.
-            if(rowPositions.ContainsKey(OrderPanelRow.DisclosedQuantity) && disclosedQtyInput.Enabled && !IsPositionOpen)
+            if(rowPositions.ContainsKey(OrderPanelRow.DisclosedQuantity) && disclosedCombobox.Enabled && !IsPositionOpen)
             {
-                disclosedQtyLabel.Visible = disclosedQtyInput.Visible = true;
-                disclosedQtyInput.Location = new Point(left, rowPositions[OrderPanelRow.DisclosedQuantity]);
-                disclosedQtyInput.Width = 200;
+                auxControl9.Visible = disclosedCombobox.Visible = true;
+                disclosedCombobox.Location = new Point(left, rowPositions[OrderPanelRow.DisclosedQuantity]);
+                disclosedCombobox.Width = 200;
             }
             else
             {
-                disclosedQtyLabel.Visible = disclosedQtyInput.Visible = false;
+                auxControl9.Visible = disclosedCombobox.Visible = false;
             }
 
             if(rowPositions.ContainsKey(OrderPanelRow.OrderType))
@@ -562,8 +562,8 @@ namespace OrderEntry
             {
                 tifComboBox.Width = 200;
                 tifComboBox.Location = new Point(left, rowPositions[OrderPanelRow.Duration]);
-                durationLabel.Location = new Point(9, rowPositions[OrderPanelRow.Duration]);
-                durationLabel.Height = 22;
+                tifPanelLabel.Location = new Point(9, rowPositions[OrderPanelRow.Duration]);
+                tifPanelLabel.Height = 22;
             }
             if(rowPositions.ContainsKey(OrderPanelRow.BindTo))
             {
@@ -587,7 +587,7 @@ namespace OrderEntry
             int TIFValue = tifComboBox.SelectedItem != null ? (int)(tifComboBox.SelectedItem as Utils.ComboItem).value : _modifyOrder.GetTimeInForce();
             // The disclosed quantity is editable only for limit types (Limit, Care) with a
             // good-till-cancel duration, and not for DEAL, FX or CFD instruments.
-            disclosedQtyInput.Enabled = canModifyQuantity && _modifyOrder != null &&
+            disclosedCombobox.Enabled = canModifyQuantity && _modifyOrder != null &&
                                      (_modifyOrder.GetOrderType() == OrderTypeLimit ||
                                       global::OrderTypes.OrderStatusMapper.IsLimitOrderType(_modifyOrder.GetOrderType())) &&
                                      TIFValue == TifGoodTillCancel &&
@@ -616,7 +616,7 @@ namespace OrderEntry
             // The disclosed quantity follows the entered quantity minus the filled quantity,
             // converted to units for non-tradable accounts. For example, 2 filled with a lot
             // size of 100 and 500 entered gives 300.
-            AdvancedNumeric.SetNumericValue(disclosedQtyInput.Numeric, StopLossValue - quantityCondition);
+            AdvancedNumeric.SetNumericValue(disclosedCombobox.Numeric, StopLossValue - quantityCondition);
             // The form field manager is optional and is updated only when present.
             if(_formFieldMngr != null)
             {
@@ -627,7 +627,7 @@ namespace OrderEntry
 
         private void OnDisclosedQtyChanged(object sender, EventArgs e)
         {
-            TakeProfitValue = disclosedQtyInput.GetValue();
+            TakeProfitValue = disclosedCombobox.GetValue();
         }
 
         private void SetMarketPriceButton_Click(object sender, EventArgs e)

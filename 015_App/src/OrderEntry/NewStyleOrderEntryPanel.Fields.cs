@@ -41,10 +41,5 @@ namespace OrderEntry
 		private bool canReversePositions;
 		private bool canClosePositions;
 		private DateTime expireTime;
-
-		// The order entry's time-in-force combo, SL/TP control and overnight switch (the designer
-		// piece's tiffButtonList, _slTpPanel, overnightExecutionControl).
-		protected AdvancedComboBox tifCombo => tiffButtonList;
-		private OrderEntry2.SlTpControl sltpControl => _slTpPanel;
 	}
 }

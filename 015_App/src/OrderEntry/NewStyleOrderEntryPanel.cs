@@ -137,13 +137,13 @@ namespace OrderEntry
          sellSideRadiobutton.Visible = false;
 
          // Only the TIF selector stays visible out of the standard fields.
-         tifCombo.Visible = isTifVisible;
+         tifComboBox.Visible = isTifVisible;
          tifLabel.Visible = isTifVisible;
 
          productTypeCombo.Visible = false;
          productTypeLabel.Visible = false;
          advancedControlsPanel.Visible = false;
-         commentBox.Visible = false;
+         careCommentControl.Visible = false;
          priceLabel.Visible = false;
          CommentLabel.Visible = false;
 
@@ -156,8 +156,8 @@ namespace OrderEntry
          IsPriceLocked = false;
          leverageControl?.SetLabelVisible(false);
 
-         if (sltpControl != null)
-            sltpControl.ShowInfoButton = false;
+         if (slTpControl != null)
+            slTpControl.ShowInfoButton = false;
 
          this.EnsureActionButtons();
       }
@@ -381,14 +381,14 @@ namespace OrderEntry
                productTypeLabel.Visible =
                   productTypeCombo.Visible = false;
             }
-            tifCombo.Visible = tifLabel.Visible = isTifVisible;
+            tifComboBox.Visible = tifLabel.Visible = isTifVisible;
 
             if (isTifVisible)
             {
                tifLabel.Bounds =
                   new Rectangle(labelLeftOffset, labelTopOffset, left, labelWidth);
 
-               tifCombo.Bounds =
+               tifComboBox.Bounds =
                   new Rectangle(labelControlLeftOffset, labelTopOffset, controlHeight, labelWidth);
 
                labelTopOffset += labelWidth + minOffset;
@@ -429,13 +429,13 @@ namespace OrderEntry
 
             // The SL/TP control is laid out only after the handle exists, and its height is known
             // only after UpdateControls.
-            if (sltpControl != null && Created)
+            if (slTpControl != null && Created)
             {
-               sltpControl.Bounds = new Rectangle(left, labelTopOffset, Width, 0);
-               sltpControl.UpdateControls(sltpVisible, IsCareModeEnabled, IsStopLossEnabled, IsTakeProfitEnabled, labelLeftOffset, left, labelControlLeftOffset, controlHeight, labelWidth, minOffset);
-               labelTopOffset += sltpControl.Height;
+               slTpControl.Bounds = new Rectangle(left, labelTopOffset, Width, 0);
+               slTpControl.UpdateControls(sltpVisible, IsCareModeEnabled, IsStopLossEnabled, IsTakeProfitEnabled, labelLeftOffset, left, labelControlLeftOffset, controlHeight, labelWidth, minOffset);
+               labelTopOffset += slTpControl.Height;
 
-               if (sltpControl.Visible)
+               if (slTpControl.Visible)
                   labelTopOffset += offset + minOffset;
             }
          }
@@ -452,10 +452,10 @@ namespace OrderEntry
             if (overnightExecutionCheckBox != null)
                overnightExecutionCheckBox.Visible = false;
 
-            if (sltpControl != null)
-               sltpControl.Visible = false;
+            if (slTpControl != null)
+               slTpControl.Visible = false;
 
-            tifCombo.Visible =
+            tifComboBox.Visible =
                tifLabel.Visible = false;
          }
 
@@ -723,10 +723,10 @@ namespace OrderEntry
          // the instrument default. The session-derived value is always replaced.
          tif = currentTif.HasValue ? currentTif.Value : Utils.GetCorrectTifByInstrument(orderType, instrument);
 
-         if (tifCombo.SelectedItem != null)
-            tif = (int)((Utils.ComboItem)tifCombo.SelectedItem).value;
+         if (tifComboBox.SelectedItem != null)
+            tif = (int)((Utils.ComboItem)tifComboBox.SelectedItem).value;
 
-         tifCombo.Items.Clear();
+         tifComboBox.Items.Clear();
          try
          {
             var tiffList = new List<Utils.ComboItem>();
@@ -736,7 +736,7 @@ namespace OrderEntry
             var _tiffList = new ArrayListCustom();
             _tiffList.AddRange(tiffList);
 
-            tifCombo.Items = _tiffList;
+            tifComboBox.Items = _tiffList;
 
             // The chart bar gets the union of TIFs for limit, stop and stop-limit orders,
             // de-duplicated by value and keeping first occurrence. This lets one list serve
@@ -758,18 +758,18 @@ namespace OrderEntry
 
             // A previous TIF no longer offered falls back to the first entry. An empty list keeps
             // no selection.
-            if (!ComboBoxHelper.IsValueInCombo(tifCombo, tif) && tifCombo.Items.Count > 0)
-               tifCombo.SelectedIndex = 0;
+            if (!ComboBoxHelper.IsValueInCombo(tifComboBox, tif) && tifComboBox.Items.Count > 0)
+               tifComboBox.SelectedIndex = 0;
 
             // An instrument close to or past its expiry gets a date not earlier than its last trade date
             setExpireTime = setExpireTime && 
                             (expireTime == DateTime.MinValue || (instrument.isFutureSymbol() && instrument.LastTradeDate < expireTime));
-            if (setExpireTime && tifCombo.SelectedItem != null)
+            if (setExpireTime && tifComboBox.SelectedItem != null)
             {
                // Only these two TIF values take the computed expiry date, and others leave
                // expireTime as is.
-               if ((int)((Utils.ComboItem)tifCombo.SelectedItem).value == 11003 ||
-                   (int)((Utils.ComboItem)tifCombo.SelectedItem).value == 11005)
+               if ((int)((Utils.ComboItem)tifComboBox.SelectedItem).value == 11003 ||
+                   (int)((Utils.ComboItem)tifComboBox.SelectedItem).value == 11005)
                {
                   expireTime = selectedDateTime;
                }
@@ -782,11 +782,11 @@ namespace OrderEntry
          {
             // This runs even after an exception, so the dates are appended and the guard flag is
             // always reset.
-            AppendTifDatesToCombo(expireTime, tifCombo);
+            AppendTifDatesToCombo(expireTime, tifComboBox);
             populatingTifs = false;
          }
 
-         tifCombo.Refresh();
+         tifComboBox.Refresh();
       }
 
 
@@ -871,8 +871,8 @@ namespace OrderEntry
             overnightExecutionCheckBox.InactiveInfoText = Charting.Localization2.Translate("panel.newOrderEntry.OvernightExecution.Info.InActive");
          }
 
-         if (sltpControl != null)
-            sltpControl.SetInfoText(Charting.Localization2.Translate("panel.advancedChart.OE.SLTP.InfoText"));
+         if (slTpControl != null)
+            slTpControl.SetInfoText(Charting.Localization2.Translate("panel.advancedChart.OE.SLTP.InfoText"));
 
          chartQuantityBar?.Localize();
       }
@@ -1087,7 +1087,7 @@ namespace OrderEntry
       }
       private void CreateQuickButtons()
       {
-         tifCombo.TooltipDirection = TooltipDirection2.Left;
+         tifComboBox.TooltipDirection = TooltipDirection2.Left;
          this.orderModePanel = new Panel();
          this.Controls.Add(orderModePanel);
          orderModePanel.TabStop = false;

@@ -13,7 +13,6 @@ namespace OrderEntry
     /// </summary>
     public partial class NewStyleOrderEntryPanel2
     {
-        protected OrderEntry2.SlTpControl mPctOut => _slTpPanel;
 
         protected AdvancedButton btnOnPrice => addAskButton;
         protected AdvancedButton btnHybrid => sellBidButton;
@@ -37,15 +36,7 @@ namespace OrderEntry
         protected Panel pnlCompound => orderModePanel;
         protected AdvancedButton rdlcCompoundChange => singleOrderButton;
         protected AdvancedButton rblCompoundPref => ocoOrderButton;
-        protected AdvancedLabel lblSelectedAccount => tifLabel;
         protected bool renderMain => isMarketAllowed;
         protected bool renderOptional => isLimitAllowed;
-
-        // The cancel-request strip, laid out as in the base entry's other layout
-        // (AdvancedOEPanel.Methods): its caption (labCancelInfo, the CanCancelRequest text), the
-        // cancel button beside it, and the strip itself (cancelPanel) laid over the buttons' rows
-        // until the entry is initialized.
-        protected AdvancedLabel lblCanCancel => labCancelInfo;
-        protected Controls2.CustomPanel btnCancel => cancelPanel;
     }
 }

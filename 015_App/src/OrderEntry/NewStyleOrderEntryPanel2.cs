@@ -114,12 +114,12 @@ public partial class NewStyleOrderEntryPanel2 : NewStyleOrderEntryPanel
 		yOffset += num4 + ElementSpacing;
 		pnlLongShort.Visible = true;
 		bool flag = true;
-		tifCombo.Visible = flag;
-		lblSelectedAccount.Visible = flag;
+		tifComboBox.Visible = flag;
+		tifPanelLabel.Visible = flag;
 		if (flag)
 		{
-			lblSelectedAccount.Bounds = new Rectangle(named525Offset, yOffset, named525IconWidth, ElementHeight);
-			tifCombo.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, ElementHeight);
+			tifPanelLabel.Bounds = new Rectangle(named525Offset, yOffset, named525IconWidth, ElementHeight);
+			tifComboBox.Bounds = new Rectangle(named525FullOffset, yOffset, named525Width, ElementHeight);
 			yOffset += ElementHeight + ElementSpacing;
 		}
 		if (leverageControl != null)
@@ -136,14 +136,14 @@ public partial class NewStyleOrderEntryPanel2 : NewStyleOrderEntryPanel
 				leverageControl.Visible = false;
 			}
 		}
-		if (mPctOut != null)
+		if (slTpControl != null)
 		{
-			mPctOut.Bounds = new Rectangle(0, yOffset, base.Width, 0);
-			mPctOut.UpdateControls(sltpVisible, IsCareModeEnabled, IsStopLossEnabled, IsTakeProfitEnabled, named525Offset, named525IconWidth, named525FullOffset, named525Width, ElementHeight, ElementSpacing);
-			yOffset += mPctOut.Height;
+			slTpControl.Bounds = new Rectangle(0, yOffset, base.Width, 0);
+			slTpControl.UpdateControls(sltpVisible, IsCareModeEnabled, IsStopLossEnabled, IsTakeProfitEnabled, named525Offset, named525IconWidth, named525FullOffset, named525Width, ElementHeight, ElementSpacing);
+			yOffset += slTpControl.Height;
 			// The extra spacing is added only while the percentage section is visible, but its own
 			// height is always added.
-			if (mPctOut.Visible)
+			if (slTpControl.Visible)
 			{
 				yOffset += num4 + ElementSpacing;
 			}
@@ -345,21 +345,21 @@ public partial class NewStyleOrderEntryPanel2 : NewStyleOrderEntryPanel
 			{
 				// The request-cancel caption is set only in the pending-request case, so the
 				// initialized case keeps whatever text the label already has.
-				lblCanCancel.Text = Charting.Localization2.Translate("Panels.NewStyleOE.CanCancelRequest");
+				negativeRequestLabel.Text = Charting.Localization2.Translate("Panels.NewStyleOE.CanCancelRequest");
 			}
 			// These two controls are placed at y 0, not at the running yOffset.
-			lblCanCancel.Bounds = new Rectangle(named525Offset, 0, named525IconWidth + named525Width, 25);
+			negativeRequestLabel.Bounds = new Rectangle(named525Offset, 0, named525IconWidth + named525Width, 25);
 			int num5 = (named525Width + named525IconWidth) / 2;
 			positiveReqButton.Bounds = new Rectangle(named525Offset + num5 + 2, 0, num5 - 4, 25);
 			positiveReqButton.Visible = true;
-			btnCancel.Bounds = new Rectangle(0, btnBuy.Top, num3, mBtnOnPrice.Bottom - btnBuy.Top);
-			btnCancel.Visible = !IsInitialized;
+			progressBarPanel.Bounds = new Rectangle(0, btnBuy.Top, num3, mBtnOnPrice.Bottom - btnBuy.Top);
+			progressBarPanel.Visible = !IsInitialized;
 			// Space is reserved only in the pending-request case, where btnCancel is visible.
 			yOffset += (!IsInitialized ? ElementHeight + ElementSpacing : 0);
 		}
 		else
 		{
-			btnCancel.Visible = false;
+			progressBarPanel.Visible = false;
 			positiveReqButton.Visible = false;
 		}
 		if (btnAccountButton != null)
@@ -478,7 +478,7 @@ public partial class NewStyleOrderEntryPanel2 : NewStyleOrderEntryPanel
 			// zero.
 			orderParameters.SetPrice(ReceivedQuantity.HasValue ? (double)ReceivedQuantity.Value : (double?)null);
 		}
-		orderParameters.SetSlTp(mPctOut.GetSlTpHolder());
+		orderParameters.SetSlTp(slTpControl.GetSlTpHolder());
 		// The order quantity is read from StopLossValue, not from ReceivedQuantity.
 		decimal num = StopLossValue;
 		if (!Core2.AppContext.AppSession().GetSettings().IsQuantityInLots && SelectedSymbol != null)

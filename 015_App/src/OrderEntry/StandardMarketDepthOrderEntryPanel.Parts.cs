@@ -18,7 +18,6 @@ namespace OrderEntry
 	public partial class StandardMarketDepthOrderEntryPanel
 	{
 		private AdvancedLabel accountSelector => accountLabel;
-		private AdvancedTextBox notesControl => careCommentTextBox;
 
 		private readonly Control routeSelector = Hidden();
 		private readonly Control routeLabel = Hidden();

@@ -234,7 +234,7 @@ namespace OrderEntry
             positionInfoControl.Visible = false;
             directionLabel.Visible = false;
             accountInfoControl.Visible = false;
-            notesControl.Visible = false;
+            careCommentControl.Visible = false;
             quantityTypeSelector.Visible = false;
             if (advancedParamsView != null)
             {
@@ -258,14 +258,14 @@ namespace OrderEntry
             int acTifPriceY = leftColumnY + 25 + 2;
             int rowY = 0;
 
-            stopLossTakeProfitPanel.Bounds = new Rectangle(columnX, slOnlyPanelY, columnWidth, 25);
-            stopLossTakeProfitPanel.Visible = isStopLossTakeProfitVisible;
+            slTpControl.Bounds = new Rectangle(columnX, slOnlyPanelY, columnWidth, 25);
+            slTpControl.Visible = isStopLossTakeProfitVisible;
 
             cboOrderTypes.Bounds = new Rectangle(columnX, leftColumnY, columnWidth, 25);
             cboOrderTypes.Visible = true;
 
-            timeInForceSelector.Bounds = new Rectangle(middleColumnX, leftColumnY, columnWidth, 25);
-            timeInForceSelector.Visible = true;
+            tifComboBox.Bounds = new Rectangle(middleColumnX, leftColumnY, columnWidth, 25);
+            tifComboBox.Visible = true;
 
             // Skip value 0 puts the first visible optional control in the third column of the
             // order type row; the loop further down places the rest starting from skip 1.

@@ -26,7 +26,6 @@ namespace OrderEntry2
 	/// </summary>
 	public partial class TopPanel
 	{
-		internal AdvancedSymbolLookup SymbolsLookup => symbolLookup;
 
 		/// <summary>The header's symbol lookup as the depth panel hooks it (its focus and close).</summary>
 		public AdvancedSymbolLookup LookupPopup => symbolLookup;

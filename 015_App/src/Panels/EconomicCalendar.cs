@@ -79,7 +79,7 @@ namespace Panels
         public override void populate()
         {
             base.populate();
-            if (zdd != PanelState.Normal)
+            if (m_panelMode != PanelState.Normal)
                 return;
             if (this.m_panel != null)
             {

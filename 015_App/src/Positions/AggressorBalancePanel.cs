@@ -91,7 +91,7 @@ namespace Positions
         public AggressorBalancePanel(Core2.AppContext application, bool satelite) : base(application, satelite)
         {
             this.kgl = new global::System.Collections.Concurrent.ConcurrentQueue<com.TalnoNor.Trading.message.QuoteMessage>();
-            this.headerButtonFlags = App.Panels.HeaderButtonFlags.Settings;
+            this.HeaderButtons = App.Panels.HeaderButtonFlags.Settings;
             this.kfs = AggressorBalancePanel.IncludedTradesType.All;
             this.kft = new global::System.Collections.Concurrent.ConcurrentDictionary<string, com.TalnoNor.Trading.Charts.ColorAndHistoryPair>();
             this.kfq = new OrderTypes.InstrumentStatistics();
@@ -166,7 +166,7 @@ namespace Positions
             this.keg.BindTable(new Accounts.AggressoBalanceItem(string.Empty, null, null), this);
             this.keg.Dock = global::System.Windows.Forms.DockStyle.Fill;
             this.keg.Visible = false;
-            this.keg.PopupMenu = this.toolBar;
+            this.keg.PopupMenu = this.PopupMenu;
             this.keg.AutoSizeColumns = true;
             this.keg.AllowSorting = true;
             this.keg.AllowColumnReorder = true;
@@ -188,7 +188,7 @@ namespace Positions
             this.keh.BindTable(new Accounts.AggressoBalanceItem(string.Empty, null, null), this);
             this.keh.Dock = global::System.Windows.Forms.DockStyle.Fill;
             this.keh.Visible = false;
-            this.keh.PopupMenu = this.toolBar;
+            this.keh.PopupMenu = this.PopupMenu;
             this.keh.AutoSizeColumns = true;
             this.keh.AllowSorting = true;
             this.keh.AllowColumnReorder = true;
@@ -209,7 +209,7 @@ namespace Positions
             this.kei.BindTable(new Accounts.AggressoBalanceItem(string.Empty, null, null), this);
             this.kei.Dock = global::System.Windows.Forms.DockStyle.Fill;
             this.kei.Visible = false;
-            this.kei.PopupMenu = this.toolBar;
+            this.kei.PopupMenu = this.PopupMenu;
             this.kei.AutoSizeColumns = true;
             this.kei.AllowSorting = true;
             this.kei.AllowColumnReorder = true;
@@ -230,7 +230,7 @@ namespace Positions
             this.kej.BindTable(new Accounts.AggressoBalanceItem(string.Empty, null, null), this);
             this.kej.Dock = global::System.Windows.Forms.DockStyle.Fill;
             this.kej.Visible = false;
-            this.kej.PopupMenu = this.toolBar;
+            this.kej.PopupMenu = this.PopupMenu;
             this.kej.AutoSizeColumns = true;
             this.kej.AllowSorting = true;
             this.kej.AllowColumnReorder = true;

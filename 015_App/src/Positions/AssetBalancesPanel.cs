@@ -196,12 +196,12 @@ namespace Positions
     /// <inheritdoc />
     public override void jbInit()
     {
-      this.toolBar.Items.Clear();
+      this.PopupMenu.Items.Clear();
       this.importMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.accounts.menu.ImportAccountOperations"));
       this.importMenuItem.Click += this.OnImportAccountOperationsClick;
       // preparePopup finds the item again by this same key.
       this.importMenuItem.Tag = "panel.accounts.menu.ImportAccountOperations";
-      this.toolBar.Items.Add(this.importMenuItem);
+      this.PopupMenu.Items.Add(this.importMenuItem);
 
       // Without secure functions available, import starts disabled. preparePopup later recomputes
       // its visibility and enables it each time the popup opens.
@@ -223,7 +223,7 @@ namespace Positions
       this.PositionStore.HasInsertedColumns = true;
       this.PositionStore.AllowTotal = true;
       this.PositionStore.ShowTotalRow = true;
-      this.PositionStore.PopupMenu = this.toolBar;
+      this.PositionStore.PopupMenu = this.PopupMenu;
       this.PositionStore.AmountText = new QuickTable.AmountTextHandler(this.SetAmountText);
 
       this.PositionStore.SelectionChanged += this.OnTableSelectionChanged;
@@ -454,7 +454,7 @@ namespace Positions
     {
       this.DataFilter.SetMode(ActionGate.GetDefaultMode());
       this.UpdateFilterControlsVisibility();
-      if (this.CurrentState != PanelState.Active)
+      if (this.m_panelMode != PanelState.Active)
       {
         if (this.PositionStore != null)
         {

@@ -284,7 +284,7 @@ namespace Positions
 			PositionStore.AllowMultiSelect = true;
 			PositionStore.FullRowSelect = true;
 			base.Controls.Add(PositionStore);
-			PositionStore.PopupMenu = toolBar;
+			PositionStore.PopupMenu = PopupMenu;
 			PositionStore.AmountText = SetAmountText;
 			PositionStore.tableColumns[3].AllowSorting = false;
 			PositionStore.tableColumns[3].IsButtonColumn = true;
@@ -293,7 +293,7 @@ namespace Positions
 			loadingIndicator = new WaitingController(PositionStore);
 			clearMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.EventLog.menu.Clear"));
 			clearMenuItem.Click += OnClearClick;
-			toolBar.Items.Add(clearMenuItem);
+			PopupMenu.Items.Add(clearMenuItem);
 			SetSizeLimited(794, 350);
 			PositionOnOwner();
 			selector = new NewTradeSelector(false, false);
@@ -723,7 +723,7 @@ namespace Positions
 		/// </summary>
 		public override void populate()
 		{
-			if (CurrentState != FormActivation.PanelState.ready)
+			if (m_panelMode != FormActivation.PanelState.ready)
 			{
 				return;
 			}

@@ -86,9 +86,9 @@ namespace Positions {
 			base.preparePopup();
 			// Only separators and the filter, search, clear and options items stay available in
 			// the popup toolbar.
-			for (var i = 0; i < this.toolBar.Items.Count; i++) {
-				if (!(this.toolBar.Items[i] is System.Windows.Forms.ToolStripSeparator) && this.toolBar.Items[i] != this.filterButton && this.toolBar.Items[i] != this.searchBox && this.toolBar.Items[i] != this.clearButton && this.toolBar.Items[i] != this.optionsButton) {
-					this.toolBar.Items[i].Available = false;
+			for (var i = 0; i < this.PopupMenu.Items.Count; i++) {
+				if (!(this.PopupMenu.Items[i] is System.Windows.Forms.ToolStripSeparator) && this.PopupMenu.Items[i] != this.filterButton && this.PopupMenu.Items[i] != this.searchBox && this.PopupMenu.Items[i] != this.clearButton && this.PopupMenu.Items[i] != this.optionsButton) {
+					this.PopupMenu.Items[i].Available = false;
 				}
 			}
 		}

@@ -209,7 +209,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
         level2Panel.TableSelectionChanged += OnTableSelectionChanged;
         level2Panel.TableScrolled += OnTableScrolled;
         level2Panel.TabStop = false;
-        level2Panel.OrderEntryPanel.ContextMenuStrip = toolBar;
+        level2Panel.OrderEntryPanel.ContextMenuStrip = PopupMenu;
         panel.TabStop = false;
         if (level2Panel.OrderEntryPanel != null && level2Panel.OrderEntryPanel.OrderEntryState != null)
         {
@@ -232,7 +232,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
         level2Panel.HeaderBar.DragEnter += InstrCombo_DragEnter;
         level2Panel.HeaderBar.DragDrop += InstrCombo_DragDrop;
         level2Panel.HeaderBar.QuotePanel.ItemsChanged += OnQuoteSettingsChanged;
-        level2Panel.TableStyle = toolBar;
+        level2Panel.TableStyle = PopupMenu;
         SetVwapCell(level2Panel.HeaderBar.QuotePanel.FindItem("VWAP+"));
         ToolStripMenuItem toolStripMenuItem = GetMenuCommandById("panel.menu.view.layout.Grid");
         if (toolStripMenuItem != null)
@@ -671,7 +671,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
     {
         InitializeForm();
         monitorMenuItem = new ToolStripMenuItem("panel.Level2.menu.Monitor".GetString()) { Visible = !"panel.Level2.menu.Monitor".IsHidden() };
-        toolBar.Items.Add(monitorMenuItem);
+        PopupMenu.Items.Add(monitorMenuItem);
         addMmidMenuItem = new ToolStripMenuItem("panel.Level2.menu.AddMonitor".GetString());
         addMmidMenuItem.Click += new EventHandler(addMMID);
         monitorMenuItem.DropDownItems.Add(addMmidMenuItem);
@@ -681,7 +681,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
         removeMmidMenuItem = new ToolStripMenuItem("panel.Level2.menu.RemoveMonitor".GetString());
         removePriceMenuItem = new ToolStripMenuItem("panel.Level2.menu.RemoveMonitor".GetString());
         BuildPopupMenu(true);
-        toolBar.Opening += OnToolBarOpening;
+        PopupMenu.Opening += OnToolBarOpening;
 
         ToolStripMenuItem viewMenu = new ToolStripMenuItem("panel.Level2.menu.View".GetString())
         {
@@ -719,18 +719,18 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
 
         var exportButtonMenuItem = GetMenuCommandById("panel.menu.export");
 
-        if (exportButtonMenuItem != null && toolBar.Items.IndexOf(exportButtonMenuItem) >= 0)
+        if (exportButtonMenuItem != null && PopupMenu.Items.IndexOf(exportButtonMenuItem) >= 0)
         {
-            var toolBarButtonIndex = toolBar.Items.IndexOf(exportButtonMenuItem);
-            toolBar.Items.Insert(toolBarButtonIndex, viewMenu);
+            var toolBarButtonIndex = PopupMenu.Items.IndexOf(exportButtonMenuItem);
+            PopupMenu.Items.Insert(toolBarButtonIndex, viewMenu);
         }
         else
         {
             var columnMenuItem = GetMenuCommandById("panel.menu.ColumnsManager");
-            if (columnMenuItem != null && toolBar.Items.IndexOf(columnMenuItem) >= 0)
+            if (columnMenuItem != null && PopupMenu.Items.IndexOf(columnMenuItem) >= 0)
             {
-                var columnIndex = toolBar.Items.IndexOf(columnMenuItem);
-                toolBar.Items.Insert(columnIndex, viewMenu);
+                var columnIndex = PopupMenu.Items.IndexOf(columnMenuItem);
+                PopupMenu.Items.Insert(columnIndex, viewMenu);
             }
         }
 
@@ -887,7 +887,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
     public override void populate()
     {
         base.populate();
-        if (CurrentState != FormActivation.PanelState.Loaded)
+        if (m_panelMode != FormActivation.PanelState.Loaded)
         {
             return;
         }
@@ -1098,7 +1098,7 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
     private void OnToolBarOpening(object? sender, CancelEventArgs e)
     {
         PrepareMonitorMenu(sender, e);
-        ChartActionToolStrip.UpdateTooltips(toolBar.Items);
+        ChartActionToolStrip.UpdateTooltips(PopupMenu.Items);
     }
 
     /// <summary>
@@ -1781,9 +1781,9 @@ public partial class MarketDepthPanel : App.Panels.ApplicationPanelBase, VwapCon
     {
         try
         {
-            if (toolBar != null)
+            if (PopupMenu != null)
             {
-                toolBar.Opening -= OnToolBarOpening;
+                PopupMenu.Opening -= OnToolBarOpening;
             }
             if (level2Panel != null)
             {

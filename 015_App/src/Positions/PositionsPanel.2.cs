@@ -27,7 +27,7 @@ namespace Positions
 
             modifyMenuItem.Click += new System.EventHandler(OnModifyClick);
             modifyMenuItem.Tag = "panel.positions.menu.Modify";
-            toolBar.Items.Add(modifyMenuItem);
+            PopupMenu.Items.Add(modifyMenuItem);
             // The MergeIndex values 19, 20 and 22 set where these items land when the menu is
             // merged into another strip. Items without a value keep the default of -1.
             modifyMenuItem.MergeIndex = 20;
@@ -36,7 +36,7 @@ namespace Positions
 
             breakevenMenuItem.Click += new System.EventHandler(OnBreakevenClick);
             breakevenMenuItem.Tag = "panel.positions.menu.Breakeven";
-            toolBar.Items.Add(breakevenMenuItem);
+            PopupMenu.Items.Add(breakevenMenuItem);
 
             modifyGroupMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.positions.menu.ModifyGroup"));
 
@@ -44,7 +44,7 @@ namespace Positions
             // between them has to come from the handler checking the sender or the selection.
             modifyGroupMenuItem.Click += new System.EventHandler(OnModifyClick);
             modifyGroupMenuItem.Tag = "panel.positions.menu.ModifyGroup";
-            toolBar.Items.Add(modifyGroupMenuItem);
+            PopupMenu.Items.Add(modifyGroupMenuItem);
 
             quickSltpMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.positions.menu.Quick_SLTP"));
 
@@ -53,12 +53,12 @@ namespace Positions
             // The Quick SL/TP item has no Click handler. Its submenu is rebuilt by BuildCloseMenu
             // each time it opens, so its entries follow the current selection.
             quickSltpMenuItem.DropDownOpening += new System.EventHandler(BuildCloseMenu);
-            toolBar.Items.Add(quickSltpMenuItem);
+            PopupMenu.Items.Add(quickSltpMenuItem);
 
             closeMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.positions.menu.Close"));
 
             closeMenuItem.Tag = "panel.positions.menu.Close";
-            toolBar.Items.Add(closeMenuItem);
+            PopupMenu.Items.Add(closeMenuItem);
 
             // The selected-rows close item reuses the parent's text and tag key. The parent Close
             // item has no Click handler of its own and only opens this submenu.
@@ -107,14 +107,14 @@ namespace Positions
             // the function is allowed, and it must be built beforehand for this call to work.
             if (FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_POSITIONSADMIN"))
             {
-                toolBar.Items.Add(positionsAdminMenuItem);
+                PopupMenu.Items.Add(positionsAdminMenuItem);
             }
 
             rollbackMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.positions.menu.Rollback"));
 
             rollbackMenuItem.Click += new System.EventHandler(OnCloseSelectedPositions);
             rollbackMenuItem.Tag = "panel.positions.menu.Rollback";
-            toolBar.Items.Add(rollbackMenuItem);
+            PopupMenu.Items.Add(rollbackMenuItem);
 
             rollbackMenuItem.MergeIndex = 22;
 
@@ -122,12 +122,12 @@ namespace Positions
 
             mutualMenuItem.Click += new System.EventHandler(OnOpenPositionsDialogClick);
             mutualMenuItem.Tag = "panel.positions.menu.Mutual";
-            toolBar.Items.Add(mutualMenuItem);
+            PopupMenu.Items.Add(mutualMenuItem);
 
             reverseMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.positions.menu.reverse"));
 
             reverseMenuItem.Tag = "panel.positions.menu.reverse";
-            toolBar.Items.Add(reverseMenuItem);
+            PopupMenu.Items.Add(reverseMenuItem);
 
             reverseSelectedMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.positions.menu.reverse"));
 
@@ -157,28 +157,28 @@ namespace Positions
 
             importPositionsMenuItem.Click += new System.EventHandler(ImportPositionsClick);
             importPositionsMenuItem.Tag = "panel.positions.menu.ImportPositions";
-            toolBar.Items.Add(importPositionsMenuItem);
+            PopupMenu.Items.Add(importPositionsMenuItem);
 
             exerciseOptionMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.positions.menu.ExerciseOption"));
 
             exerciseOptionMenuItem.Click += new System.EventHandler(ShowPositionDetailsClick);
             exerciseOptionMenuItem.Tag = "panel.positions.menu.ExerciseOption";
-            toolBar.Items.Add(exerciseOptionMenuItem);
+            PopupMenu.Items.Add(exerciseOptionMenuItem);
 
             cancelExerciseOptionMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.positions.menu.CancelExerciseOption"));
 
             cancelExerciseOptionMenuItem.Click += new System.EventHandler(CancelExerciseClick);
             cancelExerciseOptionMenuItem.Tag = "panel.positions.menu.CancelExerciseOption";
-            toolBar.Items.Add(cancelExerciseOptionMenuItem);
+            PopupMenu.Items.Add(cancelExerciseOptionMenuItem);
 
             modifyProductTypeMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.positions.menu.ModifyProductType"));
             modifyProductTypeMenuItem.Tag = "panel.positions.menu.ModifyProductType";
             modifyProductTypeMenuItem.Click += new EventHandler(OnModifyClick);
-            toolBar.Items.Add(modifyProductTypeMenuItem);
+            PopupMenu.Items.Add(modifyProductTypeMenuItem);
 
             viewMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.positions.menu.View"));
             viewMenuItem.Tag = "panel.positions.menu.View";
-            toolBar.Items.Add(viewMenuItem);
+            PopupMenu.Items.Add(viewMenuItem);
 
             showTotalsMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.positions.menu.ShowTotals"));
             showTotalsMenuItem.Tag = "panel.positions.menu.ShowTotals";
@@ -208,7 +208,7 @@ namespace Positions
                 !Localizer.IsHidden("panel.positions.showTSMI") ||
                 !Localizer.IsHidden("panel.positions.showOEMI"))
             {
-                toolBar.Items.Add(new ToolStripSeparator());
+                PopupMenu.Items.Add(new ToolStripSeparator());
             }
 
             // The item is added only when CheckVisible returns false for its key. The Tag holds
@@ -219,7 +219,7 @@ namespace Positions
                 showChartMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.positions.showChartMI"));
                 showChartMenuItem.Tag = "CHARTPANEL";
                 showChartMenuItem.Click += new EventHandler(OnPanelMenuClick);
-                toolBar.Items.Add(showChartMenuItem);
+                PopupMenu.Items.Add(showChartMenuItem);
             }
 
             if (!Localizer.IsHidden("panel.positions.showMDMI"))
@@ -227,7 +227,7 @@ namespace Positions
                 showMarketDepthMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.positions.showMDMI"));
                 showMarketDepthMenuItem.Tag = "LEVEL2PANEL";
                 showMarketDepthMenuItem.Click += new EventHandler(OnPanelMenuClick);
-                toolBar.Items.Add(showMarketDepthMenuItem);
+                PopupMenu.Items.Add(showMarketDepthMenuItem);
             }
 
             if (!Localizer.IsHidden("panel.positions.showTSMI"))
@@ -235,7 +235,7 @@ namespace Positions
                 showTimeAndSalesMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.positions.showTSMI"));
                 showTimeAndSalesMenuItem.Tag = "TRADESPANEL";
                 showTimeAndSalesMenuItem.Click += new EventHandler(OnPanelMenuClick);
-                toolBar.Items.Add(showTimeAndSalesMenuItem);
+                PopupMenu.Items.Add(showTimeAndSalesMenuItem);
             }
 
             if (!Localizer.IsHidden("panel.positions.showOEMI"))
@@ -243,7 +243,7 @@ namespace Positions
                 showOrderEntryMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.positions.showOEMI"));
                 showOrderEntryMenuItem.Tag = "NAME_ADVANCED_ORDER_ENTRY_PANEL";
                 showOrderEntryMenuItem.Click += new EventHandler(OnPanelMenuClick);
-                toolBar.Items.Add(showOrderEntryMenuItem);
+                PopupMenu.Items.Add(showOrderEntryMenuItem);
             }
 
             // AddMenuNew is virtual, so subclasses decide whether the popup gets its "new"
@@ -260,7 +260,7 @@ namespace Positions
             this.PositionStore.MultiLink = true;
             // The toolbar doubles as the table's right-click menu, so every item added above also
             // shows up there.
-            this.PositionStore.PopupMenu = this.toolBar;
+            this.PositionStore.PopupMenu = this.PopupMenu;
             this.PositionStore.AmountText = SetAmountText;
             this.PositionStore.MouseDown += new System.Windows.Forms.MouseEventHandler(OnGridMouseDown);
             this.PositionStore.SelectionChanged += new System.EventHandler(OnPositionsChanged);

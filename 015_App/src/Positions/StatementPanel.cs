@@ -45,7 +45,7 @@ namespace Positions
             PositionStore.BulkInsertMode= true;
             PositionStore.ColoringRowsEnabled = false;
             PositionStore.AutoSizeColumns = true;
-            PositionStore.HostToolStrip = toolBar;
+            PositionStore.HostToolStrip = PopupMenu;
             PositionStore.Dock = DockStyle.Fill;
             // Sets the default sort column by index. It depends on the column order of
             // StatementItem.
@@ -87,7 +87,7 @@ namespace Positions
 
             _viewMenu = new ToolStripMenuItem(Charting.Localization2.Translate("panel.positions.menu.View"));
             _viewMenu.Tag = "panel.positions.menu.View";
-            toolBar.Items.Add(_viewMenu);
+            PopupMenu.Items.Add(_viewMenu);
             _showTotalsMenu = new ToolStripMenuItem(Charting.Localization2.Translate("panel.positions.menu.ShowTotals"));
             _showTotalsMenu.Tag = "panel.positions.menu.ShowTotals";
             _showTotalsMenu.Click += ClickShowTotalMenuPoint;

@@ -951,7 +951,7 @@ namespace Positions
         {
             // The table is repopulated only in the dataArrived state. Other states leave the table
             // as it is.
-            if (zdd != PanelState.dataArrived) return;
+            if (m_panelMode != PanelState.dataArrived) return;
 
             if (PositionStore != null)
                 PositionStore.ResetRows();
@@ -1342,25 +1342,25 @@ namespace Positions
             clearAllMenuItem = new ToolStripMenuItem(Localization2.Translate("panel.timeSales.menu.ClearAll"));
             clearAllMenuItem.Tag = "panel.timeSales.menu.ClearAll";
             clearAllMenuItem.Click += clickClearall;
-            toolBar.Items.Add(clearAllMenuItem);
+            PopupMenu.Items.Add(clearAllMenuItem);
             Quote2SubscribeMenu = new ToolStripMenuItem(Localization2.Translate("panel.timeSales.menu.ShowAskBidInfo"));
             Quote2SubscribeMenu.Tag = "panel.timeSales.menu.ShowAskBidInfo";
             Quote2SubscribeMenu.Visible = true;
             Quote2SubscribeMenu.Click += Quote2SubscribeMenu_Click;
-            toolBar.Items.Add(Quote2SubscribeMenu);
+            PopupMenu.Items.Add(Quote2SubscribeMenu);
 
             AggregationMenu = new ToolStripMenuItem(Localization2.Translate("panel.timeSales.menu.Aggregation"));
             AggregationMenu.Tag = "panel.timeSales.menu.Aggregation";
             // The aggregation item shares the click handler. Quote2SubscribeMenu_Click tells the
             // two items apart by sender.
             AggregationMenu.Click += Quote2SubscribeMenu_Click;
-            toolBar.Items.Add(AggregationMenu);
+            PopupMenu.Items.Add(AggregationMenu);
 
             scrollHideUnhideMenu = new ToolStripMenuItem(Localization2.Translate("panel.timeSales.menu.ShowAskBidInfo.ShowScrollbar"));
             scrollHideUnhideMenu.Tag = "panel.timeSales.menu.ShowAskBidInfo.ShowScrollbar";
             scrollHideUnhideMenu.Click += new EventHandler(ScrollHideUnhideMenu_Click);
             scrollHideUnhideMenu.Checked = true;
-            toolBar.Items.Add(scrollHideUnhideMenu);
+            PopupMenu.Items.Add(scrollHideUnhideMenu);
 
             BuildPopupMenu(true);
             SetSizeLimited(410, 450);
@@ -1380,7 +1380,7 @@ namespace Positions
             PositionStore.disableColoringMode_columnProperty = true;
 
             this.Controls.Add(PositionStore);
-            PositionStore.PopupMenu = toolBar;
+            PositionStore.PopupMenu = PopupMenu;
             PositionStore.DraggableTypes.Add(typeof(WatchlistItem));
             PositionStore.ItemDropped += Table_ItemDropped;
             PositionStore.tableColumns[6].CellAlignment = DataGridViewContentAlignment.MiddleCenter;
@@ -1404,12 +1404,12 @@ namespace Positions
             noData.AutoSize = true;
             noData.Dock = DockStyle.Fill;
             noData.Visible = false;
-            noData.ContextMenuStrip = toolBar;
+            noData.ContextMenuStrip = PopupMenu;
             noData.Controls.Add(infoLabel);
             noData.BringToFront();
 
             PositionStore.Controls.Add(noData);
-            headerButtonFlags = HeaderButtonFlags.RealTime;
+            HeaderButtons = HeaderButtonFlags.RealTime;
         }
 
         /// <summary>

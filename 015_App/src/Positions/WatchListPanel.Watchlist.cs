@@ -100,13 +100,13 @@ namespace Positions
             var mi = new ToolStripMenuItem(Charting.Localization2.Translate("panel.watchlist.menu.AddSymbol"));
             mi.Tag = "panel.watchlist.menu.AddSymbol";
             mi.Click += (obj, e) => AddInstrumentsButtonClick();
-            toolBar.Items.Add(mi);
-            AddSymbolInfoMenu(toolBar.Items);
+            PopupMenu.Items.Add(mi);
+            AddSymbolInfoMenu(PopupMenu.Items);
 
             mi = new ToolStripMenuItem(Charting.Localization2.Translate("panel.watchlist.menu.RemoveInstrument"));
             mi.Tag = "panel.watchlist.menu.RemoveInstrument";
             mi.Click += RemoveSelectedItems;
-            toolBar.Items.Add(mi);
+            PopupMenu.Items.Add(mi);
             mi.MergeIndex = 34;
             removeInstrumentMenuButton = mi;
 
@@ -114,12 +114,12 @@ namespace Positions
             clearAllButton = new ToolStripMenuItem(Charting.Localization2.Translate("panel.watchlist.menu.clearAll"));
             clearAllButton.Tag = "panel.watchlist.menu.clearAll";
             clearAllButton.Click += clearAll_Click;
-            toolBar.Items.Add(clearAllButton);
-            toolBar.Items.Add(new ToolStripSeparator());
+            PopupMenu.Items.Add(clearAllButton);
+            PopupMenu.Items.Add(new ToolStripSeparator());
             instrumentListsMenuButton = new ToolStripMenuItem(Charting.Localization2.Translate("panel.watchlist.menu.InstrumentLists"));
             instrumentListsMenuButton.Tag = "panel.watchlist.menu.InstrumentLists";
-            toolBar.Items.Add(instrumentListsMenuButton);
-            toolBar.Items.Add(new ToolStripSeparator());
+            PopupMenu.Items.Add(instrumentListsMenuButton);
+            PopupMenu.Items.Add(new ToolStripSeparator());
 
             //Chart
             if (!Localizer.IsHidden("panel.watchlist.showChartMI"))
@@ -129,7 +129,7 @@ namespace Positions
                 // localization key.
                 showChartPanel.Tag = "CHARTPANEL";
                 showChartPanel.Click += ShowPanel_Click;
-                toolBar.Items.Add(showChartPanel);
+                PopupMenu.Items.Add(showChartPanel);
             }
             //MD
             if (!Localizer.IsHidden("panel.watchlist.showMDMI"))
@@ -137,7 +137,7 @@ namespace Positions
                 showMarketDepthPanel = new ToolStripMenuItem(Charting.Localization2.Translate("panel.watchlist.showMDMI"));
                 showMarketDepthPanel.Tag = "LEVEL2PANEL";
                 showMarketDepthPanel.Click += ShowPanel_Click;
-                toolBar.Items.Add(showMarketDepthPanel);
+                PopupMenu.Items.Add(showMarketDepthPanel);
             }
             //TS
             if (!Localizer.IsHidden("panel.watchlist.showTSMI"))
@@ -145,7 +145,7 @@ namespace Positions
                 showTradesPanel = new ToolStripMenuItem(Charting.Localization2.Translate("panel.watchlist.showTSMI"));
                 showTradesPanel.Tag = "TRADESPANEL";
                 showTradesPanel.Click += ShowPanel_Click;
-                toolBar.Items.Add(showTradesPanel);
+                PopupMenu.Items.Add(showTradesPanel);
             }
             //OE
             if (!Localizer.IsHidden("panel.watchlist.showOEMI"))
@@ -153,14 +153,14 @@ namespace Positions
                 showOrderEntryPanel = new ToolStripMenuItem(Charting.Localization2.Translate("panel.watchlist.showOEMI"));
                 showOrderEntryPanel.Tag = "NAME_ADVANCED_ORDER_ENTRY_PANEL";
                 showOrderEntryPanel.Click += ShowPanel_Click;
-                toolBar.Items.Add(showOrderEntryPanel);
+                PopupMenu.Items.Add(showOrderEntryPanel);
             }
 
-            toolBar.Items.Add(new ToolStripSeparator());
+            PopupMenu.Items.Add(new ToolStripSeparator());
             var b = new ToolStripMenuItem(Charting.Localization2.Translate("panel.watchlist.menu.ViewInstrument"));
             b.Click += new EventHandler(OnViewInstrumentReport);
             b.Tag = "subscr.popup.viewInstrumentReport";
-            toolBar.Items.Add(b);
+            PopupMenu.Items.Add(b);
             // Decided once when the menu is built. The item stays hidden unless the reports cache
             // knows the contract specification report.
             b.Visible = FeatureToggles.FeatureFlags.DCache != null && FeatureToggles.FeatureFlags.DCache.GetReportsCache().GetReportInfo("_REPORTKEY_Contract Specification Report") != null;
@@ -265,7 +265,7 @@ namespace Positions
 
             PositionStore.CollectUpdateColumns();
             this.Controls.Add(PositionStore);
-            PositionStore.PopupMenu = toolBar;
+            PositionStore.PopupMenu = PopupMenu;
             PositionStore.AmountText = SetAmountText;
         }
 
@@ -724,7 +724,7 @@ namespace Positions
                 // The first toolbar item is always enabled. The selection-dependent items are
                 // re-validated, and the list submenu is rebuilt from the list control, each time
                 // the popup opens.
-                toolBar.Items[0].Enabled = true;
+                PopupMenu.Items[0].Enabled = true;
                 ValidationResult selection = PositionStore.SelectedRows.Count > 0 ? ValidationResult.CreateAllowed() : ValidationResult.Create("Watchlist has no selected symbol");
                 if (removeInstrumentMenuButton != null)
                 {
@@ -1129,18 +1129,18 @@ namespace Positions
 
         private void SetEnableButtonsButtonEvent(bool visible)
         {
-            if (toolBar == null)
+            if (PopupMenu == null)
                 return;
             Control control = ComboBoxHelper.UiThreadControl;
             if (control.InvokeRequired)
             {
                 control.Invoke(new MethodInvoker(delegate
                 {
-                    toolBar.IsShown = toolBar.Enabled = visible;
+                    PopupMenu.IsShown = PopupMenu.Enabled = visible;
                 }));
             }
             else
-                toolBar.IsShown = toolBar.Enabled = visible;
+                PopupMenu.IsShown = PopupMenu.Enabled = visible;
         }
 
         protected virtual InstrumentSortType GetLookupInstrumentType()

@@ -33,7 +33,7 @@ namespace Positions
 			this.orderGrid.Dock = DockStyle.Fill;
 			this.orderGrid.AllowMultiSelect = true;
 			this.orderGrid.AllowSorting = true;
-			this.orderGrid.PopupMenu = this.toolBar;
+			this.orderGrid.PopupMenu = this.PopupMenu;
 			this.orderGrid.AmountText = this.SetAmountText;
 			this.orderGrid.RowDoubleClicked += this.OnOrderDoubleClick;
 			
@@ -87,33 +87,33 @@ namespace Positions
             miOCO = new ToolStripMenuItem(Charting.Localization2.Translate(@"panel.orders.menu.LinkAsOCO"));
             miOCO.Click += new System.EventHandler(this.OnModifySelectedClick);
             miOCO.Tag = @"panel.orders.menu.LinkAsOCO";
-            this.toolBar.Items.Add(miOCO);
+            this.PopupMenu.Items.Add(miOCO);
 
             miOCO = new ToolStripMenuItem(Charting.Localization2.Translate(@"panel.orders.menu.UnLinkAsOCO"));
             miOCO.Click += new System.EventHandler(this.OnCancelBoundClick);
             miOCO.Tag = @"panel.orders.menu.UnLinkAsOCO";
-            this.toolBar.Items.Add(miOCO);
+            this.PopupMenu.Items.Add(miOCO);
             
 			// The separator before the modify items appears only when the SLTP feature is allowed.
 			if (FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_SLTP", null) == true)
-                this.toolBar.Items.Add(new ToolStripSeparator());
+                this.PopupMenu.Items.Add(new ToolStripSeparator());
 
             ToolStripMenuItem miModifyOrder = new ToolStripMenuItem(Charting.Localization2.Translate(@"panel.orders.menu.ModifyOrder"));
             miModifyOrder.Click += new System.EventHandler(this.OnModifyClick);
             miModifyOrder.Tag = @"panel.orders.menu.ModifyOrder";
-            this.toolBar.Items.Add(miModifyOrder);
+            this.PopupMenu.Items.Add(miModifyOrder);
             // MergeIndex values 29, 30 and 31 set where these items go when menus are merged. The
             // execute item and its selected child share 31.
             miModifyOrder.MergeIndex = 29;
             ToolStripMenuItem miModifyGroup = new ToolStripMenuItem(Charting.Localization2.Translate(@"panel.orders.menu.ModifyGroup"));
             miModifyGroup.Click += new System.EventHandler(this.OnModifyClick);
             miModifyGroup.Tag = @"panel.orders.menu.ModifyGroup";
-            this.toolBar.Items.Add(miModifyGroup);
+            this.PopupMenu.Items.Add(miModifyGroup);
             this.miModifyGroup = miModifyGroup;
             this.dropDownMenu = new System.Windows.Forms.ToolStripMenuItem(Charting.Localization2.Translate(@"panel.orders.menu.Quick_SLTP"));
             dropDownMenu.Tag = @"panel.orders.menu.Quick_SLTP";
             dropDownMenu.Name = @"quickSLTPItem";
-            this.toolBar.Items.Add(dropDownMenu);
+            this.PopupMenu.Items.Add(dropDownMenu);
 
             dropDownMenu.DropDownOpening += OnQuickSltpDropDownOpening;
             dropDownMenu.Visible = true;
@@ -121,7 +121,7 @@ namespace Positions
             this.miExecuteAsMarket = new ToolStripMenuItem(Charting.Localization2.Translate(@"panel.orders.menu.ExecuteAsMarket"));
             this.miExecuteAsMarket.Tag = @"panel.orders.menu.ExecuteAsMarket";
             this.miExecuteAsMarket.MergeIndex = 31;
-            this.toolBar.Items.Add(miExecuteAsMarket);
+            this.PopupMenu.Items.Add(miExecuteAsMarket);
 
             // The execute-at-market item exists but is hidden when its localizer key is hidden.
             // The cancel-all item below follows the same rule.
@@ -142,7 +142,7 @@ namespace Positions
 
             this.subDropDownMenu = new ToolStripMenuItem(Charting.Localization2.Translate(@"panel.orders.menu.Remove"));
             this.subDropDownMenu.Tag = @"panel.orders.menu.Remove";
-            this.toolBar.Items.Add(subDropDownMenu);
+            this.PopupMenu.Items.Add(subDropDownMenu);
 
             ToolStripMenuItem miCancelOrder = new ToolStripMenuItem(Charting.Localization2.Translate(@"panel.orders.menu.CancelOrder"));
             miCancelOrder.Tag = @"panel.orders.menu.CancelOrder";
@@ -177,7 +177,7 @@ namespace Positions
 
             this.miView = new ToolStripMenuItem(Charting.Localization2.Translate(@"panel.orders.menu.View"));
             this.miView.Tag = @"panel.orders.menu.View";
-            this.toolBar.Items.Add(miView);
+            this.PopupMenu.Items.Add(miView);
 
             this.miViewTotals       = new ToolStripMenuItem(Charting.Localization2.Translate(@"panel.orders.menu.ShowTotals"));
             this.miViewTotals.Tag   = @"panel.orders.menu.ShowTotals";
@@ -192,7 +192,7 @@ namespace Positions
             // This separator is added only if at least one of the four panel items after it will
             // be shown.
             if (Localizer.IsHidden("panel.orders.showChartMI") == false || Localizer.IsHidden("panel.orders.showMDMI") == false || Localizer.IsHidden("panel.orders.showTSMI") == false || Localizer.IsHidden("panel.orders.showOEMI") == false)
-                this.toolBar.Items.Add(new ToolStripSeparator());
+                this.PopupMenu.Items.Add(new ToolStripSeparator());
 
             if (Localizer.IsHidden("panel.orders.showChartMI") == false)
             {
@@ -201,28 +201,28 @@ namespace Positions
                 // AccessControl.OpenPanel.
                 this.miChart.Tag = @"CHARTPANEL";
                 this.miChart.Click += new System.EventHandler(this.ExecuteMenuCommand);
-                this.toolBar.Items.Add(this.miChart);
+                this.PopupMenu.Items.Add(this.miChart);
             }
             if (Localizer.IsHidden("panel.orders.showMDMI") == false)
             {
                 this.miLevel2 = new ToolStripMenuItem(Charting.Localization2.Translate(@"panel.orders.showMDMI"));
                 this.miLevel2.Tag = @"LEVEL2PANEL";
                 this.miLevel2.Click += new System.EventHandler(this.ExecuteMenuCommand);
-                this.toolBar.Items.Add(this.miLevel2);
+                this.PopupMenu.Items.Add(this.miLevel2);
             }
             if (Localizer.IsHidden("panel.orders.showTSMI") == false)
             {
                 this.miTrades = new ToolStripMenuItem(Charting.Localization2.Translate(@"panel.orders.showTSMI"));
                 this.miTrades.Tag = @"TRADESPANEL";
                 this.miTrades.Click += new System.EventHandler(this.ExecuteMenuCommand);
-                this.toolBar.Items.Add(this.miTrades);
+                this.PopupMenu.Items.Add(this.miTrades);
             }
             if (Localizer.IsHidden("panel.orders.showOEMI") == false)
             {
                 this.miOrderEntry = new ToolStripMenuItem(Charting.Localization2.Translate(@"panel.orders.showOEMI"));
                 this.miOrderEntry.Tag = @"NAME_ADVANCED_ORDER_ENTRY_PANEL";
                 this.miOrderEntry.Click += new System.EventHandler(this.ExecuteMenuCommand);
-                this.toolBar.Items.Add(this.miOrderEntry);
+                this.PopupMenu.Items.Add(this.miOrderEntry);
             }
 
             this.BuildPopupMenu(this.AddMenuNew);

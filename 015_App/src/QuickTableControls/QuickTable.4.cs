@@ -895,7 +895,7 @@ namespace QuickTableControls
                 }
                 else if (groupKeyFormatter != null)
                     s = groupKeyFormatter(s);
-                else if (scrollDirection != -1 && columnComparingTypes[scrollDirection] == QuickTableComparingType.ByText && group.ChildRows.Count > 0)
+                else if (scrollDirection != -1 && ColumnDataTypes[scrollDirection] == QuickTableComparingType.ByText && group.ChildRows.Count > 0)
                     s = group.ChildRows[0].Cells[scrollDirection, true].Text;
 
                 Rectangle rectangle12 = group.Bounds;

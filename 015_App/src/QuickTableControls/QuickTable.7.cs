@@ -459,7 +459,7 @@ namespace QuickTableControls
                 List<TableRow> list2 = new List<TableRow>();
                 Dictionary<string, GroupRow> dictionary = new Dictionary<string, GroupRow>();
                 string text = null;
-                bool flag2 = columnComparingTypes[scrollDirection] == QuickTableComparingType.Numeric;
+                bool flag2 = ColumnDataTypes[scrollDirection] == QuickTableComparingType.Numeric;
                 for (int j = 0; j < list.Count; j++)
                 {
                     TableRow baseRow = list[j];

@@ -75,7 +75,6 @@ namespace QuickTableControls
         private int clientWidth;
         private int totalRowCount;
         private QuickTableComparingType[] comparingTypes = new QuickTableComparingType[0];
-        private QuickTableComparingType[] columnComparingTypes { get { return comparingTypes; } }
         private List<int> aggregatedColumnIndexes = new List<int>();
         private bool isTopAligned;
         private bool hasHeaderRow;

@@ -75,9 +75,9 @@ namespace QuickTableControls
                 QuickTableComparingType filterComparingType = CreateComparer(ColumnList[customColumnIndex]);
                 // The column's comparer follows the script's current type, so sorting and
                 // colouring below use the new type.
-                if (filterComparingType != columnComparingTypes[customColumnIndexInTable])
+                if (filterComparingType != ColumnDataTypes[customColumnIndexInTable])
                 {
-                    columnComparingTypes[customColumnIndexInTable] = filterComparingType;
+                    ColumnDataTypes[customColumnIndexInTable] = filterComparingType;
                 }
 
                 for (int rowIndex = 0; rowIndex < rows.Count; rowIndex++)
@@ -163,7 +163,7 @@ namespace QuickTableControls
                     {
                         if (tableColumns[customColumnIndexInTable].ColouringMode != com.TalnoNor.Trading.gui.element.ColouringModes.None)
                         {
-                            switch (columnComparingTypes[customColumnIndexInTable])
+                            switch (ColumnDataTypes[customColumnIndexInTable])
                             {
                                 case QuickTableComparingType.doubleType:
                                 case QuickTableComparingType.moneyType:
@@ -227,7 +227,7 @@ namespace QuickTableControls
                 }
                 else
                 {
-                    sTotalValue = TableItemBase.FormatValue(parTotalValue, columnComparingTypes[col.Index]);
+                    sTotalValue = TableItemBase.FormatValue(parTotalValue, ColumnDataTypes[col.Index]);
                 }
 
                     if (string.IsNullOrEmpty(col.TotalLabel))
@@ -247,7 +247,7 @@ namespace QuickTableControls
                     totalValue = parAbsTotalValue;
                     // Only int columns drop decimals: 1234.5 shows as "1,234.50" elsewhere and an
                     // int total 1234 as "1,234".
-                    if (columnComparingTypes[col.Index] != QuickTableComparingType.intType)
+                    if (ColumnDataTypes[col.Index] != QuickTableComparingType.intType)
                         sTotalValue = totalValue.ToString("N2");
                     else
                         sTotalValue = totalValue.ToString("N0");
@@ -337,7 +337,7 @@ namespace QuickTableControls
 
                                 // A DateTime.MinValue date is exported as an empty cell, so blank
                                 // dates do not show as year one in the sheet.
-                                if ((columnComparingTypes[exportedColumns[k]] == QuickTableComparingType.dateTimeType) && (DateTime)headerRow[k] == DateTime.MinValue)
+                                if ((ColumnDataTypes[exportedColumns[k]] == QuickTableComparingType.dateTimeType) && (DateTime)headerRow[k] == DateTime.MinValue)
                                 {
                                     headerRow[k] = "";
                                 }
@@ -364,7 +364,7 @@ namespace QuickTableControls
             {
                 for (int i = 0; i < exportedColumns.Count; i++)
                 {
-                    var compareType = this.columnComparingTypes[exportedColumns[i]];
+                    var compareType = this.ColumnDataTypes[exportedColumns[i]];
                     switch (compareType)
                     {
                         case QuickTableComparingType.stringType:
@@ -383,7 +383,7 @@ namespace QuickTableControls
                     // the assigned-table block.
                     for (int i = exportedColumns.Count; i < exportedColumns.Count * 2; i++)
                     {
-                        if (this.columnComparingTypes[exportedColumns[i - exportedColumns.Count]] == QuickTableComparingType.dateTimeType)
+                        if (this.ColumnDataTypes[exportedColumns[i - exportedColumns.Count]] == QuickTableComparingType.dateTimeType)
                         {
                             // The offset of one skips the separator column, so a date column k of
                             // the assigned block maps to index count + k + 1 in the combined

@@ -551,7 +551,7 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is bool b)
                 {
-                    this.cumulativeVolumeRenderer.Visible = b;
+                    this.Cumulative.Visible = b;
                 }
             }
 
@@ -561,7 +561,7 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is int i)
                 {
-                    this.cumulativeVolumeRenderer.WidthPercent = i;
+                    this.Cumulative.WidthPercent = i;
                 }
             }
 
@@ -571,7 +571,7 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is int argb)
                 {
-                    this.cumulativeVolumeRenderer.BidBackgroundColor = Color.FromArgb((int)argb);
+                    this.Cumulative.BidBackgroundColor = Color.FromArgb((int)argb);
                 }
             }
 
@@ -581,7 +581,7 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is int argb)
                 {
-                    this.cumulativeVolumeRenderer.AskBackgroundColor = Color.FromArgb((int)argb);
+                    this.Cumulative.AskBackgroundColor = Color.FromArgb((int)argb);
                 }
             }
 
@@ -591,8 +591,8 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is ColorPair c)
                 {
-                    this.cumulativeVolumeRenderer.BidFullSumColor = c.GetBackground();
-                    this.cumulativeVolumeRenderer.BidTextColor = c.GetForeground();
+                    this.Cumulative.BidFullSumColor = c.GetBackground();
+                    this.Cumulative.BidTextColor = c.GetForeground();
                 }
             }
 
@@ -602,8 +602,8 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is ColorPair c)
                 {
-                    this.cumulativeVolumeRenderer.AskFullSumColor = c.GetBackground();
-                    this.cumulativeVolumeRenderer.AskTextColor = c.GetForeground();
+                    this.Cumulative.AskFullSumColor = c.GetBackground();
+                    this.Cumulative.AskTextColor = c.GetForeground();
                 }
             }
 
@@ -828,7 +828,7 @@ namespace Scalper
             }
 
             isChanged = false;
-            for (int index = 0; index < this.barsIndicators.Length; index++)
+            for (int index = 0; index < this.ImpulseIndicators.Length; index++)
             {
                 flag2 = PropertyItem.FindProperty(properties, "property.SymbolEnabled" + (index + 1));
                 if (flag2 != null)
@@ -836,7 +836,7 @@ namespace Scalper
                     var check = flag2.GetValue();
                     if (check is bool)
                     {
-                        this.barsIndicators[index].Enabled = (bool)check;
+                        this.ImpulseIndicators[index].Enabled = (bool)check;
                     }
                 }
 
@@ -849,9 +849,9 @@ namespace Scalper
                         // The instrument is resolved through the session's instrument cache. Only
                         // a change in object identity counts as a change.
                         InstrumentInfo instrument = ((InstrumentCache)Core2.AppContext.AppSession().AccountData.GetInstrumentCache()).GetByDescription(desc);
-                        if (!object.ReferenceEquals(instrument, this.barsIndicators[index].DataSource))
+                        if (!object.ReferenceEquals(instrument, this.ImpulseIndicators[index].DataSource))
                         {
-                            this.barsIndicators[index].DataSource = instrument;
+                            this.ImpulseIndicators[index].DataSource = instrument;
                             isChanged = true;
                         }
                     }
@@ -865,8 +865,8 @@ namespace Scalper
                     {
                         // Computed before the assignment, so the comparison is against the
                         // previous value.
-                        isChanged |= (this.barsIndicators[index].MaxVolumeSize != (double)check);
-                        this.barsIndicators[index].MaxVolumeSize = (double)check;
+                        isChanged |= (this.ImpulseIndicators[index].MaxVolumeSize != (double)check);
+                        this.ImpulseIndicators[index].MaxVolumeSize = (double)check;
                     }
                 }
             }
@@ -877,7 +877,7 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is int)
                 {
-                    foreach (ImpulseIndicator panel in this.barsIndicators)
+                    foreach (ImpulseIndicator panel in this.ImpulseIndicators)
                     {
                         isChanged |= (panel.mode != (ImpulseIndicatorType)((int)check));
                         panel.mode = (ImpulseIndicatorType)((int)check);
@@ -891,7 +891,7 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is int)
                 {
-                    foreach (ImpulseIndicator panel in this.barsIndicators)
+                    foreach (ImpulseIndicator panel in this.ImpulseIndicators)
                     {
                         // The setting is in seconds and the panel stores milliseconds, e.g. 5 s
                         // becomes 5000.
@@ -909,7 +909,7 @@ namespace Scalper
                 {
                     // Bar height does not set isChanged, so changing it alone never triggers a
                     // volume reset.
-                    foreach (ImpulseIndicator panel in this.barsIndicators)
+                    foreach (ImpulseIndicator panel in this.ImpulseIndicators)
                     {
                         panel.BarHeight = (int)check;
                     }
@@ -921,7 +921,7 @@ namespace Scalper
             if (isChanged)
             {
                 long timer2 = Utils.UnixTimeStampUTC().Ticks;
-                foreach (ImpulseIndicator panel in this.barsIndicators)
+                foreach (ImpulseIndicator panel in this.ImpulseIndicators)
                 {
                     panel.ResetVolumes(timer2);
                 }
@@ -933,7 +933,7 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is int)
                 {
-                    foreach (ImpulseIndicator panel in this.barsIndicators)
+                    foreach (ImpulseIndicator panel in this.ImpulseIndicators)
                     {
                         panel.BuyBarColor = Color.FromArgb((int)check);
                     }
@@ -946,7 +946,7 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is int)
                 {
-                    foreach (ImpulseIndicator panel in this.barsIndicators)
+                    foreach (ImpulseIndicator panel in this.ImpulseIndicators)
                     {
                         panel.BuyOverflowColor = Color.FromArgb((int)check);
                     }
@@ -959,7 +959,7 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is int)
                 {
-                    foreach (ImpulseIndicator panel in this.barsIndicators)
+                    foreach (ImpulseIndicator panel in this.ImpulseIndicators)
                     {
                         panel.SellBarColor = Color.FromArgb((int)check);
                     }
@@ -972,7 +972,7 @@ namespace Scalper
                 var check = flag2.GetValue();
                 if (check is int)
                 {
-                    foreach (ImpulseIndicator panel in this.barsIndicators)
+                    foreach (ImpulseIndicator panel in this.ImpulseIndicators)
                     {
                         panel.SellOverflowColor = Color.FromArgb((int)check);
                     }

@@ -23,7 +23,7 @@ namespace Scalper
 
             // The indicator bars are advanced before the trading-allowed check so they keep moving
             // even when trading is off.
-            foreach (var s in barsIndicators)
+            foreach (var s in ImpulseIndicators)
                 s.ResetIfExpired(utcTicks);
 
             if (!Core2.AppContext.AppSession().AccountData.IsTradingAllowed())
@@ -627,7 +627,7 @@ namespace Scalper
             DrawTickGrid(gr); // Grid
 
             if (showSidePanel)
-                cumulativeVolumeRenderer.Draw(gr, profileRect, dataCopy.ToArray(), maxBidVolume, maxAskVolume, marketDepthRenderer.BuyBrush, marketDepthRenderer.SellBrush, marketDepthRenderer.TextFont, instrument, marketDepthRenderer.MaxVolumeBidBackgroundColor, marketDepthRenderer.MaxVolumeAskBackgroundColor);
+                Cumulative.Draw(gr, profileRect, dataCopy.ToArray(), maxBidVolume, maxAskVolume, marketDepthRenderer.BuyBrush, marketDepthRenderer.SellBrush, marketDepthRenderer.TextFont, instrument, marketDepthRenderer.MaxVolumeBidBackgroundColor, marketDepthRenderer.MaxVolumeAskBackgroundColor);
 
             if (showSidePanel)
             {
@@ -638,9 +638,9 @@ namespace Scalper
 
             if (showSidePanel)
             {
-                barsIndicators[0].DrawImpulseBars(gr, indicatorRect0);
-                barsIndicators[1].DrawImpulseBars(gr, indicatorRect1);
-                barsIndicators[2].DrawImpulseBars(gr, indicatorRect2);
+                ImpulseIndicators[0].DrawImpulseBars(gr, indicatorRect0);
+                ImpulseIndicators[1].DrawImpulseBars(gr, indicatorRect1);
+                ImpulseIndicators[2].DrawImpulseBars(gr, indicatorRect2);
             }
 
             if (showSidePanel)

@@ -511,50 +511,50 @@ namespace Scalper
                 {
                     valuegroup = "#1#property.Cumulative size";
 
-                    arrayList1.Add(new PropertyItem("panel.scalper.increaseVolumeIndicatorRenderer.Visible", cumulativeVolumeRenderer.Visible, 4, list)
+                    arrayList1.Add(new PropertyItem("panel.scalper.increaseVolumeIndicatorRenderer.Visible", Cumulative.Visible, 4, list)
                     {
                         PropertyOrder = 0,
                         _fltr__filterForeignValues = { "panel.scalper.increaseVolumeIndicatorRenderer.WidthPercent", "panel.scalper.increaseVolumeIndicatorRenderer.Asks", "panel.scalper.increaseVolumeIndicatorRenderer.Bids", "panel.scalper.increaseVolumeIndicatorRenderer.AskFullSumColor", "panel.scalper.increaseVolumeIndicatorRenderer.BidFullSumColor" },
                         ParentGroup = valuegroup
                     });
 
-                    var widthPercent = new PropertyItem("panel.scalper.increaseVolumeIndicatorRenderer.WidthPercent", cumulativeVolumeRenderer.WidthPercent, 0, list)
+                    var widthPercent = new PropertyItem("panel.scalper.increaseVolumeIndicatorRenderer.WidthPercent", Cumulative.WidthPercent, 0, list)
                     {
                         PropertyOrder = 1,
-                        Enabled = cumulativeVolumeRenderer.Visible,
+                        Enabled = Cumulative.Visible,
                         ParentGroup = valuegroup
                     };
                     widthPercent.SetMinValue(0);
                     widthPercent.SetMaxValue(100);
                     arrayList1.Add(widthPercent);
 
-                    arrayList1.Add(new PropertyItem("panel.scalper.increaseVolumeIndicatorRenderer.Asks", cumulativeVolumeRenderer.AskBackgroundColor.ToArgb(), 2, list)
+                    arrayList1.Add(new PropertyItem("panel.scalper.increaseVolumeIndicatorRenderer.Asks", Cumulative.AskBackgroundColor.ToArgb(), 2, list)
                     {
                         PropertyOrder = 2,
-                        Enabled = cumulativeVolumeRenderer.Visible,
+                        Enabled = Cumulative.Visible,
                         ParentGroup = valuegroup
                     });
 
-                    arrayList1.Add(new PropertyItem("panel.scalper.increaseVolumeIndicatorRenderer.Bids", cumulativeVolumeRenderer.BidBackgroundColor.ToArgb(), 2, list)
+                    arrayList1.Add(new PropertyItem("panel.scalper.increaseVolumeIndicatorRenderer.Bids", Cumulative.BidBackgroundColor.ToArgb(), 2, list)
                     {
                         PropertyOrder = 3,
-                        Enabled = cumulativeVolumeRenderer.Visible,
+                        Enabled = Cumulative.Visible,
                         ParentGroup = valuegroup
                     });
 
-                    var p0s = new ColorPair(cumulativeVolumeRenderer.AskFullSumColor, cumulativeVolumeRenderer.AskTextColor);
+                    var p0s = new ColorPair(Cumulative.AskFullSumColor, Cumulative.AskTextColor);
                     arrayList1.Add(new PropertyItem("panel.scalper.increaseVolumeIndicatorRenderer.AskFullSumColor", p0s, 183, list)
                     {
                         PropertyOrder = 4,
-                        Enabled = cumulativeVolumeRenderer.Visible,
+                        Enabled = Cumulative.Visible,
                         ParentGroup = valuegroup
                     });
 
-                    var p0ss = new ColorPair(cumulativeVolumeRenderer.BidFullSumColor, cumulativeVolumeRenderer.BidTextColor);
+                    var p0ss = new ColorPair(Cumulative.BidFullSumColor, Cumulative.BidTextColor);
                     arrayList1.Add(new PropertyItem("panel.scalper.increaseVolumeIndicatorRenderer.BidFullSumColor", p0ss, 183, list)
                     {
                         PropertyOrder = 5,
-                        Enabled = cumulativeVolumeRenderer.Visible,
+                        Enabled = Cumulative.Visible,
                         ParentGroup = valuegroup
                     });
                 }

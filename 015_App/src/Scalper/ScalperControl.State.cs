@@ -232,14 +232,12 @@ namespace Scalper
 		private ScalperScale.PriceScale priceScale => scaleSettings;
 		private int centerLevel;
 		private ScalperRenderer marketDepthRenderer => scalperRenderer;
-		private VolumeBarPainter cumulativeVolumeRenderer => volumeBarPainter;
 		// The panel's "show cumulative" menu item reads and toggles the cumulative-volume bars as Cumulative.Enabled.
 		public VolumeBarPainter Cumulative => volumeBarPainter;
 		private TickRenderer quoteMode => tickRenderer;
 		private TimeSalesRenderer ScalperTradingPanel => timeSalesRenderer;
 		// The settings pieces name the indicator arrays the constructor creates so.
 		private ScalperOverlayIndicator[] overlays => overlayIndicators;
-		private ImpulseIndicator[] barsIndicators => impulseIndicators;
 		private System.Collections.Generic.List<QuoteSnapshot> recentTrades => quoteHistory;
 		// The orders of the instrument grouped by price: the constructor piece (.3) creates the list, the paint piece (.4)
 		// refills it as ordersByPrice, the mouse piece (.6) looks a price up in it as m_priceLevels.

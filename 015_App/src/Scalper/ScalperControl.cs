@@ -268,7 +268,7 @@ namespace Scalper
 				{
 					detailsPanel.SetInstrument(instrument);
 				}
-				cumulativeVolumeRenderer.SetInstrument(instrument);
+				Cumulative.SetInstrument(instrument);
 				priceLadder.NeedsRebuild = true;
 				chartHost.NeedsRedraw = true;
 			}

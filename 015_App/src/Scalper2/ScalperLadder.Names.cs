@@ -85,12 +85,5 @@ namespace Scalper2
             get { return autoScrollMode; }
             set { autoScrollMode = value; }
         }
-
-        // The mouse-trading renderer sets and reads the autoscroll mode as autoscrollMode.
-        internal AutoScrollMode autoscrollMode
-        {
-            get { return autoScrollMode; }
-            set { autoScrollMode = value; }
-        }
     }
 }

@@ -1123,26 +1123,26 @@ namespace ScalperRenderers
                     Double minPrice = Model.GetPriceByRow( minVisibleIndex );
                     if( draggingPrice >= maxPrice )
                     {
-                        Model.autoscrollMode = AutoscrollMode.Down;
+                        Model.ScrollState = AutoscrollMode.Down;
                     }
                     else if( draggingPrice <= minPrice )
                     {
-                        Model.autoscrollMode = AutoscrollMode.Up;
+                        Model.ScrollState = AutoscrollMode.Up;
                     }
                     else
                     {
-                        Model.autoscrollMode = AutoscrollMode.None;
+                        Model.ScrollState = AutoscrollMode.None;
                     }
                 }
                 else
                 {
-                    Model.autoscrollMode = AutoscrollMode.None;
+                    Model.ScrollState = AutoscrollMode.None;
                 }
             }
             else
             {
                 currentMousePrice = currentPrice;
-                Model.autoscrollMode = AutoscrollMode.MouseHovering;
+                Model.ScrollState = AutoscrollMode.MouseHovering;
 
                 BaseTradingTool candidateTool = null;
                 // A new hover is taken only with no button pressed and no current hover, so hover
@@ -1164,7 +1164,7 @@ namespace ScalperRenderers
             // When autoscroll is running, the dragged tool is moved to the row now under the last
             // pointer position, because the ladder moved under a still mouse.
             Int32 rowIndex = Model.PixelToRow( Bounds.Y, visualTradingMessageLocation.Y );
-            if( Model.autoscrollMode == AutoscrollMode.Down || Model.autoscrollMode == AutoscrollMode.Up )
+            if( Model.ScrollState == AutoscrollMode.Down || Model.ScrollState == AutoscrollMode.Up )
             {
                 Double rowPrice = Model.GetPriceByRow( rowIndex );
                 if( draggingTool != null && draggingTool.IsValidNewPrice( rowPrice ) )
@@ -1349,7 +1349,7 @@ namespace ScalperRenderers
             draggingInitialPrice = 0d;
             draggingInitialMousePoint = Point.Empty;
             draggingTool = null;
-            Model.autoscrollMode = AutoscrollMode.MouseHovering;
+            Model.ScrollState = AutoscrollMode.MouseHovering;
             return false;
         }
 
@@ -1415,7 +1415,7 @@ namespace ScalperRenderers
             draggingInitialPrice = 0d;
             draggingInitialMousePoint = Point.Empty;
             draggingTool = null;
-            Model.autoscrollMode = AutoscrollMode.MouseHovering;
+            Model.ScrollState = AutoscrollMode.MouseHovering;
         }
 
         public override void Dispose()

@@ -475,7 +475,7 @@ namespace TradingIdeas2
             stopPriceLabel.Visible = false;
             stopPriceTypeLabel.Visible = (stopPriceInput.Visible = false);
             validityPanel.Visible = false;
-            validityCombo.Visible = false;
+            tifComboBox.Visible = false;
             if (slTpControl != null) { slTpControl.Visible = false; }
             expirationLabel.Visible = false;
             expirationPicker.Visible = false;
@@ -483,7 +483,7 @@ namespace TradingIdeas2
             sideSelector.Visible = false;
             productTypeLabel.Visible = (productTypeCombo.Visible = HasPendingOrders && !isReadOnly);
             CommentLabel.Visible = false;
-            commentInput.Visible = false;
+            careCommentControl.Visible = false;
             advancedControlsPanel.Visible = false;
             if (marginInfoControl != null) { marginInfoControl.Visible = false; }
             bool showExpiry = IsAdvancedExpiryVisible && advancedExpiryControl != null && advancedExpiryControl.HasCustomExpiry;

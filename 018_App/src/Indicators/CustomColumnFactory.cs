@@ -337,7 +337,7 @@ namespace Indicators
 					if (app != null && app.Session != null && TimeFrameInfo.SpreadPlan != app.Session.SpreadPlan && CurrentMode == WatchKind.RealTime)
 					{
 						long minTime = Period > 0 ? Utils.ServerUtcTime.Ticks - 10 * Period * Utils.LastSequenceNumber : Utils.ServerUtcTime.Ticks - 600L * Utils.LastMessageId;
-						RealParent.BeginReloadMe(minTime);
+						MainSeries.BeginReloadMe(minTime);
 					}
 
 					base.InstrumentDescription = newSymbol;
@@ -371,7 +371,7 @@ namespace Indicators
 
 					Subscribe(base.InstrumentDescription, true);
 
-					if (RealParent != null)
+					if (MainSeries != null)
 						host.TradeManager.ChangeStrategy(this, ItemAction.Update, ChangeType.Instrument);
 				}
 			}
@@ -443,7 +443,7 @@ namespace Indicators
 				if (TimeFrameInfo.SpreadPlan != plan)
 					Subscribe(InstrumentDescription, true);
 
-				if (changed && RealParent != null)
+				if (changed && MainSeries != null)
 					host.TradeManager.ChangeStrategy(this, ItemAction.Update, ChangeType.Instrument);
 			}
 		}
@@ -774,10 +774,10 @@ namespace Indicators
 		{
 			get
 			{
-				if (RealParent == null)
+				if (MainSeries == null)
 					return 1;
 
-				return RealParent.Index;
+				return MainSeries.Index;
 			}
 		}
 
@@ -1125,11 +1125,11 @@ namespace Indicators
 			{
 				changed = true;
 			}
-			else if (RealParent != null)
+			else if (MainSeries != null)
 			{
-				if (newSymbol != RealParent.InstrumentDescription ||
-					newPeriod != RealParent.PeriodValue ||
-					!RealParent.ContainsIndicator(this))
+				if (newSymbol != MainSeries.InstrumentDescription ||
+					newPeriod != MainSeries.PeriodValue ||
+					!MainSeries.ContainsIndicator(this))
 				{
 					changed = true;
 				}
@@ -1313,7 +1313,7 @@ namespace Indicators
 				AttachToChart(this);
 			}
 
-			if (RealParent != null &&
+			if (MainSeries != null &&
 				(hasChanged || changed))
 			{
 				host.TradeManager.ChangeStrategy(this, ItemAction.Update, ChangeType.Parameters);
@@ -1512,11 +1512,11 @@ namespace Indicators
 				backgroundDone = true;
 				disposed = true;
 
-				if (RealParent != null)
+				if (MainSeries != null)
 				{
 					bool initialized = IsInitialized;
-					RealParent.Remove();
-					RealParent.RemoveIndicator(this, false);
+					MainSeries.Remove();
+					MainSeries.RemoveIndicator(this, false);
 
 					if (!initialized)
 					{
@@ -2014,24 +2014,24 @@ namespace Indicators
 		{
 			// Bars are recalculated only when the processed count differs from the chart's bar
 			// count.
-			if (RealParent == null)
+			if (MainSeries == null)
 				return;
 
-			if (BarCount != RealParent.Count)
+			if (BarCount != MainSeries.Count)
 			{
 				ClearValues();
-				for (int i = 0; i < RealParent.Count; i++)
+				for (int i = 0; i < MainSeries.Count; i++)
 				{
 					NextBar(false, true);
 				}
-				UpdateFrom(RealParent);
+				UpdateFrom(MainSeries);
 			}
 		}
 
 		public override void Refresh(int count, bool newThread)
 		{
-			if (RealParent != null)
-				UpdateFrom(RealParent);
+			if (MainSeries != null)
+				UpdateFrom(MainSeries);
 		}
 
 		public void ProcessBars(ChartHost ci, bool callbound, bool isHistory)

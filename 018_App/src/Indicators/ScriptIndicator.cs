@@ -634,11 +634,6 @@ namespace Indicators
         private static int lastScriptId;
 
         /// <summary>
-        /// The series the indicator is attached to.
-        /// </summary>
-        protected Charting3.ChartHost RealParent => parent;
-
-        /// <summary>
         /// The instrument the indicator runs on.
         /// </summary>
         protected LorbeVik.Cache.Instruments.InstrumentDescription CurrentInstrument => InstrumentDescription;

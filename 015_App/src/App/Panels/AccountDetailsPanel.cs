@@ -2034,7 +2034,7 @@ namespace App.Panels {
             PositionStore.EnableMouseDownEvent = true;
             PositionStore.EnableDrawLine = true;
             PositionStore.AllowRowDrag = true;
-            PositionStore.PopupMenu = toolBar;
+            PositionStore.PopupMenu = PopupMenu;
             PositionStore.EnableThemeColors = true;
             PositionStore.HeaderVisible = false;
             PositionStore.EnableSaveOrder = false;
@@ -2191,7 +2191,7 @@ namespace App.Panels {
             base.populate();
 
             // Account and toolbar work runs only once the panel is loaded.
-            if (zdd != PanelState.Loaded) {
+            if (m_panelMode != PanelState.Loaded) {
                 return;
             }
             if (selectAccount != null)

@@ -73,7 +73,7 @@ namespace App.Panels
             base.populate();
             // Operations load only once the load state reaches dataArrived; earlier populate calls
             // return after the base work.
-            if (zdd != LoadState.dataArrived)
+            if (m_panelMode != LoadState.dataArrived)
                 return;
 
             if (xpa != null)

@@ -53,7 +53,7 @@ namespace App.Panels
                     _orderEntry.RefreshSlTp();
                     _orderEntry.UpdateLots(showLots);
                 }
-                chart?.UpdateSettings();
+                chartControl?.UpdateSettings();
             }
             catch (Exception e)
             {
@@ -83,9 +83,9 @@ namespace App.Panels
 
                 string chartModeText = string.Empty;
 
-                if (chart != null && chart.GetChartMode() != null)
+                if (chartControl != null && chartControl.GetChartMode() != null)
                 {
-                    chartModeText = $" {chart.GetChartMode().ToString()}";
+                    chartModeText = $" {chartControl.GetChartMode().ToString()}";
                 }
 
                 // Example: header "Chart", instrument "EURUSD", mode "Candles" gives "Chart EURUSD
@@ -212,9 +212,9 @@ namespace App.Panels
 
                     // Bottom containers belonging to this chart are cloned onto the copy's chart
                     // ID, so the copy gets the same lower panes.
-                    if (container.GetParentDisplayerId() == chart.ChartID)
+                    if (container.GetParentDisplayerId() == chartControl.ChartID)
                     {
-                        BottomContainer bob = container.CloneAs(chartPanel.chart.ChartID);
+                        BottomContainer bob = container.CloneAs(chartPanel.chartControl.ChartID);
                         list.Add(bob);
                     }
                 }
@@ -238,17 +238,17 @@ namespace App.Panels
         {
             get
             {
-                if (chart == null)
+                if (chartControl == null)
                     return false;
 
-                return chart.IsOrderEntryVisible();
+                return chartControl.IsOrderEntryVisible();
             }
             set
             {
-                if (chart == null)
+                if (chartControl == null)
                     return;
 
-                chart.SetOrderEntryVisible(value);
+                chartControl.SetOrderEntryVisible(value);
                 // Pushing the value through the permission check here keeps the toggle button and
                 // side panel in step with what was really allowed.
                 UpdateOrderEntryVisibility();
@@ -257,7 +257,7 @@ namespace App.Panels
 
         private void UpdateOrderEntryVisibility()
         {
-            if (chart == null)
+            if (chartControl == null)
                 return;
 
             // Trading permission, embedded mode or the protective orders option each force order
@@ -266,14 +266,14 @@ namespace App.Panels
                 || AdvancedChart.IsEmbeddedMode
                 || Core2.AppContext.AppSession().AccountData.IsFunctionAllowed("PROTECTIVE_ORDERS"))
             {
-                chart.SetOrderEntryVisible(false);
+                chartControl.SetOrderEntryVisible(false);
             }
 
             if (_orderEntry != null)
             {
                 // Visibility is read back from the chart, not from the requested value, so the
                 // check above wins over the ShowOrderEntry setter.
-                _orderEntry.Visible = chart.IsOrderEntryVisible();
+                _orderEntry.Visible = chartControl.IsOrderEntryVisible();
 
                 if (_orderEntry.Visible)
                 {
@@ -284,7 +284,7 @@ namespace App.Panels
 
             if (_orderEntryBtn != null)
             {
-                _orderEntryBtn.Checked = chart.IsOrderEntryVisible();
+                _orderEntryBtn.Checked = chartControl.IsOrderEntryVisible();
                 _orderEntryBtn.Invalidate();
             }
         }
@@ -323,7 +323,7 @@ namespace App.Panels
 
         private void InitializeBindedOrders()
         {
-            _quantityBar = new ChartQuantityBarControl(chart);
+            _quantityBar = new ChartQuantityBarControl(chartControl);
             _orderEntry?.AttachQuantityBar(_quantityBar);
             _toolStripContainer.ContentPanel.Controls.Add(_quantityBar);
         }
@@ -338,7 +338,7 @@ namespace App.Panels
                 var isAllowed = false;
                 if (quAction != null)
                     isAllowed = quAction.FirewallIsAllowed(new OrderValidationContext
-                        { Instrument = Instrument, Account = chart?.GetAccount() });
+                        { Instrument = Instrument, Account = chartControl?.GetAccount() });
 
                 // Order buttons on the quantity bar need both the account's binded orders
                 // permission and the firewall check on the action above to pass.
@@ -351,14 +351,14 @@ namespace App.Panels
 
         public void OnOrderEntryRefresh()
         {
-            if (chart == null)
+            if (chartControl == null)
                 return;
 
             try
             {
                 // The chart's OCO mode follows the side panel on every order-parameter change.
-                chart.SetOcoMode(_orderEntry.IsOcoModeActive);
-                ((ChartHost)chart).RequestRedraw();
+                chartControl.SetOcoMode(_orderEntry.IsOcoModeActive);
+                ((ChartHost)chartControl).RequestRedraw();
             }
             catch
             {
@@ -395,8 +395,8 @@ namespace App.Panels
             get
             {
                     var arrayList = base.Properties;
-                    if (chart != null)
-                        arrayList.AddRange(chart.Properties);
+                    if (chartControl != null)
+                        arrayList.AddRange(chartControl.Properties);
 
                     PropertyItem property2;
                     var GroupDrawingTools = "#3#" + Localization2.Translate("property.SeparatorGroup.Additional");
@@ -408,7 +408,7 @@ namespace App.Panels
                     property2 = PropertyItem.Find(arrayList, "panel.caption.showHideToolbar");
                     // The toolbar show/hide option is listed only when the chart allows that
                     // action; otherwise it is moved to the hidden group.
-                    if (chart.ActionProcessor.GetAdvancedChartActionState(ChartAction.Create(ChartActionType.ShowHideToolbar, ToolBarType.Main, true)).isVisible)
+                    if (chartControl.ActionProcessor.GetAdvancedChartActionState(ChartAction.Create(ChartActionType.ShowHideToolbar, ToolBarType.Main, true)).isVisible)
                     {
                         property2.ParentGroup = GroupDrawingTools;
                     }
@@ -536,25 +536,25 @@ namespace App.Panels
 
                         arrayList.AddRange(_toolsToolStrip.Properties);
                     }
-                    if (chart.GetInstrument() != null)
+                    if (chartControl.GetInstrument() != null)
                     {
                         // Symbol, account, snap and tools panel values go in the hidden group:
                         // they are saved with the layout but not shown as options.
-                        arrayList.Add(new PropertyItem("symbol", chart.GetInstrument().InstrumentDescription.Serialize(), 3, "property.hidden"));
+                        arrayList.Add(new PropertyItem("symbol", chartControl.GetInstrument().InstrumentDescription.Serialize(), 3, "property.hidden"));
                     }
 
-                    if (chart.GetAccount() != null)
+                    if (chartControl.GetAccount() != null)
                     {
-                        arrayList.Add(new PropertyItem("account", chart.GetAccount().AccountLogin, 3, "property.hidden"));
+                        arrayList.Add(new PropertyItem("account", chartControl.GetAccount().AccountLogin, 3, "property.hidden"));
                     }
 
-                    arrayList.Add(new PropertyItem("SnapToCandle", chart.IsSnap2Candle(), 4, "property.hidden"));
+                    arrayList.Add(new PropertyItem("SnapToCandle", chartControl.IsSnap2Candle(), 4, "property.hidden"));
 
                     arrayList.Add(new PropertyItem("ShowToolsPanel", IsRefreshEnabled, 4, "property.hidden"));
 
                     // Toolbar settings are saved only while the chart reports the visibility
                     // action as visible.
-                    if (chart.ActionProcessor.
+                    if (chartControl.ActionProcessor.
                         GetAdvancedChartActionState(ChartAction.Create(ChartActionType.Visibility, null, true)).isVisible)
                     {
                         arrayList.AddRange(_primaryToolbar.Properties);
@@ -648,11 +648,11 @@ namespace App.Panels
                 RefreshOrderEntryWidth();
             }
 
-            if (chart != null)
+            if (chartControl != null)
             {
                 // The chart reads its own keys from the same list, after the panel's order-entry
                 // settings are in place.
-                chart.callBack(properties);
+                chartControl.callBack(properties);
             }
 
             property = PropertyItem.Find(properties, "symbol");
@@ -680,7 +680,7 @@ namespace App.Panels
             property = PropertyItem.Find(properties, "SnapToCandle");
             if (property != null)
             {
-                chart.SetSnapToCandle((bool)property.GetValue());
+                chartControl.SetSnapToCandle((bool)property.GetValue());
             }
 
             _primaryToolbar.callBack(properties);
@@ -706,7 +706,7 @@ namespace App.Panels
 
             UpdateToolbarVisibility();
 
-            chart.ActionProcessor.BringAdvancedChartViewsActive();
+            chartControl.ActionProcessor.BringAdvancedChartViewsActive();
         }
 
         private void SetToolStripDock(DockStyle style)

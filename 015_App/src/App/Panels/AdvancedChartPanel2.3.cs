@@ -29,7 +29,7 @@ namespace App.Panels
 		private void InitializeLayout()
         {
             customToolStripContainer1 = new ToolStripContainer() { TopToolStripPanelVisible = true, BottomToolStripPanelVisible = true, LeftToolStripPanelVisible = true, RightToolStripPanelVisible = true, Dock = DockStyle.Fill };
-            chartToolBar = new DrawingToolbar(chart.ActionProcessor);
+            chartToolBar = new DrawingToolbar(chartControl.ActionProcessor);
             chartToolBar.BeginDrag += OnToolbarBeginDrag;
             chartToolBar.EndDrag += OnToolbarEndDrag;
             // Buttons and groups appear in the order they are added. Each group collects related
@@ -45,7 +45,7 @@ namespace App.Panels
 						chartToolBar.AddGroup(DataCacheToolGroup.DrawPrice, new DrawingToolbarButton(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.HorizontalRay, true)),new DrawingToolbarButton(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.HorizontalLine, true)),new DrawingToolbarButton(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.LineOfEquilibriumTrendChannel, true)),new DrawingToolbarButton(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.LineOfEquilibrium, true)));
 						chartToolBar.AddGroup(DataCacheToolGroup.DrawElliottWaves, new DrawingToolbarButton(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.ElliottImpulseWave, true)),new DrawingToolbarButton(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.ElliottCorrectionWave, true)),new DrawingToolbarButton(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.ElliottTriangleWave, true)),new DrawingToolbarButton(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.ElliottDoubleCombinationWave, true)),new DrawingToolbarButton(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.ElliottTripleCombonationWave, true)));
 						chartToolBar.AddGroup(DataCacheToolGroup.DrawTime, new DrawingToolbarButton(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.VerticalLine, true)),new DrawingToolbarButton(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.VerticalRay, true)),new DrawingToolbarButton(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.Cyclic, true)),new DrawingToolbarButton(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.Wave, true)));
-						chartToolBar.AddGroup(DataCacheToolGroup.GMeasureWindow, new DrawingToolbarButton(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.CalendarWindow, true)),new DrawingToolbarButton(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.PriceMeasureWindow, true)));customToolStripContainer1.ContentPanel.Controls.Add((Control)chart);
+						chartToolBar.AddGroup(DataCacheToolGroup.GMeasureWindow, new DrawingToolbarButton(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.CalendarWindow, true)),new DrawingToolbarButton(ChartAction.Create(ChartActionType.DrawingTool, DataCacheToolToolType.PriceMeasureWindow, true)));customToolStripContainer1.ContentPanel.Controls.Add((Control)chartControl);
             // The toolbar is placed in the left panel by default; the container's other panels are
             // visible so that it can be dragged to any edge.
             customToolStripContainer1.LeftToolStripPanel.Controls.Add((Control)chartToolBar);
@@ -74,11 +74,11 @@ namespace App.Panels
         {
             // The drop-down menu is built only when advancedChart exists. If it does not,
             // toolboxPanel stays unset and OnCustomItemClicked must not reach ShowDropDown.
-            if (chart != null)
+            if (chartControl != null)
             {
-                toolboxPanel = new AnalyseToolsMenu(chart.ActionProcessor);
+                toolboxPanel = new AnalyseToolsMenu(chartControl.ActionProcessor);
                 toolboxPanel.MenuVisibleChanged += OnToolBarCheckedChanged;
-                chart.GetCustomToolstripItem = toolboxPanel.GetToolstripItem;
+                chartControl.GetCustomToolstripItem = toolboxPanel.GetToolstripItem;
             }
         }
         private void OnComboSelectionChanged(object sender, EventArgs e)
@@ -88,7 +88,7 @@ namespace App.Panels
             IndicatorInfo indicator = ((Utils.ComboItem)_rangeCombo.SelectedItem).value as IndicatorInfo;
             if (indicator != null)
             {
-                ((ICommandExecutor<ChartCommandType>)chart.CommandProcessor).ExecuteCommand(new ChartCommand(ChartCommandType.RequestRunIndicator), indicator);
+                ((ICommandExecutor<ChartCommandType>)chartControl.CommandProcessor).ExecuteCommand(new ChartCommand(ChartCommandType.RequestRunIndicator), indicator);
             }
         }
         protected virtual void lastDateSelector_SelectedIndexChanged(object sender, EventArgs e)
@@ -101,17 +101,17 @@ namespace App.Panels
             {
                 var date1 = Utils.GetCurrentTime();
                 date = date1;
-                chart.SelectedTimeFrameInfo.setLastDate(date.Value);
-                chart.SelectedTimeFrameInfo.SetInterval(HistoryIntervals.GetDefaultInterval(chart.CurrentTimeFrame.Group_SubGrp()));
+                chartControl.SelectedTimeFrameInfo.setLastDate(date.Value);
+                chartControl.SelectedTimeFrameInfo.SetInterval(HistoryIntervals.GetDefaultInterval(chartControl.CurrentTimeFrame.Group_SubGrp()));
                 _timeframeComboBox.Text = Localization2.Translate("chart.timeframeselector.Last");
-                chart.SelectedTimeFrameInfo.Mode = TimeFrameMode.LastCandles;
+                chartControl.SelectedTimeFrameInfo.Mode = TimeFrameMode.LastCandles;
             }
             else
             {
                 // The picker includes a time part only when the timeframe's Group_SubGrp() is zero
                 // or negative, or is a whole multiple of 10093; every other timeframe picks a
                 // whole day.
-                var datepicker = chart.CurrentTimeFrame != null && (((chart.CurrentTimeFrame.Group_SubGrp() <= 0) || (chart.CurrentTimeFrame.Group_SubGrp() % 10093 == 0)));
+                var datepicker = chartControl.CurrentTimeFrame != null && (((chartControl.CurrentTimeFrame.Group_SubGrp() <= 0) || (chartControl.CurrentTimeFrame.Group_SubGrp() % 10093 == 0)));
                 // A DateTime can come in as the sender when the date is set from code. In that
                 // case it is used unchanged: it is not trimmed and no display-to-data conversion
                 // is done.
@@ -120,31 +120,31 @@ namespace App.Panels
                 else if (datepicker)
                 {
                     // The program's date dialog (null when cancelled), with the time of day.
-                    date = global::Trading.Orders2.GtdDateSelectorForm.ShowDateDialog(chart.SelectedTimeFrameInfo.GetDate(), false, Localization2.Translate("screen.DaySelector.SpecifyDate"), Localization2.Translate("screen.DaySelector.Date"), true, this, false);
+                    date = global::Trading.Orders2.GtdDateSelectorForm.ShowDateDialog(chartControl.SelectedTimeFrameInfo.GetDate(), false, Localization2.Translate("screen.DaySelector.SpecifyDate"), Localization2.Translate("screen.DaySelector.Date"), true, this, false);
                     if (date != null)
                         date = new DateTime(date.Value.Year, date.Value.Month, date.Value.Day, date.Value.Hour, date.Value.Minute, 59);
                 }
                 else
                 {
                     // The program's date dialog (null when cancelled), the date only.
-                    date = global::Trading.Orders2.GtdDateSelectorForm.ShowDateDialog(chart.SelectedTimeFrameInfo.GetDate(), false, Localization2.Translate("screen.DaySelector.SpecifyDate"), Localization2.Translate("screen.DaySelector.Date"), false, this, false);
+                    date = global::Trading.Orders2.GtdDateSelectorForm.ShowDateDialog(chartControl.SelectedTimeFrameInfo.GetDate(), false, Localization2.Translate("screen.DaySelector.SpecifyDate"), Localization2.Translate("screen.DaySelector.Date"), false, this, false);
                     if (date != null)
                         date = new DateTime(date.Value.Year, date.Value.Month, date.Value.Day, 23, 59, 59);
                 }
 
                 if (date != null)
                 {
-                    chart.SelectedTimeFrameInfo.Mode = TimeFrameMode.Mode_Manual;
+                    chartControl.SelectedTimeFrameInfo.Mode = TimeFrameMode.Mode_Manual;
                     // The dialog works in display time, but the chart works in data time, so the
                     // value is converted before setLastDate; the label below still shows the
                     // display value.
                     var selDate = Core2.AppContext.AppSession().GetSettings().FromDisplayToData(date.Value, Core2.AppContext.AppSession().AccountData.DCache, false);
-                    chart.SelectedTimeFrameInfo.setLastDate(selDate);
+                    chartControl.SelectedTimeFrameInfo.setLastDate(selDate);
                     _timeframeComboBox.Text = date.Value.ToShortDateString() + (datepicker ? (" " + date.Value.ToString("HH:mm")) : "");
                     // Updates are switched off here, just as RefreshContent leaves them off at its
                     // end, so setting the date does not start its own refresh before the
                     // calendar-range reset below.
-                    chart.CommandProcessor.DoUpdate = false;
+                    chartControl.CommandProcessor.DoUpdate = false;
                     // From here on, date holds the converted data-time value, so the reset command
                     // below gets the same instant that was given to setLastDate.
                     date = selDate;
@@ -157,8 +157,8 @@ namespace App.Panels
                 // The interval is set again here so that every branch leaves it matching the
                 // current timeframe before the range reset. If CurrentTimeFrame is null at this
                 // point, this line throws.
-                chart.SelectedTimeFrameInfo.SetInterval(HistoryIntervals.GetDefaultInterval(chart.CurrentTimeFrame.Group_SubGrp()));
-                ((ICommandExecutor<ChartCommandType>)chart.CommandProcessor).ExecuteCommand(new ChartCommand(ChartCommandType.RequestResetCalendarRange), date.Value);
+                chartControl.SelectedTimeFrameInfo.SetInterval(HistoryIntervals.GetDefaultInterval(chartControl.CurrentTimeFrame.Group_SubGrp()));
+                ((ICommandExecutor<ChartCommandType>)chartControl.CommandProcessor).ExecuteCommand(new ChartCommand(ChartCommandType.RequestResetCalendarRange), date.Value);
             }
         }
         public void RefreshDateLabel()
@@ -167,18 +167,18 @@ namespace App.Panels
             {
                 // This uses the same time-part rule as lastDateSelector_SelectedIndexChanged, so
                 // the label shows HH:mm only for the timeframes whose picker includes a time.
-                var datepicker = chart.CurrentTimeFrame != null && ((chart.CurrentTimeFrame.Group_SubGrp() <= 0) || (chart.CurrentTimeFrame.Group_SubGrp() % 10093 == 0));
-                _timeframeComboBox.Text = chart.SelectedTimeFrameInfo.GetDate().ToShortDateString() + (datepicker ? (" " + chart.SelectedTimeFrameInfo.GetDate().ToString("HH:mm")) : "");
+                var datepicker = chartControl.CurrentTimeFrame != null && ((chartControl.CurrentTimeFrame.Group_SubGrp() <= 0) || (chartControl.CurrentTimeFrame.Group_SubGrp() % 10093 == 0));
+                _timeframeComboBox.Text = chartControl.SelectedTimeFrameInfo.GetDate().ToShortDateString() + (datepicker ? (" " + chartControl.SelectedTimeFrameInfo.GetDate().ToString("HH:mm")) : "");
 
             }
         }
         private void ExecuteTimeframeSelected(Control sender, TimeFrame tfInfo)
         {
-            ((ICommandExecutor<ChartCommandType>)chart.CommandProcessor).ExecuteCommand(new ChartCommand(ChartCommandType.RequestResetTimeFrame), tfInfo);
+            ((ICommandExecutor<ChartCommandType>)chartControl.CommandProcessor).ExecuteCommand(new ChartCommand(ChartCommandType.RequestResetTimeFrame), tfInfo);
         }
         private void OnChartActionClicked(object sender, EventArgs e)
         {
-            chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.ScreenCommand, ScreenAction.ShowHideOrders, true), false);
+            chartControl.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.ScreenCommand, ScreenAction.ShowHideOrders, true), false);
         }
         private void OnShowScreenClicked(object sender, EventArgs e)
         {
@@ -204,9 +204,9 @@ namespace App.Panels
             var drawingType = drawingTypeComboBox.SelectedItem as Utils.ComboItem;
             // Filling the combo from the model selects the chart's own style again: only another
             // style is a request (the model's change would fill the combo anew).
-            if (drawingType != null && !Equals(drawingType.value, chart.GetDrawingType()))
+            if (drawingType != null && !Equals(drawingType.value, chartControl.GetDrawingType()))
             {
-                ((ICommandExecutor<ChartCommandType>)chart.CommandProcessor).ExecuteCommand(new ChartCommand(ChartCommandType.RequestDrawingType), (AdvancedChartDrawingType)drawingType.value);
+                ((ICommandExecutor<ChartCommandType>)chartControl.CommandProcessor).ExecuteCommand(new ChartCommand(ChartCommandType.RequestDrawingType), (AdvancedChartDrawingType)drawingType.value);
             }
         }
         private void OnOptionOneToggled(object sender, EventArgs e)
@@ -227,7 +227,7 @@ namespace App.Panels
         }
         private void OnSecondaryChartActionClicked(object sender, EventArgs e)
         {
-            chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.SymbolScreenCommand, ScreenAction.RelativeVolumeSymbols, true), false);
+            chartControl.ActionProcessor.ProcessAdvancedChartAction(ChartAction.Create(ChartActionType.SymbolScreenCommand, ScreenAction.RelativeVolumeSymbols, true), false);
         }
         protected virtual void symbolLookup_SelectedItemsChange(object sender)
         {
@@ -255,9 +255,9 @@ namespace App.Panels
             // switches them off again even if a step throws.
             try
             {
-                if (chart != null)
+                if (chartControl != null)
                 {
-                    chart.CommandProcessor.DoUpdate = true;
+                    chartControl.CommandProcessor.DoUpdate = true;
                 }
                 if (_accountSelector != null)
                 {
@@ -266,9 +266,9 @@ namespace App.Panels
                 if (symbolLookup != null)
                 {
                     PopulateSymbols();
-                    if (chart != null && chart.IndicatorProviders != null)
+                    if (chartControl != null && chartControl.IndicatorProviders != null)
                     {
-                        foreach (var indicatorProvider in chart.IndicatorProviders)
+                        foreach (var indicatorProvider in chartControl.IndicatorProviders)
                         {
                             // Each provider's instrument is looked up again by its description in
                             // the current cache, so the chart points to the refreshed instrument
@@ -291,21 +291,21 @@ namespace App.Panels
                 {
                     // This line runs even when chart is null and then throws; the checks above do
                     // not guard it.
-                    timeFrameToolStripMenu.SelectedTimeFrame = chart.CurrentTimeFrame;
+                    timeFrameToolStripMenu.SelectedTimeFrame = chartControl.CurrentTimeFrame;
                 }
                 UpdatePanelName();
                 UpdateToolbarVisibility();
             }
             finally
             {
-                if (chart != null)
+                if (chartControl != null)
                 {
-                    chart.CommandProcessor.DoUpdate = false;
+                    chartControl.CommandProcessor.DoUpdate = false;
                 }
             }
             // The data reset runs after DoUpdate has been switched off again, so it is the one
             // request that triggers a reload instead of each step above doing so.
-            chart?.RequestReSetData(false, Application2.CurrentPeriod, false);
+            chartControl?.RequestReSetData(false, Application2.CurrentPeriod, false);
             UpdateAccountLookupState();
         }
     }

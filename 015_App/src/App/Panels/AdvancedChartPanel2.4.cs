@@ -65,7 +65,7 @@ namespace App.Panels{
 					if(widget.ViewSettings!=null)widget.ViewSettings.ModelItemChanged-=MVCModelItemChanged;
 					widget.Release();widget=null;
 				}
-				if(chart!=null){chart.DisposeChart();chart.Dispose();chart=null;
+				if(chartControl!=null){chartControl.DisposeChart();chartControl.Dispose();chartControl=null;
 				}
 				if(_toolBar!=null){_toolBar.CheckedChanged-=OnToolBarCheckedChanged;
 				}

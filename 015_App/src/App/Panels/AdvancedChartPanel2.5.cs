@@ -23,7 +23,7 @@ namespace App.Panels
 		{
 			get {
 				XmlElement root = base.XmlSettings;
-				chart.SaveSettings(root);
+				chartControl.SaveSettings(root);
 				if (allPricePanel != null)
 				{
 					XmlElement allPriceElement = Resources.SettingsXml.XmlDocumentProvider.CreateElement("allPricePanel");
@@ -39,7 +39,7 @@ namespace App.Panels
 				return root;
 			}
 			set {
-				chart.LoadSettings(value);
+				chartControl.LoadSettings(value);
 				base.XmlSettings=value;
 				
 				// Only a leading "properties" node is scanned for the saved instrument. Each child
@@ -73,8 +73,8 @@ namespace App.Panels
 			XmlElement root=base.GetXmlSettings(isCommon, allowHidden, isTemplate);
 			if (isCommon)
 			{
-				chart.SaveCommonSettings(root);
-				chart.SavePanelTypeSettings(root);
+				chartControl.SaveCommonSettings(root);
+				chartControl.SavePanelTypeSettings(root);
 			}
 			// Errors from the sub-panels are swallowed, so the chart's own settings are still
 			// returned.
@@ -108,8 +108,8 @@ namespace App.Panels
 		{
 			try
 			{
-				chart.LoadCommonSettings(element);
-				chart.LoadPanelTypeSettings(element);
+				chartControl.LoadCommonSettings(element);
+				chartControl.LoadPanelTypeSettings(element);
 				base.SetXmlSettings(element);
 				for (int k = 0; k < element.ChildNodes.Count; k++)
 					if (element.ChildNodes[k].ChildNodes.Count != 0)
@@ -141,7 +141,7 @@ namespace App.Panels
 			// overlapping values. The view is rebuilt once after both.
 			SetXmlSettings(common);
 			SetXmlSettings(style);
-			chart.CreateViewInfo(false, false, false);
+			chartControl.CreateViewInfo(false, false, false);
 		}
 
 		public void VisualTrading(
@@ -159,7 +159,7 @@ namespace App.Panels
 						// Decided before the order type is overwritten below, so the ticket choice
 						// follows the type the chart requested, not the configured default. Type
 						// 10076 never opens the ticket.
-						bool isTicket=chart.Options.UseOrderTicket? (placeOrderParams.GetOrderType()!=10076):false;
+						bool isTicket=chartControl.Options.UseOrderTicket? (placeOrderParams.GetOrderType()!=10076):false;
 						if(!isTicket)
 							placeOrderParams.SetPlacedFrom(_orderEntryPanel.VisualPlacedFrom);
 						placeOrderParams.SetOrderType(tradingSettings.OrderType);
@@ -219,7 +219,7 @@ namespace App.Panels
 						// The price scale's range and conversions are the chart's main window's (its
 						// visible minimum/maximum, its value <-> y mapping, its auto scale and
 						// SetMinMaxScale(max, min, converter, force)).
-						global::Charting.ChartWindow priceWindow = chart.MainWindow;
+						global::Charting.ChartWindow priceWindow = chartControl.MainWindow;
 						double min = priceWindow.Minimum;
 						double max = priceWindow.Maximum;
 						double scaleMaxValue = AdvancedChartTradingOperationValues.Price;
@@ -276,9 +276,9 @@ namespace App.Panels
 							var alertConditionEvaluator = new AlertConditionEvaluator();
 							alertConditionEvaluator.runner = alertCallbackRunner;
 							var getPriceByHistoryType = com.TalnoNor.Trading.Alerts.InstrumentAlert.GetPriceByHistoryType(
-								Charting.OverlayHelper.GetCurrentPrice(chart.GetLastQuote(), chart.GetHistoryType()),
-								chart.GetHistoryType(),
-								chart.GetPricingOptions());
+								Charting.OverlayHelper.GetCurrentPrice(chartControl.GetLastQuote(), chartControl.GetHistoryType()),
+								chartControl.GetHistoryType(),
+								chartControl.GetPricingOptions());
 							var conditionByCurrentPriceAndAlertPrice = com.TalnoNor.Trading.Alerts.InstrumentAlert.GetConditionByCurrentPriceAndAlertPrice(
 								getPriceByHistoryType,
 								advancedChartAlertsOperationValues.Price);

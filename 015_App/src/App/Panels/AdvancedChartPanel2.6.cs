@@ -85,7 +85,7 @@ namespace App.Panels
 					// The property dialog is modal, so the chart refresh below runs after it
 					// closes, whatever the dialog result.
 					bool result = App.Binding.PropertiesForm.ShowModal(new ControlLayout.ButtonBarInfo(propertiesOnly, new EditedSettings(propertiesOnly, callerOnly, null), ControlLayout.FormMode.OkCancel));
-					((ChartHost)chart).RequestRedraw();
+					((ChartHost)chartControl).RequestRedraw();
 					return result;
 				case ScreenAction.GetSubscribedSymbols:
 					// Only the first selected instrument is applied to the chart, but the whole
@@ -152,7 +152,7 @@ namespace App.Panels
 					}
 					return scriptLookup;
 				case ScreenAction.AddOverlayFromScript:
-					OverlayScreen.EditOverlay(chart, (IOverlay)parameters["overlay"]);
+					OverlayScreen.EditOverlay(chartControl, (IOverlay)parameters["overlay"]);
 					return null;
 				case ScreenAction.OpenScript:
 					ScriptsLookupScreen.OpenScript((string)parameters["fileName"], false);
@@ -200,9 +200,9 @@ namespace App.Panels
 				case ScreenAction.ShowNewOverlay:
 					btnTransfer.Checked = true;
 					((Control)btnTransfer).Invalidate();
-					if (chart != null)
+					if (chartControl != null)
 					{
-						OverlayScreen.ShowNewOverlayDialog(chart);
+						OverlayScreen.ShowNewOverlayDialog(chartControl);
 					}
 					btnTransfer.Checked = false;
 					((Control)btnTransfer).Invalidate();
@@ -214,7 +214,7 @@ namespace App.Panels
 					}
 					break;
 				case ScreenAction.ShowChartProperties:
-					chartPropertiesForm.Chart = chart;
+					chartPropertiesForm.Chart = chartControl;
 					chartPropertiesForm.ShowFor(this.FindForm());
 					break;
 				case ScreenAction.ShowAdvancedMessageBox:
@@ -305,15 +305,15 @@ namespace App.Panels
 			{
 				case ChartActionType.ZoomToFitAllData:
 					List<IAdvancedChartTimeSeriesDrawings> timeSeriesList = new List<IAdvancedChartTimeSeriesDrawings>();
-					timeSeriesList.Add(chart.CandleStickTimeSeries);
-					timeSeriesList.Add(chart.BarTimeSeries);
+					timeSeriesList.Add(chartControl.CandleStickTimeSeries);
+					timeSeriesList.Add(chartControl.BarTimeSeries);
 					foreach (IAdvancedChartTimeSeriesDrawings timeSeries in timeSeriesList)
 					{
 						if (((ChartElement)timeSeries).Visible && timeSeries.CheckInstrument() && timeSeries.CheckTimeFrame())
 						{
 							// Only visible series that pass the instrument and time frame checks
 							// are reset, so a hidden series keeps its zoom.
-							timeSeries.SetDeafaultRange(chart.MainWindow2, true);
+							timeSeries.SetDeafaultRange(chartControl.MainWindow2, true);
 							timeSeries.ResumeAutoPaning();
 						}
 					}
@@ -322,10 +322,10 @@ namespace App.Panels
 					// These two actions assume the side analysis elements already exist; until
 					// EnsureMainChart or EnsureSecondaryChart has created them, the field is null
 					// here.
-					this.allPriceAnalysis.SetDeafaultRange(chart.MainWindow2, true);
+					this.allPriceAnalysis.SetDeafaultRange(chartControl.MainWindow2, true);
 					break;
 				case ChartActionType.ZoomInXAxisOnlyForImpliedVolumePanel:
-					this.timeSalesAnalysis.SetDeafaultRange(chart.MainWindow2, true);
+					this.timeSalesAnalysis.SetDeafaultRange(chartControl.MainWindow2, true);
 					break;
 			}
 		}
@@ -354,7 +354,7 @@ namespace App.Panels
 				{
 					if (panel is AdvancedChartPanel2 chartPanel && panel != this)
 					{
-						chartPanel.chart.ScrollTo(time, price);
+						chartPanel.chartControl.ScrollTo(time, price);
 					}
 					else if (panel is GridPanel group && panel != this)
 					{
@@ -363,7 +363,7 @@ namespace App.Panels
 						// remaining panels are then not scrolled.
 						foreach (ApplicationPanelBase child in group.ChildPanels)
 						{
-							((AdvancedChartPanel2)child).chart.ScrollTo(time, price);
+							((AdvancedChartPanel2)child).chartControl.ScrollTo(time, price);
 						}
 					}
 				}
@@ -379,7 +379,7 @@ namespace App.Panels
 		/// </summary>
 		private void EnsureMainChart()
 		{
-			if (chart == null) return;
+			if (chartControl == null) return;
 
 			if (allPricePanel == null)
 			{
@@ -420,12 +420,12 @@ namespace App.Panels
 
 			if (allPriceAnalysis == null)
 			{
-				allPriceAnalysis = new BarAnalysisElement((ChartHost)chart, allPriceSettings.Dock);
+				allPriceAnalysis = new BarAnalysisElement((ChartHost)chartControl, allPriceSettings.Dock);
 				allPriceAnalysis.FollowsChart = true;
 				((AnalysisElementBase)allPriceAnalysis).Priority = 15;
 				((AnalysisElementBase)allPriceAnalysis).Title = Localization2.Translate("panel.AllPrice.Name");
 				((ChartElement)allPriceAnalysis).Visible = false;
-				chart.MainWindow2.Renderers.Add(allPriceAnalysis);
+				chartControl.MainWindow2.Renderers.Add(allPriceAnalysis);
 				((AnalysisElementBase)allPriceAnalysis).SubscribeRangeChanged(allPricePanel.SetTimeRange);
 			}
 
@@ -433,10 +433,10 @@ namespace App.Panels
 			{
 				allPriceMarkers = new PriceMarkersElement(allPriceSettings);
 				((ChartElement)allPriceMarkers).Visible = allPriceSettings.ShowMarkers;
-				chart.MainWindow2.Renderers.Add(allPriceMarkers);
+				chartControl.MainWindow2.Renderers.Add(allPriceMarkers);
 			}
 
-			var series = chart.CurrentSeries;
+			var series = chartControl.CurrentSeries;
 			// The cash item goes to the panel on every call, not just when the panel is first
 			// created, so it follows the current chart data.
 			if (series != null && series.GetCashItem() != null)
@@ -447,10 +447,10 @@ namespace App.Panels
 
 		private void OnChartAutoScaleChanged()
 		{
-			if (chart == null) return;
+			if (chartControl == null) return;
 			// The all-price panel's loading state takes precedence whenever that panel exists; the
 			// time-and-sales state is used only when it does not.
-			chart.SetLoading(allPricePanel != null ? allPricePanel.IsLoading : timeSalesPanel != null ? timeSalesPanel.IsLoading : false);
+			chartControl.SetLoading(allPricePanel != null ? allPricePanel.IsLoading : timeSalesPanel != null ? timeSalesPanel.IsLoading : false);
 		}
 
 		/// <summary>
@@ -459,7 +459,7 @@ namespace App.Panels
 		/// </summary>
 		private void EnsureSecondaryChart()
 		{
-			if (chart == null || chart.MainWindow2 == null || chart.MainWindow2.Renderers == null) return;
+			if (chartControl == null || chartControl.MainWindow2 == null || chartControl.MainWindow2.Renderers == null) return;
 
 			if (timeSalesPanel == null)
 			{
@@ -496,31 +496,31 @@ namespace App.Panels
 
 			if (timeSalesAnalysis == null)
 			{
-				timeSalesAnalysis = new BarAnalysisElement((ChartHost)chart, timeSalesSettings.Dock);
+				timeSalesAnalysis = new BarAnalysisElement((ChartHost)chartControl, timeSalesSettings.Dock);
 				((ChartElement)timeSalesAnalysis).Visible = false;
 				((AnalysisElementBase)timeSalesAnalysis).Title = Localization2.Translate("chart.timeAndSalesBarAnalysis.Name");
 				((AnalysisElementBase)timeSalesAnalysis).Priority = 20;
 				timeSalesAnalysis.VolumeMaxWidth = 1000;
 				timeSalesAnalysis.VolumeMaxDefaultWidth = 10000;
-				chart.MainWindow2.Renderers.Add(timeSalesAnalysis);
+				chartControl.MainWindow2.Renderers.Add(timeSalesAnalysis);
 				((AnalysisElementBase)timeSalesAnalysis).SubscribeRangeChanged(RequestDataRangeFromTicks);
 			}
 
 			if (timeSalesIndicator == null)
 			{
 				timeSalesIndicator = new TimeSalesIndicator(timeSalesSettings.IndicatorSettings);
-				((ChartElement)timeSalesIndicator).Series = (BarSeries)chart.CurrentSeries;
+				((ChartElement)timeSalesIndicator).Series = (BarSeries)chartControl.CurrentSeries;
 				// Inserts the indicator just before the element preceding the main series element,
 				// so it draws behind the main series. If the main series element is not in the
 				// list, IndexOf returns -1 and the index becomes -2, which makes Insert throw.
-				chart.MainWindow2.Renderers.Insert(chart.MainWindow2.Renderers.IndexOf((ChartElement)chart.eiy) - 1, timeSalesIndicator);
+				chartControl.MainWindow2.Renderers.Insert(chartControl.MainWindow2.Renderers.IndexOf((ChartElement)chartControl.eiy) - 1, timeSalesIndicator);
 				timeSalesIndicator.SubscribeTimeRangeChanged(RequestDataRange);
 			}
 		}
 
 		private void OnChartRefreshRequested(object sender, EventArgs e)
 		{
-			chart.ActionProcessor.RequestRefresh();
+			chartControl.ActionProcessor.RequestRefresh();
 		}
 
 		protected override void OnLayout(LayoutEventArgs levent)
@@ -594,7 +594,7 @@ namespace App.Panels
 				// every refresh.
 				var isVisible = ((ChartElement)allPriceAnalysis).Visible;
 				((ChartElement)allPriceAnalysis).Visible = allPriceSettings.IsVisible && allPriceSettings.SeriesMode == SeriesDisplayMode.BarAnalysis;
-				if (((ChartHost)chart).HasCorrectData)
+				if (((ChartHost)chartControl).HasCorrectData)
 				{
 					if (!allPriceSettings.IsVisible)
 					{
@@ -635,7 +635,7 @@ namespace App.Panels
 				bool wasIndicatorVisible = ((ChartElement)timeSalesIndicator).Visible;
 				((ChartElement)timeSalesIndicator).Visible = timeSalesSettings.IsVisible && timeSalesSettings.AnalysisMode == AnalysisDisplayMode.Indicator;
 				((ChartElement)timeSalesAnalysis).Visible = timeSalesSettings.IsVisible && timeSalesSettings.AnalysisMode == AnalysisDisplayMode.BarAnalysis;
-				if (((ChartElement)timeSalesAnalysis).Visible && wasAnalysisVisible != ((ChartElement)timeSalesAnalysis).Visible && ((ChartHost)chart).HasCorrectData)
+				if (((ChartElement)timeSalesAnalysis).Visible && wasAnalysisVisible != ((ChartElement)timeSalesAnalysis).Visible && ((ChartHost)chartControl).HasCorrectData)
 				{
 					timeSalesAnalysis.SetDefaultValues();
 					if (((AnalysisElementBase)timeSalesAnalysis).Range.IsValid)
@@ -644,7 +644,7 @@ namespace App.Panels
 						RequestDataRange(timeSalesAnalysis.GetRangeStart(), timeSalesAnalysis.GetRangeEnd());
 					}
 				}
-				if (((ChartElement)timeSalesIndicator).Visible && !wasIndicatorVisible && ((ChartHost)chart).HasCorrectData)
+				if (((ChartElement)timeSalesIndicator).Visible && !wasIndicatorVisible && ((ChartHost)chartControl).HasCorrectData)
 				{
 					timeSalesIndicator.Reload();
 				}
@@ -682,11 +682,11 @@ namespace App.Panels
 
 		public void CycleDrawingType()
 		{
-			List<AdvancedChartDrawingType> drawingClasses = chart.AnalysisModeDrawingTypeProvider.GetTypesListWithUpdatedShowModeStatus(chart.GetInstrument());
+			List<AdvancedChartDrawingType> drawingClasses = chartControl.AnalysisModeDrawingTypeProvider.GetTypesListWithUpdatedShowModeStatus(chartControl.GetInstrument());
 			// IndexOf returns -1 when the current drawing type is not in the list, so the +1
 			// starts the cycle at the first entry. Example: with 3 types and the current one at
 			// index 2, the next index is 3, which wraps to 0.
-			int newIndexOfDrawingClasses = drawingClasses.IndexOf(chart.eiy.DrawingType) + 1;
+			int newIndexOfDrawingClasses = drawingClasses.IndexOf(chartControl.eiy.DrawingType) + 1;
 			if (newIndexOfDrawingClasses >= drawingClasses.Count)
 			{
 				newIndexOfDrawingClasses = 0;
@@ -694,7 +694,7 @@ namespace App.Panels
 
 			// The final flag selects the drawing type whose index was computed above, wrapping at
 			// the end of the list.
-			chart.ActionProcessor.ProcessAdvancedChartAction(ChartAction.GetNumericCode(ChartActionType.CheckOrUnCheckAnalysisModeButton, drawingClasses[newIndexOfDrawingClasses], true), false);
+			chartControl.ActionProcessor.ProcessAdvancedChartAction(ChartAction.GetNumericCode(ChartActionType.CheckOrUnCheckAnalysisModeButton, drawingClasses[newIndexOfDrawingClasses], true), false);
 		}
 
 		#endregion

@@ -81,38 +81,38 @@ namespace App.Panels
 					((Control)analyseToolsButton).Visible = analyseToolsVisible;
 				}
 				UpdateToolBarLayout();
-				if (chart == null)
+				if (chartControl == null)
 				{
 					return;
 				}
 				// Each indicator follows the same rule: hide it when its flag is off or the
 				// instrument is an index. A missing indicator is skipped.
-				if (chart.BarPattern != null && (!FeatureFlags.IsEnabled("FUNCTION_CHART_BAR_PATTERN") || featuresUnavailable))
+				if (chartControl.BarPattern != null && (!FeatureFlags.IsEnabled("FUNCTION_CHART_BAR_PATTERN") || featuresUnavailable))
 				{
-					((ChartElement)chart.BarPattern).Visible = false;
+					((ChartElement)chartControl.BarPattern).Visible = false;
 				}
 				if (!FeatureFlags.IsEnabled("FUNCTION_CHART_VOLUME_PROFILE") || featuresUnavailable)
 				{
-					if (chart.PeriodVolumeProfile != null)
+					if (chartControl.PeriodVolumeProfile != null)
 					{
-						((ChartElement)chart.PeriodVolumeProfile).Visible = false;
+						((ChartElement)chartControl.PeriodVolumeProfile).Visible = false;
 					}
-					if (chart.SessionVolumeProfile != null)
+					if (chartControl.SessionVolumeProfile != null)
 					{
-						((ChartElement)chart.SessionVolumeProfile).Visible = false;
+						((ChartElement)chartControl.SessionVolumeProfile).Visible = false;
 					}
-					if (chart.VisibleVolumeProfile != null)
+					if (chartControl.VisibleVolumeProfile != null)
 					{
-						((ChartElement)chart.VisibleVolumeProfile).Visible = false;
+						((ChartElement)chartControl.VisibleVolumeProfile).Visible = false;
 					}
 				}
-				if (chart.GetBarStatisticIndicator() != null && (!FeatureFlags.IsEnabled("FUNCTION_CHART_BAR_STATISTIC") || featuresUnavailable))
+				if (chartControl.GetBarStatisticIndicator() != null && (!FeatureFlags.IsEnabled("FUNCTION_CHART_BAR_STATISTIC") || featuresUnavailable))
 				{
-					((ChartElement)chart.GetBarStatisticIndicator()).Visible = false;
+					((ChartElement)chartControl.GetBarStatisticIndicator()).Visible = false;
 				}
-				if (chart.Seasonality != null && (!FeatureFlags.IsEnabled("FUNCTION_CHART_SEASONALITY") || featuresUnavailable))
+				if (chartControl.Seasonality != null && (!FeatureFlags.IsEnabled("FUNCTION_CHART_SEASONALITY") || featuresUnavailable))
 				{
-					((ChartElement)chart.Seasonality).Visible = false;
+					((ChartElement)chartControl.Seasonality).Visible = false;
 				}
 				// These two entries are marked as not allowed instead of hidden. ApplyCashUpdate
 				// reads priceStatisticItem.Allowed.
@@ -124,13 +124,13 @@ namespace App.Panels
 				{
 					timeAndSalesItem.Allowed = false;
 				}
-				if (chart.Vwap != null && (!FeatureFlags.IsEnabled("FUNCTION_CHART_VWAP") || featuresUnavailable))
+				if (chartControl.Vwap != null && (!FeatureFlags.IsEnabled("FUNCTION_CHART_VWAP") || featuresUnavailable))
 				{
-					((ChartElement)chart.Vwap).Visible = false;
+					((ChartElement)chartControl.Vwap).Visible = false;
 				}
-				if (chart.VolumeDotsIndicator != null && (!FeatureFlags.IsEnabled("FUNCTION_CHART_VOLUME_DOTS") || featuresUnavailable))
+				if (chartControl.VolumeDotsIndicator != null && (!FeatureFlags.IsEnabled("FUNCTION_CHART_VOLUME_DOTS") || featuresUnavailable))
 				{
-					((ChartElement)chart.VolumeDotsIndicator).Visible = false;
+					((ChartElement)chartControl.VolumeDotsIndicator).Visible = false;
 				}
 				UpdateChartVisibility();
 			}
@@ -144,9 +144,9 @@ namespace App.Panels
 			}
 			bool value;
 			// A missing chart, data or source counts as not historical.
-			bool? isHistorical = chart?.GetChartData()?.Source?.IsHistorical();
+			bool? isHistorical = chartControl?.GetChartData()?.Source?.IsHistorical();
 			value = isHistorical.GetValueOrDefault();
-			timeAndSalesController.LoadData(Instrument, leftUTC, rightUTC, chart?.GetChartData()?.GetPeriod(), value);
+			timeAndSalesController.LoadData(Instrument, leftUTC, rightUTC, chartControl?.GetChartData()?.GetPeriod(), value);
 		}
 
 		private void RequestDataRangeFromTicks(double leftUTC, double rightUTC)
@@ -162,14 +162,14 @@ namespace App.Panels
 			// forwarded only while this panel holds focus.
 			if (!(keyDown && !((Control)this).ContainsFocus))
 			{
-				chart.OnControlKeyState(KeysPressed, keyDown);
+				chartControl.OnControlKeyState(KeysPressed, keyDown);
 				RefreshCursorState();
 			}
 		}
 
 		public virtual void MVCModelItemChanged(ChartItems.IChartItem<AdvancedChartModelItem> item)
 		{
-			if (chart == null)
+			if (chartControl == null)
 			{
 				return;
 			}
@@ -183,7 +183,7 @@ namespace App.Panels
 				case AdvancedChartModelItem.Title:
 					if (panelHeader != null)
 					{
-						panelHeader.Title = chart.GetTitle();
+						panelHeader.Title = chartControl.GetTitle();
 					}
 					// UpdatePanelName must run on the thread that owns
 					// ComboBoxHelper.UiThreadControl.
@@ -200,12 +200,12 @@ namespace App.Panels
 					if (drawingTypeComboBox != null)
 					{
 						((ArrayList)drawingTypeComboBox.Items).Clear();
-						List<AdvancedChartDrawingType> drawingTypes = chart.ViewSettings.AvailableDrawingTypes;
+						List<AdvancedChartDrawingType> drawingTypes = chartControl.ViewSettings.AvailableDrawingTypes;
 						foreach (AdvancedChartDrawingType drawingType in drawingTypes)
 						{
 							((ArrayList)drawingTypeComboBox.Items).Add((object)new Utils.ComboItem(Localization2.Translate("chart.tool." + drawingType.ToString().ToLower()), (object)drawingType));
 						}
-						ComboBoxHelper.SelectValue(drawingTypeComboBox, (object)chart.GetDrawingType());
+						ComboBoxHelper.SelectValue(drawingTypeComboBox, (object)chartControl.GetDrawingType());
 						((Control)drawingTypeComboBox).Enabled = drawingTypes.Count > 1;
 					}
 					break;
@@ -213,11 +213,11 @@ namespace App.Panels
 					if (periodComboBox != null)
 					{
 						((ArrayList)periodComboBox.Items).Clear();
-						foreach (ChartPeriod period in chart.ViewSettings.AvailablePeriods)
+						foreach (ChartPeriod period in chartControl.ViewSettings.AvailablePeriods)
 						{
 							((ArrayList)periodComboBox.Items).Add((object)new Utils.ComboItem(((object)period).ToString(), (object)period));
 						}
-						ComboBoxHelper.SelectValue(periodComboBox, (object)chart.GetSelectedPeriod());
+						ComboBoxHelper.SelectValue(periodComboBox, (object)chartControl.GetSelectedPeriod());
 						// If the selected period is not in the new list, the first period is
 						// selected, so the combo never stays blank while it has items.
 						if (periodComboBox.Items != null && ((ArrayList)periodComboBox.Items).Count > 0 && periodComboBox.SelectedIndex == -1)
@@ -233,9 +233,9 @@ namespace App.Panels
 			};
 			// Once the chart has a handle, the update runs synchronously on its thread. Before
 			// that, it runs directly on the caller's thread.
-			if (((Control)chart).Created)
+			if (((Control)chartControl).Created)
 			{
-				((Control)chart).Invoke((Delegate)update);
+				((Control)chartControl).Invoke((Delegate)update);
 			}
 			else
 			{
@@ -264,7 +264,7 @@ namespace App.Panels
 			timeAndSalesController?.LoadData(Instrument, timeAndSalesItem, cashItem?.GetPeriod(), value);
 			if (seriesLegend != null)
 			{
-				((ChartElement)seriesLegend).Series = (ChartSeries)chart.GetMainSeries();
+				((ChartElement)seriesLegend).Series = (ChartSeries)chartControl.GetMainSeries();
 				seriesLegend.RefreshLayout(-1);
 			}
 		}
@@ -277,7 +277,7 @@ namespace App.Panels
 				// This must be worked out before OnInlineEditorKey runs. Escape first cancels the
 				// current chart action. The panel closes only when nothing was cancelled and the
 				// panel, or its grid parent, is detached. The parent is closed before this panel.
-				bool closePanel = !((ChartHost)chart).CancelAction(ChartCancelType.Current) && (IsDetached || (ParentGridInnerPanel != null && ParentGridInnerPanel.IsDetached));
+				bool closePanel = !((ChartHost)chartControl).CancelAction(ChartCancelType.Current) && (IsDetached || (ParentGridInnerPanel != null && ParentGridInnerPanel.IsDetached));
 				OnInlineEditorKey(this, e);
 				e.Handled = true;
 				if (closePanel)

@@ -32,11 +32,11 @@ namespace App.Panels
             {
                 // && binds tighter than ||, so this returns when the symbol already matches the
                 // current instrument or when there is no chart.
-                if (Instrument != null && symbol.Equals(Instrument?.InstrumentDescription) || chart == null) return;
+                if (Instrument != null && symbol.Equals(Instrument?.InstrumentDescription) || chartControl == null) return;
 
                 // While IsInitialized is true the request is parked; only the latest symbol is
                 // kept and ResolveInstrumentAsync applies it.
-                if (chart.IsLoading)
+                if (chartControl.IsLoading)
                 {
                     _wastakenInstrumentId = symbol;
                     return;
@@ -48,7 +48,7 @@ namespace App.Panels
                 if (inst != null)
                 {
                     // The chart model takes the instrument (as the panel's Instrument setter hands it over).
-                    chart.ViewSettings.SetInstrument(inst);
+                    chartControl.ViewSettings.SetInstrument(inst);
                 }
             }
             catch { }
@@ -56,7 +56,7 @@ namespace App.Panels
 
         private async Task ResolveInstrumentAsync()
         {
-            if (chart == null) return;
+            if (chartControl == null) return;
 
             InstrumentInfo inst = null;
             if (_wastakenInstrumentId != null)
@@ -66,9 +66,9 @@ namespace App.Panels
                 _wastakenInstrumentId = null;
             }
 
-            chart?.RequestAdvancedChartDataAsync(InstrumentSortType.Lookup);
+            chartControl?.RequestAdvancedChartDataAsync(InstrumentSortType.Lookup);
             // With nothing parked, inst stays null and null is passed to SetInstrument.
-            chart?.SetInstrument(inst, false);
+            chartControl?.SetInstrument(inst, false);
         }
     }
 }

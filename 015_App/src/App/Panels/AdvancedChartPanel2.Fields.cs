@@ -32,17 +32,12 @@ namespace App.Panels
 
         private AdvancedChart ichartVM;
 
-        private AdvancedChart chart { get { return ichartVM; } set { ichartVM = value; } }
-
         internal AdvancedChart chartControl { get { return ichartVM; } set { ichartVM = value; } }
 
         /// <summary>The panel's chart, as the object manager, the back-tester panel and the client API reach it.</summary>
         public AdvancedChart Chart { get { return ichartVM; } }
         /// <summary>The chart's model (its settings: instrument, selection, the actions it allows), as the panel settings screen reads it.</summary>
         public global::Charting.ChartSettings ChartSettings { get { return ichartVM?.ViewSettings; } }
-
-        /// <summary>The chart under the Trading Central chart panel's name for it (that panel derives from this one).</summary>
-        internal AdvancedChart ac { get { return ichartVM; } }
 
         internal static Color[] SmileLineColors;
 

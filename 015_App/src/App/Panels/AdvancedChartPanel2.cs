@@ -100,7 +100,7 @@ namespace App.Panels
                 }
 
                 chartVisible = value;
-                if (chart != null) chart.Container.MainWindow.IsVisible = chartVisible;
+                if (chartControl != null) chartControl.Container.MainWindow.IsVisible = chartVisible;
                 if (chartVisible)
                 {
                     UpdateToolBarLayout();
@@ -158,20 +158,20 @@ namespace App.Panels
         {
             get
             {
-                if (chart == null)
+                if (chartControl == null)
                 {
                     return null;
                 }
 
-                return chart.GetInstrument();
+                return chartControl.GetInstrument();
             }
             set
             {
                 // A null instrument is ignored rather than clearing the chart, so linked panels
                 // are only notified of real instruments.
-                if (chart != null && value != null)
+                if (chartControl != null && value != null)
                 {
-                    chart.CommandExecutor.ExecuteCommand(new Charting.ChartCommand(Charting.ChartCommandType.SetInstrument), value);
+                    chartControl.CommandExecutor.ExecuteCommand(new Charting.ChartCommand(Charting.ChartCommandType.SetInstrument), value);
                     // The side order entry trades the chart's instrument.
                     if (_orderEntry != null) _orderEntry.SetSymbol(value);
                     SymbolLinking_Out(value != null ? value.InstrumentDescription : null);
@@ -184,23 +184,23 @@ namespace App.Panels
         {
             get
             {
-                if (chart == null)
+                if (chartControl == null)
                 {
                     return null;
                 }
 
-                return chart.GetAccount();
+                return chartControl.GetAccount();
             }
             set
             {
                 // Setting the same account again, or null, does nothing and does not rebroadcast
                 // to linked panels.
-                if (chart == null || value == null || chart.GetAccount() == value)
+                if (chartControl == null || value == null || chartControl.GetAccount() == value)
                 {
                     return;
                 }
 
-                chart.CommandExecutor.ExecuteCommand(new Charting.ChartCommand(Charting.ChartCommandType.SetAccount), value);
+                chartControl.CommandExecutor.ExecuteCommand(new Charting.ChartCommand(Charting.ChartCommandType.SetAccount), value);
                 if (_orderEntry != null) _orderEntry.SetAccount(value);
                 AccountLinking_Out(value.ToList());
             }
@@ -212,10 +212,10 @@ namespace App.Panels
             // and the global scale lock is off. The setter stores the raw setting, so reading back
             // right after setting true can still return false.
             // It is the chart's quick orders (on while Ctrl is held, OnModifierKeyPressed).
-            get { return chart.TradingRenderer.AllowQuickOrders && !global::FeatureToggles.IsRestrictedMode() && !AdvancedChart.ScaleLocked; }
+            get { return chartControl.TradingRenderer.AllowQuickOrders && !global::FeatureToggles.IsRestrictedMode() && !AdvancedChart.ScaleLocked; }
             set
             {
-                chart.TradingRenderer.AllowQuickOrders = value;
+                chartControl.TradingRenderer.AllowQuickOrders = value;
                 RefreshCursorState();
             }
         }
@@ -224,10 +224,10 @@ namespace App.Panels
         {
             // The same gating as auto scale applies to log scale. It is the chart's mouse trading
             // (its trading tool, which the chart switches through the panel's SetTradingFlag).
-            get { return chart.TradingRenderer.ShowQuickTradingButtons && !global::FeatureToggles.IsRestrictedMode() && !AdvancedChart.ScaleLocked; }
+            get { return chartControl.TradingRenderer.ShowQuickTradingButtons && !global::FeatureToggles.IsRestrictedMode() && !AdvancedChart.ScaleLocked; }
             set
             {
-                chart.TradingRenderer.ShowQuickTradingButtons = value;
+                chartControl.TradingRenderer.ShowQuickTradingButtons = value;
                 RefreshCursorState();
             }
         }
@@ -243,7 +243,7 @@ namespace App.Panels
             {
                 TradingOnBtnCP.Checked = IsLogScaleEnabled || IsAutoScaleEnabled;
                 if (chartToolBar != null) chartToolBar.ScaleModeActive = TradingOnBtnCP.Checked;
-                chart.UpdateCursor(null);
+                chartControl.UpdateCursor(null);
                 TradingOnBtnCP.Invalidate();
             }
 
@@ -326,8 +326,8 @@ namespace App.Panels
             toolBarEnabled = true;
             RestoreLayoutOnLoad = true;
             jbInit();
-            chart.SubscribeLoaded(HandleLoaded);
-            chart.SubscribeChartEvent(HandleChartEvent);
+            chartControl.SubscribeLoaded(HandleLoaded);
+            chartControl.SubscribeChartEvent(HandleChartEvent);
             UpdatePanelName();
             SymbolLinkEnabled = true;
             AccountLinkEnabled = true;
@@ -350,7 +350,7 @@ namespace App.Panels
                     // and template panels keep the full mode.
                     if (usingContext != PanelKind.Template)
                     {
-                        chart.Settings.CompactMode = true;
+                        chartControl.Settings.CompactMode = true;
                     }
 
                     break;
@@ -437,7 +437,7 @@ namespace App.Panels
                 // Each indicator item whose script module maps to the reloaded file is rebuilt in
                 // place; items that are not indicators, that have no indicator, or whose module
                 // lookup fails are left untouched. The file name comparison ignores case.
-                foreach (ChartItem q in chart.GetChartItems())
+                foreach (ChartItem q in chartControl.GetChartItems())
                 {
                     IndicatorItem b = q as IndicatorItem;
                     if (b == null)
@@ -473,9 +473,9 @@ namespace App.Panels
                     // Every window's price scale may hold a renderer bound to this item, so each
                     // one is repointed to the new indicator before the item itself switches;
                     // otherwise a renderer could keep drawing the disposed instance.
-                    for (int g = 0; g < ((WindowsContainer)chart.Container).Windows.Count; g++)
+                    for (int g = 0; g < ((WindowsContainer)chartControl.Container).Windows.Count; g++)
                     {
-                        ChartPriceScale i = ((WindowsContainer)chart.Container).Windows[g].GetComponent<ChartPriceScale>();
+                        ChartPriceScale i = ((WindowsContainer)chartControl.Container).Windows[g].GetComponent<ChartPriceScale>();
                         if (i != null)
                         {
                             IndicatorRenderer k = i.FindRenderer(b, false) as IndicatorRenderer;
@@ -487,7 +487,7 @@ namespace App.Panels
                     }
 
                     b.Indicator = e;
-                    e.MainChart = chart;
+                    e.MainChart = chartControl;
                     ((Scripting.IScriptInstance)f).Dispose();
                     f = null;
                 }
@@ -495,7 +495,7 @@ namespace App.Panels
                 // One invalidation after the loop repaints all rebuilt indicators at once. Any
                 // exception is logged and swallowed, so an item that throws ends the loop for the
                 // items after it.
-                chart.RenderState.Invalidated = true;
+                chartControl.RenderState.Invalidated = true;
             }
             catch (System.Exception p)
             {

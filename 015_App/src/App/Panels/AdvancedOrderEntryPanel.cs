@@ -312,7 +312,7 @@ namespace App.Panels
         {
             // Populate only runs when the panel state is Ready and the session's account data check
             // passes. Otherwise both the order entry and the base are skipped.
-            if (zdd != FormActivation.PanelState.Ready)
+            if (m_panelMode != FormActivation.PanelState.Ready)
             {
                 return;
             }

@@ -362,7 +362,7 @@ namespace App.Panels
         {
             PositionStore = new QuickTable();
             this.PositionStore.Dock = DockStyle.Fill;
-            this.PositionStore.PopupMenu = this.toolBar;
+            this.PositionStore.PopupMenu = this.PopupMenu;
             this.PositionStore.BindTable(new AllPriceItem(), this);
             this.PositionStore.SelectionChanged += new EventHandler(this.Table_SelectionChanged);
             this.PositionStore.RowDoubleClicked += new GridRowEventHandler(this.Table_RowDoubleClicked);
@@ -379,7 +379,7 @@ namespace App.Panels
             addLineMenuItem = new ToolStripMenuItem(Localization2.Translate("panel.AllPrice.AddLine"));
             addLineMenuItem.Image = (Image)AppContext2.Current2().ThemeColors.GetBitmap("h_chart.tools.16x16_icon_horizontal_default.png", false);
             addLineMenuItem.Click += new EventHandler(this.AddLineMenuItem_Click);
-            toolBar.Items.Add(addLineMenuItem);
+            PopupMenu.Items.Add(addLineMenuItem);
             BuildPopupMenu(true);
             ProcessHotkeysMenu();
         }

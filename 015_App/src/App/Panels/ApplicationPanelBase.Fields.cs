@@ -99,13 +99,6 @@ namespace App.Panels
         protected SearchControl findTarget;
         protected ChartActionToolStrip popupMenu;
 
-        /// <summary>The panel's popup menu (the panels fill it as their "toolBar").</summary>
-        protected ChartActionToolStrip toolBar
-        {
-            get { return popupMenu; }
-            set { popupMenu = value; }
-        }
-
         /// <summary>The same popup menu under the fixed income panel's name (it adds its items after BuildPopupMenu and gives it to its table's rows).</summary>
         protected internal ChartActionToolStrip PopupMenu
         {
@@ -286,12 +279,6 @@ namespace App.Panels
         protected HeaderButtonFlags headerButtons = HeaderButtonFlags.Default;
 
         public HeaderButtonFlags HeaderButtons
-        {
-            get { return headerButtons; }
-            set { headerButtons = value; }
-        }
-
-        protected HeaderButtonFlags headerButtonFlags
         {
             get { return headerButtons; }
             set { headerButtons = value; }

@@ -93,18 +93,6 @@ namespace App.Panels
             set { isAccountLinkable = value; }
         }
 
-        protected FormActivation.PanelState zdd
-        {
-            get { return statusKind; }
-            set { statusKind = value; }
-        }
-
-        /// <summary>The panel's display state (statusKind) under the names the panels compare it by.</summary>
-        public FormActivation.PanelState CurrentState
-        {
-            get { return statusKind; }
-        }
-
         protected FormActivation.PanelState Status
         {
             get { return statusKind; }

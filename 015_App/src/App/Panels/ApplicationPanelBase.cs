@@ -255,7 +255,7 @@ namespace App.Panels
 			{
 				width += 25;
 			}
-			if (active && (app.headerButtonFlags & HeaderButtonFlags.Linking) == HeaderButtonFlags.Linking)
+			if (active && (app.HeaderButtons & HeaderButtonFlags.Linking) == HeaderButtonFlags.Linking)
 			{
 				width += 25;
 			}
@@ -414,12 +414,12 @@ namespace App.Panels
 				app.helpButtonRect = Rectangle.Empty;
 			}
 			// Draw hotkey / linking button
-			if (!app.IsLinkingEnabled && app.headerButtonFlags != HeaderButtonFlags.None && active)
+			if (!app.IsLinkingEnabled && app.HeaderButtons != HeaderButtonFlags.None && active)
 			{
 				var bRect = new Rectangle(new Point(btnxCoord - btnWidth, bY), new Size(btnWidth, 25));
 				Image buttonImage = null;
 				Brush brush = null;
-				if (app.ParentGridInnerPanel == null && (app.headerButtonFlags & HeaderButtonFlags.Linking) == HeaderButtonFlags.Linking)
+				if (app.ParentGridInnerPanel == null && (app.HeaderButtons & HeaderButtonFlags.Linking) == HeaderButtonFlags.Linking)
 				{
 					if (app.CurrentHitArea == HeaderButton.Linking)
 					{
@@ -428,7 +428,7 @@ namespace App.Panels
 					buttonImage = app.CurrentHitArea == HeaderButton.Linking ? linkPressedImage : linkImage;
 					app.dockZone = bRect;
 				}
-				if (app.ParentGridInnerPanel != null && (app.headerButtonFlags & HeaderButtonFlags.HotKeyGroup) == HeaderButtonFlags.HotKeyGroup)
+				if (app.ParentGridInnerPanel != null && (app.HeaderButtons & HeaderButtonFlags.HotKeyGroup) == HeaderButtonFlags.HotKeyGroup)
 				{
 					if (app.ParentGridInnerPanel.ChildPanels != null && app.ParentGridInnerPanel.ChildPanels.Count > 1)
 					{ // more than 1 panel in the mapping

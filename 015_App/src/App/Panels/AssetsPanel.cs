@@ -368,14 +368,14 @@ namespace App.Panels
             // Exchange items from the previous popup are found by their "Exchange:" tag and
             // removed with their handlers, so repeated popups do not pile up duplicate items or
             // duplicate click handlers.
-            var exchangeItems = ((ToolStrip)toolBar).Items.OfType<ToolStripMenuItem>()
+            var exchangeItems = ((ToolStrip)PopupMenu).Items.OfType<ToolStripMenuItem>()
                 .Where(i => i.Tag != null && i.Tag.ToString().StartsWith("Exchange:"))
                 .ToList();
 
             foreach (var item in exchangeItems)
             {
                 item.Click -= new EventHandler(_miChangeLot_Click);
-                ((ToolStrip)toolBar).Items.Remove(item);
+                ((ToolStrip)PopupMenu).Items.Remove(item);
             }
 
             var canSell = CanSellAsset();
@@ -394,7 +394,7 @@ namespace App.Panels
                         Tag = "Exchange:" + exchange
                     };
                     exchangeItem.Click += new EventHandler(_miChangeLot_Click);
-                    ((ToolStrip)toolBar).Items.Insert(0, exchangeItem);
+                    ((ToolStrip)PopupMenu).Items.Insert(0, exchangeItem);
                 }
             }
             else
@@ -407,7 +407,7 @@ namespace App.Panels
                     Tag = "Exchange:"
                 };
                 Core2.MenuHelper.ApplyValidation(sellItem, canSell, null);
-                ((ToolStrip)toolBar).Items.Insert(0, sellItem);
+                ((ToolStrip)PopupMenu).Items.Insert(0, sellItem);
             }
         }
 
@@ -486,7 +486,7 @@ namespace App.Panels
         {
             // Rows are built only once the panel is loaded and the session is connected. Otherwise
             // both populate and the timer drain do nothing.
-            if (CurrentState != LoadState.Loaded)
+            if (m_panelMode != LoadState.Loaded)
                 return false;
 
             if (!Core2.AppContext.AppSession().FeatureFlags.IsConnected)
@@ -623,7 +623,7 @@ namespace App.Panels
             PositionStore.RowDoubleClicked += new QuickTableControls.GridRowEventHandler(AvuiSelect_CollectionChanged);
 
             PositionStore.AfterButtonItem += new QuickTableControls.QuickTable.AfterButtonHandler(_assetsDataGrid_AfterButtonItem);
-            PositionStore.PopupMenu = toolBar;
+            PositionStore.PopupMenu = PopupMenu;
             PositionStore.AmountText = new QuickTableControls.QuickTable.AmountTextHandler(SetAmountText);
 
             // Display indexes go up in steps of ten. Column 14, the exchange column, is placed
@@ -687,7 +687,7 @@ namespace App.Panels
         private void AddHotkeys()
         {
             BuildPopupMenu(true);
-            ((ToolStrip)toolBar).Items.Insert(0, new ToolStripSeparator());
+            ((ToolStrip)PopupMenu).Items.Insert(0, new ToolStripSeparator());
             ProcessHotkeysMenu();
         }
 

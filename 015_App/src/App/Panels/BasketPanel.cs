@@ -911,40 +911,40 @@ namespace App.Panels
                              Tag = "panel.BasketOrder.menu.AddBasket"
                          };
             _addSymbol.Click += OnAddButtonClick;
-            toolBar.Items.Add(_addSymbol);
+            PopupMenu.Items.Add(_addSymbol);
             _editSymbol = new ToolStripMenuItem(Charting.Localization2.Translate("panel.BasketOrder.menu.EditOrder"))
                           {
                               Tag = "panel.BasketOrder.menu.EditOrder"
                           };
             _editSymbol.Click += EditSelectedOrder;
-            toolBar.Items.Add(_editSymbol);
+            PopupMenu.Items.Add(_editSymbol);
             _importOrders = new ToolStripMenuItem(Charting.Localization2.Translate("panel.BasketOrder.menu.ImportOrdersItem"))
                             {
                                 Tag = "panel.BasketOrder.menu.ImportOrdersItem"
                             };
             _importOrders.Click += ImportOrders;
-            toolBar.Items.Add(_importOrders);
+            PopupMenu.Items.Add(_importOrders);
             _removeSymbol = new ToolStripMenuItem(Charting.Localization2.Translate("panel.BasketOrder.menu.RemoveBasket"))
                             {
                                 Tag = "panel.BasketOrder.menu.RemoveBasket"
                             };
             _removeSymbol.Click += removeSymbol;
-            toolBar.Items.Add(_removeSymbol);
+            PopupMenu.Items.Add(_removeSymbol);
             _removeAllSymbols = new ToolStripMenuItem(Charting.Localization2.Translate("panel.BasketOrder.menu.RemoveAllBasket"))
                                 {
                                     Tag = "panel.BasketOrder.menu.RemoveAllBasket"
                                 };
             _removeAllSymbols.Click += removeAllSymbol;
-            toolBar.Items.Add(_removeAllSymbols);
-            toolBar.Items.Add(new ToolStripSeparator());
+            PopupMenu.Items.Add(_removeAllSymbols);
+            PopupMenu.Items.Add(new ToolStripSeparator());
             _listManager = new ToolStripMenuItem(Charting.Localization2.Translate("panel.BasketOrder.menu.ListManager"));
-            toolBar.Items.Add(_listManager);
-            toolBar.Items.Add(new ToolStripSeparator());
+            PopupMenu.Items.Add(_listManager);
+            PopupMenu.Items.Add(new ToolStripSeparator());
             BuildPopupMenu(true);
             _tradeList2 = new QuickTable();
             // A BasketOrderItem with no order serves as the column template for binding.
             _tradeList2.BindTable(new BasketOrderItem(null, null, null), this);
-            _tradeList2.PopupMenu = toolBar;
+            _tradeList2.PopupMenu = PopupMenu;
             _tradeList2.AllowMultiSelect = true;
             _tradeList2.AllowCellEdit = true;
             _tradeList2.ShowTotals = false;
@@ -1170,7 +1170,7 @@ namespace App.Panels
         {
             base.populate();
             _populated = false;
-            if (CurrentState != PanelState.Loaded)
+            if (m_panelMode != PanelState.Loaded)
             {
                 return;
             }

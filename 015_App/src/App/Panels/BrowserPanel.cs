@@ -56,7 +56,7 @@ namespace App.Panels
             webBrowser.CoreWebView2InitializationCompleted += BrowserEvents.OnInitializationCompleted;
             webBrowser.WebMessageReceived += OnWebMessageReceived;
 
-            this.toolBar.Items.Add(mi);
+            this.PopupMenu.Items.Add(mi);
             _openLink = new ReentrancyGuard(this);
 
 

@@ -140,7 +140,7 @@ namespace App.Panels
             this.PositionStore.Click += this.OnTableClick;
             this.Controls.Add(this.PositionStore);
 
-            this.PositionStore.PopupMenu = this.toolBar;
+            this.PositionStore.PopupMenu = this.PopupMenu;
             this.PositionStore.AmountText = this.SetAmountText;
             this.PositionStore.AllowReorder = true;
             this.PositionStore.FilterUpdated += this.OnFilterUpdated;
@@ -200,7 +200,7 @@ namespace App.Panels
 
             this.ReInitialize();
 
-            if (this.toolBar != null)
+            if (this.PopupMenu != null)
             {
                 var clearAllMenuPoint = new ToolStripMenuItem(Charting.Localization2.Translate("popup.clearall"))
                     {Tag = "popup.clearall"};
@@ -700,7 +700,7 @@ namespace App.Panels
         public override void populate()
         {
             // Only an active, connected panel repopulates; totals are marked dirty afterwards.
-            if (this.zdd != FormActivation.PanelState.Active)
+            if (this.m_panelMode != FormActivation.PanelState.Active)
                 return;
 
             if (!Core2.AppContext.AppSession().FeatureFlags.IsConnected)

@@ -212,7 +212,7 @@ namespace App.Panels
             groupingByMenu.DropDownItems.Add(groupByExchangeToggle);
             groupByExchangeToggle.Click += GroupByExchangeToggle_Click;
 
-            this.toolBar.Items.Add(groupingByMenu);
+            this.PopupMenu.Items.Add(groupingByMenu);
             this.BuildPopupMenu(true);
 
         }
@@ -398,7 +398,7 @@ namespace App.Panels
             table.SortColumnIndex = 1;
             // Only the losers table shows the plus/minus icon.
             table.CollapsibleGroups = table == tableControlLosers;
-            table.PopupMenu = this.toolBar;
+            table.PopupMenu = this.PopupMenu;
             table.BindTable(new GainersLosersItem(null), this);
         }
 

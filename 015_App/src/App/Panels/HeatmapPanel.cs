@@ -217,8 +217,8 @@ namespace App.Panels
             // уничтожаем наш кэш
             heatmapCache.Dispose();
             // обнуляем наш контекст-меню
-            if (toolBar != null)
-                toolBar.Opening -= control_menu_Opening;
+            if (PopupMenu != null)
+                PopupMenu.Opening -= control_menu_Opening;
 
             base.destroy();
         }
@@ -450,33 +450,33 @@ namespace App.Panels
         #region Ctx Menu
         private void InitContexMenu()
         {
-            toolBar.Opening += control_menu_Opening;
+            PopupMenu.Opening += control_menu_Opening;
 
             ToolStripMenuItem item;
             item = new ToolStripMenuItem(Charting.Localization2.Translate("panel.menu.SymbolInfo"));
             item.Tag = "panel.menu.SymbolInfo";
             item.Click += control_menu_Click;
-            toolBar.Items.Add(item);
+            PopupMenu.Items.Add(item);
 
             item = new ToolStripMenuItem(Charting.Localization2.Translate("panel.neworder"));
             item.Tag = "panel.neworder";
             item.Click += control_menu_Click;
-            toolBar.Items.Add(item);
+            PopupMenu.Items.Add(item);
 
             item = new ToolStripMenuItem(Charting.Localization2.Translate("panel.chart"));
             item.Tag = "panel.chart";
             item.Click += control_menu_Click;
-            toolBar.Items.Add(item);
+            PopupMenu.Items.Add(item);
 
             var Separator = new ToolStripSeparator();
-            toolBar.Items.Add(Separator);
+            PopupMenu.Items.Add(Separator);
 
             // This item has no Click handler. Its submenu is filled with watchlists each time the
             // menu opens, and those entries are handled by watchListMenuClick.
             item = new ToolStripMenuItem(Charting.Localization2.Translate("OptionTraderPanel.ContextMenu.AddToWatchlist"));
             item.Tag = "OptionTraderPanel.ContextMenu.AddToWatchlist";
 
-            toolBar.Items.Add(item);
+            PopupMenu.Items.Add(item);
 
             BuildPopupMenu(false);
         }
@@ -486,7 +486,7 @@ namespace App.Panels
             // Every action needs a selected heatmap area, so with no selection all four items are
             // hidden.
             var container = _heatmap.GetSelectedArea();
-            foreach (ToolStripMenuItem item in toolBar.Items.OfType<ToolStripMenuItem>())
+            foreach (ToolStripMenuItem item in PopupMenu.Items.OfType<ToolStripMenuItem>())
             {
                 if (item.Tag == null)
                     continue;

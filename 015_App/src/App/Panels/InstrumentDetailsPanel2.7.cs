@@ -331,7 +331,7 @@ namespace App.Panels
             this.PositionStore.SortColumnIndex = 3;
             this.PositionStore.AutoSizeRows = true;
             this.PositionStore.AllowTotal = false;
-            this.PositionStore.PopupMenu = this.toolBar;
+            this.PositionStore.PopupMenu = this.PopupMenu;
             this.PositionStore.AllowGrouping = true;
             this.PositionStore.CollapsibleGroups = true;
             this.PositionStore.ColumnSelectMode = ColumnSelectMode.Left;

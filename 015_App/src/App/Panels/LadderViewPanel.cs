@@ -409,7 +409,7 @@ namespace App.Panels
 
         protected override void PopulateContextMenu()
         {
-            toolBar.Items.Clear();
+            PopupMenu.Items.Clear();
 
             compressSpread = new ToolStripMenuItem(Charting.Localization2.Translate("Scalper.menu.CompressSpread"));
             compressSpread.Tag = "Scalper.menu.CompressSpread";
@@ -417,43 +417,43 @@ namespace App.Panels
             // CheckedChanged handler then applies the change, so the button and the ladder stay in
             // step.
             compressSpread.Click += (object obj, EventArgs sender) => compressSpreadButton.Checked = !compressSpreadButton.Checked;
-            toolBar.Items.Add(compressSpread);
+            PopupMenu.Items.Add(compressSpread);
 
             autoCenterPopup = new ToolStripMenuItem(Charting.Localization2.Translate("Scalper.menu.AutoCenter"));
             autoCenterPopup.Tag = ("Scalper.menu.AutoCenter");
             autoCenterPopup.Click += OnAutoCenterClicked;
-            toolBar.Items.Add(autoCenterPopup);
+            PopupMenu.Items.Add(autoCenterPopup);
 
-            toolBar.Items.Add(new ToolStripSeparator());
+            PopupMenu.Items.Add(new ToolStripSeparator());
 
             dayHighLowPopup = new ToolStripMenuItem(Charting.Localization2.Translate("Scalper.menu.DayHighLow"));
             dayHighLowPopup.Tag = "Scalper.menu.DayHighLow";
             dayHighLowPopup.Click += DayHighLowPopupClick;
-            toolBar.Items.Add(dayHighLowPopup);
+            PopupMenu.Items.Add(dayHighLowPopup);
 
             settlementPricePopup = new ToolStripMenuItem(Charting.Localization2.Translate("Scalper.menu.SettlementPrice"));
             settlementPricePopup.Tag = "Scalper.menu.SettlementPrice";
             settlementPricePopup.Click += SettlementPricePopupClick;
-            toolBar.Items.Add(settlementPricePopup);
+            PopupMenu.Items.Add(settlementPricePopup);
 
             prevSettlementPricePopup = new ToolStripMenuItem(Charting.Localization2.Translate("Scalper.menu.PrevSettlementPrice"));
             prevSettlementPricePopup.Tag = "Scalper.menu.PrevSettlementPrice";
             prevSettlementPricePopup.Click += PrevSettlementPricePopupClick;
-            toolBar.Items.Add(prevSettlementPricePopup);
+            PopupMenu.Items.Add(prevSettlementPricePopup);
 
-            toolBar.Items.Add(new ToolStripSeparator());
+            PopupMenu.Items.Add(new ToolStripSeparator());
 
             antagonisticSizeBars = new ToolStripMenuItem(Charting.Localization2.Translate("Scalper.menu.AntagonisticSizeBars"));
             antagonisticSizeBars.Tag = ("Scalper.menu.AntagonisticSizeBars");
             antagonisticSizeBars.Click += antagonisticSizeBarsClick;
-            toolBar.Items.Add(antagonisticSizeBars);
+            PopupMenu.Items.Add(antagonisticSizeBars);
 
             fullCellBars = new ToolStripMenuItem(Charting.Localization2.Translate("Scalper.menu.FullCellsBars"));
             fullCellBars.Tag = "Scalper.menu.FullCellsBars";
             fullCellBars.Click += fullCellBarsClick;
-            toolBar.Items.Add(fullCellBars);
+            PopupMenu.Items.Add(fullCellBars);
 
-            toolBar.Items.Add(new ToolStripSeparator());
+            PopupMenu.Items.Add(new ToolStripSeparator());
 
             columnManager = new ChartMenuItem(Charting.Localization2.Translate("panel.menu.ColumnsManager"));
             columnManager.AllowImageInvert(false);
@@ -461,7 +461,7 @@ namespace App.Panels
             columnManager.Click += clickColumnManager;
             // The merge index places this item at position 7 when menus are merged.
             columnManager.MergeIndex = 7;
-            toolBar.Items.Add(columnManager);
+            PopupMenu.Items.Add(columnManager);
 
             ProcessHotkeysMenu();
         }

@@ -119,7 +119,7 @@ namespace App.Panels
             base.populate();
             // Account groups reload only once the base populate has reached the Populated state;
             // an earlier call returns without loading.
-            if (zdd != FormActivation.PanelState.Populated) { return; }
+            if (m_panelMode != FormActivation.PanelState.Populated) { return; }
 
             if (managerControl != null)
             {

@@ -78,7 +78,7 @@ namespace App.Panels
             _orderLock = new object();
             _orderList = new List<MostTradedData>();
             _exchangeStates = new ConcurrentDictionary<long, ExchangeState>();
-            headerButtonFlags = HeaderButtonFlags.Default;
+            HeaderButtons = HeaderButtonFlags.Default;
             _celval = true;
             _HasForm = true;
             IsSymbolInfoEnabled = true;
@@ -98,7 +98,7 @@ namespace App.Panels
             _lTbl.BindTable(new MostTradedItem(null, null), this);
             _lTbl.Dock = DockStyle.Fill;
             _lTbl.DisplayMode = TableSelectionMode.Grouped;
-            _lTbl.PopupMenu = toolBar;
+            _lTbl.PopupMenu = PopupMenu;
             // Column 1 is sorted by default.
             _lTbl.SortColumnIndex = 1;
             _lTbl.AutoItemAdding = false;
@@ -260,12 +260,12 @@ namespace App.Panels
             // AccessControl.OpenPanel.
             this.OrderEntryMenu.Tag = "NAME_ADVANCED_ORDER_ENTRY_PANEL";
             this.OrderEntryMenu.Click += new EventHandler(PanelChangerMouseUp);
-            ((ToolStrip)toolBar).Items.Add(this.OrderEntryMenu);
+            ((ToolStrip)PopupMenu).Items.Add(this.OrderEntryMenu);
             this.ChartMenu = new ToolStripMenuItem();
             this.ChartMenu.Tag = "CHARTPANEL";
             this.ChartMenu.Click += new EventHandler(PanelChangerMouseUp);
-            ((ToolStrip)toolBar).Items.Add(this.ChartMenu);
-            AddSymbolInfoMenu(((ToolStrip)toolBar).Items);
+            ((ToolStrip)PopupMenu).Items.Add(this.ChartMenu);
+            AddSymbolInfoMenu(((ToolStrip)PopupMenu).Items);
         }
 
         private void RegisterChangeListenerAlgorithm()

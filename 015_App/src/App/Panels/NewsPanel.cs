@@ -376,7 +376,7 @@ namespace App.Panels
 		{
 			base.preparePopup();
 
-			ToolStripItem item = toolBar.Items["panel.News.menu.editOnServer"];
+			ToolStripItem item = PopupMenu.Items["panel.News.menu.editOnServer"];
 
 			if (item != null)
 			{
@@ -386,28 +386,28 @@ namespace App.Panels
 			// With no selection, all row actions are disabled and the method returns early.
 			if (PositionStore != null && PositionStore.SelectedRows.Count < 1)
 			{
-				item = toolBar.Items["panel.News.menu.view"];
+				item = PopupMenu.Items["panel.News.menu.view"];
 
 				if (item != null)
 				{
 					item.Enabled = false;
 				}
 
-				item = toolBar.Items["panel.News.menu.remove"];
+				item = PopupMenu.Items["panel.News.menu.remove"];
 
 				if (item != null)
 				{
 					item.Enabled = false;
 				}
 
-				item = toolBar.Items["panel.News.menu.ClearAll"];
+				item = PopupMenu.Items["panel.News.menu.ClearAll"];
 
 				if (item != null)
 				{
 					item.Enabled = false;
 				}
 
-				item = toolBar.Items["panel.News.menu.removeFromServer"];
+				item = PopupMenu.Items["panel.News.menu.removeFromServer"];
 
 				if (item != null)
 				{
@@ -417,28 +417,28 @@ namespace App.Panels
 				return;
 			}
 
-			ToolStripItem item2 = toolBar.Items["panel.News.menu.view"];
+			ToolStripItem item2 = PopupMenu.Items["panel.News.menu.view"];
 
 			if (item2 != null)
 			{
 				item2.Enabled = true;
 			}
 
-			item2 = toolBar.Items["panel.News.menu.remove"];
+			item2 = PopupMenu.Items["panel.News.menu.remove"];
 
 			if (item2 != null)
 			{
 				item2.Enabled = true;
 			}
 
-			item2 = toolBar.Items["panel.News.menu.ClearAll"];
+			item2 = PopupMenu.Items["panel.News.menu.ClearAll"];
 
 			if (item2 != null)
 			{
 				item2.Enabled = true;
 			}
 
-			item2 = toolBar.Items["panel.News.menu.removeFromServer"];
+			item2 = PopupMenu.Items["panel.News.menu.removeFromServer"];
 
 			if (item2 != null)
 			{
@@ -576,17 +576,17 @@ namespace App.Panels
 			toolStripMenuItem.Click += OnViewClick;
 			toolStripMenuItem.Name = "panel.News.menu.view";
 			toolStripMenuItem.Tag = "panel.News.menu.view";
-			toolBar.Items.Add(toolStripMenuItem);
+			PopupMenu.Items.Add(toolStripMenuItem);
 			toolStripMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.News.menu.remove"));
 			toolStripMenuItem.Name = "panel.News.menu.remove";
 			toolStripMenuItem.Tag = "panel.News.menu.remove";
 			toolStripMenuItem.Click += removeSelected;
-			toolBar.Items.Add(toolStripMenuItem);
+			PopupMenu.Items.Add(toolStripMenuItem);
 			toolStripMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.News.menu.ClearAll"));
 			toolStripMenuItem.Name = "panel.News.menu.ClearAll";
 			toolStripMenuItem.Tag = "panel.News.menu.ClearAll";
 			toolStripMenuItem.Click += clickClearall;
-			toolBar.Items.Add(toolStripMenuItem);
+			PopupMenu.Items.Add(toolStripMenuItem);
 			BuildPopupMenu(true);
 			PositionStore = new QuickTable();
 			PositionStore.BindTable(new NewsItemRow(), this);
@@ -599,7 +599,7 @@ namespace App.Panels
 			PositionStore.AllowUnhideColumns = false;
 			PositionStore.AllowIncreasingRowsSelection = true;
 			PositionStore.AllowReorder = false;
-			PositionStore.PopupMenu = toolBar;
+			PositionStore.PopupMenu = PopupMenu;
 			PositionStore.AllowEquallyReSizingRows = true;
 			PositionStore.AllowTotal = false;
 			// The handler is set again further down. Dispose clears it.

@@ -166,7 +166,7 @@ namespace App.Panels
 			topPanel.Resize += OnTopPanelResize;
 			topPanel.Height = 64;
 			topPanel.SymbolChanged += OnSymbolChanged;
-			topPanel.SymbolsLookup.FilterRequested += OnFilterRequested;
+			topPanel.LookupPopup.FilterRequested += OnFilterRequested;
 			topPanel.AccountSelector.SelectedIndexChanged += OnAccountSelected;
 			topPanel.OptionSettingsClicked += clickColumnManager;
 			topPanel.OptionInfoClicked += OnOptionInfoClicked;
@@ -323,8 +323,8 @@ namespace App.Panels
 		{
 			try
 			{
-				topPanel.SymbolsLookup.SelectIndex( 0 );
-				InstrumentFormatter formatter = topPanel.SymbolsLookup.SelectedInstrument as InstrumentFormatter;
+				topPanel.LookupPopup.SelectIndex( 0 );
+				InstrumentFormatter formatter = topPanel.LookupPopup.SelectedInstrument as InstrumentFormatter;
 				if ( formatter != null )
 				{
 					optionTrader.SetInstrument( formatter );
@@ -345,7 +345,7 @@ namespace App.Panels
 		{
 			if ( optionTrader != null )
 			{
-				topPanel.SymbolsLookup.SelectIndex( optionTrader.GetSelectedIndex() );
+				topPanel.LookupPopup.SelectIndex( optionTrader.GetSelectedIndex() );
 			}
 		}
 
@@ -672,9 +672,9 @@ namespace App.Panels
 			base.populate();
 			optionTrader?.StartUpdates();
 			UpdateTradingTabs();
-			if ( !( topPanel.SymbolsLookup.DataProvider is SymbolSource ) )
+			if ( !( topPanel.LookupPopup.DataProvider is SymbolSource ) )
 			{
-				topPanel.SymbolsLookup.SetLookupDataProvider( new SymbolSource() );
+				topPanel.LookupPopup.SetLookupDataProvider( new SymbolSource() );
 			}
 			if ( topPanel != null )
 			{
@@ -750,9 +750,9 @@ namespace App.Panels
 				{
 					similarProperty.SetCategory( ShowPanelName ? "property.Options" : "property.hidden" );
 				}
-				if ( topPanel.SymbolsLookup.SelectedInstrument != null )
+				if ( topPanel.LookupPopup.SelectedInstrument != null )
 				{
-					similarProperty = new PropertyItem( "MDTopPanel.symbolsLookup.SelectedItems", InstrumentFormatter.ToSettingsString( topPanel.SymbolsLookup.SelectedInstrument ), 3, "property.hidden" );
+					similarProperty = new PropertyItem( "MDTopPanel.symbolsLookup.SelectedItems", InstrumentFormatter.ToSettingsString( topPanel.LookupPopup.SelectedInstrument ), 3, "property.hidden" );
 					arrayList.Add( similarProperty );
 				}
 				similarProperty = new PropertyItem( "OptionsTrader.OptionInfoVisible", OptionInfoVisible, 4, "property.hidden" );
@@ -814,7 +814,7 @@ namespace App.Panels
 			ordersPanel = null;
 			if ( topPanel != null )
 			{
-				topPanel.SymbolsLookup.FilterRequested -= OnFilterRequested;
+				topPanel.LookupPopup.FilterRequested -= OnFilterRequested;
 				topPanel.OptionSettingsClicked -= clickColumnManager;
 				topPanel.OptionInfoClicked -= OnOptionInfoClicked;
 				topPanel.ReleaseResources();

@@ -321,7 +321,7 @@ namespace App.Panels
             PositionStore.IsUpdating = false;
             PositionStore.KeepSelection = true;
             // The table takes the panel's toolbar as its menu.
-            PositionStore.PopupMenu = toolBar;
+            PositionStore.PopupMenu = PopupMenu;
             PositionStore.AmountText = SetAmountText;
             PositionStore.SelectionChanged += OnTableSelectionChanged;
             // Column 12 is the default sort key, descending, so the newest entries come first if
@@ -651,7 +651,7 @@ namespace App.Panels
         {
             // Inactive or disconnected panels skip the refresh; it runs again once both conditions
             // hold.
-            if (zdd != PanelState.Active)
+            if (m_panelMode != PanelState.Active)
             {
                 return;
             }

@@ -119,7 +119,7 @@ namespace App.Panels
         {
             base.populate();
             // Only an opened panel refills the control, though base.populate always runs.
-            if (zdd != FormActivation.PanelState.Opened)
+            if (m_panelMode != FormActivation.PanelState.Opened)
                 return;
 
             if (portfolioInstrumentsControl != null)

@@ -44,7 +44,7 @@ namespace App.Panels
 
       PositionStore.SelectionChanged += new EventHandler(OnSelectionChanged);
       PositionStore.ShowContextMenu = true;
-      PositionStore.PopupMenu = toolBar;
+      PositionStore.PopupMenu = PopupMenu;
       PositionStore.AmountText = SetAmountText;
       Controls.Add(PositionStore);
       PositionStore.BringToFront();
@@ -71,12 +71,12 @@ namespace App.Panels
       ToolStripMenuItem CloseAllPositionsMI = new ToolStripMenuItem(Charting.Localization2.Translate("panel.PositionBalance.menu.CloseAllPositions"));//menu item "Close all positions"
       CloseAllPositionsMI.Click += CloseAllPositions;
       CloseAllPositionsMI.Tag = "panel.PositionBalance.menu.CloseAllPositions";
-      toolBar.Items.Add(CloseAllPositionsMI);
+      PopupMenu.Items.Add(CloseAllPositionsMI);
       CloseAllPositionsMI.Visible = !FeatureToggles.FeatureFlags.IsFunctionAllowed("FUNCTION_CLOSE_POSITIONS_DISABLE", null);
 
       if (!Localizer.IsHidden("panel.PositionBalance.showChartMI") || !Localizer.IsHidden("panel.PositionBalance.showMDMI") || !Localizer.IsHidden("panel.PositionBalance.showTSMI") || !Localizer.IsHidden("panel.PositionBalance.showOEMI"))
       {
-        toolBar.Items.Add(new ToolStripSeparator());
+        PopupMenu.Items.Add(new ToolStripSeparator());
       }
 
       if (!Localizer.IsHidden("panel.PositionBalance.showChartMI"))
@@ -84,7 +84,7 @@ namespace App.Panels
         chartMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.PositionBalance.showChartMI"));//menu item "Create panel "Chart"
         chartMenuItem.Tag = "CHARTPANEL";
         chartMenuItem.Click += OnCreatePanelClick;
-        toolBar.Items.Add(chartMenuItem);
+        PopupMenu.Items.Add(chartMenuItem);
       }
 
       if (!Localizer.IsHidden("panel.PositionBalance.showMDMI"))
@@ -92,7 +92,7 @@ namespace App.Panels
         level2MenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.PositionBalance.showMDMI"));//menu item "Create panel "Market Depth L2"
         level2MenuItem.Tag = "LEVEL2PANEL";
         level2MenuItem.Click += OnCreatePanelClick;
-        toolBar.Items.Add(level2MenuItem);
+        PopupMenu.Items.Add(level2MenuItem);
       }
 
       if (!Localizer.IsHidden("panel.PositionBalance.showTSMI"))
@@ -100,7 +100,7 @@ namespace App.Panels
         tradesMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.PositionBalance.showTSMI"));//menu item "Create panel "Times & Sales"
         tradesMenuItem.Tag = "TRADESPANEL";
         tradesMenuItem.Click += OnCreatePanelClick;
-        toolBar.Items.Add(tradesMenuItem);
+        PopupMenu.Items.Add(tradesMenuItem);
       }
 
       if (!Localizer.IsHidden("panel.PositionBalance.showOEMI"))
@@ -108,7 +108,7 @@ namespace App.Panels
         orderEntryMenuItem = new ToolStripMenuItem(Charting.Localization2.Translate("panel.PositionBalance.showOEMI"));
         orderEntryMenuItem.Tag = "NAME_ADVANCED_ORDER_ENTRY_PANEL";
         orderEntryMenuItem.Click += OnCreatePanelClick;
-        toolBar.Items.Add(orderEntryMenuItem);
+        PopupMenu.Items.Add(orderEntryMenuItem);
       }
       BuildPopupMenu(true);
     }
@@ -715,7 +715,7 @@ namespace App.Panels
     {
       // Population runs only in the client loading state and once the data cache is ready;
       // otherwise the panel stays empty until it is populated again.
-      if (zdd != LoadState.Client)
+      if (m_panelMode != LoadState.Client)
       {
         return;
       }

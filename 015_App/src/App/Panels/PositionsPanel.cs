@@ -94,7 +94,7 @@ namespace App.Panels
         public override void preparePopup()
         {
             base.preparePopup();
-            if (toolBar != null)
+            if (PopupMenu != null)
             {
                 ToolStripMenuItem menuItem = GetMenuCommandById("panel.copypanel");
                 if (menuItem != null)

@@ -153,7 +153,7 @@ namespace App.Panels
 			this.PositionStore.AmountText = new QuickTable.AmountTextHandler(
 				 this.SetAmountText);
 
-			PositionStore.PopupMenu = toolBar;
+			PositionStore.PopupMenu = PopupMenu;
 		}
 
 		private void InitializeMenu()
@@ -162,7 +162,7 @@ namespace App.Panels
 			openResources.Click += new System.EventHandler(this.ViewMenuItem_Click);
 			openResources.Name = "panel.News.menu.view";
 			openResources.Tag = "panel.News.menu.view";
-			toolBar.Items.Add(openResources);
+			PopupMenu.Items.Add(openResources);
 
 			this.BuildPopupMenu(true);
 
@@ -607,7 +607,7 @@ namespace App.Panels
 
 			this.sourceSelector.ValueSelectionChanged -= new EventHandler(this.Selector_ValueSelectionChanged);
 
-			this.toolBar.Items.Clear();
+			this.PopupMenu.Items.Clear();
 
 
 			PositionStore.MouseDoubleClick -= new MouseEventHandler(this.Table_MouseDoubleClick);

@@ -63,7 +63,7 @@ namespace App.Panels
 			HelpTopic = "scalperPanel.helpIndex";
             DragEnter += Panel_DragEnter;
             DragDrop += Panel_DragDrop;
-			toolBar.VisibleChanged += toolBar_VisibleChanged;
+			PopupMenu.VisibleChanged += toolBar_VisibleChanged;
 			UpdateTotal();
 			SetSizeLimited( 610, 650 );
 		}
@@ -343,23 +343,23 @@ namespace App.Panels
 			miShowSizeChanges = new ToolStripMenuItem();
 			miShowSizeChanges.Click += mi_ShowSizeChanges;
 
-			toolBar.Items.Clear();
-			toolBar.Items.Add(miCollapseSpread);
+			PopupMenu.Items.Clear();
+			PopupMenu.Items.Add(miCollapseSpread);
 
-			toolBar.Items.Add(new ToolStripSeparator());
-			toolBar.Items.Add(miShowImpuleIndicators);
-			toolBar.Items.Add(miShowImpuleIndicators2);
-			toolBar.Items.Add(miShowImpuleIndicators3);
-			toolBar.Items.Add(new ToolStripSeparator());
-			toolBar.Items.Add(miShowCumulative);
-			toolBar.Items.Add(miShowSizeChanges);
-			toolBar.Items.Add(new ToolStripSeparator());
+			PopupMenu.Items.Add(new ToolStripSeparator());
+			PopupMenu.Items.Add(miShowImpuleIndicators);
+			PopupMenu.Items.Add(miShowImpuleIndicators2);
+			PopupMenu.Items.Add(miShowImpuleIndicators3);
+			PopupMenu.Items.Add(new ToolStripSeparator());
+			PopupMenu.Items.Add(miShowCumulative);
+			PopupMenu.Items.Add(miShowSizeChanges);
+			PopupMenu.Items.Add(new ToolStripSeparator());
 
 			miSettings = new ToolStripMenuItem(Charting.Localization2.Translate("panel.menu.ColumnsManager"));
 			miSettings.Tag = "panel.menu.ColumnsManager";
 			miSettings.Click += clickColumnManager;
 			miSettings.MergeIndex = 7;
-			toolBar.Items.Add(miSettings);
+			PopupMenu.Items.Add(miSettings);
 
 			dynamicCompression = new AdvancedButton();
 			dynamicCompression.Style = AdvancedButtonStyle.ToolBar;
@@ -460,8 +460,8 @@ namespace App.Panels
 				clickColumnManager( sender, e );
 			else
 			{
-				toolBar.Location = buttonPanel.PointToScreen( new System.Drawing.Point( menuButton.Left, menuButton.Bottom ) );
-				toolBar.Show(AdvancedComboBox.CorrectPopupLocation(menuButton, toolBar.Bounds));
+				PopupMenu.Location = buttonPanel.PointToScreen( new System.Drawing.Point( menuButton.Left, menuButton.Bottom ) );
+				PopupMenu.Show(AdvancedComboBox.CorrectPopupLocation(menuButton, PopupMenu.Bounds));
 			}
 		}
 
@@ -495,7 +495,7 @@ namespace App.Panels
 			{
 				return;
 			}
-			menuButton.Checked = toolBar.Visible;
+			menuButton.Checked = PopupMenu.Visible;
 			mouseTrading.Checked = scalperControl.IsOrderingEnabled;
 			autoTrading.Checked = scalperControl.IsTradingEnabled;
 			autoCenter.Checked = scalperControl.AutoCenter;
@@ -604,7 +604,7 @@ namespace App.Panels
 
 		public override void clickProperties(object sender, EventArgs e)
 		{
-			if (toolBar == null || miSettings == null || !miSettings.Available)
+			if (PopupMenu == null || miSettings == null || !miSettings.Available)
 				return;
 			clickColumnManager(sender, e);
 		}

@@ -138,7 +138,7 @@ namespace App.Panels
 			// fills the space below it.
 			this.xfr.SendToBack();
 			// The header shows the panel's symbol and account, as the depth panel's does.
-			this.headerButtonFlags = HeaderButtonFlags.SymbolAndAccount;
+			this.HeaderButtons = HeaderButtonFlags.SymbolAndAccount;
 			this.PopulateContextMenu();
 			this.DragEnter += new DragEventHandler(this.OnPanelDragEnter);
 			this.DragDrop += new DragEventHandler(this.OnPanelDragDrop);

@@ -67,24 +67,24 @@ namespace App.Panels
 
             // Nulling these plugin slots turns off the chart features this read-only panel does
             // not offer.
-            ac.ExternalHandler = null;
-            ac.Options.SimpleMode = true;
-            ac.DataManager.EnableChartDataStore = false;
-            ac.ActionOverrides[ChartActionType.InsiderOverlay] = null;
-            ac.ActionOverrides[ChartActionType.PlaceAndUpdateAlert] = null;
-            ac.ActionOverrides[ChartActionType.ActiveSymbols] = null;
-            ac.ActionOverrides[ChartActionType.QuoteCell] = null;
-            ac.ActionOverrides[ChartActionType.FavoriteTools] = null;
-            ac.ActionOverrides[ChartActionType.DrawingsManager] = null;
-            ac.ActionOverrides[ChartActionType.Footprint] = null;
-            ac.ActionOverrides[ChartActionType.WindowTrading] = null;
-            ac.ActionOverrides[ChartActionType.SymbolLookup] = null;
-            ac.ActionOverrides[ChartActionType.MouseTrade] = null;
+            chartControl.ExternalHandler = null;
+            chartControl.Options.SimpleMode = true;
+            chartControl.DataManager.EnableChartDataStore = false;
+            chartControl.ActionOverrides[ChartActionType.InsiderOverlay] = null;
+            chartControl.ActionOverrides[ChartActionType.PlaceAndUpdateAlert] = null;
+            chartControl.ActionOverrides[ChartActionType.ActiveSymbols] = null;
+            chartControl.ActionOverrides[ChartActionType.QuoteCell] = null;
+            chartControl.ActionOverrides[ChartActionType.FavoriteTools] = null;
+            chartControl.ActionOverrides[ChartActionType.DrawingsManager] = null;
+            chartControl.ActionOverrides[ChartActionType.Footprint] = null;
+            chartControl.ActionOverrides[ChartActionType.WindowTrading] = null;
+            chartControl.ActionOverrides[ChartActionType.SymbolLookup] = null;
+            chartControl.ActionOverrides[ChartActionType.MouseTrade] = null;
 
             // The renderer belongs to the main window's element list, which draws it and asks it
             // for autoscale ranges.
-            tclp = new TradingCentralLevelsRenderer(ac);
-            ac.MainWindow.Renderers.Add(tclp);
+            tclp = new TradingCentralLevelsRenderer(chartControl);
+            chartControl.MainWindow.Renderers.Add(tclp);
 
         }
         #endregion

@@ -176,7 +176,7 @@ namespace App.Portfolio {
             this.PositionStore.Name = "statisticsTable";
             this.PositionStore.Dock = DockStyle.Fill;
             this.PositionStore.BindTable(new PortfolioReturnsItem(), this);
-            this.PositionStore.LinkedToolBar = this.toolBar;
+            this.PositionStore.LinkedToolBar = this.PopupMenu;
             this.PositionStore.SelectionChanged += this.OnStatisticsTableSelectionChanged;
             // 
             // splitter

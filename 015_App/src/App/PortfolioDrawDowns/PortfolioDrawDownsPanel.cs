@@ -137,7 +137,7 @@ namespace App.PortfolioDrawDowns
 			PositionStore.Dock       = DockStyle.Fill;
 			PositionStore.BindTable(new PortfolioDrawDownsItem(), this);
 			PositionStore.ShowFilterRow = false;
-			PositionStore.PopupMenu    = toolBar;
+			PositionStore.PopupMenu    = PopupMenu;
 
 			datePeriodSelector.Dock                             = DockStyle.Fill;
 			datePeriodSelector.ReloadRequested                 += datePeriodSelector_PeriodChanged;

@@ -71,7 +71,7 @@ namespace App.PortfolioManagement
             PositionStore.AllowTotal = false;
             PositionStore.AfterButtonItem += SearchControlOnOnItemChanged;
             PositionStore.haveheader = true;
-            PositionStore.headertxt = toolBar;
+            PositionStore.headertxt = PopupMenu;
             PositionStore.Dock = DockStyle.Fill;
             PositionStore.AmountText = SetAmountText;
             PositionStore.AfterEditItem += SearchControlOnOnTotalChanged;

@@ -108,7 +108,7 @@ namespace com.TalnoNor.Trading.controls.element
         /// <param name="leftBorder">Right border value of previous element.</param>
         protected virtual void UpdateBounds(int leftBorder)
         {
-            _parentItem.itemBorders = new Rectangle(leftBorder - ItemWidth, 0, ItemWidth, StatusBar.mineHeight);
+            Owner.itemBorders = new Rectangle(leftBorder - ItemWidth, 0, ItemWidth, StatusBar.mineHeight);
         }
 
 
@@ -155,7 +155,7 @@ namespace com.TalnoNor.Trading.controls.element
                 //Shift content every update-tick by 'const shift size' for scroll emulation
                 ScrollOffset = (ScrollOffset - PIPS_PER_ERROR_UPDATABLE) % (ItemWidth);
 
-                bool hovered = _parentItem.CurrentItemHovered == this;
+                bool hovered = Owner.CurrentItemHovered == this;
                 // The bitmap bakes in hover colours and icons, so it has to be redrawn when the
                 // hover state flips.
                 if (_previouslyHovered != hovered)
@@ -226,7 +226,7 @@ namespace com.TalnoNor.Trading.controls.element
                 gr.FillRectangle(StatusBar.bgErrorColorBrush, targetJustBG);
 
                 bool isRed = IsErrorTicket(ticket);
-                Image icon = GetIcon(isRed, _parentItem.CurrentItemHovered == this);
+                Image icon = GetIcon(isRed, Owner.CurrentItemHovered == this);
 
                 Rectangle iconRect = new Rectangle(
                                                   5,
@@ -236,9 +236,9 @@ namespace com.TalnoNor.Trading.controls.element
                 gr.DrawImageUnscaledAndClipped(icon, iconRect);
 
                 int padding = 24;
-                Rectangle target1 = new Rectangle(padding, 1, ItemWidth - padding, _parentItem.Font.Height);
-                var titleBrush = GetTextBrush(isRed, _parentItem.CurrentItemHovered == this);
-                Rectangle target2 = new Rectangle(padding, 15, ItemWidth - padding, _parentItem.Font.Height);
+                Rectangle target1 = new Rectangle(padding, 1, ItemWidth - padding, Owner.Font.Height);
+                var titleBrush = GetTextBrush(isRed, Owner.CurrentItemHovered == this);
+                Rectangle target2 = new Rectangle(padding, 15, ItemWidth - padding, Owner.Font.Height);
 
                 // A fixed 11-pixel size for the second line, in the theme's message font family.
                 // The font is disposed after drawing. (The theme's family: AppFonts.DrawingFontFamily.)
@@ -246,7 +246,7 @@ namespace com.TalnoNor.Trading.controls.element
                 {
                     // The message text takes the active colour only when the panel is hovered and
                     // not scrolling, which matches GetIcon and GetTextBrush.
-                    var messageColor = !IsScrolling && _parentItem.CurrentItemHovered == this ? StatusBar.HoverTextBrush : StatusBar.TextBrush;
+                    var messageColor = !IsScrolling && Owner.CurrentItemHovered == this ? StatusBar.HoverTextBrush : StatusBar.TextBrush;
                     var messageStr = ticket.GetText();
                     // The text is cut to 700 characters before drawing. Only one trimmed line is
                     // visible anyway, and this keeps layout cost bounded.
@@ -255,7 +255,7 @@ namespace com.TalnoNor.Trading.controls.element
                         messageStr = messageStr.Substring(0, 700);
                     }
                     // The theme's text drawing; with no shadow brush only the text is drawn.
-                    ThemeManager.DrawShadowedText(ticket.GetHeader(), _parentItem.Font, gr, titleBrush, null, target1, _pieceSf);
+                    ThemeManager.DrawShadowedText(ticket.GetHeader(), Owner.Font, gr, titleBrush, null, target1, _pieceSf);
                     ThemeManager.DrawShadowedText(messageStr, newFont, gr, messageColor, null, target2, _pieceSf);
                 }
                 gr.Flush();
@@ -309,9 +309,9 @@ namespace com.TalnoNor.Trading.controls.element
         {
             // Clicks can come from other threads, so the call is marshalled to the UI thread
             // before any dialog is opened.
-            if (_parentItem.InvokeRequired)
+            if (Owner.InvokeRequired)
             {
-                _parentItem.BeginInvoke(new MethodInvoker(() =>
+                Owner.BeginInvoke(new MethodInvoker(() =>
                 {
                     ShowTooltip(tooltiper);
                 }));

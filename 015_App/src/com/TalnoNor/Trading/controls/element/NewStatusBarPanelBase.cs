@@ -29,12 +29,6 @@ namespace com.TalnoNor.Trading.controls.element
             Visible = true;
         }
 
-        /// <summary>The status bar under the names some panels give it.</summary>
-        protected StatusBarControl _parentItem
-        {
-            get { return _parent; }
-        }
-
         /// <summary>The panel's width on the bar (the bar reads PanelWidth; panels set ItemWidth or _width).</summary>
         public int ItemWidth
         {

@@ -43,7 +43,7 @@ namespace com.TalnoNor.Trading.controls.element
         {
             // This writes ideasItemBorders instead of itemBorders, so both panels can sit in the
             // same status bar.
-            _parentItem.ideasItemBorders = new Rectangle(leftBorder - ItemWidth, 0, ItemWidth, StatusBar.mineHeight);
+            Owner.ideasItemBorders = new Rectangle(leftBorder - ItemWidth, 0, ItemWidth, StatusBar.mineHeight);
         }
 
         public override bool IsErrorTicket(ITooltiper tooltip)

@@ -75,7 +75,7 @@ namespace com.TalnoNor.Trading.controls.element
         {
             // Hovering stops the blinking and resets its counter, and the blinking does not
             // restart by itself.
-            if (_parentItem.CurrentItemHovered == this)
+            if (Owner.CurrentItemHovered == this)
             {
                 _textShowingDuration = 0;
                 _needToShiftText = false;
@@ -97,7 +97,7 @@ namespace com.TalnoNor.Trading.controls.element
             }
 
             // Select button's background
-            var backgroundBrush = _parentItem.CurrentItemHovered == this ? _hoverBackground : _defaultBackground;
+            var backgroundBrush = Owner.CurrentItemHovered == this ? _hoverBackground : _defaultBackground;
 
             // Increment duration timer and change background color for emulate periodic blinking
             if (_needToShiftText && !_hideText && _textShowingDuration >= 20 && _textShowingDuration <= 40)
@@ -146,9 +146,9 @@ namespace com.TalnoNor.Trading.controls.element
         {
             // The call can come from a background thread, so it is re-posted to the UI thread. A
             // null parent skips marshalling.
-            if (_parentItem != null && _parentItem.InvokeRequired)
+            if (Owner != null && Owner.InvokeRequired)
             {
-                _parentItem.BeginInvoke(new System.Action(ShowUpdate));
+                Owner.BeginInvoke(new System.Action(ShowUpdate));
                 return;
             }
 
@@ -163,7 +163,7 @@ namespace com.TalnoNor.Trading.controls.element
 
         private void SetIconWidth()
         {
-            using (var gr = _parentItem.CreateGraphics())
+            using (var gr = Owner.CreateGraphics())
             {
                 var strWidth = gr.MeasureString(_notificationText, _font).ToSize().Width;
                 // The width is the text width plus the icon width, padding on both sides and 8
