@@ -116,7 +116,7 @@ namespace Tests.Panels015
         /// An option trader panel on XYZ, opened into a workspace as the menu opens it, shows the chain's quotes
         /// once the workspaces have started (WorkspaceManager.RestoreWorkspaces, as the main window's start runs
         /// it): the workspaces' update thread has the chain's tables take the values of the drawn rows that the
-        /// quotes marked changed.
+        /// quotes marked changed, and the row keeps following its option's streamed quotes.
         /// </summary>
         [Fact]
         public void ChainFollowsQuotesOnceTheWorkspacesStart()
@@ -161,6 +161,9 @@ namespace Tests.Panels015
                 workspaces.RestoreWorkspaces();
 
                 Assert.True(ChartScriptTests.WaitFor(() => shown() != first), "the chain's first call still shows " + first);
+                // The option's later quotes reach its row, found by the row's key (expiration, series version, strike).
+                string next = shown();
+                Assert.True(ChartScriptTests.WaitFor(() => shown() != next), "the chain's first call stays at " + next + " while its quotes stream");
             }
             finally
             {

@@ -288,16 +288,6 @@ namespace OptionTrading
         }
 
         /// <summary>
-        /// Rows are looked up by this string. Day, month and year are joined with no separators,
-        /// then the strike is formatted N5, whose group separator depends on the current culture:
-        /// 1250.5 gives "1,250.50000" under en-US.
-        /// </summary>
-        private static string CreateUniqueKey(GAIB instrument)
-        {
-            return instrument.ExpDate.Day.ToString() + instrument.ExpDate.Month.ToString() + instrument.ExpDate.Year.ToString() + instrument.StrikePrice.ToString("N5");
-        }
-
-        /// <summary>
         /// The day bar carries nothing into the row; the row is re-rendered from its existing item.
         /// </summary>
         private void InstrumentDayBarMsg(InstrumentDayBarMessage idbm)
@@ -314,7 +304,7 @@ namespace OptionTrading
                 return;
             }
 
-            string key = CreateUniqueKey(instrument);
+            string key = PricingLibrary.OptionTrader.MakeStrikeKey(instrument.ExpDate, instrument.StrikeVersion, (decimal)instrument.StrikePrice);
             TableRow row = chain.agvq.FindRow(key);
             if (row != null)
             {
@@ -647,7 +637,7 @@ namespace OptionTrading
                 return;
             }
 
-            string key = CreateUniqueKey(instrument);
+            string key = PricingLibrary.OptionTrader.MakeStrikeKey(instrument.ExpDate, instrument.StrikeVersion, (decimal)instrument.StrikePrice);
             TableRow row = chain.agvq.FindRow(key);
             if (row != null)
             {
